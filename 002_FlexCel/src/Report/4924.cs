@@ -40,7 +40,7 @@ using FlexCel.Core;
 	/// <summary>
 	/// Removes a duplicated block of rows and keeps the row counter in step with the deletion.
 	/// </summary>
-	internal class JObject: FlexCel.Core.RectangleTool
+	internal class JObject: RectangleTool
 	{
 		internal JObject(int EndRegexType, int ClientCorrId, int WriteCallCount): base(TableBehaviors.Default, EndRegexType, ClientCorrId)
 		{

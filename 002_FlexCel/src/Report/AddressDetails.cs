@@ -6,7 +6,7 @@ namespace FlexCel.Report
     /// Tag node that joins the values of one column across the rows of a data table into a single
     /// string, with an optional separator between values.
     /// </summary>
-    internal class AddressDetails : FlexCel.Core.ExpressionNode
+    internal class AddressDetails : ExpressionNode
     {
         private string EmitTotal;
 

@@ -6,7 +6,7 @@ using System.Data.Common;
 
 namespace FlexCel.Report
 {
-	internal class AliasManager : FlexCel.Core.EraserTool
+	internal class AliasManager : EraserTool
 	{
 		internal TOneCellValue[] JoinInfo;
 

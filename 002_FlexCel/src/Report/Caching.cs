@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Process  var = CAT(<expression>[;<expression>;...]
 	/// </summary>
-	internal class Caching: FlexCel.Core.TypeExpr
+	internal class Caching: TypeExpr
 	{
 		/// <summary>
 		/// Separator placed between joined values; it defaults to a single space when no second

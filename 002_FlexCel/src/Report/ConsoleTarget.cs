@@ -6,7 +6,7 @@ namespace FlexCel.Report
     /// <summary>
     /// An abstract class where all update and copy operations are based.
     /// </summary>
-    internal abstract class ConsoleTarget : FlexCel.Core.ServiceBuilder, IDisposable
+    internal abstract class ConsoleTarget : ServiceBuilder, IDisposable
     {
         [Borrower]
         protected TOneCellValue PropertySender;

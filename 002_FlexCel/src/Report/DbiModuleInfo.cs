@@ -468,7 +468,7 @@ namespace FlexCel.Report
                                     else if (!string.Equals(TRHtml[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) 
                                         FlxMessages.ThrowException(FlxErr.ErrInvalidHtmlParam, TRHtml[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), TFormulaMessages.TokenString(TFormulaToken.fmTrue));
 
-                                    Result.AtHourOfDay(new FlexCel.Core.StartBuilder(TestValRCommand.ToString(), Result, IsHtml));
+                                    Result.AtHourOfDay(new StartBuilder(TestValRCommand.ToString(), Result, IsHtml));
                                     break;
 
                                 case TValueType.FormatRange: //Format cell to Named range.
@@ -519,14 +519,14 @@ namespace FlexCel.Report
                                     GetChunkName(TestValRCommand, NextParts, TAutoF, true);
                                     // TAutoF[0] must be present, since ToString is called on it
                                     // directly; the later slots go through WithTypeName.
-                                    Result.AtHourOfDay(new FlexCel.Core.InsertFlags(TestValRCommand.ToString(), Result, TAutoF[0].ToString().Trim(), MockSocket.WithTypeName(TAutoF[1]).Trim(), MockSocket.WithTypeName(TAutoF[2]).Trim(), MockSocket.WithTypeName(TAutoF[3]).Trim(), MockSocket.WithTypeName(TAutoF[4]).Trim()));
+                                    Result.AtHourOfDay(new InsertFlags(TestValRCommand.ToString(), Result, TAutoF[0].ToString().Trim(), MockSocket.WithTypeName(TAutoF[1]).Trim(), MockSocket.WithTypeName(TAutoF[2]).Trim(), MockSocket.WithTypeName(TAutoF[3]).Trim(), MockSocket.WithTypeName(TAutoF[4]).Trim()));
                                     break;
 
                                 case TValueType.DeleteRange: //delete cells.
                                     int MaxHistory5 = -1;
                                     TRichString[] TRDel = new TRichString[2];
                                     RequestNull(TestValRCommand, NextParts, TRDel);
-                                    Result.AtHourOfDay(new CV_SourceFile(TestValRCommand.ToString(), Result, new FlexCel.Core.ArraySeq_long(Test3655Case4(TRDel[0].ToString(), FooValueBar, ReadState, MaxHistory5, PaddingRight, IsPublicAPI), GetTableLength(TRDel[1].ToString(), TestValRCommand.ToString()))));
+                                    Result.AtHourOfDay(new CV_SourceFile(TestValRCommand.ToString(), Result, new ArraySeq_long(Test3655Case4(TRDel[0].ToString(), FooValueBar, ReadState, MaxHistory5, PaddingRight, IsPublicAPI), GetTableLength(TRDel[1].ToString(), TestValRCommand.ToString()))));
                                     break;
 
                                 case TValueType.DeleteRow: //delete row
@@ -548,7 +548,7 @@ namespace FlexCel.Report
                                 case TValueType.MergeRange:
                                     TRichString[] TRange = new TRichString[1];
                                     RequestNull(TestValRCommand, NextParts, TRange);
-                                    Result.AtHourOfDay(new FlexCel.Core.CustomAssert(FooValueBar, ReadState, PaddingRight, IsPublicAPI, TestValRCommand.ToString(), Result, TRange[0].ToString()));
+                                    Result.AtHourOfDay(new CustomAssert(FooValueBar, ReadState, PaddingRight, IsPublicAPI, TestValRCommand.ToString(), Result, TRange[0].ToString()));
                                     break;
 
                                 case TValueType.Formula: //formula
@@ -558,7 +558,7 @@ namespace FlexCel.Report
                                 case TValueType.Ref://Ref
                                     List<TRichString> Params = new List<TRichString>();
                                     CreateDefault(TestValRCommand, NextParts, Params);
-                                    Result.AtHourOfDay(new FlexCel.Core.PixelOp(FooValueBar, Result, TestValRCommand.ToString(), Params));
+                                    Result.AtHourOfDay(new PixelOp(FooValueBar, Result, TestValRCommand.ToString(), Params));
                                     break;
 
                                 case TValueType.ImgSize: //change image size

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-	internal class EmbedLevel: FlexCel.Core.EraserTool
+	internal class EmbedLevel: EraserTool
 	{
 		internal object LastMouseClick;
 

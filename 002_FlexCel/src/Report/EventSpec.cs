@@ -44,7 +44,7 @@ namespace FlexCel.Report
 				sub = new TRichString(sub.ToString(), trich, ExtentHeight);
 			}
 
-			Numeric.GetProtocol(new FlexCel.Core.LinearRetry(Numeric, sub));
+			Numeric.GetProtocol(new LinearRetry(Numeric, sub));
 			ExtentHeight = RuntimeValue;
 		}
 
@@ -359,7 +359,7 @@ namespace FlexCel.Report
 
 			if (!(OtherIds is string) && !(OtherIds is TRichString))
 			{
-				pe.GetProtocol(new FlexCel.Core.LinearRetry(pe, OtherIds));
+				pe.GetProtocol(new LinearRetry(pe, OtherIds));
 				return pe;
 			}
 
@@ -592,7 +592,7 @@ namespace FlexCel.Report
 							param = new TRichString[5];
 							HasBounds(sbOut, tagParam, param, true);
 
-							pe.GetProtocol(new FlexCel.Core.Negotiator(sbOut.ToString(), pe, param));
+							pe.GetProtocol(new Negotiator(sbOut.ToString(), pe, param));
 
 							break;
 						case TValueType.AutofitSettings:
@@ -666,7 +666,7 @@ namespace FlexCel.Report
 
 							break;
 						case TValueType.ImgDelete:
-							pe.GetProtocol(new FlexCel.Core.ParseException(LogEventInfo.CompareField(sbOut), pe));
+							pe.GetProtocol(new ParseException(LogEventInfo.CompareField(sbOut), pe));
 							break;
 						case TValueType.Lookup:
 							pe.GetProtocol(MouseDown.ToBytes(IsReplicaSet, Dispatched, ClientUsername, HasBeenSeeked, pe, sbOut, tagParam));
@@ -689,7 +689,7 @@ namespace FlexCel.Report
 							break;
 
 						case TValueType.HPageBreak: //Only for excel.
-							pe.GetProtocol(new FlexCel.Core.ColorEnum(sbOut.ToString(), pe));
+							pe.GetProtocol(new ColorEnum(sbOut.ToString(), pe));
 							break;
 						case TValueType.VPageBreak: //Only for excel.
 							pe.GetProtocol(new SassCompiler(sbOut.ToString(), pe));
@@ -768,7 +768,7 @@ namespace FlexCel.Report
                         }
                         else if (eventNames != null && eventNames.ContainsKey(fn))
                         {
-                            pe.GetProtocol(new FlexCel.Core.NancyOwinHost(sbOut.ToString(), pe, eventNames[fn], tokenFont));
+                            pe.GetProtocol(new NancyOwinHost(sbOut.ToString(), pe, eventNames[fn], tokenFont));
                         }
                         else if (defs != null && defs.ContainsKey(fn))
                         {

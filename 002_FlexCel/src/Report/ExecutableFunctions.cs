@@ -273,7 +273,7 @@ namespace FlexCel.Report
 
 							FlxMessages.ThrowException(FlxErr.ErrColumNotFound, ColumName, IntegerTablegroup.AddressTaken.CatchBlocks);
 						}
-						return new FlexCel.Core.PosConverter(FullName, FieldScopes, ActionLog.DisableAsync(ActionLog.Listen(Xls, Params, ref ParsePos), Xls, MainStrings, ParsePos, IntegerTablegroup, LocalFlexCelReport), RowNumber);
+						return new PosConverter(FullName, FieldScopes, ActionLog.DisableAsync(ActionLog.Listen(Xls, Params, ref ParsePos), Xls, MainStrings, ParsePos, IntegerTablegroup, LocalFlexCelReport), RowNumber);
 					}
 
 					if (TypeIsRowpos)
@@ -496,12 +496,12 @@ namespace FlexCel.Report
 	/// Evaluator that joins one column's values from every row of a dataset into a single text,
 	/// placing Separator between the values.
 	/// </summary>
-	internal class AllQualifier: FlexCel.Core.RopeCacheEntry
+	internal class AllQualifier: RopeCacheEntry
 	{
 			private readonly string Separator;
 
 			#region Constructor
-			private AllQualifier(string Content, TOneCellValue FieldScopes, MasterWithList IntegerTablegroup, int ColIndex, FlexCel.Core.FlowBranching ValueExpression, FlexCel.Core.FlowBranching Filter, string ExpressionText, string Suffix, TValueType FOrdinal)
+			private AllQualifier(string Content, TOneCellValue FieldScopes, MasterWithList IntegerTablegroup, int ColIndex, FlowBranching ValueExpression, FlowBranching Filter, string ExpressionText, string Suffix, TValueType FOrdinal)
 				: base(Content, FieldScopes, IntegerTablegroup, ColIndex, ValueExpression, Filter, ExpressionText, FOrdinal)
 			{
 				Separator = Suffix;
@@ -523,13 +523,13 @@ namespace FlexCel.Report
 
 				MasterWithList IntegerTablegroup = LocalFlexCelReport.GetRank(PreviousGroup, TableName, Paras);
 
-			    FlexCel.Core.FlowBranching ValueFb = null;
+			    FlowBranching ValueFb = null;
 				if (Parameters[2] != null && Parameters[2].ToString().Trim().Length > 0)
-					ValueFb = new FlexCel.Core.FlowBranching(Parameters[2].ToString(), Xls, IntegerTablegroup, LocalFlexCelReport, MainStrings);
+					ValueFb = new FlowBranching(Parameters[2].ToString(), Xls, IntegerTablegroup, LocalFlexCelReport, MainStrings);
 
-				FlexCel.Core.FlowBranching fb3 = null;
+				FlowBranching fb3 = null;
 				if (Parameters[3] != null && Parameters[3].ToString().Trim().Length > 0)
-					fb3 = new FlexCel.Core.FlowBranching(Parameters[3].ToString(), Xls, IntegerTablegroup, LocalFlexCelReport, MainStrings);
+					fb3 = new FlowBranching(Parameters[3].ToString(), Xls, IntegerTablegroup, LocalFlexCelReport, MainStrings);
 
 				int ColIndex = -1;
 				// A value expression replaces the column, so the column is resolved only when

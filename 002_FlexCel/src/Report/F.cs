@@ -8,7 +8,7 @@ namespace FlexCel.Report {
 	using System.Data;
 	using FlexCel.Render;
 
-	internal abstract class UsersSample: FlexCel.Core.ObjChain1, IDisposable
+	internal abstract class UsersSample: ObjChain1, IDisposable
 	{
 		[Borrower]
 		protected TOneCellValue CancelMessages;
@@ -193,21 +193,21 @@ namespace FlexCel.Report {
 	//------------------------------------------------
 	internal class ClusterExample
 	{
-		readonly List<FlexCel.Core.ObjChain1> CallQueue;
+		readonly List<ObjChain1> CallQueue;
 
 		internal ClusterExample()
 		{
-			CallQueue = new List<FlexCel.Core.ObjChain1>();
+			CallQueue = new List<ObjChain1>();
 		}
 
-		internal void Sanity(FlexCel.Core.ObjChain1 PublicBlobName)
+		internal void Sanity(ObjChain1 PublicBlobName)
 		{
 			CallQueue.Add(PublicBlobName);
 		}
 
 		internal int NewAction{get{return CallQueue.Count;}}
 
-        internal FlexCel.Core.ObjChain1 this[int DBProvider]
+        internal ObjChain1 this[int DBProvider]
         {
             get{return CallQueue[DBProvider];}
         }

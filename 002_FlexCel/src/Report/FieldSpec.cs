@@ -10,7 +10,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.Report
 {
-	internal class FieldSpec:IComparable, FlexCel.Core.SessionTypes, IDisposable
+	internal class FieldSpec:IComparable, SessionTypes, IDisposable
 	{
 		#region Variables
 		private CultureInfoDTO DataState;
@@ -934,7 +934,7 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal class TwilioCallList: FlexCel.Core.NullDispatcher
+	internal class TwilioCallList: NullDispatcher
 	{
 		private ArrayBuilder AllowDocking;
     	private bool NamespaceID;

@@ -462,13 +462,13 @@ namespace FlexCel.Report
                                     // and the built object receives them as null.
                                     TRichString[] RowHeightArgs = new TRichString[5];
                                     BeginAsync(Key, Arguments, RowHeightArgs, true);
-                                    retval.GetUnchecked(new FlexCel.Core.SpecBaseBase(Key.ToString(), retval, RowHeightArgs, xls, Visited, Objects, report));
+                                    retval.GetUnchecked(new SpecBaseBase(Key.ToString(), retval, RowHeightArgs, xls, Visited, Objects, report));
                                     break;
 
                                 case TValueType.ColumnWidth:
                                     TRichString[] ColumnWidthArgs = new TRichString[5];
                                     BeginAsync(Key, Arguments, ColumnWidthArgs, true);
-                                    retval.GetUnchecked(new FlexCel.Core.ChainUrlParams(Key.ToString(), retval, ColumnWidthArgs, xls, Visited, Objects, report));
+                                    retval.GetUnchecked(new ChainUrlParams(Key.ToString(), retval, ColumnWidthArgs, xls, Visited, Objects, report));
                                     break;
 								
 								case TValueType.AutofitSettings:
@@ -554,7 +554,7 @@ namespace FlexCel.Report
                                     break;
 
                                 case TValueType.ImgDelete:
-                                    retval.GetUnchecked(new FlexCel.Core.WithStatement(OrMatcher.BindSelect(Key), retval));
+                                    retval.GetUnchecked(new WithStatement(OrMatcher.BindSelect(Key), retval));
                                     break;
 
                                 case TValueType.Lookup:
@@ -581,7 +581,7 @@ namespace FlexCel.Report
                                     break;
 								
 								case TValueType.HPageBreak:
-                                    retval.GetUnchecked(new FlexCel.Core.WarningRegions(Key.ToString(), retval));
+                                    retval.GetUnchecked(new WarningRegions(Key.ToString(), retval));
                                     break;
 
                                 case TValueType.VPageBreak:
@@ -659,7 +659,7 @@ namespace FlexCel.Report
 								}
 								else if (Aliases != null && Aliases.ContainsKey(Key2))
 								{
-									retval.GetUnchecked(new FlexCel.Core.PaintBrushTool(Key.ToString(), retval, Aliases[Key2], FontIndex));
+									retval.GetUnchecked(new PaintBrushTool(Key.ToString(), retval, Aliases[Key2], FontIndex));
 								}
 								else if (ExternalDataRanges != null && ExternalDataRanges.ContainsKey(Key2))
 								{

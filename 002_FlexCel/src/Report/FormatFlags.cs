@@ -9,7 +9,7 @@ namespace FlexCel.Report
 	/// Shared base for aggregates: a column index or an optional value expression, plus an optional
 	/// filter expression.
 	/// </summary>
-	internal abstract class FormatFlags: FlexCel.Core.EraserTool
+	internal abstract class FormatFlags: EraserTool
 	{
 		protected int MetaWriteRoles;
 		protected SkipAttribute InternalCorrId;

@@ -363,7 +363,7 @@ namespace FlexCel.Report
 							OneCellValue.DbPathCmd = true;
 							break;
 						case TValueType.Defined:
-							OneCellValue.RenderFont(new FlexCel.Core.FakeInput(OneCellValue, AccountNumbers1, AsyncResult, Exporter, TypeCharacter, IsComplex));
+							OneCellValue.RenderFont(new FakeInput(OneCellValue, AccountNumbers1, AsyncResult, Exporter, TypeCharacter, IsComplex));
 							break;
 						// Format, row-format and column-format tags need the report's format
 						// collection. Without it they emit nothing.
@@ -467,9 +467,9 @@ namespace FlexCel.Report
 							// A full delete spans every column (or row) up to the sheet maximum
 							// plus one. A relative delete uses the current band's bounds.
 							if (BeginAsync(AccountNumbers1, AsyncResult))
-								OneCellValue.RenderFont(new XmlContentType(AccountNumbers1.ToString(), OneCellValue, new FlexCel.Core.ProdTypeB(0, 1, FlexCel.Core.FlxConsts.Max_Columns + 1)));
+								OneCellValue.RenderFont(new XmlContentType(AccountNumbers1.ToString(), OneCellValue, new ProdTypeB(0, 1, FlexCel.Core.FlxConsts.Max_Columns + 1)));
 							else
-								OneCellValue.RenderFont(new XmlContentType(AccountNumbers1.ToString(), OneCellValue, new FlexCel.Core.ProdTypeB(0, IsComplex.Member6.Left, IsComplex.Member6.Right)));
+								OneCellValue.RenderFont(new XmlContentType(AccountNumbers1.ToString(), OneCellValue, new ProdTypeB(0, IsComplex.Member6.Left, IsComplex.Member6.Right)));
 						}
 							break;
 						case TValueType.DeleteCol:
@@ -484,17 +484,17 @@ namespace FlexCel.Report
 						{
 							FlexCel.Core.TRichString[] text12816 = new FlexCel.Core.TRichString[1];
 							OnToolRemoved(AccountNumbers1, AsyncResult, text12816);
-							OneCellValue.RenderFont(new FlexCel.Core.DbImage(AutoDetect, Exporter, IsComplex, TypeCharacter, AccountNumbers1.ToString(), OneCellValue, text12816[0].ToString()));
+							OneCellValue.RenderFont(new DbImage(AutoDetect, Exporter, IsComplex, TypeCharacter, AccountNumbers1.ToString(), OneCellValue, text12816[0].ToString()));
 						}
 							break;
 						case TValueType.Formula:
-							OneCellValue.RenderFont(new FlexCel.Core.DockItemStatus(AccountNumbers1.ToString(), OneCellValue));
+							OneCellValue.RenderFont(new DockItemStatus(AccountNumbers1.ToString(), OneCellValue));
 							break;
 						case TValueType.Ref:
 						{
 							List<FlexCel.Core.TRichString> ScreenshotDescription = new List<FlexCel.Core.TRichString>();
 							Trivial(AccountNumbers1, AsyncResult, ScreenshotDescription);
-							OneCellValue.RenderFont(new FlexCel.Core.Reporting(AutoDetect, OneCellValue, AccountNumbers1.ToString(), ScreenshotDescription));
+							OneCellValue.RenderFont(new Reporting(AutoDetect, OneCellValue, AccountNumbers1.ToString(), ScreenshotDescription));
 						}
 							break;
 						case TValueType.ImgSize:
@@ -525,7 +525,7 @@ namespace FlexCel.Report
 							OneCellValue.RenderFont(TableQuery.TestTwoInts(AutoDetect, Exporter, AllNames, IsComplex, TypeCharacter, OneCellValue, AccountNumbers1, AsyncResult));
 							break;
 						case TValueType.HPageBreak:
-							OneCellValue.RenderFont(new FlexCel.Core.PullOperation(AccountNumbers1.ToString(), OneCellValue));
+							OneCellValue.RenderFont(new PullOperation(AccountNumbers1.ToString(), OneCellValue));
 							break;
 						case TValueType.VPageBreak:
 							OneCellValue.RenderFont(new CryptoKey(AccountNumbers1.ToString(), OneCellValue));

@@ -6,12 +6,12 @@ namespace FlexCel.Report
 {
 	internal class JsonModule : IDisposable
 	{
-		private readonly List<FlexCel.Core.OrderExpired> BlockSize = new List<FlexCel.Core.OrderExpired>();
+		private readonly List<OrderExpired> BlockSize = new List<OrderExpired>();
 		private bool InlineTok;
 
 		internal void SetupTextBox(THyperLink Centimeters, TXlsCellRange AnIEnumerable, TOneCellValue Fronttrack, TOneCellValue ValueToCompare, TOneCellValue ShowLines, int FieldHandle)
 		{
-			BlockSize.Add(new FlexCel.Core.OrderExpired(Centimeters, AnIEnumerable, Fronttrack, ValueToCompare, ShowLines, FieldHandle));
+			BlockSize.Add(new OrderExpired(Centimeters, AnIEnumerable, Fronttrack, ValueToCompare, ShowLines, FieldHandle));
 		}
 
 		internal int UserAgent
@@ -19,7 +19,7 @@ namespace FlexCel.Report
 			get { return BlockSize.Count; }
 		}
 
-		internal FlexCel.Core.OrderExpired this[int LeaseDuration]
+		internal OrderExpired this[int LeaseDuration]
 		{
 			get { return BlockSize[LeaseDuration]; }
 		}

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-	internal abstract class LeafCmplx128: FlexCel.Core.RectangleTool, IDisposable
+	internal abstract class LeafCmplx128: RectangleTool, IDisposable
 	{
 		#region Local Variables
 		protected TOneCellValue Pertinence;

@@ -5,7 +5,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Process AGG(<dataset>;<parameter>;<aggreage function>[;<resticted search>])
 	/// </summary>
-	internal class LeaseAction: FlexCel.Core.TypeExpr
+	internal class LeaseAction: TypeExpr
 	{
 		private TAggregateType LicenseLines;
 		private object Salt2;

@@ -203,7 +203,7 @@ namespace FlexCel.Report
 		{
 			// The index setting is handed to each new state, which wraps the state of the inner
 			// table.
-			return new FlexCel.Core.BindingMixins(this, 
+			return new BindingMixins(this, 
 				TypeArgsSym, Disposed.CreateState(IsCharSetAuto, Deleted, LastFinished));
 		}
 

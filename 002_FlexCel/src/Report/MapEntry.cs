@@ -1,6 +1,6 @@
 namespace FlexCel.Report
 {
-	internal class MapEntry : FlexCel.Core.FileParameter
+	internal class MapEntry : FileParameter
 	{
 		/// <summary>
 		/// Fixed-value tag: the stored value is returned as the cell value with no evaluation.

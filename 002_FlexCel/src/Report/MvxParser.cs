@@ -7,7 +7,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-	internal class MvxParser : FlexCel.Core.EraserTool
+	internal class MvxParser : EraserTool
 	{
 		#region Variables
 		SkipAttribute Tagger;
@@ -72,7 +72,7 @@ namespace FlexCel.Report
 			Iterators = ParamDelimPos < 0 ? null : Values3.Substring(DbSepPos + 1 + ParamDelimPos + 1);
 		}
 
-		internal static FlexCel.Core.EraserTool DeliverEvent(ExcelFile NameFullPath, Protocol ScopeVariables, int InitLocals, TOneCellValue Footer, TRichString EventParsing, SkipAttribute CursorPosition, int PathInfo, FlexCelReport WaitQueueSize, bool HasGet)
+		internal static EraserTool DeliverEvent(ExcelFile NameFullPath, Protocol ScopeVariables, int InitLocals, TOneCellValue Footer, TRichString EventParsing, SkipAttribute CursorPosition, int PathInfo, FlexCelReport WaitQueueSize, bool HasGet)
 		{
 			TRichString translvar = (TRichString)MapEntry.OnNext((string)EventParsing, ReportTag.StrQuote);
 
@@ -85,7 +85,7 @@ namespace FlexCel.Report
 			if (string.Equals(colName, ReportTag.StrFullDsCaptions, StringComparison.OrdinalIgnoreCase))
 			{
 				///FullDsCaptions
-				return new FlexCel.Core.BsonMemberMap(tableCols, Footer, tableName, PathInfo, WaitQueueSize);
+				return new BsonMemberMap(tableCols, Footer, tableName, PathInfo, WaitQueueSize);
 			}
 
 			SkipAttribute dr = SetTimeout(CursorPosition, tableName);

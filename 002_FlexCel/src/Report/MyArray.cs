@@ -75,7 +75,7 @@ namespace FlexCel.Report
             RemoveTable(tableName);
             // The wrapper is passed as owned (suppressDuplicates true), so the registry may
             // dispose it.
-            tables[tableName] = new SubDictionary(tableName, new FlexCel.Core.ThreadIDHelper(tableName, null, table, temporary), "", "", "", true, temporary, log); 
+            tables[tableName] = new SubDictionary(tableName, new ThreadIDHelper(tableName, null, table, temporary), "", "", "", true, temporary, log); 
         }
 
         internal void ConstructType(string tableName, DataView view, bool temporary)
@@ -83,7 +83,7 @@ namespace FlexCel.Report
             RemoveTable(tableName);
             // The view's row filter and sort are carried over; the view itself is not kept, only
             // its table.
-            tables[tableName] = new SubDictionary(tableName, new FlexCel.Core.ThreadIDHelper(tableName, null, view.Table, temporary), view.RowFilter, view.Sort, "", true, temporary, log); 
+            tables[tableName] = new SubDictionary(tableName, new ThreadIDHelper(tableName, null, view.Table, temporary), view.RowFilter, view.Sort, "", true, temporary, log); 
         }
 
         internal void NodesInserted(string tableName, SubDictionary subData)

@@ -10,14 +10,14 @@ namespace FlexCel.Report
  internal class NodeEndPoints: IDisposable
 {
 	#region Private Fields
-	readonly List<FlexCel.Core.NullHttp> ModifierKeys = new List<FlexCel.Core.NullHttp>();
+	readonly List<NullHttp> ModifierKeys = new List<NullHttp>();
 	private bool Keyboard;
 	#endregion
 
 	#region Properties
 	internal void InferWithType(THyperLink ShortcutKey, TXlsCellRange Employee, TOneCellValue ShowRoot, TOneCellValue ShouldIgnore, TOneCellValue LoadedJobs, int IsCool)
 	{
-		ModifierKeys.Add(new FlexCel.Core.NullHttp(ShortcutKey, Employee, ShowRoot, ShouldIgnore, LoadedJobs, IsCool));
+		ModifierKeys.Add(new NullHttp(ShortcutKey, Employee, ShowRoot, ShouldIgnore, LoadedJobs, IsCool));
 	}
 
 	internal int IsGetter
@@ -28,7 +28,7 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal FlexCel.Core.NullHttp this[int StreetName]
+	internal NullHttp this[int StreetName]
 	{
 		get
 		{

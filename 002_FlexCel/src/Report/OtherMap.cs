@@ -10,7 +10,7 @@ namespace FlexCel.Report
 	/// Deletes a marked row, column or cell range from the workbook, then shifts the tracked
 	/// positions by the same amount.
 	/// </summary>
-	internal class OtherMap: FlexCel.Core.OAuthWorkflow
+	internal class OtherMap: OAuthWorkflow
 	{
 		internal OtherMap(TOneCellValue RoutePattern, TimeAuto MySyntaxErrors): base(RoutePattern, MySyntaxErrors)
 		{

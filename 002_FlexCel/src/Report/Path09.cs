@@ -494,7 +494,7 @@ namespace FlexCel.Report
                                 }
                             case TValueType.Defined:
                                 {
-                                    RetVal.OnRenamed(new FlexCel.Core.MyCoolResolver(RetVal, RichTag, Val, GrandChild, FileChunks, PrimitiveValue));
+                                    RetVal.OnRenamed(new MyCoolResolver(RetVal, RichTag, Val, GrandChild, FileChunks, PrimitiveValue));
                                     break;
                                 }
                             case TValueType.DefinedFormat:
@@ -545,7 +545,7 @@ namespace FlexCel.Report
                                         int CloseValue = -1;
                                         TOneCellValue FromFmt = TestLengthTwo(Cnt[0].ToString(), NewPassword, GrandChild, CloseValue, PrimitiveValue, FileChunks); //leaving empty is allowed.
                                         TOneCellValue ToFmt = TestLengthTwo(Cnt[1].ToString(), NewPassword, GrandChild, CloseValue, PrimitiveValue, FileChunks); //leaving empty is allowed.
-                                        RetVal.OnRenamed(new FlexCel.Core.FakeEndpoint(RichTag.ToString(), RetVal, new RootContext(TestDepth, FromFmt, ToFmt)));
+                                        RetVal.OnRenamed(new FakeEndpoint(RichTag.ToString(), RetVal, new RootContext(TestDepth, FromFmt, ToFmt)));
 #endregion
                                     }
                                     break;
@@ -587,7 +587,7 @@ namespace FlexCel.Report
 #region AutofitOptions
                                     // Missing trailing options are allowed here and are left null.
                                     WhenCompleteDo(RichTag, Val, HFmt, true);
-                                    RetVal.OnRenamed(new FlexCel.Core.MvxContentType(RichTag.ToString(), RetVal, HFmt));
+                                    RetVal.OnRenamed(new MvxContentType(RichTag.ToString(), RetVal, HFmt));
 #endregion
                                     break;
                                 }
@@ -596,7 +596,7 @@ namespace FlexCel.Report
                                     TRichString[] HFmt = new TRichString[4];
 #region AutofitOptions
                                     WhenCompleteDo(RichTag, Val, HFmt, true);
-                                    RetVal.OnRenamed(new FlexCel.Core.NullPointer(RichTag.ToString(), RetVal, HFmt));
+                                    RetVal.OnRenamed(new NullPointer(RichTag.ToString(), RetVal, HFmt));
 #endregion
                                     break;
                                 }
@@ -607,7 +607,7 @@ namespace FlexCel.Report
                                     WhenCompleteDo(RichTag, Val, HFmt, true);
                                     // HFmt[0] must be present because ToString is called on it
                                     // directly. The other slots go through LogInternal.
-                                    RetVal.OnRenamed(new FlexCel.Core.CommandFactory(RichTag.ToString(), RetVal, HFmt[0].ToString().Trim(), MetaWrapper.LogInternal(HFmt[1]).Trim(), MetaWrapper.LogInternal(HFmt[2]).Trim(), MetaWrapper.LogInternal(HFmt[3]).Trim(), MetaWrapper.LogInternal(HFmt[4]).Trim()));
+                                    RetVal.OnRenamed(new CommandFactory(RichTag.ToString(), RetVal, HFmt[0].ToString().Trim(), MetaWrapper.LogInternal(HFmt[1]).Trim(), MetaWrapper.LogInternal(HFmt[2]).Trim(), MetaWrapper.LogInternal(HFmt[3]).Trim(), MetaWrapper.LogInternal(HFmt[4]).Trim()));
 #endregion
                                     break;
                                 }
@@ -628,11 +628,11 @@ namespace FlexCel.Report
                                     bool CutOff = ShouldNotEqual(RichTag, Val);
                                     if (CutOff)
                                     {
-                                        RetVal.OnRenamed(new FlexCel.Core.MvxCommand(RichTag.ToString(), RetVal, new SampleSignaler(0, 1, FlxConsts.Max_Columns + 1)));
+                                        RetVal.OnRenamed(new MvxCommand(RichTag.ToString(), RetVal, new SampleSignaler(0, 1, FlxConsts.Max_Columns + 1)));
                                     }
                                     else
                                     {
-                                        RetVal.OnRenamed(new FlexCel.Core.MvxCommand(RichTag.ToString(), RetVal, new SampleSignaler(0, PrimitiveValue.SortDirection.Left, PrimitiveValue.SortDirection.Right)));
+                                        RetVal.OnRenamed(new MvxCommand(RichTag.ToString(), RetVal, new SampleSignaler(0, PrimitiveValue.SortDirection.Left, PrimitiveValue.SortDirection.Right)));
                                     }
                                     break;
                                 }

@@ -342,7 +342,7 @@ namespace FlexCel.Report
                             case TValueType.SWITCH: Value.ColumnText16(BsonJavaScript.GetGenerator(IsBackground, RetryToolTip, BasePath, ReplicaSetName, TimeReporter, Value, ReportPath, Properties)); break;
                             
 							case TValueType.Evaluate:   Value.ColumnText16(new OffOnConverter(ReportPath.ToString(), Value, 
-                                new FlexCel.Core.CompilerAssign(Properties.ToString(), IsBackground, ReplicaSetName, TimeReporter, RetryToolTip))); break;
+                                new CompilerAssign(Properties.ToString(), IsBackground, ReplicaSetName, TimeReporter, RetryToolTip))); break;
 							case TValueType.Equal:      Value.ColumnText16(VectorReader.Permute(IsBackground, RetryToolTip, BasePath, ReplicaSetName, TimeReporter, ReportPath.ToString(), Value, Properties, -1)); break;
 							case TValueType.Preprocess: Value.DisposedPool = true; break;
 							case TValueType.Defined:      Value.ColumnText16(new QueryDocument(Value, ReportPath, Properties, RetryToolTip, TimeReporter, ReplicaSetName)); break;
@@ -401,7 +401,7 @@ namespace FlexCel.Report
 						TOneCellValue FormatBottom  = AssertPoint(Formats[1].ToString(), IsBackground, RetryToolTip, formatInsertions, ReplicaSetName, TimeReporter);
 						TOneCellValue[] Pointers = ReadPointers(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Formats, 2);
 						SomeRegistry RouteSet = new SomeRegistry(TimeReporter.IntProperty1, TimeReporter.CountLocals);
-						Value.ColumnText16(new FlexCel.Core.GeneralAdorner(ReportPath.ToString(), Value, new RandomClass(RouteSet, FormatTop, FormatBottom, Pointers, SenderFactory, LanguageVendor)));
+						Value.ColumnText16(new GeneralAdorner(ReportPath.ToString(), Value, new RandomClass(RouteSet, FormatTop, FormatBottom, Pointers, SenderFactory, LanguageVendor)));
 						break;
 					}
 					case TValueType.FormatRow:
@@ -419,7 +419,7 @@ namespace FlexCel.Report
 						Value.CurrentEncoder = ReadPointers(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Formats, 1);
 						SomeRegistry RouteSet = new SomeRegistry(TimeReporter.IntProperty1, TimeReporter.CountLocals);
 						Value.EntityNotFound = RouteSet;
-						Value.ColumnText16(new FlexCel.Core.TemplateFile(ReportPath.ToString(), itemType, -1));
+						Value.ColumnText16(new TemplateFile(ReportPath.ToString(), itemType, -1));
 						break;
 					}
 					case TValueType.FormatCol:
@@ -435,7 +435,7 @@ namespace FlexCel.Report
 						Value.Items = ReadPointers(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Formats, 1);
 						SomeRegistry RouteSet = new SomeRegistry(TimeReporter.IntProperty1, TimeReporter.CountLocals);
 						Value.TotalMemory = RouteSet;
-						Value.ColumnText16(new FlexCel.Core.TemplateFile(ReportPath.ToString(), itemType, -1));
+						Value.ColumnText16(new TemplateFile(ReportPath.ToString(), itemType, -1));
 						break;
 					}
 					case TValueType.RowHeight: 
@@ -443,7 +443,7 @@ namespace FlexCel.Report
 								// Passing true lets this tag accept fewer than five arguments. The
 								// unused slots stay null.
 								InstallService(ReportPath, Properties, HeightParams, true);
-			    Value.ColumnText16(new FlexCel.Core.MySQLDelegate(ReportPath.ToString(), Value, HeightParams, IsBackground, RetryToolTip, ReplicaSetName, TimeReporter));
+			    Value.ColumnText16(new MySQLDelegate(ReportPath.ToString(), Value, HeightParams, IsBackground, RetryToolTip, ReplicaSetName, TimeReporter));
 								break;
 					case TValueType.ColumnWidth: 
 								TRichString[] WidthParams = new TRichString[5];
@@ -453,7 +453,7 @@ namespace FlexCel.Report
 					case TValueType.AutofitSettings: 
 								TRichString[] AutofitParams = new TRichString[5];
 								InstallService(ReportPath, Properties, AutofitParams, true);
-								Value.ColumnText16(new FlexCel.Core.CustomAssert(ReportPath.ToString(), Value, AutofitParams[0].ToString().Trim(), CascadeMode.GetBase(AutofitParams[1]).Trim(),
+								Value.ColumnText16(new CustomAssert(ReportPath.ToString(), Value, AutofitParams[0].ToString().Trim(), CascadeMode.GetBase(AutofitParams[1]).Trim(),
 									CascadeMode.GetBase(AutofitParams[2]).Trim(), CascadeMode.GetBase(AutofitParams[3]).Trim(), CascadeMode.GetBase(AutofitParams[4]).Trim()));
 								break;
 					case TValueType.DeleteRange: 
@@ -492,7 +492,7 @@ namespace FlexCel.Report
 					case TValueType.Ref:
 						var References = new List<TRichString>();
 						Combinator(ReportPath, Properties, References);
-						Value.ColumnText16(new FlexCel.Core.ProcessorMatch(IsBackground, Value, ReportPath.ToString(), References));
+						Value.ColumnText16(new ProcessorMatch(IsBackground, Value, ReportPath.ToString(), References));
 						break;
 
 					case TValueType.ImgSize: Value.ColumnText16(LeafFriendFcn.BackquotesWork(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Value, ReportPath, Properties)); break;
@@ -507,7 +507,7 @@ namespace FlexCel.Report
 					// Without a report, the include is kept as a plain tag part and is not
 					// expanded.
 					case TValueType.Include: if (TimeReporter != null) Value.ColumnText16(FormInput.HandleResize(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Value, ReportPath, Properties)); 
-						else Value.ColumnText16(new FlexCel.Core.TemplateFile(ReportPath.ToString(), itemType, -1)); 
+						else Value.ColumnText16(new TemplateFile(ReportPath.ToString(), itemType, -1)); 
 						break;
 					case TValueType.Regex: Value.ColumnText16(InstallOption.GetFooterBytes(IsBackground, RetryToolTip, BasePath, ReplicaSetName, TimeReporter, Value, ReportPath, Properties)); break;
                     case TValueType.HPageBreak: Value.ColumnText16(new MemberList(ReportPath.ToString(), Value)); break;
@@ -520,7 +520,7 @@ namespace FlexCel.Report
 
 
 						case TValueType.DbValue: Value.ColumnText16(ImageWriter.PushComments(IsBackground, RetryToolTip, BasePath, Value, ReportPath, Properties, ReplicaSetName, TimeReporter)); break;
-							default: Value.ColumnText16(new FlexCel.Core.TemplateFile(ReportPath.ToString(), itemType, -1)); break;
+							default: Value.ColumnText16(new TemplateFile(ReportPath.ToString(), itemType, -1)); break;
                         }
                         else
                         {
@@ -551,7 +551,7 @@ namespace FlexCel.Report
                                     Value.ColumnText16( new VectorReader(ReportPath.ToString(), Value, AssertPoint(sprop.InsertionPoint, IsBackground, new TextAnchorNode(RetryToolTip.DoubleOBjN, parameters), BasePath, ReplicaSetName, TimeReporter), fontIndex));
                                     RetryToolTip.DoubleOBjN.Remove(propName);
                                 }
-                                else if (IntProperty != null && IntProperty.ContainsKey(propName)) Value.ColumnText16( new FlexCel.Core.VectorParent(ReportPath.ToString(), Value,IntProperty[propName], fontIndex));
+                                else if (IntProperty != null && IntProperty.ContainsKey(propName)) Value.ColumnText16( new VectorParent(ReportPath.ToString(), Value,IntProperty[propName], fontIndex));
 				else if (SvrProperty != null && SvrProperty.ContainsKey(propName)) Value.ColumnText16(HostInstaller.CreateDelegate(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, SvrProperty[propName], Value, ReportPath, Properties, fontIndex));
                                 else if (parenPos >= 0)
                                 {

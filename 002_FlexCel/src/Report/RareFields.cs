@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Process  FIELD (<dataset>;<parameter>[;<aggreage function>[;<resticted search>]])
 	/// </summary>
-	internal class RareFields: FlexCel.Core.SpecialModel
+	internal class RareFields: SpecialModel
 	{
 		private SsaVariable NsIsDefault;
 		private int Locked;
@@ -67,7 +67,7 @@ namespace FlexCel.Report
 			aggFunc = pind2 < 0 ? null : exp.Substring(pInd + 1 + pind2 + 1);
 		}
 
-		internal static FlexCel.Core.SpecialModel GetMsgTypeId(ExcelFile xls, RouteAttribute Shifts, int endRow, TOneCellValue join1, TRichString exp, SsaVariable Ds, int allRowsThatFitOnePage, FlexCelReport fr, bool allowDataSetsOutOfScope)
+		internal static SpecialModel GetMsgTypeId(ExcelFile xls, RouteAttribute Shifts, int endRow, TOneCellValue join1, TRichString exp, SsaVariable Ds, int allRowsThatFitOnePage, FlexCelReport fr, bool allowDataSetsOutOfScope)
 		{
 			TRichString aggFunc = (TRichString)FlexCel.Core.PrepareFlags.ResolveRVA((string)exp, ReportTag.StrQuote);
 			string unresolved = aggFunc.ToString();

@@ -474,7 +474,7 @@ namespace FlexCel.Report
 		#endregion
 	}
 
-	class LeafVFuncTab : FlexCel.Core.ExpressionNode
+	class LeafVFuncTab : ExpressionNode
 	{
 		#region Private Fields
 		private TAggregateType AggType;

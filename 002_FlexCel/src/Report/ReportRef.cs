@@ -222,7 +222,7 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal class TableAttribute: FlexCel.Core.SymWriter
+	internal class TableAttribute: SymWriter
 	{
 		private NullExpression LayoutHeight;
 		private TOneCellValue AccountName;

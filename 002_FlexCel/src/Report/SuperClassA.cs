@@ -42,7 +42,7 @@ internal class SuperClassA: VirtualDataTable
 
 	public override FlexCel.Report.VirtualDataTableState CreateState(string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink)
 		{
-		return new FlexCel.Core.MvxFullBinding(this, HasMeta);
+		return new MvxFullBinding(this, HasMeta);
 		}
 
 

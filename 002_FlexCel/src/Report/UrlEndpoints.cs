@@ -409,7 +409,7 @@ namespace FlexCel.Report
 										oCell.GetAccessors(BsonJavaScript.ToGdkPoint(xls, names, xf, band, report, oCell, formula, auxParams));
 										break;
 									case TValueType.Evaluate:
-										oCell.GetAccessors(new MapEquivalence(formula.ToString(), oCell, new FlexCel.Core.SparkleChange(auxParams.ToString(), xls, band, report, names)));
+										oCell.GetAccessors(new MapEquivalence(formula.ToString(), oCell, new SparkleChange(auxParams.ToString(), xls, band, report, names)));
 										break;
 									case TValueType.Equal:
 										oCell.GetAccessors(FakeConsumer.SaveContext(xls, names, xf, band, report, formula.ToString(), oCell, auxParams, -1));
@@ -418,7 +418,7 @@ namespace FlexCel.Report
 										oCell.Executes = true;
 										break;
 									case TValueType.Defined:
-										oCell.GetAccessors(new FlexCel.Core.HtmlTagOutput(oCell, formula, auxParams, names, report, band));
+										oCell.GetAccessors(new HtmlTagOutput(oCell, formula, auxParams, names, report, band));
 										break;
 									case TValueType.DefinedFormat:
 										// Format tags produce nothing when there is no report to
@@ -433,7 +433,7 @@ namespace FlexCel.Report
 										if (theReportScript == null) break;
 										int curlyBrackets1 = -1;
 										TOneCellValue aux1 = UrlEndpoints.TestEnUs(auxParams.ToString(), xls, names, curlyBrackets1, band, report);
-										oCell.GetAccessors(EventSourced.ShowErrorImage(formula.ToString(), oCell,  new FlexCel.Core.AjaxExtensions(theReportScript, null, aux1)));
+										oCell.GetAccessors(EventSourced.ShowErrorImage(formula.ToString(), oCell,  new AjaxExtensions(theReportScript, null, aux1)));
 										break;
 
 									case TValueType.Html:
@@ -451,7 +451,7 @@ namespace FlexCel.Report
 										else
 											FlxMessages.ThrowException(FlxErr.ErrInvalidHtmlParam, aHtmlP[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), TFormulaMessages.TokenString(TFormulaToken.fmTrue));
 
-										oCell.GetAccessors(new FlexCel.Core.CompileSym(formula.ToString(), oCell, iso));
+										oCell.GetAccessors(new CompileSym(formula.ToString(), oCell, iso));
 										break;
 
 									case TValueType.FormatRange:
@@ -461,7 +461,7 @@ namespace FlexCel.Report
 										int curlyBrackets2 = -1;
 										TOneCellValue auxF1 = UrlEndpoints.TestEnUs(auxF[0].ToString(), xls, names, curlyBrackets2, band, report);
 										TOneCellValue auxF2 = UrlEndpoints.TestEnUs(auxF[1].ToString(), xls, names, curlyBrackets2, band, report);
-										oCell.GetAccessors(new ButtonMixin(formula.ToString(), oCell,  new FlexCel.Core.AjaxExtensions(theReportScript, auxF1, auxF2)));
+										oCell.GetAccessors(new ButtonMixin(formula.ToString(), oCell,  new AjaxExtensions(theReportScript, auxF1, auxF2)));
 										break;
 
 									case TValueType.FormatRow:
@@ -483,7 +483,7 @@ namespace FlexCel.Report
 									case TValueType.RowHeight:
 										TRichString[] aRow = new TRichString[5];
 										Delete6(formula, auxParams, aRow, true);
-										oCell.GetAccessors(new FlexCel.Core.MessageHandler(formula.ToString(), oCell, aRow));
+										oCell.GetAccessors(new MessageHandler(formula.ToString(), oCell, aRow));
 										break;
 									case TValueType.ColumnWidth:
 										TRichString[] aCol = new TRichString[4];
@@ -516,7 +516,7 @@ namespace FlexCel.Report
 									case TValueType.MergeRange:
 										TRichString[] auxF3 = new TRichString[1];
 										GetRegions(formula, auxParams, auxF3);
-										oCell.GetAccessors(new FlexCel.Core.CustomerDTO(xls, names, band, report, formula.ToString(), oCell, auxF3[0].ToString()));
+										oCell.GetAccessors(new CustomerDTO(xls, names, band, report, formula.ToString(), oCell, auxF3[0].ToString()));
 										break;
 									case TValueType.Formula:
 										oCell.GetAccessors(new Shoppers(formula.ToString(), oCell));
@@ -555,7 +555,7 @@ namespace FlexCel.Report
 										oCell.GetAccessors(new MemberLookup(formula.ToString(), oCell));
 										break;
 									case TValueType.VPageBreak:
-										oCell.GetAccessors(new FlexCel.Core.CommandFactory(formula.ToString(), oCell));
+										oCell.GetAccessors(new CommandFactory(formula.ToString(), oCell));
 										break;
 									case TValueType.AutoPageBreaks:
 										oCell.GetAccessors(GoodSource.ReceiveMessage(formula, oCell, auxParams));

@@ -750,7 +750,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// A marker for inserting/deleting a range.
 	/// </summary>
-	internal class PropertyRule : FlexCel.Core.ServiceBuilder
+	internal class PropertyRule : ServiceBuilder
 	{
 		[Borrower]
 		private readonly NewsSkill Include;
@@ -871,7 +871,7 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal class ObjectMaths: FlexCel.Core.ServiceBuilder
+	internal class ObjectMaths: ServiceBuilder
 	{
 		private readonly bool FullRow;
 

@@ -9,13 +9,13 @@ namespace FlexCel.Report
 {
 	internal class VersionCommand : IDisposable
 	{
-		private readonly List<FlexCel.Core.PdbFileHeader> genHighs = new List<FlexCel.Core.PdbFileHeader>();
+		private readonly List<PdbFileHeader> genHighs = new List<PdbFileHeader>();
 		private bool disposed;
 
 		#region Methods
 		internal void CloneTo(THyperLink hasDestination, TXlsCellRange range, TOneCellValue filePath, TOneCellValue isEvents, TOneCellValue isInit, int lineNumber)
 		{
-            genHighs.Add(new FlexCel.Core.PdbFileHeader(hasDestination, range, filePath, isEvents, isInit, lineNumber));
+            genHighs.Add(new PdbFileHeader(hasDestination, range, filePath, isEvents, isInit, lineNumber));
 		}
 
 		#endregion
@@ -26,7 +26,7 @@ namespace FlexCel.Report
 			get {return genHighs.Count;}
 		}
 
-		internal FlexCel.Core.PdbFileHeader this[int index]
+		internal PdbFileHeader this[int index]
 		{
 			get {return genHighs[index];}
 		}

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-	internal class WhenStep : FlexCel.Core.EraserTool
+	internal class WhenStep : EraserTool
 	{
 		CommentBug CreatedBundle;
 

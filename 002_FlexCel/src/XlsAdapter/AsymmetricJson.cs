@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter
 {
-        internal class AsymmetricJson : FlexCel.Core.MessagePart
+        internal class AsymmetricJson : MessagePart
         {
             /// <summary>
             /// Reads its entries one by one; AssignSym is the cursor and grows on each call.

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 
 	}
 
-	internal abstract class Association: FlexCel.Core.MvxBindingMode 
+	internal abstract class Association: MvxBindingMode 
 	{
 		#region Variables
 
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 			return new FlexCel.Core.THeaderOrFooterAnchor(ContactsCreate, VisualBuffer);
 		}
 
-		protected override FlexCel.Core.MvxBindingMode Interrupt(int CreateXmlString, int GetSafeModePath, MongoMessage UpdateSqlPropertyStylesRs, GlowData FingerPrint, CreateBug PopulateCopyKeyBindings)
+		protected override MvxBindingMode Interrupt(int CreateXmlString, int GetSafeModePath, MongoMessage UpdateSqlPropertyStylesRs, GlowData FingerPrint, CreateBug PopulateCopyKeyBindings)
 		{
 			MockDataRecord r = (MockDataRecord) base.Interrupt(CreateXmlString, GetSafeModePath, UpdateSqlPropertyStylesRs, FingerPrint, PopulateCopyKeyBindings);
 
@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
 
 		#region IComparable Members
 
-		internal override int ParseObject(FlexCel.Core.MvxBindingMode MaxY)
+		internal override int ParseObject(MvxBindingMode MaxY)
 		{
 			// Any object that is not a MockDataRecord sorts before this one; otherwise the order
 			// is the base comparison, then width, then height.

@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 
 			// FakeSkillLU.DestroyCore reads from offset 8 of the record. The constant 10 is passed
 			// with the whole buffer.
-			PolicyRequest FinalEditor = new PolicyRequest(EmptyView.WindowsCE, portableThreadPool, Counter7, 10, FlexCel.Core.FakeSkillLU.DestroyCore(Counter7, 8), WriteRoles.CurLineEnd.EnabledDefault);
+			PolicyRequest FinalEditor = new PolicyRequest(EmptyView.WindowsCE, portableThreadPool, Counter7, 10, FakeSkillLU.DestroyCore(Counter7, 8), WriteRoles.CurLineEnd.EnabledDefault);
 			
 			// The PolicyRequest is registered in PersistNull so a later GetReplies with the same
 			// key can find it.
@@ -425,7 +425,7 @@ namespace FlexCel.XlsAdapter
 			// Reviews is evaluated against the sheet's ClusterDnsEnv, and the result is passed to
 			// GetUsing through ScavengeChunks. BotServices.OverlayStatic is passed by ref, so the
 			// shared static can change during the call.
-			EndpointModel ret = EmptyView.UnaryPlus.GetUsing(Anchor.ScavengeChunks(Reviews.VisitRuleSet(WriteRoles.ClusterDnsEnv, ref FlexCel.Core.BotServices.OverlayStatic)), null);
+			EndpointModel ret = EmptyView.UnaryPlus.GetUsing(Anchor.ScavengeChunks(Reviews.VisitRuleSet(WriteRoles.ClusterDnsEnv, ref BotServices.OverlayStatic)), null);
 			Release.AssociateDH(
 				new LongPair(LParToken.ClusterDnsJson, LParToken.Undefined, ret),
 				LParToken.Prepare2,
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void MaybeBox(PUTAttribute CairoColor, UIntConstant TrackingNumber)
 		{
-			EndpointModel ret = EmptyView.UnaryPlus.GetNextNode((TRichString)TrackingNumber.VisitRuleSet(WriteRoles.ClusterDnsEnv, ref FlexCel.Core.BotServices.OverlayStatic), EmptyView.ManagedMask);
+			EndpointModel ret = EmptyView.UnaryPlus.GetNextNode((TRichString)TrackingNumber.VisitRuleSet(WriteRoles.ClusterDnsEnv, ref BotServices.OverlayStatic), EmptyView.ManagedMask);
 			Release.AssociateDH(
 				new LongPair(CairoColor.ClusterDnsJson, CairoColor.Undefined, ret),
 				CairoColor.Prepare2,
@@ -799,7 +799,7 @@ namespace FlexCel.XlsAdapter
 			WriteRoles.AbStreams.STACKALLOC = BusinessPhones;
 		}
 
-		internal void DefineCtor(FlexCel.Core.CookieEndpoint ContentToShow)
+		internal void DefineCtor(CookieEndpoint ContentToShow)
 		{
 			WriteRoles.LogicalNot.LastRealChar.UpdateRules(ContentToShow);	
 		}
@@ -1325,11 +1325,11 @@ namespace FlexCel.XlsAdapter
 			else
 			{
 				Doers.ExecuteButton = false;
-				DefineCtor((FlexCel.Core.CookieEndpoint)AppDomainID);
+				DefineCtor((CookieEndpoint)AppDomainID);
 			}
 		}
 
-		internal void OnMouseHover(FlexCel.Core.CookieEndpoint IsUnsafe)
+		internal void OnMouseHover(CookieEndpoint IsUnsafe)
 		{
 			DefineCtor(IsUnsafe);
         }

@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
         internal override void GetTaskWebLink(AnyEnumerable IsNotNull, int Branch)
         {
             base.GetTaskWebLink(IsNotNull, Branch);
-            FlexCel.Core.FermionTerm cv = IsNotNull as FlexCel.Core.FermionTerm;
+            FermionTerm cv = IsNotNull as FermionTerm;
             if (cv != null)
             {
                 this.SourceOptions.MainGrid.UrlFor(cv);
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		{
 			base.IsWordBorder(CaretBlinkTime, GuidNull);
 
-            FlexCel.Core.FermionTerm cv = CaretBlinkTime as FlexCel.Core.FermionTerm;
+            FermionTerm cv = CaretBlinkTime as FermionTerm;
 			if (cv != null)
 			{
 				this.SourceOptions.MainGrid.UploadStreams(cv);
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
                 this.SourceOptions.SizeOfRawData.PopulateList(cfv);
 			}
 
-            FlexCel.Core.SimpleVaryBy Base = CaretBlinkTime as FlexCel.Core.SimpleVaryBy;
+            SimpleVaryBy Base = CaretBlinkTime as SimpleVaryBy;
 			if (Base != null && Base.NIndexesWas != null)
 			{
                 for (int i = 0; i < Base.NIndexesWas.AbsolutePath; i++)
@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         protected override AnyEnumerable CaptureOfThis(AnyEnumerable TypeInstance, OperatorCast InQueryString)
         {
-            FlexCel.Core.SimpleVaryBy Base = TypeInstance as FlexCel.Core.SimpleVaryBy;
+            SimpleVaryBy Base = TypeInstance as SimpleVaryBy;
             return Base != null ? Base.GetUsingList(this.SourceOptions, InQueryString) : AnyEnumerable.PointIsVertex(TypeInstance, InQueryString);
         }
     }

@@ -3,7 +3,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class CallStackPanel : FlexCel.Core.SubBarr
+	internal class CallStackPanel : SubBarr
 	{
 		/// <summary>
 		/// This series type is always created as a Radar chart.

@@ -29,7 +29,7 @@ internal class CaseInputModel : InputTarget
         Event7prepare = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 0);
         OrigPos = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 2);
         int end = 4;
-        FlexCel.Core.LinearBase AppendTail = nullAstNode;
+        LinearBase AppendTail = nullAstNode;
         DatabaseSetup.OnLeave1(ref AppendTail, ref end, MD5NotPossible);
         CheckedState = LoggerNameTest(nullAstNode, globals.Resouces);
         int v = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 14);
@@ -70,7 +70,7 @@ internal class CaseInputModel : InputTarget
             record.DoNotAllow = null;
             return;
         }
-        FlexCel.Core.LinearBase linearBase = record.DoNotAllow;
+        LinearBase linearBase = record.DoNotAllow;
         int end = 1;
         if (linearBase != null)
         {

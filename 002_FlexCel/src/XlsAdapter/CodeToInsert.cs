@@ -13,10 +13,10 @@ namespace FlexCel.XlsAdapter
     {
         internal void TestGenerate(int NormalizedUri, int ThreadPoolSize, PdbWriter CanSeek)
         {
-            Field0[new FlexCel.Core.Attendee(NormalizedUri, ThreadPoolSize)] = CanSeek;
+            Field0[new Attendee(NormalizedUri, ThreadPoolSize)] = CanSeek;
         }
 
-        readonly Dictionary<FlexCel.Core.Attendee, PdbWriter> Field0 = new Dictionary<FlexCel.Core.Attendee, PdbWriter>();
+        readonly Dictionary<Attendee, PdbWriter> Field0 = new Dictionary<Attendee, PdbWriter>();
     }
 
     internal class SimpleServer

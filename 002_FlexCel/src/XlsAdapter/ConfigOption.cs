@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// RawMap is copied separately on clone so the copy does not share the array.
     /// </summary>
-    internal class ConfigOption: FlexCel.Core.XmlModeInfo
+    internal class ConfigOption: XmlModeInfo
     {
         internal bool[] RawMap;
 

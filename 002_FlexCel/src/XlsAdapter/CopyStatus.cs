@@ -40,10 +40,10 @@ namespace FlexCel.XlsAdapter
 			// Child formulas are added in a fixed order: title (0), data (1), categories (2). The
 			// readers pick each one by that id rather than by its position.
 			result.NullString.AddToUri(new NodeReplaced(4147, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
-			result.NullString.AddToUri(FlexCel.Core.ArityException.DoAssert(xls, 0, series.TitleDefinition, names, 0, true));
-			FlexCel.Core.ArityException dataFormula = FlexCel.Core.ArityException.DoAssert(xls, 1, series.DataDefinition, names, 0, true);
+			result.NullString.AddToUri(ArityException.DoAssert(xls, 0, series.TitleDefinition, names, 0, true));
+			ArityException dataFormula = ArityException.DoAssert(xls, 1, series.DataDefinition, names, 0, true);
 			result.NullString.AddToUri(dataFormula);
-			FlexCel.Core.ArityException categoriesFormula = FlexCel.Core.ArityException.DoAssert(xls, 2, series.CategoriesDefinition, names, 0, true);
+			ArityException categoriesFormula = ArityException.DoAssert(xls, 2, series.CategoriesDefinition, names, 0, true);
 			result.NullString.AddToUri(categoriesFormula);
 
 			// The first two bytes are 0xFFFF; on read, a format record whose InnerContent is -1 is
@@ -52,9 +52,9 @@ namespace FlexCel.XlsAdapter
 			byte[] formatData = new byte[] { 255, 255, 0, 0, 0, 0, 0, 0 };
 			FlexCel.Core.Preferences.InsertAt(formatData, 2, series.SeriesIndex);
 			FlexCel.Core.Preferences.InsertAt(formatData, 4, series.SeriesNumber);
-			result.PreviousPage.AddToUri(new FlexCel.Core.Clipper(4102, formatData, null));
+			result.PreviousPage.AddToUri(new Clipper(4102, formatData, null));
 			result.PreviousPage.AddToUri(new NodeReplaced(4147, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
-			result.NullString.AddToUri(new FlexCel.Core.MethodGetter(4148, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
+			result.NullString.AddToUri(new MethodGetter(4148, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
 
 			// Chart options index is written only when it fits in an unsigned 16-bit value and is
 			// not zero; 0 and 65535 leave the record out.
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 			{
 				result.NullString.AddToUri(new GroupMatcher(4165, BitConverter.GetBytes((ushort)series.ChartOptionsIndex), null));
 			}
-			result.NullString.AddToUri(new FlexCel.Core.MethodGetter(4148, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
+			result.NullString.AddToUri(new MethodGetter(4148, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
 
 			string[] formats;
 			// Both formulas are evaluated only to count points and test category types; the
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
 		/// overwrite earlier ones, so the extended record (2212), read after the classic fill and
 		/// line records, wins.
 		/// </summary>
-		internal static ChartSeriesOptions IsNullableType(ExcelFile xls, FlexCel.Core.Clipper dataFormat)
+		internal static ChartSeriesOptions IsNullableType(ExcelFile xls, Clipper dataFormat)
 		{
 			if (dataFormat == null) return null;
 
@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
 				UserInfo record = NullString[i] as UserInfo;
 				if (record == null || record.CorAppDomain != 4177) continue;
 
-				FlexCel.Core.ArityException formula = record as FlexCel.Core.ArityException;
+				ArityException formula = record as ArityException;
 				if (formula == null || formula.GetByOid != 3) continue;
 
 				if (getDefinitions)
@@ -391,7 +391,7 @@ namespace FlexCel.XlsAdapter
 				{
 					case 4177:
 						{
-							FlexCel.Core.ArityException formula = record as FlexCel.Core.ArityException;
+							ArityException formula = record as ArityException;
 							if (formula == null) continue;
 
 							switch (formula.GetByOid)
@@ -456,8 +456,8 @@ namespace FlexCel.XlsAdapter
 										// Categories are read a second time with the last flag set
 										// to get the per-row array form; the hidden result from
 										// this read replaces the first one.
-										result.CategoriesValuesArray = FlexCel.Core.ArityException.TrickyCast5(valuesFlag, formula.ConvertToUInt(formula.IgnoreFinal, xls, sheetIndex, NullString, true, out categoryArrayFormats, true, ref valuesFlag, allowExternal, out categoriesHidden, true));
-										result.CategoriesFormatsArray = FlexCel.Core.ArityException.CalcNewSizes(!valuesFlag, result.CategoriesValuesArray, categoryArrayFormats);
+										result.CategoriesValuesArray = ArityException.TrickyCast5(valuesFlag, formula.ConvertToUInt(formula.IgnoreFinal, xls, sheetIndex, NullString, true, out categoryArrayFormats, true, ref valuesFlag, allowExternal, out categoriesHidden, true));
+										result.CategoriesFormatsArray = ArityException.CalcNewSizes(!valuesFlag, result.CategoriesValuesArray, categoryArrayFormats);
 										continue;
 									}
 
@@ -472,7 +472,7 @@ namespace FlexCel.XlsAdapter
 
 					case 4102:
 						{
-							FlexCel.Core.Clipper dataFormat = record as FlexCel.Core.Clipper;
+							Clipper dataFormat = record as Clipper;
 							// Only the series-wide format (InnerContent -1) sets the series index
 							// and number. Per-point formats are added to Options but do not change
 							// them.
@@ -534,7 +534,7 @@ namespace FlexCel.XlsAdapter
 					{
 						case 4177:
 							{
-								FlexCel.Core.ArityException formula = (FlexCel.Core.ArityException)record;
+								ArityException formula = (ArityException)record;
 								// Only the formula with IgnoreFinal 2 carries the custom error
 								// values; its values are evaluated against the parent's record
 								// list.
@@ -559,7 +559,7 @@ namespace FlexCel.XlsAdapter
 								}
 								ElementAuto areaFormat = record.Redraw<ElementAuto>();
 								TableConstants shapeRecord = record.Redraw<TableConstants>();
-								foreach (CaseStatement extFormat in ((FlexCel.Core.Clipper)record).PauseTrigger<CaseStatement>())
+								foreach (CaseStatement extFormat in ((Clipper)record).PauseTrigger<CaseStatement>())
 								{
 									// The extended line style is applied only when its stored copy
 									// matches the classic line and area data. If it does not
@@ -578,7 +578,7 @@ namespace FlexCel.XlsAdapter
 
 						case 4187:
 							{
-								FlexCel.Core.DbiModuleInfo errorBarRecord = (FlexCel.Core.DbiModuleInfo)record;
+								DbiModuleInfo errorBarRecord = (DbiModuleInfo)record;
 								TChartErrorBars errorBars = errorBarRecord.LoginRequired == TChartErrorBarDirection.Horizontal ? series.HorizontalErrorBars : series.VerticalErrorBars;
 								TChartErrorBarBarType barType = GetBarType(errorBarRecord, errorBars);
 								// Earlier-stored line options from the same direction take
@@ -649,7 +649,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static TChartErrorBarBarType GetBarType(FlexCel.Core.DbiModuleInfo errorBarRecord, TChartErrorBars existing)
+		private static TChartErrorBarBarType GetBarType(DbiModuleInfo errorBarRecord, TChartErrorBars existing)
 		{
 			// Combines sign types across children: Plus then Minus, or Minus then Plus, gives
 			// Both; anything else keeps the existing type.
@@ -704,7 +704,7 @@ namespace FlexCel.XlsAdapter
 
 					case 4177:
 						{
-							FlexCel.Core.ArityException formula = NullString[i] as FlexCel.Core.ArityException;
+							ArityException formula = NullString[i] as ArityException;
 							if (formula == null) break;
 
 							switch (formula.GetByOid)
@@ -729,15 +729,15 @@ namespace FlexCel.XlsAdapter
 
 			if (!hasTitle)
 			{
-				NullString.AddToUri(FlexCel.Core.ArityException.DoAssert(xls, 0, series.TitleDefinition, names, 0, true));
+				NullString.AddToUri(ArityException.DoAssert(xls, 0, series.TitleDefinition, names, 0, true));
 			}
 			if (!hasData)
 			{
-				NullString.AddToUri(FlexCel.Core.ArityException.DoAssert(xls, 1, series.DataDefinition, names, 0, true));
+				NullString.AddToUri(ArityException.DoAssert(xls, 1, series.DataDefinition, names, 0, true));
 			}
 			if (!hasCategories)
 			{
-				NullString.AddToUri(FlexCel.Core.ArityException.DoAssert(xls, 2, series.CategoriesDefinition, names, 0, true));
+				NullString.AddToUri(ArityException.DoAssert(xls, 2, series.CategoriesDefinition, names, 0, true));
 			}
 		}
 

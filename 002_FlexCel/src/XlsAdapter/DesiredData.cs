@@ -927,38 +927,38 @@ namespace FlexCel.XlsAdapter
             switch (c.BaseAddress)
             {
                 case TChartType.Area:
-                    FlexCel.Core.ParentMenuAuto ac = c as FlexCel.Core.ParentMenuAuto;
+                    ParentMenuAuto ac = c as ParentMenuAuto;
                     if (ac != null)
                     {
                         WriteAreaChart(ac);
                         return;
                     }
 
-                    FlexCel.Core.ServiceHelper ac3 = c as FlexCel.Core.ServiceHelper;
+                    ServiceHelper ac3 = c as ServiceHelper;
                     if (ac3 != null) WriteArea3DChart(ac3);
                     return;
 
                 case TChartType.Bar:
-                    FlexCel.Core.NuGetPack bc = c as FlexCel.Core.NuGetPack;
+                    NuGetPack bc = c as NuGetPack;
                     if (bc != null)
                     {
                         WriteBarChart(bc);
                         return;
                     }
 
-                    FlexCel.Core.Yammer bc3 = c as FlexCel.Core.Yammer;
+                    Yammer bc3 = c as Yammer;
                     if (bc3 != null) WriteBar3DChart(bc3);
                     return;
 
                 case TChartType.Line:
-                    FlexCel.Core.NetworkTarget lc = c as FlexCel.Core.NetworkTarget;
+                    NetworkTarget lc = c as NetworkTarget;
                     if (lc != null)
                     {
                         WriteLineChart(lc);
                         return;
                     }
 
-                    FlexCel.Core.ObjectId lc3 = c as FlexCel.Core.ObjectId;
+                    ObjectId lc3 = c as ObjectId;
                     if (lc3 != null) WriteLine3DChart(lc3);
                     return;
 
@@ -970,7 +970,7 @@ namespace FlexCel.XlsAdapter
                         return;
                     }
 
-                    FlexCel.Core.ErrorTreeNode pc3 = c as FlexCel.Core.ErrorTreeNode;
+                    ErrorTreeNode pc3 = c as ErrorTreeNode;
                     if (pc3 != null)
                     {
                         WritePie3DChart(pc3);
@@ -1004,12 +1004,12 @@ namespace FlexCel.XlsAdapter
                         return;
                     }
 
-                    FlexCel.Core.ValueSet wc3 = c as FlexCel.Core.ValueSet;
+                    ValueSet wc3 = c as ValueSet;
                     if (wc3 != null) WriteSurface3DChart(wc3);
                     return;
 
                 case TChartType.Stock:
-                    WriteStockChart((FlexCel.Core.PropertyGetter)c);
+                    WriteStockChart((PropertyGetter)c);
                     return;
 
                 case TChartType.Bubble:
@@ -1025,7 +1025,7 @@ namespace FlexCel.XlsAdapter
 
         #region Area charts
 
-        private void WriteAreaChart(FlexCel.Core.ParentMenuAuto ac)
+        private void WriteAreaChart(ParentMenuAuto ac)
         {
             if (ac == null) return;
             DataStream.WhenStopped("areaChart");
@@ -1506,7 +1506,7 @@ namespace FlexCel.XlsAdapter
             WriteNumData("numLit", numLit.ImageType);
         }
 
-        private void WriteSerHeader(FlexCel.Core.FlushFn ser)
+        private void WriteSerHeader(FlushFn ser)
         {
             // idx and order are always written, even at 0.
             VisitParameter("idx", ser.INDENT);
@@ -1625,7 +1625,7 @@ namespace FlexCel.XlsAdapter
 
         #region Area 3D and bar charts
 
-        private void WriteArea3DChart(FlexCel.Core.ServiceHelper chart)
+        private void WriteArea3DChart(ServiceHelper chart)
         {
             if (chart == null) return;
 
@@ -1639,7 +1639,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteBarChart(FlexCel.Core.NuGetPack chart)
+        private void WriteBarChart(NuGetPack chart)
         {
             if (chart == null) return;
 
@@ -1660,7 +1660,7 @@ namespace FlexCel.XlsAdapter
         private void WriteBarGroup(FacebookIdName group)
         {
             WriteBarDir(group.LoginPrompt);
-            WriteGrouping(group.ObjectArray, true, group is FlexCel.Core.Yammer);
+            WriteGrouping(group.ObjectArray, true, group is Yammer);
             AsDirectInsert("varyColors", group.GetProperty);
             WriteBarSeries(group.Event3);
             WriteDLbls(group.RaiseEventRole, false, false);
@@ -1747,7 +1747,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteBar3DChart(FlexCel.Core.Yammer chart)
+        private void WriteBar3DChart(Yammer chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("bar3DChart");
@@ -1767,7 +1767,7 @@ namespace FlexCel.XlsAdapter
 
         #region Line charts
 
-        private void WriteLineChart(FlexCel.Core.NetworkTarget chart)
+        private void WriteLineChart(NetworkTarget chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("lineChart");
@@ -1842,7 +1842,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteLine3DChart(FlexCel.Core.ObjectId chart)
+        private void WriteLine3DChart(ObjectId chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("line3DChart");
@@ -1905,7 +1905,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WritePie3DChart(FlexCel.Core.ErrorTreeNode chart)
+        private void WritePie3DChart(ErrorTreeNode chart)
         {
             if (chart == null) return;
 
@@ -2159,7 +2159,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteSurfaceGroup(FlexCel.Core.Model11 group)
+        private void WriteSurfaceGroup(Model11 group)
         {
             AsDirectInsert("wireframe", group.TestExpr);
             WriteSurfaceSeries(group.LessEqual);
@@ -2212,7 +2212,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteSurface3DChart(FlexCel.Core.ValueSet chart)
+        private void WriteSurface3DChart(ValueSet chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("surface3DChart");
@@ -2224,7 +2224,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteStockChart(FlexCel.Core.PropertyGetter chart)
+        private void WriteStockChart(PropertyGetter chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("stockChart");
@@ -2332,7 +2332,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case RestResponse.AdalCachePaths:
-                    WriteSerAx((FlexCel.Core.Associative)axis);
+                    WriteSerAx((Associative)axis);
                     return;
 
                 default:
@@ -2519,14 +2519,14 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteSerAx(FlexCel.Core.Associative axis)
+        private void WriteSerAx(Associative axis)
         {
             DataStream.ValidateHex("serAx", false);
             if (axis != null) WriteSerAxContent(axis);
             DataStream.TypeForward2();
         }
 
-        private void WriteSerAxContent(FlexCel.Core.Associative axis)
+        private void WriteSerAxContent(Associative axis)
         {
             WriteAxisCommon(axis);
             WriteSkip("tickLblSkip", axis.VanityUriSsl);

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Plain record built by the base type with no fields of its own.
 	/// </summary>
-	internal class Destructor: FlexCel.Core.MoneyFormatter
+	internal class Destructor: MoneyFormatter
 	{
 		internal Destructor(int CustomState, byte[] IsSpecialName, TriggerWrapper Deletions): base(CustomState, IsSpecialName, Deletions) {}
 	}

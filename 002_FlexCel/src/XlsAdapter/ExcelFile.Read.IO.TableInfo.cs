@@ -580,7 +580,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// On a parse failure the reference keeps an empty token list instead of null.
 				// Later code can then rely on CurPos being set.
-				CreatedOnUtc.CurPos = new TimerData(FlexCel.Core.Combinator.SetItemsSource<ConvCast>());
+				CreatedOnUtc.CurPos = new TimerData(Combinator.SetItemsSource<ConvCast>());
 			}
 		}
 
@@ -1533,7 +1533,7 @@ namespace FlexCel.XlsAdapter
 		/// Series reader shared by several chart types. Trendlines are read here, and error bars
 		/// accumulate, since a series can have more than one.
 		/// </summary>
-		void DeleteCalendar(FlexCel.Core.ExtensionBase IssueMarker)
+		void DeleteCalendar(ExtensionBase IssueMarker)
 		{
 			switch (TheService.HomogenizeImpl())
 			{
@@ -1797,7 +1797,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads the category/x and value/y data and the series labels. The rest goes to StubAsset.
 		/// </summary>
-		void TestHourShift(FlexCel.Core.LabelSym32 IsPublic)
+		void TestHourShift(LabelSym32 IsPublic)
 		{
 			switch (TheService.HomogenizeImpl())
 			{
@@ -2122,7 +2122,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads series identity, name, shape properties and extensions. Everything else is
 		/// skipped.
 		/// </summary>
-		void StubAsset(FlexCel.Core.LabelSym32 IsBsonDocument)
+		void StubAsset(LabelSym32 IsBsonDocument)
 		{
 			switch (TheService.HomogenizeImpl())
 			{
@@ -2147,7 +2147,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		void LeftJoin(FlexCel.Core.LabelSym32 Frames)
+		void LeftJoin(LabelSym32 Frames)
 		{
 			if (TheService.IsEmptyElement)
 			{
@@ -2174,7 +2174,7 @@ namespace FlexCel.XlsAdapter
 		/// Two known extension URIs are read here. Any other extension is stored raw through
 		/// GetValue1.
 		/// </summary>
-		void CanAdd(FlexCel.Core.LabelSym32 CurrentEntries)
+		void CanAdd(LabelSym32 CurrentEntries)
 		{
 			switch (TheService.GetAttribute("uri"))
 			{
@@ -2190,7 +2190,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		void IsAsynchronous(FlexCel.Core.LabelSym32 WrappedTarget)
+		void IsAsynchronous(LabelSym32 WrappedTarget)
 		{
 			if (TheService.IsEmptyElement)
 			{
@@ -2207,7 +2207,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		void MapIdField(FlexCel.Core.LabelSym32 SegmentCount)
+		void MapIdField(LabelSym32 SegmentCount)
 		{
 			if (TheService.IsEmptyElement)
 			{
@@ -2602,7 +2602,7 @@ namespace FlexCel.XlsAdapter
 			RequiresHttps(out Mapped3);
 		}
 
-		void WriteUInt64(FlexCel.Core.ServiceBuilder DataWorkQ)
+		void WriteUInt64(ServiceBuilder DataWorkQ)
 		{
 			switch (TheService.HomogenizeImpl())
 			{

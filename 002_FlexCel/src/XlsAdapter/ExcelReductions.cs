@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
     #region XLS guts
-    internal class ProductShort: FlexCel.Core.LayerManager
+    internal class ProductShort: LayerManager
 	{
 
 		internal ProductShort(int PDFPath, byte[] ArrayAssigned, PortsHelper AddDevProperties) : base(PDFPath, ArrayAssigned, AddDevProperties)
@@ -24,27 +24,27 @@ namespace FlexCel.XlsAdapter
 
     }
 
-    internal class ScriptBundle: FlexCel.Core.LayerManager
+    internal class ScriptBundle: LayerManager
 	{
 
 		internal ScriptBundle(int PDFAdapter, byte[] SimpleString, PortsHelper SetPort) : base(PDFAdapter, SimpleString, SetPort)
 		{
         }
     }
-    internal class HttpMessage : FlexCel.Core.LayerManager
+    internal class HttpMessage : LayerManager
 	{
 		internal HttpMessage(int NextUrl, byte[] FormData, PortsHelper StatusChanging) : base(NextUrl, FormData, StatusChanging)
 		{
         }
     }
-    internal class EqualAdapter : FlexCel.Core.LayerManager
+    internal class EqualAdapter : LayerManager
 	{
 
 		internal EqualAdapter(int HttpContent, byte[] NameNeed, PortsHelper ClaimProviderName) : base(HttpContent, NameNeed, ClaimProviderName)
 		{
         }
     }
-    internal class Assigner : FlexCel.Core.LayerManager
+    internal class Assigner : LayerManager
 	{
 		internal Assigner(int JavaScript, byte[] ValueCode, PortsHelper AddInDevProperty) :
             base(JavaScript, ValueCode, AddInDevProperty)
@@ -776,7 +776,7 @@ namespace FlexCel.XlsAdapter
 		}
     }
 
-    internal class LazySeq : FlexCel.Core.LayerManager
+    internal class LazySeq : LayerManager
 	{
 		internal LazySeq(int InputFile, byte[] CopiedFiles, PortsHelper VisualLines) : base(InputFile, CopiedFiles, VisualLines)
 		{

@@ -2,7 +2,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 
 {
-    internal class Faulted: FlexCel.Core.MsgMessage
+    internal class Faulted: MsgMessage
 
 
     {

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     /// Reads the handheld format one record at a time: each record is a type, a length and data,
     /// and is turned into the matching desktop record.
     /// </summary>
-    internal class FileUtils : FlexCel.Core.OpType
+    internal class FileUtils : OpType
     {
         private Stream NextLocalIndex;
         private StubQueryPager JScript;
@@ -233,7 +233,7 @@ namespace FlexCel.XlsAdapter
                 case 0x203:
                     GetEpochRecord(HasUsers, bytes);
                     // A number cell keeps its 8-byte double at offset 5.
-                    TargetResult.GetAlias(HasUsers, new FlexCel.Core.ULongLiteral(System.BitConverter.ToDouble(bytes, 5)));
+                    TargetResult.GetAlias(HasUsers, new ULongLiteral(System.BitConverter.ToDouble(bytes, 5)));
                     break;
 
                 case 0x207:
@@ -252,7 +252,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x31:
-                    TargetResult.GetUsage(new FlexCel.Core.DatabaseInfo(0x31, VerifyRange(bytes), (Encoding)null));
+                    TargetResult.GetUsage(new DatabaseInfo(0x31, VerifyRange(bytes), (Encoding)null));
                     break;
 
                 case 0x41E:
@@ -269,7 +269,7 @@ namespace FlexCel.XlsAdapter
                     }
 
                 case 0x208:
-                    TargetResult.GetSecondaries(HasUsers, new FlexCel.Core.CV_ptrmode(ChildRulesTest(bytes), (InsertedNode)null));
+                    TargetResult.GetSecondaries(HasUsers, new CV_ptrmode(ChildRulesTest(bytes), (InsertedNode)null));
                     break;
 
                 case 0x18:
@@ -289,12 +289,12 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x41:
-                    FlexCel.Core.CrazyEncoder Record3 = new FlexCel.Core.CrazyEncoder(0x41, AddVariables(bytes));
+                    CrazyEncoder Record3 = new CrazyEncoder(0x41, AddVariables(bytes));
                     TargetResult.MakePrimitive(Record3);
                     break;
 
                 case 0x1d:
-                    FlexCel.Core.OddballService PbRecord = new FlexCel.Core.OddballService(0x1d, VerifyFormat(bytes), null);
+                    OddballService PbRecord = new OddballService(0x1d, VerifyFormat(bytes), null);
                     TargetResult.AddIndexer(PbRecord);
                     break;
 
@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x42:
-                    TargetResult.FindInContext(new FlexCel.Core.BlockingQueue(Token, bytes, null));
+                    TargetResult.FindInContext(new BlockingQueue(Token, bytes, null));
                     break;
 
                 case 0x8c:

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Typed 16-bit fields of the record data, at even byte offsets 0 to 16.
 	/// </summary>
-	internal class BrowserContext:FlexCel.Core.NLogEvent
+	internal class BrowserContext:NLogEvent
 	{
 		#region Constructors
 		internal BrowserContext(int AgeSpecified, byte[] Supported):base(AgeSpecified, Supported){}
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Read-only view: four 32-bit fields at offsets 0 to 12, then two 16-bit fields at 16 and 18.
 	/// </summary>
-	internal class BsonValue:FlexCel.Core.NLogEvent
+	internal class BsonValue:NLogEvent
 	{
 		#region Constructors
 		internal BsonValue(int ShouldReset, byte[] Balance):base(ShouldReset, Balance){}

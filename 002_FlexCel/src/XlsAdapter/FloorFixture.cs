@@ -587,7 +587,7 @@ namespace FlexCel.XlsAdapter
             bool CloseMask = !LazyTables.RecoveryMode && (LazyTables.ErrorActions & TExcelFileErrorActions.ErrorOnXlsxInvalidFormula) != 0;
             // The start-formula token is put in front, because the stored text has no leading
             // formula marker. For example, text "Sheet1!$A$1" is parsed with the token prefixed.
-            FlexCel.Core.AdoConstants ShowAddDB = new FlexCel.Core.AdoConstants(LazyTables, DirectoryRoot, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + SubchapterRow, CloseMask, false);
+            AdoConstants ShowAddDB = new AdoConstants(LazyTables, DirectoryRoot, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + SubchapterRow, CloseMask, false);
             ShowAddDB.ParseRuleSet(Ptrmode.GetCecilObject());
 
             try
@@ -1293,7 +1293,7 @@ namespace FlexCel.XlsAdapter
         /// Children common to the simpler chart groups. Anything not matched falls through to
         /// CreateMenu, which handles labels and extensions.
         /// </summary>
-        private void CreateTag(FlexCel.Core.ArraySeq_uint InfoMessages)
+        private void CreateTag(ArraySeq_uint InfoMessages)
         {
             switch (OnProperty.WriteObjectId())
             {
@@ -2085,7 +2085,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Reads the extension that gives the fill used for negative values when inverted.
         /// </summary>
-        private void MarkFoldEnd(FlexCel.Core.Configurations MoreBlarg)
+        private void MarkFoldEnd(Configurations MoreBlarg)
         {
             if (!OnProperty.Values3)
             {
@@ -2111,7 +2111,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void BreakWords(FlexCel.Core.Configurations SpaRoom5)
+        private void BreakWords(Configurations SpaRoom5)
         {
             if (!OnProperty.Values3)
             {
@@ -2799,7 +2799,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Shared by pie, 3-D pie, doughnut and bar-of-pie groups.
         /// </summary>
-        private void PrepareCache(FlexCel.Core.CachedMethods IsBoundary)
+        private void PrepareCache(CachedMethods IsBoundary)
         {
             switch (OnProperty.WriteObjectId())
             {
@@ -3186,7 +3186,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Shared by 2-D and 3-D surface groups.
         /// </summary>
-        private void AddSensor(FlexCel.Core.SkipAttribute AnimalProperty, List<ConsoleLogger> BaseText)
+        private void AddSensor(SkipAttribute AnimalProperty, List<ConsoleLogger> BaseText)
         {
             switch (OnProperty.WriteObjectId())
             {

@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
         /// The string cache is built before strRef is opened, and it is built without keeping the
         /// path (false).
         /// </summary>
-        private void CustomEvent(FlexCel.Core.FileActions value)
+        private void CustomEvent(FileActions value)
         {
             if (value == null) return;
             // A null value writes nothing at all, so no empty strRef element is produced.
@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
         /// Writes a strRef element: the formula first, then the cached strings, then any extra tag
         /// data.
         /// </summary>
-        private void GetEpoch(FlexCel.Core.FileActions value, ScheduledTask cache)
+        private void GetEpoch(FileActions value, ScheduledTask cache)
         {
             context.Test1747("strRef");
 
@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void SortBundles(NullConstant overrides, string prefix, string reserved)
         {
-            string fNum = overrides == null? "" : OptionalNode.SimplePInvoke(overrides.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, FlexCel.Core.FermionTerm.EntryPoint);
+            string fNum = overrides == null? "" : OptionalNode.SimplePInvoke(overrides.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact, _minMax.y571d259da0f44203b38f085ab6a43cc4.FindContact.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, FermionTerm.EntryPoint);
             context.Bootstrap("f", prefix, false, reserved);
             // This check only skips the body when SimplePInvoke itself returns null.
             if (fNum != null)
@@ -1391,7 +1391,7 @@ namespace FlexCel.XlsAdapter
         /// A range with more than one row and more than one column becomes multiLvlStrRef. A single
         /// row or a single column is written as a plain number or string reference.
         /// </summary>
-        private void ToObject(FlexCel.Core.FileActions data)
+        private void ToObject(FileActions data)
         {
             if (data == null) return;
             ScheduledTask cache = TestMapString(data.i4b374617dd714d5a92368b5fb777c1da, true);
@@ -1413,7 +1413,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ReadInt32(FlexCel.Core.FileActions data, ScheduledTask cache, object[,] md2)
+        private void ReadInt32(FileActions data, ScheduledTask cache, object[,] md2)
         {
             // The numeric check runs on the cells as they were first read, before the
             // two-dimensional cache is rebuilt. A two-dimensional cache is then rebuilt through
@@ -1483,7 +1483,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void RequestAsync(FlexCel.Core.FileActions data)
+        private void RequestAsync(FileActions data)
         {
             if (data == null) return;
 
@@ -1491,7 +1491,7 @@ namespace FlexCel.XlsAdapter
             GetAccountById(data, cache);
         }
 
-        private void GetAccountById(FlexCel.Core.FileActions data, ScheduledTask cache)
+        private void GetAccountById(FileActions data, ScheduledTask cache)
         {
             context.Test1747("numRef");
 
@@ -1674,7 +1674,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void PolySort(FlexCel.Core.SourceObject data)
+        private void PolySort(SourceObject data)
         {
             TestPolygon2D(data.qdf239dedb2b04dac81c1fa52e44babae);
             AsSource(data.v747bc96767524f4caf037d65c57fa3d4, true, data is ReaderContext);

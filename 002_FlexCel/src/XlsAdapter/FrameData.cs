@@ -106,9 +106,9 @@ namespace FlexCel.XlsAdapter
             AllowMutiple.NewItems = true;
         }
 
-        internal void ReadFile(BlueFixture TypeToValidate, FlexCel.Core.CV_special OnErrorHook)
+        internal void ReadFile(BlueFixture TypeToValidate, CV_special OnErrorHook)
         {
-            Triggers.ThrowFrozen(new FlexCel.Core.DailyCalendar(TypeToValidate.NotResolved,
+            Triggers.ThrowFrozen(new DailyCalendar(TypeToValidate.NotResolved,
                 TypeToValidate.CursorIds,
                 OnErrorHook),
                 TypeToValidate.TokenExpired,
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 
         internal void InputWithGuid(BlueFixture TypeExpression, HardLinkCopy MessageBuilder)
         {
-            IsIncrement.LBracket.InvokeCompiler(new FlexCel.Core.DailyCalendar(TypeExpression.NotResolved, 0, MessageBuilder), TypeExpression.TokenExpired);
+            IsIncrement.LBracket.InvokeCompiler(new DailyCalendar(TypeExpression.NotResolved, 0, MessageBuilder), TypeExpression.TokenExpired);
         }
 
         internal void VariableCurly(PersonForXml OutputProp)
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
                 null);
 
             this.Triggers.ThrowFrozen(
-                new FlexCel.Core.DailyCalendar(VimTextBuffer.NotResolved,
+                new DailyCalendar(VimTextBuffer.NotResolved,
                 VimTextBuffer.CursorIds,
                 callerNameLookup),
                 VimTextBuffer.TokenExpired,
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
                 this.IncludeLinks.ScrollViewer);
 
             this.Triggers.ThrowFrozen(
-                new FlexCel.Core.DailyCalendar(IsSetter.NotResolved, IsSetter.CursorIds, InsertComments),
+                new DailyCalendar(IsSetter.NotResolved, IsSetter.CursorIds, InsertComments),
                 IsSetter.TokenExpired,
                 this.IncludeLinks.VarName);
         }
@@ -746,7 +746,7 @@ namespace FlexCel.XlsAdapter
             IsIncrement.WebRequest.GroupHasItems = PushedToken;
         }
 
-        internal void CompareAndSet(FlexCel.Core.ULongConstant MaxLevel)
+        internal void CompareAndSet(ULongConstant MaxLevel)
         {
             IsIncrement.ViewData.ArrowRole.OtherMethod(MaxLevel);
         }
@@ -1295,11 +1295,11 @@ namespace FlexCel.XlsAdapter
                 this.UnaryAddress.GoodUri = false;
                 // The fallback casts the record through object; if it is not a ULongConstant, the
                 // cast throws InvalidCastException.
-                CompareAndSet((FlexCel.Core.ULongConstant)(object)IsBsonMinKey);
+                CompareAndSet((ULongConstant)(object)IsBsonMinKey);
             }
         }
 
-        internal void CheckSwitch(FlexCel.Core.ULongConstant FubuRequest)
+        internal void CheckSwitch(ULongConstant FubuRequest)
         {
             CompareAndSet(FubuRequest);
         }

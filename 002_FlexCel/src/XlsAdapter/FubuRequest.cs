@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Only passes the string to the base constructor.
     /// </summary>
-    internal class FubuRequest : FlexCel.Core.ConnegMessage
+    internal class FubuRequest : ConnegMessage
     {
 	internal FubuRequest(string ActionMethod) : base(ActionMethod) {}
     }

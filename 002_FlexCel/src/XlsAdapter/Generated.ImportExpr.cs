@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
         
         internal NormalRequest MiddleName;
         
-        internal FlexCel.Core.QSimAssertProb HiRange;
+        internal QSimAssertProb HiRange;
         
         internal SetUpFixture AllGraphs;
         
@@ -131,7 +131,7 @@ protected abstract void ClearBundles(bool RootVisual);
     		    // text is stored as a literal title.
     		    if (AXFormats.TitleDefinition.Trim().StartsWith("="))
                 {
-                    VerticalOffset.LoggingName = new FlexCel.Core.QSimAssertProb();
+                    VerticalOffset.LoggingName = new QSimAssertProb();
                     VerticalOffset.LoggingName.GlobalMembers = DoInsert(IsDefType, IsFromFile, AXFormats.TitleDefinition);
                 }
                 else VerticalOffset.MaxDisplaySize = AXFormats.TitleDefinition;
@@ -177,8 +177,8 @@ protected abstract void ClearBundles(bool RootVisual);
 	            else if (AXFormats.CategoriesValues != null)
                 {
                     Indexers = new FullInput(CustomProfile2.Inflight);
-                    Indexers.TimeZoneLabel = new FlexCel.Core.QSimAssertProb();
-                    FlexCel.Core.QSimAssertProb g1DWrap = (FlexCel.Core.QSimAssertProb)Indexers.TimeZoneLabel;
+                    Indexers.TimeZoneLabel = new QSimAssertProb();
+                    QSimAssertProb g1DWrap = (QSimAssertProb)Indexers.TimeZoneLabel;
                     g1DWrap.Postfixes = new ParseMaster();
                     g1DWrap.Postfixes.BaseComparer = new TwitterConfig[AXFormats.CategoriesValues.Length];
                     for (int i = 0; i < AXFormats.CategoriesValues.Length; i++)
@@ -624,7 +624,7 @@ protected abstract void ClearBundles(bool RootVisual);
 
 				case CustomProfile2.Inflight:
 				{
-                    return BuildNotQuery(((FlexCel.Core.QSimAssertProb)Indexers.TimeZoneLabel).Postfixes, SymDocuments, out EqualValidator);
+                    return BuildNotQuery(((QSimAssertProb)Indexers.TimeZoneLabel).Postfixes, SymDocuments, out EqualValidator);
 				}
 
 				case CustomProfile2.IsMap12Bytes:

@@ -445,8 +445,8 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x00000013:
-					if (EnumBraceStyle) PageBlobSize.RemoveSuffix(new FlexCel.Core.Wrapping(Id, UseRegexText, FAILED));
-					else PageBlobSize.TrimEnd(new FlexCel.Core.Wrapping(Id, UseRegexText, FAILED));
+					if (EnumBraceStyle) PageBlobSize.RemoveSuffix(new Wrapping(Id, UseRegexText, FAILED));
+					else PageBlobSize.TrimEnd(new Wrapping(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x00000014:
@@ -476,7 +476,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x0000001A:
-					PageBlobSize.Present(new FlexCel.Core.XrdsDocument(Id, CanReadOptions(UseRegexText), FAILED));
+					PageBlobSize.Present(new XrdsDocument(Id, CanReadOptions(UseRegexText), FAILED));
 					break;
 
 				case 0x0000001B:
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
 					// The older layout is widened into the 0x7D layout and then handled like 0x7D.
 					byte[] CloneDna = DeleteNode(UseRegexText);
 					GetAllModules(ref CloneDna);
-					PageBlobSize.TestEqOperator(new FlexCel.Core.TabGlyphRun(0x7D, CloneDna, DateTimeRange, FAILED));
+					PageBlobSize.TestEqOperator(new TabGlyphRun(0x7D, CloneDna, DateTimeRange, FAILED));
 					break;
 
 				case 0x00000025:
@@ -716,7 +716,7 @@ namespace FlexCel.XlsAdapter
 				case 0x0000007D:
 					// Sets bit 0x02 of the 16-bit value at offset 8 before the record is stored.
 					GetAllModules(ref UseRegexText);
-					PageBlobSize.TestEqOperator(new FlexCel.Core.TabGlyphRun(Id, UseRegexText, DateTimeRange, FAILED));
+					PageBlobSize.TestEqOperator(new TabGlyphRun(Id, UseRegexText, DateTimeRange, FAILED));
 					break;
 
 				case 0x0000007F:
@@ -725,7 +725,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x00000080:
-					PageBlobSize.DoBigTest(new FlexCel.Core.ObjChain2(Id, UseRegexText, FAILED));
+					PageBlobSize.DoBigTest(new ObjChain2(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x00000081:
@@ -745,11 +745,11 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x00000086:
-					PageBlobSize.EndOfWord3(new FlexCel.Core.ColdObservable(Id, UseRegexText, FAILED));
+					PageBlobSize.EndOfWord3(new ColdObservable(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x0000008C:
-					PageBlobSize.ReadFromStream(new FlexCel.Core.DumpingHandler(Id, UseRegexText, FAILED));
+					PageBlobSize.ReadFromStream(new DumpingHandler(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x0000008D:
@@ -778,7 +778,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x000000DD:
-					PageBlobSize.IListCopyTo(new FlexCel.Core.MongoDatabase(Id, UseRegexText, FAILED));
+					PageBlobSize.IListCopyTo(new MongoDatabase(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x000001AF:
@@ -790,7 +790,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x000001BC:
-					PageBlobSize.GetSetPublic(new FlexCel.Core.Outline(Id, UseRegexText, FAILED));
+					PageBlobSize.GetSetPublic(new Outline(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x00000293:
@@ -1299,9 +1299,9 @@ namespace FlexCel.XlsAdapter
 			// set.
 			if (GetChar(ref Menu)) Opts |= 0x20;
 
-			FlexCel.Core.BookSearchItem Token;
+			BookSearchItem Token;
 			// When no bytes follow the name, the expression is empty.
-			if (5 + ChLen >= MaxLines.Length) Token = new FlexCel.Core.BookSearchItem(null);
+			if (5 + ChLen >= MaxLines.Length) Token = new BookSearchItem(null);
 			else
 			{
 				bool Try;
@@ -1372,8 +1372,8 @@ namespace FlexCel.XlsAdapter
 			if (ParamTypes[3] > 0) Menu = ScreenFunction.ConvertInvoke(false, ParamTypes, 6, ParamTypes[3], Chain1);
 			ChLen += ParamTypes[3];
 
-			FlexCel.Core.BookSearchItem Token;
-			if (6 + ChLen >= ParamTypes.Length) Token = new FlexCel.Core.BookSearchItem(null);
+			BookSearchItem Token;
+			if (6 + ChLen >= ParamTypes.Length) Token = new BookSearchItem(null);
 			else
 			{
 				bool Try;

@@ -958,7 +958,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void SerShared(FlexCel.Core.LogHost serBase)
+        private void SerShared(LogHost serBase)
         {
             switch (reader.GetRootPath())
             {
@@ -1118,7 +1118,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void SerBase(FlexCel.Core.CachedRequest serBase)
+        private void SerBase(CachedRequest serBase)
         {
             switch (reader.GetRootPath())
             {
@@ -1361,7 +1361,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void SerCommon(FlexCel.Core.CachedRequest serBase)
+        private void SerCommon(CachedRequest serBase)
         {
 
             switch (reader.GetRootPath())
@@ -1375,7 +1375,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void SerExtLst(FlexCel.Core.CachedRequest serBase)
+        private void SerExtLst(CachedRequest serBase)
         {
             if (reader.RemoteUrl) { reader.BeginWrite(); return; }
 
@@ -1392,7 +1392,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void SerExt(FlexCel.Core.CachedRequest serBase)
+        private void SerExt(CachedRequest serBase)
         {
             switch (reader.GetAttribute("uri"))
             {
@@ -1408,7 +1408,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void DataLabelsRangeExt(FlexCel.Core.CachedRequest serBase)
+        private void DataLabelsRangeExt(CachedRequest serBase)
         {
 
             if (reader.RemoteUrl) { reader.BeginWrite(); return; }
@@ -1426,7 +1426,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void DataLabelsRange(FlexCel.Core.CachedRequest serBase)
+        private void DataLabelsRange(CachedRequest serBase)
         {
             if (reader.RemoteUrl) { reader.BeginWrite(); return; }
 

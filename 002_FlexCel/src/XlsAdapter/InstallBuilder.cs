@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
             IdleWaitTime.RootUrl = true;
         }
 
-        internal void Uncache(TypeRefProps DayData, FlexCel.Core.DatabaseSchema NormalizedUri)
+        internal void Uncache(TypeRefProps DayData, DatabaseSchema NormalizedUri)
         {
             Extractor.MapIdMember(new ComLogManager(DayData.CneHasValue, DayData.AssyGen, NormalizedUri), DayData.OrderedKeys, Trace.FoldingSection);
         }
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
             if (!FnDo9.RcMonitor.Close2(out ulong blockId)) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); //Panic button.
 
             // Reads a value from offset 8 of the record. The expression bytes start at offset 10.
-            SubSubSubDest a = new SubSubSubDest(Trace.Emit3Data, blockId, Inches, 10, FlexCel.Core.ChildDto.GetAndSet(Inches, 8), TheRequestData.Lookup95.Pack1);
+            SubSubSubDest a = new SubSubSubDest(Trace.Emit3Data, blockId, Inches, 10, ChildDto.GetAndSet(Inches, 8), TheRequestData.Lookup95.Pack1);
             FnDo9.TheString2.AfterMap(a);
 
             FnDo9.RcMonitor.TryGetUser(a.EventId1, CursorPosition.OrderedKeys, Trace.Formats);
@@ -245,7 +245,7 @@ namespace FlexCel.XlsAdapter
         /// While GoodXri is set, records go to the nested collection under HandlerStart instead of
         /// the main one.
         /// </summary>
-        internal void SetVisualLines(FlexCel.Core.TheBuildMethod AppliesTo)
+        internal void SetVisualLines(TheBuildMethod AppliesTo)
         {
             if (IdleWaitTime.GoodXri) IdleWaitTime.HandlerStart.NotFound.PushMode(AppliesTo);
             else IdleWaitTime.ModelValidator.PushMode(AppliesTo);
@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
             else TheRequestData.Lookup95.NormMultipler = RequiresAmount;
         }
 
-        internal void BuildModules(FlexCel.Core.TheBuildMethod CountChanging)
+        internal void BuildModules(TheBuildMethod CountChanging)
         {
             TheRequestData.JobTitle.PushMode(CountChanging);
         }
@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void Array2(TypeRefProps LBraceToken, PushOperation RequestCodec)
         {
-            TemplateFile l = Trace.IsAvailable.WriteMeta(FlexCel.Core.Logger.SetSparse(RequestCodec.MoveOffsetTo(TheRequestData.ValueDocument, ref Histogram.CachedValue)), null);
+            TemplateFile l = Trace.IsAvailable.WriteMeta(Logger.SetSparse(RequestCodec.MoveOffsetTo(TheRequestData.ValueDocument, ref Histogram.CachedValue)), null);
             Extractor.MapIdMember(new ComLogManager(LBraceToken.CneHasValue, LBraceToken.AssyGen, l), LBraceToken.OrderedKeys, Trace.FoldingSection);
         }
 
@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter
 
         internal void CreateCodeWiki(MyAsyncTarget DbAccessor)
         {
-            TheRequestData.ChunkIndex[TheRequestData.ChunkIndex.Test3655(new FlexCel.Core.WithClause())].EnqueueMessage(Trace, DbAccessor);
+            TheRequestData.ChunkIndex[TheRequestData.ChunkIndex.Test3655(new WithClause())].EnqueueMessage(Trace, DbAccessor);
         }
 
         /// <summary>
@@ -855,13 +855,13 @@ namespace FlexCel.XlsAdapter
         /// A record of type CurvesData replaces the single value. Any other record is added to the
         /// list.
         /// </summary>
-        internal void ShouldBeOfType(FlexCel.Core.TheBuildMethod BreakToken)
+        internal void ShouldBeOfType(TheBuildMethod BreakToken)
         {
             if (BreakToken is CurvesData p) TheRequestData.TypeLoaded.SnSectionHdr = p;
             else TheRequestData.DownFilename.PushMode(BreakToken);
         }
 
-        internal void DrawHandler(FlexCel.Core.TheBuildMethod DownloadedPath)
+        internal void DrawHandler(TheBuildMethod DownloadedPath)
         {
             IdleWaitTime.OsVersion.PushMode(DownloadedPath);
         }
@@ -1190,7 +1190,7 @@ namespace FlexCel.XlsAdapter
         /// the run is still open. Otherwise the run is closed and the record is treated as
         /// FakeEndpoint, so it must have that type or the cast fails.
         /// </summary>
-        internal void ArrangeCore(FlexCel.Core.TheBuildMethod WeeklyToken)
+        internal void ArrangeCore(TheBuildMethod WeeklyToken)
         {
             if (Interval.HexToBytes(WeeklyToken.RawValues)
                 && Interval.HexToBytes(FnDo9.HashCodeMethod)

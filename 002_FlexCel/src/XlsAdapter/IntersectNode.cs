@@ -5,7 +5,7 @@ using FlexCel.Core;
 using System.IO;
 namespace FlexCel.XlsAdapter
 {
-	internal class IntersectNode : FlexCel.Core.ChildWindow
+	internal class IntersectNode : ChildWindow
 	{
 		internal IntersectNode(int Variadic, byte[] SelectKeyword, ReaderChoice TimeExecution):base(Variadic, SelectKeyword, TimeExecution)
 		{
@@ -20,10 +20,10 @@ namespace FlexCel.XlsAdapter
             IntersectNode recordRoleAssignments = new IntersectNode(0x1003, new byte[12], null);
             recordRoleAssignments.TryMoveTo(new BotController(MinimumLength));
             recordRoleAssignments.ThreadRand.DeleteEmail(new ShellExecutor(0x1033, ArraySeq.AddDeclarator<byte>(), null));
-            recordRoleAssignments.ThreadRand.DeleteEmail(FlexCel.Core.BsonConstants.Test1x1x2(CurrentContext, 0, ValueIndex.TitleDefinition, MinimumLength, 0, true));
-            FlexCel.Core.BsonConstants dataRef = FlexCel.Core.BsonConstants.Test1x1x2(CurrentContext, 1, ValueIndex.DataDefinition, MinimumLength, 0, true);
+            recordRoleAssignments.ThreadRand.DeleteEmail(BsonConstants.Test1x1x2(CurrentContext, 0, ValueIndex.TitleDefinition, MinimumLength, 0, true));
+            BsonConstants dataRef = BsonConstants.Test1x1x2(CurrentContext, 1, ValueIndex.DataDefinition, MinimumLength, 0, true);
             recordRoleAssignments.ThreadRand.DeleteEmail(dataRef);
-            FlexCel.Core.BsonConstants categoriesRef = FlexCel.Core.BsonConstants.Test1x1x2(CurrentContext, 2, ValueIndex.CategoriesDefinition, MinimumLength, 0, true);
+            BsonConstants categoriesRef = BsonConstants.Test1x1x2(CurrentContext, 2, ValueIndex.CategoriesDefinition, MinimumLength, 0, true);
             recordRoleAssignments.ThreadRand.DeleteEmail(categoriesRef);
 
             // The first two bytes stay 0xFFFF; when reading, a 0x1006 record whose first field is
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
             // Zero and 0xFFFF are never written as an options index, so a series without chart
             // options gets no 0x1045 record.
             if (ValueIndex.ChartOptionsIndex > 0 && ValueIndex.ChartOptionsIndex < 0xffff)
-                recordRoleAssignments.ThreadRand.DeleteEmail(new FlexCel.Core.ChildWindow(0x1045, BitConverter.GetBytes((ushort)ValueIndex.ChartOptionsIndex), null));
+                recordRoleAssignments.ThreadRand.DeleteEmail(new ChildWindow(0x1045, BitConverter.GetBytes((ushort)ValueIndex.ChartOptionsIndex), null));
             recordRoleAssignments.ThreadRand.DeleteEmail(new FormPrompt(0x1034, ArraySeq.AddDeclarator<byte>(), null));
 
             string[] categoriesFms;
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
                 ReplyMessage record = ThreadRand[i] as ReplyMessage;
                 if (record == null) continue;
                 if (record.BeginNodeDict != 0x1051) continue;
-                FlexCel.Core.BsonConstants fmlaRecord = record as FlexCel.Core.BsonConstants;
+                BsonConstants fmlaRecord = record as BsonConstants;
                 if (fmlaRecord == null) continue;
                 if (fmlaRecord.NicknameRow != 3) continue;
 
@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
                 {
                     case 0x1051:
                         {
-                            FlexCel.Core.BsonConstants thisRecordFmla = record as FlexCel.Core.BsonConstants;
+                            BsonConstants thisRecordFmla = record as BsonConstants;
                             if (thisRecordFmla == null) continue;
                             switch (thisRecordFmla.NicknameRow)
                             {
@@ -397,8 +397,8 @@ namespace FlexCel.XlsAdapter
                                         // Categories are read a second time in array form; the
                                         // isDate result then decides how they and their formats
                                         // are converted.
-                                        series.CategoriesValuesArray = FlexCel.Core.BsonConstants.ConstructedBy(isDate, thisRecordFmla.TestOneE(thisRecordFmla.RightParen, SomeBool, HasGetHashCode, ThreadRand, true, out valuesfms, true, ref isDate, AdjustContent, out dummyHidden, true));
-                                        series.CategoriesFormatsArray = FlexCel.Core.BsonConstants.PushToken(!isDate, series.CategoriesValuesArray, valuesfms);
+                                        series.CategoriesValuesArray = BsonConstants.ConstructedBy(isDate, thisRecordFmla.TestOneE(thisRecordFmla.RightParen, SomeBool, HasGetHashCode, ThreadRand, true, out valuesfms, true, ref isDate, AdjustContent, out dummyHidden, true));
+                                        series.CategoriesFormatsArray = BsonConstants.PushToken(!isDate, series.CategoriesValuesArray, valuesfms);
                                     }
                                     break;
                                 // Unknown formula kinds skip the rest of this record without
@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
                     {
                         case 0x1051:
                             {
-                                FlexCel.Core.BsonConstants fmlaRecord = record as FlexCel.Core.BsonConstants;
+                                BsonConstants fmlaRecord = record as BsonConstants;
                                 // Only formulas of type 2 hold custom error values; other types
                                 // leave errorRef and errors null.
                                 if (fmlaRecord.RightParen == 2)
@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
                             }
                         case 0x105B:
                             {
-                                FlexCel.Core.ClassD errBarRecord = (FlexCel.Core.ClassD)record;
+                                ClassD errBarRecord = (ClassD)record;
                                 TChartErrorBars other = errBarRecord.Uppercase == TChartErrorBarDirection.Horizontal ? FavoriteFlavor.HorizontalErrorBars : FavoriteFlavor.VerticalErrorBars;
 
                                 // Joins with a bar already set in the other direction, so a Plus
@@ -576,7 +576,7 @@ namespace FlexCel.XlsAdapter
         /// Adding a bar never removes one that is set: None becomes the new type, and the opposite
         /// side makes Both.
         /// </summary>
-        private static TChartErrorBarBarType IsReady(FlexCel.Core.ClassD PipelineItems, TChartErrorBars LeafChildren)
+        private static TChartErrorBarBarType IsReady(ClassD PipelineItems, TChartErrorBars LeafChildren)
 		{
             var barType = LeafChildren == null ? TChartErrorBarBarType.None : LeafChildren.BarType;
 
@@ -615,7 +615,7 @@ namespace FlexCel.XlsAdapter
                 switch (record.BeginNodeDict)
                 {
                     case 0x1051:
-                        FlexCel.Core.BsonConstants fmlaRecord = ThreadRand[i] as FlexCel.Core.BsonConstants;
+                        BsonConstants fmlaRecord = ThreadRand[i] as BsonConstants;
                         if (fmlaRecord == null) continue;
                         switch (fmlaRecord.NicknameRow)
                         {
@@ -643,9 +643,9 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            if (!hasTitleRef) ThreadRand.DeleteEmail(FlexCel.Core.BsonConstants.Test1x1x2(PurgingStorage, 0, IsByReference.TitleDefinition, TextLength, 0, true));
-            if (!hasdataRef) ThreadRand.DeleteEmail(FlexCel.Core.BsonConstants.Test1x1x2(PurgingStorage, 1, IsByReference.DataDefinition, TextLength, 0, true));
-            if (!hasCategoriesRef) ThreadRand.DeleteEmail(FlexCel.Core.BsonConstants.Test1x1x2(PurgingStorage, 2, IsByReference.CategoriesDefinition, TextLength, 0, true));
+            if (!hasTitleRef) ThreadRand.DeleteEmail(BsonConstants.Test1x1x2(PurgingStorage, 0, IsByReference.TitleDefinition, TextLength, 0, true));
+            if (!hasdataRef) ThreadRand.DeleteEmail(BsonConstants.Test1x1x2(PurgingStorage, 1, IsByReference.DataDefinition, TextLength, 0, true));
+            if (!hasCategoriesRef) ThreadRand.DeleteEmail(BsonConstants.Test1x1x2(PurgingStorage, 2, IsByReference.CategoriesDefinition, TextLength, 0, true));
         }
 
         internal void TestGuidRefId(ExistsCommand ValueString, FubuRuntime Interceptor, int SelectedThread)

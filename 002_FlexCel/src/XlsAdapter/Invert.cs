@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A set of properties for an object.
 	/// </summary>
-	internal class Invert : FlexCel.Core.LayerManager
+	internal class Invert : LayerManager
 	{
 		/// <summary>
 		/// Reads one object record; type, anchor, macro and picture fields are all decoded from
@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Gets the image for an object, or null if the object does not have an image.
         /// </summary>
-        public FlexCel.Core.UrlHelpers GetImage(Encoding encoding, int biffVersion, DateRequest pictures, ResponseIds options, CSharpAssembly globals, ReliefData names)
+        public UrlHelpers GetImage(Encoding encoding, int biffVersion, DateRequest pictures, ResponseIds options, CSharpAssembly globals, ReliefData names)
         {
             if (GetObjectType() != TObjectType.Picture) return null;
             // Records before version 5 point into the shared picture list instead of holding a
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
             return GetImageFromFormula(66 + XlsVersion + MacroName, DoInsert(60 + XlsVersion + MacroName), encoding, biffVersion, pictures, options, globals, names);
         }
 
-        private FlexCel.Core.UrlHelpers GetImageFromList(DateRequest pictures)
+        private UrlHelpers GetImageFromList(DateRequest pictures)
         {
             if (LChevron.Length < 60) return null;
             // Byte 59 holds a 1-based index into the picture list; 0 gives -1 and is rejected
@@ -309,12 +309,12 @@ namespace FlexCel.XlsAdapter
             // directly; otherwise the image is given as a token naming the 1-based list entry.
             if (picture.RefNum != null && picture.RefNum.Length > 1 && picture.RefNum[0] == 1)
             {
-                return new FlexCel.Core.UrlHelpers(picture.PublicKeyRead.ToDoubleWorks());
+                return new UrlHelpers(picture.PublicKeyRead.ToDoubleWorks());
             }
-            return new FlexCel.Core.UrlHelpers(new SuspensionHost(new EqualValidator[] { new FlexCel.Core.LocatedToken(CompileContext.IpBoth, entry + 1) }));
+            return new UrlHelpers(new SuspensionHost(new EqualValidator[] { new LocatedToken(CompileContext.IpBoth, entry + 1) }));
         }
 
-        private FlexCel.Core.UrlHelpers GetImageFromFormula(int start, int length, Encoding encoding, int biffVersion, DateRequest pictures, ResponseIds options, CSharpAssembly globals, ReliefData names)
+        private UrlHelpers GetImageFromFormula(int start, int length, Encoding encoding, int biffVersion, DateRequest pictures, ResponseIds options, CSharpAssembly globals, ReliefData names)
         {
             SizeQualifier parser = new SizeQualifier();
             parser.Rulesets(LChevron, start, start + length, globals, names, SelectTool.Postfix, encoding, biffVersion, false);
@@ -329,11 +329,11 @@ namespace FlexCel.XlsAdapter
             KeyProcessor.FindFieldInfo(formulaData, 2, tokensLength);
             // The position starts at 0 so the header is read before the formula.
             int position = 0;
-            return new FlexCel.Core.UrlHelpers(formulaData, ref position, pictures, options);
+            return new UrlHelpers(formulaData, ref position, pictures, options);
         }
     }
 
-	internal class LogEntry : FlexCel.Core.LayerManager
+	internal class LogEntry : LayerManager
 	{
         internal LogEntry(int position, byte[] iData, PortsHelper hHelper)
             : base(position, iData, hHelper)

@@ -638,9 +638,9 @@ namespace FlexCel.XlsAdapter
             return (CopyAborted == null ? JobKey.Dockable : CopyAborted).OnUpdate(CharacterClass);
         }
 
-        internal FlexCel.Core.ArraySeq_short CaptureCookies()
+        internal ArraySeq_short CaptureCookies()
         {
-            return new FlexCel.Core.ArraySeq_short(this);
+            return new ArraySeq_short(this);
         }
 
         internal void SerializeEnum()
@@ -811,12 +811,12 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A null array counts 0, and null items inside it also count 0.
         /// </summary>
-        private int GuessType(FlexCel.Core.Shortie[] ResponseType)
+        private int GuessType(Shortie[] ResponseType)
         {
             if (ResponseType == null) return 0;
             int Result = 0;
 
-            foreach (FlexCel.Core.Shortie Item in ResponseType)
+            foreach (Shortie Item in ResponseType)
             {
                 Result += ParameterDesc(Item);
             }
@@ -829,7 +829,7 @@ namespace FlexCel.XlsAdapter
         /// Null counts 0, matching SetFloatMode, which is used for the same optional records in
         /// PostJson.
         /// </summary>
-        private int ParameterDesc(FlexCel.Core.Shortie TrackingNumber)
+        private int ParameterDesc(Shortie TrackingNumber)
         {
             if (TrackingNumber == null) return 0;
             return TrackingNumber.WhenLoop();
@@ -838,7 +838,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A null value still counts 8, matching Passivate in PostJson.
         /// </summary>
-        private int CreateWithTag(FlexCel.Core.Shortie FontHeight)
+        private int CreateWithTag(Shortie FontHeight)
         {
             if (FontHeight == null) return 8;
             return FontHeight.WhenLoop();
@@ -1081,7 +1081,7 @@ namespace FlexCel.XlsAdapter
         /// While GeoSpatial is true on the owning file, the value is hidden, so both sizing and
         /// writing skip it.
         /// </summary>
-        private FlexCel.Core.Shortie SetNavigator(FlexCel.Core.Shortie CancelCommand)
+        private Shortie SetNavigator(Shortie CancelCommand)
         {
             if (Responses.GeoSpatial()) return null;
             return CancelCommand;
@@ -1371,7 +1371,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
             // MatchDocument is only replaced when at least one reference was inlined.
-            if (Tokens != null) HoistedThis.MatchDocument = new FlexCel.Core.ChangePassword(Tokens.ToArray());
+            if (Tokens != null) HoistedThis.MatchDocument = new ChangePassword(Tokens.ToArray());
         }
 
         /// <summary>

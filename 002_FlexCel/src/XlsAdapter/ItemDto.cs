@@ -1534,7 +1534,7 @@ namespace FlexCel.XlsAdapter
 		/// Handles the series children common to several series kinds. Anything that is neither
 		/// trendline nor errBars goes on to TestInit and then PreProcess.
 		/// </summary>
-		private void IsInPartial(FlexCel.Core.GacEntry ser)
+		private void IsInPartial(GacEntry ser)
 		{
 			switch (EventReaderId.EnqueueEvents())
 			{
@@ -1786,7 +1786,7 @@ namespace FlexCel.XlsAdapter
 		/// cat and xVal share one target, and so do val and yVal. If both appear in the same
 		/// series, the later element overwrites the earlier one.
 		/// </summary>
-		private void TestInit(FlexCel.Core.TableBehaviors s)
+		private void TestInit(TableBehaviors s)
 		{
 			switch (EventReaderId.EnqueueEvents())
 			{
@@ -2139,7 +2139,7 @@ namespace FlexCel.XlsAdapter
 				}
 		}
 
-		private void PreProcess(FlexCel.Core.TableBehaviors p)
+		private void PreProcess(TableBehaviors p)
 		{
 			switch (EventReaderId.EnqueueEvents())
 			{
@@ -2164,7 +2164,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void StopTimer(FlexCel.Core.TableBehaviors ser)
+		private void StopTimer(TableBehaviors ser)
 		{
 			if (EventReaderId.ConsumedData)
 			{
@@ -2191,7 +2191,7 @@ namespace FlexCel.XlsAdapter
 		/// Extensions are dispatched on their uri attribute. Recognized ones are parsed field by
 		/// field; any other uri is handed to the generic extension reader on the series.
 		/// </summary>
-		private void IsInsideType(FlexCel.Core.TableBehaviors ser)
+		private void IsInsideType(TableBehaviors ser)
 		{
 			switch (EventReaderId.GetAttribute("uri"))
 			{
@@ -2207,7 +2207,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void DuplicateToken(FlexCel.Core.TableBehaviors ser)
+		private void DuplicateToken(TableBehaviors ser)
 		{
 			if (EventReaderId.ConsumedData)
 			{
@@ -2232,7 +2232,7 @@ namespace FlexCel.XlsAdapter
 				}
 		}
 
-		private void HasTable(FlexCel.Core.TableBehaviors ser)
+		private void HasTable(TableBehaviors ser)
 		{
 			if (EventReaderId.ConsumedData)
 			{

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 
             rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("array", node.IsArray, false);
             // The rendered formula text becomes the element content after the array attribute.
-            string aRef = OptionalNode.DrawImageTop(node.Formula, 0, 0, er, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, false, false, true, FlexCel.Core.FermionTerm.EntryPoint);
+            string aRef = OptionalNode.DrawImageTop(node.Formula, 0, 0, er, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, false, false, true, FermionTerm.EntryPoint);
             rd472c37ce7e74bc49727960fec02c9a3.MockIBots(aRef);
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
@@ -174,11 +174,11 @@ namespace FlexCel.XlsAdapter
 		/// names and in a different order. The header and footer are written first here, while the
 		/// worksheet writes them after page setup.
 		/// </summary>
-		public void GetPromoCodes(bool IsFastPrint, VenueResponse FpRngDataDownloadSync, int FlexCel.Core.FermionTerm)
+		public void GetPromoCodes(bool IsFastPrint, VenueResponse FpRngDataDownloadSync, int FermionTerm)
 		{
 			y66f3b5ee0cec4914b37e8d257c91a713(FpRngDataDownloadSync);
 			m7d2afd8f5a0645f5873f7558ad496274(FpRngDataDownloadSync, "l", "t", "r", "b");
-			y04dbd5236c5a4a31827514caa925def3(IsFastPrint, FpRngDataDownloadSync, FlexCel.Core.FermionTerm);
+			y04dbd5236c5a4a31827514caa925def3(IsFastPrint, FpRngDataDownloadSync, FermionTerm);
 		}
 
 		private void IdSheetPr(PersistentList lsn)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Base class for record readers. Strategy and the parse calls are passed on to one shared
 	/// SubModule2 helper.
 	/// </summary>
-	internal abstract class LinqToMongo: FlexCel.Core.LayoutParser
+	internal abstract class LinqToMongo: LayoutParser
 	{
         protected SubModule2 AsyncWaitEvent;
 

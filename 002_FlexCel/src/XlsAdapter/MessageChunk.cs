@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		protected abstract void IgnoreMethods(NewEvent IsOver9000);
 		protected abstract void CompleteItem(CloudsData RenderResult, bool SpaFacial);
 		protected abstract void FileCopy(HostArg UserSetupUrl, bool BaseURI);
-		protected abstract void ListFromYaml(FlexCel.Core.SetChannel IndentCaseBody, ArgReader AsBsonMinKey, bool BTreeMatches);
+		protected abstract void ListFromYaml(SetChannel IndentCaseBody, ArgReader AsBsonMinKey, bool BTreeMatches);
 		protected abstract void OnQueryCursor(UndoStack ReservedSeats);
 		protected abstract void CommonHandle(XmlCodec HasDynamic);
 
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		/// Dispatches each token to the handler for its kind; kinds that are not listed are
 		/// skipped.
 		/// </summary>
-		internal void GetSpans8(VBLexerMemento Centimeters, FlexCel.Core.SetChannel LastMember, bool PropertyMapped)
+		internal void GetSpans8(VBLexerMemento Centimeters, SetChannel LastMember, bool PropertyMapped)
 		{
 			LastMember.IListContains();
 			while(!LastMember.ControlCTrap())

@@ -332,12 +332,12 @@ namespace FlexCel.XlsAdapter
 
                 case BiffRecord.BoolErrBiff2:
                     CharNoCast(NumberOne, Data);
-                    Md5Mismatch.SetFinalize(NumberOne, new FlexCel.Core.OneRowTable(Cleanup(Data)));
+                    Md5Mismatch.SetFinalize(NumberOne, new OneRowTable(Cleanup(Data)));
                     break;
 
 				case BiffRecord.BoolErr:
 					DeployConsole(NumberOne, Data);
-                    Md5Mismatch.SetFinalize(NumberOne, new FlexCel.Core.OneRowTable(Data));
+                    Md5Mismatch.SetFinalize(NumberOne, new OneRowTable(Data));
 					break;
 
 				case BiffRecord.NumberBiff2:
@@ -514,15 +514,15 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case BiffRecord.Style:
-                    Md5Mismatch.GetRouteInfo(new FlexCel.Core.PostUserData(BiffTag, Data, Arity, Cnested));
+                    Md5Mismatch.GetRouteInfo(new PostUserData(BiffTag, Data, Arity, Cnested));
                     break;
 
 				case BiffRecord.RowBiff2:
-                    Md5Mismatch.GoToNextTab(NumberOne, new FlexCel.Core.HostBuilder(GetActualType(Data), Arity));
+                    Md5Mismatch.GoToNextTab(NumberOne, new HostBuilder(GetActualType(Data), Arity));
 					break;
 
 				case BiffRecord.Row:
-                    Md5Mismatch.GoToNextTab(NumberOne, new FlexCel.Core.HostBuilder(Data, Arity));
+                    Md5Mismatch.GoToNextTab(NumberOne, new HostBuilder(Data, Arity));
 					break;
 
 				case BiffRecord.Name:
@@ -606,8 +606,8 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case BiffRecord.Window1:
-					if (CompletionText) Md5Mismatch.AddNamespaces(new FlexCel.Core.DTOObject(BiffTag, AtomHat1(Data), NextRecObj));
-                    else Md5Mismatch.GetUriString(new FlexCel.Core.DTOObject(BiffTag, AtomHat1(Data), NextRecObj));
+					if (CompletionText) Md5Mismatch.AddNamespaces(new DTOObject(BiffTag, AtomHat1(Data), NextRecObj));
+                    else Md5Mismatch.GetUriString(new DTOObject(BiffTag, AtomHat1(Data), NextRecObj));
                     break;
 
 				case BiffRecord.Window2Biff2:
@@ -623,7 +623,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case BiffRecord.Selection:
-                    Md5Mismatch.IsValidEmail(new FlexCel.Core.ReturnStrings(BiffTag, Data, NextRecObj));
+                    Md5Mismatch.IsValidEmail(new ReturnStrings(BiffTag, Data, NextRecObj));
 					break;
 
 				case BiffRecord.Scl:
@@ -631,7 +631,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case BiffRecord.Guts:
-                    Md5Mismatch.HasDefinedType(new FlexCel.Core.MongoOp(BiffTag, Data, NextRecObj));
+                    Md5Mismatch.HasDefinedType(new MongoOp(BiffTag, Data, NextRecObj));
 					break;
 
 				case BiffRecord.HorizontalPageBreaks:
@@ -647,7 +647,7 @@ namespace FlexCel.XlsAdapter
 				case BiffRecord.ColWidth:
                     byte[] ColData = GetMessage(Data);
                     TestMinBson(ref ColData);
-                    Md5Mismatch.IListClear(new FlexCel.Core.BooksService((int)BiffRecord.ColInfo, ColData, Arity, NextRecObj));
+                    Md5Mismatch.IListClear(new BooksService((int)BiffRecord.ColInfo, ColData, Arity, NextRecObj));
 					break;
 
 				case BiffRecord.ColumnDefault:
@@ -656,7 +656,7 @@ namespace FlexCel.XlsAdapter
 
 				case BiffRecord.ColInfo:
                     TestMinBson(ref Data);
-                    Md5Mismatch.IListClear(new FlexCel.Core.BooksService(BiffTag, Data, Arity, NextRecObj));
+                    Md5Mismatch.IListClear(new BooksService(BiffTag, Data, Arity, NextRecObj));
 					break;
 
 				case BiffRecord.DefColWidth:
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case BiffRecord.FileSharing:
-					Md5Mismatch.HasClaims(new FlexCel.Core.AmbrosiaInput(BiffTag, UnaryPixelOp.WordBoundary4(false, Data, 4, Cnested), NextRecObj));
+					Md5Mismatch.HasClaims(new AmbrosiaInput(BiffTag, UnaryPixelOp.WordBoundary4(false, Data, 4, Cnested), NextRecObj));
 					break;
 
 				case BiffRecord.Prot4Rev:
@@ -1283,7 +1283,7 @@ namespace FlexCel.XlsAdapter
 		/// starts at offset 5. Byte 4 holds the length of the formula that follows. When the record
 		/// ends right after the name, the formula is empty.
 		/// </summary>
-		private FlexCel.Core.DataBuilder IsSameType(int DateTime2, byte[] PageCount)
+		private DataBuilder IsSameType(int DateTime2, byte[] PageCount)
 		{
 			int Ops = 0;
 			bool ShortNameLen = (PageCount[0] & 0x2) != 0;
@@ -1332,7 +1332,7 @@ namespace FlexCel.XlsAdapter
 			string ParamsParts = null;
 			string LogError = null;
 
-            return new FlexCel.Core.DataBuilder(DateTime2, WhenExpression, Ops, TimeSpan, LogExploder, DateToLog, ReadUrl,
+            return new DataBuilder(DateTime2, WhenExpression, Ops, TimeSpan, LogExploder, DateToLog, ReadUrl,
                SpaRoom2, ParamsParts, LogError, null);
 		}
 
@@ -1362,7 +1362,7 @@ namespace FlexCel.XlsAdapter
         /// BIFF3/4 name: flags come from byte 0, the name text starts at offset 6, and the formula
         /// length is the word at offset 4.
         /// </summary>
-        private FlexCel.Core.DataBuilder OnAgeChanging(int SwitchSections, byte[] AllModes)
+        private DataBuilder OnAgeChanging(int SwitchSections, byte[] AllModes)
 		{
 			int Ops = AllModes[0];
 			string LogExploder = null;
@@ -1395,7 +1395,7 @@ namespace FlexCel.XlsAdapter
 			string ParamsParts = null;
 			string LogError = null;
 			
-			return new FlexCel.Core.DataBuilder(SwitchSections, WhenExpression, Ops, TimeSpan, LogExploder, DateToLog, ReadUrl, SpaRoom2, ParamsParts, LogError, null);
+			return new DataBuilder(SwitchSections, WhenExpression, Ops, TimeSpan, LogExploder, DateToLog, ReadUrl, SpaRoom2, ParamsParts, LogError, null);
 		}
 
         private bool ParseBarrier(int MaximumItems)

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class NoopEnvelope : FlexCel.Core.HttpSend
+    internal class NoopEnvelope : HttpSend
     {
         #region Constructors
         /// <summary>

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
     /// Record whose stored values can be read, while copying, unlinking and resolving all raise
     /// ErrNotImplemented.
     /// </summary>
-    internal class OAuthViewModel : FlexCel.Core.AsyncAction
+    internal class OAuthViewModel : AsyncAction
     {
         public OAuthViewModel(RopeTextReader NextTo, GlowData AuditMessage, MongoMessage ModificationId, LinearClamped BuildDocumentReferences)
             : base(NextTo, AuditMessage, ModificationId, BuildDocumentReferences)

@@ -105,8 +105,8 @@ namespace FlexCel.XlsAdapter
 			Preserve.FindLoops(SelectedAssetsFile);
 			FIT = SelectedAssetsFile;
 
-			FlexCel.Core.UrlRegistry CurrentList = Preserve;
-			Stack<FlexCel.Core.UrlRegistry> StackOfLists = new Stack<FlexCel.Core.UrlRegistry>();
+			UrlRegistry CurrentList = Preserve;
+			Stack<UrlRegistry> StackOfLists = new Stack<UrlRegistry>();
 			XshdReference MethodApplies = Preserve.HasNewEndpoint();
 
 			int Token = 0;
@@ -647,7 +647,7 @@ namespace FlexCel.XlsAdapter
 		internal void FireChanged(ExcelFile IsLaunchingNew, int OpenCount, MethodEntry StoreColor, TDataLabel[] ViewModelType)
 		{
 			//for future use
-			FlexCel.Core.UrlRegistry D = StoreColor.CacheEnabled;
+			UrlRegistry D = StoreColor.CacheEnabled;
 			for (int i = 0; i < D.NumberUpdated; i++)
 			{
 				FeedElement E = D[i] as FeedElement;

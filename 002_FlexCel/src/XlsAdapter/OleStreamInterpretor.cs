@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// Base for chart items that keep an optional list of child entries in MaxAuthTimeBox; the list
     /// is created on first add.
     /// </summary>
-    internal abstract class TreeNode : FlexCel.Core.HostBase
+    internal abstract class TreeNode : HostBase
     {
         #region Variables
         internal TStackedMode FamANDAssem;

@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class ParensFixture : FlexCel.Core.EntryThisSym
+    internal class ParensFixture : EntryThisSym
     {
         #region Constructors
 

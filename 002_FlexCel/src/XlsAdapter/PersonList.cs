@@ -1574,7 +1574,7 @@ namespace FlexCel.XlsAdapter
         /// The group is added to the list before the empty-element check. An empty areaChart
         /// element still produces a group, with no series.
         /// </summary>
-        private void ReadAppendLock(List<FlexCel.Core.StagedTask> areaChartSeries)
+        private void ReadAppendLock(List<StagedTask> areaChartSeries)
         {
             ListWrapper areaChartSeries2 = new ListWrapper();
             areaChartSeries.Add(areaChartSeries2);
@@ -1596,7 +1596,7 @@ namespace FlexCel.XlsAdapter
         /// Reads the children shared by area-type groups. Anything not handled here goes on to
         /// GetLineNumber, which takes dLbls and extLst.
         /// </summary>
-        private void HasField(FlexCel.Core.Associative areaChart)
+        private void HasField(Associative areaChart)
         {
             switch (xlr.ReadObjectId())
             {
@@ -1785,7 +1785,7 @@ namespace FlexCel.XlsAdapter
         /// Reads trendline and error bars, then passes everything else to OldIndex for data
         /// references and labels.
         /// </summary>
-        private void AddOrdered(FlexCel.Core.ParentClass ser)
+        private void AddOrdered(ParentClass ser)
         {
             switch (xlr.ReadObjectId())
             {
@@ -2691,7 +2691,7 @@ namespace FlexCel.XlsAdapter
         /// The fallback for every chart-group reader: keeps dLbls and extensions and skips
         /// everything else.
         /// </summary>
-        private void GetLineNumber(FlexCel.Core.StagedTask areaChart)
+        private void GetLineNumber(StagedTask areaChart)
         {
             switch (xlr.ReadObjectId())
             {
@@ -2913,7 +2913,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void StartRPC(List<FlexCel.Core.StagedTask> area3DChartSeries)
+        private void StartRPC(List<StagedTask> area3DChartSeries)
         {
             SystemAccount area3DChartSeries23 = new SystemAccount();
             area3DChartSeries.Add(area3DChartSeries23);
@@ -2943,7 +2943,7 @@ namespace FlexCel.XlsAdapter
         /// The line-group object is added before reading, so an empty lineChart still produces a
         /// group.
         /// </summary>
-        private void EmitLoad(List<FlexCel.Core.StagedTask> lineChartSeries)
+        private void EmitLoad(List<StagedTask> lineChartSeries)
         {
             TextEditor lineChartSeries23 = new TextEditor();
             lineChartSeries.Add(lineChartSeries23);
@@ -3109,7 +3109,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WhenStopped(List<FlexCel.Core.StagedTask> line3DChartSeries)
+        private void WhenStopped(List<StagedTask> line3DChartSeries)
         {
             WikisSample line3DChartSeries23 = new WikisSample();
             line3DChartSeries.Add(line3DChartSeries23);
@@ -3136,7 +3136,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A stock group uses line series, read through the line-series reader.
         /// </summary>
-        private void Route1(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void Route1(List<StagedTask> seriesGroups)
         {
             LeafNestType seriesGroups2 = new LeafNestType();
             seriesGroups.Add(seriesGroups2);
@@ -3178,7 +3178,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void RetrieveJob(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void RetrieveJob(List<StagedTask> seriesGroups)
         {
             BlobReader seriesGroups23 = new BlobReader();
             seriesGroups.Add(seriesGroups23);
@@ -3282,7 +3282,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void MapReduceMax(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void MapReduceMax(List<StagedTask> seriesGroups)
         {
             ValSeq seriesGroups2 = new ValSeq();
             seriesGroups.Add(seriesGroups2);
@@ -3403,7 +3403,7 @@ namespace FlexCel.XlsAdapter
         /// firstSliceAng is read here because only the 2-D pie and doughnut groups carry it.
         /// Everything else goes through the shared pie reader.
         /// </summary>
-        private void CompileResults(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void CompileResults(List<StagedTask> seriesGroups)
         {
             TFChunkWriter seriesGroups2 = new TFChunkWriter();
             seriesGroups.Add(seriesGroups2);
@@ -3431,7 +3431,7 @@ namespace FlexCel.XlsAdapter
         /// Reads the children shared by pie-type groups: varyColors, series, and the common
         /// fallback.
         /// </summary>
-        private void DeepClone(FlexCel.Core.LengthAdapter seriesGroups)
+        private void DeepClone(LengthAdapter seriesGroups)
         {
             switch (xlr.ReadObjectId())
             {
@@ -3495,7 +3495,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void Addition(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void Addition(List<StagedTask> seriesGroups)
         {
             ProductTypeDto seriesGroups2 = new ProductTypeDto();
             seriesGroups.Add(seriesGroups2);
@@ -3513,7 +3513,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void TheFirstRoute(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void TheFirstRoute(List<StagedTask> seriesGroups)
         {
             BsonDateTime seriesGroups2 = new BsonDateTime();
             seriesGroups.Add(seriesGroups2);
@@ -3544,7 +3544,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ReadSymbolFile(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void ReadSymbolFile(List<StagedTask> seriesGroups)
         {
             NullCaseClause seriesGroups2 = new NullCaseClause();
             seriesGroups.Add(seriesGroups2);
@@ -3581,7 +3581,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Reads the children shared by 2-D and 3-D bar groups.
         /// </summary>
-        private void TestFirst(FlexCel.Core.TileData seriesGroups)
+        private void TestFirst(TileData seriesGroups)
         {
             switch (xlr.ReadObjectId())
             {
@@ -3725,7 +3725,7 @@ namespace FlexCel.XlsAdapter
             unicode.Add(spPr);
         }
 
-        private void GetErrorNumber(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void GetErrorNumber(List<StagedTask> seriesGroups)
         {
             MimeTypeList seriesGroups2 = new MimeTypeList();
             seriesGroups.Add(seriesGroups2);
@@ -3759,7 +3759,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void GetSpanStack(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void GetSpanStack(List<StagedTask> seriesGroups)
         {
             ExpandoAddress seriesGroups2 = new ExpandoAddress();
             seriesGroups.Add(seriesGroups2);
@@ -3886,7 +3886,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void AlsoListenTo(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void AlsoListenTo(List<StagedTask> seriesGroups)
         {
             VersionClass seriesGroups2 = new VersionClass();
             seriesGroups.Add(seriesGroups2);
@@ -4019,7 +4019,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void SetOnInsert(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void SetOnInsert(List<StagedTask> seriesGroups)
         {
             ReplayGui seriesGroups2 = new ReplayGui();
             seriesGroups.Add(seriesGroups2);
@@ -4043,7 +4043,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void TestLinqWhere(List<FlexCel.Core.StagedTask> seriesGroups)
+        private void TestLinqWhere(List<StagedTask> seriesGroups)
         {
             StringAuto seriesGroups2 = new StringAuto();
             seriesGroups.Add(seriesGroups2);

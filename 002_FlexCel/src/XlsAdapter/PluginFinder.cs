@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		private void AddTab(FlexCel.Core.DynamicLoader superProp)
+		private void AddTab(DynamicLoader superProp)
 		{
 			Minfos.ParseNumberNaN("rich", superProp, true);
 		}
@@ -1020,7 +1020,7 @@ namespace FlexCel.XlsAdapter
 			Output.Diagnostics();
 		}
 
-		private void SelectMany(FlexCel.Core.Scanline iDontWork)
+		private void SelectMany(Scanline iDontWork)
 		{
 			// The extLst element is written only when there is an inverted fill, a label range, or
 			// extension data. Each ext element carries its own uri and namespace declaration.
@@ -1276,7 +1276,7 @@ namespace FlexCel.XlsAdapter
 					GetTextLine(selectionBrush.AllEscaped);
 					break;
 				case NormalRequest.FpSave:
-					TestWhereBIsB("strLit", ((FlexCel.Core.HomeModule)selectionBrush.AllEscaped).Notifications);
+					TestWhereBIsB("strLit", ((HomeModule)selectionBrush.AllEscaped).Notifications);
 					break;
 				case NormalRequest.NewIn2:
 					TestTearDown("numLit", ((SnippetType)selectionBrush.AllEscaped).SafeArray);
@@ -1552,7 +1552,7 @@ namespace FlexCel.XlsAdapter
 			Output.Diagnostics();
 		}
 
-		private void ShowSteps(FlexCel.Core.SourceItem formattingType)
+		private void ShowSteps(SourceItem formattingType)
 		{
 			AddProperties(formattingType.AfterInsertion);
 			FromNow(formattingType.MyAmbrosia, true, formattingType is ComposedType);
@@ -1698,7 +1698,7 @@ namespace FlexCel.XlsAdapter
 			ConvertToType(sortDirection, friendId);
 		}
 
-		private void Triggered(FlexCel.Core.RopeCacheEntry libraryVersion)
+		private void Triggered(RopeCacheEntry libraryVersion)
 		{
 			FromNow(libraryVersion.BuildContent, false, false);
 			InsertRow("varyColors", libraryVersion.DesiredXPos);
@@ -2682,7 +2682,7 @@ namespace FlexCel.XlsAdapter
 			Minfos.DoNotLog(conversationId);
 		}
 
-		private void GetIDList(FlexCel.Core.DynamicLoader existing)
+		private void GetIDList(DynamicLoader existing)
 		{
 			Minfos.ParseNumberNaN("txPr", existing, true);
 		}

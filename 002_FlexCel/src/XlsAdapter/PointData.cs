@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal abstract class PointData : FlexCel.Core.TwoFactorInput
+	internal abstract class PointData : TwoFactorInput
 	{
 		protected LevelsEffect EntryField;
 

@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter
 {
-    internal class PolyType : FlexCel.Core.HttpSend
+    internal class PolyType : HttpSend
     {
         #region Constructors
         internal PolyType(int IsCancelled, byte[] LoadedScripts, GenericContext InputCount) : base(IsCancelled, LoadedScripts, InputCount)

@@ -40,16 +40,16 @@ namespace FlexCel.XlsAdapter
 
 		internal static PrepareInfo Equals2(string fileRelativeFilePath, string threadedCommentXml)
 		{
-			FlexCel.Core.ObjectWriter obj = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, PrepareInfo.AddResumePoint(fileRelativeFilePath));
+			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, PrepareInfo.AddResumePoint(fileRelativeFilePath));
 			bool empty = string.IsNullOrEmpty(threadedCommentXml);
-			FlexCel.Core.ObjectWriter obj2 = null;
+			ObjectWriter obj2 = null;
 			
 			int obj2Len = 0;
 			
 			if (!empty)
 			{
 				threadedCommentXml = EntryThisSym.ForOpenType(threadedCommentXml);
-				obj2 = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, threadedCommentXml);
+				obj2 = new ObjectWriter(ProjectionMode.BitwiseOrRole, threadedCommentXml);
 				obj2Len = obj2.OpenReadAsync();
 			}
 			// The leading two-byte flag is 1 when a second string follows the path and 0 when it
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Class name and encoded file name are joined by U+0003, the separator that LinkText
 			// splits on.
-			FlexCel.Core.ObjectWriter obj = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, className + "\u0003" + PrepareInfo.AddResumePoint(fileName));
+			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, className + "\u0003" + PrepareInfo.AddResumePoint(fileName));
 		
 			byte[] data = new byte[2 + obj.OpenReadAsync()];
 
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 								break;
 						}
 				}
-				if (!string.IsNullOrEmpty(flags2) && FlexCel.Core.CV_special.Center(flags2, '\\'))
+				if (!string.IsNullOrEmpty(flags2) && CV_special.Center(flags2, '\\'))
 					flags2 = "file:///" + flags2;
 
 				return flags + "\u0003" + flags2;
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 			LinearBase obj = this;
 			int c = 2;
 			// Reads the first string, which starts at offset 2.
-			string operators = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
+			string operators = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
 			if (operators.Length > 0) 
 			{
 				if (operators[0] == '\u0000') operators = string.Empty;
@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
 
 			int currentDesc = (int)InternalType.FromGammaValue(true, StateField, 2, false, 0);
 
-			FlexCel.Core.ObjectWriter obj = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, newPath);
+			ObjectWriter obj = new ObjectWriter(ProjectionMode.BitwiseOrRole, newPath);
 		
 			int objLen =obj.OpenReadAsync();
 
@@ -333,9 +333,9 @@ namespace FlexCel.XlsAdapter
 				// Skips the path string and the sheets before the wanted one, so that the next
 				// read returns sheet newRefHeaders.
 				for (int i = 0; i <= newRefHeaders; i++)
-					new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c);
+					new ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c);
 
-				return new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
+				return new ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
 			}
 			catch (System.Exception ex)
 			{
@@ -358,12 +358,12 @@ namespace FlexCel.XlsAdapter
 			if (newState == null || newState.Count == 0) return;
 
 			int len = 0;
-			FlexCel.Core.ObjectWriter[] objs = null;
-			objs = new FlexCel.Core.ObjectWriter[newState.Count];
+			ObjectWriter[] objs = null;
+			objs = new ObjectWriter[newState.Count];
 			for (int i = 0; i < newState.Count; i++)
 			{
 				string cur = EntryThisSym.ForOpenType(newState[i]);
-				objs[i] = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, cur);
+				objs[i] = new ObjectWriter(ProjectionMode.BitwiseOrRole, cur);
 
 				len += objs[i].OpenReadAsync();
 			}
@@ -401,11 +401,11 @@ namespace FlexCel.XlsAdapter
 			// ignores case.
 			for (int i = 0; i <= Count; i++)
 			{
-				FlexCel.Core.ObjectWriter obj2 = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c);
+				ObjectWriter obj2 = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c);
 				if (i != 0 && string.Equals(newSchema, obj2.OperatorsMask, System.StringComparison.OrdinalIgnoreCase)) return i - 1;
 			}
 
-			FlexCel.Core.ObjectWriter objWriter = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, newSchema);
+			ObjectWriter objWriter = new ObjectWriter(ProjectionMode.BitwiseOrRole, newSchema);
 			byte[] data = new byte[StateField.Length + objWriter.OpenReadAsync()];
 			System.Array.Copy(StateField, 0, data, 0, StateField.Length);
 			objWriter.BuildKey(data, StateField.Length);

@@ -147,11 +147,11 @@ namespace FlexCel.XlsAdapter
                 switch (rec.Hash1)
                 {
                     case 4103:
-                        FlexCel.Core.MatchResult fmtRec = (FlexCel.Core.MatchResult)rec;
+                        MatchResult fmtRec = (MatchResult)rec;
                         opt.LineOptions = new ChartSeriesLineOptions(DiscardReader.ApplyNavigator(fmtRec.AcceptWildcard), fmtRec.RetentionDays, fmtRec.Jobgroup, (fmtRec.DefaultObject & 1) != 0);
                         break;
                     case 4106:
-                        FlexCel.Core.MapperRegistry areaRec = (FlexCel.Core.MapperRegistry)rec;
+                        MapperRegistry areaRec = (MapperRegistry)rec;
                         opt.FillOptions = new ChartSeriesFillOptions(DiscardReader.ApplyNavigator(areaRec.VerticalOffset), DiscardReader.ApplyNavigator(areaRec.SomeMethod), (TChartPatternStyle)areaRec.LogsDir, (areaRec.Postfixes & 1) != 0, (areaRec.Postfixes & 2) != 0);
                         break;
                     case 2212:
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
                         opt.XlsxMode = true;
                         break;
                     case 4107:
-                        FlexCel.Core.Performer pieRec = (FlexCel.Core.Performer)rec;
+                        Performer pieRec = (Performer)rec;
                         opt.PieOptions = new ChartSeriesPieOptions(pieRec.ServerVariable);
                         break;
                     case 4105:
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
                         }
                         break;
                     case 4189:
-                        FlexCel.Core.HueFixture serAuxTrendRec = (FlexCel.Core.HueFixture)rec;
+                        HueFixture serAuxTrendRec = (HueFixture)rec;
                         opt.MiscOptions = new ChartSeriesMiscOptions((serAuxTrendRec.Firstname & 1) != 0, (serAuxTrendRec.Firstname & 2) != 0, (serAuxTrendRec.Firstname & 4) != 0);
                         break;
                     case 4198:
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
                             opt.ExtraOptions = futureSpaceRec.StructBasic(SafePaths.IsDebugging, i + 1, null);
                         break;
                     case 2206:
-                        FlexCel.Core.ImportAction dataLblRec = (FlexCel.Core.ImportAction)rec;
+                        ImportAction dataLblRec = (ImportAction)rec;
                         if (opt.MarkerOptions != null)
                             opt.MarkerOptions.MarkerType = dataLblRec.TestUnixEpoch(opt.MarkerOptions.MarkerType);
                         break;
@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
                             }
                         case 4102:
                             {
-                                FlexCel.Core.MatchResult txo = ((IdType)rec).StartNew<FlexCel.Core.MatchResult>();
+                                MatchResult txo = ((IdType)rec).StartNew<MatchResult>();
                                 if (txo != null) lOpt = txo.PerformChange();
                                 foreach (LoggedEndpoint _datalabel in ((IdType)rec).OnShutdown<LoggedEndpoint>())
                                 {

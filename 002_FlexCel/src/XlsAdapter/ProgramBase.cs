@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.RegisterVar(ItemChanging, array);
                     break;
                 case 236:
-                    Chunk.AddPart(new FlexCel.Core.HttpCache(num, array, b3));
+                    Chunk.AddPart(new HttpCache(num, array, b3));
                     break;
                 case 235:
                     Chunk.IsDims(new CSharpAmbience(num, array, b3));
@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
                 case 2150:
                     if (NotIgnored)
                     {
-                        Chunk.GetBindings(new FlexCel.Core.AzureADClaims(num, array, b3));
+                        Chunk.GetBindings(new AzureADClaims(num, array, b3));
                         break;
                     }
                     Chunk.ReadUTF8String(new TFChunkChaser(num, array, b3));
@@ -269,7 +269,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.TestTDelegate(ItemChanging, new TypeExpression(array));
                     break;
                 case 512:
-                    Chunk.CronSchedule(new FlexCel.Core.AXmlParser(num, array, b3));
+                    Chunk.CronSchedule(new AXmlParser(num, array, b3));
                     break;
                 case 252:
                     Chunk.TestSeconds(new ResolveResult(num, array, b3));
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.HttpUrl4(ItemChanging, new CV_integral(array));
                     break;
                 case 190:
-                    Chunk.TypeDefField(ItemChanging, new FlexCel.Core.BulkUpdater(num, array, ScriptHost, b3));
+                    Chunk.TypeDefField(ItemChanging, new BulkUpdater(num, array, ScriptHost, b3));
                     break;
                 case 189:
                     Chunk.TypeDefField(ItemChanging, new EFCollections(num, array, ScriptHost, b3));
@@ -329,14 +329,14 @@ namespace FlexCel.XlsAdapter
                 case 224:
                     // Besides building the record, this case updates PrevLineStart from the data
                     // and adds one to BindingParser for each record of this id that is read.
-                    Chunk.AddFormField(new FlexCel.Core.SpecialPath(num, array, Linked, HashCodeMethod, ScriptHost));
+                    Chunk.AddFormField(new SpecialPath(num, array, Linked, HashCodeMethod, ScriptHost));
                     // Runs after AddFormField, so the handler sees PrevLineStart as it was before
                     // this record.
                     SnippetElement.GetMsgTypeId(array, ref PrevLineStart);
                     BindingParser++;
                     break;
                 case 2173:
-                    Chunk.DeleteCalendar(new FlexCel.Core.ScopeEncoder(array, b3));
+                    Chunk.DeleteCalendar(new ScopeEncoder(array, b3));
                     break;
                 case 2172:
                     Chunk.ErrorMsg(new SnippetElement(array));
@@ -415,13 +415,13 @@ namespace FlexCel.XlsAdapter
                     Chunk.ReadProperty(new SimpleAssign(num, array, b3));
                     break;
                 case 432:
-                    Chunk.TestPopFirst(new FlexCel.Core.CorSymVarFlag(num, array, 0, b3));
+                    Chunk.TestPopFirst(new CorSymVarFlag(num, array, 0, b3));
                     break;
                 case 433:
-                    Chunk.BuildAnyQuery(new FlexCel.Core.IndentType(num, array, b3), InlineMethod, ReplayFromByte, Digest);
+                    Chunk.BuildAnyQuery(new IndentType(num, array, b3), InlineMethod, ReplayFromByte, Digest);
                     break;
                 case 2169:
-                    Chunk.TestPopFirst(new FlexCel.Core.CorSymVarFlag(num, array, 12, b3));
+                    Chunk.TestPopFirst(new CorSymVarFlag(num, array, 12, b3));
                     break;
                 case 2170:
                     Chunk.ConvertToList(new ComboBoxWidget(num, array, b3), InlineMethod, ReplayFromByte, Digest);
@@ -472,7 +472,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.ApplyTo(new LoggerCacheKey(num, array, b3));
                     break;
                 case 77:
-                    Chunk.TypeMatches(new FlexCel.Core.NullIdChecker(num, array, b3));
+                    Chunk.TypeMatches(new NullIdChecker(num, array, b3));
                     break;
                 case 42:
                     Chunk.AssetRewrite(array);
@@ -535,7 +535,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.QuoteWraps2(new MainDialog(num, array));
                     break;
                 case 29:
-                    Chunk.GetStoryboard(new FlexCel.Core.FieldMapper(num, array, b3));
+                    Chunk.GetStoryboard(new FieldMapper(num, array, b3));
                     break;
                 case 160:
                     Chunk.ReadPointers(new ThunkSym32(num, array, b3));
@@ -578,10 +578,10 @@ namespace FlexCel.XlsAdapter
                 case 2058:
                     if (NotIgnored)
                     {
-                        Chunk.ParseGetAcl(new FlexCel.Core.SimpleThunk(num, array, b3));
+                        Chunk.ParseGetAcl(new SimpleThunk(num, array, b3));
                         break;
                     }
-                    Chunk.BadCodec(new FlexCel.Core.SimpleThunk(num, array, b3));
+                    Chunk.BadCodec(new SimpleThunk(num, array, b3));
                     break;
                 case 177:
                 case 178:
@@ -604,16 +604,16 @@ namespace FlexCel.XlsAdapter
                 case 2064:
                     if (NotIgnored)
                     {
-                        Chunk.ParseGetAcl(new FlexCel.Core.SimpleThunk(num, array, b3));
+                        Chunk.ParseGetAcl(new SimpleThunk(num, array, b3));
                         break;
                     }
-                    Chunk.WriteSchema(new FlexCel.Core.SimpleThunk(num, array, b3));
+                    Chunk.WriteSchema(new SimpleThunk(num, array, b3));
                     break;
                 case 2136:
-                    Chunk.EndPeekMessage(new FlexCel.Core.RoleIds(num, array, b3));
+                    Chunk.EndPeekMessage(new RoleIds(num, array, b3));
                     break;
                 case 2137:
-                    Chunk.ContainsSingle(new FlexCel.Core.TheBuildMethod(num, array, b3));
+                    Chunk.ContainsSingle(new TheBuildMethod(num, array, b3));
                     break;
                 case 4168:
                     Chunk.SetMember(new MvxMessage(num, array, b3));
@@ -622,7 +622,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.CacheIndex(array);
                     break;
                 case 27:
-                    Chunk.KeyDown1(new FlexCel.Core.NodeSubsystems(num, array, b3));
+                    Chunk.KeyDown1(new NodeSubsystems(num, array, b3));
                     break;
                 case 26:
                     Chunk.DoMiter(new BinderKiller(num, array, b3));
@@ -658,7 +658,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.ReadInt16(array);
                     break;
                 case 2206:
-                    Chunk.WrapAccessor(new FlexCel.Core.EventCall(num, array, b3));
+                    Chunk.WrapAccessor(new EventCall(num, array, b3));
                     break;
                 case 2205:
                     Chunk.TogglePause(new WindowsLive(num, array, b3));
@@ -705,7 +705,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.Process1(new StateFlags(num, array, b3));
                     break;
                 case 99:
-                    Chunk.TryGetMember(new FlexCel.Core.TraceLog(num, array, b3));
+                    Chunk.TryGetMember(new TraceLog(num, array, b3));
                     break;
                 case 221:
                     Chunk.DumpTree(new ByteConstant(num, array, b3));
@@ -749,7 +749,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.OnDeleted(new ErrorCodeProc(num, array, b3));
                     break;
                 case 444:
-                    Chunk.WithinPolygon(new FlexCel.Core.QueryConstants(num, array, b3));
+                    Chunk.WithinPolygon(new QueryConstants(num, array, b3));
                     break;
                 case 141:
                     Chunk.BuildCommand(array);
@@ -790,10 +790,10 @@ namespace FlexCel.XlsAdapter
                 case 2049:
                     if (NotIgnored)
                     {
-                        Chunk.ToDecimal(new FlexCel.Core.SparkleUI(num, array, b3));
+                        Chunk.ToDecimal(new SparkleUI(num, array, b3));
                         break;
                     }
-                    Chunk.PopScanbeam(new FlexCel.Core.SparkleUI(num, array, b3));
+                    Chunk.PopScanbeam(new SparkleUI(num, array, b3));
                     break;
                 case 2059:
                     Chunk.TestSelectMany(new ChildSource(num, array, b3));
@@ -825,16 +825,16 @@ namespace FlexCel.XlsAdapter
                     Chunk.ResourceExists(new SampleWcf(num, array, b3));
                     break;
                 case 317:
-                    Chunk.KeyDown(new FlexCel.Core.BlackBranchVal(num, array, b3));
+                    Chunk.KeyDown(new BlackBranchVal(num, array, b3));
                     break;
                 case 2203:
-                    Chunk.TestOneDouble(new FlexCel.Core.CacheDecorator(num, array, b3));
+                    Chunk.TestOneDouble(new CacheDecorator(num, array, b3));
                     break;
                 case 2188:
                     Chunk.GetKeyMapping1(new Constraint(num, array, b3));
                     break;
                 case 2199:
-                    Chunk.CleanFiles(new FlexCel.Core.ZoomType(num, array, b3));
+                    Chunk.CleanFiles(new ZoomType(num, array, b3));
                     break;
                 case 15:
                     Chunk.AppendTo(array);
@@ -858,7 +858,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.AppendArgument(new OutputVisitor(num, array, b3));
                     break;
                 case 2187:
-                    Chunk.GetForm(new FlexCel.Core.AliasContext(num, array, b3));
+                    Chunk.GetForm(new AliasContext(num, array, b3));
                     break;
                 case 233:
                     Chunk.RegisterMember(new MediumNode(num, array, b3));
@@ -877,16 +877,16 @@ namespace FlexCel.XlsAdapter
                     Chunk.DefineMethods(new JConstructor(num, array, b3));
                     break;
                 case 2197:
-                    Chunk.KeepCursor(new FlexCel.Core.MvxCoordinates(num, array, b3));
+                    Chunk.KeepCursor(new MvxCoordinates(num, array, b3));
                     break;
                 case 2164:
-                    Chunk.ReadTextFrom(new FlexCel.Core.CachedMethods(num, array, b3));
+                    Chunk.ReadTextFrom(new CachedMethods(num, array, b3));
                     break;
                 case 319:
-                    Chunk.AddValues(new FlexCel.Core.BulkReadResult(num, array, b3));
+                    Chunk.AddValues(new BulkReadResult(num, array, b3));
                     break;
                 case 351:
-                    Chunk.ReadUInt32(new FlexCel.Core.ModelValidator(num, array, b3));
+                    Chunk.ReadUInt32(new ModelValidator(num, array, b3));
                     break;
                 case 155:
                     Chunk.DwordDiv(array);
@@ -895,7 +895,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.AddConverter(array);
                     break;
                 case 80:
-                    Chunk.BuildDialog(new FlexCel.Core.ViewInput(num, array, b3));
+                    Chunk.BuildDialog(new ViewInput(num, array, b3));
                     break;
                 case 82:
                     if (NotIgnored)
@@ -933,7 +933,7 @@ namespace FlexCel.XlsAdapter
                         Chunk.MarkLine(array, b3);
                         break;
                     }
-                    Chunk.BuildEvent(new FlexCel.Core.BitVector16(num, array, b3));
+                    Chunk.BuildEvent(new BitVector16(num, array, b3));
                     break;
                 case 2162:
                 case 2168:
@@ -943,10 +943,10 @@ namespace FlexCel.XlsAdapter
                     Chunk.AsExpando(new ViewController(num, array, b3));
                     break;
                 case 2167:
-                    Chunk.WriteCache(new FlexCel.Core.DockDelegate(num, array, b3));
+                    Chunk.WriteCache(new DockDelegate(num, array, b3));
                     break;
                 case 4098:
-                    Chunk.ChooseNextTest(new FlexCel.Core.HashSetHelper(num, array, b3));
+                    Chunk.ChooseNextTest(new HashSetHelper(num, array, b3));
                     break;
                 case 4197:
                     Chunk.GenerateCode(ItemChanging, new Balancing(num, array));
@@ -1079,7 +1079,7 @@ namespace FlexCel.XlsAdapter
             switch (num)
             {
                 case 4147:
-                    result = new FlexCel.Core.AdoConstants(num, array, MongoGridFS);
+                    result = new AdoConstants(num, array, MongoGridFS);
                     break;
                 case 4148:
                     result = new Conical(num, array, MongoGridFS);
@@ -1103,7 +1103,7 @@ namespace FlexCel.XlsAdapter
                     result = new ProcessRunner(num, array, MongoGridFS);
                     break;
                 case 4170:
-                    result = new FlexCel.Core.FakePolicy4(num, array, MongoGridFS);
+                    result = new FakePolicy4(num, array, MongoGridFS);
                     break;
                 case 4187:
                     result = new BecomeMaster(num, array, MongoGridFS);
@@ -1118,19 +1118,19 @@ namespace FlexCel.XlsAdapter
                     result = new Int32JsonToken(num, array, MongoGridFS);
                     break;
                 case 4175:
-                    result = new FlexCel.Core.ObjChain2(num, array, MongoGridFS);
+                    result = new ObjChain2(num, array, MongoGridFS);
                     break;
                 case 4125:
                     result = new NLogEvents(num, array, MongoGridFS);
                     break;
                 case 4194:
-                    result = new FlexCel.Core.AllUsersReader(num, array, MongoGridFS);
+                    result = new AllUsersReader(num, array, MongoGridFS);
                     break;
                 case 4127:
                     result = new ManualMapper(num, array, MongoGridFS);
                     break;
                 case 4161:
-                    result = new FlexCel.Core.CorMethodAttr(num, array, MongoGridFS);
+                    result = new CorMethodAttr(num, array, MongoGridFS);
                     break;
                 case 4116:
                     result = new RuntimeContext(num, array, MongoGridFS);
@@ -1142,7 +1142,7 @@ namespace FlexCel.XlsAdapter
                     result = new MockNormalMode(num, array, MongoGridFS);
                     break;
                 case 4163:
-                    result = new FlexCel.Core.ConfigA(num, array, MongoGridFS);
+                    result = new ConfigA(num, array, MongoGridFS);
                     break;
                 case 4102:
                     result = new TFChunkDb(num, array, MongoGridFS);
@@ -1154,7 +1154,7 @@ namespace FlexCel.XlsAdapter
                     result = new BindingContext(num, array, MongoGridFS);
                     break;
                 case 4176:
-                    result = new FlexCel.Core.RoleTransfer(num, array, MongoGridFS);
+                    result = new RoleTransfer(num, array, MongoGridFS);
                     break;
                 case 2155:
                     result = new FileSystemFile(num, array, MongoGridFS);
@@ -1178,7 +1178,7 @@ namespace FlexCel.XlsAdapter
                     result = new ColorJob(num, array, MongoGridFS);
                     break;
                 case 4198:
-                    result = new FlexCel.Core.SeatsReserved(num, array, MongoGridFS);
+                    result = new SeatsReserved(num, array, MongoGridFS);
                     break;
                 case 4134:
                     result = new ZeroIdChecker(num, array, MongoGridFS);
@@ -1193,10 +1193,10 @@ namespace FlexCel.XlsAdapter
                     result = new SelectionLayer(num, array, MongoGridFS);
                     break;
                 case 4122:
-                    result = new FlexCel.Core.LogReader(num, array, MongoGridFS);
+                    result = new LogReader(num, array, MongoGridFS);
                     break;
                 case 4119:
-                    result = new FlexCel.Core.ArraySeq_uint(num, array, MongoGridFS);
+                    result = new ArraySeq_uint(num, array, MongoGridFS);
                     break;
                 case 4120:
                     result = new ArrayIndexCast(num, array, MongoGridFS);
@@ -1208,7 +1208,7 @@ namespace FlexCel.XlsAdapter
                     result = new Foreach(num, array, MongoGridFS);
                     break;
                 case 4123:
-                    result = new FlexCel.Core.DockToolButton(num, array, MongoGridFS);
+                    result = new DockToolButton(num, array, MongoGridFS);
                     break;
                 case 4159:
                     result = new CastType(num, array, MongoGridFS);
@@ -1223,13 +1223,13 @@ namespace FlexCel.XlsAdapter
                     result = new LogOnModel(num, array, MongoGridFS);
                     break;
                 case 2212:
-                    result = new FlexCel.Core.HostBase(num, array, MongoGridFS);
+                    result = new HostBase(num, array, MongoGridFS);
                     break;
                 case 4129:
                     result = new SkipClause(num, array, MongoGridFS);
                     break;
                 case 2206:
-                    result = new FlexCel.Core.EventCall(num, array, MongoGridFS);
+                    result = new EventCall(num, array, MongoGridFS);
                     break;
                 case 2205:
                     result = new WindowsLive(num, array, MongoGridFS);

@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 	#endregion
 
 	#region Application
-	internal class Application : FlexCel.Core.LayerManager
+	internal class Application : LayerManager
 	{
 		internal Application(int Id, byte[] Data, PortsHelper Continue): base(Id, Data, Continue)
 		{
@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
 	#endregion
 
 	#region Statistics
-	internal class Statistics : FlexCel.Core.LayerManager
+	internal class Statistics : LayerManager
 	{
         internal Statistics(int Id, byte[] Data, PortsHelper Continue) : base(Id, Data, Continue)
 		{

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class RootNamespace : FlexCel.Core.HttpSend
+    internal class RootNamespace : HttpSend
     {
         #region Constructors
         internal RootNamespace(int OptionKeyword, byte[] FontWeight, GenericContext SelectedItem) : base(OptionKeyword, FontWeight, SelectedItem){}

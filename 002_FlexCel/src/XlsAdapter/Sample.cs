@@ -3,7 +3,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class Sample: FlexCel.Core.Model5
+	internal class Sample: Model5
 	{
 		/// <summary>
 		/// Passes both arguments unchanged to Model5.

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Adds nothing to ImmutableStack; it only gives the record its own type.
 	/// </summary>
-	internal class SetHandler: FlexCel.Core.ImmutableStack
+	internal class SetHandler: ImmutableStack
 	{
 		internal SetHandler(int TargetKeyword, byte[] IsRendering, StreamResponse TryEnd): base(TargetKeyword, IsRendering, TryEnd)
 		{

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter;
 
-internal abstract class RogueUser : FlexCel.Core.OrderDTO
+internal abstract class RogueUser : OrderDTO
 {
     internal TStackedMode IsJson;
     internal bool KeepAlive;
@@ -146,7 +146,7 @@ internal class WikisSample : RogueUser
         return TestOneDouble();
     }
 }
-internal class ValSeq : FlexCel.Core.OrderDTO
+internal class ValSeq : OrderDTO
 {
     internal InfoNode MinPosition = InfoNode.AttrRe;
     internal bool ReadBufferSize;
@@ -274,7 +274,7 @@ internal class TFChunkWriter : LengthAdapter
 /// Bar-chart settings. WhenLoop copies TypeLoadHelper before the other fields; none of them depends
 /// on another, so that order carries no meaning.
 /// </summary>
-internal abstract class TileData : FlexCel.Core.OrderDTO
+internal abstract class TileData : OrderDTO
 {
     internal TStackedMode CurrentOffset;
     internal bool ShowVersionEnv;
@@ -336,7 +336,7 @@ internal class OneEndpoint
         return result;
     }
 }
-internal abstract class BecomeMaster : FlexCel.Core.OrderDTO
+internal abstract class BecomeMaster : OrderDTO
 {
     internal bool StandardValues;
     internal TableAttribute<SimpleRecord> FRAMEDATA;
@@ -432,7 +432,7 @@ internal class QueryOperation
     internal OffOnConverter FirstLineStart;
     internal InnerDest CommandBus;
     internal TObjectProperties IncrementRole;
-    internal FlexCel.Core.InNamespaceFn Setupv1;
+    internal InNamespaceFn Setupv1;
     public LeafChar TypeNamePrefix;
 
     public QueryOperation() { }

@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
         /// Nonces is set to true only when the name index maps to MemberNames in the same-book
         /// branch; every other path leaves it false.
         /// </summary>
-        protected override void AddDelegate(FlexCel.Core.FileActions Duration, out bool Nonces)
+        protected override void AddDelegate(FileActions Duration, out bool Nonces)
         {
             Nonces = false;
             if (DayOfMonth.RequiresSSL != null)

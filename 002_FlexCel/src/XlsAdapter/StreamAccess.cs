@@ -321,14 +321,14 @@ namespace FlexCel.XlsAdapter
 					}
 					break;
 
-				case 146: if (NamespaceURI) EntryField.MaskGamma(new FlexCel.Core.Severity(Id, Data, IsCompound)); else EntryField.CountSnapshot(new FlexCel.Core.Severity(Id, Data, IsCompound)); break;
+				case 146: if (NamespaceURI) EntryField.MaskGamma(new Severity(Id, Data, IsCompound)); else EntryField.CountSnapshot(new Severity(Id, Data, IsCompound)); break;
 				case 659: EntryField.AsSingleLine(new QiskitDriver(Id, Data, HandlerBMock, DefaultEncoding)); break;
 
 				case 2194: EntryField.LogExpected(new SimpleMessage(Id, Data, IsCompound)); break;
 				case 516: MakeCaption(DisableCaches, Data); EntryField.GetSummary(DisableCaches, new SortBy(UshortParser.CreateObject(true, Data, 6, OptionalAmount(Data, 4)))); break;
 				case 214: MakeCaption(DisableCaches, Data); EntryField.IntValueBasic(DisableCaches, new PersonElement(FormatLong(Data))); break;
 
-				case 520: EntryField.IanaToWindows(DisableCaches, new FlexCel.Core.RestFnImpl(Data, HandlerBMock)); break;
+				case 520: EntryField.IanaToWindows(DisableCaches, new RestFnImpl(Data, HandlerBMock)); break;
 				case 24: EntryField.FillProperties(ValidState(Id, Data)); break;
 
 				case 566: EntryField.Important(MatcherHelpers.IsDeleteLeft(Id, Data)); break;
@@ -347,7 +347,7 @@ namespace FlexCel.XlsAdapter
 				case 40: EntryField.CreateTextNode(Data); break;
 				case 41: EntryField.QueryStructure(Data); break;
 
-				case 161:EntryField.EmitInstance(new FlexCel.Core.IntIComparer(Id, Data, IsCompound)); break;
+				case 161:EntryField.EmitInstance(new IntIComparer(Id, Data, IsCompound)); break;
 				
 				case 42:EntryField.ReadAcl(Data); break;
 				
@@ -358,13 +358,13 @@ namespace FlexCel.XlsAdapter
 				case 129:
 					EntryField.OptionalComma(Data); break;
 				case 229:
-					EntryField.TestTarget(new FlexCel.Core.CorMethodAttr(Id, Data, IsCompound)); break;
+					EntryField.TestTarget(new CorMethodAttr(Id, Data, IsCompound)); break;
 				case 23:
 					GlobalIsAlias(Data); break;
 				case 140:
 					EntryField.CreateTagSpans(new FirstChrome(Id, Data, IsCompound)); break;
 				case 61:
-					if (NamespaceURI) EntryField.ComputeCtor(new FlexCel.Core.StubConnection(Id, Data, IsCompound)); else EntryField.PrependIndexed(new FlexCel.Core.StubConnection(Id, Data, IsCompound));
+					if (NamespaceURI) EntryField.ComputeCtor(new StubConnection(Id, Data, IsCompound)); else EntryField.PrependIndexed(new StubConnection(Id, Data, IsCompound));
 					break;
 				case 574:
 					EntryField.BaseTestMethod(DecodeRot13(Data)); break;
@@ -375,7 +375,7 @@ namespace FlexCel.XlsAdapter
 				case 160:
 					EntryField.UploadFields(new DateTimeHelper(Id, Data, IsCompound)); break;
 				case 128:
-					EntryField.EnumLiftUp(new FlexCel.Core.ControllerBase(Id, Data, IsCompound)); break;
+					EntryField.EnumLiftUp(new ControllerBase(Id, Data, IsCompound)); break;
 				case 97:
 					EntryField.AppendResults(Data); break;
 				case 27:
@@ -384,7 +384,7 @@ namespace FlexCel.XlsAdapter
 					EntryField.ListOfT(new Output(Id, TestPopFirst(Data), IsCompound)); break;
 				case 125:
 					FirstActions(ref Data);
-					EntryField.OnSelectAll(new FlexCel.Core.LRUCache(Id, Data, HandlerBMock, IsCompound)); break;
+					EntryField.OnSelectAll(new LRUCache(Id, Data, HandlerBMock, IsCompound)); break;
 				case 85:
 					EntryField.FindEventNode(Data); break;
 				case 153:
@@ -644,7 +644,7 @@ namespace FlexCel.XlsAdapter
 		/// 13, and the texts follow one after another from offset 14. BinaryRepresentation is how
 		/// far past offset 14 reading has gone.
 		/// </summary>
-		private FlexCel.Core.FakeFileSystem ValidState(int RotationX, byte[] Backend)
+		private FakeFileSystem ValidState(int RotationX, byte[] Backend)
 		{
 			int PPaperSize = StringPair.FromGammaValue(Backend, 0);
 
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 
-			return new FlexCel.Core.FakeFileSystem(RotationX, CComponents, PPaperSize, MacroName, HeaderString, SplitDebug, FooterString, ExecuteSQL, Teacher, FieldName, (string)null);
+			return new FakeFileSystem(RotationX, CComponents, PPaperSize, MacroName, HeaderString, SplitDebug, FooterString, ExecuteSQL, Teacher, FieldName, (string)null);
 		}
 
 		private TypeSearchMode DecodeRot13(byte[] ForeignKeysSql)

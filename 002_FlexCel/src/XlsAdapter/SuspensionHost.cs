@@ -396,10 +396,10 @@ namespace FlexCel.XlsAdapter
                         new BsonType(ArraySeq_bool.CheckGuidMatch(true, buff, 0x6, Runat)));
                     break;
                 case 0x0007:
-                    PostRequest.OptionalQuery(oStart, new FlexCel.Core.VersionedEvent(GetBase(false, buff, 0, Runat)));
+                    PostRequest.OptionalQuery(oStart, new VersionedEvent(GetBase(false, buff, 0, Runat)));
                     break;
                 case 0x0207:
-                    PostRequest.OptionalQuery(oStart, new FlexCel.Core.VersionedEvent(GetBase(true, buff, 0, Runat)));
+                    PostRequest.OptionalQuery(oStart, new VersionedEvent(GetBase(true, buff, 0, Runat)));
 					break;
                 case 0x0044:
                     // Permission is only read back in IsLiteralMatch. It therefore affects only
@@ -574,13 +574,13 @@ namespace FlexCel.XlsAdapter
                     PostRequest.ReadTypeInfo(new FlexCel.Core.TriggerWrapper(recordId, buff, nextRecord));
 					break;
                 case 0xA0:
-                    PostRequest.MDCTest(new FlexCel.Core.AtomicLong(recordId, buff, nextRecord));
+                    PostRequest.MDCTest(new AtomicLong(recordId, buff, nextRecord));
 					break;
                 case 0x80:
-					PostRequest.TestIsNumber(new FlexCel.Core.MemberCore(recordId, buff, nextRecord));
+					PostRequest.TestIsNumber(new MemberCore(recordId, buff, nextRecord));
 					break;
                 case 0x1B:
-                    PostRequest.ConstructedBy(new FlexCel.Core.ObjectCreator(recordId, this.UnloadSymbols(buff), nextRecord));
+                    PostRequest.ConstructedBy(new ObjectCreator(recordId, this.UnloadSymbols(buff), nextRecord));
 					break;
                 case 0x1A:
                     PostRequest.WithILRanges(new SimpleMessage(recordId, UnloadSymbols(buff), nextRecord));
@@ -588,14 +588,14 @@ namespace FlexCel.XlsAdapter
                 case 0x24:
                     byte[] a = TestPolygon2D(buff);
 					PeekObject(ref a);
-					PostRequest.DrawHandler(new FlexCel.Core.EpochRecord(0x7D, a, this.RegisterType, nextRecord));
+					PostRequest.DrawHandler(new EpochRecord(0x7D, a, this.RegisterType, nextRecord));
 					break;
                 case 0x20:
                     PostRequest.WithFlags(SparkleLink.PrintInteger(buff, 0), this.OptimizeMacros(buff));
 					break;
                 case 0x7D:
                     PeekObject(ref buff);
-                    PostRequest.DrawHandler(new FlexCel.Core.EpochRecord(recordId, buff, this.RegisterType, nextRecord));
+                    PostRequest.DrawHandler(new EpochRecord(recordId, buff, this.RegisterType, nextRecord));
                     break;
                 case 0x55:
 				    PostRequest.GetLocals(buff);
@@ -680,7 +680,7 @@ namespace FlexCel.XlsAdapter
 				    PostRequest.DoInvoke(new JsonController(recordId, buff, nextRecord));
 					break;
                 case 0x1BC:
-					PostRequest.SignOut(new FlexCel.Core.CsvQuotingMode(recordId, buff, nextRecord));
+					PostRequest.SignOut(new CsvQuotingMode(recordId, buff, nextRecord));
 					break;
                 case 0x8D:
                     PostRequest.ResolveRVA(buff);
@@ -730,7 +730,7 @@ namespace FlexCel.XlsAdapter
 					PostRequest.SetAssigned(oldConsoleWindow);
                     break;
                 case 0x7F:
-					PostRequest.MinPowers(new FlexCel.Core.ClaimsResponse(buff, ConsoleWindow, nextRecord));
+					PostRequest.MinPowers(new ClaimsResponse(buff, ConsoleWindow, nextRecord));
 					// The object is used once and then dropped.
 					ConsoleWindow = null;
 					break;
@@ -827,7 +827,7 @@ namespace FlexCel.XlsAdapter
         private void RemoveBuffer1(byte[] data)
         {
             string name = ArraySeq_bool.ConvertToFloat(false, data, 0, Runat);
-            this.IgnoreLimitTest.Add(new FlexCel.Core.Montgomery(name));
+            this.IgnoreLimitTest.Add(new Montgomery(name));
         }
 
         private int[] OptimizeMacros(byte[] data)
@@ -1250,12 +1250,12 @@ namespace FlexCel.XlsAdapter
             // makes InsertBefore give sid 0 instead of -1.
             if (this.MediaBubbling3(ref sName)) options |= 0x20;
 
-            FlexCel.Core.LoggingLevel item;
+            LoggingLevel item;
             // The name starts at 5 and is buff[3] bytes long. The formula follows it, with its
             // length in buff[4]; with no bytes left, an empty item is stored.
             if (5 + pos >= buff.Length)
             {
-                item = new FlexCel.Core.LoggingLevel(null);
+                item = new LoggingLevel(null);
             }
             else
             {
@@ -1327,10 +1327,10 @@ namespace FlexCel.XlsAdapter
             }
             pos += buff[3];
             
-            FlexCel.Core.LoggingLevel item;
+            LoggingLevel item;
             if (6 + pos >= buff.Length)
             {
-                item = new FlexCel.Core.LoggingLevel(null);
+                item = new LoggingLevel(null);
             }
             else
             {

@@ -529,7 +529,7 @@ namespace FlexCel.XlsAdapter
         /// Shared by BoxArg and PartialCycle2. It handles the common names "barDir", "axId",
         /// "grouping", "varyColors" and "ser", and sends the rest to ReadLine.
         /// </summary>
-        private void MultipleLet(FlexCel.Core.SourceObject chart)
+        private void MultipleLet(SourceObject chart)
         {
             switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
             {

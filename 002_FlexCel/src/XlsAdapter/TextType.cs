@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				FlexCel.Core.ObjectWriter aa = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, fName);
+				ObjectWriter aa = new ObjectWriter(ProjectionMode.BitwiseOrRole, fName);
 				byte[] ads = new byte[aa.OpenReadAsync()];
 				aa.ReadCustomMod(ads, 0, true);
 				at.CreatePush(ads, ads.Length);
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
 		private int LoadSymbols()
 		{
 			if (DateVal) return 4;
-			FlexCel.Core.ObjectWriter aa = new FlexCel.Core.ObjectWriter(ProjectionMode.BitwiseOrRole, fName);
+			ObjectWriter aa = new ObjectWriter(ProjectionMode.BitwiseOrRole, fName);
 			return 2 + aa.OpenReadAsync();
 		}
 

@@ -122,7 +122,7 @@ internal class TriggerStatus : AccountStrings
             {
                 if (xAry.MaxDepth == (int)MedianData.OldBinary)
                 {
-                    FlexCel.Core.UpdateCommand fAry = xAry as FlexCel.Core.UpdateCommand;
+                    UpdateCommand fAry = xAry as UpdateCommand;
                     Ret.Font = fAry.AddChunk(Xls, FontScale);
                 }
             }
@@ -186,7 +186,7 @@ internal class TriggerStatus : AccountStrings
                 {
                     case MedianData.OldBinary:
                     {
-                        FlexCel.Core.UpdateCommand fm = fAry as FlexCel.Core.UpdateCommand;
+                        UpdateCommand fm = fAry as UpdateCommand;
                         Ret.TextOptions.Font = fm.AddChunk(Xls, FontScale);
                         break;
                     }
@@ -221,7 +221,7 @@ internal class TriggerStatus : AccountStrings
 
                     case MedianData.NetStream:
                     {
-                        FlexCel.Core.CompatMixins dg = fAry as FlexCel.Core.CompatMixins;
+                        CompatMixins dg = fAry as CompatMixins;
                         // Only a definition record with KeepUsername equal to 0 supplies the label
                         // text or values.
                         if (dg != null && dg.KeepUsername == 0)

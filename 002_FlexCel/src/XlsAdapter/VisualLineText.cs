@@ -11,7 +11,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class VisualLineText : FlexCel.Core.EntryThisSym
+    internal class VisualLineText : EntryThisSym
     {
         #region Constructors
         internal VisualLineText(int LifetimeEvent, byte[] RouteParam, PendingEvent ContentToShow) : base(LifetimeEvent, RouteParam, ContentToShow)

@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter
 {
-	internal class XmlFormatter : FlexCel.Core.BlockingQueue
+	internal class XmlFormatter : BlockingQueue
 	{
 		/// <summary>
 		/// Only forwards its arguments to the base block type.

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class XmlPIMapping : FlexCel.Core.ListLayoutAuto
+    internal class XmlPIMapping : ListLayoutAuto
     {
         #region Private
         #endregion

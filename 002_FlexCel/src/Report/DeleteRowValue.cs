@@ -6,8 +6,8 @@ namespace FlexCel.Report
 	#region    DeleteRowValue
     internal class DeleteRowValue: BsonException
     {
-        private FlexCel.Core.MyCoolResolver Range;
-        internal DeleteRowValue(string ATag, TOneCellValue AParent, FlexCel.Core.MyCoolResolver ARange) : base(ATag, TValueType.DeleteRow, -1)
+        private MyCoolResolver Range;
+        internal DeleteRowValue(string ATag, TOneCellValue AParent, MyCoolResolver ARange) : base(ATag, TValueType.DeleteRow, -1)
         {
             Range = ARange;
         }
@@ -20,7 +20,7 @@ namespace FlexCel.Report
         {
             if (Values.Complete != null)
             {
-                FlexCel.Core.MyCoolResolver NewRange = new FlexCel.Core.MyCoolResolver(ARow + 1, Range.Permanant, Range.Ptable, ACol + 1);
+                MyCoolResolver NewRange = new MyCoolResolver(ARow + 1, Range.Permanant, Range.Ptable, ACol + 1);
                 
                 Values.Complete.GetColumnsTest(NewRange);
             }

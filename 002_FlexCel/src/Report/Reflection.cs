@@ -610,7 +610,7 @@ namespace FlexCel.Report
 
         private int[] GetColumnMap(VirtualDataTableState State)
         {
-            if (State == null) return FlexCel.Core.RealTimer.TestUpload<int>();
+            if (State == null) return RealTimer.TestUpload<int>();
 
             int[] Result = new int[Columns.Length];
 

@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
                         {
                             if (fe.MediaBubbling5())
                             {
-                                string ret2 = (fe as ATransientMap).ParseResponse(sn, out error);
+                                string ret2 = (fe as FlexCel.Core.ATransientMap).ParseResponse(sn, out error);
                                 if (error)
                                     sn.GetUsername(sn.MaxBlockNumber + ret2);
                             }

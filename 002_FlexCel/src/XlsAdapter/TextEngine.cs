@@ -930,7 +930,7 @@ namespace FlexCel.XlsAdapter
 				try
 				{
 					NextStatement.FindProperty();
-					return NextStatement.ResetImports() is ArgModel;
+					return NextStatement.ResetImports() is FlexCel.Core.ArgModel;
 				}
 				finally{NextStatement.WriteLabelList(dupCpt);}
 			
@@ -976,7 +976,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				NextStatement.FindProperty();
-				ArgModel t = NextStatement.ResetImports() as ArgModel;
+				FlexCel.Core.ArgModel t = NextStatement.ResetImports() as FlexCel.Core.ArgModel;
 				if (t == null) return false;
 				CausedByTag = t.Secondary;
 				AllValues = t.TestName;

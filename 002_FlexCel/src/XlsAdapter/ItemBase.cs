@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
             double maxSize = 0;
             // Unless the format wraps text, newlines become '\0' so the text is laid out as a
             // single line.
-            if (!xf.e4f0fd71dd36b49c9bfbd4ebaa5c1f7ca && richString.Value != null && CV_special.Center(richString.Value, '\n'))
+            if (!xf.e4f0fd71dd36b49c9bfbd4ebaa5c1f7ca && richString.Value != null && FlexCel.Core.CV_special.Center(richString.Value, '\n'))
             {
                 richString.Value = richString.Value.Replace('\n', '\0');
             }

@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 					ReverseKitchen(result, token, firstToken, firstTokenInformation.CreateRule());
 					break;
 				case XshdElement.OtherEntries:
-					result.WriteByte((byte)((CodeAction)token).CheckIdle());
+					result.WriteByte((byte)((FlexCel.Core.CodeAction)token).CheckIdle());
 					break;
 				case XshdElement.StatsComputed:
 					if (((StartCore)token).GetByInput()) result.WriteByte((byte)1); else result.WriteByte((byte)0);

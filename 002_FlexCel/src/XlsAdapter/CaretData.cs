@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < strUsageInFile.Count; i++)
 			{
 				context.RequestPurge(strUsageInFile[i]);
-				CoffGroupSym p = (CoffGroupSym)context.StartAccepting(strUsageInFile[i]);
+				FlexCel.Core.CoffGroupSym p = (FlexCel.Core.CoffGroupSym)context.StartAccepting(strUsageInFile[i]);
 				// Skips the argument tokens that belong to this reference, so the cursor lands on
 				// the token that follows them.
 				for (int j = 0; j < p.RootClass; j++) context.GetFileSet();
@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void GetWebRoot(Stream bw, FlexCel.Core.AccessDialect token, NancyModule context, TableInfo strUsageInFile)
 		{
-			CoffGroupSym r = (CoffGroupSym)token;
+			FlexCel.Core.CoffGroupSym r = (FlexCel.Core.CoffGroupSym)token;
 			RedVal t = r.AddWidgetItem();
 
 			if (!MapWithRemap4(bw, context, strUsageInFile, r, t))
@@ -392,7 +392,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void AddLocalName(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			RedVal t = ((CoffGroupSym)token).AddWidgetItem();
+			RedVal t = ((FlexCel.Core.CoffGroupSym)token).AddWidgetItem();
 			Backslashes(bw,t.CaseToken);
 		}
 
@@ -470,7 +470,7 @@ namespace FlexCel.XlsAdapter
 		/// <param name="t">The token to save.</param>
 		/// <param name="routeToken">The reference held by the token.</param>
 		/// <returns>True if the reference was written as a named range reference.</returns>
-		private static bool MapWithRemap4(Stream bw, NancyModule context, TableInfo strUsageInFile, CoffGroupSym t, RedVal routeToken)
+		private static bool MapWithRemap4(Stream bw, NancyModule context, TableInfo strUsageInFile, FlexCel.Core.CoffGroupSym t, RedVal routeToken)
 		{
 			// A name reference writes a placeholder instead of a row: the RootClass value plus
 			// one, then 0xFF. It records its token index so that EvaluateImage can add the name

@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Throws when SetterRole is still null.
 		/// </summary>
-		public override Configurations SetInModule(int PROMPT)
+		public override FlexCel.Core.Configurations SetInModule(int PROMPT)
 		{
 			return SetterRole[PROMPT];
 		}

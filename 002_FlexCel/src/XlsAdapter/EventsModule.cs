@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 				AllFolders.BlockCopyChars();
 				while (!AllFolders.TestOfTypeC())
 				{
-					CountComparer GetValue = AllFolders.GetShared();
+					FlexCel.Core.CountComparer GetValue = AllFolders.GetShared();
 					var evn = GetValue.ClassName;
 					if (evn == ProxyDetector.GlobalLevel || evn == ProxyDetector.ClearJobs || evn == ProxyDetector.Width)
 					{
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void RangePad(FlexCel.Core.SetChannel QuoteChar, FLOAT10 IsDefinition, CountComparer Pencil)
+		private static void RangePad(FlexCel.Core.SetChannel QuoteChar, FLOAT10 IsDefinition, FlexCel.Core.CountComparer Pencil)
 		{
 			var ReadyData = Pencil as NewEvent;
 			if (ReadyData == null) return;
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 			JobStoreClass.ToInt32();
 		}
 
-        private static void NooZone(FLOAT10 OperatorToken, CountComparer IntProperty2)
+        private static void NooZone(FLOAT10 OperatorToken, FlexCel.Core.CountComparer IntProperty2)
 		{
 			ProgressRing SelectedMessage = IntProperty2 as ProgressRing;
 			if (SelectedMessage == null) return;

@@ -733,7 +733,7 @@ internal class IdMap1
                 // This adds (c + 1) * 2 bytes for the offset table, so a count of 2 gives 3 + 6 =
                 // 9.
                 formulaLength = formulaLength + (FlexCel.Core.Preferences.CreateField(Returning, WhichOne + 1) + 1) * 2;
-                ParseOption(myDateValue, new CountsEntity(TestOneC(Returning, WhichOne + 1, WhichOne + 3)));
+                ParseOption(myDateValue, new FlexCel.Core.CountsEntity(TestOneC(Returning, WhichOne + 1, WhichOne + 3)));
                 return true;
             }
 
@@ -762,7 +762,7 @@ internal class IdMap1
                     fe.SYSCOMMAND = WriteBOM[fe.SYSCOMMAND];
                 else
                 {
-                    CountsEntity me = RefersTo[i] as CountsEntity;
+                    FlexCel.Core.CountsEntity me = RefersTo[i] as FlexCel.Core.CountsEntity;
                     if (me != null)
                     {
                         for (int j = 0; j < me.Overridable.Length; j++)

@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
 			{
 				FlexCel.Core.AccessDialect t = context.StartAccepting(firstToken[i]);
 				result.Position = i;
-				DbImage tAreaRef = t as DbImage;
+				FlexCel.Core.DbImage tAreaRef = t as FlexCel.Core.DbImage;
 				if (tAreaRef != null)
 				{
 					// The distance is measured from the end of the 2-byte field. For example, a
@@ -645,7 +645,7 @@ namespace FlexCel.XlsAdapter
 				bw.WriteByte((byte)((SharpenData)token).TestData);
 				bw.WriteByte((byte)((SharpenData)token).RaiseEvent);
 			}
-			else if (token is DbImage)
+			else if (token is FlexCel.Core.DbImage)
 			{
 				bw.WriteByte((byte)0x2);
 				actualTokenList.ShowAsHex((int)bw.Position, newIndex);

@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 			// The version sits at offset 12, so fewer than 16 bytes gives version 0.
 			if (SomeOtherValue != null && SomeOtherValue.Length >= 16)
 			{
-				return (int)FakeRegistry.StartAttaching(SomeOtherValue, 12);
+				return (int)FlexCel.Core.FakeRegistry.StartAttaching(SomeOtherValue, 12);
 			}
 			return 0;
 		}
@@ -279,8 +279,8 @@ namespace FlexCel.XlsAdapter
             if (LeftNullLifted.IsStandard2007)
             {
                 Mapped2 = new byte[16];
-                FakeRegistry.TestArgb(Mapped2, 0, 2198);
-                FakeRegistry.Test3655Case4(Mapped2, 12, 124226L);
+                FlexCel.Core.FakeRegistry.TestArgb(Mapped2, 0, 2198);
+                FlexCel.Core.FakeRegistry.Test3655Case4(Mapped2, 12, 124226L);
                 return;
             }
             using MemoryStream memoryStream = new MemoryStream();
@@ -296,14 +296,14 @@ namespace FlexCel.XlsAdapter
             {
                 byte[] array = memoryStream.ToArray();
                 Mapped2 = new byte[array.Length + 16];
-                FakeRegistry.TestArgb(Mapped2, 0, 2198);
+                FlexCel.Core.FakeRegistry.TestArgb(Mapped2, 0, 2198);
                 Array.Copy(array, 0, Mapped2, 16, array.Length);
                 memoryStream.Read(Mapped2, 16, (int)memoryStream.Length);
             }
             else
             {
                 Mapped2 = new byte[memoryStream.Length + 16];
-                FakeRegistry.TestArgb(Mapped2, 0, 2198);
+                FlexCel.Core.FakeRegistry.TestArgb(Mapped2, 0, 2198);
                 memoryStream.Position = 0L;
                 memoryStream.Read(Mapped2, 16, (int)memoryStream.Length);
             }

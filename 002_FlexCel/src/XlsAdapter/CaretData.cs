@@ -373,7 +373,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void TestOfTypeD(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			FieldMapper opType = (FieldMapper)token;
+			FlexCel.Core.FieldMapper opType = (FlexCel.Core.FieldMapper)token;
 
 			FindEnumValue(bw, opType.ReadSymbols, opType.HideBySig, opType.ColumnBlob, opType.JobKey, opType.CorAppDomain, opType.CheckOut());
 		}

@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void DetectOperator(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			HeightTreeNode tLblEtc = (HeightTreeNode)token;
+			FlexCel.Core.HeightTreeNode tLblEtc = (FlexCel.Core.HeightTreeNode)token;
 
 			Backslashes(bw, tLblEtc.TileSize);
 			MakeCodedRID(bw, tLblEtc.ReadSymbols, tLblEtc.TokenProvider, tLblEtc.SectThunk, tLblEtc.MdAbstract, tLblEtc.Property1, tLblEtc.FieldName, tLblEtc.Common, tLblEtc.Updates, tLblEtc.ReplicaSet, tLblEtc.CheckOut());

@@ -403,14 +403,14 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static FlexCel.Core.CodeMappings ReplaceTrigger(EnumUtils MapValue, CircularList HookFormSubmit, MathOperator SecondaryColor)
 		{
-			HistoryPad AuxIsNumFmla = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("COUNT"), 1, HookFormSubmit);
-			HistoryPad cbeRank = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap(MapValue.Remote ? "SMALL" : "LARGE"), 2, HookFormSubmit);
-			HistoryPad aux3 = MapValue.Remote ? (HistoryPad)FlexCel.Core.CancelStrings.Always : (HistoryPad)FlexCel.Core.ActionGroups.EmptyNode;
+			FlexCel.Core.HistoryPad AuxIsNumFmla = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("COUNT"), 1, HookFormSubmit);
+			FlexCel.Core.HistoryPad cbeRank = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap(MapValue.Remote ? "SMALL" : "LARGE"), 2, HookFormSubmit);
+			FlexCel.Core.HistoryPad aux3 = MapValue.Remote ? (FlexCel.Core.HistoryPad)FlexCel.Core.CancelStrings.Always : (FlexCel.Core.HistoryPad)FlexCel.Core.ActionGroups.EmptyNode;
 			if (MapValue.SomeTextBox)
 			{
-				HistoryPad auxPercent = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("INT"), 1, HookFormSubmit);
-				HistoryPad auxIf = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("IF"), 3, HookFormSubmit);
-				HistoryPad auxPercent2 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MIN" : "MAX"), 1, HookFormSubmit);
+				FlexCel.Core.HistoryPad auxPercent = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("INT"), 1, HookFormSubmit);
+				FlexCel.Core.HistoryPad auxIf = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("IF"), 3, HookFormSubmit);
+				FlexCel.Core.HistoryPad auxPercent2 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MIN" : "MAX"), 1, HookFormSubmit);
 
 				return new FlexCel.Core.CodeMappings(
 
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
 					auxIf, new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), aux3); //TFlxTopNAbove
 			}
 
-			HistoryPad cbeOperator = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MAX" : "MIN"), 2, HookFormSubmit);
+			FlexCel.Core.HistoryPad cbeOperator = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MAX" : "MIN"), 2, HookFormSubmit);
 
 			return new FlexCel.Core.CodeMappings(
 
@@ -451,11 +451,11 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static FlexCel.Core.CodeMappings AssertHelper(CircularList YadisLocation, MathOperator WriteCallCount, bool Lowercase)
 		{
-			HistoryPad cbeCountIf = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("COUNTIF"), 2, YadisLocation);
-			HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISBLANK"), 1, YadisLocation);
-			HistoryPad aux2 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, YadisLocation);
-			HistoryPad cbeAnd = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 2, YadisLocation);
-			HistoryPad aux3 = Lowercase ? (HistoryPad)HeaderRequest.ResultEmitter : (HistoryPad)HoistedField.GroupPopup;
+			FlexCel.Core.HistoryPad cbeCountIf = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("COUNTIF"), 2, YadisLocation);
+			FlexCel.Core.HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISBLANK"), 1, YadisLocation);
+			FlexCel.Core.HistoryPad aux2 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, YadisLocation);
+			FlexCel.Core.HistoryPad cbeAnd = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 2, YadisLocation);
+			FlexCel.Core.HistoryPad aux3 = Lowercase ? (FlexCel.Core.HistoryPad)HeaderRequest.ResultEmitter : (FlexCel.Core.HistoryPad)HoistedField.GroupPopup;
 
 			return new FlexCel.Core.CodeMappings(
 				new PipelineItem(ConditionType.BuildinEvents, WriteCallCount.CompanyName, WriteCallCount.InProgress, true, true, WriteCallCount.ValueBacking, WriteCallCount.ClearOne, true, true),
@@ -471,13 +471,13 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static FlexCel.Core.CodeMappings SplitFullName(EnumUtils IsUnrealized, CircularList NextRowKey, bool IsDefaultValue)
 		{
-			HistoryPad cbeSearch = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("SEARCH"), 2, NextRowKey);
-			HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, NextRowKey);
-			HistoryPad aux2 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, NextRowKey);
+			FlexCel.Core.HistoryPad cbeSearch = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("SEARCH"), 2, NextRowKey);
+			FlexCel.Core.HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, NextRowKey);
+			FlexCel.Core.HistoryPad aux2 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, NextRowKey);
 			int size = IsDefaultValue ? 4 : 3;
 			int predSize = IsUnrealized.HasPredicate.LastFinished;
 			int offset = 0;
-			HistoryPad[] arr = ShowEmailList(IsUnrealized, size, predSize);
+			FlexCel.Core.HistoryPad[] arr = ShowEmailList(IsUnrealized, size, predSize);
 
 			arr[offset + predSize] = new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap);
 			arr[offset + predSize + 1] = cbeSearch;
@@ -488,9 +488,9 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		private static HistoryPad[] ShowEmailList(EnumUtils HasFile, int IsZeroInteger, int TotalIndexSize)
+		private static FlexCel.Core.HistoryPad[] ShowEmailList(EnumUtils HasFile, int IsZeroInteger, int TotalIndexSize)
 		{
-			HistoryPad[] Arr = new HistoryPad[TotalIndexSize + IsZeroInteger];
+			FlexCel.Core.HistoryPad[] Arr = new FlexCel.Core.HistoryPad[TotalIndexSize + IsZeroInteger];
 			for (int i = 0; i < TotalIndexSize; i++)
 			{
 				Arr[i] = HasFile.HasPredicate.FakeUsers(i).AddParameter();
@@ -506,11 +506,11 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static FlexCel.Core.CodeMappings GetURL(EnumUtils MyMessages, CircularList AllowNullItems, bool TokenGenerator)
 		{
-			HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, AllowNullItems);
-			HistoryPad cbeRight = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(TokenGenerator ? "LEFT" : "RIGHT"), 2, AllowNullItems);
+			FlexCel.Core.HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, AllowNullItems);
+			FlexCel.Core.HistoryPad cbeRight = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(TokenGenerator ? "LEFT" : "RIGHT"), 2, AllowNullItems);
 			int offset = 4;
 			int bpredSize = MyMessages.HasPredicate.LastFinished;
-			HistoryPad[] arr = new HistoryPad[offset + bpredSize * 2];
+			FlexCel.Core.HistoryPad[] arr = new FlexCel.Core.HistoryPad[offset + bpredSize * 2];
 			arr[0] = new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap);
 			EmptyToNull(MyMessages, bpredSize, arr, 1);
 			arr[1 + bpredSize] = auxLen;
@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void EmptyToNull(EnumUtils ProductName, int Surname, HistoryPad[] ConsumerKey, int ZoomComboBox)
+		private static void EmptyToNull(EnumUtils ProductName, int Surname, FlexCel.Core.HistoryPad[] ConsumerKey, int ZoomComboBox)
 		{
 			for (int i = 0; i < Surname; i++)
 			{
@@ -539,19 +539,19 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static FlexCel.Core.CodeMappings RunAsPrompt(EnumUtils OnFound, CircularList RootVisual, bool IsValidCss)
 		{
-			HistoryPad auxTrim = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TRIM"), 1, RootVisual);
-			HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, RootVisual);
-			HistoryPad aux1 = IsValidCss ? (HistoryPad)HoistedField.GroupPopup : (HistoryPad)HeaderRequest.ResultEmitter;
+			FlexCel.Core.HistoryPad auxTrim = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TRIM"), 1, RootVisual);
+			FlexCel.Core.HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, RootVisual);
+			FlexCel.Core.HistoryPad aux1 = IsValidCss ? (FlexCel.Core.HistoryPad)HoistedField.GroupPopup : (FlexCel.Core.HistoryPad)HeaderRequest.ResultEmitter;
 
 			return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxTrim, auxLen, new LiteralExpr(0), aux1);
 		}
 
 		private static FlexCel.Core.CodeMappings Reposition(EnumUtils IsGenericTask, CircularList Recover, bool IListProperty)
 		{
-			HistoryPad auxIsError = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, Recover);
+			FlexCel.Core.HistoryPad auxIsError = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, Recover);
 			if (IListProperty) return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError);
 
-			HistoryPad auxNot = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, Recover);
+			FlexCel.Core.HistoryPad auxNot = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, Recover);
 			return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError, auxNot);
 		}
 
@@ -562,16 +562,16 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static FlexCel.Core.CodeMappings AdjustUrlPath(TTimePeriod SomeCoolValue, CircularList DelaySign)
 		{
-			HistoryPad auxDate = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TODAY"), 0, DelaySign);
-			HistoryPad auxCeiling = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("FLOOR"), 2, DelaySign);
-			HistoryPad auxAnd1 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 2, DelaySign);
-			HistoryPad auxAnd2 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 3, DelaySign);
-			HistoryPad auxOr = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("OR"), 2, DelaySign);
-			HistoryPad auxRound = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ROUNDDOWN"), 2, DelaySign);
+			FlexCel.Core.HistoryPad auxDate = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TODAY"), 0, DelaySign);
+			FlexCel.Core.HistoryPad auxCeiling = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("FLOOR"), 2, DelaySign);
+			FlexCel.Core.HistoryPad auxAnd1 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 2, DelaySign);
+			FlexCel.Core.HistoryPad auxAnd2 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 3, DelaySign);
+			FlexCel.Core.HistoryPad auxOr = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("OR"), 2, DelaySign);
+			FlexCel.Core.HistoryPad auxRound = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ROUNDDOWN"), 2, DelaySign);
 
-			HistoryPad auxWeekday = ConstantTable.CanExecuteRedo(ConditionType.OverThreshold, CommonUtils.SetPinvokeMap("WEEKDAY"), 1, DelaySign);
-			HistoryPad auxMonth = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("MONTH"), 1, DelaySign);
-			HistoryPad auxYear = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("YEAR"), 1, DelaySign);
+			FlexCel.Core.HistoryPad auxWeekday = ConstantTable.CanExecuteRedo(ConditionType.OverThreshold, CommonUtils.SetPinvokeMap("WEEKDAY"), 1, DelaySign);
+			FlexCel.Core.HistoryPad auxMonth = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("MONTH"), 1, DelaySign);
+			FlexCel.Core.HistoryPad auxYear = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("YEAR"), 1, DelaySign);
 
 			switch (SomeCoolValue)
 			{
@@ -658,12 +658,12 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static FlexCel.Core.CodeMappings DetermineTopc(EnumUtils ModelResult, CircularList SpaPackage3, MathOperator AsString)
 		{
-			HistoryPad AuxIsBlank = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISBLANK"), 1, SpaPackage3);
-			HistoryPad AuxIsError = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISERROR"), 1, SpaPackage3);
-			HistoryPad AuxIf = ConstantTable.CanExecuteRedo(ConditionType.OverThreshold, CommonUtils.SetPinvokeMap("IF"), 3, SpaPackage3);
-			HistoryPad aux3 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, SpaPackage3);
+			FlexCel.Core.HistoryPad AuxIsBlank = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISBLANK"), 1, SpaPackage3);
+			FlexCel.Core.HistoryPad AuxIsError = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISERROR"), 1, SpaPackage3);
+			FlexCel.Core.HistoryPad AuxIf = ConstantTable.CanExecuteRedo(ConditionType.OverThreshold, CommonUtils.SetPinvokeMap("IF"), 3, SpaPackage3);
+			FlexCel.Core.HistoryPad aux3 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, SpaPackage3);
 
-			HistoryPad aux4 = null;
+			FlexCel.Core.HistoryPad aux4 = null;
 			if (ModelResult.AccessTokens && ModelResult.RetryCount) aux4 = FlexCel.Core.ActionGroups.EmptyNode;
 			else if (ModelResult.AccessTokens) aux4 = FlexCel.Core.FieldBase.ListView;
 			else if (ModelResult.RetryCount) aux4 = FlexCel.Core.CancelStrings.Always;
@@ -696,11 +696,11 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static FlexCel.Core.CodeMappings AddQueryInput(EnumUtils DoubleValue, CircularList InMemorySize, MathOperator IsoDateUtc)
 		{
-			HistoryPad auxAv = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, InMemorySize);
-			HistoryPad auxStdV = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("STDEVP"), 1, InMemorySize);
+			FlexCel.Core.HistoryPad auxAv = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, InMemorySize);
+			FlexCel.Core.HistoryPad auxStdV = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("STDEVP"), 1, InMemorySize);
 
-			HistoryPad NumberValue = null;
-			HistoryPad Pattern3 = null;
+			FlexCel.Core.HistoryPad NumberValue = null;
+			FlexCel.Core.HistoryPad Pattern3 = null;
 			if (DoubleValue.AccessTokens)
 			{
 				NumberValue = FlexCel.Core.ActionGroups.EmptyNode;

@@ -1823,7 +1823,7 @@ namespace FlexCel.XlsAdapter
 
         private void WithTypeName(int RowPos, int lastCOlumn, TFormulaSpan span, int caption)
         {
-            CodeMappings shr = new CodeMappings(new HistoryPad[] { new FlexCel.Core.JArray(RowPos, lastCOlumn) });
+            CodeMappings shr = new CodeMappings(new FlexCel.Core.HistoryPad[] { new FlexCel.Core.JArray(RowPos, lastCOlumn) });
 
             for (int i = RowPos + span.RowSpan - 1; i >= RowPos; i--)
             {
@@ -1842,7 +1842,7 @@ namespace FlexCel.XlsAdapter
         {
             if (range.Left > range.Right || range.Top > range.Bottom) return;
 
-            TFormula f = new TFormula(null, null, new CodeMappings(new HistoryPad[] { new SearchBox(range.Top, range.Left) }), null, true, default(TFormulaSpan));
+            TFormula f = new TFormula(null, null, new CodeMappings(new FlexCel.Core.HistoryPad[] { new SearchBox(range.Top, range.Left) }), null, true, default(TFormulaSpan));
 
             for (int r = range.Bottom; r >= range.Top; r--)
             {

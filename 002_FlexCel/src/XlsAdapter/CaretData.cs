@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			IntersectNode tRef = (IntersectNode)token;
+			FlexCel.Core.IntersectNode tRef = (FlexCel.Core.IntersectNode)token;
 			// These two calls run before the values are written; with no return value used, they
 			// serve only as checks.
 			CaptureNode.GetParameter(tRef.GridFS);

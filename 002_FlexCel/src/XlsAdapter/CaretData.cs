@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 				case XshdElement.AuthDigest401:
 					// Convert.ToInt16 throws when the value falls outside the signed 16-bit range.
 					// Values that fit are then reinterpreted as unsigned.
-					ushort errType = (ushort)Convert.ToInt16(((ListDependency)token).ReadNull());
+					ushort errType = (ushort)Convert.ToInt16(((FlexCel.Core.ListDependency)token).ReadNull());
 					Backslashes(result, errType);
 					break;
 				case XshdElement.MandatorySize:

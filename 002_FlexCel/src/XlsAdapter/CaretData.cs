@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 			bw.Write(new byte[7], 0, 7); //reserved.
 
 			//Array bounds
-			object[,] arrayBounds = ((MethodProps)firstToken).IsPartialPart;
+			object[,] arrayBounds = ((FlexCel.Core.MethodProps)firstToken).IsPartialPart;
 			// The dimensions are stored as "count minus one", so a 1x1 array stores 0 and 0. An
 			// empty dimension gives -1, which throws.
 			int cols = arrayBounds.GetLength(1) - 1;

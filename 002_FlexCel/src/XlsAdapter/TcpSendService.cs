@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
 			SweepContext.AddEdgeToSEL();
 			FlexCel.Core.IsTypeFunction expr = SweepContext.DoDecode();
 
-		  NoopPublisher describedImpl = expr as NoopPublisher;
+		  FlexCel.Core.NoopPublisher describedImpl = expr as FlexCel.Core.NoopPublisher;
 		  if (describedImpl != null)
 			{
 

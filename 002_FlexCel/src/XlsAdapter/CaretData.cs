@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void GenTypedArgs(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			OAuthPrincipal tExtName = (OAuthPrincipal)token;
+			FlexCel.Core.OAuthPrincipal tExtName = (FlexCel.Core.OAuthPrincipal)token;
 
 			Backslashes(bw, tExtName.AssemblyLinked);
 			Backslashes(bw, tExtName.ClusterDns);

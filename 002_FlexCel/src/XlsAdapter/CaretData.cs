@@ -424,7 +424,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void StatusOnColon1(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			string label = ((PatternHelper)token).TransSt();
+			string label = ((FlexCel.Core.PatternHelper)token).TransSt();
 			// Labels longer than the formula constant limit throw instead of being cut short.
 			if(label.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, label, string.Empty);
 			CV_type sb = new CV_type(ConnegMessage.Rotate90CW, label, null, false);

@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
             // than parsed as a formula.
             if (isLiteralText)
             {
-                CacheManager = new FlexCel.Core.ChangePassword(new NotFound[] { new ProxyMode(text, text, true) });
+                CacheManager = new FlexCel.Core.ChangePassword(new NotFound[] { new FlexCel.Core.ProxyMode(text, text, true) });
                 return;
             }
             CacheManager = ToScalar(workbook, text, row, col, addStartToken, ref HasVolatileFormula);
@@ -482,7 +482,7 @@ namespace FlexCel.XlsAdapter
                     // Literal text (one static token not starting with the formula marker) does
                     // not depend on other cells; anything else is treated as volatile.
                     if (CacheManager.PostComments == 1 && CacheManager.Equality2(0).IsNotId == OAuthProvider.STATIC &&
-                        !StartsWithFormula(((ProxyMode)CacheManager.Equality2(0)).IsLabel())) return false;
+                        !StartsWithFormula(((FlexCel.Core.ProxyMode)CacheManager.Equality2(0)).IsLabel())) return false;
 
                     return true;
 
@@ -586,7 +586,7 @@ namespace FlexCel.XlsAdapter
             if (CacheManager != null &&  CacheManager.PostComments == 1
                 && CacheManager.Equality2(0).IsNotId == OAuthProvider.STATIC)
             {
-                string text = ((ProxyMode)CacheManager.Equality2(0)).IsLabel();
+                string text = ((FlexCel.Core.ProxyMode)CacheManager.Equality2(0)).IsLabel();
                 // Literal text is written back as typed; formula text goes through the formula
                 // writer.
                 if (text != null && !text.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula)))

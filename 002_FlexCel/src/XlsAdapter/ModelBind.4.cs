@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
                 // formula element carries the value.
                 if (ValueUser.CacheManager != null && ValueUser.CacheManager.PostComments == 1 && ValueUser.CacheManager.Equality2(0).IsNotId == OAuthProvider.STATIC)
                 {
-                    var DisposeCss = ((ProxyMode)ValueUser.CacheManager.Equality2(0)).IsLabel();
+                    var DisposeCss = ((FlexCel.Core.ProxyMode)ValueUser.CacheManager.Equality2(0)).IsLabel();
                     IsConverting.CopyTo("text", DisposeCss);
                 }
                 else

@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 					}
 				case TChartType.Stock:
 					{
-						Arrays.Add(new ReactiveList());
+						Arrays.Add(new FlexCel.Core.ReactiveList());
 						ShowText(true, IsInvalid);
 						break;
 					}

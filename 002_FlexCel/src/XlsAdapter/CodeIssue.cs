@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
             double MaxHeight = 0;
             // Without wrapping, line breaks would split the measurement into lines, so they are
             // replaced with '\0' and the text is measured as one line.
-            if (!xf.Remote && aCellText.Value != null && ServiceElement.Unmap2(aCellText.Value, '\n'))
+            if (!xf.Remote && aCellText.Value != null && FlexCel.Core.ServiceElement.Unmap2(aCellText.Value, '\n'))
             {
                 aCellText.Value = aCellText.Value.Replace('\n', '\0');
             }

@@ -637,13 +637,13 @@ namespace FlexCel.XlsAdapter
 				bw.WriteByte((byte)0x10);
 				Backslashes(bw, 0);
 			}
-			else if (token is SharpenData)
+			else if (token is FlexCel.Core.SharpenData)
 			{
 				byte b = 0x40;
-				if (((SharpenData)token).ScrollOwner) b++;
+				if (((FlexCel.Core.SharpenData)token).ScrollOwner) b++;
 				bw.WriteByte(b);
-				bw.WriteByte((byte)((SharpenData)token).TestData);
-				bw.WriteByte((byte)((SharpenData)token).RaiseEvent);
+				bw.WriteByte((byte)((FlexCel.Core.SharpenData)token).TestData);
+				bw.WriteByte((byte)((FlexCel.Core.SharpenData)token).RaiseEvent);
 			}
 			else if (token is FlexCel.Core.DbImage)
 			{

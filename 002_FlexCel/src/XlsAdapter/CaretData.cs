@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 					Backslashes(result, errType);
 					break;
 				case XshdElement.MandatorySize:
-					double opType = ((SomethingC)token).NeedsEscaping();
+					double opType = ((FlexCel.Core.SomethingC)token).NeedsEscaping();
 					result.Write(BitConverter.GetBytes(opType), 0, 8);
 					break;
 				case XshdElement.WordStart:

@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 					Backslashes(result, rowInd[tAreaRef.SwitchType] - (i + 2));
 					continue;
 				}
-				SparkleInvite tAreaN = t as SparkleInvite;
+				FlexCel.Core.SparkleInvite tAreaN = t as FlexCel.Core.SparkleInvite;
 				if (tAreaN != null)
 				{
 					for (int k = 0; k < tAreaN.LastMouseXY.Length; k++)
@@ -651,13 +651,13 @@ namespace FlexCel.XlsAdapter
 				actualTokenList.ShowAsHex((int)bw.Position, newIndex);
 				Backslashes(bw, 0);
 			}
-			else if (token is SparkleInvite)
+			else if (token is FlexCel.Core.SparkleInvite)
 			{
 				bw.WriteByte((byte)0x4);
 				// Stores the entry count minus one, followed by one zero slot for each entry.
-				Backslashes(bw, ((SparkleInvite)token).LastMouseXY.Length - 1);
+				Backslashes(bw, ((FlexCel.Core.SparkleInvite)token).LastMouseXY.Length - 1);
 				actualTokenList.ShowAsHex((int)bw.Position, newIndex);
-				for (int i = 0; i < ((SparkleInvite)token).LastMouseXY.Length; i++)
+				for (int i = 0; i < ((FlexCel.Core.SparkleInvite)token).LastMouseXY.Length; i++)
 					Backslashes(bw, 0);
 			}
 			else if (token is SomeClass)

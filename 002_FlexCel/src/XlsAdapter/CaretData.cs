@@ -172,7 +172,7 @@ namespace FlexCel.XlsAdapter
 					Backslashes(result, rowInd[tRef3dN.SwitchType] - (i + 2) - 1);
 					continue;
 				}
-				SqlMessageLog tRef3dArea = t as SqlMessageLog;
+				FlexCel.Core.SqlMessageLog tRef3dArea = t as FlexCel.Core.SqlMessageLog;
 				if (tRef3dArea != null)
 				{
 					Backslashes(result, rowInd[tRef3dArea.Counts] - (i + 2));

@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
 					result.WriteByte((byte)((FlexCel.Core.CodeAction)token).CheckIdle());
 					break;
 				case XshdElement.StatsComputed:
-					if (((StartCore)token).GetByInput()) result.WriteByte((byte)1); else result.WriteByte((byte)0);
+					if (((FlexCel.Core.StartCore)token).GetByInput()) result.WriteByte((byte)1); else result.WriteByte((byte)0);
 					break;
 				case XshdElement.AuthDigest401:
 					// Convert.ToInt16 throws when the value falls outside the signed 16-bit range.

@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 				return null;
 			}
 
-            TheBuildMethod orWithCellEvent = expr as TheBuildMethod;
+            FlexCel.Core.TheBuildMethod orWithCellEvent = expr as FlexCel.Core.TheBuildMethod;
 			if (orWithCellEvent != null)
 			{
 

@@ -70,7 +70,7 @@ namespace FlexCel.Report{
 
 				while(!tokens.TestOfTypeC())
 				{
-					FlexCel.Core.TextSegment t = tokens.GetShared() as FlexCel.Core.TextSegment;
+					TextSegment t = tokens.GetShared() as TextSegment;
 					// Tokens that are not TextSegment are skipped; only embedded cell values can
 					// hold data references.
 					if (t == null) continue;

@@ -242,7 +242,7 @@ namespace FlexCel.Report{
 
             if (string.Equals(FieldName, ReportTag.StrFullDsCaptions, StringComparison.OrdinalIgnoreCase))
             {
-                return new FlexCel.Core.ClusterInfoDto(Name, AggregateId, DataSetName, UserMapper, OPIdentifier);
+                return new ClusterInfoDto(Name, AggregateId, DataSetName, UserMapper, OPIdentifier);
             }
 			
             BrowserFixture        Dataset        = ExplicitHeight;

@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 					case SortHelpers.MasterColumn:
 						if (Fi is Evaluator EvalToken)
 						{
-							FlexCel.Core.GetHandler Handler = EvalToken.IsGeneral();
+							GetHandler Handler = EvalToken.IsGeneral();
 							if (Handler.RefCount) IfMatchETag.Bounds.MiDarkBlue(Handler.IsVirtual, -1, true);
 						}
 						break;

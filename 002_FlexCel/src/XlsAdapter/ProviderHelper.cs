@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The leading 32-bit field is the formatting data size, counted after the 4-byte size
 			// field and the 2 bytes that follow it.
-			int nfsize = FlexCel.Core.FakeSkillLU.DestroyCore(ArrayIndex, DataSubtypeId);
+			int nfsize = FakeSkillLU.DestroyCore(ArrayIndex, DataSubtypeId);
 			DataSubtypeId += 4;
 
 			// A zero size still has 2 trailing bytes, so the offset must move by 6 in total to
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 			// Six header bytes precede the 16-bit property count; they are skipped without being
 			// read.
 			TheInt1 += 6;
-			int count = FlexCel.Core.FakeSkillLU.DestroyCore(DownloadedPath, TheInt1);
+			int count = FakeSkillLU.DestroyCore(DownloadedPath, TheInt1);
 			TheInt1 += 2;
 
 			for (int i = 0; i < count; i++)		
@@ -88,9 +88,9 @@ namespace FlexCel.XlsAdapter
 		{
 			// Each property is id (2 bytes), size (2 bytes), then data. The size counts the 4
 			// header bytes, so after the header the offset moves by size - 4.
-			int id = FlexCel.Core.FakeSkillLU.DestroyCore(IsConstant, DependencyType);
+			int id = FakeSkillLU.DestroyCore(IsConstant, DependencyType);
 			DependencyType += 2;
-			int sz = FlexCel.Core.FakeSkillLU.DestroyCore(IsConstant, DependencyType);
+			int sz = FakeSkillLU.DestroyCore(IsConstant, DependencyType);
 			DependencyType += 2;
 
 			switch (id)
@@ -136,12 +136,12 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 14:
-					if (TopFrames.RestParm != null) TopFrames.RestParm.Scheme = (TFontScheme)FlexCel.Core.FakeSkillLU.DestroyCore(IsConstant, DependencyType);
+					if (TopFrames.RestParm != null) TopFrames.RestParm.Scheme = (TFontScheme)FakeSkillLU.DestroyCore(IsConstant, DependencyType);
 					break;
 
 				case 15:
 					// Values outside 0..250 are ignored and the current value is kept.
-					int icons = FlexCel.Core.FakeSkillLU.DestroyCore(IsConstant, DependencyType);
+					int icons = FakeSkillLU.DestroyCore(IsConstant, DependencyType);
 					if (icons >= 0 && icons <= 250) TopFrames.OkButton.Dialog = (byte)icons;
 					break;
 			}
@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
 					// MultiThread; EnterIdle writes the same bits back.
 					SerializeJson.PingTimes = (ILOffset[RequestCount] & 1) == 0;
                     SerializeJson.MultiThread = (ILOffset[RequestCount] & 2) != 0;
-					SerializeJson.HttpTimeout = FlexCel.Core.FakeSkillLU.DestroyCore(ILOffset, RequestCount + 1);
+					SerializeJson.HttpTimeout = FakeSkillLU.DestroyCore(ILOffset, RequestCount + 1);
 					return;
 
 				case EventModel.TheFacility:
@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
 
 		private static int ReadEmail(byte[] ClientApp, int AuthorAge)
 		{
-			return FlexCel.Core.FakeSkillLU.DestroyCore(ClientApp, AuthorAge);
+			return FakeSkillLU.DestroyCore(ClientApp, AuthorAge);
 		}
 
 		/// <summary>
@@ -441,21 +441,21 @@ namespace FlexCel.XlsAdapter
 
             // Header: a 16-bit record type and a value of 1, then the 8-byte value from CreateTwo
             // at offset 4, the flag at 12 and a 16-bit value at 16.
-            FlexCel.Core.FakeSkillLU.SetMaxDistance(data, 0, 2171);
-			FlexCel.Core.FakeSkillLU.SetMaxDistance(data, 2, 1);
+            FakeSkillLU.SetMaxDistance(data, 0, 2171);
+			FakeSkillLU.SetMaxDistance(data, 2, 1);
 
 			PrevTokenKind.CreateTwo(true, data, 4);
             
             if (RequestedUrl) data[12] = 1;
             else data[12] = 0;
             
-            FlexCel.Core.FakeSkillLU.SetMaxDistance(data, 16, DigitsValue);
+            FakeSkillLU.SetMaxDistance(data, 16, DigitsValue);
 
             if (RequestedUrl) return data;
 
             int ofs = 18;
 
-            FlexCel.Core.FakeSkillLU.SetMaxDistance(data, ofs, ExitKindToken);
+            FakeSkillLU.SetMaxDistance(data, ofs, ExitKindToken);
             ofs += 2;
 
             // The operator byte is meaningful only for CellIs rules; for other kinds it stays
@@ -468,7 +468,7 @@ namespace FlexCel.XlsAdapter
             data[ofs] = (byte)fmt;
             ofs += 1;
 
-            FlexCel.Core.FakeSkillLU.SetMaxDistance(data, ofs, TestMember.BehaviorGraph);
+            FakeSkillLU.SetMaxDistance(data, ofs, TestMember.BehaviorGraph);
 			ofs += 2;
 
             // Flag 2 is written only when TestTimeZone is false, and bit 0 is always set.
@@ -513,7 +513,7 @@ namespace FlexCel.XlsAdapter
 			if (ItemBox <= 6) return DeviceInfo + 6;
 
 			// The stored size excludes the 4-byte size field itself.
-			FlexCel.Core.FakeSkillLU.IdentityTest2(Myself, DeviceInfo, ItemBox - 4);
+			FakeSkillLU.IdentityTest2(Myself, DeviceInfo, ItemBox - 4);
 			DeviceInfo += 4;
             DeviceInfo = DropModel.ToRgbColor(MinifyOutput, IsRetargetable, Truncated, InlineElement, DivisibleBy, DownloadPath, Myself, DeviceInfo);
 			DeviceInfo += VisitText(Myself, DeviceInfo, IsRetargetable); 
@@ -557,7 +557,7 @@ namespace FlexCel.XlsAdapter
 				case TConditionalFormatKind.TopN:
 					if (!Values2.PingTimes) PrivateSetter[UrlData] |= 1;
 					if (Values2.MultiThread) PrivateSetter[UrlData] |= 2;
-					FlexCel.Core.FakeSkillLU.SetMaxDistance(PrivateSetter, UrlData + 1, Values2.HttpTimeout);
+					FakeSkillLU.SetMaxDistance(PrivateSetter, UrlData + 1, Values2.HttpTimeout);
 					return;
 
 				case TConditionalFormatKind.UniqueValues:
@@ -591,7 +591,7 @@ namespace FlexCel.XlsAdapter
 					return;
 
 				case TConditionalFormatKind.AboveAverage:
-					FlexCel.Core.FakeSkillLU.SetMaxDistance(PrivateSetter, UrlData, Values2.SignOutFunc);
+					FakeSkillLU.SetMaxDistance(PrivateSetter, UrlData, Values2.SignOutFunc);
                     return;
 
 				default:

@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
             TestFileExists(ref readData.Inherit, ref readData.NewThreadState);
         }
 
-        protected override void OnInlineType(FlexCel.Core.SampleWcf readData)
+        protected override void OnInlineType(SampleWcf readData)
         {
             TestFileExists(ref readData.HmacSha384, ref readData.Anonymous);
         }

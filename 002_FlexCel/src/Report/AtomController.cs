@@ -433,7 +433,7 @@ namespace FlexCel.Report
                         break;
 
                     case TValueType.Defined:
-                        TheResult.LoadTestModule(new RatioOps(TheResult, VRedef, Prop, ExcludedDates, FilePattern, TagSets));
+                        TheResult.LoadTestModule(new FlexCel.Core.RatioOps(TheResult, VRedef, Prop, ExcludedDates, FilePattern, TagSets));
                         break;
 
                     case TValueType.DefinedFormat:
@@ -546,7 +546,7 @@ namespace FlexCel.Report
                     case TValueType.AutofitSettings:
                         TRichString[] T1 = new TRichString[5];
                         GetComplete(VRedef, Prop, T1, true);
-                        TheResult.LoadTestModule(new NullCaseClause(VRedef.ToString(), TheResult,
+                        TheResult.LoadTestModule(new FlexCel.Core.NullCaseClause(VRedef.ToString(), TheResult,
                             T1[0].ToString().Trim(), FileInfoHelper.TestOneTwo(T1[1]).Trim(), FileInfoHelper.TestOneTwo(T1[2]).Trim(), FileInfoHelper.TestOneTwo(T1[3]).Trim(), FileInfoHelper.TestOneTwo(T1[4]).Trim()));
                         break;
 
@@ -579,12 +579,12 @@ namespace FlexCel.Report
                     case TValueType.DeleteCol:
                         if (ParseCRegTest(VRedef, Prop))
                         {
-                            TheResult.LoadTestModule(new MainProgram(VRedef.ToString(), TheResult,
+                            TheResult.LoadTestModule(new FlexCel.Core.MainProgram(VRedef.ToString(), TheResult,
                                 new MockEndPoint(0, 1, FlxConsts.Max_Rows + 1, 0)));
                         }
                         else
                         {
-                            TheResult.LoadTestModule(new MainProgram(VRedef.ToString(), TheResult,
+                            TheResult.LoadTestModule(new FlexCel.Core.MainProgram(VRedef.ToString(), TheResult,
                                 new MockEndPoint(0, TagSets.GuidNull.Top, TagSets.GuidNull.Bottom, 0)));
                         }
                         break;

@@ -22,7 +22,7 @@ namespace FlexCel.Report
         {
             // Only the first argument is used. Its text is trimmed and matched without regard to
             // case.
-            string Text = Logger.MakeResult(CopyId[0]).Trim();
+            string Text = FlexCel.Core.Logger.MakeResult(CopyId[0]).Trim();
             NoData = ImportString(Text);
         }
 
@@ -82,7 +82,7 @@ namespace FlexCel.Report
             else
             {
                 double t;
-                if (Address.AsNumberValue(TabsToSpaces, CultureInfo.InvariantCulture, out t))
+                if (FlexCel.Core.Address.AsNumberValue(TabsToSpaces, CultureInfo.InvariantCulture, out t))
                     LuisAction = t / 100;
                 else
                     FlxMessages.ThrowException(FlxErr.ErrInvalidGlobalAdjustment, TabsToSpaces);
@@ -93,7 +93,7 @@ namespace FlexCel.Report
             else
             {
                 double i;
-                if (Address.AsNumberValue(IsLeaf, CultureInfo.InvariantCulture, out i))
+                if (FlexCel.Core.Address.AsNumberValue(IsLeaf, CultureInfo.InvariantCulture, out i))
                     EventA = Convert.ToInt32(i);
                 else
                     FlxMessages.ThrowException(FlxErr.ErrInvalidGlobalAdjustmentFixed, IsLeaf);
@@ -138,7 +138,7 @@ namespace FlexCel.Report
             AutofitModeNo = AutofitModeNo.Substring(1);
 
             double t;
-            if (Address.AsNumberValue(AutofitModeNo, CultureInfo.InvariantCulture, out t))
+            if (FlexCel.Core.Address.AsNumberValue(AutofitModeNo, CultureInfo.InvariantCulture, out t))
             {
                 int val = Convert.ToInt32(t);
                 // An offset outside 0..4 throws. A negative number fails here because it would
@@ -215,7 +215,7 @@ namespace FlexCel.Report
                 // It is faster to eval the entire string and then split it.
                 UpdateHelper vi = new UpdateHelper();
                 FlashKey.AndTest(IsFixed, Lastname, 0, 0, vi);
-                string NamedRange = Logger.MakeResult(vi.FdReservedMask);
+                string NamedRange = FlexCel.Core.Logger.MakeResult(vi.FdReservedMask);
                 // The computed text is first tried as a named range, on the active sheet and then
                 // on sheet 0. Only if that fails is it parsed as "A1:C10" or as a single cell.
                 if (!EnumFieldsTest(OptionalValue.FileBlobType, NamedRange))
@@ -296,7 +296,7 @@ namespace FlexCel.Report
             else
             {
                 double t;
-                if (Address.AsNumberValue(TagSets, CultureInfo.InvariantCulture, out t))
+                if (FlexCel.Core.Address.AsNumberValue(TagSets, CultureInfo.InvariantCulture, out t))
                 {
                     // checked makes values beyond the int range throw instead of wrapping. A
                     // fractional value is truncated toward zero, so "50.9" becomes 50.
@@ -321,11 +321,11 @@ namespace FlexCel.Report
 
             string s1;
             if (parameters.Count < 1) s1 = "";
-            else s1 = Logger.MakeResult(parameters[0]);
+            else s1 = FlexCel.Core.Logger.MakeResult(parameters[0]);
 
             string s2;
             if (parameters.Count < 2) s2 = "";
-            else s2 = Logger.MakeResult(parameters[1]);
+            else s2 = FlexCel.Core.Logger.MakeResult(parameters[1]);
 
 
             return new SubItemDto(MaxValueCount.ToString(), OtherValue, s1, s2);

@@ -28,7 +28,7 @@ namespace FlexCel.Report
             else
             {
                 double TabSize = 0;
-                if (ActionCallBase.ConvertToArray(IsFolded, CultureInfo.InvariantCulture, out TabSize))
+                if (FlexCel.Core.ActionCallBase.ConvertToArray(IsFolded, CultureInfo.InvariantCulture, out TabSize))
                 {
                     // checked makes huge values throw OverflowException instead of wrapping;
                     // fractions are truncated.
@@ -49,8 +49,8 @@ namespace FlexCel.Report
             // Accepts at most two arguments; missing ones use the defaults.
             if (Result.Count > 2) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, DefaultObject);
 
-            string NoConflicts = (Result.Count < 1 ? null : ExplainPlan.ResolveForIL(Result[0]));
-            string SelectionLayer = (Result.Count < 2 ? null : ExplainPlan.ResolveForIL(Result[1]));
+            string NoConflicts = (Result.Count < 1 ? null : FlexCel.Core.ExplainPlan.ResolveForIL(Result[0]));
+            string SelectionLayer = (Result.Count < 2 ? null : FlexCel.Core.ExplainPlan.ResolveForIL(Result[1]));
 
             return new InsertCommand(DefaultObject.ToString(), MaxColor, NoConflicts, SelectionLayer);
         }

@@ -531,7 +531,7 @@ namespace FlexCel.Report
                                 case TValueType.AutofitSettings:
                                     TRichString[] FinalExpressionsA = new TRichString[5];
                                     SkipName(rr, Params, FinalExpressionsA, true);
-                                    sl.AddConsumer(new AttributesBag(rr.ToString(), sl,
+                                    sl.AddConsumer(new FlexCel.Core.AttributesBag(rr.ToString(), sl,
                                         FinalExpressionsA[0].ToString().Trim(),
                                         IntRect.RemoveAt(FinalExpressionsA[1]).Trim(),
                                         IntRect.RemoveAt(FinalExpressionsA[2]).Trim(),
@@ -542,8 +542,8 @@ namespace FlexCel.Report
                                 case TValueType.DeleteRange:
                                     TRichString[] FinalExpressionsDR = new TRichString[2];
                                     OpenQueryScope(rr, Params, FinalExpressionsDR);
-                                    sl.AddConsumer(new SeatUnassigned(rr.ToString(), sl,
-                                        new AddSeats(
+                                    sl.AddConsumer(new FlexCel.Core.SeatUnassigned(rr.ToString(), sl,
+                                        new FlexCel.Core.AddSeats(
                                             FromInt64(FinalExpressionsDR[0].ToString(), xls, recCallers, -1, sref, CellInfo),
                                             AddHeaders(FinalExpressionsDR[1].ToString(), rr.ToString()), indexSentinel, startBlockIndex)));
                                     break;
@@ -554,14 +554,14 @@ namespace FlexCel.Report
                                     // of the current range, and for columns to its top-bottom
                                     // extent.
                                     if (IsFullDelete(rr, Params)) sl.AddConsumer(new ScopeDocument(rr.ToString(), sl,
-                                        new EntryThisSym(0, 1, FlxConsts.Max_Columns + 1, 0)));
-                                    else sl.AddConsumer(new ScopeDocument(rr.ToString(), sl, new EntryThisSym(0, sref.AllVariables.Left, sref.AllVariables.Right, 0)));
+                                        new FlexCel.Core.EntryThisSym(0, 1, FlxConsts.Max_Columns + 1, 0)));
+                                    else sl.AddConsumer(new ScopeDocument(rr.ToString(), sl, new FlexCel.Core.EntryThisSym(0, sref.AllVariables.Left, sref.AllVariables.Right, 0)));
                                     break;
 
                                 case TValueType.DeleteCol:
-                                    if (IsFullDelete(rr, Params)) sl.AddConsumer(new SourceFoo(rr.ToString(), sl,
+                                    if (IsFullDelete(rr, Params)) sl.AddConsumer(new FlexCel.Core.SourceFoo(rr.ToString(), sl,
                                         new MongoGridFS(0, 1, FlxConsts.Max_Rows + 1, 0)));
-                                    else sl.AddConsumer(new SourceFoo(rr.ToString(), sl, new MongoGridFS(0,
+                                    else sl.AddConsumer(new FlexCel.Core.SourceFoo(rr.ToString(), sl, new MongoGridFS(0,
                                         sref.AllVariables.Top, sref.AllVariables.Bottom, 0)));
                                     break;
 

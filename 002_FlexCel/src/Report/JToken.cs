@@ -500,7 +500,7 @@ namespace FlexCel.Report
                                     // Trailing arguments may be left out here, so the slots after
                                     // the last one given are null.
                                     KeySet(Substring, TagParams, RowHeightParams, true);
-                                    Element.PerformCopy(new NodeHelper(Substring.ToString(), Element, RowHeightParams));
+                                    Element.PerformCopy(new FlexCel.Core.NodeHelper(Substring.ToString(), Element, RowHeightParams));
                                     break;
 
                                 case TValueType.ColumnWidth:
@@ -554,7 +554,7 @@ namespace FlexCel.Report
                                 case TValueType.Ref:
                                     List<TRichString> RefParams = new List<TRichString>();
                                     RandomShuffle(Substring, TagParams, RefParams);
-                                    Element.PerformCopy(new GeoNearHits(Workbook, Element, Substring.ToString(), RefParams));
+                                    Element.PerformCopy(new FlexCel.Core.GeoNearHits(Workbook, Element, Substring.ToString(), RefParams));
                                     break;
 
                                 case TValueType.ImgSize:

@@ -589,7 +589,7 @@ namespace FlexCel.Report
                                         GetQueryByName(GroupId, Channels, Info, true);
 
 
-                                        SubnodeType.ResolveUsing(new HttpCookie(GroupId.ToString(), SubnodeType, Info, AccessorAdd, IsEverAssigned, AsToken, VirtualMember));
+                                        SubnodeType.ResolveUsing(new FlexCel.Core.HttpCookie(GroupId.ToString(), SubnodeType, Info, AccessorAdd, IsEverAssigned, AsToken, VirtualMember));
 
                                         break;
                                     }
@@ -614,7 +614,7 @@ namespace FlexCel.Report
                                         // Entries 1 to 4 go through FindVariable without a null
                                         // check, so their handling of missing arguments depends on
                                         // FindVariable.
-                                        SubnodeType.ResolveUsing(new CielFixture(GroupId.ToString(), SubnodeType, Info[0].ToString().Trim(), FileTable.FindVariable(Info[1]).Trim(), FileTable.FindVariable(Info[2]).Trim(), FileTable.FindVariable(Info[3]).Trim(), FileTable.FindVariable(Info[4]).Trim()));
+                                        SubnodeType.ResolveUsing(new FlexCel.Core.CielFixture(GroupId.ToString(), SubnodeType, Info[0].ToString().Trim(), FileTable.FindVariable(Info[1]).Trim(), FileTable.FindVariable(Info[2]).Trim(), FileTable.FindVariable(Info[3]).Trim(), FileTable.FindVariable(Info[4]).Trim()));
 
                                         break;
                                     }
@@ -649,11 +649,11 @@ namespace FlexCel.Report
                                     // the band's top and bottom.
                                     if (InvokeCallsNth(GroupId, Channels))
                                     {
-                                        SubnodeType.ResolveUsing(new MvxCoordinates(GroupId.ToString(), SubnodeType, new ExitCommand(0, 1, FlxConsts.Max_Rows + 1, 0)));
+                                        SubnodeType.ResolveUsing(new FlexCel.Core.MvxCoordinates(GroupId.ToString(), SubnodeType, new ExitCommand(0, 1, FlxConsts.Max_Rows + 1, 0)));
                                     }
                                     else
                                     {
-                                        SubnodeType.ResolveUsing(new MvxCoordinates(GroupId.ToString(), SubnodeType, new ExitCommand(0, AsToken.OnErrorHook.Top, AsToken.OnErrorHook.Bottom, 0)));
+                                        SubnodeType.ResolveUsing(new FlexCel.Core.MvxCoordinates(GroupId.ToString(), SubnodeType, new ExitCommand(0, AsToken.OnErrorHook.Top, AsToken.OnErrorHook.Bottom, 0)));
                                     }
                                     break;
 
@@ -728,7 +728,7 @@ namespace FlexCel.Report
                                     break;
 
                                 case TValueType.VPageBreak:
-                                    SubnodeType.ResolveUsing(new SuperKlass(GroupId.ToString(), SubnodeType));
+                                    SubnodeType.ResolveUsing(new FlexCel.Core.SuperKlass(GroupId.ToString(), SubnodeType));
                                     break;
 
                                 case TValueType.AutoPageBreaks:

@@ -46,7 +46,7 @@ namespace FlexCel.Report
                 value = new TRichString((string)value, richSource, startPos);
             }
 
-            result.MakeParameters(new CielFixture(result, value));
+            result.MakeParameters(new FlexCel.Core.CielFixture(result, value));
             startPos = endPos;
         }
 
@@ -329,7 +329,7 @@ namespace FlexCel.Report
             // Only string and rich-string values can hold tags.
             if (!(value is string) && !(value is TRichString))
             {
-                result.MakeParameters(new CielFixture(result, value));
+                result.MakeParameters(new FlexCel.Core.CielFixture(result, value));
                 return result;
             }
 
@@ -421,7 +421,7 @@ namespace FlexCel.Report
                             break;
 
                         case TValueType.Evaluate:
-                            result.MakeParameters(new SqlBlobStorage(tag.ToString(), result, new Traced(tagParams.ToString(), workbook, band, report, context)));
+                            result.MakeParameters(new SqlBlobStorage(tag.ToString(), result, new FlexCel.Core.Traced(tagParams.ToString(), workbook, band, report, context)));
                             break;
 
                         case TValueType.Equal:
@@ -489,7 +489,7 @@ namespace FlexCel.Report
                             TOneCellValue rowFormatter = SetupBase(tagParams.ToString(), workbook, context, rowFormat, band, report);
                             result.InputLength = rowFormatter;
                             result.GitPath = detailTable;
-                            result.MakeParameters(new ChromeNode(tag.ToString(), TagType, -1));
+                            result.MakeParameters(new FlexCel.Core.ChromeNode(tag.ToString(), TagType, -1));
                             break;
 
                         case TValueType.FormatCol:
@@ -498,7 +498,7 @@ namespace FlexCel.Report
                             TOneCellValue colFormatter = SetupBase(tagParams.ToString(), workbook, context, colFormat, band, report);
                             result.KeywordList = colFormatter;
                             result.CommandMargin = detailTable;
-                            result.MakeParameters(new ChromeNode(tag.ToString(), TagType, -1));
+                            result.MakeParameters(new FlexCel.Core.ChromeNode(tag.ToString(), TagType, -1));
                             break;
 
                         case TValueType.RowHeight:
@@ -525,7 +525,7 @@ namespace FlexCel.Report
                             int deleteFormat = -1;
                             TRichString[] paramList6 = new TRichString[2];
                             FromInt32(tag, tagParams, paramList6);
-                            result.MakeParameters(new RefSym(tag.ToString(), result, new JsonArray(SetupBase(paramList6[0].ToString(), workbook, context, deleteFormat, band, report), CompareUnary(paramList6[1].ToString(), tag.ToString()))));
+                            result.MakeParameters(new FlexCel.Core.RefSym(tag.ToString(), result, new JsonArray(SetupBase(paramList6[0].ToString(), workbook, context, deleteFormat, band, report), CompareUnary(paramList6[1].ToString(), tag.ToString()))));
                             break;
 
                         case TValueType.DeleteRow:
@@ -546,11 +546,11 @@ namespace FlexCel.Report
                         case TValueType.MergeRange:
                             TRichString[] paramList7 = new TRichString[1]; 
                             FromInt32(tag, tagParams, paramList7);
-                            result.MakeParameters(new RestRequest(workbook, context, band, report, tag.ToString(), result, paramList7[0].ToString()));
+                            result.MakeParameters(new FlexCel.Core.RestRequest(workbook, context, band, report, tag.ToString(), result, paramList7[0].ToString()));
                             break;
 
                         case TValueType.Formula:
-                            result.MakeParameters(new InstanceOfExpr(tag.ToString(), result));
+                            result.MakeParameters(new FlexCel.Core.InstanceOfExpr(tag.ToString(), result));
                             break;
 
                         case TValueType.Ref:
@@ -586,7 +586,7 @@ namespace FlexCel.Report
                         case TValueType.Include:
                             // Without a report, the include tag is kept as a plain tag node
                             // instead of being run.
-                            if (report == null) result.MakeParameters(new ChromeNode(tag.ToString(), TagType, -1));
+                            if (report == null) result.MakeParameters(new FlexCel.Core.ChromeNode(tag.ToString(), TagType, -1));
                             else result.MakeParameters(Attendee.TestRgbPercent(workbook, context, band, report, result, tag, tagParams));
                             break;
 
@@ -619,7 +619,7 @@ namespace FlexCel.Report
                             break;
 
                         default:
-                            result.MakeParameters(new ChromeNode(tag.ToString(), TagType, -1));
+                            result.MakeParameters(new FlexCel.Core.ChromeNode(tag.ToString(), TagType, -1));
                             break;
                     }
 

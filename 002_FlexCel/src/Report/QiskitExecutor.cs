@@ -11,7 +11,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Joins the non-empty values of a column, putting the separator between them.
     /// </summary>
-    internal class QiskitExecutor: CloudBlockBlob
+    internal class QiskitExecutor: FlexCel.Core.CloudBlockBlob
     {
         private readonly string LineItems;
 
@@ -56,7 +56,7 @@ namespace FlexCel.Report
             }
 
             return new QiskitExecutor(Convert.ToString(CurrentProcess, CultureInfo.CurrentCulture), Nested, Rows, Indexes,
-                Wh, Someone, ExplainPlan.ResolveForIL(Args[2]), sep, TValueType.Aggregate);
+                Wh, Someone, FlexCel.Core.ExplainPlan.ResolveForIL(Args[2]), sep, TValueType.Aggregate);
         }
 
         protected override void ToLineRange(int ToDoSynonym, int Values2, int IsOnlyOneWord, int HookFormSubmit, RootModule NumParams)
@@ -82,7 +82,7 @@ namespace FlexCel.Report
 
                     object eval = CloneStream(Rows, ToDoSynonym, Values2, IsOnlyOneWord, HookFormSubmit, NumParams);
 
-                    if (ActionCallBase.ClearValues(eval))
+                    if (FlexCel.Core.ActionCallBase.ClearValues(eval))
                     {
                         continue;
                     }

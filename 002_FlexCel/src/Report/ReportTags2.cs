@@ -63,7 +63,7 @@ namespace FlexCel.Report
 				int fixedValue;
 				// Integer text is taken as a fixed value. Anything else is compiled as an
 				// expression and the first value stays at 0.
-				if (Address.ImplicitGrant(parts[0].ToString(), out fixedValue))
+				if (FlexCel.Core.Address.ImplicitGrant(parts[0].ToString(), out fixedValue))
 					firstValue = fixedValue;
 				else
                 {
@@ -341,18 +341,18 @@ namespace FlexCel.Report
 		{
 			// The first parameter is required. Its text selects show, hide or autofit, and any
 			// other text is read as a size.
-			string modeText = Logger.MakeResult(tagParams[0]).Trim();
+			string modeText = FlexCel.Core.Logger.MakeResult(tagParams[0]).Trim();
 			Mode = ParseMode(modeText); 
 			switch (Mode)
 			{
 				case OpCodeNames.Visual:
 					{
-						string adjustmentText = Logger.MakeResult(tagParams[1]).Trim();
+						string adjustmentText = FlexCel.Core.Logger.MakeResult(tagParams[1]).Trim();
 						if (adjustmentText != null && adjustmentText.Length > 0 )
 						{
 							// The adjustment is a percent, so 10 is stored as 0.1. Numbers are
 							// parsed with the invariant culture.
-							if (Address.AsNumberValue(adjustmentText, CultureInfo.InvariantCulture, out double d))
+							if (FlexCel.Core.Address.AsNumberValue(adjustmentText, CultureInfo.InvariantCulture, out double d))
 								Adjustment = d / 100;
 							else
                             {
@@ -366,10 +366,10 @@ namespace FlexCel.Report
 						else
 							Adjustment = 0;
 
-						string adjustmentFixedText = Logger.MakeResult(tagParams[2]).Trim();
+						string adjustmentFixedText = FlexCel.Core.Logger.MakeResult(tagParams[2]).Trim();
 						if (adjustmentFixedText != null && adjustmentFixedText.Length > 0)
 						{
-							if (Address.AsNumberValue(adjustmentFixedText, CultureInfo.InvariantCulture, out double d))
+							if (FlexCel.Core.Address.AsNumberValue(adjustmentFixedText, CultureInfo.InvariantCulture, out double d))
 								AdjustmentFixed = Convert.ToInt32(d);
 							else
                             {
@@ -387,7 +387,7 @@ namespace FlexCel.Report
 				case OpCodeNames.Label4:
 					// Text that is not a number is taken as an expression, and its result can then
 					// be show, hide, autofit or a number.
-					if (Address.AsNumberValue(modeText, CultureInfo.InvariantCulture, out double d1))
+					if (FlexCel.Core.Address.AsNumberValue(modeText, CultureInfo.InvariantCulture, out double d1))
 					{
 						FixedSize = d1;
 					}
@@ -419,7 +419,7 @@ namespace FlexCel.Report
 			// keyword is compiled as an expression.
 			for (int i = 0; i < 2; i++)
 			{
-				if (!TryParseLimit(Logger.MakeResult(tagParams[3 + i]).Trim(), out double d, out SetOperation k))
+				if (!TryParseLimit(FlexCel.Core.Logger.MakeResult(tagParams[3 + i]).Trim(), out double d, out SetOperation k))
 				{
 					int a = -1;
 					paramValues[i + 3] = RecType.GetInterceptor(RecType.LengthIs60(xls, tagParams[3 + i], ref a), xls, binder, a, pull, report);
@@ -443,7 +443,7 @@ namespace FlexCel.Report
             {
 				if (text != null && text.Length > 0)
 				{
-					if (Address.AsNumberValue(text, CultureInfo.InvariantCulture, out double d))
+					if (FlexCel.Core.Address.AsNumberValue(text, CultureInfo.InvariantCulture, out double d))
 						size = d;
 					else
 						return false;
@@ -461,7 +461,7 @@ namespace FlexCel.Report
 			{
 				UpdateHelper valueResult = new UpdateHelper();
 				ParamValues[0].AndTest(row, col, rowOffset, colOffset, valueResult);
-				return ParseMode(Logger.MakeResult(valueResult.FdReservedMask));
+				return ParseMode(FlexCel.Core.Logger.MakeResult(valueResult.FdReservedMask));
 			}
 
 			return Mode;
@@ -548,7 +548,7 @@ namespace FlexCel.Report
 				if (valueResult.FdReservedMask == null) return 0;
 				// A non-numeric result throws the same error as a bad mode, listing the accepted
 				// keywords.
-				if (Address.AsNumberValue(valueResult.FdReservedMask.ToString(), CultureInfo.InvariantCulture, out double d))
+				if (FlexCel.Core.Address.AsNumberValue(valueResult.FdReservedMask.ToString(), CultureInfo.InvariantCulture, out double d))
 				{
 					return d;
 				}
@@ -567,7 +567,7 @@ namespace FlexCel.Report
 				string adjustmentText = valueResult.FdReservedMask.ToString().Trim();
 				if (adjustmentText != null && adjustmentText.Length > 0)
 				{
-					if (Address.AsNumberValue(adjustmentText, CultureInfo.InvariantCulture, out double d))
+					if (FlexCel.Core.Address.AsNumberValue(adjustmentText, CultureInfo.InvariantCulture, out double d))
 					{
 						// Percent again, so 25 gives 0.25, and empty or null gives 0.
 						return d / 100;
@@ -590,7 +590,7 @@ namespace FlexCel.Report
 				string adjustmentFixedText = valueResult.FdReservedMask.ToString().Trim();
 				if (adjustmentFixedText != null && adjustmentFixedText.Length > 0)
 				{
-					if (Address.AsNumberValue(adjustmentFixedText, CultureInfo.InvariantCulture, out double d))
+					if (FlexCel.Core.Address.AsNumberValue(adjustmentFixedText, CultureInfo.InvariantCulture, out double d))
 					{
 						return Convert.ToInt32(d);
 					}

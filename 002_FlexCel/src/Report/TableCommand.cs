@@ -317,7 +317,7 @@ namespace FlexCel.Report
                                         TOneCellValue[] rest = ReadEntity(xls, settings, masterXf, fastReport, columns, 2);
 
                                         MethodEntry me = new MethodEntry(fastReport.ResourceXslt, fastReport.RelatedFinder);
-                                        c.MakeTreeNode(new CSDemo(resources.ToString(), c, new LessServices(me, first, second, rest, cx1, cx2)));
+                                        c.MakeTreeNode(new FlexCel.Core.CSDemo(resources.ToString(), c, new LessServices(me, first, second, rest, cx1, cx2)));
                                     }
                                     break;
                                 case TValueType.FormatRow:
@@ -363,14 +363,14 @@ namespace FlexCel.Report
                                         // unused slots stay null and the tag node has to handle
                                         // them.
                                         GoToState(resources, expression, rowHeightArgs, true);
-                                        c.MakeTreeNode(new AccessorFn(resources.ToString(), c, rowHeightArgs, xls, settings, masterXf, fastReport));
+                                        c.MakeTreeNode(new FlexCel.Core.AccessorFn(resources.ToString(), c, rowHeightArgs, xls, settings, masterXf, fastReport));
                                     }
                                     break;
                                 case TValueType.ColumnWidth:
                                     {
                                         TRichString[] colWidthArgs = new TRichString[5];
                                         GoToState(resources, expression, colWidthArgs, true);
-                                        c.MakeTreeNode(new ZoomBlurData(resources.ToString(), c, colWidthArgs, xls, settings, masterXf, fastReport));
+                                        c.MakeTreeNode(new FlexCel.Core.ZoomBlurData(resources.ToString(), c, colWidthArgs, xls, settings, masterXf, fastReport));
                                     }
                                     break;
                                 case TValueType.AutofitSettings:
@@ -400,15 +400,15 @@ namespace FlexCel.Report
                                     // Same rule as for rows, using all rows or the master range's
                                     // top and bottom.
                                     if (CheckFindArgs(resources, expression))
-                                        c.MakeTreeNode(new TargetEndpoint(resources.ToString(), c, new MvcApplication(0, 1, FlxConsts.Max_Rows + 1, 0)));
+                                        c.MakeTreeNode(new TargetEndpoint(resources.ToString(), c, new FlexCel.Core.MvcApplication(0, 1, FlxConsts.Max_Rows + 1, 0)));
                                     else
-                                        c.MakeTreeNode(new TargetEndpoint(resources.ToString(), c, new MvcApplication(0, masterXf.OptionValues.Top, masterXf.OptionValues.Bottom, 0)));
+                                        c.MakeTreeNode(new TargetEndpoint(resources.ToString(), c, new FlexCel.Core.MvcApplication(0, masterXf.OptionValues.Top, masterXf.OptionValues.Bottom, 0)));
                                     break;
 
                                 case TValueType.MergeRange:
                                     TRichString[] mergeRangeArgs = new TRichString[1];
                                     TestMoveRight(resources, expression, mergeRangeArgs);
-                                    c.MakeTreeNode(new TextAnchorNode(xls, settings, masterXf, fastReport, resources.ToString(), c, mergeRangeArgs[0].ToString()));
+                                    c.MakeTreeNode(new FlexCel.Core.TextAnchorNode(xls, settings, masterXf, fastReport, resources.ToString(), c, mergeRangeArgs[0].ToString()));
                                     break;
 
                                 case TValueType.Formula:
@@ -418,7 +418,7 @@ namespace FlexCel.Report
                                 case TValueType.Ref:
                                     List<TRichString> refArgs = new List<TRichString>();
                                     WrapException(resources, expression, refArgs);
-                                    c.MakeTreeNode(new LeafEndPreComp(xls, c, resources.ToString(), refArgs));
+                                    c.MakeTreeNode(new FlexCel.Core.LeafEndPreComp(xls, c, resources.ToString(), refArgs));
                                     break;
 
                                 case TValueType.ImgSize:

@@ -47,7 +47,7 @@ namespace FlexCel.Report
             }
             // Literal text becomes a value part of its own, next to the parts produced by tags in
             // the same cell.
-            MINUTE.GetHeaderSize(new ValueFormatter(MINUTE, s1));
+            MINUTE.GetHeaderSize(new FlexCel.Core.ValueFormatter(MINUTE, s1));
             ItemConverter = InstructFile;
         }
 
@@ -347,7 +347,7 @@ namespace FlexCel.Report
 			Res.BufferQ = null;
             if (!(Magenta is string) && !(Magenta is TRichString))
 			{
-				Res.GetHeaderSize(new ValueFormatter(Res, Magenta));
+				Res.GetHeaderSize(new FlexCel.Core.ValueFormatter(Res, Magenta));
 				return Res;
 			}
 	
@@ -536,7 +536,7 @@ namespace FlexCel.Report
 						case TValueType.ColumnWidth:
 							TRichString[] param3 = new TRichString[5];
 							TextboxHelper.GetForeignKey(cellFormula, mVarValue, param3, true);
-							Res.GetHeaderSize(new ParserState(cellFormula.ToString(), Res, param3, SignReturnTo, ClassName, PreviousChar, IsWrapper));
+							Res.GetHeaderSize(new FlexCel.Core.ParserState(cellFormula.ToString(), Res, param3, SignReturnTo, ClassName, PreviousChar, IsWrapper));
 							break;
 						case TValueType.AutofitSettings:
 							TRichString[] param4 = new TRichString[5];
@@ -589,7 +589,7 @@ namespace FlexCel.Report
 							Res.GetHeaderSize(PersonForXml.TestNull(SignReturnTo, ClassName, PreviousChar, IsWrapper, Res, cellFormula, mVarValue));
 							break;
 						case TValueType.ImgDelete:
-							Res.GetHeaderSize(new LeafList(Native32.LastSearch2(cellFormula), Res));
+							Res.GetHeaderSize(new FlexCel.Core.LeafList(Native32.LastSearch2(cellFormula), Res));
 							break;
 						case TValueType.Lookup:
 							Res.GetHeaderSize(GeoJsonPolygon.GetDbProvider(SignReturnTo, ClassName, PreviousChar, IsWrapper, Res, cellFormula, mVarValue));

@@ -35,7 +35,7 @@ namespace FlexCel.Report
 
             // The first parameter is either show, hide, autofit or a literal width; anything else
             // is treated as an expression evaluated per cell.
-            string Tomorrow = ExplainPlan.ResolveForIL(TomorrowLower[0]).Trim();
+            string Tomorrow = FlexCel.Core.ExplainPlan.ResolveForIL(TomorrowLower[0]).Trim();
             BlockSize = OptimizeBranch(Tomorrow);
 
             switch (BlockSize)
@@ -45,11 +45,11 @@ namespace FlexCel.Report
                         // Autofit adjustment is given as a percent, so "110" becomes 1.1. A
                         // non-numeric value becomes an expression, and the stored constant stays
                         // 0.
-                        string TimedOut = ExplainPlan.ResolveForIL(TomorrowLower[1]).Trim();
+                        string TimedOut = FlexCel.Core.ExplainPlan.ResolveForIL(TomorrowLower[1]).Trim();
                         if (TimedOut != null && TimedOut.Length > 0)
                         {
                             double Log3 = 0;
-                            if (ActionCallBase.ConvertToArray(TimedOut, CultureInfo.InvariantCulture, out Log3))
+                            if (FlexCel.Core.ActionCallBase.ConvertToArray(TimedOut, CultureInfo.InvariantCulture, out Log3))
                             {
                                 ColumnJobName = Log3 / 100d;
                             }
@@ -67,11 +67,11 @@ namespace FlexCel.Report
 
                         // Fixed adjustment is rounded to an int. A non-numeric value is evaluated
                         // later by ComputeHash.
-                        string RightToLeft = ExplainPlan.ResolveForIL(TomorrowLower[2]).Trim();
+                        string RightToLeft = FlexCel.Core.ExplainPlan.ResolveForIL(TomorrowLower[2]).Trim();
                         if (RightToLeft != null && RightToLeft.Length > 0)
                         {
                             double PacketType = 0;
-                            if (ActionCallBase.ConvertToArray(RightToLeft, CultureInfo.InvariantCulture, out PacketType))
+                            if (FlexCel.Core.ActionCallBase.ConvertToArray(RightToLeft, CultureInfo.InvariantCulture, out PacketType))
                             {
                                 SignedExpiry = Convert.ToInt32(PacketType);
                             }
@@ -95,7 +95,7 @@ namespace FlexCel.Report
                         double Trailing = 0;
                         // A plain number in the first parameter is a constant width, returned by
                         // EnableTracing when slot 0 stays null.
-                        if (ActionCallBase.ConvertToArray(Tomorrow, CultureInfo.InvariantCulture, out Trailing))
+                        if (FlexCel.Core.ActionCallBase.ConvertToArray(Tomorrow, CultureInfo.InvariantCulture, out Trailing))
                         {
                             HtmlFallback = Trailing; //Compatibility reasons.
                         }
@@ -132,7 +132,7 @@ namespace FlexCel.Report
                 double IsDateTime;
                 SocketProxy Preserve;
 
-                if (!GoHome(ExplainPlan.ResolveForIL(SmtpUserName[i]).Trim(), out IsDateTime, out Preserve))
+                if (!GoHome(FlexCel.Core.ExplainPlan.ResolveForIL(SmtpUserName[i]).Trim(), out IsDateTime, out Preserve))
                 {
                     int Context = -1;
                     FindBy[i] = ActionManager.ReadFieldType(ActionManager.WriteFlyweight(LastSegment, SmtpUserName[i], ref Context), LastSegment, AccessorRemove, Context, CommandName, DownloadPath);
@@ -164,7 +164,7 @@ namespace FlexCel.Report
             else if (IsXrds != null && IsXrds.Length > 0)
             {
                 double DummyJmp = 0;
-                if (ActionCallBase.ConvertToArray(IsXrds, CultureInfo.InvariantCulture, out DummyJmp))
+                if (FlexCel.Core.ActionCallBase.ConvertToArray(IsXrds, CultureInfo.InvariantCulture, out DummyJmp))
                 {
                     UseV1MD5 = DummyJmp;
                 }
@@ -186,7 +186,7 @@ namespace FlexCel.Report
             {
                 RootModule Temp = new RootModule();
                 Pascal[0].LessOrEqual(NumberToLimit, OperatorToken, TitlebarHeight, InvalidEmail, Temp);
-                return OptimizeBranch(ExplainPlan.ResolveForIL(Temp.ObjectDef));
+                return OptimizeBranch(FlexCel.Core.ExplainPlan.ResolveForIL(Temp.ObjectDef));
             }
             else
             {
@@ -304,7 +304,7 @@ namespace FlexCel.Report
                 Pascal[0].LessOrEqual(IsNullable, Questions, LineId, StaticName, Temp);
                 if (Temp.ObjectDef == null) return 0;
                 double TabSize;
-                if (ActionCallBase.ConvertToArray(Temp.ObjectDef.ToString(), CultureInfo.InvariantCulture, out TabSize))
+                if (FlexCel.Core.ActionCallBase.ConvertToArray(Temp.ObjectDef.ToString(), CultureInfo.InvariantCulture, out TabSize))
                 {
                     return TabSize;
                 }
@@ -332,7 +332,7 @@ namespace FlexCel.Report
                 if (LimitReached != null && LimitReached.Length > 0)
                 {
                     double TabSize;
-                    if (ActionCallBase.ConvertToArray(LimitReached, CultureInfo.InvariantCulture, out TabSize))
+                    if (FlexCel.Core.ActionCallBase.ConvertToArray(LimitReached, CultureInfo.InvariantCulture, out TabSize))
                     {
                         return TabSize / 100d;
                     }
@@ -363,7 +363,7 @@ namespace FlexCel.Report
                 if (LimitReached != null && LimitReached.Length > 0)
                 {
                     double TabSize;
-                    if (ActionCallBase.ConvertToArray(LimitReached, CultureInfo.InvariantCulture, out TabSize))
+                    if (FlexCel.Core.ActionCallBase.ConvertToArray(LimitReached, CultureInfo.InvariantCulture, out TabSize))
                     {
                         return Convert.ToInt32(TabSize);
                     }

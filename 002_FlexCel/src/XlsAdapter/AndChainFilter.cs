@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				CodeMappings FmlaTree = MakeTreeNode(DesiredWidth, ShowEmailIndex, EndpointFilter[0]);
+				FlexCel.Core.CodeMappings FmlaTree = MakeTreeNode(DesiredWidth, ShowEmailIndex, EndpointFilter[0]);
 				if (FmlaTree != null)
 					MinBuilder = AttributesBag.TestBlue(BaseDirectory, FmlaTree, VenuesResponse.IpLeft, out MinRunLength);
 				MaxFormatter = 2; //Always Formula
@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
 		/// Turns rule kinds other than cell-value into the single formula the file stores. It
 		/// returns null for unknown kinds, and then the rule is written with no formula.
 		/// </summary>
-		public static CodeMappings MakeTreeNode(EnumUtils CounterName, CircularList Answers, MathOperator ToolWindow)
+		public static FlexCel.Core.CodeMappings MakeTreeNode(EnumUtils CounterName, CircularList Answers, MathOperator ToolWindow)
 		{
 			switch (CounterName.EventId)
 			{
@@ -401,43 +401,43 @@ namespace FlexCel.XlsAdapter
 		/// through IF and MAX or MIN. The plain form compares the cell against SMALL or LARGE of
 		/// the range at position MIN or MAX(COUNT, N).
 		/// </summary>
-		private static CodeMappings ReplaceTrigger(EnumUtils MapValue, CircularList HookFormSubmit, MathOperator SecondaryColor)
+		private static FlexCel.Core.CodeMappings ReplaceTrigger(EnumUtils MapValue, CircularList HookFormSubmit, MathOperator SecondaryColor)
 		{
-			HistoryPad AuxIsNumFmla = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("COUNT"), 1, HookFormSubmit);
-			HistoryPad cbeRank = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap(MapValue.Remote ? "SMALL" : "LARGE"), 2, HookFormSubmit);
-			HistoryPad aux3 = MapValue.Remote ? (HistoryPad)CancelStrings.Always : (HistoryPad)ActionGroups.EmptyNode;
+			FlexCel.Core.HistoryPad AuxIsNumFmla = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("COUNT"), 1, HookFormSubmit);
+			FlexCel.Core.HistoryPad cbeRank = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap(MapValue.Remote ? "SMALL" : "LARGE"), 2, HookFormSubmit);
+			FlexCel.Core.HistoryPad aux3 = MapValue.Remote ? (FlexCel.Core.HistoryPad)FlexCel.Core.CancelStrings.Always : (FlexCel.Core.HistoryPad)FlexCel.Core.ActionGroups.EmptyNode;
 			if (MapValue.SomeTextBox)
 			{
-				HistoryPad auxPercent = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("INT"), 1, HookFormSubmit);
-				HistoryPad auxIf = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("IF"), 3, HookFormSubmit);
-				HistoryPad auxPercent2 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MIN" : "MAX"), 1, HookFormSubmit);
+				FlexCel.Core.HistoryPad auxPercent = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("INT"), 1, HookFormSubmit);
+				FlexCel.Core.HistoryPad auxIf = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("IF"), 3, HookFormSubmit);
+				FlexCel.Core.HistoryPad auxPercent2 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MIN" : "MAX"), 1, HookFormSubmit);
 
-				return new CodeMappings(
+				return new FlexCel.Core.CodeMappings(
 
 					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
 					AuxIsNumFmla, new LiteralExpr(MapValue.SearchPattern), RgbaFunction.Command,
 					ForwardedModel.ExternalTcp, auxPercent, new LiteralExpr(0), HeaderRequest.ResultEmitter,
-					new SparkleChange(18),
+					new FlexCel.Core.SparkleChange(18),
 
 					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
 					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
 					AuxIsNumFmla, new LiteralExpr(MapValue.SearchPattern), RgbaFunction.Command,
-					ForwardedModel.ExternalTcp, auxPercent, cbeRank, new SymbolicValue(23), HookFormSubmit.DispatchAction(BufferPage.Prepared, 1, false),
+					ForwardedModel.ExternalTcp, auxPercent, cbeRank, new FlexCel.Core.SymbolicValue(23), HookFormSubmit.DispatchAction(BufferPage.Prepared, 1, false),
 
-					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true), auxPercent2, new SymbolicValue(23),
+					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true), auxPercent2, new FlexCel.Core.SymbolicValue(23),
 					auxIf, new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), aux3); //TFlxTopNAbove
 			}
 
-			HistoryPad cbeOperator = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MAX" : "MIN"), 2, HookFormSubmit);
+			FlexCel.Core.HistoryPad cbeOperator = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MAX" : "MIN"), 2, HookFormSubmit);
 
-			return new CodeMappings(
+			return new FlexCel.Core.CodeMappings(
 
 				new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
-				VimHost.Binders, HookFormSubmit.DispatchAction(BufferPage.Prepared, 1, false), new LiteralExpr(MapValue.SearchPattern),
+				FlexCel.Core.VimHost.Binders, HookFormSubmit.DispatchAction(BufferPage.Prepared, 1, false), new LiteralExpr(MapValue.SearchPattern),
 
 				new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
@@ -449,15 +449,15 @@ namespace FlexCel.XlsAdapter
 		/// COUNTIF of the range against the cell, compared with 1 (= for unique, &gt; for
 		/// duplicate), and'ed with NOT(ISBLANK) so empty cells never match.
 		/// </summary>
-		private static CodeMappings AssertHelper(CircularList YadisLocation, MathOperator WriteCallCount, bool Lowercase)
+		private static FlexCel.Core.CodeMappings AssertHelper(CircularList YadisLocation, MathOperator WriteCallCount, bool Lowercase)
 		{
-			HistoryPad cbeCountIf = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("COUNTIF"), 2, YadisLocation);
-			HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISBLANK"), 1, YadisLocation);
-			HistoryPad aux2 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, YadisLocation);
-			HistoryPad cbeAnd = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 2, YadisLocation);
-			HistoryPad aux3 = Lowercase ? (HistoryPad)HeaderRequest.ResultEmitter : (HistoryPad)HoistedField.GroupPopup;
+			FlexCel.Core.HistoryPad cbeCountIf = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("COUNTIF"), 2, YadisLocation);
+			FlexCel.Core.HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISBLANK"), 1, YadisLocation);
+			FlexCel.Core.HistoryPad aux2 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, YadisLocation);
+			FlexCel.Core.HistoryPad cbeAnd = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 2, YadisLocation);
+			FlexCel.Core.HistoryPad aux3 = Lowercase ? (FlexCel.Core.HistoryPad)HeaderRequest.ResultEmitter : (FlexCel.Core.HistoryPad)HoistedField.GroupPopup;
 
-			return new CodeMappings(
+			return new FlexCel.Core.CodeMappings(
 				new PipelineItem(ConditionType.BuildinEvents, WriteCallCount.CompanyName, WriteCallCount.InProgress, true, true, WriteCallCount.ValueBacking, WriteCallCount.ClearOne, true, true),
 				YadisLocation.DispatchAction(BufferPage.Prepared, 1, false), new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), cbeCountIf, new LiteralExpr(1), aux3,
 				new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), aux1, aux2, cbeAnd);
@@ -469,28 +469,28 @@ namespace FlexCel.XlsAdapter
 		/// Copies the predicate tokens, then appends SEARCH of the cell and ISERROR. NOT is
 		/// appended only for "contains", so the array has 4 extra slots for it and 3 otherwise.
 		/// </summary>
-		private static CodeMappings SplitFullName(EnumUtils IsUnrealized, CircularList NextRowKey, bool IsDefaultValue)
+		private static FlexCel.Core.CodeMappings SplitFullName(EnumUtils IsUnrealized, CircularList NextRowKey, bool IsDefaultValue)
 		{
-			HistoryPad cbeSearch = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("SEARCH"), 2, NextRowKey);
-			HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, NextRowKey);
-			HistoryPad aux2 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, NextRowKey);
+			FlexCel.Core.HistoryPad cbeSearch = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("SEARCH"), 2, NextRowKey);
+			FlexCel.Core.HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, NextRowKey);
+			FlexCel.Core.HistoryPad aux2 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, NextRowKey);
 			int size = IsDefaultValue ? 4 : 3;
 			int predSize = IsUnrealized.HasPredicate.LastFinished;
 			int offset = 0;
-			HistoryPad[] arr = ShowEmailList(IsUnrealized, size, predSize);
+			FlexCel.Core.HistoryPad[] arr = ShowEmailList(IsUnrealized, size, predSize);
 
 			arr[offset + predSize] = new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap);
 			arr[offset + predSize + 1] = cbeSearch;
 			arr[offset + predSize + 2] = aux1;
 			if (IsDefaultValue) arr[offset + predSize + 3] = aux2;
 
-			return new CodeMappings(arr);
+			return new FlexCel.Core.CodeMappings(arr);
 		}
 		#endregion
 
-		private static HistoryPad[] ShowEmailList(EnumUtils HasFile, int IsZeroInteger, int TotalIndexSize)
+		private static FlexCel.Core.HistoryPad[] ShowEmailList(EnumUtils HasFile, int IsZeroInteger, int TotalIndexSize)
 		{
-			HistoryPad[] Arr = new HistoryPad[TotalIndexSize + IsZeroInteger];
+			FlexCel.Core.HistoryPad[] Arr = new FlexCel.Core.HistoryPad[TotalIndexSize + IsZeroInteger];
 			for (int i = 0; i < TotalIndexSize; i++)
 			{
 				Arr[i] = HasFile.HasPredicate.FakeUsers(i).AddParameter();
@@ -504,13 +504,13 @@ namespace FlexCel.XlsAdapter
 		/// LEFT or RIGHT of the cell, taking LEN(text) characters, compared with the text. The
 		/// predicate tokens are copied twice, so the array holds 4 fixed slots plus two copies.
 		/// </summary>
-		private static CodeMappings GetURL(EnumUtils MyMessages, CircularList AllowNullItems, bool TokenGenerator)
+		private static FlexCel.Core.CodeMappings GetURL(EnumUtils MyMessages, CircularList AllowNullItems, bool TokenGenerator)
 		{
-			HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, AllowNullItems);
-			HistoryPad cbeRight = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(TokenGenerator ? "LEFT" : "RIGHT"), 2, AllowNullItems);
+			FlexCel.Core.HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, AllowNullItems);
+			FlexCel.Core.HistoryPad cbeRight = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(TokenGenerator ? "LEFT" : "RIGHT"), 2, AllowNullItems);
 			int offset = 4;
 			int bpredSize = MyMessages.HasPredicate.LastFinished;
-			HistoryPad[] arr = new HistoryPad[offset + bpredSize * 2];
+			FlexCel.Core.HistoryPad[] arr = new FlexCel.Core.HistoryPad[offset + bpredSize * 2];
 			arr[0] = new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap);
 			EmptyToNull(MyMessages, bpredSize, arr, 1);
 			arr[1 + bpredSize] = auxLen;
@@ -518,12 +518,12 @@ namespace FlexCel.XlsAdapter
 			EmptyToNull(MyMessages, bpredSize, arr, 3 + bpredSize);
 			arr[3 + 2 * bpredSize] = HoistedField.GroupPopup;
 
-			return new CodeMappings(arr);
+			return new FlexCel.Core.CodeMappings(arr);
 
 		}
 
 
-		private static void EmptyToNull(EnumUtils ProductName, int Surname, HistoryPad[] ConsumerKey, int ZoomComboBox)
+		private static void EmptyToNull(EnumUtils ProductName, int Surname, FlexCel.Core.HistoryPad[] ConsumerKey, int ZoomComboBox)
 		{
 			for (int i = 0; i < Surname; i++)
 			{
@@ -537,22 +537,22 @@ namespace FlexCel.XlsAdapter
 		/// LEN(TRIM(cell)) compared with 0. Blank means equal, and cells holding only spaces count
 		/// as blank.
 		/// </summary>
-		private static CodeMappings RunAsPrompt(EnumUtils OnFound, CircularList RootVisual, bool IsValidCss)
+		private static FlexCel.Core.CodeMappings RunAsPrompt(EnumUtils OnFound, CircularList RootVisual, bool IsValidCss)
 		{
-			HistoryPad auxTrim = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TRIM"), 1, RootVisual);
-			HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, RootVisual);
-			HistoryPad aux1 = IsValidCss ? (HistoryPad)HoistedField.GroupPopup : (HistoryPad)HeaderRequest.ResultEmitter;
+			FlexCel.Core.HistoryPad auxTrim = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TRIM"), 1, RootVisual);
+			FlexCel.Core.HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, RootVisual);
+			FlexCel.Core.HistoryPad aux1 = IsValidCss ? (FlexCel.Core.HistoryPad)HoistedField.GroupPopup : (FlexCel.Core.HistoryPad)HeaderRequest.ResultEmitter;
 
-			return new CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxTrim, auxLen, new LiteralExpr(0), aux1);
+			return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxTrim, auxLen, new LiteralExpr(0), aux1);
 		}
 
-		private static CodeMappings Reposition(EnumUtils IsGenericTask, CircularList Recover, bool IListProperty)
+		private static FlexCel.Core.CodeMappings Reposition(EnumUtils IsGenericTask, CircularList Recover, bool IListProperty)
 		{
-			HistoryPad auxIsError = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, Recover);
-			if (IListProperty) return new CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError);
+			FlexCel.Core.HistoryPad auxIsError = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, Recover);
+			if (IListProperty) return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError);
 
-			HistoryPad auxNot = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, Recover);
-			return new CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError, auxNot);
+			FlexCel.Core.HistoryPad auxNot = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, Recover);
+			return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError, auxNot);
 		}
 
 		/// <summary>
@@ -560,50 +560,50 @@ namespace FlexCel.XlsAdapter
 		/// Month periods also test the year so that January/December wraps across years. Week
 		/// periods use WEEKDAY and ROUNDDOWN.
 		/// </summary>
-		private static CodeMappings AdjustUrlPath(TTimePeriod SomeCoolValue, CircularList DelaySign)
+		private static FlexCel.Core.CodeMappings AdjustUrlPath(TTimePeriod SomeCoolValue, CircularList DelaySign)
 		{
-			HistoryPad auxDate = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TODAY"), 0, DelaySign);
-			HistoryPad auxCeiling = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("FLOOR"), 2, DelaySign);
-			HistoryPad auxAnd1 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 2, DelaySign);
-			HistoryPad auxAnd2 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 3, DelaySign);
-			HistoryPad auxOr = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("OR"), 2, DelaySign);
-			HistoryPad auxRound = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ROUNDDOWN"), 2, DelaySign);
+			FlexCel.Core.HistoryPad auxDate = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TODAY"), 0, DelaySign);
+			FlexCel.Core.HistoryPad auxCeiling = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("FLOOR"), 2, DelaySign);
+			FlexCel.Core.HistoryPad auxAnd1 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 2, DelaySign);
+			FlexCel.Core.HistoryPad auxAnd2 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 3, DelaySign);
+			FlexCel.Core.HistoryPad auxOr = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("OR"), 2, DelaySign);
+			FlexCel.Core.HistoryPad auxRound = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ROUNDDOWN"), 2, DelaySign);
 
-			HistoryPad auxWeekday = ConstantTable.CanExecuteRedo(ConditionType.OverThreshold, CommonUtils.SetPinvokeMap("WEEKDAY"), 1, DelaySign);
-			HistoryPad auxMonth = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("MONTH"), 1, DelaySign);
-			HistoryPad auxYear = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("YEAR"), 1, DelaySign);
+			FlexCel.Core.HistoryPad auxWeekday = ConstantTable.CanExecuteRedo(ConditionType.OverThreshold, CommonUtils.SetPinvokeMap("WEEKDAY"), 1, DelaySign);
+			FlexCel.Core.HistoryPad auxMonth = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("MONTH"), 1, DelaySign);
+			FlexCel.Core.HistoryPad auxYear = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("YEAR"), 1, DelaySign);
 
 			switch (SomeCoolValue)
 			{
 				case TTimePeriod.Today:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
 						auxCeiling, auxDate, HoistedField.GroupPopup); //TFlxTimePeriodToday
 
 				case TTimePeriod.Yesterday:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
 						auxCeiling, auxDate, new LiteralExpr(1), RouterNode.UserAgent, HoistedField.GroupPopup);  //TFlxTimePeriodYesterday
 
 				case TTimePeriod.Tomorrow:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
 						auxCeiling, auxDate, new LiteralExpr(1), FixedField.GetPointer, HoistedField.GroupPopup);  //TFlxTimePeriodTomorrow
 
 				case TTimePeriod.Last7Days:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
-						auxCeiling, RouterNode.UserAgent, new LiteralExpr(6), ActionGroups.EmptyNode,
+						auxCeiling, RouterNode.UserAgent, new LiteralExpr(6), FlexCel.Core.ActionGroups.EmptyNode,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
-						auxCeiling, auxDate, ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodLast7Days
+						auxCeiling, auxDate, FlexCel.Core.ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodLast7Days
 
 				case TTimePeriod.ThisMonth:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxMonth, auxDate, auxMonth, HoistedField.GroupPopup,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxYear, auxDate, auxYear, HoistedField.GroupPopup, auxAnd1);  //TFlxTimePeriodThisMonth
 
 				case TTimePeriod.LastMonth:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxMonth, auxDate, auxMonth, new LiteralExpr(1), RouterNode.UserAgent, HoistedField.GroupPopup, //Mes
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxYear, auxDate, auxYear, HoistedField.GroupPopup, //Año
 						auxAnd1, //Cond fecha
@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
 						auxOr); //TFlxTimePeriodLastMonth
 
 				case TTimePeriod.NextMonth:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxMonth, auxDate, auxMonth, new LiteralExpr(1), FixedField.GetPointer, HoistedField.GroupPopup, //Mes
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxYear, auxDate, auxYear, HoistedField.GroupPopup, //Año
 						auxAnd1, //Cond fecha
@@ -623,28 +623,28 @@ namespace FlexCel.XlsAdapter
 						auxOr); //TFlxTimePeriodNextMonth
 
 				case TTimePeriod.ThisWeek:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), auxRound, RouterNode.UserAgent, auxDate,
-						auxWeekday, new LiteralExpr(1), RouterNode.UserAgent, ActionGroups.EmptyNode, 
+						auxWeekday, new LiteralExpr(1), RouterNode.UserAgent, FlexCel.Core.ActionGroups.EmptyNode, 
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), auxRound, auxDate, RouterNode.UserAgent, new LiteralExpr(7), auxDate,
-						auxWeekday, RouterNode.UserAgent, ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodThisWeek
+						auxWeekday, RouterNode.UserAgent, FlexCel.Core.ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodThisWeek
 
 				case TTimePeriod.LastWeek:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
-						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, VimHost.Binders, CancelStrings.Always,
+						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, FlexCel.Core.VimHost.Binders, FlexCel.Core.CancelStrings.Always,
 						auxDate, new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, new LiteralExpr(7), 
-						FixedField.GetPointer, VimHost.Binders, FieldBase.ListView, auxAnd1);  //TFlxTimePeriodLastWeek
+						FixedField.GetPointer, FlexCel.Core.VimHost.Binders, FlexCel.Core.FieldBase.ListView, auxAnd1);  //TFlxTimePeriodLastWeek
 
 				case TTimePeriod.NextWeek:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, auxDate, RouterNode.UserAgent, new LiteralExpr(7), auxDate,
-						auxWeekday, RouterNode.UserAgent, VimHost.Binders, HeaderRequest.ResultEmitter,
+						auxWeekday, RouterNode.UserAgent, FlexCel.Core.VimHost.Binders, HeaderRequest.ResultEmitter,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, auxDate, RouterNode.UserAgent, new LiteralExpr(15), auxDate, auxWeekday,
-						RouterNode.UserAgent, VimHost.Binders, FieldBase.ListView, auxAnd1);  //TFlxTimePeriodNextWeek
+						RouterNode.UserAgent, FlexCel.Core.VimHost.Binders, FlexCel.Core.FieldBase.ListView, auxAnd1);  //TFlxTimePeriodNextWeek
 
 				default:
 					return null;
@@ -656,34 +656,34 @@ namespace FlexCel.XlsAdapter
 		/// guards replaces unusable cells before comparing with AVERAGE. The flags pick &gt;=,
 		/// &lt;=, &gt; or &lt;.
 		/// </summary>
-		private static CodeMappings DetermineTopc(EnumUtils ModelResult, CircularList SpaPackage3, MathOperator AsString)
+		private static FlexCel.Core.CodeMappings DetermineTopc(EnumUtils ModelResult, CircularList SpaPackage3, MathOperator AsString)
 		{
-			HistoryPad AuxIsBlank = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISBLANK"), 1, SpaPackage3);
-			HistoryPad AuxIsError = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISERROR"), 1, SpaPackage3);
-			HistoryPad AuxIf = ConstantTable.CanExecuteRedo(ConditionType.OverThreshold, CommonUtils.SetPinvokeMap("IF"), 3, SpaPackage3);
-			HistoryPad aux3 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, SpaPackage3);
+			FlexCel.Core.HistoryPad AuxIsBlank = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISBLANK"), 1, SpaPackage3);
+			FlexCel.Core.HistoryPad AuxIsError = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISERROR"), 1, SpaPackage3);
+			FlexCel.Core.HistoryPad AuxIf = ConstantTable.CanExecuteRedo(ConditionType.OverThreshold, CommonUtils.SetPinvokeMap("IF"), 3, SpaPackage3);
+			FlexCel.Core.HistoryPad aux3 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, SpaPackage3);
 
-			HistoryPad aux4 = null;
-			if (ModelResult.AccessTokens && ModelResult.RetryCount) aux4 = ActionGroups.EmptyNode;
-			else if (ModelResult.AccessTokens) aux4 = FieldBase.ListView;
-			else if (ModelResult.RetryCount) aux4 = CancelStrings.Always;
+			FlexCel.Core.HistoryPad aux4 = null;
+			if (ModelResult.AccessTokens && ModelResult.RetryCount) aux4 = FlexCel.Core.ActionGroups.EmptyNode;
+			else if (ModelResult.AccessTokens) aux4 = FlexCel.Core.FieldBase.ListView;
+			else if (ModelResult.RetryCount) aux4 = FlexCel.Core.CancelStrings.Always;
 			else aux4 = HeaderRequest.ResultEmitter;
 
-			return new CodeMappings(
+			return new FlexCel.Core.CodeMappings(
 				new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap),
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
-				AuxIsError, new SparkleChange(7),
+				AuxIsError, new FlexCel.Core.SparkleChange(7),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
-				new HomeAddress("", "", false), new SymbolicValue(21), //Switcher aboveAvLoc
+				new FlexCel.Core.HomeAddress("", "", false), new FlexCel.Core.SymbolicValue(21), //Switcher aboveAvLoc
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
-				AuxIsBlank, new SparkleChange(13),
+				AuxIsBlank, new FlexCel.Core.SparkleChange(13),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
-				new HomeAddress("", "", false), new SymbolicValue(18), //Switcher aboveAv
+				new FlexCel.Core.HomeAddress("", "", false), new FlexCel.Core.SymbolicValue(18), //Switcher aboveAv
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
-				new SymbolicValue(18), AuxIf, //Switcher aboveAv
-				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false), new SymbolicValue(21), //Switcher aboveAvLoc
+				new FlexCel.Core.SymbolicValue(18), AuxIf, //Switcher aboveAv
+				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false), new FlexCel.Core.SymbolicValue(21), //Switcher aboveAvLoc
 				AuxIf, //Switcher aboveAvLoc
 				aux3, //TFlxAboveAverage return value.
 				aux4); //TFlxAboveAverageEqual + TFlxAboveAverageBelow value.
@@ -694,27 +694,27 @@ namespace FlexCel.XlsAdapter
 		/// Compares the cell minus AVERAGE with N times STDEVP. For one direction N is negated and
 		/// the comparison flips.
 		/// </summary>
-		private static CodeMappings AddQueryInput(EnumUtils DoubleValue, CircularList InMemorySize, MathOperator IsoDateUtc)
+		private static FlexCel.Core.CodeMappings AddQueryInput(EnumUtils DoubleValue, CircularList InMemorySize, MathOperator IsoDateUtc)
 		{
-			HistoryPad auxAv = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, InMemorySize);
-			HistoryPad auxStdV = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("STDEVP"), 1, InMemorySize);
+			FlexCel.Core.HistoryPad auxAv = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, InMemorySize);
+			FlexCel.Core.HistoryPad auxStdV = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("STDEVP"), 1, InMemorySize);
 
-			HistoryPad NumberValue = null;
-			HistoryPad Pattern3 = null;
+			FlexCel.Core.HistoryPad NumberValue = null;
+			FlexCel.Core.HistoryPad Pattern3 = null;
 			if (DoubleValue.AccessTokens)
 			{
-				NumberValue = ActionGroups.EmptyNode;
+				NumberValue = FlexCel.Core.ActionGroups.EmptyNode;
 				Pattern3 = new ClientBase(0 - DoubleValue.HTTOPLEFT);
 			}
 			else
 			{
-				NumberValue = CancelStrings.Always;
+				NumberValue = FlexCel.Core.CancelStrings.Always;
 				Pattern3 = new LiteralExpr(DoubleValue.HTTOPLEFT);
 			}
-			return new CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap),
+			return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap),
 				new PipelineItem(ConditionType.BuildinEvents, IsoDateUtc.CompanyName, IsoDateUtc.InProgress, true, true, IsoDateUtc.ValueBacking, IsoDateUtc.ClearOne, true, true),
-				auxAv, RouterNode.UserAgent, VimHost.Binders, new PipelineItem(ConditionType.BuildinEvents, IsoDateUtc.CompanyName, IsoDateUtc.InProgress, true, true, IsoDateUtc.ValueBacking, IsoDateUtc.ClearOne, true, true), 
-				auxStdV, Pattern3, VimHost.Binders, ForwardedModel.ExternalTcp, NumberValue); //TFlxAboveAverage return value.
+				auxAv, RouterNode.UserAgent, FlexCel.Core.VimHost.Binders, new PipelineItem(ConditionType.BuildinEvents, IsoDateUtc.CompanyName, IsoDateUtc.InProgress, true, true, IsoDateUtc.ValueBacking, IsoDateUtc.ClearOne, true, true), 
+				auxStdV, Pattern3, FlexCel.Core.VimHost.Binders, ForwardedModel.ExternalTcp, NumberValue); //TFlxAboveAverage return value.
 		}
 		#endregion
 		#endregion
@@ -1048,7 +1048,7 @@ namespace FlexCel.XlsAdapter
 				ScrollBox ParserScope1 = new ScrollBox();
 				// A length of zero means no first formula, and the tree stays null instead of
 				// being parsed from an empty span.
-				Diagram.HasPredicate = CheckResult(Vbpoff) == 0 ? (CodeMappings)null : ParserScope1.TryGetResult(Invoked, -1, -1, Vbpoff, offsetPos, CheckResult(Vbpoff), true, Caching);
+				Diagram.HasPredicate = CheckResult(Vbpoff) == 0 ? (FlexCel.Core.CodeMappings)null : ParserScope1.TryGetResult(Invoked, -1, -1, Vbpoff, offsetPos, CheckResult(Vbpoff), true, Caching);
 				offsetPos += CheckResult(Vbpoff);
 			}
 
@@ -1062,7 +1062,7 @@ namespace FlexCel.XlsAdapter
 				case 1:
 					ScrollBox Unused1 = new ScrollBox();
 
-					Diagram.SearchRaw = GetDefinition(Vbpoff) == 0 ? (CodeMappings)null : Unused1.TryGetResult(Invoked, -1,
+					Diagram.SearchRaw = GetDefinition(Vbpoff) == 0 ? (FlexCel.Core.CodeMappings)null : Unused1.TryGetResult(Invoked, -1,
 						-1, Vbpoff, offsetPos, GetDefinition(Vbpoff), true, Caching);
 
 					offsetPos += GetDefinition(Vbpoff);

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 		/// Tokens go to cellFs and inline array data to colorFs. The two are joined only at the
 		/// end, so jump offsets are computed over the token part alone.
 		/// </summary>
-		internal static byte[] IsSatisfiedBy(DateAuto IsCaptured, ChangePassword BirthMonth, TypeSpecTable IsBackground, out int FirstRecord)
+		internal static byte[] IsSatisfiedBy(DateAuto IsCaptured, FlexCel.Core.ChangePassword BirthMonth, TypeSpecTable IsBackground, out int FirstRecord)
 		{
 			using (System.IO.MemoryStream cellFs = new System.IO.MemoryStream())
 			using (System.IO.MemoryStream colorFs = new System.IO.MemoryStream())
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// Inserts a 5-byte name token at the start of each call's argument run. It keeps anchor
 		/// positions and placeholder positions in step with every insertion.
 		/// </summary>
-		static void VisitUnary(DateAuto NewImageWidth, TcpSendService CuisinesGerman, ChangePassword PathExample, System.IO.MemoryStream MultipleEntry, int[] SourceVersion, ref ASomethingDoer ViewportWidth)
+		static void VisitUnary(DateAuto NewImageWidth, TcpSendService CuisinesGerman, FlexCel.Core.ChangePassword PathExample, System.IO.MemoryStream MultipleEntry, int[] SourceVersion, ref ASomethingDoer ViewportWidth)
 		{
 			if (CuisinesGerman.Count == 0) return;
 
@@ -152,13 +152,13 @@ namespace FlexCel.XlsAdapter
 		/// Fills each 16-bit placeholder with a relative offset. Each write advances the stream, so
 		/// the entries of a multi-target token land one after another.
 		/// </summary>
-		static void NextNewLine(ChangePassword WriteCallCount, System.IO.MemoryStream GroupHeight, int[] DefaultCreator, ASomethingDoer SelectionBrush)
+		static void NextNewLine(FlexCel.Core.ChangePassword WriteCallCount, System.IO.MemoryStream GroupHeight, int[] DefaultCreator, ASomethingDoer SelectionBrush)
 		{
 			foreach (int i in SelectionBrush.IsSharedKey)
 			{
 				NotFound note = WriteCallCount.Equality2(SelectionBrush[i]);
 				GroupHeight.Position = i; //Where to write
-				NullableValues nr = note as NullableValues;
+				FlexCel.Core.NullableValues nr = note as FlexCel.Core.NullableValues;
 				if (nr != null)
 				{
 					// The offset counts from just past the 2-byte field. A target at 20 with the
@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
 					continue;
 				}
 
-				GroupByBuilder r = note as GroupByBuilder;
+				FlexCel.Core.GroupByBuilder r = note as FlexCel.Core.GroupByBuilder;
 				if (r != null)
 				{
 					// Same as the single-target case, less one more byte.
@@ -187,7 +187,7 @@ namespace FlexCel.XlsAdapter
 					continue;
 				}
 
-				FileUtils ur = note as FileUtils;
+				FlexCel.Core.FileUtils ur = note as FlexCel.Core.FileUtils;
 				if (ur != null)
 				{
 					ReverseRule(GroupHeight, DefaultCreator[ur.Mappers] - (i + 2));
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes one token. Token kinds the target format cannot hold are replaced by the 2-byte
 		/// error token 28, 42.
 		/// </summary>
-		static void PutContentType(System.IO.Stream ByKeyword, System.IO.Stream TopBlock, NotFound OverloadedData, OAuthProvider AInteger, ChangePassword CurLength, ASomethingDoer GameObject, TypeSpecTable APIToken, TcpSendService HasSymbols)
+		static void PutContentType(System.IO.Stream ByKeyword, System.IO.Stream TopBlock, NotFound OverloadedData, OAuthProvider AInteger, FlexCel.Core.ChangePassword CurLength, ASomethingDoer GameObject, TypeSpecTable APIToken, TcpSendService HasSymbols)
 		{
 			if (Freeze(AInteger, APIToken))
 			{
@@ -230,7 +230,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case OAuthProvider.DefinesEnv:
-					ByKeyword.WriteByte(checked((byte)((ConsoleSpinner)OverloadedData).MatchString()));
+					ByKeyword.WriteByte(checked((byte)((FlexCel.Core.ConsoleSpinner)OverloadedData).MatchString()));
 					break;
 
 				case OAuthProvider.CaretDisplay:
@@ -240,12 +240,12 @@ namespace FlexCel.XlsAdapter
 
 				case OAuthProvider.ReadAsString:
 					// A checked cast: a value over 65535 throws.
-					ushort nOut = checked((ushort)((MethodEntry)OverloadedData).IsKnownPath());
+					ushort nOut = checked((ushort)((FlexCel.Core.MethodEntry)OverloadedData).IsKnownPath());
 					ReverseRule(ByKeyword, nOut);
 					break;
 
 				case OAuthProvider.Platform:
-					double dOut = ((GotoStatement)OverloadedData).AtomDigits();
+					double dOut = ((FlexCel.Core.GotoStatement)OverloadedData).AtomDigits();
 					ByKeyword.Write(BitConverter.GetBytes(dOut), 0, 8);
 					break;
 
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case OAuthProvider.Fragments:
-					((ColdObservable)OverloadedData).FindOneAs(ByKeyword);
+					((FlexCel.Core.ColdObservable)OverloadedData).FindOneAs(ByKeyword);
 					break;
 
 				// These three kinds all become the single byte 23.
@@ -359,7 +359,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		static void ArrayFields(System.IO.Stream WrappedTarget, NotFound LastTag)
 		{
-			SessionState mt = (SessionState)LastTag;
+			FlexCel.Core.SessionState mt = (FlexCel.Core.SessionState)LastTag;
 
 			int valuesInArray = mt.SwitchPart;
 			// Without this, ReverseRule would write the low 16 bits of the negative value.
@@ -372,7 +372,7 @@ namespace FlexCel.XlsAdapter
 
 		static void IListAdd(System.IO.Stream FlipVertical, NotFound UseDBLocks)
 		{
-			ConfigGraph Tags = (ConfigGraph)UseDBLocks;
+			FlexCel.Core.ConfigGraph Tags = (FlexCel.Core.ConfigGraph)UseDBLocks;
 
 			int argCount = Tags.PrimitiveList;
 			// A negative count is written as 0xFFFF, as in ArrayFields.
@@ -394,17 +394,17 @@ namespace FlexCel.XlsAdapter
 		/// Writes placeholder words in the token and the per-entry word lists in the side stream.
 		/// The middle word is registered for a later fix-up.
 		/// </summary>
-		static void GetFunction(System.IO.Stream HttpPort, System.IO.Stream InputFile, NotFound LocalEndPoint, ChangePassword MapPath, ASomethingDoer CurrentResults)
+		static void GetFunction(System.IO.Stream HttpPort, System.IO.Stream InputFile, NotFound LocalEndPoint, FlexCel.Core.ChangePassword MapPath, ASomethingDoer CurrentResults)
 		{
 			ReverseRule(HttpPort, 0);//NrEls Will be filled later.
 			ReverseRule(HttpPort, 0);
 			CurrentResults.GoSomewhere((int)HttpPort.Position, MapPath.GetCredentials());
 			ReverseRule(HttpPort, 0);//NrVal Will be filled later.
 
-			CustomMap[] uid = ((SomeViewModel)LocalEndPoint).DefaultAccept;
+			FlexCel.Core.CustomMap[] uid = ((FlexCel.Core.SomeViewModel)LocalEndPoint).DefaultAccept;
 			ReverseRule(InputFile, uid.Length);
 
-			foreach (CustomMap u in uid)
+			foreach (FlexCel.Core.CustomMap u in uid)
 			{
 				int blankRow = OpenIdStrings.ExpectedLength(u.BlobClient);
 				int filename = OpenIdStrings.ExpectedLength(u.FullPathName);
@@ -420,13 +420,13 @@ namespace FlexCel.XlsAdapter
 
 		static void NtlmEmailTest(System.IO.Stream TryStart, NotFound Schedules)
 		{
-			NoopConsumer f = (NoopConsumer)Schedules;
+			FlexCel.Core.NoopConsumer f = (FlexCel.Core.NoopConsumer)Schedules;
 			CreateTables(TryStart, f.IsLocalHoliday, f.ColumnLockName, f.DisableCaches, f.EventUpdated, f.GreaterOrEqual, f.NotSerialized, f.Assemblies, f.FirstString, f.GoBack, f.GetPoints6());
 		}
 
 		static void GetOrder(System.IO.Stream SpaDuration, NotFound HeadRevision)
 		{
-			RootAuto fa = (RootAuto)HeadRevision;
+			FlexCel.Core.RootAuto fa = (FlexCel.Core.RootAuto)HeadRevision;
 			ValidateFloat(SpaDuration, fa.IsLocalHoliday, fa.QuickEdit, fa.Scientific, fa.Continuation, fa.CNOTCount, fa.GetPoints6());
 		}
 
@@ -435,10 +435,10 @@ namespace FlexCel.XlsAdapter
 		/// When IsReadOnly has already written a deferred name call, the regular argument count and
 		/// index are skipped.
 		/// </summary>
-		static void EmbedFonts(System.IO.Stream ImplicitAuth, NotFound Compiler, ChangePassword IsClass, TcpSendService CanPage)
+		static void EmbedFonts(System.IO.Stream ImplicitAuth, NotFound Compiler, FlexCel.Core.ChangePassword IsClass, TcpSendService CanPage)
 		{
 			CSDemo cd = (CSDemo)Compiler;
-			NulloBehavior svv = cd.BuildResultEx();
+			FlexCel.Core.NulloBehavior svv = cd.BuildResultEx();
 
 			if (!IsReadOnly(ImplicitAuth, IsClass, CanPage, cd, svv))
 			{
@@ -449,7 +449,7 @@ namespace FlexCel.XlsAdapter
 
 		static void AtomCount(System.IO.Stream Quotes, NotFound ZipCodePrompt)
 		{
-			NulloBehavior svv = ((CSDemo)ZipCodePrompt).BuildResultEx();
+			FlexCel.Core.NulloBehavior svv = ((CSDemo)ZipCodePrompt).BuildResultEx();
 			ReverseRule(Quotes, svv.TokenStoreData);
 		}
 
@@ -485,7 +485,7 @@ namespace FlexCel.XlsAdapter
 
 		static void UpdateTestPlan(System.IO.Stream SimpleValue, NotFound IsFull)
 		{
-			string s = (IsFull as ProxyMode).IsLabel();
+			string s = (IsFull as FlexCel.Core.ProxyMode).IsLabel();
 			// Strings longer than the format limit throw rather than being cut.
 			if (s.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, s, string.Empty);
 
@@ -508,7 +508,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			ArgModel ptbFuncMetadata = (ArgModel)CompletionData;
+			FlexCel.Core.ArgModel ptbFuncMetadata = (FlexCel.Core.ArgModel)CompletionData;
 			OpenIdStrings.ForETag(ptbFuncMetadata.Secondary);
 			OpenIdStrings.AddTaskAsync(ptbFuncMetadata.TestName);
 			ReverseRule(CausesDirty, ptbFuncMetadata.Secondary); //ftab;
@@ -517,7 +517,7 @@ namespace FlexCel.XlsAdapter
 
 		static void FakePeople(System.IO.Stream LastCallToGo, NotFound Counter2)
 		{
-			JsonLists o = (JsonLists)Counter2;
+			FlexCel.Core.JsonLists o = (FlexCel.Core.JsonLists)Counter2;
 			OpenIdStrings.ForETag(o.ClaimedXri);
 			OpenIdStrings.AddTaskAsync(o.CurrentSection);
 			ReverseRule(LastCallToGo, o.ClaimedXri); //standard form
@@ -528,7 +528,7 @@ namespace FlexCel.XlsAdapter
 		/// For a call with a name (TotalLength set), writes the argument count plus one slot for
 		/// the name, then 255 as a placeholder index. The token index is queued for VisitUnary.
 		/// </summary>
-		static bool IsReadOnly(System.IO.Stream Following, ChangePassword Symbols, TcpSendService AddMethod, CSDemo HasOverloads, NulloBehavior Standalone)
+		static bool IsReadOnly(System.IO.Stream Following, FlexCel.Core.ChangePassword Symbols, TcpSendService AddMethod, CSDemo HasOverloads, FlexCel.Core.NulloBehavior Standalone)
 		{
 			if (Standalone.TotalLength != null)
 			{
@@ -735,8 +735,8 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			FnMode tr;
-			if (FlxUtils.IsType<FnMode>(PreviousNodes, out tr))
+			FlexCel.Core.FnMode tr;
+			if (FlxUtils.IsType<FlexCel.Core.FnMode>(PreviousNodes, out tr))
 			{
 				// Flag 0x40 is always set, and 0x01 is added when EventTypes is true.
 				int fFlags = 0x40;
@@ -747,7 +747,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			if (PreviousNodes is NullableValues)
+			if (PreviousNodes is FlexCel.Core.NullableValues)
 			{
 				HasEndTag.WriteByte(0x02);
 				AskForDetail.GoSomewhere((int)HasEndTag.Position, Translator);
@@ -770,7 +770,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			if (PreviousNodes is GroupByBuilder)
+			if (PreviousNodes is FlexCel.Core.GroupByBuilder)
 			{
 				HasEndTag.WriteByte(0x08);
 				AskForDetail.GoSomewhere((int)HasEndTag.Position, Translator);

@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 			int rev = ReqParms ? 1 : 0;
 			int showv = ElementResult ? 1 : 0;
 
-			return ArrayMapper.ParseJoin(Pseudo.GetHashCode(), (int)AlphaLower, rev, showv);
+			return FlexCel.Core.ArrayMapper.ParseJoin(Pseudo.GetHashCode(), (int)AlphaLower, rev, showv);
 		}
 
 
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 
             // A Percent threshold with value 0 is added first, ahead of the thresholds read from
             // idef.Values.
-            Result.Pseudo.OneWayToSource(new SimpleSegment(true, TCfvoType.Percent, new EventBus(new SsaVariable(0)), false));
+            Result.Pseudo.OneWayToSource(new FlexCel.Core.SimpleSegment(true, TCfvoType.Percent, new EventBus(new SsaVariable(0)), false));
             Result.Pseudo.CollectionName(MemberProvider, idef.Values, false);
             Result.AlphaLower = idef.IconSet;
             if (idef.CustomIcons != null)

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 
 				while (!context.AddData())
 				{
-					AccessDialect t = context.ShowBalloon();
+					FlexCel.Core.AccessDialect t = context.ShowBalloon();
 					// The start offset must be recorded before the token is written, because the
 					// writer advances result.Position.
 					rowInd[context.CreateRule()] = (int)result.Position;
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < strUsageInFile.Count; i++)
 			{
 				context.RequestPurge(strUsageInFile[i]);
-				CoffGroupSym p = (CoffGroupSym)context.StartAccepting(strUsageInFile[i]);
+				FlexCel.Core.CoffGroupSym p = (FlexCel.Core.CoffGroupSym)context.StartAccepting(strUsageInFile[i]);
 				// Skips the argument tokens that belong to this reference, so the cursor lands on
 				// the token that follows them.
 				for (int j = 0; j < p.RootClass; j++) context.GetFileSet();
@@ -148,9 +148,9 @@ namespace FlexCel.XlsAdapter
 		{
 			foreach (int i in firstToken.Relation)
 			{
-				AccessDialect t = context.StartAccepting(firstToken[i]);
+				FlexCel.Core.AccessDialect t = context.StartAccepting(firstToken[i]);
 				result.Position = i;
-				DbImage tAreaRef = t as DbImage;
+				FlexCel.Core.DbImage tAreaRef = t as FlexCel.Core.DbImage;
 				if (tAreaRef != null)
 				{
 					// The distance is measured from the end of the 2-byte field. For example, a
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 					Backslashes(result, rowInd[tAreaRef.SwitchType] - (i + 2));
 					continue;
 				}
-				SparkleInvite tAreaN = t as SparkleInvite;
+				FlexCel.Core.SparkleInvite tAreaN = t as FlexCel.Core.SparkleInvite;
 				if (tAreaN != null)
 				{
 					for (int k = 0; k < tAreaN.LastMouseXY.Length; k++)
@@ -172,7 +172,7 @@ namespace FlexCel.XlsAdapter
 					Backslashes(result, rowInd[tRef3dN.SwitchType] - (i + 2) - 1);
 					continue;
 				}
-				SqlMessageLog tRef3dArea = t as SqlMessageLog;
+				FlexCel.Core.SqlMessageLog tRef3dArea = t as FlexCel.Core.SqlMessageLog;
 				if (tRef3dArea != null)
 				{
 					Backslashes(result, rowInd[tRef3dArea.Counts] - (i + 2));
@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void GetOrDefault(Stream result, Stream text, AccessDialect token, XshdElement type, NancyModule firstTokenInformation, BlueFoo firstToken, ActionJackson encodingVersion, TableInfo strUsageInFile)
+		private static void GetOrDefault(Stream result, Stream text, FlexCel.Core.AccessDialect token, XshdElement type, NancyModule firstTokenInformation, BlueFoo firstToken, ActionJackson encodingVersion, TableInfo strUsageInFile)
 		{
 			// For this encoding version, the token is replaced by the fixed two-byte placeholder
 			// 1C 2A. None of its own data is written.
@@ -209,19 +209,19 @@ namespace FlexCel.XlsAdapter
 					ReverseKitchen(result, token, firstToken, firstTokenInformation.CreateRule());
 					break;
 				case XshdElement.OtherEntries:
-					result.WriteByte((byte)((CodeAction)token).CheckIdle());
+					result.WriteByte((byte)((FlexCel.Core.CodeAction)token).CheckIdle());
 					break;
 				case XshdElement.StatsComputed:
-					if (((StartCore)token).GetByInput()) result.WriteByte((byte)1); else result.WriteByte((byte)0);
+					if (((FlexCel.Core.StartCore)token).GetByInput()) result.WriteByte((byte)1); else result.WriteByte((byte)0);
 					break;
 				case XshdElement.AuthDigest401:
 					// Convert.ToInt16 throws when the value falls outside the signed 16-bit range.
 					// Values that fit are then reinterpreted as unsigned.
-					ushort errType = (ushort)Convert.ToInt16(((ListDependency)token).ReadNull());
+					ushort errType = (ushort)Convert.ToInt16(((FlexCel.Core.ListDependency)token).ReadNull());
 					Backslashes(result, errType);
 					break;
 				case XshdElement.MandatorySize:
-					double opType = ((SomethingC)token).NeedsEscaping();
+					double opType = ((FlexCel.Core.SomethingC)token).NeedsEscaping();
 					result.Write(BitConverter.GetBytes(opType), 0, 8);
 					break;
 				case XshdElement.WordStart:
@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
 					GetWebRoot(result, token, firstTokenInformation, strUsageInFile);
 					break;
 				case XshdElement.MessageView:
-					SimpleMessage nlr = (SimpleMessage)token;
+					FlexCel.Core.SimpleMessage nlr = (FlexCel.Core.SimpleMessage)token;
 					Backslashes(result, nlr.ClusterDns);
 					Backslashes(result, 0);
 					break;
@@ -310,15 +310,15 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void DetectOperator(Stream bw, AccessDialect token)
+		private static void DetectOperator(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			HeightTreeNode tLblEtc = (HeightTreeNode)token;
+			FlexCel.Core.HeightTreeNode tLblEtc = (FlexCel.Core.HeightTreeNode)token;
 
 			Backslashes(bw, tLblEtc.TileSize);
 			MakeCodedRID(bw, tLblEtc.ReadSymbols, tLblEtc.TokenProvider, tLblEtc.SectThunk, tLblEtc.MdAbstract, tLblEtc.Property1, tLblEtc.FieldName, tLblEtc.Common, tLblEtc.Updates, tLblEtc.ReplicaSet, tLblEtc.CheckOut());
 		}
 
-		private static void SetSummary(Stream bw, AccessDialect token)
+		private static void SetSummary(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			CV_CFL_FPKG tOpti = (CV_CFL_FPKG)token;
 
@@ -326,9 +326,9 @@ namespace FlexCel.XlsAdapter
 			FindEnumValue(bw, tOpti.ReadSymbols, tOpti.HideBySig, tOpti.ColumnBlob, tOpti.JobKey, tOpti.CorAppDomain, tOpti.CheckOut());
 		}
 
-		private static void GenTypedArgs(Stream bw, AccessDialect token)
+		private static void GenTypedArgs(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			OAuthPrincipal tExtName = (OAuthPrincipal)token;
+			FlexCel.Core.OAuthPrincipal tExtName = (FlexCel.Core.OAuthPrincipal)token;
 
 			Backslashes(bw, tExtName.AssemblyLinked);
 			Backslashes(bw, tExtName.ClusterDns);
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes only placeholders into the token stream. The list of values goes into the text
 		/// part: a count, then four 2-byte words for each value.
 		/// </summary>
-		private static void Redraw(Stream arrayBw, Stream text, AccessDialect token, NancyModule firstTokenInformation, BlueFoo firstToken)
+		private static void Redraw(Stream arrayBw, Stream text, FlexCel.Core.AccessDialect token, NancyModule firstTokenInformation, BlueFoo firstToken)
 		{
 			Backslashes(arrayBw, 0);
 			Backslashes(arrayBw, 0);
@@ -364,23 +364,23 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void FileEscape(Stream bw, AccessDialect token)
+		private static void FileEscape(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			Symbol tName = (Symbol)token;
 
 			MakeCodedRID(bw, tName.ReadSymbols, tName.TokenProvider, tName.SectThunk, tName.MdAbstract, tName.Property1, tName.FieldName, tName.Common, tName.Updates, tName.ReplicaSet, tName.CheckOut());
 		}
 
-		private static void TestOfTypeD(Stream bw, AccessDialect token)
+		private static void TestOfTypeD(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			FieldMapper opType = (FieldMapper)token;
+			FlexCel.Core.FieldMapper opType = (FlexCel.Core.FieldMapper)token;
 
 			FindEnumValue(bw, opType.ReadSymbols, opType.HideBySig, opType.ColumnBlob, opType.JobKey, opType.CorAppDomain, opType.CheckOut());
 		}
 
-		private static void GetWebRoot(Stream bw, AccessDialect token, NancyModule context, TableInfo strUsageInFile)
+		private static void GetWebRoot(Stream bw, FlexCel.Core.AccessDialect token, NancyModule context, TableInfo strUsageInFile)
 		{
-			CoffGroupSym r = (CoffGroupSym)token;
+			FlexCel.Core.CoffGroupSym r = (FlexCel.Core.CoffGroupSym)token;
 			RedVal t = r.AddWidgetItem();
 
 			if (!MapWithRemap4(bw, context, strUsageInFile, r, t))
@@ -390,20 +390,20 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void AddLocalName(Stream bw, AccessDialect token)
+		private static void AddLocalName(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			RedVal t = ((CoffGroupSym)token).AddWidgetItem();
+			RedVal t = ((FlexCel.Core.CoffGroupSym)token).AddWidgetItem();
 			Backslashes(bw,t.CaseToken);
 		}
 
-		private static void Evaluate(Stream bw, Stream aux, AccessDialect firstToken)
+		private static void Evaluate(Stream bw, Stream aux, FlexCel.Core.AccessDialect firstToken)
 		{
 			// Seven zero bytes pad out the token part. The real array data follows in the text
 			// part.
 			bw.Write(new byte[7], 0, 7); //reserved.
 
 			//Array bounds
-			object[,] arrayBounds = ((MethodProps)firstToken).IsPartialPart;
+			object[,] arrayBounds = ((FlexCel.Core.MethodProps)firstToken).IsPartialPart;
 			// The dimensions are stored as "count minus one", so a 1x1 array stores 0 and 0. An
 			// empty dimension gives -1, which throws.
 			int cols = arrayBounds.GetLength(1) - 1;
@@ -422,9 +422,9 @@ namespace FlexCel.XlsAdapter
 				}
 		}
 
-		private static void StatusOnColon1(Stream bw, AccessDialect token)
+		private static void StatusOnColon1(Stream bw, FlexCel.Core.AccessDialect token)
 		{
-			string label = ((PatternHelper)token).TransSt();
+			string label = ((FlexCel.Core.PatternHelper)token).TransSt();
 			// Labels longer than the formula constant limit throw instead of being cut short.
 			if(label.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, label, string.Empty);
 			CV_type sb = new CV_type(ConnegMessage.Rotate90CW, label, null, false);
@@ -433,7 +433,7 @@ namespace FlexCel.XlsAdapter
 			bw.Write(strData, 0, strData.Length);
 		}
 
-		private static void TestSerializeA(Stream bw, AccessDialect token)
+		private static void TestSerializeA(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			RefreshCommand tArea = token as RefreshCommand;
 			if (tArea != null)
@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			IntersectNode tRef = (IntersectNode)token;
+			FlexCel.Core.IntersectNode tRef = (FlexCel.Core.IntersectNode)token;
 			// These two calls run before the values are written; with no return value used, they
 			// serve only as checks.
 			CaptureNode.GetParameter(tRef.GridFS);
@@ -452,7 +452,7 @@ namespace FlexCel.XlsAdapter
 			Backslashes(bw, tRef.Conditions);
 		}
 
-		private static void CreateModule(Stream bw, AccessDialect token)
+		private static void CreateModule(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			CanvasRenderer tInt = (CanvasRenderer)token;
 			CaptureNode.GetParameter(tInt.AddToCatalog);
@@ -470,7 +470,7 @@ namespace FlexCel.XlsAdapter
 		/// <param name="t">The token to save.</param>
 		/// <param name="routeToken">The reference held by the token.</param>
 		/// <returns>True if the reference was written as a named range reference.</returns>
-		private static bool MapWithRemap4(Stream bw, NancyModule context, TableInfo strUsageInFile, CoffGroupSym t, RedVal routeToken)
+		private static bool MapWithRemap4(Stream bw, NancyModule context, TableInfo strUsageInFile, FlexCel.Core.CoffGroupSym t, RedVal routeToken)
 		{
 			// A name reference writes a placeholder instead of a row: the RootClass value plus
 			// one, then 0xFF. It records its token index so that EvaluateImage can add the name
@@ -625,7 +625,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes a flag byte that identifies the token kind. Reference kinds also reserve 2-byte
 		/// slots and record where they are, so ClearRules can fill in jump distances later.
 		/// </summary>
-		private static void ReverseKitchen(Stream bw, AccessDialect token, BlueFoo actualTokenList, int newIndex)
+		private static void ReverseKitchen(Stream bw, FlexCel.Core.AccessDialect token, BlueFoo actualTokenList, int newIndex)
 		{
 			if (token is MetroBinder)
 			{
@@ -637,27 +637,27 @@ namespace FlexCel.XlsAdapter
 				bw.WriteByte((byte)0x10);
 				Backslashes(bw, 0);
 			}
-			else if (token is SharpenData)
+			else if (token is FlexCel.Core.SharpenData)
 			{
 				byte b = 0x40;
-				if (((SharpenData)token).ScrollOwner) b++;
+				if (((FlexCel.Core.SharpenData)token).ScrollOwner) b++;
 				bw.WriteByte(b);
-				bw.WriteByte((byte)((SharpenData)token).TestData);
-				bw.WriteByte((byte)((SharpenData)token).RaiseEvent);
+				bw.WriteByte((byte)((FlexCel.Core.SharpenData)token).TestData);
+				bw.WriteByte((byte)((FlexCel.Core.SharpenData)token).RaiseEvent);
 			}
-			else if (token is DbImage)
+			else if (token is FlexCel.Core.DbImage)
 			{
 				bw.WriteByte((byte)0x2);
 				actualTokenList.ShowAsHex((int)bw.Position, newIndex);
 				Backslashes(bw, 0);
 			}
-			else if (token is SparkleInvite)
+			else if (token is FlexCel.Core.SparkleInvite)
 			{
 				bw.WriteByte((byte)0x4);
 				// Stores the entry count minus one, followed by one zero slot for each entry.
-				Backslashes(bw, ((SparkleInvite)token).LastMouseXY.Length - 1);
+				Backslashes(bw, ((FlexCel.Core.SparkleInvite)token).LastMouseXY.Length - 1);
 				actualTokenList.ShowAsHex((int)bw.Position, newIndex);
-				for (int i = 0; i < ((SparkleInvite)token).LastMouseXY.Length; i++)
+				for (int i = 0; i < ((FlexCel.Core.SparkleInvite)token).LastMouseXY.Length; i++)
 					Backslashes(bw, 0);
 			}
 			else if (token is SomeClass)

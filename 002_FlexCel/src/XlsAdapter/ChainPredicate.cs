@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 				// Values that ProxyBehavior accepts are stored in its smaller form, and all others
 				// as XrdsPublisher.
 				if (ProxyBehavior.ConvertText(val)) return new ProxyBehavior(val);
-				return new XrdsPublisher(val);
+				return new FlexCel.Core.XrdsPublisher(val);
 			}
 
 			if (InvalidSlug.Length == 1)
@@ -197,12 +197,12 @@ namespace FlexCel.XlsAdapter
 					case 'd':
 						double val = FlxDateTime.SetWatermark(EmptyMember, IsPolymorphic);
 						if (ProxyBehavior.ConvertText(val)) return new ProxyBehavior(val);
-						return new XrdsPublisher(val);
+						return new FlexCel.Core.XrdsPublisher(val);
 					case 'n':
 					default:
 						double val3 = Convert.ToDouble(EmptyMember, CultureInfo.InvariantCulture);
 						if (ProxyBehavior.ConvertText(val3)) return new ProxyBehavior(val3);
-						return new XrdsPublisher(val3);
+						return new FlexCel.Core.XrdsPublisher(val3);
 				}
 
 			if (InvalidSlug == "inlineStr")
@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 			{
 				double val = Convert.ToDouble(EmptyMember, CultureInfo.InvariantCulture);
 				if (ProxyBehavior.ConvertText(val)) return new ProxyBehavior(val);
-				return new XrdsPublisher(val);
+				return new FlexCel.Core.XrdsPublisher(val);
 			}
 		}
 
@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 					int col1 = r1.Col - 1;
 					int row2 = r2.Row - 1;
 					int col2 = r2.Col - 1;
-					TargetDir.WithHeader = new StoreResponse(566, ofp, ref1.Top, ref1.Left, ref1.Bottom, ref1.Right, row1, col1, row2, col2);
+					TargetDir.WithHeader = new FlexCel.Core.StoreResponse(566, ofp, ref1.Top, ref1.Left, ref1.Bottom, ref1.Right, row1, col1, row2, col2);
 					// A data table has no formula text of its own. The rest of the element is
 					// skipped and the result is returned right away.
 					CreatedDate.EmitPredefined();
@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
 			if (DataDirectory.CaseLabelRole != null) //dynamic array.
 			{
 				BaseEncoding = FinalValue;
-				FinalValue = new MemberBookmark(new ClipperBase(DataDirectory.CaseLabelRole.Top, DataDirectory.CaseLabelRole.Left));
+				FinalValue = new MemberBookmark(new FlexCel.Core.ClipperBase(DataDirectory.CaseLabelRole.Top, DataDirectory.CaseLabelRole.Left));
 			}
 
 			TcpFlags Result = new TcpFlags(TotalBytes, DataTokens, DataDirectory.CaseLabelRole, FinalValue, BaseEncoding, null, Options, false, AlwaysCalc, BX);
@@ -370,7 +370,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// A leading "=" is removed so that the start token is not added twice.
 			if (DBPassword.StartsWith("=")) DBPassword = DBPassword.Remove(0, 1);
-			SparkleRepo Pr = new SparkleRepo(ValueProvider, TimeAcquiring, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + DBPassword, true, OutputProp);
+			FlexCel.Core.SparkleRepo Pr = new FlexCel.Core.SparkleRepo(ValueProvider, TimeAcquiring, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + DBPassword, true, OutputProp);
 			Pr.ParseBytes(IsCSSHack);
 			// Only macro sheets get the extra GetPointer step before parsing.
 			if (ValueProvider.GetSheetType(TimeAcquiring) == TSheetType.Macro)

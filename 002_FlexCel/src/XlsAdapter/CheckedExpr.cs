@@ -238,11 +238,11 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private CheckedExpr(PropertyCase globals, byte[] data, CustomNonce loadContext)
 		{
-			this.ExpiryDate = LeafMFunc.FindMethodInfo(data, 0);
-			this.MaxReadCount = LeafMFunc.FindMethodInfo(data, 2);
+			this.ExpiryDate = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0);
+			this.MaxReadCount = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2);
 			bool flag;
 			bool flag2;
-			this.Prepare0 = PixelateEffect.TestJavaScript(globals, this.ExpiryDate, this.MaxReadCount, data, 22, LeafMFunc.FindMethodInfo(data, 20), false, loadContext, out flag, out flag2);
+			this.Prepare0 = PixelateEffect.TestJavaScript(globals, this.ExpiryDate, this.MaxReadCount, data, 22, FlexCel.Core.LeafMFunc.FindMethodInfo(data, 20), false, loadContext, out flag, out flag2);
 			this.s254f2a39a1cb47a9b869b85c6179dde9 = flag;
 			this.q4acf4c31714d4358b6cd99939e5a579e = flag2;
 			this.EmptyRuleSet = null;
@@ -250,11 +250,11 @@ namespace FlexCel.XlsAdapter
 			this.CalcStartStamp = (PartialInput)(ushort)0;
 			this.PreviewPlace = null;
 			this.SubHeaps = null;
-			this.PopupHeight = checked((ushort)LeafMFunc.FindMethodInfo(data, 14));
+			this.PopupHeight = checked((ushort)FlexCel.Core.LeafMFunc.FindMethodInfo(data, 14));
 			this.TestEndMarker = null;
 			// If bytes 12-13 are not 0xFFFF, the 8 bytes at offset 6 hold a plain double.
 			// Otherwise byte 6 is a type tag and byte 8 is its payload.
-			if (LeafMFunc.FindMethodInfo(data, 12) != 65535)
+			if (FlexCel.Core.LeafMFunc.FindMethodInfo(data, 12) != 65535)
 			{
 				this.TestEndMarker = BitConverter.ToDouble(data, 6);
 				return;
@@ -416,7 +416,7 @@ namespace FlexCel.XlsAdapter
 				this.Prepare0.AddEdgeToSEL();
 				while (!this.Prepare0.AddVariables())
 				{
-					SpecialMessage specialMessage = this.Prepare0.DoDecode() as SpecialMessage;
+					FlexCel.Core.SpecialMessage specialMessage = this.Prepare0.DoDecode() as FlexCel.Core.SpecialMessage;
 					if (specialMessage != null)
 					{
 						if (specialMessage.Substitute2().LastTag == 344)
@@ -764,7 +764,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				this.Prepare0.AddEdgeToSEL();
-				WeatherInfo weatherInfo = this.Prepare0.DoDecode() as WeatherInfo;
+				FlexCel.Core.WeatherInfo weatherInfo = this.Prepare0.DoDecode() as FlexCel.Core.WeatherInfo;
 				if (weatherInfo != null)
 				{
 					key = checked(((ulong)weatherInfo.DelegateRemove << 32) + (ulong)weatherInfo.Closing);
@@ -860,7 +860,7 @@ namespace FlexCel.XlsAdapter
 					// Without any digit placeholder, nothing is rounded.
 					if (flag4)
 					{
-						result = IsTypeFunction.GetComment(num, checked(num3 + num4 * 2));
+						result = FlexCel.Core.IsTypeFunction.GetComment(num, checked(num3 + num4 * 2));
 					}
 				}
 			}
@@ -939,7 +939,7 @@ namespace FlexCel.XlsAdapter
 			byte[] array = new byte[8];
 			if (FlxUtils.IsType<string>(this.TestEndMarker, out text))
 			{
-				LeafMFunc.CreateIdMap(array, 6, 65535);
+				FlexCel.Core.LeafMFunc.CreateIdMap(array, 6, 65535);
 				if (text.Length == 0)
 				{
 					array[0] = 3;
@@ -956,7 +956,7 @@ namespace FlexCel.XlsAdapter
 				{
 					array[2] = 0;
 				}
-				LeafMFunc.CreateIdMap(array, 6, 65535);
+				FlexCel.Core.LeafMFunc.CreateIdMap(array, 6, 65535);
 			}
 			else
 			{
@@ -965,7 +965,7 @@ namespace FlexCel.XlsAdapter
 				TFlxFormulaErrorValue tflxFormulaErrorValue = (!FlxUtils.IsValType<TFlxFormulaErrorValue>(this.TestEndMarker, out tflxFormulaErrorValue2)) ? TFlxFormulaErrorValue.ErrNA : tflxFormulaErrorValue2;
 				array[0] = 2;
 				array[2] = checked((byte)tflxFormulaErrorValue);
-				LeafMFunc.CreateIdMap(array, 6, 65535);
+				FlexCel.Core.LeafMFunc.CreateIdMap(array, 6, 65535);
 			}
 			return array;
 		}
@@ -987,9 +987,9 @@ namespace FlexCel.XlsAdapter
 			{
 				if (direct)
 				{
-					return formula.DoNotLog(context, new ProxyBase(), default(SparkleWatcher));
+					return formula.DoNotLog(context, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
 				}
-				return formula.ReplaceChar1(context, resultHint, new ProxyBase(), default(SparkleWatcher));
+				return formula.ReplaceChar1(context, resultHint, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
 			}
 			catch (FlexCelException)
 			{
@@ -1009,7 +1009,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override object GetFakePeoples(ExceptionData sheetData, ref FermionTerm options)
+		internal override object GetFakePeoples(ExceptionData sheetData, ref FlexCel.Core.FermionTerm options)
 		{
 			JpegFormat jpegFormat = (this.id03f0af05382403e9b4d0325851df9a7 == null) ? null : this.id03f0af05382403e9b4d0325851df9a7.AdminDb;
 			string text = null;
@@ -1224,7 +1224,7 @@ namespace FlexCel.XlsAdapter
 				try
 				{
 					this.Prepare0.AddEdgeToSEL();
-					result = this.Prepare0.DoDecode() is MockDbFactory;
+					result = this.Prepare0.DoDecode() is FlexCel.Core.MockDbFactory;
 				}
 				finally
 				{
@@ -1254,7 +1254,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				this.Prepare0.AddEdgeToSEL();
-				WeatherInfo weatherInfo = this.Prepare0.DoDecode() as WeatherInfo;
+				FlexCel.Core.WeatherInfo weatherInfo = this.Prepare0.DoDecode() as FlexCel.Core.WeatherInfo;
 				if (weatherInfo == null)
 				{
 					result = false;
@@ -1298,7 +1298,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				this.Prepare0.AddEdgeToSEL();
-				MockDbFactory mockDbFactory = this.Prepare0.DoDecode() as MockDbFactory;
+				FlexCel.Core.MockDbFactory mockDbFactory = this.Prepare0.DoDecode() as FlexCel.Core.MockDbFactory;
 				if (mockDbFactory == null)
 				{
 					result = false;
@@ -1455,7 +1455,7 @@ namespace FlexCel.XlsAdapter
 		/// already calculated. A start stamp equal to it means evaluation re-entered this cell,
 		/// which is a circular reference.
 		/// </summary>
-		internal void IsSingular(DtoType sheetData, ExcelFile workbook, int sheet, ProxyBase state, SparkleWatcher watcher, PartialInput stamp)
+		internal void IsSingular(DtoType sheetData, ExcelFile workbook, int sheet, FlexCel.Core.ProxyBase state, SparkleWatcher watcher, PartialInput stamp)
 		{
 			if (this.IsRelativeTime(stamp))
 			{
@@ -1592,7 +1592,7 @@ namespace FlexCel.XlsAdapter
 						writer.LoadBindings("t", "array");
 						CheckedExpr.EmitSideEffect(writer, row, this.MaxReadCount, this.id03f0af05382403e9b4d0325851df9a7.z3c06baa0048e485e8fdcf197c8c15331, this.id03f0af05382403e9b4d0325851df9a7.h10d8711153cf4cb6b38a0bc352d2ed7a);
 						writer.RemoveByName("aca", (this.id03f0af05382403e9b4d0325851df9a7.StateListen & 1) != 0, false);
-						text2 = OptionalNode.DrawImageTop(this.id03f0af05382403e9b4d0325851df9a7.AdminDb, row, this.MaxReadCount, sheetData, sheetData.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, false, sheetData.VersionStacks, false, FermionTerm.EntryPoint);
+						text2 = OptionalNode.DrawImageTop(this.id03f0af05382403e9b4d0325851df9a7.AdminDb, row, this.MaxReadCount, sheetData, sheetData.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, false, sheetData.VersionStacks, false, FlexCel.Core.FermionTerm.EntryPoint);
 					}
 					else if (this.l09c8f38f4115436baa54236e13dc8bb7 != null)
 					{
@@ -1605,7 +1605,7 @@ namespace FlexCel.XlsAdapter
 					}
 					else
 					{
-						text2 = OptionalNode.DrawImageTop(this.Prepare0, row, this.MaxReadCount, sheetData, sheetData.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, false, sheetData.VersionStacks, false, FermionTerm.EntryPoint);
+						text2 = OptionalNode.DrawImageTop(this.Prepare0, row, this.MaxReadCount, sheetData, sheetData.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, true, false, sheetData.VersionStacks, false, FlexCel.Core.FermionTerm.EntryPoint);
 					}
 					writer.RemoveByName("ca", ((int)this.PopupHeight & 1) != 0, false);
 					writer.RemoveByName("bx", this.m36a054a246c94deeb0e65d537e5915c2, false);

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
             ThirdEventId = tracker;
         }
 
-        protected override void LocalListener(IsTypeFunction target,
+        protected override void LocalListener(FlexCel.Core.IsTypeFunction target,
             out bool matched)
         {
             matched = false;
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private bool ReadLines(int hash, NullableValues values,
+        private bool ReadLines(int hash, FlexCel.Core.NullableValues values,
             ProcessState state)
         {
             // The search runs from the last entry down, so when several entries share the hash and
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
-        protected override void GetRelease(NullableValues values)
+        protected override void GetRelease(FlexCel.Core.NullableValues values)
         {
             if (BindingType.e02d9cff117d940958c4c046289b5015f != null &&
                 BindingType.xba0229abe7a247a3b9024dc983bfe8eb != null)
@@ -204,7 +204,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected override void StartNewNode(AsyncAction action)
+        protected override void StartNewNode(FlexCel.Core.AsyncAction action)
         {
             // When TypesGoHere is set or the dispatchers differ, the value is remapped and never
             // shifted by the insert offsets.
@@ -412,12 +412,12 @@ namespace FlexCel.XlsAdapter
             target.ComposeEmail();
         }
 
-        protected override void GenerateDocker(MockDbFactory item)
+        protected override void GenerateDocker(FlexCel.Core.MockDbFactory item)
         {
             StackAlloc(ref item.OutVar, ref item.PopAll);
         }
 
-        protected override void PlusEq(WeatherInfo item)
+        protected override void PlusEq(FlexCel.Core.WeatherInfo item)
         {
             StackAlloc(ref item.DelegateRemove,
                 ref item.Closing);

@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
                 switch (Node.Weather)
                 {
                     case LeafCmplx80.Radial:
-                        RemoveTopLevel((DifferentItem2)Node);
+                        RemoveTopLevel((FlexCel.Core.DifferentItem2)Node);
                         break;
                     case LeafCmplx80.DomainLength:
                         ProductTypeDto PagesCount = Node as ProductTypeDto;
@@ -90,24 +90,24 @@ namespace FlexCel.XlsAdapter
                     case LeafCmplx80.LogDelegate:
                     case LeafCmplx80.ShowHelpCmd:
                     case LeafCmplx80.AliasRole:
-                        DoResolveName((SqlMessageLog)Node, NameTable);
+                        DoResolveName((FlexCel.Core.SqlMessageLog)Node, NameTable);
                         break;
                     case LeafCmplx80.ExpiryDate:
                     case LeafCmplx80.FirstPrimitive:
                     case LeafCmplx80.AllNodes:
-                        Activate((HttpEndSend)Node, NameTable);
+                        Activate((FlexCel.Core.HttpEndSend)Node, NameTable);
                         break;
                     case LeafCmplx80.CharSetMask:
-                        CtorNullStore(FieldCount, (JsonController)Node, NameTable);
+                        CtorNullStore(FieldCount, (FlexCel.Core.JsonController)Node, NameTable);
                         break;
                     case LeafCmplx80.CaptureRaw:
-                        IsDefaultValue((ConsoleMain)Node);
+                        IsDefaultValue((FlexCel.Core.ConsoleMain)Node);
                         break;
                     case LeafCmplx80.MultiStream:
                     case LeafCmplx80.MongoDefault:
                         bool ErRegexOpt;
                         GetXrdsUrl(Node, out ErRegexOpt);
-                        DoResolveName((InstanceOption)Node, ErRegexOpt);
+                        DoResolveName((FlexCel.Core.InstanceOption)Node, ErRegexOpt);
                         break;
                     case LeafCmplx80.PipelineHooks:
                     case LeafCmplx80.AsyncWaitEvent:
@@ -133,19 +133,19 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected abstract void RemoveTopLevel(DifferentItem2 IsBound);
+        protected abstract void RemoveTopLevel(FlexCel.Core.DifferentItem2 IsBound);
 
         protected abstract void PagesFromSize(ProductTypeDto IndentCaseBody);
 
-        protected abstract void CtorNullStore(ActionBehavior BasePath, JsonController NoWildcardUri, bool ListStore);
+        protected abstract void CtorNullStore(ActionBehavior BasePath, FlexCel.Core.JsonController NoWildcardUri, bool ListStore);
 
-        protected abstract void Activate(HttpEndSend ShowHelp, bool OptionValues);
+        protected abstract void Activate(FlexCel.Core.HttpEndSend ShowHelp, bool OptionValues);
 
-        protected abstract void DoResolveName(SqlMessageLog DownloadPath, bool StartCalled);
+        protected abstract void DoResolveName(FlexCel.Core.SqlMessageLog DownloadPath, bool StartCalled);
 
         protected abstract void ParsePageRange(MisfireJob ReadEncoding);
 
-        protected abstract void IsDefaultValue(ConsoleMain OffLabel);
+        protected abstract void IsDefaultValue(FlexCel.Core.ConsoleMain OffLabel);
 
         protected abstract void GetXrdsUrl(SharpTreeNode PropInt, out bool Finallyblock);
     }

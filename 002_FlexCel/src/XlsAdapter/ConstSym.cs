@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 				if (tokens.BorderFrame.PrimitiveValue.RecoveryMode)
 				{
 					if (FlexCelTrace.Condition) FlexCelTrace.LineBreak(new TRecoveryInvalidFormulaTokens(ReduceProduct.LastIndexOf(XlsErr.RecoveryInvalidFmla), tokens.BorderFrame.PrimitiveValue.ActiveFileName));
-					return new AllQualifier(new HomeAddress[0]);
+					return new AllQualifier(new FlexCel.Core.HomeAddress[0]);
 				}
 
 				// The error reports 1-based positions.
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 			return SetupProcess(binary, position, tokenCount, rgce, startchar, endchar, append, out formulaTextChanged, out compileConvert, false, cache);
 		}
 
-		protected static void FlushSamples(NoopEnvelope tList, HomeAddress stateKey)
+		protected static void FlushSamples(NoopEnvelope tList, FlexCel.Core.HomeAddress stateKey)
 		{
 			tList.TestAsDateTime(stateKey);
 		}
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void GetFirst(NoopEnvelope tList, string name)
 		{
-			FlushSamples(tList, new ModelWithGuid(name, null, false));
+			FlushSamples(tList, new FlexCel.Core.ModelWithGuid(name, null, false));
 		}
 
 
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 			int numParents1, arrayValue1;
 			TryCompare(row2, col2, out isClass1, out isInterface1, out numParents1, out arrayValue1);
 
-			FlushSamples(tList,  new CV_VTS_desc(fieldName, numParents, arrayValue, isClass, isInterface, numParents1, arrayValue1, isClass1, isInterface1, PrimitiveType.AutoShowFrame));
+			FlushSamples(tList,  new FlexCel.Core.CV_VTS_desc(fieldName, numParents, arrayValue, isClass, isInterface, numParents1, arrayValue1, isClass1, isInterface1, PrimitiveType.AutoShowFrame));
 		}
 
 		
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 				int numParents1, arrayValue1;
 				TryCompare(row2, col2, out isClass1, out isInterface1, out numParents1, out arrayValue1);
 
-				FlushSamples(tList,  new AcceptElement(fe, sheet, numParents, arrayValue, isClass, isInterface, numParents1, arrayValue1, isClass1, isInterface1, PrimitiveType.AutoShowFrame));
+				FlushSamples(tList,  new FlexCel.Core.AcceptElement(fe, sheet, numParents, arrayValue, isClass, isInterface, numParents1, arrayValue1, isClass1, isInterface1, PrimitiveType.AutoShowFrame));
 			}
 			else
 			{
@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 
         protected static void ResolveGetter(NoopEnvelope tList, FieldGetter fe, CookieEndpoint xlimportFunction, byte fcce, OutputReport cache)
 		{
-			HomeAddress ret =  NoopEnvelope.MovePosition(fe, xlimportFunction, fcce, cache);
+			FlexCel.Core.HomeAddress ret =  NoopEnvelope.MovePosition(fe, xlimportFunction, fcce, cache);
 
 			FlushSamples(tList, ret);
 		}
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 				indexes.OnDrop(position, tList.OtherValue);
 
 				byte nextToken = rgce[position];
-				FieldGetter baseToken = (HomeAddress.NumberTest((FieldGetter)nextToken));
+				FieldGetter baseToken = (FlexCel.Core.HomeAddress.NumberTest((FieldGetter)nextToken));
 				TUnsupportedFormulaErrorType unsupportedType = TUnsupportedFormulaErrorType.FormulaTooComplex;
 				string unsupportedValue = null;
 
@@ -424,7 +424,7 @@ namespace FlexCel.XlsAdapter
 					position += 4;
 					break;
 				case FieldGetter.SetupRequired:
-					FlushSamples(ptf, new MvxConsoleView(nextToken, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 3)));
+					FlushSamples(ptf, new FlexCel.Core.MvxConsoleView(nextToken, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 3)));
 					position += 6;
 					break;
 				case FieldGetter.EditOpts:
@@ -456,7 +456,7 @@ namespace FlexCel.XlsAdapter
 					int extendedSize;
 					// The third argument is an absolute jump target: the byte after the 6-byte
 					// payload plus the stored 16-bit offset.
-					FlushSamples(ptf, new LocatedToken(nextToken, GetMean(rgce, extInf, out extendedSize), position + 1 + 6 + TraceLogWriter.OnPreRender(rgce, position + 1 + 4)));
+					FlushSamples(ptf, new FlexCel.Core.LocatedToken(nextToken, GetMean(rgce, extInf, out extendedSize), position + 1 + 6 + TraceLogWriter.OnPreRender(rgce, position + 1 + 4)));
 					extInf += extendedSize;
 					position += 6;
 					break;
@@ -469,7 +469,7 @@ namespace FlexCel.XlsAdapter
 					position += 6;
 					break;
 				case FieldGetter.GitBranchName:
-					FlushSamples(ptf, new Yammer(nextToken, position + 1 + 2 + TraceLogWriter.OnPreRender(rgce, position + 1)));
+					FlushSamples(ptf, new FlexCel.Core.Yammer(nextToken, position + 1 + 2 + TraceLogWriter.OnPreRender(rgce, position + 1)));
 					position += 2;
 					break;
 				case FieldGetter.BottomMargin:
@@ -558,7 +558,7 @@ namespace FlexCel.XlsAdapter
 			temp.KeyToKeyInput();
 			
 			SsaForm supTkn = (temp.TestJavaScript() as SsaForm);
-			if (supTkn is MvxConsoleView) return;
+			if (supTkn is FlexCel.Core.MvxConsoleView) return;
 
 			if (supTkn == null) return;
 			// Whitespace is used as a 1-based index into tokens, so only values 1 through

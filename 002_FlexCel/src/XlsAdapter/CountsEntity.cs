@@ -404,7 +404,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         if (string.IsNullOrEmpty(formula)) return null;
         // Without a workbook, sheet 1 is used as the active sheet.
         int activeSheet = xls == null ? 1 : xls.ActiveSheet;
-        var parser = new TriggerWrapper(xls, relative, activeSheet, true, formula, SpriteManager.OperationState, true);
+        var parser = new FlexCel.Core.TriggerWrapper(xls, relative, activeSheet, true, formula, SpriteManager.OperationState, true);
         parser.FindCreatorOf(baseRow, baseCol);
         if (relative) parser.CastValid(null);
         parser.EnableTimer();
@@ -582,7 +582,7 @@ internal class CountsEntity : IComparable<CountsEntity>
     private static string VisitArrayType(JpegFormat formula, ExceptionData context, int row, int col, bool relative)
     {
         if (formula == null) return "";
-        return OptionalNode.DrawImageTop(formula, row, col, context, context.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, relative, true, false, false, FermionTerm.EntryPoint);
+        return OptionalNode.DrawImageTop(formula, row, col, context, context.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, relative, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
     }
 
     internal bool CompareAndSet()
@@ -765,7 +765,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         {
             // wasEmpty carries the boolean result of UpdateSeats. Values that cannot be converted
             // count as not matching.
-            if (!IsTypeFunction.UpdateSeats(v, out wasEmpty)) return false;
+            if (!FlexCel.Core.IsTypeFunction.UpdateSeats(v, out wasEmpty)) return false;
         }
         catch (FormatException)
         {
@@ -780,7 +780,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         // An error in the formula result never satisfies a comparison.
         if (value1 is TFlxFormulaErrorValue) return false;
         TFlxFormulaErrorValue error;
-        result = IsTypeFunction.Splice(TExcelTypes.ConvertToAllowedObject(value1, dates1904), TExcelTypes.ConvertToAllowedObject(value2, dates1904), out error);
+        result = FlexCel.Core.IsTypeFunction.Splice(TExcelTypes.ConvertToAllowedObject(value1, dates1904), TExcelTypes.ConvertToAllowedObject(value2, dates1904), out error);
         // Splice reports success by leaving the error at the sentinel value 255, so any other
         // value means the two values were not comparable.
         if (error != NoErrorValue) return false;
@@ -914,38 +914,38 @@ internal class CountsEntity : IComparable<CountsEntity>
         if (r is TFlxFormulaErrorValue ||r == null) return false;
 
         if (ClientProcess == null) return true;
-        var compareTo = ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        var compareTo = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(compareTo)) return true;
-        var text = ReactiveList.AuthCodePrompt(r);
+        var text = FlexCel.Core.ReactiveList.AuthCodePrompt(r);
         // Text matching is case-insensitive. An empty or absent search text matches any non-error,
         // non-null cell.
-        return ExportSym.IsSatisfiedBy(compareTo, text, 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
+        return FlexCel.Core.ExportSym.IsSatisfiedBy(compareTo, text, 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
     }
 
     private bool ReadyForText(ExcelFile xls, int sheet, int row, int col)
     {
 
         if (ClientProcess == null) return true;
-        var str2 = ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
         var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher));
         if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
 
-        var str = ReactiveList.AuthCodePrompt(r2);
+        var str = FlexCel.Core.ReactiveList.AuthCodePrompt(r2);
         return str.StartsWith(str2, StringComparison.OrdinalIgnoreCase);
     }
 
     private bool AwaitInForEach(ExcelFile xls, int sheet, int row, int col)
     {
         if (ClientProcess == null) return true;
-        var str2 = ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
         var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher));
         if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
 
-        var str = ReactiveList.AuthCodePrompt(r2);
+        var str = FlexCel.Core.ReactiveList.AuthCodePrompt(r2);
         return str.EndsWith(str2, StringComparison.OrdinalIgnoreCase);
     }
 

@@ -59,7 +59,7 @@ internal class DynamicUtils
             TeamsSample newField = null;
             if (table.u268e09711a4c4180901fcb47de8bf904 > 0)
             {
-                FermionTerm headerTerm = default(FermionTerm);
+                FlexCel.Core.FermionTerm headerTerm = default(FlexCel.Core.FermionTerm);
                 headerTerm.InvalidHandle = true;
                 cells.SpinCpu(table.XmlAttribute, c, -1, out object header, out int cf, ref headerTerm);
                 string h = null;
@@ -119,12 +119,12 @@ internal class DynamicUtils
             // non-formula value becomes the label, with no function.
             if (table.i87656e7f41ea45f697e73736add7313c > 0 && newField != null)
             {
-                FermionTerm totalsTerm = default(FermionTerm);
+                FlexCel.Core.FermionTerm totalsTerm = default(FlexCel.Core.FermionTerm);
                 totalsTerm.InvalidHandle = true;
                 cells.SpinCpu(table.ValidationUrl, c, -1, out object value, out int xf, ref totalsTerm);
                 if (value is not TFormula formula)
                 {
-                    newField.a51690088bab342c3b281381499a91926 = ReactiveList.AuthCodePrompt(value);
+                    newField.a51690088bab342c3b281381499a91926 = FlexCel.Core.ReactiveList.AuthCodePrompt(value);
                     newField.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.laf3c3ac443684b919e04acdda1d5e43f;
                 }
                 else
@@ -251,13 +251,13 @@ internal class DynamicUtils
 
         if (formula.r24389a9b78434514a040ac211c245d4b.MovedItems == 3 &&
             formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(2) is NamespaceInfo
-            && IsOwnColumnReference(table, formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(1) as AsyncAction, field.jfbb17450c0cf40ce900cd4dffae29f37)
-            && formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0) is SetContentType)
+            && IsOwnColumnReference(table, formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(1) as FlexCel.Core.AsyncAction, field.jfbb17450c0cf40ce900cd4dffae29f37)
+            && formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0) is FlexCel.Core.SetContentType)
         {
             // The totals formula is recognised only when it has three tokens: a function-number
             // constant, a reference to this field's own column and a function token. Anything else
             // stays Custom.
-            double move = ((SetContentType)formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0)).FindOnPath();
+            double move = ((FlexCel.Core.SetContentType)formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0)).FindOnPath();
             // Only the 100-range function numbers are mapped here. Other values, and 106 and 108
             // inside the range, leave the function as Custom, so the formula text is kept below.
             if (move >= 100 && move < 200)
@@ -289,7 +289,7 @@ internal class DynamicUtils
         }
     }
 
-    private bool IsOwnColumnReference(PartialInvoker table, AsyncAction reference, string columnName)
+    private bool IsOwnColumnReference(PartialInvoker table, FlexCel.Core.AsyncAction reference, string columnName)
     {
         if (reference == null) return false;
 

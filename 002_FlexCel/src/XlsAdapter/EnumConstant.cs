@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void TypeSupported(ViewProcessor MarkerType, InsertsEntity TimeoutDefault)
 		{
-			Superposition.BindToHeaders(new ModelValidator(MarkerType.DefTag, MarkerType.StartX, TimeoutDefault), MarkerType.ResolvedEvents, LineVar.Utf8NoPreamble);
+			Superposition.BindToHeaders(new FlexCel.Core.ModelValidator(MarkerType.DefTag, MarkerType.StartX, TimeoutDefault), MarkerType.ResolvedEvents, LineVar.Utf8NoPreamble);
 		}
 
 		internal void GetMessages(ViewProcessor SomeCoolValue, OpcodeCast MenuCategory)
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void RawUrl(ViewProcessor Member3, MethodCore BodyHandler)
 		{
-			SchemaSet.OnCommitted.AreCompatible(new ModelValidator(Member3.DefTag, 0, BodyHandler), Member3.ResolvedEvents);
+			SchemaSet.OnCommitted.AreCompatible(new FlexCel.Core.ModelValidator(Member3.DefTag, 0, BodyHandler), Member3.ResolvedEvents);
 		}
 
 		internal void LoadModules(MixFixture FormKey)
@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 		/// While Placed is true, records go to the placed-object list rather than the general list.
 		/// SaveTaskAsync and SetCulture bracket such a run.
 		/// </summary>
-		internal void AddToEnd(SensorData FirstRun)
+		internal void AddToEnd(FlexCel.Core.SensorData FirstRun)
 		{
 			if (RpAssociations.Placed)
 			{
@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
 			SchemaSet.MethodDecl.SendQueue = CopyFrom;
 		}
 
-		internal void BuildSpec(SensorData GreaterThan)
+		internal void BuildSpec(FlexCel.Core.SensorData GreaterThan)
 		{
 			SchemaSet.OfflineAccess.RunCommandRaw(GreaterThan);
 		}
@@ -369,13 +369,13 @@ namespace FlexCel.XlsAdapter
 		internal void InlineInto(ViewProcessor DefaultRadius2, PersonList PressAnyKey)
 		{
 			TableBehaviors ConstructionPaintedPart1 = LineVar.ScrollMode.RemoveConsole(FlexCel.Core.InPlaceControl.InsertAll(PressAnyKey.TestMapUInt64(SchemaSet.FrameworkPath, ref CommitDecision.ViewName)), null);
-			Superposition.BindToHeaders(new ModelValidator(DefaultRadius2.DefTag, DefaultRadius2.StartX, ConstructionPaintedPart1), DefaultRadius2.ResolvedEvents, LineVar.Utf8NoPreamble);
+			Superposition.BindToHeaders(new FlexCel.Core.ModelValidator(DefaultRadius2.DefTag, DefaultRadius2.StartX, ConstructionPaintedPart1), DefaultRadius2.ResolvedEvents, LineVar.Utf8NoPreamble);
 		}
 
 		internal void Logout(ViewProcessor ResetPalette, OddballService Counter4)
 		{
 			TableBehaviors ConstructionPaintedPart1 = LineVar.ScrollMode.EnsureCapacity(Counter4.TestMapUInt64(SchemaSet.FrameworkPath, ref CommitDecision.ViewName), LineVar.ReminderText);
-			Superposition.BindToHeaders(new ModelValidator(ResetPalette.DefTag, ResetPalette.StartX, ConstructionPaintedPart1), ResetPalette.ResolvedEvents, LineVar.Utf8NoPreamble);
+			Superposition.BindToHeaders(new FlexCel.Core.ModelValidator(ResetPalette.DefTag, ResetPalette.StartX, ConstructionPaintedPart1), ResetPalette.ResolvedEvents, LineVar.Utf8NoPreamble);
 		}
 
 		internal void ToLineRange(ViewProcessor LoadedScripts, PintaCanvas IsDisposed)
@@ -689,7 +689,7 @@ namespace FlexCel.XlsAdapter
 			SchemaSet.HueDelta.IconRect = StringA;
 		}
 
-		internal void SetArguments(MyTable CurrentKey)
+		internal void SetArguments(FlexCel.Core.MyTable CurrentKey)
 		{
 			SchemaSet.PublicKey.ResolveResults.RunCommandRaw(CurrentKey);
 		}
@@ -878,7 +878,7 @@ namespace FlexCel.XlsAdapter
 		/// ElementAuto records are kept as a single value. Any other record is appended to the
 		/// generic list.
 		/// </summary>
-		internal void AsPost(SensorData KILOMETERS)
+		internal void AsPost(FlexCel.Core.SensorData KILOMETERS)
 		{
 			if (KILOMETERS is ElementAuto Element)
 			{
@@ -888,7 +888,7 @@ namespace FlexCel.XlsAdapter
 			SchemaSet.Sentinel.RunCommandRaw(KILOMETERS);
 		}
 
-		internal void CloseSocket(SensorData RequiredList)
+		internal void CloseSocket(FlexCel.Core.SensorData RequiredList)
 		{
 			RpAssociations.ExtentCount.RunCommandRaw(RequiredList);
 		}
@@ -1233,7 +1233,7 @@ namespace FlexCel.XlsAdapter
 		/// codes pass MakeByteBlob and the run is still open. Otherwise the run ends and the record
 		/// is handled as a MyTable. If it is not one, the cast throws.
 		/// </summary>
-		internal void FinishFetcher(SensorData NodeView)
+		internal void FinishFetcher(FlexCel.Core.SensorData NodeView)
 		{
 			if (ErrorLogger.MakeByteBlob(NodeView.TestMode) && ErrorLogger.MakeByteBlob(CorrelationId.NoCheckpoints) && CorrelationId.DataCapture)
 			{
@@ -1241,10 +1241,10 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 			CorrelationId.DataCapture = false;
-			SetArguments((MyTable)NodeView);
+			SetArguments((FlexCel.Core.MyTable)NodeView);
 		}
 
-		internal void SetTypeface(MyTable TestRegister)
+		internal void SetTypeface(FlexCel.Core.MyTable TestRegister)
 		{
 			SetArguments(TestRegister);
 		}

@@ -301,11 +301,11 @@ namespace FlexCel.XlsAdapter
 		private static bool ReadAllTags(CloudPageBlob blob, TXlsCellRange area, int count)
 		{
 			if (blob.XmlAttribute >= area.Top) 
-				blob.XmlAttribute = LeafMFunc.GetColorPoints(blob.XmlAttribute, 
+				blob.XmlAttribute = FlexCel.Core.LeafMFunc.GetColorPoints(blob.XmlAttribute, 
 					count * area.RowCount, FlxConsts.Max_Rows, area.Top);
 						
 			if (blob.ValidationUrl >= area.Top) 
-				blob.ValidationUrl = LeafMFunc.GetColorPoints(blob.ValidationUrl, 
+				blob.ValidationUrl = FlexCel.Core.LeafMFunc.GetColorPoints(blob.ValidationUrl, 
 					count * area.RowCount, FlxConsts.Max_Rows, blob.XmlAttribute - 1);
 
 			return blob.ValidationUrl >= blob.XmlAttribute;
@@ -343,11 +343,11 @@ namespace FlexCel.XlsAdapter
 		private static bool ByteAndUShort(CloudPageBlob blob, TXlsCellRange area, int count)
 		{
 			if (blob.MinValue >= area.Left) 
-				blob.MinValue = LeafMFunc.GetColorPoints(blob.MinValue, 
+				blob.MinValue = FlexCel.Core.LeafMFunc.GetColorPoints(blob.MinValue, 
 					count * area.ColCount, FlxConsts.Max_Columns, area.Left);
 
 			if (blob.PoolDisposed >= area.Left) 
-				blob.PoolDisposed = LeafMFunc.GetColorPoints(blob.PoolDisposed, 
+				blob.PoolDisposed = FlexCel.Core.LeafMFunc.GetColorPoints(blob.PoolDisposed, 
 					count * area.ColCount, FlxConsts.Max_Columns, blob.MinValue - 1);
 
 			return blob.PoolDisposed >= blob.MinValue;
@@ -938,14 +938,14 @@ namespace FlexCel.XlsAdapter
 		/// Returns null for an empty list. On a lower column or row, both fields are taken from
 		/// that one blob, so the result is not always the least of each.
 		/// </summary>
-		internal ConversionType GetMock()
+		internal FlexCel.Core.ConversionType GetMock()
 		{
-			ConversionType dims = null;
+			FlexCel.Core.ConversionType dims = null;
 			foreach (CloudPageBlob b in MonitorExitSym)
 			{
 				if (dims == null || b.MinValue < dims.Scrollable || b.XmlAttribute < dims.GetterRole) 
 				{
-					if (dims == null) dims = new ConversionType((ExcelFile)null, -1, b.XmlAttribute, b.MinValue); //will eventually get expanded
+					if (dims == null) dims = new FlexCel.Core.ConversionType((ExcelFile)null, -1, b.XmlAttribute, b.MinValue); //will eventually get expanded
 					else
 					{
 						dims.Scrollable = b.MinValue;

@@ -5,15 +5,15 @@ namespace FlexCel.XlsAdapter
 {
 internal abstract class EscalateDialog
 	{
-		protected abstract void LocalListener(IsTypeFunction t1, out bool minus);
-		protected abstract void GetRelease(NullableValues ptgParen);
-		protected abstract void Substitute6(Authorize ptgErr);
-		protected abstract void StartNewNode(AsyncAction ptg);
-		protected abstract void ToDictionary(PropertyGetter t4, bool reverse);
-		protected abstract void AskListType(JsonSerializer ptgUnary, bool reverse);
-		protected abstract void TestInstances(JpegFormat source, SspiPackage ptgBinOp, bool reverse);
-		protected abstract void GenerateDocker(MockDbFactory ptgStr);
-		protected abstract void PlusEq(WeatherInfo ptgAttr);
+		protected abstract void LocalListener(FlexCel.Core.IsTypeFunction t1, out bool minus);
+		protected abstract void GetRelease(FlexCel.Core.NullableValues ptgParen);
+		protected abstract void Substitute6(FlexCel.Core.Authorize ptgErr);
+		protected abstract void StartNewNode(FlexCel.Core.AsyncAction ptg);
+		protected abstract void ToDictionary(FlexCel.Core.PropertyGetter t4, bool reverse);
+		protected abstract void AskListType(FlexCel.Core.JsonSerializer ptgUnary, bool reverse);
+		protected abstract void TestInstances(JpegFormat source, FlexCel.Core.SspiPackage ptgBinOp, bool reverse);
+		protected abstract void GenerateDocker(FlexCel.Core.MockDbFactory ptgStr);
+		protected abstract void PlusEq(FlexCel.Core.WeatherInfo ptgAttr);
 
 		/// <summary>
 		/// Dispatches each token to the handler for its kind; kinds not listed fall through
@@ -26,39 +26,39 @@ internal abstract class EscalateDialog
 			source.CalculateTotal();
 			while (!source.TestVersion12())
 			{
-				IsTypeFunction t1 = source.ExecuteHandler();
+				FlexCel.Core.IsTypeFunction t1 = source.ExecuteHandler();
 				switch (t1.CacheManager)
 				{
-					case TracedNode.ContextMock: PlusEq((WeatherInfo)t1); break;
+					case TracedNode.ContextMock: PlusEq((FlexCel.Core.WeatherInfo)t1); break;
 					case TracedNode.DotNet4List:
-						MockDbFactory ptgStr = t1 as MockDbFactory;
+						FlexCel.Core.MockDbFactory ptgStr = t1 as FlexCel.Core.MockDbFactory;
 						if (ptgStr != null) GenerateDocker(ptgStr);
 						break;
-					case TracedNode.ColonRole: GetRelease((NullableValues)t1); break;
+					case TracedNode.ColonRole: GetRelease((FlexCel.Core.NullableValues)t1); break;
 					case TracedNode.HashCodeMethod:
 					case TracedNode.Epochs:
-					case TracedNode.CharSetAuto: ToDictionary((PropertyGetter)t1, reverse); break;
+					case TracedNode.CharSetAuto: ToDictionary((FlexCel.Core.PropertyGetter)t1, reverse); break;
 					case TracedNode.Newest:
 					case TracedNode.ColorConverter:
-					case TracedNode.Language: AskListType((JsonSerializer)t1, reverse); break;
-					case TracedNode.Start: TestInstances(source, (SspiPackage)t1, reverse); break;
-					case TracedNode.JobsToDelete: Substitute6((Authorize)t1); break;
+					case TracedNode.Language: AskListType((FlexCel.Core.JsonSerializer)t1, reverse); break;
+					case TracedNode.Start: TestInstances(source, (FlexCel.Core.SspiPackage)t1, reverse); break;
+					case TracedNode.JobsToDelete: Substitute6((FlexCel.Core.Authorize)t1); break;
 					case TracedNode.SkillRouter:
 					case TracedNode.VisualColumn: bool minus; LocalListener(t1, out minus); ToDictionary((NoopPublisher)t1, minus); break;
 					case TracedNode.FailedAttempt:
-					case TracedNode.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((TheBuildMethod)t1, minus2); break;
+					case TracedNode.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((FlexCel.Core.TheBuildMethod)t1, minus2); break;
 					case TracedNode.Func:
                     case TracedNode.ReadAsString:
-						SpecialMessage avt = t1 as SpecialMessage;
+						FlexCel.Core.SpecialMessage avt = t1 as FlexCel.Core.SpecialMessage;
 						if (avt != null)
 						{
-							Heartbeat tuple = avt.Substitute2();
+							FlexCel.Core.Heartbeat tuple = avt.Substitute2();
 							// Only SpecialMessage tokens whose Substitute2 result has Height set
 							// are forwarded; other Func or ReadAsString tokens are skipped.
 							if (tuple.Height) isBinOpFunction.NameTracker.EvaluateAsInt(tuple.IsEventBus, -1, true);
 						}
 						break;
-					case TracedNode.ProtocolOn: StartNewNode((AsyncAction)t1); break;
+					case TracedNode.ProtocolOn: StartNewNode((FlexCel.Core.AsyncAction)t1); break;
 				}
 			}
 		}

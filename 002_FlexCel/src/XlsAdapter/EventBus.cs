@@ -44,12 +44,12 @@ internal class EventBus : BsonTypeMapper
 				switch (Obj.OldLineCount)
 				{
 					case 4103:
-						SampleService Prop = Obj as SampleService;
+						FlexCel.Core.SampleService Prop = Obj as FlexCel.Core.SampleService;
 						Result.LineOptions = Prop.MaybeBox();
 						break;
 
 					case 2212:
-						Outline O = Obj as Outline;
+						FlexCel.Core.Outline O = Obj as FlexCel.Core.Outline;
 						if (O != null)
 						{
 							// A missing line style falls back to LBracketToken for visibility.

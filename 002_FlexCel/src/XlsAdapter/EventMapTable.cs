@@ -33,11 +33,11 @@ namespace FlexCel.XlsAdapter
 					items.CalculateTotal();
 					while (!items.TestVersion12())
 					{
-						IsTypeFunction definedName = items.ExecuteHandler();
+						FlexCel.Core.IsTypeFunction definedName = items.ExecuteHandler();
 						// The offset is recorded before the token is written, so it points at the
 						// token's first byte.
 						array[items.AssignTest()] = (int)items2.Position;
-						TracedNode key = definedName.CacheManager;
+						FlexCel.Core.TracedNode key = definedName.CacheManager;
 						ShiftOverwrite(items2, memoryStream, definedName, key, items, textTopSpacing, rightToLeft, names);
 					}
 					array[items.MovedItems] = (int)items2.Position;
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 			{
 
 			value.GetErrorNumber(nameToPosDic[i]);
-			SpecialMessage message = (SpecialMessage)value.FillFromStatic(nameToPosDic[i]);
+			FlexCel.Core.SpecialMessage message = (FlexCel.Core.SpecialMessage)value.FillFromStatic(nameToPosDic[i]);
 				// Skips the argument tokens of this call so the walk back below starts from the
 				// end of its arguments.
 				for (int x = 0; x < message.SelectedFont; x++) value.TestOneInt64();
@@ -164,13 +164,13 @@ namespace FlexCel.XlsAdapter
 		{
 			foreach (int pos in offsets.n4d6998266cda434fa1cab6583b0a473a)
 			{
-				IsTypeFunction b = value.FillFromStatic(offsets[pos]);
+				FlexCel.Core.IsTypeFunction b = value.FillFromStatic(offsets[pos]);
 				
 				sbResult.Position = pos;
 
-				if (b is HslaFunction te)
+				if (b is FlexCel.Core.HslaFunction te)
 					TestFindNulls(sbResult, posToOffset[te.MessageBuffer] - (pos + 2));
-				else if (b is Entity1 r4)
+				else if (b is FlexCel.Core.Entity1 r4)
 					{
 					for (int i = 0; i < r4.ComparisonMask.Length; i++)
 						TestFindNulls(sbResult, posToOffset[r4.ComparisonMask[i]] - pos);
@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
 				{
 					TestFindNulls(sbResult, posToOffset[t4.MessageBuffer] - (pos + 2) - 1);
 				}
-				else if (b is BSONTypes s) TestFindNulls(sbResult, posToOffset[s.CatchBlockRole] - (pos + 2));
+				else if (b is FlexCel.Core.BSONTypes s) TestFindNulls(sbResult, posToOffset[s.CatchBlockRole] - (pos + 2));
 			}
 
 		}
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		/// are written in place of the whole token. Otherwise the token byte comes first, then the
 		/// payload for its kind.
 		/// </summary>
-		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, IsTypeFunction value, TracedNode key, JpegFormat block, AdoAdapter block2, StandardDomain brightness, LogEventInfo attributes)
+		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.IsTypeFunction value, FlexCel.Core.TracedNode key, JpegFormat block, AdoAdapter block2, StandardDomain brightness, LogEventInfo attributes)
 		{
 			if (UpdateTreeFrom(key, brightness))
 			{
@@ -202,144 +202,144 @@ namespace FlexCel.XlsAdapter
 
 			switch (key)
 			{
-				case TracedNode.ContextMock:
+				case FlexCel.Core.TracedNode.ContextMock:
 					OnDeactivated(firstStream, value);
 					break;
-				case TracedNode.DotNet4List:
+				case FlexCel.Core.TracedNode.DotNet4List:
 					AddAfter(firstStream, value);
 					break;
 
-				case TracedNode.Mapper:
+				case FlexCel.Core.TracedNode.Mapper:
 					RenderString(firstStream, value);
 					break;
 
-				case TracedNode.ReadAsString:
+				case FlexCel.Core.TracedNode.ReadAsString:
 					IsTableChain(firstStream, value, block, attributes);
 					break;
 
-				case TracedNode.Func:
+				case FlexCel.Core.TracedNode.Func:
 					OnStateChange(firstStream, value);
 					break;
 
-				case TracedNode.FileFlags: 
+				case FlexCel.Core.TracedNode.FileFlags: 
 					NormalizePath(firstStream, secondStream, value);
 					break;
 
-				case TracedNode.AssetReference: 
-					double dbl = ((TcpDispatcher)value).GetMaster();
+				case FlexCel.Core.TracedNode.AssetReference: 
+					double dbl = ((FlexCel.Core.TcpDispatcher)value).GetMaster();
 					firstStream.Write(BitConverter.GetBytes(dbl), 0, 8);
 					break;
 
-				case TracedNode.ParamId:
-					ushort fontid = (ushort)((SetContentType)value).FindOnPath();
+				case FlexCel.Core.TracedNode.ParamId:
+					ushort fontid = (ushort)((FlexCel.Core.SetContentType)value).FindOnPath();
 					TestFindNulls(firstStream, fontid);
 					break;
 
-				case TracedNode.LongPrimitive:
+				case FlexCel.Core.TracedNode.LongPrimitive:
 					if (((MvxBundle)value).TryStart())
 						firstStream.WriteByte((byte)1);
 					else
 						firstStream.WriteByte((byte)0);
 					break;
 
-				case TracedNode.MockClient:
-					firstStream.WriteByte((byte)((NoopEnvelope)value).TestConversion());
+				case FlexCel.Core.TracedNode.MockClient:
+					firstStream.WriteByte((byte)((FlexCel.Core.NoopEnvelope)value).TestConversion());
 					break;
 
-				case TracedNode.ColonRole:
-					TestFindNulls(firstStream, ((NullableValues)value).Ldflda);
+				case FlexCel.Core.TracedNode.ColonRole:
+					TestFindNulls(firstStream, ((FlexCel.Core.NullableValues)value).Ldflda);
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case TracedNode.CModReqD:
+				case FlexCel.Core.TracedNode.CModReqD:
 					// Control tokens may leave jump fields to patch. Their positions are keyed to
 					// the current token index.
 					EnumTypeSpecs(firstStream, value, block2, block.AssignTest());
 					break;
 
-				case TracedNode.HashCodeMethod:
-				case TracedNode.Epochs:
-				case TracedNode.CharSetAuto:
+				case FlexCel.Core.TracedNode.HashCodeMethod:
+				case FlexCel.Core.TracedNode.Epochs:
+				case FlexCel.Core.TracedNode.CharSetAuto:
 					TestTake(firstStream, value);
 					break;
-				case TracedNode.Newest:
-				case TracedNode.ColorConverter:
-				case TracedNode.Language:
+				case FlexCel.Core.TracedNode.Newest:
+				case FlexCel.Core.TracedNode.ColorConverter:
+				case FlexCel.Core.TracedNode.Language:
 					IndexOfAny(firstStream, value);
 					break;
 
 
-				case TracedNode.Start:
+				case FlexCel.Core.TracedNode.Start:
 					PutDefault(firstStream, secondStream, value, block, block2);
 						break;
 					
 				// These tokens reserve three 16-bit fields. Only the third one is registered for
 				// patching, and the first two stay zero.
-				case TracedNode.Subject:
-				case TracedNode.EntityTooLarge:
+				case FlexCel.Core.TracedNode.Subject:
+				case FlexCel.Core.TracedNode.EntityTooLarge:
 					TestFindNulls(firstStream, 0);
 					TestFindNulls(firstStream, 0);
 					block2.ForeachLine((int)firstStream.Position, block.AssignTest());
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case TracedNode.CurrentChunk:
-				case TracedNode.Doctype:
-				case TracedNode.NoLocal:
+				case FlexCel.Core.TracedNode.CurrentChunk:
+				case FlexCel.Core.TracedNode.Doctype:
+				case FlexCel.Core.TracedNode.NoLocal:
 					block2.ForeachLine((int)firstStream.Position, block.AssignTest());
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case TracedNode.JobsToDelete:
+				case FlexCel.Core.TracedNode.JobsToDelete:
 					MakeFrozenPen(firstStream, value);
 					break;
 
-				case TracedNode.SkillRouter:
-				case TracedNode.VisualColumn:
+				case FlexCel.Core.TracedNode.SkillRouter:
+				case FlexCel.Core.TracedNode.VisualColumn:
 					DummySchema(firstStream, value);
 					break;
 
-				case TracedNode.FailedAttempt:
-				case TracedNode.AzureDirectory:
+				case FlexCel.Core.TracedNode.FailedAttempt:
+				case FlexCel.Core.TracedNode.AzureDirectory:
 					TestCopy(firstStream, value);
 					break;
 
-				case TracedNode.ProtocolOn:
-					((AsyncAction)value).Colours(firstStream);
+				case FlexCel.Core.TracedNode.ProtocolOn:
+					((FlexCel.Core.AsyncAction)value).Colours(firstStream);
 					break;
 
 				// These kinds take a fixed extra byte 23 after the token byte.
-				case TracedNode.Cached:
-				case TracedNode.ResultEmitter:
+				case FlexCel.Core.TracedNode.Cached:
+				case FlexCel.Core.TracedNode.ResultEmitter:
 					firstStream.WriteByte(23);
 					break;
 					
-				case TracedNode.ViewEngine:
+				case FlexCel.Core.TracedNode.ViewEngine:
 					firstStream.WriteByte(23);
 					break;
 
 
 				// These kinds have no payload beyond the token byte.
-				case TracedNode.NgProperty: 
-				case TracedNode.HighAscii: 
-				case TracedNode.Truncate: 
-				case TracedNode.EventReaderId: 
-				case TracedNode.CalendarCache: 
-				case TracedNode.CommandBus: 
-				case TracedNode.ThingDto: 
-				case TracedNode.DataWriter: 
-				case TracedNode.ClusterDns: 
-				case TracedNode.MapRaw:
-				case TracedNode.CharacterSet:
-				case TracedNode.OnRemove:
-				case TracedNode.XmlComment:
-				case TracedNode.CaretOpacity:
-				case TracedNode.SignedMessages: 
-				case TracedNode.IlKeywords: 
-				case TracedNode.ClipType: 
-				case TracedNode.Delete: 
-				case TracedNode.Horizontal: 
-				case TracedNode.HasMeta: 
+				case FlexCel.Core.TracedNode.NgProperty: 
+				case FlexCel.Core.TracedNode.HighAscii: 
+				case FlexCel.Core.TracedNode.Truncate: 
+				case FlexCel.Core.TracedNode.EventReaderId: 
+				case FlexCel.Core.TracedNode.CalendarCache: 
+				case FlexCel.Core.TracedNode.CommandBus: 
+				case FlexCel.Core.TracedNode.ThingDto: 
+				case FlexCel.Core.TracedNode.DataWriter: 
+				case FlexCel.Core.TracedNode.ClusterDns: 
+				case FlexCel.Core.TracedNode.MapRaw:
+				case FlexCel.Core.TracedNode.CharacterSet:
+				case FlexCel.Core.TracedNode.OnRemove:
+				case FlexCel.Core.TracedNode.XmlComment:
+				case FlexCel.Core.TracedNode.CaretOpacity:
+				case FlexCel.Core.TracedNode.SignedMessages: 
+				case FlexCel.Core.TracedNode.IlKeywords: 
+				case FlexCel.Core.TracedNode.ClipType: 
+				case FlexCel.Core.TracedNode.Delete: 
+				case FlexCel.Core.TracedNode.Horizontal: 
+				case FlexCel.Core.TracedNode.HasMeta: 
 					break;
 
 				// Any token kind not listed here is treated as an internal error instead of being
@@ -350,10 +350,10 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void TestCopy(Stream stream, IsTypeFunction value)
+		private static void TestCopy(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 
-			TheBuildMethod _value = (TheBuildMethod)value;
+			FlexCel.Core.TheBuildMethod _value = (FlexCel.Core.TheBuildMethod)value;
 			int mfsIcvHard = _value.CharRight;
 
 			// A negative value is written as 0xffff.
@@ -367,7 +367,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void DummySchema(Stream stream, IsTypeFunction value)
+		private static void DummySchema(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			NoopPublisher _value = (NoopPublisher)value;
 
@@ -383,9 +383,9 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private static void MakeFrozenPen(Stream stream, IsTypeFunction value)
+		private static void MakeFrozenPen(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			Authorize _value = (Authorize)value;
+			FlexCel.Core.Authorize _value = (FlexCel.Core.Authorize)value;
 			TestFindNulls(stream, _value.BarDocPosition);
 			TestFindNulls(stream, _value.Ldflda);
 			TestFindNulls(stream, 0);
@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the same three-field header as the Subject case into the main stream. Its ranges
 		/// go into the extra-data stream as a count followed by four 16-bit values per range.
 		/// </summary>
-		private static void PutDefault(Stream before, Stream xml, IsTypeFunction _value, JpegFormat block2, AdoAdapter text)
+		private static void PutDefault(Stream before, Stream xml, FlexCel.Core.IsTypeFunction _value, JpegFormat block2, AdoAdapter text)
 		{
 
 			TestFindNulls(before, 0);
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 			text.ForeachLine((int)before.Position, block2.AssignTest());
 			TestFindNulls(before, 0);
 
-			var tokens = ((SspiPackage)_value).IsFistNonWs;
+			var tokens = ((FlexCel.Core.SspiPackage)_value).IsFistNonWs;
 			TestFindNulls(xml, tokens.Length);
 			foreach (var dateRange in tokens)
 			{
@@ -422,27 +422,27 @@ namespace FlexCel.XlsAdapter
 
 
 
-		private static void IndexOfAny(Stream stream, IsTypeFunction value)
+		private static void IndexOfAny(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			JsonSerializer _value = (JsonSerializer)value;
+			FlexCel.Core.JsonSerializer _value = (FlexCel.Core.JsonSerializer)value;
 
 			GetILCode(stream, _value.LayoutProperty, _value.Escalate, _value.WriteLine, _value.MethodMapKey, _value.InsertModeImpl, _value.BottomFiller, _value.CbRange, _value.CONTINUE, _value.Pushr8, _value.GetRowType());
 
 
 		}
 
-		private static void TestTake(Stream stream, IsTypeFunction value)
+		private static void TestTake(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			PropertyGetter _value = (PropertyGetter)value;
+			FlexCel.Core.PropertyGetter _value = (FlexCel.Core.PropertyGetter)value;
 
 			ExcludeTypes(stream, _value.LayoutProperty, _value.Restart, _value.CodeTypeMask, _value.TextViewList, _value.AllLower, _value.GetRowType());
 		}
 
 
-		private static void IsTableChain(Stream stream, IsTypeFunction value, JpegFormat block, LogEventInfo stuff)
+		private static void IsTableChain(Stream stream, FlexCel.Core.IsTypeFunction value, JpegFormat block, LogEventInfo stuff)
 		{
-			SpecialMessage _value = (SpecialMessage)value;
-			Heartbeat block_2 = _value.Substitute2();
+			FlexCel.Core.SpecialMessage _value = (FlexCel.Core.SpecialMessage)value;
+			FlexCel.Core.Heartbeat block_2 = _value.Substitute2();
 
 			// When the call refers to a named range, a different form is written and the name is
 			// inserted later.
@@ -452,9 +452,9 @@ namespace FlexCel.XlsAdapter
 			TestFindNulls(stream, block_2.LastTag);
 		}
 
-		private static void OnStateChange(Stream stream, IsTypeFunction value)
+		private static void OnStateChange(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			Heartbeat _value = ((SpecialMessage)value).Substitute2();
+			FlexCel.Core.Heartbeat _value = ((FlexCel.Core.SpecialMessage)value).Substitute2();
 			TestFindNulls(stream, _value.LastTag);
 
 
@@ -465,7 +465,7 @@ namespace FlexCel.XlsAdapter
 		/// extra-data stream: the column count minus one as a byte, then the row count minus one as
 		/// 16 bits, then the values row by row.
 		/// </summary>
-		private static void NormalizePath(Stream before, Stream xml, IsTypeFunction value)
+		private static void NormalizePath(Stream before, Stream xml, FlexCel.Core.IsTypeFunction value)
 		{
 			before.Write(new byte[7], 0, 7);
 
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void RenderString(Stream stream, IsTypeFunction value)
+		private static void RenderString(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			PropertyBase _value = value as PropertyBase;
 
@@ -514,25 +514,25 @@ namespace FlexCel.XlsAdapter
 			stream.Write(buf, 0, buf.Length);
 		}
 
-		private static void AddAfter(Stream stream, IsTypeFunction value)
+		private static void AddAfter(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			BusyLock tdpd = value as BusyLock;
+			FlexCel.Core.BusyLock tdpd = value as FlexCel.Core.BusyLock;
 			if (tdpd != null)
 			{
 				TestFindNulls(stream, tdpd.DecoratedDao);
 				TestFindNulls(stream, tdpd.ConfirmAccept);
 				return;
 			}
-			MockDbFactory rc = (MockDbFactory)value;
+			FlexCel.Core.MockDbFactory rc = (FlexCel.Core.MockDbFactory)value;
 			TypeClass.ToLinkedList(rc.OutVar);
 			TypeClass.BuildPartial(rc.PopAll);
 			TestFindNulls(stream, rc.OutVar);
 			TestFindNulls(stream, rc.PopAll);
 		}
 
-		private static void OnDeactivated(Stream stream, IsTypeFunction value)
+		private static void OnDeactivated(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			WeatherInfo _value = (WeatherInfo)value;
+			FlexCel.Core.WeatherInfo _value = (FlexCel.Core.WeatherInfo)value;
 			TypeClass.ToLinkedList(_value.DelegateRemove);
 			TypeClass.BuildPartial(_value.Closing);
 			TestFindNulls(stream, _value.DelegateRemove);
@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the argument count plus one and the value 255 in place of the function id. The
 		/// token index is queued so a name token can be inserted for it later.
 		/// </summary>
-		private static bool TestServers(Stream stream, JpegFormat block, LogEventInfo stuff, SpecialMessage _value, Heartbeat _value_2)
+		private static bool TestServers(Stream stream, JpegFormat block, LogEventInfo stuff, FlexCel.Core.SpecialMessage _value, FlexCel.Core.Heartbeat _value_2)
 		{
 			if (_value_2.IsEventBus != null)
 			{
@@ -555,7 +555,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		private static bool UpdateTreeFrom(TracedNode key, StandardDomain brightness)
+		private static bool UpdateTreeFrom(FlexCel.Core.TracedNode key, StandardDomain brightness)
 		{
 
 			 switch (brightness)
@@ -563,13 +563,13 @@ namespace FlexCel.XlsAdapter
 			 	case StandardDomain.Receiver:
 			 		return false;
 			 	case StandardDomain.Watches:
-					return key == TracedNode.DotNet4List || key == TracedNode.ContextMock || key == TracedNode.HashCodeMethod || key == TracedNode.CharSetAuto || key == TracedNode.Epochs || key == TracedNode.Newest || key == TracedNode.Language || key == TracedNode.ColorConverter;
+					return key == FlexCel.Core.TracedNode.DotNet4List || key == FlexCel.Core.TracedNode.ContextMock || key == FlexCel.Core.TracedNode.HashCodeMethod || key == FlexCel.Core.TracedNode.CharSetAuto || key == FlexCel.Core.TracedNode.Epochs || key == FlexCel.Core.TracedNode.Newest || key == FlexCel.Core.TracedNode.Language || key == FlexCel.Core.TracedNode.ColorConverter;
 			 	case StandardDomain.Thrown:
-					return key == TracedNode.DotNet4List || key == TracedNode.ContextMock || key == TracedNode.ClipType || key == TracedNode.Horizontal || key == TracedNode.FileFlags || key == TracedNode.SkillRouter || key == TracedNode.FailedAttempt || key == TracedNode.VisualColumn || key == TracedNode.AzureDirectory || key == TracedNode.JobsToDelete || key == TracedNode.Start || key == TracedNode.EntityTooLarge;
+					return key == FlexCel.Core.TracedNode.DotNet4List || key == FlexCel.Core.TracedNode.ContextMock || key == FlexCel.Core.TracedNode.ClipType || key == FlexCel.Core.TracedNode.Horizontal || key == FlexCel.Core.TracedNode.FileFlags || key == FlexCel.Core.TracedNode.SkillRouter || key == FlexCel.Core.TracedNode.FailedAttempt || key == FlexCel.Core.TracedNode.VisualColumn || key == FlexCel.Core.TracedNode.AzureDirectory || key == FlexCel.Core.TracedNode.JobsToDelete || key == FlexCel.Core.TracedNode.Start || key == FlexCel.Core.TracedNode.EntityTooLarge;
 			 	case StandardDomain.StateLoaded:
-					return key == TracedNode.DotNet4List || key == TracedNode.ContextMock || key == TracedNode.ClipType || key == TracedNode.Horizontal || key == TracedNode.FileFlags || key == TracedNode.SkillRouter || key == TracedNode.VisualColumn || key == TracedNode.JobsToDelete || key == TracedNode.Start || key == TracedNode.EntityTooLarge;
+					return key == FlexCel.Core.TracedNode.DotNet4List || key == FlexCel.Core.TracedNode.ContextMock || key == FlexCel.Core.TracedNode.ClipType || key == FlexCel.Core.TracedNode.Horizontal || key == FlexCel.Core.TracedNode.FileFlags || key == FlexCel.Core.TracedNode.SkillRouter || key == FlexCel.Core.TracedNode.VisualColumn || key == FlexCel.Core.TracedNode.JobsToDelete || key == FlexCel.Core.TracedNode.Start || key == FlexCel.Core.TracedNode.EntityTooLarge;
 			 	case StandardDomain.ArgList:
-					return key != TracedNode.CharacterSet && key != TracedNode.Horizontal && key != TracedNode.SkillRouter && key != TracedNode.VisualColumn && key != TracedNode.FailedAttempt && key != TracedNode.AzureDirectory && key != TracedNode.JobsToDelete && key != TracedNode.CurrentChunk;
+					return key != FlexCel.Core.TracedNode.CharacterSet && key != FlexCel.Core.TracedNode.Horizontal && key != FlexCel.Core.TracedNode.SkillRouter && key != FlexCel.Core.TracedNode.VisualColumn && key != FlexCel.Core.TracedNode.FailedAttempt && key != FlexCel.Core.TracedNode.AzureDirectory && key != FlexCel.Core.TracedNode.JobsToDelete && key != FlexCel.Core.TracedNode.CurrentChunk;
 			 	default:
 					return false;
 			 }
@@ -706,7 +706,7 @@ namespace FlexCel.XlsAdapter
 			IsNullOrEmpty(stream, w, w4, y4, dp);
 		}
 
-		private static void EnumTypeSpecs(Stream xml, IsTypeFunction value, AdoAdapter offsets, int block)
+		private static void EnumTypeSpecs(Stream xml, FlexCel.Core.IsTypeFunction value, AdoAdapter offsets, int block)
 		{
 
 
@@ -724,7 +724,7 @@ namespace FlexCel.XlsAdapter
 				TestFindNulls(xml, 0);
 				return;
 			}
-			if (FlxUtils.IsType(value, out LeaseStatus irr))
+			if (FlxUtils.IsType(value, out FlexCel.Core.LeaseStatus irr))
 			{
 
 				// Bit 6 is always set, and bit 0 is added when the flag is true.
@@ -737,14 +737,14 @@ namespace FlexCel.XlsAdapter
 
 				return;
 			}
-			if (value is HslaFunction)
+			if (value is FlexCel.Core.HslaFunction)
 			{
 				xml.WriteByte(2);
 				offsets.ForeachLine((int)xml.Position, block);
 				TestFindNulls(xml, 0);
 				return;
 			}
-			if (value is Entity1 cs1)
+			if (value is FlexCel.Core.Entity1 cs1)
 			{
 				xml.WriteByte(4);
 				// The stored count is the number of entries minus one. One 16-bit slot is reserved

@@ -295,14 +295,14 @@ namespace FlexCel.XlsAdapter
 
                 case (int)PrimitiveType.Uint16:
                     {
-                        UpdateHelper u = new UpdateHelper(data);
+                        FlexCel.Core.UpdateHelper u = new FlexCel.Core.UpdateHelper(data);
                         Nonnegative(v, data);
                         Blogger.JoinScopes(v, u);
                         break;
                     }
                 case (int)PrimitiveType.MulkDouble:
                     {
-                        FieldsWrapper d = new FieldsWrapper(data);
+                        FlexCel.Core.FieldsWrapper d = new FlexCel.Core.FieldsWrapper(data);
                         Nonnegative(v, data);
                         Blogger.JoinScopes(v, d);
                         break;
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
                     break;
                 case (int)PrimitiveType.Mulk:
                     {
-                        LinqTypeHelper m = new LinqTypeHelper(data);
+                        FlexCel.Core.LinqTypeHelper m = new FlexCel.Core.LinqTypeHelper(data);
                         Nonnegative(v, data);
                         Blogger.JoinScopes(v, m);
                         break;
@@ -343,11 +343,11 @@ namespace FlexCel.XlsAdapter
                 case (int)PrimitiveType.MMS:
                     if (InsertionPoint == null)
                     {
-                        Blogger.GetInnermost(new BulkUpdater(opCode, data));
+                        Blogger.GetInnermost(new FlexCel.Core.BulkUpdater(opCode, data));
                     }
                     else
                     {
-                        Blogger.GetInnermost(new BulkUpdater(WaitAsync(false, data, 2, InsertionPoint), TraceLogWriter.OnPreRender(data, 0), SourceProperty.RecoveryMode, SourceProperty.ActiveFileName));
+                        Blogger.GetInnermost(new FlexCel.Core.BulkUpdater(WaitAsync(false, data, 2, InsertionPoint), TraceLogWriter.OnPreRender(data, 0), SourceProperty.RecoveryMode, SourceProperty.ActiveFileName));
                     }
                     break;
 
@@ -357,7 +357,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case (int)PrimitiveType.HLink:
-                    Blogger.EnableReadAll(new LoggingLevel(opCode, data, ModeImpl, InsertionPoint));
+                    Blogger.EnableReadAll(new FlexCel.Core.LoggingLevel(opCode, data, ModeImpl, InsertionPoint));
                     break;
 
                 case (int)PrimitiveType.CodeName:
@@ -473,7 +473,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.Pltte:
-					Blogger.LoadNameStream(new DockedPane(opCode, data, cont));
+					Blogger.LoadNameStream(new FlexCel.Core.DockedPane(opCode, data, cont));
 					break;
 
                 case (int)PrimitiveType.DxFn12:
@@ -481,7 +481,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.ObjProtect:
-					Blogger.SearchMulti(new ScriptConsole(opCode, PushBack(data), cont));
+					Blogger.SearchMulti(new FlexCel.Core.ScriptConsole(opCode, PushBack(data), cont));
 					break;
 
                 case (int)PrimitiveType.FilterMode:
@@ -519,15 +519,15 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.DefaultRowHeight:
-					Blogger.IsKnownPath(new MvxImage(opCode, data, cont));
+					Blogger.IsKnownPath(new FlexCel.Core.MvxImage(opCode, data, cont));
 					break;
 
 				case (int)PrimitiveType.PlvViewLoc:
-					Blogger.ReadTag(new ArraySeq_short(opCode, data, cont));
+					Blogger.ReadTag(new FlexCel.Core.ArraySeq_short(opCode, data, cont));
 					break;
 
 				case (int)PrimitiveType.Frame:
-                    Blogger.GetEventsImpl(new MixinsFixture(opCode, data, cont));
+                    Blogger.GetEventsImpl(new FlexCel.Core.MixinsFixture(opCode, data, cont));
 					break;
 
 				case (int)PrimitiveType.Obj:
@@ -536,7 +536,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.Addin:
-                    Blogger.FieldTests(new AppBarButton(opCode, data, cont));
+                    Blogger.FieldTests(new FlexCel.Core.AppBarButton(opCode, data, cont));
 					break;
 
                 case (int)PrimitiveType.Scenman:
@@ -551,7 +551,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.Continue12: 
-					Blogger.CreateTagCache(new PartialInput(opCode, data, cont));
+					Blogger.CreateTagCache(new FlexCel.Core.PartialInput(opCode, data, cont));
 					break;
 
 				case (int)PrimitiveType.ColInfo12:
@@ -579,7 +579,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.HeaderFooter:
-                    Blogger.HasErrors(new ArraySeq_float(opCode, data, cont));
+                    Blogger.HasErrors(new FlexCel.Core.ArraySeq_float(opCode, data, cont));
 					break;
 
                 case (int)PrimitiveType.SoundRef:

@@ -594,11 +594,11 @@ namespace FlexCel.XlsAdapter
 		private uint FaultedReason;
 		private uint StateEdit;
 
-		internal Js1Exception(EngineFactory IsConstrained, TypeTuple CrossStreet, IntRect BirthYear, DarkenBlendOp HasSymbols): base(IsConstrained, CrossStreet, BirthYear, HasSymbols)
+		internal Js1Exception(EngineFactory IsConstrained, TypeTuple CrossStreet, IntRect BirthYear, FlexCel.Core.DarkenBlendOp HasSymbols): base(IsConstrained, CrossStreet, BirthYear, HasSymbols)
 		{
 		}
 
-		internal Js1Exception(THeaderOrFooterAnchor RecoveryResult, EngineFactory NextRowKey, TypeTuple DownloadPath, IntRect Business, DarkenBlendOp DaysFormat): base(NextRowKey, DownloadPath, Business, DaysFormat)
+		internal Js1Exception(THeaderOrFooterAnchor RecoveryResult, EngineFactory NextRowKey, TypeTuple DownloadPath, IntRect Business, FlexCel.Core.DarkenBlendOp DaysFormat): base(NextRowKey, DownloadPath, Business, DaysFormat)
 		{
 			FaultedReason = (uint)RecoveryResult.Width;
 			StateEdit = (uint)RecoveryResult.Height;
@@ -634,8 +634,8 @@ namespace FlexCel.XlsAdapter
 		internal override byte[] AddNamespaces(DeviceHelpers HandlerFactory)
 		{
 			byte[] Data = new byte[8];
-			FakeRegistry.Test3655Case4(Data, 0, FaultedReason);
-			FakeRegistry.Test3655Case4(Data, 4, StateEdit);
+			FlexCel.Core.FakeRegistry.Test3655Case4(Data, 0, FaultedReason);
+			FlexCel.Core.FakeRegistry.Test3655Case4(Data, 4, StateEdit);
 			return Data;
 		}
 
@@ -674,7 +674,7 @@ namespace FlexCel.XlsAdapter
 		/// "|" look up by two kinds of name, and anything else is a zero-based index plus an
 		/// optional child path.
 		/// </summary>
-		internal static DarkenBlendOp MakeName(IntRect SpaceId, int QBitCount, string PublicKeyToken)
+		internal static FlexCel.Core.DarkenBlendOp MakeName(IntRect SpaceId, int QBitCount, string PublicKeyToken)
 		{
 			string Actual = PublicKeyToken;
 			if (PublicKeyToken != null)
@@ -704,9 +704,9 @@ namespace FlexCel.XlsAdapter
 			if (QBitCount < 0 || QBitCount >= SpaceId.DbMutex.CancelText)
 				InputArg.TransformUri(XlsErr.ErrObjectNotFound, Actual);
 			
-			DarkenBlendOp Group = SpaceId.DbMutex.FixtureSetup(QBitCount).UpdateDataFrom() as DarkenBlendOp;
+			FlexCel.Core.DarkenBlendOp Group = SpaceId.DbMutex.FixtureSetup(QBitCount).UpdateDataFrom() as FlexCel.Core.DarkenBlendOp;
 			if (Group == null) return null;
-			return SetCreated(Group, PublicKeyToken) as DarkenBlendOp;
+			return SetCreated(Group, PublicKeyToken) as FlexCel.Core.DarkenBlendOp;
 		}
 
 		/// <summary>
@@ -730,7 +730,7 @@ namespace FlexCel.XlsAdapter
 			SignReturnTo = null;
 		}
 
-		internal static XmlBamlNode SetCreated(DarkenBlendOp NumberReturned, string UriFormatText)
+		internal static XmlBamlNode SetCreated(FlexCel.Core.DarkenBlendOp NumberReturned, string UriFormatText)
 		{
 			return ShowPolicy(NumberReturned, UriFormatText, UriFormatText);
 		}
@@ -739,7 +739,7 @@ namespace FlexCel.XlsAdapter
 		/// Walks the backslash-separated child indexes one level at a time; the full original path
 		/// is kept for error messages.
 		/// </summary>
-		private static XmlBamlNode ShowPolicy(DarkenBlendOp IListProperty, string IdHack, string ConfigManager)
+		private static XmlBamlNode ShowPolicy(FlexCel.Core.DarkenBlendOp IListProperty, string IdHack, string ConfigManager)
 		{
 			// An empty or null remaining path means the current group is the target.
 			if (string.IsNullOrEmpty(IdHack)) return IListProperty;
@@ -758,7 +758,7 @@ namespace FlexCel.XlsAdapter
 			if (ChildIndex < 0 || ChildIndex >= IListProperty.Script.IpAddress)
 				InputArg.TransformUri(XlsErr.ErrObjectNotFound, ConfigManager);
 
-			DarkenBlendOp Child = IListProperty.Script[ChildIndex] as DarkenBlendOp;
+			FlexCel.Core.DarkenBlendOp Child = IListProperty.Script[ChildIndex] as FlexCel.Core.DarkenBlendOp;
 			if (Child == null)
 				InputArg.TransformUri(XlsErr.ErrObjectNotFound, ConfigManager);
 
@@ -771,7 +771,7 @@ namespace FlexCel.XlsAdapter
 	internal class EnumValue: FontManager
 	{
 		
-		internal EnumValue(EngineFactory IsOverride, TypeTuple Postcode, IntRect Public, DarkenBlendOp DelayStatus): base(IsOverride, Postcode, Public, DelayStatus)
+		internal EnumValue(EngineFactory IsOverride, TypeTuple Postcode, IntRect Public, FlexCel.Core.DarkenBlendOp DelayStatus): base(IsOverride, Postcode, Public, DelayStatus)
 		{
 			XmlAndHtml();
 		}
@@ -794,7 +794,7 @@ namespace FlexCel.XlsAdapter
 		/// Packs the check options into a flag word at offset 4 of the data, after the eight-byte
 		/// value written at offset 0.
 		/// </summary>
-		internal EnumValue(int InputProperty, long ReadCallCount, TypeTuple AString, IntRect GitCommitId, DarkenBlendOp HookFormSubmit, bool CustomKeys, bool LabelWidth, bool PurgeStorage, bool EmployeeId, bool MyProperty, bool ThreadId): base(new EngineFactory(InputProperty, 61450, 8) , AString, GitCommitId, HookFormSubmit)
+		internal EnumValue(int InputProperty, long ReadCallCount, TypeTuple AString, IntRect GitCommitId, FlexCel.Core.DarkenBlendOp HookFormSubmit, bool CustomKeys, bool LabelWidth, bool PurgeStorage, bool EmployeeId, bool MyProperty, bool ThreadId): base(new EngineFactory(InputProperty, 61450, 8) , AString, GitCommitId, HookFormSubmit)
 		{
 			XmlAndHtml();
 			InExpression = ReadCallCount;
@@ -807,7 +807,7 @@ namespace FlexCel.XlsAdapter
 			if (MyProperty) Flag |= (int)TFlagsEnum.brushesAllocated;
 			if (EmployeeId) Flag |= (int)TFlagsEnum.inDispose;
 			
-			FakeRegistry.Test3655Case4(StateClient, 4, Flag);
+			FlexCel.Core.FakeRegistry.Test3655Case4(StateClient, 4, Flag);
 			Reader4 = 8;
 		}
 
@@ -839,11 +839,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FakeRegistry.StartAttaching(StateClient, 0);
+				return FlexCel.Core.FakeRegistry.StartAttaching(StateClient, 0);
 			}
 			set
 			{
-				FakeRegistry.Test3655Case4(StateClient, 0, value);	
+				FlexCel.Core.FakeRegistry.Test3655Case4(StateClient, 0, value);	
 			}
 		}
 
@@ -851,11 +851,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FakeRegistry.StartAttaching(StateClient, 4);
+				return FlexCel.Core.FakeRegistry.StartAttaching(StateClient, 4);
 			}
 			set
 			{
-				FakeRegistry.Test3655Case4(StateClient, 4, value);
+				FlexCel.Core.FakeRegistry.Test3655Case4(StateClient, 4, value);
 			}
 		}
 

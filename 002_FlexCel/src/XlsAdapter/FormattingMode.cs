@@ -11,9 +11,9 @@ namespace FlexCel.XlsAdapter
 	{
 		private readonly WithClause EngineWrapper;
 		private readonly WithClause AlteredText;
-		private readonly EditingMode OnStarted;
+		private readonly FlexCel.Core.EditingMode OnStarted;
 
-		public FormattingMode(GetGuidFunc DebugMode, WithClause IdHack, WithClause EndTag, WithClause YesterdayLower, byte[] TenantId, byte[] HookFormSubmit, EditingMode AllNames)
+		public FormattingMode(GetGuidFunc DebugMode, WithClause IdHack, WithClause EndTag, WithClause YesterdayLower, byte[] TenantId, byte[] HookFormSubmit, FlexCel.Core.EditingMode AllNames)
 			: base(DebugMode, IdHack, TenantId, HookFormSubmit)
 		{
 			this.EngineWrapper = EndTag;
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 			this.OnStarted = AllNames;
 		}
 
-		internal EditingMode TransformUri()
+		internal FlexCel.Core.EditingMode TransformUri()
 		{
 			return OnStarted;
 		}
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			return new FormattingMode(this.ExactBinding, this.ReqArity.GetFieldSig(), rotatedClause, shiftedClause, AzureADHeader.FailureSupport(this.LocalCount), AzureADHeader.FailureSupport(this.ActiveEvals), TestNotSize());
 		}
 
-		private EditingMode TestNotSize()
+		private FlexCel.Core.EditingMode TestNotSize()
 		{
 			if (this.OnStarted == null) return null;
 			return this.OnStarted.IsFailed();
@@ -166,24 +166,24 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal ChangePassword AddFormField()
+		internal FlexCel.Core.ChangePassword AddFormField()
 		{
 			if (this.EngineWrapper == null) return null;
 			return this.EngineWrapper.Maximumspeed;
 		}
 
-		internal ChangePassword IsDigit1()
+		internal FlexCel.Core.ChangePassword IsDigit1()
 		{
 			if (this.AlteredText == null) return null;
 			return this.AlteredText.Maximumspeed;
 		}
 
-		internal void FetchHostKey(ChangePassword CustomType)
+		internal void FetchHostKey(FlexCel.Core.ChangePassword CustomType)
 		{
 			if (this.EngineWrapper != null) this.EngineWrapper.AddAssemblies(CustomType);
 		}
 
-		internal void CreateJToken(ChangePassword SegmentsCount)
+		internal void CreateJToken(FlexCel.Core.ChangePassword SegmentsCount)
 		{
 			if (this.AlteredText != null) this.AlteredText.AddAssemblies(SegmentsCount);
 		}
@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void GetHomeFolder(bool TypeToValidate)
 		{
-			ChangePassword cp = new ChangePassword(PersonalInfo.ToHttpCall<NotFound>());
+			FlexCel.Core.ChangePassword cp = new FlexCel.Core.ChangePassword(PersonalInfo.ToHttpCall<NotFound>());
 			// Passing true replaces the second extra formula, and passing false replaces the
 			// first. If the target formula is absent, nothing changes.
 			if (TypeToValidate) CreateJToken(cp);
@@ -211,11 +211,11 @@ namespace FlexCel.XlsAdapter
 			// This must run before anything is written, so the size stored at the start of
 			// LocalCount matches the bytes that follow. ActiveEvals is read without a null check
 			// here, so it has to be non-null when the record is written.
-			FakeInputNode.ForApplication(LocalCount, 0, ReqArity.IsReplica() + referrerSize + ActiveEvals.Length);
+			FlexCel.Core.FakeInputNode.ForApplication(LocalCount, 0, ReqArity.IsReplica() + referrerSize + ActiveEvals.Length);
 		}
 		#endregion
 
-		internal static AzureADHeader PartialCycle2(string KeyMaker, EditingMode PropertyB, WithClause IsResolved, WithClause ADouble)
+		internal static AzureADHeader PartialCycle2(string KeyMaker, FlexCel.Core.EditingMode PropertyB, WithClause IsResolved, WithClause ADouble)
 		{
 			byte[] ms = null;
 			if (!string.IsNullOrEmpty(KeyMaker))
@@ -239,14 +239,14 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// With no text, ms stays null and the main formula carries only its single token.
-			WithClause user = new WithClause(new ChangePassword(new NotFound[] { new StructInfo(0, 0) }), ms);
+			WithClause user = new WithClause(new FlexCel.Core.ChangePassword(new NotFound[] { new StructInfo(0, 0) }), ms);
 
 			byte[] recordData = new byte[12];
 			byte[] lengthData = new byte[2];
 			// The stored size covers the one-token main formula with its string bytes plus the
 			// 12-byte block that follows it. The two extra formulas are not counted in this value.
 			// UnmapProperty recomputes it with them when the record is written.
-			FakeInputNode.ForApplication(lengthData, 0, user.IsReplica() + recordData.Length);
+			FlexCel.Core.FakeInputNode.ForApplication(lengthData, 0, user.IsReplica() + recordData.Length);
 
 			return new FormattingMode(GetGuidFunc.CtUnion, user, IsResolved, ADouble, lengthData, recordData, PropertyB);
 		}
@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 			byte[] lengthData = new byte[2];
 			// The size stored in lengthData is the formula size plus the size of the recordData
 			// array.
-			FakeInputNode.ForApplication(lengthData, 0, SearchPattern.IsReplica() + recordData.Length);
+			FlexCel.Core.FakeInputNode.ForApplication(lengthData, 0, SearchPattern.IsReplica() + recordData.Length);
 
 			return new FormattingMode(GetGuidFunc.CtUnion, SearchPattern, null, null, lengthData, recordData, null);
 		}

@@ -22,7 +22,7 @@ internal class IdMap1
             hasArrays = false;
             this.ResultExpr = formula_18;
             this.TotalRecived = removeWarmingBell;
-            var result = new LogReader();
+            var result = new FlexCel.Core.LogReader();
             UseTypeName = operationType;
             // On a bad token stream, recovery mode logs a trace message and returns an error value
             // instead of a formula. Otherwise it throws with the sheet and row shown 1-based, so
@@ -53,44 +53,44 @@ internal class IdMap1
             return GetPixel(FilterText, BulkOptions1, DataBase, CreateMessage, FormatString, SuppressError, DownloadServices, out result2, out result3, false, IsLimitReached2);
         }
 
-        protected static void ParseOption(LogReader LiveVariables, StatusCode CurrentResult)
+        protected static void ParseOption(FlexCel.Core.LogReader LiveVariables, StatusCode CurrentResult)
         {
             LiveVariables.UploadFields(CurrentResult);
         }
 
-        protected static void OnOrderPlaced(LogReader StatusCode, int Item)
+        protected static void OnOrderPlaced(FlexCel.Core.LogReader StatusCode, int Item)
         {
             ParseOption(StatusCode, new MenuAuto(Item));
         }
 
-        protected static void SwitchMode1(LogReader UserId, double Channel)
+        protected static void SwitchMode1(FlexCel.Core.LogReader UserId, double Channel)
         {
             ParseOption(UserId, new ReleasesSample(Channel));
         }
 
-        protected static void GetMessagePart(LogReader UserNames, string Constant)
+        protected static void GetMessagePart(FlexCel.Core.LogReader UserNames, string Constant)
         {
             ParseOption(UserNames, new Student(Constant, "", false));
         }
 
-        protected static void AddPaintBrush(LogReader CachedSql, bool HandlesTouch)
+        protected static void AddPaintBrush(FlexCel.Core.LogReader CachedSql, bool HandlesTouch)
         {
             ParseOption(CachedSql, new TextResponse(HandlesTouch));
         }
 
-        protected static void Test2x2x1(LogReader FaultedMessage, TFlxFormulaErrorValue Confidence)
+        protected static void Test2x2x1(FlexCel.Core.LogReader FaultedMessage, TFlxFormulaErrorValue Confidence)
         {
             ParseOption(FaultedMessage, new DiscardReader(Confidence));
         }
 
-        protected static void DeleteAsync(LogReader UserContext)
+        protected static void DeleteAsync(FlexCel.Core.LogReader UserContext)
         {
             ParseOption(UserContext, ObjectUtils.InputModelOnly);
         }
 
-        protected static void TestLengthNine(LogReader Parser, MouseLLHook Op, int BOIFLevel, int NoMsg)
+        protected static void TestLengthNine(FlexCel.Core.LogReader Parser, MouseLLHook Op, int BOIFLevel, int NoMsg)
         {
-            ParseOption(Parser, new ArrayRangeNode(Op, ObjChain3.CoreCharList1(BOIFLevel), ObjChain3.WithFallback(NoMsg & Locality), (NoMsg & 0x8000) == 0, (NoMsg & 0x4000) == 0));
+            ParseOption(Parser, new FlexCel.Core.ArrayRangeNode(Op, ObjChain3.CoreCharList1(BOIFLevel), ObjChain3.WithFallback(NoMsg & Locality), (NoMsg & 0x8000) == 0, (NoMsg & 0x4000) == 0));
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ internal class IdMap1
             Hour2 = found ? ObjChain3.WithFallback(Hour & Locality) : (sbyte)(Hour & Locality);
         }
 
-        protected static void RenderClouds(LogReader Overridable, MouseLLHook LogFile, int ColorK, int ColorT)
+        protected static void RenderClouds(FlexCel.Core.LogReader Overridable, MouseLLHook LogFile, int ColorK, int ColorT)
         {
             bool found, parsed;
             int View, Hour;
@@ -116,12 +116,12 @@ internal class IdMap1
             ParseOption(Overridable, new ActionJackson(LogFile, View, Hour, found, parsed, ListLayoutAuto.LogWriteError));
         }
 
-        protected static void GetErrors(LogReader LogWriteError, MouseLLHook Log, int Self, int Sibling, int This, int Pointer)
+        protected static void GetErrors(FlexCel.Core.LogReader LogWriteError, MouseLLHook Log, int Self, int Sibling, int This, int Pointer)
         {
             ParseOption(LogWriteError, new ExceptionInfo(Log, ObjChain3.CoreCharList1(Self), ObjChain3.WithFallback(This & Locality), (This & 0x8000) == 0, (This & 0x4000) == 0, ObjChain3.CoreCharList1(Sibling), ObjChain3.WithFallback(Pointer & Locality), (Pointer & 0x8000) == 0, (Pointer & 0x4000) == 0));
         }
 
-        protected static void FindUsesLimit(LogReader LogWriteError, MouseLLHook HasParsed, int AllocationSize, int AssignExpr, int Argument, int Offset)
+        protected static void FindUsesLimit(FlexCel.Core.LogReader LogWriteError, MouseLLHook HasParsed, int AllocationSize, int AssignExpr, int Argument, int Offset)
         {
             bool parsed, found;
             int View2, Hour2;
@@ -139,20 +139,20 @@ internal class IdMap1
         /// may yield signed offsets; when it is clear, the raw values are converted and both flags
         /// are passed separately.
         /// </summary>
-        private void IsFixed(LogReader TemplateEditor, MouseLLHook ProcessInfo, int ActualEncoding, int Changeset, int DebugMode)
+        private void IsFixed(FlexCel.Core.LogReader TemplateEditor, MouseLLHook ProcessInfo, int ActualEncoding, int Changeset, int DebugMode)
         {
             if (ResultExpr)
             {
                 bool found, parsed;
                 int View, Hour;
                 TryDestruct(Changeset, DebugMode, out found, out parsed, out View, out Hour);
-                ParseOption(TemplateEditor, new QueryFlags(ProcessInfo, ActualEncoding, View, Hour, found, parsed, ListLayoutAuto.LogWriteError));
+                ParseOption(TemplateEditor, new FlexCel.Core.QueryFlags(ProcessInfo, ActualEncoding, View, Hour, found, parsed, ListLayoutAuto.LogWriteError));
             }
             else
                 ParseOption(TemplateEditor, new SourceItem(ProcessInfo, ActualEncoding, ObjChain3.CoreCharList1(Changeset), ObjChain3.WithFallback(DebugMode & Locality), (DebugMode & 0x8000) == 0, (DebugMode & 0x4000) == 0));
         }
 
-        private void TestAuthSource(LogReader Target, MouseLLHook LogTransform, int Data, int Filename, int CompressLog, int AppSettings, int Item)
+        private void TestAuthSource(FlexCel.Core.LogReader Target, MouseLLHook LogTransform, int Data, int Filename, int CompressLog, int AppSettings, int Item)
         {
             if (ResultExpr)
             {
@@ -167,14 +167,14 @@ internal class IdMap1
                 ParseOption(Target, new BlobType(LogTransform, Data, View2, Hour2, found2, parsed2, View3, Hour3, found3, parsed3, ListLayoutAuto.LogWriteError));
             }
             else
-                ParseOption(Target, new TcpFlags(LogTransform, Data, ObjChain3.CoreCharList1(Filename), ObjChain3.WithFallback(AppSettings & Locality), (AppSettings & 0x8000) == 0, (AppSettings & 0x4000) == 0, ObjChain3.CoreCharList1(CompressLog), ObjChain3.WithFallback(Item & Locality), (Item & 0x8000) == 0, (Item & 0x4000) == 0));
+                ParseOption(Target, new FlexCel.Core.TcpFlags(LogTransform, Data, ObjChain3.CoreCharList1(Filename), ObjChain3.WithFallback(AppSettings & Locality), (AppSettings & 0x8000) == 0, (AppSettings & 0x4000) == 0, ObjChain3.CoreCharList1(CompressLog), ObjChain3.WithFallback(Item & Locality), (Item & 0x8000) == 0, (Item & 0x4000) == 0));
         }
 
         /// <summary>
         /// The three listed tokens reuse shared instances, and every other binary token gets a new
         /// node of arity 2.
         /// </summary>
-        protected static void CreateILAst(LogReader ILGenerator, MouseLLHook TemplatePath)
+        protected static void CreateILAst(FlexCel.Core.LogReader ILGenerator, MouseLLHook TemplatePath)
         {
             switch (TemplatePath)
             {
@@ -183,7 +183,7 @@ internal class IdMap1
                     break;
 
                 case MouseLLHook.DocumentPane:
-                    ParseOption(ILGenerator, ExitProcessor.PackageFolder);
+                    ParseOption(ILGenerator, FlexCel.Core.ExitProcessor.PackageFolder);
                     break;
 
                 case MouseLLHook.TypeFilters:
@@ -196,26 +196,26 @@ internal class IdMap1
             }
         }
 
-        protected static void DoneRecovering(LogReader HasValues, TOperator CorrectValue)
+        protected static void DoneRecovering(FlexCel.Core.LogReader HasValues, TOperator CorrectValue)
         {
-            ParseOption(HasValues, LogReader.Output(CorrectValue));
+            ParseOption(HasValues, FlexCel.Core.LogReader.Output(CorrectValue));
         }
 
-        protected static void ClearTimes(LogReader UpdatedBSON, MouseLLHook LogExpr, OPWrapper2 EnsureMinimalExpr, byte FirstRow, OperationType EnableCount)
+        protected static void ClearTimes(FlexCel.Core.LogReader UpdatedBSON, MouseLLHook LogExpr, OPWrapper2 EnsureMinimalExpr, byte FirstRow, OperationType EnableCount)
         {
-            StatusCode tk = LogReader.AddSetting(LogExpr, EnsureMinimalExpr, FirstRow, EnableCount);
+            StatusCode tk = FlexCel.Core.LogReader.AddSetting(LogExpr, EnsureMinimalExpr, FirstRow, EnableCount);
             ParseOption(UpdatedBSON, tk);
         }
 
-        private void DeSerialize(LogReader KeysInitialized, int Dir, int Target)
+        private void DeSerialize(FlexCel.Core.LogReader KeysInitialized, int Dir, int Target)
         {
             if (TotalRecived)
-                ParseOption(KeysInitialized, new AliasContext(Dir, Target));
+                ParseOption(KeysInitialized, new FlexCel.Core.AliasContext(Dir, Target));
             else
                 ParseOption(KeysInitialized, new Model11(Dir, Target));
         }
 
-        private static void FindOneById(LogReader ExprStack, int RowFirst, int ColFirst)
+        private static void FindOneById(FlexCel.Core.LogReader ExprStack, int RowFirst, int ColFirst)
         {
             ParseOption(ExprStack, new XshdImport(RowFirst, ColFirst));
         }
@@ -227,7 +227,7 @@ internal class IdMap1
         /// LoggedCatch needs these entries to turn byte offsets stored in nodes into stack
         /// positions. An empty range pushes nothing and still returns true.
         /// </summary>
-        private bool ShowVars(LogReader Processor, AnnotationList ViewMode, byte[] CreateLogMessage, int ExtraBits, int IgnoreExtra, ref bool CurrentCSS, ref bool MatchMap)
+        private bool ShowVars(FlexCel.Core.LogReader Processor, AnnotationList ViewMode, byte[] CreateLogMessage, int ExtraBits, int IgnoreExtra, ref bool CurrentCSS, ref bool MatchMap)
         {
             int i = ExtraBits;
             int padding = IgnoreExtra;
@@ -261,17 +261,17 @@ internal class IdMap1
         /// because the caller adds 1 for the token byte. For example, two 2-byte fields read at +1
         /// and +3 advance by 4.
         /// </summary>
-        private bool AssertJArray(LogReader JArrayIsJObject, TFChunkWriter ArraySplitl, AnnotationList Actual, MouseLLHook InitializeLater, MouseLLHook HashCode, byte[] CreateBatchCommand, ref int IdsTag, ref int NotVisible, ref TUnsupportedFormulaErrorType ReadServicePathLogFlags, ref string ReadEostFlagsLogMessageRems, ref bool UpdateTranslations, ref bool ActualFixed)
+        private bool AssertJArray(FlexCel.Core.LogReader JArrayIsJObject, TFChunkWriter ArraySplitl, AnnotationList Actual, MouseLLHook InitializeLater, MouseLLHook HashCode, byte[] CreateBatchCommand, ref int IdsTag, ref int NotVisible, ref TUnsupportedFormulaErrorType ReadServicePathLogFlags, ref string ReadEostFlagsLogMessageRems, ref bool UpdateTranslations, ref bool ActualFixed)
         {
             switch (InitializeLater)
             {
                 case MouseLLHook.LocalFilePath:
-                    FindOneById(JArrayIsJObject, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 3));
+                    FindOneById(JArrayIsJObject, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 3));
                     IdsTag += (1 + 2 + 1);
                     break;
 
                 case MouseLLHook.NotCachedReads:
-                    DeSerialize(JArrayIsJObject, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 3));
+                    DeSerialize(JArrayIsJObject, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 3));
                     IdsTag += (1 + 2 + 1);
                     break;
 
@@ -354,7 +354,7 @@ internal class IdMap1
                     break;
 
                 case MouseLLHook.OneToOne:
-                    OnOrderPlaced(JArrayIsJObject, Preferences.CreateField(CreateBatchCommand, IdsTag + 1));
+                    OnOrderPlaced(JArrayIsJObject, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1));
                     IdsTag += 2;
                     break;
 
@@ -374,7 +374,7 @@ internal class IdMap1
                 case MouseLLHook.Func:
                     {
                         bool logIt;
-                        OPWrapper2 logAs = Logging.ApplyMisfire(Preferences.CreateField(CreateBatchCommand, IdsTag + 1), out logIt);
+                        OPWrapper2 logAs = Logging.ApplyMisfire(FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), out logIt);
                         if (!logIt)
                             return false;
                         ClearTimes(JArrayIsJObject, HashCode, logAs, (byte)logAs.FaultedMessage, UseTypeName);
@@ -389,7 +389,7 @@ internal class IdMap1
                 case MouseLLHook.Errors:
                     {
                         bool logIt;
-                        int baseF = Preferences.CreateField(CreateBatchCommand, IdsTag + 2);
+                        int baseF = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2);
                         OPWrapper2 test1 = Logging.ApplyMisfire(baseF, out logIt);
                         int fla = CreateBatchCommand[IdsTag + 1] & 0x7f;
                         if (!logIt)
@@ -410,34 +410,34 @@ internal class IdMap1
                     break;
 
                 case MouseLLHook.DeviceName:
-                    ParseOption(JArrayIsJObject, new Require(HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.Require(HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += (1 + 2 + 1);
                     break;
 
                 case MouseLLHook.NewBsonInt32:
-                    ParseOption(JArrayIsJObject, new ArrayChunk(HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 3)));
+                    ParseOption(JArrayIsJObject, new ArrayChunk(HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 3)));
                     IdsTag += (1 + 2 + 2 + 1);
                     break;
 
                 case MouseLLHook.NameTerminator:
                 case MouseLLHook.Pragma:
-                    TestLengthNine(JArrayIsJObject, HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1));
+                    TestLengthNine(JArrayIsJObject, HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1));
                     IdsTag += (2 + 1 + 1);
                     break;
 
                 case MouseLLHook.Halted:
-                    RenderClouds(JArrayIsJObject, HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1));
+                    RenderClouds(JArrayIsJObject, HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1));
                     IdsTag += (1 + 1 + 1 + 1);
                     break;
 
                 case MouseLLHook.SessionState:
                 case MouseLLHook.VersionName:
-                    GetErrors(JArrayIsJObject, HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1));
+                    GetErrors(JArrayIsJObject, HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1));
                     IdsTag += (1 + 2 + 2 + 2 + 1);
                     break;
 
                 case MouseLLHook.CancelMessage:
-                    FindUsesLimit(JArrayIsJObject, HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1));
+                    FindUsesLimit(JArrayIsJObject, HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1));
                     IdsTag += (1 + 2 + 2 + 2 + 1);
                     break;
 
@@ -446,47 +446,47 @@ internal class IdMap1
                     // Like arrays, this token takes its entry list from the data after the token
                     // stream, so NotVisible moves by 2 + 8 bytes per entry. Its target offset is
                     // IdsTag + 7 plus the stored 16-bit length.
-                    ParseOption(JArrayIsJObject, new BecomeSlave(HashCode, EatKeyword(CreateBatchCommand, NotVisible, out lenRead), IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.BecomeSlave(HashCode, EatKeyword(CreateBatchCommand, NotVisible, out lenRead), IdsTag + 1 + 6 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
                     NotVisible += lenRead;
                     IdsTag += (1 + 2 + 2 + 1);
                     break;
 
                 case MouseLLHook.Property1:
-                    ParseOption(JArrayIsJObject, new HeartbeatInfo(HashCode, (TFlxFormulaErrorValue)CreateBatchCommand[IdsTag + 1], IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.HeartbeatInfo(HashCode, (TFlxFormulaErrorValue)CreateBatchCommand[IdsTag + 1], IdsTag + 1 + 6 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
                     IdsTag += (1 + 1 + 2 + 2);
                     break;
 
                 case MouseLLHook.Intrusive:
-                    ParseOption(JArrayIsJObject, new ConventionPack(HashCode, IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
+                    ParseOption(JArrayIsJObject, new ConventionPack(HashCode, IdsTag + 1 + 6 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
                     IdsTag += (1 + 2 + 2 + 1);
                     break;
 
                 case MouseLLHook.DataSorted:
                     // These three tokens store a position, IdsTag + 3 plus the stored 16-bit
                     // value, rather than reading more bytes here.
-                    ParseOption(JArrayIsJObject, new InstallCommand(HashCode, IdsTag + 1 + 2 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new InstallCommand(HashCode, IdsTag + 1 + 2 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += 2;
                     break;
 
                 case MouseLLHook.MatchLength:
-                    ParseOption(JArrayIsJObject, new BatchSample(HashCode, IdsTag + 1 + 2 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.BatchSample(HashCode, IdsTag + 1 + 2 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += 2;
                     break;
 
                 case MouseLLHook.Ignored:
-                    ParseOption(JArrayIsJObject, new CustomCodec(HashCode, IdsTag + 1 + 2 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new CustomCodec(HashCode, IdsTag + 1 + 2 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += 2;
                     break;
 
                 case MouseLLHook.EndOfArray:
                 case MouseLLHook.MemoizedStats:
-                    int c = Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1);
-                    int r = Preferences.CreateField(CreateBatchCommand, IdsTag + 1);
+                    int c = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1);
+                    int r = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1);
                     // 65535 is stored to mean -1 and must be mapped before the FixUpOldFormat
                     // check.
                     if (r == 65535)
                         r = -1;
-                    int r1 = Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1);
+                    int r1 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1);
 
                     // When Invmask accepts the index, the token is rewritten with WriteBoolean
                     // into its non-indexed form and the index is dropped. Otherwise the index is
@@ -500,14 +500,14 @@ internal class IdMap1
 
                 case MouseLLHook.SentBytesTotal:
                 case MouseLLHook.EventNumber:
-                    int e1 = Preferences.CreateField(CreateBatchCommand, IdsTag + 1);
+                    int e1 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1);
                     if (e1 == 65535)
                         e1 = -1;
 
-                    int e2 = Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1);
-                    int e3 = Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1);
-                    int e4 = Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1);
-                    int e5 = Preferences.CreateField(CreateBatchCommand, IdsTag + 8 + 1);
+                    int e2 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1);
+                    int e3 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1);
+                    int e4 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1);
+                    int e5 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 8 + 1);
 
                     if (Invmask != null && Invmask.FixUpOldFormat(e1))
                         GetErrors(JArrayIsJObject, WriteBoolean(HashCode, InitializeLater), e2, e3, e4, e5);
@@ -550,7 +550,7 @@ internal class IdMap1
             return Expr;
         }
 
-        private static void AssignTest(LogReader ArrayList, ref int I, AnnotationList Properties, ref OPWrapper2 TestOperator, TFChunkWriter arraySizes, ref bool CopyAll)
+        private static void AssignTest(FlexCel.Core.LogReader ArrayList, ref int I, AnnotationList Properties, ref OPWrapper2 TestOperator, TFChunkWriter arraySizes, ref bool CopyAll)
         {
             BsonTypeMapper midee = ArrayList.PeekByte();
             midee.Macroexpand();
@@ -561,7 +561,7 @@ internal class IdMap1
 
             midee.AnalyzeCtor();
 
-            Require refiee = midee.AsDynamic() as Require;
+            FlexCel.Core.Require refiee = midee.AsDynamic() as FlexCel.Core.Require;
             // ArrayChunk derives from Require, so it must be excluded before the name lookup.
             if (refiee is ArrayChunk) return;
 
@@ -597,20 +597,20 @@ internal class IdMap1
         /// </summary>
         private ProactiveModel[] EatKeyword(byte[] AddType, int AddSession, out int lenRead)
         {
-            int Magic = Preferences.CreateField(AddType, AddSession);
+            int Magic = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
             AddSession += 2;
             lenRead = 2 + Magic * 8;
 
             ProactiveModel[] names = new ProactiveModel[Magic];
             for (int i = 0; i < Magic; i++)
             {
-                names[i].Reject = Preferences.CreateField(AddType, AddSession);
+                names[i].Reject = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
                 AddSession += 2;
-                names[i].HttpPortEnv = Preferences.CreateField(AddType, AddSession);
+                names[i].HttpPortEnv = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
                 AddSession += 2;
-                names[i].ObjectList = Preferences.CreateField(AddType, AddSession);
+                names[i].ObjectList = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
                 AddSession += 2;
-                names[i].YuiLoaderHttp = Preferences.CreateField(AddType, AddSession);
+                names[i].YuiLoaderHttp = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
                 AddSession += 2;
             }
 
@@ -625,7 +625,7 @@ internal class IdMap1
         private static BookmarkBase CanSerialize(MouseLLHook LineSize, byte[] LogCounts, ref int ObjectId1)
         {
             int n = LogCounts[ObjectId1] + 1;
-            int m = Preferences.CreateField(LogCounts, ObjectId1 + 1) + 1;
+            int m = FlexCel.Core.Preferences.CreateField(LogCounts, ObjectId1 + 1) + 1;
             ObjectId1 += 3;
             object[,] Cols = new object[m, n];
 
@@ -691,14 +691,14 @@ internal class IdMap1
         /// </summary>
         private static int[] TestOneC(byte[] ParentState, int ComplexParams, int Item)
         {
-            int[] refs = new int[Preferences.CreateField(ParentState, ComplexParams) + 1];
+            int[] refs = new int[FlexCel.Core.Preferences.CreateField(ParentState, ComplexParams) + 1];
 
             for (int i = 0; i < refs.Length; i++)
-                refs[i] = Item + Preferences.CreateField(ParentState, ComplexParams + 2 * (i + 1));
+                refs[i] = Item + FlexCel.Core.Preferences.CreateField(ParentState, ComplexParams + 2 * (i + 1));
             return refs;
         }
 
-        private bool GetMethodInfo(LogReader myDateValue, byte[] Returning, int WhichOne, out int formulaLength)
+        private bool GetMethodInfo(FlexCel.Core.LogReader myDateValue, byte[] Returning, int WhichOne, out int formulaLength)
         {
             // The base length is 3: a flag byte plus 2 bytes. The flag bits are tested in a fixed
             // order, and the first match decides. Bit 64 must come before bit 1, because bit 1 is
@@ -724,7 +724,7 @@ internal class IdMap1
 
             if ((Returning[WhichOne] & 2) == 2)
             {
-                ParseOption(myDateValue, new LoggingRule(WhichOne + formulaLength + Preferences.CreateField(Returning, WhichOne + 1)));
+                ParseOption(myDateValue, new LoggingRule(WhichOne + formulaLength + FlexCel.Core.Preferences.CreateField(Returning, WhichOne + 1)));
                 return true;
             }
 
@@ -732,8 +732,8 @@ internal class IdMap1
             {
                 // This adds (c + 1) * 2 bytes for the offset table, so a count of 2 gives 3 + 6 =
                 // 9.
-                formulaLength = formulaLength + (Preferences.CreateField(Returning, WhichOne + 1) + 1) * 2;
-                ParseOption(myDateValue, new CountsEntity(TestOneC(Returning, WhichOne + 1, WhichOne + 3)));
+                formulaLength = formulaLength + (FlexCel.Core.Preferences.CreateField(Returning, WhichOne + 1) + 1) * 2;
+                ParseOption(myDateValue, new FlexCel.Core.CountsEntity(TestOneC(Returning, WhichOne + 1, WhichOne + 3)));
                 return true;
             }
 
@@ -741,7 +741,7 @@ internal class IdMap1
             // other bit set pushes nothing and still succeeds.
             if ((Returning[WhichOne] & 8) == 8 || Returning[WhichOne] == 0)
             {
-                ParseOption(myDateValue, new FuncLogManager(1 + WhichOne + formulaLength + Preferences.CreateField(Returning, WhichOne + 1)));
+                ParseOption(myDateValue, new FlexCel.Core.FuncLogManager(1 + WhichOne + formulaLength + FlexCel.Core.Preferences.CreateField(Returning, WhichOne + 1)));
                 return true;
             }
 
@@ -753,16 +753,16 @@ internal class IdMap1
         /// from WriteBOM, so it must run after the last UpdateTreeFrom call. An offset with no
         /// recorded entry depends on TFChunkWriter's indexer.
         /// </summary>
-        private void LoggedCatch(LogReader RefersTo, TFChunkWriter WriteBOM)
+        private void LoggedCatch(FlexCel.Core.LogReader RefersTo, TFChunkWriter WriteBOM)
         {
             for (int i = RefersTo.RequiredArity - 1; i >= 0; i--)
             {
-                FuncLogManager fe = RefersTo[i] as FuncLogManager;
+                FlexCel.Core.FuncLogManager fe = RefersTo[i] as FlexCel.Core.FuncLogManager;
                 if (fe != null)
                     fe.SYSCOMMAND = WriteBOM[fe.SYSCOMMAND];
                 else
                 {
-                    CountsEntity me = RefersTo[i] as CountsEntity;
+                    FlexCel.Core.CountsEntity me = RefersTo[i] as FlexCel.Core.CountsEntity;
                     if (me != null)
                     {
                         for (int j = 0; j < me.Overridable.Length; j++)

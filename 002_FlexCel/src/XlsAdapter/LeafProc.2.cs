@@ -128,14 +128,14 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private FakeViewEngine AddToList(string OperatorName)
+        private FlexCel.Core.FakeViewEngine AddToList(string OperatorName)
         {
             Intersect.AddImpl();
             Intersect.RenderChildren(OperatorName, TrimToByte.Scheduled);
 
             // The reader is moved onto the root element before its content is taken as one string.
             Intersect.UpdateNonce();
-            FakeViewEngine fieldArray = new FakeViewEngine(Intersect.WriteToTargets());
+            FlexCel.Core.FakeViewEngine fieldArray = new FlexCel.Core.FakeViewEngine(Intersect.WriteToTargets());
      
             Intersect.SetFontFamily(); 
             return fieldArray;
@@ -1030,7 +1030,7 @@ namespace FlexCel.XlsAdapter
                 PartialInvoker.BinaryGcd(XlsErr.ErrExcelInvalid);
 
             QueryScript DeepCopy = null;
-            FadeFunction AllExMenu = new FadeFunction();
+            FlexCel.Core.FadeFunction AllExMenu = new FlexCel.Core.FadeFunction();
 
             if (CorArrayValue.Trim().Length == 0)
             {
@@ -1045,7 +1045,7 @@ namespace FlexCel.XlsAdapter
                     switch (name)
                     {
                         case "chartsheet":
-                            DeepCopy = EqualsSign[EqualsSign.CanTemplate(new TgaHeader(ILOffset, false, false, false, Guid.NewGuid()))];
+                            DeepCopy = EqualsSign[EqualsSign.CanTemplate(new FlexCel.Core.TgaHeader(ILOffset, false, false, false, Guid.NewGuid()))];
                             DeepCopy.GetSessions();
                             IsIPv6Loopback(DeepCopy, EqualsSign.TokensList, AllExMenu);
                             break;

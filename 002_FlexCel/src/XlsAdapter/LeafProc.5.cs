@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
 
 						double Resolution = RotationY == TObjectType.Comment? 1.0: (double)ScreenDpi / 100.0; //comments do not seem to need scaling.
 
-						IRowColSize BogusRowColConnectionString = new StubConnection(DefaultExpr.HeightCorrection, DefaultExpr.WidthCorrection, ScreenDpi, Bodies);
+						IRowColSize BogusRowColConnectionString = new FlexCel.Core.StubConnection(DefaultExpr.HeightCorrection, DefaultExpr.WidthCorrection, ScreenDpi, Bodies);
 
 						BadExtension.Anchor = checked(new TClientAnchor(AttrIndex,
 							ValidateCookie(Parts, 2, Resolution) + 1, ValidateCookie(Parts, 3, Resolution),
@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
 				if (TrimToByte.YieldBlock)
 				{
 					if (IdNumber >= 0 && !RemovedItems.StateHandler.ContainsKey(IdNumber))
-						RemovedItems.StateHandler.Add(IdNumber, new CompileTask(Cell, Text, Author));
+						RemovedItems.StateHandler.Add(IdNumber, new FlexCel.Core.CompileTask(Cell, Text, Author));
 
 				}
 				else
@@ -929,7 +929,7 @@ namespace FlexCel.XlsAdapter
 				switch(FeatureType)
 				{
 					case 'b':
-						return new OutputReport(ExplainPlan.StubAsset(ShouldReset));
+						return new OutputReport(FlexCel.Core.ExplainPlan.StubAsset(ShouldReset));
 					case 'e':
 						return new OutputReport((TFlxFormulaErrorValue)TFormulaMessages.QueueWorkItem(ShouldReset, true));
 					case 'd':
@@ -948,7 +948,7 @@ namespace FlexCel.XlsAdapter
 
 			if (FeatureArgs == "str")
 			{
-				return new EndpointModel(ShouldReset); 
+				return new FlexCel.Core.EndpointModel(ShouldReset); 
 			}
 
 			if (FeatureArgs.Length == 1)

@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
             InvokeMethod = new BaseThis();
         }
 
-        internal ProactiveModel(int PrefixString, byte[] ImportFromFile) : this((SeatsReserved)MetroImage.GenerateHmac(ImportFromFile, 0))
+        internal ProactiveModel(int PrefixString, byte[] ImportFromFile) : this((SeatsReserved)FlexCel.Core.MetroImage.GenerateHmac(ImportFromFile, 0))
         {}
         #region Other Overrides
         protected override AnyEnumerable DoRead(OperatorCast CurrentHeader)
@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
             while(CoOperatingSystem((AboutPage)ArgumentCount.OkButton.TypeOfParsing))
             {
                 JsonTextWriter Invitations = ArgumentCount.RefreshPad(ZoomToWindow);
-                this.InvokeMethod.OpenScope(new ModulusRing(ZoomToWindow.Resolve, ZoomToWindow.ByValueDict, Invitations), ZoomToWindow.Table1);
+                this.InvokeMethod.OpenScope(new FlexCel.Core.ModulusRing(ZoomToWindow.Resolve, ZoomToWindow.ByValueDict, Invitations), ZoomToWindow.Table1);
             }
         }
 

@@ -35,12 +35,12 @@ namespace FlexCel.XlsAdapter
 			CbSyms = ObjectCount[1];
 
 			#region Extra Options
-			MathContextVar = ChildDto.GetAndSet(ObjectCount, 2);
-			PreviousPoint = ChildDto.GetAndSet(ObjectCount, 4);
+			MathContextVar = FlexCel.Core.ChildDto.GetAndSet(ObjectCount, 2);
+			PreviousPoint = FlexCel.Core.ChildDto.GetAndSet(ObjectCount, 4);
 			#endregion
 
 			bool bla1,bla2; //unused.
-			TableHeap = GoodDest.GetRoutes(Fulltrack, -1, -1, ObjectCount, 8, ChildDto.GetAndSet(ObjectCount, 6), false, ObjectsToParse, out bla1, out bla2);
+			TableHeap = GoodDest.GetRoutes(Fulltrack, -1, -1, ObjectCount, 8, FlexCel.Core.ChildDto.GetAndSet(ObjectCount, 6), false, ObjectsToParse, out bla1, out bla2);
 		}
 	
 		#region Public Static
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		internal static MatchResult CreateDbConfig(ExcelFile StartsWithAny, byte ListDatabases, string LocalFileName, JsonConvert Marker, int NotIgnored, bool Visibility)
 		{
 			MatchResult Result = new MatchResult(4177);
-			Result.TableHeap = new TimerData(Combinator.SetItemsSource<ConvCast>());
+			Result.TableHeap = new TimerData(FlexCel.Core.Combinator.SetItemsSource<ConvCast>());
 			Result.ServerInfo = ListDatabases;
 			Result.StrongName(StartsWithAny, LocalFileName, Marker, NotIgnored, Visibility);
 			return Result;
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 		#region Static
-        private static string[] Deactivate(ExcelFile Friends, SystemHeaders[] MeetingInfo)
+        private static string[] Deactivate(ExcelFile Friends, FlexCel.Core.SystemHeaders[] MeetingInfo)
 		{
 			
 			int r1 = Math.Min(MeetingInfo[0].SendAsync, MeetingInfo[1].SendAsync);
@@ -279,10 +279,10 @@ namespace FlexCel.XlsAdapter
 
         private static string[] ExitCallback (ExcelFile Orderings, object HasResources)
 		{
-			SystemHeaders dimensions = HasResources as SystemHeaders;
+			FlexCel.Core.SystemHeaders dimensions = HasResources as FlexCel.Core.SystemHeaders;
 			if (dimensions != null) return new string[]{Orderings.GetCellVisibleFormatDef(dimensions.Mapped2, dimensions.SendAsync, dimensions.SupportedFlags).Format};
 
-			SystemHeaders[] dims = HasResources as SystemHeaders[];
+			FlexCel.Core.SystemHeaders[] dims = HasResources as FlexCel.Core.SystemHeaders[];
 			if (dims != null && dims.Length == 2) 
 			{
 				return Deactivate(Orderings, dims);
@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
                 if (result.GetLength(0) == 0 || result.GetLength(1) == 0)
                 {
                     GivenName = true;
-                    return Combinator.SetItemsSource<object>();
+                    return FlexCel.Core.Combinator.SetItemsSource<object>();
                 }
 
                 if (HoistedReturn)
@@ -434,7 +434,7 @@ namespace FlexCel.XlsAdapter
             int n = checked(WebRootUrl * AdapterType + HasFixedSize);
             string Format = Somethings != null && n < Somethings.Length ? Somethings[n] : string.Empty;
             TUIColor mix = TUIColor.Empty;
-            return Logger.MakeResult(TFlxNumberFormat.PopulateForm(CursorID, Format, ref mix, IsAmbiguous, false, QuitMenuItem));
+            return FlexCel.Core.Logger.MakeResult(TFlxNumberFormat.PopulateForm(CursorID, Format, ref mix, IsAmbiguous, false, QuitMenuItem));
         }
 
         internal string TestFetchDBRef(ChildPrivate Pooled, Histogram SendCallbacks)

@@ -17,14 +17,14 @@ namespace FlexCel.XlsAdapter
         protected abstract void TestAllCount(NotFound AString, out bool Encodings);
         protected abstract void SetCharBuffer(NLogger HoldItemPrompt);
         protected abstract void GetRoutes(CShellLink IsCaptured);
-        protected abstract void HasImported(ColdObservable BirthMonth);
-        protected abstract void PageData(RootAuto IsBackground, bool FirstRecord);
-        protected abstract void CreateComboBox(NoopConsumer NewImageWidth, bool CuisinesGerman);
-        protected abstract void ToInt16(ChangePassword PathExample, SomeViewModel MultipleEntry, bool SourceVersion);
-        protected abstract void GetCaller(ArgModel AnyChar);
-        protected abstract void IsEmptyString(JsonLists FindNextText);
+        protected abstract void HasImported(FlexCel.Core.ColdObservable BirthMonth);
+        protected abstract void PageData(FlexCel.Core.RootAuto IsBackground, bool FirstRecord);
+        protected abstract void CreateComboBox(FlexCel.Core.NoopConsumer NewImageWidth, bool CuisinesGerman);
+        protected abstract void ToInt16(FlexCel.Core.ChangePassword PathExample, FlexCel.Core.SomeViewModel MultipleEntry, bool SourceVersion);
+        protected abstract void GetCaller(FlexCel.Core.ArgModel AnyChar);
+        protected abstract void IsEmptyString(FlexCel.Core.JsonLists FindNextText);
 
-        internal void OpenProcess(IsNotPartial RawValues, ChangePassword SourceColumn, bool DummyDataTable)
+        internal void OpenProcess(IsNotPartial RawValues, FlexCel.Core.ChangePassword SourceColumn, bool DummyDataTable)
         {
             SourceColumn.PassThruArray();
             // Tokens are read in order until the source reports its end; PassThruArray is called
@@ -35,11 +35,11 @@ namespace FlexCel.XlsAdapter
                 switch (ChannelExpectation.Geography)
                 {
                     case OAuthProvider.AssemblyOS:
-                        IsEmptyString((JsonLists)ChannelExpectation);
+                        IsEmptyString((FlexCel.Core.JsonLists)ChannelExpectation);
                         break;
                     case OAuthProvider.IgnoredObject:
                         {
-                            ArgModel param = ChannelExpectation as ArgModel;
+                            FlexCel.Core.ArgModel param = ChannelExpectation as FlexCel.Core.ArgModel;
                             // Tokens of this kind that are not ArgModel are skipped without error.
                             if (param != null) GetCaller(param);
                         }
@@ -50,15 +50,15 @@ namespace FlexCel.XlsAdapter
                     case OAuthProvider.RootNode:
                     case OAuthProvider.JobtypeField:
                     case OAuthProvider.HandledEof:
-                        PageData((RootAuto)ChannelExpectation, DummyDataTable);
+                        PageData((FlexCel.Core.RootAuto)ChannelExpectation, DummyDataTable);
                         break;
                     case OAuthProvider.Target:
                     case OAuthProvider.DefaultSource:
                     case OAuthProvider.TcpEnvelope:
-                        CreateComboBox((NoopConsumer)ChannelExpectation, DummyDataTable);
+                        CreateComboBox((FlexCel.Core.NoopConsumer)ChannelExpectation, DummyDataTable);
                         break;
                     case OAuthProvider.MaxHistory:
-                        ToInt16(SourceColumn, (SomeViewModel)ChannelExpectation, DummyDataTable);
+                        ToInt16(SourceColumn, (FlexCel.Core.SomeViewModel)ChannelExpectation, DummyDataTable);
                         break;
                     case OAuthProvider.LabelToCfNode:
                         GetRoutes((CShellLink)ChannelExpectation);
@@ -69,13 +69,13 @@ namespace FlexCel.XlsAdapter
                     case OAuthProvider.SegmentLength:
                         bool aBol;
                         TestAllCount(ChannelExpectation, out aBol);
-                        PageData((ConfigGraph)ChannelExpectation, aBol);
+                        PageData((FlexCel.Core.ConfigGraph)ChannelExpectation, aBol);
                         break;
                     case OAuthProvider.Paused:
                     case OAuthProvider.Committed:
                         bool cBol;
                         TestAllCount(ChannelExpectation, out cBol);
-                        CreateComboBox((SessionState)ChannelExpectation, cBol);
+                        CreateComboBox((FlexCel.Core.SessionState)ChannelExpectation, cBol);
                         break;
                     case OAuthProvider.Func:
                     case OAuthProvider.NotADateTime:
@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
                             CSDemo dv = ChannelExpectation as CSDemo;
                             if (dv != null)
                             {
-                                NulloBehavior lBinds = dv.BuildResultEx();
+                                FlexCel.Core.NulloBehavior lBinds = dv.BuildResultEx();
                                 if (lBinds.TypeReference)
                                 {
                                     RawValues.VolumeInfo.PrePost(lBinds.TotalLength, -1, true);
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
                         }
                         break;
                     case OAuthProvider.Fragments:
-                        HasImported((ColdObservable)ChannelExpectation);
+                        HasImported((FlexCel.Core.ColdObservable)ChannelExpectation);
                         break;
                                         
                     // These kinds are left unchanged.
@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns the new value for AInteger: unchanged unless the reference is affected, and then
 		/// moved with OverloadedData updated through ref.
 		/// </summary>
-		protected static int MakeShort(PropertyRule TopBlock, ref int OverloadedData, int AInteger, int CurLength, int GameObject, int APIToken, bool HasSymbols,bool WrappedTarget, bool LastTag, int FlipVertical, bool UseDBLocks)
+		protected static int MakeShort(FlexCel.Core.PropertyRule TopBlock, ref int OverloadedData, int AInteger, int CurLength, int GameObject, int APIToken, bool HasSymbols,bool WrappedTarget, bool LastTag, int FlipVertical, bool UseDBLocks)
 			{
 			if (HasSymbols)
 				{
@@ -161,9 +161,9 @@ namespace FlexCel.XlsAdapter
 
 					// LastTag reverses the shift, e.g. GameObject 3 becomes -3.
 					int sgn = LastTag ? -GameObject : GameObject;
-					int k = PropertyRule.PrintToken(OverloadedData + sgn, FlipVertical);
+					int k = FlexCel.Core.PropertyRule.PrintToken(OverloadedData + sgn, FlipVertical);
 					OverloadedData = k;
-					AInteger =  PropertyRule.PrintToken(APIToken + k, FlipVertical);
+					AInteger =  FlexCel.Core.PropertyRule.PrintToken(APIToken + k, FlipVertical);
 					}
 				}
 			else

@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 				byte[] FileHeader = new byte[DwMajor.Length];
 				Sh.Read(MetadataObject, FileHeader, 0, FileHeader.Length);
 				MetadataObject.Position = PasswordTrack;
-				if (!FakeInputNode.TestReverse(FileHeader, DwMajor))
+				if (!FlexCel.Core.FakeInputNode.TestReverse(FileHeader, DwMajor))
 				{
 					CallbackSwitch = true;
 					return;
@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 		internal List<string> MergeTypes(string LocalInfo)
 		{
 			List<string> R = new List<string>();
-			foreach (CorSymVarFlag rel in DroppedDups.NotACmd(LocalInfo))
+			foreach (FlexCel.Core.CorSymVarFlag rel in DroppedDups.NotACmd(LocalInfo))
 			{
 				R.Add(TestOut(DroppedDups.LastRecord, rel.LiteralInteger));
 			}
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 			xlReader = null;
 			DroppedDups = null;
 
-			foreach (CorSymVarFlag rel in NumLdloca.NamedRegister1(NullRoleId.ToString(), Fullscreen))
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.NamedRegister1(NullRoleId.ToString(), Fullscreen))
 			{
 				string RelFile = TestOut(NullRoleId.ToString(), rel.LiteralInteger);
 				DroppedDups = NumLdloca.SetRequisition(RelFile);
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 		private bool TestSerializer(string IsEnum)
 		{
 			if (NumLdloca == null) return false;
-			foreach (CorSymVarFlag rel in NumLdloca.NamedRegister1(NullRoleId.ToString(), IsEnum))
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.NamedRegister1(NullRoleId.ToString(), IsEnum))
 			{
 				string RelFile = TestOut(NullRoleId.ToString(), rel.LiteralInteger);
 				return NumLdloca.CheckReply(RelFile);
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void Extend(string HistorySize, string IsListening)
 		{
-			CorSymVarFlag T = NumLdloca.GetUsername(NullRoleId, HistorySize);
+			FlexCel.Core.CorSymVarFlag T = NumLdloca.GetUsername(NullRoleId, HistorySize);
 			string RelFile = TestOut(NullRoleId, T.LiteralInteger);
 			DroppedDups = NumLdloca.SetRequisition(RelFile);
 			if (DroppedDups == null) XlsMessages.ThrowException(XlsErr.ErrMissingPart, new object[] { TopMargin, RelFile });
@@ -771,7 +771,7 @@ namespace FlexCel.XlsAdapter
 
 		internal byte[] GetLeaseStatus(string Headliner, string ChildSpaces, int ToolItem, int Between)
 		{
-			foreach (CorSymVarFlag rel in NumLdloca.NamedRegister1(Headliner, ChildSpaces))
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.NamedRegister1(Headliner, ChildSpaces))
 			{
 				string RelFile;
 				return IsBaseEvent(Between, ToolItem, Headliner, rel.LiteralInteger, out RelFile);
@@ -781,17 +781,17 @@ namespace FlexCel.XlsAdapter
 
 		internal string BaseDirectory => NullRoleId;
 
-		internal EditingMode[] ShouldBeFalse(string SendQueueSize, string RouteType)
+		internal FlexCel.Core.EditingMode[] ShouldBeFalse(string SendQueueSize, string RouteType)
 		{
-			List<EditingMode> EditProperties = null;
-			foreach (CorSymVarFlag rel in NumLdloca.ProcessGuards(SendQueueSize).Values)
+			List<FlexCel.Core.EditingMode> EditProperties = null;
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.ProcessGuards(SendQueueSize).Values)
 			{
 				if (rel.ThisAssembly == RouteType)
 				{
-					EditingMode R = SetWindowPos(SendQueueSize, rel);
+					FlexCel.Core.EditingMode R = SetWindowPos(SendQueueSize, rel);
 					if (R != null)
 					{
-						if (EditProperties == null) EditProperties = new List<EditingMode>();
+						if (EditProperties == null) EditProperties = new List<FlexCel.Core.EditingMode>();
 						EditProperties.Add(R);
 					}
 				}
@@ -801,17 +801,17 @@ namespace FlexCel.XlsAdapter
 			return EditProperties.ToArray();
 		}
 
-		internal EditingMode[] Test2x2x1(string WasProcessed, params string[] HasArglist)
+		internal FlexCel.Core.EditingMode[] Test2x2x1(string WasProcessed, params string[] HasArglist)
 		{
-			List<EditingMode> EditProperties = null;
-			foreach (CorSymVarFlag rel in NumLdloca.ProcessGuards(WasProcessed).Values)
+			List<FlexCel.Core.EditingMode> EditProperties = null;
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.ProcessGuards(WasProcessed).Values)
 			{
 				if (!AppendType(rel.ThisAssembly, HasArglist))
 				{
-					EditingMode R = SetWindowPos(WasProcessed, rel);
+					FlexCel.Core.EditingMode R = SetWindowPos(WasProcessed, rel);
 					if (R != null)
 					{
-						if (EditProperties == null) EditProperties = new List<EditingMode>();
+						if (EditProperties == null) EditProperties = new List<FlexCel.Core.EditingMode>();
 						EditProperties.Add(R);
 					}
 				}
@@ -821,12 +821,12 @@ namespace FlexCel.XlsAdapter
 			return EditProperties.ToArray();
 		}
 
-		private EditingMode SetWindowPos(string NameCache, CorSymVarFlag IsFamily)
+		private FlexCel.Core.EditingMode SetWindowPos(string NameCache, FlexCel.Core.CorSymVarFlag IsFamily)
 		{
 			string URIId = IsFamily.LiteralInteger;
 			string RelFile = TestOut(NameCache, URIId);
 
-			if (!NumLdloca.CheckReply(RelFile)) return new EditingMode();
+			if (!NumLdloca.CheckReply(RelFile)) return new FlexCel.Core.EditingMode();
 
 			using (OAuthHybrid RelXml = NumLdloca.SetRequisition(RelFile))
 			{
@@ -858,16 +858,16 @@ namespace FlexCel.XlsAdapter
 			out string EditMode, out string DnsSafeHost)
 		{
 			string RelFile = xlReader.GetAttribute(EscChar, Substitution);
-			CorSymVarFlag RelInfo;
+			FlexCel.Core.CorSymVarFlag RelInfo;
 			byte[] R = AsInsert(RelFile, NavigateUri, IsImported, Substitution, out EditMode, out RelInfo);
 			DnsSafeHost = RelInfo.LiteralInteger;
 			return R;
 		}
 
 		internal byte[] AsInsert(string ClientMode, int ErrorStream, int WasDisposed, string HasScopes, out string PathAndQuery,
-			out CorSymVarFlag UseExplict)
+			out FlexCel.Core.CorSymVarFlag UseExplict)
 		{
-			UseExplict = default(CorSymVarFlag);
+			UseExplict = default(FlexCel.Core.CorSymVarFlag);
 			PathAndQuery = null;
 
 			if (ClientMode == null) return null;
@@ -922,16 +922,16 @@ namespace FlexCel.XlsAdapter
 			return R;
 		}
 
-		internal EditingMode Activate(string IndentLevel)
+		internal FlexCel.Core.EditingMode Activate(string IndentLevel)
 		{
-			CorSymVarFlag TargetType = DroppedDups.NotifyExited(IndentLevel);
+			FlexCel.Core.CorSymVarFlag TargetType = DroppedDups.NotifyExited(IndentLevel);
 			string URIId = TargetType.LiteralInteger;
 			string RelFile = TestOut(DroppedDups.LastRecord, URIId);
 
 			if (!NumLdloca.CheckReply(RelFile))
 			{
 				NodeToEnd(RelFile);
-				return new EditingMode();
+				return new FlexCel.Core.EditingMode();
 			}
 
 			using (OAuthHybrid RelXml = NumLdloca.SetRequisition(RelFile))
@@ -941,15 +941,15 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private EditingMode Lines1(OAuthHybrid NewReference, CorSymVarFlag ActivityType, bool ColorReference)
+		private FlexCel.Core.EditingMode Lines1(OAuthHybrid NewReference, FlexCel.Core.CorSymVarFlag ActivityType, bool ColorReference)
 		{
-			EditingMode R = new EditingMode();
+			FlexCel.Core.EditingMode R = new FlexCel.Core.EditingMode();
 
 			R.DiskName = ActivityType;
 			R.TargetNames = NewReference.Succeeded;
 			R.UrlModifier = SetAuthor(0, 0, NewReference);
 
-			foreach (CorSymVarFlag rel in NewReference.TryHandlePaste())
+			foreach (FlexCel.Core.CorSymVarFlag rel in NewReference.TryHandlePaste())
 			{
 				string RelFile = TestOut(NewReference.LastRecord, rel.LiteralInteger);
 
@@ -973,14 +973,14 @@ namespace FlexCel.XlsAdapter
 		{
 			string val = xlReader.GetAttribute(NodeType);
 			if (val == null || val.Length == 0) return DayEntryHTML;
-			return LogWriter.GetArgNames(val);
+			return FlexCel.Core.LogWriter.GetArgNames(val);
 		}
 
 		internal bool? SetWatermark(string LogOnText)
 		{
 			string val = xlReader.GetAttribute(LogOnText);
 			if (val == null || val.Length == 0) return null;
-			return LogWriter.GetArgNames(val);
+			return FlexCel.Core.LogWriter.GetArgNames(val);
 		}
 
 

@@ -721,11 +721,11 @@ namespace FlexCel.XlsAdapter
             tCellAddress3 = null;
             if (formula == null) return false;
 
-            string data2Find = GenderEncoder.AssertData(TFormulaToken.fmOpenArray) + GenderEncoder.AssertData(TFormulaToken.fmStartFormula) +
-                                GenderEncoder.AssertData(TFormulaToken.fmTableText) + GenderEncoder.AssertData(TFormulaToken.fmOpenParen);
+            string data2Find = FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmOpenArray) + FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmStartFormula) +
+                                FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmTableText) + FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmOpenParen);
             if (formula.Length < data2Find.Length || !string.Equals(formula.Substring(0, data2Find.Length), data2Find, StringComparison.OrdinalIgnoreCase)) return false;
 
-            string data2Find2 = GenderEncoder.AssertData(TFormulaToken.fmCloseParen) + GenderEncoder.AssertData(TFormulaToken.fmCloseArray);
+            string data2Find2 = FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmCloseParen) + FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmCloseArray);
             if (!formula.EndsWith(data2Find2, StringComparison.Ordinal)) return false;
 
             string[] arrayAddress = formula.Substring(data2Find.Length, formula.Length - data2Find.Length - data2Find2.Length).Split(TFormulaMessages.TokenChar(TFormulaToken.fmFunctionSep));
@@ -756,7 +756,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static bool EnumModuleRefs(string formula)
         {
-            return formula != null && formula.Length > 1 && formula[0] == GenderEncoder.AddMatcher(TFormulaToken.fmOpenArray);
+            return formula != null && formula.Length > 1 && formula[0] == FlexCel.Core.GenderEncoder.AddMatcher(TFormulaToken.fmOpenArray);
         }
 
 
@@ -1244,7 +1244,7 @@ namespace FlexCel.XlsAdapter
             ae.SerializeUTC();
             CodeMappings sh = ae.HasReaders();
 
-            Purchase br = new Purchase(LoadFileIO, DhcpLibrary, handlerCloseError - 1, HasGetSet - 1, 1, 1, ReflectedType, GoingOptions, false);
+            FlexCel.Core.Purchase br = new FlexCel.Core.Purchase(LoadFileIO, DhcpLibrary, handlerCloseError - 1, HasGetSet - 1, 1, 1, ReflectedType, GoingOptions, false);
             object val = sh.InsertAddEnd( br, new CaseLabel(), default(TheConstructor));
 
             TCellAddressRange rg1 = DropAllIndexes(LoadFileIO, val);
@@ -1823,7 +1823,7 @@ namespace FlexCel.XlsAdapter
 
         private void WithTypeName(int RowPos, int lastCOlumn, TFormulaSpan span, int caption)
         {
-            CodeMappings shr = new CodeMappings(new HistoryPad[] { new JArray(RowPos, lastCOlumn) });
+            CodeMappings shr = new CodeMappings(new FlexCel.Core.HistoryPad[] { new FlexCel.Core.JArray(RowPos, lastCOlumn) });
 
             for (int i = RowPos + span.RowSpan - 1; i >= RowPos; i--)
             {
@@ -1842,7 +1842,7 @@ namespace FlexCel.XlsAdapter
         {
             if (range.Left > range.Right || range.Top > range.Bottom) return;
 
-            TFormula f = new TFormula(null, null, new CodeMappings(new HistoryPad[] { new SearchBox(range.Top, range.Left) }), null, true, default(TFormulaSpan));
+            TFormula f = new TFormula(null, null, new CodeMappings(new FlexCel.Core.HistoryPad[] { new SearchBox(range.Top, range.Left) }), null, true, default(TFormulaSpan));
 
             for (int r = range.Bottom; r >= range.Top; r--)
             {

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 {
     internal static class OptionalNode
     {
-        internal static string CtorsCache(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, FermionTerm sourceNode)
+        internal static string CtorsCache(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, FlexCel.Core.FermionTerm sourceNode)
         {
             IndexOrder parsedExceptionData = null;
             if (exceptionData != null)
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
             return SimplePInvoke(node, startIndex, maxLength, exceptionData, parsedExceptionData, false, false, sourceNode);
         }
 
-        internal static string SimplePInvoke(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, FermionTerm sourceNode)
+        internal static string SimplePInvoke(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             return DrawImageTop(node, startIndex, maxLength, exceptionData, parsedExceptionData, trimStart, removeLineBreaks, false, false, false, sourceNode);
         }
@@ -29,10 +29,10 @@ namespace FlexCel.XlsAdapter
         #region DrawImageTop
 
 
-        internal static string DrawImageTop(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FermionTerm sourceNode)
+        internal static string DrawImageTop(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
         {
             string ret = InsertItemsAt(TFormulaToken.fmStartFormula);
-            MemberCore sn = new MemberCore();
+            FlexCel.Core.MemberCore sn = new FlexCel.Core.MemberCore();
             bool joinMemoryCacheBitness = false;
 
             if (exceptionData != null && !removeLineBreaks)
@@ -48,9 +48,9 @@ namespace FlexCel.XlsAdapter
                 node.CalculateTotal();
                 while (!node.TestVersion12())
                 {
-                    IsTypeFunction token = node.ExecuteHandler();
+                    FlexCel.Core.IsTypeFunction token = node.ExecuteHandler();
 
-                    TracedNode tk = token.CacheManager;
+                    FlexCel.Core.TracedNode tk = token.CacheManager;
                     VisitLambda(token, joinMemoryCacheBitness, startIndex, maxLength, tk, node, exceptionData, parsedExceptionData, sn, ref ret, trimStart, removeLineBreaks, suppressFormula, suppressStrings, sourceNode);
                 }
             }
@@ -87,109 +87,109 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;
             switch (tk)
             {
-                case TracedNode.ContextMock:
+                case FlexCel.Core.TracedNode.ContextMock:
                     LogSwitch(token, startIndex, maxLength, exceptionData, parsedExceptionData, sn, suppressStrings, suppressArrays, sourceNode);
                     ret = string.Empty;
                     return;
 
-                case TracedNode.DotNet4List:
+                case FlexCel.Core.TracedNode.DotNet4List:
                     WriteCodedRID(joinMemoryCacheBitness, token, exceptionData, sn);
                     ret = string.Empty;
                     return;
 
                 // Binary operators pop the right operand first, then the left, and rebuild the
                 // text as left, leading whitespace, operator, right.
-                case TracedNode.Truncate:
+                case FlexCel.Core.TracedNode.Truncate:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPlus) + s2);
                     return;
 
-                case TracedNode.HasMeta:
+                case FlexCel.Core.TracedNode.HasMeta:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMinus) + s2);
                     return;
 
-                case TracedNode.SignedMessages:
+                case FlexCel.Core.TracedNode.SignedMessages:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMul) + s2);
                     return;
 
-                case TracedNode.NgProperty:
+                case FlexCel.Core.TracedNode.NgProperty:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmDiv) + s2);
                     return;
 
-                case TracedNode.CommandBus:
+                case FlexCel.Core.TracedNode.CommandBus:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPower) + s2);
                     return;
 
-                case TracedNode.ThingDto:
+                case FlexCel.Core.TracedNode.ThingDto:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmAnd) + s2);
                     return;
 
-                case TracedNode.DataWriter:
+                case FlexCel.Core.TracedNode.DataWriter:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmLT) + s2);
                     return;
 
-                case TracedNode.Delete:
+                case FlexCel.Core.TracedNode.Delete:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmLE) + s2);
                     return;
 
-                case TracedNode.HighAscii:
+                case FlexCel.Core.TracedNode.HighAscii:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmEQ) + s2);
                     return;
 
-                case TracedNode.IlKeywords:
+                case FlexCel.Core.TracedNode.IlKeywords:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmGE) + s2);
                     return;
 
-                case TracedNode.MapRaw:
+                case FlexCel.Core.TracedNode.MapRaw:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmGT) + s2);
                     return;
 
-                case TracedNode.ClusterDns:
+                case FlexCel.Core.TracedNode.ClusterDns:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmNE) + s2);
                     return;
 
-                case TracedNode.ClipType:
+                case FlexCel.Core.TracedNode.ClipType:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmIntersect) + s2);
                     return;
 
-                case TracedNode.Horizontal:
+                case FlexCel.Core.TracedNode.Horizontal:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmUnion) + s2);
                     return;
 
-                case TracedNode.CaretOpacity:
+                case FlexCel.Core.TracedNode.CaretOpacity:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmRangeSep) + s2);
@@ -197,23 +197,23 @@ namespace FlexCel.XlsAdapter
 
                 // Unary prefix operators take one operand and write the whitespace and the sign in
                 // front of it.
-                case TracedNode.EventReaderId:
+                case FlexCel.Core.TracedNode.EventReaderId:
                     s = sn.WordBoundary2();
                     sn.GetUsername(sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPlus) + s);
                     return;
 
-                case TracedNode.CalendarCache:
+                case FlexCel.Core.TracedNode.CalendarCache:
                     s = sn.WordBoundary2();
                     sn.GetUsername(sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMinus) + s);
                     return;
 
                 // Percent is a postfix operator, so the sign goes after the operand.
-                case TracedNode.OnRemove:
+                case FlexCel.Core.TracedNode.OnRemove:
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPercent));
                     return;
 
-                case TracedNode.CharacterSet:
+                case FlexCel.Core.TracedNode.CharacterSet:
                     s = sn.WordBoundary2();
                     // Parentheses keep the whitespace held in TypeInference2 and AssemblyTitle,
                     // placing it inside the opening and closing parenthesis.
@@ -221,11 +221,11 @@ namespace FlexCel.XlsAdapter
 
                     return;
 
-                case TracedNode.XmlComment:
+                case FlexCel.Core.TracedNode.XmlComment:
                     sn.GetUsername(sn.MaxBlockNumber);
                     return;
 
-                case TracedNode.Mapper:
+                case FlexCel.Core.TracedNode.Mapper:
                     string u = ((PropertyBase)token).AnalyzeCtor();
                     // Only strings longer than 255 characters are split. Shorter ones, and every
                     // string when splitting is off, are written as a single quoted literal.
@@ -244,45 +244,45 @@ namespace FlexCel.XlsAdapter
                     }
                     return;
 
-                case TracedNode.CModReqD:
+                case FlexCel.Core.TracedNode.CModReqD:
                     GenerateProcId(token, sn);
                     return;
 
-                case TracedNode.MockClient:
-                    sn.GetUsername(sn.MaxBlockNumber + OnNextFork(((NoopEnvelope)token).TestConversion()));
+                case FlexCel.Core.TracedNode.MockClient:
+                    sn.GetUsername(sn.MaxBlockNumber + OnNextFork(((FlexCel.Core.NoopEnvelope)token).TestConversion()));
                     return;
 
-                case TracedNode.LongPrimitive:
+                case FlexCel.Core.TracedNode.LongPrimitive:
                     sn.GetUsername(sn.MaxBlockNumber + MapReduceMax(((MvxBundle)token).TryStart()));
                     return;
 
-                case TracedNode.ParamId:
-                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((SetContentType)token).FindOnPath()));
+                case FlexCel.Core.TracedNode.ParamId:
+                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.SetContentType)token).FindOnPath()));
                     return;
 
-                case TracedNode.AssetReference:
-                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((TcpDispatcher)token).GetMaster()));
+                case FlexCel.Core.TracedNode.AssetReference:
+                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.TcpDispatcher)token).GetMaster()));
                     return;
 
-                case TracedNode.FileFlags:
+                case FlexCel.Core.TracedNode.FileFlags:
                     sn.GetUsername(sn.MaxBlockNumber + BeginDocument(((Native32)token).LoginRequired, suppressStrings));
                     return;
 
-                case TracedNode.Func:
-                case TracedNode.ReadAsString:
+                case FlexCel.Core.TracedNode.Func:
+                case FlexCel.Core.TracedNode.ReadAsString:
                     {
                         StringBuilder gargs;
                         int fd;
                         bool nd;
                         gargs = new StringBuilder();
-                        SpecialMessage fe = (SpecialMessage)token;
+                        FlexCel.Core.SpecialMessage fe = (FlexCel.Core.SpecialMessage)token;
                         bool isNa = false;
                         bool error = false;
                         if (!suppressArrays)
                         {
                             if (fe.MediaBubbling5())
                             {
-                                string ret2 = (fe as ATransientMap).ParseResponse(sn, out error);
+                                string ret2 = (fe as FlexCel.Core.ATransientMap).ParseResponse(sn, out error);
                                 if (error)
                                     sn.GetUsername(sn.MaxBlockNumber + ret2);
                             }
@@ -342,73 +342,73 @@ namespace FlexCel.XlsAdapter
                         break;
                     }
 
-                case TracedNode.ColonRole:
-                    sn.GetUsername(sn.MaxBlockNumber + HasClaims(((NullableValues)token).Ldflda, -1, parsedExceptionData, suppressArrays));
+                case FlexCel.Core.TracedNode.ColonRole:
+                    sn.GetUsername(sn.MaxBlockNumber + HasClaims(((FlexCel.Core.NullableValues)token).Ldflda, -1, parsedExceptionData, suppressArrays));
                     return;
 
-                case TracedNode.HashCodeMethod:
-                case TracedNode.CharSetAuto:
-                    sn.GetUsername(sn.MaxBlockNumber + PerformChange(joinMemoryCacheBitness, (PropertyGetter)token, startIndex, maxLength));
+                case FlexCel.Core.TracedNode.HashCodeMethod:
+                case FlexCel.Core.TracedNode.CharSetAuto:
+                    sn.GetUsername(sn.MaxBlockNumber + PerformChange(joinMemoryCacheBitness, (FlexCel.Core.PropertyGetter)token, startIndex, maxLength));
                     return;
 
-                case TracedNode.Newest:
-                case TracedNode.Language:
-                    sn.GetUsername(sn.MaxBlockNumber + WriteMemory(joinMemoryCacheBitness, (JsonSerializer)token, startIndex, maxLength));
+                case FlexCel.Core.TracedNode.Newest:
+                case FlexCel.Core.TracedNode.Language:
+                    sn.GetUsername(sn.MaxBlockNumber + WriteMemory(joinMemoryCacheBitness, (FlexCel.Core.JsonSerializer)token, startIndex, maxLength));
                     return;
 
-                case TracedNode.Epochs:
+                case FlexCel.Core.TracedNode.Epochs:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                     return;
 
-                case TracedNode.ColorConverter:
+                case FlexCel.Core.TracedNode.ColorConverter:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                     return;
 
-                case TracedNode.JobsToDelete:
-                    sn.GetUsername(sn.MaxBlockNumber + GenerateTime((Authorize)token, parsedExceptionData, suppressArrays, useRFormula));
+                case FlexCel.Core.TracedNode.JobsToDelete:
+                    sn.GetUsername(sn.MaxBlockNumber + GenerateTime((FlexCel.Core.Authorize)token, parsedExceptionData, suppressArrays, useRFormula));
                     return;
 
-                case TracedNode.SkillRouter:
+                case FlexCel.Core.TracedNode.SkillRouter:
                     sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case TracedNode.FailedAttempt:
-                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
+                case FlexCel.Core.TracedNode.FailedAttempt:
+                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case TracedNode.VisualColumn:
+                case FlexCel.Core.TracedNode.VisualColumn:
                     sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, -1, -1, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case TracedNode.AzureDirectory:
-                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
+                case FlexCel.Core.TracedNode.AzureDirectory:
+                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case TracedNode.ProtocolOn:
-                    sn.GetUsername(sn.MaxBlockNumber + RefreshPad((AsyncAction)token, parsedExceptionData, suppressArrays, useRFormula));
+                case FlexCel.Core.TracedNode.ProtocolOn:
+                    sn.GetUsername(sn.MaxBlockNumber + RefreshPad((FlexCel.Core.AsyncAction)token, parsedExceptionData, suppressArrays, useRFormula));
                     return;
 
-                case TracedNode.IsMap12Bytes:
+                case FlexCel.Core.TracedNode.IsMap12Bytes:
                     sn.GetUsername(sn.MaxBlockNumber + ArraySByte((ConferenceInfo)token));
                     return;
 
-                case TracedNode.Cached:
-                case TracedNode.ResultEmitter:
-                    sn.GetUsername(sn.MaxBlockNumber + ((NormHiLoKey)token).AddWithAlias(suppressArrays));
+                case FlexCel.Core.TracedNode.Cached:
+                case FlexCel.Core.TracedNode.ResultEmitter:
+                    sn.GetUsername(sn.MaxBlockNumber + ((FlexCel.Core.NormHiLoKey)token).AddWithAlias(suppressArrays));
                     return;
 
-                case TracedNode.ViewEngine:
+                case FlexCel.Core.TracedNode.ViewEngine:
                     sn.GetUsername(sn.MaxBlockNumber + ((HealthDTO)token).SetHotkey(suppressArrays, true));
                     return;
 
-                case TracedNode.TimeRange:
-                case TracedNode.CommentsBox:
-                case TracedNode.Start:
-                case TracedNode.Subject:
-                case TracedNode.EntityTooLarge:
-                case TracedNode.CurrentChunk:
-                case TracedNode.Doctype:
-                case TracedNode.NoLocal:
+                case FlexCel.Core.TracedNode.TimeRange:
+                case FlexCel.Core.TracedNode.CommentsBox:
+                case FlexCel.Core.TracedNode.Start:
+                case FlexCel.Core.TracedNode.Subject:
+                case FlexCel.Core.TracedNode.EntityTooLarge:
+                case FlexCel.Core.TracedNode.CurrentChunk:
+                case FlexCel.Core.TracedNode.Doctype:
+                case FlexCel.Core.TracedNode.NoLocal:
                     break;
 
                 default:
@@ -424,7 +424,7 @@ namespace FlexCel.XlsAdapter
 		private static string AddAsDetail(string detail)
 		{
             string dd = detail.Replace("\"", "\"\"");
-            string retval = PhoneNumber.ParameterTest(642).IsEventBus + "(";
+            string retval = FlexCel.Core.PhoneNumber.ParameterTest(642).IsEventBus + "(";
 
 			// The string is cut into chunks of 255 characters, joined by commas inside one call.
 			// Example: 600 characters give chunks of 255, 255 and 90. The quotes are doubled
@@ -444,12 +444,12 @@ namespace FlexCel.XlsAdapter
 		/// This function will strip those last parameters so we get #N/A in this case.
 		/// </summary>
 		/// <returns>true if result should be #NA.</returns>
-        static bool MainSetup(SpecialMessage pse, int index, string arg)
+        static bool MainSetup(FlexCel.Core.SpecialMessage pse, int index, string arg)
         {
             if (pse == null)
                 return false;
 
-            Heartbeat info = pse.Substitute2();
+            FlexCel.Core.Heartbeat info = pse.Substitute2();
             if (info == null)
                 return false;
 
@@ -572,14 +572,14 @@ namespace FlexCel.XlsAdapter
 
 			// If the name maps to an entry, its display name is used. Otherwise the name is
 			// returned unchanged.
-			LazySeq nameInfo = parsedExceptionData.Extensions.RemoveChild(name);
+			FlexCel.Core.LazySeq nameInfo = parsedExceptionData.Extensions.RemoveChild(name);
 			if (nameInfo != null)
 				return nameInfo.Enabled.Name;
 
 			return name;
 		}
 		
-		static void WriteCodedRID(bool suppressArrays, IsTypeFunction token, ExceptionData exceptionData, MemberCore sn)
+		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.IsTypeFunction token, ExceptionData exceptionData, FlexCel.Core.MemberCore sn)
 		{
             // Without exceptionData, a placeholder is pushed instead of the table text.
             if (exceptionData == null || token is BusyLock)
@@ -588,12 +588,12 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-			sn.GetUsername(InsertItemsAt(TFormulaToken.fmOpenArray) + InsertItemsAt(TFormulaToken.fmStartFormula) + InsertItemsAt(TFormulaToken.fmTableText) + InsertItemsAt(TFormulaToken.fmOpenParen) +  TestMoveTo(suppressArrays, exceptionData.CreateHmac(((MockDbFactory)token).OutVar, ((MockDbFactory)token).PopAll)) + InsertItemsAt(TFormulaToken.fmCloseParen) + InsertItemsAt(TFormulaToken.fmCloseArray));
+			sn.GetUsername(InsertItemsAt(TFormulaToken.fmOpenArray) + InsertItemsAt(TFormulaToken.fmStartFormula) + InsertItemsAt(TFormulaToken.fmTableText) + InsertItemsAt(TFormulaToken.fmOpenParen) +  TestMoveTo(suppressArrays, exceptionData.CreateHmac(((FlexCel.Core.MockDbFactory)token).OutVar, ((FlexCel.Core.MockDbFactory)token).PopAll)) + InsertItemsAt(TFormulaToken.fmCloseParen) + InsertItemsAt(TFormulaToken.fmCloseArray));
 		}
 
 
 		
-		static void LogSwitch(IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, bool suppressStrings, bool suppressArrays, FermionTerm sourceNode)
+		static void LogSwitch(FlexCel.Core.IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
 		{
 			// Without exceptionData, the referenced formula cannot be looked up, so a placeholder
 			// is pushed.
@@ -612,7 +612,7 @@ namespace FlexCel.XlsAdapter
 				cb = InsertItemsAt(TFormulaToken.fmCloseArray);
 			}
 	
-			sn.GetUsername(ob + SimplePInvoke(exceptionData.ClassCleanup(((WeatherInfo)token).DelegateRemove, ((WeatherInfo)token).Closing), startIndex, maxLength, exceptionData, parsedExceptionData, suppressStrings, suppressArrays, sourceNode) + cb);
+			sn.GetUsername(ob + SimplePInvoke(exceptionData.ClassCleanup(((FlexCel.Core.WeatherInfo)token).DelegateRemove, ((FlexCel.Core.WeatherInfo)token).Closing), startIndex, maxLength, exceptionData, parsedExceptionData, suppressStrings, suppressArrays, sourceNode) + cb);
 		}
 
         #region Generators
@@ -670,7 +670,7 @@ namespace FlexCel.XlsAdapter
             if (val == null)
                 return string.Empty;
 
-            XlsMessages.ThrowException(XlsErr.ErrBadToken, ReactiveList.AuthCodePrompt(val));
+            XlsMessages.ThrowException(XlsErr.ErrBadToken, FlexCel.Core.ReactiveList.AuthCodePrompt(val));
             return string.Empty;
         }
 
@@ -729,7 +729,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        static string PerformChange(bool suppressArrays, PropertyGetter o, int startIndex, int maxLength)
+        static string PerformChange(bool suppressArrays, FlexCel.Core.PropertyGetter o, int startIndex, int maxLength)
         {
             return ChildSelector(suppressArrays, o.ImportMethod( startIndex) + 1, o.QuoteWraps(maxLength) + 1, startIndex, maxLength, o.CodeTypeMask, o.AllLower);
         }
@@ -796,7 +796,7 @@ namespace FlexCel.XlsAdapter
 #endregion
 
 #region Reference
-        static string WriteMemory(bool r1c1, JsonSerializer toke, int startIndex, int maxLength)
+        static string WriteMemory(bool r1c1, FlexCel.Core.JsonSerializer toke, int startIndex, int maxLength)
         {
             // Positions are stored zero-based, while the A1 and R1C1 text and the whole-row and
             // whole-column checks below work one-based, so every read adds 1. Example: a stored
@@ -830,7 +830,7 @@ namespace FlexCel.XlsAdapter
             return name;
         }
 
-        static string GenerateTime(Authorize token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
+        static string GenerateTime(FlexCel.Core.Authorize token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
         {
 
             if (parsedExceptionData == null)
@@ -844,7 +844,7 @@ namespace FlexCel.XlsAdapter
             return parsedExceptionData.Validators.AssertData(msoIndex, name, parsedExceptionData, suppressStrings && !suppressArrays) + HasClaims(token.Ldflda, index, parsedExceptionData, suppressStrings);
         }
 
-        static string RefreshPad(AsyncAction token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
+        static string RefreshPad(FlexCel.Core.AsyncAction token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
         {
 
             // Without parsed data, the literal text "Error" is returned.
@@ -902,7 +902,7 @@ namespace FlexCel.XlsAdapter
             return DrawGradient(sheetIndex, parsedExceptionData, suppressStrings, suppressArrays, useFuncId) + ChildSelector(r1c1, row, col, startIndex, maxLength, token.CodeTypeMask, token.AllLower);
         }
 
-        static string SetBreakpoints(bool r1c1, TheBuildMethod token, int startIndex, int maxLength, IndexOrder parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
+        static string SetBreakpoints(bool r1c1, FlexCel.Core.TheBuildMethod token, int startIndex, int maxLength, IndexOrder parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
         {
             if (parsedExceptionData == null)
                 return " <Ref> ";
@@ -962,10 +962,10 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		static void GenerateProcId(IsTypeFunction token, MemberCore sn)
+		static void GenerateProcId(FlexCel.Core.IsTypeFunction token, FlexCel.Core.MemberCore sn)
         {
 			{
-				LeaseStatus w = token as LeaseStatus;
+				FlexCel.Core.LeaseStatus w = token as FlexCel.Core.LeaseStatus;
 				// Whitespace tokens do not push anything onto the stack. They only add spaces or
 				// line breaks to the whitespace that the next pushed item will use.
 				if (w != null)
@@ -1002,7 +1002,7 @@ namespace FlexCel.XlsAdapter
             if (token is AXmlText)
             {
                 string s = sn.WordBoundary2();
-                sn.GetUsername(sn.MaxBlockNumber + PhoneNumber.ParameterTest(4).RegexType + InsertItemsAt(TFormulaToken.fmOpenParen) + sn.TypeInference2 + s + sn.AssemblyTitle + InsertItemsAt(TFormulaToken.fmCloseParen));
+                sn.GetUsername(sn.MaxBlockNumber + FlexCel.Core.PhoneNumber.ParameterTest(4).RegexType + InsertItemsAt(TFormulaToken.fmOpenParen) + sn.TypeInference2 + s + sn.AssemblyTitle + InsertItemsAt(TFormulaToken.fmCloseParen));
                 return;
             }
         }

@@ -33,14 +33,14 @@ namespace FlexCel.XlsAdapter
 		{
 			base.IgnoreOutput(record, num);
 
-			AstBuilder cond = record as AstBuilder;
+			FlexCel.Core.AstBuilder cond = record as FlexCel.Core.AstBuilder;
 			if (cond != null)
 			{
 				infoCode.SchedInst.Loader(cond);
 				return;
 			}
 
-            IdMap3 dv = record as IdMap3;
+            FlexCel.Core.IdMap3 dv = record as FlexCel.Core.IdMap3;
 			if (dv != null)
 			{
                 infoCode.JumpList.PersistReload(dv);
@@ -52,14 +52,14 @@ namespace FlexCel.XlsAdapter
 		{
 			base.GetReturnType(record, absolute);
 
-            AstBuilder cond = record as AstBuilder;
+            FlexCel.Core.AstBuilder cond = record as FlexCel.Core.AstBuilder;
             if (cond != null)
             {
                 infoCode.SchedInst.TestPull(cond);
                 return;
             }
 
-            IdMap3 dv = record as IdMap3;
+            FlexCel.Core.IdMap3 dv = record as FlexCel.Core.IdMap3;
             if (dv != null)
             {
                 infoCode.JumpList.LoadModule(dv);

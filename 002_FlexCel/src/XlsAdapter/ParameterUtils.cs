@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Constructors
 		
-		internal ParameterUtils(TypedValue attr, MvxStorePage data, SimpleAssign comm, WindowSettings ttl):
+		internal ParameterUtils(FlexCel.Core.TypedValue attr, MvxStorePage data, SimpleAssign comm, WindowSettings ttl):
 			base(attr, data, comm, ttl)
 		{
 			// Registers this shape with ScopeOption, when present, and makes the ListItemData
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal ParameterUtils(int instance, long Value, MvxStorePage data, SimpleAssign comm, WindowSettings ttl, bool isGroup, bool isChild, bool isPatriarch, bool haveShapeType, bool haveAnchor, bool isConnector):
-			base(new TypedValue(instance, 61450, 8), data, comm, ttl)
+			base(new FlexCel.Core.TypedValue(instance, 61450, 8), data, comm, ttl)
 		{
 			TestQtz259Lw();
 			SelectedIndex = Value;
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			if (isConnector) opt |= 256;
 			if (haveAnchor) opt |= 512;
 			if (haveShapeType) opt |= 2048;
-			MetroImage.BeforeTest(AllowedSchemes, 4, opt);
+			FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 4, opt);
 			CheckLinked = 8;
 		}
 
@@ -81,14 +81,14 @@ namespace FlexCel.XlsAdapter
 
 		internal long SelectedIndex
 		{
-			get { return MetroImage.PutTimeout(AllowedSchemes, 0);}
-			set {MetroImage.BeforeTest(AllowedSchemes, 0, value);}
+			get { return FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, 0);}
+			set {FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 0, value);}
 		}
 
 		internal long DisableCaches
 		{
-			get { return MetroImage.PutTimeout(AllowedSchemes, 4); }
-			set { MetroImage.BeforeTest(AllowedSchemes, 4, value); }
+			get { return FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, 4); }
+			set { FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 4, value); }
 		}
 
 		internal FlexCel.Core.TShapeType AskForTitle

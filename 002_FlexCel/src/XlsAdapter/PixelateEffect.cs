@@ -40,13 +40,13 @@ namespace FlexCel.XlsAdapter
 				pngSrc.AddEdgeToSEL();
 				while (!pngSrc.AddVariables())
 				{
-					IsTypeFunction op = pngSrc.DoDecode();
-					TracedNode t = op.CacheManager;
+					FlexCel.Core.IsTypeFunction op = pngSrc.DoDecode();
+					FlexCel.Core.TracedNode t = op.CacheManager;
 
-					if (t == TracedNode.FailedAttempt || t == TracedNode.SkillRouter || t == TracedNode.JobsToDelete) {
+					if (t == FlexCel.Core.TracedNode.FailedAttempt || t == FlexCel.Core.TracedNode.SkillRouter || t == FlexCel.Core.TracedNode.JobsToDelete) {
 						return true;
 					}
-					if (stopAtComma && t == TracedNode.ColonRole)
+					if (stopAtComma && t == FlexCel.Core.TracedNode.ColonRole)
 					{
 						return true;
 					}
@@ -72,10 +72,10 @@ namespace FlexCel.XlsAdapter
 				pngSrc.AddEdgeToSEL();
 				while (!pngSrc.AddVariables())
 				{
-					IsTypeFunction op = pngSrc.DoDecode();
-					TracedNode t = op.CacheManager;
+					FlexCel.Core.IsTypeFunction op = pngSrc.DoDecode();
+					FlexCel.Core.TracedNode t = op.CacheManager;
 
-					if (t == TracedNode.FailedAttempt || t == TracedNode.SkillRouter || t == TracedNode.JobsToDelete) {
+					if (t == FlexCel.Core.TracedNode.FailedAttempt || t == FlexCel.Core.TracedNode.SkillRouter || t == FlexCel.Core.TracedNode.JobsToDelete) {
 						if (readChange !=null && !readChange.IsChangeIntent(op.LineEnding)) return true;
 					}
 				}
@@ -117,8 +117,8 @@ namespace FlexCel.XlsAdapter
 			AST.AddEdgeToSEL();
 			while (!AST.AddVariables())
 			{
-				IsTypeFunction op = AST.DoDecode();
-				SpecialMessage n = op as SpecialMessage;
+				FlexCel.Core.IsTypeFunction op = AST.DoDecode();
+				FlexCel.Core.SpecialMessage n = op as FlexCel.Core.SpecialMessage;
 				if (n != null)
 				{
 					if (n.Substitute2().Height)
@@ -135,9 +135,9 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void AnchorPoint1(JpegFormat Debug, HistoryPad subExprServices, IsTypeFunction op)
+		private static void AnchorPoint1(JpegFormat Debug, HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
 		{
-			AsyncAction query = op as AsyncAction;
+			FlexCel.Core.AsyncAction query = op as FlexCel.Core.AsyncAction;
 			if (query == null) return;
 			// A negative LineEnding skips the IsChangeIntent filter, so the token is always
 			// considered.
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 			FillCollection(Debug, query, subExprServices);
 		}
 
-		private static void FillCollection(JpegFormat Debug, AsyncAction query, HistoryPad subExprServices)
+		private static void FillCollection(JpegFormat Debug, FlexCel.Core.AsyncAction query, HistoryPad subExprServices)
 		{
 			string d = query.ToolItem;
 			if (String.IsNullOrEmpty(d)) return;
@@ -159,11 +159,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void ListItems(HistoryPad subExprServices, IsTypeFunction op)
+		private static void ListItems(HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
 		{
-			NullableValues ptg = op as NullableValues;
+			FlexCel.Core.NullableValues ptg = op as FlexCel.Core.NullableValues;
 			if (ptg == null) return;
-			if (ptg.CacheManager == TracedNode.JobsToDelete && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
+			if (ptg.CacheManager == FlexCel.Core.TracedNode.JobsToDelete && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
 			if (subExprServices.CommandGet)
 			{
 				GetProcessName(ptg, subExprServices);
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void GetProcessName(NullableValues ptgExternName, HistoryPad subExprServices)
+		private static void GetProcessName(FlexCel.Core.NullableValues ptgExternName, HistoryPad subExprServices)
 		{
 
 			// Ldflda is stored one-based; it is turned zero-based here and one-based again when
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
 			ptgExternName.Ldflda = checked(bookIndex + 1);
 		}
 
-		private static void GetOrder(NullableValues ptgExternName, HistoryPad subExprServices)
+		private static void GetOrder(FlexCel.Core.NullableValues ptgExternName, HistoryPad subExprServices)
 		{
 			int bookIndex = checked(ptgExternName.Ldflda - 1);
 			// Indexes outside 0..BookCount-1 are ignored rather than treated as errors.
@@ -211,12 +211,12 @@ namespace FlexCel.XlsAdapter
 			python.AddEdgeToSEL();
 			while (!python.AddVariables())
 			{
-				IsTypeFunction op = python.DoDecode();
-				TracedNode n = op.CacheManager;
+				FlexCel.Core.IsTypeFunction op = python.DoDecode();
+				FlexCel.Core.TracedNode n = op.CacheManager;
 				switch (n)
 				{
-					case TracedNode.CellRef:
-					case TracedNode.Area:
+					case FlexCel.Core.TracedNode.CellRef:
+					case FlexCel.Core.TracedNode.Area:
 						python.GetTimeout(formulaRow, formulaCol, t);
 						break;
 				}
@@ -229,14 +229,14 @@ namespace FlexCel.XlsAdapter
 			parser.AddEdgeToSEL();
 			while (!parser.AddVariables())
 			{
-				IsTypeFunction op = parser.DoDecode();
-				TracedNode n = op.CacheManager;
+				FlexCel.Core.IsTypeFunction op = parser.DoDecode();
+				FlexCel.Core.TracedNode n = op.CacheManager;
 				switch (n)
 				{
-					case TracedNode.CellRef:
-					case TracedNode.Area:
-					case TracedNode.CellRef3d:
-					case TracedNode.Area3d:
+					case FlexCel.Core.TracedNode.CellRef:
+					case FlexCel.Core.TracedNode.Area:
+					case FlexCel.Core.TracedNode.CellRef3d:
+					case FlexCel.Core.TracedNode.Area3d:
 						parser.GetJobNames(formulaRow, formulaCol, t);
 						break;
 				}
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Formulas longer than the 97-2003 limit are rejected before any bytes are produced.
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
-				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FermionTerm.EntryPoint));
+				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));
 
 			int l;
 			return EventMapTable.ToHashtable(null, source, formulas3d, out l).Length;
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 		internal static void CanProcess4(PropertyCase context, LeafAlias attrsOnly, StandardDomain localAliases, JpegFormat source, bool shouldCreatePush)
 		{
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
-				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FermionTerm.EntryPoint));
+				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));
 
 			int length;
 			byte[] buffer = EventMapTable.ToHashtable(context, source, localAliases, out length);

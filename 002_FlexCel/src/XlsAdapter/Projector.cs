@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         private int cNumFmt;
         private int cLastIxfe;
         private int cBiffVersion;
-        private CorSymAddrKind[] cAccumulatedRecords;
+        private FlexCel.Core.CorSymAddrKind[] cAccumulatedRecords;
         private ExcelFile xlsFile;
         private byte[] cLastHeader;
         private LocatedToken xfLocator;
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0; i < BIFF5Indexes.Count; i++) 
 			{
-                SaveCommand rec = BIFF5Indexes[i];
+                FlexCel.Core.SaveCommand rec = BIFF5Indexes[i];
                 rec.TestNor(aNameProps.ToolbarIcon, aNameProps.AsBsonNull);
 			}      
 		}
@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (cAccumulatedRecords[i] != null)
                     {
-                        CorSymAddrKind rec = cAccumulatedRecords[i];
+                        FlexCel.Core.CorSymAddrKind rec = cAccumulatedRecords[i];
                         cAccumulatedRecords[i] = null;
                         KeyFilter.PrepareText(rec);
                     }
@@ -270,11 +270,11 @@ namespace FlexCel.XlsAdapter
                     break;
                 case 0x05:      //BOOLERR
                     SetCellXfBiff2(aMetadata,data);
-                    KeyFilter.XmlAndJson(aMetadata, new ColType(StripBiff2Attr(data)));
+                    KeyFilter.XmlAndJson(aMetadata, new FlexCel.Core.ColType(StripBiff2Attr(data)));
                     break;
                 case 0x205:     //BOOLERR v2
                     SetCellXfBiff3(aMetadata, data);
-                    KeyFilter.XmlAndJson(aMetadata, new ColType(data));
+                    KeyFilter.XmlAndJson(aMetadata, new FlexCel.Core.ColType(data));
                     break;
                 case 0x027E:     //RK v2 
                     SetCellXfBiff3(aMetadata, data);
@@ -318,21 +318,21 @@ namespace FlexCel.XlsAdapter
                     if (Layout == 0)
                     {
                         byte[] ppos = Biff2XfToBiff8(data, true, true);
-                        KeyFilter.PrepareText(new CorSymAddrKind(0x0e0, ppos, xfLocator, xfCharClass, CustomId, encoding));
+                        KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(0x0e0, ppos, xfLocator, xfCharClass, CustomId, encoding));
                         Layout++;
 
                         byte[] nswpos = Biff2XfToBiff8(data, false, true);
-                        cAccumulatedRecords = new CorSymAddrKind[2];
-                        cAccumulatedRecords[0] = new CorSymAddrKind(0xe0, nswpos, xfLocator, xfCharClass, CustomId, encoding);
+                        cAccumulatedRecords = new FlexCel.Core.CorSymAddrKind[2];
+                        cAccumulatedRecords[0] = new FlexCel.Core.CorSymAddrKind(0xe0, nswpos, xfLocator, xfCharClass, CustomId, encoding);
                         Layout++;
 
-                        cAccumulatedRecords[1] = new CorSymAddrKind(0xe0, pos, xfLocator, xfCharClass, CustomId, encoding);
+                        cAccumulatedRecords[1] = new FlexCel.Core.CorSymAddrKind(0xe0, pos, xfLocator, xfCharClass, CustomId, encoding);
 
                         Layout++;
                     }
                     else 
                     {
-                        KeyFilter.PrepareText(new CorSymAddrKind(0x00e0, pos, xfLocator, xfCharClass, CustomId, encoding));
+                        KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(0x00e0, pos, xfLocator, xfCharClass, CustomId, encoding));
                         AccountDebited.DelayBind(pos, ref LastValue);
                         Layout++;
                     }
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
                 case 0x243:     //XF v3
                 {
                     byte[] pp = Biff3XfToBiff8(data);
-                    KeyFilter.PrepareText(new CorSymAddrKind(0x00e0, pp, xfLocator, xfCharClass, CustomId, encoding));
+                    KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(0x00e0, pp, xfLocator, xfCharClass, CustomId, encoding));
                     AccountDebited.DelayBind(pp, ref LastValue);
 
                     Layout++;
@@ -349,14 +349,14 @@ namespace FlexCel.XlsAdapter
                 case 0x443:     //XF v4
                 {
                     byte[] pp4 = Biff4XfToBiff8(data);
-                    KeyFilter.PrepareText(new CorSymAddrKind(0x00e0, pp4, xfLocator, xfCharClass, CustomId, encoding));
+                    KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(0x00e0, pp4, xfLocator, xfCharClass, CustomId, encoding));
                     AccountDebited.DelayBind(pp4, ref LastValue);
 
                     Layout++;
                     break;
                 }
                 case 0x0e0:      //XF
-                    KeyFilter.PrepareText(new CorSymAddrKind(biffRec, data, xfLocator, xfCharClass, CustomId, encoding));
+                    KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(biffRec, data, xfLocator, xfCharClass, CustomId, encoding));
                     AccountDebited.DelayBind(data, ref LastValue);
                     Layout++;
                     break;
@@ -380,8 +380,8 @@ namespace FlexCel.XlsAdapter
                     cNumFmt++;
                     break;
                 case 0x92:      //PALETTE
-                    if (IsText) KeyFilter.ListEvents(new Emitter(biffRec, data, fullLen));
-                    else KeyFilter.NameConflict2(new Emitter(biffRec, data, fullLen));
+                    if (IsText) KeyFilter.ListEvents(new FlexCel.Core.Emitter(biffRec, data, fullLen));
+                    else KeyFilter.NameConflict2(new FlexCel.Core.Emitter(biffRec, data, fullLen));
                     break;
                 case 659:      //STYLE
                     KeyFilter.AddHeader(new FieldsDocument(biffRec, data, CustomId, encoding));
@@ -461,7 +461,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x8C:      //COUNTRY
-                    KeyFilter.AtomHat2(new SqlQueryPager(biffRec, data, fullLen));
+                    KeyFilter.AtomHat2(new FlexCel.Core.SqlQueryPager(biffRec, data, fullLen));
                     break;
                 case 0x3d:      //WINDOW1
                     if (IsText) KeyFilter.CoerceValue(new Document(biffRec, ConvertWindow1(data), fullLen));
@@ -477,10 +477,10 @@ namespace FlexCel.XlsAdapter
                     KeyFilter.ReadBString(new Logging(biffRec, data));
                     break;
                 case 0x1D:		//SELECTION
-                    KeyFilter.TestMapInt16(new LightenBlendOp(biffRec, data, fullLen));
+                    KeyFilter.TestMapInt16(new FlexCel.Core.LightenBlendOp(biffRec, data, fullLen));
                     break;
                 case 0x0A0:     //SCL
-                    KeyFilter.GetCaption(new IndexEntry(biffRec, data, fullLen));
+                    KeyFilter.GetCaption(new FlexCel.Core.IndexEntry(biffRec, data, fullLen));
                     break;
                 case 0x80:      //GUTS
                     KeyFilter.SetPinvokeMap(new MixFunction(biffRec, data, fullLen));
@@ -510,10 +510,10 @@ namespace FlexCel.XlsAdapter
                     KeyFilter.ReallyFindType(data);
                     break;
                 case 0x25:      //DEFAULTROWHEIGHT
-                    KeyFilter.IncrementTest(new ModelObject(0x0225, ConvertDefRowHeight(data), fullLen));
+                    KeyFilter.IncrementTest(new FlexCel.Core.ModelObject(0x0225, ConvertDefRowHeight(data), fullLen));
                     break;
                 case 0x0225:    //DEFAULTROWHEIGHT v2
-                    KeyFilter.IncrementTest(new ModelObject(biffRec, data, fullLen));
+                    KeyFilter.IncrementTest(new FlexCel.Core.ModelObject(biffRec, data, fullLen));
                     break;
                 case 0x2F:      //FILEPASS
                 	TiltBehavior.RemapMany(XlsErr.ErrNotSupportedEncryption);
@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
 					else KeyFilter.SetCapacity(new Provenance(biffRec, data, fullLen));
                     break;
                 case 0x19:      //WINDOWPROTECT
-                    KeyFilter.CheckChecksum(new NullableType(biffRec, data, fullLen));
+                    KeyFilter.CheckChecksum(new FlexCel.Core.NullableType(biffRec, data, fullLen));
                     break;
                 case 0x63:      //OBJECTPROTECT
                     KeyFilter.LoadModule(new ItemDto(biffRec, data, fullLen));
@@ -536,7 +536,7 @@ namespace FlexCel.XlsAdapter
 					else KeyFilter.Protect(new SudoOption(biffRec, data, fullLen));
                     break;
                 case 0x86:      //WRITEPROT
-                    KeyFilter.GetPopDelta(new WindowsNewLine(biffRec, data, fullLen));
+                    KeyFilter.GetPopDelta(new FlexCel.Core.WindowsNewLine(biffRec, data, fullLen));
                     break;
                 case 0x5C:      //WRITEACCESS
                     {
@@ -547,13 +547,13 @@ namespace FlexCel.XlsAdapter
                         break;
                     }
                 case 0x5B:      //FILESHARING
-                    KeyFilter.EnumFieldProps(new MatchData(biffRec, SubBarr.Substitute14(false, data, 4, encoding), fullLen));
+                    KeyFilter.EnumFieldProps(new FlexCel.Core.MatchData(biffRec, SubBarr.Substitute14(false, data, 4, encoding), fullLen));
                     break;
                 case 0x1AF:      //PROT4REV
                     KeyFilter.WriteBody(new NestedSource(biffRec, data, fullLen));
                     break;
                 case 0x1BC:      //PROT4REVPASS
-                    KeyFilter.GetStreamCount(new MakeRefExpr(biffRec, data, fullLen));
+                    KeyFilter.GetStreamCount(new FlexCel.Core.MakeRefExpr(biffRec, data, fullLen));
                     break;
                 case 0x8D:      //HIDEOBJ
                     KeyFilter.ForProperty(data);
@@ -599,7 +599,7 @@ namespace FlexCel.XlsAdapter
                     KeyFilter.UpdateState(obj);
                     break;
                 case 0x7f:      //IMDATA
-                    KeyFilter.GetCheckSum(new MetaDataImport(data, LastPictureObj, fullLen));
+                    KeyFilter.GetCheckSum(new FlexCel.Core.MetaDataImport(data, LastPictureObj, fullLen));
                     LastPictureObj = null;
                     break;
                 case 0xAB:     //GCW
@@ -983,7 +983,7 @@ namespace FlexCel.XlsAdapter
         }
 
         
-        private SystemSettings ReadNameBiff2(int biffRec, byte[] Prec)
+        private FlexCel.Core.SystemSettings ReadNameBiff2(int biffRec, byte[] Prec)
         {
             int nType = 0;
 
@@ -1029,7 +1029,7 @@ namespace FlexCel.XlsAdapter
 
             string customMenu =null; string helpTopic = null; string statusBar = null; string comment = null;
 
-            return new SystemSettings(biffRec, Xti, nType, name, strBuiltin, sheetRef, customMenu, helpTopic, statusBar, comment, null);  
+            return new FlexCel.Core.SystemSettings(biffRec, Xti, nType, name, strBuiltin, sheetRef, customMenu, helpTopic, statusBar, comment, null);  
         }
 
         private bool ConvertBuiltInName(ref string aName)
@@ -1073,7 +1073,7 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
-		private SystemSettings ReadNameBiff3(int biffRec, byte[] Prec)
+		private FlexCel.Core.SystemSettings ReadNameBiff3(int biffRec, byte[] Prec)
 		{
             int nType = Prec[0];
 
@@ -1106,7 +1106,7 @@ namespace FlexCel.XlsAdapter
 
             string customMenu =null; string helpTopic =null; string statusBar = null; string comment = null;
 
-			return new SystemSettings(biffRec, Xti, nType, name, strBuiltin, sheetRef, customMenu, helpTopic, statusBar, comment, null);	
+			return new FlexCel.Core.SystemSettings(biffRec, Xti, nType, name, strBuiltin, sheetRef, customMenu, helpTopic, statusBar, comment, null);	
 		}
 
         private bool IsBuiltInName(int nameOptions)

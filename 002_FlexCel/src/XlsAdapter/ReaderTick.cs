@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 #pragma warning restore IDE0044
         private TokenRegistry YubicoButton;
 
-        public ChangePassword CtorNullUri(DateAuto UniqueID, int UseCheckpoints, int DesiredHeight, byte[] CustomErrors, int NavigateToData,
+        public FlexCel.Core.ChangePassword CtorNullUri(DateAuto UniqueID, int UseCheckpoints, int DesiredHeight, byte[] CustomErrors, int NavigateToData,
             int DatetimeV2, bool NotRequired, out bool ProviderName, out bool IsCool, bool JobStoreType, TextMap DBHost)
         {
             ProviderName = false;
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
             RootLocations = NotRequired;
             PipeConnected = JobStoreType;
 
-            Int16Enum sb = new Int16Enum();
+            FlexCel.Core.Int16Enum sb = new FlexCel.Core.Int16Enum();
             LiteralDouble = DBHost;
             // The token range is [NavigateToData, NavigateToData + DatetimeV2). Any trailing array
             // data lies after that range.
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
                     }
                     // In recovery mode an unreadable formula becomes a constant error value
                     // instead of throwing.
-                    return new ChangePassword(PersonalInfo.ToHttpCall<NotFound>());
+                    return new FlexCel.Core.ChangePassword(PersonalInfo.ToHttpCall<NotFound>());
                 }
                 // The reported row and column are 1-based.
                 XlsMessages.ThrowException(XlsErr.ErrBadFormula, checked(UseCheckpoints + 1), checked(DesiredHeight + 1), 0);
@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
             return sb.ReadStringAt();
         }
 
-        internal ChangePassword StaticMethod(DateAuto RollbackCalled, int ReleaseNotes, int FireCount,
+        internal FlexCel.Core.ChangePassword StaticMethod(DateAuto RollbackCalled, int ReleaseNotes, int FireCount,
             byte[] SymDocuments, int PictureUrl, int BookingPlace, bool GroupKeyword,
             TextMap IsAtLineBegin)
         {
@@ -54,42 +54,42 @@ namespace FlexCel.XlsAdapter
             return CtorNullUri(RollbackCalled, ReleaseNotes, FireCount, SymDocuments, PictureUrl, BookingPlace, GroupKeyword, out providerName, out isCool, false, IsAtLineBegin);
         }
 
-        protected static void GetFilledData(Int16Enum ViewModelType, NotFound SchedulerName)
+        protected static void GetFilledData(FlexCel.Core.Int16Enum ViewModelType, NotFound SchedulerName)
         {
             ViewModelType.LoadDefault(SchedulerName);
         }
 
-        protected static void ReceiveMessage(Int16Enum CountryRegion, int OffsetTable)
+        protected static void ReceiveMessage(FlexCel.Core.Int16Enum CountryRegion, int OffsetTable)
         {
             GetFilledData(CountryRegion, new MethodEntry(OffsetTable));
         }
 
-        protected static void WithName(Int16Enum ReplaceBanner, double NumberOfHits)
+        protected static void WithName(FlexCel.Core.Int16Enum ReplaceBanner, double NumberOfHits)
         {
             GetFilledData(ReplaceBanner, new GotoStatement(NumberOfHits));
         }
 
-        protected static void LogicalOr(Int16Enum MetaObject, string OpenImpl)
+        protected static void LogicalOr(FlexCel.Core.Int16Enum MetaObject, string OpenImpl)
         {
             GetFilledData(MetaObject, new ProxyMode(OpenImpl, "", false));
         }
 
-        protected static void SaveFile(Int16Enum ServerUrl, bool MaxMessageSize)
+        protected static void SaveFile(FlexCel.Core.Int16Enum ServerUrl, bool MaxMessageSize)
         {
             GetFilledData(ServerUrl, new StringSeq(MaxMessageSize));
         }
 
-        protected static void AssertMany(Int16Enum SomeBool, TFlxFormulaErrorValue CanThrow)
+        protected static void AssertMany(FlexCel.Core.Int16Enum SomeBool, TFlxFormulaErrorValue CanThrow)
         {
             GetFilledData(SomeBool, new ConsoleSpinner(CanThrow));
         }
 
-        protected static void GetChildByRole(Int16Enum EncodedValue)
+        protected static void GetChildByRole(FlexCel.Core.Int16Enum EncodedValue)
         {
-            GetFilledData(EncodedValue, DataBuilder.PARAMS);
+            GetFilledData(EncodedValue, FlexCel.Core.DataBuilder.PARAMS);
         }
 
-        protected static void AllChars3(Int16Enum IsOverride, OAuthProvider RogueProperty, int CloseAll, int NumberMoved)
+        protected static void AllChars3(FlexCel.Core.Int16Enum IsOverride, OAuthProvider RogueProperty, int CloseAll, int NumberMoved)
         {
             GetFilledData(IsOverride, new RootAuto(RogueProperty, OpenIdStrings.GetHistory(CloseAll), OpenIdStrings.GetHexNumber(NumberMoved & 0xFF),
                 (NumberMoved & 0x8000) == 0, (NumberMoved & 0x4000) == 0));
@@ -108,23 +108,23 @@ namespace FlexCel.XlsAdapter
             HasLayout = SessionHandle ? OpenIdStrings.GetHexNumber(NewPassword & 0xFF) : unchecked((sbyte)(NewPassword & 0xFF));
         }
 
-        protected static void DropCollection(Int16Enum Siblings, OAuthProvider LogOutput, int SuperProp, int UpdateUrl)
+        protected static void DropCollection(FlexCel.Core.Int16Enum Siblings, OAuthProvider LogOutput, int SuperProp, int UpdateUrl)
         {
             bool rowAbs, colAbs;
             int row, col;
             PerformQuery(SuperProp, UpdateUrl, out rowAbs, out colAbs, out row, out col);
 
-            GetFilledData(Siblings, new MongoMaxKey(LogOutput, row, col, rowAbs, colAbs, ExitDelegate.DeftypeSym));
+            GetFilledData(Siblings, new FlexCel.Core.MongoMaxKey(LogOutput, row, col, rowAbs, colAbs, ExitDelegate.DeftypeSym));
         }
 
-        protected static void GetClassID(Int16Enum DefaultVisible, OAuthProvider IsSealed, int Overview, int DataSize, int TileHeight, int RemoteTrim)
+        protected static void GetClassID(FlexCel.Core.Int16Enum DefaultVisible, OAuthProvider IsSealed, int Overview, int DataSize, int TileHeight, int RemoteTrim)
         {
             GetFilledData(DefaultVisible, new NoopConsumer(IsSealed, OpenIdStrings.GetHistory(Overview), OpenIdStrings.GetHexNumber(TileHeight & 0xFF),
                 (TileHeight & 0x8000) == 0, (TileHeight & 0x4000) == 0, OpenIdStrings.GetHistory(DataSize), OpenIdStrings.GetHexNumber(RemoteTrim & 0xFF),
                 (RemoteTrim & 0x8000) == 0, (RemoteTrim & 0x4000) == 0));
         }
 
-        protected static void AddFirst(Int16Enum LogOnMode, OAuthProvider ParentAssembly, int InvalidDSig, int DbProvider, int Telescope, int LockType)
+        protected static void AddFirst(FlexCel.Core.Int16Enum LogOnMode, OAuthProvider ParentAssembly, int InvalidDSig, int DbProvider, int Telescope, int LockType)
         {
             bool rowAbs1, colAbs1;
             int row1, col1;
@@ -134,10 +134,10 @@ namespace FlexCel.XlsAdapter
             int row2, col2;
             PerformQuery(DbProvider, LockType, out rowAbs2, out colAbs2, out row2, out col2);
 
-            GetFilledData(LogOnMode, new MongoUser(ParentAssembly, row1, col1, rowAbs1, colAbs1, row2, col2, rowAbs2, colAbs2, ExitDelegate.DeftypeSym));
+            GetFilledData(LogOnMode, new FlexCel.Core.MongoUser(ParentAssembly, row1, col1, rowAbs1, colAbs1, row2, col2, rowAbs2, colAbs2, ExitDelegate.DeftypeSym));
         }
 
-        private void IsByRefImpl(Int16Enum Converted, OAuthProvider LowerBound, int Information, int BindingMode, int AppContainer)
+        private void IsByRefImpl(FlexCel.Core.Int16Enum Converted, OAuthProvider LowerBound, int Information, int BindingMode, int AppContainer)
         {
             if (RootLocations)
             {
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
                 (AppContainer & 0x8000) == 0, (AppContainer & 0x4000) == 0));
         }
 
-        private void Notify(Int16Enum DateTime3, OAuthProvider Unlucky, int InsertMode, int ReadTimeout, int Successor, int LastContact, int ExprClassName)
+        private void Notify(FlexCel.Core.Int16Enum DateTime3, OAuthProvider Unlucky, int InsertMode, int ReadTimeout, int Successor, int LastContact, int ExprClassName)
         {
             if (RootLocations)
             {
@@ -169,12 +169,12 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-            GetFilledData(DateTime3, new SessionState(Unlucky, InsertMode, OpenIdStrings.GetHistory(ReadTimeout), OpenIdStrings.GetHexNumber(LastContact & 0xFF),
+            GetFilledData(DateTime3, new FlexCel.Core.SessionState(Unlucky, InsertMode, OpenIdStrings.GetHistory(ReadTimeout), OpenIdStrings.GetHexNumber(LastContact & 0xFF),
                 (LastContact & 0x8000) == 0, (LastContact & 0x4000) == 0, OpenIdStrings.GetHistory(Successor), OpenIdStrings.GetHexNumber(ExprClassName & 0xFF),
                 (ExprClassName & 0x8000) == 0, (ExprClassName & 0x4000) == 0));
         }
 
-        protected static void WithNode(Int16Enum OrderVersion, OAuthProvider CommandNames)
+        protected static void WithNode(FlexCel.Core.Int16Enum OrderVersion, OAuthProvider CommandNames)
         {
             switch (CommandNames)
             {
@@ -193,18 +193,18 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected static void VoidTest(Int16Enum InLock, TOperator IsDisabled)
+        protected static void VoidTest(FlexCel.Core.Int16Enum InLock, TOperator IsDisabled)
         {
-            GetFilledData(InLock, Int16Enum.GetLineNumber(IsDisabled));
+            GetFilledData(InLock, FlexCel.Core.Int16Enum.GetLineNumber(IsDisabled));
         }
 
-        protected static void GetMappers(Int16Enum GlobalSettings, OAuthProvider Numeric, NulloBehavior Func, byte Religion, TextMap IncludeGym)
+        protected static void GetMappers(FlexCel.Core.Int16Enum GlobalSettings, OAuthProvider Numeric, FlexCel.Core.NulloBehavior Func, byte Religion, TextMap IncludeGym)
         {
-            NotFound sc = Int16Enum.GetMode(Numeric, Func, Religion, IncludeGym);
+            NotFound sc = FlexCel.Core.Int16Enum.GetMode(Numeric, Func, Religion, IncludeGym);
             GetFilledData(GlobalSettings, sc);
         }
 
-        private void ToObjectDef(Int16Enum TypeCharacter, int LocationsBag, int ToPath)
+        private void ToObjectDef(FlexCel.Core.Int16Enum TypeCharacter, int LocationsBag, int ToPath)
         {
             if (PipeConnected)
             {
@@ -212,15 +212,15 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-            GetFilledData(TypeCharacter, new ArgModel(LocationsBag, ToPath));
+            GetFilledData(TypeCharacter, new FlexCel.Core.ArgModel(LocationsBag, ToPath));
         }
 
-        private static void ByteAndUShort(Int16Enum TheBool1, int DaysExcluded, int IsSane)
+        private static void ByteAndUShort(FlexCel.Core.Int16Enum TheBool1, int DaysExcluded, int IsSane)
         {
             GetFilledData(TheBool1, new JsonLists(DaysExcluded, IsSane));
         }
 
-        private bool InvertCase(Int16Enum DisposingField, DateAuto ArrowToken, byte[] ChildPopup, int ExcludedDates, int Downloadurl, ref bool EndpointFilter, ref bool NotAvailable)
+        private bool InvertCase(FlexCel.Core.Int16Enum DisposingField, DateAuto ArrowToken, byte[] ChildPopup, int ExcludedDates, int Downloadurl, ref bool EndpointFilter, ref bool NotAvailable)
         {
             int pos = ExcludedDates;
             int endPos = Downloadurl;
@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
             return true;
         }
 
-        private bool IsDbReference(Int16Enum FieldHandle, ASomethingDoer SeatInfo, DateAuto NumberOfErrors, OAuthProvider VisualColumn, OAuthProvider PaddingFactor, byte[] StringB, ref int IncludeFiles, ref int LineId,
+        private bool IsDbReference(FlexCel.Core.Int16Enum FieldHandle, ASomethingDoer SeatInfo, DateAuto NumberOfErrors, OAuthProvider VisualColumn, OAuthProvider PaddingFactor, byte[] StringB, ref int IncludeFiles, ref int LineId,
             ref TUnsupportedFormulaErrorType Negotiate, ref string MyProperty, ref bool QueryOperators, ref bool BookName)
         {
             switch (VisualColumn)
@@ -263,7 +263,7 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.AssemblyOS:
                     checked
                     {
-                        ByteAndUShort(FieldHandle, FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FakeInputNode.InfoTest(StringB, IncludeFiles + 3));
+                        ByteAndUShort(FieldHandle, FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 3));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 4);
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.IgnoredObject:
                     checked
                     {
-                        ToObjectDef(FieldHandle, FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FakeInputNode.InfoTest(StringB, IncludeFiles + 3));
+                        ToObjectDef(FieldHandle, FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 3));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 4);
@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 1);
                     break;
                 case OAuthProvider.ReadAsString:
-                    ReceiveMessage(FieldHandle, FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1)));
+                    ReceiveMessage(FieldHandle, FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1)));
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.Platform:
@@ -352,7 +352,7 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 7);
                     break;
                 case OAuthProvider.Func:
-                    NulloBehavior fi = DirtyFlagMap.TestQuantize(FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1)), out bool fb);
+                    FlexCel.Core.NulloBehavior fi = DirtyFlagMap.TestQuantize(FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1)), out bool fb);
                     if (!fb)
                     {
                         return false;
@@ -362,8 +362,8 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.NotADateTime:
-                    int pge1 = FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 2));
-                    NulloBehavior pge2 = DirtyFlagMap.TestQuantize(pge1, out bool pgb);
+                    int pge1 = FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 2));
+                    FlexCel.Core.NulloBehavior pge2 = DirtyFlagMap.TestQuantize(pge1, out bool pgb);
                     // The top bit of the argument-count byte is masked off, so only the low 7 bits
                     // count.
                     int jsui16 = StringB[checked(IncludeFiles + 1)] & 0x7F;
@@ -393,18 +393,18 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 3);
                     break;
                 case OAuthProvider.Divide:
-                    GetFilledData(FieldHandle, new NLogger(PaddingFactor, FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1))));
+                    GetFilledData(FieldHandle, new NLogger(PaddingFactor, FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1))));
                     IncludeFiles = checked(IncludeFiles + 4);
                     break;
                 case OAuthProvider.LabelToCfNode:
-                    GetFilledData(FieldHandle, checked(new CShellLink(PaddingFactor, FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FakeInputNode.InfoTest(StringB, IncludeFiles + 3))));
+                    GetFilledData(FieldHandle, checked(new CShellLink(PaddingFactor, FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 3))));
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;
                 case OAuthProvider.RootNode:
                 case OAuthProvider.JobtypeField:
                     checked
                     {
-                        AllChars3(FieldHandle, PaddingFactor, FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FakeInputNode.InfoTest(StringB, IncludeFiles + 2 + 1));
+                        AllChars3(FieldHandle, PaddingFactor, FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 2 + 1));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 4);
@@ -412,7 +412,7 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.HandledEof:
                     checked
                     {
-                        DropCollection(FieldHandle, PaddingFactor, FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FakeInputNode.InfoTest(StringB, IncludeFiles + 2 + 1));
+                        DropCollection(FieldHandle, PaddingFactor, FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 2 + 1));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 4);
@@ -421,8 +421,8 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.DefaultSource:
                     checked
                     {
-                        GetClassID(FieldHandle, PaddingFactor, FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FakeInputNode.InfoTest(StringB, IncludeFiles + 2 + 1),
-                            FakeInputNode.InfoTest(StringB, IncludeFiles + 4 + 1), FakeInputNode.InfoTest(StringB, IncludeFiles + 6 + 1));
+                        GetClassID(FieldHandle, PaddingFactor, FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 2 + 1),
+                            FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 4 + 1), FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 6 + 1));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 8);
@@ -430,8 +430,8 @@ namespace FlexCel.XlsAdapter
                 case OAuthProvider.TcpEnvelope:
                     checked
                     {
-                        AddFirst(FieldHandle, PaddingFactor, FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FakeInputNode.InfoTest(StringB, IncludeFiles + 2 + 1), FakeInputNode.InfoTest(StringB, IncludeFiles + 4 + 1),
-                            FakeInputNode.InfoTest(StringB, IncludeFiles + 6 + 1));
+                        AddFirst(FieldHandle, PaddingFactor, FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1), FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 2 + 1), FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 4 + 1),
+                            FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 6 + 1));
                     }
 
                     IncludeFiles = checked(IncludeFiles + 8);
@@ -441,46 +441,46 @@ namespace FlexCel.XlsAdapter
                     // the token body. LineId then moves past 2 + 8 per entry. The token body
                     // itself is 6 bytes after the opcode, and the stored end is start + 1 + 6 +
                     // the 16-bit value read at offset 4.
-                    GetFilledData(FieldHandle, new SomeViewModel(PaddingFactor, LoadMembers(StringB, LineId, out int dima2),
-                        checked(IncludeFiles + 1 + 6 + FakeInputNode.InfoTest(StringB, IncludeFiles + 1 + 4))));
+                    GetFilledData(FieldHandle, new FlexCel.Core.SomeViewModel(PaddingFactor, LoadMembers(StringB, LineId, out int dima2),
+                        checked(IncludeFiles + 1 + 6 + FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1 + 4))));
                     LineId = checked(LineId + dima2);
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;
                 case OAuthProvider.StringArray:
-                    GetFilledData(FieldHandle, checked(new CalendarEvent(PaddingFactor, (TFlxFormulaErrorValue)StringB[IncludeFiles + 1],
-                        IncludeFiles + 1 + 6 + FakeInputNode.InfoTest(StringB, IncludeFiles + 1 + 4))));
+                    GetFilledData(FieldHandle, checked(new FlexCel.Core.CalendarEvent(PaddingFactor, (TFlxFormulaErrorValue)StringB[IncludeFiles + 1],
+                        IncludeFiles + 1 + 6 + FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1 + 4))));
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;
                 case OAuthProvider.TypeId:
-                    GetFilledData(FieldHandle, new WhenAnyMixin(PaddingFactor, checked(IncludeFiles + 1 + 6 + FakeInputNode.InfoTest(StringB, IncludeFiles + 1 + 4))));
+                    GetFilledData(FieldHandle, new WhenAnyMixin(PaddingFactor, checked(IncludeFiles + 1 + 6 + FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1 + 4))));
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;
                 case OAuthProvider.TypeLayout:
-                    GetFilledData(FieldHandle, new CloneContext(PaddingFactor, checked(IncludeFiles + 1 + 2 + FakeInputNode.InfoTest(StringB, IncludeFiles + 1))));
+                    GetFilledData(FieldHandle, new CloneContext(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1))));
                     // Sub-expression tokens store a 16-bit length after the opcode. The recorded
                     // end is the token start + 1 opcode byte + 2 length bytes + that length. For
                     // example, a token at 10 with length 5 gives 18.
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.Snapshot:
-                    GetFilledData(FieldHandle, new Intent(PaddingFactor, checked(IncludeFiles + 1 + 2 + FakeInputNode.InfoTest(StringB, IncludeFiles + 1))));
+                    GetFilledData(FieldHandle, new FlexCel.Core.Intent(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1))));
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.BuildinEvents:
-                    GetFilledData(FieldHandle, new AFunctionMeta(PaddingFactor, checked(IncludeFiles + 1 + 2 + FakeInputNode.InfoTest(StringB, IncludeFiles + 1))));
+                    GetFilledData(FieldHandle, new AFunctionMeta(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1))));
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.ScriptPacks:
                 case OAuthProvider.SegmentLength:
-                    int ptg1 = FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 4 + 1));
-                    int ptg2 = FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1));
+                    int ptg1 = FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 4 + 1));
+                    int ptg2 = FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1));
                     // An external-sheet index of 0xFFFF is kept as -1 before the registry lookup.
                     if (ptg2 == 0xFFFF)
                     {
                         ptg2 = -1;
                     }
 
-                    int ptg3 = FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 2 + 1));
+                    int ptg3 = FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 2 + 1));
 
                     // When the registry accepts the index, the 3D token is turned into its plain
                     // 2D form and the sheet index is dropped.
@@ -497,16 +497,16 @@ namespace FlexCel.XlsAdapter
                     break;
                 case OAuthProvider.Paused:
                 case OAuthProvider.Committed:
-                    int ptg4 = FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1));
+                    int ptg4 = FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 1));
                     if (ptg4 == 0xFFFF)
                     {
                         ptg4 = -1;
                     }
 
-                    int ptg5 = FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 2 + 1));
-                    int ptg6 = FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 4 + 1));
-                    int ptg7 = FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 6 + 1));
-                    int ptg8 = FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 8 + 1));
+                    int ptg5 = FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 2 + 1));
+                    int ptg6 = FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 4 + 1));
+                    int ptg7 = FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 6 + 1));
+                    int ptg8 = FlexCel.Core.FakeInputNode.InfoTest(StringB, checked(IncludeFiles + 8 + 1));
                     if (YubicoButton != null && YubicoButton.BatchTaskAsync(ptg4))
                     {
                         GetClassID(FieldHandle, SetCreated(PaddingFactor, VisualColumn), ptg5, ptg6, ptg7, ptg8);
@@ -554,9 +554,9 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void Directive(Int16Enum ConnectionPool, ref int NodeProvider, DateAuto Basename, ref NulloBehavior IsMethodOwned, ASomethingDoer PoolCount, ref bool IsEmail)
+        private static void Directive(FlexCel.Core.Int16Enum ConnectionPool, ref int NodeProvider, DateAuto Basename, ref FlexCel.Core.NulloBehavior IsMethodOwned, ASomethingDoer PoolCount, ref bool IsEmail)
         {
-            ChangePassword parsed = ConnectionPool.ReadStringAt();
+            FlexCel.Core.ChangePassword parsed = ConnectionPool.ReadStringAt();
             parsed.FindProperty();
             for (int i = 0; i < NodeProvider; i = checked(i + 1))
             {
@@ -596,7 +596,7 @@ namespace FlexCel.XlsAdapter
                     ce2new = ce2new.Substring("_xlws.".Length);
                 }
 
-                NulloBehavior sh = DirtyFlagMap.InitMainMenu(ce2new);
+                FlexCel.Core.NulloBehavior sh = DirtyFlagMap.InitMainMenu(ce2new);
 
                 if (sh != null)
                 {
@@ -618,21 +618,21 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private CustomMap[] LoadMembers(byte[] ServerCount, int SomeStrings, out int IsNullableType)
+        private FlexCel.Core.CustomMap[] LoadMembers(byte[] ServerCount, int SomeStrings, out int IsNullableType)
         {
-            int xti16 = FakeInputNode.InfoTest(ServerCount, SomeStrings);
+            int xti16 = FlexCel.Core.FakeInputNode.InfoTest(ServerCount, SomeStrings);
             SomeStrings = checked(SomeStrings + 2);
             IsNullableType = checked(2 + xti16 * 8);
-            CustomMap[] xti = new CustomMap[xti16];
+            FlexCel.Core.CustomMap[] xti = new FlexCel.Core.CustomMap[xti16];
             for (int i = 0; i < xti16; i = checked(i + 1))
             {
-                xti[i].BlobClient = FakeInputNode.InfoTest(ServerCount, SomeStrings);
+                xti[i].BlobClient = FlexCel.Core.FakeInputNode.InfoTest(ServerCount, SomeStrings);
                 SomeStrings = checked(SomeStrings + 2);
-                xti[i].FullPathName = FakeInputNode.InfoTest(ServerCount, SomeStrings);
+                xti[i].FullPathName = FlexCel.Core.FakeInputNode.InfoTest(ServerCount, SomeStrings);
                 SomeStrings = checked(SomeStrings + 2);
-                xti[i].Chosen = FakeInputNode.InfoTest(ServerCount, SomeStrings);
+                xti[i].Chosen = FlexCel.Core.FakeInputNode.InfoTest(ServerCount, SomeStrings);
                 SomeStrings = checked(SomeStrings + 2);
-                xti[i].MyPoints = FakeInputNode.InfoTest(ServerCount, SomeStrings);
+                xti[i].MyPoints = FlexCel.Core.FakeInputNode.InfoTest(ServerCount, SomeStrings);
                 SomeStrings = checked(SomeStrings + 2);
             }
 
@@ -645,7 +645,7 @@ namespace FlexCel.XlsAdapter
             // 0 give a 1x1 array. The 3-byte header is skipped before the values are read row by
             // row.
             int ce = checked(IsNotPublic[EffectData] + 1);
-            int cp13 = checked(FakeInputNode.InfoTest(IsNotPublic, EffectData + 1) + 1);
+            int cp13 = checked(FlexCel.Core.FakeInputNode.InfoTest(IsNotPublic, EffectData + 1) + 1);
             EffectData = checked(EffectData + 3);
             object[,] ce2 = new object[cp13, ce];
             for (int i = 0; i < cp13; i = checked(i + 1))
@@ -706,23 +706,23 @@ namespace FlexCel.XlsAdapter
 
         private static int[] AsText(byte[] OffsetLayer, int SymbolFile, int EntireSurface)
         {
-            int[] xti = new int[checked(FakeInputNode.InfoTest(OffsetLayer, SymbolFile) + 1)];
+            int[] xti = new int[checked(FlexCel.Core.FakeInputNode.InfoTest(OffsetLayer, SymbolFile) + 1)];
             for (int i = 0; i < xti.Length; i = checked(i + 1))
             {
                 // Each entry is an offset relative to EntireSurface. The count word is stored one
                 // below the real count, and the entries start two bytes after it.
-                xti[i] = checked(EntireSurface + FakeInputNode.InfoTest(OffsetLayer, SymbolFile + (2 * (i + 1))));
+                xti[i] = checked(EntireSurface + FlexCel.Core.FakeInputNode.InfoTest(OffsetLayer, SymbolFile + (2 * (i + 1))));
             }
 
             return xti;
         }
 
-        private bool SearchWraps(Int16Enum IDontWork, byte[] ConstructorMap, int AttendeeCount, ref int LengthLength)
+        private bool SearchWraps(FlexCel.Core.Int16Enum IDontWork, byte[] ConstructorMap, int AttendeeCount, ref int LengthLength)
         {
             LengthLength = 3;
             if ((ConstructorMap[AttendeeCount] & 0x10) == 0x10)
             {
-                GetFilledData(IDontWork, UnaryMutator.StartPos);
+                GetFilledData(IDontWork, FlexCel.Core.UnaryMutator.StartPos);
             }
             else if ((ConstructorMap[AttendeeCount] & 0x40) == 0x40)
             {
@@ -734,33 +734,33 @@ namespace FlexCel.XlsAdapter
             }
             else if ((ConstructorMap[AttendeeCount] & 0x2) == 0x2)
             {
-                GetFilledData(IDontWork, new NullableValues(checked(AttendeeCount + LengthLength + FakeInputNode.InfoTest(ConstructorMap, AttendeeCount + 1))));
+                GetFilledData(IDontWork, new NullableValues(checked(AttendeeCount + LengthLength + FlexCel.Core.FakeInputNode.InfoTest(ConstructorMap, AttendeeCount + 1))));
             }
             else if ((ConstructorMap[AttendeeCount] & 0x4) == 0x4)
             {
                 // The choose form's jump table is count+1 words long, and it is added to the fixed
                 // 3 bytes. For example, a count of 2 adds 6 bytes, so LengthLength becomes 9.
-                LengthLength = checked(LengthLength + ((FakeInputNode.InfoTest(ConstructorMap, AttendeeCount + 1) + 1) * 2));
+                LengthLength = checked(LengthLength + ((FlexCel.Core.FakeInputNode.InfoTest(ConstructorMap, AttendeeCount + 1) + 1) * 2));
                 GetFilledData(IDontWork, new JToken(checked(AsText(ConstructorMap, AttendeeCount + 1, AttendeeCount + 3))));
             }
             else if ((ConstructorMap[AttendeeCount] & 0x8) == 0x8 || ConstructorMap[AttendeeCount] == 0)
             {
                 // A bit-8 jump, or an all-zero flags byte, stores its target as the offset just
                 // past this token plus the 16-bit skip value plus one.
-                GetFilledData(IDontWork, new GroupByBuilder(checked(1 + AttendeeCount + LengthLength + FakeInputNode.InfoTest(ConstructorMap, AttendeeCount + 1))));
+                GetFilledData(IDontWork, new FlexCel.Core.GroupByBuilder(checked(1 + AttendeeCount + LengthLength + FlexCel.Core.FakeInputNode.InfoTest(ConstructorMap, AttendeeCount + 1))));
             }
 
             return true;
         }
 
-        private void ExcludeTypes(Int16Enum AString, ASomethingDoer Encodings)
+        private void ExcludeTypes(FlexCel.Core.Int16Enum AString, ASomethingDoer Encodings)
         {
             // Jump targets were stored as byte positions in the token stream. This pass maps them
             // to expression indices, using the position recorded before each token. It only works
             // once every token has been read, which is why it runs after the loop.
             for (int h = checked(AString.ResponseUri - 1); h >= 0; h = checked(h - 1))
             {
-                if (AString[h] is GroupByBuilder ze)
+                if (AString[h] is FlexCel.Core.GroupByBuilder ze)
                 {
                     ze.LoggerName = Encodings[ze.LoggerName];
                 }
@@ -771,7 +771,7 @@ namespace FlexCel.XlsAdapter
                         icp.ToType[i] = Encodings[icp.ToType[i]];
                     }
                 }
-                else if (AString[h] is FileUtils cf)
+                else if (AString[h] is FlexCel.Core.FileUtils cf)
                 {
                     cf.Mappers = Encodings[cf.Mappers];
                 }

@@ -8,7 +8,7 @@ using Color = System.Drawing.Color;
 #endif
 namespace FlexCel.XlsAdapter
 {
-	internal sealed class ResponseStatus: VenueResponse
+	internal sealed class ResponseStatus: FlexCel.Core.VenueResponse
 	{
 		[Borrower]
 		private readonly CircleBrush TimesAssign;
@@ -172,7 +172,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.MsoDrawingGroup:
-					HourOfDay0.RedrawAll(new SQLiteDelegate(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.RedrawAll(new FlexCel.Core.SQLiteDelegate(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.BoundSheet8:
@@ -195,7 +195,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.Window1:
-					CurrentChunk.AllUpper = FakeInputNode.InfoTest(BT16Undef, sizeof(UInt16));
+					CurrentChunk.AllUpper = FlexCel.Core.FakeInputNode.InfoTest(BT16Undef, sizeof(UInt16));
 					HourOfDay0.Extract(CurrentChunk, new FilterInput(BT16Undef));
 					break;
 
@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.LabelValue:
-					HourOfDay0.BuildMap(new CV_prmode(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.BuildMap(new FlexCel.Core.CV_prmode(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.BoolErr:
@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
 
 				case (int)TBiffRecord.CFRule12:
 					ToTitleCase(CurrentChunk, BT16Undef);
-					HourOfDay0.WriteImage(CurrentChunk, Iteration.GetNext(FakeInputNode.TestCAsA(BT16Undef, 6)));
+					HourOfDay0.WriteImage(CurrentChunk, Iteration.GetNext(FlexCel.Core.FakeInputNode.TestCAsA(BT16Undef, 6)));
 					break;
 
 				case (int)TBiffRecord.CondFmt12:
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.SupBook:
-					HourOfDay0.SetKeyColumns(new BsonDouble(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.SetKeyColumns(new FlexCel.Core.BsonDouble(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.ExternSheet:
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.OleSize:
-					HourOfDay0.CommandMode1(new ChildWindow(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.CommandMode1(new FlexCel.Core.ChildWindow(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.WindowInfo:
@@ -853,17 +853,17 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.RecalcId:
-					HourOfDay0.GetIdGenerator(new NLogApiMerger(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.GetIdGenerator(new FlexCel.Core.NLogApiMerger(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.WebPub:
 					if (AddressExample)
 					{
-						HourOfDay0.CheckAll(new LeafOneMethod(bt16Right, BT16Undef, Bt16));
+						HourOfDay0.CheckAll(new FlexCel.Core.LeafOneMethod(bt16Right, BT16Undef, Bt16));
 					}
 					else
 					{
-						HourOfDay0.TestNameUnique(new LeafOneMethod(bt16Right, BT16Undef, Bt16));
+						HourOfDay0.TestNameUnique(new FlexCel.Core.LeafOneMethod(bt16Right, BT16Undef, Bt16));
 					}
 					break;
 
@@ -872,7 +872,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.RangeProtect:
-					HourOfDay0.SkipWhitespace(new LeafDimArray(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.SkipWhitespace(new FlexCel.Core.LeafDimArray(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.DConName:
@@ -896,7 +896,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.RealTimeData:
-					HourOfDay0.StartDrag(new InstanceOption(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.StartDrag(new FlexCel.Core.InstanceOption(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.DConNameEx:
@@ -981,7 +981,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.LinkFlags:
-					HourOfDay0.ReadTableHeap(new ProcessHelper(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.ReadTableHeap(new FlexCel.Core.ProcessHelper(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.LabelRanges:
@@ -1123,14 +1123,14 @@ namespace FlexCel.XlsAdapter
 
 				if (IsFlaged == (int)TBiffRecord.Index34)
 				{
-					pos = FakeInputNode.TestCAsA(DateWithAllDay, 0);
+					pos = FlexCel.Core.FakeInputNode.TestCAsA(DateWithAllDay, 0);
 				}
 
 				DateWithAllDay = UnknownOption.Minimized.PrintModifiers(DateWithAllDay, TimesAssign.SampleSize - DateWithAllDay.Length, 0, DateWithAllDay.Length, DateWithAllDay.Length);
 
 				if (IsFlaged == (int)TBiffRecord.Index34)
 				{
-					FakeInputNode.MaximiseClick(DateWithAllDay, 0, pos);
+					FlexCel.Core.FakeInputNode.MaximiseClick(DateWithAllDay, 0, pos);
 				}
 			}
 
@@ -1212,7 +1212,7 @@ namespace FlexCel.XlsAdapter
 					Prg = new ByteEnum(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.AUTOFILTERINFO:
-					Prg = new SparkleBubbles(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.SparkleBubbles(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.SXSTRING:
 					Prg = new CompileContext(bt16Right, BT16Undef, Bt16);
@@ -1239,10 +1239,10 @@ namespace FlexCel.XlsAdapter
 					Prg = new ConfigData(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.DVAL:
-					Prg = new ReplayProxy(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.ReplayProxy(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.PasswordRev4:
-					Prg = new OtherDest(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.OtherDest(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.EXTERNROW:
 					Prg = new ResolveContext(bt16Right, BT16Undef, Bt16);
@@ -1266,7 +1266,7 @@ namespace FlexCel.XlsAdapter
 					Prg = new InvalidFilter2(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.DCONREF:
-					Prg = new GraphVizEdge(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.GraphVizEdge(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.SerRowColSaved:
 					Prg = new PrepareResult(bt16Right, BT16Undef, Bt16);
@@ -1296,7 +1296,7 @@ namespace FlexCel.XlsAdapter
 					Prg = new MarkerBookmark(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.Font12:
-					Prg = new IconLoader(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.IconLoader(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.STYLEEXT:
 					Prg = new RangeSlider(bt16Right, BT16Undef, Bt16);
@@ -1422,8 +1422,8 @@ namespace FlexCel.XlsAdapter
 		private void ToTitleCase(ConditionType Underscores, byte[] FollowUpDays)
 		{
 			if (Underscores == null) return;
-			Underscores.AllUpper = FakeInputNode.InfoTest(FollowUpDays, sizeof(UInt16));
-			Underscores.InitObj = FakeInputNode.InfoTest(FollowUpDays, sizeof(UInt16) * 2);
+			Underscores.AllUpper = FlexCel.Core.FakeInputNode.InfoTest(FollowUpDays, sizeof(UInt16));
+			Underscores.InitObj = FlexCel.Core.FakeInputNode.InfoTest(FollowUpDays, sizeof(UInt16) * 2);
 
 			if (CurIndent != null) Underscores.InitObj = CurIndent.TestReturn(Underscores.InitObj);
 

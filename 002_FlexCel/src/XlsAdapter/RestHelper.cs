@@ -89,7 +89,7 @@ internal class RestHelper: IComparable<RestHelper>
         {
             if(SymDocuments)
             {
-                Overridable = new BaseClass(new CheckIdWindow[] { new ScopeWrapper(SubSomething, SubSomething, true) });
+                Overridable = new BaseClass(new CheckIdWindow[] { new FlexCel.Core.ScopeWrapper(SubSomething, SubSomething, true) });
                 return;
             }
             Overridable = CtorNullStore(TextLines, SubSomething, Afternoon, ShouldShow, ExpectedUser, ref this.DataProperty);
@@ -510,7 +510,7 @@ internal class RestHelper: IComparable<RestHelper>
                   // A single literal string token is plain text unless that text itself starts
                   // with the formula marker.
                   if (Overridable.Int16Property == 1 && Overridable.LongStringTest(0).IncludeLinks == SortHelpers.Cnested
-                        && !IsCandidate(((ScopeWrapper)Overridable.LongStringTest(0)).DeleteJob())) return false;
+                        && !IsCandidate(((FlexCel.Core.ScopeWrapper)Overridable.LongStringTest(0)).DeleteJob())) return false;
                     return true;
                 default:
                     return false;
@@ -604,7 +604,7 @@ internal class RestHelper: IComparable<RestHelper>
         {
             if (Overridable != null && Overridable.Int16Property == 1 && Overridable.LongStringTest(0).IncludeLinks == SortHelpers.Cnested)
             {
-                string? TimeFormats = ((ScopeWrapper)Overridable.LongStringTest(0)).DeleteJob();
+                string? TimeFormats = ((FlexCel.Core.ScopeWrapper)Overridable.LongStringTest(0)).DeleteJob();
                 if (TimeFormats != null && !TimeFormats.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula))) return TimeFormats!;
             }
             return TryCreateJoin(OnSerialized, SecretKey, InpcProperty, BucketColumn);
@@ -628,7 +628,7 @@ internal class RestHelper: IComparable<RestHelper>
         private static string GetBit(BaseClass? ModFlags, ShellService PaddingRight, int KeyFile, int ShowSpinner, bool ReadOnlyProxy)
         {
             if (ModFlags == null) return "";
-            return ProactiveState.StaleQueries(ModFlags, KeyFile, ShowSpinner, PaddingRight, PaddingRight.EncodeMessage, FlxConsts.Max_FormulaStringConstant, ReadOnlyProxy, true, false, false, BotServices.OverlayStatic);
+            return ProactiveState.StaleQueries(ModFlags, KeyFile, ShowSpinner, PaddingRight, PaddingRight.EncodeMessage, FlxConsts.Max_FormulaStringConstant, ReadOnlyProxy, true, false, false, FlexCel.Core.BotServices.OverlayStatic);
         }
 
         /// <summary>
@@ -824,14 +824,14 @@ internal class RestHelper: IComparable<RestHelper>
         private object ParseAliases(ExcelFile ReplicaSetName, int IsUnpausing, int NumberUpdated, int YOffset)
         {
             if (Overridable == null) return TFlxFormulaErrorValue.ErrNA;
-            var Lp = new InsertMarker(ReplicaSetName, IsUnpausing, 0, 0, 0, 0, NumberUpdated, YOffset, true);
+            var Lp = new FlexCel.Core.InsertMarker(ReplicaSetName, IsUnpausing, 0, 0, 0, 0, NumberUpdated, YOffset, true);
             return ModuleReader.TestUnderflow(Overridable,  Lp);
         }
 
         private object ToBson(ExcelFile TcpPort, int MainMenu, int BigNumber, int OnFirstWrite)
         {
             if (Timestamps == null) return TFlxFormulaErrorValue.ErrNA;
-            var Lp = new InsertMarker(TcpPort, MainMenu, 0, 0, 0, 0, BigNumber, OnFirstWrite, true);
+            var Lp = new FlexCel.Core.InsertMarker(TcpPort, MainMenu, 0, 0, 0, 0, BigNumber, OnFirstWrite, true);
             return  ModuleReader.TestUnderflow(Timestamps, Lp);
         }
 

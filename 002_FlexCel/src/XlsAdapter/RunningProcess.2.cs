@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 				{
 					if (FlexCelTrace.HasListeners)
 						FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla), IsRunning.ToDate.LogOnMode.ActiveFileName));
-					return new CommandScript(BadJob2.TestUseSsl<IsTypeFunction>());
+					return new CommandScript(BadJob2.TestUseSsl<FlexCel.Core.IsTypeFunction>());
 				}
 				XlsMessages.ThrowException(XlsErr.ErrBadFormula, checked(ArgumentCount + 1), checked(SnapshotTime + 1), 0);
 			}
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		
 		#region Public Methods
 		#region Generic Operands
-		protected static void WithCookies(CodedIndex BestPhoto, IsTypeFunction DownloadedPath)
+		protected static void WithCookies(CodedIndex BestPhoto, FlexCel.Core.IsTypeFunction DownloadedPath)
 		{
 			BestPhoto.GetCoordinates (DownloadedPath);
 		}
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		#region Single Value Operands
 		protected static void TestInstance(CodedIndex Translation, int Scheduler)
 		{
-			WithCookies(Translation, new SecretStore(Scheduler));
+			WithCookies(Translation, new FlexCel.Core.SecretStore(Scheduler));
 		}
 		#endregion
 
@@ -103,13 +103,13 @@ namespace FlexCel.XlsAdapter
 		#region Missing Arg Operands
 		protected static void ScaleSize(CodedIndex ExitCode)
 		{
-			WithCookies(ExitCode, MD5Wrapper.MappedStrings);
+			WithCookies(ExitCode, FlexCel.Core.MD5Wrapper.MappedStrings);
 		}
 		#endregion
 		#region OneToTwoByteRef Operands
 		protected static void JValueEquals(CodedIndex IsDirty, LoggerCacheKey Updated, int LastCallToGo, int FormValues)
 		{
-			WithCookies(IsDirty, new UnwrapCall(Updated,
+			WithCookies(IsDirty, new FlexCel.Core.UnwrapCall(Updated,
 				FoeList.CreateElement(LastCallToGo),
 				FoeList.WithFlags(FormValues & Emit2Data),
 				(FormValues & 0x8000) == 0, (FormValues & 0x4000) == 0));
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 			int IsAnsiClass, PrivateData;
 			ReplaceSelect(StartTags, NoEncryption, out NotNullTwo, out FormName, out IsAnsiClass, out PrivateData);
 
-			WithCookies(LabelText, new BreakOrigin(NoConflicts, IsAnsiClass, PrivateData,
+			WithCookies(LabelText, new FlexCel.Core.BreakOrigin(NoConflicts, IsAnsiClass, PrivateData,
 				NotNullTwo, FormName, Assign.TryBlockRole));
 		}
 		#endregion
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				WithCookies(MaxJsonLength, new InstallHost(InMemorySize, ValidatorType,
+				WithCookies(MaxJsonLength, new FlexCel.Core.InstallHost(InMemorySize, ValidatorType,
 					FoeList.CreateElement(RecreateState),
 					FoeList.WithFlags(MinSize & Emit2Data),
 					(MinSize & 0x8000) == 0, (MinSize & 0x4000) == 0));
@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				WithCookies(StickyVisible, new BarResolver(IsCollapsed, WriteCount,
+				WithCookies(StickyVisible, new FlexCel.Core.BarResolver(IsCollapsed, WriteCount,
 					FoeList.CreateElement(LongCaption),
 					FoeList.WithFlags(MetadataName & Emit2Data),
 					(MetadataName & 0x8000) == 0, (MetadataName & 0x4000) == 0,
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 		protected static void UnpackTask(CodedIndex ValueDouble, LoggerCacheKey WatermarkColor, JobRunShell Func, byte InheritsType, OpenIdButton UriFormatText)
 		{
 
-			IsTypeFunction channelJobsFull = CodedIndex.ResultUpdated (WatermarkColor, Func, InheritsType, UriFormatText);
+			FlexCel.Core.IsTypeFunction channelJobsFull = CodedIndex.ResultUpdated (WatermarkColor, Func, InheritsType, UriFormatText);
 			WithCookies(ValueDouble, channelJobsFull);
 		}
 		#endregion
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
 				helper.ResolveIn(i, LastResult.Member3);
 
 				byte b = EditMode[i];
-				LoggerCacheKey type = IsTypeFunction.Test2x3((LoggerCacheKey)b);
+				LoggerCacheKey type = FlexCel.Core.IsTypeFunction.Test2x3((LoggerCacheKey)b);
 
                 TUnsupportedFormulaErrorType unsupportedFormulaErrorType = TUnsupportedFormulaErrorType.FormulaTooComplex;
                 string ControlNamingContainerID = null;
@@ -389,7 +389,7 @@ namespace FlexCel.XlsAdapter
 					}
 					checked {ContentVisible += 3;} 
 					break;
-				case LoggerCacheKey.VersionKey: WithCookies(AllAfter, new NullAstType(Height, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)))); checked {ContentVisible += 4;} break;
+				case LoggerCacheKey.VersionKey: WithCookies(AllAfter, new FlexCel.Core.NullAstType(Height, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)))); checked {ContentVisible += 4;} break;
 				case LoggerCacheKey.AutoHideSize: WithCookies(AllAfter, new FullUrlModel(Height, 
 					MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)), MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 3))));
 					checked {ContentVisible += 6;} break;
@@ -433,12 +433,12 @@ namespace FlexCel.XlsAdapter
 							ContentVisible += 6;
 						}
 					break;
-				case LoggerCacheKey.AbandonMessage: WithCookies(AllAfter, checked(new Client2(Height, 
+				case LoggerCacheKey.AbandonMessage: WithCookies(AllAfter, checked(new FlexCel.Core.Client2(Height, 
 					(TFlxFormulaErrorValue)CurrentProcess[ContentVisible + 1], 
 					ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
 					checked {ContentVisible += 6;} 
 					break;
-				case LoggerCacheKey.Endfilter: WithCookies(AllAfter, new TaskItem(Height, checked(ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
+				case LoggerCacheKey.Endfilter: WithCookies(AllAfter, new FlexCel.Core.TaskItem(Height, checked(ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
 					checked {ContentVisible += 6;} 
 					break;
 				// A jump target is the offset counted from just past its 2-byte operand. A token
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
 			string prefixed;
 			for (int i = 0; i < ChildSpaces; i++) formulaToken.PeekMessage();
 			formulaToken.IsNotHidden();
-			var afNumber = formulaToken.CompleteDialog() as NullAstType;
+			var afNumber = formulaToken.CompleteDialog() as FlexCel.Core.NullAstType;
 			// A FullUrlModel is also a NullAstType, so this type check must stay ahead of the null
 			// check.
 			if (afNumber is FullUrlModel) return;
@@ -664,7 +664,7 @@ namespace FlexCel.XlsAdapter
 			StrokeShape = 3;
 			if ((IsObjectId[FriendlyName] & 0x10) == 0x10)
 			{
-				WithCookies(Headliner, DepObjFixture.DaysOfWeek);
+				WithCookies(Headliner, FlexCel.Core.DepObjFixture.DaysOfWeek);
 				return true;
 			}
 
@@ -683,7 +683,7 @@ namespace FlexCel.XlsAdapter
 			if ((IsObjectId[FriendlyName] & 0x02) == 0x02) 
 			{
 				// The jump target is counted from past the 3 operand bytes.
-				WithCookies(Headliner, new RouterNode(checked(FriendlyName + StrokeShape + MergeResult.RunAndWait(IsObjectId, checked(FriendlyName + 1)))));
+				WithCookies(Headliner, new FlexCel.Core.RouterNode(checked(FriendlyName + StrokeShape + MergeResult.RunAndWait(IsObjectId, checked(FriendlyName + 1)))));
 				return true;
 			}
 
@@ -697,7 +697,7 @@ namespace FlexCel.XlsAdapter
 			if ((IsObjectId[FriendlyName] == 0) || (((IsObjectId[FriendlyName] & 0x08) == 0x08))) //default
 			{
 				// The extra 1 places this target one byte further on than the jump at 591.
-				WithCookies(Headliner, new PrintTime(
+				WithCookies(Headliner, new FlexCel.Core.PrintTime(
 					checked(1 + FriendlyName + StrokeShape + MergeResult.RunAndWait(IsObjectId, FriendlyName + 1))));
 				return true;
 			}
@@ -713,7 +713,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = checked(ParentSpaceId.Member3 - 1); i >= 0; i--)
 			{
-				var number = ParentSpaceId[i] as PrintTime;
+				var number = ParentSpaceId[i] as FlexCel.Core.PrintTime;
 				if (number != null)
 				{
 					number.CompletedEvent = FavoriteCheese[number.CompletedEvent];
@@ -726,7 +726,7 @@ namespace FlexCel.XlsAdapter
 						newUnionType.NullLiteral[j] = FavoriteCheese[newUnionType.NullLiteral[j]];
 					continue;
 				}
-				var RunStatement = ParentSpaceId[i] as Failed;
+				var RunStatement = ParentSpaceId[i] as FlexCel.Core.Failed;
 				if (RunStatement != null)
 					RunStatement.IsClosed = FavoriteCheese[RunStatement.IsClosed];
 			}

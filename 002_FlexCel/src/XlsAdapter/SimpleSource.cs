@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public static int AddMoreTask(IFlexCelPalette palette, StringMapper conditionalFormat, bool on, bool hasFont, bool hasBorders, bool hasFill, byte[] dataArray, int index)
 		{
-			Preferences.EnforceMerge(dataArray, index, ForceAbort(conditionalFormat, on));
+			FlexCel.Core.Preferences.EnforceMerge(dataArray, index, ForceAbort(conditionalFormat, on));
 			// Byte 5 is the high byte of the 16-bit word at offset 4, which the reader passes on
 			// as a second flags word. Setting it to 128 sets bit 15 of that word, and
 			// GetStreamAsync reads that bit as a gate.
@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 					dataArray[num + 4] |= 1;
 					TypeSearchMode typeSearchMode = new TypeSearchMode(ToolBoxPad.TooBig, conditionalFormat.DatabaseStatus.ServiceTypes, null, false);
 					// The stored length counts its own 2 bytes plus the string bytes.
-					Preferences.InsertAt(dataArray, index, 2 + typeSearchMode.SiteNameStatic());
+					FlexCel.Core.Preferences.InsertAt(dataArray, index, 2 + typeSearchMode.SiteNameStatic());
 					index += 2;
 					typeSearchMode.TestIntValues(dataArray, index);
 					index += typeSearchMode.SiteNameStatic();
@@ -139,12 +139,12 @@ namespace FlexCel.XlsAdapter
 				// 80 for color. Fields that are not applied keep their zero or sentinel value.
 				if (conditionalFormat.ExceptionType.Size20)
 				{
-					Preferences.EnforceMerge(dataArray, index + 64, conditionalFormat.Widget.Size20);
+					FlexCel.Core.Preferences.EnforceMerge(dataArray, index + 64, conditionalFormat.Widget.Size20);
 				}
 				else
 				{
 					// 0xFFFFFFFF means "size not set". CheckFindArgs tests for the same sentinel.
-					Preferences.EnforceMerge(dataArray, index + 64, 4294967295L);
+					FlexCel.Core.Preferences.EnforceMerge(dataArray, index + 64, 4294967295L);
 				}
 				if (conditionalFormat.ExceptionType.TryPeekAnyOf())
 				{
@@ -156,11 +156,11 @@ namespace FlexCel.XlsAdapter
 					{
 						// The weight is written as 700 or 400, and the reader treats anything
 						// above 600 as bold. That round-trips.
-						Preferences.InsertAt(dataArray, index + 72, 700);
+						FlexCel.Core.Preferences.InsertAt(dataArray, index + 72, 700);
 					}
 					else
 					{
-						Preferences.InsertAt(dataArray, index + 72, 400);
+						FlexCel.Core.Preferences.InsertAt(dataArray, index + 72, 400);
 					}
 				}
 				if (conditionalFormat.ExceptionType.HasStyleStrikeout() && (conditionalFormat.Widget.Style & TFlxFontStyles.StrikeOut) != TFlxFontStyles.None)
@@ -202,11 +202,11 @@ namespace FlexCel.XlsAdapter
 				}
 				if (conditionalFormat.ExceptionType.Color)
 				{
-					Preferences.EnforceMerge(dataArray, index + 80, conditionalFormat.Widget.Color.OptionsAsync(palette, TAutomaticColor.Font));
+					FlexCel.Core.Preferences.EnforceMerge(dataArray, index + 80, conditionalFormat.Widget.Color.OptionsAsync(palette, TAutomaticColor.Font));
 				}
 				else
 				{
-					Preferences.EnforceMerge(dataArray, index + 80, 4294967295L);
+					FlexCel.Core.Preferences.EnforceMerge(dataArray, index + 80, 4294967295L);
 				}
 				// The word at 88 holds "not applied" bits. Bit 1 clear means bold/italic applies
 				// and bit 7 clear means strikeout applies, matching the tests in CheckFindArgs.
@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
 				{
 					num2 |= conditionalFormat.Binders.Right.Color.OptionsAsync(palette, TAutomaticColor.DefaultForeground) << 7;
 				}
-				Preferences.InsertAt(dataArray, index + 2, num2);
+				FlexCel.Core.Preferences.InsertAt(dataArray, index + 2, num2);
 				num2 = 0;
 				if (conditionalFormat.HelpMessage.Top)
 				{
@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
 				{
 					num2 |= conditionalFormat.Binders.Bottom.Color.OptionsAsync(palette, TAutomaticColor.DefaultForeground) << 7;
 				}
-				Preferences.InsertAt(dataArray, index + 4, num2);
+				FlexCel.Core.Preferences.InsertAt(dataArray, index + 4, num2);
 				index += 8;
 			}
 			if (hasFill)
@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 					// to 7 bits so the two cannot overlap.
 					num3 += (valueBgColor.OptionsAsync(palette, TAutomaticColor.DefaultBackground) & 127) << 7;
 				}
-				Preferences.InsertAt(dataArray, index + 2, num3);
+				FlexCel.Core.Preferences.InsertAt(dataArray, index + 2, num3);
 				index += 4;
 			}
 			return index;
@@ -418,11 +418,11 @@ namespace FlexCel.XlsAdapter
 			{
 				// These are the formula lengths reported by the tokenizer, which can differ from
 				// the byte length of the array. A formula that is absent leaves its length at 0.
-				Preferences.InsertAt(array, 2, subindex);
+				FlexCel.Core.Preferences.InsertAt(array, 2, subindex);
 			}
 			if (dataFRange2 != null)
 			{
-				Preferences.InsertAt(array, 4, subindex2);
+				FlexCel.Core.Preferences.InsertAt(array, 4, subindex2);
 			}
 			int num = 6;
 			// The format blocks come before the formula bytes. LoadClass relies on that order,
@@ -497,14 +497,14 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper TestMinusOne(MouseHover TryToken, OperationType CurrentPolicy, ProcessOutput PossiblyEmpty)
 		{
-			StatusCode statusCode = LogReader.AddSetting(Required2, Logging.CreateViews("COUNT"), 1, CurrentPolicy);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews(TryToken.Product ? "SMALL" : "LARGE"), 2, CurrentPolicy);
-			StatusCode statusCode3 = TryToken.Product ? WithClause.CommitterID : OneController.IntoAttribute;
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("COUNT"), 1, CurrentPolicy);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews(TryToken.Product ? "SMALL" : "LARGE"), 2, CurrentPolicy);
+			StatusCode statusCode3 = TryToken.Product ? FlexCel.Core.WithClause.CommitterID : FlexCel.Core.OneController.IntoAttribute;
 			if (TryToken.Suggestion)
 			{
-				StatusCode statusCode4 = LogReader.AddSetting(APIKEY, Logging.CreateViews("INT"), 1, CurrentPolicy);
-				StatusCode statusCode5 = LogReader.AddSetting(Required2, Logging.CreateViews("IF"), 3, CurrentPolicy);
-				StatusCode statusCode6 = LogReader.AddSetting(Required2, Logging.CreateViews(TryToken.Product ? "MIN" : "MAX"), 1, CurrentPolicy);
+				StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("INT"), 1, CurrentPolicy);
+				StatusCode statusCode5 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("IF"), 3, CurrentPolicy);
+				StatusCode statusCode6 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews(TryToken.Product ? "MIN" : "MAX"), 1, CurrentPolicy);
 				return new BsonTypeMapper(new StatusCode[]
 				{
 					new ExceptionInfo(MouseLLHook.SessionState, PossiblyEmpty.OldGossip, PossiblyEmpty.HasNull, true, true, PossiblyEmpty.CreatedMocks, PossiblyEmpty.ConfigItems, true, true),
@@ -524,18 +524,18 @@ namespace FlexCel.XlsAdapter
 					Operator.HaveEmail,
 					statusCode4,
 					statusCode2,
-					new FuncLogManager(23),
+					new FlexCel.Core.FuncLogManager(23),
 					CurrentPolicy.GetPixelSize(ItemToMap.TitleProperty, 1, false),
 					new ExceptionInfo(MouseLLHook.SessionState, PossiblyEmpty.OldGossip, PossiblyEmpty.HasNull, true, true, PossiblyEmpty.CreatedMocks, PossiblyEmpty.ConfigItems, true, true),
 					statusCode6,
-					new FuncLogManager(23),
+					new FlexCel.Core.FuncLogManager(23),
 					statusCode5,
 					new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
 					statusCode3
 				});
 			}
 			string formulaKey = TryToken.Product ? "MAX" : "MIN";
-			StatusCode statusCode7 = LogReader.AddSetting(Required2, Logging.CreateViews(formulaKey), 2, CurrentPolicy);
+			StatusCode statusCode7 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews(formulaKey), 2, CurrentPolicy);
 			return new BsonTypeMapper(new StatusCode[]
 			{
 				new ExceptionInfo(MouseLLHook.SessionState, PossiblyEmpty.OldGossip, PossiblyEmpty.HasNull, true, true, PossiblyEmpty.CreatedMocks, PossiblyEmpty.ConfigItems, true, true),
@@ -555,10 +555,10 @@ namespace FlexCel.XlsAdapter
 		{
 			// The arguments to each function, counted 2, 1, 1 and 2 here, must match the number of
 			// operands pushed before that function in the token list below.
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("COUNTIF"), 2, InMemory);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("ISBLANK"), 1, InMemory);
-			StatusCode statusCode3 = LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, InMemory);
-			StatusCode statusCode4 = LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 2, InMemory);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("COUNTIF"), 2, InMemory);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("ISBLANK"), 1, InMemory);
+			StatusCode statusCode3 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, InMemory);
+			StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 2, InMemory);
 			// The same formula serves unique and duplicate rules. Only this final comparison token
 			// differs.
 			StatusCode statusCode5 = DivisibleBy ? TypeAndMethods.PixAutoHide : ArrayShape.UnaryMinus;
@@ -583,9 +583,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper IsNullableInt(MouseHover NamespaceURI, OperationType AllEndpoints, bool ExtraParam)
 		{
-			StatusCode statusCode = LogReader.AddSetting(Required2, Logging.CreateViews("SEARCH"), 2, AllEndpoints);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("ISERROR"), 1, AllEndpoints);
-			StatusCode statusCode3 = LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, AllEndpoints);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("SEARCH"), 2, AllEndpoints);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("ISERROR"), 1, AllEndpoints);
+			StatusCode statusCode3 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, AllEndpoints);
 			// The array length is the text token count plus num. For example, 2 text tokens and
 			// "contains" give 6 slots.
 			int num = ExtraParam ? 4 : 3;
@@ -619,8 +619,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper GetNext(MouseHover MsDateUtc, OperationType Repeatinterval, bool GrandChildInt)
 		{
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("LEN"), 1, Repeatinterval);
-			StatusCode statusCode2 = LogReader.AddSetting(Required2, Logging.CreateViews(GrandChildInt ? "LEFT" : "RIGHT"), 2, Repeatinterval);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("LEN"), 1, Repeatinterval);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews(GrandChildInt ? "LEFT" : "RIGHT"), 2, Repeatinterval);
 			int num = 4;
 			int num2 = MsDateUtc.ActionMessage.IsMultiline;
 			StatusCode[] array = new StatusCode[num + num2 * 2];
@@ -645,8 +645,8 @@ namespace FlexCel.XlsAdapter
 
 		private static BsonTypeMapper RunAnimateHide(MouseHover Standalone, OperationType Uptime, bool Facebook)
 		{
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("TRIM"), 1, Uptime);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("LEN"), 1, Uptime);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("TRIM"), 1, Uptime);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("LEN"), 1, Uptime);
 			// Blank and non-blank rules differ only in this comparison against zero after
 			// LEN(TRIM(cell)).
 			StatusCode statusCode3 = Facebook ? ArrayShape.UnaryMinus : TypeAndMethods.PixAutoHide;
@@ -662,7 +662,7 @@ namespace FlexCel.XlsAdapter
 
 		private static BsonTypeMapper GetClientRules(MouseHover IsStarted, OperationType Dockerfile, bool TokenGenerator)
 		{
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("ISERROR"), 1, Dockerfile);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("ISERROR"), 1, Dockerfile);
 			// The error rule is ISERROR(cell). The non-error rule wraps it in NOT.
 			if (TokenGenerator)
 			{
@@ -672,7 +672,7 @@ namespace FlexCel.XlsAdapter
 					statusCode
 				});
 			}
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, Dockerfile);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, Dockerfile);
 			return new BsonTypeMapper(new StatusCode[]
 			{
 				new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
@@ -685,15 +685,15 @@ namespace FlexCel.XlsAdapter
 		{
 			// Every function token is built up front, even those a given period does not use. An
 			// unlisted period returns null, which leaves the formula empty.
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("TODAY"), 0, ObjectIdType);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("FLOOR"), 2, ObjectIdType);
-			StatusCode statusCode3 = LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 2, ObjectIdType);
-			StatusCode statusCode4 = LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 3, ObjectIdType);
-			StatusCode statusCode5 = LogReader.AddSetting(Required2, Logging.CreateViews("OR"), 2, ObjectIdType);
-			StatusCode statusCode6 = LogReader.AddSetting(APIKEY, Logging.CreateViews("ROUNDDOWN"), 2, ObjectIdType);
-			StatusCode statusCode7 = LogReader.AddSetting(MouseLLHook.Errors, Logging.CreateViews("WEEKDAY"), 1, ObjectIdType);
-			StatusCode statusCode8 = LogReader.AddSetting(APIKEY, Logging.CreateViews("MONTH"), 1, ObjectIdType);
-			StatusCode statusCode9 = LogReader.AddSetting(APIKEY, Logging.CreateViews("YEAR"), 1, ObjectIdType);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("TODAY"), 0, ObjectIdType);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("FLOOR"), 2, ObjectIdType);
+			StatusCode statusCode3 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 2, ObjectIdType);
+			StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 3, ObjectIdType);
+			StatusCode statusCode5 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("OR"), 2, ObjectIdType);
+			StatusCode statusCode6 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("ROUNDDOWN"), 2, ObjectIdType);
+			StatusCode statusCode7 = FlexCel.Core.LogReader.AddSetting(MouseLLHook.Errors, Logging.CreateViews("WEEKDAY"), 1, ObjectIdType);
+			StatusCode statusCode8 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("MONTH"), 1, ObjectIdType);
+			StatusCode statusCode9 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("YEAR"), 1, ObjectIdType);
 			switch (UpVotes)
 			{
 			// Each period compares FLOOR of the cell with TODAY or with an offset from it. The
@@ -730,7 +730,7 @@ namespace FlexCel.XlsAdapter
 					statusCode2,
 					statusCode,
 					new MenuAuto(1),
-					NodeLocation.Right,
+					FlexCel.Core.NodeLocation.Right,
 					ArrayShape.UnaryMinus
 				});
 			case TTimePeriod.Last7Days:
@@ -743,12 +743,12 @@ namespace FlexCel.XlsAdapter
 					statusCode2,
 					LocalTemporary.CommandMargin,
 					new MenuAuto(6),
-					OneController.IntoAttribute,
+					FlexCel.Core.OneController.IntoAttribute,
 					new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
 					new MenuAuto(1),
 					statusCode2,
 					statusCode,
-					OneController.IntoAttribute,
+					FlexCel.Core.OneController.IntoAttribute,
 					statusCode3
 				});
 			case TTimePeriod.ThisMonth:
@@ -813,7 +813,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode8,
 					new MenuAuto(1),
-					NodeLocation.Right,
+					FlexCel.Core.NodeLocation.Right,
 					ArrayShape.UnaryMinus,
 					new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
 					statusCode9,
@@ -834,7 +834,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode9,
 					new MenuAuto(1),
-					NodeLocation.Right,
+					FlexCel.Core.NodeLocation.Right,
 					ArrayShape.UnaryMinus,
 					statusCode4,
 					statusCode5
@@ -852,7 +852,7 @@ namespace FlexCel.XlsAdapter
 					statusCode7,
 					new MenuAuto(1),
 					LocalTemporary.CommandMargin,
-					OneController.IntoAttribute,
+					FlexCel.Core.OneController.IntoAttribute,
 					new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
 					new MenuAuto(0),
 					statusCode6,
@@ -862,7 +862,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode7,
 					LocalTemporary.CommandMargin,
-					OneController.IntoAttribute,
+					FlexCel.Core.OneController.IntoAttribute,
 					statusCode3
 				});
 			case TTimePeriod.LastWeek:
@@ -877,7 +877,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode7,
 					IndexOption.Initialized,
-					WithClause.CommitterID,
+					FlexCel.Core.WithClause.CommitterID,
 					statusCode,
 					new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
 					new MenuAuto(0),
@@ -886,7 +886,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode7,
 					new MenuAuto(7),
-					NodeLocation.Right,
+					FlexCel.Core.NodeLocation.Right,
 					IndexOption.Initialized,
 					ChainsawTarget.LogPath,
 					statusCode3
@@ -931,16 +931,16 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper PopColor(MouseHover SystemTitle, OperationType DateProperty, ProcessOutput TabIndex)
 		{
-			StatusCode statusCode = LogReader.AddSetting(ScriptSources, Logging.CreateViews("ISBLANK"), 1, DateProperty);
-			StatusCode statusCode2 = LogReader.AddSetting(ScriptSources, Logging.CreateViews("ISERROR"), 1, DateProperty);
-			StatusCode statusCode3 = LogReader.AddSetting(MouseLLHook.Errors, Logging.CreateViews("IF"), 3, DateProperty);
-			StatusCode statusCode4 = LogReader.AddSetting(Required2, Logging.CreateViews("AVERAGE"), 1, DateProperty);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(ScriptSources, Logging.CreateViews("ISBLANK"), 1, DateProperty);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(ScriptSources, Logging.CreateViews("ISERROR"), 1, DateProperty);
+			StatusCode statusCode3 = FlexCel.Core.LogReader.AddSetting(MouseLLHook.Errors, Logging.CreateViews("IF"), 3, DateProperty);
+			StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AVERAGE"), 1, DateProperty);
 			StatusCode statusCode5;
 			if (SystemTitle.TheOutput)
 			{
 				if (SystemTitle.AfterInsertion)
 				{
-					statusCode5 = OneController.IntoAttribute;
+					statusCode5 = FlexCel.Core.OneController.IntoAttribute;
 				}
 				else
 				{
@@ -949,7 +949,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else if (SystemTitle.AfterInsertion)
 			{
-				statusCode5 = WithClause.CommitterID;
+				statusCode5 = FlexCel.Core.WithClause.CommitterID;
 			}
 			else
 			{
@@ -963,20 +963,20 @@ namespace FlexCel.XlsAdapter
 				new LoggingRule(7),
 				DateProperty.GetPixelSize(ItemToMap.TitleProperty, 1, false),
 				new Student("", "", false),
-				new FuncLogManager(21),
+				new FlexCel.Core.FuncLogManager(21),
 				new ExceptionInfo(StressTest, TabIndex.OldGossip, TabIndex.HasNull, true, true, TabIndex.CreatedMocks, TabIndex.ConfigItems, true, true),
 				statusCode,
 				new LoggingRule(13),
 				DateProperty.GetPixelSize(ItemToMap.TitleProperty, 1, false),
 				new Student("", "", false),
-				new FuncLogManager(18),
+				new FlexCel.Core.FuncLogManager(18),
 				DateProperty.GetPixelSize(ItemToMap.TitleProperty, 1, false),
 				new ExceptionInfo(StressTest, TabIndex.OldGossip, TabIndex.HasNull, true, true, TabIndex.CreatedMocks, TabIndex.ConfigItems, true, true),
 				DateProperty.GetPixelSize(ItemToMap.TitleProperty, 1, false),
-				new FuncLogManager(18),
+				new FlexCel.Core.FuncLogManager(18),
 				statusCode3,
 				DateProperty.GetPixelSize(ItemToMap.TitleProperty, 1, false),
-				new FuncLogManager(21),
+				new FlexCel.Core.FuncLogManager(21),
 				statusCode3,
 				statusCode4,
 				statusCode5
@@ -989,18 +989,18 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper InspectPackage(MouseHover ConfigPath, OperationType BookPrice, ProcessOutput ShopContent)
 		{
-			StatusCode statusCode = LogReader.AddSetting(Required2, Logging.CreateViews("AVERAGE"), 1, BookPrice);
-			StatusCode statusCode2 = LogReader.AddSetting(Required2, Logging.CreateViews("STDEVP"), 1, BookPrice);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AVERAGE"), 1, BookPrice);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("STDEVP"), 1, BookPrice);
 			StatusCode min2;
 			StatusCode unaryMinus;
 			if (ConfigPath.TheOutput)
 			{
-				min2 = OneController.IntoAttribute;
+				min2 = FlexCel.Core.OneController.IntoAttribute;
 				unaryMinus = new ReleasesSample(-ConfigPath.UsingVariable);
 			}
 			else
 			{
-				min2 = WithClause.CommitterID;
+				min2 = FlexCel.Core.WithClause.CommitterID;
 				unaryMinus = new MenuAuto(ConfigPath.UsingVariable);
 			}
 			return new BsonTypeMapper(new StatusCode[]
@@ -1052,7 +1052,7 @@ namespace FlexCel.XlsAdapter
 			}
 			// The string form advances by the stored length, which includes the 2-byte length
 			// prefix itself, as AddMoreTask writes it.
-			Value5 += Preferences.CreateField(IsGeneric, Value5);
+			Value5 += FlexCel.Core.Preferences.CreateField(IsGeneric, Value5);
 		}
 
 		/// <summary>
@@ -1061,7 +1061,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static void CheckFindArgs(byte[] ExecutingQuery, StringMapper ResetPeriod, ref int BearerToken)
 		{
-			long usingList = Preferences.GetUsingList(ExecutingQuery, BearerToken + 64);
+			long usingList = FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 64);
 			ResetPeriod.ExceptionType = new TFlxApplyFont();
 			ResetPeriod.Widget = new TFlxFont();
 			if (usingList != 4294967295L)
@@ -1069,8 +1069,8 @@ namespace FlexCel.XlsAdapter
 				ResetPeriod.ExceptionType.Size20 = true;
 				ResetPeriod.Widget.Size20 = (int)usingList;
 			}
-			long usingList2 = Preferences.GetUsingList(ExecutingQuery, BearerToken + 68);
-			long usingList3 = Preferences.GetUsingList(ExecutingQuery, BearerToken + 88);
+			long usingList2 = FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 68);
+			long usingList3 = FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 88);
 			if ((usingList3 & 2L) == 0L)
 			{
 				ResetPeriod.ExceptionType.StyleEx = (ResetPeriod.ExceptionType.StyleEx | (TFlxFontStyles.Bold | TFlxFontStyles.Italic));
@@ -1079,7 +1079,7 @@ namespace FlexCel.XlsAdapter
 					ResetPeriod.Widget.Style |= TFlxFontStyles.Italic;
 				}
 				// Weights above 600 count as bold, so 700 round-trips and 400 does not.
-				if (Preferences.CreateField(ExecutingQuery, BearerToken + 72) > 600)
+				if (FlexCel.Core.Preferences.CreateField(ExecutingQuery, BearerToken + 72) > 600)
 				{
 					ResetPeriod.Widget.Style |= TFlxFontStyles.Bold;
 				}
@@ -1092,10 +1092,10 @@ namespace FlexCel.XlsAdapter
 					ResetPeriod.Widget.Style |= TFlxFontStyles.StrikeOut;
 				}
 			}
-			if (Preferences.GetUsingList(ExecutingQuery, BearerToken + 92) == 0L)
+			if (FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 92) == 0L)
 			{
 				ResetPeriod.ExceptionType.StyleEx |= (TFlxFontStyles.Superscript | TFlxFontStyles.Subscript);
-				int num = Preferences.CreateField(ExecutingQuery, BearerToken + 74);
+				int num = FlexCel.Core.Preferences.CreateField(ExecutingQuery, BearerToken + 74);
 				if (num == 1)
 				{
 					ResetPeriod.Widget.Style |= TFlxFontStyles.Superscript;
@@ -1105,7 +1105,7 @@ namespace FlexCel.XlsAdapter
 					ResetPeriod.Widget.Style |= TFlxFontStyles.Subscript;
 				}
 			}
-			ResetPeriod.ExceptionType.Underline = (Preferences.GetUsingList(ExecutingQuery, BearerToken + 96) == 0L);
+			ResetPeriod.ExceptionType.Underline = (FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 96) == 0L);
 			if (ResetPeriod.ExceptionType.Underline)
 			{
 				switch (ExecutingQuery[BearerToken + 76])
@@ -1127,7 +1127,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				}
 			}
-			long usingList4 = Preferences.GetUsingList(ExecutingQuery, BearerToken + 80);
+			long usingList4 = FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 80);
 			ResetPeriod.ExceptionType.Color = (usingList4 != 4294967295L);
 			if (ResetPeriod.ExceptionType.Color)
 			{
@@ -1182,7 +1182,7 @@ namespace FlexCel.XlsAdapter
 			if ((CurrentFrame & 32L) == 0L)
 			{
 				TextProvider.SourceFile.SecretUri = true;
-				long mimeType = Preferences.GetMimeType(MinSize, 4);
+				long mimeType = FlexCel.Core.Preferences.GetMimeType(MinSize, 4);
 				if (mimeType == 255L)
 				{
 					TextProvider.FtrCtr.SizeOrders = (byte)(MinSize[IsAccepted + 2] & 15);
@@ -1205,7 +1205,7 @@ namespace FlexCel.XlsAdapter
 			FieldCount.Binders = new TFlxBorders();
 			byte b = NewIntent[OptionalList];
 			byte b2 = NewIntent[OptionalList + 1];
-			long usingList = Preferences.GetUsingList(NewIntent, OptionalList + 2);
+			long usingList = FlexCel.Core.Preferences.GetUsingList(NewIntent, OptionalList + 2);
 			if ((DefaultToken & 1024L) == 0L)
 			{
 				FieldCount.HelpMessage.Left = true;
@@ -1237,7 +1237,7 @@ namespace FlexCel.XlsAdapter
 		{
 			BusinessPhones.PRIME4 = default(TCondFmtApplyFill);
 			BusinessPhones.TempDir = default(TFlxFillPattern);
-			int num = Preferences.CreateField(TrimWhiteSpace, SetType + 2);
+			int num = FlexCel.Core.Preferences.CreateField(TrimWhiteSpace, SetType + 2);
 			if ((CalculatedSize & 65536L) == 0L)
 			{
 				BusinessPhones.PRIME4.Pattern = true;
@@ -1293,8 +1293,8 @@ namespace FlexCel.XlsAdapter
 		public static void AsUnmapKeys(MvxViewModel BaseUri, byte[] TagName, ref int SpaManiPedi, StringMapper IsElevated)
 		{
 			int num = SpaManiPedi;
-			long usingList = Preferences.GetUsingList(TagName, num);
-			int num2 = Preferences.CreateField(TagName, num + 4);
+			long usingList = FlexCel.Core.Preferences.GetUsingList(TagName, num);
+			int num2 = FlexCel.Core.Preferences.CreateField(TagName, num + 4);
 			// The 6-byte header is the flags dword followed by a 16-bit word. Both are read before
 			// the index moves past them.
 			SpaManiPedi += 6;
@@ -1389,17 +1389,17 @@ namespace FlexCel.XlsAdapter
 
 		private static int GetTreeHeight(byte[] IsDocumentType)
 		{
-			return Preferences.CreateField(IsDocumentType, 2);
+			return FlexCel.Core.Preferences.CreateField(IsDocumentType, 2);
 		}
 
 		private static int RepeatTest3(byte[] VisualElement)
 		{
-			return Preferences.CreateField(VisualElement, 4);
+			return FlexCel.Core.Preferences.CreateField(VisualElement, 4);
 		}
 
 		private static long AddToSet(byte[] Effects, int EndpointFilter)
 		{
-			return Preferences.GetUsingList(Effects, EndpointFilter);
+			return FlexCel.Core.Preferences.GetUsingList(Effects, EndpointFilter);
 		}
 
 		/// <summary>

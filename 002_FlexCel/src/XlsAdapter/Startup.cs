@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public static int ClearBackStack(IFlexCelPalette palette, StringUtils initCount, bool forceInstance, bool progress, bool browser, bool firstUnboundInvalidate, byte[] benchThrow, int getResourceSizeMapSize)
 		{
-			LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize, WithTimeout(initCount, forceInstance));
+			FlexCel.Core.LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize, WithTimeout(initCount, forceInstance));
 			const int DummyTracker = 128;
 			benchThrow[getResourceSizeMapSize + 5] = (byte)DummyTracker;
 			int id = getResourceSizeMapSize;
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 					const int TracedNodeAnonymousClass = 1;
 					benchThrow[id + 4] |= TracedNodeAnonymousClass;
 					var resource = new ObjectWriter(ProjectionMode.BitwiseOrRole, initCount.WorkWrite.zef0009545661476b9b611790bfcfe129, null, false);
-					LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize, 2 + resource.OpenReadAsync());
+					FlexCel.Core.LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize, 2 + resource.OpenReadAsync());
 					getResourceSizeMapSize += 2;
 					resource.BuildKey(benchThrow, getResourceSizeMapSize);
 					// Advances past the string body whose length was just written, so the next
@@ -111,9 +111,9 @@ namespace FlexCel.XlsAdapter
 				// Font block offsets are relative to the block start. +64 is the height, where
 				// uint.MaxValue means "height not set". AtomHat2 reads it back the same way.
 				if (initCount.CacheMRUList.Size20)
-					LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize + 64, initCount.SizeOrders.Size20);
+					FlexCel.Core.LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize + 64, initCount.SizeOrders.Size20);
 				else
-					LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize + 64, uint.MaxValue);
+					FlexCel.Core.LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize + 64, uint.MaxValue);
 
 				if (initCount.CacheMRUList.FormatJson())
 				{
@@ -123,9 +123,9 @@ namespace FlexCel.XlsAdapter
 					if ((initCount.SizeOrders.Style & TFlxFontStyles.Italic) != 0)
 						benchThrow[getResourceSizeMapSize + 68] = 2;
 					if ((initCount.SizeOrders.Style & TFlxFontStyles.Bold) != 0)
-						LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 72, 700);
+						FlexCel.Core.LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 72, 700);
 					else
-						LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 72, 400);
+						FlexCel.Core.LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 72, 400);
 				}
 
 				if (initCount.CacheMRUList.HasStyleStrikeout() && (initCount.SizeOrders.Style & TFlxFontStyles.StrikeOut) != 0)
@@ -166,9 +166,9 @@ namespace FlexCel.XlsAdapter
 
 				// +80 is the font colour index, or uint.MaxValue when the colour is not applied.
 				if (initCount.CacheMRUList.Color)
-					LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize + 80, initCount.SizeOrders.Color.AsSucceeded(palette, TAutomaticColor.Font));
+					FlexCel.Core.LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize + 80, initCount.SizeOrders.Color.AsSucceeded(palette, TAutomaticColor.Font));
 				else
-					LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize + 80, uint.MaxValue);
+					FlexCel.Core.LeafMFunc.CheckInteger(benchThrow, getResourceSizeMapSize + 80, uint.MaxValue);
 
 				// +88 starts from a fixed base of 24. Bit 2 then marks "style not applied" and bit
 				// 128 marks "strikeout not applied". +92 set to 1 marks escapement not applied,
@@ -213,12 +213,12 @@ namespace FlexCel.XlsAdapter
 				int borderColor1 = 0x0;
 				if (initCount.CleanList.Left) borderColor1 = initCount.Widgets.Left.Color.AsSucceeded(palette, TAutomaticColor.DefaultForeground);
 				if (initCount.CleanList.Right) borderColor1 |= initCount.Widgets.Right.Color.AsSucceeded(palette, TAutomaticColor.DefaultForeground) << 7;
-				LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 2, borderColor1);
+				FlexCel.Core.LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 2, borderColor1);
 
 				int borderColor2 = 0x0;
 				if (initCount.CleanList.Top) borderColor2 = initCount.Widgets.Top.Color.AsSucceeded(palette, TAutomaticColor.DefaultForeground);
 				if (initCount.CleanList.Bottom) borderColor2 |= initCount.Widgets.Bottom.Color.AsSucceeded(palette, TAutomaticColor.DefaultForeground) << 7;
-				LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 4, borderColor2);
+				FlexCel.Core.LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 4, borderColor2);
 
 				getResourceSizeMapSize += 8;
 			}
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 				// fg 10 and bg 64 give 10 + (64 << 7) = 8202.
 				if (initCount.JavaLegacy.FgColor) colorByte = fgColor.AsSucceeded(palette, TAutomaticColor.DefaultForeground) & 127;
 				if (initCount.JavaLegacy.BgColor) colorByte += (bgColor.AsSucceeded(palette, TAutomaticColor.DefaultBackground) & 127) << 7;
-				LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 2, colorByte);
+				FlexCel.Core.LeafMFunc.CreateIdMap(benchThrow, getResourceSizeMapSize + 2, colorByte);
 				getResourceSizeMapSize += 4;
 			}
 			return getResourceSizeMapSize;
@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 		/// always receives the total size. When maintainRtt is true, only that size is computed and
 		/// null is returned.
 		/// </summary>
-		public static byte[] HandleEvent(CustomNonce state5Complete, TextLocation cLTable, CountsEntity workDefaultRB, EnumTypeExpr inBytes, PropertyCase SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
+		public static byte[] HandleEvent(FlexCel.Core.CustomNonce state5Complete, TextLocation cLTable, CountsEntity workDefaultRB, EnumTypeExpr inBytes, PropertyCase SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
 		{
 			varNesting = 0;
 			byte[] cf;
@@ -350,9 +350,9 @@ namespace FlexCel.XlsAdapter
 			args[1] = saveQME;
 
 			if (cf != null)
-				LeafMFunc.CreateIdMap(args, 2, cfSize);
+				FlexCel.Core.LeafMFunc.CreateIdMap(args, 2, cfSize);
 			if (bdrEnd != null)
-				LeafMFunc.CreateIdMap(args, 4, bdrEndSize);
+				FlexCel.Core.LeafMFunc.CreateIdMap(args, 4, bdrEndSize);
 
 			int pos = 6;
 
@@ -379,7 +379,7 @@ namespace FlexCel.XlsAdapter
 		/// first, then the function or operator that uses them. Kinds not listed return null, and
 		/// the record is then written with no formula.
 		/// </summary>
-		public static JpegFormat TestCleanup(CountsEntity workDefaultRB, CustomNonce converterName, CloudPageBlob validationsDep)
+		public static JpegFormat TestCleanup(CountsEntity workDefaultRB, FlexCel.Core.CustomNonce converterName, CloudPageBlob validationsDep)
 		{
 			switch (workDefaultRB.WasSelected)
 			{
@@ -439,36 +439,36 @@ namespace FlexCel.XlsAdapter
 		/// through IF. Otherwise the cell is compared against the N-th largest or smallest value.
 		/// ConfirmName switches SMALL/LARGE, MIN/MAX and the comparison direction together.
 		/// </summary>
-		private static JpegFormat AddSyntaxError(CountsEntity checkReplEval, CustomNonce callPkgKeySig, CloudPageBlob headerWithoutChecksum) 
+		private static JpegFormat AddSyntaxError(CountsEntity checkReplEval, FlexCel.Core.CustomNonce callPkgKeySig, CloudPageBlob headerWithoutChecksum) 
 		{
-			var countIf = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
+			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.ConfirmName ? "SMALL" : "LARGE";
-			var if2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources(aux), 2, callPkgKeySig);
-			IsTypeFunction comma3 = checkReplEval.ConfirmName ? LayerManager.ImContext : SimpleMessage.SetQuota;
+			var if2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources(aux), 2, callPkgKeySig);
+			FlexCel.Core.IsTypeFunction comma3 = checkReplEval.ConfirmName ? FlexCel.Core.LayerManager.ImContext : FlexCel.Core.SimpleMessage.SetQuota;
 
 			if (checkReplEval.SavedHome)
 			{
-				var comma2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("INT"), 1, callPkgKeySig);
-				var rank = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("IF"), 3, callPkgKeySig);
+				var comma2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("INT"), 1, callPkgKeySig);
+				var rank = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, callPkgKeySig);
 				var aux1 = checkReplEval.ConfirmName ? "MIN" : "MAX";
-				var if1 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
-				return new JpegFormat(new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, XshdRuleSet.Stopping, comma2, new SetContentType(0), Generic.CSByte, new HslaFunction(18),
-					new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
-					new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
+				return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
+					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
+					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					if1, new SearchCommands(23), rank, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
 			}
 			else
 			{
 				var comma1 = checkReplEval.ConfirmName ? "MAX" : "MIN";
-				var if3 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
+				var if3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
 
-				return new JpegFormat(new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new SetContentType(checkReplEval.RemovedIn3),
-					new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+				return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new SetContentType(checkReplEval.RemovedIn3),
+					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, if3, if2, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
 			}
@@ -480,14 +480,14 @@ namespace FlexCel.XlsAdapter
 		/// combined in AND with NOT(ISBLANK(cell)), so empty cells never match. Only the comparison
 		/// token differs between the two kinds.
 		/// </summary>
-		private static JpegFormat AppendFormat(CustomNonce addAddressMap, CloudPageBlob clearServicesEnum, bool invokeId) 
+		private static JpegFormat AppendFormat(FlexCel.Core.CustomNonce addAddressMap, CloudPageBlob clearServicesEnum, bool invokeId) 
 		{
-			var countIf = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("COUNTIF"), 2, addAddressMap);
-			var isBlank = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("ISBLANK"), 1, addAddressMap);
-			var notFunc = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("NOT"), 1, addAddressMap);
-			var andFunc = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AND"), 2, addAddressMap);
-			IsTypeFunction compare = invokeId ? Generic.CSByte : DeletesEntity.PackManager;
-			return new JpegFormat(new JsonSerializer(TracedNode.Newest, clearServicesEnum.XmlAttribute, clearServicesEnum.MinValue, true, true, clearServicesEnum.ValidationUrl, clearServicesEnum.PoolDisposed, true, true), 
+			var countIf = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("COUNTIF"), 2, addAddressMap);
+			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, addAddressMap);
+			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, addAddressMap);
+			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 2, addAddressMap);
+			FlexCel.Core.IsTypeFunction compare = invokeId ? Generic.CSByte : DeletesEntity.PackManager;
+			return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, clearServicesEnum.XmlAttribute, clearServicesEnum.MinValue, true, true, clearServicesEnum.ValidationUrl, clearServicesEnum.PoolDisposed, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				countIf, 
 				new SetContentType(1), 
@@ -504,11 +504,11 @@ namespace FlexCel.XlsAdapter
 		/// ISERROR is true when the text is not found, so "contains" adds NOT and needs one more
 		/// slot (argCount 4 rather than 3).
 		/// </summary>
-		private static JpegFormat TestBlueInfo(CountsEntity checkReplEval, CustomNonce labelSetOffset, bool checkFuncOffsetBit) 
+		private static JpegFormat TestBlueInfo(CountsEntity checkReplEval, FlexCel.Core.CustomNonce labelSetOffset, bool checkFuncOffsetBit) 
 		{
-			var search = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("SEARCH"), 2, labelSetOffset);
-			var isError = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("ISERROR"), 1, labelSetOffset);
-			var not = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("NOT"), 1, labelSetOffset);
+			var search = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("SEARCH"), 2, labelSetOffset);
+			var isError = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, labelSetOffset);
+			var not = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, labelSetOffset);
 			var argCount = checkFuncOffsetBit ? 4 : 3;
 			var num = checkReplEval.ClientProcess.MovedItems;
 
@@ -525,9 +525,9 @@ namespace FlexCel.XlsAdapter
 		/// Returns an array with room for argCount more tokens after the itemsWritten copies of the
 		/// rule's formula. The caller fills those trailing slots.
 		/// </summary>
-		private static IsTypeFunction[] GivenBundle(CountsEntity ruleEntity, int argCount, int itemsWritten)
+		private static FlexCel.Core.IsTypeFunction[] GivenBundle(CountsEntity ruleEntity, int argCount, int itemsWritten)
 		{
-			var retVal = new IsTypeFunction[itemsWritten + argCount];
+			var retVal = new FlexCel.Core.IsTypeFunction[itemsWritten + argCount];
 			for (int i = 0; i < itemsWritten; i++)
 			{
 				retVal[i] = ruleEntity.ClientProcess.FillFromStatic(i).TestNoLock();
@@ -541,16 +541,16 @@ namespace FlexCel.XlsAdapter
 		/// RIGHT(cell, LEN(text)), then the text again, then the comparison. The text tokens appear
 		/// twice, so the array is 4 + 2 × count long.
 		/// </summary>
-		private static JpegFormat ClearOptions(CountsEntity testAction, CustomNonce callPkgKeySig, bool doNextPop) 
+		private static JpegFormat ClearOptions(CountsEntity testAction, FlexCel.Core.CustomNonce callPkgKeySig, bool doNextPop) 
 		{
-			var checkFunc2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("LEN"), 1, callPkgKeySig);
-			var comma = PhoneNumber.ReadResources(doNextPop ? "LEFT" : "RIGHT");
+			var checkFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("LEN"), 1, callPkgKeySig);
+			var comma = FlexCel.Core.PhoneNumber.ReadResources(doNextPop ? "LEFT" : "RIGHT");
 			var checkFunc = ByteConstant.CredWrite(SavedCulture, comma, 2, callPkgKeySig);
 
 			var argCount = 4;
 			var num = testAction.ClientProcess.MovedItems;
 
-			var tokenList = new IsTypeFunction[argCount + num * 2]; 
+			var tokenList = new FlexCel.Core.IsTypeFunction[argCount + num * 2]; 
 
 			tokenList[0] = new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited);
 			DropAllIndexes(testAction, num, tokenList, 1);
@@ -569,7 +569,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies popDrag tokens of the rule's formula into the array starting at index
 		/// includedMenuItem.
 		/// </summary>
-		private static void DropAllIndexes(CountsEntity selectFail, int popDrag, IsTypeFunction[] kernFuncOffsetBound, int includedMenuItem) 
+		private static void DropAllIndexes(CountsEntity selectFail, int popDrag, FlexCel.Core.IsTypeFunction[] kernFuncOffsetBound, int includedMenuItem) 
 		{
 			for (int i = 0; i < popDrag; i++)
 			{
@@ -581,10 +581,10 @@ namespace FlexCel.XlsAdapter
 		/// Blank test: LEN(TRIM(cell)) is compared with 0. Cells holding only spaces therefore
 		/// count as blank.
 		/// </summary>
-		private static JpegFormat ParseValuePair(CountsEntity replIdent, CustomNonce kernFunc, bool checkFunc) 
+		private static JpegFormat ParseValuePair(CountsEntity replIdent, FlexCel.Core.CustomNonce kernFunc, bool checkFunc) 
 		{
-			var kernFuncOffsetBit = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("TRIM"), 1, kernFunc);
-			var aux = PhoneNumber.ReadResources("LEN");
+			var kernFuncOffsetBit = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("TRIM"), 1, kernFunc);
+			var aux = FlexCel.Core.PhoneNumber.ReadResources("LEN");
 			var cleanFuncOffsetBound = ByteConstant.CredWrite(IteratorBody, aux, 1, kernFunc);
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				kernFuncOffsetBit, //returns the string trimmed 
@@ -593,13 +593,13 @@ namespace FlexCel.XlsAdapter
 				checkFunc ? DeletesEntity.PackManager : Generic.CSByte);
 		}
 
-		private static JpegFormat GetDatabase(CountsEntity ruleValue, CustomNonce checkExpression, bool noCheck) 
+		private static JpegFormat GetDatabase(CountsEntity ruleValue, FlexCel.Core.CustomNonce checkExpression, bool noCheck) 
 		{
 			// ISERROR(cell) alone matches errors. Adding NOT inverts it for the "no errors" kind.
-			var kernFunc = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("ISERROR"), 1, checkExpression);
+			var kernFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, checkExpression);
 			if (noCheck) 
 				return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc);
-			var kernFunc2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("NOT"), 1, checkExpression);
+			var kernFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, checkExpression);
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc, kernFunc2);
 		}
 
@@ -609,87 +609,87 @@ namespace FlexCel.XlsAdapter
 		/// periods use WEEKDAY and ROUNDDOWN, and month periods compare MONTH and YEAR, with OR
 		/// also covering the year boundary. Periods not listed return null.
 		/// </summary>
-		private static JpegFormat AddImport(TTimePeriod steppPathItem, CustomNonce testAround) 
+		private static JpegFormat AddImport(TTimePeriod steppPathItem, FlexCel.Core.CustomNonce testAround) 
 		{
-			var today = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("TODAY"), 0, testAround);
+			var today = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("TODAY"), 0, testAround);
 
-			var floor2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("FLOOR"), 2, testAround);
-			var and2 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AND"), 2, testAround);
-			var and3 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AND"), 3, testAround);
-			var or2 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("OR"), 2, testAround);
-			var roundDown = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("ROUNDDOWN"), 2, testAround);
-			var weekDay = ByteConstant.CredWrite(TracedNode.ReadAsString, PhoneNumber.ReadResources("WEEKDAY"), 1, testAround);
-			var month = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("MONTH"), 1, testAround);
-			var year = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("YEAR"), 1, testAround);
+			var floor2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("FLOOR"), 2, testAround);
+			var and2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 2, testAround);
+			var and3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 3, testAround);
+			var or2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("OR"), 2, testAround);
+			var roundDown = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ROUNDDOWN"), 2, testAround);
+			var weekDay = ByteConstant.CredWrite(TracedNode.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("WEEKDAY"), 1, testAround);
+			var month = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("MONTH"), 1, testAround);
+			var year = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("YEAR"), 1, testAround);
 			switch (steppPathItem)
 			{
 				case TTimePeriod.Today:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
 						floor2, today, DeletesEntity.PackManager);
 
 				case TTimePeriod.Yesterday:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
-						floor2, today, new SetContentType(1), CInt32Id.NamedValue, DeletesEntity.PackManager);
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
+						floor2, today, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager);
 
 				case TTimePeriod.Tomorrow:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
 						floor2, 
 						today, new SetContentType(1), ReadOnlySet.INTERR, DeletesEntity.PackManager);
 
 				case TTimePeriod.Last7Days:
-					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
-						floor2, CInt32Id.NamedValue, new SetContentType(6), SimpleMessage.SetQuota, 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
+						floor2, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(6), FlexCel.Core.SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1),	 
-						floor2, today, SimpleMessage.SetQuota,
+						floor2, today, FlexCel.Core.SimpleMessage.SetQuota,
 						and2);
 
 				case TTimePeriod.ThisMonth:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 						month, today, month, DeletesEntity.PackManager, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, 
 						and2);
 
 				case TTimePeriod.LastMonth:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
-						new SetContentType(1), CInt32Id.NamedValue, DeletesEntity.PackManager, 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
+						new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, and2, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new SetContentType(12), DeletesEntity.PackManager, today, month, new SetContentType(1), DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new SetContentType(1), CInt32Id.NamedValue, DeletesEntity.PackManager, and3, or2);
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.NextMonth:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
 						new SetContentType(1), ReadOnlySet.INTERR, DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, and2, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new SetContentType(1), DeletesEntity.PackManager, today, month, new SetContentType(12), DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new SetContentType(1), ReadOnlySet.INTERR, DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.ThisWeek:
-					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown,
-						CInt32Id.NamedValue, today, weekDay, new SetContentType(1), CInt32Id.NamedValue, 
-						SimpleMessage.SetQuota, 
+						FlexCel.Core.CInt32Id.NamedValue, today, weekDay, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, 
+						FlexCel.Core.SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown, 
-						today, CInt32Id.NamedValue, 
+						today, FlexCel.Core.CInt32Id.NamedValue, 
 						new SetContentType(7), 
-						today, weekDay, CInt32Id.NamedValue, SimpleMessage.SetQuota, 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.SimpleMessage.SetQuota, 
 						and2);
 
 				case TTimePeriod.LastWeek:
-					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
-						roundDown, CInt32Id.NamedValue, today, weekDay, 
-						Murmur3AUnsafe.MethodDefOrRef, LayerManager.ImContext, today, 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
+						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
+						FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
-						roundDown, CInt32Id.NamedValue, today, weekDay, 
-						new SetContentType(7), ReadOnlySet.INTERR, Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
+						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
+						new SetContentType(7), ReadOnlySet.INTERR, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
 						and2);
 
 				case TTimePeriod.NextWeek:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, 
-						today, CInt32Id.NamedValue, new SetContentType(7), 
-						today, weekDay, CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, today, CInt32Id.NamedValue, 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, 
+						today, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(7), 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, today, FlexCel.Core.CInt32Id.NamedValue, 
 						new SetContentType(15), 
-						today, weekDay, CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
 						and2);
 			}
 
@@ -701,31 +701,31 @@ namespace FlexCel.XlsAdapter
 		/// error and blank cells are left out of AVERAGE. PendingCalls chooses above or below, and
 		/// BiPowersOfTen chooses whether equal values match.
 		/// </summary>
-		private static JpegFormat CheckNode(CountsEntity checkReplEval, CustomNonce AVERAGE, CloudPageBlob checkFunc) 
+		private static JpegFormat CheckNode(CountsEntity checkReplEval, FlexCel.Core.CustomNonce AVERAGE, CloudPageBlob checkFunc) 
 		{
-			var isBlank = ByteConstant.CredWrite(UpdateAccount, PhoneNumber.ReadResources("ISBLANK"), 1, AVERAGE);
-			var isError = ByteConstant.CredWrite(UpdateAccount, PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
-			var ifFunc = ByteConstant.CredWrite(TracedNode.ReadAsString, PhoneNumber.ReadResources("IF"), 3, AVERAGE);
-			var average = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
-			IsTypeFunction compare = checkReplEval.PendingCalls ?
-				(checkReplEval.BiPowersOfTen ? (IsTypeFunction)SimpleMessage.SetQuota : CryptoKey.ConsumerKey) :
-				(checkReplEval.BiPowersOfTen ? (IsTypeFunction)LayerManager.ImContext : Generic.CSByte);
+			var isBlank = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, AVERAGE);
+			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
+			var ifFunc = ByteConstant.CredWrite(TracedNode.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, AVERAGE);
+			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
+			FlexCel.Core.IsTypeFunction compare = checkReplEval.PendingCalls ?
+				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.SimpleMessage.SetQuota : CryptoKey.ConsumerKey) :
+				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
-				new JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
+				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
 				isError, 
-				new HslaFunction(7), 
+				new FlexCel.Core.HslaFunction(7), 
 				AVERAGE.PlusTest(ConferenceDao.SourceId, 1, false),
 				new PropertyBase("", "", false), 
 				new SearchCommands(21),
-				new JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
+				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
 				isBlank, 
-				new HslaFunction(13), 
+				new FlexCel.Core.HslaFunction(13), 
 				AVERAGE.PlusTest(ConferenceDao.SourceId, 1, false),
 				new PropertyBase("", "", false), 
 				new SearchCommands(18),
 				AVERAGE.PlusTest(ConferenceDao.SourceId, 1, false),
-				new JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
+				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
 				AVERAGE.PlusTest(ConferenceDao.SourceId, 1, false),
 				new SearchCommands(18), 
 				ifFunc,
@@ -741,29 +741,29 @@ namespace FlexCel.XlsAdapter
 		/// Standard-deviation form: the cell is compared with AVERAGE(range) plus LastCheckin ×
 		/// STDEVP(range). For example, 2 below the average gives an offset of -2 × STDEVP.
 		/// </summary>
-		private static JpegFormat RegisterRef(CountsEntity checkReplEval, CustomNonce kernFunc, CloudPageBlob kernFunc2)
+		private static JpegFormat RegisterRef(CountsEntity checkReplEval, FlexCel.Core.CustomNonce kernFunc, CloudPageBlob kernFunc2)
 		{
-			var count3 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AVERAGE"), 1, kernFunc);
-			var printFileName2 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("STDEVP"), 1, kernFunc);
+			var count3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, kernFunc);
+			var printFileName2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("STDEVP"), 1, kernFunc);
 
-			IsTypeFunction sqlt;
-			IsTypeFunction comma2;
+			FlexCel.Core.IsTypeFunction sqlt;
+			FlexCel.Core.IsTypeFunction comma2;
 			if (checkReplEval.PendingCalls)
 			{
-				comma2 = SimpleMessage.SetQuota;
-				sqlt = new TcpDispatcher(0-checkReplEval.LastCheckin);
+				comma2 = FlexCel.Core.SimpleMessage.SetQuota;
+				sqlt = new FlexCel.Core.TcpDispatcher(0-checkReplEval.LastCheckin);
 			}
 			else
 			{
-				comma2 = LayerManager.ImContext;
+				comma2 = FlexCel.Core.LayerManager.ImContext;
 				sqlt = new SetContentType(checkReplEval.LastCheckin);
 			}
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
-				new JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
-				count3, CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef,
-				new JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
-				printFileName2, sqlt, Murmur3AUnsafe.MethodDefOrRef, XshdRuleSet.Stopping, comma2
+				new FlexCel.Core.JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
+				count3, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef,
+				new FlexCel.Core.JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
+				printFileName2, sqlt, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.XshdRuleSet.Stopping, comma2
 				);
 		}
 
@@ -791,7 +791,7 @@ namespace FlexCel.XlsAdapter
 				InternalType.GetSession(true, overwrite, errorD + 2, false, 0, out string encoded, out long val2);
                 if (!noLoop)
 					segmentSize.WorkWrite = enterEnvironment[enterEnvironment.TimeDecode(encoded)];
-				errorD += LeafMFunc.FindMethodInfo(overwrite, errorD);
+				errorD += FlexCel.Core.LeafMFunc.FindMethodInfo(overwrite, errorD);
 			}
 		}
 
@@ -802,7 +802,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static void AtomHat2(byte[] leakB, StringUtils barName, ref int int2) 
 		{
-			long fontSize = LeafMFunc.IndexerAccess(leakB, int2 + 64);
+			long fontSize = FlexCel.Core.LeafMFunc.IndexerAccess(leakB, int2 + 64);
 			barName.CacheMRUList = new TFlxApplyFont();
 			barName.SizeOrders = new TFlxFont();
 			if (fontSize != uint.MaxValue)
@@ -811,15 +811,15 @@ namespace FlexCel.XlsAdapter
 				barName.SizeOrders.Size20 = (int)fontSize;
 			}
 
-			long prediction = LeafMFunc.IndexerAccess(leakB, int2 + 68);
-			long flags2 = LeafMFunc.IndexerAccess(leakB, int2 + 88);
+			long prediction = FlexCel.Core.LeafMFunc.IndexerAccess(leakB, int2 + 68);
+			long flags2 = FlexCel.Core.LeafMFunc.IndexerAccess(leakB, int2 + 88);
 			if ((flags2 & 2) == 0)
 			{
 				// Bold and italic share one "not applied" bit, so they are always applied or
 				// skipped together.
 				barName.CacheMRUList.StyleEx |= TFlxFontStyles.Bold | TFlxFontStyles.Italic;
 				if ((prediction & 2) != 0) barName.SizeOrders.Style |= TFlxFontStyles.Italic;
-				if (LeafMFunc.FindMethodInfo(leakB, int2 + 72) > 600) barName.SizeOrders.Style |= TFlxFontStyles.Bold;
+				if (FlexCel.Core.LeafMFunc.FindMethodInfo(leakB, int2 + 72) > 600) barName.SizeOrders.Style |= TFlxFontStyles.Bold;
 			}
 
 			if ((flags2 & 128) == 0)
@@ -828,15 +828,15 @@ namespace FlexCel.XlsAdapter
 				if ((prediction & 128) != 0) barName.SizeOrders.Style |= TFlxFontStyles.StrikeOut;
 			}
 
-			if (LeafMFunc.IndexerAccess(leakB, int2 + 92) == 0)
+			if (FlexCel.Core.LeafMFunc.IndexerAccess(leakB, int2 + 92) == 0)
 			{
 				barName.CacheMRUList.StyleEx |= TFlxFontStyles.Superscript | TFlxFontStyles.Subscript;
-				int myType = LeafMFunc.FindMethodInfo(leakB, int2 + 74);
+				int myType = FlexCel.Core.LeafMFunc.FindMethodInfo(leakB, int2 + 74);
 				if (myType == 1) barName.SizeOrders.Style |= TFlxFontStyles.Superscript;
 				if (myType == 2) barName.SizeOrders.Style |= TFlxFontStyles.Subscript;
 			}
 
-			barName.CacheMRUList.Underline = LeafMFunc.IndexerAccess(leakB, int2 + 96) == 0;
+			barName.CacheMRUList.Underline = FlexCel.Core.LeafMFunc.IndexerAccess(leakB, int2 + 96) == 0;
 			if (barName.CacheMRUList.Underline)
 			{
 				int uType = leakB[int2 + 76];
@@ -864,7 +864,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 				
-			long fontColor = LeafMFunc.IndexerAccess(leakB, int2 + 80);
+			long fontColor = FlexCel.Core.LeafMFunc.IndexerAccess(leakB, int2 + 80);
 			barName.CacheMRUList.Color = (fontColor != uint.MaxValue);
 			if (barName.CacheMRUList.Color) barName.SizeOrders.Color = TExcelColor.IsCoreTable((int) fontColor);
 
@@ -927,7 +927,7 @@ namespace FlexCel.XlsAdapter
 			if ((reports & 32L) == 0)
 			{
 				inPath.LeftWidth.ToTime = true;
-				long typeChar = LeafMFunc.BetterFunction(notNull, 4);
+				long typeChar = FlexCel.Core.LeafMFunc.BetterFunction(notNull, 4);
 				if (typeChar == 0xFF) inPath.JobField.TheHash = (byte)(notNull[errorLineMap + 2] & 0x0F);
 				else if (typeChar >= 0 && typeChar <= 250) inPath.JobField.TheHash = (byte)typeChar;
 			}
@@ -946,7 +946,7 @@ namespace FlexCel.XlsAdapter
 
 			byte borderBr = doErrorNegated[errorDb];
 			byte borderUi = doErrorNegated[errorDb + 1];
-			long borderColor = LeafMFunc.IndexerAccess(doErrorNegated, errorDb + 2);
+			long borderColor = FlexCel.Core.LeafMFunc.IndexerAccess(doErrorNegated, errorDb + 2);
 
 			if ((word & 0x400L) == 0)
 			{
@@ -984,7 +984,7 @@ namespace FlexCel.XlsAdapter
 			relatedFinder.JavaLegacy = default(TCondFmtApplyFill);
 			relatedFinder.MvvmCross = default(TFlxFillPattern);
 
-			var noAccess = LeafMFunc.FindMethodInfo(lengthData, loopLabelVar + 2);
+			var noAccess = FlexCel.Core.LeafMFunc.FindMethodInfo(lengthData, loopLabelVar + 2);
             if ((loopLabelVarInit & 0x10000L) == 0)
 			{ 
                 relatedFinder.JavaLegacy.Pattern = true;
@@ -1044,7 +1044,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int flagsPos = typeExpectedClause;
 			long flags1 = RunElevated(time, flagsPos);
-			int typeAttr = LeafMFunc.FindMethodInfo(time, flagsPos + 4);
+			int typeAttr = FlexCel.Core.LeafMFunc.FindMethodInfo(time, flagsPos + 4);
 
 			typeExpectedClause += 6;
 
@@ -1075,7 +1075,7 @@ namespace FlexCel.XlsAdapter
 		/// cell-value rule, whose comparison type is in byte 1. The new format is appended to
 		/// formatBB first, so its index is the count minus one.
 		/// </summary>
-		internal CountsEntity GetHostName(TextLocation formatBB, UpdatesSample enterEnvironment, PropertyCase SSTUpdateState, CustomNonce binaryBB)
+		internal CountsEntity GetHostName(TextLocation formatBB, UpdatesSample enterEnvironment, PropertyCase SSTUpdateState, FlexCel.Core.CustomNonce binaryBB)
 		{
 			int temp5 = 6;
 			formatBB.Teardown(GetCollection(enterEnvironment, StateField, ref temp5));
@@ -1105,10 +1105,10 @@ namespace FlexCel.XlsAdapter
 		}
 		private static byte PutPageImpl(byte[] processCache) => processCache[0];
 		private static byte InitFromString(byte[] compareSymbol) => compareSymbol[1];
-		private static int MapWithRemap2(byte[] updateCheckpoint) => LeafMFunc.FindMethodInfo(updateCheckpoint, 2);
-		private static int CreateFromName(byte[] formatName) => LeafMFunc.FindMethodInfo(formatName, 4);
+		private static int MapWithRemap2(byte[] updateCheckpoint) => FlexCel.Core.LeafMFunc.FindMethodInfo(updateCheckpoint, 2);
+		private static int CreateFromName(byte[] formatName) => FlexCel.Core.LeafMFunc.FindMethodInfo(formatName, 4);
 
-		private static long RunElevated(byte[] data, int position) => LeafMFunc.IndexerAccess(data, position);
+		private static long RunElevated(byte[] data, int position) => FlexCel.Core.LeafMFunc.IndexerAccess(data, position);
 		private static bool SetOnInsert(byte[] checkpointArray, int stratService) => (RunElevated(checkpointArray, stratService) & 0x2000000L) != 0;
 		private static bool InEqualityTest(byte[] toLimitPosition, int MaxHash) => (RunElevated(toLimitPosition, MaxHash) & 0x4000000L) != 0;
 		private static bool Inclusive(byte[] SQLGroupList, int pathStructure) => (RunElevated(SQLGroupList, pathStructure) & 0x8000000L) != 0;

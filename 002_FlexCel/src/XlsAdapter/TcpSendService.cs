@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			// consumed.
 			if (size == 0)
 			{
-				FtIntl = new FlexCel.Core.JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+				FtIntl = new FlexCel.Core.JpegFormat(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
 				return;
 			}
 
@@ -200,9 +200,9 @@ namespace FlexCel.XlsAdapter
 		internal TCellAddressRange TestAddSet(ExcelFile workbook)
 		{
 			SweepContext.AddEdgeToSEL();
-			IsTypeFunction expr = SweepContext.DoDecode();
+			FlexCel.Core.IsTypeFunction expr = SweepContext.DoDecode();
 
-		  NoopPublisher describedImpl = expr as NoopPublisher;
+		  FlexCel.Core.NoopPublisher describedImpl = expr as FlexCel.Core.NoopPublisher;
 		  if (describedImpl != null)
 			{
 
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 				return null;
 			}
 
-            TheBuildMethod orWithCellEvent = expr as TheBuildMethod;
+            FlexCel.Core.TheBuildMethod orWithCellEvent = expr as FlexCel.Core.TheBuildMethod;
 			if (orWithCellEvent != null)
 			{
 
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 				return null;
 			}
 
-            PropertyGetter plusMinus = expr as PropertyGetter;
+            FlexCel.Core.PropertyGetter plusMinus = expr as FlexCel.Core.PropertyGetter;
 			if (plusMinus != null)
 			{
 				// These reference forms carry no sheet, so the address is built without a sheet
@@ -244,13 +244,13 @@ namespace FlexCel.XlsAdapter
 				return new TCellAddressRange(new TCellAddress(plusMinus.Restart + 1, plusMinus.TextViewList + 1, plusMinus.CodeTypeMask, plusMinus.AllLower), new TCellAddress(plusMinus.Restart + 1, plusMinus.TextViewList + 1, plusMinus.CodeTypeMask, plusMinus.AllLower));
 			}
 
-            JsonSerializer insertsHelper = expr as JsonSerializer;
+            FlexCel.Core.JsonSerializer insertsHelper = expr as FlexCel.Core.JsonSerializer;
 			if (insertsHelper != null)
 			{
 				return new TCellAddressRange(new TCellAddress(insertsHelper.Escalate + 1, insertsHelper.MethodMapKey + 1, insertsHelper.WriteLine, insertsHelper.InsertModeImpl), new TCellAddress(insertsHelper.BottomFiller + 1, insertsHelper.CONTINUE + 1, insertsHelper.CbRange, insertsHelper.Pushr8));
 			}
 
-            NullableValues describedType = expr as NullableValues;
+            FlexCel.Core.NullableValues describedType = expr as FlexCel.Core.NullableValues;
 			if (describedType != null)
 			{
 				TXlsNamedRange n = workbook.GetNamedRange(describedType.Ldflda);

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 
 		internal int VSTSResourceId;
 		internal int OrderUpdated;
-		private ChangePassword NextStatement;
+		private FlexCel.Core.ChangePassword NextStatement;
 		[Alias("TSingleFormulaValue")]
 		internal object RefFinder;
 		internal ushort Time24Hour;
@@ -136,10 +136,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private TextEngine(DateAuto ContentPreview, byte[] IsDeclared, TextMap InToken)
 		{
-			VSTSResourceId = FakeInputNode.InfoTest(IsDeclared, 0);
-			OrderUpdated = FakeInputNode.InfoTest (IsDeclared, 2);
+			VSTSResourceId = FlexCel.Core.FakeInputNode.InfoTest(IsDeclared, 0);
+			OrderUpdated = FlexCel.Core.FakeInputNode.InfoTest (IsDeclared, 2);
 			bool useStart, useStop;
-			NextStatement = CompileSass.ReadInternal(ContentPreview, VSTSResourceId, OrderUpdated, IsDeclared, 22, FakeInputNode.InfoTest(IsDeclared, 20), false, InToken, out useStart, out useStop);
+			NextStatement = CompileSass.ReadInternal(ContentPreview, VSTSResourceId, OrderUpdated, IsDeclared, 22, FlexCel.Core.FakeInputNode.InfoTest(IsDeclared, 20), false, InToken, out useStart, out useStop);
 			Producers = useStart;
 			Schedules = useStop;
 
@@ -148,12 +148,12 @@ namespace FlexCel.XlsAdapter
 			Highlight = XmlMockAdapter.Plain6816;
 			Doctype = null;
 			StatCount = null;
-			Time24Hour = (ushort)FakeInputNode.InfoTest(IsDeclared, 14);
+			Time24Hour = (ushort)FlexCel.Core.FakeInputNode.InfoTest(IsDeclared, 14);
 			
 			RefFinder = null;
 			// When the word at offset 12 is not 0xFFFF, the 8 bytes are a double. Otherwise byte 6
 			// gives the result type and byte 8 gives its payload.
-			if (FakeInputNode.InfoTest(IsDeclared, 12) != 0xFFFF)
+			if (FlexCel.Core.FakeInputNode.InfoTest(IsDeclared, 12) != 0xFFFF)
 				RefFinder = BitConverter.ToDouble(IsDeclared, 6);
 			else
 				switch (IsDeclared[6])
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 		/// given.
 		/// </summary>
 		internal TextEngine(int MainModule, int Squirrel, TXlsCellRange ByStream, 
-			ChangePassword BaseString, ChangePassword BeepCount, object MyAmbrosia, 
+			FlexCel.Core.ChangePassword BaseString, FlexCel.Core.ChangePassword BeepCount, object MyAmbrosia, 
 			int MaximumLength, bool RawValue, int Northing, bool AccessorSecond)
 		{
 			Highlight = XmlMockAdapter.Plain6816;
@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
 			return run;
 		}
 
-		internal ChangePassword JsonBody()
+		internal FlexCel.Core.ChangePassword JsonBody()
 		{
 			return NextStatement.DeleteTeam();
 		}	
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void TestToJson(ChangePassword RequestedScope, int RoutePattern, ExitDelegate ServerHi)
+		internal void TestToJson(FlexCel.Core.ChangePassword RequestedScope, int RoutePattern, ExitDelegate ServerHi)
 		{
 			TestDbMetadata(RequestedScope, RoutePattern, OrderUpdated, ServerHi);
 		}
@@ -509,7 +509,7 @@ namespace FlexCel.XlsAdapter
 		/// Replacing the tokens clears bit 3 of the options, rebinds the references to the given
 		/// row and column, and then rescans the markers.
 		/// </summary>
-		internal void TestDbMetadata(ChangePassword BoolProperty, int Boolean1, int String3, ExitDelegate MaxLevel)
+		internal void TestDbMetadata(FlexCel.Core.ChangePassword BoolProperty, int Boolean1, int String3, ExitDelegate MaxLevel)
 		{
 			NextStatement = BoolProperty.DeleteTeam();
 			Time24Hour &= 0xFFF7;
@@ -535,7 +535,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				NextStatement.FindProperty();
-				JsonLists t = NextStatement.ResetImports () as JsonLists;
+				FlexCel.Core.JsonLists t = NextStatement.ResetImports () as FlexCel.Core.JsonLists;
 
 				if(t != null)
 					Value = ((ulong)t.ClaimedXri << 32) + ((uint)t.CurrentSection);
@@ -577,7 +577,7 @@ namespace FlexCel.XlsAdapter
 			if (format != null && format.Length > 0)
 			{
 				double d = Convert.ToDouble(ByStreams, CultureInfo.CurrentCulture);
-				PricingService fns = new PricingService (CultureInfo.InvariantCulture, format);
+				FlexCel.Core.PricingService fns = new FlexCel.Core.PricingService (CultureInfo.InvariantCulture, format);
 				bool isNumber; bool isDate; bool isError;
 				string s = fns.IfPost ((double)d, out isNumber, out isDate, out isError);
 				if (isError)
@@ -689,7 +689,7 @@ namespace FlexCel.XlsAdapter
 			string str;
 			if (FlxUtils.IsType<string>(RefFinder, out str))
 			{
-				FakeInputNode.ForApplication (result, 6, 0xFFFF);
+				FlexCel.Core.FakeInputNode.ForApplication (result, 6, 0xFFFF);
 				
 				// Type 3 marks an empty string. A non-empty string keeps type 0, which tells the
 				// reader a string record follows.
@@ -701,7 +701,7 @@ namespace FlexCel.XlsAdapter
 				result[0] = 1;
 				if (Convert.ToBoolean(RefFinder, CultureInfo.CurrentCulture))
 				result[2] = 1; else result[2] = 0;
-				FakeInputNode.ForApplication (result, 6, 0xFFFF);
+				FlexCel.Core.FakeInputNode.ForApplication (result, 6, 0xFFFF);
 			}
 			else
 			{
@@ -710,14 +710,14 @@ namespace FlexCel.XlsAdapter
 
 				result[0] = 2;
 				result[2] = (byte)code;
-				FakeInputNode.ForApplication (result, 6, 0xFFFF);
+				FlexCel.Core.FakeInputNode.ForApplication (result, 6, 0xFFFF);
 			}
 
 			return result;
 		}
 
 		[return: Alias("TFormulaValue")]
-		internal static object EvaluateTest(ChangePassword AccessTokenUrl, DoubleOps NumParams)
+		internal static object EvaluateTest(FlexCel.Core.ChangePassword AccessTokenUrl, DoubleOps NumParams)
 		{
 			return AssertHasFile(null, AccessTokenUrl, NumParams, false);
 		}
@@ -726,7 +726,7 @@ namespace FlexCel.XlsAdapter
 		/// Evaluation errors are turned into Excel error values in the same way as in WriteEntity.
 		/// </summary>
 		[Alias("TFormulaValue")]
-		internal static object AssertHasFile(MisfireHandler ComboBox, ChangePassword MasterStatus, DoubleOps RuntimeVersion, bool IsProcessed)
+		internal static object AssertHasFile(MisfireHandler ComboBox, FlexCel.Core.ChangePassword MasterStatus, DoubleOps RuntimeVersion, bool IsProcessed)
 		{
 			try
 			{
@@ -754,7 +754,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override object ToDecimal(MapReduceCount IsAcquired, ref FlexCel.Core.ProductsModule SourceFilePath)
 		{
-			ChangePassword AF = (IsConfirmed == null)? (ChangePassword)null : IsConfirmed.AdoAdapter;
+			FlexCel.Core.ChangePassword AF = (IsConfirmed == null)? (FlexCel.Core.ChangePassword)null : IsConfirmed.AdoAdapter;
 
 			string sFunc = null;
 			try
@@ -930,7 +930,7 @@ namespace FlexCel.XlsAdapter
 				try
 				{
 					NextStatement.FindProperty();
-					return NextStatement.ResetImports() is ArgModel;
+					return NextStatement.ResetImports() is FlexCel.Core.ArgModel;
 				}
 				finally{NextStatement.WriteLabelList(dupCpt);}
 			
@@ -950,7 +950,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				NextStatement.FindProperty();
-				JsonLists t = NextStatement.ResetImports() as JsonLists;
+				FlexCel.Core.JsonLists t = NextStatement.ResetImports() as FlexCel.Core.JsonLists;
 				if (t == null) return false;
 				SpaRoom6 = t.ClaimedXri;
 				KbQuestion = t.CurrentSection;
@@ -976,7 +976,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				NextStatement.FindProperty();
-				ArgModel t = NextStatement.ResetImports() as ArgModel;
+				FlexCel.Core.ArgModel t = NextStatement.ResetImports() as FlexCel.Core.ArgModel;
 				if (t == null) return false;
 				CausedByTag = t.Secondary;
 				AllValues = t.TestName;
@@ -1192,7 +1192,7 @@ namespace FlexCel.XlsAdapter
             
         }
 
-        public TTokenList MarkReachable(ExcelFile ExpirationDate, MapReduceCount HasText, Func<int,int,ChangePassword> PreviewLink)
+        public TTokenList MarkReachable(ExcelFile ExpirationDate, MapReduceCount HasText, Func<int,int,FlexCel.Core.ChangePassword> PreviewLink)
         {
             return TimeOfDay.ThunkName(ExpirationDate, NextStatement, false, PreviewLink, () => CallInGuard(HasText));
         }

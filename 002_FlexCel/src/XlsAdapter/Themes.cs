@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
 			SequenceID.OnValueChanged(checked((ushort)WindowSettings));
 		}
 	}
-	internal class _Default: ButtonMixin
+	internal class _Default: FlexCel.Core.ButtonMixin
 	{
 		internal _Default(int ResultPath, byte[] ReadLocalTime, DebuggerObject RogueProperty): base(ResultPath, ReadLocalTime, RogueProperty)
 		{
@@ -359,7 +359,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 	internal class ActionEndpoint
-		: ButtonMixin
+		: FlexCel.Core.ButtonMixin
 	{
 		internal ActionEndpoint(int SmtpUserName, byte[] SendCallbacks, DebuggerObject IsExecuting): base(SmtpUserName, SendCallbacks, IsExecuting)
 		{
@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
 				// Masking off the two flag bits drops the lowest two mantissa bits, so only
 				// doubles whose low 34 bits are zero can be stored this way without loss.
 				uint Exp = (uint) (XmlSerializer & 0xfffffffc);
-				FakeSkillLU.IdentityTest2(Bytes, 4, Exp);
+				FlexCel.Core.FakeSkillLU.IdentityTest2(Bytes, 4, Exp);
 				AllInfo = BitConverter.ToDouble(Bytes, 0);
 			}
 			// Bit 0 marks a value stored multiplied by 100, so it is divided back here; for

@@ -257,12 +257,12 @@ namespace FlexCel.XlsAdapter
                     // The string length is one byte in the single-byte version and a word
                     // otherwise.
                     if (this.InsertUtil == Reversible.FunctionTypes)
-                        Asset2.AddPolicies(Param1, new AcmeResponse(this.ForOutput(LocalValue[0])));
+                        Asset2.AddPolicies(Param1, new FlexCel.Core.AcmeResponse(this.ForOutput(LocalValue[0])));
                     else
-                        Asset2.AddPolicies(Param1, new AcmeResponse(this.ForOutput(MergeResult.RunAndWait(LocalValue, 0))));
+                        Asset2.AddPolicies(Param1, new FlexCel.Core.AcmeResponse(this.ForOutput(MergeResult.RunAndWait(LocalValue, 0))));
                     break;
                 case 0x00E0:
-                    Asset2.GetBaseMethod(new ProjectsSample(0x00E0, Disassemble(LocalValue), this.PathName, this.SegCod, (ActionToken)null));
+                    Asset2.GetBaseMethod(new FlexCel.Core.ProjectsSample(0x00E0, Disassemble(LocalValue), this.PathName, this.SegCod, (ActionToken)null));
                     // Counts the records of this kind passed on.
                     Invite++;
                     break;
@@ -305,7 +305,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x007D:
-                    Asset2.TestUnique(new EvalState(ProdId, TestTimeToLive(LocalValue), null, null));
+                    Asset2.TestUnique(new FlexCel.Core.EvalState(ProdId, TestTimeToLive(LocalValue), null, null));
                     break;
 
                 case 0x0225:

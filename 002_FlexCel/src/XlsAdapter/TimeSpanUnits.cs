@@ -400,7 +400,7 @@ namespace FlexCel.XlsAdapter
 				return null;
 			}
 			
-			DateTimeUtils curCell = new DateTimeUtils(LogDate, ParentElement, 0, 0, 0, 0, 0, 0, true);
+			FlexCel.Core.DateTimeUtils curCell = new FlexCel.Core.DateTimeUtils(LogDate, ParentElement, 0, 0, 0, 0, 0, 0, true);
 
 			object formulaResult = UnfocusData.GetRegisterSet(Renderers? LocalVariable.CustomPath: LocalVariable.Scope, Expando, curCell, false);
 			object[,] valuesArray = formulaResult as object[,];
@@ -529,7 +529,7 @@ namespace FlexCel.XlsAdapter
 			else Format = CustomerName[WorkerId];
 			
 			TUIColor Browser = TUIColor.Empty;
-			return ExplainPlan.ResolveForIL(TFlxNumberFormat.GetDesired(WasDisposed, Format, ref Browser, UnknownSender, false));
+			return FlexCel.Core.ExplainPlan.ResolveForIL(TFlxNumberFormat.GetDesired(WasDisposed, Format, ref Browser, UnknownSender, false));
 		}
 
 		/// <summary>

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
     internal static class ToolBoxWidget
     {
-        internal static string Ordering(ChangePassword NumberToSkip, int VenuePage, int Formats, MapReduceCount IsSecondary, ProductsModule ResourceFiles)
+        internal static string Ordering(FlexCel.Core.ChangePassword NumberToSkip, int VenuePage, int Formats, MapReduceCount IsSecondary, ProductsModule ResourceFiles)
         {
             IsNotPartial XlSheet = null;
             if (IsSecondary != null) XlSheet = IsSecondary.ScanInterval;
@@ -18,20 +18,20 @@ namespace FlexCel.XlsAdapter
                 ResourceFiles);
         }
 
-        internal static string InsertComments(ChangePassword MidName, int NewLineType, int SelectedIndex, MapReduceCount CleanShutdown,
+        internal static string InsertComments(FlexCel.Core.ChangePassword MidName, int NewLineType, int SelectedIndex, MapReduceCount CleanShutdown,
             IsNotPartial IdeTokenCache, int NameStyle, bool KeepRule, ProductsModule CanAdd)
         {
             return ReadBlob(MidName, NewLineType, SelectedIndex, CleanShutdown, IdeTokenCache, NameStyle, KeepRule, false, false, false, CanAdd);
         }
 
 
-        internal static string ReadBlob(ChangePassword IsUnreachable, int CamelCaseText, int AcceptTypes, MapReduceCount TraceLog, IsNotPartial WriteCount3, int FileSuffix, bool Battery, bool CookieName, bool MainRuleSet, bool LeftMost, ProductsModule NLogDir)
+        internal static string ReadBlob(FlexCel.Core.ChangePassword IsUnreachable, int CamelCaseText, int AcceptTypes, MapReduceCount TraceLog, IsNotPartial WriteCount3, int FileSuffix, bool Battery, bool CookieName, bool MainRuleSet, bool LeftMost, ProductsModule NLogDir)
         {
             // Seeded with the formula-start token, but dropped again when LeftMost or Battery is
             // set, so those callers get the bare expression text.
             string Formula = TcpRemoteEndPoint(TFormulaToken.fmStartFormula);
 
-            MethodPattern RPN = new MethodPattern();
+            FlexCel.Core.MethodPattern RPN = new FlexCel.Core.MethodPattern();
             bool loc = false;
             // The reference-style flag is read from the settings object only when a cell map is
             // given and Battery is false; otherwise it stays false. NLogDir must be non-null
@@ -78,8 +78,8 @@ namespace FlexCel.XlsAdapter
         /// the two tokens that write a whole nested formula, so the result never carries a leading
         /// formula-start token.
         /// </summary>
-        private static void PrepareMessage(NotFound HasSet, bool LowestSeqNo, int OnFound, int DockItem, OAuthProvider EndCount, ChangePassword Insertions, MapReduceCount HasStrongName, IsNotPartial RequestUri,
-            MethodPattern ParsedName, ref string DateTimeN, int CursorIds, bool TileWidth, bool IsConstant,
+        private static void PrepareMessage(NotFound HasSet, bool LowestSeqNo, int OnFound, int DockItem, OAuthProvider EndCount, FlexCel.Core.ChangePassword Insertions, MapReduceCount HasStrongName, IsNotPartial RequestUri,
+            FlexCel.Core.MethodPattern ParsedName, ref string DateTimeN, int CursorIds, bool TileWidth, bool IsConstant,
             bool SessionMode,
             ProductsModule Shopping)
         {
@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
                 // length limit passed on to IsPlural.
                 case OAuthProvider.STATIC:
 
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TcpRemoteEndPoint(TFormulaToken.fmStr) + IsPlural(((ProxyMode)HasSet).IsLabel(), CursorIds) + TcpRemoteEndPoint(TFormulaToken.fmStr));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TcpRemoteEndPoint(TFormulaToken.fmStr) + IsPlural(((FlexCel.Core.ProxyMode)HasSet).IsLabel(), CursorIds) + TcpRemoteEndPoint(TFormulaToken.fmStr));
                     break;
                 // Space tokens don't push text; they only add to the spacing buffers that the next
                 // operator or function uses.
@@ -249,17 +249,17 @@ namespace FlexCel.XlsAdapter
                     Chained(HasSet, ParsedName);
                     break;
                 case OAuthProvider.DefinesEnv:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ClearOrderBy(((ConsoleSpinner)HasSet).MatchString()));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ClearOrderBy(((FlexCel.Core.ConsoleSpinner)HasSet).MatchString()));
                     break;
                 case OAuthProvider.CaretDisplay:
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + NoMoreSegments(((StringSeq)HasSet).ForOutput()));
                     break;
                 case OAuthProvider.ReadAsString:
 
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((MethodEntry)HasSet).IsKnownPath()));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((FlexCel.Core.MethodEntry)HasSet).IsKnownPath()));
                     break;
                 case OAuthProvider.Platform:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((GotoStatement)HasSet).AtomDigits()));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((FlexCel.Core.GotoStatement)HasSet).AtomDigits()));
                     break;
                 case OAuthProvider.Nternal:
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + StoreNonce(((MockLambda)HasSet).SearchFor, CursorIds));
@@ -319,11 +319,11 @@ namespace FlexCel.XlsAdapter
 
                 case OAuthProvider.RootNode:
                 case OAuthProvider.HandledEof:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TestCase(LowestSeqNo, (RootAuto)HasSet, OnFound, DockItem));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TestCase(LowestSeqNo, (FlexCel.Core.RootAuto)HasSet, OnFound, DockItem));
                     break;
                 case OAuthProvider.Target:
                 case OAuthProvider.TcpEnvelope:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFile(LowestSeqNo, (NoopConsumer)HasSet, OnFound, DockItem));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFile(LowestSeqNo, (FlexCel.Core.NoopConsumer)HasSet, OnFound, DockItem));
                     break;
 
                 // Both of these reference token kinds always show #REF!.
@@ -338,27 +338,27 @@ namespace FlexCel.XlsAdapter
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + EndReply((CShellLink)HasSet, RequestUri, TileWidth, IsConstant));
                     break;
                 case OAuthProvider.ScriptPacks:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + FindNode(LowestSeqNo, (ConfigGraph)HasSet, OnFound, DockItem,
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + FindNode(LowestSeqNo, (FlexCel.Core.ConfigGraph)HasSet, OnFound, DockItem,
                         RequestUri, false, TileWidth, IsConstant, SessionMode));
                     break;
                 case OAuthProvider.Paused:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFloatValue(LowestSeqNo, (SessionState)HasSet, OnFound, DockItem,
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFloatValue(LowestSeqNo, (FlexCel.Core.SessionState)HasSet, OnFound, DockItem,
                         RequestUri, false, TileWidth, IsConstant, SessionMode));
                     break;
                 // The same sheet-reference writers are used as above, but with the whole-sheet
                 // flag set. The flag skips the row and column part, so only the sheet prefix is
                 // written.
                 case OAuthProvider.SegmentLength:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + FindNode(LowestSeqNo, (ConfigGraph)HasSet, -1, -1, RequestUri,
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + FindNode(LowestSeqNo, (FlexCel.Core.ConfigGraph)HasSet, -1, -1, RequestUri,
                         true, TileWidth, IsConstant, SessionMode));
                     break;
                 case OAuthProvider.Committed:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFloatValue(LowestSeqNo, (SessionState)HasSet, OnFound, DockItem,
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFloatValue(LowestSeqNo, (FlexCel.Core.SessionState)HasSet, OnFound, DockItem,
                         RequestUri, true, TileWidth, IsConstant, SessionMode));
                     break;
 
                 case OAuthProvider.Fragments:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + Compound((ColdObservable)HasSet, RequestUri, TileWidth, IsConstant));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + Compound((FlexCel.Core.ColdObservable)HasSet, RequestUri, TileWidth, IsConstant));
                     break;
                 case OAuthProvider.MultiThread:
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + KeyDown5((OrderConfirmed)HasSet));
@@ -366,11 +366,11 @@ namespace FlexCel.XlsAdapter
 
                 case OAuthProvider.MemberRole:
                 case OAuthProvider.PaymentId:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ((ListBlobEntry)HasSet).AdjustUrlPath(TileWidth));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ((FlexCel.Core.ListBlobEntry)HasSet).AdjustUrlPath(TileWidth));
                     break;
 
                 case OAuthProvider.StaticMethods:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ((MongoQueryable)HasSet).EnumSamples(TileWidth, true));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ((FlexCel.Core.MongoQueryable)HasSet).EnumSamples(TileWidth, true));
                     break;
 
                 // These tokens carry no text and leave the stack unchanged. Any token kind not
@@ -399,7 +399,7 @@ namespace FlexCel.XlsAdapter
         private static bool MyEquals(CSDemo Values6, int ActualPolicies, string ParamTypes)
         {
             if (Values6 == null) return false;
-            NulloBehavior fInfo = Values6.BuildResultEx();
+            FlexCel.Core.NulloBehavior fInfo = Values6.BuildResultEx();
             if (fInfo == null) return false;
             // The text is trimmed before the compare, so spacing around the error still matches.
             if (ParamTypes != null && ParamTypes.Trim() != TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA)) return false;
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 
         private static void ForEachFormat(bool Queues, NotFound Exponent,
         MapReduceCount InnerSelector,
-        MethodPattern FastModInsert)
+        FlexCel.Core.MethodPattern FastModInsert)
         {
             // This writes a table-style token as an array-formula TABLE(...) call. Without a cell
             // map, or for a StructInfo token, it writes a fixed placeholder instead.
@@ -508,13 +508,13 @@ namespace FlexCel.XlsAdapter
 
             FastModInsert.ParseQRegTest(TcpRemoteEndPoint(TFormulaToken.fmOpenArray) + TcpRemoteEndPoint(TFormulaToken.fmStartFormula) + TcpRemoteEndPoint(TFormulaToken.fmTableText) +
                 TcpRemoteEndPoint(TFormulaToken.fmOpenParen) +
-                BubbleClicked(Queues, InnerSelector.WriteBlock(((ArgModel)Exponent).Secondary, ((ArgModel)Exponent).TestName)) +
+                BubbleClicked(Queues, InnerSelector.WriteBlock(((FlexCel.Core.ArgModel)Exponent).Secondary, ((FlexCel.Core.ArgModel)Exponent).TestName)) +
                 TcpRemoteEndPoint(TFormulaToken.fmCloseParen) + TcpRemoteEndPoint(TFormulaToken.fmCloseArray));
         }
 
         private static void Substitute12(NotFound Emptyweight, int UserFlags, int MatcherNames,
         MapReduceCount Disposition, IsNotPartial NegativeOne,
-        MethodPattern DefaultStatus,
+        FlexCel.Core.MethodPattern DefaultStatus,
         int ValidationData, bool BindingContext,
         ProductsModule AnotherThing)
         {
@@ -532,7 +532,7 @@ namespace FlexCel.XlsAdapter
             // built with its own formula-start prefix, because this call does not blank it out.
             if (!BindingContext) { s1 = TcpRemoteEndPoint(TFormulaToken.fmOpenArray); s2 = TcpRemoteEndPoint(TFormulaToken.fmCloseArray); }
 
-            DefaultStatus.ParseQRegTest(s1 + InsertComments(Disposition.GetterMethod(((JsonLists)Emptyweight).ClaimedXri, ((JsonLists)Emptyweight).CurrentSection), UserFlags, MatcherNames, Disposition, NegativeOne,
+            DefaultStatus.ParseQRegTest(s1 + InsertComments(Disposition.GetterMethod(((FlexCel.Core.JsonLists)Emptyweight).ClaimedXri, ((FlexCel.Core.JsonLists)Emptyweight).CurrentSection), UserFlags, MatcherNames, Disposition, NegativeOne,
                 ValidationData, BindingContext,
                 AnotherThing) + s2);
         }
@@ -584,7 +584,7 @@ namespace FlexCel.XlsAdapter
 
             if (FirstItem == null) return string.Empty;
 
-            XlsMessages.ThrowException(XlsErr.ErrBadToken, LogWriter.RemoveHandlers(FirstItem));
+            XlsMessages.ThrowException(XlsErr.ErrBadToken, FlexCel.Core.LogWriter.RemoveHandlers(FirstItem));
             return string.Empty;
         }
 
@@ -650,7 +650,7 @@ namespace FlexCel.XlsAdapter
             return TCellAddress.ToDefinition(AddressLine1, JsonEncode, BundleInit, DumbName, QueryCompleted, MaxServerCount);
         }
 
-        private static string TestCase(bool DotLocation, RootAuto SpaPackage3, int PrivateSetter, int StreamRevision)
+        private static string TestCase(bool DotLocation, FlexCel.Core.RootAuto SpaPackage3, int PrivateSetter, int StreamRevision)
         {
             return DeleteEvent(
                 DotLocation,
@@ -732,7 +732,7 @@ namespace FlexCel.XlsAdapter
             return temp + TCellAddress.EncodeColumn(OnceProp);
         }
 
-        private static string GetFile(bool DatabaseSchema, NoopConsumer PreRequest, int Int32Property, int SomeSource)
+        private static string GetFile(bool DatabaseSchema, FlexCel.Core.NoopConsumer PreRequest, int Int32Property, int SomeSource)
         {
             int Row1 = PreRequest.ExecuteRedo(Int32Property) + 1;
             int Row2 = PreRequest.DefineMethod(Int32Property) + 1;
@@ -791,7 +791,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-        private static string Compound(ColdObservable Counter4, IsNotPartial Reviews, bool ConversationId, bool Existing)
+        private static string Compound(FlexCel.Core.ColdObservable Counter4, IsNotPartial Reviews, bool ConversationId, bool Existing)
         {
             // Without a cell map this returns the fixed text "Error" and not a formula error
             // value.
@@ -823,7 +823,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private static string FindNode(bool PrimaryMail, ConfigGraph SmallThumbnail, int ToolbarIcon, int IsOrganizer,
+        private static string FindNode(bool PrimaryMail, FlexCel.Core.ConfigGraph SmallThumbnail, int ToolbarIcon, int IsOrganizer,
             IsNotPartial Afternoon, bool Object1, bool ExpectedTag, bool ArgumentTypes, bool NewImageHeight)
         {
             if (Afternoon == null) return " <Ref> ";
@@ -850,7 +850,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        private static string GetFloatValue(bool IfRange, SessionState ChildNode, int PageLocation, int ServerVariable, IsNotPartial Predecessor, bool ParentId, bool IterationCount, bool RouteLength, bool Studio)
+        private static string GetFloatValue(bool IfRange, FlexCel.Core.SessionState ChildNode, int PageLocation, int ServerVariable, IsNotPartial Predecessor, bool ParentId, bool IterationCount, bool RouteLength, bool Studio)
         {
             if (Predecessor == null) return " <Ref> ";
 
@@ -933,9 +933,9 @@ namespace FlexCel.XlsAdapter
         /// parenthesis, or to the inside of the closing parenthesis. The buffers are not reset
         /// here.
         /// </summary>
-        private static void Chained(NotFound SourceProjects, MethodPattern RememberMeText)
+        private static void Chained(NotFound SourceProjects, FlexCel.Core.MethodPattern RememberMeText)
         {
-            FnMode fnm = SourceProjects as FnMode;
+            FlexCel.Core.FnMode fnm = SourceProjects as FlexCel.Core.FnMode;
             if (fnm != null)
             {
                 switch (fnm.Authenticators)

@@ -12,12 +12,12 @@ namespace FlexCel.XlsAdapter
 		#region UsageVector
 		private bool NameContainer;
 		private bool MsftEventData;
-		private CustomNonce Failure;
+		private FlexCel.Core.CustomNonce Failure;
 		private const int NullableOf = 255;//Can't be 0xFF, we use -1 to mark missing sheet reference.
         private Router3 ParentWindow;
 
 
-      public UsageVector(CustomNonce failure)
+      public UsageVector(FlexCel.Core.CustomNonce failure)
 		{
 			Failure = failure;
 		}
@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (FlexCelTrace.HasListeners)
                         FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla), globals.MimeMapping.j2fc0bd72a39d445cadbb482d1a665a2e.ActiveFileName));
-                    return new JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+                    return new JpegFormat(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
                 }
 
                 XlsMessages.ThrowException(XlsErr.ErrBadFormula, row + 1, col + 1, 0);
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		protected static void TestEnum(ByteConstant tokens, IsTypeFunction token)
+		protected static void TestEnum(ByteConstant tokens, FlexCel.Core.IsTypeFunction token)
 		{
 			tokens.BuildQuery(token);
 		}
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void TryGetKeyInput(ByteConstant tokens, double value)
 		{
-			TestEnum(tokens, new TcpDispatcher(value));
+			TestEnum(tokens, new FlexCel.Core.TcpDispatcher(value));
 		}
 
 		protected static void ReplaceMode2(ByteConstant tokens, string value)
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void FindFieldProps(ByteConstant tokens)
 		{
-			TestEnum(tokens, UIUtilities.Config);
+			TestEnum(tokens, FlexCel.Core.UIUtilities.Config);
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected static void AddPluralRule(ByteConstant tokens, TracedNode tokenId, int row, int col)
 		{
-			TestEnum(tokens, new PropertyGetter(tokenId, TypeClass.Test3Keys(row), TypeClass.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
+			TestEnum(tokens, new FlexCel.Core.PropertyGetter(tokenId, TypeClass.Test3Keys(row), TypeClass.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
 		}
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void NotNullSubtype(ByteConstant tokens, TracedNode tokenId, int row1, int row2, int col1, int col2)
 		{
-			TestEnum(tokens, new JsonSerializer(tokenId, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
+			TestEnum(tokens, new FlexCel.Core.JsonSerializer(tokenId, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
 		}
 
 		protected static void CanTemplate(ByteConstant tokens, TracedNode tokenId, int row1, int row2, int col1, int col2)
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
 				int maxDaysToScan, minDaysToScan;
 				SetMaxScan(row, col, out isCaseSensitive, out includePlural, out maxDaysToScan, out minDaysToScan);
 
-                TestEnum(tokens, new ModelObject2(tokenId, sheet, maxDaysToScan, minDaysToScan, isCaseSensitive, includePlural, AtomController.Inherited));
+                TestEnum(tokens, new FlexCel.Core.ModelObject2(tokenId, sheet, maxDaysToScan, minDaysToScan, isCaseSensitive, includePlural, AtomController.Inherited));
 			}
 			else
 			{
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				TestEnum(tokens, new TheBuildMethod(tokenId, sheet, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
+				TestEnum(tokens, new FlexCel.Core.TheBuildMethod(tokenId, sheet, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
 			}
 		}
 
@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
 			switch (tokenId)
 			{
 				case TracedNode.ClipType:
-					TestEnum(tokens, AmbrosiaOutput.ILanguage);
+					TestEnum(tokens, FlexCel.Core.AmbrosiaOutput.ILanguage);
 					break;
 				case TracedNode.Horizontal:
 					TestEnum(tokens, PosterizeData.AppVirtualPath);
@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
 					TestEnum(tokens, OuterGeneric.FunctionTypes);
 					break;
 				default:
-					TestEnum(tokens, new TraceLog(2, tokenId));
+					TestEnum(tokens, new FlexCel.Core.TraceLog(2, tokenId));
 					break;
 			}
 		}
@@ -209,9 +209,9 @@ namespace FlexCel.XlsAdapter
 			TestEnum(tokens, ByteConstant.TestMapUInt64(op));
 		}
 
-		protected static void FindRulesets(ByteConstant tokens, TracedNode tokenId, Heartbeat Func, byte argCount, CustomNonce nonce)
+		protected static void FindRulesets(ByteConstant tokens, TracedNode tokenId, FlexCel.Core.Heartbeat Func, byte argCount, FlexCel.Core.CustomNonce nonce)
 		{
-			IsTypeFunction token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
+			FlexCel.Core.IsTypeFunction token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
 			TestEnum(tokens, token);
 		}
 
@@ -226,13 +226,13 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				TestEnum(tokens, new MockDbFactory(first, second));
+				TestEnum(tokens, new FlexCel.Core.MockDbFactory(first, second));
 			}
 		}
 
 		private static void AddMapping(ByteConstant tokens, int first, int second)
 		{
-			TestEnum(tokens, new WeatherInfo(first, second));
+			TestEnum(tokens, new FlexCel.Core.WeatherInfo(first, second));
 		}
 
 		/// <summary>
@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
 				byte b = data[i];
 				// The switch works on the base code returned here, while the raw byte is what goes
 				// into the tokens, so the original variant is kept.
-				TracedNode tracedNode = IsTypeFunction.HasAggregates((TracedNode)b);
+				TracedNode tracedNode = FlexCel.Core.IsTypeFunction.HasAggregates((TracedNode)b);
 
 				if (!PrintHashCode(tokens, vectorForRemove, globals, tracedNode, (TracedNode)b, data, ref i, ref storeEnd, ref hasSubtotal, ref hasAggregate))
 				{
@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
 					IfHead(tokens, baseToken);
 					break;
 				case TracedNode.CharacterSet:
-					TestEnum(tokens, Murmur3AUnsafe.MethodDefOrRef);
+					TestEnum(tokens, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef);
 					break;
 				case TracedNode.Mapper:
                     long n;
@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case TracedNode.Func:
 					bool isRecognized;
-                    Heartbeat function = PhoneNumber.AddToBookmarks(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
+                    FlexCel.Core.Heartbeat function = FlexCel.Core.PhoneNumber.AddToBookmarks(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
 					// An unknown fixed-argument function id rejects the whole formula.
 					if (!isRecognized)
 						return false;
@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
 				case TracedNode.ReadAsString:
 					bool shouldMute;
 					int typeId2 = LeafMFunc.FindMethodInfo(data, pos + 2);
-					Heartbeat readFunction = PhoneNumber.AddToBookmarks(typeId2, out shouldMute);
+					FlexCel.Core.Heartbeat readFunction = FlexCel.Core.PhoneNumber.AddToBookmarks(typeId2, out shouldMute);
 					// The argument count is the low 7 bits of the first byte, and the function id
 					// is the word after it.
 					int alw = data[pos + 1] & 0x7F;
@@ -379,7 +379,7 @@ namespace FlexCel.XlsAdapter
 					// FindBundle with the stored count instead.
 					if (!shouldMute)
 					{
-						FindRulesets(tokens, token, PhoneNumber.FindBundle(typeId2), (byte)alw, Failure);
+						FindRulesets(tokens, token, FlexCel.Core.PhoneNumber.FindBundle(typeId2), (byte)alw, Failure);
 					}
 					else
 					{
@@ -399,11 +399,11 @@ namespace FlexCel.XlsAdapter
 					pos += 3;
 					break;
 				case TracedNode.ColonRole:
-					TestEnum(tokens, new NullableValues(token, LeafMFunc.FindMethodInfo(data, pos + 1)));
+					TestEnum(tokens, new FlexCel.Core.NullableValues(token, LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 4;
 					break;
 				case TracedNode.JobsToDelete:
-					TestEnum(tokens, new Authorize(token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3)));
+					TestEnum(tokens, new FlexCel.Core.Authorize(token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3)));
 					pos += 6;
 					break;
 				case TracedNode.HashCodeMethod:
@@ -429,12 +429,12 @@ namespace FlexCel.XlsAdapter
 					// The stored target is an absolute offset: the byte after this 6-byte payload
 					// plus the length word at pos + 5. For example, pos 10 with length 4 gives 10
 					// + 1 + 6 + 4 = 21.
-					TestEnum(tokens, new SspiPackage(token, ConvertLambda(data, arrayPos, out rpcSizeP), pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
+					TestEnum(tokens, new FlexCel.Core.SspiPackage(token, ConvertLambda(data, arrayPos, out rpcSizeP), pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
 					arrayPos += rpcSizeP;
 					pos += 6;
 					break;
 				case TracedNode.Subject:
-					TestEnum(tokens, new Parsers(token, (TFlxFormulaErrorValue)data[pos + 1], pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
+					TestEnum(tokens, new FlexCel.Core.Parsers(token, (TFlxFormulaErrorValue)data[pos + 1], pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
 					pos += 6;
 					break;
 				case TracedNode.EntityTooLarge:
@@ -447,7 +447,7 @@ namespace FlexCel.XlsAdapter
 					pos += 2;
 					break;
 				case TracedNode.Doctype:
-					TestEnum(tokens, new BadJob2(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
+					TestEnum(tokens, new FlexCel.Core.BadJob2(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 2;
 					break;
 				case TracedNode.NoLocal:
@@ -531,7 +531,7 @@ namespace FlexCel.XlsAdapter
 
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1502:AvoidExcessiveComplexity")]
-		private static void RunObservable(ByteConstant tokens, ref int argCount, PropertyCase globals, ref Heartbeat function, AdoAdapter positions, ref bool hasAggregate)
+		private static void RunObservable(ByteConstant tokens, ref int argCount, PropertyCase globals, ref FlexCel.Core.Heartbeat function, AdoAdapter positions, ref bool hasAggregate)
 		{
 			JpegFormat ifmla = tokens.AcceptEvent();
 			ifmla.AddEdgeToSEL();
@@ -541,9 +541,9 @@ namespace FlexCel.XlsAdapter
 
 			ifmla.ComposeEmail();
 
-			NullableValues v;
-			v = ifmla.ExecuteHandler() as NullableValues;
-			if (v is Authorize)
+			FlexCel.Core.NullableValues v;
+			v = ifmla.ExecuteHandler() as FlexCel.Core.NullableValues;
+			if (v is FlexCel.Core.Authorize)
 				return;
 
 			if (v == null)
@@ -559,7 +559,7 @@ namespace FlexCel.XlsAdapter
 				if (funcName.StartsWith("_xlws."))
 					funcName = funcName.Substring("_xlws.".Length);
 
-				Heartbeat test = PhoneNumber.ReadResources(funcName);
+				FlexCel.Core.Heartbeat test = FlexCel.Core.PhoneNumber.ReadResources(funcName);
 				if (test != null)
 				{
 					// Tag 515 raises hasAggregate for the caller.
@@ -578,12 +578,12 @@ namespace FlexCel.XlsAdapter
 		/// Reads a count word followed by four words per entry, so 3 entries take 2 + 3 * 8 = 26
 		/// bytes. The caller uses size to advance arrayPos.
 		/// </summary>
-		private RpcType[] ConvertLambda(byte[] data, int pos, out int size)
+		private FlexCel.Core.RpcType[] ConvertLambda(byte[] data, int pos, out int size)
 		{
 			int totalTypes = LeafMFunc.FindMethodInfo(data, pos);
 			pos += 2;
 			size = 2 + totalTypes * 8;
-			RpcType[] lostContext = new RpcType[totalTypes];
+			FlexCel.Core.RpcType[] lostContext = new FlexCel.Core.RpcType[totalTypes];
 
 			for (int i = 0; i < lostContext.Length; i++)
 			{
@@ -688,7 +688,7 @@ namespace FlexCel.XlsAdapter
 			size = 3;
 			if ((data[pos] & 0x10) == 0x10)
 			{
-				TestEnum(tokens, AXmlText.UnknownBang);
+				TestEnum(tokens, FlexCel.Core.AXmlText.UnknownBang);
 				return true;
 			}
 
@@ -700,13 +700,13 @@ namespace FlexCel.XlsAdapter
 
 			if ((data[pos] & 0x01) == 0x01)
 			{
-				TestEnum(tokens, TextTool.CachedInterest);
+				TestEnum(tokens, FlexCel.Core.TextTool.CachedInterest);
 				return true;
 			}
 
 			if ((data[pos] & 0x02) == 0x02)
 			{
-				TestEnum(tokens, new HslaFunction(pos + size + LeafMFunc.FindMethodInfo(data, pos + 1)));
+				TestEnum(tokens, new FlexCel.Core.HslaFunction(pos + size + LeafMFunc.FindMethodInfo(data, pos + 1)));
 				return true;
 			}
 
@@ -715,7 +715,7 @@ namespace FlexCel.XlsAdapter
 				// The table holds count + 1 words after the count word. For example, count 2 adds
 				// 6, giving size 9. ReadMeta turns each word into an offset from pos + 3.
 				size += (LeafMFunc.FindMethodInfo(data, pos + 1) + 1) * 2;
-				TestEnum(tokens, new Entity1(ReadMeta(data, pos + 1, pos + 3)));
+				TestEnum(tokens, new FlexCel.Core.Entity1(ReadMeta(data, pos + 1, pos + 3)));
 				return true;
 			}
 
@@ -743,13 +743,13 @@ namespace FlexCel.XlsAdapter
 					node1.MessageBuffer = positions[node1.MessageBuffer];
 				else
 				{
-					Entity1 node2 = tokens[i] as Entity1;
+					FlexCel.Core.Entity1 node2 = tokens[i] as FlexCel.Core.Entity1;
 					if (node2 != null)
 						for (int j = 0; j < node2.ComparisonMask.Length; j++)
 							node2.ComparisonMask[j] = positions[node2.ComparisonMask[j]];
 					else
 					{
-						BSONTypes t = tokens[i] as BSONTypes;
+						FlexCel.Core.BSONTypes t = tokens[i] as FlexCel.Core.BSONTypes;
 						if (t != null)
 						{
 							t.CatchBlockRole = positions[t.CatchBlockRole];

@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		{
 			V2Loader chart = new V2Loader(4099, new byte[12], null);
 			chart.Sanity1(new LeafULong(flags));
-			chart.WorkItems.UpdateRules(new CompileSym(4147, RealTimer.TestUpload<byte>(), null));
+			chart.WorkItems.UpdateRules(new CompileSym(4147, FlexCel.Core.RealTimer.TestUpload<byte>(), null));
 
 			chart.WorkItems.UpdateRules(PatternHelper.ProduceEvents(xls, 0, series.TitleDefinition, flags, 0, true));
 			PatternHelper vals = PatternHelper.ProduceEvents(xls, 1, series.DataDefinition, flags, 0, true);
@@ -43,21 +43,21 @@ namespace FlexCel.XlsAdapter
 				0x00, 0x00,
 				0x00, 0x00, 0x00, 0x00};
 
-			FakeSkillLU.SetMaxDistance(byteList, 2, series.SeriesIndex);
-			FakeSkillLU.SetMaxDistance(byteList, 4, series.SeriesNumber);
+			FlexCel.Core.FakeSkillLU.SetMaxDistance(byteList, 2, series.SeriesIndex);
+			FlexCel.Core.FakeSkillLU.SetMaxDistance(byteList, 4, series.SeriesNumber);
 			chart.Shield.UpdateRules(new ExportSym(4102, byteList, null));
-			chart.Shield.UpdateRules(new CompileSym(4147, RealTimer.TestUpload<byte>(), null));
+			chart.Shield.UpdateRules(new CompileSym(4147, FlexCel.Core.RealTimer.TestUpload<byte>(), null));
 
 			// The options record, when present, must sit between these two 4148 records. They are
 			// written even when it is absent.
-			chart.WorkItems.UpdateRules(new GoToStatement(4148, RealTimer.TestUpload<byte>(), null));
+			chart.WorkItems.UpdateRules(new GoToStatement(4148, FlexCel.Core.RealTimer.TestUpload<byte>(), null));
 			// The options record is written only for indices 1 to 65534, because it stores the
 			// index as an unsigned 16-bit value. Zero and 65535 produce no record.
 			if (series.ChartOptionsIndex > 0 && series.ChartOptionsIndex < 65535)
 			{
 				chart.WorkItems.UpdateRules(new ButtonMixin(4165, BitConverter.GetBytes((ushort)series.ChartOptionsIndex), null));
 			}
-			chart.WorkItems.UpdateRules(new GoToStatement(4148, RealTimer.TestUpload<byte>(), null));
+			chart.WorkItems.UpdateRules(new GoToStatement(4148, FlexCel.Core.RealTimer.TestUpload<byte>(), null));
 
 			string[] cFormats;
 			object[] cValues = cats.Reorder(cats.KnownTypeTable, xls, row, chart.Shield, false, out cFormats, colorPerPoint);
@@ -468,7 +468,7 @@ namespace FlexCel.XlsAdapter
 						}
 						break;
 					case 4165: //Chart Options
-						series.ChartOptionsIndex = FakeSkillLU.DestroyCore(acv.DirtyBaseText, 0);
+						series.ChartOptionsIndex = FlexCel.Core.FakeSkillLU.DestroyCore(acv.DirtyBaseText, 0);
 						break;
 
 					case 4102:
@@ -623,12 +623,12 @@ namespace FlexCel.XlsAdapter
 			// 1.
 			lineCol[2] = (byte)(absText.Beaker + 1);
 			lineCol[3] = (byte)((absText.DaysFormat & 0x01));
-			FakeSkillLU.IdentityTest2(lineCol, 4, absText.IsPrivate);
+			FlexCel.Core.FakeSkillLU.IdentityTest2(lineCol, 4, absText.IsPrivate);
 
 			if (pictLen == 9)
 			{
-				FakeSkillLU.IdentityTest2(lineCol, 8, numFmt.RichStatus);
-				FakeSkillLU.IdentityTest2(lineCol, 12, numFmt.ScfEnergy);
+				FlexCel.Core.FakeSkillLU.IdentityTest2(lineCol, 8, numFmt.RichStatus);
+				FlexCel.Core.FakeSkillLU.IdentityTest2(lineCol, 12, numFmt.ScfEnergy);
 				lineCol[16] = (byte)numFmt.LastRecord;
 			}
 
@@ -703,7 +703,7 @@ namespace FlexCel.XlsAdapter
 					case 4165: //Chart Options
 						// The chart-options index is overwritten in place at offset 0 of the
 						// existing record. No new record is added when the series has none.
-						FakeSkillLU.SetMaxDistance(acv.DirtyBaseText, 0, series.ChartOptionsIndex);
+						FlexCel.Core.FakeSkillLU.SetMaxDistance(acv.DirtyBaseText, 0, series.ChartOptionsIndex);
 						break;
 				}
 

@@ -55,11 +55,11 @@ namespace FlexCel.XlsAdapter
         {
             byte[] Bytes = new byte[2 + HasGet * 4];
 
-            FakeSkillLU.SetMaxDistance(Bytes, 0, HasGet);
+            FlexCel.Core.FakeSkillLU.SetMaxDistance(Bytes, 0, HasGet);
 
             for (int i = 0; i < HasGet; i++)
             {
-                FakeSkillLU.IdentityTest2(Bytes, checked(2 + i * 4), Threads[i]);
+                FlexCel.Core.FakeSkillLU.IdentityTest2(Bytes, checked(2 + i * 4), Threads[i]);
             }
 
             return new ProcSymMips(146, Bytes, null);
@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
     #endregion
 
 	#region Records from 12.0 schema
-    class FakeInputNode : CookieEndpoint
+    class FakeInputNode : FlexCel.Core.CookieEndpoint
     {
         internal FakeInputNode(int ImagePath, byte[] SafeMode, DebuggerObject PingWindow)
             : base(ImagePath, SafeMode, PingWindow)
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    class FakeConsumer : CookieEndpoint
+    class FakeConsumer : FlexCel.Core.CookieEndpoint
     {
         internal FakeConsumer(int SlidingTimeout, byte[] Bodychassis, DebuggerObject IsPointer)
             : base(SlidingTimeout, Bodychassis, IsPointer)

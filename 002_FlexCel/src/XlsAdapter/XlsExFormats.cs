@@ -117,21 +117,21 @@ namespace FlexCel.XlsAdapter
 		}
 	}
     
-    internal class CompileSym: ButtonMixin
+    internal class CompileSym: FlexCel.Core.ButtonMixin
 	{
 		internal CompileSym(int PaddingLeft, byte[] CorProcess, DebuggerObject LookAhead) : base(PaddingLeft, CorProcess, LookAhead) {}
 	}
-	internal class GoToStatement: ButtonMixin
+	internal class GoToStatement: FlexCel.Core.ButtonMixin
 	{
 		internal GoToStatement(int IsMetaData, byte[] FirstSegment, DebuggerObject Backend) : base(IsMetaData, FirstSegment, Backend) {}
 	}
-	internal class SudoOption: ButtonMixin
+	internal class SudoOption: FlexCel.Core.ButtonMixin
 	{
 		internal SudoOption(int NameToken, byte[] KILOMETERS, DebuggerObject Devices): base(NameToken, KILOMETERS, Devices) {}
 
 		internal int HasWidget { get { return GetThisValue(4); } }
 	}
-	internal class ReplicaSetTag: ButtonMixin
+	internal class ReplicaSetTag: FlexCel.Core.ButtonMixin
 	{
 		internal ReplicaSetTag(int HighestSeqNo, byte[] TestContext, DebuggerObject YieldToken): base(HighestSeqNo, TestContext, YieldToken) {}
 
@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 		internal static PatternHelper ProduceEvents(ExcelFile RealObject, byte MinLevel, string IsLeaf, OptionalOrder GivenName, int IsRuntime, bool Manufacture)
 		{
             // Starts with an empty formula; CompareLambda then sets the kind and its content.
-            PatternHelper createFormula = new PatternHelper(4177) { ExtendedData = new BaseClass(RealTimer.TestUpload<CheckIdWindow>()), TheTuple = MinLevel};
+            PatternHelper createFormula = new PatternHelper(4177) { ExtendedData = new BaseClass(FlexCel.Core.RealTimer.TestUpload<CheckIdWindow>()), TheTuple = MinLevel};
 			createFormula.CompareLambda(RealObject, IsLeaf, GivenName, IsRuntime, Manufacture);
 			return createFormula;
 		}
@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 			if (LocationImage is EventQuery[] range && range.Length == 2)
 				return CheckForEvent(Evening, range);
 
-			if (LocationImage is LuisEntities refs)
+			if (LocationImage is FlexCel.Core.LuisEntities refs)
 			{
 				List<string> fmts = [];
 				
@@ -480,7 +480,7 @@ namespace FlexCel.XlsAdapter
 			if (IdCodeKey.Int16Property == 0) 
 				return null;
 
-			InsertMarker di = new InsertMarker(ViewFactory, TabStrip, 0, 0, 0, 0, 0, 0, true);
+			FlexCel.Core.InsertMarker di = new FlexCel.Core.InsertMarker(ViewFactory, TabStrip, 0, 0, 0, 0, 0, 0, true);
 
             object method = ModuleReader.GroupEndsWith(CommentUri ? LeafCmplx80.Underlying : LeafCmplx80.Registration, IdCodeKey, di, false);
 
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 					// An empty array is reported through MonthlyToken and an empty value is
 					// returned.
 					MonthlyToken = true;
-					return RealTimer.TestUpload<object>();
+					return FlexCel.Core.RealTimer.TestUpload<object>();
 				}
 
 				if (MainModule)

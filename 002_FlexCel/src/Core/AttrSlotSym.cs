@@ -13,7 +13,7 @@ namespace FlexCel.Core
         private readonly int ClassNameRegex;
         private readonly NodeSeq Thistype;
         protected TFmReturnType MultiFactor;
-        protected TableResult FooWaiter;
+        protected NancyFxSection FooWaiter;
         internal bool HeaderProperty;
         [Borrower]
         protected ExcelFile Effect;
@@ -1113,7 +1113,7 @@ namespace FlexCel.Core
         protected int RouteResolver(string name, int sheetIndex, bool sheetTested)
         {
             if (FooWaiter == null) return -1;
-            return FooWaiter.IsNullOrBlank(name, sheetIndex, sheetTested);
+            return FooWaiter.ArglistCall(name, sheetIndex, sheetTested);
         }
 
         #region Error

@@ -5,6 +5,45 @@ namespace FlexCel.Core
 	{
 		internal abstract object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, ProxyBase arrayObject, SparkleWatcher extraneousName);
 		internal abstract object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, ProxyBase proxy, SparkleWatcher watcher);
+
+		#region Name and function lookups of the formula parser
+		/// <summary>
+		/// The workbook's defined names, searched by the formula parser when it reads a name (in the sheet given and,
+		/// when asked, in the workbook scope).
+		/// </summary>
+		internal abstract NancyFxSection SetNavigator();
+
+		/// <summary>
+		/// The extern sheet index of a reference to another book (or to sheets of this one written with a book prefix),
+		/// adding it when missing; -1 when it can't be referenced. isLocal tells whether the book is this workbook, and
+		/// localSheet then holds the (0-based) sheet of the reference.
+		/// </summary>
+		internal abstract int FiltersTest(string bookAndSheets, bool readOnly, bool isArrayFormula, bool allowExternal, bool allowBooks, bool forName, out bool isLocal, out int localSheet);
+
+		/// <summary>
+		/// The index of the defined name with this name and sheet scope (0 for the workbook), adding it with the
+		/// given options when it doesn't exist yet.
+		/// </summary>
+		internal abstract int CreateSalt(string name, int sheet, int options);
+
+		/// <summary>
+		/// The user defined function registered under a name (in this workbook or among the add-in functions), with
+		/// where it lives; null when there is none.
+		/// </summary>
+		internal abstract LazySeq InflateMember(string functionName);
+
+		/// <summary>
+		/// The index of the hidden name that stands for a function defined inside the workbook (or a future function
+		/// when isFutureFunction is set), adding it when missing.
+		/// </summary>
+		internal abstract void TestMinValue(string functionName, int sheet, bool isFutureFunction, out int nameIndex);
+
+		/// <summary>
+		/// The extern sheet and extern name indexes of a function that lives in an add-in (outside the workbook),
+		/// adding both when missing.
+		/// </summary>
+		internal abstract void IsCharacter(string functionName, out int externSheetIndex, out int nameIndex);
+		#endregion
 		/// <summary>
 		/// The positions that lookups (MATCH, VLOOKUP, ...) found in each range during one recalculation; the
 		/// recalculation sets it when it starts and clears it when it ends, and lookups outside it find it null.

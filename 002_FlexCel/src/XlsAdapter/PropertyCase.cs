@@ -11,7 +11,7 @@ using DefaultableBoolean = System.Nullable<System.Boolean>;
 namespace FlexCel.XlsAdapter
 {
 	//It contains a pares of (name, sheetindex) with the respective named range. There is only 1 pair per named range.
-	internal class PropertyCase: RedVal<ProcessState>, TableResult
+	internal class PropertyCase: RedVal<ProcessState>, NancyFxSection
 	{
 		[FlexCel.Core.WeakRef(), FlexCel.Core.Borrower()]
 		internal readonly IndexOrder MimeMapping;
@@ -373,6 +373,16 @@ namespace FlexCel.XlsAdapter
 			{
 				this[i].CallConvWinapi = i;
 			}
+		}
+
+		int NancyFxSection.ArglistCall(string name, int sheetIndex, bool searchWorkbook)
+		{
+			return IsNullOrBlank(name, sheetIndex, searchWorkbook);
+		}
+
+		void NancyFxSection.MediaDirective()
+		{
+			ToBsonValue();
 		}
 
 		internal bool TestDropIndex(string name)

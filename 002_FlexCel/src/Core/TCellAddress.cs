@@ -478,6 +478,18 @@ namespace FlexCel.Core
 			return "[" + delta.ToString(CultureInfo.InvariantCulture) + "]";
 		}
 
+		/// <summary>
+		/// A name is reserved when it could be read as a cell address, in A1 ("B2") or in R1C1 notation ("R2C3",
+		/// "R", "C"): such a name can't be given to a defined name or a table.
+		/// </summary>
+		internal static bool NameIsReserved(string name)
+		{
+			bool fullRow, fullCol, isA1;
+			TCellAddress a = new TCellAddress();
+			return a.GetLCID(name, TReferenceStyle.A1, 1, 1, false, out fullRow, out fullCol, out isA1)
+				|| a.GetLCID(name, TReferenceStyle.R1C1, 1, 1, false, out fullRow, out fullCol, out isA1);
+		}
+
 		private static bool IsLetter(char c)
 		{
 			return (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z');

@@ -479,6 +479,52 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Reads one R1C1 cell, row or column address ("R2C3", "R[1]C[-1]", "RC", "R2", "C3") of a formula text at pos,
+		/// relative parts counting from baseRow and baseCol (0-based), no further than maxLen chars. row and col are 1-based
+		/// (-1 for the part that wasn't there: a row alone is a whole row, a column alone a whole column). An absolute part
+		/// sets its absolute flag; a relative part leaves it at relativeAbsolute. On success pos moves past the address;
+		/// when the text there is no address (or goes on as a name), false is returned and pos stays.
+		/// </summary>
+		internal static bool AcceptsAny(string formula, ref int pos, bool relativeAbsolute, int baseRow, int baseCol, ref bool colAbsolute,
+			ref bool rowAbsolute, out int row, out int col, ref bool wholeCol, ref bool wholeRow, int maxLen)
+		{
+			row = -1;
+			col = -1;
+			string text = formula.Length > maxLen ? formula.Substring(0, maxLen) : formula;
+			int p = pos;
+			int aRow = -1;
+			int aCol = -1;
+			bool rowAbs = false;
+			bool colAbs = false;
+
+			bool hasRow = p < text.Length && char.ToUpperInvariant(text[p]) == 'R';
+			if (hasRow)
+			{
+				p++;
+				if (!ReadR1C1Part(text, ref p, baseRow + 1, MaxRow, out aRow, out rowAbs)) return false;
+			}
+
+			bool hasCol = p < text.Length && char.ToUpperInvariant(text[p]) == 'C';
+			if (hasCol)
+			{
+				p++;
+				if (!ReadR1C1Part(text, ref p, baseCol + 1, MaxColumn, out aCol, out colAbs)) return false;
+			}
+
+			if (!hasRow && !hasCol) return false;
+			if (p < text.Length && (char.IsLetterOrDigit(text[p]) || text[p] == '_' || text[p] == '.')) return false;
+
+			pos = p;
+			row = aRow;
+			col = aCol;
+			rowAbsolute = rowAbs || relativeAbsolute;
+			colAbsolute = colAbs || relativeAbsolute;
+			wholeRow = !hasCol;
+			wholeCol = !hasRow;
+			return true;
+		}
+
+		/// <summary>
 		/// A name is reserved when it could be read as a cell address, in A1 ("B2") or in R1C1 notation ("R2C3",
 		/// "R", "C"): such a name can't be given to a defined name or a table.
 		/// </summary>

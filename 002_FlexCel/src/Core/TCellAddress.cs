@@ -536,6 +536,18 @@ namespace FlexCel.Core
 				|| a.GetLCID(name, TReferenceStyle.R1C1, 1, 1, false, out fullRow, out fullCol, out isA1);
 		}
 
+		/// <summary>
+		/// True when text reads as a cell address in the given style (Local and OpenDocument read A1 letters and
+		/// digits), or, with alsoR1C1, in R1C1 notation too: a defined name can't be such a text.
+		/// </summary>
+		internal static bool OnParsed(string text, bool alsoR1C1, TReferenceStyle style)
+		{
+			bool fullRow, fullCol, isA1;
+			TCellAddress a = new TCellAddress();
+			if (a.GetLCID(text, style, 1, 1, false, out fullRow, out fullCol, out isA1)) return true;
+			return alsoR1C1 && style != TReferenceStyle.R1C1 && a.GetLCID(text, TReferenceStyle.R1C1, 1, 1, false, out fullRow, out fullCol, out isA1);
+		}
+
 		private static bool IsLetter(char c)
 		{
 			return (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z');

@@ -1,0 +1,24 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// What the formula parser (TriggerWrapper) does with a formula it can't read: raise the error, or write a #REF!
+	/// error token in its place and go on.
+	/// </summary>
+	internal enum SpriteManager
+	{
+		/// <summary>
+		/// Raise the error unless the workbook is in recovery mode (a formula read from a file, with a workbook given).
+		/// </summary>
+		OperationState,
+
+		/// <summary>
+		/// Always raise the error.
+		/// </summary>
+		XMsVersion,
+
+		/// <summary>
+		/// Never raise it: the formula becomes #REF!.
+		/// </summary>
+		Postfixes
+	}
+}

@@ -43,6 +43,24 @@ namespace FlexCel.Core
 		/// adding both when missing.
 		/// </summary>
 		internal abstract void IsCharacter(string functionName, out int externSheetIndex, out int nameIndex);
+
+		/// <summary>
+		/// The extern sheet index of a sheet or sheet range of this workbook ("Sheet1" or "Sheet1:Sheet3") as a 3D
+		/// reference writes it, adding it when missing.
+		/// </summary>
+		internal abstract int LinkedResource(string sheets, bool isArrayFormula, bool allowExternal, bool allowBooks);
+
+		/// <summary>
+		/// The extern sheet index that stands for this workbook itself with the given sheet (0xFFFF for none), as a
+		/// reference to a defined name of the workbook needs it, adding it when missing.
+		/// </summary>
+		internal abstract int PragmaWarning(int sheet);
+
+		/// <summary>
+		/// The index of the external name with this name in the book of an extern sheet, adding it when missing; -1
+		/// when it can't be referenced.
+		/// </summary>
+		internal abstract int OpenMaster(int externSheetIndex, string name);
 		#endregion
 		/// <summary>
 		/// The positions that lookups (MATCH, VLOOKUP, ...) found in each range during one recalculation; the

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		private readonly TFmReturnType CellSize;
 		private readonly string LineStrings;
 		private readonly bool CachedLength;
-		public readonly MvxException Grocery;
+		public readonly ConversionAux Grocery;
 		public bool NElectrons;
 		public bool OpenIdCategory;
 		public bool SenderName;
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 			CachedLength = ScriptName;
 		}
 
-		public ChildObject(int Detail, string PublicBlobName, int IntendedFiles, int ParsedFile, bool FontSize, TFmReturnType DataUnitType, string ListName, bool Contacts, MvxException Conversation)
+		public ChildObject(int Detail, string PublicBlobName, int IntendedFiles, int ParsedFile, bool FontSize, TFmReturnType DataUnitType, string ListName, bool Contacts, ConversionAux Conversation)
 			: this(Detail, PublicBlobName, IntendedFiles, ParsedFile, FontSize, DataUnitType, ListName, Contacts)
 		{
 			Grocery = Conversation;
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 			this.SenderName = SiteUrl;
 		}
 
-		public ChildObject(int FireTimeUtc, string Scores, int LockStatement, int IsByReference, bool SuggestedState, TFmReturnType NuSpec, string IsInNativeCode, MvxException DatabaseSchema) : 
+		public ChildObject(int FireTimeUtc, string Scores, int LockStatement, int IsByReference, bool SuggestedState, TFmReturnType NuSpec, string IsInNativeCode, ConversionAux DatabaseSchema) : 
 			this(FireTimeUtc, Scores, LockStatement, IsByReference, SuggestedState, NuSpec, IsInNativeCode)
 		{
 			this.Grocery = DatabaseSchema;

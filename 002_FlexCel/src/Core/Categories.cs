@@ -1,5 +1,4 @@
 using FlexCel.Render;
-using FlexCel.Axis;
 
 namespace FlexCel.Core;
 

@@ -1,4 +1,3 @@
-using FlexCel.Core.ExCode;
 
 namespace FlexCel.Core
 {

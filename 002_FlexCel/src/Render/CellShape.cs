@@ -1,5 +1,4 @@
 using FlexCel.Core;
-using FlexCel.Axuliary;
 using FlexCel.XlsAdapter;
 
 namespace FlexCel.Render

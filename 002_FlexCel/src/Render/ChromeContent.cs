@@ -1,6 +1,5 @@
 using System;
 using FlexCel.Core;
-using FlexCel.Chart;
 using FlexCel.XlsAdapter;
 
 namespace FlexCel.Render

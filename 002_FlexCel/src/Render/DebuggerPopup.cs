@@ -1,6 +1,5 @@
 using System;
 using FlexCel.Core;
-using FlexCel.Render.Tools;
 using System.Collections.Generic;
 
 namespace FlexCel.Render

@@ -1,6 +1,5 @@
 using FlexCel.Core;
 
-using FlexCel.Render.Drawing;
 
 namespace FlexCel.Render
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using FlexCel.Core;
 using System.Xml.Schema;
-using FlexCel.Image;
 using System.Diagnostics.CodeAnalysis;
 using FlexCel.XlsAdapter;
 using FlexCel.Pdf;

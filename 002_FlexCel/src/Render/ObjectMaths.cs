@@ -2,7 +2,6 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 
 using FlexCel.Core;
-using FlexCel.Shapes;
 using FlexCel.XlsAdapter;
 
 namespace FlexCel.Render

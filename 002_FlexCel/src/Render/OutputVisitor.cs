@@ -1,6 +1,5 @@
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
-using FlexCel.Charts;
 using FlexCel.Pdf;
 
 namespace FlexCel.Render

@@ -4,7 +4,6 @@ using FlexCel.Core;
 #if FULLYMANAGED
 using System.Drawing.Drawing2D;
 #else
-using GdiPlus;
 #endif
 
 

@@ -57,7 +57,7 @@ namespace FlexCel.Core
             {
                 object arg = MasterBus.AddBeforeSelf(JsonMetadata2, i);
                 int hash = ValueHashCode(arg);
-                cumHash = SimpleList.AcceptsAny(cumHash, hash, i);
+                cumHash = QSimCNOT.SessionParam(cumHash, hash, i);
             }
 
             return cumHash;

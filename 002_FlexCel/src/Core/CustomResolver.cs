@@ -52,7 +52,7 @@ namespace FlexCel.Core
 
         public override int GetHashCode()
         {
-            return SimpleList.GetCodeBlocks(FindPromoCode, StartCol);
+            return QSimCNOT.GetMappers(FindPromoCode, StartCol);
         }
         #endregion
 

@@ -34,7 +34,7 @@ internal abstract class ExPolygon: LocalBinding
 
 		public override int GetHashCode()
 		{
-			return SimpleList.GetCodeBlocks(Active);
+			return QSimCNOT.GetMappers(Active);
 		}
 
 		/// <summary>
@@ -275,7 +275,7 @@ internal class NamingStyle : XrdsStrings
 
 		public override int GetHashCode()
 		{
-			return SimpleList.GetCodeBlocks(Amazon);
+			return QSimCNOT.GetMappers(Amazon);
 		}
 
 		/// <summary>
@@ -346,7 +346,7 @@ internal class JsonPosition : TopicSender
 
 		public override int GetHashCode()
 		{
-			return SimpleList.GetCodeBlocks(FHasEH, PrevPos, ReturnLabel, ClusterDnsJson, ToDoTask, Mechanism, IsCached);
+			return QSimCNOT.GetMappers(FHasEH, PrevPos, ReturnLabel, ClusterDnsJson, ToDoTask, Mechanism, IsCached);
 		}
 
 		/// <summary>
@@ -395,7 +395,7 @@ internal class LinkElement : TopicSender
 
 		public override int GetHashCode()
 		{
-			return SimpleList.GetCodeBlocks(FHasEH, Display, IgnoreCase, WordSpan, StartOffset, DocumentStart, BaseTextSource);
+			return QSimCNOT.GetMappers(FHasEH, Display, IgnoreCase, WordSpan, StartOffset, DocumentStart, BaseTextSource);
 		}
 
 		internal override TopicSender PersistReload(MouseHover IsErrorEnabled)
@@ -431,7 +431,7 @@ internal class SystemAccount
 
 		public override int GetHashCode()
 		{
-			return SimpleList.GetCodeBlocks(PathTextBox, FileBlobType);
+			return QSimCNOT.GetMappers(PathTextBox, FileBlobType);
 		}
 
 		internal SystemAccount UnscaleScalar(MouseHover Oridinal)

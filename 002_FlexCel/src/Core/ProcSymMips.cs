@@ -73,7 +73,7 @@ namespace FlexCel.Core
 
         public override int GetHashCode()
         {
-            return SimpleList.GetCodeBlocks(IsSelected, RaiseEventRole, MdNewSlot);
+            return QSimCNOT.GetMappers(IsSelected, RaiseEventRole, MdNewSlot);
         }
 #endregion
     }

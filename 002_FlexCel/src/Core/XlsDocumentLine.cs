@@ -97,7 +97,7 @@ namespace FlexCel.Core
 
        public override int GetHashCode()
        {
-          return SimpleList.StartSearch(Username, TestRecipient);
+          return QSimCNOT.BitwiseOr(Username, TestRecipient);
        }
    }
 
@@ -144,7 +144,7 @@ namespace FlexCel.Core
 
        public override int GetHashCode()
        {
-          return SimpleList.CreatePipeline(ClrEvent, WrapperLogger, StreamSettings);
+          return QSimCNOT.BitwiseOr(ClrEvent, WrapperLogger, StreamSettings);
        }
        public void AndTest()
        {

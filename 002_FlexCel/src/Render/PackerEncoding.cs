@@ -167,7 +167,7 @@ namespace FlexCel.Render
 		/// </summary>
 		public int GetHashCode(TFlxFormat FavIcon)
 		{
-			return SimpleList.GetCodeBlocks(new object[]
+			return QSimCNOT.GetMappers(new object[]
 			{
 				(FavIcon.FillPattern.Pattern == TFlxPatternStyle.Solid ? FavIcon.FillPattern.FgColor : FavIcon.FillPattern.BgColor),
 				FavIcon.Font.Color,

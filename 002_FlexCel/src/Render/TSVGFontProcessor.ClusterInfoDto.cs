@@ -41,7 +41,7 @@ namespace FlexCel.Render
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return SimpleList.StartSearch(ASCENDING.GetHashCode(), SimpleList.GetCodeBlocks(new Object[] { TrueOrFalse }));
+			return QSimCNOT.BitwiseOr(ASCENDING.GetHashCode(), QSimCNOT.GetMappers(new Object[] { TrueOrFalse }));
 		}
 	}
 

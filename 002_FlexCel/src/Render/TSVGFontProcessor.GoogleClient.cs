@@ -41,7 +41,7 @@ namespace FlexCel.Render
 		{
 			// Lifted must not be null, or hashing throws. That rules out the default child left by
 			// CheckResult when it has no image.
-			return SimpleList.StartSearch(Lifted.GetHashCode(), SimpleList.GetCodeBlocks(new Object[] { PostRequest }));
+			return QSimCNOT.BitwiseOr(Lifted.GetHashCode(), QSimCNOT.GetMappers(new Object[] { PostRequest }));
 		}
 	}
 }

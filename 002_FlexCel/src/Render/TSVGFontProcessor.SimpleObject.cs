@@ -57,7 +57,7 @@ namespace FlexCel.Render
 
 		public override int GetHashCode()
 		{
-			return SimpleList.StartSearch(SimpleList.GetCodeBlocks(RemovedIn3), (int)InheritsFrom);
+			return QSimCNOT.BitwiseOr(QSimCNOT.GetMappers(RemovedIn3), (int)InheritsFrom);
 		}
 	}
 

@@ -6,14 +6,14 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A call to an LOG10  function.
 	/// </summary>
-	internal sealed class CaseInputModel: UpdateFlags
+	internal sealed class CaseInputModel: PowerManagment
 	{
 		internal CaseInputModel(TracedNode EndRegex, AuthorityFake HttpServer)
             : base(EndRegex, HttpServer)
 		{
 		}
 
-		protected override object SelectMedia(double RemovePrefix, bool OrderDate)
+		protected override object MinusKey1(double RemovePrefix, bool OrderDate)
 		{
             // The logarithm of zero or a negative number is #NUM!.
             if (RemovePrefix <= 0) return TFlxFormulaErrorValue.ErrNum;

@@ -3,12 +3,12 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class DbiHeader : UpdateFlags
+    internal sealed class DbiHeader : PowerManagment
     {
         internal DbiHeader(TracedNode kind, AuthorityFake file)
             : base(kind, file) { }
 
-        override protected object SelectMedia(double v, bool cum)
+        override protected object MinusKey1(double v, bool cum)
         {
             // tanh(v) = (e^2v - 1)/(e^2v + 1); v = 0 gives 0.
             double ev = Math.Exp(2 * v);

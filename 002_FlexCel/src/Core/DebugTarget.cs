@@ -6,13 +6,13 @@ namespace FlexCel.Core
     /// <summary>
     /// A call to a COTAN function.
     /// </summary>
-    internal sealed class DebugTarget : UpdateFlags
+    internal sealed class DebugTarget : PowerManagment
     {
         internal DebugTarget(TracedNode FriendlyName, AuthorityFake FlushTimeout) : base(FriendlyName, FlushTimeout)
         {
         }
 
-        protected override object SelectMedia(double StoreColor, bool Second)
+        protected override object MinusKey1(double StoreColor, bool Second)
         {
             double r = Math.Tan(StoreColor);
             // A zero tangent would give an infinite cotangent, so it is reported as #DIV/0!.

@@ -6,14 +6,14 @@ namespace FlexCel.Core
     /// <summary>
     /// A call to an DEGREES function.
     /// </summary>
-    internal sealed class FancyReader : UpdateFlags
+    internal sealed class FancyReader : PowerManagment
     {
         internal FancyReader(TracedNode RecoveryResult, AuthorityFake VimBufferData)
             : base(RecoveryResult, VimBufferData)
         {
         }
 
-        protected override object SelectMedia(double StagedEvents, bool Weights)
+        protected override object MinusKey1(double StagedEvents, bool Weights)
         {
             // Radians to degrees, e.g. pi gives 180.
             return StagedEvents / Math.PI * 180;

@@ -2,12 +2,12 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class NamedNode : UpdateFlags
+    internal sealed class NamedNode : PowerManagment
     {
         internal NamedNode(TracedNode kind, AuthorityFake file)
             : base(kind, file) { }
 
-        override protected object SelectMedia(double v, bool cum)
+        override protected object MinusKey1(double v, bool cum)
         {
             double val = v;
 

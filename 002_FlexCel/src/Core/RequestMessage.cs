@@ -6,14 +6,14 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A call to an ABS function.
 	/// </summary>
-	internal sealed class RequestMessage: UpdateFlags
+	internal sealed class RequestMessage: PowerManagment
 	{
         internal RequestMessage(TracedNode KeysAsStrings, AuthorityFake TheString2)
             : base(KeysAsStrings, TheString2)
 		{
 		}
 
-		protected override object SelectMedia(double FieldName, bool NavigateUri)
+		protected override object MinusKey1(double FieldName, bool NavigateUri)
 		{
 			return Math.Abs(FieldName);
 		}

@@ -47,6 +47,51 @@ namespace FlexCel.XlsAdapter
 			return HttpPortCmd.SpeakingClock.ExternSheetCached.FindRoot(SheetCount, first - 1, last - 1);
 		}
 
+		internal override int FiltersTest(string bookAndSheets, bool readOnly, bool isArrayFormula, bool allowExternal, bool allowBooks, bool forName, out bool isLocal, out int localSheet)
+		{
+			// "[Book]Sheet1:Sheet2", "[Book]" or a plain book name (for names in other books).
+			string bookName = bookAndSheets;
+			string sheets = null;
+			if (bookAndSheets.StartsWith("[", StringComparison.Ordinal))
+			{
+				int close = bookAndSheets.IndexOf(']');
+				if (close < 0) { isLocal = false; localSheet = -1; return -1; }
+				bookName = bookAndSheets.Substring(1, close - 1);
+				sheets = bookAndSheets.Substring(close + 1);
+				if (sheets.Length == 0) sheets = null;
+			}
+
+			string ownName = ActiveFileName == null ? null : System.IO.Path.GetFileName(ActiveFileName);
+			isLocal = string.Equals(bookName, ownName, StringComparison.OrdinalIgnoreCase);
+			if (isLocal)
+			{
+				if (sheets == null)
+				{
+					localSheet = -1;
+					return PragmaWarning(0xFFFF);
+				}
+				string firstSheet = sheets;
+				int colon = sheets.IndexOf(':');
+				if (colon >= 0) firstSheet = sheets.Substring(0, colon);
+				localSheet = GetSheetIndex(firstSheet, false) - 1;
+				return LinkedResource(sheets, isArrayFormula, allowExternal, allowBooks);
+			}
+
+			localSheet = -1;
+			string first = sheets;
+			string last = sheets;
+			if (sheets != null)
+			{
+				int colon = sheets.IndexOf(':');
+				if (colon >= 0)
+				{
+					first = sheets.Substring(0, colon);
+					last = sheets.Substring(colon + 1);
+				}
+			}
+			return HttpPortCmd.SpeakingClock.ExternSheetCached.CreatePopup(bookName, first, last);
+		}
+
 		internal override int CreateSalt(string name, int sheet, int options)
 		{
 			// sheet is 1-based here (0 for the workbook); names keep it 0-based, negative for a global name. Indexes returned are 0-based.

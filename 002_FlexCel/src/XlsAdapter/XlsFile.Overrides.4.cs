@@ -114,5 +114,56 @@ namespace FlexCel.XlsAdapter
 			return names.FixWhitespace(new TXlsNamedRange(name, nameSheet, 0, 0, 0, 0, 0, options), this, HttpPortCmd.SpeakingClock);
 		}
 		#endregion
+
+		#region Defined names read by the evaluator
+		internal override FlexCel.Core.JpegFormat IsRelativePath(int nameIndex, out string rangeText, out bool isGlobal, out bool givesNA)
+		{
+			PropertyCase names = HttpPortCmd.SpeakingClock.NameTracker;
+			if (nameIndex < 1 || nameIndex > names.Count)
+			{
+				rangeText = null;
+				isGlobal = true;
+				givesNA = true;
+				return null;
+			}
+			ProcessState name = names[nameIndex - 1];
+			rangeText = GetNamedRange(nameIndex).RangeFormula;
+			isGlobal = name.MachineHash < 0 || name.MachineHash == 0xFFFF;
+			// Names of macros and functions hold no value to evaluate.
+			givesNA = (name.OptionFlags & (TXlsNamedRange.FunctionFlag | TXlsNamedRange.ProcFlag)) != 0;
+			return name.RefKeywordRole;
+		}
+
+		internal override FlexCel.Core.JpegFormat OpenAsync(int namePosition, int nameIndex, out string bookName, out string nameText, out int sheetIndex, out bool isFunction, out bool isInvalid)
+		{
+			bookName = null;
+			nameText = null;
+			sheetIndex = -1;
+			isFunction = false;
+			isInvalid = false;
+
+			Router3 externs = HttpPortCmd.SpeakingClock.ExternSheetCached;
+			bool isExternal = false;
+			if (namePosition >= 0)
+			{
+				if (namePosition >= externs.k11dafd3b5fd84704b6eb68642e619926) { isInvalid = true; return null; }
+				int firstSheet, lastSheet;
+				string externBook;
+				externs.ListBranches(namePosition, out firstSheet, out lastSheet, out isExternal, out externBook);
+			}
+
+			if (!isExternal)
+			{
+				PropertyCase names = HttpPortCmd.SpeakingClock.NameTracker;
+				if (nameIndex < 1 || nameIndex > names.Count) { isInvalid = true; return null; }
+				return names[nameIndex - 1].RefKeywordRole;
+			}
+
+			// A name of another book, or a function of an add-in.
+			nameText = externs.GetILLabel(namePosition, nameIndex, out bookName, out sheetIndex);
+			isFunction = externs.b146693ab6d9644aaa12687b0eec000e9[externs.GetSystemMenu(namePosition)].IsAddIn;
+			return null;
+		}
+		#endregion
 	}
 }

@@ -127,10 +127,10 @@ namespace FlexCel.XlsAdapter
 				return null;
 			}
 			ProcessState name = names[nameIndex - 1];
-			rangeText = GetNamedRange(nameIndex).RangeFormula;
 			isGlobal = name.MachineHash < 0 || name.MachineHash == 0xFFFF;
-			// Names of macros and functions hold no value to evaluate.
-			givesNA = (name.OptionFlags & (TXlsNamedRange.FunctionFlag | TXlsNamedRange.ProcFlag)) != 0;
+			givesNA = false;
+			// A name that stands for a function (of the workbook or an add-in) gives the function's name instead of a range to evaluate.
+			rangeText = (name.OptionFlags & (TXlsNamedRange.FunctionFlag | TXlsNamedRange.ProcFlag)) != 0 ? name.Name : null;
 			return name.RefKeywordRole;
 		}
 
@@ -163,6 +163,19 @@ namespace FlexCel.XlsAdapter
 			nameText = externs.GetILLabel(namePosition, nameIndex, out bookName, out sheetIndex);
 			isFunction = externs.b146693ab6d9644aaa12687b0eec000e9[externs.GetSystemMenu(namePosition)].IsAddIn;
 			return null;
+		}
+
+		internal override object SetPinvokeMap(int nameIndex, int sheetIndex, FlexCel.Core.BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack)
+		{
+			// nameIndex is 1-based as FindNamedRange returns it; sheetIndex is the 1-based sheet of a local name, 0 or less for a global one.
+			PropertyCase names = HttpPortCmd.SpeakingClock.NameTracker;
+			if (nameIndex < 1 || nameIndex > names.Count) return TFlxFormulaErrorValue.ErrRef;
+			FlexCel.Core.JpegFormat tokens = names[nameIndex - 1].RefKeywordRole;
+			if (tokens == null || tokens.IsBsonDateTime) return TFlxFormulaErrorValue.ErrName;
+
+			int sheet = sheetIndex > 0 ? sheetIndex : ActiveSheet;
+			OrderLine context = new OrderLine(this, sheet, 0, 0, 0, 0, 1, 1, true);
+			return tokens.ReplaceChar1(context, mode, calcState, calcStack);
 		}
 		#endregion
 	}

@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 			else if (resources != null && cell.FindFieldNode())
 			{
 				line.LogExpected(new FooConnection(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9,
-					resources.Serialize(ReactiveList.AuthCodePrompt(cell.EnumMethods(this, ref FermionTerm.EntryPoint)), null)));
+					resources.Serialize(ReactiveList.AuthCodePrompt(cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint)), null)));
 			}
 			else
 			{
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 				CheckedExpr existing = line[index].pdb73925e2b3a4e9e85e0fe28933ba10d;
 				if (existing != null)
 				{
-					existing.TestEndMarker = cell.EnumMethods(this, ref FermionTerm.EntryPoint);
+					existing.TestEndMarker = cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint);
 					if (cell.aa4746012d3b24ebf8d0e08b760819ef9 != line[index].aa4746012d3b24ebf8d0e08b760819ef9)
 					{
 						line.WriteHelp(index, cell.aa4746012d3b24ebf8d0e08b760819ef9);
@@ -905,7 +905,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void SpinCpu(int row, int col, int index, out object value, out int xf, ref FermionTerm offset)
+		internal void SpinCpu(int row, int col, int index, out object value, out int xf, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -962,7 +962,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal object CallMoveNext(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, ref FermionTerm offset)
+		internal object CallMoveNext(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1026,7 +1026,7 @@ namespace FlexCel.XlsAdapter
 			return 0;
 		}
 
-		internal object AddUIElement(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, ref FermionTerm offset)
+		internal object AddUIElement(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1056,7 +1056,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		private object LoadPlugins(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FermionTerm offset)
+		private object LoadPlugins(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1148,7 +1148,7 @@ namespace FlexCel.XlsAdapter
 			return xfr.CheckError(out cellType, out error);
 		}
 
-		private object ReadCode(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FermionTerm offset)
+		private object ReadCode(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1192,7 +1192,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, true);
 			tw.MakeRequest();
 			JpegFormat f = tw.LogError();
-			FermionTerm of = FermionTerm.EntryPoint;
+			FlexCel.Core.FermionTerm of = FlexCel.Core.FermionTerm.EntryPoint;
 			if (xls != null) of.ActualUri = xls.FormulaReferenceStyle;
 			return OptionalNode.CtorsCache(f, row - 1, col - 1, this, of);
 		}
@@ -1403,7 +1403,7 @@ namespace FlexCel.XlsAdapter
 			DisplayModel refe = src_xf.k51ce2bb7507d4402bd89432c04f26eee;
 			if (refe != null)
 			{
-				tok = new FooConnection(rngOffsetCol, cellGrBit, ResourcePath.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FermionTerm.EntryPoint)));
+				tok = new FooConnection(rngOffsetCol, cellGrBit, ResourcePath.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));
 			}
 			else
 			{
@@ -2396,7 +2396,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				o = tok.EnumMethods(this, ref FermionTerm.EntryPoint);
+				o = tok.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint);
 			}
 
 			if (o != null)

@@ -409,13 +409,13 @@ namespace FlexCel.XlsAdapter
 
         public void SetRawValue(OptionsRoute ThrowToken, BinarySubtype SpaceAsPlus)
 		{
-			DisplayModel ss = FileContents.RootKey.Serialize(LogWriter.ChildRulesTest(SpaceAsPlus.GetFakePeoples(OrderedStage.FindContact, ref FermionTerm.EntryPoint)), null);
+			DisplayModel ss = FileContents.RootKey.Serialize(LogWriter.ChildRulesTest(SpaceAsPlus.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint)), null);
             Facility.GetBit(new FooConnection(ThrowToken.Orbital, ThrowToken.Captures, ss), ThrowToken.StatsPeriod, FileContents.LastPayload);
 		}
 
         public void TruncateAfter(OptionsRoute DoubleProperty, EmbedLevel CategoryName)
         {
-            DisplayModel ss = FileContents.RootKey.AssertEquality((TRichString)CategoryName.GetFakePeoples(OrderedStage.FindContact, ref FermionTerm.EntryPoint), FileContents.Resouces);
+            DisplayModel ss = FileContents.RootKey.AssertEquality((TRichString)CategoryName.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint), FileContents.Resouces);
             Facility.GetBit(new FooConnection(DoubleProperty.Orbital, DoubleProperty.Captures, ss), DoubleProperty.StatsPeriod, FileContents.LastPayload);
 
         }

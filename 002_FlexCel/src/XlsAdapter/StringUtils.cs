@@ -230,7 +230,7 @@ namespace FlexCel.XlsAdapter
 		#region Reading
 		private void ReadProps(byte[] data)
 		{
-			int count = HexFixture.ApplyWith(data, 0x10);
+			int count = FlexCel.Core.HexFixture.ApplyWith(data, 0x10);
 			// A record may carry only a background color and no pattern, so the pattern starts solid.
 			MvvmCross.Pattern = TFlxPatternStyle.Solid;
 			string formatText = null;
@@ -243,8 +243,8 @@ namespace FlexCel.XlsAdapter
 			int pos = 18;
 			for (int i = 0; i < count; i++)
 			{
-				int fn = HexFixture.ApplyWith(data, pos);
-				int len = HexFixture.ApplyWith(data, pos + 2);
+				int fn = FlexCel.Core.HexFixture.ApplyWith(data, pos);
+				int len = FlexCel.Core.HexFixture.ApplyWith(data, pos + 2);
 				pos += 4;
 
 				switch (fn)
@@ -358,21 +358,21 @@ namespace FlexCel.XlsAdapter
 
 					case 24: //font name
 						CreateFont();
-						int nameLen = HexFixture.ApplyWith(data, pos);
+						int nameLen = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 						SizeOrders.Name = Encoding.Unicode.GetString(data, pos + 2, nameLen * 2);
 						CacheMRUList.Name = true;
 						break;
 
 					case 25: //weight: only 700 is bold
 						CreateFont();
-						if (HexFixture.ApplyWith(data, pos) == 700) SizeOrders.Style |= TFlxFontStyles.Bold;
+						if (FlexCel.Core.HexFixture.ApplyWith(data, pos) == 700) SizeOrders.Style |= TFlxFontStyles.Bold;
 						else SizeOrders.Style &= ~TFlxFontStyles.Bold;
 						CacheMRUList.StyleEx |= TFlxFontStyles.Bold;
 						break;
 
 					case 26:
 						CreateFont();
-						SizeOrders.Underline = UnderlineFromCode(HexFixture.ApplyWith(data, pos));
+						SizeOrders.Underline = UnderlineFromCode(FlexCel.Core.HexFixture.ApplyWith(data, pos));
 						CacheMRUList.Underline = true;
 						break;
 
@@ -405,7 +405,7 @@ namespace FlexCel.XlsAdapter
 
 					case 36:
 						CreateFont();
-						SizeOrders.Size20 = HexFixture.CloseInput(data, pos);
+						SizeOrders.Size20 = FlexCel.Core.HexFixture.CloseInput(data, pos);
 						CacheMRUList.Size20 = true;
 						break;
 
@@ -416,16 +416,16 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case 38: //number format text
-						int strLen = HexFixture.ApplyWith(data, pos);
+						int strLen = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 						formatText = Encoding.Unicode.GetString(data, pos + 2, strLen * 2);
 						break;
 
 					case 41: //number format id
-						formatId = HexFixture.ApplyWith(data, pos);
+						formatId = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 						break;
 
 					case 42:
-						JobField.Number = HexFixture.ApplyWith(data, pos);
+						JobField.Number = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 						LeftWidth.LastFlag = true;
 						break;
 
@@ -514,7 +514,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The 8-byte color first, then the 2-byte style, as AddBorder writes it.</summary>
 		private static TFlxOneBorder ReadBorder(byte[] data, int pos)
 		{
-			return new TFlxOneBorder((TFlxBorderStyle)HexFixture.ApplyWith(data, pos + 8), ReadColor(data, pos));
+			return new TFlxOneBorder((TFlxBorderStyle)FlexCel.Core.HexFixture.ApplyWith(data, pos + 8), ReadColor(data, pos));
 		}
 
 		/// <summary>The layout GradientBytes writes; an unknown type gives no gradient.</summary>

@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			return -1;
 		}
 			
-		internal UdtSym LoadNameStream( FlexCel.Core.ExcelFile workbook, PersistentList objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, IndexInfo index ) 
+		internal UdtSym LoadNameStream( FlexCel.Core.ExcelFile workbook, PersistentList objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, FlexCel.Core.IndexInfo index ) 
 		{
 			if ( properties.LpszClass.ObjectType == TObjectType.Group ) 
 			{

@@ -1432,7 +1432,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (dest_workbook == null) return;
 
-			int fntIndex = LeafMFunc.FindMethodInfo(src_ptg, sharedFmla);
+			int fntIndex = FlexCel.Core.LeafMFunc.FindMethodInfo(src_ptg, sharedFmla);
 
 			UniquePolicy font = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fntIndex);
 			// Within one workbook, a font flagged by CommandVersion is kept as it is, and newPtg
@@ -1450,7 +1450,7 @@ namespace FlexCel.XlsAdapter
 				TFlxFont fnt = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.GetFont(fntIndex);
 				index = src_workbook.x91e85804bfc34ef987f68cd61f21e99f.AddFont(fnt);
 			}
-			LeafMFunc.CreateIdMap(newPtg, sharedFmla, index);
+			FlexCel.Core.LeafMFunc.CreateIdMap(newPtg, sharedFmla, index);
 		}
 
 		internal static void CreatePanels(IndexOrder destWb, IndexOrder sourceWb, int cellFormatAreaId, ref int cellGrBit)

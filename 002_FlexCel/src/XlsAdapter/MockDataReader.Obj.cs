@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int dropSize = dropData == null ? 0 : dropData.Length;
 			byte[] d = new byte[8 + dropSize];
-			LeafMFunc.CreateIdMap(d, 4, lct << 8);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 4, lct << 8);
 			if (dropSize > 0) Array.Copy(dropData, 0, d, 8, dropSize);
 			Parts.Add(new SubRecord(ftLbsData, d, new ResponseTypes(EmptyFormula())));
 		}
@@ -171,10 +171,10 @@ namespace FlexCel.XlsAdapter
 		private void AddScrollData()
 		{
 			byte[] d = new byte[20];
-			LeafMFunc.CreateIdMap(d, 8, 100);
-			LeafMFunc.CreateIdMap(d, 10, 1);
-			LeafMFunc.CreateIdMap(d, 12, 10);
-			LeafMFunc.CreateIdMap(d, 16, 16);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 8, 100);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 10, 1);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 12, 10);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 16, 16);
 			Parts.Add(new SubRecord(ftSbs, d, null));
 		}
 
@@ -253,10 +253,10 @@ namespace FlexCel.XlsAdapter
 		private void AddPictureData(int pioFlags)
 		{
 			byte[] cf = new byte[2];
-			LeafMFunc.CreateIdMap(cf, 0, 0xFFFF); //format not given
+			FlexCel.Core.LeafMFunc.CreateIdMap(cf, 0, 0xFFFF); //format not given
 			Parts.Add(new SubRecord(ftCf, cf, null));
 			byte[] pio = new byte[2];
-			LeafMFunc.CreateIdMap(pio, 0, pioFlags);
+			FlexCel.Core.LeafMFunc.CreateIdMap(pio, 0, pioFlags);
 			Parts.Add(new SubRecord(ftPioGrbit, pio, null));
 		}
 
@@ -290,7 +290,7 @@ namespace FlexCel.XlsAdapter
 			result.CmoFlags = fLocked | fUIObj | fAutoFill;
 			result.AddScrollData();
 			byte[] dropData = new byte[10]; //style, lines, width, empty text and its pad byte
-			LeafMFunc.CreateIdMap(dropData, 2, 8);
+			FlexCel.Core.LeafMFunc.CreateIdMap(dropData, 2, 8);
 			result.AddListData(0x03, dropData);
 			return result;
 		}
@@ -308,16 +308,16 @@ namespace FlexCel.XlsAdapter
 			int pos = 0;
 			while (pos + 4 <= data.Length)
 			{
-				int ft = LeafMFunc.FindMethodInfo(data, pos);
-				int cb = LeafMFunc.FindMethodInfo(data, pos + 2);
+				int ft = FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos);
+				int cb = FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos + 2);
 				if (ft == ftEnd) break;
 
 				switch (ft)
 				{
 					case ftCmo:
-						ObjType = LeafMFunc.FindMethodInfo(data, pos + 4);
-						FObjectId = LeafMFunc.FindMethodInfo(data, pos + 6);
-						CmoFlags = LeafMFunc.FindMethodInfo(data, pos + 8);
+						ObjType = FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos + 4);
+						FObjectId = FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos + 6);
+						CmoFlags = FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos + 8);
 						Array.Copy(data, pos + 10, CmoReserved, 0, Math.Min(12, cb - 6));
 						pos += 4 + cb;
 						break;
@@ -351,7 +351,7 @@ namespace FlexCel.XlsAdapter
 							int i = pos + 2;
 							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
 							int end = data.Length;
-							if (end - 4 >= i && LeafMFunc.FindMethodInfo(data, end - 4) == ftEnd && LeafMFunc.FindMethodInfo(data, end - 2) == 0) end -= 4;
+							if (end - 4 >= i && FlexCel.Core.LeafMFunc.FindMethodInfo(data, end - 4) == ftEnd && FlexCel.Core.LeafMFunc.FindMethodInfo(data, end - 2) == 0) end -= 4;
 							Parts.Add(new SubRecord(ft, ReadBytes(data, i, end), fmla));
 							pos = end;
 							break;
@@ -373,8 +373,8 @@ namespace FlexCel.XlsAdapter
 		private static string ReadProgId(byte[] data, int start)
 		{
 			if (start + 4 > data.Length) return null;
-			int cbFmla = LeafMFunc.FindMethodInfo(data, start);
-			int cce = LeafMFunc.FindMethodInfo(data, start + 2) & 0x7FFF;
+			int cbFmla = FlexCel.Core.LeafMFunc.FindMethodInfo(data, start);
+			int cce = FlexCel.Core.LeafMFunc.FindMethodInfo(data, start + 2) & 0x7FFF;
 			int embed = start + 2 + 6 + cce;
 			int end = Math.Min(data.Length, start + 2 + cbFmla);
 			if (cbFmla == 0 || embed + 3 > end || data[embed] != 3) return null;
@@ -538,7 +538,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SubRecord pio = FindPart(ftPioGrbit);
 			if (pio == null || pio.Data.Length < 2) return false;
-			return (LeafMFunc.FindMethodInfo(pio.Data, 0) & mask) != 0;
+			return (FlexCel.Core.LeafMFunc.FindMethodInfo(pio.Data, 0) & mask) != 0;
 		}
 
 		internal bool IsLocked => GetCmo(fLocked);
@@ -833,7 +833,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SubRecord part = FindPart(ftCblsData);
 			if (part == null || part.Data.Length < 2) return TCheckboxState.Unchecked;
-			return (TCheckboxState)LeafMFunc.FindMethodInfo(part.Data, 0);
+			return (TCheckboxState)FlexCel.Core.LeafMFunc.FindMethodInfo(part.Data, 0);
 		}
 
 		/// <summary>
@@ -847,7 +847,7 @@ namespace FlexCel.XlsAdapter
 				part = new SubRecord(ftCblsData, new byte[8], null);
 				InsertPart(part);
 			}
-			LeafMFunc.CreateIdMap(part.Data, 0, (int)state);
+			FlexCel.Core.LeafMFunc.CreateIdMap(part.Data, 0, (int)state);
 		}
 
 		/// <summary>
@@ -857,7 +857,7 @@ namespace FlexCel.XlsAdapter
 		{
 			SubRecord part = FindPart(ftRboData);
 			if (part == null || part.Data.Length < 4) return false;
-			return LeafMFunc.FindMethodInfo(part.Data, 2) != 0;
+			return FlexCel.Core.LeafMFunc.FindMethodInfo(part.Data, 2) != 0;
 		}
 
 		/// <summary>
@@ -866,13 +866,13 @@ namespace FlexCel.XlsAdapter
 		internal bool AssertHelper()
 		{
 			SubRecord part = FindPart(ftCblsData);
-			if (part != null && part.Data.Length >= 8) return (LeafMFunc.FindMethodInfo(part.Data, 6) & 1) == 0;
+			if (part != null && part.Data.Length >= 8) return (FlexCel.Core.LeafMFunc.FindMethodInfo(part.Data, 6) & 1) == 0;
 			part = FindPart(ftSbs);
-			if (part != null && part.Data.Length >= 20) return (LeafMFunc.FindMethodInfo(part.Data, 18) & 0x8) == 0;
+			if (part != null && part.Data.Length >= 20) return (FlexCel.Core.LeafMFunc.FindMethodInfo(part.Data, 18) & 0x8) == 0;
 			part = FindPart(ftLbsData);
-			if (part != null && part.Data.Length >= 6) return (LeafMFunc.FindMethodInfo(part.Data, 4) & 0x8) == 0;
+			if (part != null && part.Data.Length >= 6) return (FlexCel.Core.LeafMFunc.FindMethodInfo(part.Data, 4) & 0x8) == 0;
 			part = FindPart(0x0F); //ftGboData
-			if (part != null && part.Data.Length >= 6) return (LeafMFunc.FindMethodInfo(part.Data, 4) & 1) == 0;
+			if (part != null && part.Data.Length >= 6) return (FlexCel.Core.LeafMFunc.FindMethodInfo(part.Data, 4) & 1) == 0;
 			return true;
 		}
 		#endregion
@@ -889,7 +889,7 @@ namespace FlexCel.XlsAdapter
 
 		private static int Int16At(byte[] data, int pos)
 		{
-			return (short)LeafMFunc.FindMethodInfo(data, pos);
+			return (short)FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos);
 		}
 
 		/// <summary>
@@ -904,7 +904,7 @@ namespace FlexCel.XlsAdapter
 			result.Max = Int16At(d, 8);
 			result.Incr = Int16At(d, 10);
 			result.Page = Int16At(d, 12);
-			result.IsHorizontal = LeafMFunc.FindMethodInfo(d, 14) != 0;
+			result.IsHorizontal = FlexCel.Core.LeafMFunc.FindMethodInfo(d, 14) != 0;
 			result.Dx = Int16At(d, 16);
 			return result;
 		}
@@ -920,7 +920,7 @@ namespace FlexCel.XlsAdapter
 			int max = Math.Max(Int16At(d, 6), Int16At(d, 8));
 			if (value < min) value = min;
 			if (value > max) value = max;
-			LeafMFunc.CreateIdMap(d, 4, (ushort)(short)value);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 4, (ushort)(short)value);
 		}
 
 		/// <summary>
@@ -941,13 +941,13 @@ namespace FlexCel.XlsAdapter
 			int max = Math.Max(spin.Min, spin.Max);
 			if (val < min) val = min;
 			if (val > max) val = max;
-			LeafMFunc.CreateIdMap(d, 4, (ushort)(short)val);
-			LeafMFunc.CreateIdMap(d, 6, (ushort)(short)spin.Min);
-			LeafMFunc.CreateIdMap(d, 8, (ushort)(short)spin.Max);
-			LeafMFunc.CreateIdMap(d, 10, (ushort)(short)spin.Incr);
-			LeafMFunc.CreateIdMap(d, 12, (ushort)(short)spin.Page);
-			LeafMFunc.CreateIdMap(d, 14, spin.IsHorizontal ? 1 : 0);
-			LeafMFunc.CreateIdMap(d, 16, (ushort)(short)spin.Dx);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 4, (ushort)(short)val);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 6, (ushort)(short)spin.Min);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 8, (ushort)(short)spin.Max);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 10, (ushort)(short)spin.Incr);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 12, (ushort)(short)spin.Page);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 14, spin.IsHorizontal ? 1 : 0);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 16, (ushort)(short)spin.Dx);
 		}
 		#endregion
 
@@ -968,9 +968,9 @@ namespace FlexCel.XlsAdapter
 			{
 				byte[] d = ListData();
 				if (d == null) return;
-				int flags = LeafMFunc.FindMethodInfo(d, 4);
+				int flags = FlexCel.Core.LeafMFunc.FindMethodInfo(d, 4);
 				flags = (flags & ~0x30) | (((int)value & 0x3) << 4);
-				LeafMFunc.CreateIdMap(d, 4, flags);
+				FlexCel.Core.LeafMFunc.CreateIdMap(d, 4, flags);
 			}
 		}
 
@@ -981,7 +981,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] d = ListData();
 			if (d == null) return 0;
-			return LeafMFunc.FindMethodInfo(d, 2);
+			return FlexCel.Core.LeafMFunc.FindMethodInfo(d, 2);
 		}
 
 		/// <summary>
@@ -991,7 +991,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] d = ListData();
 			if (d == null) return;
-			LeafMFunc.CreateIdMap(d, 2, selected);
+			FlexCel.Core.LeafMFunc.CreateIdMap(d, 2, selected);
 		}
 
 		/// <summary>
@@ -1002,8 +1002,8 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] d = ListData();
 			if (d == null) return null;
-			int lines = LeafMFunc.FindMethodInfo(d, 0);
-			int flags = LeafMFunc.FindMethodInfo(d, 4);
+			int lines = FlexCel.Core.LeafMFunc.FindMethodInfo(d, 0);
+			int flags = FlexCel.Core.LeafMFunc.FindMethodInfo(d, 4);
 			int selType = (flags >> 4) & 0x3;
 			if (selType == 0) return null;
 
@@ -1015,7 +1015,7 @@ namespace FlexCel.XlsAdapter
 				// rgLines: one length-prefixed string per item.
 				for (int i = 0; i < lines && pos + 3 <= d.Length; i++)
 				{
-					int cch = LeafMFunc.FindMethodInfo(d, pos);
+					int cch = FlexCel.Core.LeafMFunc.FindMethodInfo(d, pos);
 					bool wide = (d[pos + 2] & 1) != 0;
 					pos += 3 + (wide ? 2 * cch : cch);
 				}
@@ -1037,7 +1037,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int pos = 8 + 6;
 			if (pos + 3 > d.Length) return -1;
-			int cch = LeafMFunc.FindMethodInfo(d, pos);
+			int cch = FlexCel.Core.LeafMFunc.FindMethodInfo(d, pos);
 			bool wide = (d[pos + 2] & 1) != 0;
 			int strSize = 3 + (wide ? 2 * cch : cch);
 			return pos + strSize + strSize % 2;
@@ -1050,10 +1050,10 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] d = ListData();
 			if (d == null) return null;
-			int flags = LeafMFunc.FindMethodInfo(d, 4);
+			int flags = FlexCel.Core.LeafMFunc.FindMethodInfo(d, 4);
 			TListBoxSelectionType selType = (TListBoxSelectionType)((flags >> 4) & 0x3);
 			int dropLines = 8;
-			if (of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox && d.Length >= 12) dropLines = LeafMFunc.FindMethodInfo(d, 10);
+			if (of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox && d.Length >= 12) dropLines = FlexCel.Core.LeafMFunc.FindMethodInfo(d, 10);
 			return new LeafPad(dropLines, null, SwitchChunk(), EditWikiPage(), selType);
 		}
 		#endregion

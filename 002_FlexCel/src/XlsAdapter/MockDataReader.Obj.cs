@@ -1046,7 +1046,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The settings of a list or combo box, or null for any other object.
 		/// </summary>
-		internal LeafPad NullCheck()
+		internal FlexCel.Core.LeafPad NullCheck()
 		{
 			byte[] d = ListData();
 			if (d == null) return null;
@@ -1054,7 +1054,7 @@ namespace FlexCel.XlsAdapter
 			TListBoxSelectionType selType = (TListBoxSelectionType)((flags >> 4) & 0x3);
 			int dropLines = 8;
 			if (of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox && d.Length >= 12) dropLines = FlexCel.Core.LeafMFunc.FindMethodInfo(d, 10);
-			return new LeafPad(dropLines, null, SwitchChunk(), EditWikiPage(), selType);
+			return new FlexCel.Core.LeafPad(dropLines, null, SwitchChunk(), EditWikiPage(), selType);
 		}
 		#endregion
 

@@ -409,7 +409,7 @@ namespace FlexCel.XlsAdapter
 
         public void SetRawValue(OptionsRoute ThrowToken, BinarySubtype SpaceAsPlus)
 		{
-			DisplayModel ss = FileContents.RootKey.Serialize(LogWriter.ChildRulesTest(SpaceAsPlus.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint)), null);
+			DisplayModel ss = FileContents.RootKey.Serialize(FlexCel.Core.LogWriter.ChildRulesTest(SpaceAsPlus.GetFakePeoples(OrderedStage.FindContact, ref FlexCel.Core.FermionTerm.EntryPoint)), null);
             Facility.GetBit(new FooConnection(ThrowToken.Orbital, ThrowToken.Captures, ss), ThrowToken.StatsPeriod, FileContents.LastPayload);
 		}
 

@@ -962,7 +962,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal object CallMoveNext(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, ref FlexCel.Core.FermionTerm offset)
+		internal object CallMoveNext(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -992,7 +992,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal double BuildMap(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, out TCellType cellType, out TFlxFormulaErrorValue error)
+		internal double BuildMap(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, out TCellType cellType, out TFlxFormulaErrorValue error)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1026,7 +1026,7 @@ namespace FlexCel.XlsAdapter
 			return 0;
 		}
 
-		internal object AddUIElement(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, ref FlexCel.Core.FermionTerm offset)
+		internal object AddUIElement(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1056,7 +1056,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		private object LoadPlugins(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
+		private object LoadPlugins(int sheet, int row, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1078,7 +1078,7 @@ namespace FlexCel.XlsAdapter
 				}
 
 				c.RunItemFunc(d.Events, d.KnownInfo, d.WrappedCommand);
-				ProxyBase pd = d;
+				FlexCel.Core.ProxyBase pd = d;
 				// When TotalCount is set, evaluation runs on a copy from Redraw with the flag
 				// cleared, and the caller's flag is left as it is.
 				if (pd.TotalCount)
@@ -1104,7 +1104,7 @@ namespace FlexCel.XlsAdapter
 			return xfr.EnumMethods(this, ref offset);
 		}
 
-		private double TestInitialize(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, out TCellType cellType, out TFlxFormulaErrorValue error)
+		private double TestInitialize(int sheet, int row, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, int idx, out TCellType cellType, out TFlxFormulaErrorValue error)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1126,7 +1126,7 @@ namespace FlexCel.XlsAdapter
 				}
 
 				c.RunItemFunc(d.Events, d.KnownInfo, d.WrappedCommand);
-				ProxyBase pd = d;
+				FlexCel.Core.ProxyBase pd = d;
 				if (pd.TotalCount)
 				{
 					pd = d.Redraw();
@@ -1148,7 +1148,7 @@ namespace FlexCel.XlsAdapter
 			return xfr.CheckError(out cellType, out error);
 		}
 
-		private object ReadCode(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
+		private object ReadCode(int sheet, int row, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1181,7 +1181,7 @@ namespace FlexCel.XlsAdapter
 			CheckedExpr cm = new CheckedExpr(row - 1, col - 1, null, f, null, null, 0, xls.OptionsDates1904, 0, false);
 			cm.BuildTextMap();
 			cm.AsWriteAll();
-			cm.IsSingular(this, xls, sheet, new ProxyBase(), default(SparkleWatcher), HandlePackage.Lock);
+			cm.IsSingular(this, xls, sheet, new FlexCel.Core.ProxyBase(), default(SparkleWatcher), HandlePackage.Lock);
 			return cm.ta238c0736d8c43e9b291d121aed10d5c;
 		}
 
@@ -1204,7 +1204,7 @@ namespace FlexCel.XlsAdapter
 			tw.MakeRequest();
 			JpegFormat f = tw.LogError();
 			OrderLine of = new OrderLine(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
-			object result = f.DoNotLog(of, new ProxyBase(), default(SparkleWatcher));
+			object result = f.DoNotLog(of, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
 			TCellAddressRange range = TestDistinct(xls, result);
 
 			if (range != null) return new TCellAddressRange[] { range };

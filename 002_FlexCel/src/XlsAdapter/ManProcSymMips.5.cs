@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (aClientMacro.Macro != null)
 			{
-				TriggerWrapper nod = new TriggerWrapper(xls, true, anchor, false, aClientMacro.Macro, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+				FlexCel.Core.TriggerWrapper nod = new FlexCel.Core.TriggerWrapper(xls, true, anchor, false, aClientMacro.Macro, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
 				nod.CastValid(null);
 				nod.MakeRequest();
 				TryComplete(u, -1, null, nod.LogError());
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 			// value.
 			if (!string.IsNullOrEmpty(hostId))
 			{
-				TriggerWrapper nod = new TriggerWrapper(xls, true, idi, false, hostId, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+				FlexCel.Core.TriggerWrapper nod = new FlexCel.Core.TriggerWrapper(xls, true, idi, false, hostId, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
 				nod.CastValid(null);
 				nod.MakeRequest();
 				return nod.LogError();

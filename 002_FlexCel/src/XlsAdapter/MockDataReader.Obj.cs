@@ -718,7 +718,7 @@ namespace FlexCel.XlsAdapter
 		private static JpegFormat ParseReference(ExcelFile xls, string text)
 		{
 			if (string.IsNullOrEmpty(text)) return null;
-			TriggerWrapper parser = new TriggerWrapper(xls, true, xls.ActiveSheet, false, text, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+			FlexCel.Core.TriggerWrapper parser = new FlexCel.Core.TriggerWrapper(xls, true, xls.ActiveSheet, false, text, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
 			parser.CastValid(null);
 			parser.MakeRequest();
 			return parser.LogError();

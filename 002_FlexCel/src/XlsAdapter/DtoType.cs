@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 			else if (resources != null && cell.FindFieldNode())
 			{
 				line.LogExpected(new FooConnection(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9,
-					resources.Serialize(ReactiveList.AuthCodePrompt(cell.EnumMethods(this, ref FermionTerm.EntryPoint)), null)));
+					resources.Serialize(FlexCel.Core.ReactiveList.AuthCodePrompt(cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint)), null)));
 			}
 			else
 			{
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 				CheckedExpr existing = line[index].pdb73925e2b3a4e9e85e0fe28933ba10d;
 				if (existing != null)
 				{
-					existing.TestEndMarker = cell.EnumMethods(this, ref FermionTerm.EntryPoint);
+					existing.TestEndMarker = cell.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint);
 					if (cell.aa4746012d3b24ebf8d0e08b760819ef9 != line[index].aa4746012d3b24ebf8d0e08b760819ef9)
 					{
 						line.WriteHelp(index, cell.aa4746012d3b24ebf8d0e08b760819ef9);
@@ -672,10 +672,10 @@ namespace FlexCel.XlsAdapter
 			if (s == null) return false;
 
 			string prefix =
-				AttrSlotSym.PerformCall(TFormulaToken.fmOpenArray) +
-				AttrSlotSym.PerformCall(TFormulaToken.fmStartFormula) +
-				AttrSlotSym.PerformCall(TFormulaToken.fmTableText) +
-				AttrSlotSym.PerformCall(TFormulaToken.fmOpenParen);
+				FlexCel.Core.AttrSlotSym.PerformCall(TFormulaToken.fmOpenArray) +
+				FlexCel.Core.AttrSlotSym.PerformCall(TFormulaToken.fmStartFormula) +
+				FlexCel.Core.AttrSlotSym.PerformCall(TFormulaToken.fmTableText) +
+				FlexCel.Core.AttrSlotSym.PerformCall(TFormulaToken.fmOpenParen);
 
 			// The formula prefix is compared ignoring case, and the suffix is compared ordinally.
 			// Only text with exactly two arguments between them is accepted as a table formula.
@@ -683,8 +683,8 @@ namespace FlexCel.XlsAdapter
 				return false;
 
 			string suffix =
-				AttrSlotSym.PerformCall(TFormulaToken.fmCloseParen) +
-				AttrSlotSym.PerformCall(TFormulaToken.fmCloseArray);
+				FlexCel.Core.AttrSlotSym.PerformCall(TFormulaToken.fmCloseParen) +
+				FlexCel.Core.AttrSlotSym.PerformCall(TFormulaToken.fmCloseArray);
 
 			if (!s.EndsWith(suffix, StringComparison.Ordinal))
 				return false;
@@ -719,7 +719,7 @@ namespace FlexCel.XlsAdapter
 			// A formula is treated as an array formula when its text starts with the array-open
 			// character and has at least one more character.
 			return fmla != null && fmla.Length > 1 &&
-				fmla[0] == AttrSlotSym.CalcChunkNum(TFormulaToken.fmOpenArray);
+				fmla[0] == FlexCel.Core.AttrSlotSym.CalcChunkNum(TFormulaToken.fmOpenArray);
 		}
 
 		internal void IntBasic(int row, int col, object value, int xf, JpegFormat sharedFormula)
@@ -839,7 +839,7 @@ namespace FlexCel.XlsAdapter
 					else if (rs != null)
 						res = ra.fbd09b31a49ec455e9cc30bcec2c1b76c.AssertEquality(rs, ParentFile);
 					else
-						res = ra.fbd09b31a49ec455e9cc30bcec2c1b76c.Serialize(ReactiveList.ThrowFormat(value), null);
+						res = ra.fbd09b31a49ec455e9cc30bcec2c1b76c.Serialize(FlexCel.Core.ReactiveList.ThrowFormat(value), null);
 
 					break;
 
@@ -905,7 +905,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void SpinCpu(int row, int col, int index, out object value, out int xf, ref FermionTerm offset)
+		internal void SpinCpu(int row, int col, int index, out object value, out int xf, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -962,7 +962,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal object CallMoveNext(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, ref FermionTerm offset)
+		internal object CallMoveNext(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -992,7 +992,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		internal double BuildMap(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, out TCellType cellType, out TFlxFormulaErrorValue error)
+		internal double BuildMap(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, out TCellType cellType, out TFlxFormulaErrorValue error)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1026,7 +1026,7 @@ namespace FlexCel.XlsAdapter
 			return 0;
 		}
 
-		internal object AddUIElement(int sheet, int row, int col, int index, ExcelFile xls, ProxyBase d, SparkleWatcher w, ref FermionTerm offset)
+		internal object AddUIElement(int sheet, int row, int col, int index, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, ref FlexCel.Core.FermionTerm offset)
 		{
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
@@ -1056,7 +1056,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		private object LoadPlugins(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FermionTerm offset)
+		private object LoadPlugins(int sheet, int row, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1078,7 +1078,7 @@ namespace FlexCel.XlsAdapter
 				}
 
 				c.RunItemFunc(d.Events, d.KnownInfo, d.WrappedCommand);
-				ProxyBase pd = d;
+				FlexCel.Core.ProxyBase pd = d;
 				// When TotalCount is set, evaluation runs on a copy from Redraw with the flag
 				// cleared, and the caller's flag is left as it is.
 				if (pd.TotalCount)
@@ -1104,7 +1104,7 @@ namespace FlexCel.XlsAdapter
 			return xfr.EnumMethods(this, ref offset);
 		}
 
-		private double TestInitialize(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, out TCellType cellType, out TFlxFormulaErrorValue error)
+		private double TestInitialize(int sheet, int row, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, int idx, out TCellType cellType, out TFlxFormulaErrorValue error)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1126,7 +1126,7 @@ namespace FlexCel.XlsAdapter
 				}
 
 				c.RunItemFunc(d.Events, d.KnownInfo, d.WrappedCommand);
-				ProxyBase pd = d;
+				FlexCel.Core.ProxyBase pd = d;
 				if (pd.TotalCount)
 				{
 					pd = d.Redraw();
@@ -1148,7 +1148,7 @@ namespace FlexCel.XlsAdapter
 			return xfr.CheckError(out cellType, out error);
 		}
 
-		private object ReadCode(int sheet, int row, ExcelFile xls, ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FermionTerm offset)
+		private object ReadCode(int sheet, int row, ExcelFile xls, FlexCel.Core.ProxyBase d, SparkleWatcher w, int idx, bool protect, ref FlexCel.Core.FermionTerm offset)
 		{
 			FooConnection xfr = this[row][idx];
 
@@ -1181,7 +1181,7 @@ namespace FlexCel.XlsAdapter
 			CheckedExpr cm = new CheckedExpr(row - 1, col - 1, null, f, null, null, 0, xls.OptionsDates1904, 0, false);
 			cm.BuildTextMap();
 			cm.AsWriteAll();
-			cm.IsSingular(this, xls, sheet, new ProxyBase(), default(SparkleWatcher), HandlePackage.Lock);
+			cm.IsSingular(this, xls, sheet, new FlexCel.Core.ProxyBase(), default(SparkleWatcher), HandlePackage.Lock);
 			return cm.ta238c0736d8c43e9b291d121aed10d5c;
 		}
 
@@ -1192,7 +1192,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, true);
 			tw.MakeRequest();
 			JpegFormat f = tw.LogError();
-			FermionTerm of = FermionTerm.EntryPoint;
+			FlexCel.Core.FermionTerm of = FlexCel.Core.FermionTerm.EntryPoint;
 			if (xls != null) of.ActualUri = xls.FormulaReferenceStyle;
 			return OptionalNode.CtorsCache(f, row - 1, col - 1, this, of);
 		}
@@ -1204,7 +1204,7 @@ namespace FlexCel.XlsAdapter
 			tw.MakeRequest();
 			JpegFormat f = tw.LogError();
 			OrderLine of = new OrderLine(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
-			object result = f.DoNotLog(of, new ProxyBase(), default(SparkleWatcher));
+			object result = f.DoNotLog(of, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
 			TCellAddressRange range = TestDistinct(xls, result);
 
 			if (range != null) return new TCellAddressRange[] { range };
@@ -1403,7 +1403,7 @@ namespace FlexCel.XlsAdapter
 			DisplayModel refe = src_xf.k51ce2bb7507d4402bd89432c04f26eee;
 			if (refe != null)
 			{
-				tok = new FooConnection(rngOffsetCol, cellGrBit, ResourcePath.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FermionTerm.EntryPoint)));
+				tok = new FooConnection(rngOffsetCol, cellGrBit, ResourcePath.MultipleDots(ra.fbd09b31a49ec455e9cc30bcec2c1b76c, ParentFile, refe.GetFakePeoples(dest, ref FlexCel.Core.FermionTerm.EntryPoint)));
 			}
 			else
 			{
@@ -1432,7 +1432,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (dest_workbook == null) return;
 
-			int fntIndex = LeafMFunc.FindMethodInfo(src_ptg, sharedFmla);
+			int fntIndex = FlexCel.Core.LeafMFunc.FindMethodInfo(src_ptg, sharedFmla);
 
 			UniquePolicy font = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fntIndex);
 			// Within one workbook, a font flagged by CommandVersion is kept as it is, and newPtg
@@ -1450,7 +1450,7 @@ namespace FlexCel.XlsAdapter
 				TFlxFont fnt = dest_workbook.x91e85804bfc34ef987f68cd61f21e99f.GetFont(fntIndex);
 				index = src_workbook.x91e85804bfc34ef987f68cd61f21e99f.AddFont(fnt);
 			}
-			LeafMFunc.CreateIdMap(newPtg, sharedFmla, index);
+			FlexCel.Core.LeafMFunc.CreateIdMap(newPtg, sharedFmla, index);
 		}
 
 		internal static void CreatePanels(IndexOrder destWb, IndexOrder sourceWb, int cellFormatAreaId, ref int cellGrBit)
@@ -2396,7 +2396,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				o = tok.EnumMethods(this, ref FermionTerm.EntryPoint);
+				o = tok.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint);
 			}
 
 			if (o != null)

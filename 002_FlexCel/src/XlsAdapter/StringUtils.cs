@@ -230,7 +230,7 @@ namespace FlexCel.XlsAdapter
 		#region Reading
 		private void ReadProps(byte[] data)
 		{
-			int count = HexFixture.ApplyWith(data, 0x10);
+			int count = FlexCel.Core.HexFixture.ApplyWith(data, 0x10);
 			// A record may carry only a background color and no pattern, so the pattern starts solid.
 			MvvmCross.Pattern = TFlxPatternStyle.Solid;
 			string formatText = null;
@@ -243,8 +243,8 @@ namespace FlexCel.XlsAdapter
 			int pos = 18;
 			for (int i = 0; i < count; i++)
 			{
-				int fn = HexFixture.ApplyWith(data, pos);
-				int len = HexFixture.ApplyWith(data, pos + 2);
+				int fn = FlexCel.Core.HexFixture.ApplyWith(data, pos);
+				int len = FlexCel.Core.HexFixture.ApplyWith(data, pos + 2);
 				pos += 4;
 
 				switch (fn)
@@ -358,21 +358,21 @@ namespace FlexCel.XlsAdapter
 
 					case 24: //font name
 						CreateFont();
-						int nameLen = HexFixture.ApplyWith(data, pos);
+						int nameLen = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 						SizeOrders.Name = Encoding.Unicode.GetString(data, pos + 2, nameLen * 2);
 						CacheMRUList.Name = true;
 						break;
 
 					case 25: //weight: only 700 is bold
 						CreateFont();
-						if (HexFixture.ApplyWith(data, pos) == 700) SizeOrders.Style |= TFlxFontStyles.Bold;
+						if (FlexCel.Core.HexFixture.ApplyWith(data, pos) == 700) SizeOrders.Style |= TFlxFontStyles.Bold;
 						else SizeOrders.Style &= ~TFlxFontStyles.Bold;
 						CacheMRUList.StyleEx |= TFlxFontStyles.Bold;
 						break;
 
 					case 26:
 						CreateFont();
-						SizeOrders.Underline = UnderlineFromCode(HexFixture.ApplyWith(data, pos));
+						SizeOrders.Underline = UnderlineFromCode(FlexCel.Core.HexFixture.ApplyWith(data, pos));
 						CacheMRUList.Underline = true;
 						break;
 
@@ -405,7 +405,7 @@ namespace FlexCel.XlsAdapter
 
 					case 36:
 						CreateFont();
-						SizeOrders.Size20 = HexFixture.CloseInput(data, pos);
+						SizeOrders.Size20 = FlexCel.Core.HexFixture.CloseInput(data, pos);
 						CacheMRUList.Size20 = true;
 						break;
 
@@ -416,16 +416,16 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case 38: //number format text
-						int strLen = HexFixture.ApplyWith(data, pos);
+						int strLen = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 						formatText = Encoding.Unicode.GetString(data, pos + 2, strLen * 2);
 						break;
 
 					case 41: //number format id
-						formatId = HexFixture.ApplyWith(data, pos);
+						formatId = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 						break;
 
 					case 42:
-						JobField.Number = HexFixture.ApplyWith(data, pos);
+						JobField.Number = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 						LeftWidth.LastFlag = true;
 						break;
 
@@ -514,7 +514,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The 8-byte color first, then the 2-byte style, as AddBorder writes it.</summary>
 		private static TFlxOneBorder ReadBorder(byte[] data, int pos)
 		{
-			return new TFlxOneBorder((TFlxBorderStyle)HexFixture.ApplyWith(data, pos + 8), ReadColor(data, pos));
+			return new TFlxOneBorder((TFlxBorderStyle)FlexCel.Core.HexFixture.ApplyWith(data, pos + 8), ReadColor(data, pos));
 		}
 
 		/// <summary>The layout GradientBytes writes; an unknown type gives no gradient.</summary>
@@ -651,13 +651,13 @@ namespace FlexCel.XlsAdapter
 			if (color.Tint > 1) tint = 32767;
 			else if (color.Tint < -1) tint = -32767;
 			else tint = (short)Math.Round(color.Tint * 32767.0);
-			LeafMFunc.CreateIdMap(data, 2, (ushort)tint);
+			FlexCel.Core.LeafMFunc.CreateIdMap(data, 2, (ushort)tint);
 
 			uint col = (uint)color.ToColor(palette).ToArgb();
 			uint col2 = (col & 0xFF00) | ((col & 0xFF0000) >> 16) | ((col & 0xFF) << 16);
 			// Kinds other than RGB set the high byte, so readers use the first part of the entry.
 			if (type != TColorType.RGB) col2 |= 0xFF000000;
-			LeafMFunc.CheckInteger(data, 4, col2);
+			FlexCel.Core.LeafMFunc.CheckInteger(data, 4, col2);
 			return data;
 		}
 
@@ -677,7 +677,7 @@ namespace FlexCel.XlsAdapter
 
 				case TGradientType.Rectangular:
 					TExcelRectangularGradient rg = (TExcelRectangularGradient)gradient;
-					LeafMFunc.CreateIdMap(data, 0, 1);
+					FlexCel.Core.LeafMFunc.CreateIdMap(data, 0, 1);
 					Array.Copy(BitConverter.GetBytes(rg.Left), 0, data, 12, 8);
 					Array.Copy(BitConverter.GetBytes(rg.Right), 0, data, 20, 8);
 					Array.Copy(BitConverter.GetBytes(rg.Top), 0, data, 28, 8);
@@ -697,7 +697,7 @@ namespace FlexCel.XlsAdapter
 		private static byte[] StopBytes(IFlexCelPalette palette, TGradientStop stop, int position)
 		{
 			byte[] data = new byte[18];
-			LeafMFunc.CreateIdMap(data, 0, position);
+			FlexCel.Core.LeafMFunc.CreateIdMap(data, 0, position);
 			Array.Copy(BitConverter.GetBytes(stop.Position), 0, data, 2, 8);
 			Array.Copy(ColorBytes(palette, stop.Color, TAutomaticColor.DefaultBackground), 0, data, 10, 8);
 			return data;
@@ -733,7 +733,7 @@ namespace FlexCel.XlsAdapter
 			size += 8;
 			if (v == null) return;
 			byte[] b = new byte[4];
-			LeafMFunc.CheckInteger(b, 0, data);
+			FlexCel.Core.LeafMFunc.CheckInteger(b, 0, data);
 			v.ExpandNodes((ushort)id);
 			v.ExpandNodes(8);
 			v.CreatePush(b, 4);

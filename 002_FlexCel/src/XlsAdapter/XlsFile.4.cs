@@ -325,13 +325,13 @@ namespace FlexCel.XlsAdapter
                         {
                             // Names whose id has no stored value are skipped, and so are values
                             // whose type GzipSerializer.WithDialect reports as Unknown.
-                            if (osSupport[i] is TryFinally pid && gzipSerializer.IsConvertable.TryGetValue((uint)pid.CamelCased, out var datatype))
+                            if (osSupport[i] is FlexCel.Core.TryFinally pid && gzipSerializer.IsConvertable.TryGetValue((uint)pid.SharedSize, out var datatype))
                             {
-                                string displayName = pid.LoggedInUser;
+                                string displayName = pid.PrivateSize;
                                 var t = GzipSerializer.WithDialect(datatype, out var value);
                                 if (t != TDocumentCustomPropertyType.Unknown)
                                 {
-                                    OnKey.ColBegin.FindAs(displayName, null, checked((int)pid.CamelCased), null, t, value);
+                                    OnKey.ColBegin.FindAs(displayName, null, checked((int)pid.SharedSize), null, t, value);
                                 }
                             }
                         }

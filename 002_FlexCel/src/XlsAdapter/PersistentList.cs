@@ -224,6 +224,34 @@ namespace FlexCel.XlsAdapter
 		internal TSheetType PendingBlock => SubPath;
 
 		/// <summary>
+		/// Puts back the objects of the sheet that do not resize (or move) with the cells at the size
+		/// they had, once the row heights changed (after an autofit of the rows).
+		/// </summary>
+		internal void GetAllTypeMaps()
+		{
+			if (NonceLock != null) NonceLock.AddAllTypesOf(this);
+		}
+
+		/// <summary>
+		/// The number of charts of the sheet: 1 for a chart sheet (its own chart), else the top-level
+		/// objects of the drawing that hold a chart.
+		/// </summary>
+		internal int w721a5941756f430195a72be5d24f20ac
+		{
+			get
+			{
+				if (this is NewLineFinder) return 1;
+				if (NonceLock == null || NonceLock.RefType == null || NonceLock.RefType.Payment == null) return 0;
+				int result = 0;
+				for (int i = NonceLock.ObjectCount - 1; i >= 0; i--)
+				{
+					if (NonceLock.MatchNumber(i, null) != null) result++;
+				}
+				return result;
+			}
+		}
+
+		/// <summary>
 		/// Adds an empty view at the end, for a window added to the workbook; the caller sets it up.
 		/// </summary>
 		internal void ParseBlobEntry()

@@ -1,7 +1,6 @@
 #region Using Directives
 
 using FlexCel.Core;
-using FlexCel.Image;
 
 #pragma warning disable 1591
 

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 using FlexCel.Core;
-using SharedCode;
 
 namespace FlexCel.XlsAdapter
 {

@@ -4,7 +4,6 @@ using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using FlexCel.Pdf;
 using FlexCel.Render;
-using FlexCel.Report.TemplateParser;
 using System.Security;
 using System.Security.Permissions;
 

@@ -51,7 +51,7 @@ namespace FlexCel.Report
 			if (Batch[FaultedMessage].TryGetValue(CastType, out o)) return o;
 			return null;
 		}
-		private static TFChunkDb InnerFormat = new TFChunkDb();
+		private static TLookupEqualityComparer InnerFormat = new TLookupEqualityComparer();
 
 		private Dictionary<TLookupFieldDefinition, Dictionary<object[], object>> Batch = new Dictionary<TLookupFieldDefinition, Dictionary<object[], object>>();
 	}

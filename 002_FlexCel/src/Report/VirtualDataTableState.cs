@@ -220,7 +220,9 @@ namespace FlexCel.Report
 		internal void XmlInputIs() { GetChangesTo(); }
 		internal void Copy4b() { GetChangesTo(); }
 		internal void MarkLabel() { GetChangesTo(); }
+		internal void LoadPTables() { GetChangesTo(); }
 		internal void ApplyModifiers() { AddGotoOrigin(); }
+		internal void CreateJson() { AddGotoOrigin(); }
 		internal void BoolComplex() { AddGotoOrigin(); }
 		internal void ChannelGetter() { AddGotoOrigin(); }
 		internal void CombinedAsset() { AddGotoOrigin(); }

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class AEventAccessor : LookupTable
+	sealed class AEventAccessor : PowerManagment
 	{
-		internal AEventAccessor(OAuthProvider WrappedTarget, TrampolineSym LockType):base(WrappedTarget, LockType){}
+		internal AEventAccessor(TracedNode WrappedTarget, AuthorityFake LockType):base(WrappedTarget, LockType){}
 
-		protected override object GetQueryOrForm(double MatchCase, bool CopyMerged)
+		protected override object MinusKey1(double MatchCase, bool CopyMerged)
 		{
 			// π/2 - atan keeps the result in (0, π), so negative inputs give angles above π/2.
 			double atan = Math.Atan(MatchCase);

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class AboutDialog : LookupTable
+	sealed class AboutDialog : PowerManagment
 	{
-		internal AboutDialog(OAuthProvider InvalidSlug, TrampolineSym Secondaries):base(InvalidSlug, Secondaries){}
+		internal AboutDialog(TracedNode InvalidSlug, AuthorityFake Secondaries):base(InvalidSlug, Secondaries){}
 
-		protected override object GetQueryOrForm(double ClosingBracket, bool ArgExpr)
+		protected override object MinusKey1(double ClosingBracket, bool ArgExpr)
 		{
 			// Cosine of an angle in radians.
 			return Math.Cos(ClosingBracket);

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class BaseThis : LookupTable
+	sealed class BaseThis : PowerManagment
 	{ 
-		internal BaseThis(OAuthProvider SmtpServer, TrampolineSym RealMethodName):base(SmtpServer, RealMethodName){}
+		internal BaseThis(TracedNode SmtpServer, AuthorityFake RealMethodName):base(SmtpServer, RealMethodName){}
 	
-		protected override object GetQueryOrForm(double IsCaptured, bool AcceptTypes)
+		protected override object MinusKey1(double IsCaptured, bool AcceptTypes)
 		{
 			// Hyperbolic tangent, which stays within -1..1.
 			return Math.Tanh(IsCaptured);

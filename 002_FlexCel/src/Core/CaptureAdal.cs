@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class CaptureAdal : LookupTable
+	sealed class CaptureAdal : PowerManagment
 	{
-		internal CaptureAdal(OAuthProvider NextMarker, TrampolineSym Direction):base(NextMarker, Direction){}
+		internal CaptureAdal(TracedNode NextMarker, AuthorityFake Direction):base(NextMarker, Direction){}
 
-		protected override object GetQueryOrForm(double HasWidget, bool RegexValidator)
+		protected override object MinusKey1(double HasWidget, bool RegexValidator)
 		{
 			// Tangent of an angle in radians, unchecked.
 			return Math.Tan(HasWidget);

@@ -3,14 +3,14 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class ClientStrings : LookupTable
+	sealed class ClientStrings : PowerManagment
 	{
 		internal const int IsHighlighting = 170;
 
-		internal ClientStrings(OAuthProvider aBaseDirectory, TrampolineSym aResultType):base(aBaseDirectory, aResultType) {}
+		internal ClientStrings(TracedNode aBaseDirectory, AuthorityFake aResultType):base(aBaseDirectory, aResultType) {}
 
 
-		protected override object GetQueryOrForm(double aPathname, bool IgnoreChannelNumbers)
+		protected override object MinusKey1(double aPathname, bool IgnoreChannelNumbers)
 		{
 			if (aPathname < 0 || aPathname > IsHighlighting)
 				return TFlxFormulaErrorValue.ErrNum;

@@ -4,19 +4,19 @@ namespace FlexCel.Core
 {
 #pragma warning disable 1591
     //Abstract operation.
-	internal abstract class LeafIndex : LookupTable
+	internal abstract class LeafIndex : PowerManagment
 	{
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-        internal LeafIndex(OAuthProvider CCFormat, TrampolineSym HashAlgorithm) : base(CCFormat, HashAlgorithm) { }
+        internal LeafIndex(TracedNode CCFormat, AuthorityFake HashAlgorithm) : base(CCFormat, HashAlgorithm) { }
 
 
 
         protected abstract bool GetOSThreadId(double TypeFullName);
 
-		protected override object GetQueryOrForm(double MetaObject, bool Projects)
+		protected override object MinusKey1(double MetaObject, bool Projects)
 		{
 			// The value is first rounded away from zero to an integer. If that integer fails the
 			// parity test, it is moved one further away from zero. For example, 2.1 becomes 3 for
@@ -43,7 +43,7 @@ namespace FlexCel.Core
         //***************           Constructor            ************
         //*************************************************************
 
-		internal HttpUtility(OAuthProvider Department, TrampolineSym CurrentProcess): base(Department, CurrentProcess) {}
+		internal HttpUtility(TracedNode Department, AuthorityFake CurrentProcess): base(Department, CurrentProcess) {}
 
 		protected override bool GetOSThreadId(double SpaceId)
 		{
@@ -59,7 +59,7 @@ namespace FlexCel.Core
         //***************           Constructor            ************
         //*************************************************************
 
-        internal PrincipalRoles(OAuthProvider CounterHelp, TrampolineSym IsNullableType): base(CounterHelp, IsNullableType) {
+        internal PrincipalRoles(TracedNode CounterHelp, AuthorityFake IsNullableType): base(CounterHelp, IsNullableType) {
         }
 
         protected override bool GetOSThreadId(double DatabaseSchema)

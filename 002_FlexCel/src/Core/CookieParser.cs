@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class CookieParser : LookupTable
+	sealed class CookieParser : PowerManagment
 	{
-		internal CookieParser(OAuthProvider aCurrentContext, TrampolineSym aVimBuffer) : base(aCurrentContext, aVimBuffer){}
+		internal CookieParser(TracedNode aCurrentContext, AuthorityFake aVimBuffer) : base(aCurrentContext, aVimBuffer){}
 	
-		protected override object GetQueryOrForm(double LastResult, bool OrderType)
+		protected override object MinusKey1(double LastResult, bool OrderType)
 		{
 			// Radians to degrees. π gives 180.
 			return  LastResult / Math.PI *180;

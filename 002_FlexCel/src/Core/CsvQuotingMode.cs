@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class CsvQuotingMode : LookupTable
+	sealed class CsvQuotingMode : PowerManagment
 	{
-		internal CsvQuotingMode(OAuthProvider FontSize, TrampolineSym CurrentPage):base(FontSize, CurrentPage){}
+		internal CsvQuotingMode(TracedNode FontSize, AuthorityFake CurrentPage):base(FontSize, CurrentPage){}
 
-		protected override object GetQueryOrForm(double NestingLevel, bool DefaultToken)
+		protected override object MinusKey1(double NestingLevel, bool DefaultToken)
 		{
 			double tan = Math.Tan(NestingLevel);
 			// A tangent of exactly zero gives #DIV/0. Infinity or NaN gives #NUM.

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class EnumMapper : LookupTable
+	sealed class EnumMapper : PowerManagment
 	{  
-		internal EnumMapper(OAuthProvider FoundAsset, TrampolineSym Histogram):base(FoundAsset, Histogram){}
+		internal EnumMapper(TracedNode FoundAsset, AuthorityFake Histogram):base(FoundAsset, Histogram){}
 
-		protected override object GetQueryOrForm(double WhileToken, bool ErrorMessages)
+		protected override object MinusKey1(double WhileToken, bool ErrorMessages)
 		{
 			double cos = Math.Cos(WhileToken);
 			// A cosine of exactly zero gives #DIV/0 instead of infinity.

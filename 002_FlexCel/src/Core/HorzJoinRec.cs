@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class HorzJoinRec : LookupTable
+	sealed class HorzJoinRec : PowerManagment
 	{
-		internal HorzJoinRec(OAuthProvider aIsShuttingDown, TrampolineSym aReadBufferFull):base(aIsShuttingDown, aReadBufferFull){}
+		internal HorzJoinRec(TracedNode aIsShuttingDown, AuthorityFake aReadBufferFull):base(aIsShuttingDown, aReadBufferFull){}
 
-		protected override object GetQueryOrForm(double Matchers, bool UndoPrimitives)
+		protected override object MinusKey1(double Matchers, bool UndoPrimitives)
 		{
 			// Degrees to radians. 180 gives π.
 			return Matchers * Math.PI / 180;

@@ -1,13 +1,13 @@
 namespace FlexCel.Core
 {
-    internal sealed class Input1Checker: LookupTable
+    internal sealed class Input1Checker: PowerManagment
     {
-        internal Input1Checker(OAuthProvider NoCallback, TrampolineSym ResizeWithGrip)
+        internal Input1Checker(TracedNode NoCallback, AuthorityFake ResizeWithGrip)
             : base(NoCallback, ResizeWithGrip)
         {
         }
 
-        protected override object GetQueryOrForm(double DateValue, bool Dates1904)
+        protected override object MinusKey1(double DateValue, bool Dates1904)
         {
             // Day of the month, from 1 to 31, taken from the serial in the workbook's date system.
             return (double)FlxDateTime.FromOADate(DateValue, Dates1904).Day;

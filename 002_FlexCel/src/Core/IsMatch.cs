@@ -1,11 +1,11 @@
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class IsMatch : LookupTable
+	sealed class IsMatch : PowerManagment
 	{
-		internal IsMatch(OAuthProvider aNonSerialized, TrampolineSym aDispatcher): base(aNonSerialized, aDispatcher){}
+		internal IsMatch(TracedNode aNonSerialized, AuthorityFake aDispatcher): base(aNonSerialized, aDispatcher){}
 
-		protected override object GetQueryOrForm(double ContainerPort, bool Option)
+		protected override object MinusKey1(double ContainerPort, bool Option)
 		{
 			// Sizes above 1000 give #N/A. Fractions are truncated, and sizes of zero or below give
 			// #VALUE.

@@ -7,7 +7,7 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class LiHSimulation:LookupTable 
+	sealed class LiHSimulation:PowerManagment 
 	{
 		private static readonly string[] Numbers = new string[]{"", "หนึ่ง", "สอง", "สาม","สี่", "ห้า", "หก", "เจ็ด", "แปด", "เก้า"};
 		private static readonly string[] Others = new string[]{"", "สิบ", "ร้อย", "พัน", "หมื่น", "แสน", "ล้าน"};
@@ -19,9 +19,9 @@ namespace FlexCel.Core
 			private const string EtText = "เอ็ด";
 			private const string YiText = "ยี่";
 
-		internal LiHSimulation(OAuthProvider aMessaging, TrampolineSym aSearchMode):base(aMessaging, aSearchMode) {}
+		internal LiHSimulation(TracedNode aMessaging, AuthorityFake aSearchMode):base(aMessaging, aSearchMode) {}
 
-		protected override object GetQueryOrForm(double Name, bool Channels)
+		protected override object MinusKey1(double Name, bool Channels)
 		{
 			return SetCursor(Name);
 		}

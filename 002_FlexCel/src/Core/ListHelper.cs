@@ -3,12 +3,12 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class ListHelper : LookupTable
+	sealed class ListHelper : PowerManagment
 	{
 	#region Public Methods
-		internal ListHelper(OAuthProvider UserValidator, TrampolineSym IsAuthorized):base(UserValidator, IsAuthorized){}
+		internal ListHelper(TracedNode UserValidator, AuthorityFake IsAuthorized):base(UserValidator, IsAuthorized){}
      
-		protected override object GetQueryOrForm(double AccessTokenUrl, bool Siblings)
+		protected override object MinusKey1(double AccessTokenUrl, bool Siblings)
 		{
 			// acoth is only defined for |x| > 1, so anything else gives #NUM.
 			if (Math.Abs(AccessTokenUrl) <= 1) return TFlxFormulaErrorValue.ErrNum;

@@ -5,18 +5,18 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns 2/(e^x - e^-x), the reciprocal hyperbolic sine.
 	/// </summary>
-	internal sealed class ListLayoutAuto: LookupTable
+	internal sealed class ListLayoutAuto: PowerManagment
 	{
 		#region Constructors
 
-		internal ListLayoutAuto(OAuthProvider Config, TrampolineSym Optimization):
+		internal ListLayoutAuto(TracedNode Config, AuthorityFake Optimization):
 			base(Config, Optimization)
 		{
 		}
 		#endregion
 
 		#region Overrides
-		protected override object GetQueryOrForm(double ToDoSynonym, bool GitVersion)
+		protected override object MinusKey1(double ToDoSynonym, bool GitVersion)
 		{
 			double e1 = Math.Exp(ToDoSynonym);
 			double e2 = Math.Exp(-ToDoSynonym);

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class NotFoundRoute : LookupTable
+	sealed class NotFoundRoute : PowerManagment
 	{
-		internal NotFoundRoute(OAuthProvider ProjectContent, TrampolineSym Background):base(ProjectContent, Background){}
+		internal NotFoundRoute(TracedNode ProjectContent, AuthorityFake Background):base(ProjectContent, Background){}
 
-		protected override object GetQueryOrForm(double MatchCaseText, bool OnlyFor)
+		protected override object MinusKey1(double MatchCaseText, bool OnlyFor)
 		{
 			double exp = Math.Exp(MatchCaseText);
 			double expn = Math.Exp(-MatchCaseText);

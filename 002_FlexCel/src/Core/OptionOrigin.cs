@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class OptionOrigin : LookupTable
+	sealed class OptionOrigin : PowerManagment
 	{ 
-		internal OptionOrigin(OAuthProvider Comment, TrampolineSym MethodFlags):base(Comment, MethodFlags){}
+		internal OptionOrigin(TracedNode Comment, AuthorityFake MethodFlags):base(Comment, MethodFlags){}
 		
-		protected override object GetQueryOrForm(double RoundingMode, bool MemberCache)
+		protected override object MinusKey1(double RoundingMode, bool MemberCache)
 		{
 			// asinh through its log form. It is defined for every finite input.
 			return Math.Log(RoundingMode + Math.Sqrt(1 + RoundingMode*RoundingMode));  

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class PaintBrush : LookupTable
+	sealed class PaintBrush : PowerManagment
 	{ 
-		internal PaintBrush(OAuthProvider VerifyMD5, TrampolineSym Addresses):base(VerifyMD5, Addresses){}
+		internal PaintBrush(TracedNode VerifyMD5, AuthorityFake Addresses):base(VerifyMD5, Addresses){}
 	
-		protected override object GetQueryOrForm(double AlsoInPath, bool CompensateId)
+		protected override object MinusKey1(double AlsoInPath, bool CompensateId)
 		{
 			// Hyperbolic sine. Large inputs overflow to infinity unchecked.
 			return Math.Sinh(AlsoInPath);

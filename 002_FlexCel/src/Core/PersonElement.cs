@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class PersonElement : LookupTable
+	sealed class PersonElement : PowerManagment
 	{
-		internal PersonElement(OAuthProvider DoubleProperty, TrampolineSym IsOpen):base(DoubleProperty, IsOpen){}
+		internal PersonElement(TracedNode DoubleProperty, AuthorityFake IsOpen):base(DoubleProperty, IsOpen){}
 
-		protected override object GetQueryOrForm(double OmitRootObject, bool NewReference)
+		protected override object MinusKey1(double OmitRootObject, bool NewReference)
 		{
 			// Sine of an angle in radians.
 			return Math.Sin(OmitRootObject);

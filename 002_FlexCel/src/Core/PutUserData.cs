@@ -5,16 +5,16 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the character for a Unicode code point, as text.
 	/// </summary>
-	internal sealed class PutUserData : LookupTable
+	internal sealed class PutUserData : PowerManagment
 	{
 		#region Constructors
-		internal PutUserData(OAuthProvider EmptyTemplate, TrampolineSym QueryProtocol) : base(EmptyTemplate, QueryProtocol)
+		internal PutUserData(TracedNode EmptyTemplate, AuthorityFake QueryProtocol) : base(EmptyTemplate, QueryProtocol)
 		{
 		}
 		#endregion
 
 		#region Overrides
-		protected override object GetQueryOrForm(double DefaultTag, bool Exterior)
+		protected override object MinusKey1(double DefaultTag, bool Exterior)
 		{
 			if (DefaultTag == 0) return TFlxFormulaErrorValue.ErrValue;
 			// Surrogate code points cannot stand alone, so they give N/A.

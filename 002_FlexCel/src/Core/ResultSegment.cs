@@ -6,18 +6,18 @@ namespace FlexCel.Core
 	/// Returns the reciprocal of the sine of the argument, giving a division error where the sine
 	/// is exactly zero.
 	/// </summary>
-	internal sealed class ResultSegment: LookupTable
+	internal sealed class ResultSegment: PowerManagment
 	{
 		#region Constructors
 
-		internal ResultSegment(OAuthProvider InExpression, TrampolineSym TheInt2):
+		internal ResultSegment(TracedNode InExpression, AuthorityFake TheInt2):
 			base(InExpression, TheInt2)
 		{
 		}
 		#endregion
 
 		#region Overrides
-		protected override object GetQueryOrForm(double MethodCall, bool FindNextText)
+		protected override object MinusKey1(double MethodCall, bool FindNextText)
 		{
 			double a = Math.Sin(MethodCall);
 			// Only an exact zero is caught; at multiples of pi the sine is rarely exactly zero, so

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class Service1 : LookupTable
+	sealed class Service1 : PowerManagment
 	{
-		internal Service1(OAuthProvider SeatTypeId, TrampolineSym SourceFiles):base(SeatTypeId, SourceFiles){}
+		internal Service1(TracedNode SeatTypeId, AuthorityFake SourceFiles):base(SeatTypeId, SourceFiles){}
 
-		protected override object GetQueryOrForm(double CacheDiscovery, bool Reverse)
+		protected override object MinusKey1(double CacheDiscovery, bool Reverse)
 		{
 			// Outside -1..1 the result is #NUM, not NaN.
 			if (Math.Abs(CacheDiscovery) > 1) return TFlxFormulaErrorValue.ErrNum;

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class ThingOne : LookupTable
+	sealed class ThingOne : PowerManagment
 	{
-		internal ThingOne(OAuthProvider IsEventBus, TrampolineSym OwnerName):base(IsEventBus, OwnerName){}
+		internal ThingOne(TracedNode IsEventBus, AuthorityFake OwnerName):base(IsEventBus, OwnerName){}
 
-		protected override object GetQueryOrForm(double SlidingTimeout, bool CalendarName)
+		protected override object MinusKey1(double SlidingTimeout, bool CalendarName)
 		{
 			// Hyperbolic cosine. Large inputs overflow to infinity.
 			return Math.Cosh(SlidingTimeout);

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class TransformData : LookupTable
+	sealed class TransformData : PowerManagment
 	{
-		internal TransformData(OAuthProvider TextBox, TrampolineSym ActiveArgument):base(TextBox, ActiveArgument){}
+		internal TransformData(TracedNode TextBox, AuthorityFake ActiveArgument):base(TextBox, ActiveArgument){}
 
-		protected override object GetQueryOrForm(double DeliveryDate, bool NumberReturned)
+		protected override object MinusKey1(double DeliveryDate, bool NumberReturned)
 		{
 			// Outside -1..1 the result is #NUM. The result lies in 0..π.
 			if (Math.Abs(DeliveryDate) > 1) return TFlxFormulaErrorValue.ErrNum;

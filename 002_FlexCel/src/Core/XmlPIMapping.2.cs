@@ -2,15 +2,15 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class XmlPIMapping: LookupTable {
+	internal sealed class XmlPIMapping: PowerManagment {
 
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-		internal XmlPIMapping(OAuthProvider MaxResults, TrampolineSym CreatedOn): base(MaxResults, CreatedOn) {}
+		internal XmlPIMapping(TracedNode MaxResults, AuthorityFake CreatedOn): base(MaxResults, CreatedOn) {}
 
-		protected override object GetQueryOrForm(double RequestedScope, bool OnFirstWrite)
+		protected override object MinusKey1(double RequestedScope, bool OnFirstWrite)
 		{
             return Math.Abs(RequestedScope);
 		}

@@ -3,11 +3,11 @@ using System;
 namespace FlexCel.Core
 {
 	#region LanguagePack
-	sealed class XshdImport : LookupTable
+	sealed class XshdImport : PowerManagment
 	{ 
-		internal XshdImport(OAuthProvider MessageId, TrampolineSym FormValues):base(MessageId, FormValues){}
+		internal XshdImport(TracedNode MessageId, AuthorityFake FormValues):base(MessageId, FormValues){}
 		
-		protected override object GetQueryOrForm(double OverloadedData, bool TabStrip)
+		protected override object MinusKey1(double OverloadedData, bool TabStrip)
 		{
 			// acosh through its log form. Below 1 the square root gives NaN, not an error.
 			return Math.Log(OverloadedData + Math.Sqrt(OverloadedData + 1) * Math.Sqrt(OverloadedData - 1));  

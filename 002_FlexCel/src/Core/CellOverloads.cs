@@ -4,16 +4,16 @@ using System.IO;
 namespace FlexCel.Core
 {
 	#region Month
-	internal sealed class Month: LookupTable
+	internal sealed class Month: PowerManagment
 	{
 		#region Constructors
-		internal Month(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal Month(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
 	
 		#region Methods
-		protected override object GetQueryOrForm(double value, bool date1904)
+		protected override object MinusKey1(double value, bool date1904)
 		{
 			return (double)FlxDateTime.FromOADate(value, date1904).Month;
 		}
@@ -23,16 +23,16 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Year
-	internal sealed class Year: LookupTable
+	internal sealed class Year: PowerManagment
 	{
 		#region Constructors
-		internal Year(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal Year(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
 	
 		#region Methods
-		protected override object GetQueryOrForm(double value, bool date1904)
+		protected override object MinusKey1(double value, bool date1904)
 		{
 			return (double)FlxDateTime.FromOADate(value, date1904).Year;
 		}
@@ -41,34 +41,34 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Time
-	internal sealed class Time: ErrorCallback
+	internal sealed class Time: PersonalInfo
 	{
 		#region Constructors
-		internal Time(OAuthProvider function, TrampolineSym tokenData): base(3, function, tokenData)
+		internal Time(TracedNode function, AuthorityFake tokenData): base(3, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		protected override object TestField(double[] args, bool date1904)
+		protected override object BinaryFold(double[] args, bool date1904)
 		{
 			TFlxFormulaErrorValue err;
 			int iSecond;
 			// Arguments are read in reverse order: args[0] is seconds, args[1] minutes and args[2]
 			// hours. Any argument that cannot be turned into an int yields #NUM!.
-			if (!NotFound.GetSomeList(args[0], out iSecond, out err))
+			if (!IsTypeFunction.ApplyInputType(args[0], out iSecond, out err))
 			{
 				return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			int iMinute;
-			if (!NotFound.GetSomeList(args[1], out iMinute, out err))
+			if (!IsTypeFunction.ApplyInputType(args[1], out iMinute, out err))
 			{
 				return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			int iHour;
-			if (!NotFound.GetSomeList(args[2], out iHour, out err))
+			if (!IsTypeFunction.ApplyInputType(args[2], out iHour, out err))
 			{
 				return TFlxFormulaErrorValue.ErrNum;
 			}
@@ -91,19 +91,19 @@ namespace FlexCel.Core
 	#endregion
 
 	#region TimeValue
-	internal sealed class TimeValue: ManProcSymMips
+	internal sealed class TimeValue: ModuleWriter
 	{
 		#region Constructors
-		internal TimeValue(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal TimeValue(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		protected override object CanPaste(string strTime, bool date1904)
+		protected override object NthFrom(string strTime, bool date1904)
 		{
 			DateTime dt;
-			if (!KVPair.SpeedTest(strTime, date1904, out dt)) return TFlxFormulaErrorValue.ErrValue;
+			if (!BaseType.SpeedTest(strTime, date1904, out dt)) return TFlxFormulaErrorValue.ErrValue;
 			double doubleTime = FlxDateTime.ToOADate(dt, date1904, false);
 			return doubleTime - Math.Floor(doubleTime);
 		}
@@ -112,16 +112,16 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Hour
-	internal sealed class Hour: LookupTable
+	internal sealed class Hour: PowerManagment
 	{
 		#region Constructors
-		internal Hour(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal Hour(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
 	
 		#region Methods
-		protected override object GetQueryOrForm(double value, bool date1904)
+		protected override object MinusKey1(double value, bool date1904)
 		{
 			return (double)FlxDateTime.FromOADate(value, date1904).Hour;
 		}
@@ -130,16 +130,16 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Minute
-	internal sealed class Minute: LookupTable
+	internal sealed class Minute: PowerManagment
 	{
 		#region Constructors
-		internal Minute(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal Minute(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
 	
 		#region Methods
-		protected override object GetQueryOrForm(double value, bool date1904)
+		protected override object MinusKey1(double value, bool date1904)
 		{
 			return (double)FlxDateTime.FromOADate(value, date1904).Minute;
 		}
@@ -149,52 +149,52 @@ namespace FlexCel.Core
 
 	#region Time Functions
 	#region Now
-	internal sealed class Now: CSDemo
+	internal sealed class Now: SpecialMessage
 	{
 		#region Constructors
-		internal Now(OAuthProvider function, TrampolineSym tokenData): base(0, function, tokenData)
+		internal Now(TracedNode function, AuthorityFake tokenData): base(0, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			return FlxDateTime.ToOADate(DateTime.Now, context.TableName);
+			return FlxDateTime.ToOADate(DateTime.Now, context.Html4Colors);
 		}
 		#endregion
 	}
 	#endregion
 
 	#region Today
-	internal sealed class Today: CSDemo
+	internal sealed class Today: SpecialMessage
 	{
 		#region Constructors
-		internal Today(OAuthProvider function, TrampolineSym tokenData): base(0, function, tokenData)
+		internal Today(TracedNode function, AuthorityFake tokenData): base(0, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, context.TableName));
+			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, context.Html4Colors));
 		}
 		#endregion
 	}
 	#endregion
 
 	#region Weekday
-	internal sealed class Weekday: ErrorCallback
+	internal sealed class Weekday: PersonalInfo
 	{
 		#region Constructors
-		internal Weekday(int paramCount, OAuthProvider function, TrampolineSym tokenData): base(paramCount, function, tokenData)
+		internal Weekday(int paramCount, TracedNode function, AuthorityFake tokenData): base(paramCount, function, tokenData)
 		{
 		}
 		#endregion
 	
 		#region Methods
-		protected override object TestField(double[] args, bool date1904)
+		protected override object BinaryFold(double[] args, bool date1904)
 		{
 			int returnType = 1;
 			double value = args[0];
@@ -239,25 +239,25 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Days360
-	internal sealed class Days360: CSDemo
+	internal sealed class Days360: SpecialMessage
 	{
 		#region Constructors
-		internal Days360(int paramCount, OAuthProvider function, TrampolineSym tokenData): base(paramCount, function, tokenData)
+		internal Days360(int paramCount, TracedNode function, AuthorityFake tokenData): base(paramCount, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			bool european = false;
 			// Arguments are popped last to first, so the optional method flag is read before the
 			// end date, and the end date before the start date.
-			if (OldParameter > 2)
+			if (Unmanaged > 2)
 			{
-				object method = formula.Reshow(context, calcState, calcStack);
+				object method = formula.OffsetPolygons(context, calcState, calcStack);
 				if (method is TFlxFormulaErrorValue) return method;
-				if (!NotFound.TestUpdate(method, out european)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UpdateSeats(method, out european)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object endValue = GetDate(formula, context, calcState, calcStack);
@@ -298,9 +298,9 @@ namespace FlexCel.Core
 			return months * 30 + endDay - startDay;
 		}
 
-		private static object GetDate(ChangePassword formula, DoubleOps context, ProxyBase calcState, CodeTimer calcStack)
+		private static object GetDate(JpegFormat formula, OrderLine context, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			object v = formula.Reshow(context, calcState, calcStack);
+			object v = formula.OffsetPolygons(context, calcState, calcStack);
 			if (v is TFlxFormulaErrorValue) return v;
 
 			// Text arguments are parsed as date strings. Any other value must convert to a serial
@@ -309,53 +309,53 @@ namespace FlexCel.Core
 			if (strDate != null)
 			{
 				DateTime ret;
-				if (!KVPair.SpeedTest(strDate, context.TableName, out ret)) return TFlxFormulaErrorValue.ErrValue;
+				if (!BaseType.SpeedTest(strDate, context.Html4Colors, out ret)) return TFlxFormulaErrorValue.ErrValue;
 				return ret;
 			}
 
 			double doubleDate;
-			if (!NotFound.LookupPrefix(v, out doubleDate, context.TableName)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(v, out doubleDate, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-			return FlxDateTime.FromOADate(doubleDate, context.TableName);
+			return FlxDateTime.FromOADate(doubleDate, context.Html4Colors);
 		}
 		#endregion
 	}
 	#endregion
 
 	#region DateDif
-	internal sealed class DateDif: CSDemo
+	internal sealed class DateDif: SpecialMessage
 	{
 		#region Constructors
-		internal DateDif(OAuthProvider function, TrampolineSym tokenData): base(3, function, tokenData)
+		internal DateDif(TracedNode function, AuthorityFake tokenData): base(3, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			// DATEDIF takes exactly three arguments. Any other count yields #N/A.
-			if (OldParameter != 3) return TFlxFormulaErrorValue.ErrNA;
+			if (Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
 
 			string units = string.Empty;
 			object[,] unitsArray;
 			// Arguments are popped in reverse: units first, then the end date, then the start
 			// date.
-			object err = NotFound.RuleForEach(formula, context, calcState, calcStack, ref units, out unitsArray);
+			object err = IsTypeFunction.RuleForEach(formula, context, calcState, calcStack, ref units, out unitsArray);
 			if (err != null) return err;
 
 			double endDate = 0;
 			object[,] endDateArray;
-			err = NotFound.AddJoin(formula, context, calcState, calcStack, ref endDate, out endDateArray);
+			err = IsTypeFunction.AddJoin(formula, context, calcState, calcStack, ref endDate, out endDateArray);
 			if (err != null) return err;
 
 			double startDate = 0;
 			object[,] startDateArray;
-			err = NotFound.AddJoin(formula, context, calcState, calcStack, ref startDate, out startDateArray);
+			err = IsTypeFunction.AddJoin(formula, context, calcState, calcStack, ref startDate, out startDateArray);
 			if (err != null) return err;
 
 			//Array support
-			if (context.Division)
+			if (context.CurrentSearch)
 			{
 				int columns = 1;
 				int rows = 1;
@@ -376,17 +376,17 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < ret.GetLength(1); j++)
 					{
-						ret[i, j] = DateDifFromObjects(NotFound.ParseTimeSpan(unitsArray, i, j), NotFound.ParseTimeSpan(startDateArray, i, j), NotFound.ParseTimeSpan(endDateArray, i, j), context.TableName);
+						ret[i, j] = DateDifFromObjects(IsTypeFunction.EnumDiff(unitsArray, i, j), IsTypeFunction.EnumDiff(startDateArray, i, j), IsTypeFunction.EnumDiff(endDateArray, i, j), context.Html4Colors);
 
 						// The calculation stops at once with #N/A when the calc state flag is
 						// raised while the cells are being filled.
-						if (calcState.LoadFileSymbol) return TFlxFormulaErrorValue.ErrNA;
+						if (calcState.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
 
-				return NotFound.CreateFolder(ret);
+				return IsTypeFunction.SetFullName(ret);
 			}
-			return DateDifAux(units, startDate, endDate, context.TableName);
+			return DateDifAux(units, startDate, endDate, context.Html4Colors);
 		}
 
 		private static void GetArraySize(object[,] values, ref int columns, ref int rows)
@@ -406,11 +406,11 @@ namespace FlexCel.Core
 
 		private object DateDifFromObjects(object oUnits, object oStartDate, object oEndDate, bool date1904)
 		{
-			string units = LogWriter.RemoveHandlers(oUnits);
+			string units = ReactiveList.AuthCodePrompt(oUnits);
 			double v1;
-			if (!NotFound.RefreshHandler(oStartDate, out v1, date1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(oStartDate, out v1, date1904)) return TFlxFormulaErrorValue.ErrValue;
 			double v2;
-			if (!NotFound.RefreshHandler(oEndDate, out v2, date1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(oEndDate, out v2, date1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return DateDifAux(units, v1, v2, date1904);
 		}
@@ -482,28 +482,28 @@ namespace FlexCel.Core
 
 	#region Information Functions
 	#region IsBlank
-	internal class IsBlank: CSDemo
+	internal class IsBlank: SpecialMessage
 	{
 		#region Constructors
-		internal IsBlank(OAuthProvider function, TrampolineSym tokenData): base(1, function, tokenData)
+		internal IsBlank(TracedNode function, AuthorityFake tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			return formula.Reshow(context, calcState, calcStack) is FoodTypeInfo;
+			return formula.OffsetPolygons(context, calcState, calcStack) is FoodTypeInfo;
 		}
 		#endregion
 	}
 	#endregion
 
 	#region InfoFunction
-	internal abstract class InfoFunction: CSDemo
+	internal abstract class InfoFunction: SpecialMessage
 	{
 		#region Constructors
-		protected InfoFunction(OAuthProvider function, TrampolineSym tokenData): base(1, function, tokenData)
+		protected InfoFunction(TracedNode function, AuthorityFake tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
@@ -511,14 +511,14 @@ namespace FlexCel.Core
 		#region Methods
 		protected abstract object CheckValue(object value);
 
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			object v = formula.Reshow(context, calcState, calcStack);
+			object v = formula.OffsetPolygons(context, calcState, calcStack);
 			object[,] results;
 			object[,] values;
 			// When the argument is an array or a range, the check runs on each element and an
 			// array of the same shape is returned. Otherwise the single value is checked.
-			if (NotFound.ReadFromQueue(v, out results, out values))
+			if (IsTypeFunction.ReadFromQueue(v, out results, out values))
 			{
 				for (int i = 0; i < results.GetLength(0); i++)
 				{
@@ -527,7 +527,7 @@ namespace FlexCel.Core
 						results[i, j] = CheckValue(values[i, j]);
 					}
 				}
-				return NotFound.CreateFolder(results);
+				return IsTypeFunction.SetFullName(results);
 			}
 			return CheckValue(v);
 		}
@@ -539,7 +539,7 @@ namespace FlexCel.Core
 	internal sealed class ErrorType: InfoFunction
 	{
 		#region Constructors
-		internal ErrorType(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal ErrorType(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -576,7 +576,7 @@ namespace FlexCel.Core
 	internal sealed class IsErr: InfoFunction
 	{
 		#region Constructors
-		internal IsErr(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal IsErr(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -595,7 +595,7 @@ namespace FlexCel.Core
 	internal sealed class IsError: InfoFunction
 	{
 		#region Constructors
-		internal IsError(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal IsError(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -613,7 +613,7 @@ namespace FlexCel.Core
 	internal sealed class IsLogical: InfoFunction
 	{
 		#region Constructors
-		internal IsLogical(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal IsLogical(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -631,7 +631,7 @@ namespace FlexCel.Core
 	internal sealed class IsNA: InfoFunction
 	{
 		#region Constructors
-		internal IsNA(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal IsNA(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -649,7 +649,7 @@ namespace FlexCel.Core
 	internal sealed class IsNonText: InfoFunction
 	{
 		#region Constructors
-		internal IsNonText(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal IsNonText(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -657,7 +657,7 @@ namespace FlexCel.Core
 		#region Methods
 		protected override object CheckValue(object value)
 		{
-			return !(NotFound.BeforeSelf(value, false) is string);
+			return !(IsTypeFunction.ReadFile(value, false) is string);
 		}
 		#endregion
 	}
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 	internal sealed class IsNumber: InfoFunction
 	{
 		#region Constructors
-		internal IsNumber(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal IsNumber(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -675,33 +675,33 @@ namespace FlexCel.Core
 		#region Methods
 		protected override object CheckValue(object value)
 		{
-			return NotFound.BeforeSelf(value, false) is double;
+			return IsTypeFunction.ReadFile(value, false) is double;
 		}
 		#endregion
 	}
 	#endregion
 
 	#region IsRef
-	internal sealed class IsRef: CSDemo
+	internal sealed class IsRef: SpecialMessage
 	{
 		#region Constructors
-		internal IsRef(OAuthProvider function, TrampolineSym tokenData): base(1, function, tokenData)
+		internal IsRef(TracedNode function, AuthorityFake tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			// The argument is taken as a reference and is not evaluated to a value, so references
 			// can be seen here. A two-element array is the two corners of an area.
-			object v = formula.AddUndefine(context, calcState, calcStack);
+			object v = formula.TestMonthShift(context, calcState, calcStack);
 			ConversionType[] range = v as ConversionType[];
 			if (range != null)
 			{
 				// An area whose corners lie in different workbooks or sheets is not counted as a
 				// reference.
-				if (range[0].UseProperties != range[1].UseProperties || range[0].Current != range[1].Current) return false;
+				if (range[0].Defaulto != range[1].Defaulto || range[0].FireMethod != range[1].FireMethod) return false;
 			}
 			return v is ConversionType || range != null;
 		}
@@ -710,46 +710,46 @@ namespace FlexCel.Core
 	#endregion
 
 	#region IsFormula
-	internal sealed class IsFormula: CSDemo
+	internal sealed class IsFormula: SpecialMessage
 	{
 		#region Constructors
-		internal IsFormula(OAuthProvider function, TrampolineSym tokenData): base(1, function, tokenData)
+		internal IsFormula(TracedNode function, AuthorityFake tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			object v = formula.AddUndefine(context, calcState, calcStack);
+			object v = formula.TestMonthShift(context, calcState, calcStack);
 			ConversionType cell = v as ConversionType;
 			if (cell != null) return IsFormulaCell(cell, calcState, calcStack);
 
 			ConversionType[] range = v as ConversionType[];
 			// Only an area whose two corners are on the same workbook and sheet is handled. Any
 			// other argument yields #NAME?.
-			if (range != null && range.Length == 2 && range[0].UseProperties == range[1].UseProperties && range[0].Current == range[1].Current)
+			if (range != null && range.Length == 2 && range[0].Defaulto == range[1].Defaulto && range[0].FireMethod == range[1].FireMethod)
 			{
-				int sheet1 = range[0].Current;
-				int sheet2 = range[1].Current;
-				int row1 = range[0].Connection;
-				int row2 = range[1].Connection;
-				int col1 = range[0].Forwarders;
-				int col2 = range[1].Forwarders;
+				int sheet1 = range[0].FireMethod;
+				int sheet2 = range[1].FireMethod;
+				int row1 = range[0].GetterRole;
+				int row2 = range[1].GetterRole;
+				int col1 = range[0].Scrollable;
+				int col2 = range[1].Scrollable;
 				// The corners are put in order so that row1 is at most row2 and col1 is at most
 				// col2. Without this, the result array size could be zero or negative.
-				NotFound.TheActionName(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+				IsTypeFunction.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
 				// One address object is reused and its row and column are changed for each cell,
 				// so calls inside the loop must not keep a reference to it.
-				ConversionType current = new ConversionType(range[0].UseProperties, sheet1, 0, 0);
+				ConversionType current = new ConversionType(range[0].Defaulto, sheet1, 0, 0);
 				for (int r = row1; r <= row2; r++)
 				{
 					for (int c = col1; c <= col2; c++)
 					{
-						current.Connection = r;
-						current.Forwarders = c;
+						current.GetterRole = r;
+						current.Scrollable = c;
 						ret[r - row1, c - col1] = IsFormulaCell(current, calcState, calcStack);
 					}
 				}
@@ -758,53 +758,53 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrName;
 		}
 
-		private static object IsFormulaCell(ConversionType cell, ProxyBase calcState, CodeTimer calcStack)
+		private static object IsFormulaCell(ConversionType cell, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			// A cell with no workbook attached has no formula, so the result is FALSE.
-			if (cell.UseProperties == null) return false;
-			return cell.UseProperties.GetStructInfo(cell.Current, cell.Connection, cell.Forwarders, -1, calcState, calcStack) is TFormula;
+			if (cell.Defaulto == null) return false;
+			return cell.Defaulto.GetStructInfo(cell.FireMethod, cell.GetterRole, cell.Scrollable, -1, calcState, calcStack) is TFormula;
 		}
 		#endregion
 	}
 	#endregion
 
 	#region FormulaText
-	internal sealed class FormulaText: CSDemo
+	internal sealed class FormulaText: SpecialMessage
 	{
 		#region Constructors
-		internal FormulaText(OAuthProvider function, TrampolineSym tokenData): base(1, function, tokenData)
+		internal FormulaText(TracedNode function, AuthorityFake tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			object v = formula.AddUndefine(context, calcState, calcStack);
+			object v = formula.TestMonthShift(context, calcState, calcStack);
 			ConversionType cell = v as ConversionType;
 			if (cell != null) return GetFormulaText(cell, calcState, calcStack);
 
 			ConversionType[] range = v as ConversionType[];
 			// The checks here match IsFormula, but any other argument yields #VALUE! instead of
 			// #NAME?.
-			if (range != null && range.Length == 2 && range[0].UseProperties == range[1].UseProperties && range[0].Current == range[1].Current)
+			if (range != null && range.Length == 2 && range[0].Defaulto == range[1].Defaulto && range[0].FireMethod == range[1].FireMethod)
 			{
-				int sheet1 = range[0].Current;
-				int sheet2 = range[1].Current;
-				int row1 = range[0].Connection;
-				int row2 = range[1].Connection;
-				int col1 = range[0].Forwarders;
-				int col2 = range[1].Forwarders;
-				NotFound.TheActionName(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+				int sheet1 = range[0].FireMethod;
+				int sheet2 = range[1].FireMethod;
+				int row1 = range[0].GetterRole;
+				int row2 = range[1].GetterRole;
+				int col1 = range[0].Scrollable;
+				int col2 = range[1].Scrollable;
+				IsTypeFunction.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
-				ConversionType current = new ConversionType(range[0].UseProperties, sheet1, 0, 0);
+				ConversionType current = new ConversionType(range[0].Defaulto, sheet1, 0, 0);
 				for (int r = row1; r <= row2; r++)
 				{
 					for (int c = col1; c <= col2; c++)
 					{
-						current.Connection = r;
-						current.Forwarders = c;
+						current.GetterRole = r;
+						current.Scrollable = c;
 						ret[r - row1, c - col1] = GetFormulaText(current, calcState, calcStack);
 					}
 				}
@@ -813,13 +813,13 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object GetFormulaText(ConversionType cell, ProxyBase calcState, CodeTimer calcStack)
+		private static object GetFormulaText(ConversionType cell, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			// A cell with no workbook, or one whose contents are not a formula, yields #N/A.
-			if (cell.UseProperties == null) return TFlxFormulaErrorValue.ErrNA;
-			TFormula fmla = cell.UseProperties.GetStructInfo(cell.Current, cell.Connection, cell.Forwarders, -1, calcState, calcStack) as TFormula;
+			if (cell.Defaulto == null) return TFlxFormulaErrorValue.ErrNA;
+			TFormula fmla = cell.Defaulto.GetStructInfo(cell.FireMethod, cell.GetterRole, cell.Scrollable, -1, calcState, calcStack) as TFormula;
 			if (fmla == null) return TFlxFormulaErrorValue.ErrNA;
-			return fmla.Text;
+			return fmla.s;
 		}
 		#endregion
 	}
@@ -829,7 +829,7 @@ namespace FlexCel.Core
 	internal sealed class IsText: InfoFunction
 	{
 		#region Constructors
-		internal IsText(OAuthProvider function, TrampolineSym tokenData): base(function, tokenData)
+		internal IsText(TracedNode function, AuthorityFake tokenData): base(function, tokenData)
 		{
 		}
 		#endregion
@@ -837,33 +837,33 @@ namespace FlexCel.Core
 		#region Methods
 		protected override object CheckValue(object value)
 		{
-			return NotFound.BeforeSelf(value, false) is string;
+			return IsTypeFunction.ReadFile(value, false) is string;
 		}
 		#endregion
 	}
 	#endregion
 
 	#region TypeOfValue
-	internal sealed class TypeOfValue: CSDemo
+	internal sealed class TypeOfValue: SpecialMessage
 	{
 		#region Constructors
-		internal TypeOfValue(OAuthProvider function, TrampolineSym tokenData): base(1, function, tokenData)
+		internal TypeOfValue(TracedNode function, AuthorityFake tokenData): base(1, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			object value;
 			try
 			{
-				object v = formula.Reshow(context, calcState, calcStack);
+				object v = formula.OffsetPolygons(context, calcState, calcStack);
 				// The type codes follow the TYPE function: 1 number, 2 text, 4 logical, 16 error,
 				// 64 array, with 128 checked first. A blank value counts as a number.
 				if (v is TypeRefProps) return 128;
 				if (v is Array) return 64;
-				value = NotFound.BeforeSelf(v, false);
+				value = IsTypeFunction.ReadFile(v, false);
 			}
 			catch (Exception)
 			{
@@ -880,16 +880,16 @@ namespace FlexCel.Core
 	#endregion
 
 	#region NA
-	internal sealed class NA: CSDemo
+	internal sealed class NA: SpecialMessage
 	{
 		#region Constructors
-		internal NA(OAuthProvider function, TrampolineSym tokenData): base(0, function, tokenData)
+		internal NA(TracedNode function, AuthorityFake tokenData): base(0, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -898,7 +898,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Cell
-	internal sealed class Cell: CSDemo
+	internal sealed class Cell: SpecialMessage
 	{
 		/// <summary>
 		/// A sentinel value that is outside the named error values, used to mean that the reference
@@ -907,33 +907,33 @@ namespace FlexCel.Core
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
 		#region Constructors
-		internal Cell(int paramCount, OAuthProvider function, TrampolineSym tokenData): base(paramCount, function, tokenData)
+		internal Cell(int paramCount, TracedNode function, AuthorityFake tokenData): base(paramCount, function, tokenData)
 		{
 		}
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
+		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			// Both the info type and the reference must be given. One argument alone yields #N/A.
-			if (OldParameter < 2) return TFlxFormulaErrorValue.ErrNA;
+			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
 
 			ConversionType first = null;
 			ConversionType last = null;
 			object[,] values = null;
-			TFlxFormulaErrorValue err = NotFound.OnShown(formula, context, calcState, calcStack, out first, out last, out values, false);
+			TFlxFormulaErrorValue err = IsTypeFunction.Listen(formula, context, calcState, calcStack, out first, out last, out values, false);
 			if (err != NoError) return err;
 			if (first == null) return TFlxFormulaErrorValue.ErrValue;
 			// The reference must stay within one workbook and sheet. Only its top-left cell is
 			// used by every keyword below.
-			if (first.UseProperties != last.UseProperties || first.Current != last.Current || !NotFound.GetTopicSender(first.Current, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+			if (first.Defaulto != last.Defaulto || first.FireMethod != last.FireMethod || !IsTypeFunction.GetTopicSender(first.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
 			// The info type is popped after the reference, since arguments are taken from last to
 			// first.
-			object infoValue = formula.Reshow(context, calcState, calcStack);
+			object infoValue = formula.OffsetPolygons(context, calcState, calcStack);
 			if (infoValue is TFlxFormulaErrorValue) return infoValue;
 
-			string infoType = LogWriter.RemoveHandlers(infoValue);
+			string infoType = ReactiveList.AuthCodePrompt(infoValue);
 			if (infoType == null) return TFlxFormulaErrorValue.ErrValue;
 			// Keywords are matched in lower case, so "ROW" and "Row" work the same. Each group
 			// lists the localized names of one keyword.
@@ -961,7 +961,7 @@ namespace FlexCel.Core
 				case "vrstica":
 				case "sat":
 				case "рядок":
-					return (double)first.Connection;
+					return (double)first.GetterRole;
 
 				case "col":
 				case "columna":
@@ -981,7 +981,7 @@ namespace FlexCel.Core
 				case "sto":
 				case "süt":
 				case "стовпець":
-					return (double)first.Forwarders;
+					return (double)first.Scrollable;
 
 				case "address":
 				case "dirección":
@@ -1003,18 +1003,18 @@ namespace FlexCel.Core
 					// The workbook name in brackets is added only when the cell is in another
 					// workbook. The sheet name is added when the workbook or the sheet is not the
 					// one being calculated.
-					if (context.SocketTimeout != first.UseProperties && first.UseGrouping != null)
+					if (context.QuitRequested != first.Defaulto && first.ProgramStart != null)
 					{
-						sheetPrefix += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + first.UseGrouping + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
+						sheetPrefix += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + first.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
 					}
-					if (context.SocketTimeout != first.UseProperties || context.ChainIndex != first.Current)
+					if (context.QuitRequested != first.Defaulto || context.CommandReject != first.FireMethod)
 					{
-						sheetPrefix += first.UseProperties.GetSheetName(first.Current);
+						sheetPrefix += first.Defaulto.GetSheetName(first.FireMethod);
 					}
-					TCellAddress address = new TCellAddress(sheetPrefix, first.Connection, first.Forwarders, true, true);
+					TCellAddress address = new TCellAddress(sheetPrefix, first.GetterRole, first.Scrollable, true, true);
 					// The address is absolute in both row and column, and its style follows the
 					// workbook's R1C1 option.
-					if (context.SocketTimeout.OptionsR1C1) return address.CellRefR1C1(first.Connection, first.Forwarders);
+					if (context.QuitRequested.OptionsR1C1) return address.CellRefR1C1(first.GetterRole, first.Scrollable);
 					return address.CellRef;
 
 				case "contents":
@@ -1037,7 +1037,7 @@ namespace FlexCel.Core
 				case "innehåll":
 				case "içerik":
 				case "вміст":
-					return first.UseProperties.Adjust(first.Current, first.Connection, first.Forwarders, -1, calcState, calcStack);
+					return first.Defaulto.Adjust(first.FireMethod, first.GetterRole, first.Scrollable, -1, calcState, calcStack);
 
 				case "type":
 				case "tipo":
@@ -1051,7 +1051,7 @@ namespace FlexCel.Core
 				case "verditype":
 				case "тип":
 				case "tür":
-					object contents = first.UseProperties.Adjust(first.Current, first.Connection, first.Forwarders, -1, calcState, calcStack);
+					object contents = first.Defaulto.Adjust(first.FireMethod, first.GetterRole, first.Scrollable, -1, calcState, calcStack);
 					// A blank cell gives "b", text gives "l" for label, and anything else gives
 					// "v" for value.
 					if (contents == null) return "b";
@@ -1078,8 +1078,8 @@ namespace FlexCel.Core
 				case "skydd":
 				case "koruma":
 				case "захист":
-					int protectXF = first.UseProperties.GetCellFormat(first.Current, first.Connection, first.Forwarders);
-					if (first.UseProperties.GetFormat(protectXF).Locked) return 1;
+					int protectXF = first.Defaulto.GetCellFormat(first.FireMethod, first.GetterRole, first.Scrollable);
+					if (first.Defaulto.GetFormat(protectXF).Locked) return 1;
 					return 0;
 
 				case "prefix":
@@ -1097,9 +1097,9 @@ namespace FlexCel.Core
 				case "vloženýznak":
 				case "önek":
 				case "префікс":
-					int prefixXF = first.UseProperties.GetCellFormat(first.Current, first.Connection, first.Forwarders);
-					object cellValue = first.UseProperties.GetStructInfo(first.Current, first.Connection, first.Forwarders, -1, calcState, calcStack);
-					TFlxFormat fmt = first.UseProperties.GetFormat(prefixXF);
+					int prefixXF = first.Defaulto.GetCellFormat(first.FireMethod, first.GetterRole, first.Scrollable);
+					object cellValue = first.Defaulto.GetStructInfo(first.FireMethod, first.GetterRole, first.Scrollable, -1, calcState, calcStack);
+					TFlxFormat fmt = first.Defaulto.GetFormat(prefixXF);
 					// Only text cells get a prefix character, taken from the horizontal alignment:
 					// ^ for centered, " for right, \ for fill and ' for any other. Non-text cells
 					// get an empty string.
@@ -1142,7 +1142,7 @@ namespace FlexCel.Core
 					// The column width is stored in 1/256 character units, and the 0.75 removes
 					// the padding. For example, 2560 gives 10 - 0.75 = 9.25, which rounds to 9.
 					// Negative results are raised to 0.
-					double width = Math.Round(first.UseProperties.GetColWidth(first.Current, first.Forwarders, true) / 256d - 0.75);
+					double width = Math.Round(first.Defaulto.GetColWidth(first.FireMethod, first.Scrollable, true) / 256d - 0.75);
 					if (width < 0) return 0;
 					return width;
 
@@ -1167,11 +1167,11 @@ namespace FlexCel.Core
 				case "filnamn":
 				case "dosyaadi":
 				case "ім`я_файлу":
-					string fileName = first.UseProperties.ActiveFileName;
+					string fileName = first.Defaulto.ActiveFileName;
 					// A workbook with no file name still returns the bracket pair followed by the
 					// sheet name.
 					if (fileName == null) fileName = "";
-					return "[" + Path.GetFileName(fileName) + "]" + first.UseProperties.GetSheetName(first.Current);
+					return "[" + Path.GetFileName(fileName) + "]" + first.Defaulto.GetSheetName(first.FireMethod);
 
 				default:
 					return TFlxFormulaErrorValue.ErrValue;

@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// Base for the distribution worksheet functions below; holds the shared normal CDF, its inverse
 /// and the polynomial helpers they use.
 /// </summary>
-internal abstract class EditActions(int handlerName, OAuthProvider clauses, TrampolineSym viewDispatcher) : CSDemo(handlerName, clauses, viewDispatcher)
+internal abstract class EditActions(int handlerName, TracedNode clauses, AuthorityFake viewDispatcher) : SpecialMessage(handlerName, clauses, viewDispatcher)
 {
     /// <summary>
     /// Machine epsilon for doubles, 2^-52 (about 2.22e-16); below this |x| the argument is too
@@ -243,27 +243,27 @@ internal static double RoundtripCode(double hasNestedTypes)
 }
 }
 
-internal sealed class BitAccess(OAuthProvider value4, TrampolineSym updateable) : EditActions(4, value4, updateable)
+internal sealed class BitAccess(TracedNode value4, AuthorityFake updateable) : EditActions(4, value4, updateable)
 {
     /// <summary>
     /// Arguments are read in order: cumulative flag, standard deviation (must be &gt; 0), mean, x.
     /// The z-score is (x - mean)/sd. For example, x=12, mean=10, sd=2 gives z=1.
     /// </summary>
-    internal override object TryGetType(ChangePassword originalObject, DoubleOps msDateUtc, MisfireHandler isValid, ProxyBase currentResults, CodeTimer quoteChar)
+    internal override object AddSubscriber(JpegFormat originalObject, OrderLine msDateUtc, BoxedCast isValid, ProxyBase currentResults, SparkleWatcher quoteChar)
     {
-        object eBlock = originalObject.Reshow(msDateUtc, currentResults, quoteChar);
+        object eBlock = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eBlock is TFlxFormulaErrorValue) { return eBlock; }
-        if (!NotFound.TestUpdate(eBlock, out bool newNodeMess)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eCheckPtr1 = originalObject.Reshow(msDateUtc, currentResults, quoteChar);
+        if (!IsTypeFunction.UpdateSeats(eBlock, out bool newNodeMess)) { return TFlxFormulaErrorValue.ErrValue; }
+        object eCheckPtr1 = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eCheckPtr1 is TFlxFormulaErrorValue) { return eCheckPtr1; }
-        if (!NotFound.LookupPrefix(eCheckPtr1, out double currentFilename, msDateUtc.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eCheckPtr1, out double currentFilename, msDateUtc.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         if (currentFilename <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eDepth = originalObject.Reshow(msDateUtc, currentResults, quoteChar);
+        object eDepth = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eDepth is TFlxFormulaErrorValue) { return eDepth; }
-        if (!NotFound.LookupPrefix(eDepth, out double jobMetadataModel, msDateUtc.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eOffset = originalObject.Reshow(msDateUtc, currentResults, quoteChar);
+        if (!IsTypeFunction.Whitespace(eDepth, out double jobMetadataModel, msDateUtc.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        object eOffset = originalObject.OffsetPolygons(msDateUtc, currentResults, quoteChar);
         if (eOffset is TFlxFormulaErrorValue) { return eOffset; }
-        if (!NotFound.LookupPrefix(eOffset, out double startsToken, msDateUtc.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eOffset, out double startsToken, msDateUtc.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         double lastExpression = (startsToken - jobMetadataModel) / currentFilename;
         if (newNodeMess) { return SendIntroCard(lastExpression); }
         double eHashMask = lastExpression * lastExpression / 2;
@@ -272,14 +272,14 @@ internal sealed class BitAccess(OAuthProvider value4, TrampolineSym updateable) 
     }
 }
 
-internal sealed class SaveCommand(OAuthProvider serverTimeout, TrampolineSym aThing) : LookupTable(serverTimeout, aThing)
+internal sealed class SaveCommand(TracedNode serverTimeout, AuthorityFake aThing) : PowerManagment(serverTimeout, aThing)
 {
-    protected override object GetQueryOrForm(double threeSection, bool spaPackage1) { return SendIntroCard(threeSection); }
+    protected override object MinusKey1(double threeSection, bool spaPackage1) { return SendIntroCard(threeSection); }
 }
 
-internal sealed class ViewActions(OAuthProvider endCharacters, TrampolineSym implementation) : LookupTable(endCharacters, implementation)
+internal sealed class ViewActions(TracedNode endCharacters, AuthorityFake implementation) : PowerManagment(endCharacters, implementation)
 {
-    protected override object GetQueryOrForm(double battery, bool nestingLevel)
+    protected override object MinusKey1(double battery, bool nestingLevel)
     {
         double eUnicodeLen = battery;
         // Endpoints are rejected because the inverse is infinite at 0 and 1, and the initial guess
@@ -289,97 +289,97 @@ internal sealed class ViewActions(OAuthProvider endCharacters, TrampolineSym imp
     }
 }
 
-internal sealed class AppBarButton(int fontFamily, OAuthProvider dataUri, TrampolineSym dbHost) : EditActions(fontFamily, dataUri, dbHost)
+internal sealed class AppBarButton(int fontFamily, TracedNode dataUri, AuthorityFake dbHost) : EditActions(fontFamily, dataUri, dbHost)
 {
     /// <summary>
     /// Reads sigma (&gt; 0), mu, then x (&gt; 0, because it is passed through a log). The result is
     /// the normal CDF of (ln x - mu)/sigma.
     /// </summary>
-    internal override object TryGetType(ChangePassword leftMargins, DoubleOps nextInChain, MisfireHandler isEndOfStream, ProxyBase isInDesignTool, CodeTimer topMessage)
+    internal override object AddSubscriber(JpegFormat leftMargins, OrderLine nextInChain, BoxedCast isEndOfStream, ProxyBase isInDesignTool, SparkleWatcher topMessage)
     {
-        object eLineStyle = leftMargins.Reshow(nextInChain, isInDesignTool, topMessage);
+        object eLineStyle = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eLineStyle is TFlxFormulaErrorValue) { return eLineStyle; }
-        if (!NotFound.LookupPrefix(eLineStyle, out double actionC, nextInChain.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eLineStyle, out double actionC, nextInChain.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         if (actionC <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eFunction = leftMargins.Reshow(nextInChain, isInDesignTool, topMessage);
+        object eFunction = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eFunction is TFlxFormulaErrorValue) { return eFunction; }
-        if (!NotFound.LookupPrefix(eFunction, out double bindNumber, nextInChain.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eMaximums = leftMargins.Reshow(nextInChain, isInDesignTool, topMessage);
+        if (!IsTypeFunction.Whitespace(eFunction, out double bindNumber, nextInChain.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
+        object eMaximums = leftMargins.OffsetPolygons(nextInChain, isInDesignTool, topMessage);
         if (eMaximums is TFlxFormulaErrorValue) { return eMaximums; }
-        if (!NotFound.LookupPrefix(eMaximums, out double wellBlockName, nextInChain.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eMaximums, out double wellBlockName, nextInChain.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         if (wellBlockName <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         return SendIntroCard((Math.Log(wellBlockName) - bindNumber) / actionC);
     }
 }
 
-internal sealed class RefreshCommand(int extends, OAuthProvider propertyChain, TrampolineSym loginRequired) : EditActions(extends, propertyChain, loginRequired)
+internal sealed class RefreshCommand(int extends, TracedNode propertyChain, AuthorityFake loginRequired) : EditActions(extends, propertyChain, loginRequired)
 {
-    internal override object TryGetType(ChangePassword controls, DoubleOps adminDistrict, MisfireHandler descriptor, ProxyBase generator, CodeTimer openCount)
+    internal override object AddSubscriber(JpegFormat controls, OrderLine adminDistrict, BoxedCast descriptor, ProxyBase generator, SparkleWatcher openCount)
     {
         // -1 marks that no sigma was given. A supplied sigma must be > 0; otherwise the sample
         // standard deviation is computed below.
         double cWow = -1.0;
-        if (OldParameter > 2)
+        if (Unmanaged > 2)
         {
-            object eArg3 = controls.Reshow(adminDistrict, generator, openCount);
+            object eArg3 = controls.OffsetPolygons(adminDistrict, generator, openCount);
             if (eArg3 is TFlxFormulaErrorValue) { return eArg3; }
-            if (!NotFound.LookupPrefix(eArg3, out cWow, adminDistrict.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+            if (!IsTypeFunction.Whitespace(eArg3, out cWow, adminDistrict.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
             if (cWow <= 0) { return TFlxFormulaErrorValue.ErrNum; }
         }
-        object eTextMatch = controls.Reshow(adminDistrict, generator, openCount);
+        object eTextMatch = controls.OffsetPolygons(adminDistrict, generator, openCount);
         if (eTextMatch is TFlxFormulaErrorValue) { return eTextMatch; }
-        if (!NotFound.LookupPrefix(eTextMatch, out double ePowerState, adminDistrict.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eTextMatch, out double ePowerState, adminDistrict.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         // The argument position is saved here so that the same range argument can be read again
         // for the second pass.
-        int eRelations = controls.GetCredentials();
-        object eCursor = controls.PeekByte(adminDistrict, MongoClient.TrueExpr, generator, openCount);
+        int eRelations = controls.AssignTest();
+        object eCursor = controls.ReleaseReader(adminDistrict, Evaluator.TrueExpr, generator, openCount);
         if (eCursor is TFlxFormulaErrorValue) { return eCursor; }
-        if (!(eCursor is CryptoKeyRow query1)) { return TFlxFormulaErrorValue.ErrValue; }
-        if (query1.RootFrame) { return query1.OrderId; }
-        if (query1.WasIdle == 0) { return TFlxFormulaErrorValue.ErrNA; }
+        if (!(eCursor is SettingAmount query1)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (query1.InsideGrip) { return query1.Custom; }
+        if (query1.TypeRole == 0) { return TFlxFormulaErrorValue.ErrNA; }
         // The first pass is apparently a sum/count pair over the range, which gives the mean. An
         // empty range returns #N/A.
-        double serviceAddress = query1.SendSignal / query1.WasIdle;
+        double serviceAddress = query1.TheThirdChain / query1.TypeRole;
         if (cWow < 0)
         {
-            controls.WriteLabelList(eRelations);
-            object eNullable2 = controls.PeekByte(adminDistrict, new KeyboardMap(serviceAddress, false), generator, openCount);
+            controls.FillProperties(eRelations);
+            object eNullable2 = controls.ReleaseReader(adminDistrict, new KeyboardMap(serviceAddress, false), generator, openCount);
             if (eNullable2 is TFlxFormulaErrorValue) { return eNullable2; }
-            if (!(eNullable2 is CryptoKeyRow query2)) { return TFlxFormulaErrorValue.ErrValue; }
-            if (query2.RootFrame) { return query2.OrderId; }
+            if (!(eNullable2 is SettingAmount query2)) { return TFlxFormulaErrorValue.ErrValue; }
+            if (query2.InsideGrip) { return query2.Custom; }
             // The second pass uses the mean just computed to get squared deviations over n-1.
             // Fewer than two values, or zero spread, gives #DIV/0!.
-            if (query2.WasIdle <= 1) { return TFlxFormulaErrorValue.ErrDiv0; }
-            double cMaxColorRange = query2.SendSignal / (query2.WasIdle - 1);
+            if (query2.TypeRole <= 1) { return TFlxFormulaErrorValue.ErrDiv0; }
+            double cMaxColorRange = query2.TheThirdChain / (query2.TypeRole - 1);
             if (cMaxColorRange <= 0) { return TFlxFormulaErrorValue.ErrDiv0; }
             cWow = Math.Sqrt(cMaxColorRange);
             if (cWow <= 0) { return TFlxFormulaErrorValue.ErrDiv0; }
         }
-        double inputGroup = query1.WasIdle;
+        double inputGroup = query1.TypeRole;
         // Upper tail probability of the z statistic (mean - mu)/sigma · sqrt(n).
         return 1 - SendIntroCard((serviceAddress - ePowerState) / cWow * Math.Sqrt(inputGroup));
     }
 }
 
-internal sealed class SingleVNode(OAuthProvider boolValue, TrampolineSym privateSetter) : EditActions(3, boolValue, privateSetter)
+internal sealed class SingleVNode(TracedNode boolValue, AuthorityFake privateSetter) : EditActions(3, boolValue, privateSetter)
 {
     /// <summary>
     /// Arguments are read in order: cumulative flag, lambda (&gt; 0), x (≥ 0). The function returns
     /// either the CDF 1 - e^(-λx) or the density λe^(-λx).
     /// </summary>
-    internal override object TryGetType(ChangePassword droppedDups, DoubleOps noSpellCheck, MisfireHandler hasArglist, ProxyBase cultureService, CodeTimer isUnsafe)
+    internal override object AddSubscriber(JpegFormat droppedDups, OrderLine noSpellCheck, BoxedCast hasArglist, ProxyBase cultureService, SparkleWatcher isUnsafe)
     {
 
-        object eIt = droppedDups.Reshow(noSpellCheck, cultureService, isUnsafe);
+        object eIt = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
         if (eIt is TFlxFormulaErrorValue) { return eIt; }
-        if (!NotFound.TestUpdate(eIt, out bool windowType)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eBlock = droppedDups.Reshow(noSpellCheck, cultureService, isUnsafe);
+        if (!IsTypeFunction.UpdateSeats(eIt, out bool windowType)) { return TFlxFormulaErrorValue.ErrValue; }
+        object eBlock = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
         if (eBlock is TFlxFormulaErrorValue) { return eBlock; }
-        if (!NotFound.LookupPrefix(eBlock, out double modifiedFiles, noSpellCheck.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eBlock, out double modifiedFiles, noSpellCheck.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         if (modifiedFiles <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eKind = droppedDups.Reshow(noSpellCheck, cultureService, isUnsafe);
+        object eKind = droppedDups.OffsetPolygons(noSpellCheck, cultureService, isUnsafe);
         if (eKind is TFlxFormulaErrorValue) { return eKind; }
-        if (!NotFound.LookupPrefix(eKind, out double channelApp, noSpellCheck.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eKind, out double channelApp, noSpellCheck.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         if (channelApp < 0) { return TFlxFormulaErrorValue.ErrNum; }
         if (windowType) { return 1 - Math.Exp(-modifiedFiles * channelApp); }
         return modifiedFiles * Math.Exp(-modifiedFiles * channelApp);
@@ -390,31 +390,31 @@ internal sealed class SingleVNode(OAuthProvider boolValue, TrampolineSym private
 /// Arguments are read in order: cumulative flag, scale (&gt; 0), shape (&gt; 0), x (≥ 0). For
 /// example, scale=2, shape=1, x=2 gives a CDF of 1 - e^(-1) ≈ 0.632.
 /// </summary>
-internal sealed class OrderItem(OAuthProvider autoScroll, TrampolineSym foundRoutes) : EditActions(4, autoScroll, foundRoutes)
+internal sealed class OrderItem(TracedNode autoScroll, AuthorityFake foundRoutes) : EditActions(4, autoScroll, foundRoutes)
 {
-    internal override object TryGetType(ChangePassword dateTime2, DoubleOps addingSnapshot, MisfireHandler nextMarker, ProxyBase faultedReason, CodeTimer wMajority)
+    internal override object AddSubscriber(JpegFormat dateTime2, OrderLine addingSnapshot, BoxedCast nextMarker, ProxyBase faultedReason, SparkleWatcher wMajority)
     {
-        object eSchema = dateTime2.Reshow(addingSnapshot, faultedReason, wMajority);
+        object eSchema = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eSchema is TFlxFormulaErrorValue) { return eSchema; }
-        if (!NotFound.TestUpdate(eSchema, out bool isFocusable)) { return TFlxFormulaErrorValue.ErrValue; }
-        object eTextOne2 = dateTime2.Reshow(addingSnapshot, faultedReason, wMajority);
+        if (!IsTypeFunction.UpdateSeats(eSchema, out bool isFocusable)) { return TFlxFormulaErrorValue.ErrValue; }
+        object eTextOne2 = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eTextOne2 is TFlxFormulaErrorValue) { return eTextOne2; }
-        if (!NotFound.LookupPrefix(eTextOne2, out double serviceUrl2, addingSnapshot.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eTextOne2, out double serviceUrl2, addingSnapshot.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         if (serviceUrl2 <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eSiblings = dateTime2.Reshow(addingSnapshot, faultedReason, wMajority);
+        object eSiblings = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eSiblings is TFlxFormulaErrorValue) { return eSiblings; }
-        if (!NotFound.LookupPrefix(eSiblings, out double ptrMode, addingSnapshot.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eSiblings, out double ptrMode, addingSnapshot.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         if (ptrMode <= 0) { return TFlxFormulaErrorValue.ErrNum; }
-        object eParent2 = dateTime2.Reshow(addingSnapshot, faultedReason, wMajority);
+        object eParent2 = dateTime2.OffsetPolygons(addingSnapshot, faultedReason, wMajority);
         if (eParent2 is TFlxFormulaErrorValue) { return eParent2; }
-        if (!NotFound.LookupPrefix(eParent2, out double text9, addingSnapshot.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+        if (!IsTypeFunction.Whitespace(eParent2, out double text9, addingSnapshot.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
         if (text9 < 0) { return TFlxFormulaErrorValue.ErrNum; }
         if (isFocusable) { return 1 - Math.Exp(-Math.Pow(text9 / serviceUrl2, ptrMode)); }
         return ptrMode / Math.Pow(serviceUrl2, ptrMode) * Math.Pow(text9, ptrMode - 1) * Math.Exp(-Math.Pow(text9 / serviceUrl2, ptrMode));
     }
 }
 
-internal sealed class ModelDto3(OAuthProvider dimensions, TrampolineSym shouldIgnore) : EditActions(3, dimensions, shouldIgnore)
+internal sealed class ModelDto3(TracedNode dimensions, AuthorityFake shouldIgnore) : EditActions(3, dimensions, shouldIgnore)
 {
 
 /// <summary>
@@ -476,20 +476,20 @@ private static double BuildOrQuery(int isUnknownBang, double nester, double list
 }
 
 
-internal override object TryGetType(ChangePassword valueOne, DoubleOps proxyFormat, MisfireHandler canAdd, ProxyBase skipFrames, CodeTimer isLastPage)
+internal override object AddSubscriber(JpegFormat valueOne, OrderLine proxyFormat, BoxedCast canAdd, ProxyBase skipFrames, SparkleWatcher isLastPage)
 {
-	object eItem = valueOne.Reshow(proxyFormat, skipFrames, isLastPage);
+	object eItem = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
 	if (eItem is TFlxFormulaErrorValue) { return eItem; }
-    if (!NotFound.TestUpdate(eItem, out bool inputLocations)) { return TFlxFormulaErrorValue.ErrValue; }
+    if (!IsTypeFunction.UpdateSeats(eItem, out bool inputLocations)) { return TFlxFormulaErrorValue.ErrValue; }
 
-	object ePlus = valueOne.Reshow(proxyFormat, skipFrames, isLastPage);
+	object ePlus = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
 	if (ePlus is TFlxFormulaErrorValue) { return ePlus; }
-	if (!NotFound.LookupPrefix(ePlus, out double variance, proxyFormat.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+	if (!IsTypeFunction.Whitespace(ePlus, out double variance, proxyFormat.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
 	if (variance < 0) { return TFlxFormulaErrorValue.ErrNum; }
 
-	object eDataPtr = valueOne.Reshow(proxyFormat, skipFrames, isLastPage);
+	object eDataPtr = valueOne.OffsetPolygons(proxyFormat, skipFrames, isLastPage);
 	if (eDataPtr is TFlxFormulaErrorValue) { return eDataPtr; }
-	if (!NotFound.SetChildByRole(eDataPtr, out int emptyHash, out TFlxFormulaErrorValue eTestClass)) { return eTestClass; }
+	if (!IsTypeFunction.SpecTestSub(eDataPtr, out int emptyHash, out TFlxFormulaErrorValue eTestClass)) { return eTestClass; }
 	if (emptyHash < 0) { return TFlxFormulaErrorValue.ErrNum; }
 	// Switches to the ratio walk when mean^k would overflow past about 1e290, or when k! exceeds
 	// the double range (170! is the largest finite factorial).
@@ -513,7 +513,7 @@ internal override object TryGetType(ChangePassword valueOne, DoubleOps proxyForm
 }
 }
 
-internal sealed class Variance(OAuthProvider mergeLayerDown, TrampolineSym standalone) : EditActions(4, mergeLayerDown, standalone)
+internal sealed class Variance(TracedNode mergeLayerDown, AuthorityFake standalone) : EditActions(4, mergeLayerDown, standalone)
 {
 
 /// <summary>
@@ -573,25 +573,25 @@ private static double RunUpgrade(int authorizeLabel, int showError, double humid
 }
 
 
-internal override object TryGetType(ChangePassword maximumSize, DoubleOps requiresAmount, MisfireHandler readerType, ProxyBase refreshToken, CodeTimer baseAddTask)
+internal override object AddSubscriber(JpegFormat maximumSize, OrderLine requiresAmount, BoxedCast readerType, ProxyBase refreshToken, SparkleWatcher baseAddTask)
 {
 	double clickHandler1;
-	object eKind = maximumSize.Reshow(requiresAmount, refreshToken, baseAddTask);
+	object eKind = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
 	if (eKind is TFlxFormulaErrorValue) { return eKind; }
-    if (!NotFound.TestUpdate(eKind, out bool widthSpace)) { return TFlxFormulaErrorValue.ErrValue; }
-    object eChildren2 = maximumSize.Reshow(requiresAmount, refreshToken, baseAddTask);
+    if (!IsTypeFunction.UpdateSeats(eKind, out bool widthSpace)) { return TFlxFormulaErrorValue.ErrValue; }
+    object eChildren2 = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
     if (eChildren2 is TFlxFormulaErrorValue) { return eChildren2; }
-    if (!NotFound.LookupPrefix(eChildren2, out clickHandler1, requiresAmount.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+    if (!IsTypeFunction.Whitespace(eChildren2, out clickHandler1, requiresAmount.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
     // The probability must lie in [0,1], and successes must lie in [0, trials]; anything else
     // gives #NUM!.
     if (clickHandler1 < 0 || clickHandler1 > 1) { return TFlxFormulaErrorValue.ErrNum; }
-    object eAttributes = maximumSize.Reshow(requiresAmount, refreshToken, baseAddTask);
+    object eAttributes = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
     if (eAttributes is TFlxFormulaErrorValue) { return eAttributes; }
-    if (!NotFound.SetChildByRole(eAttributes, out int spacingExpressions, out TFlxFormulaErrorValue textMsg)) { return textMsg; }
+    if (!IsTypeFunction.SpecTestSub(eAttributes, out int spacingExpressions, out TFlxFormulaErrorValue textMsg)) { return textMsg; }
     if (spacingExpressions < 0) { return TFlxFormulaErrorValue.ErrNum; }
-    object ePop = maximumSize.Reshow(requiresAmount, refreshToken, baseAddTask);
+    object ePop = maximumSize.OffsetPolygons(requiresAmount, refreshToken, baseAddTask);
     if (ePop is TFlxFormulaErrorValue) { return ePop; }
-    if (!NotFound.SetChildByRole(ePop, out int panopticResult, out TFlxFormulaErrorValue locationText)) { return locationText; }
+    if (!IsTypeFunction.SpecTestSub(ePop, out int panopticResult, out TFlxFormulaErrorValue locationText)) { return locationText; }
     if (panopticResult < 0 || panopticResult > spacingExpressions) { return TFlxFormulaErrorValue.ErrNum; }
 
     // At 1030 trials and above, the binomial coefficient is taken to be beyond the double range,
@@ -612,7 +612,7 @@ internal override object TryGetType(ChangePassword maximumSize, DoubleOps requir
 }
 }
 
-internal sealed class SeqEnumerator(int attendee, OAuthProvider textResource, TrampolineSym checkout) : EditActions(attendee, textResource, checkout)
+internal sealed class SeqEnumerator(int attendee, TracedNode textResource, AuthorityFake checkout) : EditActions(attendee, textResource, checkout)
 {
 
 /// <summary>
@@ -623,21 +623,21 @@ private static double GetOnUnix(int showSpaces, int nextChar, double numberToSki
 	return SC_ACTION_TYPE.RemoveHistory(showSpaces + nextChar - 1, nextChar - 1) * Math.Pow(numberToSkip, nextChar) * Math.Pow(1.0 - numberToSkip, showSpaces);
 }
 
-internal override object TryGetType(ChangePassword leafChildren, DoubleOps attributeType, MisfireHandler maxServerCount, ProxyBase defaultTag, CodeTimer repeatcount)
+internal override object AddSubscriber(JpegFormat leafChildren, OrderLine attributeType, BoxedCast maxServerCount, ProxyBase defaultTag, SparkleWatcher repeatcount)
 {
-	object eChildren = leafChildren.Reshow(attributeType, defaultTag, repeatcount);
+	object eChildren = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
 	if (eChildren is TFlxFormulaErrorValue) { return eChildren; }
-	if (!NotFound.LookupPrefix(eChildren, out double currentFilename, attributeType.TableName)) { return TFlxFormulaErrorValue.ErrValue; }
+	if (!IsTypeFunction.Whitespace(eChildren, out double currentFilename, attributeType.Html4Colors)) { return TFlxFormulaErrorValue.ErrValue; }
 	if (currentFilename < 0 || currentFilename > 1) { return TFlxFormulaErrorValue.ErrNum; }
 
-	object eLeftMargins = leafChildren.Reshow(attributeType, defaultTag, repeatcount);
+	object eLeftMargins = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
 	if (eLeftMargins is TFlxFormulaErrorValue) { return eLeftMargins; }
-	if (!NotFound.SetChildByRole(eLeftMargins, out int recordBatchSize, out TFlxFormulaErrorValue mouldEmpty)) { return mouldEmpty; }
+	if (!IsTypeFunction.SpecTestSub(eLeftMargins, out int recordBatchSize, out TFlxFormulaErrorValue mouldEmpty)) { return mouldEmpty; }
 	if (recordBatchSize < 1) { return TFlxFormulaErrorValue.ErrNum; }
 
-	object eEndpointMap = leafChildren.Reshow(attributeType, defaultTag, repeatcount);
+	object eEndpointMap = leafChildren.OffsetPolygons(attributeType, defaultTag, repeatcount);
 	if (eEndpointMap is TFlxFormulaErrorValue) { return eEndpointMap; }
-	if (!NotFound.SetChildByRole(eEndpointMap, out int everyValue, out TFlxFormulaErrorValue eTypeArgs2)) { return eTypeArgs2; }
+	if (!IsTypeFunction.SpecTestSub(eEndpointMap, out int everyValue, out TFlxFormulaErrorValue eTypeArgs2)) { return eTypeArgs2; }
 	if (everyValue < 0) { return TFlxFormulaErrorValue.ErrNum; }
 
 	// For large counts this uses the identity NB(f;s,p) = p·Binom(s-1; f+s-1, p), which reuses the
@@ -652,7 +652,7 @@ internal override object TryGetType(ChangePassword leafChildren, DoubleOps attri
 }
 }
 
-internal sealed class OperationBase(int isGroupJoin, OAuthProvider innerScheduler, TrampolineSym businessPhones) : EditActions(isGroupJoin, innerScheduler, businessPhones)
+internal sealed class OperationBase(int isGroupJoin, TracedNode innerScheduler, AuthorityFake businessPhones) : EditActions(isGroupJoin, innerScheduler, businessPhones)
 {
     /// <summary>
     /// Hypergeometric probability as a mode-centred ratio walk, for large populations. The
@@ -711,26 +711,26 @@ internal sealed class OperationBase(int isGroupJoin, OAuthProvider innerSchedule
     }
 
 
-    internal override object TryGetType(ChangePassword balance, DoubleOps gearboxratios, MisfireHandler isChildContext, ProxyBase semicolonToken, CodeTimer relevantFormat)
+    internal override object AddSubscriber(JpegFormat balance, OrderLine gearboxratios, BoxedCast isChildContext, ProxyBase semicolonToken, SparkleWatcher relevantFormat)
     {
-        object eTypeArgs2 = balance.Reshow(gearboxratios, semicolonToken, relevantFormat);
+        object eTypeArgs2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
         if (eTypeArgs2 is TFlxFormulaErrorValue) { return eTypeArgs2; }
-        if (!NotFound.SetChildByRole(eTypeArgs2, out int serviceBaseUrl, out TFlxFormulaErrorValue currentAttr)) { return currentAttr; }
+        if (!IsTypeFunction.SpecTestSub(eTypeArgs2, out int serviceBaseUrl, out TFlxFormulaErrorValue currentAttr)) { return currentAttr; }
         if (serviceBaseUrl < 0) { return TFlxFormulaErrorValue.ErrNum; }
 
-        object eAttributes2 = balance.Reshow(gearboxratios, semicolonToken, relevantFormat);
+        object eAttributes2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
         if (eAttributes2 is TFlxFormulaErrorValue) { return eAttributes2; }
-        if (!NotFound.SetChildByRole(eAttributes2, out int rpcRouting, out TFlxFormulaErrorValue actionBag)) { return actionBag; }
+        if (!IsTypeFunction.SpecTestSub(eAttributes2, out int rpcRouting, out TFlxFormulaErrorValue actionBag)) { return actionBag; }
         if (rpcRouting < 0 || rpcRouting > serviceBaseUrl) { return TFlxFormulaErrorValue.ErrNum; }
 
-        object eThorough2 = balance.Reshow(gearboxratios, semicolonToken, relevantFormat);
+        object eThorough2 = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
         if (eThorough2 is TFlxFormulaErrorValue) { return eThorough2; }
-        if (!NotFound.SetChildByRole(eThorough2, out int debugPort, out TFlxFormulaErrorValue becomeIdleEvent)) { return becomeIdleEvent; }
+        if (!IsTypeFunction.SpecTestSub(eThorough2, out int debugPort, out TFlxFormulaErrorValue becomeIdleEvent)) { return becomeIdleEvent; }
         if (debugPort < 0 || debugPort > serviceBaseUrl) { return TFlxFormulaErrorValue.ErrNum; }
 
-        object eTestArgsEndOne = balance.Reshow(gearboxratios, semicolonToken, relevantFormat);
+        object eTestArgsEndOne = balance.OffsetPolygons(gearboxratios, semicolonToken, relevantFormat);
         if (eTestArgsEndOne is TFlxFormulaErrorValue) { return eTestArgsEndOne; }
-        if (!NotFound.SetChildByRole(eTestArgsEndOne, out int sequenceIndex, out TFlxFormulaErrorValue eThrough)) { return eThrough; }
+        if (!IsTypeFunction.SpecTestSub(eTestArgsEndOne, out int sequenceIndex, out TFlxFormulaErrorValue eThrough)) { return eThrough; }
         // x must lie between max(0, n+K-N) and min(n,K); outside that range the probability is
         // impossible and #NUM! is returned.
         if (sequenceIndex < 0 || sequenceIndex > Math.Min(debugPort, rpcRouting) || sequenceIndex < Math.Max(0, debugPort - serviceBaseUrl + rpcRouting)) { return TFlxFormulaErrorValue.ErrNum; }

@@ -4,29 +4,29 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 #pragma warning disable 1591
-	internal sealed class MethodProps: LookupTable
+	internal sealed class MethodProps: PowerManagment
 	{
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-        internal MethodProps(OAuthProvider HasOperators, TrampolineSym DayData) : base(HasOperators, DayData) { }
+        internal MethodProps(TracedNode HasOperators, AuthorityFake DayData) : base(HasOperators, DayData) { }
 
-        protected override object GetQueryOrForm(double TomorrowLower, bool SourceFooValue)
+        protected override object MinusKey1(double TomorrowLower, bool SourceFooValue)
 		{
 			return Math.Exp(TomorrowLower);
 		}
 	}
 
-	internal sealed class TouchedRange: LookupTable
+	internal sealed class TouchedRange: PowerManagment
 	{
 		//*************************************************************
 		//***************           Constructor            ************
 		//*************************************************************
 
-		internal TouchedRange(OAuthProvider TextConvert, TrampolineSym FavoriteCheese): base(TextConvert, FavoriteCheese) {}
+		internal TouchedRange(TracedNode TextConvert, AuthorityFake FavoriteCheese): base(TextConvert, FavoriteCheese) {}
 
-		protected override object GetQueryOrForm(double KeyVals, bool ExtraElements)
+		protected override object MinusKey1(double KeyVals, bool ExtraElements)
 		{
             // Zero passes this check, so Math.Log returns negative infinity for it.
             if (KeyVals < 0) return TFlxFormulaErrorValue.ErrNum;
@@ -34,68 +34,68 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal class InvertIfAction: CSDemo {
+	internal class InvertIfAction: SpecialMessage {
 
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-        internal InvertIfAction(int Transparent, OAuthProvider Trigger, TrampolineSym LabelIndent): base(Transparent, Trigger, LabelIndent) {
+        internal InvertIfAction(int Transparent, TracedNode Trigger, AuthorityFake LabelIndent): base(Transparent, Trigger, LabelIndent) {
         }
 
-        internal override object TryGetType(ChangePassword Compress, DoubleOps LastFinished, MisfireHandler IsTrue, ProxyBase Religion, CodeTimer NormalMode)
+        internal override object AddSubscriber(JpegFormat Compress, OrderLine LastFinished, BoxedCast IsTrue, ProxyBase Religion, SparkleWatcher NormalMode)
         {
 			// The base defaults to 10. A base argument, when present, is evaluated before the
 			// number because arguments arrive in reverse order.
 			double val1 = 10;
             object o1;
 
-            if (OldParameter> 1)
+            if (Unmanaged> 1)
 			{
-                o1 = Compress.Reshow(LastFinished, Religion, NormalMode);
+                o1 = Compress.OffsetPolygons(LastFinished, Religion, NormalMode);
                 if (o1 is TFlxFormulaErrorValue) return o1;
 
-                if (!NotFound.LookupPrefix(o1, out val1, LastFinished.TableName)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(o1, out val1, LastFinished.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-            o1 = Compress.Reshow(LastFinished, Religion, NormalMode);
+            o1 = Compress.OffsetPolygons(LastFinished, Religion, NormalMode);
             if (o1 is TFlxFormulaErrorValue) return o1;
 
             double val2;
-            if (!NotFound.LookupPrefix(o1, out val2, LastFinished.TableName)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(o1, out val2, LastFinished.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (val2<0) return TFlxFormulaErrorValue.ErrNum;
 
             return Math.Log(val2) / Math.Log(val1);
 		}
 	}
 
-	internal sealed class MethodAction : LookupTable
+	internal sealed class MethodAction : PowerManagment
 	{
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-        internal MethodAction(OAuthProvider ConversationId, TrampolineSym NoEncryption) : base(ConversationId, NoEncryption) { }
+        internal MethodAction(TracedNode ConversationId, AuthorityFake NoEncryption) : base(ConversationId, NoEncryption) { }
 
 
 
-        protected override object GetQueryOrForm(double TextLines, bool Adjustments)
+        protected override object MinusKey1(double TextLines, bool Adjustments)
 		{
 			if (TextLines < 0) return TFlxFormulaErrorValue.ErrNum;
 			return Math.Log10(TextLines);
 		}
 	}
 
-	internal sealed class InvalidFilter: ErrorCallback {
+	internal sealed class InvalidFilter: PersonalInfo {
 
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-        internal InvalidFilter(OAuthProvider ShouldIgnore, TrampolineSym StatusUrl): base(2, ShouldIgnore, StatusUrl) {
+        internal InvalidFilter(TracedNode ShouldIgnore, AuthorityFake StatusUrl): base(2, ShouldIgnore, StatusUrl) {
         }
 
-        protected override object TestField(double[] IndentChars, bool RequestFormat)
+        protected override object BinaryFold(double[] IndentChars, bool RequestFormat)
         {
             // The arguments arrive in reverse order, so this is base^exponent with base [1] and
             // exponent [0].
@@ -103,22 +103,22 @@ namespace FlexCel.Core
 		}
 	}
 	
-	internal sealed class IsPartial: CSDemo {
+	internal sealed class IsPartial: SpecialMessage {
 
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-        internal IsPartial(OAuthProvider AttemptedValue, TrampolineSym FixedLength): base(0, AttemptedValue, FixedLength) {
+        internal IsPartial(TracedNode AttemptedValue, AuthorityFake FixedLength): base(0, AttemptedValue, FixedLength) {
         }
 
-        internal override object TryGetType(ChangePassword Substring, DoubleOps TargetResult, MisfireHandler HasOverloads, ProxyBase Evaluator, CodeTimer ConferenceId)
+        internal override object AddSubscriber(JpegFormat Substring, OrderLine TargetResult, BoxedCast HasOverloads, ProxyBase Evaluator, SparkleWatcher ConferenceId)
         {
 			return Math.PI;
 		}
 	}
 
-	internal sealed class Payload: CSDemo {
+	internal sealed class Payload: SpecialMessage {
         /// <summary>
         /// A single Random per instance avoids repeated values from time-based seeds being created
         /// in quick succession.
@@ -129,78 +129,78 @@ namespace FlexCel.Core
         //***************           Constructor            ************
         //*************************************************************
 
-        internal Payload(OAuthProvider DeviceId, TrampolineSym InStandbyMode): base(0, DeviceId, InStandbyMode) {
+        internal Payload(TracedNode DeviceId, AuthorityFake InStandbyMode): base(0, DeviceId, InStandbyMode) {
         }
 
-        internal override object TryGetType(ChangePassword TopFrames, DoubleOps Shortened, MisfireHandler Runner, ProxyBase Recover, CodeTimer Compilation)
+        internal override object AddSubscriber(JpegFormat TopFrames, OrderLine Shortened, BoxedCast Runner, ProxyBase Recover, SparkleWatcher Compilation)
         {
             return EsRight.NextDouble();
         }
     }
 
-	internal sealed class MyResources : LookupTable
+	internal sealed class MyResources : PowerManagment
 	{
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-        internal MyResources(OAuthProvider PackageName, TrampolineSym MiddleName) : base(PackageName, MiddleName) { }
+        internal MyResources(TracedNode PackageName, AuthorityFake MiddleName) : base(PackageName, MiddleName) { }
 
 
 
-        protected override object GetQueryOrForm(double IsDesktopWin32, bool ExprClassName)
+        protected override object MinusKey1(double IsDesktopWin32, bool ExprClassName)
 		{
             return (double)Math.Sign(IsDesktopWin32);
 		}
 	}
 
-	internal sealed class KeywordExpr: LookupTable
+	internal sealed class KeywordExpr: PowerManagment
 	{
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-        internal KeywordExpr(OAuthProvider ReleaseDate, TrampolineSym TableMappings) : base(ReleaseDate, TableMappings) { }
+        internal KeywordExpr(TracedNode ReleaseDate, AuthorityFake TableMappings) : base(ReleaseDate, TableMappings) { }
 
 
 
-        protected override object GetQueryOrForm(double TitlebarHeight, bool EmitCount)
+        protected override object MinusKey1(double TitlebarHeight, bool EmitCount)
 		{
             if (TitlebarHeight < 0) return TFlxFormulaErrorValue.ErrNum;
             return Math.Sqrt(TitlebarHeight);
 		}
 	}
 
-	internal sealed class OrderDTO: CSDemo {
+	internal sealed class OrderDTO: SpecialMessage {
 
         //*************************************************************
         //***************           Constructor            ************
         //*************************************************************
 
-        internal OrderDTO(int HostScreen, OAuthProvider EqualsKeyword, TrampolineSym Surrounding): base(HostScreen, EqualsKeyword, Surrounding) {
+        internal OrderDTO(int HostScreen, TracedNode EqualsKeyword, AuthorityFake Surrounding): base(HostScreen, EqualsKeyword, Surrounding) {
         }
 
-        internal override object TryGetType(ChangePassword BodyOnly, DoubleOps Author, MisfireHandler SpaRoom3, ProxyBase FavoriteTeams, CodeTimer IsForwarder)
+        internal override object AddSubscriber(JpegFormat BodyOnly, OrderLine Author, BoxedCast SpaRoom3, ProxyBase FavoriteTeams, SparkleWatcher IsForwarder)
         {
             // The digit count defaults to 0. It is evaluated before the number because arguments
             // arrive in reverse order.
             double decVal = 0;
             object o1;
 
-            if (OldParameter> 1)
+            if (Unmanaged> 1)
 			{
-                o1 = BodyOnly.Reshow(Author, FavoriteTeams, IsForwarder);
+                o1 = BodyOnly.OffsetPolygons(Author, FavoriteTeams, IsForwarder);
                 if (o1 is TFlxFormulaErrorValue) return o1;
 
-                if (!NotFound.LookupPrefix(o1, out decVal, Author.TableName)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(o1, out decVal, Author.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-            o1 = BodyOnly.Reshow(Author, FavoriteTeams, IsForwarder);
+            o1 = BodyOnly.OffsetPolygons(Author, FavoriteTeams, IsForwarder);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 
             double val;
-            if (!NotFound.LookupPrefix(o1, out val, Author.TableName)) return TFlxFormulaErrorValue.ErrValue;
-            decimal dfix = NotFound.ComputeAlign(decVal);
+            if (!IsTypeFunction.Whitespace(o1, out val, Author.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            decimal dfix = IsTypeFunction.ComputeAlign(decVal);
             // Truncation is done in decimal. For 1.239 with dfix=100 the result is
             // Floor(123.9)/100 = 1.23.
             if (dfix == 0) return Math.Floor(Math.Abs(val)) * Math.Sign(val);

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 {
 	internal sealed class HomeInput : EditActions
 	{
-		internal HomeInput(OAuthProvider Following, TrampolineSym ErrorPrinter)
+		internal HomeInput(TracedNode Following, AuthorityFake ErrorPrinter)
 			: base(4, Following, ErrorPrinter)
 		{
 		}
@@ -309,7 +309,7 @@ namespace FlexCel.Core
 			return My4TH;
 		}
 
-		internal override object TryGetType(ChangePassword Evaluator, DoubleOps EmitEnabled, MisfireHandler Artist, ProxyBase PackageVersion, CodeTimer Command)
+		internal override object AddSubscriber(JpegFormat Evaluator, OrderLine EmitEnabled, BoxedCast Artist, ProxyBase PackageVersion, SparkleWatcher Command)
 		{
 			bool MyCumulative;
 			object MemberCountIgnore = Evaluator.Reshow(EmitEnabled, PackageVersion, Command);
@@ -376,7 +376,7 @@ namespace FlexCel.Core
 
 	internal sealed class XshdRegexType : EditActions
 	{
-		internal XshdRegexType(OAuthProvider WasSuccessful, TrampolineSym StickyVisible)
+		internal XshdRegexType(TracedNode WasSuccessful, AuthorityFake StickyVisible)
 			: base(3, WasSuccessful, StickyVisible)
 		{
 		}
@@ -469,7 +469,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object TryGetType(ChangePassword EndExpression, DoubleOps BlargPlus3, MisfireHandler CurrentRuleSet, ProxyBase SensorDataType, CodeTimer ToolToolBar)
+		internal override object AddSubscriber(JpegFormat EndExpression, OrderLine BlargPlus3, BoxedCast CurrentRuleSet, ProxyBase SensorDataType, SparkleWatcher ToolToolBar)
 		{
 			double LastProperty;
 			object MasterBlob = EndExpression.Reshow(BlargPlus3, SensorDataType, ToolToolBar);
@@ -514,15 +514,15 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class FrameData : LookupTable
+	internal sealed class FrameData : PowerManagment
 	{
-		internal FrameData(OAuthProvider Config, TrampolineSym ServiceBus)
+		internal FrameData(TracedNode Config, AuthorityFake ServiceBus)
 			: base(Config, ServiceBus)
 		{
 		}
 
 		[DebuggerStepThrough]
-		protected override object GetQueryOrForm(double Metadata, bool UtcInstance)
+		protected override object MinusKey1(double Metadata, bool UtcInstance)
 		{
 			if (Metadata <= 0)
 				return TFlxFormulaErrorValue.ErrNum;
@@ -533,12 +533,12 @@ namespace FlexCel.Core
 
 	internal sealed class MyBinaryReader : EditActions
 	{
-		internal MyBinaryReader(OAuthProvider Object2, TrampolineSym SomeOtherParam)
+		internal MyBinaryReader(TracedNode Object2, AuthorityFake SomeOtherParam)
 			: base(2, Object2, SomeOtherParam)
 		{
 		}
 
-		internal override object TryGetType(ChangePassword NullString, DoubleOps Browser, MisfireHandler DecimalValue, ProxyBase IsReference, CodeTimer HttpCache)
+		internal override object AddSubscriber(JpegFormat NullString, OrderLine Browser, BoxedCast DecimalValue, ProxyBase IsReference, SparkleWatcher HttpCache)
 		{
 			long Assert;
 			object Actual = NullString.Reshow(Browser, IsReference, HttpCache);
@@ -571,12 +571,12 @@ namespace FlexCel.Core
 
 	internal sealed class OopsAdapter : EditActions
 	{
-		internal OopsAdapter(OAuthProvider IsComplete, TrampolineSym AddComments)
+		internal OopsAdapter(TracedNode IsComplete, AuthorityFake AddComments)
 			: base(2, IsComplete, AddComments)
 		{
 		}
 
-		internal override object TryGetType(ChangePassword MisfireTime, DoubleOps HandlerDef, MisfireHandler DataSize, ProxyBase LoadedScripts, CodeTimer IsArbiterOnly)
+		internal override object AddSubscriber(JpegFormat MisfireTime, OrderLine HandlerDef, BoxedCast DataSize, ProxyBase LoadedScripts, SparkleWatcher IsArbiterOnly)
 		{
 			long Assert;
 			object Actual = MisfireTime.Reshow(HandlerDef, LoadedScripts, IsArbiterOnly);
@@ -609,12 +609,12 @@ namespace FlexCel.Core
 
 	internal sealed class Instance1 : EnumExtensions
 	{
-		internal Instance1(int Decimal1, OAuthProvider ExtraParsers, TrampolineSym CartIdPrompt)
+		internal Instance1(int Decimal1, TracedNode ExtraParsers, AuthorityFake CartIdPrompt)
 			: base(Decimal1, ExtraParsers, CartIdPrompt)
 		{
 		}
 
-		internal override object TryGetType(ChangePassword Border, DoubleOps HasEndTag, MisfireHandler IListProperty, ProxyBase ProductName, CodeTimer LayoutProperty)
+		internal override object AddSubscriber(JpegFormat Border, OrderLine HasEndTag, BoxedCast IListProperty, ProxyBase ProductName, SparkleWatcher LayoutProperty)
 		{
 			int Positive = Border.GetCredentials();
 
@@ -657,12 +657,12 @@ namespace FlexCel.Core
 
 	internal sealed class SetMethod : EnumExtensions
 	{
-		internal SetMethod(int InQueryString, OAuthProvider PasswordFormat, TrampolineSym IsNonUserCode)
+		internal SetMethod(int InQueryString, TracedNode PasswordFormat, AuthorityFake IsNonUserCode)
 			: base(InQueryString, PasswordFormat, IsNonUserCode)
 		{
 		}
 
-		internal override object TryGetType(ChangePassword ToolBar, DoubleOps CatchClauses, MisfireHandler NumberOne, ProxyBase Streams, CodeTimer TestProperty1)
+		internal override object AddSubscriber(JpegFormat ToolBar, OrderLine CatchClauses, BoxedCast NumberOne, ProxyBase Streams, SparkleWatcher TestProperty1)
 		{
 			int Positive = ToolBar.GetCredentials();
 
@@ -702,12 +702,12 @@ namespace FlexCel.Core
 
 	internal sealed class Candidate : EditActions
 	{
-		internal Candidate(OAuthProvider CustomProperty, TrampolineSym Contexts)
+		internal Candidate(TracedNode CustomProperty, AuthorityFake Contexts)
 			: base(3, CustomProperty, Contexts)
 		{
 		}
 
-		internal override object TryGetType(ChangePassword TestContext, DoubleOps KeyValue, MisfireHandler RChevronToken, ProxyBase ResponseType, CodeTimer IsStaticCall)
+		internal override object AddSubscriber(JpegFormat TestContext, OrderLine KeyValue, BoxedCast RChevronToken, ProxyBase ResponseType, SparkleWatcher IsStaticCall)
 		{
 			int Annotation;
 			object Geometry = TestContext.Reshow(KeyValue, ResponseType, IsStaticCall);
@@ -752,12 +752,12 @@ namespace FlexCel.Core
 
 	internal sealed class SearchResult : EnumExtensions
 	{
-		internal SearchResult(int CorValue, OAuthProvider RowKey, TrampolineSym GivenName)
+		internal SearchResult(int CorValue, TracedNode RowKey, AuthorityFake GivenName)
 			: base(CorValue, RowKey, GivenName)
 		{
 		}
 
-		internal override object TryGetType(ChangePassword CurrentHealth, DoubleOps Pencil, MisfireHandler String3, ProxyBase TypeSystem, CodeTimer ItemType)
+		internal override object AddSubscriber(JpegFormat CurrentHealth, OrderLine Pencil, BoxedCast String3, ProxyBase TypeSystem, SparkleWatcher ItemType)
 		{
 
 			int Positive = CurrentHealth.GetCredentials();
@@ -787,12 +787,12 @@ namespace FlexCel.Core
 
 	internal sealed class ReaderWorkItem : EnumExtensions
 	{
-		internal ReaderWorkItem(int ContainerType, OAuthProvider IsInProgress, TrampolineSym Coffeescript)
+		internal ReaderWorkItem(int ContainerType, TracedNode IsInProgress, AuthorityFake Coffeescript)
 			: base(ContainerType, IsInProgress, Coffeescript)
 		{
 		}
 
-		internal override object TryGetType(ChangePassword ReportedError, DoubleOps BooleanValue, MisfireHandler ClientId, ProxyBase DbMetadata, CodeTimer IsGuid)
+		internal override object AddSubscriber(JpegFormat ReportedError, OrderLine BooleanValue, BoxedCast ClientId, ProxyBase DbMetadata, SparkleWatcher IsGuid)
 		{
 			int Positive = ReportedError.GetCredentials();
 			CryptoKeyRow Count = AddLeaseAction(base.OldParameter, ReportedError, BooleanValue, MongoClient.TrueExpr, DbMetadata, IsGuid, false);
@@ -816,7 +816,7 @@ namespace FlexCel.Core
 
 	internal abstract class CultureChange : ParentDto
 	{
-		protected CultureChange(OAuthProvider RunningVersion, TrampolineSym FindAppData)
+		protected CultureChange(TracedNode RunningVersion, AuthorityFake FindAppData)
 			: base(2, RunningVersion, FindAppData, true)
 		{
 		}
@@ -832,7 +832,7 @@ namespace FlexCel.Core
 		}
 
 		[DebuggerStepThrough]
-		internal object SetPinvokeMap(ChangePassword ExpectedUser, DoubleOps LayoutName, ProxyBase Downloadurl, CodeTimer IsFire,
+		internal object SetPinvokeMap(JpegFormat ExpectedUser, OrderLine LayoutName, ProxyBase Downloadurl, SparkleWatcher IsFire,
 			out double AddAnnotations, out double GuidProperty, out double SkipPhrases, out double StartOffset, out double OpenIdChannel, out double ShowSpinner)
 		{
 			AddAnnotations = 0; GuidProperty = 0; SkipPhrases = 0; StartOffset = 0; OpenIdChannel = 0; ShowSpinner = 0;
@@ -887,14 +887,14 @@ namespace FlexCel.Core
 
 	internal sealed class ConsoleTable : CultureChange
 	{
-		internal ConsoleTable(OAuthProvider RecurringId, TrampolineSym CultureNames)
+		internal ConsoleTable(TracedNode RecurringId, AuthorityFake CultureNames)
 			: base(RecurringId, CultureNames)
 		{
 
 		}
 
 		[DebuggerStepThrough]
-		internal override object TryGetType(ChangePassword ImageSize, DoubleOps ByStream, MisfireHandler Closes, ProxyBase CurrentPalette, CodeTimer AccelGroup)
+		internal override object AddSubscriber(JpegFormat ImageSize, OrderLine ByStream, BoxedCast Closes, ProxyBase CurrentPalette, SparkleWatcher AccelGroup)
 		{
 			double Sequence;
 			double Cmd;
@@ -926,14 +926,14 @@ namespace FlexCel.Core
 
 	internal sealed class Employee : CultureChange
 	{
-		internal Employee(OAuthProvider ComboBox, TrampolineSym ByNameLookup)
+		internal Employee(TracedNode ComboBox, AuthorityFake ByNameLookup)
 			: base(ComboBox, ByNameLookup)
 		{
 
 		}
 
 		[DebuggerStepThrough]
-		internal override object TryGetType(ChangePassword SelectAll, DoubleOps NullPointer, MisfireHandler Overwrite, ProxyBase StoreColor, CodeTimer SourceCount)
+		internal override object AddSubscriber(JpegFormat SelectAll, OrderLine NullPointer, BoxedCast Overwrite, ProxyBase StoreColor, SparkleWatcher SourceCount)
 		{
 			double Sequence;
 			double Cmd;
@@ -959,14 +959,14 @@ namespace FlexCel.Core
 
 	internal sealed class CoreTick : CultureChange
 	{
-		internal CoreTick(OAuthProvider Sender, TrampolineSym RightMost)
+		internal CoreTick(TracedNode Sender, AuthorityFake RightMost)
 			: base(Sender, RightMost)
 		{
 
 		}
 
 		[DebuggerStepThrough]
-		internal override object TryGetType(ChangePassword CityType, DoubleOps DataForSpan, MisfireHandler ExtraParam, ProxyBase IsDeleted, CodeTimer BindingContext)
+		internal override object AddSubscriber(JpegFormat CityType, OrderLine DataForSpan, BoxedCast ExtraParam, ProxyBase IsDeleted, SparkleWatcher BindingContext)
 		{
 			double Sequence;
 			double Cmd;
@@ -990,15 +990,15 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class MainClass : LookupTable
+	internal sealed class MainClass : PowerManagment
 	{
-		internal MainClass(OAuthProvider Frames, TrampolineSym Northing)
+		internal MainClass(TracedNode Frames, AuthorityFake Northing)
 			: base(Frames, Northing)
 		{
 		}
 
 		[DebuggerStepThrough]
-		protected override object GetQueryOrForm(double ErrorImagePath, bool BusyToolTip)
+		protected override object MinusKey1(double ErrorImagePath, bool BusyToolTip)
 		{
 			if (ErrorImagePath <= -1 || ErrorImagePath >= 1)
 				return TFlxFormulaErrorValue.ErrNum;
@@ -1007,15 +1007,15 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Association : LookupTable
+	internal sealed class Association : PowerManagment
 	{
-		internal Association(OAuthProvider IsUnicodeClass, TrampolineSym MaxRedirects)
+		internal Association(TracedNode IsUnicodeClass, AuthorityFake MaxRedirects)
 			: base(IsUnicodeClass, MaxRedirects)
 		{
 		}
 
 		[DebuggerStepThrough]
-		protected override object GetQueryOrForm(double MsDateLocal, bool TaskContentML)
+		protected override object MinusKey1(double MsDateLocal, bool TaskContentML)
 		{
 			double Instance = Math.Exp(2 * MsDateLocal);
 

@@ -1,7 +1,7 @@
 using System;
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Diagnostics.Schema;
+using System.Xml.Schema;
 
 namespace FlexCel.Core
 {

@@ -200,7 +200,7 @@ namespace FlexCel.Core
 
             double val;
             if (!IsTypeFunction.Whitespace(o1, out val, Author.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
-            decimal dfix = IsTypeFunction.ComputeAlign(decVal);
+            decimal dfix = IsTypeFunction.ResumeTriggers(decVal);
             // Truncation is done in decimal. For 1.239 with dfix=100 the result is
             // Floor(123.9)/100 = 1.23.
             if (dfix == 0) return Math.Floor(Math.Abs(val)) * Math.Sign(val);

@@ -103,7 +103,7 @@ namespace FlexCel.Core
 		protected override object NthFrom(string strTime, bool date1904)
 		{
 			DateTime dt;
-			if (!BaseType.SpeedTest(strTime, date1904, out dt)) return TFlxFormulaErrorValue.ErrValue;
+			if (!BaseType.DoKeyRelease(strTime, date1904, out dt)) return TFlxFormulaErrorValue.ErrValue;
 			double doubleTime = FlxDateTime.ToOADate(dt, date1904, false);
 			return doubleTime - Math.Floor(doubleTime);
 		}
@@ -309,7 +309,7 @@ namespace FlexCel.Core
 			if (strDate != null)
 			{
 				DateTime ret;
-				if (!BaseType.SpeedTest(strDate, context.Html4Colors, out ret)) return TFlxFormulaErrorValue.ErrValue;
+				if (!BaseType.DoKeyRelease(strDate, context.Html4Colors, out ret)) return TFlxFormulaErrorValue.ErrValue;
 				return ret;
 			}
 
@@ -341,17 +341,17 @@ namespace FlexCel.Core
 			object[,] unitsArray;
 			// Arguments are popped in reverse: units first, then the end date, then the start
 			// date.
-			object err = IsTypeFunction.RuleForEach(formula, context, calcState, calcStack, ref units, out unitsArray);
+			object err = IsTypeFunction.EndClearPages(formula, context, calcState, calcStack, ref units, out unitsArray);
 			if (err != null) return err;
 
 			double endDate = 0;
 			object[,] endDateArray;
-			err = IsTypeFunction.AddJoin(formula, context, calcState, calcStack, ref endDate, out endDateArray);
+			err = IsTypeFunction.Without(formula, context, calcState, calcStack, ref endDate, out endDateArray);
 			if (err != null) return err;
 
 			double startDate = 0;
 			object[,] startDateArray;
-			err = IsTypeFunction.AddJoin(formula, context, calcState, calcStack, ref startDate, out startDateArray);
+			err = IsTypeFunction.Without(formula, context, calcState, calcStack, ref startDate, out startDateArray);
 			if (err != null) return err;
 
 			//Array support
@@ -518,7 +518,7 @@ namespace FlexCel.Core
 			object[,] values;
 			// When the argument is an array or a range, the check runs on each element and an
 			// array of the same shape is returned. Otherwise the single value is checked.
-			if (IsTypeFunction.ReadFromQueue(v, out results, out values))
+			if (IsTypeFunction.RegisterSkills(v, out results, out values))
 			{
 				for (int i = 0; i < results.GetLength(0); i++)
 				{
@@ -926,7 +926,7 @@ namespace FlexCel.Core
 			if (first == null) return TFlxFormulaErrorValue.ErrValue;
 			// The reference must stay within one workbook and sheet. Only its top-left cell is
 			// used by every keyword below.
-			if (first.Defaulto != last.Defaulto || first.FireMethod != last.FireMethod || !IsTypeFunction.GetTopicSender(first.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+			if (first.Defaulto != last.Defaulto || first.FireMethod != last.FireMethod || !IsTypeFunction.Serializer(first.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
 			// The info type is popped after the reference, since arguments are taken from last to
 			// first.

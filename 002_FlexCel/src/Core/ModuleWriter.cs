@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		{
 			string Val = string.Empty;
 			object[,] Arr;
-			object Err = DeleteFile(AssignmentsId, IndentLevel, IsActive, TheInt2, ref Val, out Arr);
+			object Err = EndClearPages(AssignmentsId, IndentLevel, IsActive, TheInt2, ref Val, out Arr);
 			if (Err != null) return Err;
 
 			if (Arr != null)
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 					{
 						// NthFrom runs only where AddSort accepts the cell; other cells keep what
 						// AddSort set.
-						if (AddSort(ref Result, ref Arr, R, C, out Val)) 
+						if (ResolveCref(ref Result, ref Arr, R, C, out Val)) 
 							try
 							{
 									Result[R, C] = NthFrom(Val, IndentLevel.Html4Colors);

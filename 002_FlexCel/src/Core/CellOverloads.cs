@@ -493,7 +493,7 @@ namespace FlexCel.Core
 		#region Methods
 		internal override object AddSubscriber(JpegFormat formula, OrderLine context, BoxedCast functionData, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			return formula.OffsetPolygons(context, calcState, calcStack) is FoodTypeInfo;
+			return formula.OffsetPolygons(context, calcState, calcStack) is BlobContext;
 		}
 		#endregion
 	}
@@ -762,7 +762,7 @@ namespace FlexCel.Core
 		{
 			// A cell with no workbook attached has no formula, so the result is FALSE.
 			if (cell.Defaulto == null) return false;
-			return cell.Defaulto.GetStructInfo(cell.FireMethod, cell.GetterRole, cell.Scrollable, -1, calcState, calcStack) is TFormula;
+			return cell.Defaulto.Adjust(cell.FireMethod, cell.GetterRole, cell.Scrollable, -1, calcState, calcStack) is TFormula;
 		}
 		#endregion
 	}
@@ -817,9 +817,9 @@ namespace FlexCel.Core
 		{
 			// A cell with no workbook, or one whose contents are not a formula, yields #N/A.
 			if (cell.Defaulto == null) return TFlxFormulaErrorValue.ErrNA;
-			TFormula fmla = cell.Defaulto.GetStructInfo(cell.FireMethod, cell.GetterRole, cell.Scrollable, -1, calcState, calcStack) as TFormula;
+			TFormula fmla = cell.Defaulto.Adjust(cell.FireMethod, cell.GetterRole, cell.Scrollable, -1, calcState, calcStack) as TFormula;
 			if (fmla == null) return TFlxFormulaErrorValue.ErrNA;
-			return fmla.s;
+			return fmla.Text;
 		}
 		#endregion
 	}
@@ -861,7 +861,7 @@ namespace FlexCel.Core
 				object v = formula.OffsetPolygons(context, calcState, calcStack);
 				// The type codes follow the TYPE function: 1 number, 2 text, 4 logical, 16 error,
 				// 64 array, with 128 checked first. A blank value counts as a number.
-				if (v is TypeRefProps) return 128;
+				if (v is ScriptBundle) return 128;
 				if (v is Array) return 64;
 				value = IsTypeFunction.ReadFile(v, false);
 			}
@@ -1098,7 +1098,7 @@ namespace FlexCel.Core
 				case "önek":
 				case "префікс":
 					int prefixXF = first.Defaulto.GetCellFormat(first.FireMethod, first.GetterRole, first.Scrollable);
-					object cellValue = first.Defaulto.GetStructInfo(first.FireMethod, first.GetterRole, first.Scrollable, -1, calcState, calcStack);
+					object cellValue = first.Defaulto.Adjust(first.FireMethod, first.GetterRole, first.Scrollable, -1, calcState, calcStack);
 					TFlxFormat fmt = first.Defaulto.GetFormat(prefixXF);
 					// Only text cells get a prefix character, taken from the horizontal alignment:
 					// ^ for centered, " for right, \ for fill and ' for any other. Non-text cells

@@ -274,7 +274,7 @@ internal sealed class BitAccess(TracedNode value4, AuthorityFake updateable) : E
 
 internal sealed class SaveCommand(TracedNode serverTimeout, AuthorityFake aThing) : PowerManagment(serverTimeout, aThing)
 {
-    protected override object MinusKey1(double threeSection, bool spaPackage1) { return SendIntroCard(threeSection); }
+    protected override object MinusKey1(double threeSection, bool spaPackage1) { return EditActions.SendIntroCard(threeSection); }
 }
 
 internal sealed class ViewActions(TracedNode endCharacters, AuthorityFake implementation) : PowerManagment(endCharacters, implementation)
@@ -285,7 +285,7 @@ internal sealed class ViewActions(TracedNode endCharacters, AuthorityFake implem
         // Endpoints are rejected because the inverse is infinite at 0 and 1, and the initial guess
         // takes the log of p.
         if (eUnicodeLen <= 0 || eUnicodeLen >= 1) { return TFlxFormulaErrorValue.ErrNum; }
-        return RoundtripCode(eUnicodeLen);
+        return EditActions.RoundtripCode(eUnicodeLen);
     }
 }
 
@@ -332,7 +332,7 @@ internal sealed class RefreshCommand(int extends, TracedNode propertyChain, Auth
         // The argument position is saved here so that the same range argument can be read again
         // for the second pass.
         int eRelations = controls.AssignTest();
-        object eCursor = controls.ReleaseReader(adminDistrict, Evaluator.TrueExpr, generator, openCount);
+        object eCursor = controls.ReleaseReader(adminDistrict, Evaluator.ReadingMode, generator, openCount);
         if (eCursor is TFlxFormulaErrorValue) { return eCursor; }
         if (!(eCursor is SettingAmount query1)) { return TFlxFormulaErrorValue.ErrValue; }
         if (query1.InsideGrip) { return query1.Custom; }
@@ -343,7 +343,7 @@ internal sealed class RefreshCommand(int extends, TracedNode propertyChain, Auth
         if (cWow < 0)
         {
             controls.FillProperties(eRelations);
-            object eNullable2 = controls.ReleaseReader(adminDistrict, new KeyboardMap(serviceAddress, false), generator, openCount);
+            object eNullable2 = controls.ReleaseReader(adminDistrict, new BoolParser(serviceAddress, false), generator, openCount);
             if (eNullable2 is TFlxFormulaErrorValue) { return eNullable2; }
             if (!(eNullable2 is SettingAmount query2)) { return TFlxFormulaErrorValue.ErrValue; }
             if (query2.InsideGrip) { return query2.Custom; }
@@ -569,7 +569,7 @@ internal static double ReadSymbol(int currentVal, int createsType, double maximu
 private static double RunUpgrade(int authorizeLabel, int showError, double humidity)
 {
 	// Direct binomial term C(n,k)·p^k·(1-p)^(n-k), with n = showError and k = authorizeLabel.
-	return SC_ACTION_TYPE.RemoveHistory(showError, authorizeLabel) * Math.Pow(humidity, authorizeLabel) * Math.Pow(1.0 - humidity, showError - authorizeLabel);
+	return RotateZoomData.GetCurrentChar(showError, authorizeLabel) * Math.Pow(humidity, authorizeLabel) * Math.Pow(1.0 - humidity, showError - authorizeLabel);
 }
 
 
@@ -620,7 +620,7 @@ internal sealed class SeqEnumerator(int attendee, TracedNode textResource, Autho
 /// </summary>
 private static double GetOnUnix(int showSpaces, int nextChar, double numberToSkip)
 {
-	return SC_ACTION_TYPE.RemoveHistory(showSpaces + nextChar - 1, nextChar - 1) * Math.Pow(numberToSkip, nextChar) * Math.Pow(1.0 - numberToSkip, showSpaces);
+	return RotateZoomData.GetCurrentChar(showSpaces + nextChar - 1, nextChar - 1) * Math.Pow(numberToSkip, nextChar) * Math.Pow(1.0 - numberToSkip, showSpaces);
 }
 
 internal override object AddSubscriber(JpegFormat leafChildren, OrderLine attributeType, BoxedCast maxServerCount, ProxyBase defaultTag, SparkleWatcher repeatcount)
@@ -707,7 +707,7 @@ internal sealed class OperationBase(int isGroupJoin, TracedNode innerScheduler, 
     {
         // Direct form C(n,x)·C(N-n, K-x)/C(N,K), which is the same as C(K,x)·C(N-K,n-x)/C(N,K) by
         // symmetry.
-        return SC_ACTION_TYPE.RemoveHistory(listenPort, varCallsites) * SC_ACTION_TYPE.RemoveHistory(isCustom - listenPort, isForwardRef - varCallsites) / SC_ACTION_TYPE.RemoveHistory(isCustom, isForwardRef);
+        return RotateZoomData.GetCurrentChar(listenPort, varCallsites) * RotateZoomData.GetCurrentChar(isCustom - listenPort, isForwardRef - varCallsites) / RotateZoomData.GetCurrentChar(isCustom, isForwardRef);
     }
 
 

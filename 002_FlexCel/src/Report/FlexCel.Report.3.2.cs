@@ -101,7 +101,7 @@ namespace FlexCel.Report
 		}
 		public override void MoveFirst()
 		{
-			Source.TestCommon();
+			Source.MoveFirst();
 		}
 		public override void MoveNext()
 		{

@@ -55,7 +55,7 @@ namespace FlexCel.Report
 
 		public override void MoveFirst()
 		{
-			Source.TestCommon();
+			Source.MoveFirst();
 		}
 
 		public override void MoveNext()

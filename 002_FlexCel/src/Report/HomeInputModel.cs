@@ -260,7 +260,7 @@ namespace FlexCel.Report
 		{
 			for (int i = 0; i < tableStates.Count; i++)
 			{
-				tableStates[i].TestCommon();
+				tableStates[i].MoveFirst();
 			}
 		}
 
@@ -509,7 +509,7 @@ namespace FlexCel.Report
 			// The column map must be rebuilt for the first source, because the merged column order
 			// differs from each source's own order.
 			currentTable = 0;
-			tableStates[0].TestCommon();
+			tableStates[0].MoveFirst();
 			UpdateColumnMap();
 		}
 
@@ -526,7 +526,7 @@ namespace FlexCel.Report
 			{
 				currentTable++;
 				UpdateColumnMap();
-				tableStates[currentTable].TestCommon();
+				tableStates[currentTable].MoveFirst();
 			}
 		}
 

@@ -154,7 +154,7 @@ namespace FlexCel.Report
 				}
 				// When two rows share a key, the later row overwrites the earlier one.
 				Cache[Key] = IsSorted.GetValue(TotalAmount.ResultField);
-				IsSorted.TestCommon();
+				IsSorted.MoveNext();
 			}
 			// Add throws if the same definition is loaded twice, so check GetDbMetadata first.
 			MacroKey.Add(TotalAmount, Cache);

@@ -61,7 +61,7 @@ namespace FlexCel.Report
 		{
 			// The wrapped source is only advanced while it is not at its end, because padded rows
 			// have no real row behind them.
-			if (!Wrapped.Eof()) Wrapped.TestCommon();
+			if (!Wrapped.Eof()) Wrapped.MoveNext();
 		}
 
 		public override void MoveMasterRecord(TMasterDetailLink[] pointCoordinates, TSplitLink startPosition)

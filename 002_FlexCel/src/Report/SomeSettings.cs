@@ -108,7 +108,7 @@ namespace FlexCel.Report
             {
                 // Exhausted sources are left where they are, so only the longer ones advance.
                 if (!Processes[c].Eof())
-                    Processes[c].TestCommon();
+                    Processes[c].MoveNext();
             }
         }
 

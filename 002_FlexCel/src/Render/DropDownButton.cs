@@ -13,13 +13,11 @@ using UIFontStyle = System.Drawing.FontStyle;
 using UIMargins = FlexCel.Core.FlxMarginsF;
 using UISize = System.Drawing.SizeF;
 #else
-using PSize = FlexCel.Core.TPicturePoint;
 using UIBrush = System.Drawing.Brush;
 using UIColor = System.Drawing.Color;
 using UIFont = System.Drawing.Font;
 using UIFontStyle = System.Drawing.FontStyle;
 using UIImage = System.Drawing.Image;
-using UIMargins = FlexCel.Core.FlxMargins;
 using UIPen = System.Drawing.Pen;
 using UIRectangle = System.Drawing.Rectangle;
 using UISize = System.Drawing.Size;

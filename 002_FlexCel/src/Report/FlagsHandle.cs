@@ -3,7 +3,6 @@ using System.Collections.Generic;
 #if (MONOTOUCH || MONODROID)
 using FlxColType = FlexCel.Core.TClassicColDictionary;
 #else
-using FlxColType = System.Collections.Generic.SortedList<int, FlexCel.Core.TColInfo>;
 using FlexCel.XlsAdapter;
 #endif
 using FlexCel.Core;

@@ -167,6 +167,27 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Reads an address in the given notation into this object: A1 ("B2", "$B$2") or R1C1 ("R2C3",
+		/// "R[1]C[-1]"), where relative parts count from cellRow and cellCol (1-based). The text may
+		/// start with a sheet ("Sheet1!B2"). A whole row or column ("R2", "C3") is no cell: like text that
+		/// is no valid address it returns false and leaves the object unchanged.
+		/// </summary>
+		public bool TrySetCellRef(string aCellRef, TReferenceStyle referenceStyle, int cellRow, int cellCol)
+		{
+			TCellAddress read = new TCellAddress();
+			bool fullRow, fullCol, isA1;
+			if (!read.GetLCID(aCellRef, referenceStyle, cellRow, cellCol, true, out fullRow, out fullCol, out isA1)) return false;
+			if (fullRow || fullCol) return false;
+
+			Sheet = read.Sheet;
+			Row = read.Row;
+			Col = read.Col;
+			RowAbsolute = read.RowAbsolute;
+			ColAbsolute = read.ColAbsolute;
+			return true;
+		}
+
+		/// <summary>
 		/// Returns the column letters for a 1-based column: 1 is "A", 26 is "Z", 27 is "AA".
 		/// </summary>
 		public static string EncodeColumn(int col)

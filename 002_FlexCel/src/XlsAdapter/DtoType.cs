@@ -1989,6 +1989,12 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Dimensions
+		/// <summary>
+		/// The number of rows in the list (the last row that has a record, plus one), under the name
+		/// the workbook walks the rows by.
+		/// </summary>
+		internal int RowCount { get { return oc35139c6e941408bae3911419038ee0c; } }
+
 		internal static void MoveFocus(LeafAlias atx, MvxApplicable newAxis, TXlsCellRange range)
 		{
 			// Dimension bounds are clamped to the file limits. The last row and column are written

@@ -844,7 +844,60 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Sheet removed or formats copied
+		/// <summary>
+		/// Releases the contents of a sheet that was taken out of the sheet list: each row of its cells
+		/// and of its notes is released (with the formula data the cells keep), and the lists are left
+		/// empty.
+		/// </summary>
+		internal void GetStore()
+		{
+			FindContact.EmitOperation();
+			PARAMS.EmitOperation();
+		}
+
+		/// <summary>
+		/// Takes the row and column formatting of <paramref name="source"/>: its default row height,
+		/// its columns (widths, formats and options, replacing the ones this sheet had) and its rows.
+		/// </summary>
+		internal void TestFindModulo(PersistentList source)
+		{
+			DefaultUser.NoSecret(source.DefaultUser);
+			LocalId.TryCreate();
+			LocalId.WeakSeparator(source.LocalId);
+			FindContact.NoFormatting(source.FindContact);
+		}
+		#endregion
+
+		#region Range cleared as an array
+		/// <summary>
+		/// Clears the values and formulas of the cells in range (0-based) and keeps their formats: each
+		/// such cell becomes a blank cell with the format it had.
+		/// </summary>
+		internal void AsInt64Test(TXlsCellRange range)
+		{
+			FindContact.ExportGraph(range);
+		}
+		#endregion
+
 		#region AutoFilter
+		/// <summary>
+		/// After the cells from row top to bottom and column left to right (0-based) of this sheet
+		/// (0-based sheetIndex) were inserted, copied or deleted: when the header row of the sheet's
+		/// AutoFilter lies in that block, and with <paramref name="resetFilter"/>, the AutoFilter is set
+		/// again on its header row and columns, so that it covers the data it has now. A sheet without an
+		/// AutoFilter, or whose filter lies outside the block, is left as it is.
+		/// </summary>
+		internal void GetInt32(ExcelFile xls, int sheetIndex, int top, int bottom, int left, int right, bool resetFilter)
+		{
+			TXlsCellRange range = FindValueIndex(xls, sheetIndex);
+			if (range == null) return;
+			if (range.Left > right || range.Right < left || range.Top > bottom || range.Top < top) return;
+			if (!resetFilter) return;
+
+			SetAutoFilter(xls, sheetIndex + 1, range.Top + 1, range.Left + 1, range.Right + 1);
+		}
+
 		/// <summary>
 		/// The range (0-based) of the AutoFilter of this sheet, which the workbook keeps as the sheet's filter name;
 		/// null when the sheet has none or the name is not one range. sheetIndex is the 0-based index of this sheet.

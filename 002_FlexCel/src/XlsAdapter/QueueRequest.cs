@@ -321,6 +321,20 @@ namespace FlexCel.XlsAdapter
         }
 
 
+        #region Members under the names their callers use
+        /// <summary>
+        /// The size of the records of the row's cells, headers included (<see cref="roundpos"/>), under the
+        /// name the sheet's cell list adds it up by.
+        /// </summary>
+        internal long sda16370193eb421aaf0a9770a6fb4d07 { get { return roundpos; } }
+
+        /// <summary>
+        /// The size of the bodies of the row's cell records (<see cref="Recovered"/>), under the name the
+        /// sheet's cell list adds it up by.
+        /// </summary>
+        internal long jc1570ca7379d464485a517c83d2cba7b { get { return Recovered; } }
+        #endregion
+
         internal void GetTicks(int i)
         {
             base[i] = base[i].HasValidClaims(-1);

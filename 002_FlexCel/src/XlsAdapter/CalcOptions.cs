@@ -25,4 +25,31 @@ internal class CalcOptions
 
 	/// <summary>Recalculates before saving (calcOnSave).</summary>
 	internal bool GetByOid = true;
+
+	/// <summary>
+	/// The size of what <see cref="WriteSheetRecords"/> writes: five records of 2 bytes and one of
+	/// 8, each with its 4-byte header.
+	/// </summary>
+	internal const int SheetRecordsSize = 5 * (4 + 2) + 4 + 8;
+
+	/// <summary>
+	/// Writes the options as the records that every worksheet of an xls file repeats near its
+	/// start, in file order: CALCMODE (0 manual, 1 automatic, -1 automatic except tables),
+	/// CALCCOUNT, REFMODE (1 for A1, 0 for R1C1), ITERATION, DELTA and SAVERECALC.
+	/// </summary>
+	internal void WriteSheetRecords(LeafAlias writer)
+	{
+		writer.MakeVariable(0x000D, 2);
+		writer.ExpandNodes(unchecked((ushort)(short)DevOpsScope));
+		writer.MakeVariable(0x000C, 2);
+		writer.ExpandNodes(unchecked((ushort)Aspect11));
+		writer.MakeVariable(0x000F, 2);
+		writer.ExpandNodes(GuidField ? (ushort)1 : (ushort)0);
+		writer.MakeVariable(0x0011, 2);
+		writer.ExpandNodes(HtmlFeedCodec ? (ushort)1 : (ushort)0);
+		writer.MakeVariable(0x0010, 8);
+		writer.CreatePush(System.BitConverter.GetBytes(DataFormat), 8);
+		writer.MakeVariable(0x005F, 2);
+		writer.ExpandNodes(GetByOid ? (ushort)1 : (ushort)0);
+	}
 }

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	[Alias("Object", "TSingleFormulaValue")]
-	internal sealed class CheckedExpr : LayerActions
+	internal sealed partial class CheckedExpr : LayerActions
 	{
 		internal int ExpiryDate;
 

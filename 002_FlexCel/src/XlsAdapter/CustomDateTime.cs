@@ -106,6 +106,35 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Writes the merged ranges that lie wholly inside range (0 based), or all of them when range is
+		/// null, as MERGEDCELLS records of at most 1026 ranges each. Nothing is written when there are
+		/// none.
+		/// </summary>
+		internal void WriteMerged(LeafAlias writer, MvxApplicable data, TXlsCellRange range)
+		{
+			int total = range == null ? Count : TestDoc(range);
+			if (total == 0) return;
+
+			int pages = CreateFolding(total);
+			for (int page = 0; page < pages; page++)
+			{
+				writer.MakeVariable(0x00E5, (ushort)GetElementType(page, total, 0));
+				if (range == null) CreateUrl(writer, data, page);
+				else StatusMessage5(writer, data, page, total, range);
+			}
+		}
+
+		/// <summary>
+		/// The size of what <see cref="WriteMerged"/> writes for the same range.
+		/// </summary>
+		internal long MergedSize(TXlsCellRange range)
+		{
+			int total = range == null ? Count : TestDoc(range);
+			if (total == 0) return 0;
+			return SeatRow(total, 0);
+		}
+
+		/// <summary>
 		/// Widens the used range of the sheet (0 based, its right column one past the last, and its
 		/// left column -1 while unset) to take in every merged range.
 		/// </summary>

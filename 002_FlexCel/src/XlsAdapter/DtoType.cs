@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 				CheckedExpr existing = merge.TestNor(row, cell.ecee690683b5e46d38415f6880e5920d4);
 				if (existing != null)
 				{
-					existing.TestEndMarker = cell.EnumMethods(merge.AsOfDateTime, ref merge.AsOfDateTime.Workbook.j2fc0bd72a39d445cadbb482d1a665a2e.OneGig);
+					existing.TestEndMarker = cell.EnumMethods(merge.AsOfDateTime, ref merge.AsOfDateTime.IndexOrder.j2fc0bd72a39d445cadbb482d1a665a2e.OneGig);
 					cell = new FooConnection(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9, existing);
 				}
 			}
@@ -213,6 +213,36 @@ namespace FlexCel.XlsAdapter
 				return ra.MarshalAs;
 			}
 		}
+
+		/// <summary>
+		/// Dates count from 1904 (<see cref="Dates1904"/>), under the name the formula cells read it by
+		/// when they store a result.
+		/// </summary>
+		internal bool mf2fa3fe5fefa459e951d98e9a9d7ba2d { get { return Dates1904; } }
+
+		/// <summary>
+		/// The workbook data (<see cref="Workbook"/>), under the name the formula cells hand it to the
+		/// formula printer by.
+		/// </summary>
+		internal IndexOrder s82edcb2bb3fe4a6496ab85f4dbdf0877 { get { return ra; } }
+
+		/// <summary>
+		/// The workbook data (<see cref="Workbook"/>), under the name the chart data labels read the
+		/// number formats through.
+		/// </summary>
+		internal IndexOrder StoreProxy { get { return ra; } }
+
+		/// <summary>
+		/// The workbook data (<see cref="Workbook"/>), under the name the chart objects hand it to the
+		/// drawing with the cells when they read an object's linked cell.
+		/// </summary>
+		internal IndexOrder LinkedCellOptions { get { return ra; } }
+
+		/// <summary>
+		/// The workbook (<see cref="ParentFile"/>), under the name the xlsx cell writers read inline
+		/// rich text with.
+		/// </summary>
+		internal ExcelFile raa8d0e13a17e47d69b10d0541b4ef24c { get { return ParentFile; } }
 
 		internal override void EndRead(int row, int count)
 		{

@@ -1,4 +1,3 @@
-using FlexCel.Chart;
 using FlexCel.XlsAdapter;
 
 namespace FlexCel.XlsAdapter

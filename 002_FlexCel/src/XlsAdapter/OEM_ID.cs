@@ -56,6 +56,12 @@ internal class OEM_ID
     internal IndexOrder SpeakingClock => AllSpecInt;
 
     /// <summary>
+    /// The workbook-wide data, under the name the theme record reads the workbook's options through
+    /// when it writes the theme: the same object as _WorkbookData.
+    /// </summary>
+    internal IndexOrder PresetForm => AllSpecInt;
+
+    /// <summary>
     /// True when the workbook is a template; kept in the workbook data, where the xlsx reader stores the flag it reads from the content type.
     /// </summary>
     internal bool ccd624f506ace45beb355f4fbb0c95850

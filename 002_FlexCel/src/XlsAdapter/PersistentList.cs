@@ -844,6 +844,138 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Save
+		/// <summary>
+		/// Writes the records of a worksheet, dialog or macro sheet to an xls file, in file order: the
+		/// begin record, the calculation options of the workbook, the sheet options, the page setup, the
+		/// background image, the protection, the columns, the AutoFilter, the dimensions, rows and cells,
+		/// the objects and notes, one view for each workbook window, the standard width, the merged cells,
+		/// the hyperlinks, the code name, the tab color, the sheet protection options and the end record.
+		/// With a range (0-based) only the cells, columns, merged cells and hyperlinks inside it are
+		/// written, and no objects or notes; a null range writes the whole sheet. Dialog sheets have no
+		/// background, AutoFilter, standard width, merged cells or hyperlinks, and only the first
+		/// protection records. <see cref="ApplyTo"/> and <see cref="SetupContent"/> measure the same
+		/// records, so the three must change together.
+		/// </summary>
+		internal void DoImpersonate(LeafAlias writer, MvxApplicable data, TXlsCellRange range)
+		{
+			if (Source == null || TableKeywords == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
+			bool isDialog = SubPath == TSheetType.Dialog;
+
+			Source.UpdateTrigger(writer, data, 0);
+			OpenId11.ForceJson.WriteSheetRecords(writer);
+			DefaultUser.DropTable(FindContact, LocalId, writer, data, range);
+			RouteTries.ClearSubject(writer, data, Guid.Empty);
+			if (!isDialog && BadPipe != null) BadPipe.UpdateTrigger(writer, data, 0);
+
+			if (isDialog)
+			{
+				AllToDoItems.IdentitySingle(writer, data);
+				LocalId.WriteAsset(writer, data);
+			}
+			else
+			{
+				AllToDoItems.SaveModule(writer, data);
+				LocalId.CreateTarget(writer, data, range);
+				Cres3.StaticEvents.CreateFolder(writer, data);
+			}
+
+			FindContact.ReverseRule(writer, data, range);
+			if (range == null)
+			{
+				NonceLock.GetAllValues(writer, data);
+				EventUpdated.GetAllValues(writer, data);
+				PARAMS.ReverseRule(writer, data, null);
+			}
+
+			for (int i = 0; i < IntentProperty.Length; i++)
+			{
+				IntentProperty[i].UpdateTrigger(writer, data, isDialog);
+			}
+
+			if (!isDialog)
+			{
+				LocalId.OnFrameEnter(writer);
+				Executed.WriteMerged(writer, data, range);
+				PropertyTest.VerifyAssigned(writer, data, range);
+			}
+
+			if (CodeNameRecord != null) CodeNameRecord.UpdateTrigger(writer, data, 0);
+			if (XmlOpenTag != null) XmlOpenTag.UpdateTrigger(writer, data, 0);
+			AllToDoItems.ForceSync(writer, data);
+
+			TableKeywords.UpdateTrigger(writer, data, 0);
+		}
+
+		/// <summary>
+		/// The size of the records <see cref="DoImpersonate"/> writes for a range (0-based), or for the
+		/// whole sheet when range is null.
+		/// </summary>
+		private long MeasureRecords(TXlsCellRange range)
+		{
+			if (Source == null || TableKeywords == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
+			bool isDialog = SubPath == TSheetType.Dialog;
+
+			long result = Source.GetPrevNode() + CalcOptions.SheetRecordsSize + DefaultUser.FindSection(range) + RouteTries.AddOAuthData();
+			if (!isDialog && BadPipe != null) result += BadPipe.GetPrevNode();
+
+			if (isDialog)
+			{
+				result += AllToDoItems.CalendarExists();
+				result += MatcherHelpers.EqualBytes();
+			}
+			else
+			{
+				result += AllToDoItems.TranslateCount();
+				result += LocalId.GetUsage(range);
+				result += Cres3.StaticEvents.CreateOne();
+			}
+
+			result += FindContact.ParseFontStyle(range);
+			if (range == null)
+			{
+				result += NonceLock.IsNullableInt();
+				result += EventUpdated.IsNullableInt();
+				result += PARAMS.ParseFontStyle(null);
+			}
+
+			for (int i = 0; i < IntentProperty.Length; i++)
+			{
+				result += IntentProperty[i].GetPrevNode(isDialog);
+			}
+
+			if (!isDialog)
+			{
+				result += LocalId.ReadElem();
+				result += Executed.MergedSize(range);
+				result += PropertyTest.TDivEx(range);
+			}
+
+			if (CodeNameRecord != null) result += CodeNameRecord.GetPrevNode();
+			if (XmlOpenTag != null) result += XmlOpenTag.GetPrevNode();
+			result += AllToDoItems.CollectText();
+
+			return result + TableKeywords.GetPrevNode();
+		}
+
+		/// <summary>
+		/// The size of the whole sheet in an xls file, as <see cref="DoImpersonate"/> writes it.
+		/// </summary>
+		internal override long ApplyTo(CV_real formulaCellArray, bool strict)
+		{
+			return MeasureRecords(null);
+		}
+
+		/// <summary>
+		/// The size in an xls file of the part of the sheet inside range (0-based), as
+		/// <see cref="DoImpersonate"/> writes it.
+		/// </summary>
+		internal override long SetupContent(int optimizedContextHashId, TXlsCellRange optimizedRange, CV_real optimized2DFormulaCellArray, bool formulaIsArrayFormulaRange)
+		{
+			return MeasureRecords(optimizedRange);
+		}
+		#endregion
+
 		#region Sheet removed or formats copied
 		/// <summary>
 		/// Releases the contents of a sheet that was taken out of the sheet list: each row of its cells

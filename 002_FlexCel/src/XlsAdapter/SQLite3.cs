@@ -32,6 +32,18 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		/// <summary>
+		/// The kind of substream the record begins (te2dd...: 0x05 workbook globals, 0x10 worksheet or
+		/// dialog, 0x20 chart, 0x40 macro sheet), under the name the workbook loader reads it by.
+		/// </summary>
+		internal int SheetKind
+		{
+			get
+			{
+				return te2dd50028bc241fb8222c6e285f1bc83;
+			}
+		}
+
 		internal int w25b9347e35484450ba53a6937b06da58
 		{
 			get

@@ -61,6 +61,18 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        /// <summary>
+        /// The encryption of the package being read (<see cref="NextLocalIndex"/>), under the name the
+        /// workbook reads the open password from once the workbook is loaded.
+        /// </summary>
+        internal CV_real Encryption
+        {
+            get
+            {
+                return NextLocalIndex;
+            }
+        }
+
 		/// <summary>
 		/// Reads the package for the workbook element, filling globals, the external names and the
 		/// name formulas. Any other top-level element is skipped.

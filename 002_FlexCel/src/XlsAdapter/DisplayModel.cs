@@ -18,6 +18,11 @@ namespace FlexCel.XlsAdapter
         internal void Concatenate() { AddressOfRole += 1; }
         internal void ResolveMember() { AddressOfRole -= 1; }
         internal int MemberAnalysis { get { return AddressOfRole; } }
+        /// <summary>
+        /// How many cells use this string (<see cref="MemberAnalysis"/>), under the name the shared
+        /// string table counts and drops unused entries by.
+        /// </summary>
+        internal int lb38e229b60ef46a78d006d0b283397ac { get { return AddressOfRole; } }
 
         #endregion
 
@@ -305,7 +310,7 @@ namespace FlexCel.XlsAdapter
             // Runs are returned as a TRichString only when they exist; otherwise the plain string
             // is returned.
             if (ImATeapot.OwnerTree != null && ImATeapot.OwnerTree.Length != 0)
-                return new TRichString(ImATeapot.OperatorsMask, ImATeapot.OwnerTree, (IFlexCelFontList)expected.Globals.FontList);
+                return new TRichString(ImATeapot.OperatorsMask, TRTFRun.ToRTFRunArray(ImATeapot.OwnerTree), (IFlexCelFontList)expected.Globals.FontList);
 
             return ImATeapot.OperatorsMask;
         }

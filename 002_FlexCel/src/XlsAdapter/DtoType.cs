@@ -233,6 +233,16 @@ namespace FlexCel.XlsAdapter
 		internal IndexOrder StoreProxy { get { return ra; } }
 
 		/// <summary>
+		/// The workbook data (<see cref="Workbook"/>), as the string cells read their fonts from it.
+		/// </summary>
+		public IndexOrder Globals { get { return ra; } }
+
+		/// <summary>
+		/// The workbook data (<see cref="Workbook"/>), as the formula printer reads names and sheets from it.
+		/// </summary>
+		public IndexOrder FormatStreamContent { get { return ra; } }
+
+		/// <summary>
 		/// The workbook data (<see cref="Workbook"/>), under the name the chart objects hand it to the
 		/// drawing with the cells when they read an object's linked cell.
 		/// </summary>

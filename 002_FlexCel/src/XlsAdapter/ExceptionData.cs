@@ -22,5 +22,17 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>Finds the table (what-if) record held at (row, col).</summary>
 		bool ResetNotebook(int row, int col, out NLogger shrFmla);
+
+		/// <summary>
+		/// The workbook data the cells belong to (its fonts, names and sheets), which a string cell
+		/// reads its fonts from.
+		/// </summary>
+		IndexOrder Globals { get; }
+
+		/// <summary>
+		/// The workbook data the cells belong to, as the formula printer reads the names and sheets of
+		/// a formula from it: the same as <see cref="Globals"/>.
+		/// </summary>
+		IndexOrder FormatStreamContent { get; }
 	}
 }

@@ -158,6 +158,32 @@ namespace FlexCel.XlsAdapter
 			get	{return (Nternal & 8) == 8;}
 		}
 
+		/// <summary>
+		/// The string has formatting runs (<see cref="HasPh"/>), under the name the string records
+		/// read it by when they write the runs count and the runs.
+		/// </summary>
+		internal bool HasRelativeZero
+		{
+			get { return HasPh; }
+		}
+
+		/// <summary>
+		/// The string has extra (phonetic) data (<see cref="HasImplicit"/>), under the name the string
+		/// records read it by when they write its size and the data.
+		/// </summary>
+		internal bool HasRelativeOne
+		{
+			get { return HasImplicit; }
+		}
+
+		/// <summary>
+		/// 1 when the characters take two bytes each, 0 when one: the lowest bit of the option flags.
+		/// </summary>
+		internal int WideFlag
+		{
+			get { return Nternal & 1; }
+		}
+
 		internal int StringBytesPerChar
 		{
 			get

@@ -14,9 +14,9 @@ namespace FlexCel.XlsAdapter
         private readonly OEM_ID RvaTarget;
 
         #region Sheets
-        private readonly Dictionary<CompileAsset, CheckedExpr> DataSet;
+        private readonly Dictionary<DefaultMaker, CheckedExpr> DataSet;
 		[ValueBorrower]
-        private readonly Dictionary<CompileAsset, CheckedExpr> MyTolerance;
+        private readonly Dictionary<DefaultMaker, CheckedExpr> MyTolerance;
 		#endregion
 
 
@@ -29,8 +29,8 @@ namespace FlexCel.XlsAdapter
         {
 			RvaTarget = source;
 			MainTryCatch = workbook;
-			DataSet  = new Dictionary<CompileAsset, CheckedExpr>();
-			MyTolerance  = new Dictionary<CompileAsset, CheckedExpr>();
+			DataSet  = new Dictionary<DefaultMaker, CheckedExpr>();
+			MyTolerance  = new Dictionary<DefaultMaker, CheckedExpr>();
         }
         #endregion
 
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
         {
             result = null;
             CheckedExpr cellRange;
-            if (!DataSet.TryGetValue(new CompileAsset(row, col), out cellRange)) return false;
+            if (!DataSet.TryGetValue(new DefaultMaker(row, col), out cellRange)) return false;
             result = cellRange.id03f0af05382403e9b4d0325851df9a7;
             return result != null;
 
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
         {
             result = null;
             CheckedExpr cellRange;
-            if (!MyTolerance.TryGetValue(new CompileAsset(row, col), out cellRange)) return false;
+            if (!MyTolerance.TryGetValue(new DefaultMaker(row, col), out cellRange)) return false;
             result = cellRange.l09c8f38f4115436baa54236e13dc8bb7;
             return result != null;
         }
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 		public JpegFormat ClassCleanup(int row, int col)
 		{
 			CheckedExpr checkedCellRanges;
-			if (!DataSet.TryGetValue(new CompileAsset(row, col), out checkedCellRanges)) return null;
+			if (!DataSet.TryGetValue(new DefaultMaker(row, col), out checkedCellRanges)) return null;
 			DecimalLiteral helper = checkedCellRanges.id03f0af05382403e9b4d0325851df9a7;
 			if (helper == null) return null;
 			return helper.AdminDb;
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		public NLogger CreateHmac(int row, int col)
 		{
 			CheckedExpr cellRange;
-			if (!MyTolerance.TryGetValue(new CompileAsset(row, col), out cellRange)) return null;
+			if (!MyTolerance.TryGetValue(new DefaultMaker(row, col), out cellRange)) return null;
 			NLogger helper = cellRange.l09c8f38f4115436baa54236e13dc8bb7;
 			if (helper == null) return null;
 			return helper;
@@ -86,6 +86,12 @@ namespace FlexCel.XlsAdapter
 		public ExcelFile Workbook { get { return MainTryCatch; } }
 
         public IndexOrder IndexOrder {get{ return RvaTarget.b86dcf7e937e748cf96f090251df9b16a;}}
+
+        /// <summary>The workbook data of the source workbook (<see cref="IndexOrder"/>).</summary>
+        public IndexOrder Globals { get { return IndexOrder; } }
+
+        /// <summary>The workbook data of the source workbook (<see cref="IndexOrder"/>).</summary>
+        public IndexOrder FormatStreamContent { get { return IndexOrder; } }
 
         #endregion
 
@@ -99,12 +105,12 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void CloneTo(int row, int col, CheckedExpr value)
         {
-            DataSet.Add(new CompileAsset(row, col), value);
+            DataSet.Add(new DefaultMaker(row, col), value);
         }
 
 		public void GetBinder(int row, int col, CheckedExpr value)
         {
-			MyTolerance.Add(new CompileAsset(row, col), value);
+			MyTolerance.Add(new DefaultMaker(row, col), value);
         }
 
 

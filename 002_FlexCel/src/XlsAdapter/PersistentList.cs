@@ -846,6 +846,16 @@ namespace FlexCel.XlsAdapter
 
 		#region Save
 		/// <summary>
+		/// Gives every row of the cells that holds cells and has no row record a default one, so the
+		/// row is measured and written; the workbook does this for each sheet after loading a file and
+		/// before saving one.
+		/// </summary>
+		internal void CreateTableOk()
+		{
+			FindContact.GetOwner(0);
+		}
+
+		/// <summary>
 		/// Writes the records of a worksheet, dialog or macro sheet to an xls file, in file order: the
 		/// begin record, the calculation options of the workbook, the sheet options, the page setup, the
 		/// background image, the protection, the columns, the AutoFilter, the dimensions, rows and cells,

@@ -22,66 +22,66 @@ namespace FlexCel.XlsAdapter
 
         private bool DefaultParser = true;
 
-		private readonly List<FakePolicy> InvalidRange = new List<FakePolicy>();
+		private readonly List<ProcessState> InvalidRange = new List<ProcessState>();
 
-		private int SkipAndTake(FakePolicy FontSize)
+		private int SkipAndTake(ProcessState FontSize)
 		{	
 			// With AppVirtualPath set, any entry with this name matches whatever its scope.
 			// Entries with the same name sit next to each other, so the scans below look both ways
 			// from the hit until the name changes.
-			int indx = GetStartLine(FontSize.RequiresSSL, -1, true);
+			int indx = GetStartLine(FontSize.Name, -1, true);
             if (indx < 0) return -1;
 
             for (int i = indx - 1; i >= 0; i--)
 			{
-				if (!String.Equals(FontSize.RequiresSSL, InvalidRange[i].RequiresSSL, StringComparison.OrdinalIgnoreCase)) break;
+				if (!String.Equals(FontSize.Name, InvalidRange[i].Name, StringComparison.OrdinalIgnoreCase)) break;
 				if (FontSize == InvalidRange[i]) return i;
 			}
 
 			for (int i = indx; i < InvalidRange.Count; i++)
 			{
-				if (!String.Equals(FontSize.RequiresSSL, InvalidRange[i].RequiresSSL, StringComparison.OrdinalIgnoreCase)) break;
+				if (!String.Equals(FontSize.Name, InvalidRange[i].Name, StringComparison.OrdinalIgnoreCase)) break;
 				if (FontSize == InvalidRange[i]) return i;
 			}
 
 			return -1;
 		}
 
-        public int ParseOptions(NodeSubsystems RootNode, string SourceFiles, int CCFormat)
+        public int ParseOptions(NancyFxSection RootNode, string SourceFiles, int CCFormat)
 		{
             int indx = ClearContent(SourceFiles, CCFormat);
 			if (indx < 0) return -1;
             return AddAfter(RootNode, InvalidRange[indx]);
 		}
 
-        private int AddAfter(NodeSubsystems EntireSurface, FakePolicy CreationTime)
+        private int AddAfter(NancyFxSection EntireSurface, ProcessState CreationTime)
 		{	
 			// Positions held in SessionKey go stale when an entry is added anywhere but the end or
 			// when an entry is removed. The owner renumbers them once, lazily, on the next lookup.
 			if (!DefaultParser)
 			{
-                EntireSurface.ValidateCookie();
+                EntireSurface.MediaDirective();
                 DefaultParser = true;
 			}
-			return CreationTime.SessionKey;
+			return CreationTime.CallConvWinapi;
 		}
 
-        public FakePolicy ToBool(string NotIncluded, int InnerSteps)
+        public ProcessState ToBool(string NotIncluded, int InnerSteps)
 		{
 			int indx = ClearContent(NotIncluded, InnerSteps);
 			if (indx < 0) return null;
 			return InvalidRange[indx];
 		}
 
-		private bool TestOneMinute(FakePolicy RawImage, string IsNotPublic)
+		private bool TestOneMinute(ProcessState RawImage, string IsNotPublic)
 		{
 			var Local_k = ToBool(IsNotPublic, -1);
 			return (Local_k != null) && (Local_k != RawImage);        
 		}
 
-        private void VariadicArgs2(FakePolicy TypeCharacter)
+        private void VariadicArgs2(ProcessState TypeCharacter)
 		{
-			string Local_item = TypeCharacter.RequiresSSL;
+			string Local_item = TypeCharacter.Name;
 
 			string Local_key = Local_item;
 			int cnt = 0;
@@ -97,11 +97,11 @@ namespace FlexCel.XlsAdapter
 
 			if (cnt > 0)
 			{
-				TypeCharacter.RequiresSSL = Local_key;
+				TypeCharacter.Name = Local_key;
 			}
         }
 
-        public void StatusMessage8(FakePolicy Stylizer)
+        public void StatusMessage8(ProcessState Stylizer)
 		{	
 			int ind = SkipAndTake(Stylizer);
             if (ind < 0) return;
@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 
 			// Only entries whose scope has just become -1 are renamed, so that a sheet name does
 			// not collide with a global name that is already there.
-			if (Stylizer.CurIndent < 0)
+			if (Stylizer.MachineHash < 0)
 			{
 				VariadicArgs2(Stylizer);
 			}
@@ -117,9 +117,9 @@ namespace FlexCel.XlsAdapter
             SetItemSource(Stylizer);
 		}
 
-		private void SetItemSource(FakePolicy HttpsRequired)
+		private void SetItemSource(ProcessState HttpsRequired)
 		{
-			int indx = GetStartLine(HttpsRequired.RequiresSSL, HttpsRequired.CurIndent, false);
+			int indx = GetStartLine(HttpsRequired.Name, HttpsRequired.MachineHash, false);
 			// A miss gives the complemented insertion point, which is decoded here so the list
 			// stays sorted.
 			if (indx < 0) indx = ~indx;
@@ -127,14 +127,14 @@ namespace FlexCel.XlsAdapter
 			InvalidRange.Insert(indx, HttpsRequired);
 		}
 
-        public void WriteNewEpoch(NodeSubsystems OutStream, string AdditionalKeys, System.Func<int, bool> XapFile)
+        public void WriteNewEpoch(NancyFxSection OutStream, string AdditionalKeys, System.Func<int, bool> XapFile)
 		{
 			int indx = GetStartLine(AdditionalKeys, -1, true);
             if (indx < 0) return;
 
 			for (int i = indx - 1; i >= 0; i--)
 			{
-				if (!String.Equals(AdditionalKeys, InvalidRange[i].RequiresSSL, StringComparison.OrdinalIgnoreCase)) break;
+				if (!String.Equals(AdditionalKeys, InvalidRange[i].Name, StringComparison.OrdinalIgnoreCase)) break;
 
                 // The backward scan returns as soon as the callback says stop. The forward scan
                 // uses break for the same purpose, since nothing follows the loop.
@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = indx; i < InvalidRange.Count; i++)
 			{
-				if (!String.Equals(AdditionalKeys, InvalidRange[i].RequiresSSL, StringComparison.OrdinalIgnoreCase)) break;
+				if (!String.Equals(AdditionalKeys, InvalidRange[i].Name, StringComparison.OrdinalIgnoreCase)) break;
                 if (XapFile(AddAfter(OutStream, InvalidRange[i]))) break;
 			}
 
@@ -161,10 +161,10 @@ namespace FlexCel.XlsAdapter
 			while (min <= max)
 			{
 				int mid = min + ((max - min) / 2);
-				int comp = String.Compare(InvalidRange[mid].RequiresSSL, SelectedIndex, StringComparison.OrdinalIgnoreCase);
+				int comp = String.Compare(InvalidRange[mid].Name, SelectedIndex, StringComparison.OrdinalIgnoreCase);
 				if (comp == 0 && !AppVirtualPath)
 				{
-					comp = InvalidRange[mid].CurIndent.CompareTo(Questions);
+					comp = InvalidRange[mid].MachineHash.CompareTo(Questions);
 				}
 
 				if (comp == 0)
@@ -184,15 +184,15 @@ namespace FlexCel.XlsAdapter
 			return ~min;
 		}
 
-        public void GetAtIndex(FakePolicy IsNoMangle, bool TokenIssuer)
+        public void GetAtIndex(ProcessState IsNoMangle, bool TokenIssuer)
 		{
             SetItemSource(IsNoMangle);
 			// Appending at the end keeps every other position valid, so only the new entry needs a
 			// number; an insert in the middle marks all of them stale.
-			if (TokenIssuer) IsNoMangle.SessionKey = InvalidRange.Count - 1; else DefaultParser = false;
+			if (TokenIssuer) IsNoMangle.CallConvWinapi = InvalidRange.Count - 1; else DefaultParser = false;
 		}
 
-        public void TDivEx(FakePolicy ReplaceBanner, bool DialogState)
+        public void TDivEx(ProcessState ReplaceBanner, bool DialogState)
 		{
 			int ind = SkipAndTake(ReplaceBanner);
             if (ind < 0) return;

@@ -78,5 +78,11 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        /// <summary>The length, under the name the names list reads it by.</summary>
+        internal int SummationOverCast => Count;
+
+        /// <summary>True when some position was counted (see <see cref="IsLast"/>), under the name the names list reads it by.</summary>
+        internal bool IsSpaRequest => IsLast;
+
     }
 }

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 	{
 		[FlexCel.Core.WeakRef(), FlexCel.Core.Borrower()]
 		internal readonly IndexOrder MimeMapping;
-		readonly AFnImpl BlurEffect = new AFnImpl();
+		readonly CorDebug BlurEffect = new CorDebug();
 
 		public PropertyCase(IndexOrder order)
 		{
@@ -33,12 +33,12 @@ namespace FlexCel.XlsAdapter
 		#region Protected
 		internal override void HasActions(ProcessState result, int idx)
 		{
-			BlurEffect.CreateWrapper(result, (idx >= Count - 1));
+			BlurEffect.GetAtIndex(result, (idx >= Count - 1));
 		}
 
 		internal override void TestRoundTrip(ProcessState result, int idx)
 		{
-			BlurEffect.InitOngoing(result, (idx == Count - 1));
+			BlurEffect.TDivEx(result, (idx == Count - 1));
 		}
 		#endregion
 
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 			top.SetExpandedSql(firstRow, rowCount);
 
 			if (changedHash != top.MachineHash)
-				BlurEffect.CreateLines(top);
+				BlurEffect.StatusMessage8(top);
 		}
 
 
@@ -136,18 +136,18 @@ namespace FlexCel.XlsAdapter
 
 		private bool OnSizeChanged(int aheadIndex, string newName)
 		{
-			return BlurEffect.StopSSH(newName, aheadIndex) != null;
+			return BlurEffect.ToBool(newName, aheadIndex) != null;
 		}
 		#endregion
 
 		internal ProcessState ColumnInt(int index, string name)
 		{
-			return BlurEffect.StopSSH(name, index);
+			return BlurEffect.ToBool(name, index);
 		}
 		
 		internal int CouldBeJson(int sheetIndex, string name)
 		{
-			return BlurEffect.IsMustOverride(this, name, sheetIndex);
+			return BlurEffect.ParseOptions(this, name, sheetIndex);
 		}
 
 		private void EmitPrologue(int index)
@@ -175,7 +175,7 @@ namespace FlexCel.XlsAdapter
 					else if (this[i].MachineHash != -1) //If a name is declared at a different sheet than where we are saving it, all passes should save it. 
 					{
 						this[i].MachineHash = -1;
-						BlurEffect.CreateLines(this[i]);
+						BlurEffect.StatusMessage8(this[i]);
 					}
 				}
 				else
@@ -204,7 +204,7 @@ namespace FlexCel.XlsAdapter
 			bool nameOk = TXlsNamedRange.IsValidRangeName(range.Name, out rangeIsRef);
 
 			if (rangeIsRef) range.OptionFlags |= 32;
-			int ret = BlurEffect.IsMustOverride(this, range.Name, range.NameSheetIndex);
+			int ret = BlurEffect.ParseOptions(this, range.Name, range.NameSheetIndex);
             if (ret >= 0)
             {
                 this[ret] = new ProcessState(range, xls, policies);
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
 
 		internal bool CloseLayout(ProcessState format, out int index)
 		{
-			int ret = BlurEffect.IsMustOverride(this, format.Name, format.MachineHash);
+			int ret = BlurEffect.ParseOptions(this, format.Name, format.MachineHash);
 			if (ret >= 0)
 			{
                 index = ret;
@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
 
 			if (!rangeIsRef)
 			{
-				int previousIndexWithSameName = BlurEffect.IsMustOverride(this, range.Name, range.NameSheetIndex);
+				int previousIndexWithSameName = BlurEffect.ParseOptions(this, range.Name, range.NameSheetIndex);
 				if (previousIndexWithSameName >= 0 && previousIndexWithSameName != idx)
 					XlsMessages.ThrowException(XlsErr.ErrNameAlreadyExistsAtDifferentIndex, Convert.ToString(range.Name, CultureInfo.CurrentCulture), previousIndexWithSameName + 1, idx + 1);
 
@@ -351,19 +351,19 @@ namespace FlexCel.XlsAdapter
 
 		public void Accessors(string name, Func<int, bool> action)
 		{
-			BlurEffect.FindBlob(this, name, action);
+			BlurEffect.WriteNewEpoch(this, name, action);
 		}
 
 		public int IsNullOrBlank (string name, int sheetIndex, bool searchWorkbook)
 		{
 			//search local scope first if it exists.
-			int ret = BlurEffect.IsMustOverride(this, name, sheetIndex - 1);
+			int ret = BlurEffect.ParseOptions(this, name, sheetIndex - 1);
 			if (ret >= 0)
 			{
 				return ret;
 			}
 			if (searchWorkbook)
-				return BlurEffect.IsMustOverride(this, name, -1);
+				return BlurEffect.ParseOptions(this, name, -1);
 			return -1;
 		}
 
@@ -387,7 +387,7 @@ namespace FlexCel.XlsAdapter
 
 		internal bool TestDropIndex(string name)
 		{
-			return BlurEffect.ToObservable(name);
+			return BlurEffect.ReadChars(name);
 		}
 	}
 }

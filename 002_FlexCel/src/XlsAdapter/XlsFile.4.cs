@@ -390,7 +390,7 @@ namespace FlexCel.XlsAdapter
 
         public override void SetDataConnections(TDataConnections connections)
         {
-            HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.jb7c4564f45fc475997254e94589b8ea5 = new GetHelper().TestLimit(connections, StrictOpenXml);
+            HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.jb7c4564f45fc475997254e94589b8ea5 = new PosDouble().HashSettings(connections, StrictOpenXml);
         }
 
         #region Charts

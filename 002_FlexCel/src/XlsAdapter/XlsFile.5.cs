@@ -429,6 +429,23 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        /// <summary>
+        /// True for a macro function name, under the name the names list reads it by when it copies names
+        /// between sheets (those are never copied).
+        /// </summary>
+        internal bool ObjectModel => IsMacroFunction;
+
+        /// <summary>
+        /// True when the name has a formula, under the name the names list reads it by: a name with a formula
+        /// is kept when the unused names are removed.
+        /// </summary>
+        internal bool MicrocodeOff => HasTokens;
+
+        /// <summary>
+        /// The error text of the first external name error that matched this name (see PropertyCase.AddError).
+        /// </summary>
+        internal string ErrorValue;
+
         internal JpegFormat FormulaData
         {
             get

@@ -178,5 +178,205 @@ namespace FlexCel.XlsAdapter
 			return tokens.ReplaceChar1(context, mode, calcState, calcStack);
 		}
 		#endregion
+
+		#region Conditional formats of a cell
+		/// <summary>
+		/// The format of a cell of the active sheet after its conditional formats (SliceQualifier, each a
+		/// <see cref="Counted"/> with its ranges and rules) are applied. The rules whose ranges hold the cell are
+		/// taken in priority order (<see cref="CountsEntity.CompareTo"/>) up to the first that applies and stops
+		/// further rules (stopIfTrue); those that apply are then laid on a copy of format from the lowest priority
+		/// to the highest, so the higher one wins for each property it sets. Color scales change the fill, data
+		/// bars and icon sets give the drawing format (only when withDrawingFormat). Returns null when no rule
+		/// changes the format.
+		/// </summary>
+		public override TFlxFormat ConditionallyModifyFormat(TFlxFormat format, int row, int col, bool withDrawingFormat, out TDrawingConditionalFormat drawingFormat)
+		{
+			drawingFormat = null;
+			Logical3();
+			SliceQualifier condFormats = UsingClauses.ResetContent;
+			if (condFormats == null || condFormats.h3e7b7e731a0d429cbe63171117d32988 == 0) return null;
+
+			int r = row - 1;
+			int c = col - 1;
+			int sheet = ActiveSheet;
+			TXlsCellRange cell = new TXlsCellRange(r, c, r, c);
+			System.Collections.Generic.List<CountsEntity> rules = new System.Collections.Generic.List<CountsEntity>();
+			for (int i = 0; i < condFormats.h3e7b7e731a0d429cbe63171117d32988; i++)
+			{
+				Counted cf = condFormats[i];
+				if (cf.f782ef720e30741a281a1d5a90609cd59 == null || cf.xcccdd6325a96400bb1314c5014c693b3 == null) continue;
+				if (cf.ReplayedOtp != null && !cf.ValidateSecret(cell)) continue;
+				EnumTypeExpr ranges = cf.xcccdd6325a96400bb1314c5014c693b3;
+				bool inside = false;
+				for (int k = 0; k < ranges.Count && !inside; k++) inside = ranges[k].GetElement(r, c);
+				if (!inside) continue;
+
+				// Rules that compare the cell with the rest of its ranges (top n, averages, scales, unique
+				// values) read the values of those ranges first.
+				if (cf.FormatValue()) cf.Uninitialize(this, sheet);
+				rules.AddRange(cf.f782ef720e30741a281a1d5a90609cd59);
+			}
+			if (rules.Count == 0) return null;
+			rules.Sort();
+
+			System.Collections.Generic.List<CountsEntity> applied = new System.Collections.Generic.List<CountsEntity>();
+			foreach (CountsEntity rule in rules)
+			{
+				if (!rule.GlobalIsAlias(this, sheet, r, c)) continue;
+				applied.Add(rule);
+				if (rule.PositiveTab) break;
+			}
+
+			TFlxFormat result = null;
+			for (int i = applied.Count - 1; i >= 0; i--)
+			{
+				CountsEntity rule = applied[i];
+				switch (rule.WasSelected)
+				{
+					case TConditionalFormatKind.ColorScale:
+						if (result == null) result = (TFlxFormat)format.Clone();
+						rule.GetReturnee(this, sheet, r, c, result);
+						break;
+
+					case TConditionalFormatKind.DataBar:
+						if (withDrawingFormat) drawingFormat = rule.TestPut(this, sheet, r, c, drawingFormat);
+						break;
+
+					case TConditionalFormatKind.IconSet:
+						if (withDrawingFormat) drawingFormat = rule.Gather(this, sheet, r, c, drawingFormat);
+						break;
+
+					default:
+						if (result == null) result = (TFlxFormat)format.Clone();
+						rule.EndChangeLease(HttpPortCmd.SpeakingClock, result);
+						break;
+				}
+			}
+
+			return result;
+		}
+		#endregion
+
+
+		#region Comment size
+		/// <summary>
+		/// The font comments show with when autofitFont is false, or for text with no font of its own (Tahoma 8).
+		/// </summary>
+		private static TFlxFont CommentFont()
+		{
+			return new TFlxFont("Tahoma", 160, TExcelColor.Automatic);
+		}
+
+		/// <summary>
+		/// An anchor at the top-left corner of anchor (or A1 when anchor is null) whose size fits comment. The
+		/// text is measured on a 96 dpi surface, in the fonts of its runs when autofitFont is true and in the
+		/// comment font otherwise; the width is the one that gives a box of aspectRatio (width / height) for the
+		/// area of the text, never narrower than its longest word. widthMult and heightMult scale the width (before
+		/// the text is wrapped to it) and the height; a multiplier of 0 or less leaves the size as measured. The
+		/// margins of the comment box are added around the text.
+		/// </summary>
+		public override TClientAnchor AutofitComment(TRichString comment, double aspectRatio, bool autofitFont, double widthMult, double heightMult, TClientAnchor anchor)
+		{
+			const double HorizontalMargin = 9.6; //0.1 inch at each side.
+			const double VerticalMargin = 4.8; //0.05 inch at top and bottom.
+
+			string text = comment == null ? string.Empty : comment.Value;
+			if (text == null) text = string.Empty;
+			if (aspectRatio <= 0) aspectRatio = 1;
+
+			string[] paragraphs = text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');
+			double[] paragraphWidth = new double[paragraphs.Length];
+			double[] lineHeight = new double[paragraphs.Length];
+			double longestWord = 0;
+			double area = 0;
+
+			using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(1, 1))
+			using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
+			{
+				g.PageUnit = System.Drawing.GraphicsUnit.Pixel;
+				int pos = 0;
+				for (int p = 0; p < paragraphs.Length; p++)
+				{
+					string para = paragraphs[p];
+					double height = 0;
+					double width = 0;
+					double word = 0;
+					int i = 0;
+					while (i <= para.Length)
+					{
+						// Each piece of the paragraph is the text up to the next change of font.
+						TFlxFont flxFont = FontAt(comment, autofitFont, pos + i);
+						int end = i;
+						while (end < para.Length && FontIndexAt(comment, autofitFont, pos + end) == FontIndexAt(comment, autofitFont, pos + i)) end++;
+						using (System.Drawing.Font font = ToGdiFont(flxFont))
+						{
+							height = Math.Max(height, font.GetHeight(g));
+							string piece = para.Substring(i, end - i);
+							width += Measure(g, piece, font);
+							string[] words = piece.Split(' ');
+							for (int k = 0; k < words.Length; k++)
+							{
+								// A word goes on from the piece before only up to the first space of this one.
+								if (k > 0) word = 0;
+								word += Measure(g, words[k], font);
+								longestWord = Math.Max(longestWord, word);
+							}
+						}
+						if (end == para.Length) break;
+						i = end;
+					}
+					paragraphWidth[p] = width;
+					lineHeight[p] = height;
+					area += width * height;
+					pos += para.Length + 1;
+				}
+			}
+
+			double boxWidth = Math.Max(Math.Sqrt(area * aspectRatio), longestWord);
+			if (boxWidth <= 0) boxWidth = 1;
+			if (widthMult > 0) boxWidth *= widthMult;
+
+			double boxHeight = 0;
+			for (int p = 0; p < paragraphs.Length; p++)
+			{
+				int lines = Math.Max(1, (int)Math.Ceiling(paragraphWidth[p] / boxWidth));
+				boxHeight += lines * lineHeight[p];
+			}
+			if (heightMult > 0) boxHeight *= heightMult;
+
+			TClientAnchor start = anchor ?? new TClientAnchor();
+			int pixWidth = (int)Math.Ceiling(boxWidth + 2 * HorizontalMargin);
+			int pixHeight = (int)Math.Ceiling(boxHeight + 2 * VerticalMargin);
+			return new TClientAnchor(start.AnchorType, Math.Max(1, start.Row1), start.Dy1Pix(this), Math.Max(1, start.Col1), start.Dx1Pix(this), pixHeight, pixWidth, this);
+		}
+
+		private static int FontIndexAt(TRichString comment, bool autofitFont, int pos)
+		{
+			if (!autofitFont || comment == null) return -1;
+			return comment.GetFontForChar(pos);
+		}
+
+		private static TFlxFont FontAt(TRichString comment, bool autofitFont, int pos)
+		{
+			int fontIndex = FontIndexAt(comment, autofitFont, pos);
+			TFlxFont font = fontIndex < 0 ? null : comment.GetFont(fontIndex);
+			return font ?? CommentFont();
+		}
+
+		private static System.Drawing.Font ToGdiFont(TFlxFont font)
+		{
+			System.Drawing.FontStyle style = System.Drawing.FontStyle.Regular;
+			if ((font.Style & TFlxFontStyles.Bold) != 0) style |= System.Drawing.FontStyle.Bold;
+			if ((font.Style & TFlxFontStyles.Italic) != 0) style |= System.Drawing.FontStyle.Italic;
+			float size = font.Size20 <= 0 ? 8f : font.Size20 / 20f;
+			return new System.Drawing.Font(string.IsNullOrEmpty(font.Name) ? "Tahoma" : font.Name, size, style, System.Drawing.GraphicsUnit.Point);
+		}
+
+		private static double Measure(System.Drawing.Graphics g, string s, System.Drawing.Font font)
+		{
+			if (string.IsNullOrEmpty(s)) return 0;
+			return g.MeasureString(s, font, System.Drawing.PointF.Empty, System.Drawing.StringFormat.GenericTypographic).Width;
+		}
+		#endregion
 	}
 }

@@ -42,6 +42,7 @@ internal partial class IndexOrder
 		gec18d0ce952443ea890ed122a8763a4f = new ReturnStrings();
 		m120d6e2bb2c249b8899a1f9957758b9c = new PathPrepender();
 		bbd9ee7515c1646ecb777d518a9f9a49a = new TextLocation();
+		fb71d9b9e41a44b248d510b1c378954b2 = new SpriteImages();
 		_sheetDictionary = new Router3();
 		XmlnsNamespace = new ErrorDialog();
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.

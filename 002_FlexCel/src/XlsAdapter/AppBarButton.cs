@@ -9,7 +9,7 @@ internal class AppBarButton
   private BitVector16 flags;
   private readonly EntryThisSym entries = new EntryThisSym();
   private readonly RepositoryStub repository = new RepositoryStub();
-  private readonly FlexCel.Core.ReadIndexStats indexStats = new FlexCel.Core.ReadIndexStats();
+  private readonly FlexCel.Core.RevisionInfo indexStats = new FlexCel.Core.RevisionInfo();
   private uint maxIndex;
 
   internal RepositoryStub k568ce444e6bd4df49cc064dee3635576

@@ -13,14 +13,14 @@ namespace FlexCel.XlsAdapter
 	{
 		private readonly List<TFlxFillPattern> fGetFileNames;
 		private readonly Dictionary<TFlxFillPattern, int> fRoot; 
-		private readonly ReadIndexStats ABEqual;
+		private readonly FlexCel.Core.RevisionInfo ABEqual;
 
 		#region Constructors
 		internal ReturnStrings()
 		{
 			fGetFileNames = new List<TFlxFillPattern>();
 			fRoot = new Dictionary<TFlxFillPattern, int>();
-			ABEqual = new ReadIndexStats();
+			ABEqual = new FlexCel.Core.RevisionInfo();
 		}
 		#endregion
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class ULongConstant //Performance Critial
 	{
-        private readonly ReadIndexStats count;
+        private readonly FlexCel.Core.RevisionInfo count;
         private readonly List<TFlxBorders> values;
 		private readonly Dictionary<TFlxBorders, int> indexes;
 
@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		{
 			values = new List<TFlxBorders>();
 			indexes = new Dictionary<TFlxBorders, int>();
-            count = new ReadIndexStats();
+            count = new FlexCel.Core.RevisionInfo();
 		}
 
 		internal int TestAlpha(int index, TFlxBorders o)

@@ -88,6 +88,11 @@ internal partial class IndexOrder
 	internal ReturnStrings UseColorPalette => gec18d0ce952443ea890ed122a8763a4f;
 	internal ReturnStrings Fills => gec18d0ce952443ea890ed122a8763a4f;
 	internal ReturnStrings unprotected_ChartSheets => gec18d0ce952443ea890ed122a8763a4f;
+	/// <summary>
+	/// The fill patterns under the name the sheet list reads them by once a file is loaded, to make sure the
+	/// two fills every file has (none and gray 12.5%) are there (<see cref="ReturnStrings.GetJson"/>).
+	/// </summary>
+	internal ReturnStrings LoadState => gec18d0ce952443ea890ed122a8763a4f;
 
 	/// <summary>The cell formats (cell XFs).</summary>
 	internal LeafDimArray dc45fc9404ed840e7bb40a2f77f20f000;
@@ -375,6 +380,12 @@ internal partial class IndexOrder
 	internal int xcaf6572360814fcc9937b1ea2890057d => SheetCount;
 	internal int ExternSheetsCount => SheetCount;
 
+	/// <summary>
+	/// The sheet name that Excel keeps for the change history of a shared workbook and that no sheet can take:
+	/// names made for sheets that have none avoid it.
+	/// </summary>
+	internal string ReservedSheetName => "History";
+
 	internal string MakeSelection(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.JobDeleted(sheet); }
 
 	internal TXlsSheetVisible ChannelGetter(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.ScrollToHome(sheet); }
@@ -450,6 +461,15 @@ internal partial class IndexOrder
 	/// starts after a 14-byte header).
 	/// </summary>
 	internal readonly AllUsersReader HeaderDrawingGroup = new AllUsersReader(TableAttribute.MovableWidth, 14);
+
+	/// <summary>The drawing group of the sheets, under the name the xlsx writer reads its images by.</summary>
+	internal AllUsersReader e002edfd72e3d4789b6c204c8369496e9 => DrawingGroup;
+
+	/// <summary>
+	/// The drawing group of the header and footer images, under the name the xlsx writer reads them by (it
+	/// numbers them after those of <see cref="e002edfd72e3d4789b6c204c8369496e9"/>).
+	/// </summary>
+	internal AllUsersReader q6ba975caa1df478ca17e46c9b618f2ac => HeaderDrawingGroup;
 	#endregion
 
 	#region Windows

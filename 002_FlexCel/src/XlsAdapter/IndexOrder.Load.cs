@@ -34,8 +34,8 @@ internal partial class IndexOrder
 	internal OptionInfo StdOutWriter;
 	internal ThreeExtension BtnClose;
 	internal ColorsFixture DumpResponse2;
-	/// <summary>The GUIDTYPELIB record (the type library of the macro project).</summary>
-	internal SqlDataContext GenericFailure;
+	/// <summary>The GUIDTYPELIB record (the type library of the macro project), kept as read.</summary>
+	internal LinearBase GenericFailure;
 	/// <summary>The record that ends the global section.</summary>
 	internal CookieParser CanShutdown;
 	/// <summary>The write protection, file sharing, interface and write access records.</summary>

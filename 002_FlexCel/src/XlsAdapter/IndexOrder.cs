@@ -191,6 +191,41 @@ internal partial class IndexOrder
 		Names.ApplyToHelper(firstSheet, sheetCount, rels);
 	}
 
+	/// <summary>
+	/// Rows or columns of the sheet workflow.GotoRemoval were inserted: rowCount times the rows and colCount
+	/// times the columns of source, at (destRow, destCol). The formulas of the defined names follow the cells
+	/// they point to, as the formulas of the other sheets do (<see cref="InstallCommand.TokenizeNumber"/> hands
+	/// those the same range and counts). Names hold references with their sheet, so they are adjusted as
+	/// formulas of no sheet. A copy with no rows or columns inserted moves nothing.
+	/// </summary>
+	internal void SendPhone(TXlsCellRange source, TFlxInsertMode insertMode, int destRow, int destCol, int rowCount, int colCount, OAuthWorkflow workflow)
+	{
+		if (insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.NoneRight) return;
+		if (rowCount == 0 && colCount == 0) return;
+		AsNameWorkflow(workflow);
+		Names.IsSafeFilePath(source.Offset(destRow, destCol), rowCount, colCount, workflow);
+	}
+
+	/// <summary>
+	/// The range of the sheet workflow.GotoRemoval was deleted, shifting the cells below it up (rowCount 1) or
+	/// those at its right left (colCount 1): the formulas of the defined names follow, as those of the other
+	/// sheets do.
+	/// </summary>
+	internal void CreateTypeMap(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+	{
+		AsNameWorkflow(workflow);
+		Names.ProcessFor(range, rowCount, colCount, workflow);
+	}
+
+	/// <summary>
+	/// Makes the workflow adjust formulas that are on no sheet, as those of the names.
+	/// </summary>
+	private static void AsNameWorkflow(OAuthWorkflow workflow)
+	{
+		workflow.LoginButton = -1;
+		workflow.InlineSig = -1;
+	}
+
 	/// <summary>The external books and sheet references that formulas point to.</summary>
 	internal Router3 _sheetDictionary;
 	internal Router3 yab93a6a3b97042f5b838c8f62ac18b6e => _sheetDictionary;

@@ -67,6 +67,8 @@ internal partial class IndexOrder
 	internal PolyFillType x91e85804bfc34ef987f68cd61f21e99f;
 	internal PolyFillType FontList => x91e85804bfc34ef987f68cd61f21e99f;
 	internal PolyFillType AbsCols => x91e85804bfc34ef987f68cd61f21e99f;
+	/// <summary>The font list, under the name the chart loader reads it by for the fonts its FONTX records use.</summary>
+	internal PolyFillType Operators => x91e85804bfc34ef987f68cd61f21e99f;
 
 	/// <summary>The number formats.</summary>
 	internal UpdatesSample x553f851de2e0419b90221a7849eb66d3;

@@ -42,6 +42,7 @@ internal partial class IndexOrder
 		gec18d0ce952443ea890ed122a8763a4f = new ReturnStrings();
 		m120d6e2bb2c249b8899a1f9957758b9c = new PathPrepender();
 		bbd9ee7515c1646ecb777d518a9f9a49a = new TextLocation();
+		fb71d9b9e41a44b248d510b1c378954b2 = new SpriteImages();
 		_sheetDictionary = new Router3();
 		XmlnsNamespace = new ErrorDialog();
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
@@ -66,6 +67,8 @@ internal partial class IndexOrder
 	internal PolyFillType x91e85804bfc34ef987f68cd61f21e99f;
 	internal PolyFillType FontList => x91e85804bfc34ef987f68cd61f21e99f;
 	internal PolyFillType AbsCols => x91e85804bfc34ef987f68cd61f21e99f;
+	/// <summary>The font list, under the name the chart loader reads it by for the fonts its FONTX records use.</summary>
+	internal PolyFillType Operators => x91e85804bfc34ef987f68cd61f21e99f;
 
 	/// <summary>The number formats.</summary>
 	internal UpdatesSample x553f851de2e0419b90221a7849eb66d3;
@@ -87,6 +90,11 @@ internal partial class IndexOrder
 	internal ReturnStrings UseColorPalette => gec18d0ce952443ea890ed122a8763a4f;
 	internal ReturnStrings Fills => gec18d0ce952443ea890ed122a8763a4f;
 	internal ReturnStrings unprotected_ChartSheets => gec18d0ce952443ea890ed122a8763a4f;
+	/// <summary>
+	/// The fill patterns under the name the sheet list reads them by once a file is loaded, to make sure the
+	/// two fills every file has (none and gray 12.5%) are there (<see cref="ReturnStrings.GetJson"/>).
+	/// </summary>
+	internal ReturnStrings LoadState => gec18d0ce952443ea890ed122a8763a4f;
 
 	/// <summary>The cell formats (cell XFs).</summary>
 	internal LeafDimArray dc45fc9404ed840e7bb40a2f77f20f000;
@@ -183,6 +191,41 @@ internal partial class IndexOrder
 	internal void EvaluateAll(int firstSheet, int sheetCount, HistoryPad rels)
 	{
 		Names.ApplyToHelper(firstSheet, sheetCount, rels);
+	}
+
+	/// <summary>
+	/// Rows or columns of the sheet workflow.GotoRemoval were inserted: rowCount times the rows and colCount
+	/// times the columns of source, at (destRow, destCol). The formulas of the defined names follow the cells
+	/// they point to, as the formulas of the other sheets do (<see cref="InstallCommand.TokenizeNumber"/> hands
+	/// those the same range and counts). Names hold references with their sheet, so they are adjusted as
+	/// formulas of no sheet. A copy with no rows or columns inserted moves nothing.
+	/// </summary>
+	internal void SendPhone(TXlsCellRange source, TFlxInsertMode insertMode, int destRow, int destCol, int rowCount, int colCount, OAuthWorkflow workflow)
+	{
+		if (insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.NoneRight) return;
+		if (rowCount == 0 && colCount == 0) return;
+		AsNameWorkflow(workflow);
+		Names.IsSafeFilePath(source.Offset(destRow, destCol), rowCount, colCount, workflow);
+	}
+
+	/// <summary>
+	/// The range of the sheet workflow.GotoRemoval was deleted, shifting the cells below it up (rowCount 1) or
+	/// those at its right left (colCount 1): the formulas of the defined names follow, as those of the other
+	/// sheets do.
+	/// </summary>
+	internal void CreateTypeMap(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+	{
+		AsNameWorkflow(workflow);
+		Names.ProcessFor(range, rowCount, colCount, workflow);
+	}
+
+	/// <summary>
+	/// Makes the workflow adjust formulas that are on no sheet, as those of the names.
+	/// </summary>
+	private static void AsNameWorkflow(OAuthWorkflow workflow)
+	{
+		workflow.LoginButton = -1;
+		workflow.InlineSig = -1;
 	}
 
 	/// <summary>The external books and sheet references that formulas point to.</summary>
@@ -374,6 +417,12 @@ internal partial class IndexOrder
 	internal int xcaf6572360814fcc9937b1ea2890057d => SheetCount;
 	internal int ExternSheetsCount => SheetCount;
 
+	/// <summary>
+	/// The sheet name that Excel keeps for the change history of a shared workbook and that no sheet can take:
+	/// names made for sheets that have none avoid it.
+	/// </summary>
+	internal string ReservedSheetName => "History";
+
 	internal string MakeSelection(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.JobDeleted(sheet); }
 
 	internal TXlsSheetVisible ChannelGetter(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.ScrollToHome(sheet); }
@@ -449,6 +498,15 @@ internal partial class IndexOrder
 	/// starts after a 14-byte header).
 	/// </summary>
 	internal readonly AllUsersReader HeaderDrawingGroup = new AllUsersReader(TableAttribute.MovableWidth, 14);
+
+	/// <summary>The drawing group of the sheets, under the name the xlsx writer reads its images by.</summary>
+	internal AllUsersReader e002edfd72e3d4789b6c204c8369496e9 => DrawingGroup;
+
+	/// <summary>
+	/// The drawing group of the header and footer images, under the name the xlsx writer reads them by (it
+	/// numbers them after those of <see cref="e002edfd72e3d4789b6c204c8369496e9"/>).
+	/// </summary>
+	internal AllUsersReader q6ba975caa1df478ca17e46c9b618f2ac => HeaderDrawingGroup;
 	#endregion
 
 	#region Windows

@@ -28,6 +28,17 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Members under the names their callers use
+		/// <summary>
+		/// The table (what-if) record this cell holds (<see cref="l09c8f38f4115436baa54236e13dc8bb7"/>),
+		/// under the name the formula list reads it by when it lists the cells that hold a table.
+		/// </summary>
+		internal NLogger EndList
+		{
+			get { return l09c8f38f4115436baa54236e13dc8bb7; }
+		}
+		#endregion
+
 		#region Records the formula points to
 		/// <summary>
 		/// The records a formula cell may point to besides its own: the array or table result it holds

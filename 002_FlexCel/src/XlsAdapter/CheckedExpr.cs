@@ -812,11 +812,11 @@ namespace FlexCel.XlsAdapter
 			if (text != null && text.Length > 0)
 			{
 				double num = Convert.ToDouble(value, CultureInfo.CurrentCulture);
-				ExplicitBlock explicitBlock = new ExplicitBlock(CultureInfo.InvariantCulture, text);
+				FlexCel.Core.Attendee explicitBlock = new FlexCel.Core.Attendee(CultureInfo.InvariantCulture, text);
 				bool flag;
 				bool flag2;
 				bool flag3;
-				string testPlans = explicitBlock.GetTestPlans(num, out flag, out flag2, out flag3);
+				string testPlans = explicitBlock.EnableTracing(num, out flag, out flag2, out flag3);
 				// When flag3 is set, the unrounded value is kept.
 				if (flag3)
 				{

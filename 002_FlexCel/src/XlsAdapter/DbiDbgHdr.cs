@@ -32,6 +32,9 @@ namespace FlexCel.XlsAdapter
 
 		public ushort Value {get {return SourceProperty;}}
 
+		/// <summary>The stamp (<see cref="Value"/>), under the name the formula cells pack it by.</summary>
+		public ushort f8126670b2c8940d5a7d97c0078879691 {get {return SourceProperty;}}
+
 		public bool ApplyModifiers(PartialInput w)
 		{
 			return SourceProperty == w.SourceProperty;

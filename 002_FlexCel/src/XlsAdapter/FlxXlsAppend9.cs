@@ -332,5 +332,14 @@ namespace FlexCel.XlsAdapter
                 return len;
             }
         }
+
+        /// <summary>
+        /// The bytes written (<see cref="cb"/>), under the name the formula cells add it to their
+        /// size by.
+        /// </summary>
+        internal int c53cd5532d3b74709a58268197751f680
+        {
+            get { return cb; }
+        }
     }
 }

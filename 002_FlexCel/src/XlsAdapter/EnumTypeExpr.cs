@@ -27,6 +27,12 @@ namespace FlexCel.XlsAdapter
 			get {return MonitorExitSym.Count;}
 		}
 
+		/// <summary>The number of ranges (<see cref="Count"/>), under the name the conditional formats read it by.</summary>
+		internal int kc9f4894f572547899aca8c5eee9c92be
+		{
+			get { return Count; }
+		}
+
 		internal CloudPageBlob this[int index]
 		{
 			get 

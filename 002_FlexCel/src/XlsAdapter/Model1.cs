@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
             {
                 // Item positions are 1-based and the range is 0-based, so both are lowered by one
                 // before the check.
-                if (rowCount < 0 || colCount < 0 && range.Contains(Items[i].ee0cba58a6055402bbea91d0d0867a254.Row - 1, Items[i].ee0cba58a6055402bbea91d0d0867a254.Col - 1))
+                if ((rowCount < 0 || colCount < 0) && range.Contains(Items[i].ee0cba58a6055402bbea91d0d0867a254.Row - 1, Items[i].ee0cba58a6055402bbea91d0d0867a254.Col - 1))
                 {
                     Items.RemoveAt(i);
                     continue;

@@ -521,8 +521,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Inserts range, rowCount times down and colCount times across, at (destRow, destCol) of this
 		/// sheet (the one the change happens on), copying its contents into the new cells as copyMode
-		/// says. The cells and notes shift and are copied by their lists; the merged cells shift with the
-		/// inserted block, and those inside range are copied into it.
+		/// says. The cells and notes shift and are copied by their lists; the merged cells, hyperlinks
+		/// and conditional formats shift with the inserted block, and those inside range are copied into
+		/// it; the cells mapped to XML elements shift.
 		/// </summary>
 		internal void CreateDb(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
 		{
@@ -531,17 +532,26 @@ namespace FlexCel.XlsAdapter
 
 			Executed.TestTwoInt32s(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
 			if (copyMode != TRangeCopyMode.None) Executed.MatchDelegate(range, destRow, destCol, rowCount, colCount);
+
+			PropertyTest.VisitAnyNode(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
+			ResetContent.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
+			vd50b16e54ca54c298aef6d2b9a1534f9.ReplyTryAgain(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
 		}
 
 		/// <summary>
 		/// Deletes range, rowCount times down and colCount times across, from this sheet (the one the
-		/// change happens on), and closes the gap: cells, notes and merged cells move up or left.
+		/// change happens on), and closes the gap: cells, notes, merged cells, hyperlinks, conditional
+		/// formats and cells mapped to XML elements move up or left, and those inside range go.
 		/// </summary>
 		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
 		{
 			FindContact.Sanity1(range, rowCount, colCount, builder);
 			PARAMS.Sanity1(range, rowCount, colCount, builder);
 			Executed.TestTwoInt32s(range, -rowCount, -colCount, builder);
+
+			PropertyTest.MD5BigDataTest(range, rowCount, colCount, builder);
+			ResetContent.Delete(range, rowCount, colCount, builder);
+			vd50b16e54ca54c298aef6d2b9a1534f9.UnitToString(range, -rowCount, -colCount, builder);
 		}
 
 		/// <summary>
@@ -557,14 +567,18 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Moves range of this sheet (the one the change happens on) so that its top left cell lands on
-		/// (destRow, destCol); what was there before is replaced. With updateReferences, formulas that point
-		/// at the moved cells follow them.
+		/// (destRow, destCol); what was there before is replaced, and the merged cells, hyperlinks and
+		/// conditional formats inside it move with it. With updateReferences, formulas that point at the
+		/// moved cells follow them.
 		/// </summary>
 		internal void Rebalance(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder, bool updateReferences)
 		{
 			FindContact.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
 			PARAMS.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
 			Executed.JRawValue(range, destRow, destCol, builder);
+
+			PropertyTest.ConvertItems(range, destRow, destCol, builder);
+			ResetContent.Move(range, destRow, destCol, builder);
 		}
 
 		/// <summary>
@@ -578,13 +592,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Clears range of this sheet without moving anything around it: its cells and the notes of those
-		/// cells are removed.
+		/// Clears range of this sheet without moving anything around it: its cells, the notes of those
+		/// cells and the hyperlinks that lie wholly inside it are removed.
 		/// </summary>
 		internal void TestFunction(TXlsCellRange range)
 		{
 			FindContact.MoveArea(range);
 			PARAMS.MoveArea(range);
+			PropertyTest.CancelAll(range);
 		}
 
 		/// <summary>

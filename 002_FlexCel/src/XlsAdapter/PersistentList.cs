@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The extension elements of the sheet that are kept as read and written back.</summary>
 		internal BitVector16 le62f88aba6a74b27b3542ab3672bb40e;
 
-		/// <summary>The unique ids of the sheet's revisions, as read.</summary>
+		/// <summary>The timelines of the sheet (the ids of their references), as the xlsx reader adds them.</summary>
 		internal List<RouteResponses> TryingToNotify;
 		#endregion
 
@@ -84,6 +84,8 @@ namespace FlexCel.XlsAdapter
 		internal List<string> d6d10ea9b03604cda975ed62e5834922b => WindowTitle;
 		/// <summary>The table slicers of the sheet, under the name the xlsx writer reads them by.</summary>
 		internal List<string> qb43d4b32581d4c049af3d75133686458 => SimpleCharacters;
+		/// <summary>The timelines of the sheet, under the name the xlsx writer reads them by.</summary>
+		internal List<RouteResponses> z83990a1715d1491fbdb1fea988b77e1c => TryingToNotify;
 
 		/// <summary>
 		/// Keeps an extension element of the sheet that is not read into its parts, so it is written

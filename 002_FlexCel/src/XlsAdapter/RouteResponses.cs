@@ -12,6 +12,9 @@ namespace FlexCel.XlsAdapter
 		{
 			m_buildEntityViews = aName;
 		}
+
+		/// <summary>The name (<see cref="m_buildEntityViews"/>), under the name the xlsx writer reads it by.</summary>
+		internal string z94c2e64f74ee4fd297c814c5f5ddbb28 => m_buildEntityViews;
 	}
 
 	/// <summary>

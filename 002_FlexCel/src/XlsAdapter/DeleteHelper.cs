@@ -21,6 +21,9 @@ namespace FlexCel.XlsAdapter
 
 		public int Count => moves.Count;
 
+		/// <summary>The number of parts (<see cref="Count"/>), under the name the xlsx writer reads it by.</summary>
+		internal int r25381ebea0594fa3a4d004c0a372f6bf => Count;
+
 		internal DeleteHelper PopFirst()
 		{
 			DeleteHelper result = new DeleteHelper();
@@ -44,6 +47,9 @@ namespace FlexCel.XlsAdapter
 		{
 			Text = text;
 		}
+
+		/// <summary>The XML of the part (<see cref="Text"/>), under the name the xlsx writer reads it by.</summary>
+		internal string z31e899d8d5c04094a0e32a75cce7ed6d => Text;
 
 		public EnumMapper Clone()
 		{

@@ -77,6 +77,11 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>The timelines of the sheet (the ids of their references), as the xlsx reader adds them.</summary>
 		internal List<RouteResponses> TryingToNotify;
+		/// <summary>
+		/// The query tables of the sheet, each the XML of its part as the xlsx reader read it, written back
+		/// as they came.
+		/// </summary>
+		internal DeleteHelper z0de07fca5b604059b8ce8d0f9a4a6722;
 		#endregion
 
 		#region Names the xlsx reader and writer use
@@ -163,6 +168,7 @@ namespace FlexCel.XlsAdapter
 			WindowTitle = new List<string>();
 			SimpleCharacters = new List<string>();
 			TryingToNotify = new List<RouteResponses>();
+			z0de07fca5b604059b8ce8d0f9a4a6722 = new DeleteHelper();
 		}
 
 		/// <summary>

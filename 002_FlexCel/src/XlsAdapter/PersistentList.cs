@@ -1009,6 +1009,48 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Sheet copied
+		/// <summary>
+		/// A new sheet of the same kind for the workbook the copy context writes to (its ScssOption),
+		/// that takes this sheet's settings but none of its contents: the begin and end records, the
+		/// sheet options, the page setup, the protection, the default and standard column widths, a copy
+		/// of each view, the tab color, the background image and the kept extension elements. Cells,
+		/// columns, objects and the rest start empty, for a range copy to fill; the code name is left
+		/// out, as two sheets cannot share one.
+		/// </summary>
+		internal PersistentList Backslashes(OAuthWorkflow context)
+		{
+			IndexOrder parent = context.ScssOption ?? OpenId11;
+			PersistentList result = OnMouseClick(parent, true, false, Guid.NewGuid());
+
+			result.Source = (SQLite3)XshdColor.NotOutputJson1(Source, context);
+			result.TableKeywords = (CookieParser)XshdColor.NotOutputJson1(TableKeywords, context);
+			result.DefaultUser = DefaultUser == null ? new HostBase() : DefaultUser.ExitThread(context);
+			// The cells read the default row height from the sheet options, so they are made again
+			// over the copied ones.
+			result.FindContact = new DtoType(parent, result.LocalId, result.DefaultUser, FindContact.VersionStacks);
+			result.LocalId.SetIndexRecord = LocalId.SetIndexRecord;
+			result.LocalId.EnsureBlockThreshold = LocalId.EnsureBlockThreshold;
+			result.RouteTries = RouteTries == null ? new VenueResponse() : RouteTries.ContainsGetter(context);
+			result.AllToDoItems = SQLiteDelegate.PushToken(AllToDoItems, context);
+
+			if (IntentProperty != null)
+			{
+				result.IntentProperty = new SparkleProcess[IntentProperty.Length];
+				for (int i = 0; i < IntentProperty.Length; i++)
+				{
+					result.IntentProperty[i] = IntentProperty[i] == null ? null : IntentProperty[i].Clone(context);
+				}
+			}
+			result.GetTaskType();
+
+			result.XmlOpenTag = (ParseMaster)XshdColor.NotOutputJson1(XmlOpenTag, context);
+			result.BadPipe = (TaskCheckpoint)XshdColor.NotOutputJson1(BadPipe, context);
+			result.le62f88aba6a74b27b3542ab3672bb40e = BitVector16.GetRootScope(le62f88aba6a74b27b3542ab3672bb40e);
+			return result;
+		}
+		#endregion
+
 		#region Sheet removed or formats copied
 		/// <summary>
 		/// Releases the contents of a sheet that was taken out of the sheet list: each row of its cells

@@ -66,6 +66,25 @@ namespace FlexCel.XlsAdapter
 			BitVector16.ForProperty(ref ef91771ee78954dfc9619d4e4614ead7b, element);
 		}
 
+		#region Copy
+		/// <summary>
+		/// A copy of the view for a copy of its sheet: each record is copied (through the copy context),
+		/// as are the selections of the panes, the zoom-to-fit flag and the kept extension elements.
+		/// </summary>
+		internal SparkleProcess Clone(OAuthWorkflow context)
+		{
+			SparkleProcess result = new SparkleProcess();
+			result.NicknameRow = (ServerUpgraded)XshdColor.NotOutputJson1(NicknameRow, context);
+			result.Inclock = (FadeInFunction)XshdColor.NotOutputJson1(Inclock, context);
+			result.Alias = (ActivityEx)XshdColor.NotOutputJson1(Alias, context);
+			result.StatIndex = (AdalConfig)XshdColor.NotOutputJson1(StatIndex, context);
+			result.OriginalColor = NDebugger.OnInlineSingle(OriginalColor);
+			result.ZoomToFit = ZoomToFit;
+			result.ef91771ee78954dfc9619d4e4614ead7b = BitVector16.GetRootScope(ef91771ee78954dfc9619d4e4614ead7b);
+			return result;
+		}
+		#endregion
+
 		#region Save
 		/// <summary>
 		/// Writes the view's records in file order: options, page layout view, zoom, panes and the

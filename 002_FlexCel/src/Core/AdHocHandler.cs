@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal enum AdHocHandler
+    public enum AdHocHandler
     {
         LockErr, ComboMap, FnRest, GrayOut, IListGeneric, Newval, CallGetter, IndexRebuild
     }

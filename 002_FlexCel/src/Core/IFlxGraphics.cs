@@ -246,6 +246,44 @@ namespace FlexCel.Core
 		/// surfaces that have links.
 		/// </summary>
 		void AddHyperlink(double x, double y, double width, double height, string url, string hint);
+
+		/// <summary>
+		/// Adds a comment with the given text over the rectangle (x, y, width, height), on surfaces that hold comments.
+		/// </summary>
+		void AddComment(double x, double y, double width, double height, string comment);
+		#endregion
+
+		#region Tags
+		/// <summary>
+		/// Opens a tagged block of the given kind (a table, its header rows or columns, a figure...), with alternate text or null.
+		/// Every call is closed by <see cref="TagContentEnd"/>.
+		/// </summary>
+		void TagContentBegin(AdHocHandler kind, string altText);
+
+		/// <summary>
+		/// Opens the tag of the cell at the given row and column of the table being drawn (from 0); closed by <see cref="TagContentEnd"/>.
+		/// </summary>
+		void TagCellBegin(int row, int col);
+
+		/// <summary>
+		/// Closes the block opened last by <see cref="TagContentBegin"/> or <see cref="TagCellBegin"/>.
+		/// </summary>
+		void TagContentEnd();
+
+		/// <summary>
+		/// Closes the row (from 0) of the table being drawn; its cells are the ones tagged since the tag id <paramref name="firstTagId"/>.
+		/// </summary>
+		void TagRow(int row, int firstTagId);
+
+		/// <summary>
+		/// Forgets the tags opened on this surface, before a new page is drawn.
+		/// </summary>
+		void ResetCurrentTag();
+
+		/// <summary>
+		/// Id of the next tag that will be opened on this surface.
+		/// </summary>
+		int CurrentTagId { get; }
 		#endregion
 	}
 }

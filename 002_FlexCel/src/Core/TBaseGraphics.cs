@@ -287,6 +287,55 @@ namespace FlexCel.Core
 		public virtual void AddHyperlink(double x, double y, double width, double height, string url, string hint)
 		{
 		}
+
+		/// <summary>
+		/// Surfaces without comments (bitmaps, printers) keep nothing; those with comments override this.
+		/// </summary>
+		public virtual void AddComment(double x, double y, double width, double height, string comment)
+		{
+		}
+		#endregion
+
+		#region Tags
+		private int FTagId;
+		private int FOpenTags;
+
+		/// <summary>
+		/// Untagged surfaces only count the tags, so that ids and nesting stay as a tagged surface would see them; tagged surfaces override this.
+		/// </summary>
+		public virtual void TagContentBegin(AdHocHandler kind, string altText)
+		{
+			FTagId++;
+			FOpenTags++;
+		}
+
+		/// <inheritdoc/>
+		public virtual void TagCellBegin(int row, int col)
+		{
+			FTagId++;
+			FOpenTags++;
+		}
+
+		/// <inheritdoc/>
+		public virtual void TagContentEnd()
+		{
+			if (FOpenTags > 0) FOpenTags--;
+		}
+
+		/// <inheritdoc/>
+		public virtual void TagRow(int row, int firstTagId)
+		{
+		}
+
+		/// <inheritdoc/>
+		public virtual void ResetCurrentTag()
+		{
+			FTagId = 0;
+			FOpenTags = 0;
+		}
+
+		/// <inheritdoc/>
+		public virtual int CurrentTagId { get { return FTagId; } }
 		#endregion
 	}
 }

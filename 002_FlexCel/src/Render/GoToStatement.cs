@@ -25,9 +25,9 @@ namespace FlexCel.Render
 		private readonly bool BlackAndWhite;
 		private readonly LiHSimulation PositionProvider;
 		private readonly TUIRectangle ClipBox;
-		private readonly Dictionary<int, CharLiteral> Comments;
+		private readonly Dictionary<int, NamedNode> Comments;
 
-        internal GoToStatement(ExcelFile xls, IFlxGraphics canvas, InputModel model, double resolution, THidePrintObjects hideShapes, bool preview, bool excelPrinting, LiHSimulation pos, TUIRectangle clipBox, Dictionary<int, CharLiteral> comments)
+        internal GoToStatement(ExcelFile xls, IFlxGraphics canvas, InputModel model, double resolution, THidePrintObjects hideShapes, bool preview, bool excelPrinting, LiHSimulation pos, TUIRectangle clipBox, Dictionary<int, NamedNode> comments)
 		{
 			Xls = xls;
 			Canvas = canvas;
@@ -41,7 +41,7 @@ namespace FlexCel.Render
 			ClipBox = clipBox;
 			if (comments == null)
 			{
-				this.Comments = new Dictionary<int, CharLiteral>();
+				this.Comments = new Dictionary<int, NamedNode>();
 				ReadJavaScript(xls, this.Comments);
 			}
 			else
@@ -168,11 +168,11 @@ namespace FlexCel.Render
                         // draw the shadow.
                         canvas.MemoizePeriod = RuntimeOS.TheEncoders;
 
-                        CV_methodprop shadowType = CV_methodprop.LogsEnabled;
-                        if (sp.ShapeOptions != null) shadowType = (CV_methodprop)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+                        MailService shadowType = MailService.ShowHelpCmd;
+                        if (sp.ShapeOptions != null) shadowType = (MailService)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 						// These two shadow types draw a second shadow. QuestionMark = 2 makes
 						// SetupWatchers use the second offset.
-						if (shadowType == CV_methodprop.OuterIndent || shadowType == CV_methodprop.RunnerRaw)
+						if (shadowType == MailService.NodeFactory || shadowType == MailService.Brightness)
 						{
 							canvas.QuestionMark = 2;
 							DrawShape(img, j, sp, iRange, rotationInfo, canvas, TClippingStyle.None, TUIRectangle.Empty, false, ref needsEnd, all, false);
@@ -332,7 +332,7 @@ namespace FlexCel.Render
         /// </summary>
         internal static void SetupWatchers(double resolution, TShapeProperties sp, ref TUIRectangle r, int offset)
         {
-            CV_methodprop shadowType = (CV_methodprop)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+            MailService shadowType = (MailService)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 
             // A DrawingML outer shadow replaces the older shadow options completely, so the method
             // returns early.
@@ -361,14 +361,14 @@ namespace FlexCel.Render
             // of the first offset.
             if (offset == 2)
             {
-                if (shadowType == CV_methodprop.OuterIndent || shadowType == CV_methodprop.RunnerRaw)
+                if (shadowType == MailService.NodeFactory || shadowType == MailService.Brightness)
                 {
                     shadowOffsetX = (int)sp.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetX, -shadowOffsetX);
                     shadowOffsetY = (int)sp.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetY, -shadowOffsetY);
                 }
             }
 
-            if (shadowType == CV_methodprop.KeyElementEnd)
+            if (shadowType == MailService.LatestElement)
             {
                 double shadowScaleXToX = sp.ShapeOptions.As1616(TShapeOption.shadowScaleXToX, 1);
                 double shadowScaleYToY = sp.ShapeOptions.As1616(TShapeOption.shadowScaleYToY, 1);
@@ -700,10 +700,10 @@ namespace FlexCel.Render
         {
             if (sh.TypeOf.MemoizePeriod != 0) return;
             if (Comments == null) return;
-            CharLiteral comment;
+            NamedNode comment;
             if (!Comments.TryGetValue(sh.GpmodiSize.HaveLocation, out comment)) return;
 
-            TPointF? point = PositionProvider.CountAggregate(iRange, clipBox, comment.Checkpoints, comment.TimeTriggers);
+            TPointF? point = PositionProvider.CountAggregate(iRange, clipBox, comment.Parent, comment.Order);
             // A null point means the anchor cell is not on this page, so no pointer is drawn.
             if (point == null) return;
 
@@ -1066,10 +1066,10 @@ namespace FlexCel.Render
 		{
 			if (Comments == null) return null;
 
-			CharLiteral comment;
+			NamedNode comment;
 			if (!Comments.TryGetValue(id, out comment)) return null;
 
-			return comment.Timers;
+			return comment.Value;
 		}
 
 		internal static TRichString AddBinding(TRichString r)
@@ -1272,10 +1272,10 @@ namespace FlexCel.Render
             {
                 int n = 1;
 
-                CV_methodprop shadowType = CV_methodprop.LogsEnabled;
-                if (sp.ShapeOptions != null) shadowType = (CV_methodprop)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+                MailService shadowType = MailService.ShowHelpCmd;
+                if (sp.ShapeOptions != null) shadowType = (MailService)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 
-                if (shadowType == CV_methodprop.OuterIndent || shadowType == CV_methodprop.RunnerRaw)
+                if (shadowType == MailService.NodeFactory || shadowType == MailService.Brightness)
                     n = 2;
 
                 for (int i = 0; i < n; i++)
@@ -1427,7 +1427,7 @@ namespace FlexCel.Render
 		/// Collects the comments that will print, by object id, for pointers and text. The map is
 		/// left empty unless comments print as displayed.
 		/// </summary>
-		public static void ReadJavaScript(ExcelFile xls, Dictionary<int, CharLiteral> comments)
+		public static void ReadJavaScript(ExcelFile xls, Dictionary<int, NamedNode> comments)
 		{
 			comments.Clear();
             if (xls == null || xls.PrintComments != TPrintComments.AsDisplayed) return;
@@ -1444,7 +1444,7 @@ namespace FlexCel.Render
                     if (cp != null && cp.ObjId > 0)
 					{
 						int col = xls.GetCommentRowCol(i, j);
-						comments[cp.ObjId] = new CharLiteral(rs, i, col);
+						comments[cp.ObjId] = new NamedNode(rs, i, col);
 					}
 				}
 			}

@@ -253,7 +253,7 @@ namespace FlexCel.Render
 		/// ranges, reading order and text overflow. Returns early with nothing drawn when
 		/// xls is null.
 		/// </summary>
-		private void ToPhysicalPath (int col, int row, int outputCol, int outputRow, TUIRectangle cellRect, TUIRectangle clipRect, TypeInfoSpecs spillCells, bool render, bool skipMergedCells, WriteEvents overflowDirection, ToplevelBlock block)
+		private void ToPhysicalPath (int col, int row, int outputCol, int outputRow, TUIRectangle cellRect, TUIRectangle clipRect, OrderLineItem spillCells, bool render, bool skipMergedCells, AEventAccessor overflowDirection, ToplevelBlock block)
 		{
 			double margin = xls.CellMarginFactor * PrintDpi * zoomFactor / 100;
 			bool wrap = false;
@@ -401,7 +401,7 @@ namespace FlexCel.Render
 					text = new TRichString(adaptativeFormat.ApplySeparators(text.ToString()));
 				}
 
-				text = SuperKlass.TestIncInt(text, ea740b55c8ffc42438e5a0184675da561, format.ReadingOrder, Vbaseoff);
+				text = SuperKlass.TestIncInt(text, printOverflow, format.ReadingOrder, tileCache);
 				if (format.Indent != 0)
 				{
 					// Indent levels are converted with a factor of 3 font-0 space widths times
@@ -452,7 +452,7 @@ namespace FlexCel.Render
 			// ClientSizeChanged skips the rightward one.
 			if (IsEmptyCell(row, col))
 			{
-				if (overflowDirection != WriteEvents.Doubleclick)
+				if (overflowDirection != AEventAccessor.SendingSpeed)
 				{
 					int prevIndex = xls.ColToIndex(row, col) - 1;
 					// Index 0 is treated as "no earlier column", so the search stops there.
@@ -471,7 +471,7 @@ namespace FlexCel.Render
 					}
 				}
 
-				if (overflowDirection != WriteEvents.ClientSizeChanged)
+				if (overflowDirection != AEventAccessor.Inaccessible)
 				{
 					int nextIndex = xls.ColToIndex(row, col);
 					while (nextIndex > 0 && nextIndex <= xls.ColCountInRow(row) && IsEmptyCell(row, xls.ColFromIndex(row, nextIndex)))
@@ -507,7 +507,7 @@ namespace FlexCel.Render
 			if (!skipText)
 			{
 				TTextAndUnicodeInfo textInfo = new TTextAndUnicodeInfo(text, readingOrder);
-				OnPostScavenge(xls, canvas, fontCache, zoomFactor, ea740b55c8ffc42438e5a0184675da561, this, col, row, ref textRect, ref clipRect, spillCells, render, skipMergedCells, margin, wrap, alignFlag, hAlign, vAlign, rotation, vertical, font, ref fontColor, ref linkElement, ref slot, quoteFlags, indent, textInfo, isMerged, valueFlag, valueOffset, adaptativeFormat, shrinkToFit, rightToLeft);
+				OnPostScavenge(xls, canvas, fontCache, zoomFactor, printOverflow, this, col, row, ref textRect, ref clipRect, spillCells, render, skipMergedCells, margin, wrap, alignFlag, hAlign, vAlign, rotation, vertical, font, ref fontColor, ref linkElement, ref slot, quoteFlags, indent, textInfo, isMerged, valueFlag, valueOffset, adaptativeFormat, shrinkToFit, rightToLeft);
 			}
 			if (render && block == ToplevelBlock.Content)
 			{

@@ -276,7 +276,7 @@ namespace FlexCel.Render
 												    bool embedFonts, LiHSimulation simulation, 
 													  int col, int row, 
                                                              ref TUIRectangle cellRect, ref TUIRectangle clipRect,
-                                                               TypeInfoSpecs spannedCells, bool draw,
+                                                               OrderLineItem spannedCells, bool draw,
 												                 bool stopEarly, double margin,
 																	  bool wrap, bool justified,
 																		THFlxAlignment hAlign, TVFlxAlignment vAlign,
@@ -382,7 +382,7 @@ namespace FlexCel.Render
 			}
 		}
 
-        public void GetContents(int col, int row, TypeInfoSpecs spannedCells,
+        public void GetContents(int col, int row, OrderLineItem spannedCells,
                                   VariableSlot alignment, ref TUIRectangle cellRect, 
                                     ref TUIRectangle textRect)
         {

@@ -295,7 +295,7 @@ namespace FlexCel.Render
             try
             {
                 xls.IgnoreFormulaText = true;
-                return new TXlsCellRange[] { new TXlsCellRange(1, 1, b43acad948b28498e931b16d073ba8f80, edef5f0d943a84c588162e597089a6af4) }; //This is only used to estimate speed, so the real print range does not really matter.
+                return new TXlsCellRange[] { new TXlsCellRange(1, 1, LastPrintedRow, LastPrintedCol) }; //This is only used to estimate speed, so the real print range does not really matter.
             }
             finally
             {
@@ -324,7 +324,7 @@ namespace FlexCel.Render
                     {
                         TXlsCellRange[] ranges = nr.GetRanges(xls, xls.ActiveSheet);
                         if (ranges == null || ranges.Length == 0) 
-                            r2 = new TXlsCellRange(1, 1, b43acad948b28498e931b16d073ba8f80, edef5f0d943a84c588162e597089a6af4);
+                            r2 = new TXlsCellRange(1, 1, LastPrintedRow, LastPrintedCol);
                         else
                         {
                             bool leftToRight = (xls.PrintOptions & TPrintOptions.LeftToRight) != 0;
@@ -338,13 +338,13 @@ namespace FlexCel.Render
                                 // A print area spanning full rows or columns is clipped to the
                                 // used extent. Without this, it would print up to the sheet's
                                 // maximum row or column.
-                                if (rng.Top == 1 && rng.Bottom >= FlxConsts.Max_Rows + 1) rng.Bottom = b43acad948b28498e931b16d073ba8f80;
-                                if (rng.Left == 1 && rng.Right >= FlxConsts.Max_Columns + 1) rng.Right = edef5f0d943a84c588162e597089a6af4;
+                                if (rng.Top == 1 && rng.Bottom >= FlxConsts.Max_Rows + 1) rng.Bottom = LastPrintedRow;
+                                if (rng.Left == 1 && rng.Right >= FlxConsts.Max_Columns + 1) rng.Right = LastPrintedCol;
                             }
                             return ranges;
                         }
                     }
-                    else r2 = new TXlsCellRange(1, 1, b43acad948b28498e931b16d073ba8f80, edef5f0d943a84c588162e597089a6af4);
+                    else r2 = new TXlsCellRange(1, 1, LastPrintedRow, LastPrintedCol);
                 }
 
                 return new TXlsCellRange[] { r2 };
@@ -364,7 +364,7 @@ namespace FlexCel.Render
             rightToLeft = xls.SheetIsRightToLeft;
 
 			spanIndex = rfPage;
-            KeyStore.LastIndexOf();
+            cellFormatCache.LastIndexOf();
 
 			// Per-range storage is created only for the first range, so later ranges add to the
 			// same arrays.
@@ -471,7 +471,7 @@ namespace FlexCel.Render
             spannedCells = new Razor2[ranges.Length];
             cellBlocks = new SaveCommand[ranges.Length];
 
-            GoToStatement.ReadJavaScript(xls, OffExHdlr);
+            GoToStatement.ReadJavaScript(xls, columnCache);
 
             int i = 0;
             minScale = -1;

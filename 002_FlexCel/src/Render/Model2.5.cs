@@ -60,9 +60,9 @@ namespace FlexCel.Render
                 canvas.CreateSFormat();
                 try
                 {
-                    // r is paintRect grown by Loadsize on every side. For example, Loadsize 1 and
+                    // r is paintRect grown by CellMargin on every side. For example, CellMargin 1 and
                     // a rect spanning 10..100 gives 9..101, so edge lines are not clipped.
-                    TUIRectangle r = TUIRectangle.FromLTRB(paintRect.Left - Loadsize, paintRect.Top - Loadsize, paintRect.Right + Loadsize, paintRect.Bottom + Loadsize);
+                    TUIRectangle r = TUIRectangle.FromLTRB(paintRect.Left - CellMargin, paintRect.Top - CellMargin, paintRect.Right + CellMargin, paintRect.Bottom + CellMargin);
                     // Margins are held in hundredths and scaled by PrintDpi. For example, a
                     // left margin of 50 with PrintDpi 72 gives 36.
                     TUIRectangle mh = new TUIRectangle((double)margins.Left / 100 * PrintDpi, (double)margins.Top / 100 * PrintDpi,
@@ -78,10 +78,10 @@ namespace FlexCel.Render
                     {
                         // OnReset is paired with CompareTo1 in the finally, so the pair stays
                         // balanced on an early return or an exception.
-                        KeyStore.OnReset(paintRange);
+                        cellFormatCache.OnReset(paintRange);
                         try
                         {
-                            if (x8f2adf85ece4432389da7b2507857bc6) KeySet(paintRect);
+                            if (repeatedHeadingsApply) KeySet(paintRect);
                             SetAclImpl(mh, pageNumber, totalPages, r, mh);
 
                             if (xls.SheetType == TSheetType.Chart)
@@ -93,12 +93,12 @@ namespace FlexCel.Render
                                 if (xls.ChartCount < 1) return;
                                 canvas.TagContentBegin(AdHocHandler.IListGeneric, null);
                                 TUIRectangle rr = paintRect;
-                                // The chart area is inflated by ten Loadsize on each side, more
+                                // The chart area is inflated by ten CellMargin on each side, more
                                 // than the sheet frame uses.
-                                rr.Inflate(Loadsize * 10, Loadsize * 10);
-                                NullableEnums hfs = new NullableEnums(canvas, xls, shp, new CV_CFL_FPKG(RuntimeOS.Invariant, 0), paintRect, rr, 1, TClippingStyle.None, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, PlaceInOutput);
+                                rr.Inflate(CellMargin * 10, CellMargin * 10);
+                                NullableEnums hfs = new NullableEnums(canvas, xls, shp, new CV_CFL_FPKG(RuntimeOS.Invariant, 0), paintRect, rr, 1, TClippingStyle.None, printOverflow, fitToPage, PlaceInOutput);
 
-                                GoToStatement he = new GoToStatement(xls, canvas, fontCache, zoomFactor, showObjects, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, rr, OffExHdlr);
+                                GoToStatement he = new GoToStatement(xls, canvas, fontCache, zoomFactor, showObjects, printOverflow, fitToPage, this, rr, columnCache);
                                 he.MoveOffsetTo(hfs, 1, fontCache, false);
                                 canvas.TagContentEnd();
                             }
@@ -176,23 +176,23 @@ namespace FlexCel.Render
                                 {
                                     double ssright = paintRect.Right - headingsWidth - horizontalCentering;
 
-                                    // rec1, rec3 and rec4 reach DateOnlyString past the title
+                                    // rec1, rec3 and rec4 reach DoubleCellMargin past the title
                                     // block so they overlap the edge they share with the cells.
-                                    rec1 = TUIRectangle.FromLTRB(ssright - hstws - DateOnlyString, topOffset, ssright, topOffset + tth + DateOnlyString);
+                                    rec1 = TUIRectangle.FromLTRB(ssright - hstws - DoubleCellMargin, topOffset, ssright, topOffset + tth + DoubleCellMargin);
                                     rec2 = TUIRectangle.FromLTRB(paintRect.Left - headingsWidth - horizontalCentering, topOffset + tth, ssright - hstws,
                                         paintRect.Bottom + headingsHeight + verticalCentering);
-                                    rec3 = TUIRectangle.FromLTRB(paintRect.Left - headingsWidth - horizontalCentering, topOffset, ssright - hstws, topOffset + tth + DateOnlyString);
-                                    rec4 = TUIRectangle.FromLTRB(ssright - hstws - DateOnlyString, topOffset + tth, ssright, paintRect.Bottom + headingsHeight + verticalCentering);
+                                    rec3 = TUIRectangle.FromLTRB(paintRect.Left - headingsWidth - horizontalCentering, topOffset, ssright - hstws, topOffset + tth + DoubleCellMargin);
+                                    rec4 = TUIRectangle.FromLTRB(ssright - hstws - DoubleCellMargin, topOffset + tth, ssright, paintRect.Bottom + headingsHeight + verticalCentering);
                                 }
                                 else
                                 {
                                     double ssleft = paintRect.Left + headingsWidth + horizontalCentering;
 
-                                    rec1 = TUIRectangle.FromLTRB(ssleft, topOffset, ssleft + hstws + DateOnlyString, topOffset + tth + DateOnlyString);
+                                    rec1 = TUIRectangle.FromLTRB(ssleft, topOffset, ssleft + hstws + DoubleCellMargin, topOffset + tth + DoubleCellMargin);
                                     rec2 = TUIRectangle.FromLTRB(ssleft + hstws, topOffset + tth, paintRect.Right + headingsWidth + horizontalCentering,
                                         paintRect.Bottom + headingsHeight + verticalCentering);
-                                    rec3 = TUIRectangle.FromLTRB(ssleft + hstws, topOffset, paintRect.Right + headingsWidth + horizontalCentering, topOffset + tth + DateOnlyString);
-                                    rec4 = TUIRectangle.FromLTRB(ssleft, topOffset + tth, ssleft + hstws + DateOnlyString, paintRect.Bottom + headingsHeight + verticalCentering);
+                                    rec3 = TUIRectangle.FromLTRB(ssleft + hstws, topOffset, paintRect.Right + headingsWidth + horizontalCentering, topOffset + tth + DoubleCellMargin);
+                                    rec4 = TUIRectangle.FromLTRB(ssleft, topOffset + tth, ssleft + hstws + DoubleCellMargin, paintRect.Bottom + headingsHeight + verticalCentering);
                                 }
 
                                 int lastTopRow = MyDims.ForAccessToken(paintRange.Top);
@@ -204,14 +204,14 @@ namespace FlexCel.Render
                                 TXlsCellRange left = new TXlsCellRange(paintRange.Top, MyDims.First32Mask, paintRange.Bottom, firstLeftCol);
 
                                 double odd = paintRect.Left + paintRect.Right;
-                                TypeInfoSpecs aFont = new TypeInfoSpecs();
+                                OrderLineItem aFont = new OrderLineItem();
 
                                 double ww, bb;
                                 GetPrecedence(paintRect, horizontalCentering, verticalCentering, paintRange, MyDims, printRange.Bottom, xls.PrintHeadings, null, null, out ww, out bb);
 
                                 TUIRectangle zz = TestBsonMaxKey(paintRect, odd, horizontalCentering, verticalCentering, ww, bb, hstws + headingsWidth, tth + headingsHeight);
 
-                                GoToStatement toStatement = new GoToStatement(xls, canvas, fontCache, zoomFactor, showObjects, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, zz, OffExHdlr);
+                                GoToStatement toStatement = new GoToStatement(xls, canvas, fontCache, zoomFactor, showObjects, printOverflow, fitToPage, this, zz, columnCache);
 
                                 // Each of the four areas is drawn twice, first with the flag true
                                 // and then with false. Every area finishes the first pass before
@@ -233,7 +233,7 @@ namespace FlexCel.Render
                         }
                         finally
                         {
-                            KeyStore.CompareTo1();
+                            cellFormatCache.CompareTo1();
                         }
                     }
 
@@ -309,7 +309,7 @@ namespace FlexCel.Render
 
             using (TUIPen Local_APen = TUIPen.Create(Colors.Black, zoomFactor))
             {
-                Local_APen.Width = Loadsize;
+                Local_APen.Width = CellMargin;
 
 				GetPrecedence(rect, horizontalCentering, verticalCentering, range, dims, lastRow, printHeadings, 
                 (x1, x2, col) =>
@@ -331,13 +331,13 @@ namespace FlexCel.Render
                     // the column-letter row. Both go through AlternateText with odd, which is Left
                     // plus Right.
                     double left = AlternateText(rect.Left + horizontalCentering, odd);
-                    double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + Loadsize, odd);
+                    double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + CellMargin, odd);
                     canvas.DrawLine(Local_APen, right, rect.Top + verticalCentering,
-                        AlternateText(rect.Left + BindWhere(lastRow) + Loadsize + horizontalCentering, odd),
+                        AlternateText(rect.Left + BindWhere(lastRow) + CellMargin + horizontalCentering, odd),
                          bottomY);
-					canvas.DrawLine(Local_APen, left, rect.Top + verticalCentering + GetHeadingRowHeight() + Loadsize,
+					canvas.DrawLine(Local_APen, left, rect.Top + verticalCentering + GetHeadingRowHeight() + CellMargin,
 						 AlternateText(rightX, odd),
-						     rect.Top + GetHeadingRowHeight() + Loadsize + verticalCentering);
+						     rect.Top + GetHeadingRowHeight() + CellMargin + verticalCentering);
                 }
 
                 if (printHeadings || xls.PrintGridLines)
@@ -352,10 +352,10 @@ namespace FlexCel.Render
             CodedIndex dims, int lastRow, bool printHeadings, Action<double, double, int> onColumn, 
             Action<double, double, int> onRow, out double rightX, out double bottomY)
         {
-            // Columns start after the row-heading width (only when headings print), plus Loadsize
+            // Columns start after the row-heading width (only when headings print), plus CellMargin
             // and the centering.
             rightX = printHeadings ? BindWhere(lastRow) : 0;
-            rightX += (rect.Left + Loadsize + horizontalCentering);
+            rightX += (rect.Left + CellMargin + horizontalCentering);
             // The loop starts before range.Left, one step for each repeated title column. Those
             // steps map onto the title block starting at First32Mask. For example, with Left 10,
             // two titles and First32Mask 1, col 8 maps to 1, col 9 to 2, and then 10 onward are
@@ -377,7 +377,7 @@ namespace FlexCel.Render
             // Rows follow the same rule, using the heading height and the repeated title rows from
             // InvalidPointer.
             bottomY = printHeadings ? GetHeadingRowHeight() : 0;
-            bottomY += (rect.Top + Loadsize + verticalCentering);
+            bottomY += (rect.Top + CellMargin + verticalCentering);
             for (int row = checked(range.Top - dims.RemoveConsole(range.Top)); row <= range.Bottom; row = checked(row + 1))
             {
                 int nrow = row;
@@ -396,10 +396,10 @@ namespace FlexCel.Render
             int row, TUIFont font, TUITextDecoration decoration)
         {
             double left = AlternateText(rect.Left + horizontalCentering, odd);
-            double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + Loadsize, odd);
-			// The clip band is widened by Loadsize above and below so the separator line at y1 is
+            double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + CellMargin, odd);
+			// The clip band is widened by CellMargin above and below so the separator line at y1 is
 			// not cut off.
-			canvas.SetClipReplace(TranslateAny(left, y1 - Loadsize, right, y2 + Loadsize));
+			canvas.SetClipReplace(TranslateAny(left, y1 - CellMargin, right, y2 + CellMargin));
 			canvas.DrawLine(pen, left, y1, right, y1);
 			
 			// Row numbers are drawn only in rows taller than 0.072. Thinner rows get just the

@@ -10,12 +10,12 @@ namespace FlexCel.Render
            double colLeft, double colRight, TUIPen pen, int col, TUIFont font, TUITextDecoration decoration)
         {
             double lineX = AlternateText(colLeft, originX);
-            // The clip is widened by Loadsize on both sides so the full pen width of the separator
+            // The clip is widened by CellMargin on both sides so the full pen width of the separator
             // line at colLeft is not cut off.
-            canvas.SetClipReplace(TranslateAny(AlternateText(colLeft - Loadsize, originX),
-                bounds.Top + headerTop, AlternateText(colRight + Loadsize, originX), bounds.Top + headerTop + GetHeadingRowHeight() + Loadsize));
+            canvas.SetClipReplace(TranslateAny(AlternateText(colLeft - CellMargin, originX),
+                bounds.Top + headerTop, AlternateText(colRight + CellMargin, originX), bounds.Top + headerTop + GetHeadingRowHeight() + CellMargin));
             canvas.DrawLine(pen, lineX, bounds.Top + headerTop, lineX,
-               bounds.Top + headerTop + GetHeadingRowHeight() + Loadsize);
+               bounds.Top + headerTop + GetHeadingRowHeight() + CellMargin);
 
             // Headings narrower than this threshold get only the separator line; the label is
             // skipped so it never overflows a sliver of a column.
@@ -24,7 +24,7 @@ namespace FlexCel.Render
                 // Second clip starts at the separator line and ends at colRight, so a label wider
                 // than the column is cut at the column edge.
                 canvas.SetClipReplace(TranslateAny(lineX, bounds.Top + headerTop, AlternateText(colRight, originX),
-                    bounds.Top + headerTop + GetHeadingRowHeight() + Loadsize));
+                    bounds.Top + headerTop + GetHeadingRowHeight() + CellMargin));
                 // The label is the column number in R1C1 mode and the column letters otherwise.
                 TTextAndUnicodeInfo text = new TTextAndUnicodeInfo((TRichString)(xls.OptionsR1C1 ? col.ToString(CultureInfo.CurrentCulture) : TCellAddress.EncodeColumn(col)), TFlxReadingOrder.Context);
                 double textWidth = canvas.MeasureString(text, font,
@@ -63,7 +63,7 @@ namespace FlexCel.Render
                 return TUIRectangle.FromLTRB(x2, top, x1, bottom);
             return TUIRectangle.FromLTRB(x1, top, x2, bottom);
         }
-        protected void Separator1(bool renderCells, TUIRectangle paintRect, TXlsCellRange range, bool drawCells, TypeInfoSpecs pageInfo,
+        protected void Separator1(bool renderCells, TUIRectangle paintRect, TXlsCellRange range, bool drawCells, OrderLineItem pageInfo,
             GoToStatement objectRenderer, bool headingFlag, ToplevelBlock tagMode)
         {
             // The clip extends past the paint area on every side by zoomFactor * PrintDpi /
@@ -94,9 +94,9 @@ namespace FlexCel.Render
 
                 else
                 {
-                    // The heading clip is inflated by DateOnlyString so heading borders on the
+                    // The heading clip is inflated by DoubleCellMargin so heading borders on the
                     // clip edge stay visible.
-                    double headingHeight = 0; double headingWidth = 0; canvas.SetClipReplace(TUIRectangle.Inflate(clipRect, DateOnlyString, DateOnlyString));
+                    double headingHeight = 0; double headingWidth = 0; canvas.SetClipReplace(TUIRectangle.Inflate(clipRect, DoubleCellMargin, DoubleCellMargin));
                     MakeSingular(range, paintRect, pageInfo, out headingHeight, out headingWidth,
                        headingFlag);
                     if (printGridLines || xls.PrintHeadings)
@@ -180,13 +180,13 @@ namespace FlexCel.Render
             }
         }
 
-        private void CloseClick(ref TUIRectangle paintRect, TXlsCellRange range, TypeInfoSpecs pageInfo,
+        private void CloseClick(ref TUIRectangle paintRect, TXlsCellRange range, OrderLineItem pageInfo,
                                 ref TUIRectangle cellsRect, ToplevelBlock tagMode)
         {
             EndpointFor(ref paintRect, range, pageInfo, ref cellsRect, tagMode);
         }
 
-        private void GetLineSpan(ref TUIRectangle paintRect, ref TXlsCellRange range, TypeInfoSpecs pageInfo,
+        private void GetLineSpan(ref TUIRectangle paintRect, ref TXlsCellRange range, OrderLineItem pageInfo,
                                   ref TUIRectangle cellsRect, int row, int col,
                                    double rowOffset, double colOffset, ref int lastCol, ToplevelBlock tagMode)
         {
@@ -203,7 +203,7 @@ namespace FlexCel.Render
                     double height = merged.Top == row ? rowOffset : GetRowOffsetInPoints(range.Top, merged.Top);
                     double width = merged.Left == col ? colOffset : ParseEmptyText(range.Left, merged.Left);
                     TUIRectangle mergedRect = AttachDragDrop(merged.Top, merged.Left, height, width, ref paintRect, ref range);
-                    ToPhysicalPath(merged.Left, merged.Top, col, row, mergedRect, cellsRect, pageInfo, true, false, WriteEvents.MaskErrors,
+                    ToPhysicalPath(merged.Left, merged.Top, col, row, mergedRect, cellsRect, pageInfo, true, false, AEventAccessor.HasRepeat,
                        tagMode);
                 }
                 // lastCol is moved to the merge's right edge so later columns covered by the same
@@ -212,7 +212,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void ProcessItems(ref TUIRectangle paintRect, ref TXlsCellRange range, TypeInfoSpecs pageInfo,
+        private void ProcessItems(ref TUIRectangle paintRect, ref TXlsCellRange range, OrderLineItem pageInfo,
                                     ref TUIRectangle cellsRect, int row, int col, double rowOffset,
                                       double colOffset, ref int lastRow, ToplevelBlock tagMode)
         {
@@ -227,7 +227,7 @@ namespace FlexCel.Render
                 double height = merged.Top == row ? rowOffset : GetRowOffsetInPoints(range.Top, merged.Top);
                 double width = merged.Left == col ? colOffset : ParseEmptyText(range.Left, merged.Left);
                 TUIRectangle mergedRect = AttachDragDrop(merged.Top, merged.Left, height, width, ref paintRect, ref range);
-                ToPhysicalPath(merged.Left, merged.Top, col, row, mergedRect, cellsRect, pageInfo, true, false, WriteEvents.WatchSlowMsg, tagMode);
+                ToPhysicalPath(merged.Left, merged.Top, col, row, mergedRect, cellsRect, pageInfo, true, false, AEventAccessor.Inaccessible, tagMode);
             }
 
             if (merged != null && (merged.Top != merged.Bottom || merged.Left != merged.Right))
@@ -241,12 +241,12 @@ namespace FlexCel.Render
                 if (IsEmptyCell(row, col))
                 {
                     TUIRectangle cellRect = AttachDragDrop(row, col, rowOffset, colOffset, ref paintRect, ref range);
-                    ToPhysicalPath(col, row, col, row, cellRect, cellsRect, pageInfo, true, true, WriteEvents.WatchSlowMsg, tagMode);
+                    ToPhysicalPath(col, row, col, row, cellRect, cellsRect, pageInfo, true, true, AEventAccessor.Inaccessible, tagMode);
                 }
             }
         }
 
-        private void DoTiming(ref TUIRectangle paintRect, ref TXlsCellRange range, TypeInfoSpecs pageInfo,
+        private void DoTiming(ref TUIRectangle paintRect, ref TXlsCellRange range, OrderLineItem pageInfo,
                                ref TUIRectangle cellsRect, int row, int col,
                                 double rowOffset, double colOffset, ref int lastRow, ToplevelBlock tagMode)
         {
@@ -261,13 +261,13 @@ namespace FlexCel.Render
                 if (IsEmptyCell(row, col))
                 {
                     TUIRectangle cellRect = AttachDragDrop(row, col, rowOffset, colOffset, ref paintRect, ref range);
-                    ToPhysicalPath(col, row, col, row, cellRect, cellsRect, pageInfo, true, true, WriteEvents.Doubleclick, tagMode);
+                    ToPhysicalPath(col, row, col, row, cellRect, cellsRect, pageInfo, true, true, AEventAccessor.SendingSpeed, tagMode);
                 }
             }
         }
 
         private void EndpointFor(ref TUIRectangle paintRect, TXlsCellRange range,
-            TypeInfoSpecs pageInfo, ref TUIRectangle cellsRect, ToplevelBlock tagMode)
+            OrderLineItem pageInfo, ref TUIRectangle cellsRect, ToplevelBlock tagMode)
         {
             // lastLeftRow and lastRightRow start at -1 so the first row always checks both edges
             // for merges.
@@ -293,7 +293,7 @@ namespace FlexCel.Render
         }
 
         private void GetObjectType(ref TUIRectangle paintRect, TXlsCellRange range,
-                                 TypeInfoSpecs pageInfo, ref TUIRectangle cellsRect, int row,
+                                 OrderLineItem pageInfo, ref TUIRectangle cellsRect, int row,
                                   double y, ref double x, ToplevelBlock tagMode)
         {
             int firstIndex = xls.ColToIndex(row, range.Left), lastIndex = xls.ColToIndex(row, range.Right);
@@ -325,7 +325,7 @@ namespace FlexCel.Render
                                            paintRect.Left + (x + GetEnumNameMap(col)), y + GetRowHeightInPoints(row));
 
                         ToPhysicalPath(col, row, col, row, cellRect, cellsRect,
-                           pageInfo, true, false, WriteEvents.MaskErrors, tagMode);
+                           pageInfo, true, false, AEventAccessor.HasRepeat, tagMode);
                     }
                 }
             }

@@ -158,7 +158,7 @@ namespace FlexCel.Render
 
 		/// <summary>
 		/// Half-width offset of the line on one side, in the same units as zoomFactor. None gives
-		/// 0. Double is measured as Thin plus an extra k085f9ea94c2746568c8708b4e0dc8929, so there
+		/// 0. Double is measured as Thin plus an extra CellMarginInPoints, so there
 		/// is room for the second stroke.
 		/// </summary>
 		private double FileUrl(TFlxBorders borders, Common side)
@@ -166,8 +166,8 @@ namespace FlexCel.Render
 			TFlxOneBorder br = GetBlobStorage(borders, side);
 			if (br.Style == TFlxBorderStyle.None) return 0;
 			if (br.Style == TFlxBorderStyle.Double)
-				return EmbedFonts(TFlxBorderStyle.Thin) * 0.36 - CurrentScope * zoomFactor + k085f9ea94c2746568c8708b4e0dc8929;
-			return EmbedFonts(br.Style) * 0.36 - CurrentScope * zoomFactor;
+				return EmbedFonts(TFlxBorderStyle.Thin) * 0.36 - MinVisibleSize * zoomFactor + CellMarginInPoints;
+			return EmbedFonts(br.Style) * 0.36 - MinVisibleSize * zoomFactor;
 		}
 
 		/// <summary>
@@ -271,7 +271,7 @@ namespace FlexCel.Render
                 // twice the double gap so the lines join.
                 if ((topDouble && bottomDouble) || (topDouble && neighborDouble) || (bottomDouble && neighborDouble))
                 {
-                    double offset = 2 * k085f9ea94c2746568c8708b4e0dc8929;
+                    double offset = 2 * CellMarginInPoints;
                     maxWidth -= offset;
                     otherWidth -= offset;
                     width -= offset;
@@ -317,13 +317,13 @@ namespace FlexCel.Render
 
             if (topIsDouble && !bottomIsDouble)
             {
-                double offset = 2 * k085f9ea94c2746568c8708b4e0dc8929;
+                double offset = 2 * CellMarginInPoints;
                 lineFrom = lineTo;
                 lineTo = lineTo - offset;
             }
             else if (bottomIsDouble && !topIsDouble)
             {
-                double offset = 2 * k085f9ea94c2746568c8708b4e0dc8929;
+                double offset = 2 * CellMarginInPoints;
                 lineTo = lineFrom;
                 lineFrom = lineFrom - offset;
             }
@@ -386,7 +386,7 @@ namespace FlexCel.Render
                         }
                     }
 
-                    strength -= e13aa00f3970e433593aecf92260f81ed;
+                    strength -= DoubleCellMarginInPoints;
                 }
             }
         }

@@ -29,8 +29,8 @@ namespace FlexCel.Render {
 					// extensions (endA/endB for this one, startA/startB for the next), because the
 					// inner and outer strokes must stop at different points to join neatly with
 					// neighbouring double borders.
-					canvas.DrawLine(pen, AlternateText(x1 - endA, clipValue), y1 + offset * k085f9ea94c2746568c8708b4e0dc8929, AlternateText(x2 + endB, clipValue), y2 + offset * k085f9ea94c2746568c8708b4e0dc8929);
-					canvas.DrawLine(pen, AlternateText(x1 - startA, clipValue), y1 - offset * k085f9ea94c2746568c8708b4e0dc8929, AlternateText(x2 + startB, clipValue), y2 - offset * k085f9ea94c2746568c8708b4e0dc8929);
+					canvas.DrawLine(pen, AlternateText(x1 - endA, clipValue), y1 + offset * CellMarginInPoints, AlternateText(x2 + endB, clipValue), y2 + offset * CellMarginInPoints);
+					canvas.DrawLine(pen, AlternateText(x1 - startA, clipValue), y1 - offset * CellMarginInPoints, AlternateText(x2 + startB, clipValue), y2 - offset * CellMarginInPoints);
 				}
 				else {
 					// A single line needs only one extension at each end: extentA before x1 and
@@ -50,8 +50,8 @@ namespace FlexCel.Render {
 					GetCredentials(row2, col2, bordersB, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.Shadows, Common.LastPrimitive, ref startB);
 					GetCredentials(row1, checked(col2 - 1), prevBordersA, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.AfterStart, Common.ActionType, ref endA);
 					GetCredentials(row2, checked(col2 - 1), prevBordersB, FlexCel.Core.TFlxDiagonalBorder.DiagDown, Common.Shadows, Common.ActionType, ref endB);
-					canvas.DrawLine(pen, AlternateText(x1 - offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y1 - startA, AlternateText(x2 - offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y2 + startB);
-					canvas.DrawLine(pen, AlternateText(x1 + offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y1 - endA, AlternateText(x2 + offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y2 + endB);
+					canvas.DrawLine(pen, AlternateText(x1 - offset * CellMarginInPoints, clipValue), y1 - startA, AlternateText(x2 - offset * CellMarginInPoints, clipValue), y2 + startB);
+					canvas.DrawLine(pen, AlternateText(x1 + offset * CellMarginInPoints, clipValue), y1 - endA, AlternateText(x2 + offset * CellMarginInPoints, clipValue), y2 + endB);
 				}
 				else {
 					canvas.DrawLine(pen, AlternateText(x1, clipValue), y1 - extentA, AlternateText(x2, clipValue), y2 + extentB);
@@ -74,31 +74,31 @@ namespace FlexCel.Render {
 			if (firstBorders != null) {
 				if (reversed) {
 					if (firstBorders.Bottom.Style == FlexCel.Core.TFlxBorderStyle.Double) {
-						topOffset = k085f9ea94c2746568c8708b4e0dc8929;
+						topOffset = CellMarginInPoints;
 					}
 				}
 				else {
 					if (firstBorders.Top.Style == FlexCel.Core.TFlxBorderStyle.Double) {
-						topOffset = k085f9ea94c2746568c8708b4e0dc8929;
+						topOffset = CellMarginInPoints;
 					}
 				}
 				if (firstBorders.Left.Style == FlexCel.Core.TFlxBorderStyle.Double) {
-					leftOffset = k085f9ea94c2746568c8708b4e0dc8929;
+					leftOffset = CellMarginInPoints;
 				}
 			}
 			if (secondBorders != null) {
 				if (reversed) {
 					if (secondBorders.Top.Style == FlexCel.Core.TFlxBorderStyle.Double) {
-						bottomOffset = k085f9ea94c2746568c8708b4e0dc8929;
+						bottomOffset = CellMarginInPoints;
 					}
 				}
 				else {
 					if (secondBorders.Bottom.Style == FlexCel.Core.TFlxBorderStyle.Double) {
-						bottomOffset = k085f9ea94c2746568c8708b4e0dc8929;
+						bottomOffset = CellMarginInPoints;
 					}
 				}
 				if (secondBorders.Right.Style == FlexCel.Core.TFlxBorderStyle.Double) {
-					rightOffset = k085f9ea94c2746568c8708b4e0dc8929;
+					rightOffset = CellMarginInPoints;
 				}
 			}
 		}
@@ -111,20 +111,20 @@ namespace FlexCel.Render {
 			switch (diagonalStyle) {
 				case FlexCel.Core.TFlxDiagonalBorder.DiagDown:
 					HexValue(range, cellRange.Top, cellRange.Left, cellRange.Bottom, cellRange.Right, false, out double downLeft, out double downRight, out double downTop, out double downBottom);
-					canvas.DrawLine(pen, left + e13aa00f3970e433593aecf92260f81ed + downLeft, top + downTop, right - downRight, bottom - e13aa00f3970e433593aecf92260f81ed - downBottom);
-					canvas.DrawLine(pen, left + downLeft, top + e13aa00f3970e433593aecf92260f81ed + downTop, right - e13aa00f3970e433593aecf92260f81ed - downRight, bottom - downBottom);
+					canvas.DrawLine(pen, left + DoubleCellMarginInPoints + downLeft, top + downTop, right - downRight, bottom - DoubleCellMarginInPoints - downBottom);
+					canvas.DrawLine(pen, left + downLeft, top + DoubleCellMarginInPoints + downTop, right - DoubleCellMarginInPoints - downRight, bottom - downBottom);
 					break;
 				case FlexCel.Core.TFlxDiagonalBorder.Both: {
 						HexValue(range, cellRange.Top, cellRange.Left, cellRange.Bottom, cellRange.Right, false, out double leftA, out double rightA, out double topA, out double bottomA);
-						FlexCel.Core.TPointF downStart1 = new FlexCel.Core.TPointF(left + e13aa00f3970e433593aecf92260f81ed + leftA, top + topA);
-						FlexCel.Core.TPointF downEnd1 = new FlexCel.Core.TPointF(right - rightA, bottom - e13aa00f3970e433593aecf92260f81ed - bottomA);
-						FlexCel.Core.TPointF downStart2 = new FlexCel.Core.TPointF(left + leftA, top + e13aa00f3970e433593aecf92260f81ed + topA);
-						FlexCel.Core.TPointF downEnd2 = new FlexCel.Core.TPointF(right - e13aa00f3970e433593aecf92260f81ed - rightA, bottom - bottomA);
+						FlexCel.Core.TPointF downStart1 = new FlexCel.Core.TPointF(left + DoubleCellMarginInPoints + leftA, top + topA);
+						FlexCel.Core.TPointF downEnd1 = new FlexCel.Core.TPointF(right - rightA, bottom - DoubleCellMarginInPoints - bottomA);
+						FlexCel.Core.TPointF downStart2 = new FlexCel.Core.TPointF(left + leftA, top + DoubleCellMarginInPoints + topA);
+						FlexCel.Core.TPointF downEnd2 = new FlexCel.Core.TPointF(right - DoubleCellMarginInPoints - rightA, bottom - bottomA);
 						HexValue(range, cellRange.Bottom, cellRange.Left, cellRange.Top, cellRange.Right, true, out double leftB, out double rightB, out double topB, out double bottomB);
-						FlexCel.Core.TPointF upStart1 = new FlexCel.Core.TPointF(left + e13aa00f3970e433593aecf92260f81ed + leftB, bottom - topB);
-						FlexCel.Core.TPointF upEnd1 = new FlexCel.Core.TPointF(right - rightB, top + e13aa00f3970e433593aecf92260f81ed + bottomB);
-						FlexCel.Core.TPointF upStart2 = new FlexCel.Core.TPointF(left + leftB, bottom - e13aa00f3970e433593aecf92260f81ed - topB);
-						FlexCel.Core.TPointF upEnd2 = new FlexCel.Core.TPointF(right - e13aa00f3970e433593aecf92260f81ed - rightB, top + bottomB);
+						FlexCel.Core.TPointF upStart1 = new FlexCel.Core.TPointF(left + DoubleCellMarginInPoints + leftB, bottom - topB);
+						FlexCel.Core.TPointF upEnd1 = new FlexCel.Core.TPointF(right - rightB, top + DoubleCellMarginInPoints + bottomB);
+						FlexCel.Core.TPointF upStart2 = new FlexCel.Core.TPointF(left + leftB, bottom - DoubleCellMarginInPoints - topB);
+						FlexCel.Core.TPointF upEnd2 = new FlexCel.Core.TPointF(right - DoubleCellMarginInPoints - rightB, top + bottomB);
 						// In a double X the four strokes would cross at the centre. Each polyline
 						// bends at a point moved off the centre by dx or dy, so the inner strokes
 						// turn back instead of crossing.
@@ -142,8 +142,8 @@ namespace FlexCel.Render {
 							// Example: width 20 and height 10 give slope 0.5, so dx = e*(1+2)/2 =
 							// 1.5e and dy = e*(1+0.5)/2 = 0.75e, where e is the double-line
 							// spacing.
-							dx = e13aa00f3970e433593aecf92260f81ed * (1 + 1 / slope) / 2;
-							dy = e13aa00f3970e433593aecf92260f81ed * (1 + slope) / 2;
+							dx = DoubleCellMarginInPoints * (1 + 1 / slope) / 2;
+							dy = DoubleCellMarginInPoints * (1 + slope) / 2;
 						}
 						canvas.DrawLines(pen, new FlexCel.Core.TPointF[] { downStart1, new FlexCel.Core.TPointF(center.X, center.Y - dy), upEnd2 });
 						canvas.DrawLines(pen, new FlexCel.Core.TPointF[] { downStart2, new FlexCel.Core.TPointF(center.X - dx, center.Y), upStart2 });
@@ -153,8 +153,8 @@ namespace FlexCel.Render {
 					break;
 				case FlexCel.Core.TFlxDiagonalBorder.DiagUp:
 					HexValue(range, cellRange.Bottom, cellRange.Left, cellRange.Top, cellRange.Right, true, out double upLeft, out double upRight, out double upTop, out double upBottom);
-					canvas.DrawLine(pen, left + e13aa00f3970e433593aecf92260f81ed + upLeft, bottom - upTop, right - upRight, top + e13aa00f3970e433593aecf92260f81ed + upBottom);
-					canvas.DrawLine(pen, left + upLeft, bottom - e13aa00f3970e433593aecf92260f81ed - upTop, right - e13aa00f3970e433593aecf92260f81ed - upRight, top + upBottom);
+					canvas.DrawLine(pen, left + DoubleCellMarginInPoints + upLeft, bottom - upTop, right - upRight, top + DoubleCellMarginInPoints + upBottom);
+					canvas.DrawLine(pen, left + upLeft, bottom - DoubleCellMarginInPoints - upTop, right - DoubleCellMarginInPoints - upRight, top + upBottom);
 					break;
 			}
 		}
@@ -195,7 +195,7 @@ namespace FlexCel.Render {
 		/// true return from an early test leaves result false; result is true only when the width
 		/// comparison at the end succeeds.
 		/// </summary>
-		private static bool DefineValue(FlexCel.Core.TFlxBorders borders, ref QnAMakerDialog cellA, ref QnAMakerDialog cellB, bool useOther, ref bool pendingDouble, out bool result) {
+		private static bool DefineValue(FlexCel.Core.TFlxBorders borders, ref Launchpad cellA, ref Launchpad cellB, bool useOther, ref bool pendingDouble, out bool result) {
 			result = false;
 			var wasDouble = pendingDouble;
 			pendingDouble = borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.None && borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.DiagDown && borders.Diagonal.Style == FlexCel.Core.TFlxBorderStyle.Double;
@@ -205,7 +205,7 @@ namespace FlexCel.Render {
 			if (borders.Left.Style == FlexCel.Core.TFlxBorderStyle.Double) {
 				return true;
 			}
-			if (cellA.NoRecipients == FlexCel.Core.TFlxBorderStyle.Double) {
+			if (cellA.ErrorHandlers == FlexCel.Core.TFlxBorderStyle.Double) {
 				return true;
 			}
 			if (borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.None && borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.DiagUp && borders.Diagonal.Style == FlexCel.Core.TFlxBorderStyle.Double) {
@@ -213,15 +213,15 @@ namespace FlexCel.Render {
 			}
 			// When useOther is true the width compared against comes from cellB rather than this
 			// cell's top border.
-			int baseWidth = useOther ? DynamicMap(cellB.NFileIndexLow) : DynamicMap(borders.Top.Style);
-			result = DynamicMap(borders.Left.Style) > baseWidth || DynamicMap(cellA.NoRecipients) > baseWidth;
+			int baseWidth = useOther ? DynamicMap(cellB.OrderList) : DynamicMap(borders.Top.Style);
+			result = DynamicMap(borders.Left.Style) > baseWidth || DynamicMap(cellA.ErrorHandlers) > baseWidth;
 			return result;
 		}
 		/// <summary>
-		/// Same rules as DefineValue with the edges swapped: top and cellB.NFileIndexLow take the
-		/// place of left and cellA.NoRecipients.
+		/// Same rules as DefineValue with the edges swapped: top and cellB.OrderList take the
+		/// place of left and cellA.ErrorHandlers.
 		/// </summary>
-		private static bool Substitute14(FlexCel.Core.TFlxBorders borders, ref QnAMakerDialog cellA, ref QnAMakerDialog cellB, bool useOther, ref bool pendingDouble, out bool result) {
+		private static bool Substitute14(FlexCel.Core.TFlxBorders borders, ref Launchpad cellA, ref Launchpad cellB, bool useOther, ref bool pendingDouble, out bool result) {
 			result = false;
 			var wasDouble = pendingDouble;
 			pendingDouble = borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.None && borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.DiagDown && borders.Diagonal.Style == FlexCel.Core.TFlxBorderStyle.Double;
@@ -231,17 +231,17 @@ namespace FlexCel.Render {
 			if (borders.Top.Style == FlexCel.Core.TFlxBorderStyle.Double) {
 				return true;
 			}
-			if (cellB.NFileIndexLow == FlexCel.Core.TFlxBorderStyle.Double) {
+			if (cellB.OrderList == FlexCel.Core.TFlxBorderStyle.Double) {
 				return true;
 			}
 			if (borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.None && borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.DiagUp && borders.Diagonal.Style == FlexCel.Core.TFlxBorderStyle.Double) {
 				return true;
 			}
-			int baseWidth = useOther ? DynamicMap(cellA.NoRecipients) : DynamicMap(borders.Left.Style);
-			result = DynamicMap(borders.Top.Style) > baseWidth || DynamicMap(cellB.NFileIndexLow) > baseWidth;
+			int baseWidth = useOther ? DynamicMap(cellA.ErrorHandlers) : DynamicMap(borders.Left.Style);
+			result = DynamicMap(borders.Top.Style) > baseWidth || DynamicMap(cellB.OrderList) > baseWidth;
 			return result;
 		}
-		internal void MakeSingular(FlexCel.Core.TXlsCellRange range, FlexCel.Core.TUIRectangle bounds, TypeInfoSpecs specs, out double height, out double width, bool flag) {
+		internal void MakeSingular(FlexCel.Core.TXlsCellRange range, FlexCel.Core.TUIRectangle bounds, OrderLineItem specs, out double height, out double width, bool flag) {
 			// The using block disposes the pen once the borders are drawn. height and width are
 			// measured from the top-left corner of bounds.
 			using (FlexCel.Core.TUIPen pen = FlexCel.Core.TUIPen.Create(FlexCel.Core.Colors.Black, zoomFactor)) {

@@ -21,7 +21,7 @@ namespace FlexCel.Render
 			// Arrays have ColCount + 1 entries so the previous column can be read at index actcol
 			// - 1, which is 0 for the first column.
 			bool[] usedefault = new bool[range.ColCount + 1];
-			QnAMakerDialog[] lastborders = new QnAMakerDialog[range.ColCount + 1];
+			Launchpad[] lastborders = new Launchpad[range.ColCount + 1];
 			// The row loop goes one past the bottom, so the bottom edge of the last row is drawn
 			// as the top border of the row below it.
 			for (; row <= range.Bottom + 1; row++)
@@ -57,8 +57,8 @@ namespace FlexCel.Render
 					//Calculating condition.
 					bool nextintonlandscape = false;
 					TFlxBorders nstmpwinner = null;
-					QnAMakerDialog nofallthrough;
-					nofallthrough = default(QnAMakerDialog);
+					Launchpad nofallthrough;
+					nofallthrough = default(Launchpad);
 
 					if (col <= right)
 					{
@@ -67,8 +67,8 @@ namespace FlexCel.Render
 						nstmpwinner = borders;
 						int actcol = col - range.Left + 1;
 						nofallthrough = lastborders[actcol];
-						lastborders[actcol].NoRecipients = borders.Left.Style;
-						lastborders[actcol].NFileIndexLow = borders.Top.Style;
+						lastborders[actcol].ErrorHandlers = borders.Left.Style;
+						lastborders[actcol].OrderList = borders.Top.Style;
 
 						RenderTile(pen, borders, left, top, row, col, range, merged);
 
@@ -76,7 +76,7 @@ namespace FlexCel.Render
 
 						// A top border is drawn only when the row above is not excluded, and never
 						// when this cell or the cell above in the previous pass reported movingh.
-						bool shouldDrawTopBorder = printGridLines && !KeyStore.LoadAssemblies(xls, row - 1, col);
+						bool shouldDrawTopBorder = printGridLines && !cellFormatCache.LoadAssemblies(xls, row - 1, col);
 						if (movingh || usedefault[col - range.Left])
 						{
 							shouldDrawTopBorder = false;
@@ -148,7 +148,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void TestBitwiseNot(TXlsCellRange range, TUIRectangle rect, double width, TUIPen pen, TypeInfoSpecs drawnCells, bool extendRight, out double top, out double left)
+		private void TestBitwiseNot(TXlsCellRange range, TUIRectangle rect, double width, TUIPen pen, OrderLineItem drawnCells, bool extendRight, out double top, out double left)
 		{
 			int col = range.Left;
 			int row = 0;
@@ -159,7 +159,7 @@ namespace FlexCel.Render
 			// Arrays have RowCount + 1 entries so the previous row is at index actrow - 1, which
 			// is 0 for the first row.
 			bool[] usedefault = new bool[range.RowCount + 1];
-			QnAMakerDialog[] lastborders = new QnAMakerDialog[range.RowCount + 1];
+			Launchpad[] lastborders = new Launchpad[range.RowCount + 1];
 			// One column past the right edge is visited so the right edge of the last column is
 			// drawn as the left border of the next one.
 			for (; col <= range.Right + 1; col++)
@@ -190,8 +190,8 @@ namespace FlexCel.Render
 					bool conditionNSI = false;
 					bool nextcondition = false;
 					TFlxBorders tmpborders = null;
-					QnAMakerDialog previous;
-					previous = default(QnAMakerDialog);
+					Launchpad previous;
+					previous = default(Launchpad);
 
 					if (row <= bottom)
 					{
@@ -200,12 +200,12 @@ namespace FlexCel.Render
 						tmpborders = borders;
 						int actrow = row - range.Top + 1;
 						previous = lastborders[actrow];
-						lastborders[actrow].NoRecipients = borders.Left.Style;
-						lastborders[actrow].NFileIndexLow = borders.Top.Style;
+						lastborders[actrow].ErrorHandlers = borders.Left.Style;
+						lastborders[actrow].OrderList = borders.Top.Style;
 
 						conditionNSI = Substitute14(borders, ref lastborders[actrow - 1], ref previous, true, ref firstflag, out nextcondition);
 
-						bool shouldDrawLeftBorder = printGridLines && !KeyStore.DumpSummary(xls, row, col - 1);
+						bool shouldDrawLeftBorder = printGridLines && !cellFormatCache.DumpSummary(xls, row, col - 1);
 						if (movingv || usedefault[row - range.Top])
 						{
 							shouldDrawLeftBorder = false;
@@ -452,7 +452,7 @@ namespace FlexCel.Render
 					locDocEndLeft = documentEndLeftAdjusted + canvas.IncX(currentwidth, chars.DefinedReadingOrder());
 
 					SuperKlass.EndBlock(xls, canvas, fontCache, scale, fcf, decoration, color, locDocEndLeft,
-                        cachedHeadersLength[headernum], locDocEndTop - locDocEndAdjust, baselineShift, SuperKlass.AllWord(chars, ea740b55c8ffc42438e5a0184675da561,
+                        cachedHeadersLength[headernum], locDocEndTop - locDocEndAdjust, baselineShift, SuperKlass.AllWord(chars, printOverflow,
                         xls, fcf, decoration, color, 1 / scale), 0, 0, null, 1.0);
                 }
 				

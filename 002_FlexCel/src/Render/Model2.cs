@@ -49,7 +49,7 @@ namespace FlexCel.Render
 		private double lastWidth;
 		private int lastIndex;
 		private double cachedHeadingHeight;
-		private readonly Dictionary<int, CharLiteral> columnCache = new Dictionary<int, CharLiteral>();
+		private readonly Dictionary<int, NamedNode> columnCache = new Dictionary<int, NamedNode>();
 		private readonly PanoramaTile tileCache = new PanoramaTile(8);
 
 		public Model2()
@@ -388,7 +388,7 @@ namespace FlexCel.Render
 							// per loop. It also moves for skipped rows so y stays aligned with the
 							// sheet.
 							y1 = y0 + xls.GetRowHeight(1, true) / rowHeightScale;
-							TypeInfoSpecs spans = new TypeInfoSpecs();
+							OrderLineItem spans = new OrderLineItem();
 							bool done = false;
 							for (int r = 1; r <= rowCount; r++)
 							{
@@ -397,7 +397,7 @@ namespace FlexCel.Render
 								do
 								{
 									TUIRectangle cellRect = TUIRectangle.FromLTRB(x0, y0, x1, y1);
-									ToPhysicalPath(lastCol, r, lastCol, r, cellRect, clipBounds, spans, false, false, WriteEvents.WatchSlowMsg, ToplevelBlock.STRUCT);
+									ToPhysicalPath(lastCol, r, lastCol, r, cellRect, clipBounds, spans, false, false, AEventAccessor.Inaccessible, ToplevelBlock.STRUCT);
 									done = true;
 									// When text in lastCol overflows to the right, lastCol is
 									// pushed across the spanned columns and the row is measured

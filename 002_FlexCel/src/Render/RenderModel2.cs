@@ -40,7 +40,7 @@ namespace FlexCel.Render
 					// The background rectangle is one unit wider and taller than bounds, so it
 					// reaches past the last cell edge.
 					TUIRectangle fullRect = new(0.0, 0.0, (bounds.Width + 1.0), (bounds.Height + 1.0));
-					KeyStore.OnReset(range);
+					cellFormatCache.OnReset(range);
 					try
 					{
 						TUIRectangle cellRect = new(0.0, 0.0, 0.0, 0.0);
@@ -59,7 +59,7 @@ namespace FlexCel.Render
 							}
 						}
 
-						TypeInfoSpecs spans = new();
+						OrderLineItem spans = new();
 						for(int row = firstRow; row <= lastRow; row = checked(row + 1))
 						{
 							// Rows with zero height are skipped entirely, so cellRect.Y does not
@@ -78,7 +78,7 @@ namespace FlexCel.Render
 								// positions.
 								if(!IsEmptyCell(row, col))
 								{
-									ToPhysicalPath(col, row, col, row, cellRect, bounds, spans, true, false, WriteEvents.MaskErrors, block);
+									ToPhysicalPath(col, row, col, row, cellRect, bounds, spans, true, false, AEventAccessor.HasRepeat, block);
 								}
 
 								cellRect.X += cellRect.Width;
@@ -96,7 +96,7 @@ namespace FlexCel.Render
 							// over any cell in the range.
 							canvas.ResetClip();
 							MakeSingular(range, bounds, spans, out _, out _, false);
-							GoToStatement drawer = new(xls, canvas, fontCache, zoomFactor, THidePrintObjects.None, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, bounds, OffExHdlr);
+							GoToStatement drawer = new(xls, canvas, fontCache, zoomFactor, THidePrintObjects.None, printOverflow, fitToPage, this, bounds, columnCache);
 							// Both passes run, the false pass first, so what the true pass draws
 							// ends up on top.
 							VerifyState(range, bounds, drawer, false);
@@ -105,9 +105,9 @@ namespace FlexCel.Render
 					}
 					finally
 					{
-						// This is paired with KeyStore.OnReset above and runs even when drawing
+						// This is paired with cellFormatCache.OnReset above and runs even when drawing
 						// fails.
-						KeyStore.CompareTo1();
+						cellFormatCache.CompareTo1();
 					}
 				}
 				finally
@@ -145,7 +145,7 @@ namespace FlexCel.Render
 			Model2 model = new();
 			using(HtmlConstants htmlConstants = new HtmlConstants())
 			{
-				model.HasImported(htmlConstants.Analysis);
+				model.SetCanvas(htmlConstants.Analysis);
 				model.xls = xls;
                 model.HasTable();
 				try
@@ -184,7 +184,7 @@ namespace FlexCel.Render
 			Model2 model = new();
 			using(HtmlConstants htmlConstants = new HtmlConstants())
 			{
-				model.HasImported(htmlConstants.Analysis);
+				model.SetCanvas(htmlConstants.Analysis);
                 model.xls = xls;
                 model.HasTable();
 				try

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using FlexCel.Render;
+
+namespace FlexCel.Core
+{
+	// Members of ExcelFile that the render engine (Render/Model2*.cs) and the HTML export (Render/CastEnumerable*.cs) call:
+	// cells and objects drawn to an image or written as SVG, and the alignment test of text overflow.
+	public abstract partial class ExcelFile
+	{
+		/// <summary>
+		/// True when the text of cell (row, col) of the active sheet cannot spill toward the side that <paramref name="alignment"/> blocks:
+		/// the cell is aligned that way (a general alignment counts as left for text, right for numbers and centered for the rest),
+		/// or it is filled, justified or distributed, which never spill.
+		/// </summary>
+		internal bool VisitBinary(int row, int col, THFlxAlignment alignment)
+		{
+			THFlxAlignment cellAlignment = GetCellVisibleFormatDef(row, col).HAlignment;
+			if (cellAlignment == THFlxAlignment.general)
+			{
+				object value = GetCellValue(row, col);
+				TFormula fmla = value as TFormula;
+				if (fmla != null) value = fmla.Result;
+				switch (TExcelTypes.ObjectToCellType(value))
+				{
+					case TCellType.String:
+					case TCellType.Unknown:
+						cellAlignment = THFlxAlignment.left;
+						break;
+					case TCellType.Number:
+						cellAlignment = THFlxAlignment.right;
+						break;
+					default:
+						cellAlignment = THFlxAlignment.center;
+						break;
+				}
+			}
+
+			if (cellAlignment == THFlxAlignment.fill || cellAlignment == THFlxAlignment.justify || cellAlignment == THFlxAlignment.distributed) return true;
+			return cellAlignment == alignment;
+		}
+
+		/// <summary>
+		/// Draws the cells from (row1, col1) to (row2, col2) of the active sheet, with their objects, to a new image.
+		/// </summary>
+		/// <param name="drawBackground">When true the image gets a white background; else it is transparent.</param>
+		/// <param name="resolution">Pixels per inch of the image.</param>
+		/// <param name="zoom">Scale of the drawing, 1 for 100%.</param>
+		public TUIImage RenderCells(int row1, int col1, int row2, int col2, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, double zoom)
+		{
+			return Model2.NoHeadersTest(this, row1, col1, row2, col2, drawBackground, resolution, smoothingMode, interpolationMode, antiAliased, zoom, !drawBackground, true);
+		}
+
+		/// <summary>
+		/// Draws the object at <paramref name="objectIndex"/> of the active sheet (with the properties <paramref name="shapeProperties"/>) to a new image,
+		/// or only measures it when <paramref name="render"/> is false (the result is then null).
+		/// </summary>
+		/// <param name="offset">Where the image goes, relative to the object's anchor.</param>
+		/// <param name="visibleArea">The part of the object that the image shows.</param>
+		/// <param name="imageSize">Size of the image in pixels.</param>
+		public TUIImage RenderObject(int objectIndex, double resolution, TShapeProperties shapeProperties, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, bool render, TUIColor backgroundColor, double zoom, out TPointF offset, out TUIRectangle visibleArea, out TUISize imageSize)
+		{
+			return GoToStatement.GetItems(this, resolution, smoothingMode, antiAliased, interpolationMode, objectIndex, shapeProperties, render, backgroundColor, zoom, out offset, out visibleArea, out imageSize);
+		}
+
+		/// <summary>
+		/// Writes the object at <paramref name="objectIndex"/> of the active sheet as SVG and returns the text.
+		/// </summary>
+		/// <param name="idPrefix">Prefix of the ids inside the SVG, so that several SVGs can share a page; null for none.</param>
+		/// <param name="additionalAttributes">Attributes added to the svg element, or null.</param>
+		/// <param name="encoding">Encoding written in the declaration, or null for UTF-8.</param>
+		/// <param name="excelPrinting">True to draw the object as Excel prints it.</param>
+		public string RenderObjectAsSVG(int objectIndex, double zoom, TShapeProperties shapeProperties, TUIColor backgroundColor, TSVGExportType exportType, string idPrefix, string title, string description, IEnumerable<TSVGAttribute> additionalAttributes, Encoding encoding, bool excelPrinting, out TPointF offset, out TUIRectangle visibleArea)
+		{
+			return GoToStatement.IdForCall(null, this, objectIndex, shapeProperties, backgroundColor, zoom, exportType, idPrefix, title, description, additionalAttributes, encoding, excelPrinting, out offset, out visibleArea);
+		}
+
+		/// <summary>
+		/// Writes the object at <paramref name="objectIndex"/> of the active sheet as SVG to <paramref name="stream"/>.
+		/// </summary>
+		public void RenderObjectAsSVG(Stream stream, int objectIndex, double zoom, TShapeProperties shapeProperties, TUIColor backgroundColor, TSVGExportType exportType, string idPrefix, string title, string description, IEnumerable<TSVGAttribute> additionalAttributes, Encoding encoding, bool excelPrinting, out TPointF offset, out TUIRectangle visibleArea)
+		{
+			GoToStatement.IdForCall(stream, this, objectIndex, shapeProperties, backgroundColor, zoom, exportType, idPrefix, title, description, additionalAttributes, encoding, excelPrinting, out offset, out visibleArea);
+		}
+	}
+}

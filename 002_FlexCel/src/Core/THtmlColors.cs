@@ -17,5 +17,42 @@ namespace FlexCel.Core
 				+ color.G.ToString("X2", CultureInfo.InvariantCulture)
 				+ color.B.ToString("X2", CultureInfo.InvariantCulture);
 		}
+
+		/// <summary>
+		/// Reads the color of a "&amp;K" code of a page header or footer, with <paramref name="pos"/> at the K, and leaves
+		/// <paramref name="pos"/> after the code. The color is either six hex digits RRGGBB ("&amp;KFF0000" is red) or a theme color:
+		/// two digits of theme index, a sign and three digits of tint in percent ("&amp;K04+050" is Accent1 lightened by 50%).
+		/// A code with neither leaves <paramref name="pos"/> after the K and gives the automatic color.
+		/// </summary>
+		internal static TExcelColor RestartProcess(string text, ref int pos)
+		{
+			pos++;
+			if (pos + 6 <= text.Length && IsDigit(text[pos]) && IsDigit(text[pos + 1]) && (text[pos + 2] == '+' || text[pos + 2] == '-')
+				&& IsDigit(text[pos + 3]) && IsDigit(text[pos + 4]) && IsDigit(text[pos + 5]))
+			{
+				int theme = (text[pos] - '0') * 10 + (text[pos + 1] - '0');
+				int tint = (text[pos + 3] - '0') * 100 + (text[pos + 4] - '0') * 10 + (text[pos + 5] - '0');
+				if (text[pos + 2] == '-') tint = -tint;
+				pos += 6;
+				return TExcelColor.FromTheme((TThemeColor)theme, tint / 100.0);
+			}
+
+			if (pos + 6 <= text.Length)
+			{
+				int rgb;
+				if (int.TryParse(text.Substring(pos, 6), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out rgb))
+				{
+					pos += 6;
+					return TExcelColor.FromArgb(rgb);
+				}
+			}
+
+			return TExcelColor.Automatic;
+		}
+
+		private static bool IsDigit(char c)
+		{
+			return c >= '0' && c <= '9';
+		}
 	}
 }

@@ -341,8 +341,8 @@ namespace FlexCel.Render
                 double angle = sp.ShapeEffects.Properties.EffectLst.OuterShadow.Direction;
                 double dist = sp.ShapeEffects.Properties.EffectLst.OuterShadow.Distance / 12700.0;
 
-                double sx = sp.ShapeEffects.Properties.EffectLst.OuterShadow.HorizontalScalingFactor;
-                double sy = sp.ShapeEffects.Properties.EffectLst.OuterShadow.VerticalScalingFactor;
+                double sx = sp.ShapeEffects.Properties.EffectLst.OuterShadow.ScaleX;
+                double sy = sp.ShapeEffects.Properties.EffectLst.OuterShadow.ScaleY;
 
                 // The shadow moves by dist along angle and scales around the centre. Example: sx =
                 // 0.5 on a width of 100 moves X by +25 and sets the width to 50.

@@ -207,7 +207,7 @@ namespace FlexCel.Render
 
             // Width is scaled by PrintDpi as a percentage, so 100 keeps the weight from
             // EmbedFonts unchanged.
-            pen.Width = width * Model2.PartitionAt / 100;
+            pen.Width = width * Model2.PrintDpi / 100;
 		}
 
         /// <summary>

@@ -137,7 +137,7 @@ namespace FlexCel.Render
 				// Tokens of this kind are separators between the areas of the name, so they are
 				// skipped. Any other token that is not an area ends the scan and leaves the titles
 				// collected so far.
-				if (IsTypeFunction.HasAggregates(token.CheckpointData) == TracedNode.CurrentChunk || token is PosterizeData) continue;
+				if (IsTypeFunction.HasAggregates(token.CheckpointData) == TracedNode.CharacterSet || token is PosterizeData) continue;
 
 				TheBuildMethod area = token as TheBuildMethod;
 				if (area == null || area.GetRowType()) return;

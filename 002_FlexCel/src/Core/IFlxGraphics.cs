@@ -164,6 +164,12 @@ namespace FlexCel.Core
 		void DrawAndFillBeziers(TUIPen pen, TUIBrush brush, TPointF[] points, bool closeCurve, TClippingStyle clippingStyle);
 
 		/// <summary>
+		/// Fills and draws a set of Bezier curves as one path; closeCurve[i] tells whether curve i is closed.
+		/// A path of one open curve gets the arrows of the pen.
+		/// </summary>
+		void DrawAndFillBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] closeCurve, TClippingStyle clippingStyle);
+
+		/// <summary>
 		/// Fills and draws a set of Bezier curves as one path, without arrows. closeCurve[i] tells
 		/// whether curve i is closed.
 		/// </summary>

@@ -236,6 +236,23 @@ namespace FlexCel.Core
 			OrderDetail.ReadOperator(this, pen, points, clippingStyle);
 		}
 
+		/// <summary>
+		/// Fills and draws a path of several Bezier figures (closeCurve says which are closed). A path of one figure gets
+		/// the arrows of the pen as <see cref="DrawAndFillBeziers(TUIPen, TUIBrush, TPointF[], bool, TClippingStyle)"/> draws them;
+		/// a path of several is filled as one shape, so that its inner figures make holes, and drawn without arrows.
+		/// </summary>
+		public void DrawAndFillBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] closeCurve, TClippingStyle clippingStyle)
+		{
+			if (points == null) return;
+			if (points.Length == 1)
+			{
+				DrawAndFillBeziers(pen, brush, points[0], closeCurve[0], clippingStyle);
+				return;
+			}
+
+			DrawAndFillBeziersWithoutArrows(pen, brush, points, closeCurve, clippingStyle);
+		}
+
 		/// <inheritdoc />
 		public abstract void DrawAndFillBeziersWithoutArrows(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] closeCurve, TClippingStyle clippingStyle);
 

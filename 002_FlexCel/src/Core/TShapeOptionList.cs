@@ -93,6 +93,13 @@ namespace FlexCel.Core
 			return TryGetNumber(option, out v) ? v & 0xFFFFFFFFL : defaultValue;
 		}
 
+		/// <summary>The option as an unsigned 32 bit number (a color is kept this way), or defaultValue.</summary>
+		public uint RemoveFlag(TShapeOption option, uint defaultValue)
+		{
+			long v;
+			return TryGetNumber(option, out v) ? unchecked((uint)v) : defaultValue;
+		}
+
 		/// <summary>The option as a signed 32 bit number, or defaultValue.</summary>
 		public long AsSignedLong(TShapeOption option, long defaultValue)
 		{

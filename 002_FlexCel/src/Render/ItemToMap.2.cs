@@ -124,7 +124,7 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
   // body.
   if (withCookie)
   {
-   using (var cookieBrush = SaveAsync(false, CodeReader.NumRefires))
+   using (var cookieBrush = SaveAsync(false, FlexCel.Core.CodeReader.NumRefires))
     Awaiters.DrawAndFillBeziers(pen, cookieBrush, points2, true, BufferWriter);
   }
   else if (DateTimeTest(brush != null)) Awaiters.DrawAndFillBeziers(pen, null, points2, true, BufferWriter);

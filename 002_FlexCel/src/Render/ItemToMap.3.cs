@@ -462,7 +462,7 @@ namespace FlexCel.Render
         /// ScheduledTasks, meaning no pointer. Otherwise the tip is measured from the center
         /// against the diagonals, scaled by the aspect ratio.
         /// </summary>
-        static internal AfterMapAction SetFaulted(TUIRectangle clipping, double horzMargin, double vertMargin)
+        static internal VNodeState SetFaulted(TUIRectangle clipping, double horzMargin, double vertMargin)
         {
             // Zero height would make the ratio divide by zero, so only the sign of the vertical
             // offset picks between top and bottom.
@@ -470,17 +470,17 @@ namespace FlexCel.Render
             {
                 if (vertMargin < 0)
                 {
-                    return AfterMapAction.Tinfo;
+                    return VNodeState.TheMedia;
                 }
 
-                return AfterMapAction.SuspensionHost;
+                return VNodeState.RequestMethod;
             }
 
             double ratio = clipping.Width/clipping.Height;
 
             if (horzMargin >= 0 && horzMargin <= clipping.Width && vertMargin >= 0 && vertMargin <= clipping.Height)
             {
-                return AfterMapAction.ScheduledTasks;
+                return VNodeState.SzArray;
             }
 
             horzMargin -= clipping.Width/2;
@@ -490,18 +490,18 @@ namespace FlexCel.Render
             {
                 if (horzMargin >= vertMargin*ratio)
                 {
-                    return AfterMapAction.PatchRequest;
+                    return VNodeState.Chain;
                 }
 
-                return AfterMapAction.SuspensionHost;
+                return VNodeState.RequestMethod;
             }
 
             if (horzMargin >= vertMargin*ratio)
             {
-                return AfterMapAction.Tinfo;
+                return VNodeState.TheMedia;
             }
 
-            return AfterMapAction.PRIME5;
+            return VNodeState.ClusterSizeCmd;
         }
 
         /// <summary>
@@ -538,32 +538,32 @@ namespace FlexCel.Render
                 arc = Math.Min(NodeLength.Width, NodeLength.Height)/2*optimalArc;
             }
 
-            AfterMapAction nextAction = SetFaulted(NodeLength, horzMargin, vertMargin);
+            VNodeState nextAction = SetFaulted(NodeLength, horzMargin, vertMargin);
 
             List<TPointF> knockOut = new List<TPointF>();
             // The outline runs clockwise from the top-left corner. The pointer, if there is one,
             // is inserted on the edge SetFaulted selected, between that edge's corners.
             knockOut.Add(new TPointF(NodeLength.X + arc, NodeLength.Y));
-            if( nextAction == AfterMapAction.Tinfo)
+            if( nextAction == VNodeState.TheMedia)
             {
                 IsValidToken(knockOut, NodeLength, horzMargin, vertMargin, true);
             }
 
             BezierUtil.AddLineAndCorner(knockOut, NodeLength.Right, NodeLength.Y, arc, 1);
-            if( nextAction == AfterMapAction.PatchRequest)
+            if( nextAction == VNodeState.Chain)
             {
                 ReadModules(knockOut, NodeLength, horzMargin, vertMargin, true);
             }
 
             BezierUtil.AddLineAndCorner(knockOut, NodeLength.Right, NodeLength.Bottom, arc, 2);
-            if( nextAction == AfterMapAction.SuspensionHost)
+            if( nextAction == VNodeState.RequestMethod)
             {
                 IsValidToken(knockOut, NodeLength, horzMargin, vertMargin, false);
             }
 
             BezierUtil.AddLineAndCorner(knockOut, NodeLength.Left, NodeLength.Bottom, arc, 3);
 
-            if( nextAction == AfterMapAction.PRIME5)
+            if( nextAction == VNodeState.ClusterSizeCmd)
             {
                 ReadModules(knockOut, NodeLength, horzMargin, vertMargin, false);
             }

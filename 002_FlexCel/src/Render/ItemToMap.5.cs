@@ -432,7 +432,7 @@ namespace FlexCel.Render
 			{
 				// The border and divider lines are drawn only in TwoStage mode, and only when this
 				// condition on whether a fill happened holds.
-				if (pen != null && BufferWriter == AxDetailViewType.TwoStage && DateTimeTest(haveBorder))
+				if (pen != null && BufferWriter == TClippingStyle.None && DateTimeTest(haveBorder))
 				{
                     Awaiters.DrawRectangle(pen, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
                     // The side bars are each 5/41 of the width, leaving 31/41 in the middle for
@@ -462,7 +462,7 @@ namespace FlexCel.Render
 
 			using (var pen = this.Unmap2())
 			{
-				if (pen != null && BufferWriter == AxDetailViewType.TwoStage && DateTimeTest(haveBorder))
+				if (pen != null && BufferWriter == TClippingStyle.None && DateTimeTest(haveBorder))
 				{
                     Awaiters.DrawRectangle(pen, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
                     // The dividers are at one fifth of the width and one fifth of the height. The
@@ -514,10 +514,10 @@ namespace FlexCel.Render
                 // The high 3 bits of the second byte give the command type. The remaining 13 bits,
                 // with the first byte as the low byte, give the repeat count. For example, bytes
                 // 0x03 and 0x41 give type 2 with count 259.
-                var t = (ArraySeq_float)(verb2 >> 5);
+                var t = (GrandParent)(verb2 >> 5);
                 int count = ((verb2 & 0x1F) << 8) + verb1;
 
-                if (t == ArraySeq_float.ReadLocation)
+                if (t == GrandParent.BrokerRaw)
                 {
                     // This command type is handled separately and never reaches AddPointsToShape.
                     WritePages(polyPointData, curveData, verb1, verb2, ref currPointIndex, maxPts, ref ret);
@@ -544,7 +544,7 @@ namespace FlexCel.Render
             return ret;
         }
 
-        private static bool AddPointsToShape(TPointF[] polyPointData, ref int currPointIndex, List<TPointF[]> pointArrays, List<bool> ambdata, ref List<TPointF> curveData, ArraySeq_float t, int count, ref NodeOutput ret, out bool processed)
+        private static bool AddPointsToShape(TPointF[] polyPointData, ref int currPointIndex, List<TPointF[]> pointArrays, List<bool> ambdata, ref List<TPointF> curveData, GrandParent t, int count, ref NodeOutput ret, out bool processed)
         {
             processed = false;
             // A zero count is treated as one repetition.
@@ -553,9 +553,9 @@ namespace FlexCel.Render
             {
                 switch (t)
                 {
-                    case ArraySeq_float.ReadLocation:
+                    case GrandParent.BrokerRaw:
                         break;
-                    case ArraySeq_float.NoAuth:
+                    case GrandParent.ShowAllMembers:
                         // A line is stored as a cubic segment: the last point, then the target
                         // twice. It needs a previous point and a valid target index.
                         if (currPointIndex < 1 || currPointIndex >= polyPointData.Length) return false;
@@ -565,7 +565,7 @@ namespace FlexCel.Render
                         curveData.Add(polyPointData[currPointIndex]);
                         currPointIndex++;
                         break;
-                    case ArraySeq_float.ExtraHigh:
+                    case GrandParent.EventAction:
                         // A Bezier segment takes three points, so index + 2 must be in range.
                         if (currPointIndex < 1 || currPointIndex + 2 >= polyPointData.Length) return false;
                         curveData.Add(polyPointData[currPointIndex]);
@@ -573,13 +573,13 @@ namespace FlexCel.Render
                         curveData.Add(polyPointData[currPointIndex + 2]);
                         currPointIndex += 3;
                         break;
-                    case ArraySeq_float.Image884:
+                    case GrandParent.FINALLY:
                         if (currPointIndex >= polyPointData.Length) return false;
                         curveData.Add(polyPointData[currPointIndex]);
                         currPointIndex++;
                         break;
                     // This closes the current figure, flagged true. An empty figure is not added.
-                    case ArraySeq_float.ReceivingLock:
+                    case GrandParent.ZeroDate:
                         if (curveData.Count > 0)
                         {
                             pointArrays.Add(curveData.ToArray());
@@ -589,7 +589,7 @@ namespace FlexCel.Render
                         break;
                     // This ends the path, and any open figure is added with flag false. Later
                     // repetitions still run but find curveData empty.
-                    case ArraySeq_float.ContextMock1: //end of path.
+                    case GrandParent.Ifaces: //end of path.
                         processed = true;
                         if (curveData.Count > 0)
                         {

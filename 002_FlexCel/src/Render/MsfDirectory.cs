@@ -892,7 +892,7 @@ namespace FlexCel.Render
                     using (var img = LoadImage(blipFill.Blip.PictureData))
                     {
                         if (img == null) return null;
-                        using var attr = GetImageAttributes(blipFill.Blip.m32377fd8fb344ac8a0d2282cec33975b);
+                        using var attr = GetImageAttributes(blipFill.Blip.Transforms);
                         using var scaled = img.GetTextureBitmap(attr);
                         // The grayscale copy, when made, is a separate image disposed in finally.
                         // The scaled bitmap itself is disposed by its using.

@@ -18,6 +18,11 @@ namespace FlexCel.Core
 		/// </summary>
 		public abstract void SetMode(TUIInterpolationMode aInterpolationMode, TUISmoothingMode aSmoothingMode);
 
+		/// <summary>
+		/// A canvas that draws on this surface, in points, for the renderers (FlexCelImgExport.ExportNext draws a page through it).
+		/// </summary>
+		internal abstract IFlxGraphics CreateCanvas();
+
 		#region IDisposable Members
 		/// <summary>
 		/// Frees the surface when this object owns it.

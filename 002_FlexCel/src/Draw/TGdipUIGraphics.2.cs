@@ -39,6 +39,12 @@ namespace FlexCel.Draw
 			FHandle.SmoothingMode = (SmoothingMode)aSmoothingMode;
 		}
 
+		/// <inheritdoc />
+		internal override IFlxGraphics CreateCanvas()
+		{
+			return new GdipUIGraphicsResolver(FHandle);
+		}
+
 		/// <summary>
 		/// Frees the GDI+ graphics when this object owns it.
 		/// </summary>

@@ -14,22 +14,26 @@ using Brushes = FlexCel.Wpf.Brushes;
 #elif SILVERLIGHT
 using Brushes = System.Windows.Media.Brushes;
 #else
-using FlexCel.Drawing;
 #endif
 
 namespace FlexCel.Render
 {
 	internal partial class ItemToMap:MsfDirectory
 	{
+		/// <summary>
+		/// Row and column given for text that belongs to no cell (the text of an object).
+		/// </summary>
+		private const int ExtractMapping = -1;
+
 		private static void CanProcess3(IFlxGraphics g, ExcelFile xls, double scaleY, InputModel m, bool InWrite, LiHSimulation browser, ref TUIRectangle rc, TRichString str)
 		{
-			str = new TRichString(FlxAuthenticationReset.AuthCodePrompt(str));
+			str = new TRichString(ReactiveList.AuthCodePrompt(str));
 			TTextAndUnicodeInfo txt = new TTextAndUnicodeInfo(str, TFlxReadingOrder.Context);
 
 			g.SaveState();
 			try
 			{
-				TUIColor color = TUIColor.Using(0x00, 0x00, 0x00);
+				TUIColor color = TUIColor.FromArgb(0x00, 0x00, 0x00);
 
 				TFlxFont font = new TFlxFont();
 				font.Name = "Tahoma";
@@ -40,7 +44,7 @@ namespace FlexCel.Render
 
 				QueryFlags disp = QueryFlags.DeviceSubtype;
 
-				parseTpl(xls, g, m, scaleY, InWrite, browser, ExtractMapping, ExtractMapping, ref rc, ref rc, null, true, false, 0, false, false, THFlxAlignment.left, TVFlxAlignment.center, 0, false, font, ref color, ref fd, ref pr, disp, 0, txt, false, true, 0, null, false, false);
+				Model2.OnPostScavenge(xls, g, m, scaleY, InWrite, browser, ExtractMapping, ExtractMapping, ref rc, ref rc, null, true, false, 0, false, false, THFlxAlignment.left, TVFlxAlignment.center, 0, false, font, ref color, ref fd, ref pr, disp, 0, txt, false, true, 0, null, false, false);
 
 			}
 			finally
@@ -51,7 +55,7 @@ namespace FlexCel.Render
 
         public TUIRectangle VerifyFileHash(int objectIndex, InputModel model, LiHSimulation browser)
         {
-            using (TUIPen pen = FromOldFormat(TUIColor.Using(0xC0, 0xC0, 0xC0), StatCount))
+            using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
             {
                 Awaiters.DrawAndFillRectangle(pen, Awaiters.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
             }
@@ -75,7 +79,7 @@ namespace FlexCel.Render
             {
                 if (r == last && !Lookup36)
                 {
-                    using (TUIBrush SelectedRow = TUISolidBrush.Create(TUIColor.Using(0xAD, 0xD8, 0xE6)))
+                    using (TUIBrush SelectedRow = TUISolidBrush.Create(TUIColor.FromArgb(0xAD, 0xD8, 0xE6)))
                         Awaiters.DrawAndFillRectangle(null, SelectedRow, rc.Left - 5 * StatCount, rc.Top, rc.Width + 10 * StatCount, rc.Height);
                 }
 
@@ -95,7 +99,7 @@ namespace FlexCel.Render
         public TUIRectangle GetTypeSpec(int id, InputModel model, LiHSimulation browser)
         {
 
-            using (TUIPen pen = FromOldFormat(TUIColor.Using(0xC0, 0xC0, 0xC0), StatCount))
+            using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
             {
                 double sideSize = NodeLength.Width;
                 TUIRectangle rc2 = ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, sideSize, NodeLength.Height / 2), pen, sideSize, true, false);
@@ -109,7 +113,7 @@ namespace FlexCel.Render
 
         public TUIRectangle CreateLogEvent(int objectIndex, InputModel model, LiHSimulation browser)
         {
-            using (TUIPen pe = FromOldFormat(TUIColor.Using(0xC0, 0xC0, 0xC0), StatCount))
+            using (TUIPen pe = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
             {
                 Awaiters.DrawAndFillRectangle(pe, Awaiters.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
 
@@ -139,7 +143,7 @@ namespace FlexCel.Render
                 if (max - min > 0 && val >= min && val <= max)
                 {
                     thrPos += (totalSize - 2 * buttonSize - 2 * thrSize) * (val - min) / (max - min);
-                    using (TUIBrush br = TUISolidBrush.Create(Lookup36 ? TUIColor.Using(0x00, 0x00, 0x00) : TUIColor.Using(0xF0, 0xFF, 0xFF)))
+                    using (TUIBrush br = TUISolidBrush.Create(Lookup36 ? TUIColor.FromArgb(0x00, 0x00, 0x00) : TUIColor.FromArgb(0xF0, 0xFF, 0xFF)))
                     {
                         if (horiz)
                             Awaiters.DrawAndFillRectangle(pe, br, thrPos - thrSize, NodeLength.Top, 2 * thrSize, NodeLength.Height);
@@ -156,7 +160,7 @@ namespace FlexCel.Render
         {
             double f = start ? -8 : 8;
 
-            using (TUIBrush deco = TUISolidBrush.Create(TUIColor.Using(0xDC, 0xDC, 0xDC)))
+            using (TUIBrush deco = TUISolidBrush.Create(TUIColor.FromArgb(0xDC, 0xDC, 0xDC)))
             {
                 if (horiz)
                     g.DrawAndFillRectangle(pen, deco, rc2.Left, rc2.Bottom - sideSize, rc2.Height, sideSize);
@@ -166,7 +170,7 @@ namespace FlexCel.Render
 
             if (horiz)
             {
-                using (TUIPen deco2 = TUIPen.Create(TUIColor.Using(0x00, 0x00, 0x00), StatCount))
+                using (TUIPen deco2 = TUIPen.Create(TUIColor.FromArgb(0x00, 0x00, 0x00), StatCount))
                     g.DrawAndFillPolygon(deco2, g.BrushesBlack, new TPointF[]
                         { 
                             new TPointF((rc2.Left + rc2.Right) / 2 - sideSize / f, rc2.Bottom - sideSize * 3 / 4),
@@ -177,7 +181,7 @@ namespace FlexCel.Render
             }
 
           
-            using (TUIPen deco2 = TUIPen.Create(TUIColor.Using(0x00, 0x00, 0x00), StatCount))
+            using (TUIPen deco2 = TUIPen.Create(TUIColor.FromArgb(0x00, 0x00, 0x00), StatCount))
                 g.DrawAndFillPolygon(deco2, g.BrushesBlack, new TPointF[]
                         { 
                             new TPointF(rc2.Right - sideSize * 3 / 4, (rc2.Top + rc2.Bottom) / 2 - sideSize / f),
@@ -190,7 +194,7 @@ namespace FlexCel.Render
 
         public TUIRectangle GenProtoFull()
         {
-            using (TUIPen pen = FromOldFormat(TUIColor.Using(0x00, 0x00, 0x00), StatCount))
+            using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0x00, 0x00, 0x00), StatCount))
             {
                 return LongFromYaml(Awaiters, NodeLength, TClippingStyle.None, 0.1, Awaiters.BrushesWhite, pen);
             }

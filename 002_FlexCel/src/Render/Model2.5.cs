@@ -47,7 +47,7 @@ namespace FlexCel.Render
 
 				CodedIndex MyDims = GetPrintTitles(printRange);
 
-				canvas = canvas;
+				this.canvas = canvas;
                 canvas.ResetCurrentTag();
                 printGridLines = xls.PrintGridLines;
                 PlaceInOutput = xls.PrintBlackAndWhite;

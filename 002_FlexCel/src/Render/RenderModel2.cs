@@ -13,7 +13,7 @@ namespace FlexCel.Render
 #pragma warning disable CS0172
 		private TUIImage CheckCount(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, bool transparent, bool drawImages, ToplevelBlock block)
         {
-            xls = xls;
+            this.xls = xls;
             TXlsCellRange range = new(firstRow, firstCol, lastRow, lastCol);
 			AsToggleValue(range, 0, 1);
 			FindLink(range, 0);

@@ -1,0 +1,120 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Render
+{
+	/// <summary>
+	/// Draws the pages of the active sheet of a workbook, as the sheet prints them, one by one on a canvas.
+	/// </summary>
+	public class FlexCelImgExport : IDisposable
+	{
+		private Model2 FEngine;
+
+		/// <summary>
+		/// Creates an export of the pages of <paramref name="workbook"/>.
+		/// </summary>
+		/// <param name="workbook">Workbook whose active sheet is drawn.</param>
+		/// <param name="allowOverwritingFiles">Whether files that the export writes may replace existing ones.</param>
+		public FlexCelImgExport(ExcelFile workbook, bool allowOverwritingFiles)
+		{
+			Workbook = workbook;
+			AllowOverwritingFiles = allowOverwritingFiles;
+			Resolution = FlxConsts.DpiForImages;
+		}
+
+		/// <summary>
+		/// Workbook whose active sheet is drawn.
+		/// </summary>
+		public ExcelFile Workbook { get; set; }
+
+		/// <summary>
+		/// Whether files that the export writes may replace existing ones.
+		/// </summary>
+		public bool AllowOverwritingFiles { get; set; }
+
+		/// <summary>
+		/// The parts of the sheet (headers, footers, hyperlinks, comments, images...) that are not drawn.
+		/// </summary>
+		public THidePrintObjects HidePrintObjects { get; set; }
+
+		/// <summary>
+		/// Pixels per inch of the images made from the pages. A canvas given to <see cref="ExportNext"/> draws in points
+		/// and has the resolution it was created with.
+		/// </summary>
+		public double Resolution { get; set; }
+
+		/// <summary>
+		/// Size of the paper of the active sheet as it prints (width and height swapped in landscape), in hundredths of an inch.
+		/// </summary>
+		public TPaperDimensions GetRealPageSize()
+		{
+			TPaperDimensions paper = Workbook.PrintPaperDimensions;
+			if (Workbook.PrintLandscape) return new TPaperDimensions(paper.PaperName, paper.Height, paper.Width);
+			return new TPaperDimensions(paper.PaperName, paper.Width, paper.Height);
+		}
+
+		/// <summary>
+		/// Draws the next page of the active sheet on <paramref name="graphics"/>, in points from the top left corner of the paper.
+		/// With a null <paramref name="exportInfo"/>, the pages are counted first and the first page is drawn; the export
+		/// keeps its place in <paramref name="exportInfo"/>. Once every page is drawn, the call draws nothing.
+		/// </summary>
+		public void ExportNext(TUIGraphics graphics, ref TImgExportInfo exportInfo)
+		{
+			IFlxGraphics canvas = graphics.CreateCanvas();
+			if (exportInfo == null)
+			{
+				canvas.CreateSFormat();
+				try
+				{
+					exportInfo = Paginate(canvas);
+				}
+				finally
+				{
+					canvas.DestroySFormat();
+				}
+			}
+			if (exportInfo.CurrentPage > exportInfo.TotalPages) return;
+
+			exportInfo.Engine.SetCanvas(canvas);
+			exportInfo.Engine.ReadTimePrompt(canvas, exportInfo.PaperBounds, exportInfo.Ranges, exportInfo.CurrentPage, exportInfo.PaintRects,
+				exportInfo.TotalPages, true, exportInfo.PagePrintRange, ref exportInfo.RangeIndex);
+			exportInfo.CurrentPage++;
+		}
+
+		/// <summary>
+		/// Counts the pages of the print ranges of the active sheet (its print area, or its used range), measuring with
+		/// <paramref name="canvas"/>.
+		/// </summary>
+		private TImgExportInfo Paginate(IFlxGraphics canvas)
+		{
+			ReleaseEngine();
+			FEngine = new Model2(Workbook, HidePrintObjects, false, false);
+			FEngine.HasTable();
+
+			TPaperDimensions paper = GetRealPageSize();
+			TUIRectangle paperBounds = new TUIRectangle(0, 0, paper.Width, paper.Height);
+			TXlsCellRange[] ranges = FEngine.NewNonceRow(new TXlsCellRange(-1, -1, -1, -1));
+			TUIRectangle[] paintRects;
+			int totalPages;
+			TXlsCellRange pagePrintRange;
+			FEngine.AppendIndexer(canvas, paperBounds, paperBounds, ranges, out paintRects, out totalPages, out pagePrintRange);
+			return new TImgExportInfo(FEngine, ranges, paintRects, paperBounds, pagePrintRange, totalPages);
+		}
+
+		private void ReleaseEngine()
+		{
+			if (FEngine == null) return;
+			FEngine.TryGetKey();
+			FEngine = null;
+		}
+
+		/// <summary>
+		/// Releases the fonts that the drawing of the pages keeps.
+		/// </summary>
+		public void Dispose()
+		{
+			ReleaseEngine();
+			GC.SuppressFinalize(this);
+		}
+	}
+}

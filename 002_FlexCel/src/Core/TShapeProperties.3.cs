@@ -21,5 +21,10 @@ namespace FlexCel.Core
 			get { return (TTextRotation)TextRotation; }
 		}
 		#endregion
+
+		partial void CloneParts(TShapeProperties Result)
+		{
+			if (CurrentLayout != null) Result.CurrentLayout = (TChildAnchor)CurrentLayout.Clone();
+		}
 	}
 }

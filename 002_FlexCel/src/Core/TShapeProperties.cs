@@ -172,6 +172,11 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Copies into the copy what the other parts of the class hold that must not be shared with it.
+		/// </summary>
+		partial void CloneParts(TShapeProperties Result);
+
+		/// <summary>
 		/// A copy of these properties. The anchors, options, fill, line, theme font, effects and the shapes
 		/// inside are copied too, so changing the copy does not change this one; the text is shared.
 		/// </summary>
@@ -185,6 +190,7 @@ namespace FlexCel.Core
 			if (ShapeLine != null) Result.ShapeLine = ShapeLine.Clone();
 			if (ShapeThemeFont != null) Result.ShapeThemeFont = (TShapeFont)ShapeThemeFont.Clone();
 			if (ShapeEffects != null) Result.ShapeEffects = (TEffectStyle)ShapeEffects.Clone();
+			CloneParts(Result);
 
 			Result.FChildren = new List<TShapeProperties>(FChildren.Count);
 			foreach (TShapeProperties child in FChildren)

@@ -12,8 +12,8 @@ catAxis.RangeOptions.ValueAxisAtMaxCategory;}Core.TCategoryAxisOptions options=c
 TCategoryAxisOptions.AutoMin)==0){axis.TheFilePath=false;axis.ObjectCreation=catAxis.
 Min;}if((options&Core.TCategoryAxisOptions.AutoMax)==0){axis.CmapType=false;axis.CountLocals=
 catAxis.Max;}if((options&Core.TCategoryAxisOptions.AutoMajor)==0){axis.RecordRead=false;axis.
-z4e0d79ae103349ed849294e46e8c10b6=catAxis.MajorValue;}if((options&Core.TCategoryAxisOptions.AutoMinor)==0){axis.
-Preferred32Bit=false;axis.n0a9ad4330a85421a9b1093a07a8a9de9=catAxis.MinorValue;}if((options&Core.
+RealMaxValue=catAxis.MajorValue;}if((options&Core.TCategoryAxisOptions.AutoMinor)==0){axis.
+Preferred32Bit=false;axis.RealMinValue=catAxis.MinorValue;}if((options&Core.
 TCategoryAxisOptions.AutoDate)!=0){axis.FirstEvent=GetDbProvider(series,chartOptions,
 axisNumber);}else if((options&Core.TCategoryAxisOptions.DateAxis)!=0){axis.FirstEvent=true;axis.
 TypeIconCache=true;}if(axis.FirstEvent){Core.TDateUnits dateUnits=Core.TDateUnits.Days;bool autoBase=(options&Core.TCategoryAxisOptions.AutoBase)!=
@@ -27,18 +27,18 @@ Barrier));}else{axis.Transparency=catAxis.MajorUnit;}if(axis.Preferred32Bit){
 axis.FailOperation=(Core.TDateUnits)Math.Max((int)(dateUnits),(int)(axis.Barrier));}else{axis.
 FailOperation=catAxis.MinorUnit;}if((int)(axis.Barrier)>(int)(axis.FailOperation)){axis.
 Barrier=axis.FailOperation;}if((int)(axis.Barrier)>(int)(axis.Transparency)){
-axis.Barrier=axis.Transparency;}}axis.ua385e1b629b74395aaff754800df3066=
+axis.Barrier=axis.Transparency;}}axis.ScaledUnit=
 catAxis.CrossValue;if(catAxis.RangeOptions!=null){axis.FdSpecialName=
 catAxis.RangeOptions.ReverseCategories;}}static double HeaderMotion(double range){double step=Math.
 Abs(range)/5d;if(step<1.401298464324817E-44){return 10d;}double magnitude=Math.Pow(10d,Math.Floor(Math.Log10(step)));double normalized=step/magnitude;double result;if(
 normalized<2d){result=1d;}else if(normalized<4d){result=2d;}else{result=5d;}result*=magnitude;return result;}static double JsonOnly(double value){double magnitude=Math.Pow(10d,Math.Floor(
 Math.Log10(value)));double normalized=value/magnitude;double result;if(normalized<2d){result=2d;}else if(normalized<4d){result=5d;}else{result=10d;}result*=
 magnitude;return result;}static void AsObservable(MapObserver axis,bool autoMin,bool autoMax)
-{double span=Math.Abs(axis.d02dafd86c6ef45a695d07314bb44b95a-axis.m65d7181b6726447e83e0baaef7eb7b2e);{if(
-autoMin&&axis.m65d7181b6726447e83e0baaef7eb7b2e>0d){if(span==0d||span*6d>axis.
-d02dafd86c6ef45a695d07314bb44b95a){axis.m65d7181b6726447e83e0baaef7eb7b2e=0d;}}}{if(autoMax&&
-axis.d02dafd86c6ef45a695d07314bb44b95a<0d){if(span==0d||span*6d>Math.Abs(axis.m65d7181b6726447e83e0baaef7eb7b2e)){
-axis.d02dafd86c6ef45a695d07314bb44b95a=0d;}}}}static void TestDateUTC(Core.IFlxGraphics canvas,
+{double span=Math.Abs(axis.ScaledMax-axis.ScaledMin);{if(
+autoMin&&axis.ScaledMin>0d){if(span==0d||span*6d>axis.
+ScaledMax){axis.ScaledMin=0d;}}}{if(autoMax&&
+axis.ScaledMax<0d){if(span==0d||span*6d>Math.Abs(axis.ScaledMin)){
+axis.ScaledMax=0d;}}}}static void TestDateUTC(Core.IFlxGraphics canvas,
 Core.TUIRectangle bounds,Core.InputModel fontScaler,double zoom,
 MapObserver axis,bool skipMaxRounding){double upperFactor=axis.SingleLine?1:AzureRefresh;
 // Single-line axes add no extra margin: the upper factor is 1 and the lower factor is 0.
@@ -48,23 +48,23 @@ zoom,axis);if(axis.DarkResource==0d){return;}RequestPurge(axis);
 // An automatic maximum is pushed outward to a multiple of the step after adding the margin factor.
 // A negative maximum is floored and never rises above 0. This is skipped when the maximum is 0 or
 // when the caller asks.
-if(axis.CmapType&&axis.d02dafd86c6ef45a695d07314bb44b95a!=0d&&!skipMaxRounding){
+if(axis.CmapType&&axis.ScaledMax!=0d&&!skipMaxRounding){
 // These are the parts of the range above and below zero. For example, with min 20 and max 80,
 // positiveSpan is 60 and negativeSpan is 0.
-double positiveSpan=axis.d02dafd86c6ef45a695d07314bb44b95a-Math.Max(0d,axis.m65d7181b6726447e83e0baaef7eb7b2e);
-double negativeSpan=-axis.m65d7181b6726447e83e0baaef7eb7b2e+Math.Min(0d,axis.d02dafd86c6ef45a695d07314bb44b95a);
-{if(axis.d02dafd86c6ef45a695d07314bb44b95a>0d){axis.d02dafd86c6ef45a695d07314bb44b95a=Math.Ceiling((Math.
-Max(0d,axis.m65d7181b6726447e83e0baaef7eb7b2e)+positiveSpan*upperFactor)/axis.DarkResource)*axis.
-DarkResource;}else{axis.d02dafd86c6ef45a695d07314bb44b95a=Math.Floor((-axis.d02dafd86c6ef45a695d07314bb44b95a-
-negativeSpan*lowerFactor)/axis.DarkResource)*-axis.DarkResource;if(axis.d02dafd86c6ef45a695d07314bb44b95a>
-0d){axis.d02dafd86c6ef45a695d07314bb44b95a=0d;}}}}if(axis.TheFilePath&&axis.
-m65d7181b6726447e83e0baaef7eb7b2e!=0d){double positiveSpan=axis.d02dafd86c6ef45a695d07314bb44b95a-Math.Max(0d,axis.
-m65d7181b6726447e83e0baaef7eb7b2e);double negativeSpan=-axis.m65d7181b6726447e83e0baaef7eb7b2e+Math.Min(0d,axis.
-d02dafd86c6ef45a695d07314bb44b95a);{if(axis.m65d7181b6726447e83e0baaef7eb7b2e<0d){axis.m65d7181b6726447e83e0baaef7eb7b2e=
-Math.Ceiling((-Math.Min(0d,axis.d02dafd86c6ef45a695d07314bb44b95a)+negativeSpan*upperFactor)/axis.DarkResource)*-
-axis.DarkResource;}else{axis.m65d7181b6726447e83e0baaef7eb7b2e=Math.Floor((axis.
-m65d7181b6726447e83e0baaef7eb7b2e-positiveSpan*lowerFactor)/axis.DarkResource)*axis.DarkResource;if(axis.
-m65d7181b6726447e83e0baaef7eb7b2e<0d){axis.m65d7181b6726447e83e0baaef7eb7b2e=0d;}}}}if(!axis.CompletedEvent){
+double positiveSpan=axis.ScaledMax-Math.Max(0d,axis.ScaledMin);
+double negativeSpan=-axis.ScaledMin+Math.Min(0d,axis.ScaledMax);
+{if(axis.ScaledMax>0d){axis.ScaledMax=Math.Ceiling((Math.
+Max(0d,axis.ScaledMin)+positiveSpan*upperFactor)/axis.DarkResource)*axis.
+DarkResource;}else{axis.ScaledMax=Math.Floor((-axis.ScaledMax-
+negativeSpan*lowerFactor)/axis.DarkResource)*-axis.DarkResource;if(axis.ScaledMax>
+0d){axis.ScaledMax=0d;}}}}if(axis.TheFilePath&&axis.
+ScaledMin!=0d){double positiveSpan=axis.ScaledMax-Math.Max(0d,axis.
+ScaledMin);double negativeSpan=-axis.ScaledMin+Math.Min(0d,axis.
+ScaledMax);{if(axis.ScaledMin<0d){axis.ScaledMin=
+Math.Ceiling((-Math.Min(0d,axis.ScaledMax)+negativeSpan*upperFactor)/axis.DarkResource)*-
+axis.DarkResource;}else{axis.ScaledMin=Math.Floor((axis.
+ScaledMin-positiveSpan*lowerFactor)/axis.DarkResource)*axis.DarkResource;if(axis.
+ScaledMin<0d){axis.ScaledMin=0d;}}}}if(!axis.CompletedEvent){
 // Unless CompletedEvent is set, automatic limits are clamped to the range -100..100.
 if(axis.CmapType&&axis.CountLocals>100){axis.CountLocals=100;}if(axis.
 TheFilePath&&axis.ObjectCreation<-100){axis.ObjectCreation=-100;}}if(axis.
@@ -77,13 +77,13 @@ double zoom,MapObserver axis){double upperFactor=axis.SingleLine?1:AzureRefresh;
 // example, a span of 730 gives 146, which becomes 100. The step is sized separately for the
 // positive and negative parts, and the larger one wins.
 double lowerFactor=axis.SingleLine?0:CssUrlRegex;if(axis.RecordRead){double positiveStep=0d;double negativeStep=0d;{if(axis.
-d02dafd86c6ef45a695d07314bb44b95a>0d){if(axis.m65d7181b6726447e83e0baaef7eb7b2e>0d){positiveStep=HeaderMotion((axis.
-d02dafd86c6ef45a695d07314bb44b95a-axis.m65d7181b6726447e83e0baaef7eb7b2e)*(upperFactor+lowerFactor));}else{positiveStep=HeaderMotion(axis.
-d02dafd86c6ef45a695d07314bb44b95a*upperFactor);}}}{if(axis.m65d7181b6726447e83e0baaef7eb7b2e<0d){if(axis.
-d02dafd86c6ef45a695d07314bb44b95a<0d){negativeStep=HeaderMotion((-axis.m65d7181b6726447e83e0baaef7eb7b2e+axis.
-d02dafd86c6ef45a695d07314bb44b95a)*(upperFactor+lowerFactor));}else{negativeStep=HeaderMotion(axis.m65d7181b6726447e83e0baaef7eb7b2e*upperFactor);}}}{axis.
-DarkResource=Math.Max(negativeStep,positiveStep);if(axis.DarkResource>0d&&axis.d02dafd86c6ef45a695d07314bb44b95a-axis.
-m65d7181b6726447e83e0baaef7eb7b2e>0d){double length=axis.Vbpoff?bounds.Width:bounds.
+ScaledMax>0d){if(axis.ScaledMin>0d){positiveStep=HeaderMotion((axis.
+ScaledMax-axis.ScaledMin)*(upperFactor+lowerFactor));}else{positiveStep=HeaderMotion(axis.
+ScaledMax*upperFactor);}}}{if(axis.ScaledMin<0d){if(axis.
+ScaledMax<0d){negativeStep=HeaderMotion((-axis.ScaledMin+axis.
+ScaledMax)*(upperFactor+lowerFactor));}else{negativeStep=HeaderMotion(axis.ScaledMin*upperFactor);}}}{axis.
+DarkResource=Math.Max(negativeStep,positiveStep);if(axis.DarkResource>0d&&axis.ScaledMax-axis.
+ScaledMin>0d){double length=axis.Vbpoff?bounds.Width:bounds.
 Height;if(length<=0d){return;}Core.TUIFont font=fontScaler.OpenIfClosed(axis.Graph1.Font,zoom);
 // The label height is the height of "M" plus 10%, scaled by InitializeApp. Stacked text uses a
 // factor of 1 on a horizontal axis and 2.5 otherwise. Rotated text uses 1 + 1.5·cos(angle), and a
@@ -92,7 +92,7 @@ double labelHeight=canvas.MeasureString(Core.TTextAndUnicodeInfo.M,font,(Core.TU
 // Each pass widens the step (JsonOnly turns 1, 2 and 5 times a power of ten into 2, 5 and 10 times
 // it) until one step covers at least a label height. For example, a 300 px axis over 0..100 gives
 // 3 px per unit, so a step of 10 is 30 px; with 40 px labels the step grows to 20, which is 60 px.
-double scale=length/(axis.d02dafd86c6ef45a695d07314bb44b95a-axis.m65d7181b6726447e83e0baaef7eb7b2e);while(
+double scale=length/(axis.ScaledMax-axis.ScaledMin);while(
 scale*axis.DarkResource<labelHeight){axis.DarkResource=JsonOnly(axis.DarkResource);}
 }}if(axis.BodyBlock&&axis.DarkResource<1d){axis.DarkResource=1d;}}}
 /// <summary>
@@ -105,7 +105,7 @@ Core.ChartSeries[]series,Core.TChartOptions[]chartOptions,int[]pointCounts)
 {if(axis.TheFilePath){axis.ObjectCreation=1d;}if(axis.CmapType
 ){axis.CountLocals=pointCounts[axisNumber];}if(axis.
 RecordRead){axis.DarkResource=1d;{if(axis.Requests!=null){axis.
-z4e0d79ae103349ed849294e46e8c10b6=axis.Requests.TickFrequency;}}}if(axis.Preferred32Bit){
+RealMaxValue=axis.Requests.TickFrequency;}}}if(axis.Preferred32Bit){
 // The series index is 1-based here, so every array access uses i-1.
 axis.EventStore=axis.DarkResource/2d;}for(int i=1;i<=series.Length;
 i=checked(i+1)){int optionsIndex=series[checked(i-1)].ChartOptionsIndex;Core.TChartOptions options=chartOptions[optionsIndex];if(

@@ -122,15 +122,15 @@ namespace FlexCel.Render
 				{
 					// On this scale the stack is kept in data units and mapped after adding, so
 					// both ends are converted separately.
-					zzb0 = (map.d02dafd86c6ef45a695d07314bb44b95a - map.FromHsv(placeholderVal + clr2)) * zx / (map.d02dafd86c6ef45a695d07314bb44b95a - map.m65d7181b6726447e83e0baaef7eb7b2e);
-					zzt0 = (map.d02dafd86c6ef45a695d07314bb44b95a - map.FromHsv(placeholderVal + memberList)) * zx / (map.d02dafd86c6ef45a695d07314bb44b95a - map.m65d7181b6726447e83e0baaef7eb7b2e);
+					zzb0 = (map.ScaledMax - map.FromHsv(placeholderVal + clr2)) * zx / (map.ScaledMax - map.ScaledMin);
+					zzt0 = (map.ScaledMax - map.FromHsv(placeholderVal + memberList)) * zx / (map.ScaledMax - map.ScaledMin);
 				}
 				else
 				{
 					// Positions are measured from the axis end in pixels; placeholderVal is the
 					// pixel height already stacked.
-					zzb0 = (map.d02dafd86c6ef45a695d07314bb44b95a - clr) * zx / (map.d02dafd86c6ef45a695d07314bb44b95a - map.m65d7181b6726447e83e0baaef7eb7b2e) - placeholderVal;
-					zzt0 = (map.d02dafd86c6ef45a695d07314bb44b95a - hv - clr) * zx / (map.d02dafd86c6ef45a695d07314bb44b95a - map.m65d7181b6726447e83e0baaef7eb7b2e) - placeholderVal;
+					zzb0 = (map.ScaledMax - clr) * zx / (map.ScaledMax - map.ScaledMin) - placeholderVal;
+					zzt0 = (map.ScaledMax - hv - clr) * zx / (map.ScaledMax - map.ScaledMin) - placeholderVal;
 				}
 
 				TPointF ixyShape;

@@ -135,7 +135,7 @@ namespace FlexCel.Render
 				double dv;
 				if (stackedLambdaValue != 0 && newMap.BodyBlock)
 				{
-					dv = (newMap.d02dafd86c6ef45a695d07314bb44b95a - newMap.FromHsv(lambdaValue + stackedLambdaValue)) * height / (newMap.d02dafd86c6ef45a695d07314bb44b95a - newMap.m65d7181b6726447e83e0baaef7eb7b2e);
+					dv = (newMap.ScaledMax - newMap.FromHsv(lambdaValue + stackedLambdaValue)) * height / (newMap.ScaledMax - newMap.ScaledMin);
 					if (double.IsNaN(dv) || double.IsInfinity(dv))
 					{
 						if (notPlotted == null) notPlotted = new bool[points.Length];
@@ -146,7 +146,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					dv = (newMap.d02dafd86c6ef45a695d07314bb44b95a - srv) * height / (newMap.d02dafd86c6ef45a695d07314bb44b95a - newMap.m65d7181b6726447e83e0baaef7eb7b2e) - stackedLambdaValue;
+					dv = (newMap.ScaledMax - srv) * height / (newMap.ScaledMax - newMap.ScaledMin) - stackedLambdaValue;
 				}
 				#endregion
 
@@ -183,7 +183,7 @@ namespace FlexCel.Render
 
 					if (myLabel != null && myLabel.Th32ModuleID.LabelOptions.Deleted == false)
 					{
-						double myHeight = srv * height / (newMap.d02dafd86c6ef45a695d07314bb44b95a - newMap.m65d7181b6726447e83e0baaef7eb7b2e);
+						double myHeight = srv * height / (newMap.ScaledMax - newMap.ScaledMin);
 						TUIRectangle valueBar = Test1x0(newMap.Vbpoff, ref valueView,
 							new TUIRectangle(0, valueView.Top + dv, 0, myHeight), srv >= 0);
 						
@@ -220,7 +220,7 @@ namespace FlexCel.Render
 					if (newMap.BodyBlock)
 						stackValue[i] += lambdaValue;
 					else
-						stackValue[i] += srv * height / (newMap.d02dafd86c6ef45a695d07314bb44b95a - newMap.m65d7181b6726447e83e0baaef7eb7b2e);
+						stackValue[i] += srv * height / (newMap.ScaledMax - newMap.ScaledMin);
 				}
 
 				if (BuildLambda(o.ChangeColorsOnEachSeries, series.Options[i]))
@@ -271,11 +271,11 @@ namespace FlexCel.Render
 					}
 					else
 					{
-						double axisPosition = newMap.ua385e1b629b74395aaff754800df3066;
+						double axisPosition = newMap.ScaledUnit;
 
 						//categories axis.
 						points[pseudoBars].X = valueView.Right - screenCategories * deltaW / 2;
-						points[pseudoBars].Y = valueView.Top + (newMap.d02dafd86c6ef45a695d07314bb44b95a - axisPosition) * height / (newMap.d02dafd86c6ef45a695d07314bb44b95a - newMap.m65d7181b6726447e83e0baaef7eb7b2e);
+						points[pseudoBars].Y = valueView.Top + (newMap.ScaledMax - axisPosition) * height / (newMap.ScaledMax - newMap.ScaledMin);
 
 						points[pseudoBars+1].X = valueView.Left + screenCategories * deltaW / 2;
 						points[pseudoBars+1].Y = points[pseudoBars].Y;
@@ -309,7 +309,7 @@ namespace FlexCel.Render
 			if (dropBars != null)
 			{
 				AddDashes(aSweep, points, dropBars, oldmap, newMap, 
-					valueView.Top + (newMap.d02dafd86c6ef45a695d07314bb44b95a - newMap.ua385e1b629b74395aaff754800df3066) * height / (newMap.d02dafd86c6ef45a695d07314bb44b95a - newMap.m65d7181b6726447e83e0baaef7eb7b2e));
+					valueView.Top + (newMap.ScaledMax - newMap.ScaledUnit) * height / (newMap.ScaledMax - newMap.ScaledMin));
 				
 				if (firstAnalytics != null)
 				{

@@ -143,11 +143,11 @@ internal partial class NullableEnums :ContextStrings{
                         }
                         // Linear map from the horizontal range onto the plot width. For example, a
                         // range of 0 to 10, width 200 and x = 5 gives l + 100.
-                        P[np].X = l + (x - DestHsv.m65d7181b6726447e83e0baaef7eb7b2e) * w / (DestHsv.d02dafd86c6ef45a695d07314bb44b95a - DestHsv.m65d7181b6726447e83e0baaef7eb7b2e);
+                        P[np].X = l + (x - DestHsv.ScaledMin) * w / (DestHsv.ScaledMax - DestHsv.ScaledMin);
                         // The vertical axis is inverted because screen Y grows downward. A value
                         // equal to the range end lands at t, and a value at the range start lands
                         // at t + h.
-                        P[np].Y = t + (SourceHsv.d02dafd86c6ef45a695d07314bb44b95a - y) * h / (SourceHsv.d02dafd86c6ef45a695d07314bb44b95a - SourceHsv.m65d7181b6726447e83e0baaef7eb7b2e);
+                        P[np].Y = t + (SourceHsv.ScaledMax - y) * h / (SourceHsv.ScaledMax - SourceHsv.ScaledMin);
                         dpl[np] = i;
 
                         if (DataPoints != null)

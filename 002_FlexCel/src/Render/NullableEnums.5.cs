@@ -134,7 +134,7 @@ namespace FlexCel.Render
 			}
 			else if (axis.BodyBlock & options_mounted) //Write minor ticks
 			{
-				double flush = axis.n0a9ad4330a85421a9b1093a07a8a9de9;
+				double flush = axis.RealMinValue;
 				double min_inline = axis.HandleApply(Math.Truncate(axis.FromHsv(flush)));
 				double loadEvents = axis.StatsPeriodCmd - 1;
 				// Minor lines are indexed across decades: bls is the position inside the current
@@ -143,8 +143,8 @@ namespace FlexCel.Render
 				// 1.
 				double bls = checked(logger_gif - 1) % loadEvents + 1;
 				double outerText = Math.Truncate(checked(logger_gif - 1) / loadEvents);
-				double entryPath = axis.FromHsv((loadEvents + 1) * axis.n0a9ad4330a85421a9b1093a07a8a9de9 / min_inline);
-				return store + resourceMap * (outerText * entryPath + axis.FromHsv(bls * axis.n0a9ad4330a85421a9b1093a07a8a9de9 / min_inline));
+				double entryPath = axis.FromHsv((loadEvents + 1) * axis.RealMinValue / min_inline);
+				return store + resourceMap * (outerText * entryPath + axis.FromHsv(bls * axis.RealMinValue / min_inline));
 			}
 			else
 			{
@@ -163,7 +163,7 @@ namespace FlexCel.Render
 			// When both ends of the scale are equal there is no span to divide by; one line is
 			// placed in the middle, and the step is made four half-lengths (twice the full
 			// length), so the loop stops after it.
-			if (scale.d02dafd86c6ef45a695d07314bb44b95a == scale.m65d7181b6726447e83e0baaef7eb7b2e)
+			if (scale.ScaledMax == scale.ScaledMin)
 			{
 				mustBuild = startS * n / 2;
 				lenTotalMin = lenTotalMin + mustBuild; //one point in the middle
@@ -174,13 +174,13 @@ namespace FlexCel.Render
 
 			// A reversed scale or a zero major unit gives a zero step, which TestCAsA rejects
 			// before drawing.
-			if (scale.d02dafd86c6ef45a695d07314bb44b95a < scale.m65d7181b6726447e83e0baaef7eb7b2e || majorBuilds == 0)
+			if (scale.ScaledMax < scale.ScaledMin || majorBuilds == 0)
 			{
 				mustBuild = 0;
 				return;
 			}
 
-			double tail = scale.d02dafd86c6ef45a695d07314bb44b95a - scale.m65d7181b6726447e83e0baaef7eb7b2e;
+			double tail = scale.ScaledMax - scale.ScaledMin;
 
 			if (skipText && scale.BodyBlock)
 			{

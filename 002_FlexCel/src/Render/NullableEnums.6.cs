@@ -28,7 +28,7 @@ namespace FlexCel.Render
                 return roundMax2;
             }
 
-            double min2 = otherAxis.m65d7181b6726447e83e0baaef7eb7b2e;
+            double min2 = otherAxis.ScaledMin;
             // When the other axis groups its categories, its minimum moves half a category down so
             // this axis crosses between categories.
             if (otherAxis.Requests != null && Formatter(otherAxis)) { min2 -= 0.5; }
@@ -37,7 +37,7 @@ namespace FlexCel.Render
             // a SingleLine axis uses 0 to avoid dividing by zero. Example: crossing 25 on a range
             // 0..100 gives 0.25.
             double relPos2 = otherAxis.CountLocals == otherAxis.ObjectCreation || otherAxis.SingleLine ? 0 : 
-                (otherAxis.ua385e1b629b74395aaff754800df3066 - min2) / (otherAxis.d02dafd86c6ef45a695d07314bb44b95a - otherAxis.m65d7181b6726447e83e0baaef7eb7b2e);
+                (otherAxis.ScaledUnit - min2) / (otherAxis.ScaledMax - otherAxis.ScaledMin);
 
             double lowLimit = axis.Vbpoff ? rect.Top : rect.Left;
             // The Last32Mask margin is taken off both ends before scaling, then added back as the
@@ -148,7 +148,7 @@ namespace FlexCel.Render
             TUIColor color = TUIColor.Empty;
             string label = "";
             string formattedLabel = "";
-            bool reversed = labelsLow ^ otherAxis.i5a50cbb8e7bb405b89d8e463f7e8bd55;
+            bool reversed = labelsLow ^ otherAxis.EffectiveReverse;
 
             ToParseable(plotRect, axis, axisScale, false, axis.Last32Mask, out axisEndPos, out direction,
                 out step, out start);

@@ -332,7 +332,7 @@ namespace FlexCel.Render
                 axisDisplayInfo.BodyBlock = true;
                 axisDisplayInfo.StatsPeriodCmd = axis.LogBase;
             }
-            axisDisplayInfo.ua385e1b629b74395aaff754800df3066 = 0;
+            axisDisplayInfo.ScaledUnit = 0;
             axisDisplayInfo.ThreadRand = (ax & TValueAxisOptions.MaxCross) != 0;
             axisDisplayInfo.Painting = axis.Caption;
 
@@ -353,12 +353,12 @@ namespace FlexCel.Render
             if ((ax & TValueAxisOptions.AutoMajor) == 0)
             {
                 axisDisplayInfo.RecordRead = false;
-                axisDisplayInfo.z4e0d79ae103349ed849294e46e8c10b6 = n.RefValue;
+                axisDisplayInfo.RealMaxValue = n.RefValue;
             }
             if ((ax & TValueAxisOptions.AutoMinor) == 0)
             {
                 axisDisplayInfo.Preferred32Bit = false;
-                axisDisplayInfo.n0a9ad4330a85421a9b1093a07a8a9de9 = n.MaxCacheSize;
+                axisDisplayInfo.RealMinValue = n.MaxCacheSize;
             }
             if ((ax & TValueAxisOptions.AutoCross) == 0)
             {

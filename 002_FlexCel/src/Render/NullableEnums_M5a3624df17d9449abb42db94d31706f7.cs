@@ -178,14 +178,14 @@ namespace FlexCel.Render
 				// drawing is abandoned entirely.
 				for (int axisIndex = 0; axisIndex < lat.Length; axisIndex++)
 				{
-					if (double.IsNaN(lat[axisIndex].Max) || double.IsInfinity(lat[axisIndex].Max)) return;
-					if (double.IsNaN(lat[axisIndex].Min) || double.IsInfinity(lat[axisIndex].Min)) return;
+					if (double.IsNaN(lat[axisIndex].ScaledMax) || double.IsInfinity(lat[axisIndex].ScaledMax)) return;
+					if (double.IsNaN(lat[axisIndex].ScaledMin) || double.IsInfinity(lat[axisIndex].ScaledMin)) return;
 				}
 
 				for (int axisIndex = 0; axisIndex < lon.Length; axisIndex++)
 				{
-					if (double.IsNaN(lon[axisIndex].Max) || double.IsInfinity(lon[axisIndex].Max)) return;
-					if (double.IsNaN(lon[axisIndex].Min) || double.IsInfinity(lon[axisIndex].Min)) return;
+					if (double.IsNaN(lon[axisIndex].ScaledMax) || double.IsInfinity(lon[axisIndex].ScaledMax)) return;
+					if (double.IsNaN(lon[axisIndex].ScaledMin) || double.IsInfinity(lon[axisIndex].ScaledMin)) return;
 				}
 
 

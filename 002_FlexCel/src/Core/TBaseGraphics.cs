@@ -236,6 +236,23 @@ namespace FlexCel.Core
 			OrderDetail.ReadOperator(this, pen, points, clippingStyle);
 		}
 
+		/// <summary>
+		/// Fills and draws a path of several Bezier figures (closeCurve says which are closed). A path of one figure gets
+		/// the arrows of the pen as <see cref="DrawAndFillBeziers(TUIPen, TUIBrush, TPointF[], bool, TClippingStyle)"/> draws them;
+		/// a path of several is filled as one shape, so that its inner figures make holes, and drawn without arrows.
+		/// </summary>
+		public void DrawAndFillBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] closeCurve, TClippingStyle clippingStyle)
+		{
+			if (points == null) return;
+			if (points.Length == 1)
+			{
+				DrawAndFillBeziers(pen, brush, points[0], closeCurve[0], clippingStyle);
+				return;
+			}
+
+			DrawAndFillBeziersWithoutArrows(pen, brush, points, closeCurve, clippingStyle);
+		}
+
 		/// <inheritdoc />
 		public abstract void DrawAndFillBeziersWithoutArrows(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] closeCurve, TClippingStyle clippingStyle);
 
@@ -287,6 +304,55 @@ namespace FlexCel.Core
 		public virtual void AddHyperlink(double x, double y, double width, double height, string url, string hint)
 		{
 		}
+
+		/// <summary>
+		/// Surfaces without comments (bitmaps, printers) keep nothing; those with comments override this.
+		/// </summary>
+		public virtual void AddComment(double x, double y, double width, double height, string comment)
+		{
+		}
+		#endregion
+
+		#region Tags
+		private int FTagId;
+		private int FOpenTags;
+
+		/// <summary>
+		/// Untagged surfaces only count the tags, so that ids and nesting stay as a tagged surface would see them; tagged surfaces override this.
+		/// </summary>
+		public virtual void TagContentBegin(AdHocHandler kind, string altText)
+		{
+			FTagId++;
+			FOpenTags++;
+		}
+
+		/// <inheritdoc/>
+		public virtual void TagCellBegin(int row, int col)
+		{
+			FTagId++;
+			FOpenTags++;
+		}
+
+		/// <inheritdoc/>
+		public virtual void TagContentEnd()
+		{
+			if (FOpenTags > 0) FOpenTags--;
+		}
+
+		/// <inheritdoc/>
+		public virtual void TagRow(int row, int firstTagId)
+		{
+		}
+
+		/// <inheritdoc/>
+		public virtual void ResetCurrentTag()
+		{
+			FTagId = 0;
+			FOpenTags = 0;
+		}
+
+		/// <inheritdoc/>
+		public virtual int CurrentTagId { get { return FTagId; } }
 		#endregion
 	}
 }

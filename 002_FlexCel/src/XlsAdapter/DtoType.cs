@@ -1249,11 +1249,11 @@ namespace FlexCel.XlsAdapter
 
 			if (range != null) return new TCellAddressRange[] { range };
 			
-			FlexCel.Core.ScriptResult resultArr = result as FlexCel.Core.ScriptResult;
+			FlexCel.Core.ParserService resultArr = result as FlexCel.Core.ParserService;
 			if (resultArr != null)
 			{
-				TCellAddressRange[] ret = new TCellAddressRange[resultArr.PaddingLeft];
-				for (int i = 0; i < resultArr.PaddingLeft; ++i)
+				TCellAddressRange[] ret = new TCellAddressRange[resultArr.OldNode];
+				for (int i = 0; i < resultArr.OldNode; ++i)
 				{
 					ret[i] = TestDistinct(xls, resultArr[i]);
 				}

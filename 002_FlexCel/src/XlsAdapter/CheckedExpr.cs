@@ -1117,7 +1117,7 @@ namespace FlexCel.XlsAdapter
 				writer.GetIsEnabled(context.PromptToLogin(xf));
 				writer.DoBuildToolBar(this.VariablesTest1(), 0, 8);
 				writer.ChangeLinePart(checked((byte)((int)this.PopupHeight & 1)));
-				int num2 = sparkleSetup.d2ce17fc77c4e4fe68f0725186397bd4d;
+				int num2 = sparkleSetup.TotalLength;
 				writer.GetIsEnabled(checked((ushort)num2));
 				byte[] array = new byte[num2];
 				sparkleSetup.AddAfterStop(array, 0);

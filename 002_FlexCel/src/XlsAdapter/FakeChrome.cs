@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 			// to RxArray by RotateImageCW, with a trace entry logged.
 			if (this.InsertObject() > this.RxArray)
 			{
-				if (funcs.le9c1d8278e43480aa4af36f2b3f50403)
+				if (funcs.ThrowOnTooManyPageBreaks)
 				{
 					XlsMessages.ThrowException(XlsErr.ErrTooManyPageBreaks);
 				}
@@ -187,7 +187,7 @@ namespace FlexCel.XlsAdapter
 
 			if (count > this.RxArray)
 			{
-				if (funcs.le9c1d8278e43480aa4af36f2b3f50403)
+				if (funcs.ThrowOnTooManyPageBreaks)
 				{
 					XlsMessages.ThrowException(XlsErr.ErrTooManyPageBreaks);
 				}

@@ -821,6 +821,17 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The blocks of columns of a sheet from the one holding firstCol up to lastCol (1 based), as
+		/// the sheet's column list keeps them.
+		/// </summary>
+		public override TColumnBlock[] GetColumnBlocks(int sheet, int firstCol, int lastCol)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			return HttpPortCmd._Sheets[sheet - 1].LocalId.Separator3(firstCol - 1, lastCol - 1);
+		}
+
+		/// <summary>
 		/// Width of the columns of the active sheet that have no width of their own.
 		/// </summary>
 		public override int DefaultColWidth

@@ -871,13 +871,6 @@ namespace FlexCel.Core
 		public abstract int DefaultColWidth { get; set; }
 
 		/// <summary>
-		/// The blocks of columns of a sheet that have a width, format or options of their own, from
-		/// the block holding firstCol up to the last one that starts at or before lastCol (1 based),
-		/// in column order. Columns with no block of their own are not listed.
-		/// </summary>
-		public abstract TColumnBlock[] GetColumnBlocks(int sheet, int firstCol, int lastCol);
-
-		/// <summary>
 		/// True if a row of the active sheet is hidden.
 		/// </summary>
 		public bool GetRowHidden(int row)

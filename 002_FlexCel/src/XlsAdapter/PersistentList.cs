@@ -82,6 +82,8 @@ namespace FlexCel.XlsAdapter
 		/// as they came.
 		/// </summary>
 		internal DeleteHelper z0de07fca5b604059b8ce8d0f9a4a6722;
+		/// <summary>The pivot tables of the sheet, as the xlsx reader adds them.</summary>
+		internal PivotTableList IgnoreFinal;
 		#endregion
 
 		#region Names the xlsx reader and writer use
@@ -169,6 +171,7 @@ namespace FlexCel.XlsAdapter
 			SimpleCharacters = new List<string>();
 			TryingToNotify = new List<RouteResponses>();
 			z0de07fca5b604059b8ce8d0f9a4a6722 = new DeleteHelper();
+			IgnoreFinal = new PivotTableList();
 		}
 
 		/// <summary>
@@ -876,6 +879,16 @@ namespace FlexCel.XlsAdapter
 		internal void CreateTableOk()
 		{
 			FindContact.GetOwner(0);
+		}
+
+		/// <summary>
+		/// Puts the box of each note where its cell is now, before the sheet is saved: the notes keep
+		/// their boxes' offsets from their cells, and rows and columns may have moved or changed size
+		/// since the boxes were placed.
+		/// </summary>
+		internal void QueueWorkItem()
+		{
+			PARAMS.SetProxy(this);
 		}
 
 		/// <summary>

@@ -25,6 +25,9 @@ namespace FlexCel.XlsAdapter
 			get { return members; }
 		}
 
+		/// <summary>The entries (<see cref="Members"/>), under the name the xlsx writer reads them by.</summary>
+		internal List<T> tf6eb837301054af29111e7e53b4782a6 => Members;
+
 		internal void CompareAge(TXlsCellRange order, int builderInstance, int nextInsequence, OAuthWorkflow o)
 		{
 			for (int i = 0; i < Members.Count; i++)

@@ -1,0 +1,43 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The pivot tables of a sheet (<see cref="MasterDto"/>), in the order the xlsx reader found them
+	/// and the xlsx writer writes them.
+	/// </summary>
+	internal sealed class PivotTableList : BundlesHelper<FixtureData, MasterDto>
+	{
+		/// <summary>
+		/// Adds an empty pivot table at the end and returns it, for the reader to fill.
+		/// </summary>
+		internal MasterDto TestMerge()
+		{
+			MasterDto result = new MasterDto();
+			Members.Add(result);
+			return result;
+		}
+
+		/// <summary>
+		/// Before the workbook is saved: marks the cache of each pivot table as used, so the workbook
+		/// keeps the caches that its tables read.
+		/// </summary>
+		internal void DumpTree()
+		{
+			for (int i = 0; i < Members.Count; i++)
+			{
+				if (Members[i] != null) Members[i].MarkCacheUsed();
+			}
+		}
+
+		/// <summary>
+		/// A copy of the pivot tables for the sheet a copy context makes.
+		/// </summary>
+		internal PivotTableList Clone(OAuthWorkflow context)
+		{
+			PivotTableList result = new PivotTableList();
+			FindOrder(result, context);
+			return result;
+		}
+	}
+}

@@ -868,6 +868,17 @@ namespace FlexCel.XlsAdapter
 		{
 			DefaultUser.WriteMembers();
 		}
+
+		/// <summary>
+		/// Before the part of the sheet in an xlsx file is read: the sheet gets the records it needs and an
+		/// xlsx part has none of (the begin and end records, the parts of the sheet options, the page setup
+		/// and one view for each window), so what the part holds is read over them, as a sheet read from
+		/// an xls file gets them after its records (<see cref="MatchFor"/>).
+		/// </summary>
+		internal void GetBundles()
+		{
+			MatchFor();
+		}
 		#endregion
 
 		#region Save
@@ -1132,6 +1143,26 @@ namespace FlexCel.XlsAdapter
 			names[index].UnloadModule(xls, out sheet, out top, out left, out bottom, out right);
 			if (top < 0 || left < 0 || bottom < 0 || right < 0) return null;
 			return new TXlsCellRange(top, left, bottom, right);
+		}
+
+		/// <summary>
+		/// The AutoFilter range an xlsx file gives this sheet (0-based sheetIndex): the rows top to bottom and
+		/// columns left to right (0-based), with the header in the top row, go to the sheet's filter name (a
+		/// hidden name, option flags 33), replacing the one it had.
+		/// </summary>
+		internal void TryCacheChunk(ExcelFile xls, int sheetIndex, int top, int left, int bottom, int right)
+		{
+			TXlsNamedRange filter = new TXlsNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Filter_DataBase), sheetIndex + 1, sheetIndex + 1, top + 1, left + 1, bottom + 1, right + 1, 33, null);
+			OpenId11.Names.FixWhitespace(filter, xls, OpenId11);
+		}
+
+		/// <summary>
+		/// True when this sheet can hold an AutoFilter (a worksheet or a macro sheet), so that its filter
+		/// name is written; chart, dialog and other sheets have none.
+		/// </summary>
+		internal bool CheckResult()
+		{
+			return SubPath == TSheetType.Worksheet || SubPath == TSheetType.Macro;
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using FlexCel.Core;
 
@@ -10,6 +11,18 @@ namespace FlexCel.XlsAdapter
 	internal class SliceQualifier
 	{
 		private readonly List<Counted> FFormats;
+
+		/// <summary>
+		/// True once a format was added whose rule priorities may clash with those of the formats
+		/// already there, until <see cref="ConfirmYesOrNo"/> renumbers them.
+		/// </summary>
+		private bool PrioritiesChanged;
+
+		/// <summary>
+		/// The rules read so far from the conditional formats of an xlsx sheet, by their id, so the
+		/// rules of the extension section can complete them; null outside a read.
+		/// </summary>
+		private Dictionary<string, CountsEntity> RulesById;
 
 		internal SliceQualifier()
 		{
@@ -38,7 +51,128 @@ namespace FlexCel.XlsAdapter
 		internal void FixUpOldFormat(Counted format)
 		{
 			FFormats.Add(format);
+			PrioritiesChanged = true;
 		}
+
+		#region Read from xlsx
+		/// <summary>
+		/// Keeps the rules of a conditional format just read by their id (ids compare without case), so
+		/// that a rule of the extension section with the same id completes it instead of being added
+		/// again. A later rule with the same id replaces an earlier one; rules without id are not kept.
+		/// </summary>
+		internal void AppRelative(List<CountsEntity> rules)
+		{
+			for (int i = 0; i < rules.Count; i++)
+			{
+				string id = rules[i].KeyFinder;
+				if (string.IsNullOrEmpty(id)) continue;
+				if (RulesById == null) RulesById = new Dictionary<string, CountsEntity>(StringComparer.OrdinalIgnoreCase);
+				RulesById[id] = rules[i];
+			}
+		}
+
+		/// <summary>
+		/// The rules of a conditional format of the extension section: a rule whose id names one read
+		/// before takes its settings into that rule (<see cref="CountsEntity.DefineCtors"/>); the others
+		/// make a new conditional format over ranges in target. Nothing is added when every rule had a
+		/// match.
+		/// </summary>
+		internal void MakeReadOnly(SliceQualifier target, bool pivot, EnumTypeExpr ranges, List<CountsEntity> rules)
+		{
+			List<CountsEntity> newRules = null;
+			for (int i = 0; i < rules.Count; i++)
+			{
+				CountsEntity rule = rules[i];
+				string id = rule.KeyFinder;
+				CountsEntity existing;
+				if (!string.IsNullOrEmpty(id) && RulesById != null && RulesById.TryGetValue(id, out existing))
+				{
+					existing.DefineCtors(rule);
+					continue;
+				}
+
+				if (newRules == null) newRules = new List<CountsEntity>(rules.Count);
+				newRules.Add(rule);
+			}
+
+			if (newRules != null) target.FixUpOldFormat(new Counted(pivot, newRules.ToArray(), ranges));
+		}
+
+		/// <summary>
+		/// Ends the read of the conditional formats of a sheet: the rules kept by id are dropped.
+		/// </summary>
+		internal void MarshalAsI4()
+		{
+			RulesById = null;
+		}
+		#endregion
+
+		#region Save
+		/// <summary>
+		/// True when a rule of some conditional format needs the extension section of an xlsx file
+		/// (the x14 form: data bar details, newer icon sets, text rules given by a formula).
+		/// </summary>
+		internal bool EvalHsl()
+		{
+			for (int i = 0; i < FFormats.Count; i++)
+			{
+				CountsEntity[] rules = FFormats[i].f782ef720e30741a281a1d5a90609cd59;
+				if (rules == null) continue;
+				for (int k = 0; k < rules.Length; k++)
+				{
+					if (rules[k].ReadNewLines(true)) return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Before the sheet is saved, after formats were added: makes the priorities of all rules
+		/// strictly increasing, in the order of their priorities and, among equal ones, of the formats
+		/// and rules. A first priority of 0 or less becomes 1, and each one not above the one before
+		/// becomes that one plus 1: sorted priorities 0, 3, 3, 5 become 1, 3, 4, 5.
+		/// </summary>
+		internal void ConfirmYesOrNo()
+		{
+			if (!PrioritiesChanged) return;
+			PrioritiesChanged = false;
+
+			List<CountsEntity> allRules = new List<CountsEntity>();
+			for (int i = 0; i < FFormats.Count; i++)
+			{
+				CountsEntity[] rules = FFormats[i].f782ef720e30741a281a1d5a90609cd59;
+				if (rules != null) allRules.AddRange(rules);
+			}
+			if (allRules.Count == 0) return;
+
+			// A stable sort, so that rules of the same priority keep the order they have.
+			CountsEntity[] sorted = new CountsEntity[allRules.Count];
+			int[] order = new int[allRules.Count];
+			for (int i = 0; i < order.Length; i++) { sorted[i] = allRules[i]; order[i] = i; }
+			Array.Sort(order, (a, b) => { int c = sorted[a].FieldNames.CompareTo(sorted[b].FieldNames); return c != 0 ? c : a.CompareTo(b); });
+
+			CountsEntity first = sorted[order[0]];
+			if (first.FieldNames <= 0) first.FieldNames = 1;
+			for (int i = 1; i < order.Length; i++)
+			{
+				CountsEntity prev = sorted[order[i - 1]];
+				CountsEntity rule = sorted[order[i]];
+				if (prev.FieldNames >= rule.FieldNames) rule.FieldNames = prev.FieldNames + 1;
+			}
+		}
+
+		/// <summary>
+		/// Forgets what each conditional format computed from the values of its cells (the set of
+		/// unique values), so it is computed again the next time the formats are evaluated.
+		/// </summary>
+		internal void ComputeAlpha()
+		{
+			for (int i = 0; i < FFormats.Count; i++)
+			{
+				FFormats[i].GroupField = null;
+			}
+		}
+		#endregion
 
 		/// <summary>
 		/// Range (0 based) is inserted rowCount times down and colCount times across at (destRow,

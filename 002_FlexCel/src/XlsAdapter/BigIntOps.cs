@@ -36,6 +36,14 @@ namespace FlexCel.XlsAdapter
 			LpRebootMsg = true;
 		}
 
+        /// <summary>
+        /// Adds a hyperlink as the xls record target reads it (the same as <see cref="TestConcat"/>).
+        /// </summary>
+        internal void EqualityTests(RelationType link)
+        {
+            TestConcat(link);
+        }
+
         internal RelationType this[int Index] {get {return TcpPortJson[Index];} }
 
 		internal int Count

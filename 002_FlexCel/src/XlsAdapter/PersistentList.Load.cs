@@ -17,6 +17,16 @@ namespace FlexCel.XlsAdapter
 		internal readonly TextLayer Behavior = new TextLayer();
 		internal readonly TextLayer Navigation = new TextLayer();
 		internal readonly TextLayer Qubitization = new TextLayer();
+		/// <summary>The pivot table views of the sheet, kept as read (SXVIEW and the records of each view).</summary>
+		internal readonly KeptRecordBlock BannerArt = new KeptRecordBlock();
+		/// <summary>The scenarios of the sheet, kept as read (SCENMAN and the SCENARIO records).</summary>
+		internal readonly KeptRecordBlock GroupWatermark = new KeptRecordBlock();
+		/// <summary>The query tables of the sheet, kept as read (QSI and the records of each table).</summary>
+		internal readonly KeptRecordBlock Lpart = new KeptRecordBlock();
+		/// <summary>The data consolidation of the sheet, kept as read (DCON, DCONREF and DCONNAME).</summary>
+		internal readonly KeptRecordBlock OutAccess = new KeptRecordBlock();
+		/// <summary>The custom views of the sheet, as the xls record target reads them.</summary>
+		internal FavoriteSite SubtractRole = new FavoriteSite();
 		internal CorSymVarFlag PreIncrement;
 		internal InvalidLogger CommitAck;
 		internal UdtSym Graph;

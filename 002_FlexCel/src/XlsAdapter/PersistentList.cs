@@ -103,6 +103,23 @@ namespace FlexCel.XlsAdapter
 			BitVector16.ForProperty(ref le62f88aba6a74b27b3542ab3672bb40e, element);
 		}
 
+		/// <summary>The hyperlinks of the sheet (<see cref="PropertyTest"/>), under the name the xls record target adds them by.</summary>
+		internal BigIntOps Annotations => PropertyTest;
+
+		/// <summary>
+		/// The width an xls file gives column col (0 based), in 1/256 of a character; with bestFit the
+		/// width is marked as measured by autofit.
+		/// </summary>
+		internal void RecordEvents(int col, int width, bool bestFit)
+		{
+			LocalId.SeatGrid(col, col, width);
+			if (bestFit)
+			{
+				MyAsyncTarget block = LocalId.AddBeforeStop(col);
+				if (block != null) block.FnDo10 |= 4;
+			}
+		}
+
 		/// <summary>The single cells mapped to XML elements, under the name the xlsx reader uses.</summary>
 		internal Model1 Model => vd50b16e54ca54c298aef6d2b9a1534f9;
 		#endregion
@@ -905,11 +922,13 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the records of a worksheet, dialog or macro sheet to an xls file, in file order: the
 		/// begin record, the calculation options of the workbook, the sheet options, the page setup, the
-		/// background image, the protection, the columns, the AutoFilter, the dimensions, rows and cells,
-		/// the objects and notes, one view for each workbook window, the standard width, the merged cells,
-		/// the hyperlinks, the code name, the tab color, the sheet protection options and the end record.
-		/// With a range (0-based) only the cells, columns, merged cells and hyperlinks inside it are
-		/// written, and no objects or notes; a null range writes the whole sheet. Dialog sheets have no
+		/// background image, the protection, the columns, the scenarios, the AutoFilter, the dimensions,
+		/// rows and cells, the objects and notes, the pivot table views, the data consolidation, one view
+		/// for each workbook window, the custom views, the standard width, the merged cells, the query
+		/// tables, the hyperlinks, the code name, the tab color, the sheet protection options and the end
+		/// record. With a range (0-based) only the cells, columns, custom views, merged cells and
+		/// hyperlinks inside it are written, and no objects, notes or kept record blocks; a null range
+		/// writes the whole sheet. Dialog sheets have no
 		/// background, AutoFilter, standard width, merged cells or hyperlinks, and only the first
 		/// protection records. <see cref="ApplyTo"/> and <see cref="SetupContent"/> measure the same
 		/// records, so the three must change together.
@@ -934,6 +953,7 @@ namespace FlexCel.XlsAdapter
 			{
 				AllToDoItems.SaveModule(writer, data);
 				LocalId.CreateTarget(writer, data, range);
+				if (range == null) GroupWatermark.WriteTo(writer, data);
 				Cres3.StaticEvents.CreateFolder(writer, data);
 			}
 
@@ -943,17 +963,21 @@ namespace FlexCel.XlsAdapter
 				NonceLock.GetAllValues(writer, data);
 				EventUpdated.GetAllValues(writer, data);
 				PARAMS.ReverseRule(writer, data, null);
+				BannerArt.WriteTo(writer, data);
+				OutAccess.WriteTo(writer, data);
 			}
 
 			for (int i = 0; i < IntentProperty.Length; i++)
 			{
 				IntentProperty[i].UpdateTrigger(writer, data, isDialog);
 			}
+			SubtractRole.GenerateArgs(writer, data, range);
 
 			if (!isDialog)
 			{
 				LocalId.OnFrameEnter(writer);
 				Executed.WriteMerged(writer, data, range);
+				if (range == null) Lpart.WriteTo(writer, data);
 				PropertyTest.VerifyAssigned(writer, data, range);
 			}
 
@@ -985,6 +1009,7 @@ namespace FlexCel.XlsAdapter
 			{
 				result += AllToDoItems.TranslateCount();
 				result += LocalId.GetUsage(range);
+				if (range == null) result += GroupWatermark.DataSize;
 				result += Cres3.StaticEvents.CreateOne();
 			}
 
@@ -994,17 +1019,21 @@ namespace FlexCel.XlsAdapter
 				result += NonceLock.IsNullableInt();
 				result += EventUpdated.IsNullableInt();
 				result += PARAMS.ParseFontStyle(null);
+				result += BannerArt.DataSize;
+				result += OutAccess.DataSize;
 			}
 
 			for (int i = 0; i < IntentProperty.Length; i++)
 			{
 				result += IntentProperty[i].GetPrevNode(isDialog);
 			}
+			result += SubtractRole.GetCastType(range);
 
 			if (!isDialog)
 			{
 				result += LocalId.ReadElem();
 				result += Executed.MergedSize(range);
+				if (range == null) result += Lpart.DataSize;
 				result += PropertyTest.TDivEx(range);
 			}
 

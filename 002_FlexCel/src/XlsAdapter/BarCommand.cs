@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.NtlmEmailTest(new InnerDest(t, hexBin, tnRowFlags));
 					break;
 				case 659:
-					ConstantField.EmitAddressOf(new FlexCel.Core.TextType(t, hexBin, GroupDecrease));
+					ConstantField.EmitAddressOf(new TextType(t, hexBin, GroupDecrease, null));
 					break;
 				case 2194:
 					ConstantField.GetConventions(new AccountDebited(t, hexBin, tnRowFlags));

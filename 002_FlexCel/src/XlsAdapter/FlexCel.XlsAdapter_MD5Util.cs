@@ -513,7 +513,7 @@ namespace FlexCel.XlsAdapter
                     break;
                 case 92:
                     SeqReadResult readResult = new SeqReadResult(recordId, new byte[112], null);
-                    readResult.u8442a7aee4664b9784ed1030736d1f35 = DownloadBytes(false, data, 0, NumLoBounds);
+                    readResult.Text = DownloadBytes(false, data, 0, NumLoBounds);
                     if (primary) ConstantField.SetupInsert(readResult);
                     else ConstantField.GetBookmarks(readResult);
                     break;
@@ -1003,7 +1003,7 @@ namespace FlexCel.XlsAdapter
         {
             return new ServerUpgraded(false)
             {
-                we25522beafbe45cb91e0a7641d35d2a6 = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0),
+                OidReader = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 0),
                 ReadDeferred = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 2),
                 InvalidMillis = FlexCel.Core.LeafMFunc.FindMethodInfo(data, 4)
             };
@@ -1012,7 +1012,7 @@ namespace FlexCel.XlsAdapter
         private ServerUpgraded VisitRule(byte[] data)
         {
             ServerUpgraded result = new ServerUpgraded(false);
-            result.we25522beafbe45cb91e0a7641d35d2a6 = FlexCel.Core.LeafMFunc.Replace(new bool[5]
+            result.OidReader = FlexCel.Core.LeafMFunc.Replace(new bool[5]
 			{
 				data[0] != 0,
 				data[1] != 0,
@@ -1270,10 +1270,10 @@ namespace FlexCel.XlsAdapter
         {
             SparkleSetup builder = new SparkleSetup();
             builder.StepRange(data, start, start + length, this.First, this.RegistryUrlKey, Launchpad3.StringUpper, encoding, version, inName);
-            int size = builder.d2ce17fc77c4e4fe68f0725186397bd4d;
+            int size = builder.TotalLength;
             byte[] array = new byte[headerSize + size];
             builder.AddAfterStop(array, headerSize);
-            int tokenLength = size - builder.xda08afc175f04c76b1473fce56a5e865;
+            int tokenLength = size - builder.TailLength;
             FlexCel.Core.LeafMFunc.CreateIdMap(array, lengthPosition, tokenLength);
             return array;
         }

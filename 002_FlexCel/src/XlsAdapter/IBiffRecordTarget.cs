@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 		void ConnectTo(NullableInfo record);
 
 		/// <summary>Takes record 189, 190; TargetRuntime.TryHandleCut in the copy fed by ResponseStatus.</summary>
-		void ContentsEqual(OptionsRoute route, Octicon record);
+		void ContentsEqual(OptionsRoute route, OutputVisitor record);
 
 		/// <summary>Takes the record (BIFF2-4 loader).</summary>
 		void ConvertInvoke(ExecuteMethod record, System.Text.Encoding encoding, int biffVersion, CInt64Id fonts, GraphVizEdge palette);

@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
             Facility.GetBit(new FooConnection(IsNLogPresent.Orbital, IsNLogPresent.Captures, ErrorMessages), IsNLogPresent.StatsPeriod, FileContents.LastPayload);
         }
 
-        public void ContentsEqual(OptionsRoute IsRunning, Octicon CorModule)
+        public void ContentsEqual(OptionsRoute IsRunning, OutputVisitor CorModule)
         {
             Facility.AsMapped(CorModule, IsRunning, FileContents.LastPayload);
         }

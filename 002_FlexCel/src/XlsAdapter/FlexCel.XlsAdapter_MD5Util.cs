@@ -688,7 +688,7 @@ namespace FlexCel.XlsAdapter
         private void GetExpires(byte[] data)
         {
             string text = InternalType.NullSafeEquals(false, data, 0, NumLoBounds);
-            RegistryUrlKey.Add(new SampleSignaler(text));
+            RegistryUrlKey.Add(new ExternSheetEntry(text));
         }
 
         private int[] AddRows(byte[] data)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// List whose getters tolerate any index, returning false or "" when it is out of range.
     /// </summary>
-    internal class GraphVizEdge: List<SampleSignaler>
+    internal class GraphVizEdge: List<ExternSheetEntry>
     {
 
 

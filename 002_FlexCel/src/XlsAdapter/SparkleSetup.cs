@@ -11,6 +11,16 @@ namespace FlexCel.XlsAdapter;
 /// </summary>
 internal class SparkleSetup
 {
+	/// <summary>
+	/// How a token stream is read: LogEnabled converts a whole formula of a BIFF2-4 file (StepRange),
+	/// Continuous reads tokens until the first one below 3 and returns it (StrongConnect).
+	/// </summary>
+	private enum ReaderNode
+	{
+		LogEnabled,
+		Continuous
+	}
+
 	private readonly List<byte[]> AsyncOneWay;
 
 	private byte[] CodeReplacer;
@@ -95,10 +105,10 @@ internal class SparkleSetup
 	{
 		byte[] result;
 		int targetPos = 0;
-		TracedNode tokenType = FlexCel.Core.IsTypeFunction.HasAggregates((TracedNode)token);
+		FlexCel.Core.TracedNode tokenType = FlexCel.Core.IsTypeFunction.HasAggregates((FlexCel.Core.TracedNode)token);
 		switch (tokenType)
 		{
-		case TracedNode.ColonRole:
+		case FlexCel.Core.TracedNode.ColonRole:
 			if (sheetIndex >= 0)
 			{
 				if (names != null && references != null && !names.IsInputKey(sheetIndex))
@@ -147,13 +157,13 @@ internal class SparkleSetup
 				break;
 			}
 			return result;
-		case TracedNode.JobsToDelete:
+		case FlexCel.Core.TracedNode.JobsToDelete:
 			result = new byte[6];
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 2, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos + 10));
 			sourcePos += 24;
 			return result;
-		case TracedNode.HashCodeMethod:
-		case TracedNode.CharSetAuto:
+		case FlexCel.Core.TracedNode.HashCodeMethod:
+		case FlexCel.Core.TracedNode.CharSetAuto:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 58));
@@ -167,8 +177,8 @@ internal class SparkleSetup
 				GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: false);
 			}
 			return result;
-		case TracedNode.Newest:
-		case TracedNode.Language:
+		case FlexCel.Core.TracedNode.Newest:
+		case FlexCel.Core.TracedNode.Language:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 59));
@@ -182,7 +192,7 @@ internal class SparkleSetup
 				GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: true);
 			}
 			return result;
-		case TracedNode.Epochs:
+		case FlexCel.Core.TracedNode.Epochs:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 60));
@@ -194,7 +204,7 @@ internal class SparkleSetup
 			}
 			sourcePos += 3;
 			return new byte[4];
-		case TracedNode.ColorConverter:
+		case FlexCel.Core.TracedNode.ColorConverter:
 			if (forceExternal || sheetIndex >= 0)
 			{
 				BuildCreator(checked(token - (int)tokenType + 61));
@@ -206,19 +216,19 @@ internal class SparkleSetup
 			}
 			sourcePos += 6;
 			return new byte[8];
-		case TracedNode.SkillRouter:
-		case TracedNode.VisualColumn:
+		case FlexCel.Core.TracedNode.SkillRouter:
+		case FlexCel.Core.TracedNode.VisualColumn:
 			result = new byte[6];
-			DownloadItem(tokenType == TracedNode.VisualColumn, isSingle: true, references, token, source, result, ref sourcePos, ref targetPos);
+			DownloadItem(tokenType == FlexCel.Core.TracedNode.VisualColumn, isSingle: true, references, token, source, result, ref sourcePos, ref targetPos);
 			GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: false);
 			return result;
-		case TracedNode.FailedAttempt:
-		case TracedNode.AzureDirectory:
+		case FlexCel.Core.TracedNode.FailedAttempt:
+		case FlexCel.Core.TracedNode.AzureDirectory:
 			result = new byte[10];
-			DownloadItem(tokenType == TracedNode.AzureDirectory, isSingle: false, references, token, source, result, ref sourcePos, ref targetPos);
+			DownloadItem(tokenType == FlexCel.Core.TracedNode.AzureDirectory, isSingle: false, references, token, source, result, ref sourcePos, ref targetPos);
 			GetNoneIntent(source, result, ref sourcePos, ref targetPos, isArea: true);
 			return result;
-		case TracedNode.FileFlags:
+		case FlexCel.Core.TracedNode.FileFlags:
 			switch (version)
 			{
 			case 2:
@@ -243,7 +253,7 @@ internal class SparkleSetup
 		}
 	}
 
-	private byte[] KeepRetrying(byte token, TracedNode tokenType)
+	private byte[] KeepRetrying(byte token, FlexCel.Core.TracedNode tokenType)
 	{
 		BuildCreator(checked(token - (int)tokenType + 42));
 		return new byte[4];
@@ -433,23 +443,23 @@ internal class SparkleSetup
 	private static byte[] PrepareRequest(IndexOrder globals, Router3 externs, byte token, byte[] source, ref int sourcePos)
 	{
 		byte[] result;
-		switch (FlexCel.Core.IsTypeFunction.HasAggregates((TracedNode)token))
+		switch (FlexCel.Core.IsTypeFunction.HasAggregates((FlexCel.Core.TracedNode)token))
 		{
 		default:
 			return null;
-		case TracedNode.ColonRole:
+		case FlexCel.Core.TracedNode.ColonRole:
 			result = new byte[14];
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos));
 			sourcePos += 4;
 			return result;
-		case TracedNode.JobsToDelete:
+		case FlexCel.Core.TracedNode.JobsToDelete:
 			result = new byte[24];
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, 65535);
 			FlexCel.Core.LeafMFunc.CreateIdMap(result, 10, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos + 2));
 			sourcePos += 6;
 			return result;
-		case TracedNode.HashCodeMethod:
-		case TracedNode.CharSetAuto:
+		case FlexCel.Core.TracedNode.HashCodeMethod:
+		case FlexCel.Core.TracedNode.CharSetAuto:
 		{
 			int targetPos = 0;
 			result = new byte[3];
@@ -459,8 +469,8 @@ internal class SparkleSetup
 			}
 			return result;
 		}
-		case TracedNode.Newest:
-		case TracedNode.Language:
+		case FlexCel.Core.TracedNode.Newest:
+		case FlexCel.Core.TracedNode.Language:
 		{
 			int targetPos = 0;
 			result = new byte[6];
@@ -470,14 +480,14 @@ internal class SparkleSetup
 			}
 			return result;
 		}
-		case TracedNode.Epochs:
+		case FlexCel.Core.TracedNode.Epochs:
 			sourcePos += 4;
 			return new byte[3];
-		case TracedNode.ColorConverter:
+		case FlexCel.Core.TracedNode.ColorConverter:
 			sourcePos += 8;
 			return new byte[6];
-		case TracedNode.SkillRouter:
-		case TracedNode.VisualColumn:
+		case FlexCel.Core.TracedNode.SkillRouter:
+		case FlexCel.Core.TracedNode.VisualColumn:
 		{
 			int targetPos = 0;
 			result = new byte[17];
@@ -491,8 +501,8 @@ internal class SparkleSetup
 			}
 			return result;
 		}
-		case TracedNode.FailedAttempt:
-		case TracedNode.AzureDirectory:
+		case FlexCel.Core.TracedNode.FailedAttempt:
+		case FlexCel.Core.TracedNode.AzureDirectory:
 		{
 			int targetPos = 0;
 			result = new byte[20];

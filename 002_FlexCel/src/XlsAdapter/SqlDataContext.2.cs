@@ -1,0 +1,17 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The GUIDTYPELIB record (2199) of the workbook (IndexOrder.GenericFailure): the GUID of the type
+	/// library of the workbook's VBA project, after a future record header of 12 bytes. It is kept as it
+	/// was read and written back as it is. (The generic SqlDataContext&lt;T&gt; of SqlDataContext.cs is
+	/// another class.)
+	/// </summary>
+	internal class SqlDataContext : LinearBase
+	{
+		internal SqlDataContext(int id, byte[] data, EnumClass continuation) : base(id, data, continuation)
+		{
+		}
+	}
+}

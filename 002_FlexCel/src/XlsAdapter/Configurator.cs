@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 				return xAct;
 			}
 		}
-		internal ConsoleLogger Event0;
+		internal FieldBinder Event0;
 		public PackageObject APIKEY;
 
 		public int StateError;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
@@ -27,7 +28,7 @@ namespace FlexCel.XlsAdapter
                 a.Binders.Add(Binders[b].ShouldBeOfType(copyContext));
                 // The lookup points at the new copy, so lookups on the copy never return binders
                 // of the source.
-                a.BindersById[Binders[b].Source.j472aa1f492324316925192e9e12b820d] = a.Binders[b];
+                a.BindersById[Binders[b].Source.ItemGuid] = a.Binders[b];
             }
             return a;
         }
@@ -65,7 +66,7 @@ namespace FlexCel.XlsAdapter
         {
             FieldBinder a = new FieldBinder(source);
             Binders.Add(a);
-            BindersById[source.j472aa1f492324316925192e9e12b820d] = a;
+            BindersById[source.ItemGuid] = a;
             return a;
         }
         #endregion Members

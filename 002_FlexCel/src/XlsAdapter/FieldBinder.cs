@@ -1,3 +1,5 @@
+using FlexCel.Core;
+
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
@@ -48,7 +50,7 @@ namespace FlexCel.XlsAdapter
             HorzPadding.GetAllModules(writer, saveData, range);
             // The trailing part is keyed by the source's id, so it is written after the source
             // itself.
-            Event5.ClearSubject(writer, saveData, Source.j472aa1f492324316925192e9e12b820d);
+            Event5.ClearSubject(writer, saveData, Source.ItemGuid);
             NumberOfJobs.CreateFolder(writer, saveData);
             ModelObject3.UpdateRules(writer);
         }

@@ -87,6 +87,21 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Adds the breaks of a HORIZONTALPAGEBREAKS record as read from a file, keeping the list
+		/// sorted and skipping rows that have a break already, as <see cref="SignInDialog"/> does with
+		/// the vertical ones.
+		/// </summary>
+		internal void LogProc(EngineFactory record)
+		{
+			int pos;
+			for (int i = 0; i < record.BreakCount; i++)
+			{
+				if (!GetStatsValues(record.SetLastCommand(i), out pos))
+					StringField4.Insert(pos, record.TestFinalize(i));
+			}
+		}
+
+		/// <summary>
 		/// Adds a copy of every break of <paramref name="aSourceList"/>.
 		/// </summary>
 		internal void RemapNormal(PropertyRule aSourceList)

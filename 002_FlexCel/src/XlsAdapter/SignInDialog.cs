@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		internal void ToRavenCommit(QuartzThread idm)
 		{
 			int temp;
-			for (int i = 0; i < idm.Count; i++)
+			for (int i = 0; i < idm.BreakCount; i++)
 			{
 				// Inserts only rows that are not yet present, at the position that keeps the list
 				// sorted.

@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.Table1.SetAllHeaders(ArraySeq_byte.TestAddition(ADouble));
+                ChecksumSize.Event0.Event5.Table1.SetAllHeaders(ArraySeq_byte.TestAddition(ADouble));
             } else {
                 OrderedStage.RouteTries.Table1.SetAllHeaders(ArraySeq_byte.TestAddition(ADouble));
             }
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.Table1.SetAllFooters(ArraySeq_byte.TestAddition(SearchPattern));
+                ChecksumSize.Event0.Event5.Table1.SetAllFooters(ArraySeq_byte.TestAddition(SearchPattern));
             } else {
                 OrderedStage.RouteTries.Table1.SetAllFooters(ArraySeq_byte.TestAddition(SearchPattern));
             }
@@ -517,7 +517,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.Secure = ReadEncoding.AbortCopy();
+                ChecksumSize.Event0.Event5.Secure = ReadEncoding.AbortCopy();
             } else {
                 OrderedStage.RouteTries.Secure = ReadEncoding.AbortCopy();
             }
@@ -527,7 +527,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.TextTop = MaxBatchSize.AbortCopy();
+                ChecksumSize.Event0.Event5.TextTop = MaxBatchSize.AbortCopy();
             } else {
                 OrderedStage.RouteTries.TextTop = MaxBatchSize.AbortCopy();
             }
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.BuiltInLibs = EnumBraceStyle.AbortCopy();
+                ChecksumSize.Event0.Event5.BuiltInLibs = EnumBraceStyle.AbortCopy();
             } else {
                 OrderedStage.RouteTries.BuiltInLibs = EnumBraceStyle.AbortCopy();
             }
@@ -547,7 +547,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.FinishButton = JobInstance.AbortCopy();
+                ChecksumSize.Event0.Event5.FinishButton = JobInstance.AbortCopy();
             } else {
                 OrderedStage.RouteTries.FinishButton = JobInstance.AbortCopy();
             }
@@ -557,7 +557,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.CastConverters = ConceptId;
+                ChecksumSize.Event0.Event5.CastConverters = ConceptId;
             } else {
                 OrderedStage.RouteTries.CastConverters = ConceptId;
             }
@@ -567,7 +567,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.ButtonReset = ChunkNumber;
+                ChecksumSize.Event0.Event5.ButtonReset = ChunkNumber;
             } else {
                 OrderedStage.RouteTries.ButtonReset = ChunkNumber;
             }
@@ -582,7 +582,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.MdFamORAssem = IsDisplayClass.AddSupportedIn();
+                ChecksumSize.Event0.Event5.MdFamORAssem = IsDisplayClass.AddSupportedIn();
             } else {
                 OrderedStage.RouteTries.MdFamORAssem = IsDisplayClass.AddSupportedIn();
             }
@@ -592,7 +592,7 @@ namespace FlexCel.XlsAdapter
         {
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.SWITCH = AnotherValue.AddSupportedIn();
+                ChecksumSize.Event0.Event5.SWITCH = AnotherValue.AddSupportedIn();
             }
             else
             {
@@ -618,11 +618,11 @@ namespace FlexCel.XlsAdapter
         {
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.Determiner.XsrfCookieName = ADateTime.GenerateNewId();
+                ChecksumSize.Event0.NumberOfJobs.ConfirmNumber = ADateTime.GenerateNewId();
             }
             else
             {
-                OrderedStage.Cres3.StaticEvents.XsrfCookieName = ADateTime.GenerateNewId();
+                OrderedStage.Cres3.StaticEvents.ConfirmNumber = ADateTime.GenerateNewId();
             }
         }
 
@@ -630,11 +630,11 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.Determiner.CommonStates.Teardown(VisualElement);
+                ChecksumSize.Event0.NumberOfJobs.CommitterID.Teardown(VisualElement);
             }
             else
             {
-                OrderedStage.Cres3.StaticEvents.CommonStates.Teardown(VisualElement);
+                OrderedStage.Cres3.StaticEvents.CommitterID.Teardown(VisualElement);
             }
 		}
 
@@ -647,7 +647,7 @@ namespace FlexCel.XlsAdapter
             {
                 InputTypeModel Temp4 = OrderedStage.ExactInference(SkipDbVerify.TomorrowLower);
                 if (Temp4 == null) return;
-                Temp4.CommonStates.Teardown(SkipDbVerify);
+                Temp4.CommitterID.Teardown(SkipDbVerify);
             }
             else
             {
@@ -737,9 +737,9 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.StaticFields.StopWatching(IsEndElement);
+                ChecksumSize.Event0.SetKW.HeaderNameFor(IsEndElement);
             } else {
-                OrderedStage.SymMethod.OriginalColor.StopWatching(IsEndElement);
+                OrderedStage.SymMethod.OriginalColor.HeaderNameFor(IsEndElement);
             }
 		}
 
@@ -819,7 +819,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.LockScope.LogProc(FavoriteNumber);
+                ChecksumSize.Event0.SeqRange1.LogProc(FavoriteNumber);
             }
             else
             {
@@ -830,11 +830,11 @@ namespace FlexCel.XlsAdapter
         {
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.LastException.RemoveRecord(TheInt2);
+                ChecksumSize.Event0.HorzPadding.ToRavenCommit(TheInt2);
             }
             else
             {
-                OrderedStage.DefaultUser.UserGuid.RemoveRecord(TheInt2);
+                OrderedStage.DefaultUser.UserGuid.ToRavenCommit(TheInt2);
             }
         }
         public void AddRenderer(RealTimer ByteBuffer)
@@ -878,7 +878,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void IndexedCall(LambdaBase Comparison)
         {
-            ConsoleLogger xTestApp = OrderedStage.SubtractRole.GoPartial(Comparison);
+            FieldBinder xTestApp = OrderedStage.SubtractRole.EmitEpilogue(Comparison);
             ChecksumSize.Event0 = xTestApp;
         }
 
@@ -1210,9 +1210,9 @@ namespace FlexCel.XlsAdapter
                     OrderedStage.Adaptor.Teardown(IsPinned);
                     return;
                 case 2:
-                    if (OrderedStage.Cres3.StaticEvents.CallFilters.h3afd4e0c73584368a0ef42f3ce351f21 == 0 && ChecksumSize.Event0 == null)
+                    if (OrderedStage.Cres3.StaticEvents.ChildValidator.h3afd4e0c73584368a0ef42f3ce351f21 == 0 && ChecksumSize.Event0 == null)
                     {
-                        OrderedStage.Cres3.StaticEvents.CallFilters.Teardown(IsPinned);
+                        OrderedStage.Cres3.StaticEvents.ChildValidator.Teardown(IsPinned);
                         return;
                     }
                     break;
@@ -1263,7 +1263,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.Sharded = (GeoNearHits)OpenFileImpl.GenerateNewId();
+                ChecksumSize.Event0.Event5.Sharded = (GeoNearHits)OpenFileImpl.GenerateNewId();
             }
             else
             {

@@ -605,7 +605,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void DetectLoops(byte[] DequeueCount)
         {
-            OrMatcher C = DequeueCount.DeleteIfExists();
+            OrMatcher C = new OrMatcher();
+            C.OptionFlags = FlexCel.Core.LeafMFunc.FindMethodInfo(DequeueCount, 0);
             OrderedStage.DefaultUser.MachineKeyImpl = C;
             if (C.IncludesFilter)
             {
@@ -1201,7 +1202,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public void PathCulture(SkillException IsPinned)
 		{
-            switch (IsPinned.TestTwoInts())
+            switch (IsPinned.HitTestCore())
             {
                 case 0:
                     OrderedStage.Cres3.ServerTooBusy = IsPinned;

@@ -12,12 +12,12 @@ namespace FlexCel.XlsAdapter
         private int lastFormatIndex = -1;
         private Encoding lastEncoding;
 		private int[] defs;
-		[Borrower] private readonly CSharp718 theVersionD;
+		[Borrower] private readonly NulloResponse theVersionD;
 		#endregion
 
 		#region Constructors
 
-		public FilteringRule(CSharp718 AsBsonDocument)
+		public FilteringRule(NulloResponse AsBsonDocument)
 		{
 			lastFormatIndex = -1;
 			theVersionD = AsBsonDocument;
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
             if (defs == null)
             {
 				// Allocated on first use, when the number of formats in the file is known.
-				defs = new int[theVersionD.ILStart];
+				defs = new int[theVersionD.te516ed4f6b7b483c94efded039ff261b];
             }
 
             // An index outside the range gets charset 0, which callers treat as the file encoding.
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 
 
             bool isStyle;
-			int id = theVersionD.GetLinePoints(NameFullPath, out isStyle);
+			int id = theVersionD.GetUsedFields(NameFullPath, out isStyle);
 			
 			// Style entries are 1-based in GetStyle, so one is added to id.
 			TFlxFormat fm = isStyle ? Performers.GetStyle(id + 1) : Performers.GetFormat(id);

@@ -127,8 +127,10 @@ namespace FlexCel.XlsAdapter
         internal void TestFalseTrue(FakeTableIndex earlyReturnTests, EnumValues? siblingBranch)
         {
             int chartLayer = 0;
-            SetupExpression.Teardown(siblingBranch);
-            // The cache is set from siblingBranch directly, without a search.
+            // The cache is set from siblingBranch directly, without a search. A chart sheet is read
+            // with no record before it (NewLineFinder passes null), and then its CHART record comes
+            // from the stream and is looked up once the tree is read.
+            if (siblingBranch != null) SetupExpression.Teardown(siblingBranch);
             EnumExpr = siblingBranch;
 
             FooLayout currentPanel = SetupExpression;
@@ -197,6 +199,7 @@ namespace FlexCel.XlsAdapter
                 }
             } while (k != 4148 || chartLayer > 0);
 
+            if (EnumExpr == null) ListTest();
             peek.TestMapUInt16();
         }
         /// <summary>

@@ -392,7 +392,9 @@ namespace FlexCel.XlsAdapter
 				List<Model9> groups = ChartChildren<Model9>();
 				if (groups.Count == 0) return null;
 				ListBlobEntry props = SheetProperties;
-				bool automatic = props == null || !props.Bit4Clear;
+				// The plot area is placed by hand when SHTPROPS has bit 3 (manual plot area) set and
+				// bit 4 (always automatic) clear.
+				bool automatic = props == null || (props.StateField[0] & 0x08) == 0 || !props.Bit4Clear;
 				TChartPlotAreaPosition position = new TChartPlotAreaPosition(automatic, groups[0].RelativePosition, TChartLayoutTarget.Inner, false);
 				return CurvesEffect.Collect(Workbook, groups[0], position, automatic);
 			}
@@ -469,13 +471,28 @@ namespace FlexCel.XlsAdapter
 			CurvesEffect series = VisibleSeries()[index - 1];
 			List<CurvesEffect> all = AllSeries();
 			int position = all.IndexOf(series);
-			// The series that belong to this one go first, from the last, so the places of the
-			// others stay as they are until they are removed.
+
+			// The series and the ones that belong to it are removed from the last, so the places of
+			// the ones still to remove stay as they are.
+			List<int> removed = new List<int>();
 			for (int i = all.Count - 1; i >= 0; i--)
 			{
-				if (all[i].TestInt32RefId() == position) Chart.StartStopwatch(i);
+				if (i == position || all[i].TestInt32RefId() == position) removed.Add(i);
 			}
-			Chart.StartStopwatch(position);
+			foreach (int i in removed) Chart.StartStopwatch(i);
+
+			// The series left that belong to a series after a removed one (SERPARENT, 1-based) now
+			// find it one place earlier for each removed series before it.
+			for (int i = 0; i < all.Count; i++)
+			{
+				if (removed.Contains(i)) continue;
+				TypeConvertKey parent = all[i].NamedRegister1<TypeConvertKey>();
+				if (parent == null) continue;
+				int parentPos = parent.MapField() - 1;
+				int shift = 0;
+				foreach (int r in removed) if (r < parentPos) shift++;
+				if (shift > 0) FlexCel.Core.LeafMFunc.CreateIdMap(parent.StateField, 0, parentPos - shift + 1);
+			}
 		}
 
 		public override ChartSeries GetSeries(int index, bool getDefinitions, bool getValues, bool getOptions)
@@ -565,7 +582,7 @@ namespace FlexCel.XlsAdapter
 			if (cs < 1) return Result;
 			foreach (RootDialog text in ChartChildren<RootDialog>())
 			{
-				TDataLabel label = text.Test1744(Workbook, MonthMap, cs - 1, true, true, FontScale, Workbook.OneGig, false);
+				TDataLabel label = text.Test1744(Workbook, MonthMap, cs, true, true, FontScale, Workbook.OneGig, false);
 				if (label != null) Result.Add(label);
 			}
 			return Result;

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	[Alias("Object", "TSingleFormulaValue")]
-	internal sealed class CheckedExpr : LayerActions
+	internal sealed partial class CheckedExpr : LayerActions
 	{
 		internal int ExpiryDate;
 
@@ -812,11 +812,11 @@ namespace FlexCel.XlsAdapter
 			if (text != null && text.Length > 0)
 			{
 				double num = Convert.ToDouble(value, CultureInfo.CurrentCulture);
-				ExplicitBlock explicitBlock = new ExplicitBlock(CultureInfo.InvariantCulture, text);
+				FlexCel.Core.Attendee explicitBlock = new FlexCel.Core.Attendee(CultureInfo.InvariantCulture, text);
 				bool flag;
 				bool flag2;
 				bool flag3;
-				string testPlans = explicitBlock.GetTestPlans(num, out flag, out flag2, out flag3);
+				string testPlans = explicitBlock.EnableTracing(num, out flag, out flag2, out flag3);
 				// When flag3 is set, the unrounded value is kept.
 				if (flag3)
 				{

@@ -11,6 +11,15 @@ namespace FlexCel.XlsAdapter
 			StateField = stateField;
 			DoNotAllow = doNotAllow;
 		}
+
+		/// <summary>
+		/// The child records (SubExpr), under the name the text and legend records (RootDialog,
+		/// MyControl) read them by; null when the record has none.
+		/// </summary>
+		internal FooLayout FormatRead
+		{
+			get { return SubExpr; }
+		}
 	}
 	
 	internal class FormHelper: FieldReference

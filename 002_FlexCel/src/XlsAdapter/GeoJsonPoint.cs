@@ -56,6 +56,12 @@ namespace FlexCel.XlsAdapter
         internal int SkipCmpLStrA6 => GenericEnum(12);
         internal int X_PerfFactor => GenericEnum(18);
 
+        /// <summary>The length of the entries (the 32-bit value at 12), under the name the legend record reads it by.</summary>
+        internal long FileState => TryPeekAnyOf(12);
+
+        /// <summary>The kind of the entries (the word at 18), under the name the legend record reads it by.</summary>
+        internal int SubType => X_PerfFactor;
+
         /// <summary>
         /// Returns null unless the record is of kind 4 and its first entry at offset 20 has tag 46;
         /// only then is the byte at entry offset 4 read as the flag.

@@ -131,6 +131,17 @@ namespace FlexCel.XlsAdapter
 				return (short)GenericEnum(4);
 			}
 		}
+
+		#region Names the text record reads
+		/// <summary>What the text is linked to (TLinkOption: title, an axis title or a data label), the word at 0.</summary>
+		internal int LinkKind { get { return Word0; } }
+
+		/// <summary>The series a data label belongs to, the word at 2.</summary>
+		internal int SeriesIndex { get { return Word2; } }
+
+		/// <summary>The point a data label belongs to, the signed word at 4 (-1 for the whole series).</summary>
+		internal int OffsetFromStart { get { return SignedWord4; } }
+		#endregion
 	}
 	#endregion
 }

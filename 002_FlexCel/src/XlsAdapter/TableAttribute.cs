@@ -56,6 +56,11 @@ namespace FlexCel.XlsAdapter
 		OperatorRecord = LoadFileFn.HandlerBMock, // 0x1060
 		CategoryScaleRecord = LoadFileFn.INTERR, // 0x1062
 		SasTableName = LoadFileFn.ChildTokens, // 0x1066
+		Base64LineSize = LoadFileFn.Minimize, // 0x1032, the frame the text record (RootDialog) reads
+		RightParen = LoadFileFn.MockFactory, // 0x1027, the link of a text to the chart
+		HTBOTTOMLEFT = LoadFileFn.NextTask, // 0x086B, the extended contents of a data label
+		FindStore = LoadFileFn.FirstToSecond, // 0x1051, the formula of a text or series
+		NoProxy = LoadFileFn.ParsedFiles, // 0x1050, the rich text runs of a text
 		DrawingGroup = 0x00EB, // the drawing group of the sheets' objects (MSODRAWINGGROUP)
 		MovableWidth = 0x0866 // the drawing group of the header and footer images (HFPicture)
 	}

@@ -31,6 +31,17 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Creates the options of a fill of an xls chart as its records keep it: one colour and the
+		/// pattern number of the AREAFORMAT record (0 for no fill, 1 for a solid fill).
+		/// </summary>
+		/// <param name="aFgColor">Color of the fill.</param>
+		/// <param name="aPattern">Pattern number of the fill.</param>
+		public ChartFillOptions(Color aFgColor, int aPattern)
+			: this(aFgColor, aFgColor, (TChartPatternStyle)aPattern)
+		{
+		}
+
+		/// <summary>
 		/// Fill to use (xlsx charts). Null for the automatic fill.
 		/// </summary>
 		public TShapeFill Fill { get; set; }

@@ -38,6 +38,19 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Creates the fill options of a series of an xls chart as its AREAFORMAT record keeps them:
+		/// one colour, the pattern number (0 for no fill, 1 for solid) and the flags.
+		/// </summary>
+		/// <param name="aFgColor">Color of the fill.</param>
+		/// <param name="aPattern">Pattern number of the fill.</param>
+		/// <param name="aAutomaticColors">If true, the colors are chosen automatically.</param>
+		/// <param name="aInvertNegativeValues">If true, negative values are drawn with the colors swapped.</param>
+		public ChartSeriesFillOptions(Color aFgColor, int aPattern, bool aAutomaticColors, bool aInvertNegativeValues)
+			: this(aFgColor, aFgColor, (TChartPatternStyle)aPattern, aAutomaticColors, aInvertNegativeValues)
+		{
+		}
+
+		/// <summary>
 		/// Fill used for negative values when <see cref="InvertNegativeValues"/> is true.
 		/// </summary>
 		public TShapeFill InvertedFill { get; set; }

@@ -65,6 +65,33 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		#region Names the chart records read
+		// The AREAFORMAT record: foreground colour (0), background colour (4), pattern (8), flags
+		// (10: automatic colours 0x1, inverted for negative values 0x2), as the frame, series and
+		// wall readers (AllQualifier, CurvesEffect, RuntimeOS) read them.
+
+		/// <summary>The foreground colour, 0x00BBGGRR.</summary>
+		internal int xea34bb990b2346c4ae2a5a7908205498 { get { return BackendSchema; } }
+
+		/// <summary>The foreground colour, 0x00BBGGRR, under the name the wall reader uses.</summary>
+		internal int FillPattern { get { return BackendSchema; } }
+
+		/// <summary>The background colour, 0x00BBGGRR.</summary>
+		internal int n8b52d721a1c940cc94b31f7ec2cbca93 { get { return WordFixed; } }
+
+		/// <summary>The fill pattern (0 none, 1 solid).</summary>
+		internal int naea42aa0012a42728fb38aa7ae2091e2 { get { return SubscriptContext; } }
+
+		/// <summary>The fill pattern (0 none, 1 solid), under the name the wall reader uses.</summary>
+		internal int AutoColor { get { return SubscriptContext; } }
+
+		/// <summary>The flags word at 10.</summary>
+		internal int q8e83037bafd743e3bb8498e5ca9a6efc { get { return RowStruct; } }
+
+		/// <summary>Bit 0x2 of the flags, which a frame reads as its rounded corners.</summary>
+		internal bool n98856c5aeba64ff99532613d31ede4d5 { get { return HelperConnection; } }
+		#endregion
+
 		
 	}
 }

@@ -20,6 +20,24 @@ namespace FlexCel.XlsAdapter
 		{
 			get { return SubExpr; }
 		}
+
+		/// <summary>
+		/// The index of the last child record of type T, or -1 when there is none.
+		/// </summary>
+		internal int TryInsertData<T>() where T : RouteParameter
+		{
+			if (SubExpr == null) return -1;
+			return SubExpr.ShortAndInt<T>();
+		}
+
+		/// <summary>
+		/// The child records of type T, in the order of the list; an empty list when there are none.
+		/// </summary>
+		internal System.Collections.Generic.List<T> SortDescending<T>() where T : RouteParameter
+		{
+			if (SubExpr == null) return new System.Collections.Generic.List<T>();
+			return SubExpr.ToStreamHead<T>();
+		}
 	}
 	
 	internal class FormHelper: FieldReference

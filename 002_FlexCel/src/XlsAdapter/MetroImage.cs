@@ -19,5 +19,11 @@ namespace FlexCel.XlsAdapter
 				return GenericEnum(0);
 			}
 		}
+
+		/// <summary>
+		/// The SERFMT flags word at 0 (smoothed line 0x1, 3D bubbles 0x2, shadow 0x4), under the name
+		/// the series reader uses.
+		/// </summary>
+		internal int a07c7d3c7370b474c8e4cc8e44c5c8e42 { get { return ValidationSymbol; } }
 	}
 }

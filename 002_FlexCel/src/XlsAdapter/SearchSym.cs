@@ -20,5 +20,8 @@ namespace FlexCel.XlsAdapter
 				return GenericEnum(0);
 			}
 		}
+
+		/// <summary>How far the slice is exploded (the PIEFORMAT word at 0), under the name the series reader uses.</summary>
+		internal int oa0a0fbd09c5d40d18796099e63591f7a { get { return NumOfEnvelopedSlots; } }
 	}
 }

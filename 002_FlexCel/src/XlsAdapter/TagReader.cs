@@ -54,5 +54,8 @@ namespace FlexCel.XlsAdapter
 
 			return new TLegendEntryOptions(Draw3DVarying, getEntry);
 		}
+
+		/// <summary>The legend entry the exception is for (the signed word at 0), under the name the series reader uses.</summary>
+		internal int vb6598513ccb6477ba2aa7ea94771beb5 { get { return IdSheet; } }
 	}
 }

@@ -70,5 +70,22 @@ namespace FlexCel.XlsAdapter
 		{
 			return new ChartLineOptions(new TShapeLine(true, new TLineStyle(new TSolidFill((TDrawingColor)RouteParameter.PushEach(TextColor)), 12700, null, null, null, TLineDashing.Solid, null, null, null, null)));
 		}
+
+		#region Names the series reader uses
+		// The MARKERFORMAT record: border colour (0), interior colour (4), marker type (8), flags
+		// (10: automatic 0x1, no interior 0x10, no border 0x20), size (16), as CurvesEffect reads them.
+
+		/// <summary>The flags word at 10.</summary>
+		internal int ofa5b602a67c949daa55ab1a15a19b89d { get { return ShadowPattern; } }
+
+		/// <summary>The interior colour, 0x00BBGGRR.</summary>
+		internal int xf97fd86e5e6842e2ba7546483e692a6c { get { return FrameColor; } }
+
+		/// <summary>The marker type (TChartMarkerType).</summary>
+		internal int c79e904fda22c4cd4af5b80dac73e8e78 { get { return FrameStyle; } }
+
+		/// <summary>The marker size.</summary>
+		internal int r1f37d2fe69074353ade52b9540353ddb { get { return Advance; } }
+		#endregion
 	}
 }

@@ -44,5 +44,22 @@ namespace FlexCel.XlsAdapter
 				return GenericEnum(4);
 			}
 		}
+
+		#region Names the series readers use
+		// The DATAFORMAT record: point (0, -1 for the whole series), series index (2), series
+		// number (4).
+
+		/// <summary>The point the format is for, -1 for the whole series.</summary>
+		internal int ud9d5744b021f4bd9ae2f5425981eb99f { get { return BubbleScale; } }
+
+		/// <summary>The index of the series.</summary>
+		internal int k31b98f1323ed433ca61e8a89bbc82cd8 { get { return AccessibilityCheck; } }
+
+		/// <summary>The number of the series (its place in the legend).</summary>
+		internal int v53a16123f26345d39eb5d6b9d5eb9cd9 { get { return CachedFormula; } }
+
+		/// <summary>The index of the series, which RuntimeOS lowers when a series before it is removed.</summary>
+		internal int SectionIndex { get { return AccessibilityCheck; } set { AccessibilityCheck = value; } }
+		#endregion
 	}
 }

@@ -1,0 +1,26 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// What the shape properties of an axis (SHAPEPROPSSTREAM record, CacheOptions.TestQueryNotIn)
+	/// format, from the object context word of the record, as RuntimeOS reads the axes and walls.
+	/// This enum shares its name with the generic record list BlockContext&lt;T&gt; (BlockContext.cs),
+	/// a different type.
+	/// </summary>
+	internal enum BlockContext
+	{
+		/// <summary>The axis line (context 0).</summary>
+		SigLock = 0,
+
+		/// <summary>The major gridlines (context 1).</summary>
+		CommentFailed = 1,
+
+		/// <summary>The minor gridlines (context 2).</summary>
+		RecoverField = 2,
+
+		/// <summary>The walls or the floor (context 3).</summary>
+		DisposedPool = 3,
+
+		/// <summary>Any other context.</summary>
+		BlobElement
+	}
+}

@@ -20,5 +20,12 @@ namespace FlexCel.XlsAdapter
 				return GenericEnum(0);
 			}
 		}
+
+		#region Names the chart reader (RuntimeOS) uses
+		// The AXISLINE record: which line the next LINEFORMAT formats, at 0.
+
+		/// <summary>0 the axis, 1 the major gridlines, 2 the minor gridlines, 3 the walls or floor.</summary>
+		internal int AxisLineType { get { return IdSheet; } }
+		#endregion
 	}
 }

@@ -128,5 +128,12 @@ namespace FlexCel.XlsAdapter
 			return new ChartSeriesLineOptions(new TShapeLine(TypeThumb != TChartLineStyle.None, new TLineStyle(new TSolidFill((TDrawingColor)RouteParameter.PushEach(LineColor)), LineWeightF, null, null, null, OnEnter1(TypeThumb), null, null, null, null)), (ValidatedSummary & 0x1) != 0);
 		}
 
+
+		#region Names the chart reader (RuntimeOS) uses
+		// The LINEFORMAT record: the flags at 8 (automatic 0x1, axis shown 0x4).
+
+		/// <summary>The flags word.</summary>
+		internal int Flags { get { return ValidatedSummary; } }
+		#endregion
 	}
 }

@@ -107,5 +107,33 @@ namespace FlexCel.XlsAdapter
 		}
 	}
     #endregion
+
+		#region Names the chart reader (RuntimeOS) uses
+		// The AXCEXT record: minimum (0), maximum (2), major unit (4) and its time unit (6), minor unit (8) and its time unit (10), base time unit (12), options (16).
+
+		/// <summary>The minimum category.</summary>
+		internal int Min { get { return ChartLayoutX; } }
+
+		/// <summary>The maximum category.</summary>
+		internal int Max { get { return ChartLayoutY; } }
+
+		/// <summary>The major unit.</summary>
+		internal int MajorValue { get { return ChartLayoutW; } }
+
+		/// <summary>The time unit of the major unit (TDateUnits).</summary>
+		internal int MajorUnit { get { return ChartLayoutH; } }
+
+		/// <summary>The minor unit.</summary>
+		internal int MinorValue { get { return ChartOffsetX; } }
+
+		/// <summary>The time unit of the minor unit (TDateUnits).</summary>
+		internal int MinorUnit { get { return ChartOffsetY; } }
+
+		/// <summary>The base time unit (TDateUnits).</summary>
+		internal int BaseUnit { get { return ChartWidth; } }
+
+		/// <summary>Which of the values above are automatic (TCategoryAxisOptions).</summary>
+		internal int Options { get { return ItemOwner; } }
+		#endregion
 	}
 }

@@ -41,5 +41,21 @@ namespace FlexCel.XlsAdapter
 				return GenericEnum(6);
 			}
 		}
+
+		#region Names the chart reader (RuntimeOS) uses
+		// The CATSERRANGE record: crossing category (0), label frequency (2), tick frequency (4), flags (6).
+
+		/// <summary>The category where the value axis crosses.</summary>
+		internal int CrossCategory { get { return IdSheet; } }
+
+		/// <summary>How many categories between labels.</summary>
+		internal int LabelFrequency { get { return OdMove; } }
+
+		/// <summary>How many categories between tick marks.</summary>
+		internal int TickFrequency { get { return AssertFalse; } }
+
+		/// <summary>The flags: value axis between categories 0x1, at the last category 0x2, categories reversed 0x4.</summary>
+		internal int Flags { get { return Folder; } }
+		#endregion
 	}
 }

@@ -54,5 +54,27 @@ namespace FlexCel.XlsAdapter
 				return GenericEnum(28);
 			}
 		}
+
+		#region Names the chart reader (RuntimeOS) uses
+		// The TICK record: major (0) and minor (1) tick marks, label position (2), background mode (3), label colour (4), rotation (28).
+
+		/// <summary>The major tick marks (TTickType).</summary>
+		internal int MajorTickType { get { return ValSize; } }
+
+		/// <summary>The minor tick marks (TTickType).</summary>
+		internal int MinorTickType { get { return ExtSize; } }
+
+		/// <summary>Where the labels go (TAxisLabelPosition).</summary>
+		internal int LabelPosition { get { return KeySize; } }
+
+		/// <summary>The background of the labels (TBackgroundMode).</summary>
+		internal int BackgroundMode { get { return EqExpr; } }
+
+		/// <summary>The colour of the labels, 0x00BBGGRR.</summary>
+		internal long LabelColor { get { return CompatibilityAssign; } }
+
+		/// <summary>The rotation of the labels.</summary>
+		internal int Rotation { get { return IdSheet; } }
+		#endregion
 	}
 }

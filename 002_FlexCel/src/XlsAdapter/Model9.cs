@@ -36,5 +36,12 @@ namespace FlexCel.XlsAdapter
 }
         #endregion
         #endregion
+
+		#region Names the chart reader (RuntimeOS) uses
+		// The AXISPARENT record: the axis group at 0 (0 primary, 1 secondary).
+
+		/// <summary>The axis group.</summary>
+		internal int AxisGroup { get { return SizeCell; } }
+		#endregion
 	}
 }

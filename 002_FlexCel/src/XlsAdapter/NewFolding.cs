@@ -34,6 +34,15 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The bytes the records of the tree take in the stream (snapshot), under the name the chart
+		/// (RuntimeOS.BehaviorToEnd) reads it by.
+		/// </summary>
+		internal long Weight
+		{
+			get { return snapshot; }
+		}
+
+		/// <summary>
 		/// After the base insert, row records and text records are also added to the matching
 		/// buffer. Other items only go into the tree.
 		/// </summary>

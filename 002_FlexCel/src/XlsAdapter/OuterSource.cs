@@ -60,5 +60,27 @@ namespace FlexCel.XlsAdapter
             } 
         }
 		#endregion
+
+		#region Names the chart reader (RuntimeOS) uses
+		// The VALUERANGE record: minimum (0), maximum (8), major unit (16), minor unit (24), crossing value (32), options (40).
+
+		/// <summary>The minimum value.</summary>
+		internal double Min { get { return MinX; } }
+
+		/// <summary>The maximum value.</summary>
+		internal double Max { get { return MaxY; } }
+
+		/// <summary>The major unit.</summary>
+		internal double MajorValue { get { return MaxX; } }
+
+		/// <summary>The minor unit.</summary>
+		internal double MinorValue { get { return MinY; } }
+
+		/// <summary>Where the other axis crosses.</summary>
+		internal double CrossValue { get { return Height; } }
+
+		/// <summary>Which of the values above are automatic, and the scale options (TValueAxisOptions).</summary>
+		internal int Options { get { return SliderPosition; } }
+		#endregion
 	}
 }

@@ -5,7 +5,6 @@ using FlexCel.Core;
 using System.Collections.Generic;
 using FlexCel.Render;
 using System.Globalization;
-using System.Buffers.Text;
 
 namespace FlexCel.XlsAdapter
 {
@@ -590,7 +589,7 @@ namespace FlexCel.XlsAdapter
                                         (TDateUnits)axis.MajorUnit, axis.MinorValue,
                                         (TDateUnits)axis.MinorUnit, (TDateUnits)axis.BaseUnit, labelFrequency,
                                         (TCategoryAxisOptions)axis.Options, font, format, directFormat, lineOptions, tickOptions, rangeOptions,
-                                        null, TChartAxisPos.Bottom, 100.0, 10.0);
+                                        null, TChartAxisPos.Bottom, 100, 10.0);
                                 }
                                 else if (valueAxis != null)
                                 {

@@ -27,5 +27,12 @@ namespace FlexCel.XlsAdapter
             }
 		#endregion
         #endregion
+
+		#region Names the chart reader (RuntimeOS) uses
+		// The AXIS record: the kind of axis at 0.
+
+		/// <summary>The kind of axis (TAxisType: category, value or series).</summary>
+		internal int AxisType { get { return Mode; } }
+		#endregion
 	}
 }

@@ -31,6 +31,15 @@ namespace FlexCel.XlsAdapter
 		}
 		
 
+		/// <summary>
+		/// The font the FBI record scales (the word at 8), under the name the chart reader (RuntimeOS)
+		/// reads it by.
+		/// </summary>
+		internal int OperatorIndex
+		{
+			get { return ItemIndex; }
+		}
+
 		internal override XshdColor RenameProject(TypeManager activeCell, OAuthWorkflow oAuthWorkflow)
 		{
          OpType ret = (OpType)base.RenameProject(activeCell, oAuthWorkflow);

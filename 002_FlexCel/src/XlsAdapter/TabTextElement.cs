@@ -37,6 +37,13 @@ namespace FlexCel.XlsAdapter
             return fr;
         }
         #endregion
+
+		#region Names the chart reader (RuntimeOS) uses
+		// The IFMTRECORD record: the number format index at 0.
+
+		/// <summary>The number format of the axis labels.</summary>
+		internal int FormatIndex { get { return StringIndex; } }
+		#endregion
     }
 
 }

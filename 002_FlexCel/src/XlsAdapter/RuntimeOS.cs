@@ -5,7 +5,6 @@ using FlexCel.Core;
 using System.Collections.Generic;
 using FlexCel.Render;
 using System.Globalization;
-using System.Buffers.Text;
 
 namespace FlexCel.XlsAdapter
 {
@@ -127,8 +126,10 @@ namespace FlexCel.XlsAdapter
         internal void TestFalseTrue(FakeTableIndex earlyReturnTests, EnumValues? siblingBranch)
         {
             int chartLayer = 0;
-            SetupExpression.Teardown(siblingBranch);
-            // The cache is set from siblingBranch directly, without a search.
+            // The cache is set from siblingBranch directly, without a search. A chart sheet is read
+            // with no record before it (NewLineFinder passes null), and then its CHART record comes
+            // from the stream and is looked up once the tree is read.
+            if (siblingBranch != null) SetupExpression.Teardown(siblingBranch);
             EnumExpr = siblingBranch;
 
             FooLayout currentPanel = SetupExpression;
@@ -197,6 +198,7 @@ namespace FlexCel.XlsAdapter
                 }
             } while (k != 4148 || chartLayer > 0);
 
+            if (EnumExpr == null) ListTest();
             peek.TestMapUInt16();
         }
         /// <summary>
@@ -587,7 +589,7 @@ namespace FlexCel.XlsAdapter
                                         (TDateUnits)axis.MajorUnit, axis.MinorValue,
                                         (TDateUnits)axis.MinorUnit, (TDateUnits)axis.BaseUnit, labelFrequency,
                                         (TCategoryAxisOptions)axis.Options, font, format, directFormat, lineOptions, tickOptions, rangeOptions,
-                                        null, TChartAxisPos.Bottom, 100.0, 10.0);
+                                        null, TChartAxisPos.Bottom, 100, 10.0);
                                 }
                                 else if (valueAxis != null)
                                 {

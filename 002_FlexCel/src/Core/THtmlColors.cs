@@ -19,6 +19,17 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Returns a color of a workbook as "#RRGGBB", with theme, indexed and automatic colors resolved
+		/// through the workbook's palette and theme.
+		/// </summary>
+		/// <param name="xls">Workbook the color belongs to.</param>
+		/// <param name="color">Color to write.</param>
+		internal static string OnIconChanged(ExcelFile xls, TExcelColor color)
+		{
+			return GetColor(color.ToColor(xls));
+		}
+
+		/// <summary>
 		/// Reads the color of a "&amp;K" code of a page header or footer, with <paramref name="pos"/> at the K, and leaves
 		/// <paramref name="pos"/> after the code. The color is either six hex digits RRGGBB ("&amp;KFF0000" is red) or a theme color:
 		/// two digits of theme index, a sign and three digits of tint in percent ("&amp;K04+050" is Accent1 lightened by 50%).

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The index of a set of ranges (<see cref="GacEntry{T}"/>) that answers which of them hold a cell
+	/// or lie in an area. It keeps the ranges in the order they were added and looks through all of
+	/// them for each question.
+	/// </summary>
+	internal class RealOutput<T> where T : CloudPageBlob
+	{
+		private readonly List<T> Items = new List<T>();
+
+		internal RealOutput(T item)
+		{
+			Items.Add(item);
+		}
+
+		/// <summary>
+		/// Adds item to the index and returns the index that holds it (this one).
+		/// </summary>
+		internal RealOutput<T> ForbiddenIfNot(T item)
+		{
+			Items.Add(item);
+			return this;
+		}
+
+		/// <summary>
+		/// The ranges that hold the cell (row, col) (0 based), in the order they were added; found is the
+		/// last of them (the one added last wins where ranges overlap), or null when none holds it.
+		/// </summary>
+		internal List<T> GoHome(int row, int col, out CloudPageBlob found)
+		{
+			found = null;
+			List<T> result = new List<T>();
+			for (int i = 0; i < Items.Count; i++)
+			{
+				T item = Items[i];
+				if (item.XmlAttribute <= row && item.ValidationUrl >= row && item.MinValue <= col && item.PoolDisposed >= col)
+				{
+					result.Add(item);
+					found = item;
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Calls action for each range in the area from (top, left) to (bottom, right) (0 based): with
+		/// whollyInside the ranges that lie wholly inside it, else those that touch it. The ranges are
+		/// taken before the first call, so action may add ranges to the set the index was made from.
+		/// </summary>
+		internal void UpdateContent(int top, int left, int bottom, int right, bool whollyInside, Action<T> action)
+		{
+			T[] items = Items.ToArray();
+			for (int i = 0; i < items.Length; i++)
+			{
+				T item = items[i];
+				bool take = whollyInside
+					? item.XmlAttribute >= top && item.ValidationUrl <= bottom && item.MinValue >= left && item.PoolDisposed <= right
+					: item.XmlAttribute <= bottom && item.ValidationUrl >= top && item.MinValue <= right && item.PoolDisposed >= left;
+				if (take) action(item);
+			}
+		}
+	}
+}

@@ -264,7 +264,10 @@ namespace FlexCel.XlsAdapter
 	{
 		internal HttpSend() : base(0) { }
 
-		internal override int f79c308431bb649f085f6489ea5444345
+		/// <summary>
+		/// The mode the notes of a row are written with (0; the rows of cells use 1).
+		/// </summary>
+		internal override int MinSizeOfCluster
 		{
 			get { return 0; }
 		}

@@ -48,7 +48,6 @@ internal partial class IndexOrder
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
 		if (!LeafFieldList.ReadUnicode(124226, out ElementTypes)) ElementTypes = new LeafFieldList();
 		TimeSpanField = new FlexCel.Core.CustomNonce();
-		StateBlocked = new AlbumCase();
 		WriteFloat = new AlbumCase();
 		t3e1d0843a56e484faed8273c45e68680 = new ObjectPool();
 	}
@@ -250,7 +249,8 @@ internal partial class IndexOrder
 	/// (its theme version, and the file format that version gives).
 	/// </summary>
 	internal TTheme q7d2381fbd90146a6add6a330e2233c0e => ElementTypes.ForwardReader;
-	internal AlbumCase StateBlocked;
+	/// <summary>The table styles: the TABLESTYLES record and the TABLESTYLE and TABLESTYLEELEMENT records that follow it, kept as read.</summary>
+	internal readonly TextLayer StateBlocked = new TextLayer();
 	internal AlbumCase WriteFloat;
 
 	/// <summary>The pivot caches of the workbook, and those of its x14 and x15 extensions.</summary>

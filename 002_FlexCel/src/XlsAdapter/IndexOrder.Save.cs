@@ -1,0 +1,391 @@
+namespace FlexCel.XlsAdapter;
+
+using System;
+using FlexCel.Core;
+
+/// <summary>
+/// The global section of an xls file as this data writes it: the workbook-wide records in the order
+/// that BIFF8 gives them (begin record, file access, protection, windows, workbook options, fonts,
+/// number formats, cell formats, styles, sheet list, references, names, drawing groups, shared strings,
+/// the extension records and the end record), and the number of bytes they take, which places the
+/// streams of the sheets after them.
+/// </summary>
+internal partial class IndexOrder
+{
+	#region Record ids
+	private const int TemplateRecordId = 0x0060;
+	private const int BackupRecordId = 0x0040;
+	private const int HideObjRecordId = 0x008D;
+	private const int Date1904RecordId = 0x0022;
+	private const int PrecisionRecordId = 0x000E;
+	private const int RefreshAllRecordId = 0x01B7;
+	private const int UsesElfsRecordId = 0x0160;
+	private const int XfCrcRecordId = 0x087C;
+
+	/// <summary>
+	/// Bytes a record of one 16-bit value takes: the 4-byte header and the value.
+	/// </summary>
+	private const int FlagRecordSize = 6;
+
+	/// <summary>
+	/// Bytes the XFCRC record takes: the header, the 12-byte future record header, 2 reserved bytes,
+	/// the count of XF records and the checksum.
+	/// </summary>
+	private const int XfCrcRecordSize = 4 + 20;
+
+	/// <summary>
+	/// Bytes an XF record takes.
+	/// </summary>
+	private const int XfRecordSize = 24;
+
+	/// <summary>
+	/// The XF index that Excel gives the default cell format: the 15 places before it hold styles.
+	/// </summary>
+	private const int DefaultCellXfPosition = 15;
+	#endregion
+
+	#region Whole workbook
+	/// <summary>
+	/// Bytes that <see cref="Setting"/> writes. sortedStrings is the flag the shared string table is
+	/// written with (the save data's BodyResult); encryption is the cipher of the file, whose FILEPASS
+	/// record goes after the begin record.
+	/// </summary>
+	internal long ApplyTo(CV_real encryption, bool sortedStrings)
+	{
+		return RecordsSize(encryption, sortedStrings, -1);
+	}
+
+	/// <summary>
+	/// Writes the global section of the workbook, with every sheet in the sheet list.
+	/// </summary>
+	internal void Setting(LeafAlias writer, MvxApplicable data)
+	{
+		WriteRecords(writer, data, -1);
+	}
+
+	/// <summary>
+	/// Bytes that <see cref="ObjectEvents"/> writes for the sheet sheetIndex alone. The range does not
+	/// change the global section.
+	/// </summary>
+	internal long SetupContent(int sheetIndex, TXlsCellRange range, CV_real encryption, bool sortedStrings)
+	{
+		return RecordsSize(encryption, sortedStrings, sheetIndex);
+	}
+
+	/// <summary>
+	/// Writes the global section of a file that holds only the sheet sheetIndex: its entry is the only
+	/// one in the sheet list, and the windows show it as the active and first tab while they are written.
+	/// </summary>
+	internal void ObjectEvents(LeafAlias writer, MvxApplicable data, int sheetIndex, TXlsCellRange range)
+	{
+		int[] active = new int[ClauseHandlers.Length];
+		int[] firstTab = new int[ClauseHandlers.Length];
+		for (int i = 0; i < ClauseHandlers.Length; i++)
+		{
+			active[i] = ClauseHandlers[i].ActiveSheet;
+			firstTab[i] = ClauseHandlers[i].FirstVisibleTab;
+			ClauseHandlers[i].ActiveSheet = 0;
+			ClauseHandlers[i].FirstVisibleTab = 0;
+		}
+		try
+		{
+			WriteRecords(writer, data, sheetIndex);
+		}
+		finally
+		{
+			for (int i = 0; i < ClauseHandlers.Length; i++)
+			{
+				ClauseHandlers[i].ActiveSheet = active[i];
+				ClauseHandlers[i].FirstVisibleTab = firstTab[i];
+			}
+		}
+	}
+
+	/// <summary>
+	/// Makes the data ready to be written: the begin and end records, a window and a font when they are
+	/// missing, and the formats pointing at single copies of equal borders and fills.
+	/// </summary>
+	internal void ToNullableType()
+	{
+		ReadStream(true);
+		CtorBadXri();
+	}
+	#endregion
+
+	#region Writing
+	/// <summary>
+	/// Writes the records; onlySheet is the one sheet of the sheet list that is written, or -1 for all.
+	/// Each part here has its size counted in <see cref="RecordsSize"/>, in the same order.
+	/// </summary>
+	private void WriteRecords(LeafAlias writer, MvxApplicable data, int onlySheet)
+	{
+		if (k23234df6a00049d59619bdab6c99a5ba == null || CanShutdown == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
+
+		// The style formats are written first, with the default cell format at place 15: the styles
+		// record and the parents of the cell formats find them through this map, and the cells through
+		// the count of places added before the cell formats (MvxApplicable.WriteRID).
+		data.FileContents = StyleXfPositions();
+		data.TheTuple[0] = PaddingStyleXfs;
+
+		k23234df6a00049d59619bdab6c99a5ba.UpdateTrigger(writer, data, 0);
+		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.CommandStore);
+		CV_real encryption = writer.Encryption;
+		if (encryption != null && encryption.ShowToDo != null)
+		{
+			// The FILEPASS record itself is never encrypted.
+			byte[] filePass = encryption.ShowToDo.CollectNodes();
+			writer.SetEventProps(filePass, filePass.Length);
+		}
+		if (wd9b533dfb6c1435190b5dfb0ec75e7a1) writer.MakeVariable(TemplateRecordId, 0);
+		ubf92da9c2a064f46a7c7ab52a460352f.Mappings.SimpleType(writer, data, 0);
+		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.HashVal);
+		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.Impulse);
+		WriteRecord(writer, data, SizeElement);
+		IsValidCss.SimpleType(writer, data, 0);
+		WriteRecord(writer, data, HEADER);
+		if (onlySheet < 0) y20fb6cefc1e447b1ac9d2c6dff5049c1.InternalDrop(writer);
+		WriteRecord(writer, data, IsClosed);
+		WriteRecord(writer, data, StdOutWriter);
+		WriteRecord(writer, data, StartIndex);
+
+		d9f112f7b3848487fb23839572bb42e72.ParseAstType(writer, data);
+		for (int i = 0; i < ClauseHandlers.Length; i++) WriteRecord(writer, data, ClauseHandlers[i]);
+		WriteFlag(writer, BackupRecordId, AnyOperand ? 1 : 0);
+		WriteFlag(writer, HideObjRecordId, (int)TableNameRegex);
+		WriteFlag(writer, Date1904RecordId, MarshalAs ? 1 : 0);
+		WriteFlag(writer, PrecisionRecordId, ColumnStrProp1 ? 0 : 1);
+		WriteFlag(writer, RefreshAllRecordId, Isinst ? 1 : 0);
+		WriteRecord(writer, data, Changed);
+		WriteRecord(writer, data, BtnClose);
+
+		WriteFormatting(writer, data);
+
+		CommandText.SimpleType(writer, data, 0);
+		JobName.SimpleType(writer, data, 0);
+		WriteFlag(writer, UsesElfsRecordId, IdName ? 1 : 0);
+		if (onlySheet < 0) y20fb6cefc1e447b1ac9d2c6dff5049c1.SetTitle(writer, data);
+		else y20fb6cefc1e447b1ac9d2c6dff5049c1.OnDeleteLine(writer, data, onlySheet);
+		WriteRecord(writer, data, AllAccess);
+		WriteRecord(writer, data, ThreadExecutor);
+		WriteRecord(writer, data, Attempt2);
+		_sheetDictionary.GetActualType(writer, data);
+		Names.SimpleType(writer, data, 0);
+		WriteRecord(writer, data, ClearOne);
+		HeaderDrawingGroup.CompleteInterval(writer, data);
+		DrawingGroup.CompleteInterval(writer, data);
+		fbd09b31a49ec455e9cc30bcec2c1b76c.ResolveAlias(writer, data);
+
+		BindingCreator.SimpleType(writer, data, 0);
+		WriteRecord(writer, data, Hierarchy);
+		WriteRecord(writer, data, DumpResponse2);
+		SpacePaths.SimpleType(writer, data, 0);
+		DefaultSchema.SimpleType(writer, data, 0);
+		CommitStampEnd.SimpleType(writer, data, 0);
+		RoomType.SimpleType(writer, data, 0);
+		WriteRecord(writer, data, ElementTypes);
+		WriteRecord(writer, data, LabelWidth);
+		WriteRecord(writer, data, Continuous);
+		WriteRecord(writer, data, GenericFailure);
+		CanShutdown.UpdateTrigger(writer, data, 0);
+	}
+
+	/// <summary>
+	/// The fonts, number formats, cell formats with their checksum and extensions, differential formats,
+	/// styles, table styles, palette and client colors.
+	/// </summary>
+	private void WriteFormatting(LeafAlias writer, MvxApplicable data)
+	{
+		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) x91e85804bfc34ef987f68cd61f21e99f[i].UpdateTrigger(writer, data, 0);
+		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) WriteRecord(writer, data, x553f851de2e0419b90221a7849eb66d3[i]);
+
+		uint checksum = 0;
+		int[] styleMap = data.FileContents;
+		for (int place = 0; place < XfCount; place++)
+		{
+			SimpleJson xf = XfAt(place);
+			if (xf == null) SimpleJson.AssertArgument(writer, ref checksum);
+			else xf.Substitute3(writer, data, 0, styleMap, ref checksum);
+		}
+
+		if (HasXfExtensions())
+		{
+			writer.MakeVariable(XfCrcRecordId, XfCrcRecordSize - 4);
+			writer.ExpandNodes(XfCrcRecordId);
+			writer.CreatePush(new byte[10], 10);
+			writer.ExpandNodes(0);
+			writer.ExpandNodes(checked((ushort)XfCount));
+			writer.SetReadRole(checksum);
+
+			for (int place = 0; place < XfCount; place++)
+			{
+				SimpleJson xf = XfAt(place);
+				if (NeedsXfExtension(xf)) xf.GetArea(place, writer, data);
+			}
+		}
+
+		bbd9ee7515c1646ecb777d518a9f9a49a.SimpleType(writer, data, 0);
+		m120d6e2bb2c249b8899a1f9957758b9c.SimpleType(writer, data, 0);
+		StateBlocked.SimpleType(writer, data, 0);
+		WriteRecord(writer, data, PositionEvent);
+		WriteRecord(writer, data, LastRealChar);
+	}
+
+	private static void WriteRecord(LeafAlias writer, MvxApplicable data, XshdColor record)
+	{
+		if (record != null) record.UpdateTrigger(writer, data, 0);
+	}
+
+	private static void WriteFlag(LeafAlias writer, int recordId, int value)
+	{
+		writer.MakeVariable(checked((ushort)recordId), 2);
+		writer.ExpandNodes(checked((ushort)value));
+	}
+	#endregion
+
+	#region Sizes
+	/// <summary>
+	/// Bytes of the records that <see cref="WriteRecords"/> writes, part by part.
+	/// </summary>
+	private long RecordsSize(CV_real encryption, bool sortedStrings, int onlySheet)
+	{
+		if (k23234df6a00049d59619bdab6c99a5ba == null || CanShutdown == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
+
+		long Result = k23234df6a00049d59619bdab6c99a5ba.GetPrevNode();
+		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.CommandStore);
+		if (encryption != null && encryption.ShowToDo != null) Result += encryption.ShowToDo.BuildMessage();
+		if (wd9b533dfb6c1435190b5dfb0ec75e7a1) Result += 4;
+		Result += ubf92da9c2a064f46a7c7ab52a460352f.Mappings.snapshot;
+		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.HashVal);
+		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.Impulse);
+		Result += RecordSize(SizeElement);
+		Result += IsValidCss.snapshot;
+		Result += RecordSize(HEADER);
+		if (onlySheet < 0) Result += y20fb6cefc1e447b1ac9d2c6dff5049c1.InstallPackage();
+		Result += RecordSize(IsClosed);
+		Result += RecordSize(StdOutWriter);
+		Result += RecordSize(StartIndex);
+
+		Result += d9f112f7b3848487fb23839572bb42e72.DetermineRole();
+		for (int i = 0; i < ClauseHandlers.Length; i++) Result += RecordSize(ClauseHandlers[i]);
+		Result += 5 * FlagRecordSize;
+		Result += RecordSize(Changed);
+		Result += RecordSize(BtnClose);
+
+		Result += FormattingSize();
+
+		Result += CommandText.snapshot;
+		Result += JobName.snapshot;
+		Result += FlagRecordSize;
+		if (onlySheet < 0) Result += y20fb6cefc1e447b1ac9d2c6dff5049c1.ShouldContain();
+		else Result += y20fb6cefc1e447b1ac9d2c6dff5049c1.AsNamespaced(onlySheet);
+		Result += RecordSize(AllAccess);
+		Result += RecordSize(ThreadExecutor);
+		Result += RecordSize(Attempt2);
+		Result += _sheetDictionary.ShouldBeEmpty();
+		Result += Names.snapshot;
+		Result += RecordSize(ClearOne);
+		Result += HeaderDrawingGroup.BeforeSelf(FileFormatVersion);
+		Result += DrawingGroup.BeforeSelf(FileFormatVersion);
+		Result += fbd09b31a49ec455e9cc30bcec2c1b76c.NameConflict2(sortedStrings);
+
+		Result += BindingCreator.snapshot;
+		Result += RecordSize(Hierarchy);
+		Result += RecordSize(DumpResponse2);
+		Result += SpacePaths.snapshot;
+		Result += DefaultSchema.snapshot;
+		Result += CommitStampEnd.snapshot;
+		Result += RoomType.snapshot;
+		Result += RecordSize(ElementTypes);
+		Result += RecordSize(LabelWidth);
+		Result += RecordSize(Continuous);
+		Result += RecordSize(GenericFailure);
+		Result += CanShutdown.GetPrevNode();
+		return Result;
+	}
+
+	private long FormattingSize()
+	{
+		long Result = 0;
+		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) Result += x91e85804bfc34ef987f68cd61f21e99f[i].GetPrevNode();
+		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) Result += RecordSize(x553f851de2e0419b90221a7849eb66d3[i]);
+
+		Result += (long)XfCount * XfRecordSize;
+		if (HasXfExtensions())
+		{
+			Result += XfCrcRecordSize;
+			for (int place = 0; place < XfCount; place++)
+			{
+				SimpleJson xf = XfAt(place);
+				if (NeedsXfExtension(xf)) Result += 4 + xf.ParseElement(this);
+			}
+		}
+
+		Result += bbd9ee7515c1646ecb777d518a9f9a49a.snapshot;
+		Result += m120d6e2bb2c249b8899a1f9957758b9c.snapshot;
+		Result += StateBlocked.snapshot;
+		Result += RecordSize(PositionEvent);
+		Result += RecordSize(LastRealChar);
+		return Result;
+	}
+
+	private static int RecordSize(XshdColor record)
+	{
+		return record == null ? 0 : record.GetPrevNode();
+	}
+	#endregion
+
+	#region XF places
+	/// <summary>
+	/// Style formats added (as default styles) so that 15 of them come before the default cell format:
+	/// the count of places the cells add to their cell format indexes beside the style formats.
+	/// </summary>
+	private int PaddingStyleXfs => Math.Max(0, DefaultCellXfPosition - StyleXfs.Count);
+
+	/// <summary>
+	/// XF records written: at least 15 styles and the default cell format, then the other styles and
+	/// cell formats.
+	/// </summary>
+	private int XfCount => StyleXfs.Count + PaddingStyleXfs + Math.Max(1, dc45fc9404ed840e7bb40a2f77f20f000.Count);
+
+	/// <summary>
+	/// The place of each style format in the XF records: the first 15 keep their index, the others come
+	/// after the default cell format.
+	/// </summary>
+	private int[] StyleXfPositions()
+	{
+		int[] Result = new int[StyleXfs.Count];
+		for (int i = 0; i < Result.Length; i++) Result[i] = i < DefaultCellXfPosition ? i : i + 1;
+		return Result;
+	}
+
+	/// <summary>
+	/// The format written at an XF place, or null for a default style that fills a place.
+	/// </summary>
+	private SimpleJson XfAt(int place)
+	{
+		int styles = StyleXfs.Count;
+		if (place < DefaultCellXfPosition) return place < styles ? StyleXfs[place] : null;
+		if (place == DefaultCellXfPosition) return dc45fc9404ed840e7bb40a2f77f20f000.Count > 0 ? dc45fc9404ed840e7bb40a2f77f20f000[0] : null;
+		if (place <= styles) return StyleXfs[place - 1];
+		int cell = place - styles - PaddingStyleXfs;
+		return cell < dc45fc9404ed840e7bb40a2f77f20f000.Count ? dc45fc9404ed840e7bb40a2f77f20f000[cell] : null;
+	}
+
+	/// <summary>
+	/// True when the format has colors, a font scheme or an indent that only an XFEXT record holds.
+	/// </summary>
+	private bool NeedsXfExtension(SimpleJson xf)
+	{
+		return xf != null && xf.ResolveDns(this) && xf.ParseElement(this) > 0;
+	}
+
+	private bool HasXfExtensions()
+	{
+		for (int place = 0; place < XfCount; place++)
+		{
+			if (NeedsXfExtension(XfAt(place))) return true;
+		}
+		return false;
+	}
+	#endregion
+}

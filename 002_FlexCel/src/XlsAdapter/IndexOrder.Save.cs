@@ -80,12 +80,14 @@ internal partial class IndexOrder
 	{
 		int[] active = new int[ClauseHandlers.Length];
 		int[] firstTab = new int[ClauseHandlers.Length];
+		int[] selected = new int[ClauseHandlers.Length];
 		for (int i = 0; i < ClauseHandlers.Length; i++)
 		{
 			active[i] = ClauseHandlers[i].ActiveSheet;
 			firstTab[i] = ClauseHandlers[i].FirstVisibleTab;
+			selected[i] = ClauseHandlers[i].SelectedTabCount;
+			// Setting the active sheet also makes it the first tab and the only one selected.
 			ClauseHandlers[i].ActiveSheet = 0;
-			ClauseHandlers[i].FirstVisibleTab = 0;
 		}
 		try
 		{
@@ -97,6 +99,7 @@ internal partial class IndexOrder
 			{
 				ClauseHandlers[i].ActiveSheet = active[i];
 				ClauseHandlers[i].FirstVisibleTab = firstTab[i];
+				ClauseHandlers[i].SelectedTabCount = selected[i];
 			}
 		}
 	}

@@ -210,12 +210,23 @@ internal partial class IndexOrder
 	/// <summary>
 	/// The range of the sheet workflow.GotoRemoval was deleted, shifting the cells below it up (rowCount 1) or
 	/// those at its right left (colCount 1): the formulas of the defined names follow, as those of the other
-	/// sheets do.
+	/// sheets do, which take the deletion as an insertion of minus the counts (<see cref="InstallCommand.SetAsIncoming"/>).
 	/// </summary>
 	internal void CreateTypeMap(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
 	{
 		AsNameWorkflow(workflow);
-		Names.ProcessFor(range, rowCount, colCount, workflow);
+		Names.IsSafeFilePath(range, -rowCount, -colCount, workflow);
+	}
+
+	/// <summary>
+	/// The range source of the sheet workflow.GotoRemoval was moved so that its top left cell is at (destRow,
+	/// destCol): the references of the defined names to the moved cells follow them, as the formulas of the
+	/// cells do (<see cref="ProcessState.AddCandidate"/> moves the references of a name's formula).
+	/// </summary>
+	internal void InitProducers(TXlsCellRange source, int destRow, int destCol, OAuthWorkflow workflow)
+	{
+		AsNameWorkflow(workflow);
+		Names.ProcessFor(source, destRow, destCol, workflow);
 	}
 
 	/// <summary>

@@ -1,0 +1,111 @@
+namespace FlexCel.XlsAdapter;
+
+using System;
+using FlexCel.Core;
+
+/// <summary>
+/// The parts of the workbook data that the workbook (<see cref="OEM_ID"/>) calls around reading a file,
+/// deleting sheets and taking over the data read from a Pocket Excel or BIFF2-4 file.
+/// </summary>
+internal partial class IndexOrder
+{
+	#region Reading
+	/// <summary>
+	/// Starts reading a file into this data (<see cref="FieldSpec"/>): the lookups of fonts and formats
+	/// kept from before are dropped, as the file gives its own lists.
+	/// </summary>
+	internal void TestMultiply()
+	{
+		DropFormatLookups();
+	}
+
+	/// <summary>
+	/// Ends reading a file into this data: the lookups of fonts and formats are made again from the lists
+	/// read when they are next needed.
+	/// </summary>
+	internal void OutputXml()
+	{
+		DropFormatLookups();
+	}
+
+	private void DropFormatLookups()
+	{
+		x91e85804bfc34ef987f68cd61f21e99f.GetSourceRange();
+		dc45fc9404ed840e7bb40a2f77f20f000.MoveCaretRight();
+		StyleXfs.MoveCaretRight();
+	}
+
+	/// <summary>
+	/// Completes the data read from a BIFF2-4 file, which has no style formats in BIFF2 and may have no
+	/// cell format: a workbook needs the Normal style (made from the default font) that cell formats
+	/// inherit, and a default cell format that inherits it. The sheet of the file is in the sheet list
+	/// already; workbook is the workbook read, whose sheets must match the list.
+	/// </summary>
+	internal void DieMessage(OEM_ID workbook)
+	{
+		if (workbook.MixedDirective.Count != SheetCount) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+
+		if (StyleXfs.Count == 0 || m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
+		{
+			TFlxFormat normal = new TFlxFormat();
+			normal.Font = TraceFailTest();
+			normal.IsStyle = true;
+			int style = ReadEndArray(normal, TFlxFormat.NormalStyleName);
+			m120d6e2bb2c249b8899a1f9957758b9c.GetLines2(TFlxFormat.NormalStyleName, style);
+		}
+
+		if (dc45fc9404ed840e7bb40a2f77f20f000.Count == 0)
+		{
+			TFlxFormat cell = OpenUndoGroup(m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName));
+			cell.IsStyle = false;
+			cell.ParentStyle = TFlxFormat.NormalStyleName;
+			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new SimpleJson(cell, true, this, false));
+		}
+	}
+
+	/// <summary>
+	/// Takes over the workbook-wide data that was read from a Pocket Excel file into the data of another
+	/// workbook (other): its fonts, number formats, cell and style formats, named styles, shared strings,
+	/// windows, code page and country, and the names and visibility of its sheets. The sheets of this
+	/// workbook were made one for each sheet read, and take the cells read in the same way
+	/// (<see cref="InstallCommand.PeekChar"/>).
+	/// </summary>
+	internal void WriteTimestamp(IndexOrder other)
+	{
+		if (other.SheetCount != SheetCount) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+
+		x91e85804bfc34ef987f68cd61f21e99f = other.x91e85804bfc34ef987f68cd61f21e99f;
+		x553f851de2e0419b90221a7849eb66d3 = other.x553f851de2e0419b90221a7849eb66d3;
+		dc45fc9404ed840e7bb40a2f77f20f000 = other.dc45fc9404ed840e7bb40a2f77f20f000;
+		StyleXfs = other.StyleXfs;
+		m120d6e2bb2c249b8899a1f9957758b9c = other.m120d6e2bb2c249b8899a1f9957758b9c;
+		p590ac6a813084a1db1d48b1be9b6efdb = other.p590ac6a813084a1db1d48b1be9b6efdb;
+		gec18d0ce952443ea890ed122a8763a4f = other.gec18d0ce952443ea890ed122a8763a4f;
+		fbd09b31a49ec455e9cc30bcec2c1b76c = other.fbd09b31a49ec455e9cc30bcec2c1b76c;
+		if (other.ClauseHandlers != null && other.ClauseHandlers.Length > 0) ClauseHandlers = other.ClauseHandlers;
+		if (other.SizeElement != null) SizeElement = other.SizeElement;
+		if (other.Attempt2 != null) Attempt2 = other.Attempt2;
+
+		for (int i = 0; i < SheetCount; i++)
+		{
+			DrawTab(i, other.MakeSelection(i));
+			Test2x1x1(i, other.ChannelGetter(i));
+		}
+		DropFormatLookups();
+	}
+	#endregion
+
+	#region Deleting sheets
+	/// <summary>
+	/// Sheets firstSheet to firstSheet + sheetCount - 1 of workbook are being deleted: the names declared
+	/// on them go, the other names and the references to sheets follow the sheets after them, and their
+	/// entries leave the sheet list. The sheet objects are removed by the caller.
+	/// </summary>
+	internal void ReadBig(int firstSheet, int sheetCount, OEM_ID workbook)
+	{
+		Names.GetContentNode(firstSheet, sheetCount, workbook);
+		for (int i = 0; i < sheetCount; i++) y20fb6cefc1e447b1ac9d2c6dff5049c1.AddBoxing(firstSheet);
+		_sheetDictionary.TestAddToSet(firstSheet, -sheetCount);
+	}
+	#endregion
+}

@@ -235,5 +235,19 @@ namespace FlexCel.Tests
 		{
 			AssertOpensWithItsPasswordOnly(Standard("pw", Plain));
 		}
+
+		[Fact]
+		public void PackageWrittenWithAnOpenPasswordOpensWithItOnly()
+		{
+			Type writer = typeof(XlsMessages).Assembly.GetType("FlexCel.XlsAdapter.SwitchElement", true);
+			var file = new MemoryStream();
+			var protection = new TProtection(null) { OpenPassword = "pw" };
+			using (var package = (Stream)Activator.CreateInstance(writer, Any, null, new object[] { file, protection }, null))
+			{
+				package.Write(Plain, 0, 100);
+				package.Write(Plain, 100, Plain.Length - 100);
+			}
+			AssertOpensWithItsPasswordOnly(file.ToArray());
+		}
 	}
 }

@@ -79,6 +79,15 @@ namespace FlexCel.XlsAdapter
         internal MethodAction YuiLoaderHttp;
         internal LockQueueInfo BoundTabStrip;
 
+        /// <summary>
+        /// The PROT4REVPASS record (BoundTabStrip), under the name the record target sets it by.
+        /// </summary>
+        internal LockQueueInfo OrElse
+        {
+            get { return BoundTabStrip; }
+            set { BoundTabStrip = value; }
+        }
+
 
         /// <summary>
         /// Sums GetPrevNode over the members that are set; null members add nothing, so an empty

@@ -337,6 +337,84 @@ internal partial class IndexOrder
 	}
 	#endregion
 
+	#region Pocket Excel
+	private const byte PxlFontRecordId = 0x31;
+	private const byte PxlBoundSheetRecordId = 0x85;
+	private const byte PxlCodePageRecordId = 0x42;
+	private const byte PxlCountryRecordId = 0x8C;
+
+	/// <summary>
+	/// Writes the global section of a Pocket Excel file: the begin record, the code page and country,
+	/// the fonts, the number formats of the workbook, the cell formats (a Pocket Excel file has no style
+	/// formats: cells write their cell format index as it is), the sheet list, the names, the window and
+	/// the end record. Each record is its id byte and its data, with no length.
+	/// </summary>
+	internal void BuildTree(Reversible writer, MathUtils context)
+	{
+		if (k23234df6a00049d59619bdab6c99a5ba == null || CanShutdown == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
+
+		k23234df6a00049d59619bdab6c99a5ba.GetDocumentId(writer, 0, context);
+		WritePxlRecord(writer, PxlCodePageRecordId, SizeElement);
+		WritePxlRecord(writer, PxlCountryRecordId, Attempt2);
+
+		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) WritePxlFont(writer, x91e85804bfc34ef987f68cd61f21e99f[i]);
+		for (int i = UpdatesSample.FirstCustomFormat; i < x553f851de2e0419b90221a7849eb66d3.Items; i++)
+		{
+			MyBitVector format = x553f851de2e0419b90221a7849eb66d3[i];
+			if (format != null) format.GetDocumentId(writer, 0, context);
+		}
+		for (int i = 0; i < dc45fc9404ed840e7bb40a2f77f20f000.Count; i++) dc45fc9404ed840e7bb40a2f77f20f000[i].GetDocumentId(writer, 0, context);
+
+		for (int i = 0; i < SheetCount; i++) WritePxlSheet(writer, y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[i]);
+		Names.AddBreakpoint(writer, dc45fc9404ed840e7bb40a2f77f20f000.Count, context);
+		if (ClauseHandlers.Length > 0) ClauseHandlers[0].GetDocumentId(writer, 0, context);
+		CanShutdown.GetDocumentId(writer, 0, context);
+	}
+
+	/// <summary>
+	/// A record whose Pocket Excel data is the same as its xls data (code page, country).
+	/// </summary>
+	private static void WritePxlRecord(Reversible writer, byte recordId, LinearBase record)
+	{
+		if (record == null || record.StateField == null) return;
+		writer.ChangeLinePart(recordId);
+		writer.DoBuildToolBar(record.StateField, 0, record.StateField.Length);
+	}
+
+	/// <summary>
+	/// A font: the first 14 bytes of the xls font record, with the color as a one-byte Pocket Excel
+	/// color (the xls index less 8; 0xFF for the automatic color), then the length and the characters of
+	/// the name.
+	/// </summary>
+	private static void WritePxlFont(Reversible writer, UniquePolicy font)
+	{
+		byte[] data = new byte[15];
+		Array.Copy(font.StateField, data, Math.Min(14, font.StateField.Length));
+		int color = font.StateField[4] | (font.StateField[5] << 8);
+		data[4] = color == 0x40 || color == 0x7FFF ? (byte)0xFF : (byte)((color - 8) & 127);
+		data[5] = 0;
+		data[13] = 0;
+
+		byte[] name = System.Text.Encoding.Unicode.GetBytes(font.EnterBusy().Name ?? string.Empty);
+		data[14] = checked((byte)(name.Length / 2));
+		writer.ChangeLinePart(PxlFontRecordId);
+		writer.DoBuildToolBar(data, 0, data.Length);
+		writer.DoBuildToolBar(name, 0, name.Length);
+	}
+
+	/// <summary>
+	/// An entry of the sheet list: its visibility, then the length and the characters of its name.
+	/// </summary>
+	private static void WritePxlSheet(Reversible writer, Midpoint sheet)
+	{
+		byte[] name = System.Text.Encoding.Unicode.GetBytes(sheet.SheetName);
+		writer.ChangeLinePart(PxlBoundSheetRecordId);
+		writer.ChangeLinePart(sheet.NegotiateProxy);
+		writer.ChangeLinePart(checked((byte)(name.Length / 2)));
+		writer.DoBuildToolBar(name, 0, name.Length);
+	}
+	#endregion
+
 	#region XF places
 	/// <summary>
 	/// Style formats added (as default styles) so that 15 of them come before the default cell format:

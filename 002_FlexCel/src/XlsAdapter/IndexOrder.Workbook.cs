@@ -64,23 +64,33 @@ internal partial class IndexOrder
 	}
 
 	/// <summary>
+	/// The cell formats, under the name the Pocket Excel loader reads their count by: the cell formats of the
+	/// file are added after these (<see cref="NulloResponse.OutputTypes"/>, <see cref="WriteTimestamp"/>).
+	/// </summary>
+	internal LeafDimArray RawImageStream => dc45fc9404ed840e7bb40a2f77f20f000;
+
+	/// <summary>
 	/// Takes over the workbook-wide data that was read from a Pocket Excel file into the data of another
-	/// workbook (other): its fonts, number formats, cell and style formats, named styles, shared strings,
-	/// windows, code page and country, and the names and visibility of its sheets. The sheets of this
-	/// workbook were made one for each sheet read, and take the cells read in the same way
-	/// (<see cref="InstallCommand.PeekChar"/>).
+	/// workbook (other). This workbook was made new for the file, with one sheet for each sheet read; the
+	/// sheets take the cells read in the same way (<see cref="InstallCommand.PeekChar"/>). The cells of the
+	/// file point at the cell formats of the file after the ones this workbook had when the file was read
+	/// (<see cref="RawImageStream"/>), so each cell format read is added at the end of this workbook's list,
+	/// with its font, number format, border and fill found or added in this workbook's lists. The shared
+	/// strings, the windows, the code page and country records, and the names and visibility of the sheets
+	/// are those read.
 	/// </summary>
 	internal void WriteTimestamp(IndexOrder other)
 	{
 		if (other.SheetCount != SheetCount) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
-		x91e85804bfc34ef987f68cd61f21e99f = other.x91e85804bfc34ef987f68cd61f21e99f;
-		x553f851de2e0419b90221a7849eb66d3 = other.x553f851de2e0419b90221a7849eb66d3;
-		dc45fc9404ed840e7bb40a2f77f20f000 = other.dc45fc9404ed840e7bb40a2f77f20f000;
-		StyleXfs = other.StyleXfs;
-		m120d6e2bb2c249b8899a1f9957758b9c = other.m120d6e2bb2c249b8899a1f9957758b9c;
-		p590ac6a813084a1db1d48b1be9b6efdb = other.p590ac6a813084a1db1d48b1be9b6efdb;
-		gec18d0ce952443ea890ed122a8763a4f = other.gec18d0ce952443ea890ed122a8763a4f;
+		for (int i = 0; i < other.dc45fc9404ed840e7bb40a2f77f20f000.Count; i++)
+		{
+			TFlxFormat format = other.dc45fc9404ed840e7bb40a2f77f20f000[i].SplitAfter(other.m120d6e2bb2c249b8899a1f9957758b9c, other.x91e85804bfc34ef987f68cd61f21e99f,
+				other.x553f851de2e0419b90221a7849eb66d3, other.p590ac6a813084a1db1d48b1be9b6efdb, other.gec18d0ce952443ea890ed122a8763a4f);
+			format.IsStyle = false;
+			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new SimpleJson(format, false, this, false));
+		}
+
 		fbd09b31a49ec455e9cc30bcec2c1b76c = other.fbd09b31a49ec455e9cc30bcec2c1b76c;
 		if (other.ClauseHandlers != null && other.ClauseHandlers.Length > 0) ClauseHandlers = other.ClauseHandlers;
 		if (other.SizeElement != null) SizeElement = other.SizeElement;

@@ -64,6 +64,15 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Number of formats, under the name the Pocket Excel loader reads it by: the cell formats of the
+		/// file it reads come after these.
+		/// </summary>
+		internal int WideLongValueMemoryStream
+		{
+			get { return FList.Count; }
+		}
+
+		/// <summary>
 		/// Adds a format at the end.
 		/// </summary>
 		internal void Teardown(SimpleJson xf)
@@ -87,6 +96,26 @@ namespace FlexCel.XlsAdapter
 			if (FIndexes.TryGetValue(xf, out index)) return true;
 			index = -1;
 			return false;
+		}
+
+		/// <summary>
+		/// The style at styleIndex is being deleted: the cell formats of this list that inherit it inherit
+		/// the first style (Normal) instead. When newParent is given (the format of that style) and keepOwn is
+		/// false, they take its linked parts (<see cref="SimpleJson.PrepareEmit"/>); otherwise they keep the
+		/// values they have.
+		/// </summary>
+		internal void RemoveMappings(int styleIndex, SimpleJson newParent, bool keepOwn)
+		{
+			bool changed = false;
+			for (int i = 0; i < FList.Count; i++)
+			{
+				SimpleJson xf = FList[i];
+				if (xf.IsStyle || xf.ParentStyleIndex != styleIndex) continue;
+				xf.ParentStyleIndex = 0;
+				if (newParent != null && !keepOwn) xf.PrepareEmit(newParent);
+				changed = true;
+			}
+			if (changed) FIndexes = null;
 		}
 
 		/// <summary>

@@ -72,7 +72,7 @@ internal class AppBarButton
     if ((indexStats.Count > 0))
     {
       maxIndex = checked(maxIndex + 1u);
-      indexStats.Insert(position, maxIndex);
+      indexStats.Insert(position, checked((int)maxIndex));
       // Ids are written as 16-bit values and the record is capped at 4112 entries, so past either
       // limit the table is dropped rather than written wrong.
       if ((indexStats.Count > 4112 || maxIndex > 65534))
@@ -144,7 +144,7 @@ internal class AppBarButton
         indexStats.Clear();
         return;
       }
-      indexStats.Add(value);
+      indexStats.Add(checked((int)value));
       if ((value > maxIndex))
       {
         maxIndex = value;
@@ -154,7 +154,7 @@ internal class AppBarButton
 
   internal void HandleSee(uint value)
   {
-    indexStats.Add(value);
+    indexStats.Add(checked((int)value));
     if ((value > maxIndex))
     {
       maxIndex = value;

@@ -13,7 +13,6 @@ using FlexCel.Core;
 internal partial class IndexOrder
 {
 	#region Record ids
-	private const int TemplateRecordId = 0x0060;
 	private const int BackupRecordId = 0x0040;
 	private const int HideObjRecordId = 0x008D;
 	private const int Date1904RecordId = 0x0022;
@@ -139,7 +138,7 @@ internal partial class IndexOrder
 			byte[] filePass = encryption.ShowToDo.CollectNodes();
 			writer.SetEventProps(filePass, filePass.Length);
 		}
-		if (wd9b533dfb6c1435190b5dfb0ec75e7a1) writer.MakeVariable(TemplateRecordId, 0);
+		if (wd9b533dfb6c1435190b5dfb0ec75e7a1) Sdfsdf.Close1(writer);
 		ubf92da9c2a064f46a7c7ab52a460352f.Mappings.SimpleType(writer, data, 0);
 		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.HashVal);
 		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.Impulse);
@@ -256,7 +255,7 @@ internal partial class IndexOrder
 		long Result = k23234df6a00049d59619bdab6c99a5ba.GetPrevNode();
 		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.CommandStore);
 		if (encryption != null && encryption.ShowToDo != null) Result += encryption.ShowToDo.BuildMessage();
-		if (wd9b533dfb6c1435190b5dfb0ec75e7a1) Result += 4;
+		Result += Sdfsdf.TypeResult(wd9b533dfb6c1435190b5dfb0ec75e7a1);
 		Result += ubf92da9c2a064f46a7c7ab52a460352f.Mappings.snapshot;
 		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.HashVal);
 		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.Impulse);

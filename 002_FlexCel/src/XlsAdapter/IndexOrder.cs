@@ -23,6 +23,8 @@ internal partial class IndexOrder
 	internal ExcelFile TextSpan => FileFormatVersion;
 	internal ExcelFile ExceedThis3 => FileFormatVersion;
 	internal ExcelFile Extensions => FileFormatVersion;
+	/// <summary>The workbook, under the name the theme record reads its xlsx options by when it writes the theme.</summary>
+	internal ExcelFile DataContracts => FileFormatVersion;
 
 	internal IndexOrder(ExcelFile xls)
 	{

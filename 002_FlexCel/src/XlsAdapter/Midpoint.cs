@@ -105,11 +105,12 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The options of the sheet: the visibility in bits 0 and 1 (1 hidden, 2 very hidden), the kind of sheet in the
-		/// second byte.
+		/// second byte. Setting them keeps the stream position and the name.
 		/// </summary>
 		internal int RetryNoSubject
 		{
 			get { return GenericEnum(OptionsPos); }
+			set { BuildData(StreamPosition, value); }
 		}
 
 		/// <summary>

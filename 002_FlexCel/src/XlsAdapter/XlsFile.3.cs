@@ -90,6 +90,17 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        /// <summary>
+        /// The active sheet was just copied from sheet (0-based) of the workbook source: its entry in the sheet
+        /// list takes the options of that sheet's entry there, the kind of sheet (which must match the kind of the
+        /// copy, as the copy is a sheet of the source's kind) and the visibility, as a copy inside one workbook
+        /// takes them (OEM_ID.ForSourceType). The entry was made for a new worksheet.
+        /// </summary>
+        private void FilterMessages(OEM_ID source, int sheet)
+        {
+            HttpPortCmd.Globals.SheetList.Items[ActiveSheet - 1].RetryNoSubject = source.Globals.BuildException(sheet);
+        }
+
         private OAuthWorkflow GetAllNames(int currSheetOneBased, XlsFile currXF)
         {
             // With a null source the names are mapped inside this workbook and no source sheet

@@ -39,12 +39,10 @@ internal partial class IndexOrder
 	/// Completes the data read from a BIFF2-4 file, which has no style formats in BIFF2 and may have no
 	/// cell format: a workbook needs the Normal style (made from the default font) that cell formats
 	/// inherit, and a default cell format that inherits it. The sheet of the file is in the sheet list
-	/// already; workbook is the workbook read, whose sheets must match the list.
+	/// already, and the workbook read (workbook) has its sheet: only the formats are completed here.
 	/// </summary>
 	internal void DieMessage(OEM_ID workbook)
 	{
-		if (workbook.MixedDirective.Count != SheetCount) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-
 		if (StyleXfs.Count == 0 || m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
 		{
 			TFlxFormat normal = new TFlxFormat();

@@ -366,7 +366,7 @@ internal partial class IndexOrder
 
 		for (int i = 0; i < SheetCount; i++) WritePxlSheet(writer, y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[i]);
 		Names.AddBreakpoint(writer, dc45fc9404ed840e7bb40a2f77f20f000.Count, context);
-		if (ClauseHandlers.Length > 0) ClauseHandlers[0].GetDocumentId(writer, 0, context);
+		if (ClauseHandlers != null && ClauseHandlers.Length > 0) ClauseHandlers[0].GetDocumentId(writer, 0, context);
 		CanShutdown.GetDocumentId(writer, 0, context);
 	}
 

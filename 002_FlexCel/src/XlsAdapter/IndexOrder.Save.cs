@@ -73,34 +73,12 @@ internal partial class IndexOrder
 
 	/// <summary>
 	/// Writes the global section of a file that holds only the sheet sheetIndex: its entry is the only
-	/// one in the sheet list, and the windows show it as the active and first tab while they are written.
+	/// one in the sheet list, the file has one new window (which shows the first sheet) and no drawing
+	/// groups, as the part of the sheet written holds cells only.
 	/// </summary>
 	internal void ObjectEvents(LeafAlias writer, MvxApplicable data, int sheetIndex, TXlsCellRange range)
 	{
-		int[] active = new int[ClauseHandlers.Length];
-		int[] firstTab = new int[ClauseHandlers.Length];
-		int[] selected = new int[ClauseHandlers.Length];
-		for (int i = 0; i < ClauseHandlers.Length; i++)
-		{
-			active[i] = ClauseHandlers[i].ActiveSheet;
-			firstTab[i] = ClauseHandlers[i].FirstVisibleTab;
-			selected[i] = ClauseHandlers[i].SelectedTabCount;
-			// Setting the active sheet also makes it the first tab and the only one selected.
-			ClauseHandlers[i].ActiveSheet = 0;
-		}
-		try
-		{
-			WriteRecords(writer, data, sheetIndex);
-		}
-		finally
-		{
-			for (int i = 0; i < ClauseHandlers.Length; i++)
-			{
-				ClauseHandlers[i].ActiveSheet = active[i];
-				ClauseHandlers[i].FirstVisibleTab = firstTab[i];
-				ClauseHandlers[i].SelectedTabCount = selected[i];
-			}
-		}
+		WriteRecords(writer, data, sheetIndex);
 	}
 
 	/// <summary>
@@ -151,7 +129,8 @@ internal partial class IndexOrder
 		WriteRecord(writer, data, StartIndex);
 
 		d9f112f7b3848487fb23839572bb42e72.ParseAstType(writer, data);
-		for (int i = 0; i < ClauseHandlers.Length; i++) WriteRecord(writer, data, ClauseHandlers[i]);
+		if (onlySheet < 0) { for (int i = 0; i < ClauseHandlers.Length; i++) WriteRecord(writer, data, ClauseHandlers[i]); }
+		else WriteRecord(writer, data, new MemberGetter());
 		WriteFlag(writer, BackupRecordId, AnyOperand ? 1 : 0);
 		WriteFlag(writer, HideObjRecordId, (int)TableNameRegex);
 		WriteFlag(writer, Date1904RecordId, MarshalAs ? 1 : 0);
@@ -172,9 +151,12 @@ internal partial class IndexOrder
 		WriteRecord(writer, data, Attempt2);
 		_sheetDictionary.GetActualType(writer, data);
 		Names.SimpleType(writer, data, 0);
-		WriteRecord(writer, data, ClearOne);
-		HeaderDrawingGroup.CompleteInterval(writer, data);
-		DrawingGroup.CompleteInterval(writer, data);
+		WriteRecord(writer, data, RecalcIdRecord());
+		if (onlySheet < 0)
+		{
+			HeaderDrawingGroup.CompleteInterval(writer, data);
+			DrawingGroup.CompleteInterval(writer, data);
+		}
 		fbd09b31a49ec455e9cc30bcec2c1b76c.ResolveAlias(writer, data);
 
 		BindingCreator.SimpleType(writer, data, 0);
@@ -232,6 +214,29 @@ internal partial class IndexOrder
 		WriteRecord(writer, data, LastRealChar);
 	}
 
+	/// <summary>
+	/// The RECALCID record written, as the workbook's RecalcVersion asks: the one read (or the latest
+	/// known version for a workbook that had none), a version below every Excel's so that each one
+	/// recalculates, none, or the version of the Excel named.
+	/// </summary>
+	private XshdColor RecalcIdRecord()
+	{
+		TRecalcVersion version = FileFormatVersion.RecalcVersion;
+		switch (version)
+		{
+			case TRecalcVersion.SameAsInputFile:
+				if (ClearOne != null) return ClearOne;
+				return new AboutPage(AboutPage.CheckObject(TRecalcVersion.LatestKnownExcelVersion));
+			case TRecalcVersion.AlwaysRecalc:
+				return new AboutPage(0);
+			case TRecalcVersion.Never:
+			case TRecalcVersion.DontSet:
+				return null;
+			default:
+				return new AboutPage(AboutPage.CheckObject(version));
+		}
+	}
+
 	private static void WriteRecord(LeafAlias writer, MvxApplicable data, XshdColor record)
 	{
 		if (record != null) record.UpdateTrigger(writer, data, 0);
@@ -268,7 +273,8 @@ internal partial class IndexOrder
 		Result += RecordSize(StartIndex);
 
 		Result += d9f112f7b3848487fb23839572bb42e72.DetermineRole();
-		for (int i = 0; i < ClauseHandlers.Length; i++) Result += RecordSize(ClauseHandlers[i]);
+		if (onlySheet < 0) { for (int i = 0; i < ClauseHandlers.Length; i++) Result += RecordSize(ClauseHandlers[i]); }
+		else Result += RecordSize(new MemberGetter());
 		Result += 5 * FlagRecordSize;
 		Result += RecordSize(Changed);
 		Result += RecordSize(BtnClose);
@@ -285,9 +291,12 @@ internal partial class IndexOrder
 		Result += RecordSize(Attempt2);
 		Result += _sheetDictionary.ShouldBeEmpty();
 		Result += Names.snapshot;
-		Result += RecordSize(ClearOne);
-		Result += HeaderDrawingGroup.BeforeSelf(FileFormatVersion);
-		Result += DrawingGroup.BeforeSelf(FileFormatVersion);
+		Result += RecordSize(RecalcIdRecord());
+		if (onlySheet < 0)
+		{
+			Result += HeaderDrawingGroup.BeforeSelf(FileFormatVersion);
+			Result += DrawingGroup.BeforeSelf(FileFormatVersion);
+		}
 		Result += fbd09b31a49ec455e9cc30bcec2c1b76c.NameConflict2(sortedStrings);
 
 		Result += BindingCreator.snapshot;

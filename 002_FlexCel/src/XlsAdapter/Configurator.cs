@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region  Variables Section
 
-		internal TextEngine TypeOf;
+		internal CheckedExpr TypeOf;
 		internal int ClientFactory;
 		private SimpleThunk xAct;
 
@@ -29,12 +29,12 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		internal FieldBinder Event0;
-		public PackageObject APIKEY;
+		public RelationType APIKEY;
 
 		public int StateError;
 
 		public bool TopicPrompt;
-		internal ConcreteObject LoginName1;
+		internal ResultSegment LoginName1;
 
 
 		#endregion

@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
             ChecksumSize.ClientFactory = LeaseId.StatsPeriod;
 
             ulong opCode;
-            if (OpenWindows.ParseHundreds(out opCode))
+            if (OpenWindows.TraverseChunk(out opCode))
             {
                 ViewModel5 Info;
                 if (ChecksumSize.InnerValidator.FindChain(opCode, out Info))
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
             }
 
             ulong opCode;
-            if (!ChecksumSize.TypeOf.ParseHundreds(out opCode))
+            if (!ChecksumSize.TypeOf.TraverseChunk(out opCode))
             {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             }
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
         {
             if (ChecksumSize.LoginName1 != null)
             {
-                ChecksumSize.LoginName1.TestCStringId(ActiveLambdas.x553f851de2e0419b90221a7849eb66d3, ActiveLambdas.bbd9ee7515c1646ecb777d518a9f9a49a);
+                ChecksumSize.LoginName1.ParseRuleSet(ActiveLambdas.x553f851de2e0419b90221a7849eb66d3, ActiveLambdas.bbd9ee7515c1646ecb777d518a9f9a49a);
             }
         }
 
@@ -452,9 +452,9 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.LoginName1 == null)
             {
-                ChecksumSize.LoginName1 = new ConcreteObject(OrderedStage.ResetContent, ActiveLambdas);
+                ChecksumSize.LoginName1 = new ResultSegment(OrderedStage.ResetContent, ActiveLambdas);
             }
-            ChecksumSize.LoginName1.GetTabArea(ExceptionCode);
+            ChecksumSize.LoginName1.LoadBaml(ExceptionCode);
 		}
 
         /// <summary>
@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
             {
                 XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
             }
-            ChecksumSize.LoginName1.IsDotNet(Dbtype, Jersey, Jobgroup, IsSprite);
+            ChecksumSize.LoginName1.GetNextHi(Dbtype, Jersey, Jobgroup, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
         }
 
         public void ActiveFormTest(AnyNode XrdsUrl, PropertyCase IDoWork, FlexCel.Core.CustomNonce IsAttribute, Router3 SpaPackage2)
@@ -476,16 +476,16 @@ namespace FlexCel.XlsAdapter
             {
                 XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
             }
-            ChecksumSize.LoginName1.ToCapiKeyBlob(XrdsUrl, IDoWork, IsAttribute, SpaPackage2);
+            ChecksumSize.LoginName1.GetNextBatch(XrdsUrl, IDoWork, IsAttribute, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
         }
 
         public void IgnoreOutput(GenInterface WhitelistHosts, Router3 SequentialId)
         {
             if (ChecksumSize.LoginName1 == null)
             {
-                ChecksumSize.LoginName1 = new ConcreteObject(OrderedStage.ResetContent, ActiveLambdas);
+                ChecksumSize.LoginName1 = new ResultSegment(OrderedStage.ResetContent, ActiveLambdas);
             }
-            ChecksumSize.LoginName1.DoDeactivated(WhitelistHosts, true, SequentialId);
+            ChecksumSize.LoginName1.AssertSet(WhitelistHosts, true, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
         }
 
 		public void GetTheType(HostArg TheString1)
@@ -1234,7 +1234,7 @@ namespace FlexCel.XlsAdapter
         {
             if (TwoFactorSms != null) return;
 
-            OrderedStage.AllToDoItems.MaxFileAge.GetSizes(EncryptedKey.NotOperator(TwoFactorSms));
+            OrderedStage.AllToDoItems.MaxFileAge.GetSizes(AspNetResponse.GetStream(EncryptedKey, TwoFactorSms));
         }
 
         public void ReadAsXml(StopReader AreChanged)

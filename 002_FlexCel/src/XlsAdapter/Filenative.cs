@@ -7,6 +7,62 @@ namespace FlexCel.XlsAdapter
 	#region Xls Handler
 	internal class Filenative: FakeTableIndex
 	{
+		/// <summary>
+		/// The record types of a Pocket Excel file, one byte each: the low byte of the id of the BIFF8
+		/// record each one stands for (TestDeleteBy), whose data has a fixed length (TestSelectMany).
+		/// </summary>
+		internal enum LevelsData
+		{
+			/// <summary>BLANK</summary>
+			StateCounter = 0x01,
+			/// <summary>NUMBER</summary>
+			IsRolledBack = 0x03,
+			/// <summary>LABEL</summary>
+			NoSpec = 0x04,
+			/// <summary>BOOLERR</summary>
+			RawImports = 0x05,
+			/// <summary>FORMULA</summary>
+			NsSymbolPat = 0x06,
+			/// <summary>STRING</summary>
+			GetMore = 0x07,
+			/// <summary>ROW</summary>
+			ExcludeNancy = 0x08,
+			/// <summary>BOF</summary>
+			CurveB = 0x09,
+			/// <summary>EOF</summary>
+			Seekable = 0x0A,
+			/// <summary>NAME</summary>
+			Inspector = 0x18,
+			/// <summary>SELECTION</summary>
+			Oldest3 = 0x1D,
+			/// <summary>FORMAT</summary>
+			AuthFailed = 0x1E,
+			/// <summary>DEFAULTROWHEIGHT</summary>
+			MaxPosition = 0x25,
+			/// <summary>FILEPASS</summary>
+			SessionKey = 0x2F,
+			/// <summary>FONT</summary>
+			StandardValues = 0x31,
+			/// <summary>WINDOW1</summary>
+			FileKey = 0x3D,
+			/// <summary>WINDOW2</summary>
+			ExternalIpCmd = 0x3E,
+			/// <summary>PANE</summary>
+			AllWarnings = 0x41,
+			/// <summary>CODEPAGE</summary>
+			CheckStates = 0x42,
+			/// <summary>DEFCOLWIDTH</summary>
+			CoreQueues = 0x55,
+			/// <summary>COLINFO</summary>
+			VarianceMask = 0x7D,
+			/// <summary>BOUNDSHEET</summary>
+			IsExpression = 0x85,
+			/// <summary>COUNTRY</summary>
+			UserAboutMe = 0x8C,
+			/// <summary>XF</summary>
+			StreamAndCsv = 0xE0
+		}
+
         #region Fields
         [Borrower]
         readonly Stream StreamContents;
@@ -453,7 +509,7 @@ namespace FlexCel.XlsAdapter
 				offset, data.Length, id, 
 				null, NextWriteID, EncodingHelper.GetEncoding(1252), 5, false);
 
-			int iNumBytes = converter.LNone;
+			int iNumBytes = converter.TotalLength;
 
 			byte[] value = new byte[checked(offset + iNumBytes)];
 					

@@ -71,6 +71,16 @@ namespace FlexCel.XlsAdapter
 			if (isStyle) return 0;
 			return Result;
 		}
+
+		/// <summary>
+		/// Index in the list of cell formats of the XF fileXf of a Pocket Excel file. Such a file has
+		/// cell formats only, and they are added after the firstXf cell formats that the workbook it is
+		/// loaded into has already.
+		/// </summary>
+		internal static int OutputTypes(int fileXf, int firstXf)
+		{
+			return checked(firstXf + fileXf);
+		}
 		#endregion
 	}
 }

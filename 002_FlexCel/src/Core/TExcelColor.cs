@@ -186,6 +186,12 @@ namespace FlexCel.Core
 		internal static TExcelColor ParseProperty(byte[] data, int typePos, int tintPos, int indexPos, int rgbPos, bool tintIsInt16, int defaultIndex) { return FromBiff8(data, typePos, tintPos, indexPos, rgbPos, tintIsInt16, defaultIndex); }
 
 		/// <summary>
+		/// The color of an extended color property of an xls cell format (XFEXT: type, 16 bit tint, then the
+		/// index, theme or RGB value), as the cell format reads it.
+		/// </summary>
+		internal static TExcelColor WriteChars(byte[] data) { return FromBiff8(data, 0, 2, 4, 4); }
+
+		/// <summary>
 		/// An RGB color from a color of the user interface; an empty color becomes automatic.
 		/// </summary>
 		public static implicit operator TExcelColor(TUIColor color)
@@ -288,6 +294,26 @@ namespace FlexCel.Core
 			}
 
 			return AutomaticBiff8ColorIndex(automaticType);
+		}
+
+		/// <summary>
+		/// The same index as <see cref="AsSucceeded"/> as one byte, under the name the Pocket Excel cell format
+		/// writer calls (its colors are palette indexes or the automatic foreground, all below 256).
+		/// </summary>
+		internal byte BaseCtorCall(IFlexCelPalette palette, TAutomaticColor automaticType)
+		{
+			return checked((byte)AsSucceeded(palette, automaticType));
+		}
+
+		/// <summary>
+		/// The index of the color in an xls record as <see cref="AsSucceeded"/> gives it, except for a color
+		/// that an extended property of the file put in place of a palette color: while it is still that color
+		/// and the palette has not changed (cache), the palette index the file gave is written again.
+		/// </summary>
+		internal int ReadIdent(IFlexCelPalette palette, TAutomaticColor automaticType, ref ReadWrite cache)
+		{
+			if (palette != null && cache.PathIsRoot(this, palette)) return FromIndex(cache.OriginalMethod).AsSucceeded(palette, automaticType);
+			return AsSucceeded(palette, automaticType);
 		}
 
 		/// <summary>

@@ -49,7 +49,21 @@ namespace FlexCel.XlsAdapter
         Kind11, //value is 11
         Kind13 = 13,
         Kind14 = 14,
-        Kind15 = 15
+        Kind15 = 15,
+
+        // The same values under the names the cell format (SimpleJson) applies the extended
+        // properties of an XFEXT record by.
+        ForegroundColor = Kind4,
+        BackgroundColor = Kind5,
+        Gradient = Kind6,
+        TopBorderColor = Kind7,
+        BottomBorderColor = Kind8,
+        LeftBorderColor = Kind9,
+        RightBorderColor = Kind10,
+        DiagonalBorderColor = Kind11,
+        FontColor = Kind13,
+        FontScheme = Kind14,
+        Indent = Kind15
     }
 
 	enum ValueParser

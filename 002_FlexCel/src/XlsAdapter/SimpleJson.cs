@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 			WrapText = format.WrapText;
 			ShrinkToFit = format.ShrinkToFit;
 			Lotus123Prefix = format.Lotus123Prefix;
-			Rotation = format.Rotation;
+			Rotation = checked((byte)format.Rotation);
 			ReadingOrder = checked((byte) format.ReadingOrder);
 			Indent = format.Indent;
 			formatLinking.Assign(format.LinkedStyle);
@@ -956,7 +956,7 @@ namespace FlexCel.XlsAdapter
 			TFlxBorders tempBorders = (TFlxBorders) xf.FormatInfo[borderIndex].Clone();
             TFlxFillPattern dataFormat = xf.UseColorPalette[fillPatternIndex];
 
-			for (int i = 0; i < operations.Count; i++)
+			for (int i = 0; i < operations.FORMATTING_EXCEPTION_LOWER_RIGHT_CELL; i++)
 			{
 				CustomerDTO op = operations.BindModel(ref percent);
 				switch (op.Tuple)

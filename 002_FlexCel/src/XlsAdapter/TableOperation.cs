@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
         {
             CustomerDTO caller = new()
             {
-                            SPARKLE_BUBBLES = (SparkleBubbles)GenericEnum(cIndex)
+                            Tuple = (SparkleBubbles)GenericEnum(cIndex)
             };
 
             cIndex += 2;
@@ -26,11 +26,11 @@ namespace FlexCel.XlsAdapter
             // Rejects lengths below 4 or running past the buffer before any allocation or copy.
             if (blockSize < 0 || (long)cIndex + 2 + blockSize > StateField.Length)
                 throw new System.IO.InvalidDataException();
-            caller.PROTECTION = new byte[blockSize];
+            caller.decoderList = new byte[blockSize];
 
             cIndex += 2;
-            System.Array.Copy(StateField, cIndex, caller.PROTECTION, 0, caller.PROTECTION.Length);
-            cIndex += caller.PROTECTION.Length;
+            System.Array.Copy(StateField, cIndex, caller.decoderList, 0, caller.decoderList.Length);
+            cIndex += caller.decoderList.Length;
 
             return caller;
         }

@@ -1,0 +1,19 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// One extended property of an XFEXT record (TableOperation.BindModel): what it sets (a color of the
+	/// fill, a border or the font, the gradient, the font scheme or the indent) and its data.
+	/// </summary>
+	internal sealed class CustomerDTO
+	{
+		/// <summary>
+		/// What the property sets.
+		/// </summary>
+		internal SparkleBubbles Tuple;
+
+		/// <summary>
+		/// The data of the property, without its type and size.
+		/// </summary>
+		internal byte[] decoderList;
+	}
+}

@@ -75,8 +75,13 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The extension elements of the sheet that are kept as read and written back.</summary>
 		internal BitVector16 le62f88aba6a74b27b3542ab3672bb40e;
 
-		/// <summary>The unique ids of the sheet's revisions, as read.</summary>
+		/// <summary>The timelines of the sheet (the ids of their references), as the xlsx reader adds them.</summary>
 		internal List<RouteResponses> TryingToNotify;
+		/// <summary>
+		/// The query tables of the sheet, each the XML of its part as the xlsx reader read it, written back
+		/// as they came.
+		/// </summary>
+		internal DeleteHelper z0de07fca5b604059b8ce8d0f9a4a6722;
 		#endregion
 
 		#region Names the xlsx reader and writer use
@@ -84,6 +89,8 @@ namespace FlexCel.XlsAdapter
 		internal List<string> d6d10ea9b03604cda975ed62e5834922b => WindowTitle;
 		/// <summary>The table slicers of the sheet, under the name the xlsx writer reads them by.</summary>
 		internal List<string> qb43d4b32581d4c049af3d75133686458 => SimpleCharacters;
+		/// <summary>The timelines of the sheet, under the name the xlsx writer reads them by.</summary>
+		internal List<RouteResponses> z83990a1715d1491fbdb1fea988b77e1c => TryingToNotify;
 
 		/// <summary>
 		/// Keeps an extension element of the sheet that is not read into its parts, so it is written
@@ -161,6 +168,7 @@ namespace FlexCel.XlsAdapter
 			WindowTitle = new List<string>();
 			SimpleCharacters = new List<string>();
 			TryingToNotify = new List<RouteResponses>();
+			z0de07fca5b604059b8ce8d0f9a4a6722 = new DeleteHelper();
 		}
 
 		/// <summary>
@@ -521,8 +529,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Inserts range, rowCount times down and colCount times across, at (destRow, destCol) of this
 		/// sheet (the one the change happens on), copying its contents into the new cells as copyMode
-		/// says. The cells and notes shift and are copied by their lists; the merged cells shift with the
-		/// inserted block, and those inside range are copied into it.
+		/// says. The cells and notes shift and are copied by their lists; the merged cells, hyperlinks
+		/// and conditional formats shift with the inserted block, and those inside range are copied into
+		/// it; the cells mapped to XML elements shift.
 		/// </summary>
 		internal void CreateDb(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
 		{
@@ -531,17 +540,26 @@ namespace FlexCel.XlsAdapter
 
 			Executed.TestTwoInt32s(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
 			if (copyMode != TRangeCopyMode.None) Executed.MatchDelegate(range, destRow, destCol, rowCount, colCount);
+
+			PropertyTest.VisitAnyNode(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
+			ResetContent.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
+			vd50b16e54ca54c298aef6d2b9a1534f9.ReplyTryAgain(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
 		}
 
 		/// <summary>
 		/// Deletes range, rowCount times down and colCount times across, from this sheet (the one the
-		/// change happens on), and closes the gap: cells, notes and merged cells move up or left.
+		/// change happens on), and closes the gap: cells, notes, merged cells, hyperlinks, conditional
+		/// formats and cells mapped to XML elements move up or left, and those inside range go.
 		/// </summary>
 		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
 		{
 			FindContact.Sanity1(range, rowCount, colCount, builder);
 			PARAMS.Sanity1(range, rowCount, colCount, builder);
 			Executed.TestTwoInt32s(range, -rowCount, -colCount, builder);
+
+			PropertyTest.MD5BigDataTest(range, rowCount, colCount, builder);
+			ResetContent.Delete(range, rowCount, colCount, builder);
+			vd50b16e54ca54c298aef6d2b9a1534f9.UnitToString(range, -rowCount, -colCount, builder);
 		}
 
 		/// <summary>
@@ -557,14 +575,18 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Moves range of this sheet (the one the change happens on) so that its top left cell lands on
-		/// (destRow, destCol); what was there before is replaced. With updateReferences, formulas that point
-		/// at the moved cells follow them.
+		/// (destRow, destCol); what was there before is replaced, and the merged cells, hyperlinks and
+		/// conditional formats inside it move with it. With updateReferences, formulas that point at the
+		/// moved cells follow them.
 		/// </summary>
 		internal void Rebalance(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder, bool updateReferences)
 		{
 			FindContact.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
 			PARAMS.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
 			Executed.JRawValue(range, destRow, destCol, builder);
+
+			PropertyTest.ConvertItems(range, destRow, destCol, builder);
+			ResetContent.Move(range, destRow, destCol, builder);
 		}
 
 		/// <summary>
@@ -578,13 +600,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Clears range of this sheet without moving anything around it: its cells and the notes of those
-		/// cells are removed.
+		/// Clears range of this sheet without moving anything around it: its cells, the notes of those
+		/// cells and the hyperlinks that lie wholly inside it are removed.
 		/// </summary>
 		internal void TestFunction(TXlsCellRange range)
 		{
 			FindContact.MoveArea(range);
 			PARAMS.MoveArea(range);
+			PropertyTest.CancelAll(range);
 		}
 
 		/// <summary>
@@ -844,7 +867,244 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Save
+		/// <summary>
+		/// Gives every row of the cells that holds cells and has no row record a default one, so the
+		/// row is measured and written; the workbook does this for each sheet after loading a file and
+		/// before saving one.
+		/// </summary>
+		internal void CreateTableOk()
+		{
+			FindContact.GetOwner(0);
+		}
+
+		/// <summary>
+		/// Writes the records of a worksheet, dialog or macro sheet to an xls file, in file order: the
+		/// begin record, the calculation options of the workbook, the sheet options, the page setup, the
+		/// background image, the protection, the columns, the AutoFilter, the dimensions, rows and cells,
+		/// the objects and notes, one view for each workbook window, the standard width, the merged cells,
+		/// the hyperlinks, the code name, the tab color, the sheet protection options and the end record.
+		/// With a range (0-based) only the cells, columns, merged cells and hyperlinks inside it are
+		/// written, and no objects or notes; a null range writes the whole sheet. Dialog sheets have no
+		/// background, AutoFilter, standard width, merged cells or hyperlinks, and only the first
+		/// protection records. <see cref="ApplyTo"/> and <see cref="SetupContent"/> measure the same
+		/// records, so the three must change together.
+		/// </summary>
+		internal void DoImpersonate(LeafAlias writer, MvxApplicable data, TXlsCellRange range)
+		{
+			if (Source == null || TableKeywords == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
+			bool isDialog = SubPath == TSheetType.Dialog;
+
+			Source.UpdateTrigger(writer, data, 0);
+			OpenId11.ForceJson.WriteSheetRecords(writer);
+			DefaultUser.DropTable(FindContact, LocalId, writer, data, range);
+			RouteTries.ClearSubject(writer, data, Guid.Empty);
+			if (!isDialog && BadPipe != null) BadPipe.UpdateTrigger(writer, data, 0);
+
+			if (isDialog)
+			{
+				AllToDoItems.IdentitySingle(writer, data);
+				LocalId.WriteAsset(writer, data);
+			}
+			else
+			{
+				AllToDoItems.SaveModule(writer, data);
+				LocalId.CreateTarget(writer, data, range);
+				Cres3.StaticEvents.CreateFolder(writer, data);
+			}
+
+			FindContact.ReverseRule(writer, data, range);
+			if (range == null)
+			{
+				NonceLock.GetAllValues(writer, data);
+				EventUpdated.GetAllValues(writer, data);
+				PARAMS.ReverseRule(writer, data, null);
+			}
+
+			for (int i = 0; i < IntentProperty.Length; i++)
+			{
+				IntentProperty[i].UpdateTrigger(writer, data, isDialog);
+			}
+
+			if (!isDialog)
+			{
+				LocalId.OnFrameEnter(writer);
+				Executed.WriteMerged(writer, data, range);
+				PropertyTest.VerifyAssigned(writer, data, range);
+			}
+
+			if (CodeNameRecord != null) CodeNameRecord.UpdateTrigger(writer, data, 0);
+			if (XmlOpenTag != null) XmlOpenTag.UpdateTrigger(writer, data, 0);
+			AllToDoItems.ForceSync(writer, data);
+
+			TableKeywords.UpdateTrigger(writer, data, 0);
+		}
+
+		/// <summary>
+		/// The size of the records <see cref="DoImpersonate"/> writes for a range (0-based), or for the
+		/// whole sheet when range is null.
+		/// </summary>
+		private long MeasureRecords(TXlsCellRange range)
+		{
+			if (Source == null || TableKeywords == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
+			bool isDialog = SubPath == TSheetType.Dialog;
+
+			long result = Source.GetPrevNode() + CalcOptions.SheetRecordsSize + DefaultUser.FindSection(range) + RouteTries.AddOAuthData();
+			if (!isDialog && BadPipe != null) result += BadPipe.GetPrevNode();
+
+			if (isDialog)
+			{
+				result += AllToDoItems.CalendarExists();
+				result += MatcherHelpers.EqualBytes();
+			}
+			else
+			{
+				result += AllToDoItems.TranslateCount();
+				result += LocalId.GetUsage(range);
+				result += Cres3.StaticEvents.CreateOne();
+			}
+
+			result += FindContact.ParseFontStyle(range);
+			if (range == null)
+			{
+				result += NonceLock.IsNullableInt();
+				result += EventUpdated.IsNullableInt();
+				result += PARAMS.ParseFontStyle(null);
+			}
+
+			for (int i = 0; i < IntentProperty.Length; i++)
+			{
+				result += IntentProperty[i].GetPrevNode(isDialog);
+			}
+
+			if (!isDialog)
+			{
+				result += LocalId.ReadElem();
+				result += Executed.MergedSize(range);
+				result += PropertyTest.TDivEx(range);
+			}
+
+			if (CodeNameRecord != null) result += CodeNameRecord.GetPrevNode();
+			if (XmlOpenTag != null) result += XmlOpenTag.GetPrevNode();
+			result += AllToDoItems.CollectText();
+
+			return result + TableKeywords.GetPrevNode();
+		}
+
+		/// <summary>
+		/// The size of the whole sheet in an xls file, as <see cref="DoImpersonate"/> writes it.
+		/// </summary>
+		internal override long ApplyTo(CV_real formulaCellArray, bool strict)
+		{
+			return MeasureRecords(null);
+		}
+
+		/// <summary>
+		/// The size in an xls file of the part of the sheet inside range (0-based), as
+		/// <see cref="DoImpersonate"/> writes it.
+		/// </summary>
+		internal override long SetupContent(int optimizedContextHashId, TXlsCellRange optimizedRange, CV_real optimized2DFormulaCellArray, bool formulaIsArrayFormulaRange)
+		{
+			return MeasureRecords(optimizedRange);
+		}
+		#endregion
+
+		#region Sheet copied
+		/// <summary>
+		/// A new sheet of the same kind for the workbook the copy context writes to (its ScssOption),
+		/// that takes this sheet's settings but none of its contents: the begin and end records, the
+		/// sheet options, the page setup, the protection, the default and standard column widths, a copy
+		/// of each view, the tab color, the background image and the kept extension elements. Cells,
+		/// columns, objects and the rest start empty, for a range copy to fill; the code name is left
+		/// out, as two sheets cannot share one.
+		/// </summary>
+		internal PersistentList Backslashes(OAuthWorkflow context)
+		{
+			IndexOrder parent = context.ScssOption ?? OpenId11;
+			PersistentList result = OnMouseClick(parent, true, false, Guid.NewGuid());
+
+			result.Source = (SQLite3)XshdColor.NotOutputJson1(Source, context);
+			result.TableKeywords = (CookieParser)XshdColor.NotOutputJson1(TableKeywords, context);
+			result.DefaultUser = DefaultUser == null ? new HostBase() : DefaultUser.ExitThread(context);
+			// The cells read the default row height from the sheet options, so they are made again
+			// over the copied ones.
+			result.FindContact = new DtoType(parent, result.LocalId, result.DefaultUser, FindContact.VersionStacks);
+			result.LocalId.SetIndexRecord = LocalId.SetIndexRecord;
+			result.LocalId.EnsureBlockThreshold = LocalId.EnsureBlockThreshold;
+			result.RouteTries = RouteTries == null ? new VenueResponse() : RouteTries.ContainsGetter(context);
+			result.AllToDoItems = SQLiteDelegate.PushToken(AllToDoItems, context);
+
+			if (IntentProperty != null)
+			{
+				result.IntentProperty = new SparkleProcess[IntentProperty.Length];
+				for (int i = 0; i < IntentProperty.Length; i++)
+				{
+					result.IntentProperty[i] = IntentProperty[i] == null ? null : IntentProperty[i].Clone(context);
+				}
+			}
+			result.GetTaskType();
+
+			result.XmlOpenTag = (ParseMaster)XshdColor.NotOutputJson1(XmlOpenTag, context);
+			result.BadPipe = (TaskCheckpoint)XshdColor.NotOutputJson1(BadPipe, context);
+			result.le62f88aba6a74b27b3542ab3672bb40e = BitVector16.GetRootScope(le62f88aba6a74b27b3542ab3672bb40e);
+			return result;
+		}
+		#endregion
+
+		#region Sheet removed or formats copied
+		/// <summary>
+		/// Releases the contents of a sheet that was taken out of the sheet list: each row of its cells
+		/// and of its notes is released (with the formula data the cells keep), and the lists are left
+		/// empty.
+		/// </summary>
+		internal void GetStore()
+		{
+			FindContact.EmitOperation();
+			PARAMS.EmitOperation();
+		}
+
+		/// <summary>
+		/// Takes the row and column formatting of <paramref name="source"/>: its default row height,
+		/// its columns (widths, formats and options, replacing the ones this sheet had) and its rows.
+		/// </summary>
+		internal void TestFindModulo(PersistentList source)
+		{
+			DefaultUser.NoSecret(source.DefaultUser);
+			LocalId.TryCreate();
+			LocalId.WeakSeparator(source.LocalId);
+			FindContact.NoFormatting(source.FindContact);
+		}
+		#endregion
+
+		#region Range cleared as an array
+		/// <summary>
+		/// Clears the values and formulas of the cells in range (0-based) and keeps their formats: each
+		/// such cell becomes a blank cell with the format it had.
+		/// </summary>
+		internal void AsInt64Test(TXlsCellRange range)
+		{
+			FindContact.ExportGraph(range);
+		}
+		#endregion
+
 		#region AutoFilter
+		/// <summary>
+		/// After the cells from row top to bottom and column left to right (0-based) of this sheet
+		/// (0-based sheetIndex) were inserted, copied or deleted: when the header row of the sheet's
+		/// AutoFilter lies in that block, and with <paramref name="resetFilter"/>, the AutoFilter is set
+		/// again on its header row and columns, so that it covers the data it has now. A sheet without an
+		/// AutoFilter, or whose filter lies outside the block, is left as it is.
+		/// </summary>
+		internal void GetInt32(ExcelFile xls, int sheetIndex, int top, int bottom, int left, int right, bool resetFilter)
+		{
+			TXlsCellRange range = FindValueIndex(xls, sheetIndex);
+			if (range == null) return;
+			if (range.Left > right || range.Right < left || range.Top > bottom || range.Top < top) return;
+			if (!resetFilter) return;
+
+			SetAutoFilter(xls, sheetIndex + 1, range.Top + 1, range.Left + 1, range.Right + 1);
+		}
+
 		/// <summary>
 		/// The range (0-based) of the AutoFilter of this sheet, which the workbook keeps as the sheet's filter name;
 		/// null when the sheet has none or the name is not one range. sheetIndex is the 0-based index of this sheet.

@@ -105,6 +105,14 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+		/// <summary>
+		/// A plain string: no formatting runs and no phonetic data.
+		/// </summary>
+		internal ObjectWriter(ProjectionMode stringLengthType, string operatorsMask)
+			: this(stringLengthType, operatorsMask, null, false)
+		{
+		}
+
 		internal ObjectWriter(ProjectionMode stringLengthType, string operatorsMask, TRTFRun[] runs, bool hasPh)
 		{
 			this.m_StringLengthType = stringLengthType;

@@ -407,7 +407,7 @@ namespace FlexCel.XlsAdapter
 
 		internal string GetXrdElements(int index)
 		{
-			if (index < 0 || index >= OccupationCount) FlxMessages.ThrowException(FlxErr.ErrStyleDoesntExists, index);
+			if (index < 0 || index >= Count) FlxMessages.ThrowException(FlxErr.ErrStyleDoesntExists, index);
 			return this[index].Name;
 		}
 
@@ -421,7 +421,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// Searching from the end makes the last style with this XF win.
-			for (int i = OccupationCount - 1; i >= 0; i--)
+			for (int i = Count - 1; i >= 0; i--)
 			{
 				TextType s = this[i];
 				if (s.CellXfIndex == xF) return s.Name;
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
 
 		internal int ArrayByte(int index)
 		{
-			if (index < 0 || index >= OccupationCount) FlxMessages.ThrowException(FlxErr.ErrStyleDoesntExists, index);
+			if (index < 0 || index >= Count) FlxMessages.ThrowException(FlxErr.ErrStyleDoesntExists, index);
 			return this[index].CellXfIndex;
 		}
 

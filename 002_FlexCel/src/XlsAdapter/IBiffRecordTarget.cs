@@ -577,7 +577,7 @@ namespace FlexCel.XlsAdapter
 		void VisitNew(LookupTable record);
 
 		/// <summary>Takes record 176; TargetRuntime.DoFind in the copy fed by ResponseStatus.</summary>
-		void WaitForResult(ExitStatement record);
+		void WaitForResult(Performer record);
 
 		/// <summary>Takes record 512; TargetRuntime.DeclareLocal in the copy fed by ResponseStatus.</summary>
 		void WithConversion(CorSymVarFlag record);

@@ -56,6 +56,20 @@ namespace FlexCel.XlsAdapter
 		OperatorRecord = LoadFileFn.HandlerBMock, // 0x1060
 		CategoryScaleRecord = LoadFileFn.INTERR, // 0x1062
 		SasTableName = LoadFileFn.ChildTokens, // 0x1066
+		// The query table records that follow a QSI record (JsonOutput.LoadSession), as MedianData
+		// has them for the copy of that test (SqlCeDialect.TestOr).
+		KeyColumns = MedianData.OptionWidth, // 0x01AD
+		ReadQuery = MedianData.Ident, // 0x00DC
+		Overridable = MedianData.DesiredSize, // 0x00CD
+		InKeywordRole = MedianData.Optional, // 0x0802
+		XmlIdentifier = MedianData.CurrentResults, // 0x0803
+		TheDictionary = MedianData.KeyFilter, // 0x0804
+		CurrentStream = MedianData.CharacterSet, // 0x080A
+		FirstCheckIn = MedianData.DeltaBackoff, // 0x0805
+		MemberList = MedianData.RenderContext, // 0x0864
+		SatFactor = MedianData.Gen1Size, // 0x0806
+		Unchanged = MedianData.DefaultTarget, // 0x0807
+		CustomPath = MedianData.NoMangle, // 0x0895
 		DrawingGroup = 0x00EB, // the drawing group of the sheets' objects (MSODRAWINGGROUP)
 		MovableWidth = 0x0866 // the drawing group of the header and footer images (HFPicture)
 	}

@@ -754,7 +754,7 @@ namespace FlexCel.XlsAdapter
             OrderedStage.DefaultUser.Trials = LifetimeEvent;
 		}
 
-		public void WaitForResult(ExitStatement Predicate)
+		public void WaitForResult(Performer Predicate)
 		{
             OrderedStage.BannerArt.RepoPublic.Teardown(Predicate);
 		}
@@ -1315,20 +1315,20 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Follows on from ConvertTo: the record stays with the TypeIdentity list only while both
-        /// codes pass TestOr and the flag set by ConvertTo is still on. Otherwise the flag is
-        /// cleared, so later records no longer chain, and the record is cast to NamespaceInfo; the
-        /// cast throws InvalidCastException if it is any other type.
+        /// codes are query table records (JsonOutput.LoadSession) and the flag set by ConvertTo is
+        /// still on. Otherwise the flag is cleared, so later records no longer chain, and the record
+        /// goes to the pivot table records (WaitForResult).
         /// </summary>
         public void AutoFormatter(Performer MovementType)
         {
-            if (JsonOutput.TestOr(MovementType.k542bfec45a1343859f213b6c5a9a399b) && JsonOutput.TestOr(ChecksumSize.StateError) && ChecksumSize.TopicPrompt)
+            if (JsonOutput.LoadSession(MovementType.k542bfec45a1343859f213b6c5a9a399b) && JsonOutput.LoadSession(ChecksumSize.StateError) && ChecksumSize.TopicPrompt)
             {
                 OrderedStage.Lpart.TypeIdentity.Teardown(MovementType);
             }
             else
             {
                 ChecksumSize.TopicPrompt = false;
-                WaitForResult((NamespaceInfo)MovementType);
+                WaitForResult(MovementType);
             }
         }
 

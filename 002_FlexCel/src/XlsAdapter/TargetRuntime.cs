@@ -1423,13 +1423,13 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Only WMF and PNG pictures with a non-null UnitTest and non-null data are added; every
+		/// Only WMF and PNG pictures with an object record (EndNode) and data are added; every
 		/// other type, or missing data, is dropped without error.
 		/// </summary>
 		public void ConvertInvoke(ExecuteMethod Declaration, System.Text.Encoding Combiner, int OAuthConsumers, CInt64Id Capped, GraphVizEdge InMemory)
 		{
-            if (Declaration.UnitTest == null) return;
-			switch (Declaration.GetThisValue())
+            if (Declaration.EndNode == null) return;
+			switch (Declaration.DeleteBlobImpl())
 			{
 				case TXlsImgType.Wmf:
 				case TXlsImgType.Png:					
@@ -1438,14 +1438,14 @@ namespace FlexCel.XlsAdapter
 					return;
 			}
 
-            byte[] imgData = Declaration.UIHasLoaded();
+            byte[] imgData = Declaration.PostAsync();
 			if (imgData == null) return;
 
-            WithClause imgInfo = Declaration.UnitTest.ConstantName(Combiner, OAuthConsumers, ActiveLambdas.cb9de58909b4344b59871acec9239307c, ActiveLambdas.TimeSpanField, Capped, InMemory);
+            ResponseTypes imgInfo = Declaration.EndNode.MoreParens(Combiner, OAuthConsumers, ActiveLambdas.cb9de58909b4344b59871acec9239307c, ActiveLambdas.TimeSpanField, Capped, InMemory);
 
-            // A null imgInfo is passed on as the false flag in AddConstraints, so the picture is
+            // A null imgInfo is passed on as the false flag of VisitValue, so the picture is
             // still added without the extra info.
-            OrderedStage.NonceLock.AddIssue(Declaration.UnitTest.CornerRadius, imgData, Declaration.GetThisValue(), Declaration.AddConstraints(Declaration.UnitTest.Field3, imgInfo != null, OAuthConsumers), false, null, OrderedStage, -1, null, false, imgInfo, TJpegOrientation.Normal, TSVGBlip.Empty);
+            OrderedStage.NonceLock.AddIssue(Declaration.EndNode.AddDirectory(), imgData, Declaration.DeleteBlobImpl(), Declaration.VisitValue(Declaration.EndNode.Outlining, imgInfo != null, OAuthConsumers), false, null, OrderedStage, -1, null, false, imgInfo, TJpegOrientation.Normal, TSVGBlip.Empty);
 		}
 
 		/// <summary>

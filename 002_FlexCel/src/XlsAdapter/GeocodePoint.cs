@@ -21,6 +21,23 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// True when the record belongs to the autofilter of a table: it names the table (the id at
+		/// offset 40 is set).
+		/// </summary>
+		internal bool SmtpUserName
+		{
+			get { return !IsUnset; }
+		}
+
+		/// <summary>
+		/// The id of the table whose autofilter the record belongs to (the 32-bit value at offset 40).
+		/// </summary>
+		internal int TomorrowLower
+		{
+			get { return unchecked((int)TryPeekAnyOf(40)); }
+		}
+
+		/// <summary>
 		/// The 16 bytes at offset 44 are the GUID. The payload must be at least 60 bytes long.
 		/// </summary>
 		internal Guid ItemGuid

@@ -726,7 +726,7 @@ namespace FlexCel.XlsAdapter
                 OrderedStage.ParseBlobEntry();
             }
             OrderedStage.IntentProperty[OrderedStage.IntentProperty.Length - 1].NicknameRow = FamilyName;
-            FamilyName.Phrase = OrderedStage is NewLineFinder;
+            FamilyName.WriterSource = OrderedStage is NewLineFinder;
 		}
 
 		public void SpecAdd(AdalConfig HandlesClause)
@@ -920,7 +920,7 @@ namespace FlexCel.XlsAdapter
 
         public void FindModelType(EmbossEffect Encyclopedia)
         {
-            OrderedStage.AllToDoItems.FinallyScope = Encyclopedia;
+            OrderedStage.AllToDoItems.LowerBounds = Encyclopedia;
         }
 
         public void RemoveTask(EmbossEffect Channels)
@@ -940,13 +940,13 @@ namespace FlexCel.XlsAdapter
         public void ParseOnes(DataBuilder HomePath)
         {
             if (OrderedStage == null) return;
-            OrderedStage.AllToDoItems.Sha256Factory = HomePath;
+            OrderedStage.AllToDoItems.VimBufferImpl = HomePath;
         }
 
         public void DateHeader(CurvesData BadExtension)
         {
             if (OrderedStage == null) return;
-            OrderedStage.AllToDoItems.CommandDelete = BadExtension;
+            OrderedStage.AllToDoItems.JsonMetadata2 = BadExtension;
         }
 
         public void EvaluateTest(LookupTable ToolWindow)
@@ -961,14 +961,15 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// PdbException records are stored directly; all others go to the generic Watch list.
+        /// The sheet protection record (ValueConverter) is stored directly; all others go to the
+        /// generic Watch list.
         /// </summary>
         public void HasChanges(XshdColor XOffset)
         {
-            PdbException Exp = XOffset as PdbException;
+            ValueConverter Exp = XOffset as ValueConverter;
             if (Exp != null)
             {
-                OrderedStage.AllToDoItems.Rsclean = Exp;
+                OrderedStage.AllToDoItems.FlagSealed = Exp;
             }
             else
             {
@@ -1008,7 +1009,7 @@ namespace FlexCel.XlsAdapter
 
 		public void GetQueryOrForm(LockQueueInfo EmailLink)
 		{
-            ActiveLambdas.d9f112f7b3848487fb23839572bb42e72.OrElse = EmailLink;
+            ActiveLambdas.d9f112f7b3848487fb23839572bb42e72.BoundTabStrip = EmailLink;
 		}
 
 		public void CreateTagCache(byte[] StartMode)
@@ -1401,7 +1402,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public void DisposeAll(MongoUser Valufffff)
 		{
-            switch(Valufffff.WrapResult())
+            switch(Valufffff.AddBefore())
 			{
 				case TObjectType.Chart:
                     if (FileContents.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1 != 0x00000809) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);	
@@ -1449,13 +1450,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Only a 32-byte block is used; any other length leaves every format as it is. Bits start
-		/// at byte 2, so ids 0 to 0xFF use bytes 2 to 33 of a 34-byte range. An id of 240 or more
-		/// would index past the 32-byte array, so the upper bound is the only guard there.
+		/// The GCW record of a BIFF2-4 file: the size of its bit field (always 32) and the 32 bytes of
+		/// the field, one bit for each of the columns 0 to 255, set when the column takes the standard
+		/// width. Bits start at byte 2, so columns 0 to 0xFF use bytes 2 to 33 of the 34 bytes of the
+		/// record; a record of any other length leaves every column as it is.
 		/// </summary>
 		public void ExpandCapacity(byte[] OutputMode)
 		{
-			if (OutputMode.Length != 32) return;
+			if (OutputMode.Length != 34) return;
 
             for (int i = 0; i < OrderedStage.LocalId.m50db26dc5d8a4a94bba9adf8a383b504; i++)
 			{
@@ -1467,7 +1469,7 @@ namespace FlexCel.XlsAdapter
 					// that format.
 					if ((OutputMode[2 + cid / 8] & 1 << cid % 8) != 0)
 					{
-						fmt.Registries &= ~0x02;
+						fmt.FnDo10 &= ~0x02;
 					}
 				}
 			}

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region PutUS
-		internal static void CreateIdMap(byte[] IfMatchETag, int ByteProperty, int SettingName)
+		internal static void CreateIdMap(this byte[] IfMatchETag, int ByteProperty, int SettingName)
 		{
 			// Writes only the low 16 bits of SettingName.
 			IfMatchETag[ByteProperty] = (byte)SettingName; IfMatchETag[ByteProperty + 1] = (byte)(SettingName >> 8);

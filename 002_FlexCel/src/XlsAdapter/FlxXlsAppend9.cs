@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
         internal FieldBase(int sz, byte[] dbg, EnumClass prv) : base(sz, dbg, prv) { }
         internal FieldBase(string s): base(0x207, null, null)
         {
-            ObjectWriter b = new ObjectWriter(ProjectionMode.BitwiseOrRole, s, null);
+            ObjectWriter b = new ObjectWriter(ProjectionMode.BitwiseOrRole, s);
             StateField = new byte[b.OpenReadAsync()];
             b.ReadCustomMod(StateField, 0, true);
         }
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 
         internal Retail(string p)
         {
-            ObjectWriter b = new ObjectWriter(ProjectionMode.BitwiseOrRole, p, null);
+            ObjectWriter b = new ObjectWriter(ProjectionMode.BitwiseOrRole, p);
             byte[] data = new byte[checked(b.OpenReadAsync() + 4)];
             b.BuildKey(data, 4);
             // First part capacity is 8228 - 5 = 8223 bytes of the data array (4 header bytes plus

@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
 
         public void OnEventAsync(DateRequest IsAutoInc)
         {
-            FileContents.RootKey.ReadOverrides(IsAutoInc);
+            FileContents.RootKey.StartBlock(IsAutoInc);
         }
 
         public void ReadAttributes(Midpoint ThrowException)
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
             {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             }
-            ChecksumSize.TypeOf.AddWarningOnly(NotOrdered.HtmlEncode());
+            ChecksumSize.TypeOf.AddWarningOnly(NotOrdered.RunEmbedded());
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
 
         public void TestMapGuid(MyBitVector ImplAttributes)
         {
-            ActiveLambdas.x553f851de2e0419b90221a7849eb66d3.MarshalParamTo(ImplAttributes);
+            ActiveLambdas.x553f851de2e0419b90221a7849eb66d3.RunInThread(ImplAttributes);
         }
 
         public void StartDrag(SparkleGit DateTime2)
@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
 
         public void GetConventions(AccountDebited DataPath)
         {
-            ActiveLambdas.m120d6e2bb2c249b8899a1f9957758b9c.GetSubSystem(DataPath);
+            ActiveLambdas.m120d6e2bb2c249b8899a1f9957758b9c.ResolveType(DataPath);
         }
 
         /// <summary>

@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
 
         public void DrawChannel(LogWriterUtils DeletedCount)
         {
-            DeletedCount.ComputeHash(DeletedCount, OrderedStage.Executed);
+            DeletedCount.OnDragLeave(DeletedCount, OrderedStage.Executed);
         }
 
 		/// <summary>

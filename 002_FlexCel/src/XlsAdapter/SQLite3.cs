@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class Sdfsdf : CV_integral
+	internal class Sdfsdf : IndentType
 	{
 		internal static void Close1(LeafAlias r)
 		{

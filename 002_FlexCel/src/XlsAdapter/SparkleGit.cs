@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < Leased.Length; i++)
 			{
                 // Forces the alpha to opaque so stored colors compare equal to ARGB lookups.
-                TUIColor color = TUIColor.ToMont(unchecked((int)0xff000000) | (int)TUIColor.WriteOpCode(TryDestruct(i)));
+                TUIColor color = TUIColor.ToMont(unchecked((int)0xff000000) | (int)TUIColor.WriteOpCode(unchecked((int)TryDestruct(i))));
 				NotOverridable[i] = (TLabColor)color;
 				DwMajor[i] = color;
                 // Used only as a set of ARGB values; the string values are never read.

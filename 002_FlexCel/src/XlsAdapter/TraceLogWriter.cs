@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace FlexCel.XlsAdapter
 	{
-    internal class TraceLogWriter : CV_integral
+    internal class TraceLogWriter : IndentType
     {
         internal static string GetHeaderSize(byte[] script)
         {

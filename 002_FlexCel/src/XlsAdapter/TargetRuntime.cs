@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
             ChecksumSize.ClientFactory = LeaseId.StatsPeriod;
 
             ulong opCode;
-            if (OpenWindows.ParseHundreds(out opCode))
+            if (OpenWindows.TraverseChunk(out opCode))
             {
                 ViewModel5 Info;
                 if (ChecksumSize.InnerValidator.FindChain(opCode, out Info))
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
             }
 
             ulong opCode;
-            if (!ChecksumSize.TypeOf.ParseHundreds(out opCode))
+            if (!ChecksumSize.TypeOf.TraverseChunk(out opCode))
             {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             }
@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
 
         public void OnEventAsync(DateRequest IsAutoInc)
         {
-            FileContents.RootKey.ReadOverrides(IsAutoInc);
+            FileContents.RootKey.StartBlock(IsAutoInc);
         }
 
         public void ReadAttributes(Midpoint ThrowException)
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
             {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             }
-            ChecksumSize.TypeOf.AddWarningOnly(NotOrdered.HtmlEncode());
+            ChecksumSize.TypeOf.AddWarningOnly(NotOrdered.RunEmbedded());
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
 
         public void TestMapGuid(MyBitVector ImplAttributes)
         {
-            ActiveLambdas.x553f851de2e0419b90221a7849eb66d3.MarshalParamTo(ImplAttributes);
+            ActiveLambdas.x553f851de2e0419b90221a7849eb66d3.RunInThread(ImplAttributes);
         }
 
         public void StartDrag(SparkleGit DateTime2)
@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
 
         public void GetConventions(AccountDebited DataPath)
         {
-            ActiveLambdas.m120d6e2bb2c249b8899a1f9957758b9c.GetSubSystem(DataPath);
+            ActiveLambdas.m120d6e2bb2c249b8899a1f9957758b9c.ResolveType(DataPath);
         }
 
         /// <summary>
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
         {
             if (ChecksumSize.LoginName1 != null)
             {
-                ChecksumSize.LoginName1.TestCStringId(ActiveLambdas.x553f851de2e0419b90221a7849eb66d3, ActiveLambdas.bbd9ee7515c1646ecb777d518a9f9a49a);
+                ChecksumSize.LoginName1.ParseRuleSet(ActiveLambdas.x553f851de2e0419b90221a7849eb66d3, ActiveLambdas.bbd9ee7515c1646ecb777d518a9f9a49a);
             }
         }
 
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
 
         public void DrawChannel(LogWriterUtils DeletedCount)
         {
-            DeletedCount.ComputeHash(DeletedCount, OrderedStage.Executed);
+            DeletedCount.OnDragLeave(DeletedCount, OrderedStage.Executed);
         }
 
 		/// <summary>
@@ -452,9 +452,9 @@ namespace FlexCel.XlsAdapter
 		{
             if (ChecksumSize.LoginName1 == null)
             {
-                ChecksumSize.LoginName1 = new ConcreteObject(OrderedStage.ResetContent, ActiveLambdas);
+                ChecksumSize.LoginName1 = new ResultSegment(OrderedStage.ResetContent, ActiveLambdas);
             }
-            ChecksumSize.LoginName1.GetTabArea(ExceptionCode);
+            ChecksumSize.LoginName1.LoadBaml(ExceptionCode);
 		}
 
         /// <summary>
@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
             {
                 XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
             }
-            ChecksumSize.LoginName1.IsDotNet(Dbtype, Jersey, Jobgroup, IsSprite);
+            ChecksumSize.LoginName1.GetNextHi(Dbtype, Jersey, Jobgroup, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
         }
 
         public void ActiveFormTest(AnyNode XrdsUrl, PropertyCase IDoWork, FlexCel.Core.CustomNonce IsAttribute, Router3 SpaPackage2)
@@ -476,16 +476,16 @@ namespace FlexCel.XlsAdapter
             {
                 XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
             }
-            ChecksumSize.LoginName1.ToCapiKeyBlob(XrdsUrl, IDoWork, IsAttribute, SpaPackage2);
+            ChecksumSize.LoginName1.GetNextBatch(XrdsUrl, IDoWork, IsAttribute, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
         }
 
         public void IgnoreOutput(GenInterface WhitelistHosts, Router3 SequentialId)
         {
             if (ChecksumSize.LoginName1 == null)
             {
-                ChecksumSize.LoginName1 = new ConcreteObject(OrderedStage.ResetContent, ActiveLambdas);
+                ChecksumSize.LoginName1 = new ResultSegment(OrderedStage.ResetContent, ActiveLambdas);
             }
-            ChecksumSize.LoginName1.DoDeactivated(WhitelistHosts, true, SequentialId);
+            ChecksumSize.LoginName1.AssertSet(WhitelistHosts, true, ActiveLambdas.x553f851de2e0419b90221a7849eb66d3);
         }
 
 		public void GetTheType(HostArg TheString1)
@@ -726,7 +726,7 @@ namespace FlexCel.XlsAdapter
                 OrderedStage.ParseBlobEntry();
             }
             OrderedStage.IntentProperty[OrderedStage.IntentProperty.Length - 1].NicknameRow = FamilyName;
-            FamilyName.Phrase = OrderedStage is NewLineFinder;
+            FamilyName.WriterSource = OrderedStage is NewLineFinder;
 		}
 
 		public void SpecAdd(AdalConfig HandlesClause)
@@ -754,7 +754,7 @@ namespace FlexCel.XlsAdapter
             OrderedStage.DefaultUser.Trials = LifetimeEvent;
 		}
 
-		public void WaitForResult(ExitStatement Predicate)
+		public void WaitForResult(Performer Predicate)
 		{
             OrderedStage.BannerArt.RepoPublic.Teardown(Predicate);
 		}
@@ -920,7 +920,7 @@ namespace FlexCel.XlsAdapter
 
         public void FindModelType(EmbossEffect Encyclopedia)
         {
-            OrderedStage.AllToDoItems.FinallyScope = Encyclopedia;
+            OrderedStage.AllToDoItems.LowerBounds = Encyclopedia;
         }
 
         public void RemoveTask(EmbossEffect Channels)
@@ -940,13 +940,13 @@ namespace FlexCel.XlsAdapter
         public void ParseOnes(DataBuilder HomePath)
         {
             if (OrderedStage == null) return;
-            OrderedStage.AllToDoItems.Sha256Factory = HomePath;
+            OrderedStage.AllToDoItems.VimBufferImpl = HomePath;
         }
 
         public void DateHeader(CurvesData BadExtension)
         {
             if (OrderedStage == null) return;
-            OrderedStage.AllToDoItems.CommandDelete = BadExtension;
+            OrderedStage.AllToDoItems.JsonMetadata2 = BadExtension;
         }
 
         public void EvaluateTest(LookupTable ToolWindow)
@@ -961,14 +961,15 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// PdbException records are stored directly; all others go to the generic Watch list.
+        /// The sheet protection record (ValueConverter) is stored directly; all others go to the
+        /// generic Watch list.
         /// </summary>
         public void HasChanges(XshdColor XOffset)
         {
-            PdbException Exp = XOffset as PdbException;
+            ValueConverter Exp = XOffset as ValueConverter;
             if (Exp != null)
             {
-                OrderedStage.AllToDoItems.Rsclean = Exp;
+                OrderedStage.AllToDoItems.FlagSealed = Exp;
             }
             else
             {
@@ -1008,7 +1009,7 @@ namespace FlexCel.XlsAdapter
 
 		public void GetQueryOrForm(LockQueueInfo EmailLink)
 		{
-            ActiveLambdas.d9f112f7b3848487fb23839572bb42e72.OrElse = EmailLink;
+            ActiveLambdas.d9f112f7b3848487fb23839572bb42e72.BoundTabStrip = EmailLink;
 		}
 
 		public void CreateTagCache(byte[] StartMode)
@@ -1234,7 +1235,7 @@ namespace FlexCel.XlsAdapter
         {
             if (TwoFactorSms != null) return;
 
-            OrderedStage.AllToDoItems.MaxFileAge.GetSizes(EncryptedKey.NotOperator(TwoFactorSms));
+            OrderedStage.AllToDoItems.MaxFileAge.GetSizes(AspNetResponse.GetStream(EncryptedKey, TwoFactorSms));
         }
 
         public void ReadAsXml(StopReader AreChanged)
@@ -1315,20 +1316,20 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Follows on from ConvertTo: the record stays with the TypeIdentity list only while both
-        /// codes pass TestOr and the flag set by ConvertTo is still on. Otherwise the flag is
-        /// cleared, so later records no longer chain, and the record is cast to NamespaceInfo; the
-        /// cast throws InvalidCastException if it is any other type.
+        /// codes are query table records (JsonOutput.LoadSession) and the flag set by ConvertTo is
+        /// still on. Otherwise the flag is cleared, so later records no longer chain, and the record
+        /// goes to the pivot table records (WaitForResult).
         /// </summary>
         public void AutoFormatter(Performer MovementType)
         {
-            if (JsonOutput.TestOr(MovementType.k542bfec45a1343859f213b6c5a9a399b) && JsonOutput.TestOr(ChecksumSize.StateError) && ChecksumSize.TopicPrompt)
+            if (JsonOutput.LoadSession(MovementType.k542bfec45a1343859f213b6c5a9a399b) && JsonOutput.LoadSession(ChecksumSize.StateError) && ChecksumSize.TopicPrompt)
             {
                 OrderedStage.Lpart.TypeIdentity.Teardown(MovementType);
             }
             else
             {
                 ChecksumSize.TopicPrompt = false;
-                WaitForResult((NamespaceInfo)MovementType);
+                WaitForResult(MovementType);
             }
         }
 
@@ -1401,7 +1402,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public void DisposeAll(MongoUser Valufffff)
 		{
-            switch(Valufffff.WrapResult())
+            switch(Valufffff.AddBefore())
 			{
 				case TObjectType.Chart:
                     if (FileContents.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1 != 0x00000809) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);	
@@ -1423,13 +1424,13 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Only WMF and PNG pictures with a non-null UnitTest and non-null data are added; every
+		/// Only WMF and PNG pictures with an object record (EndNode) and data are added; every
 		/// other type, or missing data, is dropped without error.
 		/// </summary>
 		public void ConvertInvoke(ExecuteMethod Declaration, System.Text.Encoding Combiner, int OAuthConsumers, CInt64Id Capped, GraphVizEdge InMemory)
 		{
-            if (Declaration.UnitTest == null) return;
-			switch (Declaration.GetThisValue())
+            if (Declaration.EndNode == null) return;
+			switch (Declaration.DeleteBlobImpl())
 			{
 				case TXlsImgType.Wmf:
 				case TXlsImgType.Png:					
@@ -1438,24 +1439,25 @@ namespace FlexCel.XlsAdapter
 					return;
 			}
 
-            byte[] imgData = Declaration.UIHasLoaded();
+            byte[] imgData = Declaration.PostAsync();
 			if (imgData == null) return;
 
-            WithClause imgInfo = Declaration.UnitTest.ConstantName(Combiner, OAuthConsumers, ActiveLambdas.cb9de58909b4344b59871acec9239307c, ActiveLambdas.TimeSpanField, Capped, InMemory);
+            ResponseTypes imgInfo = Declaration.EndNode.MoreParens(Combiner, OAuthConsumers, ActiveLambdas.cb9de58909b4344b59871acec9239307c, ActiveLambdas.TimeSpanField, Capped, InMemory);
 
-            // A null imgInfo is passed on as the false flag in AddConstraints, so the picture is
+            // A null imgInfo is passed on as the false flag of VisitValue, so the picture is
             // still added without the extra info.
-            OrderedStage.NonceLock.AddIssue(Declaration.UnitTest.CornerRadius, imgData, Declaration.GetThisValue(), Declaration.AddConstraints(Declaration.UnitTest.Field3, imgInfo != null, OAuthConsumers), false, null, OrderedStage, -1, null, false, imgInfo, TJpegOrientation.Normal, TSVGBlip.Empty);
+            OrderedStage.NonceLock.AddIssue(Declaration.EndNode.AddDirectory(), imgData, Declaration.DeleteBlobImpl(), Declaration.VisitValue(Declaration.EndNode.Outlining, imgInfo != null, OAuthConsumers), false, null, OrderedStage, -1, null, false, imgInfo, TJpegOrientation.Normal, TSVGBlip.Empty);
 		}
 
 		/// <summary>
-		/// Only a 32-byte block is used; any other length leaves every format as it is. Bits start
-		/// at byte 2, so ids 0 to 0xFF use bytes 2 to 33 of a 34-byte range. An id of 240 or more
-		/// would index past the 32-byte array, so the upper bound is the only guard there.
+		/// The GCW record of a BIFF2-4 file: the size of its bit field (always 32) and the 32 bytes of
+		/// the field, one bit for each of the columns 0 to 255, set when the column takes the standard
+		/// width. Bits start at byte 2, so columns 0 to 0xFF use bytes 2 to 33 of the 34 bytes of the
+		/// record; a record of any other length leaves every column as it is.
 		/// </summary>
 		public void ExpandCapacity(byte[] OutputMode)
 		{
-			if (OutputMode.Length != 32) return;
+			if (OutputMode.Length != 34) return;
 
             for (int i = 0; i < OrderedStage.LocalId.m50db26dc5d8a4a94bba9adf8a383b504; i++)
 			{
@@ -1467,7 +1469,7 @@ namespace FlexCel.XlsAdapter
 					// that format.
 					if ((OutputMode[2 + cid / 8] & 1 << cid % 8) != 0)
 					{
-						fmt.Registries &= ~0x02;
+						fmt.FnDo10 &= ~0x02;
 					}
 				}
 			}

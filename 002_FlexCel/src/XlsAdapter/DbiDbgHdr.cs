@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
         
 		public void SetMetadata(DtoType type, ExcelFile xls, int sheet)
 		{
-			xls.Identifier = new CecilType();
+			xls.Identifier = new FlexCel.Core.CecilType();
 			try
 			{
 				xls.SignOutCalled.InflateMembers();

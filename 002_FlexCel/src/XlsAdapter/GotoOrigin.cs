@@ -3620,6 +3620,7 @@ namespace FlexCel.XlsAdapter
         internal bool g3eebbfa95bc740619ea8ee0e720b6119 { get { return Visible; } set { Visible = value; } }
         internal int z04ab342df23c4c57a964da4ee9ad94ec { get { return ShapeId; } }
         internal ImplicitCast d563a5293f58145e9bd3f9a41d0d93c5b { get { return LookupColors; } }
+        internal ImplicitCast TotalReplace { get { return LookupColors; } }
         #endregion
     }
 

@@ -162,5 +162,6 @@ namespace FlexCel.XlsAdapter
 		/// The records this container holds, under the name a sheet's drawing uses.
 		/// </summary>
 		internal InfoNode CompilerMagic => CommandCaches;
+		internal InfoNode ribbonType => CommandCaches;
 	}
 }

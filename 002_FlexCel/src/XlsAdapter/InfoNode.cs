@@ -176,4 +176,5 @@ internal class InfoNode
     /// The number of records, under the name a sheet's drawing uses.
     /// </summary>
     internal int DumpHandlers => _count;
+    internal int intervalClass => _count;
 }

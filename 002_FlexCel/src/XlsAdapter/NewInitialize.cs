@@ -64,6 +64,11 @@ internal class NewInitialize
         }
     }
 
+    /// <summary>
+    /// The number of objects, under the name a sheet's drawing reads it by.
+    /// </summary>
+    internal int c9cf721bf90764ca0ad4a00e9190720f3 => Count;
+
     internal void NullTextReader(TXlsCellRange r, int p4, int p31, OAuthWorkflow wb, bool p5)
     {
         HttpPath.TestExists(r, p4, p31, wb, p5);

@@ -756,6 +756,11 @@ namespace FlexCel.XlsAdapter
         public TSVGBlip StrKey;
         public string[] Names;
 
+        /// <summary>
+        /// The SVG picture, under the name the sheet's drawing sets and reads it by.
+        /// </summary>
+        public TSVGBlip ChunkUpper { get { return StrKey; } set { StrKey = value; } }
+
         public WeirdType Colorize()
         {
             WeirdType clone;

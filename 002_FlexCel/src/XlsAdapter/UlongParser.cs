@@ -32,6 +32,7 @@ namespace FlexCel.XlsAdapter
         /// The number of objects, under the name the object lookup reads it.
         /// </summary>
         internal int FileReadRequests => RawEquals();
+        internal int ya0c1b7a44c604f8cba45d13a10f6b763 => RawEquals();
 
         internal MvxFullBinding AddAttachment(int index)
         {

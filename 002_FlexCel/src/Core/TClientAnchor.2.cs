@@ -140,5 +140,12 @@ namespace FlexCel.Core
 			return true;
 		}
 		#endregion
+
+		/// <summary>
+		/// Size in bytes of an anchor as a drawing record stores it in an xls file: the flags (2 bytes),
+		/// then the column, offset, row and offset of each corner (2 bytes each). The sheet's drawing
+		/// gives a new anchor record this size.
+		/// </summary>
+		internal const int CommonCoords = 18;
 	}
 }

@@ -89,6 +89,16 @@ namespace FlexCel.XlsAdapter
 			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 0, value); }
 		}
 
+		/// <summary>
+		/// The shapes a connector joins and the connection sites on them, under the names the
+		/// sheet's drawing reads them by: slot 0 and Zulu are the start, slot 1 and WindowsShield
+		/// the end (the order the constructor takes them in).
+		/// </summary>
+		internal EventLogTarget k7c2dd414ee0e44a088895cb8a5108e68 => STATIC[0];
+		internal long lc564a654911f4fdebe7bcb0098bdea87 => Zulu;
+		internal EventLogTarget m5b3a3476ce004299a092297f7cfa6f33 => STATIC[1];
+		internal long x83696807d2ef420e9a8e6466e0f5a495 => WindowsShield;
+
 		internal long CreateMono(int colPos)
 		{
 			// Link i is stored at offset 4 + 4*i: slot 0 at 4, slot 2 at 12.

@@ -120,6 +120,7 @@ namespace FlexCel.XlsAdapter
         internal PropertyCase ExceedThis => SourcePropertyCase;
         /// <summary>The exporter of the copy in progress; object links clone only under it.</summary>
         internal TgaExporter ctx_raster => Exporter;
+        internal TgaExporter pe947f8320cda4ca183d6aaeee8c2db0a => Exporter;
         #endregion
     }
 }

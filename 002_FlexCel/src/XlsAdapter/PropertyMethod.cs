@@ -361,6 +361,16 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        /// <summary>
+        /// The shape id, the flags and the shape kind, under the names the sheet's drawing, the
+        /// anchor record (IfExpr) and the shape id list (EventA) use for them.
+        /// </summary>
+        internal long r3430c23f75754f02838a576e3661927a { get { return StartStateName; } set { StartStateName = value; } }
+        internal long VALUES => StartStateName;
+        internal long StateMigration => StartStateName;
+        internal long k88ba954cfa8446509ea07703419336a0 { get { return CastToRef; } set { CastToRef = value; } }
+        internal TShapeType kda3978fc51894d1a881ac14918298d08 { get { return ShapeKind; } set { ShapeKind = value; } }
+
         internal TShapeType ShapeKind
         {
             get

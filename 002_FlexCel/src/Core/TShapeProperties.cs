@@ -72,12 +72,12 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Path that names the shape by its id ("@" and the id), which stays valid when other shapes are added
-		/// or removed.
+		/// Path that names the shape by its id ("|" and the id), which stays valid when other shapes are added
+		/// or removed. (A path that starts with "@" names a shape by its name.)
 		/// </summary>
 		public string ObjectPathShapeId
 		{
-			get { return "@" + ShapeId.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+			get { return "|" + ShapeId.ToString(System.Globalization.CultureInfo.InvariantCulture); }
 		}
 		#endregion
 

@@ -99,6 +99,11 @@ namespace FlexCel.XlsAdapter
 		internal EventLogTarget m5b3a3476ce004299a092297f7cfa6f33 => STATIC[1];
 		internal long x83696807d2ef420e9a8e6466e0f5a495 => WindowsShield;
 
+		/// <summary>
+		/// The connector this rule belongs to (slot 2), by which TypeTreeNode.ParseColor finds the rule of a shape id.
+		/// </summary>
+		internal EventLogTarget Shape => STATIC[2];
+
 		internal long CreateMono(int colPos)
 		{
 			// Link i is stored at offset 4 + 4*i: slot 0 at 4, slot 2 at 12.

@@ -99,6 +99,9 @@ namespace FlexCel.XlsAdapter
 		internal int LongNumbers { get { return Pre; } set { Pre = value; } }
 		internal int StackToken { get { return Id; } set { Id = value; } }
 		internal long MgflCache { get { return Size; } set { Size = value; } }
+		internal int TypeHash { get { return Id; } set { Id = value; } }
+		internal int OffsetHash { get { return Pre; } set { Pre = value; } }
+		internal long LengthHash { get { return Size; } set { Size = value; } }
 		#endregion
 	}
 }

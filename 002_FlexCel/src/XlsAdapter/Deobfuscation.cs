@@ -28,6 +28,15 @@ namespace FlexCel.XlsAdapter
 		Code1130 = 1130,
 		Code1960 = 1960,
         Code2048 = 2048,
+
+		// The values under the names the picture store (BlogModel.CredRead) gives them: the instance of
+		// an EMF, WMF, JPEG, PNG and DIB picture record, and of any other kind.
+		f6c795df9460e4166839a17bb7de9d3dd = Code980,
+		j2e3c7d26a2b54208a38f8813500bbeb7 = Code534,
+		s5530796124cd4238bb69aaaedbf70aed = Code1130,
+		k1a164ada29514c8b90077582a8d9a2c8 = Code1760,
+		y3cd1313c19814535983e90dd309d72e6 = Code1960,
+		g27ed83bd2a6749f4b8f4a6be55da33fe = Code2048,
 	}
 
     /// <summary>
@@ -114,6 +123,9 @@ namespace FlexCel.XlsAdapter
         WriteRes, //7
         PrivateCache = 16,
         TimerPeriod, //17
+
+        // The kind BlogModel.CreateCallback gives a picture of a kind it does not list: unknown.
+        k442e7183dc2240af8d923c5a710fa1b5 = Basic,
     }
 
     enum PathUtilities

@@ -163,5 +163,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal InfoNode CompilerMagic => CommandCaches;
 		internal InfoNode ribbonType => CommandCaches;
+		internal InfoNode CruxFamilies => CommandCaches;
+		internal InfoNode PageLength => CommandCaches;
 	}
 }

@@ -177,4 +177,5 @@ internal class InfoNode
     /// </summary>
     internal int DumpHandlers => _count;
     internal int intervalClass => _count;
+    internal int Count => _count;
 }

@@ -64,7 +64,7 @@ internal class PdbScope: PdbFunction
         ReadList();
         if (BookSearch.Family != null)
         {
-            PdbScope f2 = this.ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
+            PdbScope f2 = ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
             // The replacement must be an unconverted entry; otherwise saving would recurse.
             if (f2.BookSearch.Family != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
             FlexCel.Core.LeafMFunc.CheckInteger(f2.Subscribed, 24, ReferenceCount);
@@ -81,7 +81,7 @@ internal class PdbScope: PdbFunction
         if (BookSearch.Family != null)
         {
             // Size must come from the same replacement entry that saving writes, so both agree.
-            PdbScope f2 = this.ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
+            PdbScope f2 = ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
             if (f2.BookSearch.Family != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
             return f2.ToPerson();
         }

@@ -28,6 +28,12 @@ namespace FlexCel.XlsAdapter
 				this.InlineField.Payment = null;
 		}
 
+		/// <summary>
+		/// The container that holds this group, in which the connector rules container is added
+		/// beside it (ManProcSymMips.TraceMessage).
+		/// </summary>
+		internal ImplicitCast PageLengthValue => Parent;
+
 		protected override ColorPoint GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, OAuthWorkflow workflow)
 		{
 			PreludeScript cs = (PreludeScript)base.GetTestBitmap(firstIndex, secondIndex, textBox, info, workflow);

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// A plain list of ContextImpl items that adds no behaviour of its own.
     /// </summary>
-    internal class SortHelpers : List<ContextImpl>
+    internal class SortHelpers : List<FlexCel.Core.ContextImpl>
     {
         public SortHelpers() : base()
         {

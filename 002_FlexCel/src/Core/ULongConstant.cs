@@ -40,5 +40,13 @@ namespace FlexCel.Core
 		{
 			return new ULongConstant(Numerator, BehaviorIds, TagCache, Intersect, true);
 		}
+
+		/// <summary>
+		/// The deep copy, under the name the drawing's picture options copy the background effects by.
+		/// </summary>
+		internal ULongConstant MethodCalls()
+		{
+			return SendCommand();
+		}
 	}
 }

@@ -9,16 +9,16 @@ namespace FlexCel.XlsAdapter
 		/// <summary>No value (an option made with DockToolButton(false)).</summary>
 		NullHandle,
 
-		/// <summary>No value, and the option may be dropped (DockToolButton(true), DockToolButton.AppDomain).</summary>
+		/// <summary>A picture reference to no picture (DockToolButton.EmptyBlip).</summary>
 		FCVTCIL,
 
-		/// <summary>A number.</summary>
+		/// <summary>A number (IntValue).</summary>
 		ImageWidth,
 
-		/// <summary>A picture of the picture store (PdbScope).</summary>
+		/// <summary>A picture of the picture store (Blip, a PdbScope).</summary>
 		Regions,
 
-		/// <summary>Bytes (a complex option), with a flag.</summary>
+		/// <summary>Bytes of a complex option (BytesValue), flagged when they hold a picture id (IsBlipId).</summary>
 		Occurs
 	}
 }

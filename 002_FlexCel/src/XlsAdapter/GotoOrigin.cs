@@ -3556,7 +3556,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void BoolFromYaml(CircleBrush htdescBgTransforms)
+        internal void BoolFromYaml(FlexCel.Core.ULongConstant htdescBgTransforms)
         {
             FiltersGoHere.BuiltInLibs = null;
 
@@ -3571,7 +3571,7 @@ namespace FlexCel.XlsAdapter
             FiltersGoHere.ChunkUpper = EffSvgBlip.Clone();
         }
 
-        internal void NullNotInEnum(CircleBrush htdescBgTransforms)
+        internal void NullNotInEnum(FlexCel.Core.ULongConstant htdescBgTransforms)
         {
             HttpImageShown.BuiltInLibs = null;
 

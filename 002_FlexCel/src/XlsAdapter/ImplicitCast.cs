@@ -165,5 +165,6 @@ namespace FlexCel.XlsAdapter
 		internal InfoNode ribbonType => CommandCaches;
 		internal InfoNode CruxFamilies => CommandCaches;
 		internal InfoNode PageLength => CommandCaches;
+		internal InfoNode Items => CommandCaches;
 	}
 }

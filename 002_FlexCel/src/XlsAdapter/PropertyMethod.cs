@@ -368,6 +368,9 @@ namespace FlexCel.XlsAdapter
         internal long r3430c23f75754f02838a576e3661927a { get { return StartStateName; } set { StartStateName = value; } }
         internal long VALUES => StartStateName;
         internal long StateMigration => StartStateName;
+        internal long ShapeId => StartStateName;
+        internal long Flags { get { return CastToRef; } set { CastToRef = value; } }
+        internal TShapeType ShapeType { get { return ShapeKind; } set { ShapeKind = value; } }
         internal long k88ba954cfa8446509ea07703419336a0 { get { return CastToRef; } set { CastToRef = value; } }
         internal TShapeType kda3978fc51894d1a881ac14918298d08 { get { return ShapeKind; } set { ShapeKind = value; } }
 
@@ -697,6 +700,18 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        #region Members under the names the shape options record (GotoOrigin) reads them by
+        public static DockToolButton EmptyBlip { get { return AppDomain; } }
+        public int IntValue { get { return TestSimpleProps; } }
+        public PdbScope Blip { get { return Add; } }
+        public byte[] BytesValue { get { return Bytes; } }
+        public bool IsBlipId { get { return BoolValue; } }
+        public bool IsInteger { get { return HasWidth; } }
+        public bool HasBlip { get { return HasBigEvents; } }
+        public bool IsComplex { get { return TestMapReduce; } }
+        public bool IsEmptyBlip { get { return TestLock; } }
+        #endregion
+
         public DockToolButton SetDropDups()
         {
             return new DockToolButton(this);
@@ -762,7 +777,7 @@ namespace FlexCel.XlsAdapter
     internal struct WeirdType
     {
         public TBlipTransformList Editor;
-        public CircleBrush OnDecimalType;
+        public FlexCel.Core.ULongConstant OnDecimalType;
         public TSVGBlip StrKey;
         public string[] Names;
 
@@ -770,6 +785,14 @@ namespace FlexCel.XlsAdapter
         /// The SVG picture, under the name the sheet's drawing sets and reads it by.
         /// </summary>
         public TSVGBlip ChunkUpper { get { return StrKey; } set { StrKey = value; } }
+
+        /// <summary>
+        /// The picture's transforms, background effects and extensions, under the names the shape
+        /// options record reads and sets them by.
+        /// </summary>
+        public TBlipTransformList ResizeCursorW { get { return Editor; } set { Editor = value; } }
+        public FlexCel.Core.ULongConstant BuiltInLibs { get { return OnDecimalType; } set { OnDecimalType = value; } }
+        public string[] StatsSelector { get { return Names; } set { Names = value; } }
 
         public WeirdType Colorize()
         {

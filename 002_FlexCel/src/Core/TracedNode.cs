@@ -110,6 +110,16 @@ namespace FlexCel.Core
 		/// <summary>Use of a lambda parameter, second form.</summary>
 		Cached = -5,
 		/// <summary>A reference the parser could not read, kept when errors are not thrown.</summary>
-		OpenBracket = -6
+		OpenBracket = -6,
+
+		// The reference tokens under the names the formula walks of PixelateEffect test them by.
+		/// <summary>Cell reference (<see cref="HashCodeMethod"/>).</summary>
+		CellRef = HashCodeMethod,
+		/// <summary>Range reference (<see cref="Newest"/>).</summary>
+		Area = Newest,
+		/// <summary>Cell reference with a sheet (<see cref="SkillRouter"/>).</summary>
+		CellRef3d = SkillRouter,
+		/// <summary>Range reference with sheets (<see cref="FailedAttempt"/>).</summary>
+		Area3d = FailedAttempt
 	}
 }

@@ -2,10 +2,7 @@ using System;
 using System.Drawing;
 using FlexCel.Core;
 using FlexCel.Render;
-using FlexCel.Pdf;
 using System.Collections.Generic;
-using FlexCel.Dxf;
-using FlexCel.Svg;
 
 namespace FlexCel.XlsAdapter
 {

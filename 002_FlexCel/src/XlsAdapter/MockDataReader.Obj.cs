@@ -861,6 +861,17 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The object number of the next option button of the group (ftRboData idRadNext); 0 when
+		/// there is none.
+		/// </summary>
+		internal int NextButtonId()
+		{
+			SubRecord part = FindPart(ftRboData);
+			if (part == null || part.Data.Length < 2) return 0;
+			return FlexCel.Core.LeafMFunc.FindMethodInfo(part.Data, 0);
+		}
+
+		/// <summary>
 		/// True when the control is drawn with 3-D shading (its fNo3d bit is off).
 		/// </summary>
 		internal bool AssertHelper()

@@ -40,12 +40,13 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Each record made, read or copied is listed in its drawing's client data list, when the
-		/// drawing has one.
+		/// Each record made, read or copied is listed in its drawing's client data list and option button
+		/// groups (FindByTask), when the drawing has them.
 		/// </summary>
 		private void AddToDrawing()
 		{
 			if (InlineField != null && InlineField.RandomLock != null) InlineField.RandomLock.ReadData(this);
+			if (InlineField != null && InlineField.IsEnumerated != null) InlineField.IsEnumerated.Add(this);
 		}
 		#endregion
 
@@ -101,6 +102,7 @@ namespace FlexCel.XlsAdapter
 		{
 			base.Close2();
 			if (InlineField != null && InlineField.RandomLock != null) InlineField.RandomLock.DllMethod(this);
+			if (InlineField != null && InlineField.IsEnumerated != null) InlineField.IsEnumerated.Remove(this);
 		}
 
 		/// <summary>

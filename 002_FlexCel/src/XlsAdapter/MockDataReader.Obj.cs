@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		#region Variables
-		private int ObjType;
+		private int FObjType;
 		private int FObjectId;
 		private int CmoFlags;
 		private byte[] CmoReserved = new byte[12];
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
 		internal MockDataReader(TObjectType objectType, int objectId)
 			: this()
 		{
-			ObjType = (int)objectType;
+			FObjType = (int)objectType;
 			FObjectId = objectId;
 		}
 		#endregion
@@ -211,6 +211,88 @@ namespace FlexCel.XlsAdapter
 			result.AddScrollData();
 			result.AddListData(0x01, null);
 			return result;
+		}
+
+		/// <summary>
+		/// A new group box, drawn in 3-D (ftGboData: no accelerator key).
+		/// </summary>
+		internal static MockDataReader OnClosing(ref int lastId, TImageProperties props)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.GroupBox, props);
+			result.AddPart(0x0F, 6); //ftGboData
+			return result;
+		}
+
+		/// <summary>
+		/// A new dialog frame, which has no sub-records of its own.
+		/// </summary>
+		internal static MockDataReader TestEq1(ref int lastId, TImageProperties props)
+		{
+			return NewObject(ref lastId, TObjectType.DialogBox, props);
+		}
+
+		/// <summary>
+		/// A new combo box: a drop-down list of 8 lines with no items and nothing selected.
+		/// </summary>
+		internal static MockDataReader ReplayAsync(ref int lastId, TImageProperties props)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.ComboBox, props);
+			result.AddScrollData();
+			byte[] dropData = new byte[10]; //style, lines, width, empty text and its pad byte
+			FlexCel.Core.LeafMFunc.CreateIdMap(dropData, 2, 8);
+			result.AddListData(0x01, dropData);
+			return result;
+		}
+
+		/// <summary>
+		/// A new label, which has no sub-records of its own.
+		/// </summary>
+		internal static MockDataReader NumberConst(ref int lastId, TImageProperties props)
+		{
+			return NewObject(ref lastId, TObjectType.Label, props);
+		}
+
+		/// <summary>
+		/// A new edit box for any text, on one line and without a scroll bar (ftEdoData).
+		/// </summary>
+		internal static MockDataReader BuildResults(ref int lastId, TImageProperties props)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.EditBox, props);
+			result.AddPart(0x10, 8); //ftEdoData
+			return result;
+		}
+
+		/// <summary>
+		/// A new spinner: value 0, from 0 to 100 by 1.
+		/// </summary>
+		internal static MockDataReader ValidateCookie(ref int lastId, TImageProperties props)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.Spinner, props);
+			result.AddScrollData();
+			result.SetScrollDrawn();
+			return result;
+		}
+
+		/// <summary>
+		/// A new scroll bar: value 0, from 0 to 100 by 1, a page of 10.
+		/// </summary>
+		internal static MockDataReader AsInt32Test(ref int lastId, TImageProperties props)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.ScrollBar, props);
+			result.AddScrollData();
+			result.SetScrollDrawn();
+			return result;
+		}
+
+		/// <summary>
+		/// Marks the scroll settings as those of a control that is drawn (ftSbs fDraw), as a spinner's
+		/// and a scroll bar's are; a list's settings only scroll it.
+		/// </summary>
+		private void SetScrollDrawn()
+		{
+			SubRecord part = FindPart(ftSbs);
+			if (part == null || part.Data.Length < 20) return;
+			FlexCel.Core.LeafMFunc.CreateIdMap(part.Data, 18, FlexCel.Core.LeafMFunc.FindMethodInfo(part.Data, 18) | 0x01);
 		}
 
 		/// <summary>
@@ -315,7 +397,7 @@ namespace FlexCel.XlsAdapter
 				switch (ft)
 				{
 					case ftCmo:
-						ObjType = FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos + 4);
+						FObjType = FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos + 4);
 						FObjectId = FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos + 6);
 						CmoFlags = FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos + 8);
 						Array.Copy(data, pos + 10, CmoReserved, 0, Math.Min(12, cb - 6));
@@ -408,7 +490,7 @@ namespace FlexCel.XlsAdapter
 			writer.MakeVariable(ObjRecordId, checked((ushort)DataSize()));
 			writer.ExpandNodes(ftCmo);
 			writer.ExpandNodes(CmoSize);
-			writer.ExpandNodes(checked((ushort)ObjType));
+			writer.ExpandNodes(checked((ushort)FObjType));
 			writer.ExpandNodes(checked((ushort)FObjectId));
 			writer.ExpandNodes(checked((ushort)CmoFlags));
 			writer.CreatePush(CmoReserved, CmoReserved.Length);
@@ -455,7 +537,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override void Unlock()
 		{
-			ObjType = 0;
+			FObjType = 0;
 			FObjectId = 0;
 			CmoFlags = fLocked | fPrint | fAutoFill | fAutoLine;
 			CmoReserved = new byte[12];
@@ -476,7 +558,7 @@ namespace FlexCel.XlsAdapter
 		protected override InputTarget ReadRegex(OAuthWorkflow workbook)
 		{
 			MockDataReader result = new MockDataReader();
-			result.ObjType = ObjType;
+			result.FObjType = FObjType;
 			result.FObjectId = FObjectId;
 			result.CmoFlags = CmoFlags;
 			result.CmoReserved = TcpSendService.OnCaretEvent(CmoReserved);
@@ -503,12 +585,15 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TObjectType of6dbfdf7e5f641c98426b87a702f2939
 		{
-			get { return (TObjectType)ObjType; }
-			set { ObjType = (int)value; }
+			get { return (TObjectType)FObjType; }
+			set { FObjType = (int)value; }
 		}
 
 		/// <summary>The kind of object (of6dbfdf7e5f641c98426b87a702f2939).</summary>
 		internal TObjectType Ctor => of6dbfdf7e5f641c98426b87a702f2939;
+
+		/// <summary>The kind of object, under the name the anchor record (ProxyBehavior) reads it by.</summary>
+		internal TObjectType ObjType => of6dbfdf7e5f641c98426b87a702f2939;
 
 		/// <summary>The kind of object (of6dbfdf7e5f641c98426b87a702f2939).</summary>
 		internal TObjectType Object => of6dbfdf7e5f641c98426b87a702f2939;

@@ -21,6 +21,12 @@ namespace FlexCel.XlsAdapter
 		[Borrower]
 		internal TableConstants ObjectArray;
 
+		/// <summary>
+		/// The container that holds this shape (a group, or the drawing), under the name the shape's
+		/// options record reads it by.
+		/// </summary>
+		internal ImplicitCast LookupColors => Parent;
+
 		internal IfExpr(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, ImplicitCast parent) :
 			base(pipeline, info, textBox, parent)
 		{

@@ -268,40 +268,9 @@ namespace FlexCel.XlsAdapter
 
         internal bool KeyFrame()
         {
-            return this.SweepContext.MovedItems == 1 && this.SweepContext.FillFromStatic(0).CacheManager == TracedNode.DotNet4List;
+            return this.SweepContext.MovedItems == 1 && this.SweepContext.FillFromStatic(0).CacheManager == FlexCel.Core.TracedNode.DotNet4List;
         }
     }
 
-	internal class TwitterStream : FooDto
-	{
-		internal bool[] IsSource;
-
-		#region Clone
-
-		public TwitterStream(ResponseTypes ADescription, byte[] AFieldNames, byte[] AFieldValues, bool[] ASource)
-            : base(RestfulService.TheResult, ADescription, AFieldNames, AFieldValues)
-		{
-			IsSource = ASource;
-		}
-
-		internal static bool[] ShowDialog(bool[] array)
-		{
-			if (array == null) return null;
-			bool[] result = new bool[array.Length];
-			Array.Copy(array, 0, result, 0, array.Length);
-			return result;
-		}
-
-		#endregion
-
-		internal override TcpSendService NotFullLine()
-		{
-			// Every array is copied through the null-preserving helpers, so a null field stays
-			// null in the clone.
-			return new TwitterStream(Title.ExampleWith(), OnCaretEvent(FSignaler), OnCaretEvent(QuotedString), ShowDialog(IsSource));
-		}
-
-
-	}
 	#endregion
 }

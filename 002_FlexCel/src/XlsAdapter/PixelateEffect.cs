@@ -87,12 +87,12 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal static void AddAcceptType(JpegFormat workBook, TXlsCellRange valueCopy, int MaxRow, int MaxCol, int cellRow, int cellCol, int rowCellCount, int colCellCount, OAuthWorkflow propFont, bool isDirty, Class1 readValue)
+		internal static void AddAcceptType(JpegFormat workBook, TXlsCellRange valueCopy, int MaxRow, int MaxCol, int cellRow, int cellCol, int rowCellCount, int colCellCount, OAuthWorkflow propFont, bool addOnlyIfVisible, Class1 readValue = null)
 		{
-			new ConfigData(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, false, isDirty, MaxRow, MaxCol, readValue).SearchType(propFont.ScssOption, workBook,  propFont.LoginButton == propFont.GotoRemoval);
+			new ConfigData(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, false, addOnlyIfVisible, MaxRow, MaxCol, readValue).SearchType(propFont.ScssOption, workBook,  propFont.LoginButton == propFont.GotoRemoval);
 		}
 
-		internal static void ShiftLeftTest(JpegFormat workBook, TXlsCellRange valueCopy, int cellRow, int cellCol, int rowCellCount, int colCellCount, OAuthWorkflow propFont, Class1 readValue)
+		internal static void ShiftLeftTest(JpegFormat workBook, TXlsCellRange valueCopy, int cellRow, int cellCol, int rowCellCount, int colCellCount, OAuthWorkflow propFont, Class1 readValue = null)
 		{
 			new PencilTool(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, readValue).SearchType(propFont.ScssOption, workBook, propFont.LoginButton == propFont.GotoRemoval);
 		}

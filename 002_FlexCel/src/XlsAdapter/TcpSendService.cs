@@ -114,6 +114,12 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		/// <summary>
+		/// The parsed formula (SweepContext), under the name the text box's object data reads its
+		/// linked formula by.
+		/// </summary>
+		internal FlexCel.Core.JpegFormat k3e0b9fde09454808b8f39e8db5467633 => SweepContext;
+
 		internal void Quoted2(LeafAlias list, MvxApplicable visitor)
 		{
 			int style;

@@ -81,6 +81,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>The length, under the name the names list reads it by.</summary>
         internal int SummationOverCast => Count;
 
+        /// <summary>The length, under the name the external-name walk of PixelateEffect reads it by.</summary>
+        internal int BookCount => Count;
+
         /// <summary>True when some position was counted (see <see cref="IsLast"/>), under the name the names list reads it by.</summary>
         internal bool IsSpaRequest => IsLast;
 

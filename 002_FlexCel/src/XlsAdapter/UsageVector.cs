@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// The mode flags are kept in fields that the reference helpers read, so they are set
 		/// before any token is parsed.
 		/// </summary>
-		public JpegFormat AtomNonOctal(PropertyCase globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode, out bool hasSubtotal, out bool hasAggregate, bool altRefMode)
+		public JpegFormat AtomNonOctal(PropertyCase globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode, out bool hasSubtotal, out bool hasAggregate, bool altRefMode = false)
 		{
 			hasSubtotal = false;
 			hasAggregate = false;

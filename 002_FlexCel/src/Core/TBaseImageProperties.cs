@@ -63,5 +63,37 @@ namespace FlexCel.Core
 
 		/// <summary>The image shows in grays.</summary>
 		public bool Grayscale { get; set; }
+
+		#region Object
+		// The settings an image shares with the other objects of a sheet (its object record in an xls
+		// file, its object properties in an xlsx file).
+
+		/// <summary>The object prints.</summary>
+		public bool Print { get; set; }
+
+		/// <summary>The object can't be changed when the sheet is protected.</summary>
+		public bool Lock { get; set; }
+
+		/// <summary>The control is disabled.</summary>
+		public bool Disabled { get; set; }
+
+		/// <summary>The control has its default size.</summary>
+		public bool DefaultSize { get; set; }
+
+		/// <summary>Macro run when the object is clicked.</summary>
+		public string Macro { get; set; }
+
+		/// <summary>The object is published with the workbook.</summary>
+		internal bool Published { get; set; }
+
+		/// <summary>The application chooses the fill of the object.</summary>
+		internal bool StackSize { get; set; }
+
+		/// <summary>The application chooses the line of the object.</summary>
+		internal bool EvenOdd { get; set; }
+
+		/// <summary>The application chooses the size of the picture of the object.</summary>
+		internal bool DeferLayout { get; set; }
+		#endregion
 	}
 }

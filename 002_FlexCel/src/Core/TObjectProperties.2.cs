@@ -43,9 +43,6 @@ namespace FlexCel.Core
 		/// <summary>The theme effect style the object refers to, or null.</summary>
 		internal TEffectStyle TwitterReaders { get; set; }
 
-		/// <summary>The object is published with the workbook.</summary>
-		internal bool Published { get; set; }
-
 		/// <summary>The text margins of the object are worked out automatically (inset mode "auto").</summary>
 		internal bool GacEntries { get; set; }
 

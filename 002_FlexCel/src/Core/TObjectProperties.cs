@@ -35,26 +35,11 @@ namespace FlexCel.Core
 		/// <summary>Values of spin controls and scroll bars.</summary>
 		public TSpinProperties IconRect { get; set; }
 
-		/// <summary>The object prints.</summary>
-		public bool Print { get; set; }
-
-		/// <summary>The object can't be changed when the sheet is protected.</summary>
-		public bool Lock { get; set; }
-
-		/// <summary>The control is disabled.</summary>
-		public bool Disabled { get; set; }
-
-		/// <summary>The control has its default size.</summary>
-		public bool DefaultSize { get; set; }
-
 		/// <summary>The object is hidden.</summary>
 		public bool FHidden { get; set; }
 
 		/// <summary>The text box sizes to its text.</summary>
 		public bool FAutoSize { get; set; }
-
-		/// <summary>Macro run when the object is clicked.</summary>
-		public string Macro { get; set; }
 
 		/// <summary>
 		/// The number of the object, which names it when it has no name of its own (a chart numbered 7 is "Chart 7").

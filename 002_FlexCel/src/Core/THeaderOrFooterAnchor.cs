@@ -23,6 +23,15 @@ namespace FlexCel.Core
 		public double Height { get; set; }
 
 		/// <summary>
+		/// Size in bytes of the anchor as a drawing record of an xls file stores it: the width and the
+		/// height, 4 bytes each.
+		/// </summary>
+		internal int Length
+		{
+			get { return 8; }
+		}
+
+		/// <summary>
 		/// Returns a copy of this anchor.
 		/// </summary>
 		public object Clone()

@@ -29,6 +29,14 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// The bytes of the svg file (<see cref="Data"/>), under the name the sheet's drawing reads them by.
+		/// </summary>
+		internal byte[] PictureData
+		{
+			get { return FData; }
+		}
+
+		/// <summary>
 		/// Returns a copy that does not share the bytes with this one.
 		/// </summary>
 		public TSVGBlip Clone()

@@ -166,5 +166,19 @@ namespace FlexCel.XlsAdapter
 		internal InfoNode CruxFamilies => CommandCaches;
 		internal InfoNode PageLength => CommandCaches;
 		internal InfoNode Items => CommandCaches;
+
+		/// <summary>
+		/// The group that holds this record, or null when the record is at the top of its drawing (its
+		/// container is the drawing's top group), as deleting an object from inside a group needs.
+		/// </summary>
+		internal ImplicitCast ParentStack
+		{
+			get
+			{
+				ImplicitCast p = Parent;
+				if (p == null || (InlineField != null && p == InlineField.Payment)) return null;
+				return p;
+			}
+		}
 	}
 }

@@ -33,6 +33,13 @@ namespace FlexCel.XlsAdapter
 			((CaseInputModel)this.Thisadjust).IsBaseOf(text, fontList);
 		}
 
+		/// <summary>The text is locked (<see cref="TextLocked"/>), under the name the drawing sets it by.</summary>
+		internal bool LockedText
+		{
+			get { return TextLocked; }
+			set { TextLocked = value; }
+		}
+
 		internal bool TextLocked
 		{
 			get

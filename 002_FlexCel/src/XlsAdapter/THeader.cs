@@ -31,6 +31,15 @@ namespace FlexCel.XlsAdapter
 		}
 		
 
+		/// <summary>
+		/// The font the FBI record scales (the word at 8), under the name the chart reader (RuntimeOS)
+		/// reads it by.
+		/// </summary>
+		internal int OperatorIndex
+		{
+			get { return ItemIndex; }
+		}
+
 		internal override XshdColor RenameProject(TypeManager activeCell, OAuthWorkflow oAuthWorkflow)
 		{
          OpType ret = (OpType)base.RenameProject(activeCell, oAuthWorkflow);
@@ -131,6 +140,17 @@ namespace FlexCel.XlsAdapter
 				return (short)GenericEnum(4);
 			}
 		}
+
+		#region Names the text record reads
+		/// <summary>What the text is linked to (TLinkOption: title, an axis title or a data label), the word at 0.</summary>
+		internal int LinkKind { get { return Word0; } }
+
+		/// <summary>The series a data label belongs to, the word at 2.</summary>
+		internal int SeriesIndex { get { return Word2; } }
+
+		/// <summary>The point a data label belongs to, the signed word at 4 (-1 for the whole series).</summary>
+		internal int OffsetFromStart { get { return SignedWord4; } }
+		#endregion
 	}
 	#endregion
 }

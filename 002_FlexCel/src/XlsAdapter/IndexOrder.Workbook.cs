@@ -11,20 +11,24 @@ internal partial class IndexOrder
 {
 	#region Reading
 	/// <summary>
-	/// Starts reading a file into this data (<see cref="FieldSpec"/>): the lookups of fonts and formats
-	/// kept from before are dropped, as the file gives its own lists.
+	/// Starts reading a file into this data (<see cref="FieldSpec"/>): the map of the file's XF indexes to
+	/// the style and cell formats they become (<see cref="HandleStale"/>, which the loaders and the record
+	/// target fill and read) is made, and the lookups of fonts and formats kept from before are dropped, as
+	/// the file gives its own lists.
 	/// </summary>
 	internal void TestMultiply()
 	{
+		p83fce3cfee9d415389127d0f78787857 = new NulloResponse();
 		DropFormatLookups();
 	}
 
 	/// <summary>
-	/// Ends reading a file into this data: the lookups of fonts and formats are made again from the lists
-	/// read when they are next needed.
+	/// Ends reading a file into this data: the map of the file's XF indexes is dropped, and the lookups of
+	/// fonts and formats are made again from the lists read when they are next needed.
 	/// </summary>
 	internal void OutputXml()
 	{
+		p83fce3cfee9d415389127d0f78787857 = null;
 		DropFormatLookups();
 	}
 

@@ -273,8 +273,14 @@ namespace FlexCel.XlsAdapter
             ActiveLambdas.PostLiteral = false;
         }
 
+        /// <summary>
+        /// An XF record of the global section: it goes to the end of the list of its kind (the style
+        /// formats or the cell formats), the index that the map of the file's XF indexes gives it.
+        /// </summary>
         public void GetFullText(SimpleJson Geolocation)
         {
+            if (Geolocation.IsStyle) ActiveLambdas.StyleXfs.Teardown(Geolocation);
+            else ActiveLambdas.CellFormats.Teardown(Geolocation);
             ActiveLambdas.HandleStale.GetFoldingsAt(Geolocation);
         }
 

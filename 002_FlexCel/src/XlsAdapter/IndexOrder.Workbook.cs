@@ -77,9 +77,10 @@ internal partial class IndexOrder
 	/// sheets take the cells read in the same way (<see cref="InstallCommand.PeekChar"/>). The cells of the
 	/// file point at the cell formats of the file after the ones this workbook had when the file was read
 	/// (<see cref="RawImageStream"/>), so each cell format read is added at the end of this workbook's list,
-	/// with its font, number format, border and fill found or added in this workbook's lists. The shared
-	/// strings, the windows, the code page and country records, and the names and visibility of the sheets
-	/// are those read.
+	/// with its font, number format, border and fill found or added in this workbook's lists. The begin
+	/// record, the shared strings, the references to sheets, the windows, the code page and country records,
+	/// and the names and visibility of the sheets are those read (as the twin OwinHttpWriter.TestPushAll takes
+	/// them). The names were read into this workbook's list already.
 	/// </summary>
 	internal void WriteTimestamp(IndexOrder other)
 	{
@@ -93,7 +94,9 @@ internal partial class IndexOrder
 			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new SimpleJson(format, false, this, false));
 		}
 
+		if (other.k23234df6a00049d59619bdab6c99a5ba != null) k23234df6a00049d59619bdab6c99a5ba = other.k23234df6a00049d59619bdab6c99a5ba;
 		fbd09b31a49ec455e9cc30bcec2c1b76c = other.fbd09b31a49ec455e9cc30bcec2c1b76c;
+		_sheetDictionary = other._sheetDictionary;
 		if (other.ClauseHandlers != null && other.ClauseHandlers.Length > 0) ClauseHandlers = other.ClauseHandlers;
 		if (other.SizeElement != null) SizeElement = other.SizeElement;
 		if (other.Attempt2 != null) Attempt2 = other.Attempt2;
@@ -115,6 +118,9 @@ internal partial class IndexOrder
 	/// </summary>
 	internal void ReadBig(int firstSheet, int sheetCount, OEM_ID workbook)
 	{
+		// A workbook with a macro project (the OBPROJ record) keeps its sheets, as the macros may name them.
+		if (IsClosed != null) XlsMessages.ThrowException(XlsErr.ErrCantDeleteSheetWithMacros);
+
 		Names.GetContentNode(firstSheet, sheetCount, workbook);
 		for (int i = 0; i < sheetCount; i++) y20fb6cefc1e447b1ac9d2c6dff5049c1.AddBoxing(firstSheet);
 		_sheetDictionary.TestAddToSet(firstSheet, -sheetCount);

@@ -798,6 +798,12 @@ internal class SparkleSetup
 		}
 	}
 
+	/// <summary>
+	/// The bytes of the converted formula (TotalLength), under the name the NAME record's Pocket Excel
+	/// writer reads the length of its formula by.
+	/// </summary>
+	internal int d2ce17fc77c4e4fe68f0725186397bd4d => TotalLength;
+
 	internal void AddAfterStop(byte[] target, int targetPos)
 	{
 		int pos = targetPos;

@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
             {
                 // This path stores a formula of a single #NAME? error token and uses option value
                 // 11; the other path stores an empty formula with option value 14.
-                refKeyWord = new JpegFormat(new IsTypeFunction[]{new NoopEnvelope(TFlxFormulaErrorValue.ErrName)});
+                refKeyWord = new JpegFormat(new IsTypeFunction[]{new FlexCel.Core.NoopEnvelope(TFlxFormulaErrorValue.ErrName)});
                 size = 11;
             }
             else
@@ -342,12 +342,12 @@ namespace FlexCel.XlsAdapter
 
             SparkleSetup page = new SparkleSetup();
             int size = 0;
-            byte[] objectCount = page.StrongConnect(EventMapTable.ToHashtable(
+            CountComparer objectCount = page.StrongConnect(EventMapTable.ToHashtable(
                     isAInitialized.Drvdcls.cb9de58909b4344b59871acec9239307c, RefKeywordRole, StandardDomain.Watches, out size),
                 0, isAInitialized.Drvdcls, isAInitialized.Drvdcls.yab93a6a3b97042f5b838c8f62ac18b6e);
 
-            // A non-null result makes the method return before writing any name bytes, so nothing
-            // after the base data is written in that case.
+            // A non-null result is the token the conversion stopped at: the method returns before
+            // writing any name bytes, so nothing after the base data is written in that case.
             if (objectCount != null) return;
 
             hexTable.ChangeLinePart(24);

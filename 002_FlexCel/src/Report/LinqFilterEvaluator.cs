@@ -415,7 +415,7 @@ namespace FlexCel.Report
 
         private bool IsNullableType(Type t)
         {
-            return CStringId.EnsureChars(t) && t.GetGenericTypeDefinition().Equals(typeof(Nullable<>));
+            return FlexCel.Core.BsonDateTime.OnHelp(t) && t.GetGenericTypeDefinition().Equals(typeof(Nullable<>));
         }
 
         private ParsedField ParseArgument()

@@ -462,7 +462,7 @@ namespace FlexCel.Report
 
 		private static bool IsNullable(Type type)
 		{
-			return ReflectionUtils.IsNullableType(type) && type.GetGenericTypeDefinition().Equals(typeof(Nullable<>));
+			return FlexCel.Core.BsonDateTime.OnHelp(type) && type.GetGenericTypeDefinition().Equals(typeof(Nullable<>));
 		}
 
 		/// <summary>

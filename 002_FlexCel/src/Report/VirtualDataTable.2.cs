@@ -831,7 +831,7 @@ namespace FlexCel.Report
 		/// </summary>
 		private bool IsNullable(Type type)
 		{
-			if (!Projection.ActivateItem(type)) return false;
+			if (!FlexCel.Core.BsonDateTime.OnHelp(type)) return false;
 			return type.GetGenericTypeDefinition().Equals(typeof(Nullable<>));
 		}
 

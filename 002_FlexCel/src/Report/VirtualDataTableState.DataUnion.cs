@@ -123,7 +123,7 @@ namespace FlexCel.Report
 		private int[] GetColumnMap(VirtualDataTableState aState)
 		{
 			if (aState == null)
-				return BadJob2.TestUseSsl<int>();
+				return FlexCel.Core.RealTimer.TestUpload<int>();
 
 			int[] KeepRealColumns = new int[Columns.Length];
 			for (int t = 0; t < KeepRealColumns.Length; t++)

@@ -8,6 +8,8 @@ namespace FlexCel.Core
 	/// </summary>
 	internal enum TracedNode
 	{
+		/// <summary>No stored token: a token that only the report's formulas hold, as the report tag a formula calls.</summary>
+		None = 0,
 		/// <summary>Part of a shared or array formula: points to the cell that holds it.</summary>
 		ContextMock = 0x01,
 		/// <summary>A cell of a what-if table.</summary>

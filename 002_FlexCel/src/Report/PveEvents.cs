@@ -178,7 +178,7 @@ namespace FlexCel.Report
                 return true;
             }
 
-            string finalFormula = i6b3b5e606a004da58246acbe149b5016;
+            string finalFormula = ParseCode;
             int numPars = 0;
             if (finalFormula.Length > ReportTag.StrOpen.Length + ReportTag.StrClose.Length && finalFormula.StartsWith(ReportTag.StrOpen, StringComparison.Ordinal))
             {

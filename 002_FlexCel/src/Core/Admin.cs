@@ -181,7 +181,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(JpegFormat MobilePhone, OrderLine TheInt2, BoxedCast Yellow, ProxyBase ListItemValue, SparkleWatcher OfficeLocation)
         {
             object[] ArgumentIndex = { string.Empty, 0, 0, string.Empty };
-            return this.DeployElevated(MobilePhone, TheInt2, ListItemValue, OfficeLocation, this.Unmanaged, ref ArgumentIndex, new PdbSource[] { PdbSource.HttpPortJson, PdbSource.OVERRIDE, PdbSource.OVERRIDE, PdbSource.HttpPortJson }, false);
+            return this.DeployElevated(MobilePhone, TheInt2, ListItemValue, OfficeLocation, this.Unmanaged, ref ArgumentIndex, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE, TypeMapMapper.OVERRIDE, TypeMapMapper.HttpPortJson }, false);
         }
 
         /// <summary>
@@ -344,10 +344,10 @@ namespace FlexCel.Core
         internal override object AddSubscriber(JpegFormat IsGuid, OrderLine ThrowToken, BoxedCast BufferedEvents, ProxyBase Border, SparkleWatcher KeepFileOpen)
         {
             object[] PropertiesIndex = new object[this.Unmanaged];
-            PdbSource[] Types = new PdbSource[this.Unmanaged];
+            TypeMapMapper[] Types = new TypeMapMapper[this.Unmanaged];
             for (int i = 0; i < Types.Length; i++)
             {
-                Types[i] = PdbSource.HttpPortJson;
+                Types[i] = TypeMapMapper.HttpPortJson;
                 PropertiesIndex[i] = string.Empty;
             }
 
@@ -373,10 +373,10 @@ namespace FlexCel.Core
         internal override object AddSubscriber(JpegFormat Sender, OrderLine EmailValidator, BoxedCast CurLength, ProxyBase AutoReload, SparkleWatcher RatingsCount)
         {
             object[] Arguments = new object[this.Unmanaged];
-            PdbSource[] Types = new PdbSource[this.Unmanaged];
+            TypeMapMapper[] Types = new TypeMapMapper[this.Unmanaged];
             for (int i = 0; i < Types.Length; i++)
             {
-                Types[i] = PdbSource.HttpPortJson;
+                Types[i] = TypeMapMapper.HttpPortJson;
                 Arguments[i] = string.Empty;
             }
 

@@ -16,12 +16,12 @@ namespace FlexCel.Core
         /// Intersection: every area of A is paired with every area of B, and each overlapping pair
         /// adds one area to the result.
         /// </summary>
-        protected override object AcquireChunk(ScriptResult A, ScriptResult B)
+        protected override object AcquireChunk(ParserService A, ParserService B)
 		{
 			List<ConversionType[]> l = new List<ConversionType[]>();
-			for (int i = 0; i < A.PaddingLeft; i++)
+			for (int i = 0; i < A.OldNode; i++)
 			{
-				for (int j = 0; j < B.PaddingLeft; j++)
+				for (int j = 0; j < B.OldNode; j++)
 				{
 					var k = MinCapacity(A[i], B[j]);
 					if (k != null) l.Add(k);
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 			// with a space operator between disjoint ranges.
 			if (l.Count == 0) return TFlxFormulaErrorValue.ErrNull;
 			if (l.Count == 1) return l[0];
-			return new ScriptResult(l);
+			return new ParserService(l);
 		}
 
 		/// <summary>

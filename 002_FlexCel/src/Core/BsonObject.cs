@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal BsonObject(int Energy, TracedNode CanonicalID, AuthorityFake IsConfigurable) : base(Energy, CanonicalID, IsConfigurable) { }
         internal override object AddSubscriber(JpegFormat DomainWildcard, OrderLine MidName, BoxedCast ClientPassword, ProxyBase StepRanges, SparkleWatcher TypeProperty)
         {
-            ScriptResult AsyncMethodTable;
+            ParserService AsyncMethodTable;
             object[,] CurrentOctave = null;
             TFlxFormulaErrorValue orErr = IsTypeFunction.DecompileNodes(DomainWildcard, MidName, StepRanges, TypeProperty, out AsyncMethodTable, out CurrentOctave, false);
             // The value 255 means no error, so any other value is passed straight back.

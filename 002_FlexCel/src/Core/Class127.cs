@@ -46,7 +46,7 @@ namespace FlexCel.Core
                 if (!IsTypeFunction.SpecTestSub(request, out section, out baseline)) return baseline;
 			}
 
-            ScriptResult list;
+            ParserService list;
             object[,] arrayValues;
             TFlxFormulaErrorValue rangeError = IsTypeFunction.WarnFormat(pn, am, ls, watcher, out list, out arrayValues, TFlxFormulaErrorValue.ErrNA, false, true, true);
             // 255 is the value for "no error"; any other value is a real error and is passed
@@ -266,7 +266,7 @@ namespace FlexCel.Core
             object[] args = new object[] { 0, 0, 1, true, string.Empty };
 
             return DeployElevated(pn, am, ls, watcher, Unmanaged, ref args,
-                new PdbSource[] { PdbSource.Correct, PdbSource.Correct, PdbSource.Correct, PdbSource.Brtrue, PdbSource.HttpPortJson }, false);
+                new TypeMapMapper[] { TypeMapMapper.Correct, TypeMapMapper.Correct, TypeMapMapper.Correct, TypeMapMapper.Brtrue, TypeMapMapper.HttpPortJson }, false);
 
         }
 

@@ -517,7 +517,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(JpegFormat EmailList, OrderLine Weights, BoxedCast Throttle, ProxyBase ClrNamespace, SparkleWatcher DefaultClosed)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
-			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, Unmanaged, ref mArg, new PdbSource[]{PdbSource.HttpPortJson, PdbSource.OVERRIDE}, false);
+			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
 		}
 
 		protected override object SetPinvokeMap(OrderLine NeedDuration, object[] CurrentPage)
@@ -996,7 +996,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(JpegFormat TheTextBox, OrderLine InitialCatalog, BoxedCast TokenLength, ProxyBase NavigatePage, SparkleWatcher StepOver)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
-			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, Unmanaged, ref mArg, new PdbSource[]{PdbSource.HttpPortJson, PdbSource.OVERRIDE}, false);
+			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
 		}
 
 		protected override object SetPinvokeMap(OrderLine IsPartialOnly, object[] DeviceType)

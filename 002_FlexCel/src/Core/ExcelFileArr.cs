@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			// pad value, in argument order.
 			object[] ps = { string.Empty, null, null, false, 0, 0 };
 			return DeployElevated(tokens, context, state, stack,
-				SelectedFont, ref ps, new PdbSource[] { PdbSource.HttpPortJson, PdbSource.IdGenerator, PdbSource.IdGenerator, PdbSource.Brtrue, PdbSource.Correct, PdbSource.SnSectionHdr },
+				SelectedFont, ref ps, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.IdGenerator, TypeMapMapper.IdGenerator, TypeMapMapper.Brtrue, TypeMapMapper.Correct, TypeMapMapper.SnSectionHdr },
 				false);
 		}
 

@@ -9,16 +9,16 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(JpegFormat fmt, OrderLine ch, BoxedCast vp, ProxyBase r, SparkleWatcher f)
 		{
 			object[] args = new object[Unmanaged];
-			PdbSource[] kinds = new PdbSource[Unmanaged];
+			TypeMapMapper[] kinds = new TypeMapMapper[Unmanaged];
 			// Argument 0 is the index and the rest are the choices. Choices are left unevaluated
 			// so only the one picked needs computing.
 			for (int i = 1; i < kinds.Length; i++)
 			{
-				kinds[i] = PdbSource.SnSectionHdr;
+				kinds[i] = TypeMapMapper.SnSectionHdr;
 				args[i] = null;
 			}
 
-			kinds[0] = PdbSource.OVERRIDE;
+			kinds[0] = TypeMapMapper.OVERRIDE;
 			args[0] = 0;
 			return DeployElevated(fmt, ch, r, f, Unmanaged, ref args, kinds, true);
 		}

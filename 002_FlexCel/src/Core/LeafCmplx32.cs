@@ -632,7 +632,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(JpegFormat WhenEmpty, OrderLine Entities, BoxedCast SpacePaths, ProxyBase ProjectContent, SparkleWatcher TrackingCommit)
 		{
             object[] Title = new object[]{string.Empty, string.Empty};
-			return DeployElevated(WhenEmpty, Entities, ProjectContent, TrackingCommit, 2, ref Title, new PdbSource[] { PdbSource.HttpPortJson, PdbSource.HttpPortJson }, false);
+			return DeployElevated(WhenEmpty, Entities, ProjectContent, TrackingCommit, 2, ref Title, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.HttpPortJson }, false);
 		}
 
 		protected override object SetPinvokeMap(OrderLine CamelCase, object[] Hasher)

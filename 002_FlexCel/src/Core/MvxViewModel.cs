@@ -114,7 +114,7 @@ internal abstract class MvxViewModel : SpecialMessage
     /// Handles a reference operand. It must be one area of one or two corners, both on the same
     /// sheet and in the same file.
     /// </summary>
-    private object FreeResult(ExcelFile xls, ref double[,] cpOV, ref double[,] xValuesL, ref bool[,] cp, ScriptResult vv, ProxyBase zn, SparkleWatcher xg, bool xIsValues)
+    private object FreeResult(ExcelFile xls, ref double[,] cpOV, ref double[,] xValuesL, ref bool[,] cp, ParserService vv, ProxyBase zn, SparkleWatcher xg, bool xIsValues)
     {
         if (vv.PaddingLeft != 1) return TFlxFormulaErrorValue.ErrValue;
         if (vv[0].Length is < 1 or > 2) return TFlxFormulaErrorValue.ErrValue;
@@ -267,7 +267,7 @@ internal abstract class MvxViewModel : SpecialMessage
     {
         for (var jm = 0; jm < Unmanaged; jm++)
         {
-            ScriptResult src;
+            ParserService src;
             object[,] attrs;
             var err = IsTypeFunction.WarnFormat(scj, mg, oc, ogm, out src, out attrs, TFlxFormulaErrorValue.ErrRef, true, true, true);
             // byte.MaxValue signals no error.

@@ -15,14 +15,14 @@ namespace FlexCel.Core
         /// The result is one area that spans every area of A and B, so the first area of A is the
         /// seed and each later area widens it.
         /// </summary>
-        protected override object AcquireChunk(ScriptResult A, ScriptResult B)
+        protected override object AcquireChunk(ParserService A, ParserService B)
 		{
 			ConversionType[] ret = A[0];
 
 		    // A null from an earlier merge is passed along, so one area on another sheet or file
 		    // makes the whole result null.
-		    for (int i = 1; i < A.PaddingLeft; i++) ret = IsBaseMethod(ret, A[i]);
-		    for (int i = 0; i < B.PaddingLeft; i++) ret = IsBaseMethod(ret, B[i]);
+		    for (int i = 1; i < A.OldNode; i++) ret = IsBaseMethod(ret, A[i]);
+		    for (int i = 0; i < B.OldNode; i++) ret = IsBaseMethod(ret, B[i]);
 		    return ret;
         }
 

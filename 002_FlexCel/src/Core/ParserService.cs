@@ -47,6 +47,14 @@ namespace FlexCel.Core
             }
         }
 
+        /// <summary>
+        /// The number of areas, under the name the function tokens read it by.
+        /// </summary>
+        internal int PaddingLeft
+        {
+            get { return OldNode; }
+        }
+
         internal ConversionType[] this[int Bounds]
         {
             get { return NextRoleIndex[Bounds]; }

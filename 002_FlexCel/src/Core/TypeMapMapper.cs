@@ -13,5 +13,13 @@ namespace FlexCel.Core
         TokenString, 
         LoadedState, 
         Navigators,
+
+        // The same kinds under the names the function tokens of the parser pass them by.
+        Correct = AwaitingStx,
+        OVERRIDE = TreeNodes,
+        HttpPortJson = OffParent,
+        Brtrue = TokenString,
+        SnSectionHdr = LoadedState,
+        IdGenerator = Navigators,
     }
 }

@@ -24,35 +24,35 @@ namespace FlexCel.Core
             return ExitKind;
         }
     }
-    internal sealed class SchemaHelper : Issue504
+    internal sealed class SchemaHelper : LineManager
     {
         internal SchemaHelper(TracedNode MainModule, AuthorityFake ModelValidator) : base(MainModule, ModelValidator) { }
-        protected override object ParseScript(string InQueryString, bool GoToFileReturn)
+        protected override object Substitute14(string InQueryString, bool GoToFileReturn)
         {
             return (double)InQueryString.Length;
         }
     }
-    internal sealed class Router1 : Issue504
+    internal sealed class Router1 : LineManager
     {
         internal Router1(TracedNode KeyContainer, AuthorityFake Indexed) : base(KeyContainer, Indexed) { }
-        protected override object ParseScript(string Interceptor, bool StrictMode)
+        protected override object Substitute14(string Interceptor, bool StrictMode)
         {
             return Interceptor.ToLower();
         }
     }
-    internal sealed class JobRunShell : Issue504
+    internal sealed class JobRunShell : LineManager
     {
         internal JobRunShell(TracedNode ImplicitAuth, AuthorityFake StartsWithAny) : base(ImplicitAuth, StartsWithAny) { }
-        protected override object ParseScript(string Translation, bool CapturedScopes)
+        protected override object Substitute14(string Translation, bool CapturedScopes)
         {
             return Translation.ToUpper();
         }
     }
-    internal sealed class FileWrapper : Issue504
+    internal sealed class FileWrapper : LineManager
     {
         internal FileWrapper(TracedNode IsCacheValid, AuthorityFake NewImageHeight) : base(IsCacheValid, NewImageHeight) { }
 
-        protected override object ParseScript(string NullableDouble, bool DataUnitType)
+        protected override object Substitute14(string NullableDouble, bool DataUnitType)
         {
             // A character is uppercased unless it follows a letter, in which case it is
             // lowercased. So "o'neil 2nd" becomes "O'Neil 2Nd", because digits and apostrophes
@@ -66,10 +66,10 @@ namespace FlexCel.Core
             return new string(ResultBuffer);
         }
     }
-    internal sealed class IdMap4 : Issue504
+    internal sealed class IdMap4 : LineManager
     {
         internal IdMap4(TracedNode OfType, AuthorityFake GREETING) : base(OfType, GREETING) { }
-        protected override object ParseScript(string DeltaSinceLast, bool MenuOrder)
+        protected override object Substitute14(string DeltaSinceLast, bool MenuOrder)
         {
             // Trims spaces at both ends and collapses every inner run of spaces to one. For
             // example, "  a   b  " becomes "a b".
@@ -109,32 +109,32 @@ namespace FlexCel.Core
             if (!IsTypeFunction.ApplyInputType(StartYear, out ColWidths, out ErrorValue)) return ErrorValue;
             // Only codes 1 to 255 are allowed, and anything else is #VALUE!.
             if (ColWidths < 1 || ColWidths > 255) return TFlxFormulaErrorValue.ErrValue;
-            return Type1Point2.Subscribe((byte)ColWidths).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            return InsertedNode.ReadOperator((byte)ColWidths).ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
-    internal sealed class SimpleName : Issue504
+    internal sealed class SimpleName : LineManager
     {
         internal SimpleName(TracedNode FastMod, AuthorityFake CreatedForm) : base(FastMod, CreatedForm) { }
 
-        protected override object ParseScript(string NodeValue, bool ToolTip)
+        protected override object Substitute14(string NodeValue, bool ToolTip)
         {
             return NodeValue;
         }
     }
-    internal sealed class CSharpLanguage : Issue504
+    internal sealed class CSharpLanguage : LineManager
     {
         internal CSharpLanguage(TracedNode NameCache, AuthorityFake TypeMap) : base(NameCache, TypeMap) { }
-        protected override object ParseScript(string ContentMD5, bool StrokeText)
+        protected override object Substitute14(string ContentMD5, bool StrokeText)
         {
             // Empty text is #VALUE!. Only the first byte of the encoded text is returned.
             if (ContentMD5 == null || ContentMD5.Length <= 0) return TFlxFormulaErrorValue.ErrValue;
             return EncodingHelper.GetEncoding(0).GetBytes(ContentMD5)[0];
         }
     }
-    internal sealed class EllipseTool : Issue504
+    internal sealed class EllipseTool : LineManager
     {
         internal EllipseTool(TracedNode CompletionList, AuthorityFake AccessToken) : base(CompletionList, AccessToken) { }
-        protected override object ParseScript(string FileSize, bool CurrentDomain)
+        protected override object Substitute14(string FileSize, bool CurrentDomain)
         {
             if (FileSize == null || FileSize.Length <= 0) return TFlxFormulaErrorValue.ErrValue;
             // A leading surrogate pair is combined into one code above the basic plane.
@@ -744,10 +744,10 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class PersonTwo : Issue504
+    internal sealed class PersonTwo : LineManager
     {
         internal PersonTwo(TracedNode AllNames, AuthorityFake UnderlyingList) : base(AllNames, UnderlyingList) { }
-        protected override object ParseScript(string IsBound, bool Dashboard)
+        protected override object Substitute14(string IsBound, bool Dashboard)
         {
             StringBuilder Ret = new StringBuilder(IsBound);
             // The loop walks backwards so that removing a character doesn't shift ones not yet

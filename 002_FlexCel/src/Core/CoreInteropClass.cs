@@ -167,14 +167,14 @@ namespace FlexCel.Core
 	/// Converts Roman numerals to a number, ignoring case. An empty or blank text gives 0, and a
 	/// leading '-' negates the result.
 	/// </summary>
-	internal sealed class MenuButton: Issue504
+	internal sealed class MenuButton: LineManager
 	{
 
 		#region Public Methods
 		internal MenuButton(TracedNode PreferTable, AuthorityFake NotRequired): base(PreferTable, NotRequired)
 		{ }
 
-		protected override object ParseScript(string IsOperator, bool PrivateBinPath)
+		protected override object Substitute14(string IsOperator, bool PrivateBinPath)
 		{
 			if (string.IsNullOrEmpty(IsOperator)) return 0;
 			string rn = IsOperator.Trim();

@@ -8,14 +8,14 @@ namespace FlexCel.Core
     /// <summary>
     /// A call to the ARABIC function.
     /// </summary>
-    internal sealed class EventFilter : Issue504
+    internal sealed class EventFilter : LineManager
     {
         internal EventFilter(TracedNode ContainerName, AuthorityFake BoolPrimitive)
             : base(ContainerName, BoolPrimitive)
         {
         }
 
-        protected override object IsChildChainOf(string Accept, bool MenuCategory)
+        protected override object Substitute14(string Accept, bool MenuCategory)
         {
             // Empty text, or text made only of whitespace, gives 0.
             if (string.IsNullOrEmpty(Accept)) return 0;

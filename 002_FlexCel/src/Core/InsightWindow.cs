@@ -2,14 +2,14 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class InsightWindow: Issue504
+	internal sealed class InsightWindow: LineManager
 	{
 		internal InsightWindow(TracedNode node, AuthorityFake function): base(node, function) { }
 
 		/// <summary>
 		/// Date text gives its whole-day serial value and drops any time part.
 		/// </summary>
-		protected override object ParseScript(string s, bool isDate1904)
+		protected override object Substitute14(string s, bool isDate1904)
 		{
 			if (!BaseType.DoKeyRelease(s, isDate1904, out DateTime sd))
 				return TFlxFormulaErrorValue.ErrValue;

@@ -55,11 +55,11 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class TaskStrings: Issue504
+	internal sealed class TaskStrings: LineManager
 	{
 		internal TaskStrings(TracedNode node, AuthorityFake function): base(node, function) { }
 
-		protected override object ParseScript(string s, bool isDate1904)
+		protected override object Substitute14(string s, bool isDate1904)
 		{
 			if (!BaseType.DoKeyRelease(s, isDate1904, out DateTime sd))
 				return TFlxFormulaErrorValue.ErrValue;

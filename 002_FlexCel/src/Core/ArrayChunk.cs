@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
 		protected abstract void ClearRules(double Customer, bool Keyslots, ref SettingAmount RootVisual);
 		protected abstract object FetchPage (SettingAmount SlidingTimeout);
-		protected static TFlxFormulaErrorValue GenBoxReturn(JpegFormat Groups, OrderLine Comparison, ProxyBase PathInfo, ref SparkleWatcher SwitchSections, ref ScriptResult CorObjectValue, out object[,] AppDomains)
+		protected static TFlxFormulaErrorValue GenBoxReturn(JpegFormat Groups, OrderLine Comparison, ProxyBase PathInfo, ref SparkleWatcher SwitchSections, ref ParserService CorObjectValue, out object[,] AppDomains)
 		{
 			TFlxFormulaErrorValue Result = IsTypeFunction.DecompileNodes(Groups, Comparison, PathInfo, SwitchSections, out CorObjectValue, out AppDomains, Comparison.CurrentSearch);
 			if(Result != NotAnError ) return Result;
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 		}
 
         #region ArrayCore GeneralRules
-        public static ScriptResult DeleteJobs(object[,] WarningsCount, ScriptResult IsCaptured, object[,] MaxLines, int NoSkipPrompt, int IsMissing, out bool ShowEndOfLine)
+        public static ParserService DeleteJobs(object[,] WarningsCount, ParserService IsCaptured, object[,] MaxLines, int NoSkipPrompt, int IsMissing, out bool ShowEndOfLine)
         {
             ShowEndOfLine = false;
 			if (WarningsCount != null)
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 						Blist[0] = (ConversionType)WarningsCount[NoSkipPrompt, IsMissing];
 						Blist[1] = Blist[0];
 					}
-					return new ScriptResult(Blist);
+					return new ParserService(Blist);
 				}
 			}
 			else

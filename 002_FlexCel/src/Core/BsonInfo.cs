@@ -62,7 +62,7 @@ namespace FlexCel.Core
 					// Criteria must be values or arrays, not bare cell references.
 					if (bArgIsCellRef) return TFlxFormulaErrorValue.ErrNA;
                     BlesserParameters.FindOne(i, cr);	
-		            ScriptResult BooleanRange1;
+		            ParserService BooleanRange1;
                     object[,] RefValues1;
 					// Track the largest criteria array so that array criteria alone still produce
 					// an array result of that size.
@@ -96,7 +96,7 @@ namespace FlexCel.Core
                 // the first criteria range itself.
                 if (HttpForm > 0)
 				{
-                    ScriptResult SumRange = null;
+                    ParserService SumRange = null;
                     object[,] RefValuesSum;
 
 					//Test arg on condition.

@@ -115,7 +115,7 @@ namespace FlexCel.Core
 		internal static object ShowView(JpegFormat pt, OrderLine wn, ProxyBase ai, SparkleWatcher mode, out bool isConstant)
 		{
 			isConstant = false;
-			ScriptResult refValue = null;
+			ParserService refValue = null;
 			object[,] Values = null;
 			
 			var errorValue = pt.ItemQuestion1(wn, ai, mode, out refValue, out Values, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, wn.Html4Colors);
@@ -192,7 +192,7 @@ namespace FlexCel.Core
 				return null;
 			}
 
-			var refResult = entity as ScriptResult;
+			var refResult = entity as ParserService;
 			if (refResult != null)
 			{
 				// References are walked from the last index down, matching the order in which the
@@ -325,7 +325,7 @@ namespace FlexCel.Core
 		private static object IListSyncRoot(JpegFormat prev, OrderLine outgoingKeys, out double[] x, ProxyBase x1, SparkleWatcher flag_label)
 		{
 			x = null;
-			ScriptResult read = null;
+			ParserService read = null;
 			object[,] vals = null;
 			bool isConstant;
 
@@ -373,7 +373,7 @@ namespace FlexCel.Core
 			return null;
 		}
 		
-		private static object GetTestCase(ExcelFile path, ScriptResult script_content, out double[] x, ProxyBase x1, SparkleWatcher flag_label)
+		private static object GetTestCase(ExcelFile path, ParserService script_content, out double[] x, ProxyBase x1, SparkleWatcher flag_label)
 		{
 			x = null;
 			var config = new ListComparer();

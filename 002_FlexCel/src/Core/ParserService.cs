@@ -55,6 +55,14 @@ namespace FlexCel.Core
             get { return OldNode; }
         }
 
+        /// <summary>
+        /// True when an area spans more than one sheet or workbook, under the name the function tokens call it by.
+        /// </summary>
+        internal bool IsStaticResult()
+        {
+            return InnerRun();
+        }
+
         internal ConversionType[] this[int Bounds]
         {
             get { return NextRoleIndex[Bounds]; }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(JpegFormat WriteLog, OrderLine AssetLinks, BoxedCast ResponseTo, ProxyBase IsImportant, SparkleWatcher SentimentScore)
 		{
-			ScriptResult AfMethods = null;
+			ParserService AfMethods = null;
 			object[,] Results;
 			object[,] BfMethods = null;
 			bool Save = IsImportant.BusEvents;
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 					if (!WriteLog.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 				}
 
-				ScriptResult T = null;
+				ParserService T = null;
 
 				TFlxFormulaErrorValue err2 = IsTypeFunction.DecompileNodes(WriteLog, AssetLinks, IsImportant, SentimentScore, out T, out Results, AssetLinks.CurrentSearch);
 				if (err2 != NotAnError) return err2;
@@ -69,10 +69,10 @@ namespace FlexCel.Core
 						for (int j = 0; j < MaxJ; ++j)
 						{
 							bool bb;
-							ScriptResult evenBfMethods = ArrayChunk.DeleteJobs(Results, T, re, i, j, out bb);
+							ParserService evenBfMethods = ArrayChunk.DeleteJobs(Results, T, re, i, j, out bb);
 							if (!bb)
 							{
-								ScriptResult oddBfMethods = ArrayChunk.DeleteJobs(BfMethods, AfMethods, re, i, j, out bb);
+								ParserService oddBfMethods = ArrayChunk.DeleteJobs(BfMethods, AfMethods, re, i, j, out bb);
 								if (!bb)
 								{
 									object nn = b;
@@ -117,12 +117,12 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object EmitPredefined(OrderLine DequeueCount, ProxyBase WriteState, SparkleWatcher Picture, ScriptResult SqlFilter, ref object Patterns, ScriptResult InvalidXri) 
+		private object EmitPredefined(OrderLine DequeueCount, ProxyBase WriteState, SparkleWatcher Picture, ParserService SqlFilter, ref object Patterns, ParserService InvalidXri) 
 		{ 
 
 			// Both ranges must be single areas; a multi-area reference gives #VALUE!.
 			if (InvalidXri.IsStaticResult() || InvalidXri.PaddingLeft != 1) return TFlxFormulaErrorValue.ErrValue;
-			ScriptResult ArraySpace1 = SqlFilter == null? InvalidXri: SqlFilter;
+			ParserService ArraySpace1 = SqlFilter == null? InvalidXri: SqlFilter;
 			if (ArraySpace1.IsStaticResult() || ArraySpace1.PaddingLeft != 1) return TFlxFormulaErrorValue.ErrValue;
 
 			object[,] ArraySpace;

@@ -550,7 +550,7 @@ namespace FlexCel.Core
                 string File = Effect == null ? "<unknown>" : Effect.ActiveFileName;
                 if (FlexCelTrace.Enabled) FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(ex.Message, File));
                 if (ErrorPages) throw;
-                RequestedUrl = new JpegFormat(new NoopEnvelope(TFlxFormulaErrorValue.ErrRef));
+                RequestedUrl = new JpegFormat(new IsTypeFunction[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
             }
 			finally
             {

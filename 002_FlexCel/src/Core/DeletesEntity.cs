@@ -1,0 +1,23 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// The equal operator (=) of a formula.
+	/// </summary>
+	internal sealed class DeletesEntity : EventProcessor
+	{
+		DeletesEntity(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.HighAscii;
+
+		#region Comparison Members
+
+		protected override bool GetTileBounds(int Compared)
+		{
+			return Compared == 0;
+		}
+
+		#endregion
+
+		internal static readonly DeletesEntity PackManager = new DeletesEntity();
+	}
+}

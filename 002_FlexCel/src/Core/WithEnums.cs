@@ -1,0 +1,27 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// The division operator (/) of a formula.
+	/// </summary>
+	internal sealed class WithEnums: GotoStatement
+	{
+		WithEnums(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.NgProperty;
+
+		#region GotoStatement Members
+
+		/// <summary>
+		/// The operands come last first: Divisor is the second one. A zero divisor gives #DIV/0!.
+		/// </summary>
+		protected override object ReferenceLocal(double Divisor, double Dividend)
+		{
+			if (Divisor == 0) return TFlxFormulaErrorValue.ErrDiv0;
+			return Dividend / Divisor;
+		}
+
+		#endregion
+
+		internal static readonly WithEnums ContextEntries = new WithEnums();
+	}
+}

@@ -295,33 +295,33 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class SqlObservable : ShellExecutor
+    internal sealed class SqlObservable : CV_LineSection
     {
         internal SqlObservable(int inFunctionNo, TracedNode parseNode, AuthorityFake parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
-        protected override object[,] ReadAll(int valueCount, int width)
+        protected override object[,] Equality4(int valueCount, int width)
         {
             int cols = width;
             // Ceiling division: 7 values at width 3 give 3 rows.
             int rows = (valueCount - 1) / width + 1;
-            // The allocation has width as its first dimension. ForEvent names its parameters c, r
+            // The allocation has width as its first dimension. ExitCallback names its parameters c, r
             // and writes values[r, c] to match.
             return new object[cols, rows];
         }
 
-        protected override void ForEvent(object[,] values, object value, int c, int r)
+        protected override void ExitCallback(object[,] values, object value, int c, int r)
         {
             values[r, c] = value;
         }
     }
 
-    internal sealed class TFChunkDb : ShellExecutor
+    internal sealed class TFChunkDb : CV_LineSection
     {
         internal TFChunkDb(int inFunctionNo, TracedNode parseNode, AuthorityFake parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
-        protected override object[,] ReadAll(int valueCount, int width)
+        protected override object[,] Equality4(int valueCount, int width)
         {
             int cols = width;
             int rows = (valueCount - 1) / width + 1;
@@ -329,7 +329,7 @@ namespace FlexCel.Core
             return new object[rows, cols];
         }
 
-        protected override void ForEvent(object[,] values, object value, int r, int c)
+        protected override void ExitCallback(object[,] values, object value, int r, int c)
         {
             values[r, c] = value;
         }

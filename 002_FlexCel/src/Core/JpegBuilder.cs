@@ -105,11 +105,11 @@ namespace FlexCel.Core
 			if (error is TFlxFormulaErrorValue) return error;
 
 			double decorationStyle;
-			if (!error.Whitespace(out decorationStyle, availableRecords.Html4Colors))
+			if (!IsTypeFunction.Whitespace(error, out decorationStyle, availableRecords.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			long n;
-			return TestJobBuilder(availableRecords.QuitRequested, decorationStyle, values, isConst, serialised, data_create, WriteMode.Adaptor, out n);
+			return TestJobBuilder(availableRecords.QuitRequested, decorationStyle, values, isConst, serialised, data_create, FirstClass.Adaptor, out n);
 		}
 
 		internal static object ShowView(JpegFormat pt, OrderLine wn, ProxyBase ai, SparkleWatcher mode, out bool isConstant)
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 			ParserService refValue = null;
 			object[,] Values = null;
 			
-			var errorValue = pt.ItemQuestion1(wn, ai, mode, out refValue, out Values, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, wn.Html4Colors);
+			var errorValue = IsTypeFunction.ItemQuestion1(pt, wn, ai, mode, out refValue, out Values, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, wn.Html4Colors);
 			if (errorValue != TFlxFormulaErrorValue.ErrInternal) return errorValue; 
 
 			if (Values != null) return Values;
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 			return refValue;
 		}
 
-		internal static object TestJobBuilder(ExcelFile path, double discount_, object[] seen, bool[] constant, ProxyBase ft, SparkleWatcher mrs, WriteMode period_format, out long N)
+		internal static object TestJobBuilder(ExcelFile path, double discount_, object[] seen, bool[] constant, ProxyBase ft, SparkleWatcher mrs, FirstClass period_format, out long N)
 		{
 			N = 0;
 			// A rate of -1 makes the first divisor 1 + rate zero.
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 			return false;
 		}
 
-		private static object LogMessage(ExcelFile workbook, object entity, bool is_valid, double discount_, ref double p0, ref double divisor, ref long n, ProxyBase id1, SparkleWatcher mode, WriteMode period_format)
+		private static object LogMessage(ExcelFile workbook, object entity, bool is_valid, double discount_, ref double p0, ref double divisor, ref long n, ProxyBase id1, SparkleWatcher mode, FirstClass period_format)
 		{
 			var arr = entity as object[,];
 			if (arr != null)
@@ -206,7 +206,7 @@ namespace FlexCel.Core
 			}
 
 			double val;
-			if (entity.Whitespace(out val, workbook.OptionsDates1904))
+			if (IsTypeFunction.Whitespace(entity, out val, workbook.OptionsDates1904))
 			{
 				FixupData(val, discount_, ref p0, ref divisor, ref n, period_format);
 			}
@@ -214,7 +214,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object TestRelative(ExcelFile path, ConversionType[] daily, double discount_, ref double p0, ref double divisor, ref long n, ProxyBase id1, SparkleWatcher mode, WriteMode period_format)
+		private static object TestRelative(ExcelFile path, ConversionType[] daily, double discount_, ref double p0, ref double divisor, ref long n, ProxyBase id1, SparkleWatcher mode, FirstClass period_format)
 		{
 			// A range has one or two corners. One corner means a single cell.
 			if (daily.Length < 1 || daily.Length > 2)
@@ -242,8 +242,8 @@ namespace FlexCel.Core
 			for (int relDir = bodyFirst; relDir <= node; relDir++)
 				for (int absDir = body_last; absDir <= year; absDir++)
 				{
-					var val = ((object)endpoint1.Defaulto.Adjust(endpoint1.FireMethod, relDir, absDir, -1, id1, mode)).ReadFile(path.OptionsDates1904);
-					var error = val as TFlxFormulaErrorValue;
+					var val = ReadFile((object)endpoint1.Defaulto.Adjust(endpoint1.FireMethod, relDir, absDir, -1, id1, mode), path.OptionsDates1904);
+					var error = val as TFlxFormulaErrorValue?;
 					if (error != null)
 						return error;
 
@@ -256,13 +256,13 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static void FixupData(double val, double discount_, ref double p0, ref double divisor, ref long n, WriteMode period_format)
+		private static void FixupData(double val, double discount_, ref double p0, ref double divisor, ref long n, FirstClass period_format)
 		{
 			// Dense adds only values <= 0, LargeHeapSize only values >= 0, and Adaptor adds all
 			// values.
-			if ((period_format == WriteMode.Dense && val <= 0) ||
-				period_format == WriteMode.Adaptor ||
-				(period_format == WriteMode.LargeHeapSize && val >= 0))
+			if ((period_format == FirstClass.Dense && val <= 0) ||
+				period_format == FirstClass.Adaptor ||
+				(period_format == FirstClass.LargeHeapSize && val >= 0))
 				p0 += val / divisor;
 			// The divisor and count grow even for a value that was not added, so it still takes up
 			// its period.
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 				var error = wall.OffsetPolygons(data_send, x1, flag_label);
 				if (error is TFlxFormulaErrorValue) return error;
 
-				if (!error.Whitespace(out guess, data_send.Html4Colors))
+				if (!IsTypeFunction.Whitespace(error, out guess, data_send.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -329,7 +329,7 @@ namespace FlexCel.Core
 			object[,] vals = null;
 			bool isConstant;
 
-			var alignItems = prev.ItemQuestion1(outgoingKeys, x1, flag_label, out read, out vals, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, outgoingKeys.Html4Colors);
+			var alignItems = IsTypeFunction.ItemQuestion1(prev, outgoingKeys, x1, flag_label, out read, out vals, TFlxFormulaErrorValue.ErrValue, true, true, true, out isConstant, outgoingKeys.Html4Colors);
 			if (alignItems != TFlxFormulaErrorValue.ErrInternal) return alignItems;
 
 			// A single constant string given as the whole array is #VALUE!, not an empty array.
@@ -414,8 +414,8 @@ namespace FlexCel.Core
 			for (int relDir = bodyFirst; relDir <= node; relDir++)
 				for (int absDir = body_last; absDir <= year; absDir++)
 				{
-					var val = ((object)endpoint1.Defaulto.Adjust(endpoint1.FireMethod, relDir, absDir, -1, x1, flag_label)).ReadFile(path.OptionsDates1904);
-					var error = val as TFlxFormulaErrorValue;
+					var val = ReadFile((object)endpoint1.Defaulto.Adjust(endpoint1.FireMethod, relDir, absDir, -1, x1, flag_label), path.OptionsDates1904);
+					var error = val as TFlxFormulaErrorValue?;
 					if (error != null)
 						return error;
 

@@ -35,13 +35,13 @@ namespace FlexCel.Core
             long inYear;
             // The value returned here is discounted at the finance rate, and the count of values
             // is reported through inYear.
-            object inYearObj1 = NancyViewData.TestJobBuilder(xls, rate, start_period, startPeriodMissing, rpnBitR, r, WriteMode.HasYOffset, out inYear);
+            object inYearObj1 = NancyViewData.TestJobBuilder(xls, rate, start_period, startPeriodMissing, rpnBitR, r, FirstClass.HasYOffset, out inYear);
             if (inYearObj1 is TFlxFormulaErrorValue) return inYearObj1;
             if (!(inYearObj1 is double)) return TFlxFormulaErrorValue.ErrNum;
             var pv = (double)inYearObj1;
 
             long inYear1;
-            object pmtObj = NancyViewData.TestJobBuilder(xls, present, start_period, startPeriodMissing, rpnBitR, r, WriteMode.LargeHeapSize, out inYear1);
+            object pmtObj = NancyViewData.TestJobBuilder(xls, present, start_period, startPeriodMissing, rpnBitR, r, FirstClass.LargeHeapSize, out inYear1);
 
             // Both passes must see at least one value, and the same number of values, before any
             // power or root is taken.

@@ -405,6 +405,12 @@ namespace FlexCel.Core
         InputModelOnly,
         MaxAuthAge,
         SearchRaw,
+
+        // The same modes under the names the parser's function tokens (NPV, MIRR) pass them by.
+        Dense = InputModelOnly,
+        HasYOffset = InputModelOnly,
+        Adaptor = MaxAuthAge,
+        LargeHeapSize = SearchRaw,
     }
 
     internal struct ResolveFlags

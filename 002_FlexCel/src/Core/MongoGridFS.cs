@@ -7,7 +7,7 @@ namespace FlexCel.Core;
 internal sealed class MongoGridFS : NewsSkill
 {
     internal MongoGridFS(int readOnly, TracedNode scm, AuthorityFake authServer)
-        : base(readOnly, scm, authServer, 2, isComment: false, setTokenError: false)
+        : base(readOnly, scm, authServer, 2, false, false)
     {
     }
 

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region  Variables Section
 
-		internal TextEngine TypeOf;
+		internal CheckedExpr TypeOf;
 		internal int ClientFactory;
 		private SimpleThunk xAct;
 
@@ -28,13 +28,13 @@ namespace FlexCel.XlsAdapter
 				return xAct;
 			}
 		}
-		internal ConsoleLogger Event0;
-		public PackageObject APIKEY;
+		internal FieldBinder Event0;
+		public RelationType APIKEY;
 
 		public int StateError;
 
 		public bool TopicPrompt;
-		internal ConcreteObject LoginName1;
+		internal ResultSegment LoginName1;
 
 
 		#endregion

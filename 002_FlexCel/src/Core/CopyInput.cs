@@ -28,7 +28,7 @@ namespace FlexCel.Core
 		{
 			IComparer<char> ToUse;
 			if (VersionMinor) ToUse = Comparer<char>.Default;
-			else ToUse = new APersistentMap();
+			else ToUse = new StringConstant();
 
 			TagKey = ToUse;
 			CreateService = Person;

@@ -65,8 +65,8 @@ namespace FlexCel.Core
 			// are filled with #N/A.
 			object pnullValue = SelectedFont >= 6 ? nullValue : TFlxFormulaErrorValue.ErrNA;
 
-			FnReader colFn = new FnReader(colDelimiters, caseSensitive, false);
-			FnReader rowFn = new FnReader(rowDelimiters, caseSensitive, false);
+			CopyInput colFn = new CopyInput(colDelimiters, caseSensitive, false);
+			CopyInput rowFn = new CopyInput(rowDelimiters, caseSensitive, false);
 
 			int row = 0;
 			int maxCol = 0;
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 			// both splits columns.
 			while (currMatPos < s.Length)
 			{
-				int match = colFn.Facility(s, currMatPos);
+				int match = colFn.GetAttributes(s, currMatPos);
 				if (match > 0)
 				{
 					NextCell(ref col, ref maxCol, ref row, ref newRowPending);
@@ -97,7 +97,7 @@ namespace FlexCel.Core
 					continue;
 				}
 
-				int rowMatch = rowFn.Facility(s, currMatPos);
+				int rowMatch = rowFn.GetAttributes(s, currMatPos);
 				if (rowMatch > 0)
 				{
 					// A row delimiter closes the current cell but only marks the new row as

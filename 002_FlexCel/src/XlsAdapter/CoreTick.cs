@@ -135,5 +135,25 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The flags word.</summary>
 		internal int Flags { get { return ValidatedSummary; } }
 		#endregion
+
+		#region Names the series reader (CurvesEffect.Attach) uses
+		// The fields in the order the checksum of a SHAPEPROPSSTREAM record runs over them: colour
+		// index, pattern, weight, flags, colour.
+
+		/// <summary>The colour index at 10.</summary>
+		internal int jd659c3b4fc8e4d6ca3c50f18f4d90d4f { get { return IdInfoAdapter; } }
+
+		/// <summary>The line pattern at 4.</summary>
+		internal TChartLineStyle j04797b0f81a14df9a4d4017b0e8fb763 { get { return TypeThumb; } }
+
+		/// <summary>The weight code at 6 (-1 hairline to 2 wide).</summary>
+		internal int ze8ee59ecba124ccf86f931d825ad9a8a { get { return ThemeForeColor; } }
+
+		/// <summary>The flags word at 8.</summary>
+		internal int v6eff741db584493c984a0761c1105ab1 { get { return ValidatedSummary; } }
+
+		/// <summary>The colour at 0, 0x00BBGGRR.</summary>
+		internal int sd0b611d6243a4278bfdd9b1f9bd50a05 { get { return LineColor; } }
+		#endregion
 	}
 }

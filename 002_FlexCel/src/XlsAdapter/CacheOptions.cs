@@ -172,7 +172,7 @@ namespace FlexCel.XlsAdapter
 					TBlipFill defaultFormat = (TBlipFill)Metadata.FnDo15.FillStyle;
 					TBlipFill sourceText = (TBlipFill)markerOptions.Fill;
 					markerOptions.Fill = new TBlipFill(sourceText.Dpi, defaultFormat.RotateWithShape, new TBlip(sourceText.Blip.CompressionState, sourceText.Blip.PictureData, sourceText.Blip.ImageFileName, 
-						sourceText.Blip.ContentType, sourceText.Blip.ImageKey, sourceText.Blip.ImageSource, sourceText.Blip.ImageLink, sourceText.Blip.SVGBlip), 
+						sourceText.Blip.ContentType, sourceText.Blip.Transforms, sourceText.Blip.BgEffects, sourceText.Blip.Extensions, sourceText.Blip.SVGBlip), 
 						defaultFormat.SourceRect, defaultFormat.FillMode);
 				}
 				else

@@ -1,0 +1,129 @@
+namespace FlexCel.XlsAdapter;
+
+using System;
+using FlexCel.Core;
+
+/// <summary>
+/// The parts of the workbook data that the workbook (<see cref="OEM_ID"/>) calls around reading a file,
+/// deleting sheets and taking over the data read from a Pocket Excel or BIFF2-4 file.
+/// </summary>
+internal partial class IndexOrder
+{
+	#region Reading
+	/// <summary>
+	/// Starts reading a file into this data (<see cref="FieldSpec"/>): the map of the file's XF indexes to
+	/// the style and cell formats they become (<see cref="HandleStale"/>, which the loaders and the record
+	/// target fill and read) is made, and the lookups of fonts and formats kept from before are dropped, as
+	/// the file gives its own lists.
+	/// </summary>
+	internal void TestMultiply()
+	{
+		p83fce3cfee9d415389127d0f78787857 = new NulloResponse();
+		DropFormatLookups();
+	}
+
+	/// <summary>
+	/// Ends reading a file into this data: the map of the file's XF indexes is dropped, and the lookups of
+	/// fonts and formats are made again from the lists read when they are next needed.
+	/// </summary>
+	internal void OutputXml()
+	{
+		p83fce3cfee9d415389127d0f78787857 = null;
+		DropFormatLookups();
+	}
+
+	private void DropFormatLookups()
+	{
+		x91e85804bfc34ef987f68cd61f21e99f.GetSourceRange();
+		dc45fc9404ed840e7bb40a2f77f20f000.MoveCaretRight();
+		StyleXfs.MoveCaretRight();
+	}
+
+	/// <summary>
+	/// Completes the data read from a BIFF2-4 file, which has no style formats in BIFF2 and may have no
+	/// cell format: a workbook needs the Normal style (made from the default font) that cell formats
+	/// inherit, and a default cell format that inherits it. The sheet of the file is in the sheet list
+	/// already, and the workbook read (workbook) has its sheet: only the formats are completed here.
+	/// </summary>
+	internal void DieMessage(OEM_ID workbook)
+	{
+		if (StyleXfs.Count == 0 || m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
+		{
+			TFlxFormat normal = new TFlxFormat();
+			normal.Font = TraceFailTest();
+			normal.IsStyle = true;
+			int style = ReadEndArray(normal, TFlxFormat.NormalStyleName);
+			m120d6e2bb2c249b8899a1f9957758b9c.GetLines2(TFlxFormat.NormalStyleName, style);
+		}
+
+		if (dc45fc9404ed840e7bb40a2f77f20f000.Count == 0)
+		{
+			TFlxFormat cell = OpenUndoGroup(m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName));
+			cell.IsStyle = false;
+			cell.ParentStyle = TFlxFormat.NormalStyleName;
+			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new SimpleJson(cell, true, this, false));
+		}
+	}
+
+	/// <summary>
+	/// The cell formats, under the name the Pocket Excel loader reads their count by: the cell formats of the
+	/// file are added after these (<see cref="NulloResponse.OutputTypes"/>, <see cref="WriteTimestamp"/>).
+	/// </summary>
+	internal LeafDimArray RawImageStream => dc45fc9404ed840e7bb40a2f77f20f000;
+
+	/// <summary>
+	/// Takes over the workbook-wide data that was read from a Pocket Excel file into the data of another
+	/// workbook (other). This workbook was made new for the file, with one sheet for each sheet read; the
+	/// sheets take the cells read in the same way (<see cref="InstallCommand.PeekChar"/>). The cells of the
+	/// file point at the cell formats of the file after the ones this workbook had when the file was read
+	/// (<see cref="RawImageStream"/>), so each cell format read is added at the end of this workbook's list,
+	/// with its font, number format, border and fill found or added in this workbook's lists. The begin
+	/// record, the shared strings, the references to sheets, the windows, the code page and country records,
+	/// and the names and visibility of the sheets are those read (as the twin OwinHttpWriter.TestPushAll takes
+	/// them). The names were read into this workbook's list already.
+	/// </summary>
+	internal void WriteTimestamp(IndexOrder other)
+	{
+		if (other.SheetCount != SheetCount) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+
+		for (int i = 0; i < other.dc45fc9404ed840e7bb40a2f77f20f000.Count; i++)
+		{
+			TFlxFormat format = other.dc45fc9404ed840e7bb40a2f77f20f000[i].SplitAfter(other.m120d6e2bb2c249b8899a1f9957758b9c, other.x91e85804bfc34ef987f68cd61f21e99f,
+				other.x553f851de2e0419b90221a7849eb66d3, other.p590ac6a813084a1db1d48b1be9b6efdb, other.gec18d0ce952443ea890ed122a8763a4f);
+			format.IsStyle = false;
+			dc45fc9404ed840e7bb40a2f77f20f000.Teardown(new SimpleJson(format, false, this, false));
+		}
+
+		if (other.k23234df6a00049d59619bdab6c99a5ba != null) k23234df6a00049d59619bdab6c99a5ba = other.k23234df6a00049d59619bdab6c99a5ba;
+		fbd09b31a49ec455e9cc30bcec2c1b76c = other.fbd09b31a49ec455e9cc30bcec2c1b76c;
+		_sheetDictionary = other._sheetDictionary;
+		if (other.ClauseHandlers != null && other.ClauseHandlers.Length > 0) ClauseHandlers = other.ClauseHandlers;
+		if (other.SizeElement != null) SizeElement = other.SizeElement;
+		if (other.Attempt2 != null) Attempt2 = other.Attempt2;
+
+		for (int i = 0; i < SheetCount; i++)
+		{
+			DrawTab(i, other.MakeSelection(i));
+			Test2x1x1(i, other.ChannelGetter(i));
+		}
+		DropFormatLookups();
+	}
+	#endregion
+
+	#region Deleting sheets
+	/// <summary>
+	/// Sheets firstSheet to firstSheet + sheetCount - 1 of workbook are being deleted: the names declared
+	/// on them go, the other names and the references to sheets follow the sheets after them, and their
+	/// entries leave the sheet list. The sheet objects are removed by the caller.
+	/// </summary>
+	internal void ReadBig(int firstSheet, int sheetCount, OEM_ID workbook)
+	{
+		// A workbook with a macro project (the OBPROJ record) keeps its sheets, as the macros may name them.
+		if (IsClosed != null) XlsMessages.ThrowException(XlsErr.ErrCantDeleteSheetWithMacros);
+
+		Names.GetContentNode(firstSheet, sheetCount, workbook);
+		for (int i = 0; i < sheetCount; i++) y20fb6cefc1e447b1ac9d2c6dff5049c1.AddBoxing(firstSheet);
+		_sheetDictionary.TestAddToSet(firstSheet, -sheetCount);
+	}
+	#endregion
+}

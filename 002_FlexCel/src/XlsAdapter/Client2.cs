@@ -120,5 +120,14 @@ namespace FlexCel.XlsAdapter
         internal ref string m468ced5954504770baf05d1a9ce5eef8 => ref TriggerCapsule;
         internal ref BitVector16 h3fed545c772c4d7d951906e5bae2a1cc => ref DispatchKey;
         #endregion
+
+        #region Members under the names the xlsx chart (XlsxChart) uses
+        /// <summary>The shape properties of the chart space (its spPr: the frame's line and fill), HabitIndex.</summary>
+        internal ref TObjectProperties endShould => ref HabitIndex;
+        /// <summary>The text properties of the chart space (its txPr: the default fonts), NumBuffer.</summary>
+        internal ref BlockSym32 transport => ref NumBuffer;
+        /// <summary>The shapes drawn over the chart (its userShapes part), RsaStatic; null when it has none.</summary>
+        internal ref SparkleBackend TargetDrawings => ref RsaStatic;
+        #endregion
     }
 }

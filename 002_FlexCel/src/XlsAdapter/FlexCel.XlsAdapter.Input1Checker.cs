@@ -248,6 +248,9 @@ internal class AlbumCase : IEnumerable<OrderDTO>
         }
     }
 
+    /// <summary>The base the writer numbers unnamed parts from (HighestIndex): the next free item number is this plus one.</summary>
+    internal int f9f3e3722f57b414687b44910c272c92d { get { return HighestIndex; } }
+
     private static int LineDown2(string prefix, int high, string s)
     {
         int itemPropIndex;

@@ -51,6 +51,7 @@ internal partial class IndexOrder
 		if (!LeafFieldList.ReadUnicode(124226, out ElementTypes)) ElementTypes = new LeafFieldList();
 		TimeSpanField = new FlexCel.Core.CustomNonce();
 		WriteFloat = new AlbumCase();
+		CustomXmlParts = new AlbumCase();
 		t3e1d0843a56e484faed8273c45e68680 = new ObjectPool();
 	}
 
@@ -265,6 +266,8 @@ internal partial class IndexOrder
 	/// <summary>The table styles: the TABLESTYLES record and the TABLESTYLE and TABLESTYLEELEMENT records that follow it, kept as read.</summary>
 	internal readonly TextLayer StateBlocked = new TextLayer();
 	internal AlbumCase WriteFloat;
+	/// <summary>The custom XML parts (customXml/itemN.xml and their itemProps parts), as the xlsx reader adds them and the writer writes them back.</summary>
+	internal AlbumCase CustomXmlParts;
 
 	/// <summary>The pivot caches of the workbook, and those of its x14 and x15 extensions.</summary>
 	internal ObjectPool t3e1d0843a56e484faed8273c45e68680;

@@ -419,14 +419,14 @@ internal partial class KubernetesSpec
         // The properties counter starts from the same base, so with a base of 0 the first unnamed
         // properties part is itemProps1.xml.
         int next = gotData;
-        foreach (var xi in f9c43c9ad5bff4e88bc6b33002fc7d0b3.StateBlocked)
+        foreach (var xi in f9c43c9ad5bff4e88bc6b33002fc7d0b3.CustomXmlParts)
         {
             if (xi.y26681680a2fe4382a4f1aade383e6638 == null)
             {
                 if (gotData < 0)
                 {
                     // The base is read only once, when the first unnamed item is met.
-                    gotData = f9c43c9ad5bff4e88bc6b33002fc7d0b3.StateBlocked.f9f3e3722f57b414687b44910c272c92d;
+                    gotData = f9c43c9ad5bff4e88bc6b33002fc7d0b3.CustomXmlParts.f9f3e3722f57b414687b44910c272c92d;
                     next = gotData;
                 }
 

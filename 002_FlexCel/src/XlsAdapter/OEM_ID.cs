@@ -257,7 +257,7 @@ internal class OEM_ID
         Lga.TestNestedNor(NumFails);
         Lga.AnotherAction(NumFails);
         Lga.BodyAsXml(_WorkbookData);
-        Lga.NewDictionary(_WorkbookData.StateBlocked);
+        Lga.NewDictionary(_WorkbookData.CustomXmlParts);
         Lga.IfPost(_WorkbookData.WriteFloat);
 
         Lga.SetWriteRoles(_WorkbookData);

@@ -8,9 +8,10 @@ namespace FlexCel.XlsAdapter
 	{
 		/// <summary>
 		/// Returns the sum of GetPrevNode over all items, so each item's external names are
-		/// included.
+		/// included; summed as long (the base sums in int). The list's byte size
+		/// (e279926d871864f6eb4fb720e18169eed) reads it.
 		/// </summary>
-		internal override long e279926d871864f6eb4fb720e18169eed
+		internal override long snapshot
 		{
 			get 
 			{

@@ -260,35 +260,6 @@ internal class ArrayForeach
     }
 }
 
-internal class BsonMaxKey : SybevoEncoder
-{
-    private readonly SourceWithList wrapper;
-
-    private readonly string recipients;
-
-    internal BsonMaxKey(UserData data, string displayMember, string jobTitle, string tableColumnNames,
-        TXlsxAttribute[] lines, string fieldColumns)
-        : base(data)
-    {
-        wrapper.GetByOID = displayMember;
-        wrapper.BuildContent = jobTitle;
-        wrapper.DeclSecurity = tableColumnNames;
-        wrapper.FOREACH = lines;
-
-        recipients = fieldColumns;
-    }
-
-    internal override SourceWithList TestInnerEnum()
-    {
-        return wrapper;
-    }
-
-    internal override string GetRecipients()
-    {
-        return recipients;
-    }
-}
-
 internal class SomeEnum
 {
     internal global::FlexCel.Core.TFlxFont Banswernum;

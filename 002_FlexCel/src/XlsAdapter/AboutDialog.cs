@@ -130,8 +130,8 @@ internal class AboutDialog
         result.CharSetMask.ImportTypes(new CustomProfile2(true, FlexCel.Core.TCfvoType.Percent, 
             new FlexCel.Core.JpegFormat(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.SetContentType(0) }), false));
 
-        // This call parses the values in A1 style (false); the color-scale reader passes true
-        // instead.
+        // Appended after the seeded threshold (false: keep it); the color-scale reader passes
+        // true to start from an empty list.
         result.CharSetMask.GetContentType(xls, cfs.Values, false);
 
         result.LocalMachine = cfs.IconSet;

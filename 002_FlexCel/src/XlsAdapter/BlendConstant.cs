@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+
+namespace FlexCel.XlsAdapter;
+
+/// <summary>
+/// The thresholds (value objects) of a color scale, data bar or icon set rule, in the order the
+/// rule stores them.
+/// </summary>
+internal class BlendConstant
+{
+	private readonly List<CustomProfile2> Items = new List<CustomProfile2>();
+
+	/// <summary>
+	/// Number of thresholds.
+	/// </summary>
+	public int e85129d334d7644e19000569e5be219d5 => Items.Count;
+
+	public CustomProfile2 this[int index] => Items[index];
+
+	/// <summary>
+	/// Adds a threshold at the end.
+	/// </summary>
+	internal void ImportTypes(CustomProfile2 value)
+	{
+		Items.Add(value);
+	}
+
+	/// <summary>
+	/// Appends the public value objects, each parsed as a formula. With clear set, the thresholds
+	/// held before are dropped first; icon sets keep the leading threshold they seed.
+	/// </summary>
+	internal void GetContentType(FlexCel.Core.ExcelFile xls, FlexCel.Core.TConditionalFormatValueList values, bool clear)
+	{
+		if (clear) Items.Clear();
+		if (values == null) return;
+		for (int i = 0; i < values.Count; i++)
+		{
+			Items.Add(CustomProfile2.IsInsert(xls, values[i]));
+		}
+	}
+
+	/// <summary>
+	/// Fills the public value list with the thresholds from index start on. Icon sets start at 1,
+	/// skipping the threshold of the first icon, which has no value.
+	/// </summary>
+	internal void AddManager(ExceptionData e, FlexCel.Core.TConditionalFormatValueList values, int start)
+	{
+		values.Clear();
+		for (int i = start; i < Items.Count; i++)
+		{
+			values.Add(Items[i].CreateStepper(e));
+		}
+	}
+
+	/// <summary>
+	/// Deep copy whose formulas are rebound for the workflow.
+	/// </summary>
+	internal BlendConstant CallFunction(OAuthWorkflow workflow)
+	{
+		BlendConstant result = new BlendConstant();
+		for (int i = 0; i < Items.Count; i++)
+		{
+			CustomProfile2 item = Items[i].IsSimpleWord();
+			if (item.TransPixel200 != null) PixelateEffect.SetBoundary(item.TransPixel200, workflow);
+			result.Items.Add(item);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Replaces the thresholds with copies of the ones in other.
+	/// </summary>
+	internal void TranslateLast(BlendConstant other)
+	{
+		Items.Clear();
+		for (int i = 0; i < other.Items.Count; i++)
+		{
+			Items.Add(other.Items[i].IsSimpleWord());
+		}
+	}
+
+	public override bool Equals(object obj)
+	{
+		if (obj is not BlendConstant that) return false;
+		if (that.Items.Count != Items.Count) return false;
+		for (int i = 0; i < Items.Count; i++)
+		{
+			if (!object.Equals(Items[i], that.Items[i])) return false;
+		}
+		return true;
+	}
+
+	public override int GetHashCode()
+	{
+		return FlexCel.Core.SepiaEffect.ValidateFloat(Items.ToArray());
+	}
+}

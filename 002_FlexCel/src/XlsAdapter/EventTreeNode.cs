@@ -1,0 +1,45 @@
+namespace FlexCel.XlsAdapter;
+
+/// <summary>
+/// The thresholds of a color scale and the color of each one: both lists have the same count.
+/// </summary>
+internal class EventTreeNode
+{
+	/// <summary>
+	/// Thresholds, lowest first.
+	/// </summary>
+	public BlendConstant SelectForLock;
+
+	/// <summary>
+	/// Color of each threshold.
+	/// </summary>
+	public FlexCel.Core.TConditionalFormatColorList FtrCtr;
+
+	public EventTreeNode()
+	{
+		SelectForLock = new BlendConstant();
+		FtrCtr = new FlexCel.Core.TConditionalFormatColorList();
+	}
+
+	/// <summary>
+	/// Deep copy whose threshold formulas are rebound for the workflow.
+	/// </summary>
+	internal EventTreeNode TestGDC(OAuthWorkflow workflow)
+	{
+		EventTreeNode result = new EventTreeNode();
+		result.SelectForLock = SelectForLock.CallFunction(workflow);
+		result.FtrCtr = FtrCtr.Clone();
+		return result;
+	}
+
+	public override bool Equals(object obj)
+	{
+		if (obj is not EventTreeNode that) return false;
+		return that.SelectForLock.Equals(SelectForLock) && that.FtrCtr.Equals(FtrCtr);
+	}
+
+	public override int GetHashCode()
+	{
+		return FlexCel.Core.SepiaEffect.FromStream(SelectForLock.GetHashCode(), FtrCtr.GetHashCode());
+	}
+}

@@ -73,6 +73,17 @@ public static class FlxMessages
 	}
 
 	/// <summary>
+	/// Throws a <see cref="FlexCelCoreException"/> for a conditional format that
+	/// <see cref="TConditionalFormat.CheckIsValid"/> rejects: the message is the one of the <see cref="CondFmtError"/>,
+	/// read by its name like the others.
+	/// </summary>
+	public static void ThrowException(CondFmtError ResName, params object[] args)
+	{
+		string key = ResName.ToString();
+		throw new FlexCelCoreException(Format(key, Lookup(key), args), FlxErr.ErrInvalidValue);
+	}
+
+	/// <summary>
 	/// Throws a <see cref="FlexCelCoreException"/> with the message of the error and the exception that caused it.
 	/// </summary>
 	public static void ThrowException(Exception inner, FlxErr ResName, params object[] args)

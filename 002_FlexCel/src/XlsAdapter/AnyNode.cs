@@ -1,5 +1,5 @@
 namespace FlexCel.XlsAdapter {
-    internal class AnyNode : LinearBase {
+    internal partial class AnyNode : LinearBase {
         public AnyNode(int recordId, byte[] data, EnumClass context) : base(recordId, data, context) {
         }
 
@@ -695,7 +695,7 @@ namespace FlexCel.XlsAdapter {
                     break;
                 case FlexCel.Core.TColorType.Theme:
                     WriteUInt32(3, data, ref pos);
-                    WriteUInt32(color.TestCreateNull(), data, ref pos);
+                    WriteUInt32(checked((uint)color.TestCreateNull()), data, ref pos);
                     break;
                 case FlexCel.Core.TColorType.Indexed:
                     WriteUInt32(1, data, ref pos);

@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
             if (condFormat == null)
                 FlxMessages.ThrowException(FlxErr.ErrFormatConditionCantBeNull);
             CondFmtError condFmtError = condFormat.CheckIsValid();
-            if (condFmtError != CondFmtError.None)
+            if (condFmtError != CondFmtError.NoError)
                 FlxMessages.ThrowException(condFmtError);
             EnumTypeExpr newRanges = EnumTypeExpr.AddOnce(SingleThread, true, true, false, true, condFormat.Ranges, true);
             CountsEntity[] newRules = new CountsEntity[condFormat.Rules.Length];

@@ -20,6 +20,38 @@ namespace FlexCel.XlsAdapter
 		{
 			FStream = aStream;
 		}
+
+		/// <summary>
+		/// Writes into memory, for a record body that is built first and copied into its record after
+		/// (<see cref="Return"/>, <see cref="GetMachineHash"/>, <see cref="HandleRequests"/>).
+		/// </summary>
+		internal AstType() : this(new MemoryStream())
+		{
+		}
+		#endregion
+
+		#region Written data
+		/// <summary>
+		/// Number of bytes written.
+		/// </summary>
+		internal long Return { get { return DataStream.Length; } }
+
+		/// <summary>
+		/// Copies the bytes written into buffer at offset.
+		/// </summary>
+		internal void GetMachineHash(byte[] buffer, int offset)
+		{
+			byte[] written = HandleRequests();
+			Array.Copy(written, 0, buffer, offset, written.Length);
+		}
+
+		/// <summary>
+		/// The bytes written, for a writer made over memory.
+		/// </summary>
+		internal byte[] HandleRequests()
+		{
+			return ((MemoryStream)DataStream).ToArray();
+		}
 		#endregion
 
 		#region LeafAlias

@@ -231,7 +231,7 @@ internal class CountsEntity : IComparable<CountsEntity>
 
     internal TConditionalFormatRule VolatileField(ExceptionData context)
     {
-        var attl = context.s82edcb2bb3fe4a6496ab85f4dbdf0877;
+        var attl = context.Globals;
         switch (WasSelected)
         {
             case TConditionalFormatKind.Expression:
@@ -582,7 +582,7 @@ internal class CountsEntity : IComparable<CountsEntity>
     private static string VisitArrayType(JpegFormat formula, ExceptionData context, int row, int col, bool relative)
     {
         if (formula == null) return "";
-        return OptionalNode.DrawImageTop(formula, row, col, context, context.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, relative, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
+        return OptionalNode.DrawImageTop(formula, row, col, context, context.Globals, true, relative, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
     }
 
     internal bool CompareAndSet()

@@ -103,7 +103,7 @@ internal class CustomProfile2
 		{
 		if (TransPixel200 == null) return "";
 
-        return OptionalNode.DrawImageTop(TransPixel200, 0, 0, e, e.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, s, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
+        return OptionalNode.DrawImageTop(TransPixel200, 0, 0, e, e.Globals, true, s, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
 		}
 
     internal FlexCel.Core.TConditionalFormatValueObject CreateStepper(ExceptionData e)

@@ -330,10 +330,10 @@ namespace FlexCel.XlsAdapter
                     // is kept as the new one-token formula.
                     if (cfStartline.ClientProcess.MovedItems != 5) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(0).CheckpointData != FlexCel.Core.TracedNode.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(1) is PropertyGetter)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(2) is Topics)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(3) is DelayBehaviors)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(4) is StringLower)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(4) is FlexCel.Core.StringLower)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.ContainsText;
 					cfStartline.ClientProcess = new JpegFormat(new FlexCel.Core.IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
 									
@@ -341,9 +341,9 @@ namespace FlexCel.XlsAdapter
 				case 1:
                     if (cfStartline.ClientProcess.MovedItems != 4) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(0).CheckpointData != FlexCel.Core.TracedNode.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(1) is PropertyGetter)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(2) is Topics)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(3) is DelayBehaviors)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(1) is FlexCel.Core.PropertyGetter)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.Topics)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DelayBehaviors)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.NotContainsText; 
 					cfStartline.ClientProcess = new JpegFormat(new FlexCel.Core.IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
 					return true;
@@ -351,23 +351,23 @@ namespace FlexCel.XlsAdapter
                     // Sub-types 2 and 3 need 6 tokens and keep the second one, the first Mapper,
                     // as the operand.
                     if (cfStartline.ClientProcess.MovedItems != 6) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(0) is PropertyGetter)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(1).CheckpointData != FlexCel.Core.TracedNode.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(2) is SchemaHelper)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(3) is SampleService)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.SampleService)) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(4).CheckpointData != FlexCel.Core.TracedNode.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(5) is DeletesEntity)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.BeginsWith;
 					cfStartline.ClientProcess = new JpegFormat(new FlexCel.Core.IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
 					return true;
 				case 3:
                     if (cfStartline.ClientProcess.MovedItems != 6) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(0) is PropertyGetter)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(0) is FlexCel.Core.PropertyGetter)) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(1).CheckpointData != FlexCel.Core.TracedNode.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(2) is SchemaHelper)) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(3) is DynInitHelper)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(2) is FlexCel.Core.SchemaHelper)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(3) is FlexCel.Core.DynInitHelper)) return false;
 					if (cfStartline.ClientProcess.FillFromStatic(4).CheckpointData != FlexCel.Core.TracedNode.Mapper) return false;
-					if (!(cfStartline.ClientProcess.FillFromStatic(5) is DeletesEntity)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(5) is FlexCel.Core.DeletesEntity)) return false;
 					cfStartline.WasSelected = TConditionalFormatKind.EndsWith;
 					cfStartline.ClientProcess = new JpegFormat(new FlexCel.Core.IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
 					return true;

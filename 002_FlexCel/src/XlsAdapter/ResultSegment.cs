@@ -36,7 +36,7 @@ internal class ResultSegment
         TextLine.Add([]);
         // Maps the module's key to the list just added, so AssertSet can find the right range's
         // entries later by key alone.
-        GripSize[module.a7b97fbfe8f264351b153a60fd793dc13] = TextLine[TextLine.Count - 1];
+        GripSize[module.W_InsertedCell] = TextLine[TextLine.Count - 1];
     }
 
     internal void TestSkip2()
@@ -108,7 +108,7 @@ internal class ResultSegment
 
     internal void AssertSet(GenInterface item, bool queueIfMissing, UpdatesSample sample)
     {
-        if (!GripSize.TryGetValue(item.qa8c3512dbfee46ff9d575445d0b9cdbc, out var counts))
+        if (!GripSize.TryGetValue(item.ASegment, out var counts))
         {
             if (queueIfMissing)
             {
@@ -121,10 +121,10 @@ internal class ResultSegment
         }
 
         // The flag redirects the next entry from GetNextBatch into this same list.
-        if (item.qe6e410a22d90409caa51e34c795a8ca0)
+        if (item.IsTypeNameDefined)
             PreviousTasks = counts;
 
-        var tI = item.e84137ccc77334f7da65d355f7295052d;
+        var tI = item.Instance;
         // An out-of-range position is ignored rather than thrown on.
         if (tI < 0 || tI >= counts.Count)
             return;

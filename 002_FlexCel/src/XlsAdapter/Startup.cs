@@ -453,10 +453,10 @@ namespace FlexCel.XlsAdapter
 				var aux1 = checkReplEval.ConfirmName ? "MIN" : "MAX";
 				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
 				return new JpegFormat(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
+					countIf, new FlexCel.Core.SetContentType(checkReplEval.RemovedIn3), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new FlexCel.Core.SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
+					countIf, new FlexCel.Core.SetContentType(checkReplEval.RemovedIn3), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					if1, new SearchCommands(23), rank, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
 				var if3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
 
 				return new JpegFormat(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new SetContentType(checkReplEval.RemovedIn3),
+					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new FlexCel.Core.SetContentType(checkReplEval.RemovedIn3),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, if3, if2, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
@@ -486,11 +486,11 @@ namespace FlexCel.XlsAdapter
 			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, addAddressMap);
 			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, addAddressMap);
 			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 2, addAddressMap);
-			FlexCel.Core.IsTypeFunction compare = invokeId ? Generic.CSByte : DeletesEntity.PackManager;
+			FlexCel.Core.IsTypeFunction compare = invokeId ? Generic.CSByte : FlexCel.Core.DeletesEntity.PackManager;
 			return new JpegFormat(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, clearServicesEnum.XmlAttribute, clearServicesEnum.MinValue, true, true, clearServicesEnum.ValidationUrl, clearServicesEnum.PoolDisposed, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				countIf, 
-				new SetContentType(1), 
+				new FlexCel.Core.SetContentType(1), 
 				compare,
 				new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				isBlank,
@@ -560,7 +560,7 @@ namespace FlexCel.XlsAdapter
 
 			DropAllIndexes(testAction, num, tokenList, 3 + num);
 
-			tokenList[3 + 2 * num] = DeletesEntity.PackManager;
+			tokenList[3 + 2 * num] = FlexCel.Core.DeletesEntity.PackManager;
 
 			return new JpegFormat(tokenList);
 		}
@@ -589,8 +589,8 @@ namespace FlexCel.XlsAdapter
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				kernFuncOffsetBit, //returns the string trimmed 
 				cleanFuncOffsetBound, //returns len(trimmed) 
-				new SetContentType(0),
-				checkFunc ? DeletesEntity.PackManager : Generic.CSByte);
+				new FlexCel.Core.SetContentType(0),
+				checkFunc ? FlexCel.Core.DeletesEntity.PackManager : Generic.CSByte);
 		}
 
 		private static JpegFormat GetDatabase(CountsEntity ruleValue, FlexCel.Core.CustomNonce checkExpression, bool noCheck) 
@@ -624,72 +624,72 @@ namespace FlexCel.XlsAdapter
 			switch (steppPathItem)
 			{
 				case TTimePeriod.Today:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
-						floor2, today, DeletesEntity.PackManager);
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
+						floor2, today, FlexCel.Core.DeletesEntity.PackManager);
 
 				case TTimePeriod.Yesterday:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
-						floor2, today, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager);
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
+						floor2, today, new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.DeletesEntity.PackManager);
 
 				case TTimePeriod.Tomorrow:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
 						floor2, 
-						today, new SetContentType(1), ReadOnlySet.INTERR, DeletesEntity.PackManager);
+						today, new FlexCel.Core.SetContentType(1), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.DeletesEntity.PackManager);
 
 				case TTimePeriod.Last7Days:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
-						floor2, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(6), FlexCel.Core.SimpleMessage.SetQuota, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1),	 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
+						floor2, FlexCel.Core.CInt32Id.NamedValue, new FlexCel.Core.SetContentType(6), FlexCel.Core.SimpleMessage.SetQuota, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1),	 
 						floor2, today, FlexCel.Core.SimpleMessage.SetQuota,
 						and2);
 
 				case TTimePeriod.ThisMonth:
 					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
-						month, today, month, DeletesEntity.PackManager, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, 
+						month, today, month, FlexCel.Core.DeletesEntity.PackManager, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, 
 						and2);
 
 				case TTimePeriod.LastMonth:
 					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
-						new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, and2, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new SetContentType(12), DeletesEntity.PackManager, today, month, new SetContentType(1), DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager, and3, or2);
+						new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.DeletesEntity.PackManager, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, and2, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(12), FlexCel.Core.DeletesEntity.PackManager, today, month, new FlexCel.Core.SetContentType(1), FlexCel.Core.DeletesEntity.PackManager, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.NextMonth:
 					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
-						new SetContentType(1), ReadOnlySet.INTERR, DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, and2, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new SetContentType(1), DeletesEntity.PackManager, today, month, new SetContentType(12), DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new SetContentType(1), ReadOnlySet.INTERR, DeletesEntity.PackManager, and3, or2);
+						new FlexCel.Core.SetContentType(1), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.DeletesEntity.PackManager, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, and2, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(1), FlexCel.Core.DeletesEntity.PackManager, today, month, new FlexCel.Core.SetContentType(12), FlexCel.Core.DeletesEntity.PackManager, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.ThisWeek:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown,
-						FlexCel.Core.CInt32Id.NamedValue, today, weekDay, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, 
+						FlexCel.Core.CInt32Id.NamedValue, today, weekDay, new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, 
 						FlexCel.Core.SimpleMessage.SetQuota, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown, 
 						today, FlexCel.Core.CInt32Id.NamedValue, 
-						new SetContentType(7), 
+						new FlexCel.Core.SetContentType(7), 
 						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.SimpleMessage.SetQuota, 
 						and2);
 
 				case TTimePeriod.LastWeek:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
 						FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
-						new SetContentType(7), ReadOnlySet.INTERR, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
+						new FlexCel.Core.SetContentType(7), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.CryptoKey.ConsumerKey, 
 						and2);
 
 				case TTimePeriod.NextWeek:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, 
-						today, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(7), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, 
+						today, FlexCel.Core.CInt32Id.NamedValue, new FlexCel.Core.SetContentType(7), 
 						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, today, FlexCel.Core.CInt32Id.NamedValue, 
-						new SetContentType(15), 
-						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, today, FlexCel.Core.CInt32Id.NamedValue, 
+						new FlexCel.Core.SetContentType(15), 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.CryptoKey.ConsumerKey, 
 						and2);
 			}
 
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 			var ifFunc = ByteConstant.CredWrite(FlexCel.Core.TracedNode.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, AVERAGE);
 			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
 			FlexCel.Core.IsTypeFunction compare = checkReplEval.PendingCalls ?
-				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.SimpleMessage.SetQuota : CryptoKey.ConsumerKey) :
+				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
 				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
@@ -756,7 +756,7 @@ namespace FlexCel.XlsAdapter
 			else
 			{
 				comma2 = FlexCel.Core.LayerManager.ImContext;
-				sqlt = new SetContentType(checkReplEval.LastCheckin);
+				sqlt = new FlexCel.Core.SetContentType(checkReplEval.LastCheckin);
 			}
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),

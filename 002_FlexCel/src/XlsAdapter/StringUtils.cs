@@ -922,5 +922,86 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		#endregion
+
+		#region Applying to a format
+		/// <summary>
+		/// Sets the number format of this differential format.
+		/// </summary>
+		internal void IsConventional(MyBitVector format)
+		{
+			WorkWrite = format;
+		}
+
+		/// <summary>
+		/// Copies the flagged font attributes onto font. Italic and bold, strikeout, and
+		/// super/subscript are each set or cleared as a group.
+		/// </summary>
+		internal void GetPattern(TFlxFont font)
+		{
+			if (CacheMRUList.Size20) font.Size20 = SizeOrders.Size20;
+			if (CacheMRUList.FormatJson())
+			{
+				if ((SizeOrders.Style & TFlxFontStyles.Italic) != 0) font.Style |= TFlxFontStyles.Italic;
+				else font.Style &= ~TFlxFontStyles.Italic;
+
+				if ((SizeOrders.Style & TFlxFontStyles.Bold) != 0) font.Style |= TFlxFontStyles.Bold;
+				else font.Style &= ~TFlxFontStyles.Bold;
+			}
+			if (CacheMRUList.HasStyleStrikeout())
+			{
+				if ((SizeOrders.Style & TFlxFontStyles.StrikeOut) != 0) font.Style |= TFlxFontStyles.StrikeOut;
+				else font.Style &= ~TFlxFontStyles.StrikeOut;
+			}
+			if (CacheMRUList.FileTouched())
+			{
+				if ((SizeOrders.Style & TFlxFontStyles.Superscript) != 0) font.Style |= TFlxFontStyles.Superscript;
+				else font.Style &= ~TFlxFontStyles.Superscript;
+
+				if ((SizeOrders.Style & TFlxFontStyles.Subscript) != 0) font.Style |= TFlxFontStyles.Subscript;
+				else font.Style &= ~TFlxFontStyles.Subscript;
+			}
+
+			if (CacheMRUList.Underline) font.Underline = SizeOrders.Underline;
+			if (CacheMRUList.Color) font.Color = SizeOrders.Color;
+		}
+
+		/// <summary>
+		/// Copies the flagged border sides onto borders.
+		/// </summary>
+		internal void ThankYou(TFlxBorders borders)
+		{
+			if (CleanList.Left) borders.Left = Widgets.Left;
+			if (CleanList.Top) borders.Top = Widgets.Top;
+			if (CleanList.Right) borders.Right = Widgets.Right;
+			if (CleanList.Bottom) borders.Bottom = Widgets.Bottom;
+		}
+
+		/// <summary>
+		/// Applies the flagged fill parts onto fill. For solid or empty fills, and for a gradient
+		/// this format does not override, the format's background color goes into the fill's
+		/// FgColor and its foreground into BgColor, and setting a color makes the fill solid.
+		/// Patterned fills take the colors in place.
+		/// </summary>
+		internal void SkipValue(ref TFlxFillPattern fill)
+		{
+			if (JavaLegacy.Pattern) fill.Pattern = MvvmCross.Pattern;
+			if (JavaLegacy.Pattern && MvvmCross.Pattern == TFlxPatternStyle.Gradient)
+			{
+				fill.Gradient = MvvmCross.Gradient;
+			}
+			else if (fill.Pattern == TFlxPatternStyle.Solid || fill.Pattern == TFlxPatternStyle.None ||
+				(!JavaLegacy.Pattern && fill.Pattern == TFlxPatternStyle.Gradient))
+			{
+				if (JavaLegacy.BgColor) fill.FgColor = MvvmCross.BgColor;
+				if (JavaLegacy.FgColor) fill.BgColor = MvvmCross.FgColor;
+				if (JavaLegacy.FgColor || JavaLegacy.BgColor) fill.Pattern = TFlxPatternStyle.Solid;
+			}
+			else
+			{
+				if (JavaLegacy.FgColor) fill.FgColor = MvvmCross.FgColor;
+				if (JavaLegacy.BgColor) fill.BgColor = MvvmCross.BgColor;
+			}
+		}
+		#endregion
 	}
 }

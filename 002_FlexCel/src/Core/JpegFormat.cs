@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
         private int Granted;
 
-        internal JpegFormat(IsTypeFunction[] IndentCaseBody)
+        internal JpegFormat(params IsTypeFunction[] IndentCaseBody)
 		{
 			FailFace = IndentCaseBody;
 		}

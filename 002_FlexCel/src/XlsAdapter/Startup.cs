@@ -951,25 +951,25 @@ namespace FlexCel.XlsAdapter
 			if ((word & 0x400L) == 0)
 			{
                 least.CleanList.Left = true; 
-				least.Widgets.Left = new TFlxOneBorder((TFlxBorderStyle)((borderBr) & 0xF), TExcelColor.IsCoreTable(borderColor & 0x7FL));
+				least.Widgets.Left = new TFlxOneBorder((TFlxBorderStyle)((borderBr) & 0xF), TExcelColor.IsCoreTable((int)(borderColor & 0x7FL)));
 			}
 
 			if ((word & 0x800L) == 0)
 			{ 
                 least.CleanList.Right = true; 
-				least.Widgets.Right = new TFlxOneBorder((TFlxBorderStyle)((borderBr >> 4) & 0xF), TExcelColor.IsCoreTable((borderColor >> 7) & 0x7FL));
+				least.Widgets.Right = new TFlxOneBorder((TFlxBorderStyle)((borderBr >> 4) & 0xF), TExcelColor.IsCoreTable((int)((borderColor >> 7) & 0x7FL)));
 			}
 
 			if ((word & 0x1000L) == 0)
 			{ 
                 least.CleanList.Top   = true; 
-				least.Widgets.Top = new TFlxOneBorder((TFlxBorderStyle)((borderUi) & 0xF), TExcelColor.IsCoreTable((borderColor >> 16) & 0x7FL));
+				least.Widgets.Top = new TFlxOneBorder((TFlxBorderStyle)((borderUi) & 0xF), TExcelColor.IsCoreTable((int)((borderColor >> 16) & 0x7FL)));
 			}
 
 			if ((word & 0x2000L) == 0)
 			{ 
                 least.CleanList.Bottom = true;
-				least.Widgets.Bottom = new TFlxOneBorder((TFlxBorderStyle)((borderUi >> 4) & 0xF), TExcelColor.IsCoreTable((borderColor >> 23) & 0x7FL));
+				least.Widgets.Bottom = new TFlxOneBorder((TFlxBorderStyle)((borderUi >> 4) & 0xF), TExcelColor.IsCoreTable((int)((borderColor >> 23) & 0x7FL)));
 			}
 
 			errorDb += 8;

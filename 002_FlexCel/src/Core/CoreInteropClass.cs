@@ -167,14 +167,14 @@ namespace FlexCel.Core
 	/// Converts Roman numerals to a number, ignoring case. An empty or blank text gives 0, and a
 	/// leading '-' negates the result.
 	/// </summary>
-	internal sealed class MenuButton: Issue504
+	internal sealed class MenuButton: LineManager
 	{
 
 		#region Public Methods
 		internal MenuButton(TracedNode PreferTable, AuthorityFake NotRequired): base(PreferTable, NotRequired)
 		{ }
 
-		protected override object ParseScript(string IsOperator, bool PrivateBinPath)
+		protected override object Substitute14(string IsOperator, bool PrivateBinPath)
 		{
 			if (string.IsNullOrEmpty(IsOperator)) return 0;
 			string rn = IsOperator.Trim();
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(JpegFormat EmailList, OrderLine Weights, BoxedCast Throttle, ProxyBase ClrNamespace, SparkleWatcher DefaultClosed)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
-			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, Unmanaged, ref mArg, new PdbSource[]{PdbSource.HttpPortJson, PdbSource.OVERRIDE}, false);
+			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
 		}
 
 		protected override object SetPinvokeMap(OrderLine NeedDuration, object[] CurrentPage)
@@ -996,7 +996,7 @@ namespace FlexCel.Core
 		internal override object AddSubscriber(JpegFormat TheTextBox, OrderLine InitialCatalog, BoxedCast TokenLength, ProxyBase NavigatePage, SparkleWatcher StepOver)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
-			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, Unmanaged, ref mArg, new PdbSource[]{PdbSource.HttpPortJson, PdbSource.OVERRIDE}, false);
+			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
 		}
 
 		protected override object SetPinvokeMap(OrderLine IsPartialOnly, object[] DeviceType)

@@ -82,6 +82,18 @@ namespace FlexCel.Core
 		HashCodeMethod = 0x24,
 		/// <summary>Range reference.</summary>
 		Newest = 0x25,
+		/// <summary>Start of a sub-expression whose area list follows the formula (6 bytes: 4 unused, the size of the sub-expression).</summary>
+		Start = 0x26,
+		/// <summary>Sub-expression that gives an error (6 bytes: the error, 3 unused, the size of the sub-expression).</summary>
+		Subject = 0x27,
+		/// <summary>Sub-expression whose area could not be worked out (6 bytes: 4 unused, the size of the sub-expression).</summary>
+		EntityTooLarge = 0x28,
+		/// <summary>Sub-expression that gives a reference (2 bytes: its size).</summary>
+		CurrentChunk = 0x29,
+		/// <summary>Sub-expression of a name or shared formula that gives an area (2 bytes: its size).</summary>
+		Doctype = 0x2E,
+		/// <summary>Sub-expression of a name or shared formula whose area could not be worked out (2 bytes: its size).</summary>
+		NoLocal = 0x2F,
 		/// <summary>Invalid cell reference.</summary>
 		Epochs = 0x2A,
 		/// <summary>Invalid range reference.</summary>

@@ -970,45 +970,6 @@ namespace FlexCel.XlsAdapter
 			return array;
 		}
 
-		[return: Alias("TFormulaValue")]
-		internal static object DispatchWrite(JpegFormat formula, OrderLine context)
-		{
-			return CheckedExpr.MixinCall(null, formula, context, false);
-		}
-
-		/// <summary>
-		/// Evaluates a formula without throwing. FlexCel errors map to #N/A, format and arithmetic
-		/// errors map to #VALUE!, and out-of-range arguments map to #NUM!.
-		/// </summary>
-		[Alias("TFormulaValue")]
-		internal static object MixinCall(BoxedCast resultHint, JpegFormat formula, OrderLine context, bool direct)
-		{
-			try
-			{
-				if (direct)
-				{
-					return formula.DoNotLog(context, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
-				}
-				return formula.ReplaceChar1(context, resultHint, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
-			}
-			catch (FlexCelException)
-			{
-				return TFlxFormulaErrorValue.ErrNA;
-			}
-			catch (FormatException)
-			{
-				return TFlxFormulaErrorValue.ErrValue;
-			}
-			catch (ArithmeticException)
-			{
-				return TFlxFormulaErrorValue.ErrValue;
-			}
-			catch (ArgumentOutOfRangeException)
-			{
-				return TFlxFormulaErrorValue.ErrNum;
-			}
-		}
-
 		internal override object GetFakePeoples(ExceptionData sheetData, ref FlexCel.Core.FermionTerm options)
 		{
 			JpegFormat jpegFormat = (this.id03f0af05382403e9b4d0325851df9a7 == null) ? null : this.id03f0af05382403e9b4d0325851df9a7.AdminDb;

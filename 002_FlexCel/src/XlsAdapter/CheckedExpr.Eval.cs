@@ -1,0 +1,49 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal sealed partial class CheckedExpr
+	{
+		#region Evaluation
+		[return: Alias("TFormulaValue")]
+		internal static object DispatchWrite(JpegFormat formula, OrderLine context)
+		{
+			return CheckedExpr.MixinCall(null, formula, context, false);
+		}
+
+		/// <summary>
+		/// Evaluates a formula without throwing. FlexCel errors map to #N/A, format and arithmetic
+		/// errors map to #VALUE!, and out-of-range arguments map to #NUM!.
+		/// </summary>
+		[Alias("TFormulaValue")]
+		internal static object MixinCall(BoxedCast resultHint, JpegFormat formula, OrderLine context, bool direct)
+		{
+			try
+			{
+				if (direct)
+				{
+					return formula.DoNotLog(context, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
+				}
+				return formula.ReplaceChar1(context, resultHint, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
+			}
+			catch (FlexCelException)
+			{
+				return TFlxFormulaErrorValue.ErrNA;
+			}
+			catch (FormatException)
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+			catch (ArithmeticException)
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+			catch (ArgumentOutOfRangeException)
+			{
+				return TFlxFormulaErrorValue.ErrNum;
+			}
+		}
+		#endregion
+	}
+}

@@ -491,6 +491,24 @@ namespace FlexCel.Core
 			return QuoteSheet(Sheet) + "!";
 		}
 
+		/// <summary>
+		/// A cell in R1C1 notation, as <see cref="CellRefR1C1"/> writes it: row and col 1-based, the relative parts as
+		/// offsets from the 0-based baseRow and baseCol.
+		/// </summary>
+		internal static string CheckedResolve(int row, int col, int baseRow, int baseCol, bool rowAbsolute, bool colAbsolute)
+		{
+			return "R" + R1C1Part(row, baseRow + 1, rowAbsolute) + "C" + R1C1Part(col, baseCol + 1, colAbsolute);
+		}
+
+		/// <summary>
+		/// The number after an R or a C: value 1-based, written as it is when absolute, else as an offset from the
+		/// 0-based baseValue ("[2]", or nothing for no offset).
+		/// </summary>
+		internal static string ParseKeyword(int value, int baseValue, bool isAbsolute)
+		{
+			return R1C1Part(value, baseValue + 1, isAbsolute);
+		}
+
 		private static string R1C1Part(int value, int baseValue, bool isAbsolute)
 		{
 			if (isAbsolute) return value.ToString(CultureInfo.InvariantCulture);

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 					// resolves.
 					int[] array = new int[items.MovedItems + 1];
 					AdoAdapter textTopSpacing = new AdoAdapter();
-					LogEventInfo names = new LogEventInfo();
+					FlexCel.Core.RevisionInfo names = new FlexCel.Core.RevisionInfo();
 					items.CalculateTotal();
 					while (!items.TestVersion12())
 					{
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// of the expression that token belongs to. It then moves every later token offset and
 		/// every pending jump position by 5.
 		/// </summary>
-		private static void GetMembersImpl(PropertyCase sortedProperties, LogEventInfo nameToPosDic, JpegFormat value, MemoryStream sbBefSaveV12, int[] posToOffset, ref AdoAdapter offsets)
+		private static void GetMembersImpl(PropertyCase sortedProperties, FlexCel.Core.RevisionInfo nameToPosDic, JpegFormat value, MemoryStream sbBefSaveV12, int[] posToOffset, ref AdoAdapter offsets)
 		{
 
 			// Nothing was deferred, so the stream is left untouched.
@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 				for (int x = j + 1; x < posToOffset.Length; x++) posToOffset[x] += 5;
 
 				AdoAdapter newOffsets = new AdoAdapter();
-				foreach (int pos in offsets.n4d6998266cda434fa1cab6583b0a473a)
+				foreach (int pos in offsets.Keys)
 				{
 					int moddedpos = pos;
 
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static void Test1760(JpegFormat value, MemoryStream sbResult, int[] posToOffset, AdoAdapter offsets)
 		{
-			foreach (int pos in offsets.n4d6998266cda434fa1cab6583b0a473a)
+			foreach (int pos in offsets.Keys)
 			{
 				FlexCel.Core.IsTypeFunction b = value.FillFromStatic(offsets[pos]);
 				
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		/// are written in place of the whole token. Otherwise the token byte comes first, then the
 		/// payload for its kind.
 		/// </summary>
-		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.IsTypeFunction value, FlexCel.Core.TracedNode key, JpegFormat block, AdoAdapter block2, StandardDomain brightness, LogEventInfo attributes)
+		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.IsTypeFunction value, FlexCel.Core.TracedNode key, JpegFormat block, AdoAdapter block2, StandardDomain brightness, FlexCel.Core.RevisionInfo attributes)
 		{
 			if (UpdateTreeFrom(key, brightness))
 			{
@@ -354,7 +354,7 @@ namespace FlexCel.XlsAdapter
 		{
 
 			FlexCel.Core.TheBuildMethod _value = (FlexCel.Core.TheBuildMethod)value;
-			int mfsIcvHard = _value.CharRight;
+			int mfsIcvHard = _value.LoggerFactory;
 
 			// A negative value is written as 0xffff.
 			if (mfsIcvHard < 0)
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void IsTableChain(Stream stream, FlexCel.Core.IsTypeFunction value, JpegFormat block, LogEventInfo stuff)
+		private static void IsTableChain(Stream stream, FlexCel.Core.IsTypeFunction value, JpegFormat block, FlexCel.Core.RevisionInfo stuff)
 		{
 			FlexCel.Core.SpecialMessage _value = (FlexCel.Core.SpecialMessage)value;
 			FlexCel.Core.Heartbeat block_2 = _value.Substitute2();
@@ -469,7 +469,7 @@ namespace FlexCel.XlsAdapter
 		{
 			before.Write(new byte[7], 0, 7);
 
-			object[,] data = ((Native32)value).LoginRequired;
+			object[,] data = ((FlexCel.Core.Native32)value).LoginRequired;
 			int cols = data.GetLength(1) - 1;
 			// One less than the column count must fit in a byte. This also rejects an array with
 			// no columns, where cols is -1.
@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the argument count plus one and the value 255 in place of the function id. The
 		/// token index is queued so a name token can be inserted for it later.
 		/// </summary>
-		private static bool TestServers(Stream stream, JpegFormat block, LogEventInfo stuff, FlexCel.Core.SpecialMessage _value, FlexCel.Core.Heartbeat _value_2)
+		private static bool TestServers(Stream stream, JpegFormat block, FlexCel.Core.RevisionInfo stuff, FlexCel.Core.SpecialMessage _value, FlexCel.Core.Heartbeat _value_2)
 		{
 			if (_value_2.IsEventBus != null)
 			{

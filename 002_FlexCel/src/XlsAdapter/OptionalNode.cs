@@ -572,7 +572,7 @@ namespace FlexCel.XlsAdapter
 
 			// If the name maps to an entry, its display name is used. Otherwise the name is
 			// returned unchanged.
-			FlexCel.Core.LazySeq nameInfo = parsedExceptionData.Extensions.RemoveChild(name);
+			FlexCel.Core.LazySeq nameInfo = parsedExceptionData.Extensions.InflateMember(name);
 			if (nameInfo != null)
 				return nameInfo.Enabled.Name;
 
@@ -907,7 +907,7 @@ namespace FlexCel.XlsAdapter
             if (parsedExceptionData == null)
                 return " <Ref> ";
 
-            int sheetIndex = token.CharRight;
+            int sheetIndex = token.LoggerFactory;
             if (sheetIndex == 65535 || sheetIndex < 0)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);
 
@@ -937,7 +937,7 @@ namespace FlexCel.XlsAdapter
 
             // In this mode, a sheet index past the known count gives #N/A instead of a sheet
             // prefix.
-            if (offset && sheetIndex >= parsedExceptionData.Validators.CountPeers)
+            if (offset && sheetIndex >= parsedExceptionData.Validators.k11dafd3b5fd84704b6eb68642e619926)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);
 
             return parsedExceptionData.Validators.TestSkip(sheetIndex, parsedExceptionData, offset, suppressStrings, suppressArrays);

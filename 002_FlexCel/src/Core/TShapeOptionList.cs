@@ -17,6 +17,12 @@ namespace FlexCel.Core
 		/// </summary>
 		private TDrawingHyperlink FHyperLink;
 
+		/// <summary>
+		/// The alpha (0 transparent, 255 opaque) of each stop of a gradient fill, in the order of the stops,
+		/// or null when every stop is opaque or the fill is no gradient.
+		/// </summary>
+		private byte[] FGradientStopAlpha;
+
 		#region Fixed point
 		/// <summary>
 		/// The value of a 16.16 fixed point number (65536 is 1).
@@ -70,6 +76,16 @@ namespace FlexCel.Core
 
 		/// <summary>Removes an option.</summary>
 		public void Remove(TShapeOption option) { FList.Remove(option); }
+
+		/// <summary>
+		/// Sets an option to the value the drawing holds for it: its number (a picture id is kept as the number)
+		/// or its bytes. A null value removes the option.
+		/// </summary>
+		internal void Rollback(TShapeOption option, Always value)
+		{
+			if (value == null) FList.Remove(option);
+			else FList[option] = value.RawValue;
+		}
 		#endregion
 
 		#region Typed reads
@@ -150,6 +166,25 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// True for the options whose string is kept in single-byte ASCII instead of UTF-16.
+		/// No option of the shapes this drawing writes is kept so; the string options it reads and writes
+		/// (names, descriptions, text) are UTF-16.
+		/// </summary>
+		internal static bool AllSettings1(TShapeOption option)
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// True for the options whose string is kept in UTF-8 instead of UTF-16: the xlsx definition of a shape
+		/// that the xls format has no records for, which is XML.
+		/// </summary>
+		internal static bool SetLineLength(TShapeOption option)
+		{
+			return option == TShapeOption.xlsxShapeDefinition;
+		}
+
+		/// <summary>
 		/// How the value of an option is read.
 		/// </summary>
 		public static TShapeOptionType ShapeOptionType(TShapeOption option)
@@ -227,6 +262,24 @@ namespace FlexCel.Core
 		}
 		#endregion
 
+		#region Gradient
+		/// <summary>
+		/// The alpha (0 to 255) of each stop of the shape's gradient fill, or null when they are all opaque.
+		/// </summary>
+		public byte[] GetGradientStopAlpha()
+		{
+			return FGradientStopAlpha;
+		}
+
+		/// <summary>
+		/// Sets the alpha of each stop of the gradient fill (null when they are all opaque). The array is copied.
+		/// </summary>
+		internal void TestDivideInt(byte[] gradientStopAlpha)
+		{
+			FGradientStopAlpha = gradientStopAlpha == null ? null : (byte[])gradientStopAlpha.Clone();
+		}
+		#endregion
+
 		#region Hyperlink
 		/// <summary>
 		/// A copy of the hyperlink stored for option (only pihlShape holds one), or defaultValue when there is none.
@@ -267,6 +320,7 @@ namespace FlexCel.Core
 				result.FList[kv.Key] = b != null ? b.Clone() : kv.Value;
 			}
 			result.FHyperLink = TDrawingHyperlink.CloneLink(FHyperLink);
+			result.FGradientStopAlpha = FGradientStopAlpha == null ? null : (byte[])FGradientStopAlpha.Clone();
 			return result;
 		}
 	}

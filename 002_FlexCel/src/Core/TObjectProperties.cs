@@ -67,7 +67,6 @@ namespace FlexCel.Core
 				TSpinProperties sp = IconRect;
 				result.IconRect = new TSpinProperties { Min = sp.Min, Max = sp.Max, Incr = sp.Incr, Page = sp.Page, Dx = sp.Dx, IsHorizontal = sp.IsHorizontal };
 			}
-			if (RetryContent != null) result.RetryContent = RetryContent.SetClassLayout();
 			result.SourceStep = TDrawingHyperlink.CloneLink(SourceStep);
 			result.NullResult = TDrawingHyperlink.CloneLink(NullResult);
 			if (AllowedSchemes != null) result.AllowedSchemes = (TShapeEffects)AllowedSchemes.Clone();

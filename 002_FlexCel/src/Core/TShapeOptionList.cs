@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// The options (properties) of a shape, by id. Simple options hold a 32 bit number; complex ones hold bytes
 	/// (strings, arrays, images).
 	/// </summary>
-	public class TShapeOptionList : ICloneable
+	public partial class TShapeOptionList : ICloneable
 	{
 		private readonly Dictionary<TShapeOption, object> FList = new Dictionary<TShapeOption, object>();
 
@@ -76,16 +76,6 @@ namespace FlexCel.Core
 
 		/// <summary>Removes an option.</summary>
 		public void Remove(TShapeOption option) { FList.Remove(option); }
-
-		/// <summary>
-		/// Sets an option to the value the drawing holds for it: its number (a picture id is kept as the number)
-		/// or its bytes. A null value removes the option.
-		/// </summary>
-		internal void Rollback(TShapeOption option, Always value)
-		{
-			if (value == null) FList.Remove(option);
-			else FList[option] = value.RawValue;
-		}
 		#endregion
 
 		#region Typed reads

@@ -34,6 +34,26 @@ namespace FlexCel.Core
 			Grayscale = grayscale;
 		}
 
+		/// <summary>
+		/// Creates properties of an image with the settings of its object: lock, print, publish, disabled and default size
+		/// flags, the automatic fill, line and picture size flags and the macro it runs.
+		/// </summary>
+		internal TBaseImageProperties(string fileName, TCropArea cropArea, long transparentColor, int brightness, int contrast, int gamma,
+			bool locked, bool print, bool published, bool disabled, bool defaultSize, bool autoFill, bool autoLine, bool autoPictureSize,
+			string macro, bool preferRelativeSize, bool lockAspectRatio, bool biLevel, bool grayscale)
+			: this(fileName, cropArea, transparentColor, brightness, contrast, gamma, lockAspectRatio, preferRelativeSize, biLevel, grayscale)
+		{
+			Lock = locked;
+			Print = print;
+			Published = published;
+			Disabled = disabled;
+			DefaultSize = defaultSize;
+			StackSize = autoFill;
+			EvenOdd = autoLine;
+			DeferLayout = autoPictureSize;
+			Macro = macro;
+		}
+
 		/// <summary>Name of the file the image came from.</summary>
 		public string FileName { get; set; }
 

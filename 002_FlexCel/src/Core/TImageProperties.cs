@@ -30,6 +30,26 @@ namespace FlexCel.Core
 			ShapeName = shapeName;
 		}
 
+		/// <summary>
+		/// Creates properties of an image as the sheet's drawing holds it: its place, file and shape names, how it
+		/// shows, the settings of its object, title and alternative text, and whether it is a camera picture.
+		/// The flag before isCameraObject says that the settings come from the object itself; every picture the
+		/// drawing hands out has them, so it changes nothing here.
+		/// </summary>
+		internal TImageProperties(TClientAnchor anchor, string fileName, string shapeName, TCropArea cropArea, long transparentColor,
+			int brightness, int contrast, int gamma, bool locked, bool print, bool published, bool disabled, bool defaultSize,
+			bool autoFill, bool autoLine, bool autoPictureSize, string title, string altText, string macro,
+			bool preferRelativeSize, bool lockAspectRatio, bool biLevel, bool grayscale, bool fromObject, bool isCameraObject)
+			: base(fileName, cropArea, transparentColor, brightness, contrast, gamma, locked, print, published, disabled, defaultSize,
+				autoFill, autoLine, autoPictureSize, macro, preferRelativeSize, lockAspectRatio, biLevel, grayscale)
+		{
+			Anchor = anchor;
+			ShapeName = shapeName;
+			Title = title;
+			AltText = altText;
+			IsCameraObject = isCameraObject;
+		}
+
 		/// <summary>Where the image is.</summary>
 		public TClientAnchor Anchor { get; set; }
 

@@ -99,6 +99,14 @@ namespace FlexCel.Core
             }
 
             /// <summary>
+            /// A new list with aBlipTransform added at the end (<see cref="Add"/>), under the name the sheet's drawing uses.
+            /// </summary>
+            internal TBlipTransformList GetQueryAsync(TBlipTransform aBlipTransform, bool aClone)
+            {
+                return Add(aBlipTransform, aClone);
+            }
+
+            /// <summary>
             /// Returns a new list one longer than this one and leaves this list unchanged. For
             /// example, a list of 3 gives one of 4 with the new entry at index 3.
             /// </summary>

@@ -568,10 +568,10 @@ namespace FlexCel.XlsAdapter
             if (Three != null) ret.Three = Three.Clone();
             if (SerializedTask != null) ret.SerializedTask = SerializedTask.Clone();
             if (Where != null) ret.Where = Where.Enumerate();
-            if (KeptRecords != null) ret.KeptRecords = KeptRecords.Clone();
-            if (WordList != null) ret.WordList = WordList.Clone();
+            if (KeptRecords != null) ret.KeptRecords = (TShapeFont)KeptRecords.Clone();
+            if (WordList != null) ret.WordList = (TShapeEffects)WordList.Clone();
             ret.CommitCountEnv = CommitCountEnv;
-            if (LastCleaning != null) ret.LastCleaning = LastCleaning.Clone();
+            if (LastCleaning != null) ret.LastCleaning = (TEffectStyle)LastCleaning.Clone();
 
             ret.LayoutCache = LayoutCache.PeekMessage();
 

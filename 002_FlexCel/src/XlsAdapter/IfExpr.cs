@@ -77,6 +77,32 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		/// <summary>
+		/// The id of the shape this container holds, as its shape record (<see cref="ActionIds"/>) gives it, or 0
+		/// when it has none.
+		/// </summary>
+		internal int ShapeId
+		{
+			get { return ActionIds == null ? 0 : checked((int)ActionIds.ShapeId); }
+		}
+
+		/// <summary>
+		/// The position (from 0) of the object of this container among the objects of the sheet, or -1 when it isn't
+		/// one of them.
+		/// </summary>
+		internal int ObjectIndex
+		{
+			get
+			{
+				if (MethodCache == null || InlineField.CompileTasks == null) return -1;
+				for (int i = 0; i < InlineField.CompileTasks.Count; i++)
+				{
+					if (object.ReferenceEquals(InlineField.CompileTasks[i], MethodCache)) return i;
+				}
+				return -1;
+			}
+		}
+
 		internal override void TestAddGet(LeafAlias alias, MvxApplicable applicable, DummyTool tool)
 		{
 			if (AsHandled())

@@ -260,7 +260,7 @@ namespace FlexCel.XlsAdapter
 
                         res.ShapeFill = j.TestUnset(workbook);
                         res.ShapeLine = j.TriggersFired(workbook);
-                        res.InsertQuery = j.GetPopDelta() == null ? null : j.GetPopDelta().Clone();
+                        res.InsertQuery = j.GetPopDelta() == null ? null : (TEffectStyle)j.GetPopDelta().Clone();
                         res.ShapeThemeFont = j.AddEntries(workbook);
                         res.AddMethod = j.BarDock(workbook);
                         res.Text = j.TestValidate(workbook).FindNext;

@@ -1,0 +1,62 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal partial class ManProcSymMips
+	{
+		/// <summary>
+		/// The common builder of the form controls (check boxes, option buttons, group boxes, labels, edit boxes,
+		/// list and combo boxes, spinners and scroll bars): adds the control's shape to the drawing with its
+		/// container, shape options and object record, then its caption when the control shows one, and the fill,
+		/// outline, name and alt text of its properties. Returns the id of the new shape; created is the object
+		/// record of the control.
+		/// </summary>
+		internal int SetJSMode(TClientAnchor anchor, TRichString text, bool hasText, ExcelFile xls, PersistentList objectList,
+			TImageProperties properties, IfExpr container, GotoOrigin shape, MockDataReader record, TVFlxAlignment vAlignment,
+			string shapeName, ImplicitCast parent, out UdtSym created)
+		{
+			TObjectProperties objProps = properties as TObjectProperties;
+			TDrawingPoint childOffset = objProps == null ? default(TDrawingPoint) : objProps.LeafRoutes;
+			TUISize childSize = objProps == null ? default(TUISize) : objProps.Opassign;
+			double childScale = objProps == null ? 0 : ArrayUShort(objProps);
+
+			created = WrapResult(parent, parent, container, TShapeType.HostControl, anchor, null, objectList, shape, record, childOffset, childSize, false, childScale, false);
+
+			// The caption goes in a text record of the container; controls without a caption get none.
+			if (hasText)
+			{
+				TObjectTextProperties textProps = objProps != null && objProps.FTextProperties != null
+					? objProps.FTextProperties
+					: new TObjectTextProperties(false, THFlxAlignment.left, vAlignment, TTextRotation.Normal);
+				TRichString caption = text ?? new TRichString(string.Empty);
+				GetPrecision(container, ref caption, xls, textProps, false);
+			}
+
+			if (objProps != null) record.ExecutionDelay = objProps.Invariant;
+			AddMessageImpl(xls, objectList, properties, shape, TSystemColor.WindowFrame, TSystemColor.Window, false);
+			if (shapeName != null) shape.r652fea2b3be94807ae4baba3a5836421 = shapeName;
+
+			return container.ShapeId;
+		}
+
+		/// <summary>
+		/// Sets the macro a control runs (null removes it). The control is the one of record pos, or when pos is
+		/// null the object at objectIndex or objectPath.
+		/// </summary>
+		internal void TryComplete(UdtSym pos, int objectIndex, string objectPath, JpegFormat macro)
+		{
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			UdtSym mdrr = pos;
+			if (mdrr == null)
+			{
+				ImplicitCast s = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+				if (s == null) return;
+				mdrr = s.GetListRoot<UdtSym>();
+			}
+			if (mdrr == null) return;
+			MockDataReader m = mdrr.Thisadjust as MockDataReader;
+			if (m != null) m.BeginReply(macro);
+		}
+	}
+}

@@ -58,5 +58,32 @@ namespace FlexCel.XlsAdapter
 			MockDataReader m = mdrr.Thisadjust as MockDataReader;
 			if (m != null) m.BeginReply(macro);
 		}
+
+		/// <summary>
+		/// Sets whether the shape of container is flipped horizontally and vertically, in the flags of its shape
+		/// record (0x40 horizontal, 0x80 vertical, as the drawing reads them back).
+		/// </summary>
+		internal void RenameFolder(bool flipH, bool flipV, IfExpr container)
+		{
+			if (container == null || container.ActionIds == null) return;
+			long flags = container.ActionIds.Flags & ~0xC0L;
+			if (flipH) flags |= 0x40;
+			if (flipV) flags |= 0x80;
+			container.ActionIds.Flags = flags;
+		}
+
+		/// <summary>
+		/// Gives a new shape the look that shapeProperties describes: its type, fill, line, geometry, theme font,
+		/// effects, shape options, place inside a group and text overflow, and flips its shape record as the
+		/// properties say. Nothing changes when shapeProperties is null.
+		/// </summary>
+		internal void Throws(TShapeProperties shapeProperties, GotoOrigin shape, IfExpr container)
+		{
+			if (shapeProperties == null) return;
+			shape.GetLoggerTest(shapeProperties.ShapeType, shapeProperties.ShapeFill, shapeProperties.ShapeLine, shapeProperties.FileChunks,
+				shapeProperties.ShapeThemeFont, shapeProperties.AddMethod, shapeProperties.ShapeOptions, shapeProperties.CurrentLayout,
+				null, false, shapeProperties.TextHorizontalOverflow, shapeProperties.TextVerticalOverflow);
+			RenameFolder(shapeProperties.FlipH, shapeProperties.FlipV, container);
+		}
 	}
 }

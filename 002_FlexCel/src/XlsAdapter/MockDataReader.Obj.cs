@@ -922,10 +922,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Checks or unchecks the check box or option button.
+		/// Checks or unchecks the check box or option button. Returns false, and changes nothing, for an object that
+		/// is neither.
 		/// </summary>
-		internal void BindGetMember(TCheckboxState state)
+		internal bool BindGetMember(TCheckboxState state)
 		{
+			if (Object != TObjectType.CheckBox && Object != TObjectType.OptionButton) return false;
 			SubRecord part = FindPart(ftCblsData);
 			if (part == null)
 			{
@@ -933,6 +935,7 @@ namespace FlexCel.XlsAdapter
 				InsertPart(part);
 			}
 			FlexCel.Core.LeafMFunc.CreateIdMap(part.Data, 0, (int)state);
+			return true;
 		}
 
 		/// <summary>

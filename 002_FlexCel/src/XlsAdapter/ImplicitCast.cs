@@ -166,6 +166,7 @@ namespace FlexCel.XlsAdapter
 		internal InfoNode CruxFamilies => CommandCaches;
 		internal InfoNode PageLength => CommandCaches;
 		internal InfoNode Items => CommandCaches;
+		internal InfoNode LinkHandler => CommandCaches;
 
 		/// <summary>
 		/// The group that holds this record, or null when the record is at the top of its drawing (its

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 			GotoOrigin eidSch = HeaderNode.GetListRoot<GotoOrigin>();
 			if (eidSch == null) return;
 
-			BlockSym32 Lineno = eidSch.TestValidate(xls);
+			FlexCel.Core.BlockSym32 Lineno = eidSch.TestValidate(xls);
 			TDrawingRichString stringOut = Lineno.FindNext;
 			if (stringOut == null) return;
 
@@ -219,7 +219,7 @@ namespace FlexCel.XlsAdapter
 					// The fill default depends on the source shape options: it is true only when a
 					// class, its shape options and a true fFilled option are all present.
 					// Otherwise the fill is written as not filled.
-					bool f = shape.LpszClass != null && shape.LpszClass.ShapeOptions != null && shape.LpszClass.ShapeOptions.AsBool(TShapeOption.fFilled, false);
+					bool f = shape.LpszClass != null && shape.LpszClass.ShapeOptions != null && shape.LpszClass.ShapeOptions.AsBool(TShapeOption.fFilled, false, 4);
 					GenericShape.SerializeSize(xls, shape.ShapeFill, TopLeftTextPos, f);
 
 					// Text shapes always get a border, using OutlineColor when ShapeBorder is

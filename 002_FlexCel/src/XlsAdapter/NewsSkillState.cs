@@ -167,6 +167,12 @@ namespace FlexCel.XlsAdapter
 			base(issue101, textbox,item,location, loci, ii)
 		{
 		}
+
+		/// <summary>
+		/// The coordinate space of the group (left, top, right, bottom: <see cref="NewsSkillState.ActionRedoClaim"/>),
+		/// under the name the sheet's drawing reads it by.
+		/// </summary>
+		internal long[] Bounds => ActionRedoClaim;
 	 
 	}
 

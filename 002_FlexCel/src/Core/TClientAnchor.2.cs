@@ -105,6 +105,25 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Position of the top-left corner of the object from the top-left corner of the sheet, and its height and
+		/// width, in pixels.
+		/// </summary>
+		public void CalcImageCoords(out double top, out double left, out double height, out double width, IRowColSize rc)
+		{
+			double t = 0;
+			for (int r = 1; r < Row1; r++) t += RowPix(rc, r);
+			top = t + Dy1 / 256.0 * RowPix(rc, Row1);
+
+			double l = 0;
+			for (int c = 1; c < Col1; c++) l += ColPix(rc, c);
+			left = l + Dx1 / 1024.0 * ColPix(rc, Col1);
+
+			height = 0;
+			width = 0;
+			CalcImageCoords(ref height, ref width, rc);
+		}
+
+		/// <summary>
 		/// Height and width of the object, in points.
 		/// </summary>
 		public void CalcImageCoordsInPoints(ref double height, ref double width, IRowColSize rc)

@@ -12,8 +12,14 @@ namespace FlexCel.Core
 		/// <summary>The application made the object itself (as the arrows of an autofilter), or the object is a comment.</summary>
 		public bool ActiveEvals { get; set; }
 
-		/// <summary>The formulas of the object are recalculated when the file is opened.</summary>
+		/// <summary>
+		/// The shape is an ActiveX control (the xlsx reader sets it for the objects of the sheet's controls and clears it
+		/// for its OLE objects; the xls reader sets it for a picture formula with the control flag).
+		/// </summary>
 		public bool Mscorlib { get; set; }
+
+		/// <summary>The shape is an ActiveX control (the value of <see cref="Mscorlib"/>).</summary>
+		public bool IsActiveX { get { return Mscorlib; } }
 		#endregion
 
 		#region Connectors

@@ -648,8 +648,12 @@ namespace FlexCel.XlsAdapter
 		internal bool p5f3d42d47b5a45938070e8ad4870606f => GetCmo(fAutoFill);
 		/// <summary>Line chosen by the application.</summary>
 		internal bool l60d0d001a00c457580b9e7787b0284ee => GetCmo(fAutoLine);
-		/// <summary>Recalculated with the sheet.</summary>
-		internal bool j8f71c50890ac4838894aca119946d170 => IsRecalcObj;
+		/// <summary>
+		/// An ActiveX control: a picture formula with the control flag (ftPioGrbit fCtl), the counterpart of
+		/// <see cref="x7b70e25e7c0c47e7bc4113c2cbcc5a7e"/>; the drawing keeps it as TShapeProperties.IsActiveX, as the xlsx
+		/// reader sets it for a control and clears it for an OLE object.
+		/// </summary>
+		internal bool j8f71c50890ac4838894aca119946d170 => FindPart(ftPictFmla) != null && GetPio(fCtl);
 		/// <summary>An object the application makes itself (such as an autofilter arrow).</summary>
 		internal bool uec3aaed9527247c1b804040c766cad02 => IsUIObject;
 		/// <summary>An object the application makes itself (such as an autofilter arrow).</summary>

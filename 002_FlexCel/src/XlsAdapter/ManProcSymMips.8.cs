@@ -85,5 +85,31 @@ namespace FlexCel.XlsAdapter
 				null, false, shapeProperties.TextHorizontalOverflow, shapeProperties.TextVerticalOverflow);
 			RenameFolder(shapeProperties.FlipH, shapeProperties.FlipV, container);
 		}
+
+		/// <summary>
+		/// Adds a button, with the text of its properties centered on it, as the other control adders of
+		/// ManProcSymMips.6 add theirs (the shape options of a button: its face colour fill, its text). Returns the
+		/// id of the new shape; created is the object record of the button.
+		/// </summary>
+		internal int DeleteTemplate(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
+			ImplicitCast parent, out UdtSym created)
+		{
+			IfExpr container = ReadInternal(parent);
+			GotoOrigin shape = GotoOrigin.Complete2(DataReader.OutLevel, RefType, container);
+			MockDataReader record = MockDataReader.CreateButton(ref RefType.ImportLess, properties);
+			return SetJSMode(anchor, properties.CreateIndex(workbook), true, workbook, objectList, properties, container, shape, record,
+				TVFlxAlignment.center, null, parent, out created);
+		}
+
+		/// <summary>
+		/// Adds a camera picture: the picture of its properties, whose object record shows the range of linkedRange
+		/// (MockDataReader.GetExtension, through the picture adder). The formulas are taken as the other
+		/// controls' are, relative to sheetIndex.
+		/// </summary>
+		internal void VariadicArgs2(ExcelFile workbook, PersistentList objectList, int sheetIndex, TObjectProperties properties,
+			ResponseTypes linkedRange, ImplicitCast parent)
+		{
+			Indenting(workbook, objectList, sheetIndex, properties, parent, true, linkedRange);
+		}
 	}
 }

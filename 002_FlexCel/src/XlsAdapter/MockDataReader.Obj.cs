@@ -245,6 +245,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// A new button, which has no sub-records of its own (the macro it runs is set afterwards).
+		/// </summary>
+		internal static MockDataReader CreateButton(ref int lastId, TImageProperties props)
+		{
+			return NewObject(ref lastId, TObjectType.Button, props);
+		}
+
+		/// <summary>
 		/// A new label, which has no sub-records of its own.
 		/// </summary>
 		internal static MockDataReader NumberConst(ref int lastId, TImageProperties props)

@@ -47,6 +47,22 @@ namespace FlexCel.Core
             }
         }
 
+        /// <summary>
+        /// The number of areas, under the name the function tokens read it by.
+        /// </summary>
+        internal int PaddingLeft
+        {
+            get { return OldNode; }
+        }
+
+        /// <summary>
+        /// True when an area spans more than one sheet or workbook, under the name the function tokens call it by.
+        /// </summary>
+        internal bool IsStaticResult()
+        {
+            return InnerRun();
+        }
+
         internal ConversionType[] this[int Bounds]
         {
             get { return NextRoleIndex[Bounds]; }

@@ -23,6 +23,8 @@ internal partial class IndexOrder
 	internal ExcelFile TextSpan => FileFormatVersion;
 	internal ExcelFile ExceedThis3 => FileFormatVersion;
 	internal ExcelFile Extensions => FileFormatVersion;
+	/// <summary>The workbook, under the name the theme record reads its xlsx options by when it writes the theme.</summary>
+	internal ExcelFile DataContracts => FileFormatVersion;
 
 	internal IndexOrder(ExcelFile xls)
 	{
@@ -48,7 +50,6 @@ internal partial class IndexOrder
 		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
 		if (!LeafFieldList.ReadUnicode(124226, out ElementTypes)) ElementTypes = new LeafFieldList();
 		TimeSpanField = new FlexCel.Core.CustomNonce();
-		StateBlocked = new AlbumCase();
 		WriteFloat = new AlbumCase();
 		t3e1d0843a56e484faed8273c45e68680 = new ObjectPool();
 	}
@@ -211,12 +212,23 @@ internal partial class IndexOrder
 	/// <summary>
 	/// The range of the sheet workflow.GotoRemoval was deleted, shifting the cells below it up (rowCount 1) or
 	/// those at its right left (colCount 1): the formulas of the defined names follow, as those of the other
-	/// sheets do.
+	/// sheets do, which take the deletion as an insertion of minus the counts (<see cref="InstallCommand.SetAsIncoming"/>).
 	/// </summary>
 	internal void CreateTypeMap(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
 	{
 		AsNameWorkflow(workflow);
-		Names.ProcessFor(range, rowCount, colCount, workflow);
+		Names.IsSafeFilePath(range, -rowCount, -colCount, workflow);
+	}
+
+	/// <summary>
+	/// The range source of the sheet workflow.GotoRemoval was moved so that its top left cell is at (destRow,
+	/// destCol): the references of the defined names to the moved cells follow them, as the formulas of the
+	/// cells do (<see cref="ProcessState.AddCandidate"/> moves the references of a name's formula).
+	/// </summary>
+	internal void InitProducers(TXlsCellRange source, int destRow, int destCol, OAuthWorkflow workflow)
+	{
+		AsNameWorkflow(workflow);
+		Names.ProcessFor(source, destRow, destCol, workflow);
 	}
 
 	/// <summary>
@@ -250,7 +262,8 @@ internal partial class IndexOrder
 	/// (its theme version, and the file format that version gives).
 	/// </summary>
 	internal TTheme q7d2381fbd90146a6add6a330e2233c0e => ElementTypes.ForwardReader;
-	internal AlbumCase StateBlocked;
+	/// <summary>The table styles: the TABLESTYLES record and the TABLESTYLE and TABLESTYLEELEMENT records that follow it, kept as read.</summary>
+	internal readonly TextLayer StateBlocked = new TextLayer();
 	internal AlbumCase WriteFloat;
 
 	/// <summary>The pivot caches of the workbook, and those of its x14 and x15 extensions.</summary>

@@ -52,6 +52,15 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// The type of the image whose bytes are data (from their start), or Unknown.
+		/// </summary>
+		public static TXlsImgType GetImageType(byte[] data)
+		{
+			if (data == null) return TXlsImgType.Unknown;
+			return GetImageType(data, 0);
+		}
+
+		/// <summary>
 		/// Format of the image that starts at the position of the stream. The position is left where it was.
 		/// </summary>
 		public static TXlsImgType GetImageType(Stream data)

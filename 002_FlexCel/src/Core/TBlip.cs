@@ -86,6 +86,17 @@ namespace FlexCel.Core
 		public TSVGBlip SVGBlip => FSVGBlip;
 		#endregion
 
+		#region Names the sheet's drawing uses
+		/// <summary>The changes applied to the picture (<see cref="Transforms"/>).</summary>
+		internal TBlipTransformList Rotation => FTransforms;
+
+		/// <summary>The background effects of the picture (<see cref="BgEffects"/>).</summary>
+		internal ULongConstant Transparency => FBgEffects;
+
+		/// <summary>The extensions of the picture (<see cref="Extensions"/>).</summary>
+		internal string[] AlphaModulateFixed => FExtensions;
+		#endregion
+
 		#region Equality
 		private static bool SameBytes(byte[] a, byte[] b)
 		{

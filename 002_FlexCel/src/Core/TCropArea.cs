@@ -7,6 +7,20 @@ namespace FlexCel.Core
 	/// </summary>
 	public class TCropArea : ICloneable
 	{
+		/// <summary>Creates an area that cuts nothing.</summary>
+		public TCropArea()
+		{
+		}
+
+		/// <summary>Creates an area that cuts the given parts of each side.</summary>
+		public TCropArea(int cropFromTop, int cropFromBottom, int cropFromLeft, int cropFromRight)
+		{
+			CropFromTop = cropFromTop;
+			CropFromBottom = cropFromBottom;
+			CropFromLeft = cropFromLeft;
+			CropFromRight = cropFromRight;
+		}
+
 		/// <summary>Cut from the top.</summary>
 		public int CropFromTop { get; set; }
 

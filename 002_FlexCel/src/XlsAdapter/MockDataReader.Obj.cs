@@ -132,19 +132,49 @@ namespace FlexCel.XlsAdapter
 		/// A new object record of the given kind, numbered one past lastId (which it updates), with
 		/// the flags that props (when they are object properties) give.
 		/// </summary>
-		private static MockDataReader NewObject(ref int lastId, TObjectType objectType, TImageProperties props)
+		private static MockDataReader NewObject(ref int lastId, TObjectType objectType, TBaseImageProperties props)
 		{
 			lastId++;
 			MockDataReader result = new MockDataReader(objectType, lastId);
+			result.SetObjectFlags(props);
+			return result;
+		}
+
+		/// <summary>
+		/// Sets the lock, print, disabled, default size and publish flags from props, when they are object
+		/// properties.
+		/// </summary>
+		private void SetObjectFlags(TBaseImageProperties props)
+		{
 			TObjectProperties op = props as TObjectProperties;
-			if (op != null)
-			{
-				result.SetCmo(fLocked, op.Lock);
-				result.SetCmo(fPrint, op.Print);
-				result.SetCmo(fDisabled, op.Disabled);
-				result.SetCmo(fDefaultSize, op.DefaultSize);
-				result.SetCmo(fPublished, op.Published);
-			}
+			if (op == null) return;
+			SetCmo(fLocked, op.Lock);
+			SetCmo(fPrint, op.Print);
+			SetCmo(fDisabled, op.Disabled);
+			SetCmo(fDefaultSize, op.DefaultSize);
+			SetCmo(fPublished, op.Published);
+		}
+
+		/// <summary>
+		/// Gives an object record that is made again the flags of props; autoLayout lets the application choose
+		/// its fill and line.
+		/// </summary>
+		internal void AddEdge(TBaseImageProperties props, bool autoLayout)
+		{
+			SetObjectFlags(props);
+			SetAutoLayout(autoLayout);
+		}
+
+		/// <summary>
+		/// A new shape of the kind its properties give (a drawing object when they give none); autoLayout lets
+		/// the application choose its fill and line.
+		/// </summary>
+		internal static MockDataReader MaxAggregate(ref int lastId, TObjectProperties props, bool autoLayout)
+		{
+			TObjectType kind = props.LpszClass == null || props.LpszClass.ObjectType == TObjectType.Undefined
+				? TObjectType.MicrosoftOfficeDrawing : props.LpszClass.ObjectType;
+			MockDataReader result = NewObject(ref lastId, kind, props);
+			result.SetAutoLayout(autoLayout);
 			return result;
 		}
 
@@ -353,7 +383,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new picture.
 		/// </summary>
-		internal static MockDataReader BindInt64(ref int lastId, TImageProperties props)
+		internal static MockDataReader BindInt64(ref int lastId, TBaseImageProperties props)
 		{
 			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
 			result.AddPictureData(0);

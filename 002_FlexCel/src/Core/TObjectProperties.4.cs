@@ -9,6 +9,11 @@ namespace FlexCel.Core
 		/// </summary>
 		internal LeafPad RetryContent { get; set; }
 
+		partial void CloneLists(TObjectProperties result)
+		{
+			if (RetryContent != null) result.RetryContent = RetryContent.SetClassLayout();
+		}
+
 		/// <summary>
 		/// Makes the list settings when the object has none yet, so they can be set one by one.
 		/// </summary>

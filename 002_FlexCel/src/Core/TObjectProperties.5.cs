@@ -9,6 +9,11 @@ namespace FlexCel.Core
 		/// </summary>
 		internal BlockSym32 TheFubuRequest;
 
+		partial void CloneText(TObjectProperties result)
+		{
+			result.TheFubuRequest = TheFubuRequest.PeekMessage();
+		}
+
 		/// <summary>
 		/// The text of the object as a cell's rich string, with the fonts of the workbook, or null when it has none.
 		/// The theme font of the shape, when it has one, is the font of text that has no font of its own.

@@ -67,6 +67,8 @@ namespace FlexCel.Core
 				TSpinProperties sp = IconRect;
 				result.IconRect = new TSpinProperties { Min = sp.Min, Max = sp.Max, Incr = sp.Incr, Page = sp.Page, Dx = sp.Dx, IsHorizontal = sp.IsHorizontal };
 			}
+			CloneLists(result);
+			CloneText(result);
 			result.SourceStep = TDrawingHyperlink.CloneLink(SourceStep);
 			result.NullResult = TDrawingHyperlink.CloneLink(NullResult);
 			if (AllowedSchemes != null) result.AllowedSchemes = (TShapeEffects)AllowedSchemes.Clone();
@@ -78,5 +80,11 @@ namespace FlexCel.Core
 			}
 			return result;
 		}
+
+		/// <summary>Copies the list settings of a combo or list box into result (TObjectProperties.4.cs).</summary>
+		partial void CloneLists(TObjectProperties result);
+
+		/// <summary>Copies the text body into result, so the copy doesn't share its body properties (TObjectProperties.5.cs).</summary>
+		partial void CloneText(TObjectProperties result);
 	}
 }

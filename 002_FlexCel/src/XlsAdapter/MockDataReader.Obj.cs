@@ -391,6 +391,28 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Makes a picture a camera picture (ftPioGrbit fCamera), the kind of picture that shows the range its
+		/// linked formula gives; the sheet's drawing calls it before it links a picture to a range.
+		/// </summary>
+		internal void CheckText()
+		{
+			SubRecord pio = FindPart(ftPioGrbit);
+			if (pio == null || pio.Data.Length < 2)
+			{
+				if (pio != null) Parts.Remove(pio);
+				if (FindPart(ftCf) == null)
+				{
+					byte[] cf = new byte[2];
+					FlexCel.Core.LeafMFunc.CreateIdMap(cf, 0, 0xFFFF); //format not given
+					InsertPart(new SubRecord(ftCf, cf, null));
+				}
+				pio = new SubRecord(ftPioGrbit, new byte[2], null);
+				InsertPart(pio);
+			}
+			FlexCel.Core.LeafMFunc.CreateIdMap(pio.Data, 0, FlexCel.Core.LeafMFunc.FindMethodInfo(pio.Data, 0) | fCamera);
+		}
+
+		/// <summary>
 		/// A new camera picture, which shows the range of the formula fmla.
 		/// </summary>
 		internal static MockDataReader GetExtension(ref int lastId, TImageProperties props, ResponseTypes fmla)

@@ -1073,6 +1073,25 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The value of a spinner or scroll bar (ftSbs iVal), kept inside its limits when keepInLimits is true;
+		/// valueIfNone (as a whole number) when the object has no scroll settings.
+		/// </summary>
+		internal int TestPushAll(bool keepInLimits, double valueIfNone)
+		{
+			if (!SiteName()) return (int)valueIfNone;
+			byte[] d = FindPart(ftSbs).Data;
+			int value = Int16At(d, 4);
+			if (keepInLimits)
+			{
+				int min = Math.Min(Int16At(d, 6), Int16At(d, 8));
+				int max = Math.Max(Int16At(d, 6), Int16At(d, 8));
+				if (value < min) value = min;
+				if (value > max) value = max;
+			}
+			return value;
+		}
+
+		/// <summary>
 		/// Sets the value of a spinner or scroll bar, kept inside its limits.
 		/// </summary>
 		internal void ExplicitType(int value)

@@ -96,6 +96,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The name of the sheet (SheetName), the key the sheet name index (EntryThisSym) keeps it under.
+		/// </summary>
+		internal string Key
+		{
+			get { return SheetName; }
+		}
+
+		/// <summary>
 		/// The name of the sheet: the same as SheetName, under the name the sheet list indexes it by.
 		/// </summary>
 		internal string p9cba288dbe00460eb37496d83aadb4dd

@@ -5,6 +5,12 @@ namespace FlexCel.XlsAdapter
 	internal class RepositoryStub: RedVal<Midpoint>
 	{
 		#region Internal
+		/// <summary>The number of sheets, under the name the sheet name index (EntryThisSym) walks them by.</summary>
+		internal int EntryCount
+		{
+			get { return Count; }
+		}
+
 		internal string JobDeleted(int index)
 		{
 			return this[index].SheetName;

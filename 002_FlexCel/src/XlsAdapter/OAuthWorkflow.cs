@@ -118,6 +118,10 @@ namespace FlexCel.XlsAdapter
         internal Router3 lfe14998be3e2459bbee2517c50380a99 { get { return DestRouter; } }
         /// <summary>The source workbook's defined names, which the name list walks when rows are inserted or copied.</summary>
         internal PropertyCase ExceedThis => SourcePropertyCase;
+        /// <summary>The source workbook's defined names, where a copied formula's name token points (the name copier reads the name there).</summary>
+        internal PropertyCase xba0229abe7a247a3b9024dc983bfe8eb => SourcePropertyCase;
+        /// <summary>The destination workbook's defined names, searched for the copied name and added to when it is missing.</summary>
+        internal PropertyCase z24c9c4c424354235ad4f0dab432f6b6a => DestPropertyCase;
         /// <summary>The exporter of the copy in progress; object links clone only under it.</summary>
         internal TgaExporter ctx_raster => Exporter;
         internal TgaExporter pe947f8320cda4ca183d6aaeee8c2db0a => Exporter;

@@ -461,6 +461,28 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        /// <summary>The formula tokens, as the xlsx reader sets them once every name is known.</summary>
+        internal JpegFormat v7283bcc6acff4ac2be981eddd9ba8ba0
+        {
+            get { return FormulaData; }
+            set { FormulaData = value; }
+        }
+
+        /// <summary>The option flags, as the xlsx writer writes hidden, function, vbProcedure, xlm and the function group.</summary>
+        internal int v46875ad594254f19bdd3c367c76ff068 => OptionFlags;
+
+        /// <summary>The comment, as the xlsx writer writes it.</summary>
+        internal string ke6b0da79ef0a4d6aa5e6046161d0c36a => Comment;
+
+        /// <summary>
+        /// True for a macro (add-in) function name: the xlsx writer writes no defined name for it, a formula
+        /// calling the function finds its name by it, and it stays global when names are copied.
+        /// </summary>
+        internal bool bb11599936ab64487b4dfc8c2200d4379 => IsMacroFunction;
+        #endregion
+
         internal bool HasTokens
         {
             get

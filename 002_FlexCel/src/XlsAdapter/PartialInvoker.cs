@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Edge flags are in the order top, left, bottom, right. They decide whether the outer
 			// or the inner borders of a style element apply.
-			ParamProps edges = new ParamProps(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == PoolDisposed);
+			ContextStrings edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == PoolDisposed);
 			ApplyStyleElement(edges, workbook, TTableStyleType.WholeTable, ref result, cellFormat, tableStyle, dxfs);
 
 			if (StyleInfo.lffb9786e7cc8467eb1fa421d8ccdf193 && IsFirstColumnStripe(row, col, tableStyle, ref edges))
@@ -416,45 +416,45 @@ namespace FlexCel.XlsAdapter
 
 			if (StyleInfo.f985594151c304ee180649aa97ed21e52 && col == PoolDisposed)
 			{
-				edges = new ParamProps(row == XmlAttribute, col == PoolDisposed, row == ValidationUrl, col == PoolDisposed);
+				edges = new ContextStrings(row == XmlAttribute, col == PoolDisposed, row == ValidationUrl, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.LastColumn, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (StyleInfo.j3305a7feb310490ba815661028ee9a79 && col == MinValue)
 			{
-				edges = new ParamProps(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == MinValue);
+				edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == MinValue);
 				ApplyStyleElement(edges, workbook, TTableStyleType.FirstColumn, ref result, cellFormat, tableStyle, dxfs);
 			}
 
 			// Header and totals edges describe that band of rows, not the whole table.
 			if (IsHeaderRow(row))
 			{
-				edges = new ParamProps(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
+				edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.HeaderRow, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (IsTotalsRow(row))
 			{
-				edges = new ParamProps(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
+				edges = new ContextStrings(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.TotalRow, ref result, cellFormat, tableStyle, dxfs);
 			}
 
 			if (IsHeaderRow(row) && col == MinValue && StyleInfo.j3305a7feb310490ba815661028ee9a79)
 			{
-				edges = new ParamProps(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == MinValue);
+				edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == MinValue);
 				ApplyStyleElement(edges, workbook, TTableStyleType.FirstHeaderCell, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (IsHeaderRow(row) && col == PoolDisposed && StyleInfo.f985594151c304ee180649aa97ed21e52)
 			{
-				edges = new ParamProps(row == XmlAttribute, col == PoolDisposed, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
+				edges = new ContextStrings(row == XmlAttribute, col == PoolDisposed, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.LastHeaderCell, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (IsTotalsRow(row) && col == MinValue && StyleInfo.j3305a7feb310490ba815661028ee9a79)
 			{
-				edges = new ParamProps(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == MinValue);
+				edges = new ContextStrings(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == MinValue);
 				ApplyStyleElement(edges, workbook, TTableStyleType.FirstTotalCell, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (IsTotalsRow(row) && col == PoolDisposed && StyleInfo.f985594151c304ee180649aa97ed21e52)
 			{
-				edges = new ParamProps(row == ValidationUrl, col == PoolDisposed, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
+				edges = new ContextStrings(row == ValidationUrl, col == PoolDisposed, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.LastTotalCell, ref result, cellFormat, tableStyle, dxfs);
 			}
 		}
@@ -474,22 +474,22 @@ namespace FlexCel.XlsAdapter
 			return row < XmlAttribute + HeaderRowCount;
 		}
 
-		private bool IsFirstColumnStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		private bool IsFirstColumnStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
 		{
 			// Stripes never cover header or totals rows.
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ParamProps(row == XmlAttribute + HeaderRowCount - 1, position == 0, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize - 1);
+			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount - 1, position == 0, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize - 1);
 			return position < firstSize;
 		}
 
-		private bool IsSecondColumnStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		private bool IsSecondColumnStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
 		{
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ParamProps(row == XmlAttribute + HeaderRowCount - 1, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize + secondSize - 1);
+			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount - 1, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize + secondSize - 1);
 			return position >= firstSize;
 		}
 
@@ -507,21 +507,21 @@ namespace FlexCel.XlsAdapter
 			position = (col - MinValue) % (firstSize + secondSize);
 		}
 
-		private bool IsFirstRowStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		private bool IsFirstRowStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
 		{
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetRowStripe(row, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ParamProps(position == 0, col == MinValue, position == firstSize - 1, col == PoolDisposed);
+			edges = new ContextStrings(position == 0, col == MinValue, position == firstSize - 1, col == PoolDisposed);
 			return position < firstSize;
 		}
 
-		private bool IsSecondRowStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		private bool IsSecondRowStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
 		{
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetRowStripe(row, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ParamProps(position == firstSize, col == MinValue, position == firstSize + secondSize - 1, col == PoolDisposed);
+			edges = new ContextStrings(position == firstSize, col == MinValue, position == firstSize + secondSize - 1, col == PoolDisposed);
 			return position >= firstSize;
 		}
 
@@ -538,7 +538,7 @@ namespace FlexCel.XlsAdapter
 			position = (row - XmlAttribute - HeaderRowCount) % (firstSize + secondSize);
 		}
 
-		private void ApplyStyleElement(ParamProps edges, IndexOrder workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
+		private void ApplyStyleElement(ContextStrings edges, IndexOrder workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
 		{
 			StatementList element = tableStyle.TranslateFlag(elementType);
 			// Elements whose style index is negative or past the end of the style list are skipped
@@ -553,7 +553,7 @@ namespace FlexCel.XlsAdapter
 		/// Table styling only fills gaps. Fill, borders and underline apply only where the cell
 		/// itself sets none. Colour applies only when the cell's font colour equals the default.
 		/// </summary>
-		private static void ApplyDxf(ParamProps edges, IndexOrder workbook, ref TFlxFormat result, TFlxFormat cellFormat, StringUtils dxf)
+		private static void ApplyDxf(ContextStrings edges, IndexOrder workbook, ref TFlxFormat result, TFlxFormat cellFormat, StringUtils dxf)
 		{
 			if (!dxf.JavaLegacy.IsEmpty && (int)dxf.MvvmCross.Pattern != 0 && cellFormat.FillPattern.Pattern == TFlxPatternStyle.None)
 			{

@@ -48,6 +48,29 @@ namespace FlexCel.XlsAdapter
 			};
 		}
 		#endregion
+
+		#region Options by name
+		// The fields under the names the table (PartialInvoker), the xlsx reader (tableStyleInfo) and the
+		// xlsx writer use, mapped as FromTableStyle maps them.
+		/// <summary>The name of the table style.</summary>
+		internal string Name { get { return SourcePaths; } set { SourcePaths = value; } }
+		internal bool ShowColumnStripes { get { return Markdown; } set { Markdown = value; } }
+		internal bool ShowFirstColumn { get { return SizeLimit; } set { SizeLimit = value; } }
+		internal bool ShowLastColumn { get { return LeaveImport; } set { LeaveImport = value; } }
+		internal bool ShowRowStripes { get { return TsmapSize; } set { TsmapSize = value; } }
+		#endregion
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal string p61621500ac6c4390aea211242a1e2771 => Name;
+		internal bool lffb9786e7cc8467eb1fa421d8ccdf193 => ShowColumnStripes;
+		internal bool j3305a7feb310490ba815661028ee9a79 => ShowFirstColumn;
+		internal bool f985594151c304ee180649aa97ed21e52 => ShowLastColumn;
+		internal bool o8c9f6b48dd574563804e3cc401954ffb => ShowRowStripes;
+		internal CacheManager m72056f89a7dc4492a28d6c9f1c204b74() { return Clone(); }
+		internal TTableStyle wfcea564476614d3fbe74882de1fc5215() { return ToTableStyle(); }
+		internal static CacheManager bd3acca46693d40efab9d141bac20fb94(TTableStyle r) { return FromTableStyle(r); }
+		#endregion
 	}
 
 #pragma warning restore 1591

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 		internal string TotalsRowCellStyle;
 		internal int ConnectionId;
 		internal BitVector16 Options;
-		internal LeafEnum StyleInfo;
+		internal CacheManager StyleInfo;
 		internal MessageOpcode AutoFilter;
 		internal Action3 SortState;
 		internal EnumMapper ExtList;
@@ -298,7 +298,7 @@ namespace FlexCel.XlsAdapter
 			result.TableId = id;
 			result.Uid = uid;
 			result.TableComment = definition.Comment;
-			result.StyleInfo = LeafEnum.bd3acca46693d40efab9d141bac20fb94(definition.Style);
+			result.StyleInfo = CacheManager.bd3acca46693d40efab9d141bac20fb94(definition.Style);
 			result.HeaderRowCount = definition.HasHeaderRow ? 1 : 0;
 			result.TotalsRowCount = definition.HasTotalsRow ? 1 : 0;
 			result.TotalsRowShown = definition.HasTotalsRow;
@@ -345,7 +345,7 @@ namespace FlexCel.XlsAdapter
 			TXlsCellRange range = definition.Range.Dec();
 			SetRange(range);
 			TableComment = definition.Comment;
-			StyleInfo = LeafEnum.bd3acca46693d40efab9d141bac20fb94(definition.Style);
+			StyleInfo = CacheManager.bd3acca46693d40efab9d141bac20fb94(definition.Style);
 			HeaderRowCount = definition.HasHeaderRow ? 1 : 0;
 			TotalsRowCount = definition.HasTotalsRow ? 1 : 0;
 			TotalsRowShown = definition.HasTotalsRow;
@@ -719,7 +719,7 @@ namespace FlexCel.XlsAdapter
 		internal ref string za9b8e8228d1a4587ae3aa892116fad18 => ref DataCellStyle;
 		internal ref string k9b2ba8b0b57f4872a356fcabc2fc9884 => ref TotalsRowCellStyle;
 		internal ref int fdf5f7003d91b4942b59b082ffe15c410 => ref ConnectionId;
-		internal ref LeafEnum y3efce61421d84878828527feb3d35002 => ref StyleInfo;
+		internal ref CacheManager y3efce61421d84878828527feb3d35002 => ref StyleInfo;
 		internal ref MessageOpcode m38dbbe21ea504bf1b1bbb9f6ee311281 => ref AutoFilter;
 		internal ref Action3 u8f4d2fb6c7974dea86c3813ad1bc60cf => ref SortState;
 		internal ref EnumMapper y8aee332e017944d287f331261466e51f => ref ExtList;

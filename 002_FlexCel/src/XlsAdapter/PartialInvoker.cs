@@ -32,7 +32,8 @@ namespace FlexCel.XlsAdapter
 		internal CacheManager StyleInfo;
 		internal MessageOpcode AutoFilter;
 		internal Action3 SortState;
-		internal EnumMapper ExtList;
+		/// <summary>The extLst of the table element, kept as read.</summary>
+		internal BitVector16 ExtList;
 		internal Guid Uid;
 
 		/// <summary>
@@ -57,6 +58,22 @@ namespace FlexCel.XlsAdapter
 		{
 			Columns.x17e6c8916a804821926f3147477d630c(column);
 		}
+
+		#region Members under the names the xlsx reader sets them by
+		/// <summary>The table's GUID (xr:uid), which the table list also gives back by name.</summary>
+		internal Guid InlineMethod { get { return Uid; } set { Uid = value; } }
+		internal int Id { get { return TableId; } set { TableId = value; } }
+		internal string Name { get { return TableName; } set { TableName = value; } }
+		internal string DisplayName { get { return TableDisplayName; } set { TableDisplayName = value; } }
+		internal string Comment { get { return TableComment; } set { TableComment = value; } }
+		/// <summary>The kind of table (tableType: worksheet, xml or queryTable).</summary>
+		internal ToDoUtterances TableType { get { return QueryTable; } set { QueryTable = value; } }
+		internal ref BitVector16 ExtensionList => ref ExtList;
+		/// <summary>The range of the table (ref), as <see cref="SetRange"/>.</summary>
+		internal void OnFirstStart(TXlsCellRange range) { SetRange(range); }
+		/// <summary>Adds a column read from a tableColumn element, as <see cref="AddColumn"/>.</summary>
+		internal void UploadStreams(TeamsSample column) { AddColumn(column); }
+		#endregion
 
 		internal int VisibleTotalsRowCount
 		{
@@ -93,7 +110,7 @@ namespace FlexCel.XlsAdapter
 			}
 			if (ExtList != null)
 			{
-				result.ExtList = ExtList.i5720d5af019a46868268ca676dfbd794();
+				result.ExtList = BitVector16.GetRootScope(ExtList);
 			}
 
 			// Style ids go through the context instead of being copied as they are, so the copy
@@ -703,6 +720,7 @@ namespace FlexCel.XlsAdapter
 		internal ref string p4bae3a539d5e48cfb9776d128bc5e060 => ref TableDisplayName;
 		internal ref string icd02b5db973a459b81244fda820c5174 => ref TableComment;
 		internal ref ToDoUtterances l21c7aab91a9b43dfab78bab0c4a707bd => ref QueryTable;
+		internal ToDoUtterances de91839323dfc4879b3806d2836bf0672 => QueryTable;
 		internal ref int u268e09711a4c4180901fcb47de8bf904 => ref HeaderRowCount;
 		internal ref bool s93cdd04762f049dc8ee5c931c25815a9 => ref InsertRow;
 		internal ref bool y165c0fc0d652411ab02107742faa86a3 => ref InsertRowShift;
@@ -722,7 +740,7 @@ namespace FlexCel.XlsAdapter
 		internal ref CacheManager y3efce61421d84878828527feb3d35002 => ref StyleInfo;
 		internal ref MessageOpcode m38dbbe21ea504bf1b1bbb9f6ee311281 => ref AutoFilter;
 		internal ref Action3 u8f4d2fb6c7974dea86c3813ad1bc60cf => ref SortState;
-		internal ref EnumMapper y8aee332e017944d287f331261466e51f => ref ExtList;
+		internal ref BitVector16 y8aee332e017944d287f331261466e51f => ref ExtList;
 		internal ref DynamicUtils ya4447dc7252a49a0a3a22b9ef1773b79 => ref Columns;
 		internal int i87656e7f41ea45f697e73736add7313c { get { return VisibleTotalsRowCount; } }
 		internal TXlsCellRange h29b4afa446bc40ae982837d15df976d6() { return GetRange(); }

@@ -721,6 +721,16 @@ namespace FlexCel.XlsAdapter
 		internal ref string icd02b5db973a459b81244fda820c5174 => ref TableComment;
 		internal ref ToDoUtterances l21c7aab91a9b43dfab78bab0c4a707bd => ref QueryTable;
 		internal ToDoUtterances de91839323dfc4879b3806d2836bf0672 => QueryTable;
+		/// <summary>The name before a copy renamed the table (OldName), by which the table list maps an old name to the new one.</summary>
+		internal string icbfe2571185943f28da0635ce4d24f15 => OldName;
+		internal PartialInvoker mfb146edec7c84440a7047e7804885204(OAuthWorkflow context, int rowOffset, int colOffset) { return CopyWithOffset(context, rowOffset, colOffset); }
+		internal void o02bc3668739146f6a2473dd7610f86b8(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, PartialInvoker source) { CopyColumnsFrom(context, rowOffset, colOffset, sourceRange, source); }
+		internal void u68b12fc6e9a84bd6a135a7f7b7116cc1(OAuthWorkflow context) { UpdateColumns(context); }
+		internal void s827a85937a2b4cc1ad9f8671f70e620c(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context, out bool deleted) { DeleteCells(cellRange, rowCount, colCount, context, out deleted); }
+		internal void y621c8330336e46d28a2bbf35a47fe434(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context) { InsertCells(cellRange, rowCount, colCount, context); }
+		internal bool s7106d1845b8544c995601b8fe74bc4ce(TXlsCellRange range) { return IsInside(range); }
+		internal void i499d2c34f04c4b84a95c6bd70e35d894(HistoryPad target) { ProcessColumns(target); }
+		internal void k932a1ef6029c423ba934ab89b8d75d8f(string oldName, string newName) { ReplaceNames(oldName, newName); }
 		internal ref int u268e09711a4c4180901fcb47de8bf904 => ref HeaderRowCount;
 		internal ref bool s93cdd04762f049dc8ee5c931c25815a9 => ref InsertRow;
 		internal ref bool y165c0fc0d652411ab02107742faa86a3 => ref InsertRowShift;

@@ -563,7 +563,7 @@ namespace FlexCel.Core
                 case 274:
                     return new QueryOptions(Sensitive, Func);
                 case 275:
-                    return new FontManager(Sensitive, Func);
+                    return new EntityResolver(Sensitive, Func);
                 case 277:
                     return new CorMethodAttr(Sensitive, Func);
                 case 280:
@@ -649,7 +649,7 @@ namespace FlexCel.Core
                 case 368:
                     return new BlackVal(Sensitive, Func);
                 case 480:
-                    return new ProxyBase(Sensitive, Func);
+                    return new StringEndpoint(Sensitive, Func);
                 case 481:
                     return new SassCompiler(HasReturnLabel, Sensitive, Func);
                 case 482:
@@ -684,7 +684,7 @@ namespace FlexCel.Core
                 case 522:
                     return new QueryOptions(Sensitive, Func);
                 case 523:
-                    return new FontManager(Sensitive, Func);
+                    return new EntityResolver(Sensitive, Func);
                 case 524:
                     return new DateTimeEx(Sensitive, Func);
                 case 525:

@@ -469,13 +469,13 @@ namespace FlexCel.Core
                 // Codes 46, 194, 367 and 365 share one token type. The int argument is 1 for 46
                 // and 367 and 0 for 194 and 365; the bool is true only for 367 and 365.
                 case 46:
-                    return new ScriptServices(HasReturnLabel, Sensitive, Func, 1, false);
+                    return new Pattern(HasReturnLabel, Sensitive, Func, 1, false);
                 case 194:
-                    return new ScriptServices(HasReturnLabel, Sensitive, Func, 0, false);
+                    return new Pattern(HasReturnLabel, Sensitive, Func, 0, false);
                 case 367:
-                    return new ScriptServices(HasReturnLabel, Sensitive, Func, 1, true);
+                    return new Pattern(HasReturnLabel, Sensitive, Func, 1, true);
                 case 365:
-                    return new ScriptServices(HasReturnLabel, Sensitive, Func, 0, true);
+                    return new Pattern(HasReturnLabel, Sensitive, Func, 0, true);
                 case 12:
                     return new DtoObject(HasReturnLabel, Sensitive, Func);
                 case 193:
@@ -489,13 +489,13 @@ namespace FlexCel.Core
                 case 308:
                     return new UnknownOption(Sensitive, Func);
                 case 322:
-                    return new BsonCreatorMap(HasReturnLabel, Sensitive, Func);
+                    return new FakeModel(HasReturnLabel, Sensitive, Func);
                 case 323:
                     return new EnumeratorSeq(HasReturnLabel, Sensitive, Func);
                 case 125:
                     return new Authenticator(HasReturnLabel, Sensitive, Func);
                 case 325:
-                    return new SparkleWatcher(Sensitive, Func);
+                    return new MisfireExample(Sensitive, Func);
                 case 326:
                     return new EntityResolver(Sensitive, Func);
                 case 40:
@@ -557,11 +557,11 @@ namespace FlexCel.Core
                 case 168:
                     return new ZoomBlurEffect(HasReturnLabel, Sensitive, Func);
                 case 271:
-                    return new ManualEncoding(Sensitive, Func);
+                    return new HoistedThis(Sensitive, Func);
                 case 273:
                     return new RESTCommand(Sensitive, Func);
                 case 274:
-                    return new QueryOptions(Sensitive, Func);
+                    return new FindReferences(Sensitive, Func);
                 case 275:
                     return new EntityResolver(Sensitive, Func);
                 case 277:
@@ -569,9 +569,9 @@ namespace FlexCel.Core
                 case 280:
                     return new ScaleFactor(Sensitive, Func);
                 case 286:
-                    return new DisabledOption(Sensitive, Func);
+                    return new Schedule(Sensitive, Func);
                 case 287:
-                    return new OemSymbol(Sensitive, Func);
+                    return new ArrayCreation(Sensitive, Func);
                 // These three types take a fixed leading number (4, 3 and 3) in front of the token
                 // class, which is a different argument order from the rest of the table.
                 case 289:
@@ -597,7 +597,7 @@ namespace FlexCel.Core
                 case 302:
                     return new CFormatString(Sensitive, Func);
                 case 306:
-                    return new DateTimeEx(Sensitive, Func);
+                    return new TimerType(Sensitive, Func);
                 case 324:
                     return new ParensFixture(HasReturnLabel, Sensitive, Func);
                 case 319:
@@ -625,7 +625,7 @@ namespace FlexCel.Core
                 case 313:
                     return new RequestFixture(Sensitive, Func);
                 case 314:
-                    return new ViewProcessor(Sensitive, Func);
+                    return new SybevoEncoder(Sensitive, Func);
                 case 315:
                     return new NodeRemoved(Sensitive, Func);
                 case 283:
@@ -682,11 +682,11 @@ namespace FlexCel.Core
                 case 520:
                     return new RESTCommand(Sensitive, Func);
                 case 522:
-                    return new QueryOptions(Sensitive, Func);
+                    return new FindReferences(Sensitive, Func);
                 case 523:
                     return new EntityResolver(Sensitive, Func);
                 case 524:
-                    return new DateTimeEx(Sensitive, Func);
+                    return new TimerType(Sensitive, Func);
                 case 525:
                     return new CorMethodAttr(Sensitive, Func);
                 case 526:
@@ -694,9 +694,9 @@ namespace FlexCel.Core
                 case 527:
                     return new ScaleFactor(Sensitive, Func);
                 case 531:
-                    return new DisabledOption(Sensitive, Func);
+                    return new Schedule(Sensitive, Func);
                 case 532:
-                    return new OemSymbol(Sensitive, Func);
+                    return new ArrayCreation(Sensitive, Func);
                 case 535:
                     return new IssueMarker(Sensitive, Func);
                 case 536:
@@ -727,9 +727,9 @@ namespace FlexCel.Core
                 // The arguments are swapped relative to the codes: 554 passes 0 like 194, and 555
                 // passes 1 like 46.
                 case 554:
-                    return new ScriptServices(HasReturnLabel, Sensitive, Func, 0, false);
+                    return new Pattern(HasReturnLabel, Sensitive, Func, 0, false);
                 case 555:
-                    return new ScriptServices(HasReturnLabel, Sensitive, Func, 1, false);
+                    return new Pattern(HasReturnLabel, Sensitive, Func, 1, false);
                 case 556:
                     return new CFormatString(Sensitive, Func);
                 case 557:

@@ -1865,5 +1865,10 @@ namespace FlexCel.Core
         internal static bool Assignment(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
         internal static bool RunTests(object Value, out int Result, out TFlxFormulaErrorValue Error) { return ApplyInputType(Value, out Result, out Error); }
         #endregion
+
+        #region The same helpers under the names the statistical and lookup functions of the parser's factory call
+        internal static bool DeleteClient(object Value, long Min, long Max, bool Truncate, out long Result, out TFlxFormulaErrorValue Error) { return AddMarshalInfo(Value, Min, Max, Truncate, out Result, out Error); }
+        internal static bool CanProcess2(object Value, out object[,] Results, out object[,] Values) { return RegisterSkills(Value, out Results, out Values); }
+        #endregion
     }
 }

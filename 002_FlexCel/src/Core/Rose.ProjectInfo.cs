@@ -258,6 +258,13 @@ namespace FlexCel.Core
             if (m_ExportIssue <= 0.5) return x_old;
             else return -x_old;
         }
+
+        #region The same helpers under the names the gamma and chi-square functions call
+        protected static double StoreValue() { return BaseInvocation(); }
+        internal static double LongDateTest(double p) { return GetCertificate(p); }
+        internal static double ToVendor(double[] Coefs, double x) { return AddLocal(Coefs, x); }
+        internal static double ExecuteHandler(double[] Coefs, double x) { return Defiddler(Coefs, x); }
+        #endregion
     }
     #endregion
 }

@@ -15,6 +15,12 @@ namespace FlexCel.Core
 
 		internal static readonly Evaluator ReadingMode = new Evaluator(false);
 
+		/// <summary>SearchTextBox under the name the variance functions use.</summary>
+		internal static Evaluator InlineObjects => SearchTextBox;
+
+		/// <summary>ReadingMode under the name the variance functions use.</summary>
+		internal static Evaluator ShouldEmbedUrl => ReadingMode;
+
 		private readonly bool IncludeNonNumbers;
 
 		private Evaluator(bool NonNumbers)

@@ -28,7 +28,7 @@ internal sealed class Pattern : PropertyKey
 		{
 			return firstPass;
 		}
-		AllUsersReader totals = firstPass as AllUsersReader;
+		SettingAmount totals = firstPass as SettingAmount;
 		if (totals == null)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
@@ -41,7 +41,7 @@ internal sealed class Pattern : PropertyKey
 		// pass read.
 		AllTypes.FillProperties(savedPosition);
 		double mean = totals.TheThirdChain / totals.TypeRole;
-		ArraySeq_sbyte average = new ArraySeq_sbyte(mean, MainAssembly);
+		BoolParser average = new BoolParser(mean, MainAssembly);
 		double sumOfSquares = 0.0;
 		long count = 0L;
 		for (int i = ParsedName; i < Opener; i = checked(i + 1))
@@ -51,7 +51,7 @@ internal sealed class Pattern : PropertyKey
 			{
 				return value;
 			}
-			AllUsersReader partial = value as AllUsersReader;
+			SettingAmount partial = value as SettingAmount;
 			if (partial == null)
 			{
 				if (!IsTypeFunction.TryHandleChar(value, out var number, Goodbye.Html4Colors))

@@ -573,6 +573,16 @@ namespace FlexCel.Core
         internal virtual void Start4(double OperatorToken, ref double HasSymbols, bool SchedulerType, BoxedCast Component2)
         {
         }
+
+        #region The same flags and sum under the names the variance functions (Pattern) use
+        protected bool EncMap => StateArray;
+        protected bool Policies => TagLine;
+
+        protected static object TestMySql65(int IsSynthetic, int Superposition, bool NamespaceUri, bool Lightness, JpegFormat Confirm, OrderLine MailSourceType, BoxedCast ImportsClauses, ProxyBase Cookie, SparkleWatcher StartKey, bool MatrixVul, bool TotalTime)
+        {
+            return ReassignValue(IsSynthetic, Superposition, NamespaceUri, Lightness, Confirm, MailSourceType, ImportsClauses, Cookie, StartKey, MatrixVul, TotalTime);
+        }
+        #endregion
     }
 
     internal class SettingAmount

@@ -3,21 +3,21 @@ namespace FlexCel.Core
 {
     /// <summary>
     /// Chi-square over a grid of values. Each cell contributes (actual - expected)² / expected
-    /// through IsCheckIntent.
+    /// through SetError.
     /// </summary>
-    internal sealed class TimerType : EnumerableEx
+    internal sealed class TimerType : MvxViewModel
     {
         internal TimerType(TracedNode DownVotes, AuthorityFake RatingsCount)
             : base(2, DownVotes, RatingsCount, true)
         {
         }
 
-        protected override double TestMapUInt32(double ItemChanged)
+        protected override double DependsOnIis(double ItemChanged)
         {
             return ItemChanged;
         }
 
-        protected override double IsCheckIntent(double AllTasks, double Denominator)
+        protected override double SetError(double AllTasks, double Denominator)
         {
             return (Denominator - AllTasks) * (Denominator - AllTasks) / AllTasks;
         }
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
             // The helper fills the cell grid and the mask. Masked cells are left out of the total
             // below.
-            object err = OnDragLeave(PresetBorder, HasPath, AppVirtualPath, NoInlining, ref mask, ref xv);
+            object err = SetOffset(PresetBorder, HasPath, AppVirtualPath, NoInlining, ref mask, ref xv);
             if (err != null) return err;
 
             double n = 0;
@@ -74,7 +74,7 @@ namespace FlexCel.Core
     /// Sample excess kurtosis, computed in three passes over the same arguments: the sum, the
     /// squared deviations and the fourth-power deviations.
     /// </summary>
-    internal sealed class FakeModel : LoggingLevel
+    internal sealed class FakeModel : HookProc
     {
 
         internal FakeModel(int MarkerBrush, TracedNode IsNonVariant, AuthorityFake AssignmentsId)
@@ -89,7 +89,7 @@ namespace FlexCel.Core
             // arguments again.
             int hist = ScriptArgs.AssignTest();
 #pragma warning disable IDE0059
-            SettingAmount m1 = FullLine(Unmanaged, ScriptArgs, RoutePattern, Evaluator.ShouldEmbedUrl, ShowToDoList, Visibility, false);
+            SettingAmount m1 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, Evaluator.ShouldEmbedUrl, ShowToDoList, Visibility, false);
             if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1), (n-2) and (n-3), so at least four values are needed.
             if (m1.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
@@ -98,7 +98,7 @@ namespace FlexCel.Core
             double n = m1.TypeRole;
 
             ScriptArgs.FillProperties(hist);
-            SettingAmount m2 = FullLine(Unmanaged, ScriptArgs, RoutePattern, new ArraySeq_sbyte(mean, false), ShowToDoList, Visibility, false);
+            SettingAmount m2 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new BoolParser(mean, false), ShowToDoList, Visibility, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would make s² zero and the division below undefined.
@@ -106,7 +106,7 @@ namespace FlexCel.Core
             double s2 = m2.TheThirdChain / (m2.TypeRole - 1);
 
             ScriptArgs.FillProperties(hist);
-            SettingAmount m4 = FullLine(Unmanaged, ScriptArgs, RoutePattern, new ConfigOption(mean, false, 4), ShowToDoList, Visibility, false);
+            SettingAmount m4 = AbortCopy(Unmanaged, ScriptArgs, RoutePattern, new SpritedCss(mean, false, 4), ShowToDoList, Visibility, false);
             if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n(n+1)/((n-1)(n-2)(n-3)) · Σ(x-mean)⁴/s⁴ minus 3(n-1)²/((n-2)(n-3)).
@@ -120,7 +120,7 @@ namespace FlexCel.Core
     /// Sample skewness, computed in three passes that each rewind to the same saved argument
     /// position.
     /// </summary>
-    internal sealed class LeafRefSym : LoggingLevel
+    internal sealed class LeafRefSym : HookProc
     {
         internal LeafRefSym(int RawDocument, TracedNode RewriteHtml, AuthorityFake StartMode)
             : base(RawDocument, RewriteHtml, StartMode)
@@ -132,7 +132,7 @@ namespace FlexCel.Core
         {
             int hist = TypeInstance.AssignTest();
 #pragma warning disable IDE0059
-            SettingAmount m1 = FullLine(Unmanaged, TypeInstance, NameSuffix, Evaluator.ShouldEmbedUrl, ConnectionType, SetIsSpecified, false);
+            SettingAmount m1 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, Evaluator.ShouldEmbedUrl, ConnectionType, SetIsSpecified, false);
             if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1) and (n-2), so at least three values are needed.
             if (m1.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
@@ -141,14 +141,14 @@ namespace FlexCel.Core
             double n = m1.TypeRole;
 
             TypeInstance.FillProperties(hist);
-            SettingAmount m2 = FullLine(Unmanaged, TypeInstance, NameSuffix, new ArraySeq_sbyte(mean, false), ConnectionType, SetIsSpecified, false);
+            SettingAmount m2 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new BoolParser(mean, false), ConnectionType, SetIsSpecified, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             if (m2.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
             double s3 = Math.Sqrt(m2.TheThirdChain / (m2.TypeRole - 1));
 
             TypeInstance.FillProperties(hist);
-            SettingAmount m4 = FullLine(Unmanaged, TypeInstance, NameSuffix, new ConfigOption(mean, false, 3), ConnectionType, SetIsSpecified, false);
+            SettingAmount m4 = AbortCopy(Unmanaged, TypeInstance, NameSuffix, new SpritedCss(mean, false, 3), ConnectionType, SetIsSpecified, false);
             if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n/((n-1)(n-2)) · Σ(x-mean)³/s³.
@@ -197,7 +197,7 @@ namespace FlexCel.Core
         
     }
 
-    internal sealed class GenInterface : LoggingLevel
+    internal sealed class GenInterface : HookProc
     {
         internal GenInterface(int TopIntentScore, TracedNode ConnectTimeout, AuthorityFake DeleteRole)
             : base(TopIntentScore, ConnectTimeout, DeleteRole)
@@ -212,14 +212,14 @@ namespace FlexCel.Core
         {
             int hist = IsCompleted.AssignTest();
 #pragma warning disable IDE0059
-            SettingAmount m1 = FullLine(Unmanaged, IsCompleted, NullableEnum, Evaluator.ShouldEmbedUrl, CodeValue2, StrokeColor, false);
+            SettingAmount m1 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, Evaluator.ShouldEmbedUrl, CodeValue2, StrokeColor, false);
             if (m1.InsideGrip) return m1.Custom;
             if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double mean = m1.TheThirdChain / m1.TypeRole;
 
             IsCompleted.FillProperties(hist);
-            SettingAmount m2 = FullLine(Unmanaged, IsCompleted, NullableEnum, new ArgModel(mean, false), CodeValue2, StrokeColor, false);
+            SettingAmount m2 = AbortCopy(Unmanaged, IsCompleted, NullableEnum, new Printf(mean, false), CodeValue2, StrokeColor, false);
             if (m2.InsideGrip) return m2.Custom;
             if (m2.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 #pragma warning restore IDE0059
@@ -233,7 +233,7 @@ namespace FlexCel.Core
     /// Sum of the squared deviations from the mean, computed in two passes. Unlike the variance, it
     /// is not divided by a count.
     /// </summary>
-    internal sealed class EventSourced : LoggingLevel
+    internal sealed class EventSourced : HookProc
     {
         internal EventSourced(int CodeColumn, TracedNode BeforeRequest, AuthorityFake OsVersion)
             : base(CodeColumn, BeforeRequest, OsVersion)
@@ -245,14 +245,14 @@ namespace FlexCel.Core
         {
             int hist = RetryText.AssignTest();
 #pragma warning disable IDE0059
-            SettingAmount m1 = FullLine(Unmanaged, RetryText, Chosen, Evaluator.ShouldEmbedUrl, Converter, SchedName, false);
+            SettingAmount m1 = AbortCopy(Unmanaged, RetryText, Chosen, Evaluator.ShouldEmbedUrl, Converter, SchedName, false);
             if (m1.InsideGrip) return m1.Custom;
             if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double mean = m1.TheThirdChain / m1.TypeRole;
 
             RetryText.FillProperties(hist);
-            SettingAmount m2 = FullLine(Unmanaged, RetryText, Chosen, new ArraySeq_sbyte(mean, false), Converter, SchedName, false);
+            SettingAmount m2 = AbortCopy(Unmanaged, RetryText, Chosen, new BoolParser(mean, false), Converter, SchedName, false);
             if (m2.InsideGrip) return m2.Custom;
 #pragma warning restore IDE0059
             return m2.TheThirdChain;
@@ -265,7 +265,7 @@ namespace FlexCel.Core
     /// Shared base for the regression functions. TestQuery makes two passes over the unmasked
     /// pairs: the first finds the count and means, the second sums deviations from those means.
     /// </summary>
-    internal abstract class BreakOrigin : EnumerableEx
+    internal abstract class BreakOrigin : MvxViewModel
     {
         protected BreakOrigin(TracedNode LineContent, AuthorityFake UseInlinePath)
             : base(2, LineContent, UseInlinePath, true)
@@ -273,12 +273,12 @@ namespace FlexCel.Core
         }
 
 
-        protected override double TestMapUInt32(double TestRegister)
+        protected override double DependsOnIis(double TestRegister)
         {
             return TestRegister;
         }
 
-        protected override double IsCheckIntent(double InnerException, double DeviceInfo)
+        protected override double SetError(double InnerException, double DeviceInfo)
         {
             return DeviceInfo;
         }
@@ -304,7 +304,7 @@ namespace FlexCel.Core
             // mask is true is skipped in both passes.
             double[,] XWorkspace = null; double[,] yWorkspace = null; bool[,] mask = null;
 
-            object err = IsRelativeTime(PageCount, UseCheckpoints, PageEnumerator, UserUrl, ref mask, ref yWorkspace, ref XWorkspace, true);
+            object err = Process32First(PageCount, UseCheckpoints, PageEnumerator, UserUrl, ref mask, ref yWorkspace, ref XWorkspace, true);
             if (err != null) return err;
 
             int rows = yWorkspace.GetLength(0);
@@ -505,7 +505,7 @@ namespace FlexCel.Core
             // chosen.
             object[,] d1 = IsConnecting.ReleaseReader(SimpleVersion, PositionMode.TheDescription, AdoUtil, AllowNullItems) as object[,];
             if (d1 == null) d1 = new object[1, 1];
-            KnownTypeCache zt = KnownTypeCache.SwitchMode4(d1);
+            RopeNode zt = RopeNode.GetLog(d1);
             if (zt == null) return TFlxFormulaErrorValue.ErrNA;
 
             object d1Raw = IsConnecting.ReleaseReader(SimpleVersion, zt, AdoUtil, AllowNullItems);
@@ -521,7 +521,7 @@ namespace FlexCel.Core
 
 
     }
-    internal sealed class ResultReport : ArrayComparer
+    internal sealed class ResultReport : PersonalInfo
     {
         internal ResultReport(TracedNode FallbackValue, AuthorityFake FetchResponse)
             : base(3, FallbackValue, FetchResponse)
@@ -560,7 +560,7 @@ namespace FlexCel.Core
 
             for (int numRefArgs = 0; numRefArgs < AcceptEncoding; ++numRefArgs)
             {
-                object obj = SpeechKey.ReleaseReader(ThreadExecutor, new NancyCookie(), NoMatch, IdProperty);
+                object obj = SpeechKey.ReleaseReader(ThreadExecutor, new PaletteManager(), NoMatch, IdProperty);
                 // A list produced by a nested argument is merged in as it is.
                 if (obj is MsSqlDialect)
                 {
@@ -789,7 +789,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class XunitHelper : Enable
+    internal sealed class XunitHelper : V1Loader
     {
         internal XunitHelper(int LabelText, TracedNode CurrentResult, AuthorityFake FormattingType)
             : base(LabelText, CurrentResult, FormattingType)
@@ -811,7 +811,7 @@ namespace FlexCel.Core
             double p, n, m, d;
 #pragma warning disable IDE0059
             {
-                object err = UnRead(PaddingTop, LastWarning, SpaSwedish, IsFriend, true, out p, out n, out m, out d);
+                object err = ReadPIMapping(PaddingTop, LastWarning, SpaSwedish, IsFriend, true, out p, out n, out m, out d);
                 if (err != null) return err;
             }
 #pragma warning restore IDE0059
@@ -851,7 +851,7 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class UninstallHost : Enable
+    internal sealed class UninstallHost : V1Loader
     {
         internal UninstallHost(TracedNode IsBsonMaxKey, AuthorityFake Address2)
             : base(4, IsBsonMaxKey, Address2)
@@ -861,7 +861,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(JpegFormat ViewModel, OrderLine IsClosed, BoxedCast LetKeyword, ProxyBase ItemLayouts, SparkleWatcher OnFound)
         {
 #pragma warning disable IDE0059
-            object err = UnRead(ViewModel, IsClosed, ItemLayouts, OnFound, true, out double per, out double n, out double m, out double d);
+            object err = ReadPIMapping(ViewModel, IsClosed, ItemLayouts, OnFound, true, out double per, out double n, out double m, out double d);
             if (err != null) return err;
 #pragma warning restore IDE0059
             if (per > n) return TFlxFormulaErrorValue.ErrNum;
@@ -878,7 +878,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class ExpressionNode : Enable
+    internal sealed class ExpressionNode : V1Loader
     {
         internal ExpressionNode(TracedNode Members, AuthorityFake AccessToken)
             : base(3, Members, AccessToken)
@@ -889,7 +889,7 @@ namespace FlexCel.Core
         internal override object AddSubscriber(JpegFormat Discount, OrderLine LocalType, BoxedCast HasCoordinates, ProxyBase Octoface, SparkleWatcher OldNode)
         {
 #pragma warning disable IDE0059
-            object err = UnRead(Discount, LocalType, Octoface, OldNode, false, out double per, out double n, out double m, out double d);
+            object err = ReadPIMapping(Discount, LocalType, Octoface, OldNode, false, out double per, out double n, out double m, out double d);
             if (err != null) return err;
 
             // A cost of zero returns 0 before the life is checked.

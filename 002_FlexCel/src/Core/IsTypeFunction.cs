@@ -1869,6 +1869,8 @@ namespace FlexCel.Core
         #region The same helpers under the names the statistical and lookup functions of the parser's factory call
         internal static bool DeleteClient(object Value, long Min, long Max, bool Truncate, out long Result, out TFlxFormulaErrorValue Error) { return AddMarshalInfo(Value, Min, Max, Truncate, out Result, out Error); }
         internal static bool CanProcess2(object Value, out object[,] Results, out object[,] Values) { return RegisterSkills(Value, out Results, out Values); }
+        protected static object AddRepository(JpegFormat Fmla, OrderLine FmlaCtx, ProxyBase CalcState, SparkleWatcher CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
+        protected static bool GetLocations(ref object[,] Results, ref object[,] Values, int Row, int Col, out double Value, bool Dates1904) { return CharLeft(ref Results, ref Values, Row, Col, out Value, Dates1904); }
         #endregion
     }
 }

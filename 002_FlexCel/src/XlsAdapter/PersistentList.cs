@@ -82,6 +82,8 @@ namespace FlexCel.XlsAdapter
 		/// as they came.
 		/// </summary>
 		internal DeleteHelper z0de07fca5b604059b8ce8d0f9a4a6722;
+		/// <summary>The pivot tables of the sheet, as the xlsx reader adds them.</summary>
+		internal PivotTableList IgnoreFinal;
 		#endregion
 
 		#region Names the xlsx reader and writer use
@@ -99,6 +101,23 @@ namespace FlexCel.XlsAdapter
 		internal void GetScanner(SybevoEncoder element)
 		{
 			BitVector16.ForProperty(ref le62f88aba6a74b27b3542ab3672bb40e, element);
+		}
+
+		/// <summary>The hyperlinks of the sheet (<see cref="PropertyTest"/>), under the name the xls record target adds them by.</summary>
+		internal BigIntOps Annotations => PropertyTest;
+
+		/// <summary>
+		/// The width an xls file gives column col (0 based), in 1/256 of a character; with bestFit the
+		/// width is marked as measured by autofit.
+		/// </summary>
+		internal void RecordEvents(int col, int width, bool bestFit)
+		{
+			LocalId.SeatGrid(col, col, width);
+			if (bestFit)
+			{
+				MyAsyncTarget block = LocalId.AddBeforeStop(col);
+				if (block != null) block.FnDo10 |= 4;
+			}
 		}
 
 		/// <summary>The single cells mapped to XML elements, under the name the xlsx reader uses.</summary>
@@ -169,6 +188,7 @@ namespace FlexCel.XlsAdapter
 			SimpleCharacters = new List<string>();
 			TryingToNotify = new List<RouteResponses>();
 			z0de07fca5b604059b8ce8d0f9a4a6722 = new DeleteHelper();
+			IgnoreFinal = new PivotTableList();
 		}
 
 		/// <summary>
@@ -865,6 +885,17 @@ namespace FlexCel.XlsAdapter
 		{
 			DefaultUser.WriteMembers();
 		}
+
+		/// <summary>
+		/// Before the part of the sheet in an xlsx file is read: the sheet gets the records it needs and an
+		/// xlsx part has none of (the begin and end records, the parts of the sheet options, the page setup
+		/// and one view for each window), so what the part holds is read over them, as a sheet read from
+		/// an xls file gets them after its records (<see cref="MatchFor"/>).
+		/// </summary>
+		internal void GetBundles()
+		{
+			MatchFor();
+		}
 		#endregion
 
 		#region Save
@@ -879,13 +910,25 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Puts the box of each note where its cell is now, before the sheet is saved: the notes keep
+		/// their boxes' offsets from their cells, and rows and columns may have moved or changed size
+		/// since the boxes were placed.
+		/// </summary>
+		internal void QueueWorkItem()
+		{
+			PARAMS.SetProxy(this);
+		}
+
+		/// <summary>
 		/// Writes the records of a worksheet, dialog or macro sheet to an xls file, in file order: the
 		/// begin record, the calculation options of the workbook, the sheet options, the page setup, the
-		/// background image, the protection, the columns, the AutoFilter, the dimensions, rows and cells,
-		/// the objects and notes, one view for each workbook window, the standard width, the merged cells,
-		/// the hyperlinks, the code name, the tab color, the sheet protection options and the end record.
-		/// With a range (0-based) only the cells, columns, merged cells and hyperlinks inside it are
-		/// written, and no objects or notes; a null range writes the whole sheet. Dialog sheets have no
+		/// background image, the protection, the columns, the scenarios, the AutoFilter, the dimensions,
+		/// rows and cells, the objects and notes, the pivot table views, the data consolidation, one view
+		/// for each workbook window, the custom views, the standard width, the merged cells, the query
+		/// tables, the hyperlinks, the code name, the tab color, the sheet protection options and the end
+		/// record. With a range (0-based) only the cells, columns, custom views, merged cells and
+		/// hyperlinks inside it are written, and no objects, notes or kept record blocks; a null range
+		/// writes the whole sheet. Dialog sheets have no
 		/// background, AutoFilter, standard width, merged cells or hyperlinks, and only the first
 		/// protection records. <see cref="ApplyTo"/> and <see cref="SetupContent"/> measure the same
 		/// records, so the three must change together.
@@ -910,6 +953,7 @@ namespace FlexCel.XlsAdapter
 			{
 				AllToDoItems.SaveModule(writer, data);
 				LocalId.CreateTarget(writer, data, range);
+				if (range == null) GroupWatermark.WriteTo(writer, data);
 				Cres3.StaticEvents.CreateFolder(writer, data);
 			}
 
@@ -919,17 +963,21 @@ namespace FlexCel.XlsAdapter
 				NonceLock.GetAllValues(writer, data);
 				EventUpdated.GetAllValues(writer, data);
 				PARAMS.ReverseRule(writer, data, null);
+				BannerArt.WriteTo(writer, data);
+				OutAccess.WriteTo(writer, data);
 			}
 
 			for (int i = 0; i < IntentProperty.Length; i++)
 			{
 				IntentProperty[i].UpdateTrigger(writer, data, isDialog);
 			}
+			SubtractRole.GenerateArgs(writer, data, range);
 
 			if (!isDialog)
 			{
 				LocalId.OnFrameEnter(writer);
 				Executed.WriteMerged(writer, data, range);
+				if (range == null) Lpart.WriteTo(writer, data);
 				PropertyTest.VerifyAssigned(writer, data, range);
 			}
 
@@ -961,6 +1009,7 @@ namespace FlexCel.XlsAdapter
 			{
 				result += AllToDoItems.TranslateCount();
 				result += LocalId.GetUsage(range);
+				if (range == null) result += GroupWatermark.DataSize;
 				result += Cres3.StaticEvents.CreateOne();
 			}
 
@@ -970,17 +1019,21 @@ namespace FlexCel.XlsAdapter
 				result += NonceLock.IsNullableInt();
 				result += EventUpdated.IsNullableInt();
 				result += PARAMS.ParseFontStyle(null);
+				result += BannerArt.DataSize;
+				result += OutAccess.DataSize;
 			}
 
 			for (int i = 0; i < IntentProperty.Length; i++)
 			{
 				result += IntentProperty[i].GetPrevNode(isDialog);
 			}
+			result += SubtractRole.GetCastType(range);
 
 			if (!isDialog)
 			{
 				result += LocalId.ReadElem();
 				result += Executed.MergedSize(range);
+				if (range == null) result += Lpart.DataSize;
 				result += PropertyTest.TDivEx(range);
 			}
 
@@ -1119,6 +1172,26 @@ namespace FlexCel.XlsAdapter
 			names[index].UnloadModule(xls, out sheet, out top, out left, out bottom, out right);
 			if (top < 0 || left < 0 || bottom < 0 || right < 0) return null;
 			return new TXlsCellRange(top, left, bottom, right);
+		}
+
+		/// <summary>
+		/// The AutoFilter range an xlsx file gives this sheet (0-based sheetIndex): the rows top to bottom and
+		/// columns left to right (0-based), with the header in the top row, go to the sheet's filter name (a
+		/// hidden name, option flags 33), replacing the one it had.
+		/// </summary>
+		internal void TryCacheChunk(ExcelFile xls, int sheetIndex, int top, int left, int bottom, int right)
+		{
+			TXlsNamedRange filter = new TXlsNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Filter_DataBase), sheetIndex + 1, sheetIndex + 1, top + 1, left + 1, bottom + 1, right + 1, 33, null);
+			OpenId11.Names.FixWhitespace(filter, xls, OpenId11);
+		}
+
+		/// <summary>
+		/// True when this sheet can hold an AutoFilter (a worksheet or a macro sheet), so that its filter
+		/// name is written; chart, dialog and other sheets have none.
+		/// </summary>
+		internal bool CheckResult()
+		{
+			return SubPath == TSheetType.Worksheet || SubPath == TSheetType.Macro;
 		}
 
 		/// <summary>

@@ -47,7 +47,7 @@ namespace FlexCel.Core
 				//this is a new boolean flag to test if we have continue because data is smaller than the condition range or smaller than the source range.
 				bool DoSubtotals;
 				//Test all arguments
-                FakeNode ConditionResult;
+                SkillResponses ConditionResult;
 
 				int MaxRows=1;
 				int MaxCols=1;
@@ -77,7 +77,7 @@ namespace FlexCel.Core
 						// A range argument that evaluated to more than one area cannot be
 						// aggregated.
 						if (BooleanRange1.IsStaticResult() || BooleanRange1.PaddingLeft != 1) return TFlxFormulaErrorValue.ErrValue; //result too big.
-						BlesserParameters.TestArgb(i, new FakeNode(BooleanRange1[0]));
+						BlesserParameters.TestArgb(i, new SkillResponses(BooleanRange1[0]));
 						// Every range must have the same height and width as the first range;
 						// otherwise #VALUE!.
 						TFlxFormulaErrorValue errorr = GetColumns(BlesserParameters[i].Flyweight.EnumerateKeys(0,0), BlesserParameters[0].Flyweight.EnumerateKeys(0,0));
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 					if (SumRange != null)
 					{
 						if (SumRange.IsStaticResult() || SumRange.PaddingLeft != 1) return TFlxFormulaErrorValue.ErrValue; //result too big.
-						ConditionResult = new FakeNode(SumRange[0]);
+						ConditionResult = new SkillResponses(SumRange[0]);
                         TFlxFormulaErrorValue res = GetColumns(ConditionResult.EnumerateKeys(0,0), BlesserParameters[0].Flyweight.EnumerateKeys(0,0));
 						if (res != TFlxFormulaErrorValue.Undefined) return res;
 					}
@@ -139,7 +139,7 @@ namespace FlexCel.Core
         /// entries, the latter #N/A. Shrinks iRows and iCols to the smallest dimension seen above
         /// 1.
         /// </summary>
-        private static FakeNode ToSteps(ref bool XmlIsLocationSearchRes, ref int iRows, ref int iCols, object[,] Values, ObservedChange Parameters)
+        private static SkillResponses ToSteps(ref bool XmlIsLocationSearchRes, ref int iRows, ref int iCols, object[,] Values, ObservedChange Parameters)
         {
             if (Values.GetLength(0) > 1)
             {
@@ -153,7 +153,7 @@ namespace FlexCel.Core
                 if (Values.GetLength(1) < iCols) iCols = Values.GetLength(1);
             }
 
-            FakeNode Ret = new FakeNode(Values.GetLength(0),Values.GetLength(1));
+            SkillResponses Ret = new SkillResponses(Values.GetLength(0),Values.GetLength(1));
             
             for (int i = 0; i < Values.GetLength(0); i++)
             {
@@ -161,7 +161,7 @@ namespace FlexCel.Core
                 {
                     if (Values[i,j] is TFlxFormulaErrorValue) 
                     {
-                        Ret.InvalidToken(i, j, new DockPosition((TFlxFormulaErrorValue)Values[i,j]));
+                        Ret.InvalidToken(i, j, new ListItemData((TFlxFormulaErrorValue)Values[i,j]));
                         continue;
                     }
 
@@ -174,11 +174,11 @@ namespace FlexCel.Core
 
                         if (sar[0] == null)
                         {
-                            Ret.InvalidToken(i, j, new DockPosition(TFlxFormulaErrorValue.ErrNA));
+                            Ret.InvalidToken(i, j, new ListItemData(TFlxFormulaErrorValue.ErrNA));
                             continue;
                         }
                     }
-                    Ret.InvalidToken(i, j, new DockPosition(sar));                         
+                    Ret.InvalidToken(i, j, new ListItemData(sar));                         
                 }
             }
             return Ret;
@@ -190,13 +190,13 @@ namespace FlexCel.Core
         /// Marks each entry whose shape does not match the first range, so later steps read the
         /// error instead of the range.
         /// </summary>
-        private static void IsInside( FakeNode Lanbox_Result, DockPosition Caption)
+        private static void IsInside( SkillResponses Lanbox_Result, ListItemData Caption)
         {
             for (int i = 0; i < Lanbox_Result.SetPosition(0); i++)
                 for (int j = 0; j < Lanbox_Result.SetPosition(1); j++)
                 {
                     TFlxFormulaErrorValue err = GetColumns(Lanbox_Result.EnumerateKeys(i,j), Caption );
-                    if (err != TFlxFormulaErrorValue.Undefined) Lanbox_Result.InvalidToken(i, j, new DockPosition(err));
+                    if (err != TFlxFormulaErrorValue.Undefined) Lanbox_Result.InvalidToken(i, j, new ListItemData(err));
                 }
         }
 
@@ -204,7 +204,7 @@ namespace FlexCel.Core
         /// Builds an array result when either dimension exceeds 1, otherwise a single value.
         /// Entries already holding an error pass that error through.
         /// </summary>
-        private object MakeCodedRID(OrderLine Rtd, ProxyBase AQuotedName, SparkleWatcher ARecord, FakeNode NamespaceToClassNode, ObservedChange Parameters, int cRow, int cCol)
+        private object MakeCodedRID(OrderLine Rtd, ProxyBase AQuotedName, SparkleWatcher ARecord, SkillResponses NamespaceToClassNode, ObservedChange Parameters, int cRow, int cCol)
         {
             if (cRow>1 || cCol>1)
             {
@@ -248,7 +248,7 @@ namespace FlexCel.Core
         /// ranges span the same number of rows and columns, comparing absolute differences so
         /// reversed corners still match.
         /// </summary>
-        private static TFlxFormulaErrorValue GetColumns(DockPosition Wait, DockPosition Dictionary)
+        private static TFlxFormulaErrorValue GetColumns(ListItemData Wait, ListItemData Dictionary)
         {
             if (Wait.Literal) return Wait.DeftypeSym;
             if (Dictionary.Literal) return Dictionary.DeftypeSym;
@@ -258,7 +258,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.Undefined;
         }
 
-        internal object WriteSingle(FakeNode Overflow_Second_Dot, ObservedChange WasMatched, int IgnoreTypos, int ExistentOnly, ProxyBase InheritEventHandlers, SparkleWatcher IgnoreProperty, bool DefinedOverride)
+        internal object WriteSingle(SkillResponses Overflow_Second_Dot, ObservedChange WasMatched, int IgnoreTypos, int ExistentOnly, ProxyBase InheritEventHandlers, SparkleWatcher IgnoreProperty, bool DefinedOverride)
         {
             SettingAmount sum = new SettingAmount(0, 0);
             long IgnoreCount = 0;
@@ -293,7 +293,7 @@ namespace FlexCel.Core
             return ret;
         }
 
-        protected void AddField(int TopCount, FakeNode Yellow, ObservedChange Prefab,  int ERow, int ECol, ProxyBase Ne, SparkleWatcher HandleProject, ref SettingAmount sum, ref long RowsDone, bool DefinedOverride)
+        protected void AddField(int TopCount, SkillResponses Yellow, ObservedChange Prefab,  int ERow, int ECol, ProxyBase Ne, SparkleWatcher HandleProject, ref SettingAmount sum, ref long RowsDone, bool DefinedOverride)
         {
             int TopCountReal = Prefab.VideoGreeting.CaretRectangle[1].GetterRole - Prefab.VideoGreeting.CaretRectangle[0].GetterRole + 1;
             // Never scan past the range height, and not past the last used row either.

@@ -57,6 +57,14 @@ namespace FlexCel.Core
         {
             return FLines.GetLength(i);
         }
+
+        #region The same operations under the names the conditional aggregates (BsonInfo, TableType) call
+        internal bool CreatePipeline(int i, int j) { return ConvertTime(i, j); }
+        internal ListItemData AddForwarder() { return DisableAsync(); }
+        internal ListItemData EnumerateKeys(int i, int j) { return PrependNode(i, j); }
+        internal void InvalidToken(int i, int j, ListItemData LI) { PrependIndexed(i, j, LI); }
+        internal int SetPosition(int i) { return GetProxy(i); }
+        #endregion
     }
 
     internal struct ListItemData
@@ -86,6 +94,12 @@ namespace FlexCel.Core
 
             }
         }
+
+        #region The same values under the names the conditional aggregates (BsonInfo, TableType) read
+        public ConversionType[] CaretRectangle { get { return RenamedField; } }
+        public TFlxFormulaErrorValue DeftypeSym { get { return NextOther; } }
+        public bool Literal { get { return Original; } }
+        #endregion
 
     }
 }

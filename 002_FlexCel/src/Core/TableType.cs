@@ -246,13 +246,13 @@ namespace FlexCel.Core
 	internal struct ObservedChange
 	{
         public GsaslProperty[] Width;
-        public DockPosition VideoGreeting;
+        public ListItemData VideoGreeting;
 
         public ObservedChange(int SelectedThread)
             : this()
         {
             Width = new GsaslProperty[SelectedThread];
-            VideoGreeting = new DockPosition(TFlxFormulaErrorValue.ErrNA);
+            VideoGreeting = new ListItemData(TFlxFormulaErrorValue.ErrNA);
         }
 
         public int CorEval2
@@ -281,7 +281,7 @@ namespace FlexCel.Core
         }
 
         #region Member Methods
-        void ShowQuery(FakeNode Int16Property)
+        void ShowQuery(SkillResponses Int16Property)
         {
             // The shared value is created once, on the first call, and then kept.
             if (VideoGreeting.CaretRectangle == null)
@@ -289,7 +289,7 @@ namespace FlexCel.Core
         }  
 
 
-        internal void TestArgb(int HasLoadError, FakeNode ChannelType)
+        internal void TestArgb(int HasLoadError, SkillResponses ChannelType)
         {
             ShowQuery(ChannelType);
 			Width[HasLoadError].Flyweight = ChannelType;  

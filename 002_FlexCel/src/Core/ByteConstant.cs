@@ -495,7 +495,7 @@ namespace FlexCel.Core
                 case 125:
                     return new Authenticator(HasReturnLabel, Sensitive, Func);
                 case 325:
-                    return new MisfireExample(Sensitive, Func);
+                    return new ComplexItem(Sensitive, Func);
                 case 326:
                     return new EntityResolver(Sensitive, Func);
                 case 40:
@@ -563,7 +563,7 @@ namespace FlexCel.Core
                 case 274:
                     return new FindReferences(Sensitive, Func);
                 case 275:
-                    return new EntityResolver(Sensitive, Func);
+                    return new CommandBuilder(Sensitive, Func);
                 case 277:
                     return new CorMethodAttr(Sensitive, Func);
                 case 280:
@@ -684,7 +684,7 @@ namespace FlexCel.Core
                 case 522:
                     return new FindReferences(Sensitive, Func);
                 case 523:
-                    return new EntityResolver(Sensitive, Func);
+                    return new CommandBuilder(Sensitive, Func);
                 case 524:
                     return new TimerType(Sensitive, Func);
                 case 525:

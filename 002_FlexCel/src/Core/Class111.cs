@@ -68,11 +68,11 @@ namespace FlexCel.Core
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 10:
-					obj = ScriptServices.Delete5(Unmanaged, CurrentTotal, false, false, 1, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
+					obj = Pattern.GetFakePeoples(Unmanaged, CurrentTotal, false, false, 1, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 11:
-					obj = ScriptServices.Delete5(Unmanaged, CurrentTotal, false, false, 0, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
+					obj = Pattern.GetFakePeoples(Unmanaged, CurrentTotal, false, false, 0, expressionEvaluatorStack, IStackSaver, dimension_proxies, richTextEditor); 
                     if (!SetLineInfo(expressionEvaluatorStack)) return TFlxFormulaErrorValue.ErrNA;
                     return obj;
 				case 12:

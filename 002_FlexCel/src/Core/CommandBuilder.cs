@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class CommandBuilder : DisplayHelper
+    internal sealed class CommandBuilder : SpecialMessage
     {
         internal CommandBuilder(TracedNode kind, AuthorityFake file)
             : base(2, kind, file)
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             if (alpha <= 0 || alpha > 1)
                 return TFlxFormulaErrorValue.ErrNum;
 
-            double k = MessageBase.Continue(n / 2.0, 1 - alpha, 2);
+            double k = ArrayCreation.PartialReset(n / 2.0, 1 - alpha, 2);
             // An infinite or NaN result becomes #NUM! instead of being returned as a number.
             if (Double.IsInfinity(k) || Double.IsNaN(k))
                 return TFlxFormulaErrorValue.ErrNum;

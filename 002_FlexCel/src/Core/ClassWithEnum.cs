@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	#region Nested
 
-	internal sealed class ClassWithEnum : InMemoryBus2
+	internal sealed class ClassWithEnum : ParamModel
 	{
 		internal ClassWithEnum(int ordinal, TracedNode node, AuthorityFake info)
 			: base(ordinal, node, info)
@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// Keeps the text after position + length; checked stops the sum from wrapping past
 		/// int.MaxValue.
 		/// </summary>
-		internal override string ToByte(string text, int position, int length)
+		internal override string InsertAfter(string text, int position, int length)
 		{
 			return text.Substring(checked(position + length));
 		}

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	#region Nested
 
-	internal sealed class OAuthHybrid : InMemoryBus2
+	internal sealed class OAuthHybrid : ParamModel
 	{
 		internal OAuthHybrid(int ordinal, TracedNode node, AuthorityFake info)
 			: base(ordinal, node, info)
@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Keeps the text before position; length is ignored.
 		/// </summary>
-		internal override string ToByte(string text, int position, int length)
+		internal override string InsertAfter(string text, int position, int length)
 		{
 			return text.Substring(0, position);
 		}

@@ -13,11 +13,11 @@ namespace FlexCel.Core
 			
 			// Defaults in order: text, delimiters, instance (marked as not given), match mode,
 			// match-end flag, if-not-found value (#N/A).
-			object[] UIHints = new object[6]{string.Empty, string.Empty, ServiceAdded.GoChain, false, false, TFlxFormulaErrorValue.ErrNA};
-			return DeployElevated(RemoveDevices, TheBool2, ItemsMoved, IsExpanded, Location, ref UIHints, new ChainPredicate[]
+			object[] UIHints = new object[6]{string.Empty, string.Empty, BlobContext.VimDataImpl, false, false, TFlxFormulaErrorValue.ErrNA};
+			return DeployElevated(RemoveDevices, TheBool2, ItemsMoved, IsExpanded, Unmanaged, ref UIHints, new TypeMapMapper[]
 			{
-				ChainPredicate.Color, ChainPredicate.SignedVersion, ChainPredicate.HttpPortJson, ChainPredicate.TaskContentML,
-				ChainPredicate.TaskContentML, ChainPredicate.HttpPortJson
+				TypeMapMapper.OffParent, TypeMapMapper.Navigators, TypeMapMapper.LoadedState, TypeMapMapper.TokenString,
+				TypeMapMapper.TokenString, TypeMapMapper.LoadedState
 			}, false);
 		}
 
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			int BorderStyle72 = 1;
 
 			if (PropInt[2] is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)PropInt[2];
-			bool ComplexOptimizations4 = !(PropInt[2] is ServiceAdded);
+			bool ComplexOptimizations4 = !(PropInt[2] is BlobContext);
 			if (ComplexOptimizations4)
 				if (!IsTypeFunction.SpecTestSub(PropInt[2], out BorderStyle72, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
 

@@ -2326,7 +2326,7 @@ namespace FlexCel.Core
 			if (IsOnSurface(ref c)) FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, MetadataHeader);
 
 
-			if (Thistype.IsPrimary != (int)ConferenceDao.CodeGen) FlxMessages.ThrowException(FlxErr.ErrInternal);
+			if (Thistype.IsPrimary != 0) FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}
 
     }

@@ -132,19 +132,49 @@ namespace FlexCel.XlsAdapter
 		/// A new object record of the given kind, numbered one past lastId (which it updates), with
 		/// the flags that props (when they are object properties) give.
 		/// </summary>
-		private static MockDataReader NewObject(ref int lastId, TObjectType objectType, TImageProperties props)
+		private static MockDataReader NewObject(ref int lastId, TObjectType objectType, TBaseImageProperties props)
 		{
 			lastId++;
 			MockDataReader result = new MockDataReader(objectType, lastId);
+			result.SetObjectFlags(props);
+			return result;
+		}
+
+		/// <summary>
+		/// Sets the lock, print, disabled, default size and publish flags from props, when they are object
+		/// properties.
+		/// </summary>
+		private void SetObjectFlags(TBaseImageProperties props)
+		{
 			TObjectProperties op = props as TObjectProperties;
-			if (op != null)
-			{
-				result.SetCmo(fLocked, op.Lock);
-				result.SetCmo(fPrint, op.Print);
-				result.SetCmo(fDisabled, op.Disabled);
-				result.SetCmo(fDefaultSize, op.DefaultSize);
-				result.SetCmo(fPublished, op.Published);
-			}
+			if (op == null) return;
+			SetCmo(fLocked, op.Lock);
+			SetCmo(fPrint, op.Print);
+			SetCmo(fDisabled, op.Disabled);
+			SetCmo(fDefaultSize, op.DefaultSize);
+			SetCmo(fPublished, op.Published);
+		}
+
+		/// <summary>
+		/// Gives an object record that is made again the flags of props; autoLayout lets the application choose
+		/// its fill and line.
+		/// </summary>
+		internal void AddEdge(TBaseImageProperties props, bool autoLayout)
+		{
+			SetObjectFlags(props);
+			SetAutoLayout(autoLayout);
+		}
+
+		/// <summary>
+		/// A new shape of the kind its properties give (a drawing object when they give none); autoLayout lets
+		/// the application choose its fill and line.
+		/// </summary>
+		internal static MockDataReader MaxAggregate(ref int lastId, TObjectProperties props, bool autoLayout)
+		{
+			TObjectType kind = props.LpszClass == null || props.LpszClass.ObjectType == TObjectType.Undefined
+				? TObjectType.MicrosoftOfficeDrawing : props.LpszClass.ObjectType;
+			MockDataReader result = NewObject(ref lastId, kind, props);
+			result.SetAutoLayout(autoLayout);
 			return result;
 		}
 
@@ -242,6 +272,14 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.LeafMFunc.CreateIdMap(dropData, 2, 8);
 			result.AddListData(0x01, dropData);
 			return result;
+		}
+
+		/// <summary>
+		/// A new button, which has no sub-records of its own (the macro it runs is set afterwards).
+		/// </summary>
+		internal static MockDataReader CreateButton(ref int lastId, TImageProperties props)
+		{
+			return NewObject(ref lastId, TObjectType.Button, props);
 		}
 
 		/// <summary>
@@ -345,11 +383,33 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new picture.
 		/// </summary>
-		internal static MockDataReader BindInt64(ref int lastId, TImageProperties props)
+		internal static MockDataReader BindInt64(ref int lastId, TBaseImageProperties props)
 		{
 			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
 			result.AddPictureData(0);
 			return result;
+		}
+
+		/// <summary>
+		/// Makes a picture a camera picture (ftPioGrbit fCamera), the kind of picture that shows the range its
+		/// linked formula gives; the sheet's drawing calls it before it links a picture to a range.
+		/// </summary>
+		internal void CheckText()
+		{
+			SubRecord pio = FindPart(ftPioGrbit);
+			if (pio == null || pio.Data.Length < 2)
+			{
+				if (pio != null) Parts.Remove(pio);
+				if (FindPart(ftCf) == null)
+				{
+					byte[] cf = new byte[2];
+					FlexCel.Core.LeafMFunc.CreateIdMap(cf, 0, 0xFFFF); //format not given
+					InsertPart(new SubRecord(ftCf, cf, null));
+				}
+				pio = new SubRecord(ftPioGrbit, new byte[2], null);
+				InsertPart(pio);
+			}
+			FlexCel.Core.LeafMFunc.CreateIdMap(pio.Data, 0, FlexCel.Core.LeafMFunc.FindMethodInfo(pio.Data, 0) | fCamera);
 		}
 
 		/// <summary>
@@ -648,8 +708,12 @@ namespace FlexCel.XlsAdapter
 		internal bool p5f3d42d47b5a45938070e8ad4870606f => GetCmo(fAutoFill);
 		/// <summary>Line chosen by the application.</summary>
 		internal bool l60d0d001a00c457580b9e7787b0284ee => GetCmo(fAutoLine);
-		/// <summary>Recalculated with the sheet.</summary>
-		internal bool j8f71c50890ac4838894aca119946d170 => IsRecalcObj;
+		/// <summary>
+		/// An ActiveX control: a picture formula with the control flag (ftPioGrbit fCtl), the counterpart of
+		/// <see cref="x7b70e25e7c0c47e7bc4113c2cbcc5a7e"/>; the drawing keeps it as TShapeProperties.IsActiveX, as the xlsx
+		/// reader sets it for a control and clears it for an OLE object.
+		/// </summary>
+		internal bool j8f71c50890ac4838894aca119946d170 => FindPart(ftPictFmla) != null && GetPio(fCtl);
 		/// <summary>An object the application makes itself (such as an autofilter arrow).</summary>
 		internal bool uec3aaed9527247c1b804040c766cad02 => IsUIObject;
 		/// <summary>An object the application makes itself (such as an autofilter arrow).</summary>
@@ -922,10 +986,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Checks or unchecks the check box or option button.
+		/// Checks or unchecks the check box or option button. Returns false, and changes nothing, for an object that
+		/// is neither.
 		/// </summary>
-		internal void BindGetMember(TCheckboxState state)
+		internal bool BindGetMember(TCheckboxState state)
 		{
+			if (Object != TObjectType.CheckBox && Object != TObjectType.OptionButton) return false;
 			SubRecord part = FindPart(ftCblsData);
 			if (part == null)
 			{
@@ -933,6 +999,7 @@ namespace FlexCel.XlsAdapter
 				InsertPart(part);
 			}
 			FlexCel.Core.LeafMFunc.CreateIdMap(part.Data, 0, (int)state);
+			return true;
 		}
 
 		/// <summary>
@@ -1003,6 +1070,25 @@ namespace FlexCel.XlsAdapter
 			result.IsHorizontal = FlexCel.Core.LeafMFunc.FindMethodInfo(d, 14) != 0;
 			result.Dx = Int16At(d, 16);
 			return result;
+		}
+
+		/// <summary>
+		/// The value of a spinner or scroll bar (ftSbs iVal), kept inside its limits when keepInLimits is true;
+		/// valueIfNone (as a whole number) when the object has no scroll settings.
+		/// </summary>
+		internal int TestPushAll(bool keepInLimits, double valueIfNone)
+		{
+			if (!SiteName()) return (int)valueIfNone;
+			byte[] d = FindPart(ftSbs).Data;
+			int value = Int16At(d, 4);
+			if (keepInLimits)
+			{
+				int min = Math.Min(Int16At(d, 6), Int16At(d, 8));
+				int max = Math.Max(Int16At(d, 6), Int16At(d, 8));
+				if (value < min) value = min;
+				if (value > max) value = max;
+			}
+			return value;
 		}
 
 		/// <summary>

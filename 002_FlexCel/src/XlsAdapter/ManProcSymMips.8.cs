@@ -1,0 +1,115 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal partial class ManProcSymMips
+	{
+		/// <summary>
+		/// The common builder of the form controls (check boxes, option buttons, group boxes, labels, edit boxes,
+		/// list and combo boxes, spinners and scroll bars): adds the control's shape to the drawing with its
+		/// container, shape options and object record, then its caption when the control shows one, and the fill,
+		/// outline, name and alt text of its properties. Returns the id of the new shape; created is the object
+		/// record of the control.
+		/// </summary>
+		internal int SetJSMode(TClientAnchor anchor, TRichString text, bool hasText, ExcelFile xls, PersistentList objectList,
+			TImageProperties properties, IfExpr container, GotoOrigin shape, MockDataReader record, TVFlxAlignment vAlignment,
+			string shapeName, ImplicitCast parent, out UdtSym created)
+		{
+			TObjectProperties objProps = properties as TObjectProperties;
+			TDrawingPoint childOffset = objProps == null ? default(TDrawingPoint) : objProps.LeafRoutes;
+			TUISize childSize = objProps == null ? default(TUISize) : objProps.Opassign;
+			double childScale = objProps == null ? 0 : ArrayUShort(objProps);
+
+			created = WrapResult(parent, parent, container, TShapeType.HostControl, anchor, null, objectList, shape, record, childOffset, childSize, false, childScale, false);
+
+			// The caption goes in a text record of the container; controls without a caption get none.
+			if (hasText)
+			{
+				TObjectTextProperties textProps = objProps != null && objProps.FTextProperties != null
+					? objProps.FTextProperties
+					: new TObjectTextProperties(false, THFlxAlignment.left, vAlignment, TTextRotation.Normal);
+				TRichString caption = text ?? new TRichString(string.Empty);
+				GetPrecision(container, ref caption, xls, textProps, false);
+			}
+
+			if (objProps != null) record.ExecutionDelay = objProps.Invariant;
+			AddMessageImpl(xls, objectList, properties, shape, TSystemColor.WindowFrame, TSystemColor.Window, false);
+			if (shapeName != null) shape.r652fea2b3be94807ae4baba3a5836421 = shapeName;
+
+			return container.ShapeId;
+		}
+
+		/// <summary>
+		/// Sets the macro a control runs (null removes it). The control is the one of record pos, or when pos is
+		/// null the object at objectIndex or objectPath.
+		/// </summary>
+		internal void TryComplete(UdtSym pos, int objectIndex, string objectPath, JpegFormat macro)
+		{
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			UdtSym mdrr = pos;
+			if (mdrr == null)
+			{
+				ImplicitCast s = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+				if (s == null) return;
+				mdrr = s.GetListRoot<UdtSym>();
+			}
+			if (mdrr == null) return;
+			MockDataReader m = mdrr.Thisadjust as MockDataReader;
+			if (m != null) m.BeginReply(macro);
+		}
+
+		/// <summary>
+		/// Sets whether the shape of container is flipped horizontally and vertically, in the flags of its shape
+		/// record (0x40 horizontal, 0x80 vertical, as the drawing reads them back).
+		/// </summary>
+		internal void RenameFolder(bool flipH, bool flipV, IfExpr container)
+		{
+			if (container == null || container.ActionIds == null) return;
+			long flags = container.ActionIds.Flags & ~0xC0L;
+			if (flipH) flags |= 0x40;
+			if (flipV) flags |= 0x80;
+			container.ActionIds.Flags = flags;
+		}
+
+		/// <summary>
+		/// Gives a new shape the look that shapeProperties describes: its type, fill, line, geometry, theme font,
+		/// effects, shape options, place inside a group and text overflow, and flips its shape record as the
+		/// properties say. Nothing changes when shapeProperties is null.
+		/// </summary>
+		internal void Throws(TShapeProperties shapeProperties, GotoOrigin shape, IfExpr container)
+		{
+			if (shapeProperties == null) return;
+			shape.GetLoggerTest(shapeProperties.ShapeType, shapeProperties.ShapeFill, shapeProperties.ShapeLine, shapeProperties.FileChunks,
+				shapeProperties.ShapeThemeFont, shapeProperties.AddMethod, shapeProperties.ShapeOptions, shapeProperties.CurrentLayout,
+				null, false, shapeProperties.TextHorizontalOverflow, shapeProperties.TextVerticalOverflow);
+			RenameFolder(shapeProperties.FlipH, shapeProperties.FlipV, container);
+		}
+
+		/// <summary>
+		/// Adds a button, with the text of its properties centered on it, as the other control adders of
+		/// ManProcSymMips.6 add theirs (the shape options of a button: its face colour fill, its text). Returns the
+		/// id of the new shape; created is the object record of the button.
+		/// </summary>
+		internal int DeleteTemplate(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
+			ImplicitCast parent, out UdtSym created)
+		{
+			IfExpr container = ReadInternal(parent);
+			GotoOrigin shape = GotoOrigin.Complete2(DataReader.OutLevel, RefType, container);
+			MockDataReader record = MockDataReader.CreateButton(ref RefType.ImportLess, properties);
+			return SetJSMode(anchor, properties.CreateIndex(workbook), true, workbook, objectList, properties, container, shape, record,
+				TVFlxAlignment.center, null, parent, out created);
+		}
+
+		/// <summary>
+		/// Adds a camera picture: the picture of its properties, whose object record shows the range of linkedRange
+		/// (MockDataReader.GetExtension, through the picture adder). The formulas are taken as the other
+		/// controls' are, relative to sheetIndex.
+		/// </summary>
+		internal void VariadicArgs2(ExcelFile workbook, PersistentList objectList, int sheetIndex, TObjectProperties properties,
+			ResponseTypes linkedRange, ImplicitCast parent)
+		{
+			Indenting(workbook, objectList, sheetIndex, properties, parent, true, linkedRange);
+		}
+	}
+}

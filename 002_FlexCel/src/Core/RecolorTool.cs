@@ -86,8 +86,8 @@ internal class RecolorTool
 
 	public void HasBookmark()
 	{
-		ResourceLoader.Entries = new RestHelper();
-		ResourceLoader.Entries.DrawImage(Indexes, ResourceLoader.LazyLoading, Types, ResourceLoader.Discriminator, ResourceLoader.Repository, Sos, Level);
+		ResourceLoader.Entries = new CharacterInput();
+		ResourceLoader.Entries.GetOrientation(Indexes, ResourceLoader.LazyLoading, Types, ResourceLoader.Discriminator, ResourceLoader.Repository, Sos, Level);
 	}
 
 	public void RunProgram()

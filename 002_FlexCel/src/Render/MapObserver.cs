@@ -1,4 +1,3 @@
-using FlexCel.Chart;
 using FlexCel.Core;
 using System;
 
@@ -120,7 +119,7 @@ internal class MapObserver
     {
         if (!BodyBlock) return value;
 
-        if (StatsPeriodCmd == 2) return Math.Log2(value);
+        if (StatsPeriodCmd == 2) return Math.Log(value, 2);
         if (StatsPeriodCmd == 10) return Math.Log10(value);
 
         return Math.Log(value, StatsPeriodCmd);

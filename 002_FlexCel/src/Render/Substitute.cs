@@ -1,0 +1,27 @@
+namespace FlexCel.Render
+{
+	/// <summary>
+	/// How a chart label is placed vertically against its anchor point (see GeoNearOptions.MeasureAndAlign):
+	/// centered on it, ending at it (above), or by the label's own vertical factor for the other values.
+	/// </summary>
+	internal enum Substitute
+	{
+		/// <summary>Not set: the label's vertical factor places it.</summary>
+		CheckpointByte,
+
+		/// <summary>The label is centered on the anchor.</summary>
+		FixedTo,
+
+		/// <summary>The label ends at the anchor: it sits above it.</summary>
+		HelpMessage,
+
+		/// <summary>The label starts at the anchor: it sits below it.</summary>
+		Optype,
+
+		/// <summary>The label starts at the anchor, inside the top of a column.</summary>
+		HtmlHeadTable,
+
+		/// <summary>The label ends at the anchor, inside the bottom of a column.</summary>
+		PngText
+	}
+}

@@ -102,7 +102,7 @@ internal class CV_PUBSYMFLAGS
             return pixelLeft;
 
         if (numRows == 2.0)
-            return System.Math.Log2(pixelLeft);
+            return System.Math.Log(pixelLeft, 2);
 
         if (numRows == 10.0)
             return System.Math.Log10(pixelLeft);

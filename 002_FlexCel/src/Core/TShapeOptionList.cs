@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// The options (properties) of a shape, by id. Simple options hold a 32 bit number; complex ones hold bytes
 	/// (strings, arrays, images).
 	/// </summary>
-	public class TShapeOptionList : ICloneable
+	public partial class TShapeOptionList : ICloneable
 	{
 		private readonly Dictionary<TShapeOption, object> FList = new Dictionary<TShapeOption, object>();
 
@@ -16,6 +16,12 @@ namespace FlexCel.Core
 		/// The hyperlink of the shape (option pihlShape), kept already read, or null when the shape has none.
 		/// </summary>
 		private TDrawingHyperlink FHyperLink;
+
+		/// <summary>
+		/// The alpha (0 transparent, 255 opaque) of each stop of a gradient fill, in the order of the stops,
+		/// or null when every stop is opaque or the fill is no gradient.
+		/// </summary>
+		private byte[] FGradientStopAlpha;
 
 		#region Fixed point
 		/// <summary>
@@ -150,6 +156,25 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// True for the options whose string is kept in single-byte ASCII instead of UTF-16.
+		/// No option of the shapes this drawing writes is kept so; the string options it reads and writes
+		/// (names, descriptions, text) are UTF-16.
+		/// </summary>
+		internal static bool AllSettings1(TShapeOption option)
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// True for the options whose string is kept in UTF-8 instead of UTF-16: the xlsx definition of a shape
+		/// that the xls format has no records for, which is XML.
+		/// </summary>
+		internal static bool SetLineLength(TShapeOption option)
+		{
+			return option == TShapeOption.xlsxShapeDefinition;
+		}
+
+		/// <summary>
 		/// How the value of an option is read.
 		/// </summary>
 		public static TShapeOptionType ShapeOptionType(TShapeOption option)
@@ -227,6 +252,24 @@ namespace FlexCel.Core
 		}
 		#endregion
 
+		#region Gradient
+		/// <summary>
+		/// The alpha (0 to 255) of each stop of the shape's gradient fill, or null when they are all opaque.
+		/// </summary>
+		public byte[] GetGradientStopAlpha()
+		{
+			return FGradientStopAlpha;
+		}
+
+		/// <summary>
+		/// Sets the alpha of each stop of the gradient fill (null when they are all opaque). The array is copied.
+		/// </summary>
+		internal void TestDivideInt(byte[] gradientStopAlpha)
+		{
+			FGradientStopAlpha = gradientStopAlpha == null ? null : (byte[])gradientStopAlpha.Clone();
+		}
+		#endregion
+
 		#region Hyperlink
 		/// <summary>
 		/// A copy of the hyperlink stored for option (only pihlShape holds one), or defaultValue when there is none.
@@ -267,6 +310,7 @@ namespace FlexCel.Core
 				result.FList[kv.Key] = b != null ? b.Clone() : kv.Value;
 			}
 			result.FHyperLink = TDrawingHyperlink.CloneLink(FHyperLink);
+			result.FGradientStopAlpha = FGradientStopAlpha == null ? null : (byte[])FGradientStopAlpha.Clone();
 			return result;
 		}
 	}

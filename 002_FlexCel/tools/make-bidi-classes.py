@@ -26,7 +26,7 @@ for cp in range(0x10000):
         starts.append(cp); vals.append(cls[cp])
 out = []
 out.append('namespace FlexCel.Core\n{\n\tinternal partial class TrackedSegment\n\t{')
-out.append('\t\t// Bidi class of each UTF-16 code unit, from the Unicode Character Database (%s, extracted/DerivedBidiClass.txt),' % ver)
+out.append('\t\t// Bidi class of each UTF-16 code unit, from the Unicode Character Database (Unicode %s, extracted/DerivedBidiClass.txt of Debian\'s unicode-data),' % ver.replace('DerivedBidiClass-', '').replace('.txt', ''))
 out.append('\t\t// as ranges: ClassRangeStart[i] is the first code unit of a range whose class is ClassRangeValue[i], up to the next start.')
 out.append('\t\t// Surrogates take the class of the range they fall in (L), as one code unit can not name a supplementary character.')
 out.append('\t\tprivate static readonly ushort[] ClassRangeStart = new ushort[]\n\t\t{')

@@ -2309,8 +2309,8 @@ namespace FlexCel.XlsAdapter
         {
             switch (data)
             {
-                case AnyPattern.a1282e24f0bc14429ae31da4b0836bd34: return "area";
-                case AnyPattern.md525d8343d50428c9158a45c33befba9: return "w";
+                case AnyPattern.Area: return "area";
+                case AnyPattern.Width: return "w";
                 default: return "area";
             }
         }

@@ -69,6 +69,8 @@ namespace FlexCel.XlsAdapter
         // Each stands for the member named in its body.
         internal ref BlockSym32 p97d84720a3104c498f80dac85f84fab7 => ref Block;
         internal ref EvalFlags lee38a17ebde742f592749c3eb898003b => ref Flags;
+        internal ref BlockSym32 RichText => ref Block;
+        internal ref EvalFlags Header => ref Flags;
         #endregion
     }
 }

@@ -38,6 +38,7 @@ namespace FlexCel.XlsAdapter
 		// Each stands for the member named in its body.
 		internal ref ConvCast u5707b77d4f0a48ef97cfe3c1ca223be7 => ref Cast;
 		internal ref BitVector16 yd72feb4e3af14686b3822d1d4f50b82b => ref Bits;
+		internal ref ConvCast ManualLayout => ref Cast;
 		#endregion
     }
 }

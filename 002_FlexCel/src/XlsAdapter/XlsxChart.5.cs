@@ -230,7 +230,7 @@ namespace FlexCel.XlsAdapter
 			if (methodGetter.FindNext == null || methodGetter.FindNext.ParagraphCount == 0)
 			{
 				delaySet = true;  //The string does not exist
-				methodGetter.FindNext = new TDrawingRichString(new TDrawingTextParagraph[] {new TDrawingTextParagraph(new TDrawingTextRun[]{new TDrawingTextRun("", TDrawingTextProperties.Empty)}, TDrawingParagraphProperties.FromAlign(SetIsAssigned(hScrollOffset)).TestLinqCount(InSearch1(parentActualFile, font)), TDrawingTextProperties.Empty)});
+				methodGetter.FindNext = new TDrawingRichString(new TDrawingTextParagraph[] {new TDrawingTextParagraph(new TDrawingTextRun[]{new TDrawingTextRun("", TDrawingTextProperties.Empty)}, TDrawingParagraphProperties.FromAlign(SetIsAssigned(hScrollOffset)).WithDefaultTextRunProperties(InSearch1(parentActualFile, font)), TDrawingTextProperties.Empty)});
 			}
 
 			// Body properties are created only when absent, so overflow settings already there are
@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
 			// alignment and font, and other paragraphs are left as they are.
 			if (!delaySet)
 			{
-				methodGetter.FindNext = methodGetter.FindNext.ReplaceParagraph(0, new TDrawingTextParagraph(methodGetter.FindNext.Paragraph(0).Runs, TDrawingParagraphProperties.FromAlign(SetIsAssigned(hScrollOffset)).TestLinqCount(InSearch1(parentActualFile, font)), TDrawingTextProperties.Empty));
+				methodGetter.FindNext = methodGetter.FindNext.ReplaceParagraph(0, new TDrawingTextParagraph(methodGetter.FindNext.Paragraph(0).Runs, TDrawingParagraphProperties.FromAlign(SetIsAssigned(hScrollOffset)).WithDefaultTextRunProperties(InSearch1(parentActualFile, font)), TDrawingTextProperties.Empty));
 			}
 		}		
 		

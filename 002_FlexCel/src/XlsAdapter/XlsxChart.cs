@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
 					bubbleToken.GetPopularThemes = bubbleOptions.ChangeColorsOnEachSeries;
 					bubbleToken.originDependencies = bubbleOptions.BubblePercentRatio / 100d;
 					bubbleToken.encoding = bubbleOptions.ShowNegativeBubbles;
-					bubbleToken.dispose = (bubbleOptions.BubbleSizeType == TBubbleSizeType.BubbleSizeIsArea ? AnyPattern.GetResource : AnyPattern.SearchOrder);
+					bubbleToken.dispose = (bubbleOptions.BubbleSizeType == TBubbleSizeType.BubbleSizeIsArea ? AnyPattern.Area : AnyPattern.Width);
 					break;
 			}
 		}

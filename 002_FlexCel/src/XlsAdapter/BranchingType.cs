@@ -1,11 +1,10 @@
 using FlexCel.Core;
 using FlexCel.Render;
+using BlockSym32 = FlexCel.Core.BlockSym32;
 using FlexCel.XlsAdapter;
 using System.Drawing.Drawing2D;
 using FlexCel.Report;
 using FlexCel.Pdf;
-using FlexCel.Charts;
-using FlexCel.Pptx;
 
 namespace FlexCel.XlsAdapter
 {

@@ -154,6 +154,17 @@ namespace FlexCel.XlsAdapter
         internal ref TPlotEmptyCells s62bab3f38bfe4aa3ab73cfe121dad44b => ref PlotEmptyCells;
         internal ref Boolean? h1f7b6d806c5749a7aeb8cd6252334bb8 => ref PlotVisOnly;
         internal ref BitVector16 r75d048a552034718bb935c2ef724f09d => ref DispatchKey;
+        internal ref SeatUpdated Legend => ref ChartLegend;
+        internal ref TPlotEmptyCells StatusErros => ref PlotEmptyCells;
+
+        /// <summary>
+        /// Only visible cells are plotted (plotVisOnly); the file format's default, true, when the file doesn't say.
+        /// </summary>
+        internal bool PositiveNegative
+        {
+            get { return PlotVisOnly ?? true; }
+            set { PlotVisOnly = value; }
+        }
         #endregion
     }
 }

@@ -39,6 +39,7 @@ namespace FlexCel.XlsAdapter
 		internal ref ConvCast u5707b77d4f0a48ef97cfe3c1ca223be7 => ref Cast;
 		internal ref BitVector16 yd72feb4e3af14686b3822d1d4f50b82b => ref Bits;
 		internal ref ConvCast ManualLayout => ref Cast;
+		internal ref ConvCast manifest => ref Cast;
 		#endregion
     }
 }

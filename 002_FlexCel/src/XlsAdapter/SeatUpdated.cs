@@ -1,11 +1,10 @@
 using FlexCel.Core;
 using FlexCel.Render;
+using BlockSym32 = FlexCel.Core.BlockSym32;
 using FlexCel.XlsAdapter;
 using System.Drawing.Drawing2D;
 using FlexCel.Report;
 using FlexCel.Pdf;
-using FlexCel.Charts;
-using FlexCel.Pptx;
 
 namespace FlexCel.XlsAdapter
 {
@@ -68,6 +67,10 @@ namespace FlexCel.XlsAdapter
 		internal ref TObjectProperties t9462a725687643e993147e5e94d64022 => ref ShapeProperties;
 		internal ref BlockSym32 ibce233ca9ffe42f281d4d2d1a1b5e326 => ref TextProperties;
 		internal ref BitVector16 p774fe5bf2f1c46c2af91916d2b1e1711 => ref ExtraData;
+		internal ref TChartLegendPos LegendPos => ref Position;
+		internal ref Redirectable LayoutMan => ref Layout;
+		internal ref TObjectProperties Frame => ref ShapeProperties;
+		internal ref BlockSym32 TextOptions => ref TextProperties;
 		#endregion
 	}
 }

@@ -2,6 +2,7 @@
 using System;
 using FlexCel.Core;
 using FlexCel.Render;
+using BlockSym32 = FlexCel.Core.BlockSym32;
 using System.Drawing;
 
 namespace FlexCel.XlsAdapter
@@ -506,7 +507,7 @@ namespace FlexCel.XlsAdapter
 		/// Automatic layout only clears the manual rectangle and keeps the container. Manual layout
 		/// always replaces the container with a new one, dropping any earlier settings in it.
 		/// </summary>
-		internal static void WaitForPause(TChartRelativeRectangle provideError, bool isAutomatic, ref Redirectable data95, InvertIfAction? aspect3)
+		internal static void WaitForPause(TChartRelativeRectangle provideError, bool isAutomatic, ref Redirectable data95, InvertIfAction? aspect3 = null)
 		{
 			if (isAutomatic)
 			{

@@ -155,6 +155,11 @@ namespace FlexCel.XlsAdapter
         internal ref Boolean? h1f7b6d806c5749a7aeb8cd6252334bb8 => ref PlotVisOnly;
         internal ref BitVector16 r75d048a552034718bb935c2ef724f09d => ref DispatchKey;
         internal ref SeatUpdated Legend => ref ChartLegend;
+        internal ref OrderDetail Title => ref Background;
+        internal ref Boolean? AutoTitleDeleted => ref VerticalFontLayout;
+        internal ref MvxTraceTrace Floor => ref RightBuffer;
+        internal ref MvxTraceTrace SideWall => ref HandlerCtors;
+        internal ref MvxTraceTrace BackWall => ref ParentList;
         internal ref TPlotEmptyCells StatusErros => ref PlotEmptyCells;
 
         /// <summary>

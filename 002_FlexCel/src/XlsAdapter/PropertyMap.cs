@@ -106,6 +106,12 @@ namespace FlexCel.XlsAdapter
         {
             return SetTextLines();
         }
+
+        #region Members used under other names
+        // Each stands for the field named in its body: the chart reader and writer use the hash name, XlsxChart the other.
+        internal ref int w6a432d54f1714321a5124efab2754c9b => ref Value;
+        internal ref int firstSliceAngle => ref Value;
+        #endregion
     }
 
     internal class OcticonButton : RecurExpr
@@ -144,6 +150,14 @@ namespace FlexCel.XlsAdapter
         {
             return GetRootPath();
         }
+
+        #region Members used under other names
+        // Each stands for the field named in its body: the chart reader and writer use the hash names, XlsxChart the others.
+        internal ref int lfe308e7c5bc24387beffbf3c1b75ace0 => ref Value;
+        internal ref int firstSliceAngle => ref Value;
+        internal ref double b49441a8aa8d944f9a78870c1dd39e1f7 => ref Factor;
+        internal ref double holeSize => ref Factor;
+        #endregion
     }
 
     internal class AnalysisMode : RecurExpr

@@ -166,6 +166,7 @@ internal abstract class TypeToken
     // Each stands for the member named in its body.
     internal ref LinqTypeHelper q0a518714d42f4766ad0ca6a582889a7e => ref Helper;
     internal ref BitVector16 r064cc64e3b7746c48b2cd76a138054d6 => ref Flags;
+    internal TChartType dispatcher => ChartType;
     #endregion
 }
 

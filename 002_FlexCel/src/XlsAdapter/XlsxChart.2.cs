@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 
 		private TChartOptions GetDestPath(PintaCanvas bubble)
 		{
-			return new TScatterChartOptions(IsMaxima(bubble.AxisIds), bubble.Bubbles3D, 1, null, (int)Math.Round(bubble.BubbleScale * 100), MethodTests(bubble.ShowNegativeBubbles), true, bubble.SizeRepresents, false, null);
+			return new TScatterChartOptions(IsMaxima(bubble.AxisIds), bubble.VaryColors, 1, null, (int)Math.Round(bubble.Scale * 100), MethodTests(bubble.SizeRepresents), true, bubble.ShowNegative, false, null);
 		}
 
 		private TBubbleSizeType MethodTests(AnyPattern value)

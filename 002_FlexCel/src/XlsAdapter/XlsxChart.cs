@@ -381,10 +381,10 @@ namespace FlexCel.XlsAdapter
 					ObjectToString(bubbleOptions, "bubble", "TScatterChartOptions");
 
 					PintaCanvas bubbleToken = (PintaCanvas)route;
-					bubbleToken.GetPopularThemes = bubbleOptions.ChangeColorsOnEachSeries;
-					bubbleToken.originDependencies = bubbleOptions.BubblePercentRatio / 100d;
-					bubbleToken.encoding = bubbleOptions.ShowNegativeBubbles;
-					bubbleToken.dispose = (bubbleOptions.BubbleSizeType == TBubbleSizeType.BubbleSizeIsArea ? AnyPattern.Area : AnyPattern.Width);
+					bubbleToken.VaryColors = bubbleOptions.ChangeColorsOnEachSeries;
+					bubbleToken.Scale = bubbleOptions.BubblePercentRatio / 100d;
+					bubbleToken.ShowNegative = bubbleOptions.ShowNegativeBubbles;
+					bubbleToken.SizeRepresents = (bubbleOptions.BubbleSizeType == TBubbleSizeType.BubbleSizeIsArea ? AnyPattern.Area : AnyPattern.Width);
 					break;
 			}
 		}

@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
 	internal bool CreateMono(string chronology, bool CheckPointTime)
 	{
 	    if (Spinner) throw new ObjectDisposedException(CloudAnonSync);
-	    if (IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, chronology);
+	    if (IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, chronology);
 
 	    if (chronology.Length > 0 && chronology[0] == 0)
 	    	IoIncomplete = ToInt32(chronology);
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 	    if (IoIncomplete == null)
 	    {
 	        if (CheckPointTime) return false;
-	        OrderDetail.OnStop(XlsErr.ErrFileIsNotXLS);
+	        XlsMessages.ThrowException(XlsErr.ErrFileIsNotXLS);
 	    }
 	    NNumberOfLinks = 0;
 	    return true;
@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
 	    set
 	    {
 	        // This checks the old position, not the new value.
-	        if (IsParameter || NNumberOfLinks < 0 || NNumberOfLinks > HandleColumn) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+	        if (IsParameter || NNumberOfLinks < 0 || NNumberOfLinks > HandleColumn) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 	        NNumberOfLinks = value;
 	    }
 	}
@@ -263,7 +263,7 @@ namespace FlexCel.XlsAdapter
 	{
 	    get{
 	        if (Spinner) throw new ObjectDisposedException(CloudAnonSync);
-	        if (IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+	        if (IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 	        return NNumberOfLinks >= HandleColumn;
 	    }
 	}
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
 	internal bool DivisionByZero (int RawDocuments)
 	{
     	if (Spinner) throw new ObjectDisposedException(CloudAnonSync);
-    	if (IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+    	if (IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
     	return NNumberOfLinks + RawDocuments >= HandleColumn;
 	}
     public string PostField
@@ -294,14 +294,14 @@ namespace FlexCel.XlsAdapter
 	{
 		if (FormValues != null && FormValues.Length == 0) return;
 		if (IoIncomplete == null) return;
-		if (IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+		if (IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 
 		long ActiveRecord = IoIncomplete.ContactsPhotos;
 		// Reading past the recorded stream size raises an IOException whose message gives the
 		// number of missing bytes.
 		if (NNumberOfLinks + IsAttribute > ActiveRecord)
 		{
-		    throw new IOException(OrderDetail.ExistsById(XlsErr.ErrEofReached, NNumberOfLinks + IsAttribute - ActiveRecord));
+		    throw new IOException(XlsMessages.GetString(XlsErr.ErrEofReached, NNumberOfLinks + IsAttribute - ActiveRecord));
 		}
 
 			   
@@ -372,7 +372,7 @@ namespace FlexCel.XlsAdapter
 	{
         if (Spinner) throw new ObjectDisposedException(CloudAnonSync);
         if (IoIncomplete == null) return;
-        if (!IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+        if (!IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 
         DirtyBaseText.DoSomeBigTests(MinSize, 0, Extent);
 
@@ -419,7 +419,7 @@ namespace FlexCel.XlsAdapter
     {
         if (Spinner) throw new ObjectDisposedException(CloudAnonSync);
         if (IoIncomplete == null) return;
-        if (!IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+        if (!IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 
         DirtyBaseText.DoSomeBigTests(Forwarders, StatusUrl, ThisParameter);
 
@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
     {
         if (Spinner) throw new ObjectDisposedException(CloudAnonSync);
         if (IoIncomplete == null) return;
-        if (!IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+        if (!IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 
         if (TopicPrompt != null && TopicPrompt.ClientCorrId != null) Secure = TopicPrompt.ClientCorrId.UnRead(Secure, ObjectsToParse, Gearboxratios, SalePrice, TopicPrompt.EmSize);
         DirtyBaseText.DoSomeBigTests(Secure, Gearboxratios, SalePrice);
@@ -459,7 +459,7 @@ namespace FlexCel.XlsAdapter
 	{
         if (Spinner) throw new ObjectDisposedException(CloudAnonSync);
         if (IoIncomplete == null) return;
-        if (!IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+        if (!IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 
         if (TopicPrompt != null && TopicPrompt.ClientCorrId != null) Explain = TopicPrompt.ClientCorrId.TestDownload(Explain, ObjectsToParse, TopicPrompt.EmSize);
 
@@ -474,7 +474,7 @@ namespace FlexCel.XlsAdapter
 	{
         if (Spinner) throw new ObjectDisposedException(CloudAnonSync);
         if (IoIncomplete == null) return;
-        if (!IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+        if (!IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 
         if (TopicPrompt != null && TopicPrompt.ClientCorrId != null) TextSnapshot = TopicPrompt.ClientCorrId.UpdateRules(TextSnapshot, ObjectsToParse, TopicPrompt.EmSize);
 
@@ -492,7 +492,7 @@ namespace FlexCel.XlsAdapter
         // Unlike the other writers, this one encrypts before checking IoIncomplete.
         if (TopicPrompt != null && TopicPrompt.ClientCorrId != null) SubName = TopicPrompt.ClientCorrId.EnableCaching(SubName, ObjectsToParse, TopicPrompt.EmSize);
         if (IoIncomplete == null) return;
-        if (!IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+        if (!IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 
 
         DirtyBaseText.WriteByte((byte)SubName);
@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal void WithinPolygon(long IsSentinel)
 	{
-		if (ObjectsToParse > IsSentinel) OrderDetail.OnStop(XlsErr.ErrExcelInvalid);
+		if (ObjectsToParse > IsSentinel) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 		if (IsSentinel > ObjectsToParse)  SwapSides(null, (int)(IsSentinel - ObjectsToParse));
 	}
 
@@ -716,7 +716,7 @@ namespace FlexCel.XlsAdapter
 			if (Node < 0) continue;
 			if (Node >= Tree.Count || Seen[Node])
 			{
-				OrderDetail.OnStop(XlsErr.ErrExcelInvalid);
+				XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 				return;
 			}
 			Seen[Node] = true;
@@ -735,7 +735,7 @@ namespace FlexCel.XlsAdapter
 	internal void OpenIfClosed(Stream CurrentSchema, string EventLogHTML, string[] MessageFactory)
 	{
 	    if (Spinner) throw new ObjectDisposedException(CloudAnonSync);
-	    if (IsParameter) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+	    if (IsParameter) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 
         UsingCounts = -1;
         int DupeLink = -1;
@@ -857,7 +857,7 @@ namespace FlexCel.XlsAdapter
 	        DetailsParam = LinkValue.Count - 1;
 		}
 		// The write target must exist. Without it, AnalyzeMethod would have no entry to size.
-		if (IoIncomplete == null) OrderDetail.OnStop(XlsErr.ErrInvalidStream, string.Empty);
+		if (IoIncomplete == null) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 
 		int MorePayload = -1;
 		long ExecutedQuery = FdPublic.TypeElements;
@@ -935,7 +935,7 @@ namespace FlexCel.XlsAdapter
 
 		    if (FetchLabel.Contains(TestResult))
 		    {
-		    	OrderDetail.OnStop(XlsErr.ErrExcelInvalid);
+		    	XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 		    }
 		    FetchLabel.Add(TestResult);
 	        

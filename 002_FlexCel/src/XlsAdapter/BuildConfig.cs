@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (FlexCelTrace.HasVariables)
                     {
-                        FlexCelTrace.TestNotEquals(new TRecoveryInvalidFormulaTokens(OrderDetail.ExistsById(XlsErr.RecoveryInvalidFmla, new object[0]), context.Redundancies.IncludeNdc.ActiveFileName));
+                        FlexCelTrace.TestNotEquals(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla, new object[0]), context.Redundancies.IncludeNdc.ActiveFileName));
                     }
                     // An empty token list lets loading go on with a blank formula instead of
                     // stopping the whole file.
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
                 }
                 // The third argument 0 goes into the error text beside the 1-based cell
                 // coordinates.
-                OrderDetail.OnStop(XlsErr.ErrBadFormula, new object[] { row + 1, col + 1, 0 });
+                XlsMessages.ThrowException(XlsErr.ErrBadFormula, new object[] { row + 1, col + 1, 0 });
             }
 
             return task.InputWithGuid();
@@ -717,7 +717,7 @@ namespace FlexCel.XlsAdapter
                     i += 8;
                     return ObjectEvents(buf[i - 8]);
                 default:
-                    OrderDetail.OnStop(XlsErr.ErrBadToken, new object[] { token });
+                    XlsMessages.ThrowException(XlsErr.ErrBadToken, new object[] { token });
                     return string.Empty;
             }
         }

@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 			}
 			// A non-empty cell must have content, so when the reader cannot move into it the file
 			// is invalid.
-			if (!AllFoldings.Enumerate()) OrderDetail.OnStop(XlsErr.ErrExcelInvalid);
+			if (!AllFoldings.Enumerate()) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
 			while (!AllFoldings.IsRelativeUrl(OffsetUnit))
 			{
@@ -241,10 +241,10 @@ namespace FlexCel.XlsAdapter
 				case "inlineStr":
 					// Formula results may not be inline or shared strings, so those types mark the
 					// file as invalid.
-					OrderDetail.OnStop(XlsErr.ErrExcelInvalid);
+					XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 					break;
 				case "s":
-					OrderDetail.OnStop(XlsErr.ErrExcelInvalid);
+					XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 					break;
 				case "str":
 					IsPointer.RemainingSeats = Synthesized; //string.
@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
 			ChannelID.OnStateChanged(ExplicitWidth, ref1, -1, out ef1, out Sheet1, out Sheet2, out Row1, out Col1, out Row2, out Col2);
 			// Array and data-table refs must be plain ranges on the same sheet. A sheet prefix
 			// makes the file invalid.
-			if (Sheet1 != -1 || Sheet2 != -1) OrderDetail.OnStop(XlsErr.ErrExcelInvalid);
+			if (Sheet1 != -1 || Sheet2 != -1) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 			// Turns the 1-based ref into 0-based, so A1:B2 becomes (0,0)-(1,1).
 			return new TXlsCellRange(Row1 - 1, Col1 - 1, Row2 - 1, Col2 - 1);
 		}

@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
 		{
             if (MarkValid == null || MarkValid.Length == 0) return 0;
             if (MarkValid.Length > 255)
-                OrderDetail.OnStop(XlsErr.ErrHeaderFooterStringTooLong, new object[] { MarkValid, 255 });
+                XlsMessages.ThrowException(XlsErr.ErrHeaderFooterStringTooLong, new object[] { MarkValid, 255 });
 
             MongoException UCStr = new MongoException(MvxStoreSetup.CurrentNSVar, MarkValid, null, false);
 			return UCStr.PutDefault();
@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
             CharStrError = 0;
             if (DecimalValue == null || DecimalValue.Length == 0) return new byte[0];
             if (DecimalValue.Length > 255)
-                OrderDetail.OnStop(XlsErr.ErrHeaderFooterStringTooLong, new object[] { DecimalValue, 255 });
+                XlsMessages.ThrowException(XlsErr.ErrHeaderFooterStringTooLong, new object[] { DecimalValue, 255 });
 
             MongoException UCStr = new MongoException(MvxStoreSetup.CurrentNSVar, DecimalValue, null, false);
             CharStrError = UCStr.RenderControl.Length;

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 			// A second instance on the same sheet raises ErrSolverDuplicated instead of replacing
 			// the first one.
 			if (EventXml.Counters == null) EventXml.Counters = this;
-			else OrderDetail.OnStop(XlsErr.ErrSolverDuplicated);
+			else XlsMessages.ThrowException(XlsErr.ErrSolverDuplicated);
 		}
 		#endregion
 

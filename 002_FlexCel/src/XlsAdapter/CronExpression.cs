@@ -199,10 +199,10 @@ namespace FlexCel.XlsAdapter
          // Formula1 is required for every type except AnyValue. Formula2 is required only for
          // Between and NotBetween, and never for AnyValue, List or Custom.
          if (fFormula1 == null && fValidationType != TDataValidationDataType.AnyValue)
-            OrderDetail.OnStop(XlsErr.ErrDataValidationFmla1Null);
+            XlsMessages.ThrowException(XlsErr.ErrDataValidationFmla1Null);
          if (fFormula2 == null && fValidationType != TDataValidationDataType.AnyValue &&
             fValidationType != TDataValidationDataType.List && fValidationType != TDataValidationDataType.Custom && (fConditionType == TDataValidationConditionType.Between || fConditionType == TDataValidationConditionType.NotBetween))
-            OrderDetail.OnStop(XlsErr.ErrDataValidationFmla2Null);
+            XlsMessages.ThrowException(XlsErr.ErrDataValidationFmla2Null);
 
       }
 
@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
          if (!string.IsNullOrEmpty(dv.FirstFormula))
          {
             // Formulas longer than 255 characters raise an error before parsing.
-            if (dv.FirstFormula.Length > 255) OrderDetail.OnStop(XlsErr.ErrDataValidationFmla1TooLong, dv.FirstFormula);
+            if (dv.FirstFormula.Length > 255) XlsMessages.ThrowException(XlsErr.ErrDataValidationFmla1TooLong, dv.FirstFormula);
 
             FlexCel.Core.SparkleRepo fmla = new FlexCel.Core.SparkleRepo(xls.RParToken, xls.RParToken.ActiveSheet, true, dv.FirstFormula, !(isBiff8 || absoluteR1C1), true, false, null, ElementSizeOf(dv.ValidationType), false);
             if (isBiff8)
@@ -309,7 +309,7 @@ namespace FlexCel.XlsAdapter
 
          if (!string.IsNullOrEmpty(dv.SecondFormula))
          {
-            if (dv.SecondFormula.Length > 255) OrderDetail.OnStop(XlsErr.ErrDataValidationFmla2TooLong, dv.SecondFormula);
+            if (dv.SecondFormula.Length > 255) XlsMessages.ThrowException(XlsErr.ErrDataValidationFmla2TooLong, dv.SecondFormula);
             FlexCel.Core.SparkleRepo fmla = new FlexCel.Core.SparkleRepo(xls.RParToken, xls.RParToken.ActiveSheet, true, dv.SecondFormula, !(isBiff8 || absoluteR1C1), true, false, null, TFmReturnType.Value, false);
             if (isBiff8)
             {

@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 		internal void FormatList(int TokenIssuer)
 		{
 			// The sheet count can only be patched in the compact form; 65530 is the upper bound.
-			if (!ArrayProperty) OrderDetail.OnStop(XlsErr.ErrExcelInvalid);
+			if (!ArrayProperty) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
 			DtoChildObject.IndentLines(IsWarnEnabled, 0, TokenIssuer, 65530, XlsErr.ErrTooManySheets);
 		}
@@ -274,10 +274,10 @@ namespace FlexCel.XlsAdapter
 
 		internal void RunAnimateHide(string FixedInstances)
 		{
-			if (string.IsNullOrEmpty(FixedInstances)) OrderDetail.OnStop(XlsErr.ErrStringEmpty, "SetLink");
+			if (string.IsNullOrEmpty(FixedInstances)) XlsMessages.ThrowException(XlsErr.ErrStringEmpty, "SetLink");
 			FixedInstances = TextInput(FixedInstances);
 			// The limit of 255 applies to the encoded form, which can be longer than the input.
-			if (FixedInstances.Length > 255) OrderDetail.OnStop(XlsErr.ErrStringTooLong, FixedInstances, 255);
+			if (FixedInstances.Length > 255) XlsMessages.ThrowException(XlsErr.ErrStringTooLong, FixedInstances, 255);
 
 			if (ArrayProperty || ServiceUris || IsWarnEnabled.Length <= 4) return;
 			int St = ProcessConnect(2);
@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 				// A broken string rethrows unless recovery mode is on; in that mode it logs and
 				// returns "INVALID".
 				if (!ThreadStack.IncludeNdc.RecoveryMode) throw;
-				if (FlexCelTrace.HasVariables) FlexCelTrace.TestNotEquals(new TRecoveryInvalidNameError(OrderDetail.ExistsById(XlsErr.RecoveryInvalidName), ThreadStack.IncludeNdc.ActiveFileName, TimeDelta + 1, e.Message));
+				if (FlexCelTrace.HasVariables) FlexCelTrace.TestNotEquals(new TRecoveryInvalidNameError(XlsMessages.GetString(XlsErr.RecoveryInvalidName), ThreadStack.IncludeNdc.ActiveFileName, TimeDelta + 1, e.Message));
 				
 				return "INVALID";
 			}

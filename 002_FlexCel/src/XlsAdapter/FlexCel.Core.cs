@@ -239,8 +239,8 @@ namespace FlexCel.XlsAdapter
 			if (GetRecordCount() > Declined)
 			{
 				if (RawValues.DBDatabase)
-					OrderDetail.OnStop(XlsErr.ErrTooManyPageBreaks);
-				if (FlexCel.Core.FlexCelTrace.Enabled) FlexCel.Core.FlexCelTrace.TestNotEquals(new FlexCel.Core.TXlsTooManyPageBreaksError(OrderDetail.ExistsById(XlsErr.ErrTooManyPageBreaks), String2.PostField));
+					XlsMessages.ThrowException(XlsErr.ErrTooManyPageBreaks);
+				if (FlexCel.Core.FlexCelTrace.Enabled) FlexCel.Core.FlexCelTrace.TestNotEquals(new FlexCel.Core.TXlsTooManyPageBreaksError(XlsMessages.GetString(XlsErr.ErrTooManyPageBreaks), String2.PostField));
 
 			}
 			FindNestedType(String2, RawValues, 0, ProcessStream());
@@ -257,13 +257,13 @@ namespace FlexCel.XlsAdapter
 			if (iPageCount > Declined)
 			{
 				if (LastResult.DBDatabase)
-					OrderDetail.OnStop(XlsErr.ErrTooManyPageBreaks);
+					XlsMessages.ThrowException(XlsErr.ErrTooManyPageBreaks);
 				else 
 				{
 					iPageCount = Declined;
 				}
 
-                if (FlexCel.Core.FlexCelTrace.Enabled) FlexCel.Core.FlexCelTrace.TestNotEquals(new FlexCel.Core.TXlsTooManyPageBreaksError(OrderDetail.ExistsById(XlsErr.ErrTooManyPageBreaks), IsLcid.PostField));
+                if (FlexCel.Core.FlexCelTrace.Enabled) FlexCel.Core.FlexCelTrace.TestNotEquals(new FlexCel.Core.TXlsTooManyPageBreaksError(XlsMessages.GetString(XlsErr.ErrTooManyPageBreaks), IsLcid.PostField));
 			}
 			
 			FindNestedType(IsLcid, LastResult, rangeResults, iPageCount);
@@ -551,15 +551,15 @@ namespace FlexCel.XlsAdapter
             // positions written in SendRaw; 0x6801 read at 22 was written at 26. Any value other
             // than 4 after masking with 0x34 is rejected.
             if ((FlexCel.Core.HexFixture.ApplyWith(OmitRootObject, 14) & 0x34) != 4)
-                OrderDetail.OnStop(XlsErr.ErrNotSupportedEncryption);
+                XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
 
             // Only RC4 with SHA1 hashing is accepted; any other algorithm stops the load with
             // ErrNotSupportedEncryption.
             if (FlexCel.Core.HexFixture.CloseInput(OmitRootObject, 22) != 0x6801) //CALG_RC4
-                OrderDetail.OnStop(XlsErr.ErrNotSupportedEncryption);
+                XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
 
             if (FlexCel.Core.HexFixture.CloseInput(OmitRootObject, 26) != 0x8004) //CALG_SHA1
-                OrderDetail.OnStop(XlsErr.ErrNotSupportedEncryption);
+                XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
 
             FlexCel.Core.HexFixture.CloseInput(OmitRootObject, 34);
         }

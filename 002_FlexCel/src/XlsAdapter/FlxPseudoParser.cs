@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 			// Adds a delta to a 16-bit value stored at HistorySize. The sum must lie in
 			// 0..BestPhoto before it is written back as a ushort.
 			int RecordLen = NewRangeStop.ApplyWith(HistorySize) + Hierarchical;
-			if (RecordLen < 0 || RecordLen > BestPhoto) OrderDetail.OnStop(SpecialVersion, RecordLen + 1, BestPhoto + 1);
+			if (RecordLen < 0 || RecordLen > BestPhoto) XlsMessages.ThrowException(SpecialVersion, RecordLen + 1, BestPhoto + 1);
 
 			NewRangeStop.OnLeaveScript(HistorySize, (ushort)RecordLen);
 		}
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Summed in long so a large delta cannot wrap past int before the range check.
 			long num = Referrer + LogDate;
-			if (num < 0L || num > HasLayoutInfo) OrderDetail.OnStop(Chrome, num + 1L, HasLayoutInfo + 1);
+			if (num < 0L || num > HasLayoutInfo) XlsMessages.ThrowException(Chrome, num + 1L, HasLayoutInfo + 1);
 			Referrer = (int)num;
 		}
 
@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
 				// Bytes left unread in the current in-memory record. A negative value means the
 				// position has run past its end.
 				remainingInMemRecord = InnerContent.SourceIds - NumberOne;
-				if (remainingInMemRecord < 0) OrderDetail.OnStop(XlsErr.ErrReadingRecord);
+				if (remainingInMemRecord < 0) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
 
 				// The current record is used up but bytes are still wanted, so move on to the
 				// continuation record.
@@ -272,11 +272,11 @@ namespace FlexCel.XlsAdapter
 						InnerContent = Counter7.ValidateLogOn();
 						// A continuation fetched from the parser must have the same record type as
 						// the record it continues.
-						if (InnerContent == null || OldRecordType != InnerContent.SnapshotHeader) OrderDetail.OnStop(XlsErr.ErrReadingRecord);
+						if (InnerContent == null || OldRecordType != InnerContent.SnapshotHeader) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
 						// Records of type 2150 skip their first 14 bytes before the data.
 						if (InnerContent.SnapshotHeader == 2150) NumberOne = 14;
 					}
-					if (InnerContent == null) OrderDetail.OnStop(XlsErr.ErrReadingRecord);
+					if (InnerContent == null) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
 				}
 
 				remainingInMemRecord = InnerContent.SourceIds - NumberOne;

@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
                 // Appending a list to itself is refused, because the loop would keep enlarging the
                 // list it is reading from.
                 if (AList.ProgramEnd == ProgramEnd)
-                    OrderDetail.OnStop(XlsErr.ErrInternal, new object[0]);
+                    XlsMessages.ThrowException(XlsErr.ErrInternal, new object[0]);
 
 				ProgramEnd.Capacity += AList.PropertyList;
 				for (int i = 0; i < AList.PropertyList; i++)

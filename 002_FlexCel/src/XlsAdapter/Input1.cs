@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// This overload always fails; pools are written through SetWithBuffer, which also
 			// needs the paired pool.
-			OrderDetail.OnStop(XlsErr.ErrInternal);
+			XlsMessages.ThrowException(XlsErr.ErrInternal);
 		}
 
 
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 				}
 				this[index].CheckError(Hierarchical, BestPhoto, 0, null, ref currentTimestamp);
 				// A format that two built-in styles both claim makes the file invalid.
-				if (definedXFs[index] != 0) OrderDetail.OnStop(XlsErr.ErrExcelInvalid);
+				if (definedXFs[index] != 0) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 				definedXFs[index] = j;
 			}
 

@@ -757,7 +757,7 @@ namespace FlexCel.XlsAdapter
 					WriteUInt((uint)ix, data, ref pos);
 					break;
 				default:
-					OrderDetail.OnStop(XlsErr.ErrExcelInvalid); //can not happen
+					XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); //can not happen
 					break;
 			}
 

@@ -27,14 +27,14 @@ namespace FlexCel.XlsAdapter
 					{
 						string CodeContent = ListingContext == null?"":ListingContext;
 						FlexCel.Core.FlexCelTrace.TestNotEquals(new FlexCel.Core.TRecoveryInvalidFormat(
-							OrderDetail.ExistsById(XlsErr.RecoveryInvalidFormat), ContentVisible, CodeContent));
+							XlsMessages.GetString(XlsErr.RecoveryInvalidFormat), ContentVisible, CodeContent));
 					}
 				} 
-				else OrderDetail.OnStop(XlsErr.ErrInvalidFormatStringLength, ListingContext);
+				else XlsMessages.ThrowException(XlsErr.ErrInvalidFormatStringLength, ListingContext);
 			}
 
 			// A negative id is always rejected, even when recovering.
-			if (JobStoreType < 0) OrderDetail.OnStop(XlsErr.ErrInvalidFormatId);
+			if (JobStoreType < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
 			this.InlinePhi = JobStoreType;
 			this.JsClustered = ListingContext;
 		}
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Only ids 0 to 0x17E (382) can be written.
 			if (InlinePhi < 0 || InlinePhi > 0x17E)
-				OrderDetail.OnStop(XlsErr.ErrInvalidFormatId);
+				XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
 			base.CreateEdge (NumberScanned, CanExecute, PropertyFunc);
 			NumberScanned.WriteToElement(0x1E);
 			NumberScanned.InlineAssembly(IsWrapper);
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 		internal override void AddRange(OemSymbol BufferState, LogEnabler TokenScope, int SourceFilePath)
 		{
 			if (InlinePhi < 0 || InlinePhi > 0x17E)
-				OrderDetail.OnStop(XlsErr.ErrInvalidFormatId);
+				XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
 
 			MongoException cs = new MongoException(MvxStoreSetup.CurrentNSVar, IsWrapper, (FlexCel.Core.TRTFRun[])null, false);
 			byte[] csbin = new byte[cs.PutDefault()];

@@ -199,14 +199,14 @@ namespace FlexCel.XlsAdapter
 		{
 			byte SessionCacheSize = IsDocumentType;
 			int byte_length = InputDateTime.SourceIds - AllModes;
-			if (byte_length < 0) OrderDetail.OnStop(XlsErr.ErrReadingRecord);
+			if (byte_length < 0) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
 			if (byte_length == 0 && IsUndecided > 0)
 			{
 				// A continuation starts with its own options byte, so the encoding may change
 				// midway; reading resumes after that byte.
 				AllModes = 1;
 
-				if (InputDateTime.DefaultBlendOp == null) OrderDetail.OnStop(XlsErr.ErrReadingRecord);
+				if (InputDateTime.DefaultBlendOp == null) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
 				InputDateTime = InputDateTime.DefaultBlendOp;
 				SessionCacheSize = InputDateTime.IsWarnEnabled[0];
 				if ((SessionCacheSize & 0x01) == 1 && (ResolvedLinkTo & 0x01) == 0) ResolvedLinkTo = (byte)(IsDocumentType | 0x01);

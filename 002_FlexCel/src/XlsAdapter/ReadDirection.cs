@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
                 }
                 else  //SourceContext is in the same x
                 {
-                    OrderDetail.OnStop(XlsErr.ErrInternal);  //SourceContext is totally inside the bounds of our node. 
+                    XlsMessages.ThrowException(XlsErr.ErrInternal);  //SourceContext is totally inside the bounds of our node. 
                 }
             }
             else if (SourceContext.ConditionalAnd > FormUi)
@@ -147,12 +147,12 @@ namespace FlexCel.XlsAdapter
                 }
                 else //SourceContext is in the same x
                 {
-                    OrderDetail.OnStop(XlsErr.ErrInternal);  //SourceContext is totally inside the bounds of our node. 
+                    XlsMessages.ThrowException(XlsErr.ErrInternal);  //SourceContext is totally inside the bounds of our node. 
                 }
             }
             else  //SourceContext is in the same y
             {
-                OrderDetail.OnStop(XlsErr.ErrInternal);  //SourceContext is totally inside the bounds of our node. 
+                XlsMessages.ThrowException(XlsErr.ErrInternal);  //SourceContext is totally inside the bounds of our node. 
             }
 		}
 

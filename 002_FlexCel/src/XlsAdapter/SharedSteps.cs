@@ -57,12 +57,12 @@ namespace FlexCel.XlsAdapter
             {
                 // PIds 0 and 1 are rejected before anything is written for the entry.
                 if (Customer.PId  < 2)
-                    OrderDetail.OnStop(XlsErr.ErrCustomPropIdInvalid, new object[] { Customer.PId, Customer.Name });
+                    XlsMessages.ThrowException(XlsErr.ErrCustomPropIdInvalid, new object[] { Customer.PId, Customer.Name });
 
                 // Duplicates can only be caught this way because the list is sorted, so equal
                 // pairs end up next to each other.
                 if (Addition == Customer.PId && Player == Customer.FmtId) 
-                    OrderDetail.OnStop(XlsErr.ErrCustomPropIdRepeated, new object[] { Addition });
+                    XlsMessages.ThrowException(XlsErr.ErrCustomPropIdRepeated, new object[] { Addition });
 
                 Addition = Customer.PId;
                 Player = Customer.FmtId;

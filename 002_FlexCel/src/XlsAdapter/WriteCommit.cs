@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 default:
-                    OrderDetail.OnStop(XlsErr.ErrInternal);
+                    XlsMessages.ThrowException(XlsErr.ErrInternal);
                     break;
             }
             return data;

@@ -107,6 +107,8 @@ namespace FlexCel.XlsAdapter
 		internal ref TObjectProperties i453e395b280147599b44f76aadcd7e59 => ref ShapeProperties;
 		internal ref BlockSym32 o2c995df8e4d44c5f8b6f8fe915160739 => ref TextProperties;
 		internal ref long se57e0c452ac643f7b5c4fa0aad754e31 => ref CrossAxisId;
+		internal ref long axId1 => ref Id;
+		internal ref long axId2 => ref CrossAxisId;
 		internal ref ProcessHelper kfe144fdcaf1348df8db65baadd48596d => ref Crosses;
 		internal ref double r9716ec3bc2ac4ab7b544264d712e0ed2 => ref CrossesAt;
 		internal ref BitVector16 q1bbf828a18024ec7878e962b08e64727 => ref ExtraData;

@@ -327,6 +327,13 @@ namespace FlexCel.XlsAdapter
 		internal ref Redirectable q0ed17e0540d24f9bbd84990b201bc1d7 => ref Layout;
 		internal ref LoggingLevel n53bacc6cc7c9422dbb1449e31f961bf3 => ref DataTable;
 		internal ref BitVector16 ac2c9ea78d101457c90d2c0e3fab4a780 => ref ExtraData;
+		internal ref List<TypeToken> PivotFunctions => ref ChartGroups;
+		internal ref List<TypeToken> handlers => ref ChartGroups;
+		internal ref List<TypeToken> Subcharts => ref ChartGroups;
+		internal ref List<TypeToken> ChartsList => ref ChartGroups;
+		internal ref List<BranchingType> Order => ref Axes;
+		internal ref Redirectable GetRequests => ref Layout;
+		internal ref TObjectProperties toNamespacedPath => ref ShapeProperties;
 		#endregion
 	}
 }

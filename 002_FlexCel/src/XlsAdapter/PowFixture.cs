@@ -36,6 +36,23 @@ internal class WebPair
     {
         BitVector16.ForProperty(ref Flags, encoder);
     }
+
+    #region Members used under other names
+    // The up bars (upBars) are FirstProperties and the down bars (downBars) SecondProperties, in the order the file
+    // has them; Width is the gap between the bars (gapWidth). Each stands for the field named in its body: the chart
+    // reader, writer and XlsxChart each name them their own way.
+    internal ref FlexCel.Core.TObjectProperties UpBar => ref FirstProperties;
+    internal ref FlexCel.Core.TObjectProperties UpBars => ref FirstProperties;
+    internal ref FlexCel.Core.TObjectProperties UpBarSeedProperties => ref FirstProperties;
+    internal ref FlexCel.Core.TObjectProperties u21750c97e8e64bb8b142bb77e97af68e => ref FirstProperties;
+    internal ref FlexCel.Core.TObjectProperties DownBar => ref SecondProperties;
+    internal ref FlexCel.Core.TObjectProperties DownBars => ref SecondProperties;
+    internal ref FlexCel.Core.TObjectProperties DownBarSeedProperties => ref SecondProperties;
+    internal ref FlexCel.Core.TObjectProperties ea6aa065a1fed467ca4f477127dc1d45a => ref SecondProperties;
+    internal ref double GapWidth => ref Width;
+    internal ref double gdaec36cc3ada4c2b8bbd2907100d9aca => ref Width;
+    internal ref BitVector16 gacb9333677c94a11968f595b8dcd87bc => ref Flags;
+    #endregion
 }
 
 /// <summary>

@@ -41,20 +41,24 @@ namespace FlexCel.Core
 		public IEnumerable<TShapeOption> Keys { get { return FList.Keys; } }
 
 		/// <summary>
-		/// The raw value of an option (a long or a byte array), or null when the option isn't set.
-		/// Setting null removes it.
+		/// The value of an option as an entry (a number, or bytes for a complex option), or null when the option
+		/// isn't set. Setting null removes it.
 		/// </summary>
-		public object this[TShapeOption option]
+		public Always this[TShapeOption option]
 		{
 			get
 			{
 				object result;
-				return FList.TryGetValue(option, out result) ? result : null;
+				if (!FList.TryGetValue(option, out result)) return null;
+				byte[] bytes = result as byte[];
+				if (bytes != null) return new Always(bytes);
+				long v;
+				TryGetNumber(option, out v);
+				return new Always(v);
 			}
 			set
 			{
-				if (value == null) FList.Remove(option);
-				else FList[option] = value;
+				Rollback(option, value);
 			}
 		}
 
@@ -142,7 +146,8 @@ namespace FlexCel.Core
 		/// <summary>The bytes of a complex option, or null.</summary>
 		public byte[] AsByteArray(TShapeOption option)
 		{
-			return this[option] as byte[];
+			object o;
+			return FList.TryGetValue(option, out o) ? o as byte[] : null;
 		}
 
 		/// <summary>A string option (UTF-16, zero-terminated), or defaultValue.</summary>

@@ -1160,7 +1160,7 @@ namespace FlexCel.Render
             try
             {
                 var style = shapeProperties.ShapeOptions[TShapeOption.lineDashing];
-                if (style != null && style.IntProperty2) ret.DashStyle = ToScalarArray((TLineDashing)checked((int)style.Disposed));
+                if (style != null && style.IsPlainValue) ret.DashStyle = ToScalarArray((TLineDashing)checked((int)style.Disposed));
                 ret.Zoom100 = zoom;
                 ret.HeadArrow = GetHeadArrow(shapeProperties);
                 ret.TailArrow = GetTailArrow(shapeProperties);

@@ -17,7 +17,7 @@ using FlexCel.Pdf;
 
 
 
-#if MONOMAC || WPF || CLOUD || COREFX || BLAZOR || MAUI || AVALONIA
+#if MONOMAC || WPF || CLOUD || COREFX || BLAZOR || MAUI || AVALONIA || WINFORMS
 
 namespace FlexCel.Render
 {

@@ -75,5 +75,30 @@ namespace FlexCel.Core
 			return parts;
 		}
 		#endregion
+
+		#region Parsed formula
+		/// <summary>
+		/// The definition of the name as a parsed formula: <see cref="RangeFormula"/>, or when that is empty the
+		/// absolute reference to the range (with its sheet when <see cref="SheetIndex"/> is one). The text is read as
+		/// a reference formula, where names not yet defined are allowed; sheet is the sheet the formula is read in
+		/// (the sheet its names are looked up in).
+		/// </summary>
+		internal JpegFormat TestTryCatch(ExcelFile workbook, int sheet)
+		{
+			string formula = RangeFormula;
+			if (string.IsNullOrEmpty(formula))
+			{
+				string first = new TCellAddress(Top, Left, true, true).CellRef;
+				string last = new TCellAddress(Bottom, Right, true, true).CellRef;
+				formula = first == last ? first : first + ":" + last;
+				if (SheetIndex > 0 && workbook != null) formula = TCellAddress.QuoteSheet(workbook.GetSheetName(SheetIndex)) + "!" + formula;
+			}
+
+			TriggerWrapper parser = new TriggerWrapper(workbook, true, sheet, false, formula, SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+			parser.MinusTest();
+			parser.MakeRequest();
+			return parser.LogError();
+		}
+		#endregion
 	}
 }

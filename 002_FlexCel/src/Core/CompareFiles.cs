@@ -36,17 +36,6 @@ namespace FlexCel.Core
 			}
 		}
 	}
-	internal sealed class IdMap2 : System.Collections.Generic.List<THtmlTag>
-	{
-		internal bool Label4;
-
-		internal bool Details;
-
-		internal THtmlTag[] TestObject()
-		{
-			return ToArray();
-		}
-	}
 	static class CompareFiles
 	{
 		/// <summary>
@@ -356,13 +345,13 @@ namespace FlexCel.Core
 
 		private static void NameChange(ExcelFile CanRedo, ByteConstant RevertToSelf, TTokenStructuredReference UserInfo)
 		{
-			TracePage tracePage;
-			tracePage = default(TracePage);
-			tracePage.CommandText = UserInfo.FirstColumn;
-			tracePage.ReuseSlot = UserInfo.LastColumn;
-			tracePage.EXPLICIT = UserInfo.Sections;
-			tracePage.Factories = UserInfo.SpaceAfterComma;
-			tracePage.DbResult = UserInfo.SpaceAfterBrackets;
+			ModulusRing tracePage;
+			tracePage = default(ModulusRing);
+			tracePage.ComImport = UserInfo.FirstColumn;
+			tracePage.KeyMap = UserInfo.LastColumn;
+			tracePage.StringEqual = UserInfo.Sections;
+			tracePage.AssetLinks = UserInfo.SpaceAfterComma;
+			tracePage.FalseBlock = UserInfo.SpaceAfterBrackets;
 			ExcelFile excelFile = CanRedo;
 			int num = -1;
 			// Without a workbook name the structured reference points into the current file with

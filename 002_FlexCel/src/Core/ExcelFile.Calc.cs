@@ -61,6 +61,18 @@ namespace FlexCel.Core
 		/// when it can't be referenced.
 		/// </summary>
 		internal abstract int OpenMaster(int externSheetIndex, string name);
+
+		/// <summary>
+		/// The extern sheet index of a 3D reference to sheet1 (to sheet1:sheet2 when sheet2 is another sheet), in this
+		/// workbook when externalBook is empty, else in that book; adding it when missing, -1 when it can't be referenced.
+		/// </summary>
+		internal int WriteIntPtr(string externalBook, string sheet1, string sheet2)
+		{
+			string sheets = sheet1;
+			if (!string.IsNullOrEmpty(sheet2) && !string.Equals(sheet1, sheet2, System.StringComparison.Ordinal)) sheets = sheet1 + ":" + sheet2;
+			if (string.IsNullOrEmpty(externalBook)) return LinkedResource(sheets, false, true, true);
+			return FiltersTest("[" + externalBook + "]" + sheets, false, false, true, true, false, out _, out _);
+		}
 		#endregion
 		/// <summary>
 		/// The positions that lookups (MATCH, VLOOKUP, ...) found in each range during one recalculation; the

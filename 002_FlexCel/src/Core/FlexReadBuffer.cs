@@ -217,7 +217,7 @@ namespace FlexCel.Core
                     string FileName = "";
                     // FileName stays empty unless LineEnding points at an external reference.
                     if (StructuredReference.LineEnding >= 0) NonceLength.OptimizePng(StructuredReference.LineEnding, out _, out FileName, out _, out _);
-                    return new TTokenStructuredReference(FileName, StructuredReference.ToolItem, StructuredReference.MappedId.EXPLICIT, StructuredReference.MappedId.CommandText, StructuredReference.MappedId.ReuseSlot, StructuredReference.MappedId.Factories, StructuredReference.MappedId.DbResult);
+                    return new TTokenStructuredReference(FileName, StructuredReference.ToolItem, StructuredReference.MappedId.StringEqual, StructuredReference.MappedId.ComImport, StructuredReference.MappedId.KeyMap, StructuredReference.MappedId.AssetLinks, StructuredReference.MappedId.FalseBlock);
                 case TracedNode.Cached:
                 case TracedNode.ResultEmitter:
                     var ParameterReference = (NormHiLoKey)OriginalItems;

@@ -2,6 +2,7 @@
 using System;
 using FlexCel.Core;
 using FlexCel.Render;
+using BlockSym32 = FlexCel.Core.BlockSym32;
 using System.Drawing;
 
 namespace FlexCel.XlsAdapter
@@ -380,10 +381,10 @@ namespace FlexCel.XlsAdapter
 					ObjectToString(bubbleOptions, "bubble", "TScatterChartOptions");
 
 					PintaCanvas bubbleToken = (PintaCanvas)route;
-					bubbleToken.GetPopularThemes = bubbleOptions.ChangeColorsOnEachSeries;
-					bubbleToken.originDependencies = bubbleOptions.BubblePercentRatio / 100d;
-					bubbleToken.encoding = bubbleOptions.ShowNegativeBubbles;
-					bubbleToken.dispose = (bubbleOptions.BubbleSizeType == TBubbleSizeType.BubbleSizeIsArea ? AnyPattern.GetResource : AnyPattern.SearchOrder);
+					bubbleToken.VaryColors = bubbleOptions.ChangeColorsOnEachSeries;
+					bubbleToken.Scale = bubbleOptions.BubblePercentRatio / 100d;
+					bubbleToken.ShowNegative = bubbleOptions.ShowNegativeBubbles;
+					bubbleToken.SizeRepresents = (bubbleOptions.BubbleSizeType == TBubbleSizeType.BubbleSizeIsArea ? AnyPattern.Area : AnyPattern.Width);
 					break;
 			}
 		}
@@ -506,7 +507,7 @@ namespace FlexCel.XlsAdapter
 		/// Automatic layout only clears the manual rectangle and keeps the container. Manual layout
 		/// always replaces the container with a new one, dropping any earlier settings in it.
 		/// </summary>
-		internal static void WaitForPause(TChartRelativeRectangle provideError, bool isAutomatic, ref Redirectable data95, InvertIfAction? aspect3)
+		internal static void WaitForPause(TChartRelativeRectangle provideError, bool isAutomatic, ref Redirectable data95, InvertIfAction? aspect3 = null)
 		{
 			if (isAutomatic)
 			{

@@ -29,26 +29,26 @@ internal abstract class EscalateDialog
 				FlexCel.Core.IsTypeFunction t1 = source.ExecuteHandler();
 				switch (t1.CacheManager)
 				{
-					case TracedNode.ContextMock: PlusEq((FlexCel.Core.WeatherInfo)t1); break;
-					case TracedNode.DotNet4List:
+					case FlexCel.Core.TracedNode.ContextMock: PlusEq((FlexCel.Core.WeatherInfo)t1); break;
+					case FlexCel.Core.TracedNode.DotNet4List:
 						FlexCel.Core.MockDbFactory ptgStr = t1 as FlexCel.Core.MockDbFactory;
 						if (ptgStr != null) GenerateDocker(ptgStr);
 						break;
-					case TracedNode.ColonRole: GetRelease((FlexCel.Core.NullableValues)t1); break;
-					case TracedNode.HashCodeMethod:
-					case TracedNode.Epochs:
-					case TracedNode.CharSetAuto: ToDictionary((FlexCel.Core.PropertyGetter)t1, reverse); break;
-					case TracedNode.Newest:
-					case TracedNode.ColorConverter:
-					case TracedNode.Language: AskListType((FlexCel.Core.JsonSerializer)t1, reverse); break;
-					case TracedNode.Start: TestInstances(source, (FlexCel.Core.SspiPackage)t1, reverse); break;
-					case TracedNode.JobsToDelete: Substitute6((FlexCel.Core.Authorize)t1); break;
-					case TracedNode.SkillRouter:
-					case TracedNode.VisualColumn: bool minus; LocalListener(t1, out minus); ToDictionary((NoopPublisher)t1, minus); break;
-					case TracedNode.FailedAttempt:
-					case TracedNode.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((FlexCel.Core.TheBuildMethod)t1, minus2); break;
-					case TracedNode.Func:
-                    case TracedNode.ReadAsString:
+					case FlexCel.Core.TracedNode.ColonRole: GetRelease((FlexCel.Core.NullableValues)t1); break;
+					case FlexCel.Core.TracedNode.HashCodeMethod:
+					case FlexCel.Core.TracedNode.Epochs:
+					case FlexCel.Core.TracedNode.CharSetAuto: ToDictionary((FlexCel.Core.PropertyGetter)t1, reverse); break;
+					case FlexCel.Core.TracedNode.Newest:
+					case FlexCel.Core.TracedNode.ColorConverter:
+					case FlexCel.Core.TracedNode.Language: AskListType((FlexCel.Core.JsonSerializer)t1, reverse); break;
+					case FlexCel.Core.TracedNode.Start: TestInstances(source, (FlexCel.Core.SspiPackage)t1, reverse); break;
+					case FlexCel.Core.TracedNode.JobsToDelete: Substitute6((FlexCel.Core.Authorize)t1); break;
+					case FlexCel.Core.TracedNode.SkillRouter:
+					case FlexCel.Core.TracedNode.VisualColumn: bool minus; LocalListener(t1, out minus); ToDictionary((NoopPublisher)t1, minus); break;
+					case FlexCel.Core.TracedNode.FailedAttempt:
+					case FlexCel.Core.TracedNode.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((FlexCel.Core.TheBuildMethod)t1, minus2); break;
+					case FlexCel.Core.TracedNode.Func:
+                    case FlexCel.Core.TracedNode.ReadAsString:
 						FlexCel.Core.SpecialMessage avt = t1 as FlexCel.Core.SpecialMessage;
 						if (avt != null)
 						{
@@ -58,7 +58,7 @@ internal abstract class EscalateDialog
 							if (tuple.Height) isBinOpFunction.NameTracker.EvaluateAsInt(tuple.IsEventBus, -1, true);
 						}
 						break;
-					case TracedNode.ProtocolOn: StartNewNode((FlexCel.Core.AsyncAction)t1); break;
+					case FlexCel.Core.TracedNode.ProtocolOn: StartNewNode((FlexCel.Core.AsyncAction)t1); break;
 				}
 			}
 		}

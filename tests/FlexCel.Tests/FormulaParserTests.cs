@@ -83,5 +83,19 @@ namespace FlexCel.Tests
 			Assert.ThrowsAny<FlexCelException>(() => Parse("=(1+2"));
 			Assert.ThrowsAny<FlexCelException>(() => Parse("1+2"));
 		}
+
+		[Fact]
+		public void ReadsTheDefinitionOfANameAsAReferenceFormula()
+		{
+			// A name's definition is read without its "=" and keeps references as references (ptgArea 0x25, ptgRef
+			// 0x24, a list of areas joined by ptgUnion 0x10); a name with no formula is its own range.
+			MethodInfo definition = typeof(TXlsNamedRange).GetMethod("TestTryCatch", Any);
+			var list = new TXlsNamedRange("Print_Titles", 1, 1, "$1:$2,$A$1");
+			var tokens = ((IEnumerable)definition.Invoke(list, new object[] { null, 1 })).Cast<object>();
+			Assert.Equal(new byte[] { 0x25, 0x24, 0x10 }, tokens.Select(Id).ToArray());
+			var range = new TXlsNamedRange("Area", 0, 0, 2, 1, 5, 3, 0);
+			tokens = ((IEnumerable)definition.Invoke(range, new object[] { null, 0 })).Cast<object>();
+			Assert.Equal(new byte[] { 0x25 }, tokens.Select(Id).ToArray());
+		}
 	}
 }

@@ -64,7 +64,7 @@ internal struct MvxStoreSetup
     {
         string guid = ClearData(ref xLinkId);
         if (tdrawingrichstring is null || tdrawingrichstring.ParagraphCount == 0 || tdrawingrichstring.Paragraph(0).TextRunCount == 0)
-            return new TDrawingRichString(new TDrawingTextParagraph(new TDrawingTextRun[] { TDrawingTextRun.CreateField("TxLink", guid, "", TDrawingTextProperties.Empty) }, TDrawingParagraphProperties.Empty, TDrawingTextProperties.Empty));
+            return new TDrawingRichString(new TDrawingTextParagraph[] { new TDrawingTextParagraph(new TDrawingTextRun[] { TDrawingTextRun.CreateField("TxLink", guid, "", TDrawingTextProperties.Empty) }, TDrawingParagraphProperties.Empty, TDrawingTextProperties.Empty) });
         return tdrawingrichstring.ReplaceParagraph(0, tdrawingrichstring.Paragraph(0).ReplaceRun(0, TDrawingTextRun.CreateField("TxLink", guid, tdrawingrichstring.Paragraph(0).Runs[0].Text, tdrawingrichstring.Paragraph(0).Runs[0].TextProperties)));
     }
 

@@ -24,6 +24,19 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal readonly bool IsEmbedded;
 
+        private SparkleGit FImproved;
+        private BecomeShutdown FUsedTypes;
+        private InnerDest FLoopWhile;
+        private HostMetaProxy FMonitoringBus;
+        private JoinClause FPrefixElement;
+        private MyObject FCaret;
+
+        /// <summary>
+        /// The value of the chart's units record (the signed 16-bit number at its start), as the
+        /// sheet loader read it.
+        /// </summary>
+        internal int ReadDuration;
+
         #region Constructors
         /// <summary>
         /// An empty chart, whose records are read or handed over by the caller.
@@ -121,6 +134,80 @@ namespace FlexCel.XlsAdapter
         internal override long SetupContent(int hostKey, TXlsCellRange convertGuid, CV_real recordAndFormatting, bool preserveFile)
         {
             return ApplyTo(recordAndFormatting, preserveFile);
+        }
+        #endregion
+
+        #region Chart sheet records
+        /// <summary>
+        /// Keeps a record that the sheet loader hands to the chart with its records, after those
+        /// read so far, so the chart is written back with it in file order.
+        /// </summary>
+        private void KeepRecord(XshdColor record)
+        {
+            if (record != null) TokenMissing.SetupExpression.Teardown(record);
+        }
+
+        /// <summary>
+        /// The palette record of the chart sheet; setting it keeps it with the chart's records.
+        /// </summary>
+        internal SparkleGit Improved
+        {
+            get { return FImproved; }
+            set { FImproved = value; KeepRecord(value); }
+        }
+
+        /// <summary>
+        /// The chart colors record of the chart sheet; setting it keeps it with the chart's records.
+        /// </summary>
+        internal BecomeShutdown UsedTypes
+        {
+            get { return FUsedTypes; }
+            set { FUsedTypes = value; KeepRecord(value); }
+        }
+
+        /// <summary>
+        /// A future record (id 0x850) of the chart sheet; setting it keeps it with the chart's records.
+        /// </summary>
+        internal InnerDest LoopWhile
+        {
+            get { return FLoopWhile; }
+            set { FLoopWhile = value; KeepRecord(value); }
+        }
+
+        /// <summary>
+        /// A future record (id 0x858) of the chart sheet; setting it keeps it with the chart's records.
+        /// </summary>
+        internal HostMetaProxy MonitoringBus
+        {
+            get { return FMonitoringBus; }
+            set { FMonitoringBus = value; KeepRecord(value); }
+        }
+
+        /// <summary>
+        /// A future record (id 0x859) of the chart sheet; setting it keeps it with the chart's records.
+        /// </summary>
+        internal JoinClause PrefixElement
+        {
+            get { return FPrefixElement; }
+            set { FPrefixElement = value; KeepRecord(value); }
+        }
+
+        /// <summary>
+        /// A record (id 0x1048) of the chart sheet; setting it keeps it with the chart's records.
+        /// </summary>
+        internal MyObject Caret
+        {
+            get { return FCaret; }
+            set { FCaret = value; KeepRecord(value); }
+        }
+
+        /// <summary>
+        /// The list that the chart's future format records (ids 0x89D and 0x89E) are added to: the
+        /// chart's own record list, so they are written back in file order.
+        /// </summary>
+        internal NewFolding InlineKeyword
+        {
+            get { return TokenMissing.SetupExpression; }
         }
         #endregion
 

@@ -40,6 +40,18 @@ namespace FlexCel.XlsAdapter
         internal Issue101 hintsWriter => UsersCollection;
         internal Issue101 ff234a0a8960844ab85c4c3665d10e35a => UsersCollection;
 
+        /// <summary>
+        /// The record cache of the drawing group, whose picture store (FIsAliased) the xlsx writer
+        /// sorts before it looks pictures up.
+        /// </summary>
+        internal Issue101 Container => UsersCollection;
+
+        /// <summary>
+        /// The picture store of the drawing group, or null when it has none; the workbook counts
+        /// its pictures (ImageCount).
+        /// </summary>
+        internal EditingMode Images => ListBuffer;
+
         internal void Reset()
         {
             fUsersBin = null;
@@ -108,6 +120,15 @@ namespace FlexCel.XlsAdapter
 
                 NullTarget.GetVarNames(xls, fUsersBin, ref np, ref ii, ContainsUsersInfo, pseudoRead, criterialIndex, fVariableImport, se);
             }
+        }
+
+        /// <summary>
+        /// Loads the drawing group from the record the sheet loader read and the continuation
+        /// records that follow it; see Setup.
+        /// </summary>
+        internal void WriteTo(ExcelFile xls, FakeTableIndex loader, LeafIndex record, bool pseudoRead)
+        {
+            Setup(xls, loader, record, pseudoRead);
         }
 
         internal EditingMode ListBuffer

@@ -80,6 +80,16 @@ internal class EditingMode : ImplicitCast
         base.TestAddGet(fixedFiles, fakeDnsRequestOutcome, allCommands);
     }
 
+    /// <summary>
+    /// The pictures of the store, the list that is sorted by picture hash to look pictures up.
+    /// </summary>
+    internal InfoNode Shapes => CommandCaches;
+
+    /// <summary>
+    /// The number of pictures in the store.
+    /// </summary>
+    internal int ImageCount => BlipCount;
+
     public int BlipCount
     {
         get

@@ -85,6 +85,15 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		/// <summary>
+		/// The header under the names the drawing reader (NullTarget) reads it by: the 8 bytes
+		/// (Buffer), the record version, the low 4 bits of Pre, which are 0xF for a container
+		/// (Version), and the record type (RecordId).
+		/// </summary>
+		internal byte[] Buffer { get { return Data; } }
+		internal int Version { get { return Pre & 0xF; } }
+		internal int RecordId { get { return Id; } }
+
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal byte[] p6c19112714574adfb2f52980d8e97a70 { get { return Data; } }

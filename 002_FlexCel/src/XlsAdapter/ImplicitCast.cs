@@ -181,5 +181,17 @@ namespace FlexCel.XlsAdapter
 				return p;
 			}
 		}
+
+		/// <summary>
+		/// The records this container holds, under the name the drawing reader (NullTarget) fills
+		/// them by.
+		/// </summary>
+		internal InfoNode Children => CommandCaches;
+
+		/// <summary>
+		/// The last record this container holds, the one the drawing reader is filling; see
+		/// LastCache.
+		/// </summary>
+		internal ColorPoint LastChild => LastCache;
 	}
 }

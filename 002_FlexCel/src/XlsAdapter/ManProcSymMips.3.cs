@@ -256,13 +256,9 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Builds an empty drawing container from scratch: all per-sheet collections are reset,
-        /// then the records are nested in a fixed order, first a root record with a time record,
-        /// then a Payment group, then a first IfExpr holding a PdbFunction and a first shape
-        /// record. One BundlePipeline header is reused, so every field must be set again before
-        /// each record is built.
+        /// Resets all per-sheet collections of the drawing, before its records are made or read.
         /// </summary>
-        private void Substitute9()
+        private void ClearLists()
         {
             RefType.ImportLess = 0;
             RefType.ListParent = null;
@@ -274,6 +270,18 @@ namespace FlexCel.XlsAdapter
             RefType.CharsUsed = new LogReader();
             RefType.IsEnumerated = new FindByTask();
             RefType.FixedText = new VNodeFSM();
+        }
+
+        /// <summary>
+        /// Builds an empty drawing container from scratch: all per-sheet collections are reset,
+        /// then the records are nested in a fixed order, first a root record with a time record,
+        /// then a Payment group, then a first IfExpr holding a PdbFunction and a first shape
+        /// record. One BundlePipeline header is reused, so every field must be set again before
+        /// each record is built.
+        /// </summary>
+        private void Substitute9()
+        {
+            ClearLists();
             BundlePipeline timePassed = new BundlePipeline();
             timePassed.LongNumbers = 15;
             timePassed.StackToken = 61442;

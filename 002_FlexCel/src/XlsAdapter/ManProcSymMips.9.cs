@@ -1,0 +1,118 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal partial class ManProcSymMips
+    {
+        #region Records in the file
+        /// <summary>
+        /// The id of the record that holds a sheet's drawing records (MSODRAWING).
+        /// </summary>
+        private const int SheetDrawingRecordId = 0x00EC;
+
+        /// <summary>
+        /// The id of the record that holds the drawing records of the header and footer images
+        /// (HFPicture); its data starts after a 14-byte header.
+        /// </summary>
+        private const int HeaderDrawingRecordId = 0x0866;
+
+        /// <summary>
+        /// The id of the record that continues a sheet's drawing record past its size limit.
+        /// </summary>
+        private const int ContinueRecordId = 0x003C;
+
+        /// <summary>
+        /// The workbook of this drawing, which sizes the object and text records kept after the
+        /// client data records. Not owned by this drawing.
+        /// </summary>
+        [Borrower]
+        internal ExcelFile Workbook;
+
+        /// <summary>
+        /// True for the drawing of the header and footer images, which is kept in HFPicture
+        /// records with a header of their own.
+        /// </summary>
+        private bool IsHeaderDrawing
+        {
+            get { return DataReader != null && DataReader.ContainsUsersInfo; }
+        }
+
+        /// <summary>
+        /// The bytes that the drawing's record starts with before the drawing records: none for a
+        /// sheet drawing, and for the header drawing the HFPicture header with the record id and
+        /// the flag that tells a drawing from a drawing group (bit 0, set).
+        /// </summary>
+        private byte[] RecordHeader()
+        {
+            if (!IsHeaderDrawing) return new byte[0];
+            byte[] result = new byte[14];
+            result[0] = (byte)(HeaderDrawingRecordId & 0xFF);
+            result[1] = (byte)(HeaderDrawingRecordId >> 8);
+            result[12] = 1;
+            return result;
+        }
+
+        /// <summary>
+        /// Reads a drawing record of the sheet (or of its header and footer images) that the sheet
+        /// loader found. The first record starts the drawing with its outer container; each next
+        /// one (the records after an object's data) goes on filling the records not yet complete.
+        /// A record after the drawing is complete makes the file invalid.
+        /// </summary>
+        internal void CreateDataDto(FakeTableIndex loader, IndexOrder globals, MemberProps record, bool isChart)
+        {
+            Workbook = globals.FileFormatVersion;
+            LinearBase data = record;
+            int pos = record.OriginalAsset == HeaderDrawingRecordId ? 14 : 0;
+
+            if (StackBefore == null)
+            {
+                ClearLists();
+                BundlePipeline header = new BundlePipeline();
+                DatabaseSetup.OnLeave1(ref data, ref pos, header.Buffer);
+                StackBefore = new ImplicitCast(header, DataReader.Globals, RefType, null);
+            }
+            else if (StackBefore.AddMatcher())
+            {
+                XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+            }
+
+            NullTarget.GetVarNames(Workbook, StackBefore, ref data, ref pos, IsHeaderDrawing, isChart, loader, DataReader.Globals, RefType);
+        }
+
+        /// <summary>
+        /// Writes the drawing: its records in drawing records (continued when one gets full), with
+        /// the data of each object in its own record after the client data record. A drawing with
+        /// no records writes nothing.
+        /// </summary>
+        internal void GetAllValues(LeafAlias writer, MvxApplicable data)
+        {
+            if (StackBefore == null) return;
+            ExcelFile xls = data.EndXPos.j2fc0bd72a39d445cadbb482d1a665a2e;
+            byte[] recordHeader = RecordHeader();
+            DummyTool tool = new DummyTool(writer.yb6f990049d2e49088d77bc784cedeed5, recordHeader);
+
+            int position = 0;
+            int size = recordHeader.Length;
+            int recordId = IsHeaderDrawing ? HeaderDrawingRecordId : SheetDrawingRecordId;
+            StackBefore.RunImmortal(xls, ref position, ref size, ref recordId, tool, IsHeaderDrawing ? HeaderDrawingRecordId : ContinueRecordId, recordHeader.Length);
+            tool.OpenAssembly(0, position);
+
+            StackBefore.TestAddGet(writer, data, tool);
+        }
+
+        /// <summary>
+        /// The number of bytes GetAllValues writes: the same layout, only measured.
+        /// </summary>
+        internal long IsNullableInt()
+        {
+            if (StackBefore == null) return 0;
+            int headerLength = RecordHeader().Length;
+            int position = 0;
+            int size = headerLength;
+            int recordId = IsHeaderDrawing ? HeaderDrawingRecordId : SheetDrawingRecordId;
+            StackBefore.RunImmortal(Workbook, ref position, ref size, ref recordId, null, IsHeaderDrawing ? HeaderDrawingRecordId : ContinueRecordId, headerLength);
+            return size;
+        }
+        #endregion
+    }
+}

@@ -114,5 +114,19 @@ namespace FlexCel.XlsAdapter
             return size;
         }
         #endregion
+
+        #region Pictures of older files
+        /// <summary>
+        /// Adds a picture that the sheet loader read from the picture record of an older file,
+        /// placed at anchor on the sheet; see AddDocument, which it is added with, on the workbook
+        /// of this drawing.
+        /// </summary>
+        internal void AddIssue(TClientAnchor anchor, byte[] data, TXlsImgType imageType, TBaseImageProperties properties, bool isHeaderFooter, string shapeName, PersistentList sheet, int firstRow, ImplicitCast parent, bool addToPictureList, ResponseTypes chartType, TJpegOrientation orientation, TSVGBlip svgData)
+        {
+            TImageProperties imageProperties = properties as TImageProperties;
+            if (imageProperties != null && anchor != null) imageProperties.Anchor = anchor;
+            AddDocument(Workbook, data, imageType, properties, isHeaderFooter, shapeName, sheet, firstRow, parent, addToPictureList, chartType, orientation, svgData);
+        }
+        #endregion
     }
 }

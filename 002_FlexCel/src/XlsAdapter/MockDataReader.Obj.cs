@@ -808,6 +808,15 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The formula of the macro the object runs, under the name the drawing reads it by for
+		/// the workbook (ManProcSymMips.ReadArray); see ChangeType.
+		/// </summary>
+		internal string AddTime(ExceptionData cells)
+		{
+			return ChangeType(cells);
+		}
+
+		/// <summary>
 		/// Sets the macro the object runs; null removes it.
 		/// </summary>
 		internal void BeginReply(JpegFormat macro)

@@ -111,6 +111,12 @@ namespace FlexCel.XlsAdapter
 		/// The extra data (such as a slicer's) that the object keeps with its record, or null.
 		/// </summary>
 		internal AttributedNode FolderOpen;
+
+		/// <summary>
+		/// The chart of an embedded chart object, written after the object record; null for other
+		/// objects.
+		/// </summary>
+		private NewLineFinder FChart;
 		#endregion
 
 		#region Constructors
@@ -424,6 +430,26 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// A new embedded chart object that holds chart, with the flags of props; autoLayout lets the
+		/// application choose its fill and line.
+		/// </summary>
+		internal static MockDataReader TestRed(ref int lastId, NewLineFinder chart, TObjectProperties props, bool autoLayout)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.Chart, props);
+			result.SetAutoLayout(autoLayout);
+			result.FChart = chart;
+			return result;
+		}
+
+		/// <summary>
+		/// The chart of an embedded chart object; null for any other object.
+		/// </summary>
+		internal override NewLineFinder RenderChildren()
+		{
+			return FChart;
+		}
+
+		/// <summary>
 		/// The drop-down arrow of an autofilter: a combo box that the application makes itself.
 		/// </summary>
 		internal static MockDataReader GoToFile1(ref int lastId)
@@ -583,6 +609,8 @@ namespace FlexCel.XlsAdapter
 				writer.MakeVariable(checked((ushort)cont.OriginalAsset), checked((ushort)len));
 				if (len > 0) writer.CreatePush(cont.StateField, len);
 			}
+
+			if (FChart != null) FChart.Setting(writer, saveData);
 		}
 
 		internal override long IsCompatible(ExcelFile xls)
@@ -592,6 +620,8 @@ namespace FlexCel.XlsAdapter
 			{
 				result += 4 + (cont.StateField == null ? 0 : cont.StateField.Length);
 			}
+			// A chart is always sized whole: NewLineFinder.ApplyTo uses neither argument.
+			if (FChart != null) result += FChart.ApplyTo(null, false);
 			return result;
 		}
 
@@ -606,6 +636,7 @@ namespace FlexCel.XlsAdapter
 			ExecutionDelay = null;
 			FolderOpen = null;
 			VnodeProcess = null;
+			FChart = null;
 		}
 
 		internal override FuncLogManager CanConvertTo()
@@ -629,6 +660,12 @@ namespace FlexCel.XlsAdapter
 			result.ProgId = ProgId;
 			result.ExecutionDelay = ExecutionDelay;
 			result.FolderOpen = FolderOpen;
+			if (FChart != null)
+			{
+				// The copy gets its own chart, with a copy of the chart records made for the workbook
+				// it goes to.
+				result.FChart = new NewLineFinder(workbook.ScssOption, true, FChart.TokenMissing.TestInc(workbook, null), Guid.NewGuid());
+			}
 			return result;
 		}
 		#endregion

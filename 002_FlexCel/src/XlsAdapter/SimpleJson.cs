@@ -386,10 +386,10 @@ namespace FlexCel.XlsAdapter
 		/// Reports the resolved ARGB to the optional collector, then marks indexed colors in
 		/// colorsUsed. Indexes outside the array are ignored.
 		/// </summary>
-		private static void CleanDB(bool[] colorsUsed, TExcelColor aColor, TakeClause internalCellConvention, IFlexCelPalette des)
+		private static void CleanDB(bool[] colorsUsed, TExcelColor aColor, BsonChunkPool internalCellConvention, IFlexCelPalette des)
 		{
 			if (internalCellConvention != null) 
-				internalCellConvention.AnalyzeNode(aColor.ToColor(des).ToArgb(), aColor.ColorType == TColorType.Indexed);
+				internalCellConvention.ParseTopLevel(aColor.ToColor(des).ToArgb(), aColor.ColorType == TColorType.Indexed);
 
 			if (aColor.ColorType != TColorType.Indexed) return;
 			int colorIndex = aColor.Index;
@@ -400,7 +400,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Borders whose style is None do not count as using their color.
 		/// </summary>
-		private static void ReadFixedArg(bool[] colorsUsed, TFlxOneBorder border, TakeClause internalCellConvention, IFlexCelPalette des)
+		private static void ReadFixedArg(bool[] colorsUsed, TFlxOneBorder border, BsonChunkPool internalCellConvention, IFlexCelPalette des)
 		{
 
 			if (border.Style != TFlxBorderStyle.None)
@@ -410,7 +410,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 	
-		internal void IntLength(bool[] colorsUsed, PolyFillType fonts, ULongConstant borders, ReturnStrings dataFormats, TakeClause internalCellConvention, IFlexCelPalette des)
+		internal void IntLength(bool[] colorsUsed, PolyFillType fonts, ULongConstant borders, ReturnStrings dataFormats, BsonChunkPool internalCellConvention, IFlexCelPalette des)
 		{
 			TFlxBorders tempBorders = borders[borderIndex];
 	

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// group each one is shown in. The outline styles (1 and 2) come in seven levels, named
 	/// RowLevel_1 to RowLevel_7 and ColLevel_1 to ColLevel_7 for levels 0 to 6.
 	/// </summary>
-	internal static class UnCheckedExpr
+	internal static partial class UnCheckedExpr
 	{
 		#region Names
 		private const int RowLevelStyle = 1;

@@ -17,12 +17,12 @@ namespace FlexCel.XlsAdapter
 
 
         #region Sheets
-        private readonly Dictionary<CompileAsset, CheckedExpr> CharSetUnicode;
+        private readonly Dictionary<DefaultMaker, CheckedExpr> CharSetUnicode;
         #endregion
 
         public ScriptFixture()
         {
-            CharSetUnicode = new Dictionary<CompileAsset, CheckedExpr>();
+            CharSetUnicode = new Dictionary<DefaultMaker, CheckedExpr>();
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
             for (int r = range.Top; r <= range.Bottom; r++)
                 for (int c = range.Left; c <= range.Right; c++)
                     if (r != range.Top || c != range.Left)
-                        CharSetUnicode.Add(new CompileAsset(r, c), value);
+                        CharSetUnicode.Add(new DefaultMaker(r, c), value);
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
         public CheckedExpr WaitForCopy(int row, int col)
         {
             CheckedExpr xfe;
-            if (!CharSetUnicode.TryGetValue(new CompileAsset(row, col), out xfe)) return null;
+            if (!CharSetUnicode.TryGetValue(new DefaultMaker(row, col), out xfe)) return null;
             return xfe;
         }
 

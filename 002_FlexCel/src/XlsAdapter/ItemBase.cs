@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
             if (richString == null || richString.Length == 0) return 0;
             SimpleJson xf = Globals.dc45fc9404ed840e7bb40a2f77f20f000[ixfe];
 
-            double dr = xf.z7613793f598c44c08aafe6bded6f22f1;
+            int dr = xf.z7613793f598c44c08aafe6bded6f22f1;
             bool hr;
             double topAngle = Model2.AssertLess(dr, out hr, xls.SheetIsRightToLeft);
             TUIFont defFont = Renderer.ReaderSettings.OpenIfClosed(Fonts[ixfe], 1);

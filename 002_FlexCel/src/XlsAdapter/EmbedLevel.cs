@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
                 runs[i].FontIndex = LeafMFunc.FindMethodInfo(buffer, 0);
             }
 
-            return new TRichString(reader.OperatorsMask, runs, context.s82edcb2bb3fe4a6496ab85f4dbdf0877.j2fc0bd72a39d445cadbb482d1a665a2e);
+            return new TRichString(reader.OperatorsMask, runs, context.Globals.j2fc0bd72a39d445cadbb482d1a665a2e);
         }
 
         internal override double StartEditing(out TCellType cellType, out TFlxFormulaErrorValue errorValue)

@@ -21,14 +21,14 @@ namespace FlexCel.XlsAdapter
 			DatabaseSetup.OnLeave1(ref tempIt1, ref sourceIndex, headBytes);
 			// One buffer is reused for every entry, so Split1 must take what it needs before the
 			// next read.
-			byte[] data = new byte[CloudPageBlob.EntrySize];
+			byte[] data = new byte[CloudPageBlob.RecordSize];
 
 			for (int i = 0; i < BitConverter.ToUInt16(headBytes, 0); i++)
 			{
 				PackerEncoding d = new PackerEncoding();
 				DatabaseSetup.OnLeave1(ref tempIt1, ref sourceIndex, data);
 				d.Split1(data, false);
-				w.SaveStreamHead(d);
+				w.ClearExpired(d);
 			}			
 		}
 	}

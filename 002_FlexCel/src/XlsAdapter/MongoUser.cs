@@ -155,7 +155,7 @@ internal class MongoUser : LinearBase
     {
         get
         {
-            return new TObjectProperties(AddDirectory());
+            return new TObjectProperties(AddDirectory(), null);
         }
     }
 
@@ -264,12 +264,12 @@ internal class MongoUser : LinearBase
             return null;
 
 
-        // When the name's data begins with 1 its stored reference is used; otherwise the result
-        // refers to the name by its 1-based index.
-        if (FF.Data != null && FF.Data.Length > 1 && FF.Data[0] == 1)
+        // When the low byte of the name's option flags (the first byte of its record) is 1, its
+        // stored reference is used; otherwise the result refers to the name by its 1-based index.
+        if ((FF.OptionFlags & 0xFF) == 1)
             return new ResponseTypes(FF.RefKeywordRole.Reshow());
 
-        return new ResponseTypes(new JpegFormat(new NullableValues(TracedNode.ColonRole, index + 1)));
+        return new ResponseTypes(new JpegFormat(new NullableValues(FlexCel.Core.TracedNode.ColonRole, index + 1)));
 
     }
 
@@ -286,7 +286,7 @@ internal class MongoUser : LinearBase
         byte[] result = new byte[8 + totalLength];
         output.AddAfterStop(result, 8);
 
-        int formulaLength = totalLength - output.ExtraLength;
+        int formulaLength = totalLength - output.TailLength;
         FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, formulaLength);
         FlexCel.Core.LeafMFunc.CreateIdMap(result, 2, formulaLength);
 

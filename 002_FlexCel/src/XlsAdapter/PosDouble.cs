@@ -27,63 +27,63 @@ namespace FlexCel.XlsAdapter
 
       using (MemoryStream OutStream = new MemoryStream())
       {
-        MethodInput Writer = new MethodInput(null, true, false, MockPipelines.AbstractMethod(WriterFlag));
+        DiskIo Writer = new DiskIo(null, true, false, RtlPlugin.ThenOutputIs(WriterFlag));
         // UTF8Encoding(false) emits no byte order mark, so the decoded string does not start with
         // a BOM character.
-        Writer.InitObj1(OutStream, new UTF8Encoding(false));
+        Writer.CompileModule(OutStream, new UTF8Encoding(false));
         WriteConnectionsRoot(Writer, Connections);
-        Writer.ReadEmail();
+        Writer.CheckModifiers();
         // checked throws OverflowException if the stream grows past int.MaxValue bytes, instead of
         // silently truncating the length.
-        return Writer.Servers.GetString(OutStream.ToArray(), 0, checked((int)OutStream.Length));
+        return Writer.a61dc9b3fd8284a6388045e758c819638.GetString(OutStream.ToArray(), 0, checked((int)OutStream.Length));
       }
     }
     #endregion
 
     #region Private Methods
 
-    private void WriteConnectionsRoot(MethodInput Writer, TDataConnections Connections)
+    private void WriteConnectionsRoot(DiskIo Writer, TDataConnections Connections)
     {
-      Writer.CloseAsync("connections", false);
+      Writer.UnboundType("connections", false);
 
       WriteConnectionList(Writer, Connections);
 
-      Writer.PrepareCommand();
+      Writer.GetLocals();
     }
 
 
-    private void WriteConnectionList(MethodInput Writer, TDataConnections Connections)
+    private void WriteConnectionList(DiskIo Writer, TDataConnections Connections)
     {
       for (int i = 0; i < Connections.Count; i++)
       {
-        Writer.OpenScope("connection");
+        Writer.Test1747("connection");
         WriteConnection(Writer, Connections[i]);
-        Writer.Diagnostics();
+        Writer.BothWays();
       }
     }
 
-    private void WriteConnection(MethodInput Writer, TDataConnection Connection)
+    private void WriteConnection(DiskIo Writer, TDataConnection Connection)
     {
-      Writer.HasView("id", Connection.ID, 0L);
-      Writer.CopyTo("sourceFile", Connection.SourceFile);
-      Writer.CopyTo("odcFile", Connection.OdcFile);
-      Writer.PeekReturnsVal("keepAlive", Connection.KeepAlive, false);
-      Writer.HasView("interval", Connection.Interval, 0L);
-      Writer.CopyTo("name", Connection.Name);
-      Writer.CopyTo("description", Connection.Description);
-      Writer.GetMembers("type", (int)Connection.ConnectionType, 0);
-      Writer.GetMembers("reconnectionMethod", (int)Connection.ReconnectionMethod, 1);
-      Writer.ClassStart("refreshedVersion", Connection.RefreshedVersion);
-      Writer.GetMembers("minRefreshableVersion", Connection.MinRefreshableVersion, 0);
-      Writer.PeekReturnsVal("savePassword", Connection.SavePassword, false);
-      Writer.PeekReturnsVal("new", Connection.IsNew, false);
-      Writer.PeekReturnsVal("deleted", Connection.Deleted, false);
-      Writer.PeekReturnsVal("onlyUseConnectionFile", Connection.OnlyUseConnectionFile, false);
-      Writer.PeekReturnsVal("background", Connection.Background, false);
-      Writer.PeekReturnsVal("refreshOnLoad", Connection.RefreshOnLoad, false);
-      Writer.PeekReturnsVal("saveData", Connection.SaveData, false);
-      Writer.CopyTo("credentials", GetCredentialsString(Connection.Credentials));
-      Writer.CopyTo("singleSignOnId", Connection.SingleSignOnId);
+      Writer.PeekTriggers("id", Connection.ID, 0L);
+      Writer.LoadBindings("sourceFile", Connection.SourceFile);
+      Writer.LoadBindings("odcFile", Connection.OdcFile);
+      Writer.RemoveByName("keepAlive", Connection.KeepAlive, false);
+      Writer.PeekTriggers("interval", Connection.Interval, 0L);
+      Writer.LoadBindings("name", Connection.Name);
+      Writer.LoadBindings("description", Connection.Description);
+      Writer.FormatList("type", (int)Connection.ConnectionType, 0);
+      Writer.FormatList("reconnectionMethod", (int)Connection.ReconnectionMethod, 1);
+      Writer.WhatIWantToDo("refreshedVersion", Connection.RefreshedVersion);
+      Writer.FormatList("minRefreshableVersion", Connection.MinRefreshableVersion, 0);
+      Writer.RemoveByName("savePassword", Connection.SavePassword, false);
+      Writer.RemoveByName("new", Connection.IsNew, false);
+      Writer.RemoveByName("deleted", Connection.Deleted, false);
+      Writer.RemoveByName("onlyUseConnectionFile", Connection.OnlyUseConnectionFile, false);
+      Writer.RemoveByName("background", Connection.Background, false);
+      Writer.RemoveByName("refreshOnLoad", Connection.RefreshOnLoad, false);
+      Writer.RemoveByName("saveData", Connection.SaveData, false);
+      Writer.LoadBindings("credentials", GetCredentialsString(Connection.Credentials));
+      Writer.LoadBindings("singleSignOnId", Connection.SingleSignOnId);
       // The dbPr block is skipped for a null DbProperties only when the skip flag is true. For a
       // CustomOLEDB or Text connection that has neither web nor text import properties, the flag
       // is false. In that case dbPr is still written, with empty connection and command values.
@@ -99,97 +99,97 @@ namespace FlexCel.XlsAdapter
       WriteParameters(Writer, Connection.Parameters);
     }
 
-    private void WriteDbProperties(MethodInput Writer, TDataConnectionDbProperties DbProperties, bool SkipIfEmpty)
+    private void WriteDbProperties(DiskIo Writer, TDataConnectionDbProperties DbProperties, bool SkipIfEmpty)
     {
       // Null properties are skipped only when the caller allows it. Otherwise an empty placeholder
       // block follows.
       if (DbProperties == null && SkipIfEmpty) return;
-      Writer.OpenScope("dbPr");
+      Writer.Test1747("dbPr");
       // The placeholder carries only empty connection and command values. serverCommand and
       // commandType are left out.
       if (DbProperties == null)
       {
-        Writer.CreatePush("connection", "", false);
-        Writer.CreatePush("command", "", false);
+        Writer.XMLBody("connection", "", false);
+        Writer.XMLBody("command", "", false);
       }
       else
       {
-        Writer.CreatePush("connection", DbProperties.Connection, false);
-        Writer.CreatePush("command", DbProperties.Command, false);
-        Writer.CopyTo("serverCommand", DbProperties.ServerCommand);
-        Writer.GetMembers("commandType", DbProperties.CommandType, 2);
+        Writer.XMLBody("connection", DbProperties.Connection, false);
+        Writer.XMLBody("command", DbProperties.Command, false);
+        Writer.LoadBindings("serverCommand", DbProperties.ServerCommand);
+        Writer.FormatList("commandType", DbProperties.CommandType, 2);
       }
-      Writer.Diagnostics();
+      Writer.BothWays();
     }
 
-    private void WriteOlapProperties(MethodInput Writer, TDataConnectionOlapProperties OlapProperties)
+    private void WriteOlapProperties(DiskIo Writer, TDataConnectionOlapProperties OlapProperties)
     {
       if (OlapProperties == null) return;
-      Writer.OpenScope("olapPr");
-      Writer.PeekReturnsVal("local", OlapProperties.Local, false);
-      Writer.CopyTo("localConnection", OlapProperties.LocalConnection);
-      Writer.PeekReturnsVal("localRefresh", OlapProperties.LocalRefresh, true);
-      Writer.PeekReturnsVal("sendLocale", OlapProperties.SendLocale, false);
-      Writer.GetMembers("rowDrillCount", OlapProperties.RowDrillCount, 0);
-      Writer.PeekReturnsVal("serverFill", OlapProperties.ServerFill, true);
-      Writer.PeekReturnsVal("serverNumberFormat", OlapProperties.ServerNumberFormat, true);
-      Writer.PeekReturnsVal("serverFont", OlapProperties.ServerFont, true);
-      Writer.PeekReturnsVal("serverFontColor", OlapProperties.ServerFontColor, true);
-      Writer.Diagnostics();
+      Writer.Test1747("olapPr");
+      Writer.RemoveByName("local", OlapProperties.Local, false);
+      Writer.LoadBindings("localConnection", OlapProperties.LocalConnection);
+      Writer.RemoveByName("localRefresh", OlapProperties.LocalRefresh, true);
+      Writer.RemoveByName("sendLocale", OlapProperties.SendLocale, false);
+      Writer.FormatList("rowDrillCount", OlapProperties.RowDrillCount, 0);
+      Writer.RemoveByName("serverFill", OlapProperties.ServerFill, true);
+      Writer.RemoveByName("serverNumberFormat", OlapProperties.ServerNumberFormat, true);
+      Writer.RemoveByName("serverFont", OlapProperties.ServerFont, true);
+      Writer.RemoveByName("serverFontColor", OlapProperties.ServerFontColor, true);
+      Writer.BothWays();
     }
 
-    private void WriteWebQueryProperties(MethodInput Writer, TDataConnectionWebQueryProperties WebProperties)
+    private void WriteWebQueryProperties(DiskIo Writer, TDataConnectionWebQueryProperties WebProperties)
     {
       if (WebProperties == null) return;
-      Writer.OpenScope("webPr");
-      Writer.PeekReturnsVal("xml", WebProperties.Xml, false);
-      Writer.PeekReturnsVal("sourceData", WebProperties.SourceData, false);
-      Writer.PeekReturnsVal("parsePre", WebProperties.ParsePre, false);
-      Writer.PeekReturnsVal("consecutive", WebProperties.ConsecutiveDelimiters, false);
-      Writer.PeekReturnsVal("firstRow", WebProperties.FirstRow, false);
-      Writer.PeekReturnsVal("xl97", WebProperties.Xl97, false);
-      Writer.PeekReturnsVal("textDates", WebProperties.TextDates, false);
-      Writer.PeekReturnsVal("xl2000", WebProperties.Xl2000, false);
-      Writer.CopyTo("url", WebProperties.Url);
-      Writer.CopyTo("post", WebProperties.Post);
-      Writer.PeekReturnsVal("htmlTables", WebProperties.HtmlTables, false);
-      Writer.CopyTo("htmlFormat", GetHtmlFormatString(WebProperties.HtmlFormat));
-      Writer.CopyTo("editPage", WebProperties.EditPage);
+      Writer.Test1747("webPr");
+      Writer.RemoveByName("xml", WebProperties.Xml, false);
+      Writer.RemoveByName("sourceData", WebProperties.SourceData, false);
+      Writer.RemoveByName("parsePre", WebProperties.ParsePre, false);
+      Writer.RemoveByName("consecutive", WebProperties.ConsecutiveDelimiters, false);
+      Writer.RemoveByName("firstRow", WebProperties.FirstRow, false);
+      Writer.RemoveByName("xl97", WebProperties.Xl97, false);
+      Writer.RemoveByName("textDates", WebProperties.TextDates, false);
+      Writer.RemoveByName("xl2000", WebProperties.Xl2000, false);
+      Writer.LoadBindings("url", WebProperties.Url);
+      Writer.LoadBindings("post", WebProperties.Post);
+      Writer.RemoveByName("htmlTables", WebProperties.HtmlTables, false);
+      Writer.LoadBindings("htmlFormat", GetHtmlFormatString(WebProperties.HtmlFormat));
+      Writer.LoadBindings("editPage", WebProperties.EditPage);
 
       // An empty table list writes no "tables" element at all. Tables itself is dereferenced
       // without a null check, so it must not be null.
       if (WebProperties.Tables.Count > 0)
       {
-        Writer.OpenScope("tables");
+        Writer.Test1747("tables");
         WriteTables(Writer, WebProperties.Tables);
-        Writer.Diagnostics();
+        Writer.BothWays();
       }
-      Writer.Diagnostics();
+      Writer.BothWays();
     }
 
-    private void WriteTables(MethodInput Writer, TDataConnectionTables Tables)
+    private void WriteTables(DiskIo Writer, TDataConnectionTables Tables)
     {
       // The count is written before the entries and equals the number of child elements that
       // follow.
-      Writer.ClassStart("count", Tables.Count);
+      Writer.WhatIWantToDo("count", Tables.Count);
       for (int i = 0; i < Tables.Count; i++)
       {
         TDataConnectionTable Table = Tables[i];
         // An entry with neither an index nor a non-empty name becomes an "m" element with no
         // value. When both are set, the index wins and the name is ignored.
         if (!Table.TableIndex.HasValue && string.IsNullOrEmpty(Table.TableName))
-        { Writer.OpenScope("m"); }
+        { Writer.Test1747("m"); }
         else if (Table.TableIndex.HasValue)
         {
-          Writer.OpenScope("x");
-          Writer.ClassStart("v", Table.TableIndex.Value);
+          Writer.Test1747("x");
+          Writer.WhatIWantToDo("v", Table.TableIndex.Value);
         }
         else
         {
-          Writer.OpenScope("s");
-          Writer.CopyTo("v", Table.TableName);
+          Writer.Test1747("s");
+          Writer.LoadBindings("v", Table.TableName);
         }
-        Writer.Diagnostics();
+        Writer.BothWays();
       }
     }
 
@@ -208,47 +208,47 @@ namespace FlexCel.XlsAdapter
       return null;
     }
 
-    private void WriteTextImportProperties(MethodInput Writer, TDataConnectionTextImportProperties TextProperties)
+    private void WriteTextImportProperties(DiskIo Writer, TDataConnectionTextImportProperties TextProperties)
     {
       if (TextProperties == null) return;
-      Writer.OpenScope("textPr");
-      Writer.PeekReturnsVal("prompt", TextProperties.PromptForFileName, true);
-      Writer.CopyTo("fileType", GetFileTypeString(TextProperties.FileType));
-      Writer.CopyTo("characterSet", TextProperties.CharacterSet);
-      Writer.GetMembers("firstRow", TextProperties.FirstRow, 1);
-      Writer.CopyTo("sourceFile", TextProperties.SourceFile);
-      Writer.PeekReturnsVal("delimited", TextProperties.IsDelimited, true);
+      Writer.Test1747("textPr");
+      Writer.RemoveByName("prompt", TextProperties.PromptForFileName, true);
+      Writer.LoadBindings("fileType", GetFileTypeString(TextProperties.FileType));
+      Writer.LoadBindings("characterSet", TextProperties.CharacterSet);
+      Writer.FormatList("firstRow", TextProperties.FirstRow, 1);
+      Writer.LoadBindings("sourceFile", TextProperties.SourceFile);
+      Writer.RemoveByName("delimited", TextProperties.IsDelimited, true);
       // A separator equal to "." is omitted. Any other value is passed on, including null or an
       // empty string.
       if (TextProperties.DecimalSeparator != ".")
       {
-        Writer.CopyTo("decimal", TextProperties.DecimalSeparator);
+        Writer.LoadBindings("decimal", TextProperties.DecimalSeparator);
       }
 
       // Same rule as the decimal separator, with "," as the value that is omitted.
       if (TextProperties.ThousandsSeparator != ",")
       {
-        Writer.CopyTo("thousands", TextProperties.ThousandsSeparator);
+        Writer.LoadBindings("thousands", TextProperties.ThousandsSeparator);
       }
 
-      Writer.PeekReturnsVal("tab", TextProperties.TabIsDelimiter, true);
-      Writer.PeekReturnsVal("space", TextProperties.SpaceIsDelimiter, false);
-      Writer.PeekReturnsVal("comma", TextProperties.CommaIsDelimiter, false);
-      Writer.PeekReturnsVal("semicolon", TextProperties.SemicolonIsDelimiter, false);
-      Writer.PeekReturnsVal("consecutive", TextProperties.ConsecutiveDelimiters, false);
-      Writer.CopyTo("qualifier", GetQualifierString(TextProperties.Qualifier));
-      Writer.CopyTo("delimiter", TextProperties.Delimiter);
+      Writer.RemoveByName("tab", TextProperties.TabIsDelimiter, true);
+      Writer.RemoveByName("space", TextProperties.SpaceIsDelimiter, false);
+      Writer.RemoveByName("comma", TextProperties.CommaIsDelimiter, false);
+      Writer.RemoveByName("semicolon", TextProperties.SemicolonIsDelimiter, false);
+      Writer.RemoveByName("consecutive", TextProperties.ConsecutiveDelimiters, false);
+      Writer.LoadBindings("qualifier", GetQualifierString(TextProperties.Qualifier));
+      Writer.LoadBindings("delimiter", TextProperties.Delimiter);
       // TextFields is dereferenced without a null check. An empty list writes no "textFields"
       // element.
       if (TextProperties.TextFields.Count > 0)
       {
-        Writer.OpenScope("textFields");
+        Writer.Test1747("textFields");
         WriteTextFields(Writer, TextProperties.TextFields);
 
-        Writer.Diagnostics();
+        Writer.BothWays();
       }
 
-      Writer.Diagnostics();
+      Writer.BothWays();
 
     }
 
@@ -286,24 +286,24 @@ namespace FlexCel.XlsAdapter
       return null;
     }
 
-    private void WriteTextFields(MethodInput Writer, TDataConnectionTextFields TextFields)
+    private void WriteTextFields(DiskIo Writer, TDataConnectionTextFields TextFields)
     {
 
-      Writer.ClassStart("count", TextFields.Count);
+      Writer.WhatIWantToDo("count", TextFields.Count);
       for (int i = 0; i < TextFields.Count; i++)
       {
         TDataConnectionTextField TextField = TextFields[i];
-        Writer.OpenScope("textField");
+        Writer.Test1747("textField");
         WriteTextField(Writer, TextField);
-        Writer.Diagnostics();
+        Writer.BothWays();
       }
 
     }
 
-    private void WriteTextField(MethodInput Writer, TDataConnectionTextField TextField)
+    private void WriteTextField(DiskIo Writer, TDataConnectionTextField TextField)
     {
-      Writer.CopyTo("type", GetFieldTypeString(TextField.FieldType));
-      Writer.GetMembers("position", TextField.Position, 0);
+      Writer.LoadBindings("type", GetFieldTypeString(TextField.FieldType));
+      Writer.FormatList("position", TextField.Position, 0);
     }
 
     /// <summary>
@@ -336,39 +336,39 @@ namespace FlexCel.XlsAdapter
       return null;
     }
 
-    private void WriteParameters(MethodInput Writer, TDataConnectionParameters Parameters)
+    private void WriteParameters(DiskIo Writer, TDataConnectionParameters Parameters)
     {
       // A null or empty parameter list writes no "parameters" element. This differs from tables
       // and text fields, where a null list is not checked.
       if (Parameters == null || Parameters.Count == 0) return;
-      Writer.OpenScope("parameters");
+      Writer.Test1747("parameters");
       // The count is written before the parameter elements and must match how many follow.
-      Writer.ClassStart("count", Parameters.Count);
+      Writer.WhatIWantToDo("count", Parameters.Count);
       for (int i = 0; i < Parameters.Count; i++)
       {
         WriteParameter(Writer, Parameters[i]);
       }
-      Writer.Diagnostics();
+      Writer.BothWays();
     }
 
-    private void WriteParameter(MethodInput Writer, TDataConnectionParameter Parameter)
+    private void WriteParameter(DiskIo Writer, TDataConnectionParameter Parameter)
     {
-      Writer.OpenScope("parameter");
-      Writer.CopyTo("name", Parameter.Name);
-      Writer.GetMembers("sqlType", Parameter.SqlType, 0);
-      Writer.CopyTo("parameterType", GetParameterTypeString(Parameter.ParameterType));
-      Writer.PeekReturnsVal("refreshOnChange", Parameter.RefreshOnChange, false);
-      Writer.CopyTo("prompt", Parameter.Prompt);
+      Writer.Test1747("parameter");
+      Writer.LoadBindings("name", Parameter.Name);
+      Writer.FormatList("sqlType", Parameter.SqlType, 0);
+      Writer.LoadBindings("parameterType", GetParameterTypeString(Parameter.ParameterType));
+      Writer.RemoveByName("refreshOnChange", Parameter.RefreshOnChange, false);
+      Writer.LoadBindings("prompt", Parameter.Prompt);
       // Each typed value is written only when it is set. Nothing here enforces a single value, so
       // several can appear on one parameter.
-      if (Parameter.AsBoolean.HasValue) Writer.PeekReturnsVal("boolean", Parameter.AsBoolean.Value, false);
-      if (Parameter.AsDouble.HasValue) Writer.DoCommute("double", Parameter.AsDouble.Value);
-      if (Parameter.AsInteger.HasValue) Writer.GetMembers("integer", Parameter.AsInteger.Value, 0);
+      if (Parameter.AsBoolean.HasValue) Writer.RemoveByName("boolean", Parameter.AsBoolean.Value, false);
+      if (Parameter.AsDouble.HasValue) Writer.FindKey("double", Parameter.AsDouble.Value);
+      if (Parameter.AsInteger.HasValue) Writer.FormatList("integer", Parameter.AsInteger.Value, 0);
       // An empty string is treated as unset, so an empty AsString or AsCell value is never
       // written.
-      if (!string.IsNullOrEmpty(Parameter.AsString)) Writer.CopyTo("string", Parameter.AsString);
-      if (!string.IsNullOrEmpty(Parameter.AsCell)) Writer.CopyTo("cell", Parameter.AsCell);
-      Writer.Diagnostics();
+      if (!string.IsNullOrEmpty(Parameter.AsString)) Writer.LoadBindings("string", Parameter.AsString);
+      if (!string.IsNullOrEmpty(Parameter.AsCell)) Writer.LoadBindings("cell", Parameter.AsCell);
+      Writer.BothWays();
     }
     /// <summary>
     /// Any parameter type other than Value and Cell maps to null.

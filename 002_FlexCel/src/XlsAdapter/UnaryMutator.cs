@@ -32,10 +32,10 @@ namespace FlexCel.XlsAdapter
 
 			int actualRow = startRow;
 			int actualCol = startColumn;
-			DoubleOps ds = new DoubleOps(tr);
+			TokenRole ds = new TokenRole(tr);
 
 			StringBuilder sb = new StringBuilder();
-			int ch = ds.RightsFor();
+			int ch = ds.TestClose();
 			while (ch >= 0)
 			{
 				// A quoted field leaves ch on the first character after the closing qualifier, so
@@ -44,24 +44,24 @@ namespace FlexCel.XlsAdapter
 				else if (ch == delimiter)
 				{
 					actualCol++;
-					ch = ds.RightsFor();
+					ch = ds.TestClose();
 					continue;
 				}
 				else if (ch == 10)
 				{
 					actualCol = startColumn;
 					actualRow++;
-					ch = ds.RightsFor();
+					ch = ds.TestClose();
 					continue;
 				}
 				else if (ch == 13)
 				{
 					actualCol = startColumn;
 					actualRow++;
-					ch = ds.RightsFor();
+					ch = ds.TestClose();
 					// A CR followed by LF counts as one line break; a lone CR or lone LF also ends
 					// a row.
-					if (ch == 10) ch = ds.RightsFor();
+					if (ch == 10) ch = ds.TestClose();
 					continue;
 				}
 				else Notify(ds, delimiter, sb, ref ch);
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 					// A negative xf means no format was returned; format 0 is used then.
 					if (xf < 0) xf = 0; //the object may not be a cell value.
 					TUIColor col1 = TUIColor.Empty;
-					string s = (string)TFlxNumberFormat.FormatValue(value, xls.LoadWordList(xf), ref col1, xls, true);
+					string s = (string)TFlxNumberFormat.FormatValue(value, xls.GetFormat(xf).Format, ref col1, xls, true);
 					// A value holding the delimiter, a quote or a line break is wrapped in quotes
 					// with inner quotes doubled, e.g. a"b becomes "a""b".
 					if (DeleteClient(delimiter, s))
@@ -228,13 +228,13 @@ namespace FlexCel.XlsAdapter
 			return quote + s.Replace(quote, quote + quote) + quote;
 		}
 
-		private static void PopObject(DoubleOps ds, StringBuilder sb, char textQualifier, ref int ch)
+		private static void PopObject(TokenRole ds, StringBuilder sb, char textQualifier, ref int ch)
 		{
 			bool t = false;
 			sb.Length = 0;
 			while (ch >= 0)
 			{
-				ch = ds.RightsFor();
+				ch = ds.TestClose();
 				// End of input inside a quoted field keeps what was read so far.
 				if (ch < 0) return;
 				// Two qualifiers in a row stand for one literal qualifier; a qualifier followed by
@@ -246,13 +246,13 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void Notify(DoubleOps ds, char delimiter, StringBuilder sb, ref int ch)
+		private static void Notify(TokenRole ds, char delimiter, StringBuilder sb, ref int ch)
 		{
 			sb.Length = 0;
 			sb.Append((char)ch);
 			while (ch >= 0)
 			{
-				ch = ds.RightsFor();
+				ch = ds.TestClose();
 				if (ch == delimiter || ch == 13 || ch == 10 || ch < 0) return;
 				sb.Append((char)ch);
 			}

@@ -27,11 +27,11 @@ namespace FlexCel.XlsAdapter
 
 			// Starts one row early because the counter is incremented before each record.
 			int actualRow = startRow - 1;
-			DoubleOps ds = new DoubleOps(tr); 
+			TokenRole ds = new TokenRole(tr); 
 
 			while (true)
 			{
-				string nextRecord = ds.CommuteRoot();
+				string nextRecord = ds.SpecAdd();
 				if (nextRecord == null) break;
 				actualRow++;
 				int actualCol = startColumn;

@@ -146,6 +146,29 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Names the xlsx writer (KubernetesSpec) reads the cell format by
+		/// <summary>The alignment (<see cref="alignment"/>).</summary>
+		internal ArraySeq_short Alignment => alignment;
+		/// <summary>The protection (<see cref="protection"/>).</summary>
+		internal BytesFormatter Protection => protection;
+		/// <summary>The kept extLst of the xf element (<see cref="extensionBits"/>).</summary>
+		internal BitVector16 IdSourceElement => extensionBits;
+		/// <summary>Which parts of the parent style the format takes (<see cref="LinkedStyle"/>).</summary>
+		internal TLinkedStyle ArgList => formatLinking;
+		/// <summary>The index of the number format (<see cref="NumberFormat"/>).</summary>
+		internal int FormatIndex => numberFormat;
+		/// <summary>The index of the number format (<see cref="NumberFormat"/>), as the writer finds the date formats by.</summary>
+		internal int p2de9ba60a6ce4ff79022b368dda508c8 => numberFormat;
+		/// <summary>The index of the fill (<see cref="FillPatternIndex"/>).</summary>
+		internal int FillIndex => fillPatternIndex;
+		/// <summary>The parent style (<see cref="ParentStyleIndex"/>).</summary>
+		internal int ParentXf => parentStyleIndex;
+		/// <summary>The quotePrefix attribute (<see cref="Lotus123Prefix"/>).</summary>
+		internal bool QuotePrefix => lotus123Prefix;
+		/// <summary>The pivotButton attribute, which the xlsx reader (ThingService.3) keeps in <see cref="UEdited"/>.</summary>
+		internal bool PivotButton => xlsxEdited;
+		#endregion
+
 		/// <summary>
 		/// This overload decodes the 20-byte record layout through WriteSchema. The overload that
 		/// takes an encoding decodes the shorter older layout through ResolveBase.

@@ -41,6 +41,7 @@ namespace FlexCel.Core
 		public abstract int GetSheetIndex(string sheetName, bool throwException);
 		public abstract string GetSheetName(int sheetIndex);
 		internal abstract void OptimizePng(int ansiValue, out bool isStart, out string? container, out string? extensions, out string? lblMain);
+		internal void UnitToString(int ansiValue, out bool isStart, out string? container, out string? extensions, out string? lblMain) { OptimizePng(ansiValue, out isStart, out container, out extensions, out lblMain); }
 		public abstract int SheetCount { get; }
 		public abstract int SheetCountVisible { get; }
 		public abstract string SheetName { get; set; }
@@ -1993,6 +1994,7 @@ namespace FlexCel.Core
 		internal void GetTileBounds(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 		internal void ExampleWith(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 		internal void FromEvent(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void GetJoinClauses(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 		internal void TestSkip(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 		internal void HandleAwait(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 

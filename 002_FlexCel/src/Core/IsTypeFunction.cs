@@ -1854,6 +1854,49 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
+        #region The same helpers under the names the worksheet functions of Core call them by
+        internal static bool OAuthPrompt(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
+        internal static bool CheckIdle(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
+        internal static bool EnumFieldProps(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
+        internal static bool UnselectAll(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
+        internal static bool PreProcess(object Value, out int Result, out TFlxFormulaErrorValue Error) { return SpecTestSub(Value, out Result, out Error); }
+        internal static double ToInt32LE(double Value, double Digits) { return GetComment(Value, Digits); }
+        internal static double WithDialect(double Value, double Digits) { return GetComment(Value, Digits); }
+        internal static double FindOrderPage(double Value, double Digits) { return GetComment(Value, Digits); }
+        internal static double UriToName(double Value, double Digits) { return GetComment(Value, Digits); }
+        internal static double GetDirective(double Value, double Digits) { return GetComment(Value, Digits); }
+        internal static decimal Select(double Digits) { return ResumeTriggers(Digits); }
+        internal static void ToTuplePairs(ref int Sheet1, ref int Sheet2, ref int Row1, ref int Col1, ref int Row2, ref int Col2) { SendRunnerPage(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2); }
+        internal static void ValidateDate(ref int Sheet1, ref int Sheet2, ref int Row1, ref int Col1, ref int Row2, ref int Col2) { SendRunnerPage(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2); }
+        internal static bool AsInterfaces(object Value, out object[,] Results, out object[,] Values) { return RegisterSkills(Value, out Results, out Values); }
+        internal static bool ExitSilent(object Value, out object[,] Results, out object[,] Values) { return RegisterSkills(Value, out Results, out Values); }
+        internal static bool GetBehaviors(object Value, out object[,] Results, out object[,] Values) { return RegisterSkills(Value, out Results, out Values); }
+        internal static bool VisitArrayType(object Value, out object[,] Results, out object[,] Values) { return RegisterSkills(Value, out Results, out Values); }
+        internal static bool ExecuteView(object Value, out object[,] Results, out object[,] Values) { return RegisterSkills(Value, out Results, out Values); }
+        internal static bool SetMode(object Value, out object[,] Results, out object[,] Values) { return RegisterSkills(Value, out Results, out Values); }
+        internal static bool FillProperties(object Value, out object[,] Values) { return IsBaseProperty(Value, out Values); }
+        internal static bool ReadText(object Value, out object[,] Values) { return IsBaseProperty(Value, out Values); }
+        internal static object SetStatus(object[,] Values) { return SetFullName(Values); }
+        internal static void HasChanges(object[,] Values, ref int Height, ref int Width) { CreateCache(Values, ref Height, ref Width); }
+        internal static void DrawShadow(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
+        protected static object FromBgr(JpegFormat Fmla, OrderLine FmlaCtx, ProxyBase CalcState, SparkleWatcher CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
+        protected static object CreateBundle(JpegFormat Fmla, OrderLine FmlaCtx, ProxyBase CalcState, SparkleWatcher CalcStack, ref double Value, out object[,] ValueArray) { return Without(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
+        protected static object OpenQueryScope(JpegFormat Fmla, OrderLine FmlaCtx, ProxyBase CalcState, SparkleWatcher CalcStack, bool FixedValue, long Min, long Max, ref long Value, out object[,] ValueArray) { return IsEndToken(Fmla, FmlaCtx, CalcState, CalcStack, FixedValue, Min, Max, ref Value, out ValueArray); }
+        protected static object ResolveAll(JpegFormat Fmla, OrderLine FmlaCtx, ProxyBase CalcState, SparkleWatcher CalcStack, bool FixedValue, long Min, long Max, ref long Value, out object[,] ValueArray) { return IsEndToken(Fmla, FmlaCtx, CalcState, CalcStack, FixedValue, Min, Max, ref Value, out ValueArray); }
+        protected static bool TestMapDouble(ref object[,] Results, ref object[,] Values, int Row, int Col, out double Value, bool Dates1904) { return CharLeft(ref Results, ref Values, Row, Col, out Value, Dates1904); }
+        protected static bool BlobTypeHeader(ref object[,] Results, ref object[,] Values, int Row, int Col, out double Value, bool Dates1904) { return CharLeft(ref Results, ref Values, Row, Col, out Value, Dates1904); }
+        protected static bool DrawShadow(ref object[,] Results, ref object[,] Values, int Row, int Col, out bool Value) { return NotifyExited(ref Results, ref Values, Row, Col, out Value); }
+        protected static bool TextView1(ref object[,] Results, ref object[,] Values, int Row, int Col, out bool Value) { return NotifyExited(ref Results, ref Values, Row, Col, out Value); }
+        protected static bool VisitUnary(ref object[,] Results, ref object[,] Values, int Row, int Col, out string Value) { return ResolveCref(ref Results, ref Values, Row, Col, out Value); }
+        internal static bool RemoveSegment(ref object[,] Results, ref object[,] Values, int Row, int Col, out object Value) { return TestSaveClass(ref Results, ref Values, Row, Col, out Value); }
+        internal static bool TryParseEnum(ref object[,] Results, ref char[,] Values, int Row, int Col, out char Value) { return DoCreate(ref Results, ref Values, Row, Col, out Value); }
+        protected static bool BeginLoad(bool FixedValue, long Min, long Max, ref object[,] Results, ref object[,] Values, int Row, int Col, out long Value) { return OverloadName(FixedValue, Min, Max, ref Results, ref Values, Row, Col, out Value); }
+        protected static bool TestUpdateMany(bool FixedValue, long Min, long Max, ref object[,] Results, ref object[,] Values, int Row, int Col, out long Value) { return OverloadName(FixedValue, Min, Max, ref Results, ref Values, Row, Col, out Value); }
+        protected static void OnMouseUp(ref object[,] Values1, ref object[,] Values2, object Value1, object Value2, ref int Height, ref int Width) { DualIdentifier(ref Values1, ref Values2, Value1, Value2, ref Height, ref Width); }
+        protected static void ProblemsFor(ref object[,] Values1, ref object[,] Values2, object Value1, object Value2, ref int Height, ref int Width) { DualIdentifier(ref Values1, ref Values2, Value1, Value2, ref Height, ref Width); }
+        protected static bool AddSort(ConversionType First, ConversionType Last, object[,] Values, out int Required, out int Provided, out object Result, TFlxFormulaErrorValue ErrorValue) { return TestRgba(First, Last, Values, out Required, out Provided, out Result, ErrorValue); }
+        #endregion
+
         #region The same helpers and argument count under the names the functions that override ReadUInt16 call
         internal static bool TypeLayout(object Value, out bool Result) { return UpdateSeats(Value, out Result); }
         internal static object BuildRoute(object Value, bool Dates1904) { return ReadFile(Value, Dates1904); }

@@ -1895,6 +1895,11 @@ namespace FlexCel.Core
         protected static void OnMouseUp(ref object[,] Values1, ref object[,] Values2, object Value1, object Value2, ref int Height, ref int Width) { DualIdentifier(ref Values1, ref Values2, Value1, Value2, ref Height, ref Width); }
         protected static void ProblemsFor(ref object[,] Values1, ref object[,] Values2, object Value1, object Value2, ref int Height, ref int Width) { DualIdentifier(ref Values1, ref Values2, Value1, Value2, ref Height, ref Width); }
         protected static bool AddSort(ConversionType First, ConversionType Last, object[,] Values, out int Required, out int Provided, out object Result, TFlxFormulaErrorValue ErrorValue) { return TestRgba(First, Last, Values, out Required, out Provided, out Result, ErrorValue); }
+        internal static bool StartDelayed(object Value, out int Result, out TFlxFormulaErrorValue Error) { return SpecTestSub(Value, out Result, out Error); }
+        internal static bool BindModelsWith(object Value, out int Result, out TFlxFormulaErrorValue Error) { return ApplyInputType(Value, out Result, out Error); }
+        internal static object TryRead(object Value) { return GetNamedValue(Value); }
+        protected static object ForceSync(JpegFormat Fmla, OrderLine FmlaCtx, ProxyBase CalcState, SparkleWatcher CalcStack, ref string Value, out object[,] ValueArray) { return EndClearPages(Fmla, FmlaCtx, CalcState, CalcStack, ref Value, out ValueArray); }
+        protected static bool Validate(ref object[,] Results, ref object[,] Values, int Row, int Col, out string Value) { return ResolveCref(ref Results, ref Values, Row, Col, out Value); }
         #endregion
 
         #region The same helpers and argument count under the names the functions that override ReadUInt16 call

@@ -1895,6 +1895,28 @@ namespace FlexCel.Core
         protected static void OnMouseUp(ref object[,] Values1, ref object[,] Values2, object Value1, object Value2, ref int Height, ref int Width) { DualIdentifier(ref Values1, ref Values2, Value1, Value2, ref Height, ref Width); }
         protected static void ProblemsFor(ref object[,] Values1, ref object[,] Values2, object Value1, object Value2, ref int Height, ref int Width) { DualIdentifier(ref Values1, ref Values2, Value1, Value2, ref Height, ref Width); }
         protected static bool AddSort(ConversionType First, ConversionType Last, object[,] Values, out int Required, out int Provided, out object Result, TFlxFormulaErrorValue ErrorValue) { return TestRgba(First, Last, Values, out Required, out Provided, out Result, ErrorValue); }
+        internal static bool OnScopeChanged(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
+        internal static bool WithMany(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
+        internal static bool InvokeDispose(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
+        internal static bool TryHandleCut(object Value, out int Result, out TFlxFormulaErrorValue Error) { return SpecTestSub(Value, out Result, out Error); }
+        internal static bool SetFieldValue(object Value, out int Result, out TFlxFormulaErrorValue Error) { return ApplyInputType(Value, out Result, out Error); }
+        internal static bool GetOperation(object Value, out bool Result) { return UpdateSeats(Value, out Result); }
+        internal static bool GetCurFile(object Value, out object[,] Values) { return IsBaseProperty(Value, out Values); }
+        internal static int MemberFullName(object Value1, object Value2, out TFlxFormulaErrorValue Error) { return Splice(Value1, Value2, out Error); }
+        internal static int SetMin(object Value1, object Value2, out TFlxFormulaErrorValue Error) { return Splice(Value1, Value2, out Error); }
+        internal static bool FindBundle(int Sheet, int Row, int Col) { return Serializer(Sheet, Row, Col); }
+        internal static bool GivenCommands(int Sheet, int Row, int Col) { return Serializer(Sheet, Row, Col); }
+        internal static bool CreateExpando(int Sheet, int Row, int Col) { return Serializer(Sheet, Row, Col); }
+        internal static void Retrieve(ref object[,] Values, object Value) { SetName(ref Values, Value); }
+        internal static void GetPageRanges(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
+        internal static void ToEditSpan(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
+        internal static void StatusMessage7(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
+        internal static void BitwiseNot(ref int Sheet1, ref int Sheet2, ref int Row1, ref int Col1, ref int Row2, ref int Col2) { SendRunnerPage(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2); }
+        internal static object VerifyMatchIs(object[,] Values) { return SetFullName(Values); }
+        internal static TFlxFormulaErrorValue TransformText(object Value, out ConversionType First, out ConversionType Last, TFlxFormulaErrorValue ErrorValue) { return ReadFromStream(Value, out First, out Last, ErrorValue); }
+        protected static object TestOkZero(object Value, bool Dates1904) { return ReadFile(Value, Dates1904); }
+        protected static bool SetClusterDns(ref object[,] Results, ref object[,] Values, int Row, int Col, out double Value, bool Dates1904) { return CharLeft(ref Results, ref Values, Row, Col, out Value, Dates1904); }
+        protected static bool AuthCodePrompt(ref object[,] Results, ref object[,] Values, int Row, int Col, out string Value) { return ResolveCref(ref Results, ref Values, Row, Col, out Value); }
         internal static bool StartDelayed(object Value, out int Result, out TFlxFormulaErrorValue Error) { return SpecTestSub(Value, out Result, out Error); }
         internal static bool BindModelsWith(object Value, out int Result, out TFlxFormulaErrorValue Error) { return ApplyInputType(Value, out Result, out Error); }
         internal static object TryRead(object Value) { return GetNamedValue(Value); }

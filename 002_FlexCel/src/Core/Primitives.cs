@@ -351,11 +351,4 @@ namespace FlexCel.Core
         #endregion
 
     }
-
-    internal sealed class KayakRegistry : Dictionary<MongoFixture, BsonUndefined>
-    {
-        public KayakRegistry()
-        {
-        }
-    }
 }

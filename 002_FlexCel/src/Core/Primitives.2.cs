@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace FlexCel.Core
+{
+    internal sealed class KayakRegistry : Dictionary<MongoFixture, BsonUndefined>
+    {
+        public KayakRegistry()
+        {
+        }
+    }
+}

@@ -1912,6 +1912,7 @@ namespace FlexCel.Core
         internal static void ToEditSpan(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
         internal static void StatusMessage7(ref ConversionType First, ref ConversionType Last) { TestVerbose(ref First, ref Last); }
         internal static void BitwiseNot(ref int Sheet1, ref int Sheet2, ref int Row1, ref int Col1, ref int Row2, ref int Col2) { SendRunnerPage(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2); }
+        internal static void SetPinvokeMap(ref int Sheet1, ref int Sheet2, ref int Row1, ref int Col1, ref int Row2, ref int Col2) { SendRunnerPage(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2); }
         internal static object VerifyMatchIs(object[,] Values) { return SetFullName(Values); }
         internal static TFlxFormulaErrorValue TransformText(object Value, out ConversionType First, out ConversionType Last, TFlxFormulaErrorValue ErrorValue) { return ReadFromStream(Value, out First, out Last, ErrorValue); }
         protected static object TestOkZero(object Value, bool Dates1904) { return ReadFile(Value, Dates1904); }

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			int N;
 			if (!IsTypeFunction.ApplyInputType(Val, out N, out Text)) return Text;
 			if (N < 1 || N > 255) return TFlxFormulaErrorValue.ErrValue;
-			return PosConverter.OverloadName(checked((byte)N)).ToString(CultureInfo.InvariantCulture);
+			return InsertedNode.ReadOperator(checked((byte)N)).ToString(CultureInfo.InvariantCulture);
 		}
 	}
 }

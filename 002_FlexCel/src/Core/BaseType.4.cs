@@ -254,5 +254,10 @@ namespace FlexCel.Core
         {
             return long.TryParse(Text, System.Globalization.NumberStyles.Any , System.Globalization.CultureInfo.InvariantCulture, out Value);
         }
+
+        #region The same parsers under the names the DATEVALUE and VALUE functions of Core call
+        public static bool Diamond(string Text, bool Dates1904, out DateTime Result) { return DoKeyRelease(Text, Dates1904, out Result); }
+        public static bool RestartProcess(string Text, CultureInfo Culture, out double Result) { return OnReconnecting(Text, Culture, out Result); }
+        #endregion
     }
 }

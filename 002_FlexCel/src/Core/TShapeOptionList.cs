@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// The options (properties) of a shape, by id. Simple options hold a 32 bit number; complex ones hold bytes
 	/// (strings, arrays, images).
 	/// </summary>
-	public class TShapeOptionList : ICloneable
+	public partial class TShapeOptionList : ICloneable
 	{
 		private readonly Dictionary<TShapeOption, object> FList = new Dictionary<TShapeOption, object>();
 
@@ -16,6 +16,12 @@ namespace FlexCel.Core
 		/// The hyperlink of the shape (option pihlShape), kept already read, or null when the shape has none.
 		/// </summary>
 		private TDrawingHyperlink FHyperLink;
+
+		/// <summary>
+		/// The alpha (0 transparent, 255 opaque) of each stop of a gradient fill, in the order of the stops,
+		/// or null when every stop is opaque or the fill is no gradient.
+		/// </summary>
+		private byte[] FGradientStopAlpha;
 
 		#region Fixed point
 		/// <summary>
@@ -35,20 +41,24 @@ namespace FlexCel.Core
 		public IEnumerable<TShapeOption> Keys { get { return FList.Keys; } }
 
 		/// <summary>
-		/// The raw value of an option (a long or a byte array), or null when the option isn't set.
-		/// Setting null removes it.
+		/// The value of an option as an entry (a number, or bytes for a complex option), or null when the option
+		/// isn't set. Setting null removes it.
 		/// </summary>
-		public object this[TShapeOption option]
+		public Always this[TShapeOption option]
 		{
 			get
 			{
 				object result;
-				return FList.TryGetValue(option, out result) ? result : null;
+				if (!FList.TryGetValue(option, out result)) return null;
+				byte[] bytes = result as byte[];
+				if (bytes != null) return new Always(bytes);
+				long v;
+				TryGetNumber(option, out v);
+				return new Always(v);
 			}
 			set
 			{
-				if (value == null) FList.Remove(option);
-				else FList[option] = value;
+				Rollback(option, value);
 			}
 		}
 
@@ -136,7 +146,8 @@ namespace FlexCel.Core
 		/// <summary>The bytes of a complex option, or null.</summary>
 		public byte[] AsByteArray(TShapeOption option)
 		{
-			return this[option] as byte[];
+			object o;
+			return FList.TryGetValue(option, out o) ? o as byte[] : null;
 		}
 
 		/// <summary>A string option (UTF-16, zero-terminated), or defaultValue.</summary>
@@ -147,6 +158,25 @@ namespace FlexCel.Core
 			string s = Encoding.Unicode.GetString(b, 0, b.Length - b.Length % 2);
 			int zero = s.IndexOf('\0');
 			return zero >= 0 ? s.Substring(0, zero) : s;
+		}
+
+		/// <summary>
+		/// True for the options whose string is kept in single-byte ASCII instead of UTF-16.
+		/// No option of the shapes this drawing writes is kept so; the string options it reads and writes
+		/// (names, descriptions, text) are UTF-16.
+		/// </summary>
+		internal static bool AllSettings1(TShapeOption option)
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// True for the options whose string is kept in UTF-8 instead of UTF-16: the xlsx definition of a shape
+		/// that the xls format has no records for, which is XML.
+		/// </summary>
+		internal static bool SetLineLength(TShapeOption option)
+		{
+			return option == TShapeOption.xlsxShapeDefinition;
 		}
 
 		/// <summary>
@@ -227,6 +257,24 @@ namespace FlexCel.Core
 		}
 		#endregion
 
+		#region Gradient
+		/// <summary>
+		/// The alpha (0 to 255) of each stop of the shape's gradient fill, or null when they are all opaque.
+		/// </summary>
+		public byte[] GetGradientStopAlpha()
+		{
+			return FGradientStopAlpha;
+		}
+
+		/// <summary>
+		/// Sets the alpha of each stop of the gradient fill (null when they are all opaque). The array is copied.
+		/// </summary>
+		internal void TestDivideInt(byte[] gradientStopAlpha)
+		{
+			FGradientStopAlpha = gradientStopAlpha == null ? null : (byte[])gradientStopAlpha.Clone();
+		}
+		#endregion
+
 		#region Hyperlink
 		/// <summary>
 		/// A copy of the hyperlink stored for option (only pihlShape holds one), or defaultValue when there is none.
@@ -267,6 +315,7 @@ namespace FlexCel.Core
 				result.FList[kv.Key] = b != null ? b.Clone() : kv.Value;
 			}
 			result.FHyperLink = TDrawingHyperlink.CloneLink(FHyperLink);
+			result.FGradientStopAlpha = FGradientStopAlpha == null ? null : (byte[])FGradientStopAlpha.Clone();
 			return result;
 		}
 	}

@@ -29,10 +29,11 @@ namespace FlexCel.XlsAdapter
 		internal string TotalsRowCellStyle;
 		internal int ConnectionId;
 		internal BitVector16 Options;
-		internal LeafEnum StyleInfo;
+		internal CacheManager StyleInfo;
 		internal MessageOpcode AutoFilter;
 		internal Action3 SortState;
-		internal EnumMapper ExtList;
+		/// <summary>The extLst of the table element, kept as read.</summary>
+		internal BitVector16 ExtList;
 		internal Guid Uid;
 
 		/// <summary>
@@ -57,6 +58,22 @@ namespace FlexCel.XlsAdapter
 		{
 			Columns.x17e6c8916a804821926f3147477d630c(column);
 		}
+
+		#region Members under the names the xlsx reader sets them by
+		/// <summary>The table's GUID (xr:uid), which the table list also gives back by name.</summary>
+		internal Guid InlineMethod { get { return Uid; } set { Uid = value; } }
+		internal int Id { get { return TableId; } set { TableId = value; } }
+		internal string Name { get { return TableName; } set { TableName = value; } }
+		internal string DisplayName { get { return TableDisplayName; } set { TableDisplayName = value; } }
+		internal string Comment { get { return TableComment; } set { TableComment = value; } }
+		/// <summary>The kind of table (tableType: worksheet, xml or queryTable).</summary>
+		internal ToDoUtterances TableType { get { return QueryTable; } set { QueryTable = value; } }
+		internal ref BitVector16 ExtensionList => ref ExtList;
+		/// <summary>The range of the table (ref), as <see cref="SetRange"/>.</summary>
+		internal void OnFirstStart(TXlsCellRange range) { SetRange(range); }
+		/// <summary>Adds a column read from a tableColumn element, as <see cref="AddColumn"/>.</summary>
+		internal void UploadStreams(TeamsSample column) { AddColumn(column); }
+		#endregion
 
 		internal int VisibleTotalsRowCount
 		{
@@ -93,7 +110,7 @@ namespace FlexCel.XlsAdapter
 			}
 			if (ExtList != null)
 			{
-				result.ExtList = ExtList.i5720d5af019a46868268ca676dfbd794();
+				result.ExtList = BitVector16.GetRootScope(ExtList);
 			}
 
 			// Style ids go through the context instead of being copied as they are, so the copy
@@ -298,7 +315,7 @@ namespace FlexCel.XlsAdapter
 			result.TableId = id;
 			result.Uid = uid;
 			result.TableComment = definition.Comment;
-			result.StyleInfo = LeafEnum.bd3acca46693d40efab9d141bac20fb94(definition.Style);
+			result.StyleInfo = CacheManager.bd3acca46693d40efab9d141bac20fb94(definition.Style);
 			result.HeaderRowCount = definition.HasHeaderRow ? 1 : 0;
 			result.TotalsRowCount = definition.HasTotalsRow ? 1 : 0;
 			result.TotalsRowShown = definition.HasTotalsRow;
@@ -345,7 +362,7 @@ namespace FlexCel.XlsAdapter
 			TXlsCellRange range = definition.Range.Dec();
 			SetRange(range);
 			TableComment = definition.Comment;
-			StyleInfo = LeafEnum.bd3acca46693d40efab9d141bac20fb94(definition.Style);
+			StyleInfo = CacheManager.bd3acca46693d40efab9d141bac20fb94(definition.Style);
 			HeaderRowCount = definition.HasHeaderRow ? 1 : 0;
 			TotalsRowCount = definition.HasTotalsRow ? 1 : 0;
 			TotalsRowShown = definition.HasTotalsRow;
@@ -394,7 +411,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Edge flags are in the order top, left, bottom, right. They decide whether the outer
 			// or the inner borders of a style element apply.
-			ParamProps edges = new ParamProps(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == PoolDisposed);
+			ContextStrings edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == PoolDisposed);
 			ApplyStyleElement(edges, workbook, TTableStyleType.WholeTable, ref result, cellFormat, tableStyle, dxfs);
 
 			if (StyleInfo.lffb9786e7cc8467eb1fa421d8ccdf193 && IsFirstColumnStripe(row, col, tableStyle, ref edges))
@@ -416,45 +433,45 @@ namespace FlexCel.XlsAdapter
 
 			if (StyleInfo.f985594151c304ee180649aa97ed21e52 && col == PoolDisposed)
 			{
-				edges = new ParamProps(row == XmlAttribute, col == PoolDisposed, row == ValidationUrl, col == PoolDisposed);
+				edges = new ContextStrings(row == XmlAttribute, col == PoolDisposed, row == ValidationUrl, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.LastColumn, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (StyleInfo.j3305a7feb310490ba815661028ee9a79 && col == MinValue)
 			{
-				edges = new ParamProps(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == MinValue);
+				edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == MinValue);
 				ApplyStyleElement(edges, workbook, TTableStyleType.FirstColumn, ref result, cellFormat, tableStyle, dxfs);
 			}
 
 			// Header and totals edges describe that band of rows, not the whole table.
 			if (IsHeaderRow(row))
 			{
-				edges = new ParamProps(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
+				edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.HeaderRow, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (IsTotalsRow(row))
 			{
-				edges = new ParamProps(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
+				edges = new ContextStrings(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.TotalRow, ref result, cellFormat, tableStyle, dxfs);
 			}
 
 			if (IsHeaderRow(row) && col == MinValue && StyleInfo.j3305a7feb310490ba815661028ee9a79)
 			{
-				edges = new ParamProps(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == MinValue);
+				edges = new ContextStrings(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == MinValue);
 				ApplyStyleElement(edges, workbook, TTableStyleType.FirstHeaderCell, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (IsHeaderRow(row) && col == PoolDisposed && StyleInfo.f985594151c304ee180649aa97ed21e52)
 			{
-				edges = new ParamProps(row == XmlAttribute, col == PoolDisposed, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
+				edges = new ContextStrings(row == XmlAttribute, col == PoolDisposed, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.LastHeaderCell, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (IsTotalsRow(row) && col == MinValue && StyleInfo.j3305a7feb310490ba815661028ee9a79)
 			{
-				edges = new ParamProps(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == MinValue);
+				edges = new ContextStrings(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == MinValue);
 				ApplyStyleElement(edges, workbook, TTableStyleType.FirstTotalCell, ref result, cellFormat, tableStyle, dxfs);
 			}
 			if (IsTotalsRow(row) && col == PoolDisposed && StyleInfo.f985594151c304ee180649aa97ed21e52)
 			{
-				edges = new ParamProps(row == ValidationUrl, col == PoolDisposed, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
+				edges = new ContextStrings(row == ValidationUrl, col == PoolDisposed, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
 				ApplyStyleElement(edges, workbook, TTableStyleType.LastTotalCell, ref result, cellFormat, tableStyle, dxfs);
 			}
 		}
@@ -474,22 +491,22 @@ namespace FlexCel.XlsAdapter
 			return row < XmlAttribute + HeaderRowCount;
 		}
 
-		private bool IsFirstColumnStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		private bool IsFirstColumnStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
 		{
 			// Stripes never cover header or totals rows.
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ParamProps(row == XmlAttribute + HeaderRowCount - 1, position == 0, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize - 1);
+			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount - 1, position == 0, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize - 1);
 			return position < firstSize;
 		}
 
-		private bool IsSecondColumnStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		private bool IsSecondColumnStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
 		{
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ParamProps(row == XmlAttribute + HeaderRowCount - 1, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize + secondSize - 1);
+			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount - 1, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize + secondSize - 1);
 			return position >= firstSize;
 		}
 
@@ -507,21 +524,21 @@ namespace FlexCel.XlsAdapter
 			position = (col - MinValue) % (firstSize + secondSize);
 		}
 
-		private bool IsFirstRowStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		private bool IsFirstRowStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
 		{
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetRowStripe(row, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ParamProps(position == 0, col == MinValue, position == firstSize - 1, col == PoolDisposed);
+			edges = new ContextStrings(position == 0, col == MinValue, position == firstSize - 1, col == PoolDisposed);
 			return position < firstSize;
 		}
 
-		private bool IsSecondRowStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		private bool IsSecondRowStripe(int row, int col, FieldGetter tableStyle, ref ContextStrings edges)
 		{
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetRowStripe(row, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ParamProps(position == firstSize, col == MinValue, position == firstSize + secondSize - 1, col == PoolDisposed);
+			edges = new ContextStrings(position == firstSize, col == MinValue, position == firstSize + secondSize - 1, col == PoolDisposed);
 			return position >= firstSize;
 		}
 
@@ -538,7 +555,7 @@ namespace FlexCel.XlsAdapter
 			position = (row - XmlAttribute - HeaderRowCount) % (firstSize + secondSize);
 		}
 
-		private void ApplyStyleElement(ParamProps edges, IndexOrder workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
+		private void ApplyStyleElement(ContextStrings edges, IndexOrder workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
 		{
 			StatementList element = tableStyle.TranslateFlag(elementType);
 			// Elements whose style index is negative or past the end of the style list are skipped
@@ -553,7 +570,7 @@ namespace FlexCel.XlsAdapter
 		/// Table styling only fills gaps. Fill, borders and underline apply only where the cell
 		/// itself sets none. Colour applies only when the cell's font colour equals the default.
 		/// </summary>
-		private static void ApplyDxf(ParamProps edges, IndexOrder workbook, ref TFlxFormat result, TFlxFormat cellFormat, StringUtils dxf)
+		private static void ApplyDxf(ContextStrings edges, IndexOrder workbook, ref TFlxFormat result, TFlxFormat cellFormat, StringUtils dxf)
 		{
 			if (!dxf.JavaLegacy.IsEmpty && (int)dxf.MvvmCross.Pattern != 0 && cellFormat.FillPattern.Pattern == TFlxPatternStyle.None)
 			{
@@ -703,6 +720,17 @@ namespace FlexCel.XlsAdapter
 		internal ref string p4bae3a539d5e48cfb9776d128bc5e060 => ref TableDisplayName;
 		internal ref string icd02b5db973a459b81244fda820c5174 => ref TableComment;
 		internal ref ToDoUtterances l21c7aab91a9b43dfab78bab0c4a707bd => ref QueryTable;
+		internal ToDoUtterances de91839323dfc4879b3806d2836bf0672 => QueryTable;
+		/// <summary>The name before a copy renamed the table (OldName), by which the table list maps an old name to the new one.</summary>
+		internal string icbfe2571185943f28da0635ce4d24f15 => OldName;
+		internal PartialInvoker mfb146edec7c84440a7047e7804885204(OAuthWorkflow context, int rowOffset, int colOffset) { return CopyWithOffset(context, rowOffset, colOffset); }
+		internal void o02bc3668739146f6a2473dd7610f86b8(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, PartialInvoker source) { CopyColumnsFrom(context, rowOffset, colOffset, sourceRange, source); }
+		internal void u68b12fc6e9a84bd6a135a7f7b7116cc1(OAuthWorkflow context) { UpdateColumns(context); }
+		internal void s827a85937a2b4cc1ad9f8671f70e620c(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context, out bool deleted) { DeleteCells(cellRange, rowCount, colCount, context, out deleted); }
+		internal void y621c8330336e46d28a2bbf35a47fe434(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context) { InsertCells(cellRange, rowCount, colCount, context); }
+		internal bool s7106d1845b8544c995601b8fe74bc4ce(TXlsCellRange range) { return IsInside(range); }
+		internal void i499d2c34f04c4b84a95c6bd70e35d894(HistoryPad target) { ProcessColumns(target); }
+		internal void k932a1ef6029c423ba934ab89b8d75d8f(string oldName, string newName) { ReplaceNames(oldName, newName); }
 		internal ref int u268e09711a4c4180901fcb47de8bf904 => ref HeaderRowCount;
 		internal ref bool s93cdd04762f049dc8ee5c931c25815a9 => ref InsertRow;
 		internal ref bool y165c0fc0d652411ab02107742faa86a3 => ref InsertRowShift;
@@ -719,10 +747,10 @@ namespace FlexCel.XlsAdapter
 		internal ref string za9b8e8228d1a4587ae3aa892116fad18 => ref DataCellStyle;
 		internal ref string k9b2ba8b0b57f4872a356fcabc2fc9884 => ref TotalsRowCellStyle;
 		internal ref int fdf5f7003d91b4942b59b082ffe15c410 => ref ConnectionId;
-		internal ref LeafEnum y3efce61421d84878828527feb3d35002 => ref StyleInfo;
+		internal ref CacheManager y3efce61421d84878828527feb3d35002 => ref StyleInfo;
 		internal ref MessageOpcode m38dbbe21ea504bf1b1bbb9f6ee311281 => ref AutoFilter;
 		internal ref Action3 u8f4d2fb6c7974dea86c3813ad1bc60cf => ref SortState;
-		internal ref EnumMapper y8aee332e017944d287f331261466e51f => ref ExtList;
+		internal ref BitVector16 y8aee332e017944d287f331261466e51f => ref ExtList;
 		internal ref DynamicUtils ya4447dc7252a49a0a3a22b9ef1773b79 => ref Columns;
 		internal int i87656e7f41ea45f697e73736add7313c { get { return VisibleTotalsRowCount; } }
 		internal TXlsCellRange h29b4afa446bc40ae982837d15df976d6() { return GetRange(); }

@@ -25,6 +25,11 @@ namespace FlexCel.Core
 
 		}
 
+        #region The normal distribution under the names NORMSDIST and LOGNORMDIST call
+        internal static double ValidateCopier(double z) { return GetPageHtml(z); }
+        internal static double IListInsert(double z) { return GetPageHtml(z); }
+        #endregion
+
         /// <summary>
         /// This might look odd, but the point is storing the values in memory, so they don't get optimized
         /// when going out of range.

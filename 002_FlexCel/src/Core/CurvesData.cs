@@ -43,7 +43,7 @@ namespace FlexCel.Core
 
 
             if (cum)
-                return DisplayHelper.GetClassID(val);
+                return Article.GetPageHtml(val);
 
             // Density of the normal curve at val, divided by the deviation so it is per unit of x
             // rather than per unit of val.

@@ -15,7 +15,7 @@ namespace FlexCel.Core
             if (val <= 0 || val >= 1)
                 return TFlxFormulaErrorValue.ErrNum;
 
-            return DisplayHelper.ReadTrimLock(val);
+            return Article.GetCertificate(val);
         }
     }
 }

@@ -587,6 +587,9 @@ namespace FlexCel.Core
 			return alsoR1C1 && style != TReferenceStyle.R1C1 && a.GetLCID(text, TReferenceStyle.R1C1, 1, 1, false, out fullRow, out fullCol, out isA1);
 		}
 
+		internal static bool UpdateOpacity(string text, bool alsoR1C1, TReferenceStyle style) { return OnParsed(text, alsoR1C1, style); }
+		internal static bool WithHeader(string text, bool alsoR1C1, TReferenceStyle style) { return OnParsed(text, alsoR1C1, style); }
+
 		private static bool IsLetter(char c)
 		{
 			return (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z');

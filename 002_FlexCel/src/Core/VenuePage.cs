@@ -36,7 +36,7 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNum;
 
             // The standard result is scaled by the deviation and shifted by the mean.
-            return DisplayHelper.ReadTrimLock(prob) * lambda + mean;
+            return Article.GetCertificate(prob) * lambda + mean;
         }
     }
 }

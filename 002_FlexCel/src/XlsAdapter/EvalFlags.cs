@@ -1,0 +1,31 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// A string reference (strRef: f, strCache) or a string literal (strLit: the cache alone) of an
+	/// xlsx chart, as the chart reader fills it and the writer writes it.
+	/// </summary>
+	internal class EvalFlags : FileActions
+	{
+		internal SquaresBrush q1739ba4c6da441dc90069093ead0eab7;
+
+		/// <summary>
+		/// The formula (f), under the name the chart reader gives it.
+		/// </summary>
+		internal ref NullConstant CommandF => ref i4b374617dd714d5a92368b5fb777c1da;
+
+		/// <summary>
+		/// A copy with its own formula and cache.
+		/// </summary>
+		internal EvalFlags RemoveItemRec()
+		{
+			EvalFlags result = new EvalFlags();
+			GenTypedArg(result);
+			if (q1739ba4c6da441dc90069093ead0eab7 != null) result.q1739ba4c6da441dc90069093ead0eab7 = q1739ba4c6da441dc90069093ead0eab7.Homogenize();
+			return result;
+		}
+
+		internal override FileActions DetokenizeUrl() { return RemoveItemRec(); }
+	}
+}

@@ -43,6 +43,16 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// The options of a series or point as the xlsx chart series build them: the pie options come before the
+		/// markers there.
+		/// </summary>
+		internal static ChartSeriesOptions BinaryRead(int aPointNumber, ChartSeriesFillOptions aFillOptions, ChartSeriesLineOptions aLineOptions,
+			ChartSeriesPieOptions aPieOptions, ChartSeriesMarkerOptions aMarkerOptions, ChartSeriesMiscOptions aMiscOptions, bool aXlsxMode)
+		{
+			return new ChartSeriesOptions(aPointNumber, aFillOptions, aLineOptions, aMarkerOptions, aPieOptions, aMiscOptions, aXlsxMode);
+		}
+
+		/// <summary>
 		/// Point these options apply to (0 based), or -1 for the whole series.
 		/// </summary>
 		public int PointNumber { get; set; }

@@ -14,6 +14,8 @@ namespace FlexCel.Core
 		internal TShapeFill FnDo15 { get { return ShapeFill; } set { ShapeFill = value; } }
 		/// <summary>The outline of the object (<see cref="TObjectProperties.ShapeBorder"/>), under the name the drawing gives it.</summary>
 		internal TShapeLine LayoutHeight { get { return ShapeBorder; } set { ShapeBorder = value; } }
+		/// <summary>The fill of negative values (<see cref="TObjectProperties.InvertedFill"/>), under the name the chart series gives it.</summary>
+		internal TShapeFill AnalyzedMethod { get { return InvertedFill; } set { InvertedFill = value; } }
 		#endregion
 
 		#region Text overflow

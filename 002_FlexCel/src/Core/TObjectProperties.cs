@@ -32,6 +32,12 @@ namespace FlexCel.Core
 		/// <summary>Outline of the object.</summary>
 		public TShapeLine ShapeBorder { get; set; }
 
+		/// <summary>
+		/// Fill of the negative values when the object is the frame of a chart series that inverts them
+		/// (the series' invertSolidFillFmt extension), or null.
+		/// </summary>
+		internal TShapeFill InvertedFill { get; set; }
+
 		/// <summary>Values of spin controls and scroll bars.</summary>
 		public TSpinProperties IconRect { get; set; }
 
@@ -62,6 +68,7 @@ namespace FlexCel.Core
 			if (CropArea != null) result.CropArea = (TCropArea)CropArea.Clone();
 			if (ShapeFill != null) result.ShapeFill = ShapeFill.Clone();
 			if (ShapeBorder != null) result.ShapeBorder = ShapeBorder.Clone();
+			if (InvertedFill != null) result.InvertedFill = InvertedFill.Clone();
 			if (IconRect != null)
 			{
 				TSpinProperties sp = IconRect;

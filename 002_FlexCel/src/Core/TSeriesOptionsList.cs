@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Options of a series: key -1 holds the options for the whole series, and each other key the options of one point.
 	/// Use the [] operator to read the options of a point.
 	/// </summary>
-	public class TSeriesOptionsList : IEnumerable<int>
+	public class TSeriesOptionsList : IEnumerable<KeyValuePair<int, ChartSeriesOptions>>
 	{
 		private readonly Dictionary<int, ChartSeriesOptions> ExactBinding = new Dictionary<int, ChartSeriesOptions>();
 
@@ -64,16 +64,16 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Gets an enumerator over the point numbers in this list.
+		/// Gets an enumerator over the entries of this list: each point number (-1 for the whole series) with its options.
 		/// </summary>
-		public IEnumerator<int> GetEnumerator()
+		public IEnumerator<KeyValuePair<int, ChartSeriesOptions>> GetEnumerator()
 		{
-			return ExactBinding.Keys.GetEnumerator();
+			return ExactBinding.GetEnumerator();
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			return ExactBinding.Keys.GetEnumerator();
+			return ExactBinding.GetEnumerator();
 		}
 	}
 }

@@ -142,22 +142,40 @@ namespace FlexCel.XlsAdapter
         k442e7183dc2240af8d923c5a710fa1b5 = Basic,
     }
 
+    /// <summary>
+    /// The kind of the data source of chart categories (cat, xVal), in the schema's order: multiLvlStrRef,
+    /// numRef, numLit, strRef, strLit, under the names the chart reader, writer and series use.
+    /// </summary>
     enum PathUtilities
     {
         First,
         Second,
         Third,
         Fourth,
-        Fifth
+        Fifth,
+        zad67ad4a0144430084233923613e4ad0 = First,
+        o383423224a4b48bf9645884e8c7b4480 = Second,
+        s7702ca9f8ef642ccabbb6d8c3739dae6 = Third,
+        wb503cf0a4b194751be21cc548cc9bb5f = Fourth,
+        wf76c3b9f30ca4439ad095e4f10eb8df2 = Fifth
     }
 
+    /// <summary>
+    /// The value type of chart error bars (errValType), in the schema's order: cust, fixedVal, percentage,
+    /// stdDev, stdErr, under the names the chart reader, writer and series use.
+    /// </summary>
     enum StatusList
     {
         First,
         Second,
         Third,
         Fourth,
-        Fifth
+        Fifth,
+        o63a42e5835de4bdf982c361826802833 = First,
+        i7aa645272a874d68a028b3053919ee1b = Second,
+        f6fffcf39b98d4612937ff1e7a8c5fdf2 = Third,
+        u2fbe5f477ae1424e957180dc78493eae = Fourth,
+        eb2392dc109914134876af8c297458bcc = Fifth
     }
 
     enum LayerPosition

@@ -1,3 +1,5 @@
+using System;
+
 namespace FlexCel.XlsAdapter
 {
     internal class GROUP_AFFINITY

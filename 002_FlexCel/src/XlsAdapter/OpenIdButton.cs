@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
                 {
 
                     // The flag is true for every fill that is not a TNoFill.
-                    marker.u89265877e1ee4c089b6beaaffd5c9aa6.FnDo15 = new TShapeFill(!(options.MarkerOptions.Fill is TNoFill), options.MarkerOptions.Fill.Clone());
+                    marker.u89265877e1ee4c089b6beaaffd5c9aa6.FnDo15 = new TShapeFill(!(options.MarkerOptions.Fill is TNoFill), (TFillStyle)options.MarkerOptions.Fill.Clone());
                 }
                 if (options.MarkerOptions.LineFormat != null && options.MarkerOptions.LineFormat.Line != null)
                 {

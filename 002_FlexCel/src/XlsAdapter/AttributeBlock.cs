@@ -4,8 +4,6 @@ using FlexCel.XlsAdapter;
 using System.Drawing.Drawing2D;
 using FlexCel.Report;
 using FlexCel.Pdf;
-using FlexCel.Charts;
-using FlexCel.Pptx;
 
 namespace FlexCel.XlsAdapter
 {

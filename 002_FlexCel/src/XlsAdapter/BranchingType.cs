@@ -14,6 +14,20 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal abstract class BranchingType
 	{
+		/// <summary>
+		/// The kind of an axis, which fixes its element and class: a value axis (valAx, SplatterBrush), a category
+		/// axis (catAx, SystemRoles), a date axis (dateAx, InsertedNode) or a series axis (serAx, LeafVFuncOff), as
+		/// the chart writer dispatches on it. Nested, as FlexCel.Core's NancyFxSection (the workbook names
+		/// interface) is another type.
+		/// </summary>
+		internal enum NancyFxSection
+		{
+			sc9aa5877b1284bd3a58c396803a6932f,
+			k96a9e4ab68d941fda21ad357fadeeb33,
+			tb822c9f64f82481ba8442582a5004088,
+			ef1da3ba702c74d42bd36f7a2c23ecc60,
+		}
+
 		protected BranchingType(NancyFxSection kind)
 		{
 			Kind = kind;

@@ -1,11 +1,23 @@
 namespace FlexCel.XlsAdapter
 {
+    /// <summary>
+    /// Where a chart axis sits (axPos: l, r, t, b), numbered as TChartAxisPos (Left, Right, Top, Bottom), which
+    /// XlsxChart casts it to and from, under the names the chart reader, writer and XlsxChart use.
+    /// </summary>
     enum ProfileLevel
     {
         Default,
         Low,
         Medium,
         High,
+        l = Default,
+        r = Low,
+        t = Medium,
+        b = High,
+        if4565d9511f74fdaad36154fa4b96cd2 = b,
+        gf43a7c77f136477e883d2aa0036426c5 = l,
+        hafe57839a7c3437880211a267a096d90 = r,
+        l0fe1d08333674f3690c9bd761c6e238f = t,
     }
 
 	enum OutlookService
@@ -88,11 +100,20 @@ namespace FlexCel.XlsAdapter
         Exclusive
     }
 
+    /// <summary>
+    /// The style of a radar chart (radarStyle): standard (the default), marker, filled, under the names the chart
+    /// reader, writer and XlsxChart use.
+    /// </summary>
     enum SparkleUI
     {
         None,
         Topic,
-        Target
+        Target,
+        gc13472e5923f48e8a9d394203cad6508 = None,
+        ub1758bf0e3424099aae4097dd38860e7 = Topic,
+        s01261ccc9c0646e6acaac9f6f3b0d21b = Target,
+        MultipleCategories = ub1758bf0e3424099aae4097dd38860e7,
+        SharedCategories = s01261ccc9c0646e6acaac9f6f3b0d21b
     }
 
     /// <summary>
@@ -394,9 +415,17 @@ namespace FlexCel.XlsAdapter
         #endregion
     }
 
+    /// <summary>
+    /// Where a value axis crosses the categories (crossBetween): between (the reader's default) or midCat, under the
+    /// names the chart reader, writer and XlsxChart use.
+    /// </summary>
     enum SubClassMap
     {
         Primary,
-        Secondary
+        Secondary,
+        between = Primary,
+        midCat = Secondary,
+        k593d4624ddaf40938719d8d35056c61a = between,
+        w80469504c7c6418486614647906a2917 = midCat
     }
 }

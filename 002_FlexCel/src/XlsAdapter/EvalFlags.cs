@@ -16,6 +16,11 @@ namespace FlexCel.XlsAdapter
 		internal ref NullConstant CommandF => ref i4b374617dd714d5a92368b5fb777c1da;
 
 		/// <summary>
+		/// The formula (f), under the name XlsxChart gives it.
+		/// </summary>
+		internal ref NullConstant Formula => ref i4b374617dd714d5a92368b5fb777c1da;
+
+		/// <summary>
 		/// A copy with its own formula and cache.
 		/// </summary>
 		internal EvalFlags RemoveItemRec()

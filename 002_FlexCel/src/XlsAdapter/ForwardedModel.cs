@@ -2319,10 +2319,10 @@ namespace FlexCel.XlsAdapter
         {
             switch (data.w2d911594878b451c91de6dc351604010)
             {
-                case NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f: WithTypeName((SplatterBrush)data); break;
-                case NancyFxSection.k96a9e4ab68d941fda21ad357fadeeb33: TrickyCast3((SystemRoles)data); break;
-                case NancyFxSection.tb822c9f64f82481ba8442582a5004088: IntersectPoint((InsertedNode)data); break;
-                case NancyFxSection.ef1da3ba702c74d42bd36f7a2c23ecc60: ShowTaskTest((LeafVFuncOff)data); break;
+                case BranchingType.NancyFxSection.sc9aa5877b1284bd3a58c396803a6932f: WithTypeName((SplatterBrush)data); break;
+                case BranchingType.NancyFxSection.k96a9e4ab68d941fda21ad357fadeeb33: TrickyCast3((SystemRoles)data); break;
+                case BranchingType.NancyFxSection.tb822c9f64f82481ba8442582a5004088: IntersectPoint((InsertedNode)data); break;
+                case BranchingType.NancyFxSection.ef1da3ba702c74d42bd36f7a2c23ecc60: ShowTaskTest((LeafVFuncOff)data); break;
             }
         }
 

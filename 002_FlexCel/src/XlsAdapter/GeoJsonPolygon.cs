@@ -20,6 +20,12 @@ namespace FlexCel.XlsAdapter
 		internal ref ResultPair wd7b05211a3a546a1bd3834ea91912c47 => ref Tx;
 		internal ref TObjectProperties gf475bfbda0b64c7f906e894e16444cd1 => ref SpPr;
 
+		/// <summary>
+		/// Idx and Order under the names XlsxChart reads them by when it looks for the highest index in use.
+		/// </summary>
+		internal long calendarService => Idx;
+		internal long enumToken => Order;
+
 		public abstract GeoJsonPolygon CreateNodes();
 
 		/// <summary>

@@ -4,7 +4,6 @@ using System.IO.Compression;
 using System.Linq;
 
 using FlexCel.Core;
-using FlexCel.IntExchange;
 
 namespace FlexCel.XlsAdapter
 {
@@ -230,7 +229,7 @@ namespace FlexCel.XlsAdapter
 				int order = cAxis.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)cAxis.h271a4bd45b34419daba0431b4f1a6325.Value) : 0;
 				bAxis = checked(new TCategoryAxis(
 					(int)xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis), SetClusterDns(cAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					cAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlValAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(cAxis), GetClrType(cAxis), ClearTypeMap(cAxis, xmlValAxis), GetChars(cAxis, TLinkOption.XAxisTitle), ValidPath(cAxis.ud5ec9fc65b5e423da34ee842b6d9bead), cAxis.i6890e5893372446282fad1aaabc946ee, cAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+					cAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlValAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(cAxis), GetClrType(cAxis), ClearTypeMap(cAxis, xmlValAxis), GetChars(cAxis, TLinkOption.XAxisTitle), ValidPath(cAxis.ud5ec9fc65b5e423da34ee842b6d9bead), (int)cAxis.i6890e5893372446282fad1aaabc946ee, cAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
 			}
 
 			TBaseAxis axis = null;
@@ -243,7 +242,7 @@ namespace FlexCel.XlsAdapter
 				// the opposite axis crosses it.
 				axis = checked(new TCategoryAxis(
 					(int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis1), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), ClearTypeMap(cAxis1, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis1.ud5ec9fc65b5e423da34ee842b6d9bead), cAxis1.i6890e5893372446282fad1aaabc946ee, cAxis1.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), ClearTypeMap(cAxis1, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis1.ud5ec9fc65b5e423da34ee842b6d9bead), (int)cAxis1.i6890e5893372446282fad1aaabc946ee, cAxis1.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
 			}
 			else if (xmlCatAxis is SplatterBrush transWrapper)
 			{
@@ -274,7 +273,7 @@ namespace FlexCel.XlsAdapter
 					(int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
 					(int)dateAxis.v04422ceca7224341bba7b7ee5cac567a, EmbedImages(dateAxis.p260bfe792c964472a1e7093b71d713fc, dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81), (int)dateAxis.we626b3fd9e2e440aa1b521e5b1dedc51, EmbedImages(dateAxis.db65bcb6d865547e4bc8a5b797cac78a7, dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81), dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81.GetValueOrDefault(),
 					(int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, RaiseError(dateAxis), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
-					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), Grouping2(dateAxis, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(dateAxis.ud5ec9fc65b5e423da34ee842b6d9bead), dateAxis.mc3ceb74d44b84f638213a792e2148ef6, dateAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), Grouping2(dateAxis, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(dateAxis.ud5ec9fc65b5e423da34ee842b6d9bead), (int)dateAxis.mc3ceb74d44b84f638213a792e2148ef6, dateAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
 			}
 			else if (xmlCatAxis is LeafVFuncOff cAxis2)
 			{

@@ -45,6 +45,19 @@ internal class SystemRoles : BranchingType
     internal ref long? h271a4bd45b34419daba0431b4f1a6325 => ref SecondId;
     internal ref bool w881d9a509e9344a29f77492b6c3fcb29 => ref SecondFlag;
     #endregion
+
+    #region The same members under the names of the chart reader (the catAx elements) and of XlsxChart
+    internal ref bool auto => ref FirstFlag;
+    internal ref LayerPosition lblAlgn => ref Position;
+    internal ref double lblOffset => ref Value;
+    internal ref long? tickLblSkip => ref FirstId;
+    internal ref long? tickMarkSkip => ref SecondId;
+    internal ref bool noMultiLvlLbl => ref SecondFlag;
+    internal ref double variableResize => ref Value;
+    internal ref long? boundingClientRect => ref FirstId;
+    internal ref long? scrollTarget => ref SecondId;
+    internal ref bool shiftKey => ref SecondFlag;
+    #endregion
 }
 internal class LeafVFuncOff : BranchingType
 {

@@ -49,5 +49,6 @@ internal class SplatterBrush : BranchingType
     internal ref FileScanJob ha4e786b5162e41c9923a2adbccd2b8b9 => ref dispUnits;
     internal ref double? Major => ref majorUnit;
     internal ref double? Minor => ref minorUnit;
+    internal ref SubClassMap format => ref aId;
     #endregion
 }

@@ -96,18 +96,18 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal struct BsonDouble
     {
-        internal SettingsModel Settings;
-        internal TObjectProperties Properties;
-        internal BlockSym32 Block;
-        internal JsonProcessor Processor;
-        internal bool? Flag1;
-        internal bool? Flag2;
-        internal bool? Flag3;
-        internal bool? Flag4;
-        internal bool? Flag5;
-        internal bool? Flag6;
-        internal bool? Flag7;
-        internal string Text;
+        internal SettingsModel cd872f68915c6464cb9f779a38a830c6c;
+        internal TObjectProperties bc8f40d7063194f0e81870600b136a2e6;
+        internal BlockSym32 q9393ecb1b78e4ffe8e256fbd3bce82bf;
+        internal JsonProcessor bf67c809bb21a41d29ec63204fe8f8b7e;
+        internal bool? le2e575d35d8b4782b7c82b70806f3059;
+        internal bool? e24540c43b4ff42029dc82d56ab0b5d02;
+        internal bool? a82a0f65f6cee49ac8ff85e8254763db7;
+        internal bool? be1183c5c6fdb4af0b8a47dcc4f5fdabb;
+        internal bool? m2d6e0d14e1604dbbad20fe3b93394dd1;
+        internal bool? v9814f6d205e44038b934918049f40b42;
+        internal bool? xe3785d226be44918822bd49858f064f5;
+        internal string d8bbdcb107d25454d88b2fb48f2cc9f1d;
 
         internal BsonDouble ImportType()
         {
@@ -129,29 +129,30 @@ namespace FlexCel.XlsAdapter
             return v;
         }
 
-        #region Members used under their hash names
-        // Each stands for the member named in its body.
-        internal SettingsModel cd872f68915c6464cb9f779a38a830c6c { get { return Settings; } set { Settings = value; } }
-        internal TObjectProperties bc8f40d7063194f0e81870600b136a2e6 { get { return Properties; } set { Properties = value; } }
-        internal BlockSym32 q9393ecb1b78e4ffe8e256fbd3bce82bf { get { return Block; } set { Block = value; } }
-        internal JsonProcessor bf67c809bb21a41d29ec63204fe8f8b7e { get { return Processor; } set { Processor = value; } }
-        internal bool? le2e575d35d8b4782b7c82b70806f3059 { get { return Flag1; } set { Flag1 = value; } }
-        internal bool? e24540c43b4ff42029dc82d56ab0b5d02 { get { return Flag2; } set { Flag2 = value; } }
-        internal bool? a82a0f65f6cee49ac8ff85e8254763db7 { get { return Flag3; } set { Flag3 = value; } }
-        internal bool? be1183c5c6fdb4af0b8a47dcc4f5fdabb { get { return Flag4; } set { Flag4 = value; } }
-        internal bool? m2d6e0d14e1604dbbad20fe3b93394dd1 { get { return Flag5; } set { Flag5 = value; } }
-        internal bool? v9814f6d205e44038b934918049f40b42 { get { return Flag6; } set { Flag6 = value; } }
-        internal bool? xe3785d226be44918822bd49858f064f5 { get { return Flag7; } set { Flag7 = value; } }
-        internal string d8bbdcb107d25454d88b2fb48f2cc9f1d { get { return Text; } set { Text = value; } }
+        #region Members under their plain names
+        // The fields carry the hash names the chart reader, writer and XlsxChart pass by ref or out (a struct
+        // can give no ref to its own field); each property stands for the field named in its body.
+        internal SettingsModel Settings { get { return cd872f68915c6464cb9f779a38a830c6c; } set { cd872f68915c6464cb9f779a38a830c6c = value; } }
+        internal TObjectProperties Properties { get { return bc8f40d7063194f0e81870600b136a2e6; } set { bc8f40d7063194f0e81870600b136a2e6 = value; } }
+        internal BlockSym32 Block { get { return q9393ecb1b78e4ffe8e256fbd3bce82bf; } set { q9393ecb1b78e4ffe8e256fbd3bce82bf = value; } }
+        internal JsonProcessor Processor { get { return bf67c809bb21a41d29ec63204fe8f8b7e; } set { bf67c809bb21a41d29ec63204fe8f8b7e = value; } }
+        internal bool? Flag1 { get { return le2e575d35d8b4782b7c82b70806f3059; } set { le2e575d35d8b4782b7c82b70806f3059 = value; } }
+        internal bool? Flag2 { get { return e24540c43b4ff42029dc82d56ab0b5d02; } set { e24540c43b4ff42029dc82d56ab0b5d02 = value; } }
+        internal bool? Flag3 { get { return a82a0f65f6cee49ac8ff85e8254763db7; } set { a82a0f65f6cee49ac8ff85e8254763db7 = value; } }
+        internal bool? Flag4 { get { return be1183c5c6fdb4af0b8a47dcc4f5fdabb; } set { be1183c5c6fdb4af0b8a47dcc4f5fdabb = value; } }
+        internal bool? Flag5 { get { return m2d6e0d14e1604dbbad20fe3b93394dd1; } set { m2d6e0d14e1604dbbad20fe3b93394dd1 = value; } }
+        internal bool? Flag6 { get { return v9814f6d205e44038b934918049f40b42; } set { v9814f6d205e44038b934918049f40b42 = value; } }
+        internal bool? Flag7 { get { return xe3785d226be44918822bd49858f064f5; } set { xe3785d226be44918822bd49858f064f5 = value; } }
+        internal string Text { get { return d8bbdcb107d25454d88b2fb48f2cc9f1d; } set { d8bbdcb107d25454d88b2fb48f2cc9f1d = value; } }
         #endregion
     }
 
     internal struct SearchScope
     {
-        internal BsonDouble Value;
-        internal Redirectable Redirect;
-        internal MethodGetter Getter;
-        internal bool? Flag;
+        internal BsonDouble m1c806a577fe44424955005e960154d25;
+        internal Redirectable g4f74d63563c54347b6ae86e675c21e04;
+        internal MethodGetter zbde464f82e424fe5888b5e722cc01c4a;
+        internal bool? e96c241a548be4c61a50fdc30e67b3698;
 
         /// <summary>
         /// Flag is not copied, so the copy always has Flag null. Getter and Redirect keep null when
@@ -168,17 +169,21 @@ namespace FlexCel.XlsAdapter
             return m;
         }
 
-        #region Members used under their hash names
-        // Each stands for the member named in its body.
-        internal BsonDouble m1c806a577fe44424955005e960154d25 { get { return Value; } set { Value = value; } }
+        #region Members under their plain names
+        // The fields carry the hash names the chart reader, writer and XlsxChart pass by ref or out (a struct
+        // can give no ref to its own field); each property stands for the field named in its body.
+        internal BsonDouble Value { get { return m1c806a577fe44424955005e960154d25; } set { m1c806a577fe44424955005e960154d25 = value; } }
+        internal Redirectable Redirect { get { return g4f74d63563c54347b6ae86e675c21e04; } set { g4f74d63563c54347b6ae86e675c21e04 = value; } }
+        internal MethodGetter Getter { get { return zbde464f82e424fe5888b5e722cc01c4a; } set { zbde464f82e424fe5888b5e722cc01c4a = value; } }
+        internal bool? Flag { get { return e96c241a548be4c61a50fdc30e67b3698; } set { e96c241a548be4c61a50fdc30e67b3698 = value; } }
         #endregion
     }
 
     internal struct UIModes
     {
-        internal BsonDouble Value;
-        internal bool? Flag;
-        internal TObjectProperties Properties;
+        internal BsonDouble m6b6410fd7b714aa7940619fab30ebdb9;
+        internal bool? j84c2a14748cf429c9012208cf961c0d1;
+        internal TObjectProperties d53f631c767c745ac919d2156cbeb6be8;
 
         /// <summary>
         /// Properties is not carried over and stays null in the copy.
@@ -188,11 +193,12 @@ namespace FlexCel.XlsAdapter
             return new UIModes() { Value = this.Value.ImportType(), Flag = this.Flag };
         }
 
-        #region Members used under their hash names
-        // Each stands for the member named in its body.
-        internal BsonDouble m6b6410fd7b714aa7940619fab30ebdb9 { get { return Value; } set { Value = value; } }
-        internal bool? j84c2a14748cf429c9012208cf961c0d1 { get { return Flag; } set { Flag = value; } }
-        internal TObjectProperties d53f631c767c745ac919d2156cbeb6be8 { get { return Properties; } set { Properties = value; } }
+        #region Members under their plain names
+        // The fields carry the hash names the chart reader, writer and XlsxChart pass by ref or out (a struct
+        // can give no ref to its own field); each property stands for the field named in its body.
+        internal BsonDouble Value { get { return m6b6410fd7b714aa7940619fab30ebdb9; } set { m6b6410fd7b714aa7940619fab30ebdb9 = value; } }
+        internal bool? Flag { get { return j84c2a14748cf429c9012208cf961c0d1; } set { j84c2a14748cf429c9012208cf961c0d1 = value; } }
+        internal TObjectProperties Properties { get { return d53f631c767c745ac919d2156cbeb6be8; } set { d53f631c767c745ac919d2156cbeb6be8 = value; } }
         #endregion
     }
 

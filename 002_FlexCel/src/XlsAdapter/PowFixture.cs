@@ -131,6 +131,9 @@ internal class PowFixture : PropertyNode
     // Each stands for the member named in its body.
     internal ref bool ta081807fc7a04681865941bcaa6e131b => ref Flag;
     internal ref SparkleUI rb0e5862f3bc1417fa828ac44bf575c63 => ref Style;
+    // XlsxChart's names: values is varyColors (the colours change with each series), RadarStyle the radar style.
+    internal ref bool values => ref Flag;
+    internal ref SparkleUI RadarStyle => ref Style;
     internal ref MvxColor<RawConnection> abd9d2e8360fe461fa8ffd82e4ac325c1 => ref Series;
     #endregion
 }

@@ -80,6 +80,9 @@ namespace FlexCel.XlsAdapter
         #region Members used under their hash names
         // Each stands for the member named in its body.
         internal ref bool o7ecfcafa0d5649baa3a17f4cce64f118 => ref VaryColors;
+        // XlsxChart reads and sets varyColors under these names (the colours change with each series).
+        internal ref bool ScatterStyle => ref VaryColors;
+        internal ref bool GetPart => ref VaryColors;
         internal ref OPWrapper2 l20c455533d294f18ba5fb08df478b60e => ref Style;
         internal ref MvxColor<NodeSubsystems> jd093e5165ecc4d4189f9017601462bbc => ref Series;
         #endregion

@@ -167,6 +167,7 @@ internal abstract class TypeToken
     internal ref LinqTypeHelper q0a518714d42f4766ad0ca6a582889a7e => ref Helper;
     internal ref BitVector16 r064cc64e3b7746c48b2cd76a138054d6 => ref Flags;
     internal TChartType dispatcher => ChartType;
+    internal TChartType cb534de71ac91403b9cc496cffd5c6780 => ChartType;
     #endregion
 }
 

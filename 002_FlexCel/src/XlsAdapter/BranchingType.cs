@@ -114,6 +114,7 @@ namespace FlexCel.XlsAdapter
 		internal ref TObjectProperties rf27ed7e81afe4cf6b5375355ffe2f6c5 => ref MajorGridlines;
 		internal ref TObjectProperties p82ee05a856324f1bbf1959cd9007778c => ref MinorGridlines;
 		internal ref OrderDetail t7d8a7a36705741bf9b2c37d3ade8d49d => ref Title;
+		internal ref OrderDetail XValue => ref Title;
 		internal ref SettingsModel fae11391318624b3aba18cb9c3633f4bc => ref NumberFormat;
 		internal ref TTickType t6d00390b21054da0bdc6cda3bd3140cb => ref MajorTickMark;
 		internal ref TTickType decae7d587cfc46ebbb333e99f0a1a4db => ref MinorTickMark;

@@ -4,8 +4,7 @@ using FlexCel.XlsAdapter;
 using System.Drawing.Drawing2D;
 using FlexCel.Report;
 using FlexCel.Pdf;
-using FlexCel.Charts;
-using FlexCel.Pptx;
+using BlockSym32 = FlexCel.Core.BlockSym32;
 
 namespace FlexCel.XlsAdapter
 {

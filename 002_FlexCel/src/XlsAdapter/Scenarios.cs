@@ -7,8 +7,6 @@ using FlexCel.XlsAdapter;
 using System.Drawing.Drawing2D;
 using FlexCel.Report;
 using FlexCel.Pdf;
-using FlexCel.Charts;
-using FlexCel.Pptx;
 
 namespace FlexCel.XlsAdapter
 {
@@ -332,6 +330,9 @@ namespace FlexCel.XlsAdapter
 		internal ref List<TypeToken> Subcharts => ref ChartGroups;
 		internal ref List<TypeToken> ChartsList => ref ChartGroups;
 		internal ref List<BranchingType> Order => ref Axes;
+		// OneRowTable's names, as it walks every series (each group) and every axis title and fill.
+		internal ref List<TypeToken> _yDataSeries => ref ChartGroups;
+		internal ref List<BranchingType> _errBars => ref Axes;
 		internal ref Redirectable GetRequests => ref Layout;
 		internal ref TObjectProperties toNamespacedPath => ref ShapeProperties;
 		#endregion

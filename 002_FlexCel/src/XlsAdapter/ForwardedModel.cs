@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
                 return TFormulaMessages.ErrString((TFlxFormulaErrorValue)value);
 
             TUIColor col = TUIColor.Empty;
-            return (string)TFlxNumberFormat.NewLines1(value, format, ref col, xls, default(LoggerImpl), false, true);
+            return (string)TFlxNumberFormat.NewLines1(value, format, ref col, xls, default(Disable), false, true);
         }
 
         /// <summary>

@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
                     TUIColor color = TUIColor.Empty;
 					// Values without a matching format entry are formatted with an empty format.
 					string format = formats == null || i < 0 || i >= formats.Length ? "": formats[i];
-					result[i] = TFlxNumberFormat.NewLines1(values[i], format, ref color, Workbook, default(LoggerImpl), false, false);
+					result[i] = TFlxNumberFormat.NewLines1(values[i], format, ref color, Workbook, default(Disable), false, false);
 				}
 
                 return result;

@@ -269,6 +269,10 @@ namespace FlexCel.XlsAdapter
         ArgList
     }
 
+    /// <summary>
+    /// The type of a chart trendline (trendlineType): exp, linear, log, movingAvg, poly, power in the schema's order,
+    /// under the names the chart reader, writer and ResultReport use.
+    /// </summary>
     enum StreamPosition
     {
         First,
@@ -276,7 +280,13 @@ namespace FlexCel.XlsAdapter
         Third,
         Fourth,
         Fifth,
-        Sixth
+        Sixth,
+        i5677b97fb85b4a268d91a7bb763f46fd = First,
+        qcfea85e3f32147fc90e5c5b331a10142 = Second,
+        pf601ef5233e24c408c2385d2d301f7aa = Third,
+        nad7ae88ab0374a97861572032d78ff4a = Fourth,
+        f28805cf760ee471093ab3b8ae8f89c1d = Fifth,
+        idcaf15f952f4440aa159f57e28adce06 = Sixth
     }
 
     enum OutRec

@@ -17,6 +17,9 @@ namespace FlexCel.XlsAdapter
         #region Variables
         internal GROUP_AFFINITY[] ErrorBars;
         internal ResultReport Extension;
+        /// <summary>The trendline (Extension), under the names XlsxChart sets and reads it by.</summary>
+        internal ref ResultReport Report => ref Extension;
+        internal ref ResultReport Trendline => ref Extension;
         #endregion
 
         #region Methods

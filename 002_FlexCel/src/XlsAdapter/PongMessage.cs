@@ -1,0 +1,29 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The format of one band of a surface chart (bandFmt): its index and shape properties, as the chart reader
+	/// (TextMarkerType.4) fills it, the writer (ForwardedModel.ParseJoin) writes it and the surface groups
+	/// (LocationRegion) copy it.
+	/// </summary>
+	internal class PongMessage
+	{
+		internal long UID;
+		internal TObjectProperties writer;
+
+		internal ref long s3821af967a2f4b9baba2d70edd56c1b5 => ref UID;
+		internal ref TObjectProperties mcc906951b99f458889f3a20e7674f03c => ref writer;
+
+		/// <summary>
+		/// A copy with its own shape properties.
+		/// </summary>
+		internal PongMessage SetData()
+		{
+			PongMessage result = new PongMessage();
+			result.UID = UID;
+			if (writer != null) result.writer = (TObjectProperties)writer.Clone();
+			return result;
+		}
+	}
+}

@@ -55,6 +55,17 @@ internal partial class IndexOrder
 	/// block of mappings (see <see cref="PostLiteral"/>).
 	/// </summary>
 	internal readonly TextLayer IsValidCss = new TextLayer();
+	/// <summary>
+	/// The pivot cache definitions of an xls file (SXSTREAMID, SXVS and the source records after them:
+	/// DCONREF, DCONNAME, DCONBIN, SXTBL and its items, the query and SXADDL records), kept as they were
+	/// read and written back after the formatting records. The xlsx pivot caches are another list
+	/// (<see cref="t3e1d0843a56e484faed8273c45e68680"/>).
+	/// </summary>
+	internal readonly TextLayer FormatVersion = new TextLayer();
+	/// <summary>The LEL records, written back after the CODEPAGE record.</summary>
+	internal readonly TextLayer ItemLayouts = new TextLayer();
+	/// <summary>The function group records (BUILTINFNGROUPCOUNT, FNGROUPNAME, FNGRP12), written back after the CODENAME record.</summary>
+	internal readonly TextLayer IsOneInteger = new TextLayer();
 	#endregion
 
 	#region Flags

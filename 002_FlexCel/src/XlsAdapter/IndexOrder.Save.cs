@@ -121,12 +121,14 @@ internal partial class IndexOrder
 		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.HashVal);
 		WriteRecord(writer, data, ubf92da9c2a064f46a7c7ab52a460352f.Impulse);
 		WriteRecord(writer, data, SizeElement);
+		ItemLayouts.SimpleType(writer, data, 0);
 		IsValidCss.SimpleType(writer, data, 0);
 		WriteRecord(writer, data, HEADER);
 		if (onlySheet < 0) y20fb6cefc1e447b1ac9d2c6dff5049c1.InternalDrop(writer);
 		WriteRecord(writer, data, IsClosed);
 		WriteRecord(writer, data, StdOutWriter);
 		WriteRecord(writer, data, StartIndex);
+		IsOneInteger.SimpleType(writer, data, 0);
 
 		d9f112f7b3848487fb23839572bb42e72.ParseAstType(writer, data);
 		if (onlySheet < 0) { for (int i = 0; i < ClauseHandlers.Length; i++) WriteRecord(writer, data, ClauseHandlers[i]); }
@@ -140,6 +142,7 @@ internal partial class IndexOrder
 		WriteRecord(writer, data, BtnClose);
 
 		WriteFormatting(writer, data);
+		FormatVersion.SimpleType(writer, data, 0);
 
 		CommandText.SimpleType(writer, data, 0);
 		JobName.SimpleType(writer, data, 0);
@@ -265,12 +268,14 @@ internal partial class IndexOrder
 		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.HashVal);
 		Result += RecordSize(ubf92da9c2a064f46a7c7ab52a460352f.Impulse);
 		Result += RecordSize(SizeElement);
+		Result += ItemLayouts.snapshot;
 		Result += IsValidCss.snapshot;
 		Result += RecordSize(HEADER);
 		if (onlySheet < 0) Result += y20fb6cefc1e447b1ac9d2c6dff5049c1.InstallPackage();
 		Result += RecordSize(IsClosed);
 		Result += RecordSize(StdOutWriter);
 		Result += RecordSize(StartIndex);
+		Result += IsOneInteger.snapshot;
 
 		Result += d9f112f7b3848487fb23839572bb42e72.DetermineRole();
 		if (onlySheet < 0) { for (int i = 0; i < ClauseHandlers.Length; i++) Result += RecordSize(ClauseHandlers[i]); }
@@ -280,6 +285,7 @@ internal partial class IndexOrder
 		Result += RecordSize(BtnClose);
 
 		Result += FormattingSize();
+		Result += FormatVersion.snapshot;
 
 		Result += CommandText.snapshot;
 		Result += JobName.snapshot;

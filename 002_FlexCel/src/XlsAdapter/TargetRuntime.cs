@@ -767,12 +767,12 @@ namespace FlexCel.XlsAdapter
 
 		public void TestInt64RefId(MvxException CaretOpacity)
 		{
-            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(CaretOpacity);
+            ActiveLambdas.FormatVersion.Teardown(CaretOpacity);
 		}
 
 		public void LocateView(VaryByResource TestString)
 		{
-            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(TestString);
+            ActiveLambdas.FormatVersion.Teardown(TestString);
 		}
 
 		public void PrintNode(HostMetaProxy Postpend)
@@ -1100,12 +1100,12 @@ namespace FlexCel.XlsAdapter
 
 		public void LoadIcon(CoffGroupSym Truncated)
 		{
-            ActiveLambdas._sheetDictionary.Teardown(Truncated);
+            ActiveLambdas.ItemLayouts.Teardown(Truncated);
 		}
 
 		public void WriteNull(MapEntry CONFUSED)
 		{
-            ActiveLambdas.Validators.Teardown(CONFUSED);
+            ActiveLambdas.IsOneInteger.Teardown(CONFUSED);
 		}
 
 		public void TypeForwarder(ModelDto3 Dependency)
@@ -1291,7 +1291,7 @@ namespace FlexCel.XlsAdapter
 
 		public void AddCommand(DictionaryKey CacheFilename)
 		{
-            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(CacheFilename);
+            ActiveLambdas.FormatVersion.Teardown(CacheFilename);
 		}
 
 		public void KillOperation(FluentAdapter IsTraceEnabled)
@@ -1301,12 +1301,12 @@ namespace FlexCel.XlsAdapter
 
         public void GetShared(FluentAdapter LongValue)
         {
-            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(LongValue);
+            ActiveLambdas.FormatVersion.Teardown(LongValue);
         }
 
 		public void NoData(ViewModel1 IsLoaded)
 		{
-            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(IsLoaded);
+            ActiveLambdas.FormatVersion.Teardown(IsLoaded);
 		}
 
         public void IsMember(ViewModel1 Frontbrakes)

@@ -336,6 +336,18 @@ namespace FlexCel.XlsAdapter
 			get { return Members.Count; }
 		}
 
+		/// <summary>The number of caches, as the xlsx writer counts the pivotCaches it writes.</summary>
+		internal int p8aafbf061e74476db1e59441889b325b
+		{
+			get { return Members.Count; }
+		}
+
+		/// <summary>The caches in the order they were read, as the xlsx writer walks them by index.</summary>
+		internal ReduceProduct[] RtlMarkup
+		{
+			get { return Members.ToArray(); }
+		}
+
 	}
 
 	internal sealed class ReduceProduct : KVPair<FixtureData>

@@ -17,6 +17,15 @@ namespace FlexCel.XlsAdapter
 		internal string openText;
 		internal string closeText;
 
+		#region Names of the xmlColumnPr element, as the xlsx reader and writer use them
+		internal ref int MapId => ref firstParam;
+		internal ref string XPath => ref openText;
+		internal ref bool Denormalized => ref inArray;
+		internal ref string XmlDataType => ref closeText;
+		internal ref BitVector16 ExtensionList => ref parent;
+		internal ref BitVector16 Extensions => ref parent;
+		#endregion
+
 		public ArraySeq Duplicate()
 		{
 			ArraySeq result = (ArraySeq)MemberwiseClone();

@@ -22,6 +22,18 @@ namespace FlexCel.XlsAdapter
 		public readonly bool mutable;
 		public bool IsIdentity => jpg == null || jpg.MovedItems == 0;
 
+		#region Names the table and the xlsx writer use
+		/// <summary>The formula tokens.</summary>
+		internal JpegFormat Formula => jpg;
+		/// <summary>True when the formula is an array formula.</summary>
+		internal bool IsArray => mutable;
+		internal bool aa41d3bb6ca9343aca061b67a53d0f003 => mutable;
+		/// <summary>True when there are no tokens to write (<see cref="IsIdentity"/>).</summary>
+		internal bool AtomValues => IsIdentity;
+		/// <summary>The formula text (<see cref="GetImageAbove"/>).</summary>
+		internal string ac70c6bb4e82c44e5896c0be1d85d8467(ExceptionData data) => GetImageAbove(data);
+		#endregion
+
         public NanoContainer Reshow(OAuthWorkflow valid, int currentStart, int currentEnd, TXlsCellRange setStyleInfo)
 		{
 		    JpegFormat newJpg = null;

@@ -261,8 +261,8 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
 			{
 				result.AddColumn(new TTableColumnDefinition(
-					Columns[i].jfbb17450c0cf40ce900cd4dffae29f37,
 					Columns[i].xb98c233da6c64492ab42dd5ba2da565f,
+					Columns[i].jfbb17450c0cf40ce900cd4dffae29f37,
 					GetTableFormula(Columns[i].f1b5630b246034890a4acfc0f36bfa92b, formulaContext),
 					GetTableFormula(Columns[i].v26d021ed5969497ab17ef6de1f225b43, formulaContext),
 					Columns[i].r08ce931fd411416fa7ec1fbc5c6eb646,

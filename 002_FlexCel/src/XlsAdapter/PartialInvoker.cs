@@ -73,6 +73,8 @@ namespace FlexCel.XlsAdapter
 		internal void OnFirstStart(TXlsCellRange range) { SetRange(range); }
 		/// <summary>Adds a column read from a tableColumn element, as <see cref="AddColumn"/>.</summary>
 		internal void UploadStreams(TeamsSample column) { AddColumn(column); }
+		/// <summary>The public definition of the table, as <see cref="GetTableDefinition"/> (the column list reads its column names from it).</summary>
+		internal TTableDefinition MyCommand(ExceptionData formulaContext) { return GetTableDefinition(formulaContext); }
 		#endregion
 
 		internal int VisibleTotalsRowCount

@@ -43,6 +43,8 @@ namespace FlexCel.XlsAdapter
 				fontIndex = value;
 			}
 		}
+		/// <summary>The index of the FONT record (<see cref="FontIndex"/>), as a table reads the font of the first cell format.</summary>
+		internal int yc42126c9d1c94c3e96f2b151516f3df7 => fontIndex;
 		public int NumberFormat
 		{
 			get{return numberFormat;}

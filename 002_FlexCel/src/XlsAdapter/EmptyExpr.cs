@@ -125,6 +125,31 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal int m50db26dc5d8a4a94bba9adf8a383b504 => BlockCount;
 
+        /// <summary>
+        /// The DEFCOLWIDTH record of an xls file, under the name the record target sets it by:
+        /// the default width in characters (SetIndexRecord).
+        /// </summary>
+        internal int Adjustments
+        {
+            get { return SetIndexRecord; }
+            set { SetIndexRecord = value; }
+        }
+
+        /// <summary>
+        /// The STANDARDWIDTH record of an xls file, under the name the record target sets it by:
+        /// the explicit default width in 1/256 of a character, -1 when there is none (EnsureBlockThreshold).
+        /// </summary>
+        internal int SuccessMode
+        {
+            get { return EnsureBlockThreshold; }
+            set { EnsureBlockThreshold = value; }
+        }
+
+        /// <summary>
+        /// A COLINFO record of an xls file, under the name the record target adds it by (MaskChanged).
+        /// </summary>
+        internal void TestEmptyArray(RealTimer si) { MaskChanged(si); }
+
         private bool BeginInit()
         {
             return this.FileSaved && this.EnsureBlockThreshold >= 0;

@@ -131,6 +131,12 @@ internal class AppBarButton
     }
   }
 
+  /// <summary>A BOUNDSHEET record read from an xls file, under the name the record target adds it by (<see cref="NotNull"/>).</summary>
+  internal void IsNullOrEmpty(Midpoint item) { NotNull(item); }
+
+  /// <summary>The TABID record read from an xls file, under the name the record target hands it by (<see cref="GuessHintType"/>).</summary>
+  internal void EndOfLine3(MainDialog record) { GuessHintType(record); }
+
   internal void GuessHintType(MainDialog record)
   {
     maxIndex = 0u;

@@ -329,6 +329,9 @@ namespace FlexCel.XlsAdapter
 			return Count - 1;
 		}
 
+		/// <summary>A NAMECMT record read from an xls file, under the name the record target hands it by (<see cref="AddError"/>).</summary>
+		internal void BindProperty(StoreResponse comment) { AddError(comment); }
+
 		internal void AddError(StoreResponse error)
 		{
 			if (error == null || Count == 0)

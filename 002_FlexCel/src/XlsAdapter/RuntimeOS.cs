@@ -120,6 +120,15 @@ namespace FlexCel.XlsAdapter
             }
         }
         /// <summary>
+        /// The chart of a chart sheet read from an xls file, starting at its CHART record, under the
+        /// name the record target calls it by (<see cref="TestFalseTrue"/>).
+        /// </summary>
+        internal void SetHoleState(FakeTableIndex loader, EnumValues chart)
+        {
+            TestFalseTrue(loader, chart);
+        }
+
+        /// <summary>
         /// Reads records from earlyReturnTests into the tree until a record with id 4148 is read at
         /// nesting depth zero. Nesting is tracked with a stack of record lists.
         /// </summary>

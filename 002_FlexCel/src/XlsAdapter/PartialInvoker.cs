@@ -73,6 +73,8 @@ namespace FlexCel.XlsAdapter
 		internal void OnFirstStart(TXlsCellRange range) { SetRange(range); }
 		/// <summary>Adds a column read from a tableColumn element, as <see cref="AddColumn"/>.</summary>
 		internal void UploadStreams(TeamsSample column) { AddColumn(column); }
+		/// <summary>The public definition of the table, as <see cref="GetTableDefinition"/> (the column list reads its column names from it).</summary>
+		internal TTableDefinition MyCommand(ExceptionData formulaContext) { return GetTableDefinition(formulaContext); }
 		#endregion
 
 		internal int VisibleTotalsRowCount
@@ -261,8 +263,8 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
 			{
 				result.AddColumn(new TTableColumnDefinition(
-					Columns[i].jfbb17450c0cf40ce900cd4dffae29f37,
 					Columns[i].xb98c233da6c64492ab42dd5ba2da565f,
+					Columns[i].jfbb17450c0cf40ce900cd4dffae29f37,
 					GetTableFormula(Columns[i].f1b5630b246034890a4acfc0f36bfa92b, formulaContext),
 					GetTableFormula(Columns[i].v26d021ed5969497ab17ef6de1f225b43, formulaContext),
 					Columns[i].r08ce931fd411416fa7ec1fbc5c6eb646,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 #if MONOMAC || XAMARINMAC
 using nfloat = System.Runtime.InteropServices.NFloat;
 #if (MONOMAC && !XAMARINMAC)

@@ -42,6 +42,22 @@ namespace FlexCel.Core
 			get {return VerdanaTemplate;}
 		}
 
+		/// <summary>
+		/// The name of the preset geometry this one is (or is made from); empty for a custom geometry.
+		/// </summary>
+		internal string PresetName
+		{
+			get {return VerdanaTemplate;}
+		}
+
+		/// <summary>
+		/// The preset name, as <see cref="PresetName"/>.
+		/// </summary>
+		internal string f732faf3762d94ee1a45813933b77f590
+		{
+			get {return VerdanaTemplate;}
+		}
+
 		internal bool PushObject(string fileName, bool lockFile, out TFChunkManager locked)
 		{
 			locked = FloorTypeName.BadRequest(fileName);

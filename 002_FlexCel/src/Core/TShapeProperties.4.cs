@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	public partial class TShapeProperties
 	{
 		/// <summary>
-		/// The geometry of a shape drawn from its own path (custom geometry), or null when the shape has a preset form.
+		/// The geometry of the shape (guides, handles, connection sites, text box and paths: its own, or its preset form with the adjust values it keeps), or null when it has none.
 		/// </summary>
 		internal ErrorTreeNode FileChunks { get; set; }
 	}

@@ -116,9 +116,9 @@ namespace FlexCel.XlsAdapter
 			{
                 // The default font is the font of the default format of the first entry in the
                 // list.
-                int f = m_PersistentList.OpenId11.LeafId[0].DefaultXf;
+                int f = m_PersistentList.OpenId11.CellFormats[0].FontIndex;
 		
-				return m_PersistentList.OpenId11.SchemaProvider.GetFont(f);
+				return m_PersistentList.OpenId11.FontList.GetFont(f);
 			}
 		}
 

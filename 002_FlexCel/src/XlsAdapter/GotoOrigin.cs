@@ -3245,11 +3245,11 @@ namespace FlexCel.XlsAdapter
             if (Where != null) return Where;
 
             string editText;
-            if (AndChainFilter.ModelDto.TryGetValue(ShapeType, out editText))
+            if (FlexCel.Core.KeyProcessor.NestedClass.TryGetValue(ShapeType, out editText))
             {
                 return IsValidType(editText, imageSize);
             }
-            if (AndChainFilter.ModelDto.TryGetValue(CommitCountEnv, out editText))
+            if (FlexCel.Core.KeyProcessor.NestedClass.TryGetValue(CommitCountEnv, out editText))
             {
                 return IsValidType(editText, imageSize);
             }

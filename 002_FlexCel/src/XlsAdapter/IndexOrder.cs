@@ -160,6 +160,12 @@ internal partial class IndexOrder
 		return x91e85804bfc34ef987f68cd61f21e99f.GetFont(0);
 	}
 
+	/// <summary>
+	/// The measured widths of the default font that the sheets' sizes (ExtensionBase) keep for the workbook,
+	/// or null until they are measured.
+	/// </summary>
+	internal TCachedFontWidth VanityUriSsl;
+
 	/// <summary>The named styles.</summary>
 	internal PathPrepender m120d6e2bb2c249b8899a1f9957758b9c;
 	internal PathPrepender StyleNames => m120d6e2bb2c249b8899a1f9957758b9c;

@@ -113,6 +113,12 @@ namespace FlexCel.XlsAdapter
 		internal AttributedNode FolderOpen;
 
 		/// <summary>
+		/// The data of an OLE object or ActiveX control as an xlsx file keeps it (its embedded object or the
+		/// control's properties, a part of the package), saved again with the object; null for other objects.
+		/// </summary>
+		private HttpCompleted FObjectData;
+
+		/// <summary>
 		/// The chart of an embedded chart object, written after the object record; null for other
 		/// objects.
 		/// </summary>
@@ -635,6 +641,7 @@ namespace FlexCel.XlsAdapter
 			ProgId = null;
 			ExecutionDelay = null;
 			FolderOpen = null;
+			FObjectData = null;
 			VnodeProcess = null;
 			FChart = null;
 		}
@@ -660,6 +667,7 @@ namespace FlexCel.XlsAdapter
 			result.ProgId = ProgId;
 			result.ExecutionDelay = ExecutionDelay;
 			result.FolderOpen = FolderOpen;
+			result.FObjectData = FObjectData == null ? null : FObjectData.DoneRecovering();
 			if (FChart != null)
 			{
 				// The copy gets its own chart, with a copy of the chart records made for the workbook
@@ -876,6 +884,14 @@ namespace FlexCel.XlsAdapter
 		/// The class name (progId) of an OLE object or ActiveX control, or null.
 		/// </summary>
 		internal string HostHeader => ProgId;
+
+		/// <summary>
+		/// The xlsx data of an OLE object or ActiveX control (see <see cref="FObjectData"/>), or null.
+		/// </summary>
+		internal HttpCompleted SetBit()
+		{
+			return FObjectData;
+		}
 
 		/// <summary>
 		/// The range the formula of the sub-record kind refers to, or null.

@@ -107,6 +107,18 @@ internal partial class PdbScope: PdbFunction
         }
     }
 
+    /// <summary>
+    /// How many shapes use the picture (<see cref="ReferenceCount"/>): the drawing reports it for a shape's
+    /// picture, and the xlsx writer leaves out the pictures that nothing uses (0).
+    /// </summary>
+    internal long b5e55844437ed41309da149ab7d8dcba1
+    {
+        get
+        {
+            return ReferenceCount;
+        }
+    }
+
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
     internal override int HasExplicit(ColorPoint methodOwner)

@@ -96,7 +96,7 @@ namespace FlexCel.Core
 
             if (DependsOn >= 0)
             {
-                props.IconRect.GmailEventData = DependsOn;
+                props.IconRect.Dx = DependsOn;
             }
         }
     }

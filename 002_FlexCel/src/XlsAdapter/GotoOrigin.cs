@@ -3622,6 +3622,94 @@ namespace FlexCel.XlsAdapter
         internal ImplicitCast d563a5293f58145e9bd3f9a41d0d93c5b { get { return LookupColors; } }
         internal ImplicitCast TotalReplace { get { return LookupColors; } }
         #endregion
+
+        #region Embedded objects and controls
+        // What the shape's object record says of an embedded object or control, under the names the
+        // xlsx writer reads them by: it writes OLE objects and ActiveX controls (with a 2007 copy) and
+        // form controls (with their properties in a ctrlProp part) after the drawing.
+
+        /// <summary>An embedded or linked OLE object.</summary>
+        internal bool kac04383590814a03849e21cbe834e56e
+        {
+            get
+            {
+                MockDataReader obj = ToRegex();
+                return obj != null && obj.x7b70e25e7c0c47e7bc4113c2cbcc5a7e;
+            }
+        }
+
+        /// <summary>An ActiveX control.</summary>
+        internal bool n4093ad5255854ebc9f06279c90b0b849
+        {
+            get
+            {
+                MockDataReader obj = ToRegex();
+                return obj != null && obj.j8f71c50890ac4838894aca119946d170;
+            }
+        }
+
+        /// <summary>A form control (button, check box, option button, list or combo box, group box, label, edit box, spinner, scroll bar or dialog).</summary>
+        internal bool h11db943a301d46049602e45d99d4da60
+        {
+            get
+            {
+                MockDataReader obj = ToRegex();
+                if (obj == null) return false;
+                switch (obj.Object)
+                {
+                    case TObjectType.Button:
+                    case TObjectType.CheckBox:
+                    case TObjectType.OptionButton:
+                    case TObjectType.ComboBox:
+                    case TObjectType.ListBox:
+                    case TObjectType.GroupBox:
+                    case TObjectType.Label:
+                    case TObjectType.EditBox:
+                    case TObjectType.Spinner:
+                    case TObjectType.ScrollBar:
+                    case TObjectType.DialogBox:
+                        return true;
+                }
+                return false;
+            }
+        }
+
+        /// <summary>A control, ActiveX or form control.</summary>
+        internal bool q015cdb81f1504fa7b50e52258f791505
+        {
+            get { return n4093ad5255854ebc9f06279c90b0b849 || h11db943a301d46049602e45d99d4da60; }
+        }
+
+        /// <summary>An OLE object linked by DDE.</summary>
+        internal bool c35a7fe2bba85485cb99dc88acdaa1cdc
+        {
+            get
+            {
+                MockDataReader obj = ToRegex();
+                return obj != null && obj.oeed7ec996ca4400d9a43889788cd6e66;
+            }
+        }
+
+        /// <summary>An OLE object shown as an icon.</summary>
+        internal bool jc0954cd59cf341e3ad0d33c1b16de88c
+        {
+            get
+            {
+                MockDataReader obj = ToRegex();
+                return obj != null && obj.IsIcon;
+            }
+        }
+
+        /// <summary>An OLE object or control loaded when the file opens.</summary>
+        internal bool r323180a7c5b34b0f87f3bb7b7e9c3453
+        {
+            get
+            {
+                MockDataReader obj = ToRegex();
+                return obj != null && obj.IsAutoLoad;
+            }
+        }
+        #endregion
     }
 
 }

@@ -48,9 +48,11 @@ namespace FlexCel.XlsAdapter
 		#region Picture flags (ftPioGrbit)
 		private const int fAutoPict = 0x0001;
 		private const int fDde = 0x0002;
+		private const int fIcon = 0x0008;
 		private const int fCtl = 0x0010;
 		private const int fPrstm = 0x0020;
 		private const int fCamera = 0x0080;
+		private const int fAutoLoad = 0x0200;
 		#endregion
 
 		/// <summary>
@@ -772,6 +774,10 @@ namespace FlexCel.XlsAdapter
 		internal bool c97799bc5ebe0439fb0944c1600442139 => GetPio(fCtl);
 		/// <summary>The control's data is kept in a storage of its own (ftPioGrbit fPrstm).</summary>
 		internal bool fc8be3cff96a145a590c017445e3888b2 => GetPio(fPrstm);
+		/// <summary>The OLE object is shown as an icon (ftPioGrbit fIcon).</summary>
+		internal bool IsIcon => GetPio(fIcon);
+		/// <summary>The OLE object or control is loaded when the file opens (ftPioGrbit fAutoLoad).</summary>
+		internal bool IsAutoLoad => GetPio(fAutoLoad);
 		/// <summary>A camera picture of a range (ftPioGrbit fCamera).</summary>
 		internal bool ha74ae766e2bf4917b369fa644a939ce5 => GetPio(fCamera);
 		/// <summary>An embedded or linked OLE object: a picture formula that is no control.</summary>

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		[Borrower]
 		internal UdtSym ForceNewLine;
 
-		private FieldFinder Defined;
+		private WriteCommit Defined;
 		private ushort EditOpts;
 		private int AllVersion;
 		private string FnDo7;

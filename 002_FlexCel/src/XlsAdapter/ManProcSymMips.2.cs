@@ -115,6 +115,16 @@ namespace FlexCel.XlsAdapter
             return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<UdtSym>();
 		}
 
+		/// <summary>
+		/// The object with the given object number (its ftCmo id, as a comment's NOTE record links its
+		/// shape by it), or null when the drawing has no such object.
+		/// </summary>
+		internal UdtSym ToHashSet(int objectId)
+		{
+			if (RefType == null || RefType.RandomLock == null) return null;
+			return RefType.RandomLock.NoGrouping(objectId);
+		}
+
         internal TClientAnchor WriteValue(int objectIndex, string objectPath)
 		{
             GotoOrigin x = PerformLeft(objectIndex, objectPath);

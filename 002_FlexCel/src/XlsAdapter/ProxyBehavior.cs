@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 
         internal bool PageUp;
 		private SectionAuto NumOfMessages;
-		private FieldFinder? ContrastEffect;
+		private WriteCommit? ContrastEffect;
 
 		#region Create and Compare
 
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 
 			if (ContrastEffect != null)
 			{
-				result.ContrastEffect = (FieldFinder?)ContrastEffect.ReadInt();
+				result.ContrastEffect = (WriteCommit?)ContrastEffect.GetHttpHandler();
 			}
 
 			if (!EnumDiffNumber()) result.ArrayConstant(shFmla.IoDispatcher);
@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 					ResourceExists(dl, TabPage1, BottomHeight, Point, out posY2);
 					// Saves the absolute corners so ArrayConstant can put back the original size
 					// after rows or columns change size.
-					ContrastEffect = new FieldFinder(TextAnchorConfig, posX1, posY1, posX2, posY2);
+					ContrastEffect = new WriteCommit(TextAnchorConfig, posX1, posY1, posX2, posY2);
 					break;
 				}
 				case TFlxAnchorType.DontMoveAndDontResize:
@@ -404,7 +404,7 @@ namespace FlexCel.XlsAdapter
 					// object keep both its place and its size.
 					posX2 += (posX1 - resX1);
 					posY2 += (posY1 - resY1);
-					ContrastEffect = new FieldFinder(TextAnchorConfig, posX1, posY1, posX2, posY2);
+					ContrastEffect = new WriteCommit(TextAnchorConfig, posX1, posY1, posX2, posY2);
 					break;
 				}
 			}
@@ -426,21 +426,21 @@ namespace FlexCel.XlsAdapter
 					int col1;
 					int col2;
 					long len;
-					long sizeX = ContrastEffect.posX2 - ContrastEffect.posX1;
-					long sizeY = ContrastEffect.posY2 - ContrastEffect.posY1;
+					long sizeX = ContrastEffect.RemoveDevices - ContrastEffect.LBraceToken;
+					long sizeY = ContrastEffect.AllLanguages - ContrastEffect.BindableWidth;
 
 					// A zero-width start column has no width to place an offset in. In that case
 					// the start keeps its current cell and offset.
 					if (dl.RunAsPrompt(FormPost, true) != 0)
 					{
-						BindSetIndex(dl, FormPost, true, ContrastEffect.posX1, out col1, out col2, out len);
+						BindSetIndex(dl, FormPost, true, ContrastEffect.LBraceToken, out col1, out col2, out len);
 						FormPost = col1;
 						TemplateFunc = col2;
 					}
 
 					if (dl.SerializeXNode(TabPage1, true) != 0)
 					{
-						ConfirmtName(dl, TabPage1, true, ContrastEffect.posY1, out row1, out row2, out len);
+						ConfirmtName(dl, TabPage1, true, ContrastEffect.BindableWidth, out row1, out row2, out len);
 						TabPage1 = row1;
 						PowerSaver = row2;
 					}
@@ -471,23 +471,23 @@ namespace FlexCel.XlsAdapter
 					int col2;
 					long len;
 
-					BindSetIndex(dl, 0, false, ContrastEffect.posX1, out col1, out col2, out len);
+					BindSetIndex(dl, 0, false, ContrastEffect.LBraceToken, out col1, out col2, out len);
 					FormPost = col1;
 					TemplateFunc = col2;
 
 					long sizeX;
 					// The search starts from the start column found just above, so the remaining
 					// width is the saved end minus the part already walked.
-					BindSetIndex(dl, col1, false, ContrastEffect.posX2 - len, out col1, out col2, out sizeX);
+					BindSetIndex(dl, col1, false, ContrastEffect.RemoveDevices - len, out col1, out col2, out sizeX);
 					Completion = col1;
 					IsScavenged = col2;
 
-					ConfirmtName(dl, 0, false, ContrastEffect.posY1, out row1, out row2, out len);
+					ConfirmtName(dl, 0, false, ContrastEffect.BindableWidth, out row1, out row2, out len);
 					TabPage1 = row1;
 					PowerSaver = row2;
 
 					long sizeY;
-					ConfirmtName(dl, row1, false, ContrastEffect.posY2 - len, out row1, out row2, out sizeY);
+					ConfirmtName(dl, row1, false, ContrastEffect.AllLanguages - len, out row1, out row2, out sizeY);
 					BottomHeight = row1;
 					Point = row2;
 
@@ -498,9 +498,9 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Optimize
-		internal FieldFinder TestNew(PersistentList wl, int connected, int hns)
+		internal WriteCommit TestNew(PersistentList wl, int connected, int hns)
 		{
-			if (AttributeRole) return new FieldFinder(TextAnchorConfig, FormPost, TabPage1, Completion, BottomHeight);
+			if (AttributeRole) return new WriteCommit(TextAnchorConfig, FormPost, TabPage1, Completion, BottomHeight);
 			long posX1;
 			long posX2;
 			long posY1;
@@ -512,10 +512,10 @@ namespace FlexCel.XlsAdapter
 			ResourceExists(wl, connected, TabPage1, PowerSaver, out posY1);
 			OnFinish(wl, hns + 1, Completion, IsScavenged, out posX2);
 			ResourceExists(wl, connected, BottomHeight, Point, out posY2);
-			return new FieldFinder(TextAnchorConfig, posX1, posY1, posX2, posY2);
+			return new WriteCommit(TextAnchorConfig, posX1, posY1, posX2, posY2);
 		}
 
-		internal void TestDistinctD(FieldFinder hf, PersistentList cl, int adjustLetter, int tn)
+		internal void TestDistinctD(WriteCommit hf, PersistentList cl, int adjustLetter, int tn)
 		{
 			if (AttributeRole) return;
 			
@@ -525,19 +525,19 @@ namespace FlexCel.XlsAdapter
 			int col2;
 			long len;
 
-			BindSetIndex(cl, tn + 1, false, hf.posX1, out col1, out col2, out len);
+			BindSetIndex(cl, tn + 1, false, hf.LBraceToken, out col1, out col2, out len);
 			FormPost = col1;
 			TemplateFunc = col2;
 
-			ConfirmtName(cl, adjustLetter, false, hf.posY1, out row1, out row2, out len);
+			ConfirmtName(cl, adjustLetter, false, hf.BindableWidth, out row1, out row2, out len);
 			TabPage1 = row1;
 			PowerSaver = row2;
 
-			BindSetIndex(cl, tn + 1, false, hf.posX2, out col1, out col2, out len);
+			BindSetIndex(cl, tn + 1, false, hf.RemoveDevices, out col1, out col2, out len);
 			Completion = col1;
 			IsScavenged = col2;
 
-			ConfirmtName(cl, adjustLetter, false, hf.posY2, out row1, out row2, out len);
+			ConfirmtName(cl, adjustLetter, false, hf.AllLanguages, out row1, out row2, out len);
 			BottomHeight = row1;
 			Point = row2;
 		}

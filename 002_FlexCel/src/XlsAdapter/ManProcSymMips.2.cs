@@ -116,6 +116,22 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The blocks of 1024 shape ids that the drawing's shapes take (shape id / 1024), in ascending order: the
+		/// VML drawing of the sheet lists them in its id map (o:idmap data).
+		/// </summary>
+		internal int[] WhenStarted()
+		{
+			List<int> blocks = new List<int>();
+			if (RefType == null || RefType.FixedText == null) return blocks.ToArray();
+			foreach (long id in RefType.FixedText.ShapeIds())
+			{
+				int block = (int)(id / 1024);
+				if (blocks.Count == 0 || blocks[blocks.Count - 1] != block) blocks.Add(block);
+			}
+			return blocks.ToArray();
+		}
+
+		/// <summary>
 		/// The object with the given object number (its ftCmo id, as a comment's NOTE record links its
 		/// shape by it), or null when the drawing has no such object.
 		/// </summary>

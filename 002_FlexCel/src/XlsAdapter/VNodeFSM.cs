@@ -110,6 +110,18 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The shape of this id, or null.
 		/// </summary>
+		/// <summary>
+		/// The ids of the shapes indexed, in ascending order.
+		/// </summary>
+		internal long[] ShapeIds()
+		{
+			ResolvePending();
+			long[] result = new long[ById.Count];
+			ById.Keys.CopyTo(result, 0);
+			Array.Sort(result);
+			return result;
+		}
+
 		internal GotoOrigin BitwiseAndNot(long shapeId)
 		{
 			ResolvePending();

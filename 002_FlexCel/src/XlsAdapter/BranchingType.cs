@@ -14,6 +14,20 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal abstract class BranchingType
 	{
+		/// <summary>
+		/// The kind of an axis, which fixes its element and class: a value axis (valAx, SplatterBrush), a category
+		/// axis (catAx, SystemRoles), a date axis (dateAx, InsertedNode) or a series axis (serAx, LeafVFuncOff), as
+		/// the chart writer dispatches on it. Nested, as FlexCel.Core's NancyFxSection (the workbook names
+		/// interface) is another type.
+		/// </summary>
+		internal enum NancyFxSection
+		{
+			sc9aa5877b1284bd3a58c396803a6932f,
+			k96a9e4ab68d941fda21ad357fadeeb33,
+			tb822c9f64f82481ba8442582a5004088,
+			ef1da3ba702c74d42bd36f7a2c23ecc60,
+		}
+
 		protected BranchingType(NancyFxSection kind)
 		{
 			Kind = kind;
@@ -100,6 +114,7 @@ namespace FlexCel.XlsAdapter
 		internal ref TObjectProperties rf27ed7e81afe4cf6b5375355ffe2f6c5 => ref MajorGridlines;
 		internal ref TObjectProperties p82ee05a856324f1bbf1959cd9007778c => ref MinorGridlines;
 		internal ref OrderDetail t7d8a7a36705741bf9b2c37d3ade8d49d => ref Title;
+		internal ref OrderDetail XValue => ref Title;
 		internal ref SettingsModel fae11391318624b3aba18cb9c3633f4bc => ref NumberFormat;
 		internal ref TTickType t6d00390b21054da0bdc6cda3bd3140cb => ref MajorTickMark;
 		internal ref TTickType decae7d587cfc46ebbb333e99f0a1a4db => ref MinorTickMark;

@@ -1,11 +1,23 @@
 namespace FlexCel.XlsAdapter
 {
+    /// <summary>
+    /// Where a chart axis sits (axPos: l, r, t, b), numbered as TChartAxisPos (Left, Right, Top, Bottom), which
+    /// XlsxChart casts it to and from, under the names the chart reader, writer and XlsxChart use.
+    /// </summary>
     enum ProfileLevel
     {
         Default,
         Low,
         Medium,
         High,
+        l = Default,
+        r = Low,
+        t = Medium,
+        b = High,
+        if4565d9511f74fdaad36154fa4b96cd2 = b,
+        gf43a7c77f136477e883d2aa0036426c5 = l,
+        hafe57839a7c3437880211a267a096d90 = r,
+        l0fe1d08333674f3690c9bd761c6e238f = t,
     }
 
 	enum OutlookService
@@ -88,11 +100,20 @@ namespace FlexCel.XlsAdapter
         Exclusive
     }
 
+    /// <summary>
+    /// The style of a radar chart (radarStyle): standard (the default), marker, filled, under the names the chart
+    /// reader, writer and XlsxChart use.
+    /// </summary>
     enum SparkleUI
     {
         None,
         Topic,
-        Target
+        Target,
+        gc13472e5923f48e8a9d394203cad6508 = None,
+        ub1758bf0e3424099aae4097dd38860e7 = Topic,
+        s01261ccc9c0646e6acaac9f6f3b0d21b = Target,
+        MultipleCategories = ub1758bf0e3424099aae4097dd38860e7,
+        SharedCategories = s01261ccc9c0646e6acaac9f6f3b0d21b
     }
 
     /// <summary>
@@ -142,22 +163,40 @@ namespace FlexCel.XlsAdapter
         k442e7183dc2240af8d923c5a710fa1b5 = Basic,
     }
 
+    /// <summary>
+    /// The kind of the data source of chart categories (cat, xVal), in the schema's order: multiLvlStrRef,
+    /// numRef, numLit, strRef, strLit, under the names the chart reader, writer and series use.
+    /// </summary>
     enum PathUtilities
     {
         First,
         Second,
         Third,
         Fourth,
-        Fifth
+        Fifth,
+        zad67ad4a0144430084233923613e4ad0 = First,
+        o383423224a4b48bf9645884e8c7b4480 = Second,
+        s7702ca9f8ef642ccabbb6d8c3739dae6 = Third,
+        wb503cf0a4b194751be21cc548cc9bb5f = Fourth,
+        wf76c3b9f30ca4439ad095e4f10eb8df2 = Fifth
     }
 
+    /// <summary>
+    /// The value type of chart error bars (errValType), in the schema's order: cust, fixedVal, percentage,
+    /// stdDev, stdErr, under the names the chart reader, writer and series use.
+    /// </summary>
     enum StatusList
     {
         First,
         Second,
         Third,
         Fourth,
-        Fifth
+        Fifth,
+        o63a42e5835de4bdf982c361826802833 = First,
+        i7aa645272a874d68a028b3053919ee1b = Second,
+        f6fffcf39b98d4612937ff1e7a8c5fdf2 = Third,
+        u2fbe5f477ae1424e957180dc78493eae = Fourth,
+        eb2392dc109914134876af8c297458bcc = Fifth
     }
 
     enum LayerPosition
@@ -230,6 +269,10 @@ namespace FlexCel.XlsAdapter
         ArgList
     }
 
+    /// <summary>
+    /// The type of a chart trendline (trendlineType): exp, linear, log, movingAvg, poly, power in the schema's order,
+    /// under the names the chart reader, writer and ResultReport use.
+    /// </summary>
     enum StreamPosition
     {
         First,
@@ -237,7 +280,13 @@ namespace FlexCel.XlsAdapter
         Third,
         Fourth,
         Fifth,
-        Sixth
+        Sixth,
+        i5677b97fb85b4a268d91a7bb763f46fd = First,
+        qcfea85e3f32147fc90e5c5b331a10142 = Second,
+        pf601ef5233e24c408c2385d2d301f7aa = Third,
+        nad7ae88ab0374a97861572032d78ff4a = Fourth,
+        f28805cf760ee471093ab3b8ae8f89c1d = Fifth,
+        idcaf15f952f4440aa159f57e28adce06 = Sixth
     }
 
     enum OutRec
@@ -376,9 +425,17 @@ namespace FlexCel.XlsAdapter
         #endregion
     }
 
+    /// <summary>
+    /// Where a value axis crosses the categories (crossBetween): between (the reader's default) or midCat, under the
+    /// names the chart reader, writer and XlsxChart use.
+    /// </summary>
     enum SubClassMap
     {
         Primary,
-        Secondary
+        Secondary,
+        between = Primary,
+        midCat = Secondary,
+        k593d4624ddaf40938719d8d35056c61a = between,
+        w80469504c7c6418486614647906a2917 = midCat
     }
 }

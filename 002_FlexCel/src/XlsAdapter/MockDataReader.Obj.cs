@@ -48,9 +48,11 @@ namespace FlexCel.XlsAdapter
 		#region Picture flags (ftPioGrbit)
 		private const int fAutoPict = 0x0001;
 		private const int fDde = 0x0002;
+		private const int fIcon = 0x0008;
 		private const int fCtl = 0x0010;
 		private const int fPrstm = 0x0020;
 		private const int fCamera = 0x0080;
+		private const int fAutoLoad = 0x0200;
 		#endregion
 
 		/// <summary>
@@ -111,6 +113,12 @@ namespace FlexCel.XlsAdapter
 		/// The extra data (such as a slicer's) that the object keeps with its record, or null.
 		/// </summary>
 		internal AttributedNode FolderOpen;
+
+		/// <summary>
+		/// The data of an OLE object or ActiveX control as an xlsx file keeps it (its embedded object or the
+		/// control's properties, a part of the package), saved again with the object; null for other objects.
+		/// </summary>
+		private HttpCompleted FObjectData;
 
 		/// <summary>
 		/// The chart of an embedded chart object, written after the object record; null for other
@@ -635,6 +643,7 @@ namespace FlexCel.XlsAdapter
 			ProgId = null;
 			ExecutionDelay = null;
 			FolderOpen = null;
+			FObjectData = null;
 			VnodeProcess = null;
 			FChart = null;
 		}
@@ -660,6 +669,7 @@ namespace FlexCel.XlsAdapter
 			result.ProgId = ProgId;
 			result.ExecutionDelay = ExecutionDelay;
 			result.FolderOpen = FolderOpen;
+			result.FObjectData = FObjectData == null ? null : FObjectData.DoneRecovering();
 			if (FChart != null)
 			{
 				// The copy gets its own chart, with a copy of the chart records made for the workbook
@@ -764,6 +774,10 @@ namespace FlexCel.XlsAdapter
 		internal bool c97799bc5ebe0439fb0944c1600442139 => GetPio(fCtl);
 		/// <summary>The control's data is kept in a storage of its own (ftPioGrbit fPrstm).</summary>
 		internal bool fc8be3cff96a145a590c017445e3888b2 => GetPio(fPrstm);
+		/// <summary>The OLE object is shown as an icon (ftPioGrbit fIcon).</summary>
+		internal bool IsIcon => GetPio(fIcon);
+		/// <summary>The OLE object or control is loaded when the file opens (ftPioGrbit fAutoLoad).</summary>
+		internal bool IsAutoLoad => GetPio(fAutoLoad);
 		/// <summary>A camera picture of a range (ftPioGrbit fCamera).</summary>
 		internal bool ha74ae766e2bf4917b369fa644a939ce5 => GetPio(fCamera);
 		/// <summary>An embedded or linked OLE object: a picture formula that is no control.</summary>
@@ -876,6 +890,14 @@ namespace FlexCel.XlsAdapter
 		/// The class name (progId) of an OLE object or ActiveX control, or null.
 		/// </summary>
 		internal string HostHeader => ProgId;
+
+		/// <summary>
+		/// The xlsx data of an OLE object or ActiveX control (see <see cref="FObjectData"/>), or null.
+		/// </summary>
+		internal HttpCompleted SetBit()
+		{
+			return FObjectData;
+		}
 
 		/// <summary>
 		/// The range the formula of the sub-record kind refers to, or null.

@@ -46,8 +46,8 @@ namespace FlexCel.XlsAdapter
             ColorPoint originDest = null;
 
             PreludeScript preludeScript = ExtDir as PreludeScript;
-            if (preludeScript != null && preludeScript.Connectors.Count > script)
-                originDest = preludeScript.Connectors[script];
+            if (preludeScript != null && preludeScript.CommandCaches.Count > script)
+                originDest = preludeScript.CommandCaches[script];
 
             // The connector may be an IfExpr itself, or a PreludeScript whose first connector is
             // one; only those two levels are searched.
@@ -55,8 +55,8 @@ namespace FlexCel.XlsAdapter
             if (ifExpr != null) return ifExpr.TexCoords;
 
             preludeScript = originDest as PreludeScript;
-            if (preludeScript == null || preludeScript.Connectors.Count < 1) return null;
-            ifExpr = preludeScript.Connectors[0] as IfExpr;
+            if (preludeScript == null || preludeScript.CommandCaches.Count < 1) return null;
+            ifExpr = preludeScript.CommandCaches[0] as IfExpr;
             if (ifExpr == null) return null;
             return ifExpr.TexCoords;
         }

@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Only formatted text is split into runs; otherwise the plain string is written
 			// directly.
-			if (r.y0be8cf7d20d84d8da567a7d75ded5c02) 
+			if (r.HasPh) 
 			{
 				ToUInt64(pal, wr, fonts, r, isCell);
 			} else 

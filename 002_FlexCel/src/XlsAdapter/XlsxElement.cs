@@ -470,7 +470,7 @@ namespace FlexCel.XlsAdapter
 					default:
 						// Source children that are not understood are collected in pendingNames,
 						// so they survive a round trip.
-						BitVector16.ForProperty(ref cacheSource.pendingNames, new SybevoEncoder(u));
+						BitVector16.ForProperty(ref cacheSource.__nScreenMatch, new SybevoEncoder(u));
 						continue;
 				}
 			}
@@ -478,14 +478,14 @@ namespace FlexCel.XlsAdapter
 
 		private void SubClassesAre(UserData k, CaptureAdal c)
 		{
-			c.validateRolls = new RequestTrace();
-			c.validateRolls.CleanUp(k);
+			c._metaRequestClass = new RequestTrace();
+			c._metaRequestClass.CleanUp(k);
 		}
 
 		private void EnqueueEvents(UserData o, CaptureAdal captureAdal)
 		{
-			captureAdal.implementationProvider = new CustomPolicy();
-			captureAdal.implementationProvider.AddSource(o);
+			captureAdal._config = new CustomPolicy();
+			captureAdal._config.AddSource(o);
 		}
 
 		internal override KVPair<FixtureData> AssertInBounds(OAuthWorkflow oauth)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Immutable;
 using FlexCel.Core;
 using System.Diagnostics.CodeAnalysis;
 namespace FlexCel.XlsAdapter

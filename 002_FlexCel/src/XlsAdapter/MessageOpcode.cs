@@ -44,6 +44,13 @@ namespace FlexCel.XlsAdapter
         internal ref Action3 debc12ccae9cd4294823572d83448094d => ref Extra;
         internal ref BitVector16 sd347e152542a409f974e35f6e524f1e9 => ref Flags;
         #endregion
+
+        #region Members under the names the xlsx reader uses
+        // The filterColumn entries, the sortState and the unknown children (extLst) of the autoFilter element.
+        internal List<CSharpUtil> FilterColumns { get { return Items; } }
+        internal ref Action3 SortState => ref Extra;
+        internal ref BitVector16 ExtensionList => ref Flags;
+        #endregion
     }
 
     internal class CSharpUtil

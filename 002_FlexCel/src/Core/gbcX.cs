@@ -84,6 +84,13 @@ namespace FlexCel.Core
 		internal bool Capture;
 		public string DeviceName;
 
+		/// <summary>
+		/// The autoFill, autoLine and autoPict flags of the form control's properties (true when missing).
+		/// </summary>
+		internal bool j98bee10347e645e4b8a3b3f6e50c3934;
+		internal bool f2d8dd9c18d6d4325b1eb8af8e1905d4d;
+		internal bool ab91e0306c9e346ff874fdbc73f7b99b5;
+
 		public PackageObject()
 		{
 		}

@@ -263,7 +263,7 @@ namespace FlexCel.XlsAdapter
 					rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("workbookSpinCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.WaitTimeout.ReparsePoint);
 				}
 			}
-			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("lockStructure", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize.ib75e45be09c84170b0589d885cb68f88, false);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("lockStructure", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.TileSize.IsEnabled, false);
 			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("lockWindows", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.Atypes != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.Atypes.ib75e45be09c84170b0589d885cb68f88, false);
 			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("lockRevision", f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp.ib75e45be09c84170b0589d885cb68f88, false);
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();

@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
             }
             if (!extended || !rule.ReadNewLines(false))
             {
-                rd472c37ce7e74bc49727960fec02c9a3.FormatList("priority", rule.FieldNames);
+                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("priority", rule.FieldNames);
             }
             if (!rule.GetIndexOf())
             {

@@ -280,6 +280,11 @@ namespace FlexCel.XlsAdapter
 			caches = new Dictionary<long, ReduceProduct>();
 		}
 
+		/// <summary>
+		/// The number of caches in the pool.
+		/// </summary>
+		internal int p8aafbf061e74476db1e59441889b325b => Members.Count;
+
 		internal void TestObjectId(UserData m, bool connections)
 		{
 			ReduceProduct p = ReduceProduct.MaybeInit(m);
@@ -365,6 +370,24 @@ namespace FlexCel.XlsAdapter
 		{
 			get { return cacheId; }
 		}
+
+		#region Members under the names the xlsx writer uses
+		/// <summary>The cacheId (<see cref="Id"/>) written in the pivotCache element of the workbook.</summary>
+		internal long u9bb82105f0894ff6a6188f5c96fb3a58 => Id;
+
+		/// <summary>The name of the pivotCacheDefinition part the cache is written to (<see cref="cacheName"/>), set when the
+		/// workbook lists it and read when the part and the pivot tables that use it are written.</summary>
+		internal string b67919495d3934236a83b8c84eab016c1 { get { return cacheName; } set { cacheName = value; } }
+
+		/// <summary>The part name (<see cref="cacheName"/>), under the name the content types writer reads it by.</summary>
+		internal string HdrId => cacheName;
+
+		/// <summary>True when the cache was listed in the timelineCachePivotCaches of the workbook (<see cref="refreshOnLoad"/>).</summary>
+		internal bool nb257cf95cd994238bbb703f8f8b6e73d => refreshOnLoad;
+
+		/// <summary>True when the cache was listed in the pivotCaches of the workbook (<see cref="upgradeOnRefresh"/>).</summary>
+		internal bool wb355a0beafde4dacb69714dc3728951b => upgradeOnRefresh;
+		#endregion
 
 		internal void CustomMarshal1(UserData m, string contentclicked)
 		{

@@ -58,6 +58,15 @@ namespace FlexCel.XlsAdapter
 			IsTable(10, GenericEnum(10) & ~4);
 		}
 
+		/// <summary>
+		/// Makes the record one with printer data (ClearNoPrinterData), as the xlsx reader does for a pageSetup whose
+		/// usePrinterDefaults is false.
+		/// </summary>
+		internal void PasswordPrompt()
+		{
+			ClearNoPrinterData();
+		}
+
 		private static void CheckWord(int value, string name)
 		{
 			if (value < 0 || value > 65535) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, value, name, 0, 65535);

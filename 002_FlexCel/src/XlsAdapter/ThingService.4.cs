@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
                             // When the reader asks to stop (for example when only references are
                             // wanted), the method returns at once and skips the later passes
                             // below: mapped cells, drawings, styles and objects.
-                            if (DoNotWrap != null && DoNotWrap.StopReading) return;
+                            if (DoNotWrap != null && DoNotWrap.Done) return;
                             break;
                         case "dialogsheet":
                             List = Workbook[Workbook.MultiQualifier(new ClassD(Order, false, false, Guid.NewGuid()))];
@@ -362,7 +362,7 @@ namespace FlexCel.XlsAdapter
                         LoadSchemaSet(List, Version);
                         // Stopping right after the cell data leaves the rest of the worksheet
                         // elements unread; the caller sees the same flag and returns as well.
-                        if (DoNotWrap != null && DoNotWrap.StopReading) return;
+                        if (DoNotWrap != null && DoNotWrap.Done) return;
                         break;
                     case "sheetFormatPr":
                         IsVoid(List);

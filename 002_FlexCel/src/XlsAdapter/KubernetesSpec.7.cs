@@ -87,7 +87,7 @@ internal partial class KubernetesSpec
 				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
 				rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
 				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{B025F937-C7B1-47D3-B67F-A62EFF666E3E}");
-				rd472c37ce7e74bc49727960fec02c9a3.SetSave("id", format.KeyFinder, primary: false, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+				rd472c37ce7e74bc49727960fec02c9a3.SetSave("id", format.KeyFinder, writeAttribute: false, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
 				// Two closes: one for ext, one for extLst.
 				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
@@ -146,12 +146,12 @@ internal partial class KubernetesSpec
 				// child elements.
 				if (!isExtension && CfvoHasValue(cfvo.Isrestrict))
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("val", cfvo.HasAssignment(formulaContext, cache: true));
+					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("val", cfvo.HasAssignment(formulaContext, s: true));
 				}
 				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("gte", cfvo.UriNoScheme, removeIfFalse: true);
 				if (isExtension && CfvoHasValue(cfvo.Isrestrict))
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", cfvo.HasAssignment(formulaContext, cache: true), primary: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", cfvo.HasAssignment(formulaContext, s: true), writeAttribute: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
 				}
 				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 			}
@@ -390,11 +390,11 @@ internal partial class KubernetesSpec
 			{
 				if (isExtension)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", format.TestToBson(sheet.FindContact, row, col, check: true), primary: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", format.TestToBson(sheet.FindContact, row, col, relative: true), writeAttribute: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
 				}
 				else
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", format.TestToBson(sheet.FindContact, row, col, check: true), primary: true);
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", format.TestToBson(sheet.FindContact, row, col, relative: true), primary: true);
 				}
 			}
 		}
@@ -413,11 +413,11 @@ internal partial class KubernetesSpec
 			{
 				if (isExtension)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", format.FromObjectRaw(sheet.FindContact, row, col, check: true), primary: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", format.FromObjectRaw(sheet.FindContact, row, col, relative: true), writeAttribute: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
 				}
 				else
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", format.FromObjectRaw(sheet.FindContact, row, col, check: true), primary: true);
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", format.FromObjectRaw(sheet.FindContact, row, col, relative: true), primary: true);
 				}
 			}
 		}

@@ -394,7 +394,7 @@ internal partial class KubernetesSpec
 				}
 				else
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", format.TestToBson(sheet.FindContact, row, col, relative: true), primary: true);
+					rd472c37ce7e74bc49727960fec02c9a3.GenResult("formula", format.TestToBson(sheet.FindContact, row, col, relative: true), writeAttribute: true);
 				}
 			}
 		}
@@ -417,7 +417,7 @@ internal partial class KubernetesSpec
 				}
 				else
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", format.FromObjectRaw(sheet.FindContact, row, col, relative: true), primary: true);
+					rd472c37ce7e74bc49727960fec02c9a3.GenResult("formula", format.FromObjectRaw(sheet.FindContact, row, col, relative: true), writeAttribute: true);
 				}
 			}
 		}

@@ -9,15 +9,15 @@ namespace FlexCel.XlsAdapter
 	{
 		private void WriteFormula(string Crd, NanoContainer? node, ExceptionData er)
 		{
-			// A null node or one with an empty formula (no tokens) writes nothing, not even an empty element.
+			// A null node or one holding atom values writes nothing, not even an empty element.
 			if (node == null) return;
-			if (node.IsIdentity) return;
+			if (node.AtomValues) return;
 
             rd472c37ce7e74bc49727960fec02c9a3.Test1747(Crd);
 
-            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("array", node.mutable, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("array", node.IsArray, false);
             // The rendered formula text becomes the element content after the array attribute.
-            string aRef = OptionalNode.DrawImageTop(node.jpg, 0, 0, er, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, false, false, true, FermionTerm.EntryPoint);
+            string aRef = OptionalNode.DrawImageTop(node.Formula, 0, 0, er, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, false, false, true, FermionTerm.EntryPoint);
             rd472c37ce7e74bc49727960fec02c9a3.MockIBots(aRef);
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();

@@ -280,11 +280,6 @@ namespace FlexCel.XlsAdapter
 			caches = new Dictionary<long, ReduceProduct>();
 		}
 
-		/// <summary>
-		/// The number of caches in the pool.
-		/// </summary>
-		internal int p8aafbf061e74476db1e59441889b325b => Members.Count;
-
 		internal void TestObjectId(UserData m, bool connections)
 		{
 			ReduceProduct p = ReduceProduct.MaybeInit(m);

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		
 
 		#region Cell
-		internal static void UnloadAssembly(ExcelFile xls, ResourcePath resources, Int32Enum activeSheetClient, UserData rowData, PersistentList dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, ClientType clientType)
+		internal static void UnloadAssembly(ExcelFile xls, ResourcePath resources, Int32Enum activeSheetClient, UserData rowData, PersistentList dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, FlexCel.Core.ClientType clientType)
 		{
 			// The "r" attribute is 1-based and stored 0-based; when it is absent the default
 			// curRow + 2 becomes curRow + 1, so the row follows the previous one.
@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 					}
 		}
 
-		internal static FooConnection RecordedLog(ExcelFile xls, UserData rowData, int maxColumnCount, int curRow, ref int curCol, ResourcePath resources, IFlexCelFontList fontList, Dictionary<int, UserBlendOp> sharedFormulas, out ViewController morePositions, bool getDBCellsData, ClientType clientType)
+		internal static FooConnection RecordedLog(ExcelFile xls, UserData rowData, int maxColumnCount, int curRow, ref int curCol, ResourcePath resources, IFlexCelFontList fontList, Dictionary<int, UserBlendOp> sharedFormulas, out ViewController morePositions, bool getDBCellsData, FlexCel.Core.ClientType clientType)
 		{
 			morePositions = default(ViewController);
 			//  	<c r="A1" s="2" t="e"> <f>SUM(G3:G1048576)</f>      <v>#REF!</v> </c>
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
 			formula.TestEndMarker = Convert.ToDouble(value, CultureInfo.InvariantCulture);
 		}
 
-		private static CheckedExpr GetTaskAsync(ExcelFile xls, int sheet, int curRow, int curCol, UserData xmlCell, Dictionary<int, UserBlendOp> blendOps, out ViewController morePositions, ClientType clientType)
+		private static CheckedExpr GetTaskAsync(ExcelFile xls, int sheet, int curRow, int curCol, UserData xmlCell, Dictionary<int, UserBlendOp> blendOps, out ViewController morePositions, FlexCel.Core.ClientType clientType)
 		{
 			string aggregateType = xmlCell.GetAttribute("t");	
 
@@ -432,7 +432,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal static JpegFormat AsClose(ExcelFile xls, int officeFormat, int curRow, int curCol, ClientType clientType, string byRowData, bool shared1904)
+		internal static JpegFormat AsClose(ExcelFile xls, int officeFormat, int curRow, int curCol, FlexCel.Core.ClientType clientType, string byRowData, bool shared1904)
 		{
             // A leading "=" is dropped, so "=SUM(A1)" and "SUM(A1)" parse the same.
             if (byRowData.StartsWith("=")) byRowData = byRowData.Remove(0, 1);

@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 			wr.BothWays();
 		}
 
-		private static void InitObj3(DiskIo w1, int row, GoogleGraph cells, DtoType objPool, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
+		private static void InitObj3(DiskIo w1, int row, LazyLogger cells, DtoType objPool, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
 		{
             for (int i = 0; i < cells.Count; i++)
             {

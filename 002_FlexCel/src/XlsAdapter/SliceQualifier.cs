@@ -48,6 +48,21 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds a conditional format at the end, as read from a file.
 		/// </summary>
+		/// <summary>
+		/// True when the format at index has a rule that is written in the given part of the xlsx sheet: the
+		/// conditionalFormatting elements of the sheet (extended false) or those of its x14 extension (extended true),
+		/// as each rule tells with ReadNewLines. The sheet writer writes a format in a part only when this is true.
+		/// </summary>
+		internal bool ReadInt64(int index, bool extended)
+		{
+			CountsEntity[] rules = this[index].f782ef720e30741a281a1d5a90609cd59;
+			for (int i = 0; i < rules.Length; i++)
+			{
+				if (rules[i].ReadNewLines(extended)) return true;
+			}
+			return false;
+		}
+
 		internal void FixUpOldFormat(Counted format)
 		{
 			FFormats.Add(format);

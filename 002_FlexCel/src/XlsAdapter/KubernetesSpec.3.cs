@@ -169,10 +169,10 @@ namespace FlexCel.XlsAdapter
 
         private void Left()
         {
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills.Items == 0) return;
+            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills.Count == 0) return;
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("fills");
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills.Items);
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills.Items; i++)
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills.Count);
+            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills.Count; i++)
             {
                 TFlxFillPattern fill = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fills[i];
                 rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("fill", false);
@@ -184,10 +184,10 @@ namespace FlexCel.XlsAdapter
 
         private void Base()
         {
-            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders.Items == 0) return;
+            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders.Count == 0) return;
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("borders");
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders.Items);
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders.Items; i++)
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders.Count);
+            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders.Count; i++)
             {
                 TFlxBorders border = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Borders[i];
                 rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("border", false);
@@ -347,20 +347,20 @@ namespace FlexCel.XlsAdapter
         private void CellStyles()
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("cellStyles");
-            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Optional.Items);
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.Optional.Count);
 
-            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Optional.Items; i++)
+            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.Optional.Count; i++)
             {
                 var style = f9c43c9ad5bff4e88bc6b33002fc7d0b3.Optional[i];
                 rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("cellStyle", false);
                 rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", style.Name);
-                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("xfId", style.XfIndex);
-                if (style.VisitAlias()) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("builtinId", style.BuiltinId);
-                if (style.SourceAxis >= 0 && style.SourceAxis != 255) 
-                    rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("iLevel", style.SourceAxis);
+                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("xfId", style.CellXfIndex);
+                if (style.VisitAlias()) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("builtinId", style.CellStyleIndex);
+                if (style.OutlineLevel >= 0 && style.OutlineLevel != 255) 
+                    rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("iLevel", style.OutlineLevel);
                 rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("hidden", style.Hidden, false);
-                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("customBuiltin", style.CustomBuiltin, false);
-                rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(style.ExtraData);
+                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("customBuiltin", style.Builtin, false);
+                rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(style.Info);
 
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
             }

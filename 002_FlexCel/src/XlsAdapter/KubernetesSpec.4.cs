@@ -96,14 +96,14 @@ internal partial class KubernetesSpec
         private void WriteTableStyle(FieldGetter tableStyle)
     {
         rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyle");
-        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", tableStyle.ja29cc346bc364f4ea58f5c47fbe56e50);
-        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("pivot", tableStyle.cf19a05cc729346a0b4227d83aaa63b29, true);
-        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("table", tableStyle.a4144706ae2ef41f6a88b18cb61d0e1ba, true);
-        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", tableStyle.pfe41f8af924043058dce67f09357a2bd);
+        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", tableStyle.Name);
+        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("pivot", tableStyle.CanBeUsedAsPivotTable, true);
+        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("table", tableStyle.CanBeUsedAsTable, true);
+        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", tableStyle.Count);
         // The loop bound comes from OnEndClose(), not from the count written above. Each index is
         // cast to TTableStyleType, and slots that return null are skipped by
         // WriteTableStyleElement.
-        if (tableStyle.pfe41f8af924043058dce67f09357a2bd > 0)
+        if (tableStyle.Count > 0)
         {
             for(int i = 0; i < tableStyle.OnEndClose(); i++)
             {

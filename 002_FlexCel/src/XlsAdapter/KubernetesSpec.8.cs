@@ -374,10 +374,10 @@ namespace FlexCel.XlsAdapter
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("hyperlink");
             rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", link.AddAlias(), false);
-            if (!string.IsNullOrEmpty(link.i919323c01c3d4ad1915a571f941faf81))
+            if (!string.IsNullOrEmpty(link.Text))
             {
-                string fullPath = link.i919323c01c3d4ad1915a571f941faf81;
-                if (link.d513bee369bbd4183bc91dcf4a6ccb28a == THyperLinkType.UNC)
+                string fullPath = link.Text;
+                if (link.LinkType == THyperLinkType.UNC)
                 {
                     fullPath = "file:///" + fullPath;
                 }
@@ -387,10 +387,10 @@ namespace FlexCel.XlsAdapter
                 rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, fullPath);
             }
 
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("location", link.od04c3182fd0a4b74a498ec1942a9e28b);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("location", link.TextMark);
             if (link.CatchExprs != null)
                 rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("tooltip", link.CatchExprs.kf7bb636e5ded44a682a14a01914cc612);
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("display", link.v131bd4dfa5d44f77934f154e0202dd78);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("display", link.Description);
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 

@@ -378,6 +378,24 @@ namespace FlexCel.XlsAdapter
 			get { return cacheId; }
 		}
 
+		#region Members under the names the xlsx writer uses
+		/// <summary>The cacheId (<see cref="Id"/>) written in the pivotCache element of the workbook.</summary>
+		internal long u9bb82105f0894ff6a6188f5c96fb3a58 => Id;
+
+		/// <summary>The name of the pivotCacheDefinition part the cache is written to (<see cref="cacheName"/>), set when the
+		/// workbook lists it and read when the part and the pivot tables that use it are written.</summary>
+		internal string b67919495d3934236a83b8c84eab016c1 { get { return cacheName; } set { cacheName = value; } }
+
+		/// <summary>The part name (<see cref="cacheName"/>), under the name the content types writer reads it by.</summary>
+		internal string HdrId => cacheName;
+
+		/// <summary>True when the cache was listed in the timelineCachePivotCaches of the workbook (<see cref="refreshOnLoad"/>).</summary>
+		internal bool nb257cf95cd994238bbb703f8f8b6e73d => refreshOnLoad;
+
+		/// <summary>True when the cache was listed in the pivotCaches of the workbook (<see cref="upgradeOnRefresh"/>).</summary>
+		internal bool wb355a0beafde4dacb69714dc3728951b => upgradeOnRefresh;
+		#endregion
+
 		internal void CustomMarshal1(UserData m, string contentclicked)
 		{
 			m.OneWayBind(contentclicked, m.QueryClause.TestModelJson, false);
@@ -482,7 +500,7 @@ namespace FlexCel.XlsAdapter
 					default:
 						// Source children that are not understood are collected in pendingNames,
 						// so they survive a round trip.
-						BitVector16.ForProperty(ref cacheSource.pendingNames, new SybevoEncoder(u));
+						BitVector16.ForProperty(ref cacheSource.__nScreenMatch, new SybevoEncoder(u));
 						continue;
 				}
 			}
@@ -490,14 +508,14 @@ namespace FlexCel.XlsAdapter
 
 		private void SubClassesAre(UserData k, CaptureAdal c)
 		{
-			c.validateRolls = new RequestTrace();
-			c.validateRolls.CleanUp(k);
+			c._metaRequestClass = new RequestTrace();
+			c._metaRequestClass.CleanUp(k);
 		}
 
 		private void EnqueueEvents(UserData o, CaptureAdal captureAdal)
 		{
-			captureAdal.implementationProvider = new CustomPolicy();
-			captureAdal.implementationProvider.AddSource(o);
+			captureAdal._config = new CustomPolicy();
+			captureAdal._config.AddSource(o);
 		}
 
 		internal override KVPair<FixtureData> AssertInBounds(OAuthWorkflow oauth)

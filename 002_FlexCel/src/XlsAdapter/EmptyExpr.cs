@@ -120,6 +120,17 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
+        /// The fixed width of dialog sheets (the same as Net40Ex), under the name the xls record target
+        /// sets it by: an xls dialog sheet clears it with <see cref="VisitedFile"/>, so its default width
+        /// comes from its DEFCOLWIDTH record (<see cref="Adjustments"/>).
+        /// </summary>
+        internal bool CloseSource
+        {
+            get { return Net40Ex; }
+            set { Net40Ex = value; }
+        }
+
+        /// <summary>
         /// The number of column blocks, under the name the xlsx writer reads it by: the same as
         /// BlockCount.
         /// </summary>

@@ -96,6 +96,14 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		/// <summary>
+		/// Adds a series index record of a chart at the end of the list; its cells are written with it.
+		/// </summary>
+		internal void TestFormatJ(ClassWithArray record)
+		{
+			Teardown(record);
+		}
+
 		internal void ProcessConnect()
 		{
 			SomeField.RunAsync();

@@ -209,6 +209,15 @@ namespace FlexCel.XlsAdapter
         {
             get { return TokenMissing.SetupExpression; }
         }
+
+        /// <summary>
+        /// The list that the chart's series index records (id 0x1065), with the cached cells that
+        /// follow each, are added to: the chart's own record list, so they are written back in file order.
+        /// </summary>
+        internal NewFolding DeadLetter
+        {
+            get { return TokenMissing.SetupExpression; }
+        }
         #endregion
 
         #region Images and shapes on the chart

@@ -1205,6 +1205,36 @@ namespace FlexCel.XlsAdapter
 			TXlsNamedRange filter = new TXlsNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Filter_DataBase), sheet, sheet, row, col1, row, col2, 33, null);
 			OpenId11.Names.FixWhitespace(filter, xls, OpenId11);
 		}
+
+		/// <summary>
+		/// The autofilter records of the tables of this sheet, by table id (see <see cref="ExactInference"/>);
+		/// null until a record of a table is kept.
+		/// </summary>
+		private Dictionary<int, InputTypeModel> TableAutoFilters;
+
+		/// <summary>
+		/// The store that the autofilter records naming a table (AUTOFILTER12 with a table id) go to: the one of
+		/// the table of this sheet (<see cref="InvalidRequest"/>) with that id, made on first use. Null when the
+		/// sheet has no table with that id, and the record is then dropped: tables are not read from xls files,
+		/// so a sheet loaded from one has none.
+		/// </summary>
+		internal InputTypeModel ExactInference(int tableId)
+		{
+			for (int i = 0; i < InvalidRequest.Count; i++)
+			{
+				if (InvalidRequest[i].Id != tableId) continue;
+
+				if (TableAutoFilters == null) TableAutoFilters = new Dictionary<int, InputTypeModel>();
+				InputTypeModel result;
+				if (!TableAutoFilters.TryGetValue(tableId, out result))
+				{
+					result = new InputTypeModel();
+					TableAutoFilters.Add(tableId, result);
+				}
+				return result;
+			}
+			return null;
+		}
 		#endregion
 	}
 }

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The series index record (id 4197) of a chart, with the cell records (blank, number, label,
+	/// bool/error) that follow it and hold the cached values of the series data it names.
+	/// </summary>
+	internal class ClassWithArray : XshdColor
+	{
+		#region Variables
+		/// <summary>
+		/// Which series data the cells cache: 1 for the values, 2 for the categories, 3 for the bubble sizes.
+		/// </summary>
+		internal int SeriesKind;
+
+		private readonly List<FooConnection> Cells;
+		private readonly List<int> Rows;
+		#endregion
+
+		#region Constructors
+		internal ClassWithArray(int seriesKind)
+		{
+			SeriesKind = seriesKind;
+			Cells = new List<FooConnection>();
+			Rows = new List<int>();
+		}
+
+		/// <summary>
+		/// The record as read: its data is the series kind, a 16-bit value. The cells are read after it
+		/// with <see cref="RawChildValues"/>.
+		/// </summary>
+		internal ClassWithArray(int recordId, byte[] data)
+			: this(LeafMFunc.FindMethodInfo(data, 0))
+		{
+		}
+		#endregion
+
+		#region Cells
+		private void Add(FooConnection cell, int row)
+		{
+			Cells.Add(cell);
+			Rows.Add(row);
+		}
+
+		/// <summary>
+		/// Reads the cell records that follow the series index record, as long as the next record is
+		/// one of blank (513), number (515), label (516) or bool/error (517).
+		/// </summary>
+		internal void RawChildValues(PersistentList sheet, OptionsRoute route, FakeTableIndex loader)
+		{
+			while (IsCachedCell(loader.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1))
+			{
+				LayerActions value = loader.HandleInput(route);
+				Add(new FooConnection(route.Orbital, route.Captures, value), route.StatsPeriod);
+			}
+		}
+
+		private static bool IsCachedCell(int recordId)
+		{
+			switch (recordId)
+			{
+				case 513:
+				case 515:
+				case 516:
+				case 517:
+					return true;
+				default:
+					return false;
+			}
+		}
+		#endregion
+
+		#region Record
+		protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+		{
+			// The copy gets its own list, with each cell copied.
+			ClassWithArray Result = new ClassWithArray(SeriesKind);
+			for (int i = 0; i < Cells.Count; i++)
+			{
+				Result.Add(Cells[i].TestFindOne(copyFrom), Rows[i]);
+			}
+			return Result;
+		}
+
+		internal override void UpdateTrigger(LeafAlias writer, MvxApplicable data, int row)
+		{
+			writer.MakeVariable(4197, 2);
+			writer.ExpandNodes(checked((ushort)SeriesKind));
+			for (int i = 0; i < Cells.Count; i++)
+			{
+				Cells[i].GetProxy(writer, data, Rows[i], 1);
+			}
+		}
+
+		/// <summary>
+		/// The size of the record and of the cell records written after it.
+		/// </summary>
+		internal override int GetPrevNode()
+		{
+			int Result = 6;
+			foreach (FooConnection cell in Cells)
+			{
+				Result = checked(Result + cell.GetAllMethods());
+			}
+			return Result;
+		}
+
+		internal override int NewArray()
+		{
+			return 2;
+		}
+
+		internal override int k542bfec45a1343859f213b6c5a9a399b { get { return 4197; } }
+		#endregion
+	}
+}

@@ -16,18 +16,46 @@ namespace FlexCel.Core
 			FillStyle = fillStyle;
 		}
 
+		/// <summary>
+		/// Creates the fill of a shape that refers to a fill style of the theme.
+		/// </summary>
+		/// <param name="fillStyle">The fill set on the shape, or null to take it from the theme.</param>
+		/// <param name="hasFill">True when the shape is filled.</param>
+		/// <param name="themeStyle">Fill style of the theme the shape refers to.</param>
+		/// <param name="themeColor">Color the fill style of the theme is drawn with, or null.</param>
+		/// <param name="useBackgroundStyles">True when the style refers to the background fill styles of the theme
+		/// (a style reference index above 1000) instead of its fill styles.</param>
+		public TShapeFill(TFillStyle fillStyle, bool hasFill, TFormattingType themeStyle, TDrawingColor? themeColor, bool useBackgroundStyles = false)
+			: this(hasFill, fillStyle)
+		{
+			ThemeStyle = themeStyle;
+			ThemeColor = themeColor;
+			UseBackgroundStyles = useBackgroundStyles;
+		}
+
 		/// <summary>True when the shape is filled.</summary>
 		public bool HasFill { get; set; }
 
 		/// <summary>The fill, or null for the default one.</summary>
 		public TFillStyle FillStyle { get; set; }
 
+		/// <summary>Fill style of the theme the shape refers to.</summary>
+		public TFormattingType ThemeStyle { get; set; }
+
+		/// <summary>Color the fill style of the theme is drawn with, or null.</summary>
+		public TDrawingColor? ThemeColor { get; set; }
+
+		/// <summary>True when <see cref="ThemeStyle"/> indexes the background fill styles of the theme.</summary>
+		public bool UseBackgroundStyles { get; set; }
+
 		/// <summary>
-		/// The fill used: none when the shape isn't filled, else <see cref="FillStyle"/>.
+		/// The fill used: none when the shape isn't filled, else <see cref="FillStyle"/>, or a solid fill of
+		/// <see cref="ThemeColor"/> when the shape sets no fill of its own.
 		/// </summary>
 		public TFillStyle GetFill(IFlexCelPalette palette)
 		{
 			if (!HasFill) return new TNoFill();
+			if (FillStyle == null && ThemeColor.HasValue) return new TSolidFill(ThemeColor.Value);
 			return FillStyle;
 		}
 
@@ -36,7 +64,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public TShapeFill Clone()
 		{
-			return new TShapeFill(HasFill, FillStyle == null ? null : (TFillStyle)FillStyle.Clone());
+			return new TShapeFill(FillStyle == null ? null : (TFillStyle)FillStyle.Clone(), HasFill, ThemeStyle, ThemeColor, UseBackgroundStyles);
 		}
 
 		object ICloneable.Clone()

@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
     #endregion
 
     #region OrderForm
-    internal struct OrderForm
+    internal partial struct OrderForm
     {
         public string TaskGeneric;
         public int Splorg;

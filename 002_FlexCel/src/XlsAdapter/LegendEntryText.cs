@@ -1,0 +1,25 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The text properties of a legend entry (<see cref="CompiledMethod"/>). A value type: plain assignment shares
+	/// the text body, <see cref="Copy"/> gives one of its own.
+	/// </summary>
+	internal struct LegendEntryText
+	{
+		/// <summary>Text properties of the entry (txPr).</summary>
+		internal BlockSym32 ReadTransfer;
+
+		/// <summary>
+		/// Returns a copy with its own text properties.
+		/// </summary>
+		internal LegendEntryText Copy()
+		{
+			return new LegendEntryText { ReadTransfer = ReadTransfer.PeekMessage() };
+		}
+
+		/// <summary>The text properties, under the chart writer's name.</summary>
+		internal BlockSym32 d56f9d39649904744bef0832b57d553b8 => ReadTransfer;
+	}
+}

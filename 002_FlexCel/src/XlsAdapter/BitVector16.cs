@@ -41,6 +41,17 @@ internal class BitVector16
         }
     }
 
+    /// <summary>
+    /// The number of items, under the name the chart writer (ForwardedModel) and the xlsx writer (KubernetesSpec) use.
+    /// </summary>
+    internal int ib98cb857b4a14d809816e9a8ad575ee7
+    {
+        get
+        {
+            return Count;
+        }
+    }
+
     internal SybevoEncoder this[int index]
     {
         get

@@ -20,11 +20,18 @@ namespace FlexCel.XlsAdapter
         l0fe1d08333674f3690c9bd761c6e238f = t,
     }
 
+	/// <summary>
+	/// How a picture fills a chart element (pictureFormat), in the schema's order: stretch, stack, stackScale, under the
+	/// names the chart reader (TextMarkerType) and writer (ForwardedModel) use.
+	/// </summary>
 	enum OutlookService
     {
         Basic,
         Standard,
         Extended,
+        h7da0cc1783d14d17b810eaf36d1b7d52 = Basic,
+        y96a783b321f94aaf8b21d8fd7b698802 = Standard,
+        d780f353459bb49c6a2b71f54bbe1c483 = Extended,
     }
 
     /// <summary>
@@ -87,10 +94,15 @@ namespace FlexCel.XlsAdapter
         Indent = Kind15
     }
 
+	/// <summary>
+	/// The kind of an of-pie chart (ofPieType): pie (the default) or bar, under the names the chart reader and writer use.
+	/// </summary>
 	enum ValueParser
     {
         Default,
-        Alternate
+        Alternate,
+        c7913c8d3c66d48e088c43a08c18545cb = Default,
+        xe8d3f76e71d1425e9605f6fc0daf8d59 = Alternate
     }
 
     enum ProcSym32
@@ -199,20 +211,40 @@ namespace FlexCel.XlsAdapter
         eb2392dc109914134876af8c297458bcc = Fifth
     }
 
+    /// <summary>
+    /// How the labels of a category axis are aligned (lblAlgn), in the schema's order: ctr (the default), l, r, under the
+    /// names the chart reader and writer use.
+    /// </summary>
     enum LayerPosition
     {
         Back,
         Middle,
-        Front
+        Front,
+        ctr = Back,
+        l = Middle,
+        r = Front,
+        mf1edd302f95d4ace952d2b6326fc4057 = ctr,
+        a544833ccb3774ca4844f666f08f07260 = l,
+        q9714da8094e84c4bbb0c21072a33beda = r
     }
 
+    /// <summary>
+    /// How an of-pie chart splits its points (splitType), in the schema's order: auto (the default, which the writer
+    /// leaves out as Empty), cust, percent, pos, val, under the names the chart reader and writer use.
+    /// </summary>
     enum WebParameter
     {
         First,
         Second,
         Third,
         Fourth,
-        Fifth
+        Fifth,
+        Empty = First,
+        nc36bec74529049078805fa30a2a7e18d = First,
+        o2b31bfcafece433a969bde9ef5e26855 = Second,
+        l728168699c6640fe972e652a743defff = Third,
+        y0b4d1f70b30f41be92fe8dc916535e41 = Fourth,
+        q5566c953334c4ab886cc8cc5d7c35fc6 = Fifth
     }
 
     enum ToDoUtterances
@@ -329,11 +361,19 @@ namespace FlexCel.XlsAdapter
         CV_real Encryption { get; } // Real
         #endregion
     }
+    /// <summary>
+    /// Which parts of a manual layout the chart writer (ForwardedModel.EmitArrayNew) writes: all of them (the layout of
+    /// most elements), the position only (layoutTarget, the x and y modes and values; a data label's layout) or the
+    /// size only (the w and h modes and values; the c15 layout of a data label, which holds only w and h).
+    /// </summary>
     enum Issue313
     {
         First,
         Second,
-        Third
+        Third,
+        ge1eb18839b48488ba84cad002d488f4a = First,
+        c8b19b44b9e264f45929e350fea09a36b = Second,
+        p4df941bad9414485a1db493fc5bfce2b = Third
     }
 
     /// <summary>

@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
             CreateSeat("backWall", chart.mee0539774e864d5ba0776df6261f30e0);
             ParseCode(chart.CLIHeader);
             StartScript(chart.f7fd9a38339494c00b6ba326d60f37b70);
-            ResolveForIL("plotVisOnly", chart.h1f7b6d806c5749a7aeb8cd6252334bb8);
+            ResolveForIL("plotVisOnly", chart.PositiveNegative);
             AddParent(chart.s62bab3f38bfe4aa3ab73cfe121dad44b);
             ResolveTypeOf("showDLblsOverMax", chart.xed5526ddc9ab4bc19cd33ae70c73578b);
             EnsureState(chart.r75d048a552034718bb935c2ef724f09d);

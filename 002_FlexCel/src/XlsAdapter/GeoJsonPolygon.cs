@@ -19,6 +19,7 @@ namespace FlexCel.XlsAdapter
 		internal ref long td115f3aaa312462984fdd5fb5ea3ade0 => ref Order;
 		internal ref ResultPair wd7b05211a3a546a1bd3834ea91912c47 => ref Tx;
 		internal ref TObjectProperties gf475bfbda0b64c7f906e894e16444cd1 => ref SpPr;
+		internal ref BitVector16 nee3b09733ce4416a8f600cdf710834de => ref ExtLst;
 
 		/// <summary>
 		/// Idx and Order under the names XlsxChart reads them by when it looks for the highest index in use.

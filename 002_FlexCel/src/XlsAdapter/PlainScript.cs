@@ -9,6 +9,10 @@ namespace FlexCel.XlsAdapter
             #region Variables
             internal DeviceRequest Markers;
             internal bool SmoothedLines;
+
+            // The chart writer's (ForwardedModel.RunUpdate) names: marker and smooth of a line series.
+            internal ref DeviceRequest udce672148de94dbe882a637987d849d9 => ref Markers;
+            internal ref bool b0aea36ff44294f6f9e1c15b4a435ac0e => ref SmoothedLines;
             #endregion
 
             #region Methods

@@ -298,6 +298,13 @@ namespace FlexCel.XlsAdapter
         internal MvxColor<ActivityBase> Series;
         internal PongMessage[] Formats;
 
+        #region Members used under their hash names
+        // Each stands for the member named in its body (the chart writer's names: wireframe, ser, bandFmts).
+        internal ref bool xef14a192483244d89d67af098fb222f2 => ref Wireframe;
+        internal ref MvxColor<ActivityBase> rb792188f0d784eafae32c10a012a69a9 => ref Series;
+        internal ref PongMessage[] x0014df686e0e4b619833e46acf026e73 => ref Formats;
+        #endregion
+
         protected LocationRegion() : base(FlexCel.Core.TChartType.Surface) { }
 
         /// <summary>
@@ -467,5 +474,21 @@ namespace FlexCel.XlsAdapter
         {
             return Series[index];
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body: the chart writer's (ForwardedModel.Construct) and the
+        // chart reader's (TextMarkerType.4 CreateGet) names.
+        internal ref bool w1e3ac9fcae484fae9385ecd0bd40fb0b => ref VaryColors;
+        internal ref MvxColor<SubDestination> c62a23b674fdd4070a703264f9dd2bfda => ref Series;
+        internal ref double y1ad1d0b3b7a2498bbfeffa57e6080443 => ref Scale;
+        internal ref bool h15596f9898c94eacb51d1e60eb969210 => ref ShowNegative;
+        internal ref AnyPattern sb227c49777bd423eb414d4c505753309 => ref SizeRepresents;
+        internal ref bool varyColors => ref VaryColors;
+        internal ref MvxColor<SubDestination> data => ref Series;
+        internal ref bool bubble3D => ref Is3D;
+        internal ref double bubbleScale => ref Scale;
+        internal ref bool showNegBubbles => ref ShowNegative;
+        internal ref AnyPattern sizeRepresents => ref SizeRepresents;
+        #endregion
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 #if MONOMAC || XAMARINMAC
 using nfloat = System.Runtime.InteropServices.NFloat;
 #if (MONOMAC && !XAMARINMAC)
@@ -37,6 +38,22 @@ namespace FlexCel.Core
 		}
 
 		public string FileName
+		{
+			get {return VerdanaTemplate;}
+		}
+
+		/// <summary>
+		/// The name of the preset geometry this one is (or is made from); empty for a custom geometry.
+		/// </summary>
+		internal string PresetName
+		{
+			get {return VerdanaTemplate;}
+		}
+
+		/// <summary>
+		/// The preset name, as <see cref="PresetName"/>.
+		/// </summary>
+		internal string f732faf3762d94ee1a45813933b77f590
 		{
 			get {return VerdanaTemplate;}
 		}

@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
                 ViewModel5 Info;
                 if (ChecksumSize.InnerValidator.FindChain(opCode, out Info))
                 {
-                    OpenWindows.TestToJson(Info.Selecting, OpenWindows.VSTSResourceId, FileContents.GcRequested);
+                    OpenWindows.ReadLeb128(Info.Selecting, OpenWindows.ExpiryDate, FileContents.r47f49c028aa143c7af48e8f043495d88);
                 }
             }
 
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
             ViewModel5 Info = new ViewModel5(FileContents.SetColor, opCode, Counter1, 10, Counter1.FindMethodInfo(8), OrderedStage.OpenId11.TimeSpanField);
             ChecksumSize.InnerValidator.SemErr(Info);
 
-            ChecksumSize.TypeOf.TestToJson(Info.Selecting, TheBool2.StatsPeriod, FileContents.GcRequested);
+            ChecksumSize.TypeOf.ReadLeb128(Info.Selecting, TheBool2.StatsPeriod, FileContents.r47f49c028aa143c7af48e8f043495d88);
         }
 
 
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
             {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             }
-            ChecksumSize.TypeOf.AddWarningOnly(NotOrdered.RunEmbedded());
+            ChecksumSize.TypeOf.WrapNode(NotOrdered.RunEmbedded());
         }
 
         /// <summary>

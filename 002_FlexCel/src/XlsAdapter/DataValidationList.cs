@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The data validation rules of a sheet, with the settings of the data validation window
+	/// (DVAL record in xls, attributes of dataValidations in xlsx).
+	/// </summary>
+	internal class DataValidationList
+	{
+		private readonly List<ManagedRegistry> FList = new List<ManagedRegistry>();
+
+		/// <summary>Horizontal position of the input window.</summary>
+		internal int l0803d05b283f4b6bb5f7ad090b9316b7;
+
+		/// <summary>Vertical position of the input window.</summary>
+		internal int j6b9a25d2bf4549c586ea2f8af8740210;
+
+		/// <summary>True when the input messages are not shown.</summary>
+		internal bool pea58d36b7325437d9f013f3723a1f18d;
+
+		internal int i2dde6c8432914d2b8a09099adb03d7a9 => FList.Count;
+
+		internal ManagedRegistry this[int index] => FList[index];
+
+		/// <summary>
+		/// Reads a DVAL record: option flags (bit 0: prompts off), then the window position.
+		/// </summary>
+		internal void AddChange(HostArg record)
+		{
+			byte[] data = record.StateField;
+			int flags = FlexCel.Core.HexFixture.ApplyWith(data, 0);
+			pea58d36b7325437d9f013f3723a1f18d = (flags & 1) != 0;
+			l0803d05b283f4b6bb5f7ad090b9316b7 = BitConverter.ToInt32(data, 2);
+			j6b9a25d2bf4549c586ea2f8af8740210 = BitConverter.ToInt32(data, 6);
+		}
+
+		/// <summary>
+		/// Adds a rule and returns its index.
+		/// </summary>
+		internal int ReadBson(ManagedRegistry item)
+		{
+			FList.Add(item);
+			return FList.Count - 1;
+		}
+
+		/// <summary>
+		/// Adds a range read for a validation. Ranges read for the same validation object join the
+		/// rule made for the first of them.
+		/// </summary>
+		internal void SetSummary(TXlsCellRange range, TDataValidationInfo info, DtoType cells, bool isBiff8, bool absoluteR1C1, ConversionType firstCell)
+		{
+			if (FList.Count > 0 && FList[FList.Count - 1].CameFrom(info))
+			{
+				FList[FList.Count - 1].AddRange(range);
+				return;
+			}
+			FList.Add(ManagedRegistry.FromInfo(info, range, isBiff8, firstCell));
+		}
+
+		/// <summary>
+		/// True when rule index belongs to the pass asked for: the extension list pass
+		/// (isExtension) takes the rules that refer to other sheets, the plain pass the others.
+		/// </summary>
+		internal bool AskForDate(int index, bool isExtension)
+		{
+			return FList[index].NeedsExtension() == isExtension;
+		}
+
+		/// <summary>
+		/// Number of rules saved in the given pass.
+		/// </summary>
+		internal int AwaitAwait(bool isExtension)
+		{
+			int result = 0;
+			for (int i = 0; i < FList.Count; i++)
+			{
+				if (AskForDate(i, isExtension)) result++;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// True when some rule has to go in the extension list.
+		/// </summary>
+		internal bool ConfigureJoin()
+		{
+			return AwaitAwait(true) > 0;
+		}
+
+		internal TDataValidationInfo NodeToEnd(int index, DtoType cells, bool showRelatives, FermionTerm options)
+		{
+			return FList[index].GetInfo(cells, showRelatives, options);
+		}
+
+		/// <summary>
+		/// The ranges of rule index; with ignoreEmpty, an empty rule gives null.
+		/// </summary>
+		internal TXlsCellRange[] CancelAsync(int index, bool ignoreEmpty)
+		{
+			TXlsCellRange[] result = FList[index].GetRanges();
+			if (ignoreEmpty && result.Length == 0) return null;
+			return result;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal abstract partial class PersistentList
+	{
+		/// <summary>
+		/// Data validation rules of the sheet.
+		/// </summary>
+		internal readonly DataValidationList NoTitle = new DataValidationList();
+	}
+}

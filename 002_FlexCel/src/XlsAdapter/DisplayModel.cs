@@ -9,6 +9,8 @@ namespace FlexCel.XlsAdapter
         private readonly ObjectWriter ImATeapot;
 
         public ObjectWriter EffortLength { get { return ImATeapot; } }
+        /// <summary>The string (<see cref="EffortLength"/>), under the name the xlsx shared string writer reads it by.</summary>
+        internal ObjectWriter CondImgList { get { return ImATeapot; } }
         internal long Newobj;
         internal ushort LastFlushSize;
         internal uint InitObj;

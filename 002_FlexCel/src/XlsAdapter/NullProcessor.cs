@@ -302,6 +302,50 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Objects
+		/// <summary>
+		/// True when an object of a sheet goes into the sheet's DrawingML drawing part. Objects the application makes
+		/// itself (autofilter arrows) never do. On a chart sheet every other object does. Comments and the objects the
+		/// legacy (VML) drawing part holds (form controls, ActiveX controls, OLE objects and camera pictures, those that
+		/// ManProcSymMips.UnsafeError counts) go there only in strict files, which have no legacy drawing part; all
+		/// other shapes, pictures and charts do. An object without object data is a plain shape.
+		/// </summary>
+		internal static bool MaskAvg(TSheetType sheetType, MockDataReader objData, GotoOrigin shape, bool strict)
+		{
+			if (shape == null) return false;
+			if (objData == null) return true;
+			if (objData.d5d79c7af514f44deb9a9951daadeb120) return false;
+			if (sheetType == TSheetType.Chart) return true;
+
+			TObjectType objectType = objData.of6dbfdf7e5f641c98426b87a702f2939;
+			if (objectType == TObjectType.Comment || IsLegacyObject(objData, objectType)) return strict;
+			return true;
+		}
+
+		private static bool IsLegacyObject(MockDataReader objData, TObjectType objectType)
+		{
+			switch (objectType)
+			{
+				case TObjectType.CheckBox:
+				case TObjectType.Button:
+				case TObjectType.DialogBox:
+				case TObjectType.EditBox:
+				case TObjectType.OptionButton:
+				case TObjectType.GroupBox:
+				case TObjectType.ComboBox:
+				case TObjectType.ListBox:
+				case TObjectType.Label:
+				case TObjectType.Spinner:
+				case TObjectType.ScrollBar:
+					return true;
+				case TObjectType.Picture:
+					return objData.c97799bc5ebe0439fb0944c1600442139 || objData.ha74ae766e2bf4917b369fa644a939ce5 || objData.x7b70e25e7c0c47e7bc4113c2cbcc5a7e;
+				default:
+					return false;
+			}
+		}
+		#endregion
+
 		#region Color map
 		/// <summary>
 		/// Name of a theme color in a color map (clrMap, clrMapOverride): lt1, dk1, lt2, dk2, accent1..6, hlink, folHlink.

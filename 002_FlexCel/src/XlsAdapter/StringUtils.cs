@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// which of its properties apply. Two differential formats are equal when their applied
 	/// properties match, so the list of them can be indexed by value.
 	/// </summary>
-	internal class StringUtils: XshdColor
+	internal partial class StringUtils: XshdColor
 	{
 		#region Fields
 		/// <summary>Font.</summary>

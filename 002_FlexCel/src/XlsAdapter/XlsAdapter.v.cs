@@ -16,6 +16,11 @@ namespace FlexCel.XlsAdapter
         internal bool Baseline;
         internal byte HaveEmail;
         internal int Number;
+
+        /// <summary>Relative indentation (relativeIndent of an xlsx alignment, property 42 of a DXF record): Number.</summary>
+        internal int RelativeIndent { get { return Number; } set { Number = value; } }
+        internal int k4fc6c7e1394840e8b5016e1ab67275f7 { get { return Number; } set { Number = value; } }
+
         public static bool operator ==(ArraySeq_short left, ArraySeq_short right)
         {
             // Equality compares every field, so a field added to the struct must be added here and
@@ -56,6 +61,11 @@ namespace FlexCel.XlsAdapter
         internal bool ErrorsField;
         internal bool XRepeat;
         internal bool LastFlag;
+
+        /// <summary>True when the relative indentation applies: LastFlag.</summary>
+        internal bool RelIndentSet { get { return LastFlag; } set { LastFlag = value; } }
+        internal bool sd84a8f9968c44adcbeba00a52a21d4cc { get { return LastFlag; } set { LastFlag = value; } }
+
 		public static bool operator ==(NewImageDialog left, NewImageDialog right)
         {
             // All nine flags take part; keep this list in step with GetHashCode.

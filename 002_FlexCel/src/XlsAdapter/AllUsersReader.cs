@@ -52,6 +52,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal EditingMode Images => ListBuffer;
 
+        /// <summary>The picture store (<see cref="Images"/>), under the name the xlsx writer reads it by.</summary>
+        internal EditingMode o25e30188b1bf4bb58e6893d9d46e4f2d => Images;
+
         internal void Reset()
         {
             fUsersBin = null;

@@ -19,6 +19,8 @@ namespace FlexCel.XlsAdapter
 			invokers.Add(invoker);
 		}
 		public int Count {get {return invokers.Count;}}
+		/// <summary>Number of tables (<see cref="Count"/>), under the name the xlsx reader and writer use.</summary>
+		internal int v7f59a32aae4446cd9b1ba96dfa25bac2 {get {return Count;}}
 		public PartialInvoker this[int index] {get {return invokers[index];}}
 		/// <summary>
 		/// Each copy is added to drops and then set up from its source. After that, every copy gets

@@ -45,6 +45,11 @@ internal class EditingMode : ImplicitCast
         NullRoleId.FIsAliased = null;
     }
 
+    /// <summary>
+    /// Number of pictures in the store, those without data included (the xlsx writer numbers image parts by it).
+    /// </summary>
+    internal int rbe082e2e74f8485a939a1a3749d33754 => CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89;
+
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
     internal void TestHashed(int versionKey)
     {

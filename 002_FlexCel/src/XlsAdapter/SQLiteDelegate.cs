@@ -295,6 +295,15 @@ namespace FlexCel.XlsAdapter
 
 		internal int Code {get {return GenericEnum(2);}}
 
+		/// <summary>Read-only recommended (<see cref="IsEnabled"/>), under the name the xlsx writer reads it by (fileSharing).</summary>
+		internal bool c01352fc3462a445492387f70c25666b8 { get { return IsEnabled; } }
+
+		/// <summary>The hash of the reservation password (<see cref="Code"/>), as the xlsx writer reads it.</summary>
+		internal int ca1c886a97d09451eb840884ebd1d0d39 { get { return Code; } }
+
+		/// <summary>The user name (<see cref="Text"/>), as the xlsx writer reads it.</summary>
+		internal string e38c929955a434ac59b588705a0b33e1d { get { return Text; } }
+
 		internal string Text
 		{
 			get
@@ -446,6 +455,12 @@ namespace FlexCel.XlsAdapter
 		{
 			get { return !string.IsNullOrEmpty(InsertUtilRaw);}
 		}
+
+		/// <summary>A legacy password hash is set (<see cref="HasValue"/>), under the name the xlsx writer reads it by.</summary>
+		internal bool r91cab4ee4e1f4e8eaab8f0aaa493a74d { get { return HasValue; } }
+
+		/// <summary>A hashed password (algorithm, hash, salt, spin count) is set (<see cref="HasInsertUtilRaw"/>), as the xlsx writer reads it.</summary>
+		internal bool uaaf6cf1e219448c184219e7b89a601f4 { get { return HasInsertUtilRaw; } }
 
 		internal bool HasAnyValue
 		{

@@ -302,6 +302,163 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Shape properties
+		/// <summary>
+		/// Writes the shape properties (spPr) of a chart element in the current namespace. The sheet is the one the
+		/// chart is written for; a picture fill links its image from the part being written.
+		/// </summary>
+		internal void VaryByPolicies(PersistentList sheet, TObjectProperties data)
+		{
+			WriteShapeProperties(null, data);
+		}
+
+		/// <summary>
+		/// Writes the shape properties of a chart element as c15:spPr (the extension that data labels keep, as the
+		/// leader lines of a label range).
+		/// </summary>
+		internal void FocusNode(TObjectProperties data)
+		{
+			WriteShapeProperties("c15", data);
+		}
+
+		private void WriteShapeProperties(string ns, TObjectProperties data)
+		{
+			if (data == null) return;
+			string oldNs = FWriter.Distribution;
+			if (!String.IsNullOrEmpty(ns)) FWriter.Distribution = ns;
+			try
+			{
+				FWriter.FindNextTool("spPr", false);
+			}
+			finally
+			{
+				FWriter.Distribution = oldNs;
+			}
+
+			// The children are in the drawing namespace.
+			FWriter.Distribution = "a";
+			try
+			{
+				if (data.ShapeFill != null) OnInlineString(data.ShapeFill.FillStyle, data.ShapeFill.HasFill);
+				if (data.ShapeBorder != null) WriteLine(data.ShapeBorder);
+			}
+			finally
+			{
+				FWriter.Distribution = oldNs;
+			}
+			FWriter.BothWays();
+		}
+
+		/// <summary>
+		/// Writes the outline (ln) of a shape: width in EMU, cap, compound type and alignment, then its fill, dashing,
+		/// join and arrow heads. A shape without a line gets a line with noFill.
+		/// </summary>
+		private void WriteLine(TShapeLine line)
+		{
+			TLineStyle style = line.LineStyle;
+			FWriter.FindNextTool("ln", false);
+			if (style != null)
+			{
+				if (style.Width.HasValue) FWriter.WhatIWantToDo("w", style.Width.Value);
+				if (style.LineCap.HasValue) FWriter.LoadBindings("cap", CapName(style.LineCap.Value));
+				if (style.CompoundLineType.HasValue) FWriter.LoadBindings("cmpd", CompoundName(style.CompoundLineType.Value));
+				if (style.PenAlignment.HasValue) FWriter.LoadBindings("algn", style.PenAlignment.Value == TPenAlignment.Inset ? "in" : "ctr");
+			}
+
+			if (!line.HasLine) WriteFill(FWriter, null, false, WriteBlipFill);
+			else if (style != null && style.Fill != null) WriteFill(FWriter, style.Fill, true, WriteBlipFill);
+
+			if (style != null)
+			{
+				if (style.Dashing.HasValue)
+				{
+					FWriter.FindNextTool("prstDash", false);
+					FWriter.LoadBindings("val", DashName(style.Dashing.Value));
+					FWriter.BothWays();
+				}
+				if (style.Join.HasValue)
+				{
+					switch (style.Join.Value)
+					{
+						case TLineJoin.Round: FWriter.FindNextTool("round", false); break;
+						case TLineJoin.Bevel: FWriter.FindNextTool("bevel", false); break;
+						default:
+							FWriter.FindNextTool("miter", false);
+							if (style.MiterLim.HasValue) FWriter.WhatIWantToDo("lim", (int)Math.Round(style.MiterLim.Value * 100000));
+							break;
+					}
+					FWriter.BothWays();
+				}
+				if (style.HeadArrow.HasValue) WriteArrow("headEnd", style.HeadArrow.Value);
+				if (style.TailArrow.HasValue) WriteArrow("tailEnd", style.TailArrow.Value);
+			}
+			FWriter.BothWays();
+		}
+
+		private void WriteArrow(string name, TLineArrow arrow)
+		{
+			FWriter.FindNextTool(name, false);
+			FWriter.LoadBindings("type", ArrowName(arrow.Style));
+			FWriter.LoadBindings("w", SizeName((int)arrow.Width));
+			FWriter.LoadBindings("len", SizeName((int)arrow.Len));
+			FWriter.BothWays();
+		}
+
+		private static string CapName(TLineCap cap)
+		{
+			switch (cap)
+			{
+				case TLineCap.Round: return "rnd";
+				case TLineCap.Square: return "sq";
+				default: return "flat";
+			}
+		}
+
+		private static string CompoundName(TCompoundLineType compound)
+		{
+			switch (compound)
+			{
+				case TCompoundLineType.Double: return "dbl";
+				case TCompoundLineType.ThickThin: return "thickThin";
+				case TCompoundLineType.ThinThick: return "thinThick";
+				case TCompoundLineType.Triple: return "tri";
+				default: return "sng";
+			}
+		}
+
+		private static readonly string[] DashNames = { "solid", "sysDash", "sysDot", "sysDashDot", "sysDashDotDot", "dot", "dash", "lgDash", "dashDot", "lgDashDot", "lgDashDotDot" };
+
+		private static string DashName(TLineDashing dashing)
+		{
+			int i = (int)dashing;
+			return i >= 0 && i < DashNames.Length ? DashNames[i] : "solid";
+		}
+
+		private static string ArrowName(TArrowStyle style)
+		{
+			switch (style)
+			{
+				case TArrowStyle.Normal: return "triangle";
+				case TArrowStyle.Stealth: return "stealth";
+				case TArrowStyle.Diamond: return "diamond";
+				case TArrowStyle.Oval: return "oval";
+				case TArrowStyle.Open: return "arrow";
+				default: return "none";
+			}
+		}
+
+		/// <summary>Width or length of an arrow head (small, medium, large): sm, med, lg.</summary>
+		private static string SizeName(int size)
+		{
+			switch (size)
+			{
+				case 0: return "sm";
+				case 2: return "lg";
+				default: return "med";
+			}
+		}
+		#endregion
+
 		#region Objects
 		/// <summary>
 		/// True when an object of a sheet goes into the sheet's DrawingML drawing part. Objects the application makes

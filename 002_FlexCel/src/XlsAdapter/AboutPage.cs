@@ -39,6 +39,9 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		/// <summary>The calculation engine version (<see cref="Blue"/>), as the xlsx writer writes it (calcPr calcId).</summary>
+		internal long ra4226802431f4b708d9b9c5cf19ff54f { get { return Blue; } }
+
 		private void OnItemAdded()
 		{
 			IsTable(0, 449);

@@ -61,6 +61,12 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Bit 1 of byte 14.
         /// </summary>
+        /// <summary>The ruler shows in page layout view (<see cref="RulerVisible"/>), as the xlsx writer writes showRuler.</summary>
+        internal bool ShowRuler { get { return RulerVisible; } }
+
+        /// <summary>The white space around pages shows (<see cref="WhitespaceVisible"/>), as the xlsx writer writes showWhiteSpace.</summary>
+        internal bool ShowWhiteSpace { get { return WhitespaceVisible; } }
+
         internal bool RulerVisible
         {
             get { return (StateField[14] & 0x02) != 0; }

@@ -50,6 +50,9 @@ namespace FlexCel.XlsAdapter
 		// Each stands for the property named in its body.
 		internal int k2965bfd86518452b8f660fc81a2ba44b { get { return FormatId; } }
 		internal string zef0009545661476b9b611790bfcfe129 { get { return Token; } }
+		/// <summary>The id and the format code, as the xlsx writer writes a dxf's numFmt.</summary>
+		internal int PendingPos { get { return FormatId; } }
+		internal string Program { get { return Token; } }
 		#endregion
 
 		internal override void GetDocumentId(Reversible stream, int dictLen, MathUtils colorTable)

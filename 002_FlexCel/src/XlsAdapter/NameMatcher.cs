@@ -40,6 +40,13 @@ namespace FlexCel.XlsAdapter
 			set { TextLocked = value; }
 		}
 
+		/// <summary>Horizontal and vertical alignment, locked text and rotation of the text, under the names the
+		/// xlsx writer (VML text boxes and form controls) reads them by.</summary>
+		internal FlexCel.Core.THFlxAlignment yf54135ad6b714dab97c48ab5911e06c8 { get { return HAlignment; } }
+		internal FlexCel.Core.TVFlxAlignment j964be1f3d19540fd8685972acd5f2d2d { get { return VAlignment; } }
+		internal bool y3ae8d1edf8a2436d9b1673b43dca0439 { get { return TextLocked; } }
+		internal FlexCel.Core.TTextRotation q45b78227e05842efa75ade534bf5d871 { get { return TextRotation; } }
+
 		internal bool TextLocked
 		{
 			get

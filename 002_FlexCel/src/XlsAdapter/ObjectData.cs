@@ -133,6 +133,8 @@ namespace FlexCel.XlsAdapter
 		internal int da24f94f57233450998374d042d04ea66 { get { return NameOptions; } }
 		internal int z8a63d151f3244319a74e4697c321eb6b { get { return NameSheetIndex; } }
 		internal string ub0405c08728c4e429888a9d7d784dc46 { get { return NameText; } }
+		/// <summary>The external name is a DDE item, not an OLE one (<see cref="IsNotOleLink"/>): the xlsx writer writes a ddeLink then.</summary>
+		internal bool g4b5d396f4c6849bbb43bb0daff5af097 { get { return IsNotOleLink; } }
 		#endregion
 	}
 }

@@ -381,6 +381,9 @@ namespace FlexCel.XlsAdapter
             get { return UserStringHeap.Count; }
         }
 
+        /// <summary>Number of unique strings (<see cref="Count"/>), as the xlsx writer writes uniqueCount.</summary>
+        internal int s42c4b15053324256b9aa4eb0b731f6c1 { get { return Count; } }
+
         internal DisplayModel this[DisplayModel key]
         {
             get

@@ -137,6 +137,8 @@ namespace FlexCel.XlsAdapter
 		#region Internal Methods
 	
 		internal static int NumberOfColorsInPalette { get { return Leased.Length; } }
+		/// <summary>Number of colours in the palette (<see cref="NumberOfColorsInPalette"/>), as the xlsx writer reads it for indexedColors.</summary>
+		internal static int ccc63149c3ab84095b32dc8f34d1ce77e { get { return NumberOfColorsInPalette; } }
 
         /// <summary>
         /// True only when every palette color matches the default palette.

@@ -19,6 +19,24 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Reads a color written the way HTML and VML write them: "#RRGGBB", "#RGB" or a color name ("red",
+		/// "windowText"). Returns an empty color when the text is none of those.
+		/// </summary>
+		/// <param name="color">Text of the color.</param>
+		public static TUIColor GetColor(string color)
+		{
+			if (string.IsNullOrEmpty(color)) return TUIColor.Empty;
+			try
+			{
+				return System.Drawing.ColorTranslator.FromHtml(color.Trim());
+			}
+			catch (System.Exception ex) when (ex is System.ArgumentException || ex is System.FormatException)
+			{
+				return TUIColor.Empty;
+			}
+		}
+
+		/// <summary>
 		/// Returns a color of a workbook as "#RRGGBB", with theme, indexed and automatic colors resolved
 		/// through the workbook's palette and theme.
 		/// </summary>

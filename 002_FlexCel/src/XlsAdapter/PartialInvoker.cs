@@ -34,6 +34,8 @@ namespace FlexCel.XlsAdapter
 		internal Action3 SortState;
 		/// <summary>The extLst of the table element, kept as read.</summary>
 		internal BitVector16 ExtList;
+		/// <summary>The query table part linked from the table (its XML, kept as read), or null.</summary>
+		internal EnumMapper QueryTablePart;
 		internal Guid Uid;
 
 		/// <summary>
@@ -113,6 +115,10 @@ namespace FlexCel.XlsAdapter
 			if (ExtList != null)
 			{
 				result.ExtList = BitVector16.GetRootScope(ExtList);
+			}
+			if (QueryTablePart != null)
+			{
+				result.QueryTablePart = QueryTablePart.Clone();
 			}
 
 			// Style ids go through the context instead of being copied as they are, so the copy
@@ -721,7 +727,7 @@ namespace FlexCel.XlsAdapter
 		internal ref string yc0e56c2c79fb4d3dae2fc36182372fe1 => ref TableName;
 		internal ref string p4bae3a539d5e48cfb9776d128bc5e060 => ref TableDisplayName;
 		internal ref string icd02b5db973a459b81244fda820c5174 => ref TableComment;
-		internal ref ToDoUtterances l21c7aab91a9b43dfab78bab0c4a707bd => ref QueryTable;
+		internal ref EnumMapper l21c7aab91a9b43dfab78bab0c4a707bd => ref QueryTablePart;
 		internal ToDoUtterances de91839323dfc4879b3806d2836bf0672 => QueryTable;
 		/// <summary>The name before a copy renamed the table (OldName), by which the table list maps an old name to the new one.</summary>
 		internal string icbfe2571185943f28da0635ce4d24f15 => OldName;

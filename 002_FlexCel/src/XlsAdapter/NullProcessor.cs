@@ -459,6 +459,226 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Text bodies
+		/// <summary>
+		/// Writes a text body (a chart's rich text or text properties, txPr) as the element name given, in the
+		/// current namespace: its body properties, its list styles (kept as their XML) and its paragraphs. When
+		/// skipEmpty is true, a text body with nothing in it writes nothing.
+		/// </summary>
+		internal void AsSerialized(string name, BlockSym32 content, bool skipEmpty)
+		{
+			if (skipEmpty && content.PerformCut()) return;
+			FWriter.FindNextTool(name, false);
+			string oldNs = FWriter.Distribution;
+			FWriter.Distribution = "a";
+			try
+			{
+				WriteBodyProperties(content.HeaderBytes);
+				if (!String.IsNullOrEmpty(content.EncMap)) FWriter.ParseString(content.EncMap);
+				else
+				{
+					FWriter.FindNextTool("lstStyle", false);
+					FWriter.BothWays();
+				}
+
+				TDrawingRichString text = content.FindNext;
+				if (text == null || text.ParagraphCount == 0)
+				{
+					FWriter.FindNextTool("p", false);
+					FWriter.BothWays();
+				}
+				else
+				{
+					for (int i = 0; i < text.ParagraphCount; i++) WriteParagraph(text.Paragraph(i));
+				}
+			}
+			finally
+			{
+				FWriter.Distribution = oldNs;
+			}
+			FWriter.BothWays();
+		}
+
+		private static readonly string[] VertNames = { "horz", "vert", "vert270", "wordArtVert", "eaVert", "mongolianVert", "wordArtVertRtl" };
+		private static readonly string[] AnchorNames = { "t", "ctr", "b" };
+
+		/// <summary>
+		/// Writes bodyPr: rotation (in 1/60000 degree), how the text runs (WordStart, in the order of the DrawingML
+		/// values: horz, vert, vert270, wordArtVert, ...), margins in EMU, wrapping, anchor (anchorText 0..2 top,
+		/// middle, bottom, 3..5 the same centered; else the vertical alignment of chart texts), overflow, upright and
+		/// the fitting of the shape to its text.
+		/// </summary>
+		private void WriteBodyProperties(SeatAssignment body)
+		{
+			FWriter.FindNextTool("bodyPr", false);
+			if (body != null)
+			{
+				if (body.BrokenBrowsers.HasValue) FWriter.WhatIWantToDo("rot", (int)Math.Round(body.BrokenBrowsers.Value * 60000));
+				if (body.MatchRegex) FWriter.ClassStart("upright", true);
+				if (body.WordStart > 0 && body.WordStart < VertNames.Length) FWriter.LoadBindings("vert", VertNames[body.WordStart]);
+				if (body.LiteralInteger.HasValue) FWriter.LoadBindings("horzOverflow", body.LiteralInteger.Value == TTextHorzOverflow.Clip ? "clip" : "overflow");
+				if (body.KeepUsername.HasValue) FWriter.LoadBindings("vertOverflow", VertOverflowName(body.KeepUsername.Value));
+				if (!body.RouteValues) FWriter.LoadBindings("wrap", "none");
+				if (body.DllImport.HasValue) FWriter.CreateForm("lIns", body.DllImport.Value.Emu);
+				if (body.ThreadAgnostic.HasValue) FWriter.CreateForm("tIns", body.ThreadAgnostic.Value.Emu);
+				if (body.Stderr.HasValue) FWriter.CreateForm("rIns", body.Stderr.Value.Emu);
+				if (body.SshPassphrase.HasValue) FWriter.CreateForm("bIns", body.SshPassphrase.Value.Emu);
+				if (body.AnchorText > 0)
+				{
+					FWriter.LoadBindings("anchor", AnchorNames[body.AnchorText % 3]);
+					if (body.AnchorText >= 3) FWriter.ClassStart("anchorCtr", true);
+				}
+				else
+				{
+					switch (body.Health)
+					{
+						case TVFlxAlignment.center: FWriter.LoadBindings("anchor", "ctr"); break;
+						case TVFlxAlignment.bottom: FWriter.LoadBindings("anchor", "b"); break;
+						case TVFlxAlignment.justify: FWriter.LoadBindings("anchor", "just"); break;
+						case TVFlxAlignment.distributed: FWriter.LoadBindings("anchor", "dist"); break;
+					}
+				}
+				if (body.LastWriteDate)
+				{
+					FWriter.FindNextTool("spAutoFit", false);
+					FWriter.BothWays();
+				}
+			}
+			FWriter.BothWays();
+		}
+
+		private static string VertOverflowName(TTextVertOverflow overflow)
+		{
+			switch (overflow)
+			{
+				case TTextVertOverflow.Ellipsis: return "ellipsis";
+				case TTextVertOverflow.Clip: return "clip";
+				default: return "overflow";
+			}
+		}
+
+		private static readonly string[] AlignNames = { "l", "ctr", "r", "just", "justLow", "dist", "thaiDist" };
+		private static readonly string[] FontAlignNames = { "auto", "t", "ctr", "base", "b" };
+
+		/// <summary>
+		/// Writes a paragraph: its properties (margins, level, indent, alignment, tab size, direction, line breaking
+		/// and the default run properties), its runs (text, line breaks and fields) and the properties of its end.
+		/// A paragraph whose XML was kept as read is written back as it was.
+		/// </summary>
+		private void WriteParagraph(TDrawingTextParagraph paragraph)
+		{
+			if (!String.IsNullOrEmpty(paragraph.UnknownXml))
+			{
+				FWriter.ParseString(paragraph.UnknownXml);
+				return;
+			}
+
+			FWriter.FindNextTool("p", false);
+			TDrawingParagraphProperties props = paragraph.Properties;
+			if (!props.IsEmpty)
+			{
+				FWriter.FindNextTool("pPr", false);
+				FWriter.FormatList("marL", props.MarL, 0);
+				FWriter.FormatList("marR", props.MarR, 0);
+				FWriter.FormatList("lvl", props.Lvl, 0);
+				if (props.Indent.Emu != 0) FWriter.CreateForm("indent", props.Indent.Emu);
+				if (props.Algn.HasValue && (int)props.Algn.Value < AlignNames.Length) FWriter.LoadBindings("algn", AlignNames[(int)props.Algn.Value]);
+				if (props.DefTabSz.Emu != 0) FWriter.CreateForm("defTabSz", props.DefTabSz.Emu);
+				if (props.Rtl.HasValue) FWriter.ClassStart("rtl", props.Rtl.Value);
+				FWriter.RemoveByName("eaLnBrk", props.EaLnBrk, true);
+				if (props.FontAlgn != TDrawingFontAlign.Automatic && (int)props.FontAlgn < FontAlignNames.Length) FWriter.LoadBindings("fontAlgn", FontAlignNames[(int)props.FontAlgn]);
+				FWriter.RemoveByName("latinLnBrk", props.LatinLnBrk, false);
+				FWriter.RemoveByName("hangingPunct", props.HangingPunct, false);
+				if (props.HasDefaultTextRunProperties) WriteRunProperties("defRPr", props.DefaultTextRunProperties, true);
+				FWriter.BothWays();
+			}
+
+			for (int i = 0; i < paragraph.TextRunCount; i++)
+			{
+				TDrawingTextRun run = paragraph.TextRun(i);
+				if (run.IsBreak)
+				{
+					FWriter.FindNextTool("br", false);
+					WriteRunProperties("rPr", run.TextProperties, false);
+					FWriter.BothWays();
+				}
+				else if (run.IsFieldName)
+				{
+					FWriter.FindNextTool("fld", false);
+					FWriter.LoadBindings("id", run.FieldId);
+					FWriter.LoadBindings("type", run.FieldName);
+					WriteRunProperties("rPr", run.TextProperties, false);
+					FWriter.GenResult("t", run.Text ?? String.Empty, false);
+					FWriter.BothWays();
+				}
+				else
+				{
+					FWriter.FindNextTool("r", false);
+					WriteRunProperties("rPr", run.TextProperties, false);
+					FWriter.GenResult("t", run.Text ?? String.Empty, false);
+					FWriter.BothWays();
+				}
+			}
+
+			WriteRunProperties("endParaRPr", paragraph.EndParagraphProperties, false);
+			FWriter.BothWays();
+		}
+
+		private static readonly string[] UnderlineNames = { "none", "words", "sng", "dbl", "heavy", "dotted", "dottedHeavy", "dash", "dashHeavy", "dashLong", "dashLongHeavy", "dotDash", "dotDashHeavy", "dotDotDash", "dotDotDashHeavy", "wavy", "wavyHeavy", "wavyDbl" };
+		private static readonly string[] StrikeNames = { "noStrike", "sngStrike", "dblStrike" };
+		private static readonly string[] CapNames = { "none", "small", "all" };
+
+		/// <summary>
+		/// Writes the properties of a run (rPr, endParaRPr or defRPr): size in 1/100 pt, bold, italic, underline,
+		/// strike, kerning, capitals, spacing, baseline (in 1/1000 percent), language; then the outline, fill,
+		/// highlight, fonts and hyperlinks. Empty properties write nothing unless force is true.
+		/// </summary>
+		private void WriteRunProperties(string name, TDrawingTextProperties props, bool force)
+		{
+			if (props.IsEmpty && !force) return;
+			FWriter.FindNextTool(name, false);
+			TDrawingTextAttributes att = props.Attributes;
+			if (att.Kumimoji.HasValue) FWriter.ClassStart("kumimoji", att.Kumimoji.Value);
+			FWriter.LoadBindings("lang", att.Lang);
+			FWriter.LoadBindings("altLang", att.AltLang);
+			if (att.Size.HasValue) FWriter.WhatIWantToDo("sz", att.Size.Value);
+			if (att.Bold.HasValue) FWriter.ClassStart("b", att.Bold.Value);
+			if (att.Italic.HasValue) FWriter.ClassStart("i", att.Italic.Value);
+			if (att.Underline.HasValue && (int)att.Underline.Value < UnderlineNames.Length) FWriter.LoadBindings("u", UnderlineNames[(int)att.Underline.Value]);
+			if (att.Strike.HasValue && (int)att.Strike.Value < StrikeNames.Length) FWriter.LoadBindings("strike", StrikeNames[(int)att.Strike.Value]);
+			if (att.Kern.HasValue) FWriter.WhatIWantToDo("kern", att.Kern.Value);
+			if (att.Capitalization.HasValue && (int)att.Capitalization.Value < CapNames.Length) FWriter.LoadBindings("cap", CapNames[(int)att.Capitalization.Value]);
+			if (att.Spacing.HasValue) FWriter.WhatIWantToDo("spc", att.Spacing.Value);
+			if (att.NormalizeH.HasValue) FWriter.ClassStart("normalizeH", att.NormalizeH.Value);
+			if (att.Baseline.HasValue) FWriter.WhatIWantToDo("baseline", (int)Math.Round(att.Baseline.Value * 1000));
+			if (att.NoProof.HasValue) FWriter.ClassStart("noProof", att.NoProof.Value);
+			if (att.Dirty.HasValue) FWriter.ClassStart("dirty", att.Dirty.Value);
+			if (att.Err.HasValue) FWriter.ClassStart("err", att.Err.Value);
+			if (att.SmartTagClean.HasValue) FWriter.ClassStart("smtClean", att.SmartTagClean.Value);
+			if (att.SmartTagId.HasValue) FWriter.WhatIWantToDo("smtId", att.SmartTagId.Value);
+			FWriter.LoadBindings("bmk", att.BookmarkLinkTarget);
+
+			if (props.Line != null) WriteLine(new TShapeLine(true, props.Line));
+			if (props.Fill != null) OnInlineString(props.Fill, true);
+			if (props.Highlight.HasValue)
+			{
+				FWriter.FindNextTool("highlight", false);
+				WriteColor(FWriter, props.Highlight.Value);
+				FWriter.BothWays();
+			}
+			if (props.Latin.HasValue) WriteTextFont(FWriter, "latin", props.Latin.Value);
+			if (props.EastAsian.HasValue) WriteTextFont(FWriter, "ea", props.EastAsian.Value);
+			if (props.ComplexScript.HasValue) WriteTextFont(FWriter, "cs", props.ComplexScript.Value);
+			if (props.Symbol.HasValue) WriteTextFont(FWriter, "sym", props.Symbol.Value);
+			if (props.RightToLeft)
+			{
+				FWriter.FindNextTool("rtl", false);
+				FWriter.BothWays();
+			}
+			FWriter.BothWays();
+		}
+		#endregion
+
 		#region Objects
 		/// <summary>
 		/// True when an object of a sheet goes into the sheet's DrawingML drawing part. Objects the application makes

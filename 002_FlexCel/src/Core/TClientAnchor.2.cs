@@ -105,6 +105,18 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Height of the object in pixels (as <see cref="CalcImageCoords(ref double, ref double, IRowColSize)"/> gives it);
+		/// the xlsx writer passes it as the value of a spinner or scroll bar that has no value of its own.
+		/// </summary>
+		internal double WriteTo(IRowColSize rc)
+		{
+			double height = 0;
+			double width = 0;
+			CalcImageCoords(ref height, ref width, rc);
+			return height;
+		}
+
+		/// <summary>
 		/// Position of the top-left corner of the object from the top-left corner of the sheet, and its height and
 		/// width, in pixels.
 		/// </summary>

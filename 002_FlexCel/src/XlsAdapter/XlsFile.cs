@@ -374,6 +374,16 @@ namespace FlexCel.XlsAdapter
 			return StackFrameNode.SchemeField.Close3(arrayIndex, this);	
 		}
 
+		internal override void PrintModifiers(HttpCompleted[] macroParts)
+		{
+			CaptionText = macroParts;
+		}
+
+		internal override HttpCompleted[] ReleaseLock()
+		{
+			return CaptionText;
+		}
+
 		
 		/// <summary>
 		/// Gets the current Excel File format that this <see cref="XlsFile"/> is handling.

@@ -327,9 +327,23 @@ public sealed partial class TRichString : ICloneable, IComparable
 	/// </summary>
 	public TRichString Replace(string oldValue, string newValue)
 	{
+		return Replace(oldValue, newValue, StringComparison.Ordinal);
+	}
+
+	/// <summary>
+	/// Replaces every occurrence of oldValue with newValue, comparing with the current culture and
+	/// ignoring case when ignoreCase is true. The replaced text keeps the formatting as in <see cref="Replace(string, string)"/>.
+	/// </summary>
+	public TRichString Replace(string oldValue, string newValue, bool ignoreCase)
+	{
+		return Replace(oldValue, newValue, ignoreCase ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture);
+	}
+
+	private TRichString Replace(string oldValue, string newValue, StringComparison comparison)
+	{
 		if (String.IsNullOrEmpty(oldValue)) throw new ArgumentException("oldValue can't be empty.", "oldValue");
 		if (newValue == null) newValue = String.Empty;
-		int pos = FValue.IndexOf(oldValue, StringComparison.Ordinal);
+		int pos = FValue.IndexOf(oldValue, comparison);
 		if (pos < 0) return this;
 		TRichString Result = new TRichString(String.Empty);
 		int last = 0;
@@ -337,7 +351,7 @@ public sealed partial class TRichString : ICloneable, IComparable
 		{
 			Result = Result + Substring(last, pos - last) + new TRichString(newValue, this, pos);
 			last = pos + oldValue.Length;
-			pos = FValue.IndexOf(oldValue, last, StringComparison.Ordinal);
+			pos = FValue.IndexOf(oldValue, last, comparison);
 		}
 		return Result + Substring(last);
 	}

@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ConversionType[] cola = reference as FlexCel.Core.ConversionType[];
 			if (cola != null && cola.Length == 2) return ColumnBytes(xls, cola);
 
-			FlexCel.Core.ScriptResult addr = reference as FlexCel.Core.ScriptResult;
+			FlexCel.Core.ParserService addr = reference as FlexCel.Core.ParserService;
 
 
 			if (addr != null)

@@ -42,7 +42,7 @@ namespace FlexCel.Render
 					// so it does not cover them.
 					if (axis.FleurCursor.DayMap.HasValue && axis.FleurCursor.DayMap.Value < plotRect.Top)
 					{
-						y = axis.FleurCursor.DayMap.Value - moveUp - margins.h8d4bab3a9405495291908d37425e88b3;
+						y = axis.FleurCursor.DayMap.Value - moveUp - margins.Left;
 					}
 					else
 					{
@@ -57,7 +57,7 @@ namespace FlexCel.Render
 
 					if (axis.FleurCursor.IpEndPoint.HasValue && axis.FleurCursor.IpEndPoint.Value > plotRect.Bottom)
 					{
-						y = axis.FleurCursor.IpEndPoint.Value - moveDown + margins.h8d4bab3a9405495291908d37425e88b3;
+						y = axis.FleurCursor.IpEndPoint.Value - moveDown + margins.Left;
 					}
 					else
 					{
@@ -74,7 +74,7 @@ namespace FlexCel.Render
 
 					if (axis.FleurCursor.SequentialScan.HasValue && axis.FleurCursor.SequentialScan.Value < plotRect.Left)
 					{
-						x = axis.FleurCursor.SequentialScan.Value - moveLeft - margins.q25af2c6bce1141ef8c86a0a4c3e41203;
+						x = axis.FleurCursor.SequentialScan.Value - moveLeft - margins.DisplayIgnoredEventsIncludeScripts;
 					}
 					else
 					{
@@ -87,7 +87,7 @@ namespace FlexCel.Render
 
 					if (axis.FleurCursor.Project.HasValue && axis.FleurCursor.Project.Value > plotRect.Right)
 					{
-						x = axis.FleurCursor.Project.Value - moveRight + margins.q25af2c6bce1141ef8c86a0a4c3e41203;
+						x = axis.FleurCursor.Project.Value - moveRight + margins.DisplayIgnoredEventsIncludeScripts;
 					}
 					else
 					{
@@ -148,7 +148,7 @@ namespace FlexCel.Render
 
 			// The offset is added only when the stored height is nonzero, so an empty title
 			// reserves no space.
-			double autoCatOffset = label.PositionZeroBased.Value.Y2 == 0?0: margins.yef33dbd084474b6c8f3d09ebb7f81947;
+			double autoCatOffset = label.PositionZeroBased.Value.Y2 == 0?0: margins.EditModel;
 
 			return label.PositionZeroBased.Value.Y2 * chartRect.Height + autoCatOffset;
         }
@@ -207,7 +207,7 @@ namespace FlexCel.Render
 
 			// Only automatic layout pulls in sides that still sit within one unit of the pre-axis
 			// rectangle, so a margin is added only where no axis text moved that side.
-			if (bAutomatic) ret = BuildCard(retAux, ret, margins.c2ff76b73cc7c489d8dd11e30ebc2420b);
+			if (bAutomatic) ret = BuildCard(retAux, ret, margins.RightLabel);
 
 			// Squaring comes after margins so the pie stays round in the final rect; label
 			// shrinking runs only for automatic layout and needs the square.
@@ -242,19 +242,19 @@ namespace FlexCel.Render
 				// Each side moves only when axis text plus gap reaches further in than the current
 				// plot edge. The extra margin depends on whether the automatic rect touched the
 				// outer edge on that side.
-				if (textBounds.X - margins.h8d4bab3a9405495291908d37425e88b3 > retPointF.X)
+				if (textBounds.X - margins.Left > retPointF.X)
 				{
-					double newX = textBounds.X - margins.h8d4bab3a9405495291908d37425e88b3;
+					double newX = textBounds.X - margins.Left;
 
 					if (applyMargins)
 					{
 						if (autoRect.Left == outerRect.Left)
 						{
-							newX += margins.fb7cae932553c4540a7da7d27b990f3b2;
+							newX += margins.ViewDeleted;
 						}
 						else
 						{
-							newX += margins.q25af2c6bce1141ef8c86a0a4c3e41203;
+							newX += margins.DisplayIgnoredEventsIncludeScripts;
 						}
 					}
 
@@ -265,19 +265,19 @@ namespace FlexCel.Render
 					retPointF.Width = right - newX;
 				}
 
-				if (textBounds.Y - margins.h8d4bab3a9405495291908d37425e88b3 > retPointF.Y)
+				if (textBounds.Y - margins.Left > retPointF.Y)
 				{
-					double newY = textBounds.Y - margins.h8d4bab3a9405495291908d37425e88b3;
+					double newY = textBounds.Y - margins.Left;
 
 					if (applyMargins)
 					{
 						if (autoRect.Top == outerRect.Top)
 						{
-							newY += margins.taaf2ab2a07204992a89d3e57af27052b;	
+							newY += margins.AppWhereSyntax;	
 						}
 						else
 						{
-							newY += margins.uaef9feebda714ea3905650bff1a02136;
+							newY += margins.ShowLoggingTextType;
 						}
 					}
 
@@ -286,34 +286,34 @@ namespace FlexCel.Render
 					retPointF.Height = bottom - newY;
 				}
 
-				if (textBounds.Right + margins.h8d4bab3a9405495291908d37425e88b3 < retPointF.Right)
+				if (textBounds.Right + margins.Left < retPointF.Right)
 				{
-					retPointF.Width = textBounds.Right + margins.h8d4bab3a9405495291908d37425e88b3 - retPointF.X;
+					retPointF.Width = textBounds.Right + margins.Left - retPointF.X;
 					if (applyMargins)
 					{
 						if (autoRect.Right == outerRect.Right)
 						{
-							retPointF.Width -= margins.fb7cae932553c4540a7da7d27b990f3b2;
+							retPointF.Width -= margins.ViewDeleted;
 						}
 						else
 						{
-							retPointF.Width -= margins.q25af2c6bce1141ef8c86a0a4c3e41203;
+							retPointF.Width -= margins.DisplayIgnoredEventsIncludeScripts;
 						}
 					}
 				}
 
-				if (textBounds.Bottom + margins.h8d4bab3a9405495291908d37425e88b3 < retPointF.Bottom)
+				if (textBounds.Bottom + margins.Left < retPointF.Bottom)
 				{
-					retPointF.Height = textBounds.Bottom + margins.h8d4bab3a9405495291908d37425e88b3 - retPointF.Y;
+					retPointF.Height = textBounds.Bottom + margins.Left - retPointF.Y;
 					if (applyMargins)
 					{
 						if (autoRect.Bottom == outerRect.Bottom)
 						{
-							retPointF.Height -= margins.taaf2ab2a07204992a89d3e57af27052b;
+							retPointF.Height -= margins.AppWhereSyntax;
 						}
 						else
 						{
-							retPointF.Height -= margins.uaef9feebda714ea3905650bff1a02136;
+							retPointF.Height -= margins.ShowLoggingTextType;
 						}
 					}
 				}

@@ -146,7 +146,7 @@ namespace FlexCel.Render
 			TUIRectangle r = serializedD2s.PositionZeroBased.Value.CalcRect(new TPointF(0, 0), test);
 
 			// Only a non-empty title gets the extra gap, so a zero-height title reserves no space.
-			if (r.Height > 0) r.Height += reflection.yef33dbd084474b6c8f3d09ebb7f81947;
+			if (r.Height > 0) r.Height += reflection.EditModel;
 
 			// The title rectangle is always taken from the top of the chart.
 			return Test1x1(test, r, TChartLegendPos.Top, 0);
@@ -187,7 +187,7 @@ namespace FlexCel.Render
 			if (series.Painting == null || series.Painting.LabelOptions != null && series.Painting.LabelOptions.CanOverlapWithChart) return chart;
 
 			series.Trace = CompareField(chart, series.Painting, options, "Axis Title", font, length);
-			return Test1x1(chart, series.Trace, SetMaxSize(series, other), stopWatch.v501aaec1fde043c6910ea826aba081e2);
+			return Test1x1(chart, series.Trace, SetMaxSize(series, other), stopWatch.DisplayIgnoredEventsData);
 		}
 
 		private static TChartLegendPos SetMaxSize(MapObserver series, MapObserver other)
@@ -277,7 +277,7 @@ namespace FlexCel.Render
         {
             TUIRectangle legendRect = legend.DeleteById();
             TChartLegendPos placement = legend.MethodNameTest();
-            return Test1x1(chart, legendRect, placement, stopWatch.eb5d99f194c304ae38ca61b2be5e76987);
+            return Test1x1(chart, legendRect, placement, stopWatch.AutoExcludedCommands);
 		}
 
 		private static TUIRectangle Test1x1(TUIRectangle r, TUIRectangle size, TChartLegendPos legendPlacement, double edits)

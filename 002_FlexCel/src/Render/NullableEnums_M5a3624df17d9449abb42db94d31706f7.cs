@@ -347,7 +347,7 @@ namespace FlexCel.Render
 			if (Width)
 			{
 				BoundsRect = rect;
-				BoundsRect.Inflate(-state.FudgeFactor, -state.FudgeFactor);
+				BoundsRect.Inflate(-state.Top, -state.Top);
 				return BoundsRect;
 			}
 
@@ -429,9 +429,9 @@ namespace FlexCel.Render
 			if (mainTitle.TextOptions == null) return;
 
 			// The centred X uses the client width after SplitFullName has taken its share off it.
-			TUIRectangle rPlot = MvxStopWatch.SplitFullName(ref ClientRect, MvxStopWatch.Width);
+			TUIRectangle rPlot = MvxStopWatch.SplitFullName(ref ClientRect, MvxStopWatch.JB0_STACK);
 			TUIRectangle r = CompareField(rPlot, mainTitle, MvarCache, "Chart Title", font, BoundsRect);
-			TPointF location = new TPointF( (ClientRect.Width - r.Width) / 2, Local_State.TitleTopMargin);
+			TPointF location = new TPointF( (ClientRect.Width - r.Width) / 2, Local_State.EditModel);
 
 			if (mainTitle.LabelOptions.Position != TDataLabel.TLabelPosition.Center)
 			{

@@ -141,9 +141,9 @@ namespace FlexCel.Render
                 width = OutputLock.Width / 3;
                 totalHeight = CalculateTotalHeight(width);
             }
-            else totalHeight = Math.Ceiling(fLegendList.Count * 1.0) * (maxItemHeight + TypeMode.obcf5310857654fb59db889cebcbbd1de);
+            else totalHeight = Math.Ceiling(fLegendList.Count * 1.0) * (maxItemHeight + TypeMode.Analyze);
 
-            var vMargin = 2 * TypeMode.eb5d99f194c304ae38ca61b2be5e76987;
+            var vMargin = 2 * TypeMode.AutoExcludedCommands;
             // Clamps the legend height so it never runs past the output, leaving a margin on both
             // sides plus the border.
             if (totalHeight > OutputLock.Height - vMargin - borderWidth)
@@ -155,20 +155,20 @@ namespace FlexCel.Render
                 case TChartLegendPos.Corner:
                     double extraDist = 0;
                     // Tall corner legends are pushed down by one extra margin.
-                    if (totalHeight > OutputLock.Height / 3) extraDist += TypeMode.eb5d99f194c304ae38ca61b2be5e76987;
-					fLegendBounds = new TUIRectangle(OutputLock.Right - totalWidth - TypeMode.eb5d99f194c304ae38ca61b2be5e76987
-						- TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, OutputLock.Top + TypeMode.eb5d99f194c304ae38ca61b2be5e76987 + borderWidth + extraDist, totalWidth + TypeMode.gefddf6ab77e74ece9e1aa76357a311fb,
+                    if (totalHeight > OutputLock.Height / 3) extraDist += TypeMode.AutoExcludedCommands;
+					fLegendBounds = new TUIRectangle(OutputLock.Right - totalWidth - TypeMode.AutoExcludedCommands
+						- TypeMode.SectionTest, OutputLock.Top + TypeMode.AutoExcludedCommands + borderWidth + extraDist, totalWidth + TypeMode.SectionTest,
                         totalHeight);
                     break;
                 case TChartLegendPos.Right:
                     fLegendBounds = new TUIRectangle(OutputLock.Right - totalWidth
-						- TypeMode.eb5d99f194c304ae38ca61b2be5e76987 - TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, (OutputLock.Top + borderWidth + OutputLock.Bottom - totalHeight)/2,
-						totalWidth + TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, totalHeight);
+						- TypeMode.AutoExcludedCommands - TypeMode.SectionTest, (OutputLock.Top + borderWidth + OutputLock.Bottom - totalHeight)/2,
+						totalWidth + TypeMode.SectionTest, totalHeight);
                     break;
                 case TChartLegendPos.Left:
-					fLegendBounds = new TUIRectangle(OutputLock.Left + TypeMode.eb5d99f194c304ae38ca61b2be5e76987, 
+					fLegendBounds = new TUIRectangle(OutputLock.Left + TypeMode.AutoExcludedCommands, 
 						(OutputLock.Top + borderWidth + OutputLock.Bottom - totalHeight) / 2,
-						totalWidth + TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, totalHeight);
+						totalWidth + TypeMode.SectionTest, totalHeight);
                     break;
             }
         }
@@ -186,7 +186,7 @@ namespace FlexCel.Render
                 TUISize textSize;
                 StatController.ReadUsingInfo(QueryParam, DOUBLE, PublicKeyRead, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
                     font, width, textList, out textSize, false, wordOptions, null);
-                totalHeight += textSize.Height + TypeMode.obcf5310857654fb59db889cebcbbd1de;
+                totalHeight += textSize.Height + TypeMode.Analyze;
             }
             return totalHeight;
         }
@@ -214,11 +214,11 @@ namespace FlexCel.Render
             if (!GetLegendListSize(out totalWidth, out totalHeight))
                 GetLegendListFittingSize(out totalWidth, out totalHeight);
 
-            double top = !onTop? OutputLock.Bottom - totalHeight - TypeMode.obcf5310857654fb59db889cebcbbd1de - TypeMode.eb5d99f194c304ae38ca61b2be5e76987 :
-                OutputLock.Top + borderWidth + TypeMode.eb5d99f194c304ae38ca61b2be5e76987;
+            double top = !onTop? OutputLock.Bottom - totalHeight - TypeMode.Analyze - TypeMode.AutoExcludedCommands :
+                OutputLock.Top + borderWidth + TypeMode.AutoExcludedCommands;
 
-            fLegendBounds = new TUIRectangle((OutputLock.Left + OutputLock.Right - totalWidth) / 2 - TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, top,
-                totalWidth + 2*TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, totalHeight + TypeMode.obcf5310857654fb59db889cebcbbd1de);
+            fLegendBounds = new TUIRectangle((OutputLock.Left + OutputLock.Right - totalWidth) / 2 - TypeMode.SectionTest, top,
+                totalWidth + 2*TypeMode.SectionTest, totalHeight + TypeMode.Analyze);
         }
 
         private bool GetLegendListSize(out double totalWidth, out double totalHeight)
@@ -505,7 +505,7 @@ namespace FlexCel.Render
             inColumns = fLegendList.Count;
             double textsize = 0;
             // The usable text width is the bounds minus both side paddings, plus 2 units of slack.
-            double twidth = fLegendBounds.Width - 2*TypeMode.gefddf6ab77e74ece9e1aa76357a311fb + 2;
+            double twidth = fLegendBounds.Width - 2*TypeMode.SectionTest + 2;
             for (int t = 0; t < fLegendList.Count; t++)
             {
                 TUISize item = fLegendList[t].SourceBinding;
@@ -720,7 +720,7 @@ namespace FlexCel.Render
             for (int i = 0; i < fLegendList.Count; i++)
                 totalWidth += fLegendList[i].SourceBinding.Width;
 
-            return Math.Max(0, (fLegendBounds.Width - TypeMode.gefddf6ab77e74ece9e1aa76357a311fb - totalWidth) / (fLegendList.Count + 1));
+            return Math.Max(0, (fLegendBounds.Width - TypeMode.SectionTest - totalWidth) / (fLegendList.Count + 1));
         }
 
 		private void CalculateHeights(InputModel model, TUIFont font, double columnWidth, double marginWidth, 

@@ -71,5 +71,25 @@ namespace FlexCel.Core
 		{
 			return Clone();
 		}
+
+		/// <summary>
+		/// The fill of a chart element: the explicit fill when there is one, else a solid fill of the chart
+		/// style's default theme color and tint for the element. Null when there is no explicit fill and the
+		/// style gives the element no fill (automatic: the caller picks, for example, the series color).
+		/// </summary>
+		/// <param name="xls">Workbook whose theme gives the colors.</param>
+		/// <param name="styleDefault">Default fill of the element under the chart style.</param>
+		/// <param name="fillStyle">Explicit fill of the element, or null.</param>
+		/// <param name="colorInherited">True when the fill comes from the style default.</param>
+		internal static TFillStyle TestPopLast(ExcelFile xls, Reflection styleDefault, TFillStyle fillStyle, out bool colorInherited)
+		{
+			colorInherited = false;
+			if (fillStyle != null) return fillStyle;
+			if (styleDefault.Polygon == TFormattingType.None || styleDefault.Polygon == TFormattingType.Automatic || styleDefault.Polygon == TFormattingType.Hidden) return null;
+			if (styleDefault.ReadAsString == TThemeColor.None) return null;
+
+			colorInherited = true;
+			return new TSolidFill(TDrawingColor.FromColor(TExcelColor.FromTheme(styleDefault.ReadAsString, styleDefault.SasKeySetting), xls));
+		}
 	}
 }

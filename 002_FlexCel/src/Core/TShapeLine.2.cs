@@ -89,5 +89,45 @@ namespace FlexCel.Core
 			return LineStyle == null ? null : LineStyle.TailArrow;
 		}
 		#endregion
+
+		#region Chart style defaults
+		/// <summary>
+		/// The line of a chart element: the explicit line style, with what it leaves unset taken from the
+		/// chart style's default for the element (formatting, theme color and tint, and the width in steps of
+		/// 9525 EMU, that is 0.75 pt; a width of 0 means the style draws no line). Null when there is no
+		/// explicit line and the style has none either, or when automatic lines are not allowed and there is no
+		/// explicit line.
+		/// </summary>
+		/// <param name="xls">Workbook whose theme gives the colors.</param>
+		/// <param name="styleDefault">Default line of the element under the chart style.</param>
+		/// <param name="lineStyle">Explicit line style of the element, or null.</param>
+		/// <param name="allowAutomatic">When false, no line is made from the defaults alone.</param>
+		/// <param name="colorInherited">True when the color of the line comes from the style default.</param>
+		internal static TLineStyle WrapException(ExcelFile xls, Reflection styleDefault, TLineStyle lineStyle, bool allowAutomatic, out bool colorInherited)
+		{
+			colorInherited = false;
+			if (lineStyle == null && !allowAutomatic) return null;
+
+			bool hasDefault = styleDefault.Polygon != TFormattingType.None && styleDefault.Polygon != TFormattingType.Automatic && styleDefault.Polygon != TFormattingType.Hidden;
+			if (!hasDefault) return lineStyle;
+
+			TFillStyle fill = lineStyle == null ? null : lineStyle.Fill;
+			if (fill == null)
+			{
+				if (styleDefault.ClrNamespace == 0) fill = new TNoFill();
+				else if (styleDefault.ReadAsString != TThemeColor.None)
+				{
+					fill = new TSolidFill(TDrawingColor.FromColor(TExcelColor.FromTheme(styleDefault.ReadAsString, styleDefault.SasKeySetting), xls));
+					colorInherited = true;
+				}
+			}
+
+			int? width = lineStyle == null ? null : lineStyle.Width;
+			if (!width.HasValue && styleDefault.ClrNamespace > 0) width = styleDefault.ClrNamespace * 9525;
+
+			if (lineStyle == null) return new TLineStyle(fill, width);
+			return new TLineStyle(fill, width, lineStyle.PenAlignment, lineStyle.LineCap, lineStyle.CompoundLineType, lineStyle.Dashing, lineStyle.Join, lineStyle.MiterLim, lineStyle.HeadArrow, lineStyle.TailArrow);
+		}
+		#endregion
 	}
 }

@@ -98,7 +98,7 @@ namespace FlexCel.Render
 
 			dataLabelPos = new TPointF(x - chartRect.Left, y - chartRect.Top);
 
-			if (axis.Painting.LabelOptions.Position != TDataLabelPosition.Auto)
+			if (axis.Painting.LabelOptions.Position != TDataLabelPosition.Automatic)
 			{
 				// Orientation signs come from the horizontal and vertical axes. They flip only
 				// when the other axis has FdSpecialName set, so a reversed axis mirrors the manual
@@ -394,7 +394,7 @@ namespace FlexCel.Render
 				if (dataLabel != null && dataLabel.LabelOptions != null)
 				{
 					TDataLabelPosition userPosition = dataLabel.LabelOptions.Position;
-					if (hasDoughnut || userPosition == TDataLabelPosition.Auto || userPosition == TDataLabelPosition.AutoPie || userPosition == TDataLabelPosition.Outside) digits = true;
+					if (hasDoughnut || userPosition == TDataLabelPosition.Automatic || userPosition == TDataLabelPosition.AutoPie || userPosition == TDataLabelPosition.Outside) digits = true;
 				}
 			}
 			if (digits)

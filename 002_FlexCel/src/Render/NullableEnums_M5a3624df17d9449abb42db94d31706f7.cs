@@ -433,7 +433,7 @@ namespace FlexCel.Render
 			TUIRectangle r = CompareField(rPlot, mainTitle, MvarCache, "Chart Title", font, BoundsRect);
 			TPointF location = new TPointF( (ClientRect.Width - r.Width) / 2, Local_State.EditModel);
 
-			if (mainTitle.LabelOptions.Position != TDataLabel.TLabelPosition.Center)
+			if (mainTitle.LabelOptions.Position != TDataLabelPosition.Center)
 			{
 				location = ToGdkPoint(location, mainTitle, ClientRect, BoundsRect, BoundsRect, 4000, false, 1, 1);
 			}

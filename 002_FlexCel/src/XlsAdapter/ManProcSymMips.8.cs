@@ -102,6 +102,42 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Adds an embedded (or linked) OLE object, from its properties and the xlsx data of the object (extra).
+		/// </summary>
+		internal void GetCode(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
+			HttpCompleted extra, ResponseTypes linkedRange, ResponseTypes sourceRange, ImplicitCast parent)
+		{
+			// sourceRange (a list-fill range) is a control's: an OLE object has none, so it is not kept.
+			AddEmbeddedObject(anchor, workbook, objectList, properties, extra, linkedRange, parent);
+		}
+
+		/// <summary>
+		/// Adds the picture shape of an embedded OLE object, as the picture adder (AddDocument) adds a picture: its
+		/// preview image is the picture of its properties, and its object record (MockDataReader.AddEmbedded) keeps
+		/// the object's progId, link, flags and xlsx data (extra), with linkedRange as its picture formula.
+		/// </summary>
+		private void AddEmbeddedObject(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
+			HttpCompleted extra, ResponseTypes linkedRange, ImplicitCast parent)
+		{
+			TBlip blip = properties.AllVersions == null ? null : properties.AllVersions.Blip;
+			byte[] bytes = blip == null ? null : blip.PictureData;
+			TXlsImgType imgType = bytes == null || bytes.Length == 0 ? TXlsImgType.Bmp : ResetError(bytes, blip.ContentType);
+			// As for pictures, an object with no preview image is shown with the default one.
+			if (bytes == null || bytes.Length == 0) bytes = ValueFactory;
+			ImageUtils.StartListening(ref bytes, ref imgType, true);
+
+			IfExpr container = ReadInternal(parent);
+			GotoOrigin shape = GotoOrigin.PushPosition(bytes, imgType, properties, properties.ShapeName, DataReader.hintsWriter, RefType, container);
+			MockDataReader record = MockDataReader.AddEmbedded(ref RefType.ImportLess, properties, linkedRange, extra);
+
+			WrapResult(parent, parent, container, TShapeType.PictureFrame, anchor, null, objectList, shape, record, properties.LeafRoutes,
+				properties.Opassign, false, ArrayUShort(properties), false);
+			Throws(properties.LpszClass, shape, container);
+			record.ExecutionDelay = properties.Invariant;
+			AddMessageImpl(workbook, null, properties, shape, TSystemColor.None, TSystemColor.InfoBk, false);
+		}
+
+		/// <summary>
 		/// Adds a camera picture: the picture of its properties, whose object record shows the range of linkedRange
 		/// (MockDataReader.GetExtension, through the picture adder). The formulas are taken as the other
 		/// controls' are, relative to sheetIndex.

@@ -121,6 +121,13 @@ namespace FlexCel.XlsAdapter
 		private HttpCompleted FObjectData;
 
 		/// <summary>
+		/// The source a linked OLE object is linked to and when it is updated (OLEUPDATE_ALWAYS or OLEUPDATE_ONCALL), as an
+		/// xlsx file keeps them (oleObject link and oleUpdate); null for embedded objects and the other objects.
+		/// </summary>
+		private string FOleLink;
+		private string FOleUpdate;
+
+		/// <summary>
 		/// The chart of an embedded chart object, written after the object record; null for other
 		/// objects.
 		/// </summary>
@@ -438,6 +445,27 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// A new OLE object: a picture whose picture flags say whether it is shown as an icon, loaded when the file opens
+		/// or linked by DDE, whose picture formula is fmla (an empty one when null), with the progId, link and update mode
+		/// that props give and the object's xlsx data.
+		/// </summary>
+		internal static MockDataReader AddEmbedded(ref int lastId, TObjectProperties props, ResponseTypes fmla, HttpCompleted data)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
+			int pio = 0;
+			if (props.AddRole) pio |= fIcon;
+			if (props.DockBarTop) pio |= fAutoLoad;
+			if (props.FirstString) pio |= fDde;
+			result.AddPictureData(pio);
+			result.Parts.Add(new SubRecord(ftPictFmla, new byte[0], fmla == null ? new ResponseTypes(EmptyFormula()) : fmla.ExampleWith()));
+			result.ProgId = props.TargetSize;
+			result.FOleLink = props.MessageElement;
+			result.FOleUpdate = props.SourceBundle;
+			result.FObjectData = data;
+			return result;
+		}
+
+		/// <summary>
 		/// A new embedded chart object that holds chart, with the flags of props; autoLayout lets the
 		/// application choose its fill and line.
 		/// </summary>
@@ -641,6 +669,8 @@ namespace FlexCel.XlsAdapter
 			CmoReserved = new byte[12];
 			Parts.Clear();
 			ProgId = null;
+			FOleLink = null;
+			FOleUpdate = null;
 			ExecutionDelay = null;
 			FolderOpen = null;
 			FObjectData = null;
@@ -667,6 +697,8 @@ namespace FlexCel.XlsAdapter
 				result.Parts.Add(part.Clone());
 			}
 			result.ProgId = ProgId;
+			result.FOleLink = FOleLink;
+			result.FOleUpdate = FOleUpdate;
 			result.ExecutionDelay = ExecutionDelay;
 			result.FolderOpen = FolderOpen;
 			result.FObjectData = FObjectData == null ? null : FObjectData.DoneRecovering();
@@ -890,6 +922,16 @@ namespace FlexCel.XlsAdapter
 		/// The class name (progId) of an OLE object or ActiveX control, or null.
 		/// </summary>
 		internal string HostHeader => ProgId;
+
+		/// <summary>
+		/// The source a linked OLE object is linked to (see <see cref="FOleLink"/>), or null.
+		/// </summary>
+		internal string UserIdProperty => FOleLink;
+
+		/// <summary>
+		/// When a linked OLE object is updated (see <see cref="FOleLink"/>), or null.
+		/// </summary>
+		internal string Chain => FOleUpdate;
 
 		/// <summary>
 		/// The xlsx data of an OLE object or ActiveX control (see <see cref="FObjectData"/>), or null.

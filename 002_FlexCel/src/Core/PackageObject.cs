@@ -45,9 +45,9 @@ namespace FlexCel.Core
 			properties.DefaultSize = DefaultSize;
 			properties.Print = Print;
 			properties.Disabled = Disabled;
-			properties.StackSize = StackSize;
-			properties.EvenOdd = EvenOdd;
-			properties.DeferLayout = DeferLayout;
+			properties.StackSize = j98bee10347e645e4b8a3b3f6e50c3934;
+			properties.EvenOdd = f2d8dd9c18d6d4325b1eb8af8e1905d4d;
+			properties.DeferLayout = ab91e0306c9e346ff874fdbc73f7b99b5;
 			properties.Macro = Macro;
 			properties.AltText = NsKey;
 			properties.FLinkedFmla = DeviceName;

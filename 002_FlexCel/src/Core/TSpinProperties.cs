@@ -20,6 +20,8 @@ namespace FlexCel.Core
 		/// <summary>Width of the bar in pixels (scroll bars).</summary>
 		public int Dx { get; set; } = 16;
 
+		/// <summary>Current value of the control, as a VML drawing gives it (x:Val).</summary>
+		public int GmailEventData { get; set; }
 		/// <summary>True for a horizontal control.</summary>
 		public bool IsHorizontal { get; set; }
 	}

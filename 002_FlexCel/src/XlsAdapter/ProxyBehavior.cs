@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		private bool AttributeRole;
 
         internal bool PageUp;
-		private SectionAuto NumOfMessages;
+		private FlexCel.Core.SectionAuto NumOfMessages;
 		private WriteCommit? ContrastEffect;
 
 		#region Create and Compare
@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
         internal ProxyBehavior( BundlePipeline wb, Issue101 db, EditTextBox? objStreamSize, ImplicitCast ws, bool chartCoords) :
             base(wb, db, objStreamSize, ws )
 		{
-			NumOfMessages = SectionAuto.LoginName1;
+			NumOfMessages = FlexCel.Core.SectionAuto.LoginName1;
 			AttributeRole = chartCoords;
 		}
 

@@ -62,15 +62,15 @@ namespace FlexCel.XlsAdapter
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:AutoFill":
-					properties.AutoFill = AddNextItems();
+					properties.StackSize = AddNextItems();
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:AutoLine":
-					properties.AutoLine = AddNextItems();
+					properties.EvenOdd = AddNextItems();
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:AutoPict":
-					properties.AutoPict = AddNextItems();
+					properties.DeferLayout = AddNextItems();
 					continue;
 
 				case "urn:schemas-microsoft-com:office:excel:FmlaMacro":

@@ -1,4 +1,3 @@
-using FlexCel.Chart;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using System;

@@ -3,7 +3,6 @@ using System.IO;
 
 using FlexCel.Core;
 using FlexCel.Report;
-using FlexCel.Charts;
 #if CLR2
 using System.Xml.Linq;
 #endif

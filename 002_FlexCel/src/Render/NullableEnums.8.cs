@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Globalization;
-using FlexCel.Drawing;
 using FlexCel.Core;
 
 namespace FlexCel.Render

@@ -55,8 +55,8 @@ namespace FlexCel.Render
 			if (AddProperty(extensions, additionalCount, compound, dx, noware, out int passCount))
 				return;
 
-			// Flips the side labels grow toward when the other axis is marked Free.
-			var up = isX ^ iterator.Free;
+			// Flips the side labels grow toward when the other axis is drawn reversed.
+			var up = isX ^ iterator.EffectiveReverse;
 			string rxTime = extensions.SingleLine? " " : "\n";
 			FlexCel.Core.TUIColor fch;
 			string rightTime;

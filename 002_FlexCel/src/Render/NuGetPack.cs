@@ -5,8 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 
 #if WPF
 using Brushes = FlexCel.Wpf.Brushes;
-#else
-using FlexCel.Drawing;
 #endif
 
 namespace FlexCel.Render
@@ -109,7 +107,7 @@ namespace FlexCel.Render
             using (TUIPen pen = Unmap2() )
             {
                 TUIPen strokeColor = coord.RemoveBraces ? pen : null;
-                TUIBrush fillColor = coord.AstNamespaces != CodeReader.TypeForwarders ? brush : null;
+                TUIBrush fillColor = coord.AstNamespaces != FlexCel.Core.CodeReader.TypeForwarders ? brush : null;
                 
 
                 TPointF[][] pointsList = new TPointF[procBuffer.Count][];

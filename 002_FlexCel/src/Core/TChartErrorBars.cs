@@ -153,6 +153,26 @@ namespace FlexCel.Core
 			ApplyBarType();
 		}
 
+		/// <summary>
+		/// Top of the error bar of a point: the value plus the point's amount in <see cref="ValuesPlus"/>,
+		/// or the value itself when the bars have no plus side or the point has no amount.
+		/// </summary>
+		internal double GetModule(double value, int pointIndex)
+		{
+			if (ValuesPlus == null || pointIndex < 0 || pointIndex >= ValuesPlus.Length) return value;
+			return value + ValuesPlus[pointIndex];
+		}
+
+		/// <summary>
+		/// Bottom of the error bar of a point: the value minus the point's amount in <see cref="ValuesMinus"/>,
+		/// or the value itself when the bars have no minus side or the point has no amount.
+		/// </summary>
+		internal double PollAsync(double value, int pointIndex)
+		{
+			if (ValuesMinus == null || pointIndex < 0 || pointIndex >= ValuesMinus.Length) return value;
+			return value - ValuesMinus[pointIndex];
+		}
+
 		private static double[] CustomAmounts(object[] values, int pointCount)
 		{
 			double[] Result = new double[pointCount];

@@ -213,7 +213,7 @@ namespace FlexCel.Render
         private static TUIBrush FromInt32(TUIRectangle bounds)
         {
             TPointF focus = new TPointF(bounds.Left + bounds.Width * 0.3, bounds.Top + bounds.Height * 0.3);
-            TUIPathGradientBrush pathB = TUIPathGradientBrush.IsProtocolUrl(false, bounds, focus);
+            TUIPathGradientBrush pathB = TUIPathGradientBrush.Create(false, bounds, focus);
             TUIColorBlend cb = new TUIColorBlend(3);
             cb[0] = new TUIGradientStop(0, TUIColor.FromArgb(128, 255, 255, 255)); //starts white
             cb[1] = new TUIGradientStop(0.5, TUIColor.FromArgb(50, 0, 0, 0));  //turns black

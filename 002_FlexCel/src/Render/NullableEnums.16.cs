@@ -156,7 +156,7 @@ namespace FlexCel.Render
 					if (categories == null || i >= categories.Length || (categories[i] is not double dd)) continue;
 
 					var dw = pixelOps.PromptToReshow(dd, oldmap.Barrier);
-					if (pixelOps.o136f334e4332433d9675130f06ade88a > 0)
+					if (pixelOps.Diff > 0)
 					{
 						points[naturalDomain].X = ToDouble(valueView.Left, oldmap, pixelOps, width, screenCategories, ref deltaW, dw);
 					}
@@ -352,7 +352,7 @@ namespace FlexCel.Render
 			int screenCategories, ref double deltaW, double dw)
 		{
 			double delta = screenCategories * UnaryPixelOps.GetTuple(oldmap.Barrier);
-			double pts = width / (pixelOps.o136f334e4332433d9675130f06ade88a + delta);
+			double pts = width / (pixelOps.Diff + delta);
 			deltaW = pts * delta;
 
 			return valueViewLeft + (dw - pixelOps.OnesComplement + delta / 2) * pts;

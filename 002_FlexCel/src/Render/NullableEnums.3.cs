@@ -188,9 +188,9 @@ namespace FlexCel.Render
 				// A user layout reaching past the chart is clipped to it; one already inside is
 				// returned as is.
 				pos = GetMachine(pos, chartRect);
-				// LayoutWindow treats the user rectangle as the outer bounds, so axis text is
+				// An outer layout target treats the user rectangle as the outer bounds, so axis text is
 				// fitted inside it with no margins first.
-				if (plotArea.Position.LayoutTarget == TChartLayoutTarget.LayoutWindow) {
+				if (plotArea.Position.LayoutTarget == TChartLayoutTarget.Outer) {
 					ret = LoadStopped(workbook, axes, xAxes, yAxes, canvas, ref axisCache, margins, pos, pos, TUIRectangle.Empty, false, pos);
                 }
                 else
@@ -355,7 +355,6 @@ namespace FlexCel.Render
 				switch (chartOptions[i].ChartType)
 				{
 					case TChartType.Pie:
-					case TChartType.Doughnut:
 					{
 						// The longer side is trimmed equally on both ends, so the square stays
 						// centred. Example: 300x200 moves left and right in by 50 each. The first

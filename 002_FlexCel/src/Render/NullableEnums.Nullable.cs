@@ -264,7 +264,7 @@ namespace FlexCel.Render
             // The greatest depth over all series with records is found first, so every series is
             // then drawn against the same depth reference.
             double depthReference = 0;
-            for (int i = 0; i < parentOperations.b4d2493db84f2402e8e6c0f78f259238e; i++)
+            for (int i = 0; i < parentOperations.Count; i++)
             {
                 var seriesIndex = parentOperations[i];
 
@@ -279,7 +279,7 @@ namespace FlexCel.Render
 
             }
 
-            for (int i = 0; i < parentOperations.b4d2493db84f2402e8e6c0f78f259238e; i++)
+            for (int i = 0; i < parentOperations.Count; i++)
             {
                 var item = parentOperations[i];
                 // Index -1 of the options selects the entry used for the group as a whole,

@@ -41,6 +41,31 @@ namespace FlexCel.Core
 			cw = ColPix(rowColSize, c);
 			Dx2 = cw <= 0 ? 0 : Math.Min(1023, (int)Math.Round(rest * 1024.0 / cw));
 		}
+
+		/// <summary>
+		/// Creates an anchor from its corners, each a cell and an offset in pixels inside it, as a VML anchor
+		/// gives them; with chartCoords the corners are in 1/4000 of the area of a chart.
+		/// </summary>
+		public TClientAnchor(TFlxAnchorType anchorType, int row1, int dy1Pix, int col1, int dx1Pix, int row2, int dy2Pix, int col2, int dx2Pix, IRowColSize rowColSize, bool chartCoords)
+			: this(chartCoords, anchorType, row1, 0, col1, 0, row2, 0, col2, 0)
+		{
+			Dy1 = PixToDy(rowColSize, row1, dy1Pix);
+			Dx1 = PixToDx(rowColSize, col1, dx1Pix);
+			Dy2 = PixToDy(rowColSize, row2, dy2Pix);
+			Dx2 = PixToDx(rowColSize, col2, dx2Pix);
+		}
+
+		private static int PixToDy(IRowColSize rc, int row, int pix)
+		{
+			double rh = RowPix(rc, row);
+			return rh <= 0 ? 0 : Math.Min(255, (int)Math.Round(pix * 256.0 / rh));
+		}
+
+		private static int PixToDx(IRowColSize rc, int col, int pix)
+		{
+			double cw = ColPix(rc, col);
+			return cw <= 0 ? 0 : Math.Min(1023, (int)Math.Round(pix * 1024.0 / cw));
+		}
 		#endregion
 
 		#region Sizes

@@ -26,6 +26,33 @@ namespace FlexCel.Core
 		}
 
 
+		/// <summary>
+		/// Creates properties of an object with every setting given, as the readers of xlsx drawings start a
+		/// shape before they read it: the image settings of <see cref="TImageProperties"/>, the macro, the
+		/// linked cell, the further text the object keeps, the checkbox state, the text layout, whether it is
+		/// hidden, its title and alternative text, whether it sizes to its text, keeps its aspect ratio, is
+		/// drawn in 3-D and is a camera picture, and what happens to text that does not fit it.
+		/// </summary>
+		internal TObjectProperties(TClientAnchor anchor, string fileName, string shapeName, TCropArea cropArea, long transparentColor,
+			int brightness, int contrast, int gamma, bool locked, bool print, bool published, bool disabled, bool defaultSize,
+			bool autoFill, bool autoLine, bool autoPictureSize, string macro, string linkedFmla, string objectText, bool isChecked,
+			TObjectTextProperties textProperties, bool hidden, string title, string altText, bool autoSize, bool lockAspectRatio,
+			bool is3D, bool isCameraObject, TTextHorzOverflow horzOverflow, TTextVertOverflow vertOverflow)
+			: base(anchor, fileName, shapeName, cropArea, transparentColor, brightness, contrast, gamma, locked, print, published,
+				disabled, defaultSize, autoFill, autoLine, autoPictureSize, title, altText, macro, false, lockAspectRatio, false, false,
+				true, isCameraObject)
+		{
+			FLinkedFmla = linkedFmla;
+			Invariant = objectText;
+			FCheckboxState = isChecked ? TCheckboxState.Checked : TCheckboxState.Unchecked;
+			FTextProperties = textProperties;
+			FHidden = hidden;
+			FAutoSize = autoSize;
+			FIs3D = is3D;
+			YRepeat = horzOverflow;
+			SpinOrbitals = vertOverflow;
+		}
+
 		/// <summary>Fill of the object.</summary>
 		public TShapeFill ShapeFill { get; set; }
 

@@ -61,6 +61,19 @@ public sealed partial class TRichString
 	}
 
 	/// <summary>
+	/// Sets this string to the text and fonts of HTML text, as <see cref="FromHtml"/> reads it; the reader of the
+	/// text boxes of comments and shapes (VML) fills a new string this way. The reader passes true as the last
+	/// argument; this build reads the text the same way either way.
+	/// </summary>
+	internal void GetChar(string htmlString, TFlxFormat aFormat, ExcelFile aWorkbook, bool fromVml)
+	{
+		TRichString Result = FromHtml(htmlString, aFormat, aWorkbook);
+		FValue = Result.FValue;
+		FRTFRuns = Result.FRTFRuns;
+		FFonts = Result.FFonts;
+	}
+
+	/// <summary>
 	/// A '&lt;' opens a tag only when a letter, '/' or '!' follows it, as in "a &lt; b" it is text.
 	/// </summary>
 	private static bool IsTagStart(string s, int pos)

@@ -183,6 +183,14 @@ internal partial class IndexOrder
 	internal ResourcePath SaveState => fbd09b31a49ec455e9cc30bcec2c1b76c;
 	internal ResourcePath AltTags => fbd09b31a49ec455e9cc30bcec2c1b76c;
 
+	/// <summary>
+	/// Tells the workbook that a name copied with its sheet is a built-in name (option flag 32). This build
+	/// keeps nothing that depends on it.
+	/// </summary>
+	internal void RaiseEventPair()
+	{
+	}
+
 	/// <summary>The defined names.</summary>
 	internal readonly PropertyCase Names;
 	internal PropertyCase cb9de58909b4344b59871acec9239307c => Names;

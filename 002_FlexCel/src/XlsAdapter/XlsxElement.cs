@@ -394,6 +394,10 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>True when the cache was listed in the pivotCaches of the workbook (<see cref="upgradeOnRefresh"/>).</summary>
 		internal bool wb355a0beafde4dacb69714dc3728951b => upgradeOnRefresh;
+
+		/// <summary>True for a cache of the timelineCachePivotCaches (<see cref="refreshOnLoad"/>): the content types
+		/// writer lists these after the ordinary caches and those of the extensions, the order the workbook lists them in.</summary>
+		internal bool ContainsItems => refreshOnLoad;
 		#endregion
 
 		internal void CustomMarshal1(UserData m, string contentclicked)

@@ -968,7 +968,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void ShouldBeSelect(TShapeOption firstID, TShapeOption lastID)
         {
-            foreach (var kvp in SortedProperties.Reverse())
+            foreach (var kvp in Enumerable.Reverse(SortedProperties))
             {
                 if (kvp < firstID) return;
                 if (kvp <= lastID) GetPoints1(kvp);
@@ -977,7 +977,7 @@ namespace FlexCel.XlsAdapter
 
         internal void CastToString()
         {
-            foreach (var kvp in SortedProperties.Reverse())
+            foreach (var kvp in Enumerable.Reverse(SortedProperties))
             {
                 GetPoints1(kvp);
             }

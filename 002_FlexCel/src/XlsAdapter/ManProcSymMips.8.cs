@@ -108,16 +108,29 @@ namespace FlexCel.XlsAdapter
 			HttpCompleted extra, ResponseTypes linkedRange, ResponseTypes sourceRange, ImplicitCast parent)
 		{
 			// sourceRange (a list-fill range) is a control's: an OLE object has none, so it is not kept.
-			AddEmbeddedObject(anchor, workbook, objectList, properties, extra, linkedRange, parent);
+			AddEmbeddedObject(anchor, workbook, objectList, properties, extra, linkedRange, parent, null, false);
+		}
+
+		/// <summary>
+		/// Adds an ActiveX control, from its properties and the xlsx data of the control (extra), as an OLE object is
+		/// added; its object record (MockDataReader.AddControl) marks it as a control and keeps the cell it is linked to
+		/// (linkedRange) and the range that fills its list (sourceRange).
+		/// </summary>
+		internal void GetAbstract(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
+			HttpCompleted extra, ResponseTypes linkedRange, ResponseTypes sourceRange, ImplicitCast parent)
+		{
+			AddEmbeddedObject(anchor, workbook, objectList, properties, extra, linkedRange, parent, sourceRange, true);
 		}
 
 		/// <summary>
 		/// Adds the picture shape of an embedded OLE object, as the picture adder (AddDocument) adds a picture: its
 		/// preview image is the picture of its properties, and its object record (MockDataReader.AddEmbedded) keeps
-		/// the object's progId, link, flags and xlsx data (extra), with linkedRange as its picture formula.
+		/// the object's progId, link, flags and xlsx data (extra), with linkedRange as its picture formula. For an ActiveX
+		/// control (isControl) the record is a control's (MockDataReader.AddControl), with linkedRange as its linked cell
+		/// and listFillRange as the range that fills its list.
 		/// </summary>
 		private void AddEmbeddedObject(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
-			HttpCompleted extra, ResponseTypes linkedRange, ImplicitCast parent)
+			HttpCompleted extra, ResponseTypes linkedRange, ImplicitCast parent, ResponseTypes listFillRange, bool isControl)
 		{
 			TBlip blip = properties.AllVersions == null ? null : properties.AllVersions.Blip;
 			byte[] bytes = blip == null ? null : blip.PictureData;
@@ -128,7 +141,9 @@ namespace FlexCel.XlsAdapter
 
 			IfExpr container = ReadInternal(parent);
 			GotoOrigin shape = GotoOrigin.PushPosition(bytes, imgType, properties, properties.ShapeName, DataReader.hintsWriter, RefType, container);
-			MockDataReader record = MockDataReader.AddEmbedded(ref RefType.ImportLess, properties, linkedRange, extra);
+			MockDataReader record = isControl
+				? MockDataReader.AddControl(ref RefType.ImportLess, properties, linkedRange, listFillRange, extra)
+				: MockDataReader.AddEmbedded(ref RefType.ImportLess, properties, linkedRange, extra);
 
 			WrapResult(parent, parent, container, TShapeType.PictureFrame, anchor, null, objectList, shape, record, properties.LeafRoutes,
 				properties.Opassign, false, ArrayUShort(properties), false);

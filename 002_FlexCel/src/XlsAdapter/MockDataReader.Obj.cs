@@ -466,6 +466,34 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// A new ActiveX control: a picture whose picture flags mark it as a control (and say whether it is loaded when
+		/// the file opens), with an empty picture formula, the progId that props give, the control's xlsx data, and the
+		/// cell it is linked to (linkedCell) and the range that fills its list (listFillRange), each kept when given.
+		/// The two ranges are read as a control's (HasLinkedCell, TestRemoveAt, FreeCachedData) and follow the changes
+		/// of the sheet; the xls record of a picture has no place for them, so it is written without them.
+		/// </summary>
+		internal static MockDataReader AddControl(ref int lastId, TObjectProperties props, ResponseTypes linkedCell, ResponseTypes listFillRange, HttpCompleted data)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
+			result.AddPictureData(props.DockBarTop ? fCtl | fAutoLoad : fCtl);
+			result.Parts.Add(new SubRecord(ftPictFmla, new byte[0], new ResponseTypes(EmptyFormula())));
+			if (linkedCell != null) result.Parts.Add(new SubRecord(ftSbsFmla, new byte[0], linkedCell.ExampleWith()));
+			if (listFillRange != null) result.Parts.Add(new SubRecord(ftLbsData, new byte[0], listFillRange.ExampleWith()));
+			result.ProgId = props.TargetSize;
+			result.FObjectData = data;
+			return result;
+		}
+
+		/// <summary>
+		/// The linked cell or list-fill range of an ActiveX control (see <see cref="AddControl"/>), which the xls record
+		/// of a picture does not hold.
+		/// </summary>
+		private bool IsControlRange(SubRecord part)
+		{
+			return FObjType == (int)TObjectType.Picture && (part.Ft == ftSbsFmla || part.Ft == ftLbsData);
+		}
+
+		/// <summary>
 		/// A new embedded chart object that holds chart, with the flags of props; autoLayout lets the
 		/// application choose its fill and line.
 		/// </summary>
@@ -602,7 +630,7 @@ namespace FlexCel.XlsAdapter
 			int result = 4 + CmoSize + 4; //ftCmo and ftEnd
 			foreach (SubRecord part in Parts)
 			{
-				result += part.Size;
+				if (!IsControlRange(part)) result += part.Size;
 			}
 			return result;
 		}
@@ -619,6 +647,7 @@ namespace FlexCel.XlsAdapter
 
 			foreach (SubRecord part in Parts)
 			{
+				if (IsControlRange(part)) continue;
 				writer.ExpandNodes(checked((ushort)part.Ft));
 				if (part.Ft == ftPictFmla)
 				{
@@ -841,6 +870,8 @@ namespace FlexCel.XlsAdapter
 				case TObjectType.ListBox:
 				case TObjectType.ComboBox:
 					return FindPart(ftSbsFmla);
+				case TObjectType.Picture:
+					return GetPio(fCtl) ? FindPart(ftSbsFmla) : null;
 			}
 			return null;
 		}

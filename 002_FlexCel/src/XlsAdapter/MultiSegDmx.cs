@@ -7,7 +7,9 @@ namespace FlexCel.XlsAdapter
 {
     /// <summary>
     /// Six numeric values and a flag that are copied together; ExtDir is not copied but taken from
-    /// the registry of the target.
+    /// the registry of the target. A shape drawn over an xlsx chart (its userShapes): the first four
+    /// values are the left, top, right and bottom edges of its anchor as fractions of the chart, and
+    /// ExtDir is the drawing whose child at the shape's 1-based index is the shape (XlsxChart.GetObjectProperties).
     /// </summary>
     internal class SparkleGitBin
     {

@@ -1111,7 +1111,7 @@ namespace FlexCel.XlsAdapter
 					retVal = SetRequest(false, t, hexBin, tnRowFlags);
 					break;
 			}
-			ConstantField.FindTypeNode(t);
+			ConstantField?.FindTypeNode(t);
 			return retVal;
 		}
 
@@ -1120,7 +1120,7 @@ namespace FlexCel.XlsAdapter
 			// A null route leaves per-record state untouched; the record comes back raw whatever
 			// its kind.
 			AsQueryable(null, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
-			ConstantField.FindTypeNode(t);
+			ConstantField?.FindTypeNode(t);
 			return new LinearBase(t, hexBin, tnRowFlags);
 		}
 
@@ -1131,7 +1131,7 @@ namespace FlexCel.XlsAdapter
 		internal override LayerActions HandleInput(OptionsRoute instances)
 		{
 		 	AsQueryable(instances, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
-			ConstantField.FindTypeNode(t);
+			ConstantField?.FindTypeNode(t);
 			switch (t)
 			{
 				case 513:
@@ -1154,7 +1154,7 @@ namespace FlexCel.XlsAdapter
 		internal override SQLite3 SendRaw()
 		{
 			AsQueryable(null, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
-			ConstantField.FindTypeNode(t);
+			ConstantField?.FindTypeNode(t);
 			// Returns null for any other kind, even though that record has already been read and
 			// consumed.
 			if (t == 2057)
@@ -1178,7 +1178,7 @@ namespace FlexCel.XlsAdapter
 				default:
 					break;
 			}
-			ConstantField.FindTypeNode(t);
+			ConstantField?.FindTypeNode(t);
 			return retVal;
 		}
 

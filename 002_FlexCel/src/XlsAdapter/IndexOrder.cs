@@ -53,6 +53,8 @@ internal partial class IndexOrder
 		WriteFloat = new AlbumCase();
 		CustomXmlParts = new AlbumCase();
 		t3e1d0843a56e484faed8273c45e68680 = new ObjectPool();
+		r09964663a4dd40bb86f1cbc845a24372 = new TXmlMap();
+		d9f112f7b3848487fb23839572bb42e72 = new BatchSample();
 	}
 
 	/// <summary>

@@ -450,7 +450,6 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override int GetColorPaletteVersion()
 		{
-			CreateEventA();
 			return HttpPortCmd._WorkbookData.PaletteVersion;
 		}
 		#endregion

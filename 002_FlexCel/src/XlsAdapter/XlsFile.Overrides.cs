@@ -536,7 +536,6 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override TUIColor GetColorPalette(int index)
 		{
-			CreateEventA();
 			if (index < 1 || index > ColorPaletteCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "Palette Color Index", 1, ColorPaletteCount);
 			return Palette.AssertionInfo(index - 1);
 		}

@@ -147,11 +147,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Writes the header and the data, then the continuation records.
+		/// Writes the header and the data, then the continuation records. The header gives the length of this
+		/// record's own data (a SUPBOOK record counts the EXTERNNAME records after it in its NewArray).
 		/// </summary>
 		internal override void UpdateTrigger(LeafAlias writer, MvxApplicable data, int id)
 		{
-			int len = NewArray();
+			int len = g44d3ae5d5e264ec4846f0108d7636811;
 			writer.MakeVariable((ushort)OriginalAsset, (ushort)len);
 			if (len > 0) writer.ResetVisited(StateField, 0, len);
 			if (DoNotAllow != null) DoNotAllow.UpdateTrigger(writer, data, id);
@@ -170,7 +171,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal override int GetPrevNode()
 		{
-			int Result = 4 + NewArray();
+			int Result = 4 + g44d3ae5d5e264ec4846f0108d7636811;
 			if (DoNotAllow != null) Result += DoNotAllow.GetPrevNode();
 			return Result;
 		}

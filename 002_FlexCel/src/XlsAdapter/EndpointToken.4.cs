@@ -1,0 +1,634 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal partial class EndpointToken
+	{
+		#region Drawing part
+		/// <summary>
+		/// Reads the drawing part of a sheet (wsDr), given by the relationship id of the sheet's drawing element, and
+		/// adds each anchored object (twoCellAnchor, oneCellAnchor, absoluteAnchor) to the sheet. The shapes
+		/// created are kept in shapes by the id the file gives them, so that the connectors can be joined to them
+		/// once every drawing is in. The pictures of the comments (images) are not used by this reader.
+		/// </summary>
+		internal void IndexerGetter(string relationId, PersistentList sheet, int sheetIndex, FlexCel.Core.IndexInfo info, ChainsawTarget images, HoganPipeline shapes)
+		{
+			// OneWayBind keeps the part being read aside; DoAsPostAsync gives it back.
+			FReader.OneWayBind(relationId, CommandBus.NsDrawingSpreadsheet, false);
+			try
+			{
+				while (FReader.CreateFrom())
+				{
+					if (FReader.ReadEntryPoint() == "wsDr") ReadDrawing(sheet, sheetIndex, info, shapes);
+					else FReader.XmlAndJson();
+				}
+			}
+			finally
+			{
+				FReader.DoAsPostAsync();
+			}
+		}
+
+		private void ReadDrawing(PersistentList sheet, int sheetIndex, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
+		{
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				string kind = FReader.ReadEntryPoint();
+				if (kind == "twoCellAnchor" || kind == "oneCellAnchor" || kind == "absoluteAnchor")
+				{
+					TObjectProperties properties = ReadAnchor(sheet, kind);
+					if (properties != null) AddToList(sheet, sheetIndex, properties, null, info, shapes);
+				}
+				else FReader.XmlAndJson();
+			}
+		}
+
+		/// <summary>
+		/// Reads an anchor element: its corners (from and to cells, or a position and an extent in EMU), the
+		/// object it holds and its client data. Null when it holds no object.
+		/// </summary>
+		private TObjectProperties ReadAnchor(PersistentList sheet, string kind)
+		{
+			TFlxAnchorType anchorType = TFlxAnchorType.MoveAndResize;
+			if (kind == "oneCellAnchor") anchorType = TFlxAnchorType.MoveAndDontResize;
+			else if (kind == "absoluteAnchor") anchorType = TFlxAnchorType.DontMoveAndDontResize;
+			switch (FReader.GetAttribute("editAs"))
+			{
+				case "oneCell": anchorType = TFlxAnchorType.MoveAndDontResize; break;
+				case "absolute": anchorType = TFlxAnchorType.DontMoveAndDontResize; break;
+			}
+
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return null;
+			}
+
+			int row1 = 0, col1 = 0, row2 = 0, col2 = 0;
+			long dy1 = 0, dx1 = 0, dy2 = 0, dx2 = 0, x = 0, y = 0, cx = 0, cy = 0;
+			bool hasTo = false;
+			bool locked = true, printed = true;
+			TObjectProperties result = null;
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return null;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "from": ReadMarker(out row1, out col1, out dy1, out dx1); break;
+					case "to": ReadMarker(out row2, out col2, out dy2, out dx2); hasTo = true; break;
+					case "pos":
+						x = Emu(FReader.GetAttribute("x"));
+						y = Emu(FReader.GetAttribute("y"));
+						FReader.ClearSelection();
+						break;
+					case "ext":
+						cx = Emu(FReader.GetAttribute("cx"));
+						cy = Emu(FReader.GetAttribute("cy"));
+						FReader.ClearSelection();
+						break;
+					case "clientData":
+						locked = FReader.CanHandleType("fLocksWithSheet", true);
+						printed = FReader.CanHandleType("fPrintsWithSheet", true);
+						FReader.ClearSelection();
+						break;
+					default:
+						TObjectProperties obj = ReadObject();
+						if (obj != null) result = obj;
+						break;
+				}
+			}
+
+			if (result == null) return null;
+			result.Lock = locked;
+			result.Print = printed;
+
+			IRowColSize sizes = new ExtensionBase(FXls.HeightCorrection, FXls.WidthCorrection, FXls.ScreenScaling, sheet);
+			int height = (int)Math.Round(new TDrawingCoordinate(cy).Pixels);
+			int width = (int)Math.Round(new TDrawingCoordinate(cx).Pixels);
+			if (kind == "absoluteAnchor")
+			{
+				int topPix, leftPix;
+				int row = CellAt(sizes, new TDrawingCoordinate(y).Pixels, true, out topPix);
+				int col = CellAt(sizes, new TDrawingCoordinate(x).Pixels, false, out leftPix);
+				result.Anchor = new TClientAnchor(anchorType, row, topPix, col, leftPix, height, width, sizes);
+			}
+			else if (kind == "oneCellAnchor" || !hasTo)
+			{
+				result.Anchor = new TClientAnchor(anchorType, row1 + 1, (int)Math.Round(new TDrawingCoordinate(dy1).Pixels),
+					col1 + 1, (int)Math.Round(new TDrawingCoordinate(dx1).Pixels), height, width, sizes);
+			}
+			else
+			{
+				row1++; col1++; row2++; col2++;
+				result.Anchor = new TClientAnchor(anchorType,
+					row1, RowOffset(sizes, row1, dy1), col1, ColOffset(sizes, col1, dx1),
+					row2, RowOffset(sizes, row2, dy2), col2, ColOffset(sizes, col2, dx2));
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The row (or column), 1-based, that holds a distance in pixels from the top (or left) of the sheet, and the
+		/// pixels left inside it.
+		/// </summary>
+		private static int CellAt(IRowColSize sizes, double pixels, bool rows, out int offset)
+		{
+			int max = rows ? FlxConsts.Max_Rows + 1 : FlxConsts.Max_Columns + 1;
+			int cell = 1;
+			while (cell < max)
+			{
+				double size = rows ? TClientAnchor.RowPix(sizes, cell) : TClientAnchor.ColPix(sizes, cell);
+				if (size < 0 || pixels < size) break;
+				pixels -= size;
+				cell++;
+			}
+			offset = (int)Math.Round(pixels);
+			return cell;
+		}
+		#endregion
+
+		#region Shape definition
+		/// <summary>
+		/// Reads a document that holds one shape (the shape definition an xls file keeps for an object saved by a
+		/// later version) into properties. The anchor and the name, when given, replace those of the properties;
+		/// the stored definition itself has no anchor, and the name of the xls object wins over the one it holds.
+		/// </summary>
+		internal void SetServiceName(TClientAnchor anchor, string name, TObjectProperties properties)
+		{
+			// Elements that hold the shape (a wrapper root) are entered, not skipped: the first object element is read.
+			while (FReader.CreateFrom())
+			{
+				if (!IsObject(FReader.ReadEntryPoint())) continue;
+				ReadObject(properties);
+				if (anchor != null) properties.Anchor = anchor;
+				if (name != null) properties.ShapeName = name;
+				return;
+			}
+		}
+
+		private static bool IsObject(string name)
+		{
+			return name == "sp" || name == "cxnSp" || name == "pic" || name == "grpSp" || name == "graphicFrame";
+		}
+		#endregion
+
+		#region Chart user shapes
+		/// <summary>
+		/// Reads the drawing of a chart (its userShapes part, given by relationship id) into userShapes: for each
+		/// relSizeAnchor or absSizeAnchor the from point and the to point (fractions of the chart) or the extent
+		/// (EMU), and the shape it holds, which is added to the drawing of the chart's object list.
+		/// </summary>
+		internal void IsBetterMatch(PersistentList list, int sheetIndex, string relationId, SparkleBackend userShapes)
+		{
+			if (relationId == null) return;
+			FReader.OneWayBind(relationId, CommandBus.ChartDrawing, false);
+			try
+			{
+				while (FReader.CreateFrom())
+				{
+					if (FReader.ReadEntryPoint() == "userShapes") ReadUserShapes(list, sheetIndex, userShapes);
+					else FReader.XmlAndJson();
+				}
+			}
+			finally
+			{
+				FReader.DoAsPostAsync();
+			}
+		}
+
+		private void ReadUserShapes(PersistentList list, int sheetIndex, SparkleBackend userShapes)
+		{
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				string kind = FReader.ReadEntryPoint();
+				if (kind == "relSizeAnchor" || kind == "absSizeAnchor") ReadUserShape(list, sheetIndex, kind == "absSizeAnchor", userShapes);
+				else FReader.XmlAndJson();
+			}
+		}
+
+		private void ReadUserShape(PersistentList list, int sheetIndex, bool absolute, SparkleBackend userShapes)
+		{
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			SparkleGitBin shape = new SparkleGitBin();
+			shape.Resume = absolute;
+			TObjectProperties properties = null;
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "from": ReadChartPoint(out shape.BlackListingConfig, out shape.ConnectLivePlayer); break;
+					case "to": ReadChartPoint(out shape.InitialAutonomy, out shape.BaseMetro); break;
+					case "ext":
+						shape.ScanCamHandler = Emu(FReader.GetAttribute("cx"));
+						shape.Probation = Emu(FReader.GetAttribute("cy"));
+						FReader.ClearSelection();
+						break;
+					default:
+						TObjectProperties obj = ReadObject();
+						if (obj != null) properties = obj;
+						break;
+				}
+			}
+
+			if (properties == null) return;
+			// The anchor of a chart object is in 1/4000 of the chart; an absolute anchor has no size in those
+			// units, so it spans from its from point to itself.
+			double x2 = absolute ? shape.BlackListingConfig : shape.InitialAutonomy;
+			double y2 = absolute ? shape.ConnectLivePlayer : shape.BaseMetro;
+			properties.Anchor = new TClientAnchor(true, TFlxAnchorType.MoveAndResize, (int)(shape.ConnectLivePlayer * 4000.0), 0,
+				(int)(shape.BlackListingConfig * 4000.0), 0, (int)(y2 * 4000.0), 0, (int)(x2 * 4000.0), 0);
+			shape.ExtDir = AddToList(list, sheetIndex, properties, null, null, null);
+			userShapes.Add(shape);
+		}
+
+		/// <summary>
+		/// Adds an object to the drawing of a list (a sheet, or the objects of a chart); a group is added with its
+		/// children under it. The containers made are kept in shapes (when given) by the id the file gives each
+		/// object, so that connectors can be joined to them. Returns the container made for the object, or null
+		/// when none was made.
+		/// </summary>
+		private ImplicitCast AddToList(PersistentList list, int sheetIndex, TObjectProperties properties, ImplicitCast parent, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
+		{
+			ImplicitCast result;
+			if (properties.LpszClass.ObjectType == TObjectType.Group)
+			{
+				if (properties.Received == null || properties.Received.Count == 0) return null;
+				PreludeScript group = list.NonceLock.HybridGcd(FXls, list, sheetIndex, properties, parent, false, -1);
+				foreach (TObjectProperties child in properties.Received) AddToList(list, sheetIndex, child, group, info, shapes);
+				result = group;
+			}
+			else
+			{
+				UdtSym created = list.NonceLock.LoadNameStream(FXls, list, sheetIndex, properties, parent, false, info);
+				result = created == null ? null : created.Parent;
+			}
+
+			if (result != null && shapes != null && properties.StaticFields > 0) shapes[properties.StaticFields] = result;
+			return result;
+		}
+
+		/// <summary>A point of a chart drawing (x and y, fractions of the chart).</summary>
+		private void ReadChartPoint(out double x, out double y)
+		{
+			x = 0; y = 0;
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "x": x = Fraction(FReader.ListFiles(), 1); break;
+					case "y": y = Fraction(FReader.ListFiles(), 1); break;
+					default: FReader.XmlAndJson(); break;
+				}
+			}
+		}
+		#endregion
+
+		#region Objects
+		private TObjectProperties ReadObject()
+		{
+			return ReadObject(null);
+		}
+
+		/// <summary>
+		/// Reads the object element the reader is on (sp, cxnSp, pic, grpSp, graphicFrame) into properties (new ones
+		/// when null): its id, name, description and title, whether it is hidden, its geometry, position, flips and
+		/// rotation, fill and outline, its picture, and the objects of a group. Null, and the element skipped, for
+		/// an element of another kind. The text body, the style and the content of a graphic frame are not read.
+		/// </summary>
+		private TObjectProperties ReadObject(TObjectProperties properties)
+		{
+			TObjectType objectType;
+			switch (FReader.ReadEntryPoint())
+			{
+				case "sp": objectType = TObjectType.MicrosoftOfficeDrawing; break;
+				case "cxnSp": objectType = TObjectType.MicrosoftOfficeDrawing; break;
+				case "pic": objectType = TObjectType.Picture; break;
+				case "grpSp": objectType = TObjectType.Group; break;
+				case "graphicFrame": objectType = TObjectType.Chart; break;
+				default:
+					FReader.XmlAndJson();
+					return null;
+			}
+
+			if (properties == null) properties = new TObjectProperties();
+			if (properties.LpszClass == null) properties.LpszClass = new TShapeProperties();
+			if (properties.LpszClass.ShapeOptions == null) properties.LpszClass.ShapeOptions = new TShapeOptionList();
+			TShapeProperties shape = properties.LpszClass;
+			shape.ObjectType = objectType;
+			if (objectType == TObjectType.Picture) shape.ShapeType = TShapeType.PictureFrame;
+			if (objectType == TObjectType.Group) properties.Received = new List<TObjectProperties>();
+
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return properties;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return properties;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "nvSpPr":
+					case "nvCxnSpPr":
+					case "nvPicPr":
+					case "nvGrpSpPr":
+					case "nvGraphicFramePr":
+						ReadNonVisual(properties);
+						break;
+					case "spPr":
+					case "grpSpPr":
+						ReadShapeGeometry(properties);
+						break;
+					case "xfrm":
+						ReadTransform(properties);
+						break;
+					case "blipFill":
+						ReadPicture(properties);
+						break;
+					case "sp":
+					case "cxnSp":
+					case "pic":
+					case "grpSp":
+					case "graphicFrame":
+						if (properties.Received == null)
+						{
+							FReader.XmlAndJson();
+							break;
+						}
+						TObjectProperties child = ReadObject(null);
+						if (child != null) properties.Received.Add(child);
+						break;
+					default:
+						FReader.XmlAndJson();
+						break;
+				}
+			}
+			return properties;
+		}
+
+		/// <summary>
+		/// Reads the non-visual properties of an object: cNvPr (id, name, descr, title, hidden) and whether a shape
+		/// is a text box (txBox of cNvSpPr).
+		/// </summary>
+		private void ReadNonVisual(TObjectProperties properties)
+		{
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "cNvPr":
+						int id = FReader.Remember("id", -1);
+						properties.StaticFields = id;
+						properties.LpszClass.ShapeId = id;
+						properties.ShapeName = FReader.GetAttribute("name");
+						properties.LpszClass.ShapeName = properties.ShapeName;
+						properties.AltText = FReader.GetAttribute("descr");
+						properties.Title = FReader.GetAttribute("title");
+						properties.FHidden = FReader.CanHandleType("hidden", false);
+						properties.LpszClass.Visible = !properties.FHidden;
+						FReader.XmlAndJson();
+						break;
+					case "cNvSpPr":
+						if (FReader.CanHandleType("txBox", false)) properties.LpszClass.ObjectType = TObjectType.Text;
+						FReader.XmlAndJson();
+						break;
+					case "cNvCxnSpPr":
+						ReadConnections(properties.LpszClass);
+						break;
+					default:
+						FReader.XmlAndJson();
+						break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads the ends of a connector (stCxn, endCxn: the id of the shape joined and its connection site). Only a
+		/// connector joined at both ends is kept as one, as the rule that joins it needs both shapes.
+		/// </summary>
+		private void ReadConnections(TShapeProperties shape)
+		{
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "stCxn":
+						shape.StartShapeConnection = new TShapeConnector(FReader.Remember("id", 0), FReader.Remember("idx", 0));
+						FReader.XmlAndJson();
+						break;
+					case "endCxn":
+						shape.EndShapeConnection = new TShapeConnector(FReader.Remember("id", 0), FReader.Remember("idx", 0));
+						FReader.XmlAndJson();
+						break;
+					default:
+						FReader.XmlAndJson();
+						break;
+				}
+			}
+			shape.IsConnector = shape.StartShapeConnection != null && shape.EndShapeConnection != null;
+		}
+
+		/// <summary>
+		/// Reads spPr or grpSpPr: the transform, the preset geometry (its name gives the shape type; a custom
+		/// geometry is kept as its XML), the fill and the outline.
+		/// </summary>
+		private void ReadShapeGeometry(TObjectProperties properties)
+		{
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				bool hasFill;
+				TFillStyle fillStyle;
+				if (ReadFill(FReader, out fillStyle, out hasFill))
+				{
+					properties.ShapeFill = new TShapeFill(hasFill, fillStyle);
+					continue;
+				}
+
+				switch (FReader.ReadEntryPoint())
+				{
+					case "xfrm":
+						ReadTransform(properties);
+						break;
+					case "prstGeom":
+						TShapeType shapeType;
+						string preset = FReader.GetAttribute("prst");
+						if (preset != null && RunningSearch.EventLog.TryGetValue(preset, out shapeType)) properties.LpszClass.ShapeType = shapeType;
+						FReader.XmlAndJson();
+						break;
+					case "custGeom":
+						properties.LpszClass.ShapeType = TShapeType.NotPrimitive;
+						properties.LpszClass.ShapeGeometry = FReader.XmlAndJson();
+						break;
+					case "ln":
+						properties.ShapeBorder = ReadLine(FReader);
+						break;
+					default:
+						FReader.XmlAndJson();
+						break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads a transform (xfrm): rotation (1/60000 degree, kept in 1/65536 degree), flips, offset and extent (EMU).
+		/// </summary>
+		private void ReadTransform(TObjectProperties properties)
+		{
+			string rot = FReader.GetAttribute("rot");
+			if (rot != null) properties.LpszClass.ShapeOptions.SetLong(TShapeOption.Rotation, (long)Math.Round(Fraction(rot, 60000) * 65536));
+			properties.LpszClass.FlipH = IsTrue(FReader.GetAttribute("flipH"), false);
+			properties.LpszClass.FlipV = IsTrue(FReader.GetAttribute("flipV"), false);
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "off":
+						properties.LeafRoutes = new TDrawingPoint(new TDrawingCoordinate(Emu(FReader.GetAttribute("x"))), new TDrawingCoordinate(Emu(FReader.GetAttribute("y"))));
+						FReader.XmlAndJson();
+						break;
+					case "ext":
+						properties.Opassign = new TUISize(new TDrawingCoordinate(Emu(FReader.GetAttribute("cx"))).Pixels, new TDrawingCoordinate(Emu(FReader.GetAttribute("cy"))).Pixels);
+						FReader.XmlAndJson();
+						break;
+					default:
+						FReader.XmlAndJson();
+						break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads the picture of a pic (blipFill): the image part that the blip embeds, kept as the blip fill of the
+		/// object, stretched to it.
+		/// </summary>
+		private void ReadPicture(TObjectProperties properties)
+		{
+			bool rotateWithShape = IsTrue(FReader.GetAttribute("rotWithShape"), true);
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				if (FReader.ReadEntryPoint() != "blip")
+				{
+					FReader.XmlAndJson();
+					continue;
+				}
+
+				string path, target;
+				byte[] data = FReader.TrickyCast1("embed", 0, 0, out path, out target);
+				if (data != null)
+				{
+					TBlip blip = new TBlip(TBlipCompression.None, data, target, ContentTypeOf(target));
+					properties.AllVersions = new TBlipFill(0, rotateWithShape, blip, null, new TBlipFillStretch(new TDrawingRelativeRect(0, 0, 0, 0)));
+				}
+				FReader.XmlAndJson();
+			}
+		}
+
+		/// <summary>The content type of an image part, from the extension of its name.</summary>
+		private static string ContentTypeOf(string partName)
+		{
+			string ext = partName == null ? String.Empty : System.IO.Path.GetExtension(partName).ToLowerInvariant();
+			switch (ext)
+			{
+				case ".png": return "image/png";
+				case ".jpg":
+				case ".jpeg": return "image/jpeg";
+				case ".gif": return "image/gif";
+				case ".bmp": return "image/bmp";
+				case ".tif":
+				case ".tiff": return "image/tiff";
+				case ".emf": return "image/x-emf";
+				case ".wmf": return "image/x-wmf";
+				case ".svg": return "image/svg+xml";
+				default: return "application/octet-stream";
+			}
+		}
+
+		/// <summary>A length in EMU; 0 when missing or no number.</summary>
+		private static long Emu(string value)
+		{
+			long result;
+			if (value == null || !Int64.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result)) return 0;
+			return result;
+		}
+		#endregion
+	}
+}

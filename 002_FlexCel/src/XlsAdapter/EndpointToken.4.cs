@@ -330,7 +330,8 @@ namespace FlexCel.XlsAdapter
 		/// Reads the object element the reader is on (sp, cxnSp, pic, grpSp, graphicFrame) into properties (new ones
 		/// when null): its id, name, description and title, whether it is hidden, its geometry, position, flips and
 		/// rotation, fill and outline, its picture, and the objects of a group. Null, and the element skipped, for
-		/// an element of another kind. The text body, the style and the content of a graphic frame are not read.
+		/// an element of another kind. The text body is read as plain text (paragraphs on lines of their own, without
+		/// their formatting); the style and the content of a graphic frame are not read.
 		/// </summary>
 		private TObjectProperties ReadObject(TObjectProperties properties)
 		{
@@ -383,6 +384,11 @@ namespace FlexCel.XlsAdapter
 						break;
 					case "blipFill":
 						ReadPicture(properties);
+						break;
+					case "txBody":
+						System.Text.StringBuilder text = new System.Text.StringBuilder();
+						ReadText(text);
+						properties.TheFubuRequest.FindNext = text.ToString();
 						break;
 					case "sp":
 					case "cxnSp":
@@ -441,6 +447,48 @@ namespace FlexCel.XlsAdapter
 						break;
 					case "cNvCxnSpPr":
 						ReadConnections(properties.LpszClass);
+						break;
+					default:
+						FReader.XmlAndJson();
+						break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Adds the text of the element the reader is on (a text body or a part of it) to text: the text of each run
+		/// and field (t), a line break for br and between paragraphs (p).
+		/// </summary>
+		private void ReadText(System.Text.StringBuilder text)
+		{
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			bool firstParagraph = true;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "t":
+						text.Append(FReader.ListFiles());
+						break;
+					case "br":
+						text.Append('\n');
+						FReader.XmlAndJson();
+						break;
+					case "p":
+						if (!firstParagraph) text.Append('\n');
+						firstParagraph = false;
+						ReadText(text);
+						break;
+					case "r":
+					case "fld":
+						ReadText(text);
 						break;
 					default:
 						FReader.XmlAndJson();

@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 
 		private static bool IsObject(string name)
 		{
-			return name == "sp" || name == "cxnSp" || name == "pic" || name == "grpSp" || name == "graphicFrame";
+			return name == "sp" || name == "cxnSp" || name == "pic" || name == "grpSp";
 		}
 		#endregion
 
@@ -327,11 +327,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Reads the object element the reader is on (sp, cxnSp, pic, grpSp, graphicFrame) into properties (new ones
+		/// Reads the object element the reader is on (sp, cxnSp, pic, grpSp) into properties (new ones
 		/// when null): its id, name, description and title, whether it is hidden, its geometry, position, flips and
 		/// rotation, fill and outline, its picture, and the objects of a group. Null, and the element skipped, for
 		/// an element of another kind. The text body is read as plain text (paragraphs on lines of their own, without
-		/// their formatting); the style and the content of a graphic frame are not read.
+		/// their formatting); the style is not read. A graphic frame (a chart, a diagram) is skipped like an unknown
+		/// element: no reader of chart parts is joined to the drawing yet, and an empty shape must not stand in its place.
 		/// </summary>
 		private TObjectProperties ReadObject(TObjectProperties properties)
 		{
@@ -342,7 +343,6 @@ namespace FlexCel.XlsAdapter
 				case "cxnSp": objectType = TObjectType.MicrosoftOfficeDrawing; break;
 				case "pic": objectType = TObjectType.Picture; break;
 				case "grpSp": objectType = TObjectType.Group; break;
-				case "graphicFrame": objectType = TObjectType.Chart; break;
 				default:
 					FReader.XmlAndJson();
 					return null;
@@ -372,7 +372,6 @@ namespace FlexCel.XlsAdapter
 					case "nvCxnSpPr":
 					case "nvPicPr":
 					case "nvGrpSpPr":
-					case "nvGraphicFramePr":
 						ReadNonVisual(properties);
 						break;
 					case "spPr":

@@ -53,6 +53,8 @@ internal partial class IndexOrder
 		WriteFloat = new AlbumCase();
 		CustomXmlParts = new AlbumCase();
 		t3e1d0843a56e484faed8273c45e68680 = new ObjectPool();
+		r09964663a4dd40bb86f1cbc845a24372 = new TXmlMap();
+		d9f112f7b3848487fb23839572bb42e72 = new BatchSample();
 	}
 
 	/// <summary>
@@ -182,6 +184,14 @@ internal partial class IndexOrder
 	internal ResourcePath AnchorFunc => fbd09b31a49ec455e9cc30bcec2c1b76c;
 	internal ResourcePath SaveState => fbd09b31a49ec455e9cc30bcec2c1b76c;
 	internal ResourcePath AltTags => fbd09b31a49ec455e9cc30bcec2c1b76c;
+
+	/// <summary>
+	/// Tells the workbook that a name copied with its sheet is a built-in name (option flag 32). This build
+	/// keeps nothing that depends on it.
+	/// </summary>
+	internal void RaiseEventPair()
+	{
+	}
 
 	/// <summary>The defined names.</summary>
 	internal readonly PropertyCase Names;

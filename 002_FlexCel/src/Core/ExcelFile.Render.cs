@@ -53,6 +53,34 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// The image of a picture that shows a range of cells, as the xlsx writer saves a stored picture: false when
+		/// <paramref name="range"/> is no valid range (the picture keeps its own bytes); else true, and when
+		/// <paramref name="output"/> is not null the cells of the range (on its sheet, or the active one when it names
+		/// none) are drawn as they are now and written there as PNG, <paramref name="imageType"/> getting the type written.
+		/// </summary>
+		internal bool RemoveHandlers(ref TXlsImgType imageType, Stream output, TCellAddressRange range)
+		{
+			if (range == null || !range.HasValidAddress()) return false;
+			if (output == null) return true;
+
+			int oldSheet = ActiveSheet;
+			try
+			{
+				if (!string.IsNullOrEmpty(range.TopLeft.Sheet)) ActiveSheetByName = range.TopLeft.Sheet;
+				using (TUIImage image = RenderCells(range.TopLeft.Row, range.TopLeft.Col, range.BottomRight.Row, range.BottomRight.Col,
+					true, 96, TUISmoothingMode.FlexCelDefault, TUIInterpolationMode.FlexCelDefault, true, 1))
+				{
+					imageType = image.Save(output, TXlsImgType.Png);
+				}
+			}
+			finally
+			{
+				ActiveSheet = oldSheet;
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// Draws the object at <paramref name="objectIndex"/> of the active sheet (with the properties <paramref name="shapeProperties"/>) to a new image,
 		/// or only measures it when <paramref name="render"/> is false (the result is then null).
 		/// </summary>

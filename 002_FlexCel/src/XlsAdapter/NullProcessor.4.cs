@@ -1,0 +1,433 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal partial class NullProcessor
+	{
+		#region Queued parts
+		/// <summary>
+		/// A chart found while a drawing part was written: its part is written after the sheets (SkipAssembly).
+		/// </summary>
+		private sealed class QueuedChart
+		{
+			internal Client2 Chart;
+			internal MINMAXINFO Sheet;
+			internal int Number;
+		}
+
+		/// <summary>
+		/// The shapes drawn over a chart, found while the chart was written: their part is written last (AddWhitespace).
+		/// </summary>
+		private sealed class QueuedUserShapes
+		{
+			internal SparkleBackend Shapes;
+			internal PersistentList Sheet;
+			internal int Number;
+		}
+
+		private readonly List<QueuedChart> FCharts = new List<QueuedChart>();
+		private readonly List<QueuedUserShapes> FUserShapes = new List<QueuedUserShapes>();
+
+		/// <summary>
+		/// Number of the last chart part given (/xl/charts/chart1.xml, chart2.xml, ... across the workbook).
+		/// </summary>
+		private int FChartCount;
+
+		private const string ChartContentType = "application/vnd.openxmlformats-officedocument.drawingml.chart+xml";
+		private const string ChartShapesContentType = "application/vnd.openxmlformats-officedocument.drawingml.chartshapes+xml";
+		private const string ChartUri = "http://schemas.openxmlformats.org/drawingml/2006/chart";
+
+		private static string ChartPartName(int chartId)
+		{
+			return DiskIo.TestOfTypeC("/xl/charts/chart", chartId);
+		}
+		#endregion
+
+		#region Sheet drawing
+		/// <summary>
+		/// Writes the DrawingML drawing part of a sheet (HasWildcards(sheetNumber), linked from the sheet part given):
+		/// on a chart sheet the sheet's chart over the whole page, on other sheets each object that goes into the
+		/// drawing part (MaskAvg) in its cell anchor: pictures linked to the workbook's images, charts as frames whose
+		/// chart parts are written later (SkipAssembly), and shapes with their geometry, fill, line and text.
+		/// </summary>
+		internal void ParseValue(PersistentList sheet, int sheetNumber, string sheetPart)
+		{
+			string drawingPart = HasWildcards(sheetNumber);
+			FWriter.ExistsAsync(drawingPart, "application/vnd.openxmlformats-officedocument.drawing+xml");
+			FWriter.Keypad2(sheetPart, FNames.PreviousPoint);
+			FWriter.AsDirectInsert("wsDr", "xdr", FNames.HeightTree);
+			FWriter.CreateProperty("xmlns", "a", null, FNames.PingByte);
+			FWriter.CreateProperty("xmlns", "r", null, FNames.ObjectDef);
+			FWriter.CreateProperty("xmlns", "c", null, FNames.Reserved);
+
+			string oldNs = FWriter.Distribution;
+			FWriter.Distribution = "xdr";
+			try
+			{
+				MINMAXINFO chartSheet = new MINMAXINFO();
+				chartSheet.Sheet = sheet;
+				chartSheet.SheetIndex = sheetNumber - 1;
+
+				NewLineFinder ownChart = sheet as NewLineFinder;
+				if (ownChart != null)
+				{
+					Client2 chart = ChartOf(ownChart);
+					if (chart != null) WriteChartSheetAnchor(chart, chartSheet);
+				}
+				else
+				{
+					WriteObjects(sheet, chartSheet);
+				}
+			}
+			finally
+			{
+				FWriter.Distribution = oldNs;
+			}
+			FWriter.GetLocals();
+		}
+
+		/// <summary>
+		/// The xlsx chart of a chart sheet or of an embedded chart; null for a chart read from an xls file, which has
+		/// no xlsx chart to write.
+		/// </summary>
+		private static Client2 ChartOf(PersistentList chart)
+		{
+			if (chart == null || chart.TokenMissing == null) return null;
+			return chart.TokenMissing.EndAbortCopy();
+		}
+
+		private void WriteChartSheetAnchor(Client2 chart, MINMAXINFO sheet)
+		{
+			FWriter.FindNextTool("absoluteAnchor", false);
+			FWriter.FindNextTool("pos", false);
+			FWriter.WhatIWantToDo("x", 0);
+			FWriter.WhatIWantToDo("y", 0);
+			FWriter.BothWays();
+			FWriter.FindNextTool("ext", false);
+			// The size of a chart sheet's frame is that of the page; the application lays the chart out anew.
+			FWriter.CreateForm("cx", TDrawingCoordinate.FromInches(9.5).Emu);
+			FWriter.CreateForm("cy", TDrawingCoordinate.FromInches(6.5).Emu);
+			FWriter.BothWays();
+			WriteChartFrame(chart, sheet, 2, "Chart 1");
+			WriteClientData(true);
+			FWriter.BothWays();
+		}
+
+		private void WriteObjects(PersistentList sheet, MINMAXINFO chartSheet)
+		{
+			ManProcSymMips objects = sheet.NonceLock;
+			if (objects == null) return;
+			IRowColSize sizes = new ExtensionBase(FXls.HeightCorrection, FXls.WidthCorrection, FXls.ScreenScaling, sheet);
+			bool strict = FNames.ReferenceRef;
+
+			for (int i = 0; i < objects.z1a3203751b0e4209ab5c2426a3502de9; i++)
+			{
+				GotoOrigin shape = objects.Switches(i);
+				MockDataReader objData = shape == null ? null : shape.ToRegex();
+				if (!MaskAvg(sheet.ybd5d52be74d44e0a9df1657eb8501f85, objData, shape, strict)) continue;
+
+				TShapeProperties props = objects.ParseBlockItem(FXls, null, i, null, true, StackFrameNode.SchemeField);
+				TClientAnchor anchor = props.Anchor;
+				if (anchor == null) continue;
+
+				// Shape ids start at 2 (1 is the drawing itself), in the order of the objects.
+				int shapeId = i + 2;
+				TObjectType objectType = objData == null ? TObjectType.Rectangle : objData.of6dbfdf7e5f641c98426b87a702f2939;
+				Client2 chart = objectType == TObjectType.Chart ? ChartOf(objData.RenderChildren()) : null;
+				if (objectType == TObjectType.Chart && chart == null) continue;
+
+				FWriter.FindNextTool("twoCellAnchor", false);
+				switch (anchor.AnchorType)
+				{
+					case TFlxAnchorType.MoveAndDontResize: FWriter.LoadBindings("editAs", "oneCell"); break;
+					case TFlxAnchorType.DontMoveAndDontResize: FWriter.LoadBindings("editAs", "absolute"); break;
+				}
+				TestMySql65("from", "", anchor.Row1, anchor.Col1, TDrawingCoordinate.FromPixels(anchor.Dy1Pix(sizes)), TDrawingCoordinate.FromPixels(anchor.Dx1Pix(sizes)));
+				TestMySql65("to", "", anchor.Row2, anchor.Col2, TDrawingCoordinate.FromPixels(anchor.Dy2Pix(sizes)), TDrawingCoordinate.FromPixels(anchor.Dx2Pix(sizes)));
+
+				if (chart != null) WriteChartFrame(chart, chartSheet, shapeId, ShapeName(props, "Chart", shapeId));
+				else if (objectType == TObjectType.Picture && shape.GetValue2(TShapeOption.pib) > 0) WritePicture(shape, props, shapeId);
+				else WriteShape(props, shapeId);
+
+				WriteClientData(props.Print);
+				FWriter.BothWays();
+			}
+		}
+
+		private static string ShapeName(TShapeProperties props, string kind, int shapeId)
+		{
+			if (!String.IsNullOrEmpty(props.ShapeName)) return props.ShapeName;
+			return kind + " " + (shapeId - 1).ToString(CultureInfo.InvariantCulture);
+		}
+
+		private void WriteClientData(bool print)
+		{
+			FWriter.FindNextTool("clientData", false);
+			FWriter.RemoveByName("fPrintsWithSheet", print, true);
+			FWriter.BothWays();
+		}
+
+		/// <summary>
+		/// The non-visual properties every drawing object starts with: id, name, alternate text and hidden.
+		/// </summary>
+		private void WriteNonVisual(string element, string name, int shapeId, TShapeProperties props)
+		{
+			FWriter.FindNextTool("cNvPr", false);
+			FWriter.WhatIWantToDo("id", shapeId);
+			FWriter.XMLBody("name", name, false);
+			if (props != null)
+			{
+				string descr = props.GetAlternateText();
+				if (!String.IsNullOrEmpty(descr)) FWriter.LoadBindings("descr", descr);
+				FWriter.RemoveByName("hidden", !props.Visible, false);
+			}
+			FWriter.BothWays();
+			FWriter.FindNextTool(element, false);
+			FWriter.BothWays();
+		}
+
+		/// <summary>
+		/// A graphic frame showing a chart: the chart part gets the next chart number and is linked from the drawing
+		/// part now; it is written with the other charts by SkipAssembly.
+		/// </summary>
+		private void WriteChartFrame(Client2 chart, MINMAXINFO sheet, int shapeId, string name)
+		{
+			FChartCount++;
+			string chartPart = ChartPartName(FChartCount);
+			FWriter.GetSpanSafe(chartPart, Person.UriRouter, FNames.LaunchCount);
+			QueuedChart queued = new QueuedChart();
+			queued.Chart = chart;
+			queued.Sheet = sheet;
+			queued.Number = FChartCount;
+			FCharts.Add(queued);
+
+			FWriter.FindNextTool("graphicFrame", false);
+			FWriter.FindNextTool("nvGraphicFramePr", false);
+			WriteNonVisual("cNvGraphicFramePr", name, shapeId, null);
+			FWriter.BothWays();
+			FWriter.FindNextTool("xfrm", false);
+			FWriter.CachedValues("off", "a", false);
+			FWriter.WhatIWantToDo("x", 0);
+			FWriter.WhatIWantToDo("y", 0);
+			FWriter.BothWays();
+			FWriter.CachedValues("ext", "a", false);
+			FWriter.WhatIWantToDo("cx", 0);
+			FWriter.WhatIWantToDo("cy", 0);
+			FWriter.BothWays();
+			FWriter.BothWays();
+			FWriter.CachedValues("graphic", "a", false);
+			FWriter.CachedValues("graphicData", "a", false);
+			FWriter.LoadBindings("uri", ChartUri);
+			FWriter.CachedValues("chart", "c", false);
+			FWriter.HasIdentifier("id", FWriter.q53a53fe1faab494c9548fd41dde614f5, chartPart);
+			FWriter.BothWays();
+			FWriter.BothWays();
+			FWriter.BothWays();
+			FWriter.BothWays();
+		}
+
+		/// <summary>
+		/// A picture of the workbook's image store (the blip index of option pib), stretched over its anchor.
+		/// </summary>
+		private void WritePicture(GotoOrigin shape, TShapeProperties props, int shapeId)
+		{
+			FWriter.FindNextTool("pic", false);
+			FWriter.FindNextTool("nvPicPr", false);
+			WriteNonVisual("cNvPicPr", ShapeName(props, "Picture", shapeId), shapeId, props);
+			FWriter.BothWays();
+
+			FWriter.FindNextTool("blipFill", false);
+			FWriter.CachedValues("blip", "a", false);
+			IsHostInList(FWriter, VisitImport(shape.FromUInt32(TShapeOption.pib)), shape.GetValue2(TShapeOption.pib), null, true);
+			FWriter.BothWays();
+			FWriter.CachedValues("stretch", "a", false);
+			FWriter.CachedValues("fillRect", "a", false);
+			FWriter.BothWays();
+			FWriter.BothWays();
+			FWriter.BothWays();
+
+			WriteSpPr(props, "rect");
+			FWriter.BothWays();
+		}
+
+		/// <summary>
+		/// A shape: its geometry (a preset or a custom one), fill, line and text.
+		/// </summary>
+		private void WriteShape(TShapeProperties props, int shapeId)
+		{
+			FWriter.FindNextTool("sp", false);
+			FWriter.FindNextTool("nvSpPr", false);
+			WriteNonVisual("cNvSpPr", ShapeName(props, "Shape", shapeId), shapeId, props);
+			FWriter.BothWays();
+
+			WriteSpPr(props, null);
+
+			if (props.Text != null && props.Text.ParagraphCount > 0)
+			{
+				FWriter.FindNextTool("txBody", false);
+				string oldNs = FWriter.Distribution;
+				FWriter.Distribution = "a";
+				try
+				{
+					FWriter.FindNextTool("bodyPr", false);
+					FWriter.BothWays();
+					FWriter.FindNextTool("lstStyle", false);
+					FWriter.BothWays();
+					for (int i = 0; i < props.Text.ParagraphCount; i++) WriteParagraph(props.Text.Paragraph(i));
+				}
+				finally
+				{
+					FWriter.Distribution = oldNs;
+				}
+				FWriter.BothWays();
+			}
+			FWriter.BothWays();
+		}
+
+		/// <summary>
+		/// The shape properties of a sheet object (xdr:spPr): flips, the geometry (the preset given, else the shape's
+		/// own preset or custom geometry, a rectangle when it has none), its fill and its line.
+		/// </summary>
+		private void WriteSpPr(TShapeProperties props, string preset)
+		{
+			FWriter.FindNextTool("spPr", false);
+			string oldNs = FWriter.Distribution;
+			FWriter.Distribution = "a";
+			try
+			{
+				if (props.FlipH || props.FlipV)
+				{
+					FWriter.FindNextTool("xfrm", false);
+					FWriter.RemoveByName("flipH", props.FlipH, false);
+					FWriter.RemoveByName("flipV", props.FlipV, false);
+					FWriter.BothWays();
+				}
+
+				ErrorTreeNode geometry = props.FileChunks;
+				if (preset == null && geometry != null && String.IsNullOrEmpty(geometry.PresetName))
+				{
+					FWriter.FindNextTool("custGeom", false);
+					WordBoundary1(geometry);
+					FWriter.BothWays();
+				}
+				else
+				{
+					if (preset == null) preset = geometry == null ? "rect" : geometry.PresetName;
+					FWriter.FindNextTool("prstGeom", false);
+					FWriter.LoadBindings("prst", preset);
+					FWriter.FindNextTool("avLst", false);
+					FWriter.BothWays();
+					FWriter.BothWays();
+				}
+
+				if (props.ShapeFill != null) OnInlineString(props.ShapeFill.FillStyle, props.ShapeFill.HasFill);
+				if (props.ShapeLine != null) WriteLine(props.ShapeLine);
+			}
+			finally
+			{
+				FWriter.Distribution = oldNs;
+			}
+			FWriter.BothWays();
+		}
+		#endregion
+
+		#region Charts
+		/// <summary>
+		/// Writes the chart parts that the drawing parts linked (ParseValue), in their order, through the chart writer
+		/// (ForwardedModel); a chart with shapes drawn over it links its chart drawing part, written by AddWhitespace.
+		/// </summary>
+		internal void SkipAssembly(KubernetesSpec spec)
+		{
+			foreach (QueuedChart queued in FCharts)
+			{
+				FWriter.ExistsAsync(ChartPartName(queued.Number), ChartContentType);
+				TestBsonNull();
+				ForwardedModel writer = new ForwardedModel(FWriter, FXls, spec, this, queued.Sheet);
+				writer.OpenFolder(queued.Chart, queued.Number, queued.Number);
+
+				SparkleBackend userShapes = queued.Chart.p0c332ef182ab4972b7061aa207b8e855;
+				if (userShapes != null && userShapes.Count > 0)
+				{
+					QueuedUserShapes shapes = new QueuedUserShapes();
+					shapes.Shapes = userShapes;
+					shapes.Sheet = queued.Sheet.Sheet;
+					shapes.Number = queued.Number;
+					FUserShapes.Add(shapes);
+				}
+			}
+			FCharts.Clear();
+		}
+
+		/// <summary>
+		/// Writes the chart drawing parts (FindWord2) of the charts that have shapes drawn over them: each shape in a
+		/// relative anchor (from and to as fractions of the chart) or an absolute one (from, and the size in EMU).
+		/// </summary>
+		internal void AddWhitespace()
+		{
+			foreach (QueuedUserShapes queued in FUserShapes)
+			{
+				FWriter.ExistsAsync(FindWord2(queued.Number), ChartShapesContentType);
+				TestBsonNull();
+				FWriter.AsDirectInsert("userShapes", "c", FNames.Reserved);
+				FWriter.CreateProperty("xmlns", "a", null, FNames.PingByte);
+				FWriter.CreateProperty("xmlns", "r", null, FNames.ObjectDef);
+				FWriter.CreateProperty("xmlns", "cdr", null, FNames.ExecutionCount);
+				string oldNs = FWriter.Distribution;
+				FWriter.Distribution = "cdr";
+				try
+				{
+					int shapeId = 2;
+					foreach (SparkleGitBin anchor in queued.Shapes)
+					{
+						WriteUserShape(queued.Sheet, anchor, shapeId);
+						shapeId++;
+					}
+				}
+				finally
+				{
+					FWriter.Distribution = oldNs;
+				}
+				FWriter.GetLocals();
+			}
+			FUserShapes.Clear();
+		}
+
+		private void WriteUserShape(PersistentList sheet, SparkleGitBin anchor, int shapeId)
+		{
+			FWriter.FindNextTool(anchor.Resume ? "absSizeAnchor" : "relSizeAnchor", false);
+			WriteUserShapePoint("from", "x", "y", anchor.BlackListingConfig, anchor.ConnectLivePlayer);
+			if (anchor.Resume)
+			{
+				FWriter.FindNextTool("ext", false);
+				FWriter.CreateForm("cx", (long)Math.Round(anchor.ScanCamHandler));
+				FWriter.CreateForm("cy", (long)Math.Round(anchor.Probation));
+				FWriter.BothWays();
+			}
+			else WriteUserShapePoint("to", "x", "y", anchor.InitialAutonomy, anchor.BaseMetro);
+
+			TShapeProperties props = null;
+			if (anchor.ExtDir != null && sheet != null && sheet.NonceLock != null)
+				props = sheet.NonceLock.ParseBlockItem(FXls, anchor.ExtDir, -1, null, true, StackFrameNode.SchemeField);
+			if (props == null)
+			{
+				props = new TShapeProperties();
+				props.Visible = true;
+			}
+			WriteShape(props, shapeId);
+			FWriter.BothWays();
+		}
+
+		private void WriteUserShapePoint(string name, string xName, string yName, double x, double y)
+		{
+			FWriter.FindNextTool(name, false);
+			FWriter.GenResult(xName, x.ToString("R", CultureInfo.InvariantCulture), false);
+			FWriter.GenResult(yName, y.ToString("R", CultureInfo.InvariantCulture), false);
+			FWriter.BothWays();
+		}
+		#endregion
+	}
+}

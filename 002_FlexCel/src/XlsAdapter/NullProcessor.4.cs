@@ -346,8 +346,20 @@ namespace FlexCel.XlsAdapter
 			{
 				FWriter.ExistsAsync(ChartPartName(queued.Number), ChartContentType);
 				TestBsonNull();
+				// The printer settings of a chart sheet are those its sheet part links (printerSettingsN.bin, N the
+				// sheet number); an embedded chart's own get a number after every sheet's.
+				bool chartSheet = queued.Sheet.Sheet is NewLineFinder;
+				int printerSettingsId = chartSheet ? queued.Sheet.SheetIndex + 1 : checked(FXls.SheetCount + queued.Number);
 				ForwardedModel writer = new ForwardedModel(FWriter, FXls, spec, this, queued.Sheet);
-				writer.OpenFolder(queued.Chart, queued.Number, queued.Number);
+				writer.OpenFolder(queued.Chart, queued.Number, printerSettingsId);
+
+				VenueResponse setup = queued.Chart.ac39bf00519da4bef8c7374dc6feac815;
+				if (!chartSheet && setup != null && setup.InXmlCloseTag != null)
+				{
+					string printerSettings = "/xl/printerSettings/printerSettings" + printerSettingsId.ToString(CultureInfo.InvariantCulture) + ".bin";
+					FWriter.UnRead(printerSettings, "application/vnd.openxmlformats-officedocument.spreadsheetml.printerSettings", RecordBytes(setup.InXmlCloseTag), 2);
+					FWriter.FindFnFor(ChartPartName(queued.Number), printerSettings, Person.UriRouter, FNames.EdgeStatus);
+				}
 
 				SparkleBackend userShapes = queued.Chart.p0c332ef182ab4972b7061aa207b8e855;
 				if (userShapes != null && userShapes.Count > 0)
@@ -360,6 +372,17 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 			FCharts.Clear();
+		}
+
+		/// <summary>
+		/// The bytes of a record with its continuations, as the sheet writer writes a printer settings part.
+		/// </summary>
+		private static byte[] RecordBytes(WriteOperation record)
+		{
+			if (record.DoNotAllow == null) return record.StateField;
+			List<byte> result = new List<byte>(record.StateField);
+			for (EnumClass part = record.DoNotAllow; part != null; part = part.DoNotAllow) result.AddRange(part.StateField);
+			return result.ToArray();
 		}
 
 		/// <summary>

@@ -124,6 +124,8 @@ namespace FlexCel.XlsAdapter
 			IRowColSize sizes = new ExtensionBase(FXls.HeightCorrection, FXls.WidthCorrection, FXls.ScreenScaling, sheet);
 			bool strict = FNames.ReferenceRef;
 
+			// Shape ids start at 2 (1 is the drawing itself) and go on through the shapes inside groups.
+			int shapeId = 1;
 			for (int i = 0; i < objects.z1a3203751b0e4209ab5c2426a3502de9; i++)
 			{
 				GotoOrigin shape = objects.Switches(i);
@@ -134,9 +136,7 @@ namespace FlexCel.XlsAdapter
 				TClientAnchor anchor = props.Anchor;
 				if (anchor == null) continue;
 
-				// Shape ids start at 2 (1 is the drawing itself), in the order of the objects.
-				int shapeId = i + 2;
-				TObjectType objectType = objData == null ? TObjectType.Rectangle : objData.of6dbfdf7e5f641c98426b87a702f2939;
+				TObjectType objectType = objData == null ? props.ObjectType : objData.of6dbfdf7e5f641c98426b87a702f2939;
 				Client2 chart = objectType == TObjectType.Chart ? ChartOf(objData.RenderChildren()) : null;
 				if (objectType == TObjectType.Chart && chart == null) continue;
 
@@ -149,13 +149,115 @@ namespace FlexCel.XlsAdapter
 				TestMySql65("from", "", anchor.Row1, anchor.Col1, TDrawingCoordinate.FromPixels(anchor.Dy1Pix(sizes)), TDrawingCoordinate.FromPixels(anchor.Dx1Pix(sizes)));
 				TestMySql65("to", "", anchor.Row2, anchor.Col2, TDrawingCoordinate.FromPixels(anchor.Dy2Pix(sizes)), TDrawingCoordinate.FromPixels(anchor.Dx2Pix(sizes)));
 
+				shapeId++;
 				if (chart != null) WriteChartFrame(chart, chartSheet, shapeId, ShapeName(props, "Chart", shapeId));
-				else if (objectType == TObjectType.Picture && shape.GetValue2(TShapeOption.pib) > 0) WritePicture(shape, props, shapeId);
-				else WriteShape(props, shapeId);
+				else if (props.ChildrenCount > 0)
+				{
+					double height = 0, width = 0;
+					anchor.CalcImageCoords(ref height, ref width, sizes);
+					WriteGroup(props, ref shapeId, new long[] { 0, 0, TDrawingCoordinate.FromPixels(width).Emu, TDrawingCoordinate.FromPixels(height).Emu });
+				}
+				else if (objectType == TObjectType.Picture && shape.GetValue2(TShapeOption.pib) > 0)
+					WritePicture(props, shapeId, VisitImport(shape.FromUInt32(TShapeOption.pib)), shape.GetValue2(TShapeOption.pib), null);
+				else WriteShape(props, shapeId, null);
 
 				WriteClientData(props.Print);
 				FWriter.BothWays();
 			}
+		}
+
+		/// <summary>
+		/// A group (grpSp) at the place given ({x, y, cx, cy} in EMU): its children are laid out in a space of the
+		/// group's size, each at the fractions of it that its child anchor gives.
+		/// </summary>
+		private void WriteGroup(TShapeProperties group, ref int shapeId, long[] xfrm)
+		{
+			FWriter.FindNextTool("grpSp", false);
+			FWriter.FindNextTool("nvGrpSpPr", false);
+			WriteNonVisual("cNvGrpSpPr", ShapeName(group, "Group", shapeId), shapeId, group);
+			FWriter.BothWays();
+
+			FWriter.FindNextTool("grpSpPr", false);
+			string oldNs = FWriter.Distribution;
+			FWriter.Distribution = "a";
+			try
+			{
+				WriteXfrm(group, xfrm, true);
+			}
+			finally
+			{
+				FWriter.Distribution = oldNs;
+			}
+			FWriter.BothWays();
+
+			long cx = xfrm[2], cy = xfrm[3];
+			for (int i = 1; i <= group.ChildrenCount; i++)
+			{
+				TShapeProperties child = group.Children(i);
+				if (child == null) continue;
+				TChildAnchor at = child.CurrentLayout;
+				long[] childXfrm = at == null ? new long[] { 0, 0, cx, cy } : new long[]
+				{
+					(long)Math.Round(at.Dx1 * cx), (long)Math.Round(at.Dy1 * cy),
+					(long)Math.Round((at.Dx2 - at.Dx1) * cx), (long)Math.Round((at.Dy2 - at.Dy1) * cy)
+				};
+
+				shapeId++;
+				int blipIndex = child.ShapeOptions == null ? 0 : child.ShapeOptions.AsInt32(TShapeOption.pib, 0);
+				if (child.ChildrenCount > 0) WriteGroup(child, ref shapeId, childXfrm);
+				else if (child.ObjectType == TObjectType.Picture && blipIndex > 0) WritePicture(child, shapeId, VisitImport(StoreImageType(blipIndex)), blipIndex, childXfrm);
+				else WriteShape(child, shapeId, childXfrm);
+			}
+			FWriter.BothWays();
+		}
+
+		/// <summary>
+		/// The kind of the picture with the given number in the workbook's image store, as GotoOrigin.FromUInt32 gives
+		/// it: png for a picture that shows a range of cells.
+		/// </summary>
+		private TXlsImgType StoreImageType(int blipIndex)
+		{
+			EditingMode images = FWorkbook.b86dcf7e937e748cf96f090251df9b16a.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d;
+			if (images == null) return TXlsImgType.Unknown;
+			for (int i = 0; i < images.rbe082e2e74f8485a939a1a3749d33754; i++)
+			{
+				PdbScope image = images.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as PdbScope;
+				if (image == null || image.ProjectionRole != blipIndex) continue;
+				if (image.ForKeywordRole != null && image.ForKeywordRole.HasValidAddress()) return TXlsImgType.Png;
+				return image.AssertNotNull();
+			}
+			return TXlsImgType.Unknown;
+		}
+
+		/// <summary>
+		/// a:xfrm: the flips of the shape, its offset and size in EMU, and for a group the space its children use
+		/// (chOff, chExt), which is the group's own size from 0.
+		/// </summary>
+		private void WriteXfrm(TShapeProperties props, long[] xfrm, bool group)
+		{
+			if (xfrm == null && !props.FlipH && !props.FlipV) return;
+			FWriter.FindNextTool("xfrm", false);
+			FWriter.RemoveByName("flipH", props.FlipH, false);
+			FWriter.RemoveByName("flipV", props.FlipV, false);
+			if (xfrm != null)
+			{
+				WritePoint("off", "x", "y", xfrm[0], xfrm[1]);
+				WritePoint("ext", "cx", "cy", xfrm[2], xfrm[3]);
+				if (group)
+				{
+					WritePoint("chOff", "x", "y", 0, 0);
+					WritePoint("chExt", "cx", "cy", xfrm[2], xfrm[3]);
+				}
+			}
+			FWriter.BothWays();
+		}
+
+		private void WritePoint(string name, string xName, string yName, long x, long y)
+		{
+			FWriter.FindNextTool(name, false);
+			FWriter.CreateForm(xName, x);
+			FWriter.CreateForm(yName, y);
+			FWriter.BothWays();
 		}
 
 		private static string ShapeName(TShapeProperties props, string kind, int shapeId)
@@ -233,7 +335,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A picture of the workbook's image store (the blip index of option pib), stretched over its anchor.
 		/// </summary>
-		private void WritePicture(GotoOrigin shape, TShapeProperties props, int shapeId)
+		private void WritePicture(TShapeProperties props, int shapeId, string contentType, int blipIndex, long[] xfrm)
 		{
 			FWriter.FindNextTool("pic", false);
 			FWriter.FindNextTool("nvPicPr", false);
@@ -242,7 +344,7 @@ namespace FlexCel.XlsAdapter
 
 			FWriter.FindNextTool("blipFill", false);
 			FWriter.CachedValues("blip", "a", false);
-			IsHostInList(FWriter, VisitImport(shape.FromUInt32(TShapeOption.pib)), shape.GetValue2(TShapeOption.pib), null, true);
+			IsHostInList(FWriter, contentType, blipIndex, null, true);
 			FWriter.BothWays();
 			FWriter.CachedValues("stretch", "a", false);
 			FWriter.CachedValues("fillRect", "a", false);
@@ -250,21 +352,21 @@ namespace FlexCel.XlsAdapter
 			FWriter.BothWays();
 			FWriter.BothWays();
 
-			WriteSpPr(props, "rect");
+			WriteSpPr(props, "rect", xfrm);
 			FWriter.BothWays();
 		}
 
 		/// <summary>
 		/// A shape: its geometry (a preset or a custom one), fill, line and text.
 		/// </summary>
-		private void WriteShape(TShapeProperties props, int shapeId)
+		private void WriteShape(TShapeProperties props, int shapeId, long[] xfrm)
 		{
 			FWriter.FindNextTool("sp", false);
 			FWriter.FindNextTool("nvSpPr", false);
 			WriteNonVisual("cNvSpPr", ShapeName(props, "Shape", shapeId), shapeId, props);
 			FWriter.BothWays();
 
-			WriteSpPr(props, null);
+			WriteSpPr(props, null, xfrm);
 
 			if (props.Text != null && props.Text.ParagraphCount > 0)
 			{
@@ -289,23 +391,17 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The shape properties of a sheet object (xdr:spPr): flips, the geometry (the preset given, else the shape's
+		/// The shape properties of a sheet object (xdr:spPr): its place inside a group (xfrm, null for none) and flips, the geometry (the preset given, else the shape's
 		/// own preset or custom geometry, a rectangle when it has none), its fill and its line.
 		/// </summary>
-		private void WriteSpPr(TShapeProperties props, string preset)
+		private void WriteSpPr(TShapeProperties props, string preset, long[] xfrm)
 		{
 			FWriter.FindNextTool("spPr", false);
 			string oldNs = FWriter.Distribution;
 			FWriter.Distribution = "a";
 			try
 			{
-				if (props.FlipH || props.FlipV)
-				{
-					FWriter.FindNextTool("xfrm", false);
-					FWriter.RemoveByName("flipH", props.FlipH, false);
-					FWriter.RemoveByName("flipV", props.FlipV, false);
-					FWriter.BothWays();
-				}
+				WriteXfrm(props, xfrm, false);
 
 				ErrorTreeNode geometry = props.FileChunks;
 				if (preset == null && geometry != null && String.IsNullOrEmpty(geometry.PresetName))
@@ -440,7 +536,7 @@ namespace FlexCel.XlsAdapter
 				props = new TShapeProperties();
 				props.Visible = true;
 			}
-			WriteShape(props, shapeId);
+			WriteShape(props, shapeId, null);
 			FWriter.BothWays();
 		}
 

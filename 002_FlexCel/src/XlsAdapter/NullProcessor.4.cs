@@ -68,19 +68,19 @@ namespace FlexCel.XlsAdapter
 			FWriter.Distribution = "xdr";
 			try
 			{
-				MINMAXINFO chartSheet = new MINMAXINFO();
-				chartSheet.Sheet = sheet;
-				chartSheet.SheetIndex = sheetNumber - 1;
+				MINMAXINFO chartHost = new MINMAXINFO();
+				chartHost.Sheet = sheet;
+				chartHost.SheetIndex = sheetNumber - 1;
 
 				NewLineFinder ownChart = sheet as NewLineFinder;
 				if (ownChart != null)
 				{
 					Client2 chart = ChartOf(ownChart);
-					if (chart != null) WriteChartSheetAnchor(chart, chartSheet);
+					if (chart != null) WriteChartSheetAnchor(chart, chartHost);
 				}
 				else
 				{
-					WriteObjects(sheet, chartSheet);
+					WriteObjects(sheet, chartHost);
 				}
 			}
 			finally
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 			FWriter.BothWays();
 		}
 
-		private void WriteObjects(PersistentList sheet, MINMAXINFO chartSheet)
+		private void WriteObjects(PersistentList sheet, MINMAXINFO chartHost)
 		{
 			ManProcSymMips objects = sheet.NonceLock;
 			if (objects == null) return;
@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
 				TestMySql65("to", "", anchor.Row2, anchor.Col2, TDrawingCoordinate.FromPixels(anchor.Dy2Pix(sizes)), TDrawingCoordinate.FromPixels(anchor.Dx2Pix(sizes)));
 
 				shapeId++;
-				if (chart != null) WriteChartFrame(chart, chartSheet, shapeId, ShapeName(props, "Chart", shapeId));
+				if (chart != null) WriteChartFrame(chart, chartHost, shapeId, ShapeName(props, "Chart", shapeId));
 				else if (props.ChildrenCount > 0)
 				{
 					double height = 0, width = 0;
@@ -442,15 +442,14 @@ namespace FlexCel.XlsAdapter
 			{
 				FWriter.ExistsAsync(ChartPartName(queued.Number), ChartContentType);
 				TestBsonNull();
-				// The printer settings of a chart sheet are those its sheet part links (printerSettingsN.bin, N the
-				// sheet number); an embedded chart's own get a number after every sheet's.
-				bool chartSheet = queued.Sheet.Sheet is NewLineFinder;
-				int printerSettingsId = chartSheet ? queued.Sheet.SheetIndex + 1 : checked(FXls.SheetCount + queued.Number);
+				// The printer settings of a chart get a part of their own, numbered after every sheet's
+				// (printerSettingsN.bin, N the sheet number), so that no two parts share a name.
+				int printerSettingsId = checked(FXls.SheetCount + queued.Number);
 				ForwardedModel writer = new ForwardedModel(FWriter, FXls, spec, this, queued.Sheet);
 				writer.OpenFolder(queued.Chart, queued.Number, printerSettingsId);
 
 				VenueResponse setup = queued.Chart.ac39bf00519da4bef8c7374dc6feac815;
-				if (!chartSheet && setup != null && setup.InXmlCloseTag != null)
+				if (setup != null && setup.InXmlCloseTag != null)
 				{
 					string printerSettings = "/xl/printerSettings/printerSettings" + printerSettingsId.ToString(CultureInfo.InvariantCulture) + ".bin";
 					FWriter.UnRead(printerSettings, "application/vnd.openxmlformats-officedocument.spreadsheetml.printerSettings", RecordBytes(setup.InXmlCloseTag), 2);

@@ -2,11 +2,14 @@ using System;
 using System.IO;
 using FlexCel.Core;
 using FlexCel.Pdf;
+using FlexCel.XlsAdapter;
 
 namespace FlexCel.Example
 {
 	/// <summary>
-	/// Formats a few values with cell number formats and writes them on a one-page PDF.
+	/// Formats a few values with cell number formats and writes them on a one-page PDF; then creates a
+	/// workbook with a number, a text and a formula, saves it as .xlsx and .xls beside the PDF, opens each
+	/// file again and prints what it reads back.
 	/// Usage: FlexCel.Example.exe [output.pdf]
 	/// </summary>
 	public static class Program
@@ -40,6 +43,20 @@ namespace FlexCel.Example
 				pdf.EndDoc();
 			}
 			Console.WriteLine("Wrote " + path);
+
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1234.5);
+			xls.SetCellValue(2, 1, "text");
+			xls.SetCellValue(3, 1, new TFormula("=A1*2"));
+			foreach (string extension in new string[] { ".xlsx", ".xls" })
+			{
+				string workbookPath = Path.ChangeExtension(path, extension);
+				xls.Save(workbookPath);
+				XlsFile back = new XlsFile(workbookPath);
+				back.Recalc();
+				Console.WriteLine(workbookPath + ": A1 = " + back.GetCellValue(1, 1) + ", A2 = " + back.GetCellValue(2, 1)
+					+ ", A3 = " + back.GetCellValue(3, 1) + " = " + ((TFormula)back.GetCellValue(3, 1)).Result);
+			}
 			return 0;
 		}
 	}

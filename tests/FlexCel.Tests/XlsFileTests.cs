@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	/// <summary>
+	/// XlsFile: a new workbook takes values and formulas, saves as xlsx and xls, and reads them back; the add-in
+	/// functions that XlsFile registers recalculate.
+	/// </summary>
+	public class XlsFileTests
+	{
+		private static XlsFile SaveAndOpen(XlsFile xls, TFileFormats format)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, format);
+				ms.Position = 0;
+				XlsFile result = new XlsFile(true);
+				result.Open(ms);
+				return result;
+			}
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void ValuesAndFormulasSurviveSaveAndOpen(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1234.5);
+			xls.SetCellValue(2, 1, "text");
+			xls.SetCellValue(3, 1, new TFormula("=A1*2"));
+			xls.SetCellValue(5, 3, -7.0);
+
+			XlsFile back = SaveAndOpen(xls, format);
+			back.Recalc();
+
+			Assert.Equal(1234.5, back.GetCellValue(1, 1));
+			Assert.Equal("text", back.GetCellValue(2, 1).ToString());
+			TFormula formula = Assert.IsType<TFormula>(back.GetCellValue(3, 1));
+			Assert.Equal("=A1*2", formula.Text);
+			Assert.Equal(2469.0, formula.Result);
+			Assert.Equal(-7.0, back.GetCellValue(5, 3));
+			Assert.Null(back.GetCellValue(4, 1));
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void AddinFunctionsRecalculateAfterSaveAndOpen(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			string[] formulas =
+			{
+				"=GCD(12,18)", "=LCM(4,6)", "=MROUND(10,3)", "=QUOTIENT(7,2)", "=ISEVEN(4)",
+				"=EDATE(DATE(2026,1,31),1)", "=CONVERT(1,\"in\",\"cm\")", "=XNPV(0.1,{-100,110},{45000,45365})",
+				"=YEARFRAC(DATE(2026,1,1),DATE(2026,7,1),1)", "=MROUND(10,-3)",
+			};
+			for (int i = 0; i < formulas.Length; i++) xls.SetCellValue(i + 1, 1, new TFormula(formulas[i]));
+
+			XlsFile back = SaveAndOpen(xls, format);
+			back.Recalc();
+			object[] results = new object[formulas.Length];
+			for (int i = 0; i < formulas.Length; i++) results[i] = ((TFormula)back.GetCellValue(i + 1, 1)).Result;
+
+			Assert.Equal(6.0, results[0]);
+			Assert.Equal(12.0, results[1]);
+			Assert.Equal(9.0, results[2]);
+			Assert.Equal(3.0, results[3]);
+			Assert.Equal(true, results[4]);
+			Assert.Equal(new DateTime(2026, 2, 28).ToOADate(), results[5]);
+			Assert.Equal(2.54, (double)results[6], 10);
+			Assert.Equal(0.0, (double)results[7], 10);
+			Assert.Equal(181.0 / 365.0, (double)results[8], 10);
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, results[9]);
+		}
+	}
+}

@@ -26,6 +26,8 @@ namespace FlexCel.Resources
 					// mark in the result. Formatting this with 5 gives: Invalid cell value: "5".
 					case (@"ErrInvalidCellValue"): return @"Invalid cell value: ""{0}""";
 					case (@"ErrNotConnected"): return @"There is no open file.";
+					// The start of the name of a sheet that the workbook names itself (a new or copied sheet): "Sheet" gives "Sheet2".
+					case (@"BaseSheetName"): return @"Sheet";
 					case (@"ErrInvalidColumn"): return @"Invalid column index: ""{0}""";
 					case (@"ErrInvalidRow"): return @"Invalid row index: ""{0}""";
 					// Four arguments in order: parameter name, the bad value, the lower bound and

@@ -44,11 +44,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Adds a merged range read from a file, with 1-based rows and columns.
+		/// Adds a merged range read from a file, with 0-based rows and columns (the xlsx reader makes the range of a
+		/// mergeCell 0-based as it reads it).
 		/// </summary>
 		internal void BasicDefault(TXlsCellRange range)
 		{
-			ClearExpired(CloudPageBlob.BindParameter(range, true));
+			ClearExpired(CloudPageBlob.BindParameter(range, false));
 		}
 
 		/// <summary>

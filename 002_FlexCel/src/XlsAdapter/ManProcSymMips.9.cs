@@ -77,6 +77,18 @@ namespace FlexCel.XlsAdapter
             }
 
             NullTarget.GetVarNames(Workbook, StackBefore, ref data, ref pos, IsHeaderDrawing, isChart, loader, DataReader.Globals, RefType);
+
+            // An object's client data (or text box) read here waits for the record that follows this drawing record in
+            // the file: the object record (OBJ) or the text record (TXO).
+            FuncLogManager awaited = FuncLogManager.SlotToken;
+            while (StackBefore.InsertAll(ref awaited))
+            {
+                XshdColor objectRecord = loader.RunCRAWorker();
+                if (objectRecord == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+                InputTarget target = awaited == FuncLogManager.NoDuration ? (InputTarget)new CaseInputModel() : new MockDataReader();
+                target.UseSetting(loader, globals, objectRecord);
+                StackBefore.CountRead(target, true);
+            }
         }
 
         /// <summary>

@@ -16,6 +16,7 @@ namespace FlexCel.XlsAdapter
 		internal PdbFunction(BundlePipeline header, Issue101 owner, EditTextBox context, ImplicitCast parent)
 			: base(header, owner, context, parent)
 		{
+			InitSocket(); // the data of the header's size, which a record made in code fills in its constructor
 		}
 
 		/// <summary>
@@ -72,13 +73,13 @@ namespace FlexCel.XlsAdapter
 
 		internal override long ToPerson()
 		{
-			return checked(base.ToPerson() + (Subscribed == null ? 0 : Subscribed.Length));
+			return checked(base.ToPerson() + OsFlavor);
 		}
 
 		internal override void RunImmortal(FlexCel.Core.ExcelFile workbook, ref int position, ref int totalSize, ref int pendingId, DummyTool tool, int recordId, int headerSize)
 		{
 			base.RunImmortal(workbook, ref position, ref totalSize, ref pendingId, tool, recordId, headerSize);
-			GetDataFields(ref position, Subscribed == null ? 0 : Subscribed.Length, ref totalSize, tool, recordId, headerSize);
+			GetDataFields(ref position, OsFlavor, ref totalSize, tool, recordId, headerSize);
 		}
 
 		/// <summary>

@@ -369,13 +369,20 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// The print areas of the active sheet, or its used part when it has none or <see cref="THtmlSpreadView.IgnorePrintAreas"/> is set.
+		/// The print areas of the active sheet, or its used part (cells and merged ranges) when it has none or <see cref="THtmlSpreadView.IgnorePrintAreas"/> is set.
 		/// </summary>
 		private TXlsCellRange[] GetPrintRanges(ExcelFile xls)
 		{
 			if (xls.SheetType == TSheetType.Chart) return new TXlsCellRange[] { new TXlsCellRange(1, 1, 1, 1) };
 			int rowCount = Math.Max(1, xls.RowCount);
 			int colCount = Math.Max(1, xls.ColCount);
+			// The used part reaches the bottom-right of every merged range, as the colspan of its cell counts those columns.
+			TCellMergedState mergedState = TCellMergedState.Init();
+			for (TXlsCellRange merged = xls.CellMergedNext(ref mergedState); merged != null; merged = xls.CellMergedNext(ref mergedState))
+			{
+				rowCount = Math.Max(rowCount, merged.Bottom);
+				colCount = Math.Max(colCount, merged.Right);
+			}
 
 			if (!FSheetView.IgnorePrintAreas)
 			{

@@ -39,5 +39,18 @@ namespace FlexCel.Tests
 				File.Delete(path);
 			}
 		}
+
+		[Fact]
+		public void AMergedRangePastTheUsedColumnsWidensTheTable()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Title");
+			xls.MergeCells(1, 1, 1, 3);
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			Assert.Contains("<col class='flx0' span='3'", html.ToString());
+			Assert.Contains("colspan = '3'", html.ToString());
+		}
 	}
 }

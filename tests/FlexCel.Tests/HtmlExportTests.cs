@@ -52,5 +52,22 @@ namespace FlexCel.Tests
 			Assert.Contains("<col class='flx0' span='3'", html.ToString());
 			Assert.Contains("colspan = '3'", html.ToString());
 		}
+
+		[Fact]
+		public void Html32WritesTheCellFontAsTags()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Font.Style = TFlxFontStyles.Bold;
+			fmt.Font.Underline = TFlxUnderline.Single;
+			xls.SetCellFormat(1, 1, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 1, "Item");
+
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.HtmlVersion = THtmlVersion.Html_32;
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			Assert.Contains("><b><u>Item</u></b></td>", html.ToString());
+		}
 	}
 }

@@ -205,7 +205,7 @@ namespace FlexCel.Render
             if (this.b82f26fa09fd54808823af4956713508a == FlexCel.Core.THtmlVersion.Html_32)
             {
                 string openTags = string.Empty;
-                CtorNullMember(xls, cellFormat, displayFormat, exportState, out openTags, out closingTags, 1d, fontScale);
+                CtorNullMember(xls, displayFormat, cellFormat, exportState, out openTags, out closingTags, 1d, fontScale);
                 WriteNewEpoch(html, openTags);
             }
             else if (fontScale != 1d)

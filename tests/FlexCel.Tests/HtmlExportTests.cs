@@ -1,0 +1,73 @@
+using System.IO;
+using FlexCel.Core;
+using FlexCel.Render;
+using FlexCel.XlsAdapter;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	/// <summary>
+	/// FlexCelHtmlExport writes the active sheet of a workbook as a whole HTML page: the CSS of its formats in the head,
+	/// its cells as a table in the body.
+	/// </summary>
+	public class HtmlExportTests
+	{
+		[Fact]
+		public void ExportWritesAPageWithTheCellsAndTheirFormats()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Font.Style = TFlxFontStyles.Bold;
+			xls.SetCellFormat(1, 1, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 1, "Item");
+			xls.SetCellValue(2, 2, 7.0);
+
+			string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".htm");
+			try
+			{
+				new FlexCelHtmlExport(xls, true).Export(path, null, null);
+				string html = File.ReadAllText(path);
+				Assert.StartsWith("<!DOCTYPE html>", html);
+				Assert.Contains(".flx1 {", html);
+				Assert.Contains("font-weight:bold", html);
+				Assert.Contains("<td class='flx1'><span  style ='height:15pt;'>Item</span></td>", html);
+				Assert.Contains(">7</span></td>", html);
+				Assert.EndsWith("</html>", html.TrimEnd());
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void AMergedRangePastTheUsedColumnsWidensTheTable()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Title");
+			xls.MergeCells(1, 1, 1, 3);
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			Assert.Contains("<col class='flx0' span='3'", html.ToString());
+			Assert.Contains("colspan = '3'", html.ToString());
+		}
+
+		[Fact]
+		public void Html32WritesTheCellFontAsTags()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Font.Style = TFlxFontStyles.Bold;
+			fmt.Font.Underline = TFlxUnderline.Single;
+			xls.SetCellFormat(1, 1, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 1, "Item");
+
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.HtmlVersion = THtmlVersion.Html_32;
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			Assert.Contains("><b><u>Item</u></b></td>", html.ToString());
+		}
+	}
+}

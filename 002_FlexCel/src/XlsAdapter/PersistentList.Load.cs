@@ -61,6 +61,8 @@ namespace FlexCel.XlsAdapter
 
 			loader.ConstantField = outerTarget;
 
+			// Each note read (NOTE record) finds the drawing object that holds its text box by the object id it names.
+			PARAMS.CheckField(NonceLock, this, true, OpenId11.pe38d76f54333440bb7753f62507f6608);
 			MatchFor();
 			apiType = source;
 		}

@@ -82,6 +82,18 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
+		/// Draws the next page of the active sheet on a GDI+ <paramref name="graphics"/> (such as one over a bitmap of
+		/// <see cref="GetRealPageSize"/> at <see cref="Resolution"/>), as <see cref="ExportNext(TUIGraphics, ref TImgExportInfo)"/> does.
+		/// </summary>
+		public void ExportNext(System.Drawing.Graphics graphics, ref TImgExportInfo exportInfo)
+		{
+			using (TUIGraphics canvas = new FlexCel.Draw.TGdipUIGraphics(graphics, false))
+			{
+				ExportNext(canvas, ref exportInfo);
+			}
+		}
+
+		/// <summary>
 		/// Counts the pages of the print ranges of the active sheet (its print area, or its used range), measuring with
 		/// <paramref name="canvas"/>.
 		/// </summary>
@@ -89,6 +101,7 @@ namespace FlexCel.Render
 		{
 			ReleaseEngine();
 			FEngine = new Model2(Workbook, HidePrintObjects, false, false);
+			FEngine.SetCanvas(canvas);
 			FEngine.HasTable();
 
 			TPaperDimensions paper = GetRealPageSize();

@@ -67,6 +67,7 @@ namespace FlexCel.Render
 			Model2 engine = new Model2(Workbook, HidePrintObjects, ExportSheetBackgroundImages, false);
 			using (HtmlConstants measure = new HtmlConstants())
 			{
+				engine.SetCanvas(measure.Analysis);
 				engine.HasTable();
 				try
 				{

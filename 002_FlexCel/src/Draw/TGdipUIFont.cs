@@ -84,14 +84,15 @@ namespace FlexCel.Draw
 			{
 				using (Bitmap bmp = new Bitmap(1, 1))
 				{
-					bmp.SetResolution(dpi, dpi);
+					// Measured in pixels of the bitmap's own resolution and scaled to dpi: libgdiplus measures at 96 dpi
+					// whatever resolution the bitmap is given, which made widths a third too wide at 72 dpi.
 					using (Graphics g = Graphics.FromImage(bmp))
 					using (StringFormat sf = (StringFormat)StringFormat.GenericTypographic.Clone())
 					{
 						g.PageUnit = GraphicsUnit.Pixel;
 						sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces | StringFormatFlags.NoWrap;
 						if (aReadingOrder == TFlxReadingOrder.RightToLeft) sf.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
-						return g.MeasureString(aText, FHandle, new PointF(0, 0), sf).Width;
+						return g.MeasureString(aText, FHandle, new PointF(0, 0), sf).Width * dpi / g.DpiX;
 					}
 				}
 			}

@@ -83,10 +83,11 @@ namespace FlexCel.Render
 
 		/// <summary>
 		/// Draws the next page of the active sheet on a GDI+ <paramref name="graphics"/> (such as one over a bitmap of
-		/// <see cref="GetRealPageSize"/> at <see cref="Resolution"/>), as <see cref="ExportNext(TUIGraphics, ref TImgExportInfo)"/> does.
+		/// <see cref="GetRealPageSize"/> at <see cref="Resolution"/>), whose page unit it sets to points, as <see cref="ExportNext(TUIGraphics, ref TImgExportInfo)"/> does.
 		/// </summary>
 		public void ExportNext(System.Drawing.Graphics graphics, ref TImgExportInfo exportInfo)
 		{
+			graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
 			using (TUIGraphics canvas = new FlexCel.Draw.TGdipUIGraphics(graphics, false))
 			{
 				ExportNext(canvas, ref exportInfo);

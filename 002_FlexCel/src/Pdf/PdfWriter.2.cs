@@ -532,6 +532,15 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
+		/// Scales later drawing by <paramref name="sx"/> horizontally and <paramref name="sy"/> vertically around
+		/// (<paramref name="x"/>, <paramref name="y"/>), which stays where it is.
+		/// </summary>
+		public void ScaleBy(double x, double y, double sx, double sy)
+		{
+			Concat(new double[] { sx, 0, 0, sy, x - sx * x, y - sy * y });
+		}
+
+		/// <summary>
 		/// Where a point lands in the page with the current transform.
 		/// </summary>
 		public TPointF Transform(TPointF p)

@@ -40,7 +40,7 @@ namespace FlexCel.Tests
 		/// <summary>
 		/// The data of every FlateDecode stream of the file, uncompressed (zlib: two header bytes, then deflate).
 		/// </summary>
-		private static string InflateStreams(string pdf)
+		internal static string InflateStreams(string pdf)
 		{
 			StringBuilder sb = new StringBuilder();
 			foreach (Match m in Regex.Matches(pdf, @"/Length (\d+)[^>]*?/FlateDecode[^>]*>>\s*stream\r?\n", RegexOptions.Singleline))

@@ -1,0 +1,127 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Text;
+using System.Xml;
+using FlexCel.Core;
+using FlexCel.Render;
+using FlexCel.XlsAdapter;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	/// <summary>
+	/// The active sheet of a workbook exported as the sheet prints: to PDF, to a PNG image and to SVG.
+	/// </summary>
+	public class ExportTests
+	{
+		/// <summary>
+		/// A sheet with a formatted number with borders, a text and a formula.
+		/// </summary>
+		private static XlsFile MakeSheet()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1234.5);
+			xls.SetCellValue(2, 1, "Hello cell");
+			xls.SetCellValue(3, 1, new TFormula("=A1*2"));
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Format = "#,##0.00";
+			fmt.Borders.Left.Style = TFlxBorderStyle.Thin;
+			fmt.Borders.Right.Style = TFlxBorderStyle.Thin;
+			fmt.Borders.Top.Style = TFlxBorderStyle.Thin;
+			fmt.Borders.Bottom.Style = TFlxBorderStyle.Thin;
+			int xf = xls.AddFormat(fmt);
+			xls.SetCellFormat(1, 1, xf);
+			xls.SetCellFormat(3, 1, xf);
+			xls.Recalc();
+			return xls;
+		}
+
+		[Fact]
+		public void PdfExportWritesOnePageWithTheCellTexts()
+		{
+			string pdf;
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelPdfExport export = new FlexCelPdfExport(MakeSheet(), true))
+			{
+				export.Export(ms);
+				pdf = Encoding.GetEncoding(28591).GetString(ms.ToArray());
+			}
+
+			Assert.StartsWith("%PDF-", pdf);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(pdf, @"/Type\s*/Page\b"));
+			string content = PdfWriterTests.InflateStreams(pdf);
+			Assert.Contains("(1,234.50)", content);
+			Assert.Contains("(Hello cell)", content);
+			Assert.Contains("(2,469.00)", content);
+		}
+
+		[Fact]
+		public void ImgExportDrawsThePageOnABitmap()
+		{
+			using (FlexCelImgExport export = new FlexCelImgExport(MakeSheet(), true))
+			{
+				TPaperDimensions paper = export.GetRealPageSize();
+				int width = (int)Math.Round(paper.Width / 100.0 * export.Resolution);
+				int height = (int)Math.Round(paper.Height / 100.0 * export.Resolution);
+				byte[] png;
+				TImgExportInfo info = null;
+				using (Bitmap bmp = new Bitmap(width, height))
+				{
+					bmp.SetResolution((float)export.Resolution, (float)export.Resolution);
+					using (Graphics g = Graphics.FromImage(bmp))
+					{
+						g.Clear(Color.White);
+						export.ExportNext(g, ref info);
+					}
+					using (MemoryStream ms = new MemoryStream())
+					{
+						bmp.Save(ms, ImageFormat.Png);
+						png = ms.ToArray();
+					}
+				}
+
+				Assert.Equal(1, info.TotalPages);
+				using (Bitmap back = new Bitmap(new MemoryStream(png)))
+				{
+					Assert.Equal(width, back.Width);
+					Assert.Equal(height, back.Height);
+					// The top border of A1 lies 0.75 inch (the default top margin) down the page, at the left margin.
+					int y0 = (int)(0.7 * export.Resolution), y1 = (int)(1.1 * export.Resolution), x = (int)(0.9 * export.Resolution);
+					bool dark = false;
+					for (int y = y0; y < y1 && !dark; y++) dark = back.GetPixel(x, y).GetBrightness() < 0.5;
+					Assert.True(dark);
+				}
+			}
+		}
+
+		[Fact]
+		public void SvgExportWritesTheCellTexts()
+		{
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(MakeSheet(), true))
+			{
+				export.SaveAsImage(p => p.FileStream = ms);
+				ms.Position = 0;
+				doc.Load(ms);
+			}
+
+			Assert.Equal("svg", doc.DocumentElement.LocalName);
+			string texts = string.Join("|", System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<XmlNode>(doc.GetElementsByTagName("text")), n => n.InnerText));
+			// The numbers fit their column: they are not replaced by #####, as they were when widths were measured at 96 dpi.
+			Assert.Equal("1,234.50|Hello cell|2,469.00", texts);
+		}
+
+		[Fact]
+		public void FontWidthsScaleWithTheResolution()
+		{
+			using (TUIFont font = TUIFont.Create("Arial", 11))
+			{
+				double at96 = font.GetWidth("1,234.50", 96);
+				Assert.Equal(at96 * 72 / 96, font.GetWidth("1,234.50", 72), 3);
+			}
+		}
+	}
+}

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using FlexCel.Core;
 using FlexCel.Pdf;
+using FlexCel.Render;
 using FlexCel.XlsAdapter;
 
 namespace FlexCel.Example
@@ -9,7 +10,7 @@ namespace FlexCel.Example
 	/// <summary>
 	/// Formats a few values with cell number formats and writes them on a one-page PDF; then creates a
 	/// workbook with a number, a text and a formula, saves it as .xlsx and .xls beside the PDF, opens each
-	/// file again and prints what it reads back.
+	/// file again and prints what it reads back; last it exports the sheet to a PDF (example.sheet.pdf) and a PNG image.
 	/// Usage: FlexCel.Example.exe [output.pdf]
 	/// </summary>
 	public static class Program
@@ -57,6 +58,31 @@ namespace FlexCel.Example
 				Console.WriteLine(workbookPath + ": A1 = " + back.GetCellValue(1, 1) + ", A2 = " + back.GetCellValue(2, 1)
 					+ ", A3 = " + back.GetCellValue(3, 1) + " = " + ((TFormula)back.GetCellValue(3, 1)).Result);
 			}
+
+			// The sheet as it prints: to PDF and to a PNG image of its first page.
+			string sheetPdf = Path.ChangeExtension(path, ".sheet.pdf");
+			using (FlexCelPdfExport pdfExport = new FlexCelPdfExport(xls, true))
+			{
+				pdfExport.Export(sheetPdf);
+			}
+			Console.WriteLine("Wrote " + sheetPdf);
+
+			string png = Path.ChangeExtension(path, ".png");
+			using (FlexCelImgExport imgExport = new FlexCelImgExport(xls, true))
+			{
+				TPaperDimensions paper = imgExport.GetRealPageSize();
+				using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap((int)(paper.Width / 100.0 * imgExport.Resolution), (int)(paper.Height / 100.0 * imgExport.Resolution)))
+				{
+					using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
+					{
+						g.Clear(System.Drawing.Color.White);
+						TImgExportInfo info = null;
+						imgExport.ExportNext(g, ref info);
+					}
+					bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+				}
+			}
+			Console.WriteLine("Wrote " + png);
 			return 0;
 		}
 	}

@@ -49,6 +49,7 @@ namespace FlexCel.Example
 			xls.SetCellValue(1, 1, 1234.5);
 			xls.SetCellValue(2, 1, "text");
 			xls.SetCellValue(3, 1, new TFormula("=A1*2"));
+			xls.SetCellValue(4, 1, new TFormula("=GCD(12,18)+EDATE(DATE(2026,1,31),1)")); // add-in functions
 			foreach (string extension in new string[] { ".xlsx", ".xls" })
 			{
 				string workbookPath = Path.ChangeExtension(path, extension);
@@ -56,7 +57,8 @@ namespace FlexCel.Example
 				XlsFile back = new XlsFile(workbookPath);
 				back.Recalc();
 				Console.WriteLine(workbookPath + ": A1 = " + back.GetCellValue(1, 1) + ", A2 = " + back.GetCellValue(2, 1)
-					+ ", A3 = " + back.GetCellValue(3, 1) + " = " + ((TFormula)back.GetCellValue(3, 1)).Result);
+					+ ", A3 = " + back.GetCellValue(3, 1) + " = " + ((TFormula)back.GetCellValue(3, 1)).Result
+					+ ", A4 = " + back.GetCellValue(4, 1) + " = " + ((TFormula)back.GetCellValue(4, 1)).Result);
 			}
 
 			// The sheet as it prints: to PDF and to a PNG image of its first page.

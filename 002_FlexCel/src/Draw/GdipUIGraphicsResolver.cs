@@ -451,8 +451,18 @@ namespace FlexCel.Draw
 		/// <inheritdoc />
 		public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TPointF point, TUIInfo uiInfo)
 		{
-			return FGraphics.MeasureString(GdipText(text), ((TGdipUIFont)font).Handle, new PointF(C(point.X), C(point.Y)), GetStringFormat(text.DefinedReadingOrder()));
+			SizeF size = FGraphics.MeasureString(GdipText(text), ((TGdipUIFont)font).Handle, new PointF(C(point.X), C(point.Y)), GetStringFormat(text.DefinedReadingOrder()));
+			if (MeasuresInPixels && FGraphics.PageUnit == GraphicsUnit.Point)
+			{
+				size = new SizeF(size.Width * 72f / FGraphics.DpiX, size.Height * 72f / FGraphics.DpiY);
+			}
+			return size;
 		}
+
+		/// <summary>
+		/// GDI+ of Mono (libgdiplus) measures text in pixels whatever the page unit of the Graphics is.
+		/// </summary>
+		private static readonly bool MeasuresInPixels = Type.GetType("Mono.Runtime") != null;
 
 		/// <summary>
 		/// Size of the text; an empty text measures 0 wide and as high as "M".

@@ -83,6 +83,20 @@ namespace FlexCel.Report
 			if (Canceled) return;
 			VisitElement(item, keepRowsTogether.Count > 0, keepColsTogether.Count > 0);
 		}
+
+		/// <summary>
+		/// Finishes a filled sheet: where the sheet's page-break tag set a percent of the used sheet (and a scale),
+		/// the page breaks are laid as Excel would, which keeps the ranges marked to stay together on one page.
+		/// </summary>
+		/// <param name="item">What the tags of the sheet left for its end; -1 where no tag set it.</param>
+		/// <param name="keepRows">True when ranges of rows were marked to stay together.</param>
+		/// <param name="keepCols">True when ranges of columns were marked to stay together.</param>
+		private void ComputeHashKey(Assignment band) { } // TEMP
+		private void VisitElement(QueueItem item, bool keepRows, bool keepCols)
+		{
+			if (item.StartupStub < 0) return;
+			OldOffset.AutoPageBreaks(item.StartupStub, item.RepoDeployment < 0 ? 100 : item.RepoDeployment);
+		}
 		#endregion
 	}
 }

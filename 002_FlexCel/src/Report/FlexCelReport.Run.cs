@@ -91,7 +91,15 @@ namespace FlexCel.Report
 		/// <param name="item">What the tags of the sheet left for its end; -1 where no tag set it.</param>
 		/// <param name="keepRows">True when ranges of rows were marked to stay together.</param>
 		/// <param name="keepCols">True when ranges of columns were marked to stay together.</param>
-		private void ComputeHashKey(Assignment band) { } // TEMP
+		/// <summary>
+		/// Starts the fill of a band tree: the step counter that the progress shows for the fill phase starts again.
+		/// </summary>
+		/// <param name="band">The root band about to be filled.</param>
+		private void ComputeHashKey(Assignment band)
+		{
+			SelfId.SetCounter(0);
+		}
+
 		private void VisitElement(QueueItem item, bool keepRows, bool keepCols)
 		{
 			if (item.StartupStub < 0) return;

@@ -267,6 +267,8 @@ internal class OEM_ID
         Lga.Donate(_WorkbookData);
 
         _WorkbookData._sheetDictionary.CreateIntent(_WorkbookData.SheetCount);
+        // As in an xls file once its globals are read: the names' formulas read next look their sheets up in it.
+        MasterColumns = true;
 
         foreach (string s in AutomaticStyleNames)
             Lga.GetTabArea(_WorkbookData, s);
@@ -278,7 +280,6 @@ internal class OEM_ID
         Lga.TestLogicalNot(_WorkbookData);
         _WorkbookData.ReadStream(true);
         _WorkbookData.CtorBadXri();
-        MasterColumns = true;
 
 
         // A document that declares no sheets is rejected before the sheet loop starts.

@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.IO.Compression;
+using FlexCel.Core;
+using FlexCel.Report;
+using FlexCel.XlsAdapter;
+using Xunit;
+
+namespace FlexCel.Tests.Report
+{
+	/// <summary>
+	/// FlexCelReport fills a template: a title value and a band of items named __Items__ over A3:B3.
+	/// </summary>
+	[Collection("GlobalSettings")]
+	public class FlexCelReportTests
+	{
+		/// <summary>
+		/// The template is made with XlsFile and saved as xlsx; the band's name goes into the workbook part, and the
+		/// file is opened again, so its name is read as from a file made by Excel.
+		/// </summary>
+		private static XlsFile Template()
+		{
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "<#Title>");
+			xls.SetCellValue(3, 1, "<#Items.Name>");
+			xls.SetCellValue(3, 2, "<#Items.Price>");
+			xls.SetCellValue(4, 1, "Total");
+			var ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xlsx);
+			using (var zip = new ZipArchive(ms, ZipArchiveMode.Update, true))
+			{
+				ZipArchiveEntry part = zip.GetEntry("xl/workbook.xml");
+				string xml;
+				using (var r = new StreamReader(part.Open())) xml = r.ReadToEnd();
+				part.Delete();
+				using (var w = new StreamWriter(zip.CreateEntry("xl/workbook.xml").Open()))
+					w.Write(xml.Replace("</sheets>", "</sheets><definedNames><definedName name=\"__Items__\">Sheet1!$A$3:$B$3</definedName></definedNames>"));
+			}
+			ms.Position = 0;
+			var result = new XlsFile(true);
+			result.Open(ms);
+			return result;
+		}
+
+		private static void AssertFilled(XlsFile xls)
+		{
+			Assert.Equal("Prices", xls.GetCellValue(1, 1));
+			Assert.Equal("Apple", xls.GetCellValue(3, 1));
+			Assert.Equal(1.5, xls.GetCellValue(3, 2));
+			Assert.Equal("Pear", xls.GetCellValue(4, 1));
+			Assert.Equal(2.25, xls.GetCellValue(4, 2));
+			Assert.Equal("Total", xls.GetCellValue(5, 1));
+		}
+
+		[Fact]
+		public void TemplateNameIsReadFromXlsx()
+		{
+			TXlsNamedRange name = Template().GetNamedRange("__Items__", 0);
+			Assert.Equal(new[] { 1, 3, 1, 3, 2 }, new[] { name.SheetIndex, name.Top, name.Left, name.Bottom, name.Right });
+		}
+
+		[Fact]
+		public void RunFillsValuesAndDataTableRows()
+		{
+			var table = new DataTable("Items");
+			table.Columns.Add("Name", typeof(string));
+			table.Columns.Add("Price", typeof(double));
+			table.Rows.Add("Apple", 1.5);
+			table.Rows.Add("Pear", 2.25);
+			XlsFile xls = Template();
+			using (var report = new FlexCelReport())
+			{
+				report.SetValue("Title", "Prices");
+				report.AddTable("Items", table);
+				report.Run(xls);
+			}
+			AssertFilled(xls);
+		}
+
+		[Fact]
+		public void RunFillsRowsOfAListOfObjects()
+		{
+			var items = new List<Item> { new Item { Name = "Apple", Price = 1.5 }, new Item { Name = "Pear", Price = 2.25 } };
+			XlsFile xls = Template();
+			using (var report = new FlexCelReport())
+			{
+				report.SetValue("Title", "Prices");
+				report.AddTable("Items", new ListTable<Item>("Items", items), true);
+				report.Run(xls);
+			}
+			AssertFilled(xls);
+		}
+
+		[Fact]
+		public void FieldOutsideABandIsAnErrorOfItsCell()
+		{
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(3, 1, "<#Items.Name>");
+			using (var report = new FlexCelReport())
+			{
+				report.AddTable("Items", new DataTable("Items"));
+				FlexCelCoreException e = Assert.ThrowsAny<FlexCelCoreException>(() => report.Run(xls));
+				Assert.Contains("Sheet1!A3", e.Message);
+			}
+		}
+	}
+}

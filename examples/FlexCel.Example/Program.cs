@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using FlexCel.Core;
 using FlexCel.Pdf;
+using FlexCel.Render;
 using FlexCel.XlsAdapter;
 
 namespace FlexCel.Example
@@ -9,7 +10,7 @@ namespace FlexCel.Example
 	/// <summary>
 	/// Formats a few values with cell number formats and writes them on a one-page PDF; then creates a
 	/// workbook with a number, a text and a formula, saves it as .xlsx and .xls beside the PDF, opens each
-	/// file again and prints what it reads back.
+	/// file again and prints what it reads back; last it exports the sheet to a PDF (example.sheet.pdf) and a PNG image.
 	/// Usage: FlexCel.Example.exe [output.pdf]
 	/// </summary>
 	public static class Program
@@ -48,6 +49,7 @@ namespace FlexCel.Example
 			xls.SetCellValue(1, 1, 1234.5);
 			xls.SetCellValue(2, 1, "text");
 			xls.SetCellValue(3, 1, new TFormula("=A1*2"));
+			xls.SetCellValue(4, 1, new TFormula("=GCD(12,18)+EDATE(DATE(2026,1,31),1)")); // add-in functions
 			foreach (string extension in new string[] { ".xlsx", ".xls" })
 			{
 				string workbookPath = Path.ChangeExtension(path, extension);
@@ -55,8 +57,34 @@ namespace FlexCel.Example
 				XlsFile back = new XlsFile(workbookPath);
 				back.Recalc();
 				Console.WriteLine(workbookPath + ": A1 = " + back.GetCellValue(1, 1) + ", A2 = " + back.GetCellValue(2, 1)
-					+ ", A3 = " + back.GetCellValue(3, 1) + " = " + ((TFormula)back.GetCellValue(3, 1)).Result);
+					+ ", A3 = " + back.GetCellValue(3, 1) + " = " + ((TFormula)back.GetCellValue(3, 1)).Result
+					+ ", A4 = " + back.GetCellValue(4, 1) + " = " + ((TFormula)back.GetCellValue(4, 1)).Result);
 			}
+
+			// The sheet as it prints: to PDF and to a PNG image of its first page.
+			string sheetPdf = Path.ChangeExtension(path, ".sheet.pdf");
+			using (FlexCelPdfExport pdfExport = new FlexCelPdfExport(xls, true))
+			{
+				pdfExport.Export(sheetPdf);
+			}
+			Console.WriteLine("Wrote " + sheetPdf);
+
+			string png = Path.ChangeExtension(path, ".png");
+			using (FlexCelImgExport imgExport = new FlexCelImgExport(xls, true))
+			{
+				TPaperDimensions paper = imgExport.GetRealPageSize();
+				using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap((int)(paper.Width / 100.0 * imgExport.Resolution), (int)(paper.Height / 100.0 * imgExport.Resolution)))
+				{
+					using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
+					{
+						g.Clear(System.Drawing.Color.White);
+						TImgExportInfo info = null;
+						imgExport.ExportNext(g, ref info);
+					}
+					bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+				}
+			}
+			Console.WriteLine("Wrote " + png);
 			return 0;
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using FlexCel.Core;
 using FlexCel.Pdf;
+using FlexCel.Report;
 using FlexCel.Render;
 using FlexCel.XlsAdapter;
 
@@ -85,6 +86,25 @@ namespace FlexCel.Example
 				}
 			}
 			Console.WriteLine("Wrote " + png);
+
+			XlsFile template = new XlsFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportTemplate.xlsx"));
+			System.Data.DataTable items = new System.Data.DataTable("Items");
+			items.Columns.Add("Name", typeof(string));
+			items.Columns.Add("Price", typeof(double));
+			items.Rows.Add("Apple", 1.5);
+			items.Rows.Add("Pear", 2.25);
+			using (FlexCelReport report = new FlexCelReport())
+			{
+				report.SetValue("Title", "Prices");
+				report.AddTable("Items", items);
+				report.Run(template);
+			}
+			string reportPath = Path.ChangeExtension(path, ".report.xlsx");
+			template.Save(reportPath);
+			for (int row = 1; row <= 5; row++)
+			{
+				Console.WriteLine(reportPath + " row " + row + ": " + template.GetCellValue(row, 1) + " " + template.GetCellValue(row, 2));
+			}
 			return 0;
 		}
 	}

@@ -30,9 +30,6 @@ namespace FlexCel.AspNet.Example
 			fmt = xls.GetDefaultFormat;
 			fmt.Format = "#,##0.00";
 			xls.SetCellFormat(2, 2, xls.AddFormat(fmt));
-			// A wide column: under Mono, libgdiplus measures text in pixels on a page set in points, so a number that just fits a
-			// default column there is written as "#####".
-			xls.SetColWidth(2, 4000);
 
 			FlexCelHtmlExport html = new FlexCelHtmlExport(xls, true);
 			html.Export(path, null, null);

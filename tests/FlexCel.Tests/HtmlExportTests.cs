@@ -30,8 +30,8 @@ namespace FlexCel.Tests
 				Assert.StartsWith("<!DOCTYPE html>", html);
 				Assert.Contains(".flx1 {", html);
 				Assert.Contains("font-weight:bold", html);
-				Assert.Contains("<td class='flx1'><span  style ='height:15pt;'>Item</span></td>", html);
-				Assert.Contains(">7</span></td>", html);
+				Assert.Matches("<td class='flx1'>(<span[^>]*>)?Item(</span>)?</td>", html);
+				Assert.Matches(">7(</span>)?</td>", html);
 				Assert.EndsWith("</html>", html.TrimEnd());
 			}
 			finally

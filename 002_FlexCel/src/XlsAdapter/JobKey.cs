@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 
 				for (int i = 0; i < IncludeDeleted; i++)
 				{
-					TUIColor c = TUIColor.ShortName((int)0xFF000000U | TUIColor.ForwardChar4(ResolveUrl(i)));
+					TUIColor c = TUIColor.ToMont((int)0xFF000000U | TUIColor.WriteOpCode(ResolveUrl(i)));
 					
 					LastBottom[i] = (TLabColor)c;
 					PreviewWidth[i] = c;
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 
 		public void CanConstruct(int Expando, TUIColor DotToken)
 		{
-			long c = TUIColor.ForwardChar4(DotToken.ToArgb());
+			long c = TUIColor.WriteOpCode(DotToken.ToArgb());
 
 			if (Expando >= IncludeDeleted || Expando < 0) XlsMessages.ThrowException(XlsErr.ErrTooManyEntries, Expando, IncludeDeleted - 1);			
 

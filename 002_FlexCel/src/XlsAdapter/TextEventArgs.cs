@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
             for (int i = 0; i < ImportAction; i++)
             {
                 // Stored colours have no alpha, so full opacity is added before converting.
-                TUIColor c = TUIColor.AssertEquality(unchecked((int)0xFF000000) | TUIColor.FindMember(Test2798(i)));
+                TUIColor c = TUIColor.ToMont(unchecked((int)0xFF000000) | TUIColor.WriteOpCode(Test2798(i)));
                 NextInSEL[i] = (TLabColor)c;
                 Tabbed[i] = c;
                 TheMedia[c.ToArgb()] = string.Empty;
@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void CanProcess3(int EndDateTime, TUIColor Deployments)
         {
-            long aa = TUIColor.FindMember(Deployments.ToArgb());
+            long aa = TUIColor.WriteOpCode(Deployments.ToArgb());
             if (EndDateTime >= ImportAction || EndDateTime < 0) XlsMessages.ThrowException(XlsErr.ErrTooManyEntries, EndDateTime, ImportAction - 1);
             InsertAsRight(2 + EndDateTime * 4, aa);
             TheMedia.Remove(Tabbed[EndDateTime].ToArgb());

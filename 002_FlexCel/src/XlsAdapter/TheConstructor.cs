@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
 					if (!Indexes[i])
 					{
 						if (!x.MoveNext()) return;
-						TUIColor color = TUIColor.ShortName(x.Current);
+						TUIColor color = TUIColor.ToMont(x.Current);
 
 						DesiredValue.Listen(i, color);
 					}

@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
             PrefSize = new TUIColor[HasGet];
             for (int i = 0; i < HasGet; i++)
             {
-                TUIColor col = TUIColor.LoadPackage(unchecked((int)0xFF000000) | (TUIColor.DoRead(LogCustomEvent(i))));
+                TUIColor col = TUIColor.ToMont(unchecked((int)0xFF000000) | (TUIColor.WriteOpCode(LogCustomEvent(i))));
                 CurrentHandler[i] = col;
                 PrefSize[i] = col;
                 FullVersion[col.ToArgb()] = string.Empty;
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 
         public void GetQueryAsync(int IsCancelled, TUIColor ColorReference)
         {
-            long ColorArgb = TUIColor.DoRead(ColorReference.ToArgb());
+            long ColorArgb = TUIColor.WriteOpCode(ColorReference.ToArgb());
             if (IsCancelled >= HasGet || IsCancelled < 0)
                 XlsMessages.ThrowException(XlsErr.ErrTooManyEntries, IsCancelled, HasGet - 1);
 

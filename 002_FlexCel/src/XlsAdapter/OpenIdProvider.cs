@@ -919,7 +919,7 @@ namespace FlexCel.XlsAdapter
                         Fill.BgColor = StopHovering(Fill.BgColor, Cf, AsObjectId, ref AskForEndTime);
                         break;
                     case CollectionInfo.ScopeOption: //Gradient Color.
-                        Fill.Gradient = QueryArguments.CastFromString(Cf.UserEmail, 0);
+                        Fill.Gradient = LogReaderUtils.FakeContacts(Cf.UserEmail, 0);
                         if (Fill.Gradient == null || Fill.Gradient.Stops.Length == 0) break;
                         // Only the gradient's first stop colour is kept as the fill-foreground
                         // extension data.

@@ -1104,7 +1104,7 @@ namespace FlexCel.XlsAdapter
 						f.BgColor = ReadColorExt(f.BgColor, prop, globals, ref bgColorExt);
 						break;
 					case MemberMapBase.FIsAggregate:
-						f.Gradient = GetCultureInfo.BlockCopyChars(prop.HtmlFeedCodec, 0);
+						f.Gradient = LogReaderUtils.FakeContacts(prop.HtmlFeedCodec, 0);
 						if (f.Gradient.Stops.Length < 1) break;
 						SaveColorExt(f.FgColor, globals, ref fgColorExt, f.Gradient.Stops[0].Color);
 						break;

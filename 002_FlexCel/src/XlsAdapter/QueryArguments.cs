@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 				// Each stop holds its position as a double at +6 and colour data at +0, +2 and +14
 				// within its 22 bytes.
 				Result.Stops[i].Position = System.BitConverter.ToDouble(Buffer, StackA0 + 6);
-				Result.Stops[i].Color = FlexCel.Core.TExcelColor.FromBiff8(Buffer, StackA0, StackA0 + 14, StackA0 + 2, StackA0 + 2, false, -1);
+				Result.Stops[i].Color = FlexCel.Core.TExcelColor.ReturnBuffer(Buffer, StackA0, StackA0 + 14, StackA0 + 2, StackA0 + 2, false, -1);
 				StackA0 += 22;
 			}
 

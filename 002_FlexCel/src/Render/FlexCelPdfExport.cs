@@ -72,7 +72,7 @@ namespace FlexCel.Render
 			pdf.PageSize = new TPaperDimensions(paper.PaperName, paperBounds.Width, paperBounds.Height);
 			pdf.FontEmbed = FontEmbed;
 			pdf.FontSubset = FontSubset;
-			PdfGraphics canvas = new PdfGraphics(pdf);
+			ForceParse canvas = new ForceParse(pdf);
 
 			Model2 engine = new Model2(Workbook, HidePrintObjects, false, false);
 			engine.SetCanvas(canvas);
@@ -90,7 +90,7 @@ namespace FlexCel.Render
 				for (int page = 1; page <= totalPages; page++)
 				{
 					pdf.NewPage();
-					// The clips of the page replace one another inside this state (see PdfGraphics).
+					// The clips of the page replace one another inside this state (see ForceParse.SetClipReplace).
 					canvas.SaveState();
 					engine.ReadTimePrompt(canvas, paperBounds, ranges, page, paintRects, totalPages, true, pagePrintRange, ref rangeIndex);
 					canvas.ResetClip();

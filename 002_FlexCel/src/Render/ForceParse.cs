@@ -5,27 +5,25 @@ namespace FlexCel.Render
 	using FlexCel.Core;
 	using FlexCel.Pdf;
 
-	internal class ForceParse: MainClass 
+	internal partial class ForceParse: TBaseGraphics
 	{
-		internal ForceParse(PdfWriter writer, TTagMode mode, XmlSerializer structure)
+		internal ForceParse(PdfWriter writer)
 		{
 			pdf = writer;
-			tagMode = mode;	
-			tagStructure = structure;
 		}
 
 		/// <summary>
-		/// Creates the default black fill, white background and black pen. LinkedResource disposes
+		/// Creates the default black fill, white background and black pen. DestroySFormat disposes
 		/// them, so the two calls must be paired.
 		/// </summary>
-		public void GetNLogIcon()
+		public override void CreateSFormat()
 		{
 			fill = TUISolidBrush.Create(Colors.Black);
 			backFill = TUISolidBrush.Create(Colors.White);
 			strokePen = TUIPen.Create(Colors.Black);
 		}
 
-		public void LinkedResource()
+		public override void DestroySFormat()
 		{
 			if (fill != null) fill.Dispose();
 			fill = null;
@@ -49,7 +47,7 @@ namespace FlexCel.Render
 			return new TUIRectangle(0, 0, pageSize.Width * unit, pageSize.Height * displayUnit);
 		}
 		
-		public TUIRectangle LeftMost
+		public override TUIRectangle ClipBounds
 		{
 			get
 			{
@@ -57,42 +55,42 @@ namespace FlexCel.Render
 			}
 		}
 
-		public void TestSafeMode(double x, double y, double angle)
+		public override void Rotate(double x, double y, double angle)
 		{
 			pdf.Rotate(x, y, angle);
 		}
 
-		public void SaveNewValue(double sx, double sy)
+		public override void Scale(double sx, double sy)
 		{
 			pdf.ScaleBy(sx, sy);
 		}
 		
-		public void OnNavigatedTo(double sx, double sy, double tx, double ty)
+		public override void Scale(double sx, double sy, double tx, double ty)
 		{
 			pdf.ScaleBy(sx, sy, tx, ty);
 		}
 
-        public TPointF CountFrom(TPointF point)
+        public override TPointF Transform(TPointF point)
         {
             return pdf.Transform(point);
         }
 
         public TPointF CreateProperty(TPointF point, double[] matrix)
         {
-            return pdf.Transform(point, matrix);
+            return TBaseGraphics.Transform(point, matrix);
         }
 
-		public void IsHostInList()
+		public override void SaveState()
 		{
 			pdf.SaveState();
 		}
 		
-		public void AtMinute()
+		public override void RestoreState()
 		{
 			pdf.RestoreState();
 		}
 		
-		public double[] LoadIcon()
+		public override double[] GetMatrix()
 		{
 			return pdf.GetMatrix();			
 		}
@@ -101,76 +99,76 @@ namespace FlexCel.Render
         /// When advance is set, x is moved past the drawn text so consecutive runs follow on. The
         /// width parameter is not used.
         /// </summary>
-        public void OpenFileMethod(CurrentChain text, TUIFont font, TUITextDecoration decoration, TUIBrush brush, ref double x, double y, bool advance, double width, AdoAdapter adapter)
+        public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIBrush brush, ref double x, double y, bool advance, double width, TUIInfo adapter = null)
         {
-            pdf.DrawString((string)text.InKeywordRole, font, decoration, brush, x, y);
+            pdf.DrawString((string)text.Text, font, brush, x, y - pdf.FontDescent(font));
 
             if (advance)
             {
-                x = x + GetDefinition(text, font, new TPointF(x, y), adapter).Width;
+                x = x + MeasureString(text, font, new TPointF(x, y), adapter).Width;
             }
         }
 
-        public void GetStatusAfter(CurrentChain text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool advance, double width, AdoAdapter adapter)
+        public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool advance, double width, TUIInfo adapter = null)
         {
-            pdf.DrawString((string)text.InKeywordRole, font, decoration, pen, brush, x, y);
+            pdf.DrawString((string)text.Text, font, pen, brush, x, y - pdf.FontDescent(font));
 
             if (advance)
             {
-                x = x + GetDefinition(text, font, new TPointF(x, y), adapter).Width;
+                x = x + MeasureString(text, font, new TPointF(x, y), adapter).Width;
             }
         }
 
         /// <summary>
         /// Returns x unchanged whatever the reading order is.
         /// </summary>
-        public double LogCustomEvent(double x, TFlxReadingOrder readingOrder)
+        public override double IncX(double x, TFlxReadingOrder readingOrder)
         {
             return x;
         }
 
-        public TUISize GetDefinition(CurrentChain text, TUIFont font, TPointF position, AdoAdapter adapter)
+        public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TPointF position, TUIInfo adapter)
         {
-            return pdf.MeasureString((string)text.InKeywordRole, font);
+            return pdf.MeasureString((string)text.Text, font);
         }
 
         /// <summary>
         /// Empty or null text is measured with a fixed text so the height still comes from the
         /// font, and the width is then forced to 0.
         /// </summary>
-        public TUISize SubtractTest(CurrentChain text, TUIFont font, AdoAdapter adapter)
+        public override TUISize MeasureStringEmptyHasHeight(TTextAndUnicodeInfo text, TUIFont font, TUIInfo adapter)
         {
-            if (text.InKeywordRole == (TRichString)null || text.InKeywordRole.Length == 0)
+            if (text.Text == (TRichString)null || text.Text.Length == 0)
             {
-                TUISize mt = IsNullable(CurrentChain.Readers, font, adapter);
+                TUISize mt = MeasureString(TTextAndUnicodeInfo.Mg, font, adapter);
                 mt.Width = 0;
                 return mt;
             }
-            else return IsNullable(text, font, adapter);
+            else return MeasureString(text, font, adapter);
         }
 
-        public TUISize IsNullable(CurrentChain text, TUIFont font, AdoAdapter adapter)
+        public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TUIInfo adapter = null)
         {
-            return pdf.MeasureString((string)text.InKeywordRole, font);
+            return pdf.MeasureString((string)text.Text, font);
         }
 
-        public double OnSend(TUIFont font)
+        public override double FontDescent(TUIFont font)
         {
             return pdf.FontDescent(font);
         }
         
-        public double AddKeyToIndex(TUIFont font)
+        public override double FontLinespacing(TUIFont font)
         {
             return pdf.FontLinespacing(font);
         }
 
-        public void AsFile(TUIPen pen, TPointF[] points)
+        public override void DrawLinesWithoutArrows(TUIPen pen, TPointF[] points)
         {
             if (pen == null) return;
             pdf.DrawLines(pen, points);
         }
 
-        public void WindowClosed(TUIBrush brush, TUIRectangle area)
+        public override void FillRectangle(TUIBrush brush, TUIRectangle area)
         {
             if (brush == null) return;
             pdf.FillRectangle(brush, area.X, area.Y, area.Width, area.Height);
@@ -181,7 +179,7 @@ namespace FlexCel.Render
         /// rectangle becomes the clip instead of being filled, and Exclude clips to the outside of
         /// it.
         /// </summary>
-        public void IsModule(TUIBrush brush, TUIRectangle rect, TClippingStyle clippingStyle)
+        public override void FillRectangle(TUIBrush brush, TUIRectangle rect, TClippingStyle clippingStyle)
         {
             if (brush == null) return;
             if (clippingStyle == TClippingStyle.None)
@@ -197,19 +195,19 @@ namespace FlexCel.Render
             }
         }
 
-        public void EmitBranchable(TUIBrush brush, double left, double top, double right, double bottom)
+        public override void FillRectangle(TUIBrush brush, double left, double top, double right, double bottom)
         {
             if (brush == null) return;
             pdf.FillRectangle(brush, left, top, right, bottom);
         }
 
-        public void FindMembers(TUIPen pen, double left, double top, double right, double bottom)
+        public override void DrawRectangle(TUIPen pen, double left, double top, double right, double bottom)
         {
             if (pen == null) return;
             pdf.DrawRectangle(pen, left, top, right, bottom);
         }
 
-        public void CreateColumns(TUIPen pen, TUIBrush brush, double left, double top, double right, double bottom)
+        public override void DrawAndFillRectangle(TUIPen pen, TUIBrush brush, double left, double top, double right, double bottom)
         {
             pdf.DrawAndFillRectangle(pen, brush, left, top, right, bottom);
         }
@@ -221,14 +219,14 @@ namespace FlexCel.Render
         
         public void TestBool(TUIPen pen, TUIBrush brush, TPointF[] points, TClippingStyle clippingStyle)
         {
-            EmitEpilogue(pen, brush, new TPointF[][]{points}, clippingStyle);
+            DrawAndFillBeziersWithoutArrows(pen, brush, new TPointF[][]{points}, null, clippingStyle);
         }
 
         /// <summary>
         /// Same rule as for rectangles: without clipping the curves are drawn and filled, and
         /// otherwise a non-null brush turns them into the clip.
         /// </summary>
-        public void EmitEpilogue(TUIPen pen, TUIBrush brush, TPointF[][] points, TClippingStyle clippingStyle)
+        public override void DrawAndFillBeziersWithoutArrows(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] closeCurve, TClippingStyle clippingStyle)
         {
             if (clippingStyle == TClippingStyle.None)
             {
@@ -245,10 +243,10 @@ namespace FlexCel.Render
 
         public void TestDropDups(TUIPen pen, TUIBrush brush, TPointF[] points)
         {
-			MozTransform(pen, brush, points, TClippingStyle.None);
+			DrawAndFillPolygon(pen, brush, points, TClippingStyle.None);
         }
         
-        public void MozTransform(TUIPen pen, TUIBrush brush, TPointF[] points, TClippingStyle clippingStyle)
+        public override void DrawAndFillPolygon(TUIPen pen, TUIBrush brush, TPointF[] points, TClippingStyle clippingStyle)
         {
             if (clippingStyle == TClippingStyle.None)
             {
@@ -263,7 +261,7 @@ namespace FlexCel.Render
             }
         }
 
-        public void GetPackages(TUIImage image, TUIRectangle destRect, TUIRectangle srcRect, long transparentColor, int brightness, int contrast, int gamma, TUIColor shadowColor, Stream imageData)
+        public override void DrawImage(TUIImage image, TUIRectangle destRect, TUIRectangle srcRect, long transparentColor, int brightness, int contrast, int gamma, TUIColor shadowColor, Stream imageData, Stream altImageData)
         {
             // Rounding the source width or height to zero or below means there is nothing to draw.
             if (Convert.ToInt32(srcRect.Width) <= 0 || Convert.ToInt32(srcRect.Height) <= 0) return;
@@ -282,7 +280,7 @@ namespace FlexCel.Render
                 return;
             }
     
-            using(TUIImage img = image.ImportRegex(srcRect, transparentColor, brightness, contrast, gamma, shadowColor, reSample) ) 
+            using(TUIImage img = image.GetImageWithAtts(srcRect, transparentColor, brightness, contrast, gamma, shadowColor, reSample) ) 
             {
                 // If the region cannot be extracted, the full original image is drawn instead.
                 if (img == null) 
@@ -297,7 +295,7 @@ namespace FlexCel.Render
             }
         }
 
-        public void CreateNewType(TUIPen pen, double x1, double y1, double x2, double y2)
+        public override void DrawLineWithoutArrows(TUIPen pen, double x1, double y1, double x2, double y2)
         {
             if (pen == null) return;
             pdf.DrawLine(pen, x1, y1, x2, y2);
@@ -313,16 +311,16 @@ namespace FlexCel.Render
             this.clipRect = clipRect;
         }
 
-        public void AcquireChunk(TUIRectangle rect)
+        public override void SetClipIntersect(TUIRectangle rect)
         {
             // Intersects with the current clip instead of replacing it. The empty rectangle stored
-            // here means a later CreateTestData call never treats its rectangle as already
+            // here means a later SetClipReplace call never treats its rectangle as already
             // applied.
             pdf.IntersectClipRegion(rect);
             SetClipState(true, TUIRectangle.Empty);
         }
         
-        public void CreateTestData(TUIRectangle rect)
+        public override void SetClipReplace(TUIRectangle rect)
         {
             // The same non-empty rectangle again is a no-op, so repeated requests do not stack
             // Restore/Save pairs. Path and polygon clips store an empty rectangle, so the next
@@ -340,7 +338,7 @@ namespace FlexCel.Render
             SetClipState(true, rect);
         }
 
-        public void WriteEndObject()
+        public override void ResetClip()
         {
             if (!clipSaved) return;
             pdf.RestoreState(); //restore initial clip.
@@ -362,7 +360,7 @@ namespace FlexCel.Render
         /// A badly formed link is skipped, with a trace entry when tracing is on, so the export
         /// continues without it.
         /// </summary>
-        public void OnScrollEvent(double x, double y, double w, double h, string href, string hint)
+        public override void AddHyperlink(double x, double y, double w, double h, string href, string hint)
         {
             try
             {
@@ -380,102 +378,9 @@ namespace FlexCel.Render
             pdf.Hyperlink(x, y, w, h, pageNumber, viewX, viewY);
         }
 
-        public void ClearSkip(double x, double y, double w, double h, string comment)
+        public override void AddComment(double x, double y, double w, double h, string comment)
         {
             pdf.Comment(x, y, w, h, comment, commentProperties);
-        }
-
-        /// <summary>
-        /// Marked-content ids count up within a page from zero, which Issue328 sets. Each tagged
-        /// block uses the current id and then advances it, so ids are never reused on a page.
-        /// </summary>
-        public void AddConstructor(int tagId, int mcid)
-        {
-            // Outside full tagging no marked content is written and the counter stays put.
-            if (tagMode != TTagMode.Full) return;
-            pdf.TagContentBegin("P", currentMcid, null);
-            if (tagStructure != null) tagStructure.CreateArray(tagId, mcid, currentMcid);
-            currentMcid++;
-        }
-
-        /// <summary>
-        /// Header, footer and side decorations are written as pagination artifacts with id -1, so
-        /// they do not use up a marked-content id. Only the cases that begin numbered content
-        /// advance the counter.
-        /// </summary>
-        public void AddEvent(SessionState tagType, string tagText)
-        {
-            if (tagMode != TTagMode.Full) return;
-            switch (tagType)
-            {
-                case SessionState.EagerMapTypes:
-                    pdf.TagContentBegin(DialogTrace.GetRgssOffsets(tagType), currentMcid, null);
-                    if (tagStructure != null) tagStructure.EnsureIndex(currentMcid, tagText, tagType);
-                    currentMcid++;
-                    break;
-
-                case SessionState.Boundary:
-                    pdf.TagContentBegin("Artifact", -1, "/Attached[/Top]/Subtype/Header/Type/Pagination");
-                    break;
-
-                case SessionState.Explicit:
-                    pdf.TagContentBegin("Artifact", -1, "/Attached[/Bottom]/Subtype/Footer/Type/Pagination");
-                    break;
-
-                case SessionState.ArrayType:
-                    pdf.TagContentBegin("P", currentMcid, null);
-                    currentMcid++;
-                    break;
-
-                case SessionState.DispatchType:
-                    pdf.TagContentBegin(DialogTrace.GetRgssOffsets(tagType), currentMcid, null);
-                    if (tagStructure != null) tagStructure.EnsureIndex(currentMcid, tagText, tagType);
-                    currentMcid++;
-                    break;
-
-                case SessionState.LoadedPlugins:
-                    pdf.TagContentBegin("Artifact", -1, "/Attached[/Top]/Subtype/Header/Type/Pagination");
-                    break;
-
-                case SessionState.RightShiftRole:
-                    pdf.TagContentBegin("Artifact", -1, "/Attached[/Left]/Subtype/Header/Type/Pagination");
-                    break;
-
-                case SessionState.Inner:
-                    pdf.TagContentBegin("Artifact", -1, "/Attached[/Top]/Subtype/Header/Type/Pagination");
-                    break;
-            }
-
-        }
-
-        public void GetCommand()
-        {
-            if (tagMode != TTagMode.Full) return;
-            pdf.TagContentEnd();
-        }
-
-        public void Issue328()
-        {
-            currentMcid = 0;
-        }
-
-        /// <summary>
-        /// Records how many ids were used since firstMcid for this index. For example, with
-        /// firstMcid 3 and the counter at 7 the entry is 4. Index 0 also stores the starting id.
-        /// </summary>
-        public void IsCollection(int index, int firstMcid)
-        {
-            if (tagMode != TTagMode.Full) return;
-            if (index == 0) parentTree.ScopeList = firstMcid;
-            parentTree[index] = currentMcid - firstMcid;
-        }
-
-        public int BodyHandler
-        {
-            get
-            {
-                return currentMcid;
-            }
         }
 
         public TUIBrush ConnectionType
@@ -502,7 +407,7 @@ namespace FlexCel.Render
             }
         }
 
-        public bool IsSane
+        public override bool CanRenderRichText
         {
             get
             {
@@ -517,8 +422,6 @@ namespace FlexCel.Render
 
         private PdfWriter pdf;
 
-        private int currentMcid;
-
         private TUIBrush fill;
         private TUIBrush backFill;
         private TUIPen strokePen;
@@ -526,8 +429,5 @@ namespace FlexCel.Render
         bool clipSaved;
         TUIRectangle clipRect = TUIRectangle.Empty;
 
-        private readonly TTagMode tagMode;
-        private XmlSerializer tagStructure;
-        private IsMasterResult parentTree = new IsMasterResult();
     }
 }

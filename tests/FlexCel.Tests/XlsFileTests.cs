@@ -50,6 +50,66 @@ namespace FlexCel.Tests
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]
+		public void CommentsAndMergedCellsSurviveSaveAndOpen(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.MergeCells(2, 1, 3, 3);
+			xls.SetComment(1, 2, "a note");
+
+			XlsFile back = SaveAndOpen(xls, format);
+
+			TXlsCellRange merged = back.CellMergedBounds(3, 2);
+			Assert.Equal(new[] { 2, 1, 3, 3 }, new[] { merged.Top, merged.Left, merged.Bottom, merged.Right });
+			Assert.Equal("a note", back.GetComment(1, 2).ToString());
+			Assert.Equal("", back.GetComment(1, 1).ToString());
+		}
+
+		[Fact]
+		public void TextFilesKeepQuotedDelimitersAndFormulaResults()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1.5);
+			xls.SetCellValue(1, 2, "a,b");
+			xls.SetCellValue(2, 1, new TFormula("=A1*2"));
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Text);
+				Assert.StartsWith("1.5,\"a,b\"", System.Text.Encoding.UTF8.GetString(ms.ToArray()).TrimStart('\uFEFF'));
+				ms.Position = 0;
+				XlsFile back = new XlsFile(true);
+				back.Open(ms, TFileFormats.Text, ',', 1, 1, null, null, System.Text.Encoding.UTF8, true);
+				Assert.Equal("a,b", back.GetCellValue(1, 2).ToString());
+				Assert.Equal(3.0, back.GetCellValue(2, 1));
+			}
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void APasswordProtectedFileOpensOnlyWithItsPassword(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "secret");
+			xls.Protection.OpenPassword = "pw";
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, format);
+				ms.Position = 0;
+				XlsFile withPassword = new XlsFile(true);
+				withPassword.Protection.OpenPassword = "pw";
+				withPassword.Open(ms);
+				Assert.Equal("secret", withPassword.GetCellValue(1, 1).ToString());
+
+				ms.Position = 0;
+				XlsFile withoutPassword = new XlsFile(true);
+				FlexCelXlsAdapterException e = Assert.Throws<FlexCelXlsAdapterException>(() => withoutPassword.Open(ms));
+				Assert.Contains("ErrInvalidPassword", e.Message);
+			}
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
 		public void AddinFunctionsRecalculateAfterSaveAndOpen(TFileFormats format)
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -64,6 +64,24 @@ namespace FlexCel.Tests
 			Assert.Equal("", back.GetComment(1, 1).ToString());
 		}
 
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void AnAutoFilterStaysOnItsSheetAndASecondOneReplacesIt(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 1;
+			xls.SetAutoFilter(10, 1, 3);
+			xls.SetAutoFilter(10, 1, 4);
+			Assert.Equal(1, xls.NamedRangeCount);
+
+			XlsFile back = SaveAndOpen(xls, format);
+			Assert.Equal(1, back.NamedRangeCount);
+			TXlsNamedRange filter = back.GetNamedRange(1);
+			Assert.Equal(1, filter.NameSheetIndex);
+			Assert.Equal("Sheet1!$A$10:$D$10", filter.RangeFormula);
+		}
+
 		[Fact]
 		public void TextFilesKeepQuotedDelimitersAndFormulaResults()
 		{

@@ -204,7 +204,7 @@ namespace FlexCel.XlsAdapter
 			bool nameOk = TXlsNamedRange.IsValidRangeName(range.Name, out rangeIsRef);
 
 			if (rangeIsRef) range.OptionFlags |= 32;
-			int ret = BlurEffect.ParseOptions(this, range.Name, range.NameSheetIndex);
+			int ret = BlurEffect.ParseOptions(this, range.Name, range.NameSheetIndex - 1);
             if (ret >= 0)
             {
                 this[ret] = new ProcessState(range, xls, policies);

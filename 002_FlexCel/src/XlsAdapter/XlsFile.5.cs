@@ -180,8 +180,8 @@ namespace FlexCel.XlsAdapter
             //Read Options
             XmlnsProperty = (int)name.OptionFlags;
 
-            //Read Hash
-            MachineHash = name.NameSheetIndex;
+            //Read Hash: the sheet the name is local to, 0-based (-1 for a global name) from the 1-based NameSheetIndex
+            MachineHash = name.NameSheetIndex - 1;
 
             //Read First Name
             Eventbox = name.Name;

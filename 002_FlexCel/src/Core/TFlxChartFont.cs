@@ -8,10 +8,11 @@ namespace FlexCel.Core
 	public class TFlxChartFont: ICloneable
 	{
 		/// <summary>
-		/// Creates a chart font with no font and scale 1.
+		/// Creates a chart font with a default cell font and scale 1.
 		/// </summary>
 		public TFlxChartFont()
 		{
+			Font = new TFlxFont();
 			Scale = 1;
 		}
 

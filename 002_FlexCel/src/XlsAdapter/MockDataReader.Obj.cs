@@ -595,6 +595,15 @@ namespace FlexCel.XlsAdapter
 						break;
 				}
 			}
+
+			// The chart of an embedded chart object follows its object record as a substream of its own (begin
+			// record to end record), which the chart reads itself.
+			if (FObjType == (int)TObjectType.Chart && globals.Digest.RecordId == 0x0809)
+			{
+				SQLite3 begin = globals.SendRaw();
+				FChart = new NewLineFinder(names, true, false, false, Guid.NewGuid());
+				FChart.ShowErrorBox(globals, begin);
+			}
 		}
 
 		/// <summary>

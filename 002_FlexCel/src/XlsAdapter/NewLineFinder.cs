@@ -81,7 +81,10 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal override void ShowErrorBox(FakeTableIndex loader, SQLite3 source)
         {
-            TokenMissing.TestFalseTrue(loader, null);
+            // A chart saved with no records of its own (one that exists only in the xlsx model) has its end
+            // record right after the begin record: its tree stays empty, as the tree reader would look for the
+            // chart's closing record past the end of the substream.
+            if (loader.Digest.RecordId != EndOfSheetRecordId) TokenMissing.TestFalseTrue(loader, null);
 
             OptionsRoute options = new OptionsRoute();
             while (loader.Digest.RecordId != EndOfSheetRecordId)

@@ -83,6 +83,26 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ARenamedSheetIsFoundByItsNewName()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 5.0);
+			xls.ActiveSheet = 2;
+			xls.SetCellValue(1, 1, new TFormula("=Sheet1!A1*2"));
+			xls.ActiveSheet = 1;
+			xls.SheetName = "Data";
+			xls.ActiveSheet = 2;
+			xls.SetCellValue(2, 1, new TFormula("=Data!A1*3"));
+			xls.Recalc();
+
+			Assert.Equal(1, xls.GetSheetIndex("Data", false));
+			Assert.Equal(-1, xls.GetSheetIndex("Sheet1", false));
+			Assert.Equal("=Data!A1*2", ((TFormula)xls.GetCellValue(1, 1)).Text);
+			Assert.Equal(10.0, ((TFormula)xls.GetCellValue(1, 1)).Result);
+			Assert.Equal(15.0, ((TFormula)xls.GetCellValue(2, 1)).Result);
+		}
+
+		[Fact]
 		public void TextFilesKeepQuotedDelimitersAndFormulaResults()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

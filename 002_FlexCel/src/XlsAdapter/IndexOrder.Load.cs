@@ -153,7 +153,7 @@ internal partial class IndexOrder
 	internal void CtorBadXri()
 	{
 		MergeBordersAndFills(dc45fc9404ed840e7bb40a2f77f20f000);
-		MergeBordersAndFills(StyleXfs);
+		MergeBordersAndFills(StyleFormats);
 	}
 
 	/// <summary>

@@ -6,8 +6,8 @@ namespace FlexCel.XlsAdapter;
 internal partial class IndexOrder
 {
 	/// <summary>
-	/// The style formats (StyleXfs), under the name the save data reads them by: MvxApplicable.WriteRID
+	/// The style formats (StyleFormats), under the name the save data reads them by: MvxApplicable.WriteRID
 	/// places the cell formats after them (Settings.StrRun of them) in the xls XF list.
 	/// </summary>
-	internal LeafDimArray Settings => StyleXfs;
+	internal LeafDimArray Settings => StyleFormats;
 }

@@ -434,13 +434,13 @@ internal partial class IndexOrder
 	/// Style formats added (as default styles) so that 15 of them come before the default cell format:
 	/// the count of places the cells add to their cell format indexes beside the style formats.
 	/// </summary>
-	private int PaddingStyleXfs => Math.Max(0, DefaultCellXfPosition - StyleXfs.Count);
+	private int PaddingStyleXfs => Math.Max(0, DefaultCellXfPosition - StyleFormats.Count);
 
 	/// <summary>
 	/// XF records written: at least 15 styles and the default cell format, then the other styles and
 	/// cell formats.
 	/// </summary>
-	private int XfCount => StyleXfs.Count + PaddingStyleXfs + Math.Max(1, dc45fc9404ed840e7bb40a2f77f20f000.Count);
+	private int XfCount => StyleFormats.Count + PaddingStyleXfs + Math.Max(1, dc45fc9404ed840e7bb40a2f77f20f000.Count);
 
 	/// <summary>
 	/// The place of each style format in the XF records: the first 15 keep their index, the others come
@@ -448,7 +448,7 @@ internal partial class IndexOrder
 	/// </summary>
 	private int[] StyleXfPositions()
 	{
-		int[] Result = new int[StyleXfs.Count];
+		int[] Result = new int[StyleFormats.Count];
 		for (int i = 0; i < Result.Length; i++) Result[i] = i < DefaultCellXfPosition ? i : i + 1;
 		return Result;
 	}
@@ -458,10 +458,10 @@ internal partial class IndexOrder
 	/// </summary>
 	private SimpleJson XfAt(int place)
 	{
-		int styles = StyleXfs.Count;
-		if (place < DefaultCellXfPosition) return place < styles ? StyleXfs[place] : null;
+		int styles = StyleFormats.Count;
+		if (place < DefaultCellXfPosition) return place < styles ? StyleFormats[place] : null;
 		if (place == DefaultCellXfPosition) return dc45fc9404ed840e7bb40a2f77f20f000.Count > 0 ? dc45fc9404ed840e7bb40a2f77f20f000[0] : null;
-		if (place <= styles) return StyleXfs[place - 1];
+		if (place <= styles) return StyleFormats[place - 1];
 		int cell = place - styles - PaddingStyleXfs;
 		return cell < dc45fc9404ed840e7bb40a2f77f20f000.Count ? dc45fc9404ed840e7bb40a2f77f20f000[cell] : null;
 	}

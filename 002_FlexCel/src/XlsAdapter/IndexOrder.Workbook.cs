@@ -36,7 +36,7 @@ internal partial class IndexOrder
 	{
 		x91e85804bfc34ef987f68cd61f21e99f.GetSourceRange();
 		dc45fc9404ed840e7bb40a2f77f20f000.MoveCaretRight();
-		StyleXfs.MoveCaretRight();
+		StyleFormats.MoveCaretRight();
 	}
 
 	/// <summary>
@@ -47,7 +47,7 @@ internal partial class IndexOrder
 	/// </summary>
 	internal void DieMessage(OEM_ID workbook)
 	{
-		if (StyleXfs.Count == 0 || m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
+		if (StyleFormats.Count == 0 || m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
 		{
 			TFlxFormat normal = new TFlxFormat();
 			normal.Font = TraceFailTest();

@@ -34,7 +34,7 @@ internal partial class IndexOrder
 		x91e85804bfc34ef987f68cd61f21e99f = new PolyFillType();
 		x553f851de2e0419b90221a7849eb66d3 = new UpdatesSample();
 		dc45fc9404ed840e7bb40a2f77f20f000 = new LeafDimArray();
-		StyleXfs = new LeafDimArray();
+		StyleFormats = new LeafDimArray();
 		n329acf205cfc49afb4e44f654c795b53 = new List<string>();
 		u4b6e45ccf5064b86ba55177cece5749c = new List<string>();
 		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
@@ -102,12 +102,16 @@ internal partial class IndexOrder
 
 	/// <summary>The cell formats (cell XFs).</summary>
 	internal LeafDimArray dc45fc9404ed840e7bb40a2f77f20f000;
-	internal LeafDimArray Viewports => dc45fc9404ed840e7bb40a2f77f20f000;
-	internal LeafDimArray vfbbd5f8be45b44cbb1940c62f0258a87 => dc45fc9404ed840e7bb40a2f77f20f000;
+	/// <summary>The cell formats, under the name the xlsx writer writes them by (cellXfs).</summary>
+	internal LeafDimArray StyleXfs => dc45fc9404ed840e7bb40a2f77f20f000;
 	internal LeafDimArray CellFormats => dc45fc9404ed840e7bb40a2f77f20f000;
 
 	/// <summary>The style formats (style XFs).</summary>
-	internal LeafDimArray StyleXfs;
+	internal LeafDimArray StyleFormats;
+	/// <summary>The style formats, under the name the xlsx reader fills them by (cellStyleXfs).</summary>
+	internal LeafDimArray vfbbd5f8be45b44cbb1940c62f0258a87 => StyleFormats;
+	/// <summary>The style formats, under the name the xlsx writer writes them by (cellStyleXfs).</summary>
+	internal LeafDimArray Viewports => StyleFormats;
 
 	/// <summary>
 	/// The format of a style, given the index of its style format. An index outside the list gives the
@@ -115,8 +119,8 @@ internal partial class IndexOrder
 	/// </summary>
 	internal TFlxFormat OpenUndoGroup(int index)
 	{
-		if (index < 0 || index >= StyleXfs.Count) index = 0;
-		return StyleXfs[index].SplitAfter(m120d6e2bb2c249b8899a1f9957758b9c, x91e85804bfc34ef987f68cd61f21e99f, x553f851de2e0419b90221a7849eb66d3, p590ac6a813084a1db1d48b1be9b6efdb, gec18d0ce952443ea890ed122a8763a4f);
+		if (index < 0 || index >= StyleFormats.Count) index = 0;
+		return StyleFormats[index].SplitAfter(m120d6e2bb2c249b8899a1f9957758b9c, x91e85804bfc34ef987f68cd61f21e99f, x553f851de2e0419b90221a7849eb66d3, p590ac6a813084a1db1d48b1be9b6efdb, gec18d0ce952443ea890ed122a8763a4f);
 	}
 
 	/// <summary>
@@ -134,10 +138,10 @@ internal partial class IndexOrder
 		}
 
 		int sPos = m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(styleName);
-		if (sPos >= 0 && sPos < StyleXfs.Count)
+		if (sPos >= 0 && sPos < StyleFormats.Count)
 		{
 			SimpleJson fm = new SimpleJson(format, sPos == 0, this, false);
-			StyleXfs[sPos] = fm;
+			StyleFormats[sPos] = fm;
 			// Setting each changed entry back drops the list's lookup index, which it no longer matches.
 			for (int i = dc45fc9404ed840e7bb40a2f77f20f000.Count - 1; i >= 0; i--)
 			{
@@ -149,8 +153,8 @@ internal partial class IndexOrder
 			return sPos;
 		}
 
-		StyleXfs.Teardown(new SimpleJson(format, false, this, false));
-		return StyleXfs.Count - 1;
+		StyleFormats.Teardown(new SimpleJson(format, false, this, false));
+		return StyleFormats.Count - 1;
 	}
 
 	/// <summary>
@@ -460,7 +464,12 @@ internal partial class IndexOrder
 	internal TXlsSheetVisible ChannelGetter(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.ScrollToHome(sheet); }
 
 	/// <summary>Renames the sheet at the 0-based index.</summary>
-	internal void DrawTab(int sheet, string name) { y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.SafeConvert(sheet, name); }
+	internal void DrawTab(int sheet, string name)
+	{
+		// The sheet name index follows the new name, so formulas and lookups find the sheet by it.
+		y20fb6cefc1e447b1ac9d2c6dff5049c1.NameIndex.ForChild(MakeSelection(sheet), name);
+		y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.SafeConvert(sheet, name);
+	}
 
 	/// <summary>Sets the visibility of the sheet at the 0-based index.</summary>
 	internal void Test2x1x1(int sheet, TXlsSheetVisible value) { y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.SetFontWeight(sheet, value); }

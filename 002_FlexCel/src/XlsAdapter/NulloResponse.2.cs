@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 
 				bool isStyle;
 				int index = GetUsedFields(fileXf, out isStyle);
-				LeafDimArray formats = isStyle ? workbook.StyleXfs : workbook.CellFormats;
+				LeafDimArray formats = isStyle ? workbook.StyleFormats : workbook.CellFormats;
 				if (index >= formats.Count) continue;
 
 				formats[index].WhenAny(ext, workbook);
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			if (cellFormatsChanged) workbook.CellFormats.MoveCaretRight();
-			if (stylesChanged) workbook.StyleXfs.MoveCaretRight();
+			if (stylesChanged) workbook.StyleFormats.MoveCaretRight();
 		}
 		#endregion
 	}

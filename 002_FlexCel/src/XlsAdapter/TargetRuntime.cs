@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void GetFullText(SimpleJson Geolocation)
         {
-            if (Geolocation.IsStyle) ActiveLambdas.StyleXfs.Teardown(Geolocation);
+            if (Geolocation.IsStyle) ActiveLambdas.StyleFormats.Teardown(Geolocation);
             else ActiveLambdas.CellFormats.Teardown(Geolocation);
             ActiveLambdas.HandleStale.GetFoldingsAt(Geolocation);
         }

@@ -142,7 +142,7 @@ internal partial class ThingService:InstanceProxy
             // the element's end.
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return; 
 
-            do //While not end of this section of the file.
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(tagName)) //While not end of this section of the file.
             {
                 switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
                 {
@@ -164,7 +164,7 @@ internal partial class ThingService:InstanceProxy
                         break;
                 }
 
-            }while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(tagName));
+            }
         }
     }
 
@@ -284,7 +284,7 @@ internal partial class ThingService:InstanceProxy
             // This holds the id from the last sheetView read and is passed along with each view as
             // it is added.
             int selectionId = 0; 
-            do
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(s))
             {
                 switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
                 {
@@ -298,7 +298,7 @@ internal partial class ThingService:InstanceProxy
                         break;
                 }
 
-            }while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(s));
+            }
         }
 
     }
@@ -357,7 +357,7 @@ internal partial class ThingService:InstanceProxy
             string tagName = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
 
-            do //While not end of this section of the file.
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(tagName)) //While not end of this section of the file.
             {
                 switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
                 {
@@ -370,7 +370,7 @@ internal partial class ThingService:InstanceProxy
 
                     default:  p.CreateForLine(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59)); break;
                 }
-            }while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(tagName));
+            }
         }
     }
 
@@ -484,7 +484,7 @@ internal partial class ThingService:InstanceProxy
             string s = n65c08eeb356d4631af4f0639549f6a59.PopToken();
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
 
-            do
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(s))
             {
                 switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
                 {
@@ -501,7 +501,7 @@ internal partial class ThingService:InstanceProxy
                     default: n65c08eeb356d4631af4f0639549f6a59.XmlAndJson(); break;
                 }
 
-            }while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(s));
+            }
         }
     }
 

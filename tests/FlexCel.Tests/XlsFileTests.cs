@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using Xunit;
@@ -31,7 +32,10 @@ namespace FlexCel.Tests
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			xls.SetCellValue(1, 1, 1234.5);
-			xls.SetCellValue(2, 1, "text");
+			TFlxFormat bold = xls.GetDefaultFormat;
+			bold.Font.Style = TFlxFontStyles.Bold;
+			bold.Format = "0.00%";
+			xls.SetCellValue(2, 1, "text", xls.AddFormat(bold));
 			xls.SetCellValue(3, 1, new TFormula("=A1*2"));
 			xls.SetCellValue(5, 3, -7.0);
 
@@ -45,6 +49,35 @@ namespace FlexCel.Tests
 			Assert.Equal(2469.0, formula.Result);
 			Assert.Equal(-7.0, back.GetCellValue(5, 3));
 			Assert.Null(back.GetCellValue(4, 1));
+			TFlxFormat read = back.GetCellVisibleFormatDef(2, 1);
+			Assert.True((read.Font.Style & TFlxFontStyles.Bold) != 0);
+			Assert.Equal("0.00%", read.Format);
+			Assert.Equal(TFlxFontStyles.None, back.GetCellVisibleFormatDef(1, 1).Font.Style & TFlxFontStyles.Bold);
+		}
+
+		[Fact]
+		public void CellFormatsOfAnXlsxFileNameStyleFormatsThatExist()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat bold = xls.GetDefaultFormat;
+			bold.Font.Style = TFlxFontStyles.Bold;
+			xls.SetCellValue(1, 1, "x", xls.AddFormat(bold));
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms))
+				using (Stream styles = zip.GetEntry("xl/styles.xml").Open())
+				{
+					System.Xml.Linq.XDocument doc = System.Xml.Linq.XDocument.Load(styles);
+					System.Xml.Linq.XNamespace ns = doc.Root.Name.Namespace;
+					int styleCount = doc.Root.Element(ns + "cellStyleXfs").Elements(ns + "xf").Count();
+					foreach (System.Xml.Linq.XElement xf in doc.Root.Element(ns + "cellXfs").Elements(ns + "xf"))
+					{
+						Assert.InRange((int)xf.Attribute("xfId"), 0, styleCount - 1);
+					}
+				}
+			}
 		}
 
 		[Theory]

@@ -136,6 +136,25 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SortMovesWholeRowsIntoOrder()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			double[] keys = { 3, 1, 2, 5, 4 };
+			for (int i = 0; i < keys.Length; i++)
+			{
+				xls.SetCellValue(i + 1, 1, keys[i]);
+				xls.SetCellValue(i + 1, 2, "r" + keys[i]);
+			}
+			xls.Sort(new TXlsCellRange(1, 1, 5, 2), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			for (int i = 1; i <= 5; i++)
+			{
+				Assert.Equal((double)i, xls.GetCellValue(i, 1));
+				Assert.Equal("r" + i, xls.GetCellValue(i, 2).ToString());
+			}
+			Assert.Null(xls.GetCellValue(6, 1));
+		}
+
+		[Fact]
 		public void TextFilesKeepQuotedDelimitersAndFormulaResults()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -180,7 +180,7 @@ namespace FlexCel.Core
                 finalIndex = indexs[globalIndex].SourceCopy;
                 // Reaching the cycle start means its value is parked in the scratch line, so read
                 // from there.
-                if (finalIndex == index) finalIndex = startIndex;
+                if (finalIndex == index) finalIndex = nextIndex;
 
                 reset = globalIndex;
                 globalIndex = finalIndex - cellRange.Top;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using Xunit;
@@ -31,7 +32,10 @@ namespace FlexCel.Tests
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			xls.SetCellValue(1, 1, 1234.5);
-			xls.SetCellValue(2, 1, "text");
+			TFlxFormat bold = xls.GetDefaultFormat;
+			bold.Font.Style = TFlxFontStyles.Bold;
+			bold.Format = "0.00%";
+			xls.SetCellValue(2, 1, "text", xls.AddFormat(bold));
 			xls.SetCellValue(3, 1, new TFormula("=A1*2"));
 			xls.SetCellValue(5, 3, -7.0);
 
@@ -45,6 +49,35 @@ namespace FlexCel.Tests
 			Assert.Equal(2469.0, formula.Result);
 			Assert.Equal(-7.0, back.GetCellValue(5, 3));
 			Assert.Null(back.GetCellValue(4, 1));
+			TFlxFormat read = back.GetCellVisibleFormatDef(2, 1);
+			Assert.True((read.Font.Style & TFlxFontStyles.Bold) != 0);
+			Assert.Equal("0.00%", read.Format);
+			Assert.Equal(TFlxFontStyles.None, back.GetCellVisibleFormatDef(1, 1).Font.Style & TFlxFontStyles.Bold);
+		}
+
+		[Fact]
+		public void CellFormatsOfAnXlsxFileNameStyleFormatsThatExist()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat bold = xls.GetDefaultFormat;
+			bold.Font.Style = TFlxFontStyles.Bold;
+			xls.SetCellValue(1, 1, "x", xls.AddFormat(bold));
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms))
+				using (Stream styles = zip.GetEntry("xl/styles.xml").Open())
+				{
+					System.Xml.Linq.XDocument doc = System.Xml.Linq.XDocument.Load(styles);
+					System.Xml.Linq.XNamespace ns = doc.Root.Name.Namespace;
+					int styleCount = doc.Root.Element(ns + "cellStyleXfs").Elements(ns + "xf").Count();
+					foreach (System.Xml.Linq.XElement xf in doc.Root.Element(ns + "cellXfs").Elements(ns + "xf"))
+					{
+						Assert.InRange((int)xf.Attribute("xfId"), 0, styleCount - 1);
+					}
+				}
+			}
 		}
 
 		[Theory]
@@ -62,6 +95,44 @@ namespace FlexCel.Tests
 			Assert.Equal(new[] { 2, 1, 3, 3 }, new[] { merged.Top, merged.Left, merged.Bottom, merged.Right });
 			Assert.Equal("a note", back.GetComment(1, 2).ToString());
 			Assert.Equal("", back.GetComment(1, 1).ToString());
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void AnAutoFilterStaysOnItsSheetAndASecondOneReplacesIt(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 1;
+			xls.SetAutoFilter(10, 1, 3);
+			xls.SetAutoFilter(10, 1, 4);
+			Assert.Equal(1, xls.NamedRangeCount);
+
+			XlsFile back = SaveAndOpen(xls, format);
+			Assert.Equal(1, back.NamedRangeCount);
+			TXlsNamedRange filter = back.GetNamedRange(1);
+			Assert.Equal(1, filter.NameSheetIndex);
+			Assert.Equal("Sheet1!$A$10:$D$10", filter.RangeFormula);
+		}
+
+		[Fact]
+		public void ARenamedSheetIsFoundByItsNewName()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 5.0);
+			xls.ActiveSheet = 2;
+			xls.SetCellValue(1, 1, new TFormula("=Sheet1!A1*2"));
+			xls.ActiveSheet = 1;
+			xls.SheetName = "Data";
+			xls.ActiveSheet = 2;
+			xls.SetCellValue(2, 1, new TFormula("=Data!A1*3"));
+			xls.Recalc();
+
+			Assert.Equal(1, xls.GetSheetIndex("Data", false));
+			Assert.Equal(-1, xls.GetSheetIndex("Sheet1", false));
+			Assert.Equal("=Data!A1*2", ((TFormula)xls.GetCellValue(1, 1)).Text);
+			Assert.Equal(10.0, ((TFormula)xls.GetCellValue(1, 1)).Result);
+			Assert.Equal(15.0, ((TFormula)xls.GetCellValue(2, 1)).Result);
 		}
 
 		[Fact]

@@ -136,6 +136,27 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ASheetCopiedInItsWorkbookHasTheSourceCellsRowsColumnsAndMerges()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 5.0);
+			xls.SetCellValue(2, 1, new TFormula("=A1*3"));
+			xls.SetColWidth(1, 5000);
+			xls.SetRowHeight(1, 600);
+			xls.MergeCells(4, 1, 4, 3);
+			xls.InsertAndCopySheets(1, 2, 1);
+			xls.SetCellValue(1, 1, 7.0);
+			xls.Recalc();
+
+			xls.ActiveSheet = 2;
+			Assert.Equal(5.0, xls.GetCellValue(1, 1));
+			Assert.Equal(15.0, ((TFormula)xls.GetCellValue(2, 1)).Result);
+			Assert.Equal(5000, xls.GetColWidth(1));
+			Assert.Equal(600, xls.GetRowHeight(1));
+			Assert.Equal(3, xls.CellMergedBounds(4, 2).Right);
+		}
+
+		[Fact]
 		public void SortMovesWholeRowsIntoOrder()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

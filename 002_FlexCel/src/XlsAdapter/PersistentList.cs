@@ -1108,12 +1108,26 @@ namespace FlexCel.XlsAdapter
 
 		#region Sheet copied in its workbook
 		/// <summary>
-		/// The sheet that a copy of source inside its workbook starts as (see <see cref="Backslashes"/>): its
-		/// settings, views and kept elements, with the copy context's workbook.
+		/// A copy of source inside its workbook: its settings, views and kept elements (see <see cref="Backslashes"/>),
+		/// its columns, its rows (their records and cells, each made for the copy context) and its merged cells. Its
+		/// notes, objects, hyperlinks, conditional formats and validations are not copied yet.
 		/// </summary>
 		internal static PersistentList ChooseReader(PersistentList source, OAuthWorkflow context)
 		{
-			return source.Backslashes(context);
+			PersistentList result = source.Backslashes(context);
+			result.LocalId.WeakSeparator(source.LocalId);
+			result.FindContact.OpenService(source.FindContact, context);
+			for (int row = 0; row < source.FindContact.oc35139c6e941408bae3911419038ee0c; row++)
+			{
+				NoopConsumer rowRecord = source.FindContact.ToBigInt(row).BusyWorkers;
+				if (rowRecord != null) result.FindContact.ToBigInt(row).BusyWorkers = (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);
+			}
+			for (int i = 0; i < source.Executed.AppendRecordTo(); i++)
+			{
+				TXlsCellRange merged = source.Executed.HiWord(i);
+				if (merged != null) result.Executed.BasicDefault(merged.Dec());
+			}
+			return result;
 		}
 
 		/// <summary>

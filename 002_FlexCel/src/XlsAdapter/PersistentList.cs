@@ -1108,26 +1108,35 @@ namespace FlexCel.XlsAdapter
 
 		#region Sheet copied in its workbook
 		/// <summary>
-		/// A copy of source inside its workbook: its settings, views and kept elements (see <see cref="Backslashes"/>),
-		/// its columns, its rows (their records and cells, each made for the copy context) and its merged cells. Its
-		/// notes, objects, hyperlinks, conditional formats and validations are not copied yet.
+		/// A copy of source inside its workbook: its settings, views and kept elements (see <see cref="Backslashes"/>)
+		/// and its contents (see <see cref="TakeContents"/>).
 		/// </summary>
 		internal static PersistentList ChooseReader(PersistentList source, OAuthWorkflow context)
 		{
 			PersistentList result = source.Backslashes(context);
-			result.LocalId.WeakSeparator(source.LocalId);
-			result.FindContact.OpenService(source.FindContact, context);
+			result.TakeContents(source, context);
+			return result;
+		}
+
+		/// <summary>
+		/// This empty sheet takes the contents of source (a sheet of this workbook or of the workbook the copy context
+		/// reads): its columns, its rows (their records and cells, each made for the copy context) and its merged
+		/// cells. Its notes, objects, hyperlinks, conditional formats and validations are not copied yet.
+		/// </summary>
+		internal void TakeContents(PersistentList source, OAuthWorkflow context)
+		{
+			LocalId.WeakSeparator(source.LocalId);
+			FindContact.OpenService(source.FindContact, context);
 			for (int row = 0; row < source.FindContact.oc35139c6e941408bae3911419038ee0c; row++)
 			{
 				NoopConsumer rowRecord = source.FindContact.ToBigInt(row).BusyWorkers;
-				if (rowRecord != null) result.FindContact.ToBigInt(row).BusyWorkers = (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);
+				if (rowRecord != null) FindContact.ToBigInt(row).BusyWorkers = (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);
 			}
 			for (int i = 0; i < source.Executed.AppendRecordTo(); i++)
 			{
 				TXlsCellRange merged = source.Executed.HiWord(i);
-				if (merged != null) result.Executed.BasicDefault(merged.Dec());
+				if (merged != null) Executed.BasicDefault(merged.Dec());
 			}
-			return result;
 		}
 
 		/// <summary>

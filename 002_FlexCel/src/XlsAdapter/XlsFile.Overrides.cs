@@ -1313,6 +1313,29 @@ namespace FlexCel.XlsAdapter
 		{
 			Logical3();
 			IsSubtypeOf(destRow, destCol);
+			XlsFile sourceXls = sourceWorkbook as XlsFile;
+			if (sourceXls != null && sourceXls != this && sourceSheet > 0 && destRow == 1 && destCol == 1 && sourceRange.Top <= 1 && sourceRange.Left <= 1
+				&& sourceRange.Bottom >= FlxConsts.Max_Rows + 1 && sourceRange.Right >= FlxConsts.Max_Columns + 1 && UsingClauses.FindContact.oc35139c6e941408bae3911419038ee0c == 0)
+			{
+				// A whole sheet of another workbook into an empty sheet, as InsertAndCopySheets copies one.
+				NeedsRecalc = true;
+				PersistentList source = sourceXls.HttpPortCmd.ListAppName[sourceSheet - 1];
+				UsingClauses.TakeContents(source, new OAuthWorkflow(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences));
+				// The cells keep the format numbers of the source workbook: each format is added to this one.
+				System.Collections.Generic.Dictionary<int, int> formats = new System.Collections.Generic.Dictionary<int, int>();
+				for (int row = 1; row <= RowCount; row++)
+				{
+					for (int index = ColCountInRow(row); index >= 1; index--)
+					{
+						int col = ColFromIndex(row, index);
+						int sourceXf = GetCellFormat(row, col);
+						int xf;
+						if (!formats.TryGetValue(sourceXf, out xf)) formats.Add(sourceXf, xf = AddFormat(sourceXls.GetFormat(sourceXf)));
+						SetCellFormat(row, col, xf);
+					}
+				}
+				return;
+			}
 			if (sourceWorkbook != null && sourceWorkbook != this) FlxMessages.ThrowException(FlxErr.ErrInvalidSheet, sourceWorkbook.ActiveFileName);
 			if (sourceSheet > 0 && sourceSheet != ActiveSheet) FlxMessages.ThrowException(FlxErr.ErrInvalidSheet, sourceSheet);
 			NeedsRecalc = true;

@@ -157,6 +157,26 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ASheetCopiedFromAnotherWorkbookKeepsItsCellFormats()
+		{
+			XlsFile source = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat percent = source.GetDefaultFormat;
+			percent.Font.Style = TFlxFontStyles.Bold;
+			percent.Format = "0.0%";
+			source.SetCellValue(1, 1, 0.5, source.AddFormat(percent));
+			source.SetCellValue(2, 1, new TFormula("=A1*3"));
+
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(1, 2, 1, source);
+			xls.ActiveSheet = 2;
+			xls.Recalc();
+
+			Assert.Equal("50.0%", xls.GetStringFromCell(1, 1).ToString());
+			Assert.True((xls.GetCellVisibleFormatDef(1, 1).Font.Style & TFlxFontStyles.Bold) != 0);
+			Assert.Equal(1.5, ((TFormula)xls.GetCellValue(2, 1)).Result);
+		}
+
+		[Fact]
 		public void SortMovesWholeRowsIntoOrder()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

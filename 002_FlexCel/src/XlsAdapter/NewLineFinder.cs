@@ -19,6 +19,11 @@ namespace FlexCel.XlsAdapter
         private const int EndOfSheetRecordId = 0x000A;
 
         /// <summary>
+        /// The id of the window record (WINDOW2) of a sheet.
+        /// </summary>
+        private const int WindowRecordId = 0x023E;
+
+        /// <summary>
         /// True for the chart of an embedded chart object, false for a chart sheet. Copies keep
         /// the value of the chart they copy.
         /// </summary>
@@ -81,10 +86,10 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal override void ShowErrorBox(FakeTableIndex loader, SQLite3 source)
         {
-            // A chart saved with no records of its own (one that exists only in the xlsx model) has its end
-            // record right after the begin record: its tree stays empty, as the tree reader would look for the
-            // chart's closing record past the end of the substream.
-            if (loader.Digest.RecordId != EndOfSheetRecordId) TokenMissing.TestFalseTrue(loader, null);
+            // A chart saved with no records of its own (one that exists only in the xlsx model) has only its window
+            // records (see WritesViews) before the end record: the tree reader is not run, as it would look for the
+            // chart's closing record past the end of the substream; those records are kept as read.
+            if (loader.Digest.RecordId != EndOfSheetRecordId && loader.Digest.RecordId != WindowRecordId) TokenMissing.TestFalseTrue(loader, null);
 
             OptionsRoute options = new OptionsRoute();
             while (loader.Digest.RecordId != EndOfSheetRecordId)
@@ -109,6 +114,7 @@ namespace FlexCel.XlsAdapter
 
             apiType.UpdateTrigger(recordAndFormatting, backChainType, 0);
             TokenMissing.TestProjection(recordAndFormatting, backChainType);
+            if (WritesViews) foreach (SparkleProcess view in IntentProperty) view.UpdateTrigger(recordAndFormatting, backChainType, false);
             secPathSegment.UpdateTrigger(recordAndFormatting, backChainType, 0);
         }
 
@@ -131,8 +137,17 @@ namespace FlexCel.XlsAdapter
         {
             if (apiType == null || secPathSegment == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
-            return apiType.GetPrevNode() + TokenMissing.BehaviorToEnd() + secPathSegment.GetPrevNode();
+            long views = 0;
+            if (WritesViews) foreach (SparkleProcess view in IntentProperty) views += view.GetPrevNode(false);
+            return apiType.GetPrevNode() + TokenMissing.BehaviorToEnd() + views + secPathSegment.GetPrevNode();
         }
+
+        /// <summary>
+        /// A chart sheet whose chart holds no records of its own (one made in memory) has no window records in its
+        /// tree, so its views are written after the chart: every sheet substream of a file needs its window record.
+        /// A chart read from a file keeps its window records in the tree, in file order.
+        /// </summary>
+        private bool WritesViews => !IsEmbedded && TokenMissing.SetupExpression.Count == 0 && IntentProperty != null;
 
         internal override long SetupContent(int hostKey, TXlsCellRange convertGuid, CV_real recordAndFormatting, bool preserveFile)
         {

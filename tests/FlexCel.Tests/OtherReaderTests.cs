@@ -1,0 +1,39 @@
+using System.IO;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+using NPOI.HSSF.UserModel;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	/// <summary>
+	/// Files that XlsFile writes, opened by another reader (NPOI).
+	/// </summary>
+	public class OtherReaderTests
+	{
+		[Fact]
+		public void AnXlsChartSheetMadeInMemoryOpensInAnotherReaderAndInXlsFile()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 10.0);
+			xls.AddChartSheet(2, TChartType.Bar, new ChartStyle(2), false, true, false);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				HSSFWorkbook other = new HSSFWorkbook(new MemoryStream(ms.ToArray()));
+				Assert.Equal(2, other.NumberOfSheets);
+
+				XlsFile back = new XlsFile(true);
+				back.Open(ms);
+				back.ActiveSheet = 2;
+				Assert.Equal(TSheetType.Chart, back.SheetType);
+				using (MemoryStream again = new MemoryStream())
+				{
+					back.Save(again, TFileFormats.Xls);
+					Assert.Equal(ms.Length, again.Length);
+				}
+			}
+		}
+	}
+}

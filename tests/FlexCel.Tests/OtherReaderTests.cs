@@ -2,6 +2,8 @@ using System.IO;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace FlexCel.Tests
@@ -11,6 +13,25 @@ namespace FlexCel.Tests
 	/// </summary>
 	public class OtherReaderTests
 	{
+		[Fact]
+		public void AChangedDefaultFormatKeepsItsBordersAndFillInAnotherXlsxReader()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Borders.SetAllBorders(TFlxBorderStyle.Thin, TExcelColor.FromArgb(255, 0, 0));
+			fmt.FillPattern = new TFlxFillPattern { Pattern = TFlxPatternStyle.Solid, FgColor = TExcelColor.FromArgb(255, 255, 0), BgColor = TExcelColor.Automatic };
+			xls.SetCellValue(1, 1, "x", xls.AddFormat(fmt));
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				ICellStyle style = new XSSFWorkbook(ms).GetSheetAt(0).GetRow(0).GetCell(0).CellStyle;
+				Assert.Equal(BorderStyle.Thin, style.BorderLeft);
+				Assert.Equal(BorderStyle.Thin, style.BorderBottom);
+				Assert.Equal(FillPattern.SolidForeground, style.FillPattern);
+			}
+		}
+
 		[Fact]
 		public void AnXlsChartSheetMadeInMemoryOpensInAnotherReaderAndInXlsFile()
 		{

@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
 
 				// An unknown parent name or an out-of-range index falls back to style 0. The style
 				// is only created when addParentStyle asks for it.
-				if (parentStyleIndex < 0 ||	parentStyleIndex >= xf.CellFormats.Count)
+				if (parentStyleIndex < 0 ||	parentStyleIndex >= xf.StyleFormats.Count)
 				{
 					parentStyleIndex = 0;
 					if (addParentStyle)
@@ -256,10 +256,10 @@ namespace FlexCel.XlsAdapter
 			Indent = format.Indent;
 			formatLinking.Assign(format.LinkedStyle);
 			// With AutomaticChoose, each group counts as linked exactly when it equals the
-			// parent's value. The parent must already be in CellFormats at parentStyleIndex.
+			// parent's value. The parent must already be in StyleFormats at parentStyleIndex.
 			if (!format.IsStyle && format.LinkedStyle.AutomaticChoose)
 			{
-				SimpleJson parent = xf.CellFormats[parentStyleIndex];
+				SimpleJson parent = xf.StyleFormats[parentStyleIndex];
 				formatLinking.LinkedAlignment = (HAlignment == parent.HAlignment) && (WrapText == parent.WrapText) && (VAlignment == parent.VAlignment) &&
 					(JustifyLastLine == parent.JustifyLastLine) && (Rotation == parent.Rotation) && (Indent == parent.Indent) && (ShrinkToFit == parent.ShrinkToFit) &&
 					(ReadingOrder == parent.ReadingOrder);

@@ -457,7 +457,11 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			IndexOrder wb = HttpPortCmd._WorkbookData;
 			if (XF < 0 || XF >= wb.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21) XF = 0;
-			return wb.CellFormats[XF].SplitAfter(wb.StyleNames, wb.FontList, wb.Formats, wb.Borders, wb.Fills);
+			TFlxFormat result = wb.CellFormats[XF].SplitAfter(wb.StyleNames, wb.FontList, wb.Formats, wb.Borders, wb.Fills);
+			// Handed out as TLinkedStyle starts: a changed format added back links to its parent style only the parts
+			// still equal to it. Callers that copy formats as they are turn this off themselves (as the report does).
+			result.LinkedStyle.AutomaticChoose = true;
+			return result;
 		}
 
 		/// <summary>

@@ -33,6 +33,23 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ANewSheetIsNotFitToPageAndKeepsPageBreaksAndOutlineSymbols()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			Assert.False(xls.PrintToFit);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				ISheet sheet = new HSSFWorkbook(ms).GetSheetAt(0);
+				Assert.False(sheet.FitToPage);
+				Assert.True(sheet.Autobreaks);
+				Assert.True(sheet.DisplayGuts);
+				Assert.True(sheet.RowSumsBelow);
+			}
+		}
+
+		[Fact]
 		public void AnXlsChartSheetMadeInMemoryOpensInAnotherReaderAndInXlsFile()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -38,6 +38,9 @@ static class Program
 		foreach (RecordBase r in ((HSSFSheet)sheet).Sheet.Records)
 		{
 			if (r is DefaultRowHeightRecord h) h.RowHeight = rowHeightTwips; // sheet.DefaultRowHeight would also set the flag "set by hand"
+			// WSBOOL as a new sheet has it: automatic page breaks, summary rows below and columns right, outline symbols
+			// (0x04C1). NPOI's default has the two bytes' flags wrong (fit to page, no page breaks nor outline symbols).
+			if (r is WSBoolRecord b) { b.WSBool1 = 0xC1; b.WSBool2 = 0x04; }
 		}
 		using (MemoryStream ms = new MemoryStream())
 		{

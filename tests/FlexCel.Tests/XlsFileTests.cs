@@ -116,6 +116,15 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ANewWorkbookKnowsItsFormatAndItsOtherSheetsTakeItsDefaultRowHeight()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2013, true);
+			Assert.Equal(TExcelFileFormat.v2013, xls.ExcelFileFormat);
+			xls.ActiveSheet = 2;
+			Assert.Equal(300, xls.DefaultRowHeight);
+		}
+
+		[Fact]
 		public void ARenamedSheetIsFoundByItsNewName()
 		{
 			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);

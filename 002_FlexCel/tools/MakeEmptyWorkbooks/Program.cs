@@ -3,7 +3,9 @@
 // fonts, number formats, XFs and styles and one empty sheet "Sheet1". The templates differ only in the default font
 // (4 FONT records), the sheet's default row height and, from Excel 2007 on, a THEME record that names the standard
 // theme by its version (124226 Excel 2007/2010, 153222 Excel 2013, 164011 Excel 2016-2021, 202300 Excel 2023), with no
-// theme package: the reader takes that theme from EmptyThemes.zip.
+// theme package: the reader takes that theme from EmptyThemes.zip. The BOF records name the version of Excel that last
+// saved the file (verLastXLSaved: 0 Excel 97-2003, 4 2007, 6 2010, 7 2013, 8 2016 on; with 8, a build above 16729 is
+// 2023), which is how a workbook made from a template knows its file format.
 // Usage: mono MakeEmptyWorkbooks.exe <folder of src/XlsAdapter>
 using System.IO;
 using System.IO.Compression;
@@ -12,9 +14,10 @@ using NPOI.HSSF.UserModel;
 
 static class Program
 {
-	static byte[] Workbook(string fontName, short fontPoints, short rowHeightTwips, byte family, int themeVersion)
+	static byte[] Workbook(string fontName, short fontPoints, short rowHeightTwips, byte family, int themeVersion, int lastSaved, int build)
 	{
 		HSSFWorkbook wb = new HSSFWorkbook();
+		SetVersion((BOFRecord)wb.InternalWorkbook.Records[0], lastSaved, build);
 		foreach (Record r in wb.InternalWorkbook.Records)
 		{
 			if (r is WriteAccessRecord w) w.Username = ""; // NPOI writes the name of the user that runs it
@@ -37,6 +40,7 @@ static class Program
 		var sheet = wb.CreateSheet("Sheet1");
 		foreach (RecordBase r in ((HSSFSheet)sheet).Sheet.Records)
 		{
+			if (r is BOFRecord bof) SetVersion(bof, lastSaved, build);
 			if (r is DefaultRowHeightRecord h) h.RowHeight = rowHeightTwips; // sheet.DefaultRowHeight would also set the flag "set by hand"
 			// WSBOOL as a new sheet has it: automatic page breaks, summary rows below and columns right, outline symbols
 			// (0x04C1). NPOI's default has the two bytes' flags wrong (fit to page, no page breaks nor outline symbols).
@@ -49,15 +53,22 @@ static class Program
 		}
 	}
 
+	static void SetVersion(BOFRecord bof, int lastSaved, int build)
+	{
+		bof.RequiredVersion = (bof.RequiredVersion & 0xFF) | (lastSaved << 8); // verLowestBiff, then verLastXLSaved
+		if (build != 0) bof.Build = build;
+	}
+
 	static void Main(string[] args)
 	{
-		byte[] v2003 = Workbook("Arial", 10, 255, 0, 0);
-		byte[] v2007 = Workbook("Calibri", 11, 300, 2, 124226);
-		byte[] v2013 = Workbook("Calibri", 11, 300, 2, 153222);
-		byte[] v2016 = Workbook("Calibri", 11, 300, 2, 164011);
-		byte[] v2023 = Workbook("Aptos Narrow", 11, 288, 2, 202300);
+		byte[] v2003 = Workbook("Arial", 10, 255, 0, 0, 0, 0);
+		byte[] v2007 = Workbook("Calibri", 11, 300, 2, 124226, 4, 0);
+		byte[] v2010 = Workbook("Calibri", 11, 300, 2, 124226, 6, 0);
+		byte[] v2013 = Workbook("Calibri", 11, 300, 2, 153222, 7, 0);
+		byte[] v2016 = Workbook("Calibri", 11, 300, 2, 164011, 8, 0);
+		byte[] v2023 = Workbook("Aptos Narrow", 11, 288, 2, 202300, 8, 16730);
 		string[] names = { "EmptyWorkbook.xls", "EmptyWorkbook2007.xls", "EmptyWorkbook2010.xls", "EmptyWorkbook2013.xls", "EmptyWorkbook2016.xls", "EmptyWorkbook2019.xls", "EmptyWorkbook2023.xls" };
-		byte[][] data = { v2003, v2007, v2007, v2013, v2016, v2016, v2023 };
+		byte[][] data = { v2003, v2007, v2010, v2013, v2016, v2016, v2023 };
 		using (FileStream fs = File.Create(Path.Combine(args[0], "EmptyFiles.zip")))
 		using (ZipArchive zip = new ZipArchive(fs, ZipArchiveMode.Create))
 		{

@@ -41,9 +41,11 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under other names
 		// Each stands for the field named in its body: the chart reader, writer and XlsxChart each name them their own way.
-		internal ref int d0d0cd6e146a04b1daa11d036e6fbf4b6 => ref GapWidth;
+		// The chart part reader and writer take the gap and the overlap as fractions (1.5 for 150%), as they take the gaps of
+		// the other chart groups; XlsxChart takes them in percent.
+		internal double d0d0cd6e146a04b1daa11d036e6fbf4b6 { get { return GapWidth / 100.0; } set { GapWidth = (int)System.Math.Round(value * 100); } }
 		internal ref int timestampToString => ref GapWidth;
-		internal ref int t559e99ab62744e5a8b3b1bd510b5fa57 => ref Overlap;
+		internal double t559e99ab62744e5a8b3b1bd510b5fa57 { get { return Overlap / 100.0; } set { Overlap = (int)System.Math.Round(value * 100); } }
 		internal ref int first => ref Overlap;
 		internal ref List<TObjectProperties> dc374201d036a45599a89128ce22d5229 => ref SerLines;
 		internal ref EchoModel failed => ref Direction;

@@ -116,6 +116,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TextBeyondLatin1IsSavedAsXlsAndReadBack()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "price € 漢字");
+			Assert.Equal("price € 漢字", SaveAndOpen(xls, TFileFormats.Xls).GetCellValue(1, 1).ToString());
+		}
+
+		[Fact]
 		public void ANewWorkbookKnowsItsFormatAndItsOtherSheetsTakeItsDefaultRowHeight()
 		{
 			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2013, true);

@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 
                 // Narrow mode stops at the first character above 0xFF, which cannot be stored in
                 // one byte.
-                if (ImATeapot.WideFlag != 1)
+                if (ImATeapot.StringBytesPerChar != 1)
                     {
                     for (int i1 = 0; i1 < len; i1++)
                         {

@@ -184,14 +184,6 @@ namespace FlexCel.XlsAdapter
 			get { return HasImplicit; }
 		}
 
-		/// <summary>
-		/// 1 when the characters take two bytes each, 0 when one: the lowest bit of the option flags.
-		/// </summary>
-		internal int WideFlag
-		{
-			get { return Nternal & 1; }
-		}
-
 		internal int StringBytesPerChar
 		{
 			get

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
@@ -13,6 +15,53 @@ namespace FlexCel.Tests
 	/// </summary>
 	public class OtherReaderTests
 	{
+		/// <summary>
+		/// The sheet list of an xls file: for each BOUNDSHEET record, the sheet's kind (its second option byte) and the
+		/// id of the record at the stream position it gives (a BOF, 0x0809, when the position is right).
+		/// </summary>
+		private static List<int[]> SheetList(XlsFile xls)
+		{
+			byte[] data;
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				using (Stream wb = new NPOI.POIFS.FileSystem.POIFSFileSystem(ms).CreateDocumentInputStream("Workbook"))
+				using (MemoryStream copy = new MemoryStream())
+				{
+					wb.CopyTo(copy);
+					data = copy.ToArray();
+				}
+			}
+			List<int[]> result = new List<int[]>();
+			for (int pos = 0; pos + 4 <= data.Length; pos += 4 + BitConverter.ToUInt16(data, pos + 2))
+			{
+				if (BitConverter.ToUInt16(data, pos) != 0x85) continue;
+				int sheetPos = BitConverter.ToInt32(data, pos + 4);
+				result.Add(new int[] { data[pos + 9], BitConverter.ToUInt16(data, sheetPos) });
+			}
+			return result;
+		}
+
+		[Fact]
+		public void EachSheetOfAnXlsFileStartsWhereTheSheetListSays()
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			for (int row = 1; row <= 40; row++) xls.SetCellValue(row, 1, row);
+			xls.SetRowHeight(50, 600);
+			foreach (int[] sheet in SheetList(xls)) Assert.Equal(0x0809, sheet[1]);
+		}
+
+		[Fact]
+		public void AChartSheetIsAChartInTheSheetListOfAnXlsFile()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.AddChartSheet(2, TChartType.Bar, new ChartStyle(2), false, true, false);
+			List<int[]> sheets = SheetList(xls);
+			Assert.Equal(0, sheets[0][0]);
+			Assert.Equal(2, sheets[1][0]);
+		}
+
 		[Fact]
 		public void AChangedDefaultFormatKeepsItsBordersAndFillInAnotherXlsxReader()
 		{

@@ -499,6 +499,16 @@ internal partial class IndexOrder
 	internal void GDCTest2(int sheet, long streamPosition) { y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet].StreamPosition = streamPosition; }
 
 	/// <summary>
+	/// Marks the sheet at the 0-based index as a chart sheet in its options (kind 2 in the second byte), as the sheet list
+	/// writes it, when its sheet is one: a chart sheet added in memory or read from an xlsx file has options 0 (a worksheet).
+	/// </summary>
+	internal void MarkChartSheet(int sheet, TSheetType kind)
+	{
+		Midpoint entry = y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet];
+		if (kind == TSheetType.Chart) entry.RetryNoSubject = (entry.RetryNoSubject & 0xFF) | 0x200;
+	}
+
+	/// <summary>
 	/// The options of the sheet at the 0-based index (visibility and kind of sheet), which a copy of it takes.
 	/// </summary>
 	internal int BuildException(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet].RetryNoSubject; }

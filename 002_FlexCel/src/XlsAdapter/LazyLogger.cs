@@ -49,6 +49,25 @@ namespace FlexCel.XlsAdapter
 			CheckedExpr f = item.pdb73925e2b3a4e9e85e0fe28933ba10d;
 			if (f != null) { FormulaChain.CreateGeneric(f); }
 		}
+
+		/// <summary>
+		/// The size of the row in an xls file: its cells and its ROW record, which the sheet writes before the cells of
+		/// its block of rows (DtoType.RemoveValue) and so measures with them.
+		/// </summary>
+		internal override long roundpos
+		{
+			get { return base.roundpos + RowRecordSize; }
+		}
+
+		internal override long ParseSnippet(TXlsCellRange r)
+		{
+			return base.ParseSnippet(r) + RowRecordSize;
+		}
+
+		private int RowRecordSize
+		{
+			get { return BusyWorkers == null ? 0 : BusyWorkers.GetPrevNode(); }
+		}
 		#endregion
 
 		#region Public Methods

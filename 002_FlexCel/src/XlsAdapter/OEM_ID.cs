@@ -409,6 +409,7 @@ internal class OEM_ID
             // Records each sheet's starting offset k before the sheet writes. Offsets add up: if
             // the globals take 1000 bytes and sheet 0 takes 500, sheet 1 starts at 1500.
             _WorkbookData.GDCTest2(i, k);
+            _WorkbookData.MarkChartSheet(i, DetailedFlat[i]._sheetType);
             k += DetailedFlat[i].ApplyTo(CXSc_I, OnlyHeaders_I);
         }
     }

@@ -87,9 +87,9 @@ namespace FlexCel.XlsAdapter
 				{
 					int fmlaSize = Fmla == null ? 0 : Fmla.BlobSizeHeader();
 					int dataSize = Data == null ? 0 : Data.Length;
-					// ftPictFmla has its own size word before the formula; the other formula
+					// ftPictFmla and ftLbsData have their own size word before the formula; the other formula
 					// sub-records use the formula's size word as their header's second half.
-					if (Ft == ftPictFmla) return 4 + fmlaSize + dataSize;
+					if (Ft == ftPictFmla || Ft == ftLbsData) return 4 + fmlaSize + dataSize;
 					if (Fmla != null) return 2 + fmlaSize + dataSize;
 					return 4 + dataSize;
 				}
@@ -578,9 +578,9 @@ namespace FlexCel.XlsAdapter
 
 					case ftLbsData:
 						{
-							// The header size of ftLbsData is not its length: the list data runs up to
-							// the end sub-record, which closes the record.
-							int i = pos + 2;
+							// The header size of ftLbsData is not its length (0x1FEE): the formula follows it,
+							// and the list data runs up to the end sub-record, which closes the record.
+							int i = pos + 4;
 							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
 							int end = data.Length;
 							if (end - 4 >= i && FlexCel.Core.LeafMFunc.FindMethodInfo(data, end - 4) == ftEnd && FlexCel.Core.LeafMFunc.FindMethodInfo(data, end - 2) == 0) end -= 4;
@@ -658,9 +658,9 @@ namespace FlexCel.XlsAdapter
 			{
 				if (IsControlRange(part)) continue;
 				writer.ExpandNodes(checked((ushort)part.Ft));
-				if (part.Ft == ftPictFmla)
+				if (part.Ft == ftPictFmla || part.Ft == ftLbsData)
 				{
-					writer.ExpandNodes(checked((ushort)(part.Size - 4)));
+					writer.ExpandNodes(checked((ushort)(part.Ft == ftLbsData ? 0x1FEE : part.Size - 4)));
 					part.Fmla.Quoted2(writer, saveData);
 				}
 				else if (part.Fmla != null)

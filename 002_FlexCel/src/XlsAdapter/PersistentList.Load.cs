@@ -49,7 +49,8 @@ namespace FlexCel.XlsAdapter
 		internal override void ShowErrorBox(FakeTableIndex loader, SQLite3 source)
 		{
 			IBiffRecordTarget outerTarget = loader.ConstantField;
-			loader.ConstantField = new TargetRuntime(this, FindContact, OpenId11, loader, null);
+			TargetRuntime target = new TargetRuntime(this, FindContact, OpenId11, loader, null);
+			loader.ConstantField = target;
 
 			OptionsRoute route = new OptionsRoute();
 			int recordId;
@@ -58,6 +59,7 @@ namespace FlexCel.XlsAdapter
 				recordId = loader.Digest.RecordId;
 				loader.EndRemoval(route, false);
 			} while (recordId != EndOfSheetRecordId);
+			target.GetWikiByName(); // the rules of the conditional formats read go to their ranges
 
 			loader.ConstantField = outerTarget;
 

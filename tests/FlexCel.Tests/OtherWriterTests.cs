@@ -58,5 +58,27 @@ namespace FlexCel.Tests
 				Assert.Equal(1, back.ConditionalFormatCount);
 			}
 		}
+
+		[Fact]
+		public void ObjectAnchorsAre1BasedFromXlsAndXlsx()
+		{
+			// The drawing keeps anchors 0-based, as xls stores them; TShapeProperties gives them 1-based.
+			XlsFile xls = OpenNpoiXls(s =>
+			{
+				HSSFSimpleShape shape = ((HSSFPatriarch)s.CreateDrawingPatriarch()).CreateSimpleShape(new HSSFClientAnchor(0, 0, 0, 0, 8, 2, 10, 6));
+				shape.ShapeType = HSSFSimpleShape.OBJECT_TYPE_RECTANGLE;
+			});
+			Assert.Equal(3, xls.GetObjectProperties(1, null, false).Anchor.Row1);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				XlsFile back = new XlsFile(true);
+				back.Open(ms);
+				TClientAnchor anchor = back.GetObjectProperties(1, null, false).Anchor;
+				Assert.Equal(3, anchor.Row1);
+				Assert.Equal(9, anchor.Col1);
+			}
+		}
 	}
 }

@@ -138,6 +138,7 @@ namespace FlexCel.XlsAdapter
 					row1, RowOffset(sizes, row1, dy1), col1, ColOffset(sizes, col1, dx1),
 					row2, RowOffset(sizes, row2, dy2), col2, ColOffset(sizes, col2, dx2));
 			}
+			result.Anchor = result.Anchor.Dec(); // the drawing keeps anchors 0-based
 			return result;
 		}
 

@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
                     GotoOrigin j = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as GotoOrigin;
                     if (j != null)
                     {
-                        res.Anchor = j.VerifyMatchIs(ref coords);
+                        res.Anchor = j.VerifyMatchIs(ref coords).Inc(); // the drawing keeps anchors 0-based, a TShapeProperties 1-based
                         res.CurrentLayout = j.WasDoubleClick;
                         resultCoords = coords;
                         res.ShapeName = j.r652fea2b3be94807ae4baba3a5836421;

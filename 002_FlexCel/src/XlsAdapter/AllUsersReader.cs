@@ -123,6 +123,7 @@ namespace FlexCel.XlsAdapter
 
                 NullTarget.GetVarNames(xls, fUsersBin, ref np, ref ii, ContainsUsersInfo, pseudoRead, criterialIndex, fVariableImport, se);
             }
+            BubbleClicked(); // the pictures read get their numbers in the store, which the shapes' pib options name
         }
 
         /// <summary>

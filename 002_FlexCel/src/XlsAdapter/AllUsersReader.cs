@@ -123,7 +123,6 @@ namespace FlexCel.XlsAdapter
 
                 NullTarget.GetVarNames(xls, fUsersBin, ref np, ref ii, ContainsUsersInfo, pseudoRead, criterialIndex, fVariableImport, se);
             }
-            BubbleClicked(); // the pictures read get their numbers in the store, which the shapes' pib options name
         }
 
         /// <summary>

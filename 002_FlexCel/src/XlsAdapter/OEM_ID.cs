@@ -368,6 +368,7 @@ internal class OEM_ID
     {
         Hyperlinks.GetTPForType();
         if (_WorkbookData.DrawingGroup.Container.FIsAliased != null) _WorkbookData.DrawingGroup.Container.FIsAliased.Shapes.SetCurrentTool();
+        _WorkbookData.DrawingGroup.BubbleClicked(); // the pictures are numbered in their new order, as the shapes' pib options will name them
 
         AddWriter();
         OAuthPrompt();

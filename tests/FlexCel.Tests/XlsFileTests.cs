@@ -268,5 +268,15 @@ namespace FlexCel.Tests
 			Assert.Equal(181.0 / 365.0, (double)results[8], 10);
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, results[9]);
 		}
+
+		[Fact]
+		public void AColumnWidthReadFromXlsxIsSavedAgain()
+		{
+			// A column block read from a file is made to follow the default width; its own width (custom width bit) still wins.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetColWidth(2, 5120);
+			XlsFile twice = SaveAndOpen(SaveAndOpen(xls, TFileFormats.Xlsx), TFileFormats.Xlsx);
+			Assert.Equal(5120, twice.GetColWidth(2));
+		}
 	}
 }

@@ -70,11 +70,11 @@ internal class MyAsyncTarget : DockGroupItem
 
     /// <summary>
     /// True when the columns take the default width of the sheet, so the writer writes that width
-    /// and not the one of the block.
+    /// and not the one of the block: a block made so, whose width was not set (option bit 1).
     /// </summary>
     internal bool RequireColumns()
     {
-        return TakesDefaultWidth;
+        return TakesDefaultWidth && (FnDo10 & 2) == 0;
     }
 
     /// <summary>

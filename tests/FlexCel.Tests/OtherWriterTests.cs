@@ -39,24 +39,40 @@ namespace FlexCel.Tests
 			Assert.Equal(2, range.Right);
 		}
 
-		[Fact]
-		public void ConditionalFormatsOfAnXlsFileAreReadAndSaveAsXlsx()
+		private static XlsFile OpenNpoiXlsWithConditionalFormat()
 		{
-			XlsFile xls = OpenNpoiXls(s =>
+			return OpenNpoiXls(s =>
 			{
 				IConditionalFormattingRule rule = s.SheetConditionalFormatting.CreateConditionalFormattingRule(ComparisonOperator.GreaterThan, "1");
 				rule.CreateFontFormatting().SetFontStyle(false, true);
 				s.SheetConditionalFormatting.AddConditionalFormatting(new[] { CellRangeAddress.ValueOf("A1:A4") }, rule);
 			});
-			Assert.Equal(1, xls.ConditionalFormatCount);
+		}
+
+		private static XlsFile SaveAndOpen(XlsFile xls, TFileFormats format)
+		{
 			using (MemoryStream ms = new MemoryStream())
 			{
-				xls.Save(ms, TFileFormats.Xlsx);
+				xls.Save(ms, format);
 				ms.Position = 0;
 				XlsFile back = new XlsFile(true);
 				back.Open(ms);
-				Assert.Equal(1, back.ConditionalFormatCount);
+				return back;
 			}
+		}
+
+		[Fact]
+		public void ConditionalFormatsOfAnXlsFileAreReadAndSaveAsXlsx()
+		{
+			XlsFile xls = OpenNpoiXlsWithConditionalFormat();
+			Assert.Equal(1, xls.ConditionalFormatCount);
+			Assert.Equal(1, SaveAndOpen(xls, TFileFormats.Xlsx).ConditionalFormatCount);
+		}
+
+		[Fact]
+		public void ConditionalFormatsAreSavedAsXls()
+		{
+			Assert.Equal(1, SaveAndOpen(OpenNpoiXlsWithConditionalFormat(), TFileFormats.Xls).ConditionalFormatCount);
 		}
 
 		[Fact]

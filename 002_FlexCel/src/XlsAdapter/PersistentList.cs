@@ -979,6 +979,7 @@ namespace FlexCel.XlsAdapter
 			{
 				LocalId.OnFrameEnter(writer);
 				Executed.WriteMerged(writer, data, range);
+				AsyncEndpoint.ResolveUrl(ResetContent, writer, data, range);
 				if (range == null) Lpart.WriteTo(writer, data);
 				PropertyTest.VerifyAssigned(writer, data, range);
 			}
@@ -1035,6 +1036,7 @@ namespace FlexCel.XlsAdapter
 			{
 				result += LocalId.ReadElem();
 				result += Executed.MergedSize(range);
+				result += AsyncEndpoint.TestAndInNotIn(ResetContent, range, OpenId11);
 				if (range == null) result += Lpart.DataSize;
 				result += PropertyTest.TDivEx(range);
 			}

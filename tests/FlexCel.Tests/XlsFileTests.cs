@@ -278,5 +278,13 @@ namespace FlexCel.Tests
 			XlsFile twice = SaveAndOpen(SaveAndOpen(xls, TFileFormats.Xlsx), TFileFormats.Xlsx);
 			Assert.Equal(5120, twice.GetColWidth(2));
 		}
+
+		[Fact]
+		public void AnXlsxFileHasTheWindowsItGives()
+		{
+			// The sheet views (frozen panes, selected tab) belong to the file's windows, not to the one a new workbook starts with.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			Assert.Equal(1, SaveAndOpen(xls, TFileFormats.Xlsx).WindowCount);
+		}
 	}
 }

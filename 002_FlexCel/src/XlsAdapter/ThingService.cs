@@ -516,6 +516,7 @@ namespace FlexCel.XlsAdapter
 
             String endTag = reader.PopToken();
             if (!reader.CreateFrom()) return;
+            globals.ClauseHandlers = new MemberGetter[0]; // the file gives its own windows: the one a new workbook starts with is dropped
 
             while (!reader.UpdateTab(endTag))
             {

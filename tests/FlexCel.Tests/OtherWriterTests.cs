@@ -118,5 +118,22 @@ namespace FlexCel.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void AnAutofilterIsSavedAsXlsWithItsArrows()
+		{
+			// An xls file keeps an AutoFilter as an AUTOFILTERINFO record and one drop-down arrow per column; a new filter replaces the arrows.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetAutoFilter(1, 1, 3);
+			xls.SetAutoFilter(2, 1, 2);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				HSSFSheet sheet = (HSSFSheet)new HSSFWorkbook(ms).GetSheetAt(0);
+				Assert.Contains(sheet.Sheet.Records, r => r is NPOI.HSSF.Record.Record rec && rec.Sid == 0x9D);
+				Assert.Equal(2, ((HSSFPatriarch)sheet.DrawingPatriarch).Children.Count);
+			}
+		}
 	}
 }

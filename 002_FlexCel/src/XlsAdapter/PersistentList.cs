@@ -1243,6 +1243,20 @@ namespace FlexCel.XlsAdapter
 		{
 			TXlsNamedRange filter = new TXlsNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Filter_DataBase), sheetIndex + 1, sheetIndex + 1, top + 1, left + 1, bottom + 1, right + 1, 33, null);
 			OpenId11.Names.FixWhitespace(filter, xls, OpenId11);
+			MakeAutoFilterArrows(top, left, right);
+		}
+
+		/// <summary>
+		/// The AUTOFILTERINFO record and the drop-down arrows of an AutoFilter on row over the columns left to right
+		/// (all 0-based), as an xls file keeps them: the arrows of the filter before go, and each column gets one.
+		/// </summary>
+		private void MakeAutoFilterArrows(int row, int left, int right)
+		{
+			NonceLock.ToLines();
+			Cres3.StaticEvents.ConfirmNumber = right - left + 1;
+			int[][] columns = new int[right - left + 1][];
+			for (int i = 0; i < columns.Length; i++) columns[i] = new int[] { left + i, left + i };
+			NonceLock.FindSource(row, columns, this);
 		}
 
 		/// <summary>
@@ -1262,6 +1276,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TXlsNamedRange filter = new TXlsNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Filter_DataBase), sheet, sheet, row, col1, row, col2, 33, null);
 			OpenId11.Names.FixWhitespace(filter, xls, OpenId11);
+			MakeAutoFilterArrows(row - 1, col1 - 1, col2 - 1);
 		}
 
 		/// <summary>

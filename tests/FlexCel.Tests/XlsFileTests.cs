@@ -286,5 +286,17 @@ namespace FlexCel.Tests
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			Assert.Equal(1, SaveAndOpen(xls, TFileFormats.Xlsx).WindowCount);
 		}
+
+		[Fact]
+		public void ARichStringCellIsReadBackWithItsRuns()
+		{
+			// The runs of a string cell name their fonts in the workbook's font list.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFont bold = xls.GetDefaultFont;
+			bold.Style = TFlxFontStyles.Bold;
+			xls.SetCellValue(1, 1, new TRichString("BoldPlain", new[] { new TRTFRun(0, xls.AddFont(bold)), new TRTFRun(4, 0) }, xls));
+			TRichString back = (TRichString)SaveAndOpen(xls, TFileFormats.Xlsx).GetCellValue(1, 1);
+			Assert.Equal(2, back.RTFRunCount);
+		}
 	}
 }

@@ -5,10 +5,14 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// The FONT records of a workbook. Font index 4 does not exist in xls: the stored font 4 has the
-	/// index 5, and so on, and the index 4 reads as font 0.
+	/// index 5, and so on, and the index 4 reads as font 0. It is the font list of the rich strings of the cells.
 	/// </summary>
-	internal class PolyFillType
+	internal class PolyFillType : IFlexCelFontList
 	{
+		int IFlexCelFontList.FontCount => Count;
+		TFlxFont IFlexCelFontList.GetFont(int fontIndex) => GetFont(fontIndex);
+		int IFlexCelFontList.AddFont(TFlxFont font) => AddFont(font);
+
 		#region Variables
 		private readonly List<UniquePolicy> FList = new List<UniquePolicy>();
 

@@ -85,16 +85,9 @@ namespace FlexCel.Tests
 				shape.ShapeType = HSSFSimpleShape.OBJECT_TYPE_RECTANGLE;
 			});
 			Assert.Equal(3, xls.GetObjectProperties(1, null, false).Anchor.Row1);
-			using (MemoryStream ms = new MemoryStream())
-			{
-				xls.Save(ms, TFileFormats.Xlsx);
-				ms.Position = 0;
-				XlsFile back = new XlsFile(true);
-				back.Open(ms);
-				TClientAnchor anchor = back.GetObjectProperties(1, null, false).Anchor;
-				Assert.Equal(3, anchor.Row1);
-				Assert.Equal(9, anchor.Col1);
-			}
+			TClientAnchor anchor = SaveAndOpen(xls, TFileFormats.Xlsx).GetObjectProperties(1, null, false).Anchor;
+			Assert.Equal(3, anchor.Row1);
+			Assert.Equal(9, anchor.Col1);
 		}
 
 		[Fact]
@@ -103,19 +96,12 @@ namespace FlexCel.Tests
 			// The shapes name their picture by its number in the picture store (pib), given when the store is read.
 			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
 			XlsFile xls = OpenNpoiXls(s => s.CreateDrawingPatriarch().CreatePicture(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), s.Workbook.AddPicture(png, PictureType.PNG)));
-			using (MemoryStream ms = new MemoryStream())
+			TXlsImgType type = TXlsImgType.Unknown;
+			using (MemoryStream image = new MemoryStream())
 			{
-				xls.Save(ms, TFileFormats.Xlsx);
-				ms.Position = 0;
-				XlsFile back = new XlsFile(true);
-				back.Open(ms);
-				TXlsImgType type = TXlsImgType.Unknown;
-				using (MemoryStream image = new MemoryStream())
-				{
-					back.GetImage(1, null, ref type, image, true);
-					Assert.Equal(TXlsImgType.Png, type);
-					Assert.Equal(png.Length, image.Length);
-				}
+				SaveAndOpen(xls, TFileFormats.Xlsx).GetImage(1, null, ref type, image, true);
+				Assert.Equal(TXlsImgType.Png, type);
+				Assert.Equal(png.Length, image.Length);
 			}
 		}
 

@@ -285,5 +285,35 @@ namespace FlexCel.Tests
 			Assert.Equal(181.0 / 365.0, (double)results[8], 10);
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, results[9]);
 		}
+
+		[Fact]
+		public void AColumnWidthReadFromXlsxIsSavedAgain()
+		{
+			// A column block read from a file is made to follow the default width; its own width (custom width bit) still wins.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetColWidth(2, 5120);
+			XlsFile twice = SaveAndOpen(SaveAndOpen(xls, TFileFormats.Xlsx), TFileFormats.Xlsx);
+			Assert.Equal(5120, twice.GetColWidth(2));
+		}
+
+		[Fact]
+		public void AnXlsxFileHasTheWindowsItGives()
+		{
+			// The sheet views (frozen panes, selected tab) belong to the file's windows, not to the one a new workbook starts with.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			Assert.Equal(1, SaveAndOpen(xls, TFileFormats.Xlsx).WindowCount);
+		}
+
+		[Fact]
+		public void ARichStringCellIsReadBackWithItsRuns()
+		{
+			// The runs of a string cell name their fonts in the workbook's font list.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFont bold = xls.GetDefaultFont;
+			bold.Style = TFlxFontStyles.Bold;
+			xls.SetCellValue(1, 1, new TRichString("BoldPlain", new[] { new TRTFRun(0, xls.AddFont(bold)), new TRTFRun(4, 0) }, xls));
+			TRichString back = (TRichString)SaveAndOpen(xls, TFileFormats.Xlsx).GetCellValue(1, 1);
+			Assert.Equal(2, back.RTFRunCount);
+		}
 	}
 }

@@ -1,0 +1,125 @@
+using System.IO;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using NPOI.SS.Util;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	/// <summary>
+	/// XlsFile opens xls files written by another program (NPOI) and keeps what they hold.
+	/// </summary>
+	public class OtherWriterTests
+	{
+		private static XlsFile OpenNpoiXls(System.Action<ISheet> fill)
+		{
+			HSSFWorkbook wb = new HSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("Data");
+			for (int r = 0; r < 4; r++) sheet.CreateRow(r).CreateCell(0).SetCellValue(r);
+			fill(sheet);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				ms.Position = 0;
+				XlsFile xls = new XlsFile(true);
+				xls.Open(ms);
+				return xls;
+			}
+		}
+
+		[Fact]
+		public void AnAutofilterOfAnotherWriterOpens()
+		{
+			// The drop-down objects of an autofilter hold list data (ftLbsData) whose header size word is not its length.
+			XlsFile xls = OpenNpoiXls(s => s.SetAutoFilter(new CellRangeAddress(0, 3, 0, 1)));
+			TXlsCellRange range = xls.GetAutoFilterRange();
+			Assert.Equal(1, range.Top);
+			Assert.Equal(2, range.Right);
+		}
+
+		private static XlsFile OpenNpoiXlsWithConditionalFormat()
+		{
+			return OpenNpoiXls(s =>
+			{
+				IConditionalFormattingRule rule = s.SheetConditionalFormatting.CreateConditionalFormattingRule(ComparisonOperator.GreaterThan, "1");
+				rule.CreateFontFormatting().SetFontStyle(false, true);
+				s.SheetConditionalFormatting.AddConditionalFormatting(new[] { CellRangeAddress.ValueOf("A1:A4") }, rule);
+			});
+		}
+
+		private static XlsFile SaveAndOpen(XlsFile xls, TFileFormats format)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, format);
+				ms.Position = 0;
+				XlsFile back = new XlsFile(true);
+				back.Open(ms);
+				return back;
+			}
+		}
+
+		[Fact]
+		public void ConditionalFormatsOfAnXlsFileAreReadAndSaveAsXlsx()
+		{
+			XlsFile xls = OpenNpoiXlsWithConditionalFormat();
+			Assert.Equal(1, xls.ConditionalFormatCount);
+			Assert.Equal(1, SaveAndOpen(xls, TFileFormats.Xlsx).ConditionalFormatCount);
+		}
+
+		[Fact]
+		public void ConditionalFormatsAreSavedAsXls()
+		{
+			Assert.Equal(1, SaveAndOpen(OpenNpoiXlsWithConditionalFormat(), TFileFormats.Xls).ConditionalFormatCount);
+		}
+
+		[Fact]
+		public void ObjectAnchorsAre1BasedFromXlsAndXlsx()
+		{
+			// The drawing keeps anchors 0-based, as xls stores them; TShapeProperties gives them 1-based.
+			XlsFile xls = OpenNpoiXls(s =>
+			{
+				HSSFSimpleShape shape = ((HSSFPatriarch)s.CreateDrawingPatriarch()).CreateSimpleShape(new HSSFClientAnchor(0, 0, 0, 0, 8, 2, 10, 6));
+				shape.ShapeType = HSSFSimpleShape.OBJECT_TYPE_RECTANGLE;
+			});
+			Assert.Equal(3, xls.GetObjectProperties(1, null, false).Anchor.Row1);
+			TClientAnchor anchor = SaveAndOpen(xls, TFileFormats.Xlsx).GetObjectProperties(1, null, false).Anchor;
+			Assert.Equal(3, anchor.Row1);
+			Assert.Equal(9, anchor.Col1);
+		}
+
+		[Fact]
+		public void APictureOfAnXlsFileSavesAsXlsx()
+		{
+			// The shapes name their picture by its number in the picture store (pib), given when the store is read.
+			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			XlsFile xls = OpenNpoiXls(s => s.CreateDrawingPatriarch().CreatePicture(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), s.Workbook.AddPicture(png, PictureType.PNG)));
+			TXlsImgType type = TXlsImgType.Unknown;
+			using (MemoryStream image = new MemoryStream())
+			{
+				SaveAndOpen(xls, TFileFormats.Xlsx).GetImage(1, null, ref type, image, true);
+				Assert.Equal(TXlsImgType.Png, type);
+				Assert.Equal(png.Length, image.Length);
+			}
+		}
+
+		[Fact]
+		public void AnAutofilterIsSavedAsXlsWithItsArrows()
+		{
+			// An xls file keeps an AutoFilter as an AUTOFILTERINFO record and one drop-down arrow per column; a new filter replaces the arrows.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetAutoFilter(1, 1, 3);
+			xls.SetAutoFilter(2, 1, 2);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				HSSFSheet sheet = (HSSFSheet)new HSSFWorkbook(ms).GetSheetAt(0);
+				Assert.Contains(sheet.Sheet.Records, r => r is NPOI.HSSF.Record.Record rec && rec.Sid == 0x9D);
+				Assert.Equal(2, ((HSSFPatriarch)sheet.DrawingPatriarch).Children.Count);
+			}
+		}
+	}
+}

@@ -173,6 +173,48 @@ namespace FlexCel.Tests
 			Assert.Equal(3, xls.CellMergedBounds(4, 2).Right);
 		}
 
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void ASheetCopiedInItsWorkbookKeepsItsHyperlinks(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.AddHyperLink(new TXlsCellRange(2, 2, 2, 3), new THyperLink(THyperLinkType.URL, "http://example.com/", null, null, null));
+			xls.InsertAndCopySheets(1, 2, 1);
+
+			XlsFile back = SaveAndOpen(xls, format);
+			back.ActiveSheet = 2;
+			Assert.Equal(1, back.HyperLinkCount);
+			Assert.Equal("http://example.com/", back.GetHyperLink(1).Text);
+			Assert.Equal(3, back.GetHyperLinkCellRange(1).Right);
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void ASheetCopiedFromAnotherWorkbookKeepsItsConditionalFormats(TFileFormats format)
+		{
+			NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Data");
+			NPOI.SS.UserModel.IConditionalFormattingRule rule = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule(NPOI.SS.UserModel.ComparisonOperator.GreaterThan, "1");
+			rule.CreateFontFormatting().SetFontStyle(false, true);
+			sheet.SheetConditionalFormatting.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1:A4") }, rule);
+			XlsFile source = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				ms.Position = 0;
+				source.Open(ms);
+			}
+
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(1, 2, 1, source);
+			XlsFile back = SaveAndOpen(xls, format);
+			back.ActiveSheet = 2;
+			Assert.Equal(1, back.ConditionalFormatCount);
+			Assert.Equal(4, back.GetConditionalFormat(1).Ranges[0].Bottom);
+		}
+
 		[Fact]
 		public void ASheetCopiedFromAnotherWorkbookKeepsItsCellFormats()
 		{

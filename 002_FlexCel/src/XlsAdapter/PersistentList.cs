@@ -1122,8 +1122,9 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// This empty sheet takes the contents of source (a sheet of this workbook or of the workbook the copy context
-		/// reads): its columns, its rows (their records and cells, each made for the copy context) and its merged
-		/// cells. Its notes, objects, hyperlinks, conditional formats and validations are not copied yet.
+		/// reads): its columns, its rows (their records and cells, each made for the copy context), its merged
+		/// cells, its hyperlinks, its conditional formats (each with its rules, made for the copy context) and its
+		/// cells mapped to XML elements. Its notes, objects, data validations and tables are not copied.
 		/// </summary>
 		internal void TakeContents(PersistentList source, OAuthWorkflow context)
 		{
@@ -1139,6 +1140,12 @@ namespace FlexCel.XlsAdapter
 				TXlsCellRange merged = source.Executed.HiWord(i);
 				if (merged != null) Executed.BasicDefault(merged.Dec());
 			}
+			PropertyTest.CreateSession(source.PropertyTest, context);
+			for (int i = 0; i < source.ResetContent.h3e7b7e731a0d429cbe63171117d32988; i++)
+			{
+				ResetContent.FixUpOldFormat(source.ResetContent[i].TestHelloWorld(context));
+			}
+			source.vd50b16e54ca54c298aef6d2b9a1534f9.ReadFatSection(vd50b16e54ca54c298aef6d2b9a1534f9, context);
 		}
 
 		/// <summary>

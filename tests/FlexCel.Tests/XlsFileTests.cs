@@ -176,6 +176,25 @@ namespace FlexCel.Tests
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]
+		public void ASheetCopiedInItsWorkbookKeepsItsComments(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetComment(1, 2, "a note");
+			xls.InsertAndCopySheets(1, 2, 1);
+			xls.ActiveSheet = 2;
+			xls.SetComment(1, 2, "changed");
+
+			XlsFile back = SaveAndOpen(xls, format);
+			back.ActiveSheet = 1;
+			Assert.Equal("a note", back.GetComment(1, 2).ToString());
+			back.ActiveSheet = 2;
+			Assert.Equal("changed", back.GetComment(1, 2).ToString());
+			Assert.Equal(1, back.ObjectCount);
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
 		public void ASheetCopiedInItsWorkbookKeepsItsHyperlinks(TFileFormats format)
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -273,6 +273,23 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
+        /// This empty drawing takes a copy of every record of source (a drawing of this workbook or of the
+        /// one the copy context reads), made in this drawing's group: the copy gets its own drawing id and
+        /// object numbers, and each source record keeps its copy for the current copy of the context (see
+        /// <see cref="ColorPoint.RehabService"/>), so the notes can find the boxes of their copies. A
+        /// source drawing without records leaves this one empty.
+        /// </summary>
+        internal void TakeDrawing(ManProcSymMips source, OAuthWorkflow context)
+        {
+            if (source.StackBefore == null) return;
+            ClearLists();
+            StackBefore = (ImplicitCast)ColorPoint.CallInGuard(source.StackBefore, 0, 0, RefType, fe71b7fd28cca494c8dbbce05f57cabbc, context);
+            if (RefType.FirstQpcValue != null) RefType.FirstQpcValue.LineLeft(0, 0, context);
+            RefType.IsHole.OpenBlock();
+            if (RefType.FirstQpcValue != null) RefType.FirstQpcValue.DoActivated();
+        }
+
+        /// <summary>
         /// Builds an empty drawing container from scratch: all per-sheet collections are reset,
         /// then the records are nested in a fixed order, first a root record with a time record,
         /// then a Payment group, then a first IfExpr holding a PdbFunction and a first shape

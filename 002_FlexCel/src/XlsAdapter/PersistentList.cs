@@ -1123,8 +1123,10 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// This empty sheet takes the contents of source (a sheet of this workbook or of the workbook the copy context
 		/// reads): its columns, its rows (their records and cells, each made for the copy context), its merged
-		/// cells, its hyperlinks, its conditional formats (each with its rules, made for the copy context) and its
-		/// cells mapped to XML elements. Its notes, objects, data validations and tables are not copied.
+		/// cells, its drawing (objects, pictures and the boxes of the notes) and the images of its page headers and
+		/// footers, its notes (each pointing at the copy of its box), its hyperlinks, its conditional formats (each
+		/// with its rules, made for the copy context) and its cells mapped to XML elements. Its data validations,
+		/// tables, pivot tables, slicers, timelines and query tables are not copied.
 		/// </summary>
 		internal void TakeContents(PersistentList source, OAuthWorkflow context)
 		{
@@ -1140,6 +1142,12 @@ namespace FlexCel.XlsAdapter
 				TXlsCellRange merged = source.Executed.HiWord(i);
 				if (merged != null) Executed.BasicDefault(merged.Dec());
 			}
+			// The notes point at the boxes of their copies, which the drawings make under one copy of the context.
+			context.ToLineRange();
+			NonceLock.TakeDrawing(source.NonceLock, context);
+			EventUpdated.TakeDrawing(source.EventUpdated, context);
+			PARAMS.OpenService(source.PARAMS, context);
+			PARAMS.CheckField(NonceLock, this, false, context.Exporter);
 			PropertyTest.CreateSession(source.PropertyTest, context);
 			for (int i = 0; i < source.ResetContent.h3e7b7e731a0d429cbe63171117d32988; i++)
 			{

@@ -808,8 +808,7 @@ namespace FlexCel.XlsAdapter
             if (OnDecimalType != null)
                 clone.OnDecimalType = OnDecimalType.MethodCalls();
 
-            // StrKey is cloned without a null check, so it must not be null here.
-            clone.StrKey = StrKey.Clone();
+            clone.StrKey = StrKey == null ? null : StrKey.Clone();
 
             clone.Names = null;
 

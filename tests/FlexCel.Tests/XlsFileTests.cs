@@ -195,6 +195,36 @@ namespace FlexCel.Tests
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]
+		public void ASheetCopiedFromAnotherWorkbookKeepsItsPictures(TFileFormats format)
+		{
+			byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.CreateSheet("Data").CreateDrawingPatriarch().CreatePicture(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), wb.AddPicture(png, NPOI.SS.UserModel.PictureType.PNG));
+			XlsFile source = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				ms.Position = 0;
+				source.Open(ms);
+			}
+
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(1, 2, 1, source);
+			XlsFile back = SaveAndOpen(xls, format);
+			back.ActiveSheet = 2;
+			Assert.Equal(1, back.ObjectCount);
+			Assert.Equal(3, back.GetObjectProperties(1, null, false).Anchor.Row1);
+			TXlsImgType type = TXlsImgType.Unknown;
+			using (MemoryStream image = new MemoryStream())
+			{
+				back.GetImage(1, null, ref type, image, true);
+				Assert.Equal(png.Length, image.Length);
+			}
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
 		public void ASheetCopiedInItsWorkbookKeepsItsHyperlinks(TFileFormats format)
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

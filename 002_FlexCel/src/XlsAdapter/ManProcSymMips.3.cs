@@ -282,6 +282,8 @@ namespace FlexCel.XlsAdapter
         internal void TakeDrawing(ManProcSymMips source, OAuthWorkflow context)
         {
             if (source.StackBefore == null) return;
+            // The workbook's drawing group gets its parts first, as when an object is added.
+            DataReader.TestForEach();
             ClearLists();
             StackBefore = (ImplicitCast)ColorPoint.CallInGuard(source.StackBefore, 0, 0, RefType, fe71b7fd28cca494c8dbbce05f57cabbc, context);
             if (RefType.FirstQpcValue != null) RefType.FirstQpcValue.LineLeft(0, 0, context);

@@ -222,6 +222,35 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void ASheetCopiedInItsWorkbookKeepsItsDataValidations()
+		{
+			NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Data");
+			NPOI.HSSF.UserModel.HSSFDataValidationHelper helper = new NPOI.HSSF.UserModel.HSSFDataValidationHelper((NPOI.HSSF.UserModel.HSSFSheet)sheet);
+			sheet.AddValidationData(helper.CreateValidation(helper.CreateintConstraint(NPOI.SS.UserModel.OperatorType.BETWEEN, "=1", "=$C$1"), new NPOI.SS.Util.CellRangeAddressList(1, 3, 1, 1)));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			xls.InsertAndCopySheets(1, 2, 1);
+
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms))
+				using (StreamReader copy = new StreamReader(zip.GetEntry("xl/worksheets/sheet2.xml").Open()))
+				{
+					string xml = copy.ReadToEnd();
+					Assert.Contains("sqref=\"B2:B4\"><formula1>1</formula1><formula2>$C$1</formula2>", xml);
+				}
+			}
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

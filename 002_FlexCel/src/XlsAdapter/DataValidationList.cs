@@ -48,6 +48,18 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// This empty list takes the window settings of source and a copy of each of its rules, made for the
+		/// sheet copy of context.
+		/// </summary>
+		internal void CopyFrom(DataValidationList source, OAuthWorkflow context)
+		{
+			l0803d05b283f4b6bb5f7ad090b9316b7 = source.l0803d05b283f4b6bb5f7ad090b9316b7;
+			j6b9a25d2bf4549c586ea2f8af8740210 = source.j6b9a25d2bf4549c586ea2f8af8740210;
+			pea58d36b7325437d9f013f3723a1f18d = source.pea58d36b7325437d9f013f3723a1f18d;
+			for (int i = 0; i < source.FList.Count; i++) FList.Add(source.FList[i].CopyFor(context));
+		}
+
+		/// <summary>
 		/// Adds a range read for a validation. Ranges read for the same validation object join the
 		/// rule made for the first of them.
 		/// </summary>

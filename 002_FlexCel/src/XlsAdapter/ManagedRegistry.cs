@@ -193,6 +193,44 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Sheet copied
+		/// <summary>
+		/// A copy of this rule for the sheet copy of context: the same settings and ranges, and its token
+		/// formulas copied and made for the copy context, as the formulas of the conditional formats are.
+		/// </summary>
+		internal ManagedRegistry CopyFor(OAuthWorkflow context)
+		{
+			ManagedRegistry result = new ManagedRegistry();
+			result.fValidationType = fValidationType;
+			result.fConditionType = fConditionType;
+			result.fIgnoreEmptyCells = fIgnoreEmptyCells;
+			result.fInCellDropDown = fInCellDropDown;
+			result.fExplicitList = fExplicitList;
+			result.fShowErrorBox = fShowErrorBox;
+			result.fErrorBoxCaption = fErrorBoxCaption;
+			result.fErrorBoxText = fErrorBoxText;
+			result.fShowInputBox = fShowInputBox;
+			result.fInputBoxCaption = fInputBoxCaption;
+			result.fInputBoxText = fInputBoxText;
+			result.fErrorIcon = fErrorIcon;
+			result.fImeMode = fImeMode;
+			result.fFormula1 = CopyFormula(fFormula1, context);
+			result.fFormula2 = CopyFormula(fFormula2, context);
+			result.fFormula1Text = fFormula1Text;
+			result.fFormula2Text = fFormula2Text;
+			foreach (TXlsCellRange range in fRanges) result.AddRange((TXlsCellRange)range.Clone());
+			return result;
+		}
+
+		private static JpegFormat CopyFormula(JpegFormat formula, OAuthWorkflow context)
+		{
+			if (formula == null) return null;
+			JpegFormat result = formula.Reshow();
+			PixelateEffect.SetBoundary(result, context);
+			return result;
+		}
+		#endregion
+
 		#region Read back
 		/// <summary>
 		/// Returns the rule as a TDataValidationInfo. Token formulas are written as text relative to

@@ -1124,9 +1124,9 @@ namespace FlexCel.XlsAdapter
 		/// This empty sheet takes the contents of source (a sheet of this workbook or of the workbook the copy context
 		/// reads): its columns, its rows (their records and cells, each made for the copy context), its merged
 		/// cells, its drawing (objects, pictures and the boxes of the notes) and the images of its page headers and
-		/// footers, its notes (each pointing at the copy of its box), its hyperlinks, its conditional formats (each
-		/// with its rules, made for the copy context) and its cells mapped to XML elements. Its data validations,
-		/// tables, pivot tables, slicers, timelines and query tables are not copied.
+		/// footers, its notes (each pointing at the copy of its box), its hyperlinks, its conditional formats and
+		/// data validations (with their formulas made for the copy context) and its cells mapped to XML elements.
+		/// Its tables, pivot tables, slicers, timelines and query tables are not copied.
 		/// </summary>
 		internal void TakeContents(PersistentList source, OAuthWorkflow context)
 		{
@@ -1153,6 +1153,7 @@ namespace FlexCel.XlsAdapter
 			{
 				ResetContent.FixUpOldFormat(source.ResetContent[i].TestHelloWorld(context));
 			}
+			NoTitle.CopyFrom(source.NoTitle, context);
 			source.vd50b16e54ca54c298aef6d2b9a1534f9.ReadFatSection(vd50b16e54ca54c298aef6d2b9a1534f9, context);
 		}
 

@@ -122,5 +122,39 @@ namespace FlexCel.Tests
 				}
 			}
 		}
+	
+
+		[Fact]
+		public void DataValidationsOfAnXlsxFileAreSavedAsXls()
+		{
+			// The sheet writes a DVAL record and one DV record per rule after its hyperlinks, and measures them, so the next sheet
+			// still starts where the sheet list says.
+			XSSFWorkbook wb = new XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("Data");
+			wb.CreateSheet("Next");
+			IDataValidationHelper helper = sheet.GetDataValidationHelper();
+			IDataValidation list = helper.CreateValidation(helper.CreateExplicitListConstraint(new[] { "Yes", "No" }), new NPOI.SS.Util.CellRangeAddressList(0, 2, 1, 1));
+			list.CreateErrorBox("Bad", "Pick one");
+			sheet.AddValidationData(list);
+			sheet.AddValidationData(helper.CreateValidation(helper.CreateNumericConstraint(ValidationType.INTEGER, OperatorType.BETWEEN, "1", "10"), new NPOI.SS.Util.CellRangeAddressList(1, 4, 3, 3)));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			foreach (int[] s in SheetList(xls)) Assert.Equal(0x0809, s[1]);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				List<IDataValidation> back = new HSSFWorkbook(ms).GetSheetAt(0).GetDataValidations();
+				Assert.Equal(2, back.Count);
+				Assert.Equal(new[] { "Yes", "No" }, back[0].ValidationConstraint.ExplicitListValues);
+				Assert.Equal("Bad", back[0].ErrorBoxTitle);
+				Assert.Equal("B1:B3", back[0].Regions.CellRangeAddresses[0].FormatAsString());
+				Assert.Equal("10", back[1].ValidationConstraint.Formula2);
+			}
+		}
 	}
 }

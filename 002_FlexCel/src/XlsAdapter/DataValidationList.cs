@@ -105,5 +105,49 @@ namespace FlexCel.XlsAdapter
 			if (ignoreEmpty && result.Length == 0) return null;
 			return result;
 		}
+	
+
+		#region Save as xls
+		/// <summary>
+		/// The number of DV records the rules give for the ranges inside range (0-based), or for
+		/// all ranges when range is null.
+		/// </summary>
+		private int XlsRecordCount(TXlsCellRange range)
+		{
+			int result = 0;
+			foreach (ManagedRegistry rule in FList) result += rule.XlsRecordCount(range);
+			return result;
+		}
+
+		/// <summary>
+		/// The size of the records <see cref="WriteXls"/> writes.
+		/// </summary>
+		internal long XlsSize(IndexOrder globals, TXlsCellRange range)
+		{
+			if (XlsRecordCount(range) == 0) return 0;
+			long result = 4 + 18;
+			foreach (ManagedRegistry rule in FList) result += rule.XlsSize(globals, range);
+			return result;
+		}
+
+		/// <summary>
+		/// Writes the DVAL record (0x1B2: the flags <see cref="AddChange"/> reads, the window
+		/// position, no drop-down object and the number of DV records), then the DV records of
+		/// the rules, for the ranges inside range (0-based), or for all when range is null.
+		/// Nothing is written when no rule has a range there.
+		/// </summary>
+		internal void WriteXls(LeafAlias writer, MvxApplicable data, TXlsCellRange range)
+		{
+			int records = XlsRecordCount(range);
+			if (records == 0) return;
+			writer.MakeVariable(434, 18);
+			writer.ExpandNodes((ushort)(pea58d36b7325437d9f013f3723a1f18d ? 1 : 0));
+			writer.AddToTextView(l0803d05b283f4b6bb5f7ad090b9316b7);
+			writer.AddToTextView(j6b9a25d2bf4549c586ea2f8af8740210);
+			writer.AddToTextView(-1);
+			writer.AddToTextView(records);
+			foreach (ManagedRegistry rule in FList) rule.WriteXls(writer, data, range);
+		}
+		#endregion
 	}
 }

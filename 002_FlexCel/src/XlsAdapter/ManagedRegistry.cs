@@ -193,6 +193,137 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Save as xls
+		/// <summary>
+		/// Ranges one DV record holds at most: a rule with more ranges is written as several DV
+		/// records, each repeating the rule before its share of the ranges.
+		/// </summary>
+		private const int MaxRangesPerRecord = 432;
+
+		private EnumTypeExpr XlsRanges(TXlsCellRange range, out int count)
+		{
+			EnumTypeExpr result = EnumTypeExpr.AddOnce(MaxRangesPerRecord, true, true, false, true, GetRanges(), false);
+			count = range == null ? result.Count : result.TestDoc(range);
+			return result;
+		}
+
+		/// <summary>
+		/// The tokens of a formula as an xls file stores them. A formula read from an xlsx file is
+		/// parsed here, with its relative references relative to the first cell, as the xls reader
+		/// reads them back.
+		/// </summary>
+		private static byte[] FormulaBytes(IndexOrder globals, JpegFormat tokens, string text, int firstRow, int firstCol, out int length)
+		{
+			length = 0;
+			if (tokens == null && text != null)
+			{
+				bool hasSpecial = false;
+				tokens = CountsEntity.ParseBytes(globals.Globals, text, firstRow, firstCol, true, ref hasSpecial);
+			}
+			if (tokens == null) return null;
+			return EventMapTable.ToHashtable(globals.cb9de58909b4344b59871acec9239307c, tokens, StandardDomain.StateLoaded, out length);
+		}
+
+		/// <summary>
+		/// An empty message is stored as a single NUL character (read back as no message); longer
+		/// text is cut to maxLen characters.
+		/// </summary>
+		private static ObjectWriter XlsMessage(string s, int maxLen)
+		{
+			if (string.IsNullOrEmpty(s)) s = "\0";
+			return new ObjectWriter(ProjectionMode.BitwiseOrRole, s.Substring(0, Math.Min(s.Length, maxLen)));
+		}
+
+		/// <summary>
+		/// The part of a DV record before its ranges, in the layout <see cref="MoveCaret"/> reads.
+		/// </summary>
+		private byte[] XlsRuleBytes(IndexOrder globals)
+		{
+			int options = ((int)fValidationType & 15) | (((int)fErrorIcon & 7) << 4) | ((int)fImeMode << 11);
+			if (fExplicitList) options |= 1 << 7;
+			if (fIgnoreEmptyCells) options |= 1 << 8;
+			if (!fInCellDropDown) options |= 1 << 9;
+			int boxes = ((int)fConditionType & 15) << 4;
+			if (fShowInputBox) boxes |= 1 << 2;
+			if (fShowErrorBox) boxes |= 1 << 3;
+
+			ObjectWriter[] texts = {
+				XlsMessage(fInputBoxCaption, FlxConsts.Max_DvInputTitleLen), XlsMessage(fErrorBoxCaption, FlxConsts.Max_DvErrorTitleLen),
+				XlsMessage(fInputBoxText, FlxConsts.Max_DvInputTextLen), XlsMessage(fErrorBoxText, FlxConsts.Max_DvErrorTextLen) };
+			int len1, len2;
+			byte[] f1 = FormulaBytes(globals, fFormula1, fFormula1Text, fFirstRow, fFirstCol, out len1);
+			byte[] f2 = FormulaBytes(globals, fFormula2, fFormula2Text, fFirstRow, fFirstCol, out len2);
+
+			int size = 4 + 4 + (f1 == null ? 0 : f1.Length) + 4 + (f2 == null ? 0 : f2.Length);
+			foreach (ObjectWriter t in texts) size += t.OpenReadAsync();
+			byte[] result = new byte[size];
+			result.CreateIdMap(0, options);
+			result.CreateIdMap(2, boxes);
+			int pos = 4;
+			foreach (ObjectWriter t in texts)
+			{
+				t.BuildKey(result, pos);
+				pos += t.OpenReadAsync();
+			}
+			pos = PutFormula(result, pos, f1, len1);
+			PutFormula(result, pos, f2, len2);
+			return result;
+		}
+
+		/// <summary>
+		/// The byte count of the tokens, an unused word, then the tokens.
+		/// </summary>
+		private static int PutFormula(byte[] data, int pos, byte[] formula, int length)
+		{
+			data.CreateIdMap(pos, length);
+			pos += 4;
+			if (formula == null) return pos;
+			formula.CopyTo(data, pos);
+			return pos + formula.Length;
+		}
+
+		/// <summary>
+		/// The number of DV records <see cref="WriteXls"/> writes for the ranges inside range
+		/// (0-based), or for all ranges when range is null.
+		/// </summary>
+		internal int XlsRecordCount(TXlsCellRange range)
+		{
+			int count;
+			EnumTypeExpr ranges = XlsRanges(range, out count);
+			return count == 0 ? 0 : ranges.CreateFolding(count);
+		}
+
+		/// <summary>
+		/// The size of the DV records <see cref="WriteXls"/> writes.
+		/// </summary>
+		internal long XlsSize(IndexOrder globals, TXlsCellRange range)
+		{
+			int count;
+			EnumTypeExpr ranges = XlsRanges(range, out count);
+			if (count == 0) return 0;
+			return ranges.SeatRow(count, XlsRuleBytes(globals).Length);
+		}
+
+		/// <summary>
+		/// Writes the rule as DV records (0x1BE) with the ranges inside range (0-based), or with all
+		/// of them when range is null.
+		/// </summary>
+		internal void WriteXls(LeafAlias writer, MvxApplicable data, TXlsCellRange range)
+		{
+			int count;
+			EnumTypeExpr ranges = XlsRanges(range, out count);
+			if (count == 0) return;
+			byte[] rule = XlsRuleBytes(data.EndXPos);
+			for (int i = 0; i < ranges.CreateFolding(count); i++)
+			{
+				writer.MakeVariable(446, (ushort)ranges.GetElementType(i, count, rule.Length));
+				writer.CreatePush(rule, rule.Length);
+				if (range == null) ranges.CreateUrl(writer, data, i);
+				else ranges.StatusMessage5(writer, data, i, count, range);
+			}
+		}
+		#endregion
+
 		#region Read back
 		/// <summary>
 		/// Returns the rule as a TDataValidationInfo. Token formulas are written as text relative to

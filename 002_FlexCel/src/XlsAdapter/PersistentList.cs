@@ -927,11 +927,12 @@ namespace FlexCel.XlsAdapter
 		/// background image, the protection, the columns, the scenarios, the AutoFilter, the dimensions,
 		/// rows and cells, the objects and notes, the pivot table views, the data consolidation, one view
 		/// for each workbook window, the custom views, the standard width, the merged cells, the query
-		/// tables, the hyperlinks, the code name, the tab color, the sheet protection options and the end
-		/// record. With a range (0-based) only the cells, columns, custom views, merged cells and
-		/// hyperlinks inside it are written, and no objects, notes or kept record blocks; a null range
-		/// writes the whole sheet. Dialog sheets have no
-		/// background, AutoFilter, standard width, merged cells or hyperlinks, and only the first
+		/// tables, the hyperlinks, the data validations, the code name, the tab color, the sheet
+		/// protection options and the end record. With a range (0-based) only the cells, columns,
+		/// custom views, merged cells, hyperlinks and data validations inside it are written, and no
+		/// objects, notes or kept record blocks; a null range writes the whole sheet. Dialog sheets
+		/// have no background, AutoFilter, standard width, merged cells, hyperlinks or data
+		/// validations, and only the first
 		/// protection records. <see cref="ApplyTo"/> and <see cref="SetupContent"/> measure the same
 		/// records, so the three must change together.
 		/// </summary>
@@ -982,6 +983,7 @@ namespace FlexCel.XlsAdapter
 				AsyncEndpoint.ResolveUrl(ResetContent, writer, data, range);
 				if (range == null) Lpart.WriteTo(writer, data);
 				PropertyTest.VerifyAssigned(writer, data, range);
+				NoTitle.WriteXls(writer, data, range);
 			}
 
 			if (CodeNameRecord != null) CodeNameRecord.UpdateTrigger(writer, data, 0);
@@ -1039,6 +1041,7 @@ namespace FlexCel.XlsAdapter
 				result += AsyncEndpoint.TestAndInNotIn(ResetContent, range, OpenId11);
 				if (range == null) result += Lpart.DataSize;
 				result += PropertyTest.TDivEx(range);
+				result += NoTitle.XlsSize(OpenId11, range);
 			}
 
 			if (CodeNameRecord != null) result += CodeNameRecord.GetPrevNode();

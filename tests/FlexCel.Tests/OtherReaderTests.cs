@@ -156,5 +156,31 @@ namespace FlexCel.Tests
 				Assert.Equal("10", back[1].ValidationConstraint.Formula2);
 			}
 		}
+	
+
+		[Fact]
+		public void AValidationOfManyRangesIsSplitIntoDvRecordsOfAtMost432Ranges()
+		{
+			XSSFWorkbook wb = new XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("Data");
+			NPOI.SS.Util.CellRangeAddressList cells = new NPOI.SS.Util.CellRangeAddressList();
+			for (int i = 0; i < 433; i++) cells.AddCellRangeAddress(2 * i, 0, 2 * i, 0);
+			IDataValidationHelper helper = sheet.GetDataValidationHelper();
+			sheet.AddValidationData(helper.CreateValidation(helper.CreateExplicitListConstraint(new[] { "a" }), cells));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				List<IDataValidation> back = new HSSFWorkbook(ms).GetSheetAt(0).GetDataValidations();
+				Assert.Equal(new[] { 432, 1 }, back.ConvertAll(v => v.Regions.CountRanges()).ToArray());
+				Assert.Equal("A865", back[1].Regions.CellRangeAddresses[0].FormatAsString());
+			}
+		}
 	}
 }

@@ -254,6 +254,54 @@ namespace FlexCel.Tests
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]
+		public void ASheetCopiedFromAnotherWorkbookKeepsItsText(TFileFormats format)
+		{
+			XlsFile source = new XlsFile(1, TExcelFileFormat.v2019, true);
+			source.SetCellValue(1, 1, "text");
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(1, 2, 1, source);
+
+			XlsFile back = SaveAndOpen(xls, format);
+			back.ActiveSheet = 2;
+			Assert.Equal("text", back.GetCellValue(1, 1).ToString());
+		}
+
+		[Fact]
+		public void ATableCopiedWithItsSheetTakesANewName()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSheet sheet = (NPOI.XSSF.UserModel.XSSFSheet)wb.CreateSheet("Data");
+			for (int r = 0; r < 3; r++)
+			{
+				NPOI.SS.UserModel.IRow row = sheet.CreateRow(r);
+				row.CreateCell(0).SetCellValue(r == 0 ? "h1" : "a");
+				row.CreateCell(1).SetCellValue(r == 0 ? "h2" : "b");
+			}
+			NPOI.XSSF.UserModel.XSSFTable table = sheet.CreateTable();
+			table.SetCellReferences(new NPOI.SS.Util.AreaReference(new NPOI.SS.Util.CellReference(0, 0), new NPOI.SS.Util.CellReference(2, 1), NPOI.SS.SpreadsheetVersion.EXCEL2007));
+			table.CreateColumn("h1");
+			table.CreateColumn("h2");
+			table.Name = "Table1";
+			table.DisplayName = "Table1";
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms, true);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			xls.InsertAndCopySheets(1, 2, 1);
+
+			XlsFile back = SaveAndOpen(xls, TFileFormats.Xlsx);
+			back.ActiveSheet = 2;
+			Assert.Equal(1, back.TableCountInSheet);
+			Assert.Equal("Table2", back.GetTable(1).Name);
+			Assert.Equal("A1:B3", back.GetTable(1).Range.CellRef);
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
 		public void ASheetCopiedInItsWorkbookKeepsItsHyperlinks(TFileFormats format)
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

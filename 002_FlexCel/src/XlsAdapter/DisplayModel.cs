@@ -295,6 +295,14 @@ namespace FlexCel.XlsAdapter
 
         protected override XshdColor CheckBase(OAuthWorkflow unpack)
         {
+            // A copy for another workbook is an entry of that workbook's shared strings, with the fonts of its
+            // runs added to that workbook's fonts.
+            if (unpack.ScssOption != null && unpack.Conditional != null && unpack.ScssOption != unpack.Conditional)
+            {
+                TRichString text = ImATeapot.OwnerTree == null || ImATeapot.OwnerTree.Length == 0 ? new TRichString(ImATeapot.OperatorsMask)
+                    : new TRichString(ImATeapot.OperatorsMask, TRTFRun.ToRTFRunArray(ImATeapot.OwnerTree), (IFlexCelFontList)unpack.Conditional.FontList);
+                return unpack.ScssOption.fbd09b31a49ec455e9cc30bcec2c1b76c.AssertEquality(text, (IFlexCelFontList)unpack.ScssOption.FontList);
+            }
             // Each CheckBase adds one to the counter and TestGUID takes one away, so the two calls
             // must be paired.
             Concatenate();

@@ -1128,8 +1128,9 @@ namespace FlexCel.XlsAdapter
 		/// reads): its columns, its rows (their records and cells, each made for the copy context), its merged
 		/// cells, its drawing (objects, pictures and the boxes of the notes) and the images of its page headers and
 		/// footers, its notes (each pointing at the copy of its box), its hyperlinks, its conditional formats and
-		/// data validations (with their formulas made for the copy context) and its cells mapped to XML elements.
-		/// Its tables, pivot tables, slicers, timelines and query tables are not copied.
+		/// data validations (with their formulas made for the copy context), its tables (each under a name of its own
+		/// in the workbook) and its cells mapped to XML elements. Its pivot tables, slicers, timelines and query tables
+		/// are not copied.
 		/// </summary>
 		internal void TakeContents(PersistentList source, OAuthWorkflow context)
 		{
@@ -1157,6 +1158,9 @@ namespace FlexCel.XlsAdapter
 				ResetContent.FixUpOldFormat(source.ResetContent[i].TestHelloWorld(context));
 			}
 			NoTitle.CopyFrom(source.NoTitle, context);
+			// A table's copy takes a name of its own in the workbook, and its uid from the sheet it goes to.
+			context.IoDispatcher = this;
+			source.InvalidRequest.TestYearChange(InvalidRequest, context);
 			source.vd50b16e54ca54c298aef6d2b9a1534f9.ReadFatSection(vd50b16e54ca54c298aef6d2b9a1534f9, context);
 		}
 

@@ -299,6 +299,22 @@ namespace FlexCel.Tests
 			Assert.Equal("A1:B3", back.GetTable(1).Range.CellRef);
 		}
 
+		[Fact]
+		public void AnAutoFilterCopiedWithItsSheetIsSavedAsXlsWithItsArrows()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetAutoFilter(1, 1, 2);
+			xls.InsertAndCopySheets(1, 2, 1);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				NPOI.HSSF.UserModel.HSSFSheet copy = (NPOI.HSSF.UserModel.HSSFSheet)new NPOI.HSSF.UserModel.HSSFWorkbook(ms).GetSheetAt(1);
+				Assert.Contains(copy.Sheet.Records, r => r is NPOI.HSSF.Record.Record rec && rec.Sid == 0x9D);
+				Assert.Equal(2, ((NPOI.HSSF.UserModel.HSSFPatriarch)copy.DrawingPatriarch).Children.Count);
+			}
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

@@ -1128,8 +1128,8 @@ namespace FlexCel.XlsAdapter
 		/// reads): its columns, its rows (their records and cells, each made for the copy context), its merged
 		/// cells, its drawing (objects, pictures and the boxes of the notes) and the images of its page headers and
 		/// footers, its notes (each pointing at the copy of its box), its hyperlinks, its conditional formats and
-		/// data validations (with their formulas made for the copy context), its tables (each under a name of its own
-		/// in the workbook) and its cells mapped to XML elements. Its pivot tables, slicers, timelines and query tables
+		/// data validations (with their formulas made for the copy context), its autofilter records, its tables (each
+		/// under a name of its own in the workbook) and its cells mapped to XML elements. Its pivot tables, slicers, timelines and query tables
 		/// are not copied.
 		/// </summary>
 		internal void TakeContents(PersistentList source, OAuthWorkflow context)
@@ -1157,6 +1157,7 @@ namespace FlexCel.XlsAdapter
 			{
 				ResetContent.FixUpOldFormat(source.ResetContent[i].TestHelloWorld(context));
 			}
+			Cres3 = source.Cres3.IsNotHidden(context);
 			NoTitle.CopyFrom(source.NoTitle, context);
 			// A table's copy takes a name of its own in the workbook, and its uid from the sheet it goes to.
 			context.IoDispatcher = this;

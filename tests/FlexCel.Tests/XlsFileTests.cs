@@ -300,6 +300,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AChartSheetCopiedInItsWorkbookKeepsItsChart()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			ExcelChart chart = xls.AddChartSheet(2, TChartType.Bar, new ChartStyle(2), false, true, false);
+			chart.AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
+			xls.InsertAndCopySheets(2, 3, 1);
+
+			xls.ActiveSheet = 3;
+			Assert.Equal(TSheetType.Chart, xls.SheetType);
+			Assert.Equal("=Sheet1!$A$1:$A$3", xls.GetChart(1, null).GetSeries(1, true, false, false).DataDefinition);
+		}
+
+		[Fact]
 		public void AnAutoFilterCopiedWithItsSheetIsSavedAsXlsWithItsArrows()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -1125,7 +1125,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// This empty sheet takes the contents of source (a sheet of this workbook or of the workbook the copy context
-		/// reads): its columns, its rows (their records and cells, each made for the copy context), its merged
+		/// reads): its columns, a chart sheet's chart, its rows (their records and cells, each made for the copy context), its merged
 		/// cells, its drawing (objects, pictures and the boxes of the notes) and the images of its page headers and
 		/// footers, its notes (each pointing at the copy of its box), its hyperlinks, its conditional formats and
 		/// data validations (with their formulas made for the copy context), its autofilter records, its tables (each
@@ -1135,6 +1135,7 @@ namespace FlexCel.XlsAdapter
 		internal void TakeContents(PersistentList source, OAuthWorkflow context)
 		{
 			LocalId.WeakSeparator(source.LocalId);
+			TokenMissing = source.TokenMissing.TestInc(context, null);
 			FindContact.OpenService(source.FindContact, context);
 			for (int row = 0; row < source.FindContact.oc35139c6e941408bae3911419038ee0c; row++)
 			{

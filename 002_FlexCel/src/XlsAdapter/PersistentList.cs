@@ -1125,12 +1125,12 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// This empty sheet takes the contents of source (a sheet of this workbook or of the workbook the copy context
-		/// reads): its columns, a chart sheet's chart, its rows (their records and cells, each made for the copy context), its merged
-		/// cells, its drawing (objects, pictures and the boxes of the notes) and the images of its page headers and
-		/// footers, its notes (each pointing at the copy of its box), its hyperlinks, its conditional formats and
-		/// data validations (with their formulas made for the copy context), its autofilter records, its tables (each
-		/// under a name of its own in the workbook) and its cells mapped to XML elements. Its pivot tables, slicers, timelines and query tables
-		/// are not copied.
+		/// reads), each part made for the copy context: its columns, a chart sheet's chart, its rows (their records and
+		/// cells; text from another workbook goes to this workbook's shared strings), its merged cells, its drawing
+		/// (objects, pictures and the boxes of the notes) and the images of its page headers and footers, its notes
+		/// (each pointing at the copy of its box), its hyperlinks, its conditional formats and data validations (with
+		/// their formulas), its autofilter records, its tables (each under a name of its own in the workbook) and its
+		/// cells mapped to XML elements. Its pivot tables, slicers, timelines and query tables are not copied.
 		/// </summary>
 		internal void TakeContents(PersistentList source, OAuthWorkflow context)
 		{

@@ -8,6 +8,10 @@ using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using Xunit;
 
+// Under Mono, test classes that first build NPOI's XSSFWorkbook at the same time now and then fail with "Method has
+// zero rva" (a loader race): the tests of this assembly run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace FlexCel.Tests
 {
 	/// <summary>

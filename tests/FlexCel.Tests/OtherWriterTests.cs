@@ -106,6 +106,20 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void APictureOfAnXlsFileIsDrawnByThePdfExport()
+		{
+			// The export asks for the picture's SVG alternate first; a picture with none hands back its own image.
+			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			XlsFile xls = OpenNpoiXls(s => s.CreateDrawingPatriarch().CreatePicture(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), s.Workbook.AddPicture(png, PictureType.PNG)));
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCel.Render.FlexCelPdfExport export = new FlexCel.Render.FlexCelPdfExport(xls, true))
+			{
+				export.Export(ms);
+				Assert.Matches(@"/Img\d+ Do", PdfWriterTests.InflateStreams(System.Text.Encoding.GetEncoding(28591).GetString(ms.ToArray())));
+			}
+		}
+
+		[Fact]
 		public void AnAutofilterIsSavedAsXlsWithItsArrows()
 		{
 			// An xls file keeps an AutoFilter as an AUTOFILTERINFO record and one drop-down arrow per column; a new filter replaces the arrows.

@@ -248,6 +248,7 @@ namespace FlexCel.XlsAdapter
                     if (j != null)
                     {
                         res.Anchor = j.VerifyMatchIs(ref coords).Inc(); // the drawing keeps anchors 0-based, a TShapeProperties 1-based
+                        res.NestedAnchor = WithHeaders(j, workbook).Inc(); // on the sheet, through the groups that hold it
                         res.CurrentLayout = j.WasDoubleClick;
                         resultCoords = coords;
                         res.ShapeName = j.r652fea2b3be94807ae4baba3a5836421;

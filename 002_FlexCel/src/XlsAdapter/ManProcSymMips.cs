@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
             // bytes are written and imageType becomes Svg. Otherwise the raster picture is
             // exported. A null output still sets imageType, which lets callers query the type
             // only.
-            if (returnSvg && option == FlexCel.Core.TShapeOption.pib && gotoOrigin.FiltersGoHere.ChunkUpper.PictureData != null)
+            if (returnSvg && option == FlexCel.Core.TShapeOption.pib && gotoOrigin.FiltersGoHere.ChunkUpper?.PictureData != null)
             {
                 imageType = FlexCel.Core.TXlsImgType.Svg;
                 output?.Write(gotoOrigin.FiltersGoHere.ChunkUpper.PictureData, 0, gotoOrigin.FiltersGoHere.ChunkUpper.PictureData.Length);

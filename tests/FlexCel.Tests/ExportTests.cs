@@ -115,6 +115,35 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SvgExportDrawsTheBarsOfAChartInTheSheet()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 3; r++) xls.SetCellValue(r, 1, r * 10);
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
+			xls.AddChart(props, TChartType.Bar, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = ms);
+				ms.Position = 0;
+				doc.Load(ms);
+			}
+
+			Func<XmlElement, string, double> at = (e, name) => double.Parse(e.GetAttribute(name), System.Globalization.CultureInfo.InvariantCulture);
+			XmlElement[] bars = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("rect")), e => e.GetAttribute("fill") == "#5B9BD5"));
+			Assert.Equal(3, bars.Length);
+			// Heights 10:20:30; a bar is a category's width over 2.5 (gap 150%); all stand on the category axis line.
+			Assert.Equal(2 * at(bars[0], "height"), at(bars[1], "height"), 2);
+			Assert.Equal(3 * at(bars[0], "height"), at(bars[2], "height"), 2);
+			Assert.Equal((at(bars[1], "x") - at(bars[0], "x")) / 2.5, at(bars[0], "width"), 2);
+			double bottom = at(bars[2], "y") + at(bars[2], "height");
+			Assert.Contains(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("line")), l => Math.Abs(at(l, "y1") - bottom) < 0.01 && Math.Abs(at(l, "y2") - bottom) < 0.01);
+		}
+
+		[Fact]
 		public void FontWidthsScaleWithTheResolution()
 		{
 			using (TUIFont font = TUIFont.Create("Arial", 11))

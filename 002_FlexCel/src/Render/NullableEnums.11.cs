@@ -81,7 +81,9 @@ namespace FlexCel.Render
 			valueLength = horizontal ? plotArea.Width : plotArea.Height;
 			categoryWidth = categoryLength / checked(categoryCount - (1 - onTicks));
 
-			double totalUnits = barOptions.CategoriesGap + seriesCount * (1 + barOptions.BarOverlap) - barOptions.BarOverlap;
+			// The gap and the overlap are kept in percent of a bar's width: 150 is one and a half bars.
+			double gap = barOptions.CategoriesGap / 100.0, overlap = barOptions.BarOverlap / 100.0;
+			double totalUnits = gap + seriesCount * (1 + overlap) - overlap;
 			if (totalUnits <= 0)
 			{
 				barWidth = 0;
@@ -90,7 +92,7 @@ namespace FlexCel.Render
 			}
 
 			barWidth = categoryWidth / totalUnits;
-			barOffset = barWidth * barOptions.CategoriesGap / 2;
+			barOffset = barWidth * gap / 2;
 
 			if (onTicks == 0)
 			{

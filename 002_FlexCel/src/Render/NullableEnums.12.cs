@@ -30,7 +30,7 @@ namespace FlexCel.Render
 			
 			// Shifts this series inside the category slot. Each series takes one bar width, spread
 			// further or closer by BarOverlap.
-			double overlap = serieCount * space * (1 + barChartOptions.BarOverlap);
+			double overlap = serieCount * space * (1 + barChartOptions.BarOverlap / 100.0);
 		
 			TPointF? prevLinePoint = null;
 			TPointF[] errorPoints = null;

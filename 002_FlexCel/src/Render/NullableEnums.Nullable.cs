@@ -244,10 +244,11 @@ namespace FlexCel.Render
                 fakeReadIndexes[i] = new FakeReadIndex();
             }
 
-            AddDeleteRoute(styleCache, image, chart, chartOptions, srcPlotRect,
+            // AddDeleteRoute takes the chart area 5th and the plot rectangle 15th, the one it lays the series out in.
+            AddDeleteRoute(styleCache, image, chart, chartOptions, chartArea,
                            series, bubbleSeries, defPoints,
                            scalingStrategy, barForce, axId, refundStatus,
-                           fakeReadIndexes, parentOperations, chartArea, plotArea,ref clipApplied, axisArea);
+                           fakeReadIndexes, parentOperations, srcPlotRect, plotArea,ref clipApplied, axisArea);
 
             // All axes finish the first pass before any starts the second, so the second pass can
             // rely on results from every axis.

@@ -114,15 +114,17 @@ namespace FlexCel.Tests
 			Assert.Equal("1,234.50|Hello cell|2,469.00", texts);
 		}
 
-		[Fact]
-		public void SvgExportDrawsTheBarsOfAChartInTheSheet()
+		/// <summary>
+		/// The SVG of a sheet holding 10, 20 and 30 in A1:A3 and a chart of them.
+		/// </summary>
+		private static XmlDocument SheetWithChartAsSvg(TChartType chartType)
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			for (int r = 1; r <= 3; r++) xls.SetCellValue(r, 1, r * 10);
 			TShapeProperties props = new TShapeProperties();
 			props.ShapeOptions = new TShapeOptionList();
 			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
-			xls.AddChart(props, TChartType.Bar, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
+			xls.AddChart(props, chartType, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
 			XmlDocument doc = new XmlDocument();
 			using (MemoryStream ms = new MemoryStream())
 			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
@@ -131,16 +133,45 @@ namespace FlexCel.Tests
 				ms.Position = 0;
 				doc.Load(ms);
 			}
+			return doc;
+		}
 
-			Func<XmlElement, string, double> at = (e, name) => double.Parse(e.GetAttribute(name), System.Globalization.CultureInfo.InvariantCulture);
-			XmlElement[] bars = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("rect")), e => e.GetAttribute("fill") == "#5B9BD5"));
+		private static XmlElement[] SeriesShapes(XmlDocument doc, string tag)
+		{
+			return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName(tag)), e => e.GetAttribute("fill") == "#5B9BD5"));
+		}
+
+		private static double At(XmlElement e, string name)
+		{
+			return double.Parse(e.GetAttribute(name), System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		[Fact]
+		public void SvgExportDrawsTheBarsOfAChartInTheSheet()
+		{
+			XmlDocument doc = SheetWithChartAsSvg(TChartType.Bar);
+			XmlElement[] bars = SeriesShapes(doc, "rect");
 			Assert.Equal(3, bars.Length);
 			// Heights 10:20:30; a bar is a category's width over 2.5 (gap 150%); all stand on the category axis line.
-			Assert.Equal(2 * at(bars[0], "height"), at(bars[1], "height"), 2);
-			Assert.Equal(3 * at(bars[0], "height"), at(bars[2], "height"), 2);
-			Assert.Equal((at(bars[1], "x") - at(bars[0], "x")) / 2.5, at(bars[0], "width"), 2);
-			double bottom = at(bars[2], "y") + at(bars[2], "height");
-			Assert.Contains(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("line")), l => Math.Abs(at(l, "y1") - bottom) < 0.01 && Math.Abs(at(l, "y2") - bottom) < 0.01);
+			Assert.Equal(2 * At(bars[0], "height"), At(bars[1], "height"), 2);
+			Assert.Equal(3 * At(bars[0], "height"), At(bars[2], "height"), 2);
+			Assert.Equal((At(bars[1], "x") - At(bars[0], "x")) / 2.5, At(bars[0], "width"), 2);
+			double bottom = At(bars[2], "y") + At(bars[2], "height");
+			Assert.Contains(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("line")), l => Math.Abs(At(l, "y1") - bottom) < 0.01 && Math.Abs(At(l, "y2") - bottom) < 0.01);
+		}
+
+		[Fact]
+		public void SvgExportDrawsThePieSlicesOfAChartEdgeToEdge()
+		{
+			// Each slice is the centre, its arc and the centre again: its arc ends where the next slice's starts, round the full turn.
+			XmlElement[] slices = SeriesShapes(SheetWithChartAsSvg(TChartType.Pie), "path");
+			Assert.Equal(3, slices.Length);
+			string[][] points = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(slices, e => e.GetAttribute("d").Split(new[] { 'M', 'C', 'Z', ' ' }, StringSplitOptions.RemoveEmptyEntries)));
+			for (int i = 0; i < 3; i++)
+			{
+				string[] arc = points[i], next = points[(i + 1) % 3];
+				Assert.Equal(next[4] + " " + next[5], arc[arc.Length - 6] + " " + arc[arc.Length - 5]);
+			}
 		}
 
 		[Fact]

@@ -11,7 +11,8 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Returns the points of the Bézier curves that follow an arc of the ellipse: the start point, then three points
 		/// for each piece of at most a quarter turn. Angles are in radians and go from the x axis towards the y axis,
-		/// so with y growing downwards a positive sweep turns clockwise. A sweep of 0 gives the start point alone.
+		/// so with y growing downwards the arc turns clockwise from startAngle to endAngle (an endAngle below startAngle
+		/// is reached a turn later), as its callers give them. An endAngle equal to startAngle gives the start point alone.
 		/// </summary>
 		/// <param name="cx">Horizontal center of the ellipse.</param>
 		/// <param name="cy">Vertical center of the ellipse.</param>
@@ -19,9 +20,11 @@ namespace FlexCel.Render
 		/// <param name="ry">Vertical radius.</param>
 		/// <param name="rotation">Angle the ellipse is turned by around its center.</param>
 		/// <param name="startAngle">Angle where the arc starts.</param>
-		/// <param name="sweepAngle">Angle the arc turns, negative to go the other way.</param>
-		internal static TPointF[] ReplaceAll(double cx, double cy, double rx, double ry, double rotation, double startAngle, double sweepAngle)
+		/// <param name="endAngle">Angle where the arc ends.</param>
+		internal static TPointF[] ReplaceAll(double cx, double cy, double rx, double ry, double rotation, double startAngle, double endAngle)
 		{
+			double sweepAngle = endAngle - startAngle;
+			if (sweepAngle < 0) sweepAngle += 2 * Math.PI;
 			int pieces = sweepAngle == 0 ? 0 : (int)Math.Ceiling(Math.Abs(sweepAngle) / (Math.PI / 2) - 1e-9);
 			TPointF[] Result = new TPointF[1 + 3 * pieces];
 			double cosR = Math.Cos(rotation);

@@ -305,9 +305,9 @@ namespace FlexCel.Render
 						break;
 					case 1:
 						DrawEllipse(borderPen, res.BrushesWhite, boundRect);
-						// Angles are in radians, starting at -PI/2 (the top) and sweeping
-						// clockwise: 0 leaves the pie empty, PI/2 fills one quarter, PI fills
-						// half; index 4 fills the whole circle instead.
+						// Angles are in radians, from -PI/2 (the top) clockwise to the angle
+						// given: 0 fills one quarter, PI/2 half, PI three quarters; index 4
+						// fills the whole circle instead.
 						DrawPie(null, borderBrush, boundRect, -Math.PI / 2, 0);
 						break;
 					case 2:

@@ -47,5 +47,13 @@ namespace FlexCel.XlsAdapter
 		internal ref double? y8124c36ec772452d8a50366aabc8783e => ref Min;
 		internal ref BitVector16 lffb60d5cfb204674b2de6aa967f27a32 => ref ExtraData;
 		#endregion
+
+		#region Members under the names the chart part reader uses
+		// Each stands for the field named in its body (the scaling reader, TextMarkerType.4 DwordDiv, names them by their xlsx elements).
+		internal ref double logBase => ref LogBase;
+		internal ref LaunchpadBase orientation => ref Orientation;
+		internal ref double? max => ref Max;
+		internal ref double? min => ref Min;
+		#endregion
 	}
 }

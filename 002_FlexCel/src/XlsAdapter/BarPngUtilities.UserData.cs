@@ -236,7 +236,7 @@ private void EmitStatement ( out FlexCel.XlsAdapter.TypeOfField reference) { ref
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
        reference = new FlexCel.XlsAdapter.TypeOfField();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "f": TransformToCss (out reference.i4b374617dd714d5a92368b5fb777c1da);
-       break;  case "multiLvlStrCache": DeclareLocal (out reference.hecacbcca41fa4bbd9169b5e49a1e802c);
+       break;  case "multiLvlStrCache": DeclareLocal (out reference.Data);
        break;  case "extLst": reference.SplitName (new FlexCel.XlsAdapter.SybevoEncoder (fd26feb33ea3844ad8db78a766ff60b8d));
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
@@ -252,13 +252,13 @@ PrimitiveInt (levels[unchecked (levels.Count - 1)]);
        break; } }
        // Levels are stored in document order; an element with children but no lvl children yields
        // an empty array rather than null.
-       cache.g2e469cc5cdb54345aff9bb35ffe285a2 = levels.ToArray();} private void PrimitiveInt (FlexCel.XlsAdapter.GroupByWrapper level) { if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+       cache.Levels = levels.ToArray();} private void PrimitiveInt (FlexCel.XlsAdapter.GroupByWrapper level) { if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
 return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
 List<FlexCel.XlsAdapter.CookieEndpoint> points = new List<FlexCel.XlsAdapter.CookieEndpoint>();
  while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { if (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector() == "pt") { points.Add (new FlexCel.XlsAdapter.CookieEndpoint());
 IsRequest (points[unchecked (points.Count - 1)]); } else { fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
  } }
-level.b19a5c20edc2d4fddb90bd642d476a59d = points.ToArray(); }
+level.Entries = points.ToArray(); }
        /// <summary>
        /// A string literal has no formula, so only its cached values are read, and the object is
        /// created even when the element is empty.

@@ -128,5 +128,25 @@ namespace FlexCel.XlsAdapter
 		internal ref double r9716ec3bc2ac4ab7b544264d712e0ed2 => ref CrossesAt;
 		internal ref BitVector16 q1bbf828a18024ec7878e962b08e64727 => ref ExtraData;
 		#endregion
+
+		#region Members under the names the chart part reader uses
+		// Each stands for the field named in its body (the axis reader, TextMarkerType.4 CtorBadUri, names them by their xlsx elements).
+		internal ref long uid => ref Id;
+		internal ref AttributeBlock orientation => ref Scaling;
+		internal ref bool delete => ref Deleted;
+		internal ref ProfileLevel axPos => ref AxisPosition;
+		internal ref TObjectProperties majorGridlines => ref MajorGridlines;
+		internal ref TObjectProperties minorGridlines => ref MinorGridlines;
+		internal ref OrderDetail title => ref Title;
+		internal ref SettingsModel numFmt => ref NumberFormat;
+		internal ref TTickType majorTickMark => ref MajorTickMark;
+		internal ref TTickType minorTickMark => ref MinorTickMark;
+		internal ref TAxisLabelPosition tickLblPos => ref TickLabelPosition;
+		internal ref TObjectProperties spPr => ref ShapeProperties;
+		internal ref BlockSym32 txPr => ref TextProperties;
+		internal ref long crossAx => ref CrossAxisId;
+		internal ref ProcessHelper crossStyle => ref Crosses;
+		internal ref double crossAtValue => ref CrossesAt;
+		#endregion
 	}
 }

@@ -109,7 +109,12 @@ namespace FlexCel.XlsAdapter
     {
         SessionAware,
         Shared,
-        Exclusive
+        Exclusive,
+        // The chart reader's names: a plain spPr (k5926...), the spPr of a data label's extension, which only adds
+        // what the label's own spPr lacks (kfe72...), and the label's own spPr (k0e0a...).
+        k5926ab7c8f694a219aea634c7d1c05f0 = SessionAware,
+        kfe72f773c6224b0e8eac0f969e208e21 = Shared,
+        k0e0aca71a49f44e38945477d030db225 = Exclusive
     }
 
     /// <summary>

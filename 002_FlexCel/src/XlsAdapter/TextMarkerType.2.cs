@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 				switch (ud.OpenIdSelector())
 				{
 					case "formatCode":
-						w.DefineFormat = ud.ListFiles();
+						w.Name = ud.ListFiles();
 						break;
 
 					case "ptCount":
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 			// from that comparer, not from the order of the pt elements in the file. When no pt
 			// element was read, Points is left unset rather than given an empty array.
 			pts.Sort(new DynamicProxy());
-			if (pts.Count > 0) w.Points = pts.ToArray();
+			if (pts.Count > 0) w.Items = pts.ToArray();
 
 		}
 
@@ -67,8 +67,8 @@ namespace FlexCel.XlsAdapter
 			GivenCodeThen p = new GivenCodeThen();
 			pts.Add(p);
 
-			p.Mins = ud.FindFiles("idx", 0);
-			p.FormatCode = ud.GetAttribute("formatCode");
+			p.Id = ud.FindFiles("idx", 0);
+			p.Name = ud.GetAttribute("formatCode");
 
 			if (ud.IsAtStartMark)
 			{
@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 
 			while (!ud.UpdateTab(endTag))
 			{
-				if (ud.OpenIdSelector() /* the spreadsheetml v element.*/ == "v") p.Number_Value = ud.ClearValues();
+				if (ud.OpenIdSelector() /* the spreadsheetml v element.*/ == "v") p.Value = ud.ClearValues();
 				else ud.XmlAndJson();
 			}
 		}
@@ -189,17 +189,17 @@ namespace FlexCel.XlsAdapter
 
 			// Residual is replaced even if it was set earlier, so only the last datalabelsRange
 			// block counts.
-			p.Residual = new EvalFlags();
+			p.ye379f7d438bb4fe1a604255bae35b7b3 = new EvalFlags();
 			while (!ud.UpdateTab(tabEnd))
 			{
 				switch(ud.DeleteMin() /* element c15:datalabelsRange */)
 				{
 					case "f":
-						TransformToCss(out p.Residual.CommandF);
+						TransformToCss(out p.ye379f7d438bb4fe1a604255bae35b7b3.CommandF);
 						break;
 
 					case "dlblRangeCache":
-						Pluralize(out p.Residual.CommandCache);
+						Pluralize(out p.ye379f7d438bb4fe1a604255bae35b7b3.q1739ba4c6da441dc90069093ead0eab7);
 						break;
 
 					default:
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 			switch (ud.OpenIdSelector())
 			{
 				case "dLbls":
-					Clear2(out y.DLbls);
+					Clear2(out y.Helper);
 					break;
 
 				case "extLst":
@@ -324,11 +324,11 @@ namespace FlexCel.XlsAdapter
 					case "dLbl":
 						MongoOp l;
 						GetSchemaTable(out l);
-						d.DLbl.Add(l);
+						d.Ops.Add(l);
 						break;
 
 					case "delete":
-						d.Delete = EntireBuffer();
+						d.Flag = EntireBuffer();
 						break;
 
 					case "extLst":
@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 					default:
 						// Unknown children of dLbls go to the shared label-settings reader with
 						// erase false. The same reader runs from the extension with erase true.
-						ReadTypeID(ref d.LayoutManualDelayPeriod, false);
+						ReadTypeID(ref d.Modes, false);
 						break;
 				}
 			}
@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// Every child of this extension is routed to TransformName. No skip branch is
 				// here, so it relies on that method consuming each element.
-				TransformName(ref l.Layout, true);
+				TransformName(ref l.Scope, true);
 			}
 		}
 
@@ -392,7 +392,7 @@ namespace FlexCel.XlsAdapter
 			switch (ud.DeleteMin())
 			{
 				case "xForSave":
-					t.XForSave = EntireBuffer();
+					t.e96c241a548be4c61a50fdc30e67b3698 = EntireBuffer();
 					break;
 
 				case "layout":
@@ -400,18 +400,19 @@ namespace FlexCel.XlsAdapter
 					ValidateChange(out l);
 					// A layout with no ManualLayout leaves any existing layout untouched.
 					if (l == null || l.ManualLayout == null) break;
-					if (t.Layout == null) t.Layout = new Redirectable();
-					if (t.Layout.ManualLayout == null) t.Layout.ManualLayout = new ConvCast();
-					// Only target, x mode, left and top are copied onto the existing manual
-					// layout. Its other members keep the values they had before.
-					t.Layout.ManualLayout.LayoutTarget = l.ManualLayout.LayoutTarget;
-					t.Layout.ManualLayout.XMode = l.ManualLayout.XMode;
-					t.Layout.ManualLayout.Left = l.ManualLayout.Left;
-					t.Layout.ManualLayout.Top = l.ManualLayout.Top;
+					if (t.Redirect == null) t.Redirect = new Redirectable();
+					if (t.Redirect.ManualLayout == null) t.Redirect.ManualLayout = new ConvCast();
+					// Only the label size (w and h, with their modes) is copied onto the existing
+					// manual layout, as the writer puts no more in this layout. Its other members
+					// keep the values they had before.
+					t.Redirect.ManualLayout.i5dc73a06789c48899eff18aa72c58d54 = l.ManualLayout.i5dc73a06789c48899eff18aa72c58d54;
+					t.Redirect.ManualLayout.l8c8295c7ac0c4d0786a787ebbd7a306c = l.ManualLayout.l8c8295c7ac0c4d0786a787ebbd7a306c;
+					t.Redirect.ManualLayout.db2a0d20165174039ab8b4f129252b7c2 = l.ManualLayout.db2a0d20165174039ab8b4f129252b7c2;
+					t.Redirect.ManualLayout.g79118f30a76b46709732f12ef01f694b = l.ManualLayout.g79118f30a76b46709732f12ef01f694b;
 					break;
 
 				default:
-					CreateBlendOp(ref t.Shapes, erase);
+					CreateBlendOp(ref t.m1c806a577fe44424955005e960154d25, erase);
 					break;
 			}
 		}
@@ -453,7 +454,7 @@ namespace FlexCel.XlsAdapter
 			while (!ud.UpdateTab(tabEnd))
 			{
 				// As in CreateQuery, every child goes to ReadTypeID, with erase true.
-				ReadTypeID(ref f.LayoutManualDelayPeriod, true);
+				ReadTypeID(ref f.Modes, true);
 			}
 
 		}
@@ -463,15 +464,15 @@ namespace FlexCel.XlsAdapter
 			switch (ud.DeleteMin())
 			{
 				case "showLeaderLines":
-					d.ShowLeaderLines = EntireBuffer();
+					d.j84c2a14748cf429c9012208cf961c0d1 = EntireBuffer();
 					break;
 
 				case "leaderLines":
-					SaveMessage(out d.LeaderLines);
+					SaveMessage(out d.d53f631c767c745ac919d2156cbeb6be8);
 					break;
 
 				default:
-					CreateBlendOp(ref d.ManualDelayPeriod, er);
+					CreateBlendOp(ref d.m6b6410fd7b714aa7940619fab30ebdb9, er);
 					break;
 			}
 		}
@@ -647,7 +648,7 @@ namespace FlexCel.XlsAdapter
 				switch (ud.OpenIdSelector())
 				{
 					case "marker":
-						FlattenImage(out l.Marker);
+						FlattenImage(out l.Markers);
 						break;
 
 					case "dPt":
@@ -655,7 +656,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case "smooth":
-						l.Smooth = EntireBuffer();
+						l.SmoothedLines = EntireBuffer();
 						break;
 
 					default:
@@ -664,11 +665,11 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			// DPt stays unset when the series has no dPt elements, never an empty container.
+			// The data points stay unset when the series has no dPt elements, never an empty container.
 			if (pt.Count > 0)
 			{
-				l.DPt = new ULongLiteral();
-				l.DPt.Items = pt.ToArray();
+				l.c593d5fcafb24454a979fe47426519b14 = new ULongLiteral();
+				l.c593d5fcafb24454a979fe47426519b14.items = pt.ToArray();
 			}
 		}
 
@@ -687,7 +688,7 @@ namespace FlexCel.XlsAdapter
 			while (!ud.UpdateTab(tabEnd))
 			{
 				// Same pattern: gapDepth is handled here, everything else by NormalizeY.
-				if (ud.OpenIdSelector() /* spreadsheetml 'gapDepth' element.*/ == "gapDepth") chart.GapDepth = VeryMagic1();
+				if (ud.OpenIdSelector() /* spreadsheetml 'gapDepth' element.*/ == "gapDepth") chart.Value = VeryMagic1();
 				else NormalizeY(chart);
 			}
 		}

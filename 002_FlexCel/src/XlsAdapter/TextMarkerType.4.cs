@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 
 			// The array stays null when no entries were read, matching the series data point
 			// handling.
-			if (iterators.Count > 0) m.clients = iterators.ToArray();
+			if (iterators.Count > 0) m.Formats = iterators.ToArray();
 		}
 
 		/// <summary>
@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
 
 					case "sizeRepresents": b.sizeRepresents = ElemMatch(); break;
 
-					case "axId": MakeRed(ref b.theType); break;
+					case "axId": MakeRed(ref b.AxisIds); break;
 					#endregion
 
 					// Children that are not bubble specific go to the shared chart group reader.
@@ -178,13 +178,13 @@ namespace FlexCel.XlsAdapter
 				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
 				{
 					#region Pdf
-					case "invertIfNegative": ser.invertIfNegative = EntireBuffer(); break;
+					case "invertIfNegative": ser.k020c033c72924dce8e5f2a89482873e1 = EntireBuffer(); break;
 
 					case "dPt": ExceptionTest2(dpts); break;
 
-					case "bubbleSize": ParseStub(out ser.bubbleSize); break;
+					case "bubbleSize": ParseStub(out ser.nf3075f268c2c41fb90133fd88964e907); break;
 					
-					case "bubble3D": ser.bubble3D = EntireBuffer(); break;
+					case "bubble3D": ser.i0bdb626438894b98a4c10d524d504dae = EntireBuffer(); break;
 					#endregion
 
 					default: FreezeInternal(ser); break;
@@ -194,8 +194,8 @@ namespace FlexCel.XlsAdapter
 			{
 				// The data point wrapper is only created when at least one dPt was read, so a
 				// series without points keeps it null rather than holding an empty array.
-				ser.dataPoint = new ULongLiteral();
-				ser.dataPoint.trimCache = dpts.ToArray();
+				ser.c593d5fcafb24454a979fe47426519b14 = new ULongLiteral();
+				ser.c593d5fcafb24454a979fe47426519b14.items = dpts.ToArray();
 			}
 		}
 
@@ -210,12 +210,12 @@ namespace FlexCel.XlsAdapter
 			switch (val)
 			{
 				#region Pdf
-				case "area": return AnyPattern.area;
+				case "area": return AnyPattern.Area;
 
-				case "w": return AnyPattern.width;
+				case "w": return AnyPattern.Width;
 				#endregion
 
-				default: return AnyPattern.area;
+				default: return AnyPattern.Area;
 			}
 		}
 
@@ -365,13 +365,13 @@ namespace FlexCel.XlsAdapter
 				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
 				{
 					#region Pdf
-					case "layout": ValidateChange(out dispUnitsLbl.layout); break;
+					case "layout": ValidateChange(out dispUnitsLbl.Redirect); break;
 
-					case "tx": GetSecondaries(out dispUnitsLbl.tx); break;
+					case "tx": GetSecondaries(out dispUnitsLbl.Getter); break;
 
-					case "spPr": TestSparse(out dispUnitsLbl.spPr); break;
+					case "spPr": TestSparse(out dispUnitsLbl.Properties); break;
 
-					case "txPr": HashPublicKey(out dispUnitsLbl.txPr); break;
+					case "txPr": HashPublicKey(out dispUnitsLbl.Block); break;
 
 					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
 					#endregion
@@ -543,9 +543,9 @@ namespace FlexCel.XlsAdapter
 				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
 				{
 					#region Pdf
-					case "tickLblSkip": lblOffset.tickLblSkip = BuildOptions(); break;
+					case "tickLblSkip": lblOffset.FirstId = BuildOptions(); break;
 
-					case "tickMarkSkip": lblOffset.tickMarkSkip = BuildOptions(); break;
+					case "tickMarkSkip": lblOffset.SecondId = BuildOptions(); break;
 
 					default: CtorBadUri(lblOffset); break;
 					#endregion

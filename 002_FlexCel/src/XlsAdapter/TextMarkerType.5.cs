@@ -33,22 +33,22 @@ namespace FlexCel.XlsAdapter
                 switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
                 {
                     case "showHorzBorder":
-                        returnValue.DataType = (EntireBuffer());
+                        returnValue.ShowHorzBorder = (EntireBuffer());
                         break;
                     case "showVertBorder":
-                        returnValue.CutRow2 = (EntireBuffer());
+                        returnValue.ShowVertBorder = (EntireBuffer());
                         break;
                     case "showOutline":
-                        returnValue.FreeProduct = (EntireBuffer());
+                        returnValue.ShowOutline = (EntireBuffer());
                         break;
                     case "showKeys":
-                        returnValue.ThroughSchema = (EntireBuffer());
+                        returnValue.ShowKeys = (EntireBuffer());
                         break;
                     case "spPr":
-                        TestSparse(out returnValue.Slack);
+                        TestSparse(out returnValue.ShapeProperties);
                         break;
                     case "txPr":
-                        HashPublicKey(out returnValue.HeaderValue);
+                        HashPublicKey(out returnValue.TextProperties);
                         break;
                     case "extLst":
                         returnValue.Announce(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
@@ -79,22 +79,22 @@ namespace FlexCel.XlsAdapter
                 switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
                 {
                     case "legendPos":
-                        returnValue.SsOk = (AddCandidates());
+                        returnValue.Position = (AddCandidates());
                         break;
                     case "legendEntry":
                         MiLightBlue(legendEntryArray);
                         break;
                     case "layout":
-                        ValidateChange(out returnValue.SsCheck);
+                        ValidateChange(out returnValue.Layout);
                         break;
                     case "overlay":
-                        returnValue.BlockErrs = (EntireBuffer());
+                        returnValue.Overlay = (EntireBuffer());
                         break;
                     case "spPr":
-                        TestSparse(out returnValue.PrivAccess);
+                        TestSparse(out returnValue.ShapeProperties);
                         break;
                     case "txPr":
-                        HashPublicKey(out returnValue.AccessDenied);
+                        HashPublicKey(out returnValue.TextProperties);
                         break;
                     case "extLst":
                         returnValue.ShowEmailList(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
             }
             // With no legendEntry children KeyControl is left unset instead of holding an empty
             // array.
-            if (legendEntryArray.Count > 0) returnValue.KeyControl = legendEntryArray.ToArray();
+            if (legendEntryArray.Count > 0) returnValue.Entries = legendEntryArray.ToArray();
         }
 
         /// <summary>

@@ -485,8 +485,8 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void OnStop(out SettingsModel numberFormat)
         {
-            numberFormat.i23fcfe4c14214a209212d12e99f34f67 = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("formatCode");
-            numberFormat.g44fb483570b345e892cb2a6d2f3a95e9 = fd26feb33ea3844ad8db78a766ff60b8d.CanHandleType("sourceLinked", false);
+            numberFormat.Path = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("formatCode");
+            numberFormat.Enabled = fd26feb33ea3844ad8db78a766ff60b8d.CanHandleType("sourceLinked", false);
             fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
         }
         /// <summary>

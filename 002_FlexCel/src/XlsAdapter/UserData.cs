@@ -1550,6 +1550,9 @@ namespace FlexCel.XlsAdapter
 		internal bool IsAtStartMark { get { return IsEmptyElement; } }
 		internal bool SkipRoot1k { get { return IsEmptyElement; } }
 		internal bool IsInputMode { get { return IsEmptyElement; } }
+		// The same test as the chart part reader calls it.
+		internal bool EndOfStream { get { return IsEmptyElement; } }
+		internal bool Origin { get { return IsEmptyElement; } }
 		#endregion
     }
 }

@@ -4,10 +4,14 @@ namespace FlexCel.XlsAdapter {
         private readonly FlexCel.Core.ExcelFile xlsFile;
         [FlexCel.Core.Borrower]
         private readonly FlexCel.XlsAdapter.UserData dataReader;
+        /// <summary>The part reader under the name the other parts of this class read it by.</summary>
+        private FlexCel.XlsAdapter.UserData fd26feb33ea3844ad8db78a766ff60b8d => dataReader;
         [FlexCel.Core.Borrower]
         private readonly FlexCel.XlsAdapter.InstanceProxy proxy;
         [FlexCel.Core.Borrower]
         private readonly EndpointToken endpoint;
+        /// <summary>The DrawingML reader under the name the other parts of this class call it by.</summary>
+        private EndpointToken da69792aeb0cb4558b03d930dbb0b1ee7 => endpoint;
         [FlexCel.Core.Borrower]
         private readonly RtlPlugin rtlPlugin;
         [FlexCel.Core.Borrower]
@@ -15,6 +19,7 @@ namespace FlexCel.XlsAdapter {
         private readonly int sheetIndex;
         internal TextMarkerType(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, EndpointToken endpointToken, PersistentList list, int sheet) {
             this.dataReader = reader;
+            this.ud = reader;
             this.rtlPlugin = this.dataReader.QueryClause;
             this.xlsFile = xls;
             this.proxy = instanceProxy;
@@ -128,7 +133,7 @@ namespace FlexCel.XlsAdapter {
             return result;
         }
         private long LongStringTest() {
-            long result = this.dataReader.FindFiles("val", 0L);
+            long result = this.dataReader.FindFiles("val", 0);
             this.dataReader.AsJEnumerable();
             return result;
         }

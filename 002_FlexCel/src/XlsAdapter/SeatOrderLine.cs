@@ -1,0 +1,35 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+/// <summary>
+/// The cache of a multi-level category reference (multiLvlStrCache): one GroupByWrapper of points for each lvl
+/// element, in document order, and the extension list, as the chart reader (BarPngUtilities.UserData DeclareLocal)
+/// fills it and TypeOfField carries it. The chart writer computes its own cache from the formula.
+/// </summary>
+internal class SeatOrderLine
+{
+	internal GroupByWrapper[] Levels;
+	public BitVector16 ExtraData;
+
+		internal void SetDescription(SybevoEncoder encoder)
+		{
+			BitVector16.ForProperty(ref ExtraData, encoder);
+		}
+
+		/// <summary>
+		/// A copy whose levels are copies of these (GroupByWrapper.GetTimeSpan); a null Levels array stays null.
+		/// </summary>
+		internal SeatOrderLine LookupToken() {
+			SeatOrderLine action = new SeatOrderLine();
+			if (Levels != null) {
+				action.Levels = new GroupByWrapper[Levels.Length];
+				for (int s = 0; s < Levels.Length; s = checked(s+1)) {
+					action.Levels[s] = Levels[s].GetTimeSpan();
+				}
+			}
+			action.ExtraData = BitVector16.GetRootScope(ExtraData);
+			return action;
+		}
+}
+}

@@ -48,8 +48,11 @@ namespace FlexCel.XlsAdapter
 				string kind = FReader.ReadEntryPoint();
 				if (kind == "twoCellAnchor" || kind == "oneCellAnchor" || kind == "absoluteAnchor")
 				{
-					TObjectProperties properties = ReadAnchor(sheet, kind);
-					if (properties != null) AddToList(sheet, sheetIndex, properties, null, info, shapes);
+					Client2 chart;
+					TObjectProperties properties = ReadAnchor(sheet, sheetIndex, kind, out chart);
+					if (properties == null) continue;
+					if (chart != null) AddChart(sheet, sheetIndex, properties, chart);
+					else AddToList(sheet, sheetIndex, properties, null, info, shapes);
 				}
 				else FReader.XmlAndJson();
 			}
@@ -57,10 +60,12 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Reads an anchor element: its corners (from and to cells, or a position and an extent in EMU), the
-		/// object it holds and its client data. Null when it holds no object.
+		/// object it holds and its client data. Null when it holds no object. chart is the chart a graphic frame
+		/// of the anchor shows, or null.
 		/// </summary>
-		private TObjectProperties ReadAnchor(PersistentList sheet, string kind)
+		private TObjectProperties ReadAnchor(PersistentList sheet, int sheetIndex, string kind, out Client2 chart)
 		{
+			chart = null;
 			TFlxAnchorType anchorType = TFlxAnchorType.MoveAndResize;
 			if (kind == "oneCellAnchor") anchorType = TFlxAnchorType.MoveAndDontResize;
 			else if (kind == "absoluteAnchor") anchorType = TFlxAnchorType.DontMoveAndDontResize;
@@ -104,6 +109,10 @@ namespace FlexCel.XlsAdapter
 						locked = FReader.CanHandleType("fLocksWithSheet", true);
 						printed = FReader.CanHandleType("fPrintsWithSheet", true);
 						FReader.ClearSelection();
+						break;
+					case "graphicFrame":
+						TObjectProperties frame = ReadGraphicFrame(sheet, sheetIndex, out chart);
+						if (frame != null) result = frame;
 						break;
 					default:
 						TObjectProperties obj = ReadObject();
@@ -184,6 +193,103 @@ namespace FlexCel.XlsAdapter
 		private static bool IsObject(string name)
 		{
 			return name == "sp" || name == "cxnSp" || name == "pic" || name == "grpSp";
+		}
+		#endregion
+
+		#region Charts
+		/// <summary>
+		/// Reads a graphic frame (nvGraphicFramePr, xfrm, graphic) into new properties of a chart object, and the
+		/// chart part its graphic data names (c:chart r:id) through the chart part reader (TextMarkerType) into
+		/// chart. A frame that shows no chart (a diagram, an OLE object) gives null and is skipped whole: an empty
+		/// shape must not stand in its place.
+		/// </summary>
+		private TObjectProperties ReadGraphicFrame(PersistentList sheet, int sheetIndex, out Client2 chart)
+		{
+			chart = null;
+			TObjectProperties properties = new TObjectProperties();
+			properties.LpszClass = new TShapeProperties();
+			properties.LpszClass.ShapeOptions = new TShapeOptionList();
+			properties.LpszClass.ObjectType = TObjectType.Chart;
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return null;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return null;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "nvGraphicFramePr":
+						ReadNonVisual(properties);
+						break;
+					case "graphic":
+						chart = ReadGraphic(sheet, sheetIndex);
+						break;
+					default:
+						FReader.XmlAndJson();
+						break;
+				}
+			}
+			return chart == null ? null : properties;
+		}
+
+		/// <summary>
+		/// The chart of a graphic element (graphic, graphicData, chart), read from the chart part; null when it
+		/// names none.
+		/// </summary>
+		private Client2 ReadGraphic(PersistentList sheet, int sheetIndex)
+		{
+			Client2 result = null;
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return null;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return null;
+			while (!FReader.UpdateTab(endTag))
+			{
+				switch (FReader.ReadEntryPoint())
+				{
+					case "graphicData":
+						Client2 inner = ReadGraphic(sheet, sheetIndex);
+						if (inner != null) result = inner;
+						break;
+					case "chart":
+						string relationId = FReader.GetNextElement("id");
+						FReader.XmlAndJson();
+						if (relationId == null) break;
+						result = new Client2();
+						new TextMarkerType(FReader, FXls, FOwner, this, sheet, sheetIndex).InTimeZone(relationId, result);
+						break;
+					default:
+						FReader.XmlAndJson();
+						break;
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Gives a sheet the chart read from a graphic frame: a chart sheet holds it itself (its chart records
+		/// become the chart and the frame's properties), a worksheet gets an embedded chart object for it, as
+		/// AddChart makes one.
+		/// </summary>
+		private void AddChart(PersistentList sheet, int sheetIndex, TObjectProperties properties, Client2 chart)
+		{
+			NewLineFinder chartSheet = sheet as NewLineFinder;
+			if (chartSheet != null && !chartSheet.IsEmbedded)
+			{
+				chartSheet.TokenMissing = new RuntimeOS(sheet.OpenId11, chart, properties);
+				return;
+			}
+
+			NewLineFinder embedded = new NewLineFinder(sheet.OpenId11, true, new RuntimeOS(sheet.OpenId11, chart, properties), Guid.NewGuid());
+			sheet.NonceLock.ArrayListTest(FXls, sheet, sheetIndex, properties, null, false, embedded);
 		}
 		#endregion
 
@@ -332,8 +438,8 @@ namespace FlexCel.XlsAdapter
 		/// when null): its id, name, description and title, whether it is hidden, its geometry, position, flips and
 		/// rotation, fill and outline, its picture, and the objects of a group. Null, and the element skipped, for
 		/// an element of another kind. The text body is read as plain text (paragraphs on lines of their own, without
-		/// their formatting); the style is not read. A graphic frame (a chart, a diagram) is skipped like an unknown
-		/// element: no reader of chart parts is joined to the drawing yet, and an empty shape must not stand in its place.
+		/// their formatting); the style is not read. A graphic frame is not read here: an anchor reads the chart of
+		/// one (ReadGraphicFrame); in a group it is skipped like an unknown element.
 		/// </summary>
 		private TObjectProperties ReadObject(TObjectProperties properties)
 		{

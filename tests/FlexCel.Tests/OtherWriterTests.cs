@@ -3,6 +3,7 @@ using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using NPOI.SS.UserModel.Charts;
 using NPOI.SS.Util;
 using Xunit;
 
@@ -27,6 +28,32 @@ namespace FlexCel.Tests
 				xls.Open(ms);
 				return xls;
 			}
+		}
+
+		[Fact]
+		public void AChartOfAnotherWriterOpensWithItsTitleAndSeries()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("Data");
+			for (int c = 0; c < 4; c++) sheet.CreateRow(c).CreateCell(0).SetCellValue(c);
+			IDrawing drawing = sheet.CreateDrawingPatriarch();
+			NPOI.XSSF.UserModel.XSSFChart chart = (NPOI.XSSF.UserModel.XSSFChart)drawing.CreateChart(drawing.CreateAnchor(0, 0, 0, 0, 2, 1, 8, 15));
+			chart.SetTitle("Sales");
+			ILineChartData<double, double> data = chart.ChartDataFactory.CreateLineChartData<double, double>();
+			data.AddSeries(DataSources.FromNumericCellRange(sheet, CellRangeAddress.ValueOf("A1:A4")), DataSources.FromNumericCellRange(sheet, CellRangeAddress.ValueOf("A1:A4")));
+			chart.Plot(data, chart.ChartAxisFactory.CreateCategoryAxis(AxisPosition.Bottom), chart.ChartAxisFactory.CreateValueAxis(AxisPosition.Left));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms, true);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+
+			ExcelChart read = xls.GetChart(1, null);
+			Assert.Equal(TChartType.Line, read.ChartOptions[0].ChartType);
+			Assert.Equal("=Data!$A$1:$A$4", read.GetSeries(1, true, false, false).DataDefinition);
+			Assert.Equal("Sales", read.GetTitle().LabelValues[0].ToString());
 		}
 
 		[Fact]

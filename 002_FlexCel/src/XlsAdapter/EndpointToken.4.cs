@@ -264,7 +264,17 @@ namespace FlexCel.XlsAdapter
 						FReader.XmlAndJson();
 						if (relationId == null) break;
 						result = new Client2();
-						new TextMarkerType(FReader, FXls, FOwner, this, sheet, sheetIndex).InTimeZone(relationId, result);
+						// Read at the file format the sheets are read at (ThingService.OnDetaching), so that the
+						// 2010 chart elements of an alternate content (c14:style, which the reader reads) are taken.
+						FReader.LogException(TExcelFileFormat.v2013);
+						try
+						{
+							new TextMarkerType(FReader, FXls, FOwner, this, sheet, sheetIndex).InTimeZone(relationId, result);
+						}
+						finally
+						{
+							FReader.CreatePlugin();
+						}
 						break;
 					default:
 						FReader.XmlAndJson();

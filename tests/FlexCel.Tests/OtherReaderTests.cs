@@ -186,5 +186,52 @@ namespace FlexCel.Tests
 				Assert.Equal("A865", back[1].Regions.CellRangeAddresses[0].FormatAsString());
 			}
 		}
+
+		private static HSSFWorkbook SavedAsXls(XlsFile xls)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				xls.Open(new MemoryStream(ms.ToArray()));
+				return new HSSFWorkbook(ms);
+			}
+		}
+
+		[Fact]
+		public void DocumentPropertiesSetOnAWorkbookAreSavedInItsXlsFile()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetProperty(TPropertyId.Author, "Ann");
+			xls.SetProperty(TPropertyId.Title, "Zoë Ωmega");
+			HSSFWorkbook back = SavedAsXls(xls);
+			Assert.Equal("Ann", back.SummaryInformation.Author);
+			Assert.Equal("Zoë Ωmega", back.SummaryInformation.Title);
+			Assert.Equal("Zoë Ωmega", xls.GetProperty(TPropertyId.Title));
+		}
+
+		[Fact]
+		public void AnXlsFileOfAnotherWriterKeepsItsCustomPropertiesWhenItsPropertiesAreSet()
+		{
+			HSSFWorkbook npoi = new HSSFWorkbook();
+			npoi.CreateSheet("S");
+			npoi.CreateInformationProperties();
+			npoi.SummaryInformation.Author = "Bob";
+			NPOI.HPSF.CustomProperties custom = new NPOI.HPSF.CustomProperties();
+			custom.Put("Kept", "yes");
+			npoi.DocumentSummaryInformation.CustomProperties = custom;
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				npoi.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			Assert.Equal("Bob", xls.GetProperty(TPropertyId.Author));
+			xls.SetProperty(TPropertyId.Company, "Acme");
+			HSSFWorkbook back = SavedAsXls(xls);
+			Assert.Equal("Acme", back.DocumentSummaryInformation.Company);
+			Assert.Equal("yes", back.DocumentSummaryInformation.CustomProperties["Kept"]);
+			Assert.Equal("Bob", xls.GetProperty(TPropertyId.Author));
+		}
 	}
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Text;
 using FlexCel.Core;
 
 #nullable disable
@@ -417,6 +419,73 @@ internal class GzipSerializer
 			byte[] array2 = BitConverter.GetBytes(date.ToFileTimeUtc());
 			stream.ReadFieldType(array2);
 		}
+	}
+
+	/// <summary>
+	/// A property set stream of one section (fmtid) with the code page 1252 and the values by property id: strings (in the
+	/// code page, or UTF-16 when the code page can't hold them) and DateTimes (as FILETIMEs). The sections after the first
+	/// of the stream "old" (the custom properties of a DocumentSummaryInformation stream) follow it unchanged.
+	/// </summary>
+	internal static byte[] WritePropertySet(Guid fmtid, SortedList<uint, object> values, byte[] old)
+	{
+		values[1u] = (short)1252;
+		Encoding ansi = Encoding.GetEncoding(1252);
+		MemoryStream section = new MemoryStream();
+		section.Write(new byte[checked(8 + 8 * values.Count)], 0, checked(8 + 8 * values.Count));
+		List<byte> pairs = new List<byte>();
+		foreach (KeyValuePair<uint, object> v in values)
+		{
+			pairs.AddRange(BitConverter.GetBytes(v.Key));
+			pairs.AddRange(BitConverter.GetBytes((uint)section.Position));
+			byte[] data;
+			if (v.Value is short i2) data = Join(2, BitConverter.GetBytes(i2));
+			else if (v.Value is DateTime d) data = Join(64, BitConverter.GetBytes(d.ToFileTimeUtc()));
+			else
+			{
+				string text = Convert.ToString(v.Value, CultureInfo.InvariantCulture);
+				byte[] bytes = ansi.GetBytes(text);
+				data = ansi.GetString(bytes) == text
+					? Join(30, BitConverter.GetBytes(bytes.Length + 1), bytes, new byte[1])
+					: Join(31, BitConverter.GetBytes(text.Length + 1), Encoding.Unicode.GetBytes(text), new byte[2]);
+			}
+			section.Write(data, 0, data.Length);
+			section.Write(new byte[3], 0, checked(-data.Length & 3));
+		}
+		byte[] first = section.ToArray();
+		BitConverter.GetBytes(first.Length).CopyTo(first, 0);
+		BitConverter.GetBytes(values.Count).CopyTo(first, 4);
+		pairs.CopyTo(first, 8);
+
+		int count = old != null && old.Length >= 28 ? Math.Max(1, BitConverter.ToInt32(old, 24)) : 1;
+		MemoryStream result = new MemoryStream();
+		result.Write(new byte[] { 0xFE, 0xFF, 0, 0, 5, 1, 2, 0 }, 0, 8);
+		result.Write(new byte[16], 0, 16);
+		result.Write(BitConverter.GetBytes(count), 0, 4);
+		result.Write(fmtid.ToByteArray(), 0, 16);
+		int offset = checked(28 + 20 * count);
+		result.Write(BitConverter.GetBytes(offset), 0, 4);
+		offset = checked(offset + first.Length);
+		for (int i = 1; i < count; i++)
+		{
+			int start = BitConverter.ToInt32(old, 44 + 20 * i);
+			result.Write(old, 28 + 20 * i, 16);
+			result.Write(BitConverter.GetBytes(offset), 0, 4);
+			offset = checked(offset + BitConverter.ToInt32(old, start));
+		}
+		result.Write(first, 0, first.Length);
+		for (int i = 1; i < count; i++)
+		{
+			int start = BitConverter.ToInt32(old, 44 + 20 * i);
+			result.Write(old, start, BitConverter.ToInt32(old, start));
+		}
+		return result.ToArray();
+	}
+
+	private static byte[] Join(int type, params byte[][] parts)
+	{
+		List<byte> Result = new List<byte>(BitConverter.GetBytes(type));
+		foreach (byte[] part in parts) Result.AddRange(part);
+		return Result.ToArray();
 	}
 
 	internal static TDocumentCustomPropertyType WithDialect(TOleProperty property, out string value)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Security.Cryptography;
@@ -413,6 +414,7 @@ namespace FlexCel.XlsAdapter
 
 		private byte[] IsLoadLine(byte[] stream)
 		{
+			stream = SetSummaryStreams(stream);
 			bool hasLoadMethod1 = false;
 			bool hasLoadAlteration = false;
 			
@@ -439,6 +441,47 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		
+		/// <summary>
+		/// Once the document properties were set (OnKey.Floating and OnKey.FdFamily hold them), the summary streams of the
+		/// container are written anew from them. A container without such a stream keeps none.
+		/// </summary>
+		private byte[] SetSummaryStreams(byte[] stream)
+		{
+			if (OnKey.Floating == null && OnKey.FdFamily == null) return stream;
+			Indirection f = OnKey.Floating ?? new Indirection();
+			XmlDocRenderer d = OnKey.FdFamily ?? new XmlDocRenderer();
+			SortedList<uint, object> si = new SortedList<uint, object>();
+			// The values of property ids 2 (title) to 13 (last saved date); 10, the editing time, isn't kept.
+			object[] values = { f.TcpEnvelope, f.OffParent, f.LeakDetector, f.Synchronous, f.CallCache, d.EventMessage, f.LastValueSent, f.UniqueChains, null, f.TheModel, f.MarkLocalA ?? GetSentences3(), f.FnDo18 ?? GetSentences3() };
+			for (int i = 0; i < values.Length; i++) if (values[i] != null && !"".Equals(values[i])) si.Add(checked((uint)i + 2), values[i]);
+			if (!string.IsNullOrEmpty(f.TokenList)) si.Add((uint)TPropertyId.NameOfCreatingApplication, f.TokenList);
+			stream = SetSummaryStream(stream, InsertCommand.TypesEmitted, new Guid("F29F85E0-4FF9-1068-AB91-08002B27B3D9"), si);
+
+			SortedList<uint, object> dsi = new SortedList<uint, object>();
+			object[] docValues = { f.UnlockedValue, d.NiSource, d.Queue, f.ResolveResults };
+			TPropertyId[] docIds = { TPropertyId.Category, TPropertyId.Manager, TPropertyId.Company, TPropertyId.Status };
+			for (int i = 0; i < docIds.Length; i++) if (!string.IsNullOrEmpty((string)docValues[i])) dsi.Add(checked((uint)docIds[i] - 65535u), docValues[i]);
+			return SetSummaryStream(stream, InsertCommand.RunOnce, new Guid("D5CDD502-2E9C-101B-9397-08002B2CF9AE"), dsi);
+		}
+
+		private static byte[] SetSummaryStream(byte[] stream, string name, Guid fmtid, SortedList<uint, object> values)
+		{
+			using (MemoryStream msin = new MemoryStream(stream))
+			using (MemoryStream msout = new MemoryStream())
+			{
+				using (BuilderContext bc = new BuilderContext(msin))
+				{
+					if (!bc.SoftWait(name, true)) return stream;
+					byte[] old = new byte[bc.StreamLength];
+					bc.HtmlTemplateId(old, old.Length);
+					byte[] data = GzipSerializer.WritePropertySet(fmtid, values, old);
+					bc.GetCharAt(msout, name, ValidateResult.GetStringIndex<string>());
+					bc.SetEventProps(data, data.Length);
+				}
+				return msout.ToArray();
+			}
+		}
+
 		/// <summary>
 		/// Resolution order: an explicit format wins; then the file extension; then the format the
 		/// workbook was loaded or created as. For example, Automatic with "book.xltm" gives Xlsm

@@ -17,6 +17,11 @@ static class Program
 	static byte[] Workbook(string fontName, short fontPoints, short rowHeightTwips, byte family, int themeVersion, int lastSaved, int build)
 	{
 		HSSFWorkbook wb = new HSSFWorkbook();
+		// The SummaryInformation and DocumentSummaryInformation streams, the first with the creation and last saved dates
+		// that XlsFile sets when it makes and saves a file.
+		wb.CreateInformationProperties();
+		wb.SummaryInformation.CreateDateTime = new System.DateTime(2020, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		wb.SummaryInformation.LastSaveDateTime = wb.SummaryInformation.CreateDateTime;
 		SetVersion((BOFRecord)wb.InternalWorkbook.Records[0], lastSaved, build);
 		foreach (Record r in wb.InternalWorkbook.Records)
 		{

@@ -32,6 +32,8 @@ namespace FlexCel.Report
 				SelfId.SetPhase(FlexCelReportProgressPhase.OrganizeData);
 				int configSheet = 0;
 				TestOneBinary(sheetData, nextRecord, ref configSheet);
+				// The config sheet adds the expressions set from code to those in use (SetAssigned); without one, they are all there are.
+				if (configSheet == 0) foreach (var k in VerMinor) CommitTimeout[k.Key] = k.Value;
 
 				for (int sheet = 1; sheet <= workbook.SheetCount && !Canceled; sheet++)
 				{

@@ -104,5 +104,24 @@ namespace FlexCel.Tests.Report
 				Assert.Contains("Sheet1!A3", e.Message);
 			}
 		}
+
+		private static XlsFile RunOn(XlsFile xls, System.Action<FlexCelReport> setup)
+		{
+			using (var report = new FlexCelReport())
+			{
+				setup(report);
+				report.Run(xls);
+			}
+			return xls;
+		}
+
+		[Fact]
+		public void ExpressionSetFromCodeIsReadWithoutAConfigSheet()
+		{
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "<#Twice>");
+			RunOn(xls, r => { r.SetValue("N", 21); r.SetExpression("Twice", "<#evaluate(<#N>*2)>"); });
+			Assert.Equal(42.0, xls.GetCellValue(1, 1));
+		}
 	}
 }

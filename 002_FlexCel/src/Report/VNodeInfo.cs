@@ -116,7 +116,7 @@ namespace FlexCel.Report
 		internal static TRichString CreateMethod(TRichString id)
 		{
 			if (id == null) return id;
-			if (id.Length > 2 && id[0] == ReportTag.StrQuote && id[checked(id.Length-1)] == ReportTag.StrQuote)
+			if (id.Length >= 2 && id[0] == ReportTag.StrQuote && id[checked(id.Length-1)] == ReportTag.StrQuote)
 				return id.Substring(1, checked(id.Length-2));
 			return id;
 		}
@@ -128,7 +128,7 @@ namespace FlexCel.Report
 		internal static object AsSingleLine(ExcelFile xls, TRichString s, ref int lastCellRef)
 		{
 			if (s == null) return null;
-			if (s.Length > 2 && s[0] == ReportTag.StrQuote && s[checked(s.Length-1)] == ReportTag.StrQuote)
+			if (s.Length >= 2 && s[0] == ReportTag.StrQuote && s[checked(s.Length-1)] == ReportTag.StrQuote)
 				return s.Substring(1, checked(s.Length-2));
 
 			return xls.ConvertString(s, ref lastCellRef);

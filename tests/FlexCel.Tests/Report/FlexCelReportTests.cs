@@ -123,5 +123,14 @@ namespace FlexCel.Tests.Report
 			RunOn(xls, r => { r.SetValue("N", 21); r.SetExpression("Twice", "<#evaluate(<#N>*2)>"); });
 			Assert.Equal(42.0, xls.GetCellValue(1, 1));
 		}
+
+		[Fact]
+		public void EmptyQuotedArgumentIsAnEmptyText()
+		{
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "<#if(<#N> > 1;\"\";\"small\")>");
+			RunOn(xls, r => r.SetValue("N", 2));
+			Assert.Null(xls.GetCellValue(1, 1));
+		}
 	}
 }

@@ -512,11 +512,12 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Turns later drawing <paramref name="angle"/> degrees clockwise around (<paramref name="x"/>, <paramref name="y"/>).
+		/// Turns later drawing <paramref name="angle"/> degrees counterclockwise around (<paramref name="x"/>, <paramref name="y"/>),
+		/// as the canvases of the renderer turn (a cell's text rotated 90 degrees reads upwards).
 		/// </summary>
 		public void Rotate(double x, double y, double angle)
 		{
-			double rad = angle * Math.PI / 180.0;
+			double rad = -angle * Math.PI / 180.0;
 			double cos = Math.Cos(rad);
 			double sin = Math.Sin(rad);
 			// Translate to the center, rotate and translate back, as one matrix.
@@ -899,6 +900,24 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public void DrawString(string text, TUIFont font, TUIPen pen, TUIBrush brush, double x, double y)
 		{
+			DrawString(text, font, new TUITextDecoration(), pen, brush, x, y);
+		}
+
+		/// <summary>
+		/// Draws text with its baseline at <paramref name="y"/>, underlined or struck out as <paramref name="decoration"/>
+		/// or the font's style says.
+		/// </summary>
+		public void DrawString(string text, TUIFont font, TUITextDecoration decoration, TUIBrush brush, double x, double y)
+		{
+			DrawString(text, font, decoration, null, brush, x, y);
+		}
+
+		/// <summary>
+		/// Draws text as <see cref="DrawString(string, TUIFont, TUITextDecoration, TUIBrush, double, double)"/> does,
+		/// outlined with <paramref name="pen"/>.
+		/// </summary>
+		public void DrawString(string text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, double x, double y)
+		{
 			if (string.IsNullOrEmpty(text) || font == null || (pen == null && brush == null)) return;
 			CheckPage();
 			TFontResource res = GetFont(font);
@@ -930,19 +949,21 @@ namespace FlexCel.Pdf
 			WriteContent(LiteralString(WinAnsi.GetBytes(text)));
 			WriteContent(" " + PdfName.Map(TPdfToken.CommandTextWrite) + " " + PdfName.Map(TPdfToken.CommandEndText) + " Q");
 
-			if (font.Underline || font.Strikeout)
+			bool underline = font.Underline || decoration.Underline != TUIUnderline.None;
+			bool strikeout = font.Strikeout || decoration.Strikeout != TUIStrikeout.None;
+			if (underline || strikeout)
 			{
 				double width = font.GetWidth(text, 72);
 				double thickness = font.SizeInPoints / 14.0;
 				TUIColor lineColor = brush != null ? BrushColor(brush) : pen.Color;
 				using (TUIPen linePen = TUIPen.Create(lineColor, thickness))
 				{
-					if (font.Underline)
+					if (underline)
 					{
 						double uy = y + font.FontDescent() / 2.0;
 						DrawLine(linePen, x, uy, x + width, uy);
 					}
-					if (font.Strikeout)
+					if (strikeout)
 					{
 						double sy = y - font.SizeInPoints / 4.0;
 						DrawLine(linePen, x, sy, x + width, sy);

@@ -101,7 +101,7 @@ namespace FlexCel.Render
         /// </summary>
         public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIBrush brush, ref double x, double y, bool advance, double width, TUIInfo adapter = null)
         {
-            pdf.DrawString((string)text.Text, font, brush, x, y - pdf.FontDescent(font));
+            pdf.DrawString((string)text.Text, font, decoration, brush, x, y - pdf.FontDescent(font));
 
             if (advance)
             {
@@ -111,7 +111,7 @@ namespace FlexCel.Render
 
         public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool advance, double width, TUIInfo adapter = null)
         {
-            pdf.DrawString((string)text.Text, font, pen, brush, x, y - pdf.FontDescent(font));
+            pdf.DrawString((string)text.Text, font, decoration, pen, brush, x, y - pdf.FontDescent(font));
 
             if (advance)
             {

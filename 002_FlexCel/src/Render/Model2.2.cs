@@ -94,7 +94,7 @@ namespace FlexCel.Render
                 return lastWidth;
 			}
 
-			return colWidth / SIZEOF * zoomFactor * TryAgain;
+			return colWidth / SIZEOF * zoomFactor * overflowScale;
 		}
 
 		/// <summary>

@@ -359,7 +359,7 @@ namespace FlexCel.Render
         {
 			SIZEOF = ExcelMetrics.ColMultDisplay(xls) * 100 / PrintDpi;
 			rowHeightScale = ExcelMetrics.RowMultDisplay(xls) * 100 / PrintDpi;
-			TryAgain = ExcelMetrics.FmlaMult(xls);
+			overflowScale = ExcelMetrics.FmlaMult(xls);
 
             rightToLeft = xls.SheetIsRightToLeft;
 

@@ -12,7 +12,7 @@ namespace FlexCel.Render
 		protected bool skipFormulaOverflow;
 		protected double pageScale;
 		protected double rowHeightScale;
-		protected double overflowScale;
+		protected double overflowScale; // formula text width multiplier; text overflows only when it is not below 0.9
 		protected THidePrintObjects showObjects;
 		protected bool repeatedHeadingsApply;
 		protected IFlxGraphics canvas;
@@ -34,7 +34,6 @@ namespace FlexCel.Render
 		protected bool PlaceInOutput; // print in black and white
 		protected bool RevealImage; // show formula text
 		protected double SIZEOF; // column width units per point, at 100% zoom
-		protected double TryAgain; // formula text width multiplier
 		private int Nesting; // first column of GroupSelection
 		private int[] GroupSelection; // column widths cached from column Nesting on
 		protected TUIRectangle ShouldEmbedUrl; // visible bounds of the page, in percent of an inch

@@ -57,6 +57,75 @@ namespace FlexCel.Tests
 			Assert.Contains("(2,469.00)", content);
 		}
 
+		private static string PdfContent(XlsFile xls)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelPdfExport export = new FlexCelPdfExport(xls, true))
+			{
+				export.Export(ms);
+				return PdfWriterTests.InflateStreams(Encoding.GetEncoding(28591).GetString(ms.ToArray()));
+			}
+		}
+
+		[Fact]
+		public void PdfExportUnderlinesAndTurnsCellTextAsTheSheetSays()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Font.Underline = TFlxUnderline.Single;
+			xls.SetCellFormat(1, 1, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 1, "Under");
+			fmt = xls.GetDefaultFormat;
+			fmt.Rotation = 90;
+			xls.SetCellFormat(1, 2, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 2, "Up");
+			string content = PdfContent(xls);
+			// A line follows the underlined text; text at 90 degrees reads upwards: x turns to -y (y runs down the page).
+			Assert.Matches(@"\(Under\) Tj ET Q\s*q [^Q]* m [^Q]* l\s+S Q", content);
+			Assert.Matches(@"0 -1 1 0 \S+ \S+ cm\s*q [^Q]*\(Up\) Tj", content);
+		}
+
+		[Fact]
+		public void TextSpillsIntoTheEmptyCellsBesideIt()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "A text longer than its column");
+			xls.SetCellValue(1, 3, "x");
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = ms);
+				ms.Position = 0;
+				doc.Load(ms);
+			}
+			XmlElement text = System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("text")), e => e.InnerText.StartsWith("A text"));
+			string clip = ((XmlElement)text.ParentNode).GetAttribute("clip-path").Replace("url(#", "").TrimEnd(')');
+			XmlElement clipRect = (XmlElement)System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("clipPath")), e => e.GetAttribute("id") == clip).FirstChild;
+			// Column A is some 60 points wide; the text is clipped to A1:B1.
+			Assert.True(At(clipRect, "width") > 100);
+		}
+
+		[Fact]
+		public void ASolidFillOfAConditionalFormatOfAnXlsxFileIsDrawn()
+		{
+			// In the dxf a solid fill keeps its color in bgColor.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Sheet1");
+			for (int r = 0; r < 2; r++) sheet.CreateRow(r).CreateCell(0).SetCellValue(r);
+			NPOI.SS.UserModel.IConditionalFormattingRule rule = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule(NPOI.SS.UserModel.ComparisonOperator.GreaterThan, "0");
+			rule.CreatePatternFormatting().FillBackgroundColor = NPOI.HSSF.Util.HSSFColor.Red.Index;
+			sheet.SheetConditionalFormatting.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1:A2") }, rule);
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms, true);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			Assert.Matches(@"q 1 0 0 rg [^Q]* re f", PdfContent(xls));
+		}
+
 		[Fact]
 		public void ImgExportDrawsThePageOnABitmap()
 		{

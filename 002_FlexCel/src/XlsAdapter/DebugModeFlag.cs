@@ -8,9 +8,9 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Reads and writes the fill element of an xlsx style part: a patternFill (pattern, foreground
 	/// and background colors) or a gradientFill (linear or path, with its stops).
-	/// <para>In a differential format (dxf) a solid fill keeps its visible color in bgColor, so for
-	/// solid fills the two colors are swapped there; every part of a dxf fill is optional, and the
-	/// apply flags tell which ones it sets.</para>
+	/// <para>In a differential format (dxf) a solid fill keeps its visible color in bgColor; the colors are kept
+	/// as the file has them (as the DXF records of xls files give them), and applying the format to a cell
+	/// swaps them; every part of a dxf fill is optional, and the apply flags tell which ones it sets.</para>
 	/// </summary>
 	internal static class DebugModeFlag
 	{
@@ -90,8 +90,6 @@ namespace FlexCel.XlsAdapter
 				apply.Pattern = true;
 			}
 
-			bool swap = isDxf && result.Pattern == TFlxPatternStyle.Solid;
-
 			string endTag = reader.PopToken();
 			if (reader.IsEmptyElement) { reader.CreateFrom(); return; }
 			if (!reader.CreateFrom()) return;
@@ -101,13 +99,11 @@ namespace FlexCel.XlsAdapter
 				switch (reader.OpenIdSelector())
 				{
 					case "fgColor":
-						if (swap) { result.BgColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground); apply.BgColor = true; }
-						else { result.FgColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground); apply.FgColor = true; }
+						result.FgColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground); apply.FgColor = true;
 						reader.AsJEnumerable();
 						break;
 					case "bgColor":
-						if (swap) { result.FgColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultForeground); apply.FgColor = true; }
-						else { result.BgColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground); apply.BgColor = true; }
+						result.BgColor = RequestResult.StoreJob(reader, TAutomaticColor.DefaultBackground); apply.BgColor = true;
 						reader.AsJEnumerable();
 						break;
 					default:
@@ -186,17 +182,8 @@ namespace FlexCel.XlsAdapter
 
 			if (isDxf)
 			{
-				bool swap = fill.Pattern == TFlxPatternStyle.Solid;
-				if (swap)
-				{
-					if (apply.BgColor) WriteColor(palette, writer, "fgColor", fill.BgColor, colorsMayBeIndexed);
-					if (apply.FgColor) WriteColor(palette, writer, "bgColor", fill.FgColor, colorsMayBeIndexed);
-				}
-				else
-				{
-					if (apply.FgColor) WriteColor(palette, writer, "fgColor", fill.FgColor, colorsMayBeIndexed);
-					if (apply.BgColor) WriteColor(palette, writer, "bgColor", fill.BgColor, colorsMayBeIndexed);
-				}
+				if (apply.FgColor) WriteColor(palette, writer, "fgColor", fill.FgColor, colorsMayBeIndexed);
+				if (apply.BgColor) WriteColor(palette, writer, "bgColor", fill.BgColor, colorsMayBeIndexed);
 			}
 			else if (fill.Pattern != TFlxPatternStyle.None && fill.Pattern != TFlxPatternStyle.Automatic)
 			{

@@ -54,6 +54,23 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AChartPastTheUsedCellsIsWrittenAsAnImage()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 3; r++) xls.SetCellValue(r, 1, r * 10);
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
+			xls.AddChart(props, TChartType.Pie, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
+
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.EmbedImages = true;
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			Assert.Matches("<img src='data:image/png;base64,[^']+'", html.ToString());
+		}
+
+		[Fact]
 		public void Html32WritesTheCellFontAsTags()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

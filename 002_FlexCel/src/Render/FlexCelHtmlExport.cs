@@ -383,6 +383,20 @@ namespace FlexCel.Render
 				rowCount = Math.Max(rowCount, merged.Bottom);
 				colCount = Math.Max(colCount, merged.Right);
 			}
+			// It reaches the objects written too (as the printed range does, Model2.FindLastPrintedRow): the image of
+			// each goes in the cell where its anchor starts, and a cell outside the table writes none.
+			if (HasImages(xls))
+			{
+				for (int i = 1; i <= xls.ObjectCount; i++)
+				{
+					TShapeProperties props = xls.GetObjectProperties(i, true);
+					TClientAnchor anchor = props.NestedAnchor;
+					if (anchor == null || !props.IsPrintable || !props.Visible) continue;
+					if (props.ObjectType == TObjectType.Comment && xls.PrintComments != TPrintComments.AsDisplayed) continue;
+					rowCount = Math.Max(rowCount, anchor.Row2);
+					colCount = Math.Max(colCount, anchor.Col2);
+				}
+			}
 
 			if (!FSheetView.IgnorePrintAreas)
 			{

@@ -95,6 +95,27 @@ namespace XbrlExport.Tests
         }
 
         [Fact]
+        public void GeneratorCreationDateIsIsoWhateverTheCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fi-FI");
+            try
+            {
+                var bytes = Write(w =>
+                {
+                    w.WriteDocumentStartAndGeneratorInformation("App", "1.0");
+                    WriteRoot(w, Fact("ex:A", "a", DataType.Text));
+                });
+                var generator = Parse(bytes).Nodes().OfType<XProcessingInstruction>().Single();
+                Assert.Matches(@"creationdate=""\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d[+-]\d\d:\d\d""", generator.Data);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void WritesTypedNilNestedAndTypedAsExplicitMembers()
         {
             var members = new BaseDomainMemberReference[]

@@ -53,16 +53,15 @@ namespace XbrlExport.Models
     public bool Equals(TypedDomainMember other)
     {
       // Child items are compared with Except, which works by set difference. The result is true
-      // when every item of this list is also found in the other list.
+      // when each list holds every item of the other, in any order.
       return ElementName == other.ElementName && ElementValue == other.ElementValue
-        && Items.Except(other.Items).Count() == 0;
+        && Items.Except(other.Items).Count() == 0 && other.Items.Except(Items).Count() == 0;
     }
 
     public override string ToString()
     {
-      // Items is a list, so string.Join formats it with the list's own ToString rather than
-      // joining its elements.
-      return string.Join(", ", ElementName, ElementValue, Items);
+      // The child items follow, each by its own text.
+      return string.Join(", ", new[] { ElementName, ElementValue }.Concat(Items.Select(item => item.ToString())));
     }
 
     /// <summary>

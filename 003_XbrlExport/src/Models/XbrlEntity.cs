@@ -113,9 +113,9 @@ namespace XbrlExport.Models
       }
 
       // Compares by reporting identity (identifier, suffix, scheme URI) rather than by Id. The
-      // suffix is compared by reference through ==, and Scheme must be non-null on both entities.
+      // suffix is compared by its label and text, and Scheme must be non-null on both entities.
       return first.EntityIdentifier == second.EntityIdentifier &&
-             first.EntityIdentifierSuffix == second.EntityIdentifierSuffix &&
+             Equals(first.EntityIdentifierSuffix, second.EntityIdentifierSuffix) &&
              first.Scheme.SchemeUri == second.Scheme.SchemeUri;
     }
 

@@ -130,10 +130,10 @@ namespace XbrlExport.Models
     /// </returns>
     public static bool XbrlEquals(XbrlPeriod first, XbrlPeriod second)
     {
-      // Returns false whenever either end date is missing, even when both are missing and
-      // everything else matches. Both arguments must be non-null.
+      // Two missing end dates (instants) match; a missing one matches no date. Both arguments
+      // must be non-null.
       return first.Type == second.Type && first.StartDate == second.StartDate &&
-             first.EndDate.HasValue && second.EndDate.HasValue && first.EndDate.Value == second.EndDate.Value;
+             first.EndDate == second.EndDate;
     }
 
     public override string ToString()

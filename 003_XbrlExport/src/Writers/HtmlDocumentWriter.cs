@@ -222,7 +222,7 @@ namespace XbrlExport.Writers
 
         private static string GetUniversalTime()
         {
-            return DateTimeOffset.Now.ToString("yyyy-MM-dd'T'HH:mm:sszzz");
+            return DateTimeOffset.Now.ToString("yyyy-MM-dd'T'HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

@@ -94,20 +94,24 @@ namespace XbrlExport.Tests
             Assert.Equal(application == "App", Parse(bytes).Nodes().OfType<XProcessingInstruction>().Any());
         }
 
-        [Fact]
-        public void GeneratorCreationDateIsIsoWhateverTheCulture()
+        [Theory]
+        [InlineData("fi-FI")]
+        [InlineData("tr-TR")]
+        public void CultureChangesNoWrittenValue(string cultureName)
         {
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fi-FI");
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultureName);
             try
             {
-                var bytes = Write(w =>
+                var doc = Parse(Write(w =>
                 {
                     w.WriteDocumentStartAndGeneratorInformation("App", "1.0");
-                    WriteRoot(w, Fact("ex:A", "a", DataType.Text));
-                });
-                var generator = Parse(bytes).Nodes().OfType<XProcessingInstruction>().Single();
+                    WriteRoot(w, Fact("ex:A", "a", DataType.Text), units: new[] { new XbrlUnit("u1", "EUR", Euro, 1, null, 0) });
+                }));
+                var generator = doc.Nodes().OfType<XProcessingInstruction>().Single();
                 Assert.Matches(@"creationdate=""\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d[+-]\d\d:\d\d""", generator.Data);
+                Assert.Equal("iso4217:EUR", doc.Root.Element(Xbrli + "unit").Element(Xbrli + "measure").Value);
+                Assert.Equal("iso4217", Euro.GetAliasAndUri().Item1);
             }
             finally
             {

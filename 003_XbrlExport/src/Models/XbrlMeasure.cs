@@ -116,7 +116,7 @@ namespace XbrlExport.Models
       if (!String.IsNullOrWhiteSpace(NamespacePrefix) && !String.IsNullOrWhiteSpace(NamespaceUri))
         if (NamespaceUri != Namespaces.Instance)
         {
-          return NamespacePrefix.ToLower() + ":" + Value;
+          return NamespacePrefix.ToLowerInvariant() + ":" + Value;
         }
         else
         {
@@ -136,7 +136,7 @@ namespace XbrlExport.Models
       // NamespacePrefix must be non-null when the URI is not the instance namespace, including
       // when the URI is null.
       if (NamespaceUri != Namespaces.Instance)
-        return (NamespacePrefix.ToLower(), NamespaceUri);
+        return (NamespacePrefix.ToLowerInvariant(), NamespaceUri);
 
       return (XbrlNames.XbrliPrefix, NamespaceUri);
     }

@@ -153,6 +153,43 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ARangeOfAnotherSheetIsCopiedWithoutMovingTheCellsBelow()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			TFlxFormat bold = xls.GetDefaultFormat;
+			bold.Font.Style = TFlxFontStyles.Bold;
+			xls.SetCellValue(1, 1, 5.0, xls.AddFormat(bold));
+			xls.SetCellValue(1, 2, new TFormula("=A1*2"));
+			xls.ActiveSheet = 1;
+			xls.SetCellValue(4, 1, "below");
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 1, 1, 2), 3, 1, 1, TFlxInsertMode.NoneDown, TRangeCopyMode.All, xls, 2);
+			xls.Recalc();
+
+			Assert.Equal(5.0, xls.GetCellValue(3, 1));
+			Assert.Equal(TFlxFontStyles.Bold, xls.GetCellVisibleFormatDef(3, 1).Font.Style & TFlxFontStyles.Bold);
+			Assert.Equal("=A3*2", ((TFormula)xls.GetCellValue(3, 2)).Text);
+			Assert.Equal(10.0, ((TFormula)xls.GetCellValue(3, 2)).Result);
+			Assert.Equal("below", xls.GetCellValue(4, 1));
+		}
+
+		[Fact]
+		public void ARangeOfAnotherWorkbookIsCopiedWithItsFormats()
+		{
+			XlsFile source = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = source.GetDefaultFormat;
+			fmt.Format = "0.000";
+			source.SetCellValue(2, 1, 1.5, source.AddFormat(fmt));
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "moved");
+			xls.InsertAndCopyRange(new TXlsCellRange(2, 1, 2, 1), 1, 1, 1, TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.All, source, 1);
+
+			Assert.Equal(1.5, xls.GetCellValue(1, 1));
+			Assert.Equal("0.000", xls.GetCellVisibleFormatDef(1, 1).Format);
+			Assert.Equal("moved", xls.GetCellValue(2, 1));
+		}
+
+		[Fact]
 		public void ASheetCopiedInItsWorkbookHasTheSourceCellsRowsColumnsAndMerges()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -569,6 +569,29 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Copies the cells of range in source (this sheet or another, of this workbook or of another one, as builder
+		/// says) rowCount times down or colCount times across onto this sheet at (destRow, destCol), moving no cell.
+		/// </summary>
+		internal void CopyRangeFrom(PersistentList source, TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, OAuthWorkflow builder)
+		{
+			FindContact.CopyRangeFrom(source.FindContact, range, destRow, destCol, rowCount, colCount, copyMode, builder);
+			// Rows that received cells during the copy get a row record.
+			FindContact.GetOwner(destRow);
+			// The merged cells inside range are merged in each copy (all found before any is added, as the source may be this sheet).
+			List<TXlsCellRange> copies = new List<TXlsCellRange>();
+			for (int i = 0; i < source.Executed.AppendRecordTo(); i++)
+			{
+				TXlsCellRange merged = source.Executed.HiWord(i);
+				if (merged == null || !range.HasRow(merged.Top - 1) || !range.HasRow(merged.Bottom - 1) || !range.HasCol(merged.Left - 1) || !range.HasCol(merged.Right - 1)) continue;
+				for (int b = 0; b < Math.Max(1, Math.Max(rowCount, colCount)); b++)
+				{
+					copies.Add(merged.Dec().Offset(merged.Top - 1 + destRow - range.Top + (rowCount > 0 ? b * range.RowCount : 0), merged.Left - 1 + destCol - range.Left + (rowCount > 0 ? 0 : b * range.ColCount)));
+				}
+			}
+			foreach (TXlsCellRange merged in copies) Executed.BasicDefault(merged);
+		}
+
+		/// <summary>
 		/// Deletes range, rowCount times down and colCount times across, from this sheet (the one the
 		/// change happens on), and closes the gap: cells, notes, merged cells, hyperlinks, conditional
 		/// formats and cells mapped to XML elements move up or left, and those inside range go.

@@ -1310,7 +1310,8 @@ namespace FlexCel.XlsAdapter
 		#region Ranges
 		/// <summary>
 		/// Inserts count copies of sourceRange at (destRow, destCol) in the active sheet, moving the cells below or at the right when insertMode
-		/// asks for it. The source is in the active sheet of this workbook. When objectsInRange is not null, the objects copied
+		/// asks for it (NoneDown and NoneRight copy over the cells there). The source is in sheet sourceSheet (the active one when 0) of
+		/// sourceWorkbook (this one when null). When objectsInRange is not null, the objects copied inside the active sheet
 		/// and the shape ids of their copies are recorded in it.
 		/// </summary>
 		public override void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode, TRangeCopyMode copyMode, ExcelFile sourceWorkbook, int sourceSheet, TExcelObjectList objectsInRange)
@@ -1325,27 +1326,47 @@ namespace FlexCel.XlsAdapter
 				NeedsRecalc = true;
 				PersistentList source = sourceXls.HttpPortCmd.ListAppName[sourceSheet - 1];
 				UsingClauses.TakeContents(source, new OAuthWorkflow(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences));
-				// The cells keep the format numbers of the source workbook: each format is added to this one.
-				System.Collections.Generic.Dictionary<int, int> formats = new System.Collections.Generic.Dictionary<int, int>();
-				for (int row = 1; row <= RowCount; row++)
-				{
-					for (int index = ColCountInRow(row); index >= 1; index--)
-					{
-						int col = ColFromIndex(row, index);
-						int sourceXf = GetCellFormat(row, col);
-						int xf;
-						if (!formats.TryGetValue(sourceXf, out xf)) formats.Add(sourceXf, xf = AddFormat(sourceXls.GetFormat(sourceXf)));
-						SetCellFormat(row, col, xf);
-					}
-				}
+				TakeFormatsOf(sourceXls, new TXlsCellRange(1, 1, RowCount, FlxConsts.Max_Columns + 1));
 				return;
 			}
-			if (sourceWorkbook != null && sourceWorkbook != this) FlxMessages.ThrowException(FlxErr.ErrInvalidSheet, sourceWorkbook.ActiveFileName);
-			if (sourceSheet > 0 && sourceSheet != ActiveSheet) FlxMessages.ThrowException(FlxErr.ErrInvalidSheet, sourceSheet);
+			if (sourceWorkbook != null && sourceXls == null) FlxMessages.ThrowException(FlxErr.ErrInvalidSheet, sourceWorkbook.ActiveFileName);
+			if (sourceXls == null) sourceXls = this;
+			if (sourceSheet <= 0) sourceSheet = sourceXls.ActiveSheet;
 			NeedsRecalc = true;
 
 			bool down = insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.ShiftRowDown || insertMode == TFlxInsertMode.ShiftRangeDown;
+			bool none = insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.NoneRight;
+			if (none || sourceXls != this || sourceSheet != ActiveSheet)
+			{
+				// The sheet list copies a range only inside one sheet, making room for it: room is made with no copy
+				// (none for the None modes), and the cells of the source are copied onto it.
+				if (!none) HttpPortCmd.WithMany(ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, TRangeCopyMode.None, insertMode, false, null);
+				if (copyMode == TRangeCopyMode.None) return;
+				HttpPortCmd.CopyRangeFrom(sourceXls.HttpPortCmd, sourceSheet - 1, ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode);
+				if (sourceXls != this) TakeFormatsOf(sourceXls, new TXlsCellRange(destRow, destCol, destRow + sourceRange.RowCount * (down ? count : 1) - 1, destCol + sourceRange.ColCount * (down ? 1 : count) - 1));
+				return;
+			}
 			HttpPortCmd.WithMany(ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode, insertMode, false, objectsInRange);
+		}
+
+		/// <summary>
+		/// The cells of area, copied from sourceXls, keep the format numbers of that workbook: each format is added to this one.
+		/// </summary>
+		private void TakeFormatsOf(XlsFile sourceXls, TXlsCellRange area)
+		{
+			System.Collections.Generic.Dictionary<int, int> formats = new System.Collections.Generic.Dictionary<int, int>();
+			for (int row = area.Top; row <= Math.Min(area.Bottom, RowCount); row++)
+			{
+				for (int index = ColCountInRow(row); index >= 1; index--)
+				{
+					int col = ColFromIndex(row, index);
+					if (!area.HasCol(col)) continue;
+					int sourceXf = GetCellFormat(row, col);
+					int xf;
+					if (!formats.TryGetValue(sourceXf, out xf)) formats.Add(sourceXf, xf = AddFormat(sourceXls.GetFormat(sourceXf)));
+					SetCellFormat(row, col, xf);
+				}
+			}
 		}
 
 		/// <summary>

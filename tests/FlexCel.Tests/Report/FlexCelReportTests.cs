@@ -26,6 +26,16 @@ namespace FlexCel.Tests.Report
 			xls.SetCellValue(3, 1, "<#Items.Name>");
 			xls.SetCellValue(3, 2, "<#Items.Price>");
 			xls.SetCellValue(4, 1, "Total");
+			var result = new XlsFile(true);
+			result.Open(WithName(xls, "__Items__", "Sheet1!$A$3:$B$3"));
+			return result;
+		}
+
+		/// <summary>
+		/// The workbook saved as xlsx with a name added to its workbook part.
+		/// </summary>
+		private static MemoryStream WithName(XlsFile xls, string name, string range)
+		{
 			var ms = new MemoryStream();
 			xls.Save(ms, TFileFormats.Xlsx);
 			using (var zip = new ZipArchive(ms, ZipArchiveMode.Update, true))
@@ -35,12 +45,10 @@ namespace FlexCel.Tests.Report
 				using (var r = new StreamReader(part.Open())) xml = r.ReadToEnd();
 				part.Delete();
 				using (var w = new StreamWriter(zip.CreateEntry("xl/workbook.xml").Open()))
-					w.Write(xml.Replace("</sheets>", "</sheets><definedNames><definedName name=\"__Items__\">Sheet1!$A$3:$B$3</definedName></definedNames>"));
+					w.Write(xml.Replace("</sheets>", "</sheets><definedNames><definedName name=\"" + name + "\">" + range + "</definedName></definedNames>"));
 			}
 			ms.Position = 0;
-			var result = new XlsFile(true);
-			result.Open(ms);
-			return result;
+			return ms;
 		}
 
 		private static void AssertFilled(XlsFile xls)
@@ -122,6 +130,33 @@ namespace FlexCel.Tests.Report
 			xls.SetCellValue(1, 1, "<#Twice>");
 			RunOn(xls, r => { r.SetValue("N", 21); r.SetExpression("Twice", "<#evaluate(<#N>*2)>"); });
 			Assert.Equal(42.0, xls.GetCellValue(1, 1));
+		}
+
+		[Fact]
+		public void IncludeFillsTheRowsOfTheIncludedRange()
+		{
+			var inc = new XlsFile(1, TExcelFileFormat.v2019, true);
+			inc.SetCellValue(1, 1, "x");
+			inc.SetCellValue(2, 1, "<#Y>");
+			byte[] data = WithName(inc, "Block", "Sheet1!$A$1:$B$2").ToArray();
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "<#include(inc.xlsx;Block;__)>");
+			xls.SetCellValue(2, 1, "after");
+			RunOn(xls, r => { r.SetValue("Y", "y"); r.GetInclude += (s, e) => e.IncludeData = data; });
+			Assert.Equal(new object[] { "x", "y", "after" }, new[] { xls.GetCellValue(1, 1), xls.GetCellValue(2, 1), xls.GetCellValue(3, 1) });
+		}
+
+		[Fact]
+		public void BandEndingInNInsertsNoRows()
+		{
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(3, 1, "<#Items.Name>");
+			t.SetCellValue(5, 1, "Total");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "__Items__N", "Sheet1!$A$3:$A$3"));
+			var items = new List<Item> { new Item { Name = "Apple" }, new Item { Name = "Pear" } };
+			RunOn(xls, r => r.AddTable("Items", new ListTable<Item>("Items", items), true));
+			Assert.Equal(new object[] { "Apple", "Pear", "Total" }, new[] { xls.GetCellValue(3, 1), xls.GetCellValue(4, 1), xls.GetCellValue(5, 1) });
 		}
 
 		[Fact]

@@ -38,15 +38,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
-		public void ATimeWithNoDateKeepsItsFractionWhenTheRangeIsNotChecked()
+		public void ATimeWithNoDateIsItsFractionOfADay()
 		{
-			// The time functions build a DateTime in year 1 and keep the fraction of its serial.
+			// The time functions and time texts ("18:00") give a DateTime in year 1: its serial is the time of day.
 			DateTime sixPm = new DateTime(1, 1, 1, 18, 0, 0);
 			foreach (bool dates1904 in new[] { false, true })
 			{
-				double serial = FlxDateTime.ToOADate(sixPm, dates1904, false);
-				Assert.Equal(0.75, serial - Math.Floor(serial), 10);
-				Assert.Throws<ArgumentOutOfRangeException>(() => FlxDateTime.ToOADate(sixPm, dates1904, true));
+				Assert.Equal(0.75, FlxDateTime.ToOADate(sixPm, dates1904, false), 10);
+				Assert.Equal(0.75, FlxDateTime.ToOADate(sixPm, dates1904, true), 10);
 			}
 			Assert.Equal(43831.5, FlxDateTime.ToOADate(new DateTime(2020, 1, 1, 12, 0, 0), false, false));
 		}

@@ -483,6 +483,43 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, results[9]);
 		}
 
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void FormulaResultsAndTextsFollowTheFunctionsDefinitions(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 3; r++) { xls.SetCellValue(r, 1, (double)r); xls.SetCellValue(r, 2, ((char)('a' + r - 1)).ToString()); }
+			object[][] cases =
+			{
+				new object[] { "=IFERROR(1/0,\"e\")", "e" }, new object[] { "=XOR(TRUE,FALSE)", true }, // names of future functions in xls
+				new object[] { "=CODE(\"A\")", 65.0 }, new object[] { "=TIMEVALUE(\"18:00\")", 0.75 },
+				new object[] { "=MOD(-3,2)", 1.0 }, new object[] { "=MOD(5,0)", TFlxFormulaErrorValue.ErrDiv0 },
+				new object[] { "=VLOOKUP(2.5,A1:B3,2)", "b" }, new object[] { "=VLOOKUP(9,A:A,1)", 3.0 },
+				new object[] { "=SUM(1:1,Sheet1:Sheet3!A2)", 3.0 },
+			};
+			for (int i = 0; i < cases.Length; i++) xls.SetCellValue(5 + i, 4, new TFormula((string)cases[i][0]));
+
+			XlsFile back = SaveAndOpen(xls, format);
+			back.Recalc();
+			for (int i = 0; i < cases.Length; i++)
+			{
+				TFormula formula = Assert.IsType<TFormula>(back.GetCellValue(5 + i, 4));
+				Assert.Equal(cases[i][0], formula.Text);
+				Assert.Equal(cases[i][1], formula.Result);
+			}
+		}
+
+		[Fact]
+		public void R1C1ReferencesKeepWhichPartIsAbsolute()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.FormulaReferenceStyle = TReferenceStyle.R1C1;
+			xls.SetCellValue(20, 20, new TFormula("=R1C[1]+SUM(C3)"));
+			xls.FormulaReferenceStyle = TReferenceStyle.A1;
+			Assert.Equal("=U$1+SUM($C:$C)", ((TFormula)xls.GetCellValue(20, 20)).Text);
+		}
+
 		[Fact]
 		public void AColumnWidthReadFromXlsxIsSavedAgain()
 		{

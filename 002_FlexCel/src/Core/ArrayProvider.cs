@@ -9,8 +9,9 @@ namespace FlexCel.Core
         protected override object BinaryFold(double[] Int32Value, bool IsInMemory)
         {
             // Arguments are stored in reverse order, so index 1 is the number and index 0 is the
-            // divisor.
-            return Int32Value[1] % Int32Value[0];
+            // divisor. The remainder takes the sign of the divisor (n - d*INT(n/d)); a zero divisor is #DIV/0!.
+            if (Int32Value[0] == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            return Int32Value[1] - Int32Value[0] * System.Math.Floor(Int32Value[1] / Int32Value[0]);
         }
     }
 }

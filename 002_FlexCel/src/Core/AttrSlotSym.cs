@@ -1233,8 +1233,9 @@ namespace FlexCel.Core
                 MakeService(ref toLeft, ref toDown, out endRow, out endCol, ref wholeCol, ref wholeRow);
             }
 
-            if (wholeRow) toLeft = true;
-            if (wholeCol) toDown = true;
+            // The part a whole row or column lacks is absolute: the column of a row (toDown), the row of a column (toLeft).
+            if (wholeRow) toDown = true;
+            if (wholeCol) toLeft = true;
 		}
 
         /// <summary>

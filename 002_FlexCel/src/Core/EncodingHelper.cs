@@ -14,6 +14,8 @@ namespace FlexCel.Core
 		/// </summary>
 		public static Encoding GetEncoding(int codePage)
 		{
+			// The code pages provider asks the system for its default code page, which only Windows answers.
+			if (codePage == 0) return Encoding.Default;
 			return MethodPattern.GetEncodingForCodePage(codePage);
 		}
 

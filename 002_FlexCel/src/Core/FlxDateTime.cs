@@ -102,9 +102,8 @@ namespace FlexCel.Core
 
 		/// <summary>
 		/// Converts a date to a serial number. With <paramref name="checkRange"/> false a date before the
-		/// start of the date system gives a negative serial instead of throwing: a time with no date
-		/// (a DateTime in year 1) gives a number whose fraction is the time of day, which the time
-		/// functions keep.
+		/// start of the date system gives a negative serial instead of throwing; a time with no date
+		/// (a DateTime in year 1) is its fraction of a day either way.
 		/// </summary>
 		public static double ToOADate(DateTime date, bool dates1904, bool checkRange)
 		{
@@ -115,6 +114,8 @@ namespace FlexCel.Core
 		private static double SerialOf(DateTime date, bool dates1904)
 		{
 			double oa = date.ToOADate();
+			// A time with no date (a DateTime on the first day of year 1, as a time text parses) is its fraction of a day.
+			if (date.Ticks < TimeSpan.TicksPerDay) return oa;
 			if (dates1904) return oa - Days1904;
 			if (oa < FirstSameAsOADate) return oa - 1;
 			return oa;

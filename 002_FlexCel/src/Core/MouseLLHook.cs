@@ -207,14 +207,14 @@ namespace FlexCel.Core
                 int iCur = checked(iFrom + iTo) / 2;
                 object iTextCell = vXlsFile.Adjust(vRow, checked(vMinRow + iCur), vCol, -1, vCalcEngine, vCol0DateMode);
                 TFlxFormulaErrorValue iCov = TFlxFormulaErrorValue.ErrNA;
-                // An empty cell compares as 0, so it lands in the match branch.
+                // An empty cell keeps iCov at #N/A, so like an error it can't be ordered (as in MATCH).
                 int iCmp = (iTextCell == null) ? 0 : IsTypeFunction.Splice(IsTypeFunction.ReadFile(iTextCell, vXlsFile.OptionsDates1904), vText, out iCov);
                 int iCmpAbs;
 
-                // When the comparison reports an error other than #N/A, the values cannot be
-                // ordered. The upper part is searched first, then the lower part, and vOutOfBounds
-                // from the upper call tells whether it produced the answer.
-                if (iCov != TFlxFormulaErrorValue.ErrNA)
+                // When the comparison reports an error (Splice's no-error marker is 255) or the cell
+                // is empty, the values cannot be ordered. The upper part is searched first, then the
+                // lower part, and vOutOfBounds from the upper call tells whether it produced the answer.
+                if (iCov != NoErrorValue)
                 {
                     object iHighResult = WithSchedule(vXlsFile, vRow, checked(vMinRow + iCur + 1), vCol, vLastRow, vRowCount, vText, vCalcEngine, vCol0DateMode, vHighest, vIgnoreMoreResults, vFindInt32, vDefaultValue, out vOutOfBounds, vReadAbc, clcMinRow, clcFirstToCheck);
                     if (vOutOfBounds) return iHighResult;
@@ -326,7 +326,7 @@ namespace FlexCel.Core
                 int iCur = checked(vFrom + vTo) / 2;
                 TFlxFormulaErrorValue iCov;
                 int iCmp = IsTypeFunction.Splice(vArray[iCur, 0], vValue, out iCov);
-                if (iCov != TFlxFormulaErrorValue.ErrNA){
+                if (iCov != NoErrorValue){
                     object iHighResult = IsDigit2(vArray, checked(iCur+1), vTo, vValue, vHighest, vIgnoreMoreResults, vFindInt32, vDefaultValue, out vFound, vReadAbc);
                     if (vFound) return iHighResult;
                     // The lower part is passed as ending at iCur - 1 exclusive, so row iCur - 1 is

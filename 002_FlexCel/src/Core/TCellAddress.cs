@@ -240,11 +240,14 @@ namespace FlexCel.Core
 
 		/// <summary>
 		/// Returns the sheet name as it must be written in a reference: unchanged when it is a plain
-		/// name, else between single quotes with any quote inside doubled ("'My Sheet'").
+		/// name, else between single quotes with any quote inside doubled ("'My Sheet'"). A range of sheets
+		/// ("Sheet1:Sheet3", sheet names hold no ':') is quoted as a whole only when one of its names needs it.
 		/// </summary>
 		public static string QuoteSheet(string sheetName)
 		{
 			if (!NeedsQuotes(sheetName)) return sheetName;
+			int colon = sheetName.IndexOf(':');
+			if (colon > 0 && !NeedsQuotes(sheetName.Substring(0, colon)) && !NeedsQuotes(sheetName.Substring(colon + 1))) return sheetName;
 			return "'" + sheetName.Replace("'", "''") + "'";
 		}
 
@@ -524,8 +527,8 @@ namespace FlexCel.Core
 		/// sets its absolute flag; a relative part leaves it at relativeAbsolute. On success pos moves past the address;
 		/// when the text there is no address (or goes on as a name), false is returned and pos stays.
 		/// </summary>
-		internal static bool AcceptsAny(string formula, ref int pos, bool relativeAbsolute, int baseRow, int baseCol, ref bool colAbsolute,
-			ref bool rowAbsolute, out int row, out int col, ref bool wholeCol, ref bool wholeRow, int maxLen)
+		internal static bool AcceptsAny(string formula, ref int pos, bool relativeAbsolute, int baseRow, int baseCol, ref bool rowAbsolute,
+			ref bool colAbsolute, out int row, out int col, ref bool wholeCol, ref bool wholeRow, int maxLen)
 		{
 			row = -1;
 			col = -1;

@@ -100,9 +100,9 @@ namespace FlexCel.XlsAdapter
 
 		internal override void TestMinValue(string functionName, int sheet, bool isFutureFunction, out int nameIndex)
 		{
-			// A function that lives in the workbook (or a future function) is referenced through a hidden name that holds it.
-			int options = TXlsNamedRange.HiddenFlag | TXlsNamedRange.FunctionFlag;
-			if (!isFutureFunction) options |= TXlsNamedRange.ProcFlag;
+			// A function that lives in the workbook (or a future function) is referenced through a hidden name that holds it;
+			// the xls writer finds the name of a function call among the macro function names (function and proc bits).
+			int options = TXlsNamedRange.HiddenFlag | TXlsNamedRange.FunctionFlag | TXlsNamedRange.ProcFlag;
 			nameIndex = AddNameIfMissing(functionName, sheet < 0 ? -1 : sheet, options);
 		}
 
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 			PropertyCase names = HttpPortCmd.SpeakingClock.NameTracker;
 			int index = names.CouldBeJson(nameSheet, name);
 			if (index >= 0) return index;
-			return names.FixWhitespace(new TXlsNamedRange(name, nameSheet, 0, 0, 0, 0, 0, options), this, HttpPortCmd.SpeakingClock);
+			return names.FixWhitespace(new TXlsNamedRange(name, nameSheet + 1, options, "=#NAME?"), this, HttpPortCmd.SpeakingClock);
 		}
 		#endregion
 

@@ -496,7 +496,8 @@ namespace FlexCel.Tests
 				new object[] { "=CODE(\"A\")", 65.0 }, new object[] { "=TIMEVALUE(\"18:00\")", 0.75 },
 				new object[] { "=MOD(-3,2)", 1.0 }, new object[] { "=MOD(5,0)", TFlxFormulaErrorValue.ErrDiv0 },
 				new object[] { "=VLOOKUP(2.5,A1:B3,2)", "b" }, new object[] { "=VLOOKUP(9,A:A,1)", 3.0 },
-				new object[] { "=SUM(1:1,Sheet1:Sheet3!A2)", 3.0 },
+				new object[] { "=SUM(1:1,Sheet1:Sheet3!A2)", 3.0 }, new object[] { "=POWER(0,0)", TFlxFormulaErrorValue.ErrNum },
+				new object[] { "=INDEX(FREQUENCY(A1:A3,2),1)", 2.0 }, new object[] { "=COUNT(TRUE,A1)*AVERAGE(TRUE,3)", 4.0 },
 			};
 			for (int i = 0; i < cases.Length; i++) xls.SetCellValue(5 + i, 4, new TFormula((string)cases[i][0]));
 

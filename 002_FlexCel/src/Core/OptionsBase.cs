@@ -14,12 +14,13 @@ namespace FlexCel.Core
         /// </summary>
         internal override object AddSubscriber(JpegFormat fmla, OrderLine fmlaCtx, BoxedCast token, ProxyBase calcState, SparkleWatcher calcStack)
         {
-            object[,] args = fmla.ReleaseReader(fmlaCtx, PositionMode.TheDescription, calcState, calcStack) as object[,];
+            object bins = fmla.ReleaseReader(fmlaCtx, PositionMode.TheDescription, calcState, calcStack);
+            object[,] args = bins as object[,];
             if (args == null)
             {
                 // A single value is wrapped in a 1x1 array so the reference parser always receives
                 // an array.
-                args = new object[1, 1];
+                args = new object[1, 1] { { bins } };
             }
 
             RopeNode reference = RopeNode.GetLog(args);

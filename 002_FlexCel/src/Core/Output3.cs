@@ -10,7 +10,9 @@ namespace FlexCel.Core
         internal Output3(TracedNode ItemsSource, AuthorityFake IsDirty) : base(2, ItemsSource, IsDirty) { }
         protected override object BinaryFold(double[] HttpGone, bool CurrentPolicy)
         {
-            // Arguments are reversed, so index 1 is the base and index 0 the exponent.
+            // Arguments are reversed, so index 1 is the base and index 0 the exponent. As the ^ operator:
+            // 0^0 is #NUM! and 0 to a negative power #DIV/0!.
+            if (HttpGone[1] == 0 && HttpGone[0] <= 0) return HttpGone[0] == 0 ? TFlxFormulaErrorValue.ErrNum : TFlxFormulaErrorValue.ErrDiv0;
             return Math.Pow(HttpGone[1], HttpGone[0]);
         }
     }

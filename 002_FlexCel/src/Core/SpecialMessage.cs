@@ -527,14 +527,12 @@ namespace FlexCel.Core
                     if (Value is BlobContext && !NamespaceUri) Value = 0.0;
                     Value = ReadFile(Value, MailSourceType.Html4Colors);
 
-                    if (Lightness)
+                    // A logical value typed in the arguments counts as 1 or 0 (in a range it is left out).
+                    if (Value is bool boolVal)
                     {
-                        if (Value is bool boolVal)
-                        {
-                            if (boolVal) Value = 1.0; else Value = 0.0;
-                        }
-                        else if (Value != null && !(Value is double)) Value = 0.0;
+                        if (boolVal) Value = 1.0; else Value = 0.0;
                     }
+                    else if (Lightness && Value != null && !(Value is double)) Value = 0.0;
 
                     //Add numbers in string cells.
                     if (Value is string str && !string.IsNullOrEmpty(str))

@@ -498,8 +498,13 @@ namespace FlexCel.Tests
 				new object[] { "=VLOOKUP(2.5,A1:B3,2)", "b" }, new object[] { "=VLOOKUP(9,A:A,1)", 3.0 },
 				new object[] { "=SUM(1:1,Sheet1:Sheet3!A2)", 3.0 }, new object[] { "=POWER(0,0)", TFlxFormulaErrorValue.ErrNum },
 				new object[] { "=INDEX(FREQUENCY(A1:A3,2),1)", 2.0 }, new object[] { "=COUNT(TRUE,A1)*AVERAGE(TRUE,3)", 4.0 },
+				new object[] { "{=SUM(A1:A3*A1:A3)}", 14.0 },
 			};
-			for (int i = 0; i < cases.Length; i++) xls.SetCellValue(5 + i, 4, new TFormula((string)cases[i][0]));
+			for (int i = 0; i < cases.Length; i++)
+			{
+				string text = (string)cases[i][0];
+				xls.SetCellValue(5 + i, 4, text[0] == '{' ? new TFormula(text, null, new TFormulaSpan(1, 1, true)) : new TFormula(text));
+			}
 
 			XlsFile back = SaveAndOpen(xls, format);
 			back.Recalc();

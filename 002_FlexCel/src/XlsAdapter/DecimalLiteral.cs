@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
 
 			try
 			{
-				object Result = AdminDb.DoNotLog(WriteRole, LastSegment, RemovePrefix);
+				object Result = AdminDb.GetJsonPadding(WriteRole, LastSegment, RemovePrefix);
 				CurrentPos = Result as object[,];
 				// A scalar result is wrapped in a 1x1 array, so callers always get a
 				// two-dimensional array back.

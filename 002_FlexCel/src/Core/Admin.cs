@@ -239,7 +239,9 @@ namespace FlexCel.Core
             if (Object is TFlxFormulaErrorValue) return Object;
             OldText = ReactiveList.AuthCodePrompt(Object);
 
-            // With no instance number, every occurrence is replaced.
+            // Empty text to search for changes nothing (string.Replace would throw). With no instance
+            // number, every occurrence is replaced.
+            if (SearchFor.Length == 0) return OldText;
             if (this.Unmanaged <= 3) return OldText.Replace(SearchFor, ReplaceWith);
             Start = -1;
             // Each search starts one character after the previous match, so overlapping matches

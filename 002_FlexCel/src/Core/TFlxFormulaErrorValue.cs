@@ -6,8 +6,9 @@ namespace FlexCel.Core;
 
 /// <summary>
 /// An error value of a cell or formula, such as #DIV/0! or #N/A. The values of the classic errors are the codes the xls file format stores.
+/// A byte, as those codes are: the evaluator's "no error" mark 255 is also read as (TFlxFormulaErrorValue)(-1).
 /// </summary>
-public enum TFlxFormulaErrorValue
+public enum TFlxFormulaErrorValue : byte
 {
 	/// <summary>
 	/// #NULL! : the intersection of two ranges is empty.

@@ -518,6 +518,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ARangeOfSheetsShrinksWhenASheetAtItsEndIsDeleted()
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			for (int sheet = 1; sheet <= 3; sheet++) xls.SetCellValue(sheet, 1, 1, (double)sheet, 0);
+			xls.SetCellValue(1, 2, 1, new TFormula("=SUM(Sheet1:Sheet3!A1)"), 0);
+			xls.DeleteSheet(3, 1);
+			xls.Recalc();
+			TFormula formula = (TFormula)xls.GetCellValue(1, 2, 1);
+			Assert.Equal("=SUM(Sheet1:Sheet2!A1)", formula.Text);
+			Assert.Equal(3.0, formula.Result);
+		}
+
+		[Fact]
 		public void R1C1ReferencesKeepWhichPartIsAbsolute()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

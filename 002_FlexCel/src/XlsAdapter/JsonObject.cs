@@ -104,7 +104,8 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Moves the sheet indexes of the entries that refer to this workbook after <paramref name="count"/>
 		/// sheets were inserted (count &gt; 0) or deleted (count &lt; 0) at <paramref name="position"/>:
-		/// a deleted sheet becomes 65535 (an invalid reference), later sheets move by count. 65534 (the
+		/// a deleted sheet becomes 65535 (an invalid reference) unless it is one end of a range of sheets whose other
+		/// end stays (the range then shrinks), later sheets move by count. 65534 (the
 		/// workbook itself) and 65535 stay as they are.
 		/// </summary>
 		internal void ErrorInImport(int position, int count, XrdsPublisher books)
@@ -116,8 +117,11 @@ namespace FlexCel.XlsAdapter
 				if (book < 0 || book >= books.h3afd4e0c73584368a0ef42f3ce351f21 || !books[book].nca9f3a528689418c82465a9eb790985e)
 					continue;
 
-				if (entry.SecondValue >= position && entry.SecondValue < position - count) entry.SecondValue = 65535;
-				if (entry.ThirdValue >= position && entry.ThirdValue < position - count) entry.ThirdValue = 65535;
+				// A range of sheets that keeps one of its ends shrinks to the sheets left; with both ends gone it is invalid.
+				bool firstGone = entry.SecondValue >= position && entry.SecondValue < position - count;
+				bool lastGone = entry.ThirdValue >= position && entry.ThirdValue < position - count;
+				if (firstGone) entry.SecondValue = lastGone ? 65535 : position - count;
+				if (lastGone) entry.ThirdValue = firstGone ? 65535 : position - 1;
 
 				if (entry.SecondValue < 65534 && entry.SecondValue >= position) DatabaseSetup.ExecuteAfter(ref entry.SecondValue, count, 65530, XlsErr.ErrTooManySheets);
 				if (entry.ThirdValue < 65534 && entry.ThirdValue >= position) DatabaseSetup.ExecuteAfter(ref entry.ThirdValue, count, 65530, XlsErr.ErrTooManySheets);

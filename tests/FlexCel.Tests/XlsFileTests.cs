@@ -520,6 +520,63 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, results[9]);
 		}
 
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void FormulaResultsAndTextsFollowTheFunctionsDefinitions(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 3; r++) { xls.SetCellValue(r, 1, (double)r); xls.SetCellValue(r, 2, ((char)('a' + r - 1)).ToString()); }
+			object[][] cases =
+			{
+				new object[] { "=IFERROR(1/0,\"e\")", "e" }, new object[] { "=XOR(TRUE,FALSE)", true }, // names of future functions in xls
+				new object[] { "=CODE(\"A\")", 65.0 }, new object[] { "=TIMEVALUE(\"18:00\")", 0.75 },
+				new object[] { "=MOD(-3,2)", 1.0 }, new object[] { "=MOD(5,0)", TFlxFormulaErrorValue.ErrDiv0 },
+				new object[] { "=VLOOKUP(2.5,A1:B3,2)", "b" }, new object[] { "=VLOOKUP(9,A:A,1)", 3.0 },
+				new object[] { "=SUM(1:1,Sheet1:Sheet3!A2)", 3.0 }, new object[] { "=POWER(0,0)", TFlxFormulaErrorValue.ErrNum },
+				new object[] { "=INDEX(FREQUENCY(A1:A3,2),1)", 2.0 }, new object[] { "=COUNT(TRUE,A1)*AVERAGE(TRUE,3)", 4.0 },
+				new object[] { "{=SUM(A1:A3*A1:A3)}", 14.0 }, new object[] { "=DSUM(A1:A3,1,A1:A2)", 2.0 },
+				new object[] { "=SUBSTITUTE(\"abc\",\"\",\"X\")", "abc" },
+			};
+			for (int i = 0; i < cases.Length; i++)
+			{
+				string text = (string)cases[i][0];
+				xls.SetCellValue(5 + i, 4, text[0] == '{' ? new TFormula(text, null, new TFormulaSpan(1, 1, true)) : new TFormula(text));
+			}
+
+			XlsFile back = SaveAndOpen(xls, format);
+			back.Recalc();
+			for (int i = 0; i < cases.Length; i++)
+			{
+				TFormula formula = Assert.IsType<TFormula>(back.GetCellValue(5 + i, 4));
+				Assert.Equal(cases[i][0], formula.Text);
+				Assert.Equal(cases[i][1], formula.Result);
+			}
+		}
+
+		[Fact]
+		public void ARangeOfSheetsShrinksWhenASheetAtItsEndIsDeleted()
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			for (int sheet = 1; sheet <= 3; sheet++) xls.SetCellValue(sheet, 1, 1, (double)sheet, 0);
+			xls.SetCellValue(1, 2, 1, new TFormula("=SUM(Sheet1:Sheet3!A1)"), 0);
+			xls.DeleteSheet(3, 1);
+			xls.Recalc();
+			TFormula formula = (TFormula)xls.GetCellValue(1, 2, 1);
+			Assert.Equal("=SUM(Sheet1:Sheet2!A1)", formula.Text);
+			Assert.Equal(3.0, formula.Result);
+		}
+
+		[Fact]
+		public void R1C1ReferencesKeepWhichPartIsAbsolute()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.FormulaReferenceStyle = TReferenceStyle.R1C1;
+			xls.SetCellValue(20, 20, new TFormula("=R1C[1]+SUM(C3)"));
+			xls.FormulaReferenceStyle = TReferenceStyle.A1;
+			Assert.Equal("=U$1+SUM($C:$C)", ((TFormula)xls.GetCellValue(20, 20)).Text);
+		}
+
 		[Fact]
 		public void AColumnWidthReadFromXlsxIsSavedAgain()
 		{

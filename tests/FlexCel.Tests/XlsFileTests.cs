@@ -391,6 +391,22 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void MovedCellsTakeTheFormulasThatReferToThemAlong()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			for (int i = 1; i <= 5; i++) xls.SetCellValue(i, 1, (double)i);
+			xls.SetCellValue(1, 3, new TFormula("=A2*10"));
+			xls.SetCellValue(2, 3, new TFormula("=SUM(A1:A3)+$A$5"));
+			xls.SetCellValue(2, 1, 1, new TFormula("=Sheet1!A3"), -1);
+			xls.MoveRange(new TXlsCellRange(1, 1, 3, 1), 10, 6, TFlxInsertMode.NoneDown, true);
+			Assert.Equal("=F11*10", ((TFormula)xls.GetCellValue(1, 3)).Text);
+			Assert.Equal("=SUM(F10:F12)+$A$5", ((TFormula)xls.GetCellValue(2, 3)).Text);
+			Assert.Equal("=Sheet1!F12", ((TFormula)xls.GetCellValue(2, 1, 1)).Text);
+			xls.Recalc();
+			Assert.Equal(11.0, ((TFormula)xls.GetCellValue(2, 3)).Result);
+		}
+
+		[Fact]
 		public void SortMovesWholeRowsIntoOrder()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

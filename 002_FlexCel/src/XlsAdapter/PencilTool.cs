@@ -4,10 +4,9 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// The delete counterpart of ConfigData: adjusts the references of a formula when the cells of
-    /// a range are deleted and the cells below (or to the right) move back into their place.
-    /// References wholly inside the deleted cells become #REF!, references after them move back by
-    /// the deleted count, and areas that span the deleted cells shrink.
+    /// Adjusts the references of a formula when a range of cells is moved (cut and pasted) so that
+    /// its top left cell lands on another cell: a reference to cells wholly inside the moved range
+    /// follows them, every other reference stays as it is.
     /// </summary>
     internal class PencilTool : EscalateDialog
     {
@@ -21,25 +20,24 @@ namespace FlexCel.XlsAdapter
         [Borrower] private readonly Class1 ThirdEventId;
 
         /// <summary>
-        /// Deletes rowFactor blocks of deleteRange.RowCount rows at deleteRange.Top (for the columns
-        /// of deleteRange) and colFactor blocks of deleteRange.ColCount columns at deleteRange.Left
-        /// (for its rows). firstRow and firstCol are the cell the formula belongs to, used to
-        /// resolve relative references; -1 when the formula has no relative references.
+        /// moveRange is moved so that its top left cell is at (newRow, newCol). firstRow and
+        /// firstCol are the cell the formula belongs to; -1 when the formula has no relative
+        /// references.
         /// </summary>
-        internal PencilTool(TXlsCellRange deleteRange, int firstRow, int firstCol, int rowFactor, int colFactor, OAuthWorkflow workflow, Class1 tracker)
+        internal PencilTool(TXlsCellRange moveRange, int firstRow, int firstCol, int newRow, int newCol, OAuthWorkflow workflow, Class1 tracker)
         {
-            DeadLetter = deleteRange;
+            DeadLetter = moveRange;
             Threading = firstRow;
             RefreshButton = firstCol;
-            MethCallConv = rowFactor;
-            KillCursors = colFactor;
+            MethCallConv = newRow;
+            KillCursors = newCol;
             BindingType = workflow;
             ThirdEventId = tracker;
         }
 
         /// <summary>
-        /// A 3D reference moves only when it points to the sheet where the cells are deleted.
-        /// Deleting cells happens inside one workbook, so the sheet list is never remapped.
+        /// A 3D reference moves only when it points to the sheet where the cells are moved.
+        /// Moving cells happens inside one workbook, so the sheet list is never remapped.
         /// </summary>
         protected override void LocalListener(FlexCel.Core.IsTypeFunction target, out bool matched)
         {
@@ -56,14 +54,14 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Names are not moved by a delete: the name itself is adjusted with the defined names.
+        /// Names are not changed by a move: the name itself is adjusted with the defined names.
         /// </summary>
         protected override void GetRelease(FlexCel.Core.NullableValues values)
         {
         }
 
         /// <summary>
-        /// External names keep their index: the sheet list does not change when cells are deleted.
+        /// External names keep their index: the sheet list does not change when cells are moved.
         /// </summary>
         protected override void Substitute6(FlexCel.Core.Authorize item)
         {
@@ -77,58 +75,23 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Moves one coordinate back by count when it lies after the deleted block, and turns the
-        /// reference into #REF! when it lies inside it. A relative coordinate (anchorRelative) is
-        /// an offset from the formula cell, so it changes only when exactly one of the reference
-        /// and the formula cell moves. Returns the coordinate's new absolute position.
+        /// True when the cell (row, col) is inside the moved range.
         /// </summary>
-        private int DeleteCoord(FlexCel.Core.CastExpression anchor, ref int stored, int absolute, int start, int count, int formulaPos, bool anchorRelative, bool refMoves, bool formulaMoves, int maxValue)
+        private bool Moves(int row, int col)
         {
-            if (count <= 0) return absolute;
-            if (anchorRelative)
-            {
-                if (formulaPos < 0) return absolute;
-                if (refMoves && absolute < checked(start + count))
-                {
-                    anchor.DeleteAsync();
-                    return absolute;
-                }
-                SwitchMode7(anchor, ref stored, absolute, -1, -count, formulaPos, true, refMoves, formulaMoves, maxValue, true);
-            }
-            else
-            {
-                // GetIntensity makes the reference #REF! when it lies inside the deleted block.
-                SwitchMode7(anchor, ref stored, absolute, start, -count, formulaPos, false, refMoves, formulaMoves, maxValue, true);
-            }
-
-            return refMoves ? absolute - count : absolute;
+            return DeadLetter.HasRow(row) && DeadLetter.HasCol(col);
         }
 
+        /// <summary>
+        /// A reference to a cell of the moved range follows it. References kept as offsets from
+        /// the formula cell (shared formulas) are left as they are.
+        /// </summary>
         protected override void ToDictionary(FlexCel.Core.PropertyGetter anchor, bool moveAnchors)
         {
-            if (moveAnchors)
+            if (moveAnchors && !anchor.LayoutProperty && Moves(anchor.Restart, anchor.TextViewList))
             {
-                int iStart = anchor.Restart;
-                int jStart = anchor.TextViewList;
-
-                bool anchorHStart = anchor.LayoutProperty && !anchor.CodeTypeMask;
-                bool anchorVStart = anchor.LayoutProperty && !anchor.AllLower;
-                if (anchorHStart) iStart = FlexCel.Core.CastExpression.Test2Keys(Threading + iStart, AtomController.Descriptor);
-                if (anchorVStart) jStart = FlexCel.Core.CastExpression.SetBatchSize(RefreshButton + jStart, AtomController.Descriptor);
-
-                // Rows first: the column test below uses the row after it has moved.
-                bool iOutputAnchorH = this.Threading >= DeadLetter.Top && DeadLetter.HasCol(this.RefreshButton);
-                bool iOutputAnchorV = iStart >= DeadLetter.Top && DeadLetter.HasCol(jStart);
-                iStart = DeleteCoord(anchor, ref anchor.Restart, iStart, DeadLetter.Top, MethCallConv * DeadLetter.RowCount,
-                    Threading, anchorHStart, iOutputAnchorV, iOutputAnchorH, FlxConsts.Max_Rows);
-
-                bool jOutputAnchorH = this.RefreshButton >= DeadLetter.Left && DeadLetter.HasRow(this.Threading);
-                bool jOutputAnchorV = jStart >= DeadLetter.Left && DeadLetter.HasRow(iStart);
-                // TextViewList is a short, so it goes through an int for the ref call.
-                int tmpJStart = anchor.TextViewList;
-                DeleteCoord(anchor, ref tmpJStart, jStart, DeadLetter.Left, KillCursors * DeadLetter.ColCount,
-                    RefreshButton, anchorVStart, jOutputAnchorV, jOutputAnchorH, FlxConsts.Max_Columns);
-                anchor.TextViewList = (short)tmpJStart;
+                anchor.Restart += MethCallConv - DeadLetter.Top;
+                anchor.TextViewList = (short)(anchor.TextViewList + KillCursors - DeadLetter.Left);
             }
 
             if (ThirdEventId != null)
@@ -138,35 +101,17 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        /// <summary>
+        /// An area follows the move only when it lies wholly inside the moved range.
+        /// </summary>
         protected override void AskListType(FlexCel.Core.JsonSerializer anchor, bool moveAnchors)
         {
-            if (moveAnchors)
+            if (moveAnchors && !anchor.LayoutProperty && Moves(anchor.Escalate, anchor.MethodMapKey) && Moves(anchor.BottomFiller, anchor.CONTINUE))
             {
-                int height = anchor.Escalate;
-                int heightRightTop = anchor.BottomFiller;
-                int width = anchor.MethodMapKey;
-                int widthRightTop = anchor.CONTINUE;
-
-                if (anchor.LayoutProperty && !anchor.WriteLine) height = FlexCel.Core.CastExpression.Test2Keys(Threading + height, AtomController.Descriptor);
-                if (anchor.LayoutProperty && !anchor.InsertModeImpl) width = FlexCel.Core.CastExpression.SetBatchSize(RefreshButton + width, AtomController.Descriptor);
-                if (anchor.LayoutProperty && !anchor.CbRange) heightRightTop = FlexCel.Core.CastExpression.Test2Keys(Threading + heightRightTop, AtomController.Descriptor);
-                if (anchor.LayoutProperty && !anchor.Pushr8) widthRightTop = FlexCel.Core.CastExpression.SetBatchSize(RefreshButton + widthRightTop, AtomController.Descriptor);
-
-                // Rows are deleted only for the columns of the range, so the area moves or shrinks
-                // only when all its columns are among them. AskForEmail takes a negative count as a
-                // delete: an area inside the deleted rows becomes #REF!, one below moves up and one
-                // that spans them shrinks.
-                bool isStartRightVisible = DeadLetter.HasCol(width) && DeadLetter.HasCol(widthRightTop);
-                if (isStartRightVisible && MethCallConv > 0)
-                {
-                    anchor.AskForEmail(Threading, -MethCallConv, DeadLetter);
-                }
-
-                bool isStartBottomVisible = DeadLetter.HasRow(height) && DeadLetter.HasRow(heightRightTop);
-                if (isStartBottomVisible && KillCursors > 0)
-                {
-                    anchor.OutputNode(RefreshButton, -KillCursors, DeadLetter);
-                }
+                anchor.Escalate += MethCallConv - DeadLetter.Top;
+                anchor.BottomFiller += MethCallConv - DeadLetter.Top;
+                anchor.MethodMapKey = (short)(anchor.MethodMapKey + KillCursors - DeadLetter.Left);
+                anchor.CONTINUE = (short)(anchor.CONTINUE + KillCursors - DeadLetter.Left);
             }
 
             if (ThirdEventId != null)
@@ -195,8 +140,7 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Moves the cell an array or table formula points to. A cell inside the deleted block
-        /// would split the array formula, and Licensing refuses it.
+        /// Moves the cell an array or table formula points to when it is inside the moved range.
         /// </summary>
         private void StackAlloc(ref int row, ref int col)
         {
@@ -208,14 +152,10 @@ namespace FlexCel.XlsAdapter
             if (BindingType.LoginButton != BindingType.GotoRemoval)
                 return;
 
-            if (MethCallConv > 0 && row >= DeadLetter.Top && DeadLetter.HasCol(col))
+            if (Moves(row, col))
             {
-                Licensing(ref row, DeadLetter.Top, -MethCallConv * DeadLetter.RowCount, FlxConsts.Max_Rows, true);
-            }
-
-            if (KillCursors > 0 && col >= DeadLetter.Left && DeadLetter.HasRow(row))
-            {
-                Licensing(ref col, DeadLetter.Left, -KillCursors * DeadLetter.ColCount, FlxConsts.Max_Columns, true);
+                row += MethCallConv - DeadLetter.Top;
+                col += KillCursors - DeadLetter.Left;
             }
         }
     }

@@ -1375,7 +1375,7 @@ namespace FlexCel.XlsAdapter
 			IsSubtypeOf(cellRange.Top, cellRange.Left);
 			IsSubtypeOf(newRow, newCol);
 			NeedsRecalc = true;
-			HttpPortCmd.GetEffect(ActiveSheet - 1, cellRange.Dec(), newRow - 1, newCol - 1, false);
+			HttpPortCmd.GetEffect(ActiveSheet - 1, cellRange.Dec(), newRow - 1, newCol - 1, moveFormats);
 		}
 		#endregion
 	}

@@ -407,6 +407,21 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void CopiedWholeRowsTakeTheirHeightFormatAndHiddenState()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetRowHeight(5, 700);
+			xls.SetRowHidden(6, true);
+			TFlxFormat bold = xls.GetDefaultFormat;
+			bold.Font.Style = TFlxFontStyles.Bold;
+			xls.SetRowFormat(5, xls.AddFormat(bold));
+			xls.InsertAndCopyRange(new TXlsCellRange(5, 1, 6, FlxConsts.Max_Columns + 1), 10, 1, 1, TFlxInsertMode.ShiftRowDown, TRangeCopyMode.All);
+			Assert.Equal(700, xls.GetRowHeight(10));
+			Assert.True(xls.GetRowHidden(11));
+			Assert.Equal(TFlxFontStyles.Bold, xls.GetFormat(xls.GetRowFormat(10)).Font.Style & TFlxFontStyles.Bold);
+		}
+
+		[Fact]
 		public void SortMovesWholeRowsIntoOrder()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

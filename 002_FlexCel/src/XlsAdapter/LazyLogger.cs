@@ -68,6 +68,24 @@ namespace FlexCel.XlsAdapter
 		{
 			get { return BusyWorkers == null ? 0 : BusyWorkers.GetPrevNode(); }
 		}
+
+		/// <summary>
+		/// A copy of row other that spans every column (wholeRow) lands on this row: it takes a copy of other's ROW
+		/// record, with its height, format, outline level and hidden state.
+		/// </summary>
+		internal override void ReallyFindType(QueueRequest other, OAuthWorkflow context, bool wholeRow)
+		{
+			NoopConsumer rowRecord = ((LazyLogger)other).BusyWorkers;
+			if (wholeRow && rowRecord != null) BusyWorkers = (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);
+		}
+
+		/// <summary>
+		/// A row is kept when it holds cells or has a ROW record.
+		/// </summary>
+		internal override bool OnViewDestroy()
+		{
+			return base.OnViewDestroy() || BusyWorkers != null;
+		}
 		#endregion
 
 		#region Public Methods

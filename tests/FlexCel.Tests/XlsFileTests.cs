@@ -422,6 +422,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void FindAndReplaceLookInsideFormulas()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "B2 text");
+			xls.SetCellValue(3, 1, new TFormula("=B2*2"));
+			Assert.Equal("A3", xls.Find("B2", null, new TCellAddress(1, 1), true, true, true, false).CellRef);
+			Assert.Equal(2, xls.Replace("B2", "C4", null, true, true, false, null));
+			Assert.Equal("=C4*2", ((TFormula)xls.GetCellValue(3, 1)).Text);
+		}
+
+		[Fact]
 		public void SortMovesWholeRowsIntoOrder()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -9,10 +9,10 @@ namespace FlexCel.Core
 	public struct TFormulaSpan: IEquatable<TFormulaSpan>
 	{
 		#region Variables
-		// Stored minus one, so the default value of the struct is a span of one cell.
+		// Stored minus one and negated, so the default value of the struct is a span of one cell that holds its formula.
 		private readonly int FRowSpanMinus1;
 		private readonly int FColSpanMinus1;
-		private readonly bool FIsTopLeft;
+		private readonly bool FIsNotTopLeft;
 		#endregion
 
 		#region Constructor
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		{
 			FRowSpanMinus1 = aRowSpan < 1 ? 0 : aRowSpan - 1;
 			FColSpanMinus1 = aColSpan < 1 ? 0 : aColSpan - 1;
-			FIsTopLeft = aIsTopLeft;
+			FIsNotTopLeft = !aIsTopLeft;
 		}
 		#endregion
 
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 		/// True for the top left cell of the span, the one that holds the formula. The other cells
 		/// of the span only point to it.
 		/// </summary>
-		public bool IsTopLeft { get { return FIsTopLeft; } }
+		public bool IsTopLeft { get { return !FIsNotTopLeft; } }
 
 		/// <summary>
 		/// True when the formula takes a single cell.
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 		/// <inheritdoc />
 		public bool Equals(TFormulaSpan other)
 		{
-			return FRowSpanMinus1 == other.FRowSpanMinus1 && FColSpanMinus1 == other.FColSpanMinus1 && FIsTopLeft == other.FIsTopLeft;
+			return FRowSpanMinus1 == other.FRowSpanMinus1 && FColSpanMinus1 == other.FColSpanMinus1 && FIsNotTopLeft == other.FIsNotTopLeft;
 		}
 
 		/// <inheritdoc />
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 		/// <inheritdoc />
 		public override int GetHashCode()
 		{
-			return (FRowSpanMinus1 * 397 + FColSpanMinus1) * 2 + (FIsTopLeft ? 1 : 0);
+			return (FRowSpanMinus1 * 397 + FColSpanMinus1) * 2 + (FIsNotTopLeft ? 0 : 1);
 		}
 
 		/// <summary>Compares two spans.</summary>

@@ -428,6 +428,48 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void MovedCellsTakeTheFormulasThatReferToThemAlong()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			for (int i = 1; i <= 5; i++) xls.SetCellValue(i, 1, (double)i);
+			xls.SetCellValue(1, 3, new TFormula("=A2*10"));
+			xls.SetCellValue(2, 3, new TFormula("=SUM(A1:A3)+$A$5"));
+			xls.SetCellValue(2, 1, 1, new TFormula("=Sheet1!A3"), -1);
+			xls.MoveRange(new TXlsCellRange(1, 1, 3, 1), 10, 6, TFlxInsertMode.NoneDown, true);
+			Assert.Equal("=F11*10", ((TFormula)xls.GetCellValue(1, 3)).Text);
+			Assert.Equal("=SUM(F10:F12)+$A$5", ((TFormula)xls.GetCellValue(2, 3)).Text);
+			Assert.Equal("=Sheet1!F12", ((TFormula)xls.GetCellValue(2, 1, 1)).Text);
+			xls.Recalc();
+			Assert.Equal(11.0, ((TFormula)xls.GetCellValue(2, 3)).Result);
+		}
+
+		[Fact]
+		public void CopiedWholeRowsTakeTheirHeightFormatAndHiddenState()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetRowHeight(5, 700);
+			xls.SetRowHidden(6, true);
+			TFlxFormat bold = xls.GetDefaultFormat;
+			bold.Font.Style = TFlxFontStyles.Bold;
+			xls.SetRowFormat(5, xls.AddFormat(bold));
+			xls.InsertAndCopyRange(new TXlsCellRange(5, 1, 6, FlxConsts.Max_Columns + 1), 10, 1, 1, TFlxInsertMode.ShiftRowDown, TRangeCopyMode.All);
+			Assert.Equal(700, xls.GetRowHeight(10));
+			Assert.True(xls.GetRowHidden(11));
+			Assert.Equal(TFlxFontStyles.Bold, xls.GetFormat(xls.GetRowFormat(10)).Font.Style & TFlxFontStyles.Bold);
+		}
+
+		[Fact]
+		public void FindAndReplaceLookInsideFormulas()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "B2 text");
+			xls.SetCellValue(3, 1, new TFormula("=B2*2"));
+			Assert.Equal("A3", xls.Find("B2", null, new TCellAddress(1, 1), true, true, true, false).CellRef);
+			Assert.Equal(2, xls.Replace("B2", "C4", null, true, true, false, null));
+			Assert.Equal("=C4*2", ((TFormula)xls.GetCellValue(3, 1)).Text);
+		}
+
+		[Fact]
 		public void SortMovesWholeRowsIntoOrder()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

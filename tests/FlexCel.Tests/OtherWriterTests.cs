@@ -162,5 +162,61 @@ namespace FlexCel.Tests
 				Assert.Equal(2, ((HSSFPatriarch)sheet.DrawingPatriarch).Children.Count);
 			}
 		}
+	
+
+		private static XlsFile OpenNpoi(IWorkbook wb)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms, true);
+				XlsFile xls = new XlsFile(true);
+				xls.Open(new MemoryStream(ms.ToArray()));
+				return xls;
+			}
+		}
+
+		private static ISheet SavedAsXlsx(XlsFile xls)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				return new NPOI.XSSF.UserModel.XSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0);
+			}
+		}
+
+		[Fact]
+		public void AFormulaOfAnXlsxFileWithAnEmptyCachedValueSavesAsXlsx()
+		{
+			// An uncalculated formula has an empty <v/>: its result is the number 0, which the xlsx writer types as a double.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			wb.CreateSheet("S").CreateRow(0).CreateCell(0).SetCellFormula("1+1");
+			XlsFile xls = OpenNpoi(wb);
+			Assert.Equal(0.0, ((TFormula)xls.GetCellValue(1, 1)).Result);
+			Assert.Equal("1+1", SavedAsXlsx(xls).GetRow(0).GetCell(0).CellFormula);
+		}
+
+		[Fact]
+		public void MarginsOfAnXlsFileWithSomeMarginRecordsAreSavedAsXlsx()
+		{
+			// Margins without their record are written with the defaults GetPrintMargins gives, not all left out.
+			XlsFile xls = OpenNpoiXls(s => { s.SetMargin(MarginType.LeftMargin, 0.3); s.SetMargin(MarginType.HeaderMargin, 0.2); });
+			ISheet back = SavedAsXlsx(xls);
+			Assert.Equal(0.3, back.GetMargin(MarginType.LeftMargin));
+			Assert.Equal(0.2, back.GetMargin(MarginType.HeaderMargin));
+			Assert.Equal(xls.GetPrintMargins().Bottom, back.GetMargin(MarginType.BottomMargin), 12);
+		}
+
+		[Fact]
+		public void ADefaultOrientationOfAnXlsxFileStaysDefaultAfterTwoSaves()
+		{
+			// orientation="default" (no orientation) is left out when saved, and a pageSetup without it reads as default again.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("S");
+			sheet.FitToPage = true;
+			sheet.PrintSetup.FitHeight = 0;
+			XlsFile xls = OpenNpoi(wb);
+			Assert.Equal(TPrintOptions.NoOrient, xls.PrintOptions & TPrintOptions.NoOrient);
+			Assert.False(SavedAsXlsx(SaveAndOpen(xls, TFileFormats.Xlsx)).PrintSetup.Landscape);
+		}
 	}
 }

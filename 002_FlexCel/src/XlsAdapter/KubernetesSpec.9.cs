@@ -15,15 +15,16 @@ namespace FlexCel.XlsAdapter
             {
                 return;
             }
-            // The whole pageMargins element is skipped if any of the six values is negative, so
-            // one unset margin drops all of them, header and footer included.
-            if (setup.ReplayFromByte >= 0 && setup.BindingModes >= 0 && setup.ApiPath >= 0 && setup.AdalCachePaths >= 0 && setup.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b >= 0 && setup.PwdChar.dbc9df2c13809407a8a73def035ab5e06 >= 0)
+            // The pageMargins element is skipped when none of the four margins is set; a margin not
+            // set (negative, as an xls file without its margin record) is written as the default
+            // that XlsFile.GetPrintMargins gives: 1.9 cm left and right, 2.5 cm top and bottom.
+            if ((setup.ReplayFromByte >= 0 || setup.BindingModes >= 0 || setup.ApiPath >= 0 || setup.AdalCachePaths >= 0) && setup.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b >= 0 && setup.PwdChar.dbc9df2c13809407a8a73def035ab5e06 >= 0)
             {
                 rd472c37ce7e74bc49727960fec02c9a3.Test1747("pageMargins");
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey(leftTag, setup.ReplayFromByte);
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey(rightTag, setup.BindingModes);
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey(topTag, setup.ApiPath);
-                rd472c37ce7e74bc49727960fec02c9a3.FindKey(bottomTag, setup.AdalCachePaths);
+                rd472c37ce7e74bc49727960fec02c9a3.FindKey(leftTag, setup.ReplayFromByte >= 0 ? setup.ReplayFromByte : 1.9 / 2.54);
+                rd472c37ce7e74bc49727960fec02c9a3.FindKey(rightTag, setup.BindingModes >= 0 ? setup.BindingModes : 1.9 / 2.54);
+                rd472c37ce7e74bc49727960fec02c9a3.FindKey(topTag, setup.ApiPath >= 0 ? setup.ApiPath : 2.5 / 2.54);
+                rd472c37ce7e74bc49727960fec02c9a3.FindKey(bottomTag, setup.AdalCachePaths >= 0 ? setup.AdalCachePaths : 2.5 / 2.54);
                 rd472c37ce7e74bc49727960fec02c9a3.FindKey("header", setup.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b);
                 rd472c37ce7e74bc49727960fec02c9a3.FindKey("footer", setup.PwdChar.dbc9df2c13809407a8a73def035ab5e06);
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
@@ -74,7 +75,8 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("usePrinterDefaults", defaultPrinter, true);
             rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("blackAndWhite", (printOptions & (1 << 3)) != 0, false);
             rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("draft", (printOptions & (1 << 4)) != 0, false);
-            if (defaultPrinter)
+            // With bit 6 (no orientation) set the orientation is left out, which reads back as "default".
+            if (defaultPrinter && (printOptions & (1 << 6)) == 0)
             {
                 if ((printOptions & (1 << 1)) != 0)
                 {

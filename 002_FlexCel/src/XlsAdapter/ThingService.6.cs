@@ -428,7 +428,7 @@ namespace FlexCel.XlsAdapter
                 n65c08eeb356d4631af4f0639549f6a59.CanHandleType("blackAndWhite", false),
                 n65c08eeb356d4631af4f0639549f6a59.CanHandleType("draft", false),
                 n65c08eeb356d4631af4f0639549f6a59.GetAttribute("cellComments") != "none" && !string.IsNullOrEmpty(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("cellComments")),
-                n65c08eeb356d4631af4f0639549f6a59.GetAttribute("orientation") == "default",
+                (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("orientation") ?? "default") == "default",
                 n65c08eeb356d4631af4f0639549f6a59.CanHandleType("useFirstPageNumber", false),
 #pragma warning disable 612, 618
                     false,

@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
 			// An empty cached numeric value is stored as 0.
 			if (string.IsNullOrEmpty(value)) 
 			{
-				formula.TestEndMarker = 0;
+				formula.TestEndMarker = 0.0;
 				return;
 			}
 

@@ -126,11 +126,13 @@ namespace FlexCel.Core
 		/// <summary>A reference the parser could not read, kept when errors are not thrown.</summary>
 		OpenBracket = -6,
 
-		// The reference tokens under the names the formula walks of PixelateEffect test them by.
-		/// <summary>Cell reference (<see cref="HashCodeMethod"/>).</summary>
-		CellRef = HashCodeMethod,
-		/// <summary>Range reference (<see cref="Newest"/>).</summary>
-		Area = Newest,
+		// The reference tokens under the names the formula walks of PixelateEffect test them by: those walks
+		// move or resolve the relative form of a shared formula, whose 2-D tokens (Model11, CacheItem) are
+		// the relative cell and range references.
+		/// <summary>Relative cell reference (<see cref="CharSetAuto"/>).</summary>
+		CellRef = CharSetAuto,
+		/// <summary>Relative range reference (<see cref="Language"/>).</summary>
+		Area = Language,
 		/// <summary>Cell reference with a sheet (<see cref="SkillRouter"/>).</summary>
 		CellRef3d = SkillRouter,
 		/// <summary>Range reference with sheets (<see cref="FailedAttempt"/>).</summary>

@@ -251,5 +251,21 @@ namespace FlexCel.Tests
 				Assert.Equal("$A$1+SUM(A$1:A3)", new HSSFWorkbook(ms).GetSheetAt(0).GetRow(2).GetCell(1).CellFormula);
 			}
 		}
+	
+
+		[Fact]
+		public void ARunWithoutPropertiesAfterAFormattedRunOfAnXlsxStringHasTheDefaultFont()
+		{
+			// NPOI writes the unformatted middle of "Bold, plain" as a run without rPr: it is not bold.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			IFont bold = wb.CreateFont();
+			bold.IsBold = true;
+			IRichTextString text = new NPOI.XSSF.UserModel.XSSFRichTextString("Bold, plain");
+			text.ApplyFont(0, 4, bold);
+			wb.CreateSheet("S").CreateRow(0).CreateCell(0).SetCellValue(text);
+			TRichString read = (TRichString)OpenNpoi(wb).GetCellValue(1, 1);
+			Assert.Equal(TFlxFontStyles.Bold, read.GetFont(read.GetFontForChar(0)).Style & TFlxFontStyles.Bold);
+			Assert.Equal(0, read.GetFontForChar(6));
+		}
 	}
 }

@@ -43,8 +43,10 @@ namespace FlexCel.XlsAdapter
 						// A run starts at the current text length, before its own text is appended.
 						int firstChar = ret.LoRange.Length;
 						TFlxFont font = ReadRun(reader, ret);
-						// A run without rPr gets no font and becomes part of the previous formatting.
+						// A run without rPr has the cell's font: at the start it needs no run; after a
+						// formatted run it goes back to the default font (0), not on in the previous one.
 						if (font != null) runs.Add(new TRTFRun(firstChar, fontList.AddFont(font)));
+						else if (runs.Count > 0) runs.Add(new TRTFRun(firstChar, 0));
 						break;
 					case "t":
 						ret.LoRange += reader.ListFiles();

@@ -224,9 +224,11 @@ namespace FlexCel.Tests
 		public void SharedFormulasOfAnXlsxFileOpenAndSaveAsXls()
 		{
 			// A shared formula is parsed in its relative form and resolved at each cell of the group; its absolute
-			// references stay as they are (they threw an internal error), its relative ones move (xls got the offsets).
+			// references stay as they are (they threw an internal error), its relative ones move, with or without a
+			// sheet (xls got the offsets).
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
 			ISheet sheet = wb.CreateSheet("S");
+			wb.CreateSheet("T");
 			for (int r = 0; r < 3; r++) sheet.CreateRow(r).CreateCell(1).SetCellFormula("1");
 			MemoryStream file = new MemoryStream();
 			wb.Write(file, true);
@@ -236,19 +238,19 @@ namespace FlexCel.Tests
 				string xml;
 				using (StreamReader reader = new StreamReader(entry.Open())) xml = reader.ReadToEnd();
 				int n = 0;
-				xml = System.Text.RegularExpressions.Regex.Replace(xml, "<f>1</f>", m => n++ == 0 ? "<f t=\"shared\" ref=\"B1:B3\" si=\"0\">$A$1+SUM(A$1:A1)</f>" : "<f t=\"shared\" si=\"0\"/>");
+				xml = System.Text.RegularExpressions.Regex.Replace(xml, "<f>1</f>", m => n++ == 0 ? "<f t=\"shared\" ref=\"B1:B3\" si=\"0\">$A$1+SUM(A$1:A1)+T!A1+SUM(T!A1:B$1)</f>" : "<f t=\"shared\" si=\"0\"/>");
 				entry.Delete();
 				using (StreamWriter writer = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) writer.Write(xml);
 			}
 			file.Position = 0;
 			XlsFile xls = new XlsFile(true);
 			xls.Open(file);
-			Assert.Equal("=$A$1+SUM(A$1:A3)", ((TFormula)xls.GetCellValue(3, 2)).Text);
+			Assert.Equal("=$A$1+SUM(A$1:A3)+T!A3+SUM(T!A3:B$1)", ((TFormula)xls.GetCellValue(3, 2)).Text);
 			using (MemoryStream ms = new MemoryStream())
 			{
 				xls.Save(ms, TFileFormats.Xls);
 				ms.Position = 0;
-				Assert.Equal("$A$1+SUM(A$1:A3)", new HSSFWorkbook(ms).GetSheetAt(0).GetRow(2).GetCell(1).CellFormula);
+				Assert.Equal("$A$1+SUM(A$1:A3)+T!A3+SUM(T!A3:B$1)", new HSSFWorkbook(ms).GetSheetAt(0).GetRow(2).GetCell(1).CellFormula);
 			}
 		}
 	

@@ -43,6 +43,16 @@ namespace FlexCel.Core
 			get { return true; }
 		}
 
+		/// <summary>
+		/// A plain TheBuildMethod with the same sheet index and each relative corner resolved against the given base
+		/// row and column (a cell of a shared formula), as CacheItem does for an area without a sheet.
+		/// </summary>
+		internal override CastExpression ModelDirective(int Row, int Col, AtomController Controller)
+		{
+			return new TheBuildMethod(BloggerTab, LineEnding, WriteLine ? Escalate : CastExpression.Test2Keys(Escalate + Row, Controller), InsertModeImpl ? MethodMapKey : CastExpression.SetBatchSize(MethodMapKey + Col, Controller), WriteLine, InsertModeImpl,
+				CbRange ? BottomFiller : CastExpression.Test2Keys(BottomFiller + Row, Controller), Pushr8 ? CONTINUE : CastExpression.SetBatchSize(CONTINUE + Col, Controller), CbRange, Pushr8);
+		}
+
 		internal override IsTypeFunction TestNoLock()
 		{
 			// The clone copies the current coordinates and flags, so later offsets applied to it

@@ -42,6 +42,16 @@ namespace FlexCel.Core
         }
         
         /// <summary>
+        /// Builds a plain NoopPublisher with the same sheet index and concrete coordinates for the given base row and
+        /// column (a cell of a shared formula), as Model11 does for a reference without a sheet; absolute parts are
+        /// copied unchanged.
+        /// </summary>
+        internal override CastExpression ModelDirective(int Row, int Col, AtomController Controller)
+        {
+            return new NoopPublisher(BloggerTab, LoggerFactory, CodeTypeMask ? Restart : Test2Keys(Restart + Row, Controller), AllLower ? TextViewList : SetBatchSize(TextViewList + Col, Controller), CodeTypeMask, AllLower);
+        }
+
+        /// <summary>
         /// The clone keeps the sheet index and the relative type.
         /// </summary>
         internal override IsTypeFunction TestNoLock()

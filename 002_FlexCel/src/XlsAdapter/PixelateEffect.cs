@@ -219,6 +219,11 @@ namespace FlexCel.XlsAdapter
 					case FlexCel.Core.TracedNode.Area:
 						python.GetTimeout(formulaRow, formulaCol, t);
 						break;
+					// References with a sheet have one token code for both forms: only the relative one is resolved.
+					case FlexCel.Core.TracedNode.CellRef3d:
+					case FlexCel.Core.TracedNode.Area3d:
+						if (((FlexCel.Core.CastExpression)op).LayoutProperty) python.GetTimeout(formulaRow, formulaCol, t);
+						break;
 				}
 			}
 		}

@@ -162,5 +162,112 @@ namespace FlexCel.Tests
 				Assert.Equal(2, ((HSSFPatriarch)sheet.DrawingPatriarch).Children.Count);
 			}
 		}
+	
+
+		private static XlsFile OpenNpoi(IWorkbook wb)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms, true);
+				XlsFile xls = new XlsFile(true);
+				xls.Open(new MemoryStream(ms.ToArray()));
+				return xls;
+			}
+		}
+
+		private static ISheet SavedAsXlsx(XlsFile xls)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				return new NPOI.XSSF.UserModel.XSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0);
+			}
+		}
+
+		[Fact]
+		public void AFormulaOfAnXlsxFileWithAnEmptyCachedValueSavesAsXlsx()
+		{
+			// An uncalculated formula has an empty <v/>: its result is the number 0, which the xlsx writer types as a double.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			wb.CreateSheet("S").CreateRow(0).CreateCell(0).SetCellFormula("1+1");
+			XlsFile xls = OpenNpoi(wb);
+			Assert.Equal(0.0, ((TFormula)xls.GetCellValue(1, 1)).Result);
+			Assert.Equal("1+1", SavedAsXlsx(xls).GetRow(0).GetCell(0).CellFormula);
+		}
+
+		[Fact]
+		public void MarginsOfAnXlsFileWithSomeMarginRecordsAreSavedAsXlsx()
+		{
+			// Margins without their record are written with the defaults GetPrintMargins gives, not all left out.
+			XlsFile xls = OpenNpoiXls(s => { s.SetMargin(MarginType.LeftMargin, 0.3); s.SetMargin(MarginType.HeaderMargin, 0.2); });
+			ISheet back = SavedAsXlsx(xls);
+			Assert.Equal(0.3, back.GetMargin(MarginType.LeftMargin));
+			Assert.Equal(0.2, back.GetMargin(MarginType.HeaderMargin));
+			Assert.Equal(xls.GetPrintMargins().Bottom, back.GetMargin(MarginType.BottomMargin), 12);
+		}
+
+		[Fact]
+		public void ADefaultOrientationOfAnXlsxFileStaysDefaultAfterTwoSaves()
+		{
+			// orientation="default" (no orientation) is left out when saved, and a pageSetup without it reads as default again.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("S");
+			sheet.FitToPage = true;
+			sheet.PrintSetup.FitHeight = 0;
+			XlsFile xls = OpenNpoi(wb);
+			Assert.Equal(TPrintOptions.NoOrient, xls.PrintOptions & TPrintOptions.NoOrient);
+			Assert.False(SavedAsXlsx(SaveAndOpen(xls, TFileFormats.Xlsx)).PrintSetup.Landscape);
+		}
+	
+
+		[Fact]
+		public void SharedFormulasOfAnXlsxFileOpenAndSaveAsXls()
+		{
+			// A shared formula is parsed in its relative form and resolved at each cell of the group; its absolute
+			// references stay as they are (they threw an internal error), its relative ones move, with or without a
+			// sheet (xls got the offsets).
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("S");
+			wb.CreateSheet("T");
+			for (int r = 0; r < 3; r++) sheet.CreateRow(r).CreateCell(1).SetCellFormula("1");
+			MemoryStream file = new MemoryStream();
+			wb.Write(file, true);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(file, System.IO.Compression.ZipArchiveMode.Update, true))
+			{
+				System.IO.Compression.ZipArchiveEntry entry = zip.GetEntry("xl/worksheets/sheet1.xml");
+				string xml;
+				using (StreamReader reader = new StreamReader(entry.Open())) xml = reader.ReadToEnd();
+				int n = 0;
+				xml = System.Text.RegularExpressions.Regex.Replace(xml, "<f>1</f>", m => n++ == 0 ? "<f t=\"shared\" ref=\"B1:B3\" si=\"0\">$A$1+SUM(A$1:A1)+T!A1+SUM(T!A1:B$1)</f>" : "<f t=\"shared\" si=\"0\"/>");
+				entry.Delete();
+				using (StreamWriter writer = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) writer.Write(xml);
+			}
+			file.Position = 0;
+			XlsFile xls = new XlsFile(true);
+			xls.Open(file);
+			Assert.Equal("=$A$1+SUM(A$1:A3)+T!A3+SUM(T!A3:B$1)", ((TFormula)xls.GetCellValue(3, 2)).Text);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				Assert.Equal("$A$1+SUM(A$1:A3)+T!A3+SUM(T!A3:B$1)", new HSSFWorkbook(ms).GetSheetAt(0).GetRow(2).GetCell(1).CellFormula);
+			}
+		}
+	
+
+		[Fact]
+		public void ARunWithoutPropertiesAfterAFormattedRunOfAnXlsxStringHasTheDefaultFont()
+		{
+			// NPOI writes the unformatted middle of "Bold, plain" as a run without rPr: it is not bold.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			IFont bold = wb.CreateFont();
+			bold.IsBold = true;
+			IRichTextString text = new NPOI.XSSF.UserModel.XSSFRichTextString("Bold, plain");
+			text.ApplyFont(0, 4, bold);
+			wb.CreateSheet("S").CreateRow(0).CreateCell(0).SetCellValue(text);
+			TRichString read = (TRichString)OpenNpoi(wb).GetCellValue(1, 1);
+			Assert.Equal(TFlxFontStyles.Bold, read.GetFont(read.GetFontForChar(0)).Style & TFlxFontStyles.Bold);
+			Assert.Equal(0, read.GetFontForChar(6));
+		}
 	}
 }

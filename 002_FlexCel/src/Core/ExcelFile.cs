@@ -1329,6 +1329,11 @@ namespace FlexCel.Core
 		/// </summary>
 		public abstract void AddHyperLink(TXlsCellRange cellRange, THyperLink value);
 
+		/// <summary>
+		/// Removes a hyperlink of the active sheet (1-based); the links after it move down one place.
+		/// </summary>
+		public abstract void DeleteHyperLink(int hyperLinkIndex);
+
 		#endregion
 
 		#region Comments

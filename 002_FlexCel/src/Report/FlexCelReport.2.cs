@@ -213,6 +213,9 @@ namespace FlexCel.Report
 						}
 
 						B.Canonicalizer.AddTarget(D, J, ReadAllForward(C, -1, B), ReadAllForward(M, -1, B), ReadAllForward(A, -1, B), E);
+						// The template's link goes: the band copies would carry it beside the filled link
+						// each copy adds. Walking down keeps the indexes still to visit.
+						OldOffset.DeleteHyperLink(E);
 					}
 				}
 			}

@@ -52,6 +52,16 @@ namespace FlexCel.XlsAdapter
 			// The sheet keeps the cells of its links 0-based.
 			UsingClauses.PropertyTest.TestConcat(RelationType.BindDistinct(cellRange.Dec(), value));
 		}
+
+		/// <summary>
+		/// Removes a hyperlink of the active sheet (1-based).
+		/// </summary>
+		public override void DeleteHyperLink(int hyperLinkIndex)
+		{
+			Logical3();
+			if (hyperLinkIndex < 1 || hyperLinkIndex > HyperLinkCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, hyperLinkIndex, "hyperLinkIndex", 1, HyperLinkCount);
+			UsingClauses.PropertyTest.DelayNRequests(hyperLinkIndex - 1);
+		}
 		#endregion
 
 		#region Objects

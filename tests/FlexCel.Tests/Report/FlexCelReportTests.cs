@@ -160,6 +160,22 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void HyperlinkWithTagsInABandGivesOneFilledLinkPerRecord()
+		{
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(3, 1, "<#Items.Name>");
+			t.AddHyperLink(new TXlsCellRange(3, 1, 3, 1), new THyperLink(THyperLinkType.URL, "http://x/<#Items.Name>", "", "", ""));
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "__Items__", "Sheet1!$A$3:$A$3"));
+			var items = new List<Item> { new Item { Name = "Apple" }, new Item { Name = "Pear" } };
+			RunOn(xls, r => r.AddTable("Items", new ListTable<Item>("Items", items), true));
+			var links = new List<string>();
+			for (int i = 1; i <= xls.HyperLinkCount; i++) links.Add(xls.GetHyperLinkCellRange(i).Top + " " + xls.GetHyperLink(i).Text);
+			links.Sort();
+			Assert.Equal(new[] { "3 http://x/Apple", "4 http://x/Pear" }, links);
+		}
+
+		[Fact]
 		public void EmptyQuotedArgumentIsAnEmptyText()
 		{
 			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);

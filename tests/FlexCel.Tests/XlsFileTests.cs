@@ -648,5 +648,58 @@ namespace FlexCel.Tests
 			TRichString back = (TRichString)SaveAndOpen(xls, TFileFormats.Xlsx).GetCellValue(1, 1);
 			Assert.Equal(2, back.RTFRunCount);
 		}
+
+		private static XlsFile WithPicture(int row1, int row2)
+		{
+			byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.CreateSheet("Data").CreateDrawingPatriarch().CreatePicture(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 0, 0, 1, row1 - 1, 2, row2 - 1), wb.AddPicture(png, NPOI.SS.UserModel.PictureType.PNG));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			return xls;
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void APictureBelowInsertedRowsMovesDown(TFileFormats format)
+		{
+			XlsFile xls = WithPicture(10, 12);
+			xls.InsertAndCopyRange(new TXlsCellRange(3, 1, 4, FlxConsts.Max_Columns + 1), 3, 1, 1, TFlxInsertMode.ShiftRowDown, TRangeCopyMode.None);
+			Assert.Equal(12, SaveAndOpen(xls, format).GetObjectProperties(1, null, false).Anchor.Row1);
+			xls.DeleteRange(new TXlsCellRange(1, 1, 1, FlxConsts.Max_Columns + 1), TFlxInsertMode.ShiftRowDown);
+			Assert.Equal(11, xls.GetObjectProperties(1, null, false).Anchor.Row1);
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void APictureInsideACopiedRangeIsCopiedWithEachCopy(TFileFormats format)
+		{
+			XlsFile xls = WithPicture(2, 3);
+			TExcelObjectList objects = new TExcelObjectList(true);
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 1, 3, FlxConsts.Max_Columns + 1), 4, 1, 2, TFlxInsertMode.ShiftRowDown, TRangeCopyMode.All, null, 0, objects);
+			XlsFile back = SaveAndOpen(xls, format);
+			Assert.Equal(3, back.ObjectCount);
+			Assert.Equal(new[] { 2, 5, 8 }, Enumerable.Range(1, 3).Select(i => back.GetObjectProperties(i, null, false).Anchor.Row1).OrderBy(r => r).ToArray());
+			Assert.Single(objects.BinaryWrite(2));
+		}
+
+		[Fact]
+		public void AChartSeriesGrowsWithRowsInsertedInsideIt()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 4, 0, 12, 0, 9, 0);
+			xls.AddChart(props, TChartType.Bar, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$B$2:$B$4", null, null, null, null, null, null, 0, 0, 0));
+			xls.InsertAndCopyRange(new TXlsCellRange(3, 1, 3, FlxConsts.Max_Columns + 1), 3, 1, 1, TFlxInsertMode.ShiftRowDown, TRangeCopyMode.None);
+			Assert.Equal("=Sheet1!$B$2:$B$5", xls.GetChart(1, null).GetSeries(1, true, false, false).DataDefinition);
+		}
 	}
 }

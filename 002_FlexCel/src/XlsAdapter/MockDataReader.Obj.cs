@@ -1405,6 +1405,8 @@ namespace FlexCel.XlsAdapter
 			{
 				if (HasTokens(part)) PixelateEffect.AddAcceptType(part.Fmla.SweepContext, cellRange, -1, -1, rowCount, colCount, 0, 0, workbook, true, null);
 			}
+			// The series of an embedded chart follow too.
+			if (FChart != null) FChart.TokenMissing.ClearPageImpl(cellRange, rowCount, colCount, workbook);
 		}
 
 		internal override void RenameTeam(TXlsCellRange cellRange, int newRow, int newCol, OAuthWorkflow workbook)

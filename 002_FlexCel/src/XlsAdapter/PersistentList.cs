@@ -553,7 +553,8 @@ namespace FlexCel.XlsAdapter
 		/// sheet (the one the change happens on), copying its contents into the new cells as copyMode
 		/// says. The cells and notes shift and are copied by their lists; the merged cells, hyperlinks
 		/// and conditional formats shift with the inserted block, and those inside range are copied into
-		/// it; the cells mapped to XML elements shift.
+		/// it; the objects move (and the chart series and object formulas follow), those inside range are
+		/// copied into it; the cells mapped to XML elements shift.
 		/// </summary>
 		internal void CreateDb(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
 		{
@@ -562,6 +563,10 @@ namespace FlexCel.XlsAdapter
 
 			Executed.TestTwoInt32s(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
 			if (copyMode != TRangeCopyMode.None) Executed.MatchDelegate(range, destRow, destCol, rowCount, colCount);
+			TokenMissing.ClearPageImpl(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
+			NonceLock.ArrangeInsertRange(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
+			if (copyMode == TRangeCopyMode.All || copyMode == TRangeCopyMode.AllIncludingDontMoveAndSizeObjects || copyMode == TRangeCopyMode.OnlyFormulas)
+				NonceLock.CopyObjectsInRange(range, destRow, destCol, rowCount, colCount, copyMode == TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, builder, builder.DoKeywordRole);
 
 			PropertyTest.VisitAnyNode(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
 			ResetContent.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
@@ -601,6 +606,8 @@ namespace FlexCel.XlsAdapter
 			FindContact.Sanity1(range, rowCount, colCount, builder);
 			PARAMS.Sanity1(range, rowCount, colCount, builder);
 			Executed.TestTwoInt32s(range, -rowCount, -colCount, builder);
+			TokenMissing.ClearPageImpl(range, -rowCount, -colCount, builder);
+			NonceLock.ArrangeInsertRange(range, -rowCount, -colCount, builder);
 
 			PropertyTest.MD5BigDataTest(range, rowCount, colCount, builder);
 			ResetContent.Delete(range, rowCount, colCount, builder);
@@ -616,6 +623,8 @@ namespace FlexCel.XlsAdapter
 		{
 			FindContact.GetFoldingsAt(range, rowCount, colCount, builder);
 			PARAMS.GetFoldingsAt(range, rowCount, colCount, builder);
+			TokenMissing.ClearPageImpl(range, rowCount, colCount, builder);
+			NonceLock.ArrangeInsertRange(range, rowCount, colCount, builder);
 		}
 
 		/// <summary>

@@ -667,13 +667,15 @@ namespace FlexCel.Tests
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]
-		public void APictureBelowInsertedRowsMovesDown(TFileFormats format)
+		public void APictureBelowInsertedRowsMovesDownAndGoesWithItsDeletedRows(TFileFormats format)
 		{
 			XlsFile xls = WithPicture(10, 12);
 			xls.InsertAndCopyRange(new TXlsCellRange(3, 1, 4, FlxConsts.Max_Columns + 1), 3, 1, 1, TFlxInsertMode.ShiftRowDown, TRangeCopyMode.None);
 			Assert.Equal(12, SaveAndOpen(xls, format).GetObjectProperties(1, null, false).Anchor.Row1);
 			xls.DeleteRange(new TXlsCellRange(1, 1, 1, FlxConsts.Max_Columns + 1), TFlxInsertMode.ShiftRowDown);
 			Assert.Equal(11, xls.GetObjectProperties(1, null, false).Anchor.Row1);
+			xls.DeleteRange(new TXlsCellRange(10, 1, 14, FlxConsts.Max_Columns + 1), TFlxInsertMode.ShiftRowDown);
+			Assert.Equal(0, SaveAndOpen(xls, format).ObjectCount);
 		}
 
 		[Theory]

@@ -599,7 +599,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Deletes range, rowCount times down and colCount times across, from this sheet (the one the
 		/// change happens on), and closes the gap: cells, notes, merged cells, hyperlinks, conditional
-		/// formats and cells mapped to XML elements move up or left, and those inside range go.
+		/// formats, objects and cells mapped to XML elements move up or left, and those inside range go.
 		/// </summary>
 		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
 		{
@@ -607,6 +607,7 @@ namespace FlexCel.XlsAdapter
 			PARAMS.Sanity1(range, rowCount, colCount, builder);
 			Executed.TestTwoInt32s(range, -rowCount, -colCount, builder);
 			TokenMissing.ClearPageImpl(range, -rowCount, -colCount, builder);
+			NonceLock.DeleteObjectsInRange(range, rowCount, colCount);
 			NonceLock.ArrangeInsertRange(range, -rowCount, -colCount, builder);
 
 			PropertyTest.MD5BigDataTest(range, rowCount, colCount, builder);

@@ -183,5 +183,37 @@ namespace FlexCel.Tests.Report
 			RunOn(xls, r => r.SetValue("N", 2));
 			Assert.Null(xls.GetCellValue(1, 1));
 		}
+
+		[Fact]
+		public void ANamedPictureInABandIsFilledOncePerRecord()
+		{
+			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.CreateSheet("Sheet1").CreateDrawingPatriarch().CreatePicture(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 500, 100, 1, 2, 2, 2), wb.AddPicture(png, NPOI.SS.UserModel.PictureType.PNG));
+			var t = new XlsFile(true);
+			using (var ms = new MemoryStream()) { wb.Write(ms); ms.Position = 0; t.Open(ms); }
+			t.SetObjectProperty(1, null, TShapeOption.wzName, "<#Items.Photo>");
+			t.SetCellValue(3, 1, "<#Items.Name>");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "__Items__", "Sheet1!$A$3:$C$3"));
+			byte[] photo;
+			using (var bmp = new System.Drawing.Bitmap(3, 2))
+			using (var ms = new MemoryStream()) { bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png); photo = ms.ToArray(); }
+			var table = new DataTable("Items");
+			table.Columns.Add("Name", typeof(string));
+			table.Columns.Add("Photo", typeof(byte[]));
+			foreach (string name in new[] { "A", "B", "C" }) table.Rows.Add(name, photo);
+			RunOn(xls, r => r.AddTable("Items", table));
+			Assert.Equal(3, xls.ObjectCount);
+			for (int i = 1; i <= 3; i++)
+			{
+				TXlsImgType type = TXlsImgType.Unknown;
+				using (var image = new MemoryStream())
+				{
+					xls.GetImage(i, null, ref type, image, true);
+					Assert.Equal(3, new System.Drawing.Bitmap(image).Width);
+				}
+			}
+		}
 	}
 }

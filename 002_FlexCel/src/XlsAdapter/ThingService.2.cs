@@ -200,14 +200,14 @@ namespace FlexCel.XlsAdapter
 		{
 			int themeVersion = n65c08eeb356d4631af4f0639549f6a59.Remember("defaultThemeVersion", 0);
 			// When the defaultThemeVersion maps to a known theme that theme replaces the workbook
-			// theme; otherwise the existing theme is reset through GetStoryboard. The raw version
-			// number is kept below in either case so it can be written back unchanged.
+			// theme; then the theme part of the package, if any, is read over it through GetStoryboard
+			// (a workbook may change the stock theme). The raw version number is kept below in either
+			// case so it can be written back unchanged.
 			if (LeafFieldList.ReadUnicode(themeVersion, out LeafFieldList theme))
 			{
 				workbook.ElementTypes = theme;
 			}
-			else
-				GetStoryboard(workbook.ElementTypes, true);
+			GetStoryboard(workbook.ElementTypes, true);
 
 			// Stored after the theme choice so the original version survives even when no matching
 			// theme was found.

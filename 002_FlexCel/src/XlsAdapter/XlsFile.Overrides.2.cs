@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override bool HasMacros()
 		{
-			if (Annotation != null) return true;
+			if (Annotation != null || CaptionText != null) return true;
 			if (ClassProps == null) return false;
 
 			using (MemoryStream stream = new MemoryStream(ClassProps))

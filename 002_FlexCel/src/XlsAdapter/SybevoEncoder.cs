@@ -23,10 +23,12 @@ namespace FlexCel.XlsAdapter
 
 		#region Constructors
 		/// <summary>
-		/// Reads the element the reader is on, and moves the reader past it.
+		/// Reads the element the reader is on, and moves the reader past it. A null reader (an element that a
+		/// subclass builds and writes itself) keeps nothing.
 		/// </summary>
 		internal SybevoEncoder(UserData reader)
 		{
+			if (reader == null) return;
 			Uri = reader.GetAttribute("uri");
 			OuterXml = reader.XmlAndJson();
 		}

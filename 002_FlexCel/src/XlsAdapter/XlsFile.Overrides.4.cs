@@ -33,6 +33,8 @@ namespace FlexCel.XlsAdapter
 
 		internal override int LinkedResource(string sheets, bool isArrayFormula, bool allowExternal, bool allowBooks)
 		{
+			// "[Book]Sheet1" or "C:\dir\[Book]Sheet1" (a reference to another workbook) goes through the book lookup.
+			if (sheets.IndexOf('[') >= 0) return FiltersTest(sheets, false, isArrayFormula, allowExternal, allowBooks, false, out _, out _);
 			string firstSheet = sheets;
 			string lastSheet = sheets;
 			int colon = sheets.IndexOf(':');
@@ -49,20 +51,25 @@ namespace FlexCel.XlsAdapter
 
 		internal override int FiltersTest(string bookAndSheets, bool readOnly, bool isArrayFormula, bool allowExternal, bool allowBooks, bool forName, out bool isLocal, out int localSheet)
 		{
-			// "[Book]Sheet1:Sheet2", "[Book]" or a plain book name (for names in other books).
+			// "[Book]Sheet1:Sheet2", "C:\dir\[Book]Sheet1", "[Book]" or a plain book name (for names in other books).
 			string bookName = bookAndSheets;
 			string sheets = null;
-			if (bookAndSheets.StartsWith("[", StringComparison.Ordinal))
+			int open = bookAndSheets.IndexOf('[');
+			if (open >= 0)
 			{
-				int close = bookAndSheets.IndexOf(']');
+				int close = bookAndSheets.IndexOf(']', open);
 				if (close < 0) { isLocal = false; localSheet = -1; return -1; }
-				bookName = bookAndSheets.Substring(1, close - 1);
+				bookName = bookAndSheets.Substring(0, open) + bookAndSheets.Substring(open + 1, close - open - 1);
 				sheets = bookAndSheets.Substring(close + 1);
 				if (sheets.Length == 0) sheets = null;
 			}
 
+			// In a file being read (isArrayFormula is set then), "[n]" is the n-th external link of the workbook, whose
+			// books are read before any formula, and "[0]" the workbook itself.
+			int bookIndex = -1;
+			bool indexed = isArrayFormula && int.TryParse(bookName, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out bookIndex);
 			string ownName = ActiveFileName == null ? null : System.IO.Path.GetFileName(ActiveFileName);
-			isLocal = string.Equals(bookName, ownName, StringComparison.OrdinalIgnoreCase);
+			isLocal = indexed ? bookIndex == 0 : string.Equals(bookName, ownName, StringComparison.OrdinalIgnoreCase);
 			if (isLocal)
 			{
 				if (sheets == null)
@@ -88,6 +95,14 @@ namespace FlexCel.XlsAdapter
 					first = sheets.Substring(0, colon);
 					last = sheets.Substring(colon + 1);
 				}
+			}
+			if (indexed)
+			{
+				// The books are numbered as the xlsx writer numbers them: external links only, not this workbook's own entry.
+				XrdsPublisher books = HttpPortCmd.SpeakingClock.ExternSheetCached.b146693ab6d9644aaa12687b0eec000e9;
+				int i = 0;
+				for (int n = bookIndex; i < books.h3afd4e0c73584368a0ef42f3ce351f21; i++) if (books[i].DeleteObject() && --n == 0) break;
+				return HttpPortCmd.SpeakingClock.ExternSheetCached.AddPartial(this, i, first, last);
 			}
 			return HttpPortCmd.SpeakingClock.ExternSheetCached.CreatePopup(bookName, first, last);
 		}

@@ -1012,6 +1012,8 @@ namespace FlexCel.XlsAdapter
 			if (CodeNameRecord != null) CodeNameRecord.UpdateTrigger(writer, data, 0);
 			if (XmlOpenTag != null) XmlOpenTag.UpdateTrigger(writer, data, 0);
 			AllToDoItems.ForceSync(writer, data);
+			// The records of the sheet kept as read (those the loader does not know), before its end.
+			if (range == null) PixClose.SimpleType(writer, data, 0);
 
 			TableKeywords.UpdateTrigger(writer, data, 0);
 		}
@@ -1070,6 +1072,7 @@ namespace FlexCel.XlsAdapter
 			if (CodeNameRecord != null) result += CodeNameRecord.GetPrevNode();
 			if (XmlOpenTag != null) result += XmlOpenTag.GetPrevNode();
 			result += AllToDoItems.CollectText();
+			if (range == null) result += PixClose.DataSize;
 
 			return result + TableKeywords.GetPrevNode();
 		}

@@ -1556,11 +1556,11 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// True when the sheet prints in landscape.
+		/// True when the sheet prints in landscape (a sheet whose orientation is not set prints in portrait).
 		/// </summary>
 		public bool PrintLandscape
 		{
-			get { return (PrintOptions & TPrintOptions.Orientation) == 0; }
+			get { return (PrintOptions & (TPrintOptions.Orientation | TPrintOptions.NoOrient)) == 0; }
 			set { if (value) PrintOptions &= ~TPrintOptions.Orientation; else PrintOptions |= TPrintOptions.Orientation; }
 		}
 

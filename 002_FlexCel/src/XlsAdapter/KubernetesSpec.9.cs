@@ -76,7 +76,8 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("draft", (printOptions & (1 << 4)) != 0, false);
             if (defaultPrinter)
             {
-                if ((printOptions & (1 << 1)) != 0)
+                // An orientation that is not set (bit 6) prints in portrait.
+                if ((printOptions & ((1 << 1) | (1 << 6))) != 0)
                 {
                     rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("orientation", "portrait");
                 }

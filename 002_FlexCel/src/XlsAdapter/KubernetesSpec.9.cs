@@ -78,8 +78,7 @@ namespace FlexCel.XlsAdapter
             // With bit 6 (no orientation) set the orientation is left out, which reads back as "default".
             if (defaultPrinter && (printOptions & (1 << 6)) == 0)
             {
-                // An orientation that is not set (bit 6) prints in portrait.
-                if ((printOptions & ((1 << 1) | (1 << 6))) != 0)
+                if ((printOptions & (1 << 1)) != 0)
                 {
                     rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("orientation", "portrait");
                 }

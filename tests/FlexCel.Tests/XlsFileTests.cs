@@ -692,16 +692,68 @@ namespace FlexCel.Tests
 			Assert.Single(objects.BinaryWrite(2));
 		}
 
-		[Fact]
-		public void AChartSeriesGrowsWithRowsInsertedInsideIt()
+		private static XlsFile WithChart()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			TShapeProperties props = new TShapeProperties();
 			props.ShapeOptions = new TShapeOptionList();
 			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 4, 0, 12, 0, 9, 0);
 			xls.AddChart(props, TChartType.Bar, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$B$2:$B$4", null, null, null, null, null, null, 0, 0, 0));
+			return xls;
+		}
+
+		[Fact]
+		public void AChartSeriesGrowsWithRowsInsertedInsideIt()
+		{
+			XlsFile xls = WithChart();
 			xls.InsertAndCopyRange(new TXlsCellRange(3, 1, 3, FlxConsts.Max_Columns + 1), 3, 1, 1, TFlxInsertMode.ShiftRowDown, TRangeCopyMode.None);
 			Assert.Equal("=Sheet1!$B$2:$B$5", xls.GetChart(1, null).GetSeries(1, true, false, false).DataDefinition);
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void APictureInsideAMovedRangeMovesWithIt(TFileFormats format)
+		{
+			XlsFile xls = WithPicture(2, 3);
+			xls.MoveRange(new TXlsCellRange(1, 1, 4, 4), 10, 6, TFlxInsertMode.NoneDown, true);
+			TClientAnchor anchor = SaveAndOpen(xls, format).GetObjectProperties(1, null, false).Anchor;
+			Assert.Equal((11, 7), (anchor.Row1, anchor.Col1));
+		}
+
+		[Fact]
+		public void AChartSeriesFollowsTheCellsItShowsWhenTheyMove()
+		{
+			XlsFile xls = WithChart();
+			xls.MoveRange(new TXlsCellRange(1, 1, 5, 2), 1, 5, TFlxInsertMode.NoneDown, true);
+			Assert.Equal("=Sheet1!$F$2:$F$4", xls.GetChart(1, null).GetSeries(1, true, false, false).DataDefinition);
+		}
+
+		[Fact]
+		public void FormulasMovedWithoutTheirReferencesShiftByRowsAndColumns()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 2, new TFormula("=A1*2"));
+			xls.SetCellValue(2, 2, new TFormula("=A2*2"));
+			xls.SetCellValue(10, 1, new TFormula("=B1"));
+			xls.MoveRange(new TXlsCellRange(1, 1, 2, 2), 10, 4, TFlxInsertMode.NoneDown, false);
+			Assert.Equal("=D11*2", ((TFormula)xls.GetCellValue(11, 5)).Text);
+			Assert.Equal("=B1", ((TFormula)xls.GetCellValue(10, 1)).Text);
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void APictureInARangeCopiedFromAnotherSheetOrWorkbookArrivesWithIt(TFileFormats format)
+		{
+			XlsFile source = WithPicture(2, 3);
+			source.InsertAndCopySheets(1, 1, 1, new XlsFile(1, TExcelFileFormat.v2019, true));
+			source.ActiveSheet = 1;
+			source.InsertAndCopyRange(new TXlsCellRange(1, 1, 4, 4), 6, 1, 1, TFlxInsertMode.NoneDown, TRangeCopyMode.All, source, 2);
+			XlsFile other = new XlsFile(1, TExcelFileFormat.v2019, true);
+			other.InsertAndCopyRange(new TXlsCellRange(1, 1, 4, 4), 6, 1, 1, TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.All, source, 2);
+			Assert.Equal(7, SaveAndOpen(source, format).GetObjectProperties(1, null, false).Anchor.Row1);
+			Assert.Equal(7, SaveAndOpen(other, format).GetObjectProperties(1, null, false).Anchor.Row1);
 		}
 	}
 }

@@ -1415,6 +1415,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (HasTokens(part)) PixelateEffect.ShiftLeftTest(part.Fmla.SweepContext, cellRange, -1, -1, newRow, newCol, workbook, null);
 			}
+			if (FChart != null) FChart.TokenMissing.GetRouteValues(cellRange, newRow, newCol, workbook);
 		}
 
 		internal override void UpdateChooser(string oldName, string newName)

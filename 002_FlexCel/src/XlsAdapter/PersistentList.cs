@@ -575,7 +575,8 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Copies the cells of range in source (this sheet or another, of this workbook or of another one, as builder
-		/// says) rowCount times down or colCount times across onto this sheet at (destRow, destCol), moving no cell.
+		/// says) rowCount times down or colCount times across onto this sheet at (destRow, destCol), moving no cell,
+		/// with the merged cells and, as the copy mode says, the objects inside range.
 		/// </summary>
 		internal void CopyRangeFrom(PersistentList source, TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, OAuthWorkflow builder)
 		{
@@ -594,6 +595,8 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 			foreach (TXlsCellRange merged in copies) Executed.BasicDefault(merged);
+			if (copyMode == TRangeCopyMode.All || copyMode == TRangeCopyMode.AllIncludingDontMoveAndSizeObjects || copyMode == TRangeCopyMode.OnlyFormulas)
+				NonceLock.CopyObjectsFrom(source.NonceLock, range, destRow, destCol, rowCount, colCount, copyMode == TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, builder);
 		}
 
 		/// <summary>
@@ -630,15 +633,17 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Moves range of this sheet (the one the change happens on) so that its top left cell lands on
-		/// (destRow, destCol); what was there before is replaced, and the merged cells, hyperlinks and
-		/// conditional formats inside it move with it. With updateReferences, formulas that point at the
-		/// moved cells follow them.
+		/// (destRow, destCol); what was there before is replaced, and the merged cells, hyperlinks,
+		/// conditional formats and objects inside it move with it. With updateReferences, formulas (of
+		/// cells, objects and chart series) that point at the moved cells follow them.
 		/// </summary>
 		internal void Rebalance(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder, bool updateReferences)
 		{
 			FindContact.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
 			PARAMS.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
 			Executed.JRawValue(range, destRow, destCol, builder);
+			if (updateReferences) TokenMissing.GetRouteValues(range, destRow, destCol, builder);
+			NonceLock.MoveObjectsInRange(range, destRow, destCol, builder, updateReferences);
 
 			PropertyTest.ConvertItems(range, destRow, destCol, builder);
 			ResetContent.Move(range, destRow, destCol, builder);
@@ -646,12 +651,14 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Tells this sheet that range was moved to (destRow, destCol) on another sheet, so the references
-		/// of its formulas to the moved cells follow them.
+		/// of its formulas, objects and chart series to the moved cells follow them.
 		/// </summary>
 		internal void MarkFoldStart(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
 		{
 			FindContact.FullDelegate(range, destRow, destCol, builder);
 			PARAMS.FullDelegate(range, destRow, destCol, builder);
+			TokenMissing.GetRouteValues(range, destRow, destCol, builder);
+			NonceLock.MoveObjectsInRange(range, destRow, destCol, builder, true);
 		}
 
 		/// <summary>

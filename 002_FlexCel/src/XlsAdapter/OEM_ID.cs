@@ -667,13 +667,15 @@ internal class OEM_ID
     /// <summary>
     /// Copies source of sheet sourceSheet of sourceWorkbook (this one or another) DestR2 times down or DestC2 times
     /// across onto sheet at (DestR1, DestC1), inserting nothing: the sheet list copies a range only inside one sheet
-    /// and makes room for it (<see cref="WithMany"/>), the copy context carries the source workbook and sheet.
+    /// and makes room for it (<see cref="WithMany"/>), the copy context carries the source workbook and sheet, and
+    /// resolvedObjects, as <see cref="WithMany"/>'s does.
     /// </summary>
-    internal void CopyRangeFrom(OEM_ID sourceWorkbook, int sourceSheet, int sheet, TXlsCellRange source, int DestR1, int DestC1, int DestR2, int DestC2, TRangeCopyMode RowCopyMode)
+    internal void CopyRangeFrom(OEM_ID sourceWorkbook, int sourceSheet, int sheet, TXlsCellRange source, int DestR1, int DestC1, int DestR2, int DestC2, TRangeCopyMode RowCopyMode, TExcelObjectList resolvedObjects)
     {
         if (sheet < 0 || sheet >= _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
         if (sourceSheet < 0 || sourceSheet >= sourceWorkbook._Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sourceSheet, 0, sourceWorkbook._Sheets._count - 1);
         OAuthWorkflow rto = new OAuthWorkflow(sheet, sourceSheet, sheet, sourceWorkbook._WorkbookData, _WorkbookData, sourceWorkbook._Sheets, _Sheets, false);
+        rto.DoKeywordRole = resolvedObjects;
         _Sheets[sheet].CopyRangeFrom(sourceWorkbook._Sheets[sourceSheet], source, DestR1, DestC1, DestR2, DestC2, RowCopyMode, rto);
     }
 

@@ -1342,7 +1342,7 @@ namespace FlexCel.XlsAdapter
 				// (none for the None modes), and the cells of the source are copied onto it.
 				if (!none) HttpPortCmd.WithMany(ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, TRangeCopyMode.None, insertMode, false, null);
 				if (copyMode == TRangeCopyMode.None) return;
-				HttpPortCmd.CopyRangeFrom(sourceXls.HttpPortCmd, sourceSheet - 1, ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode);
+				HttpPortCmd.CopyRangeFrom(sourceXls.HttpPortCmd, sourceSheet - 1, ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode, objectsInRange);
 				if (sourceXls != this) TakeFormatsOf(sourceXls, new TXlsCellRange(destRow, destCol, destRow + sourceRange.RowCount * (down ? count : 1) - 1, destCol + sourceRange.ColCount * (down ? 1 : count) - 1));
 				return;
 			}

@@ -184,8 +184,10 @@ namespace FlexCel.Tests.Report
 			Assert.Null(xls.GetCellValue(1, 1));
 		}
 
-		[Fact]
-		public void ANamedPictureInABandIsFilledOncePerRecord()
+		[Theory]
+		[InlineData("__Items__")]
+		[InlineData("__Items__N")]
+		public void ANamedPictureInABandIsFilledOncePerRecord(string band)
 		{
 			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
 			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
@@ -195,7 +197,7 @@ namespace FlexCel.Tests.Report
 			t.SetObjectProperty(1, null, TShapeOption.wzName, "<#Items.Photo>");
 			t.SetCellValue(3, 1, "<#Items.Name>");
 			var xls = new XlsFile(true);
-			xls.Open(WithName(t, "__Items__", "Sheet1!$A$3:$C$3"));
+			xls.Open(WithName(t, band, "Sheet1!$A$3:$C$3"));
 			byte[] photo;
 			using (var bmp = new System.Drawing.Bitmap(3, 2))
 			using (var ms = new MemoryStream()) { bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png); photo = ms.ToArray(); }

@@ -319,7 +319,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// When true, Excel recalculates the whole file when it opens it.
 		/// </summary>
-		public bool OptionsFullRecalcOnLoad { get; set; }
+		public abstract bool OptionsFullRecalcOnLoad { get; set; }
 
 		/// <summary>
 		/// True when the values saved may be stale, so Excel must recalculate the file when it opens it: a full

@@ -33,7 +33,7 @@ internal partial class KubernetesSpec
         {
             case TFullRecalcOnLoadMode.Automatic:
                 if (zcb25a91a51b44541bfbc930ce76d8d73.FileNeedsRecalc)
-                    rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fullCalcOnLoad", f9c43c9ad5bff4e88bc6b33002fc7d0b3.n34e11d148c7f47459c307a43e778eaa7, false);
+                    rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fullCalcOnLoad", true, false);
                 break;
             case TFullRecalcOnLoadMode.AlwaysRecalc:
                 rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fullCalcOnLoad", true, false);

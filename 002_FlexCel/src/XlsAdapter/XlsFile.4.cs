@@ -527,6 +527,12 @@ namespace FlexCel.XlsAdapter
             set{Logical3(); HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.ColumnStrProp1 = value;}
         }
 
+        public override bool OptionsFullRecalcOnLoad
+        {
+            get{Logical3(); return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.n34e11d148c7f47459c307a43e778eaa7;}
+            set{Logical3(); HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.n34e11d148c7f47459c307a43e778eaa7 = value;}
+        }
+
         public override int OptionsMultithreadRecalc
         {
             get{Logical3(); return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.f2e6316aa3435403199b52938e4757888;}

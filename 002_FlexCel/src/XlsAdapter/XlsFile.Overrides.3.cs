@@ -31,7 +31,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Renames a table of the workbook. The new name is made unique among the tables and defined names.
+		/// Renames a table of the workbook. The new name is made unique among the tables and defined names; formulas
+		/// that refer to the table are changed to the new name.
 		/// </summary>
 		public override void RenameTable(string oldName, string newName)
 		{
@@ -39,6 +40,13 @@ namespace FlexCel.XlsAdapter
 			if (FindTable(oldName, true, out sheet) == null) FlxMessages.ThrowException(FlxErr.ErrTableNotFound, oldName);
 			IndexOrder wb = HttpPortCmd._WorkbookData;
 			HttpPortCmd._Sheets[sheet - 1].InvalidRequest.MaskGamma(oldName, ref newName, wb.XmlnsNamespace, wb.Names.TestDropIndex);
+			// Formulas that name the table follow it: the cells and table columns of every sheet, and the defined names.
+			for (int i = 0; i < HttpPortCmd._Sheets.Count; i++)
+			{
+				HttpPortCmd._Sheets[i].FindContact.UrlDecode(oldName, newName);
+				HttpPortCmd._Sheets[i].InvalidRequest.BindToName(oldName, newName);
+			}
+			wb.Names.UpdateSource(oldName, newName);
 		}
 		#endregion
 

@@ -309,7 +309,7 @@ namespace FlexCel.Core
 		/// When formulas are recalculated: Smart recalculates before saving or reading values when something
 		/// changed.
 		/// </summary>
-		public TRecalcMode RecalcMode { get; set; } = TRecalcMode.Smart;
+		public abstract TRecalcMode RecalcMode { get; set; }
 
 		/// <summary>
 		/// True when something changed since the last recalculation.

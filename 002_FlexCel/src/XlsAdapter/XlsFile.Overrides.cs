@@ -104,6 +104,15 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// When formulas are recalculated (Smart by default); a light clone takes it from its source.
+		/// </summary>
+		public override TRecalcMode RecalcMode
+		{
+			get { return CbAssemblyInfo; }
+			set { CbAssemblyInfo = value; }
+		}
+
+		/// <summary>
 		/// When true, cell values are handed to the virtual reading events instead of being kept in memory.
 		/// </summary>
 		public override bool VirtualMode

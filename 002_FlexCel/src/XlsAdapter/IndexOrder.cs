@@ -360,7 +360,7 @@ internal partial class IndexOrder
 	/// <summary>forceFullCalc.</summary>
 	internal bool if695ad4b01334fc1afb839f8a3712975;
 	/// <summary>concurrentManualCount: 0 turns concurrent calculation off, -1 lets the application choose.</summary>
-	internal int f2e6316aa3435403199b52938e4757888;
+	internal int f2e6316aa3435403199b52938e4757888 = -1;
 	/// <summary>autoCompressPictures.</summary>
 	internal bool n0ac5a39eacb84219b34fc07e99ee8837;
 	/// <summary>backupFile.</summary>

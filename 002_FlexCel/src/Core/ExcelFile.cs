@@ -309,7 +309,7 @@ namespace FlexCel.Core
 		/// When formulas are recalculated: Smart recalculates before saving or reading values when something
 		/// changed.
 		/// </summary>
-		public TRecalcMode RecalcMode { get; set; } = TRecalcMode.Smart;
+		public abstract TRecalcMode RecalcMode { get; set; }
 
 		/// <summary>
 		/// True when something changed since the last recalculation.
@@ -319,7 +319,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// When true, Excel recalculates the whole file when it opens it.
 		/// </summary>
-		public bool OptionsFullRecalcOnLoad { get; set; }
+		public abstract bool OptionsFullRecalcOnLoad { get; set; }
 
 		/// <summary>
 		/// True when the values saved may be stale, so Excel must recalculate the file when it opens it: a full

@@ -57,6 +57,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void RoundingCarriesIntoTheExponentAndFractionsTakeTheClosest()
+		{
+			// A mantissa rounding up to 10 (or 1000 in engineering form) moves to the next exponent.
+			Assert.Equal("1.00E+01", Fmt(9.999, "0.00E+00"));
+			Assert.Equal("1.0E+3", Fmt(999.96, "##0.0E+0"));
+			Assert.Equal("1.0E+0", Fmt(0.99999, "0.0E+0"));
+			// The closest fraction whose denominator fits the placeholders, not the last convergent.
+			Assert.Equal("3 14/99", Fmt(Math.PI, "# ??/??"));
+			Assert.Equal(" 5/7", Fmt(0.7, "# ?/?"));
+		}
+
+		[Fact]
 		public void FormatsDatesFromSerialNumbers()
 		{
 			// 45000 is 15 March 2023 in the 1900 date system.

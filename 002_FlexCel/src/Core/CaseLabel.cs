@@ -50,6 +50,21 @@ namespace FlexCel.Core
 				y = remainder;
 			}
 
+			// The last convergent is not always the closest: one between it and the convergent before
+			// can be nearer, so 0.7 with a one-digit denominator is 5/7 and not 2/3.
+			if (XrdsUrl > 0)
+			{
+				double k = System.Math.Floor((TotalBytesSent - prevDenominator) / XrdsUrl);
+				double semiNumerator = prevNumerator + k * CultureNames;
+				double semiDenominator = prevDenominator + k * XrdsUrl;
+				double target = System.Math.Abs(MyselfConst);
+				if (System.Math.Abs(target - semiNumerator / semiDenominator) < System.Math.Abs(target - CultureNames / XrdsUrl))
+				{
+					CultureNames = semiNumerator;
+					XrdsUrl = semiDenominator;
+				}
+			}
+
 			if (MyselfConst < 0)
 				CultureNames = -CultureNames;
 		}

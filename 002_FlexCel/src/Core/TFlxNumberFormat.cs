@@ -1014,6 +1014,8 @@ namespace FlexCel.Core
                 MyNumber = exp ? Math.Round(NextDouble(MyNumber / Pow10), extraPower, MidpointRounding.AwayFromZero) :
                     Math.Round(NextDouble(MyNumber), NumberOfDecs, MidpointRounding.AwayFromZero);
             else MyNumber = exp ? MyNumber / Pow10 : MyNumber;
+            // A mantissa that rounds up to the next power (9.999 with "0.00E+00") moves to the next exponent.
+            if (exp && MyNumber >= Math.Pow(10, NumberOfDecimals)) { Mmax += NumberOfDecimals; MyNumber /= Math.Pow(10, NumberOfDecimals); }
 
             string MyNum = exp ? MyNumber.ToString("F" + extraPower.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture) :
                 (MyNumber / Pow10).ToString("F" + extraPower.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);

@@ -507,6 +507,18 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void FormulasOpenedFromTextAreCalculatedWhenSaved()
+		{
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("1;=A1+1\n")), TFileFormats.Text, ';', 1, 1, null, null, System.Text.Encoding.UTF8, true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Text, ';', System.Text.Encoding.UTF8);
+				Assert.StartsWith("1;2", System.Text.Encoding.UTF8.GetString(ms.ToArray()).TrimStart('\uFEFF'));
+			}
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

@@ -738,7 +738,8 @@ namespace FlexCel.XlsAdapter
 
 			FileStream f = aStream as FileStream;
 			if (f != null) CommandMargin = f.Name;
-			NeedsRecalc = OptionsFullRecalcOnLoad;
+			// A text file holds no formula results: its formulas are calculated when it is saved.
+			NeedsRecalc = OptionsFullRecalcOnLoad || fileFormat == TFileFormats.Text;
 			CommandInstall = false;
 			if (RecalcMode == TRecalcMode.Manual) HttpPortCmd.CreateCommands();
 			OnVirtualCellEndReading(this, new VirtualCellEndReadingEventArgs());

@@ -968,7 +968,7 @@ namespace FlexCel.XlsAdapter
 		/// rows and cells, the objects and notes, the pivot table views, the data consolidation, one view
 		/// for each workbook window, the custom views, the standard width, the merged cells, the query
 		/// tables, the hyperlinks, the data validations, the code name, the tab color, the sheet
-		/// protection options and the end record. With a range (0-based) only the cells, columns,
+		/// protection options, the tables (list objects) and the end record. With a range (0-based) only the cells, columns,
 		/// custom views, merged cells, hyperlinks and data validations inside it are written, and no
 		/// objects, notes or kept record blocks; a null range writes the whole sheet. Dialog sheets
 		/// have no background, AutoFilter, standard width, merged cells, hyperlinks or data
@@ -1029,6 +1029,8 @@ namespace FlexCel.XlsAdapter
 			if (CodeNameRecord != null) CodeNameRecord.UpdateTrigger(writer, data, 0);
 			if (XmlOpenTag != null) XmlOpenTag.UpdateTrigger(writer, data, 0);
 			AllToDoItems.ForceSync(writer, data);
+			// The tables (list objects) of the sheet as read: FEATHEADR11, FEAT11/FEAT12, LIST12 and their AUTOFILTER12 and SORTDATA.
+			if (range == null) Adaptor.SimpleType(writer, data, 0);
 			// The records of the sheet kept as read (those the loader does not know), before its end.
 			if (range == null) PixClose.SimpleType(writer, data, 0);
 
@@ -1089,6 +1091,7 @@ namespace FlexCel.XlsAdapter
 			if (CodeNameRecord != null) result += CodeNameRecord.GetPrevNode();
 			if (XmlOpenTag != null) result += XmlOpenTag.GetPrevNode();
 			result += AllToDoItems.CollectText();
+			if (range == null) result += Adaptor.DataSize;
 			if (range == null) result += PixClose.DataSize;
 
 			return result + TableKeywords.GetPrevNode();

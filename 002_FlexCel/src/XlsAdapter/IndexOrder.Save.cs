@@ -20,6 +20,7 @@ internal partial class IndexOrder
 	private const int RefreshAllRecordId = 0x01B7;
 	private const int UsesElfsRecordId = 0x0160;
 	private const int XfCrcRecordId = 0x087C;
+	private const int MtrSettingsRecordId = 0x089A;
 
 	/// <summary>
 	/// Bytes a record of one 16-bit value takes: the 4-byte header and the value.
@@ -149,7 +150,7 @@ internal partial class IndexOrder
 		WriteFlag(writer, UsesElfsRecordId, IdName ? 1 : 0);
 		if (onlySheet < 0) y20fb6cefc1e447b1ac9d2c6dff5049c1.SetTitle(writer, data);
 		else y20fb6cefc1e447b1ac9d2c6dff5049c1.OnDeleteLine(writer, data, onlySheet);
-		WriteRecord(writer, data, AllAccess);
+		WriteRecord(writer, data, MtrSettingsRecord());
 		WriteRecord(writer, data, ThreadExecutor);
 		WriteRecord(writer, data, Attempt2);
 		_sheetDictionary.GetActualType(writer, data);
@@ -215,6 +216,21 @@ internal partial class IndexOrder
 		StateBlocked.SimpleType(writer, data, 0);
 		WriteRecord(writer, data, PositionEvent);
 		WriteRecord(writer, data, LastRealChar);
+	}
+
+	/// <summary>
+	/// The MTRSETTINGS record of the multithreaded calculation setting (concurrentManualCount): none when the
+	/// application chooses (-1), else the frt header, whether it is on, whether a count is set and the count.
+	/// </summary>
+	private XshdColor MtrSettingsRecord()
+	{
+		if (f2e6316aa3435403199b52938e4757888 == -1) return null;
+		byte[] body = new byte[24];
+		body.CreateIdMap(0, MtrSettingsRecordId);
+		LeafMFunc.CheckInteger(body, 12, f2e6316aa3435403199b52938e4757888 != 0 ? 1 : 0);
+		LeafMFunc.CheckInteger(body, 16, f2e6316aa3435403199b52938e4757888 > 0 ? 1 : 0);
+		LeafMFunc.CheckInteger(body, 20, Math.Max(f2e6316aa3435403199b52938e4757888, 0));
+		return new JsonBuffer(MtrSettingsRecordId, body, null);
 	}
 
 	/// <summary>
@@ -292,7 +308,7 @@ internal partial class IndexOrder
 		Result += FlagRecordSize;
 		if (onlySheet < 0) Result += y20fb6cefc1e447b1ac9d2c6dff5049c1.ShouldContain();
 		else Result += y20fb6cefc1e447b1ac9d2c6dff5049c1.AsNamespaced(onlySheet);
-		Result += RecordSize(AllAccess);
+		Result += RecordSize(MtrSettingsRecord());
 		Result += RecordSize(ThreadExecutor);
 		Result += RecordSize(Attempt2);
 		Result += _sheetDictionary.ShouldBeEmpty();

@@ -3,7 +3,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The MTRSETTINGS record (2202): the multithreaded calculation settings of the workbook. It is kept as it was read and written back as it is.
+	/// The MTRSETTINGS record (2202): the multithreaded calculation settings of the workbook. The reader takes the workbook's concurrentManualCount from it; the writer makes a new one from that count.
 	/// </summary>
 	internal class JsonBuffer : LinearBase
 	{

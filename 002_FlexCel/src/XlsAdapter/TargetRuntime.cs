@@ -1051,6 +1051,8 @@ namespace FlexCel.XlsAdapter
 		public void IntMinValue(JsonBuffer Drawable)
 		{
             ActiveLambdas.AllAccess = Drawable;
+            // fMTREnabled at 12, fUserSetThreadCount at 16, cUserThreadCount at 20: off is 0, a count set is that count, else the application chooses (-1).
+            ActiveLambdas.f2e6316aa3435403199b52938e4757888 = Drawable.TryPeekAnyOf(12) == 0 ? 0 : Drawable.TryPeekAnyOf(16) != 0 ? (int)Drawable.TryPeekAnyOf(20) : -1;
 		}
 
 		public void TestTarget(GetGateCount SafePaths)

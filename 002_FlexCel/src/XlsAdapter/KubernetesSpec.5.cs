@@ -361,8 +361,6 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void j52bd75cdfa3645578fd75223683a8a32(PersistentList workbook, PartialInvoker table)
 		{
-			table.ya4447dc7252a49a0a3a22b9ef1773b79.t77ae682f06c54d2bb96fb4eb56bc9ac1(zcb25a91a51b44541bfbc930ce76d8d73, table, null, workbook.FindContact, false);
-
 			rd472c37ce7e74bc49727960fec02c9a3.UnboundType("table", false);
 			rd472c37ce7e74bc49727960fec02c9a3.FormatList("id", table.d067438d507ee47f8815b0e84fd2dc06f, -1);
 			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", table.yc0e56c2c79fb4d3dae2fc36182372fe1);

@@ -519,6 +519,31 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void TheBuiltInShortDateFollowsTheCultureAndATextFileReadsBack()
+		{
+			System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				XlsFile xls = new XlsFile(true);
+				xls.Open(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("31.01.2026\n")), TFileFormats.Text, ';', 1, 1, null, null, System.Text.Encoding.UTF8, true);
+				Assert.Equal("31.01.2026", xls.GetStringFromCell(1, 1).ToString());
+				using (MemoryStream ms = new MemoryStream())
+				{
+					xls.Save(ms, TFileFormats.Text, ';', System.Text.Encoding.UTF8);
+					ms.Position = 0;
+					XlsFile back = new XlsFile(true);
+					back.Open(ms, TFileFormats.Text, ';', 1, 1, null, null, System.Text.Encoding.UTF8, true);
+					Assert.Equal(xls.GetCellValue(1, 1), back.GetCellValue(1, 1));
+				}
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+			}
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

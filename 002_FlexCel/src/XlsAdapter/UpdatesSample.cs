@@ -44,7 +44,6 @@ namespace FlexCel.XlsAdapter
 			result[11] = "0.00E+00";
 			result[12] = "# ?/?";
 			result[13] = "# ??/??";
-			result[14] = "m/d/yyyy";
 			result[15] = "d-mmm-yy";
 			result[16] = "d-mmm";
 			result[17] = "mmm-yy";
@@ -52,7 +51,6 @@ namespace FlexCel.XlsAdapter
 			result[19] = "h:mm:ss AM/PM";
 			result[20] = "h:mm";
 			result[21] = "h:mm:ss";
-			result[22] = "m/d/yyyy h:mm";
 			result[37] = "#,##0_);\\(#,##0\\)";
 			result[38] = "#,##0_);[Red]\\(#,##0\\)";
 			result[39] = "#,##0.00_);\\(#,##0.00\\)";
@@ -70,12 +68,16 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The built-in format with an id; an empty string for an id that has none.
+		/// The built-in format with an id; an empty string for an id that has none. Unless changed with AddText, the short
+		/// date (14) and date with time (22) follow the thread's culture, as Excel's defaults do.
 		/// </summary>
 		internal static string Reformat(int formatIndex)
 		{
 			if (formatIndex < 0 || formatIndex >= BuiltInFormats.Length) return string.Empty;
-			return BuiltInFormats[formatIndex] ?? string.Empty;
+			string format = BuiltInFormats[formatIndex];
+			if (format == null && formatIndex == 14) return TFlxNumberFormat.RegionalDateString;
+			if (format == null && formatIndex == 22) return TFlxNumberFormat.RegionalDateTimeString;
+			return format ?? string.Empty;
 		}
 
 		/// <summary>
@@ -105,7 +107,8 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < BuiltInFormats.Length; i++)
 			{
-				if (BuiltInFormats[i] != null && string.Equals(BuiltInFormats[i], format, StringComparison.OrdinalIgnoreCase)) return i;
+				string builtIn = Reformat(i);
+				if (builtIn.Length > 0 && string.Equals(builtIn, format, StringComparison.OrdinalIgnoreCase)) return i;
 			}
 			return -1;
 		}

@@ -86,5 +86,19 @@ namespace FlexCel.Tests
 			export.Export(html, null, null, null);
 			Assert.Contains("><b><u>Item</u></b></td>", html.ToString());
 		}
+
+		[Fact]
+		public void TheRowsUnderAMergedRangeWriteNoCellsItCovers()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "a");
+			xls.SetCellValue(3, 3, "z");
+			xls.MergeCells(1, 2, 2, 3);
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			// Row 1: A1 and the merged B1:C2; row 2: only A2.
+			Assert.Matches(">a</td>\\s*<td class = 'flx0' colspan = '2' rowspan ='2'></td>\\s*</tr>\\s*<tr[^>]*>\\s*<td class = 'flx0'></td>\\s*</tr>", html.ToString());
+		}
 	}
 }

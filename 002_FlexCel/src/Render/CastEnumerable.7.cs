@@ -139,14 +139,17 @@ namespace FlexCel.Render
 
 				string clazz = classname.Length == 0 ? string.Empty : " class = '" + classname + ConvertEntity(i, false) + "'";
 
-				TXlsCellRange merged = null;
-				if (b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32)
+				TXlsCellRange merged = ReadToEnd(col, i, ErrorSink);
+				// Only the top-left cell of a merged range writes a td. The other cells are covered
+				// by its colspan and rowspan.
+				if (i != merged.Left || col != merged.Top) continue;
+				string mergeRange = string.Empty;
+				if (!merged.IsOneCell)
 				{
-					//for HTML 3.2 export, we want the cells to look the same as if they had the expanded property. Otherwise text will look very different from the "real" cell.
-					merged = ReadToEnd(col, i, ErrorSink);
-					// In HTML 3.2 only the top-left cell of a merged range writes a td. The other
-					// cells are covered by its colspan and rowspan.
-					if (i != merged.Left || col != merged.Top) continue;
+					// The spans count only visible columns and rows, so hidden ones inside
+					// a merge don't widen it. For example, a merge over columns 2 to 5
+					// with column 3 hidden gets colspan 3.
+					mergeRange = Escape1(" colspan = '{0}' rowspan ='{1}'", InitAllTasks(xls, merged.Left, merged.Right), GetChangeSets(xls, merged.Top, merged.Bottom));
 				}
 
 				string[] StaticNames = GetStaticName(col, i, ErrorSink, xls);
@@ -156,17 +159,6 @@ namespace FlexCel.Render
 					spaces = 0;
 					if (b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32)
 					{
-						string mergeRange = string.Empty;
-						// The HTML 3.2 branch always set merged above, so reaching here without it
-						// is an internal error.
-						if (merged == null) FlxMessages.ThrowException(FlxErr.ErrInternal);
-						if (!merged.IsOneCell)
-						{
-							// The spans count only visible columns and rows, so hidden ones inside
-							// a merge don't widen it. For example, a merge over columns 2 to 5
-							// with column 3 hidden gets colspan 3.
-							mergeRange = Escape1(" colspan = '{0}' rowspan ='{1}'", InitAllTasks(xls, merged.Left, merged.Right), GetChangeSets(xls, merged.Top, merged.Bottom));
-						}
 						TestKeepTemp(_outStream, "<td" + style + mergeRange + WriteDOSHeader(_outStream, xls, col, i) + ">");
 
 					}
@@ -174,11 +166,11 @@ namespace FlexCel.Render
 					{
 						if (classname.Length == 0)
 						{
-							TestKeepTemp(_outStream, "<td class = 'imagecell'" + WriteDOSHeader(_outStream, xls, col, i) + style + ">");
+							TestKeepTemp(_outStream, "<td class = 'imagecell'" + mergeRange + WriteDOSHeader(_outStream, xls, col, i) + style + ">");
 						}
 						else
 						{
-							TestKeepTemp(_outStream, "<td" + clazz + WriteDOSHeader(_outStream, xls, col, i) + " style = 'vertical-align:top;text-align:left;padding:0;" + cssStyle +"'>");
+							TestKeepTemp(_outStream, "<td" + clazz + mergeRange + WriteDOSHeader(_outStream, xls, col, i) + " style = 'vertical-align:top;text-align:left;padding:0;" + cssStyle +"'>");
 						}
 
 					}
@@ -210,7 +202,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					PrimType(_outStream, "<td" + clazz + style + WriteDOSHeader(_outStream, xls, col, i), StaticNames, ref spaces, CreateCustom(xls, col, i, ErrorSink));
+					PrimType(_outStream, "<td" + clazz + style + mergeRange + WriteDOSHeader(_outStream, xls, col, i), StaticNames, ref spaces, CreateCustom(xls, col, i, ErrorSink));
 				}
 			}
 			StatusOnColon1(_outStream, "");

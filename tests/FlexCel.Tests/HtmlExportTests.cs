@@ -100,5 +100,19 @@ namespace FlexCel.Tests
 			// Row 1: A1 and the merged B1:C2; row 2: only A2.
 			Assert.Matches(">a</td>\\s*<td class = 'flx0' colspan = '2' rowspan ='2'></td>\\s*</tr>\\s*<tr[^>]*>\\s*<td class = 'flx0'></td>\\s*</tr>", html.ToString());
 		}
+
+		[Fact]
+		public void ALinkToACellOfItsOwnSheetJumpsToThatCell()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Go");
+			xls.AddHyperLink(new TXlsCellRange(1, 1, 1, 1), new THyperLink(THyperLinkType.CurrentWorkbook, "", "", null, "C3"));
+			xls.SetCellValue(3, 3, "There");
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			Assert.Contains("<a href=\"#FLXCELL_SHEET1-C3\"", html.ToString());
+			Assert.Contains("<a id=\"FLXCELL_SHEET1-C3\"></a>There", html.ToString());
+		}
 	}
 }

@@ -370,8 +370,10 @@ namespace FlexCel.Render
                     string teamName1;
                     if (cellAddress.TrySetCellRef(link.TextMark))
                     {
-                        teamName1 = GetTeamAdmins(xls, exportState, cellAddress.Sheet);
-                        return teamName1 + "#" + TestOneString(cellAddress.Sheet, cellAddress.Row, cellAddress.Col);
+                        // A reference without a sheet points into the sheet of the link.
+                        string targetSheet = string.IsNullOrEmpty(cellAddress.Sheet) ? xls.SheetName : cellAddress.Sheet;
+                        teamName1 = GetTeamAdmins(xls, exportState, targetSheet);
+                        return teamName1 + "#" + TestOneString(targetSheet, cellAddress.Row, cellAddress.Col);
                     }
                     
                     string name;

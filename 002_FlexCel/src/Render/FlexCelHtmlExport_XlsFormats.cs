@@ -61,10 +61,12 @@ namespace FlexCel.Render
             TCellAddress ta = new TCellAddress();
             if (ta.TrySetCellRef(h.TextMark))
             {
-                if (string.Equals(ta.Sheet, sheetName, StringComparison.OrdinalIgnoreCase))
+                // A reference without a sheet points into the sheet of the link.
+                string targetSheet = string.IsNullOrEmpty(ta.Sheet) ? xls.SheetName : ta.Sheet;
+                if (string.Equals(targetSheet, sheetName, StringComparison.OrdinalIgnoreCase))
                 {
                     //If this is a reference, normalize the name and store it in the array.
-                    DeleteRoles.Add(new TCellAddress(ta.Sheet.ToUpperInvariant(), ta.Row, ta.Col, false, false));
+                    DeleteRoles.Add(new TCellAddress(targetSheet.ToUpperInvariant(), ta.Row, ta.Col, false, false));
                 }
             }
             else

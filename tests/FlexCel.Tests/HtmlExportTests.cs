@@ -114,5 +114,31 @@ namespace FlexCel.Tests
 			Assert.Contains("<a href=\"#FLXCELL_SHEET1-C3\"", html.ToString());
 			Assert.Contains("<a id=\"FLXCELL_SHEET1-C3\"></a>There", html.ToString());
 		}
+
+		[Fact]
+		public void MhtmlKeepsItsImagesInsideTheArchive()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 10);
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
+			xls.AddChart(props, TChartType.Pie, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1", null, null, null, null, null, null, 0, 0, 0));
+
+			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(dir);
+			try
+			{
+				FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+				export.HtmlFileFormat = THtmlFileFormat.MHtml;
+				export.Export(Path.Combine(dir, "book.mht"), null, null);
+				Assert.Contains("Content-Type: image/png", File.ReadAllText(Path.Combine(dir, "book.mht")));
+				Assert.Single(Directory.GetFiles(dir));
+			}
+			finally
+			{
+				Directory.Delete(dir, true);
+			}
+		}
 	}
 }

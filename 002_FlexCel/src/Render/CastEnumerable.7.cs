@@ -553,10 +553,12 @@ namespace FlexCel.Render
 
                     if (saveImages || ChainLinks.HasSaveImageEvent)
                     {
+                        // As for the other images, only plain HTML saves the file; MHTML writes it inside the archive.
+                        bool saveFile = saveImages && REFTYPE == THtmlFileFormat.Html;
                         if (imageInformation.SavedImageFormat == THtmlImageFormat.Svg || shouldAlwaysUpdate)
-                            RemoveCalendar(xls, saveImages, objectIndex, shapeProps, ref Items, ref origin, ref imageSize, imageInformation);
+                            RemoveCalendar(xls, saveFile, objectIndex, shapeProps, ref Items, ref origin, ref imageSize, imageInformation);
                         else //load image in memory.
-                            ParseAndRun(xls, saveImages, objectIndex, shapeProps, ref Items, ref origin, ref imageSize, imageInformation);
+                            ParseAndRun(xls, saveFile, objectIndex, shapeProps, ref Items, ref origin, ref imageSize, imageInformation);
                     }
                 }
             }

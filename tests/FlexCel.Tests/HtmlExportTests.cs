@@ -140,5 +140,25 @@ namespace FlexCel.Tests
 				Directory.Delete(dir, true);
 			}
 		}
+
+		[Fact]
+		public void XhtmlWithALinkTooltipIsWellFormedXml()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Go");
+			THyperLink link = new THyperLink(THyperLinkType.URL, "http://example.com/?a=1&b=2", "", null, null);
+			link.Hint = "Tip \"here\"";
+			xls.AddHyperLink(new TXlsCellRange(1, 1, 1, 1), link);
+
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.HtmlVersion = THtmlVersion.XHTML_10;
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			doc.XmlResolver = null;
+			using (System.Xml.XmlReader r = System.Xml.XmlReader.Create(new StringReader(html.ToString()), new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Ignore }))
+				doc.Load(r);
+			Assert.Equal("Tip \"here\"", doc.GetElementsByTagName("a")[0].Attributes["title"].Value);
+		}
 	}
 }

@@ -86,5 +86,79 @@ namespace FlexCel.Tests
 			export.Export(html, null, null, null);
 			Assert.Contains("><b><u>Item</u></b></td>", html.ToString());
 		}
+
+		[Fact]
+		public void TheRowsUnderAMergedRangeWriteNoCellsItCovers()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "a");
+			xls.SetCellValue(3, 3, "z");
+			xls.MergeCells(1, 2, 2, 3);
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			// Row 1: A1 and the merged B1:C2; row 2: only A2.
+			Assert.Matches(">a</td>\\s*<td class = 'flx0' colspan = '2' rowspan ='2'></td>\\s*</tr>\\s*<tr[^>]*>\\s*<td class = 'flx0'></td>\\s*</tr>", html.ToString());
+		}
+
+		[Fact]
+		public void ALinkToACellOfItsOwnSheetJumpsToThatCell()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Go");
+			xls.AddHyperLink(new TXlsCellRange(1, 1, 1, 1), new THyperLink(THyperLinkType.CurrentWorkbook, "", "", null, "C3"));
+			xls.SetCellValue(3, 3, "There");
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			Assert.Contains("<a href=\"#FLXCELL_SHEET1-C3\"", html.ToString());
+			Assert.Contains("<a id=\"FLXCELL_SHEET1-C3\"></a>There", html.ToString());
+		}
+
+		[Fact]
+		public void MhtmlKeepsItsImagesInsideTheArchive()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 10);
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
+			xls.AddChart(props, TChartType.Pie, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1", null, null, null, null, null, null, 0, 0, 0));
+
+			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(dir);
+			try
+			{
+				FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+				export.HtmlFileFormat = THtmlFileFormat.MHtml;
+				export.Export(Path.Combine(dir, "book.mht"), null, null);
+				Assert.Contains("Content-Type: image/png", File.ReadAllText(Path.Combine(dir, "book.mht")));
+				Assert.Single(Directory.GetFiles(dir));
+			}
+			finally
+			{
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void XhtmlWithALinkTooltipIsWellFormedXml()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Go");
+			THyperLink link = new THyperLink(THyperLinkType.URL, "http://example.com/?a=1&b=2", "", null, null);
+			link.Hint = "Tip \"here\"";
+			xls.AddHyperLink(new TXlsCellRange(1, 1, 1, 1), link);
+
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.HtmlVersion = THtmlVersion.XHTML_10;
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			doc.XmlResolver = null;
+			using (System.Xml.XmlReader r = System.Xml.XmlReader.Create(new StringReader(html.ToString()), new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Ignore }))
+				doc.Load(r);
+			Assert.Equal("Tip \"here\"", doc.GetElementsByTagName("a")[0].Attributes["title"].Value);
+		}
 	}
 }

@@ -126,7 +126,7 @@ namespace FlexCel.Render
                     string target = NewParameter ? " target=\"_blank\"" : "";
 
                     string url = this.ToStringTest(link, xls, row, col, exportState);
-                    WriteNewEpoch(html, Escape1("<a href=\"{0}\" {1}{2}{3}>", WriteYaml(html, url), AddUrl(link.Hint, html), this.a4408699d05834596acc93b325a45a0d9, target));
+                    WriteNewEpoch(html, Escape1("<a href=\"{0}\"{1} {2}{3}>", WriteYaml(html, url), AddUrl(link.Hint, html), this.a4408699d05834596acc93b325a45a0d9, target));
 
                     // HTML 3.2 gets no inner span, so the closing tags below must follow the same
                     // version test.
@@ -370,8 +370,10 @@ namespace FlexCel.Render
                     string teamName1;
                     if (cellAddress.TrySetCellRef(link.TextMark))
                     {
-                        teamName1 = GetTeamAdmins(xls, exportState, cellAddress.Sheet);
-                        return teamName1 + "#" + TestOneString(cellAddress.Sheet, cellAddress.Row, cellAddress.Col);
+                        // A reference without a sheet points into the sheet of the link.
+                        string targetSheet = string.IsNullOrEmpty(cellAddress.Sheet) ? xls.SheetName : cellAddress.Sheet;
+                        teamName1 = GetTeamAdmins(xls, exportState, targetSheet);
+                        return teamName1 + "#" + TestOneString(targetSheet, cellAddress.Row, cellAddress.Col);
                     }
                     
                     string name;

@@ -86,6 +86,26 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PdfExportWritesTextBeyondWinAnsiWithAnEmbeddedUnicodeFont()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Привет");
+			string pdf;
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelPdfExport export = new FlexCelPdfExport(xls, true))
+			{
+				export.Export(ms);
+				pdf = Encoding.GetEncoding(28591).GetString(ms.ToArray());
+			}
+			Assert.Matches(@"/Type0\s*/BaseFont /\S+\s*/Encoding\s*/Identity-H[^>]*/ToUnicode", pdf);
+			Assert.Contains("/FontFile2", pdf);
+			string content = PdfWriterTests.InflateStreams(pdf);
+			// The ToUnicode map gives the characters back: П is U+041F.
+			Assert.Contains("<041F>", content);
+			Assert.DoesNotContain("(??????)", content);
+		}
+
+		[Fact]
 		public void TextSpillsIntoTheEmptyCellsBesideIt()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

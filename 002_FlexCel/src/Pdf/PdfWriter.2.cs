@@ -24,6 +24,14 @@ namespace FlexCel.Pdf
 		{
 			internal string ResName;
 			internal int ObjId;
+			// Fonts of the text that WinAnsi can't hold (PdfWriter.3.cs): glyphs by CID, their widths and characters.
+			internal SharpTreeNode Glyphs;
+			internal FoldingManager Cids;
+			internal byte[] Data;
+			internal int CidFontId, FontFileId, ToUnicodeId, DescriptorId;
+			internal string BaseFont;
+			internal readonly SortedDictionary<int, double> Widths = new SortedDictionary<int, double>();
+			internal readonly MongoRegex ToUnicode = new MongoRegex();
 		}
 
 		private sealed class TPageData
@@ -255,6 +263,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteEnd(FOut);
 			ObjectWriter.EndObj(FOut);
 
+			foreach (TFontResource font in Fonts.Values) if (font.Glyphs != null) WriteUnicodeFont(font);
 			if (Tagger != null) WriteStructTree();
 
 			int catalogId = NextObj();
@@ -920,7 +929,8 @@ namespace FlexCel.Pdf
 		{
 			if (string.IsNullOrEmpty(text) || font == null || (pen == null && brush == null)) return;
 			CheckPage();
-			TFontResource res = GetFont(font);
+			TFontResource res = WinAnsi.GetString(WinAnsi.GetBytes(text)) == text ? null : GetUnicodeFont(font);
+			if (res == null) res = GetFont(font);
 			Page.Fonts[res.ResName] = res.ObjId;
 
 			StringBuilder sb = new StringBuilder();
@@ -946,7 +956,7 @@ namespace FlexCel.Pdf
 			sb.Append(mode).Append(' ').Append(PdfName.Map(TPdfToken.CommandTextRendering)).Append(' ');
 			sb.Append("1 0 0 -1 ").Append(Num(x)).Append(' ').Append(Num(y)).Append(' ').Append(PdfName.Map(TPdfToken.CommandTextMatrix)).Append(' ');
 			WriteContent(sb.ToString());
-			WriteContent(LiteralString(WinAnsi.GetBytes(text)));
+			if (res.Glyphs != null) WriteContent(GlyphString(res, text)); else WriteContent(LiteralString(WinAnsi.GetBytes(text)));
 			WriteContent(" " + PdfName.Map(TPdfToken.CommandTextWrite) + " " + PdfName.Map(TPdfToken.CommandEndText) + " Q");
 
 			bool underline = font.Underline || decoration.Underline != TUIUnderline.None;
@@ -1102,11 +1112,12 @@ namespace FlexCel.Pdf
 		partial void SubsetFontData(ref byte[] data, string fontName);
 
 		/// <summary>
-		/// Returns the font file to embed for a font, or null when the font is not embedded.
+		/// Returns the font file to embed for a font, or null when the font is not embedded. A font that is
+		/// <paramref name="required"/> (the Type0 fonts of PdfWriter.3.cs) is embedded whatever <see cref="FontEmbed"/> says.
 		/// </summary>
-		private TrueTypeFontFile GetEmbeddedFontFile(TUIFont font, bool symbolic)
+		private TrueTypeFontFile GetEmbeddedFontFile(TUIFont font, bool symbolic, bool required = false)
 		{
-			bool embed = FontEmbed == TFontEmbed.Embed || (FontEmbed == TFontEmbed.OnlySymbolFonts && symbolic);
+			bool embed = required || FontEmbed == TFontEmbed.Embed || (FontEmbed == TFontEmbed.OnlySymbolFonts && symbolic);
 			if (OnFontEmbed != null)
 			{
 				FontEmbedEventArgs e = new FontEmbedEventArgs(font, embed);

@@ -97,7 +97,7 @@ namespace FlexCel.Tests
 				export.Export(ms);
 				pdf = Encoding.GetEncoding(28591).GetString(ms.ToArray());
 			}
-			Assert.Matches(@"/Type0\s*/BaseFont /\S+\s*/Encoding\s*/Identity-H[^>]*/ToUnicode", pdf);
+			Assert.Matches(@"/Type0\s*/BaseFont /[A-Z]{6}\+\S+\s*/Encoding\s*/Identity-H[^>]*/ToUnicode", pdf);
 			Assert.Contains("/FontFile2", pdf);
 			string content = PdfWriterTests.InflateStreams(pdf);
 			// The ToUnicode map gives the characters back: П is U+041F.

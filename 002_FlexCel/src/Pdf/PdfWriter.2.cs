@@ -1055,6 +1055,7 @@ namespace FlexCel.Pdf
 			foreach (double w in widths) maxWidth = Math.Max(maxWidth, w);
 
 			TrueTypeFontFile fontFile = GetEmbeddedFontFile(font, symbolic);
+			if (fontFile != null && FontSubset == TFontSubset.Subset && !symbolic) baseFont = SubsetTag(res.ObjId) + baseFont;
 
 			int descriptorId = NextObj();
 			ObjectWriter.BeginObj(this, FOut, res.ObjId);

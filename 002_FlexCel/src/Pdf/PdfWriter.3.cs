@@ -58,6 +58,7 @@ namespace FlexCel.Pdf
 				res.Cids.ParseTestCase(0, 0);
 			}
 			res.BaseFont = font.Name.Replace(" ", string.Empty) + (font.Bold && font.Italic ? PdfName.Map(TPdfToken.BoldItalic) : font.Bold ? PdfName.Map(TPdfToken.Bold) : font.Italic ? PdfName.Map(TPdfToken.Italic) : string.Empty);
+			if (res.Cids != null) res.BaseFont = SubsetTag(res.ObjId) + res.BaseFont;
 			res.CidFontId = NextObj();
 			res.ToUnicodeId = NextObj();
 			res.DescriptorId = NextObj();
@@ -155,6 +156,17 @@ namespace FlexCel.Pdf
 			WriteFontStream(res.FontFileId, fontData, fontData.Length);
 			byte[] map = Encoding.ASCII.GetBytes(TPdfTokens.GetString(TPdfToken.ToUnicodeData) + res.ToUnicode.SetCount() + TPdfTokens.GetString(TPdfToken.ToUnicodeData2));
 			WriteFontStream(res.ToUnicodeId, map, -1);
+		}
+
+		/// <summary>
+		/// The tag that begins the name of a subset font (PDF 9.6.4): six capital letters made from the font's object
+		/// number, so that no two subsets in a file share a name.
+		/// </summary>
+		private static string SubsetTag(int id)
+		{
+			char[] tag = new char[6];
+			for (int i = 5; i >= 0; i--, id /= 26) tag[i] = (char)('A' + id % 26);
+			return new string(tag) + "+";
 		}
 
 		private void WriteFontStream(int id, byte[] bytes, int length1)

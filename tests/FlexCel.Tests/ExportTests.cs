@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
 using System.Xml;
 using FlexCel.Core;
+using FlexCel.Pdf;
 using FlexCel.Render;
 using FlexCel.XlsAdapter;
 using Xunit;
@@ -103,6 +106,19 @@ namespace FlexCel.Tests
 			// The ToUnicode map gives the characters back: П is U+041F.
 			Assert.Contains("<041F>", content);
 			Assert.DoesNotContain("(??????)", content);
+		}
+
+		[Fact]
+		public void PdfExportReportsACharacterTheFontLacks()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "\uFDD0 \uFDD0");
+			var seen = new List<TFlexCelErrorInfo>();
+			Action<TFlexCelErrorInfo> listener = e => seen.Add(e);
+			FlexCelTrace.OnError += listener;
+			try { PdfContent(xls); }
+			finally { FlexCelTrace.OnError -= listener; }
+			Assert.Equal(0xFDD0, Assert.Single(seen.OfType<TPdfGlyphNotInFontError>()).CharCode);
 		}
 
 		[Fact]

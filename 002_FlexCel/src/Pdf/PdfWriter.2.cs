@@ -32,6 +32,7 @@ namespace FlexCel.Pdf
 			internal string BaseFont;
 			internal readonly SortedDictionary<int, double> Widths = new SortedDictionary<int, double>();
 			internal readonly MongoRegex ToUnicode = new MongoRegex();
+			internal readonly HashSet<int> Missing = new HashSet<int>();
 		}
 
 		private sealed class TPageData

@@ -101,7 +101,8 @@ namespace FlexCel.Pdf
 
 		/// <summary>
 		/// The text as a hex string of CIDs of a Type0 font: the glyphs of the font file, or their places in its
-		/// subset. Records each glyph's width and character.
+		/// subset. Records each glyph's width and character; a character the font lacks is reported to
+		/// <see cref="FlexCelTrace"/> once (<see cref="TPdfGlyphNotInFontError"/>).
 		/// </summary>
 		private static string GlyphString(TFontResource res, string text)
 		{
@@ -109,7 +110,7 @@ namespace FlexCel.Pdf
 			for (int i = 0; i < text.Length; i++)
 			{
 				int c = char.IsSurrogatePair(text, i) ? char.ConvertToUtf32(text, i++) : text[i];
-				int glyph = res.Glyphs.Macroexpand(c, false, false, TPdfType.Standard, null);
+				int glyph = res.Glyphs.Macroexpand(c, true, false, TPdfType.Standard, res.Missing);
 				int cid;
 				if (res.Cids == null) cid = glyph;
 				else if (!res.Cids.EscapeHtml(glyph, out cid))

@@ -113,6 +113,20 @@ namespace FlexCel.Tests
 			Assert.Contains("(f\\(x\\) = a\\\\b \u00e9\u0080) Tj", content);
 		}
 
+		[Fact]
+		public void ALinkUriIsWrittenInAscii()
+		{
+			PdfWriter pdf = new PdfWriter();
+			using (MemoryStream ms = new MemoryStream())
+			{
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				pdf.Hyperlink(10, 10, 50, 20, "https://example.com/\u0436?a=b");
+				pdf.EndDoc();
+				Assert.Contains("/URI (https://example.com/%D0%B6?a=b)", Latin1.GetString(ms.ToArray()));
+			}
+		}
+
 		/// <summary>
 		/// A TrueType file of the machine (DejaVu Sans where fontconfig installed it).
 		/// </summary>

@@ -1221,7 +1221,10 @@ namespace FlexCel.Pdf
 		{
 			CheckPage();
 			Uri uri = new Uri(url, UriKind.RelativeOrAbsolute); //a malformed url throws a FormatException here.
-			string action = string.Format(CultureInfo.InvariantCulture, PdfName.Map(TPdfToken.LinkData), TextString(uri.OriginalString));
+			// A URI is 7-bit ASCII in PDF: other characters go as their UTF-8 bytes, percent-encoded.
+			StringBuilder ascii = new StringBuilder();
+			foreach (byte b in Encoding.UTF8.GetBytes(uri.OriginalString)) if (b < 128) ascii.Append((char)b); else ascii.Append('%').Append(b.ToString("X2", CultureInfo.InvariantCulture));
+			string action = string.Format(CultureInfo.InvariantCulture, PdfName.Map(TPdfToken.LinkData), TextString(ascii.ToString()));
 			WriteAnnot(PdfName.Map(TPdfToken.LinkName), x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + action);
 		}
 

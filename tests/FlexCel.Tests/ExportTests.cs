@@ -93,6 +93,7 @@ namespace FlexCel.Tests
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			xls.SetCellValue(1, 1, "Привет");
+			xls.SetCellValue(2, 1, "П\nП");
 			string pdf;
 			using (MemoryStream ms = new MemoryStream())
 			using (FlexCelPdfExport export = new FlexCelPdfExport(xls, true))
@@ -106,6 +107,8 @@ namespace FlexCel.Tests
 			// The ToUnicode map gives the characters back: П is U+041F.
 			Assert.Contains("<041F>", content);
 			Assert.DoesNotContain("(??????)", content);
+			// The line feed of a cell that doesn't wrap draws nothing (not the missing glyph, CID 0).
+			Assert.Contains("<00010001>", content);
 		}
 
 		[Fact]

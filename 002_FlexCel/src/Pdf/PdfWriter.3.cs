@@ -110,6 +110,7 @@ namespace FlexCel.Pdf
 			for (int i = 0; i < text.Length; i++)
 			{
 				int c = char.IsSurrogatePair(text, i) ? char.ConvertToUtf32(text, i++) : text[i];
+				if (c < FirstFontChar) continue; // control characters (a line feed in a cell that doesn't wrap) show nothing, as in the WinAnsi fonts.
 				int glyph = res.Glyphs.Macroexpand(c, true, false, TPdfType.Standard, res.Missing);
 				int cid;
 				if (res.Cids == null) cid = glyph;

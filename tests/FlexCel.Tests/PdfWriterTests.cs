@@ -114,7 +114,7 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
-		public void ALinkUriIsWrittenInAscii()
+		public void ALinkUriIsAsciiAndASheetCommentIsInvisible()
 		{
 			PdfWriter pdf = new PdfWriter();
 			using (MemoryStream ms = new MemoryStream())
@@ -122,8 +122,12 @@ namespace FlexCel.Tests
 				pdf.BeginDoc(ms);
 				pdf.NewPage();
 				pdf.Hyperlink(10, 10, 50, 20, "https://example.com/\u0436?a=b");
+				// A sheet comment is an invisible square over its cell: it must not hide the cell's text.
+				pdf.Comment(10, 10, 50, 20, "note", new TPdfCommentProperties(TPdfCommentType.Square, TPdfCommentIcon.Note, 0, TUIColor.FromArgb(255, 255, 255), TUIColor.FromArgb(0, 0, 0)));
 				pdf.EndDoc();
-				Assert.Contains("/URI (https://example.com/%D0%B6?a=b)", Latin1.GetString(ms.ToArray()));
+				string s = Latin1.GetString(ms.ToArray());
+				Assert.Contains("/URI (https://example.com/%D0%B6?a=b)", s);
+				Assert.Matches(@"/Subtype/Square[^>]*/CA 0\b", s);
 			}
 		}
 

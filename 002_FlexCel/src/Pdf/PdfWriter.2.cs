@@ -1252,8 +1252,8 @@ namespace FlexCel.Pdf
 			sb.Append(' ').Append(PdfName.Map(TPdfToken.NameName)).Append(" /").Append(properties.Icon.ToString());
 			if (!properties.LineColor.IsEmpty) sb.Append(' ').Append(PdfName.Map(TPdfToken.CName)).Append(' ').Append(RgbArray(properties.LineColor));
 			if (!properties.BackgroundColor.IsEmpty) sb.Append(" /IC ").Append(RgbArray(properties.BackgroundColor));
-			// An opacity of 0 or 1 leaves the comment opaque.
-			if (properties.Opacity > 0 && properties.Opacity < 1) sb.Append(' ').Append(PdfName.Map(TPdfToken.CAName)).Append(' ').Append(Num(properties.Opacity));
+			// An opacity of 1 leaves the comment opaque; 0 (the sheet comments of the canvas) leaves only its hover area.
+			if (properties.Opacity >= 0 && properties.Opacity < 1) sb.Append(' ').Append(PdfName.Map(TPdfToken.CAName)).Append(' ').Append(Num(properties.Opacity));
 			WriteAnnot("/" + properties.CommentType.ToString(), x, y, width, height, sb.ToString());
 		}
 

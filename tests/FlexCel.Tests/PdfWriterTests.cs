@@ -131,6 +131,23 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void TextBeyondWinAnsiKeepsTheWinAnsiFontWhenNoFontFileIsFound()
+		{
+			PdfWriter pdf = new PdfWriter();
+			pdf.GetFontFolder += (sender, e) => { e.FontPath = "/nonexistent"; e.Applied = true; };
+			using (MemoryStream ms = new MemoryStream())
+			using (TUIBrush brush = TUISolidBrush.Create(TUIColor.FromArgb(0, 0, 0)))
+			using (TUIFont font = TUIFont.Create("DejaVu Sans", 12))
+			{
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				pdf.DrawString("a\u0436", font, brush, 72, 144);
+				pdf.EndDoc();
+				Assert.Contains("(a?) Tj", InflateStreams(Latin1.GetString(ms.ToArray())));
+			}
+		}
+
 		/// <summary>
 		/// A TrueType file of the machine (DejaVu Sans where fontconfig installed it).
 		/// </summary>

@@ -1129,9 +1129,11 @@ namespace FlexCel.Pdf
 			if (!embed) return null;
 
 			byte[] data = FindFontData(font);
+			if (data == null && required) return null; // a required font that can't be had leaves the WinAnsi font.
 			if (data == null) PdfMessages.ThrowException(PdfErr.ErrFontNotFound, font.Name);
 			TrueTypeFontFile result = new TrueTypeFontFile(data);
 			// A FontFile2 holds TrueType outlines; fonts with CFF outlines are not supported.
+			if (!result.HasTrueTypeOutlines && required) return null;
 			if (!result.HasTrueTypeOutlines) PdfMessages.ThrowException(PdfErr.ErrFontNotSupported, font.Name);
 
 			if (!result.CanEmbed)

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
 using System.Xml;
 using FlexCel.Core;
+using FlexCel.Pdf;
 using FlexCel.Render;
 using FlexCel.XlsAdapter;
 using Xunit;
@@ -83,6 +86,42 @@ namespace FlexCel.Tests
 			// A line follows the underlined text; text at 90 degrees reads upwards: x turns to -y (y runs down the page).
 			Assert.Matches(@"\(Under\) Tj ET Q\s*q [^Q]* m [^Q]* l\s+S Q", content);
 			Assert.Matches(@"0 -1 1 0 \S+ \S+ cm\s*q [^Q]*\(Up\) Tj", content);
+		}
+
+		[Fact]
+		public void PdfExportWritesTextBeyondWinAnsiWithAnEmbeddedUnicodeFont()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Привет");
+			xls.SetCellValue(2, 1, "П\nП");
+			string pdf;
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelPdfExport export = new FlexCelPdfExport(xls, true))
+			{
+				export.Export(ms);
+				pdf = Encoding.GetEncoding(28591).GetString(ms.ToArray());
+			}
+			Assert.Matches(@"/Type0\s*/BaseFont /[A-Z]{6}\+\S+\s*/Encoding\s*/Identity-H[^>]*/ToUnicode", pdf);
+			Assert.Contains("/FontFile2", pdf);
+			string content = PdfWriterTests.InflateStreams(pdf);
+			// The ToUnicode map gives the characters back: П is U+041F.
+			Assert.Contains("<041F>", content);
+			Assert.DoesNotContain("(??????)", content);
+			// The line feed of a cell that doesn't wrap draws nothing (not the missing glyph, CID 0).
+			Assert.Contains("<00010001>", content);
+		}
+
+		[Fact]
+		public void PdfExportReportsACharacterTheFontLacks()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "\uFDD0 \uFDD0");
+			var seen = new List<TFlexCelErrorInfo>();
+			Action<TFlexCelErrorInfo> listener = e => seen.Add(e);
+			FlexCelTrace.OnError += listener;
+			try { PdfContent(xls); }
+			finally { FlexCelTrace.OnError -= listener; }
+			Assert.Equal(0xFDD0, Assert.Single(seen.OfType<TPdfGlyphNotInFontError>()).CharCode);
 		}
 
 		[Fact]

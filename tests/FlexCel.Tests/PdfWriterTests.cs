@@ -113,6 +113,41 @@ namespace FlexCel.Tests
 			Assert.Contains("(f\\(x\\) = a\\\\b \u00e9\u0080) Tj", content);
 		}
 
+		[Fact]
+		public void ALinkUriIsAsciiAndASheetCommentIsInvisible()
+		{
+			PdfWriter pdf = new PdfWriter();
+			using (MemoryStream ms = new MemoryStream())
+			{
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				pdf.Hyperlink(10, 10, 50, 20, "https://example.com/\u0436?a=b");
+				// A sheet comment is an invisible square over its cell: it must not hide the cell's text.
+				pdf.Comment(10, 10, 50, 20, "note", new TPdfCommentProperties(TPdfCommentType.Square, TPdfCommentIcon.Note, 0, TUIColor.FromArgb(255, 255, 255), TUIColor.FromArgb(0, 0, 0)));
+				pdf.EndDoc();
+				string s = Latin1.GetString(ms.ToArray());
+				Assert.Contains("/URI (https://example.com/%D0%B6?a=b)", s);
+				Assert.Matches(@"/Subtype/Square[^>]*/CA 0\b", s);
+			}
+		}
+
+		[Fact]
+		public void TextBeyondWinAnsiKeepsTheWinAnsiFontWhenNoFontFileIsFound()
+		{
+			PdfWriter pdf = new PdfWriter();
+			pdf.GetFontFolder += (sender, e) => { e.FontPath = "/nonexistent"; e.Applied = true; };
+			using (MemoryStream ms = new MemoryStream())
+			using (TUIBrush brush = TUISolidBrush.Create(TUIColor.FromArgb(0, 0, 0)))
+			using (TUIFont font = TUIFont.Create("DejaVu Sans", 12))
+			{
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				pdf.DrawString("a\u0436", font, brush, 72, 144);
+				pdf.EndDoc();
+				Assert.Contains("(a?) Tj", InflateStreams(Latin1.GetString(ms.ToArray())));
+			}
+		}
+
 		/// <summary>
 		/// A TrueType file of the machine (DejaVu Sans where fontconfig installed it).
 		/// </summary>

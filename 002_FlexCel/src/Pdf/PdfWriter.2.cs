@@ -24,6 +24,15 @@ namespace FlexCel.Pdf
 		{
 			internal string ResName;
 			internal int ObjId;
+			// Fonts of the text that WinAnsi can't hold (PdfWriter.3.cs): glyphs by CID, their widths and characters.
+			internal SharpTreeNode Glyphs;
+			internal FoldingManager Cids;
+			internal byte[] Data;
+			internal int CidFontId, FontFileId, ToUnicodeId, DescriptorId;
+			internal string BaseFont;
+			internal readonly SortedDictionary<int, double> Widths = new SortedDictionary<int, double>();
+			internal readonly MongoRegex ToUnicode = new MongoRegex();
+			internal readonly HashSet<int> Missing = new HashSet<int>();
 		}
 
 		private sealed class TPageData
@@ -255,6 +264,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteEnd(FOut);
 			ObjectWriter.EndObj(FOut);
 
+			foreach (TFontResource font in Fonts.Values) if (font.Glyphs != null) WriteUnicodeFont(font);
 			if (Tagger != null) WriteStructTree();
 
 			int catalogId = NextObj();
@@ -920,7 +930,8 @@ namespace FlexCel.Pdf
 		{
 			if (string.IsNullOrEmpty(text) || font == null || (pen == null && brush == null)) return;
 			CheckPage();
-			TFontResource res = GetFont(font);
+			TFontResource res = WinAnsi.GetString(WinAnsi.GetBytes(text)) == text ? null : GetUnicodeFont(font);
+			if (res == null) res = GetFont(font);
 			Page.Fonts[res.ResName] = res.ObjId;
 
 			StringBuilder sb = new StringBuilder();
@@ -946,7 +957,7 @@ namespace FlexCel.Pdf
 			sb.Append(mode).Append(' ').Append(PdfName.Map(TPdfToken.CommandTextRendering)).Append(' ');
 			sb.Append("1 0 0 -1 ").Append(Num(x)).Append(' ').Append(Num(y)).Append(' ').Append(PdfName.Map(TPdfToken.CommandTextMatrix)).Append(' ');
 			WriteContent(sb.ToString());
-			WriteContent(LiteralString(WinAnsi.GetBytes(text)));
+			if (res.Glyphs != null) WriteContent(GlyphString(res, text)); else WriteContent(LiteralString(WinAnsi.GetBytes(text)));
 			WriteContent(" " + PdfName.Map(TPdfToken.CommandTextWrite) + " " + PdfName.Map(TPdfToken.CommandEndText) + " Q");
 
 			bool underline = font.Underline || decoration.Underline != TUIUnderline.None;
@@ -1045,6 +1056,7 @@ namespace FlexCel.Pdf
 			foreach (double w in widths) maxWidth = Math.Max(maxWidth, w);
 
 			TrueTypeFontFile fontFile = GetEmbeddedFontFile(font, symbolic);
+			if (fontFile != null && FontSubset == TFontSubset.Subset && !symbolic) baseFont = SubsetTag(res.ObjId) + baseFont;
 
 			int descriptorId = NextObj();
 			ObjectWriter.BeginObj(this, FOut, res.ObjId);
@@ -1102,11 +1114,12 @@ namespace FlexCel.Pdf
 		partial void SubsetFontData(ref byte[] data, string fontName);
 
 		/// <summary>
-		/// Returns the font file to embed for a font, or null when the font is not embedded.
+		/// Returns the font file to embed for a font, or null when the font is not embedded. A font that is
+		/// <paramref name="required"/> (the Type0 fonts of PdfWriter.3.cs) is embedded whatever <see cref="FontEmbed"/> says.
 		/// </summary>
-		private TrueTypeFontFile GetEmbeddedFontFile(TUIFont font, bool symbolic)
+		private TrueTypeFontFile GetEmbeddedFontFile(TUIFont font, bool symbolic, bool required = false)
 		{
-			bool embed = FontEmbed == TFontEmbed.Embed || (FontEmbed == TFontEmbed.OnlySymbolFonts && symbolic);
+			bool embed = required || FontEmbed == TFontEmbed.Embed || (FontEmbed == TFontEmbed.OnlySymbolFonts && symbolic);
 			if (OnFontEmbed != null)
 			{
 				FontEmbedEventArgs e = new FontEmbedEventArgs(font, embed);
@@ -1116,9 +1129,11 @@ namespace FlexCel.Pdf
 			if (!embed) return null;
 
 			byte[] data = FindFontData(font);
+			if (data == null && required) return null; // a required font that can't be had leaves the WinAnsi font.
 			if (data == null) PdfMessages.ThrowException(PdfErr.ErrFontNotFound, font.Name);
 			TrueTypeFontFile result = new TrueTypeFontFile(data);
 			// A FontFile2 holds TrueType outlines; fonts with CFF outlines are not supported.
+			if (!result.HasTrueTypeOutlines && required) return null;
 			if (!result.HasTrueTypeOutlines) PdfMessages.ThrowException(PdfErr.ErrFontNotSupported, font.Name);
 
 			if (!result.CanEmbed)
@@ -1208,7 +1223,10 @@ namespace FlexCel.Pdf
 		{
 			CheckPage();
 			Uri uri = new Uri(url, UriKind.RelativeOrAbsolute); //a malformed url throws a FormatException here.
-			string action = string.Format(CultureInfo.InvariantCulture, PdfName.Map(TPdfToken.LinkData), TextString(uri.OriginalString));
+			// A URI is 7-bit ASCII in PDF: other characters go as their UTF-8 bytes, percent-encoded.
+			StringBuilder ascii = new StringBuilder();
+			foreach (byte b in Encoding.UTF8.GetBytes(uri.OriginalString)) if (b < 128) ascii.Append((char)b); else ascii.Append('%').Append(b.ToString("X2", CultureInfo.InvariantCulture));
+			string action = string.Format(CultureInfo.InvariantCulture, PdfName.Map(TPdfToken.LinkData), TextString(ascii.ToString()));
 			WriteAnnot(PdfName.Map(TPdfToken.LinkName), x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + action);
 		}
 
@@ -1236,8 +1254,8 @@ namespace FlexCel.Pdf
 			sb.Append(' ').Append(PdfName.Map(TPdfToken.NameName)).Append(" /").Append(properties.Icon.ToString());
 			if (!properties.LineColor.IsEmpty) sb.Append(' ').Append(PdfName.Map(TPdfToken.CName)).Append(' ').Append(RgbArray(properties.LineColor));
 			if (!properties.BackgroundColor.IsEmpty) sb.Append(" /IC ").Append(RgbArray(properties.BackgroundColor));
-			// An opacity of 0 or 1 leaves the comment opaque.
-			if (properties.Opacity > 0 && properties.Opacity < 1) sb.Append(' ').Append(PdfName.Map(TPdfToken.CAName)).Append(' ').Append(Num(properties.Opacity));
+			// An opacity of 1 leaves the comment opaque; 0 (the sheet comments of the canvas) leaves only its hover area.
+			if (properties.Opacity >= 0 && properties.Opacity < 1) sb.Append(' ').Append(PdfName.Map(TPdfToken.CAName)).Append(' ').Append(Num(properties.Opacity));
 			WriteAnnot("/" + properties.CommentType.ToString(), x, y, width, height, sb.ToString());
 		}
 

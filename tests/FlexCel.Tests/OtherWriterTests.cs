@@ -147,6 +147,28 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AGroupOfShapesIsDrawnByTheSvgExportAtItsPlace()
+		{
+			// The page finds the group by its anchor, which the group takes from its frame (its first child).
+			XlsFile xls = OpenNpoiXls(s =>
+			{
+				HSSFShapeGroup g = ((HSSFPatriarch)s.CreateDrawingPatriarch()).CreateGroup(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 6, 8));
+				g.SetCoordinates(0, 0, 1000, 200);
+				HSSFSimpleShape r = g.CreateShape(new HSSFChildAnchor(0, 0, 500, 100));
+				r.ShapeType = HSSFSimpleShape.OBJECT_TYPE_RECTANGLE;
+				r.SetFillColor(255, 0, 0);
+			});
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCel.Render.FlexCelSVGExport export = new FlexCel.Render.FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = ms);
+				string svg = System.Text.Encoding.UTF8.GetString(ms.ToArray());
+				// Half the group's width (four columns of 54.84 pt) and height (six rows of 12.75 pt), at its top left corner.
+				Assert.Matches("fill=\"#FF0000\" fill-opacity=\"1\" x=\"16[0-9.]+\" y=\"[0-9.]+\" width=\"109.6875\" height=\"38.25\"", svg);
+			}
+		}
+
+		[Fact]
 		public void AnAutofilterIsSavedAsXlsWithItsArrows()
 		{
 			// An xls file keeps an AutoFilter as an AUTOFILTERINFO record and one drop-down arrow per column; a new filter replaces the arrows.

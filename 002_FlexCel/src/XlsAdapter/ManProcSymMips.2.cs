@@ -403,6 +403,9 @@ namespace FlexCel.XlsAdapter
 
             }
 
+            // A group's own properties carry no anchor: its frame, the first child, holds it.
+            if (res.NestedAnchor == null && container is PreludeScript && res.ChildrenCount > 0) res.NestedAnchor = res.Children(1).NestedAnchor;
+
             #region MsOffice
             // The hint can only be attached when fullInfo is set, because ShapeOptions is filled
             // in only in that case.

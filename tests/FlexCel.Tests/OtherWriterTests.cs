@@ -146,11 +146,9 @@ namespace FlexCel.Tests
 			}
 		}
 
-		[Fact]
-		public void AGroupOfShapesIsDrawnByTheSvgExportAtItsPlace()
+		private static XlsFile OpenNpoiXlsGroup()
 		{
-			// The page finds the group by its anchor, which the group takes from its frame (its first child).
-			XlsFile xls = OpenNpoiXls(s =>
+			return OpenNpoiXls(s =>
 			{
 				HSSFShapeGroup g = ((HSSFPatriarch)s.CreateDrawingPatriarch()).CreateGroup(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 6, 8));
 				g.SetCoordinates(0, 0, 1000, 200);
@@ -158,6 +156,13 @@ namespace FlexCel.Tests
 				r.ShapeType = HSSFSimpleShape.OBJECT_TYPE_RECTANGLE;
 				r.SetFillColor(255, 0, 0);
 			});
+		}
+
+		[Fact]
+		public void AGroupOfShapesIsDrawnByTheSvgExportAtItsPlace()
+		{
+			// The page finds the group by its anchor, which the group takes from its frame (its first child).
+			XlsFile xls = OpenNpoiXlsGroup();
 			using (MemoryStream ms = new MemoryStream())
 			using (FlexCel.Render.FlexCelSVGExport export = new FlexCel.Render.FlexCelSVGExport(xls, true))
 			{
@@ -166,6 +171,34 @@ namespace FlexCel.Tests
 				// Half the group's width (four columns of 54.84 pt) and height (six rows of 12.75 pt), at its top left corner.
 				Assert.Matches("fill=\"#FF0000\" fill-opacity=\"1\" x=\"16[0-9.]+\" y=\"[0-9.]+\" width=\"109.6875\" height=\"38.25\"", svg);
 			}
+		}
+
+		[Fact]
+		public void AGroupOfShapesIsSavedAsXlsxWithItsShapeAtItsPlace()
+		{
+			// The writer takes the group's anchor from its frame, and writes the frame as no shape of its own.
+			TShapeProperties group = SaveAndOpen(OpenNpoiXlsGroup(), TFileFormats.Xlsx).GetObjectProperties(1, true);
+			Assert.Equal(2, group.ChildrenCount);
+			Assert.Equal(0.5, group.Children(2).Anchor.ChildAnchor.Dx2, 3);
+		}
+
+		[Fact]
+		public void TheShapesOfAnXlsxGroupAreAtTheirPlaceInTheGroupsSpace()
+		{
+			// A child's offset and extent are in the units of the group's chOff/chExt (EMU here), not in pixels.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFShapeGroup g = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("Data").CreateDrawingPatriarch()).CreateGroup(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 2, 2, 6, 8));
+			g.SetCoordinates(0, 0, 900000, 700000);
+			g.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFChildAnchor(400000, 300000, 900000, 700000));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms, true);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			TChildAnchor at = xls.GetObjectProperties(1, true).Children(2).Anchor.ChildAnchor;
+			Assert.Equal(new[] { 4 / 9.0, 3 / 7.0, 1, 1 }, new[] { at.Dx1, at.Dy1, at.Dx2, at.Dy2 });
 		}
 
 		[Fact]

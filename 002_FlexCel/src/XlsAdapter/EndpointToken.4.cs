@@ -697,7 +697,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Reads a transform (xfrm): rotation (1/60000 degree, kept in 1/65536 degree), flips, offset and extent (EMU).
+		/// Reads a transform (xfrm): rotation (1/60000 degree, kept in 1/65536 degree), flips, offset and extent (EMU),
+		/// and for a group the space of its children (chOff, chExt).
 		/// </summary>
 		private void ReadTransform(TObjectProperties properties)
 		{
@@ -722,7 +723,15 @@ namespace FlexCel.XlsAdapter
 						FReader.XmlAndJson();
 						break;
 					case "ext":
-						properties.Opassign = new TUISize(new TDrawingCoordinate(Emu(FReader.GetAttribute("cx"))).Pixels, new TDrawingCoordinate(Emu(FReader.GetAttribute("cy"))).Pixels);
+						properties.Opassign = new TUISize(Emu(FReader.GetAttribute("cx")), Emu(FReader.GetAttribute("cy"))); // EMU, as the offset
+						FReader.XmlAndJson();
+						break;
+					case "chOff":
+						properties.ResolveButton = new TDrawingPoint(new TDrawingCoordinate(Emu(FReader.GetAttribute("x"))), new TDrawingCoordinate(Emu(FReader.GetAttribute("y"))));
+						FReader.XmlAndJson();
+						break;
+					case "chExt":
+						properties.BreakSession = new TUISize(Emu(FReader.GetAttribute("cx")), Emu(FReader.GetAttribute("cy")));
 						FReader.XmlAndJson();
 						break;
 					default:

@@ -133,7 +133,8 @@ namespace FlexCel.XlsAdapter
 				if (!MaskAvg(sheet.ybd5d52be74d44e0a9df1657eb8501f85, objData, shape, strict)) continue;
 
 				TShapeProperties props = objects.ParseBlockItem(FXls, null, i, null, true, StackFrameNode.SchemeField);
-				TClientAnchor anchor = props.Anchor;
+				// A group's own properties carry no anchor: its frame, the first child, holds it.
+				TClientAnchor anchor = props.Anchor == null && props.ChildrenCount > 0 ? objects.WriteValue(i, null).Inc() : props.Anchor;
 				if (anchor == null) continue;
 
 				TObjectType objectType = objData == null ? props.ObjectType : objData.of6dbfdf7e5f641c98426b87a702f2939;
@@ -194,8 +195,9 @@ namespace FlexCel.XlsAdapter
 			for (int i = 1; i <= group.ChildrenCount; i++)
 			{
 				TShapeProperties child = group.Children(i);
-				if (child == null) continue;
-				TChildAnchor at = child.CurrentLayout;
+				// The first child of a group is its frame (the group's own record), no shape to write.
+				if (child == null || (i == 1 && child.ShapeType == TShapeType.NotPrimitive)) continue;
+				TChildAnchor at = child.CurrentLayout ?? child.Anchor?.ChildAnchor;
 				long[] childXfrm = at == null ? new long[] { 0, 0, cx, cy } : new long[]
 				{
 					(long)Math.Round(at.Dx1 * cx), (long)Math.Round(at.Dy1 * cy),

@@ -33,8 +33,16 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		/// <summary>The sheet whose drawing is being read, for the charts of graphic frames inside groups.</summary>
+		private PersistentList FDrawingSheet;
+		private int FDrawingSheetIndex;
+		/// <summary>The charts of the graphic frames read inside groups, by the frame's properties.</summary>
+		private readonly Dictionary<TObjectProperties, Client2> FGroupCharts = new Dictionary<TObjectProperties, Client2>();
+
 		private void ReadDrawing(PersistentList sheet, int sheetIndex, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
 		{
+			FDrawingSheet = sheet;
+			FDrawingSheetIndex = sheetIndex;
 			if (FReader.h9748f13f52254d06b6b93b097025d034)
 			{
 				FReader.CreateFrom();
@@ -228,6 +236,9 @@ namespace FlexCel.XlsAdapter
 					case "graphic":
 						chart = ReadGraphic(sheet, sheetIndex);
 						break;
+					case "xfrm":
+						ReadTransform(properties);
+						break;
 					default:
 						FReader.XmlAndJson();
 						break;
@@ -289,7 +300,7 @@ namespace FlexCel.XlsAdapter
 		/// become the chart and the frame's properties), a worksheet gets an embedded chart object for it, as
 		/// AddChart makes one.
 		/// </summary>
-		private void AddChart(PersistentList sheet, int sheetIndex, TObjectProperties properties, Client2 chart)
+		private void AddChart(PersistentList sheet, int sheetIndex, TObjectProperties properties, Client2 chart, ImplicitCast parent = null)
 		{
 			NewLineFinder chartSheet = sheet as NewLineFinder;
 			if (chartSheet != null && !chartSheet.IsEmbedded)
@@ -299,7 +310,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			NewLineFinder embedded = new NewLineFinder(sheet.OpenId11, true, new RuntimeOS(sheet.OpenId11, chart, properties), Guid.NewGuid());
-			sheet.NonceLock.ArrayListTest(FXls, sheet, sheetIndex, properties, null, false, embedded);
+			sheet.NonceLock.ArrayListTest(FXls, sheet, sheetIndex, properties, parent, false, embedded);
 		}
 		#endregion
 
@@ -403,6 +414,11 @@ namespace FlexCel.XlsAdapter
 				foreach (TObjectProperties child in properties.Received) AddToList(list, sheetIndex, child, group, info, shapes);
 				result = group;
 			}
+			else if (FGroupCharts.ContainsKey(properties))
+			{
+				AddChart(list, sheetIndex, properties, FGroupCharts[properties], parent);
+				return null;
+			}
 			else
 			{
 				UdtSym created = list.NonceLock.LoadNameStream(FXls, list, sheetIndex, properties, parent, false, info);
@@ -448,8 +464,8 @@ namespace FlexCel.XlsAdapter
 		/// when null): its id, name, description and title, whether it is hidden, its geometry, position, flips and
 		/// rotation, fill and outline, its picture, and the objects of a group. Null, and the element skipped, for
 		/// an element of another kind. The text body is read as plain text (paragraphs on lines of their own, without
-		/// their formatting); the style is not read. A graphic frame is not read here: an anchor reads the chart of
-		/// one (ReadGraphicFrame); in a group it is skipped like an unknown element.
+		/// their formatting); the style is not read. The graphic frame of a chart is read by ReadGraphicFrame, at an
+		/// anchor as in a group.
 		/// </summary>
 		private TObjectProperties ReadObject(TObjectProperties properties)
 		{
@@ -510,7 +526,6 @@ namespace FlexCel.XlsAdapter
 					case "cxnSp":
 					case "pic":
 					case "grpSp":
-					case "graphicFrame":
 						if (properties.Received == null)
 						{
 							FReader.XmlAndJson();
@@ -518,6 +533,18 @@ namespace FlexCel.XlsAdapter
 						}
 						TObjectProperties child = ReadObject(null);
 						if (child != null) properties.Received.Add(child);
+						break;
+					case "graphicFrame":
+						if (properties.Received == null || FDrawingSheet == null)
+						{
+							FReader.XmlAndJson();
+							break;
+						}
+						Client2 frameChart;
+						TObjectProperties frame = ReadGraphicFrame(FDrawingSheet, FDrawingSheetIndex, out frameChart);
+						if (frame == null) break;
+						FGroupCharts[frame] = frameChart;
+						properties.Received.Add(frame);
 						break;
 					default:
 						FReader.XmlAndJson();

@@ -118,6 +118,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnOvalOfAnXlsFileIsSavedAsXlsxAsAnEllipse()
+		{
+			// A shape with no geometry of its own is written with the preset of its shape type.
+			XlsFile xls = OpenNpoiXls(s => ((HSSFPatriarch)s.CreateDrawingPatriarch()).CreateSimpleShape(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 6, 8)).ShapeType = HSSFSimpleShape.OBJECT_TYPE_OVAL);
+			Assert.Equal(TShapeType.Ellipse, SaveAndOpen(xls, TFileFormats.Xlsx).GetObjectProperties(1, true).ShapeType);
+		}
+
+		[Fact]
 		public void APictureOfAnXlsFileSavesAsXlsx()
 		{
 			// The shapes name their picture by its number in the picture store (pib), given when the store is read.

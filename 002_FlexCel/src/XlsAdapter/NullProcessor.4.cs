@@ -414,7 +414,8 @@ namespace FlexCel.XlsAdapter
 				}
 				else
 				{
-					if (preset == null) preset = geometry == null ? "rect" : geometry.PresetName;
+					if (preset == null && geometry == null && !KeyProcessor.NestedClass.TryGetValue(props.ShapeType, out preset)) preset = "rect";
+					if (preset == null) preset = geometry.PresetName;
 					FWriter.FindNextTool("prstGeom", false);
 					FWriter.LoadBindings("prst", preset);
 					FWriter.FindNextTool("avLst", false);

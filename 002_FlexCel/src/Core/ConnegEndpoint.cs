@@ -99,7 +99,7 @@ namespace FlexCel.Core
         public static void InsertAt<T>(T[] InfoMessages) where T: IComparable<T>
         {
             var items = new T[InfoMessages.Length];
-            GetDescription(InfoMessages, items, 0, InfoMessages.Length, new ConfigB<T>());
+            GetDescription(InfoMessages, items, 0, InfoMessages.Length, new BinderHelper<T>());
         }
 		
         /// <summary>

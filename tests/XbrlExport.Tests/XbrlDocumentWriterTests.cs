@@ -176,6 +176,20 @@ namespace XbrlExport.Tests
         }
 
         [Fact]
+        public void XbrldiSuppliedByTheCallerIsDeclaredOnce()
+        {
+            var namespaces = Namespaces.Append(new XmlNamespace("xbrldi", Xbrldi.NamespaceName)).ToArray();
+            var doc = Parse(Write(w =>
+            {
+                w.StartTag("xbrli", "xbrl", Xbrli.NamespaceName);
+                w.WriteNamespacesForXbrlElement(namespaces);
+                w.EndTag();
+            }));
+
+            Assert.Equal(Xbrldi.NamespaceName, (string)doc.Root.Attribute(XNamespace.Xmlns + "xbrldi"));
+        }
+
+        [Fact]
         public void ElementWithUndeclaredPrefixThrows()
         {
             var error = Assert.Throws<ArgumentException>(() => Write(w => WriteRoot(w, Fact("other:A", "a", DataType.Text))));

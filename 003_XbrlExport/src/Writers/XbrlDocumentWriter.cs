@@ -101,9 +101,12 @@ namespace XbrlExport.Writers
                 WriteNamespaceAttribute("xsi", "http://www.w3.org/2001/XMLSchema-instance");
             }
 
-            // xbrldi is always declared because explicit and typed dimension members are written
-            // with that prefix.
-            WriteNamespaceAttribute("xbrldi", "http://xbrl.org/2006/xbrldi");
+            // xbrldi is always declared (unless the caller supplied it, as xsi) because explicit and
+            // typed dimension members are written with that prefix.
+            if (namespaces.All(x => x.Alias != "xbrldi"))
+            {
+                WriteNamespaceAttribute("xbrldi", "http://xbrl.org/2006/xbrldi");
+            }
         }
 
         public void WriteReferenceElements(IEnumerable<string> schemaReferences, string documentPublisher)

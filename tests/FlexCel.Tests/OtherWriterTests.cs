@@ -319,6 +319,19 @@ namespace FlexCel.Tests
 	
 
 		[Fact]
+		public void AConditionalBorderOfAnXlsxFileIsSavedAsXlsxAgain()
+		{
+			// A dxf border has no inner (vertical, horizontal) lines unless it names them.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			ISheetConditionalFormatting cf = wb.CreateSheet("S").SheetConditionalFormatting;
+			IConditionalFormattingRule rule = cf.CreateConditionalFormattingRule("A1>1");
+			rule.CreateBorderFormatting().BorderBottom = BorderStyle.Thick;
+			cf.AddConditionalFormatting(new[] { CellRangeAddress.ValueOf("A1:A3") }, rule);
+			TConditionalExpressionRule read = (TConditionalExpressionRule)SaveAndOpen(OpenNpoi(wb), TFileFormats.Xlsx).GetConditionalFormat(1).Rules[0];
+			Assert.Equal(TFlxBorderStyle.Thick, read.FormatDef.Borders.Bottom.Style);
+		}
+
+		[Fact]
 		public void ARunWithoutPropertiesAfterAFormattedRunOfAnXlsxStringHasTheDefaultFont()
 		{
 			// NPOI writes the unformatted middle of "Bold, plain" as a run without rPr: it is not bold.

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Border between columns.
 		/// </summary>
-		internal TFlxOneBorder Vertical;
+		internal TFlxOneBorder Vertical = new TFlxOneBorder(TFlxBorderStyle.None, TExcelColor.Automatic);
 
 		/// <summary>
 		/// True when the vertical border is set.
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Border between rows.
 		/// </summary>
-		internal TFlxOneBorder Horizontal;
+		internal TFlxOneBorder Horizontal = new TFlxOneBorder(TFlxBorderStyle.None, TExcelColor.Automatic);
 
 		/// <summary>
 		/// True when the horizontal border is set.

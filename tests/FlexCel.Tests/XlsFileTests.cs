@@ -686,6 +686,25 @@ namespace FlexCel.Tests
 			Assert.Equal(2, back.RTFRunCount);
 		}
 
+		[Fact]
+		public void ARunWithAnRgbColorKeepsItInAnXlsFile()
+		{
+			// A font that only a run uses has no cell format extension to carry its RGB color: its FONT record
+			// names the nearest palette color (red is 10).
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFont red = xls.GetDefaultFont;
+			red.Color = TExcelColor.FromArgb(0xFF, 0, 0);
+			xls.SetCellValue(1, 1, new TRichString("Red plain", new[] { new TRTFRun(0, xls.AddFont(red)), new TRTFRun(3, 0) }, xls));
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook(ms);
+				NPOI.HSSF.UserModel.HSSFRichTextString text = (NPOI.HSSF.UserModel.HSSFRichTextString)wb.GetSheetAt(0).GetRow(0).GetCell(0).RichStringCellValue;
+				Assert.Equal(10, wb.GetFontAt(text.GetFontOfFormattingRun(0)).Color);
+			}
+		}
+
 		private static XlsFile WithPicture(int row1, int row2)
 		{
 			byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");

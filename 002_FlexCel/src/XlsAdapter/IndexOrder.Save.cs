@@ -183,7 +183,13 @@ internal partial class IndexOrder
 	/// </summary>
 	private void WriteFormatting(LeafAlias writer, MvxApplicable data)
 	{
-		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) x91e85804bfc34ef987f68cd61f21e99f[i].UpdateTrigger(writer, data, 0);
+		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++)
+		{
+			// A font made with an RGB or theme color writes the nearest color of the palette the file is saved with.
+			UniquePolicy font = x91e85804bfc34ef987f68cd61f21e99f[i];
+			if (data.AdditionMask != null) font.IsTable(4, font.Color.ReadIdent(data.AdditionMask, TAutomaticColor.Font, ref font.ColorReadWrite));
+			font.UpdateTrigger(writer, data, 0);
+		}
 		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) WriteRecord(writer, data, x553f851de2e0419b90221a7849eb66d3[i]);
 
 		uint checksum = 0;

@@ -155,8 +155,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The xls color index of a color: palette colors keep their index, any other color is written as
-		/// the automatic font color (0x7FFF).
+		/// The xls color index of a color: palette colors keep their index, any other color is 0x7FFF here
+		/// and is given the nearest palette color when the workbook is saved.
 		/// </summary>
 		private static int ColorIndex(TExcelColor color)
 		{

@@ -332,5 +332,45 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFontStyles.Bold, read.GetFont(read.GetFontForChar(0)).Style & TFlxFontStyles.Bold);
 			Assert.Equal(0, read.GetFontForChar(6));
 		}
+
+		[Fact]
+		public void ACommentBoxIsGivenAndTakenOneBasedAndSavedWhereItWas()
+		{
+			// NPOI anchors are 0-based: the box of C2's note starts at D2 (row 1, column 3).
+			XlsFile xls = OpenNpoiXls(s =>
+			{
+				IClientAnchor anchor = new HSSFClientAnchor { Col1 = 3, Row1 = 1, Col2 = 6, Row2 = 5 };
+				IComment note = s.CreateDrawingPatriarch().CreateCellComment(anchor);
+				note.String = new HSSFRichTextString("note");
+				s.GetRow(1).CreateCell(2).CellComment = note;
+			});
+			TCommentProperties props = xls.GetCommentPropertiesRow(2, 1);
+			Assert.Equal(new[] { 2, 4 }, new[] { props.Anchor.Row1, props.Anchor.Col1 });
+			xls.SetComment(4, 1, new TRichString("moved"), "me", props);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				IClientAnchor saved = new HSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0).GetRow(3).GetCell(0).CellComment.ClientAnchor;
+				Assert.Equal(new[] { 1, 3 }, new[] { saved.Row1, saved.Col1 });
+			}
+		}
+
+		[Fact]
+		public void AShownCommentOfAnXlsxFileStaysShownInXlsAndXlsx()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("S");
+			IComment note = sheet.CreateDrawingPatriarch().CreateCellComment(wb.GetCreationHelper().CreateClientAnchor());
+			note.String = wb.GetCreationHelper().CreateRichTextString("shown");
+			note.Visible = true;
+			sheet.CreateRow(0).CreateCell(0).CellComment = note;
+			XlsFile xls = OpenNpoi(wb);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				Assert.True(new HSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0).GetRow(0).GetCell(0).CellComment.Visible);
+			}
+			Assert.True(SavedAsXlsx(xls).GetRow(0).GetCell(0).CellComment.Visible);
+		}
 	}
 }

@@ -47,7 +47,8 @@ namespace FlexCel.XlsAdapter
 			{
 				Defined = aes.TestNew(plist, ccolor, col);
 			}
-			EditOpts = 0;
+			// A note shown on the sheet (a box of another file that is not hidden) keeps fShow (0x0002).
+			EditOpts = (ushort)(imgHandle is TObjectProperties shown && !shown.FHidden ? 2 : 0);
 			// The stored id is read back from the shape just created so the record and the shape
 			// agree.
 			AllVersion = ForceNewLine.v3f9c5ce8b1b7499f94631281ece2a8b8;

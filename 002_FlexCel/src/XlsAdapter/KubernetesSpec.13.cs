@@ -88,9 +88,9 @@ namespace FlexCel.XlsAdapter
             }
 
             string style = "position:absolute";
-            if (shape != null && !shape.g3eebbfa95bc740619ea8ee0e720b6119)
+            if (shape != null)
             {
-                style += ";visibility:hidden";
+                style += shape.g3eebbfa95bc740619ea8ee0e720b6119 ? ";visibility:visible" : ";visibility:hidden";
             }
             rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("style", style);
 

@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 			if (commentIndex < 1 || commentIndex > count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, commentIndex, "commentIndex", 1, count);
 			FooConnection entry = UsingClauses.PARAMS.RepeatSimple(row - 1)[commentIndex - 1];
 			PopOperation note = entry.AsPopOperation;
-			TCommentProperties result = new TCommentProperties(note.EnumTypeRefs(row - 1, entry.Col, UsingClauses));
+			TCommentProperties result = new TCommentProperties(note.EnumTypeRefs(row - 1, entry.Col, UsingClauses).Inc()); // the drawing keeps anchors 0-based
 			UdtSym shape = note.CreateLabel();
 			if (shape != null) result.ObjId = shape.v3f9c5ce8b1b7499f94631281ece2a8b8;
 			return result;
@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
 
 			TCommentProperties properties = commentProperties ?? TCommentProperties.CreateStandard(row, col, this);
 			// The note makes its box in the sheet's drawing, and replaces a note the cell had.
-			notes.GetClientRules(row - 1, col - 1, value, author, UsingClauses.NonceLock, properties, this, UsingClauses, true);
+			notes.GetClientRules(row - 1, col - 1, value, author, UsingClauses.NonceLock, properties.Dec(), this, UsingClauses, true);
 		}
 		#endregion
 

@@ -66,6 +66,14 @@ namespace FlexCel.Tests
 			Assert.Equal(2, range.Right);
 		}
 
+		[Fact]
+		public void TheAutofilterArrowsOfAnotherWriterAreNotSavedAsDropDownsInXlsx()
+		{
+			// NPOI's arrows lack the UI-object flag; their list data says AutoFilter.
+			XlsFile xls = OpenNpoiXls(s => s.SetAutoFilter(new CellRangeAddress(0, 3, 0, 1)));
+			Assert.Equal(2, SaveAndOpen(xls, TFileFormats.Xlsx).ObjectCount);
+		}
+
 		private static XlsFile OpenNpoiXlsWithConditionalFormat()
 		{
 			return OpenNpoiXls(s =>

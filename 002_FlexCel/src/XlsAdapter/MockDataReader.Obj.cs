@@ -808,7 +808,8 @@ namespace FlexCel.XlsAdapter
 		internal bool IsPublished => GetCmo(fPublished);
 		internal bool IsPrinted => GetCmo(fPrint);
 		internal bool IsDisabled => GetCmo(fDisabled);
-		internal bool IsUIObject => GetCmo(fUIObj);
+		// An autofilter arrow of another writer may lack fUIObj; its list data is then of the AutoFilter kind (lct 3).
+		internal bool IsUIObject => GetCmo(fUIObj) || (FObjType == (int)TObjectType.ComboBox && ListData() is byte[] list && list[5] == 0x03);
 		internal bool IsRecalcObj => GetCmo(fRecalcObj);
 
 		/// <summary>Locked.</summary>

@@ -41,6 +41,25 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void APrintAreaOfWholeColumnsLimitsTheExport()
+		{
+			NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			NPOI.SS.UserModel.IRow row = wb.CreateSheet("Data").CreateRow(0);
+			row.CreateCell(0).SetCellValue("outside");
+			row.CreateCell(1).SetCellValue("inside");
+			wb.SetPrintArea(0, "$B:$B");
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			Assert.Contains("inside", html.ToString());
+			Assert.DoesNotContain("outside", html.ToString());
+		}
+
+		[Fact]
 		public void AMergedRangePastTheUsedColumnsWidensTheTable()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

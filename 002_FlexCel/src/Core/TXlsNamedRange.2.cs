@@ -43,7 +43,7 @@ namespace FlexCel.Core
 				}
 				try
 				{
-					result.Add(new TXlsCellRange(p));
+					result.Add(WholeRowsOrColumns(p) ?? new TXlsCellRange(p));
 				}
 				catch (ArgumentException)
 				{
@@ -52,6 +52,22 @@ namespace FlexCel.Core
 			}
 			return result.ToArray();
 		}
+
+		/// <summary>
+		/// Whole columns ($A:$C) or whole rows ($2:$4), as print areas and titles often are, or null for other text.
+		/// </summary>
+		private static TXlsCellRange WholeRowsOrColumns(string p)
+		{
+			string[] ends = p.Replace("$", "").Split(':');
+			if (ends.Length != 2 || ends[0].Length == 0 || ends[1].Length == 0) return null;
+			if (ends[0].TrimStart(LetterChars).Length == 0 && ends[1].TrimStart(LetterChars).Length == 0)
+				return new TXlsCellRange(1, new TCellAddress(ends[0] + "1").Col, FlxConsts.MaxRowCount, new TCellAddress(ends[1] + "1").Col);
+			int top, bottom;
+			if (int.TryParse(ends[0], out top) && int.TryParse(ends[1], out bottom)) return new TXlsCellRange(top, 1, bottom, FlxConsts.MaxColCount);
+			return null;
+		}
+
+		private static readonly char[] LetterChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz".ToCharArray();
 
 		private static List<string> SplitTopLevel(string f)
 		{

@@ -80,6 +80,7 @@ namespace FlexCel.Report
 			Test2793(ref root, false, keepRowsTogether, keepColsTogether);
 
 			CharSpecBasics(keepRowsTogether, keepColsTogether);
+			SetTimeRange(root);
 			QueueItem item = new QueueItem();
 			CreateWikiPage(root, item);
 			if (Canceled) return;

@@ -217,5 +217,17 @@ namespace FlexCel.Tests.Report
 				}
 			}
 		}
+
+		[Fact]
+		public void TagsInThePageHeaderAndFooterAreFilled()
+		{
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
+			hf.DefaultHeader = "&L<#N> head";
+			hf.DefaultFooter = "&CPage <#N>";
+			xls.SetPageHeaderAndFooter(hf);
+			RunOn(xls, r => r.SetValue("N", 7));
+			Assert.Equal("&L7 head|&CPage 7", xls.PageHeader + "|" + xls.PageFooter);
+		}
 	}
 }

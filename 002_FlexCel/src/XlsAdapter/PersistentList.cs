@@ -551,8 +551,8 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Inserts range, rowCount times down and colCount times across, at (destRow, destCol) of this
 		/// sheet (the one the change happens on), copying its contents into the new cells as copyMode
-		/// says. The cells and notes shift and are copied by their lists; the merged cells, hyperlinks
-		/// and conditional formats shift with the inserted block, and those inside range are copied into
+		/// says. The cells and notes shift and are copied by their lists; the merged cells, hyperlinks,
+		/// conditional formats and tables shift with the inserted block (a table the block goes into grows), and those inside range are copied into
 		/// it; the objects move (and the chart series and object formulas follow), those inside range are
 		/// copied into it; the cells mapped to XML elements shift.
 		/// </summary>
@@ -569,6 +569,7 @@ namespace FlexCel.XlsAdapter
 				NonceLock.CopyObjectsInRange(range, destRow, destCol, rowCount, colCount, copyMode == TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, builder, builder.DoKeywordRole);
 
 			PropertyTest.VisitAnyNode(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
+			InvalidRequest.WindowClosed(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
 			ResetContent.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
 			vd50b16e54ca54c298aef6d2b9a1534f9.ReplyTryAgain(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
 		}
@@ -602,7 +603,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Deletes range, rowCount times down and colCount times across, from this sheet (the one the
 		/// change happens on), and closes the gap: cells, notes, merged cells, hyperlinks, conditional
-		/// formats, objects and cells mapped to XML elements move up or left, and those inside range go.
+		/// formats, tables, objects and cells mapped to XML elements move up or left, and those inside range go.
 		/// </summary>
 		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
 		{
@@ -614,6 +615,7 @@ namespace FlexCel.XlsAdapter
 			NonceLock.ArrangeInsertRange(range, -rowCount, -colCount, builder);
 
 			PropertyTest.MD5BigDataTest(range, rowCount, colCount, builder);
+			InvalidRequest.CreateRevert(range, rowCount, colCount, builder);
 			ResetContent.Delete(range, rowCount, colCount, builder);
 			vd50b16e54ca54c298aef6d2b9a1534f9.UnitToString(range, -rowCount, -colCount, builder);
 		}

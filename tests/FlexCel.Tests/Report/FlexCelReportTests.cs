@@ -229,5 +229,24 @@ namespace FlexCel.Tests.Report
 			RunOn(xls, r => r.SetValue("N", 7));
 			Assert.Equal("&L7 head|&CPage 7", xls.PageHeader + "|" + xls.PageFooter);
 		}
+
+		[Fact]
+		public void AnExcelTableUsedAsABandGrowsWithItsRecords()
+		{
+			var wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			var sheet = (NPOI.XSSF.UserModel.XSSFSheet)wb.CreateSheet("Sheet1");
+			sheet.CreateRow(0).CreateCell(0).SetCellValue("Name");
+			sheet.CreateRow(1).CreateCell(0).SetCellValue("<#Items.Name>");
+			var ct = sheet.CreateTable().GetCTTable();
+			ct.name = ct.displayName = "__Items__";
+			ct.@ref = "A1:A3";
+			ct.tableColumns = new NPOI.OpenXmlFormats.Spreadsheet.CT_TableColumns { count = 1, tableColumn = new List<NPOI.OpenXmlFormats.Spreadsheet.CT_TableColumn> { new NPOI.OpenXmlFormats.Spreadsheet.CT_TableColumn { id = 1, name = "Name" } } };
+			var xls = new XlsFile(true);
+			using (var ms = new MemoryStream()) { wb.Write(ms, true); ms.Position = 0; xls.Open(ms); }
+			var items = new List<Item> { new Item { Name = "A" }, new Item { Name = "B" }, new Item { Name = "C" } };
+			RunOn(xls, r => { r.UseExcelTablesAsBands = true; r.AddTable("Items", new ListTable<Item>("Items", items), true); });
+			Assert.Equal("C", xls.GetCellValue(4, 1));
+			Assert.Equal(new TXlsCellRange(1, 1, 4, 1), xls.GetTable(1).Range);
+		}
 	}
 }

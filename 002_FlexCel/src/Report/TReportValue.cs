@@ -471,11 +471,10 @@ namespace FlexCel.Report
         {
             if (pt.CacheOrder != null)
             {
-                // The bounds are stored crosswise. The first argument is endCol + 1 and the last
-                // is startCol + 1, which is the opposite order from the row version. Both are
-                // shifted by one under checked arithmetic, so int.MaxValue throws and does not
-                // wrap.
-                JTokenWriter next = checked(new JTokenWriter(endCol + 1, this.Dict1.Row, this.Dict1.DEFAULT, startCol + 1));
+                // The column of the tag (the second argument) is the column deleted, and its row the
+                // order, as the row version takes them the other way round. Both are shifted by one
+                // under checked arithmetic, so int.MaxValue throws and does not wrap.
+                JTokenWriter next = checked(new JTokenWriter(endRow + 1, this.Dict1.Row, this.Dict1.DEFAULT, startRow + 1));
                 pt.CacheOrder.RestartEvery(next);
             }
 

@@ -248,5 +248,16 @@ namespace FlexCel.Tests.Report
 			Assert.Equal("C", xls.GetCellValue(4, 1));
 			Assert.Equal(new TXlsCellRange(1, 1, 4, 1), xls.GetTable(1).Range);
 		}
+
+		[Fact]
+		public void DeleteColumnDeletesTheColumnOfItsCell()
+		{
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "a");
+			xls.SetCellValue(1, 3, "<#delete col>");
+			xls.SetCellValue(1, 4, "d");
+			RunOn(xls, r => { });
+			Assert.Equal(new object[] { "a", null, "d" }, new[] { xls.GetCellValue(1, 1), xls.GetCellValue(1, 2), xls.GetCellValue(1, 3) });
+		}
 	}
 }

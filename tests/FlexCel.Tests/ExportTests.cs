@@ -125,6 +125,33 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PdfHeaderPiecesFollowOneAnotherByTheWidthsOfTheFont()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1);
+			THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
+			hf.DefaultHeader = "&L0000000000&P";
+			xls.SetPageHeaderAndFooter(hf);
+			string pdf;
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelPdfExport export = new FlexCelPdfExport(xls, true))
+			{
+				export.Export(ms);
+				pdf = Encoding.GetEncoding(28591).GetString(ms.ToArray());
+			}
+			// "0000000000" and the page number "1" are drawn one after the other: the second starts where the
+			// PDF viewer ends the first, by the /Widths the file gives its font.
+			var m = System.Text.RegularExpressions.Regex.Match(PdfWriterTests.InflateStreams(pdf),
+				@"/F(\d+) ([\d.]+) Tf 0 Tr 1 0 0 -1 ([\d.]+) \S+ Tm\s*\(0000000000\) Tj ET Q\s*q 0 0 0 rg BT /F\d+ [\d.]+ Tf 0 Tr 1 0 0 -1 ([\d.]+) ");
+			Assert.True(m.Success);
+			var font = System.Text.RegularExpressions.Regex.Match(pdf, "\n" + m.Groups[1].Value + @" 0 obj\s*<<[^>]*/FirstChar (\d+)[^>]*/Widths \[([^\]]*)\]");
+			double zero = double.Parse(font.Groups[2].Value.Split(' ')['0' - int.Parse(font.Groups[1].Value)]);
+			double size = double.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture);
+			double gap = double.Parse(m.Groups[4].Value, System.Globalization.CultureInfo.InvariantCulture) - double.Parse(m.Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture);
+			Assert.Equal(10 * zero * size / 1000, gap, 1);
+		}
+
+		[Fact]
 		public void TextSpillsIntoTheEmptyCellsBesideIt()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

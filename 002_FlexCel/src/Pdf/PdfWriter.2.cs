@@ -964,7 +964,7 @@ namespace FlexCel.Pdf
 			bool strikeout = font.Strikeout || decoration.Strikeout != TUIStrikeout.None;
 			if (underline || strikeout)
 			{
-				double width = font.GetWidth(text, 72);
+				double width = MeasureString(text, font).Width;
 				double thickness = font.SizeInPoints / 14.0;
 				TUIColor lineColor = brush != null ? BrushColor(brush) : pen.Color;
 				using (TUIPen linePen = TUIPen.Create(lineColor, thickness))
@@ -988,7 +988,12 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public TUISize MeasureString(string text, TUIFont font)
 		{
-			return new TUISize(font.GetWidth(text, 72), font.GetHeight(72));
+			// Measured as the font's Widths are (see GetFont): at the font's own size each glyph is rounded to whole
+			// pixels, and the text drawn came out wider than the text laid out.
+			using (TUIFont em = TUIFont.Create(font.Name, 750, font.Style & (TUIFontStyle.Bold | TUIFontStyle.Italic)))
+			{
+				return new TUISize(em.GetWidth(text, 96) * font.SizeInPoints / 1000.0, font.GetHeight(72));
+			}
 		}
 
 		/// <summary>

@@ -369,6 +369,7 @@ internal class OEM_ID
         Hyperlinks.GetTPForType();
         if (_WorkbookData.DrawingGroup.Container.FIsAliased != null) _WorkbookData.DrawingGroup.Container.FIsAliased.Shapes.SetCurrentTool();
         _WorkbookData.DrawingGroup.BubbleClicked(); // the pictures are numbered in their new order, as the shapes' pib options will name them
+        _WorkbookData.HeaderDrawingGroup.BubbleClicked(); // and so are the pictures of the headers and footers
 
         AddWriter();
         OAuthPrompt();

@@ -199,6 +199,21 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PdfExportDrawsAChartSheetOnALandscapePage()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 10);
+			xls.AddChartSheet(2, TChartType.Bar, new ChartStyle(2), false, true, false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$1", null, null, null, null, null, null, 0, 0, 0));
+			xls.ActiveSheet = 2;
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelPdfExport export = new FlexCelPdfExport(xls, true))
+			{
+				export.Export(ms);
+				Assert.Contains("/MediaBox [0 0 792 612]", Encoding.GetEncoding(28591).GetString(ms.ToArray()));
+			}
+		}
+
+		[Fact]
 		public void TextSpillsIntoTheEmptyCellsBesideIt()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

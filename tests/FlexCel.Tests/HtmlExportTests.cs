@@ -71,6 +71,20 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AChartSheetIsWrittenAsAnImageOfItsLandscapePage()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 10);
+			xls.AddChartSheet(2, TChartType.Bar, new ChartStyle(2), false, true, false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$1", null, null, null, null, null, null, 0, 0, 0));
+			xls.ActiveSheet = 2;
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.EmbedImages = true;
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			Assert.Matches("<img src='data:image/png;base64,[^']+'[^>]*width:792pt;height:612pt;", html.ToString());
+		}
+
+		[Fact]
 		public void Html32WritesTheCellFontAsTags()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

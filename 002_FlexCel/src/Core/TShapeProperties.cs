@@ -17,7 +17,6 @@ namespace FlexCel.Core
 		{
 			Visible = true;
 			Print = true;
-			ObjectPathAbsolute = string.Empty;
 		}
 
 		#region Kind and place
@@ -37,7 +36,8 @@ namespace FlexCel.Core
 		public TClientAnchor Anchor { get; set; }
 
 		/// <summary>Anchor to use for the shape: its own, or that of the group at the top for shapes in a group.</summary>
-		public TClientAnchor NestedAnchor { get; set; }
+		public TClientAnchor NestedAnchor { get { return FNestedAnchor ?? Anchor; } set { FNestedAnchor = value; } }
+		private TClientAnchor FNestedAnchor;
 
 		/// <summary>The shape is mirrored horizontally.</summary>
 		public bool FlipH { get; set; }
@@ -184,7 +184,7 @@ namespace FlexCel.Core
 		{
 			TShapeProperties Result = (TShapeProperties)MemberwiseClone();
 			if (Anchor != null) Result.Anchor = (TClientAnchor)Anchor.Clone();
-			if (NestedAnchor != null) Result.NestedAnchor = (TClientAnchor)NestedAnchor.Clone();
+			if (FNestedAnchor != null) Result.FNestedAnchor = (TClientAnchor)FNestedAnchor.Clone();
 			if (ShapeOptions != null) Result.ShapeOptions = (TShapeOptionList)ShapeOptions.Clone();
 			if (ShapeFill != null) Result.ShapeFill = ShapeFill.Clone();
 			if (ShapeLine != null) Result.ShapeLine = ShapeLine.Clone();

@@ -125,6 +125,95 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PdfHeaderPiecesFollowOneAnotherByTheWidthsOfTheFont()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1);
+			THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
+			hf.DefaultHeader = "&L0000000000&P";
+			xls.SetPageHeaderAndFooter(hf);
+			string pdf;
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelPdfExport export = new FlexCelPdfExport(xls, true))
+			{
+				export.Export(ms);
+				pdf = Encoding.GetEncoding(28591).GetString(ms.ToArray());
+			}
+			// "0000000000" and the page number "1" are drawn one after the other: the second starts where the
+			// PDF viewer ends the first, by the /Widths the file gives its font.
+			var m = System.Text.RegularExpressions.Regex.Match(PdfWriterTests.InflateStreams(pdf),
+				@"/F(\d+) ([\d.]+) Tf 0 Tr 1 0 0 -1 ([\d.]+) \S+ Tm\s*\(0000000000\) Tj ET Q\s*q 0 0 0 rg BT /F\d+ [\d.]+ Tf 0 Tr 1 0 0 -1 ([\d.]+) ");
+			Assert.True(m.Success);
+			var font = System.Text.RegularExpressions.Regex.Match(pdf, "\n" + m.Groups[1].Value + @" 0 obj\s*<<[^>]*/FirstChar (\d+)[^>]*/Widths \[([^\]]*)\]");
+			double zero = double.Parse(font.Groups[2].Value.Split(' ')['0' - int.Parse(font.Groups[1].Value)]);
+			double size = double.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture);
+			double gap = double.Parse(m.Groups[4].Value, System.Globalization.CultureInfo.InvariantCulture) - double.Parse(m.Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture);
+			Assert.Equal(10 * zero * size / 1000, gap, 1);
+		}
+
+		[Fact]
+		public void APictureOfAnXlsxHeaderIsSavedAsXlsxAgain()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1);
+			THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
+			hf.DefaultHeader = "&C&G";
+			xls.SetPageHeaderAndFooter(hf);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				// The header picture is added as a spreadsheet program writes it: a VML drawing of the sheet, whose
+				// shape "CH" (center header) shows an image part.
+				using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+				{
+					System.Action<string, string> put = (name, text) => { using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write(text); };
+					const string rels = "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"{0}\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/{1}\" Target=\"{2}\"/></Relationships>";
+					string sheet, types;
+					using (StreamReader r = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open())) sheet = r.ReadToEnd();
+					using (StreamReader r = new StreamReader(zip.GetEntry("[Content_Types].xml").Open())) types = r.ReadToEnd();
+					zip.GetEntry("xl/worksheets/sheet1.xml").Delete();
+					zip.GetEntry("[Content_Types].xml").Delete();
+					put("xl/worksheets/sheet1.xml", sheet.Replace("</worksheet>", "<legacyDrawingHF r:id=\"hf\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"/></worksheet>"));
+					put("[Content_Types].xml", types.Replace("</Types>", "<Default Extension=\"vml\" ContentType=\"application/vnd.openxmlformats-officedocument.vmlDrawing\"/><Default Extension=\"png\" ContentType=\"image/png\"/></Types>"));
+					put("xl/worksheets/_rels/sheet1.xml.rels", string.Format(rels, "hf", "vmlDrawing", "../drawings/hf.vml"));
+					put("xl/drawings/_rels/hf.vml.rels", string.Format(rels, "img", "image", "../media/hf.png"));
+					put("xl/drawings/hf.vml", "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\"><v:shape id=\"CH\" style=\"width:60pt;height:30pt\"><v:imagedata o:relid=\"img\"/></v:shape></xml>");
+					using (Bitmap bmp = new Bitmap(4, 2)) using (Stream png = zip.CreateEntry("xl/media/hf.png").Open()) bmp.Save(png, ImageFormat.Png);
+				}
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			TXlsImgType type = TXlsImgType.Unknown;
+			using (MemoryStream img = new MemoryStream())
+			{
+				xls.GetHeaderOrFooterImage(THeaderAndFooterKind.Default, THeaderAndFooterPos.HeaderCenter, ref type, img);
+				Assert.True(img.Length > 0);
+			}
+			Assert.Equal(TXlsImgType.Png, type);
+		}
+
+		[Fact]
+		public void PdfExportDrawsAChartSheetOnALandscapePage()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 10);
+			xls.AddChartSheet(2, TChartType.Bar, new ChartStyle(2), false, true, false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$1", null, null, null, null, null, null, 0, 0, 0));
+			xls.ActiveSheet = 2;
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelPdfExport export = new FlexCelPdfExport(xls, true))
+			{
+				export.Export(ms);
+				Assert.Contains("/MediaBox [0 0 792 612]", Encoding.GetEncoding(28591).GetString(ms.ToArray()));
+			}
+		}
+
+		[Fact]
 		public void TextSpillsIntoTheEmptyCellsBesideIt()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -88,13 +88,6 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Finishes a filled sheet: where the sheet's page-break tag set a percent of the used sheet (and a scale),
-		/// the page breaks are laid as Excel would, which keeps the ranges marked to stay together on one page.
-		/// </summary>
-		/// <param name="item">What the tags of the sheet left for its end; -1 where no tag set it.</param>
-		/// <param name="keepRows">True when ranges of rows were marked to stay together.</param>
-		/// <param name="keepCols">True when ranges of columns were marked to stay together.</param>
-		/// <summary>
 		/// Starts the fill of a band tree: the step counter that the progress shows for the fill phase starts again.
 		/// </summary>
 		/// <param name="band">The root band about to be filled.</param>
@@ -103,8 +96,20 @@ namespace FlexCel.Report
 			SelfId.SetCounter(0);
 		}
 
+		/// <summary>
+		/// Finishes a filled sheet: the rows and columns that autofit tags marked (or, with the global autofit of the
+		/// autofit settings tag on, every row) are autofitted with the sheet's autofit settings; then, where the sheet's
+		/// page-break tag set a percent of the used sheet (and a scale), the page breaks are laid as Excel would, which
+		/// keeps the ranges marked to stay together on one page.
+		/// </summary>
+		/// <param name="item">What the tags of the sheet left for its end; -1 where no tag set it.</param>
+		/// <param name="keepRows">True when ranges of rows were marked to stay together.</param>
+		/// <param name="keepCols">True when ranges of columns were marked to stay together.</param>
 		private void VisitElement(QueueItem item, bool keepRows, bool keepCols)
 		{
+			Interval autofit = item.NewPos;
+			if (autofit.UsernameLabel != CompileTask.Table1)
+				OldOffset.AutofitMarkedRowsAndCols(autofit.UsernameLabel == CompileTask.IsProduction, autofit.IconMargin, autofit.FireOnceNow, autofit.InlineType, autofit.JobgroupField);
 			if (item.StartupStub < 0) return;
 			OldOffset.AutoPageBreaks(item.StartupStub, item.RepoDeployment < 0 ? 100 : item.RepoDeployment);
 		}

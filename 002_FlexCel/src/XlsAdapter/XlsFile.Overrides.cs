@@ -755,6 +755,18 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Autofits the marked rows (with allRows, every row not sized by hand) and the marked columns of the active sheet.
+		/// </summary>
+		internal override void AutofitMarkedRowsAndCols(bool allRows, bool keepAutofit, double adjustment, int adjustmentFixed, TAutofitMerged autofitMerged)
+		{
+			Logical3();
+			DtoType cells = UsingClauses.FindContact;
+			cells.GetMember(this, 0, -1, 0, cells.RowCount - 1, !allRows, keepAutofit, !allRows, adjustment, adjustmentFixed, 0, 0, autofitMerged);
+			UsingClauses.GetAllTypeMaps();
+			cells.DownloadData(this, 0, -1, 0, FlxConsts.Max_Columns, false, true, adjustment, adjustmentFixed, 0, 0, autofitMerged);
+		}
+
+		/// <summary>
 		/// Number of cells in a row of a sheet.
 		/// </summary>
 		public override int ColCountInRow(int sheet, int row)

@@ -259,5 +259,22 @@ namespace FlexCel.Tests.Report
 			RunOn(xls, r => { });
 			Assert.Equal(new object[] { "a", null, "d" }, new[] { xls.GetCellValue(1, 1), xls.GetCellValue(1, 2), xls.GetCellValue(1, 3) });
 		}
+
+		[Fact]
+		public void AutofitTagsFitTheirRowAndColumnOnly()
+		{
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat wrap = xls.GetDefaultFormat;
+			wrap.WrapText = true;
+			int xf = xls.AddFormat(wrap), height = xls.GetRowHeight(1), width = xls.GetColWidth(1);
+			xls.SetCellValue(1, 1, "<#Long>", xf);
+			xls.SetCellValue(1, 3, "<#row height(autofit)>");
+			xls.SetCellValue(2, 1, "<#Long>", xf);
+			xls.SetCellValue(2, 2, "<#Long>");
+			xls.SetCellValue(3, 2, "<#column width(autofit)>");
+			RunOn(xls, r => r.SetValue("Long", "a text long enough to take several lines of a narrow column"));
+			Assert.True(xls.GetRowHeight(1) > 2 * height && xls.GetColWidth(2) > 2 * width);
+			Assert.Equal(new[] { height, width, width }, new[] { xls.GetRowHeight(2), xls.GetColWidth(1), xls.GetColWidth(3) });
+		}
 	}
 }

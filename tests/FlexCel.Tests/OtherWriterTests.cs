@@ -141,6 +141,26 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AGifPictureOfAnXlsxFileIsSavedAsXlsAsPng()
+		{
+			// xls holds no GIF: the picture is written as PNG, and its blocks are laid out for the PNG.
+			byte[] gif = System.Convert.FromBase64String("R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==");
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("Data");
+			sheet.CreateDrawingPatriarch().CreatePicture(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), wb.AddPicture(gif, PictureType.GIF));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms, true);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			TXlsImgType type = TXlsImgType.Unknown;
+			SaveAndOpen(xls, TFileFormats.Xls).GetImage(1, null, ref type, new MemoryStream(), true);
+			Assert.Equal(TXlsImgType.Png, type);
+		}
+
+		[Fact]
 		public void APictureOfAnXlsFileIsDrawnByThePdfExport()
 		{
 			// The export asks for the picture's SVG alternate first; a picture with none hands back its own image.

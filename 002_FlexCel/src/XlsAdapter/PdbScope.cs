@@ -88,6 +88,14 @@ internal partial class PdbScope: PdbFunction
         return base.ToPerson();
     }
 
+    internal override void RunImmortal(ExcelFile workbook, ref int position, ref int totalSize, ref int pendingId, DummyTool tool, int recordId, int headerSize)
+    {
+        // The continuation blocks are laid out for the replacement entry that saving writes.
+        ReadList();
+        if (BookSearch.Family != null) ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField).RunImmortal(workbook, ref position, ref totalSize, ref pendingId, tool, recordId, headerSize);
+        else base.RunImmortal(workbook, ref position, ref totalSize, ref pendingId, tool, recordId, headerSize);
+    }
+
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
     protected override ColorPoint GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, OAuthWorkflow method)
     {

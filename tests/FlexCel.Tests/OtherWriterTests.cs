@@ -141,6 +141,22 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void APictureLargerThanARecordOpens()
+		{
+			// The drawing group runs on into CONTINUE records; reading it looped at the end of the first record.
+			byte[] png = new byte[20000];
+			System.Convert.FromBase64String("iVBORw0KGgo=").CopyTo(png, 0);
+			XlsFile xls = null;
+			Assert.True(System.Threading.Tasks.Task.Run(() => xls = OpenNpoiXls(s => s.CreateDrawingPatriarch().CreatePicture(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), s.Workbook.AddPicture(png, PictureType.PNG)))).Wait(60000));
+			TXlsImgType type = TXlsImgType.Unknown;
+			using (MemoryStream image = new MemoryStream())
+			{
+				xls.GetImage(1, null, ref type, image, true);
+				Assert.Equal(png, image.ToArray());
+			}
+		}
+
+		[Fact]
 		public void AGifPictureOfAnXlsxFileIsSavedAsXlsAsPng()
 		{
 			// xls holds no GIF: the picture is written as PNG, and its blocks are laid out for the PNG.

@@ -159,11 +159,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Size of the data of this record, as written in its header.
+		/// Size of the data of this record and of the continuation records after it: the escher readers
+		/// (NullTarget) read a drawing up to it, moving into the continuations as they go.
 		/// </summary>
 		internal override int NewArray()
 		{
-			return g44d3ae5d5e264ec4846f0108d7636811;
+			return checked(g44d3ae5d5e264ec4846f0108d7636811 + (DoNotAllow == null ? 0 : DoNotAllow.NewArray()));
 		}
 
 		/// <summary>

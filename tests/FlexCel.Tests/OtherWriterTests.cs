@@ -149,6 +149,42 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void APictureLargerThanARecordOpens()
+		{
+			// The drawing group runs on into CONTINUE records; reading it looped at the end of the first record.
+			byte[] png = new byte[20000];
+			System.Convert.FromBase64String("iVBORw0KGgo=").CopyTo(png, 0);
+			XlsFile xls = null;
+			Assert.True(System.Threading.Tasks.Task.Run(() => xls = OpenNpoiXls(s => s.CreateDrawingPatriarch().CreatePicture(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), s.Workbook.AddPicture(png, PictureType.PNG)))).Wait(60000));
+			TXlsImgType type = TXlsImgType.Unknown;
+			using (MemoryStream image = new MemoryStream())
+			{
+				xls.GetImage(1, null, ref type, image, true);
+				Assert.Equal(png, image.ToArray());
+			}
+		}
+
+		[Fact]
+		public void AGifPictureOfAnXlsxFileIsSavedAsXlsAsPng()
+		{
+			// xls holds no GIF: the picture is written as PNG, and its blocks are laid out for the PNG.
+			byte[] gif = System.Convert.FromBase64String("R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==");
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("Data");
+			sheet.CreateDrawingPatriarch().CreatePicture(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), wb.AddPicture(gif, PictureType.GIF));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms, true);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			TXlsImgType type = TXlsImgType.Unknown;
+			SaveAndOpen(xls, TFileFormats.Xls).GetImage(1, null, ref type, new MemoryStream(), true);
+			Assert.Equal(TXlsImgType.Png, type);
+		}
+
+		[Fact]
 		public void APictureOfAnXlsFileIsDrawnByThePdfExport()
 		{
 			// The export asks for the picture's SVG alternate first; a picture with none hands back its own image.

@@ -330,8 +330,9 @@ namespace FlexCel.XlsAdapter
                 if (MethCallConv > 0)
                 {
                     bool iOutputAnchorHeight = this.Threading >= DeadLetter.Top && DeadLetter.HasCol(this.RefreshButton);
-                    bool jOutputAnchorHeight = height >= DeadLetter.Top && isStartRightVisible;
-                    // A right or bottom edge at Max_Rows counts as unbounded and is not moved.
+                    // A whole column (rows 0 to Max_Rows) does not move at all; otherwise a right or bottom
+                    // edge at Max_Rows counts as unbounded and is not moved.
+                    bool jOutputAnchorHeight = height >= DeadLetter.Top && isStartRightVisible && (height > 0 || heightRightTop != FlxConsts.Max_Rows);
                     bool jOutputAnchorHeightRightTop = (heightRightTop >= DeadLetter.Top && heightRightTop != FlxConsts.Max_Rows) && isStartRightVisible;
 
                     height = SwitchMode7(anchor, ref anchor.Escalate, height,
@@ -356,7 +357,7 @@ namespace FlexCel.XlsAdapter
                 if (KillCursors > 0)
                 {
                     bool iOutputAnchorWidth = this.RefreshButton >= DeadLetter.Left && DeadLetter.HasRow(this.Threading);
-                    bool jOutputAnchorWidth = width >= DeadLetter.Left && isStartBottomVisible;
+                    bool jOutputAnchorWidth = width >= DeadLetter.Left && isStartBottomVisible && (width > 0 || widthRightTop != FlxConsts.Max_Columns);
                     // A right edge at Max_Columns is treated as unbounded, in the same way as
                     // Max_Rows for rows.
                     bool jOutputAnchorWidthRightTop = (widthRightTop >= DeadLetter.Left && widthRightTop != FlxConsts.Max_Columns)  && isStartBottomVisible;

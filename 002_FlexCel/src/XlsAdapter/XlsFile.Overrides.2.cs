@@ -457,17 +457,18 @@ namespace FlexCel.XlsAdapter
 		#region Linked workbooks
 		/// <summary>
 		/// The workbook an external reference names, by its file name: this workbook when the name is the name of its
-		/// file, else null, as no other workbook is open with it.
+		/// file, else the workbook of its workspace (TWorkspace) added under that name, or null.
 		/// </summary>
 		internal override ExcelFile NonJsonPartial(string fileName)
 		{
 			if (string.IsNullOrEmpty(fileName)) return null;
 			string ownName = ActiveFileName;
-			if (string.IsNullOrEmpty(ownName)) return null;
 			// A reference keeps the file name with or without its folder.
-			if (string.Equals(ownName, fileName, StringComparison.OrdinalIgnoreCase)) return this;
-			if (string.Equals(Path.GetFileName(ownName), Path.GetFileName(fileName), StringComparison.OrdinalIgnoreCase)) return this;
-			return null;
+			if (!string.IsNullOrEmpty(ownName) && string.Equals(ownName, fileName, StringComparison.OrdinalIgnoreCase)) return this;
+			if (!string.IsNullOrEmpty(ownName) && string.Equals(Path.GetFileName(ownName), Path.GetFileName(fileName), StringComparison.OrdinalIgnoreCase)) return this;
+			// Another workbook is open when it is in this workbook's workspace, under the file name the reference gives.
+			if (RoutedEvent == null) return null;
+			return RoutedEvent[fileName] ?? RoutedEvent[Path.GetFileName(fileName)];
 		}
 		#endregion
 

@@ -216,6 +216,8 @@ namespace FlexCel.XlsAdapter
 						}
 						usedVariables.AddNamedItem();
 						CheckedExpr prev = f.SubHeaps;
+						// The cell is calculated for itself, not for the what-if table that read it last.
+						f.RunItemFunc(usedVariables.Events, usedVariables.KnownInfo, usedVariables.WrappedCommand);
 						f.IsSingular(type, xls, sheet, usedVariables, new SparkleWatcher(), Locker);
 						if (usedVariables.Initiated && iterationCells != null)
 						{
@@ -247,6 +249,7 @@ namespace FlexCel.XlsAdapter
 								// Each re-evaluation gets a fresh pass stamp, so the cell is
 								// computed again instead of being skipped as already done.
 								UseValue();
+								iterationCells[iter].RunItemFunc(usedVariables.Events, usedVariables.KnownInfo, usedVariables.WrappedCommand);
 								iterationCells[iter].IsSingular(type, xls, sheet, usedVariables, new SparkleWatcher(), Locker);
 								double iv;
 								double cv;

@@ -63,13 +63,15 @@ namespace FlexCel.XlsAdapter
 				sheets = bookAndSheets.Substring(close + 1);
 				if (sheets.Length == 0) sheets = null;
 			}
+			// A name after a sheet of this workbook ("Sheet2!Name") is the name local to that sheet.
+			else if (forName && GetSheetIndex(bookAndSheets, false) > 0) sheets = bookAndSheets;
 
 			// In a file being read (isArrayFormula is set then), "[n]" is the n-th external link of the workbook, whose
 			// books are read before any formula, and "[0]" the workbook itself.
 			int bookIndex = -1;
 			bool indexed = isArrayFormula && int.TryParse(bookName, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out bookIndex);
 			string ownName = ActiveFileName == null ? null : System.IO.Path.GetFileName(ActiveFileName);
-			isLocal = indexed ? bookIndex == 0 : string.Equals(bookName, ownName, StringComparison.OrdinalIgnoreCase);
+			isLocal = (open < 0 && sheets != null) || (indexed ? bookIndex == 0 : string.Equals(bookName, ownName, StringComparison.OrdinalIgnoreCase));
 			if (isLocal)
 			{
 				if (sheets == null)

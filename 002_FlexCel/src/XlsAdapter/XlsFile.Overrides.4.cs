@@ -119,8 +119,9 @@ namespace FlexCel.XlsAdapter
 		{
 			// A function that lives in the workbook (or a future function) is referenced through a hidden name that holds it;
 			// the xls writer finds the name of a function call among the macro function names (function and proc bits).
+			// The name belongs to the workbook, as Excel keeps it, whatever sheet the formula that calls it is on.
 			int options = TXlsNamedRange.HiddenFlag | TXlsNamedRange.FunctionFlag | TXlsNamedRange.ProcFlag;
-			nameIndex = AddNameIfMissing(functionName, sheet < 0 ? -1 : sheet, options);
+			nameIndex = AddNameIfMissing(functionName, -1, options);
 		}
 
 		private int AddNameIfMissing(string name, int nameSheet, int options)

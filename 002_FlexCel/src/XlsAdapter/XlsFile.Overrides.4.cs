@@ -63,13 +63,15 @@ namespace FlexCel.XlsAdapter
 				sheets = bookAndSheets.Substring(close + 1);
 				if (sheets.Length == 0) sheets = null;
 			}
+			// A name after a sheet of this workbook ("Sheet2!Name") is the name local to that sheet.
+			else if (forName && GetSheetIndex(bookAndSheets, false) > 0) sheets = bookAndSheets;
 
 			// In a file being read (isArrayFormula is set then), "[n]" is the n-th external link of the workbook, whose
 			// books are read before any formula, and "[0]" the workbook itself.
 			int bookIndex = -1;
 			bool indexed = isArrayFormula && int.TryParse(bookName, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out bookIndex);
 			string ownName = ActiveFileName == null ? null : System.IO.Path.GetFileName(ActiveFileName);
-			isLocal = indexed ? bookIndex == 0 : string.Equals(bookName, ownName, StringComparison.OrdinalIgnoreCase);
+			isLocal = (open < 0 && sheets != null) || (indexed ? bookIndex == 0 : string.Equals(bookName, ownName, StringComparison.OrdinalIgnoreCase));
 			if (isLocal)
 			{
 				if (sheets == null)
@@ -117,8 +119,9 @@ namespace FlexCel.XlsAdapter
 		{
 			// A function that lives in the workbook (or a future function) is referenced through a hidden name that holds it;
 			// the xls writer finds the name of a function call among the macro function names (function and proc bits).
+			// The name belongs to the workbook, as Excel keeps it, whatever sheet the formula that calls it is on.
 			int options = TXlsNamedRange.HiddenFlag | TXlsNamedRange.FunctionFlag | TXlsNamedRange.ProcFlag;
-			nameIndex = AddNameIfMissing(functionName, sheet < 0 ? -1 : sheet, options);
+			nameIndex = AddNameIfMissing(functionName, -1, options);
 		}
 
 		private int AddNameIfMissing(string name, int nameSheet, int options)

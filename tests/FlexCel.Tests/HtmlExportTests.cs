@@ -160,5 +160,22 @@ namespace FlexCel.Tests
 				doc.Load(r);
 			Assert.Equal("Tip \"here\"", doc.GetElementsByTagName("a")[0].Attributes["title"].Value);
 		}
+
+		[Fact]
+		public void Html32GivesACellOfAnXlsxFileWithNoFillNoBlackBackground()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			wb.CreateSheet("a").CreateRow(0).CreateCell(0).SetCellValue("x");
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.HtmlVersion = THtmlVersion.Html_32;
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			Assert.Contains("<td >x</td>", html.ToString());
+		}
 	}
 }

@@ -82,6 +82,8 @@ namespace FlexCel.XlsAdapter
 			{
 				TFlxFillPattern fpNone = new TFlxFillPattern();
 				fpNone.Pattern = TFlxPatternStyle.None;
+				fpNone.FgColor = TExcelColor.Automatic;
+				fpNone.BgColor = TExcelColor.FromAutomatic(TAutomaticColor.DefaultBackground);
 				fGetFileNames.Add(fpNone);
 				fRoot[fpNone] = fGetFileNames.Count - 1;
 			}

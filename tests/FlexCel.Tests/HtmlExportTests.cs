@@ -177,5 +177,26 @@ namespace FlexCel.Tests
 			export.Export(html, null, null, null);
 			Assert.Contains("<td >x</td>", html.ToString());
 		}
+
+		[Fact]
+		public void APartialExportWritesTheCssOfEachClassPrefix()
+		{
+			XlsFile one = new XlsFile(1, TExcelFileFormat.v2019, true);
+			one.SetCellValue(1, 1, "a");
+			XlsFile two = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = two.GetDefaultFormat;
+			fmt.Font.Style = TFlxFontStyles.Bold;
+			two.SetCellFormat(1, 1, two.AddFormat(fmt));
+			two.SetCellValue(1, 1, "b");
+
+			TPartialExportState state = new TPartialExportState();
+			new FlexCelHtmlExport(one, true).PartialExportAdd(state, null, null);
+			new FlexCelHtmlExport(two, true) { ClassPrefix = "two" }.PartialExportAdd(state, null, null);
+			StringWriter head = new StringWriter(), body = new StringWriter();
+			state.SaveRelevantHeaders(head);
+			state.SaveBody(body, 1, null);
+			string cls = System.Text.RegularExpressions.Regex.Match(body.ToString(), "<td class='(two[0-9]+)'>(<span[^>]*>)?b<").Groups[1].Value;
+			Assert.Matches("\\." + cls + " \\{[^}]*font-weight:bold", head.ToString());
+		}
 	}
 }

@@ -14,6 +14,7 @@ namespace FlexCel.Render
 			internal readonly FlexCelHtmlExport Export;
 			internal readonly UpdateHelper Job;
 			internal readonly string ImagePath;
+			internal readonly string ClassPrefix;
 
 			internal TPartialSheet(CastEnumerable aEngine, FlexCelHtmlExport aExport, UpdateHelper aJob, string aImagePath)
 			{
@@ -21,6 +22,7 @@ namespace FlexCel.Render
 				Export = aExport;
 				Job = aJob;
 				ImagePath = aImagePath;
+				ClassPrefix = aExport.ClassPrefix;
 			}
 		}
 		#endregion
@@ -48,7 +50,10 @@ namespace FlexCel.Render
 		{
 			if (FSheets.Count == 0) return;
 			CastEnumerable engine = FSheets[0].Engine;
-			engine.IsObject(writer, CssInfo, null, true);
+			// The classes are numbered once for all sheets; each engine names them with its own prefix.
+			HashSet<string> prefixes = new HashSet<string>();
+			foreach (TPartialSheet sheet in FSheets)
+				if (prefixes.Add(sheet.ClassPrefix)) sheet.Engine.IsObject(writer, CssInfo, null, true);
 			if (engine.Undefined.IE6TransparentPngSupport) engine.SizeAllocate(writer, FHasImages);
 		}
 

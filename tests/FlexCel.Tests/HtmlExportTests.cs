@@ -198,5 +198,21 @@ namespace FlexCel.Tests
 			string cls = System.Text.RegularExpressions.Regex.Match(body.ToString(), "<td class='(two[0-9]+)'>(<span[^>]*>)?b<").Groups[1].Value;
 			Assert.Matches("\\." + cls + " \\{[^}]*font-weight:bold", head.ToString());
 		}
+
+		[Fact]
+		public void TheCssCanGoToAFileOfItsOwnThatThePageLinks()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Font.Style = TFlxFontStyles.Bold;
+			xls.SetCellFormat(1, 1, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 1, "Item");
+
+			StringWriter html = new StringWriter(), css = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, css, "book.css", null);
+			Assert.Contains("<link href='book.css'", html.ToString());
+			Assert.DoesNotContain("<style", html.ToString());
+			Assert.Matches("\\.flx1 \\{[^}]*font-weight:bold", css.ToString());
+		}
 	}
 }

@@ -260,6 +260,49 @@ namespace FlexCel.Render
 		/// <param name="extraInfo">Text to add to the page, or null.</param>
 		public void Export(TextWriter html, string htmlFileName, string imagePath, THtmlExtraInfo extraInfo)
 		{
+			Export(html, htmlFileName, imagePath, null, null, extraInfo);
+		}
+
+		/// <summary>
+		/// Exports the active sheet to a file, with its CSS in a file of its own that the page links.
+		/// </summary>
+		/// <param name="htmlFileName">File to write.</param>
+		/// <param name="imagePath">Folder of the images, relative to the file (as the page links them). Null or empty to save them beside it.</param>
+		/// <param name="cssFileName">File of the CSS, relative to the folder of the page (as the page links it).</param>
+		/// <param name="extraInfo">Text to add to the page, or null.</param>
+		public void Export(string htmlFileName, string imagePath, string cssFileName, THtmlExtraInfo extraInfo)
+		{
+			if (cssFileName == null) throw new ArgumentNullException(nameof(cssFileName));
+			string cssPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(htmlFileName)), cssFileName);
+			FGeneratedFiles.AddSameSign(cssPath);
+			Directory.CreateDirectory(Path.GetDirectoryName(cssPath));
+			new Lifted((Stream cs) =>
+			{
+				using (StreamWriter css = new StreamWriter(cs, new UTF8Encoding(false)))
+				{
+					FGeneratedFiles.AddSameSign(htmlFileName);
+					new Lifted((Stream fs) =>
+					{
+						using (StreamWriter sw = new StreamWriter(fs, new UTF8Encoding(false)))
+						{
+							Export(sw, htmlFileName, imagePath, css, cssFileName.Replace('\\', '/'), extraInfo);
+						}
+					}).GenProtoLight(false, FAllowOverwritingFiles, htmlFileName);
+				}
+			}).GenProtoLight(false, FAllowOverwritingFiles, cssPath);
+		}
+
+		/// <summary>
+		/// Exports the active sheet to a writer, with its CSS written to <paramref name="css"/>, which the page links as <paramref name="cssUrl"/>.
+		/// </summary>
+		/// <param name="html">Where the page (or the MHTML archive) is written.</param>
+		/// <param name="htmlFileName">File the writer goes to, after which the images are named and placed; null when there is none.</param>
+		/// <param name="imagePath">Folder of the images, relative to the page.</param>
+		/// <param name="css">Where the CSS is written; null to write it inside the page.</param>
+		/// <param name="cssUrl">Address of the CSS that the page links.</param>
+		/// <param name="extraInfo">Text to add to the page, or null.</param>
+		public void Export(TextWriter html, string htmlFileName, string imagePath, TextWriter css, string cssUrl, THtmlExtraInfo extraInfo)
+		{
 			ExcelFile xls = CheckWorkbook();
 			FCanceled = false;
 
@@ -273,7 +316,7 @@ namespace FlexCel.Render
 			}
 
 			CastEnumerable engine = CreateEngine(mime);
-			TCssInformation cssInfo = new TCssInformation((TextWriter)null, null);
+			TCssInformation cssInfo = css == null ? new TCssInformation((TextWriter)null, null) : new TCssInformation(css, cssUrl ?? string.Empty);
 			SectionSym section = new SectionSym(cssInfo, null, this, TUIColor.Empty);
 			BulgeEffect writer = new BulgeEffect(html, htmlFileName);
 			bool exportImages = htmlFileName != null || mime != null || FEmbedImages;
@@ -294,6 +337,7 @@ namespace FlexCel.Render
 				mime.EndMessage(html);
 			}
 			html.Flush();
+			if (css != null) css.Flush();
 		}
 
 		/// <summary>

@@ -214,5 +214,25 @@ namespace FlexCel.Tests
 			Assert.DoesNotContain("<style", html.ToString());
 			Assert.Matches("\\.flx1 \\{[^}]*font-weight:bold", css.ToString());
 		}
+
+		[Fact]
+		public void AMergedRangeCrossingThePrintAreaKeepsItsPartInside()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("a");
+			sheet.CreateRow(0).CreateCell(0).SetCellValue("x");
+			sheet.GetRow(0).CreateCell(2).SetCellValue("c");
+			sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 1, 0, 1));
+			wb.SetPrintArea(0, "$B$1:$C$2");
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			// B1:B2, the part of A1:B2 inside B1:C2, is one cell of two rows before C1.
+			Assert.Matches("rowspan ='2'></td>\\s*<td class='flx0'>c</td>", html.ToString());
+		}
 	}
 }

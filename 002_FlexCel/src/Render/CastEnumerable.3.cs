@@ -215,7 +215,9 @@ namespace FlexCel.Render
 					html.RuleSets.DomainLength = checked(((StreamWriter)html.LimitSizeInt).BaseStream.Position + Indented.Length);
 				}
 
+				ExportedRange = r;
 				ReadPosMap(xls, html, r, section, progress, imagePath, exportImages);
+				ExportedRange = null;
 
 				if (html.RuleSets != null)
 				{

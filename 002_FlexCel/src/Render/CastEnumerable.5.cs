@@ -448,7 +448,11 @@ namespace FlexCel.Render
 
         private FlexCel.Core.TXlsCellRange ReadToEnd(int row, int col, SectionSym exportState)
         {
-            return exportState.OriginalMargin.ZoomToSpan(row, col);
+            FlexCel.Core.TXlsCellRange merged = exportState.OriginalMargin.ZoomToSpan(row, col);
+            // A merged range that crosses the range exported is written as its part inside it.
+            FlexCel.Core.TXlsCellRange r = ExportedRange;
+            if (r == null || merged.IsOneCell || row < r.Top || row > r.Bottom || col < r.Left || col > r.Right) return merged;
+            return new FlexCel.Core.TXlsCellRange(System.Math.Max(merged.Top, r.Top), System.Math.Max(merged.Left, r.Left), System.Math.Min(merged.Bottom, r.Bottom), System.Math.Min(merged.Right, r.Right));
         }
     }
 

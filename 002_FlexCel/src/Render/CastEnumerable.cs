@@ -46,6 +46,7 @@ namespace FlexCel.Render
 		internal int NonSmoke;
 		private readonly FlexCelHtmlExport MergeExpressions;
 		private string Rectification;
+		private TXlsCellRange ExportedRange;
 		private bool NotEmpty;
 		private readonly bool CreatesXmlio;
 

@@ -234,5 +234,23 @@ namespace FlexCel.Tests
 			// B1:B2, the part of A1:B2 inside B1:C2, is one cell of two rows before C1.
 			Assert.Matches("rowspan ='2'></td>\\s*<td class='flx0'>c</td>", html.ToString());
 		}
+
+		[Fact]
+		public void AnImageLinkWithATitleKeepsItApartFromTheStyle()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 10);
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
+			xls.AddChart(props, TChartType.Pie, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1", null, null, null, null, null, null, 0, 0, 0));
+
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.EmbedImages = true;
+			export.GetImageInformation += (s, e) => { e.HyperLink = "http://example.com/"; e.HyperLinkTitle = "Tip"; };
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			Assert.Contains("<a href=\"http://example.com/\" title=\"Tip\" style=", html.ToString());
+		}
 	}
 }

@@ -118,7 +118,7 @@ namespace FlexCel.Render
             private void FilteredFilter(BulgeEffect stw, string hyperLink, string hyperLinkTip)
             {
                 if (hyperLink != null && (OctalInteger & THidePrintObjects.Hyperlynks) == 0)
-                    WriteNewEpoch(stw, Escape1("  <a href=\"{0}\" {1}{2}>", WriteYaml(stw, hyperLink), AddUrl(hyperLinkTip, stw), ImgHyperLinkDisplay));
+                    WriteNewEpoch(stw, Escape1("  <a href=\"{0}\"{1} {2}>", WriteYaml(stw, hyperLink), AddUrl(hyperLinkTip, stw), ImgHyperLinkDisplay));
             }
             #endregion
 

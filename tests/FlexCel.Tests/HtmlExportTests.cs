@@ -193,5 +193,97 @@ namespace FlexCel.Tests
 				doc.Load(r);
 			Assert.Equal("Tip \"here\"", doc.GetElementsByTagName("a")[0].Attributes["title"].Value);
 		}
+
+		[Fact]
+		public void Html32GivesACellOfAnXlsxFileWithNoFillNoBlackBackground()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			wb.CreateSheet("a").CreateRow(0).CreateCell(0).SetCellValue("x");
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.HtmlVersion = THtmlVersion.Html_32;
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			Assert.Contains("<td >x</td>", html.ToString());
+		}
+
+		[Fact]
+		public void APartialExportWritesTheCssOfEachClassPrefix()
+		{
+			XlsFile one = new XlsFile(1, TExcelFileFormat.v2019, true);
+			one.SetCellValue(1, 1, "a");
+			XlsFile two = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = two.GetDefaultFormat;
+			fmt.Font.Style = TFlxFontStyles.Bold;
+			two.SetCellFormat(1, 1, two.AddFormat(fmt));
+			two.SetCellValue(1, 1, "b");
+
+			TPartialExportState state = new TPartialExportState();
+			new FlexCelHtmlExport(one, true).PartialExportAdd(state, null, null);
+			new FlexCelHtmlExport(two, true) { ClassPrefix = "two" }.PartialExportAdd(state, null, null);
+			StringWriter head = new StringWriter(), body = new StringWriter();
+			state.SaveRelevantHeaders(head);
+			state.SaveBody(body, 1, null);
+			string cls = System.Text.RegularExpressions.Regex.Match(body.ToString(), "<td class='(two[0-9]+)'>(<span[^>]*>)?b<").Groups[1].Value;
+			Assert.Matches("\\." + cls + " \\{[^}]*font-weight:bold", head.ToString());
+		}
+
+		[Fact]
+		public void TheCssCanGoToAFileOfItsOwnThatThePageLinks()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Font.Style = TFlxFontStyles.Bold;
+			xls.SetCellFormat(1, 1, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 1, "Item");
+
+			StringWriter html = new StringWriter(), css = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, css, "book.css", null);
+			Assert.Contains("<link href='book.css'", html.ToString());
+			Assert.DoesNotContain("<style", html.ToString());
+			Assert.Matches("\\.flx1 \\{[^}]*font-weight:bold", css.ToString());
+		}
+
+		[Fact]
+		public void AMergedRangeCrossingThePrintAreaKeepsItsPartInside()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("a");
+			sheet.CreateRow(0).CreateCell(0).SetCellValue("x");
+			sheet.GetRow(0).CreateCell(2).SetCellValue("c");
+			sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 1, 0, 1));
+			wb.SetPrintArea(0, "$B$1:$C$2");
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			// B1:B2, the part of A1:B2 inside B1:C2, is one cell of two rows before C1.
+			Assert.Matches("rowspan ='2'></td>\\s*<td class='flx0'>c</td>", html.ToString());
+		}
+
+		[Fact]
+		public void AnImageLinkWithATitleKeepsItApartFromTheStyle()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 10);
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
+			xls.AddChart(props, TChartType.Pie, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1", null, null, null, null, null, null, 0, 0, 0));
+
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.EmbedImages = true;
+			export.GetImageInformation += (s, e) => { e.HyperLink = "http://example.com/"; e.HyperLinkTitle = "Tip"; };
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			Assert.Contains("<a href=\"http://example.com/\" title=\"Tip\" style=", html.ToString());
+		}
 	}
 }

@@ -288,6 +288,31 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void AValidationOfAnXlsxFileFollowsInsertedRows()
+		{
+			// The rule is read from xlsx (formula text); two rows inserted at row 3 move it from B5:B6 and grow its list.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Data");
+			NPOI.SS.UserModel.IDataValidationHelper helper = sheet.GetDataValidationHelper();
+			sheet.AddValidationData(helper.CreateValidation(helper.CreateFormulaListConstraint("$D$1:$D$3"), new NPOI.SS.Util.CellRangeAddressList(4, 5, 1, 1)));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			xls.InsertAndCopyRange(new TXlsCellRange(3, 1, 4, FlxConsts.Max_Columns + 1), 3, 1, 1, TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.None);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				NPOI.SS.UserModel.IDataValidation back = new NPOI.HSSF.UserModel.HSSFWorkbook(ms).GetSheetAt(0).GetDataValidations()[0];
+				Assert.Equal("B7:B8", back.Regions.CellRangeAddresses[0].FormatAsString());
+				Assert.Equal("$D$1:$D$5", back.ValidationConstraint.Formula1);
+			}
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

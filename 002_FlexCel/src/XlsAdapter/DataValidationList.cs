@@ -117,7 +117,61 @@ namespace FlexCel.XlsAdapter
 			if (ignoreEmpty && result.Length == 0) return null;
 			return result;
 		}
-	
+
+
+		#region Cells inserted, deleted or moved
+		/// <summary>
+		/// Range (0 based) is inserted rowCount times down and colCount times across at (destRow, destCol), and copied
+		/// there as copyMode says: every rule moves with the inserted cells, and its ranges inside range are copied into
+		/// the new cells.
+		/// </summary>
+		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
+		{
+			foreach (ManagedRegistry rule in FList) rule.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
+		}
+
+		/// <summary>
+		/// Range (0 based) is deleted rowCount times down and colCount times across: the rules move up or left, and a
+		/// rule left with no range is removed.
+		/// </summary>
+		internal void Delete(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		{
+			for (int i = FList.Count - 1; i >= 0; i--)
+			{
+				FList[i].Shift(range, -rowCount, -colCount, builder);
+				if (FList[i].GetRanges().Length == 0) FList.RemoveAt(i);
+			}
+		}
+
+		/// <summary>
+		/// Range (0 based) moves so that its top left cell lands on (destRow, destCol): the ranges inside it move with it.
+		/// </summary>
+		internal void Move(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		{
+			for (int i = FList.Count - 1; i >= 0; i--)
+			{
+				FList[i].Move(range, destRow, destCol, builder);
+				if (FList[i].GetRanges().Length == 0) FList.RemoveAt(i);
+			}
+		}
+
+		/// <summary>
+		/// Cells were inserted (positive counts) or deleted (negative counts) on another sheet: the formulas that refer to
+		/// them follow.
+		/// </summary>
+		internal void ShiftOnOtherSheet(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		{
+			foreach (ManagedRegistry rule in FList) rule.ShiftOnOtherSheet(range, rowCount, colCount, builder);
+		}
+
+		/// <summary>
+		/// Range of another sheet moved to (destRow, destCol): the formulas that refer to it follow.
+		/// </summary>
+		internal void MoveOnOtherSheet(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		{
+			foreach (ManagedRegistry rule in FList) rule.MoveFormulas(range, destRow, destCol, builder);
+		}
+		#endregion
 
 		#region Save as xls
 		/// <summary>

@@ -231,6 +231,102 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Cells inserted, deleted or moved
+		/// <summary>
+		/// Cells (0-based range) are inserted rowCount times down and colCount times across, or deleted when the counts
+		/// are negative: the ranges move as the cells do and the formulas follow, as the conditional formats' do
+		/// (Counted.AvailableSeats).
+		/// </summary>
+		internal void Shift(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		{
+			ParseText(builder, false);
+			ChangeRanges(ranges => ranges.TestTwoInt32s(range, rowCount, colCount, builder));
+			if (fFormula1 != null) PixelateEffect.AddAcceptType(fFormula1, range, -1, -1, rowCount, colCount, 0, 0, builder, true, null);
+			if (fFormula2 != null) PixelateEffect.AddAcceptType(fFormula2, range, -1, -1, rowCount, colCount, 0, 0, builder, true, null);
+		}
+
+		/// <summary>
+		/// Range (0-based) is inserted at (destRow, destCol) as insertMode says and copied there: the rule moves with the
+		/// inserted cells, and its ranges inside range are copied into the new cells unless copyMode is None, as the
+		/// conditional formats' (Counted.RudeAbort).
+		/// </summary>
+		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
+		{
+			if (insertMode != TFlxInsertMode.NoneDown && insertMode != TFlxInsertMode.NoneRight) Shift(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
+			if (copyMode == TRangeCopyMode.None) return;
+			int top = 0, bottom = 0, left = 0, right = 0;
+			ChangeRanges(ranges => ranges.ValidateState(range, destRow, destCol, rowCount, colCount, ref top, ref bottom, ref left, ref right));
+		}
+
+		/// <summary>
+		/// Range (0-based) moves so that its top left cell lands on (destRow, destCol): the ranges inside it move with it,
+		/// those in the cells it lands on go, and the formulas follow the moved cells.
+		/// </summary>
+		internal void Move(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		{
+			ParseText(builder, false);
+			ChangeRanges(ranges => ranges.JRawValue(range, destRow, destCol, builder));
+			MoveFormulas(range, destRow, destCol, builder);
+		}
+
+		/// <summary>
+		/// Cells were inserted or deleted (negative counts) on another sheet: the references of the formulas to it follow.
+		/// </summary>
+		internal void ShiftOnOtherSheet(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		{
+			ParseText(builder, true);
+			if (fFormula1 != null) PixelateEffect.AddAcceptType(fFormula1, range, -1, -1, rowCount, colCount, 0, 0, builder, true, null);
+			if (fFormula2 != null) PixelateEffect.AddAcceptType(fFormula2, range, -1, -1, rowCount, colCount, 0, 0, builder, true, null);
+		}
+
+		/// <summary>
+		/// Range of this sheet or another moved to (destRow, destCol): the references of the formulas to it follow.
+		/// </summary>
+		internal void MoveFormulas(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		{
+			ParseText(builder, true);
+			if (fFormula1 != null) PixelateEffect.ShiftLeftTest(fFormula1, range, -1, -1, destRow, destCol, builder, null);
+			if (fFormula2 != null) PixelateEffect.ShiftLeftTest(fFormula2, range, -1, -1, destRow, destCol, builder, null);
+		}
+
+		/// <summary>
+		/// A rule read from an xlsx file keeps its formulas as text, which no reference change reaches: they are parsed
+		/// here, relative to the first cell, as the xls save parses them. With onlySheetRefs, only a formula that names
+		/// a sheet is parsed, as only such a formula can refer to another sheet.
+		/// </summary>
+		private void ParseText(OAuthWorkflow builder, bool onlySheetRefs)
+		{
+			bool hasSpecial = false;
+			if (fFormula1 == null && fFormula1Text != null && (!onlySheetRefs || HasSheetRef(fFormula1Text)))
+			{
+				fFormula1 = CountsEntity.ParseBytes(builder.ScssOption.Globals, fFormula1Text, fFirstRow, fFirstCol, true, ref hasSpecial);
+				fFormula1Text = null;
+			}
+			if (fFormula2 == null && fFormula2Text != null && (!onlySheetRefs || HasSheetRef(fFormula2Text)))
+			{
+				fFormula2 = CountsEntity.ParseBytes(builder.ScssOption.Globals, fFormula2Text, fFirstRow, fFirstCol, true, ref hasSpecial);
+				fFormula2Text = null;
+			}
+		}
+
+		/// <summary>
+		/// Changes the ranges through the sheet's range list (the one the conditional formats keep theirs in); the first
+		/// cell, from which the relative references of the formulas are written, becomes the first cell of the ranges
+		/// left, as the xlsx reader takes it (EnumTypeExpr.GetMock).
+		/// </summary>
+		private void ChangeRanges(Action<EnumTypeExpr> change)
+		{
+			EnumTypeExpr ranges = EnumTypeExpr.AddOnce(MaxRangesPerRecord, true, true, false, true, GetRanges(), false);
+			change(ranges);
+			fRanges.Clear();
+			fRanges.AddRange(ranges.TraceWindow(false));
+			ConversionType first = ranges.GetMock();
+			if (first == null) return;
+			fFirstRow = first.GetterRole;
+			fFirstCol = first.Scrollable;
+		}
+		#endregion
+
 		#region Save as xls
 		/// <summary>
 		/// Ranges one DV record holds at most: a rule with more ranges is written as several DV

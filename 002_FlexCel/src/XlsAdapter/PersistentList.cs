@@ -551,8 +551,8 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Inserts range, rowCount times down and colCount times across, at (destRow, destCol) of this
 		/// sheet (the one the change happens on), copying its contents into the new cells as copyMode
-		/// says. The cells and notes shift and are copied by their lists; the merged cells, hyperlinks
-		/// and conditional formats shift with the inserted block, and those inside range are copied into
+		/// says. The cells and notes shift and are copied by their lists; the merged cells, hyperlinks,
+		/// conditional formats and data validations shift with the inserted block, and those inside range are copied into
 		/// it; the objects move (and the chart series and object formulas follow), those inside range are
 		/// copied into it; the cells mapped to XML elements shift.
 		/// </summary>
@@ -570,6 +570,7 @@ namespace FlexCel.XlsAdapter
 
 			PropertyTest.VisitAnyNode(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
 			ResetContent.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
+			NoTitle.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
 			vd50b16e54ca54c298aef6d2b9a1534f9.ReplyTryAgain(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
 		}
 
@@ -615,6 +616,7 @@ namespace FlexCel.XlsAdapter
 
 			PropertyTest.MD5BigDataTest(range, rowCount, colCount, builder);
 			ResetContent.Delete(range, rowCount, colCount, builder);
+			NoTitle.Delete(range, rowCount, colCount, builder);
 			vd50b16e54ca54c298aef6d2b9a1534f9.UnitToString(range, -rowCount, -colCount, builder);
 		}
 
@@ -629,6 +631,7 @@ namespace FlexCel.XlsAdapter
 			PARAMS.GetFoldingsAt(range, rowCount, colCount, builder);
 			TokenMissing.ClearPageImpl(range, rowCount, colCount, builder);
 			NonceLock.ArrangeInsertRange(range, rowCount, colCount, builder);
+			NoTitle.ShiftOnOtherSheet(range, rowCount, colCount, builder);
 		}
 
 		/// <summary>
@@ -647,6 +650,7 @@ namespace FlexCel.XlsAdapter
 
 			PropertyTest.ConvertItems(range, destRow, destCol, builder);
 			ResetContent.Move(range, destRow, destCol, builder);
+			NoTitle.Move(range, destRow, destCol, builder);
 		}
 
 		/// <summary>
@@ -659,6 +663,7 @@ namespace FlexCel.XlsAdapter
 			PARAMS.FullDelegate(range, destRow, destCol, builder);
 			TokenMissing.GetRouteValues(range, destRow, destCol, builder);
 			NonceLock.MoveObjectsInRange(range, destRow, destCol, builder, true);
+			NoTitle.MoveOnOtherSheet(range, destRow, destCol, builder);
 		}
 
 		/// <summary>

@@ -289,6 +289,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AReferenceToADeletedSheetIsSavedAsRefErrorInXlsx()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=SUM(Sheet2!A1:B3)+1"));
+			xls.ActiveSheet = 2;
+			xls.DeleteSheet(1);
+			XlsFile back = SaveAndOpen(xls, TFileFormats.Xlsx);
+			back.InsertAndCopyRange(new TXlsCellRange(1, 1, 1, FlxConsts.Max_Columns + 1), 1, 1, 1, TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.None);
+			Assert.Equal("=SUM(#REF!)+1", ((TFormula)back.GetCellValue(2, 1)).Text);
+		}
+
+		[Fact]
 		public void AValidationOfAnXlsxFileFollowsInsertedRows()
 		{
 			// The rule is read from xlsx (formula text); two rows inserted at row 3 move it from B5:B6 and grow its list.

@@ -893,6 +893,10 @@ namespace FlexCel.XlsAdapter
 
             if (suppressStrings && offset && RenewLease(parsedExceptionData, sheetIndex))
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
+            // A reference to a deleted sheet (which the sheet deletion points at sheet 65535) is written #REF! alone, as
+            // spreadsheets write it and the parser reads it back.
+            if (parsedExceptionData.Validators.CreateInsert(sheetIndex).IMUsed == 65535)
+                return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
 
             // Offset references have no fixed position. Passing -1 makes ChildSelector write
             // #REF!.
@@ -910,6 +914,8 @@ namespace FlexCel.XlsAdapter
             int sheetIndex = token.LoggerFactory;
             if (sheetIndex == 65535 || sheetIndex < 0)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);
+            if (parsedExceptionData.Validators.CreateInsert(sheetIndex).IMUsed == 65535)
+                return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
 
             int row = offset ? -1 : token.Mutate(startIndex) + 1;
             int col = offset ? -1 : token.ConvertToBson(startIndex) + 1;

@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void MoveOnOtherSheet(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
 		{
-			foreach (ManagedRegistry rule in FList) rule.MoveFormulas(range, destRow, destCol, builder);
+			foreach (ManagedRegistry rule in FList) rule.MoveOnOtherSheet(range, destRow, destCol, builder);
 		}
 		#endregion
 

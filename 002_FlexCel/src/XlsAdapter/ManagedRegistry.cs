@@ -235,14 +235,14 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Cells (0-based range) are inserted rowCount times down and colCount times across, or deleted when the counts
 		/// are negative: the ranges move as the cells do and the formulas follow, as the conditional formats' do
-		/// (Counted.AvailableSeats).
+		/// (Counted.AvailableSeats: ranges first, then the formulas, from the first cell the rule had).
 		/// </summary>
 		internal void Shift(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
 		{
 			ParseText(builder, false);
+			int firstRow = fFirstRow, firstCol = fFirstCol;
 			ChangeRanges(ranges => ranges.TestTwoInt32s(range, rowCount, colCount, builder));
-			if (fFormula1 != null) PixelateEffect.AddAcceptType(fFormula1, range, -1, -1, rowCount, colCount, 0, 0, builder, true, null);
-			if (fFormula2 != null) PixelateEffect.AddAcceptType(fFormula2, range, -1, -1, rowCount, colCount, 0, 0, builder, true, null);
+			ShiftFormulas(range, firstRow, firstCol, rowCount, colCount, builder);
 		}
 
 		/// <summary>
@@ -260,13 +260,14 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Range (0-based) moves so that its top left cell lands on (destRow, destCol): the ranges inside it move with it,
-		/// those in the cells it lands on go, and the formulas follow the moved cells.
+		/// those in the cells it lands on go, and the formulas follow the moved cells (Counted.FileUpdated).
 		/// </summary>
 		internal void Move(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
 		{
 			ParseText(builder, false);
+			int firstRow = fFirstRow, firstCol = fFirstCol;
 			ChangeRanges(ranges => ranges.JRawValue(range, destRow, destCol, builder));
-			MoveFormulas(range, destRow, destCol, builder);
+			MoveFormulas(range, firstRow, firstCol, destRow, destCol, builder);
 		}
 
 		/// <summary>
@@ -275,18 +276,34 @@ namespace FlexCel.XlsAdapter
 		internal void ShiftOnOtherSheet(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
 		{
 			ParseText(builder, true);
-			if (fFormula1 != null) PixelateEffect.AddAcceptType(fFormula1, range, -1, -1, rowCount, colCount, 0, 0, builder, true, null);
-			if (fFormula2 != null) PixelateEffect.AddAcceptType(fFormula2, range, -1, -1, rowCount, colCount, 0, 0, builder, true, null);
+			ShiftFormulas(range, fFirstRow, fFirstCol, rowCount, colCount, builder);
 		}
 
 		/// <summary>
-		/// Range of this sheet or another moved to (destRow, destCol): the references of the formulas to it follow.
+		/// Range of another sheet moved to (destRow, destCol): the references of the formulas to it follow.
 		/// </summary>
-		internal void MoveFormulas(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		internal void MoveOnOtherSheet(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
 		{
 			ParseText(builder, true);
-			if (fFormula1 != null) PixelateEffect.ShiftLeftTest(fFormula1, range, -1, -1, destRow, destCol, builder, null);
-			if (fFormula2 != null) PixelateEffect.ShiftLeftTest(fFormula2, range, -1, -1, destRow, destCol, builder, null);
+			MoveFormulas(range, fFirstRow, fFirstCol, destRow, destCol, builder);
+		}
+
+		/// <summary>
+		/// The formulas, read as the formulas of the first cell (firstRow, firstCol), follow inserted or deleted cells.
+		/// </summary>
+		private void ShiftFormulas(TXlsCellRange range, int firstRow, int firstCol, int rowCount, int colCount, OAuthWorkflow builder)
+		{
+			if (fFormula1 != null) PixelateEffect.AddAcceptType(fFormula1, range, firstRow, firstCol, rowCount, colCount, 0, 0, builder, true, null);
+			if (fFormula2 != null) PixelateEffect.AddAcceptType(fFormula2, range, firstRow, firstCol, rowCount, colCount, 0, 0, builder, true, null);
+		}
+
+		/// <summary>
+		/// The formulas, read as the formulas of the first cell (firstRow, firstCol), follow moved cells.
+		/// </summary>
+		private void MoveFormulas(TXlsCellRange range, int firstRow, int firstCol, int destRow, int destCol, OAuthWorkflow builder)
+		{
+			if (fFormula1 != null) PixelateEffect.ShiftLeftTest(fFormula1, range, firstRow, firstCol, destRow, destCol, builder, null);
+			if (fFormula2 != null) PixelateEffect.ShiftLeftTest(fFormula2, range, firstRow, firstCol, destRow, destCol, builder, null);
 		}
 
 		/// <summary>

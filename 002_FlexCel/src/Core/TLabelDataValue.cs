@@ -6,14 +6,15 @@ namespace FlexCel.Core
 	public enum TLabelDataValue
 	{
 		/// <summary>
+		/// The text was typed by the user (the value of options that set none, as the xlsx reader's titles and axis
+		/// titles).
+		/// </summary>
+		Manual,
+
+		/// <summary>
 		/// The text is built from the series: its values, categories, name or percents.
 		/// </summary>
 		SeriesInfo,
-
-		/// <summary>
-		/// The text was typed by the user.
-		/// </summary>
-		Manual,
 
 		/// <summary>
 		/// The text is the value of a cell.

@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 
 		private TChartOptions AbortSession(RecurExpr surface, bool palette, int holes, double angle)
 		{
-			TChartOptions to = new TPieChartOptions(0, surface.values, 1, holes, palette, (int)Math.Round(angle * 100), false, null, null);
+			TChartOptions to = new TPieChartOptions(0, surface.values, 1, (int)Math.Round(angle * 100), palette, holes, false, null, null);
 			return to;
 		}
 

@@ -125,7 +125,7 @@ namespace FlexCel.Render
 							double top = negative ? barRect.Bottom - 2.5 : barRect.Top + 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
 							label.EventRow = PageType.PrevInAEL;
-							label.RxArrayMember = negative ? Substitute.PngText : Substitute.HtmlHeadTable;
+							label.RxArrayMember = negative ? Substitute.HelpMessage : Substitute.HtmlHeadTable;
 						}
 					}
 					break;
@@ -144,7 +144,7 @@ namespace FlexCel.Render
 							double top = negative ? barRect.Top + 2.5 : barRect.Bottom - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
 							label.EventRow = PageType.PrevInAEL;
-							label.RxArrayMember = negative ? Substitute.HtmlHeadTable : Substitute.PngText;
+							label.RxArrayMember = negative ? Substitute.HtmlHeadTable : Substitute.HelpMessage;
 						}
 					}
 					break;
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 				double top = negative ? rect.Bottom + 2.5 : rect.Top - 2.5;
 				label.CbFrame = new BsonConstants(new TUIRectangle((rect.Left + rect.Right) / 2, top, 0, 0));
 				label.EventRow = PageType.PrevInAEL;
-				label.RxArrayMember = negative ? Substitute.HtmlHeadTable : Substitute.PngText;
+				label.RxArrayMember = negative ? Substitute.HtmlHeadTable : Substitute.HelpMessage;
 			}
 		}
 

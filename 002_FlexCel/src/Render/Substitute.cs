@@ -19,9 +19,6 @@ namespace FlexCel.Render
 		Optype,
 
 		/// <summary>The label starts at the anchor, inside the top of a column.</summary>
-		HtmlHeadTable,
-
-		/// <summary>The label ends at the anchor, inside the bottom of a column.</summary>
-		PngText
+		HtmlHeadTable
 	}
 }

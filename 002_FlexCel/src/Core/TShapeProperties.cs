@@ -17,7 +17,6 @@ namespace FlexCel.Core
 		{
 			Visible = true;
 			Print = true;
-			ObjectPathAbsolute = string.Empty;
 		}
 
 		#region Kind and place

@@ -267,7 +267,7 @@ namespace FlexCel.XlsAdapter
 						if (ReadFill(reader, out lineFill, out lineFilled))
 						{
 							hasLine = lineFilled;
-							fill = lineFill;
+							fill = lineFilled ? lineFill : new TNoFill();
 							continue;
 						}
 

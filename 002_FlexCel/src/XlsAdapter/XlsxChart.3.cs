@@ -402,9 +402,9 @@ namespace FlexCel.XlsAdapter
             d.LabelOptions = new TDataLabelOptions();
             d.LabelOptions.Deleted = dataLabel.p2b340078ae79455aba14fad666818627;
             d.LabelOptions.AutoColor = false;
-            // Without a formula the label shows the cell value; with one it is treated as a cell
-            // reference.
-            d.LabelOptions.DataType = dataLabel.m5bcffdaa314549bda8b1f810a0b2768c.zbde464f82e424fe5888b5e722cc01c4a == null ? TLabelDataValue.CellValue : TLabelDataValue.CellReference;
+            // Without a text of its own the label shows what its options ask of the series; with one
+            // (typed or a cell reference) it shows that text.
+            d.LabelOptions.DataType = dataLabel.m5bcffdaa314549bda8b1f810a0b2768c.zbde464f82e424fe5888b5e722cc01c4a == null ? TLabelDataValue.SeriesInfo : TLabelDataValue.Manual;
             IsLabel(dataLabel.m5bcffdaa314549bda8b1f810a0b2768c.g4f74d63563c54347b6ae86e675c21e04, d);
 
             RequestEvents(d, p, chartType);

@@ -148,6 +148,17 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void TextIsMeasuredUnkernedAsItIsDrawn()
+		{
+			// The text is drawn with the Widths of each character, which know no kerning ("To" is kerned by the system).
+			using (TUIFont font = TUIFont.Create("DejaVu Sans", 12))
+			{
+				PdfWriter pdf = new PdfWriter();
+				Assert.Equal(pdf.MeasureString("T", font).Width + pdf.MeasureString("o", font).Width, pdf.MeasureString("To", font).Width, 6);
+			}
+		}
+
 		/// <summary>
 		/// A TrueType file of the machine (DejaVu Sans where fontconfig installed it).
 		/// </summary>

@@ -988,11 +988,13 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public TUISize MeasureString(string text, TUIFont font)
 		{
-			// Measured as the font's Widths are (see GetFont): at the font's own size each glyph is rounded to whole
-			// pixels, and the text drawn came out wider than the text laid out.
+			// Measured as the font's Widths are (see GetFont), one character at a time: at the font's own size each
+			// glyph is rounded to whole pixels, and a whole string is kerned, where the text drawn is not.
 			using (TUIFont em = TUIFont.Create(font.Name, 750, font.Style & (TUIFontStyle.Bold | TUIFontStyle.Italic)))
 			{
-				return new TUISize(em.GetWidth(text, 96) * font.SizeInPoints / 1000.0, font.GetHeight(72));
+				double width = 0;
+				foreach (char c in text) width += Math.Round(em.GetWidth(c.ToString(), 96));
+				return new TUISize(width * font.SizeInPoints / 1000.0, font.GetHeight(72));
 			}
 		}
 

@@ -132,6 +132,23 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ALinkToAPortraitPageFromALandscapePageTakesTheHeightOfItsTarget()
+		{
+			PdfWriter pdf = new PdfWriter();
+			using (MemoryStream ms = new MemoryStream())
+			{
+				pdf.BeginDoc(ms);
+				pdf.PageSize = new TPaperDimensions(string.Empty, 850, 1100);
+				pdf.NewPage();
+				pdf.PageSize = new TPaperDimensions(string.Empty, 1100, 850);
+				pdf.NewPage();
+				pdf.Hyperlink(10, 10, 50, 20, 1, 72, 72);
+				pdf.EndDoc();
+				Assert.Matches(@"/XYZ 72 720 null", Latin1.GetString(ms.ToArray())); // 792 - 72 on the letter page.
+			}
+		}
+
+		[Fact]
 		public void TextBeyondWinAnsiKeepsTheWinAnsiFontWhenNoFontFileIsFound()
 		{
 			PdfWriter pdf = new PdfWriter();

@@ -119,6 +119,7 @@ namespace FlexCel.Pdf
 		private PdfStream FOut;
 		private readonly List<long> ObjOffsets = new List<long>();
 		private readonly Dictionary<int, int> PageIds = new Dictionary<int, int>();
+		private readonly Dictionary<int, double> PageHeights = new Dictionary<int, double>();
 		private readonly Dictionary<string, TFontResource> Fonts = new Dictionary<string, TFontResource>(StringComparer.Ordinal);
 		private readonly Dictionary<string, int> ExtGStates = new Dictionary<string, int>(StringComparer.Ordinal);
 		private readonly List<PropertyProps> Images = new List<PropertyProps>();
@@ -203,6 +204,7 @@ namespace FlexCel.Pdf
 			FOut = new PdfStream(aStream);
 			ObjOffsets.Clear();
 			PageIds.Clear();
+			PageHeights.Clear();
 			Fonts.Clear();
 			ExtGStates.Clear();
 			Images.Clear();
@@ -233,6 +235,7 @@ namespace FlexCel.Pdf
 			Page.Content = new PdfStream(Page.Data);
 			Page.Width = PageSize.Width * 72.0 / 100.0;
 			Page.Height = PageSize.Height * 72.0 / 100.0;
+			PageHeights[PageCount] = Page.Height;
 
 			Matrix = new double[] { 1, 0, 0, 1, 0, 0 };
 			SavedMatrices.Clear();
@@ -1244,7 +1247,9 @@ namespace FlexCel.Pdf
 		public void Hyperlink(double x, double y, double width, double height, int page, double destX, double destY)
 		{
 			CheckPage();
-			double pageHeight = PageSize.Height * 72.0 / 100.0;
+			// The destination is in the coordinates of its page; a page not made yet takes the size of the next pages.
+			double pageHeight;
+			if (!PageHeights.TryGetValue(page, out pageHeight)) pageHeight = PageSize.Height * 72.0 / 100.0;
 			string dest = PdfName.Map(TPdfToken.OpenArray) + ObjectWriter.GetReference(GetPageId(page)) + " " + PdfName.Map(TPdfToken.XYZName)
 				+ " " + Num(destX) + " " + Num(pageHeight - destY) + " null" + PdfName.Map(TPdfToken.CloseArray);
 			WriteAnnot(PdfName.Map(TPdfToken.LinkName), x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + PdfName.Map(TPdfToken.DestName) + " " + dest);

@@ -996,7 +996,7 @@ namespace FlexCel.Pdf
 			using (TUIFont em = TUIFont.Create(font.Name, 750, font.Style & (TUIFontStyle.Bold | TUIFontStyle.Italic)))
 			{
 				double width = 0;
-				foreach (char c in text) width += Math.Round(em.GetWidth(c.ToString(), 96));
+				foreach (char c in text ?? string.Empty) width += Math.Round(em.GetWidth(c.ToString(), 96));
 				return new TUISize(width * font.SizeInPoints / 1000.0, font.GetHeight(72));
 			}
 		}

@@ -149,6 +149,24 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnOutlinedCurveIsClosedOnlyWhereItsFlagSays()
+		{
+			PdfWriter pdf = new PdfWriter();
+			using (MemoryStream ms = new MemoryStream())
+			using (TUIPen pen = TUIPen.Create(TUIColor.FromArgb(0, 0, 0), 1))
+			{
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				// An oval's outline is closed; an arc's (or a smile's) is not, and no chord joins its ends.
+				TPointF[] closedCurve = { new TPointF(0, 0), new TPointF(10, 0), new TPointF(10, 10), new TPointF(0, 10) };
+				TPointF[] openCurve = { new TPointF(20, 0), new TPointF(30, 0), new TPointF(30, 10), new TPointF(20, 10) };
+				pdf.DrawAndFillMultiBeziers(pen, null, new TPointF[][] { closedCurve, openCurve }, new bool[] { true, false });
+				pdf.EndDoc();
+				Assert.Matches(@"0 10 c h 20 0 m 30 0 30 10 20 10 c\s+S Q", InflateStreams(Latin1.GetString(ms.ToArray())));
+			}
+		}
+
+		[Fact]
 		public void TextBeyondWinAnsiKeepsTheWinAnsiFontWhenNoFontFileIsFound()
 		{
 			PdfWriter pdf = new PdfWriter();

@@ -655,20 +655,20 @@ namespace FlexCel.Pdf
 			CheckPage();
 			StringBuilder sb = new StringBuilder();
 			AppendBeziers(sb, points, brush != null);
-			Paint(sb.ToString(), pen, brush, true);
+			Paint(sb.ToString(), pen, brush, brush != null);
 		}
 
 		/// <summary>
-		/// Fills and outlines a shape made of several parts. Each part is a Bézier path when its entry of
-		/// <paramref name="isBezier"/> is true, and a polygon when not; with no <paramref name="isBezier"/>, every part is a Bézier path.
+		/// Fills and outlines a shape made of several Bézier paths. A path is closed when its entry of
+		/// <paramref name="closeCurve"/> is true; with no <paramref name="closeCurve"/>, the paths are closed when filled.
 		/// </summary>
-		public void DrawAndFillMultiBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] isBezier = null)
+		public void DrawAndFillMultiBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] closeCurve = null)
 		{
 			if ((pen == null && brush == null) || points == null) return;
 			CheckPage();
-			string path = MultiPath(points, isBezier, brush != null);
+			string path = MultiPath(points, null, brush != null && closeCurve == null, closeCurve);
 			if (path.Length == 0) return;
-			Paint(path, pen, brush, true);
+			Paint(path, pen, brush, false);
 		}
 
 		private static string RectPath(double x, double y, double width, double height)
@@ -697,7 +697,7 @@ namespace FlexCel.Pdf
 			if (close) sb.Append("h ");
 		}
 
-		private static string MultiPath(TPointF[][] points, bool[] isBezier, bool close)
+		private static string MultiPath(TPointF[][] points, bool[] isBezier, bool close, bool[] closeCurve = null)
 		{
 			StringBuilder sb = new StringBuilder();
 			for (int i = 0; i < points.Length; i++)
@@ -705,7 +705,7 @@ namespace FlexCel.Pdf
 				TPointF[] p = points[i];
 				if (p == null || p.Length < 2) continue;
 				// With no flags, every part is a Bézier path.
-				if (isBezier == null || (i < isBezier.Length && isBezier[i])) AppendBeziers(sb, p, close);
+				if (isBezier == null || (i < isBezier.Length && isBezier[i])) AppendBeziers(sb, p, close || (closeCurve != null && i < closeCurve.Length && closeCurve[i]));
 				else AppendPolyline(sb, p, close);
 			}
 			return sb.ToString();

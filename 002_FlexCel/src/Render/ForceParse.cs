@@ -230,7 +230,7 @@ namespace FlexCel.Render
         {
             if (clippingStyle == TClippingStyle.None)
             {
-                pdf.DrawAndFillMultiBeziers(pen, brush, points);
+                pdf.DrawAndFillMultiBeziers(pen, brush, points, closeCurve);
                 return;
             }
          

@@ -132,6 +132,41 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ALinkToAPortraitPageFromALandscapePageTakesTheHeightOfItsTarget()
+		{
+			PdfWriter pdf = new PdfWriter();
+			using (MemoryStream ms = new MemoryStream())
+			{
+				pdf.BeginDoc(ms);
+				pdf.PageSize = new TPaperDimensions(string.Empty, 850, 1100);
+				pdf.NewPage();
+				pdf.PageSize = new TPaperDimensions(string.Empty, 1100, 850);
+				pdf.NewPage();
+				pdf.Hyperlink(10, 10, 50, 20, 1, 72, 72);
+				pdf.EndDoc();
+				Assert.Matches(@"/XYZ 72 720 null", Latin1.GetString(ms.ToArray())); // 792 - 72 on the letter page.
+			}
+		}
+
+		[Fact]
+		public void AnOutlinedCurveIsClosedOnlyWhereItsFlagSays()
+		{
+			PdfWriter pdf = new PdfWriter();
+			using (MemoryStream ms = new MemoryStream())
+			using (TUIPen pen = TUIPen.Create(TUIColor.FromArgb(0, 0, 0), 1))
+			{
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				// An oval's outline is closed; an arc's (or a smile's) is not, and no chord joins its ends.
+				TPointF[] closedCurve = { new TPointF(0, 0), new TPointF(10, 0), new TPointF(10, 10), new TPointF(0, 10) };
+				TPointF[] openCurve = { new TPointF(20, 0), new TPointF(30, 0), new TPointF(30, 10), new TPointF(20, 10) };
+				pdf.DrawAndFillMultiBeziers(pen, null, new TPointF[][] { closedCurve, openCurve }, new bool[] { true, false });
+				pdf.EndDoc();
+				Assert.Matches(@"0 10 c h 20 0 m 30 0 30 10 20 10 c\s+S Q", InflateStreams(Latin1.GetString(ms.ToArray())));
+			}
+		}
+
+		[Fact]
 		public void TextBeyondWinAnsiKeepsTheWinAnsiFontWhenNoFontFileIsFound()
 		{
 			PdfWriter pdf = new PdfWriter();
@@ -145,6 +180,17 @@ namespace FlexCel.Tests
 				pdf.DrawString("a\u0436", font, brush, 72, 144);
 				pdf.EndDoc();
 				Assert.Contains("(a?) Tj", InflateStreams(Latin1.GetString(ms.ToArray())));
+			}
+		}
+
+		[Fact]
+		public void TextIsMeasuredUnkernedAsItIsDrawn()
+		{
+			// The text is drawn with the Widths of each character, which know no kerning ("To" is kerned by the system).
+			using (TUIFont font = TUIFont.Create("DejaVu Sans", 12))
+			{
+				PdfWriter pdf = new PdfWriter();
+				Assert.Equal(pdf.MeasureString("T", font).Width + pdf.MeasureString("o", font).Width, pdf.MeasureString("To", font).Width, 6);
 			}
 		}
 

@@ -119,6 +119,7 @@ namespace FlexCel.Pdf
 		private PdfStream FOut;
 		private readonly List<long> ObjOffsets = new List<long>();
 		private readonly Dictionary<int, int> PageIds = new Dictionary<int, int>();
+		private readonly Dictionary<int, double> PageHeights = new Dictionary<int, double>();
 		private readonly Dictionary<string, TFontResource> Fonts = new Dictionary<string, TFontResource>(StringComparer.Ordinal);
 		private readonly Dictionary<string, int> ExtGStates = new Dictionary<string, int>(StringComparer.Ordinal);
 		private readonly List<PropertyProps> Images = new List<PropertyProps>();
@@ -203,6 +204,7 @@ namespace FlexCel.Pdf
 			FOut = new PdfStream(aStream);
 			ObjOffsets.Clear();
 			PageIds.Clear();
+			PageHeights.Clear();
 			Fonts.Clear();
 			ExtGStates.Clear();
 			Images.Clear();
@@ -233,6 +235,7 @@ namespace FlexCel.Pdf
 			Page.Content = new PdfStream(Page.Data);
 			Page.Width = PageSize.Width * 72.0 / 100.0;
 			Page.Height = PageSize.Height * 72.0 / 100.0;
+			PageHeights[PageCount] = Page.Height;
 
 			Matrix = new double[] { 1, 0, 0, 1, 0, 0 };
 			SavedMatrices.Clear();
@@ -652,20 +655,20 @@ namespace FlexCel.Pdf
 			CheckPage();
 			StringBuilder sb = new StringBuilder();
 			AppendBeziers(sb, points, brush != null);
-			Paint(sb.ToString(), pen, brush, true);
+			Paint(sb.ToString(), pen, brush, brush != null);
 		}
 
 		/// <summary>
-		/// Fills and outlines a shape made of several parts. Each part is a Bézier path when its entry of
-		/// <paramref name="isBezier"/> is true, and a polygon when not; with no <paramref name="isBezier"/>, every part is a Bézier path.
+		/// Fills and outlines a shape made of several Bézier paths. A path is closed when its entry of
+		/// <paramref name="closeCurve"/> is true; with no <paramref name="closeCurve"/>, the paths are closed when filled.
 		/// </summary>
-		public void DrawAndFillMultiBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] isBezier = null)
+		public void DrawAndFillMultiBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] closeCurve = null)
 		{
 			if ((pen == null && brush == null) || points == null) return;
 			CheckPage();
-			string path = MultiPath(points, isBezier, brush != null);
+			string path = MultiPath(points, null, brush != null && closeCurve == null, closeCurve);
 			if (path.Length == 0) return;
-			Paint(path, pen, brush, true);
+			Paint(path, pen, brush, false);
 		}
 
 		private static string RectPath(double x, double y, double width, double height)
@@ -694,7 +697,7 @@ namespace FlexCel.Pdf
 			if (close) sb.Append("h ");
 		}
 
-		private static string MultiPath(TPointF[][] points, bool[] isBezier, bool close)
+		private static string MultiPath(TPointF[][] points, bool[] isBezier, bool close, bool[] closeCurve = null)
 		{
 			StringBuilder sb = new StringBuilder();
 			for (int i = 0; i < points.Length; i++)
@@ -702,7 +705,7 @@ namespace FlexCel.Pdf
 				TPointF[] p = points[i];
 				if (p == null || p.Length < 2) continue;
 				// With no flags, every part is a Bézier path.
-				if (isBezier == null || (i < isBezier.Length && isBezier[i])) AppendBeziers(sb, p, close);
+				if (isBezier == null || (i < isBezier.Length && isBezier[i])) AppendBeziers(sb, p, close || (closeCurve != null && i < closeCurve.Length && closeCurve[i]));
 				else AppendPolyline(sb, p, close);
 			}
 			return sb.ToString();
@@ -988,11 +991,13 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public TUISize MeasureString(string text, TUIFont font)
 		{
-			// Measured as the font's Widths are (see GetFont): at the font's own size each glyph is rounded to whole
-			// pixels, and the text drawn came out wider than the text laid out.
+			// Measured as the font's Widths are (see GetFont), one character at a time: at the font's own size each
+			// glyph is rounded to whole pixels, and a whole string is kerned, where the text drawn is not.
 			using (TUIFont em = TUIFont.Create(font.Name, 750, font.Style & (TUIFontStyle.Bold | TUIFontStyle.Italic)))
 			{
-				return new TUISize(em.GetWidth(text, 96) * font.SizeInPoints / 1000.0, font.GetHeight(72));
+				double width = 0;
+				foreach (char c in text ?? string.Empty) width += Math.Round(em.GetWidth(c.ToString(), 96));
+				return new TUISize(width * font.SizeInPoints / 1000.0, font.GetHeight(72));
 			}
 		}
 
@@ -1242,7 +1247,9 @@ namespace FlexCel.Pdf
 		public void Hyperlink(double x, double y, double width, double height, int page, double destX, double destY)
 		{
 			CheckPage();
-			double pageHeight = PageSize.Height * 72.0 / 100.0;
+			// The destination is in the coordinates of its page; a page not made yet takes the size of the next pages.
+			double pageHeight;
+			if (!PageHeights.TryGetValue(page, out pageHeight)) pageHeight = PageSize.Height * 72.0 / 100.0;
 			string dest = PdfName.Map(TPdfToken.OpenArray) + ObjectWriter.GetReference(GetPageId(page)) + " " + PdfName.Map(TPdfToken.XYZName)
 				+ " " + Num(destX) + " " + Num(pageHeight - destY) + " null" + PdfName.Map(TPdfToken.CloseArray);
 			WriteAnnot(PdfName.Map(TPdfToken.LinkName), x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + PdfName.Map(TPdfToken.DestName) + " " + dest);

@@ -19,6 +19,7 @@ namespace FlexCel.Tests
 			Assert.Equal(6.0, Call(new GcdImpl(), 12.0, new object[,] { { 18.0, "x", true } }, 24.0));
 			Assert.Equal(12.0, Call(new LcmImpl(), 4.0, 6.0));
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new GcdImpl(), -4.0));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new GcdImpl(), System.Math.Pow(2, 53), 4.0));
 			Assert.Equal(TFlxFormulaErrorValue.ErrDiv0, Call(new GcdImpl(), 4.0, new object[,] { { 2.0, TFlxFormulaErrorValue.ErrDiv0 } }));
 		}
 
@@ -166,6 +167,44 @@ namespace FlexCel.Tests
 			Assert.Equal(2086.647602, (double)Call(new XNPVImpl(), 0.09, values, dates), 6);
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new XNPVImpl(), 0.0, values, dates));
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new XNPVImpl(), 0.09, values, new object[,] { { 39448.0 } }));
+		}
+
+		[Fact]
+		public void MonthsAreTruncatedAndWeeksAndWeekendsFollowTheirCodes()
+		{
+			// 15-Jan-2011 plus 2.9 months is 15-Mar-2011, less 2.9 months 15-Nov-2010 (EDATE reads the date system).
+			TUdfEventArgs args = new TUdfEventArgs(new FlexCel.XlsAdapter.XlsFile(1, TExcelFileFormat.v2019, true), 1, 1, 1);
+			Assert.Equal(40617.0, new EDateImpl().Evaluate(args, new object[] { 40558.0, 2.9 }));
+			Assert.Equal(40497.0, new EDateImpl().Evaluate(args, new object[] { 40558.0, -2.9 }));
+			// 1-Jan-2011 is a Saturday: Tuesday 4-Jan is in week 1 of weeks from Wednesday (13), Friday
+			// 7-Jan in week 1 of weeks from Saturday (16); Friday 9-Mar-2012 is in week 10 of those.
+			Assert.Equal(1.0, Call(new WeekNumImpl(), 40547.0, 13.0));
+			Assert.Equal(1.0, Call(new WeekNumImpl(), 40550.0, 16.0));
+			Assert.Equal(10.0, Call(new WeekNumImpl(), 40977.0, 16.0));
+			// A weekend text that is no mask of seven 0s and 1s is #VALUE!, even when it reads as a number.
+			Assert.Equal(TFlxFormulaErrorValue.ErrValue, Call(new NetWorkDaysImpl(true), 38718.0, 38749.0, "000001"));
+			Assert.Equal(TFlxFormulaErrorValue.ErrValue, Call(new WorkDayImpl(true), 40909.0, 30.0, "1"));
+		}
+
+		[Fact]
+		public void ConvertScalesATemperatureOffsetByTheTargetPrefix()
+		{
+			Assert.Equal(273150.0, (double)Call(new ConvertImpl(), 0.0, "C", "mK"), 6);
+			Assert.Equal(0.37315, (double)Call(new ConvertImpl(), 100.0, "C", "kK"), 10);
+		}
+
+		[Fact]
+		public void XirrPairsEachFlowWithItsDayAndXnpvDiscountsToTheFirstDate()
+		{
+			object[,] dates = { { 40000.0, 40365.0 } };
+			// A flow without a date, a date before the first, flows of one sign: #NUM!.
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new XIRRImpl(), new object[,] { { -100.0, 110.0, 5.0 } }, dates));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new XIRRImpl(), new object[,] { { -100.0, 110.0 } }, new object[,] { { 40000.0, 39000.0 } }));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new XIRRImpl(), new object[,] { { 1.0, 2.0 } }, dates));
+			// Times of day are dropped.
+			Assert.Equal(0.1, (double)Call(new XIRRImpl(), new object[,] { { -100.0, 110.0 } }, new object[,] { { 40000.7, 40365.2 } }), 9);
+			// A zero flow on the first date discounts the rest to that date: 110 a year later at 10% is 100.
+			Assert.Equal(100.0, (double)Call(new XNPVImpl(), 0.1, new object[,] { { 0.0, 110.0 } }, dates), 9);
 		}
 	}
 }

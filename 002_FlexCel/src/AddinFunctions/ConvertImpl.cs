@@ -32,9 +32,11 @@ namespace FlexCel.AddinFunctions
 		{
             // Prefixes are stripped first so the tables only hold base units. The source prefix
             // multiplies the number and the target prefix divides it: 1 "km" to "m" gives 1*1000/1
-            // = 1000.
+            // = 1000. A target prefix scales the offset of a temperature too: 0 C is 273150 mK.
             FromUnitS = RemovePrefix(FromUnitS, ref Number, true);
-            ToUnitS = RemovePrefix(ToUnitS, ref Number, false);
+            double ToPrefix = 1;
+            ToUnitS = RemovePrefix(ToUnitS, ref ToPrefix, true);
+            Number /= ToPrefix;
  
  
 			double FromBase;
@@ -95,7 +97,7 @@ namespace FlexCel.AddinFunctions
 			if (GetTemperature(FromUnitS, out FromBase, out FromOffset))
 			{
 				if (!GetTemperature(ToUnitS, out ToBase, out ToOffset)) return TFlxFormulaErrorValue.ErrNA;
-				return ((Number + FromOffset) * FromBase / ToBase) - ToOffset;
+				return ((Number + FromOffset / ToPrefix) * FromBase / ToBase) - ToOffset / ToPrefix;
 			}
             
 			if (GetVolume(FromUnitS, out FromBase))

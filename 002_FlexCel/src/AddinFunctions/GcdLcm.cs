@@ -21,9 +21,9 @@ namespace FlexCel.AddinFunctions
 			if (value < 0)
 				HasError = true;
 
-			// Values above 2^53 are rejected because doubles beyond that cannot hold every
+			// Values from 2^53 on are rejected because doubles beyond that cannot hold every
 			// integer, so remainders would no longer be exact.
-			if (value < 0 || value > Math.Pow(2, 53)) HasError = true;
+			if (value < 0 || value >= Math.Pow(2, 53)) HasError = true;
 
 			// Once any value is out of range the flag stays set, and later values are skipped so
 			// the result stays an error.

@@ -70,7 +70,7 @@ namespace FlexCel.AddinFunctions
 		/// the argument is missing or empty the weekend is Saturday and Sunday. A number from 1 to 7
 		/// is a two-day weekend (1 Saturday-Sunday, 2 Sunday-Monday, ..., 7 Friday-Saturday) and 11 to
 		/// 17 a one-day weekend (11 Sunday, ..., 17 Saturday); any other number gives #NUM!. A text of
-		/// seven 0s and 1s flags the weekend days from Monday on; "1111111" or other text gives #VALUE!.
+		/// seven 0s and 1s flags the weekend days from Monday on; "1111111" or other text (as "000001" or "1") gives #VALUE!.
 		/// Returns null on success, otherwise the error value.
 		/// </summary>
 		internal static object ReadWeekend(ExcelFile xls, object[] parameters, int weekendIndex, out bool[] weekend)
@@ -93,6 +93,7 @@ namespace FlexCel.AddinFunctions
 				}
 				return null;
 			}
+			if (value is string) return TFlxFormulaErrorValue.ErrValue;
 
 			double code;
 			if (!TryGetDouble(xls, value, out code, out error)) return error;

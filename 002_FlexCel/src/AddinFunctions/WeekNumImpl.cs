@@ -45,7 +45,7 @@ namespace FlexCel.AddinFunctions
 			{
 				case 1: case 17: firstDay = (int)DayOfWeek.Sunday; break;
 				case 2: case 11: firstDay = (int)DayOfWeek.Monday; break;
-				case 12: case 13: case 14: case 15: case 16: firstDay = (int)returnType - 11; break;
+				case 12: case 13: case 14: case 15: case 16: firstDay = (int)returnType - 10; break;
 				case 21:
 					// ISO 8601: weeks start on Monday, and week 1 is the one that holds the first
 					// Thursday of the year, which is the week of the Thursday of the same week.

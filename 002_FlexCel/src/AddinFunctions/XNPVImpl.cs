@@ -27,7 +27,8 @@ namespace FlexCel.AddinFunctions
 
         /// <summary>
         /// Returns #NUM! when the lists differ in length or the rate is not positive. Leading zero
-        /// cash flows are skipped, and discounting starts from the date of the first nonzero value.
+        /// cash flows are skipped, and discounting starts from the first date (a zero flow there
+        /// discounts to that date).
         /// </summary>
         private static object CalcXNPV(double interestRate, double[] dates, double[] values)
         {
@@ -44,7 +45,7 @@ namespace FlexCel.AddinFunctions
             {
                 // Only whole days count, so times of day are dropped. Any later date that comes
                 // before the start date gives #NUM!.
-                double days = Math.Truncate(dates[i]) - Math.Truncate(dates[first]);
+                double days = Math.Truncate(dates[i]) - Math.Truncate(dates[0]);
                 if (days < 0)
                     return TFlxFormulaErrorValue.ErrNum;
                 // Each value is discounted by (1+rate)^(days/365). For example, 110 a full 365

@@ -64,10 +64,9 @@ namespace FlexCel.AddinFunctions
 
 			double ret;
 
-			// Convert.ToInt32 rounds to the nearest integer, with halves going to even, so 1.5 and
-			// 2.5 both shift 2 months. AddMonths clamps the day to the month's end, e.g. Jan 31
+			// Months are truncated, so 2.9 shifts 2 months. AddMonths clamps the day to the month's end, e.g. Jan 31
 			// plus 1 month gives Feb 28 or 29. A date outside the serial range gives #VALUE!.
-			if (!FlxDateTime.TryToOADate(sd.AddMonths(Convert.ToInt32(months)), arguments.Xls.OptionsDates1904, out ret)) return TFlxFormulaErrorValue.ErrValue;
+			if (!FlxDateTime.TryToOADate(sd.AddMonths(Convert.ToInt32(Math.Truncate(months))), arguments.Xls.OptionsDates1904, out ret)) return TFlxFormulaErrorValue.ErrValue;
 			return ret;
 		}
 	}

@@ -11,6 +11,8 @@ namespace FlexCel.Core
 		{
 			double fixTs = BatchInsertAPM(cash_flows);
 			if (cash_flows.Length <= 1) return TFlxFormulaErrorValue.ErrNum;
+			// Each flow needs its date, and no date may come before the first one.
+			if (rates != null && (rates.Length != cash_flows.Length || Array.Exists(rates, r => Math.Truncate(r) < Math.Truncate(rates[0])))) return TFlxFormulaErrorValue.ErrNum;
 
 			// The tolerance scales with the largest absolute flow. Example: a largest flow of 1000
 			// gives 1e-6.
@@ -30,14 +32,14 @@ namespace FlexCel.Core
 			for (int i = 0; i < 150; i++)
 			{
 				// A flat secant would divide by zero, so one point is nudged by 1e-5 first. If f
-				// is still flat, the result is #DIV/0!.
+				// is still flat (as for flows of one sign), no rate is found: #NUM!.
 				if (fOld == fNew)
 				{
 					if (xOld > xNew) xNew -= 1e-5;
 					else xNew += 1e-5;
 					fNew = AllColumns(rates, cash_flows, xNew);
 
-					if (fOld == fNew) return TFlxFormulaErrorValue.ErrDiv0;
+					if (fOld == fNew) return TFlxFormulaErrorValue.ErrNum;
 				}
 
 				xNew = xOld - (xOld - xNew) * fOld / (fOld - fNew); //secant interpolation.
@@ -105,8 +107,8 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					// The exponent is years since the first nonzero flow's day, on a 365-day year.
-					result += cash_flows[i] / Math.Pow(x1, (rates[i] - rates[first]) / 365);
+					// The exponent is years since the first nonzero flow's day, on a 365-day year; dates are whole days.
+					result += cash_flows[i] / Math.Pow(x1, (Math.Truncate(rates[i]) - Math.Truncate(rates[first])) / 365);
 				}
 			}
 

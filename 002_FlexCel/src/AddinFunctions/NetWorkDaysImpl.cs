@@ -44,7 +44,7 @@ namespace FlexCel.AddinFunctions
 			if (weekendError != null) return weekendError;
 
 			HolidayAggregator holidays = new HolidayAggregator(arguments.Xls, startDate, endDate, weekend);
-			if (!TryGetDoubleList(arguments.Xls, parameters, holidayIndex, holidayIndex + 1, holidays, out error)) return error;
+			if (!ReadHolidays(arguments.Xls, parameters, holidayIndex, holidays, out error)) return error;
 
 			DateTime first = startDate <= endDate ? startDate : endDate;
 			DateTime last = startDate <= endDate ? endDate : startDate;
@@ -64,6 +64,23 @@ namespace FlexCel.AddinFunctions
 			return (double)(startDate <= endDate ? workDays : -workDays);
 		}
 		#endregion
+
+		/// <summary>
+		/// Feeds the holidays to the aggregator. The texts of an array of holidays are read as dates, as
+		/// in {"2006/1/2","2006/1/16"}; references and single values are read as other lists are.
+		/// </summary>
+		internal static bool ReadHolidays(ExcelFile xls, object[] parameters, int index, HolidayAggregator holidays, out TFlxFormulaErrorValue error)
+		{
+			object[,] list = parameters.Length > index ? parameters[index] as object[,] : null;
+			if (list == null) return TryGetDoubleList(xls, parameters, index, index + 1, holidays, out error);
+			error = TFlxFormulaErrorValue.ErrValue;
+			foreach (object value in list)
+			{
+				double date;
+				if (!TryGetDouble(xls, value, out date, out error) || !holidays.Process(date, out error)) return false;
+			}
+			return true;
+		}
 
 		/// <summary>
 		/// Reads the weekend argument of the .INTL functions into flags indexed by DayOfWeek. When

@@ -48,7 +48,7 @@ namespace FlexCel.AddinFunctions
 			// The range of the aggregator is the start date alone, so every other holiday is kept as
 			// out of range, where the walk below looks it up.
 			HolidayAggregator holidays = new HolidayAggregator(arguments.Xls, startDate, startDate, weekend);
-			if (!TryGetDoubleList(arguments.Xls, parameters, holidayIndex, holidayIndex + 1, holidays, out error)) return error;
+			if (!NetWorkDaysImpl.ReadHolidays(arguments.Xls, parameters, holidayIndex, holidays, out error)) return error;
 
 			// More working days than the calendar holds can't give a date.
 			if (Math.Abs(days) > 3000000) return TFlxFormulaErrorValue.ErrNum;

@@ -89,8 +89,8 @@ namespace FlexCel.Core
 
 		/// <summary>
 		/// Reads an argument as a number, as Excel does: booleans are 1 or 0, an empty argument is
-		/// 0, text must be a number, a reference must be a single cell and an array gives its first
-		/// item.
+		/// 0, text must be a number or a date, a reference must be a single cell and an array gives
+		/// its first item.
 		/// </summary>
 		/// <param name="xls">Workbook, to read the cells of references.</param>
 		/// <param name="value">The argument.</param>
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 			if (s == null) return false;
 			s = s.Trim();
 			if (s.Length == 0) return false;
-			return double.TryParse(s, NumberStyles.Any, CultureInfo.CurrentCulture, out result);
+			return IsTypeFunction.TryHandleChar(s, out result, xls != null && xls.OptionsDates1904);
 		}
 
 		/// <summary>

@@ -44,7 +44,7 @@ namespace FlexCel.AddinFunctions
 			if (weekendError != null) return weekendError;
 
 			HolidayAggregator holidays = new HolidayAggregator(arguments.Xls, startDate, endDate, weekend);
-			if (!TryGetDoubleList(arguments.Xls, parameters, holidayIndex, holidayIndex + 1, holidays, out error)) return error;
+			if (!ReadHolidays(arguments.Xls, parameters, holidayIndex, holidays, out error)) return error;
 
 			DateTime first = startDate <= endDate ? startDate : endDate;
 			DateTime last = startDate <= endDate ? endDate : startDate;
@@ -66,11 +66,28 @@ namespace FlexCel.AddinFunctions
 		#endregion
 
 		/// <summary>
+		/// Feeds the holidays to the aggregator. The texts of an array of holidays are read as dates, as
+		/// in {"2006/1/2","2006/1/16"}; references and single values are read as other lists are.
+		/// </summary>
+		internal static bool ReadHolidays(ExcelFile xls, object[] parameters, int index, HolidayAggregator holidays, out TFlxFormulaErrorValue error)
+		{
+			object[,] list = parameters.Length > index ? parameters[index] as object[,] : null;
+			if (list == null) return TryGetDoubleList(xls, parameters, index, index + 1, holidays, out error);
+			error = TFlxFormulaErrorValue.ErrValue;
+			foreach (object value in list)
+			{
+				double date;
+				if (!TryGetDouble(xls, value, out date, out error) || !holidays.Process(date, out error)) return false;
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// Reads the weekend argument of the .INTL functions into flags indexed by DayOfWeek. When
 		/// the argument is missing or empty the weekend is Saturday and Sunday. A number from 1 to 7
 		/// is a two-day weekend (1 Saturday-Sunday, 2 Sunday-Monday, ..., 7 Friday-Saturday) and 11 to
 		/// 17 a one-day weekend (11 Sunday, ..., 17 Saturday); any other number gives #NUM!. A text of
-		/// seven 0s and 1s flags the weekend days from Monday on; "1111111" or other text gives #VALUE!.
+		/// seven 0s and 1s flags the weekend days from Monday on; "1111111" or other text (as "000001" or "1") gives #VALUE!.
 		/// Returns null on success, otherwise the error value.
 		/// </summary>
 		internal static object ReadWeekend(ExcelFile xls, object[] parameters, int weekendIndex, out bool[] weekend)
@@ -93,6 +110,7 @@ namespace FlexCel.AddinFunctions
 				}
 				return null;
 			}
+			if (value is string) return TFlxFormulaErrorValue.ErrValue;
 
 			double code;
 			if (!TryGetDouble(xls, value, out code, out error)) return error;

@@ -164,6 +164,27 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Theory]
+		[InlineData(TFileFormats.Xls)]
+		[InlineData(TFileFormats.Xlsx)]
+		public void PicturesKeepTheirImagesWhenSavedAfterDeleteObjectAndSetImage(TFileFormats format)
+		{
+			// The picture store was numbered on load only: a picture put in or taken out later left the pib numbers stale.
+			byte[][] png = new byte[4][];
+			for (int i = 0; i < 4; i++) { png[i] = new byte[64]; System.Convert.FromBase64String("iVBORw0KGgo=").CopyTo(png[i], 0); png[i][63] = (byte)i; }
+			XlsFile xls = OpenNpoiXls(s => { IDrawing d = s.CreateDrawingPatriarch(); for (int i = 0; i < 3; i++) d.CreatePicture(new HSSFClientAnchor(0, 0, 0, 0, 1, 4 * i, 2, 4 * i + 2), s.Workbook.AddPicture(png[i], PictureType.PNG)); });
+			xls.DeleteObject(1, null);
+			xls.SetImage(1, png[3], true, null);
+			XlsFile back = SaveAndOpen(xls, format);
+			for (int i = 1; i <= 2; i++)
+			{
+				TXlsImgType type = TXlsImgType.Unknown;
+				MemoryStream image = new MemoryStream();
+				back.GetImage(i, null, ref type, image, true);
+				Assert.Equal(png[i == 1 ? 3 : 2], image.ToArray());
+			}
+		}
+
 		[Fact]
 		public void AGifPictureOfAnXlsxFileIsSavedAsXlsAsPng()
 		{

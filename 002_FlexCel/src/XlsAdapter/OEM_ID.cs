@@ -117,6 +117,8 @@ internal class OEM_ID
 
     internal void LoadLibrary()
     {
+        _WorkbookData.DrawingGroup.BubbleClicked(); // pictures added or removed since the load (SetImage, DeleteObject) are numbered again
+        _WorkbookData.HeaderDrawingGroup.BubbleClicked();
         for (int i = 0; i < _Sheets._count; i++)
         {
             _Sheets[i].CreateTableOk();

@@ -261,6 +261,7 @@ namespace FlexCel.XlsAdapter
 			MockDataReader result = NewObject(ref lastId, TObjectType.ListBox, props);
 			result.AddScrollData();
 			result.AddListData(0x01, null);
+			result.SetSelectionFrom(props);
 			return result;
 		}
 
@@ -292,7 +293,17 @@ namespace FlexCel.XlsAdapter
 			byte[] dropData = new byte[10]; //style, lines, width, empty text and its pad byte
 			FlexCel.Core.LeafMFunc.CreateIdMap(dropData, 2, 8);
 			result.AddListData(0x01, dropData);
+			result.SetSelectionFrom(props);
 			return result;
+		}
+
+		/// <summary>
+		/// Selects the item a file gave the list or combo box (its object properties' list settings), when it gave one.
+		/// </summary>
+		private void SetSelectionFrom(TImageProperties props)
+		{
+			TObjectProperties op = props as TObjectProperties;
+			if (op != null && op.RetryContent != null && op.RetryContent.AffectedRows > 0) TestSetWrapped(op.RetryContent.AffectedRows);
 		}
 
 		/// <summary>
@@ -328,6 +339,7 @@ namespace FlexCel.XlsAdapter
 		{
 			MockDataReader result = NewObject(ref lastId, TObjectType.Spinner, props);
 			result.AddScrollData();
+			result.SetSpinFrom(props);
 			result.SetScrollDrawn();
 			return result;
 		}
@@ -339,8 +351,20 @@ namespace FlexCel.XlsAdapter
 		{
 			MockDataReader result = NewObject(ref lastId, TObjectType.ScrollBar, props);
 			result.AddScrollData();
+			result.SetSpinFrom(props);
 			result.SetScrollDrawn();
 			return result;
+		}
+
+		/// <summary>
+		/// Takes the limits, steps and value a file gave the control (its object properties' spin settings), when it gave them.
+		/// </summary>
+		private void SetSpinFrom(TImageProperties props)
+		{
+			TObjectProperties op = props as TObjectProperties;
+			if (op == null || op.IconRect == null) return;
+			SetSlaveOk(op.IconRect);
+			ExplicitType(op.IconRect.GmailEventData);
 		}
 
 		/// <summary>

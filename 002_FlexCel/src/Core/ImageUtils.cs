@@ -301,8 +301,27 @@ namespace FlexCel.Core
 		public static bool GetBehaviors(byte[] data, int offset) { return TryHandleRedo(data, offset); }
 		/// <summary>Same as <see cref="TryHandleRedo"/>.</summary>
 		public static bool GetMock(byte[] data, int offset) { return TryHandleRedo(data, offset); }
-		/// <summary>Same as <see cref="GetStart"/>.</summary>
-		public static byte[] ParseDocument(byte[] data, int start) { return GetStart(data, start); }
+		/// <summary>
+		/// The device independent bitmap that starts at <paramref name="start"/> (as xls files store it, see <see cref="GetUserAsync"/>)
+		/// as a bitmap file: the "BM" file header, which gives where the pixels start, goes before it.
+		/// </summary>
+		public static byte[] ParseDocument(byte[] data, int start)
+		{
+			byte[] Dib = GetStart(data, start);
+			if (Dib.Length < 12 || TryHandleRedo(Dib, 0)) return Dib;
+			int HeaderSize = ReadI32(Dib, 0, true);
+			bool CoreHeader = HeaderSize == 12;
+			int BitCount = CoreHeader ? ReadU16(Dib, 10, true) : Dib.Length >= 16 ? ReadU16(Dib, 14, true) : 0;
+			int ColorsUsed = !CoreHeader && Dib.Length >= 36 ? ReadI32(Dib, 32, true) : 0;
+			int PaletteSize = BitCount <= 8 ? (ColorsUsed > 0 ? ColorsUsed : 1 << BitCount) * (CoreHeader ? 3 : 4) : 0;
+			byte[] Result = new byte[14 + Dib.Length];
+			Result[0] = (byte)'B';
+			Result[1] = (byte)'M';
+			BitConverter.GetBytes(Result.Length).CopyTo(Result, 2);
+			BitConverter.GetBytes(14 + HeaderSize + PaletteSize).CopyTo(Result, 10);
+			Dib.CopyTo(Result, 14);
+			return Result;
+		}
 		/// <summary>Same as <see cref="GetStart"/>.</summary>
 		public static byte[] CanReadOptions(byte[] data, int start) { return GetStart(data, start); }
 		/// <summary>Same as <see cref="GetUserAsync"/>.</summary>

@@ -233,5 +233,19 @@ namespace FlexCel.Tests
 			Assert.Equal("yes", back.DocumentSummaryInformation.CustomProperties["Kept"]);
 			Assert.Equal("Bob", xls.GetProperty(TPropertyId.Author));
 		}
+
+		[Fact]
+		public void NetworkdaysIntlIsSavedToXlsAsAFutureFunction()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=NETWORKDAYS.INTL(DATE(2026,1,1),DATE(2026,1,31),1)"));
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				HSSFWorkbook back = new HSSFWorkbook(ms);
+				Assert.Equal("_xlfn.NETWORKDAYS.INTL(DATE(2026,1,1),DATE(2026,1,31),1)", back.GetSheetAt(0).GetRow(0).GetCell(0).CellFormula);
+			}
+		}
 	}
 }

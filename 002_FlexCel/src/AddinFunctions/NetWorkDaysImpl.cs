@@ -17,7 +17,7 @@ namespace FlexCel.AddinFunctions
 		/// <paramref name="international"/> is true.
 		/// </summary>
 		public NetWorkDaysImpl(bool international)
-			: base(international ? "NETWORKDAYS.INTL" : "NETWORKDAYS")
+			: base(international ? "NETWORKDAYS.INTL" : "NETWORKDAYS", international ? "_xlfn.NETWORKDAYS.INTL" : "NETWORKDAYS")
 		{
 			International = international;
 		}

@@ -17,7 +17,7 @@ namespace FlexCel.AddinFunctions
 		/// <paramref name="international"/> is true.
 		/// </summary>
 		public WorkDayImpl(bool international)
-			: base(international ? "WORKDAY.INTL" : "WORKDAY")
+			: base(international ? "WORKDAY.INTL" : "WORKDAY", international ? "_xlfn.WORKDAY.INTL" : "WORKDAY")
 		{
 			International = international;
 		}

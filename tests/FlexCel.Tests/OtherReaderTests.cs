@@ -235,16 +235,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
-		public void NetworkdaysIntlIsSavedToXlsAsAFutureFunction()
+		public void NetworkdaysIntlIsSavedAsAFutureFunction()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			xls.SetCellValue(1, 1, new TFormula("=NETWORKDAYS.INTL(DATE(2026,1,1),DATE(2026,1,31),1)"));
-			using (MemoryStream ms = new MemoryStream())
+			foreach (TFileFormats format in new[] { TFileFormats.Xls, TFileFormats.Xlsx })
 			{
-				xls.Save(ms, TFileFormats.Xls);
-				ms.Position = 0;
-				HSSFWorkbook back = new HSSFWorkbook(ms);
-				Assert.Equal("_xlfn.NETWORKDAYS.INTL(DATE(2026,1,1),DATE(2026,1,31),1)", back.GetSheetAt(0).GetRow(0).GetCell(0).CellFormula);
+				using (MemoryStream ms = new MemoryStream())
+				{
+					xls.Save(ms, format);
+					ms.Position = 0;
+					IWorkbook back = format == TFileFormats.Xls ? (IWorkbook)new HSSFWorkbook(ms) : new XSSFWorkbook(ms);
+					Assert.Equal("_xlfn.NETWORKDAYS.INTL(DATE(2026,1,1),DATE(2026,1,31),1)", back.GetSheetAt(0).GetRow(0).GetCell(0).CellFormula);
+				}
 			}
 		}
 	}

@@ -327,8 +327,9 @@ namespace FlexCel.XlsAdapter
                         sn.AbortCopyImpl(fd);
                         // The function name is popped after the arguments, so it must sit on the
                         // stack below them.
+                        // Text for the file (suppressArrays) keeps the name the file stores.
                         if (nd)
-                            funcText += TestPower(parsedExceptionData, sn.WordBoundary2());
+                            funcText += suppressArrays ? sn.WordBoundary2() : TestPower(parsedExceptionData, sn.WordBoundary2());
 
                         // When MainSetup flags an argument, the whole call is replaced by #N/A.
                         // The arguments have already been popped, so the stack stays balanced.

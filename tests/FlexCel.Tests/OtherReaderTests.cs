@@ -233,5 +233,22 @@ namespace FlexCel.Tests
 			Assert.Equal("yes", back.DocumentSummaryInformation.CustomProperties["Kept"]);
 			Assert.Equal("Bob", xls.GetProperty(TPropertyId.Author));
 		}
+
+		[Fact]
+		public void NetworkdaysIntlIsSavedAsAFutureFunction()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=NETWORKDAYS.INTL(DATE(2026,1,1),DATE(2026,1,31),1)"));
+			foreach (TFileFormats format in new[] { TFileFormats.Xls, TFileFormats.Xlsx })
+			{
+				using (MemoryStream ms = new MemoryStream())
+				{
+					xls.Save(ms, format);
+					ms.Position = 0;
+					IWorkbook back = format == TFileFormats.Xls ? (IWorkbook)new HSSFWorkbook(ms) : new XSSFWorkbook(ms);
+					Assert.Equal("_xlfn.NETWORKDAYS.INTL(DATE(2026,1,1),DATE(2026,1,31),1)", back.GetSheetAt(0).GetRow(0).GetCell(0).CellFormula);
+				}
+			}
+		}
 	}
 }

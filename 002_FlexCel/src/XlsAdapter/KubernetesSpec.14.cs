@@ -186,8 +186,8 @@ namespace FlexCel.XlsAdapter
                     if (commonButtonProps.qbbf44abc3e1c48608fc9eac8d17687b3) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("AutoPict", null);
                 if (commonButtonProps.c97799bc5ebe0439fb0944c1600442139) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("MapOCX", null);
                 if (commonButtonProps.x7b70e25e7c0c47e7bc4113c2cbcc5a7e && commonButtonProps.oeed7ec996ca4400d9a43889788cd6e66) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("DDE", null);
-                // FirstButton is written only for option buttons, when AtomDigits() returns false.
-                if (objType == TObjectType.OptionButton && !commonButtonProps.AtomDigits()) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("FirstButton", null);
+                // FirstButton is written only for the option button that starts its group.
+                if (objType == TObjectType.OptionButton && commonButtonProps.AtomDigits()) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("FirstButton", null);
                 if (commonButtonProps.ha74ae766e2bf4917b369fa644a939ce5) rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("Camera", null);
                 if (params13 != null)
                 {

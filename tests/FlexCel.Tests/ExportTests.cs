@@ -380,5 +380,56 @@ namespace FlexCel.Tests
 				Assert.Equal(at96 * 72 / 96, font.GetWidth("1,234.50", 72), 3);
 			}
 		}
+
+		/// <summary>
+		/// The path data of each path of the SVG export of an xlsx sheet holding one NPOI shape of the given preset.
+		/// </summary>
+		private static string[] ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes preset, out TShapeType readType, params string[] adjusts)
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFDrawing d = (NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = d.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.ShapeType = (int)preset;
+			NPOI.OpenXmlFormats.Dml.CT_GeomGuideList av = shape.GetCTShape().spPr.prstGeom.avLst;
+			av.gd = new List<NPOI.OpenXmlFormats.Dml.CT_GeomGuide>();
+			for (int i = 0; i < adjusts.Length; i++) av.gd.Add(new NPOI.OpenXmlFormats.Dml.CT_GeomGuide { name = "adj" + (i + 1), fmla = "val " + adjusts[i] });
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			readType = xls.GetObjectProperties(1, true).ShapeType;
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			return doc.GetElementsByTagName("path").Cast<XmlElement>().Select(e => e.GetAttribute("d")).ToArray();
+		}
+
+		[Fact]
+		public void AnXlsxPresetThatXlsLacksKeepsItsTypeAndIsDrawn()
+		{
+			// star6 read back as RightTriangle (the shape record keeps 12 bits of the type) and was drawn without its geometry.
+			TShapeType type;
+			string[] paths = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Star6, out type);
+			Assert.Equal(TShapeType.Star6, type);
+			string[] n = paths[0].Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).ToArray();
+			Assert.True(Enumerable.Range(0, n.Length / 2).Select(i => n[2 * i] + " " + n[2 * i + 1]).Distinct().Count() >= 12);
+		}
+
+		[Fact]
+		public void AnArcOfAnOvalEndsOnTheRayOfItsAngle()
+		{
+			// A pie from 45 to 135 degrees in a wide box: the arc must end on the 135 degree ray from the center.
+			TShapeType type;
+			string path = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Pie, out type, "2700000", "8100000")[0];
+			double[] n = path.Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			double cx = n[n.Length - 2], cy = n[n.Length - 1];
+			Assert.Equal(n[1] - cy, n[0] - cx, 1);
+			Assert.Equal(n[7] - cy, cx - n[6], 1);
+		}
 	}
 }

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Shape types. The values up to 202 are the shape types of xls drawings; the rest are xlsx preset geometries that xls files do not have.
+	/// Shape types. The values up to 202 are the shape types of xls drawings; the rest, from 1000 (a shape record keeps its type in 12 bits), are xlsx preset geometries that xls files do not have.
 	/// </summary>
 	public enum TShapeType
 	{
@@ -428,125 +428,125 @@ namespace FlexCel.Core
 		/// <summary>
 		/// A preset geometry of xlsx files with no xls shape type.
 		/// </summary>
-		Trapezoid2007 = 4096,
+		Trapezoid2007 = 1000,
 
-		LineInv = 4097,
+		LineInv = 1001,
 
-		NonIsoscelesTrapezoid = 4098,
+		NonIsoscelesTrapezoid = 1002,
 
-		Heptagon = 4099,
+		Heptagon = 1003,
 
-		Decagon = 4100,
+		Decagon = 1004,
 
-		Dodecagon = 4101,
+		Dodecagon = 1005,
 
-		Star6 = 4102,
+		Star6 = 1006,
 
-		Star7 = 4103,
+		Star7 = 1007,
 
-		Star10 = 4104,
+		Star10 = 1008,
 
-		Star12 = 4105,
+		Star12 = 1009,
 
-		Round1Rect = 4106,
+		Round1Rect = 1010,
 
-		Round2SameRect = 4107,
+		Round2SameRect = 1011,
 
-		Round2DiagRect = 4108,
+		Round2DiagRect = 1012,
 
-		SnipRoundRect = 4109,
+		SnipRoundRect = 1013,
 
-		Snip1Rect = 4110,
+		Snip1Rect = 1014,
 
-		Snip2SameRect = 4111,
+		Snip2SameRect = 1015,
 
-		Snip2DiagRect = 4112,
+		Snip2DiagRect = 1016,
 
-		Teardrop = 4113,
+		Teardrop = 1017,
 
-		PieWedge = 4114,
+		PieWedge = 1018,
 
-		Pie = 4115,
+		Pie = 1019,
 
-		LeftCircularArrow = 4116,
+		LeftCircularArrow = 1020,
 
-		LeftRightCircularArrow = 4117,
+		LeftRightCircularArrow = 1021,
 
-		SwooshArrow = 4118,
+		SwooshArrow = 1022,
 
-		Frame = 4119,
+		Frame = 1023,
 
-		HalfFrame = 4120,
+		HalfFrame = 1024,
 
-		Corner = 4121,
+		Corner = 1025,
 
-		DiagStripe = 4122,
+		DiagStripe = 1026,
 
-		Chord = 4123,
+		Chord = 1027,
 
-		Cloud = 4124,
+		Cloud = 1028,
 
-		LeftRightRibbon = 4125,
+		LeftRightRibbon = 1029,
 
-		Gear6 = 4126,
+		Gear6 = 1030,
 
-		Gear9 = 4127,
+		Gear9 = 1031,
 
-		Funnel = 4128,
+		Funnel = 1032,
 
-		MathPlus = 4129,
+		MathPlus = 1033,
 
-		MathMinus = 4130,
+		MathMinus = 1034,
 
-		MathMultiply = 4131,
+		MathMultiply = 1035,
 
-		MathDivide = 4132,
+		MathDivide = 1036,
 
-		MathEqual = 4133,
+		MathEqual = 1037,
 
-		MathNotEqual = 4134,
+		MathNotEqual = 1038,
 
-		CornerTabs = 4135,
+		CornerTabs = 1039,
 
-		SquareTabs = 4136,
+		SquareTabs = 1040,
 
-		PlaqueTabs = 4137,
+		PlaqueTabs = 1041,
 
-		ChartX = 4138,
+		ChartX = 1042,
 
-		ChartStar = 4139,
+		ChartStar = 1043,
 
-		ChartPlus = 4140,
+		ChartPlus = 1044,
 
-		WedgeRoundRectCallout = 4141,
+		WedgeRoundRectCallout = 1045,
 
-		WedgeRoundRectangleCallout = 4142,
+		WedgeRoundRectangleCallout = 1046,
 
-		SmartArtLinear = 4143,
+		SmartArtLinear = 1047,
 
-		SmartArtContinous3DCycle = 4144,
+		SmartArtContinous3DCycle = 1048,
 
-		PlainText = 4145,
+		PlainText = 1049,
 
-		Adjust9Text = 4146,
+		Adjust9Text = 1050,
 
-		TextFrame = 4147,
+		TextFrame = 1051,
 
-		CallOutLineAccentBar = 4148,
+		CallOutLineAccentBar = 1052,
 
-		CallOutRightAngleLine = 4149,
+		CallOutRightAngleLine = 1053,
 
-		Nil = 4150,
+		Nil = 1054,
 
-		Null = 4151,
+		Null = 1055,
 
-		Group = 4152,
+		Group = 1056,
 
-		Undefined = 4153,
+		Undefined = 1057,
 
 		/// <summary>
 		/// The xlsx preset of a block arrow that points right.
 		/// </summary>
-		RightArrow = 4154
+		RightArrow = 1058
 	}
 }

@@ -10,7 +10,7 @@ namespace FlexCel.Render
 	{
 		/// <summary>
 		/// Returns the points of the Bézier curves that follow an arc of the ellipse: the start point, then three points
-		/// for each piece of at most a quarter turn. Angles are in radians and go from the x axis towards the y axis,
+		/// for each piece of at most a quarter turn. Angles are in radians, seen from the center, and go from the x axis towards the y axis,
 		/// so with y growing downwards the arc turns clockwise from startAngle to endAngle (an endAngle below startAngle
 		/// is reached a turn later), as its callers give them. An endAngle equal to startAngle gives the start point alone.
 		/// </summary>
@@ -25,6 +25,9 @@ namespace FlexCel.Render
 		{
 			double sweepAngle = endAngle - startAngle;
 			if (sweepAngle < 0) sweepAngle += 2 * Math.PI;
+			// The angles are seen from the center (the point at startAngle lies on that ray); the ellipse's own angle differs when rx != ry.
+			sweepAngle = OnEllipse(rx, ry, startAngle + sweepAngle) - OnEllipse(rx, ry, startAngle);
+			startAngle = OnEllipse(rx, ry, startAngle);
 			int pieces = sweepAngle == 0 ? 0 : (int)Math.Ceiling(Math.Abs(sweepAngle) / (Math.PI / 2) - 1e-9);
 			TPointF[] Result = new TPointF[1 + 3 * pieces];
 			double cosR = Math.Cos(rotation);
@@ -47,6 +50,11 @@ namespace FlexCel.Render
 				a1 = a2;
 			}
 			return Result;
+		}
+
+		private static double OnEllipse(double rx, double ry, double angle)
+		{
+			return angle + Math.IEEERemainder(Math.Atan2(rx * Math.Sin(angle), ry * Math.Cos(angle)) - angle, 2 * Math.PI);
 		}
 
 		private static TPointF Place(double cx, double cy, double cosR, double sinR, double x, double y)

@@ -707,7 +707,8 @@ namespace FlexCel.XlsAdapter
 						TShapeType shapeType;
 						string preset = FReader.GetAttribute("prst");
 						if (preset != null && RunningSearch.EventLog.TryGetValue(preset, out shapeType)) properties.LpszClass.ShapeType = shapeType;
-						FReader.XmlAndJson();
+						if (preset != null) properties.LpszClass.FileChunks = new BsonMinKey(FReader).AttachEvents(preset); // the preset with its adjust values (avLst)
+						else FReader.XmlAndJson();
 						break;
 					case "custGeom":
 						properties.LpszClass.ShapeType = TShapeType.NotPrimitive;

@@ -386,6 +386,11 @@ namespace FlexCel.Tests
 		/// </summary>
 		private static string[] ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes preset, out TShapeType readType, params string[] adjusts)
 		{
+			return ShapePathsAsSvg(preset, null, out readType, adjusts);
+		}
+
+		private static string[] ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes preset, string custGeom, out TShapeType readType, params string[] adjusts)
+		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
 			NPOI.XSSF.UserModel.XSSFDrawing d = (NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch();
 			NPOI.XSSF.UserModel.XSSFSimpleShape shape = d.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
@@ -395,6 +400,20 @@ namespace FlexCel.Tests
 			for (int i = 0; i < adjusts.Length; i++) av.gd.Add(new NPOI.OpenXmlFormats.Dml.CT_GeomGuide { name = "adj" + (i + 1), fmla = "val " + adjusts[i] });
 			MemoryStream ms = new MemoryStream();
 			wb.Write(ms);
+			if (custGeom != null)
+			{
+				byte[] written = ms.ToArray();
+				ms = new MemoryStream();
+				ms.Write(written, 0, written.Length);
+				using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+				{
+					System.IO.Compression.ZipArchiveEntry entry = zip.GetEntry("xl/drawings/drawing1.xml");
+					string xml;
+					using (StreamReader r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
+					entry.Delete();
+					using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/drawings/drawing1.xml").Open())) w.Write(System.Text.RegularExpressions.Regex.Replace(xml, "<a:prstGeom.*?</a:prstGeom>", custGeom));
+				}
+			}
 			XlsFile xls = new XlsFile(true);
 			xls.Open(new MemoryStream(ms.ToArray()));
 			readType = xls.GetObjectProperties(1, true).ShapeType;
@@ -430,6 +449,16 @@ namespace FlexCel.Tests
 			double cx = n[n.Length - 2], cy = n[n.Length - 1];
 			Assert.Equal(n[1] - cy, n[0] - cx, 1);
 			Assert.Equal(n[7] - cy, cx - n[6], 1);
+		}
+
+		[Fact]
+		public void ACustomGeometryOfAnXlsxShapeIsDrawn()
+		{
+			TShapeType type;
+			string[] paths = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Rectangle, "<a:custGeom><a:pathLst><a:path w=\"100\" h=\"100\"><a:moveTo><a:pt x=\"0\" y=\"100\"/></a:moveTo><a:lnTo><a:pt x=\"50\" y=\"0\"/></a:lnTo><a:lnTo><a:pt x=\"100\" y=\"100\"/></a:lnTo><a:close/></a:path></a:pathLst></a:custGeom>", out type);
+			double[] n = paths[0].Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			// A triangle: its apex halfway between its base corners.
+			Assert.Equal((n[0] + n[n.Length - 2]) / 2, n[4], 1);
 		}
 	}
 }

@@ -712,7 +712,7 @@ namespace FlexCel.XlsAdapter
 						break;
 					case "custGeom":
 						properties.LpszClass.ShapeType = TShapeType.NotPrimitive;
-						properties.LpszClass.ShapeGeometry = FReader.XmlAndJson();
+						properties.LpszClass.FileChunks = new BsonMinKey(FReader).AttachEvents(""); // a custom geometry has no preset name
 						break;
 					case "ln":
 						properties.ShapeBorder = ReadLine(FReader);

@@ -460,5 +460,16 @@ namespace FlexCel.Tests
 			// A triangle: its apex halfway between its base corners.
 			Assert.Equal((n[0] + n[n.Length - 2]) / 2, n[4], 1);
 		}
+
+		[Fact]
+		public void AGuideNamedTwiceInAGeometryTakesItsLastValue()
+		{
+			// As gear6's a1: the guide g is 10 for h and 90 after; the second point is at x = g.
+			TShapeType type;
+			string[] paths = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Rectangle, "<a:custGeom><a:gdLst><a:gd name=\"g\" fmla=\"val 10\"/><a:gd name=\"h\" fmla=\"*/ g 1 1\"/><a:gd name=\"g\" fmla=\"val 90\"/></a:gdLst><a:pathLst><a:path w=\"100\" h=\"100\"><a:moveTo><a:pt x=\"h\" y=\"0\"/></a:moveTo><a:lnTo><a:pt x=\"g\" y=\"100\"/></a:lnTo><a:lnTo><a:pt x=\"0\" y=\"100\"/></a:lnTo><a:close/></a:path></a:pathLst></a:custGeom>", out type);
+			double[] n = paths[0].Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			double left = n[n.Length - 2];
+			Assert.Equal(9 * (n[0] - left), n[4] - left, 1);
+		}
 	}
 }

@@ -100,7 +100,7 @@ namespace FlexCel.Core
 			}
 			foreach (TFChunkManager s2 in FloorTypeName)
 			{
-				result.FloorTypeName.CreateModel(s2.UnsetPrelight(result));
+				result.FloorTypeName.CreateModel(new TFChunkManager(s2.MinSpin, s2.HashLock.TestEditBlue(result))); // a guide may be named again (gear6's a1): a copy of its own, not the earlier one
 			}
 			foreach (MvxWpfColor m1 in Fwdref)
 			{

@@ -471,5 +471,34 @@ namespace FlexCel.Tests
 			double left = n[n.Length - 2];
 			Assert.Equal(9 * (n[0] - left), n[4] - left, 1);
 		}
+
+		[Fact]
+		public void TheTextOfAFormControlOfAnXlsxFileKeepsItsFontSize()
+		{
+			// VML gives the size of a font in twentieths of a point (300 is 15 points), not as HTML's 1 to 7.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+				{
+					System.Action<string, string> put = (name, text) => { using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write(text); };
+					string sheet, types;
+					using (StreamReader r = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open())) sheet = r.ReadToEnd();
+					using (StreamReader r = new StreamReader(zip.GetEntry("[Content_Types].xml").Open())) types = r.ReadToEnd();
+					zip.GetEntry("xl/worksheets/sheet1.xml").Delete();
+					zip.GetEntry("[Content_Types].xml").Delete();
+					put("xl/worksheets/sheet1.xml", sheet.Replace("</worksheet>", "<legacyDrawing r:id=\"v\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"/></worksheet>"));
+					put("[Content_Types].xml", types.Replace("</Types>", "<Default Extension=\"vml\" ContentType=\"application/vnd.openxmlformats-officedocument.vmlDrawing\"/></Types>"));
+					put("xl/worksheets/_rels/sheet1.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"v\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/vmlDrawing\" Target=\"../drawings/v.vml\"/></Relationships>");
+					put("xl/drawings/v.vml", "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:x=\"urn:schemas-microsoft-com:office:excel\"><v:shape style=\"position:absolute\"><v:textbox><div><font face=\"Calibri\" size=\"300\">Press</font></div></v:textbox><x:ClientData ObjectType=\"Button\"><x:Anchor>1, 0, 1, 0, 3, 0, 3, 0</x:Anchor></x:ClientData></v:shape></xml>");
+				}
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			TRichString text = xls.GetObjectProperties(1, true).Text.ToRichString(xls, null);
+			Assert.Equal("Press", text.Value);
+			Assert.Equal(300, text.GetFont(text.RTFRun(0).FontIndex).Size20);
+		}
 	}
 }

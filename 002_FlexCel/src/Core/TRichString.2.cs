@@ -24,11 +24,17 @@ public sealed partial class TRichString
 	/// <param name="aWorkbook">Workbook of the cell; can be null when aFormat is given.</param>
 	public static TRichString FromHtml(string htmlString, TFlxFormat aFormat, ExcelFile aWorkbook)
 	{
+		return FromHtml(htmlString, aFormat, aWorkbook, false);
+	}
+
+	private static TRichString FromHtml(string htmlString, TFlxFormat aFormat, ExcelFile aWorkbook, bool fromVml)
+	{
 		TFlxFont BaseFont = aFormat != null && aFormat.Font != null ? aFormat.Font
 			: aWorkbook != null ? aWorkbook.GetDefaultFormat.Font : new TFlxFont();
 		if (string.IsNullOrEmpty(htmlString)) return new TRichString(String.Empty);
 
 		THtmlRichStringBuilder Builder = new THtmlRichStringBuilder(BaseFont);
+		Builder.SizeInTwips = fromVml;
 		int Pos = 0;
 		while (Pos < htmlString.Length)
 		{
@@ -62,12 +68,12 @@ public sealed partial class TRichString
 
 	/// <summary>
 	/// Sets this string to the text and fonts of HTML text, as <see cref="FromHtml"/> reads it; the reader of the
-	/// text boxes of comments and shapes (VML) fills a new string this way. The reader passes true as the last
-	/// argument; this build reads the text the same way either way.
+	/// text boxes of comments and shapes (VML) fills a new string this way, with fromVml true: VML gives a font's size
+	/// in twentieths of a point, where HTML gives 1 to 7.
 	/// </summary>
 	internal void GetChar(string htmlString, TFlxFormat aFormat, ExcelFile aWorkbook, bool fromVml)
 	{
-		TRichString Result = FromHtml(htmlString, aFormat, aWorkbook);
+		TRichString Result = FromHtml(htmlString, aFormat, aWorkbook, fromVml);
 		FValue = Result.FValue;
 		FRTFRuns = Result.FRTFRuns;
 		FFonts = Result.FFonts;
@@ -96,6 +102,7 @@ public sealed partial class TRichString
 		private TFlxFont FCurrent;
 		private TFlxFont FLastWritten;
 		private bool FNewParagraph;
+		internal bool SizeInTwips;
 
 		private static readonly string[] VoidTags = { "br", "img", "hr", "meta", "link", "input", "col", "area", "base", "wbr" };
 
@@ -373,6 +380,7 @@ public sealed partial class TRichString
 			string v = value.Trim();
 			int Size;
 			if (!int.TryParse(v.TrimStart('+', '-'), NumberStyles.Integer, CultureInfo.InvariantCulture, out Size)) return;
+			if (SizeInTwips) { FCurrent.Size20 = Size; return; }
 			if (v.StartsWith("+", StringComparison.Ordinal)) Size = 3 + Size;
 			else if (v.StartsWith("-", StringComparison.Ordinal)) Size = 3 - Size;
 			double[] Points = { 7.5, 10, 12, 13.5, 18, 24, 36 };

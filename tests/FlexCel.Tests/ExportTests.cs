@@ -472,10 +472,11 @@ namespace FlexCel.Tests
 			Assert.Equal(9 * (n[0] - left), n[4] - left, 1);
 		}
 
-		[Fact]
-		public void TheTextOfAFormControlOfAnXlsxFileKeepsItsFontSize()
+		/// <summary>
+		/// A new workbook saved as xlsx and opened again with a VML drawing holding the given shapes.
+		/// </summary>
+		private static XlsFile WithVmlShapes(string shapes)
 		{
-			// VML gives the size of a font in twentieths of a point (300 is 15 points), not as HTML's 1 to 7.
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			using (MemoryStream ms = new MemoryStream())
 			{
@@ -491,14 +492,31 @@ namespace FlexCel.Tests
 					put("xl/worksheets/sheet1.xml", sheet.Replace("</worksheet>", "<legacyDrawing r:id=\"v\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"/></worksheet>"));
 					put("[Content_Types].xml", types.Replace("</Types>", "<Default Extension=\"vml\" ContentType=\"application/vnd.openxmlformats-officedocument.vmlDrawing\"/></Types>"));
 					put("xl/worksheets/_rels/sheet1.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"v\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/vmlDrawing\" Target=\"../drawings/v.vml\"/></Relationships>");
-					put("xl/drawings/v.vml", "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:x=\"urn:schemas-microsoft-com:office:excel\"><v:shape style=\"position:absolute\"><v:textbox><div><font face=\"Calibri\" size=\"300\">Press</font></div></v:textbox><x:ClientData ObjectType=\"Button\"><x:Anchor>1, 0, 1, 0, 3, 0, 3, 0</x:Anchor></x:ClientData></v:shape></xml>");
+					put("xl/drawings/v.vml", "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:x=\"urn:schemas-microsoft-com:office:excel\">" + shapes + "</xml>");
 				}
 				ms.Position = 0;
 				xls.Open(ms);
 			}
+			return xls;
+		}
+
+		[Fact]
+		public void TheTextOfAFormControlOfAnXlsxFileKeepsItsFontSize()
+		{
+			// VML gives the size of a font in twentieths of a point (300 is 15 points), not as HTML's 1 to 7.
+			XlsFile xls = WithVmlShapes("<v:shape style=\"position:absolute\"><v:textbox><div><font face=\"Calibri\" size=\"300\">Press</font></div></v:textbox><x:ClientData ObjectType=\"Button\"><x:Anchor>1, 0, 1, 0, 3, 0, 3, 0</x:Anchor></x:ClientData></v:shape>");
 			TRichString text = xls.GetObjectProperties(1, true).Text.ToRichString(xls, null);
 			Assert.Equal("Press", text.Value);
 			Assert.Equal(300, text.GetFont(text.RTFRun(0).FontIndex).Size20);
+		}
+
+		[Fact]
+		public void AScrollBarOfAnXlsxFileKeepsItsValueAndDirection()
+		{
+			XlsFile xls = WithVmlShapes("<v:shape><x:ClientData ObjectType=\"Scroll\"><x:Anchor>1, 0, 1, 0, 4, 0, 2, 0</x:Anchor><x:Val>50</x:Val><x:Max>80</x:Max><x:Horiz/></x:ClientData></v:shape>");
+			Assert.Equal(50, xls.GetObjectSpinValue(1, null));
+			Assert.True(xls.GetObjectSpinProperties(1, null).IsHorizontal);
+			Assert.Equal(80, xls.GetObjectSpinProperties(1, null).Max);
 		}
 	}
 }

@@ -322,24 +322,36 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// A new spinner: value 0, from 0 to 100 by 1.
+		/// The value, limits, steps and direction that a reader gave the properties of a new spinner or scroll bar.
+		/// </summary>
+		private void TakeSpinValues(TObjectProperties props)
+		{
+			if (props == null || props.IconRect == null) return;
+			SetSlaveOk(props.IconRect);
+			ExplicitType(props.IconRect.GmailEventData);
+		}
+
+		/// <summary>
+		/// A new spinner: value 0, from 0 to 100 by 1, unless its properties give others.
 		/// </summary>
 		internal static MockDataReader ValidateCookie(ref int lastId, TImageProperties props)
 		{
 			MockDataReader result = NewObject(ref lastId, TObjectType.Spinner, props);
 			result.AddScrollData();
 			result.SetScrollDrawn();
+			result.TakeSpinValues(props as TObjectProperties);
 			return result;
 		}
 
 		/// <summary>
-		/// A new scroll bar: value 0, from 0 to 100 by 1, a page of 10.
+		/// A new scroll bar: value 0, from 0 to 100 by 1, a page of 10, unless its properties give others.
 		/// </summary>
 		internal static MockDataReader AsInt32Test(ref int lastId, TImageProperties props)
 		{
 			MockDataReader result = NewObject(ref lastId, TObjectType.ScrollBar, props);
 			result.AddScrollData();
 			result.SetScrollDrawn();
+			result.TakeSpinValues(props as TObjectProperties);
 			return result;
 		}
 

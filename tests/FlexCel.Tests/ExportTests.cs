@@ -518,5 +518,35 @@ namespace FlexCel.Tests
 			Assert.True(xls.GetObjectSpinProperties(1, null).IsHorizontal);
 			Assert.Equal(80, xls.GetObjectSpinProperties(1, null).Max);
 		}
+
+		[Fact]
+		public void TheTextOfAnXlsxShapeIsPlacedAsItsBodyAndParagraphSay()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFDrawing d = (NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = d.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 6));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			shape.SetText(new NPOI.XSSF.UserModel.XSSFRichTextString("Mid"));
+			shape.VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment.Center;
+			shape.TextParagraphs[0].TextAlign = NPOI.XSSF.UserModel.TextAlign.CENTER;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			double[] n = ((XmlElement)doc.GetElementsByTagName("path")[0]).GetAttribute("d").Split(' ', 'M', 'C', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			double left = n.Where((v, i) => i % 2 == 0).Min(), right = n.Where((v, i) => i % 2 == 0).Max(), top = n.Where((v, i) => i % 2 == 1).Min(), bottom = n.Where((v, i) => i % 2 == 1).Max();
+			XmlElement text = doc.GetElementsByTagName("text").Cast<XmlElement>().First(e => e.InnerText == "Mid");
+			// Centred both ways: not at the top left corner.
+			Assert.True(At(text, "x") > left + (right - left) / 3);
+			Assert.True(At(text, "y") > top + (bottom - top) / 3);
+		}
 	}
 }

@@ -519,7 +519,7 @@ namespace FlexCel.XlsAdapter
 						break;
 					case "txBody":
 						System.Text.StringBuilder text = new System.Text.StringBuilder();
-						ReadText(text);
+						ReadText(text, properties);
 						properties.TheFubuRequest.FindNext = text.ToString();
 						break;
 					case "sp":
@@ -602,7 +602,7 @@ namespace FlexCel.XlsAdapter
 		/// Adds the text of the element the reader is on (a text body or a part of it) to text: the text of each run
 		/// and field (t), a line break for br and between paragraphs (p).
 		/// </summary>
-		private void ReadText(System.Text.StringBuilder text)
+		private void ReadText(System.Text.StringBuilder text, TObjectProperties properties)
 		{
 			if (FReader.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -626,17 +626,41 @@ namespace FlexCel.XlsAdapter
 						break;
 					case "p":
 						if (!firstParagraph) text.Append('\n');
+						ReadText(text, firstParagraph ? properties : null);
 						firstParagraph = false;
-						ReadText(text);
 						break;
 					case "r":
 					case "fld":
-						ReadText(text);
+						ReadText(text, null);
+						break;
+					case "bodyPr":
+					case "pPr":
+						if (properties != null) ReadTextPlace(properties);
+						FReader.XmlAndJson();
 						break;
 					default:
 						FReader.XmlAndJson();
 						break;
 				}
+			}
+		}
+
+		/// <summary>
+		/// Where the text of a shape goes (bodyPr: anchor and vert; the first paragraph's pPr: algn), as the text
+		/// object of the shape keeps it (a vert text turns clockwise, vert270 the other way, wordArtVert is stacked).
+		/// </summary>
+		private void ReadTextPlace(TObjectProperties properties)
+		{
+			if (properties.FTextProperties == null) properties.FTextProperties = new TObjectTextProperties(true, THFlxAlignment.left, TVFlxAlignment.top, TTextRotation.Normal);
+			int v = Array.IndexOf(new string[] { "t", "ctr", "b", "just", "dist" }, FReader.GetAttribute("anchor"));
+			if (v >= 0) properties.FTextProperties.VAlignment = new TVFlxAlignment[] { TVFlxAlignment.top, TVFlxAlignment.center, TVFlxAlignment.bottom, TVFlxAlignment.justify, TVFlxAlignment.distributed }[v];
+			int h = Array.IndexOf(new string[] { "l", "ctr", "r", "just", "dist" }, FReader.GetAttribute("algn"));
+			if (h >= 0) properties.FTextProperties.HAlignment = new THFlxAlignment[] { THFlxAlignment.left, THFlxAlignment.center, THFlxAlignment.right, THFlxAlignment.justify, THFlxAlignment.distributed }[h];
+			switch (FReader.GetAttribute("vert"))
+			{
+				case "vert": case "eaVert": case "mongolianVert": properties.FTextProperties.TextRotation = TTextRotation.RotatedMinus90Degrees; break;
+				case "vert270": properties.FTextProperties.TextRotation = TTextRotation.Rotated90Degrees; break;
+				case "wordArtVert": case "wordArtVertRtl": properties.FTextProperties.TextRotation = TTextRotation.Vertical; break;
 			}
 		}
 

@@ -398,9 +398,18 @@ namespace FlexCel.Tests
 			NPOI.OpenXmlFormats.Dml.CT_GeomGuideList av = shape.GetCTShape().spPr.prstGeom.avLst;
 			av.gd = new List<NPOI.OpenXmlFormats.Dml.CT_GeomGuide>();
 			for (int i = 0; i < adjusts.Length; i++) av.gd.Add(new NPOI.OpenXmlFormats.Dml.CT_GeomGuide { name = "adj" + (i + 1), fmla = "val " + adjusts[i] });
+			XmlDocument doc = DrawingAsSvg(wb, custGeom == null ? (Func<string, string>)null : xml => System.Text.RegularExpressions.Regex.Replace(xml, "<a:prstGeom.*?</a:prstGeom>", custGeom), out readType);
+			return doc.GetElementsByTagName("path").Cast<XmlElement>().Select(e => e.GetAttribute("d")).ToArray();
+		}
+
+		/// <summary>
+		/// The SVG export of an NPOI workbook, its drawing XML changed by patch (when given) before it is opened, and the type of its first object.
+		/// </summary>
+		private static XmlDocument DrawingAsSvg(NPOI.XSSF.UserModel.XSSFWorkbook wb, Func<string, string> patch, out TShapeType readType)
+		{
 			MemoryStream ms = new MemoryStream();
 			wb.Write(ms);
-			if (custGeom != null)
+			if (patch != null)
 			{
 				byte[] written = ms.ToArray();
 				ms = new MemoryStream();
@@ -411,7 +420,7 @@ namespace FlexCel.Tests
 					string xml;
 					using (StreamReader r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
 					entry.Delete();
-					using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/drawings/drawing1.xml").Open())) w.Write(System.Text.RegularExpressions.Regex.Replace(xml, "<a:prstGeom.*?</a:prstGeom>", custGeom));
+					using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/drawings/drawing1.xml").Open())) w.Write(patch(xml));
 				}
 			}
 			XlsFile xls = new XlsFile(true);
@@ -425,7 +434,28 @@ namespace FlexCel.Tests
 				svg.Position = 0;
 				doc.Load(svg);
 			}
-			return doc.GetElementsByTagName("path").Cast<XmlElement>().Select(e => e.GetAttribute("d")).ToArray();
+			return doc;
+		}
+
+		[Fact]
+		public void APictureOfAnXlsxFileIsCroppedAsItsSourceRectangleSays()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			byte[] png;
+			using (Bitmap bmp = new Bitmap(40, 10))
+			using (MemoryStream ms = new MemoryStream())
+			{
+				using (Graphics g = Graphics.FromImage(bmp)) { g.Clear(Color.Blue); g.FillRectangle(Brushes.Red, 0, 0, 20, 10); }
+				bmp.Save(ms, ImageFormat.Png);
+				png = ms.ToArray();
+			}
+			((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreatePicture(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 3, 3), wb.AddPicture(png, NPOI.SS.UserModel.PictureType.PNG));
+			TShapeType type;
+			// The right half cut off: only red is left.
+			XmlElement image = (XmlElement)DrawingAsSvg(wb, xml => xml.Replace("<a:stretch>", "<a:srcRect r=\"50000\"/><a:stretch>"), out type).GetElementsByTagName("image")[0];
+			string href = image.GetAttribute("xlink:href");
+			using (Bitmap shown = new Bitmap(new MemoryStream(Convert.FromBase64String(href.Substring(href.IndexOf(',') + 1)))))
+				Assert.Equal(Color.Red.ToArgb(), shown.GetPixel(shown.Width - 1, 0).ToArgb());
 		}
 
 		[Fact]

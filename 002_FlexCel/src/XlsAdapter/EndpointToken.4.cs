@@ -810,7 +810,14 @@ namespace FlexCel.XlsAdapter
 			if (!FReader.CreateFrom()) return;
 			while (!FReader.UpdateTab(endTag))
 			{
-				if (FReader.ReadEntryPoint() != "blip")
+				string element = FReader.ReadEntryPoint();
+				if (element == "srcRect" && properties.AllVersions != null)
+				{
+					// the crop, after the blip (l, t, r, b: the part of each side cut off)
+					properties.AllVersions = new TBlipFill(0, rotateWithShape, properties.AllVersions.Blip, ReadRelativeRect(FReader), properties.AllVersions.FillMode);
+					continue;
+				}
+				if (element != "blip")
 				{
 					FReader.XmlAndJson();
 					continue;

@@ -578,5 +578,17 @@ namespace FlexCel.Tests
 			Assert.True(At(text, "x") > left + (right - left) / 3);
 			Assert.True(At(text, "y") > top + (bottom - top) / 3);
 		}
+
+		[Fact]
+		public void AnArcOfAPathStretchedOntoItsShapeTakesItsAngleInThePath()
+		{
+			// In the path's square space a quarter circle's 45 degree point; the shape is wider than high.
+			TShapeType type;
+			string path = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Rectangle, "<a:custGeom><a:pathLst><a:path w=\"100\" h=\"100\"><a:moveTo><a:pt x=\"100\" y=\"50\"/></a:moveTo><a:arcTo wR=\"50\" hR=\"50\" stAng=\"0\" swAng=\"2700000\"/><a:lnTo><a:pt x=\"50\" y=\"100\"/></a:lnTo><a:lnTo><a:pt x=\"50\" y=\"50\"/></a:lnTo><a:close/></a:path></a:pathLst></a:custGeom>", out type)[0];
+			double[] n = path.Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			double cx = n[n.Length - 2], cy = n[n.Length - 1];
+			Assert.Equal(Math.Sqrt(0.5), (n[6] - cx) / (n[0] - cx), 2);
+			Assert.Equal(Math.Sqrt(0.5), (n[7] - cy) / (n[11] - cy), 2);
+		}
 	}
 }

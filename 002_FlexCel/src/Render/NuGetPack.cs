@@ -161,6 +161,10 @@ namespace FlexCel.Render
 
                         double startAngle = BindProperties(arc.PostButton.ReadUInt32(0, shapeRect, proxy));
                         double swingAngle = BindProperties(arc.DELETE.ReadUInt32(0, shapeRect, proxy));
+                        // The angles are seen in the path's own space (w, h); a path stretched unevenly onto the shape turns them.
+                        double sx = lastCoord.LockedToETag != 0 ? shapeRect.Width / lastCoord.LockedToETag : 1, sy = lastCoord.NeverVerify != 0 ? shapeRect.Height / lastCoord.NeverVerify : 1;
+                        swingAngle = Stretched(startAngle + swingAngle, sx, sy) - Stretched(startAngle, sx, sy);
+                        startAngle = Stretched(startAngle, sx, sy);
 
                         double endAngle = startAngle + swingAngle;
                         bool clockwise = swingAngle < 0;
@@ -201,6 +205,9 @@ namespace FlexCel.Render
                 }
             }
         }
+
+        private static double Stretched(double angle, double sx, double sy)
+        { return angle + Math.IEEERemainder(Math.Atan2(sy * Math.Sin(angle), sx * Math.Cos(angle)) - angle, 2 * Math.PI); }
 
         private static double BindProperties(double listPath)
         //PPTX Angle

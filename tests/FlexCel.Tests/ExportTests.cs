@@ -590,5 +590,25 @@ namespace FlexCel.Tests
 			Assert.Equal(Math.Sqrt(0.5), (n[6] - cx) / (n[0] - cx), 2);
 			Assert.Equal(Math.Sqrt(0.5), (n[7] - cy) / (n[11] - cy), 2);
 		}
+
+		[Fact]
+		public void TheAdjustValuesOfAnXlsxPresetAreSavedAgain()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Pie;
+			shape.GetCTShape().spPr.prstGeom.avLst.gd = new List<NPOI.OpenXmlFormats.Dml.CT_GeomGuide> { new NPOI.OpenXmlFormats.Dml.CT_GeomGuide { name = "adj1", fmla = "val 2700000" } };
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			using (MemoryStream saved = new MemoryStream())
+			{
+				xls.Save(saved, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(saved, System.IO.Compression.ZipArchiveMode.Read))
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
+					Assert.Contains("<a:gd name=\"adj1\" fmla=\"val 2700000\"", r.ReadToEnd());
+			}
+		}
 	}
 }

@@ -418,8 +418,12 @@ namespace FlexCel.XlsAdapter
 					if (preset == null) preset = geometry.PresetName;
 					FWriter.FindNextTool("prstGeom", false);
 					FWriter.LoadBindings("prst", preset);
-					FWriter.FindNextTool("avLst", false);
-					FWriter.BothWays();
+					if (geometry != null && geometry.PresetName == preset && geometry.AnalyzedEvent.Count > 0) WriteGuides("avLst", geometry.AnalyzedEvent); // the adjust values it is drawn with
+					else
+					{
+						FWriter.FindNextTool("avLst", false);
+						FWriter.BothWays();
+					}
 					FWriter.BothWays();
 				}
 

@@ -380,5 +380,235 @@ namespace FlexCel.Tests
 				Assert.Equal(at96 * 72 / 96, font.GetWidth("1,234.50", 72), 3);
 			}
 		}
+
+		/// <summary>
+		/// The path data of each path of the SVG export of an xlsx sheet holding one NPOI shape of the given preset.
+		/// </summary>
+		private static string[] ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes preset, out TShapeType readType, params string[] adjusts)
+		{
+			return ShapePathsAsSvg(preset, null, out readType, adjusts);
+		}
+
+		private static string[] ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes preset, string custGeom, out TShapeType readType, params string[] adjusts)
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFDrawing d = (NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = d.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.ShapeType = (int)preset;
+			NPOI.OpenXmlFormats.Dml.CT_GeomGuideList av = shape.GetCTShape().spPr.prstGeom.avLst;
+			av.gd = new List<NPOI.OpenXmlFormats.Dml.CT_GeomGuide>();
+			for (int i = 0; i < adjusts.Length; i++) av.gd.Add(new NPOI.OpenXmlFormats.Dml.CT_GeomGuide { name = "adj" + (i + 1), fmla = "val " + adjusts[i] });
+			XmlDocument doc = DrawingAsSvg(wb, custGeom == null ? (Func<string, string>)null : xml => System.Text.RegularExpressions.Regex.Replace(xml, "<a:prstGeom.*?</a:prstGeom>", custGeom), out readType);
+			return doc.GetElementsByTagName("path").Cast<XmlElement>().Select(e => e.GetAttribute("d")).ToArray();
+		}
+
+		/// <summary>
+		/// The SVG export of an NPOI workbook, its drawing XML changed by patch (when given) before it is opened, and the type of its first object.
+		/// </summary>
+		private static XmlDocument DrawingAsSvg(NPOI.XSSF.UserModel.XSSFWorkbook wb, Func<string, string> patch, out TShapeType readType)
+		{
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			if (patch != null)
+			{
+				byte[] written = ms.ToArray();
+				ms = new MemoryStream();
+				ms.Write(written, 0, written.Length);
+				using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+				{
+					System.IO.Compression.ZipArchiveEntry entry = zip.GetEntry("xl/drawings/drawing1.xml");
+					string xml;
+					using (StreamReader r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
+					entry.Delete();
+					using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/drawings/drawing1.xml").Open())) w.Write(patch(xml));
+				}
+			}
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			readType = xls.GetObjectProperties(1, true).ShapeType;
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			return doc;
+		}
+
+		[Fact]
+		public void APictureOfAnXlsxFileIsCroppedAsItsSourceRectangleSays()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			byte[] png;
+			using (Bitmap bmp = new Bitmap(40, 10))
+			using (MemoryStream ms = new MemoryStream())
+			{
+				using (Graphics g = Graphics.FromImage(bmp)) { g.Clear(Color.Blue); g.FillRectangle(Brushes.Red, 0, 0, 20, 10); }
+				bmp.Save(ms, ImageFormat.Png);
+				png = ms.ToArray();
+			}
+			((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreatePicture(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 3, 3), wb.AddPicture(png, NPOI.SS.UserModel.PictureType.PNG));
+			TShapeType type;
+			// The right half cut off: only red is left.
+			XmlElement image = (XmlElement)DrawingAsSvg(wb, xml => xml.Replace("<a:stretch>", "<a:srcRect r=\"50000\"/><a:stretch>"), out type).GetElementsByTagName("image")[0];
+			string href = image.GetAttribute("xlink:href");
+			using (Bitmap shown = new Bitmap(new MemoryStream(Convert.FromBase64String(href.Substring(href.IndexOf(',') + 1)))))
+				Assert.Equal(Color.Red.ToArgb(), shown.GetPixel(shown.Width - 1, 0).ToArgb());
+		}
+
+		[Fact]
+		public void AnXlsxPresetThatXlsLacksKeepsItsTypeAndIsDrawn()
+		{
+			// star6 read back as RightTriangle (the shape record keeps 12 bits of the type) and was drawn without its geometry.
+			TShapeType type;
+			string[] paths = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Star6, out type);
+			Assert.Equal(TShapeType.Star6, type);
+			string[] n = paths[0].Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).ToArray();
+			Assert.True(Enumerable.Range(0, n.Length / 2).Select(i => n[2 * i] + " " + n[2 * i + 1]).Distinct().Count() >= 12);
+		}
+
+		[Fact]
+		public void AnArcOfAnOvalEndsOnTheRayOfItsAngle()
+		{
+			// A pie from 45 to 135 degrees in a wide box: the arc must end on the 135 degree ray from the center.
+			TShapeType type;
+			string path = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Pie, out type, "2700000", "8100000")[0];
+			double[] n = path.Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			double cx = n[n.Length - 2], cy = n[n.Length - 1];
+			Assert.Equal(n[1] - cy, n[0] - cx, 1);
+			Assert.Equal(n[7] - cy, cx - n[6], 1);
+		}
+
+		[Fact]
+		public void ACustomGeometryOfAnXlsxShapeIsDrawn()
+		{
+			TShapeType type;
+			string[] paths = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Rectangle, "<a:custGeom><a:pathLst><a:path w=\"100\" h=\"100\"><a:moveTo><a:pt x=\"0\" y=\"100\"/></a:moveTo><a:lnTo><a:pt x=\"50\" y=\"0\"/></a:lnTo><a:lnTo><a:pt x=\"100\" y=\"100\"/></a:lnTo><a:close/></a:path></a:pathLst></a:custGeom>", out type);
+			double[] n = paths[0].Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			// A triangle: its apex halfway between its base corners.
+			Assert.Equal((n[0] + n[n.Length - 2]) / 2, n[4], 1);
+		}
+
+		[Fact]
+		public void AGuideNamedTwiceInAGeometryTakesItsLastValue()
+		{
+			// As gear6's a1: the guide g is 10 for h and 90 after; the second point is at x = g.
+			TShapeType type;
+			string[] paths = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Rectangle, "<a:custGeom><a:gdLst><a:gd name=\"g\" fmla=\"val 10\"/><a:gd name=\"h\" fmla=\"*/ g 1 1\"/><a:gd name=\"g\" fmla=\"val 90\"/></a:gdLst><a:pathLst><a:path w=\"100\" h=\"100\"><a:moveTo><a:pt x=\"h\" y=\"0\"/></a:moveTo><a:lnTo><a:pt x=\"g\" y=\"100\"/></a:lnTo><a:lnTo><a:pt x=\"0\" y=\"100\"/></a:lnTo><a:close/></a:path></a:pathLst></a:custGeom>", out type);
+			double[] n = paths[0].Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			double left = n[n.Length - 2];
+			Assert.Equal(9 * (n[0] - left), n[4] - left, 1);
+		}
+
+		/// <summary>
+		/// A new workbook saved as xlsx and opened again with a VML drawing holding the given shapes.
+		/// </summary>
+		private static XlsFile WithVmlShapes(string shapes)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+				{
+					System.Action<string, string> put = (name, text) => { using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write(text); };
+					string sheet, types;
+					using (StreamReader r = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open())) sheet = r.ReadToEnd();
+					using (StreamReader r = new StreamReader(zip.GetEntry("[Content_Types].xml").Open())) types = r.ReadToEnd();
+					zip.GetEntry("xl/worksheets/sheet1.xml").Delete();
+					zip.GetEntry("[Content_Types].xml").Delete();
+					put("xl/worksheets/sheet1.xml", sheet.Replace("</worksheet>", "<legacyDrawing r:id=\"v\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"/></worksheet>"));
+					put("[Content_Types].xml", types.Replace("</Types>", "<Default Extension=\"vml\" ContentType=\"application/vnd.openxmlformats-officedocument.vmlDrawing\"/></Types>"));
+					put("xl/worksheets/_rels/sheet1.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"v\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/vmlDrawing\" Target=\"../drawings/v.vml\"/></Relationships>");
+					put("xl/drawings/v.vml", "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:x=\"urn:schemas-microsoft-com:office:excel\">" + shapes + "</xml>");
+				}
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			return xls;
+		}
+
+		[Fact]
+		public void TheTextOfAFormControlOfAnXlsxFileKeepsItsFontSize()
+		{
+			// VML gives the size of a font in twentieths of a point (300 is 15 points), not as HTML's 1 to 7.
+			XlsFile xls = WithVmlShapes("<v:shape style=\"position:absolute\"><v:textbox><div><font face=\"Calibri\" size=\"300\">Press</font></div></v:textbox><x:ClientData ObjectType=\"Button\"><x:Anchor>1, 0, 1, 0, 3, 0, 3, 0</x:Anchor></x:ClientData></v:shape>");
+			TRichString text = xls.GetObjectProperties(1, true).Text.ToRichString(xls, null);
+			Assert.Equal("Press", text.Value);
+			Assert.Equal(300, text.GetFont(text.RTFRun(0).FontIndex).Size20);
+		}
+
+		[Fact]
+		public void AScrollBarOfAnXlsxFileKeepsItsValueAndDirection()
+		{
+			XlsFile xls = WithVmlShapes("<v:shape><x:ClientData ObjectType=\"Scroll\"><x:Anchor>1, 0, 1, 0, 4, 0, 2, 0</x:Anchor><x:Val>50</x:Val><x:Max>80</x:Max><x:Horiz/></x:ClientData></v:shape>");
+			Assert.Equal(50, xls.GetObjectSpinValue(1, null));
+			Assert.True(xls.GetObjectSpinProperties(1, null).IsHorizontal);
+			Assert.Equal(80, xls.GetObjectSpinProperties(1, null).Max);
+		}
+
+		[Fact]
+		public void TheTextOfAnXlsxShapeIsPlacedAsItsBodyAndParagraphSay()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFDrawing d = (NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = d.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 6));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			shape.SetText(new NPOI.XSSF.UserModel.XSSFRichTextString("Mid"));
+			shape.VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment.Center;
+			shape.TextParagraphs[0].TextAlign = NPOI.XSSF.UserModel.TextAlign.CENTER;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			double[] n = ((XmlElement)doc.GetElementsByTagName("path")[0]).GetAttribute("d").Split(' ', 'M', 'C', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			double left = n.Where((v, i) => i % 2 == 0).Min(), right = n.Where((v, i) => i % 2 == 0).Max(), top = n.Where((v, i) => i % 2 == 1).Min(), bottom = n.Where((v, i) => i % 2 == 1).Max();
+			XmlElement text = doc.GetElementsByTagName("text").Cast<XmlElement>().First(e => e.InnerText == "Mid");
+			// Centred both ways: not at the top left corner.
+			Assert.True(At(text, "x") > left + (right - left) / 3);
+			Assert.True(At(text, "y") > top + (bottom - top) / 3);
+		}
+
+		[Fact]
+		public void AnArcOfAPathStretchedOntoItsShapeTakesItsAngleInThePath()
+		{
+			// In the path's square space a quarter circle's 45 degree point; the shape is wider than high.
+			TShapeType type;
+			string path = ShapePathsAsSvg(NPOI.SS.UserModel.ShapeTypes.Rectangle, "<a:custGeom><a:pathLst><a:path w=\"100\" h=\"100\"><a:moveTo><a:pt x=\"100\" y=\"50\"/></a:moveTo><a:arcTo wR=\"50\" hR=\"50\" stAng=\"0\" swAng=\"2700000\"/><a:lnTo><a:pt x=\"50\" y=\"100\"/></a:lnTo><a:lnTo><a:pt x=\"50\" y=\"50\"/></a:lnTo><a:close/></a:path></a:pathLst></a:custGeom>", out type)[0];
+			double[] n = path.Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			double cx = n[n.Length - 2], cy = n[n.Length - 1];
+			Assert.Equal(Math.Sqrt(0.5), (n[6] - cx) / (n[0] - cx), 2);
+			Assert.Equal(Math.Sqrt(0.5), (n[7] - cy) / (n[11] - cy), 2);
+		}
+
+		[Fact]
+		public void TheAdjustValuesOfAnXlsxPresetAreSavedAgain()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Pie;
+			shape.GetCTShape().spPr.prstGeom.avLst.gd = new List<NPOI.OpenXmlFormats.Dml.CT_GeomGuide> { new NPOI.OpenXmlFormats.Dml.CT_GeomGuide { name = "adj1", fmla = "val 2700000" } };
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			using (MemoryStream saved = new MemoryStream())
+			{
+				xls.Save(saved, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(saved, System.IO.Compression.ZipArchiveMode.Read))
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
+					Assert.Contains("<a:gd name=\"adj1\" fmla=\"val 2700000\"", r.ReadToEnd());
+			}
+		}
 	}
 }

@@ -333,7 +333,17 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// A new spinner: value 0, from 0 to 100 by 1.
+		/// The value, limits, steps and direction that a reader gave the properties of a new spinner or scroll bar.
+		/// </summary>
+		private void TakeSpinValues(TObjectProperties props)
+		{
+			if (props == null || props.IconRect == null) return;
+			SetSlaveOk(props.IconRect);
+			ExplicitType(props.IconRect.GmailEventData);
+		}
+
+		/// <summary>
+		/// A new spinner: value 0, from 0 to 100 by 1, unless its properties give others.
 		/// </summary>
 		internal static MockDataReader ValidateCookie(ref int lastId, TImageProperties props)
 		{
@@ -341,11 +351,12 @@ namespace FlexCel.XlsAdapter
 			result.AddScrollData();
 			result.SetSpinFrom(props);
 			result.SetScrollDrawn();
+			result.TakeSpinValues(props as TObjectProperties);
 			return result;
 		}
 
 		/// <summary>
-		/// A new scroll bar: value 0, from 0 to 100 by 1, a page of 10.
+		/// A new scroll bar: value 0, from 0 to 100 by 1, a page of 10, unless its properties give others.
 		/// </summary>
 		internal static MockDataReader AsInt32Test(ref int lastId, TImageProperties props)
 		{
@@ -353,6 +364,7 @@ namespace FlexCel.XlsAdapter
 			result.AddScrollData();
 			result.SetSpinFrom(props);
 			result.SetScrollDrawn();
+			result.TakeSpinValues(props as TObjectProperties);
 			return result;
 		}
 

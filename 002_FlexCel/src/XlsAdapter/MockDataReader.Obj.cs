@@ -333,16 +333,6 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The value, limits, steps and direction that a reader gave the properties of a new spinner or scroll bar.
-		/// </summary>
-		private void TakeSpinValues(TObjectProperties props)
-		{
-			if (props == null || props.IconRect == null) return;
-			SetSlaveOk(props.IconRect);
-			ExplicitType(props.IconRect.GmailEventData);
-		}
-
-		/// <summary>
 		/// A new spinner: value 0, from 0 to 100 by 1, unless its properties give others.
 		/// </summary>
 		internal static MockDataReader ValidateCookie(ref int lastId, TImageProperties props)
@@ -351,7 +341,6 @@ namespace FlexCel.XlsAdapter
 			result.AddScrollData();
 			result.SetSpinFrom(props);
 			result.SetScrollDrawn();
-			result.TakeSpinValues(props as TObjectProperties);
 			return result;
 		}
 
@@ -364,7 +353,6 @@ namespace FlexCel.XlsAdapter
 			result.AddScrollData();
 			result.SetSpinFrom(props);
 			result.SetScrollDrawn();
-			result.TakeSpinValues(props as TObjectProperties);
 			return result;
 		}
 

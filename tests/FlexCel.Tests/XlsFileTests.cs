@@ -670,6 +670,27 @@ namespace FlexCel.Tests
 			}
 		}
 
+		/// <summary>Evaluates each formula in a new sheet whose A1:A2 hold TRUE and 3.</summary>
+		private static object[] Calc(params string[] formulas)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, true); xls.SetCellValue(2, 1, 3.0);
+			for (int i = 0; i < formulas.Length; i++) xls.SetCellValue(5 + i, 4, new TFormula(formulas[i]));
+			xls.Recalc();
+			object[] results = new object[formulas.Length];
+			for (int i = 0; i < formulas.Length; i++) results[i] = ((TFormula)xls.GetCellValue(5 + i, 4)).Result;
+			return results;
+		}
+
+		[Fact]
+		public void StatisticsTakeLogicalsInRangesAndNumbersTypedAsText()
+		{
+			// AVERAGEA/STDEVA/VARA count TRUE in a range as 1; text typed in the arguments counts when it is a number;
+			// the population deviation of one value is 0.
+			Assert.Equal(new object[] { 2.0, 2.0, 2.0, 0.0, TFlxFormulaErrorValue.ErrDiv0 },
+				Calc("=AVERAGEA(A1:A2)", "=VARA(A1:A2)", "=STDEV(1,\"5\",3)", "=STDEVP(5)", "=STDEV(5)"));
+		}
+
 		[Fact]
 		public void ARangeOfSheetsShrinksWhenASheetAtItsEndIsDeleted()
 		{

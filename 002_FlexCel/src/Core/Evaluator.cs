@@ -77,6 +77,7 @@ namespace FlexCel.Core
 						}
 						else if (IncludeNonNumbers && CellType != TCellType.Empty)
 						{
+							if (CellType == TCellType.Bool) Avg += val;
 							Count++;
 						}
 					}

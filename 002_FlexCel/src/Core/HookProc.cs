@@ -52,6 +52,8 @@ namespace FlexCel.Core
 					// A logical argument counts as 1 or 0.
 					formulaValue = boolValue ? 1d : 0d;
 				}
+				// A number or date typed as text counts too.
+				else if (formulaValue is string text && IsTypeFunction.TryHandleChar(text, out double textValue, errors.Html4Colors)) formulaValue = textValue;
 
 				if (formulaValue is double doubleValue)
 				{

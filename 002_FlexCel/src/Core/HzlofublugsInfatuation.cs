@@ -57,8 +57,8 @@ namespace FlexCel.Core
 			interpreter.FillProperties(first);
 			SettingAmount sumVars = AbortCopy(NumArgs, interpreter, errors, new BoolParser(mean, flagcut), resolver, strategy, flagcut);
 			if (sumVars.InsideGrip) return sumVars.Custom;
-			// At least two values are needed, even when fi is 0.
-			if (sumVars.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+			// A sample needs two values; a population's single value deviates 0.
+			if (sumVars.TypeRole - fi <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
             return Math.Sqrt(sumVars.TheThirdChain / (sumVars.TypeRole - fi));
         }

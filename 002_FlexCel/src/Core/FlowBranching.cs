@@ -8,10 +8,28 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(JpegFormat fmt, OrderLine ch, BoxedCast vp, ProxyBase r, SparkleWatcher f)
 		{
+			// A single index reads only the choice it picks, through the caller's evaluator (as IF reads its
+			// branch), so SUM(CHOOSE(2,A1:A2,B1:B2)) sums the range. An array index picks per element below.
+			int start = fmt.AssignTest();
+			int[] pos = new int[Unmanaged];
+			for (int k = Unmanaged - 1; k > 0; k--) { pos[k] = fmt.AssignTest(); if (!fmt.Retrieve()) return TFlxFormulaErrorValue.ErrNA; }
+			int index = 0;
+			object indexError = Commands2(fmt, ch, r, f, ref index, out object[,] indexes);
+			if (indexError != null) return indexError;
+			if (indexes == null)
+			{
+				if (index <= 0 || index > Unmanaged - 1) return TFlxFormulaErrorValue.ErrValue;
+				int end = fmt.AssignTest();
+				fmt.FillProperties(pos[index]);
+				object picked = fmt.ReleaseReader(ch, vp, r, f);
+				fmt.FillProperties(end);
+				return picked;
+			}
+			fmt.FillProperties(start);
+
 			object[] args = new object[Unmanaged];
 			TypeMapMapper[] kinds = new TypeMapMapper[Unmanaged];
-			// Argument 0 is the index and the rest are the choices. Choices are left unevaluated
-			// so only the one picked needs computing.
+			// Argument 0 is the index and the rest are the choices, each read for every element of the index.
 			for (int i = 1; i < kinds.Length; i++)
 			{
 				kinds[i] = TypeMapMapper.SnSectionHdr;

@@ -685,10 +685,10 @@ namespace FlexCel.Tests
 		[Fact]
 		public void StatisticsTakeLogicalsInRangesAndNumbersTypedAsText()
 		{
-			// AVERAGEA/STDEVA/VARA count TRUE in a range as 1; text typed in the arguments counts when it is a number;
-			// the population deviation of one value is 0.
-			Assert.Equal(new object[] { 2.0, 2.0, 2.0, 0.0, TFlxFormulaErrorValue.ErrDiv0 },
-				Calc("=AVERAGEA(A1:A2)", "=VARA(A1:A2)", "=STDEV(1,\"5\",3)", "=STDEVP(5)", "=STDEV(5)"));
+			// AVERAGEA/STDEVA/VARA count TRUE in a range as 1 (MEDIAN leaves it out); a logical or a number typed as text
+			// in the arguments counts; the population deviation of one value is 0.
+			Assert.Equal(new object[] { 2.0, 2.0, 2.0, 0.0, TFlxFormulaErrorValue.ErrDiv0, 1.0, 3.0 },
+				Calc("=AVERAGEA(A1:A2)", "=VARA(A1:A2)", "=STDEV(1,\"5\",3)", "=STDEVP(5)", "=STDEV(5)", "=MEDIAN(5,\"1\",TRUE)", "=MEDIAN(A1:A2)"));
 		}
 
 		[Fact]

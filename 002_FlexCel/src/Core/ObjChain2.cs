@@ -51,9 +51,15 @@ namespace FlexCel.Core
                     }
                     else
                     {
-                        // A single non-array argument follows the same rules as one array cell.
+                        // A single non-array argument follows the same rules as one array cell, but a logical
+                        // value or a number typed as text counts (other text is #VALUE!).
                         object argValue = IsTypeFunction.ReadFile(arg, fmlaCtx.Html4Colors);
                         if (argValue is TFlxFormulaErrorValue) { return argValue; }
+                        if (argValue is bool || argValue is string)
+                        {
+                            if (!IsTypeFunction.TryHandleChar(argValue, out double typed, fmlaCtx.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                            argValue = typed;
+                        }
                         if (argValue is double)
                         {
                             values.CreateCodeWiki((double)argValue);

@@ -694,8 +694,9 @@ namespace FlexCel.Tests
 		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
-			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0 },
-				Calc("=SUM(CHOOSE(2,9,A1:A2))", "=COUNTA(CHOOSE(1,A1:A2))", "=CHOOSE(2.9,1,3)", "=CHOOSE(1/0,1,2)", "=SUM(CHOOSE({1,2},1,3))"));
+			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },
+				Calc("=SUM(CHOOSE(2,9,A1:A2))", "=COUNTA(CHOOSE(1,A1:A2))", "=CHOOSE(2.9,1,3)", "=CHOOSE(1/0,1,2)", "=SUM(CHOOSE({1,2},1,3))",
+				"=ROWS(A1:CHOOSE(2,A1,A3))"));
 		}
 
 		[Fact]

@@ -41,6 +41,25 @@ namespace FlexCel.Core
 			return DeployElevated(fmt, ch, r, f, Unmanaged, ref args, kinds, true);
 		}
 
+		/// <summary>
+		/// Where a reference is wanted (A1:CHOOSE(2,B1,B2), CELL("row",CHOOSE(...))), the reference of the choice
+		/// picked, as IF gives its branch's.
+		/// </summary>
+		internal override object ReadResolution(JpegFormat fmt, OrderLine ch, ProxyBase r, SparkleWatcher f)
+		{
+			int[] pos = new int[Unmanaged];
+			for (int k = Unmanaged - 1; k > 0; k--) { pos[k] = fmt.AssignTest(); if (!fmt.Retrieve()) return TFlxFormulaErrorValue.ErrNA; }
+			int index = 0;
+			object indexError = Commands2(fmt, ch, r, f, ref index, out object[,] indexes);
+			if (indexError != null) return indexError;
+			if (indexes != null || index <= 0 || index > Unmanaged - 1) return TFlxFormulaErrorValue.ErrValue;
+			int end = fmt.AssignTest();
+			fmt.FillProperties(pos[index]);
+			object picked = fmt.TestMonthShift(ch, r, f);
+			fmt.FillProperties(end);
+			return picked;
+		}
+
 		protected override object SetPinvokeMap(OrderLine od, object[] args)
 		{
 			int i = (int)args[0];

@@ -692,6 +692,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void BaseTakesNumbersBelowTwoToThe53()
+		{
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

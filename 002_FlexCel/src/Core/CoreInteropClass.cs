@@ -467,8 +467,8 @@ namespace FlexCel.Core
 			if (iRadix <= 1 || iRadix > 36) return TFlxFormulaErrorValue.ErrNum;
 
 			long value;
-			// The value must be between 0 and 2^53.
-			if (!IsTypeFunction.AddMarshalInfo(RouteInvoker[count], 0, 9007199254740992, true, out value, out err)) return err;
+			// The value must be at least 0 and below 2^53.
+			if (!IsTypeFunction.AddMarshalInfo(RouteInvoker[count], 0, 9007199254740991, true, out value, out err)) return err;
 
 			string str = GetXrdsUrl(value, iRadix);
 			// For example, 5 in base 2 with a minimum of 8 gives "00000101". A longer result is

@@ -670,6 +670,41 @@ namespace FlexCel.Tests
 			}
 		}
 
+		/// <summary>Evaluates each formula in a new sheet whose A1:A2 hold TRUE and 3.</summary>
+		private static object[] Calc(params string[] formulas)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, true); xls.SetCellValue(2, 1, 3.0);
+			for (int i = 0; i < formulas.Length; i++) xls.SetCellValue(5 + i, 4, new TFormula(formulas[i]));
+			xls.Recalc();
+			object[] results = new object[formulas.Length];
+			for (int i = 0; i < formulas.Length; i++) results[i] = ((TFormula)xls.GetCellValue(5 + i, 4)).Result;
+			return results;
+		}
+
+		[Fact]
+		public void StatisticsTakeLogicalsInRangesAndNumbersTypedAsText()
+		{
+			// AVERAGEA/STDEVA/VARA count TRUE in a range as 1 (MEDIAN leaves it out); a logical or a number typed as text
+			// in the arguments counts; the population deviation of one value is 0.
+			Assert.Equal(new object[] { 2.0, 2.0, 2.0, 0.0, TFlxFormulaErrorValue.ErrDiv0, 1.0, 3.0 },
+				Calc("=AVERAGEA(A1:A2)", "=VARA(A1:A2)", "=STDEV(1,\"5\",3)", "=STDEVP(5)", "=STDEV(5)", "=MEDIAN(5,\"1\",TRUE)", "=MEDIAN(A1:A2)"));
+		}
+
+		[Fact]
+		public void BaseTakesNumbersBelowTwoToThe53()
+		{
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));
+		}
+
+		[Fact]
+		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
+		{
+			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },
+				Calc("=SUM(CHOOSE(2,9,A1:A2))", "=COUNTA(CHOOSE(1,A1:A2))", "=CHOOSE(2.9,1,3)", "=CHOOSE(1/0,1,2)", "=SUM(CHOOSE({1,2},1,3))",
+				"=ROWS(A1:CHOOSE(2,A1,A3))"));
+		}
+
 		[Fact]
 		public void ARangeOfSheetsShrinksWhenASheetAtItsEndIsDeleted()
 		{

@@ -75,8 +75,8 @@ namespace FlexCel.XlsAdapter
 		{
 			switch (value)
 			{
-				case AnyPattern.Area: return TBubbleSizeType.BubbleSizeIsArea;
-				case AnyPattern.Width: default: return TBubbleSizeType.BubbleSizeIsWidth;
+				case AnyPattern.Width: return TBubbleSizeType.BubbleSizeIsWidth;
+				case AnyPattern.Area: default: return TBubbleSizeType.BubbleSizeIsArea;
 			}
 		}
 

@@ -59,12 +59,13 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Makes the record one with printer data (ClearNoPrinterData), as the xlsx reader does for a pageSetup whose
-		/// usePrinterDefaults is false.
+		/// Makes the record one with printer data, keeping the fields as the xlsx reader set them: a pageSetup whose
+		/// usePrinterDefaults is false gives its own paper size, scale and orientation, not the printer's. The
+		/// resolutions and copies, which only that reader sets after the option word, are set as they are for it.
 		/// </summary>
 		internal void PasswordPrompt()
 		{
-			ClearNoPrinterData();
+			IsTable(10, GenericEnum(10) & ~4);
 		}
 
 		private static void CheckWord(int value, string name)
@@ -160,7 +161,6 @@ namespace FlexCel.XlsAdapter
 			set
 			{
 				CheckWord(value, "PrintXResolution");
-				ClearNoPrinterData();
 				IsTable(12, value);
 			}
 		}
@@ -174,7 +174,6 @@ namespace FlexCel.XlsAdapter
 			set
 			{
 				CheckWord(value, "PrintYResolution");
-				ClearNoPrinterData();
 				IsTable(14, value);
 			}
 		}
@@ -206,7 +205,6 @@ namespace FlexCel.XlsAdapter
 			set
 			{
 				CheckWord(value, "PrintCopies");
-				ClearNoPrinterData();
 				IsTable(32, value);
 			}
 		}

@@ -121,6 +121,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void Html32EncodesTheFontFamilyInTheTableStyle()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Item");
+			FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+			export.HtmlVersion = THtmlVersion.Html_32;
+			export.HtmlFont += (sender, e) => e.FontFamily = "'My Font',serif";
+			StringWriter html = new StringWriter();
+			export.Export(html, null, null, null);
+			Assert.Contains("style='border-collapse:collapse;font-family:&#39;My Font&#39;,serif;", html.ToString());
+		}
+
+		[Fact]
 		public void TheRowsUnderAMergedRangeWriteNoCellsItCovers()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -67,7 +67,8 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Adds to <paramref name="style"/> the CSS declarations of <paramref name="font"/> that differ from <paramref name="baseFont"/>.
+		/// Adds to <paramref name="style"/> the CSS declarations of <paramref name="font"/> that differ from <paramref name="baseFont"/>,
+		/// for a style attribute (the font family is HTML-encoded, as in a font tag's face).
 		/// </summary>
 		/// <param name="workbook">Workbook of the fonts, which holds their colours.</param>
 		/// <param name="baseFont">Font in effect around the text; a font with no name, size 0 and an empty colour makes every declaration be written.</param>
@@ -85,7 +86,7 @@ namespace FlexCel.Core
 		{
 			if (includeFace && font.Name != baseFont.Name)
 			{
-				style.Append("font-family:").Append(GetFontFamily(workbook, font, htmlFontEvent)).Append(';');
+				style.Append("font-family:").Append(THtmlEntities.EncodeAsHtml(GetFontFamily(workbook, font, htmlFontEvent), THtmlVersion.Html_32, null, TEnterStyle.Ignore)).Append(';');
 			}
 			if (font.Size20 != baseFont.Size20 || fontScale != 1)
 			{

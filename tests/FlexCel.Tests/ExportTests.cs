@@ -610,5 +610,27 @@ namespace FlexCel.Tests
 					Assert.Contains("<a:gd name=\"adj1\" fmla=\"val 2700000\"", r.ReadToEnd());
 			}
 		}
+
+		[Fact]
+		public void ThePlaceOfAnXlsxShapesTextIsSavedAgain()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.SetText(new NPOI.XSSF.UserModel.XSSFRichTextString("Mid"));
+			shape.VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment.Center;
+			shape.TextParagraphs[0].TextAlign = NPOI.XSSF.UserModel.TextAlign.RIGHT;
+			shape.GetCTShape().txBody.bodyPr.vert = NPOI.OpenXmlFormats.Dml.ST_TextVerticalType.vert270;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			using (MemoryStream saved = new MemoryStream())
+			{
+				xls.Save(saved, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(saved, System.IO.Compression.ZipArchiveMode.Read))
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
+					Assert.Contains("<a:bodyPr vert=\"vert270\" anchor=\"ctr\" /><a:lstStyle /><a:p><a:pPr algn=\"r\" />", r.ReadToEnd());
+			}
+		}
 	}
 }

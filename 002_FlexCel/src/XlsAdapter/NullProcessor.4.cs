@@ -377,11 +377,17 @@ namespace FlexCel.XlsAdapter
 				FWriter.Distribution = "a";
 				try
 				{
+					// The text's place, from the text object's flags (as xls keeps them: bits 1-3 horizontal, 4-6 vertical
+					// alignment, 2 centre, 3 right or bottom, 4 justify, 7 distributed) and rotation (1 stacked, 2 up, 3 down).
+					int h = (props.TextFlags >> 1) & 7, v = (props.TextFlags >> 4) & 7;
 					FWriter.FindNextTool("bodyPr", false);
+					if (props.TextRotation > 0 && props.TextRotation < 4) FWriter.LoadBindings("vert", new string[] { null, "wordArtVert", "vert270", "vert" }[props.TextRotation]);
+					if (v == 2 || v == 3 || v == 4 || v == 7) FWriter.LoadBindings("anchor", v == 2 ? "ctr" : v == 3 ? "b" : v == 4 ? "just" : "dist");
 					FWriter.BothWays();
 					FWriter.FindNextTool("lstStyle", false);
 					FWriter.BothWays();
-					for (int i = 0; i < props.Text.ParagraphCount; i++) WriteParagraph(props.Text.Paragraph(i));
+					TDrawingAlignment? algn = h == 2 ? TDrawingAlignment.Center : h == 3 ? TDrawingAlignment.Right : h == 4 ? TDrawingAlignment.Justified : h == 7 ? TDrawingAlignment.Distributed : (TDrawingAlignment?)null;
+					for (int i = 0; i < props.Text.ParagraphCount; i++) WriteParagraph(props.Text.Paragraph(i), algn);
 				}
 				finally
 				{

@@ -563,9 +563,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes a paragraph: its properties (margins, level, indent, alignment, tab size, direction, line breaking
 		/// and the default run properties), its runs (text, line breaks and fields) and the properties of its end.
-		/// A paragraph whose XML was kept as read is written back as it was.
+		/// A paragraph whose XML was kept as read is written back as it was; one with no properties takes shapeAlign, if given.
 		/// </summary>
-		private void WriteParagraph(TDrawingTextParagraph paragraph)
+		private void WriteParagraph(TDrawingTextParagraph paragraph, TDrawingAlignment? shapeAlign = null)
 		{
 			if (!String.IsNullOrEmpty(paragraph.UnknownXml))
 			{
@@ -575,7 +575,13 @@ namespace FlexCel.XlsAdapter
 
 			FWriter.FindNextTool("p", false);
 			TDrawingParagraphProperties props = paragraph.Properties;
-			if (!props.IsEmpty)
+			if (props.IsEmpty && shapeAlign.HasValue)
+			{
+				FWriter.FindNextTool("pPr", false);
+				FWriter.LoadBindings("algn", AlignNames[(int)shapeAlign.Value]);
+				FWriter.BothWays();
+			}
+			else if (!props.IsEmpty)
 			{
 				FWriter.FindNextTool("pPr", false);
 				FWriter.FormatList("marL", props.MarL, 0);

@@ -580,6 +580,35 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TurnedTextCentredInAShapeIsDrawnInItsMiddle()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 12));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			shape.SetText(new NPOI.XSSF.UserModel.XSSFRichTextString("Mid"));
+			shape.VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment.Center;
+			shape.GetCTShape().txBody.bodyPr.vert = NPOI.OpenXmlFormats.Dml.ST_TextVerticalType.vert;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			double[] x = ((XmlElement)doc.GetElementsByTagName("path")[0]).GetAttribute("d").Split(' ', 'M', 'C', 'Z').Where(t => t.Length > 0).Where((t, i) => i % 2 == 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			XmlElement text = doc.GetElementsByTagName("text").Cast<XmlElement>().First(e => e.InnerText == "Mid");
+			// The text turned clockwise is centred across the shape (anchor ctr), not at its left side.
+			Assert.InRange(At(text, "x"), x.Min() + (x.Max() - x.Min()) / 3, x.Max() - (x.Max() - x.Min()) / 3);
+			// Its start (algn l) is the shape's top.
+			Assert.True(At(text, "y") < 100);
+		}
+
+		[Fact]
 		public void AnArcOfAPathStretchedOntoItsShapeTakesItsAngleInThePath()
 		{
 			// In the path's square space a quarter circle's 45 degree point; the shape is wider than high.

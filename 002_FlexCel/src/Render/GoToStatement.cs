@@ -959,7 +959,12 @@ namespace FlexCel.Render
 				
 				// Bits 4 to 6 of TextFlags give the vertical alignment and bits 1 to 3 the
 				// horizontal one. Any value not listed keeps the top or left alignment.
-				switch((sp.TextFlags & 0x70) >> 4)
+				// Turned text is placed in its own frame: its top is the shape's right (turned clockwise) or
+				// left, its start the shape's top or bottom, so the two are swapped into the shape's frame.
+				int v = (sp.TextFlags & 0x70) >> 4, h = (sp.TextFlags & 0x0e) >> 1;
+				if (sp.TextRotated == TTextRotation.RotatedMinus90Degrees) { int w = h; h = v == 1 || v == 3 ? 4 - v : v; v = w; }
+				else if (sp.TextRotated == TTextRotation.Rotated90Degrees) { int w = h == 1 || h == 3 ? 4 - h : h; h = v; v = w; }
+				switch(v)
 				{
 					case 2:
 						shapeVAlign = QueryFlags.DeviceSubtype;
@@ -975,7 +980,7 @@ namespace FlexCel.Render
 						break;
 				}
 
-				switch((sp.TextFlags & 0x0e) >> 1)
+				switch(h)
 				{
 					case 2:
 						shapeHAlign = VariableSlot.SrcPtrs;

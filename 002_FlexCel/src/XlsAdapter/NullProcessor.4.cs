@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 				{
 					double height = 0, width = 0;
 					anchor.CalcImageCoords(ref height, ref width, sizes);
-					WriteGroup(props, ref shapeId, new long[] { 0, 0, TDrawingCoordinate.FromPixels(width).Emu, TDrawingCoordinate.FromPixels(height).Emu });
+					WriteGroup(props, ref shapeId, new long[] { 0, 0, TDrawingCoordinate.FromPixels(width).Emu, TDrawingCoordinate.FromPixels(height).Emu }, objects, chartHost);
 				}
 				else if (objectType == TObjectType.Picture && shape.GetValue2(TShapeOption.pib) > 0)
 					WritePicture(props, shapeId, VisitImport(shape.FromUInt32(TShapeOption.pib)), shape.GetValue2(TShapeOption.pib), null);
@@ -169,9 +169,10 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// A group (grpSp) at the place given ({x, y, cx, cy} in EMU): its children are laid out in a space of the
-		/// group's size, each at the fractions of it that its child anchor gives.
+		/// group's size, each at the fractions of it that its child anchor gives; a chart among them is a graphic frame
+		/// whose chart is looked up in the sheet's objects by its path.
 		/// </summary>
-		private void WriteGroup(TShapeProperties group, ref int shapeId, long[] xfrm)
+		private void WriteGroup(TShapeProperties group, ref int shapeId, long[] xfrm, ManProcSymMips objects, MINMAXINFO chartHost)
 		{
 			FWriter.FindNextTool("grpSp", false);
 			FWriter.FindNextTool("nvGrpSpPr", false);
@@ -206,7 +207,9 @@ namespace FlexCel.XlsAdapter
 
 				shapeId++;
 				int blipIndex = child.ShapeOptions == null ? 0 : child.ShapeOptions.AsInt32(TShapeOption.pib, 0);
-				if (child.ChildrenCount > 0) WriteGroup(child, ref shapeId, childXfrm);
+				Client2 chart = child.ObjectType == TObjectType.Chart ? ChartOf(objects.MatchNumber(0, child.ObjectPathAbsolute)) : null;
+				if (chart != null) WriteChartFrame(chart, chartHost, shapeId, ShapeName(child, "Chart", shapeId), childXfrm);
+				else if (child.ChildrenCount > 0) WriteGroup(child, ref shapeId, childXfrm, objects, chartHost);
 				else if (child.ObjectType == TObjectType.Picture && blipIndex > 0) WritePicture(child, shapeId, VisitImport(StoreImageType(blipIndex)), blipIndex, childXfrm);
 				else WriteShape(child, shapeId, childXfrm);
 			}
@@ -296,9 +299,10 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// A graphic frame showing a chart: the chart part gets the next chart number and is linked from the drawing
-		/// part now; it is written with the other charts by SkipAssembly.
+		/// part now; it is written with the other charts by SkipAssembly. Its place ({x, y, cx, cy} in EMU) counts only
+		/// inside a group: an anchor's frame fills the anchor.
 		/// </summary>
-		private void WriteChartFrame(Client2 chart, MINMAXINFO sheet, int shapeId, string name)
+		private void WriteChartFrame(Client2 chart, MINMAXINFO sheet, int shapeId, string name, long[] xfrm = null)
 		{
 			FChartCount++;
 			string chartPart = ChartPartName(FChartCount);
@@ -315,12 +319,12 @@ namespace FlexCel.XlsAdapter
 			FWriter.BothWays();
 			FWriter.FindNextTool("xfrm", false);
 			FWriter.CachedValues("off", "a", false);
-			FWriter.WhatIWantToDo("x", 0);
-			FWriter.WhatIWantToDo("y", 0);
+			FWriter.CreateForm("x", xfrm == null ? 0 : xfrm[0]);
+			FWriter.CreateForm("y", xfrm == null ? 0 : xfrm[1]);
 			FWriter.BothWays();
 			FWriter.CachedValues("ext", "a", false);
-			FWriter.WhatIWantToDo("cx", 0);
-			FWriter.WhatIWantToDo("cy", 0);
+			FWriter.CreateForm("cx", xfrm == null ? 0 : xfrm[2]);
+			FWriter.CreateForm("cy", xfrm == null ? 0 : xfrm[3]);
 			FWriter.BothWays();
 			FWriter.BothWays();
 			FWriter.CachedValues("graphic", "a", false);

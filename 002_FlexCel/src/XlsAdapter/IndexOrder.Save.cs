@@ -190,6 +190,8 @@ internal partial class IndexOrder
 			if (data.AdditionMask != null) font.IsTable(4, font.Color.ReadIdent(data.AdditionMask, TAutomaticColor.Font, ref font.ColorReadWrite));
 			font.UpdateTrigger(writer, data, 0);
 		}
+		// Excel expects the fonts 0 to 3 (index 4 is never used): a workbook with fewer repeats its first font.
+		for (int i = x91e85804bfc34ef987f68cd61f21e99f.Count; i < 4; i++) x91e85804bfc34ef987f68cd61f21e99f[0].UpdateTrigger(writer, data, 0);
 		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) WriteRecord(writer, data, x553f851de2e0419b90221a7849eb66d3[i]);
 
 		uint checksum = 0;
@@ -346,6 +348,7 @@ internal partial class IndexOrder
 	{
 		long Result = 0;
 		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++) Result += x91e85804bfc34ef987f68cd61f21e99f[i].GetPrevNode();
+		for (int i = x91e85804bfc34ef987f68cd61f21e99f.Count; i < 4; i++) Result += x91e85804bfc34ef987f68cd61f21e99f[0].GetPrevNode();
 		for (int i = 0; i < x553f851de2e0419b90221a7849eb66d3.Items; i++) Result += RecordSize(x553f851de2e0419b90221a7849eb66d3[i]);
 
 		Result += (long)XfCount * XfRecordSize;

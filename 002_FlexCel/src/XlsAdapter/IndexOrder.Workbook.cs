@@ -40,19 +40,23 @@ internal partial class IndexOrder
 	}
 
 	/// <summary>
-	/// Completes the data read from a BIFF2-4 file, which has no style formats in BIFF2 and may have no
-	/// cell format: a workbook needs the Normal style (made from the default font) that cell formats
-	/// inherit, and a default cell format that inherits it. The sheet of the file is in the sheet list
-	/// already, and the workbook read (workbook) has its sheet: only the formats are completed here.
+	/// Completes the data read from a BIFF2-4 or xlsx file, which may have no style formats (BIFF2), no
+	/// style names (an xlsx without cellStyles) and no cell format: a workbook needs the Normal style that
+	/// cell formats inherit (the first style format, or one made from the default font), and a default
+	/// cell format that inherits it. Only the formats are completed here.
 	/// </summary>
 	internal void DieMessage(OEM_ID workbook)
 	{
-		if (StyleFormats.Count == 0 || m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
+		if (m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
 		{
-			TFlxFormat normal = new TFlxFormat();
-			normal.Font = TraceFailTest();
-			normal.IsStyle = true;
-			int style = ReadEndArray(normal, TFlxFormat.NormalStyleName);
+			int style = 0;
+			if (StyleFormats.Count == 0)
+			{
+				TFlxFormat normal = new TFlxFormat();
+				normal.Font = TraceFailTest();
+				normal.IsStyle = true;
+				style = ReadEndArray(normal, TFlxFormat.NormalStyleName);
+			}
 			m120d6e2bb2c249b8899a1f9957758b9c.GetLines2(TFlxFormat.NormalStyleName, style);
 		}
 

@@ -282,7 +282,7 @@ internal class OEM_ID
         Lga.TestLogicalNot(_WorkbookData);
         _WorkbookData.ReadStream(true);
         _WorkbookData.CtorBadXri();
-
+        _WorkbookData.DieMessage(this);
 
         // A document that declares no sheets is rejected before the sheet loop starts.
         if (_WorkbookData.SheetCount <= 0) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);

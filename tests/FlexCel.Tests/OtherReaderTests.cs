@@ -250,5 +250,23 @@ namespace FlexCel.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void CustomPropertiesOfAnXlsxFileAreSavedInItsXlsFile()
+		{
+			XSSFWorkbook npoi = new XSSFWorkbook();
+			npoi.CreateSheet("S");
+			npoi.GetProperties().CustomProperties.AddProperty("Ωmega", "Zoë");
+			npoi.GetProperties().CustomProperties.AddProperty("Count", 42);
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				npoi.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			NPOI.HPSF.CustomProperties back = SavedAsXls(xls).DocumentSummaryInformation.CustomProperties;
+			Assert.Equal("Zoë", back["Ωmega"]);
+			Assert.Equal(42, back["Count"]);
+		}
 	}
 }

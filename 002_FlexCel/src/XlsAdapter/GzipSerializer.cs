@@ -424,11 +424,51 @@ internal class GzipSerializer
 	/// <summary>
 	/// A property set stream of one section (fmtid) with the code page 1252 and the values by property id: strings (in the
 	/// code page, or UTF-16 when the code page can't hold them) and DateTimes (as FILETIMEs). The sections after the first
-	/// of the stream "old" (the custom properties of a DocumentSummaryInformation stream) follow it unchanged.
+	/// of the stream "old" (the custom properties of a DocumentSummaryInformation stream) follow it unchanged; when "old" has
+	/// none, the values "custom" (property 0 the names by id, see <see cref="CustomValue"/>) follow as the user defined section.
 	/// </summary>
-	internal static byte[] WritePropertySet(Guid fmtid, SortedList<uint, object> values, byte[] old)
+	internal static byte[] WritePropertySet(Guid fmtid, SortedList<uint, object> values, byte[] old, SortedList<uint, object> custom)
 	{
-		values[1u] = (short)1252;
+		List<byte[]> ids = new List<byte[]> { fmtid.ToByteArray() };
+		List<byte[]> sections = new List<byte[]> { WriteSection(values, 1252) };
+		int count = old != null && old.Length >= 28 ? Math.Max(1, BitConverter.ToInt32(old, 24)) : 1;
+		for (int i = 1; i < count; i++)
+		{
+			int start = BitConverter.ToInt32(old, 44 + 20 * i);
+			ids.Add(Slice(old, 28 + 20 * i, 16));
+			sections.Add(Slice(old, start, BitConverter.ToInt32(old, start)));
+		}
+		if (count == 1 && custom != null)
+		{
+			bool ansi = true;
+			foreach (string name in ((SortedList<uint, string>)custom[0u]).Values) ansi &= Encoding.GetEncoding(1252).GetString(Encoding.GetEncoding(1252).GetBytes(name)) == name;
+			ids.Add(new Guid("D5CDD505-2E9C-101B-9397-08002B2CF9AE").ToByteArray());
+			sections.Add(WriteSection(custom, ansi ? 1252 : 1200));
+		}
+
+		MemoryStream result = new MemoryStream();
+		result.Write(new byte[] { 0xFE, 0xFF, 0, 0, 5, 1, 2, 0 }, 0, 8);
+		result.Write(new byte[16], 0, 16);
+		result.Write(BitConverter.GetBytes(sections.Count), 0, 4);
+		int offset = checked(28 + 20 * sections.Count);
+		for (int i = 0; i < sections.Count; i++)
+		{
+			result.Write(ids[i], 0, 16);
+			result.Write(BitConverter.GetBytes(offset), 0, 4);
+			offset = checked(offset + sections[i].Length);
+		}
+		foreach (byte[] section in sections) result.Write(section, 0, section.Length);
+		return result.ToArray();
+	}
+
+	/// <summary>
+	/// One section: the code page (property 1), the dictionary of names (property 0, a SortedList of strings by id) and the
+	/// values: shorts, ints, longs, doubles, booleans, DateTimes (FILETIME), byte arrays (blob) and strings (in the code page,
+	/// or UTF-16 when it can't hold them; always UTF-16 under the code page 1200).
+	/// </summary>
+	private static byte[] WriteSection(SortedList<uint, object> values, int codepage)
+	{
+		values[1u] = (short)codepage;
 		Encoding ansi = Encoding.GetEncoding(1252);
 		MemoryStream section = new MemoryStream();
 		section.Write(new byte[checked(8 + 8 * values.Count)], 0, checked(8 + 8 * values.Count));
@@ -439,12 +479,30 @@ internal class GzipSerializer
 			pairs.AddRange(BitConverter.GetBytes((uint)section.Position));
 			byte[] data;
 			if (v.Value is short i2) data = Join(2, BitConverter.GetBytes(i2));
+			else if (v.Value is int i4) data = Join(3, BitConverter.GetBytes(i4));
+			else if (v.Value is long i8) data = Join(20, BitConverter.GetBytes(i8));
+			else if (v.Value is double r8) data = Join(5, BitConverter.GetBytes(r8));
+			else if (v.Value is bool b) data = Join(11, BitConverter.GetBytes((short)(b ? -1 : 0)));
 			else if (v.Value is DateTime d) data = Join(64, BitConverter.GetBytes(d.ToFileTimeUtc()));
+			else if (v.Value is byte[] blob) data = Join(65, BitConverter.GetBytes(blob.Length), blob);
+			else if (v.Value is SortedList<uint, string> names)
+			{
+				List<byte> dictionary = new List<byte>(BitConverter.GetBytes(names.Count));
+				foreach (KeyValuePair<uint, string> name in names)
+				{
+					dictionary.AddRange(BitConverter.GetBytes(name.Key));
+					byte[] text = codepage == 1200 ? Encoding.Unicode.GetBytes(name.Value + "\0") : ansi.GetBytes(name.Value + "\0");
+					dictionary.AddRange(BitConverter.GetBytes(codepage == 1200 ? text.Length / 2 : text.Length));
+					dictionary.AddRange(text);
+					if (codepage == 1200) dictionary.AddRange(new byte[-text.Length & 3]);
+				}
+				data = dictionary.ToArray();
+			}
 			else
 			{
 				string text = Convert.ToString(v.Value, CultureInfo.InvariantCulture);
 				byte[] bytes = ansi.GetBytes(text);
-				data = ansi.GetString(bytes) == text
+				data = codepage != 1200 && ansi.GetString(bytes) == text
 					? Join(30, BitConverter.GetBytes(bytes.Length + 1), bytes, new byte[1])
 					: Join(31, BitConverter.GetBytes(text.Length + 1), Encoding.Unicode.GetBytes(text), new byte[2]);
 			}
@@ -455,30 +513,32 @@ internal class GzipSerializer
 		BitConverter.GetBytes(first.Length).CopyTo(first, 0);
 		BitConverter.GetBytes(values.Count).CopyTo(first, 4);
 		pairs.CopyTo(first, 8);
+		return first;
+	}
 
-		int count = old != null && old.Length >= 28 ? Math.Max(1, BitConverter.ToInt32(old, 24)) : 1;
-		MemoryStream result = new MemoryStream();
-		result.Write(new byte[] { 0xFE, 0xFF, 0, 0, 5, 1, 2, 0 }, 0, 8);
-		result.Write(new byte[16], 0, 16);
-		result.Write(BitConverter.GetBytes(count), 0, 4);
-		result.Write(fmtid.ToByteArray(), 0, 16);
-		int offset = checked(28 + 20 * count);
-		result.Write(BitConverter.GetBytes(offset), 0, 4);
-		offset = checked(offset + first.Length);
-		for (int i = 1; i < count; i++)
+	/// <summary>
+	/// The value of a custom property as <see cref="WriteSection"/> writes it, from the text <see cref="WithDialect"/> and the
+	/// custom properties part give it; null for a type it doesn't know.
+	/// </summary>
+	internal static object CustomValue(TDocumentCustomProperty property)
+	{
+		switch (property.PropType)
 		{
-			int start = BitConverter.ToInt32(old, 44 + 20 * i);
-			result.Write(old, 28 + 20 * i, 16);
-			result.Write(BitConverter.GetBytes(offset), 0, 4);
-			offset = checked(offset + BitConverter.ToInt32(old, start));
+		case TDocumentCustomPropertyType.String: return property.Value ?? "";
+		case TDocumentCustomPropertyType.Long: return int.TryParse(property.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i4) ? i4 : (object)long.Parse(property.Value, CultureInfo.InvariantCulture);
+		case TDocumentCustomPropertyType.Double: return double.Parse(property.Value, CultureInfo.InvariantCulture);
+		case TDocumentCustomPropertyType.Boolean: return property.Value == "1" || string.Equals(property.Value, "true", StringComparison.OrdinalIgnoreCase);
+		case TDocumentCustomPropertyType.DateTime: return DateTime.Parse(property.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+		case TDocumentCustomPropertyType.Blob: return Convert.FromBase64String(property.Value ?? "");
+		default: return null;
 		}
-		result.Write(first, 0, first.Length);
-		for (int i = 1; i < count; i++)
-		{
-			int start = BitConverter.ToInt32(old, 44 + 20 * i);
-			result.Write(old, start, BitConverter.ToInt32(old, start));
-		}
-		return result.ToArray();
+	}
+
+	private static byte[] Slice(byte[] data, int start, int length)
+	{
+		byte[] Result = new byte[length];
+		Array.Copy(data, start, Result, 0, length);
+		return Result;
 	}
 
 	private static byte[] Join(int type, params byte[][] parts)

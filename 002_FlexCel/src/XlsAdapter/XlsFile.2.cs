@@ -455,16 +455,33 @@ namespace FlexCel.XlsAdapter
 			object[] values = { f.TcpEnvelope, f.OffParent, f.LeakDetector, f.Synchronous, f.CallCache, d.EventMessage, f.LastValueSent, f.UniqueChains, null, f.TheModel, f.MarkLocalA ?? GetSentences3(), f.FnDo18 ?? GetSentences3() };
 			for (int i = 0; i < values.Length; i++) if (values[i] != null && !"".Equals(values[i])) si.Add(checked((uint)i + 2), values[i]);
 			if (!string.IsNullOrEmpty(f.TokenList)) si.Add((uint)TPropertyId.NameOfCreatingApplication, f.TokenList);
-			stream = SetSummaryStream(stream, InsertCommand.TypesEmitted, new Guid("F29F85E0-4FF9-1068-AB91-08002B27B3D9"), si);
+			stream = SetSummaryStream(stream, InsertCommand.TypesEmitted, new Guid("F29F85E0-4FF9-1068-AB91-08002B27B3D9"), si, null);
 
 			SortedList<uint, object> dsi = new SortedList<uint, object>();
 			object[] docValues = { f.UnlockedValue, d.NiSource, d.Queue, f.ResolveResults };
 			TPropertyId[] docIds = { TPropertyId.Category, TPropertyId.Manager, TPropertyId.Company, TPropertyId.Status };
 			for (int i = 0; i < docIds.Length; i++) if (!string.IsNullOrEmpty((string)docValues[i])) dsi.Add(checked((uint)docIds[i] - 65535u), docValues[i]);
-			return SetSummaryStream(stream, InsertCommand.RunOnce, new Guid("D5CDD502-2E9C-101B-9397-08002B2CF9AE"), dsi);
+
+			// The custom properties (of a custom properties part) go in the user defined section, numbered from 2.
+			SortedList<uint, object> custom = null;
+			if (OnKey.ColBegin != null && OnKey.ColBegin.HeaderKeyPress())
+			{
+				SortedList<uint, string> names = new SortedList<uint, string>();
+				custom = new SortedList<uint, object> { { 0u, names } };
+				foreach (string name in OnKey.ColBegin.AllChars1())
+				{
+					TDocumentCustomProperty p = OnKey.ColBegin.EvaluateNode(name);
+					object value = GzipSerializer.CustomValue(p);
+					if (value == null) continue;
+					uint id = checked((uint)names.Count + 2);
+					names.Add(id, p.Name);
+					custom.Add(id, value);
+				}
+			}
+			return SetSummaryStream(stream, InsertCommand.RunOnce, new Guid("D5CDD502-2E9C-101B-9397-08002B2CF9AE"), dsi, custom);
 		}
 
-		private static byte[] SetSummaryStream(byte[] stream, string name, Guid fmtid, SortedList<uint, object> values)
+		private static byte[] SetSummaryStream(byte[] stream, string name, Guid fmtid, SortedList<uint, object> values, SortedList<uint, object> custom)
 		{
 			using (MemoryStream msin = new MemoryStream(stream))
 			using (MemoryStream msout = new MemoryStream())
@@ -474,7 +491,7 @@ namespace FlexCel.XlsAdapter
 					if (!bc.SoftWait(name, true)) return stream;
 					byte[] old = new byte[bc.StreamLength];
 					bc.HtmlTemplateId(old, old.Length);
-					byte[] data = GzipSerializer.WritePropertySet(fmtid, values, old);
+					byte[] data = GzipSerializer.WritePropertySet(fmtid, values, old, custom);
 					bc.GetCharAt(msout, name, ValidateResult.GetStringIndex<string>());
 					bc.SetEventProps(data, data.Length);
 				}

@@ -268,5 +268,23 @@ namespace FlexCel.Tests
 			Assert.Equal("Zoë", back["Ωmega"]);
 			Assert.Equal(42, back["Count"]);
 		}
+
+		[Fact]
+		public void PropertiesSetOnAnXlsFileWithoutSummaryStreamsAreSaved()
+		{
+			HSSFWorkbook npoi = new HSSFWorkbook();
+			npoi.CreateSheet("S");
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				npoi.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			xls.SetProperty(TPropertyId.Author, "Ann");
+			xls.SetProperty(TPropertyId.Company, "Acme");
+			HSSFWorkbook back = SavedAsXls(xls);
+			Assert.Equal("Ann", back.SummaryInformation?.Author);
+			Assert.Equal("Acme", back.DocumentSummaryInformation?.Company);
+		}
 	}
 }

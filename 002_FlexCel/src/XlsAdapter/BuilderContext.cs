@@ -283,6 +283,52 @@ namespace FlexCel.XlsAdapter
 
         }
 
+        /// <summary>
+        /// Adds an empty stream to the root storage, in the first unused directory entry, linked into the root's tree by
+        /// the directory's name order as a black node (a plain binary tree is a valid red-black one when all nodes are
+        /// black). The directory sectors are written back in place, so the container stream must be writable. False when
+        /// every directory entry is in use.
+        /// </summary>
+        internal bool AddEmptyStream(string name)
+        {
+            List<long> sectors = new List<long>();
+            for (long pos = Synchronize.jafe0b833bc5642eb9f8b45cc735d9b9c; pos != 0xFFFF_FFFE; pos = SegmentChunks.TryConvert(pos)) sectors.Add(pos);
+            int size = (int)Synchronize.Consecutive;
+            byte[] dir = new byte[sectors.Count * size];
+            for (int i = 0; i < sectors.Count; i++) InternalCreateAt(sectors[i], dir, i * size, false);
+
+            int id = 1;
+            while (id * 128 < dir.Length && ObjectIdTypes.ReadFromString(dir, id * 128) != LeafUnion.FoldData) id++;
+            if (id * 128 >= dir.Length) return false;
+            ObjectIdTypes entry = new ObjectIdTypes(new byte[128]);
+            ObjectIdTypes.TestValue(entry.MaxAuthTimeBox, 0);
+            entry.MapFunction = name;
+            entry.PrefSize = LeafUnion.KEYWORD;
+            ObjectIdTypes.SetSave(entry.MaxAuthTimeBox, 0, PixelateData.NNumberOfLinks);
+            entry.DelayStatus = 0xFFFF_FFFE;
+            Array.Copy(entry.MaxAuthTimeBox, 0, dir, id * 128, 128);
+
+            int node = ObjectIdTypes.WriteBySize(dir, 0);
+            if (node < 0) ObjectIdTypes.IsErrorHandled(dir, 0, id);
+            while (node >= 0)
+            {
+                bool left = AfterUninstall(name, ObjectIdTypes.TestHsla(dir, node * 128)) < 0;
+                int next = left ? ObjectIdTypes.InitializeTest(dir, node * 128) : ObjectIdTypes.ToInts(dir, node * 128);
+                if (next < 0 && left) ObjectIdTypes.ReadLineInfo(dir, node * 128, id);
+                else if (next < 0) ObjectIdTypes.ForceSync(dir, node * 128, id);
+                node = next;
+            }
+            for (int i = 0; i < sectors.Count; i++) InternalCreateAt(sectors[i], dir, i * size, true);
+            return true;
+        }
+
+        private void InternalCreateAt(long pos, byte[] buf, int offset, bool write)
+        {
+            Critical.Seek(Synchronize.OptionalComma(pos), SeekOrigin.Begin);
+            if (write) Sh.Write(Critical, buf, offset, (int)Synchronize.Consecutive);
+            else Sh.Read(Critical, buf, offset, (int)Synchronize.Consecutive, false);
+        }
+
         internal void ToVendor(string path)
         {
             SoftWait(path, false);

@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 		
 		/// <summary>
 		/// Once the document properties were set (OnKey.Floating and OnKey.FdFamily hold them), the summary streams of the
-		/// container are written anew from them. A container without such a stream keeps none.
+		/// container are written anew from them. A container without such a stream gets one where its directory has a free entry.
 		/// </summary>
 		private byte[] SetSummaryStreams(byte[] stream)
 		{
@@ -483,12 +483,13 @@ namespace FlexCel.XlsAdapter
 
 		private static byte[] SetSummaryStream(byte[] stream, string name, Guid fmtid, SortedList<uint, object> values, SortedList<uint, object> custom)
 		{
-			using (MemoryStream msin = new MemoryStream(stream))
+			using (MemoryStream msin = new MemoryStream((byte[])stream.Clone()))
 			using (MemoryStream msout = new MemoryStream())
 			{
 				using (BuilderContext bc = new BuilderContext(msin))
 				{
-					if (!bc.SoftWait(name, true)) return stream;
+					// A container without the stream (as other writers make them) gets it, in a free directory entry.
+					if (!bc.SoftWait(name, true)) return bc.AddEmptyStream(name) ? SetSummaryStream(msin.ToArray(), name, fmtid, values, custom) : stream;
 					byte[] old = new byte[bc.StreamLength];
 					bc.HtmlTemplateId(old, old.Length);
 					byte[] data = GzipSerializer.WritePropertySet(fmtid, values, old, custom);

@@ -518,17 +518,17 @@ internal class GzipSerializer
 
 	/// <summary>
 	/// The value of a custom property as <see cref="WriteSection"/> writes it, from the text <see cref="WithDialect"/> and the
-	/// custom properties part give it; null for a type it doesn't know.
+	/// custom properties part give it; null for a type it doesn't know or a text that isn't of its type.
 	/// </summary>
 	internal static object CustomValue(TDocumentCustomProperty property)
 	{
 		switch (property.PropType)
 		{
 		case TDocumentCustomPropertyType.String: return property.Value ?? "";
-		case TDocumentCustomPropertyType.Long: return int.TryParse(property.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i4) ? i4 : (object)long.Parse(property.Value, CultureInfo.InvariantCulture);
-		case TDocumentCustomPropertyType.Double: return double.Parse(property.Value, CultureInfo.InvariantCulture);
+		case TDocumentCustomPropertyType.Long: return int.TryParse(property.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i4) ? i4 : long.TryParse(property.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long i8) ? i8 : null;
+		case TDocumentCustomPropertyType.Double: return double.TryParse(property.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double r8) ? r8 : null;
 		case TDocumentCustomPropertyType.Boolean: return property.Value == "1" || string.Equals(property.Value, "true", StringComparison.OrdinalIgnoreCase);
-		case TDocumentCustomPropertyType.DateTime: return DateTime.Parse(property.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+		case TDocumentCustomPropertyType.DateTime: return DateTime.TryParse(property.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out DateTime d) ? d : null;
 		case TDocumentCustomPropertyType.Blob: return Convert.FromBase64String(property.Value ?? "");
 		default: return null;
 		}

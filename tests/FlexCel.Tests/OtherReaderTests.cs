@@ -250,5 +250,41 @@ namespace FlexCel.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void CustomPropertiesOfAnXlsxFileAreSavedInItsXlsFile()
+		{
+			XSSFWorkbook npoi = new XSSFWorkbook();
+			npoi.CreateSheet("S");
+			npoi.GetProperties().CustomProperties.AddProperty("Ωmega", "Zoë");
+			npoi.GetProperties().CustomProperties.AddProperty("Count", 42);
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				npoi.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			NPOI.HPSF.CustomProperties back = SavedAsXls(xls).DocumentSummaryInformation.CustomProperties;
+			Assert.Equal("Zoë", back["Ωmega"]);
+			Assert.Equal(42, back["Count"]);
+		}
+
+		[Fact]
+		public void PropertiesSetOnAnXlsFileWithoutSummaryStreamsAreSaved()
+		{
+			HSSFWorkbook npoi = new HSSFWorkbook();
+			npoi.CreateSheet("S");
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				npoi.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			xls.SetProperty(TPropertyId.Author, "Ann");
+			xls.SetProperty(TPropertyId.Company, "Acme");
+			HSSFWorkbook back = SavedAsXls(xls);
+			Assert.Equal("Ann", back.SummaryInformation?.Author);
+			Assert.Equal("Acme", back.DocumentSummaryInformation?.Company);
+		}
 	}
 }

@@ -144,16 +144,19 @@ namespace FlexCel.XlsAdapter
             if (series.TitleDefinition != null)
             {
                 wd7b05211a3a546a1bd3834ea91912c47 = new ResultPair();
-                // A title that begins with "=" after trimming is parsed as a formula. Any other
-                // title is stored as literal text.
-                if (series.TitleDefinition.Trim().StartsWith("="))
+                // A title that begins with "=" after trimming is parsed as a formula, except a lone
+                // quoted text (="Name"), which is the literal text as xlsx holds it (c:v, not c:f).
+                // Any other title is stored as literal text.
+                string title = series.TitleDefinition.Trim();
+                bool quoted = title.Length > 2 && title.StartsWith("=\"") && title.EndsWith("\"") && !title.Substring(2, title.Length - 3).Replace("\"\"", "").Contains("\"");
+                if (title.StartsWith("=") && !quoted)
                 {
                     wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb = new EvalFlags();
                     wd7b05211a3a546a1bd3834ea91912c47.ncfc1f966a55e41a69789ee4d2569dafb.i4b374617dd714d5a92368b5fb777c1da = ReadNativeType(xls, sheet, series.TitleDefinition);
                 }
                 else
                 {
-                    wd7b05211a3a546a1bd3834ea91912c47.rf985c87dcec1420ba20cb80c3d437e1d = series.TitleDefinition;
+                    wd7b05211a3a546a1bd3834ea91912c47.rf985c87dcec1420ba20cb80c3d437e1d = quoted ? title.Substring(2, title.Length - 3).Replace("\"\"", "\"") : series.TitleDefinition;
                 }
             }
             lc3996245170b4d14ac3fbb1dd53a6258 = AddHorzJoin(xls,

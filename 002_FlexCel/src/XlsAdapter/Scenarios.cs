@@ -239,6 +239,8 @@ namespace FlexCel.XlsAdapter
 				st.Scaling.Orientation = LaunchpadBase.p94cf98e7fdba4f319d23f99908eb67b4;
 
 				Axes.Add(st);
+				// A secondary pair is drawn on the far side: its value axis crosses at the other's end, its other axis hidden.
+				if (axisIndex > 0) { st.Crosses = ProcessHelper.max; st.AxisPosition = ProfileLevel.r; lastType.Deleted = true; }
 
 				lastType.CrossAxisId = st.Id;
 				st.CrossAxisId = modelId;

@@ -397,6 +397,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ADataBarWithADxfIdIsSavedAsXlsxAgain()
+		{
+			// NPOI gives a data bar dxfId="0"; the bar is written again in the x14 extension, which has no dxf of its own.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSheetConditionalFormatting cf = (NPOI.XSSF.UserModel.XSSFSheetConditionalFormatting)wb.CreateSheet("S").SheetConditionalFormatting;
+			cf.AddConditionalFormatting(new[] { CellRangeAddress.ValueOf("A1:A3") }, cf.CreateConditionalFormattingRule(new NPOI.XSSF.UserModel.XSSFColor(new byte[] { 0x63, 0x8E, 0xC6 })));
+			Assert.IsType<TConditionalDataBarRule>(SaveAndOpen(OpenNpoi(wb), TFileFormats.Xlsx).GetConditionalFormat(1).Rules[0]);
+		}
+
+		[Fact]
 		public void ARunWithoutPropertiesAfterAFormattedRunOfAnXlsxStringHasTheDefaultFont()
 		{
 			// NPOI writes the unformatted middle of "Bold, plain" as a run without rPr: it is not bold.

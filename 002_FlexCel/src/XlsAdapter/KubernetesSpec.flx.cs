@@ -421,7 +421,8 @@ namespace FlexCel.XlsAdapter
                     break;
             }
 
-            if (extended && rule.PageWrite >= 0)
+            // A rule also written in the classic part (a data bar) has its dxf there, from the workbook's list.
+            if (extended && rule.PageWrite >= 0 && !rule.ReadNewLines(false))
             {
                 WriteDxf(sheet.OpenId11.bbd9ee7515c1646ecb777d518a9f9a49a[rule.PageWrite]);
             }

@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
 			// Lowercased so that the English and localized info-type names below match whatever
 			// case was typed.
-			typeOf = typeOf.ToLower();
+			typeOf = typeOf.ToLowerInvariant();
 
 			switch (typeOf)
 			{

@@ -38,5 +38,16 @@ namespace FlexCel.Tests
 				Assert.Equal(8.0, ((TFormula)xls.GetCellValue(1, 1)).Result);
 			});
 		}
+
+		[Fact]
+		public void ACaseInsensitiveFindMatchesPartOfATextWithAnIInTurkish()
+		{
+			InCulture("tr-TR", () =>
+			{
+				XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+				xls.SetCellValue(2, 2, "Fiyat listesi");
+				Assert.Equal("B2", xls.Find("fiy", null, null, true, true, false, false)?.CellRef);
+			});
+		}
 	}
 }

@@ -43,8 +43,7 @@ namespace FlexCel.XlsAdapter
 			TaskName = searchInFormulas;
 			ContentLoaded = wholeCellContents;
 
-			// Text forms of the searched value are used for substring matching. The upper-case
-			// copy is used for the case-insensitive path.
+			// Text forms of the searched value are used for substring matching.
 			if (SchedType != null)
 			{
 				Emit3Data = Overloads.ToString();
@@ -93,7 +92,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// partialMatch is true unless the whole text equals the search text, so a replace
 				// can change just the matching part.
-				if (text.IndexOf(InitialState, StringComparison.CurrentCultureIgnoreCase) >= 0) return BeginRemoval(xls, cellValue, row, col, !string.Equals(text, InitialState, StringComparison.CurrentCultureIgnoreCase));
+				if (text.IndexOf(Emit3Data, StringComparison.CurrentCultureIgnoreCase) >= 0) return BeginRemoval(xls, cellValue, row, col, !string.Equals(text, Emit3Data, StringComparison.CurrentCultureIgnoreCase));
 			}
 			else if (text.IndexOf(Emit3Data, StringComparison.CurrentCulture) >= 0) return BeginRemoval(xls, cellValue, row, col, !string.Equals(text, InitialState, StringComparison.CurrentCulture));
 			return false;

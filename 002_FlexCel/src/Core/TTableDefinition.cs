@@ -77,7 +77,7 @@ public class TTableDefinition
 	{
 		foreach (TTableColumnDefinition c in FColumns)
 		{
-			if (String.Equals(c.Name, name, StringComparison.CurrentCultureIgnoreCase)) return c;
+			if (String.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)) return c;
 		}
 		FlxMessages.ThrowException(FlxErr.ErrColumNotFound, name, Name);
 		return null;

@@ -286,5 +286,35 @@ namespace FlexCel.Tests
 			Assert.Equal("Ann", back.SummaryInformation?.Author);
 			Assert.Equal("Acme", back.DocumentSummaryInformation?.Company);
 		}
+
+		[Fact]
+		public void AnXlsColumnWidthWithoutTheCustomBitIsSavedToXlsx()
+		{
+			// LibreOffice and NPOI write COLINFO with a width but without fUserSet.
+			HSSFWorkbook npoi = new HSSFWorkbook();
+			npoi.CreateSheet("S").SetColumnWidth(0, 4355);
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				npoi.Write(ms);
+				byte[] data = ms.ToArray();
+				int at = FindColInfo(data);
+				data[at + 12] &= 0xFD; // the options word of COLINFO: fUserSet off
+				xls.Open(new MemoryStream(data));
+			}
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			Assert.Equal(4355, xls.GetColWidth(1));
+		}
+
+		private static int FindColInfo(byte[] data)
+		{
+			for (int i = 0; ; i++)
+				if (data[i] == 0x7D && data[i + 1] == 0 && data[i + 2] == 12 && data[i + 3] == 0 && data[i + 8] == 0x03 && data[i + 9] == 0x11) return i;
+		}
 	}
 }

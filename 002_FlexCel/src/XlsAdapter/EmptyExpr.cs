@@ -242,9 +242,10 @@ namespace FlexCel.XlsAdapter
             // A negative start, an end past the limit, or a start after the end is ignored quietly
             // and adds no block.
             if (si.m9b2a583ab78d4f3f828a0a8e85f0b452 < 0 || xMost > FlxConsts.Max_Columns + 1 || si.m9b2a583ab78d4f3f828a0a8e85f0b452 > xMost) return;
-            // When an explicit width is in use, the new block is flagged with false, and with true
-            // otherwise.
-            var makeZero = this.EnsureBlockThreshold >= 0;
+            // When an explicit width is in use, or the record gives a width of its own (other than the
+            // default one, with or without the custom width bit), the new block is flagged with false,
+            // and with true otherwise.
+            var makeZero = this.EnsureBlockThreshold >= 0 || si.qff21428d72124f969dad5e5b04a62b15 != this.SyncCount;
 
             this.Plugins.StopListening(new MyAsyncTarget(si.m9b2a583ab78d4f3f828a0a8e85f0b452, xMost, si.qff21428d72124f969dad5e5b04a62b15, si.b602ce6f2e8134b3a8f68d9f00a2c4372, si.eee90c8fa86a1411cb0acc60603740f5e, !makeZero));
         }

@@ -54,10 +54,11 @@ namespace FlexCel.Draw
 		public override double Height { get { return FHandle.Height; } }
 
 		/// <inheritdoc />
-		public override double WidthInPoints { get { return FHandle.Width * 72.0 / FHandle.HorizontalResolution; } }
+		/// <remarks>An image that records no resolution (libgdiplus gives 0 for a JPEG whose JFIF density has no unit) is taken at 96 dpi.</remarks>
+		public override double WidthInPoints { get { return FHandle.Width * 72.0 / (FHandle.HorizontalResolution > 0 ? FHandle.HorizontalResolution : 96.0); } }
 
 		/// <inheritdoc />
-		public override double HeightInPoints { get { return FHandle.Height * 72.0 / FHandle.VerticalResolution; } }
+		public override double HeightInPoints { get { return FHandle.Height * 72.0 / (FHandle.VerticalResolution > 0 ? FHandle.VerticalResolution : 96.0); } }
 
 		/// <inheritdoc />
 		public override TXlsImgType RawFormat

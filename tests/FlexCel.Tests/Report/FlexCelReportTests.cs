@@ -219,6 +219,23 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void AJpegWithNoResolutionIsSizedByItsPixels()
+		{
+			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.CreateSheet("Sheet1").CreateDrawingPatriarch().CreatePicture(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 500, 100, 1, 0, 1, 0), wb.AddPicture(System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="), NPOI.SS.UserModel.PictureType.PNG));
+			var xls = new XlsFile(true);
+			using (var ms = new MemoryStream()) { wb.Write(ms); ms.Position = 0; xls.Open(ms); }
+			xls.SetObjectProperty(1, null, TShapeOption.wzName, "<#Photo><#imgsize(100;0)>");
+			byte[] jpeg; // System.Drawing writes a JFIF density with no unit, which libgdiplus reads as 0 dpi
+			using (var bmp = new System.Drawing.Bitmap(60, 90))
+			using (var ms = new MemoryStream()) { bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg); jpeg = ms.ToArray(); }
+			RunOn(xls, r => r.SetValue("Photo", jpeg));
+			double height = 0, width = 0;
+			xls.GetObjectProperties(1, true).Anchor.CalcImageCoords(ref height, ref width, xls);
+			Assert.Equal("60x90", System.Math.Round(width) + "x" + System.Math.Round(height));
+		}
+
+		[Fact]
 		public void TagsInThePageHeaderAndFooterAreFilled()
 		{
 			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -11,13 +11,17 @@ namespace FlexCel.Core
 		public TClientAnchor(TFlxAnchorType anchorType, int row1, int dy1Pix, int col1, int dx1Pix, int height, int width, IRowColSize rowColSize)
 		{
 			AnchorType = anchorType;
+			// A negative offset (an image centred in a cell smaller than itself) starts in the cells above or left.
+			double dy = dy1Pix, dx = dx1Pix;
+			while (dy < 0 && row1 > 1) dy += RowPix(rowColSize, --row1);
+			while (dx < 0 && col1 > 1) dx += ColPix(rowColSize, --col1);
 			Row1 = row1;
 			Col1 = col1;
 
 			double rh = RowPix(rowColSize, row1);
-			Dy1 = rh <= 0 ? 0 : Math.Min(255, (int)Math.Round(dy1Pix * 256.0 / rh));
+			Dy1 = rh <= 0 ? 0 : Math.Min(255, (int)Math.Round(Math.Max(0, dy) * 256.0 / rh));
 			double cw = ColPix(rowColSize, col1);
-			Dx1 = cw <= 0 ? 0 : Math.Min(1023, (int)Math.Round(dx1Pix * 1024.0 / cw));
+			Dx1 = cw <= 0 ? 0 : Math.Min(1023, (int)Math.Round(Math.Max(0, dx) * 1024.0 / cw));
 
 			double rest = height + Dy1Pix(rowColSize);
 			int r = row1;

@@ -236,6 +236,22 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void AnImageCentredInASmallerCellStartsInTheCellsAboveAndLeft()
+		{
+			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.CreateSheet("Sheet1").CreateDrawingPatriarch().CreatePicture(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 500, 100, 1, 9, 1, 9), wb.AddPicture(System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="), NPOI.SS.UserModel.PictureType.PNG));
+			var xls = new XlsFile(true);
+			using (var ms = new MemoryStream()) { wb.Write(ms); ms.Position = 0; xls.Open(ms); }
+			xls.SetObjectProperty(1, null, TShapeOption.wzName, "<#Photo><#imgsize(100;0)><#imgpos(center;center)>");
+			byte[] png;
+			using (var bmp = new System.Drawing.Bitmap(200, 90))
+			using (var ms = new MemoryStream()) { bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png); png = ms.ToArray(); }
+			RunOn(xls, r => r.SetValue("Photo", png));
+			TClientAnchor a = xls.GetObjectProperties(1, true).Anchor;
+			Assert.True(a.Row1 < 10 && a.Col1 < 2 && a.Dy1 >= 0 && a.Dx1 >= 0, a.Row1 + "/" + a.Dy1 + " " + a.Col1 + "/" + a.Dx1);
+		}
+
+		[Fact]
 		public void TagsInThePageHeaderAndFooterAreFilled()
 		{
 			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);

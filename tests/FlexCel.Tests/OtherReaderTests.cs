@@ -270,6 +270,31 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheHyperlinkBaseOfAnXlsxFileIsSavedInItsXlsFile()
+		{
+			XSSFWorkbook npoi = new XSSFWorkbook();
+			npoi.CreateSheet("S");
+			npoi.GetProperties().ExtendedProperties.GetUnderlyingProperties().HyperlinkBase = "http://example.com/Zoë/";
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				npoi.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			SavedAsXls(xls);
+			Assert.Equal("http://example.com/Zoë/", xls.GetProperty(TPropertyId.LinksBase));
+		}
+
+		[Fact]
+		public void TheVersionPropertyIsSavedInAnXlsFile()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetProperty(TPropertyId.Version, "786432");
+			SavedAsXls(xls);
+			Assert.Equal("786432", Convert.ToString(xls.GetProperty(TPropertyId.Version)));
+		}
+
+		[Fact]
 		public void PropertiesSetOnAnXlsFileWithoutSummaryStreamsAreSaved()
 		{
 			HSSFWorkbook npoi = new HSSFWorkbook();

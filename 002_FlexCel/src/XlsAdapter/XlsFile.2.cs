@@ -461,22 +461,27 @@ namespace FlexCel.XlsAdapter
 			object[] docValues = { f.UnlockedValue, d.NiSource, d.Queue, f.ResolveResults };
 			TPropertyId[] docIds = { TPropertyId.Category, TPropertyId.Manager, TPropertyId.Company, TPropertyId.Status };
 			for (int i = 0; i < docIds.Length; i++) if (!string.IsNullOrEmpty((string)docValues[i])) dsi.Add(checked((uint)docIds[i] - 65535u), docValues[i]);
+			// The version is read back as the stream's integer (VT_I4).
+			if (int.TryParse(f.LightResource, out int version)) dsi.Add(checked((uint)TPropertyId.Version - 65535u), version);
 
-			// The custom properties (of a custom properties part) go in the user defined section, numbered from 2.
+			// The custom properties (of a custom properties part) go in the user defined section, numbered from 2; so does the
+			// links base, as the blob "_PID_LINKBASE" (a null-terminated UTF-16 string) that the reader takes it from.
 			SortedList<uint, object> custom = null;
-			if (OnKey.ColBegin != null && OnKey.ColBegin.HeaderKeyPress())
+			bool linkBase = !string.IsNullOrEmpty(d.CapturedName);
+			if ((OnKey.ColBegin != null && OnKey.ColBegin.HeaderKeyPress()) || linkBase)
 			{
 				SortedList<uint, string> names = new SortedList<uint, string>();
 				custom = new SortedList<uint, object> { { 0u, names } };
-				foreach (string name in OnKey.ColBegin.AllChars1())
+				foreach (string name in OnKey.ColBegin?.AllChars1() ?? new string[0])
 				{
 					TDocumentCustomProperty p = OnKey.ColBegin.EvaluateNode(name);
 					object value = GzipSerializer.CustomValue(p);
-					if (value == null) continue;
+					if (value == null || (linkBase && p.Name == "_PID_LINKBASE")) continue;
 					uint id = checked((uint)names.Count + 2);
 					names.Add(id, p.Name);
 					custom.Add(id, value);
 				}
+				if (linkBase) { uint id = checked((uint)names.Count + 2); names.Add(id, "_PID_LINKBASE"); custom.Add(id, System.Text.Encoding.Unicode.GetBytes(d.CapturedName + "\0")); }
 			}
 			return SetSummaryStream(stream, InsertCommand.RunOnce, new Guid("D5CDD502-2E9C-101B-9397-08002B2CF9AE"), dsi, custom);
 		}

@@ -299,6 +299,23 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Columns turned into horizontal bars, or back, move the axes of their group to the other sides: an axis at the
+		/// left goes to the bottom and one at the bottom to the left.
+		/// </summary>
+		private void SwapAxisSides(PropertyNode group)
+		{
+			if (group.md4c95154132049a6abffd298a8356ede == null) return;
+			foreach (long id in group.md4c95154132049a6abffd298a8356ede)
+			{
+				int i = loginPage.CLIHeader.TestParam(id);
+				if (i < 0) continue;
+				BranchingType axis = loginPage.CLIHeader.Axes[i];
+				if (axis.AxisPosition == ProfileLevel.l) axis.AxisPosition = ProfileLevel.b;
+				else if (axis.AxisPosition == ProfileLevel.b) axis.AxisPosition = ProfileLevel.l;
+			}
+		}
+
+		/// <summary>
 		/// Only Area, Bar, Line, Pie, Scatter and Bubble are written; any other type is silently
 		/// ignored. Options of the wrong class make ObjectToString throw before any field is
 		/// changed.
@@ -326,6 +343,7 @@ namespace FlexCel.XlsAdapter
 					// The bar overlap is stored negated, so an overlap of 30 is kept as -30;
 					// TestInit negates it back when reading.
 					barToken.first = -barOptions.BarOverlap;
+					if ((barToken.failed == EchoModel.removeHeaders) != barOptions.Horizontal) SwapAxisSides(barToken);
 					barToken.failed = barOptions.Horizontal ? EchoModel.removeHeaders : EchoModel.SupremumUnknown;
 					barToken.changeOrigin = barOptions.StackedMode;
 					barToken.sendSig = barOptions.ChangeColorsOnEachSeries;

@@ -692,6 +692,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void RoundUpAndDownGiveTheDecimalTheyRoundTo()
+		{
+			// 3 * 0.1 is 0.30000000000000004: the rounded digits are divided by a power of ten.
+			Assert.Equal(new object[] { 0.3, 0.3, 1.001 }, Calc("=ROUNDDOWN(0.35,1)", "=ROUNDUP(0.21,1)", "=ROUNDUP(1.00001,3)"));
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

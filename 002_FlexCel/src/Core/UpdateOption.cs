@@ -29,12 +29,12 @@ namespace FlexCel.Core
                 {
                     if (newres == result) return value;
                     result *= 10;
-                    factor /= 10;
+                    factor *= 10;
                     newres = SelectTrigger(result);
                 }
                 // The factor undoes the scaling: 1.234 with 2 digits is rounded at 123.4 and
-                // multiplied by 0.01.
-                return newres * factor;
+                // divided by 100 (a power of ten is exact, while 0.01 is not: 3 * 0.1 is not 0.3).
+                return newres / factor;
             }
 
             // Negative digit counts scale down, so 1234 with -2 digits is rounded at 12.34 and

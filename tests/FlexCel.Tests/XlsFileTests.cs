@@ -699,6 +699,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AsinhOfALargeNegativeNumberIsMinusTheAsinhOfItsSize()
+		{
+			Assert.Equal(-23.7189981105004, (double)Calc("=ASINH(-1E+10)")[0], 12);
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

@@ -780,8 +780,9 @@ namespace FlexCel.Core
 
         protected override object MinusKey1(double ImageSource, bool OldPlan)
         {
-            // Inverse hyperbolic sine, ln(x + sqrt(x^2 + 1)). It is defined for every x.
-            return Math.Log(ImageSource + Math.Sqrt(1 + ImageSource * ImageSource));
+            // Inverse hyperbolic sine, ln(x + sqrt(x^2 + 1)). It is defined for every x and odd, so it
+            // is taken at |x|: for a large negative x, x + sqrt(x^2 + 1) cancels to 0.
+            return Math.Sign(ImageSource) * Math.Log(Math.Abs(ImageSource) + Math.Sqrt(1 + ImageSource * ImageSource));
         }
         #endregion
     }

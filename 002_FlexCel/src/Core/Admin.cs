@@ -126,9 +126,12 @@ namespace FlexCel.Core
         internal CSharpLanguage(TracedNode NameCache, AuthorityFake TypeMap) : base(NameCache, TypeMap) { }
         protected override object Substitute14(string ContentMD5, bool StrokeText)
         {
-            // Empty text is #VALUE!. Only the first byte of the encoded text is returned.
+            // Empty text is #VALUE!. Only the first byte of the encoded text is returned, in the
+            // Windows ANSI code page that CHAR reads (the system's default is UTF-8 under Mono), and
+            // a character the code page lacks is '?'.
             if (ContentMD5 == null || ContentMD5.Length <= 0) return TFlxFormulaErrorValue.ErrValue;
-            return EncodingHelper.GetEncoding(0).GetBytes(ContentMD5)[0];
+            for (int b = 0; b < 256; b++) if (InsertedNode.ReadOperator((byte)b) == ContentMD5[0]) return (double)b;
+            return (double)'?';
         }
     }
     internal sealed class EllipseTool : LineManager

@@ -1,0 +1,41 @@
+using System.Globalization;
+using System.Threading;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	/// <summary>Text, date and information functions recalculated by XlsFile, checked against their definitions.</summary>
+	public class TextAndDateFunctionTests
+	{
+		/// <summary>Evaluates formula in D1 of a new en-US workbook whose B column holds the given values ("=..." are formulas).</summary>
+		private static object Calc(string formula, bool dates1904 = false, params string[] column)
+		{
+			CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+			try
+			{
+				XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+				xls.OptionsDates1904 = dates1904;
+				for (int i = 0; i < column.Length; i++)
+					xls.SetCellValue(i + 1, 2, column[i].StartsWith("=") ? new TFormula(column[i]) : (object)column[i]);
+				xls.SetCellValue(1, 4, new TFormula(formula));
+				xls.Recalc();
+				return ((TFormula)xls.GetCellValue(1, 4)).Result;
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = saved;
+			}
+		}
+
+		[Fact]
+		public void CodeReadsTheAnsiCodePageThatCharWrites()
+		{
+			// Under Mono the system's code page is UTF-8, where ÿ begins with byte 195 and € with 226.
+			Assert.Equal(255.0, Calc("=CODE(CHAR(255))"));
+			Assert.Equal(128.0, Calc("=CODE(\"€\")"));
+		}
+	}
+}

@@ -37,5 +37,12 @@ namespace FlexCel.Tests
 			Assert.Equal(255.0, Calc("=CODE(CHAR(255))"));
 			Assert.Equal(128.0, Calc("=CODE(\"€\")"));
 		}
+
+		[Fact]
+		public void TimeCarriesSecondsIntoMinutesAndMinutesIntoHours()
+		{
+			Assert.Equal(1 / 24.0, (double)Calc("=TIME(0,59,60)"), 12);
+			Assert.Equal(0.0, Calc("=TIME(23,59,60)"));
+		}
 	}
 }

@@ -48,9 +48,9 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.ApplyInputType(vals[1], out int intMinute, out _)) return TFlxFormulaErrorValue.ErrNum;
 			if (!IsTypeFunction.ApplyInputType(vals[2], out int intHour, out _)) return TFlxFormulaErrorValue.ErrNum;
 
-			// Excess seconds carry into minutes and hours, and hours wrap at 24. For example, 90
-			// seconds gives 0:01:30. The day part is then removed.
-			double d = FlxDateTime.ToOADate(new DateTime(1, 1, 1, ((intHour + intMinute / 60 + intSecond / (60 * 60)) % 24), ((intMinute + intSecond / 60) % 60), intSecond % 60), false, false);
+			// Excess seconds carry into minutes and those into hours, and hours wrap at 24. For
+			// example, 90 seconds gives 0:01:30 and TIME(0,59,60) 1:00. The day part is then removed.
+			double d = FlxDateTime.ToOADate(new DateTime(1, 1, 1, ((intHour + (intMinute + intSecond / 60) / 60) % 24), ((intMinute + intSecond / 60) % 60), intSecond % 60), false, false);
 			return d - Math.Floor(d);
 		}
 	}

@@ -44,5 +44,12 @@ namespace FlexCel.Tests
 			Assert.Equal(1 / 24.0, (double)Calc("=TIME(0,59,60)"), 12);
 			Assert.Equal(0.0, Calc("=TIME(23,59,60)"));
 		}
+
+		[Fact]
+		public void TextFormatsASerialInTheWorkbooksDateSystem()
+		{
+			Assert.Equal("1904-01-01", Calc("=TEXT(0,\"yyyy-mm-dd\")", true));
+			Assert.Equal("2020-01-01", Calc("=TEXT(DATE(2020,1,1),\"yyyy-mm-dd\")", true));
+		}
 	}
 }

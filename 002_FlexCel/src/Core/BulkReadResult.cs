@@ -50,8 +50,9 @@ namespace FlexCel.Core
 			bool startedWithNeg;
 			int decs;
 			TAdaptativeFormats af;
+			// The workbook gives the formatter its date system (1904 or 1900).
 			return TFlxNumberFormat.IsPluginLoaded(ci, value, s, 
-				ref color, null, default(Disable), 
+				ref color, context.QuitRequested, default(Disable), 
 				out complexFormat, out startedWithNeg, out decs, 
 				out af, false, "###################", handleIfs).ToString();
 		}

@@ -51,5 +51,12 @@ namespace FlexCel.Tests
 			Assert.Equal("1904-01-01", Calc("=TEXT(0,\"yyyy-mm-dd\")", true));
 			Assert.Equal("2020-01-01", Calc("=TEXT(DATE(2020,1,1),\"yyyy-mm-dd\")", true));
 		}
+
+		[Fact]
+		public void TextJoinIgnoresTheEmptyTextOfACellInARange()
+		{
+			Assert.Equal("a,b", Calc("=TEXTJOIN(\",\",TRUE,B1:B3)", false, "a", "=\"\"", "b"));
+			Assert.Equal("a,,b", Calc("=TEXTJOIN(\",\",FALSE,B1:B3)", false, "a", "=\"\"", "b"));
+		}
 	}
 }

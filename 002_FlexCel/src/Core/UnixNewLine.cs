@@ -89,9 +89,12 @@ namespace FlexCel.Core
                             }
 
                             // In compact mode, a delimiter goes only between texts, never before
-                            // the first one.
+                            // the first one. With IgnoreEmpty set, an empty text (="") is skipped
+                            // as in an array.
+                            string vStr = ReactiveList.AuthCodePrompt(v);
+                            if (IgnoreEmpty && vStr.Length == 0) continue;
                             if (Compact && Result.Length > 0) CreateList(Result);
-                            Result.Append(ReactiveList.AuthCodePrompt(v));
+                            Result.Append(vStr);
                             // The length is checked after each append, so the text is cut off with
                             // #VALUE! as soon as it passes 32767 characters.
                             if (Result.Length > CoreService) return TFlxFormulaErrorValue.ErrValue;

@@ -69,6 +69,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AFractionThatRoundsToAWholeCarriesIntoTheIntegerPart()
+		{
+			Assert.Equal("2  ", Fmt(1.999, "# ?/?"));
+			Assert.Equal("-1  ", Fmt(-0.999, "# ?/?"));
+			Assert.Equal("2/1", Fmt(1.999, "?/?"));
+		}
+
+		[Fact]
 		public void FormatsDatesFromSerialNumbers()
 		{
 			// 45000 is 15 March 2023 in the 1900 date system.

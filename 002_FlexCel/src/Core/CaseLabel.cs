@@ -92,6 +92,13 @@ namespace FlexCel.Core
 			}
 
 			GetSetting2(a, IsInterface, out Publisher, out IgnoreAreaUrl);
+			// In mixed form a fraction that reaches a whole (0.999 as 1/1) carries into the integer
+			// part, so 1.999 with # ?/? is 2 and not 1 1/1.
+			if (Dockerfile && Publisher >= IgnoreAreaUrl)
+			{
+				ExecuteId++;
+				Publisher = 0;
+			}
 
 			// The sign goes on the integer part in mixed form and on the numerator otherwise, so
 			// it appears exactly once.

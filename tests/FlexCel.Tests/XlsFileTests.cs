@@ -883,5 +883,16 @@ namespace FlexCel.Tests
 			Assert.Equal(7, SaveAndOpen(source, format).GetObjectProperties(1, null, false).Anchor.Row1);
 			Assert.Equal(7, SaveAndOpen(other, format).GetObjectProperties(1, null, false).Anchor.Row1);
 		}
+
+		[Fact]
+		public void CellsInsertedIntoPartOfTheRowsLeaveTheRowHeightsInPlace()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(5, 1, 5.0);
+			xls.SetRowHeight(5, 700);
+			xls.InsertAndCopyRange(new TXlsCellRange(2, 2, 3, 2), 2, 2, 1, TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.None);
+			Assert.Equal(700, xls.GetRowHeight(5));
+			Assert.Equal(5.0, xls.GetCellValue(5, 1));
+		}
 	}
 }

@@ -80,6 +80,18 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Cells inserted into part of the width of the rows moved whole rows down; the cells outside those columns
+		/// of row source go back up to this row, and so does its ROW record (height, format, outline level and
+		/// hidden state), which belongs to the row and not to the moved cells.
+		/// </summary>
+		internal override void TestNotSize(QueueRequest source)
+		{
+			LazyLogger row = (LazyLogger)source;
+			BusyWorkers = row.BusyWorkers;
+			row.BusyWorkers = null;
+		}
+
+		/// <summary>
 		/// A row is kept when it holds cells or has a ROW record.
 		/// </summary>
 		internal override bool OnViewDestroy()

@@ -200,8 +200,8 @@ namespace FlexCel.XlsAdapter
             {
                 QueueRequest list = this[i];
                 QueueRequest targetList = this[i - b];
-                // The target row takes the source row's capacity before the cells are moved into
-                // it.
+                // The target row takes back the source row's ROW record before the cells are moved
+                // into it.
                 targetList.TestNotSize(list);
                 for (int j = list.Count - 1; j >= 0; j--)
                 {

@@ -894,5 +894,20 @@ namespace FlexCel.Tests
 			Assert.Equal(700, xls.GetRowHeight(5));
 			Assert.Equal(5.0, xls.GetCellValue(5, 1));
 		}
+
+		[Fact]
+		public void AnAutoFilterKeepsItsRowsWhenAColumnIsInsertedInIt()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			wb.CreateSheet("Data").SetAutoFilter(NPOI.SS.Util.CellRangeAddress.ValueOf("A1:C30"));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 2), 1, 2, 1, TFlxInsertMode.ShiftColRight, TRangeCopyMode.None);
+			Assert.Equal("A1:D30", xls.GetAutoFilterRange().CellRef);
+		}
 	}
 }

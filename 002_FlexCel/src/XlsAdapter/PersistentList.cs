@@ -1269,9 +1269,10 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// After the cells from row top to bottom and column left to right (0-based) of this sheet
 		/// (0-based sheetIndex) were inserted, copied or deleted: when the header row of the sheet's
-		/// AutoFilter lies in that block, and with <paramref name="resetFilter"/>, the AutoFilter is set
-		/// again on its header row and columns, so that it covers the data it has now. A sheet without an
-		/// AutoFilter, or whose filter lies outside the block, is left as it is.
+		/// AutoFilter lies in that block, and with <paramref name="resetFilter"/> (columns moved), the
+		/// drop-down arrows are made again over the columns the filter has now. Its range, which the
+		/// workbook's names have followed already, stays. A sheet without an AutoFilter, or whose filter
+		/// lies outside the block, is left as it is.
 		/// </summary>
 		internal void GetInt32(ExcelFile xls, int sheetIndex, int top, int bottom, int left, int right, bool resetFilter)
 		{
@@ -1280,7 +1281,7 @@ namespace FlexCel.XlsAdapter
 			if (range.Left > right || range.Right < left || range.Top > bottom || range.Top < top) return;
 			if (!resetFilter) return;
 
-			SetAutoFilter(xls, sheetIndex + 1, range.Top + 1, range.Left + 1, range.Right + 1);
+			MakeAutoFilterArrows(range.Top, range.Left, range.Right);
 		}
 
 		/// <summary>

@@ -909,5 +909,14 @@ namespace FlexCel.Tests
 			xls.InsertAndCopyRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 2), 1, 2, 1, TFlxInsertMode.ShiftColRight, TRangeCopyMode.None);
 			Assert.Equal("A1:D30", xls.GetAutoFilterRange().CellRef);
 		}
+
+		[Fact]
+		public void ReferencesToCellsAMoveOverwritesBecomeRefErrors()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 5, new TFormula("=C2+SUM(C1:C3)+SUM(B1:C3)+A2"));
+			xls.MoveRange(new TXlsCellRange(1, 1, 3, 1), 1, 3, TFlxInsertMode.NoneDown, true);
+			Assert.Equal("=#REF!+SUM(#REF!)+SUM(B1:C3)+C2", ((TFormula)xls.GetCellValue(1, 5)).Text);
+		}
 	}
 }

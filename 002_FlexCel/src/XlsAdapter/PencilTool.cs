@@ -6,7 +6,8 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Adjusts the references of a formula when a range of cells is moved (cut and pasted) so that
     /// its top left cell lands on another cell: a reference to cells wholly inside the moved range
-    /// follows them, every other reference stays as it is.
+    /// follows them, one to cells wholly inside the place they land on (which the move overwrites)
+    /// becomes #REF!, every other reference stays as it is.
     /// </summary>
     internal class PencilTool : EscalateDialog
     {
@@ -83,8 +84,16 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// A reference to a cell of the moved range follows it. References kept as offsets from
-        /// the formula cell (shared formulas) are left as they are.
+        /// True when the cell (row, col) is where the moved range lands, so the move overwrites it.
+        /// </summary>
+        private bool Overwritten(int row, int col)
+        {
+            return row >= MethCallConv && row < MethCallConv + DeadLetter.RowCount && col >= KillCursors && col < KillCursors + DeadLetter.ColCount;
+        }
+
+        /// <summary>
+        /// A reference to a cell of the moved range follows it, one to a cell it overwrites becomes
+        /// #REF!. References kept as offsets from the formula cell (shared formulas) are left as they are.
         /// </summary>
         protected override void ToDictionary(FlexCel.Core.PropertyGetter anchor, bool moveAnchors)
         {
@@ -92,6 +101,10 @@ namespace FlexCel.XlsAdapter
             {
                 anchor.Restart += MethCallConv - DeadLetter.Top;
                 anchor.TextViewList = (short)(anchor.TextViewList + KillCursors - DeadLetter.Left);
+            }
+            else if (moveAnchors && !anchor.LayoutProperty && Overwritten(anchor.Restart, anchor.TextViewList))
+            {
+                anchor.DeleteAsync();
             }
 
             if (ThirdEventId != null)
@@ -102,7 +115,8 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// An area follows the move only when it lies wholly inside the moved range.
+        /// An area follows the move only when it lies wholly inside the moved range, and becomes #REF!
+        /// when it lies wholly inside the cells the move overwrites.
         /// </summary>
         protected override void AskListType(FlexCel.Core.JsonSerializer anchor, bool moveAnchors)
         {
@@ -112,6 +126,10 @@ namespace FlexCel.XlsAdapter
                 anchor.BottomFiller += MethCallConv - DeadLetter.Top;
                 anchor.MethodMapKey = (short)(anchor.MethodMapKey + KillCursors - DeadLetter.Left);
                 anchor.CONTINUE = (short)(anchor.CONTINUE + KillCursors - DeadLetter.Left);
+            }
+            else if (moveAnchors && !anchor.LayoutProperty && Overwritten(anchor.Escalate, anchor.MethodMapKey) && Overwritten(anchor.BottomFiller, anchor.CONTINUE))
+            {
+                anchor.DeleteAsync();
             }
 
             if (ThirdEventId != null)

@@ -918,5 +918,19 @@ namespace FlexCel.Tests
 			xls.MoveRange(new TXlsCellRange(1, 1, 3, 1), 1, 3, TFlxInsertMode.NoneDown, true);
 			Assert.Equal("=#REF!+SUM(#REF!)+SUM(B1:C3)+C2", ((TFormula)xls.GetCellValue(1, 5)).Text);
 		}
+
+		[Fact]
+		public void WholeRowsCopiedFromAnotherWorkbookTakeTheirHeightAndFormat()
+		{
+			XlsFile source = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat italic = source.GetDefaultFormat;
+			italic.Font.Style = TFlxFontStyles.Italic;
+			source.SetRowHeight(2, 800);
+			source.SetRowFormat(3, source.AddFormat(italic));
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopyRange(new TXlsCellRange(2, 1, 3, FlxConsts.Max_Columns + 1), 10, 1, 1, TFlxInsertMode.NoneDown, TRangeCopyMode.All, source, 1);
+			Assert.Equal(800, xls.GetRowHeight(10));
+			Assert.Equal(TFlxFontStyles.Italic, xls.GetFormat(xls.GetRowFormat(11)).Font.Style & TFlxFontStyles.Italic);
+		}
 	}
 }

@@ -1372,12 +1372,20 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The cells of area, copied from sourceXls, keep the format numbers of that workbook: each format is added to this one.
+		/// So do the formats of whole rows copied with their records.
 		/// </summary>
 		private void TakeFormatsOf(XlsFile sourceXls, TXlsCellRange area)
 		{
 			System.Collections.Generic.Dictionary<int, int> formats = new System.Collections.Generic.Dictionary<int, int>();
 			for (int row = area.Top; row <= Math.Min(area.Bottom, RowCount); row++)
 			{
+				int rowXf = area.Left <= 1 && area.Right > FlxConsts.Max_Columns ? GetRowFormat(row) : 0;
+				if (rowXf > 0)
+				{
+					int newXf;
+					if (!formats.TryGetValue(rowXf, out newXf)) formats.Add(rowXf, newXf = AddFormat(sourceXls.GetFormat(rowXf)));
+					SetRowFormat(row, newXf);
+				}
 				for (int index = ColCountInRow(row); index >= 1; index--)
 				{
 					int col = ColFromIndex(row, index);

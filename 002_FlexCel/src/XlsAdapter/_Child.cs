@@ -422,6 +422,19 @@ namespace FlexCel.XlsAdapter
                 while (oc35139c6e941408bae3911419038ee0c <= copy.Key) SomeSubValue(AddKeywords(0));
                 this[copy.Key].LogExpected(copy.Value);
             }
+
+            // Whole rows take the records of the rows they copy (height, format, outline level, hidden state), as the
+            // rows of an inserting copy do.
+            if (range.Left > 0 || range.Right < FlxConsts.Max_Columns || incMode == TRangeCopyMode.None) return;
+            for (int b = 0; b < count; b++)
+            {
+                for (int row = Math.Max(range.Top, 0); row < lastRow; row++)
+                {
+                    int target = row + destRow - range.Top + (rowCopies > 0 ? b * range.RowCount : 0);
+                    while (oc35139c6e941408bae3911419038ee0c <= target) SomeSubValue(AddKeywords(0));
+                    this[target].ReallyFindType(source[row], wb, true);
+                }
+            }
         }
 
         private int GetSchema(int rowTarget)

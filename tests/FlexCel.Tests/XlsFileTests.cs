@@ -932,5 +932,18 @@ namespace FlexCel.Tests
 			Assert.Equal(800, xls.GetRowHeight(10));
 			Assert.Equal(TFlxFontStyles.Italic, xls.GetFormat(xls.GetRowFormat(11)).Font.Style & TFlxFontStyles.Italic);
 		}
+
+		[Fact]
+		public void AHyperlinkCopiedFromAnotherSheetReplacesTheOneItLandsOn()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.AddHyperLink(new TXlsCellRange(3, 2, 3, 2), new THyperLink(THyperLinkType.URL, "https://old.example", "", "", ""));
+			xls.ActiveSheet = 2;
+			xls.AddHyperLink(new TXlsCellRange(2, 1, 2, 1), new THyperLink(THyperLinkType.URL, "https://new.example", "", "", ""));
+			xls.ActiveSheet = 1;
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 1, 2, 2), 2, 2, 1, TFlxInsertMode.NoneDown, TRangeCopyMode.All, xls, 2);
+			Assert.Equal(1, xls.HyperLinkCount);
+			Assert.Equal(("B3", "https://new.example"), (xls.GetHyperLinkCellRange(1).CellRef, xls.GetHyperLink(1).Text));
+		}
 	}
 }

@@ -945,5 +945,18 @@ namespace FlexCel.Tests
 			Assert.Equal(1, xls.HyperLinkCount);
 			Assert.Equal(("B3", "https://new.example"), (xls.GetHyperLinkCellRange(1).CellRef, xls.GetHyperLink(1).Text));
 		}
+
+		[Fact]
+		public void WholeColumnsCopiedFromAnotherSheetTakeTheirWidth()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			xls.SetColWidth(3, 5000);
+			xls.SetColHidden(4, true);
+			xls.ActiveSheet = 1;
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 3, FlxConsts.Max_Rows + 1, 4), 1, 6, 1, TFlxInsertMode.NoneRight, TRangeCopyMode.All, xls, 2);
+			Assert.Equal(5000, xls.GetColWidth(6));
+			Assert.True(xls.GetColHidden(7));
+		}
 	}
 }

@@ -1364,6 +1364,11 @@ namespace FlexCel.XlsAdapter
 				if (!none) HttpPortCmd.WithMany(ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, TRangeCopyMode.None, insertMode, false, null);
 				if (copyMode == TRangeCopyMode.None) return;
 				HttpPortCmd.CopyRangeFrom(sourceXls.HttpPortCmd, sourceSheet - 1, ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode, objectsInRange);
+				if (!down && sourceRange.Top <= 1 && sourceRange.Bottom > FlxConsts.Max_Rows)
+				{
+					// Whole columns take the widths, formats and options of the columns they copy, as an inserting copy's do.
+					for (int b = 0; b < Math.Max(1, count); b++) UsingClauses.LocalId.GetCookieName(sourceXls, this, sourceSheet - 1, sourceRange.Left - 1, destCol - 1 + b * sourceRange.ColCount, sourceRange.ColCount);
+				}
 				if (sourceXls != this) TakeFormatsOf(sourceXls, new TXlsCellRange(destRow, destCol, destRow + sourceRange.RowCount * (down ? count : 1) - 1, destCol + sourceRange.ColCount * (down ? 1 : count) - 1));
 				return;
 			}

@@ -896,5 +896,80 @@ namespace FlexCel.Tests
 			Assert.Equal(7, SaveAndOpen(source, format).GetObjectProperties(1, null, false).Anchor.Row1);
 			Assert.Equal(7, SaveAndOpen(other, format).GetObjectProperties(1, null, false).Anchor.Row1);
 		}
+
+		[Fact]
+		public void CellsInsertedIntoPartOfTheRowsLeaveTheRowHeightsInPlace()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(5, 1, 5.0);
+			xls.SetRowHeight(5, 700);
+			xls.InsertAndCopyRange(new TXlsCellRange(2, 2, 3, 2), 2, 2, 1, TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.None);
+			Assert.Equal(700, xls.GetRowHeight(5));
+			Assert.Equal(5.0, xls.GetCellValue(5, 1));
+		}
+
+		[Fact]
+		public void AnAutoFilterKeepsItsRowsWhenAColumnIsInsertedInIt()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			wb.CreateSheet("Data").SetAutoFilter(NPOI.SS.Util.CellRangeAddress.ValueOf("A1:C30"));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 2), 1, 2, 1, TFlxInsertMode.ShiftColRight, TRangeCopyMode.None);
+			Assert.Equal("A1:D30", xls.GetAutoFilterRange().CellRef);
+		}
+
+		[Fact]
+		public void ReferencesToCellsAMoveOverwritesBecomeRefErrors()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 5, new TFormula("=C2+SUM(C1:C3)+SUM(B1:C3)+A2"));
+			xls.MoveRange(new TXlsCellRange(1, 1, 3, 1), 1, 3, TFlxInsertMode.NoneDown, true);
+			Assert.Equal("=#REF!+SUM(#REF!)+SUM(B1:C3)+C2", ((TFormula)xls.GetCellValue(1, 5)).Text);
+		}
+
+		[Fact]
+		public void WholeRowsCopiedFromAnotherWorkbookTakeTheirHeightAndFormat()
+		{
+			XlsFile source = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat italic = source.GetDefaultFormat;
+			italic.Font.Style = TFlxFontStyles.Italic;
+			source.SetRowHeight(2, 800);
+			source.SetRowFormat(3, source.AddFormat(italic));
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopyRange(new TXlsCellRange(2, 1, 3, FlxConsts.Max_Columns + 1), 10, 1, 1, TFlxInsertMode.NoneDown, TRangeCopyMode.All, source, 1);
+			Assert.Equal(800, xls.GetRowHeight(10));
+			Assert.Equal(TFlxFontStyles.Italic, xls.GetFormat(xls.GetRowFormat(11)).Font.Style & TFlxFontStyles.Italic);
+		}
+
+		[Fact]
+		public void AHyperlinkCopiedFromAnotherSheetReplacesTheOneItLandsOn()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.AddHyperLink(new TXlsCellRange(3, 2, 3, 2), new THyperLink(THyperLinkType.URL, "https://old.example", "", "", ""));
+			xls.ActiveSheet = 2;
+			xls.AddHyperLink(new TXlsCellRange(2, 1, 2, 1), new THyperLink(THyperLinkType.URL, "https://new.example", "", "", ""));
+			xls.ActiveSheet = 1;
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 1, 2, 2), 2, 2, 1, TFlxInsertMode.NoneDown, TRangeCopyMode.All, xls, 2);
+			Assert.Equal(1, xls.HyperLinkCount);
+			Assert.Equal(("B3", "https://new.example"), (xls.GetHyperLinkCellRange(1).CellRef, xls.GetHyperLink(1).Text));
+		}
+
+		[Fact]
+		public void WholeColumnsCopiedFromAnotherSheetTakeTheirWidth()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			xls.SetColWidth(3, 5000);
+			xls.SetColHidden(4, true);
+			xls.ActiveSheet = 1;
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 3, FlxConsts.Max_Rows + 1, 4), 1, 6, 1, TFlxInsertMode.NoneRight, TRangeCopyMode.All, xls, 2);
+			Assert.Equal(5000, xls.GetColWidth(6));
+			Assert.True(xls.GetColHidden(7));
+		}
 	}
 }

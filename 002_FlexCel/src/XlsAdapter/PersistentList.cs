@@ -578,7 +578,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Copies the cells of range in source (this sheet or another, of this workbook or of another one, as builder
 		/// says) rowCount times down or colCount times across onto this sheet at (destRow, destCol), moving no cell,
-		/// with the merged cells and, as the copy mode says, the objects inside range.
+		/// with the merged cells, the hyperlinks and, as the copy mode says, the objects inside range.
 		/// </summary>
 		internal void CopyRangeFrom(PersistentList source, TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, OAuthWorkflow builder)
 		{
@@ -597,6 +597,15 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 			foreach (TXlsCellRange merged in copies) Executed.BasicDefault(merged);
+			// The hyperlinks inside range go with each copy, as an inserting copy takes them (VisitAnyNode), and replace
+			// those of the cells the copies overwrite (unless the copies overlap their source on this sheet).
+			int copyCount = Math.Max(1, Math.Max(rowCount, colCount));
+			TXlsCellRange dest = new TXlsCellRange(destRow, destCol, destRow + range.RowCount * (rowCount > 0 ? copyCount : 1) - 1, destCol + range.ColCount * (rowCount > 0 ? 1 : copyCount) - 1);
+			if (source != this || dest.Bottom < range.Top || dest.Top > range.Bottom || dest.Right < range.Left || dest.Left > range.Right) PropertyTest.CancelAll(dest);
+			for (int b = 0; b < copyCount; b++)
+			{
+				PropertyTest.AddLeaseId(source.PropertyTest, range, destRow - range.Top + (rowCount > 0 ? b * range.RowCount : 0), destCol - range.Left + (rowCount > 0 ? 0 : b * range.ColCount), builder);
+			}
 			if (copyMode == TRangeCopyMode.All || copyMode == TRangeCopyMode.AllIncludingDontMoveAndSizeObjects || copyMode == TRangeCopyMode.OnlyFormulas)
 				NonceLock.CopyObjectsFrom(source.NonceLock, range, destRow, destCol, rowCount, colCount, copyMode == TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, builder);
 		}
@@ -1269,9 +1278,10 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// After the cells from row top to bottom and column left to right (0-based) of this sheet
 		/// (0-based sheetIndex) were inserted, copied or deleted: when the header row of the sheet's
-		/// AutoFilter lies in that block, and with <paramref name="resetFilter"/>, the AutoFilter is set
-		/// again on its header row and columns, so that it covers the data it has now. A sheet without an
-		/// AutoFilter, or whose filter lies outside the block, is left as it is.
+		/// AutoFilter lies in that block, and with <paramref name="resetFilter"/> (columns moved), the
+		/// drop-down arrows are made again over the columns the filter has now. Its range, which the
+		/// workbook's names have followed already, stays. A sheet without an AutoFilter, or whose filter
+		/// lies outside the block, is left as it is.
 		/// </summary>
 		internal void GetInt32(ExcelFile xls, int sheetIndex, int top, int bottom, int left, int right, bool resetFilter)
 		{
@@ -1280,7 +1290,7 @@ namespace FlexCel.XlsAdapter
 			if (range.Left > right || range.Right < left || range.Top > bottom || range.Top < top) return;
 			if (!resetFilter) return;
 
-			SetAutoFilter(xls, sheetIndex + 1, range.Top + 1, range.Left + 1, range.Right + 1);
+			MakeAutoFilterArrows(range.Top, range.Left, range.Right);
 		}
 
 		/// <summary>

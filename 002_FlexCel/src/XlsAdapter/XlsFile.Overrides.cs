@@ -1252,7 +1252,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override TTheme GetThemeNoClone()
 		{
-			CreateEventA();
+			if (HttpPortCmd == null) FlxMessages.ThrowException(FlxErr.ErrNotConnected); // the xls loader asks for theme colors before the file counts as open
 			return HttpPortCmd._WorkbookData.ElementTypes.ForwardReader;
 		}
 

@@ -34,5 +34,18 @@ namespace FlexCel.Tests
 			Assert.Equal(TThemeColor.Accent2, back.Theme);
 			Assert.Equal(-0.25, back.Tint, 3);
 		}
+
+		[Fact]
+		public void AGradientFillOfAnXlsFileIsReadBackAsAGradient()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.FillPattern.Pattern = TFlxPatternStyle.Gradient;
+			fmt.FillPattern.Gradient = new TExcelLinearGradient(new[] { new TGradientStop(0, TExcelColor.FromArgb(0xFF, 0, 0)), new TGradientStop(1, TExcelColor.FromArgb(0, 0, 0xFF)) }, 45);
+			xls.SetCellValue(1, 1, "x", xls.AddFormat(fmt));
+			TFlxFillPattern back = SaveAndOpen(xls, TFileFormats.Xls).GetCellVisibleFormatDef(1, 1).FillPattern;
+			Assert.Equal(TFlxPatternStyle.Gradient, back.Pattern);
+			Assert.Equal(45, ((TExcelLinearGradient)back.Gradient).RotationAngle);
+		}
 	}
 }

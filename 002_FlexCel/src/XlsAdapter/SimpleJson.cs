@@ -998,6 +998,7 @@ namespace FlexCel.XlsAdapter
 						// color.
 						dataFormat.Gradient = LogReaderUtils.FakeContacts(op.decoderList, 0);
 						if (dataFormat.Gradient == null) break;
+						dataFormat.Pattern = TFlxPatternStyle.Gradient; // the record holds it as Solid
 						if (dataFormat.Gradient.Stops.Length == 0) break;
 						EnterCallback(dataFormat.FgColor, xf, ref fgColorCache, dataFormat.Gradient.Stops[0].Color);
 						break;

@@ -47,5 +47,35 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxPatternStyle.Gradient, back.Pattern);
 			Assert.Equal(45, ((TExcelLinearGradient)back.Gradient).RotationAngle);
 		}
+
+		private static XlsFile WithRowAndColumnFormats(out int rowXf, out int colXf)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.AddFormat(new TFlxFormat { Format = "0.000" }); // so that the formats below have numbers another workbook lacks
+			TFlxFormat big = xls.GetDefaultFormat;
+			big.Font.Size20 = 400;
+			TFlxFormat italic = xls.GetDefaultFormat;
+			italic.Font.Style = TFlxFontStyles.Italic;
+			rowXf = xls.AddFormat(big);
+			colXf = xls.AddFormat(italic);
+			xls.SetRowFormat(2, rowXf);
+			xls.SetRowHeight(2, 800);
+			xls.SetColFormat(3, colXf);
+			xls.SetColWidth(3, 5000);
+			xls.SetCellValue(2, 1, 1.0);
+			return xls;
+		}
+
+		[Fact]
+		public void ASheetCopiedFromAnotherWorkbookKeepsItsRowAndColumnFormats()
+		{
+			XlsFile source = WithRowAndColumnFormats(out _, out _);
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(1, 1, 1, source);
+			xls.ActiveSheet = 1;
+			Assert.Equal(400, xls.GetFormat(xls.GetRowFormat(2)).Font.Size20);
+			Assert.Equal(TFlxFontStyles.Italic, xls.GetFormat(xls.GetColFormat(3)).Font.Style);
+		}
+
 	}
 }

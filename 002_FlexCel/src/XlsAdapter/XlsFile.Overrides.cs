@@ -1348,6 +1348,10 @@ namespace FlexCel.XlsAdapter
 				PersistentList source = sourceXls.HttpPortCmd.ListAppName[sourceSheet - 1];
 				UsingClauses.TakeContents(source, new OAuthWorkflow(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences));
 				TakeFormatsOf(sourceXls, new TXlsCellRange(1, 1, RowCount, FlxConsts.Max_Columns + 1));
+				for (int col = GetColCount(ActiveSheet, true); col >= 1; col--)
+				{
+					if (GetColFormat(col) > 0) SetColFormat(col, AddFormat(sourceXls.GetFormat(GetColFormat(col))));
+				}
 				return;
 			}
 			if (sourceWorkbook != null && sourceXls == null) FlxMessages.ThrowException(FlxErr.ErrInvalidSheet, sourceWorkbook.ActiveFileName);
@@ -1371,13 +1375,16 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The cells of area, copied from sourceXls, keep the format numbers of that workbook: each format is added to this one.
+		/// The cells of area (and its rows, when area spans every column), copied from sourceXls, keep the format numbers of
+		/// that workbook: each format is added to this one.
 		/// </summary>
 		private void TakeFormatsOf(XlsFile sourceXls, TXlsCellRange area)
 		{
 			System.Collections.Generic.Dictionary<int, int> formats = new System.Collections.Generic.Dictionary<int, int>();
 			for (int row = area.Top; row <= Math.Min(area.Bottom, RowCount); row++)
 			{
+				int rowXf = area.Left <= 1 && area.Right >= FlxConsts.Max_Columns + 1 ? GetRowFormat(row) : 0;
+				if (rowXf > 0) SetRowFormat(row, AddFormat(sourceXls.GetFormat(rowXf)));
 				for (int index = ColCountInRow(row); index >= 1; index--)
 				{
 					int col = ColFromIndex(row, index);

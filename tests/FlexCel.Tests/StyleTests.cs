@@ -77,5 +77,14 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFontStyles.Italic, xls.GetFormat(xls.GetColFormat(3)).Font.Style);
 		}
 
+		[Fact]
+		public void WholeRowsCopiedWithoutInsertingTakeTheirHeightAndFormat()
+		{
+			XlsFile xls = WithRowAndColumnFormats(out int rowXf, out _);
+			xls.InsertAndCopyRange(new TXlsCellRange(2, 1, 2, FlxConsts.Max_Columns + 1), 10, 1, 1, TFlxInsertMode.NoneDown, TRangeCopyMode.All);
+			Assert.Equal(rowXf, xls.GetRowFormat(10));
+			Assert.Equal(800, xls.GetRowHeight(10));
+		}
+
 	}
 }

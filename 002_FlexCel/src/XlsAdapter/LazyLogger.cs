@@ -71,12 +71,12 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// A copy of row other that spans every column (wholeRow) lands on this row: it takes a copy of other's ROW
-		/// record, with its height, format, outline level and hidden state.
+		/// record, with its height, format, outline level and hidden state, or none when other has none.
 		/// </summary>
 		internal override void ReallyFindType(QueueRequest other, OAuthWorkflow context, bool wholeRow)
 		{
 			NoopConsumer rowRecord = ((LazyLogger)other).BusyWorkers;
-			if (wholeRow && rowRecord != null) BusyWorkers = (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);
+			if (wholeRow) BusyWorkers = rowRecord == null ? null : (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);
 		}
 
 		/// <summary>

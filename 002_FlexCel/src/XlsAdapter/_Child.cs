@@ -415,8 +415,28 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
+            // A copy of whole rows gives each row its source row's record (height, format, hidden), as the inserting copy
+            // does: the records are taken first too, into rows of their own.
+            List<KeyValuePair<int, QueueRequest>> rowRecords = new List<KeyValuePair<int, QueueRequest>>();
+            for (int b = 0; range.Left <= 0 && range.Right >= FlxConsts.Max_Columns && b < count; b++)
+            {
+                int rowOffset = destRow - range.Top + (rowCopies > 0 ? b * range.RowCount : 0);
+                for (int row = Math.Max(range.Top, 0); row <= range.Bottom && (row < lastRow || row + rowOffset < oc35139c6e941408bae3911419038ee0c); row++)
+                {
+                    QueueRequest record = AddKeywords(0);
+                    if (row < lastRow) record.ReallyFindType(source[row], wb, true);
+                    rowRecords.Add(new KeyValuePair<int, QueueRequest>(row + rowOffset, record));
+                }
+            }
+
             TXlsCellRange dest = new TXlsCellRange(destRow, destCol, destRow + range.RowCount * (rowCopies > 0 ? count : 1) - 1, destCol + range.ColCount * (rowCopies > 0 ? 1 : count) - 1);
             MoveArea(dest);
+            foreach (KeyValuePair<int, QueueRequest> record in rowRecords)
+            {
+                if (record.Key >= oc35139c6e941408bae3911419038ee0c && !record.Value.OnViewDestroy()) continue;
+                while (oc35139c6e941408bae3911419038ee0c <= record.Key) SomeSubValue(AddKeywords(0));
+                this[record.Key].ReallyFindType(record.Value, wb, true);
+            }
             foreach (KeyValuePair<int, FooConnection> copy in copies)
             {
                 while (oc35139c6e941408bae3911419038ee0c <= copy.Key) SomeSubValue(AddKeywords(0));

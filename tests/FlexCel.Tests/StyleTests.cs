@@ -86,5 +86,13 @@ namespace FlexCel.Tests
 			Assert.Equal(800, xls.GetRowHeight(10));
 		}
 
+		[Fact]
+		public void WholeColumnsCopiedWithoutInsertingTakeTheirWidthAndFormat()
+		{
+			XlsFile xls = WithRowAndColumnFormats(out _, out int colXf);
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 3, FlxConsts.Max_Rows + 1, 3), 1, 10, 1, TFlxInsertMode.NoneRight, TRangeCopyMode.All);
+			Assert.Equal(colXf, xls.GetColFormat(10));
+			Assert.Equal(5000, xls.GetColWidth(10));
+		}
 	}
 }

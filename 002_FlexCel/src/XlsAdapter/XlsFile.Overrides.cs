@@ -1369,6 +1369,11 @@ namespace FlexCel.XlsAdapter
 				if (copyMode == TRangeCopyMode.None) return;
 				HttpPortCmd.CopyRangeFrom(sourceXls.HttpPortCmd, sourceSheet - 1, ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode, objectsInRange);
 				if (sourceXls != this) TakeFormatsOf(sourceXls, new TXlsCellRange(destRow, destCol, destRow + sourceRange.RowCount * (down ? count : 1) - 1, destCol + sourceRange.ColCount * (down ? 1 : count) - 1));
+				// Whole columns take the width, format and hidden state of theirs, as the inserting copy gives them.
+				for (int b = 0; sourceRange.Top <= 1 && sourceRange.Bottom >= FlxConsts.Max_Rows + 1 && sourceRange.Right < FlxConsts.Max_Columns + 1 && b < (down ? 1 : count); b++)
+				{
+					CopyColFormats(sourceXls, sourceSheet, sourceRange.Left, destCol + b * sourceRange.ColCount, sourceRange.ColCount);
+				}
 				return;
 			}
 			HttpPortCmd.WithMany(ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode, insertMode, false, objectsInRange);

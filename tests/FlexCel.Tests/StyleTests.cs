@@ -94,5 +94,26 @@ namespace FlexCel.Tests
 			Assert.Equal(colXf, xls.GetColFormat(10));
 			Assert.Equal(5000, xls.GetColWidth(10));
 		}
+
+		[Fact]
+		public void ACellCopiedFromAnotherWorkbookKeepsAColorOfItsPalette()
+		{
+			NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.GetCustomPalette().SetColorAtIndex(10, 0x12, 0x34, 0x56); // the red of the standard palette
+			NPOI.SS.UserModel.ICellStyle style = wb.CreateCellStyle();
+			style.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
+			style.FillForegroundColor = 10;
+			wb.CreateSheet("S").CreateRow(0).CreateCell(0).CellStyle = style;
+			XlsFile source = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				ms.Position = 0;
+				source.Open(ms);
+			}
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 1, 1, 1), 1, 1, 1, TFlxInsertMode.NoneDown, TRangeCopyMode.All, source, 1);
+			Assert.Equal(unchecked((int)0xFF123456), xls.GetCellVisibleFormatDef(1, 1).FillPattern.FgColor.ToColor(xls).ToArgb());
+		}
 	}
 }

@@ -1350,7 +1350,7 @@ namespace FlexCel.XlsAdapter
 				TakeFormatsOf(sourceXls, new TXlsCellRange(1, 1, RowCount, FlxConsts.Max_Columns + 1));
 				for (int col = GetColCount(ActiveSheet, true); col >= 1; col--)
 				{
-					if (GetColFormat(col) > 0) SetColFormat(col, AddFormat(sourceXls.GetFormat(GetColFormat(col))));
+					if (GetColFormat(col) > 0) SetColFormat(col, TakeFormat(sourceXls, GetColFormat(col)));
 				}
 				return;
 			}
@@ -1389,17 +1389,28 @@ namespace FlexCel.XlsAdapter
 			for (int row = area.Top; row <= Math.Min(area.Bottom, RowCount); row++)
 			{
 				int rowXf = area.Left <= 1 && area.Right >= FlxConsts.Max_Columns + 1 ? GetRowFormat(row) : 0;
-				if (rowXf > 0) SetRowFormat(row, AddFormat(sourceXls.GetFormat(rowXf)));
+				if (rowXf > 0) SetRowFormat(row, TakeFormat(sourceXls, rowXf));
 				for (int index = ColCountInRow(row); index >= 1; index--)
 				{
 					int col = ColFromIndex(row, index);
 					if (!area.HasCol(col)) continue;
 					int sourceXf = GetCellFormat(row, col);
 					int xf;
-					if (!formats.TryGetValue(sourceXf, out xf)) formats.Add(sourceXf, xf = AddFormat(sourceXls.GetFormat(sourceXf)));
+					if (!formats.TryGetValue(sourceXf, out xf)) formats.Add(sourceXf, xf = TakeFormat(sourceXls, sourceXf));
 					SetCellFormat(row, col, xf);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The format of this workbook that format XF of sourceXls becomes, as the first commit's cell copy between workbooks
+		/// takes it (DtoType.CreatePanels): palette colors as their color, with the parent style added when this workbook lacks it.
+		/// </summary>
+		private int TakeFormat(XlsFile sourceXls, int XF)
+		{
+			int result = XF;
+			DtoType.CreatePanels(sourceXls.HttpPortCmd._WorkbookData, HttpPortCmd._WorkbookData, XF, ref result);
+			return result;
 		}
 
 		/// <summary>

@@ -1252,7 +1252,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override TTheme GetThemeNoClone()
 		{
-			CreateEventA();
+			if (HttpPortCmd == null) FlxMessages.ThrowException(FlxErr.ErrNotConnected); // the xls loader asks for theme colors before the file counts as open
 			return HttpPortCmd._WorkbookData.ElementTypes.ForwardReader;
 		}
 
@@ -1348,6 +1348,10 @@ namespace FlexCel.XlsAdapter
 				PersistentList source = sourceXls.HttpPortCmd.ListAppName[sourceSheet - 1];
 				UsingClauses.TakeContents(source, new OAuthWorkflow(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences));
 				TakeFormatsOf(sourceXls, new TXlsCellRange(1, 1, RowCount, FlxConsts.Max_Columns + 1));
+				for (int col = GetColCount(ActiveSheet, true); col >= 1; col--)
+				{
+					if (GetColFormat(col) > 0) SetColFormat(col, TakeFormat(sourceXls, GetColFormat(col)));
+				}
 				return;
 			}
 			if (sourceWorkbook != null && sourceXls == null) FlxMessages.ThrowException(FlxErr.ErrInvalidSheet, sourceWorkbook.ActiveFileName);
@@ -1376,31 +1380,37 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The cells of area, copied from sourceXls, keep the format numbers of that workbook: each format is added to this one.
-		/// So do the formats of whole rows copied with their records.
+		/// The cells of area (and its rows, when area spans every column), copied from sourceXls, keep the format numbers of
+		/// that workbook: each format is added to this one.
 		/// </summary>
 		private void TakeFormatsOf(XlsFile sourceXls, TXlsCellRange area)
 		{
 			System.Collections.Generic.Dictionary<int, int> formats = new System.Collections.Generic.Dictionary<int, int>();
 			for (int row = area.Top; row <= Math.Min(area.Bottom, RowCount); row++)
 			{
-				int rowXf = area.Left <= 1 && area.Right > FlxConsts.Max_Columns ? GetRowFormat(row) : 0;
-				if (rowXf > 0)
-				{
-					int newXf;
-					if (!formats.TryGetValue(rowXf, out newXf)) formats.Add(rowXf, newXf = AddFormat(sourceXls.GetFormat(rowXf)));
-					SetRowFormat(row, newXf);
-				}
+				int rowXf = area.Left <= 1 && area.Right >= FlxConsts.Max_Columns + 1 ? GetRowFormat(row) : 0;
+				if (rowXf > 0) SetRowFormat(row, TakeFormat(sourceXls, rowXf));
 				for (int index = ColCountInRow(row); index >= 1; index--)
 				{
 					int col = ColFromIndex(row, index);
 					if (!area.HasCol(col)) continue;
 					int sourceXf = GetCellFormat(row, col);
 					int xf;
-					if (!formats.TryGetValue(sourceXf, out xf)) formats.Add(sourceXf, xf = AddFormat(sourceXls.GetFormat(sourceXf)));
+					if (!formats.TryGetValue(sourceXf, out xf)) formats.Add(sourceXf, xf = TakeFormat(sourceXls, sourceXf));
 					SetCellFormat(row, col, xf);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The format of this workbook that format XF of sourceXls becomes, as the first commit's cell copy between workbooks
+		/// takes it (DtoType.CreatePanels): palette colors as their color, with the parent style added when this workbook lacks it.
+		/// </summary>
+		private int TakeFormat(XlsFile sourceXls, int XF)
+		{
+			int result = XF;
+			DtoType.CreatePanels(sourceXls.HttpPortCmd._WorkbookData, HttpPortCmd._WorkbookData, XF, ref result);
+			return result;
 		}
 
 		/// <summary>

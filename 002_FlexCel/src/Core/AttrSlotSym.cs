@@ -1839,14 +1839,14 @@ namespace FlexCel.Core
         }
 
         /// <summary>
-        /// True when the next non-blank char can start an operand. This lets a space count as the
-        /// intersection operator only when an operand follows it.
+        /// True when the next non-blank char can start an operand (an absolute reference's '$' too). This lets a
+        /// space count as the intersection operator only when an operand follows it.
         /// </summary>
         private bool CreateGlobal()
         {
             char c = ' ';
             if (!CountOfOneItem(ref c)) return false;
-            return (MatchStringXml(c) || ReadSByte(c) || c == CalcChunkNum(TFormulaToken.fmErrStart) || c == CalcChunkNum(TFormulaToken.fmSingleQuote) || c == CalcChunkNum(TFormulaToken.fmOpenParen) || c == CalcChunkNum(TFormulaToken.fmWorkbookOpen));
+            return (MatchStringXml(c) || ReadSByte(c) || c == CalcChunkNum(TFormulaToken.fmErrStart) || c == CalcChunkNum(TFormulaToken.fmSingleQuote) || c == CalcChunkNum(TFormulaToken.fmOpenParen) || c == CalcChunkNum(TFormulaToken.fmWorkbookOpen) || c == CalcChunkNum(TFormulaToken.fmAbsoluteRef));
         }
 
         /// <summary>

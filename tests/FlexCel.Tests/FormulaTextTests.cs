@@ -1,0 +1,38 @@
+using System.IO;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	/// <summary>
+	/// Formula text as a user writes it in a cell and reads it back, in memory and after an xlsx or xls save.
+	/// </summary>
+	public class FormulaTextTests
+	{
+		private static XlsFile SaveAndOpen(XlsFile xls, TFileFormats format)
+		{
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, format);
+			ms.Position = 0;
+			XlsFile result = new XlsFile(true);
+			result.Open(ms);
+			return result;
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void AnIntersectionWithAnAbsoluteReferenceOnItsRightIsRead(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(2, 2, 7.0);
+			xls.SetCellValue(1, 5, new TFormula("=SUM($A$1:$B$2 $B$2:$C$3)"));
+			XlsFile back = SaveAndOpen(xls, format);
+			back.Recalc();
+			TFormula formula = (TFormula)back.GetCellValue(1, 5);
+			Assert.Equal("=SUM($A$1:$B$2 $B$2:$C$3)", formula.Text);
+			Assert.Equal(7.0, formula.Result);
+		}
+	}
+}

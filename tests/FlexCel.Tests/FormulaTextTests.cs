@@ -34,5 +34,18 @@ namespace FlexCel.Tests
 			Assert.Equal("=SUM($A$1:$B$2 $B$2:$C$3)", formula.Text);
 			Assert.Equal(7.0, formula.Result);
 		}
+
+		[Fact]
+		public void ASheetNamedLikeAnR1C1ReferenceIsQuoted()
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			xls.SheetName = "R1C1";
+			xls.ActiveSheet = 3;
+			xls.SheetName = "C";
+			xls.ActiveSheet = 1;
+			xls.SetCellValue(1, 1, new TFormula("='R1C1'!A1+'C'!B2"));
+			Assert.Equal("='R1C1'!A1+'C'!B2", ((TFormula)SaveAndOpen(xls, TFileFormats.Xlsx).GetCellValue(1, 1)).Text);
+		}
 	}
 }

@@ -600,7 +600,7 @@ namespace FlexCel.Core
 
 		/// <summary>
 		/// A name needs quotes when it holds anything but letters, digits, '_' and '.', starts with a
-		/// digit, or could be read as a cell reference.
+		/// digit, or could be read as a cell reference (in A1 or in R1C1 notation: R1C1, RC, R, C2).
 		/// </summary>
 		private static bool NeedsQuotes(string name)
 		{
@@ -611,7 +611,7 @@ namespace FlexCel.Core
 				char c = name[i];
 				if (!char.IsLetterOrDigit(c) && c != '_' && c != '.') return true;
 			}
-			return new TCellAddress().TrySetCellRef(name);
+			return new TCellAddress().TrySetCellRef(name) || NameIsReserved(name);
 		}
 		#endregion
 	}

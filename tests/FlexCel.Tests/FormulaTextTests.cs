@@ -47,5 +47,26 @@ namespace FlexCel.Tests
 			xls.SetCellValue(1, 1, new TFormula("='R1C1'!A1+'C'!B2"));
 			Assert.Equal("='R1C1'!A1+'C'!B2", ((TFormula)SaveAndOpen(xls, TFileFormats.Xlsx).GetCellValue(1, 1)).Text);
 		}
+
+		[Fact]
+		public void ANameDefinedAsRefErrorKeepsIt()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Sheet1");
+			NPOI.SS.UserModel.IName name = wb.CreateName();
+			name.NameName = "Broken";
+			name.RefersToFormula = "#REF!";
+			sheet.CreateRow(0).CreateCell(0).SetCellFormula("Broken");
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			ms.Position = 0;
+			XlsFile xls = new XlsFile(true);
+			xls.Open(ms);
+			Assert.Equal("#REF!", xls.GetNamedRange(1).RangeFormula);
+			XlsFile back = SaveAndOpen(xls, TFileFormats.Xls);
+			back.Recalc();
+			Assert.Equal("#REF!", back.GetNamedRange(1).RangeFormula);
+			Assert.Equal(TFlxFormulaErrorValue.ErrRef, ((TFormula)back.GetCellValue(1, 1)).Result);
+		}
 	}
 }

@@ -35,6 +35,9 @@ namespace FlexCel.XlsAdapter
 		{
 			// "[Book]Sheet1" or "C:\dir\[Book]Sheet1" (a reference to another workbook) goes through the book lookup.
 			if (sheets.IndexOf('[') >= 0) return FiltersTest(sheets, false, isArrayFormula, allowExternal, allowBooks, false, out _, out _);
+			// No sheet: a #REF! where a 3D reference is written (a name defined as =#REF!) points at no sheet, as a
+			// reference to a deleted sheet does (sheet 0xFFFF).
+			if (sheets.Length == 0) return HttpPortCmd.SpeakingClock.ExternSheetCached.OnDestroyed(SheetCount, 0xFFFF);
 			string firstSheet = sheets;
 			string lastSheet = sheets;
 			int colon = sheets.IndexOf(':');

@@ -68,5 +68,22 @@ namespace FlexCel.Tests
 			Assert.Equal("#REF!", back.GetNamedRange(1).RangeFormula);
 			Assert.Equal(TFlxFormulaErrorValue.ErrRef, ((TFormula)back.GetCellValue(1, 1)).Result);
 		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void AUnionIsReadWhereAnArrayIsExpected(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 2.0);
+			xls.SetCellValue(1, 2, 5.0);
+			xls.SetCellValue(3, 1, new TFormula("{=SUM((A1,B1))}", null, new TFormulaSpan(1, 1, true)));
+			xls.SetCellValue(4, 1, new TFormula("=MODE((A1,B1,B1))"));
+			XlsFile back = SaveAndOpen(xls, format);
+			back.Recalc();
+			Assert.Equal("{=SUM((A1,B1))}", ((TFormula)back.GetCellValue(3, 1)).Text);
+			Assert.Equal(7.0, ((TFormula)back.GetCellValue(3, 1)).Result);
+			Assert.Equal(5.0, ((TFormula)back.GetCellValue(4, 1)).Result);
+		}
 	}
 }

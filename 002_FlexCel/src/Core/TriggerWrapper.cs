@@ -200,7 +200,7 @@ namespace FlexCel.Core
              switch (SliceOffset)
              {
                  case TFmReturnType.Ref:
-                     if (Integer.TargetAlias && Integer.Succeeded > 0 && vPrevValueType == TFmReturnType.Ref)
+                     if (Integer.TargetAlias && Integer.Succeeded > 0 && vPrevValueType == TFmReturnType.Value)
                      {
 						 GetNextRVA(vPrev, TFmReturnType.Array);
 						 return;

@@ -1,0 +1,89 @@
+using System.IO;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	/// <summary>
+	/// Formula text as a user writes it in a cell and reads it back, in memory and after an xlsx or xls save.
+	/// </summary>
+	public class FormulaTextTests
+	{
+		private static XlsFile SaveAndOpen(XlsFile xls, TFileFormats format)
+		{
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, format);
+			ms.Position = 0;
+			XlsFile result = new XlsFile(true);
+			result.Open(ms);
+			return result;
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void AnIntersectionWithAnAbsoluteReferenceOnItsRightIsRead(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(2, 2, 7.0);
+			xls.SetCellValue(1, 5, new TFormula("=SUM($A$1:$B$2 $B$2:$C$3)"));
+			XlsFile back = SaveAndOpen(xls, format);
+			back.Recalc();
+			TFormula formula = (TFormula)back.GetCellValue(1, 5);
+			Assert.Equal("=SUM($A$1:$B$2 $B$2:$C$3)", formula.Text);
+			Assert.Equal(7.0, formula.Result);
+		}
+
+		[Fact]
+		public void ASheetNamedLikeAnR1C1ReferenceIsQuoted()
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			xls.SheetName = "R1C1";
+			xls.ActiveSheet = 3;
+			xls.SheetName = "C";
+			xls.ActiveSheet = 1;
+			xls.SetCellValue(1, 1, new TFormula("='R1C1'!A1+'C'!B2"));
+			Assert.Equal("='R1C1'!A1+'C'!B2", ((TFormula)SaveAndOpen(xls, TFileFormats.Xlsx).GetCellValue(1, 1)).Text);
+		}
+
+		[Fact]
+		public void ANameDefinedAsRefErrorKeepsIt()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Sheet1");
+			NPOI.SS.UserModel.IName name = wb.CreateName();
+			name.NameName = "Broken";
+			name.RefersToFormula = "#REF!";
+			sheet.CreateRow(0).CreateCell(0).SetCellFormula("Broken");
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			ms.Position = 0;
+			XlsFile xls = new XlsFile(true);
+			xls.Open(ms);
+			Assert.Equal("#REF!", xls.GetNamedRange(1).RangeFormula);
+			XlsFile back = SaveAndOpen(xls, TFileFormats.Xls);
+			back.Recalc();
+			Assert.Equal("#REF!", back.GetNamedRange(1).RangeFormula);
+			Assert.Equal(TFlxFormulaErrorValue.ErrRef, ((TFormula)back.GetCellValue(1, 1)).Result);
+		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void AUnionIsReadWhereAnArrayIsExpected(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 2.0);
+			xls.SetCellValue(1, 2, 5.0);
+			xls.SetCellValue(3, 1, new TFormula("{=SUM((A1,B1))}", null, new TFormulaSpan(1, 1, true)));
+			xls.SetCellValue(4, 1, new TFormula("=MODE((A1,B1,B1))"));
+			XlsFile back = SaveAndOpen(xls, format);
+			back.Recalc();
+			Assert.Equal("{=SUM((A1,B1))}", ((TFormula)back.GetCellValue(3, 1)).Text);
+			Assert.Equal(7.0, ((TFormula)back.GetCellValue(3, 1)).Result);
+			Assert.Equal(5.0, ((TFormula)back.GetCellValue(4, 1)).Result);
+		}
+	}
+}

@@ -336,6 +336,33 @@ namespace FlexCel.Tests
 			Assert.Equal(4355, xls.GetColWidth(1));
 		}
 
+		[Fact]
+		public void AConditionalFormatWhoseDxfIdIsNotInTheFileIsReadWithoutAFormat()
+		{
+			// LibreOffice writes dxfId="0" and no dxfs when a rule applies one of its automatic styles.
+			XSSFWorkbook npoi = new XSSFWorkbook();
+			ISheet sheet = npoi.CreateSheet("S");
+			sheet.CreateRow(0).CreateCell(0).SetCellValue(7);
+			IConditionalFormattingRule rule = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule(ComparisonOperator.GreaterThan, "5");
+			rule.CreatePatternFormatting().FillBackgroundColor = NPOI.HSSF.Util.HSSFColor.Red.Index;
+			sheet.SheetConditionalFormatting.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1") }, rule);
+			MemoryStream ms = new MemoryStream();
+			npoi.Write(ms, true);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+			{
+				System.IO.Compression.ZipArchiveEntry entry = zip.GetEntry("xl/styles.xml");
+				string xml;
+				using (StreamReader r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
+				entry.Delete();
+				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/styles.xml").Open())) w.Write(System.Text.RegularExpressions.Regex.Replace(xml, "<dxfs.*</dxfs>", ""));
+			}
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			TConditionalCellIsRule read = (TConditionalCellIsRule)xls.GetConditionalFormat(1).Rules[0];
+			Assert.False(read.FormatDef.ApplyFill.BgColor);
+			Assert.Equal(TFlxPatternStyle.None, xls.ConditionallyModifyFormat(xls.GetCellVisibleFormatDef(1, 1), 1, 1).FillPattern.Pattern);
+		}
+
 		private static int FindColInfo(byte[] data)
 		{
 			for (int i = 0; ; i++)

@@ -278,9 +278,9 @@ internal class CountsEntity : IComparable<CountsEntity>
 
     private TConditionalFormatRule PaserBoolean(IndexOrder cache, TConditionalFormatStandardDefRule rule)
     {
-        // A negative index means there is no cached differential format, so the rule keeps its
-        // default FormatDef.
-        if (this.PageWrite < 0) return rule;
+        // A negative index, or one past the workbook's list (LibreOffice writes dxfId="0" with no dxfs), means
+        // there is no cached differential format, so the rule keeps its default FormatDef.
+        if (this.PageWrite < 0 || this.PageWrite >= cache.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21) return rule;
 
         TConditionalFormatDefStandard formatDef = rule.FormatDef;
 
@@ -1046,7 +1046,7 @@ internal class CountsEntity : IComparable<CountsEntity>
 
     internal void EndChangeLease(IndexOrder cache, TFlxFormat format)
     {
-        if (this.PageWrite < 0) return;
+        if (this.PageWrite < 0 || this.PageWrite >= cache.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21) return;
 
         StringUtils condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.PageWrite];
 

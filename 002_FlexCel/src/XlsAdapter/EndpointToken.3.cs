@@ -67,6 +67,7 @@ namespace FlexCel.XlsAdapter
 			{
 				case "noFill":
 					hasFill = false;
+					fill = new TNoFill();
 					reader.ClearSelection();
 					return true;
 

@@ -969,6 +969,9 @@ namespace FlexCel.XlsAdapter
 				case 4196:
 					retVal = new HelpOption(t, hexBin, tnRowFlags);
 					break;
+				case 4098:
+					retVal = new EnumValues(t, hexBin, tnRowFlags);
+					break;
 				case 4099:
 					retVal = new CurvesEffect(t, hexBin, tnRowFlags);
 					break;

@@ -28,6 +28,8 @@ namespace FlexCel.Core
 			FgColor = aFgColor;
 			BgColor = aBgColor;
 			Pattern = aPattern;
+			// The chart renderer draws Fill: no fill for the pattern None, else the foreground colour.
+			Fill = aPattern == TChartPatternStyle.None ? new TShapeFill(false, new TNoFill()) : new TShapeFill(true, new TSolidFill((TUIColor)aFgColor));
 		}
 
 		/// <summary>

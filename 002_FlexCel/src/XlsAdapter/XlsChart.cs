@@ -563,7 +563,9 @@ namespace FlexCel.XlsAdapter
 		public override TChartAxis[] GetChartAxis()
 		{
 			if (Chart == null) return null;
-			return Chart.ForwardChar2(Workbook, CurrentSheet, MonthMap, FontScale, false);
+			TChartAxis[] all = Chart.ForwardChar2(Workbook, CurrentSheet, MonthMap, FontScale, false);
+			// The axis group of a pie holds no AXIS record: it has no axes, as a pie of an xlsx chart has none.
+			return all == null ? null : Array.FindAll(all, axis => axis.CategoryAxis != null || axis.ValueAxis != null);
 		}
 
 		public override void SetChartAxis(TChartAxis axis)

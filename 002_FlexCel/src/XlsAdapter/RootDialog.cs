@@ -68,7 +68,8 @@ namespace FlexCel.XlsAdapter
             // The byte is cast straight to the enum with no range check, so values outside the
             // defined members pass through unchanged.
             ret.BackgroundMode = (TBackgroundMode)StateField[2];
-            ret.TextColor = new ChartFillOptions(RouteParameter.PushEach((int)TryPeekAnyOf(4)), 1);
+            // The colour at 4 is ignored when the flags at 24 make the text colour automatic (bit 0).
+            ret.TextColor = (GenericEnum(24) & 1) != 0 ? null : new ChartFillOptions(RouteParameter.PushEach((int)TryPeekAnyOf(4)), 1);
 
 
             MyArray myArray = NamedRegister1<MyArray>();

@@ -25,6 +25,25 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void AnXlsWithEveryRowFilledOpensQuickly()
+		{
+			// The compound document reader walked a stream's sector chain from its start at each read.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 65536; r++) { xls.SetCellValue(r, 1, r); xls.SetCellValue(r, 2, -r); }
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+				XlsFile result = new XlsFile(true);
+				result.Open(ms);
+				watch.Stop();
+				Assert.Equal(-65536.0, result.GetCellValue(65536, 2));
+				Assert.True(watch.ElapsedMilliseconds < 2000, watch.ElapsedMilliseconds + " ms");
+			}
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

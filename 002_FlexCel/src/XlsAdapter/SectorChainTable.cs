@@ -96,15 +96,29 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The last walk of GetStdHandle (its start, steps, the sector found and the table size then). A stream is
+		/// read in order, each read asking for the sector of its position from the stream's first sector, so the walk
+		/// goes on from the last sector found instead of from the start again.
+		/// </summary>
+		private long LastStart = -1, LastSteps, LastSector, LastCount;
+
+		/// <summary>
 		/// The sector Steps places after Start in its chain.
 		/// </summary>
 		internal long GetStdHandle(long Start, long Steps)
 		{
 			long Result = Start;
-			for (long i = 0; i < Steps; i++)
+			long i = 0;
+			if (Start == LastStart && Steps >= LastSteps && Count == LastCount)
+			{
+				Result = LastSector;
+				i = LastSteps;
+			}
+			for (; i < Steps; i++)
 			{
 				Result = TryConvert(Result);
 			}
+			LastStart = Start; LastSteps = Steps; LastSector = Result; LastCount = Count;
 			return Result;
 		}
 

@@ -26,6 +26,21 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ACommentWithMoreRunsThanARecordHoldsIsSavedAsXls()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			int bold = xls.AddFont(new TFlxFont { Name = "Arial", Size20 = 240, Style = TFlxFontStyles.Bold });
+			TRTFRun[] runs = new TRTFRun[1100];
+			for (int i = 0; i < runs.Length; i++) runs[i] = new TRTFRun { FirstChar = 2 * i + 1, FontIndex = i % 2 == 0 ? bold : 0 };
+			xls.SetComment(2, 2, new TRichString(new string('n', 2205), runs, xls), "me", null);
+			XlsFile result = SaveAndOpen(xls, TFileFormats.Xls);
+			TRichString note = result.GetComment(2, 2);
+			Assert.Equal(2205, note.Value.Length);
+			TRTFRun last = Enumerable.Range(0, note.RTFRunCount).Select(note.RTFRun).Single(r => r.FirstChar == 2197);
+			Assert.Equal(TFlxFontStyles.Bold, result.GetFont(last.FontIndex).Style);
+		}
+
+		[Fact]
 		public void AnXlsWithEveryRowFilledOpensQuickly()
 		{
 			// The compound document reader walked a stream's sector chain from its start at each read.

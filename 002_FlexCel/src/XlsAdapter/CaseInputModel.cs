@@ -259,11 +259,17 @@ internal class CaseInputModel : InputTarget
                     }
                     FlexCel.Core.LeafMFunc.CreateIdMap(array4, checked((j + num4) * 8 + 2), fonts.AddFont(tRichString.GetFont(num5)));
                 }
-                writer.MakeVariable(60, checked((ushort)array4.Length));
-                writer.CreatePush(array4, array4.Length);
+                // A record holds at most 8224 bytes (1028 runs): a longer run table goes on in more
+                // continuation records, as the text does.
+                for (int start = 0; start < array4.Length; start += 8224)
+                {
+                    int length = Math.Min(8224, array4.Length - start);
+                    writer.MakeVariable(60, checked((ushort)length));
+                    writer.ResetVisited(array4, start, length);
+                }
             }
-            // The run table is one more continuation record: 4 header bytes plus its data.
-            num += array4.Length + 4;
+            // The run table takes one continuation record per 8224 bytes: 4 header bytes each plus its data.
+            num += array4.Length + 4 * ((array4.Length + 8223) / 8224);
         }
         return num;
     }

@@ -26,6 +26,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ADefaultColumnWidthOf255CharactersIsKeptInAnXlsFile()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.DefaultColWidth = 255 * 256;
+			Assert.Equal(255 * 256, SaveAndOpen(xls, TFileFormats.Xls).DefaultColWidth);
+		}
+
+		[Fact]
 		public void ACommentWithMoreRunsThanARecordHoldsIsSavedAsXls()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

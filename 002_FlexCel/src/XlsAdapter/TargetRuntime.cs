@@ -856,7 +856,8 @@ namespace FlexCel.XlsAdapter
 
         public void FromAssembly(byte[] PromptText)
         {
-            OrderedStage.LocalId.SuccessMode = PromptText.GenerateNewId();
+            // STANDARDWIDTH is unsigned (up to 255 characters): read signed, 128 characters or more became "none".
+            OrderedStage.LocalId.SuccessMode = (ushort)PromptText.GenerateNewId();
         }
 
         public void ShouldMatch(HasBytes SelectAny)

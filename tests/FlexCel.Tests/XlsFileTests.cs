@@ -56,14 +56,17 @@ namespace FlexCel.Tests
 			for (int r = 1; r <= 65536; r++) { xls.SetCellValue(r, 1, r); xls.SetCellValue(r, 2, -r); }
 			using (MemoryStream ms = new MemoryStream())
 			{
+				System.Diagnostics.Stopwatch saving = System.Diagnostics.Stopwatch.StartNew();
 				xls.Save(ms, TFileFormats.Xls);
+				saving.Stop();
 				ms.Position = 0;
 				System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 				XlsFile result = new XlsFile(true);
 				result.Open(ms);
 				watch.Stop();
 				Assert.Equal(-65536.0, result.GetCellValue(65536, 2));
-				Assert.True(watch.ElapsedMilliseconds < 2000, watch.ElapsedMilliseconds + " ms");
+				// Measured against the save of the same file, so that the machine's speed does not count.
+				Assert.True(watch.ElapsedMilliseconds < 5 * saving.ElapsedMilliseconds + 500, watch.ElapsedMilliseconds + " ms to open, " + saving.ElapsedMilliseconds + " ms to save");
 			}
 		}
 

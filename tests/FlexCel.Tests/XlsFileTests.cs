@@ -896,5 +896,19 @@ namespace FlexCel.Tests
 			Assert.Equal(7, SaveAndOpen(source, format).GetObjectProperties(1, null, false).Anchor.Row1);
 			Assert.Equal(7, SaveAndOpen(other, format).GetObjectProperties(1, null, false).Anchor.Row1);
 		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void TheFirstTabShownIsKeptApartFromTheActiveSheet(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			xls.FirstSheetVisible = 3;
+			Assert.Equal(2, xls.ActiveSheetForActiveWindow);
+			XlsFile back = SaveAndOpen(xls, format);
+			Assert.Equal(2, back.ActiveSheet);
+			Assert.Equal(3, back.FirstSheetVisible);
+		}
 	}
 }

@@ -564,10 +564,11 @@ internal partial class IndexOrder
 	/// <summary>The workbook windows.</summary>
 	internal MemberGetter[] ClauseHandlers;
 
-	internal int ToBigDecimal(int window) { return ClauseHandlers[window].ActiveSheet; }
-	/// <summary>The active sheet (0-based) of a window: the same as ToBigDecimal.</summary>
-	internal int TestMinusOne(int window) { return ToBigDecimal(window); }
-	internal void WriteTypeID(int window, int sheet) { ClauseHandlers[window].ActiveSheet = sheet; }
+	/// <summary>The first sheet (0-based) whose tab a window shows.</summary>
+	internal int ToBigDecimal(int window) { return ClauseHandlers[window].FirstVisibleTab; }
+	/// <summary>The active sheet (0-based) of a window.</summary>
+	internal int TestMinusOne(int window) { return ClauseHandlers[window].ActiveSheet; }
+	internal void WriteTypeID(int window, int sheet) { ClauseHandlers[window].FirstVisibleTab = sheet; }
 	internal void SaveFile(int window, int sheet) { ClauseHandlers[window].ActiveSheet = sheet; }
 
 	/// <summary>The window option flags that the options of a window hold.</summary>

@@ -474,7 +474,7 @@ internal class OEM_ID
 
     private void OnBeginRequest()
     {
-        // Runs once per entry of ClauseHandlers, so each window keeps its own active sheet and is
+        // Runs once per entry of ClauseHandlers, so each window keeps its own first shown tab and is
         // checked on its own.
         for (int i = 0; i < AllSpecInt.ClauseHandlers.Length; i++)
         {
@@ -491,8 +491,8 @@ internal class OEM_ID
 
             int activeSheet = AllSpecInt.ToBigDecimal(i);
 
-            // Replaces the active sheet with the first visible one when the stored value is out of
-            // range or points to a sheet that is not visible.
+            // Replaces the first tab the window shows with the first visible sheet when the stored
+            // value is out of range or points to a sheet that is not visible.
             if (activeSheet < 0 || activeSheet >= DetailedFlat._count || AllSpecInt.ChannelGetter(activeSheet) != TXlsSheetVisible.Visible)
             {
                 AllSpecInt.WriteTypeID(i, firstVisible);

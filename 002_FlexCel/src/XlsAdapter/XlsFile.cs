@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				Logical3();
-				return HttpPortCmd.NDCTest(ActiveWindow - 1);
+				return HttpPortCmd.NDCTest(ActiveWindow - 1) + 1;
 			}
 			set
 			{

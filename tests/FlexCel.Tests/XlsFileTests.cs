@@ -910,5 +910,17 @@ namespace FlexCel.Tests
 			Assert.Equal(2, back.ActiveSheet);
 			Assert.Equal(3, back.FirstSheetVisible);
 		}
+
+		[Fact]
+		public void SaveExternalLinkValuesIsReadFromAndWrittenToTheXlsBookBoolRecord()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			Assert.True(xls.OptionsSaveExternalLinkValues);
+			xls.OptionsSaveExternalLinkValues = false;
+			XlsFile back = SaveAndOpen(xls, TFileFormats.Xls);
+			Assert.False(back.OptionsSaveExternalLinkValues);
+			back.OptionsSaveExternalLinkValues = true;
+			Assert.True(SaveAndOpen(back, TFileFormats.Xls).OptionsSaveExternalLinkValues);
+		}
 	}
 }

@@ -139,7 +139,7 @@ internal partial class IndexOrder
 		WriteFlag(writer, Date1904RecordId, MarshalAs ? 1 : 0);
 		WriteFlag(writer, PrecisionRecordId, ColumnStrProp1 ? 0 : 1);
 		WriteFlag(writer, RefreshAllRecordId, Isinst ? 1 : 0);
-		WriteRecord(writer, data, Changed);
+		WriteRecord(writer, data, BookBoolRecord());
 		WriteRecord(writer, data, BtnClose);
 
 		WriteFormatting(writer, data);
@@ -227,6 +227,21 @@ internal partial class IndexOrder
 	}
 
 	/// <summary>
+	/// The BOOKBOOL record written: the one read, with its bit 0 (fNoSaveSup) set when the values of external links
+	/// are not saved (saveExternalLinkValues); a workbook that had none gets one only to say that.
+	/// </summary>
+	private XshdColor BookBoolRecord()
+	{
+		if (Changed == null)
+		{
+			if (g0fa4e68e39244de1a2c015ca98e2f11d) return null;
+			Changed = new _Instance(0x00DA, new byte[2], null);
+		}
+		Changed.IsTable(0, (Changed.GenericEnum(0) & ~1) | (g0fa4e68e39244de1a2c015ca98e2f11d ? 0 : 1));
+		return Changed;
+	}
+
+	/// <summary>
 	/// The MTRSETTINGS record of the multithreaded calculation setting (concurrentManualCount): none when the
 	/// application chooses (-1), else the frt header, whether it is on, whether a count is set and the count.
 	/// </summary>
@@ -305,7 +320,7 @@ internal partial class IndexOrder
 		if (onlySheet < 0) { for (int i = 0; i < ClauseHandlers.Length; i++) Result += RecordSize(ClauseHandlers[i]); }
 		else Result += RecordSize(new MemberGetter());
 		Result += 5 * FlagRecordSize;
-		Result += RecordSize(Changed);
+		Result += RecordSize(BookBoolRecord());
 		Result += RecordSize(BtnClose);
 
 		Result += FormattingSize();

@@ -353,8 +353,8 @@ internal partial class IndexOrder
 	internal bool _use1904Dates { get { return wd9b533dfb6c1435190b5dfb0ec75e7a1; } set { wd9b533dfb6c1435190b5dfb0ec75e7a1 = value; } }
 	/// <summary>Precision as displayed (the inverse of fullPrecision).</summary>
 	internal bool ColumnStrProp1;
-	/// <summary>saveExternalLinkValues.</summary>
-	internal bool g0fa4e68e39244de1a2c015ca98e2f11d;
+	/// <summary>saveExternalLinkValues (in xls the inverse of BOOKBOOL's fNoSaveSup); on unless a file says otherwise.</summary>
+	internal bool g0fa4e68e39244de1a2c015ca98e2f11d = true;
 	/// <summary>fullCalcOnLoad.</summary>
 	internal bool n34e11d148c7f47459c307a43e778eaa7;
 	/// <summary>forceFullCalc.</summary>

@@ -1046,6 +1046,8 @@ namespace FlexCel.XlsAdapter
 		public void TestMapSByte(_Instance HostScreen)
 		{
             ActiveLambdas.Changed = HostScreen;
+            // Bit 0 (fNoSaveSup) is set when the values of external links are not saved.
+            ActiveLambdas.g0fa4e68e39244de1a2c015ca98e2f11d = (HostScreen.GenericEnum(0) & 1) == 0;
 		}
 
 		public void IntMinValue(JsonBuffer Drawable)

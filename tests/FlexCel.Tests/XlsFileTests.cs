@@ -922,5 +922,20 @@ namespace FlexCel.Tests
 			back.OptionsSaveExternalLinkValues = true;
 			Assert.True(SaveAndOpen(back, TFileFormats.Xls).OptionsSaveExternalLinkValues);
 		}
+
+		[Fact]
+		public void PageBreaksFollowInsertedAndDeletedRowsAndColumns()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertHPageBreak(10, false);
+			xls.InsertVPageBreak(5, false);
+			xls.InsertAndCopyRange(new TXlsCellRange(3, 1, 4, FlxConsts.Max_Columns + 1), 3, 1, 1, TFlxInsertMode.ShiftRowDown, TRangeCopyMode.None);
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 3), 1, 2, 1, TFlxInsertMode.ShiftColRight, TRangeCopyMode.None);
+			Assert.True(xls.HasHPageBreak(12));
+			Assert.True(xls.HasVPageBreak(7));
+			xls.DeleteRange(new TXlsCellRange(1, 1, 5, FlxConsts.Max_Columns + 1), TFlxInsertMode.ShiftRowDown);
+			Assert.True(xls.HasHPageBreak(7));
+			Assert.Equal(1, xls.HPageBreakCount);
+		}
 	}
 }

@@ -573,6 +573,26 @@ namespace FlexCel.XlsAdapter
 			ResetContent.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
 			NoTitle.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
 			vd50b16e54ca54c298aef6d2b9a1534f9.ReplyTryAgain(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
+			ShiftPageBreaks(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, false);
+		}
+
+		/// <summary>
+		/// The page breaks follow whole rows (or columns) inserted or deleted in area, count times: those after them move,
+		/// and those between deleted rows go.
+		/// </summary>
+		private void ShiftPageBreaks(TXlsCellRange area, int rowCount, int colCount, bool delete)
+		{
+			if (DefaultUser == null) return;
+			if (rowCount > 0 && area.Left <= 0 && area.Right >= FlxConsts.Max_Columns)
+			{
+				if (delete) DefaultUser.Dialog.MyClassCleanup(area.Top, rowCount * area.RowCount);
+				else DefaultUser.Dialog.MoveToRVA(area.Top, rowCount * area.RowCount);
+			}
+			if (colCount > 0 && area.Top <= 0 && area.Bottom >= FlxConsts.Max_Rows)
+			{
+				if (delete) DefaultUser.UserGuid.MyClassCleanup(area.Left, colCount * area.ColCount);
+				else DefaultUser.UserGuid.MoveToRVA(area.Left, colCount * area.ColCount);
+			}
 		}
 
 		/// <summary>
@@ -620,6 +640,7 @@ namespace FlexCel.XlsAdapter
 			ResetContent.Delete(range, rowCount, colCount, builder);
 			NoTitle.Delete(range, rowCount, colCount, builder);
 			vd50b16e54ca54c298aef6d2b9a1534f9.UnitToString(range, -rowCount, -colCount, builder);
+			ShiftPageBreaks(range, rowCount, colCount, true);
 		}
 
 		/// <summary>

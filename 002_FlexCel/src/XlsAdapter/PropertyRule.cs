@@ -87,6 +87,40 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Moves the breaks at or after <paramref name="aDestRow"/> down by <paramref name="aRowCount"/> rows inserted
+		/// there; a break at that row that goes after it stays, as the vertical list
+		/// (<see cref="SignInDialog.MoveToRVA"/>) does with columns.
+		/// </summary>
+		internal void MoveToRVA(int aDestRow, int aRowCount)
+		{
+			int i;
+			GetStatsValues(aDestRow, out i);
+			if (i < InsertObject() && StringField4[i].BlendColor && StringField4[i].HistogramInput == aDestRow)
+				i++;
+			for (; i < InsertObject(); i++)
+			{
+				DatabaseSetup.ExecuteAfter(ref StringField4[i].HistogramInput, aRowCount, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+			}
+		}
+
+		/// <summary>
+		/// Removes the breaks inside the <paramref name="aRowCount"/> rows deleted at <paramref name="aSheetRow"/> and moves
+		/// those after them up, as <see cref="SignInDialog.MyClassCleanup"/> does with columns.
+		/// </summary>
+		internal void MyClassCleanup(int aSheetRow, int aRowCount)
+		{
+			int i;
+			GetStatsValues(aSheetRow, out i);
+			if (i < InsertObject() && StringField4[i].BlendColor && StringField4[i].HistogramInput == aSheetRow)
+				i++;
+			for (int n = InsertObject() - 1; n >= i; n--)
+			{
+				if (StringField4[n].HistogramInput < aSheetRow + aRowCount) StringField4.RemoveAt(n);
+				else StringField4[n].HistogramInput -= aRowCount;
+			}
+		}
+
+		/// <summary>
 		/// Adds the breaks of a HORIZONTALPAGEBREAKS record as read from a file, keeping the list
 		/// sorted and skipping rows that have a break already, as <see cref="SignInDialog"/> does with
 		/// the vertical ones.

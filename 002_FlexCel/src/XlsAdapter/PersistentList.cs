@@ -554,7 +554,7 @@ namespace FlexCel.XlsAdapter
 		/// says. The cells and notes shift and are copied by their lists; the merged cells, hyperlinks,
 		/// conditional formats, data validations and tables shift with the inserted block (a table the block goes into grows), and those inside range are copied into
 		/// it; the objects move (and the chart series and object formulas follow), those inside range are
-		/// copied into it; the cells mapped to XML elements shift.
+		/// copied into it; the cells mapped to XML elements and the page breaks after whole inserted rows or columns shift.
 		/// </summary>
 		internal void CreateDb(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
 		{
@@ -624,7 +624,8 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Deletes range, rowCount times down and colCount times across, from this sheet (the one the
 		/// change happens on), and closes the gap: cells, notes, merged cells, hyperlinks, conditional
-		/// formats, tables, objects and cells mapped to XML elements move up or left, and those inside range go.
+		/// formats, tables, objects, cells mapped to XML elements and the page breaks of whole deleted rows or columns move up
+		/// or left, and those inside range go.
 		/// </summary>
 		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
 		{

@@ -1016,5 +1016,46 @@ namespace FlexCel.Tests
 			Assert.Equal(5000, xls.GetColWidth(6));
 			Assert.True(xls.GetColHidden(7));
 		}
+
+		[Theory]
+		[InlineData(TFileFormats.Xlsx)]
+		[InlineData(TFileFormats.Xls)]
+		public void TheFirstTabShownIsKeptApartFromTheActiveSheet(TFileFormats format)
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			xls.FirstSheetVisible = 3;
+			Assert.Equal(2, xls.ActiveSheetForActiveWindow);
+			XlsFile back = SaveAndOpen(xls, format);
+			Assert.Equal(2, back.ActiveSheet);
+			Assert.Equal(3, back.FirstSheetVisible);
+		}
+
+		[Fact]
+		public void SaveExternalLinkValuesIsReadFromAndWrittenToTheXlsBookBoolRecord()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			Assert.True(xls.OptionsSaveExternalLinkValues);
+			xls.OptionsSaveExternalLinkValues = false;
+			XlsFile back = SaveAndOpen(xls, TFileFormats.Xls);
+			Assert.False(back.OptionsSaveExternalLinkValues);
+			back.OptionsSaveExternalLinkValues = true;
+			Assert.True(SaveAndOpen(back, TFileFormats.Xls).OptionsSaveExternalLinkValues);
+		}
+
+		[Fact]
+		public void PageBreaksFollowInsertedAndDeletedRowsAndColumns()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertHPageBreak(10, false);
+			xls.InsertVPageBreak(5, false);
+			xls.InsertAndCopyRange(new TXlsCellRange(3, 1, 4, FlxConsts.Max_Columns + 1), 3, 1, 1, TFlxInsertMode.ShiftRowDown, TRangeCopyMode.None);
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 3), 1, 2, 1, TFlxInsertMode.ShiftColRight, TRangeCopyMode.None);
+			Assert.True(xls.HasHPageBreak(12));
+			Assert.True(xls.HasVPageBreak(7));
+			xls.DeleteRange(new TXlsCellRange(1, 1, 5, FlxConsts.Max_Columns + 1), TFlxInsertMode.ShiftRowDown);
+			Assert.True(xls.HasHPageBreak(7));
+			Assert.Equal(1, xls.HPageBreakCount);
+		}
 	}
 }

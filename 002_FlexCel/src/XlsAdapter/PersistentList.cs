@@ -554,7 +554,7 @@ namespace FlexCel.XlsAdapter
 		/// says. The cells and notes shift and are copied by their lists; the merged cells, hyperlinks,
 		/// conditional formats, data validations and tables shift with the inserted block (a table the block goes into grows), and those inside range are copied into
 		/// it; the objects move (and the chart series and object formulas follow), those inside range are
-		/// copied into it; the cells mapped to XML elements shift.
+		/// copied into it; the cells mapped to XML elements and the page breaks after whole inserted rows or columns shift.
 		/// </summary>
 		internal void CreateDb(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
 		{
@@ -573,6 +573,26 @@ namespace FlexCel.XlsAdapter
 			ResetContent.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
 			NoTitle.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
 			vd50b16e54ca54c298aef6d2b9a1534f9.ReplyTryAgain(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
+			ShiftPageBreaks(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, false);
+		}
+
+		/// <summary>
+		/// The page breaks follow whole rows (or columns) inserted or deleted in area, count times: those after them move,
+		/// and those between deleted rows go.
+		/// </summary>
+		private void ShiftPageBreaks(TXlsCellRange area, int rowCount, int colCount, bool delete)
+		{
+			if (DefaultUser == null) return;
+			if (rowCount > 0 && area.Left <= 0 && area.Right >= FlxConsts.Max_Columns)
+			{
+				if (delete) DefaultUser.Dialog.MyClassCleanup(area.Top, rowCount * area.RowCount);
+				else DefaultUser.Dialog.MoveToRVA(area.Top, rowCount * area.RowCount);
+			}
+			if (colCount > 0 && area.Top <= 0 && area.Bottom >= FlxConsts.Max_Rows)
+			{
+				if (delete) DefaultUser.UserGuid.MyClassCleanup(area.Left, colCount * area.ColCount);
+				else DefaultUser.UserGuid.MoveToRVA(area.Left, colCount * area.ColCount);
+			}
 		}
 
 		/// <summary>
@@ -613,7 +633,8 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Deletes range, rowCount times down and colCount times across, from this sheet (the one the
 		/// change happens on), and closes the gap: cells, notes, merged cells, hyperlinks, conditional
-		/// formats, tables, objects and cells mapped to XML elements move up or left, and those inside range go.
+		/// formats, tables, objects, cells mapped to XML elements and the page breaks of whole deleted rows or columns move up
+		/// or left, and those inside range go.
 		/// </summary>
 		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
 		{
@@ -629,6 +650,7 @@ namespace FlexCel.XlsAdapter
 			ResetContent.Delete(range, rowCount, colCount, builder);
 			NoTitle.Delete(range, rowCount, colCount, builder);
 			vd50b16e54ca54c298aef6d2b9a1534f9.UnitToString(range, -rowCount, -colCount, builder);
+			ShiftPageBreaks(range, rowCount, colCount, true);
 		}
 
 		/// <summary>

@@ -692,6 +692,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TextTypedInTheArgumentsOfMeansIsAValueErrorAndHarmeanCountsTypedLogicals()
+		{
+			// A1 holds TRUE, which a reference leaves out.
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrValue, TFlxFormulaErrorValue.ErrValue, TFlxFormulaErrorValue.ErrValue, 4.0 / 3, 4.0 },
+				Calc("=AVERAGE(1,\"x\")", "=GEOMEAN(2,\"x\")", "=HARMEAN(2,\"x\")", "=HARMEAN(1,\"4\",TRUE)", "=HARMEAN(A1,4)"));
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

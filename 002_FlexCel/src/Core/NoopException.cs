@@ -82,10 +82,15 @@ namespace FlexCel.Core
 				}
 
 				double NumVal;
-				// Text that parses as a number is used as that number; text that does not parse is
-				// skipped without adding to the count.
-				if (o is string && IsTypeFunction.Whitespace(o, out NumVal, FormattedPhone.Html4Colors))
+				// A logical value or a number typed as text in the arguments counts as that number
+				// (a range leaves them out above); other typed text is #VALUE!.
+				if (o is bool)
+					o = ((bool)o)? 1.0 : 0.0;
+				if (o is string)
+				{
+					if (!IsTypeFunction.Whitespace(o, out NumVal, FormattedPhone.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 					o = NumVal;
+				}
 				if (o is double)
 				{
 					// A zero or negative value fails the whole harmonic mean with #NUM!; this

@@ -545,6 +545,7 @@ namespace FlexCel.Core
                         {
                             Value = FlxDateTime.ToOADate(val, MailSourceType.Html4Colors);
                         }
+                        else if (!VarCallsites) return TFlxFormulaErrorValue.ErrValue; // Other text typed in the arguments.
                     }
 
                     if (Value is double)

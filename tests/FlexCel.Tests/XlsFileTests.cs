@@ -700,6 +700,30 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void EqualsAloneMatchesEmptyCellsAndNotEqualsAloneTheTextOfAFormulaToo()
+		{
+			// D5 is ="" and E5 is empty.
+			Assert.Equal(new object[] { "", 1.0, 1.0, 2.0 },
+				Calc("=\"\"", "=COUNTIF(D5:E5,\"=\")", "=COUNTIFS(D5:E5,\"<>\")", "=COUNTIF(D5:E5,\"\")"));
+		}
+
+		[Fact]
+		public void ACriterionTypedAsADateMatchesTheDatesOfTheRange()
+		{
+			System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+			try
+			{
+				// A2 holds 3, the serial of 1/3/1900.
+				Assert.Equal(new object[] { 1.0, 3.0 }, Calc("=COUNTIF(A1:A2,\"<1/4/1900\")", "=SUMIFS(A1:A2,A1:A2,\"1/3/1900\")"));
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+			}
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

@@ -58,14 +58,14 @@ namespace FlexCel.Core
 					for (int j = 0; j < r.GetLength(1); ++j)
 					{
 						object rx = IsTypeFunction.ReadFile(r[i,j], ReservationId.Html4Colors);
-						Result[i,j] = SpecBaseBase.Replay(rx, -1, true); 
+						Result[i,j] = SpecBaseBase.Replay(rx, -1, true, ReservationId.Html4Colors); 
 					}
 				}
 				return Result;
 			}
 			rr = IsTypeFunction.ReadFile(rr, ReservationId.Html4Colors);
 			Result = new SpecBaseBase[1,1];
-			Result[0,0] = SpecBaseBase.Replay(rr, -1, true); 
+			Result[0,0] = SpecBaseBase.Replay(rr, -1, true, ReservationId.Html4Colors); 
 			return Result;
 		}
 

@@ -183,7 +183,7 @@ namespace FlexCel.Core
                         object data = IsTypeFunction.ReadFile(cvtFrom2.Defaulto.Adjust(cvtFrom2.FireMethod, z, i, -1, cell, fc), _xls.OptionsDates1904);
                         if (data != null)
                         {
-                            parameter.StaticField[rr][cc] = SpecBaseBase.Replay(data, col, true);
+                            parameter.StaticField[rr][cc] = SpecBaseBase.Replay(data, col, true, _xls.OptionsDates1904);
                             cc++;
                         }
 

@@ -40,17 +40,20 @@ namespace FlexCel.Core
             NAMESPACE = nAMESPACE;
         }
 
-        internal static SpecBaseBase Replay(object x, int relativeRow, bool ignoreIndex)
+        internal static SpecBaseBase Replay(object x, int relativeRow, bool ignoreIndex, bool dates1904)
         {
             HoganSettings splicedArgs = HoganSettings.FirstChild;
             string s = x as string;
             if (s != null)
             {
                 SetIdGenerator(ref s, out splicedArgs);
+                // "=" alone matches empty cells only, and "<>" alone every cell that is not empty (the "" of a formula too).
+                if (s.Length == 0 && ((string)x).Length > 0 && (splicedArgs == HoganSettings.FirstChild || splicedArgs == HoganSettings.FInlSpec))
+                    return new DurationPrompt(splicedArgs, relativeRow, s, false, true);
                 x = s;
             }
 
-            return ToSByte(splicedArgs, relativeRow, x, ignoreIndex);
+            return ToSByte(splicedArgs, relativeRow, x, ignoreIndex, dates1904);
         }
 
 
@@ -60,7 +63,7 @@ namespace FlexCel.Core
             return RemoveDocument(x);
         }
 
-        internal static SpecBaseBase ToSByte(HoganSettings splicedArgs, int relativeRow, object x, bool ignoreIndex)
+        internal static SpecBaseBase ToSByte(HoganSettings splicedArgs, int relativeRow, object x, bool ignoreIndex, bool dates1904)
         {
             if (x == null) return new BazViewModel(splicedArgs, relativeRow);
 
@@ -70,6 +73,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue rError = (TFlxFormulaErrorValue)255;
             if (x is double) return new CloudTable(splicedArgs, relativeRow, (double)x);
             else if (BaseType.OnReconnecting(s.Trim(), System.Globalization.CultureInfo.CurrentCulture, out d)) return new CloudTable(splicedArgs, relativeRow, d);
+            else if (BaseType.DoKeyRelease(s.Trim(), dates1904, out DateTime dt)) return new CloudTable(splicedArgs, relativeRow, FlxDateTime.ToOADate(dt, dates1904)); // ">1/15/2026"
             else if (x is bool) return new ActionCommand(splicedArgs, relativeRow, (bool)x);
             else if (string.Equals(s, TFormulaMessages.TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) return new ActionCommand(splicedArgs, relativeRow, true);
             else if (string.Equals(s, TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) return new ActionCommand(splicedArgs, relativeRow, false);
@@ -275,10 +279,12 @@ namespace FlexCel.Core
         private readonly string OutAccess;
         private readonly bool LinkDemand;
         private readonly bool YDisplayOffset;
+        private readonly bool BlankOnly;
 
-        internal DurationPrompt(HoganSettings m, int i, string OutAccess, bool ye)
+        internal DurationPrompt(HoganSettings m, int i, string OutAccess, bool ye, bool blankOnly = false)
             : base(m, i)
         {
+            BlankOnly = blankOnly;
             this.OutAccess = OutAccess;
             this.LinkDemand = IsTypeFunction.AppendType(OutAccess);
             this.YDisplayOffset = ye;
@@ -311,7 +317,7 @@ namespace FlexCel.Core
             }
 
             string ss = s as string;
-            if (ss == null) return false;
+            if (ss == null || BlankOnly) return false;
 
             TFlxFormulaErrorValue rError;
             int r = IsTypeFunction.GetResource(ss, OutAccess, OutAccess, LinkDemand, true, false, out rError);

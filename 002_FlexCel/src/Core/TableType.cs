@@ -158,7 +158,7 @@ namespace FlexCel.Core
 			IsTypeFunction.SendRunnerPage(ref i, ref i, ref CurrentTokens, ref PrimalityTest, ref HasElements, ref RichStatus);
 
 			SettingAmount State = new SettingAmount(0, 0);
-			SpecBaseBase MoreBlarg = SpecBaseBase.Replay(ReferencedType, -1, true);
+			SpecBaseBase MoreBlarg = SpecBaseBase.Replay(ReferencedType, -1, true, SelectNone.OptionsDates1904);
 
 			// When both ranges are the same, cells missing from the criteria range do not need to
 			// be matched separately in the second range.

@@ -724,6 +724,15 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnErrorAmongTheCellsAConditionalSumTakesIsItsResult()
+		{
+			// D5 is #N/A; A2 holds 3. COUNTIFS counts the cell.
+			TFlxFormulaErrorValue na = TFlxFormulaErrorValue.ErrNA;
+			Assert.Equal(new object[] { na, na, na, na, 1.0 },
+				Calc("=NA()", "=SUMIF(A2,\">0\",D5)", "=SUMIFS(D5,A2,\">0\")", "=AVERAGEIF(D5,\"<>\")", "=COUNTIFS(D5,\"<>\")"));
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

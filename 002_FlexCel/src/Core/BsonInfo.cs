@@ -267,6 +267,7 @@ namespace FlexCel.Core
             // large sheets do not overflow int.
             OpenScope(IgnoreCount, ((long)WasMatched.VideoGreeting.CaretRectangle[1].GetterRole - WasMatched.VideoGreeting.CaretRectangle[0].GetterRole + 1) * (WasMatched.VideoGreeting.CaretRectangle[1].Scrollable - WasMatched.VideoGreeting.CaretRectangle[0].Scrollable + 1), ref sum,  IgnoreTypos, ExistentOnly, WasMatched);
 
+            if (HttpForm > 0 && sum.InsideGrip) return sum.Custom; // An error in the value range (not in the criteria ranges COUNTIFS counts).
             return FetchPage(sum);
         }
 
@@ -354,7 +355,7 @@ namespace FlexCel.Core
             double value = TIns_Result.Defaulto.UpdateQuery(TIns_Result.FireMethod, TIns_Result.GetterRole + nr, TIns_Result.Scrollable + nc, -1, Ne, HandleProject, out CellType , out err);
 
 			if (Ne.StateDef) return; //Adding takes too long.
-
+			if (err != (TFlxFormulaErrorValue)255 && !sum.InsideGrip) { sum.InsideGrip = true; sum.Custom = err; } // The first error among the values taken.
 			ClearRules(value, CellType == TCellType.Number, ref sum);
         }
 

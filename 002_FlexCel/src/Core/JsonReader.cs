@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Sums only numeric cells.
+	/// Sums only numeric cells; the first error among the cells taken is the result.
 	/// </summary>
 	internal class JsonReader: TableType
 	{
@@ -26,6 +26,7 @@ namespace FlexCel.Core
 
         protected override object FetchPage(SettingAmount UriCollection)
 		{
+			if (UriCollection.InsideGrip) return UriCollection.Custom;
 			return UriCollection.TheThirdChain;
 		}
 	}
@@ -54,6 +55,7 @@ namespace FlexCel.Core
 
         protected override object FetchPage(SettingAmount SelectedInsts)
 		{
+			if (SelectedInsts.InsideGrip) return SelectedInsts.Custom;
 			// No numeric cells matched, so there is nothing to divide by.
 			if (SelectedInsts.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
 

@@ -204,6 +204,7 @@ namespace FlexCel.Core
 						TFlxFormulaErrorValue NewValue;
 						double vv = (double) UnixEpoch.UpdateQuery(Catalog, PrivateWrite + i - CompletedTask, ValueToCompare + col2 - AddComments, -1, UnderlyingType, TypeMaps, out NewType, out NewValue);
 						if (UnderlyingType.StateDef) return;
+						if (NewValue != (TFlxFormulaErrorValue)255 && !Passwd.InsideGrip) { Passwd.InsideGrip = true; Passwd.Custom = NewValue; } // The first error among the values taken.
 						ClearRules(vv, NewType == TCellType.Number, ref Passwd);
 					}
 					else
@@ -213,6 +214,7 @@ namespace FlexCel.Core
 						TFlxFormulaErrorValue NewValue;
 						double vv = TExcelTypes.ListBlobsImpl(o, out NewType, out NewValue);
 						if (UnderlyingType.StateDef) return;
+						if (NewValue != (TFlxFormulaErrorValue)255 && !Passwd.InsideGrip) { Passwd.InsideGrip = true; Passwd.Custom = NewValue; } // The first error among the values taken.
 						ClearRules(vv, NewType == TCellType.Number, ref Passwd);
 					}
 				}
@@ -236,6 +238,7 @@ namespace FlexCel.Core
 						TFlxFormulaErrorValue NewValue;
 						double vv = (double) UnixEpoch.UpdateQuery(Catalog, PrivateWrite + i - CompletedTask, col2, cspan, UnderlyingType, TypeMaps, out NewType, out NewValue);
 						if (UnderlyingType.StateDef) return;
+						if (NewValue != (TFlxFormulaErrorValue)255 && !Passwd.InsideGrip) { Passwd.InsideGrip = true; Passwd.Custom = NewValue; } // The first error among the values taken.
 						ClearRules(vv, NewType == TCellType.Number, ref Passwd);
 					}
 				}

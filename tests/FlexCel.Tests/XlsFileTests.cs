@@ -733,6 +733,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AQuestionMarkBeforeAStarNeedsACharacter()
+		{
+			Assert.Equal(new object[] { "ab", 0.0, TFlxFormulaErrorValue.ErrNA, 1.0 },
+				Calc("=\"ab\"", "=COUNTIF(D5,\"ab?*\")", "=MATCH(\"ab?*\",D5,0)", "=COUNTIF(D5,\"a?*\")"));
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

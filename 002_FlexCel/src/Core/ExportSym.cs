@@ -249,7 +249,8 @@ namespace FlexCel.Core
 				if (string.Compare(input, startPos + first, search, first, pos - first, comp)!=0) return false;
 				pos++;
 
-				if (pos >= search.Length) return true;
+				// A ? that ends the search still needs its character of input.
+				if (pos >= search.Length) return pos + startPos <= input.Length;
 
 			} while (pos + startPos < input.Length);
 

@@ -191,7 +191,8 @@ namespace FlexCel.Core
 				if (string.Compare(TextDown, OldiPtr + FirstPos, ScalarSubquery, FirstPos, i - FirstPos, Timing) != 0) return false;
 
 				i++;
-				if (i >= ScalarSubquery.Length) return true;
+				// A ? that ends the pattern still needs its character of text.
+				if (i >= ScalarSubquery.Length) return i + OldiPtr <= TextDown.Length;
 
 				if (i + OldiPtr >= TextDown.Length) return false;
 			}

@@ -740,6 +740,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ASortedMatchTakesTheLastOfEqualValuesAfterAnExactMatchOfTheRange()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			double[] values = { 1, 2, 2, 2, 3, 4 };
+			for (int r = 0; r < values.Length; r++) xls.SetCellValue(r + 1, 1, values[r]);
+			xls.SetCellValue(1, 2, new TFormula("=MATCH(2,A1:A6,0)"));
+			xls.SetCellValue(2, 2, new TFormula("=MATCH(2,A1:A6)"));
+			xls.SetCellValue(3, 2, new TFormula("=MATCH(2.5,A1:A6,1)"));
+			xls.Recalc();
+			Assert.Equal(new object[] { 2.0, 4.0, 4.0 }, new object[] { ((TFormula)xls.GetCellValue(1, 2)).Result, ((TFormula)xls.GetCellValue(2, 2)).Result, ((TFormula)xls.GetCellValue(3, 2)).Result });
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

@@ -146,7 +146,7 @@ namespace FlexCel.Core
             int cachedPos;
             // Positions are 1-based and relative to the start of the range. A cached hit at 12
             // with first = 10 returns 3.
-            if (workbook.Identifier != null && workbook.Identifier.Nonnegative(sheet, row1, col1, row2, col2, searchValue, false, out cachedPos)) return cachedPos - first + 1;
+            if (workbook.Identifier != null && workbook.Identifier.Nonnegative(sheet, row1, col1, row2, col2, searchValue, false, out cachedPos)) return LastOfRun(cachedPos) - first + 1;
 
             if (matchType != 0)
                  if (workbook.Identifier != null)
@@ -196,7 +196,7 @@ namespace FlexCel.Core
                         if ((matchType > 0 && comparison > 0 ) || (matchType < 0 && comparison < 0))
                         {
                             if (lastFound > 0) return lastFound;
-                            if (cachedMatch != -1) return cachedMatch - first + 1;
+                            if (cachedMatch != -1) return LastOfRun(cachedMatch) - first + 1;
                             return TFlxFormulaErrorValue.ErrNA; //#N/A
                         }
                         lastFound = pos - first + 1;
@@ -209,8 +209,21 @@ namespace FlexCel.Core
             if (lastFound > 0 && matchType != 0)
                 if (IsTypeFunction.BuildPath(vertical ? workbook.Adjust(sheet, row1 + lastFound - 1, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, col1 + lastFound - 1, -1, calcState, calcStack), lookupValue))
                     return lastFound;
-            if (cachedMatch != -1) return cachedMatch - first + 1;
+            if (cachedMatch != -1) return LastOfRun(cachedMatch) - first + 1;
             return TFlxFormulaErrorValue.ErrNA; //#N/A
+
+            // The cache keeps the first position of a value; a sorted search takes the last of a run of equal values.
+            int LastOfRun(int pos)
+            {
+                if (matchType == 0) return pos;
+                object runValue = IsTypeFunction.ReadFile(vertical ? workbook.Adjust(sheet, pos, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, pos, -1, calcState, calcStack), workbook.OptionsDates1904);
+                for (; pos < last; pos++)
+                {
+                    object next = IsTypeFunction.ReadFile(vertical ? workbook.Adjust(sheet, pos + 1, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, pos + 1, -1, calcState, calcStack), workbook.OptionsDates1904);
+                    if (next == null || IsTypeFunction.GetResource(next, runValue, null, false, false, true, out TFlxFormulaErrorValue runError) != 0 || runError != (TFlxFormulaErrorValue)255) break;
+                }
+                return pos;
+            }
         }
 
         /// <summary>

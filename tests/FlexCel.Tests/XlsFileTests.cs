@@ -750,6 +750,67 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TextTypedInTheArgumentsOfMeansIsAValueErrorAndHarmeanCountsTypedLogicals()
+		{
+			// A1 holds TRUE, which a reference leaves out.
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrValue, TFlxFormulaErrorValue.ErrValue, TFlxFormulaErrorValue.ErrValue, 4.0 / 3, 4.0 },
+				Calc("=AVERAGE(1,\"x\")", "=GEOMEAN(2,\"x\")", "=HARMEAN(2,\"x\")", "=HARMEAN(1,\"4\",TRUE)", "=HARMEAN(A1,4)"));
+		}
+
+		[Fact]
+		public void EqualsAloneMatchesEmptyCellsAndNotEqualsAloneTheTextOfAFormulaToo()
+		{
+			// D5 is ="" and E5 is empty.
+			Assert.Equal(new object[] { "", 1.0, 1.0, 2.0 },
+				Calc("=\"\"", "=COUNTIF(D5:E5,\"=\")", "=COUNTIFS(D5:E5,\"<>\")", "=COUNTIF(D5:E5,\"\")"));
+		}
+
+		[Fact]
+		public void ACriterionTypedAsADateMatchesTheDatesOfTheRange()
+		{
+			System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+			try
+			{
+				// A2 holds 3, the serial of 1/3/1900.
+				Assert.Equal(new object[] { 1.0, 3.0 }, Calc("=COUNTIF(A1:A2,\"<1/4/1900\")", "=SUMIFS(A1:A2,A1:A2,\"1/3/1900\")"));
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+			}
+		}
+
+		[Fact]
+		public void AnErrorAmongTheCellsAConditionalSumTakesIsItsResult()
+		{
+			// D5 is #N/A; A2 holds 3. COUNTIFS counts the cell.
+			TFlxFormulaErrorValue na = TFlxFormulaErrorValue.ErrNA;
+			Assert.Equal(new object[] { na, na, na, na, 1.0 },
+				Calc("=NA()", "=SUMIF(A2,\">0\",D5)", "=SUMIFS(D5,A2,\">0\")", "=AVERAGEIF(D5,\"<>\")", "=COUNTIFS(D5,\"<>\")"));
+		}
+
+		[Fact]
+		public void AQuestionMarkBeforeAStarNeedsACharacter()
+		{
+			Assert.Equal(new object[] { "ab", 0.0, TFlxFormulaErrorValue.ErrNA, 1.0 },
+				Calc("=\"ab\"", "=COUNTIF(D5,\"ab?*\")", "=MATCH(\"ab?*\",D5,0)", "=COUNTIF(D5,\"a?*\")"));
+		}
+
+		[Fact]
+		public void ASortedMatchTakesTheLastOfEqualValuesAfterAnExactMatchOfTheRange()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			double[] values = { 1, 2, 2, 2, 3, 4 };
+			for (int r = 0; r < values.Length; r++) xls.SetCellValue(r + 1, 1, values[r]);
+			xls.SetCellValue(1, 2, new TFormula("=MATCH(2,A1:A6,0)"));
+			xls.SetCellValue(2, 2, new TFormula("=MATCH(2,A1:A6)"));
+			xls.SetCellValue(3, 2, new TFormula("=MATCH(2.5,A1:A6,1)"));
+			xls.Recalc();
+			Assert.Equal(new object[] { 2.0, 4.0, 4.0 }, new object[] { ((TFormula)xls.GetCellValue(1, 2)).Result, ((TFormula)xls.GetCellValue(2, 2)).Result, ((TFormula)xls.GetCellValue(3, 2)).Result });
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

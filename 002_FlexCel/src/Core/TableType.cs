@@ -158,7 +158,7 @@ namespace FlexCel.Core
 			IsTypeFunction.SendRunnerPage(ref i, ref i, ref CurrentTokens, ref PrimalityTest, ref HasElements, ref RichStatus);
 
 			SettingAmount State = new SettingAmount(0, 0);
-			SpecBaseBase MoreBlarg = SpecBaseBase.Replay(ReferencedType, -1, true);
+			SpecBaseBase MoreBlarg = SpecBaseBase.Replay(ReferencedType, -1, true, SelectNone.OptionsDates1904);
 
 			// When both ranges are the same, cells missing from the criteria range do not need to
 			// be matched separately in the second range.
@@ -204,6 +204,7 @@ namespace FlexCel.Core
 						TFlxFormulaErrorValue NewValue;
 						double vv = (double) UnixEpoch.UpdateQuery(Catalog, PrivateWrite + i - CompletedTask, ValueToCompare + col2 - AddComments, -1, UnderlyingType, TypeMaps, out NewType, out NewValue);
 						if (UnderlyingType.StateDef) return;
+						if (NewValue != (TFlxFormulaErrorValue)255 && !Passwd.InsideGrip) { Passwd.InsideGrip = true; Passwd.Custom = NewValue; } // The first error among the values taken.
 						ClearRules(vv, NewType == TCellType.Number, ref Passwd);
 					}
 					else
@@ -213,6 +214,7 @@ namespace FlexCel.Core
 						TFlxFormulaErrorValue NewValue;
 						double vv = TExcelTypes.ListBlobsImpl(o, out NewType, out NewValue);
 						if (UnderlyingType.StateDef) return;
+						if (NewValue != (TFlxFormulaErrorValue)255 && !Passwd.InsideGrip) { Passwd.InsideGrip = true; Passwd.Custom = NewValue; } // The first error among the values taken.
 						ClearRules(vv, NewType == TCellType.Number, ref Passwd);
 					}
 				}
@@ -236,6 +238,7 @@ namespace FlexCel.Core
 						TFlxFormulaErrorValue NewValue;
 						double vv = (double) UnixEpoch.UpdateQuery(Catalog, PrivateWrite + i - CompletedTask, col2, cspan, UnderlyingType, TypeMaps, out NewType, out NewValue);
 						if (UnderlyingType.StateDef) return;
+						if (NewValue != (TFlxFormulaErrorValue)255 && !Passwd.InsideGrip) { Passwd.InsideGrip = true; Passwd.Custom = NewValue; } // The first error among the values taken.
 						ClearRules(vv, NewType == TCellType.Number, ref Passwd);
 					}
 				}

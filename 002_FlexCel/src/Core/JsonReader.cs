@@ -396,7 +396,8 @@ namespace FlexCel.Core
 				return reader1;
 			}
 
-            if (Unmanaged < 3) return false;
+            // A missing false branch is no reference: #N/A, as any value here, so that the caller reads it as a value.
+            if (Unmanaged < 3) return TFlxFormulaErrorValue.ErrNA;
 
             MotionDummySamples.FillProperties(ELevel);
             object reader2 = MotionDummySamples.TestMonthShift(MapStyle, PrintRoute, CaptchaPublicKey);

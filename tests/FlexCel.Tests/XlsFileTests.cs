@@ -896,5 +896,22 @@ namespace FlexCel.Tests
 			Assert.Equal(7, SaveAndOpen(source, format).GetObjectProperties(1, null, false).Anchor.Row1);
 			Assert.Equal(7, SaveAndOpen(other, format).GetObjectProperties(1, null, false).Anchor.Row1);
 		}
+
+		[Fact]
+		public void VirtualModeJumpsToTheSheetTheHandlerNamesInAnXlsFile()
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			for (int i = 0; i < 12; i++) xls.SetCellValue(1 + i / 4, 1 + i % 4 / 2, 1 + i % 2, 10 * (1 + i / 4) + i % 4, -1);
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xls);
+			ms.Position = 0;
+			XlsFile reader = new XlsFile(true);
+			reader.VirtualMode = true;
+			string read = "";
+			reader.VirtualCellStartReading += (sender, e) => e.NextSheet = "Sheet1";
+			reader.VirtualCellRead += (sender, e) => { read += e.Cell.Value + " "; if (e.Cell.Row == 1 && e.Cell.Col == 1) e.NextSheet = "Sheet3"; };
+			reader.Open(ms);
+			Assert.Equal("10 30 31 32 33 ", read);
+		}
 	}
 }

@@ -41,6 +41,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void AllocConsole(int row, int col, FooConnection connection)
         {
+            // Once the host has stopped or switched sheets, the rest of this sheet is dropped and
+            // its choice kept (flushing nothing would set the next sheet back to this one).
+            if (Done) return;
             // row - 1 is passed as a 0-based sheet index into AccountId.
             TestQtz259Lw(row - 1);
             if (PolyType) return;

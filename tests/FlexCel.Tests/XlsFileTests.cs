@@ -913,5 +913,17 @@ namespace FlexCel.Tests
 			reader.Open(ms);
 			Assert.Equal("10 30 31 32 33 ", read);
 		}
+
+		[Fact]
+		public void IgnoreFormulaTextReadsAFormulaCellWithoutItsText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=1+2"));
+			xls.Recalc();
+			xls.IgnoreFormulaText = true;
+			TFormula f = (TFormula)xls.GetCellValue(1, 1);
+			Assert.Null(f.Text);
+			Assert.Equal(3.0, f.Result);
+		}
 	}
 }

@@ -131,12 +131,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// When true, the text of formulas is not parsed when entering cell values.
+		/// When true, a formula cell is read without its text (only its result): the cell readers take it from OneGig.
 		/// </summary>
 		public override bool IgnoreFormulaText
 		{
 			get { return QuarterBlock; }
-			set { QuarterBlock = value; }
+			set { QuarterBlock = value; OneGig.InvalidHandle = value; }
 		}
 
 		/// <summary>

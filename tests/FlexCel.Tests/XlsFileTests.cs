@@ -925,5 +925,18 @@ namespace FlexCel.Tests
 			Assert.Null(f.Text);
 			Assert.Equal(3.0, f.Result);
 		}
+
+		[Fact]
+		public void TheThemePackageOfAnXlsFileCarriesNoTimeOfSaving()
+		{
+			// SaveForHashing writes the xls records, whose theme record holds a zip package: its entries' date and time
+			// (at 10 in each local header) would make the same content hash differently when saved at another time.
+			MemoryStream ms = new MemoryStream();
+			new XlsFile(1, TExcelFileFormat.v2019, true).Save(ms, TFileFormats.Xls);
+			byte[] b = ms.ToArray();
+			int pk = 0;
+			while (!(b[pk] == 0x50 && b[pk + 1] == 0x4B && b[pk + 2] == 3 && b[pk + 3] == 4)) pk++;
+			Assert.Equal(new byte[] { 0, 0, 0x21, 0 }, b.Skip(pk + 10).Take(4).ToArray()); // 1980-01-01 00:00
+		}
 	}
 }

@@ -36,7 +36,11 @@ namespace FlexCel.Core
 			if (FArchive == null) throw new InvalidOperationException("CreateZip must be called before adding files.");
 			CloseCurrentEntry();
 			string Name = fileName.StartsWith("/", StringComparison.Ordinal) ? fileName.Substring(1) : fileName;
-			FCurrentEntry = FArchive.CreateEntry(Name, System.IO.Compression.CompressionLevel.Optimal).Open();
+			ZipArchiveEntry entry = FArchive.CreateEntry(Name, System.IO.Compression.CompressionLevel.Optimal);
+			// A fixed date (the zip format's first, as spreadsheet programs write it), not the time of writing: the same
+			// content gives the same bytes, as SaveForHashing needs of the theme package an xls file embeds.
+			entry.LastWriteTime = new DateTime(1980, 1, 1);
+			FCurrentEntry = entry.Open();
 			return FCurrentEntry;
 		}
 

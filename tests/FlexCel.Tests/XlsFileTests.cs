@@ -938,5 +938,18 @@ namespace FlexCel.Tests
 			while (!(b[pk] == 0x50 && b[pk + 1] == 0x4B && b[pk + 2] == 3 && b[pk + 3] == 4)) pk++;
 			Assert.Equal(new byte[] { 0, 0, 0x21, 0 }, b.Skip(pk + 10).Take(4).ToArray()); // 1980-01-01 00:00
 		}
+
+		[Fact]
+		public void SetCellFromStringKeepsTextInACellFormattedAsText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat text = xls.GetDefaultFormat;
+			text.Format = "@";
+			xls.SetCellFormat(1, 1, xls.AddFormat(text));
+			xls.SetCellFromString(1, 1, "007");
+			xls.SetCellFromString(2, 1, "007");
+			Assert.Equal("007", xls.GetCellValue(1, 1).ToString());
+			Assert.Equal(7.0, xls.GetCellValue(2, 1));
+		}
 	}
 }

@@ -486,6 +486,9 @@ namespace FlexCel.XlsAdapter
 			string s = value.Value;
 			if (string.IsNullOrEmpty(s)) return null;
 
+			// What is typed in a cell formatted as text (@) stays text, formulas and numbers too, as in Excel.
+			if (GetFormat(XF < 0 ? DefaultFormatId : XF).Format == "@") return value;
+
 			string startFormula = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula);
 			if (s.Length > startFormula.Length && s.StartsWith(startFormula, StringComparison.Ordinal)) return new TFormula(s);
 

@@ -335,7 +335,7 @@ namespace FlexCel.Tests
 
 		private static XmlElement[] SeriesShapes(XmlDocument doc, string tag)
 		{
-			return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName(tag)), e => e.GetAttribute("fill") == "#5B9BD5"));
+			return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName(tag)), e => e.GetAttribute("fill") == "#4472C4"));
 		}
 
 		private static double At(XmlElement e, string name)

@@ -64,7 +64,7 @@ namespace FlexCel.Tests
 
 		[Theory]
 		[InlineData("theme2010.xml", 0x1F497D, 0x4F81BD, 0x800080, "Cambria", "Calibri")]
-		[InlineData("theme2019.xml", 0x44546A, 0x5B9BD5, 0x954F72, "Calibri Light", "Calibri")]
+		[InlineData("theme2019.xml", 0x44546A, 0x4472C4, 0x954F72, "Calibri Light", "Calibri")]
 		public void StockThemesGiveTheirColorsAndFonts(string file, int dark2, int accent1, int followed, string major, string minor)
 		{
 			TTheme theme = ReadThemeDocument(StockTheme(file));

@@ -825,13 +825,45 @@ namespace FlexCel.XlsAdapter
 
 				string path, target;
 				byte[] data = FReader.TrickyCast1("embed", 0, 0, out path, out target);
+				TSVGBlip svg = ReadSvgBlip(); // the picture's svg version, which the shape takes from the blip
 				if (data != null)
 				{
-					TBlip blip = new TBlip(TBlipCompression.None, data, target, ContentTypeOf(target));
+					TBlip blip = new TBlip(TBlipCompression.None, data, target, ContentTypeOf(target), null, null, null, svg);
 					properties.AllVersions = new TBlipFill(0, rotateWithShape, blip, null, new TBlipFillStretch(new TDrawingRelativeRect(0, 0, 0, 0)));
 				}
-				FReader.XmlAndJson();
 			}
+		}
+
+		/// <summary>
+		/// Reads an element to its end and gives the svg picture of the asvg:svgBlip among its descendants (a blip's
+		/// extLst/ext), or <see cref="TSVGBlip.Empty"/>.
+		/// </summary>
+		private TSVGBlip ReadSvgBlip()
+		{
+			TSVGBlip result = TSVGBlip.Empty;
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return result;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return result;
+			while (!FReader.UpdateTab(endTag))
+			{
+				string element = FReader.ReadEntryPoint();
+				if (element == "svgBlip")
+				{
+					string path, target;
+					byte[] svg = FReader.TrickyCast1("embed", 0, 0, out path, out target);
+					if (svg != null) result = new TSVGBlip(svg);
+					FReader.XmlAndJson();
+					continue;
+				}
+				TSVGBlip inner = ReadSvgBlip();
+				if (inner.Data != null) result = inner;
+			}
+			return result;
 		}
 
 		/// <summary>The content type of an image part, from the extension of its name.</summary>

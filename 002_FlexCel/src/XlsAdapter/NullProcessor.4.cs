@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 					WriteGroup(props, ref shapeId, new long[] { 0, 0, TDrawingCoordinate.FromPixels(width).Emu, TDrawingCoordinate.FromPixels(height).Emu }, objects, chartHost);
 				}
 				else if (objectType == TObjectType.Picture && shape.GetValue2(TShapeOption.pib) > 0)
-					WritePicture(props, shapeId, VisitImport(shape.FromUInt32(TShapeOption.pib)), shape.GetValue2(TShapeOption.pib), null);
+					WritePicture(props, shapeId, VisitImport(shape.FromUInt32(TShapeOption.pib)), shape.GetValue2(TShapeOption.pib), null, shape.FiltersGoHere.ChunkUpper?.PictureData);
 				else WriteShape(props, shapeId, null);
 
 				WriteClientData(props.Print);
@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
 				Client2 chart = child.ObjectType == TObjectType.Chart ? ChartOf(objects.MatchNumber(0, child.ObjectPathAbsolute)) : null;
 				if (chart != null) WriteChartFrame(chart, chartHost, shapeId, ShapeName(child, "Chart", shapeId), childXfrm);
 				else if (child.ChildrenCount > 0) WriteGroup(child, ref shapeId, childXfrm, objects, chartHost);
-				else if (child.ObjectType == TObjectType.Picture && blipIndex > 0) WritePicture(child, shapeId, VisitImport(StoreImageType(blipIndex)), blipIndex, childXfrm);
+				else if (child.ObjectType == TObjectType.Picture && blipIndex > 0) WritePicture(child, shapeId, VisitImport(StoreImageType(blipIndex)), blipIndex, childXfrm, null);
 				else WriteShape(child, shapeId, childXfrm);
 			}
 			FWriter.BothWays();
@@ -339,9 +339,10 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// A picture of the workbook's image store (the blip index of option pib), stretched over its anchor.
+		/// A picture of the workbook's image store (the blip index of option pib), stretched over its anchor; svg, when
+		/// not null, is its svg version (asvg:svgBlip in the blip's extensions, as the reader takes it).
 		/// </summary>
-		private void WritePicture(TShapeProperties props, int shapeId, string contentType, int blipIndex, long[] xfrm)
+		private void WritePicture(TShapeProperties props, int shapeId, string contentType, int blipIndex, long[] xfrm, byte[] svg)
 		{
 			FWriter.FindNextTool("pic", false);
 			FWriter.FindNextTool("nvPicPr", false);
@@ -351,6 +352,17 @@ namespace FlexCel.XlsAdapter
 			FWriter.FindNextTool("blipFill", false);
 			FWriter.CachedValues("blip", "a", false);
 			IsHostInList(FWriter, contentType, blipIndex, null, true);
+			if (svg != null)
+			{
+				FWriter.CachedValues("extLst", "a", false);
+				FWriter.CachedValues("ext", "a", false);
+				FWriter.LoadBindings("uri", "{96DAC541-7B7A-43D3-8B79-37D633B846F1}");
+				FWriter.Bootstrap("svgBlip", "asvg", false, "http://schemas.microsoft.com/office/drawing/2016/SVG/main");
+				IsHostInList(FWriter, "image/svg+xml", 0, svg, true);
+				FWriter.BothWays();
+				FWriter.BothWays();
+				FWriter.BothWays();
+			}
 			FWriter.BothWays();
 			FWriter.CachedValues("stretch", "a", false);
 			FWriter.CachedValues("fillRect", "a", false);

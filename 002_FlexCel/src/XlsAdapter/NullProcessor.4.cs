@@ -356,8 +356,8 @@ namespace FlexCel.XlsAdapter
 			{
 				FWriter.CachedValues("extLst", "a", false);
 				FWriter.CachedValues("ext", "a", false);
-				FWriter.LoadBindings("uri", "{96DAC541-7B7A-43D3-8B79-37D633B846F1}");
-				FWriter.Bootstrap("svgBlip", "asvg", false, "http://schemas.microsoft.com/office/drawing/2016/SVG/main");
+				FWriter.LoadBindings("uri", SetReader.NumLdloc);
+				FWriter.Bootstrap("svgBlip", "asvg", false, SetReader.OwnerTree);
 				IsHostInList(FWriter, "image/svg+xml", 0, svg, true);
 				FWriter.BothWays();
 				FWriter.BothWays();

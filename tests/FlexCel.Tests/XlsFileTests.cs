@@ -1118,5 +1118,60 @@ namespace FlexCel.Tests
 			Assert.True(xls.HasHPageBreak(7));
 			Assert.Equal(1, xls.HPageBreakCount);
 		}
+
+		[Fact]
+		public void VirtualModeJumpsToTheSheetTheHandlerNamesInAnXlsFile()
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			for (int i = 0; i < 12; i++) xls.SetCellValue(1 + i / 4, 1 + i % 4 / 2, 1 + i % 2, 10 * (1 + i / 4) + i % 4, -1);
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xls);
+			ms.Position = 0;
+			XlsFile reader = new XlsFile(true);
+			reader.VirtualMode = true;
+			string read = "";
+			reader.VirtualCellStartReading += (sender, e) => e.NextSheet = "Sheet1";
+			reader.VirtualCellRead += (sender, e) => { read += e.Cell.Value + " "; if (e.Cell.Row == 1 && e.Cell.Col == 1) e.NextSheet = "Sheet3"; };
+			reader.Open(ms);
+			Assert.Equal("10 30 31 32 33 ", read);
+		}
+
+		[Fact]
+		public void IgnoreFormulaTextReadsAFormulaCellWithoutItsText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=1+2"));
+			xls.Recalc();
+			xls.IgnoreFormulaText = true;
+			TFormula f = (TFormula)xls.GetCellValue(1, 1);
+			Assert.Null(f.Text);
+			Assert.Equal(3.0, f.Result);
+		}
+
+		[Fact]
+		public void TheThemePackageOfAnXlsFileCarriesNoTimeOfSaving()
+		{
+			// SaveForHashing writes the xls records, whose theme record holds a zip package: its entries' date and time
+			// (at 10 in each local header) would make the same content hash differently when saved at another time.
+			MemoryStream ms = new MemoryStream();
+			new XlsFile(1, TExcelFileFormat.v2019, true).Save(ms, TFileFormats.Xls);
+			byte[] b = ms.ToArray();
+			int pk = 0;
+			while (!(b[pk] == 0x50 && b[pk + 1] == 0x4B && b[pk + 2] == 3 && b[pk + 3] == 4)) pk++;
+			Assert.Equal(new byte[] { 0, 0, 0x21, 0 }, b.Skip(pk + 10).Take(4).ToArray()); // 1980-01-01 00:00
+		}
+
+		[Fact]
+		public void SetCellFromStringKeepsTextInACellFormattedAsText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat text = xls.GetDefaultFormat;
+			text.Format = "@";
+			xls.SetCellFormat(1, 1, xls.AddFormat(text));
+			xls.SetCellFromString(1, 1, "007");
+			xls.SetCellFromString(2, 1, "007");
+			Assert.Equal("007", xls.GetCellValue(1, 1).ToString());
+			Assert.Equal(7.0, xls.GetCellValue(2, 1));
+		}
 	}
 }

@@ -235,6 +235,22 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TextSpillsOverAPageBreakAndIsDrawnOnce()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "A long text over the break");
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.HAlignment = THFlxAlignment.right;
+			xls.SetCellValue(2, 2, "R", xls.AddFormat(fmt));
+			xls.SetCellValue(3, 3, "x");
+			xls.InsertVPageBreak(1);
+			string content = PdfContent(xls);
+			// Page 1 draws A1, page 2 (B:C) the part of it that spills into B1; the right-aligned B2 is drawn once.
+			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(content, @"\(A long text over the break\) Tj").Count);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(content, @"\(R\) Tj"));
+		}
+
+		[Fact]
 		public void ASolidFillOfAConditionalFormatOfAnXlsxFileIsDrawn()
 		{
 			// In the dxf a solid fill keeps its color in bgColor.

@@ -443,7 +443,7 @@ namespace FlexCel.Core
 		public abstract int ColFromIndex(int sheet, int row, int index);
 
 		/// <summary>
-		/// Position of the last cell at or before col in a row of the active sheet.
+		/// Position of the cell at col in a row of the active sheet, or of the first cell after it when col has none.
 		/// </summary>
 		public int ColToIndex(int row, int col)
 		{
@@ -451,7 +451,7 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Position of the last cell at or before col in a row.
+		/// Position of the cell at col in a row, or of the first cell after it when col has none.
 		/// </summary>
 		public abstract int ColToIndex(int sheet, int row, int col);
 

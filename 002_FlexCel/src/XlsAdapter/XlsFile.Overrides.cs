@@ -813,7 +813,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Position (1 based) of the last cell at or before col in a row of a sheet; 0 when there is none.
+		/// Position (1 based) of the cell at col in a row of a sheet, or of the first cell after it when col has none
+		/// (one past the last when none follows, so the position before it is the last cell before col); 0 for a row with no cells.
 		/// </summary>
 		public override int ColToIndex(int sheet, int row, int col)
 		{
@@ -823,8 +824,8 @@ namespace FlexCel.XlsAdapter
 			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
 			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c) return 0;
 			// On a miss the index is where col would go: the number of cells before it.
-			if (cells[row - 1].CreateMessage(col - 1, out int index)) return index + 1;
-			return index;
+			cells[row - 1].CreateMessage(col - 1, out int index);
+			return index + 1;
 		}
 		#endregion
 

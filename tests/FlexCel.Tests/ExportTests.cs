@@ -89,6 +89,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PdfExportDrawsTwoLinesUnderADoubleUnderlinedText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Font.Underline = TFlxUnderline.Double;
+			xls.SetCellValue(1, 1, "Twice", xls.AddFormat(fmt));
+			Assert.Matches(@"\(Twice\) Tj ET Q\s*q [^Q]* m [^Q]* l\s+S Q\s*q [^Q]* m [^Q]* l\s+S Q", PdfContent(xls));
+		}
+
+		[Fact]
 		public void PdfExportWritesTextBeyondWinAnsiWithAnEmbeddedUnicodeFont()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -976,6 +976,8 @@ namespace FlexCel.Pdf
 					{
 						double uy = y + font.FontDescent() / 2.0;
 						DrawLine(linePen, x, uy, x + width, uy);
+						// A double underline adds a second line below, one line width apart.
+						if (decoration.Underline == TUIUnderline.Double) DrawLine(linePen, x, uy + 2 * thickness, x + width, uy + 2 * thickness);
 					}
 					if (strikeout)
 					{

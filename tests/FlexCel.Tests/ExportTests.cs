@@ -89,6 +89,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PdfExportDrawsTwoLinesUnderADoubleUnderlinedText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Font.Underline = TFlxUnderline.Double;
+			xls.SetCellValue(1, 1, "Twice", xls.AddFormat(fmt));
+			Assert.Matches(@"\(Twice\) Tj ET Q\s*q [^Q]* m [^Q]* l\s+S Q\s*q [^Q]* m [^Q]* l\s+S Q", PdfContent(xls));
+		}
+
+		[Fact]
 		public void PdfExportWritesTextBeyondWinAnsiWithAnEmbeddedUnicodeFont()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
@@ -232,6 +242,22 @@ namespace FlexCel.Tests
 			XmlElement clipRect = (XmlElement)System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("clipPath")), e => e.GetAttribute("id") == clip).FirstChild;
 			// Column A is some 60 points wide; the text is clipped to A1:B1.
 			Assert.True(At(clipRect, "width") > 100);
+		}
+
+		[Fact]
+		public void TextSpillsOverAPageBreakAndIsDrawnOnce()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "A long text over the break");
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.HAlignment = THFlxAlignment.right;
+			xls.SetCellValue(2, 2, "R", xls.AddFormat(fmt));
+			xls.SetCellValue(3, 3, "x");
+			xls.InsertVPageBreak(1);
+			string content = PdfContent(xls);
+			// Page 1 draws A1, page 2 (B:C) the part of it that spills into B1; the right-aligned B2 is drawn once.
+			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(content, @"\(A long text over the break\) Tj").Count);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(content, @"\(R\) Tj"));
 		}
 
 		[Fact]

@@ -1016,5 +1016,19 @@ namespace FlexCel.Tests
 			Assert.Equal(5000, xls.GetColWidth(6));
 			Assert.True(xls.GetColHidden(7));
 		}
+
+		[Fact]
+		public void ColumnsCopiedFromAnotherSheetLeaveTheColumnsAtTheSourcePlaceAlone()
+		{
+			// The source column B has no record: the copy clears the column it lands on (E), not B of this sheet.
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			xls.SetColWidth(3, 3000);
+			xls.ActiveSheet = 1;
+			xls.SetColWidth(2, 5000);
+			xls.SetColWidth(5, 7000);
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 3), 1, 5, 1, TFlxInsertMode.NoneRight, TRangeCopyMode.All, xls, 2);
+			Assert.Equal(new[] { 5000, xls.DefaultColWidth, 3000 }, new[] { xls.GetColWidth(2), xls.GetColWidth(5), xls.GetColWidth(6) });
+		}
 	}
 }

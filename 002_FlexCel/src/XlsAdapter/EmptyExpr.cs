@@ -769,7 +769,7 @@ namespace FlexCel.XlsAdapter
                 var colToChange = cb.FirstCol - 1;
                 // Destination columns that fall in a gap between source blocks are cleared, so no
                 // old settings are left there.
-                if (colToChange > newColLastSet + 1) this.Plugins.TestUpdateMany(newColLastSet + 1, colToChange - 1);
+                if (colToChange > newColLastSet + 1) this.Plugins.TestUpdateMany(delta + newColLastSet + 1, delta + colToChange - 1);
 
                 newColLastSet = cb.LastCol - 1;
                 if (newColLastSet > newColLast) newColLastSet = newColLast;

@@ -1005,6 +1005,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AHyperlinkCopiedOverlappingItsSourceReplacesTheOneItLandsOn()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.AddHyperLink(new TXlsCellRange(1, 1, 1, 1), new THyperLink(THyperLinkType.URL, "https://a1.example", "", "", ""));
+			xls.AddHyperLink(new TXlsCellRange(2, 1, 2, 1), new THyperLink(THyperLinkType.URL, "https://a2.example", "", "", ""));
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 1, 1, 1), 1, 1, 2, TFlxInsertMode.NoneDown, TRangeCopyMode.All);
+			Assert.Equal(new[] { "https://a1.example", "https://a1.example" }, new[] { xls.GetHyperLink(1).Text, xls.GetHyperLink(2).Text });
+			Assert.Equal(2, xls.HyperLinkCount);
+		}
+
+		[Fact]
 		public void WholeColumnsCopiedFromAnotherSheetTakeTheirWidth()
 		{
 			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);

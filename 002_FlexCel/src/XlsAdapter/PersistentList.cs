@@ -598,13 +598,15 @@ namespace FlexCel.XlsAdapter
 			}
 			foreach (TXlsCellRange merged in copies) Executed.BasicDefault(merged);
 			// The hyperlinks inside range go with each copy, as an inserting copy takes them (VisitAnyNode), and replace
-			// those of the cells the copies overwrite (unless the copies overlap their source on this sheet).
+			// those of the cells the copies overwrite; the links of this sheet are taken first, as the copies may overlap them.
 			int copyCount = Math.Max(1, Math.Max(rowCount, colCount));
 			TXlsCellRange dest = new TXlsCellRange(destRow, destCol, destRow + range.RowCount * (rowCount > 0 ? copyCount : 1) - 1, destCol + range.ColCount * (rowCount > 0 ? 1 : copyCount) - 1);
-			if (source != this || dest.Bottom < range.Top || dest.Top > range.Bottom || dest.Right < range.Left || dest.Left > range.Right) PropertyTest.CancelAll(dest);
+			BigIntOps links = source.PropertyTest;
+			if (source == this) (links = new BigIntOps()).AddLeaseId(PropertyTest, range, 0, 0, builder);
+			PropertyTest.CancelAll(dest);
 			for (int b = 0; b < copyCount; b++)
 			{
-				PropertyTest.AddLeaseId(source.PropertyTest, range, destRow - range.Top + (rowCount > 0 ? b * range.RowCount : 0), destCol - range.Left + (rowCount > 0 ? 0 : b * range.ColCount), builder);
+				PropertyTest.AddLeaseId(links, range, destRow - range.Top + (rowCount > 0 ? b * range.RowCount : 0), destCol - range.Left + (rowCount > 0 ? 0 : b * range.ColCount), builder);
 			}
 			if (copyMode == TRangeCopyMode.All || copyMode == TRangeCopyMode.AllIncludingDontMoveAndSizeObjects || copyMode == TRangeCopyMode.OnlyFormulas)
 				NonceLock.CopyObjectsFrom(source.NonceLock, range, destRow, destCol, rowCount, colCount, copyMode == TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, builder);

@@ -1066,6 +1066,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AHyperlinkCopiedOverlappingItsSourceReplacesTheOneItLandsOn()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.AddHyperLink(new TXlsCellRange(1, 1, 1, 1), new THyperLink(THyperLinkType.URL, "https://a1.example", "", "", ""));
+			xls.AddHyperLink(new TXlsCellRange(2, 1, 2, 1), new THyperLink(THyperLinkType.URL, "https://a2.example", "", "", ""));
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 1, 1, 1), 1, 1, 2, TFlxInsertMode.NoneDown, TRangeCopyMode.All);
+			Assert.Equal(new[] { "https://a1.example", "https://a1.example" }, new[] { xls.GetHyperLink(1).Text, xls.GetHyperLink(2).Text });
+			Assert.Equal(2, xls.HyperLinkCount);
+		}
+
+		[Fact]
 		public void WholeColumnsCopiedFromAnotherSheetTakeTheirWidth()
 		{
 			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
@@ -1172,6 +1183,20 @@ namespace FlexCel.Tests
 			xls.SetCellFromString(2, 1, "007");
 			Assert.Equal("007", xls.GetCellValue(1, 1).ToString());
 			Assert.Equal(7.0, xls.GetCellValue(2, 1));
+		}
+
+		[Fact]
+		public void ColumnsCopiedFromAnotherSheetLeaveTheColumnsAtTheSourcePlaceAlone()
+		{
+			// The source column B has no record: the copy clears the column it lands on (E), not B of this sheet.
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			xls.SetColWidth(3, 3000);
+			xls.ActiveSheet = 1;
+			xls.SetColWidth(2, 5000);
+			xls.SetColWidth(5, 7000);
+			xls.InsertAndCopyRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 3), 1, 5, 1, TFlxInsertMode.NoneRight, TRangeCopyMode.All, xls, 2);
+			Assert.Equal(new[] { 5000, xls.DefaultColWidth, 3000 }, new[] { xls.GetColWidth(2), xls.GetColWidth(5), xls.GetColWidth(6) });
 		}
 	}
 }

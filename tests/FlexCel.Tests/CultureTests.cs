@@ -13,7 +13,7 @@ namespace FlexCel.Tests
 	/// </summary>
 	public class CultureTests
 	{
-		private static void InCulture(string name, Action action)
+		internal static void InCulture(string name, Action action)
 		{
 			CultureInfo saved = Thread.CurrentThread.CurrentCulture;
 			Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
@@ -47,6 +47,21 @@ namespace FlexCel.Tests
 				XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 				xls.SetCellValue(2, 2, "Fiyat listesi");
 				Assert.Equal("B2", xls.Find("fiy", null, null, true, true, false, false)?.CellRef);
+			});
+		}
+
+		[Fact]
+		public void BlankTextIsNoNumberWhereTheNaNSymbolIsEmpty()
+		{
+			// Mono's cs-CZ gives an empty NaN symbol, which double.TryParse matches.
+			InCulture("cs-CZ", () =>
+			{
+				XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+				xls.SetCellFromString(1, 2, " ");
+				xls.SetCellValue(1, 1, new TFormula("=COUNTIF(B2:B3,\"\")"));
+				xls.Recalc();
+				Assert.Equal(" ", xls.GetCellValue(1, 2));
+				Assert.Equal(2.0, ((TFormula)xls.GetCellValue(1, 1)).Result);
 			});
 		}
 	}

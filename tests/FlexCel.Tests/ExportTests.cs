@@ -48,7 +48,7 @@ namespace FlexCel.Tests
 			using (MemoryStream ms = new MemoryStream())
 			using (FlexCelPdfExport export = new FlexCelPdfExport(MakeSheet(), true))
 			{
-				export.Export(ms);
+				CultureTests.InCulture("en-US", () => export.Export(ms));
 				pdf = Encoding.GetEncoding(28591).GetString(ms.ToArray());
 			}
 
@@ -300,7 +300,7 @@ namespace FlexCel.Tests
 			using (MemoryStream ms = new MemoryStream())
 			using (FlexCelSVGExport export = new FlexCelSVGExport(MakeSheet(), true))
 			{
-				export.SaveAsImage(p => p.FileStream = ms);
+				CultureTests.InCulture("en-US", () => export.SaveAsImage(p => p.FileStream = ms));
 				ms.Position = 0;
 				doc.Load(ms);
 			}

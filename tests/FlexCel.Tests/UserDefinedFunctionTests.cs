@@ -190,9 +190,13 @@ namespace FlexCel.Tests
 		public void DatesGivenAsTextAreReadAsDates()
 		{
 			TUdfEventArgs args = new TUdfEventArgs(new FlexCel.XlsAdapter.XlsFile(1, TExcelFileFormat.v2019, true), 1, 1, 1);
-			Assert.Equal(40589.0, new EDateImpl().Evaluate(args, new object[] { "2011-01-15", 1.0 }));
-			// The documented example: 1-Jan to 1-Feb-2006, Friday-Saturday weekend, two Mondays off written as text.
-			Assert.Equal(22.0, new NetWorkDaysImpl(true).Evaluate(args, new object[] { 38718.0, 38749.0, 7.0, new object[,] { { "2006/1/2", "2006/1/16" } } }));
+			// Text is read as a date of the culture's calendar: these are Gregorian (en-US), not Um al-Qura (ar-SA) or Thai.
+			CultureTests.InCulture("en-US", () =>
+			{
+				Assert.Equal(40589.0, new EDateImpl().Evaluate(args, new object[] { "2011-01-15", 1.0 }));
+				// The documented example: 1-Jan to 1-Feb-2006, Friday-Saturday weekend, two Mondays off written as text.
+				Assert.Equal(22.0, new NetWorkDaysImpl(true).Evaluate(args, new object[] { 38718.0, 38749.0, 7.0, new object[,] { { "2006/1/2", "2006/1/16" } } }));
+			});
 		}
 
 		[Fact]

@@ -504,7 +504,7 @@ namespace FlexCel.Tests
 			xls.ActiveSheet = 2;
 			xls.Recalc();
 
-			Assert.Equal("50.0%", xls.GetStringFromCell(1, 1).ToString());
+			CultureTests.InCulture("en-US", () => Assert.Equal("50.0%", xls.GetStringFromCell(1, 1).ToString()));
 			Assert.True((xls.GetCellVisibleFormatDef(1, 1).Font.Style & TFlxFontStyles.Bold) != 0);
 			Assert.Equal(1.5, ((TFormula)xls.GetCellValue(2, 1)).Result);
 		}
@@ -579,7 +579,7 @@ namespace FlexCel.Tests
 			xls.SetCellValue(2, 1, new TFormula("=A1*2"));
 			using (MemoryStream ms = new MemoryStream())
 			{
-				xls.Save(ms, TFileFormats.Text);
+				CultureTests.InCulture("en-US", () => xls.Save(ms, TFileFormats.Text));
 				Assert.StartsWith("1.5,\"a,b\"", System.Text.Encoding.UTF8.GetString(ms.ToArray()).TrimStart('\uFEFF'));
 				ms.Position = 0;
 				XlsFile back = new XlsFile(true);

@@ -84,7 +84,8 @@ public class TTableDefinition
 	}
 
 	/// <summary>
-	/// The column with an id. An id that no column has throws a <see cref="FlexCelException"/>.
+	/// The column with an id. An id that no column has (a deleted column) gives a column with id -1 and no name, which
+	/// the structured references that kept the id write as #REF!.
 	/// </summary>
 	public TTableColumnDefinition ColumnFromId(int id, ExcelFile xls, int sheet)
 	{
@@ -92,8 +93,7 @@ public class TTableDefinition
 		{
 			if (c.Id == id) return c;
 		}
-		FlxMessages.ThrowException(FlxErr.ErrColumNotFound, id, Name);
-		return null;
+		return new TTableColumnDefinition(-1, null);
 	}
 
 	/// <summary>

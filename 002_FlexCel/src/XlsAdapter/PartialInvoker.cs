@@ -220,6 +220,8 @@ namespace FlexCel.XlsAdapter
 					newColumn.xb98c233da6c64492ab42dd5ba2da565f = nextId;
 					nextId++;
 					Columns.caf6b41ca15b74d168b711301c2a12367(insertAt, newColumn);
+					// The header cell shows the new name, as the header row is where the names are read from.
+					if (HeaderRowCount > 0) context.IoDispatcher.FindContact.IntBasic(XmlAttribute, MinValue + insertAt, newColumn.jfbb17450c0cf40ce900cd4dffae29f37, -1, null);
 					insertAt++;
 				}
 			}

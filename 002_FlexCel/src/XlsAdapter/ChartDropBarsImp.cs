@@ -198,6 +198,18 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		/// <summary>
+		/// The cells of range moved so that its top left cell lands on (destRow, destCol): the tables that lie wholly
+		/// inside it move with them.
+		/// </summary>
+		internal void Move(FlexCel.Core.TXlsCellRange range, int destRow, int destCol)
+		{
+			for (int i = 0; i < invokers.Count; i++)
+			{
+				if (invokers[i].s7106d1845b8544c995601b8fe74bc4ce(range)) invokers[i].Offset(destRow - range.Top, destCol - range.Left);
+			}
+		}
+
 		public void GetHeader(HistoryPad history)
 		{
 			int count = invokers.Count;

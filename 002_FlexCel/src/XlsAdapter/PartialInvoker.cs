@@ -233,6 +233,15 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Moves the table and its filter range by rowOffset rows and colOffset columns (the cells moved with them).
+		/// </summary>
+		internal void Offset(int rowOffset, int colOffset)
+		{
+			SetRange(GetRange().Offset(XmlAttribute + rowOffset, MinValue + colOffset));
+			if (AutoFilter != null && AutoFilter.Range != null) AutoFilter.Range = AutoFilter.Range.Offset(AutoFilter.Range.Top + rowOffset, AutoFilter.Range.Left + colOffset);
+		}
+
+		/// <summary>
 		/// True only when all four edges are within the range. Touching an edge still counts as
 		/// inside.
 		/// </summary>

@@ -670,7 +670,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Moves range of this sheet (the one the change happens on) so that its top left cell lands on
 		/// (destRow, destCol); what was there before is replaced, and the merged cells, hyperlinks,
-		/// conditional formats and objects inside it move with it. With updateReferences, formulas (of
+		/// conditional formats, tables and objects inside it move with it. With updateReferences, formulas (of
 		/// cells, objects and chart series) that point at the moved cells follow them.
 		/// </summary>
 		internal void Rebalance(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder, bool updateReferences)
@@ -682,6 +682,7 @@ namespace FlexCel.XlsAdapter
 			NonceLock.MoveObjectsInRange(range, destRow, destCol, builder, updateReferences);
 
 			PropertyTest.ConvertItems(range, destRow, destCol, builder);
+			InvalidRequest.Move(range, destRow, destCol);
 			ResetContent.Move(range, destRow, destCol, builder);
 			NoTitle.Move(range, destRow, destCol, builder);
 		}

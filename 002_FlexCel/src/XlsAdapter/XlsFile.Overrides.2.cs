@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
 			int sheet;
 			PartialInvoker table = FindTable(tableName, caseInsensitive, out sheet);
 			if (table == null) return null;
-			return table.GetTableDefinition(HttpPortCmd._Sheets[sheet - 1].FindContact);
+			return DefinitionOf(table, HttpPortCmd._Sheets[sheet - 1].FindContact);
 		}
 
 		/// <summary>
@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
 			PersistentList ws = HttpPortCmd._Sheets[sheet - 1];
 			// The tables keep their ranges 0-based.
 			PartialInvoker table = ws.InvalidRequest.EndGetMessages(row - 1, col - 1);
-			return table == null ? null : table.GetTableDefinition(ws.FindContact);
+			return table == null ? null : DefinitionOf(table, ws.FindContact);
 		}
 
 		/// <summary>
@@ -328,6 +328,28 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 			return null;
+		}
+
+		/// <summary>True while a table definition writes the text of its column formulas.</summary>
+		private bool writingTableFormulas;
+
+		/// <summary>
+		/// The public definition of a table, with the text of its calculated column and totals formulas. A structured
+		/// reference in those formulas asks for its table to write its column names, and that definition comes without
+		/// formulas, so a table whose totals formula names the table does not ask for itself without end.
+		/// </summary>
+		private TTableDefinition DefinitionOf(PartialInvoker table, ExceptionData formulaContext)
+		{
+			if (writingTableFormulas) return table.GetTableDefinition(null);
+			writingTableFormulas = true;
+			try
+			{
+				return table.GetTableDefinition(formulaContext);
+			}
+			finally
+			{
+				writingTableFormulas = false;
+			}
 		}
 		#endregion
 

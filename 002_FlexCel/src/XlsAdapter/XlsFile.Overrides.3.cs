@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 			Logical3();
 			Service1 tables = UsingClauses.InvalidRequest;
 			if (tableIndex < 1 || tableIndex > tables.Count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, tableIndex, "tableIndex", 1, tables.Count);
-			return tables[tableIndex - 1].GetTableDefinition(UsingClauses.FindContact);
+			return DefinitionOf(tables[tableIndex - 1], UsingClauses.FindContact);
 		}
 
 		/// <summary>

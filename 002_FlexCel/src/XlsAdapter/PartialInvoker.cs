@@ -220,6 +220,8 @@ namespace FlexCel.XlsAdapter
 					newColumn.xb98c233da6c64492ab42dd5ba2da565f = nextId;
 					nextId++;
 					Columns.caf6b41ca15b74d168b711301c2a12367(insertAt, newColumn);
+					// The header cell shows the new name, as the header row is where the names are read from.
+					if (HeaderRowCount > 0) context.IoDispatcher.FindContact.IntBasic(XmlAttribute, MinValue + insertAt, newColumn.jfbb17450c0cf40ce900cd4dffae29f37, -1, null);
 					insertAt++;
 				}
 			}
@@ -228,6 +230,15 @@ namespace FlexCel.XlsAdapter
 			{
 				Columns[i].o61875d3b66ab498a9818772b2c5ca75a(cellRange, rowCount, colCount, context);
 			}
+		}
+
+		/// <summary>
+		/// Moves the table and its filter range by rowOffset rows and colOffset columns (the cells moved with them).
+		/// </summary>
+		internal void Offset(int rowOffset, int colOffset)
+		{
+			SetRange(GetRange().Offset(XmlAttribute + rowOffset, MinValue + colOffset));
+			if (AutoFilter != null && AutoFilter.Range != null) AutoFilter.Range = AutoFilter.Range.Offset(AutoFilter.Range.Top + rowOffset, AutoFilter.Range.Left + colOffset);
 		}
 
 		/// <summary>

@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
                     NumLoBounds = null;
                 }
             }
-            ConstantField.FindTypeNode(recordId);
+            ConstantField?.FindTypeNode(recordId);
             return result;
         }
 
@@ -621,7 +621,7 @@ namespace FlexCel.XlsAdapter
             int recordId; byte[] data; FlexCel.XlsAdapter.EnumClass continuation;
             AddQueryInputs(route, out recordId, out data, out continuation);
 
-            ConstantField.FindTypeNode(recordId);
+            ConstantField?.FindTypeNode(recordId);
 
             return null;
         }

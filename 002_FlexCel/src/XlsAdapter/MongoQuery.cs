@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
                 default:
                     break;
 			}
-            ConstantField.FindTypeNode(rId);
+            ConstantField?.FindTypeNode(rId);
             return ret;
         }
 		internal override XshdColor RunCRAWorker()
@@ -568,7 +568,7 @@ namespace FlexCel.XlsAdapter
 			EnumClass oFirst;
 
 			GetIdMember(Opener, out rId, out buf, out oFirst);
-            ConstantField.FindTypeNode(rId);
+            ConstantField?.FindTypeNode(rId);
             return null;
         }
 

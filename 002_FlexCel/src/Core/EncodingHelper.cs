@@ -4,8 +4,9 @@ using System.Text;
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// The text encodings that the file formats use. Legacy code pages (1252, 932, 10000...) work because
-	/// <see cref="MethodPattern"/> registers the code pages provider before it gives any encoding.
+	/// The text encodings that the file formats use. The framework (.NET Framework and Mono) gives the legacy code pages
+	/// (1252, 932, 10000...) itself; <see cref="MethodPattern"/> would register the code pages provider first, after which
+	/// Mono can no longer give the default code page (Encoding.GetEncoding(0) asks Windows), for any library of the process.
 	/// </summary>
 	internal static class EncodingHelper
 	{
@@ -16,7 +17,7 @@ namespace FlexCel.Core
 		{
 			// The code pages provider asks the system for its default code page, which only Windows answers.
 			if (codePage == 0) return Encoding.Default;
-			return MethodPattern.GetEncodingForCodePage(codePage);
+			return Encoding.GetEncoding(codePage);
 		}
 
 		/// <summary>
@@ -24,7 +25,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public static Encoding ASCII
 		{
-			get { return MethodPattern.SystemState; }
+			get { return Encoding.ASCII; }
 		}
 	}
 }

@@ -209,7 +209,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public void Open(string fileName)
 		{
-			Open(fileName, TFileFormats.Automatic, ',', 1, 1, null, null, Encoding.Default, true);
+			Open(fileName, TFileFormats.Automatic, ',', 1, 1, null, null, null, true);
 		}
 
 		/// <summary>
@@ -217,7 +217,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public void Open(Stream aStream)
 		{
-			Open(aStream, TFileFormats.Automatic, ',', 1, 1, null, null, Encoding.Default, true);
+			Open(aStream, TFileFormats.Automatic, ',', 1, 1, null, null, null, true);
 		}
 
 		/// <summary>

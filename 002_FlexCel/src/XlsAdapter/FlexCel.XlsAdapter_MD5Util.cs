@@ -264,7 +264,10 @@ namespace FlexCel.XlsAdapter
                     ConstantField.ParsePrototype(route, CheckedExpr.AsXmlDocument(SetColor, TryFindParent(data, 16, NumLoBounds, 3), ObjectCache));
                     break;
                 case 28:
-                    CacheFilePath.Add(new DefRangeSym2(data, NumLoBounds));
+                    // A NOTE record on row 0xFFFF holds the rest of the text of the note before it.
+                    DefRangeSym2 note = new DefRangeSym2(data, NumLoBounds);
+                    if (note.CommandFill == 0x10000 && CacheFilePath.Count > 0) CacheFilePath[CacheFilePath.Count - 1].ReferenceId += note.ReferenceId;
+                    else CacheFilePath.Add(note);
                     break;
                 case 33:
                     ConstantField.GenTestForInts(DecimalLiteral.CompleteItem(SetColor, 545, AddChunk(data, 7, NumLoBounds), ObjectCache));

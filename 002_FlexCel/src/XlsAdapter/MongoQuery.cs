@@ -272,7 +272,10 @@ namespace FlexCel.XlsAdapter
 							WowBuffer.Add(row, l);
 						}
 
-						l.Add(new DefRangeSym2(buf, CreationDate));
+						// A NOTE record on row 0xFFFF holds the rest of the text of the note before it.
+						DefRangeSym2 note = new DefRangeSym2(buf, CreationDate);
+						if (note.CommandFill == 0x10000 && l.Count > 0) l[l.Count - 1].ReferenceId += note.ReferenceId;
+						else l.Add(note);
 					}
 					break;
 				case 0x85:

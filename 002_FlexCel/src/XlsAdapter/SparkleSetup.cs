@@ -71,7 +71,7 @@ internal class SparkleSetup
 		}
 	}
 
-	private static void DownloadItem(bool keepToken, bool isSingle, CInt64Id references, byte token, byte[] source, byte[] target, ref int sourcePos, ref int targetPos)
+	private void DownloadItem(bool keepToken, bool isSingle, CInt64Id references, byte token, byte[] source, byte[] target, ref int sourcePos, ref int targetPos)
 	{
 		// A non-negative first word means the reference is not resolved through the reference
 		// table. The token byte already written to the output is raised by 2 and 14 source bytes
@@ -82,11 +82,11 @@ internal class SparkleSetup
 			{
 				if (isSingle)
 				{
-					source[sourcePos - 1] += 2;
+					BuildCreator(token + 2);
 				}
 				else
 				{
-					source[sourcePos - 1] += 2;
+					BuildCreator(token + 2);
 				}
 			}
 			sourcePos += 14;

@@ -319,12 +319,14 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Builds the options of one chart format from the first chart type record below it.
 		/// </summary>
-		private static TChartOptions ReadChartOptions(Model9 axisGroup, MyBehavior format)
+		private TChartOptions ReadChartOptions(Model9 axisGroup, MyBehavior format)
 		{
 			int axisNumber = axisGroup.SizeCell;
 			bool varied = format.Hidden;
 			int zOrder = format.FragmentCount;
 			if (format.SubExpr == null) return new TUnknownChartOptions();
+			ChartLineOptions seriesLines;
+			TChartDropBars dropBars = ReadDropBars(format.SubExpr, out seriesLines);
 
 			for (int i = 0; i < format.SubExpr.Count; i++)
 			{
@@ -337,17 +339,17 @@ namespace FlexCel.XlsAdapter
 						{
 							int flags = r.GenericEnum(4);
 							return new TBarChartOptions(axisNumber, varied, zOrder, BitConverter.ToInt16(d, 0), r.GenericEnum(2), (flags & 1) != 0,
-								StackedMode((flags & 2) != 0, (flags & 4) != 0), (flags & 8) != 0, null, null, null);
+								StackedMode((flags & 2) != 0, (flags & 4) != 0), (flags & 8) != 0, null, seriesLines, null);
 						}
 					case 4120: //LINE: flags (stacked, 100%, shadow).
 						{
 							int flags = r.GenericEnum(0);
-							return new TLineChartOptions(axisNumber, varied, zOrder, StackedMode((flags & 1) != 0, (flags & 2) != 0), (flags & 4) != 0, null, null, null);
+							return new TLineChartOptions(axisNumber, varied, zOrder, StackedMode((flags & 1) != 0, (flags & 2) != 0), (flags & 4) != 0, null, dropBars, null);
 						}
 					case 4122: //AREA: flags (stacked, 100%, shadow).
 						{
 							int flags = r.GenericEnum(0);
-							return new TAreaChartOptions(axisNumber, varied, zOrder, StackedMode((flags & 1) != 0, (flags & 2) != 0), (flags & 4) != 0, null, null, null);
+							return new TAreaChartOptions(axisNumber, varied, zOrder, StackedMode((flags & 1) != 0, (flags & 2) != 0), (flags & 4) != 0, null, dropBars, null);
 						}
 					case 4121: //PIE: first slice angle, doughnut hole size, flags (shadow).
 						{
@@ -367,6 +369,33 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 			return new TUnknownChartOptions();
+		}
+
+		/// <summary>
+		/// The lines and bars a chart format draws beside its series: each CHARTLINE record (0 drop
+		/// lines, 1 high-low lines, 2 series lines) is followed by the LINEFORMAT of its line, and the
+		/// DROPBAR records are the up bars and then the down bars, each with its frame below it.
+		/// </summary>
+		private TChartDropBars ReadDropBars(FooLayout children, out ChartLineOptions seriesLines)
+		{
+			ChartLineOptions dropLines = null;
+			ChartLineOptions hiLoLines = null;
+			seriesLines = null;
+			List<FrameProcSym> bars = children.ToStreamHead<FrameProcSym>();
+			for (int i = 0; i + 1 < children.Count; i++)
+			{
+				CommonUtils line = children[i] as CommonUtils;
+				CoreTick lineFormat = children[i + 1] as CoreTick;
+				if (line == null || lineFormat == null) continue;
+				if (line.IsDiagonal) dropLines = lineFormat.EmitOperator();
+				else if (line.IsWithin) hiLoLines = lineFormat.EmitOperator();
+				else if (line.IsNotWithin) seriesLines = lineFormat.EmitOperator();
+			}
+
+			TChartOneDropBar upBar = bars.Count > 0 ? new TChartOneDropBar(bars[0].ConvertToType(Workbook), bars[0].LightingValue) : null;
+			TChartOneDropBar downBar = bars.Count > 1 ? new TChartOneDropBar(bars[1].ConvertToType(Workbook), bars[1].LightingValue) : null;
+			if (dropLines == null && hiLoLines == null && upBar == null && downBar == null) return null;
+			return new TChartDropBars(dropLines, hiLoLines, upBar, downBar);
 		}
 
 		private static TStackedMode StackedMode(bool stacked, bool percent)

@@ -190,6 +190,7 @@ namespace FlexCel.XlsAdapter
             // With only one entry the shape is not inside a group, and its own anchor is already
             // relative to the sheet.
             if (list.Count <= 1) return pt;
+            pt = pt.Inc(); // the drawing keeps anchors 0-based; the row and column sizes are read 1-based
 
             double width = 0;
             double height = 0;
@@ -220,7 +221,7 @@ namespace FlexCel.XlsAdapter
                 pt.AnchorType,
                 pt.Row1, pt.Dy1Pix(rowColSize) + (int)dy,
                 pt.Col1, pt.Dx1Pix(rowColSize) + (int)dx,
-                (int)width, (int)height, rowColSize);
+                (int)width, (int)height, rowColSize).Dec();
 
         }
 

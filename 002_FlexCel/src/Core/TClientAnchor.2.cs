@@ -11,10 +11,13 @@ namespace FlexCel.Core
 		public TClientAnchor(TFlxAnchorType anchorType, int row1, int dy1Pix, int col1, int dx1Pix, int height, int width, IRowColSize rowColSize)
 		{
 			AnchorType = anchorType;
-			// A negative offset (an image centred in a cell smaller than itself) starts in the cells above or left.
+			// A negative offset (an image centred in a cell smaller than itself) starts in the cells above or left,
+			// one past the cell (a shape inside a group, placed from the group's corner) in the cells below or right.
 			double dy = dy1Pix, dx = dx1Pix;
 			while (dy < 0 && row1 > 1) dy += RowPix(rowColSize, --row1);
 			while (dx < 0 && col1 > 1) dx += ColPix(rowColSize, --col1);
+			while (row1 < FlxConsts.Max_Rows + 1 && RowPix(rowColSize, row1) > 0 && dy >= RowPix(rowColSize, row1)) dy -= RowPix(rowColSize, row1++);
+			while (col1 < FlxConsts.Max_Columns + 1 && ColPix(rowColSize, col1) > 0 && dx >= ColPix(rowColSize, col1)) dx -= ColPix(rowColSize, col1++);
 			Row1 = row1;
 			Col1 = col1;
 

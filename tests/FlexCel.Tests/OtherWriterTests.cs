@@ -206,6 +206,24 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AWmfSavedAsXlsGivesTheSizeOfTheMetafileItStores()
+		{
+			// A placeable WMF (22-byte header, 100x50 units, a rectangle): the picture store keeps it without
+			// that header, and the metafile header's uncompressed size (after the blip's id) must say so.
+			byte[] wmf = System.Convert.FromBase64String("183GmgAAAAAAAGQAMgBgAAAAAAAnVwEACQAAAxMAAAAAAAcAAAAAAAcAAAAbBDEAYwAAAAAAAwAAAAAA");
+			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			XlsFile xls = OpenNpoiXls(s => s.CreateDrawingPatriarch().CreatePicture(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), s.Workbook.AddPicture(png, PictureType.PNG)));
+			xls.SetImage(1, wmf, true, null);
+			MemoryStream saved = new MemoryStream(), book = new MemoryStream();
+			xls.Save(saved, TFileFormats.Xls);
+			saved.Position = 0;
+			new NPOI.POIFS.FileSystem.POIFSFileSystem(saved).CreateDocumentInputStream("Workbook").CopyTo(book);
+			string biff = System.BitConverter.ToString(book.ToArray());
+			int blip = biff.IndexOf("60-21-1B-F0") / 3; // a WMF blip record (instance 0x216, id 0xF01B)
+			Assert.Equal(wmf.Length - 22, System.BitConverter.ToInt32(book.ToArray(), blip + 24));
+		}
+
+		[Fact]
 		public void APictureOfAnXlsFileIsDrawnByThePdfExport()
 		{
 			// The export asks for the picture's SVG alternate first; a picture with none hands back its own image.

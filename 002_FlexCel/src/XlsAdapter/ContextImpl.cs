@@ -75,7 +75,9 @@ internal static class ContextImpl
     /// </summary>
     private static void CreateTestCase(byte[] bgHandleRecord, TXlsImgType type, Stream resourceValue)
     {
-        byte[] gap = BitConverter.GetBytes((uint)bgHandleRecord.Length);
+        // The size of the metafile as stored: BuildHelpCard leaves out the placeable header of a WMF.
+        bool placeable = type == TXlsImgType.Wmf && bgHandleRecord.Length > 4 && (uint)FlexCel.Core.LeafMFunc.IndexerAccess(bgHandleRecord, 0) == DotChildA.HeaderKey;
+        byte[] gap = BitConverter.GetBytes((uint)(bgHandleRecord.Length - (placeable ? DotChildA.StructSize : 0)));
         resourceValue.Write(gap, 0, gap.Length);
 
         if (type == TXlsImgType.Wmf)

@@ -571,6 +571,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void FindNextAlongARowSkipsAnEmptyCellToTheNextMatch()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "x");
+			xls.SetCellValue(1, 3, "x");
+			TCellAddress first = xls.Find("x", null, null, false, true, false, true);
+			Assert.Equal("C1", xls.Find("x", null, first, false, true, false, true).CellRef);
+		}
+
+		[Fact]
 		public void TextFilesKeepQuotedDelimitersAndFormulaResults()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

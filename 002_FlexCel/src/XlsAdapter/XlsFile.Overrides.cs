@@ -814,7 +814,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Position (1 based) of the cell at col in a row of a sheet, or of the first cell after it when col has none
-		/// (one past the last when none follows, so the position before it is the last cell before col); 0 for a row with no cells.
+		/// (one past the last when none follows, so the position before it is the last cell before col); 0 for a row past those the sheet holds.
 		/// </summary>
 		public override int ColToIndex(int sheet, int row, int col)
 		{

@@ -1039,6 +1039,25 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void DefinedNamesFollowMoveRange()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			wb.CreateSheet("Sheet1");
+			NPOI.SS.UserModel.IName moved = wb.CreateName(), over = wb.CreateName();
+			moved.NameName = "Moved"; moved.RefersToFormula = "Sheet1!$A$1:$A$3";
+			over.NameName = "Over"; over.RefersToFormula = "Sheet1!$C$2";
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			xls.MoveRange(new TXlsCellRange(1, 1, 3, 1), 1, 3, TFlxInsertMode.NoneDown, true);
+			Assert.Equal("Sheet1!$C$1:$C$3", xls.GetNamedRange(1).RangeFormula);
+			Assert.Equal("Sheet1!#REF!", xls.GetNamedRange(2).RangeFormula);
+		}
+
+		[Fact]
 		public void WholeRowsCopiedFromAnotherWorkbookTakeTheirHeightAndFormat()
 		{
 			XlsFile source = new XlsFile(1, TExcelFileFormat.v2019, true);

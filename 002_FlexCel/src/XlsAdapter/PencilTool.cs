@@ -93,16 +93,18 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// A reference to a cell of the moved range follows it, one to a cell it overwrites becomes
-        /// #REF!. References kept as offsets from the formula cell (shared formulas) are left as they are.
+        /// #REF!. References kept as offsets from the formula cell (shared formulas, names) are left as
+        /// they are, unless both their row and column are absolute, which are kept as cells ($A$1 of a name).
         /// </summary>
         protected override void ToDictionary(FlexCel.Core.PropertyGetter anchor, bool moveAnchors)
         {
-            if (moveAnchors && !anchor.LayoutProperty && Moves(anchor.Restart, anchor.TextViewList))
+            moveAnchors &= !anchor.LayoutProperty || (anchor.CodeTypeMask && anchor.AllLower);
+            if (moveAnchors && Moves(anchor.Restart, anchor.TextViewList))
             {
                 anchor.Restart += MethCallConv - DeadLetter.Top;
                 anchor.TextViewList = (short)(anchor.TextViewList + KillCursors - DeadLetter.Left);
             }
-            else if (moveAnchors && !anchor.LayoutProperty && Overwritten(anchor.Restart, anchor.TextViewList))
+            else if (moveAnchors && Overwritten(anchor.Restart, anchor.TextViewList))
             {
                 anchor.DeleteAsync();
             }
@@ -116,18 +118,19 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// An area follows the move only when it lies wholly inside the moved range, and becomes #REF!
-        /// when it lies wholly inside the cells the move overwrites.
+        /// when it lies wholly inside the cells the move overwrites. Offsets as in the single references.
         /// </summary>
         protected override void AskListType(FlexCel.Core.JsonSerializer anchor, bool moveAnchors)
         {
-            if (moveAnchors && !anchor.LayoutProperty && Moves(anchor.Escalate, anchor.MethodMapKey) && Moves(anchor.BottomFiller, anchor.CONTINUE))
+            moveAnchors &= !anchor.LayoutProperty || (anchor.WriteLine && anchor.InsertModeImpl && anchor.CbRange && anchor.Pushr8);
+            if (moveAnchors && Moves(anchor.Escalate, anchor.MethodMapKey) && Moves(anchor.BottomFiller, anchor.CONTINUE))
             {
                 anchor.Escalate += MethCallConv - DeadLetter.Top;
                 anchor.BottomFiller += MethCallConv - DeadLetter.Top;
                 anchor.MethodMapKey = (short)(anchor.MethodMapKey + KillCursors - DeadLetter.Left);
                 anchor.CONTINUE = (short)(anchor.CONTINUE + KillCursors - DeadLetter.Left);
             }
-            else if (moveAnchors && !anchor.LayoutProperty && Overwritten(anchor.Escalate, anchor.MethodMapKey) && Overwritten(anchor.BottomFiller, anchor.CONTINUE))
+            else if (moveAnchors && Overwritten(anchor.Escalate, anchor.MethodMapKey) && Overwritten(anchor.BottomFiller, anchor.CONTINUE))
             {
                 anchor.DeleteAsync();
             }

@@ -98,6 +98,18 @@ internal class BitVector16
     }
 
     /// <summary>
+    /// The filter columns of an autofilter's kept children follow deleted columns (inserted ones when negative) at
+    /// column at of the filter range; those of deleted columns go (<see cref="SybevoEncoder.ShiftFilterColumn"/>).
+    /// </summary>
+    internal void ShiftFilterColumns(int at, int deleted)
+    {
+        for (int i = Degrees.Count - 1; i >= 0; i--)
+        {
+            if (!Degrees[i].ShiftFilterColumn(at, deleted)) Degrees.RemoveAt(i);
+        }
+    }
+
+    /// <summary>
     /// Each item is cloned, so changes to the copy do not reach the source list.
     /// </summary>
     internal BitVector16 TodayAt()

@@ -1312,9 +1312,13 @@ namespace FlexCel.XlsAdapter
 		{
 			TXlsCellRange range = FindValueIndex(xls, sheetIndex);
 			if (range == null) return;
-			if (range.Left > right || range.Right < left || range.Top > bottom || range.Top < top) return;
+			// A block deleted at the right of the filter's columns was in it: the range had ConfirmNumber columns.
+			if (range.Left > right || Math.Max(range.Right, range.Left + Cres3.StaticEvents.ConfirmNumber - 1) < left || range.Top > bottom || range.Top < top) return;
 			if (!resetFilter) return;
 
+			// The criteria of the filter's columns (colId, kept as read) follow them.
+			if (Cres3.StaticEvents.ConfirmNumber > 0)
+				Cres3.StaticEvents.Children?.ShiftFilterColumns(Math.Max(0, left - range.Left), Cres3.StaticEvents.ConfirmNumber - range.ColCount);
 			MakeAutoFilterArrows(range.Top, range.Left, range.Right);
 		}
 

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The whole element, with its start and end tags.
 		/// </summary>
-		private readonly string OuterXml;
+		private string OuterXml;
 		#endregion
 
 		#region Constructors
@@ -50,6 +50,22 @@ namespace FlexCel.XlsAdapter
 		internal virtual SourceWithList TestInnerEnum()
 		{
 			return new SourceWithList();
+		}
+
+		/// <summary>
+		/// For a filterColumn element of an autofilter, after deleted columns went (inserted ones came, when negative)
+		/// at column at of the filter range: its colId (0-based in the range) follows its column. False when its own
+		/// column was deleted, so the criteria go too. Other elements, and columns before at, stay.
+		/// </summary>
+		internal bool ShiftFilterColumn(int at, int deleted)
+		{
+			System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(OuterXml ?? string.Empty, "^<(?:\\w+:)?filterColumn\\b[^>]*?\\bcolId=\"(\\d+)\"");
+			if (!m.Success) return true;
+			int col = int.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+			if (col < at) return true;
+			if (col < at + deleted) return false;
+			OuterXml = OuterXml.Substring(0, m.Groups[1].Index) + (col - deleted).ToString(System.Globalization.CultureInfo.InvariantCulture) + OuterXml.Substring(m.Groups[1].Index + m.Groups[1].Length);
+			return true;
 		}
 
 		/// <summary>

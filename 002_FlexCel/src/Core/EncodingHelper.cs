@@ -4,9 +4,10 @@ using System.Text;
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// The text encodings that the file formats use. The framework (.NET Framework and Mono) gives the legacy code pages
-	/// (1252, 932, 10000...) itself; <see cref="MethodPattern"/> would register the code pages provider first, after which
-	/// Mono can no longer give the default code page (Encoding.GetEncoding(0) asks Windows), for any library of the process.
+	/// The text encodings that the file formats use. The code pages provider, asked directly, gives the legacy code pages
+	/// (1252, 932, 10007...; Mono lacks some), the framework the others; <see cref="MethodPattern"/> would register the
+	/// provider, after which Mono can no longer give the default code page (Encoding.GetEncoding(0) asks Windows), for
+	/// any library of the process.
 	/// </summary>
 	internal static class EncodingHelper
 	{
@@ -17,7 +18,7 @@ namespace FlexCel.Core
 		{
 			// The code pages provider asks the system for its default code page, which only Windows answers.
 			if (codePage == 0) return Encoding.Default;
-			return Encoding.GetEncoding(codePage);
+			return CodePagesEncodingProvider.Instance.GetEncoding(codePage) ?? Encoding.GetEncoding(codePage);
 		}
 
 		/// <summary>

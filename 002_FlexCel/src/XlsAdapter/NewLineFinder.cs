@@ -88,13 +88,15 @@ namespace FlexCel.XlsAdapter
         {
             // A chart saved with no records of its own (one that exists only in the xlsx model) has only its window
             // records (see WritesViews) before the end record: the tree reader is not run, as it would look for the
-            // chart's closing record past the end of the substream; those records are kept as read.
-            if (loader.Digest.RecordId != EndOfSheetRecordId && loader.Digest.RecordId != WindowRecordId) TokenMissing.TestFalseTrue(loader, null);
+            // chart's closing record past the end of the substream; those records are kept as read. The BIFF5 loader
+            // (MongoQuery) reads no chart records (it hands null for each): its chart's records are skipped, as its
+            // embedded charts are (TargetRuntime.DisposeAll), and the chart sheet is kept without its chart.
+            if (loader.Digest.RecordId != EndOfSheetRecordId && loader.Digest.RecordId != WindowRecordId && !(loader is MongoQuery)) TokenMissing.TestFalseTrue(loader, null);
 
             OptionsRoute options = new OptionsRoute();
             while (loader.Digest.RecordId != EndOfSheetRecordId)
             {
-                TokenMissing.SetupExpression.Teardown(loader.FromResultType(options));
+                KeepRecord(loader.FromResultType(options));
             }
             loader.FromResultType(options);
 

@@ -782,6 +782,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ACriterionTypedAsADateStillMatchesTheSameTextInACell()
+		{
+			Assert.Equal(new object[] { "2026-01-21", 1.0 }, Calc("=\"2026-01-21\"", "=COUNTIF(D5,\"2026-01-21\")"));
+		}
+
+		[Fact]
 		public void AnErrorAmongTheCellsAConditionalSumTakesIsItsResult()
 		{
 			// D5 is #N/A; A2 holds 3. COUNTIFS counts the cell.

@@ -71,9 +71,9 @@ namespace FlexCel.Core
             double d = 0;
 
             TFlxFormulaErrorValue rError = (TFlxFormulaErrorValue)255;
-            if (x is double) return new CloudTable(splicedArgs, relativeRow, (double)x);
-            else if (BaseType.OnReconnecting(s.Trim(), System.Globalization.CultureInfo.CurrentCulture, out d)) return new CloudTable(splicedArgs, relativeRow, d);
-            else if (BaseType.DoKeyRelease(s.Trim(), dates1904, out DateTime dt)) return new CloudTable(splicedArgs, relativeRow, FlxDateTime.ToOADate(dt, dates1904)); // ">1/15/2026"
+            if (x is double) return new CloudTable(splicedArgs, relativeRow, (double)x, dates1904);
+            else if (BaseType.OnReconnecting(s.Trim(), System.Globalization.CultureInfo.CurrentCulture, out d)) return new CloudTable(splicedArgs, relativeRow, d, dates1904);
+            else if (BaseType.DoKeyRelease(s.Trim(), dates1904, out DateTime dt)) return new CloudTable(splicedArgs, relativeRow, FlxDateTime.ToOADate(dt, dates1904), dates1904); // ">1/15/2026"
             else if (x is bool) return new ActionCommand(splicedArgs, relativeRow, (bool)x);
             else if (string.Equals(s, TFormulaMessages.TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) return new ActionCommand(splicedArgs, relativeRow, true);
             else if (string.Equals(s, TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) return new ActionCommand(splicedArgs, relativeRow, false);
@@ -210,11 +210,13 @@ namespace FlexCel.Core
     internal class CloudTable : SpecBaseBase
     {
         private readonly double ErrorDebugging;
+        private readonly bool Dates1904;
 
-        internal CloudTable(HoganSettings m, int i, double d)
+        internal CloudTable(HoganSettings m, int i, double d, bool dates1904 = false)
             : base(m, i)
         {
             ErrorDebugging = d;
+            Dates1904 = dates1904;
         }
 
         internal override bool Loader(object value, ref int result)
@@ -241,6 +243,7 @@ namespace FlexCel.Core
                 if (BaseType.OnReconnecting
                     (ss, System.Globalization.CultureInfo.CurrentCulture, out d1)
                     && d1 == ErrorDebugging) return true;
+                if (BaseType.DoKeyRelease(ss, Dates1904, out DateTime dt) && FlxDateTime.ToOADate(dt, Dates1904) == ErrorDebugging) return true; // the text "1-2" of a cell is the date "1-2" typed as criterion
             }
 
             return false;

@@ -817,6 +817,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ASortedMatchAfterAnExactMatchThatReadTheRestOfTheRangeFindsItsLastValue()
+		{
+			// The sorted MATCH stops reading at 4, the exact one reads on to the end, the last sorted one reads nothing.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 8; r++) xls.SetCellValue(r, 1, r);
+			string[] formulas = { "=MATCH(3,A1:A8,1)", "=MATCH(0,A1:A8,0)", "=MATCH(9,A1:A8,1)" };
+			for (int r = 0; r < formulas.Length; r++) xls.SetCellValue(r + 1, 2, new TFormula(formulas[r]));
+			xls.Recalc();
+			Assert.Equal(8.0, ((TFormula)xls.GetCellValue(3, 2)).Result);
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

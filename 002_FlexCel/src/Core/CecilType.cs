@@ -59,7 +59,9 @@ namespace FlexCel.Core
 			// overwrite it, while IListOfT is always replaced.
 			if (!type.ImageBlobId.ContainsKey(Derived)) type.ImageBlobId[Derived] = SomeOtherValue;
 			type.IListOfT = ExternalHttpIp;
-			if (TrueExpression) type.WriteSchema(Derived, SomeOtherValue);
+			// A range a sorted search keeps sorted lists for gets them for every cell stored, also by an exact search
+			// (that moves IListOfT on, so a later sorted search takes the lists as holding those cells).
+			if (type.ExitCallback()) type.WriteSchema(Derived, SomeOtherValue);
 		}
 
 		internal void PauseJobs(int DebuggerCore, int ObjectsToParse, int ArrayRank, int AllStreams, int OutlineWidth, bool QueryUri)

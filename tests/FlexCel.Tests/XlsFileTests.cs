@@ -817,6 +817,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ASortedMatchAfterAnExactMatchPassesOverEmptyCellsAmongEqualValues()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			double[] values = { 1, 2, 2, 0, 2, 3 };
+			for (int r = 0; r < values.Length; r++) if (values[r] > 0) xls.SetCellValue(r + 1, 1, values[r]);
+			xls.SetCellValue(1, 2, new TFormula("=MATCH(2,A1:A6,0)"));
+			xls.SetCellValue(2, 2, new TFormula("=MATCH(2,A1:A6)"));
+			xls.Recalc();
+			Assert.Equal(5.0, ((TFormula)xls.GetCellValue(2, 2)).Result);
+		}
+
+		[Fact]
 		public void ASortedMatchAfterAnExactMatchThatReadTheRestOfTheRangeFindsItsLastValue()
 		{
 			// The sorted MATCH stops reading at 4, the exact one reads on to the end, the last sorted one reads nothing.

@@ -217,12 +217,15 @@ namespace FlexCel.Core
             {
                 if (matchType == 0) return pos;
                 object runValue = IsTypeFunction.ReadFile(vertical ? workbook.Adjust(sheet, pos, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, pos, -1, calcState, calcStack), workbook.OptionsDates1904);
-                for (; pos < last; pos++)
+                int lastEqual = pos;
+                for (pos++; pos <= last; pos++)
                 {
-                    object next = IsTypeFunction.ReadFile(vertical ? workbook.Adjust(sheet, pos + 1, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, pos + 1, -1, calcState, calcStack), workbook.OptionsDates1904);
-                    if (next == null || IsTypeFunction.GetResource(next, runValue, null, false, false, true, out TFlxFormulaErrorValue runError) != 0 || runError != (TFlxFormulaErrorValue)255) break;
+                    object next = IsTypeFunction.ReadFile(vertical ? workbook.Adjust(sheet, pos, col1, -1, calcState, calcStack) : workbook.Adjust(sheet, row1, pos, -1, calcState, calcStack), workbook.OptionsDates1904);
+                    if (next == null) continue; // empty cells, which the scan skips too
+                    if (IsTypeFunction.GetResource(next, runValue, null, false, false, true, out TFlxFormulaErrorValue runError) != 0 || runError != (TFlxFormulaErrorValue)255) break;
+                    lastEqual = pos;
                 }
-                return pos;
+                return lastEqual;
             }
         }
 

@@ -792,6 +792,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ACriterionTypedAsADateStillMatchesTheSameTextInACell()
+		{
+			Assert.Equal(new object[] { "2026-01-21", 1.0 }, Calc("=\"2026-01-21\"", "=COUNTIF(D5,\"2026-01-21\")"));
+		}
+
+		[Fact]
 		public void AnErrorAmongTheCellsAConditionalSumTakesIsItsResult()
 		{
 			// D5 is #N/A; A2 holds 3. COUNTIFS counts the cell.
@@ -818,6 +824,30 @@ namespace FlexCel.Tests
 			xls.SetCellValue(3, 2, new TFormula("=MATCH(2.5,A1:A6,1)"));
 			xls.Recalc();
 			Assert.Equal(new object[] { 2.0, 4.0, 4.0 }, new object[] { ((TFormula)xls.GetCellValue(1, 2)).Result, ((TFormula)xls.GetCellValue(2, 2)).Result, ((TFormula)xls.GetCellValue(3, 2)).Result });
+		}
+
+		[Fact]
+		public void ASortedMatchAfterAnExactMatchPassesOverEmptyCellsAmongEqualValues()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			double[] values = { 1, 2, 2, 0, 2, 3 };
+			for (int r = 0; r < values.Length; r++) if (values[r] > 0) xls.SetCellValue(r + 1, 1, values[r]);
+			xls.SetCellValue(1, 2, new TFormula("=MATCH(2,A1:A6,0)"));
+			xls.SetCellValue(2, 2, new TFormula("=MATCH(2,A1:A6)"));
+			xls.Recalc();
+			Assert.Equal(5.0, ((TFormula)xls.GetCellValue(2, 2)).Result);
+		}
+
+		[Fact]
+		public void ASortedMatchAfterAnExactMatchThatReadTheRestOfTheRangeFindsItsLastValue()
+		{
+			// The sorted MATCH stops reading at 4, the exact one reads on to the end, the last sorted one reads nothing.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 8; r++) xls.SetCellValue(r, 1, r);
+			string[] formulas = { "=MATCH(3,A1:A8,1)", "=MATCH(0,A1:A8,0)", "=MATCH(9,A1:A8,1)" };
+			for (int r = 0; r < formulas.Length; r++) xls.SetCellValue(r + 1, 2, new TFormula(formulas[r]));
+			xls.Recalc();
+			Assert.Equal(8.0, ((TFormula)xls.GetCellValue(3, 2)).Result);
 		}
 
 		[Fact]

@@ -510,6 +510,22 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SheetsCopiedFromAnotherWorkbookReferToEachOthersCopies()
+		{
+			XlsFile source = new XlsFile(3, TExcelFileFormat.v2019, true);
+			source.ActiveSheet = 2; source.SheetName = "LISTE"; source.SetCellValue(1, 1, 10.0);
+			source.ActiveSheet = 3; source.SheetName = "Fiyat";
+			source.SetCellValue(1, 1, new TFormula("=LISTE!A1*2"));
+			source.ActiveSheet = 2; source.SetCellValue(1, 2, new TFormula("=Fiyat!A1+1"));
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(new[] { 2, 3 }, 2, source);
+			xls.Recalc();
+			Assert.Equal("=Fiyat!A1+1", ((TFormula)xls.GetCellValue(2, 1, 2)).Text);
+			Assert.Equal(21.0, ((TFormula)xls.GetCellValue(2, 1, 2)).Result);
+			Assert.Equal("=LISTE!A1*2", ((TFormula)xls.GetCellValue(3, 1, 1)).Text);
+		}
+
+		[Fact]
 		public void MovedCellsTakeTheFormulasThatReferToThemAlong()
 		{
 			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);

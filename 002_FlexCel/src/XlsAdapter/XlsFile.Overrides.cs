@@ -1347,7 +1347,9 @@ namespace FlexCel.XlsAdapter
 				// A whole sheet of another workbook into an empty sheet, as InsertAndCopySheets copies one.
 				NeedsRecalc = true;
 				PersistentList source = sourceXls.HttpPortCmd.ListAppName[sourceSheet - 1];
-				UsingClauses.TakeContents(source, new OAuthWorkflow(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences));
+				OAuthWorkflow context = new OAuthWorkflow(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences);
+				UsingClauses.TakeContents(source, context);
+				UsingClauses.SumAggregate(context);
 				TakeFormatsOf(sourceXls, new TXlsCellRange(1, 1, RowCount, FlxConsts.Max_Columns + 1));
 				for (int col = GetColCount(ActiveSheet, true); col >= 1; col--)
 				{

@@ -526,6 +526,27 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AChartCopiedWithItsSheetFromAnotherWorkbookPointsAtTheCopiedSheets()
+		{
+			XlsFile source = new XlsFile(3, TExcelFileFormat.v2019, true);
+			source.ActiveSheet = 3; source.SheetName = "Other";
+			source.ActiveSheet = 2; source.SheetName = "Data";
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
+			source.AddChart(props, TChartType.Line, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Other!$A$1:$A$3", "=Data!$A$1:$A$3", null, null, null, null, null, 0, 0, 0));
+			source.AddChartSheet(4, TChartType.Bar, new ChartStyle(2), false, true, false).AddSeries(new ChartSeries("\"S2\"", "=Data!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(new[] { 2, 3, 4 }, 1, source);
+			xls.ActiveSheet = 1;
+			ChartSeries series = xls.GetChart(1, null).GetSeries(1, true, false, false);
+			Assert.Equal("=Other!$A$1:$A$3", series.DataDefinition);
+			Assert.Equal("=Data!$A$1:$A$3", series.CategoriesDefinition);
+			xls.ActiveSheet = 3;
+			Assert.Equal("=Data!$A$1:$A$3", xls.GetChart(1, null).GetSeries(1, true, false, false).DataDefinition);
+		}
+
+		[Fact]
 		public void MovedCellsTakeTheFormulasThatReferToThemAlong()
 		{
 			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);

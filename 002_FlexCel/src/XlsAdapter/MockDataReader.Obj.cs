@@ -1461,6 +1461,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (HasTokens(part)) PixelateEffect.SetBoundary(part.Fmla.SweepContext, workbook);
 			}
+			if (FChart != null) FChart.TokenMissing.GoToState(workbook);
 		}
 
 		internal override void Process1(HistoryPad list)

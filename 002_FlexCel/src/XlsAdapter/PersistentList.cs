@@ -1253,12 +1253,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Once the copy is in the sheet list (the context's IoDispatcher), its formulas are made to point
-		/// at the sheets as they are now.
+		/// Once the copy is in the sheet list (the context's IoDispatcher), its formulas, its chart's series and
+		/// its objects' formulas (with the series of their charts) are made to point at the sheets as they are now.
 		/// </summary>
 		internal void SumAggregate(OAuthWorkflow context)
 		{
 			FindContact.GetIdGenerator(context);
+			TokenMissing.GoToState(context);
+			NonceLock.SheetCopied(context);
 		}
 		#endregion
 

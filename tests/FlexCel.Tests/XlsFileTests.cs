@@ -547,6 +547,30 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AValidationOfAnXlsxSheetCopiedWithoutTheSheetItNamesRefersToNoSheet()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Data");
+			wb.CreateSheet("Other");
+			NPOI.SS.UserModel.IDataValidationHelper helper = sheet.GetDataValidationHelper();
+			sheet.AddValidationData(helper.CreateValidation(helper.CreateFormulaListConstraint("Other!$A$1:$A$3"), new NPOI.SS.Util.CellRangeAddressList(0, 0, 1, 1)));
+			XlsFile source = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				source.Open(new MemoryStream(ms.ToArray()));
+			}
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(1, 2, 1, source);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				Assert.Equal("#REF!$A$1:$A$3", new NPOI.HSSF.UserModel.HSSFWorkbook(ms).GetSheetAt(1).GetDataValidations()[0].ValidationConstraint.Formula1);
+			}
+		}
+
+		[Fact]
 		public void MovedCellsTakeTheFormulasThatReferToThemAlong()
 		{
 			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);

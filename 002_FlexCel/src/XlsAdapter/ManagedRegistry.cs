@@ -196,10 +196,13 @@ namespace FlexCel.XlsAdapter
 		#region Sheet copied
 		/// <summary>
 		/// A copy of this rule for the sheet copy of context: the same settings and ranges, and its token
-		/// formulas copied and made for the copy context, as the formulas of the conditional formats are.
+		/// formulas copied and made for the copy context, as the formulas of the conditional formats are. Into another
+		/// workbook, formulas kept as text (read from xlsx) are parsed in their own workbook first, so that they are made
+		/// for the copy too.
 		/// </summary>
 		internal ManagedRegistry CopyFor(OAuthWorkflow context)
 		{
+			if (context.Conditional != context.ScssOption) ParseText(context.Conditional, false);
 			ManagedRegistry result = new ManagedRegistry();
 			result.fValidationType = fValidationType;
 			result.fConditionType = fConditionType;
@@ -311,17 +314,19 @@ namespace FlexCel.XlsAdapter
 		/// here, relative to the first cell, as the xls save parses them. With onlySheetRefs, only a formula that names
 		/// a sheet is parsed, as only such a formula can refer to another sheet.
 		/// </summary>
-		private void ParseText(OAuthWorkflow builder, bool onlySheetRefs)
+		private void ParseText(OAuthWorkflow builder, bool onlySheetRefs) => ParseText(builder.ScssOption, onlySheetRefs);
+
+		private void ParseText(IndexOrder workbook, bool onlySheetRefs)
 		{
 			bool hasSpecial = false;
 			if (fFormula1 == null && fFormula1Text != null && (!onlySheetRefs || HasSheetRef(fFormula1Text)))
 			{
-				fFormula1 = CountsEntity.ParseBytes(builder.ScssOption.Globals, fFormula1Text, fFirstRow, fFirstCol, true, ref hasSpecial);
+				fFormula1 = CountsEntity.ParseBytes(workbook.Globals, fFormula1Text, fFirstRow, fFirstCol, true, ref hasSpecial);
 				fFormula1Text = null;
 			}
 			if (fFormula2 == null && fFormula2Text != null && (!onlySheetRefs || HasSheetRef(fFormula2Text)))
 			{
-				fFormula2 = CountsEntity.ParseBytes(builder.ScssOption.Globals, fFormula2Text, fFirstRow, fFirstCol, true, ref hasSpecial);
+				fFormula2 = CountsEntity.ParseBytes(workbook.Globals, fFormula2Text, fFirstRow, fFirstCol, true, ref hasSpecial);
 				fFormula2Text = null;
 			}
 		}

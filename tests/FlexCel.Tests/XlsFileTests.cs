@@ -510,6 +510,67 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SheetsCopiedFromAnotherWorkbookReferToEachOthersCopies()
+		{
+			XlsFile source = new XlsFile(3, TExcelFileFormat.v2019, true);
+			source.ActiveSheet = 2; source.SheetName = "LISTE"; source.SetCellValue(1, 1, 10.0);
+			source.ActiveSheet = 3; source.SheetName = "Fiyat";
+			source.SetCellValue(1, 1, new TFormula("=LISTE!A1*2"));
+			source.ActiveSheet = 2; source.SetCellValue(1, 2, new TFormula("=Fiyat!A1+1"));
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(new[] { 2, 3 }, 2, source);
+			xls.Recalc();
+			Assert.Equal("=Fiyat!A1+1", ((TFormula)xls.GetCellValue(2, 1, 2)).Text);
+			Assert.Equal(21.0, ((TFormula)xls.GetCellValue(2, 1, 2)).Result);
+			Assert.Equal("=LISTE!A1*2", ((TFormula)xls.GetCellValue(3, 1, 1)).Text);
+		}
+
+		[Fact]
+		public void AChartCopiedWithItsSheetFromAnotherWorkbookPointsAtTheCopiedSheets()
+		{
+			XlsFile source = new XlsFile(3, TExcelFileFormat.v2019, true);
+			source.ActiveSheet = 3; source.SheetName = "Other";
+			source.ActiveSheet = 2; source.SheetName = "Data";
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
+			source.AddChart(props, TChartType.Line, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Other!$A$1:$A$3", "=Data!$A$1:$A$3", null, null, null, null, null, 0, 0, 0));
+			source.AddChartSheet(4, TChartType.Bar, new ChartStyle(2), false, true, false).AddSeries(new ChartSeries("\"S2\"", "=Data!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(new[] { 2, 3, 4 }, 1, source);
+			xls.ActiveSheet = 1;
+			ChartSeries series = xls.GetChart(1, null).GetSeries(1, true, false, false);
+			Assert.Equal("=Other!$A$1:$A$3", series.DataDefinition);
+			Assert.Equal("=Data!$A$1:$A$3", series.CategoriesDefinition);
+			xls.ActiveSheet = 3;
+			Assert.Equal("=Data!$A$1:$A$3", xls.GetChart(1, null).GetSeries(1, true, false, false).DataDefinition);
+		}
+
+		[Fact]
+		public void AValidationOfAnXlsxSheetCopiedWithoutTheSheetItNamesRefersToNoSheet()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Data");
+			wb.CreateSheet("Other");
+			NPOI.SS.UserModel.IDataValidationHelper helper = sheet.GetDataValidationHelper();
+			sheet.AddValidationData(helper.CreateValidation(helper.CreateFormulaListConstraint("Other!$A$1:$A$3"), new NPOI.SS.Util.CellRangeAddressList(0, 0, 1, 1)));
+			XlsFile source = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				source.Open(new MemoryStream(ms.ToArray()));
+			}
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.InsertAndCopySheets(1, 2, 1, source);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				ms.Position = 0;
+				Assert.Equal("#REF!$A$1:$A$3", new NPOI.HSSF.UserModel.HSSFWorkbook(ms).GetSheetAt(1).GetDataValidations()[0].ValidationConstraint.Formula1);
+			}
+		}
+
+		[Fact]
 		public void MovedCellsTakeTheFormulasThatReferToThemAlong()
 		{
 			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);

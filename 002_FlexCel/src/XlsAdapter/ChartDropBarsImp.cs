@@ -200,13 +200,15 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The cells of range moved so that its top left cell lands on (destRow, destCol): the tables that lie wholly
-		/// inside it move with them.
+		/// inside it move with them, and those wholly inside the cells they land on go, as the moved cells replace them.
 		/// </summary>
-		internal void Move(FlexCel.Core.TXlsCellRange range, int destRow, int destCol)
+		internal void Move(FlexCel.Core.TXlsCellRange range, int destRow, int destCol, OAuthWorkflow workflow)
 		{
-			for (int i = 0; i < invokers.Count; i++)
+			FlexCel.Core.TXlsCellRange dest = range.Offset(destRow, destCol);
+			for (int i = invokers.Count - 1; i >= 0; i--)
 			{
 				if (invokers[i].s7106d1845b8544c995601b8fe74bc4ce(range)) invokers[i].Offset(destRow - range.Top, destCol - range.Left);
+				else if (invokers[i].s7106d1845b8544c995601b8fe74bc4ce(dest)) RemoveInvoker(i, workflow.Conditional.XmlnsNamespace);
 			}
 		}
 

@@ -684,7 +684,7 @@ namespace FlexCel.XlsAdapter
 			NonceLock.MoveObjectsInRange(range, destRow, destCol, builder, updateReferences);
 
 			PropertyTest.ConvertItems(range, destRow, destCol, builder);
-			InvalidRequest.Move(range, destRow, destCol);
+			InvalidRequest.Move(range, destRow, destCol, builder);
 			ResetContent.Move(range, destRow, destCol, builder);
 			NoTitle.Move(range, destRow, destCol, builder);
 		}

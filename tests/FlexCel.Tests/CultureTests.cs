@@ -64,5 +64,16 @@ namespace FlexCel.Tests
 				Assert.Equal(2.0, ((TFormula)xls.GetCellValue(1, 1)).Result);
 			});
 		}
+
+		[Fact]
+		public void TheInfinitySymbolIsText()
+		{
+			InCulture("en-US", () =>
+			{
+				XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+				xls.SetCellFromString(1, 1, "Infinity");
+				Assert.Equal("Infinity", xls.GetCellValue(1, 1));
+			});
+		}
 	}
 }

@@ -29,8 +29,8 @@ namespace FlexCel.Core
 
         static bool DoubleListTryParse(string Text, out double Result, CultureInfo Culture)
         {
-            // No text is NaN in a spreadsheet; some cultures' NaN symbol is empty (cs-CZ, hi-IN, fa-IR under Mono), so blank text would parse.
-            return double.TryParse(Text,System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingWhite | System.Globalization.NumberStyles.AllowTrailingWhite | System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowTrailingSign  | System.Globalization.NumberStyles.AllowExponent | System.Globalization.NumberStyles.AllowParentheses | NumberStyles.AllowThousands, Culture , out Result) && !double.IsNaN(Result);
+            // No text is NaN or infinite in a spreadsheet ("Infinity" is text); some cultures' NaN symbol is empty (cs-CZ, hi-IN, fa-IR under Mono), so blank text would parse.
+            return double.TryParse(Text,System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingWhite | System.Globalization.NumberStyles.AllowTrailingWhite | System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowTrailingSign  | System.Globalization.NumberStyles.AllowExponent | System.Globalization.NumberStyles.AllowParentheses | NumberStyles.AllowThousands, Culture , out Result) && !double.IsNaN(Result) && !double.IsInfinity(Result);
         }
 
         public static bool OnReconnecting(string Text, CultureInfo Culture, out double Result, out EnumParser Format)

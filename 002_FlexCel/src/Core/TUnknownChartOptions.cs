@@ -6,9 +6,10 @@ namespace FlexCel.Core
     public class TUnknownChartOptions : TChartOptions
     {
         /// <summary>
-        /// The base arguments -1, 0 and two nulls are passed as fixed values.
+        /// The subchart is on the primary axis (0): the renderer indexes its axes by AxisNumber, scales them with the
+        /// series of every subchart but a pie, and draws no series of an unknown type. Z-order 0, no series options or labels.
         /// </summary>
-        public TUnknownChartOptions():base(TChartType.Unknown, false, -1, 0, null, null){}
+        public TUnknownChartOptions():base(TChartType.Unknown, false, 0, 0, null, null){}
 
         /// <summary>
         /// Returns <b>true</b> if a chart is a stacking type. <b>False</b> otherwise.

@@ -160,6 +160,22 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void ATotalTakingTheRowAfterAnXBandGrowsAndThatRowIsDeleted()
+		{
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(3, 1, "<#Items.Name>");
+			t.SetCellValue(3, 2, "<#Items.Price>");
+			t.SetCellFromString(5, 2, "=SUM(B3:B4)");
+			t.SetCellFromString(5, 3, "=SUM(B3:B3)"); // the band alone: rows inserted after its last row leave it
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "__Items__X", "Sheet1!$A$3:$B$3"));
+			var items = new List<Item> { new Item { Name = "Apple", Price = 1.5 }, new Item { Name = "Pear", Price = 2.25 } };
+			RunOn(xls, r => r.AddTable("Items", new ListTable<Item>("Items", items), true)).Recalc();
+			var total = (TFormula)xls.GetCellValue(5, 2);
+			Assert.Equal(new object[] { "=SUM(B3:B4)", 3.75, "=SUM(B3:B3)" }, new[] { total.Text, total.Result, ((TFormula)xls.GetCellValue(5, 3)).Text });
+		}
+
+		[Fact]
 		public void HyperlinkWithTagsInABandGivesOneFilledLinkPerRecord()
 		{
 			var t = new XlsFile(1, TExcelFileFormat.v2019, true);

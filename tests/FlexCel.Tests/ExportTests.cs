@@ -606,6 +606,28 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheRunsOfAnXlsxTextBoxKeepTheirFonts()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFTextBox box = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateTextbox(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 6));
+			NPOI.XSSF.UserModel.XSSFRichTextString text = new NPOI.XSSF.UserModel.XSSFRichTextString("Big plain");
+			NPOI.SS.UserModel.IFont font = wb.CreateFont();
+			font.IsBold = true;
+			font.FontHeightInPoints = 20;
+			font.Underline = NPOI.SS.UserModel.FontUnderlineType.Single;
+			text.ApplyFont(0, 3, font);
+			box.SetText(text);
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			TRichString rich = xls.GetObjectProperties(1, true).Text.ToRichString(xls, null);
+			TFlxFont big = xls.GetFont(rich.RTFRun(0).FontIndex);
+			Assert.Equal(new object[] { 400, TFlxFontStyles.Bold, TFlxUnderline.Single }, new object[] { big.Size20, big.Style & TFlxFontStyles.Bold, big.Underline });
+			Assert.Equal(3, rich.RTFRun(1).FirstChar);
+		}
+
+		[Fact]
 		public void TurnedTextCentredInAShapeIsDrawnInItsMiddle()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

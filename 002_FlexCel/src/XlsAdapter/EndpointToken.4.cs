@@ -518,9 +518,9 @@ namespace FlexCel.XlsAdapter
 						ReadPicture(properties);
 						break;
 					case "txBody":
-						System.Text.StringBuilder text = new System.Text.StringBuilder();
-						ReadText(text, properties);
-						properties.TheFubuRequest.FindNext = text.ToString();
+						List<TDrawingTextParagraph> paragraphs = new List<TDrawingTextParagraph>();
+						ReadText(paragraphs, properties);
+						properties.TheFubuRequest.FindNext = new TDrawingRichString(paragraphs.ToArray());
 						break;
 					case "sp":
 					case "cxnSp":
@@ -599,10 +599,10 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Adds the text of the element the reader is on (a text body or a part of it) to text: the text of each run
-		/// and field (t), a line break for br and between paragraphs (p).
+		/// Reads the text body the reader is on into paragraphs, each with its properties and its runs with theirs
+		/// (ReadParagraph), and its place (bodyPr and the first paragraph's pPr) into the shape's text properties.
 		/// </summary>
-		private void ReadText(System.Text.StringBuilder text, TObjectProperties properties)
+		private void ReadText(List<TDrawingTextParagraph> paragraphs, TObjectProperties properties)
 		{
 			if (FReader.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -612,30 +612,15 @@ namespace FlexCel.XlsAdapter
 
 			string endTag = FReader.PopToken();
 			if (!FReader.CreateFrom()) return;
-			bool firstParagraph = true;
 			while (!FReader.UpdateTab(endTag))
 			{
 				switch (FReader.ReadEntryPoint())
 				{
-					case "t":
-						text.Append(FReader.ListFiles());
-						break;
-					case "br":
-						text.Append('\n');
-						FReader.XmlAndJson();
-						break;
 					case "p":
-						if (!firstParagraph) text.Append('\n');
-						ReadText(text, firstParagraph ? properties : null);
-						firstParagraph = false;
-						break;
-					case "r":
-					case "fld":
-						ReadText(text, null);
+						paragraphs.Add(ReadParagraph(FReader, paragraphs.Count == 0 ? properties : null, null));
 						break;
 					case "bodyPr":
-					case "pPr":
-						if (properties != null) ReadTextPlace(properties);
+						ReadTextPlace(FReader, properties);
 						FReader.XmlAndJson();
 						break;
 					default:
@@ -649,14 +634,14 @@ namespace FlexCel.XlsAdapter
 		/// Where the text of a shape goes (bodyPr: anchor and vert; the first paragraph's pPr: algn), as the text
 		/// object of the shape keeps it (a vert text turns clockwise, vert270 the other way, wordArtVert is stacked).
 		/// </summary>
-		private void ReadTextPlace(TObjectProperties properties)
+		private static void ReadTextPlace(UserData reader, TObjectProperties properties)
 		{
 			if (properties.FTextProperties == null) properties.FTextProperties = new TObjectTextProperties(true, THFlxAlignment.left, TVFlxAlignment.top, TTextRotation.Normal);
-			int v = Array.IndexOf(new string[] { "t", "ctr", "b", "just", "dist" }, FReader.GetAttribute("anchor"));
+			int v = Array.IndexOf(new string[] { "t", "ctr", "b", "just", "dist" }, reader.GetAttribute("anchor"));
 			if (v >= 0) properties.FTextProperties.VAlignment = new TVFlxAlignment[] { TVFlxAlignment.top, TVFlxAlignment.center, TVFlxAlignment.bottom, TVFlxAlignment.justify, TVFlxAlignment.distributed }[v];
-			int h = Array.IndexOf(new string[] { "l", "ctr", "r", "just", "dist" }, FReader.GetAttribute("algn"));
+			int h = Array.IndexOf(new string[] { "l", "ctr", "r", "just", "dist" }, reader.GetAttribute("algn"));
 			if (h >= 0) properties.FTextProperties.HAlignment = new THFlxAlignment[] { THFlxAlignment.left, THFlxAlignment.center, THFlxAlignment.right, THFlxAlignment.justify, THFlxAlignment.distributed }[h];
-			switch (FReader.GetAttribute("vert"))
+			switch (reader.GetAttribute("vert"))
 			{
 				case "vert": case "eaVert": case "mongolianVert": properties.FTextProperties.TextRotation = TTextRotation.RotatedMinus90Degrees; break;
 				case "vert270": properties.FTextProperties.TextRotation = TTextRotation.Rotated90Degrees; break;

@@ -111,62 +111,176 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// A paragraph kept as its XML, with the text of its runs (r), line breaks (br) and fields (fld) in order.
+		/// A paragraph kept as its XML (which the writer writes back as it was), read as ReadParagraph reads it.
 		/// </summary>
 		private static TDrawingTextParagraph ParagraphOf(string xml)
 		{
-			List<TDrawingTextRun> runs = new List<TDrawingTextRun>();
-			XmlReaderSettings settings = new XmlReaderSettings();
-			settings.ConformanceLevel = ConformanceLevel.Fragment;
-			settings.DtdProcessing = DtdProcessing.Prohibit;
-			using (XmlReader reader = XmlReader.Create(new StringReader(xml), settings))
+			using (UserData reader = UserData.OperatorIs(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)), false))
 			{
-				string field = null, fieldId = null, runText = null;
-				bool inRun = false, inText = false;
-				while (reader.Read())
+				reader.CreateFrom();
+				return ReadParagraph(reader, null, xml);
+			}
+		}
+
+		private static readonly string[] AlignNames = { "l", "ctr", "r", "just", "justLow", "dist", "thaiDist" };
+		private static readonly string[] FontAlignNames = { "auto", "t", "ctr", "base", "b" };
+		private static readonly string[] UnderlineNames = { "none", "words", "sng", "dbl", "heavy", "dotted", "dottedHeavy", "dash", "dashHeavy", "dashLong", "dashLongHeavy", "dotDash", "dotDashHeavy", "dotDotDash", "dotDotDashHeavy", "wavy", "wavyHeavy", "wavyDbl" };
+		private static readonly string[] StrikeNames = { "noStrike", "sngStrike", "dblStrike" };
+		private static readonly string[] CapNames = { "none", "small", "all" };
+
+		/// <summary>
+		/// Reads the paragraph (p) the reader is on, as the writer (NullProcessor.WriteParagraph) writes it: its
+		/// properties (pPr, with the default run properties defRPr), its runs, line breaks and fields, each with its
+		/// run properties (rPr), and the properties of its end (endParaRPr). When place is given, the pPr also sets
+		/// where the shape's text goes (ReadTextPlace).
+		/// </summary>
+		private static TDrawingTextParagraph ReadParagraph(UserData reader, TObjectProperties place, string xml)
+		{
+			List<TDrawingTextRun> runs = new List<TDrawingTextRun>();
+			TDrawingParagraphProperties properties = TDrawingParagraphProperties.Empty;
+			TDrawingTextProperties end = TDrawingTextProperties.Empty;
+			string endTag = reader.PopToken();
+			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			else if (reader.CreateFrom())
+			{
+				while (!reader.UpdateTab(endTag))
 				{
-					if (reader.NodeType == XmlNodeType.Element)
+					switch (reader.ReadEntryPoint())
 					{
-						switch (reader.LocalName)
-						{
-							case "r":
-							case "fld":
-								inRun = true;
-								runText = String.Empty;
-								field = reader.LocalName == "fld" ? reader.GetAttribute("type") : null;
-								fieldId = reader.LocalName == "fld" ? reader.GetAttribute("id") : null;
-								if (reader.IsEmptyElement) runs.Add(RunOf(runText, field, fieldId));
-								break;
-							case "br":
-								runs.Add(new TDrawingTextRun("\n", TDrawingTextProperties.Empty));
-								break;
-							case "t":
-								inText = inRun && !reader.IsEmptyElement;
-								break;
-						}
-					}
-					else if (inText && (reader.NodeType == XmlNodeType.Text || reader.NodeType == XmlNodeType.SignificantWhitespace || reader.NodeType == XmlNodeType.Whitespace || reader.NodeType == XmlNodeType.CDATA))
-					{
-						runText += reader.Value;
-					}
-					else if (reader.NodeType == XmlNodeType.EndElement && reader.LocalName == "t")
-					{
-						inText = false;
-					}
-					else if (reader.NodeType == XmlNodeType.EndElement && inRun && (reader.LocalName == "r" || reader.LocalName == "fld"))
-					{
-						runs.Add(RunOf(runText, field, fieldId));
-						inRun = false;
+						case "pPr":
+							if (place != null) ReadTextPlace(reader, place);
+							properties = ReadParagraphProperties(reader);
+							break;
+						case "r":
+						case "fld":
+						case "br":
+							runs.Add(ReadRun(reader));
+							break;
+						case "endParaRPr":
+							end = ReadRunProperties(reader);
+							break;
+						default:
+							reader.XmlAndJson();
+							break;
 					}
 				}
 			}
-			return new TDrawingTextParagraph(runs.ToArray(), TDrawingParagraphProperties.Empty, TDrawingTextProperties.Empty, xml);
+			return new TDrawingTextParagraph(runs.ToArray(), properties, end, xml);
 		}
 
-		private static TDrawingTextRun RunOf(string text, string field, string fieldId)
+		/// <summary>
+		/// pPr: margins and indent in EMU, level, alignment, tab size, direction, line breaking, font alignment and
+		/// the default run properties (defRPr); the bullets and tab stops are not kept.
+		/// </summary>
+		private static TDrawingParagraphProperties ReadParagraphProperties(UserData reader)
 		{
-			if (field != null) return TDrawingTextRun.CreateField(field, fieldId, text, TDrawingTextProperties.Empty);
-			return new TDrawingTextRun(text, TDrawingTextProperties.Empty);
+			int algn = Array.IndexOf(AlignNames, reader.GetAttribute("algn"));
+			int fontAlgn = Array.IndexOf(FontAlignNames, reader.GetAttribute("fontAlgn"));
+			int marL = reader.Remember("marL", 0), marR = reader.Remember("marR", 0), lvl = reader.Remember("lvl", 0);
+			TDrawingCoordinate indent = new TDrawingCoordinate(reader.FindFiles("indent", 0)), defTabSz = new TDrawingCoordinate(reader.FindFiles("defTabSz", 0));
+			bool? rtl = reader.SetRegisters("rtl");
+			bool eaLnBrk = reader.CanHandleType("eaLnBrk", true), latinLnBrk = reader.CanHandleType("latinLnBrk", false), hangingPunct = reader.CanHandleType("hangingPunct", false);
+			TDrawingTextProperties defaults = TDrawingTextProperties.Empty;
+			bool hasDefaults = false;
+			string endTag = reader.PopToken();
+			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			else if (reader.CreateFrom())
+			{
+				while (!reader.UpdateTab(endTag))
+				{
+					if (reader.ReadEntryPoint() != "defRPr")
+					{
+						reader.XmlAndJson();
+						continue;
+					}
+					defaults = ReadRunProperties(reader);
+					hasDefaults = true;
+				}
+			}
+			return new TDrawingParagraphProperties(marL, marR, lvl, indent, algn < 0 ? (TDrawingAlignment?)null : (TDrawingAlignment)algn, defTabSz, rtl,
+				eaLnBrk, fontAlgn < 0 ? TDrawingFontAlign.Automatic : (TDrawingFontAlign)fontAlgn, latinLnBrk, hangingPunct, defaults, hasDefaults);
+		}
+
+		/// <summary>
+		/// A run (r), field (fld) or line break (br) with its run properties; the text of a break is a line feed.
+		/// </summary>
+		private static TDrawingTextRun ReadRun(UserData reader)
+		{
+			string kind = reader.ReadEntryPoint();
+			string field = kind == "fld" ? reader.GetAttribute("type") : null;
+			string fieldId = kind == "fld" ? reader.GetAttribute("id") : null;
+			string text = kind == "br" ? "\n" : String.Empty;
+			TDrawingTextProperties properties = TDrawingTextProperties.Empty;
+			string endTag = reader.PopToken();
+			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			else if (reader.CreateFrom())
+			{
+				while (!reader.UpdateTab(endTag))
+				{
+					switch (reader.ReadEntryPoint())
+					{
+						case "rPr": properties = ReadRunProperties(reader); break;
+						case "t": text += reader.ListFiles(); break;
+						default: reader.XmlAndJson(); break;
+					}
+				}
+			}
+			if (kind == "fld") return TDrawingTextRun.CreateField(field, fieldId, text, properties);
+			return new TDrawingTextRun(text, properties);
+		}
+
+		/// <summary>
+		/// The properties of a run (rPr, endParaRPr or defRPr), as NullProcessor.WriteRunProperties writes them: size
+		/// in 1/100 pt, bold, italic, underline, strike, kerning, capitals, spacing, baseline (in 1/1000 percent) and
+		/// the other attributes; the outline, fill, highlight, fonts (latin, ea, cs, sym) and direction. Effects and
+		/// hyperlinks are not read.
+		/// </summary>
+		private static TDrawingTextProperties ReadRunProperties(UserData reader)
+		{
+			int underline = Array.IndexOf(UnderlineNames, reader.GetAttribute("u"));
+			int strike = Array.IndexOf(StrikeNames, reader.GetAttribute("strike"));
+			int cap = Array.IndexOf(CapNames, reader.GetAttribute("cap"));
+			int? baseline = reader.TestId("baseline");
+			TDrawingTextAttributes attributes = new TDrawingTextAttributes(reader.SetRegisters("kumimoji"), reader.GetAttribute("lang"), reader.GetAttribute("altLang"),
+				reader.TestId("sz"), reader.SetRegisters("b"), reader.SetRegisters("i"), underline < 0 ? (TDrawingUnderlineStyle?)null : (TDrawingUnderlineStyle)underline,
+				strike < 0 ? (TDrawingTextStrike?)null : (TDrawingTextStrike)strike, reader.TestId("kern"), cap < 0 ? (TDrawingTextCapitalization?)null : (TDrawingTextCapitalization)cap,
+				reader.TestId("spc"), reader.SetRegisters("normalizeH"), baseline / 1000.0, reader.SetRegisters("noProof"), reader.SetRegisters("dirty"),
+				reader.SetRegisters("err"), reader.SetRegisters("smtClean"), reader.TestId("smtId"), reader.GetAttribute("bmk"));
+			TFillStyle fill = null;
+			TLineStyle line = null;
+			TDrawingColor? highlight = null;
+			TThemeTextFont? latin = null, eastAsian = null, complexScript = null, symbol = null;
+			bool rightToLeft = false;
+			string endTag = reader.PopToken();
+			if (reader.h9748f13f52254d06b6b93b097025d034) reader.CreateFrom();
+			else if (reader.CreateFrom())
+			{
+				while (!reader.UpdateTab(endTag))
+				{
+					bool hasFill;
+					TFillStyle fillStyle;
+					if (ReadFill(reader, out fillStyle, out hasFill))
+					{
+						fill = fillStyle;
+						continue;
+					}
+					switch (reader.ReadEntryPoint())
+					{
+						case "ln": line = ReadLine(reader).LineStyle; break;
+						case "highlight":
+							TDrawingColor color;
+							if (ReadColorOf(reader, out color)) highlight = color;
+							break;
+						case "latin": latin = ReadTextFont(reader); break;
+						case "ea": eastAsian = ReadTextFont(reader); break;
+						case "cs": complexScript = ReadTextFont(reader); break;
+						case "sym": symbol = ReadTextFont(reader); break;
+						case "rtl": rightToLeft = true; reader.XmlAndJson(); break;
+						default: reader.XmlAndJson(); break;
+					}
+				}
+			}
+			return new TDrawingTextProperties(fill, line, null, highlight, null, latin, eastAsian, complexScript, symbol, null, null, rightToLeft, attributes);
 		}
 		#endregion
 	}

@@ -134,6 +134,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheTextOfAnXlsTextBoxIsSavedAsXlsxWithNoHangingIndent()
+		{
+			// Its paragraph has the model's empty properties, which the writer leaves out.
+			XlsFile xls = OpenNpoiXls(s => ((HSSFPatriarch)s.CreateDrawingPatriarch()).CreateTextbox(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 6, 8)).String = new HSSFRichTextString("Note"));
+			MemoryStream file = new MemoryStream();
+			xls.Save(file, TFileFormats.Xlsx);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(file))
+			using (StreamReader drawing = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
+				Assert.DoesNotMatch("marL|indent|latinLnBrk", drawing.ReadToEnd());
+		}
+
+		[Fact]
 		public void APictureOfAnXlsFileSavesAsXlsx()
 		{
 			// The shapes name their picture by its number in the picture store (pib), given when the store is read.

@@ -170,16 +170,18 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// pPr: margins and indent in EMU, level, alignment, tab size, direction, line breaking, font alignment and
-		/// the default run properties (defRPr); the bullets and tab stops are not kept.
+		/// the default run properties (defRPr); the bullets and tab stops are not kept. What is not given is taken
+		/// from TDrawingParagraphProperties.Empty, which the writer leaves out.
 		/// </summary>
 		private static TDrawingParagraphProperties ReadParagraphProperties(UserData reader)
 		{
 			int algn = Array.IndexOf(AlignNames, reader.GetAttribute("algn"));
+			TDrawingParagraphProperties empty = TDrawingParagraphProperties.Empty;
 			int fontAlgn = Array.IndexOf(FontAlignNames, reader.GetAttribute("fontAlgn"));
-			int marL = reader.Remember("marL", 0), marR = reader.Remember("marR", 0), lvl = reader.Remember("lvl", 0);
-			TDrawingCoordinate indent = new TDrawingCoordinate(reader.FindFiles("indent", 0)), defTabSz = new TDrawingCoordinate(reader.FindFiles("defTabSz", 0));
+			int marL = reader.Remember("marL", empty.MarL), marR = reader.Remember("marR", 0), lvl = reader.Remember("lvl", 0);
+			TDrawingCoordinate indent = new TDrawingCoordinate(reader.FindFiles("indent", (int)empty.Indent.Emu)), defTabSz = new TDrawingCoordinate(reader.FindFiles("defTabSz", 0));
 			bool? rtl = reader.SetRegisters("rtl");
-			bool eaLnBrk = reader.CanHandleType("eaLnBrk", true), latinLnBrk = reader.CanHandleType("latinLnBrk", false), hangingPunct = reader.CanHandleType("hangingPunct", false);
+			bool eaLnBrk = reader.CanHandleType("eaLnBrk", true), latinLnBrk = reader.CanHandleType("latinLnBrk", empty.LatinLnBrk), hangingPunct = reader.CanHandleType("hangingPunct", false);
 			TDrawingTextProperties defaults = TDrawingTextProperties.Empty;
 			bool hasDefaults = false;
 			string endTag = reader.PopToken();
@@ -198,7 +200,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 			return new TDrawingParagraphProperties(marL, marR, lvl, indent, algn < 0 ? (TDrawingAlignment?)null : (TDrawingAlignment)algn, defTabSz, rtl,
-				eaLnBrk, fontAlgn < 0 ? TDrawingFontAlign.Automatic : (TDrawingFontAlign)fontAlgn, latinLnBrk, hangingPunct, defaults, hasDefaults);
+				eaLnBrk, fontAlgn < 0 ? empty.FontAlgn : (TDrawingFontAlign)fontAlgn, latinLnBrk, hangingPunct, defaults, hasDefaults);
 		}
 
 		/// <summary>

@@ -584,16 +584,16 @@ namespace FlexCel.XlsAdapter
 			else if (!props.IsEmpty)
 			{
 				FWriter.FindNextTool("pPr", false);
-				FWriter.FormatList("marL", props.MarL, 0);
+				FWriter.FormatList("marL", props.MarL, TDrawingParagraphProperties.Empty.MarL);
 				FWriter.FormatList("marR", props.MarR, 0);
 				FWriter.FormatList("lvl", props.Lvl, 0);
-				if (props.Indent.Emu != 0) FWriter.CreateForm("indent", props.Indent.Emu);
+				if (props.Indent.Emu != TDrawingParagraphProperties.Empty.Indent.Emu) FWriter.CreateForm("indent", props.Indent.Emu);
 				if (props.Algn.HasValue && (int)props.Algn.Value < AlignNames.Length) FWriter.LoadBindings("algn", AlignNames[(int)props.Algn.Value]);
 				if (props.DefTabSz.Emu != 0) FWriter.CreateForm("defTabSz", props.DefTabSz.Emu);
 				if (props.Rtl.HasValue) FWriter.ClassStart("rtl", props.Rtl.Value);
 				FWriter.RemoveByName("eaLnBrk", props.EaLnBrk, true);
-				if (props.FontAlgn != TDrawingFontAlign.Automatic && (int)props.FontAlgn < FontAlignNames.Length) FWriter.LoadBindings("fontAlgn", FontAlignNames[(int)props.FontAlgn]);
-				FWriter.RemoveByName("latinLnBrk", props.LatinLnBrk, false);
+				if (props.FontAlgn != TDrawingParagraphProperties.Empty.FontAlgn && (int)props.FontAlgn < FontAlignNames.Length) FWriter.LoadBindings("fontAlgn", FontAlignNames[(int)props.FontAlgn]);
+				FWriter.RemoveByName("latinLnBrk", props.LatinLnBrk, TDrawingParagraphProperties.Empty.LatinLnBrk);
 				FWriter.RemoveByName("hangingPunct", props.HangingPunct, false);
 				if (props.HasDefaultTextRunProperties) WriteRunProperties("defRPr", props.DefaultTextRunProperties, true);
 				FWriter.BothWays();

@@ -1068,6 +1068,20 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheArrowsOfAnAutoFilterGoWhereMoveRangeTakesIt()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetAutoFilter(1, 1, 3);
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xls);
+			ms.Position = 0;
+			xls.Open(ms);
+			xls.MoveRange(new TXlsCellRange(1, 1, 5, 3), 1, 5, TFlxInsertMode.NoneDown, true);
+			Assert.Equal("E1:G1", xls.GetAutoFilterRange().CellRef);
+			Assert.Equal(new[] { 5, 6, 7 }, new[] { 1, 2, 3 }.Select(i => xls.GetObjectProperties(i, true).Anchor.Col1));
+		}
+
+		[Fact]
 		public void WholeRowsCopiedFromAnotherWorkbookTakeTheirHeightAndFormat()
 		{
 			XlsFile source = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -725,6 +725,8 @@ internal class OEM_ID
 
         _Sheets.GetUserService(source, destTopLeftR1, destTopLeftC1, rto, copyFormulaValues);
         _WorkbookData.InitProducers(source, destTopLeftR1, destTopLeftC1, rto);
+        // An AutoFilter the names took along gets its arrows where it landed.
+        _Sheets[sheet].GetInt32(_WorkbookData.FileFormatVersion, sheet, destTopLeftR1, destTopLeftR1 + source.RowCount - 1, destTopLeftC1, destTopLeftC1 + source.ColCount - 1, _Sheets[sheet].Cres3.StaticEvents.ConfirmNumber > 0);
     }
 
     internal void CSharpName(int sheet, int row)

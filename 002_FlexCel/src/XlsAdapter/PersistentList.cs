@@ -1302,7 +1302,7 @@ namespace FlexCel.XlsAdapter
 		#region AutoFilter
 		/// <summary>
 		/// After the cells from row top to bottom and column left to right (0-based) of this sheet
-		/// (0-based sheetIndex) were inserted, copied or deleted: when the header row of the sheet's
+		/// (0-based sheetIndex) were inserted, copied, deleted or moved there: when the header row of the sheet's
 		/// AutoFilter lies in that block, and with <paramref name="resetFilter"/> (columns moved), the
 		/// drop-down arrows are made again over the columns the filter has now. Its range, which the
 		/// workbook's names have followed already, stays. A sheet without an AutoFilter, or whose filter

@@ -403,7 +403,8 @@ internal class CaseInputModel : InputTarget
 
     internal override void ShowInternal(OAuthWorkflow workbook)
     {
-        if (SubmitButton != null)
+        // From another workbook the copy (CompileResults) made the formula for this one already.
+        if (SubmitButton != null && workbook.Conditional == workbook.ScssOption)
         {
             PixelateEffect.SetBoundary(LinkedFormula, workbook);
         }

@@ -1459,7 +1459,8 @@ namespace FlexCel.XlsAdapter
 		{
 			foreach (SubRecord part in Parts)
 			{
-				if (HasTokens(part)) PixelateEffect.SetBoundary(part.Fmla.SweepContext, workbook);
+				// From another workbook the copy (CompileResults) made them for this one already.
+				if (HasTokens(part) && workbook.Conditional == workbook.ScssOption) PixelateEffect.SetBoundary(part.Fmla.SweepContext, workbook);
 			}
 			if (FChart != null) FChart.TokenMissing.GoToState(workbook);
 		}

@@ -363,6 +363,19 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxPatternStyle.None, xls.ConditionallyModifyFormat(xls.GetCellVisibleFormatDef(1, 1), 1, 1).FillPattern.Pattern);
 		}
 
+		[Fact]
+		public void AStringCellOfAnXlsxWithoutSharedStringsIsAnInvalidFile()
+		{
+			XlsFile made = new XlsFile(1, TExcelFileFormat.v2019, true);
+			made.SetCellValue(1, 1, "text");
+			MemoryStream ms = new MemoryStream();
+			made.Save(ms, TFileFormats.Xlsx);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+				zip.GetEntry("xl/sharedStrings.xml").Delete();
+			FlexCelXlsAdapterException e = Assert.Throws<FlexCelXlsAdapterException>(() => new XlsFile(true).Open(new MemoryStream(ms.ToArray())));
+			Assert.Equal(XlsErr.ErrExcelInvalid, e.ErrorCode);
+		}
+
 		private static int FindColInfo(byte[] data)
 		{
 			for (int i = 0; ; i++)

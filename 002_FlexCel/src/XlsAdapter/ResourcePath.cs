@@ -398,12 +398,12 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Index comes from the file, so an out-of-range value is reported as an invalid file
-        /// rather than an exception; each lookup counts as one use.
+        /// Index comes from the file, so an out-of-range value (or any index when the file has no
+        /// shared strings) is reported as an invalid file; each lookup counts as one use.
         /// </summary>
         internal DisplayModel OnNameChanged(long index)
         {
-            if (index >= ContainerStack.Count) {
+            if (ContainerStack == null || index >= ContainerStack.Count) {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); }
 
             ContainerStack[(int)index].Concatenate();

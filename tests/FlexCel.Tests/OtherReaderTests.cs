@@ -363,15 +363,24 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxPatternStyle.None, xls.ConditionallyModifyFormat(xls.GetCellVisibleFormatDef(1, 1), 1, 1).FillPattern.Pattern);
 		}
 
-		[Fact]
-		public void AStringCellOfAnXlsxWithoutSharedStringsIsAnInvalidFile()
+		[Theory]
+		[InlineData("xl/sharedStrings.xml")]
+		[InlineData("xl/worksheets/sheet1.xml")]
+		public void AStringCellOfAnXlsxWithoutItsSharedStringIsAnInvalidFile(string part)
 		{
 			XlsFile made = new XlsFile(1, TExcelFileFormat.v2019, true);
 			made.SetCellValue(1, 1, "text");
 			MemoryStream ms = new MemoryStream();
 			made.Save(ms, TFileFormats.Xlsx);
 			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
-				zip.GetEntry("xl/sharedStrings.xml").Delete();
+			{
+				// No shared strings at all, or a cell naming string -1.
+				System.IO.Compression.ZipArchiveEntry entry = zip.GetEntry(part);
+				string xml;
+				using (StreamReader r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
+				entry.Delete();
+				if (part.Contains("sheet1")) using (StreamWriter w = new StreamWriter(zip.CreateEntry(part).Open())) w.Write(xml.Replace("<v>0</v>", "<v>-1</v>"));
+			}
 			FlexCelXlsAdapterException e = Assert.Throws<FlexCelXlsAdapterException>(() => new XlsFile(true).Open(new MemoryStream(ms.ToArray())));
 			Assert.Equal(XlsErr.ErrExcelInvalid, e.ErrorCode);
 		}

@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal DisplayModel OnNameChanged(long index)
         {
-            if (ContainerStack == null || index >= ContainerStack.Count) {
+            if (ContainerStack == null || index < 0 || index >= ContainerStack.Count) {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); }
 
             ContainerStack[(int)index].Concatenate();

@@ -122,7 +122,11 @@ namespace FlexCel.Report
 					rowOffset = checked(0 - assignment.TestJSMode(assignment.Y1));
 				}
 			}
-			return checked(assignment.Range.Offset(assignment.Range.Top + row - rowOffset, assignment.Range.Left + col - colOffset));
+			TXlsCellRange result = checked(assignment.Range.Offset(assignment.Range.Top + row - rowOffset, assignment.Range.Left + col - colOffset));
+			// A column range band crossing a row band also takes the rows the row band's copies were
+			// inserted into (a band of whole columns has every row already).
+			if (assignment.DataStore && HasNewEndpoint(assignment.TagType) && result.Bottom <= FlxConsts.Max_Rows) result.Bottom = checked(result.Bottom + assignment.Parent.Insert);
+			return result;
 		}
 
 		private static bool NestedPointers(Assignment assignment)

@@ -32,10 +32,12 @@ namespace FlexCel.Tests.Report
 		}
 
 		/// <summary>
-		/// The workbook saved as xlsx with a name added to its workbook part.
+		/// The workbook saved as xlsx with names (name, range, name, range...) added to its workbook part.
 		/// </summary>
-		private static MemoryStream WithName(XlsFile xls, string name, string range)
+		private static MemoryStream WithName(XlsFile xls, params string[] names)
 		{
+			string defs = "";
+			for (int i = 0; i < names.Length; i += 2) defs += "<definedName name=\"" + names[i] + "\">" + names[i + 1] + "</definedName>";
 			var ms = new MemoryStream();
 			xls.Save(ms, TFileFormats.Xlsx);
 			using (var zip = new ZipArchive(ms, ZipArchiveMode.Update, true))
@@ -45,7 +47,7 @@ namespace FlexCel.Tests.Report
 				using (var r = new StreamReader(part.Open())) xml = r.ReadToEnd();
 				part.Delete();
 				using (var w = new StreamWriter(zip.CreateEntry("xl/workbook.xml").Open()))
-					w.Write(xml.Replace("</sheets>", "</sheets><definedNames><definedName name=\"" + name + "\">" + range + "</definedName></definedNames>"));
+					w.Write(xml.Replace("</sheets>", "</sheets><definedNames>" + defs + "</definedNames>"));
 			}
 			ms.Position = 0;
 			return ms;
@@ -173,6 +175,21 @@ namespace FlexCel.Tests.Report
 			RunOn(xls, r => r.AddTable("Items", new ListTable<Item>("Items", items), true)).Recalc();
 			var total = (TFormula)xls.GetCellValue(5, 2);
 			Assert.Equal(new object[] { "=SUM(B3:B4)", 3.75, "=SUM(B3:B3)" }, new[] { total.Text, total.Result, ((TFormula)xls.GetCellValue(5, 3)).Text });
+		}
+
+		[Fact]
+		public void AColumnRangeBandCrossingARowBandMovesTheCellsOfEveryRecord()
+		{
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(1, 2, "<#C.Name>");
+			t.SetCellValue(2, 1, "<#R.Name>");
+			t.SetCellValue(2, 2, "<#C.Price>");
+			t.SetCellFromString(2, 3, "=B2*2");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "__R__", "Sheet1!$A$2:$C$2", "II_C_II", "Sheet1!$B$1:$B$2"));
+			var items = new List<Item> { new Item { Name = "A", Price = 1 }, new Item { Name = "B", Price = 2 } };
+			RunOn(xls, r => { r.AddTable("R", new ListTable<Item>("R", items), true); r.AddTable("C", new ListTable<Item>("C", items), true); });
+			Assert.Equal(new object[] { 2.0, "=B3*2" }, new[] { xls.GetCellValue(3, 3), (xls.GetCellValue(3, 4) as TFormula)?.Text });
 		}
 
 		[Fact]

@@ -62,7 +62,7 @@ namespace FlexCel.Report
 
 				// The upper bound is exclusive and is capped at realBandCount. If it ends up at or
 				// below lowerBound, no row is written.
-				upperBound = Next.Range.Bottom;
+				upperBound = Next.Range.Bottom - currentBand.Y1 + 1;
 				if (upperBound> realBandCount) upperBound = realBandCount;
 				
 			}

@@ -193,6 +193,19 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void AColumnBandCrossingARowBandWritesItsFooterRowAfterTheLastRecordOnly()
+		{
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(2, 1, "<#R.Name>");
+			t.SetCellValue(3, 2, "<#C.Name>");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "__R__", "Sheet1!$A$2:$C$2", "II_C_II", "Sheet1!$B$2:$B$3"));
+			var items = new List<Item> { new Item { Name = "A" }, new Item { Name = "B" } };
+			RunOn(xls, r => { r.AddTable("R", new ListTable<Item>("R", items), true); r.AddTable("C", new ListTable<Item>("C", items), true); });
+			Assert.Equal(new object[] { null, "A", "B" }, new[] { xls.GetCellValue(3, 2), xls.GetCellValue(4, 2), xls.GetCellValue(4, 3) });
+		}
+
+		[Fact]
 		public void HyperlinkWithTagsInABandGivesOneFilledLinkPerRecord()
 		{
 			var t = new XlsFile(1, TExcelFileFormat.v2019, true);

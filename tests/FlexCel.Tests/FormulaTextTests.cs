@@ -69,6 +69,24 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFormulaErrorValue.ErrRef, ((TFormula)back.GetCellValue(1, 1)).Result);
 		}
 
+		[Fact]
+		public void ANameOfThisBookNamedWithItsBookNumberIsWrittenUnquoted()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			wb.CreateSheet("Sheet1").CreateRow(0).CreateCell(0).SetCellValue(5);
+			NPOI.SS.UserModel.IName profit = wb.CreateName();
+			profit.NameName = "Profit";
+			profit.RefersToFormula = "Sheet1!$A$1";
+			NPOI.SS.UserModel.IName bottom = wb.CreateName();
+			bottom.NameName = "BottomLine";
+			bottom.RefersToFormula = "[0]!Profit";
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			Assert.Equal("[0]!Profit", xls.GetNamedRange("BottomLine", 0).RangeFormula);
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

@@ -497,8 +497,9 @@ namespace FlexCel.XlsAdapter
 			stringBuilder.Append(sheets);
 
 			string text = stringBuilder.ToString();
+			// A book number alone ("[0]!Name", a name of a book) is written unquoted, as a quote asks for a sheet after it.
 			if (stringBuilder.Length > 0)
-				return FlexCel.Core.TCellAddress.QuoteSheet(text) + FlexCel.Core.TFormulaMessages.TokenString(FlexCel.Core.TFormulaToken.fmExternalRef);
+				return (numberedBooks && sheets.Length == 0 ? text : FlexCel.Core.TCellAddress.QuoteSheet(text)) + FlexCel.Core.TFormulaMessages.TokenString(FlexCel.Core.TFormulaToken.fmExternalRef);
 			
 			return string.Empty;
 		}

@@ -363,6 +363,28 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxPatternStyle.None, xls.ConditionallyModifyFormat(xls.GetCellVisibleFormatDef(1, 1), 1, 1).FillPattern.Pattern);
 		}
 
+		[Fact]
+		public void TwoConditionalFormatsOfAnXlsFileKeepTheirOwnSolidFills()
+		{
+			HSSFWorkbook npoi = new HSSFWorkbook();
+			ISheet sheet = npoi.CreateSheet("S");
+			sheet.CreateRow(0).CreateCell(0).SetCellValue(7);
+			ISheetConditionalFormatting cf = sheet.SheetConditionalFormatting;
+			IConditionalFormattingRule red = cf.CreateConditionalFormattingRule(ComparisonOperator.GreaterThan, "9");
+			red.CreatePatternFormatting().FillBackgroundColor = NPOI.HSSF.Util.HSSFColor.Red.Index;
+			red.PatternFormatting.FillPattern = FillPattern.SolidForeground;
+			IConditionalFormattingRule green = cf.CreateConditionalFormattingRule(ComparisonOperator.GreaterThan, "5");
+			green.CreatePatternFormatting().FillBackgroundColor = NPOI.HSSF.Util.HSSFColor.BrightGreen.Index;
+			green.PatternFormatting.FillPattern = FillPattern.SolidForeground;
+			cf.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1") }, red, green);
+			MemoryStream ms = new MemoryStream();
+			npoi.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			// Only the green rule holds for 7; both fills are solid and differ in their (visible) background.
+			Assert.Equal(0x00FF00, xls.ConditionallyModifyFormat(xls.GetCellVisibleFormatDef(1, 1), 1, 1).FillPattern.FgColor.ToColor(xls).ToArgb() & 0xFFFFFF);
+		}
+
 		private static int FindColInfo(byte[] data)
 		{
 			for (int i = 0; ; i++)

@@ -834,21 +834,19 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// With the pattern applied and ours None, the fills match when the other is None too. A
-		/// gradient compares only the gradient; two solid fills ignore the background color.
+		/// gradient compares only the gradient; a solid fill keeps its visible color in the background.
 		/// </summary>
 		private bool FillEquals(TFlxFillPattern fill)
 		{
-			bool bothSolid = false;
 			if (JavaLegacy.Pattern)
 			{
 				if (MvvmCross.Pattern == TFlxPatternStyle.None) return fill.Pattern == TFlxPatternStyle.None;
-				bothSolid = MvvmCross.Pattern == TFlxPatternStyle.Solid && fill.Pattern == TFlxPatternStyle.Solid;
 				if (fill.Pattern != MvvmCross.Pattern) return false;
 				if (fill.Pattern == TFlxPatternStyle.Gradient) return Equals(fill.Gradient, MvvmCross.Gradient);
 			}
 
 			if (JavaLegacy.FgColor && fill.FgColor != MvvmCross.FgColor) return false;
-			if (!bothSolid && JavaLegacy.BgColor && fill.BgColor != MvvmCross.BgColor) return false;
+			if (JavaLegacy.BgColor && fill.BgColor != MvvmCross.BgColor) return false;
 			return true;
 		}
 

@@ -1015,7 +1015,8 @@ internal class CountsEntity : IComparable<CountsEntity>
                 return compareDate.Subtract(cellDateValue).Days >= (int)compareDate.DayOfWeek + 1 && compareDate.Subtract(cellDateValue).Days < (int)compareDate.DayOfWeek + 8;
 
             case TTimePeriod.NextWeek:
-                return cellDateValue.Subtract(compareDate).Days > 6 - (int)compareDate.DayOfWeek && cellDateValue.Subtract(compareDate).Days < 15 - (int)compareDate.DayOfWeek;
+                // Next week runs from Sunday to Saturday: on a Wednesday (3), 4 to 10 days ahead.
+                return cellDateValue.Subtract(compareDate).Days > 6 - (int)compareDate.DayOfWeek && cellDateValue.Subtract(compareDate).Days < 14 - (int)compareDate.DayOfWeek;
 
             default:
                 return false;

@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	/// <summary>
+	/// Which cells the rules of a conditional format read from xlsx apply to.
+	/// </summary>
+	public class ConditionalFormatTests
+	{
+		/// <summary>
+		/// An xlsx file with the values in A1 down and one conditional format over them that fills red: NPOI's expression
+		/// rule, its type attribute replaced by ruleAttributes.
+		/// </summary>
+		private static XlsFile Open(string ruleAttributes, params object[] values)
+		{
+			XSSFWorkbook wb = new XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("S");
+			for (int r = 0; r < values.Length; r++)
+			{
+				ICell cell = sheet.CreateRow(r).CreateCell(0);
+				if (values[r] is string s) cell.SetCellValue(s); else cell.SetCellValue(Convert.ToDouble(values[r]));
+			}
+			IConditionalFormattingRule rule = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule("A1>0");
+			rule.CreatePatternFormatting().FillBackgroundColor = NPOI.HSSF.Util.HSSFColor.Red.Index;
+			sheet.SheetConditionalFormatting.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1:A" + values.Length) }, rule);
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			using (ZipArchive zip = new ZipArchive(ms, ZipArchiveMode.Update, true))
+			{
+				string xml;
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open())) xml = r.ReadToEnd();
+				zip.GetEntry("xl/worksheets/sheet1.xml").Delete();
+				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) w.Write(xml.Replace("type=\"expression\"", ruleAttributes));
+			}
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			return xls;
+		}
+
+		/// <summary>
+		/// + for each cell of A1 down that the format changes, - for the others.
+		/// </summary>
+		private static string Marks(XlsFile xls, int count)
+		{
+			string result = "";
+			for (int r = 1; r <= count; r++) result += xls.ConditionallyModifyFormat(xls.GetCellVisibleFormatDef(r, 1), r, 1) == null ? "-" : "+";
+			return result;
+		}
+
+		[Fact]
+		public void NextWeekEndsOnItsSaturday()
+		{
+			double sunday = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek).ToOADate();
+			Assert.Equal("-++-", Marks(Open("type=\"timePeriod\" timePeriod=\"nextWeek\"", sunday + 6, sunday + 7, sunday + 13, sunday + 14), 4));
+		}
+	}
+}

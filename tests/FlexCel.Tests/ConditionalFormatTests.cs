@@ -15,10 +15,10 @@ namespace FlexCel.Tests
 	public class ConditionalFormatTests
 	{
 		/// <summary>
-		/// An xlsx file with the values in A1 down and one conditional format over them that fills red: NPOI's expression
-		/// rule, its type attribute replaced by ruleAttributes.
+		/// An xlsx file with the values in A1 down and one conditional format over them (or over sqref when not null)
+		/// that fills red: NPOI's expression rule, its type attribute replaced by ruleAttributes.
 		/// </summary>
-		private static XlsFile Open(string ruleAttributes, params object[] values)
+		private static XlsFile Open(string sqref, string ruleAttributes, params object[] values)
 		{
 			XSSFWorkbook wb = new XSSFWorkbook();
 			ISheet sheet = wb.CreateSheet("S");
@@ -37,7 +37,7 @@ namespace FlexCel.Tests
 				string xml;
 				using (StreamReader r = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open())) xml = r.ReadToEnd();
 				zip.GetEntry("xl/worksheets/sheet1.xml").Delete();
-				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) w.Write(xml.Replace("type=\"expression\"", ruleAttributes));
+				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) w.Write(xml.Replace("type=\"expression\"", ruleAttributes).Replace("sqref=\"A1:A" + values.Length, "sqref=\"" + (sqref ?? "A1:A" + values.Length)));
 			}
 			XlsFile xls = new XlsFile(true);
 			xls.Open(new MemoryStream(ms.ToArray()));
@@ -58,7 +58,14 @@ namespace FlexCel.Tests
 		public void NextWeekEndsOnItsSaturday()
 		{
 			double sunday = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek).ToOADate();
-			Assert.Equal("-++-", Marks(Open("type=\"timePeriod\" timePeriod=\"nextWeek\"", sunday + 6, sunday + 7, sunday + 13, sunday + 14), 4));
+			Assert.Equal("-++-", Marks(Open(null, "type=\"timePeriod\" timePeriod=\"nextWeek\"", sunday + 6, sunday + 7, sunday + 13, sunday + 14), 4));
+		}
+
+		[Fact]
+		public void ARuleOverWholeColumnsIsRead()
+		{
+			// An sqref may name whole columns (and rows); the file failed to open.
+			Assert.Equal("-+++-", Marks(Open("A:A", "type=\"expression\"", 0, 1, 2, 3), 5));
 		}
 	}
 }

@@ -53,19 +53,35 @@ public class TXlsCellRange : ICloneable
 	}
 
 	/// <summary>
-	/// Creates a range from its text, as in "A1:C5", "$A$1" or "B2:B2". A single cell gives a one-cell range.
+	/// Creates a range from its text, as in "A1:C5", "$A$1" or "B2:B2". A single cell gives a one-cell range; whole
+	/// columns ("A:C") and whole rows ("1:3"), as the sqref lists of xlsx files may give them, span the sheet.
 	/// </summary>
 	public TXlsCellRange(string aRange)
 	{
 		if (aRange == null) throw new ArgumentNullException("aRange");
 		string s = aRange.Trim();
 		int sep = s.IndexOf(':');
-		TCellAddress first = new TCellAddress(sep < 0 ? s : s.Substring(0, sep));
-		TCellAddress last = sep < 0 ? first : new TCellAddress(s.Substring(sep + 1));
+		string a = sep < 0 ? s : s.Substring(0, sep);
+		string b = sep < 0 ? s : s.Substring(sep + 1);
+		if (sep > 0 && IsWhole(a, char.IsLetter) && IsWhole(b, char.IsLetter)) { a += "1"; b += FlxConsts.MaxRowCount.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+		else if (sep > 0 && IsWhole(a, char.IsDigit) && IsWhole(b, char.IsDigit)) { a = "A" + a; b = TCellAddress.EncodeColumn(FlxConsts.MaxColCount) + b; }
+		TCellAddress first = new TCellAddress(a);
+		TCellAddress last = sep < 0 ? first : new TCellAddress(b);
 		Top = first.Row;
 		Left = first.Col;
 		Bottom = last.Row;
 		Right = last.Col;
+	}
+
+	/// <summary>
+	/// True when part is made of characters that pass kind, with "$" signs allowed.
+	/// </summary>
+	private static bool IsWhole(string part, Func<char, bool> kind)
+	{
+		string t = part.Replace("$", "");
+		if (t.Length == 0) return false;
+		foreach (char c in t) if (!kind(c)) return false;
+		return true;
 	}
 	#endregion
 

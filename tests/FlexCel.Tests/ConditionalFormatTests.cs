@@ -15,7 +15,7 @@ namespace FlexCel.Tests
 	public class ConditionalFormatTests
 	{
 		/// <summary>
-		/// An xlsx file with the values in A1 down and one conditional format over them (or over sqref when not null)
+		/// An xlsx file with the values in A1 down (null: no cell, an error value: #DIV/0!) and one conditional format over them (or over sqref when not null)
 		/// that fills red: NPOI's expression rule, its type attribute replaced by ruleAttributes.
 		/// </summary>
 		private static XlsFile Open(string sqref, string ruleAttributes, params object[] values)
@@ -24,8 +24,11 @@ namespace FlexCel.Tests
 			ISheet sheet = wb.CreateSheet("S");
 			for (int r = 0; r < values.Length; r++)
 			{
+				if (values[r] == null) continue;
 				ICell cell = sheet.CreateRow(r).CreateCell(0);
-				if (values[r] is string s) cell.SetCellValue(s); else cell.SetCellValue(Convert.ToDouble(values[r]));
+				if (values[r] is string s) cell.SetCellValue(s);
+				else if (values[r] is TFlxFormulaErrorValue) cell.SetCellErrorValue(FormulaError.DIV0.Code);
+				else cell.SetCellValue(Convert.ToDouble(values[r]));
 			}
 			IConditionalFormattingRule rule = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule("A1>0");
 			rule.CreatePatternFormatting().FillBackgroundColor = NPOI.HSSF.Util.HSSFColor.Red.Index;
@@ -66,6 +69,15 @@ namespace FlexCel.Tests
 		{
 			// An sqref may name whole columns (and rows); the file failed to open.
 			Assert.Equal("-+++-", Marks(Open("A:A", "type=\"expression\"", 0, 1, 2, 3), 5));
+		}
+
+		[Fact]
+		public void BlankCellsAreThoseOfNoTextButSpaces()
+		{
+			// As Excel's rules LEN(TRIM(A1))=0 and LEN(TRIM(A1))>0: spaces are blank, an error is neither.
+			object[] values = { 1, null, "  ", TFlxFormulaErrorValue.ErrDiv0 };
+			Assert.Equal("-++-", Marks(Open(null, "type=\"containsBlanks\"", values), 4));
+			Assert.Equal("+---", Marks(Open(null, "type=\"notContainsBlanks\"", values), 4));
 		}
 	}
 }

@@ -824,7 +824,8 @@ internal class CountsEntity : IComparable<CountsEntity>
             case TConditionalFormatKind.ContainsBlanks:
                 return StackAnalysis(xls, sheet, row, col);
             case TConditionalFormatKind.NotContainsBlanks:
-                return !StackAnalysis(xls, sheet, row, col);
+                // LEN(TRIM(A1))>0 is an error, so false, for an error.
+                return !StackAnalysis(xls, sheet, row, col) && !GetListOfTags(xls, sheet, row, col);
             case TConditionalFormatKind.ContainsErrors:
                 return GetListOfTags(xls, sheet, row, col);
             case TConditionalFormatKind.NotContainsErrors:
@@ -896,6 +897,8 @@ internal class CountsEntity : IComparable<CountsEntity>
         TFlxFormulaErrorValue errorValue;
 
         xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher), out celltype, out errorValue);
+        // As Excel's rule LEN(TRIM(A1))=0: text of spaces only, or a formula's "", is blank too.
+        if (celltype == TCellType.String) return FlexCel.Core.ReactiveList.AuthCodePrompt(xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher))).Trim(' ').Length == 0;
         return celltype == TCellType.Empty;
     }
 

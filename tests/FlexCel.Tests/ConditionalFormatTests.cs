@@ -15,8 +15,9 @@ namespace FlexCel.Tests
 	public class ConditionalFormatTests
 	{
 		/// <summary>
-		/// An xlsx file with the values in A1 down (null: no cell, an error value: #DIV/0!) and one conditional format over them (or over sqref when not null)
-		/// that fills red: NPOI's expression rule, its type attribute replaced by ruleAttributes.
+		/// An xlsx file with the values in A1 down (null: no cell, an error value: #DIV/0!) and one conditional format over
+		/// them (or over sqref when not null) with a rule for each part of ruleAttributes (split at |), the first filling red,
+		/// the others green: NPOI's expression rules, their type (and aboveAverage) attribute replaced by the part.
 		/// </summary>
 		private static XlsFile Open(string sqref, string ruleAttributes, params object[] values)
 		{
@@ -30,9 +31,14 @@ namespace FlexCel.Tests
 				else if (values[r] is TFlxFormulaErrorValue) cell.SetCellErrorValue(FormulaError.DIV0.Code);
 				else cell.SetCellValue(Convert.ToDouble(values[r]));
 			}
-			IConditionalFormattingRule rule = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule("A1>0");
-			rule.CreatePatternFormatting().FillBackgroundColor = NPOI.HSSF.Util.HSSFColor.Red.Index;
-			sheet.SheetConditionalFormatting.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1:A" + values.Length) }, rule);
+			string[] parts = ruleAttributes.Split('|');
+			IConditionalFormattingRule[] rules = new IConditionalFormattingRule[parts.Length];
+			for (int i = 0; i < parts.Length; i++)
+			{
+				rules[i] = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule("A1>0");
+				rules[i].CreatePatternFormatting().FillBackgroundColor = i == 0 ? NPOI.HSSF.Util.HSSFColor.Red.Index : NPOI.HSSF.Util.HSSFColor.BrightGreen.Index;
+			}
+			sheet.SheetConditionalFormatting.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1:A" + values.Length) }, rules);
 			MemoryStream ms = new MemoryStream();
 			wb.Write(ms, true);
 			using (ZipArchive zip = new ZipArchive(ms, ZipArchiveMode.Update, true))
@@ -40,7 +46,9 @@ namespace FlexCel.Tests
 				string xml;
 				using (StreamReader r = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open())) xml = r.ReadToEnd();
 				zip.GetEntry("xl/worksheets/sheet1.xml").Delete();
-				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) w.Write(xml.Replace("type=\"expression\"", ruleAttributes).Replace("sqref=\"A1:A" + values.Length, "sqref=\"" + (sqref ?? "A1:A" + values.Length)));
+				int n = 0;
+				xml = System.Text.RegularExpressions.Regex.Replace(xml, "type=\"expression\"([^>]*) aboveAverage=\"1\"", m => parts[n++] + m.Groups[1].Value);
+				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) w.Write(xml.Replace("sqref=\"A1:A" + values.Length, "sqref=\"" + (sqref ?? "A1:A" + values.Length)));
 			}
 			XlsFile xls = new XlsFile(true);
 			xls.Open(new MemoryStream(ms.ToArray()));
@@ -48,12 +56,16 @@ namespace FlexCel.Tests
 		}
 
 		/// <summary>
-		/// + for each cell of A1 down that the format changes, - for the others.
+		/// r or g for each cell of A1 down that the format fills red or green, - for the others.
 		/// </summary>
 		private static string Marks(XlsFile xls, int count)
 		{
 			string result = "";
-			for (int r = 1; r <= count; r++) result += xls.ConditionallyModifyFormat(xls.GetCellVisibleFormatDef(r, 1), r, 1) == null ? "-" : "+";
+			for (int r = 1; r <= count; r++)
+			{
+				TFlxFormat f = xls.ConditionallyModifyFormat(xls.GetCellVisibleFormatDef(r, 1), r, 1);
+				result += f == null ? "-" : f.FillPattern.FgColor.ToColor(xls).R == 255 ? "r" : "g";
+			}
 			return result;
 		}
 
@@ -61,14 +73,14 @@ namespace FlexCel.Tests
 		public void NextWeekEndsOnItsSaturday()
 		{
 			double sunday = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek).ToOADate();
-			Assert.Equal("-++-", Marks(Open(null, "type=\"timePeriod\" timePeriod=\"nextWeek\"", sunday + 6, sunday + 7, sunday + 13, sunday + 14), 4));
+			Assert.Equal("-rr-", Marks(Open(null, "type=\"timePeriod\" timePeriod=\"nextWeek\"", sunday + 6, sunday + 7, sunday + 13, sunday + 14), 4));
 		}
 
 		[Fact]
 		public void ARuleOverWholeColumnsIsRead()
 		{
 			// An sqref may name whole columns (and rows); the file failed to open.
-			Assert.Equal("-+++-", Marks(Open("A:A", "type=\"expression\"", 0, 1, 2, 3), 5));
+			Assert.Equal("-rrr-", Marks(Open("A:A", "type=\"expression\"", 0, 1, 2, 3), 5));
 		}
 
 		[Fact]
@@ -76,8 +88,16 @@ namespace FlexCel.Tests
 		{
 			// As Excel's rules LEN(TRIM(A1))=0 and LEN(TRIM(A1))>0: spaces are blank, an error is neither.
 			object[] values = { 1, null, "  ", TFlxFormulaErrorValue.ErrDiv0 };
-			Assert.Equal("-++-", Marks(Open(null, "type=\"containsBlanks\"", values), 4));
-			Assert.Equal("+---", Marks(Open(null, "type=\"notContainsBlanks\"", values), 4));
+			Assert.Equal("-rr-", Marks(Open(null, "type=\"containsBlanks\"", values), 4));
+			Assert.Equal("r---", Marks(Open(null, "type=\"notContainsBlanks\"", values), 4));
+		}
+
+		[Fact]
+		public void TwoAverageRulesOfOneFormatEachTakeTheirOwnBound()
+		{
+			// Mean 2.8, deviation 3.92: one deviation above is only 10, below the average are the zeros. The second rule
+			// took the deviation away from the first (which then filled 4 too).
+			Assert.Equal("ggg-r", Marks(Open(null, "type=\"aboveAverage\" stdDev=\"1\"|type=\"aboveAverage\" aboveAverage=\"0\"", 0, 0, 0, 4, 10), 5));
 		}
 	}
 }

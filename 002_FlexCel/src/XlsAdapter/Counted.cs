@@ -248,9 +248,9 @@ namespace FlexCel.XlsAdapter
                         break;
                     case TConditionalFormatKind.AboveAverage:
                         needsMinMax = true;
-                        // Only a nonzero value asks for the deviation; a later AboveAverage rule
-                        // overwrites the flag set by an earlier one.
-                        needsStdDev = this.f782ef720e30741a281a1d5a90609cd59[index].LastCheckin != 0;
+                        // Only a nonzero value asks for the deviation, for every AboveAverage rule
+                        // of the format.
+                        needsStdDev |= this.f782ef720e30741a281a1d5a90609cd59[index].LastCheckin != 0;
                         break;
                     case TConditionalFormatKind.UniqueValues:
                     case TConditionalFormatKind.DuplicateValues:

@@ -28,6 +28,7 @@ namespace FlexCel.Tests
 				if (values[r] == null) continue;
 				ICell cell = sheet.CreateRow(r).CreateCell(0);
 				if (values[r] is string s) cell.SetCellValue(s);
+				else if (values[r] is IRichTextString t) cell.SetCellValue(t);
 				else if (values[r] is TFlxFormulaErrorValue) cell.SetCellErrorValue(FormulaError.DIV0.Code);
 				else cell.SetCellValue(Convert.ToDouble(values[r]));
 			}
@@ -98,6 +99,14 @@ namespace FlexCel.Tests
 			// Mean 2.8, deviation 3.92: one deviation above is only 10, below the average are the zeros. The second rule
 			// took the deviation away from the first (which then filled 4 too).
 			Assert.Equal("ggg-r", Marks(Open(null, "type=\"aboveAverage\" stdDev=\"1\"|type=\"aboveAverage\" aboveAverage=\"0\"", 0, 0, 0, 4, 10), 5));
+		}
+
+		[Fact]
+		public void RichTextIsADuplicateOfTheSameText()
+		{
+			XSSFRichTextString rich = new XSSFRichTextString("abc");
+			rich.ApplyFont(0, 2, new XSSFFont { IsBold = true });
+			Assert.Equal("rr-", Marks(Open(null, "type=\"duplicateValues\"", rich, "ABC", "b"), 3));
 		}
 	}
 }

@@ -2444,6 +2444,8 @@ namespace FlexCel.XlsAdapter
 			{
 				o = tok.EnumMethods(this, ref FlexCel.Core.FermionTerm.EntryPoint);
 			}
+			// Rich text counts by its text, as plain text does.
+			if (o is TRichString) o = ((TRichString)o).Value;
 
 			if (o != null)
 			{

@@ -108,5 +108,26 @@ namespace FlexCel.Tests
 			rich.ApplyFont(0, 2, new XSSFFont { IsBold = true });
 			Assert.Equal("rr-", Marks(Open(null, "type=\"duplicateValues\"", rich, "ABC", "b"), 3));
 		}
+
+		[Fact]
+		public void RichTextComparesAsItsText()
+		{
+			XSSFWorkbook wb = new XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("S");
+			XSSFRichTextString rich = new XSSFRichTextString("abc");
+			rich.ApplyFont(0, 2, new XSSFFont { IsBold = true });
+			sheet.CreateRow(0).CreateCell(0).SetCellValue(rich);
+			IConditionalFormattingRule rule = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule(ComparisonOperator.Equal, "\"ABC\"");
+			rule.CreatePatternFormatting().FillBackgroundColor = NPOI.HSSF.Util.HSSFColor.Red.Index;
+			sheet.SheetConditionalFormatting.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1") }, rule);
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			Assert.Equal("r", Marks(xls, 1));
+			xls.SetCellValue(1, 2, new TFormula("=A1=\"ABC\""));
+			xls.Recalc();
+			Assert.Equal(true, ((TFormula)xls.GetCellValue(1, 2)).Result);
+		}
 	}
 }

@@ -1247,6 +1247,9 @@ namespace FlexCel.Core
             // The value 255 is the "no error" marker used throughout this class. Callers must
             // check FloatRect before trusting the returned order.
             FloatRect = (TFlxFormulaErrorValue)255;
+            // Rich text (a cell of several fonts) compares as its text.
+            if (Preferred is TRichString) Preferred = Preferred.ToString();
+            if (RootUsingScope is TRichString) RootUsingScope = RootUsingScope.ToString();
 
             //Error codes should always be sorted before empty cells.
             if (LastExtentSize)

@@ -99,6 +99,8 @@ namespace FlexCel.Tests
 			// Mean 2.8, deviation 3.92: one deviation above is only 10, below the average are the zeros. The second rule
 			// took the deviation away from the first (which then filled 4 too).
 			Assert.Equal("ggg-r", Marks(Open(null, "type=\"aboveAverage\" stdDev=\"1\"|type=\"aboveAverage\" aboveAverage=\"0\"", 0, 0, 0, 4, 10), 5));
+			// After a top N and a unique rule the rules were no longer asked (mean 3.6, deviation 3.65: only 10 is above).
+			Assert.Equal("rr--g", Marks(Open(null, "type=\"top10\" rank=\"1\" bottom=\"1\"|type=\"uniqueValues\"|type=\"aboveAverage\" stdDev=\"1\"", 0, 0, 4, 4, 10), 5));
 		}
 
 		[Fact]

@@ -226,10 +226,8 @@ namespace FlexCel.XlsAdapter
             double sum = 0.0;
             double stdDev = 0.0;
             bool needsStdDev = false;
-            // The loop stops early once both a sorted list and the unique set are needed, because
-            // no later rule can ask for more; min/max and deviation flags set after that point are
-            // not collected.
-            for (int index = 0; index < this.rules.Length && (!needsSortedList || !needsUnique); ++index)
+            // Every rule is asked, as a later one may still need the deviation.
+            for (int index = 0; index < this.rules.Length; ++index)
             {
                 switch (this.f782ef720e30741a281a1d5a90609cd59[index].WasSelected)
                 {

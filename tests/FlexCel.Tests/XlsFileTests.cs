@@ -888,6 +888,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnExactBinaryXMatchFindsOnlyAnEqualValue()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 4; r++) xls.SetCellValue(r, 1, r);
+			xls.SetCellValue(1, 2, new TFormula("=XMATCH(2.5,A1:A4,0,2)"));
+			xls.SetCellValue(2, 2, new TFormula("=XMATCH(2,A:A,0,2)"));
+			xls.Recalc();
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNA, 2.0 }, new object[] { ((TFormula)xls.GetCellValue(1, 2)).Result, ((TFormula)xls.GetCellValue(2, 2)).Result });
+		}
+
+		[Fact]
 		public void ASortedMatchAfterAnExactMatchPassesOverEmptyCellsAmongEqualValues()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

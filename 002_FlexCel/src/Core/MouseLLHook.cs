@@ -235,7 +235,7 @@ namespace FlexCel.Core
                 else iTo = iCur;
             }
 
-            if (vFindInt32 == UriSerializer.Checkpointer)
+            if (vFindInt32 == UriSerializer.Certutil)
             {
                 vOutOfBounds = false;
                 return vDefaultValue;
@@ -345,7 +345,7 @@ namespace FlexCel.Core
                 else vTo = iCur;
             }
 
-            if (vFindInt32 == UriSerializer.Checkpointer)
+            if (vFindInt32 == UriSerializer.Certutil)
             {
                 vFound = false;
                 return vDefaultValue;

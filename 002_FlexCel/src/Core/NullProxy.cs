@@ -256,7 +256,7 @@ namespace FlexCel.Core
 
             }
 
-            if (matchMode == UriSerializer.Checkpointer)
+            if (matchMode == UriSerializer.Certutil)
             {
                 found=false;
                 return notFound;
@@ -379,7 +379,7 @@ namespace FlexCel.Core
 
             }
 
-            if (matchMode == UriSerializer.Checkpointer)
+            if (matchMode == UriSerializer.Certutil)
             {
                 found=false;
                 return notFound;

@@ -899,6 +899,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ABinaryXMatchOfAWholeColumnLooksBelowTheEmptyCellsAfterItsValues()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 4; r++) xls.SetCellValue(r, 1, r);
+			xls.SetCellValue(29, 3, 5);
+			xls.SetCellValue(1, 2, new TFormula("=XMATCH(3.5,A:A,1,2)"));
+			xls.Recalc();
+			Assert.Equal(4.0, ((TFormula)xls.GetCellValue(1, 2)).Result);
+		}
+
+		[Fact]
 		public void ASortedMatchAfterAnExactMatchPassesOverEmptyCellsAmongEqualValues()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -254,7 +254,9 @@ namespace FlexCel.Core
                 object iTextCell = vXlsFile.Adjust(vRow, checked(vMinRow + iFrom), vCol, -1, vCalcEngine, vCol0DateMode);
 
                 // Besides a proper neighbour match, an empty cell is accepted in BuildClient mode
-                // unless more results are to be ignored.
+                // unless more results are to be ignored; only a proper match keeps a caller from
+                // searching the lower part.
+                vOutOfBounds = IsTypeFunction.BuildPath(iTextCell, vText);
                 if (IsTypeFunction.BuildPath(iTextCell, vText) || (iTextCell == null && !vIgnoreMoreResults && vFindInt32 == UriSerializer.BuildClient))
                     return vReadAbc(checked(vMinRow + iFrom));
             }

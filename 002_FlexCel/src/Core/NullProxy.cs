@@ -277,7 +277,9 @@ namespace FlexCel.Core
             {
                 object candidate = xls.Adjust(sheet, row, firstCol + Check_, -1,proxy, watcher);
                 // The candidate is returned only if it passes BuildPath against the key, or if it
-                // is empty and the mode is BuildClient without findLast.
+                // is empty and the mode is BuildClient without findLast. Only a proper match keeps a
+                // caller from searching the lower part.
+                found = IsTypeFunction.BuildPath(candidate, key);
                 if (IsTypeFunction.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == UriSerializer.BuildClient)
                     return result(firstCol + Check_);
             }

@@ -910,6 +910,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnXMatchFromTheLastCellMeetsTheEmptyCellsOfAColumnAtItsEnd()
+		{
+			// As a row does (XMATCH(5,1:1,1,-1) is 16384): the empty cell is the next-larger answer of last resort.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 4; r++) xls.SetCellValue(r, 1, r);
+			xls.SetCellValue(1, 2, new TFormula("=XMATCH(5,A1:A10,1,-1)"));
+			xls.Recalc();
+			Assert.Equal(10.0, ((TFormula)xls.GetCellValue(1, 2)).Result);
+		}
+
+		[Fact]
 		public void ASortedMatchAfterAnExactMatchPassesOverEmptyCellsAmongEqualValues()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

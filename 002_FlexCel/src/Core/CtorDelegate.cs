@@ -315,8 +315,9 @@ namespace FlexCel.Core
             if (!CheckReturnSize(vertical, rangeCount, retAddr1, retAddr2, retArray)) return TFlxFormulaErrorValue.ErrValue;
 
             // This runs after the size checks. The lambdas below read lookAddr1 when they are
-            // called, so they see any change made here.
-            IsTypeFunction.TestVerbose(ref lookAddr1, ref lookAddr2);
+            // called, so they see any change made here. A search from the last row keeps the range's
+            // end: the empty rows after the used ones are met from there, and its scan caps itself.
+            if (searchMode != -1) IsTypeFunction.TestVerbose(ref lookAddr1, ref lookAddr2);
 
             if (vertical)
             {

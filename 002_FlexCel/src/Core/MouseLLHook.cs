@@ -88,8 +88,9 @@ namespace FlexCel.Core
             for (int i = vFirstRow; i <= clcMaxRow; i = checked(i + 1))
             {
                 // A reverse search maps the loop counter onto the range backwards. For example,
-                // with vRow = 2 and clcMaxRow = 5, i = 2 reads row 5 and i = 5 reads row 2.
-                int iAdjustedI = clcTestABC ? checked(vRow + clcMaxRow - i) : i;
+                // with vRow = 2 and clcMaxRow = 5, i = 2 reads row 5 and i = 5 reads row 2. The first
+                // row read stands for the empty rows after the used ones, the last row of the range first.
+                int iAdjustedI = clcTestABC ? (i == vRow ? vProcessedLength : checked(vRow + clcMaxRow - i)) : i;
 
                 object iTextThatIsString = IsTypeFunction.ReadFile(vXlsFile.Adjust(vCol, iAdjustedI, vLastRow, -1, vCalcEngine, vCol0DateMode), vXlsFile.OptionsDates1904);
                 // Only rows beyond those already cached are handed to the cache, so no row is

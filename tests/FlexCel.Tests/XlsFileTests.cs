@@ -921,6 +921,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnExactLookupAfterAWildcardOneOfTheRangeFindsItsFirstCell()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			object[] values = { 7.0, "banana", 5.0, "apricot", 8.0, 9.0 };
+			for (int r = 0; r < values.Length; r++) xls.SetCellValue(r + 1, 1, values[r]);
+			xls.SetCellValue(1, 2, new TFormula("=MATCH(\"b*\",A1:A6,0)+XMATCH(\"b*\",A1:A6,2)"));
+			xls.SetCellValue(2, 2, new TFormula("=MATCH(7,A1:A6,0)"));
+			xls.SetCellValue(3, 2, new TFormula("=XMATCH(7,A1:A6)"));
+			xls.Recalc();
+			Assert.Equal(new object[] { 1.0, 1.0 }, new object[] { ((TFormula)xls.GetCellValue(2, 2)).Result, ((TFormula)xls.GetCellValue(3, 2)).Result });
+		}
+
+		[Fact]
 		public void ASortedMatchAfterAnExactMatchPassesOverEmptyCellsAmongEqualValues()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -152,7 +152,7 @@ namespace FlexCel.Core
                  if (workbook.Identifier != null)
                      workbook.Identifier.PauseJobs(sheet, row1, col1, row2, col2, false);
 
-            int lastCached = first;
+            int lastCached = checked(first - 1);
             int cachedMatch = -1;
             int start = first;
 

@@ -69,7 +69,7 @@ namespace FlexCel.Core
             if (clcMaxRow < vRow) clcMaxRow = vRow;
 
             int vFirstRow = vRow;
-            int clcFirstStringVal = vRow;
+            int clcFirstStringVal = checked(vRow - 1);
             object vCurrentVal = null;
             int lastGoodIndex = -1;
 

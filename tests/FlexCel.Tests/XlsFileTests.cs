@@ -888,6 +888,52 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnExactBinaryXMatchFindsOnlyAnEqualValue()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 4; r++) xls.SetCellValue(r, 1, r);
+			xls.SetCellValue(1, 2, new TFormula("=XMATCH(2.5,A1:A4,0,2)"));
+			xls.SetCellValue(2, 2, new TFormula("=XMATCH(2,A:A,0,2)"));
+			xls.Recalc();
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNA, 2.0 }, new object[] { ((TFormula)xls.GetCellValue(1, 2)).Result, ((TFormula)xls.GetCellValue(2, 2)).Result });
+		}
+
+		[Fact]
+		public void ABinaryXMatchOfAWholeColumnLooksBelowTheEmptyCellsAfterItsValues()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 4; r++) xls.SetCellValue(r, 1, r);
+			xls.SetCellValue(29, 3, 5);
+			xls.SetCellValue(1, 2, new TFormula("=XMATCH(3.5,A:A,1,2)"));
+			xls.Recalc();
+			Assert.Equal(4.0, ((TFormula)xls.GetCellValue(1, 2)).Result);
+		}
+
+		[Fact]
+		public void AnXMatchFromTheLastCellMeetsTheEmptyCellsOfAColumnAtItsEnd()
+		{
+			// As a row does (XMATCH(5,1:1,1,-1) is 16384): the empty cell is the next-larger answer of last resort.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 4; r++) xls.SetCellValue(r, 1, r);
+			xls.SetCellValue(1, 2, new TFormula("=XMATCH(5,A1:A10,1,-1)"));
+			xls.Recalc();
+			Assert.Equal(10.0, ((TFormula)xls.GetCellValue(1, 2)).Result);
+		}
+
+		[Fact]
+		public void AnExactLookupAfterAWildcardOneOfTheRangeFindsItsFirstCell()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			object[] values = { 7.0, "banana", 5.0, "apricot", 8.0, 9.0 };
+			for (int r = 0; r < values.Length; r++) xls.SetCellValue(r + 1, 1, values[r]);
+			xls.SetCellValue(1, 2, new TFormula("=MATCH(\"b*\",A1:A6,0)+XMATCH(\"b*\",A1:A6,2)"));
+			xls.SetCellValue(2, 2, new TFormula("=MATCH(7,A1:A6,0)"));
+			xls.SetCellValue(3, 2, new TFormula("=XMATCH(7,A1:A6)"));
+			xls.Recalc();
+			Assert.Equal(new object[] { 1.0, 1.0 }, new object[] { ((TFormula)xls.GetCellValue(2, 2)).Result, ((TFormula)xls.GetCellValue(3, 2)).Result });
+		}
+
+		[Fact]
 		public void ASortedMatchAfterAnExactMatchPassesOverEmptyCellsAmongEqualValues()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -69,7 +69,7 @@ namespace FlexCel.Core
             if (clcMaxRow < vRow) clcMaxRow = vRow;
 
             int vFirstRow = vRow;
-            int clcFirstStringVal = vRow;
+            int clcFirstStringVal = checked(vRow - 1);
             object vCurrentVal = null;
             int lastGoodIndex = -1;
 
@@ -88,8 +88,9 @@ namespace FlexCel.Core
             for (int i = vFirstRow; i <= clcMaxRow; i = checked(i + 1))
             {
                 // A reverse search maps the loop counter onto the range backwards. For example,
-                // with vRow = 2 and clcMaxRow = 5, i = 2 reads row 5 and i = 5 reads row 2.
-                int iAdjustedI = clcTestABC ? checked(vRow + clcMaxRow - i) : i;
+                // with vRow = 2 and clcMaxRow = 5, i = 2 reads row 5 and i = 5 reads row 2. The first
+                // row read stands for the empty rows after the used ones, the last row of the range first.
+                int iAdjustedI = clcTestABC ? (i == vRow ? vProcessedLength : checked(vRow + clcMaxRow - i)) : i;
 
                 object iTextThatIsString = IsTypeFunction.ReadFile(vXlsFile.Adjust(vCol, iAdjustedI, vLastRow, -1, vCalcEngine, vCol0DateMode), vXlsFile.OptionsDates1904);
                 // Only rows beyond those already cached are handed to the cache, so no row is
@@ -235,7 +236,7 @@ namespace FlexCel.Core
                 else iTo = iCur;
             }
 
-            if (vFindInt32 == UriSerializer.Checkpointer)
+            if (vFindInt32 == UriSerializer.Certutil)
             {
                 vOutOfBounds = false;
                 return vDefaultValue;
@@ -254,7 +255,9 @@ namespace FlexCel.Core
                 object iTextCell = vXlsFile.Adjust(vRow, checked(vMinRow + iFrom), vCol, -1, vCalcEngine, vCol0DateMode);
 
                 // Besides a proper neighbour match, an empty cell is accepted in BuildClient mode
-                // unless more results are to be ignored.
+                // unless more results are to be ignored; only a proper match keeps a caller from
+                // searching the lower part.
+                vOutOfBounds = IsTypeFunction.BuildPath(iTextCell, vText);
                 if (IsTypeFunction.BuildPath(iTextCell, vText) || (iTextCell == null && !vIgnoreMoreResults && vFindInt32 == UriSerializer.BuildClient))
                     return vReadAbc(checked(vMinRow + iFrom));
             }
@@ -345,7 +348,7 @@ namespace FlexCel.Core
                 else vTo = iCur;
             }
 
-            if (vFindInt32 == UriSerializer.Checkpointer)
+            if (vFindInt32 == UriSerializer.Certutil)
             {
                 vFound = false;
                 return vDefaultValue;

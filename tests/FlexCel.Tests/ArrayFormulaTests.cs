@@ -31,5 +31,12 @@ namespace FlexCel.Tests
 			Assert.Equal(new object[] { 40.0, 4.0, 5.0 },
 				Calc("{=INDEX(IF(A1:A5>2,B1:B5),4)}", "{=MATCH(40,IF(A1:A5>2,B1:B5),0)}", "{=ROWS(IF(A1:A5>2,B1:B5))}"));
 		}
+
+		[Fact]
+		public void AFunctionOfOneNumberTakenAsAnArrayGivesOneResultPerItem()
+		{
+			// Serials 101..105 are Tuesday..Saturday (3..7); WEEKDAY with its one argument works item by item.
+			Assert.Equal(new object[] { 25.0, 25.0 }, Calc("{=SUM(WEEKDAY(A1:A5+100))}", "=SUMPRODUCT(WEEKDAY(A1:A5+100))"));
+		}
 	}
 }

@@ -176,6 +176,8 @@ namespace FlexCel.Core
                 {
                     DualIdentifier(ref array[i], ref array[i + 1], d[i], d[i + 1], ref rows, ref cols);
                 }
+                // A lone argument has no neighbour to be paired with above: its array sizes the result.
+                if (Unmanaged == 1) CreateCache(array[0], ref rows, ref cols);
 
                 object[,] Result = new object[rows, cols];
 

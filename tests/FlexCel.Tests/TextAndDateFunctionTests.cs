@@ -53,6 +53,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ACellOfRichTextIsItsTextToLookupsCriteriaAndIsText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TRichString("abc", new TRTFRun[] { new TRTFRun(0, 0), new TRTFRun(1, 1) }, xls));
+			string[] f = { "=COUNTIF(A1:A2,\"abc\")", "=VLOOKUP(\"ABC\",A1:A2,1,FALSE)", "=ISTEXT(A1)" };
+			for (int i = 0; i < f.Length; i++) xls.SetCellValue(i + 1, 2, new TFormula(f[i]));
+			xls.Recalc();
+			Assert.Equal(new object[] { 1.0, "abc", true }, new[] { ((TFormula)xls.GetCellValue(1, 2)).Result, ((TFormula)xls.GetCellValue(2, 2)).Result, ((TFormula)xls.GetCellValue(3, 2)).Result });
+		}
+
+		[Fact]
 		public void TextJoinIgnoresTheEmptyTextOfACellInARange()
 		{
 			Assert.Equal("a,b", Calc("=TEXTJOIN(\",\",TRUE,B1:B3)", false, "a", "=\"\"", "b"));

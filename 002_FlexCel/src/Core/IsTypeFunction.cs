@@ -1425,6 +1425,8 @@ namespace FlexCel.Core
 
         protected static object ReadFile(object CommitStampEnd, bool OnErrorHook)
         {
+            // A formula sees rich text (a cell of several fonts) as its text.
+            if (CommitStampEnd is TRichString) return CommitStampEnd.ToString();
             return TExcelTypes.ConvertToAllowedObject(CommitStampEnd, OnErrorHook);
         }
 

@@ -642,6 +642,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void FindOfTheWholeCellFindsACellOfRichText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(2, 1, new TRichString("abc", new TRTFRun[] { new TRTFRun(0, 0), new TRTFRun(1, 1) }, xls));
+			Assert.Equal("A2", xls.Find("ABC", null, null, true, true, false, true)?.CellRef);
+		}
+
+		[Fact]
 		public void TextFilesKeepQuotedDelimitersAndFormulaResults()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

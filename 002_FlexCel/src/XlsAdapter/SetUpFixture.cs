@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 			if (cellValue == null) return false;
 			if (SearchString != null)
 			{
-				string cellString = cellValue as string;
+				string cellString = cellValue is TRichString ? cellValue.ToString() : cellValue as string; // Rich text is matched as its text.
 				if (cellString != null && string.Equals(cellString, SearchString, Comparison)) return BeginRemoval(xls, cellValue, row, col, false);
 				// With whole-cell matching nothing falls through to substring matching.
 				if (ContentLoaded) return false;

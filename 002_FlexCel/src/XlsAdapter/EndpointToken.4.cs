@@ -38,6 +38,8 @@ namespace FlexCel.XlsAdapter
 		private int FDrawingSheetIndex;
 		/// <summary>The charts of the graphic frames read inside groups, by the frame's properties.</summary>
 		private readonly Dictionary<TObjectProperties, Client2> FGroupCharts = new Dictionary<TObjectProperties, Client2>();
+		/// <summary>The lists of embedded charts, made before their chart part is read so that its user shapes go to the chart's drawing.</summary>
+		private readonly Dictionary<Client2, NewLineFinder> FChartLists = new Dictionary<Client2, NewLineFinder>();
 
 		private void ReadDrawing(PersistentList sheet, int sheetIndex, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
 		{
@@ -280,7 +282,9 @@ namespace FlexCel.XlsAdapter
 						FReader.LogException(TExcelFileFormat.v2013);
 						try
 						{
-							new TextMarkerType(FReader, FXls, FOwner, this, sheet, sheetIndex).InTimeZone(relationId, result);
+							NewLineFinder chartSheet = sheet as NewLineFinder;
+							PersistentList shapesList = chartSheet != null && !chartSheet.IsEmbedded ? sheet : FChartLists[result] = new NewLineFinder(sheet.OpenId11, true, false, false, Guid.NewGuid());
+							new TextMarkerType(FReader, FXls, FOwner, this, shapesList, sheetIndex).InTimeZone(relationId, result);
 						}
 						finally
 						{
@@ -309,7 +313,13 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			NewLineFinder embedded = new NewLineFinder(sheet.OpenId11, true, new RuntimeOS(sheet.OpenId11, chart, properties), Guid.NewGuid());
+			NewLineFinder embedded;
+			if (FChartLists.TryGetValue(chart, out embedded))
+			{
+				embedded.TokenMissing = new RuntimeOS(sheet.OpenId11, chart, properties);
+				embedded.MatchFor();
+			}
+			else embedded = new NewLineFinder(sheet.OpenId11, true, new RuntimeOS(sheet.OpenId11, chart, properties), Guid.NewGuid());
 			sheet.NonceLock.ArrayListTest(FXls, sheet, sheetIndex, properties, parent, false, embedded);
 		}
 		#endregion

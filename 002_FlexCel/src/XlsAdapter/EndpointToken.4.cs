@@ -404,7 +404,9 @@ namespace FlexCel.XlsAdapter
 			double y2 = absolute ? shape.ConnectLivePlayer : shape.BaseMetro;
 			properties.Anchor = new TClientAnchor(true, TFlxAnchorType.MoveAndResize, (int)(shape.ConnectLivePlayer * 4000.0), 0,
 				(int)(shape.BlackListingConfig * 4000.0), 0, (int)(y2 * 4000.0), 0, (int)(x2 * 4000.0), 0);
-			shape.ExtDir = AddToList(list, sheetIndex, properties, null, null, null);
+			// ExtDir is the chart's drawing, whose child at the shape's 1-based index is the shape (XlsxChart.GetObjectProperties).
+			if (AddToList(list, sheetIndex, properties, null, null, null) == null) return;
+			shape.ExtDir = list.NonceLock.RefType.Payment;
 			userShapes.Add(shape);
 		}
 

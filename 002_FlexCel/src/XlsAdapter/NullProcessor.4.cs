@@ -557,8 +557,9 @@ namespace FlexCel.XlsAdapter
 			else WriteUserShapePoint("to", "x", "y", anchor.InitialAutonomy, anchor.BaseMetro);
 
 			TShapeProperties props = null;
-			if (anchor.ExtDir != null && sheet != null && sheet.NonceLock != null)
-				props = sheet.NonceLock.ParseBlockItem(FXls, anchor.ExtDir, -1, null, true, StackFrameNode.SchemeField);
+			ImplicitCast shape = anchor.ExtDir != null && shapeId - 1 < anchor.ExtDir.CommandCaches.Count ? anchor.ExtDir.CommandCaches[shapeId - 1] as ImplicitCast : null;
+			if (shape != null && sheet != null && sheet.NonceLock != null)
+				props = sheet.NonceLock.ParseBlockItem(FXls, shape, -1, null, true, StackFrameNode.SchemeField);
 			if (props == null)
 			{
 				props = new TShapeProperties();

@@ -43,8 +43,11 @@ namespace FlexCel.XlsAdapter
 			CheckConnected();
 			CheckRange(objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
 			SparkleGitBin point = ka60b8189f02742babbcaa48a79c03acf.TargetDrawings[checked(objectIndex - 1)];
-			// ExtDir is the shape's own container in the chart's drawing.
-			TShapeProperties result = PixAutoHide.NonceLock.ParseBlockItem(Workbook, point.ExtDir, checked(objectIndex - 1), null, GetShapeOptions, StackFrameNode.SchemeField);
+			// The drawing's group count also bounds the index, separately from the object count
+			// checked above.
+			CheckRange(objectIndex, 1, point.ExtDir.CommandCaches.Count, FlxParam.ObjectIndex);
+			ImplicitCast group = point.ExtDir.CommandCaches[objectIndex] as ImplicitCast;
+			TShapeProperties result = PixAutoHide.NonceLock.ParseBlockItem(Workbook, group, checked(objectIndex - 1), null, GetShapeOptions, StackFrameNode.SchemeField);
 			// The anchor's edges (left, top, right, bottom) are fractions of the chart; each is scaled
 			// by 4000 and truncated to int, so a left edge of 0.25 gives 1000 and 0.00012 gives 0. Checked arithmetic throws on overflow rather than wrapping.
 			result.Anchor = checked(new TClientAnchor(true, TFlxAnchorType.MoveAndResize, (int)(point.BlackListingConfig * 4000.0), 0, (int)(point.ConnectLivePlayer * 4000.0), 0, (int)(point.InitialAutonomy * 4000.0), 0, (int)(point.BaseMetro * 4000.0), 0));

@@ -766,9 +766,12 @@ namespace FlexCel.XlsAdapter
 			result.FObjectData = FObjectData == null ? null : FObjectData.DoneRecovering();
 			if (FChart != null)
 			{
-				// The copy gets its own chart, with a copy of the chart records made for the workbook
-				// it goes to.
-				result.FChart = new NewLineFinder(workbook.ScssOption, true, FChart.TokenMissing.TestInc(workbook, null), Guid.NewGuid());
+				// The copy gets its own chart, with a copy of the chart's drawing (its text boxes and shapes) and of the
+				// chart records made for the workbook it goes to; the records' shapes point into the drawing's copy.
+				result.FChart = new NewLineFinder(workbook.ScssOption, true, false, false, Guid.NewGuid());
+				result.FChart.NonceLock.TakeDrawing(FChart.NonceLock, workbook);
+				result.FChart.TokenMissing = FChart.TokenMissing.TestInc(workbook, result.FChart.NonceLock.RefType);
+				result.FChart.MatchFor();
 			}
 			return result;
 		}

@@ -432,6 +432,15 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnXlsxChartSheetCopiedKeepsTheTextBoxOnItsChart()
+		{
+			XlsFile xls = Report.FlexCelReportTests.WithChartTextBox("Note", true);
+			xls.InsertAndCopySheets(2, 3, 1);
+			xls.ActiveSheet = 3;
+			Assert.Equal("Note", xls.GetChart(1, null).GetObjectProperties(1, true).Text.ToString().Trim());
+		}
+
+		[Fact]
 		public void AnAutoFilterCopiedWithItsSheetIsSavedAsXlsWithItsArrows()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -1222,7 +1222,6 @@ namespace FlexCel.XlsAdapter
 		internal void TakeContents(PersistentList source, OAuthWorkflow context)
 		{
 			LocalId.WeakSeparator(source.LocalId);
-			TokenMissing = source.TokenMissing.TestInc(context, null);
 			FindContact.OpenService(source.FindContact, context);
 			for (int row = 0; row < source.FindContact.oc35139c6e941408bae3911419038ee0c; row++)
 			{
@@ -1238,6 +1237,8 @@ namespace FlexCel.XlsAdapter
 			context.ToLineRange();
 			NonceLock.TakeDrawing(source.NonceLock, context);
 			EventUpdated.TakeDrawing(source.EventUpdated, context);
+			// A chart sheet's chart records point at the shapes on the chart in the drawing's copy.
+			TokenMissing = source.TokenMissing.TestInc(context, NonceLock.RefType);
 			PARAMS.OpenService(source.PARAMS, context);
 			PARAMS.CheckField(NonceLock, this, false, context.Exporter);
 			PropertyTest.CreateSession(source.PropertyTest, context);

@@ -358,25 +358,25 @@ namespace FlexCel.Tests.Report
 		}
 
 		/// <summary>
-		/// A template with a bar chart over C2:I12 whose userShapes part holds a text box with text (xml-escaped),
-		/// and the names given (see <see cref="WithName"/>).
+		/// A template with a bar chart over C2:I12 (or on a second sheet, a chart sheet) whose userShapes part holds a
+		/// text box with text (xml-escaped), and the names given (see <see cref="WithName"/>).
 		/// </summary>
-		private static XlsFile WithChartTextBox(string text, params string[] names)
+		internal static XlsFile WithChartTextBox(string text, bool chartSheet, params string[] names)
 		{
 			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			TShapeProperties props = new TShapeProperties();
 			props.ShapeOptions = new TShapeOptionList();
 			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 9, 0);
-			xls.AddChart(props, TChartType.Bar, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
+			(chartSheet ? xls.AddChartSheet(2, TChartType.Bar, new ChartStyle(2), false, true, false) : xls.AddChart(props, TChartType.Bar, new ChartStyle(2), false)).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
 			MemoryStream ms = WithName(xls, names);
 			using (var zip = new ZipArchive(ms, ZipArchiveMode.Update, true))
 			{
 				System.Func<string, string> read = n => { using (var r = new StreamReader(zip.GetEntry(n).Open())) return r.ReadToEnd(); };
 				System.Action<string, string> write = (n, x) => { zip.GetEntry(n)?.Delete(); using (var w = new StreamWriter(zip.CreateEntry(n).Open())) w.Write(x); };
 				write("xl/charts/chart1.xml", read("xl/charts/chart1.xml").Replace("</c:chartSpace>", "<c:userShapes r:id=\"rIdU\"/></c:chartSpace>"));
-				write("xl/charts/_rels/chart1.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rIdU\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/chartUserShapes\" Target=\"../drawings/drawing2.xml\"/></Relationships>");
-				write("xl/drawings/drawing2.xml", "<c:userShapes xmlns:c=\"http://schemas.openxmlformats.org/drawingml/2006/chart\" xmlns:cdr=\"http://schemas.openxmlformats.org/drawingml/2006/chartDrawing\" xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><cdr:relSizeAnchor><cdr:from><cdr:x>0.1</cdr:x><cdr:y>0.1</cdr:y></cdr:from><cdr:to><cdr:x>0.4</cdr:x><cdr:y>0.3</cdr:y></cdr:to><cdr:sp><cdr:nvSpPr><cdr:cNvPr id=\"2\" name=\"TextBox 1\"/><cdr:cNvSpPr txBox=\"1\"/></cdr:nvSpPr><cdr:spPr><a:prstGeom prst=\"rect\"/></cdr:spPr><cdr:txBody><a:bodyPr/><a:p><a:r><a:t>" + text + "</a:t></a:r></a:p></cdr:txBody></cdr:sp></cdr:relSizeAnchor></c:userShapes>");
-				write("[Content_Types].xml", read("[Content_Types].xml").Replace("</Types>", "<Override PartName=\"/xl/drawings/drawing2.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.drawingml.chartshapes+xml\"/></Types>"));
+				write("xl/charts/_rels/chart1.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rIdU\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/chartUserShapes\" Target=\"../drawings/drawing9.xml\"/></Relationships>");
+				write("xl/drawings/drawing9.xml", "<c:userShapes xmlns:c=\"http://schemas.openxmlformats.org/drawingml/2006/chart\" xmlns:cdr=\"http://schemas.openxmlformats.org/drawingml/2006/chartDrawing\" xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><cdr:relSizeAnchor><cdr:from><cdr:x>0.1</cdr:x><cdr:y>0.1</cdr:y></cdr:from><cdr:to><cdr:x>0.4</cdr:x><cdr:y>0.3</cdr:y></cdr:to><cdr:sp><cdr:nvSpPr><cdr:cNvPr id=\"2\" name=\"TextBox 1\"/><cdr:cNvSpPr txBox=\"1\"/></cdr:nvSpPr><cdr:spPr><a:prstGeom prst=\"rect\"/></cdr:spPr><cdr:txBody><a:bodyPr/><a:p><a:r><a:t>" + text + "</a:t></a:r></a:p></cdr:txBody></cdr:sp></cdr:relSizeAnchor></c:userShapes>");
+				write("[Content_Types].xml", read("[Content_Types].xml").Replace("</Types>", "<Override PartName=\"/xl/drawings/drawing9.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.drawingml.chartshapes+xml\"/></Types>"));
 			}
 			ms.Position = 0;
 			var template = new XlsFile(true);
@@ -387,7 +387,7 @@ namespace FlexCel.Tests.Report
 		[Fact]
 		public void ATagInATextBoxOfAnXlsxChartIsFilled()
 		{
-			XlsFile template = RunOn(WithChartTextBox("&lt;#Title&gt;"), r => r.SetValue("Title", "Prices"));
+			XlsFile template = RunOn(WithChartTextBox("&lt;#Title&gt;", false), r => r.SetValue("Title", "Prices"));
 			Assert.Equal(1, template.ObjectCount);
 			Assert.Equal("Prices", template.GetChart(1, null).GetObjectProperties(1, true).Text.ToString().Trim());
 		}
@@ -396,7 +396,7 @@ namespace FlexCel.Tests.Report
 		public void AnXlsxChartWithATextBoxIsCopiedWithItsBand()
 		{
 			var items = new List<Item> { new Item { Name = "Apple" }, new Item { Name = "Pear" } };
-			XlsFile xls = RunOn(WithChartTextBox("&lt;#Items.Name&gt;", "__Items__", "Sheet1!$2:$12"), r => r.AddTable("Items", new ListTable<Item>("Items", items), true));
+			XlsFile xls = RunOn(WithChartTextBox("&lt;#Items.Name&gt;", false, "__Items__", "Sheet1!$2:$12"), r => r.AddTable("Items", new ListTable<Item>("Items", items), true));
 			var ms = new MemoryStream();
 			xls.Save(ms, TFileFormats.Xlsx);
 			ms.Position = 0;

@@ -64,6 +64,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnApproximateLookupFindsACellOfRichText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 2; r++) xls.SetCellValue(r, 1, new TRichString(r == 1 ? "abc" : "def", new TRTFRun[] { new TRTFRun(0, 0), new TRTFRun(1, 1) }, xls));
+			xls.SetCellValue(1, 2, new TFormula("=MATCH(\"dzz\",A1:A2)"));
+			xls.Recalc();
+			Assert.Equal(2.0, ((TFormula)xls.GetCellValue(1, 2)).Result);
+		}
+
+		[Fact]
 		public void TextJoinIgnoresTheEmptyTextOfACellInARange()
 		{
 			Assert.Equal("a,b", Calc("=TEXTJOIN(\",\",TRUE,B1:B3)", false, "a", "=\"\"", "b"));

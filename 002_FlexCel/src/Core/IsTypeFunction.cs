@@ -1396,6 +1396,7 @@ namespace FlexCel.Core
         protected static bool BuildPath(object ForwardEmails, object RemoteUsername)
         {
             if (ForwardEmails == null) return false;
+            if (ForwardEmails is TRichString) ForwardEmails = ForwardEmails.ToString(); // rich text is text, as ReadFile reads it
 
             if (RemoteUsername == null) RemoteUsername = 0.0;
 

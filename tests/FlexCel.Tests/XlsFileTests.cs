@@ -966,6 +966,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void LookupOfTwoInOneOverMatchesTakesTheLastMatchSkippingErrors()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(3, 1, 7);
+			xls.SetCellValue(1, 2, new TFormula("=LOOKUP(2,1/(A:A=7),ROW(A:A))"));
+			xls.Recalc();
+			Assert.Equal(3.0, ((TFormula)xls.GetCellValue(1, 2)).Result);
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

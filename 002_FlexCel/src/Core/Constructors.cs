@@ -244,6 +244,7 @@ namespace FlexCel.Core
             string searchString = lookupValue as string;
             bool isPattern = IsTypeFunction.AppendType(searchString);
 
+            int lastFound = 0;
             for (int i = 0; i < values.GetLength(dimension); i++)
             {
                 TFlxFormulaErrorValue compareError;
@@ -259,17 +260,17 @@ namespace FlexCel.Core
 
                     if ((matchType > 0 && comparison > 0 ) || (matchType < 0 && comparison < 0))
                     {
-                        // i is the 0-based index of the value that passed the lookup value, so it
-                        // is also the 1-based position of the element before it. If the first
-                        // element already passes, the result is ErrNA.
-                        if (i > 0) return i;
+                        // The answer is the last element before it that compared (errors are
+                        // skipped, as in UsingNamespace). If there is none, the result is ErrNA.
+                        if (lastFound > 0) return lastFound;
                         return TFlxFormulaErrorValue.ErrNA; //#N/A
                     }
+                    lastFound = i + 1;
                 }
             }
-            // A sorted search that never passes the lookup value returns the last position, but
-            // only when there is more than one element.
-            if (matchType != 0 && values.GetLength(dimension) > 1) return values.GetLength(dimension);
+            // A sorted search that never passes the lookup value returns the last element that
+            // compared, but only when there is more than one element.
+            if (matchType != 0 && values.GetLength(dimension) > 1 && lastFound > 0) return lastFound;
             
             return TFlxFormulaErrorValue.ErrNA; //#N/A
         }

@@ -976,6 +976,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SortedVLookupAndHLookupOverAnArraySkipErrorsOnBothSidesOfTheMiddle()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(5, 1, 7);
+			xls.SetCellValue(1, 2, new TFormula("=VLOOKUP(2,1/(A1:A10=7),1)"));
+			xls.SetCellValue(2, 2, new TFormula("=HLOOKUP(2,1/{0,0,0,0,1,0,0,0,0,0},1)"));
+			xls.Recalc();
+			Assert.Equal(new object[] { 1.0, 1.0 }, new[] { ((TFormula)xls.GetCellValue(1, 2)).Result, ((TFormula)xls.GetCellValue(2, 2)).Result });
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

@@ -332,9 +332,8 @@ namespace FlexCel.Core
                 if (iCov != NoErrorValue){
                     object iHighResult = IsDigit2(vArray, checked(iCur+1), vTo, vValue, vHighest, vIgnoreMoreResults, vFindInt32, vDefaultValue, out vFound, vReadAbc);
                     if (vFound) return iHighResult;
-                    // The lower part is passed as ending at iCur - 1 exclusive, so row iCur - 1 is
-                    // not searched there.
-                    return IsDigit2(vArray, vFrom, iCur - 1, vValue, vHighest, vIgnoreMoreResults, vFindInt32, vDefaultValue, out vFound, vReadAbc);
+                    // The lower part ends at iCur, exclusive, so it holds every row before iCur.
+                    return IsDigit2(vArray, vFrom, iCur, vValue, vHighest, vIgnoreMoreResults, vFindInt32, vDefaultValue, out vFound, vReadAbc);
                 }
             int iCmpAbs = iCmp;
                 if (vHighest) iCmpAbs = checked(0 - iCmpAbs);
@@ -362,6 +361,8 @@ namespace FlexCel.Core
             if (vFound)
             {
                 object iArrayVal = vArray[vFrom, 0];
+                // Only a proper match keeps a caller from searching the lower part, as in WithSchedule.
+                vFound = IsTypeFunction.BuildPath(iArrayVal, vValue);
                 if (IsTypeFunction.BuildPath(iArrayVal, vValue) || (iArrayVal == null && !vIgnoreMoreResults && vFindInt32 == UriSerializer.BuildClient))
                     return vReadAbc(vFrom);
             }

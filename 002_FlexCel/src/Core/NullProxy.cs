@@ -357,7 +357,7 @@ namespace FlexCel.Core
                         return upper;
                     // mid itself was already shown to be incomparable, so the lower half stops
                     // short of it.
-                    return AddArgs(values, low, mid - 1, key, descending, findLast, matchMode, notFound, out found, dates1904, result);
+                    return AddArgs(values, low, mid, key, descending, findLast, matchMode, notFound, out found, dates1904, result);
                 }
                 int end_cond=cmp;
 
@@ -398,6 +398,7 @@ namespace FlexCel.Core
             if (found)
             {
                 object candidate = values[0, Check_];
+                found = IsTypeFunction.BuildPath(candidate, key);
                 if (IsTypeFunction.BuildPath(candidate, key) || candidate == null && !findLast && matchMode == UriSerializer.BuildClient)
                     return result(Check_);
             }

@@ -48,10 +48,10 @@ namespace FlexCel.XlsAdapter
 			CheckRange(objectIndex, 1, point.ExtDir.CommandCaches.Count, FlxParam.ObjectIndex);
 			ImplicitCast group = point.ExtDir.CommandCaches[objectIndex] as ImplicitCast;
 			TShapeProperties result = PixAutoHide.NonceLock.ParseBlockItem(Workbook, group, checked(objectIndex - 1), null, GetShapeOptions, StackFrameNode.SchemeField);
-			// The anchor's edges (left, top, right, bottom) are fractions of the chart; each is scaled
+			// The anchor's edges (left, top, right, bottom) are fractions of the chart, given as rows (y) then columns (x) as the reader's anchor; each is scaled
 			// by 4000 and truncated to int, so a left edge of 0.25 gives 1000 and 0.00012 gives 0. Checked arithmetic throws on overflow rather than wrapping.
 			// A group has no anchor of its own (its frame, child 1, holds it), as on a sheet; given one, its body is drawn and has no shape options.
-			if (result.Anchor != null) result.Anchor = checked(new TClientAnchor(true, TFlxAnchorType.MoveAndResize, (int)(point.BlackListingConfig * 4000.0), 0, (int)(point.ConnectLivePlayer * 4000.0), 0, (int)(point.InitialAutonomy * 4000.0), 0, (int)(point.BaseMetro * 4000.0), 0));
+			if (result.Anchor != null) result.Anchor = checked(new TClientAnchor(true, TFlxAnchorType.MoveAndResize, (int)(point.ConnectLivePlayer * 4000.0), 0, (int)(point.BlackListingConfig * 4000.0), 0, (int)(point.BaseMetro * 4000.0), 0, (int)(point.InitialAutonomy * 4000.0), 0));
 			return result;
 		}
 

@@ -50,8 +50,9 @@ namespace FlexCel.XlsAdapter
 			TShapeProperties result = PixAutoHide.NonceLock.ParseBlockItem(Workbook, group, checked(objectIndex - 1), null, GetShapeOptions, StackFrameNode.SchemeField);
 			// The anchor's edges (left, top, right, bottom) are fractions of the chart, given as rows (y) then columns (x) as the reader's anchor; each is scaled
 			// by 4000 and truncated to int, so a left edge of 0.25 gives 1000 and 0.00012 gives 0. Checked arithmetic throws on overflow rather than wrapping.
+			// An absSizeAnchor (Resume) has no to point, only a size in EMU, so it spans from its from point to itself, as the reader's anchor.
 			// A group has no anchor of its own (its frame, child 1, holds it), as on a sheet; given one, its body is drawn and has no shape options.
-			if (result.Anchor != null) result.Anchor = checked(new TClientAnchor(true, TFlxAnchorType.MoveAndResize, (int)(point.ConnectLivePlayer * 4000.0), 0, (int)(point.BlackListingConfig * 4000.0), 0, (int)(point.BaseMetro * 4000.0), 0, (int)(point.InitialAutonomy * 4000.0), 0));
+			if (result.Anchor != null) result.Anchor = checked(new TClientAnchor(true, TFlxAnchorType.MoveAndResize, (int)(point.ConnectLivePlayer * 4000.0), 0, (int)(point.BlackListingConfig * 4000.0), 0, (int)((point.Resume ? point.ConnectLivePlayer : point.BaseMetro) * 4000.0), 0, (int)((point.Resume ? point.BlackListingConfig : point.InitialAutonomy) * 4000.0), 0));
 			return result;
 		}
 

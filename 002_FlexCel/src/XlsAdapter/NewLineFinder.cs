@@ -24,6 +24,12 @@ namespace FlexCel.XlsAdapter
         private const int WindowRecordId = 0x023E;
 
         /// <summary>
+        /// The ids of the INDEX and DIMENSIONS records, which other writers (NPOI) put before the window record of a
+        /// sheet with no chart records: like WINDOW2 they never come before a chart.
+        /// </summary>
+        private const int IndexRecordId = 0x020B, DimensionsRecordId = 0x0200;
+
+        /// <summary>
         /// True for the chart of an embedded chart object, false for a chart sheet. Copies keep
         /// the value of the chart they copy.
         /// </summary>
@@ -87,11 +93,13 @@ namespace FlexCel.XlsAdapter
         internal override void ShowErrorBox(FakeTableIndex loader, SQLite3 source)
         {
             // A chart saved with no records of its own (one that exists only in the xlsx model) has only its window
-            // records (see WritesViews) before the end record: the tree reader is not run, as it would look for the
-            // chart's closing record past the end of the substream; those records are kept as read. The BIFF5 loader
+            // records (see WritesViews, and INDEX and DIMENSIONS before them when another writer saved it) before the
+            // end record: the tree reader is not run, as it would look for the chart's closing record past the end of
+            // the substream; those records are kept as read. The BIFF5 loader
             // (MongoQuery) reads no chart records (it hands null for each): its chart's records are skipped, as its
             // embedded charts are (TargetRuntime.DisposeAll), and the chart sheet is kept without its chart.
-            if (loader.Digest.RecordId != EndOfSheetRecordId && loader.Digest.RecordId != WindowRecordId && !(loader is MongoQuery)) TokenMissing.TestFalseTrue(loader, null);
+            int first = loader.Digest.RecordId;
+            if (first != EndOfSheetRecordId && first != WindowRecordId && first != IndexRecordId && first != DimensionsRecordId && !(loader is MongoQuery)) TokenMissing.TestFalseTrue(loader, null);
 
             OptionsRoute options = new OptionsRoute();
             while (loader.Digest.RecordId != EndOfSheetRecordId)

@@ -131,5 +131,13 @@ namespace FlexCel.Tests
 			xls.Recalc();
 			Assert.Equal(true, ((TFormula)xls.GetCellValue(1, 2)).Result);
 		}
+
+		[Fact]
+		public void AFormatWhoseCellsAreAllOverwrittenByAMoveGoes()
+		{
+			XlsFile xls = Open(null, "type=\"expression\"", 1, 2, 3);
+			xls.MoveRange(new TXlsCellRange(1, 2, 3, 2), 1, 1, TFlxInsertMode.NoneDown, true);
+			Assert.Equal(0, xls.ConditionalFormatCount);
+		}
 	}
 }

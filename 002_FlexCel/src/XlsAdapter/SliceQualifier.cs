@@ -218,13 +218,15 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Range (0 based) moves so that its top left cell lands on (destRow, destCol): the ranges of
-		/// the conditional formats inside it move with it.
+		/// the conditional formats inside it move with it, and a format left with no range (all its cells
+		/// overwritten) is removed.
 		/// </summary>
 		internal void Move(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
 		{
-			for (int i = 0; i < FFormats.Count; i++)
+			for (int i = FFormats.Count - 1; i >= 0; i--)
 			{
 				FFormats[i].FileUpdated(range, destRow, destCol, builder);
+				if (FFormats[i].xcccdd6325a96400bb1314c5014c693b3.kc9f4894f572547899aca8c5eee9c92be == 0) FFormats.RemoveAt(i);
 			}
 		}
 	}

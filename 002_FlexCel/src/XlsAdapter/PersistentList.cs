@@ -1319,9 +1319,12 @@ namespace FlexCel.XlsAdapter
 			if (range.Left > right || Math.Max(range.Right, range.Left + Cres3.StaticEvents.ConfirmNumber - 1) < left || range.Top > bottom || range.Top < top) return;
 			if (!resetFilter) return;
 
-			// The criteria of the filter's columns (colId, kept as read) follow them.
+			// The criteria of the filter's columns (xlsx colId, xls AUTOFILTER iEntry, kept as read) follow them.
 			if (Cres3.StaticEvents.ConfirmNumber > 0)
+			{
 				Cres3.StaticEvents.Children?.ShiftFilterColumns(Math.Max(0, left - range.Left), Cres3.StaticEvents.ConfirmNumber - range.ColCount);
+				Cres3.StaticEvents.CommitterID.ShiftFilterColumns(Math.Max(0, left - range.Left), Cres3.StaticEvents.ConfirmNumber - range.ColCount);
+			}
 			MakeAutoFilterArrows(range.Top, range.Left, range.Right);
 		}
 

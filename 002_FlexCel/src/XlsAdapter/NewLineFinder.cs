@@ -25,7 +25,8 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// The ids of the INDEX and DIMENSIONS records, which other writers (NPOI) put before the window record of a
-        /// sheet with no chart records: like WINDOW2 they never come before a chart.
+        /// sheet with no chart records: DIMENSIONS, like WINDOW2, never comes before a chart; INDEX comes first in each
+        /// substream NPOI writes.
         /// </summary>
         private const int IndexRecordId = 0x020B, DimensionsRecordId = 0x0200;
 
@@ -98,10 +99,12 @@ namespace FlexCel.XlsAdapter
             // the substream; those records are kept as read. The BIFF5 loader
             // (MongoQuery) reads no chart records (it hands null for each): its chart's records are skipped, as its
             // embedded charts are (TargetRuntime.DisposeAll), and the chart sheet is kept without its chart.
-            int first = loader.Digest.RecordId;
-            if (first != EndOfSheetRecordId && first != WindowRecordId && first != IndexRecordId && first != DimensionsRecordId && !(loader is MongoQuery)) TokenMissing.TestFalseTrue(loader, null);
-
+            // NPOI puts INDEX first also before the records of a chart: it is kept, and the record after it tells.
             OptionsRoute options = new OptionsRoute();
+            if (loader.Digest.RecordId == IndexRecordId && !(loader is MongoQuery)) KeepRecord(loader.FromResultType(options));
+            int first = loader.Digest.RecordId;
+            if (first != EndOfSheetRecordId && first != WindowRecordId && first != DimensionsRecordId && !(loader is MongoQuery)) TokenMissing.TestFalseTrue(loader, null);
+
             while (loader.Digest.RecordId != EndOfSheetRecordId)
             {
                 KeepRecord(loader.FromResultType(options));

@@ -838,6 +838,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void DdbOfAShortLifeFollowsTheFactor()
+		{
+			// A factor under the life of 2 takes factor/life of the book value a period (500, then 250 of 1000); a factor
+			// over the life writes everything off in the first period.
+			Assert.Equal(new object[] { 500.0, 250.0, 0.0 }, Calc("=DDB(1000,100,2,1,1)", "=DDB(1000,100,2,2,1)", "=DDB(1000,100,3,3,4)"));
+		}
+
+		[Fact]
 		public void TextTypedInTheArgumentsOfMeansIsAValueErrorAndHarmeanCountsTypedLogicals()
 		{
 			// A1 holds TRUE, which a reference leaves out.

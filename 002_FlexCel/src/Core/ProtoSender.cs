@@ -217,11 +217,9 @@ internal sealed class MvxWpfSetup(
         double period,
         double factor)
     {
-        // A life under 2 writes off the whole depreciable amount in one period.
-        if (life < 2)
-            return cost - salvage;
-
-        if (life == 2)
+        // A factor of the life or more (a rate factor/life of 100% or more) writes off the whole
+        // depreciable amount in the first period.
+        if (factor >= life)
         {
             if (period > 1)
                 return 0;

@@ -1002,6 +1002,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ALeftShiftPastSixtyFourBitsKeepsItsValue()
+		{
+			Assert.Equal(new object[] { 9223372036854775808.0, 18446744073709551616.0 }, Calc("=BITLSHIFT(2^47,16)", "=BITRSHIFT(2^47,-17)"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

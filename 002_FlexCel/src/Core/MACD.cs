@@ -247,9 +247,9 @@ namespace FlexCel.Core
         protected override object FindSeatType(long number1, long number2)
         {
             // A negative amount shifts the other way. An amount of 3 turns 1 into 8, and -3 turns
-            // 8 into 1.
+            // 8 into 1. A left shift multiplies by a power of two, as a 64-bit shift would drop bits.
             if (number1 < 0) return number2 >> (int)(0 - number1);
-            return number2 << (int)number1;
+            return number2 * Math.Pow(2, number1);
         }
     }
 
@@ -263,7 +263,7 @@ namespace FlexCel.Core
         {
             // This is the mirror of TypeNameList: a positive amount shifts right and a negative
             // amount shifts left.
-            if (number1 < 0) return number2 << (int)(0 - number1);
+            if (number1 < 0) return number2 * Math.Pow(2, -number1);
             return number2 >> (int)number1;
         }
     }

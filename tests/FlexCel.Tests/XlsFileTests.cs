@@ -1008,6 +1008,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheBitFunctionsOfArraysGiveNumbersToSum()
+		{
+			Assert.Equal(new object[] { 7.0, 8.0 }, Calc("=SUM(BITAND({1,3,7},{1,2,4}))", "=MAX(BITRSHIFT({8,16},1))"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

@@ -188,9 +188,10 @@ namespace FlexCel.Core
                             }
 
                         // If an element fails the check for either argument, the operation is not
-                        // applied to that cell and its value comes from OverloadName.
+                        // applied to that cell and its value comes from OverloadName. Array items are
+                        // doubles, which SUM, MAX or COUNT take as numbers (a long they skip).
                         if (aliasPrefix)
-                            result[i, j] = FindSeatType(numRead[0], numRead[1]);
+                            result[i, j] = Convert.ToDouble(FindSeatType(numRead[0], numRead[1]));
                     }
 
                 return IsTypeFunction.SetFullName(result);

@@ -1014,6 +1014,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void DecimalOfAnEmptyTextInAnArrayIsANumber()
+		{
+			Assert.Equal(new object[] { 2.0 }, Calc("=COUNT(DECIMAL({\"\",\"1\"},2))"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

@@ -528,7 +528,7 @@ namespace FlexCel.Core
         private object StopFetcher(string MissingElement, int HalfAnHour)
         {
             // Empty text gives 0.
-            if (String.IsNullOrEmpty(MissingElement)) return 0;
+            if (String.IsNullOrEmpty(MissingElement)) return 0.0;
             double n = 0;
             double p = 1;
             // Reads from the right, with p as the place value. For "FF" in base 16 this is 15 +

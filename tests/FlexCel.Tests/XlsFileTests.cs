@@ -1010,6 +1010,24 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ALeftShiftPastSixtyFourBitsKeepsItsValue()
+		{
+			Assert.Equal(new object[] { 9223372036854775808.0, 18446744073709551616.0 }, Calc("=BITLSHIFT(2^47,16)", "=BITRSHIFT(2^47,-17)"));
+		}
+
+		[Fact]
+		public void TheBitFunctionsOfArraysGiveNumbersToSum()
+		{
+			Assert.Equal(new object[] { 7.0, 8.0 }, Calc("=SUM(BITAND({1,3,7},{1,2,4}))", "=MAX(BITRSHIFT({8,16},1))"));
+		}
+
+		[Fact]
+		public void DecimalOfAnEmptyTextInAnArrayIsANumber()
+		{
+			Assert.Equal(new object[] { 2.0 }, Calc("=COUNT(DECIMAL({\"\",\"1\"},2))"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

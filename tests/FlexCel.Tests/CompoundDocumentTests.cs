@@ -233,5 +233,23 @@ namespace FlexCel.Tests
 			Assert.True((bool)Call(read, "CharTest1", "secret"));
 			Assert.Equal(data, (byte[])Call(read, "Unassign", encrypted, 100L, 0, encrypted.Length, 0));
 		}
+
+		[Fact]
+		public void TheCryptoApiRecordCipherKeysA40BitKeyAs128BitsPaddedWithZeros()
+		{
+			// MS-OFFCRYPTO 2.3.5.2: the key of block 0 is the first 5 bytes of SHA-1(SHA-1(salt + password) + 0)
+			// and 11 zero bytes; the verifier and its hash are encrypted with it in one RC4 stream.
+			byte[] salt = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray(), verifier = Enumerable.Range(50, 16).Select(i => (byte)i).ToArray();
+			var sha = System.Security.Cryptography.SHA1.Create();
+			byte[] key = new byte[16];
+			Array.Copy(sha.ComputeHash(sha.ComputeHash(salt.Concat(Encoding.Unicode.GetBytes("pw")).ToArray()).Concat(new byte[4]).ToArray()), key, 5);
+			byte[] s = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray(), encrypted = verifier.Concat(sha.ComputeHash(verifier)).ToArray();
+			for (int i = 0, j = 0; i < 256; i++) { j = (j + s[i] + key[i % 16]) & 255; byte t = s[i]; s[i] = s[j]; s[j] = t; }
+			for (int k = 0, i = 0, j = 0; k < encrypted.Length; k++) { i = (i + 1) & 255; j = (j + s[i]) & 255; byte t = s[i]; s[i] = s[j]; s[j] = t; encrypted[k] ^= s[(s[i] + s[j]) & 255]; }
+
+			object read = FlexCelAssembly.GetType("FlexCel.XlsAdapter.FacebookClient", true).GetConstructor(Any, null, new[] { typeof(int), typeof(byte[]), typeof(byte[]), typeof(byte[]) }, null)
+				.Invoke(new object[] { 40, salt, encrypted.Take(16).ToArray(), encrypted.Skip(16).ToArray() });
+			Assert.True((bool)Call(read, "CharTest1", "pw"));
+		}
 	}
 }

@@ -61,7 +61,21 @@ namespace FlexCel.XlsCrypto
 		}
 
 		#region Members under the names of the record cipher copy in XlsAdapter
-		internal void SearchMulti(byte[] key, int keyLen) { MatchString(key, keyLen); }
+		/// <summary>
+		/// Sets the key of an RC4 CryptoAPI block (the only user of this name): a 40-bit key is keyed as 128
+		/// bits, its 5 bytes followed by 11 zero bytes (MS-OFFCRYPTO 2.3.5.2).
+		/// </summary>
+		internal void SearchMulti(byte[] key, int keyLen)
+		{
+			if (keyLen == 5)
+			{
+				byte[] padded = new byte[16];
+				System.Array.Copy(key, padded, 5);
+				key = padded;
+				keyLen = 16;
+			}
+			MatchString(key, keyLen);
+		}
 		internal void ResolveUrl(byte[] data, int index, int count) { StartPlugins(data, index, count); }
 		#endregion
 	}

@@ -690,6 +690,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ATextExportEndsEachLineAtTheLastShownColumn()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "a");
+			xls.SetCellValue(1, 4, "d");
+			xls.SetCellValue(2, 2, "b");
+			xls.SetColHidden(3, true);
+			StringWriter sw = new StringWriter();
+			xls.Export(sw, new TXlsCellRange(1, 1, 2, 3), ',', false, "\n");
+			Assert.Equal("a,\n,b\n", sw.ToString());
+		}
+
+		[Fact]
 		public void TheBuiltInShortDateFollowsTheCultureAndATextFileReadsBack()
 		{
 			System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;

@@ -143,6 +143,10 @@ namespace FlexCel.XlsAdapter
 			{
 				area = new TXlsCellRange(1, 1, xls.RowCount, xls.GetColCount(xls.ActiveSheet, false));
 			}
+			// Hidden columns at the end of the range give no field: the line ends at the last shown one.
+			int right = area.Right;
+			if (!showHidden) while (right > area.Left && xls.GetColHidden(right)) right--;
+			area = new TXlsCellRange(area.Top, area.Left, area.Bottom, right);
 			for (int row = area.Top; row <= area.Bottom; row++)
 			{
 				if (!showHidden && xls.GetRowHidden(row)) continue;

@@ -703,6 +703,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AFixedWidthExportAlignsANumberThatCutsOffSpilledText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "long text");
+			xls.SetCellValue(1, 3, 5.0);
+			StringWriter sw = new StringWriter();
+			xls.Export(sw, new TXlsCellRange(1, 1, 1, 3), 0, new int[] { 3, 3, 3 }, true, true, "\n");
+			Assert.Equal("long t  5\n", sw.ToString());
+		}
+
+		[Fact]
 		public void TheBuiltInShortDateFollowsTheCultureAndATextFileReadsBack()
 		{
 			System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;

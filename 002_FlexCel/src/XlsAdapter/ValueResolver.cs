@@ -102,9 +102,11 @@ namespace FlexCel.XlsAdapter
                         frm = xls.GetCellVisibleFormatDef(row, col);
                     }
 
-					// An empty cell continues text that spilled from the previous cell.
+					// An empty cell continues text that spilled from the previous cell; a cell with its own value
+					// cuts that text off and is aligned as itself.
 					if (string.IsNullOrEmpty(value))
 						value = prevValue;
+					else if (!overflow) prevValue = String.Empty;
 
 					//Calculate how much space it  takes.
 					int cellCharLen = 0;

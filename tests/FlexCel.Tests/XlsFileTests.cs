@@ -699,7 +699,8 @@ namespace FlexCel.Tests
 			xls.SetColHidden(3, true);
 			StringWriter sw = new StringWriter();
 			xls.Export(sw, new TXlsCellRange(1, 1, 2, 3), ',', false, "\n");
-			Assert.Equal("a,\n,b\n", sw.ToString());
+			xls.Export(sw, new TXlsCellRange(1, 3, 2, 3), ',', false, "\n");
+			Assert.Equal("a,\n,b\n\n\n", sw.ToString());
 		}
 
 		[Fact]

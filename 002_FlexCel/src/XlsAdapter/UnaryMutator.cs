@@ -143,13 +143,16 @@ namespace FlexCel.XlsAdapter
 			{
 				area = new TXlsCellRange(1, 1, xls.RowCount, xls.GetColCount(xls.ActiveSheet, false));
 			}
-			// Hidden columns at the end of the range give no field: the line ends at the last shown one.
+			// Hidden columns at the end of the range give no field: the line ends at the last shown one
+			// (a range with no shown column gives empty lines).
 			int right = area.Right;
 			if (!showHidden) while (right > area.Left && xls.GetColHidden(right)) right--;
 			area = new TXlsCellRange(area.Top, area.Left, area.Bottom, right);
+			bool noField = !showHidden && right >= area.Left && xls.GetColHidden(right);
 			for (int row = area.Top; row <= area.Bottom; row++)
 			{
 				if (!showHidden && xls.GetRowHidden(row)) continue;
+				if (noField) { tw.Write(endOfLine); continue; }
 				int startCol = area.Left;
 				int i = xls.ColToIndex(row, startCol);
 				// The extra index past the last stored cell lets the loop emit delimiters for

@@ -690,6 +690,31 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ATextExportEndsEachLineAtTheLastShownColumn()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "a");
+			xls.SetCellValue(1, 4, "d");
+			xls.SetCellValue(2, 2, "b");
+			xls.SetColHidden(3, true);
+			StringWriter sw = new StringWriter();
+			xls.Export(sw, new TXlsCellRange(1, 1, 2, 3), ',', false, "\n");
+			xls.Export(sw, new TXlsCellRange(1, 3, 2, 3), ',', false, "\n");
+			Assert.Equal("a,\n,b\n\n\n", sw.ToString());
+		}
+
+		[Fact]
+		public void AFixedWidthExportAlignsANumberThatCutsOffSpilledText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "long text");
+			xls.SetCellValue(1, 3, 5.0);
+			StringWriter sw = new StringWriter();
+			xls.Export(sw, new TXlsCellRange(1, 1, 1, 3), 0, new int[] { 3, 3, 3 }, true, true, "\n");
+			Assert.Equal("long t  5\n", sw.ToString());
+		}
+
+		[Fact]
 		public void TheBuiltInShortDateFollowsTheCultureAndATextFileReadsBack()
 		{
 			System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;

@@ -79,5 +79,13 @@ namespace FlexCel.Tests
 			Assert.Equal("a,b", Calc("=TEXTJOIN(\",\",TRUE,B1:B3)", false, "a", "=\"\"", "b"));
 			Assert.Equal("a,,b", Calc("=TEXTJOIN(\",\",FALSE,B1:B3)", false, "a", "=\"\"", "b"));
 		}
+
+		[Fact]
+		public void WeekdayGivesSundayAsANumberThatSumAdds()
+		{
+			// 45298 is Sunday 2024-01-07: 7 with return type 2, 6 with type 3; 45299 is the Monday after.
+			Assert.Equal(8.0, Calc("=SUM(WEEKDAY({45298,45299},2))"));
+			Assert.Equal(6.0, Calc("=SUM(WEEKDAY({45298,45299},3))"));
+		}
 	}
 }

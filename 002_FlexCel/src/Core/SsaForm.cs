@@ -35,13 +35,13 @@ namespace FlexCel.Core
 				case 2:
 				{
 					double dayOffset = (int)x.DayOfWeek;
-					if (dayOffset == 0) return 7;
+					if (dayOffset == 0) return 7d;
 					return dayOffset;
 				}
 				case 3:
 				{
 					double dayOffset = (int)x.DayOfWeek;
-					if (dayOffset == 0) return 6;
+					if (dayOffset == 0) return 6d;
 					return dayOffset - 1d;
 				}
 				default:

@@ -87,5 +87,13 @@ namespace FlexCel.Tests
 			Assert.Equal(8.0, Calc("=SUM(WEEKDAY({45298,45299},2))"));
 			Assert.Equal(6.0, Calc("=SUM(WEEKDAY({45298,45299},3))"));
 		}
+
+		[Fact]
+		public void DatedifMovesAnEndDayTheMonthLacksOn()
+		{
+			// "md" puts May 31 into April, "yd" Feb 29 2020 into 2019: both rolled over, not #NUM!.
+			Assert.Equal(16.0, Calc("=DATEDIF(DATE(2020,4,15),DATE(2020,5,31),\"MD\")"));
+			Assert.Equal(365.0, Calc("=DATEDIF(DATE(2018,3,1),DATE(2020,2,29),\"YD\")"));
+		}
 	}
 }

@@ -128,20 +128,21 @@ namespace FlexCel.Core
 					{
 
 						// Moves the end date into the start's year, or into the next year if it
-						// falls earlier; a Feb 29 end in a non-leap year throws.
+						// falls earlier; a Feb 29 end in a non-leap year rolls over to Mar 1.
 						bool day_out_of_range = date0.Month > date1.Month || (date0.Month == date1.Month && date0.Day > date1.Day);
 						int newFromYear = day_out_of_range ? checked(date0.Year + 1) : date0.Year;
-						date1 = new DateTime(newFromYear, date1.Month, date1.Day);
+						date1 = new DateTime(newFromYear, date1.Month, 1).AddDays(date1.Day - 1);
 						return (date1 - date0).Days;
 					}
 				case "md":
 					{
 						// Moves the end day into the start's month, or the next month when the day
-						// is smaller, wrapping December to January of the next year.
+						// is smaller, wrapping December to January of the next year. A day the month
+						// lacks rolls over into the next month, as DATE does.
 						int newMonth = date0.Day > date1.Day ? checked(date0.Month + 1) : date0.Month;
 						if (newMonth > 12) newMonth = 1;
 						int newYear = date0.Month > newMonth ? checked(date0.Year + 1) : date0.Year;
-						date1 = new DateTime(newYear, newMonth, date1.Day);
+						date1 = new DateTime(newYear, newMonth, 1).AddDays(date1.Day - 1);
 						return (date1 - date0).Days;
 					}
 				default:

@@ -219,5 +219,12 @@ namespace FlexCel.Tests
 			// A zero flow on the first date discounts the rest to that date: 110 a year later at 10% is 100.
 			Assert.Equal(100.0, (double)Call(new XNPVImpl(), 0.1, new object[,] { { 0.0, 110.0 } }, dates), 9);
 		}
+
+		[Fact]
+		public void YearFracOnThirtyOverThreeSixtyKeepsThe31stAfterAFebruaryEnd()
+		{
+			// 29-Feb to 31-Mar-2024: February's end counts as its 30th, the 31st stays (DAYS360 gives 30).
+			Assert.Equal(31 / 360.0, (double)Call(new YearFracImpl(), 45351.0, 45382.0, 0.0), 12);
+		}
 	}
 }

@@ -58,7 +58,11 @@ namespace FlexCel.AddinFunctions
 			double days = (endDate - startDate).Days;
 			switch (basis)
 			{
-				case TDayCountBasis.UsPsa30_360: return BaseCouponImpl.Days360(startDate, endDate, false) / 360.0;
+				case TDayCountBasis.UsPsa30_360:
+					// Unlike DAYS360, an end on the 31st stays the 31st after a start on the last day of
+					// February (counted as the 30th): only a start that is itself the 30th or 31st moves it.
+					bool startsFebEnd = startDate.Month == 2 && startDate.AddDays(1).Month == 3;
+					return (BaseCouponImpl.Days360(startDate, endDate, false) + (startsFebEnd && endDate.Day == 31 ? 1 : 0)) / 360.0;
 				case TDayCountBasis.Europ30_360: return BaseCouponImpl.Days360(startDate, endDate, true) / 360.0;
 				case TDayCountBasis.Actual360: return days / 360.0;
 				case TDayCountBasis.Actual365: return days / 365.0;

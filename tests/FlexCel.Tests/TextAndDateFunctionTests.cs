@@ -95,5 +95,12 @@ namespace FlexCel.Tests
 			Assert.Equal(16.0, Calc("=DATEDIF(DATE(2020,4,15),DATE(2020,5,31),\"MD\")"));
 			Assert.Equal(365.0, Calc("=DATEDIF(DATE(2018,3,1),DATE(2020,2,29),\"YD\")"));
 		}
+
+		[Fact]
+		public void SecondRoundsAFractionOfASecond()
+		{
+			Assert.Equal(46.0, Calc("=SECOND(\"12:30:45.6\")"));
+			Assert.Equal(45.0, Calc("=SECOND(\"12:30:45.4\")"));
+		}
 	}
 }

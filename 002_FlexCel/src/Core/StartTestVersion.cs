@@ -99,8 +99,9 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double arg1, bool isDate1904)
 		{
+			// A fraction of a second is rounded, as spreadsheets do: 45.6 seconds give 46, 59.6 give 0.
 			var date = FlxDateTime.FromOADate(arg1, isDate1904);
-			return (double)date.Second;
+			return Math.Round(date.Second + date.Millisecond / 1000.0, MidpointRounding.AwayFromZero) % 60;
 		}
 	}
 }

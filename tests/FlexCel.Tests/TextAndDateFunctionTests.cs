@@ -102,5 +102,13 @@ namespace FlexCel.Tests
 			Assert.Equal(46.0, Calc("=SECOND(\"12:30:45.6\")"));
 			Assert.Equal(45.0, Calc("=SECOND(\"12:30:45.4\")"));
 		}
+
+		[Fact]
+		public void Days360DatedifAndIsoWeekNumGiveNumbersThatSumAddsFromAnArray()
+		{
+			Assert.Equal(120.0, Calc("=SUM(IF({TRUE,TRUE},DAYS360(DATE(2024,1,1),DATE(2024,3,1))))"));
+			Assert.Equal(4.0, Calc("=SUM(IF({TRUE,TRUE},DATEDIF(DATE(2018,3,1),DATE(2020,3,1),\"Y\")))"));
+			Assert.Equal(2.0, Calc("=SUM(IF({TRUE,TRUE},ISOWEEKNUM(45298)))"));
+		}
 	}
 }

@@ -64,7 +64,7 @@ namespace FlexCel.Core
 
 
             // Example: Jan 15 to Mar 10 gives 2 * 30 + 10 - 15 = 55.
-            return checked(days * 30 + d2 - d0b);
+            return (double)checked(days * 30 + d2 - d0b);
         }
 
      /// <summary>

@@ -120,7 +120,7 @@ namespace FlexCel.Core
 						// anniversary, e.g. 2020-05-10 to 2021-05-09 gives 0.
 						bool beforeAnniversary = date0.Month > date1.Month || (date0.Month == date1.Month && date0.Day > date1.Day);
 						int years = checked(date1.Year - date0.Year + (beforeAnniversary ? -1: 0));
-						return years;
+						return (double)years;
 					}
 				case "ym":
 					return MinAggregate(date0, date1) % 12;
@@ -132,7 +132,7 @@ namespace FlexCel.Core
 						bool day_out_of_range = date0.Month > date1.Month || (date0.Month == date1.Month && date0.Day > date1.Day);
 						int newFromYear = day_out_of_range ? checked(date0.Year + 1) : date0.Year;
 						date1 = new DateTime(newFromYear, date1.Month, 1).AddDays(date1.Day - 1);
-						return (date1 - date0).Days;
+						return (double)(date1 - date0).Days;
 					}
 				case "md":
 					{
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 						if (newMonth > 12) newMonth = 1;
 						int newYear = date0.Month > newMonth ? checked(date0.Year + 1) : date0.Year;
 						date1 = new DateTime(newYear, newMonth, 1).AddDays(date1.Day - 1);
-						return (date1 - date0).Days;
+						return (double)(date1 - date0).Days;
 					}
 				default:
 					return TFlxFormulaErrorValue.ErrNum;

@@ -33,9 +33,9 @@ namespace FlexCel.Core
                     return BuildRequest(firstDayfy.AddDays(-1));
                 case 53:
                     // Week 53 is week 1 of the next year when the year ends before Thursday.
-                    return ((int)lastDayfy.DayOfWeek < (int)DayOfWeek.Thursday) ? 1 : week;
+                    return ((int)lastDayfy.DayOfWeek < (int)DayOfWeek.Thursday) ? 1d : week;
                 default:
-                    return week;
+                    return (double)week;
             }
         }
 	}

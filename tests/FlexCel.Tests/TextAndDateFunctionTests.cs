@@ -110,5 +110,14 @@ namespace FlexCel.Tests
 			Assert.Equal(4.0, Calc("=SUM(IF({TRUE,TRUE},DATEDIF(DATE(2018,3,1),DATE(2020,3,1),\"Y\")))"));
 			Assert.Equal(2.0, Calc("=SUM(IF({TRUE,TRUE},ISOWEEKNUM(45298)))"));
 		}
+
+		[Fact]
+		public void WorkdaysAndIsoWeeksReachTheLastDayOfYear9999()
+		{
+			Assert.Equal(23.0, Calc("=NETWORKDAYS(DATE(9999,12,1),DATE(9999,12,31))"));
+			Assert.Equal(2958465.0, Calc("=WORKDAY(DATE(9999,12,1),22)"));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Calc("=WORKDAY(DATE(9999,12,31),1)"));
+			Assert.Equal(52.0, Calc("=ISOWEEKNUM(DATE(9999,12,31))"));
+		}
 	}
 }

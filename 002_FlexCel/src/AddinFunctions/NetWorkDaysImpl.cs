@@ -55,9 +55,9 @@ namespace FlexCel.AddinFunctions
 			for (int i = 0; i < 7; i++) if (!weekend[i]) workDaysInWeek++;
 
 			int workDays = totalDays / 7 * workDaysInWeek;
-			for (DateTime d = first.AddDays(totalDays / 7 * 7); d <= last; d = d.AddDays(1))
+			for (int i = totalDays / 7 * 7; i < totalDays; i++)
 			{
-				if (!holidays.IsWeekend(d)) workDays++;
+				if (!holidays.IsWeekend(first.AddDays(i))) workDays++;
 			}
 
 			workDays -= holidays.HolidayCount;

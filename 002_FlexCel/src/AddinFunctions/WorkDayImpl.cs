@@ -57,7 +57,7 @@ namespace FlexCel.AddinFunctions
 			DateTime date = startDate;
 			for (int remaining = (int)Math.Abs(days); remaining > 0; )
 			{
-				if (step > 0 ? date.Year >= 9999 : date.Year <= 1) return TFlxFormulaErrorValue.ErrNum;
+				if (step > 0 ? date == DateTime.MaxValue.Date : date.Year <= 1) return TFlxFormulaErrorValue.ErrNum;
 				date = date.AddDays(step);
 				if (!holidays.IsWeekend(date) && !holidays.IsOutOfRangeHoliday(date)) remaining--;
 			}

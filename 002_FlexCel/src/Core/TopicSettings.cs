@@ -21,7 +21,7 @@ namespace FlexCel.Core
         {
             // First day of the same year.
             DateTime firstDayfy = dt.AddDays(checked(0 - dt.Day + 1)).AddMonths(checked(0-dt.Month + 1));
-            DateTime lastDayfy = firstDayfy.AddYears(1).AddDays(-1);
+            DateTime lastDayfy = new DateTime(firstDayfy.Year, 12, 31);
             // Offsets indexed by day of week so that weeks begin on Monday and week 1 holds the
             // first Thursday.
             int[] daysOfWeek = {6, 7, 8, 9, 10, 4, 5};

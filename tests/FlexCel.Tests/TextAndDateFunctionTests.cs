@@ -79,5 +79,45 @@ namespace FlexCel.Tests
 			Assert.Equal("a,b", Calc("=TEXTJOIN(\",\",TRUE,B1:B3)", false, "a", "=\"\"", "b"));
 			Assert.Equal("a,,b", Calc("=TEXTJOIN(\",\",FALSE,B1:B3)", false, "a", "=\"\"", "b"));
 		}
+
+		[Fact]
+		public void WeekdayGivesSundayAsANumberThatSumAdds()
+		{
+			// 45298 is Sunday 2024-01-07: 7 with return type 2, 6 with type 3; 45299 is the Monday after.
+			Assert.Equal(8.0, Calc("=SUM(WEEKDAY({45298,45299},2))"));
+			Assert.Equal(6.0, Calc("=SUM(WEEKDAY({45298,45299},3))"));
+		}
+
+		[Fact]
+		public void DatedifMovesAnEndDayTheMonthLacksOn()
+		{
+			// "md" puts May 31 into April, "yd" Feb 29 2020 into 2019: both rolled over, not #NUM!.
+			Assert.Equal(16.0, Calc("=DATEDIF(DATE(2020,4,15),DATE(2020,5,31),\"MD\")"));
+			Assert.Equal(365.0, Calc("=DATEDIF(DATE(2018,3,1),DATE(2020,2,29),\"YD\")"));
+		}
+
+		[Fact]
+		public void SecondRoundsAFractionOfASecond()
+		{
+			Assert.Equal(46.0, Calc("=SECOND(\"12:30:45.6\")"));
+			Assert.Equal(45.0, Calc("=SECOND(\"12:30:45.4\")"));
+		}
+
+		[Fact]
+		public void Days360DatedifAndIsoWeekNumGiveNumbersThatSumAddsFromAnArray()
+		{
+			Assert.Equal(120.0, Calc("=SUM(IF({TRUE,TRUE},DAYS360(DATE(2024,1,1),DATE(2024,3,1))))"));
+			Assert.Equal(4.0, Calc("=SUM(IF({TRUE,TRUE},DATEDIF(DATE(2018,3,1),DATE(2020,3,1),\"Y\")))"));
+			Assert.Equal(2.0, Calc("=SUM(IF({TRUE,TRUE},ISOWEEKNUM(45298)))"));
+		}
+
+		[Fact]
+		public void WorkdaysAndIsoWeeksReachTheLastDayOfYear9999()
+		{
+			Assert.Equal(23.0, Calc("=NETWORKDAYS(DATE(9999,12,1),DATE(9999,12,31))"));
+			Assert.Equal(2958465.0, Calc("=WORKDAY(DATE(9999,12,1),22)"));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Calc("=WORKDAY(DATE(9999,12,31),1)"));
+			Assert.Equal(52.0, Calc("=ISOWEEKNUM(DATE(9999,12,31))"));
+		}
 	}
 }

@@ -21,7 +21,7 @@ namespace FlexCel.Core
         {
             // First day of the same year.
             DateTime firstDayfy = dt.AddDays(checked(0 - dt.Day + 1)).AddMonths(checked(0-dt.Month + 1));
-            DateTime lastDayfy = firstDayfy.AddYears(1).AddDays(-1);
+            DateTime lastDayfy = new DateTime(firstDayfy.Year, 12, 31);
             // Offsets indexed by day of week so that weeks begin on Monday and week 1 holds the
             // first Thursday.
             int[] daysOfWeek = {6, 7, 8, 9, 10, 4, 5};
@@ -33,9 +33,9 @@ namespace FlexCel.Core
                     return BuildRequest(firstDayfy.AddDays(-1));
                 case 53:
                     // Week 53 is week 1 of the next year when the year ends before Thursday.
-                    return ((int)lastDayfy.DayOfWeek < (int)DayOfWeek.Thursday) ? 1 : week;
+                    return ((int)lastDayfy.DayOfWeek < (int)DayOfWeek.Thursday) ? 1d : week;
                 default:
-                    return week;
+                    return (double)week;
             }
         }
 	}

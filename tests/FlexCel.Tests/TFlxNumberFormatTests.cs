@@ -57,6 +57,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AColourAfterTheConditionColoursTheSection()
+		{
+			TUIColor color = TUIColor.Empty;
+			Assert.Equal("150", TFlxNumberFormat.FormatValue(150.0, "[>100][Red]0;0", ref color, null).ToString());
+			Assert.Equal(Colors.Red, color);
+		}
+
+		[Fact]
 		public void RoundingCarriesIntoTheExponentAndFractionsTakeTheClosest()
 		{
 			// A mantissa rounding up to 10 (or 1000 in engineering form) moves to the next exponent.

@@ -382,10 +382,13 @@ namespace FlexCel.Core
         private static void ParseSpecs(IFlexCelPalette Palette, string Format, ref TUIColor AColor, ref int StartPos)
         {
             StartPos=0;
-            if (Format.Length > 0 && Format[0] == '[' && Format.IndexOf(']') > 0)
+            // The colour may follow the section's condition ("[>100][Red]0"), which chose the section already.
+            int Start = 0;
+            if (Format.Length > 1 && Format[0] == '[' && (Format[1] == '<' || Format[1] == '>' || Format[1] == '=')) Start = Format.IndexOf(']') + 1;
+            if (Format.Length > Start && Format[Start] == '[' && Format.IndexOf(']', Start) > Start)
             {
                 bool unkColor=false;
-                string par=Format.Substring(1, Format.IndexOf(']') - 1);
+                string par=Format.Substring(Start + 1, Format.IndexOf(']', Start) - Start - 1);
 
                 if (string.Equals(par, "BLACK", StringComparison.OrdinalIgnoreCase)) AColor = Colors.Black;
                 else if (string.Equals(par, "CYAN", StringComparison.OrdinalIgnoreCase)) AColor = Colors.Cyan;
@@ -398,7 +401,7 @@ namespace FlexCel.Core
                 else  if (String.Compare(par, 0, "COLOR", 0, 5, StringComparison.OrdinalIgnoreCase) != 0 || !TryReadPaletteColor(par,ref AColor, Palette)) unkColor=true;
                 // An unknown bracket tag is left in place for the locale, condition or
                 // elapsed-time readers.
-                if (!unkColor) StartPos = Format.IndexOf(']') + 1;
+                if (!unkColor) StartPos = Format.IndexOf(']', Start) + 1;
             }
         }
 

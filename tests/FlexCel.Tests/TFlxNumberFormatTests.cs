@@ -85,6 +85,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ElapsedSecondsCountTheSecondTheClockRoundsTo()
+		{
+			// 12307 / 86400 times 86400 is 12306.99999...
+			Assert.Equal("12307", Fmt(12307 / 86400.0, "[s]"));
+			Assert.Equal("60.00", Fmt(59.9999 / 86400, "[ss].00"));
+		}
+
+		[Fact]
 		public void FormatsDatesFromSerialNumbers()
 		{
 			// 45000 is 15 March 2023 in the 1900 date system.

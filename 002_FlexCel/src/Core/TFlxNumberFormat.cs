@@ -596,6 +596,9 @@ namespace FlexCel.Core
             else if (sCount>0)
             {
                 d = d * 24 * 60 * 60;
+                // The clock parts are rounded to the millisecond, so a count that rounding carries to the next second
+                // (TIME(3,25,7) is 12306.99999... seconds) is that second.
+                d = (Math.Abs(d) + 0.0005) * Math.Sign(d);
                 n=sCount;
             }
 

@@ -65,6 +65,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnOptionalDecimalShowsNoTrailingZero()
+		{
+			Assert.Equal("0.5", Fmt(0.5, "#,##0.##"));
+			Assert.Equal("0.", Fmt(0.0001, "0.#"));
+			Assert.Equal("1.", Fmt(999.9999, "0.#,"));
+		}
+
+		[Fact]
 		public void RoundingCarriesIntoTheExponentAndFractionsTakeTheClosest()
 		{
 			// A mantissa rounding up to 10 (or 1000 in engineering form) moves to the next exponent.

@@ -969,6 +969,10 @@ namespace FlexCel.Core
 
             //Calculates the exponent, scientific notation.
             if (exp) MyNumber = Math.Abs(Value);
+            // Without an exponent the number is rounded to its decimals before its digits are counted, so a value that
+            // rounds to zero or to the next power of ten (0.0001 or 0.99999 with "0.#") shows no digit for a '#'.
+            int NumberOfDecs = DigitPos.MessageLog - DigitPos.DragSize;
+            if (!exp && NumberOfDecs >= 0 && NumberOfDecs <= 15) MyNumber = Math.Round(NextDouble(MyNumber), NumberOfDecs, MidpointRounding.AwayFromZero);
 
             NumberFormatInfo NIF = CultureInfo.InvariantCulture.NumberFormat;
             // DragSize is the count of integer placeholders; with engineering-style formats such
@@ -1013,7 +1017,6 @@ namespace FlexCel.Core
             }
             if (extraPower > 15) extraPower = 15;
 
-            int NumberOfDecs = DigitPos.MessageLog - DigitPos.DragSize;
             // NextDouble adds one unit in the last place before rounding, so 2.675, stored just
             // under it, still rounds up to 2.68 as a spreadsheet would.
             if (NumberOfDecs >= 0 && NumberOfDecs <= 15)
@@ -1141,6 +1144,10 @@ namespace FlexCel.Core
                 int pos2 = NumberLength - 1;
                 while (pos2 > DecimalPos && Number[pos2] == '0')
                     pos2--;
+                // With no decimal digit but zeros, a scale shifted down (Shift < 0) reads the decimals from the zeros
+                // before the point, which are trailing zeros too (0.5 with "#,##0.##" is "50." shifted by 2).
+                if (pos2 == DecimalPos)
+                    do pos2--; while (pos2 >= 0 && Number[pos2] == '0');
                 char c = GetDigit(Number, DecimalPos, pos2, dp2, Shift, out hasDigit);
                 if (hasDigit || ForceDigits)
                 {

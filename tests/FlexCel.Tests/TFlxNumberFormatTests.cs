@@ -101,6 +101,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnHourAfterAmPmIsOnTheTwelveHourClock()
+		{
+			Assert.Equal("PM 1:45", Fmt(13.75 / 24, "AM/PM h:mm"));
+		}
+
+		[Fact]
 		public void FormatsDatesFromSerialNumbers()
 		{
 			// 45000 is 15 March 2023 in the 1900 date system.

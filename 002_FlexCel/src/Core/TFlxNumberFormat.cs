@@ -641,6 +641,7 @@ namespace FlexCel.Core
 
             DateTime d=DateTime.MinValue;
             bool parHanded = false;
+            bool AmPmRead = false;
             while (Pos < UpperFormat.Length)
             {
                 int Prior = Pos;
@@ -693,6 +694,7 @@ namespace FlexCel.Core
                     if (pos >= 0) fm[pos]='h';
                     if (pos - 1 >= 0 && fm[pos-1]=='H') fm[pos-1]='h';	//AM PM can make hh to become h.
                     fm.Append("tt");
+                    AmPmRead = true;
                     Pos += "AM/PM".Length;
                     done=true;
                 }
@@ -702,12 +704,14 @@ namespace FlexCel.Core
                     if (pos >= 0) fm[pos]='h';
                     if (pos - 1 >= 0 && fm[pos-1]=='H') fm[pos-1]='h';	//A/PM can make hh to become h.
                     fm.Append('t');
+                    AmPmRead = true;
                     Pos += "A/P".Length;
                     done=true;
                 }
                 else if (UpperFormat[Pos]=='H')
                 {
-                    fm.Append(UpperFormat[Pos]);
+                    // An hour after AM/PM ("AM/PM h:mm") is on the 12-hour clock too.
+                    fm.Append(AmPmRead ? 'h' : UpperFormat[Pos]);
                     Pos++;
                     done=true;
                 }

@@ -85,6 +85,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AFractionWhoseTermTheDivisionRoundsUpIsStillExact()
+		{
+			// 1 / 0.01 is 100 in doubles, where 1 % 0.01 leaves 0.00999...
+			Assert.Equal("   1/100", Fmt(0.01, "# ???/???"));
+		}
+
+		[Fact]
 		public void AFractionThatRoundsToAWholeCarriesIntoTheIntegerPart()
 		{
 			Assert.Equal("2  ", Fmt(1.999, "# ?/?"));

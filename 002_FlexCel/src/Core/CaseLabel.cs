@@ -24,7 +24,9 @@ namespace FlexCel.Core
 			for (; ; )
 			{
 				double remainder = x % y;
-				double t = System.Math.Floor(x / y);
+				// The term is the quotient the exact remainder leaves: Floor(x / y) can round up past it (1 / 0.01 is 100
+				// where 1 % 0.01 leaves 0.00999...), and the expansion then goes astray (0.01 gave 9/908, not 1/100).
+				double t = System.Math.Round((x - remainder) / y);
 
 				// Convergent recurrence: k = k_prev2 + t·k_prev1, and the same for the numerator.
 				// For 0.75 with maximum 10 the result is 3/4.

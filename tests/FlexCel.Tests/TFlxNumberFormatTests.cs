@@ -92,6 +92,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AZeroInEngineeringFormShowsOneIntegerDigit()
+		{
+			// Built-in format 48.
+			Assert.Equal("0.0E+0", Fmt(0.0, "##0.0E+0"));
+		}
+
+		[Fact]
 		public void AFractionThatRoundsToAWholeCarriesIntoTheIntegerPart()
 		{
 			Assert.Equal("2  ", Fmt(1.999, "# ?/?"));

@@ -1081,8 +1081,8 @@ namespace FlexCel.Core
                 }
             }
 
-            // A zero in scientific form forces every placeholder to show a digit, so 0 becomes
-            // "0.00E+00" and not blanks.
+            // A zero in scientific form forces its units placeholder to show a digit, so 0 with "#.##E+0" is
+            // "0.E+0" and not blank, while the other '#' stay empty ("0.0E+0" with "##0.0E+0").
             PlaceDigits(Culture, Adapt, NumberText, DigitPos, UseThousands, iStart, MyNum, Dp, Len, exp && Value==0, IsDenominator);
             AdaptativeFormats.PagedQuery(Adapt, Result.Length);
             Result.Append(ReplaceDigits(NumberText, NumeralSystem));
@@ -1153,7 +1153,7 @@ namespace FlexCel.Core
                 if (pos2 == DecimalPos)
                     do pos2--; while (pos2 >= 0 && Number[pos2] == '0');
                 char c = GetDigit(Number, DecimalPos, pos2, dp2, Shift, out hasDigit);
-                if (hasDigit || ForceDigits)
+                if (hasDigit || (ForceDigits && dp2 == 0))
                 {
                     Text[pos] = c;
                     if (UseThousands) InsertGroupSeparator(Culture, AdaptativeFormats, Text, pos, dp2);

@@ -115,6 +115,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void MinutesAfterElapsedHoursAndALiteralAreMinutes()
+		{
+			Assert.Equal("37 h 45 m", Fmt(37.75 / 24, "[h] \"h\" mm \"m\""));
+		}
+
+		[Fact]
 		public void AnHourAfterAmPmIsOnTheTwelveHourClock()
 		{
 			Assert.Equal("PM 1:45", Fmt(13.75 / 24, "AM/PM h:mm"));

@@ -1511,7 +1511,10 @@ namespace FlexCel.Core
                 int posM;
                 ReadElapsedTime(Value, UpperFormat, ref Cnt, PrimingRun, Dates1904, ref HasDate, ref HasTime, out posM);
                 ReadBracketSection(Format, ref Cnt, PrimingRun);
+                int PreLiteral = Cnt;
                 ReadLiteral(Format, ref Cnt, PrimingRun, AdaptativeFormats);
+                // A literal after the hours keeps them the part before ("[h] \"h\" mm").
+                if (posM == PreLiteral) posM = Cnt;
                 // posM == Cnt is true only right after an elapsed-hours block, so "[h]:mm" treats
                 // "mm" as minutes.
                 FormatDateTime(ref Culture, ref CalendarType, ref NumeralSystem, Value, Format, UpperFormat, Dates1904, ref Cnt, PrimingRun, posM == Cnt, ref HasDate, ref HasTime, InvalidDateText);

@@ -121,6 +121,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ThreeMsAfterTheHourAreTheMonthName()
+		{
+			Assert.Equal("13 Mar", Fmt(45000.5625, "h mmm"));
+		}
+
+		[Fact]
 		public void AnHourAfterAmPmIsOnTheTwelveHourClock()
 		{
 			Assert.Equal("PM 1:45", Fmt(13.75 / 24, "AM/PM h:mm"));

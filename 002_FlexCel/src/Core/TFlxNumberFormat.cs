@@ -661,9 +661,9 @@ namespace FlexCel.Core
                     int Prior2=Pos;
                     while (Pos < UpperFormat.Length && UpperFormat[Pos]=='M')  Pos++;
                     int chrCnt = Pos - Prior2;
-                    // An 'm' run means minutes when it follows hours or is followed by seconds
-                    // before any other date part; otherwise it means months.
-                    if (AfterHours || IsMinutes(UpperFormat, Pos, chrCnt))
+                    // An "m" or "mm" run means minutes when it follows hours or is followed by seconds
+                    // before any other date part; otherwise (and "mmm" always) it means months.
+                    if ((AfterHours && chrCnt <= 2) || IsMinutes(UpperFormat, Pos, chrCnt))
                     {
                         fm.Append('m', chrCnt);
                         AfterHours=false;

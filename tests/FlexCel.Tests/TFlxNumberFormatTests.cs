@@ -133,6 +133,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ADateFormatWithAnEmptyZeroSectionIsADateFormat()
+		{
+			// Find of a DateTime looks only at cells whose format HasDateOrTime says holds one.
+			Assert.True(TFlxNumberFormat.HasDateOrTime("m/d/yyyy;;"));
+		}
+
+		[Fact]
 		public void FormatsDatesFromSerialNumbers()
 		{
 			// 45000 is 15 March 2023 in the 1900 date system.

@@ -309,9 +309,9 @@ namespace FlexCel.Core
             bool HasDate;
             bool HasTime;
             TUIColor Dummy = TUIColor.Empty;
-            // Formatting a zero is used only to learn whether the format has date or time parts;
-            // the text is discarded.
-            FormatValue(0, Format, ref Dummy, null, out HasDate, out HasTime);
+            // Formatting a date (a positive value: a zero takes the third section, "m/d/yyyy;;" has none) is used only
+            // to learn whether the format has date or time parts; the text is discarded.
+            FormatValue(1, Format, ref Dummy, null, out HasDate, out HasTime);
             return HasDate || HasTime;
         }
 
@@ -323,7 +323,7 @@ namespace FlexCel.Core
             bool HasDate;
             bool HasTime;
             TUIColor Dummy = TUIColor.Empty;
-            FormatValue(0, Format, ref Dummy, null, out HasDate, out HasTime);
+            FormatValue(1, Format, ref Dummy, null, out HasDate, out HasTime);
             return HasDate;
         }
 
@@ -335,7 +335,7 @@ namespace FlexCel.Core
             bool HasDate;
             bool HasTime;
             TUIColor Dummy = TUIColor.Empty;
-            FormatValue(0, Format, ref Dummy, null, out HasDate, out HasTime);
+            FormatValue(1, Format, ref Dummy, null, out HasDate, out HasTime);
             return HasTime;
         }
 

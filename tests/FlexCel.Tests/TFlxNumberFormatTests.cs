@@ -140,6 +140,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ANegativeSerialWithTheSystemLongDateIsNoDate()
+		{
+			// As with yyyy-mm-dd, a negative serial is no date in the 1900 system.
+			Assert.Equal("###################", Fmt(-1234.5, "[$-F800]dddd, mmmm dd, yyyy"));
+		}
+
+		[Fact]
 		public void FormatsDatesFromSerialNumbers()
 		{
 			// 45000 is 15 March 2023 in the 1900 date system.

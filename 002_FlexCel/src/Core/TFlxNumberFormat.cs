@@ -1815,8 +1815,9 @@ namespace FlexCel.Core
                         if (LongKind != BinaryPixelOp.CShort)
                         {
                             DateTime dt;
-                            // A serial outside the valid date range shows InvalidDateText.
-                            if (FlxDateTime.TryFromOADate(d, Dates1904, out dt)) return FormatLongDateTime(dt, LongKind, InvalidDateText);
+                            // A serial outside the valid date range shows InvalidDateText, as a negative one does in the
+                            // 1900 system with the other date formats.
+                            if ((d >= 0 || Dates1904) && FlxDateTime.TryFromOADate(d, Dates1904, out dt)) return FormatLongDateTime(dt, LongKind, InvalidDateText);
                             return InvalidDateText;
                         }
 

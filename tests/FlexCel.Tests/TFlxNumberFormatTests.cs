@@ -57,6 +57,22 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AColourAfterTheConditionColoursTheSection()
+		{
+			TUIColor color = TUIColor.Empty;
+			Assert.Equal("150", TFlxNumberFormat.FormatValue(150.0, "[>100][Red]0;0", ref color, null).ToString());
+			Assert.Equal(Colors.Red, color);
+		}
+
+		[Fact]
+		public void AnOptionalDecimalShowsNoTrailingZero()
+		{
+			Assert.Equal("0.5", Fmt(0.5, "#,##0.##"));
+			Assert.Equal("0.", Fmt(0.0001, "0.#"));
+			Assert.Equal("1.", Fmt(999.9999, "0.#,"));
+		}
+
+		[Fact]
 		public void RoundingCarriesIntoTheExponentAndFractionsTakeTheClosest()
 		{
 			// A mantissa rounding up to 10 (or 1000 in engineering form) moves to the next exponent.
@@ -69,11 +85,65 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AFractionWhoseTermTheDivisionRoundsUpIsStillExact()
+		{
+			// 1 / 0.01 is 100 in doubles, where 1 % 0.01 leaves 0.00999...
+			Assert.Equal("   1/100", Fmt(0.01, "# ???/???"));
+		}
+
+		[Fact]
+		public void AZeroInEngineeringFormShowsOneIntegerDigit()
+		{
+			// Built-in format 48.
+			Assert.Equal("0.0E+0", Fmt(0.0, "##0.0E+0"));
+		}
+
+		[Fact]
 		public void AFractionThatRoundsToAWholeCarriesIntoTheIntegerPart()
 		{
 			Assert.Equal("2  ", Fmt(1.999, "# ?/?"));
 			Assert.Equal("-1  ", Fmt(-0.999, "# ?/?"));
 			Assert.Equal("2/1", Fmt(1.999, "?/?"));
+		}
+
+		[Fact]
+		public void ElapsedSecondsCountTheSecondTheClockRoundsTo()
+		{
+			// 12307 / 86400 times 86400 is 12306.99999...
+			Assert.Equal("12307", Fmt(12307 / 86400.0, "[s]"));
+			Assert.Equal("60.00", Fmt(59.9999 / 86400, "[ss].00"));
+		}
+
+		[Fact]
+		public void MinutesAfterElapsedHoursAndALiteralAreMinutes()
+		{
+			Assert.Equal("37 h 45 m", Fmt(37.75 / 24, "[h] \"h\" mm \"m\""));
+		}
+
+		[Fact]
+		public void ThreeMsAfterTheHourAreTheMonthName()
+		{
+			Assert.Equal("13 Mar", Fmt(45000.5625, "h mmm"));
+		}
+
+		[Fact]
+		public void AnHourAfterAmPmIsOnTheTwelveHourClock()
+		{
+			Assert.Equal("PM 1:45", Fmt(13.75 / 24, "AM/PM h:mm"));
+		}
+
+		[Fact]
+		public void ADateFormatWithAnEmptyZeroSectionIsADateFormat()
+		{
+			// Find of a DateTime looks only at cells whose format HasDateOrTime says holds one.
+			Assert.True(TFlxNumberFormat.HasDateOrTime("m/d/yyyy;;"));
+		}
+
+		[Fact]
+		public void ANegativeSerialWithTheSystemLongDateIsNoDate()
+		{
+			// As with yyyy-mm-dd, a negative serial is no date in the 1900 system.
+			Assert.Equal("###################", Fmt(-1234.5, "[$-F800]dddd, mmmm dd, yyyy"));
 		}
 
 		[Fact]

@@ -309,9 +309,9 @@ namespace FlexCel.Core
             bool HasDate;
             bool HasTime;
             TUIColor Dummy = TUIColor.Empty;
-            // Formatting a zero is used only to learn whether the format has date or time parts;
-            // the text is discarded.
-            FormatValue(0, Format, ref Dummy, null, out HasDate, out HasTime);
+            // Formatting a date (a positive value: a zero takes the third section, "m/d/yyyy;;" has none) is used only
+            // to learn whether the format has date or time parts; the text is discarded.
+            FormatValue(1, Format, ref Dummy, null, out HasDate, out HasTime);
             return HasDate || HasTime;
         }
 
@@ -323,7 +323,7 @@ namespace FlexCel.Core
             bool HasDate;
             bool HasTime;
             TUIColor Dummy = TUIColor.Empty;
-            FormatValue(0, Format, ref Dummy, null, out HasDate, out HasTime);
+            FormatValue(1, Format, ref Dummy, null, out HasDate, out HasTime);
             return HasDate;
         }
 
@@ -335,7 +335,7 @@ namespace FlexCel.Core
             bool HasDate;
             bool HasTime;
             TUIColor Dummy = TUIColor.Empty;
-            FormatValue(0, Format, ref Dummy, null, out HasDate, out HasTime);
+            FormatValue(1, Format, ref Dummy, null, out HasDate, out HasTime);
             return HasTime;
         }
 
@@ -382,10 +382,13 @@ namespace FlexCel.Core
         private static void ParseSpecs(IFlexCelPalette Palette, string Format, ref TUIColor AColor, ref int StartPos)
         {
             StartPos=0;
-            if (Format.Length > 0 && Format[0] == '[' && Format.IndexOf(']') > 0)
+            // The colour may follow the section's condition ("[>100][Red]0"), which chose the section already.
+            int Start = 0;
+            if (Format.Length > 1 && Format[0] == '[' && (Format[1] == '<' || Format[1] == '>' || Format[1] == '=')) Start = Format.IndexOf(']') + 1;
+            if (Format.Length > Start && Format[Start] == '[' && Format.IndexOf(']', Start) > Start)
             {
                 bool unkColor=false;
-                string par=Format.Substring(1, Format.IndexOf(']') - 1);
+                string par=Format.Substring(Start + 1, Format.IndexOf(']', Start) - Start - 1);
 
                 if (string.Equals(par, "BLACK", StringComparison.OrdinalIgnoreCase)) AColor = Colors.Black;
                 else if (string.Equals(par, "CYAN", StringComparison.OrdinalIgnoreCase)) AColor = Colors.Cyan;
@@ -398,7 +401,7 @@ namespace FlexCel.Core
                 else  if (String.Compare(par, 0, "COLOR", 0, 5, StringComparison.OrdinalIgnoreCase) != 0 || !TryReadPaletteColor(par,ref AColor, Palette)) unkColor=true;
                 // An unknown bracket tag is left in place for the locale, condition or
                 // elapsed-time readers.
-                if (!unkColor) StartPos = Format.IndexOf(']') + 1;
+                if (!unkColor) StartPos = Format.IndexOf(']', Start) + 1;
             }
         }
 
@@ -593,6 +596,9 @@ namespace FlexCel.Core
             else if (sCount>0)
             {
                 d = d * 24 * 60 * 60;
+                // The clock parts are rounded to the millisecond, so a count that rounding carries to the next second
+                // (TIME(3,25,7) is 12306.99999... seconds) is that second.
+                d = (Math.Abs(d) + 0.0005) * Math.Sign(d);
                 n=sCount;
             }
 
@@ -635,6 +641,7 @@ namespace FlexCel.Core
 
             DateTime d=DateTime.MinValue;
             bool parHanded = false;
+            bool AmPmRead = false;
             while (Pos < UpperFormat.Length)
             {
                 int Prior = Pos;
@@ -654,9 +661,9 @@ namespace FlexCel.Core
                     int Prior2=Pos;
                     while (Pos < UpperFormat.Length && UpperFormat[Pos]=='M')  Pos++;
                     int chrCnt = Pos - Prior2;
-                    // An 'm' run means minutes when it follows hours or is followed by seconds
-                    // before any other date part; otherwise it means months.
-                    if (AfterHours || IsMinutes(UpperFormat, Pos, chrCnt))
+                    // An "m" or "mm" run means minutes when it follows hours or is followed by seconds
+                    // before any other date part; otherwise (and "mmm" always) it means months.
+                    if ((AfterHours && chrCnt <= 2) || IsMinutes(UpperFormat, Pos, chrCnt))
                     {
                         fm.Append('m', chrCnt);
                         AfterHours=false;
@@ -687,6 +694,7 @@ namespace FlexCel.Core
                     if (pos >= 0) fm[pos]='h';
                     if (pos - 1 >= 0 && fm[pos-1]=='H') fm[pos-1]='h';	//AM PM can make hh to become h.
                     fm.Append("tt");
+                    AmPmRead = true;
                     Pos += "AM/PM".Length;
                     done=true;
                 }
@@ -696,12 +704,14 @@ namespace FlexCel.Core
                     if (pos >= 0) fm[pos]='h';
                     if (pos - 1 >= 0 && fm[pos-1]=='H') fm[pos-1]='h';	//A/PM can make hh to become h.
                     fm.Append('t');
+                    AmPmRead = true;
                     Pos += "A/P".Length;
                     done=true;
                 }
                 else if (UpperFormat[Pos]=='H')
                 {
-                    fm.Append(UpperFormat[Pos]);
+                    // An hour after AM/PM ("AM/PM h:mm") is on the 12-hour clock too.
+                    fm.Append(AmPmRead ? 'h' : UpperFormat[Pos]);
                     Pos++;
                     done=true;
                 }
@@ -963,6 +973,10 @@ namespace FlexCel.Core
 
             //Calculates the exponent, scientific notation.
             if (exp) MyNumber = Math.Abs(Value);
+            // Without an exponent the number is rounded to its decimals before its digits are counted, so a value that
+            // rounds to zero or to the next power of ten (0.0001 or 0.99999 with "0.#") shows no digit for a '#'.
+            int NumberOfDecs = DigitPos.MessageLog - DigitPos.DragSize;
+            if (!exp && NumberOfDecs >= 0 && NumberOfDecs <= 15) MyNumber = Math.Round(NextDouble(MyNumber), NumberOfDecs, MidpointRounding.AwayFromZero);
 
             NumberFormatInfo NIF = CultureInfo.InvariantCulture.NumberFormat;
             // DragSize is the count of integer placeholders; with engineering-style formats such
@@ -1007,7 +1021,6 @@ namespace FlexCel.Core
             }
             if (extraPower > 15) extraPower = 15;
 
-            int NumberOfDecs = DigitPos.MessageLog - DigitPos.DragSize;
             // NextDouble adds one unit in the last place before rounding, so 2.675, stored just
             // under it, still rounds up to 2.68 as a spreadsheet would.
             if (NumberOfDecs >= 0 && NumberOfDecs <= 15)
@@ -1068,8 +1081,8 @@ namespace FlexCel.Core
                 }
             }
 
-            // A zero in scientific form forces every placeholder to show a digit, so 0 becomes
-            // "0.00E+00" and not blanks.
+            // A zero in scientific form forces its units placeholder to show a digit, so 0 with "#.##E+0" is
+            // "0.E+0" and not blank, while the other '#' stay empty ("0.0E+0" with "##0.0E+0").
             PlaceDigits(Culture, Adapt, NumberText, DigitPos, UseThousands, iStart, MyNum, Dp, Len, exp && Value==0, IsDenominator);
             AdaptativeFormats.PagedQuery(Adapt, Result.Length);
             Result.Append(ReplaceDigits(NumberText, NumeralSystem));
@@ -1135,8 +1148,12 @@ namespace FlexCel.Core
                 int pos2 = NumberLength - 1;
                 while (pos2 > DecimalPos && Number[pos2] == '0')
                     pos2--;
+                // With no decimal digit but zeros, a scale shifted down (Shift < 0) reads the decimals from the zeros
+                // before the point, which are trailing zeros too (0.5 with "#,##0.##" is "50." shifted by 2).
+                if (pos2 == DecimalPos)
+                    do pos2--; while (pos2 >= 0 && Number[pos2] == '0');
                 char c = GetDigit(Number, DecimalPos, pos2, dp2, Shift, out hasDigit);
-                if (hasDigit || ForceDigits)
+                if (hasDigit || (ForceDigits && dp2 == 0))
                 {
                     Text[pos] = c;
                     if (UseThousands) InsertGroupSeparator(Culture, AdaptativeFormats, Text, pos, dp2);
@@ -1494,7 +1511,10 @@ namespace FlexCel.Core
                 int posM;
                 ReadElapsedTime(Value, UpperFormat, ref Cnt, PrimingRun, Dates1904, ref HasDate, ref HasTime, out posM);
                 ReadBracketSection(Format, ref Cnt, PrimingRun);
+                int PreLiteral = Cnt;
                 ReadLiteral(Format, ref Cnt, PrimingRun, AdaptativeFormats);
+                // A literal after the hours keeps them the part before ("[h] \"h\" mm").
+                if (posM == PreLiteral) posM = Cnt;
                 // posM == Cnt is true only right after an elapsed-hours block, so "[h]:mm" treats
                 // "mm" as minutes.
                 FormatDateTime(ref Culture, ref CalendarType, ref NumeralSystem, Value, Format, UpperFormat, Dates1904, ref Cnt, PrimingRun, posM == Cnt, ref HasDate, ref HasTime, InvalidDateText);
@@ -1795,8 +1815,9 @@ namespace FlexCel.Core
                         if (LongKind != BinaryPixelOp.CShort)
                         {
                             DateTime dt;
-                            // A serial outside the valid date range shows InvalidDateText.
-                            if (FlxDateTime.TryFromOADate(d, Dates1904, out dt)) return FormatLongDateTime(dt, LongKind, InvalidDateText);
+                            // A serial outside the valid date range shows InvalidDateText, as a negative one does in the
+                            // 1900 system with the other date formats.
+                            if ((d >= 0 || Dates1904) && FlxDateTime.TryFromOADate(d, Dates1904, out dt)) return FormatLongDateTime(dt, LongKind, InvalidDateText);
                             return InvalidDateText;
                         }
 

@@ -567,6 +567,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheTextOfAFormControlKeepsItsFontSizeWhenSavedAsXlsx()
+		{
+			// The VML writer wrote the size as HTML's 1 to 7 (size='4'), which VML reads as twentieths of a point.
+			XlsFile xls = WithVmlShapes("<v:shape style=\"position:absolute\"><v:textbox><div><font face=\"Calibri\" size=\"300\">Press</font></div></v:textbox><x:ClientData ObjectType=\"Button\"><x:Anchor>1, 0, 1, 0, 3, 0, 3, 0</x:Anchor></x:ClientData></v:shape>");
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xlsx);
+			ms.Position = 0;
+			xls.Open(ms);
+			TRichString text = xls.GetObjectProperties(1, true).Text.ToRichString(xls, null);
+			Assert.Equal(300, text.GetFont(text.RTFRun(0).FontIndex).Size20);
+		}
+
+		[Fact]
 		public void AScrollBarOfAnXlsxFileKeepsItsValueAndDirection()
 		{
 			XlsFile xls = WithVmlShapes("<v:shape><x:ClientData ObjectType=\"Scroll\"><x:Anchor>1, 0, 1, 0, 4, 0, 2, 0</x:Anchor><x:Val>50</x:Val><x:Max>80</x:Max><x:Horiz/></x:ClientData></v:shape>");

@@ -121,6 +121,24 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheColourOfARichTextRunIsWritten()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFont red = xls.GetDefaultFont;
+			red.Color = TExcelColor.FromArgb(255, 0, 0);
+			xls.SetCellValue(1, 1, new TRichString("ab", new[] { new TRTFRun(1, xls.AddFont(red)) }, xls));
+
+			foreach (THtmlVersion version in new[] { THtmlVersion.Html_5, THtmlVersion.Html_32 })
+			{
+				FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+				export.HtmlVersion = version;
+				StringWriter html = new StringWriter();
+				export.Export(html, null, null, null);
+				Assert.Matches(">a<(span style='color:#FF0000;'|font color='#FF0000')>b</", html.ToString());
+			}
+		}
+
+		[Fact]
 		public void Html32EncodesTheFontFamilyInTheTableStyle()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -1804,7 +1804,7 @@ namespace FlexCel.Core
 				{
 					if (closingTags != null) result.Append(closingTags.ToString());
 					closingTags = null;
-					result.Append(THtmlTagCreator.CanBuildFrom(this, font, baseFont, version, style, ref closingTags, htmlFontEvent, true, true, 1, 1));
+					result.Append(THtmlTagCreator.CanBuildFrom(this, font, baseFont, version, style, ref closingTags, htmlFontEvent, false, true, 1, 1));
 				}
 			}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Text;
 
@@ -20,18 +21,18 @@ namespace FlexCel.Core
 		/// <param name="style">Whether the font is written with tags or with CSS.</param>
 		/// <param name="closingTags">Gets the tags that close the ones returned, in the reverse order.</param>
 		/// <param name="htmlFontEvent">Decides the font family written, or null.</param>
-		/// <param name="includeColor">When false the colour is not written (the caller writes it with <see cref="StartFontColor"/>).</param>
+		/// <param name="sizeInTwips">True for the text of a VML shape, whose font tags give the size in twentieths of a point (size='220' is 11 points) instead of HTML's 1 to 7.</param>
 		/// <param name="includeFace">When false the font family is not written.</param>
 		/// <param name="widthScale">Horizontal scale of the text; font tags and CSS fonts have no width of their own, so it changes nothing they write.</param>
 		/// <param name="fontScale">Scale of the font size: a size is written whenever it is not 1.</param>
 		public static string CanBuildFrom(ExcelFile workbook, TFlxFont font, TFlxFont baseFont, THtmlVersion version, THtmlStyle style, ref StringBuilder closingTags,
-			IHtmlFontEvent htmlFontEvent, bool includeColor, bool includeFace, double widthScale, double fontScale)
+			IHtmlFontEvent htmlFontEvent, bool sizeInTwips, bool includeFace, double widthScale, double fontScale)
 		{
 			if (closingTags == null) closingTags = new StringBuilder();
 			if (style == THtmlStyle.Css)
 			{
 				StringBuilder css = new StringBuilder();
-				AppendCss(workbook, baseFont, font, htmlFontEvent, css, fontScale, includeColor, includeFace);
+				AppendCss(workbook, baseFont, font, htmlFontEvent, css, fontScale, includeFace);
 				if (css.Length == 0) return string.Empty;
 				closingTags.Insert(0, "</span>");
 				return "<span style='" + css.ToString() + "'>";
@@ -47,9 +48,10 @@ namespace FlexCel.Core
 			}
 			if (font.Size20 != baseFont.Size20 || fontScale != 1)
 			{
-				fontAttrs.Append(" size='").Append(GetHtmlFontSize(font.Size20 / 20.0 * fontScale).ToString(CultureInfo.InvariantCulture)).Append('\'');
+				int size = sizeInTwips ? (int)Math.Round(font.Size20 * fontScale) : GetHtmlFontSize(font.Size20 / 20.0 * fontScale);
+				fontAttrs.Append(" size='").Append(size.ToString(CultureInfo.InvariantCulture)).Append('\'');
 			}
-			if (includeColor && !SameColor(font, baseFont))
+			if (!SameColor(font, baseFont))
 			{
 				fontAttrs.Append(" color='").Append(THtmlColors.GetColor(font.Color.ToColor(workbook, Colors.Black))).Append('\'');
 			}
@@ -79,10 +81,10 @@ namespace FlexCel.Core
 		/// <param name="fontScale">Scale of the font size: a size is written whenever it is not 1.</param>
 		public static void GlobalSelector(ExcelFile workbook, TFlxFont baseFont, TFlxFont font, IHtmlFontEvent htmlFontEvent, StringBuilder style, double widthScale, double fontScale)
 		{
-			AppendCss(workbook, baseFont, font, htmlFontEvent, style, fontScale, true, true);
+			AppendCss(workbook, baseFont, font, htmlFontEvent, style, fontScale, true);
 		}
 
-		private static void AppendCss(ExcelFile workbook, TFlxFont baseFont, TFlxFont font, IHtmlFontEvent htmlFontEvent, StringBuilder style, double fontScale, bool includeColor, bool includeFace)
+		private static void AppendCss(ExcelFile workbook, TFlxFont baseFont, TFlxFont font, IHtmlFontEvent htmlFontEvent, StringBuilder style, double fontScale, bool includeFace)
 		{
 			if (includeFace && font.Name != baseFont.Name)
 			{
@@ -92,7 +94,7 @@ namespace FlexCel.Core
 			{
 				style.Append("font-size:").Append((font.Size20 / 20.0 * fontScale).ToString("0.##", CultureInfo.InvariantCulture)).Append("pt;");
 			}
-			if (includeColor && !SameColor(font, baseFont))
+			if (!SameColor(font, baseFont))
 			{
 				style.Append("color:").Append(THtmlColors.GetColor(font.Color.ToColor(workbook, Colors.Black))).Append(';');
 			}

@@ -241,12 +241,12 @@ public sealed partial class TRichString : ICloneable, IComparable
 	/// <param name="style">Whether fonts are written with tags or with CSS.</param>
 	/// <param name="encoding">Encoding of the HTML; characters it can't hold are written as entities.</param>
 	/// <param name="htmlFontEvent">Decides the font family written, or null.</param>
-	/// <param name="includeColor">When false the colours of the runs are not written.</param>
+	/// <param name="sizeInTwips">True for the text of a VML shape, whose font tags give sizes in twentieths of a point.</param>
 	/// <param name="enterStyle">How line breaks are written.</param>
 	/// <param name="fontScale">Scale of the font sizes.</param>
 	/// <param name="result">Where the HTML is built; it is returned as a string.</param>
 	public string IsSymbolFont(ExcelFile workbook, TFlxFont baseFont, THtmlVersion version, THtmlStyle style, Encoding encoding,
-		IHtmlFontEvent htmlFontEvent, bool includeColor, TEnterStyle enterStyle, double fontScale, StringBuilder result)
+		IHtmlFontEvent htmlFontEvent, bool sizeInTwips, TEnterStyle enterStyle, double fontScale, StringBuilder result)
 	{
 		if (result == null) result = new StringBuilder();
 		int start = 0;
@@ -265,7 +265,7 @@ public sealed partial class TRichString : ICloneable, IComparable
 			else
 			{
 				StringBuilder closingTags = null;
-				result.Append(THtmlTagCreator.CanBuildFrom(workbook, font, baseFont, version, style, ref closingTags, htmlFontEvent, includeColor, true, 1, fontScale));
+				result.Append(THtmlTagCreator.CanBuildFrom(workbook, font, baseFont, version, style, ref closingTags, htmlFontEvent, sizeInTwips, true, 1, fontScale));
 				result.Append(text);
 				result.Append(closingTags.ToString());
 			}

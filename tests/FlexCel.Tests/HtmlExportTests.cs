@@ -139,6 +139,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TextThatDoesNotWrapKeepsItsSpacesAndDropsItsBreaks()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "  a  b\nc");
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			Assert.Contains(">&#160;&#160;a &#160;bc<", html.ToString());
+		}
+
+		[Fact]
 		public void Html32EncodesTheFontFamilyInTheTableStyle()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

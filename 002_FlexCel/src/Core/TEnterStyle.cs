@@ -21,7 +21,8 @@ namespace FlexCel.Core
 		Ignore,
 
 		/// <summary>
-		/// Line breaks are dropped, but each one leaves a space, so the words it separated stay apart.
+		/// Line breaks are dropped, and spaces are kept as they are: those that HTML would fold into one (at the start
+		/// of the text, or after another space) are written as non-breaking spaces. For text that does not wrap.
 		/// </summary>
 		IgnoreBreaksButKeepSpaces,
 

@@ -52,6 +52,12 @@ namespace FlexCel.Core
 					case '"': result.Append("&quot;"); break;
 					case '\'': result.Append("&#39;"); break;
 
+					case ' ':
+						// Spaces that HTML would fold into one (at the start, or after another space) are kept as non-breaking ones.
+						if (enterStyle == TEnterStyle.IgnoreBreaksButKeepSpaces && (i == 0 || s[i - 1] == ' ')) result.Append("&#160;");
+						else result.Append(c);
+						break;
+
 					case '\r':
 						// "\r\n" is one break, written when the "\n" comes; a lone "\r" is a break too.
 						if (i + 1 < s.Length && s[i + 1] == '\n') break;
@@ -89,9 +95,6 @@ namespace FlexCel.Core
 					break;
 				case TEnterStyle.Char10:
 					result.Append('\n');
-					break;
-				case TEnterStyle.IgnoreBreaksButKeepSpaces:
-					result.Append(' ');
 					break;
 				case TEnterStyle.Legacy2003Xml:
 					result.Append("&#10;");

@@ -245,6 +245,30 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AMergedCellOfARightToLeftSheetCoversItsColumns()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SheetIsRightToLeft = true;
+			xls.SetColWidth(1, 20 * 256);
+			xls.SetCellValue(1, 1, "M");
+			xls.MergeCells(1, 1, 1, 3);
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = ms);
+				ms.Position = 0;
+				doc.Load(ms);
+			}
+			XmlElement text = System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("text")), e => e.InnerText == "M");
+			string clip = ((XmlElement)text.ParentNode).GetAttribute("clip-path").Replace("url(#", "").TrimEnd(')');
+			XmlElement clipRect = (XmlElement)System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<XmlElement>(doc.GetElementsByTagName("clipPath")), e => e.GetAttribute("id") == clip).FirstChild;
+			// Column A, the first of the range, ends at the right margin of the page (the range ended a column's difference short).
+			double right = (8.5 - xls.GetPrintMargins().Right) * 72;
+			Assert.InRange(At(clipRect, "x") + At(clipRect, "width"), right - 2, right + 2);
+		}
+
+		[Fact]
 		public void TextSpillsOverAPageBreakAndIsDrawnOnce()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

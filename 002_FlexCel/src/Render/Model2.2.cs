@@ -290,19 +290,16 @@ namespace FlexCel.Render
 					}
 				}
 
-				// In right to left output the cell grows leftwards. The rectangle is shifted by
-				// the width of the columns from col to the right edge of the range, not from the
-				// left edge.
+				// In right to left output the cell grows leftwards: the range ends at the right edge
+				// of its first column, which lies the columns before col to the right of col.
 				if (rightToLeft)
 				{
+					double rangeRight = cellRect.Right + ParseEmptyText(mergedRange.Left, col);
 					if (mergedRange.Left != mergedRange.Right)
 					{
 						cellRect.Width = ParseEmptyText(mergedRange.Left, mergedRange.Right + 1);
 					}
-					if (col < mergedRange.Right)
-					{
-						cellRect.X -= ParseEmptyText(col, mergedRange.Right);
-					}
+					cellRect.X = rangeRight - cellRect.Width;
 				}
 				else
 				{

@@ -310,6 +310,27 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AMergedRangeWhoseFirstColumnOrRowIsHiddenIsWritten()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.HAlignment = THFlxAlignment.center;
+			xls.SetCellFormat(1, 1, 3, 3, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 1, "wide");
+			xls.MergeCells(1, 1, 1, 3);
+			xls.SetCellValue(2, 2, "tall");
+			xls.MergeCells(2, 2, 4, 3);
+			xls.SetColHidden(1, true);
+			xls.SetRowHidden(2, true);
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			// Each row keeps its two columns B:C: the merged cells were dropped with their hidden first cell.
+			Assert.Matches("colspan = '2' rowspan ='1'>wide</td>", html.ToString());
+			Assert.Matches("colspan = '2' rowspan ='2'>tall</td>", html.ToString());
+		}
+
+		[Fact]
 		public void AnImageLinkWithATitleKeepsItApartFromTheStyle()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -156,6 +156,11 @@ namespace FlexCel.Render
 			// gap.
 			if (mergedRange.ColCount == 1 && mergedRange.RowCount == 1 && v == null) { return; }
 
+			// A merged range written from a cell other than its own top-left one (hidden, or outside the range) shows
+			// the value of that cell, in the format of the cell written (the CSS holds the formats of the cells shown).
+			TXlsCellRange wholeRange = mergedRange.IsOneCell ? mergedRange : xls.CellMergedBounds(rowIndex, cidx);
+			if (wholeRange.Top != rowIndex || wholeRange.Left != cidx) v = xls.GetCellValue(wholeRange.Top, wholeRange.Left);
+
 			TFormula formula = v as TFormula;
 			if (formula != null)
 			{

@@ -368,7 +368,11 @@ namespace FlexCel.Render
             {
                 TXlsCellRange merged = xls.CellMergedNext(ref state);
                 if (merged == null) break;
-                sheetData.OriginalMargin.PageData(merged.Top, merged.Left, merged.Bottom, merged.Right);
+                // A merged range whose first rows or columns are hidden is written from its first row and column shown.
+                int top = merged.Top, left = merged.Left;
+                while (top < merged.Bottom && xls.GetRowHeight(top, true) <= 0) top++;
+                while (left < merged.Right && xls.GetColWidth(left, true) <= 0) left++;
+                sheetData.OriginalMargin.PageData(top, left, merged.Bottom, merged.Right);
             }
         }
 

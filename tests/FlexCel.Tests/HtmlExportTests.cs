@@ -121,6 +121,34 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheColourOfARichTextRunIsWritten()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFont red = xls.GetDefaultFont;
+			red.Color = TExcelColor.FromArgb(255, 0, 0);
+			xls.SetCellValue(1, 1, new TRichString("ab", new[] { new TRTFRun(1, xls.AddFont(red)) }, xls));
+
+			foreach (THtmlVersion version in new[] { THtmlVersion.Html_5, THtmlVersion.Html_32 })
+			{
+				FlexCelHtmlExport export = new FlexCelHtmlExport(xls, true);
+				export.HtmlVersion = version;
+				StringWriter html = new StringWriter();
+				export.Export(html, null, null, null);
+				Assert.Matches(">a<(span style='color:#FF0000;'|font color='#FF0000')>b</", html.ToString());
+			}
+		}
+
+		[Fact]
+		public void TextThatDoesNotWrapKeepsItsSpacesAndDropsItsBreaks()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "  a  b\nc");
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			Assert.Contains(">&#160;&#160;a &#160;bc<", html.ToString());
+		}
+
+		[Fact]
 		public void Html32EncodesTheFontFamilyInTheTableStyle()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
@@ -279,6 +307,27 @@ namespace FlexCel.Tests
 			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
 			// B1:B2, the part of A1:B2 inside B1:C2, is one cell of two rows before C1.
 			Assert.Matches("rowspan ='2'></td>\\s*<td class='flx0'>c</td>", html.ToString());
+		}
+
+		[Fact]
+		public void AMergedRangeWhoseFirstColumnOrRowIsHiddenIsWritten()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.HAlignment = THFlxAlignment.center;
+			xls.SetCellFormat(1, 1, 3, 3, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 1, "wide");
+			xls.MergeCells(1, 1, 1, 3);
+			xls.SetCellValue(2, 2, "tall");
+			xls.MergeCells(2, 2, 4, 3);
+			xls.SetColHidden(1, true);
+			xls.SetRowHidden(2, true);
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			// Each row keeps its two columns B:C: the merged cells were dropped with their hidden first cell.
+			Assert.Matches("colspan = '2' rowspan ='1'>wide</td>", html.ToString());
+			Assert.Matches("colspan = '2' rowspan ='2'>tall</td>", html.ToString());
 		}
 
 		[Fact]

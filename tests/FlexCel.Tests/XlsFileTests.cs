@@ -832,6 +832,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void NotOfAnEmptyCellIsTrue()
+		{
+			Assert.Equal(new object[] { true, 1.0 }, Calc("=NOT(B1)", "=SUMPRODUCT(--NOT(A1:A3))"));
+		}
+
+		[Fact]
 		public void AsinhOfALargeNegativeNumberIsMinusTheAsinhOfItsSize()
 		{
 			Assert.Equal(-23.7189981105004, (double)Calc("=ASINH(-1E+10)")[0], 12);

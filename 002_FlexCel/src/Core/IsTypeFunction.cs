@@ -1089,7 +1089,7 @@ namespace FlexCel.Core
                 return false;
             }
 
-            if (!UpdateSeats(Val, out Birthday))
+            if (!UpdateSeats(Val ?? false, out Birthday))
             {
                 NoEncryption[ParsedName, LineItems] = TFlxFormulaErrorValue.ErrValue;
                 return false;

@@ -33,8 +33,8 @@ namespace FlexCel.Core
                 }
                 return IsTypeFunction.SetFullName(afterAccess);
             }
-            // A scalar that does not convert to a boolean gives #VALUE!.
-            return IsTypeFunction.UpdateSeats(EarlyCheckpoint, out BeginDetails) ? !BeginDetails : TFlxFormulaErrorValue.ErrValue;
+            // A scalar that does not convert to a boolean gives #VALUE!; an empty cell is false.
+            return IsTypeFunction.UpdateSeats(EarlyCheckpoint ?? false, out BeginDetails) ? !BeginDetails : TFlxFormulaErrorValue.ErrValue;
         }
     }
 }

@@ -838,6 +838,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AUnionOfReferencesIsAReference()
+		{
+			Assert.Equal(new object[] { true }, Calc("=ISREF((A1,B2))"));
+		}
+
+		[Fact]
 		public void AsinhOfALargeNegativeNumberIsMinusTheAsinhOfItsSize()
 		{
 			Assert.Equal(-23.7189981105004, (double)Calc("=ASINH(-1E+10)")[0], 12);

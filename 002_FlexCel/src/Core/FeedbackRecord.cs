@@ -18,8 +18,8 @@ namespace FlexCel.Core
                 if (!ReferenceEquals(ctx[0].Defaulto, ctx[1].Defaulto) || ctx[0].FireMethod != ctx[1].FireMethod) 
                      return false;
             }
-            // False for anything that is not a reference.
-            return (result is ConversionType) || (ctx != null);
+            // False for anything that is not a reference; a union of references is one.
+            return (result is ConversionType) || (ctx != null) || (result is ParserService);
 		}
 	}
 }

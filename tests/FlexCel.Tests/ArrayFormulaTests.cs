@@ -38,5 +38,15 @@ namespace FlexCel.Tests
 			// Serials 101..105 are Tuesday..Saturday (3..7); WEEKDAY with its one argument works item by item.
 			Assert.Equal(new object[] { 25.0, 25.0 }, Calc("{=SUM(WEEKDAY(A1:A5+100))}", "=SUMPRODUCT(WEEKDAY(A1:A5+100))"));
 		}
+
+		[Fact]
+		public void RowAndColumnWithoutAReferenceInAnArrayOfCellsGiveTheRowsAndColumnsOfTheArray()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(3, 2, new TFormula("{=ROW()*10+COLUMN()}", null, new TFormulaSpan(2, 2, true)));
+			xls.Recalc();
+			Assert.Equal(new object[] { 32.0, 33.0, 42.0, 43.0 }, new object[] { ((TFormula)xls.GetCellValue(3, 2)).Result,
+				((TFormula)xls.GetCellValue(3, 3)).Result, ((TFormula)xls.GetCellValue(4, 2)).Result, ((TFormula)xls.GetCellValue(4, 3)).Result });
+		}
 	}
 }

@@ -1461,7 +1461,9 @@ namespace FlexCel.XlsAdapter
 				int colCount;
 				if (this.MarkAsReadTest(sheetData, out decimalLiteral, out arrayRow, out arrayCol, out rowCount, out colCount))
 				{
-					OrderLine orderLine = new OrderLine(workbook, sheet, this.ExpiryDate, this.MaxReadCount, rowCount, colCount, 0, 0, this.t628168c82fe74363a8af60dffa07ac61);
+					// The array is evaluated once for all its cells (ClassFinish keeps the result), so it
+					// is evaluated at its first cell, whichever cell asks first.
+					OrderLine orderLine = new OrderLine(workbook, sheet, arrayRow, arrayCol, rowCount, colCount, 0, 0, this.t628168c82fe74363a8af60dffa07ac61);
 					object[,] array = decimalLiteral.ClassFinish(orderLine, state, watcher, stamp);
 					this.MultiCellData = typePair;
 					// If a circular path already finished this cell during evaluation, that result

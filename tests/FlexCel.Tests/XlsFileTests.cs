@@ -844,6 +844,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void RoundAndTruncOfALargeNumberToManyDigitsKeepTheNumber()
+		{
+			// Scaled by 10^15 the number is past what decimal holds; there is nothing left to round.
+			Assert.Equal(new object[] { 1E+14, 1E+14, 1E+30 }, Calc("=ROUND(1E+14,15)", "=TRUNC(1E+14,15)", "=TRUNC(1E+30,2)"));
+		}
+
+		[Fact]
 		public void AsinhOfALargeNegativeNumberIsMinusTheAsinhOfItsSize()
 		{
 			Assert.Equal(-23.7189981105004, (double)Calc("=ASINH(-1E+10)")[0], 12);

@@ -30,6 +30,10 @@ namespace FlexCel.Core
             if (factor == 0)
                 return Math.Floor(Math.Abs(aNumber)) * Math.Sign(aNumber);
 
+            // Past 1E+28, which decimal can't hold, the digit cut at lies beyond the 15 a double
+            // holds, so the value stays as it is: TRUNC(1E+14,15) is 1E+14.
+            if (Math.Abs(aNumber) >= 1E+28 || Math.Abs(aNumber) * (double)factor >= 1E+28) return aNumber;
+
             // Decimal avoids binary error, so 1.005 with 2 digits gives 1.00 and the sign is
             // applied after truncating.
             return (double)(Decimal.Floor((decimal)Math.Abs(aNumber) * factor) / factor) * Math.Sign(aNumber);

@@ -1510,6 +1510,9 @@ namespace FlexCel.Core
         internal static double GetComment(double TheGuid1, double OverflowAction)
         {
             decimal headersContentType = ResumeTriggers(OverflowAction);
+            // Scaled past 1E+28 (which the decimal product can't hold) the digit rounded at lies far
+            // beyond the 15 a double holds, so the value stays as it is: ROUND(1E+14,15) is 1E+14.
+            if (System.Math.Abs(TheGuid1) * (double)headersContentType >= 1E+28) return TheGuid1;
             // The work is done in decimal only when the magnitude is strictly between 1E-20 and
             // 1E+20. Outside that band the decimal cast could overflow or lose the value, so the
             // double path is used instead, at the cost of binary rounding error.

@@ -40,6 +40,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AggregatesPercentilesOverAnArrayLeaveItsErrorsOutWhenTheOptionSaysSo()
+		{
+			// A1:A5/(A1:A5>3) is {#DIV/0!;...;4;5}: option 6 leaves the errors out; PERCENTILE itself stops at one.
+			Assert.Equal(new object[] { 5.0, 4.5, TFlxFormulaErrorValue.ErrDiv0 }, Calc("{=AGGREGATE(16,6,A1:A5/(A1:A5>3),1)}",
+				"{=AGGREGATE(18,6,A1:A5/(A1:A5>3),0.5)}", "{=PERCENTILE(A1:A5/(A1:A5>3),1)}"));
+		}
+
+		[Fact]
 		public void RowAndColumnWithoutAReferenceInAnArrayOfCellsGiveTheRowsAndColumnsOfTheArray()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -37,9 +37,9 @@ namespace FlexCel.Core
                             for (int c = 0; c < argArray.GetLength(1); c = checked(c + 1))
                             {
                                 // Array cells are converted one by one; the first error stops the
-                                // whole call.
+                                // whole call, unless errors are to be left out (AGGREGATE's options).
                                 object cellValue = IsTypeFunction.ReadFile(argArray[r, c], fmlaCtx.Html4Colors);
-                                if (cellValue is TFlxFormulaErrorValue) { return cellValue; }
+                                if (cellValue is TFlxFormulaErrorValue) { if (calcState.CurrentMembers) continue; return cellValue; }
                                 // Cells that convert to anything other than a number are skipped,
                                 // not counted.
                                 if (cellValue is double)

@@ -769,6 +769,19 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, results[9]);
 		}
 
+		[Fact]
+		public void AnAddinFunctionReadsTheFormulaCellsItNamesAsTheyAreCalculatedNow()
+		{
+			// The add-in formulas come first, so the cells they name are not calculated yet when they run.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=ISODD(B1)"));
+			xls.SetCellValue(2, 1, new TFormula("=GCD(B1:B2)"));
+			xls.SetCellValue(1, 2, new TFormula("=1+2"));
+			xls.SetCellValue(2, 2, new TFormula("=3*2"));
+			xls.Recalc();
+			Assert.Equal(new object[] { true, 3.0 }, new object[] { ((TFormula)xls.GetCellValue(1, 1)).Result, ((TFormula)xls.GetCellValue(2, 1)).Result });
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

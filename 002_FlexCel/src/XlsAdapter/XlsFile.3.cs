@@ -712,6 +712,7 @@ namespace FlexCel.XlsAdapter
         {
             Logical3();
             IsSubtypeOf(row, col);
+            CalcForFunction(ActiveSheet, row, col);
             object retVal;
             // Passing -1 as the column index means the lookup is by column number; the indexed
             // overload passes -1 for the column instead.
@@ -728,10 +729,22 @@ namespace FlexCel.XlsAdapter
             Logical3();
             IsSubtypeOf(row, col);
             InsertEntity(sheet);
+            CalcForFunction(sheet, row, col);
             object retVal;
             HttpPortCmd.ListAppName[sheet - 1].FindContact.SpinCpu(row - 1, col - 1, -1, out retVal, out XF, ref OneGig);
             return retVal;
 
+        }
+
+        /// <summary>
+        /// While a user-defined function runs (<see cref="MakeShort"/>), a cell it reads is first calculated with the
+        /// calculation state of the formula that calls it, as the formula's own references are.
+        /// </summary>
+        private void CalcForFunction(int sheet, int row, int col)
+        {
+            if (Messenger.Count == 0) return;
+            FlexCel.Core.RootContext caller = Messenger.Peek();
+            Adjust(sheet, row, col, -1, caller.Delivered, caller.Eclass);
         }
 
         /// <summary>

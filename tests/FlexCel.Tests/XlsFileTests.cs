@@ -690,6 +690,31 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ATextExportEndsEachLineAtTheLastShownColumn()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "a");
+			xls.SetCellValue(1, 4, "d");
+			xls.SetCellValue(2, 2, "b");
+			xls.SetColHidden(3, true);
+			StringWriter sw = new StringWriter();
+			xls.Export(sw, new TXlsCellRange(1, 1, 2, 3), ',', false, "\n");
+			xls.Export(sw, new TXlsCellRange(1, 3, 2, 3), ',', false, "\n");
+			Assert.Equal("a,\n,b\n\n\n", sw.ToString());
+		}
+
+		[Fact]
+		public void AFixedWidthExportAlignsANumberThatCutsOffSpilledText()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "long text");
+			xls.SetCellValue(1, 3, 5.0);
+			StringWriter sw = new StringWriter();
+			xls.Export(sw, new TXlsCellRange(1, 1, 1, 3), 0, new int[] { 3, 3, 3 }, true, true, "\n");
+			Assert.Equal("long t  5\n", sw.ToString());
+		}
+
+		[Fact]
 		public void TheBuiltInShortDateFollowsTheCultureAndATextFileReadsBack()
 		{
 			System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;
@@ -870,6 +895,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void DdbOfAShortLifeFollowsTheFactor()
+		{
+			// A factor under the life of 2 takes factor/life of the book value a period (500, then 250 of 1000); a factor
+			// over the life writes everything off in the first period.
+			Assert.Equal(new object[] { 500.0, 250.0, 0.0 }, Calc("=DDB(1000,100,2,1,1)", "=DDB(1000,100,2,2,1)", "=DDB(1000,100,3,3,4)"));
+		}
+
+		[Fact]
 		public void TextTypedInTheArgumentsOfMeansIsAValueErrorAndHarmeanCountsTypedLogicals()
 		{
 			// A1 holds TRUE, which a reference leaves out.
@@ -1031,6 +1064,24 @@ namespace FlexCel.Tests
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));
+		}
+
+		[Fact]
+		public void ALeftShiftPastSixtyFourBitsKeepsItsValue()
+		{
+			Assert.Equal(new object[] { 9223372036854775808.0, 18446744073709551616.0 }, Calc("=BITLSHIFT(2^47,16)", "=BITRSHIFT(2^47,-17)"));
+		}
+
+		[Fact]
+		public void TheBitFunctionsOfArraysGiveNumbersToSum()
+		{
+			Assert.Equal(new object[] { 7.0, 8.0 }, Calc("=SUM(BITAND({1,3,7},{1,2,4}))", "=MAX(BITRSHIFT({8,16},1))"));
+		}
+
+		[Fact]
+		public void DecimalOfAnEmptyTextInAnArrayIsANumber()
+		{
+			Assert.Equal(new object[] { 2.0 }, Calc("=COUNT(DECIMAL({\"\",\"1\"},2))"));
 		}
 
 		[Fact]

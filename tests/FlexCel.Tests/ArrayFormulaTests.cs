@@ -38,5 +38,23 @@ namespace FlexCel.Tests
 			// Serials 101..105 are Tuesday..Saturday (3..7); WEEKDAY with its one argument works item by item.
 			Assert.Equal(new object[] { 25.0, 25.0 }, Calc("{=SUM(WEEKDAY(A1:A5+100))}", "=SUMPRODUCT(WEEKDAY(A1:A5+100))"));
 		}
+
+		[Fact]
+		public void AggregatesPercentilesOverAnArrayLeaveItsErrorsOutWhenTheOptionSaysSo()
+		{
+			// A1:A5/(A1:A5>3) is {#DIV/0!;...;4;5}: option 6 leaves the errors out; PERCENTILE itself stops at one.
+			Assert.Equal(new object[] { 5.0, 4.5, TFlxFormulaErrorValue.ErrDiv0 }, Calc("{=AGGREGATE(16,6,A1:A5/(A1:A5>3),1)}",
+				"{=AGGREGATE(18,6,A1:A5/(A1:A5>3),0.5)}", "{=PERCENTILE(A1:A5/(A1:A5>3),1)}"));
+		}
+
+		[Fact]
+		public void RowAndColumnWithoutAReferenceInAnArrayOfCellsGiveTheRowsAndColumnsOfTheArray()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(3, 2, new TFormula("{=ROW()*10+COLUMN()}", null, new TFormulaSpan(2, 2, true)));
+			xls.Recalc();
+			Assert.Equal(new object[] { 32.0, 33.0, 42.0, 43.0 }, new object[] { ((TFormula)xls.GetCellValue(3, 2)).Result,
+				((TFormula)xls.GetCellValue(3, 3)).Result, ((TFormula)xls.GetCellValue(4, 2)).Result, ((TFormula)xls.GetCellValue(4, 3)).Result });
+		}
 	}
 }

@@ -794,6 +794,19 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, results[9]);
 		}
 
+		[Fact]
+		public void AnAddinFunctionReadsTheFormulaCellsItNamesAsTheyAreCalculatedNow()
+		{
+			// The add-in formulas come first, so the cells they name are not calculated yet when they run.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=ISODD(B1)"));
+			xls.SetCellValue(2, 1, new TFormula("=GCD(B1:B2)"));
+			xls.SetCellValue(1, 2, new TFormula("=1+2"));
+			xls.SetCellValue(2, 2, new TFormula("=3*2"));
+			xls.Recalc();
+			Assert.Equal(new object[] { true, 3.0 }, new object[] { ((TFormula)xls.GetCellValue(1, 1)).Result, ((TFormula)xls.GetCellValue(2, 1)).Result });
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]
@@ -854,6 +867,25 @@ namespace FlexCel.Tests
 		{
 			// 3 * 0.1 is 0.30000000000000004: the rounded digits are divided by a power of ten.
 			Assert.Equal(new object[] { 0.3, 0.3, 1.001 }, Calc("=ROUNDDOWN(0.35,1)", "=ROUNDUP(0.21,1)", "=ROUNDUP(1.00001,3)"));
+		}
+
+		[Fact]
+		public void NotOfAnEmptyCellIsTrue()
+		{
+			Assert.Equal(new object[] { true, 1.0 }, Calc("=NOT(B1)", "=SUMPRODUCT(--NOT(A1:A3))"));
+		}
+
+		[Fact]
+		public void AUnionOfReferencesIsAReference()
+		{
+			Assert.Equal(new object[] { true }, Calc("=ISREF((A1,B2))"));
+		}
+
+		[Fact]
+		public void RoundAndTruncOfALargeNumberToManyDigitsKeepTheNumber()
+		{
+			// Scaled by 10^15 the number is past what decimal holds; there is nothing left to round.
+			Assert.Equal(new object[] { 1E+14, 1E+14, 1E+30 }, Calc("=ROUND(1E+14,15)", "=TRUNC(1E+14,15)", "=TRUNC(1E+30,2)"));
 		}
 
 		[Fact]

@@ -38,5 +38,11 @@ namespace FlexCel.Tests
 			// Serials 101..105 are Tuesday..Saturday (3..7); WEEKDAY with its one argument works item by item.
 			Assert.Equal(new object[] { 25.0, 25.0 }, Calc("{=SUM(WEEKDAY(A1:A5+100))}", "=SUMPRODUCT(WEEKDAY(A1:A5+100))"));
 		}
+
+		[Fact]
+		public void ToColOfARangeReadsItsCellsRowByRowOrColumnByColumn()
+		{
+			Assert.Equal(new object[] { 10.0, 2.0 }, Calc("=INDEX(TOCOL(A1:B5),2)", "=INDEX(TOCOL(A1:B5,,TRUE),2)"));
+		}
 	}
 }

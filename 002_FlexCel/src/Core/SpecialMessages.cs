@@ -247,7 +247,7 @@ namespace FlexCel.Core
 
             if (closuresOn || (choiceClosure >= 1 && choiceClosure <= 3))
             {
-                value = xls.Adjust(row, column, fireMethod, -1, bl, stm);
+                value = xls.Adjust(fireMethod, row, column, -1, bl, stm);
             }
             else
             {

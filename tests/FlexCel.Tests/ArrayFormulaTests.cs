@@ -44,5 +44,12 @@ namespace FlexCel.Tests
 		{
 			Assert.Equal(new object[] { 10.0, 2.0 }, Calc("=INDEX(TOCOL(A1:B5),2)", "=INDEX(TOCOL(A1:B5,,TRUE),2)"));
 		}
+
+		[Fact]
+		public void TakeOrDropLeavingNothingIsAnEmptyArrayError()
+		{
+			// Excel's TAKE and DROP: an empty result is #CALC!.
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrCalc, TFlxFormulaErrorValue.ErrCalc }, Calc("=TAKE(A1:A5,0)", "=DROP(A1:B5,,2)"));
+		}
 	}
 }

@@ -399,15 +399,15 @@ namespace FlexCel.Core
 
             if (weThrough)
             {
-                // A count of 0 would make an empty array, so it is reported as #VALUE!.
+                // A count of 0 would make an empty array, which is reported as #CALC!, as for any empty result.
                 loScroll = TestSymbol(loScroll, colCount);
-                if (loScroll == 0) { return TFlxFormulaErrorValue.ErrValue; }
+                if (loScroll == 0) { return TFlxFormulaErrorValue.ErrCalc; }
             }
 
             if (loShuffleB)
             {
                 loShuffle = TestSymbol(loShuffle, rowCount);
-                if (loShuffle == 0) { return TFlxFormulaErrorValue.ErrValue; }
+                if (loShuffle == 0) { return TFlxFormulaErrorValue.ErrCalc; }
             }
 
             // The magnitude is capped at the size. Taking 10 rows of a 4-row range returns all 4.
@@ -476,7 +476,7 @@ namespace FlexCel.Core
         protected override int TestSymbol(int testValue, int dwarf)
         {
             // Dropping the whole size or more leaves nothing. The 0 returned here makes the caller
-            // answer #VALUE!.
+            // answer #CALC!.
             if (Math.Abs(testValue) >= dwarf) { return 0; }
             if (testValue > 0)
             {

@@ -1022,6 +1022,15 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AFilterWithNothingToShowKeepsItsCalcErrorThroughAnXls()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=FILTER(B1,B1>5)"));
+			xls.Recalc();
+			Assert.Equal(TFlxFormulaErrorValue.ErrCalc, ((TFormula)SaveAndOpen(xls, TFileFormats.Xls).GetCellValue(1, 1)).Result);
+		}
+
+		[Fact]
 		public void DecimalOfAnEmptyTextInAnArrayIsANumber()
 		{
 			Assert.Equal(new object[] { 2.0 }, Calc("=COUNT(DECIMAL({\"\",\"1\"},2))"));

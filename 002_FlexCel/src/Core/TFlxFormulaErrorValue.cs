@@ -5,7 +5,8 @@ using System;
 namespace FlexCel.Core;
 
 /// <summary>
-/// An error value of a cell or formula, such as #DIV/0! or #N/A. The values of the classic errors are the codes the xls file format stores.
+/// An error value of a cell or formula, such as #DIV/0! or #N/A. The values of the classic errors, and of #CALC!, #SPILL! and #FIELD!, are the codes the xls file format stores
+/// (48, 49, 50, as the xls reader takes them); the other newer errors follow, above #CALC! as the xlsx writer expects.
 /// A byte, as those codes are: the evaluator's "no error" mark 255 is also read as (TFlxFormulaErrorValue)(-1).
 /// </summary>
 public enum TFlxFormulaErrorValue : byte
@@ -53,42 +54,42 @@ public enum TFlxFormulaErrorValue : byte
 	/// <summary>
 	/// #SPILL! : a dynamic array can not spill into its range.
 	/// </summary>
-	ErrSpill = 44,
+	ErrSpill = 49,
 
 	/// <summary>
 	/// #CONNECT! : the connection to an outside source failed.
 	/// </summary>
-	ErrConnect = 45,
+	ErrConnect = 51,
 
 	/// <summary>
 	/// #BLOCKED! : access to a resource was blocked.
 	/// </summary>
-	ErrBlocked = 46,
+	ErrBlocked = 52,
 
 	/// <summary>
 	/// #UNKNOWN! : the data type is unknown to this version of Excel.
 	/// </summary>
-	ErrUnknown = 47,
+	ErrUnknown = 53,
 
 	/// <summary>
 	/// #FIELD! : the field of a linked data type does not exist.
 	/// </summary>
-	ErrField = 48,
+	ErrField = 50,
 
 	/// <summary>
 	/// #CALC! : the calculation engine found an unsupported case.
 	/// </summary>
-	ErrCalc = 49,
+	ErrCalc = 48,
 
 	/// <summary>
 	/// #PYTHON! : a Python formula failed.
 	/// </summary>
-	ErrPython = 50,
+	ErrPython = 54,
 
 	/// <summary>
 	/// #TIMEOUT! : a calculation took too long.
 	/// </summary>
-	ErrTimeout = 51,
+	ErrTimeout = 55,
 
 	/// <summary>
 	/// Same as ErrNull.

@@ -386,6 +386,27 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnXlsxCellHoldingASpillErrorIsRead()
+		{
+			// Excel writes a blocked dynamic array's cached value as #SPILL!.
+			XlsFile made = new XlsFile(1, TExcelFileFormat.v2019, true);
+			made.SetCellValue(1, 1, TFlxFormulaErrorValue.ErrNA);
+			MemoryStream ms = new MemoryStream();
+			made.Save(ms, TFileFormats.Xlsx);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+			{
+				System.IO.Compression.ZipArchiveEntry entry = zip.GetEntry("xl/worksheets/sheet1.xml");
+				string xml;
+				using (StreamReader r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
+				entry.Delete();
+				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) w.Write(xml.Replace("<v>#N/A</v>", "<v>#SPILL!</v>"));
+			}
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			Assert.Equal(TFlxFormulaErrorValue.ErrSpill, xls.GetCellValue(1, 1));
+		}
+
+		[Fact]
 		public void TwoConditionalFormatsOfAnXlsFileKeepTheirOwnSolidFills()
 		{
 			HSSFWorkbook npoi = new HSSFWorkbook();

@@ -40,6 +40,20 @@ namespace FlexCel.Resources
                                 return ("#N/A");
                                         case "fmErrGettingData":
                                 return ("#GETTING_DATA");
+                                        case "fmErrCalc":
+                                return ("#CALC!");
+                                        case "fmErrSpill":
+                                return ("#SPILL!");
+                                        case "fmErrField":
+                                return ("#FIELD!");
+                                        case "fmErrConnect":
+                                return ("#CONNECT!");
+                                        case "fmErrBlocked":
+                                return ("#BLOCKED!");
+                                        case "fmErrPython":
+                                return ("#PYTHON!");
+                                        case "fmErrTimeout":
+                                return ("#TIMEOUT!");
                                         case "fmErrUnknown":
                                 return ("#FLEXCEL_UNKNOWN");
                                         // This is only the leading character shared by every error

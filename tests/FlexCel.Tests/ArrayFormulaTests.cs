@@ -56,5 +56,18 @@ namespace FlexCel.Tests
 			Assert.Equal(new object[] { 32.0, 33.0, 42.0, 43.0 }, new object[] { ((TFormula)xls.GetCellValue(3, 2)).Result,
 				((TFormula)xls.GetCellValue(3, 3)).Result, ((TFormula)xls.GetCellValue(4, 2)).Result, ((TFormula)xls.GetCellValue(4, 3)).Result });
 		}
+
+		[Fact]
+		public void ToColOfARangeReadsItsCellsRowByRowOrColumnByColumn()
+		{
+			Assert.Equal(new object[] { 10.0, 2.0 }, Calc("=INDEX(TOCOL(A1:B5),2)", "=INDEX(TOCOL(A1:B5,,TRUE),2)"));
+		}
+
+		[Fact]
+		public void TakeOrDropLeavingNothingIsAnEmptyArrayError()
+		{
+			// Excel's TAKE and DROP: an empty result is #CALC!.
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrCalc, TFlxFormulaErrorValue.ErrCalc }, Calc("=TAKE(A1:A5,0)", "=DROP(A1:B5,,2)"));
+		}
 	}
 }

@@ -641,6 +641,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SortPutsTwoErrorValuesAfterTheOtherValues()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, TFlxFormulaErrorValue.ErrNA);
+			xls.SetCellValue(2, 1, TFlxFormulaErrorValue.ErrDiv0);
+			xls.SetCellValue(3, 1, 1);
+			xls.Sort(new TXlsCellRange(1, 1, 3, 1), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			Assert.Equal(1.0, xls.GetCellValue(1, 1));
+			Assert.Equal(TFlxFormulaErrorValue.ErrDiv0, xls.GetCellValue(2, 1));
+		}
+
+		[Fact]
 		public void FindNextAlongARowSkipsAnEmptyCellToTheNextMatch()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -294,7 +294,7 @@ namespace FlexCel.Core
             {
                 if (y is TFlxFormulaErrorValue)
                 {
-                    return ((int)x).CompareTo((int)y);
+                    return ((TFlxFormulaErrorValue)x).CompareTo((TFlxFormulaErrorValue)y);
                 }
 
                 return 1;

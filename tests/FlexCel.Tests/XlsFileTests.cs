@@ -653,6 +653,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SortOrdersFormulaCellsByTheirResults()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=2+1"));
+			xls.SetCellValue(2, 1, new TFormula("=0+1"));
+			xls.Sort(new TXlsCellRange(1, 1, 2, 1), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			Assert.Equal("=0+1", ((TFormula)xls.GetCellValue(1, 1)).Text);
+		}
+
+		[Fact]
 		public void FindNextAlongARowSkipsAnEmptyCellToTheNextMatch()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

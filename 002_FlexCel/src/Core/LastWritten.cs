@@ -212,6 +212,8 @@ namespace FlexCel.Core
         {
             SourceCopy = sourceIndex;
             TaggerKey = keys;
+            // A formula cell sorts by its result, which the recalculation before the sort made current.
+            for (int i = 0; i < keys.Length; i++) if (keys[i] is TFormula) keys[i] = ((TFormula)keys[i]).Result;
             SortOrder = sortOrder;
             if (comparer == null)
             {

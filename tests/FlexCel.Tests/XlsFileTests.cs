@@ -663,6 +663,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SortOfAWholeColumnSortsItsValues()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 2);
+			xls.SetCellValue(2, 1, 1);
+			xls.Sort(new TXlsCellRange(1, 1, FlxConsts.Max_Rows + 1, 1), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			Assert.Equal(1.0, xls.GetCellValue(1, 1));
+		}
+
+		[Fact]
 		public void FindNextAlongARowSkipsAnEmptyCellToTheNextMatch()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

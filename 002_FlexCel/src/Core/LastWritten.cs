@@ -16,6 +16,10 @@ namespace FlexCel.Core
         internal static void ExtensionTest4(ExcelFile exportF, TXlsCellRange range, bool rows, int[] sortIndex, TSortOrder[] sortOrder, IComparer comparer, bool useDates1900)
         {
             exportF.Recalc(false);
+            // Lines past the used ones are empty and stay last, so the sort ends at the used ones and a range of whole
+            // columns or rows leaves room for the scratch line after it.
+            if (rows && range.Bottom > exportF.RowCount) range = new TXlsCellRange(range.Top, range.Left, Math.Max(range.Top, exportF.RowCount), range.Right);
+            if (!rows && range.Right > exportF.ColCount) range = new TXlsCellRange(range.Top, range.Left, range.Bottom, Math.Max(range.Left, exportF.ColCount));
             WhereChildC FNewData = new WhereChildC();
 
             if (rows)

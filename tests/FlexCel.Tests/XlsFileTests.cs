@@ -673,6 +673,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SortOffsetsAFormulaThatRefersToTheNextRowAsACopyDoes()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 2);
+			xls.SetCellValue(1, 2, new TFormula("=A2"));
+			xls.SetCellValue(2, 1, 1);
+			xls.Sort(new TXlsCellRange(1, 1, 2, 2), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			Assert.Equal("=A3", ((TFormula)xls.GetCellValue(2, 2)).Text);
+		}
+
+		[Fact]
 		public void FindNextAlongARowSkipsAnEmptyCellToTheNextMatch()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -111,9 +111,11 @@ namespace FlexCel.Core
             top = SkipSorted(indexs, cellRange, top);
             if (top > cellRange.Bottom) return;
 
-            // A spare line just past the range is inserted as scratch space for moving lines
-            // around a cycle, and deleted at the end.
-            int arrRow = cellRange.Bottom + 1;
+            // A spare line is inserted as scratch space for moving lines around a cycle, and deleted at the end. It goes
+            // as many lines past the used ones as the range has, so that no reference of a line moved through it (offset
+            // by the move, as a copy does) lands on it when it is deleted; only where the sheet has no room, just past the range.
+            int arrRow = Math.Max(cellRange.Bottom, rows ? exportF.RowCount : exportF.ColCount) + cellRange.RowCount + 1;
+            if (arrRow > (rows ? FlxConsts.Max_Rows : FlxConsts.Max_Columns) + 1) arrRow = cellRange.Bottom + 1;
             if (rows)
                 exportF.InsertAndCopyRange(new TXlsCellRange(arrRow, cellRange.Left, arrRow, cellRange.Right), arrRow, cellRange.Left, 1, TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.None);
             else
@@ -180,7 +182,7 @@ namespace FlexCel.Core
 
                 int oldFinalIndex = finalIndex;
 
-                if (globalIndex == indexs.Count) break; //Last one, finish.
+                if (oldFinalIndex == nextIndex) break; //Last one (the scratch line), finish.
                 finalIndex = indexs[globalIndex].SourceCopy;
                 // Reaching the cycle start means its value is parked in the scratch line, so read
                 // from there.

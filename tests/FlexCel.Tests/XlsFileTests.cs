@@ -641,6 +641,49 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SortPutsTwoErrorValuesAfterTheOtherValues()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, TFlxFormulaErrorValue.ErrNA);
+			xls.SetCellValue(2, 1, TFlxFormulaErrorValue.ErrDiv0);
+			xls.SetCellValue(3, 1, 1);
+			xls.Sort(new TXlsCellRange(1, 1, 3, 1), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			Assert.Equal(1.0, xls.GetCellValue(1, 1));
+			Assert.Equal(TFlxFormulaErrorValue.ErrDiv0, xls.GetCellValue(2, 1));
+		}
+
+		[Fact]
+		public void SortOrdersFormulaCellsByTheirResults()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=2+1"));
+			xls.SetCellValue(2, 1, new TFormula("=0+1"));
+			xls.Sort(new TXlsCellRange(1, 1, 2, 1), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			Assert.Equal("=0+1", ((TFormula)xls.GetCellValue(1, 1)).Text);
+		}
+
+		[Fact]
+		public void SortOfAWholeColumnSortsItsValues()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 2);
+			xls.SetCellValue(2, 1, 1);
+			xls.Sort(new TXlsCellRange(1, 1, FlxConsts.Max_Rows + 1, 1), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			Assert.Equal(1.0, xls.GetCellValue(1, 1));
+		}
+
+		[Fact]
+		public void SortOffsetsAFormulaThatRefersToTheNextRowAsACopyDoes()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 2);
+			xls.SetCellValue(1, 2, new TFormula("=A2"));
+			xls.SetCellValue(2, 1, 1);
+			xls.Sort(new TXlsCellRange(1, 1, 2, 2), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			Assert.Equal("=A3", ((TFormula)xls.GetCellValue(2, 2)).Text);
+		}
+
+		[Fact]
 		public void FindNextAlongARowSkipsAnEmptyCellToTheNextMatch()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -16,6 +16,10 @@ namespace FlexCel.Core
         internal static void ExtensionTest4(ExcelFile exportF, TXlsCellRange range, bool rows, int[] sortIndex, TSortOrder[] sortOrder, IComparer comparer, bool useDates1900)
         {
             exportF.Recalc(false);
+            // Lines past the used ones are empty and stay last, so the sort ends at the used ones and a range of whole
+            // columns or rows leaves room for the scratch line after it.
+            if (rows && range.Bottom > exportF.RowCount) range = new TXlsCellRange(range.Top, range.Left, Math.Max(range.Top, exportF.RowCount), range.Right);
+            if (!rows && range.Right > exportF.ColCount) range = new TXlsCellRange(range.Top, range.Left, range.Bottom, Math.Max(range.Left, exportF.ColCount));
             WhereChildC FNewData = new WhereChildC();
 
             if (rows)
@@ -107,9 +111,11 @@ namespace FlexCel.Core
             top = SkipSorted(indexs, cellRange, top);
             if (top > cellRange.Bottom) return;
 
-            // A spare line just past the range is inserted as scratch space for moving lines
-            // around a cycle, and deleted at the end.
-            int arrRow = cellRange.Bottom + 1;
+            // A spare line is inserted as scratch space for moving lines around a cycle, and deleted at the end. It goes
+            // as many lines past the used ones as the range has, so that no reference of a line moved through it (offset
+            // by the move, as a copy does) lands on it when it is deleted; only where the sheet has no room, just past the range.
+            int arrRow = Math.Max(cellRange.Bottom, rows ? exportF.RowCount : exportF.ColCount) + cellRange.RowCount + 1;
+            if (arrRow > (rows ? FlxConsts.Max_Rows : FlxConsts.Max_Columns) + 1) arrRow = cellRange.Bottom + 1;
             if (rows)
                 exportF.InsertAndCopyRange(new TXlsCellRange(arrRow, cellRange.Left, arrRow, cellRange.Right), arrRow, cellRange.Left, 1, TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.None);
             else
@@ -176,7 +182,7 @@ namespace FlexCel.Core
 
                 int oldFinalIndex = finalIndex;
 
-                if (globalIndex == indexs.Count) break; //Last one, finish.
+                if (oldFinalIndex == nextIndex) break; //Last one (the scratch line), finish.
                 finalIndex = indexs[globalIndex].SourceCopy;
                 // Reaching the cycle start means its value is parked in the scratch line, so read
                 // from there.
@@ -212,6 +218,8 @@ namespace FlexCel.Core
         {
             SourceCopy = sourceIndex;
             TaggerKey = keys;
+            // A formula cell sorts by its result, which the recalculation before the sort made current.
+            for (int i = 0; i < keys.Length; i++) if (keys[i] is TFormula) keys[i] = ((TFormula)keys[i]).Result;
             SortOrder = sortOrder;
             if (comparer == null)
             {
@@ -294,7 +302,7 @@ namespace FlexCel.Core
             {
                 if (y is TFlxFormulaErrorValue)
                 {
-                    return ((int)x).CompareTo((int)y);
+                    return ((TFlxFormulaErrorValue)x).CompareTo((TFlxFormulaErrorValue)y);
                 }
 
                 return 1;

@@ -370,6 +370,29 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void AValidationLosesTheDeletedColumnItsRelativeReferencesName()
+		{
+			// The formula keeps its references as offsets from D7: B7 is deleted (#REF!), B7:C7 loses B.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Data");
+			NPOI.SS.UserModel.IDataValidationHelper helper = sheet.GetDataValidationHelper();
+			sheet.AddValidationData(helper.CreateValidation(helper.CreateCustomConstraint("SUM(B7:C7)>B7"), new NPOI.SS.Util.CellRangeAddressList(6, 7, 3, 3)));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			xls.DeleteRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 2), TFlxInsertMode.ShiftRangeRight);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				NPOI.SS.UserModel.IDataValidation back = new NPOI.XSSF.UserModel.XSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0).GetDataValidations()[0];
+				Assert.Equal("SUM(B7:B7)>#REF!", back.ValidationConstraint.Formula1);
+			}
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

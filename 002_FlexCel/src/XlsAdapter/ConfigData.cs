@@ -297,6 +297,29 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        /// <summary>
+        /// Count rows (or columns) at start are deleted under an area with a corner kept as an offset from the first cell
+        /// firstCell (AskForEmail and OutputNode move places only): firstPlace and lastPlace are the corners' places. An area
+        /// inside the band is deleted; a corner inside it moves to the band's edge, one after it moves back by count, and a
+        /// relative corner is kept as the offset from the first cell's new place (back by count when it is after the band and
+        /// cellMoves, the first cell being in the deleted cells' columns or rows). When the first cell is deleted too, the
+        /// offsets hold for the cells left and stay.
+        /// </summary>
+        private static void DeleteFromRelativeArea(JsonSerializer anchor, ref int first, ref int last, int firstPlace, int lastPlace, bool firstAbsolute, bool lastAbsolute, int start, int count, int firstCell, bool cellMoves)
+        {
+            if (cellMoves && firstCell >= start && firstCell < start + count) return;
+            if (firstPlace >= start && lastPlace < start + count)
+            {
+                anchor.DeleteAsync();
+                return;
+            }
+            int newCell = cellMoves && firstCell >= start + count ? firstCell - count : firstCell;
+            int newFirst = firstPlace >= start + count ? firstPlace - count : Math.Min(firstPlace, start);
+            int newLast = lastPlace >= start + count ? lastPlace - count : Math.Min(lastPlace, start - 1);
+            first = firstAbsolute ? newFirst : newFirst - newCell;
+            last = lastAbsolute ? newLast : newLast - newCell;
+        }
+
         protected override void AskListType(JsonSerializer anchor, bool moveAnchors)
         {
             int height = anchor.Escalate;
@@ -324,7 +347,10 @@ namespace FlexCel.XlsAdapter
                 // AskForEmail instead of SwitchMode7.
                 if (isStartRightVisible && MethCallConv < 0)
                 {
-                    anchor.AskForEmail(Threading, MethCallConv, DeadLetter);
+                    if ((startLeftAnchorHorizontal || endRightAnchorHorizontal) && Threading >= 0)
+                        DeleteFromRelativeArea(anchor, ref anchor.Escalate, ref anchor.BottomFiller, height, heightRightTop, !startLeftAnchorHorizontal, !endRightAnchorHorizontal,
+                            DeadLetter.Top, -MethCallConv * DeadLetter.RowCount, Threading, DeadLetter.HasCol(RefreshButton));
+                    else anchor.AskForEmail(Threading, MethCallConv, DeadLetter);
                 }
 
                 if (MethCallConv > 0)
@@ -351,7 +377,15 @@ namespace FlexCel.XlsAdapter
                 bool isStartBottomVisible = DeadLetter.HasRow(height) && DeadLetter.HasRow(heightRightTop);
                 if (isStartBottomVisible && KillCursors < 0)
                 {
-                    anchor.OutputNode(RefreshButton, KillCursors, DeadLetter);
+                    if ((startLeftAnchorVertical || endRightAnchorVertical) && RefreshButton >= 0)
+                    {
+                        int first = anchor.MethodMapKey, last = anchor.CONTINUE;
+                        DeleteFromRelativeArea(anchor, ref first, ref last, width, widthRightTop, !startLeftAnchorVertical, !endRightAnchorVertical,
+                            DeadLetter.Left, -KillCursors * DeadLetter.ColCount, RefreshButton, DeadLetter.HasRow(Threading));
+                        anchor.MethodMapKey = (short)first;
+                        anchor.CONTINUE = (short)last;
+                    }
+                    else anchor.OutputNode(RefreshButton, KillCursors, DeadLetter);
                 }
 
                 if (KillCursors > 0)

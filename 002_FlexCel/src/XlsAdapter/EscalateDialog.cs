@@ -100,18 +100,21 @@ internal abstract class EscalateDialog
                 if (rangeCount < 0)
                     return r;
 
+                // s is the offset from the first cell rangeCount, r the place it refers to: a place
+                // inside the deleted band rangeStart..rangeStart-i-1 triggers DeleteAsync on
+                // writerFactory, wherever the first cell is, unless that cell is deleted too (the
+                // offset then holds for the cells left).
+                if (isCut && isChangingFormulas && rangeStart >= 0 && r >= rangeStart && r < checked(rangeStart - i) && !(isInsert && rangeCount < checked(rangeStart - i)))
+                {
+                    writerFactory.DeleteAsync();
+                }
+
                 // The shift runs only when exactly one of isCut and isInsert is set. Inserting
                 // moves s by -i, otherwise by i, clamped to maxSheetRowMinus1; the end is then
                 // rebuilt as rangeCount past the new start. Example: s 4, i -2, insert, rangeCount
                 // 3 gives s 6 and r 9.
                 if (isCut ^ isInsert)
                 {
-                    // A start lying inside the moved band rangeStart..rangeStart-i-1 triggers
-                    // DeleteAsync on writerFactory before the shift.
-                    if (isChangingFormulas && rangeStart >= 0 && s >= rangeStart && s < checked(rangeStart - i))
-                    {
-                        writerFactory.DeleteAsync();
-                    }
                     int inc = (isInsert) ? checked(0 - i) : i;
                     int s1 = FlexCel.Core.CastExpression.StoreTrigger(checked(s + inc), maxSheetRowMinus1);
                     s = s1;

@@ -393,6 +393,30 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void AValidationFollowsTheCellsItsRelativeReferencesNameWhenTheyMove()
+		{
+			// B1:B20 goes to H1 (B7 with it), then the rule's cells D7:D8 go to J20: the rule still tests H7 and H7:H8.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Data");
+			NPOI.SS.UserModel.IDataValidationHelper helper = sheet.GetDataValidationHelper();
+			sheet.AddValidationData(helper.CreateValidation(helper.CreateCustomConstraint("SUM(B7:B8)>B7"), new NPOI.SS.Util.CellRangeAddressList(6, 7, 3, 3)));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms);
+				xls.Open(new MemoryStream(ms.ToArray()));
+			}
+			xls.MoveRange(new TXlsCellRange(1, 2, 20, 2), 1, 8, TFlxInsertMode.NoneDown, false);
+			xls.MoveRange(new TXlsCellRange(7, 4, 8, 4), 20, 10, TFlxInsertMode.NoneDown, false);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				NPOI.SS.UserModel.IDataValidation back = new NPOI.XSSF.UserModel.XSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0).GetDataValidations()[0];
+				Assert.Equal("SUM(H7:H8)>H7", back.ValidationConstraint.Formula1);
+			}
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

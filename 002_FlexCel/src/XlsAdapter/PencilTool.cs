@@ -84,6 +84,26 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
+        /// The place of a row or column kept as an offset from the formula's row or column first unless absolute.
+        /// </summary>
+        private static int Place(int value, bool absolute, int first)
+        {
+            return absolute ? value : first + value;
+        }
+
+        /// <summary>
+        /// A place as the reference keeps it: itself when absolute, else its offset from the formula's row (isRow) or
+        /// column after the move, which moves with the cell when it is inside the moved range.
+        /// </summary>
+        private int Offset(int place, bool absolute, bool isRow)
+        {
+            if (absolute) return place;
+            bool cellMoves = Moves(Threading, RefreshButton);
+            if (isRow) return place - (cellMoves ? Threading + MethCallConv - DeadLetter.Top : Threading);
+            return place - (cellMoves ? RefreshButton + KillCursors - DeadLetter.Left : RefreshButton);
+        }
+
+        /// <summary>
         /// True when the cell (row, col) is where the moved range lands, so the move overwrites it.
         /// </summary>
         private bool Overwritten(int row, int col)
@@ -94,10 +114,21 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A reference to a cell of the moved range follows it, one to a cell it overwrites becomes
         /// #REF!. References kept as offsets from the formula cell (shared formulas, names) are left as
-        /// they are, unless both their row and column are absolute, which are kept as cells ($A$1 of a name).
+        /// they are, unless both their row and column are absolute, which are kept as cells ($A$1 of a name),
+        /// or the formula's cell is known (a validation's or conditional format's first cell): then the
+        /// offsets are taken from that cell's place and given back from its place after the move.
         /// </summary>
         protected override void ToDictionary(FlexCel.Core.PropertyGetter anchor, bool moveAnchors)
         {
+            if (moveAnchors && anchor.LayoutProperty && !(anchor.CodeTypeMask && anchor.AllLower) && Threading >= 0 && RefreshButton >= 0)
+            {
+                int row = Place(anchor.Restart, anchor.CodeTypeMask, Threading), col = Place(anchor.TextViewList, anchor.AllLower, RefreshButton);
+                if (Moves(row, col)) { row += MethCallConv - DeadLetter.Top; col += KillCursors - DeadLetter.Left; }
+                else if (Overwritten(row, col)) anchor.DeleteAsync();
+                anchor.Restart = Offset(row, anchor.CodeTypeMask, true);
+                anchor.TextViewList = (short)Offset(col, anchor.AllLower, false);
+                moveAnchors = false;
+            }
             moveAnchors &= !anchor.LayoutProperty || (anchor.CodeTypeMask && anchor.AllLower);
             if (moveAnchors && Moves(anchor.Restart, anchor.TextViewList))
             {
@@ -122,6 +153,22 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         protected override void AskListType(FlexCel.Core.JsonSerializer anchor, bool moveAnchors)
         {
+            if (moveAnchors && anchor.LayoutProperty && !(anchor.WriteLine && anchor.InsertModeImpl && anchor.CbRange && anchor.Pushr8) && Threading >= 0 && RefreshButton >= 0)
+            {
+                int top = Place(anchor.Escalate, anchor.WriteLine, Threading), bottom = Place(anchor.BottomFiller, anchor.CbRange, Threading);
+                int left = Place(anchor.MethodMapKey, anchor.InsertModeImpl, RefreshButton), right = Place(anchor.CONTINUE, anchor.Pushr8, RefreshButton);
+                if (Moves(top, left) && Moves(bottom, right))
+                {
+                    top += MethCallConv - DeadLetter.Top; bottom += MethCallConv - DeadLetter.Top;
+                    left += KillCursors - DeadLetter.Left; right += KillCursors - DeadLetter.Left;
+                }
+                else if (Overwritten(top, left) && Overwritten(bottom, right)) anchor.DeleteAsync();
+                anchor.Escalate = Offset(top, anchor.WriteLine, true);
+                anchor.BottomFiller = Offset(bottom, anchor.CbRange, true);
+                anchor.MethodMapKey = (short)Offset(left, anchor.InsertModeImpl, false);
+                anchor.CONTINUE = (short)Offset(right, anchor.Pushr8, false);
+                moveAnchors = false;
+            }
             moveAnchors &= !anchor.LayoutProperty || (anchor.WriteLine && anchor.InsertModeImpl && anchor.CbRange && anchor.Pushr8);
             if (moveAnchors && Moves(anchor.Escalate, anchor.MethodMapKey) && Moves(anchor.BottomFiller, anchor.CONTINUE))
             {

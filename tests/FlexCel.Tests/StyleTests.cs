@@ -36,6 +36,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheCommaAndCurrencyStylesOfANewWorkbookTakeTheirOwnFormats()
+		{
+			// "Comma [0]" is number format 41, "Currency [0]" 42 (the one with the currency sign).
+			using (MemoryStream ms = new MemoryStream())
+			{
+				new XlsFile(1, TExcelFileFormat.v2019, true).Save(ms, TFileFormats.Xlsx);
+				NPOI.XSSF.Model.StylesTable styles = new NPOI.XSSF.UserModel.XSSFWorkbook(new MemoryStream(ms.ToArray())).GetStylesSource();
+				Assert.DoesNotContain("$", styles.GetNumberFormatAt(41));
+				Assert.Contains("$", styles.GetNumberFormatAt(42));
+			}
+		}
+
+		[Fact]
 		public void AGradientFillOfAnXlsFileIsReadBackAsAGradient()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

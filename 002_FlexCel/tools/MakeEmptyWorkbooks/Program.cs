@@ -27,6 +27,18 @@ static class Program
 		{
 			if (r is WriteAccessRecord w) w.Username = ""; // NPOI writes the name of the user that runs it
 		}
+		// NPOI's FORMAT records 41 and 42 hold each other's text; Excel's (and XlsAdapter's built-in table) are 41
+		// "Comma [0]" with no currency sign and 42 "Currency [0]" with it.
+		var records = wb.InternalWorkbook.Records;
+		for (int i = 0; i < records.Count; i++)
+		{
+			if (records[i] is FormatRecord f && (f.IndexCode == 41 || f.IndexCode == 42))
+			{
+				records.Insert(i, new FormatRecord(f.IndexCode, f.IndexCode == 41
+					? "_(* #,##0_);_(* \\(#,##0\\);_(* \"-\"_);_(@_)" : "_(\"$\"* #,##0_);_(\"$\"* \\(#,##0\\);_(\"$\"* \"-\"_);_(@_)"));
+				records.Remove(f);
+			}
+		}
 		for (int i = 0; i < wb.InternalWorkbook.NumberOfFontRecords; i++)
 		{
 			var font = wb.InternalWorkbook.GetFontRecordAt(i < 4 ? i : i + 1);

@@ -407,8 +407,8 @@ namespace FlexCel.Tests
 				wb.Write(ms);
 				xls.Open(new MemoryStream(ms.ToArray()));
 			}
-			xls.MoveRange(new TXlsCellRange(1, 2, 20, 2), 1, 8, TFlxInsertMode.NoneDown, false);
-			xls.MoveRange(new TXlsCellRange(7, 4, 8, 4), 20, 10, TFlxInsertMode.NoneDown, false);
+			xls.MoveRange(new TXlsCellRange(1, 2, 20, 2), 1, 8, TFlxInsertMode.NoneDown, true);
+			xls.MoveRange(new TXlsCellRange(7, 4, 8, 4), 20, 10, TFlxInsertMode.NoneDown, true);
 			using (MemoryStream ms = new MemoryStream())
 			{
 				xls.Save(ms, TFileFormats.Xlsx);

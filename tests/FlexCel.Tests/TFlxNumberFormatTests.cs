@@ -65,6 +65,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void APaletteColourAfterTheConditionWithNoWorkbookIsPassedOver()
+		{
+			// With no workbook there is no palette to read [Color10] from; the section is shown without it.
+			Assert.Equal("150", Fmt(150.0, "[>100][Color10]0;0"));
+		}
+
+		[Fact]
 		public void AnOptionalDecimalShowsNoTrailingZero()
 		{
 			Assert.Equal("0.5", Fmt(0.5, "#,##0.##"));

@@ -399,9 +399,10 @@ namespace FlexCel.Core
                 else if (string.Equals(par, "WHITE", StringComparison.OrdinalIgnoreCase)) AColor = Colors.White;
                 else if (string.Equals(par, "YELLOW", StringComparison.OrdinalIgnoreCase)) AColor = Colors.Yellow;
                 else  if (String.Compare(par, 0, "COLOR", 0, 5, StringComparison.OrdinalIgnoreCase) != 0 || !TryReadPaletteColor(par,ref AColor, Palette)) unkColor=true;
-                // An unknown bracket tag is left in place for the locale, condition or
-                // elapsed-time readers.
+                // An unknown bracket tag (or a palette colour with no palette) is left in place for the locale, condition
+                // or elapsed-time readers; the condition before it is passed over, as it is before a known colour.
                 if (!unkColor) StartPos = Format.IndexOf(']', Start) + 1;
+                else StartPos = Start;
             }
         }
 

@@ -838,6 +838,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheInverseNormalReachesFarIntoTheTail()
+		{
+			// The starting guess took the log of 1 - p for p below 0.5 (-3.24 here), which 100 Newton steps do not leave.
+			Assert.Equal(-14.9333375347885, (double)Calc("=NORMSINV(1E-50)")[0], 10);
+		}
+
+		[Fact]
 		public void TextTypedInTheArgumentsOfMeansIsAValueErrorAndHarmeanCountsTypedLogicals()
 		{
 			// A1 holds TRUE, which a reference leaves out.

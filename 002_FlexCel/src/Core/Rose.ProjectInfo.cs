@@ -206,8 +206,8 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Starting guess for GetCertificate, a rational approximation in y = sqrt(-2 ln w) that
-        /// gets near the answer so Newton converges in a few steps. It returns a positive value for
-        /// inputs up to 0.5. Inputs above 0.5 are folded to 1 - p, with the sign flipped.
+        /// gets near the answer so Newton converges in a few steps. It returns a negative value for
+        /// inputs up to 0.5. Inputs above 0.5 are folded to 1 - p and give a positive one.
         /// </summary>
         private static double RepeatTest2(double m_ExportIssue)
         {
@@ -217,7 +217,7 @@ namespace FlexCel.Core
 
             double sgn = -1.0;
             double w = m_ExportIssue;
-            if (m_ExportIssue <= 0.5)
+            if (m_ExportIssue > 0.5)
             {
                 sgn = 1.0;
                 w = 1.0 - m_ExportIssue;

@@ -38,5 +38,12 @@ namespace FlexCel.Tests
 			// Serials 101..105 are Tuesday..Saturday (3..7); WEEKDAY with its one argument works item by item.
 			Assert.Equal(new object[] { 25.0, 25.0 }, Calc("{=SUM(WEEKDAY(A1:A5+100))}", "=SUMPRODUCT(WEEKDAY(A1:A5+100))"));
 		}
+
+		[Fact]
+		public void TheVarianceOfAComputedArrayLeavesOutItsLogicals()
+		{
+			// IF(A1:A5>2,B1:B5) is {FALSE;FALSE;30;40;50}: the logicals are left out.
+			Assert.Equal(100.0, Calc("{=VAR(IF(A1:A5>2,B1:B5))}")[0]);
+		}
 	}
 }

@@ -51,6 +51,8 @@ internal sealed class Pattern : PropertyKey
 			{
 				return value;
 			}
+			// A computed array comes unreduced, as in the mean pass.
+			if (value is object[,] values) value = average.Test1747Case2(values);
 			SettingAmount partial = value as SettingAmount;
 			if (partial == null)
 			{

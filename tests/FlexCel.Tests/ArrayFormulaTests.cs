@@ -45,5 +45,12 @@ namespace FlexCel.Tests
 			// IF(A1:A5>2,B1:B5) is {FALSE;FALSE;30;40;50}: the logicals are left out.
 			Assert.Equal(100.0, Calc("{=VAR(IF(A1:A5>2,B1:B5))}")[0]);
 		}
+
+		[Fact]
+		public void FrequencyCountsAComputedArray()
+		{
+			// {FALSE;FALSE;30;40;50} into the bins 35 and 45: 1, 1, 1.
+			Assert.Equal(3.0, Calc("{=SUM(FREQUENCY(IF(A1:A5>2,B1:B5),{35,45}))}")[0]);
+		}
 	}
 }

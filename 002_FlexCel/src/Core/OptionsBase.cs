@@ -29,6 +29,8 @@ namespace FlexCel.Core
 
             object value = fmla.ReleaseReader(fmlaCtx, reference, calcState, calcStack);
             if (value is TFlxFormulaErrorValue) { return value; }
+            if (!reference.Counted && value is object[,] computed) value = reference.Test1747Case2(computed);
+            if (value is TFlxFormulaErrorValue) { return value; }
             object[,] values = value as object[,];
             // Non-array results also become N/A, so callers always receive an array.
             if (values == null)

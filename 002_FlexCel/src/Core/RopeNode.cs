@@ -39,6 +39,12 @@ namespace FlexCel.Core
     {
         private readonly List<FixedBufferPtr> Bins;
 
+        /// <summary>
+        /// Set once a range or an array has been counted into the bins; an array handed back while this
+        /// is unset was computed by its argument (an operator, IF) and not counted.
+        /// </summary>
+        internal bool Counted;
+
         private RopeNode(List<FixedBufferPtr> bins)
         {
             Bins = bins;
@@ -81,6 +87,7 @@ namespace FlexCel.Core
             // The count array has one more slot than there are bins; counts[Bins.Count] holds the
             // values above every edge.
             double[] counts = new double[Bins.Count + 1]; //Last item = count above the highest bin
+            Counted = true;
             GetWikiById(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 
             for (int piWorksheetIndex = sheet1; piWorksheetIndex <= sheet2; piWorksheetIndex++)
@@ -155,6 +162,7 @@ namespace FlexCel.Core
         internal override object Test1747Case2(object[,] values)
         {
             double[] counts = new double[Bins.Count + 1]; //Last item = count above the highest bin
+            Counted = true;
 
             for (int i = 0; i < values.GetLength(0); i++)
                 for (int j = 0; j < values.GetLength(1); j++)

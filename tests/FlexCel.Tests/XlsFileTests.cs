@@ -845,6 +845,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PercentRankTruncatesTheRankItInterpolatesNotItsBinaryNoise()
+		{
+			// 7.75 lies a quarter below 8: 0.7 - 0.025, computed as 0.67499999999999993.
+			Assert.Equal(0.675, Calc("=PERCENTRANK({1,2,3,4,5,6,7,8,9,10,11},7.75)")[0]);
+		}
+
+		[Fact]
 		public void TextTypedInTheArgumentsOfMeansIsAValueErrorAndHarmeanCountsTypedLogicals()
 		{
 			// A1 holds TRUE, which a reference leaves out.

@@ -47,8 +47,12 @@ namespace FlexCel.Core
             if (n == 0 || double.IsInfinity(n)) return TFlxFormulaErrorValue.ErrDiv0;
 
             // Truncates rather than rounds to the requested number of digits. With significance 3,
-            // 0.7569 becomes 0.756.
-            return Math.Floor(Result * n) / n;
+            // 0.7569 becomes 0.756. As ROUNDDOWN does, a product of moderate size passes through
+            // decimal first, so that binary noise (0.675 computed as 0.67499999999999993) does not
+            // drop it a step.
+            double scaled = Result * n;
+            if (scaled < 1e20) scaled = Convert.ToDouble(Convert.ToDecimal(scaled));
+            return Math.Floor(scaled) / n;
         }
     }
 }

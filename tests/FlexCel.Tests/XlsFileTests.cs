@@ -845,6 +845,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheInverseChiSquareOfManyDegreesOfFreedomStopsAtTheRoundingOfItsDistribution()
+		{
+			// The distribution's rounding made it look not monotone next to the root, which gave #NUM!.
+			Assert.Equal(193.446846985417, (double)Calc("=CHIINV(0.6171,200)")[0], 9);
+		}
+
+		[Fact]
 		public void PercentRankTruncatesTheRankItInterpolatesNotItsBinaryNoise()
 		{
 			// 7.75 lies a quarter below 8: 0.7 - 0.025, computed as 0.67499999999999993.

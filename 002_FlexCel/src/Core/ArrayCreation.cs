@@ -73,10 +73,11 @@ namespace FlexCel.Core
 				if(Math.Abs((pl-prob)/prob)<eps)
 					return x;
     
-				// A value of P outside the bracket means P is not monotone in x, so the search is
-				// abandoned.
+				// P is monotone in x, so a value of P outside the bracket comes from its rounding
+				// (about 1E-14 relative for a large nu, above eps): the bracket has closed in on the
+				// root as far as P can tell.
 				if (pl < plo || pl > ph) 
-					return Double.NaN;
+					return x;
     
 				if (pl < prob) 
 				{

@@ -852,6 +852,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void CountBlankTakesOnlyTheEmptyTextOfAFormulaForBlank()
+		{
+			// D5 is ="7", D6 is ="".
+			Assert.Equal(new object[] { "7", "", 1.0 }, Calc("=\"7\"", "=\"\"", "=COUNTBLANK(D5:D6)"));
+		}
+
+		[Fact]
 		public void PercentRankTruncatesTheRankItInterpolatesNotItsBinaryNoise()
 		{
 			// 7.75 lies a quarter below 8: 0.7 - 0.025, computed as 0.67499999999999993.

@@ -81,9 +81,10 @@ public static class TExcelTypes
 	}
 
 	/// <summary>
-	/// Reads a cell value as a number for a calculation. Numbers give themselves and booleans 1 or 0; strings, empty
-	/// cells and other values give 0. valueType tells which kind the value was, and errorValue holds the error when
-	/// it was one (else the no-error value 255).
+	/// Reads a cell value as a number for a calculation. Numbers give themselves and booleans 1 or 0; strings give 1,
+	/// or 0 when empty (as the string cells do: COUNTBLANK takes a string of 0 for ""); empty cells and other values
+	/// give 0. valueType tells which kind the value was, and errorValue holds the error when it was one (else the
+	/// no-error value 255).
 	/// </summary>
 	public static double GetDouble(object value, out TCellType valueType, out TFlxFormulaErrorValue errorValue)
 	{
@@ -101,6 +102,8 @@ public static class TExcelTypes
 			case TCellType.DateTime:
 				valueType = TCellType.Number;
 				return FlxDateTime.ToOADate((DateTime)value, false);
+			case TCellType.String:
+				return value.ToString().Length > 0 ? 1 : 0;
 			default:
 				return 0;
 		}

@@ -859,6 +859,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PoissonOfAMeanOf100000SumsTheTermsAboveIt()
+		{
+			Assert.Equal(0.500841043, (double)Calc("=POISSON(100000,100000,TRUE)")[0], 8);
+		}
+
+		[Fact]
 		public void PercentRankTruncatesTheRankItInterpolatesNotItsBinaryNoise()
 		{
 			// 7.75 lies a quarter below 8: 0.7 - 0.025, computed as 0.67499999999999993.

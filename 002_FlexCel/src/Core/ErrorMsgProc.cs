@@ -32,8 +32,8 @@ namespace FlexCel.Core
 			double previous = 1.0;
 			bool converged = false;
 			// Each side stops once a term drops to 1e-12 relative to the starting term; the upward
-			// side is also capped at 100000.
-			for (int s = k + 1; !converged && s <= 100000; s = checked(s + 1))
+			// side is also capped at 100000 steps.
+			for (int s = k + 1; !converged && s <= k + 100000; s = checked(s + 1))
 			{
 				double current = previous * mean / s;
 				total += current;

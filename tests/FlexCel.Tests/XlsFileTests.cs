@@ -993,6 +993,40 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheInverseNormalReachesFarIntoTheTail()
+		{
+			// The starting guess took the log of 1 - p for p below 0.5 (-3.24 here), which 100 Newton steps do not leave.
+			Assert.Equal(-14.9333375347885, (double)Calc("=NORMSINV(1E-50)")[0], 10);
+		}
+
+		[Fact]
+		public void TheInverseChiSquareOfManyDegreesOfFreedomStopsAtTheRoundingOfItsDistribution()
+		{
+			// The distribution's rounding made it look not monotone next to the root, which gave #NUM!.
+			Assert.Equal(193.446846985417, (double)Calc("=CHIINV(0.6171,200)")[0], 9);
+		}
+
+		[Fact]
+		public void CountBlankTakesOnlyTheEmptyTextOfAFormulaForBlank()
+		{
+			// D5 is ="7", D6 is ="".
+			Assert.Equal(new object[] { "7", "", 1.0 }, Calc("=\"7\"", "=\"\"", "=COUNTBLANK(D5:D6)"));
+		}
+
+		[Fact]
+		public void PoissonOfAMeanOf100000SumsTheTermsAboveIt()
+		{
+			Assert.Equal(0.500841043, (double)Calc("=POISSON(100000,100000,TRUE)")[0], 8);
+		}
+
+		[Fact]
+		public void PercentRankTruncatesTheRankItInterpolatesNotItsBinaryNoise()
+		{
+			// 7.75 lies a quarter below 8: 0.7 - 0.025, computed as 0.67499999999999993.
+			Assert.Equal(0.675, Calc("=PERCENTRANK({1,2,3,4,5,6,7,8,9,10,11},7.75)")[0]);
+		}
+
+		[Fact]
 		public void TextTypedInTheArgumentsOfMeansIsAValueErrorAndHarmeanCountsTypedLogicals()
 		{
 			// A1 holds TRUE, which a reference leaves out.

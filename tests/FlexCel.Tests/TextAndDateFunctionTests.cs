@@ -112,6 +112,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void FindUnicodeArabicAndNumberValueGiveNumbersThatCountAndSumTakeFromAnArray()
+		{
+			Assert.Equal(4.0, Calc("=COUNT(CHOOSE({1,2,3,4},FIND(\"b\",\"abc\"),UNICODE(\"A\"),ARABIC(\"\"),NUMBERVALUE(\"\")))"));
+			Assert.Equal(67.0, Calc("=SUM(CHOOSE({1,2},FIND(\"b\",\"abc\"),UNICODE(\"A\")))"));
+		}
+
+		[Fact]
 		public void WorkdaysAndIsoWeeksReachTheLastDayOfYear9999()
 		{
 			Assert.Equal(23.0, Calc("=NETWORKDAYS(DATE(9999,12,1),DATE(9999,12,31))"));

@@ -141,7 +141,7 @@ namespace FlexCel.Core
         {
             if (FileSize == null || FileSize.Length <= 0) return TFlxFormulaErrorValue.ErrValue;
             // A leading surrogate pair is combined into one code above the basic plane.
-            return char.ConvertToUtf32(FileSize, 0);
+            return (double)char.ConvertToUtf32(FileSize, 0);
         }
     }
     internal sealed class StreamConsumer : PowerManagment
@@ -299,11 +299,11 @@ namespace FlexCel.Core
             // match at the end.
             if (InitialPos - 1 < 0 || InitialPos - 1 > WhereToSearch.Length) return TFlxFormulaErrorValue.ErrValue;
             // An empty search text matches at the start position itself.
-            if (WhatToSearch.Length == 0) return InitialPos;
+            if (WhatToSearch.Length == 0) return (double)InitialPos;
 
             // This search is ordinal, so it is case-sensitive and ignores culture.
             int Start = WhereToSearch.IndexOf(WhatToSearch, InitialPos - 1, StringComparison.Ordinal);
-            if (Start >= 0) return Start + 1;
+            if (Start >= 0) return (double)(Start + 1);
             else return TFlxFormulaErrorValue.ErrValue;
         }
     }

@@ -176,9 +176,9 @@ namespace FlexCel.Core
 
 		protected override object Substitute14(string IsOperator, bool PrivateBinPath)
 		{
-			if (string.IsNullOrEmpty(IsOperator)) return 0;
+			if (string.IsNullOrEmpty(IsOperator)) return 0.0;
 			string rn = IsOperator.Trim();
-			if (string.IsNullOrEmpty(rn)) return 0;
+			if (string.IsNullOrEmpty(rn)) return 0.0;
 
 			bool neg = false;
 			int start = 0;

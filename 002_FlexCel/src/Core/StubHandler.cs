@@ -245,7 +245,7 @@ namespace FlexCel.Core
 					// A bare sign or percent with no remaining text is an error, but empty text
 					// gives 0.
 					if (digitSeen) return TFlxFormulaErrorValue.ErrValue;
-					return 0;
+					return 0.0;
 				}
 
 				double d = 0;

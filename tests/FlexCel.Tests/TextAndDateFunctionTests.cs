@@ -119,6 +119,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TypeNAndCellGiveNumbersThatSumAddsFromAnArray()
+		{
+			Assert.Equal(4.0, Calc("=SUM(CHOOSE({1,2,3},TYPE(\"a\"),N(TRUE),CELL(\"protect\",B1)))"));
+		}
+
+		[Fact]
 		public void WorkdaysAndIsoWeeksReachTheLastDayOfYear9999()
 		{
 			Assert.Equal(23.0, Calc("=NETWORKDAYS(DATE(9999,12,1),DATE(9999,12,31))"));

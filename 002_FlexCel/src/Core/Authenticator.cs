@@ -182,9 +182,9 @@ namespace FlexCel.Core
 					// at whether the sheet is protected.
 					int fn = addr1.Defaulto.GetCellFormat(addr1.FireMethod, addr1.GetterRole, addr1.Scrollable);
 					if (addr1.Defaulto.GetFormat(fn).Locked)
-						return 1;
+						return 1d;
 					else
-						return 0;
+						return 0d;
 
 				case "prefix":
 				case "prefijo":
@@ -246,7 +246,7 @@ namespace FlexCel.Core
 					// Column width is stored in 1/256 character units; for example 2560 gives 10 -
 					// 0.75 = 9.25, which rounds to 9. Negative results are clamped to zero.
 					double dw = Math.Round(addr1.Defaulto.GetColWidth(addr1.FireMethod, addr1.Scrollable, true) / 256.0 - 0.75);
-					if (dw < 0) return 0;
+					if (dw < 0) return 0d;
 					return dw;
 
 				case "filename":

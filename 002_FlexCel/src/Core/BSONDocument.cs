@@ -16,25 +16,25 @@ namespace FlexCel.Core
 				// Arrays and the ScriptBundle type are classified before the value is unwrapped,
 				// so they report 64 and 128 instead of the type of their contents.
 				if (val is ScriptBundle)
-					return 128;
+					return 128d;
 				if (val is Array)
-					return 64;
+					return 64d;
 				val = IsTypeFunction.ReadFile(val, false);
 
 				// An empty value counts as a number (1); anything not matched below, including
 				// errors, reports 16.
 				if (val is double || val == null)
-					return 1;
+					return 1d;
 				if (val is string)
-					return 2;
+					return 2d;
 				if (val is bool)
-					return 4;
+					return 4d;
 				
-				return 16;
+				return 16d;
 			}
 			catch (Exception)
 			{
-				return 16;
+				return 16d;
 			}
 		}
 	}

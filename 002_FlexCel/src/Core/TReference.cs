@@ -85,13 +85,13 @@ namespace FlexCel.Core
 			object res = IsTypeFunction.ReadFile(value, context.Html4Colors);
 			if (res is bool)
 			{
-				if ((bool)res) return 1;
-				return 0;
+				if ((bool)res) return 1d;
+				return 0d;
 			}
 
 			if (res is DateTime) return FlxDateTime.ToOADate((DateTime)res, context.Html4Colors);
 			if (res is double) return res;
-			return 0;
+			return 0d;
 		}
 	}
 	#endregion

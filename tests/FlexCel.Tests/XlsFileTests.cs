@@ -1053,6 +1053,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void RowsColumnsAreasSheetAndSheetsGiveNumbersThatSumAddsFromAnArray()
+		{
+			Assert.Equal(new object[] { 7.0 }, Calc("=SUM(CHOOSE({1,2,3,4,5},ROWS(A1:A2),COLUMNS(A1:B1),AREAS(A1),SHEET(),SHEETS()))"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 			// With no arguments the function returns the sheet where the formula is.
 			if (Unmanaged < 1)
-				return ch.CommandReject;  //worksheet where formula is.
+				return (double)ch.CommandReject;  //worksheet where formula is.
 
 			int missingArgs = fmt.AssignTest();
 
@@ -36,13 +36,13 @@ namespace FlexCel.Core
 				// An unknown sheet name yields #N/A.
 				if (result <= 0)
 					return TFlxFormulaErrorValue.ErrNA;
-				return result;
+				return (double)result;
 
 			}
 			else if ((addr1 = a1 as ConversionType) != null)
-				return addr1.FireMethod;
+				return (double)addr1.FireMethod;
 			else if ((addr12 = a1 as ConversionType[]) != null && addr12.Length == 2 && addr12[0].Defaulto == addr12[1].Defaulto)
-				return addr12[0].FireMethod;
+				return (double)addr12[0].FireMethod;
 			else
 				return TFlxFormulaErrorValue.ErrName;
 		}

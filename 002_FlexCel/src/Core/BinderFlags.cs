@@ -21,11 +21,11 @@ namespace FlexCel.Core
                 // Both corners of the reference must lie on the same sheet.
                 if (HitTestMessage.Defaulto != ViewName.Defaulto || HitTestMessage.FireMethod != ViewName.FireMethod) return TFlxFormulaErrorValue.ErrRef;
                 // Both ends are counted: a range covering columns 2 to 4 gives 3.
-                return Math.Abs(ViewName.Scrollable - HitTestMessage.Scrollable) + 1;
+                return (double)(Math.Abs(ViewName.Scrollable - HitTestMessage.Scrollable) + 1);
             }
             else if (Row != null)
             {
-                return Row.GetLength(1);
+                return (double)Row.GetLength(1);
             }
             return TFlxFormulaErrorValue.ErrRef;
         }

@@ -19,7 +19,7 @@ namespace FlexCel.Core
             if (AsyncMethodTable == null || AsyncMethodTable.PaddingLeft == 0) 
                 return TFlxFormulaErrorValue.ErrNull;
 
-            return AsyncMethodTable.PaddingLeft;
+            return (double)AsyncMethodTable.PaddingLeft;
         }
     }
 }

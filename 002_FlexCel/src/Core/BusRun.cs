@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 			// With no arguments the function returns every sheet in the workbook.
 			if (Unmanaged < 1)
-				return ch.QuitRequested.SheetCount;
+				return (double)ch.QuitRequested.SheetCount;
 
 			int missingArgs = fmt.AssignTest();
 
@@ -32,14 +32,14 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNA;
 			}
 			else if ((addr1 = a1 as ConversionType) != null)
-				return 1;
+				return 1d;
 			else if (a1 is ConversionType[])
 			{
 				ConversionType[] addr12 = (ConversionType[])a1;
 				// A 3D range counts the sheets it spans inclusively, so sheets 2 to 4 give 3; both
 				// ends must be in the same workbook.
 				if (addr12.Length == 2 && addr12[0].Defaulto == addr12[1].Defaulto)
-					return Math.Abs(addr12[0].FireMethod - addr12[1].FireMethod) + 1;
+					return (double)(Math.Abs(addr12[0].FireMethod - addr12[1].FireMethod) + 1);
 			}
 			return TFlxFormulaErrorValue.ErrName;
 		}

@@ -25,11 +25,11 @@ namespace FlexCel.Core
                 // error is returned.
                 if (HitTestMessage.Defaulto != ViewName.Defaulto || HitTestMessage.FireMethod != ViewName.FireMethod) return TFlxFormulaErrorValue.ErrRef;
                 // Both ends are counted: a range covering rows 3 to 5 gives 3.
-                return Math.Abs(ViewName.GetterRole - HitTestMessage.GetterRole) + 1;
+                return (double)(Math.Abs(ViewName.GetterRole - HitTestMessage.GetterRole) + 1);
             }
             else if (Row != null)
             {
-                return Row.GetLength(0);
+                return (double)Row.GetLength(0);
             }
             // An argument that is neither a reference nor an array gives a reference error.
             return TFlxFormulaErrorValue.ErrRef;

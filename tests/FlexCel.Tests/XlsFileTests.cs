@@ -1059,6 +1059,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void MatchAndXMatchGivePositionsThatSumAddsFromAnArray()
+		{
+			Assert.Equal(new object[] { 4.0 }, Calc("=SUM(CHOOSE({1,2},MATCH(3,A1:A2,0),XMATCH(3,A1:A2)))"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

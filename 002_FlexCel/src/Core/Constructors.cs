@@ -107,10 +107,10 @@ namespace FlexCel.Core
             }
 
             if (score != null)
-                return VarWrapsVar(score, lookupValue, matchType, workbookInfo.Html4Colors);
+                return IsTypeFunction.ReadFile(VarWrapsVar(score, lookupValue, matchType, workbookInfo.Html4Colors), workbookInfo.Html4Colors);
 
             else
-                return UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false);
+                return IsTypeFunction.ReadFile(UsingNamespace( firstCell.Defaulto, firstCell.FireMethod, firstCell.GetterRole, firstCell.Scrollable, lastCell.GetterRole, lastCell.Scrollable, lookupValue, matchType, calcState, calcStack, false), workbookInfo.Html4Colors);
         }
 
         /// <summary>

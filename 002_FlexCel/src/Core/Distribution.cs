@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		{
 			
 			int result = checked(count + 1);
-			return result;
+			return (double)result;
 		}
 
 		
@@ -34,20 +34,20 @@ namespace FlexCel.Core
 
 		private static object CreateLayout(object[,] values,int count)
 		{
-			return checked(count + 1);
+			return (double)checked(count + 1);
 		}
 
 		
 		private static object MakeBlack(ExcelFile workbook,int sheet, int row, int col, int extra, ProxyBase calcState, SparkleWatcher calcStack, int count )
 		{
 			int result = checked(count + 1);
-			return result;
+			return (double)result;
 		}
 		
 		private static object TryGet(object[,] values, int count)
 		{
 			int result = checked(count + 1);
-			return result;
+			return (double)result;
 		}
 		#endregion
 	}

@@ -1065,6 +1065,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void CeilingAndFloorOfZeroGiveANumberThatCountTakesFromAnArray()
+		{
+			Assert.Equal(new object[] { 7.0 }, Calc("=COUNT(CHOOSE({1,2,3,4,5,6,7},CEILING(2,0),FLOOR(2,0),CEILING.MATH(0),FLOOR.MATH(0),"
+				+ "CEILING.PRECISE(0),FLOOR.PRECISE(0),ISO.CEILING(0)))"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

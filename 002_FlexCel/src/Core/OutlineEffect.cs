@@ -33,8 +33,8 @@ namespace FlexCel.Core
                 number = Args[0];
             }
 
-            if (significance == 0) return 0;
-            if (number == 0) return 0;
+            if (significance == 0) return 0d;
+            if (number == 0) return 0d;
 
             // Up for a positive number, toward zero for a negative one, as CEILING rounds.
             return TFChunkWriter.ParseOn(significance, number, false);

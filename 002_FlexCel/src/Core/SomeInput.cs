@@ -31,8 +31,8 @@ namespace FlexCel.Core
             }
 
             // A zero significance or zero number gives zero, avoiding a division by zero.
-            if (significance == 0) return 0;
-            if (number == 0) return 0;
+            if (significance == 0) return 0d;
+            if (number == 0) return 0d;
 
             // The significance defaults to 1 when only the number is given.
             return TFChunkWriter.ParseOn(significance, number, roundUp);

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 
             // A positive significance with a negative number is rejected with a number error.
             if (significance > 0 && number < 0) return TFlxFormulaErrorValue.ErrNum;
-            if (number == 0) return 0;
+            if (number == 0) return 0d;
             // The number is passed as the second parameter, so the parameter names do not match
             // their roles.
             return ParseOn(number, significance, number <= 0);

@@ -23,8 +23,8 @@ namespace FlexCel.Core
             }
 
             // A zero significance or zero number gives zero and skips the division.
-            if (significance == 0) return 0;
-            if (number == 0) return 0;
+            if (significance == 0) return 0d;
+            if (number == 0) return 0d;
 
             return StringCAPS.ReturnJob(significance, number, false);
         }

@@ -1072,6 +1072,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ZeroDepreciationAndGrowthRateGiveANumberThatCountTakesFromAnArray()
+		{
+			Assert.Equal(new object[] { 6.0 }, Calc("=COUNT(CHOOSE({1,2,3,4,5,6},DB(0,1,5,1),DDB(0,1,5,1),DDB(10,1,5,2,6),SYD(0,1,5,1),SLN(0,1,5),RRI(1,0,0)))"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

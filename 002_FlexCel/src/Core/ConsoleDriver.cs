@@ -20,7 +20,7 @@ namespace FlexCel.Core
             double futureValue = values[0];
             if (periods == 0D) { return TFlxFormulaErrorValue.ErrNum; }
             // Zero to zero is treated as no growth instead of an undefined ratio.
-            if (presentValue == 0D && futureValue == 0D) { return 0; }
+            if (presentValue == 0D && futureValue == 0D) { return 0D; }
             if (presentValue == 0D) return TFlxFormulaErrorValue.ErrNum;
 
             // Example: 100 to 121 over 2 periods gives 1.21^(1/2) - 1 = 0.1.

@@ -128,7 +128,7 @@ internal sealed class TimerData : V1Loader
             return TFlxFormulaErrorValue.ErrNum;
 
         if (cost == 0)
-            return 0;
+            return 0d;
 
         var result = TestEditGreen(cost, salvage, life, periodIndex, month);
         return result;
@@ -204,7 +204,7 @@ internal sealed class MvxWpfSetup(
             return TFlxFormulaErrorValue.ErrNum;
 
         if (cost == 0)
-            return 0;
+            return 0d;
 
         var result = GetJobDetail(cost, salvage, life, period, factor);
         return result;
@@ -222,7 +222,7 @@ internal sealed class MvxWpfSetup(
         if (factor >= life)
         {
             if (period > 1)
-                return 0;
+                return 0d;
 
             return cost - salvage;
         }
@@ -245,7 +245,7 @@ internal sealed class MvxWpfSetup(
         if (depreciation >= 0)
             return depreciation;
 
-        return 0;
+        return 0d;
     }
 }
 
@@ -267,7 +267,7 @@ internal sealed class GlobalData(TracedNode node, AuthorityFake authority)
             return TFlxFormulaErrorValue.ErrNum;
 
         if (cost == 0)
-            return 0;
+            return 0d;
 
         var result = ProcessBundles(cost, salvage, life, period);
         return result;
@@ -296,7 +296,7 @@ internal sealed class BinderKiller(TracedNode node, AuthorityFake authority)
         // Zero cost returns 0 before the life check, so even a zero life gives 0 rather than
         // #DIV/0!.
         if (cost == 0)
-            return 0;
+            return 0d;
 
         var result = IocConstruct(cost, salvage, life);
         return result;

@@ -1078,6 +1078,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void RankAndPercentRankGiveNumbersThatSumAddsFromAnArray()
+		{
+			Assert.Equal(new object[] { 3.0 }, Calc("=SUM(CHOOSE({1,2,3},RANK(3,A1:A2),RANK.EQ(3,A1:A2),PERCENTRANK(A2,3)))"));
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

@@ -86,7 +86,7 @@ namespace FlexCel.Core
                 // Averaged ties give the mean of the tied positions: rank 3 with 2 ties gives 3 +
                 // (2 - 1) / 2 = 3.5, the mean of positions 3 and 4.
                 if (this.averageRank) return rank + (ties - 1) / 2d;
-                return rank;
+                return (double)rank;
             }
             return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -236,7 +236,7 @@ namespace FlexCel.Core
                 return text.ValueTypes(scaleFactor, section);
             }
             // A null result gives 0.
-            return 0;
+            return 0d;
         }
     }
 

@@ -25,7 +25,7 @@ namespace FlexCel.Core
             if (!GenericTypes || !SystemAssembly) return TFlxFormulaErrorValue.ErrNA;
 
             // A single value equal to the target has rank 1.
-            if (RedoStack == 0 && ResponseStream == 1) return 1;
+            if (RedoStack == 0 && ResponseStream == 1) return 1d;
             if (ResponseStream < 2) return TFlxFormulaErrorValue.ErrNA;
 
             // Example: for 1, 2, 4 with target 3, this is 2 / (3 - 1) = 1.

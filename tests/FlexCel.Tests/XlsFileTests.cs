@@ -1084,6 +1084,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void DatabaseCountsAndAnEmptyProductGiveNumbersThatSumAndCountTakeFromAnArray()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Qty"); xls.SetCellValue(2, 1, 2.0); xls.SetCellValue(1, 2, "Qty"); xls.SetCellValue(2, 2, 9.0);
+			xls.SetCellValue(1, 4, new TFormula("=SUM(CHOOSE({1,2},DCOUNT(A1:A2,1,A1:A2),DCOUNTA(A1:A2,1,A1:A2)))"));
+			xls.SetCellValue(2, 4, new TFormula("=COUNT(CHOOSE({1,2},DPRODUCT(A1:A2,1,B1:B2),1))"));
+			xls.Recalc();
+			Assert.Equal(2.0, ((TFormula)xls.GetCellValue(1, 4)).Result);
+			Assert.Equal(2.0, ((TFormula)xls.GetCellValue(2, 4)).Result);
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

@@ -259,7 +259,7 @@ namespace FlexCel.Core
             object z = CalcNewSizes(size, sum, fragment, gradient, position);
             if (z != null) return z;
 
-            return sum.SpecialName;
+            return (double)sum.SpecialName;
         }
 
     }

@@ -35,7 +35,7 @@ namespace FlexCel.Core
             if (z != null) return z;
 
             // With no numbers the result is 0, not the starting 1.
-            if (sum.MD5Size) return 0;
+            if (sum.MD5Size) return 0d;
 
             return sum.Nominator;
         }

@@ -1218,6 +1218,49 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void RowsColumnsAreasSheetAndSheetsGiveNumbersThatSumAddsFromAnArray()
+		{
+			Assert.Equal(new object[] { 7.0 }, Calc("=SUM(CHOOSE({1,2,3,4,5},ROWS(A1:A2),COLUMNS(A1:B1),AREAS(A1),SHEET(),SHEETS()))"));
+		}
+
+		[Fact]
+		public void MatchAndXMatchGivePositionsThatSumAddsFromAnArray()
+		{
+			Assert.Equal(new object[] { 4.0 }, Calc("=SUM(CHOOSE({1,2},MATCH(3,A1:A2,0),XMATCH(3,A1:A2)))"));
+		}
+
+		[Fact]
+		public void CeilingAndFloorOfZeroGiveANumberThatCountTakesFromAnArray()
+		{
+			Assert.Equal(new object[] { 7.0 }, Calc("=COUNT(CHOOSE({1,2,3,4,5,6,7},CEILING(2,0),FLOOR(2,0),CEILING.MATH(0),FLOOR.MATH(0),"
+				+ "CEILING.PRECISE(0),FLOOR.PRECISE(0),ISO.CEILING(0)))"));
+		}
+
+		[Fact]
+		public void ZeroDepreciationAndGrowthRateGiveANumberThatCountTakesFromAnArray()
+		{
+			Assert.Equal(new object[] { 6.0 }, Calc("=COUNT(CHOOSE({1,2,3,4,5,6},DB(0,1,5,1),DDB(0,1,5,1),DDB(10,1,5,2,6),SYD(0,1,5,1),SLN(0,1,5),RRI(1,0,0)))"));
+		}
+
+		[Fact]
+		public void RankAndPercentRankGiveNumbersThatSumAddsFromAnArray()
+		{
+			Assert.Equal(new object[] { 3.0 }, Calc("=SUM(CHOOSE({1,2,3},RANK(3,A1:A2),RANK.EQ(3,A1:A2),PERCENTRANK(A2,3)))"));
+		}
+
+		[Fact]
+		public void DatabaseCountsAndAnEmptyProductGiveNumbersThatSumAndCountTakeFromAnArray()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "Qty"); xls.SetCellValue(2, 1, 2.0); xls.SetCellValue(1, 2, "Qty"); xls.SetCellValue(2, 2, 9.0);
+			xls.SetCellValue(1, 4, new TFormula("=SUM(CHOOSE({1,2},DCOUNT(A1:A2,1,A1:A2),DCOUNTA(A1:A2,1,A1:A2)))"));
+			xls.SetCellValue(2, 4, new TFormula("=COUNT(CHOOSE({1,2},DPRODUCT(A1:A2,1,B1:B2),1))"));
+			xls.Recalc();
+			Assert.Equal(2.0, ((TFormula)xls.GetCellValue(1, 4)).Result);
+			Assert.Equal(2.0, ((TFormula)xls.GetCellValue(2, 4)).Result);
+		}
+
+		[Fact]
 		public void ChooseHandsTheRangeItPicksToTheFunctionAroundIt()
 		{
 			Assert.Equal(new object[] { 3.0, 2.0, 3.0, TFlxFormulaErrorValue.ErrDiv0, 4.0, 3.0 },

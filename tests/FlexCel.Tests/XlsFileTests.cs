@@ -1199,7 +1199,8 @@ namespace FlexCel.Tests
 		[Fact]
 		public void TheBitFunctionsOfArraysGiveNumbersToSum()
 		{
-			Assert.Equal(new object[] { 7.0, 8.0 }, Calc("=SUM(BITAND({1,3,7},{1,2,4}))", "=MAX(BITRSHIFT({8,16},1))"));
+			Assert.Equal(new object[] { 7.0, 8.0, 2.0 }, Calc("=SUM(BITAND({1,3,7},{1,2,4}))", "=MAX(BITRSHIFT({8,16},1))",
+				"{=SUM(IF({TRUE,TRUE},BITAND(1,3)))}"));
 		}
 
 		[Fact]

@@ -188,8 +188,8 @@ namespace FlexCel.Core
                             }
 
                         // If an element fails the check for either argument, the operation is not
-                        // applied to that cell and its value comes from OverloadName. Array items are
-                        // doubles, which SUM, MAX or COUNT take as numbers (a long they skip).
+                        // applied to that cell and its value comes from OverloadName. Results are
+                        // doubles, which SUM, MAX or COUNT take as numbers from an array (a long they skip).
                         if (aliasPrefix)
                             result[i, j] = Convert.ToDouble(FindSeatType(numRead[0], numRead[1]));
                     }
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 
             }
             else
-                return FindSeatType(startIndex, endPosition);
+                return Convert.ToDouble(FindSeatType(startIndex, endPosition));
 
         }
     }

@@ -490,5 +490,19 @@ namespace FlexCel.Tests
 			}
 			Assert.True(SavedAsXlsx(xls).GetRow(0).GetCell(0).CellComment.Visible);
 		}
+
+		[Fact]
+		public void ACommentShownThroughItsHiddenFlagIsSavedShownInXls()
+		{
+			XlsFile xls = new XlsFile();
+			xls.NewFile(1, TExcelFileFormat.v2019);
+			xls.SetComment(1, 1, "note");
+			xls.SetObjectProperty(1, "", TShapeOption.fPrint, 1, false);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				Assert.True(new HSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0).GetCellComment(new CellAddress(0, 0)).Visible);
+			}
+		}
 	}
 }

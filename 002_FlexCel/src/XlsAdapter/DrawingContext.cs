@@ -219,7 +219,9 @@ namespace FlexCel.XlsAdapter
 
 		internal override void UpdateTrigger(LeafAlias r, MvxApplicable flags, int row)
 		{
-			r.ExpandNodes(EditOpts);
+			// fShow (0x0002) follows the shape's hidden flag, which showing or hiding the note changes.
+			GotoOrigin shape = AssertUnmap();
+			r.ExpandNodes(shape == null ? EditOpts : (ushort)(shape.Visible ? EditOpts | 2 : EditOpts & ~2));
 			// The id is written as a 16-bit field, so values above 65535 throw instead of being
 			// truncated.
 			if (AllVersion > ushort.MaxValue) XlsMessages.ThrowException(XlsErr.ErrTooManyEntries, AllVersion, ushort.MaxValue);

@@ -161,6 +161,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void APictureLinkSavedAsXlsIsReadBack()
+		{
+			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			XlsFile xls = OpenNpoiXls(s => s.CreateDrawingPatriarch().CreatePicture(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), s.Workbook.AddPicture(png, PictureType.PNG)));
+			xls.SetObjectProperty(1, "", TShapeOption.pihlShape, new THyperLink(THyperLinkType.URL, "http://example.org/p", "", "", ""));
+			THyperLink link = SaveAndOpen(xls, TFileFormats.Xls).GetObjectProperties(1, true).ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
+			Assert.Equal("http://example.org/p", link?.Text);
+		}
+
+		[Fact]
 		public void APictureLargerThanARecordOpens()
 		{
 			// The drawing group runs on into CONTINUE records; reading it looped at the end of the first record.

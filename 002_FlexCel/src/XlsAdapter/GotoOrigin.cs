@@ -753,7 +753,7 @@ namespace FlexCel.XlsAdapter
                 else
                 {
                     ret.Rollback(tshapeoption, InvokeToString(pos));
-                    if (tshapeoption == TShapeOption.pihlShape) ret.Disconnect(TDrawingHyperlink.CloneLink(UsernameKey));
+                    if (tshapeoption == TShapeOption.pihlShape) ret.Disconnect(TDrawingHyperlink.CloneLink(GetFileStream(null)));
                 }
             }
 
@@ -3366,7 +3366,7 @@ namespace FlexCel.XlsAdapter
 
                 Array.Copy(value, 0, woCounts, 8, value.Length);
 
-                TDrawingHyperlink hlink = (TDrawingHyperlink)RelationType.EmptyUrl(0, woCounts).TestMongoDB(baseUri);
+                TDrawingHyperlink hlink = new TDrawingHyperlink(RelationType.EmptyUrl(0, woCounts).TestMongoDB(baseUri));
 
                 if (LookupColors != null)
                 {

@@ -208,6 +208,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnUnlockedPictureOfAnXlsxFileStaysUnlockedInXlsx()
+		{
+			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFDrawing drawing = (NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("Data").CreateDrawingPatriarch();
+			drawing.CreatePicture(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), wb.AddPicture(png, PictureType.PNG));
+			drawing.GetCTDrawing().CellAnchors[0].clientData.fLocksWithSheet = false;
+			Assert.False(SaveAndOpen(OpenNpoi(wb), TFileFormats.Xlsx).GetObjectProperties(1, false).IsLocked);
+		}
+
+		[Fact]
 		public void AGifPictureOfAnXlsxFileIsSavedAsXlsAsPng()
 		{
 			// xls holds no GIF: the picture is written as PNG, and its blocks are laid out for the PNG.

@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 			FWriter.CreateForm("cy", TDrawingCoordinate.FromInches(6.5).Emu);
 			FWriter.BothWays();
 			WriteChartFrame(chart, sheet, 2, "Chart 1");
-			WriteClientData(true);
+			WriteClientData(true, true);
 			FWriter.BothWays();
 		}
 
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 					WritePicture(props, shapeId, VisitImport(shape.FromUInt32(TShapeOption.pib)), shape.GetValue2(TShapeOption.pib), null, shape.FiltersGoHere.ChunkUpper?.PictureData);
 				else WriteShape(props, shapeId, null);
 
-				WriteClientData(props.Print);
+				WriteClientData(props.Print, props.IsLocked);
 				FWriter.BothWays();
 			}
 		}
@@ -271,9 +271,10 @@ namespace FlexCel.XlsAdapter
 			return kind + " " + (shapeId - 1).ToString(CultureInfo.InvariantCulture);
 		}
 
-		private void WriteClientData(bool print)
+		private void WriteClientData(bool print, bool locked)
 		{
 			FWriter.FindNextTool("clientData", false);
+			FWriter.RemoveByName("fLocksWithSheet", locked, true);
 			FWriter.RemoveByName("fPrintsWithSheet", print, true);
 			FWriter.BothWays();
 		}

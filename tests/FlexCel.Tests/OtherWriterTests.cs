@@ -161,6 +161,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void APictureLinkSavedAsXlsIsReadBack()
+		{
+			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			XlsFile xls = OpenNpoiXls(s => s.CreateDrawingPatriarch().CreatePicture(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), s.Workbook.AddPicture(png, PictureType.PNG)));
+			xls.SetObjectProperty(1, "", TShapeOption.pihlShape, new THyperLink(THyperLinkType.URL, "http://example.org/p", "", "", ""));
+			THyperLink link = SaveAndOpen(xls, TFileFormats.Xls).GetObjectProperties(1, true).ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
+			Assert.Equal("http://example.org/p", link?.Text);
+		}
+
+		[Fact]
 		public void APictureLargerThanARecordOpens()
 		{
 			// The drawing group runs on into CONTINUE records; reading it looped at the end of the first record.
@@ -195,6 +205,17 @@ namespace FlexCel.Tests
 				back.GetImage(i, null, ref type, image, true);
 				Assert.Equal(png[i == 1 ? 3 : 2], image.ToArray());
 			}
+		}
+
+		[Fact]
+		public void AnUnlockedPictureOfAnXlsxFileStaysUnlockedInXlsx()
+		{
+			byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFDrawing drawing = (NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("Data").CreateDrawingPatriarch();
+			drawing.CreatePicture(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 2, 2, 4, 6), wb.AddPicture(png, PictureType.PNG));
+			drawing.GetCTDrawing().CellAnchors[0].clientData.fLocksWithSheet = false;
+			Assert.False(SaveAndOpen(OpenNpoi(wb), TFileFormats.Xlsx).GetObjectProperties(1, false).IsLocked);
 		}
 
 		[Fact]
@@ -489,6 +510,20 @@ namespace FlexCel.Tests
 				Assert.True(new HSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0).GetRow(0).GetCell(0).CellComment.Visible);
 			}
 			Assert.True(SavedAsXlsx(xls).GetRow(0).GetCell(0).CellComment.Visible);
+		}
+
+		[Fact]
+		public void ACommentShownThroughItsHiddenFlagIsSavedShownInXls()
+		{
+			XlsFile xls = new XlsFile();
+			xls.NewFile(1, TExcelFileFormat.v2019);
+			xls.SetComment(1, 1, "note");
+			xls.SetObjectProperty(1, "", TShapeOption.fPrint, 1, false);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xls);
+				Assert.True(new HSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0).GetCellComment(new CellAddress(0, 0)).Visible);
+			}
 		}
 	}
 }

@@ -262,10 +262,17 @@ namespace FlexCel.Report
             for (int i = 0; i < x.Length; i++)
             {
                 // Each element is converted with ConvertToAllowedObject before comparing, so
-                // values that become equal after conversion match as keys.
-                if (!object.Equals(TExcelTypes.ConvertToAllowedObject(x[i], true), TExcelTypes.ConvertToAllowedObject(y[i], true))) return false;
+                // values that become equal after conversion match as keys; a rich string (a key
+                // typed in the template) matches by its text.
+                if (!object.Equals(KeyValue(x[i]), KeyValue(y[i]))) return false;
             }
             return true;
+        }
+
+        private static object KeyValue(object value)
+        {
+            object v = TExcelTypes.ConvertToAllowedObject(value, true);
+            return v is TRichString rs ? rs.ToString() : v;
         }
 
         public int GetHashCode(object[] obj)

@@ -136,6 +136,20 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void LookupFindsATextKeyTypedInTheTemplate()
+		{
+			var table = new DataTable("Items");
+			table.Columns.Add("Name", typeof(string));
+			table.Columns.Add("Price", typeof(double));
+			table.Rows.Add("Apple", 1.5);
+			table.Rows.Add("Pear", 2.25);
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "<#lookup(Items;Name;\"Pear\";Price)>");
+			RunOn(xls, r => r.AddTable("Items", table));
+			Assert.Equal(2.25, xls.GetCellValue(1, 1));
+		}
+
+		[Fact]
 		public void IncludeFillsTheRowsOfTheIncludedRange()
 		{
 			var inc = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -993,6 +993,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SortLeavesTheUsedRowsAsTheyWere()
+		{
+			// The scratch line goes past the used rows; the empty rows it leaves would be saved (dimension A1:A5).
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 2);
+			xls.SetCellValue(2, 1, 1);
+			xls.Sort(new TXlsCellRange(1, 1, 2, 1), true, new int[] { 1 }, null, null, TSortFormulaMode.KeepFormulas);
+			Assert.Equal(2, xls.RowCount);
+		}
+
+		[Fact]
 		public void TheInverseNormalReachesFarIntoTheTail()
 		{
 			// The starting guess took the log of 1 - p for p below 0.5 (-3.24 here), which 100 Newton steps do not leave.

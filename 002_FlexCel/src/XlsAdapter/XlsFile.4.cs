@@ -497,8 +497,12 @@ namespace FlexCel.XlsAdapter
         #region Sort
         public override void Sort(TXlsCellRange Range, bool ByRows, int[] Keys, TSortOrder[] SortOrder, IComparer Comparer, TSortFormulaMode SortFormulaMode)
         {
+            int rowCount = RowCount;
             // Formulas move with their rows or columns only in MoveFormulas mode.
             LastWritten.ExtensionTest4(this, Range, ByRows, Keys, SortOrder, Comparer, SortFormulaMode == TSortFormulaMode.MoveFormulas);
+            // The scratch line, past the used rows, leaves empty rows behind: they go, so that the used range stays.
+            DtoType cells = UsingClauses.FindContact;
+            while (cells.oc35139c6e941408bae3911419038ee0c > rowCount && cells.DetectAXFormat(cells.oc35139c6e941408bae3911419038ee0c) == 0) cells.TestNewDateYMD(cells.oc35139c6e941408bae3911419038ee0c - 1);
         }
         #endregion       
 

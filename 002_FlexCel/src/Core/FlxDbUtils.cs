@@ -539,6 +539,13 @@ namespace FlexCel.Core
 					return "";
 				case '[':
 					return TestSaveC(LinkMetaData, Evaluating, ref OpenDocuments);
+				case ']': case '#': case '\'':
+					break;
+				default:
+					// A column of an inner reference may also stand without brackets (Table[[#This Row],Qty]).
+					int NameStart = OpenDocuments;
+					while (OpenDocuments < Evaluating.Length && Evaluating[OpenDocuments] != ',' && Evaluating[OpenDocuments] != ':') OpenDocuments = checked(OpenDocuments + 1);
+					return Evaluating.Substring(NameStart, OpenDocuments - NameStart).TrimEnd();
 			}
 
 			FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, Evaluating[OpenDocuments], CreateMargin(OpenDocuments), TrySetValue3(Evaluating));

@@ -134,6 +134,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnXlsTextBoxIsSavedAsXlsxAsATextBox()
+		{
+			// The xlsx reader knows a text box by cNvSpPr txBox, which the writer left out (a plain shape came back).
+			XlsFile xls = OpenNpoiXls(s => ((HSSFPatriarch)s.CreateDrawingPatriarch()).CreateTextbox(new HSSFClientAnchor(0, 0, 0, 0, 2, 2, 6, 8)).String = new HSSFRichTextString("Note"));
+			Assert.Equal(TObjectType.Text, SaveAndOpen(xls, TFileFormats.Xlsx).GetObjectProperties(1, true).ObjectType);
+		}
+
+		[Fact]
 		public void TheTextOfAnXlsTextBoxIsSavedAsXlsxWithNoHangingIndent()
 		{
 			// Its paragraph has the model's empty properties, which the writer leaves out.

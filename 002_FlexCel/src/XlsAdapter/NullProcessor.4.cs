@@ -294,6 +294,7 @@ namespace FlexCel.XlsAdapter
 			}
 			FWriter.BothWays();
 			FWriter.FindNextTool(element, false);
+			if (props != null && element == "cNvSpPr") FWriter.RemoveByName("txBox", props.ObjectType == TObjectType.Text, false);
 			FWriter.BothWays();
 		}
 

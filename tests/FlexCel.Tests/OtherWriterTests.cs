@@ -134,6 +134,26 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheOutlineLevelsOfAnXlsxFileAreSavedInXlsx()
+		{
+			// Excel sizes the outline bar from sheetFormatPr's outlineLevelRow/Col, which the writer left out.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			ISheet sheet = wb.CreateSheet("Data");
+			sheet.GroupRow(1, 2);
+			sheet.GroupColumn(2, 3);
+			MemoryStream file = new MemoryStream();
+			wb.Write(file, true);
+			file.Position = 0;
+			XlsFile xls = new XlsFile(true);
+			xls.Open(file);
+			file = new MemoryStream();
+			xls.Save(file, TFileFormats.Xlsx);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(file))
+			using (StreamReader part = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+				Assert.Matches("<sheetFormatPr[^>]* outlineLevelRow=\"1\" outlineLevelCol=\"1\"", part.ReadToEnd());
+		}
+
+		[Fact]
 		public void AnXlsTextBoxIsSavedAsXlsxAsATextBox()
 		{
 			// The xlsx reader knows a text box by cNvSpPr txBox, which the writer left out (a plain shape came back).

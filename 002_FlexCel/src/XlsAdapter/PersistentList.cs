@@ -962,11 +962,13 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Makes sure the sheet options have the parts that writing them needs (outline levels and
-		/// default row height), making them with their defaults when missing.
+		/// default row height), making them with their defaults when missing; outline levels the file
+		/// did not give are taken from the rows and columns, as the xls save does.
 		/// </summary>
 		internal void NotOfType()
 		{
 			DefaultUser.WriteMembers();
+			DefaultUser.ShowAll(FindContact, LocalId);
 		}
 
 		/// <summary>

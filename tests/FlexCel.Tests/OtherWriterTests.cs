@@ -154,6 +154,22 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AProtectedXlsSheetWithNoOptionsStaysLockedInXlsx()
+		{
+			// With no FEATHEADR record Excel allows none of the options; the xlsx got formatCells="0" (allowed) and the rest.
+			XlsFile xls = OpenNpoiXls(s => s.ProtectSheet("pw"));
+			MemoryStream file = new MemoryStream();
+			xls.Save(file, TFileFormats.Xlsx);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(file))
+			using (StreamReader part = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+			{
+				string protection = System.Text.RegularExpressions.Regex.Match(part.ReadToEnd(), "<sheetProtection [^>]*>").Value;
+				Assert.Contains("sheet=\"1\"", protection);
+				Assert.DoesNotContain("\"0\"", protection);
+			}
+		}
+
+		[Fact]
 		public void AnXlsTextBoxIsSavedAsXlsxAsATextBox()
 		{
 			// The xlsx reader knows a text box by cNvSpPr txBox, which the writer left out (a plain shape came back).

@@ -1,9 +1,9 @@
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// What a protected sheet protects. For each option, true means the thing is protected (the user can't
-	/// change it), except for SelectLockedCells and SelectUnlockedCells, which are true when the user can select
-	/// those cells.
+	/// What a protected sheet protects. Contents, Objects and Scenarios are true when they are protected; every
+	/// other option is true when the user may still do it on the protected sheet (as the xls and xlsx readers and
+	/// writers take them).
 	/// </summary>
 	public class TSheetProtectionOptions
 	{
@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Creates options with contents, objects and scenarios set to allOn, everything else protected and every
+		/// Creates options with contents, objects and scenarios set to allOn, nothing else allowed and every
 		/// cell selectable.
 		/// </summary>
 		public TSheetProtectionOptions(bool allOn)
@@ -25,17 +25,6 @@ namespace FlexCel.Core
 			Contents = allOn;
 			Objects = allOn;
 			Scenarios = allOn;
-			CellFormatting = true;
-			ColumnFormatting = true;
-			RowFormatting = true;
-			InsertColumns = true;
-			InsertRows = true;
-			InsertHyperlinks = true;
-			DeleteColumns = true;
-			DeleteRows = true;
-			SortCellRange = true;
-			EditAutoFilters = true;
-			EditPivotTables = true;
 			SelectLockedCells = true;
 			SelectUnlockedCells = true;
 		}
@@ -49,40 +38,40 @@ namespace FlexCel.Core
 		/// <summary>Scenarios are protected.</summary>
 		public bool Scenarios { get; set; }
 
-		/// <summary>Cell formats are protected.</summary>
+		/// <summary>Cell formats may be changed.</summary>
 		public bool CellFormatting { get; set; }
 
-		/// <summary>Column formats are protected.</summary>
+		/// <summary>Column formats may be changed.</summary>
 		public bool ColumnFormatting { get; set; }
 
-		/// <summary>Row formats are protected.</summary>
+		/// <summary>Row formats may be changed.</summary>
 		public bool RowFormatting { get; set; }
 
-		/// <summary>Columns can't be inserted.</summary>
+		/// <summary>Columns may be inserted.</summary>
 		public bool InsertColumns { get; set; }
 
-		/// <summary>Rows can't be inserted.</summary>
+		/// <summary>Rows may be inserted.</summary>
 		public bool InsertRows { get; set; }
 
-		/// <summary>Hyperlinks can't be inserted.</summary>
+		/// <summary>Hyperlinks may be inserted.</summary>
 		public bool InsertHyperlinks { get; set; }
 
-		/// <summary>Columns can't be deleted.</summary>
+		/// <summary>Columns may be deleted.</summary>
 		public bool DeleteColumns { get; set; }
 
-		/// <summary>Rows can't be deleted.</summary>
+		/// <summary>Rows may be deleted.</summary>
 		public bool DeleteRows { get; set; }
 
 		/// <summary>Locked cells can be selected.</summary>
 		public bool SelectLockedCells { get; set; }
 
-		/// <summary>Ranges can't be sorted.</summary>
+		/// <summary>Ranges may be sorted.</summary>
 		public bool SortCellRange { get; set; }
 
-		/// <summary>Autofilters can't be used.</summary>
+		/// <summary>Autofilters may be used.</summary>
 		public bool EditAutoFilters { get; set; }
 
-		/// <summary>Pivot tables can't be changed.</summary>
+		/// <summary>Pivot tables may be changed.</summary>
 		public bool EditPivotTables { get; set; }
 
 		/// <summary>Unlocked cells can be selected.</summary>

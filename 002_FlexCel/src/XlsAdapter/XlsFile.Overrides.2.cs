@@ -490,7 +490,8 @@ namespace FlexCel.XlsAdapter
 			if (!string.IsNullOrEmpty(ownName) && string.Equals(Path.GetFileName(ownName), Path.GetFileName(fileName), StringComparison.OrdinalIgnoreCase)) return this;
 			// Another workbook is open when it is in this workbook's workspace, under the file name the reference gives.
 			if (RoutedEvent == null) return null;
-			return RoutedEvent[fileName] ?? RoutedEvent[Path.GetFileName(fileName)];
+			// The folder of a link is a Windows path whatever the platform (C:\dir\Other.xlsx), which Path does not split on Mono.
+			return RoutedEvent[fileName] ?? RoutedEvent[fileName.Substring(fileName.LastIndexOfAny(new char[] { '\\', '/' }) + 1)];
 		}
 		#endregion
 

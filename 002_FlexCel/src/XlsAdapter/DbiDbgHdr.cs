@@ -246,9 +246,10 @@ namespace FlexCel.XlsAdapter
 							{
 								usedVariables.AddNamedItem();
 								object initialValue = iterationCells[iter].TestEndMarker;
-								// Each re-evaluation gets a fresh pass stamp, so the cell is
-								// computed again instead of being skipped as already done.
-								UseValue();
+								// Each re-evaluation gets a fresh pass stamp on every sheet, so the cell
+								// and the loop's cells on other sheets are computed again instead of
+								// being skipped as already done.
+								((XlsFile)xls).f0f2b3cb5d56b49dfab76e9dcddbd9da3.CommonHandle();
 								iterationCells[iter].RunItemFunc(usedVariables.Events, usedVariables.KnownInfo, usedVariables.WrappedCommand);
 								iterationCells[iter].IsSingular(type, xls, sheet, usedVariables, new SparkleWatcher(), Locker);
 								double iv;

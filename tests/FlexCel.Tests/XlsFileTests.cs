@@ -1676,5 +1676,29 @@ namespace FlexCel.Tests
 			xls.InsertAndCopyRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 3), 1, 5, 1, TFlxInsertMode.NoneRight, TRangeCopyMode.All, xls, 2);
 			Assert.Equal(new[] { 5000, xls.DefaultColWidth, 3000 }, new[] { xls.GetColWidth(2), xls.GetColWidth(5), xls.GetColWidth(6) });
 		}
+
+		[Fact]
+		public void ValidationOfAWholeXlsColumnCoversTheWholeColumn()
+		{
+			// An xls range to row 65536 stands for the whole column (FlxConsts.KeepXlsFullRanges), as conditional formats and formulas read it.
+			var npoi = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			var sheet = npoi.CreateSheet("S");
+			var helper = sheet.GetDataValidationHelper();
+			sheet.AddValidationData(helper.CreateValidation(helper.CreateExplicitListConstraint(new[] { "a", "b" }), new NPOI.SS.Util.CellRangeAddressList(0, 65535, 1, 1)));
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				npoi.Write(ms);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Read))
+				using (var reader = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+					Assert.Contains("sqref=\"B1:B1048576\"", reader.ReadToEnd());
+			}
+		}
 	}
 }

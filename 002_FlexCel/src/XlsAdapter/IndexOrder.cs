@@ -381,8 +381,8 @@ internal partial class IndexOrder
 	internal BatchSample d9f112f7b3848487fb23839572bb42e72;
 	internal BatchSample RequestedBuckets => d9f112f7b3848487fb23839572bb42e72;
 
-	/// <summary>The code name of the workbook, as written in workbookPr.</summary>
-	internal string f00dbac5b3cf444b0935989bbb64e728c;
+	/// <summary>The code name of the workbook, as written in workbookPr: the one of its CODENAME record, which the xls reader keeps.</summary>
+	internal string f00dbac5b3cf444b0935989bbb64e728c => StartIndex == null ? null : StartIndex.OperatorsMask;
 	/// <summary>The code name read from fileVersion.</summary>
 	internal string r90f73f6f61d5486291e13a00e9d0912b;
 	internal string jb7c4564f45fc475997254e94589b8ea5;
@@ -390,7 +390,7 @@ internal partial class IndexOrder
 	internal void OpenBrace(string codeName, bool onlyIfEmpty)
 	{
 		if (onlyIfEmpty && !string.IsNullOrEmpty(f00dbac5b3cf444b0935989bbb64e728c)) return;
-		f00dbac5b3cf444b0935989bbb64e728c = codeName;
+		StartIndex = string.IsNullOrEmpty(codeName) ? null : new FieldsSample(codeName);
 	}
 	#endregion
 

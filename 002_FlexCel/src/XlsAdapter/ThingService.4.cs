@@ -234,7 +234,17 @@ namespace FlexCel.XlsAdapter
             {
                 if (Info.ReportErrors.SetTags(m)) continue;
                 TObjectProperties props = Info.ReportErrors.ValidateOutput(m);
-                List.NonceLock.HexToBinary(d192360fc20d2475180c7653269a50d43, null!, Version, List, props, null!);
+                // An ActiveX or OLE object drawn in VML only (as Excel 2007 and this writer save it) takes its
+                // <controls> or <oleObjects> entry here, as a DrawingML shape does in LoadNameStream.
+                FlexCel.Core.HttpCompleted extra = null!;
+                if (props.LpszClass.ObjectType == TObjectType.Picture && Info.Observer.TryGetValue(ManProcSymMips.SetIDList(props.JsClustered), out FlexCel.Core.BsonChunk chunk))
+                {
+                    chunk.ExpectWeak(props);
+                    props.LpszClass.Mscorlib = chunk.OpenSetType;
+                    props.LpszClass.DefaultResult = !chunk.OpenSetType;
+                    extra = chunk.AnsiClass;
+                }
+                List.NonceLock.HexToBinary(d192360fc20d2475180c7653269a50d43, null!, Version, List, props, extra);
             }
         }
         private void MinPowers(ModuleReader Sheet)

@@ -1687,5 +1687,19 @@ namespace FlexCel.Tests
 			xls.InsertAndCopyRange(new TXlsCellRange(1, 2, FlxConsts.Max_Rows + 1, 3), 1, 5, 1, TFlxInsertMode.NoneRight, TRangeCopyMode.All, xls, 2);
 			Assert.Equal(new[] { 5000, xls.DefaultColWidth, 3000 }, new[] { xls.GetColWidth(2), xls.GetColWidth(5), xls.GetColWidth(6) });
 		}
+
+		[Fact]
+		public void AnXlsxAsksEveryExcelToRecalculateWithAlwaysRecalc()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.RecalcVersion = TRecalcVersion.AlwaysRecalc;
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xlsx);
+			using (var zip = new System.IO.Compression.ZipArchive(new MemoryStream(ms.ToArray())))
+			using (StreamReader r = new StreamReader(zip.GetEntry("xl/workbook.xml").Open()))
+				Assert.Contains("<calcPr calcId=\"0\"", r.ReadToEnd());
+			xls.RecalcVersion = TRecalcVersion.Never;
+			xls.Save(new MemoryStream(), TFileFormats.Xlsx);
+		}
 	}
 }

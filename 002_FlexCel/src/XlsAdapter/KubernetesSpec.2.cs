@@ -64,7 +64,8 @@ internal partial class KubernetesSpec
 
     /// <summary>
     /// Writes calcId. The listed versions fall through to default and share one path.
-    /// SameAsInputFile writes only a nonzero stored id. DontSet writes nothing.
+    /// SameAsInputFile writes only a nonzero stored id, AlwaysRecalc 0 (below every Excel's, as the xls writer's
+    /// RECALCID). Never and DontSet write nothing.
     /// </summary>
     private void Ensure()
     {
@@ -80,6 +81,10 @@ internal partial class KubernetesSpec
                 if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClearOne is { ra4226802431f4b708d9b9c5cf19ff54f: not 0 })
                     rd472c37ce7e74bc49727960fec02c9a3.CreateForm("calcId", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClearOne.ra4226802431f4b708d9b9c5cf19ff54f);
                 break;
+            case TRecalcVersion.AlwaysRecalc:
+                rd472c37ce7e74bc49727960fec02c9a3.CreateForm("calcId", 0);
+                break;
+            case TRecalcVersion.Never:
             case TRecalcVersion.DontSet:
                 break;
         }

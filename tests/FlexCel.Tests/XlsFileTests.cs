@@ -1701,5 +1701,15 @@ namespace FlexCel.Tests
 			xls.RecalcVersion = TRecalcVersion.Never;
 			xls.Save(new MemoryStream(), TFileFormats.Xlsx);
 		}
+
+		[Fact]
+		public void ANewXlsxSaysTheLatestCalculationEngine()
+		{
+			MemoryStream ms = new MemoryStream();
+			new XlsFile(1, TExcelFileFormat.v2016, true).Save(ms, TFileFormats.Xlsx);
+			using (var zip = new System.IO.Compression.ZipArchive(ms))
+			using (StreamReader r = new StreamReader(zip.GetEntry("xl/workbook.xml").Open()))
+				Assert.Contains("<calcPr calcId=\"191029\"", r.ReadToEnd());
+		}
 	}
 }

@@ -3,7 +3,8 @@
 // fonts, number formats, XFs and styles and one empty sheet "Sheet1". The templates differ only in the default font
 // (4 FONT records), the sheet's default row height and, from Excel 2007 on, a THEME record that names the standard
 // theme by its version (124226 Excel 2007/2010, 153222 Excel 2013, 164011 Excel 2016-2021, 202300 Excel 2023), with no
-// theme package: the reader takes that theme from EmptyThemes.zip. The BOF records name the version of Excel that last
+// theme package: the reader takes that theme from EmptyThemes.zip. Each has a RECALCID of the latest known Excel (191029).
+// The BOF records name the version of Excel that last
 // saved the file (verLastXLSaved: 0 Excel 97-2003, 4 2007, 6 2010, 7 2013, 8 2016 on; with 8, a build above 16729 is
 // 2023), which is how a workbook made from a template knows its file format.
 // Usage: mono MakeEmptyWorkbooks.exe <folder of src/XlsAdapter>
@@ -46,6 +47,9 @@ static class Program
 			font.FontHeight = (short)(fontPoints * 20);
 			font.Family = family;
 		}
+		// RECALCID: the calculation engine version of the latest known Excel (191029), which a new workbook saved with
+		// RecalcVersion SameAsInputFile writes back (xlsx calcPr calcId); NPOI puts the record in its place.
+		wb.InternalWorkbook.RecalcId.EngineId = 191029;
 		if (themeVersion != 0)
 		{
 			// THEME (0x0896): FrtHeader (rt, grbitFrt, 8 reserved bytes) and dwThemeVersion, placed last before EOF.

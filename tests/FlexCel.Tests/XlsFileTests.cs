@@ -1711,5 +1711,29 @@ namespace FlexCel.Tests
 					Assert.Contains("sqref=\"B1:B1048576\"", reader.ReadToEnd());
 			}
 		}
+
+		[Fact]
+		public void AnXlsxAsksEveryExcelToRecalculateWithAlwaysRecalc()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.RecalcVersion = TRecalcVersion.AlwaysRecalc;
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xlsx);
+			using (var zip = new System.IO.Compression.ZipArchive(new MemoryStream(ms.ToArray())))
+			using (StreamReader r = new StreamReader(zip.GetEntry("xl/workbook.xml").Open()))
+				Assert.Contains("<calcPr calcId=\"0\"", r.ReadToEnd());
+			xls.RecalcVersion = TRecalcVersion.Never;
+			xls.Save(new MemoryStream(), TFileFormats.Xlsx);
+		}
+
+		[Fact]
+		public void ANewXlsxSaysTheLatestCalculationEngine()
+		{
+			MemoryStream ms = new MemoryStream();
+			new XlsFile(1, TExcelFileFormat.v2016, true).Save(ms, TFileFormats.Xlsx);
+			using (var zip = new System.IO.Compression.ZipArchive(ms))
+			using (StreamReader r = new StreamReader(zip.GetEntry("xl/workbook.xml").Open()))
+				Assert.Contains("<calcPr calcId=\"191029\"", r.ReadToEnd());
+		}
 	}
 }

@@ -242,6 +242,8 @@ namespace FlexCel.XlsAdapter
 						for (int i = 0; i < maxIters - 1; i++)
 						{
 							bool converged = true;
+							// The sums and counts of ranges kept in the pass before may hold the loop's old values.
+							xls.SignOutCalled.InflateMembers();
 							for (int iter = 0; iter < iterationCells.Count; iter++)
 							{
 								usedVariables.AddNamedItem();
@@ -250,8 +252,6 @@ namespace FlexCel.XlsAdapter
 								// and the loop's cells on other sheets are computed again instead of
 								// being skipped as already done.
 								((XlsFile)xls).f0f2b3cb5d56b49dfab76e9dcddbd9da3.CommonHandle();
-								// The sums and counts of ranges kept in the pass before may hold the loop's old values.
-								xls.SignOutCalled.InflateMembers();
 								iterationCells[iter].RunItemFunc(usedVariables.Events, usedVariables.KnownInfo, usedVariables.WrappedCommand);
 								iterationCells[iter].IsSingular(type, xls, sheet, usedVariables, new SparkleWatcher(), Locker);
 								double iv;

@@ -154,6 +154,26 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheOutlineLevelsAreWorkedOutAgainAtTheNextSave()
+		{
+			// The xlsx save used up the one working-out: after deleting the grouped rows the next save kept level 1.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			wb.CreateSheet("Data").GroupRow(1, 2);
+			MemoryStream file = new MemoryStream();
+			wb.Write(file, true);
+			file.Position = 0;
+			XlsFile xls = new XlsFile(true);
+			xls.Open(file);
+			xls.Save(new MemoryStream(), TFileFormats.Xlsx);
+			xls.DeleteRange(new TXlsCellRange(2, 1, 3, 16384), TFlxInsertMode.ShiftRowDown);
+			file = new MemoryStream();
+			xls.Save(file, TFileFormats.Xlsx);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(file))
+			using (StreamReader part = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+				Assert.DoesNotContain("outlineLevelRow", part.ReadToEnd());
+		}
+
+		[Fact]
 		public void AProtectedXlsSheetWithNoOptionsStaysLockedInXlsx()
 		{
 			// With no FEATHEADR record Excel allows none of the options; the xlsx got formatCells="0" (allowed) and the rest.

@@ -968,7 +968,10 @@ namespace FlexCel.XlsAdapter
 		internal void NotOfType()
 		{
 			DefaultUser.WriteMembers();
+			// ShowAll works them out once and clears its flag; the flag stays for the saves after this one.
+			bool levelsToWorkOut = DefaultUser.Trials.CenterBefore;
 			DefaultUser.ShowAll(FindContact, LocalId);
+			DefaultUser.Trials.CenterBefore = levelsToWorkOut;
 		}
 
 		/// <summary>

@@ -36,10 +36,10 @@ namespace FlexCel.XlsAdapter
             }
 
             rd472c37ce7e74bc49727960fec02c9a3.CreateForm("shapeId", shape.GetMaxOf());
-            // Uses the non-short-circuit '|', so both operands are always evaluated; the "id"
-            // attribute is written when either one holds. The relation id is appended after a
-            // fixed two-character prefix, unchanged.
-            if (objectData.SetBit() != null | objectData.fc8be3cff96a145a590c017445e3888b2)
+            // Uses the non-short-circuit '|', so all operands are always evaluated; the "id"
+            // attribute is written when one holds: a form control points at the ctrlProp part
+            // WriteControls adds. The relation id is appended after a fixed two-character prefix, unchanged.
+            if (objectData.SetBit() != null | objectData.fc8be3cff96a145a590c017445e3888b2 | (!isOleObject && shape.h11db943a301d46049602e45d99d4da60))
                 rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, "\0\u0003" + relationId);
         }
 

@@ -70,6 +70,20 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void ManyNotesAreAddedInTimeGrowingWithTheirNumber()
+		{
+			// Each new note's object record was looked for in the drawing's whole list of them.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			System.Diagnostics.Stopwatch adding = System.Diagnostics.Stopwatch.StartNew();
+			for (int r = 1; r <= 30000; r++) xls.SetComment(r, 1, "n");
+			adding.Stop();
+			System.Diagnostics.Stopwatch saving = System.Diagnostics.Stopwatch.StartNew();
+			xls.Save(new MemoryStream(), TFileFormats.Xls);
+			saving.Stop();
+			Assert.True(adding.ElapsedMilliseconds < 5 * saving.ElapsedMilliseconds + 500, adding.ElapsedMilliseconds + " ms to add, " + saving.ElapsedMilliseconds + " ms to save");
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

@@ -20,14 +20,19 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private readonly List<UdtSym> Objects = new List<UdtSym>();
 
+		/// <summary>
+		/// The records of Objects, to find whether one is listed without searching the list.
+		/// </summary>
+		private readonly HashSet<UdtSym> Listed = new HashSet<UdtSym>();
+
 		internal void Add(UdtSym item)
 		{
-			if (item != null && !Objects.Contains(item)) Objects.Add(item);
+			if (item != null && Listed.Add(item)) Objects.Add(item);
 		}
 
 		internal void Remove(UdtSym item)
 		{
-			Objects.Remove(item);
+			if (Listed.Remove(item)) Objects.Remove(item);
 		}
 
 		/// <summary>

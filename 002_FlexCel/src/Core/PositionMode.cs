@@ -228,9 +228,9 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					// Shapes are tried in order, so equal row counts join side by side even when
-					// column counts also match.
-					if (RightMatrix.GetLength(0) == LeftMatrix.GetLength(0))
+					// Shapes are tried in order: equal row counts join side by side, but two single
+					// columns go one below the other, as a single value joins a column.
+					if (RightMatrix.GetLength(0) == LeftMatrix.GetLength(0) && (LeftMatrix.GetLength(1) > 1 || RightMatrix.GetLength(1) > 1))
 					{
 						object[,] Dest1 = new object[LeftMatrix.GetLength(0), checked(LeftMatrix.GetLength(1) + RightMatrix.GetLength(1))];
 						CancelStart(ref Dest1, LeftMatrix, RightMatrix, 0, 0);

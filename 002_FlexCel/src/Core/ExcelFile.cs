@@ -692,7 +692,7 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// The format after the conditional formats of the cell apply, or null when none applies.
+		/// The format after the style of a table holding the cell and its conditional formats apply, or null when none applies.
 		/// </summary>
 		public TFlxFormat ConditionallyModifyFormat(TFlxFormat format, int row, int col)
 		{

@@ -207,15 +207,19 @@ namespace FlexCel.XlsAdapter
 		/// taken in priority order (<see cref="CountsEntity.CompareTo"/>) up to the first that applies and stops
 		/// further rules (stopIfTrue); those that apply are then laid on a copy of format from the lowest priority
 		/// to the highest, so the higher one wins for each property it sets. Color scales change the fill, data
-		/// bars and icon sets give the drawing format (only when withDrawingFormat). Returns null when no rule
+		/// bars and icon sets give the drawing format (only when withDrawingFormat). The style of a table that holds
+		/// the cell is laid on the format first, where the cell sets nothing of its own. Returns null when neither
 		/// changes the format.
 		/// </summary>
 		public override TFlxFormat ConditionallyModifyFormat(TFlxFormat format, int row, int col, bool withDrawingFormat, out TDrawingConditionalFormat drawingFormat)
 		{
 			drawingFormat = null;
 			Logical3();
+			// The style of a table holding the cell goes under the conditional formats (tables keep 0-based ranges).
+			TFlxFormat tableFormat = UsingClauses.InvalidRequest.TryWriteLock(this, format, row - 1, col - 1, HttpPortCmd._WorkbookData);
+			if (tableFormat != null) format = tableFormat;
 			SliceQualifier condFormats = UsingClauses.ResetContent;
-			if (condFormats == null || condFormats.h3e7b7e731a0d429cbe63171117d32988 == 0) return null;
+			if (condFormats == null || condFormats.h3e7b7e731a0d429cbe63171117d32988 == 0) return tableFormat;
 
 			int r = row - 1;
 			int c = col - 1;
@@ -237,7 +241,7 @@ namespace FlexCel.XlsAdapter
 				if (cf.FormatValue()) cf.Uninitialize(this, sheet);
 				rules.AddRange(cf.f782ef720e30741a281a1d5a90609cd59);
 			}
-			if (rules.Count == 0) return null;
+			if (rules.Count == 0) return tableFormat;
 			rules.Sort();
 
 			System.Collections.Generic.List<CountsEntity> applied = new System.Collections.Generic.List<CountsEntity>();
@@ -248,7 +252,7 @@ namespace FlexCel.XlsAdapter
 				if (rule.PositiveTab) break;
 			}
 
-			TFlxFormat result = null;
+			TFlxFormat result = tableFormat;
 			for (int i = applied.Count - 1; i >= 0; i--)
 			{
 				CountsEntity rule = applied[i];

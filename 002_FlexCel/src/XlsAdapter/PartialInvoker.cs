@@ -599,7 +599,7 @@ namespace FlexCel.XlsAdapter
 
 			// Inner borders apply only on sides that are not on an edge. Outer borders apply only
 			// on sides that are on an edge.
-			if (dxf.CleanList != null && dxf.Widgets != null && !dxf.CleanList.IsEmpty)
+			if (dxf.CleanList != null && dxf.Widgets != null && (!dxf.CleanList.IsEmpty || dxf.q2f994d82bf364ffdbd08fac64517e05b != null))
 			{
 				EnsureFormat(ref result, cellFormat);
 				if (dxf.q2f994d82bf364ffdbd08fac64517e05b.t6b6dc884287d4bec8821f7e86f9ca9a7)

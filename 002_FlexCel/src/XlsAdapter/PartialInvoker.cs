@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount - 1, position == 0, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize - 1);
+			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount, position == 0, row == ValidationUrl - VisibleTotalsRowCount, position == firstSize - 1);
 			return position < firstSize;
 		}
 
@@ -525,7 +525,7 @@ namespace FlexCel.XlsAdapter
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount - 1, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize + secondSize - 1);
+			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount, position == firstSize + secondSize - 1);
 			return position >= firstSize;
 		}
 

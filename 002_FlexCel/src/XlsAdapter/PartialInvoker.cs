@@ -406,7 +406,7 @@ namespace FlexCel.XlsAdapter
 		{
 			FieldGetter tableStyle = null;
 			TextLocation dxfs = workbook.bbd9ee7515c1646ecb777d518a9f9a49a;
-			if (StyleInfo.p61621500ac6c4390aea211242a1e2771 != null
+			if (StyleInfo != null && StyleInfo.p61621500ac6c4390aea211242a1e2771 != null
 				&& !workbook.fb71d9b9e41a44b248d510b1c378954b2.RunInsertTest(StyleInfo.p61621500ac6c4390aea211242a1e2771, out tableStyle)
 				&& !XTextWrapper.ha861d8de4b0e4cf4a3aeea82fc980320(StyleInfo.p61621500ac6c4390aea211242a1e2771, out tableStyle, out dxfs))
 			{

@@ -406,7 +406,7 @@ namespace FlexCel.XlsAdapter
 		{
 			FieldGetter tableStyle = null;
 			TextLocation dxfs = workbook.bbd9ee7515c1646ecb777d518a9f9a49a;
-			if (StyleInfo.p61621500ac6c4390aea211242a1e2771 != null
+			if (StyleInfo != null && StyleInfo.p61621500ac6c4390aea211242a1e2771 != null
 				&& !workbook.fb71d9b9e41a44b248d510b1c378954b2.RunInsertTest(StyleInfo.p61621500ac6c4390aea211242a1e2771, out tableStyle)
 				&& !XTextWrapper.ha861d8de4b0e4cf4a3aeea82fc980320(StyleInfo.p61621500ac6c4390aea211242a1e2771, out tableStyle, out dxfs))
 			{
@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount - 1, position == 0, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize - 1);
+			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount, position == 0, row == ValidationUrl - VisibleTotalsRowCount, position == firstSize - 1);
 			return position < firstSize;
 		}
 
@@ -525,7 +525,7 @@ namespace FlexCel.XlsAdapter
 			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
 			int firstSize, secondSize, position;
 			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
-			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount - 1, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize + secondSize - 1);
+			edges = new ContextStrings(row == XmlAttribute + HeaderRowCount, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount, position == firstSize + secondSize - 1);
 			return position >= firstSize;
 		}
 
@@ -599,7 +599,7 @@ namespace FlexCel.XlsAdapter
 
 			// Inner borders apply only on sides that are not on an edge. Outer borders apply only
 			// on sides that are on an edge.
-			if (dxf.CleanList != null && dxf.Widgets != null && !dxf.CleanList.IsEmpty)
+			if (dxf.CleanList != null && dxf.Widgets != null && (!dxf.CleanList.IsEmpty || dxf.q2f994d82bf364ffdbd08fac64517e05b != null))
 			{
 				EnsureFormat(ref result, cellFormat);
 				if (dxf.q2f994d82bf364ffdbd08fac64517e05b.t6b6dc884287d4bec8821f7e86f9ca9a7)

@@ -162,6 +162,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void APathInTheHeaderOfAWorkbookWithNoFilePrintsNothing()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1);
+			THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
+			hf.DefaultHeader = "&L[&Z]";
+			xls.SetPageHeaderAndFooter(hf);
+			Assert.Contains("(]) Tj", PdfContent(xls));
+		}
+
+		[Fact]
 		public void APictureOfAnXlsxHeaderIsSavedAsXlsxAgain()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

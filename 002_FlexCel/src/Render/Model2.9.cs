@@ -741,7 +741,8 @@ namespace FlexCel.Render
 					else if (header[currentStart] == 'Z')
 					{
 						currentStart++;
-						fld = Path.GetFullPath(xls.ActiveFileName);
+						// A workbook never saved or opened from a stream has no file name, and so no path.
+						fld = string.IsNullOrEmpty(xls.ActiveFileName) ? string.Empty : Path.GetFullPath(xls.ActiveFileName);
 					}
 					else
 					{

@@ -135,8 +135,7 @@ namespace FlexCel.Report
 			// insertion from a block narrower than the sheet.
 			if (TypeKW || GetInsertMode == TFlxInsertMode.ShiftRowDown && (range.Left > 1 || range.Right < FlxConsts.Max_Columns + 1))
 			{
-				// Bottom is exclusive here, so the last row of the block is skipped.
-				for (int r = range.Top; r < range.Bottom; r++)
+				for (int r = range.Top; r <= range.Bottom; r++)
 				{
 					if (!clipboard.IsEmptyRow(r))
 					{

@@ -164,6 +164,21 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void IncludeWithRowsCopiesTheHeightOfEveryRowOfTheBlock()
+		{
+			var inc = new XlsFile(1, TExcelFileFormat.v2019, true);
+			inc.SetCellValue(1, 1, "x");
+			inc.SetCellValue(2, 1, "y");
+			inc.SetRowHeight(1, 500);
+			inc.SetRowHeight(2, 800);
+			byte[] data = WithName(inc, "Block", "Sheet1!$A$1:$A$2").ToArray();
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(2, 1, "<#include(inc.xlsx;Block;__;;R)>");
+			RunOn(xls, r => r.GetInclude += (s, e) => e.IncludeData = data);
+			Assert.Equal(new[] { 500, 800 }, new[] { xls.GetRowHeight(2), xls.GetRowHeight(3) });
+		}
+
+		[Fact]
 		public void BandEndingInNInsertsNoRows()
 		{
 			var t = new XlsFile(1, TExcelFileFormat.v2019, true);

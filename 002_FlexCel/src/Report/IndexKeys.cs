@@ -73,9 +73,8 @@ namespace FlexCel.Report
             if (c is double) column = Convert.ToInt32(c, CultureInfo.CurrentCulture);
             else column = a.ParseResult(FlexCel.Core.ReactiveList.AuthCodePrompt(c));
 
-            // The row upper bound is exclusive. The column is compared with "greater than", so a
-            // column equal to that value still counts as in range.
-            if (row < 0 || row >= a.Delimiter || column < 0 || column > a.BaseType)
+            // Rows and columns count from 0, so the record and column counts are past the end.
+            if (row < 0 || row >= a.Delimiter || column < 0 || column >= a.BaseType)
             {
                 // With no default value, an out-of-range request falls through to the lookup
                 // below.

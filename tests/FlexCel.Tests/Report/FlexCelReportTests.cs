@@ -179,6 +179,18 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void DbValuePastTheLastColumnGivesTheDefault()
+		{
+			var table = new DataTable("Items");
+			table.Columns.Add("Name", typeof(string));
+			table.Rows.Add("Apple");
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "<#dbvalue(Items;0;1;none)>");
+			RunOn(xls, r => r.AddTable("Items", table));
+			Assert.Equal("none", xls.GetCellValue(1, 1));
+		}
+
+		[Fact]
 		public void BandEndingInNInsertsNoRows()
 		{
 			var t = new XlsFile(1, TExcelFileFormat.v2019, true);

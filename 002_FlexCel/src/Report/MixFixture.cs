@@ -128,7 +128,7 @@ namespace FlexCel.Report
 			// template.
 			if (ContactsPhotos || GetInsertMode == TFlxInsertMode.ShiftColRight && (range.Top > 1 || range.Bottom < FlxConsts.Max_Rows + 1))
 			{
-				xls.CopyColFormats(clipboard, clipboard.ActiveSheet, range.Left, UpperCase, range.ColCount);
+				xls.CopyColFormats(clipboard, clipboard.ActiveSheet, range.Left, UpperCase + iteratedPaths.OptionalMap, range.ColCount);
 			}
 
 			// Row heights, options and formats are copied when asked for, or for whole-row

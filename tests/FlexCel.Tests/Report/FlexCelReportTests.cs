@@ -179,6 +179,23 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void IncludeWithColumnsInAColumnBandSizesTheColumnOfEveryRecord()
+		{
+			var inc = new XlsFile(1, TExcelFileFormat.v2019, true);
+			inc.SetCellValue(1, 1, "x");
+			inc.SetColWidth(1, 4000);
+			byte[] data = WithName(inc, "Block", "Sheet1!$A$1:$A$1").ToArray();
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(1, 2, "<#include(inc.xlsx;Block;II_;;C)>");
+			t.SetCellValue(2, 2, "<#Items.Name>");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "II_Items_II", "Sheet1!$B$1:$B$2"));
+			var items = new List<Item> { new Item { Name = "Apple" }, new Item { Name = "Pear" } };
+			RunOn(xls, r => { r.AddTable("Items", new ListTable<Item>("Items", items), true); r.GetInclude += (s, e) => e.IncludeData = data; });
+			Assert.Equal(new[] { 4000, 4000 }, new[] { xls.GetColWidth(2), xls.GetColWidth(3) });
+		}
+
+		[Fact]
 		public void DbValuePastTheLastColumnGivesTheDefault()
 		{
 			var table = new DataTable("Items");

@@ -486,9 +486,10 @@ namespace FlexCel.Report
 				{
 					VisitIndented(OldOffset, shape, result.DummyNamespace, args, ref dy, ref dx);
 				}
-				// The anchor is rebuilt only when the size or offset actually changed, so
-				// untouched pictures keep their original anchor.
-				if (args.Height != Height || args.Width != Width || dy != oldDy || dx != oldDx)
+				// The anchor is rebuilt when the size or offset changed, or when the row or column
+				// was fitted to the picture (its anchor counts in parts of them); untouched
+				// pictures keep their original anchor.
+				if (result.PreLiteral != null || args.Height != Height || args.Width != Width || dy != oldDy || dx != oldDx)
 				{
 					shape.Anchor = new TClientAnchor(shape.Anchor.AnchorType, shape.Anchor.Row1, dy, shape.Anchor.Col1, dx, (int)Math.Round(args.Height), (int)Math.Round(args.Width), OldOffset);
 					OldOffset.SetObjectAnchor(0, shape.ObjectPathShapeId, shape.Anchor);

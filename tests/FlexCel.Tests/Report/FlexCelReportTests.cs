@@ -341,6 +341,25 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void AnImageFittedInItsRowKeepsItsSizeAndFillsTheRow()
+		{
+			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.CreateSheet("Sheet1").CreateDrawingPatriarch().CreatePicture(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 500, 100, 1, 1, 1, 1), wb.AddPicture(System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="), NPOI.SS.UserModel.PictureType.PNG));
+			var xls = new XlsFile(true);
+			using (var ms = new MemoryStream()) { wb.Write(ms); ms.Position = 0; xls.Open(ms); }
+			xls.SetObjectProperty(1, null, TShapeOption.wzName, "<#Photo><#imgfit(InRow)>");
+			double before = 0, height = 0, width = 0;
+			xls.GetObjectProperties(1, true).Anchor.CalcImageCoords(ref before, ref width, xls);
+			byte[] png;
+			using (var bmp = new System.Drawing.Bitmap(40, 20))
+			using (var ms = new MemoryStream()) { bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png); png = ms.ToArray(); }
+			RunOn(xls, r => r.SetValue("Photo", png));
+			xls.GetObjectProperties(1, true).Anchor.CalcImageCoords(ref height, ref width, xls);
+			Assert.Equal(System.Math.Round(before), System.Math.Round(height));
+			Assert.Equal(System.Math.Round(before), System.Math.Round(xls.GetRowHeight(2) / 15.0));
+		}
+
+		[Fact]
 		public void AnImageCentredInASmallerCellStartsInTheCellsAboveAndLeft()
 		{
 			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();

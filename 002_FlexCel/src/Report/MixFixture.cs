@@ -128,15 +128,14 @@ namespace FlexCel.Report
 			// template.
 			if (ContactsPhotos || GetInsertMode == TFlxInsertMode.ShiftColRight && (range.Top > 1 || range.Bottom < FlxConsts.Max_Rows + 1))
 			{
-				xls.CopyColFormats(clipboard, clipboard.ActiveSheet, range.Left, UpperCase, range.ColCount);
+				xls.CopyColFormats(clipboard, clipboard.ActiveSheet, range.Left, UpperCase + iteratedPaths.OptionalMap, range.ColCount);
 			}
 
 			// Row heights, options and formats are copied when asked for, or for whole-row
 			// insertion from a block narrower than the sheet.
 			if (TypeKW || GetInsertMode == TFlxInsertMode.ShiftRowDown && (range.Left > 1 || range.Right < FlxConsts.Max_Columns + 1))
 			{
-				// Bottom is exclusive here, so the last row of the block is skipped.
-				for (int r = range.Top; r < range.Bottom; r++)
+				for (int r = range.Top; r <= range.Bottom; r++)
 				{
 					if (!clipboard.IsEmptyRow(r))
 					{

@@ -164,6 +164,50 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void IncludeWithRowsCopiesTheHeightOfEveryRowOfTheBlock()
+		{
+			var inc = new XlsFile(1, TExcelFileFormat.v2019, true);
+			inc.SetCellValue(1, 1, "x");
+			inc.SetCellValue(2, 1, "y");
+			inc.SetRowHeight(1, 500);
+			inc.SetRowHeight(2, 800);
+			byte[] data = WithName(inc, "Block", "Sheet1!$A$1:$A$2").ToArray();
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(2, 1, "<#include(inc.xlsx;Block;__;;R)>");
+			RunOn(xls, r => r.GetInclude += (s, e) => e.IncludeData = data);
+			Assert.Equal(new[] { 500, 800 }, new[] { xls.GetRowHeight(2), xls.GetRowHeight(3) });
+		}
+
+		[Fact]
+		public void IncludeWithColumnsInAColumnBandSizesTheColumnOfEveryRecord()
+		{
+			var inc = new XlsFile(1, TExcelFileFormat.v2019, true);
+			inc.SetCellValue(1, 1, "x");
+			inc.SetColWidth(1, 4000);
+			byte[] data = WithName(inc, "Block", "Sheet1!$A$1:$A$1").ToArray();
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(1, 2, "<#include(inc.xlsx;Block;II_;;C)>");
+			t.SetCellValue(2, 2, "<#Items.Name>");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "II_Items_II", "Sheet1!$B$1:$B$2"));
+			var items = new List<Item> { new Item { Name = "Apple" }, new Item { Name = "Pear" } };
+			RunOn(xls, r => { r.AddTable("Items", new ListTable<Item>("Items", items), true); r.GetInclude += (s, e) => e.IncludeData = data; });
+			Assert.Equal(new[] { 4000, 4000 }, new[] { xls.GetColWidth(2), xls.GetColWidth(3) });
+		}
+
+		[Fact]
+		public void DbValuePastTheLastColumnGivesTheDefault()
+		{
+			var table = new DataTable("Items");
+			table.Columns.Add("Name", typeof(string));
+			table.Rows.Add("Apple");
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "<#dbvalue(Items;0;1;none)>");
+			RunOn(xls, r => r.AddTable("Items", table));
+			Assert.Equal("none", xls.GetCellValue(1, 1));
+		}
+
+		[Fact]
 		public void BandEndingInNInsertsNoRows()
 		{
 			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
@@ -294,6 +338,25 @@ namespace FlexCel.Tests.Report
 			double height = 0, width = 0;
 			xls.GetObjectProperties(1, true).Anchor.CalcImageCoords(ref height, ref width, xls);
 			Assert.Equal("60x90", System.Math.Round(width) + "x" + System.Math.Round(height));
+		}
+
+		[Fact]
+		public void AnImageFittedInItsRowKeepsItsSizeAndFillsTheRow()
+		{
+			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.CreateSheet("Sheet1").CreateDrawingPatriarch().CreatePicture(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 500, 100, 1, 1, 1, 1), wb.AddPicture(System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="), NPOI.SS.UserModel.PictureType.PNG));
+			var xls = new XlsFile(true);
+			using (var ms = new MemoryStream()) { wb.Write(ms); ms.Position = 0; xls.Open(ms); }
+			xls.SetObjectProperty(1, null, TShapeOption.wzName, "<#Photo><#imgfit(InRow)>");
+			double before = 0, height = 0, width = 0;
+			xls.GetObjectProperties(1, true).Anchor.CalcImageCoords(ref before, ref width, xls);
+			byte[] png;
+			using (var bmp = new System.Drawing.Bitmap(40, 20))
+			using (var ms = new MemoryStream()) { bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png); png = ms.ToArray(); }
+			RunOn(xls, r => r.SetValue("Photo", png));
+			xls.GetObjectProperties(1, true).Anchor.CalcImageCoords(ref height, ref width, xls);
+			Assert.Equal(System.Math.Round(before), System.Math.Round(height));
+			Assert.Equal(System.Math.Round(before), System.Math.Round(xls.GetRowHeight(2) / 15.0));
 		}
 
 		[Fact]

@@ -371,6 +371,25 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnXlsShapeWhoseGuidesSizeLeavesOutTheirArrayHeaderOpens()
+		{
+			// LibreOffice writes the size of a custom shape's guides (pGuides) without their 6-byte array header, as of its vertices.
+			HSSFWorkbook wb = new HSSFWorkbook();
+			HSSFSimpleShape shape = ((HSSFPatriarch)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new HSSFClientAnchor(0, 0, 0, 0, 1, 1, 4, 4));
+			shape.ShapeType = HSSFSimpleShape.OBJECT_TYPE_RECTANGLE;
+			NPOI.DDF.EscherArrayProperty guides = new NPOI.DDF.EscherArrayProperty(unchecked((short)0x8156), new byte[] { 1, 0, 1, 0, 8, 0, 0, 0, 0xFF, 0x7F, 0, 0, 0xFF, 0x7F });
+			typeof(NPOI.DDF.EscherArrayProperty).GetField("sizeIncludesHeaderSize", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(guides, false);
+			NPOI.DDF.EscherOptRecord opt = (NPOI.DDF.EscherOptRecord)typeof(HSSFShape).GetMethod("GetOptRecord", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(shape, null);
+			opt.AddEscherProperty(guides);
+			opt.AddEscherProperty(new NPOI.DDF.EscherArrayProperty(unchecked((short)0x8157), new byte[22]));
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			Assert.Equal(TShapeType.Rectangle, xls.GetObjectProperties(1, true).ShapeType);
+		}
+
+		[Fact]
 		public void TheShapesOfAnXlsxGroupAreAtTheirPlaceInTheGroupsSpace()
 		{
 			// A child's offset and extent are in the units of the group's chOff/chExt (EMU here), not in pixels.

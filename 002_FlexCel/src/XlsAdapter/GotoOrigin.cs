@@ -668,6 +668,7 @@ namespace FlexCel.XlsAdapter
                 case TShapeOption.pConnectionSites:
                 case TShapeOption.pConnectionSitesDir:
                 case TShapeOption.pAdjustHandles:
+                case TShapeOption.pGuides:
                 case TShapeOption.pInscribe:
                 case TShapeOption.fillShadeColors:
                 case TShapeOption.lineDashStyle:

@@ -753,9 +753,10 @@ namespace FlexCel.XlsAdapter
 		private void ReadTransform(TObjectProperties properties)
 		{
 			string rot = FReader.GetAttribute("rot");
-			if (rot != null) properties.LpszClass.ShapeOptions.SetLong(TShapeOption.Rotation, (long)Math.Round(Fraction(rot, 60000) * 65536));
 			properties.LpszClass.FlipH = IsTrue(FReader.GetAttribute("flipH"), false);
 			properties.LpszClass.FlipV = IsTrue(FReader.GetAttribute("flipV"), false);
+			// DrawingML turns a flipped shape clockwise by rot; the shape options turn it the other way under one flip.
+			if (rot != null) properties.LpszClass.ShapeOptions.SetLong(TShapeOption.Rotation, (long)Math.Round((properties.LpszClass.FlipH ^ properties.LpszClass.FlipV ? (360 - Fraction(rot, 60000)) % 360 : Fraction(rot, 60000)) * 65536));
 			if (FReader.h9748f13f52254d06b6b93b097025d034)
 			{
 				FReader.CreateFrom();

@@ -706,6 +706,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AFlippedXlsxShapeIsTurnedClockwiseByItsRot()
+		{
+			// DrawingML flips the shape, then turns it clockwise by rot (as LibreOffice draws it and saves it to xls: 330 degrees with flipH).
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4)).ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.RightTriangle;
+			TShapeType type;
+			string transform = ((XmlElement)DrawingAsSvg(wb, xml => xml.Replace("<a:xfrm>", "<a:xfrm rot=\"1800000\" flipH=\"1\">"), out type).GetElementsByTagName("path")[0].ParentNode).GetAttribute("transform");
+			double angle = double.Parse(System.Text.RegularExpressions.Regex.Match(transform, @"rotate\((-?[0-9.]+)\)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+			Assert.Equal(30, (angle % 360 + 360) % 360, 3);
+		}
+
+		[Fact]
 		public void TheAdjustValuesOfAnXlsxPresetAreSavedAgain()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
@@ -722,6 +734,26 @@ namespace FlexCel.Tests
 				using (var zip = new System.IO.Compression.ZipArchive(saved, System.IO.Compression.ZipArchiveMode.Read))
 				using (StreamReader r = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
 					Assert.Contains("<a:gd name=\"adj1\" fmla=\"val 2700000\"", r.ReadToEnd());
+			}
+		}
+
+		[Fact]
+		public void TheRotationOfAnXlsxShapeIsSavedAgain()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.GetCTShape().spPr.xfrm.rot = 1800000;
+			shape.GetCTShape().spPr.xfrm.flipH = true;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			using (MemoryStream saved = new MemoryStream())
+			{
+				xls.Save(saved, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(saved, System.IO.Compression.ZipArchiveMode.Read))
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
+					Assert.Contains("<a:xfrm rot=\"1800000\" flipH=\"1\" />", r.ReadToEnd());
 			}
 		}
 

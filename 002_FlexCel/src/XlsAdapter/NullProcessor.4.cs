@@ -235,13 +235,18 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// a:xfrm: the flips of the shape, its offset and size in EMU, and for a group the space its children use
+		/// a:xfrm: the rotation and flips of the shape, its offset and size in EMU, and for a group the space its children use
 		/// (chOff, chExt), which is the group's own size from 0.
 		/// </summary>
 		private void WriteXfrm(TShapeProperties props, long[] xfrm, bool group)
 		{
-			if (xfrm == null && !props.FlipH && !props.FlipV) return;
+			double rot = props.ShapeOptions == null ? 0 : props.ShapeOptions.As1616(TShapeOption.Rotation, 0);
+			if (xfrm == null && !props.FlipH && !props.FlipV && rot == 0) return;
 			FWriter.FindNextTool("xfrm", false);
+			// Under one flip the shape options turn the shape the other way than DrawingML's rot (see the reader's ReadTransform).
+			if (props.FlipH ^ props.FlipV) rot = -rot;
+			rot = ((rot % 360) + 360) % 360;
+			if (rot != 0) FWriter.WhatIWantToDo("rot", (int)Math.Round(rot * 60000));
 			FWriter.RemoveByName("flipH", props.FlipH, false);
 			FWriter.RemoveByName("flipV", props.FlipV, false);
 			if (xfrm != null)

@@ -718,6 +718,34 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheInsetOfAnXlsxShapesTextIsKeptThroughAnXlsxSave()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			shape.SetText(new NPOI.XSSF.UserModel.XSSFRichTextString("Ins"));
+			shape.LeftInset = 36;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xlsx);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			double left = double.Parse(((XmlElement)doc.GetElementsByTagName("path")[0]).GetAttribute("d").Split(' ')[0].Substring(1), System.Globalization.CultureInfo.InvariantCulture);
+			// 36 points from the shape's left side (the default inset is 7.2).
+			Assert.InRange(At(doc.GetElementsByTagName("text").Cast<XmlElement>().First(e => e.InnerText == "Ins"), "x") - left, 36, 38);
+		}
+
+		[Fact]
 		public void TheAdjustValuesOfAnXlsxPresetAreSavedAgain()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

@@ -644,8 +644,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Where the text of a shape goes (bodyPr: anchor and vert; the first paragraph's pPr: algn), as the text
-		/// object of the shape keeps it (a vert text turns clockwise, vert270 the other way, wordArtVert is stacked).
+		/// Where the text of a shape goes (bodyPr: anchor, vert and the insets, kept as the shape's text margins; the first
+		/// paragraph's pPr: algn), as the text object of the shape keeps it (a vert text turns clockwise, vert270 the other way, wordArtVert is stacked).
 		/// </summary>
 		private static void ReadTextPlace(UserData reader, TObjectProperties properties)
 		{
@@ -654,6 +654,12 @@ namespace FlexCel.XlsAdapter
 			if (v >= 0) properties.FTextProperties.VAlignment = new TVFlxAlignment[] { TVFlxAlignment.top, TVFlxAlignment.center, TVFlxAlignment.bottom, TVFlxAlignment.justify, TVFlxAlignment.distributed }[v];
 			int h = Array.IndexOf(new string[] { "l", "ctr", "r", "just", "dist" }, reader.GetAttribute("algn"));
 			if (h >= 0) properties.FTextProperties.HAlignment = new THFlxAlignment[] { THFlxAlignment.left, THFlxAlignment.center, THFlxAlignment.right, THFlxAlignment.justify, THFlxAlignment.distributed }[h];
+			TShapeOption[] insets = { TShapeOption.dxTextLeft, TShapeOption.dyTextTop, TShapeOption.dxTextRight, TShapeOption.dyTextBottom };
+			for (int i = 0; i < insets.Length; i++)
+			{
+				string inset = reader.GetAttribute(new string[] { "lIns", "tIns", "rIns", "bIns" }[i]);
+				if (inset != null) properties.LpszClass.ShapeOptions.SetLong(insets[i], Emu(inset));
+			}
 			switch (reader.GetAttribute("vert"))
 			{
 				case "vert": case "eaVert": case "mongolianVert": properties.FTextProperties.TextRotation = TTextRotation.RotatedMinus90Degrees; break;

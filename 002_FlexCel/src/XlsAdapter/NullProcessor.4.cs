@@ -405,6 +405,9 @@ namespace FlexCel.XlsAdapter
 					int h = (props.TextFlags >> 1) & 7, v = (props.TextFlags >> 4) & 7;
 					FWriter.FindNextTool("bodyPr", false);
 					if (props.TextRotation > 0 && props.TextRotation < 4) FWriter.LoadBindings("vert", new string[] { null, "wordArtVert", "vert270", "vert" }[props.TextRotation]);
+					TShapeOption[] insets = { TShapeOption.dxTextLeft, TShapeOption.dyTextTop, TShapeOption.dxTextRight, TShapeOption.dyTextBottom };
+					for (int i = 0; i < insets.Length; i++)
+						if (props.ShapeOptions != null && props.ShapeOptions.AsSignedLong(insets[i], -1) >= 0) FWriter.WhatIWantToDo(new string[] { "lIns", "tIns", "rIns", "bIns" }[i], (int)props.ShapeOptions.AsSignedLong(insets[i], 0));
 					if (v == 2 || v == 3 || v == 4 || v == 7) FWriter.LoadBindings("anchor", v == 2 ? "ctr" : v == 3 ? "b" : v == 4 ? "just" : "dist");
 					FWriter.BothWays();
 					FWriter.FindNextTool("lstStyle", false);

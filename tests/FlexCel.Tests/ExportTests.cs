@@ -746,6 +746,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheOuterShadowOfAnXlsxShapeIsDrawnBelowIt()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4)).ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			TShapeType type;
+			// 6 points down and to the right (45 degrees), black at half opacity.
+			XmlElement[] paths = DrawingAsSvg(wb, xml => xml.Replace("</xdr:spPr>", "<a:effectLst><a:outerShdw dist=\"76200\" dir=\"2700000\"><a:srgbClr val=\"000000\"><a:alpha val=\"50000\"/></a:srgbClr></a:outerShdw></a:effectLst></xdr:spPr>"), out type).GetElementsByTagName("path").Cast<XmlElement>().ToArray();
+			Assert.Equal("0.502", paths[0].GetAttribute("stroke-opacity"));
+			Func<XmlElement, double> left = e => double.Parse(e.GetAttribute("d").Split(' ')[0].Substring(1), System.Globalization.CultureInfo.InvariantCulture);
+			Assert.Equal(6 * Math.Sqrt(0.5), left(paths[0]) - left(paths[1]), 2);
+		}
+
+		[Fact]
 		public void TheAdjustValuesOfAnXlsxPresetAreSavedAgain()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

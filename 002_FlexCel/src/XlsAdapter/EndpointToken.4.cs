@@ -745,10 +745,47 @@ namespace FlexCel.XlsAdapter
 					case "ln":
 						properties.ShapeBorder = ReadLine(FReader);
 						break;
+					case "effectLst":
+						ReadEffects(properties);
+						break;
 					default:
 						FReader.XmlAndJson();
 						break;
 				}
+			}
+		}
+
+		/// <summary>
+		/// Reads an effect list (effectLst): its outer shadow (outerShdw) becomes the object's effect style, from which the
+		/// drawing turns the shape's shadow on and keeps the effects (ManProcSymMips.AddMessageImpl); the other effects are skipped.
+		/// </summary>
+		private void ReadEffects(TObjectProperties properties)
+		{
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				if (FReader.ReadEntryPoint() != "outerShdw")
+				{
+					FReader.XmlAndJson();
+					continue;
+				}
+				string sx = FReader.GetAttribute("sx"), sy = FReader.GetAttribute("sy"), rotWithShape = FReader.GetAttribute("rotWithShape");
+				int align = Array.IndexOf(new string[] { "tl", "t", "tr", "l", "ctr", "r", "bl", "b", "br" }, FReader.GetAttribute("algn") ?? "b");
+				long blur = Emu(FReader.GetAttribute("blurRad")), dist = Emu(FReader.GetAttribute("dist"));
+				double dir = Fraction(FReader.GetAttribute("dir"), 60000), kx = Fraction(FReader.GetAttribute("kx"), 60000), ky = Fraction(FReader.GetAttribute("ky"), 60000);
+				TDrawingColor color;
+				ReadColorOf(FReader, out color);
+				properties.IsLink = new TEffectStyle();
+				properties.IsLink.EnsureEffectLst();
+				properties.IsLink.Properties.EffectLst.OuterShadow = new TOuterShadowEffect(color, blur, dist, dir, sx == null ? 1 : Fraction(sx, 100000), sy == null ? 1 : Fraction(sy, 100000),
+					kx, ky, (TDrawingRectAlign)Math.Max(align, 0), IsTrue(rotWithShape, true));
 			}
 		}
 

@@ -779,6 +779,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ARotatedXlsxGroupIsDrawnTurned()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFShapeGroup group = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateGroup(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			group.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFChildAnchor(0, 0, 100, 100)).ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			TShapeType type;
+			System.Text.RegularExpressions.Regex first = new System.Text.RegularExpressions.Regex("<a:xfrm>");
+			XmlDocument doc = DrawingAsSvg(wb, xml => first.Replace(xml, "<a:xfrm rot=\"1800000\">", 1), out type);
+			Assert.Contains("rotate(30)", ((XmlElement)doc.GetElementsByTagName("path")[0].ParentNode).GetAttribute("transform"));
+		}
+
+		[Fact]
 		public void TheRotationOfAnXlsxShapeIsSavedAgain()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Gives a new shape the look that shapeProperties describes: its type, fill, line, geometry, theme font,
-		/// effects, shape options, place inside a group and text overflow, and flips its shape record as the
+		/// effects, shape options, place inside a group and text overflow, and its rotation and flips as the
 		/// properties say. Nothing changes when shapeProperties is null.
 		/// </summary>
 		internal void Throws(TShapeProperties shapeProperties, GotoOrigin shape, IfExpr container)
@@ -83,6 +83,9 @@ namespace FlexCel.XlsAdapter
 			shape.GetLoggerTest(shapeProperties.ShapeType, shapeProperties.ShapeFill, shapeProperties.ShapeLine, shapeProperties.FileChunks,
 				shapeProperties.ShapeThemeFont, shapeProperties.AddMethod, shapeProperties.ShapeOptions, shapeProperties.CurrentLayout,
 				null, false, shapeProperties.TextHorizontalOverflow, shapeProperties.TextVerticalOverflow);
+			// GetLoggerTest copies no options onto a shape with no preset (a group's frame), so a group's rotation is given here.
+			if (shapeProperties.ShapeOptions != null && shapeProperties.ShapeOptions.As1616(TShapeOption.Rotation, 0) != 0)
+				shape.TestRedInfo(TShapeOption.Rotation, shapeProperties.ShapeOptions.As1616(TShapeOption.Rotation, 0), null);
 			RenameFolder(shapeProperties.FlipH, shapeProperties.FlipV, container);
 		}
 

@@ -811,6 +811,27 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheRotationAndFlipOfAnXlsxGroupAreSavedAgain()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFShapeGroup group = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateGroup(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			group.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFChildAnchor(0, 0, 100, 100)).ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			group.GetCTGroupShape().grpSpPr.xfrm.rot = 1800000;
+			group.GetCTGroupShape().grpSpPr.xfrm.flipH = true;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			using (MemoryStream saved = new MemoryStream())
+			{
+				xls.Save(saved, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(saved, System.IO.Compression.ZipArchiveMode.Read))
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
+					Assert.Contains("<xdr:grpSpPr><a:xfrm rot=\"1800000\" flipH=\"1\">", r.ReadToEnd());
+			}
+		}
+
+		[Fact]
 		public void ThePlaceOfAnXlsxShapesTextIsSavedAgain()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

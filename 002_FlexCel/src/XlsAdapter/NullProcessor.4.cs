@@ -184,7 +184,9 @@ namespace FlexCel.XlsAdapter
 			FWriter.Distribution = "a";
 			try
 			{
-				WriteXfrm(group, xfrm, true);
+				// The group's rotation and flips are on its frame (its first child), where the renderers read them.
+				TShapeProperties frame = group.ChildrenCount > 0 && group.Children(1) != null && group.Children(1).ShapeType == TShapeType.NotPrimitive ? group.Children(1) : group;
+				WriteXfrm(frame, xfrm, true);
 			}
 			finally
 			{

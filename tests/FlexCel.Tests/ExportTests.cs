@@ -717,6 +717,59 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AFlippedXlsxShapeIsTurnedClockwiseByItsRot()
+		{
+			// DrawingML flips the shape, then turns it clockwise by rot (as LibreOffice draws it and saves it to xls: 330 degrees with flipH).
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4)).ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.RightTriangle;
+			TShapeType type;
+			string transform = ((XmlElement)DrawingAsSvg(wb, xml => xml.Replace("<a:xfrm>", "<a:xfrm rot=\"1800000\" flipH=\"1\">"), out type).GetElementsByTagName("path")[0].ParentNode).GetAttribute("transform");
+			double angle = double.Parse(System.Text.RegularExpressions.Regex.Match(transform, @"rotate\((-?[0-9.]+)\)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+			Assert.Equal(30, (angle % 360 + 360) % 360, 3);
+		}
+
+		[Fact]
+		public void TheInsetOfAnXlsxShapesTextIsKeptThroughAnXlsxSave()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			shape.SetText(new NPOI.XSSF.UserModel.XSSFRichTextString("Ins"));
+			shape.LeftInset = 36;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xlsx);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			double left = double.Parse(((XmlElement)doc.GetElementsByTagName("path")[0]).GetAttribute("d").Split(' ')[0].Substring(1), System.Globalization.CultureInfo.InvariantCulture);
+			// 36 points from the shape's left side (the default inset is 7.2).
+			Assert.InRange(At(doc.GetElementsByTagName("text").Cast<XmlElement>().First(e => e.InnerText == "Ins"), "x") - left, 36, 38);
+		}
+
+		[Fact]
+		public void TheOuterShadowOfAnXlsxShapeIsDrawnBelowIt()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4)).ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			TShapeType type;
+			// 6 points down and to the right (45 degrees), black at half opacity.
+			XmlElement[] paths = DrawingAsSvg(wb, xml => xml.Replace("</xdr:spPr>", "<a:effectLst><a:outerShdw dist=\"76200\" dir=\"2700000\"><a:srgbClr val=\"000000\"><a:alpha val=\"50000\"/></a:srgbClr></a:outerShdw></a:effectLst></xdr:spPr>"), out type).GetElementsByTagName("path").Cast<XmlElement>().ToArray();
+			Assert.Equal("0.502", paths[0].GetAttribute("stroke-opacity"));
+			Func<XmlElement, double> left = e => double.Parse(e.GetAttribute("d").Split(' ')[0].Substring(1), System.Globalization.CultureInfo.InvariantCulture);
+			Assert.Equal(6 * Math.Sqrt(0.5), left(paths[0]) - left(paths[1]), 2);
+		}
+
+		[Fact]
 		public void TheAdjustValuesOfAnXlsxPresetAreSavedAgain()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
@@ -733,6 +786,59 @@ namespace FlexCel.Tests
 				using (var zip = new System.IO.Compression.ZipArchive(saved, System.IO.Compression.ZipArchiveMode.Read))
 				using (StreamReader r = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
 					Assert.Contains("<a:gd name=\"adj1\" fmla=\"val 2700000\"", r.ReadToEnd());
+			}
+		}
+
+		[Fact]
+		public void ARotatedXlsxGroupIsDrawnTurned()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFShapeGroup group = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateGroup(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			group.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFChildAnchor(0, 0, 100, 100)).ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			TShapeType type;
+			System.Text.RegularExpressions.Regex first = new System.Text.RegularExpressions.Regex("<a:xfrm>");
+			XmlDocument doc = DrawingAsSvg(wb, xml => first.Replace(xml, "<a:xfrm rot=\"1800000\">", 1), out type);
+			Assert.Contains("rotate(30)", ((XmlElement)doc.GetElementsByTagName("path")[0].ParentNode).GetAttribute("transform"));
+		}
+
+		[Fact]
+		public void TheRotationOfAnXlsxShapeIsSavedAgain()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.GetCTShape().spPr.xfrm.rot = 1800000;
+			shape.GetCTShape().spPr.xfrm.flipH = true;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			using (MemoryStream saved = new MemoryStream())
+			{
+				xls.Save(saved, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(saved, System.IO.Compression.ZipArchiveMode.Read))
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
+					Assert.Contains("<a:xfrm rot=\"1800000\" flipH=\"1\" />", r.ReadToEnd());
+			}
+		}
+
+		[Fact]
+		public void TheRotationAndFlipOfAnXlsxGroupAreSavedAgain()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFShapeGroup group = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateGroup(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			group.CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFChildAnchor(0, 0, 100, 100)).ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			group.GetCTGroupShape().grpSpPr.xfrm.rot = 1800000;
+			group.GetCTGroupShape().grpSpPr.xfrm.flipH = true;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			using (MemoryStream saved = new MemoryStream())
+			{
+				xls.Save(saved, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(saved, System.IO.Compression.ZipArchiveMode.Read))
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/drawings/drawing1.xml").Open()))
+					Assert.Contains("<xdr:grpSpPr><a:xfrm rot=\"1800000\" flipH=\"1\">", r.ReadToEnd());
 			}
 		}
 

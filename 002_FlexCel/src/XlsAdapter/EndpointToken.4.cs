@@ -644,8 +644,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Where the text of a shape goes (bodyPr: anchor and vert; the first paragraph's pPr: algn), as the text
-		/// object of the shape keeps it (a vert text turns clockwise, vert270 the other way, wordArtVert is stacked).
+		/// Where the text of a shape goes (bodyPr: anchor, vert and the insets, kept as the shape's text margins; the first
+		/// paragraph's pPr: algn), as the text object of the shape keeps it (a vert text turns clockwise, vert270 the other way, wordArtVert is stacked).
 		/// </summary>
 		private static void ReadTextPlace(UserData reader, TObjectProperties properties)
 		{
@@ -654,6 +654,12 @@ namespace FlexCel.XlsAdapter
 			if (v >= 0) properties.FTextProperties.VAlignment = new TVFlxAlignment[] { TVFlxAlignment.top, TVFlxAlignment.center, TVFlxAlignment.bottom, TVFlxAlignment.justify, TVFlxAlignment.distributed }[v];
 			int h = Array.IndexOf(new string[] { "l", "ctr", "r", "just", "dist" }, reader.GetAttribute("algn"));
 			if (h >= 0) properties.FTextProperties.HAlignment = new THFlxAlignment[] { THFlxAlignment.left, THFlxAlignment.center, THFlxAlignment.right, THFlxAlignment.justify, THFlxAlignment.distributed }[h];
+			TShapeOption[] insets = { TShapeOption.dxTextLeft, TShapeOption.dyTextTop, TShapeOption.dxTextRight, TShapeOption.dyTextBottom };
+			for (int i = 0; i < insets.Length; i++)
+			{
+				string inset = reader.GetAttribute(new string[] { "lIns", "tIns", "rIns", "bIns" }[i]);
+				if (inset != null) properties.LpszClass.ShapeOptions.SetLong(insets[i], Emu(inset));
+			}
 			switch (reader.GetAttribute("vert"))
 			{
 				case "vert": case "eaVert": case "mongolianVert": properties.FTextProperties.TextRotation = TTextRotation.RotatedMinus90Degrees; break;
@@ -739,10 +745,47 @@ namespace FlexCel.XlsAdapter
 					case "ln":
 						properties.ShapeBorder = ReadLine(FReader);
 						break;
+					case "effectLst":
+						ReadEffects(properties);
+						break;
 					default:
 						FReader.XmlAndJson();
 						break;
 				}
+			}
+		}
+
+		/// <summary>
+		/// Reads an effect list (effectLst): its outer shadow (outerShdw) becomes the object's effect style, from which the
+		/// drawing turns the shape's shadow on and keeps the effects (ManProcSymMips.AddMessageImpl); the other effects are skipped.
+		/// </summary>
+		private void ReadEffects(TObjectProperties properties)
+		{
+			if (FReader.h9748f13f52254d06b6b93b097025d034)
+			{
+				FReader.CreateFrom();
+				return;
+			}
+
+			string endTag = FReader.PopToken();
+			if (!FReader.CreateFrom()) return;
+			while (!FReader.UpdateTab(endTag))
+			{
+				if (FReader.ReadEntryPoint() != "outerShdw")
+				{
+					FReader.XmlAndJson();
+					continue;
+				}
+				string sx = FReader.GetAttribute("sx"), sy = FReader.GetAttribute("sy"), rotWithShape = FReader.GetAttribute("rotWithShape");
+				int align = Array.IndexOf(new string[] { "tl", "t", "tr", "l", "ctr", "r", "bl", "b", "br" }, FReader.GetAttribute("algn") ?? "b");
+				long blur = Emu(FReader.GetAttribute("blurRad")), dist = Emu(FReader.GetAttribute("dist"));
+				double dir = Fraction(FReader.GetAttribute("dir"), 60000), kx = Fraction(FReader.GetAttribute("kx"), 60000), ky = Fraction(FReader.GetAttribute("ky"), 60000);
+				TDrawingColor color;
+				ReadColorOf(FReader, out color);
+				properties.IsLink = new TEffectStyle();
+				properties.IsLink.EnsureEffectLst();
+				properties.IsLink.Properties.EffectLst.OuterShadow = new TOuterShadowEffect(color, blur, dist, dir, sx == null ? 1 : Fraction(sx, 100000), sy == null ? 1 : Fraction(sy, 100000),
+					kx, ky, (TDrawingRectAlign)Math.Max(align, 0), IsTrue(rotWithShape, true));
 			}
 		}
 
@@ -753,9 +796,10 @@ namespace FlexCel.XlsAdapter
 		private void ReadTransform(TObjectProperties properties)
 		{
 			string rot = FReader.GetAttribute("rot");
-			if (rot != null) properties.LpszClass.ShapeOptions.SetLong(TShapeOption.Rotation, (long)Math.Round(Fraction(rot, 60000) * 65536));
 			properties.LpszClass.FlipH = IsTrue(FReader.GetAttribute("flipH"), false);
 			properties.LpszClass.FlipV = IsTrue(FReader.GetAttribute("flipV"), false);
+			// DrawingML turns a flipped shape clockwise by rot; the shape options turn it the other way under one flip.
+			if (rot != null) properties.LpszClass.ShapeOptions.SetLong(TShapeOption.Rotation, (long)Math.Round((properties.LpszClass.FlipH ^ properties.LpszClass.FlipV ? (360 - Fraction(rot, 60000)) % 360 : Fraction(rot, 60000)) * 65536));
 			if (FReader.h9748f13f52254d06b6b93b097025d034)
 			{
 				FReader.CreateFrom();

@@ -184,7 +184,9 @@ namespace FlexCel.XlsAdapter
 			FWriter.Distribution = "a";
 			try
 			{
-				WriteXfrm(group, xfrm, true);
+				// The group's rotation and flips are on its frame (its first child), where the renderers read them.
+				TShapeProperties frame = group.ChildrenCount > 0 && group.Children(1) != null && group.Children(1).ShapeType == TShapeType.NotPrimitive ? group.Children(1) : group;
+				WriteXfrm(frame, xfrm, true);
 			}
 			finally
 			{
@@ -235,13 +237,18 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// a:xfrm: the flips of the shape, its offset and size in EMU, and for a group the space its children use
+		/// a:xfrm: the rotation and flips of the shape, its offset and size in EMU, and for a group the space its children use
 		/// (chOff, chExt), which is the group's own size from 0.
 		/// </summary>
 		private void WriteXfrm(TShapeProperties props, long[] xfrm, bool group)
 		{
-			if (xfrm == null && !props.FlipH && !props.FlipV) return;
+			double rot = props.ShapeOptions == null ? 0 : props.ShapeOptions.As1616(TShapeOption.Rotation, 0);
+			if (xfrm == null && !props.FlipH && !props.FlipV && rot == 0) return;
 			FWriter.FindNextTool("xfrm", false);
+			// Under one flip the shape options turn the shape the other way than DrawingML's rot (see the reader's ReadTransform).
+			if (props.FlipH ^ props.FlipV) rot = -rot;
+			rot = ((rot % 360) + 360) % 360;
+			if (rot != 0) FWriter.WhatIWantToDo("rot", (int)Math.Round(rot * 60000));
 			FWriter.RemoveByName("flipH", props.FlipH, false);
 			FWriter.RemoveByName("flipV", props.FlipV, false);
 			if (xfrm != null)
@@ -400,6 +407,9 @@ namespace FlexCel.XlsAdapter
 					int h = (props.TextFlags >> 1) & 7, v = (props.TextFlags >> 4) & 7;
 					FWriter.FindNextTool("bodyPr", false);
 					if (props.TextRotation > 0 && props.TextRotation < 4) FWriter.LoadBindings("vert", new string[] { null, "wordArtVert", "vert270", "vert" }[props.TextRotation]);
+					TShapeOption[] insets = { TShapeOption.dxTextLeft, TShapeOption.dyTextTop, TShapeOption.dxTextRight, TShapeOption.dyTextBottom };
+					for (int i = 0; i < insets.Length; i++)
+						if (props.ShapeOptions != null && props.ShapeOptions.AsSignedLong(insets[i], -1) >= 0) FWriter.WhatIWantToDo(new string[] { "lIns", "tIns", "rIns", "bIns" }[i], (int)props.ShapeOptions.AsSignedLong(insets[i], 0));
 					if (v == 2 || v == 3 || v == 4 || v == 7) FWriter.LoadBindings("anchor", v == 2 ? "ctr" : v == 3 ? "b" : v == 4 ? "just" : "dist");
 					FWriter.BothWays();
 					FWriter.FindNextTool("lstStyle", false);

@@ -474,10 +474,13 @@ namespace FlexCel.Report
 				// whatever the handler left.
 				OnGetImageData(args);
 				imageData = args.ImageData;
+				int oldRowHeight = OldOffset.GetRowHeight(shape.Anchor.Row1);
+				int oldColWidth = OldOffset.GetColWidth(shape.Anchor.Col1);
 				if (result.PreLiteral != null)
 				{
 					WriteRawData(OldOffset, shape, result.PreLiteral, args);
 				}
+				bool fitted = OldOffset.GetRowHeight(shape.Anchor.Row1) != oldRowHeight || OldOffset.GetColWidth(shape.Anchor.Col1) != oldColWidth;
 				int oldDy = shape.Anchor.Dy1Pix(OldOffset);
 				int oldDx = shape.Anchor.Dx1Pix(OldOffset);
 				int dy = oldDy;
@@ -486,10 +489,10 @@ namespace FlexCel.Report
 				{
 					VisitIndented(OldOffset, shape, result.DummyNamespace, args, ref dy, ref dx);
 				}
-				// The anchor is rebuilt when the size or offset changed, or when the row or column
-				// was fitted to the picture (its anchor counts in parts of them); untouched
+				// The anchor is rebuilt when the size or offset changed, or when the fit resized the
+				// row or column it starts in (its anchor counts in parts of them); untouched
 				// pictures keep their original anchor.
-				if (result.PreLiteral != null || args.Height != Height || args.Width != Width || dy != oldDy || dx != oldDx)
+				if (fitted || args.Height != Height || args.Width != Width || dy != oldDy || dx != oldDx)
 				{
 					shape.Anchor = new TClientAnchor(shape.Anchor.AnchorType, shape.Anchor.Row1, dy, shape.Anchor.Col1, dx, (int)Math.Round(args.Height), (int)Math.Round(args.Width), OldOffset);
 					OldOffset.SetObjectAnchor(0, shape.ObjectPathShapeId, shape.Anchor);

@@ -360,6 +360,19 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void AnImageWhoseFitChangesNoRowKeepsItsAnchor()
+		{
+			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.CreateSheet("Sheet1").CreateDrawingPatriarch().CreatePicture(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 0, 0, 0, 0, 3, 4), wb.AddPicture(System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="), NPOI.SS.UserModel.PictureType.PNG));
+			var xls = new XlsFile(true);
+			using (var ms = new MemoryStream()) { wb.Write(ms); ms.Position = 0; xls.Open(ms); }
+			xls.SetObjectProperty(1, null, TShapeOption.wzName, "<#Photo><#imgfit(DontGrow;DontGrow)>");
+			RunOn(xls, r => r.SetValue("Photo", System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==")));
+			TClientAnchor a = xls.GetObjectProperties(1, true).Anchor;
+			Assert.Equal("5/0 4/0", a.Row2 + "/" + a.Dy2 + " " + a.Col2 + "/" + a.Dx2);
+		}
+
+		[Fact]
 		public void AnImageCentredInASmallerCellStartsInTheCellsAboveAndLeft()
 		{
 			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();

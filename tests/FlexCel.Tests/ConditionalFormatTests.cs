@@ -78,6 +78,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ATextRuleOfNoTextIsSavedWithItsTextAttribute()
+		{
+			// The xlsx save left out text="", and the file saved failed to open (NullReferenceException).
+			XlsFile xls = Open(null, "type=\"containsText\" operator=\"containsText\" text=\"\"", "ab", 5);
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xlsx);
+			XlsFile back = new XlsFile(true);
+			back.Open(new MemoryStream(ms.ToArray()));
+			Assert.Equal(Marks(xls, 2), Marks(back, 2));
+		}
+
+		[Fact]
 		public void ARuleOverWholeColumnsIsRead()
 		{
 			// An sqref may name whole columns (and rows); the file failed to open.

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
                 if (rule.ClientProcess != null && rule.ClientProcess.MovedItems == 1 && (rule.ClientProcess.FillFromStatic(0).CheckpointData == FlexCel.Core.TracedNode.Mapper))
                 {
                     string expression = (rule.ClientProcess.FillFromStatic(0) as PropertyBase).AnalyzeCtor();
-                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("text", expression);
+                    rd472c37ce7e74bc49727960fec02c9a3.XMLBody("text", expression, false);
                 }
                 else
                 {

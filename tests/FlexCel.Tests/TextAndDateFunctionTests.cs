@@ -81,6 +81,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TextJoinAndConcatJoinTheAreasOfAUnionInTheirOrder()
+		{
+			Assert.Equal("b-c-a", Calc("=TEXTJOIN(\"-\",,(B2:B3,B1))", false, "a", "b", "c"));
+			Assert.Equal("ca", Calc("=CONCAT((B3,B1))", false, "a", "b", "c"));
+		}
+
+		[Fact]
 		public void WeekdayGivesSundayAsANumberThatSumAdds()
 		{
 			// 45298 is Sunday 2024-01-07: 7 with return type 2, 6 with type 3; 45299 is the Monday after.

@@ -132,15 +132,16 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Merges two partial joins with the next delimiter in the rotation. With IgnoreEmpty set,
-        /// an empty side is dropped and no delimiter is added.
+        /// an empty side is dropped and no delimiter is added. A union hands its areas on from the
+        /// last one (the formula is read backwards), so value2 holds the text that comes first.
         /// </summary>
         internal override object CopyDatabase(object value1, object value2, bool flag)
         {
             if (value1 is TFlxFormulaErrorValue) return value1;
             if (value2 is TFlxFormulaErrorValue) return value2;
 
-            string Prefix = ReactiveList.AuthCodePrompt(value1);
-            string Suffix = ReactiveList.AuthCodePrompt(value2);
+            string Prefix = ReactiveList.AuthCodePrompt(value2);
+            string Suffix = ReactiveList.AuthCodePrompt(value1);
 
             if (IgnoreEmpty && string.IsNullOrEmpty(Prefix)) return Suffix;
             if (IgnoreEmpty && string.IsNullOrEmpty(Suffix)) return Prefix;

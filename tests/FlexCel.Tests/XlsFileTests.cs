@@ -986,6 +986,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void LargeAndSmallRankTheNumbersOfAllAreasOfAUnion()
+		{
+			// A2 is 3 and D5 is 10: each area holds one number, the union two.
+			Assert.Equal(new object[] { 10.0, 3.0, 10.0 }, Calc("=10", "=LARGE((A2,D5),2)", "=SMALL((A2,D5),2)"));
+		}
+
+		[Fact]
 		public void RoundAndTruncOfALargeNumberToManyDigitsKeepTheNumber()
 		{
 			// Scaled by 10^15 the number is past what decimal holds; there is nothing left to round.

@@ -69,9 +69,11 @@ namespace FlexCel.Core
 				}//for Modules
 			}//For Graph
 
-			// Fewer than k numbers in the range gives an error; example: k = 3 with two numbers.
-			if (UseNewestFirst != RelativeWeigth.Length) return TFlxFormulaErrorValue.ErrNum;
-			return RelativeWeigth[RelativeWeigth.Length - 1];
+			// The best k values of the range (fewer if it holds fewer numbers) go on as a column: the k-th is picked
+			// by the array path, over all areas of a union at once.
+			object[,] Kept = new object[UseNewestFirst, 1];
+			for (int i = 0; i < UseNewestFirst; i++) Kept[i, 0] = RelativeWeigth[i];
+			return Kept;
 		}
 
 

@@ -75,5 +75,17 @@ namespace FlexCel.Tests
 				Assert.Equal("Infinity", xls.GetCellValue(1, 1));
 			});
 		}
+
+		[Fact]
+		public void ATimeOfMoreThanADayIsANumberIn1904Dates()
+		{
+			InCulture("en-US", () =>
+			{
+				XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+				xls.OptionsDates1904 = true;
+				xls.SetCellFromString(1, 1, "25:00");
+				Assert.Equal(25 / 24.0, (double)xls.GetCellValue(1, 1), 9);
+			});
+		}
 	}
 }

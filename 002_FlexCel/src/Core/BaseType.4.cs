@@ -99,7 +99,7 @@ namespace FlexCel.Core
                     IsGood = TryParseLocalDate(Text, out Result);
                 
                     if (!IsGood && Text.Contains(TimeSeparator)) //2005/01 ,//2005:00:00, ":0:", "0:" gets converted as a time.
-                        TryParseTime(Text, ref Result, ref IsGood);
+                        TryParseTime(Text, Dates1904, ref Result, ref IsGood);
                 }
             }
             else
@@ -147,7 +147,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        private static void TryParseTime(string Text, ref DateTime Result, ref bool IsGood)
+        private static void TryParseTime(string Text, bool Dates1904, ref DateTime Result, ref bool IsGood)
         {
             string TimeSeparator = DateTimeFormatInfo.CurrentInfo.TimeSeparator;
             int HisHour = Text.IndexOf(TimeSeparator, StringComparison.Ordinal);
@@ -198,7 +198,7 @@ namespace FlexCel.Core
                     {
                         IsGood = true;
                         double OADate = (Hours/24.0) + (Min/24.0/60.0) + (Seconds/24.0/3600.0);
-                        Result = FlxDateTime.FromOADate(OADate, false);
+                        Result = FlxDateTime.FromOADate(OADate, Dates1904);
                     }
                 }
             }

@@ -87,5 +87,19 @@ namespace FlexCel.Tests
 				Assert.Equal(25 / 24.0, (double)xls.GetCellValue(1, 1), 9);
 			});
 		}
+
+		[Fact]
+		public void CurrencyAndPercentAfterANoBreakSpaceAreNumbersInFrench()
+		{
+			// fr-FR writes a no-break space, its group separator in Mono, before the currency and percent signs.
+			InCulture("fr-FR", () =>
+			{
+				XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+				xls.SetCellFromString(1, 1, "12,50\u00a0€");
+				xls.SetCellFromString(2, 1, "50\u00a0%");
+				Assert.Equal(12.5, xls.GetCellValue(1, 1));
+				Assert.Equal(0.5, xls.GetCellValue(2, 1));
+			});
+		}
 	}
 }

@@ -19,7 +19,7 @@ namespace FlexCel.Core
             {
                 Result = -Result;
             }
-            if (IsOk && !ValidThousandsSeparators(Text, Culture))
+            if (IsOk && !ValidThousandsSeparators(CleanText, Culture))
             {
                 IsOk = false;
             }
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 
             if (CanConvertToDouble)  //every thousands separator must be followed by at least 3 characters.
             {
-                if (!ValidThousandsSeparators(Text, Culture))
+                if (!ValidThousandsSeparators(CleanText, Culture))
                 {
                     return false;
                 }

@@ -88,6 +88,12 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TextJoinOverTheAreasOfAnIntersectionAddsNoDelimiterAtAnEnd()
+		{
+			Assert.Equal("a-c", Calc("=TEXTJOIN(\"-\",FALSE,((B1,B3) B1:B3))", false, "a", "b", "c"));
+		}
+
+		[Fact]
 		public void WeekdayGivesSundayAsANumberThatSumAdds()
 		{
 			// 45298 is Sunday 2024-01-07: 7 with return type 2, 6 with type 3; 45299 is the Monday after.

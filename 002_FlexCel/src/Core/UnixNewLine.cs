@@ -134,9 +134,11 @@ namespace FlexCel.Core
         /// Merges two partial joins with the next delimiter in the rotation. With IgnoreEmpty set,
         /// an empty side is dropped and no delimiter is added. A union hands its areas on from the
         /// last one (the formula is read backwards), so value2 holds the text that comes first.
+        /// The areas of an intersection start from no text (null), which adds no delimiter.
         /// </summary>
         internal override object CopyDatabase(object value1, object value2, bool flag)
         {
+            if (value1 == null) return value2;
             if (value1 is TFlxFormulaErrorValue) return value1;
             if (value2 is TFlxFormulaErrorValue) return value2;
 

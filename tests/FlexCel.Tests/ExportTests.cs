@@ -256,6 +256,25 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheSvgOfTextCutInsideASurrogatePairIsWellFormed()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=LEFT(\"\U0001F600\",1)&\"x\""));
+			xls.SetCellValue(2, 1, "\U0001F600");
+			xls.Recalc();
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = ms);
+				ms.Position = 0;
+				doc.Load(ms);
+			}
+			string texts = string.Join("|", System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<XmlNode>(doc.GetElementsByTagName("text")), n => n.InnerText));
+			Assert.Equal(" x|\U0001F600", texts);
+		}
+
+		[Fact]
 		public void AMergedCellOfARightToLeftSheetCoversItsColumns()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -683,10 +683,10 @@ namespace FlexCel.Render
 
 			for (int i = 0; i < text.Length; i++)
 			{
-				// Printable characters up to U+FFFD are kept as they are. Control characters and
-				// anything above that range are replaced by a space, so the XML writer never gets
-				// characters it would reject.
-				if (text[i] <= 0xfffd && text[i] > ' ')
+				// Printable characters up to U+FFFD are kept as they are, a surrogate only as half of a
+				// pair. Control characters, a lone surrogate and anything above that range are replaced
+				// by a space, so the XML writer never gets characters it would reject.
+				if (text[i] <= 0xfffd && text[i] > ' ' && (!char.IsSurrogate(text[i]) || char.IsSurrogatePair(text, i) || (i > 0 && char.IsSurrogatePair(text, i - 1))))
 				{
 					lastSpace = false;
 					continue;

@@ -275,6 +275,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AWholeSvgDocumentStartsWithItsXmlDeclaration()
+		{
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(MakeSheet(), true))
+			{
+				export.SaveAsImage(p => p.FileStream = ms);
+				Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"no\"?><svg", Encoding.UTF8.GetString(ms.ToArray()));
+			}
+		}
+
+		[Fact]
 		public void AMergedCellOfARightToLeftSheetCoversItsColumns()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

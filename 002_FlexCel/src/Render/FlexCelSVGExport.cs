@@ -106,7 +106,7 @@ namespace FlexCel.Render
 			settings.Encoding = new UTF8Encoding(false);
 			settings.CloseOutput = false;
 			// A whole document gets its declaration written below, with standalone="no"; an svg element alone gets none.
-			settings.OmitXmlDeclaration = true;
+			settings.OmitXmlDeclaration = ExportType != TSVGExportType.All;
 
 			using (XmlWriter writer = XmlWriter.Create(stream, settings))
 			{

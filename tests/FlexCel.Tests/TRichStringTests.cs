@@ -54,6 +54,18 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void JoiningStringsOfTwoFontListsKeepsTheFontOfEachRun()
+		{
+			FontList a, b;
+			TRichString s1 = HelloWorld(out a);
+			HelloWorld(out b);
+			b.GetFont(1).Name = "Verdana";
+			TRichString joined = s1 + new TRichString("!", new[] { new TRTFRun(0, 1) }, b);
+			Assert.Equal("Arial", joined.GetFont(joined.RTFRun(0).FontIndex).Name);
+			Assert.Equal("Verdana", joined.GetFont(joined.RTFRun(1).FontIndex).Name);
+		}
+
+		[Fact]
 		public void ReplaceAndTrimKeepTheFormat()
 		{
 			FontList fonts;

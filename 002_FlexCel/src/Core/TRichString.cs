@@ -369,16 +369,23 @@ public sealed partial class TRichString : ICloneable, IComparable
 	{
 		if ((object)s1 == null) return s2;
 		if ((object)s2 == null) return s1;
+		//When both strings give one index different fonts (they come from different font lists), the fonts of the
+		//second go after those of the first, so each run keeps its own font.
+		int shift = 0;
+		for (int i = 0; i < Math.Min(s1.FFonts.Length, s2.FFonts.Length); i++)
+		{
+			if (s1.FFonts[i] != null && s2.FFonts[i] != null && !s1.FFonts[i].Equals(s2.FFonts[i])) shift = s1.FFonts.Length;
+		}
 		TRTFRun[] runs = new TRTFRun[s1.FRTFRuns.Length + s2.FRTFRuns.Length];
 		Array.Copy(s1.FRTFRuns, runs, s1.FRTFRuns.Length);
 		for (int i = 0; i < s2.FRTFRuns.Length; i++)
 		{
-			runs[s1.FRTFRuns.Length + i] = new TRTFRun(s2.FRTFRuns[i].FirstChar + s1.FValue.Length, s2.FRTFRuns[i].FontIndex);
+			runs[s1.FRTFRuns.Length + i] = new TRTFRun(s2.FRTFRuns[i].FirstChar + s1.FValue.Length, s2.FRTFRuns[i].FontIndex + shift);
 		}
-		TFlxFont[] fonts = new TFlxFont[Math.Max(s1.FFonts.Length, s2.FFonts.Length)];
+		TFlxFont[] fonts = new TFlxFont[Math.Max(s1.FFonts.Length, s2.FFonts.Length + shift)];
 		for (int i = 0; i < fonts.Length; i++)
 		{
-			fonts[i] = i < s2.FFonts.Length && s2.FFonts[i] != null ? s2.FFonts[i] : (i < s1.FFonts.Length ? s1.FFonts[i] : null);
+			fonts[i] = i >= shift && i - shift < s2.FFonts.Length && s2.FFonts[i - shift] != null ? s2.FFonts[i - shift] : (i < s1.FFonts.Length ? s1.FFonts[i] : null);
 		}
 		return new TRichString(s1.FValue + s2.FValue, CleanRuns(runs, s1.FValue.Length + s2.FValue.Length), fonts);
 	}

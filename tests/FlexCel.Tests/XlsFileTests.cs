@@ -34,6 +34,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void RunsAtOrPastTheEndOfARichStringAreDropped()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFont[] fonts = { new TFlxFont(), new TFlxFont { Name = "Verdana", Size20 = 200 } };
+			xls.SetCellValue(1, 1, new TRichString("abc", new[] { new TRTFRun(1, 1), new TRTFRun(9, 0) }, fonts));
+			xls.SetComment(1, 1, new TRichString("abc", new[] { new TRTFRun(0, 1) }, fonts), "me", null);
+			Assert.Equal(1, SaveAndOpen(xls, TFileFormats.Xlsx).GetStringFromCell(1, 1).RTFRunCount);
+			Assert.Equal(1, SaveAndOpen(xls, TFileFormats.Xls).GetComment(1, 1).RTFRunCount);
+		}
+
+		[Fact]
 		public void ACommentWithMoreRunsThanARecordHoldsIsSavedAsXls()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

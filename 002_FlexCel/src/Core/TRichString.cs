@@ -83,12 +83,13 @@ public sealed partial class TRichString : ICloneable, IComparable
 
 	/// <summary>
 	/// Creates a rich string whose runs point to the fonts of the array aFonts: a run with FontIndex i uses
-	/// aFonts[i]. The array is kept, not copied.
+	/// aFonts[i]. The array is kept, not copied. Runs that start at or after the end of the text are dropped and the
+	/// rest sorted, as in the constructor that takes a font list.
 	/// </summary>
 	public TRichString(string aValue, TRTFRun[] aRTFRuns, TFlxFont[] aFonts)
 	{
 		FValue = aValue ?? String.Empty;
-		FRTFRuns = aRTFRuns ?? new TRTFRun[0];
+		FRTFRuns = CleanRuns(aRTFRuns, FValue.Length);
 		FFonts = aFonts ?? new TFlxFont[0];
 	}
 

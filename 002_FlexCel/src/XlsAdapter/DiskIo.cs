@@ -942,9 +942,10 @@ namespace FlexCel.XlsAdapter
 		{
 			WriteValue();
 
-			if (!String.IsNullOrEmpty(Distribution))
 			{
-				string rPrefix = " xmlns:" + Distribution + "=\"";
+				// With no prefix, the writer's namespace is the default one: a fragment's xmlns="..." for it
+				// (or for its strict/transitional twin, as a strict file read and saved transitional has) goes.
+				string rPrefix = String.IsNullOrEmpty(Distribution) ? " xmlns=\"" : " xmlns:" + Distribution + "=\"";
 				int pos = toWrite.IndexOf(rPrefix, StringComparison.Ordinal);
 				if (pos > 0)
 				{
@@ -954,10 +955,10 @@ namespace FlexCel.XlsAdapter
 					{
 						testNs = testNs.Substring(0, endPos);
 						string prefix = NodesChanged.LookupPrefix(testNs);
-						if (String.IsNullOrEmpty(prefix)) 
+						if (prefix == null || (prefix.Length == 0 && !String.IsNullOrEmpty(Distribution)))
 							prefix = NodesChanged.LookupPrefix(TextView1(testNs));
 
-						if (Distribution == prefix)
+						if ((Distribution ?? "") == prefix)
 							toWrite = toWrite.Remove(pos, rPrefix.Length + testNs.Length + 1);
 					}
 				}

@@ -386,6 +386,27 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void RowsWithoutARecordAreHiddenWhenTheSheetHidesRowsByDefault()
+		{
+			// Excel's "hide every unused row" writes zeroHeight="1" and a record for each row still shown.
+			XlsFile made = new XlsFile(1, TExcelFileFormat.v2019, true);
+			made.SetCellValue(2, 1, 1);
+			MemoryStream ms = new MemoryStream();
+			made.Save(ms, TFileFormats.Xlsx);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+			{
+				System.IO.Compression.ZipArchiveEntry entry = zip.GetEntry("xl/worksheets/sheet1.xml");
+				string xml;
+				using (StreamReader r = new StreamReader(entry.Open())) xml = r.ReadToEnd();
+				entry.Delete();
+				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) w.Write(xml.Replace("<sheetFormatPr ", "<sheetFormatPr zeroHeight=\"1\" "));
+			}
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			Assert.Equal(new object[] { true, 0, false, 300, 300 }, new object[] { xls.GetRowHidden(5), xls.GetRowHeight(5, true), xls.GetRowHidden(2), xls.GetRowHeight(2, true), xls.GetRowHeight(5) });
+		}
+
+		[Fact]
 		public void AnXlsxCellHoldingASpillErrorIsRead()
 		{
 			// Excel writes a blocked dynamic array's cached value as #SPILL!.

@@ -638,8 +638,8 @@ namespace FlexCel.XlsAdapter
 			// A hidden row reports 0 only when hiddenIsZero asks for it.
 			int height = cells.DoXmlEscape(row - 1, hiddenIsZero);
 			if (height >= 0) return height;
-			// No row record: the height a new row of this sheet takes.
-			return cells.MakeShared().Height;
+			// No row record: the height a new row of this sheet takes, 0 with hiddenIsZero when rows are hidden by default.
+			return hiddenIsZero ? HttpPortCmd._Sheets[sheet - 1].ExecuteSQL(false) : cells.MakeShared().Height;
 		}
 
 		/// <summary>
@@ -661,7 +661,8 @@ namespace FlexCel.XlsAdapter
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
 			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
-			return cells.SetCapacity(row - 1) && cells.ToBigInt(row - 1).BusyWorkers.PingFlood();
+			if (!cells.SetCapacity(row - 1)) return HttpPortCmd._Sheets[sheet - 1].ExecuteSQL(false) == 0; // rows hidden by default
+			return cells.ToBigInt(row - 1).BusyWorkers.PingFlood();
 		}
 
 		/// <summary>

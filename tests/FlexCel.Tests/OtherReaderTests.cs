@@ -404,6 +404,8 @@ namespace FlexCel.Tests
 			XlsFile xls = new XlsFile(true);
 			xls.Open(new MemoryStream(ms.ToArray()));
 			Assert.Equal(new object[] { true, 0, false, 300, 300 }, new object[] { xls.GetRowHidden(5), xls.GetRowHeight(5, true), xls.GetRowHidden(2), xls.GetRowHeight(2, true), xls.GetRowHeight(5) });
+			xls.SetRowHidden(5, false);
+			Assert.False(xls.GetRowHidden(5));
 		}
 
 		[Fact]

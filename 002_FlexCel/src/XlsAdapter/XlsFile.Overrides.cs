@@ -673,8 +673,8 @@ namespace FlexCel.XlsAdapter
 			Logical3();
 			IsSubtypeOf(row, 1);
 			DtoType cells = UsingClauses.FindContact;
-			// Showing a row that has no record changes nothing.
-			if (!hide && !cells.SetCapacity(row - 1)) return;
+			// Showing a row that has no record changes nothing, unless the sheet hides rows by default.
+			if (!hide && !cells.SetCapacity(row - 1) && UsingClauses.ExecuteSQL(false) != 0) return;
 			cells.BuildInQuery(row - 1);
 			cells.ToBigInt(row - 1).BusyWorkers.PushOptional(hide);
 		}

@@ -639,7 +639,7 @@ namespace FlexCel.XlsAdapter
 			int height = cells.DoXmlEscape(row - 1, hiddenIsZero);
 			if (height >= 0) return height;
 			// No row record: the height a new row of this sheet takes, 0 with hiddenIsZero when rows are hidden by default.
-			return hiddenIsZero ? HttpPortCmd._Sheets[sheet - 1].ExecuteSQL(false) : cells.MakeShared().Height;
+			return hiddenIsZero && RowsHiddenByDefault(sheet) ? 0 : cells.MakeShared().Height;
 		}
 
 		/// <summary>
@@ -661,8 +661,17 @@ namespace FlexCel.XlsAdapter
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
 			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
-			if (!cells.SetCapacity(row - 1)) return HttpPortCmd._Sheets[sheet - 1].ExecuteSQL(false) == 0; // rows hidden by default
+			if (!cells.SetCapacity(row - 1)) return RowsHiddenByDefault(sheet);
 			return cells.ToBigInt(row - 1).BusyWorkers.PingFlood();
+		}
+
+		/// <summary>
+		/// True when the rows of a sheet that have no record are hidden (xlsx zeroHeight, xls fDyZero).
+		/// </summary>
+		private bool RowsHiddenByDefault(int sheet)
+		{
+			HostBase d = HttpPortCmd._Sheets[sheet - 1].DefaultUser;
+			return d != null && d.ResetEnum(null, false) == 0;
 		}
 
 		/// <summary>
@@ -674,7 +683,7 @@ namespace FlexCel.XlsAdapter
 			IsSubtypeOf(row, 1);
 			DtoType cells = UsingClauses.FindContact;
 			// Showing a row that has no record changes nothing, unless the sheet hides rows by default.
-			if (!hide && !cells.SetCapacity(row - 1) && UsingClauses.ExecuteSQL(false) != 0) return;
+			if (!hide && !cells.SetCapacity(row - 1) && !RowsHiddenByDefault(ActiveSheet)) return;
 			cells.BuildInQuery(row - 1);
 			cells.ToBigInt(row - 1).BusyWorkers.PushOptional(hide);
 		}

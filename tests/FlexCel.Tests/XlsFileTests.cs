@@ -45,6 +45,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ACommentKeepsTheFontsOfItsOwnRichStringInXlsx()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFont[] fonts = { new TFlxFont(), new TFlxFont { Name = "Verdana", Size20 = 200 } };
+			xls.SetComment(1, 1, new TRichString("abc", new[] { new TRTFRun(1, 1) }, fonts), "me", null);
+			TRichString note = SaveAndOpen(xls, TFileFormats.Xlsx).GetComment(1, 1);
+			Assert.Equal("Verdana", note.GetFont(note.RTFRun(note.RTFRunCount - 1).FontIndex).Name);
+		}
+
+		[Fact]
 		public void ACommentWithMoreRunsThanARecordHoldsIsSavedAsXls()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -1,3 +1,4 @@
+using System;
 using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
@@ -8,10 +9,10 @@ namespace FlexCel.XlsAdapter
 		{
 			TRTFRun[] runs = TRTFRun.ToRTFRunArray(r.OwnerTree);
 			string trees = r.OperatorsMask;
-			ConcatTrees(pal, wr, fonts, runs, trees, isCell);
+			ConcatTrees(pal, wr, fonts.GetFont, runs, trees, isCell);
 		}
 
-		internal static void ConcatTrees(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, TRTFRun[] runs, string s, bool isCell)
+		internal static void ConcatTrees(IFlexCelPalette pal, DiskIo wr, Func<int, TFlxFont> getFont, TRTFRun[] runs, string s, bool isCell)
 		{
 			// With no runs the whole string is written as a single text element, not wrapped in a
 			// run.
@@ -41,7 +42,7 @@ namespace FlexCel.XlsAdapter
 				if (endPos > startPos)
 				{
 					wr.Test1747("r");
-					EvenSecondDate(pal, wr, fonts, runs[i].FontIndex, isCell);
+					EvenSecondDate(pal, wr, getFont, runs[i].FontIndex, isCell);
 					TestCompareTo(wr, s.Substring(startPos, endPos - startPos));
 					wr.BothWays();
 				}
@@ -59,12 +60,12 @@ namespace FlexCel.XlsAdapter
 
 
 		/// <summary>
-		/// Writes the run properties element for the font at fontIndex inside the currently open
+		/// Writes the run properties element for the font getFont gives for fontIndex inside the currently open
 		/// run.
 		/// </summary>
-		private static void EvenSecondDate(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, int fontIndex, bool isCell)
+		private static void EvenSecondDate(IFlexCelPalette pal, DiskIo wr, Func<int, TFlxFont> getFont, int fontIndex, bool isCell)
 		{
-			TFlxFont f = fonts.GetFont(fontIndex);
+			TFlxFont f = getFont(fontIndex);
 			wr.Test1747("rPr");
 			DataBuffer.IncludeModule(pal, wr, f, false, null, isCell);
 			wr.BothWays();
@@ -86,7 +87,8 @@ namespace FlexCel.XlsAdapter
 
 		internal static void GetNew(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, TRichString d, bool isCell)
 		{
-			ConcatTrees(pal, wr, fonts, d.ExistsById(), d.Value, isCell);
+			// The runs of a rich string point to its own fonts; the workbook's font stands in only where it has none.
+			ConcatTrees(pal, wr, i => d.GetFont(i) ?? fonts.GetFont(i), d.ExistsById(), d.Value, isCell);
 		}
 	}
 }

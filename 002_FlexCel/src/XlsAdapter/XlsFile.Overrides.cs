@@ -670,8 +670,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private bool RowsHiddenByDefault(int sheet)
 		{
+			// The flag itself (bit 2), not a default height that may be 0 on a sheet that hides nothing.
 			HostBase d = HttpPortCmd._Sheets[sheet - 1].DefaultUser;
-			return d != null && d.ResetEnum(null, false) == 0;
+			return d != null && d.Owner != null && (d.Owner.Flags & 2) != 0;
 		}
 
 		/// <summary>

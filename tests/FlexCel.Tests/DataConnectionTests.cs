@@ -1,4 +1,6 @@
+using System.IO;
 using FlexCel.Core;
+using FlexCel.XlsAdapter;
 using Xunit;
 
 namespace FlexCel.Tests
@@ -44,6 +46,29 @@ namespace FlexCel.Tests
 			Assert.Equal(TDataConnectionFileType.Windows, empty.FileType);
 			Assert.Equal(TDataConnectionQualifier.DoubleQuote, empty.Qualifier);
 			Assert.Equal(TDataConnectionCredentialMethod.Integrated, new TDataConnection().Credentials);
+		}
+
+		[Fact]
+		public void ConnectionsSurviveAnXlsxSave()
+		{
+			// The part's root is written first into an empty part: its namespace declaration must stay.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TDataConnections connections = new TDataConnections();
+			connections.Add(TextConnection(TDataConnectionFieldType.Text, TDataConnectionQualifier.DoubleQuote));
+			connections.Add(TextConnection(TDataConnectionFieldType.Text, TDataConnectionQualifier.DoubleQuote));
+			connections[1].Name = "prices";
+			xls.SetDataConnections(connections);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				XlsFile back = new XlsFile(true);
+				back.Open(ms);
+				TDataConnections read = back.GetDataConnections();
+				Assert.Equal(2, read.Count);
+				Assert.Equal(new[] { "orders", "prices" }, new[] { read[0].Name, read[1].Name });
+				Assert.Equal(TDataConnectionFileType.Mac, read[1].TextImportProperties.FileType);
+			}
 		}
 	}
 }

@@ -955,8 +955,10 @@ namespace FlexCel.XlsAdapter
 					{
 						testNs = testNs.Substring(0, endPos);
 						string prefix = NodesChanged.LookupPrefix(testNs);
-						if (prefix == null || (prefix.Length == 0 && !String.IsNullOrEmpty(Distribution)))
-							prefix = NodesChanged.LookupPrefix(TextView1(testNs));
+						// A namespace without a twin translates to "", which LookupPrefix maps to the empty prefix.
+						string twin = TextView1(testNs);
+						if ((prefix == null || (prefix.Length == 0 && !String.IsNullOrEmpty(Distribution))) && !String.IsNullOrEmpty(twin))
+							prefix = NodesChanged.LookupPrefix(twin);
 
 						if ((Distribution ?? "") == prefix)
 							toWrite = toWrite.Remove(pos, rPrefix.Length + testNs.Length + 1);

@@ -92,12 +92,23 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The xlsx chart of a chart sheet or of an embedded chart; null for a chart read from an xls file, which has
-		/// no xlsx chart to write.
+		/// no xlsx chart to write. An object placed on the chart from code (AddImage, AddAutoShape) is in the chart's
+		/// drawing only: it is given its place among the shapes drawn over the chart (its anchor in 1/4000 of the
+		/// chart), from which the chart's userShapes part is written.
 		/// </summary>
 		private static Client2 ChartOf(PersistentList chart)
 		{
 			if (chart == null || chart.TokenMissing == null) return null;
-			return chart.TokenMissing.EndAbortCopy();
+			Client2 result = chart.TokenMissing.EndAbortCopy();
+			ManProcSymMips objects = chart.NonceLock;
+			if (result == null || objects == null) return result;
+			for (int i = result.TargetDrawings == null ? 0 : result.TargetDrawings.Count; i < objects.ObjectCount; i++)
+			{
+				TClientAnchor at = objects.WriteValue(i, null);
+				if (result.TargetDrawings == null) result.TargetDrawings = new SparkleBackend();
+				result.TargetDrawings.Add(new SparkleGitBin { BlackListingConfig = at.Col1 / 4000.0, ConnectLivePlayer = at.Row1 / 4000.0, InitialAutonomy = at.Col2 / 4000.0, BaseMetro = at.Row2 / 4000.0, ExtDir = objects.RefType.Payment });
+			}
+			return result;
 		}
 
 		private void WriteChartSheetAnchor(Client2 chart, MINMAXINFO sheet)
@@ -577,7 +588,9 @@ namespace FlexCel.XlsAdapter
 				props = new TShapeProperties();
 				props.Visible = true;
 			}
-			WriteShape(props, shapeId, null);
+			int blipIndex = props.ShapeOptions == null ? 0 : props.ShapeOptions.AsInt32(TShapeOption.pib, 0);
+			if (props.ObjectType == TObjectType.Picture && blipIndex > 0) WritePicture(props, shapeId, VisitImport(StoreImageType(blipIndex)), blipIndex, null, null);
+			else WriteShape(props, shapeId, null);
 			FWriter.BothWays();
 		}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using FlexCel.Core;
@@ -21,6 +22,8 @@ namespace FlexCel.Report
 			KeyServiceName = new ACCESS_MASK();
 			ProductSum sheetData = new ProductSum();
 			SimpleVaryBy nextRecord = new SimpleVaryBy();
+			// Sheets are made active one by one, and copied or removed: the caller's sheet is found again by its id.
+			Guid callerSheet = workbook.SheetID;
 			try
 			{
 				// What the config sheet defines is read again on each run.
@@ -65,6 +68,8 @@ namespace FlexCel.Report
 				CreateChange();
 				RunAnimateHide();
 				SelfId.Clear();
+				int active = workbook.GetSheetIndexFromID(callerSheet);
+				if (active > 0) workbook.ActiveSheet = active;
 			}
 		}
 

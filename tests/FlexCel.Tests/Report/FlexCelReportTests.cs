@@ -127,6 +127,19 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void TheCallersActiveSheetIsActiveAgainAfterARun()
+		{
+			var xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.ActiveSheet = 2;
+			xls.SetCellValue(1, 1, "<#sheet visible(hide)>");
+			xls.ActiveSheet = 1;
+			RunOn(xls, r => { });
+			Assert.Equal(1, xls.ActiveSheet);
+			// The run hid the last sheet, which it filled last: it is not the active one, so the workbook saves.
+			xls.Save(new MemoryStream(), TFileFormats.Xlsx);
+		}
+
+		[Fact]
 		public void ExpressionSetFromCodeIsReadWithoutAConfigSheet()
 		{
 			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -11,7 +11,8 @@ namespace FlexCel.Example
 	/// <summary>
 	/// Formats a few values with cell number formats and writes them on a one-page PDF; then creates a
 	/// workbook with a number, a text and a formula, saves it as .xlsx and .xls beside the PDF, opens each
-	/// file again and prints what it reads back; last it exports the sheet to a PDF (example.sheet.pdf) and a PNG image.
+	/// file again and prints what it reads back; last it exports the sheet to a PDF (example.sheet.pdf) and a PNG image,
+	/// a workbook of three sheets to one HTML page with its sheet selector (example.sheets.htm), and the pages of a sheet to PNG files.
 	/// Usage: FlexCel.Example.exe [output.pdf]
 	/// </summary>
 	public static class Program
@@ -86,6 +87,37 @@ namespace FlexCel.Example
 				}
 			}
 			Console.WriteLine("Wrote " + png);
+
+			// Three sheets as one HTML page with its sheet selector (tabs above each sheet), each sheet linking to a cell of the
+			// next; then the pages of a sheet saved as PNG files and opened again.
+			XlsFile book = new XlsFile(3, TExcelFileFormat.v2019, true);
+			for (int sheet = 1; sheet <= 3; sheet++)
+			{
+				book.ActiveSheet = sheet;
+				book.SetCellValue(1, 1, "Go to Sheet" + (sheet % 3 + 1));
+				book.AddHyperLink(new TXlsCellRange(1, 1, 1, 1), new THyperLink(THyperLinkType.CurrentWorkbook, "", "", null, "Sheet" + (sheet % 3 + 1) + "!B3"));
+				book.SetCellValue(3, 2, "Cell B3 of Sheet" + sheet);
+			}
+			book.ActiveSheet = 1;
+			string sheetsHtml = Path.ChangeExtension(path, ".sheets.htm");
+			new FlexCelHtmlExport(book, true).ExportAllVisibleSheets(sheetsHtml, null, new TSheetSelector(TSheetSelectorPosition.Top), null);
+			string page = File.ReadAllText(sheetsHtml);
+			for (int sheet = 1; sheet <= 3; sheet++)
+			{
+				bool ok = page.Contains("<a id=\"flxsheet_Sheet" + sheet + "\"></a>") && page.Contains("<td class='flxsheetsel_current'>Sheet" + sheet + "</td>")
+					&& page.Contains("<a href=\"#FLXCELL_SHEET" + sheet + "-B3\"") && page.Contains("<a id=\"FLXCELL_SHEET" + sheet + "-B3\"></a>Cell B3 of Sheet" + sheet);
+				Console.WriteLine(sheetsHtml + ": Sheet" + sheet + " with its tab, and a link to its B3 that lands: " + ok);
+				if (!ok) return 1;
+			}
+			book.ActiveSheet = 2;
+			for (int row = 4; row <= 70; row++) book.SetCellValue(row, 1, row);
+			using (FlexCelImgExport imgExport = new FlexCelImgExport(book, true))
+			{
+				foreach (string file in imgExport.SaveAsImage(Path.ChangeExtension(path, ".Sheet2.png"), TXlsImgType.Png))
+				{
+					using (System.Drawing.Bitmap back = new System.Drawing.Bitmap(file)) Console.WriteLine("Wrote " + file + ": " + back.Width + " x " + back.Height + " pixels");
+				}
+			}
 
 			XlsFile template = new XlsFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportTemplate.xlsx"));
 			System.Data.DataTable items = new System.Data.DataTable("Items");

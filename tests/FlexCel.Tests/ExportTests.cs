@@ -385,6 +385,29 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ImgExportSavesEachPageAsAnImageFile()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int row = 1; row <= 60; row++) xls.SetCellValue(row, 1, row);
+			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(dir);
+			try
+			{
+				string[] files;
+				using (FlexCelImgExport export = new FlexCelImgExport(xls, true)) files = export.SaveAsImage(Path.Combine(dir, "page.png"), TXlsImgType.Png);
+				Assert.Equal(new[] { Path.Combine(dir, "page_1.png"), Path.Combine(dir, "page_2.png") }, files);
+				foreach (string file in files)
+				{
+					using (Bitmap back = new Bitmap(file)) Assert.Equal(816, back.Width);
+				}
+			}
+			finally
+			{
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
 		public void SvgExportWritesTheCellTexts()
 		{
 			XmlDocument doc = new XmlDocument();

@@ -347,5 +347,34 @@ namespace FlexCel.Tests
 			export.Export(html, null, null, null);
 			Assert.Contains("<a href=\"http://example.com/\" title=\"Tip\" style=", html.ToString());
 		}
+
+		[Fact]
+		public void AllVisibleSheetsGoToOnePageWithTheSelectorAndLinksBetweenThem()
+		{
+			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);
+			for (int sheet = 1; sheet <= 3; sheet++)
+			{
+				xls.ActiveSheet = sheet;
+				xls.SetCellValue(2, 2, "cell" + sheet);
+			}
+			xls.ActiveSheet = 1;
+			xls.SetCellValue(1, 1, "Go");
+			xls.AddHyperLink(new TXlsCellRange(1, 1, 1, 1), new THyperLink(THyperLinkType.CurrentWorkbook, "", "", null, "Sheet3!B2"));
+			xls.ActiveSheet = 2;
+			xls.SheetVisible = TXlsSheetVisible.Hidden;
+			xls.ActiveSheet = 1;
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).ExportAllVisibleSheets(html, null, null, new TSheetSelector(TSheetSelectorPosition.Left), null);
+			string page = html.ToString();
+			Assert.Contains("table.flxsheetsel td.flxsheetsel_current {", page);
+			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(page, "<table class='flxmain_table'").Count);
+			Assert.Matches("<td class='flxsheetsel_side'>\\s*<table class='flxsheetsel'>\\s*<tr><td class='flxsheetsel_current'>Sheet1</td></tr>\\s*<tr><td><a href=\"#flxsheet_Sheet3\">Sheet3</a></td></tr>", page);
+			Assert.Contains("<a id=\"flxsheet_Sheet3\"></a>", page);
+			Assert.DoesNotContain("cell2", page);
+			Assert.Contains("<a href=\"#FLXCELL_SHEET3-B2\"", page);
+			Assert.Contains("<a id=\"FLXCELL_SHEET3-B2\"></a>cell3", page);
+			Assert.Equal(1, xls.ActiveSheet);
+		}
 	}
 }

@@ -62,6 +62,16 @@ namespace FlexCel.Core
 		/// returns the format it used.
 		/// </summary>
 		public abstract TXlsImgType Save(Stream outMs, TXlsImgType ImgType);
+
+		/// <summary>
+		/// Starts saving a multi-page TIFF image of ExportType to outStream, with this image as its first page. Add the
+		/// pages after it with <see cref="TUIMultiPageSaver.SaveAdd"/>, end with <see cref="TUIMultiPageSaver.SaveEnd"/>,
+		/// and keep this image until then.
+		/// </summary>
+		/// <param name="outStream">Stream the image is saved to.</param>
+		/// <param name="ExportType">Kind of TIFF.</param>
+		/// <param name="totalPages">Number of pages the file will hold.</param>
+		public abstract TUIMultiPageSaver SaveStart(Stream outStream, ImageExportType ExportType, int totalPages);
 		#endregion
 
 		#region Conversions

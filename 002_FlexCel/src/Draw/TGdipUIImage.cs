@@ -109,6 +109,15 @@ namespace FlexCel.Draw
 				default: FHandle.Save(outMs, ImageFormat.Png); return TXlsImgType.Png;
 			}
 		}
+
+		/// <inheritdoc />
+		/// <remarks>The GDI+ saver writes this image at once and needs no page count. libgdiplus (Mono) writes this first page but
+		/// adds no other: SaveAdd and SaveEnd fail there with NotImplementedException.</remarks>
+		public override TUIMultiPageSaver SaveStart(Stream outStream, ImageExportType ExportType, int totalPages)
+		{
+			// The fax kinds take a second parameter, their compression.
+			return new TGdipUIMultiPageParameters(outStream, ExportType == ImageExportType.Tiff ? 1 : 2, ExportType, FHandle);
+		}
 		#endregion
 
 		#region Conversions

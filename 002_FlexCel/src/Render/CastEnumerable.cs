@@ -164,6 +164,14 @@ namespace FlexCel.Render
 			get { return FastestProcessFlow; }
 		}
 
+		/// <summary>
+		/// Prefix of the CSS classes the engine writes.
+		/// </summary>
+		internal string ClassPrefix
+		{
+			get { return ReDisplay; }
+		}
+
 		public static string TestValues(string value)
 		{
 			var result = new StringBuilder(value.Length + 10);

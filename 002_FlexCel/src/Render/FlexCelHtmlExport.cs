@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using FlexCel.Core;
@@ -8,7 +9,8 @@ namespace FlexCel.Render
 	/// <summary>
 	/// Exports the active sheet of a workbook to HTML, as a page of its own, as an MHTML archive, or in parts
 	/// (<see cref="PartialExportAdd"/>) that a page places where it wants, with the CSS of all of them in its head
-	/// (<see cref="TPartialExportState.SaveRelevantHeaders"/>).
+	/// (<see cref="TPartialExportState.SaveRelevantHeaders"/>); or every visible sheet to one page with a sheet selector
+	/// (<see cref="ExportAllVisibleSheets(TextWriter, string, string, TSheetSelector, THtmlExtraInfo)"/>).
 	/// </summary>
 	public class FlexCelHtmlExport : IHtmlFontEvent
 	{
@@ -306,15 +308,7 @@ namespace FlexCel.Render
 			ExcelFile xls = CheckWorkbook();
 			FCanceled = false;
 
-			TMimeWriter mime = null;
-			if (FHtmlFileFormat == THtmlFileFormat.MHtml)
-			{
-				mime = new TMimeWriter();
-				mime.WriteMessageHeaders(html, extraInfo == null ? null : extraInfo.Title, "text/html");
-				string pageName = htmlFileName == null ? "page.htm" : Path.GetFileName(htmlFileName);
-				mime.AddPartHeader(html, "text/html", TContentTransferEncoding.QuotedPrintable, CastEnumerable.Dereference(pageName), null, html.Encoding.WebName);
-			}
-
+			TMimeWriter mime = StartMime(html, htmlFileName, extraInfo);
 			CastEnumerable engine = CreateEngine(mime);
 			TCssInformation cssInfo = css == null ? new TCssInformation((TextWriter)null, null) : new TCssInformation(css, cssUrl ?? string.Empty);
 			SectionSym section = new SectionSym(cssInfo, null, this, TUIColor.Empty);
@@ -338,6 +332,139 @@ namespace FlexCel.Render
 			}
 			html.Flush();
 			if (css != null) css.Flush();
+		}
+
+		/// <summary>
+		/// Exports every visible sheet of the workbook to one file, each sheet with the tabs of <paramref name="sheetSelector"/>.
+		/// Images go to <paramref name="imagePath"/>, relative to the folder of the file.
+		/// </summary>
+		/// <param name="htmlFileName">File to write.</param>
+		/// <param name="imagePath">Folder of the images, relative to the file (as the page links them). Null or empty to save them beside it.</param>
+		/// <param name="sheetSelector">Selector written beside each sheet; null for none.</param>
+		/// <param name="extraInfo">Text to add to the page, or null.</param>
+		public void ExportAllVisibleSheets(string htmlFileName, string imagePath, TSheetSelector sheetSelector, THtmlExtraInfo extraInfo)
+		{
+			FGeneratedFiles.AddSameSign(htmlFileName);
+			new Lifted((Stream fs) =>
+			{
+				using (StreamWriter sw = new StreamWriter(fs, new UTF8Encoding(false)))
+				{
+					ExportAllVisibleSheets(sw, htmlFileName, imagePath, sheetSelector, extraInfo);
+				}
+			}).GenProtoLight(false, FAllowOverwritingFiles, htmlFileName);
+		}
+
+		/// <summary>
+		/// Exports every visible sheet of the workbook to one page (or MHTML archive), in the order of the sheets, their CSS shared in its head.
+		/// Before each sheet the page has an anchor that the tabs of <paramref name="sheetSelector"/> link to, so a link of a cell
+		/// to a cell of another sheet goes to that cell in the same page. The page's title is the active sheet's name unless
+		/// <paramref name="extraInfo"/> gives one; the active sheet is the same afterwards.
+		/// </summary>
+		/// <param name="html">Where the page (or the MHTML archive) is written.</param>
+		/// <param name="htmlFileName">File the writer goes to, after which the images are named and placed; null when there is none.</param>
+		/// <param name="imagePath">Folder of the images, relative to the page.</param>
+		/// <param name="sheetSelector">Selector written beside each sheet at its <see cref="TSheetSelector.Position"/>; null for none.</param>
+		/// <param name="extraInfo">Text to add to the page, or null. Its print area separator goes between the print areas of each sheet.</param>
+		public void ExportAllVisibleSheets(TextWriter html, string htmlFileName, string imagePath, TSheetSelector sheetSelector, THtmlExtraInfo extraInfo)
+		{
+			ExcelFile xls = CheckWorkbook();
+			FCanceled = false;
+
+			TMimeWriter mime = StartMime(html, htmlFileName, extraInfo);
+			TCssInformation cssInfo = new TCssInformation((TextWriter)null, null);
+			BulgeEffect writer = new BulgeEffect(html, htmlFileName);
+			bool exportImages = htmlFileName != null || mime != null || FEmbedImages;
+			List<UpdateHelper> sheets = new List<UpdateHelper>();
+			List<CastEnumerable> engines = new List<CastEnumerable>();
+			List<string> names = new List<string>();
+			bool hasImages = false;
+			int activeSheet = xls.ActiveSheet;
+			try
+			{
+				for (int sheet = 1; sheet <= xls.SheetCount; sheet++)
+				{
+					if (xls.GetSheetVisible(sheet) != TXlsSheetVisible.Visible) continue;
+					xls.ActiveSheet = sheet;
+					CastEnumerable engine = CreateEngine(mime);
+					// The names of the image files carry the sheet, so they don't collide.
+					engine.NonSmoke = sheet;
+					SectionSym section = new SectionSym(cssInfo, sheetSelector, this, TUIColor.Empty);
+					sheets.Add(new UpdateHelper(xls, htmlFileName, sheet, PrepareSheet(xls, engine, section, writer, imagePath, exportImages), section, exportImages));
+					engines.Add(engine);
+					names.Add(xls.SheetName);
+					hasImages |= HasImages(xls);
+				}
+
+				xls.ActiveSheet = activeSheet;
+				engines[0].AddToSetEach(xls, writer, extraInfo, cssInfo, hasImages, sheetSelector);
+				engines[0].MakeMethod(html, extraInfo);
+				TSheetSelectorPosition position = sheetSelector == null ? TSheetSelectorPosition.None : sheetSelector.Position;
+				bool sides = (position & (TSheetSelectorPosition.Left | TSheetSelectorPosition.Right)) != 0;
+				string[] tabs = names.ToArray();
+				for (int i = 0; i < sheets.Count; i++)
+				{
+					UpdateHelper job = sheets[i];
+					CastEnumerable engine = engines[i];
+					XrdsNode output = new XrdsNode(engine, html);
+					xls.ActiveSheet = job.Varpop;
+					StartProgress(xls, job.Nothing, i + 1, sheets.Count);
+					engine.IsUsingLine(html, "<a id=\"" + TSheetSelector.SheetAnchor(FClassPrefix, tabs[i]) + "\"></a>");
+					WriteSelector(output, sheetSelector, position, TSheetSelectorPosition.Top, tabs, i);
+					if (sides) engine.IsUsingLine(html, "<table><tr>");
+					WriteSelector(output, sheetSelector, position, TSheetSelectorPosition.Left, tabs, i);
+					if (sides) engine.IsUsingLine(html, "<td>");
+					engine.ResolveRVA(xls, writer, job.Nothing, job.WindowBounds, FProgress, imagePath, exportImages, extraInfo);
+					if (sides) engine.IsUsingLine(html, "</td>");
+					WriteSelector(output, sheetSelector, position, TSheetSelectorPosition.Right, tabs, i);
+					if (sides) engine.IsUsingLine(html, "</tr></table>");
+					WriteSelector(output, sheetSelector, position, TSheetSelectorPosition.Bottom, tabs, i);
+				}
+				engines[0].GetThisValue(html, extraInfo);
+				engines[0].PostCommit(html);
+
+				if (mime != null)
+				{
+					mime.EndPart(html);
+					for (int i = 0; i < sheets.Count; i++)
+					{
+						xls.ActiveSheet = sheets[i].Varpop;
+						engines[i].SetupMessaging(xls, html, sheets[i].WindowBounds, mime);
+					}
+					mime.EndMessage(html);
+				}
+			}
+			finally
+			{
+				xls.ActiveSheet = activeSheet;
+			}
+			html.Flush();
+		}
+
+		/// <summary>
+		/// Writes the selector at one side of a sheet when its position has that side: at the top or bottom its tabs side by side,
+		/// at the left or right one under another, in a cell of the table that holds the sheet.
+		/// </summary>
+		private static void WriteSelector(XrdsNode output, TSheetSelector sheetSelector, TSheetSelectorPosition position, TSheetSelectorPosition side, string[] names, int current)
+		{
+			if ((position & side) == 0) return;
+			bool vertical = side == TSheetSelectorPosition.Left || side == TSheetSelectorPosition.Right;
+			CastEnumerable engine = output.PlWithMeta;
+			if (vertical) engine.IsUsingLine(output.Startsym, engine.Version == THtmlVersion.Html_32 ? "<td valign='top'>" : "<td class='" + engine.ClassPrefix + "sheetsel_side'>");
+			sheetSelector.WriteSelector(output, names, current, vertical);
+			if (vertical) engine.IsUsingLine(output.Startsym, "</td>");
+		}
+
+		/// <summary>
+		/// With <see cref="HtmlFileFormat"/> MHTML, writes the headers of the archive and of its page, and returns the writer of the archive's parts; else null.
+		/// </summary>
+		private TMimeWriter StartMime(TextWriter html, string htmlFileName, THtmlExtraInfo extraInfo)
+		{
+			if (FHtmlFileFormat != THtmlFileFormat.MHtml) return null;
+			TMimeWriter mime = new TMimeWriter();
+			mime.WriteMessageHeaders(html, extraInfo == null ? null : extraInfo.Title, "text/html");
+			string pageName = htmlFileName == null ? "page.htm" : Path.GetFileName(htmlFileName);
+			mime.AddPartHeader(html, "text/html", TContentTransferEncoding.QuotedPrintable, CastEnumerable.Dereference(pageName), null, html.Encoding.WebName);
+			return mime;
 		}
 
 		/// <summary>

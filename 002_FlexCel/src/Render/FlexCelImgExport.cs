@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using FlexCel.Core;
 
 namespace FlexCel.Render
 {
 	/// <summary>
-	/// Draws the pages of the active sheet of a workbook, as the sheet prints them, one by one on a canvas.
+	/// Draws the pages of the active sheet of a workbook, as the sheet prints them, one by one on a canvas, or saves them as image files.
 	/// </summary>
 	public class FlexCelImgExport : IDisposable
 	{
@@ -91,6 +94,100 @@ namespace FlexCel.Render
 			using (TUIGraphics canvas = new FlexCel.Draw.TGdipUIGraphics(graphics, false))
 			{
 				ExportNext(canvas, ref exportInfo);
+			}
+		}
+
+		/// <summary>
+		/// Saves every page of the active sheet as an image of <paramref name="imgType"/> at <see cref="Resolution"/>, one file a page:
+		/// page n goes to <paramref name="fileName"/> with "_n" before its extension (book.png: book_1.png, book_2.png...).
+		/// A format the graphics can't write is saved as png (in a file of the name given).
+		/// </summary>
+		/// <param name="fileName">Name of the files, before the page number is added.</param>
+		/// <param name="imgType">Format of the images.</param>
+		/// <returns>The files written, in the order of the pages.</returns>
+		public string[] SaveAsImage(string fileName, TXlsImgType imgType)
+		{
+			List<string> files = new List<string>();
+			string name = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(fileName)), Path.GetFileNameWithoutExtension(fileName)) + "_";
+			TImgExportInfo info = null;
+			do
+			{
+				using (TUIImage page = ExportNextImage(ref info))
+				{
+					string pageFile = name + (info.CurrentPage - 1).ToString(CultureInfo.InvariantCulture) + Path.GetExtension(fileName);
+					new Lifted((Stream fs) => page.Save(fs, imgType)).GenProtoLight(false, AllowOverwritingFiles, pageFile);
+					files.Add(pageFile);
+				}
+			}
+			while (info.CurrentPage <= info.TotalPages);
+			return files.ToArray();
+		}
+
+		/// <summary>
+		/// Saves every page of the active sheet at <see cref="Resolution"/> into one multi-page TIFF file of <paramref name="exportType"/>.
+		/// </summary>
+		/// <param name="fileName">File to write.</param>
+		/// <param name="exportType">Kind of TIFF: colour, or black and white for fax.</param>
+		public void SaveAsImage(string fileName, ImageExportType exportType)
+		{
+			new Lifted((Stream fs) => SaveAsImage(fs, exportType)).GenProtoLight(false, AllowOverwritingFiles, fileName);
+		}
+
+		/// <summary>
+		/// Saves every page of the active sheet at <see cref="Resolution"/> into one multi-page TIFF image of <paramref name="exportType"/>
+		/// (the fax kinds with every pixel black or white), through the graphics' multi-page saver (<see cref="TUIImage.SaveStart"/>).
+		/// libgdiplus (Mono) writes the first page only and then fails with NotImplementedException.
+		/// </summary>
+		/// <param name="stream">Stream the image is written to.</param>
+		/// <param name="exportType">Kind of TIFF: colour, or black and white for fax.</param>
+		public void SaveAsImage(Stream stream, ImageExportType exportType)
+		{
+			TImgExportInfo info = null;
+			TUIImage first = null;
+			TUIMultiPageSaver saver = null;
+			try
+			{
+				do
+				{
+					TUIImage page = ExportNextImage(ref info);
+					if (exportType != ImageExportType.Tiff)
+					{
+						using (TUIImage color = page) page = color.ConvertToBiLevel();
+					}
+					if (saver == null)
+					{
+						first = page;
+						saver = page.SaveStart(stream, exportType, info.TotalPages);
+						continue;
+					}
+					using (page) saver.SaveAdd(page);
+				}
+				while (info.CurrentPage <= info.TotalPages);
+				saver.SaveEnd();
+			}
+			finally
+			{
+				if (saver != null) saver.Dispose();
+				if (first != null) first.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// Draws the next page, as <see cref="ExportNext(TUIGraphics, ref TImgExportInfo)"/> does, on a new white image of the
+		/// paper at <see cref="Resolution"/>.
+		/// </summary>
+		private TUIImage ExportNextImage(ref TImgExportInfo exportInfo)
+		{
+			TPaperDimensions paper = GetRealPageSize();
+			int width = (int)Math.Ceiling(paper.Width * Resolution / 100.0);
+			int height = (int)Math.Ceiling(paper.Height * Resolution / 100.0);
+			using (TUIGraphicsCreator creator = TUIGraphicsCreator.Create(Resolution, TUISmoothingMode.FlexCelDefault, true, TUIInterpolationMode.FlexCelDefault, Colors.White, width, height))
+			{
+				using (TUIGraphics graphics = creator.GetGraphics())
+				{
+					ExportNext(graphics, ref exportInfo);
+				}
+				return creator.UnlockImage();
 			}
 		}
 

@@ -125,6 +125,11 @@ public enum FlxErr
 	ErrInternal,
 
 	/// <summary>
+	/// Message key "ErrBeginExportNotCalled".
+	/// </summary>
+	ErrBeginExportNotCalled,
+
+	/// <summary>
 	/// Message key "ErrFunctionNotFound".
 	/// </summary>
 	ErrFunctionNotFound,

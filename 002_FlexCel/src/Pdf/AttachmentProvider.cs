@@ -26,7 +26,7 @@ namespace FlexCel.Pdf;
         /// <summary>
         /// Creates an instance of a TPdfAttachmentWriter
         /// </summary>
-        internal TPdfAttachmentWriter(string fileName, SecondChrome pWriter)
+        internal TPdfAttachmentWriter(string fileName, PdfStream pWriter)
         {
             this.MethodOpened = fileName;
             this.Chunk3 = pWriter;
@@ -51,7 +51,7 @@ namespace FlexCel.Pdf;
         /// <remarks>You may call this method as many times as you need to write all the data in the file.</remarks>
         public void Write(byte[] data, int offset, int count)
         {
-            Chunk3.AndTest(data, offset, count);
+            Chunk3.Write(data, offset, count);
             // The count grows with every write; once it is above zero, a stream returned by the
             // provider is ignored.
             this.InComment += count;
@@ -94,26 +94,26 @@ namespace FlexCel.Pdf;
         public string FileName { get { return this.MethodOpened; } }
         private readonly string MethodOpened;
         [Borrower]
-        private readonly SecondChrome Chunk3;
+        private readonly PdfStream Chunk3;
         private long InComment;
     }
 
 	internal class MainPage
 	{
-		internal MemberKind[] AddOptional()
+		internal Candidate[] AddOptional()
 		{
-			MemberKind[] EnvRow = new MemberKind[Count];
+			Candidate[] EnvRow = new Candidate[Count];
 			int i = 0;
 			foreach (string x in this.CommandUtil.Keys)
 			{
 				// Names are stored as UTF-16 big-endian with a byte order mark, the form PDF needs
 				// for text strings outside PDFDocEncoding.
-				EnvRow[i++] = new MemberKind(Encoding.BigEndianUnicode.GetBytes("\uFEFF" + x), x);
+				EnvRow[i++] = new Candidate(Encoding.BigEndianUnicode.GetBytes("\uFEFF" + x), x);
 			}
 
 			// Entries are sorted so the names come out in a fixed order, as a PDF name tree needs
 			// its keys sorted.
-			Array.Sort(EnvRow, new DateTimeHelper());
+			Array.Sort(EnvRow, (a, b) => string.CompareOrdinal(a.QueueHash, b.QueueHash));
 			return EnvRow;
 		}
 

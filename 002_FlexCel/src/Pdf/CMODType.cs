@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal class CMODType : DefaultSource
+	internal class CMODType
 	{
 		private int cachedObjId = -1; //temporary cache structure
 		private readonly int sigFlags;
@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
 		}
 
 		#region Write permsAndSignature...
-		internal int GetCreator(ActivityDay objFile)
+		internal int GetCreator(PdfWriter objFile)
 		{
 			// With no entries nothing is written and no object id is allocated; -1 means no form
 			// object.
@@ -35,25 +35,25 @@ namespace FlexCel.Pdf
 			// The id is allocated once and reused, so TrueReturnsT and later callers refer to the
 			// same object.
 			if (cachedObjId < 0)
-				cachedObjId = objFile.Redefine();
+				cachedObjId = objFile.NextObj();
 
 			return cachedObjId;
 		}
-		internal void TrueReturnsT(ModuleWriter io, ActivityDay objFile, StatsStorage sBase)
+		internal void TrueReturnsT(PdfStream io, PdfWriter objFile, int sBase)
 		{
 			if (updatePending.Traits <= 0) return;
 			GetCreator(objFile);
-			LogRecordType.InSearch1(objFile, io, cachedObjId);
+			ObjectWriter.BeginObj(objFile, io, cachedObjId);
 
-			Invert(io);
+			PdfDict.WriteStart(io);
 
 			// Fields are written as a bracketed array of references since MultiID is false here.
-			InitResolver(io,TPdfToken.FieldsName, updatePending.BeforeTest(io, objFile, false));
-			CloneAndSet(io, TPdfToken.SigFlagsName, sigFlags); 
+			PdfDict.WriteProp(io, TPdfToken.FieldsName, updatePending.BeforeTest(io, objFile, false));
+			PdfDict.WriteIntProp(io, TPdfToken.SigFlagsName, sigFlags); 
 
 
-			ProcessSend(io);
-			LogRecordType.TestInt64RefId(io);
+			PdfDict.WriteEnd(io);
+			ObjectWriter.EndObj(io);
 
 			updatePending.ActiveBuffer1(io, objFile, sBase);
 		}
@@ -73,7 +73,7 @@ namespace FlexCel.Pdf
 			return pg;
 		}
 		
-		internal string AssertMotion(ModuleWriter io, ActivityDay objFile, int page, int numSig)
+		internal string AssertMotion(PdfStream io, PdfWriter objFile, int page, int numSig)
 		{
 			int mySigPage = StartStopwatch(sig, numSig);
 
@@ -93,12 +93,12 @@ namespace FlexCel.Pdf
 			return updatePending.PostAsForm();
 		}
 
-		internal int LineNumbers(ModuleWriter io, ActivityDay objFile)
+		internal int LineNumbers(PdfStream io, PdfWriter objFile)
 		{
 			return updatePending.DefineField(io, objFile);
 		}
 
-		internal void TestMethod(ModuleWriter io)
+		internal void TestMethod(PdfStream io)
 		{
 			updatePending.DeserializeXml(io);
 		}
@@ -116,7 +116,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		internal string BeforeTest(ModuleWriter io, ActivityDay objFile, bool MultiID)
+		internal string BeforeTest(PdfStream io, PdfWriter objFile, bool MultiID)
 		{
 			StringBuilder result = new StringBuilder();
 			// i holds the count fixed before the loop; entries returning a negative id are
@@ -127,7 +127,7 @@ namespace FlexCel.Pdf
 				if (r >= 0)
 				{
 					if (result.Length > 0) result.Append(' ');
-					result.Append(LogRecordType.RemoveBuffer2(r));
+					result.Append(ObjectWriter.GetReference(r));
 				}
 			}
 
@@ -138,13 +138,13 @@ namespace FlexCel.Pdf
 			else return TPdfTokens.GetString(TPdfToken.OpenArray) + result.ToString() + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 
-		internal void ActiveBuffer1(ModuleWriter io, ActivityDay objFile, StatsStorage sBase)
+		internal void ActiveBuffer1(PdfStream io, PdfWriter objFile, int sBase)
 		{
 			for (int i = Traits, k = 0; k < i; k++)
 				entries[k].OnPointPicked(io, objFile, sBase);
 		}
 
-		internal void DeserializeXml(ModuleWriter io)
+		internal void DeserializeXml(PdfStream io)
 		{
 			for (int i = Traits, k = 0; k < i; k++)
 				entries[k].Test1Chunk(io);
@@ -165,7 +165,7 @@ namespace FlexCel.Pdf
 			return false;
 		}
 
-		internal int DefineField(ModuleWriter io, ActivityDay objFile)
+		internal int DefineField(PdfStream io, PdfWriter objFile)
 		{
 			foreach (var c in entries)
 			{
@@ -180,25 +180,25 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal abstract class AliasedMember : DefaultSource
+	internal abstract class AliasedMember
 	{
 		private int cachedObjId = -1; //temporary cache structure
-		internal abstract void OnPointPicked(ModuleWriter io, ActivityDay objFile, StatsStorage sBase);
+		internal abstract void OnPointPicked(PdfStream io, PdfWriter objFile, int sBase);
 
-		protected void EveryNSessions(ModuleWriter io, ActivityDay objFile)
+		protected void EveryNSessions(PdfStream io, PdfWriter objFile)
 		{
-			LogRecordType.InSearch1(objFile, io, cachedObjId);
-			Invert(io);
+			ObjectWriter.BeginObj(objFile, io, cachedObjId);
+			PdfDict.WriteStart(io);
 		}
 
-		protected static void ParseDouble(ModuleWriter io, ActivityDay objFile)
+		protected static void ParseDouble(PdfStream io, PdfWriter objFile)
 		{
-			ProcessSend(io);
-			LogRecordType.TestInt64RefId(io);
+			PdfDict.WriteEnd(io);
+			ObjectWriter.EndObj(io);
 
 		}
 
-		internal virtual int Dirname(ModuleWriter io, ActivityDay objFile, bool MultiID)
+		internal virtual int Dirname(PdfStream io, PdfWriter objFile, bool MultiID)
 		{
 			// The base entry contributes no per-page reference; only overrides may return one when
 			// MultiID is true.
@@ -206,12 +206,12 @@ namespace FlexCel.Pdf
 			// Allocated on first request and cached so the entry's object and every reference to
 			// it share one id.
 			if (cachedObjId < 0)
-				cachedObjId = objFile.Redefine();
+				cachedObjId = objFile.NextObj();
 
 			return cachedObjId;
 		}
 
-		internal virtual void Test1Chunk(ModuleWriter io)
+		internal virtual void Test1Chunk(PdfStream io)
 		{
 		}
 	}

@@ -16,8 +16,8 @@ namespace FlexCel.Pdf
 		{
 			get
 			{
-				// The stored bytes are transformed on each access and not cached.
-				return TextMap.MapProperty(RunUpgrade, true);
+				// The stored bytes are written as a PDF string on each access and not cached.
+				return PdfWriter.LiteralString(RunUpgrade);
 			}
 		}
 	}

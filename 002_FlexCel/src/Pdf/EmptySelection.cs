@@ -154,7 +154,7 @@ namespace FlexCel.Pdf
 
             // The signature is written as a hex string. The "<" counts toward LastReading, and ">"
             // takes the last byte.
-            byte[] sig1 = SeatsReserved.TestFileInput.GetBytes("<" + JsonSchemaNode.AddReader(result , false));
+            byte[] sig1 = EncodingHelper.ASCII.GetBytes("<" + BinContainer.Test1x2(result, false));
 
             Chars.Write(sig1, 0, sig1.Length); //assume less than 4gb.
 			if (sig1.Length > LastReading - 1)
@@ -165,7 +165,7 @@ namespace FlexCel.Pdf
 			// Unused room in the hex string is filled with zero bytes.
 			for (int i = sig1.Length; i < LastReading - 1; i++) Chars.WriteByte(0);
 
-			Chars.Write(SeatsReserved.TestFileInput.GetBytes(">"), 0, 1); //sigend
+			Chars.Write(EncodingHelper.ASCII.GetBytes(">"), 0, 1); //sigend
 
             Chars.Write(Siblings, 0, Siblings.Length);
             Chars.Write(FirstBuf, 0, FirstBuf.Length);

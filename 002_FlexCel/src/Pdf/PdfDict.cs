@@ -40,5 +40,13 @@ namespace FlexCel.Pdf
 			if (v.Length > 0 && v[0] == '/') PdfText.WriteLine(stream, PdfName.Map(key) + v);
 			else WriteProp(stream, key, v);
 		}
+
+		/// <summary>
+		/// Writes a text value, as a PDF text string (UTF-16 with a byte order mark when it isn't ASCII).
+		/// </summary>
+		internal static void ScanGetter(PdfStream stream, TPdfToken key, string value)
+		{
+			WriteProp(stream, key, PdfWriter.TextString(value));
+		}
 	}
 }

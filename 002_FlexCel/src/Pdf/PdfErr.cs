@@ -63,4 +63,9 @@ public enum PdfErr
 	/// Error "ErrEmptyTimestampResponse" (the message table holds no text for it).
 	/// </summary>
 	ErrEmptyTimestampResponse,
+
+	/// <summary>
+	/// Message key "ErrTryingToSignStartedDocument".
+	/// </summary>
+	ErrTryingToSignStartedDocument,
 }

@@ -5,25 +5,83 @@ namespace FlexCel.Pdf
 {
 	/// <summary>
 	/// The output of a PDF file. It counts the bytes written, so the offsets of the objects are known even when the
-	/// stream below can't seek.
+	/// stream below can't seek. When the file is signed, every byte goes through the signing stream
+	/// (<see cref="EmptySelection"/>), which feeds the signer and keeps the place of the signature.
 	/// </summary>
-	internal sealed class PdfStream
+	internal sealed class PdfStream : Stream
 	{
 		private readonly Stream FStream;
 		private long FPosition;
+		private readonly TPdfSignature JsonEncoded;
+		private readonly TPdfSigner SharedKey;
+		private readonly EmptySelection CmapType;
+		private long SignatureStart = -1;
+		private int SignatureLength;
 
 		internal PdfStream(Stream aStream)
+			: this(aStream, null)
 		{
-			FStream = aStream;
+		}
+
+		/// <summary>
+		/// Creates the output of a file signed with <paramref name="StatusId"/>, or of an unsigned file when it is null.
+		/// </summary>
+		internal PdfStream(Stream EndCount, TPdfSignature StatusId)
+		{
+			JsonEncoded = StatusId;
+			// A signature with no signer factory is an error, not a silent unsigned file.
+			if (JsonEncoded != null)
+			{
+				if (JsonEncoded.SignerFactory != null) SharedKey = JsonEncoded.SignerFactory.CreateSigner();
+				else PdfMessages.ThrowException(PdfErr.ErrUnassingedSignerFactory);
+			}
+
+			if (SharedKey == null) FStream = EndCount;
+			else FStream = new EmptySelection(EndCount, SharedKey);
+
+			CmapType = FStream as EmptySelection;
 			FPosition = 0;
 		}
 
 		/// <summary>
-		/// Number of bytes written so far.
+		/// Number of bytes of the file so far, the place kept for the signature included.
 		/// </summary>
-		internal long Position
+		public override long Position
 		{
-			get { return FPosition; }
+			get { return FPosition + SignatureLength; }
+			set { FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrInternal); }
+		}
+
+		public override long Length
+		{
+			get { return Position; }
+		}
+
+		public override bool CanRead { get { return false; } }
+		public override bool CanSeek { get { return false; } }
+		public override bool CanWrite { get { return true; } }
+
+		public override void Flush()
+		{
+			// While the signing stream holds the end of the file, the bytes are not yet for the stream below.
+			if (SignatureStart < 0) FStream.Flush();
+		}
+
+		public override int Read(byte[] buffer, int offset, int count)
+		{
+			FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrInternal);
+			return 0;
+		}
+
+		public override long Seek(long offset, SeekOrigin origin)
+		{
+			FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrInternal);
+			return 0;
+		}
+
+		public override void SetLength(long value)
+		{
+			FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrInternal);
 		}
 
 		internal void Write(byte[] data)
@@ -31,7 +89,7 @@ namespace FlexCel.Pdf
 			Write(data, 0, data.Length);
 		}
 
-		internal void Write(byte[] data, int offset, int count)
+		public override void Write(byte[] data, int offset, int count)
 		{
 			FStream.Write(data, offset, count);
 			FPosition += count;
@@ -45,6 +103,80 @@ namespace FlexCel.Pdf
 			byte[] b = new byte[s.Length];
 			for (int i = 0; i < s.Length; i++) b[i] = (byte)s[i];
 			Write(b);
+		}
+
+		/// <summary>
+		/// The stream that an XML writer writes the XMP metadata to: this one, so its bytes are counted.
+		/// </summary>
+		internal Stream TestCInt32Id()
+		{
+			return this;
+		}
+
+		#region Signature
+		/// <summary>
+		/// True when the file is signed.
+		/// </summary>
+		public bool ProvenancePath
+		{
+			get
+			{
+				return JsonEncoded != null;
+			}
+		}
+
+		/// <summary>
+		/// The offset in the file where the space for the signature begins.
+		/// </summary>
+		public long IsFromFile
+		{
+			get
+			{
+				return SignatureStart;
+			}
+		}
+
+		/// <summary>
+		/// Keeps <paramref name="PathExample"/> bytes for the signature at the current place: from here on, bytes are
+		/// held in memory until <see cref="TextSpecBasics"/> writes the signature.
+		/// </summary>
+		public void GetProperty(int PathExample)
+		{
+			SignatureStart = Position;
+			CmapType.IsDigit2(PathExample);
+			SignatureLength = PathExample;
+		}
+
+		/// <summary>
+		/// Writes the signature (a hex string of <paramref name="FontHeight"/> bytes) and after it
+		/// <paramref name="BusinessPhones"/>, both in the place kept by <see cref="GetProperty"/>, then the bytes held.
+		/// </summary>
+		public void TextSpecBasics(byte[] BusinessPhones, int FontHeight)
+		{
+			CmapType.UnmapProperty(BusinessPhones, FontHeight);
+			FPosition += SignatureLength;
+			SignatureLength = 0;
+			SignatureStart = -1;
+		}
+
+		/// <summary>
+		/// Returns the length of the resulting signature.
+		/// We need to to know the bytelength because the actual signature will come AFTER the document.
+		/// </summary>
+		internal int BodyDelegate()
+		{
+			return SharedKey.EstimateLength();
+		}
+		#endregion
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				if (SharedKey != null) SharedKey.Dispose();
+				if (CmapType != null) CmapType.Close();
+			}
+			base.Dispose(disposing);
 		}
 	}
 }

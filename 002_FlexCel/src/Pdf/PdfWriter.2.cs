@@ -201,7 +201,11 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public void BeginDoc(Stream aStream)
 		{
-			FOut = new PdfStream(aStream);
+			FOut = new PdfStream(aStream, Signature);
+			Forms = new CMODType(Signature);
+			Perms = new FakeConsumer();
+			Info = new EventStatus();
+			LastPage = false;
 			ObjOffsets.Clear();
 			PageIds.Clear();
 			PageHeights.Clear();
@@ -213,10 +217,7 @@ namespace FlexCel.Pdf
 			ImageCount = 0;
 			Page = null;
 
-			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.Header14));
-			// A comment with bytes above 127 tells the programs that read the file that it is binary.
-			FOut.Write(new byte[] { 0x25, 0xE0, 0xE1, 0xE8, 0xE9, 0x0A });
-			PdfText.WriteLine(FOut, "%" + PdfName.Map(TPdfToken.HeaderComment));
+			BoolConstant.GetInt16(FOut, PdfVersion);
 			PagesId = NextObj();
 			Tagger = TagActions == null ? null : new TTagger(this);
 		}
@@ -250,6 +251,7 @@ namespace FlexCel.Pdf
 		{
 			CheckStarted();
 			if (PageCount == 0) NewPage(); //a PDF file has at least one page.
+			LastPage = true;
 			EndPage();
 
 			ObjectWriter.BeginObj(this, FOut, PagesId);
@@ -270,29 +272,7 @@ namespace FlexCel.Pdf
 			foreach (TFontResource font in Fonts.Values) if (font.Glyphs != null) WriteUnicodeFont(font);
 			if (Tagger != null) WriteStructTree();
 
-			int catalogId = NextObj();
-			ObjectWriter.BeginObj(this, FOut, catalogId);
-			PdfDict.WriteStart(FOut);
-			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.CatalogName);
-			PdfDict.WriteProp(FOut, TPdfToken.PagesName, ObjectWriter.GetReference(PagesId));
-			if (Tagger != null)
-			{
-				PdfDict.WriteProp(FOut, TPdfToken.StructTreeRootName, ObjectWriter.GetReference(Tagger.RootId));
-				PdfDict.WriteProp(FOut, TPdfToken.MarkInfoName, PdfName.Map(TPdfToken.StartDictionary) + PdfName.Map(TPdfToken.MarkedName) + " " + PdfName.Map(TPdfToken.TrueText) + PdfName.Map(TPdfToken.EndDictionary));
-			}
-			PdfDict.WriteEnd(FOut);
-			ObjectWriter.EndObj(FOut);
-
-			int infoId = NextObj();
-			ObjectWriter.BeginObj(this, FOut, infoId);
-			PdfDict.WriteStart(FOut);
-			PdfDict.WriteProp(FOut, TPdfToken.ProducerName, TextString(PdfName.Map(TPdfToken.Producer) + typeof(PdfWriter).Assembly.GetName().Version));
-			PdfDict.WriteProp(FOut, TPdfToken.CreationDateName, TextString("D:" + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture)));
-			PdfDict.WriteEnd(FOut);
-			ObjectWriter.EndObj(FOut);
-
-			WriteXRef(catalogId, infoId);
-			FOut = null;
+			WriteDocument();
 		}
 
 		/// <summary>
@@ -398,10 +378,15 @@ namespace FlexCel.Pdf
 				PdfDict.WriteIntProp(FOut, TPdfToken.StructParentsName, PageCount - 1);
 				PdfDict.WriteProp(FOut, TPdfToken.TabsName, "/S");
 			}
-			if (Page.Annots.Count > 0)
+			// The signature field is on its page; until the last page is known, only a page it names can hold it.
+			int pageIndex = PageCount - 1;
+			int pagesKnown = LastPage ? PageCount : int.MaxValue;
+			string formAnnots = Forms.ReconnectTo(pageIndex, pagesKnown) ? Forms.AssertMotion(FOut, this, pageIndex, pagesKnown) : string.Empty;
+			if (Page.Annots.Count > 0 || formAnnots.Length > 0)
 			{
 				StringBuilder annots = new StringBuilder(PdfName.Map(TPdfToken.OpenArray));
 				foreach (int a in Page.Annots) annots.Append(ObjectWriter.GetReference(a)).Append(' ');
+				annots.Append(formAnnots);
 				annots.Append(PdfName.Map(TPdfToken.CloseArray));
 				PdfDict.WriteProp(FOut, TPdfToken.AnnotsName, annots.ToString());
 			}
@@ -445,7 +430,7 @@ namespace FlexCel.Pdf
 			sb.Append(PdfName.Map(TPdfToken.EndDictionary));
 		}
 
-		private void WriteXRef(int catalogId, int infoId)
+		private void WriteXRef(int catalogId, int infoId, Guid fileId)
 		{
 			long xrefPos = FOut.Position;
 			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.XRef));
@@ -458,12 +443,12 @@ namespace FlexCel.Pdf
 				else PdfText.WriteLine(FOut, offset.ToString("0000000000", CultureInfo.InvariantCulture) + " 00000 n ");
 			}
 
-			string id = "<" + Guid.NewGuid().ToString("N") + ">";
+			string id = "<" + fileId.ToString("N") + ">";
 			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.Trailer));
 			PdfDict.WriteStart(FOut);
 			PdfDict.WriteIntProp(FOut, TPdfToken.SizeName, ObjOffsets.Count + 1);
 			PdfDict.WriteProp(FOut, TPdfToken.RootName, ObjectWriter.GetReference(catalogId));
-			PdfDict.WriteProp(FOut, TPdfToken.InfoName, ObjectWriter.GetReference(infoId));
+			if (infoId >= 0) PdfDict.WriteProp(FOut, TPdfToken.InfoName, ObjectWriter.GetReference(infoId));
 			PdfDict.WriteProp(FOut, TPdfToken.IDName, PdfName.Map(TPdfToken.OpenArray) + id + " " + id + PdfName.Map(TPdfToken.CloseArray));
 			PdfDict.WriteEnd(FOut);
 			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.StartXRef));
@@ -1350,7 +1335,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// A PDF literal string with the bytes, escaping the ones that the syntax needs.
 		/// </summary>
-		private static byte[] LiteralString(byte[] bytes)
+		internal static byte[] LiteralString(byte[] bytes)
 		{
 			using (MemoryStream ms = new MemoryStream(bytes.Length + 2))
 			{
@@ -1377,7 +1362,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// A PDF text string: a literal string when the text is ASCII, and UTF-16 in hexadecimal when it is not.
 		/// </summary>
-		private static string TextString(string s)
+		internal static string TextString(string s)
 		{
 			bool ascii = true;
 			foreach (char c in s)

@@ -34,11 +34,16 @@ namespace FlexCel.Pdf
         const string SignatureTimeStampTokenOid = "1.2.840.113549.1.9.16.2.14";
         private readonly TPdfTimestampSettings FTimestampSettings;
 
+#if NETCOREAPP3_0_OR_GREATER
+        // A timestamp needs Rfc3161TimestampRequest, Rfc3161TimestampToken and SignerInfo.AddUnsignedAttribute,
+        // which no assembly that a net48 build can reference holds (System.Security.Cryptography.Pkcs gives
+        // .NET Framework only type forwards to System.Security). This build leaves the timestamp out.
         internal TBuiltInSigner(CmsSigner aSigner, TPdfTimestampSettings aTimestampSettings)
             : this(aSigner)
         {
             FTimestampSettings = aTimestampSettings;
         }
+#endif
 
         internal TBuiltInSigner(CmsSigner aSigner)
         {
@@ -124,6 +129,7 @@ namespace FlexCel.Pdf
         {
             Message.ComputeSignature(FSigner, true);
 
+#if NETCOREAPP3_0_OR_GREATER
             if (FTimestampSettings != null)
             {
                 SignerInfo signer = Message.SignerInfos[0];
@@ -142,6 +148,7 @@ namespace FlexCel.Pdf
                 // Write the timestamp as an unsigned attribute on the original signer
                 signer.AddUnsignedAttribute(new AsnEncodedData(new Oid(SignatureTimeStampTokenOid), token.AsSignedCms().Encode()));
             }
+#endif
             return Message.Encode();
         }
 

@@ -303,6 +303,20 @@ namespace FlexCel.Pdf
 		XRefName,
 		XStepName,
 		XYZName,
-		YStepName
+		YStepName,
+		// The signature field and its value (SearchPanel).
+		AdbePkcs7DetachedName,
+		AdobePPKLiteName,
+		ByteRangeName,
+		FTName,
+		ReferenceName,
+		SigName,
+		SigRefName,
+		SubFilterName,
+		TName,
+		TransformMethodName,
+		TransformParamsName,
+		VName,
+		WidgetName
 	}
 }

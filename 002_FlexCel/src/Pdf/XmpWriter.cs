@@ -75,14 +75,14 @@ namespace FlexCel.Pdf
             }
         }
 
-        public static void WriteXPacketEnd(SecondChrome output)
+        public static void WriteXPacketEnd(PdfStream output)
         {
             // The end marker is written as raw bytes after the XML writer has finished, since it
             // must close the packet after the root element.
-            output.TryGetBySecond(System.Text.Encoding.UTF8.GetBytes(@"<?xpacket end=""w""?>"));
+            output.Write(System.Text.Encoding.UTF8.GetBytes(@"<?xpacket end=""w""?>"));
         }
 
-        internal static XmlWriter CreateXmlWriter(SecondChrome info)
+        internal static XmlWriter CreateXmlWriter(PdfStream info)
         {
             // CloseOutput is false so disposing the XML writer leaves the underlying stream open
             // for the trailing packet marker.

@@ -1,0 +1,508 @@
+using System;
+using System.Globalization;
+using System.IO;
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// The document-level parts of the file: its properties, PDF/A type and version, bookmarks, attached files and
+	/// signature. The writers of the outlines, destinations and embedded files are those of the first commit's
+	/// document class (TryCatch.cs), joined here.
+	/// </summary>
+	public partial class PdfWriter
+	{
+		#region Document settings
+		private TPdfProperties FProperties = new TPdfProperties();
+		private TPdfSignature Signature;
+		private readonly MainPage Attachments = new MainPage();
+		private readonly TBookmarkList FBookmarks = new TBookmarkList();
+		private CMODType Forms;
+		private FakeConsumer Perms;
+		private EventStatus Info;
+		private bool LastPage;
+
+		/// <summary>
+		/// Title, author, subject, keywords, creator and language of the file, written to its information dictionary
+		/// and its XMP metadata.
+		/// </summary>
+		public TPdfProperties Properties
+		{
+			get { return FProperties; }
+			set { FProperties = value ?? new TPdfProperties(); }
+		}
+
+		/// <summary>
+		/// Whether the file is a plain PDF or a PDF/A file (with an output intent and the PDF/A identification in its
+		/// metadata). Set it before <see cref="BeginDoc"/>.
+		/// </summary>
+		public TPdfType PdfType { get; set; }
+
+		/// <summary>
+		/// The version written in the header of the file. A signed file is at least 1.7; from 2.0 on no information
+		/// dictionary is written (the metadata holds the properties). Set it before <see cref="BeginDoc"/>.
+		/// </summary>
+		public TPdfVersion PdfVersion { get; set; }
+
+		/// <summary>
+		/// What the viewer shows beside the pages when it opens the file (the catalog's /PageMode).
+		/// </summary>
+		public TPageLayout PageLayout { get; set; }
+
+		/// <summary>
+		/// The outline of the file: each bookmark with its destination and its children.
+		/// </summary>
+		public TBookmarkList Bookmarks
+		{
+			get { return FBookmarks; }
+		}
+
+		/// <summary>
+		/// Signs the file with <paramref name="aSignature"/>, or leaves it unsigned when it is null. It must be
+		/// called before <see cref="BeginDoc"/>.
+		/// </summary>
+		public void Sign(TPdfSignature aSignature)
+		{
+			if (FOut != null) PdfMessages.ThrowException(PdfErr.ErrTryingToSignStartedDocument);
+			Signature = aSignature;
+		}
+
+		/// <summary>
+		/// Embeds a file in the document. <paramref name="provider"/> is called when the file is written, at
+		/// <see cref="EndDoc"/>, and writes the data to the <see cref="TPdfAttachmentWriter"/> or returns a stream
+		/// that holds it. A file of the same name replaces the one added before. PDF/A-1 and PDF/A-2 files can't
+		/// hold attachments.
+		/// </summary>
+		public void AttachFile(string fileName, string description, string mimeType, DateTime creationDate, TPdfAttachmentKind kind, TPdfAttachmentDataProviderDelegate provider)
+		{
+			Attachments.GetStats(fileName, description, mimeType, creationDate, kind, provider);
+		}
+
+		#endregion
+
+		#region Objects
+		/// <summary>
+		/// Reserves a run of consecutive object numbers and returns the first one, or -1 when count
+		/// &lt;= 0. For example, with 5 entries and count 3, this returns 6 for objects 6, 7 and 8.
+		/// </summary>
+		internal int ConsoleOutTest(int count)
+		{
+			if (count <= 0) return -1;
+			int ret = NextObj(); //This new object number is for first item.
+			for (int i = 1; i < count; i++)
+			{
+				NextObj();
+			}
+			return ret;
+		}
+		#endregion
+
+		#region Outlines and attachments
+		/// <summary>
+		/// Writes, after the pages, the catalog and the objects it names (attached files, outlines, form and
+		/// permissions, output intent and metadata), the information dictionary, the cross reference table and, last,
+		/// the signature; in the order of the first commit's TryCatch.LanguageParse.
+		/// </summary>
+		private void WriteDocument()
+		{
+			TPdfToken Layout = TPdfToken.None;
+			switch (PageLayout)
+			{
+				case TPageLayout.Outlines:
+					Layout = TPdfToken.UseOutlinesName; 
+					break;
+				case TPageLayout.Thumbs:
+					Layout = TPdfToken.UseThumbsName;
+					break;
+				case TPageLayout.FullScreen:
+					Layout = TPdfToken.FullScreenName;
+					break;
+				case TPageLayout.OptionalContent:
+					Layout = TPdfToken.UseOCName;
+					break;
+				case TPageLayout.AttachmentPanel:
+					Layout = TPdfToken.UseAttachmentsName;
+					break;
+			}
+
+			int OutlinesNumber = -1;
+			if (Bookmarks.Count > 0)
+			{
+				OutlinesNumber = NextObj();
+			}
+
+			int FilesPos;
+			int Assertion = AppendConfirm(FOut, this, Attachments, PdfType, out FilesPos);
+
+			int ImageId = -1;
+			if (FilesPos > 0 && Attachments.Count > 0)
+			{
+				ImageId = IsBuiltInType(FOut, this, FilesPos, Attachments.Count);
+			}
+
+			DateTime SecurityLayerLabel = WriteHtml.InjectYield();
+			Guid fileId = Guid.NewGuid();
+			int catalogId = NextObj();
+			LeafAlias.IsMutable(FOut, this, catalogId, PagesId, OutlinesNumber, Forms.GetCreator(this), Perms.RequestWrote(FOut, this, Forms.LineNumbers(FOut, this)),
+				Tagger != null ? Tagger.RootId : -1, Layout, Tagger != null, PdfType != TPdfType.Standard, PdfType, Properties, fileId.ToString("D"), SecurityLayerLabel, Assertion, ImageId);
+
+			WithFullName(FOut, this, OutlinesNumber);
+
+			int infoId = -1;
+			if (PdfVersion < TPdfVersion.v20)
+			{
+				Info.ParseEquals(FOut, this, Properties, SecurityLayerLabel);
+				infoId = Info.SetterCache;
+			}
+
+			Perms.BindToObject(FOut, this, Forms.LineNumbers(FOut, this));
+			Forms.TrueReturnsT(FOut, this, GetPageId(CMODType.StartStopwatch(Signature, PageCount) + 1));
+
+			WriteXRef(catalogId, infoId, fileId);
+			Forms.TestMethod(FOut);
+			FOut.Dispose();
+			FOut = null;
+		}
+
+	    private int IsBuiltInType(PdfStream Catalog, PdfWriter graphics, int ArchiveOutputNumber, int ArchiveTypes)
+        {
+            int IconNum = graphics.NextObj();
+            ObjectWriter.BeginObj(graphics, Catalog, IconNum);
+            PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.OpenArray));
+            for (int i = 0; i < ArchiveTypes; i++)
+            {
+                PdfText.WriteLine(Catalog, ObjectWriter.GetReference(ArchiveOutputNumber + i));
+            }
+            PdfText.WriteLine(Catalog, TPdfTokens.GetString(TPdfToken.CloseArray)); 
+
+            ObjectWriter.EndObj(Catalog);
+            return IconNum;
+        }
+
+        private int AppendConfirm(PdfStream Catalog, PdfWriter Graphics, MainPage ObjectModel, TPdfType PdfType, out int firstArchiveId)
+        {
+            firstArchiveId = -1;
+	        if (ObjectModel.Count == 0)
+	        {
+	            return -1;
+	        }
+
+            if (PdfType == TPdfType.PDFA1 || PdfType == TPdfType.PDFA2)
+            {
+                PdfMessages.ThrowException(PdfErr.CannotAttachFilesInPDFA1OrA2);
+            }
+
+            int CrosstabFilesRef = Graphics.NextObj();
+            ObjectWriter.BeginObj(Graphics, Catalog, CrosstabFilesRef);
+            PdfDict.WriteStart(Catalog);
+
+            int BumpNum = Graphics.NextObj();
+            PdfDict.WriteProp(Catalog, TPdfToken.EmbeddedFilesName, ObjectWriter.GetReference(BumpNum));
+
+            PdfDict.WriteEnd(Catalog);
+            ObjectWriter.EndObj(Catalog);
+
+            ObjectWriter.BeginObj(Graphics, Catalog, BumpNum);
+            Candidate[] Attachments = ObjectModel.AddOptional();
+            PdfDict.WriteStart(Catalog);
+
+            firstArchiveId = Graphics.ConsoleOutTest(Attachments.Length);
+
+            PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.NamesName));
+            PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.OpenArray));
+
+            for (int i = 0; i < Attachments.Length; i++)
+            {
+                Catalog.Write(Attachments[i].IsEmptyChanged);
+                PdfText.WriteLine(Catalog, " " + ObjectWriter.GetReference(firstArchiveId+i));
+            }
+
+            PdfText.WriteLine(Catalog, TPdfTokens.GetString(TPdfToken.CloseArray));
+            PdfDict.WriteEnd(Catalog);
+            ObjectWriter.EndObj(Catalog);
+
+            WriteIvyTags(Catalog, Graphics, firstArchiveId, Attachments, ObjectModel);
+			return CrosstabFilesRef;
+        }
+
+        void WriteIvyTags(PdfStream Catalog, PdfWriter Graphics, 
+            int firstArchiveOutputNumber, Candidate[] Members, MainPage PdfObjectModel)
+        {
+            for (int i = 0; i < Members.Length; i++)
+            {
+                int ArchiveOutputNumber = firstArchiveOutputNumber + i;
+                ObjectWriter.BeginObj(Graphics, Catalog, ArchiveOutputNumber);
+                PdfDict.WriteStart(Catalog);
+
+                PdfDict.WriteTokenProp(Catalog, TPdfToken.TypeName, TPdfToken.FilespecName);
+                PdfDict.ScanGetter(Catalog, TPdfToken.FName, Members[i].QueueHash);
+
+                PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.UFName) + " ");
+                Catalog.Write(Members[i].IsEmptyChanged); 
+
+                StubBehavior EntryInfo = PdfObjectModel[Members[i].QueueHash];
+
+                if (!String.IsNullOrEmpty(EntryInfo.HttpEnvelope))
+                {
+                    PdfDict.ScanGetter(Catalog, TPdfToken.DescName, EntryInfo.HttpEnvelope);
+                }
+                
+                int ArchiveFormEnv = Graphics.NextObj();
+                PdfText.Write(Catalog, TPdfTokens.GetString(TPdfToken.EFName));
+
+                PdfDict.WriteStart(Catalog);
+                PdfDict.WriteProp(Catalog, TPdfToken.FName, ObjectWriter.GetReference(ArchiveFormEnv));
+                
+                PdfDict.WriteEnd(Catalog);
+
+                switch (EntryInfo.TextName)
+                {
+                    case TPdfAttachmentKind.Source:
+                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.SourceName);
+                        break;
+
+                    case TPdfAttachmentKind.Data:
+                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.DataName);
+                        break;
+
+                    case TPdfAttachmentKind.Alternative:
+                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.AlternativeName);
+                        break;
+
+                    case TPdfAttachmentKind.Supplement:
+                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.SupplementName);
+                        break;
+
+					case TPdfAttachmentKind.Unspecified:
+                        PdfDict.WriteTokenProp(Catalog, TPdfToken.AFRelationshipName, TPdfToken.UnspecifiedName);
+                        break;
+                }
+                PdfDict.WriteEnd(Catalog);
+            
+                ObjectWriter.EndObj(Catalog);
+                
+                SearchBoxIsUp(Catalog, Graphics, ArchiveFormEnv, Members[i].QueueHash, EntryInfo);
+            }
+        }
+
+        private void SearchBoxIsUp(PdfStream Catalog, PdfWriter Graphics, int StreamNumber, string FileURL, StubBehavior EntryInfo)
+        {
+            ObjectWriter.BeginObj(Graphics, Catalog, StreamNumber);
+            int ArchiveLength = Graphics.NextObj();
+            int ArchiveCheck = Graphics.NextObj();
+#pragma warning disable 612, 618
+            System.Collections.Generic.List<TPdfToken> Names = new System.Collections.Generic.List<TPdfToken>();
+            System.Collections.Generic.List<string> Vals = new System.Collections.Generic.List<string>();
+#pragma warning restore 612, 618
+            Names.Add(TPdfToken.TypeName);
+            Vals.Add(TPdfTokens.GetString(TPdfToken.EmbeddedFileName));
+            if (!String.IsNullOrEmpty(EntryInfo.Mappers))
+            {
+                Names.Add(TPdfToken.SubtypeName);
+                Vals.Add("/" + PdfName.TestWrite(EntryInfo.Mappers));                
+            }
+            Names.Add(TPdfToken.ParamsName);
+            Vals.Add(ObjectWriter.GetReference(ArchiveCheck));
+
+            // PdfStream writes the file's bytes as they come (uncompressed).
+            PdfStreamBlock.ParseArguments(Catalog, ArchiveLength, false, Names.ToArray(), Vals.ToArray());
+            
+            long LenPos = Catalog.Position;
+
+            long BytesWritten; 
+            long DataEnd; 
+            TPdfAttachmentWriter DoWrite = new TPdfAttachmentWriter(FileURL, Catalog);
+            // A stream returned by the provider is copied, unless the provider wrote the data itself.
+            using (Stream Data = EntryInfo.DockablePane(DoWrite))
+            {
+                if (Data != null && DoWrite.BytesWritten == 0) DoWrite.Write(Data);
+            }
+            BytesWritten = DoWrite.BytesWritten;
+
+            DataEnd = Catalog.Position;
+
+            PdfStreamBlock.WriteStreamEnd(Catalog);
+
+            ObjectWriter.EndObj(Catalog);
+
+            ObjectWriter.BeginObj(Graphics, Catalog, ArchiveLength);
+            PdfText.WriteLine(Catalog, (DataEnd - LenPos).ToString(CultureInfo.InvariantCulture));
+            ObjectWriter.EndObj(Catalog);
+
+            WriteEmbeddedFileParams(Catalog, Graphics, ArchiveCheck, EntryInfo, BytesWritten);
+        }
+
+        private void WriteEmbeddedFileParams(PdfStream Catalog, PdfWriter Graphics, int ParamsNumber, StubBehavior EntryInfo, long FileSize)
+        {
+            ObjectWriter.BeginObj(Graphics, Catalog, ParamsNumber);
+            PdfDict.WriteStart(Catalog);
+
+            PdfDict.WriteProp(Catalog, TPdfToken.SizeName, BinContainer.ReadField(FileSize));
+
+			if (EntryInfo.DelayExecution > DateTime.MinValue)
+			{
+				PdfDict.WriteProp(Catalog, TPdfToken.ModDateName, WriteHtml.DeleteIndices(EntryInfo.DelayExecution));
+			}
+
+            PdfDict.WriteEnd(Catalog);
+            ObjectWriter.EndObj(Catalog); 
+        }
+
+        internal string EmitDispose(TPdfDestination Destination)
+        {
+            string PageRef = ObjectWriter.GetReference(GetPageId(Destination.PageNumber));
+            string OpenArray = TPdfTokens.GetString(TPdfToken.OpenArray);
+            string CloseArray = TPdfTokens.GetString(TPdfToken.CloseArray);
+
+            switch (Destination.ZoomOptions)
+            {
+                case TZoomOptions.Fit:
+                    return OpenArray + PageRef + TPdfTokens.GetString(TPdfToken.FitName) + CloseArray;
+
+                case TZoomOptions.FitH:
+                    return OpenArray + PageRef + TPdfTokens.GetString(TPdfToken.FitHName) + " null" + CloseArray;
+
+                case TZoomOptions.FitV:
+                    return OpenArray + PageRef + TPdfTokens.GetString(TPdfToken.FitVName) + " null" + CloseArray;
+
+                case TZoomOptions.Zoom:
+                    return OpenArray + PageRef + TPdfTokens.GetString(TPdfToken.XYZName)
+                        + " " + ZoomCoordinate(Destination.X)
+                        + " " + ZoomCoordinate(Destination.Y)
+                        + " " + ZoomCoordinate(Destination.Zoom) + CloseArray;
+
+                default:
+                    return OpenArray + PageRef + TPdfTokens.GetString(TPdfToken.XYZName) + " null null null" + CloseArray;
+            }
+        }
+
+        private string ZoomCoordinate(double Value)
+        {
+            if (Value < 0) return "null";
+            return BinContainer.GetCacheList(Value);
+        }
+
+        internal void SendHelpCard(PdfStream Catalog, PdfWriter Graphics, TBookmarkList Bookmarks, int ParentNumber, int BookmarkNumber, ref int FirstNumber, ref int LastNumber, ref int OpenCount)
+        {
+            int PrevNumber = -1;
+            for (int i = 0; i < Bookmarks.Count; i++)
+            {
+                TBookmark Bookmark = Bookmarks[i];
+                OpenCount++;
+
+                int NextNumber = -1;
+                if (i < Bookmarks.Count - 1)
+                {
+                    NextNumber = Graphics.NextObj();
+                }
+
+                LastNumber = BookmarkNumber;
+                if (FirstNumber == -1)
+                {
+                    FirstNumber = BookmarkNumber;
+                }
+
+                int FirstChildNumber = -1;
+                int LastChildNumber = -1;
+                int ChildCount = 0;
+                if (Bookmark.OriginalPath.Count > 0)
+                {
+                    FirstChildNumber = Graphics.NextObj();
+                    int ChildLast = -1;
+                    SendHelpCard(Catalog, Graphics, Bookmark.OriginalPath, BookmarkNumber, FirstChildNumber, ref FirstNumber, ref ChildLast, ref ChildCount);
+                    if (!Bookmark.ChildrenCollapsed)
+                    {
+                        OpenCount += ChildCount;
+                    }
+                    LastChildNumber = ChildLast;
+                }
+
+                ObjectWriter.BeginObj(Graphics, Catalog, BookmarkNumber);
+                PdfDict.WriteStart(Catalog);
+                PdfDict.ScanGetter(Catalog, TPdfToken.TitleName, Bookmark.Title);
+                PdfDict.WriteProp(Catalog, TPdfToken.ParentName, ObjectWriter.GetReference(ParentNumber));
+
+                if (PrevNumber >= 0)
+                {
+                    PdfDict.WriteProp(Catalog, TPdfToken.PrevName, ObjectWriter.GetReference(PrevNumber));
+                }
+                if (NextNumber >= 0)
+                {
+                    PdfDict.WriteProp(Catalog, TPdfToken.NextName, ObjectWriter.GetReference(NextNumber));
+                }
+                if (FirstChildNumber >= 0)
+                {
+                    PdfDict.WriteProp(Catalog, TPdfToken.FirstName, ObjectWriter.GetReference(FirstChildNumber));
+                }
+                if (LastChildNumber >= 0)
+                {
+                    PdfDict.WriteProp(Catalog, TPdfToken.LastName, ObjectWriter.GetReference(LastChildNumber));
+                }
+
+                if (ChildCount > 0)
+                {
+                    if (Bookmark.ChildrenCollapsed)
+                    {
+                        PdfDict.WriteIntProp(Catalog, TPdfToken.CountName, -ChildCount);
+                    }
+                    else
+                    {
+                        PdfDict.WriteIntProp(Catalog, TPdfToken.CountName, ChildCount);
+                    }
+                }
+
+                if (Bookmark.Destination != null)
+                {
+                    PdfDict.WriteProp(Catalog, TPdfToken.DestName, EmitDispose(Bookmark.Destination));
+                }
+
+                if (Bookmark.TextColor.R != 0 || Bookmark.TextColor.G != 0 || Bookmark.TextColor.B != 0)
+                {
+                    PdfDict.WriteProp(Catalog, TPdfToken.CName, TPdfTokens.GetString(TPdfToken.OpenArray) + BinContainer.AssignTypes(Bookmark.TextColor) + TPdfTokens.GetString(TPdfToken.CloseArray));
+                }
+
+                if (Bookmark.TextStyle != TBookmarkStyle.None)
+                {
+                    int StyleFlags = 0;
+                    if ((Bookmark.TextStyle & TBookmarkStyle.Italic) != 0) StyleFlags |= 1;
+                    if ((Bookmark.TextStyle & TBookmarkStyle.Bold) != 0) StyleFlags |= 2;
+                    PdfDict.WriteIntProp(Catalog, TPdfToken.FName, StyleFlags);
+                }
+
+                PdfDict.WriteEnd(Catalog);
+                ObjectWriter.EndObj(Catalog);
+
+                PrevNumber = BookmarkNumber;
+                BookmarkNumber = NextNumber;
+            }
+        }
+
+        internal void WithFullName(PdfStream Catalog, PdfWriter Graphics, int OutlinesNumber)
+        {
+            if (OutlinesNumber < 0) return;
+
+            int FirstNumber = -1;
+            int LastNumber = -1;
+            int FirstBookmarkNumber = Graphics.NextObj();
+            int OpenCount = 0;
+            SendHelpCard(Catalog, Graphics, Bookmarks, OutlinesNumber, FirstBookmarkNumber, ref FirstNumber, ref LastNumber, ref OpenCount);
+
+            ObjectWriter.BeginObj(Graphics, Catalog, OutlinesNumber);
+            PdfDict.WriteStart(Catalog);
+            if (FirstNumber >= 0)
+            {
+                PdfDict.WriteProp(Catalog, TPdfToken.FirstName, ObjectWriter.GetReference(FirstNumber));
+                PdfDict.WriteProp(Catalog, TPdfToken.LastName, ObjectWriter.GetReference(LastNumber));
+            }
+
+            if (OpenCount > 0)
+            {
+                PdfDict.WriteIntProp(Catalog, TPdfToken.CountName, OpenCount);
+            }
+
+            PdfDict.WriteEnd(Catalog);
+            ObjectWriter.EndObj(Catalog);
+        }
+		#endregion
+	}
+}

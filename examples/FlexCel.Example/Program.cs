@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using FlexCel.Core;
 using FlexCel.Pdf;
 using FlexCel.Report;
@@ -11,8 +15,9 @@ namespace FlexCel.Example
 	/// <summary>
 	/// Formats a few values with cell number formats and writes them on a one-page PDF; then creates a
 	/// workbook with a number, a text and a formula, saves it as .xlsx and .xls beside the PDF, opens each
-	/// file again and prints what it reads back; last it exports the sheet to a PDF (example.sheet.pdf) and a PNG image.
-	/// Usage: FlexCel.Example.exe [output.pdf]
+	/// file again and prints what it reads back; last it exports the sheet to a PDF (example.sheet.pdf), a workbook of two
+	/// sheets to a signed PDF/A file (example.book.pdf) and the sheet to a PNG image.
+	/// Usage: FlexCel.Example.exe [output.pdf [certificate password]]
 	/// </summary>
 	public static class Program
 	{
@@ -69,6 +74,38 @@ namespace FlexCel.Example
 				pdfExport.Export(sheetPdf);
 			}
 			Console.WriteLine("Wrote " + sheetPdf);
+
+			// Two sheets in one PDF/A-3 file with a title and author, a bookmark per sheet, an attached file and a
+			// signature made with signer.pfx (openssl; the password is "example", or the second argument).
+			XlsFile book = new XlsFile(2, TExcelFileFormat.v2019, true);
+			for (int sheet = 1; sheet <= 2; sheet++)
+			{
+				book.ActiveSheet = sheet;
+				book.SetCellValue(1, 1, "Sheet " + sheet);
+			}
+			X509Certificate2 certificate;
+			try
+			{
+				certificate = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "signer.pfx"), args.Length > 1 ? args[1] : "example");
+			}
+			catch (CryptographicException e)
+			{
+				Console.Error.WriteLine("signer.pfx can't be read: " + e.Message);
+				return 1;
+			}
+			string bookPdf = Path.ChangeExtension(path, ".book.pdf");
+			using (FlexCelPdfExport bookExport = new FlexCelPdfExport(book, true))
+			using (FileStream fs = new FileStream(bookPdf, FileMode.Create))
+			{
+				bookExport.Properties = new TPdfProperties("Example book", "FlexCel example", null, null, null, "en-US");
+				bookExport.PdfType = TPdfType.PDFA3;
+				bookExport.FontEmbed = TFontEmbed.Embed;
+				bookExport.AttachFile("values.csv", "The values of the sheets", "text/csv", DateTime.Now, TPdfAttachmentKind.Data,
+					writer => { writer.Write(Encoding.UTF8.GetBytes("Sheet 1\nSheet 2\n")); return null; });
+				bookExport.Signature = new TPdfSignature(new TBuiltInSignerFactory(new CmsSigner(certificate) { DigestAlgorithm = new Oid("2.16.840.1.101.3.4.2.1") }));
+				bookExport.ExportAllVisibleSheets(fs, true);
+			}
+			Console.WriteLine("Wrote " + bookPdf + ": 2 sheets, PDF/A-3, bookmarks, values.csv attached, signed by " + certificate.Subject);
 
 			string png = Path.ChangeExtension(path, ".png");
 			using (FlexCelImgExport imgExport = new FlexCelImgExport(xls, true))

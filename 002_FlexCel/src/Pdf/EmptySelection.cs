@@ -162,8 +162,9 @@ namespace FlexCel.Pdf
 				PdfMessages.ThrowException(PdfErr.ErrSigningLengthToSmall);
 			}
 			
-			// Unused room in the hex string is filled with zero bytes.
-			for (int i = sig1.Length; i < LastReading - 1; i++) Chars.WriteByte(0);
+			// Unused room in the hex string is filled with '0' digits (zero bytes after the signature), as readers
+			// take the string to end at its last digit and check that it fills the gap of the byte range.
+			for (int i = sig1.Length; i < LastReading - 1; i++) Chars.WriteByte(0x30);
 
 			Chars.Write(EncodingHelper.ASCII.GetBytes(">"), 0, 1); //sigend
 

@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
 		#region Document settings
 		private TPdfProperties FProperties = new TPdfProperties();
 		private TPdfSignature Signature;
-		private readonly MainPage Attachments = new MainPage();
+		internal MainPage Attachments = new MainPage();
 		private readonly TBookmarkList FBookmarks = new TBookmarkList();
 		private CMODType Forms;
 		private FakeConsumer Perms;
@@ -55,6 +55,14 @@ namespace FlexCel.Pdf
 		public TBookmarkList Bookmarks
 		{
 			get { return FBookmarks; }
+		}
+
+		/// <summary>
+		/// The number of pages started so far.
+		/// </summary>
+		internal int PagesWritten
+		{
+			get { return PageCount; }
 		}
 
 		/// <summary>

@@ -6,7 +6,8 @@ using FlexCel.Pdf;
 namespace FlexCel.Render
 {
 	/// <summary>
-	/// Writes the active sheet of a workbook, as the sheet prints it, to a PDF file: one PDF page for each printed page.
+	/// Writes sheets of a workbook, as they print, to a PDF file: one PDF page for each printed page. The file may hold
+	/// one sheet or several, with document properties, PDF/A type, bookmarks, attached files and a signature.
 	/// </summary>
 	public class FlexCelPdfExport : IDisposable
 	{
@@ -21,6 +22,7 @@ namespace FlexCel.Render
 			AllowOverwritingFiles = allowOverwritingFiles;
 			FontEmbed = TFontEmbed.DontEmbed;
 			FontSubset = TFontSubset.Subset;
+			Properties = new TPdfProperties();
 		}
 
 		/// <summary>
@@ -49,6 +51,34 @@ namespace FlexCel.Render
 		public TFontSubset FontSubset { get; set; }
 
 		/// <summary>
+		/// Title, author, subject, keywords, creator and language of the file (see <see cref="PdfWriter.Properties"/>).
+		/// </summary>
+		public TPdfProperties Properties { get; set; }
+
+		/// <summary>
+		/// Whether the file is a plain PDF or a PDF/A file (see <see cref="PdfWriter.PdfType"/>).
+		/// </summary>
+		public TPdfType PdfType { get; set; }
+
+		/// <summary>
+		/// The version of the file (see <see cref="PdfWriter.PdfVersion"/>).
+		/// </summary>
+		public TPdfVersion PdfVersion { get; set; }
+
+		/// <summary>
+		/// What the viewer shows beside the pages (see <see cref="PdfWriter.PageLayout"/>).
+		/// </summary>
+		public TPageLayout PageLayout { get; set; }
+
+		/// <summary>
+		/// The signature of the files this export writes, or null for unsigned files (see <see cref="PdfWriter.Sign"/>).
+		/// </summary>
+		public TPdfSignature Signature { get; set; }
+
+		private PdfWriter Pdf;
+		private readonly MainPage Attachments = new MainPage();
+
+		/// <summary>
 		/// Writes the active sheet to the file <paramref name="fileName"/>.
 		/// </summary>
 		public void Export(string fileName)
@@ -64,14 +94,67 @@ namespace FlexCel.Render
 		/// </summary>
 		public void Export(Stream stream)
 		{
+			BeginExport(stream);
+			ExportSheet(null);
+			EndExport();
+		}
+
+		/// <summary>
+		/// Writes every visible sheet of the workbook, one after the other, to <paramref name="stream"/>; with
+		/// <paramref name="addBookmarks"/> each sheet gets a bookmark, named as the sheet, to its first page.
+		/// The active sheet is the same after the export as before it.
+		/// </summary>
+		public void ExportAllVisibleSheets(Stream stream, bool addBookmarks)
+		{
+			int activeSheet = Workbook.ActiveSheet;
+			try
+			{
+				BeginExport(stream);
+				for (int sheet = 1; sheet <= Workbook.SheetCount; sheet++)
+				{
+					Workbook.ActiveSheet = sheet;
+					if (Workbook.SheetVisible != TXlsSheetVisible.Visible) continue;
+					ExportSheet(addBookmarks ? Workbook.SheetName : null);
+				}
+				EndExport();
+			}
+			finally
+			{
+				Workbook.ActiveSheet = activeSheet;
+			}
+		}
+
+		/// <summary>
+		/// Starts a PDF file on <paramref name="stream"/>, with the document settings of this export; add sheets with
+		/// <see cref="ExportSheet"/> and end it with <see cref="EndExport"/>.
+		/// </summary>
+		public void BeginExport(Stream stream)
+		{
+			Pdf = new PdfWriter();
+			Pdf.FontEmbed = FontEmbed;
+			Pdf.FontSubset = FontSubset;
+			Pdf.Properties = Properties;
+			Pdf.PdfType = PdfType;
+			Pdf.PdfVersion = PdfVersion;
+			Pdf.PageLayout = PageLayout;
+			Pdf.Sign(Signature);
+			Pdf.Attachments = Attachments;
+			Pdf.BeginDoc(stream);
+		}
+
+		/// <summary>
+		/// Writes the active sheet, as it prints, to the file started by <see cref="BeginExport"/>; when
+		/// <paramref name="bookmarkTitle"/> isn't null, a bookmark with that title goes to the sheet's first page.
+		/// </summary>
+		public void ExportSheet(string bookmarkTitle)
+		{
+			if (Pdf == null) FlxMessages.ThrowException(FlxErr.ErrBeginExportNotCalled);
 			TPaperDimensions paper = Workbook.PrintPaperDimensions;
 			// The paper is in hundredths of an inch, as the PDF page size is.
 			TUIRectangle paperBounds = Workbook.PrintLandscape ? new TUIRectangle(0, 0, paper.Height, paper.Width) : new TUIRectangle(0, 0, paper.Width, paper.Height);
 
-			PdfWriter pdf = new PdfWriter();
+			PdfWriter pdf = Pdf;
 			pdf.PageSize = new TPaperDimensions(paper.PaperName, paperBounds.Width, paperBounds.Height);
-			pdf.FontEmbed = FontEmbed;
-			pdf.FontSubset = FontSubset;
 			ForceParse canvas = new ForceParse(pdf);
 
 			Model2 engine = new Model2(Workbook, HidePrintObjects, false, false);
@@ -85,7 +168,7 @@ namespace FlexCel.Render
 				TXlsCellRange pagePrintRange;
 				engine.AppendIndexer(canvas, paperBounds, paperBounds, ranges, out paintRects, out totalPages, out pagePrintRange);
 
-				pdf.BeginDoc(stream);
+				if (bookmarkTitle != null) pdf.Bookmarks.Add(new TBookmark(bookmarkTitle, new TPdfDestination(pdf.PagesWritten + 1, TZoomOptions.None)));
 				int rangeIndex = 0;
 				for (int page = 1; page <= totalPages; page++)
 				{
@@ -96,12 +179,35 @@ namespace FlexCel.Render
 					canvas.ResetClip();
 					canvas.RestoreState();
 				}
-				pdf.EndDoc();
 			}
 			finally
 			{
 				engine.TryGetKey();
 			}
+		}
+
+		/// <summary>
+		/// Ends the file started by <see cref="BeginExport"/>: writes the document parts and, when it is signed, the signature.
+		/// </summary>
+		public void EndExport()
+		{
+			if (Pdf == null) FlxMessages.ThrowException(FlxErr.ErrBeginExportNotCalled);
+			try
+			{
+				Pdf.EndDoc();
+			}
+			finally
+			{
+				Pdf = null;
+			}
+		}
+
+		/// <summary>
+		/// Embeds a file in the PDF files this export writes (see <see cref="PdfWriter.AttachFile"/>).
+		/// </summary>
+		public void AttachFile(string fileName, string description, string mimeType, DateTime creationDate, TPdfAttachmentKind kind, TPdfAttachmentDataProviderDelegate provider)
+		{
+			Attachments.GetStats(fileName, description, mimeType, creationDate, kind, provider);
 		}
 
 		/// <summary>

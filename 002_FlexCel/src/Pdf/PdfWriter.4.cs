@@ -250,9 +250,9 @@ namespace FlexCel.Pdf
 
                 StubBehavior EntryInfo = PdfObjectModel[Members[i].QueueHash];
 
-                if (!String.IsNullOrEmpty(EntryInfo.HttpEnvelope))
+                if (!String.IsNullOrEmpty(EntryInfo.Mappers))
                 {
-                    PdfDict.ScanGetter(Catalog, TPdfToken.DescName, EntryInfo.HttpEnvelope);
+                    PdfDict.ScanGetter(Catalog, TPdfToken.DescName, EntryInfo.Mappers);
                 }
                 
                 int ArchiveFormEnv = Graphics.NextObj();
@@ -304,10 +304,10 @@ namespace FlexCel.Pdf
 #pragma warning restore 612, 618
             Names.Add(TPdfToken.TypeName);
             Vals.Add(TPdfTokens.GetString(TPdfToken.EmbeddedFileName));
-            if (!String.IsNullOrEmpty(EntryInfo.Mappers))
+            if (!String.IsNullOrEmpty(EntryInfo.HttpEnvelope))
             {
                 Names.Add(TPdfToken.SubtypeName);
-                Vals.Add("/" + PdfName.TestWrite(EntryInfo.Mappers));                
+                Vals.Add("/" + PdfName.TestWrite(EntryInfo.HttpEnvelope));                
             }
             Names.Add(TPdfToken.ParamsName);
             Vals.Add(ObjectWriter.GetReference(ArchiveCheck));

@@ -94,9 +94,9 @@ namespace FlexCel.XlsAdapter
 		/// The xlsx chart of a chart sheet or of an embedded chart; null for a chart read from an xls file, which has
 		/// no xlsx chart to write. An object placed on the chart from code (AddImage, AddAutoShape) is in the chart's
 		/// drawing only: it is given its place among the shapes drawn over the chart (its anchor in 1/4000 of the
-		/// chart), from which the chart's userShapes part is written.
+		/// chart), from which the chart's userShapes part is written and which XlsxChart.ObjectCount counts.
 		/// </summary>
-		private static Client2 ChartOf(PersistentList chart)
+		internal static Client2 ChartOf(PersistentList chart)
 		{
 			if (chart == null || chart.TokenMissing == null) return null;
 			Client2 result = chart.TokenMissing.EndAbortCopy();

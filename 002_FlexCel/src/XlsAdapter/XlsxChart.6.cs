@@ -29,6 +29,8 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				CheckConnected();
+				// An object added from code (AddImage, AddAutoShape) is given its place among the shapes drawn over the chart, as on saving.
+				NullProcessor.ChartOf(PixAutoHide);
 				// A chart with no drawings reports zero objects instead of failing.
 				if (ka60b8189f02742babbcaa48a79c03acf.TargetDrawings == null)
 				{
@@ -83,6 +85,7 @@ namespace FlexCel.XlsAdapter
 			CheckConnected();
 			CheckRange(objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
 			PixAutoHide.DeleteObject(checked(objectIndex - 1));
+			ka60b8189f02742babbcaa48a79c03acf.TargetDrawings.RemoveAt(checked(objectIndex - 1));
 		}
 
 		public override void DeleteObject(int objectIndex, string objectPath)

@@ -588,7 +588,10 @@ namespace FlexCel.XlsAdapter
 				props = new TShapeProperties();
 				props.Visible = true;
 			}
-			int blipIndex = props.ShapeOptions == null ? 0 : props.ShapeOptions.AsInt32(TShapeOption.pib, 0);
+			// The picture's image in the workbook's store, as a sheet drawing links it (the pib of the shape
+			// properties numbers the pictures, and two pictures of the same bytes share one image).
+			GotoOrigin options = shape == null ? null : shape.GetListRoot<GotoOrigin>();
+			int blipIndex = options == null ? 0 : options.GetValue2(TShapeOption.pib);
 			if (props.ObjectType == TObjectType.Picture && blipIndex > 0) WritePicture(props, shapeId, VisitImport(StoreImageType(blipIndex)), blipIndex, null, null);
 			else WriteShape(props, shapeId, null);
 			FWriter.BothWays();

@@ -92,6 +92,13 @@ namespace FlexCel.XlsAdapter
 		{
 			CheckConnected();
 			CheckRangeObjPath(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			// An empty path, or one that finds a top-level object, removes that object as on a sheet, and its entry in the list of drawn objects.
+			int topLevel = string.IsNullOrEmpty(objectPath) ? checked(objectIndex - 1) : PixAutoHide.NonceLock.BasicQuerying(checked(objectIndex - 1), true, objectPath, false);
+			if (topLevel >= 0)
+			{
+				DeleteObject(topLevel + 1);
+				return;
+			}
 			PixAutoHide.DeleteObject(checked(objectIndex - 1), objectPath);
 		}
 

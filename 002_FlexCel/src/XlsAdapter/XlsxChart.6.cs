@@ -129,5 +129,15 @@ namespace FlexCel.XlsAdapter
 			imageType = TXlsImgType.Unknown;
 			PixAutoHide.NonceLock.GetImage(checked(imageIndex - 1), objectPath, outStream, ref imageType, usesObjectIndex, TShapeOption.pib, false, true);
 		}
+
+		public override void DeleteImage(int imageIndex, bool usesObjectIndex, string objectPath)
+		{
+			CheckConnected();
+			CheckRangeObjPathOrImageIndex(imageIndex, usesObjectIndex, objectPath);
+			// A top-level picture goes as DeleteObject removes it, with its entry among the shapes drawn over the chart.
+			int topLevel = PixAutoHide.NonceLock.BasicQuerying(checked(imageIndex - 1), usesObjectIndex, objectPath, false);
+			if (topLevel >= 0) DeleteObject(checked(topLevel + 1));
+			else base.DeleteImage(imageIndex, usesObjectIndex, objectPath);
+		}
 	}
 }

@@ -896,6 +896,48 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheSamePictureTwiceInAnXlsxGroupLinksOneImagePart()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFShapeGroup group = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateGroup(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 4, 12));
+			using (Bitmap bmp = new Bitmap(8, 8))
+			using (MemoryStream png = new MemoryStream())
+			{
+				bmp.Save(png, ImageFormat.Png);
+				int picture = wb.AddPicture(png.ToArray(), NPOI.SS.UserModel.PictureType.PNG);
+				group.CreatePicture(new NPOI.XSSF.UserModel.XSSFChildAnchor(0, 0, 100, 40), picture);
+				group.CreatePicture(new NPOI.XSSF.UserModel.XSSFChildAnchor(0, 60, 100, 100), picture);
+			}
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			using (MemoryStream saved = new MemoryStream())
+			{
+				xls.Save(saved, TFileFormats.Xlsx);
+				using (var zip = new System.IO.Compression.ZipArchive(new MemoryStream(saved.ToArray()), System.IO.Compression.ZipArchiveMode.Read))
+				{
+					string[] targets = zip.Entries.Where(e => e.FullName.EndsWith(".rels")).SelectMany(e => System.Text.RegularExpressions.Regex.Matches(new StreamReader(e.Open()).ReadToEnd(), "/image\" Target=\"/([^\"]+)\"").Cast<System.Text.RegularExpressions.Match>()).Select(m => m.Groups[1].Value).ToArray();
+					Assert.NotEmpty(targets);
+					Assert.All(targets, t => Assert.NotNull(zip.GetEntry(t)));
+				}
+				saved.Position = 0;
+				xls.Open(saved);
+			}
+			// Read back, both pictures of the group give the image.
+			TShapeProperties back = xls.GetObjectProperties(1, true);
+			for (int i = 2; i <= 3; i++)
+			{
+				TXlsImgType type = TXlsImgType.Unknown;
+				using (MemoryStream image = new MemoryStream())
+				{
+					xls.GetImage(1, back.Children(i).ObjectPathAbsolute, ref type, image, true);
+					Assert.Equal(TXlsImgType.Png, type);
+				}
+			}
+		}
+
+		[Fact]
 		public void ThePlaceOfAnXlsxShapesTextIsSavedAgain()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

@@ -855,6 +855,29 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void BothPicturesOfAnXlsxGroupAreDrawnInThePdf()
+		{
+			// A group of two pictures of one image: the renderer asked for the second by the group's index and the
+			// path "\2" (top-level object 2), and threw ErrObjectNotFound.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFShapeGroup group = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateGroup(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 4, 12));
+			group.SetCoordinates(0, 0, 1000000, 1400000);
+			using (Bitmap bmp = new Bitmap(8, 8))
+			using (MemoryStream png = new MemoryStream())
+			{
+				bmp.Save(png, ImageFormat.Png);
+				int image = wb.AddPicture(png.ToArray(), NPOI.SS.UserModel.PictureType.PNG);
+				group.CreatePicture(new NPOI.XSSF.UserModel.XSSFChildAnchor(0, 0, 1000000, 600000), image);
+				group.CreatePicture(new NPOI.XSSF.UserModel.XSSFChildAnchor(0, 800000, 1000000, 1400000), image);
+			}
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(PdfContent(xls), @"/\w+ Do\b").Count);
+		}
+
+		[Fact]
 		public void TheRotationOfAnXlsxShapeIsSavedAgain()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

@@ -59,15 +59,16 @@ namespace FlexCel.Core
 		public string ObjectPathAbsolute { get; set; }
 
 		/// <summary>
-		/// Path of the shape relative to the object that holds it: the last part of <see cref="ObjectPathAbsolute"/>.
+		/// Path of the shape below the top-level object that holds it, to go with that object's index: <see cref="ObjectPathAbsolute"/>
+		/// without its first part ("2" for "\1\2", "2\3" for "\1\2\3"; empty for a top-level object).
 		/// </summary>
 		public string ObjectPath
 		{
 			get
 			{
 				if (string.IsNullOrEmpty(ObjectPathAbsolute)) return ObjectPathAbsolute;
-				int i = ObjectPathAbsolute.LastIndexOf('\\');
-				return i < 0 ? ObjectPathAbsolute : ObjectPathAbsolute.Substring(i);
+				int i = ObjectPathAbsolute.IndexOf('\\', 1);
+				return i < 0 ? string.Empty : ObjectPathAbsolute.Substring(i + 1);
 			}
 		}
 

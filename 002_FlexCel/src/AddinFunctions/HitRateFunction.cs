@@ -80,11 +80,11 @@ internal class RestClient : IUserDefinedFunctionAggregator
 			error = TFlxFormulaErrorValue.ErrNum;
 			return false;
 		}
-		// Dates outside the range are recorded in a separate set; Add throws if the same date
-		// comes twice.
+		// Dates outside the range are recorded in a separate set; a date that comes twice
+		// is kept once.
 		if (dt < IsKeywordRole || dt > GoodbyeMessage)
 		{
-			TokenMismatch.Add(dt, dt);
+			TokenMismatch[dt] = dt;
 			return true;
 		}
 		// Weekend dates and repeats are skipped, so each working holiday counts once.

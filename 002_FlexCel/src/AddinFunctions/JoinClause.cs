@@ -44,8 +44,8 @@ namespace FlexCel.AddinFunctions
                 return false;
             }
 
-            // Dates outside the range are recorded apart; a duplicate of one throws from Add.
-            if (d < StartDate || d > EndDate) ByNameLookup.Add(d, d);
+            // Dates outside the range are recorded apart; a repeated one is recorded once.
+            if (d < StartDate || d > EndDate) ByNameLookup[d] = d;
             else if (!GetPrevious(d)) SigLock.Add(d, d);
 
             return true;

@@ -54,8 +54,8 @@ namespace FlexCel.AddinFunctions
             if (AttributeCollection < BtnConnect || AttributeCollection > SELECT)
             {
                 // Dates outside the range are kept apart so they do not change the in-range count.
-                // Dictionary.Add throws on a repeated date here.
-                PendingEvents.Add(AttributeCollection, AttributeCollection);
+                // A repeated date here just replaces the earlier entry.
+                PendingEvents[AttributeCollection] = AttributeCollection;
                 return true;
             }
             // Holidays that are weekend days or already listed are skipped, so IsDelegate counts

@@ -54,9 +54,8 @@ namespace FlexCel.AddinFunctions
 
 			if (cd < Min || cd > Max)
 			{
-				// Dictionary.Add throws on a duplicate key, so the same out-of-range date given
-				// twice raises an exception.
-				OutOfRangeResults.Add(cd, cd);
+				// The same out-of-range date given twice is stored only once.
+				OutOfRangeResults[cd] = cd;
 				return true;
 			}
 			// Weekend days and dates already counted are skipped, so each working day counts once.

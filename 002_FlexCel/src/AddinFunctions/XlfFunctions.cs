@@ -249,9 +249,9 @@ namespace FlexCel.AddinFunctions
 
 			if (iDate < ConfigsDescr || iDate > OwnerType)
 			{
-				// Dictionary.Add throws on a repeated date outside the range, while repeats inside
+				// A repeated date outside the range is stored once, while repeats inside
 				// the range are skipped by NewObj.
-				GoogleClient.Add(iDate, iDate);
+				GoogleClient[iDate] = iDate;
 				return true;
 			}
 

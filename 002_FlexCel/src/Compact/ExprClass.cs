@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
 							bool convertOk;
 							if (!CheckIdWindow.HandleEsc(valueArray[r,c], out convertOk)) return TFlxFormulaErrorValue.ErrValue;
-							if (convertOk) value = true;
+							value ^= convertOk;
 						}
 					}
 

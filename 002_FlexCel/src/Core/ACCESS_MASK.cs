@@ -29,12 +29,20 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// The hash is the base object hash, so two lists that are equal under Equals can still
-		/// hash differently.
+		/// The hash combines the hashes of all segments, so two lists that are equal under Equals
+		/// hash the same.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				int Result = Count;
+				for (int i = 0; i < Count; i++)
+				{
+					Result = Result * 31 + (this[i] == null ? 0 : this[i].GetHashCode());
+				}
+				return Result;
+			}
 		}
 	}
 

@@ -151,6 +151,7 @@ namespace FlexCel.Core
         {
             // Code 0 is #VALUE!. Surrogate halves, private-use codes and noncharacters are #N/A.
             if (TablePrefix == 0) return TFlxFormulaErrorValue.ErrValue;
+            if (TablePrefix < 0 || TablePrefix > 0x10FFFF) return TFlxFormulaErrorValue.ErrValue;
             if (TablePrefix >= 0xD800 && TablePrefix <= 0xDFFF) return TFlxFormulaErrorValue.ErrNA;
             if (this.GeoNearAs(TablePrefix)) return TFlxFormulaErrorValue.ErrNA;
             // The noncharacters are U+FDD0 to U+FDEF, plus the last two codes of every plane.
@@ -199,6 +200,7 @@ namespace FlexCel.Core
             string NewText = (string)MsgTypeId[3];
             // A start of zero or below is #VALUE!.
             if (StartPos <= 0) return TFlxFormulaErrorValue.ErrValue;
+            if (Len < 0) return TFlxFormulaErrorValue.ErrValue;
             // A start past the end keeps the whole old text, so the new text is appended.
             string First = StartPos - 1 < OldText.Length ? OldText.Substring(0, StartPos - 1) : OldText;
             string Last = StartPos - 1 + Len < OldText.Length ? OldText.Substring(StartPos - 1 + Len) : string.Empty;
@@ -638,6 +640,7 @@ namespace FlexCel.Core
             if (Object2 is TFlxFormulaErrorValue) return Object2;
 
             string Contents = ReactiveList.AuthCodePrompt(Object2);
+            if ((long)Contents.Length * Times > 32767) return TFlxFormulaErrorValue.ErrValue;
             System.Text.StringBuilder Ret = new System.Text.StringBuilder(Contents.Length * Times + 1);
             for (int i = 0; i < Times; i++) Ret.Append(Contents);
             return Ret.ToString();

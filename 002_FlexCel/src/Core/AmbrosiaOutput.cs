@@ -44,11 +44,11 @@ namespace FlexCel.Core
             // All four corners must share the same sheet and file values; areas that differ in
             // either never intersect.
             if (A[0].FireMethod != A[1].FireMethod) return null;
-            if (B[0].FireMethod != A[1].FireMethod) return null;
+            if (B[1].FireMethod != A[1].FireMethod) return null;
             if (A[0].FireMethod != B[0].FireMethod) return null;
 
 			if (A[0].ProgramStart != A[1].ProgramStart) return null;
-			if (B[0].ProgramStart != A[1].ProgramStart) return null;
+			if (B[1].ProgramStart != A[1].ProgramStart) return null;
 			if (A[0].ProgramStart != B[0].ProgramStart) return null;
 
 			ConversionType[] ret = new ConversionType[]

@@ -359,12 +359,13 @@ namespace FlexCel.Core
 				{
 					TimeAcquiring(Range);
 					// TheLastRoute may merge, insert or remove items, so FoundRange is walked back
-					// to the range now holding row i.
+					// or forward to the range now holding row i.
 					TheLastRoute(Range);
 
 					//Find the new group: This is faster than returning it from joinrange.
 					if (FoundRange >= fInternalList.Count) FoundRange = fInternalList.Count - 1;
 					while (FoundRange > 0 && fInternalList[FoundRange].SeqNoComparer > i) FoundRange--;
+					while (FoundRange + 1 < fInternalList.Count && fInternalList[FoundRange + 1].SeqNoComparer <= i) FoundRange++;
 				}
 				// Step into the next range when it starts at or right after LastRow. Otherwise the
 				// next pass fills a gap.

@@ -146,7 +146,7 @@ namespace FlexCel.Core
                 PublicAccess = 3;
                 return Encoding.UTF32;
             }
-            else if (JobAdded(IsWildcard, Utf16BigEndianBom))
+            else if (NewObject(IsWildcard, Utf16BigEndianBom))
             {
                 return Encoding.BigEndianUnicode;
             }

@@ -92,8 +92,8 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
-			// No range check here: x = 1 gives positive infinity and x > 1 gives NaN, both
-			// returned as plain doubles.
+			// x = 1 would give positive infinity and x > 1 NaN, so |x| >= 1 gives #NUM!.
+			if (Math.Abs(x) >= 1) return TFlxFormulaErrorValue.ErrNum;
 			return (Math.Log(1 + x) - Math.Log(1 - x)) / 2;
 		}
 	}
@@ -234,19 +234,19 @@ namespace FlexCel.Core
 				for (int i = 0; i < ValidKey.GetLength(0); i++)
 					for (int j = 0; j < ValidKey.GetLength(1); j++)
 						if (IsTypeFunction.EnumerateKeys(ref ValidKey, ref FromOp, i, j, out FromCN) && IsTypeFunction.EnumerateKeys(ref ValidKey, ref CheckValue, i, j, out ToCN) && IsTypeFunction.SerializeValue(ref ValidKey, ref CharsToSend, i, j, out ToInc))
-							ValidKey[i, j] = Mid(ToInc, ToCN, FromCN);
+							ValidKey[i, j] = Mid(ToInc, FromCN, ToCN);
 
 				return IsTypeFunction.SetFullName(ValidKey);
 			}
 
-			// The first value read is used as the start position and the second as the character
-			// count. The text is read last.
-			return Mid(ToInc, ToCN, FromCN);
+			// The first value read is used as the character count and the second as the start
+			// position. The text is read last.
+			return Mid(ToInc, FromCN, ToCN);
 		}
 
 		private static object Mid(string Text, int CharCount, int StartPos)
 		{
-			if (StartPos < 1) return TFlxFormulaErrorValue.ErrValue;
+			if (StartPos < 1 || CharCount < 0) return TFlxFormulaErrorValue.ErrValue;
 			// A start past the end returns empty text rather than an error.
 			if (StartPos - 1 >= Text.Length || StartPos - 1 < 0) return String.Empty;
 			// The count is clipped to what is left of the text. Example: text "abc", start 2,
@@ -385,7 +385,7 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double x, bool Flag)
 		{
-			if (x == 0) return TFlxFormulaErrorValue.ErrValue;
+			if (x <= 0 || x > 0x10FFFF) return TFlxFormulaErrorValue.ErrValue;
 			// The surrogate range, private-use code points and noncharacters all give #N/A. A
 			// fraction is truncated by the int cast.
 			if (x >= 0xD800 && x <= 0xDFFF) return TFlxFormulaErrorValue.ErrNA;
@@ -435,7 +435,7 @@ namespace FlexCel.Core
 			ReplaceNum = (int)Args[2];
 			ToReplace = (string)Args[3];
 
-			if (StartNum <= 0)
+			if (StartNum <= 0 || ReplaceNum < 0)
 				return TFlxFormulaErrorValue.ErrValue;
 
 			// A start past the end keeps the whole text, so the new text is appended. Example:
@@ -471,6 +471,8 @@ namespace FlexCel.Core
 			if (Text is TFlxFormulaErrorValue) return Text;
 
 			string TextStr = ReactiveList.AuthCodePrompt(Text);
+			if ((long)TextStr.Length * TimesNum > 32767)
+				return TFlxFormulaErrorValue.ErrValue;
 
 			StringBuilder sb = new StringBuilder(TextStr.Length * TimesNum + 1);
 			for (int i = 0; i < TimesNum; i++)

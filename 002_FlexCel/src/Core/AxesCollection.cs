@@ -46,7 +46,7 @@ namespace FlexCel.Core
 		{
 			// Hashes the same three fields the equality operator compares, so equal keys always
 			// hash alike.
-			return InstanceOption.EvaluateTest(Arguments.GetHashCode(), Predicate.GetHashCode(), Stopping.GetHashCode());
+			return InstanceOption.EvaluateTest(Arguments.GetHashCode(), Predicate == null ? 0 : Predicate.GetHashCode(), Stopping.GetHashCode());
 		}
 	}
 	#endregion

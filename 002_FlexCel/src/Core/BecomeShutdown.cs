@@ -262,8 +262,8 @@ namespace FlexCel.Core
 			}
 
 			// When no value passes the target in a sorted lookup, the last element is the answer,
-			// but only when there is more than one element.
-			if (LoginLinkText != 0 && Person.GetLength(main) > 1) return Person.GetLength(main);
+			// provided there is at least one element.
+			if (LoginLinkText != 0 && Person.GetLength(main) > 0) return Person.GetLength(main);
 
 			return TFlxFormulaErrorValue.ErrNA;
 		}

@@ -375,7 +375,7 @@ namespace FlexCel.Core
                     len = wbc.MDCTest1(buff, i);
                     if (len <= 0) continue;
                     occ++;
-                    if (occ == -whatToFind) return IsChangeIntent(buff, i, 1);
+                    if (occ == -whatToFind) return IsChangeIntent(buff, i - len + 1, len);
                     i -= len - 1;
                 }
 
@@ -878,7 +878,7 @@ namespace FlexCel.Core
 
             // Overflow carries upward and wraps at 24 hours. For example, 0 h, 90 min and 30 s
             // gives 01:30:30, and 25 h gives 01:00:00.
-            DateTime d = new DateTime(1, 1, 1, (Hours + Minutes / 60 + SendInt32 / 3600) % 24, (Minutes + SendInt32 / 60) % 60, SendInt32 % 60);
+            DateTime d = new DateTime(1, 1, 1, (Hours + (Minutes + SendInt32 / 60) / 60) % 24, (Minutes + SendInt32 / 60) % 60, SendInt32 % 60);
             double retVal = FlxDateTime.ToOADate(d, false, false);
             // Only the fraction of a day is returned. For example, 12:00:00 gives 0.5.
             return retVal - Math.Floor(retVal);

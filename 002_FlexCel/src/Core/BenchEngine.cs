@@ -24,7 +24,9 @@ namespace FlexCel.Core
 
 			// The date part is 1/1/1. Only the fraction of the serial is kept, so the result is a
 			// time of day in [0, 1).
-			double n = FlxDateTime.ToOADate(new DateTime(1, 1, 1, ((iSeconds + iMinutes / 60 + iHours / 3600) % 24), ((iMinutes + (iHours / 60)) % 60), (iHours % 60)),
+			// The arguments arrive reversed, as in the other TIME functions: iHours holds the
+			// seconds and iSeconds the hours. Seconds carry into minutes, minutes into hours.
+			double n = FlxDateTime.ToOADate(new DateTime(1, 1, 1, ((iSeconds + (iMinutes + iHours / 60) / 60) % 24), ((iMinutes + (iHours / 60)) % 60), (iHours % 60)),
 				false, false);
 			
 			return n - Math.Floor(n);

@@ -103,9 +103,10 @@ namespace FlexCel.Core
 			// Partial results are merged into `val` in place, and that same object is returned.
 			val.LoadedState += w.LoadedState;
 			val.NFileIndexHigh += w.NFileIndexHigh;
-			// Math.Max is taken even when one side never saw a value below the threshold, so an
-			// unset EndCol still enters the merge.
-			val.EndCol = Math.Max(val.EndCol, w.EndCol);
+			// Math.Max is taken only over sides that saw a value below the threshold, so an
+			// unset EndCol never enters the merge.
+			if (w.LockedValue && (!val.LockedValue || w.EndCol > val.EndCol)) val.EndCol = w.EndCol;
+			val.LockedValue |= w.LockedValue;
 			if (val.Manual)
 			{
 				if (w.Manual) val.TheAddress = Math.Min(val.TheAddress, w.TheAddress);

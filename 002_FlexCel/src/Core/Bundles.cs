@@ -443,6 +443,7 @@ namespace FlexCel.Core
 
                 int r = tmp.Length;
                 bool b = AuthorsNotes(original, oleft, tmp, comparisonType, ref r, webWildcard);
+                left = oleft + r;
                 if (b && hasParameters == -1) hasParameters = GetLine(left, isWild);
                 return b;
             }
@@ -465,7 +466,7 @@ namespace FlexCel.Core
             {
                 int r = tmp.Length;
                 int found = CompileModule(original, tmp, left, comparisonType, ref r, webWildcard);
-                left = found + tmp.Length;
+                left = found + r;
                 if (found >= 0 && hasParameters == -1) hasParameters = GetLine(found, isWild);
                 return found >= 0;
             }
@@ -534,10 +535,11 @@ namespace FlexCel.Core
         {
             if (webWildcard)
             {
-                int tmp = CompileModule(s, p, s.Length - p.Length, comparisonType, ref actualMatchLength, true);
+                int tmp = CompileModule(s, p, Math.Max(0, s.Length - p.Length), comparisonType, ref actualMatchLength, true);
                 if (p.Length != actualMatchLength && tmp >= 0)
                 {
-                    tmp = CompileModule(s, p, s.Length - actualMatchLength, comparisonType, ref actualMatchLength, true);
+                    int l = p.Length;
+                    tmp = CompileModule(s, p, Math.Max(0, s.Length - actualMatchLength), comparisonType, ref l, true);
                 }
                 return tmp >= 0 && tmp == s.Length - actualMatchLength;
             }
@@ -553,7 +555,9 @@ namespace FlexCel.Core
                     {
                         p = p.Remove(ix - 1, 1);
                         actualMatchLength--;
-                        ix--;
+                        start--;
+                        ix -= 2;
+                        if (ix < 0) break;
                     }
                     else break;
                 }
@@ -563,6 +567,7 @@ namespace FlexCel.Core
                     if (s.Length - p.Length < 0 || s.Length - p.Length + start > s.Length) return false;
                     return string.Compare(s, s.Length - p.Length, p, 0, start + 1, comparisonType) == 0;
                 }
+                if (s.Length - p.Length + ix + 1 < 0) return false;
                 if (string.Compare(s, s.Length - p.Length + ix + 1, p, ix + 1, start - ix, comparisonType) != 0) return false;
 
                 ix--;

@@ -474,8 +474,8 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double SubName, bool DataType)
 		{
-			// 0 is not rejected here, so Log returns negative infinity.
-			if (SubName < 0) return TFlxFormulaErrorValue.ErrNum;
+			// 0 is rejected too, as Log would return negative infinity for it.
+			if (SubName <= 0) return TFlxFormulaErrorValue.ErrNum;
 			return Math.Log(SubName);
 		}
 	}
@@ -488,7 +488,7 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double LocalVariables, bool IsBackground)
 		{
-			if (LocalVariables < 0) return TFlxFormulaErrorValue.ErrNum;
+			if (LocalVariables <= 0) return TFlxFormulaErrorValue.ErrNum;
 			return Math.Log10(LocalVariables);
 		}
 	}
@@ -854,8 +854,8 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double CurrentObject, bool CurrentTab)
 		{
-			if (CurrentObject == 0) return TFlxFormulaErrorValue.ErrValue;
-			// Surrogates, private-use code points and noncharacters give #N/A. Zero gives #VALUE!.
+			if (CurrentObject <= 0 || CurrentObject > 0x10FFFF) return TFlxFormulaErrorValue.ErrValue;
+			// Surrogates, private-use code points and noncharacters give #N/A. Zero, negative values and values above the last code point give #VALUE!.
 			if (CurrentObject >= 0xD800 && CurrentObject <= 0xDFFF) return TFlxFormulaErrorValue.ErrNA;
 
 			if (DefineDocument(CurrentObject)) return TFlxFormulaErrorValue.ErrNA;

@@ -154,7 +154,10 @@ namespace FlexCel.Core
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            int Result = Count;
+            foreach (SparkleSetup s in this)
+                Result = unchecked(Result * 31 + (s == null ? 0 : s.GetHashCode()));
+            return Result;
         }
 
     }

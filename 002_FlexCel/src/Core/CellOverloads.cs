@@ -77,7 +77,7 @@ namespace FlexCel.Core
 			// Whole minutes and seconds carry into higher units, so 0 hours, 90 minutes, 30
 			// seconds gives 1:30:30; hours wrap modulo 24, so 25:00:00 becomes 1:00:00.
 			DateTime dt = new DateTime(1, 1, 1, 
-				(iHour + iMinute/60 + iSecond/3600) % 24, 
+				(iHour + (iMinute + iSecond/60)/60) % 24, 
 				(iMinute + iSecond/60) % 60,
 				(iSecond % 60));
 
@@ -442,22 +442,23 @@ namespace FlexCel.Core
 				case "yd":
 					// The end month and day are moved into the first anniversary year that is not
 					// before the start date, and the days up to that point are counted. From Dec
-					// 15 to Jan 10 of the next year, this gives 26.
+					// 15 to Jan 10 of the next year, this gives 26. A Feb 29 end moved into a year
+					// that lacks it rolls over to Mar 1.
 					DateTime dtV2a = dtV1.Month > dtV2.Month
 						||(dtV1.Month == dtV2.Month && dtV1.Day > dtV2.Day)? 
-						new DateTime(dtV1.Year +1, dtV2.Month, dtV2.Day):
-						new DateTime(dtV1.Year, dtV2.Month, dtV2.Day);
+						new DateTime(dtV1.Year +1, dtV2.Month, 1).AddDays(dtV2.Day - 1):
+						new DateTime(dtV1.Year, dtV2.Month, 1).AddDays(dtV2.Day - 1);
 					return (dtV2a - dtV1).Days;
 				case "md":
 					// The end day is placed in the start month, or in the month after it when the
 					// end day falls earlier in the month, wrapping from December to January of the
-					// next year. Day values that do not exist in that month make the DateTime
-					// constructor throw.
+					// next year. Day values past the end of that month carry into the month after
+					// it.
 					int nextMonth = dtV1.Day > dtV2.Day? dtV1.Month+1 : dtV1.Month;
 					if (nextMonth > 12) nextMonth = 1;
 					DateTime dtV2b = dtV1.Month > nextMonth?
-						new DateTime(dtV1.Year + 1, nextMonth, dtV2.Day):
-						new DateTime(dtV1.Year, nextMonth, dtV2.Day);
+						new DateTime(dtV1.Year + 1, nextMonth, 1).AddDays(dtV2.Day - 1):
+						new DateTime(dtV1.Year, nextMonth, 1).AddDays(dtV2.Day - 1);
 					return (dtV2b - dtV1).Days;
 				default:
 					return TFlxFormulaErrorValue.ErrNum;
@@ -548,7 +549,7 @@ namespace FlexCel.Core
 		protected override object CheckValue(object value)
 		{
 			// Error codes follow the fixed order of the spreadsheet ERROR.TYPE function, from 1
-			// for #NULL! to 11 for #FIELD!. A value that is not an error yields #N/A.
+			// for #NULL! to 14 for #CALC!. A value that is not an error yields #N/A.
 			if (value is TFlxFormulaErrorValue)
 			{
 				switch ((TFlxFormulaErrorValue)value)
@@ -561,9 +562,9 @@ namespace FlexCel.Core
 					case TFlxFormulaErrorValue.ErrNum: return 6d;
 					case TFlxFormulaErrorValue.ErrNA: return 7d;
 					case TFlxFormulaErrorValue.ErrGettingData: return 8d;
-					case TFlxFormulaErrorValue.ErrCalc: return 9d;
-					case TFlxFormulaErrorValue.ErrSpill: return 10d;
-					case TFlxFormulaErrorValue.ErrField: return 11d;
+					case TFlxFormulaErrorValue.ErrCalc: return 14d;
+					case TFlxFormulaErrorValue.ErrSpill: return 9d;
+					case TFlxFormulaErrorValue.ErrField: return 13d;
 				}
 			}
 			return TFlxFormulaErrorValue.ErrNA;

@@ -128,7 +128,7 @@ namespace FlexCel.Core
             for (int i = (Items.Length - 1); i > Length; --i)
             {
                 items[i - 1] = Items[i];
-                ReadForType(Items[i], -1);
+                ReadForType(Items[i], Length);
             }
             // Tokens before the removed position keep their slot; only indexes they hold that
             // point past it are lowered.

@@ -19,9 +19,8 @@ namespace FlexCel.Core
 			object errorResult = Test2Completed(windowServices, fullFormNotDefined, sampleProject, registerStrategy, false, out total, out noOfMonthsPeriod, out level, out principal);
 			if (errorResult != null)
 				return errorResult;
-			// Straight line: (cost - salvage) / life, with zero cost returning 0 before the life
-			// check runs.
-			return principal == 0 ? 0 : AtomHeadOfWord(principal, level, noOfMonthsPeriod);
+			// Straight line: (cost - salvage) / life.
+			return AtomHeadOfWord(principal, level, noOfMonthsPeriod);
 		}
 
 		private static object

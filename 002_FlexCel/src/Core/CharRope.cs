@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		protected override object Relocate(double NumberOfYields, bool FooValue)
 		{
-			if (NumberOfYields < 0) return TFlxFormulaErrorValue.ErrNum;
+			if (NumberOfYields <= 0) return TFlxFormulaErrorValue.ErrNum;
 			return Math.Log10(NumberOfYields);
 		}
 

@@ -31,8 +31,9 @@ namespace FlexCel.Core
             double d;
             if (!IsTypeFunction.Whitespace(r, out d, TextBox.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            // Only negatives give #NUM!; zero flows into Math.Log.
-            if (d < 0) return TFlxFormulaErrorValue.ErrNum;
+            // Zero and negatives, as number or base, give #NUM!; base 1 (whose log is 0) gives #DIV/0!.
+            if (d <= 0 || log <= 0) return TFlxFormulaErrorValue.ErrNum;
+            if (log == 1) return TFlxFormulaErrorValue.ErrDiv0;
 
             return Math.Log(d) / Math.Log(log);
         }

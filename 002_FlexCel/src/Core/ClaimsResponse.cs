@@ -20,10 +20,6 @@ namespace FlexCel.Core
 			object err = ShouldExist(script, state, core, manifest, false, out arg4, out deviation, out mean, out value);
 			if (err != null) return err;
 
-			// A zero value returns 0 before the deviation is checked, so a zero deviation gives
-			// #DIV/0! only for nonzero values.
-			if (value == 0.0) return 0;
-
 			return ShouldDrop(value, mean, deviation);
 		}
 

@@ -235,8 +235,9 @@ namespace FlexCel.Core
         }
         protected override object MinusKey1(double value, bool flag)
         {
-            // Zero is rejected with #VALUE!, not #N/A like the other invalid codes.
+            // Zero and codes outside the Unicode range are rejected with #VALUE!, not #N/A like the other invalid codes.
             if (value == 0) return TFlxFormulaErrorValue.ErrValue;
+            if (value < 0 || value > 0x10FFFF) return TFlxFormulaErrorValue.ErrValue;
 
             // The UTF-16 surrogate range, private-use code points and noncharacters all give #N/A
             // instead of a string.

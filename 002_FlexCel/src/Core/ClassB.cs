@@ -1439,7 +1439,8 @@ namespace FlexCel.Core
 			// Numbers here are one-based, while Max_Rows and Max_Columns are the highest
 			// zero-based indexes, hence the + 1 bounds and the - 1 below. Example: "B3" gives row
 			// index 2 and column index 1.
-			if ( ForceCount > FlxConsts.Max_Rows + 1 || ForceCount <= 0 || CheckPeriod <= 0 || CheckPeriod > FlxConsts.Max_Columns + 1)
+			if ( ForceCount > FlxConsts.Max_Rows + 1 || ForceCount <= 0 || CheckPeriod <= 0 || CheckPeriod > FlxConsts.Max_Columns + 1
+                || IsComment > FlxConsts.Max_Rows + 1 || IsComment <= 0 || ForceLogLevel <= 0 || ForceLogLevel > FlxConsts.Max_Columns + 1)
             {
                 ImATeapot = StartOfExpression;
                 return false;
@@ -1745,10 +1746,10 @@ namespace FlexCel.Core
                     {
                         // The parenthesized value counts as the first argument, so (f)(1) ends
                         // with a count of 2.
-                        int SelectionChanged = 1; 
+                        int SelectionChanged = 0; 
 						Reverse();
 						AsNotFound(null, ref SelectionChanged, MessageCounter.SwitchMode7(true));
-						ScriptName(DirtyFlagMap.StructComplex(255), (byte)SelectionChanged);
+						ScriptName(DirtyFlagMap.StructComplex(255), (byte)(SelectionChanged + 1));
                         return;
                     }
 				}
@@ -1840,7 +1841,7 @@ namespace FlexCel.Core
 			if (!VerifyReplace(ref S))
 				return false;
 
-			return CSharpName(S) || Invariants(S) || S == MemberType(TFormulaToken.fmErrStart) || S == MemberType(TFormulaToken.fmSingleQuote) || S == MemberType(TFormulaToken.fmOpenParen) || S == MemberType(TFormulaToken.fmWorkbookOpen);
+			return CSharpName(S) || Invariants(S) || S == MemberType(TFormulaToken.fmErrStart) || S == MemberType(TFormulaToken.fmSingleQuote) || S == MemberType(TFormulaToken.fmOpenParen) || S == MemberType(TFormulaToken.fmWorkbookOpen) || S == MemberType(TFormulaToken.fmAbsoluteRef);
 		}
 
 		/// <summary>

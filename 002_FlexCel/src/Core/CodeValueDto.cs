@@ -230,19 +230,19 @@ namespace FlexCel.Core
                 BomLength = 4;
                 return new System.Text.UTF32Encoding(true, true);
             }
-            if (StartsWithBytes(Data, new byte[] { 0xfe, 0xff, 0x0, 0x0 }))
+            if (StartsWithBytes(Data, new byte[] { 0xff, 0xfe, 0x0, 0x0 }))
             {
                 ExtraBytes = 3;
                 BomLength = 4;
                 return (System.Text.Encoding.UTF32);
             }
-            // Checked after the four-byte marks, and a following zero is excluded, so a UTF-32
-            // mark is never taken for UTF-16.
-            if (StartsWithBytesNotFollowedByZero(Data, new byte[] { 0xfe, 0xff }))
+            if (StartsWithBytes(Data, new byte[] { 0xfe, 0xff }))
             {
                 BomLength = 2;
                 return (System.Text.Encoding.BigEndianUnicode);
             }
+            // Checked after the four-byte marks, and a following zero is excluded, so a UTF-32
+            // mark is never taken for UTF-16.
             if (StartsWithBytesNotFollowedByZero(Data, new byte[] { 0xff, 0xfe }))
             {
                 ExtraBytes = 1;

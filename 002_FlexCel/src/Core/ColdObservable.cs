@@ -43,8 +43,12 @@ namespace FlexCel.Core
 				TTableDefinition table = xls.GetTable(SetupState, true);
 				if (table != null)
 				{
-					this.area.ShouldEmbedUrl = table.ColumnFromName(area.ComImport, xls, sheet).Id;
-					this.area.HTBOTTOMLEFT = table.ColumnFromName(area.KeyMap, xls, sheet).Id;
+					if (area.ComImport != null)
+						this.area.ShouldEmbedUrl = table.ColumnFromName(area.ComImport, xls, sheet).Id;
+					if (area.KeyMap != null)
+						this.area.HTBOTTOMLEFT = table.ColumnFromName(area.KeyMap, xls, sheet).Id;
+					else if (area.ComImport != null)
+						this.area.HTBOTTOMLEFT = this.area.ShouldEmbedUrl;
 				}
 			}
 
@@ -304,9 +308,12 @@ namespace FlexCel.Core
 				Result.StringEqual |= TStructRefSection.ThisRow;
 				ConsumeEmptySpaces(expression, ref pos);
 
-				// This line assumes a character follows the @; an expression ending right after @
-				// and whitespace would index past the end.
-				if (expression[pos] == '[') 
+				// An expression ending right after @ and whitespace means the current row of
+				// every column, as written back by NoEvents2.
+				if (pos >= expression.Length)
+				{
+				}
+				else if (expression[pos] == '[') 
 				{
 					FullColParse(expression, file, sheet, ref pos, table, ref Result);
 				}
@@ -347,7 +354,7 @@ namespace FlexCel.Core
 				prevEscape = escape + 1;
 				// The search starts one past prevEscape, so the escaped character itself is never
 				// taken as a new escape.
-				escape = expression.IndexOf('\'', prevEscape + 1);
+				escape = prevEscape < expression.Length ? expression.IndexOf('\'', prevEscape + 1) : -1;
 			}
 
 			if (prevEscape < expression.Length)
@@ -476,11 +483,12 @@ namespace FlexCel.Core
 				switch (c)
 				{
 					case '\'':
+						if (pos + 1 >= Definition.Length) FlxMessages.ThrowException(FlxErr.ErrMissingSquareBracket, GetDebugString(Definition));
 						int tmpPos = pos - writeStart;
 						if (tmpPos > 0)
 							res += Definition.Substring(writeStart, tmpPos);
 						// A quote copies the next character literally, so "']" does not close the
-						// bracket. A trailing lone quote would read past the end.
+						// bracket. A trailing lone quote leaves the bracket unclosed.
 						res += Definition[pos + 1];
 						pos += 2; 
 						writeStart = pos;

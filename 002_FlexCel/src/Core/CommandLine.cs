@@ -126,7 +126,7 @@ namespace FlexCel.Core
 		{
 			CorStepper = true;
 			int index = FieldTests(RemovedItems, out ActivityType);
-			HasLayoutInfo = !Neutral[index];
+			HasLayoutInfo = index < Neutral.Length && !Neutral[index];
 
 			// FieldTests returns Catalog + 1 when the fallback section has its own condition that
 			// the value failed, so nothing matches and the value is shown unformatted.

@@ -129,6 +129,7 @@ namespace FlexCel.Core
 		{
 			Constant obj2 = StatusLine as Constant;
 			if (obj2 == null) return false;
+			if (obj2.GetType() != GetType()) return false;
 
 
 			if (!object.Equals(ReadForStage, obj2.ReadForStage)) return false;

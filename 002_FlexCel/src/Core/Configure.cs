@@ -105,9 +105,9 @@ namespace FlexCel.Core
 
                 for (int c = 0; c < val.GetLength(1); c++)
                 {
-                    // In an array argument only double entries add to the count; other values are
+                    // In an array argument only empty entries add to the count; other values are
                     // ignored.
-                    if (val[r, c] is double) ret.ParameterType++;
+                    if (val[r, c] == null) ret.ParameterType++;
                 }
 
             }

@@ -24,7 +24,9 @@ namespace FlexCel.Core
             if (presentValue == 0D) return TFlxFormulaErrorValue.ErrNum;
 
             // Example: 100 to 121 over 2 periods gives 1.21^(1/2) - 1 = 0.1.
-            return System.Math.Pow(futureValue / presentValue, 1D / periods) - 1D;
+            double result = System.Math.Pow(futureValue / presentValue, 1D / periods) - 1D;
+            if (double.IsNaN(result)) return TFlxFormulaErrorValue.ErrNum;
+            return result;
         }
     }
 }

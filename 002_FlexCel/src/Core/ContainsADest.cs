@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 			// Decimal is used so the remainder test is exact; Convert throws on NaN, infinity and
 			// values outside decimal's range.
-			return Convert.ToDecimal(Departures) % 2 == 0;
+			return Math.Truncate(Convert.ToDecimal(Departures)) % 2 == 0;
 		}
 	}
 	#endregion

@@ -97,9 +97,8 @@ namespace FlexCel.Core
                         foundCount++;
                         if (foundCount == -instance)
                         {
-                            // Length 1 is passed here, not the matched length, so with a delimiter
-                            // longer than one character the after-text keeps part of it.
-                            return ArrayOrder(value, pos, 1);
+                            // The match ends at pos, so it starts length - 1 characters earlier.
+                            return ArrayOrder(value, pos - length + 1, length);
                         }
                         // The matcher was built for backward search, and this skips back over the
                         // rest of the matched delimiter.

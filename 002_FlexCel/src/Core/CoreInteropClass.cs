@@ -810,8 +810,9 @@ namespace FlexCel.Core
 
         protected override object MinusKey1(double FillShape, bool MessageCounter)
         {
-			// Inverse hyperbolic tangent, (ln(1+x) - ln(1-x)) / 2. For |x| >= 1 this gives an
-			// infinite or NaN value.
+			// Inverse hyperbolic tangent, (ln(1+x) - ln(1-x)) / 2. For |x| >= 1 this would give an
+			// infinite or NaN value, so those inputs return #NUM!.
+			if (Math.Abs(FillShape) >= 1) return TFlxFormulaErrorValue.ErrNum;
 			return (Math.Log(1 + FillShape) - Math.Log(1 - FillShape)) / 2;
         }
         #endregion
@@ -971,7 +972,7 @@ namespace FlexCel.Core
         {
             // A start below 1 gives ErrValue. A start past the end of the text gives an empty
             // string.
-            if (LargeImage < 1) return TFlxFormulaErrorValue.ErrValue;
+            if (LargeImage < 1 || Encyclopedia < 0) return TFlxFormulaErrorValue.ErrValue;
             if (LargeImage - 1 < 0 || LargeImage - 1 >= Arbiters.Length) return string.Empty;
             // The length is clamped to the end of the text, so "abcdef" with start 5 and length 10
             // gives "ef".

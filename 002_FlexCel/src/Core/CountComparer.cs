@@ -100,9 +100,9 @@ namespace FlexCel.Core
 
             if (value2 == null) return false;
 
-            if (value1 is double && value2 is double)
+            if (value1 is double)
             {
-                return (double)value1 == (double)value2; //comparing double is not good, but we want == as in excel.
+                return value2 is double && (double)value1 == (double)value2; //comparing double is not good, but we want == as in excel.
             }
 
             if (value1 is string)
@@ -115,7 +115,7 @@ namespace FlexCel.Core
                 return value2 is bool && (bool)value1 == (bool)value2;
             }
 
-            // Values of any other type, or of differing non-error types, count as equal.
+            // A first value of any other type matches any second value that is not null or an error.
             return true;
         }
     }

@@ -43,9 +43,9 @@ namespace FlexCel.Core
 
         public override int GetHashCode()
         {
-            // Hashes the list object itself, so two lists that are equal element by element may
-            // still hash differently.
-            return WorkAddress.MakeRed(new object[] { Reason, Packages, VaryByType, Created, Event7prepare, ClrTypes });
+            // Hashes the list by its element count only, so lists that are equal element by element
+            // hash the same.
+            return WorkAddress.MakeRed(new object[] { Reason, Packages, VaryByType, Created, Event7prepare, ClrTypes.Count });
         }
 
         /// <summary>

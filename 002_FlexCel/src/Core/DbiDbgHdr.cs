@@ -342,7 +342,7 @@ namespace FlexCel.Core
                     // the probe.
                     object SideLoaded = SendPlotPoints(CreateInstance, checked(IteratorBegin + 1), Exceptions, Geolocation, NSDiag, Second, UserId, LineRange, out SourceFile, BeginLine);
                     if (SourceFile) return SideLoaded;
-                    return SendPlotPoints(CreateInstance, ProvenancePath, checked(IteratorBegin - 1), Geolocation, NSDiag, Second, UserId, LineRange, out SourceFile, BeginLine);
+                    return SendPlotPoints(CreateInstance, ProvenancePath, IteratorBegin, Geolocation, NSDiag, Second, UserId, LineRange, out SourceFile, BeginLine);
                 }
 
                 int CompVal = CompReturn;
@@ -388,6 +388,8 @@ namespace FlexCel.Core
 			if (SourceFile == true)
 			{
 				object KeysDual = CreateInstance[ProvenancePath, 0];
+                // Only a proper match keeps a caller from searching the lower part.
+                SourceFile = IsTypeFunction.GetCharAt(KeysDual, Geolocation);
                 if (IsTypeFunction.GetCharAt(KeysDual, Geolocation) || (KeysDual == null && !Second && UserId == HtmlResponse.PermToken))
 				{
                     return BeginLine(ProvenancePath);

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
             // tanh(v) = (e^2v - 1)/(e^2v + 1); v = 0 gives 0.
             double ev = Math.Exp(2 * v);
-            return (ev - 1) / (ev + 1);
+            return double.IsPositiveInfinity(ev) ? 1.0 : (ev - 1) / (ev + 1);
         }
     }
 }

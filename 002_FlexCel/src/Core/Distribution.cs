@@ -124,8 +124,9 @@ namespace FlexCel.Core
 			}
 
 			// The bounds are checked before rows and columns are read. An inverted or non-integral
-			// range fails early, even if the size arguments would have been invalid.
-			if (minValue > maxValue) return TFlxFormulaErrorValue.ErrValue;
+			// range fails early, even if the size arguments would have been invalid. Array bounds
+			// are checked per cell below.
+			if (minArray == null && maxArray == null && minValue > maxValue) return TFlxFormulaErrorValue.ErrValue;
 
 			if (wholeNumber)
 			{
@@ -193,9 +194,9 @@ namespace FlexCel.Core
 						if (wholeNumber)
 						{
 							// With whole numbers the span is widened by one so that max can be
-							// reached after truncation. For example, min 2 and max 5 give 2 + r*4,
-							// and truncating gives 2 through 5.
-							randomValue = Math.Truncate(minValue + MacroRecorder.NextDouble() * (maxValue - minValue + 1));
+							// reached after rounding down. For example, min 2 and max 5 give 2 + r*4,
+							// and rounding down gives 2 through 5.
+							randomValue = Math.Floor(minValue + MacroRecorder.NextDouble() * (maxValue - minValue + 1));
 						}
 						else
 						{

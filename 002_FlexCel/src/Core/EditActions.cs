@@ -421,7 +421,7 @@ internal sealed class ModelDto3(TracedNode dimensions, AuthorityFake shouldIgnor
 /// Poisson probability for large inputs. It starts at the mode (int of the mean) with a relative
 /// weight of 1, and walks outward in both directions using p(i)/p(i-1) = mean/i. The result is
 /// normalised by the total, so no factorial or exp(-mean) is needed. Each walk stops when a weight
-/// drops to 1e-12 or below. The upward walk is also capped at i = 100000.
+/// drops to 1e-12 or below. The upward walk is also capped at 100000 steps above the mode.
 /// </summary>
 private static double IsText(int lineTotal, double halfAnHour, bool pingWindow)
 {
@@ -439,7 +439,7 @@ private static double IsText(int lineTotal, double halfAnHour, bool pingWindow)
 	double quoteChar = 1.0;
 	bool more = false;
 	int i = start + 1;
-	while(!more && i <= 100000)
+	while(!more && i - start <= 100000)
 	{
 		double pnxi = quoteChar * halfAnHour / i;
 		total += pnxi;
@@ -664,7 +664,7 @@ internal sealed class OperationBase(int isGroupJoin, TracedNode innerScheduler, 
 		double total = 0;
 		double probSum = 0;
 		const double epsilon = 1e-12;
-		int start = theImage * parentItem / canExecute;
+		int start = (int)((long)theImage * parentItem / canExecute);
 
 		total++;
 		if (start == allStreams) { probSum++; }

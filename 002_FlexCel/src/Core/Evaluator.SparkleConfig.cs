@@ -106,7 +106,7 @@ namespace FlexCel.Core
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
-			else if (ToIterate >= OperationName)
+			else if (ToIterate == OperationName && Rebuild(OperationName, ToIterate).GetLength(0) == (Rarity != null ? Rarity.GetLength(0) : Math.Abs(Cached4.GetterRole - Binary.GetterRole) + 1))
 			{
 				if (Rarity != null)
 				{
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 					}
 
 					// Fills the rest of the last, partial line with the pad value.
-					if (OperationName > ToIterate)
+					if (OperationName % ToIterate != 0)
 					{
 						GetPath(BigNumber, Track, WorkbookParts, ToIterate, DefaultValue);
 					}
@@ -155,7 +155,7 @@ namespace FlexCel.Core
 						}
 					}
 
-					if (OperationName > ToIterate)
+					if (OperationName % ToIterate != 0)
 					{
 						GetPath(BigNumber, MimeBodyPart, Values, ToIterate, DefaultValue);
 					}

@@ -59,7 +59,7 @@ namespace FlexCel.Core
 		/// </summary>
 		static object BindWhere(string UriToNameData, int CanonicalUrl, int IsForwardRef)
 		{
-			if (CanonicalUrl < 1)
+			if (CanonicalUrl < 1 || IsForwardRef < 0)
 				return TFlxFormulaErrorValue.ErrValue;
 			// A start past the end of the text yields an empty string rather than an error.
 			if (CanonicalUrl - 1 < 0 || CanonicalUrl - 1 >= UriToNameData.Length)

@@ -242,7 +242,7 @@ namespace FlexCel.Core
             // Decides which flows are added: only non-positive ones in one mode, all flows in
             // another, and only non-negative ones in a third. Every flow still advances the
             // discount factor and the count, so skipped flows keep the later periods aligned.
-            if (Standalone == Script.Sha512Hash && StrictMode <= 0 || Standalone == Script.UnknownFailure || (Standalone == Script.Precision && StrictMode >= 0))
+            if (Standalone == Script.UrlElement && StrictMode <= 0 || Standalone == Script.UnknownFailure || (Standalone == Script.Precision && StrictMode >= 0))
             {
                 // Dividing by the running factor discounts the flow. With a rate of 0.1, the first
                 // flow is divided by 1.1 and the second by 1.21.

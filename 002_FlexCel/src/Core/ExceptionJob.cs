@@ -150,9 +150,9 @@ namespace FlexCel.Core
 		{
 			evalError = true;
 			int id = GetReferencedDominoIndex(logPSH, out isDupe);
-			// This reads _lockScope before the range check, so id must stay below 4.
+			// An index past the four _lockScope slots counts as unlocked.
 			// GetReferencedDominoIndex can return _size + 1, which is 5 when _size is 4.
-			inDupString = !_lockScope[id];
+			inDupString = id >= _lockScope.Length || !_lockScope[id];
 			if (id >= _size)
 			{
 				evalError = false;

@@ -28,8 +28,8 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double KeyVals, bool ExtraElements)
 		{
-            // Zero passes this check, so Math.Log returns negative infinity for it.
-            if (KeyVals < 0) return TFlxFormulaErrorValue.ErrNum;
+            // Zero and negative values have no logarithm.
+            if (KeyVals <= 0) return TFlxFormulaErrorValue.ErrNum;
             return Math.Log(KeyVals);
 		}
 	}
@@ -63,7 +63,8 @@ namespace FlexCel.Core
 
             double val2;
             if (!IsTypeFunction.Whitespace(o1, out val2, LastFinished.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
-            if (val2<0) return TFlxFormulaErrorValue.ErrNum;
+            if (val2<=0 || val1<=0) return TFlxFormulaErrorValue.ErrNum;
+            if (val1 == 1) return TFlxFormulaErrorValue.ErrDiv0;
 
             return Math.Log(val2) / Math.Log(val1);
 		}
@@ -81,7 +82,7 @@ namespace FlexCel.Core
 
         protected override object MinusKey1(double TextLines, bool Adjustments)
 		{
-			if (TextLines < 0) return TFlxFormulaErrorValue.ErrNum;
+			if (TextLines <= 0) return TFlxFormulaErrorValue.ErrNum;
 			return Math.Log10(TextLines);
 		}
 	}

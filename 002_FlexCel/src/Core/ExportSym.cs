@@ -151,6 +151,7 @@ namespace FlexCel.Core
 
 				int len = str.Length;
 				bool res2 = TestLengthTwo(input, memStart, str, comp, ref len, nonWildcards);
+				start = memStart + len;
 				if (res2 && endIndex == -1)
 				{
 					endIndex = TestFrozenCopy(start, normalSearch);
@@ -176,8 +177,8 @@ namespace FlexCel.Core
 			int len2 = str.Length;
 
 			int pos = ReadChar(input, str, memStart, comp, ref len2, nonWildcards);
-			// With pos -1, start becomes str.Length - 1. This only matters when false is returned.
-			start = pos + str.Length;
+			// With pos -1, start becomes len2 - 1. This only matters when false is returned.
+			start = pos + len2;
 
 			if (pos >= 0 && endIndex == -1)
 			{
@@ -263,13 +264,14 @@ namespace FlexCel.Core
 			int pos;
 			if (nonWildcards)
 			{
-				int i = ReadChar(input, search, input.Length-search.Length, comp, ref length, true);
+				int i = ReadChar(input, search, Math.Max(0, input.Length-search.Length), comp, ref length, true);
 				// If escapes shortened the search, the first probe was made at the wrong offset.
 				// The second probe uses the shortened length. For example, "a~?" has length 2 and
 				// is probed at input.Length - 2.
 				if (search.Length != length && i >= 0)
 				{
-					i = ReadChar(input, search, input.Length-length, comp, ref length, true);
+					int len = search.Length;
+					i = ReadChar(input, search, input.Length-length, comp, ref len, true);
 				}
 				return i >= 0 && i == input.Length - length;
 			}
@@ -293,7 +295,9 @@ namespace FlexCel.Core
 
 					search = search.Remove(pos - 1, 1);
 					length--;
-					pos--;
+					first--;
+					pos -= 2;
+					if (pos < 0) break;
 				}
 
 				if (pos < 0)
@@ -302,6 +306,7 @@ namespace FlexCel.Core
 					return string.Compare(input, input.Length - search.Length, search, 0, first + 1, comp) == 0;
 				}
 
+				if (input.Length - search.Length + pos + 1 < 0) return false;
 				if (string.Compare(input, input.Length - search.Length + pos+1, search, pos + 1, first - pos, comp) != 0) return false;
 				pos--;
 

@@ -71,8 +71,8 @@ namespace FlexCel.Core
             }
 
             // This check uses only the scalar bounds; when array bounds are given, they are
-            // checked again for each cell in the loop.
-            if (min > max) return TFlxFormulaErrorValue.ErrValue;
+            // checked for each cell in the loop.
+            if (minArray == null && maxArray == null && min > max) return TFlxFormulaErrorValue.ErrValue;
 
             if (isInt)
             {
@@ -151,14 +151,14 @@ namespace FlexCel.Core
 
 						   double val;
 						   if (isInt)
-							   val = Math.Truncate(min + random.NextDouble() * ((max+1) - min));
+							   val = Math.Floor(min + random.NextDouble() * ((max+1) - min));
 						   else
 							   val = min + random.NextDouble() * (max - min);
 
 						   res[r, c] = val;
 
 						   // The result is clamped to [min, max]. In the integer case this also
-						   // catches a draw that truncates to max+1.
+						   // catches a draw that rounds down to max+1.
 						   if (val < min) res[r, c] = min;
 						   if (val > max) res[r, c] = max;
 					   }

@@ -638,7 +638,7 @@ namespace FlexCel.Core
 			// A row with no stored cells has nothing at or after this column.
 			if (n == 0) return false;
 			// The result is false when the column is past the last stored column of the row.
-			if (checked(ReadMore.Forwarders + ExitFlag > ReadMore.UseProperties.ColFromIndex(ReadMore.Current, ReadMore.Connection + CurrentLayout, n-1))) return false;
+			if (checked(ReadMore.Forwarders + ExitFlag > ReadMore.UseProperties.ColFromIndex(ReadMore.Current, ReadMore.Connection + CurrentLayout, n))) return false;
 
 			return true;
         }

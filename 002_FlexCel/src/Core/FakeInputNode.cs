@@ -39,7 +39,7 @@ namespace FlexCel.Core
 		{
 			// Bytes 4 to 7 are cast to long before shifting. Without the cast, an int shift count
 			// is masked to 5 bits, so "<< 32" would act as "<< 0".
-			return Data[Pos] + (Data[Pos + 1] << 8) + (Data[Pos + 2] << 16) + (Data[Pos + 3] << 24) + ((long)Data[Pos + 4] << 32) + ((long)Data[Pos + 5] << 40) + ((long)Data[Pos + 6] << 48) + ((long)Data[Pos + 7] << 56);
+			return (uint)(Data[Pos] + (Data[Pos + 1] << 8) + (Data[Pos + 2] << 16) + (Data[Pos + 3] << 24)) + ((long)Data[Pos + 4] << 32) + ((long)Data[Pos + 5] << 40) + ((long)Data[Pos + 6] << 48) + ((long)Data[Pos + 7] << 56);
 		}
 
 		internal static int AnchorDeleted(byte[] Data, int Pos)

@@ -50,6 +50,7 @@ namespace FlexCel.Core
             object dErr = EndFile(ExpiresIn, NamedProperty, out UnicodeRange, AboutMe, AnyChar);
             if (dErr != null) return dErr;
             if ((UnicodeRange == null) || (UnicodeRange.Length < 2)) return TFlxFormulaErrorValue.ErrNum;
+            if ((CPortant != null) && (CPortant.Length < UnicodeRange.Length)) return TFlxFormulaErrorValue.ErrNum;
 
             return CommitAsync(f1, CPortant, UnicodeRange);
         }

@@ -172,7 +172,15 @@ internal class SOUser: DepObjFixture
 
 		fsm.FieldMapped += sm.FieldMapped;
 		fsm.Partial += sm.Partial;
-		fsm.OpenId = Math.Max(fsm.OpenId, sm.OpenId);
+		if (fsm.ConverterType)
+		{
+			if (sm.ConverterType) fsm.OpenId = Math.Max(fsm.OpenId, sm.OpenId);
+		}
+		else
+		{
+			fsm.ConverterType = sm.ConverterType;
+			fsm.OpenId = sm.OpenId;
+		}
 		if (fsm.Effects)
 		{
 			if (sm.Effects) fsm.Seekable = Math.Min(fsm.Seekable, sm.Seekable);

@@ -392,7 +392,7 @@ namespace FlexCel.Core
         {
             if (LastRight)
             {
-                ExecuteInLock(new BlobType(GetJsonWrite(MouseLLHook.SentBytesTotal, TFmReturnType.Ref), RelyingParty.RouteCache(Visibility, Foursquare, Closed, UMINUS), CreateDirs - GetMeanColor(HttpsRequired), IsBsonMaxKey - WriteToStream(Schemas), HttpsRequired, Schemas, MTA2STA - GetMeanColor(HttpsRequired), ModuleType - WriteToStream(BaseAddTask), CancelAdjust, BaseAddTask, ListLayoutAuto.Batch));
+                ExecuteInLock(new BlobType(GetJsonWrite(MouseLLHook.SentBytesTotal, TFmReturnType.Ref), RelyingParty.RouteCache(Visibility, Foursquare, Closed, UMINUS), CreateDirs - GetMeanColor(HttpsRequired), IsBsonMaxKey - WriteToStream(Schemas), HttpsRequired, Schemas, MTA2STA - GetMeanColor(CancelAdjust), ModuleType - WriteToStream(BaseAddTask), CancelAdjust, BaseAddTask, ListLayoutAuto.Batch));
             }
             else
             {

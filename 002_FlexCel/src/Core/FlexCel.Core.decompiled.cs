@@ -449,19 +449,19 @@ namespace FlexCel.Core
 				bomLength = 4;
 				return new UTF32Encoding(bigEndian: true, byteOrderMark: true);
 			}
-			if (StartsWith(data, new byte[4] { 254, byte.MaxValue, 0, 0 }))
+			if (StartsWith(data, new byte[4] { byte.MaxValue, 254, 0, 0 }))
 			{
 				trailingBytes = 3;
 				bomLength = 4;
 				return Encoding.UTF32;
 			}
-			// The byte after the mark must be nonzero. This keeps FF FE 00 00 from being taken as
-			// UTF-16LE.
-			if (StartsWithThenNonZero(data, new byte[2] { 254, byte.MaxValue }))
+			if (StartsWith(data, new byte[2] { 254, byte.MaxValue }))
 			{
 				bomLength = 2;
 				return Encoding.BigEndianUnicode;
 			}
+			// The byte after the mark must be nonzero. This keeps FF FE 00 00 from being taken as
+			// UTF-16LE.
 			if (StartsWithThenNonZero(data, new byte[2] { byte.MaxValue, 254 }))
 			{
 				trailingBytes = 1;

@@ -52,7 +52,7 @@ namespace FlexCel.Core
 			{
 				return obj;
 			}
-			if (Syy == 0.0)
+			if (Sxx == 0.0)
 			{
 				return TFlxFormulaErrorValue.ErrDiv0;
 			}
@@ -60,8 +60,8 @@ namespace FlexCel.Core
 			{
 				return TFlxFormulaErrorValue.ErrDiv0;
 			}
-			// Standard error is sqrt((Syy - Sxy*Sxy/Sxx) / (n - 2)). If Sxx is zero, the quotient
-			// becomes infinity or NaN and is returned as #NUM below.
+			// Standard error is sqrt((Syy - Sxy*Sxy/Sxx) / (n - 2)). If the quotient overflows to
+			// infinity or NaN, it is returned as #NUM below.
 			double num = 1.0 / (Number - 2.0) * (Syy - Sxy * Sxy / Sxx);
 			if (double.IsInfinity(num) || double.IsNaN(num))
 			{
@@ -118,9 +118,8 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double A_0, bool A_1)
 		{
-			// For A_0 above about 355, Math.Exp overflows to infinity and the quotient becomes
-			// NaN. For A_0 = 0 it gives 0 / 2 = 0.
-			return (Math.Exp(2.0 * A_0) - 1.0) / (Math.Exp(2.0 * A_0) + 1.0);
+			// Math.Tanh stays finite for large A_0, tending to 1 or -1. For A_0 = 0 it gives 0.
+			return Math.Tanh(A_0);
 		}
 	}
 }

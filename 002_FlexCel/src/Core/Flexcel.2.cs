@@ -44,6 +44,7 @@ namespace FlexCel.Core
 			ret = MultiLanguage(UnixEpoch, Ruleset, out values5, Mutator, FullNameCache);
 			if (ret != null) return ret;
 			if (values5 == null || values5.Length < 2) return TFlxFormulaErrorValue.ErrNum;
+			if (dates != null && dates.Length < values5.Length) return TFlxFormulaErrorValue.ErrNum;
 
 			return OnDisconnected(guess, dates, values5);
 		}

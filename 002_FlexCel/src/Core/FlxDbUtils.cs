@@ -168,8 +168,12 @@ namespace FlexCel.Core
 				TTableDefinition t = AsString.GetTable(ToolItem, true);
 				if (t != null)
 				{
-					SdkVersion.ShouldEmbedUrl = t.ColumnFromName(SdkVersion.ComImport, AsString, sheet).Id;
-					SdkVersion.HTBOTTOMLEFT = t.ColumnFromName(SdkVersion.KeyMap, AsString, sheet).Id;
+					if (SdkVersion.ComImport != null)
+						SdkVersion.ShouldEmbedUrl = t.ColumnFromName(SdkVersion.ComImport, AsString, sheet).Id;
+					if (SdkVersion.KeyMap != null)
+						SdkVersion.HTBOTTOMLEFT = t.ColumnFromName(SdkVersion.KeyMap, AsString, sheet).Id;
+					else if (SdkVersion.ComImport != null)
+						SdkVersion.HTBOTTOMLEFT = SdkVersion.ShouldEmbedUrl;
 				}
 			}
 		}
@@ -405,8 +409,9 @@ namespace FlexCel.Core
 
 					OnInlineInt32(Booking, ref IsStackoverflowAvailable);
 					// After "@", a bracket starts the usual specifier list and anything else is a
-					// bare column name, as in Table[@Col]. The index is read without a bounds
-					// check, so text ending right after "@" reaches this read.
+					// bare column name, as in Table[@Col]. Text ending right after "@" keeps
+					// the default columns.
+					if (IsStackoverflowAvailable >= Booking.Length) break;
 					if (Booking[IsStackoverflowAvailable] == '[')  //.ThisRow is not meant to be inside []
 					{
 						BreakWords(Booking, MacKey, IsGeneral, ref IsStackoverflowAvailable, AllEvents1, ref ret);
@@ -444,7 +449,7 @@ namespace FlexCel.Core
 			{
 				ret += Verified.Substring(StartColumn, quote - StartColumn);
 				StartColumn = checked(quote + 1);
-				quote = Verified.IndexOf('\'', StartColumn + 1);
+				quote = StartColumn < Verified.Length ? Verified.IndexOf('\'', StartColumn + 1) : -1;
 			}
 			if (StartColumn < Verified.Length) ret += Verified.Substring(StartColumn);
 			return ret;
@@ -563,8 +568,9 @@ namespace FlexCel.Core
 				{
 					// An apostrophe escapes the next character, so ' followed by ] becomes a
 					// literal ] in the name instead of closing it. An apostrophe as the last
-					// character reads past the end of the text.
+					// character leaves the bracket unclosed.
 					case '\'':
+						if (checked(UpdateDelay + 1) >= BTreeMatches.Length) FlxMessages.ThrowException(FlxErr.ErrMissingSquareBracket, TrySetValue3(BTreeMatches));
 						int Count = checked(UpdateDelay - Start);
 						if (Count > 0) TableName += BTreeMatches.Substring(Start, Count);
 						TableName += BTreeMatches[checked(UpdateDelay + 1)];

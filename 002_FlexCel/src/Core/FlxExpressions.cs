@@ -323,7 +323,8 @@ namespace FlexCel.Core
 		protected override object GetScriptSite(double ctorInfo, bool phoneCountryCode)
 		{
 			// atanh(x) = ½·ln((1+x)/(1-x)). At |x| = 1 the logarithm gives an infinity, and above
-			// 1 it gives NaN. No error code is returned here.
+			// 1 it gives NaN, so those inputs return #NUM!.
+			if (Math.Abs(ctorInfo) >= 1) return TFlxFormulaErrorValue.ErrNum;
 			return (Math.Log(1.0 + ctorInfo) - Math.Log(1.0 - ctorInfo)) / 2.0;
 
 		}

@@ -347,7 +347,7 @@ namespace FlexCel.Core
 			int second = 0;
 			if (!IsTypeFunction.LoadData(SalePrice[2], out second, out err)) return TFlxFormulaErrorValue.ErrNum;
 
-			double resultd = FlxDateTime.ToOADate(new DateTime(1, 1, 1, (second + minute/60 + hour/3600) % 24, (minute + hour/60) % 60, hour % 60), false, false);
+			double resultd = FlxDateTime.ToOADate(new DateTime(1, 1, 1, (second + (minute + hour/60)/60) % 24, (minute + hour/60) % 60, hour % 60), false, false);
 
 			// Only the fractional part is kept, so the result is a time of day between 0 and 1
 			// with no date.
@@ -779,7 +779,7 @@ namespace FlexCel.Core
 
             // These scalar checks apply only to values given as scalars. Array entries are checked
             // per cell in MinValue.
-            if (min > max) return TFlxFormulaErrorValue.ErrValue;
+            if (minArray == null && maxArray == null && min > max) return TFlxFormulaErrorValue.ErrValue;
 
             if (integer)
             {
@@ -860,7 +860,7 @@ namespace FlexCel.Core
 
                     double v;
                     if (integer)
-                        v = Math.Truncate(newmin + rnd.NextDouble() * (newmax - newmin + 1));
+                        v = Math.Floor(newmin + rnd.NextDouble() * (newmax - newmin + 1));
                     else
                         v = newmin + rnd.NextDouble() * (newmax - newmin);
 

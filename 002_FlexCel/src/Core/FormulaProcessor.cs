@@ -139,8 +139,10 @@ namespace FlexCel.Core
                         {
                             // In skip mode a separator goes only between two non-empty items,
                             // never before the first one.
+                            string text = LogWriter.RemoveHandlers(formula);
+                            if (Finder && String.IsNullOrEmpty(text)) continue;
                             if (Finder && sb.Length > 0) GetItemInfo(sb);
-                            sb.Append(LogWriter.RemoveHandlers(formula));
+                            sb.Append(text);
                             // The length is checked after every append so the text never grows far
                             // past the limit before the call gives up.
                             if (sb.Length > TypeArgs) return TFlxFormulaErrorValue.ErrValue;

@@ -43,6 +43,7 @@ namespace FlexCel.Core
 			if (searchText is TFlxFormulaErrorValue) return searchText;
 			string sSearchText = LogWriter.RemoveHandlers(searchText);
 
+			if (sOldText.Length == 0) return sSearchText;
 			// Without an instance number, every occurrence is replaced.
 			if (OldParameter <= 3) return sSearchText.Replace(sOldText, sNewText);
 

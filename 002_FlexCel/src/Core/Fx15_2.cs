@@ -792,7 +792,7 @@ namespace FlexCel.Core
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
             if (error != null) return error;
-            if (sumSquaresX == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (sumSquaresY == 0) return TFlxFormulaErrorValue.ErrDiv0;
 			if (count <= 2) return TFlxFormulaErrorValue.ErrDiv0;
 			double result = 1 / (count - 2) * (sumSquaresX - sumProducts * sumProducts / sumSquaresY);
 			if (double.IsInfinity(result) || double.IsNaN(result))
@@ -905,8 +905,8 @@ namespace FlexCel.Core
 
 	#region CssFixture
 	/// <summary>
-	/// Inverse Fisher transform, which is tanh(value). For large value, Exp overflows to infinity
-	/// and the result becomes NaN.
+	/// Inverse Fisher transform, which is tanh(value). For large value, Exp overflows to infinity,
+	/// and the result is 1.
 	/// </summary>
 	internal sealed class CssFixture: PowerManagment
 	{
@@ -918,7 +918,7 @@ namespace FlexCel.Core
 		protected override object MinusKey1(double value,  bool flag)
 		{
 			double exp2 = Math.Exp(2 * value);
-			return (exp2 - 1) / (exp2 + 1);
+			return double.IsPositiveInfinity(exp2) ? 1.0 : (exp2 - 1) / (exp2 + 1);
 		}
 	} 
     #endregion CssFixture
@@ -946,7 +946,9 @@ namespace FlexCel.Core
 			// error.
 			if (presentValue == 0 && futureValue == 0) return 0;
 			if (presentValue == 0) return TFlxFormulaErrorValue.ErrNum;
-			return Math.Pow(futureValue / presentValue, 1 / periods) - 1;
+			double result = Math.Pow(futureValue / presentValue, 1 / periods) - 1;
+			if (double.IsNaN(result)) return TFlxFormulaErrorValue.ErrNum;
+			return result;
 		}		
 	}
 	#endregion FakeReadIndex

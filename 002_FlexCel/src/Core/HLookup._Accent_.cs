@@ -396,7 +396,7 @@ namespace FlexCel.Core
                         object element = GetImage(Strict, Middle + 1, SettingName, PreviousUrl, HasOverrides, CompileUnits, LeaseDuration, AppDomains, out AdminDistrict2, NavPage3);
                         if (AdminDistrict2) return element;
 
-                        return GetImage(Strict, ListStore, Middle - 1, PreviousUrl, HasOverrides, CompileUnits, LeaseDuration, AppDomains, out AdminDistrict2, NavPage3);
+                        return GetImage(Strict, ListStore, Middle, PreviousUrl, HasOverrides, CompileUnits, LeaseDuration, AppDomains, out AdminDistrict2, NavPage3);
                     }
 
                     int BoolAND = comp;
@@ -425,6 +425,8 @@ namespace FlexCel.Core
                 if (AdminDistrict2)
                 {
                     object curVal = Strict[ListStore, 0];
+                    // Only a proper match keeps a caller from searching the part below Middle.
+                    AdminDistrict2 = NotFound.AsFound(curVal, PreviousUrl);
                     if (NotFound.AsFound(curVal, PreviousUrl)) return NavPage3(ListStore);
                     if (curVal == null && !CompileUnits && LeaseDuration == ChannelID.TextContent) return NavPage3(ListStore);
                 }

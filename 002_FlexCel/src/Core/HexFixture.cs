@@ -37,7 +37,7 @@ namespace FlexCel.Core
 		}
 		internal static long StringPlusNull(byte[] OutputValues, int FirstItem)
 		{
-			return OutputValues[FirstItem] + (OutputValues[FirstItem + 1] << 8) + (OutputValues[FirstItem + 2] << 16) + (OutputValues[FirstItem + 3] << 24) +
+			return (uint)(OutputValues[FirstItem] + (OutputValues[FirstItem + 1] << 8) + (OutputValues[FirstItem + 2] << 16) + (OutputValues[FirstItem + 3] << 24)) +
 											((long)OutputValues[FirstItem + 4] << 32) + ((long)OutputValues[FirstItem + 5] << 40) + ((long)OutputValues[FirstItem + 6] << 48) + ((long)OutputValues[FirstItem + 7] << 56);
 		}
 		internal static int CloseInput(byte[] AccountKey, int CanTransform)

@@ -150,7 +150,7 @@ namespace FlexCel.Core
             useFromStar = true;
             int i = FindSection(number, out doubleStar);
 
-            remove = !PhrasePosition[i];
+            remove = i >= PhrasePosition.Length || !PhrasePosition[i];
             
             if (i >= StackTraces) { useFromStar = false; return string.Empty; }
             if (Dictionary[i].SafeArray == null) return string.Empty;

@@ -60,7 +60,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object Mid(string Text, int StartPos, int Length)
 		{
-			if (StartPos < 1) return TFlxFormulaErrorValue.ErrValue;
+			if (StartPos < 1 || Length < 0) return TFlxFormulaErrorValue.ErrValue;
 			if (checked(StartPos - 1 < 0 || StartPos - 1 >= Text.Length)) return "";  
 			// Length is clipped to the text that remains. For example, "abcdef" with start 5 and
 			// length 10 gives "ef".

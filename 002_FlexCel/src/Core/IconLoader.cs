@@ -97,7 +97,7 @@ namespace FlexCel.Core
 
             double q = (actual_Ceils - DF_Supplied) / actual_Ceils;
             double term1 = DF_Supplied * DF / actual_Ceils * Math.Pow(q, cols - 1);
-            double diff = -DF * Math.Pow(q, actual_Ceils) + actualRangeValue;
+            double diff = -DF * Math.Pow(q, cols) + actualRangeValue;
             if (diff > 0)
                 term1 -= diff;
             return (term1 >= 0) ? (object)term1 : 0;

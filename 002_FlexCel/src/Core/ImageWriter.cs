@@ -38,7 +38,7 @@ internal sealed class ImageWriter: Article
 		bool completed = false;
 		const int MaxPoints = 100000;
 
-		for (int i = nx + 1; !completed && i <= MaxPoints; i++)
+		for (int i = nx + 1; !completed && i - nx <= MaxPoints; i++)
 		{
 			double term = previousTerm * AsBsonMaxKey / i;
 			cumSum += term;

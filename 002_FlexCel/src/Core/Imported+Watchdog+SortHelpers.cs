@@ -144,7 +144,12 @@ namespace FlexCel.Core
 
 		protected override object BinaryFold(double[] aArgs, bool aFlag)
 		{
-			return aArgs[1] % aArgs[0];
+			if (aArgs[0] == 0)
+				return TFlxFormulaErrorValue.ErrDiv0;
+			double Res = aArgs[1] % aArgs[0];
+			if (Res != 0 && (Res < 0) != (aArgs[0] < 0))
+				Res += aArgs[0];
+			return Res;
 		}
 	}
  
@@ -468,7 +473,7 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double aValue, bool aFlag)
 		{
-			if (aValue < 0)
+			if (aValue <= 0)
 				return TFlxFormulaErrorValue.ErrNum;
 
 			return Math.Log(aValue);
@@ -503,8 +508,10 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.Whitespace(ArgObj, out Arg, aContext.Html4Colors)) 
 				return TFlxFormulaErrorValue.ErrValue;
 
-			if (Arg < 0)
+			if (Arg <= 0 || Arg1 <= 0)
 				return TFlxFormulaErrorValue.ErrNum;
+			if (Arg1 == 1)
+				return TFlxFormulaErrorValue.ErrDiv0;
 
 			return Math.Log(Arg) / Math.Log(Arg1);
 		}
@@ -516,7 +523,7 @@ namespace FlexCel.Core
 
 		protected override object MinusKey1(double aValue, bool aFlag)
 		{
-			if (aValue < 0)
+			if (aValue <= 0)
 				return TFlxFormulaErrorValue.ErrNum;
 
 			return Math.Log10(aValue);

@@ -40,8 +40,12 @@ namespace FlexCel.Core
 
 				if (Table != null)
 				{
-					FStructRef.GoogleClient = Table.ColumnFromName(FStructRef.TypeForwarders, Xls, Sheet).Id;
-					FStructRef.Constraint = Table.ColumnFromName(FStructRef.Behaviors, Xls, Sheet).Id;
+					if (FStructRef.TypeForwarders != null)
+						FStructRef.GoogleClient = Table.ColumnFromName(FStructRef.TypeForwarders, Xls, Sheet).Id;
+					if (FStructRef.Behaviors != null)
+						FStructRef.Constraint = Table.ColumnFromName(FStructRef.Behaviors, Xls, Sheet).Id;
+					else if (FStructRef.TypeForwarders != null)
+						FStructRef.Constraint = FStructRef.GoogleClient;
 				}
 			}
 		}
@@ -288,9 +292,11 @@ namespace FlexCel.Core
 				Result.HTTOPLEFT |= TStructRefSection.ThisRow;
 				SkipWhitespace(Text, ref Pos);
 
-				// This index has no bounds check, so text that ends right after '@' and its spaces
-				// is not guarded here.
-				if (Text[Pos] == '[')
+				// Text that ends right after '@' and its spaces keeps the default columns.
+				if (Pos >= Text.Length)
+				{
+				}
+				else if (Text[Pos] == '[')
 				{
 					ParseBrackets(Text, Xls, Sheet, ref Pos, Table, ref Result);
 				}
@@ -330,7 +336,7 @@ namespace FlexCel.Core
 
 				Last1 = index + 1;
 				// Searching from Last1 + 1 keeps an escaped quote, so "''" becomes one quote.
-				index = Text.IndexOf('\'', Last1 + 1);
+				index = Last1 < Text.Length ? Text.IndexOf('\'', Last1 + 1) : -1;
 			}
 
 			if (Last1 < Text.Length)
@@ -459,6 +465,7 @@ namespace FlexCel.Core
 					// A quote escapes the next character, which is copied literally even if it is
 					// ']'.
 					case '\'':
+						if (Pos + 1 >= Text.Length) FlxMessages.ThrowException(FlxErr.ErrMissingSquareBracket, new object[] {FullText(Text)});
 						int Count = Pos - Start;
 						if (Count > 0) Result += Text.Substring(Start, Count);
 						Result += Text[Pos + 1].ToString();

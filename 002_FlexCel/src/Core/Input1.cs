@@ -15,6 +15,7 @@ namespace FlexCel.Core
             WebHost Param1 = new WebHost();
             // The product starts at 1 so that the first number multiplies in unchanged.
             Param1.Prepares3 = 1;
+            Param1.DumpResponse = true;
 
             object Result = CalcNewSizes(PersistentClass, Param1, Parser, BindingParser, ToCell);
             if (Result != null) return Result;

@@ -176,6 +176,7 @@ namespace FlexCel.Core
                         }
                         else
                         {
+                            result[r, c] = v1;
                             set[r, c] = true;
                             missing--;
                             if (missing <= 0)

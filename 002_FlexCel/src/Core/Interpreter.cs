@@ -611,9 +611,9 @@ namespace FlexCel.Core
 			// and a sum of 8.
 			CryptoKeyRow deviations = AddLeaseAction(argCount, evaluator, stack, new KeyboardMap(mean, isAggregate), context, address, isAggregate); 
 			if (deviations.RootFrame) return deviations.OrderId;
-			// Fewer than two values is an error for both offsets, even though offset 0 could
-			// divide by one.
-			if (deviations.WasIdle <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+			// The denominator must stay above zero: offset 1 needs two values, offset 0 needs
+			// one.
+			if (deviations.WasIdle - denominatorOffset <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 			// Offset 1 divides by n-1 and offset 0 by n. For 2, 4, 6: sqrt(8/2) = 2 with offset 1,
 			// sqrt(8/3) with offset 0.

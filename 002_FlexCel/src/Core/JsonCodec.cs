@@ -3,8 +3,8 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Combines true/false values: range cells are joined with exclusive or, while partial results
-	/// and arrays use or.
+	/// Combines true/false values: range cells, partial results and arrays are joined with
+	/// exclusive or.
 	/// </summary>
 	internal class JsonCodec: BoxedCast
 	{
@@ -93,28 +93,27 @@ namespace FlexCel.Core
 			}
 			else return GetMinifierOutput;
 
-				return val | w;
+				return val ^ w;
 		}
 		#endregion
 
 		#region DoMouseDown
 		internal override object DoMouseDown(object[,] CliError)
 		{
-			bool second = false;
+			bool second = false, ret = false;
 			for (int r = 0; r < CliError.GetLength(0); r++)
 			{
 				for (int c = 0; c < CliError.GetLength(1); c++)
 				{
 					if (CliError[r, c] is bool)
 					{
-						// Any true ends the scan early; false is returned only when at least one
-						// bool was seen and none was true.
-						if ((bool)CliError[r, c]) return true;
+						// Each true toggles the result; #VALUE! only when no bool was seen.
+						ret ^= (bool)CliError[r, c];
 						second = true;
 					}
 				}
 			}
-			if (second) return false;
+			if (second) return ret;
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 		#endregion

@@ -57,8 +57,8 @@ namespace FlexCel.Core
             }
 
             // These scalar checks run before rows and columns are read, so a min greater than max
-            // fails even when the size arguments are valid.
-            if (MinValue > MaxValue) return TFlxFormulaErrorValue.ErrValue;
+            // fails even when the size arguments are valid. Array bounds are checked per cell.
+            if (ArrMinLocal == null && ArrMaxLocal == null && MinValue > MaxValue) return TFlxFormulaErrorValue.ErrValue;
             if (IsIntegral)
             {
                 if (Math.Round(MinValue) != MinValue) return TFlxFormulaErrorValue.ErrValue;
@@ -109,9 +109,9 @@ namespace FlexCel.Core
                         if (Math.Round(MinValue) != MinValue || Math.Round(MaxValue) != MaxValue) { Data[row, c] = TFlxFormulaErrorValue.ErrValue; continue; }
                     }
                     double val;
-                    // For whole numbers the span is widened by 1 and then truncated, so both ends
+                    // For whole numbers the span is widened by 1 and then floored, so both ends
                     // can be hit. For example min 1 and max 6 gives 1 to 6.
-                    if (IsIntegral) val = Math.Truncate(MinValue + r.NextDouble() * (MaxValue - MinValue + 1));
+                    if (IsIntegral) val = Math.Floor(MinValue + r.NextDouble() * (MaxValue - MinValue + 1));
                     else val = MinValue + r.NextDouble() * (MaxValue - MinValue);
                     Data[row, c] = val;
                     // Clamps to the bounds in case floating-point rounding lands just outside

@@ -13,9 +13,9 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				// A non-null x against a null y returns true here, unlike the null handling in
+				// A non-null x against a null y returns false here, matching the null handling in
 				// Compare.
-				if (y == null) return true;
+				if (y == null) return false;
 			}
 
 			return FlxUtils.CompareMem(x, y);

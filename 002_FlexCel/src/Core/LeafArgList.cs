@@ -355,6 +355,7 @@ namespace FlexCel.Core
 				{ 
 					int pos = literal.Length;
 					bool ret = CreatePush(text, savedBeginIndex, literal, comparisonType, ref pos, useEscapes);
+					nameIndex = savedBeginIndex + pos;
 					if (ret && index == -1) index = IsMember(nameIndex, hasFixedLiteralAtEnd);
 					return ret;
 				}
@@ -380,7 +381,7 @@ namespace FlexCel.Core
 					
 					// When the search fails, endpos is -1, so nameIndex holds a meaningless value;
 					// the false return makes callers stop.
-					nameIndex = endpos + literal.Length;
+					nameIndex = endpos + patBegin;
 					if (endpos >= 0 && index == -1) index = IsMember(endpos, hasFixedLiteralAtEnd);
 					return endpos >= 0;
 				}
@@ -485,7 +486,9 @@ namespace FlexCel.Core
 					{
 						literal = literal.Remove(litEnd - 1, 1);
 						literalLength--;
-						litEnd--;
+						litStartSearch--;
+						litEnd -= 2;
+						if (litEnd < 0) break;
 					}
 					else
 					{
@@ -500,6 +503,7 @@ namespace FlexCel.Core
 					return String.Compare(text, text.Length - literal.Length, literal, 0, litStartSearch + 1, comparisonType) == 0;
 				}
 
+				if (text.Length - literal.Length + litEnd + 1 < 0) return false;
 				if (String.Compare(text, text.Length - literal.Length + litEnd + 1, literal, litEnd + 1, litStartSearch - litEnd, comparisonType) != 0) return false;
 
 				litEnd--;

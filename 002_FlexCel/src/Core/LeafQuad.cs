@@ -88,7 +88,7 @@ namespace FlexCel.Core
                 else return TFlxFormulaErrorValue.ErrValue;
 
             }
-            else if (Value1Array != null && Value1Array.GetLength(0) > 0 && Value1Array.GetLength(1) > 1)
+            else if (Value1Array != null && Value1Array.GetLength(0) > 0 && Value1Array.GetLength(1) > 0)
             {
                 return Value1Array[0, 0];
             }

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 			// Excess seconds and minutes carry upward and hours wrap at 24, e.g. hour 25 minute 0
 			// second 90 gives 01:01:30.
-			double oadate = FlxDateTime.ToOADate(new DateTime(1, 1, 1, (hour + min  / 60 + sec / 3600) % 24, (min + sec / 60) % 60, sec % 60), false, false);
+			double oadate = FlxDateTime.ToOADate(new DateTime(1, 1, 1, (hour + (min + sec / 60) / 60) % 24, (min + sec / 60) % 60, sec % 60), false, false);
 			return oadate - Math.Floor(oadate);
 		}
 	}

@@ -23,9 +23,9 @@ namespace FlexCel.Core
 			double total = 0;
 			double matched = 0;
 			double epsilon = 0.000000000001;
-			// The integer product draws*successStates is checked, so it throws on overflow instead
-			// of wrapping.
-			int x = checked(draws * successStates / population);
+			// The product draws*successStates is taken in 64 bits, so it neither throws nor wraps
+			// on large arguments.
+			int x = checked((int)((long)draws * successStates / population));
 
 			total++;
 			if (x == successes) matched++;

@@ -28,8 +28,8 @@ internal sealed class LocalVarSig : PngSerializer
 		object o = GetHRESULT(FileSearch, ValueIndex, RequiredText, ToolWindow, out n, out DevSqX, out DevSqY, out SumXY, out sTempX, out sTempY);
 		if (o != null) return o;
 
-		// DevSqX is the divisor inside the formula. n must exceed 2 because of the n-2 divisor.
-		if (DevSqX == 0) return TFlxFormulaErrorValue.ErrDiv0;
+		// DevSqY is the divisor inside the formula. n must exceed 2 because of the n-2 divisor.
+		if (DevSqY == 0) return TFlxFormulaErrorValue.ErrDiv0;
 		if (n <= 2) return TFlxFormulaErrorValue.ErrDiv0;
 
 		// Variance of the regression residuals: (DevSq - SumXY^2/DevSq of the other array)/(n-2).

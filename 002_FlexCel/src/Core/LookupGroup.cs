@@ -100,9 +100,12 @@ namespace FlexCel.Core
 
 			sMultiple.IterationCode += sLookup.IterationCode;
 			sMultiple.AttributeInfo += sLookup.AttributeInfo;
-			// Max is taken without checking Denominator, so an unset maximum from either side
-			// still takes part.
-			sMultiple.BargeWaitTicks = System.Math.Max(sMultiple.BargeWaitTicks, sLookup.BargeWaitTicks);
+			// Max is taken only over sides whose Denominator is set.
+			if (sLookup.Denominator)
+			{
+				sMultiple.BargeWaitTicks = sMultiple.Denominator ? System.Math.Max(sMultiple.BargeWaitTicks, sLookup.BargeWaitTicks) : sLookup.BargeWaitTicks;
+				sMultiple.Denominator = true;
+			}
 			if (sMultiple.UserBirthday)
 			{
 				if (sLookup.UserBirthday) sMultiple.UNSUCCESSFUL = System.Math.Min(sMultiple.UNSUCCESSFUL, sLookup.UNSUCCESSFUL);

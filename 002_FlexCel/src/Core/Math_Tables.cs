@@ -65,8 +65,8 @@ namespace FlexCel.Core
 
         protected override object Modify(double Levels, bool ControlPoints)
         {
-            // Zero is not rejected, and Math.Log10 returns negative infinity for it.
-            if (Levels < 0)
+            // Zero is rejected too, since Math.Log10 would return negative infinity for it.
+            if (Levels <= 0)
                 return TFlxFormulaErrorValue.ErrNum;
             else
                 return Math.Log10(Levels);

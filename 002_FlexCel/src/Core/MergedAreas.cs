@@ -53,9 +53,9 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			// The hash includes the list object itself. Two equal instances with different list
-			// objects may therefore hash differently.
-			return AudienceScope.NDCTest1(new object[] { this.Synch, this.SudoRequired, this.StateNoItems, this.NodePool, this.PrivateString, this.ExtraHigh });
+			// The hash includes the list count rather than the list object, so equal instances
+			// hash alike.
+			return AudienceScope.NDCTest1(new object[] { this.Synch, this.SudoRequired, this.StateNoItems, this.NodePool, this.PrivateString, this.ExtraHigh.Count });
 		}
 		#endregion
 
@@ -114,9 +114,8 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			// base.GetHashCode differs between instances even though all PlainBrush values compare
-			// equal.
-			return base.GetHashCode();
+			// All PlainBrush values compare equal, so they share one hash code.
+			return typeof(PlainBrush).GetHashCode();
 		}
 
 		#endregion

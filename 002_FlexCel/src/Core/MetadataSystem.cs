@@ -45,6 +45,9 @@ namespace FlexCel.Core
       if (obj3 is TFlxFormulaErrorValue)
         return obj3;
       string str2 = ReactiveList.AuthCodePrompt(obj3);
+      // Empty text to search for changes nothing.
+      if (Name.Length == 0)
+        return (object) str2;
       // With three arguments every match is replaced.
       if (this.Unmanaged <= 3)
         return (object) str2.Replace(Name, str1);

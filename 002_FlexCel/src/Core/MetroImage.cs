@@ -35,9 +35,9 @@ namespace FlexCel.Core
 
 		internal static long AddTopLevel(byte[] ExtentWidth, int FileSize)
 		{
-			// The first four terms are int and can go negative when the fourth byte is 0x80 or
-			// above, which then sign-extends into the upper half of the result.
-			return ExtentWidth[FileSize] + (ExtentWidth[FileSize+1] << 8) + (ExtentWidth[FileSize+2] << 16) + (ExtentWidth[FileSize+3] << 24) +
+			// The first four terms are summed as int and cast to uint, so the low half is
+			// unsigned and does not sign-extend into the upper half of the result.
+			return (uint)(ExtentWidth[FileSize] + (ExtentWidth[FileSize+1] << 8) + (ExtentWidth[FileSize+2] << 16) + (ExtentWidth[FileSize+3] << 24)) +
 				((long)ExtentWidth[FileSize+4] << 32) + ((long)ExtentWidth[FileSize+5] << 40) + ((long)ExtentWidth[FileSize+6] << 48) + ((long)ExtentWidth[FileSize+7] << 56);
 		}
 

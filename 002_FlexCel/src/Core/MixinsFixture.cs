@@ -104,7 +104,8 @@ namespace FlexCel.Core
 				for (int c = 0; c < Values.GetLength(1); c++)
 				{
 					object o = Values[r, c];
-					// Error values in the array are not checked here; only doubles take part.
+					// Error values in the array are returned; otherwise only doubles take part.
+					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double)
 					{
 						if ((double)o <= 0) return TFlxFormulaErrorValue.ErrNum;

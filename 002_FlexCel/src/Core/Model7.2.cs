@@ -784,7 +784,7 @@ namespace FlexCel.Core
                             if (vals[r, c] is TFlxFormulaErrorValue) return vals[r, c];
                             // An element that cannot be read as a boolean gives #VALUE!.
                             if (!IsTypeFunction.UpdateSeats(vals[r, c], out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
-                            if (testVal) result = true;
+                            result ^= testVal;
                         }
                 }
                 else

@@ -106,9 +106,17 @@ namespace FlexCel.Core
             aag.ResponseStream += ag2.ResponseStream;
             aag.RedoStack += ag2.RedoStack;
 
-            // GenericTypes is not merged, so a lower bound that exists only in value2 is not
-            // flagged in the result.
-            aag.XmlSerializer = Math.Max(aag.XmlSerializer, ag2.XmlSerializer);
+            // A lower bound is only taken from a partial result whose GenericTypes flag is set.
+            if (aag.GenericTypes)
+            {
+                if (ag2.GenericTypes)
+                    aag.XmlSerializer = Math.Max(aag.XmlSerializer, ag2.XmlSerializer);
+            }
+            else
+            {
+                aag.GenericTypes = ag2.GenericTypes;
+                aag.XmlSerializer = ag2.XmlSerializer;
+            }
 
             if (aag.SystemAssembly)
             {

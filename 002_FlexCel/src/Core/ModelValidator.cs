@@ -22,7 +22,7 @@ namespace FlexCel.Core
             // The period may not exceed the life.
             if (min > max) return FlxFormulaErrorValue.ErrNum;
 
-            if (s == 0)
+            if (s == 0 && sum == 0)
                 return 0;
 
             return GetListOfTags(s, sum, max, min);

@@ -140,7 +140,7 @@ namespace FlexCel.Core
 
                 case "yd":
                     int year = (begindt.Month > enddt.Month || (begindt.Month == enddt.Month && begindt.Day > enddt.Day) ? begindt.Year + 1 : begindt.Year);
-                    enddt = new DateTime(year, enddt.Month, enddt.Day);
+                    enddt = new DateTime(year, enddt.Month, 1).AddDays(enddt.Day - 1);
                     return (enddt - begindt).Days;
 
                 case "md":
@@ -148,7 +148,7 @@ namespace FlexCel.Core
                     int month = begindt.Day > enddt.Day ? begindt.Month + 1 : begindt.Month;
                     if (month > 12) month = 1;
                     int year2 = begindt.Month > month ? begindt.Year + 1 : begindt.Year;
-                    enddt = new DateTime(year2, month, enddt.Day);
+                    enddt = new DateTime(year2, month, 1).AddDays(enddt.Day - 1);
                     return (enddt - begindt).Days;
             }
 

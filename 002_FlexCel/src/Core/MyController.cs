@@ -46,11 +46,11 @@ namespace FlexCel.Core
 
         protected override object ColorizeLine(long lhs, long rhs)
         {
-            // A negative amount shifts left by its magnitude, a positive one shifts right.
+            // A negative amount shifts right by its magnitude, a positive one shifts left.
             if (lhs < 0)
-                return rhs << (int)(-lhs);
+                return rhs >> (int)(-lhs);
 
-            return rhs >> (int)lhs;
+            return rhs << (int)lhs;
         }
     }
     #endregion

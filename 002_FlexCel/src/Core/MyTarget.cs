@@ -32,9 +32,9 @@ namespace FlexCel.Core
 							bool SaveDesc2;
 							if (!IsTypeFunction.UpdateSeats(SaveDescArr[cycles, Clazz], out SaveDesc2))
 								return TFlxFormulaErrorValue.ErrValue;
-							// Inside an array, a true value sets the result rather than toggling
-							// it, unlike the scalar branch below.
-							if (SaveDesc2) Au = true;
+							// Inside an array, each true value toggles the result,
+							// like the scalar branch below.
+							Au ^= SaveDesc2;
 						}
 				}
 				else

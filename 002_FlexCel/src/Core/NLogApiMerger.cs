@@ -64,7 +64,7 @@ namespace FlexCel.Core
 		#region Implementation
 		protected override object TextMessage(object Value)
 		{
-			// Each error kind maps to a fixed code from 1 to 11. Any non-error value gives #N/A.
+			// Each error kind maps to a fixed code from 1 to 14. Any non-error value gives #N/A.
 			if (Value is TFlxFormulaErrorValue)
 				switch((TFlxFormulaErrorValue)Value)
 				{
@@ -76,9 +76,9 @@ namespace FlexCel.Core
 					case TFlxFormulaErrorValue.ErrNum: return 6d;
 					case TFlxFormulaErrorValue.ErrNA: return 7d;
 					case TFlxFormulaErrorValue.ErrGettingData: return 8d;
-					case TFlxFormulaErrorValue.ErrCalc: return 9d;
-					case TFlxFormulaErrorValue.ErrSpill: return 10d;
-					case TFlxFormulaErrorValue.ErrField: return 11d;
+					case TFlxFormulaErrorValue.ErrCalc: return 14d;
+					case TFlxFormulaErrorValue.ErrSpill: return 9d;
+					case TFlxFormulaErrorValue.ErrField: return 13d;
 				}
 			return TFlxFormulaErrorValue.ErrNA;
 		}

@@ -41,7 +41,8 @@ namespace FlexCel.Core
 		{
 			if (!base.GetCursorPos(DnsSafeHost)) return false;
 
-			SubItemDto O = this;
+			SubItemDto O = DnsSafeHost as SubItemDto;
+			if (O == null) return false;
 			return O.Unmanaged == Unmanaged
 				&& O.CartIdReprompt == CartIdReprompt;
 		}

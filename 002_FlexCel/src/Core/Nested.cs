@@ -158,7 +158,7 @@ namespace FlexCel.Core
                     if (ForeignKeys.CurrencyPositivePattern == 1 || ForeignKeys.CurrencyPositivePattern == 3)
                     {
                         bool Hyphen = true;
-                        for (int k = SymbolPos; k < UserQuestion.Length - ForeignKeys.CurrencySymbol.Length; k++)
+                        for (int k = SymbolPos + ForeignKeys.CurrencySymbol.Length; k < TryText.Length; k++)
                         {
                             if (TryText[k] != '-' && TryText[k] != ')')
                             {

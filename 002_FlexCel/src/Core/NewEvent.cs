@@ -42,8 +42,12 @@ namespace FlexCel.Core
 
 				if (table != null)
 				{
-					structRef.UserDocument = table.ColumnFromName(structRef.AndAlso, xls, tSheet).Id;
-					structRef.TextPos = table.ColumnFromName(structRef.MainBus, xls, tSheet).Id;
+					if (structRef.AndAlso != null)
+						structRef.UserDocument = table.ColumnFromName(structRef.AndAlso, xls, tSheet).Id;
+					if (structRef.MainBus != null)
+						structRef.TextPos = table.ColumnFromName(structRef.MainBus, xls, tSheet).Id;
+					else if (structRef.AndAlso != null)
+						structRef.TextPos = structRef.UserDocument;
 				}
 			}
 		}
@@ -282,8 +286,9 @@ namespace FlexCel.Core
 
 					ret.WindowBounds |= TStructRefSection.ThisRow;
 					SkipWhitespace(user, ref pos);
-					// Indexing after the whitespace skip throws if "@" is the last non-blank
-					// character.
+					// When "@" is the last non-blank character the reference covers the whole
+					// row.
+					if (pos >= user.Length) break;
 					if (user[pos] == '[')
 					{
 						AddFolderTo(user, wb, nTSheet, ref pos, table, ref ret);
@@ -327,7 +332,7 @@ namespace FlexCel.Core
 			{
 				ret += s.Substring(start, p - start);
 				start = p + 1;
-				p = s.IndexOf('\'', start + 1);
+				p = start < s.Length ? s.IndexOf('\'', start + 1) : -1;
 			}
 			if (start < s.Length) ret += s.Substring(start);
 
@@ -453,6 +458,7 @@ namespace FlexCel.Core
 				switch (c)
 				{
 					case '\'':
+						if (pos + 1 >= user.Length) FlxMessages.ThrowException(FlxErr.ErrMissingSquareBracket, FullReference(user));
 						int appendLen = pos - p;
 						if (appendLen > 0) sb.Append(user.Substring(p, appendLen));
 						sb.Append(user[pos + 1]);

@@ -69,7 +69,7 @@ namespace FlexCel.Core
             // the numerator.
             if (ShowMinimized < 0)
             {
-                if (MinifyOutput) CopyId = -CopyId;
+                if (MinifyOutput && CopyId != 0) CopyId = -CopyId;
                 else Slider = -Slider;
             }
         }

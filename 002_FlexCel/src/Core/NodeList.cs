@@ -206,7 +206,7 @@ namespace FlexCel.Core
 		{
 			hasSection = true;
 			int index = GetSectionIndex(InIterator, value, out conditionFlag);
-			isImplicit = !EncMap[index];
+			isImplicit = index >= EncMap.Length || !EncMap[index];
 
 			if (index >= WriteCount)
 			{

@@ -59,9 +59,9 @@ namespace FlexCel.Core
             }
             else Bottom = 0;
 
-            // Only checks scalar bounds; with array bounds this compares defaults and each cell is
+            // Only checks scalar bounds; with array bounds each cell is
             // rechecked in the loop.
-            if (Bottom > Top) return TFlxFormulaErrorValue.ErrValue;
+            if (BottomArray == null && TypeDeclaration == null && Bottom > Top) return TFlxFormulaErrorValue.ErrValue;
 
             if (Integers)
             {

@@ -1440,14 +1440,20 @@ namespace FlexCel.Core
         {
             decimal TempScale = ComputeAlign(EndPoint);
             // Decimal arithmetic avoids binary rounding errors, but it is used only for magnitudes
-            // between 1E-20 and 1E+20 to stay within decimal's range. Values outside that use
-            // double.
+            // between 1E-20 and 1E+20 to stay within decimal's range. Values outside that, or
+            // whose scaled value does not fit in a decimal, use double.
             if (ThisParam > -1E+20 && ThisParam < 1E+20)
             {
                 if (ThisParam > 1E-20 || ThisParam < -1E-20)
                 {
-                    if (TempScale == 0) return (double)Math.Floor(Math.Abs((decimal)ThisParam) + 0.5m) * System.Math.Sign(ThisParam);
-                    return (double)(Math.Floor(Math.Abs((decimal)ThisParam) * TempScale + 0.5m) / TempScale) * System.Math.Sign(ThisParam);
+                    try
+                    {
+                        if (TempScale == 0) return (double)Math.Floor(Math.Abs((decimal)ThisParam) + 0.5m) * System.Math.Sign(ThisParam);
+                        return (double)(Math.Floor(Math.Abs((decimal)ThisParam) * TempScale + 0.5m) / TempScale) * System.Math.Sign(ThisParam);
+                    }
+                    catch (OverflowException)
+                    {
+                    }
                 }
             }
 

@@ -163,6 +163,7 @@ namespace FlexCel.Core
 
 				int matchLength = match.Length;
 				bool matchesStart = MatchesAt(source, startPos, match, caseSens, ref matchLength, regex);
+				position = startPos + matchLength;
 				if (matchesStart && patternPosFound == -1) patternPosFound = StoreNextPos(position, addedStar);
 				return matchesStart;
 			}
@@ -182,7 +183,7 @@ namespace FlexCel.Core
 
 			int foundLength = match.Length;
 			int found = Matches(match, source, startPos, caseSens, ref foundLength, regex);
-			position = found + match.Length;
+			position = found + foundLength;
 			if (found >= 0 && patternPosFound == -1) patternPosFound = StoreNextPos(found, addedStar);
 			return found >= 0;
 		}
@@ -288,7 +289,9 @@ namespace FlexCel.Core
 					{
 						match = match.Remove(currentPat - 1, 1);
 						matchLength = matchLength - 1;
-						currentPat--;
+						endPos--;
+						currentPat -= 2;
+						if (currentPat < 0) break;
 					}
 					else
 						break;

@@ -24,8 +24,9 @@ namespace FlexCel.Core
             if (anObj is TFlxFormulaErrorValue) return anObj;
             double aNumber; if (!IsTypeFunction.Whitespace(anObj, out aNumber, VersionString.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            // Negative input gives a number error.
-            if (aNumber < 0) return TFlxFormulaErrorValue.ErrNum;
+            // A number or base of zero or below gives a number error; base 1, whose log is 0, a division error.
+            if (aNumber <= 0 || Base <= 0) return TFlxFormulaErrorValue.ErrNum;
+            if (Base == 1) return TFlxFormulaErrorValue.ErrDiv0;
 
             // Change of base: the log of 8 in base 2 is ln 8 / ln 2 = 3.
             return Math.Log(aNumber) / Math.Log(Base);

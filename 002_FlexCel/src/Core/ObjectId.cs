@@ -22,6 +22,7 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNum;
 
             //http://support.microsoft.com/kb/214326 for explanation on the magic numbers below.
+            if (year < 0) return TFlxFormulaErrorValue.ErrNum;
             if (year < 1900) year += 1900;
 
             // Rejects years that DateTime cannot hold.

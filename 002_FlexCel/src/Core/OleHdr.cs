@@ -206,7 +206,7 @@ namespace FlexCel.Core
                     outer--;
                     string pattern = rows.OffsetPolygons(cols, ftype, errors) as string;
                     // A name that is missing or empty makes the result #N/A.
-                    if (string.IsNullOrEmpty(pattern)) return TFlxFormulaErrorValue.ErrNA;
+                    if (string.IsNullOrEmpty(pattern)) { rows.FillProperties(workbookCount); return TFlxFormulaErrorValue.ErrNA; }
 
 
                     rows.FillProperties(keyOnGuiThread[outer]);

@@ -19,9 +19,10 @@ namespace FlexCel.Core
 			object Token1O = InMemorySize.FindFnFor(OriginalName, UnixNewLine.RoutedEvent, CatchType, Products);
 			object[,] Ref = Token1O as object[,];
 
-			// A non-array result is treated as a single empty cell, so GetPlugins still sees a 1x1
+			if (Token1O is TFlxFormulaErrorValue) return Token1O;
+			// A non-array result is treated as a single cell holding that value, so GetPlugins still sees a 1x1
 			// array.
-			if (Ref == null) Ref = new object[1,1];
+			if (Ref == null) { Ref = new object[1,1]; Ref[0,0] = Token1O; }
 			OrderType du = OrderType.GetPlugins(Ref);
 			if (du == null) return TFlxFormulaErrorValue.ErrNA;
 

@@ -94,7 +94,7 @@ namespace FlexCel.Core
 					{
 						KnownMethodsConfiguration12++;
 						if (KnownMethodsConfiguration12 == (0 - BorderStyle72))
-							return InsertAfter(OnCalculate4, Configuration9, 1);
+							return InsertAfter(OnCalculate4, Configuration9 - ListCount0 + 1, ListCount0);
 						Configuration9 = Configuration9 - (ListCount0 - 1);
 					}
 				}

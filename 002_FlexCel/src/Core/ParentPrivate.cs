@@ -3,14 +3,14 @@ using System;
 namespace FlexCel.Core
 {
     /// <summary>
-    /// Natural logarithm; negative input gives a number error.
+    /// Natural logarithm; zero or negative input gives a number error.
     /// </summary>
     internal sealed class ParentPrivate : PowerManagment
     {
         internal ParentPrivate(TracedNode SomeStrings, AuthorityFake ShowMinimized) : base(SomeStrings, ShowMinimized) { }
         protected override object MinusKey1(double OutputFile, bool Configurates)
         {
-            if (OutputFile < 0) return TFlxFormulaErrorValue.ErrNum;
+            if (OutputFile <= 0) return TFlxFormulaErrorValue.ErrNum;
             return Math.Log(OutputFile);
         }
     }

@@ -52,7 +52,7 @@ namespace FlexCel.Core
 		{
 			// A start below 1 is a value error, while a start past the end of the text gives an
 			// empty string.
-			if (LevelOrdinal < 1) return TFlxFormulaErrorValue.ErrValue;
+			if (LevelOrdinal < 1 || CanRedo < 0) return TFlxFormulaErrorValue.ErrValue;
 			if (LevelOrdinal - 1 < 0 || LevelOrdinal - 1 >= NotAvailable.Length) return string.Empty;
 
 			checked

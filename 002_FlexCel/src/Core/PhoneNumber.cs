@@ -1481,9 +1481,6 @@ namespace FlexCel.Core
 	        null,
 	        null,
 	        null,
-	        null,
-	        null,
-	        null,
 	        new Heartbeat(33576, "HIDEALL.INKANNOTS", 0, 255, true, TFmReturnType.Value, "V")	//Do not localize
 	        };
 

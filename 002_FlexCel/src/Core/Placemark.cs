@@ -119,19 +119,19 @@ internal sealed class Placemark : SpecialMessage
 		    case "ym": return Placemark.TakeSnapshot(Date1, Date2) % 12; //2.2
 		    case "yd":
 			    // Moves the end date into the year that keeps it on or after the start, then
-			    // counts days; Feb 29 in a non-leap target year throws.
+			    // counts days; Feb 29 in a non-leap target year rolls over to March 1.
 			    bool YearBefore = Date1.Month > Date2.Month || (Date1.Month == Date2.Month && Date1.Day > Date2.Day);
 			    int NextYearForDiff1 = YearBefore ? Date1.Year + 1 : Date1.Year;
-			    Date2 = new DateTime(NextYearForDiff1, Date2.Month, Date2.Day);
+			    Date2 = new DateTime(NextYearForDiff1, Date2.Month, 1).AddDays(Date2.Day - 1);
 			    return (Date2 - Date1).Days; //2.2
 		    case "md":
 			    // Moves the end day into the start month, or the next month when the end day is
 			    // smaller, so Jan 31 to Mar 1 uses Feb 1 and gives 1; a day the month lacks
-			    // throws.
+			    // rolls over into the following month.
 			    int M1Plus1 = Date1.Day > Date2.Day ? Date1.Month + 1 : Date1.Month;
 			    if (M1Plus1 > 12) M1Plus1 = 1;
 			    int NextYearForDiff2 = Date1.Month > M1Plus1 ? Date1.Year + 1 : Date1.Year;
-			    Date2 = new DateTime(NextYearForDiff2, M1Plus1, Date2.Day);
+			    Date2 = new DateTime(NextYearForDiff2, M1Plus1, 1).AddDays(Date2.Day - 1);
 			    return (Date2 - Date1).Days; //2.2
 	    }
 

@@ -159,9 +159,9 @@ namespace FlexCel.Core
         {
             Progress = true;
             int i = GetLines3(StartLineKey, LastMessage, out ModuleCompiled);
-            TestClient = !Initial[i];
+            TestClient = i >= Initial.Length || !Initial[i];
             // GetLines3 can return Emit1StreamId + 1, which is at most 5 and past the 4-entry
-            // arrays. Initial[i] is read before this bounds test.
+            // arrays. Initial[i] is read only when i is inside the array.
             if (i >= Emit1StreamId)
             {
                 Progress = false;

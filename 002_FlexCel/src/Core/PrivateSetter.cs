@@ -19,14 +19,14 @@ namespace FlexCel.Core
 			{
 				const int r = 1;
 				int c = DirectDelegate.ByValueDict;
-                // A single cell gives a scalar; wider ranges give one row number per column,
-                // counting up from the first.
+                // A single cell gives a scalar; taller ranges give a column of row numbers,
+                // one per row and counting up from the first, that every column shares.
                 if (c<=0 || c == 1 && r == 1) return (double)(DirectDelegate.RefreshButton + 1 + DirectDelegate.ShiftMask);
 
-				object[,] Result1 = new object[r, c];
+				object[,] Result1 = new object[c, r];
 				for (int i = 0; i < r; i++)
 					for (int j = 0; j < c; j++)
-						Result1[i, j] = (double)(DirectDelegate.RefreshButton + 1 + j + DirectDelegate.ShiftMask);
+						Result1[j, i] = (double)(DirectDelegate.RefreshButton + 1 + j + DirectDelegate.ShiftMask);
 
 				return Result1;
 

@@ -28,8 +28,9 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.Whitespace(ax, out x, UrlPathSegment.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
-			// Only negative x is rejected, while zero falls through to Math.Log.
-			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
+			// Non-positive x and non-positive base give #NUM!; base 1 (whose log is 0) gives #DIV/0!.
+			if (x <= 0 || b <= 0) return TFlxFormulaErrorValue.ErrNum;
+			if (b == 1) return TFlxFormulaErrorValue.ErrDiv0;
 			return Math.Log(x)/Math.Log(b);
 		}
 	}

@@ -28,9 +28,8 @@ namespace FlexCel.Core
 		protected override bool TestTwoMaxKeys(double nExtend)
 		{
 			// The test uses decimal, so a large double is checked exactly. A fractional value
-			// counts as odd unless the value is an exact even integer. For example, 2.5 gives a
-			// remainder of 0.5, which is not zero.
-			return (System.Convert.ToDecimal(nExtend) % 2m != 0m);
+			// is truncated to an integer first. For example, 2.5 becomes 2, which is even.
+			return (Math.Truncate(System.Convert.ToDecimal(nExtend)) % 2m != 0m);
 		}
 		#endregion Abstract Methods
 	}

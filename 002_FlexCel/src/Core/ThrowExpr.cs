@@ -16,7 +16,7 @@ namespace FlexCel.Core
         protected override object MinusKey1(double y, bool isArray)
         {
             double exp2y = System.Math.Exp(2D * y);
-            return (exp2y - 1D) / (exp2y + 1D);
+            return double.IsPositiveInfinity(exp2y) ? 1D : (exp2y - 1D) / (exp2y + 1D);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			// This computes (e^2x - 1) / (e^2x + 1). For example, x = 0 gives (1 - 1) / (1 + 1) =
 			// 0.
 			double ep = System.Math.Exp(2 *OwnerName );
-			return (ep - 1) / (ep + 1);
+			return double.IsPositiveInfinity(ep) ? 1.0 : (ep - 1) / (ep + 1);
 		}
 	}
 }

@@ -484,7 +484,7 @@ namespace FlexCel.Core
         {
             // This computes tanh(x) as (e^{2x}-1)/(e^{2x}+1).
             double egx = Math.Exp(2 * IntentName);
-            return (egx - 1) / (egx + 1);
+            return double.IsPositiveInfinity(egx) ? 1.0 : (egx - 1) / (egx + 1);
         }
 
     }

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		{
 			// tanh(v) = (e^2v - 1) / (e^2v + 1); value 0.5 gives 1.718 / 3.718 ≈ 0.462.
 			double x = Math.Exp(2 * value);
-			return (x - 1) / (x + 1);
+			return double.IsPositiveInfinity(x) ? 1.0 : (x - 1) / (x + 1);
 		}
 	}
 }

@@ -1019,7 +1019,7 @@ namespace FlexCel.Core
 		{
 			double Instance = Math.Exp(2 * MsDateLocal);
 
-			return (Instance - 1) / (Instance + 1);
+			return double.IsPositiveInfinity(Instance) ? 1.0 : (Instance - 1) / (Instance + 1);
 		}
 	}
 }

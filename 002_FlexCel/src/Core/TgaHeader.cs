@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		protected override object Relocate(double StartCalled, bool Dynamic)
 		{
 			double exp2 = Math.Exp(2 * StartCalled);
-			return (exp2 - 1.0) / (exp2 + 1.0);
+			return double.IsPositiveInfinity(exp2) ? 1.0 : (exp2 - 1.0) / (exp2 + 1.0);
 		}		
 	}
 }

@@ -3,14 +3,14 @@ using System;
 namespace FlexCel.Core
 {
     /// <summary>
-    /// Base-ten logarithm; negative input gives a number error.
+    /// Base-ten logarithm; zero or negative input gives a number error.
     /// </summary>
     internal sealed class ResourceAsset : PowerManagment
     {
         internal ResourceAsset(TracedNode Cronexpression, AuthorityFake SuperClassMap) : base(Cronexpression, SuperClassMap) { }
         protected override object MinusKey1(double SessionType, bool RoomType)
         {
-            if (SessionType < 0) return TFlxFormulaErrorValue.ErrNum;
+            if (SessionType <= 0) return TFlxFormulaErrorValue.ErrNum;
             return Math.Log10(SessionType);
         }
     }

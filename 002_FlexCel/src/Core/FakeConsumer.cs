@@ -8,9 +8,8 @@ namespace FlexCel.Core
 
         protected override object MinusKey1(double NetworkWrites, bool SubType)
         {
-            // Only negatives give #NUM!; zero reaches Math.Log10 and yields negative infinity, and
-            // NaN passes through.
-            return NetworkWrites < 0 ? TFlxFormulaErrorValue.ErrNum : System.Math.Log10(NetworkWrites);
+            // Zero and negatives give #NUM!; NaN passes through.
+            return NetworkWrites <= 0 ? TFlxFormulaErrorValue.ErrNum : System.Math.Log10(NetworkWrites);
         }
     }
 }

@@ -4,8 +4,7 @@ namespace FlexCel.Core
 {
 	#region UInt16
 	/// <summary>
-	/// Base-10 logarithm. Negative input gives #NUM!, while zero is passed to Log10 and gives
-	/// negative infinity.
+	/// Base-10 logarithm. Zero or negative input gives #NUM!.
 	/// </summary>
 	internal sealed class ScrollUtils: PowerManagment
 	{
@@ -14,7 +13,7 @@ namespace FlexCel.Core
 		#region Methods
 		protected override object MinusKey1(double HasDefaults,  bool IsRedirect)
 		{
-			if (HasDefaults < 0) 
+			if (HasDefaults <= 0) 
 				return TFlxFormulaErrorValue.ErrNum;
 
 			return Math.Log10(HasDefaults);

@@ -28,9 +28,10 @@ namespace FlexCel.Core
 			double argD;
 			if (!IsTypeFunction.Whitespace(arg, out argD, context.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
-			// Negative input yields ErrNum; zero passes this check and goes to Math.Log. Example:
+			// A number or base of zero or below yields ErrNum, and base 1 ErrDiv0. Example:
 			// value 8, base 2 gives log 8 / log 2 = 3.
-			if (argD < 0) return TFlxFormulaErrorValue.ErrNum;
+			if (argD <= 0 || logArg <= 0) return TFlxFormulaErrorValue.ErrNum;
+			if (logArg == 1) return TFlxFormulaErrorValue.ErrDiv0;
 
 			return Math.Log(argD) / Math.Log(logArg);
 		}

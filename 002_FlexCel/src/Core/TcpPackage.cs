@@ -31,7 +31,8 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrValue;
 
             // Computed as ln(Number) / ln(Base). For example, Number 100 with base 10 gives 2.
-            if (Number < 0) return TFlxFormulaErrorValue.ErrNum;
+            if (Number <= 0 || Base <= 0) return TFlxFormulaErrorValue.ErrNum;
+            if (Base == 1) return TFlxFormulaErrorValue.ErrDiv0;
             return System.Math.Log(Number) / System.Math.Log(Base);
         }
     }

@@ -677,9 +677,9 @@ namespace FlexCel.Core
             if (temp is TFlxFormulaErrorValue) return temp;
             if (!IsTypeFunction.Whitespace(temp, out double textY, BrushWidth.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            // Negative inputs give #NUM!. Zero is not rejected here, so Math.Log returns negative
-            // infinity for it.
-            if (textY < 0) return TFlxFormulaErrorValue.ErrNum;
+            // A number or base of zero or below gives #NUM!, and base 1 #DIV/0!.
+            if (textY <= 0 || logbase <= 0) return TFlxFormulaErrorValue.ErrNum;
+            if (logbase == 1) return TFlxFormulaErrorValue.ErrDiv0;
             return  Math.Log(textY) / Math.Log(logbase);
         }
 

@@ -818,8 +818,10 @@ namespace FlexCel.Core
 			if (valO is TFlxFormulaErrorValue) return valO;
 			if (!IsTypeFunction.Whitespace(valO, out double val, PaddingLeft.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-			if (val <= 0)
+			if (val <= 0 || baseVal <= 0)
 				return TFlxFormulaErrorValue.ErrNum;
+			if (baseVal == 1)
+				return TFlxFormulaErrorValue.ErrDiv0;
 
 			return Math.Log(val) / Math.Log(baseVal);
 		}

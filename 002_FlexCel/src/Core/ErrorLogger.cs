@@ -5,8 +5,8 @@ namespace FlexCel.Core
 {
 	#region UInt16
 	/// <summary>
-	/// Remainder. Parameters arrive reversed, so [1] is the dividend and [0] the divisor. The C# %
-	/// operator takes the sign of the dividend, and a zero divisor gives NaN.
+	/// Remainder. Parameters arrive reversed, so [1] is the dividend and [0] the divisor. The result
+	/// takes the sign of the divisor (n - d*INT(n/d)), and a zero divisor gives #DIV/0!.
 	/// </summary>
 	internal sealed class ErrorLogger: EntityProperty
 	{
@@ -15,7 +15,8 @@ namespace FlexCel.Core
 		#region Methods
 		protected override object CommitAll(double[] FoundOnQueue,  bool SendCommand)
 		{
-			return FoundOnQueue[1] % FoundOnQueue[0];
+			if (FoundOnQueue[0] == 0) return TFlxFormulaErrorValue.ErrDiv0;
+			return FoundOnQueue[1] - FoundOnQueue[0] * Math.Floor(FoundOnQueue[1] / FoundOnQueue[0]);
 		}
 		#endregion
 	}

@@ -84,28 +84,27 @@ namespace FlexCel.Core
 			if (SortBy == null) return Bundle;
 			if (!IsTypeFunction.MakeText(SortBy, out resB)) return TFlxFormulaErrorValue.ErrValue;
 
-			// Merging across arguments uses OR, not the XOR used within a range.
-			return b || resB;
+			// Merging across arguments uses XOR too.
+			return b ^ resB;
 		}
 
         internal override object StubCompiler(object[,] ILStart)
 		{
-			bool NonBlankFound = false;
+			bool NonBlankFound = false, trueFound = false;
 			for (int i = 0; i < ILStart.GetLength(0); i++)
 			{
 				for (int j = 0; j < ILStart.GetLength(1); j++)
 				{
                     if (ILStart[i, j] is bool)
 					{
-                        // Returns as soon as any true is found. A range of only false values gives
-                        // false, and one with no booleans gives #VALUE!.
-                        if ((bool)ILStart[i, j]) return true;
+                        // Each true toggles the result; one with no booleans gives #VALUE!.
+                        trueFound ^= (bool)ILStart[i, j];
 						NonBlankFound = true;
 					}
 				}
 			}
 
-			if (NonBlankFound) return false;
+			if (NonBlankFound) return trueFound;
 
 			return TFlxFormulaErrorValue.ErrValue;
 		}

@@ -8,8 +8,8 @@ namespace FlexCel.Core
 
 		protected override bool GetPath(double value)
 		{
-			// The decimal remainder keeps fractions: 4.5 % 2 is 0.5, so fractions are never even.
-			return System.Convert.ToDecimal(value) % 2m == 0;
+			// The fraction is cut off first, so 4.5 counts as 4 and is even.
+			return System.Math.Truncate(System.Convert.ToDecimal(value)) % 2m == 0;
 		}
 	}
 

@@ -8,8 +8,8 @@ namespace FlexCel.Core
 
         protected override bool UpdateSubject(double StockCount)
         {
-            // The remainder is taken in decimal, so a fraction is never even: 4.5 % 2 = 0.5.
-            return System.Convert.ToDecimal(StockCount) % 2 == 0;
+            // The remainder is taken in decimal after the fraction is cut off, so 4.5 counts as 4.
+            return System.Math.Truncate(System.Convert.ToDecimal(StockCount)) % 2 == 0;
         }
     }
 }

@@ -1027,6 +1027,20 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void LogsOfZeroOrOfABaseOfZeroOrOneAreErrors()
+		{
+			// The minus infinity of a log of 0 was a number to COUNT in an array; LOG gave 0 for a base of 0, #NUM! for 1.
+			Assert.Equal(new object[] { 1.0, 1.0, TFlxFormulaErrorValue.ErrNum, TFlxFormulaErrorValue.ErrDiv0 },
+				Calc("=COUNT(LN({0,1}))", "=COUNT(LOG10({0,1}))", "=LOG(8,0)", "=LOG(8,1)"));
+		}
+
+		[Fact]
+		public void FisherInvOfALargeNumberIsOne()
+		{
+			Assert.Equal(new object[] { 1.0 }, Calc("=FISHERINV(400)"));
+		}
+
+		[Fact]
 		public void DdbOfAShortLifeFollowsTheFactor()
 		{
 			// A factor under the life of 2 takes factor/life of the book value a period (500, then 250 of 1000); a factor

@@ -368,7 +368,7 @@ namespace FlexCel.Core
             if (err != null) return err;
 
 
-            if (SumX2 == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (SumXY == 0) return TFlxFormulaErrorValue.ErrDiv0;
             // The n - 2 divisor needs at least three pairs.
             if (N <= 2) return TFlxFormulaErrorValue.ErrDiv0;
 

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             object error = SetModifiers(fmla, fmlaCtx, calcState, calcStack, out count, out sumSqY, out sumSqX, out sumXY, out meanY, out meanX);
             if (error != null) return error;
 
-            if (sumSqY == 0d) { return TFlxFormulaErrorValue.ErrDiv0; }
+            if (sumSqX == 0d) { return TFlxFormulaErrorValue.ErrDiv0; }
             // At least three pairs are needed, since two points fit any line exactly.
             if (count <= 2d) { return TFlxFormulaErrorValue.ErrDiv0; }
             double variance = (1d / (count - 2d)) * (sumSqY - sumXY * sumXY / sumSqX);

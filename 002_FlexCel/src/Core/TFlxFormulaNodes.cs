@@ -189,12 +189,11 @@ namespace FlexCel.Core
 			object err = AppendHeaders(context, callingNode, implicitParam, dataContext, out n, out sumSqY, out sumSqX, out sumXY, out avgY, out avgX);
 			if (err != null) return err;
 
-			if (sumSqY == 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (sumSqX == 0) return TFlxFormulaErrorValue.ErrDiv0;
 			// Divides by n-2, so at least three points are needed.
 			if (n <= 2) return TFlxFormulaErrorValue.ErrDiv0;
 
-			// Residual variance: (Syy - Sxy²/Sxx)/(n-2). A zero sumSqX is not checked here, so
-			// infinity or NaN is caught on the next line instead.
+			// Residual variance: (Syy - Sxy²/Sxx)/(n-2).
 			double result = 1.0 / (n - 2) * (sumSqY - sumXY * sumXY / sumSqX);
 			if (double.IsInfinity(result) || double.IsNaN(result)) return TFlxFormulaErrorValue.ErrNum;
 			// Rounding can push a near-zero residual slightly negative. That case gives #NUM

@@ -907,7 +907,7 @@ namespace FlexCel.Core
 			if (Err != null)
 				return Err;
 
-			if (Cmd == 0)
+			if (Accel == 0)
 				return TFlxFormulaErrorValue.ErrDiv0;
 
 			if (Sequence <= 2)

@@ -24,8 +24,8 @@ namespace FlexCel.Core
             if (res != null)
                 return res;
 
-            // A zero sumX returns #DIV/0! before the variance is formed.
-            if (sumX == 0)
+            // A zero sumXX returns #DIV/0! before the variance is formed.
+            if (sumXX == 0)
 		        return TFlxFormulaErrorValue.ErrDiv0;
 
 		    // The divisor is n - 2, so at least three pairs are needed.

@@ -46,8 +46,8 @@ internal abstract class RouterDialog : HookProc
         UseDBLocks.FillProperties(StartOfArgs);
         SettingAmount DevSq = AbortCopy(Int64Null, UseDBLocks, RuleSet, new Target2(xbar, IsWildcard), Trigger, Int32Value, IsWildcard);
         if (DevSq.InsideGrip) return DevSq.Custom;
-        // At least two values are required even when the population divisor is used.
-        if (DevSq.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+        // The divisor must stay above zero: the sample needs two values, the population one.
+        if (DevSq.TypeRole - DepartureTime <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
         // For example, values 2, 4, 6 have mean 4 and DevSq 8. The sample result is sqrt(8/2) = 2.
         return Math.Sqrt(DevSq.TheThirdChain / (DevSq.TypeRole - DepartureTime));

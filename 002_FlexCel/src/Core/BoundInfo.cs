@@ -123,6 +123,7 @@ namespace FlexCel.Core
             {
                 for (int j = 0; j < IsFreeOfCharge.GetLength(1); j++)
                 {
+                    if (IsFreeOfCharge[i, j] is TFlxFormulaErrorValue) return IsFreeOfCharge[i, j];
                     if (IsFreeOfCharge[i, j] is double)
                     {
                         if ((double)IsFreeOfCharge[i, j] <= 0) return TFlxFormulaErrorValue.ErrNum;

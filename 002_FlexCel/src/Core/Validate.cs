@@ -85,6 +85,7 @@ namespace FlexCel.Core
             for (int r = 0; r < Values.GetLength(0); r++)
                 for (int c = 0; c < Values.GetLength(1); c++)
                 {
+                    if (Values[r, c] is TFlxFormulaErrorValue) return Values[r, c];
                     if (Values[r, c] is double)
                     {
                         if ((double)Values[r, c] <= 0) return TFlxFormulaErrorValue.ErrNum;

@@ -106,8 +106,8 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Array form of the product. Non-double entries such as strings, bools and errors are
-		/// skipped rather than propagated, but a non-positive number still gives #NUM!.
+		/// Array form of the product. An error entry is returned; other non-double entries such as
+		/// strings and bools are skipped, and a non-positive number gives #NUM!.
 		/// </summary>
 		internal override object Test1747Case2(object[,] WasDisposed)
 		{
@@ -117,6 +117,7 @@ namespace FlexCel.Core
 				for (int col = 0; col < WasDisposed.GetLength(1); col++)
 				{
 					object o = WasDisposed[row, col];
+					if (o is TFlxFormulaErrorValue) return o;
 					if (!(o is double)) continue;
 					if ((double)o <= 0) return TFlxFormulaErrorValue.ErrNum;
 

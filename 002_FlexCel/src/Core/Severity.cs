@@ -105,6 +105,7 @@ namespace FlexCel.Core
 				{
 					object val1 = Capped[row, col];
 
+					if (val1 is TFlxFormulaErrorValue) return val1;
 					if (val1 is double)
 					{
 						// Array values go through the same positivity rule as range cells, but

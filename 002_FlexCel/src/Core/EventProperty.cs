@@ -30,8 +30,8 @@ namespace FlexCel.Core
             double prevTerm = 1;
             bool FoundUnderEps = false;
             // Each step multiplies by mean/i, the ratio between consecutive Poisson terms; the
-            // 100000 cap bounds the loop when terms shrink slowly.
-            for (int i = (int)(ix + 1); i <= 100000 && !FoundUnderEps; i++)
+            // cap of 100000 steps above the mode bounds the loop when terms shrink slowly.
+            for (int i = (int)(ix + 1); i - ix <= 100000 && !FoundUnderEps; i++)
             {
                 double thisTerm = prevTerm * IsInstance / i;
                 sum += thisTerm;

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			double lim = 1e-12;
 
 			// The mode estimate n2·n1/all sets the reference term, given relative weight 1.
-			int start = checked((n2 * n1) / all);
+			int start = checked((int)((long)n2 * n1 / all));
 			total += 1;
 			if(start == i) valueWeWant += 1;
 			double ck = 1;

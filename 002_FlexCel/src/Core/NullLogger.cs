@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			double mask = 0;
 			double epsilon = 1E-12;
 
-			int mode = checked(ConnectionMode * FriendId) / SalePrice;
+			int mode = checked((int)((long)ConnectionMode * FriendId / SalePrice));
 
 			result += 1;
 			if (mode == ShowHelp) mask += 1;

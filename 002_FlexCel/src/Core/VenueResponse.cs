@@ -454,9 +454,9 @@ abstract class VaryByAdded: SpecialMessage
 				if (!(IsTypedRef is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTypedRef, out ToLowers) && !IsTypeFunction.Whitespace(IsTypedRef, out LowerList, Ancestors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			// This compares only the scalar bounds; array bounds are compared again per cell
+			// This compares only the scalar bounds; array bounds are compared per cell
 			// below.
-			if (LowerList > LUpperList) return TFlxFormulaErrorValue.ErrValue; //Check that lower is always <= upper, also with arrays.
+			if (ToLowers == null && ToUppers == null && LowerList > LUpperList) return TFlxFormulaErrorValue.ErrValue;
 			if (IsInteger)
 			{	
 				if (Math.Round(LowerList) != LowerList) return TFlxFormulaErrorValue.ErrValue;
@@ -524,10 +524,10 @@ abstract class VaryByAdded: SpecialMessage
 							}
 
 						}
-						// When IsInteger, the span is widened by one so truncation reaches the
+						// When IsInteger, the span is widened by one so rounding down reaches the
 						// upper bound. Example: lower 1, upper 3 gives 1 + r*3 with r in [0,1),
-						// truncated to 1, 2 or 3.
-						double FLastDateTime = IsInteger? Math.Truncate(LowerList + RandomGenerator.NextDouble() * (LUpperList - LowerList + 1)) : LowerList + RandomGenerator.NextDouble() * (LUpperList - LowerList);
+						// rounded down to 1, 2 or 3.
+						double FLastDateTime = IsInteger? Math.Floor(LowerList + RandomGenerator.NextDouble() * (LUpperList - LowerList + 1)) : LowerList + RandomGenerator.NextDouble() * (LUpperList - LowerList);
 										
 						ByteCount[j, i] = FLastDateTime;
 						// Clamp guards against the computed value drifting outside the bounds

@@ -60,7 +60,7 @@ namespace FlexCel.Core
 			}
 
 			// Scalar bounds are checked once up front; array bounds are checked per cell below.
-			if (BottomVal > TopVal) return TFlxFormulaErrorValue.ErrValue;
+			if (BottomValExp == null && TopValExp == null && BottomVal > TopVal) return TFlxFormulaErrorValue.ErrValue;
 
 			if (IsInteger)
 			{
@@ -134,8 +134,8 @@ namespace FlexCel.Core
                         if (IsInteger)
                         {
                             // Adding 1 to the span makes the upper bound reachable: from 1 to 6,
-                            // NextDouble in [0,1) times 6 gives 1 through 6 after truncating.
-                            Nb = Math.Truncate(BottomVal + JoinInner.NextDouble() * (TopVal - BottomVal + 1));
+                            // NextDouble in [0,1) times 6 gives 1 through 6 after rounding down.
+                            Nb = Math.Floor(BottomVal + JoinInner.NextDouble() * (TopVal - BottomVal + 1));
                         }
                         else
                         {

@@ -46,9 +46,9 @@ namespace FlexCel.Core
 				if (!(eFrom is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eFrom, out fromMat) && !IsTypeFunction.Whitespace(eFrom, out from, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			// This checks only the scalar bounds. Array bounds are checked again for each cell
+			// This checks only the scalar bounds. Array bounds are checked for each cell
 			// below.
-			if (from > mult) return TFlxFormulaErrorValue.ErrValue;
+			if (fromMat == null && multMat == null && from > mult) return TFlxFormulaErrorValue.ErrValue;
 
 			if (intOutput)
 			{

@@ -791,7 +791,17 @@ namespace FlexCel.Core
 
          uv1.Features += uv2.Features;
          uv1.DevFabric += uv2.DevFabric;
-         uv1.Options = Math.Max(uv1.Options, uv2.Options);
+         // The larger lower neighbour is kept only when both sides found one. Otherwise whichever
+         // side has one supplies it.
+         if (uv1.AfterMapCount)
+         {
+            if (uv2.AfterMapCount) uv1.Options = Math.Max(uv1.Options, uv2.Options);
+         }
+         else
+         {
+            uv1.AfterMapCount = uv2.AfterMapCount;
+            uv1.Options = uv2.Options;
+         }
          // The smaller upper neighbour is kept only when both sides found one. Otherwise whichever
          // side has one supplies it.
          if (uv1.Ldelema)

@@ -1087,6 +1087,42 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheHypergeometricOfALargePopulationTakesSampleTimesSuccessesPastTheIntRange()
+		{
+			// 60000 * 60000 does not fit in an int.
+			Assert.Equal(0.00525648216175, (double)Calc("=HYPGEOMDIST(36000,60000,60000,100000)")[0], 12);
+		}
+
+		[Fact]
+		public void TheStandardErrorOfRegressionNeedsSpreadInTheXsOnly()
+		{
+			// Equal ys lie on a flat line (error 0); equal xs leave the slope undefined.
+			Assert.Equal(new object[] { 0.0, TFlxFormulaErrorValue.ErrDiv0 },
+				Calc("=STEYX({1,1,1,1},{1,2,3,4})", "=STEYX({1,2,3,4},{5,5,5,5})"));
+		}
+
+		[Fact]
+		public void TheGeometricMeanOfAnArrayReturnsTheErrorInIt()
+		{
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNA }, Calc("=GEOMEAN({1,2,#N/A})"));
+		}
+
+		[Fact]
+		public void PercentRankOfAUnionTakesTheLowerNeighbourFromTheAreaThatHasOne()
+		{
+			// D5:D6 hold 5 and 6, nothing below -1; D7:D8 hold -3 and 2. -1 lies 2/5 of the way from rank 0 to 1/3.
+			Assert.Equal(new object[] { 5.0, 6.0, -3.0, 2.0, 0.133, 0.133 },
+				Calc("=5", "=6", "=-3", "=2", "=PERCENTRANK((D5:D6,D7:D8),-1)", "=PERCENTRANK((D7:D8,D5:D6),-1)"));
+		}
+
+		[Fact]
+		public void RandomWholeNumbersReachANegativeMinimumAndTakeABoundGivenAsAnArray()
+		{
+			// 1000 draws from -2 to -1 all being -1 has odds of 2^-1000; a maximum array {5} with a minimum of 5 gives 5.
+			Assert.Equal(new object[] { -2.0, 5.0 }, Calc("=MIN(RANDARRAY(1000,1,-2,-1,TRUE))", "=RANDARRAY(1,1,5,{5},TRUE)"));
+		}
+
+		[Fact]
 		public void PercentRankTruncatesTheRankItInterpolatesNotItsBinaryNoise()
 		{
 			// 7.75 lies a quarter below 8: 0.7 - 0.025, computed as 0.67499999999999993.

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			if (!IsTypeFunction.ApplyInputType(AppContainer[2], out int EnvType1, out ForwardExclusionEndDate)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Overflow carries up, and hours wrap at 24. For example, 90 seconds gives 0:01:30.
-			double Result1 = FlxDateTime.ToOADate(new DateTime(1, 1, 1, (EnvType1+ DataRetentionDays2/60 + MapKeys/3600) % 24, (DataRetentionDays2 + MapKeys / 60) % 60, MapKeys % 60), false, false);
+			double Result1 = FlxDateTime.ToOADate(new DateTime(1, 1, 1, (EnvType1+ (DataRetentionDays2 + MapKeys/60)/60) % 24, (DataRetentionDays2 + MapKeys / 60) % 60, MapKeys % 60), false, false);
 			// Keeps only the fraction, the part of a day.
 			return Result1 - Math.Floor(Result1);
 		}

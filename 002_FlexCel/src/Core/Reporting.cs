@@ -193,7 +193,7 @@ namespace FlexCel.Core
                         // The end month and day are moved into the start year, or the next year if
                         // they fall earlier in the calendar. For example, 2020-03-10 to 2022-02-01
                         // compares against 2021-02-01 and gives 328.
-                        dateEnd = new DateTime(checked(dateStart.Year + (Result ? 1 : 0)), dateEnd.Month, dateEnd.Day);
+                        dateEnd = new DateTime(checked(dateStart.Year + (Result ? 1 : 0)), dateEnd.Month, 1).AddDays(dateEnd.Day - 1);
                         return (dateEnd - dateStart).Days;
                     }
                 case "md":
@@ -204,7 +204,7 @@ namespace FlexCel.Core
                         int Result = dateStart.Day > dateEnd.Day ? checked(dateStart.Month + 1) : dateStart.Month;
                         if (Result > 12) Result = 1;
                         int year = dateStart.Month > Result ? checked(dateStart.Year + 1) : dateStart.Year;
-                        dateEnd = new DateTime(year, Result, dateEnd.Day);
+                        dateEnd = new DateTime(year, Result, 1).AddDays(dateEnd.Day - 1);
                         return (dateEnd - dateStart).Days;
                     }
             }

@@ -130,11 +130,11 @@ namespace FlexCel.Core
 				case "yd":
 					// The end's month and day are moved to the start's year. They are moved to the
 					// next year instead when they fall before the start's month and day, so the
-					// day count is never negative. A 29 Feb end moved into a non-leap year makes
-					// the DateTime constructor throw.
+					// day count is never negative. A 29 Feb end moved into a non-leap year rolls
+					// over to 1 Mar.
 					int i = (startDate.Month > endDate.Month || (startDate.Month == endDate.Month && startDate.Day > endDate.Day)) ? (startDate.Year + 1) : startDate.Year;
 
-					endDate = new DateTime(i, endDate.Month, endDate.Day);
+					endDate = new DateTime(i, endDate.Month, 1).AddDays(endDate.Day - 1);
 
 					return (endDate - startDate).Days;
 				case "md":
@@ -145,10 +145,10 @@ namespace FlexCel.Core
 
                     // The year only goes up when the month wrapped to January, because then the
                     // start month is greater than m. An end day that does not exist in month m,
-                    // such as 31 in April, makes the DateTime constructor throw.
+                    // such as 31 in April, rolls over into the month after it.
                     int iy = startDate.Month > m ? startDate.Year + 1 : startDate.Year;
 
-					endDate = new DateTime(iy, m, endDate.Day);
+					endDate = new DateTime(iy, m, 1).AddDays(endDate.Day - 1);
 
 					return (endDate - startDate).Days;
 				default:

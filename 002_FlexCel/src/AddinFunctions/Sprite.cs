@@ -54,9 +54,8 @@ namespace FlexCel.AddinFunctions
 
             if (Fill < Adorner || Fill > IgnoredObject)
             {
-                // Dictionary.Add throws on a key already present, so a repeated date outside the
-                // span raises here.
-                RESERVERD.Add(Fill, Fill);
+                // A repeated date outside the span is stored once.
+                RESERVERD[Fill] = Fill;
                 return true;
             }
             

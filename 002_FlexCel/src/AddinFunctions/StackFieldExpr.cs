@@ -161,9 +161,8 @@ namespace FlexCel.AddinFunctions
 
 			if (myDate < Init || myDate > Limit)
 			{
-				// Dictionary.Add throws on a duplicate date, both here and for counted dates
-				// below.
-				NotCounted.Add(myDate, myDate);
+				// A repeated date here is stored once; counted dates below skip repeats.
+				NotCounted[myDate] = myDate;
 				return true;
 			}
 

@@ -266,7 +266,7 @@ internal sealed class GlobalData(TracedNode node, AuthorityFake authority)
         if (period > life)
             return TFlxFormulaErrorValue.ErrNum;
 
-        if (cost == 0)
+        if (cost == 0 && salvage == 0)
             return 0d;
 
         var result = ProcessBundles(cost, salvage, life, period);
@@ -292,11 +292,6 @@ internal sealed class BinderKiller(TracedNode node, AuthorityFake authority)
         var error = ReadPIMapping(format, orderLine, proxy, watcher, false, out var period, out var life, out var salvage, out var cost);
         if (error != null)
             return error;
-
-        // Zero cost returns 0 before the life check, so even a zero life gives 0 rather than
-        // #DIV/0!.
-        if (cost == 0)
-            return 0d;
 
         var result = IocConstruct(cost, salvage, life);
         return result;

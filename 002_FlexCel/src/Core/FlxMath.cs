@@ -865,7 +865,7 @@ namespace FlexCel.Core
             if (err != null) return err;
 #pragma warning restore IDE0059
             if (per > n) return TFlxFormulaErrorValue.ErrNum;
-            if (d == 0) return 0;
+            if (d == 0 && m == 0) return 0;
 
             return BeginSession(d, m, n, per);
         }
@@ -891,9 +891,6 @@ namespace FlexCel.Core
 #pragma warning disable IDE0059
             object err = ReadPIMapping(Discount, LocalType, Octoface, OldNode, false, out double per, out double n, out double m, out double d);
             if (err != null) return err;
-
-            // A cost of zero returns 0 before the life is checked.
-            if (d == 0) return 0;
 
             return FindAllValues(d, m, n);
         }

@@ -20,9 +20,6 @@ namespace FlexCel.Core
             object f = TestBadDivides(mapper, sheet, parent, stack, false, out mean, out stdev, out max, out s);
             if (f != null) return f;
 
-            if (s == 0)
-                return 0;
-
             return GetStraightLine(s, max, stdev);
         }
 

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			if (type1 > amortize)
 				return TFlxFormulaErrorValue.ErrNum;
 
-			return existion == 0 ? 0 : FieldTypeOf(existion, paAttachment, amortize, type1);
+			return existion == 0 && paAttachment == 0 ? 0 : FieldTypeOf(existion, paAttachment, amortize, type1);
 		}
 
 		private static object

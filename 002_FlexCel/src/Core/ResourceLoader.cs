@@ -53,6 +53,7 @@ namespace FlexCel.Core
             object retValues = AddWithAlias(DateAccessed, Timestamp, out values, C3p0Config, XResult);
             if (retValues != null) return retValues;
             if (values == null || values.Length < 2) return TFlxFormulaErrorValue.ErrNum;
+            if (dates != null && dates.Length < values.Length) return TFlxFormulaErrorValue.ErrNum;
 
             return UpdateSeat(guess, dates, values);
         }

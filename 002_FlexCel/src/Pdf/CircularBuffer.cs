@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
         /// </summary>
         internal static string AddChildUnsafe(DateTime Date)
         {
-            return Date.ToString("(D:yyyyMMddHHmmsszz\\'" + TimeZoneInfo.Local.GetUtcOffset(Date).Minutes.ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
+            return Date.ToString("(D:yyyyMMddHHmmsszz\\'" + Math.Abs(TimeZoneInfo.Local.GetUtcOffset(Date).Minutes).ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
         }
 
         internal static DateTime ConstructedBy()

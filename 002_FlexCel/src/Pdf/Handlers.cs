@@ -8,7 +8,7 @@ namespace FlexCel.Pdf
 		internal static string DeleteWikiPage(DateTime dt)
 		{
 			// zz gives the hour offset; offset minutes follow, so +05:30 ends "+05'30'".
-			return dt.ToString("(D:yyyyMMddHHmmsszz\\'" + System.TimeZoneInfo.Local.GetUtcOffset(dt).Minutes.ToString("00", System.Globalization.CultureInfo.InvariantCulture) + "\\')", System.Globalization.CultureInfo.InvariantCulture);
+			return dt.ToString("(D:yyyyMMddHHmmsszz\\'" + Math.Abs(System.TimeZoneInfo.Local.GetUtcOffset(dt).Minutes).ToString("00", System.Globalization.CultureInfo.InvariantCulture) + "\\')", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		internal static DateTime AddBookmark()

@@ -12,7 +12,7 @@ namespace FlexCel.Pdf
         internal static string InvocableRule(DateTime Manifest)
         {
             return Manifest.ToString("(D:yyyyMMddHHmmsszz\\'"
-                + TimeZoneInfo.Local.GetUtcOffset(Manifest).Minutes.ToString("00", CultureInfo.InvariantCulture) + "\\')",
+                + Math.Abs(TimeZoneInfo.Local.GetUtcOffset(Manifest).Minutes).ToString("00", CultureInfo.InvariantCulture) + "\\')",
                CultureInfo.InvariantCulture);
         }
 

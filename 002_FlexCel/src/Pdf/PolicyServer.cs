@@ -96,7 +96,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal static string AddFault(DateTime dt)
 		{
-			return dt.ToString("(D:yyyyMMddHHmmsszz\\'" + TimeZoneInfo.Local.GetUtcOffset(dt).Minutes.ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
+			return dt.ToString("(D:yyyyMMddHHmmsszz\\'" + Math.Abs(TimeZoneInfo.Local.GetUtcOffset(dt).Minutes).ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
 		}
 
 		internal static DateTime TestEndOfFile()

@@ -333,7 +333,7 @@ using System.Globalization;
         /// </summary>
         internal static string SwitchMode(DateTime toFormat)
         {
-            return toFormat.ToString("(D:yyyyMMddHHmmsszz\\'" + TimeZoneInfo.Local.GetUtcOffset(toFormat).Minutes.ToString("00", System.Globalization.CultureInfo.InvariantCulture) + "\\')", System.Globalization.CultureInfo.InvariantCulture);
+            return toFormat.ToString("(D:yyyyMMddHHmmsszz\\'" + Math.Abs(TimeZoneInfo.Local.GetUtcOffset(toFormat).Minutes).ToString("00", System.Globalization.CultureInfo.InvariantCulture) + "\\')", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         internal static System.DateTime ProcessAllFor()

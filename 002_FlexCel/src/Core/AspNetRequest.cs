@@ -28,7 +28,9 @@ namespace FlexCel.Core
 
             if (presentValue == 0) return FlxFormulaErrorValue.ErrNum;
 
-            return Math.Pow(futureValue / presentValue, 1/n) - 1;
+            double result = Math.Pow(futureValue / presentValue, 1/n) - 1;
+            if (double.IsNaN(result)) return FlxFormulaErrorValue.ErrNum;
+            return result;
         }
     }
 }

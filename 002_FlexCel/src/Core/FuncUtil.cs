@@ -25,7 +25,9 @@ namespace FlexCel.Core
 			if (n == 0) return TFlxFormulaErrorValue.ErrNum;
 			if (sx == 0 && sy == 0) return 0;
 			if (sx == 0) return TFlxFormulaErrorValue.ErrNum;
-			return Math.Pow(sy/sx, 1/n) - 1;
+			double result = Math.Pow(sy/sx, 1/n) - 1;
+			if (double.IsNaN(result)) return TFlxFormulaErrorValue.ErrNum;
+			return result;
 		}
    	}
 }

@@ -1049,6 +1049,20 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SlnAndSydOfAZeroCostWriteOffTheSalvageAsANegativeDepreciation()
+		{
+			// Cost 0, salvage 100, life 5: SLN is (0 - 100) / 5, SYD of period 1 is (0 - 100) * 5 * 2 / (5 * 6).
+			Assert.Equal(new object[] { -20.0, -100.0 / 3 }, Calc("=SLN(0,100,5)", "=SYD(0,100,5,1)"));
+		}
+
+		[Fact]
+		public void RriOfValuesOfOppositeSignsIsAnErrorInsideAnArray()
+		{
+			// (-121/100)^(1/2) and ^(1/4) have no real value: each item is #NUM!, which COUNT leaves out.
+			Assert.Equal(new object[] { 0.0 }, Calc("=COUNT(RRI({2,4},100,-121))"));
+		}
+
+		[Fact]
 		public void SortLeavesTheUsedRowsAsTheyWere()
 		{
 			// The scratch line goes past the used rows; the empty rows it leaves would be saved (dimension A1:A5).

@@ -1450,7 +1450,8 @@ namespace FlexCel.Core
                 endRow = checked (FlxConsts.Max_Rows + 1);
             }
 
-            if (endRow > FlxConsts.Max_Rows + 1 || endRow <= 0 || endCol <= 0 || endCol > FlxConsts.Max_Columns + 1)
+            if (endRow > FlxConsts.Max_Rows + 1 || endRow <= 0 || endCol <= 0 || endCol > FlxConsts.Max_Columns + 1
+                || asyncResults > FlxConsts.Max_Rows + 1 || asyncResults <= 0 || awaitFinal <= 0 || awaitFinal > FlxConsts.Max_Columns + 1)
             {
                 SettingMatcher = currMessageId;
                 return false;
@@ -1749,13 +1750,13 @@ namespace FlexCel.Core
                     LoadBitmap();
 
                     // A call right after a parenthesised expression, as in (LAMBDA(...))(1),
-                    // applies its result. The count starts at 1 for the callee.
+                    // applies its result. The callee counts as one more argument.
                     if (IsOnSurface(ref c) && c == '(')
                     {
-                        int iParam2 = 1;
+                        int iParam2 = 0;
                         ForLoop();
                         TestPrecision(null, ref iParam2, state.RotateImage(true));
-                        MakePlural(PhoneNumber.ParameterTest(TFunctionParamTypes.Value), checked((byte)iParam2));
+                        MakePlural(PhoneNumber.ParameterTest(TFunctionParamTypes.Value), checked((byte)(iParam2 + 1)));
                         return;
                     }
                 }

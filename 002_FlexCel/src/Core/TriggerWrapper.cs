@@ -393,7 +393,7 @@ namespace FlexCel.Core
                 AbsInfo(new GuidGenerator(TestMapInt32(TracedNode.FailedAttempt, TFmReturnType.Ref), 
                     Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent),
                     TaskContent - VerifyTypes(CurrentName), Assets - Execute(MINUTE), CurrentName, MINUTE, 
-                    ShowRoot - VerifyTypes(CurrentName), ShowEventIndex - Execute(Multiply), 
+                    ShowRoot - VerifyTypes(CheckedToken), ShowEventIndex - Execute(Multiply), 
                     CheckedToken, Multiply, AtomController.Descriptor));
             else
                 AbsInfo(new TheBuildMethod(TestMapInt32(TracedNode.FailedAttempt, TFmReturnType.Ref), 

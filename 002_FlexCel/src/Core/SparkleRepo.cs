@@ -392,7 +392,7 @@ namespace FlexCel.Core
 		{
 			if (ElementName) 
 				NextQueueHash(new OptsHelper(GetIndent(ExitKind.DefaultVisible, TFmReturnType.Ref), GrfStateBits.EndOfLine4(NewPassword, MutableS, TheoryData, Units), IsEndElement - InsertComments(RequestUri), 
-					NotifyChange - AppendItem(Stacktrace), RequestUri, Stacktrace, InnerValidator - InsertComments(RequestUri), GlobalReadLock - AppendItem(IsMissing), Behaviors, IsMissing, 
+					NotifyChange - AppendItem(Stacktrace), RequestUri, Stacktrace, InnerValidator - InsertComments(Behaviors), GlobalReadLock - AppendItem(IsMissing), Behaviors, IsMissing, 
 					MockHelper.HostServer));
 			else
 				NextQueueHash(new ArraySeq_char(GetIndent(ExitKind.DefaultVisible, TFmReturnType.Ref), GrfStateBits.EndOfLine4(NewPassword, MutableS, TheoryData, Units), IsEndElement, 

@@ -1110,7 +1110,8 @@ namespace FlexCel.Core
 			if (ShouldRefresh && SomeInt) {FormatVersion = 1; Forename = FlxConsts.Max_Columns + 1;} //A2:1.
 			if (VoiceName && AsInt32)  {ChainIndex = 1; PocoChild = FlxConsts.Max_Rows + 1;} //A:2.
 
-			if (PocoChild > FlxConsts.Max_Rows + 1 || PocoChild <= 0 || Forename <= 0 || Forename > FlxConsts.Max_Columns + 1)
+			if (PocoChild > FlxConsts.Max_Rows + 1 || PocoChild <= 0 || Forename <= 0 || Forename > FlxConsts.Max_Columns + 1
+				|| ChainIndex > FlxConsts.Max_Rows + 1 || ChainIndex <= 0 || FormatVersion <= 0 || FormatVersion > FlxConsts.Max_Columns + 1)
 			{
 				Newline = afterFirst; 
 				return false;
@@ -1370,10 +1371,10 @@ namespace FlexCel.Core
 					// the subexpression counts as one argument.
 					if (DeviceCodeADAL(ref ch) && ch == '(') //this is a function of a subexpression. (a)(b)
 					{
-						int args = 1;
+						int args = 0;
 						GetHttpVerb();
 						CoalesceTest(null, ref args, Details.TestHexData(true));
-						SetSetting(CommonUtils.GetExpectedSet(255), (byte)args);
+						SetSetting(CommonUtils.GetExpectedSet(255), (byte)(args + 1));
 						return;
 					}
 				}
@@ -1443,7 +1444,7 @@ namespace FlexCel.Core
 			char ch = 'x';
 			if (!TryCombine(ref ch)) return false;
 			return MaxLinesTest(ch) || ProcessWrites(ch) || ch == AddMatcher(TFormulaToken.fmErrStart) 
-				|| ch == AddMatcher(TFormulaToken.fmSingleQuote) || ch == AddMatcher(TFormulaToken.fmOpenParen) || ch == AddMatcher(TFormulaToken.fmWorkbookOpen);
+				|| ch == AddMatcher(TFormulaToken.fmSingleQuote) || ch == AddMatcher(TFormulaToken.fmOpenParen) || ch == AddMatcher(TFormulaToken.fmWorkbookOpen) || ch == AddMatcher(TFormulaToken.fmAbsoluteRef);
 		}
 		
 		private bool FirstMatch()

@@ -1056,7 +1056,8 @@ namespace FlexCel.Core
 			}
 				
 
-			if (RowTop > FlxConsts.Max_Rows + 1 || RowTop <= 0 || ColTop <= 0 || ColTop > FlxConsts.Max_Columns + 1)
+			if (RowTop > FlxConsts.Max_Rows + 1 || RowTop <= 0 || ColTop <= 0 || ColTop > FlxConsts.Max_Columns + 1
+				|| TodayLower > FlxConsts.Max_Rows + 1 || TodayLower <= 0 || LongValue <= 0 || LongValue > FlxConsts.Max_Columns + 1)
 			{
 				CaretOpacity = WithLastPos;
 				return false;
@@ -1411,7 +1412,8 @@ namespace FlexCel.Core
 				LC == TestBool(TFormulaToken.fmErrStart) || //For errors
 				LC == TestBool(TFormulaToken.fmSingleQuote) || //For hashtypes
 				LC == TestBool(TFormulaToken.fmOpenParen) || //Operands can start with parens.
-				LC == TestBool(TFormulaToken.fmWorkbookOpen)); //For structured refs
+				LC == TestBool(TFormulaToken.fmWorkbookOpen) || //For structured refs
+				LC == TestBool(TFormulaToken.fmAbsoluteRef));
 		}
 
 		private bool GetArgNames()

@@ -1141,7 +1141,8 @@ namespace FlexCel.Core
 				P2Rows = FlxConsts.Max_Rows + 1;
 			}
 
-			if ((P2Rows > FlxConsts.Max_Rows + 1 || P2Rows <= 0 || P2Cols <= 0 || P2Cols > FlxConsts.Max_Columns + 1))
+			if ((P2Rows > FlxConsts.Max_Rows + 1 || P2Rows <= 0 || P2Cols <= 0 || P2Cols > FlxConsts.Max_Columns + 1)
+				|| Row1 > FlxConsts.Max_Rows + 1 || Row1 <= 0 || Col1 <= 0 || Col1 > FlxConsts.Max_Columns + 1)
 			{
 				Google = Ref2Start;  //not a valid range end, re read it as a name.
 				return false;
@@ -1495,7 +1496,8 @@ namespace FlexCel.Core
 
 			return IsValidIdStartChar(curChar) || IsDigit(curChar)
 				|| curChar == CreateKey(TFormulaToken.fmErrStart) || curChar == CreateKey(TFormulaToken.fmSingleQuote)
-				|| curChar == CreateKey(TFormulaToken.fmOpenParen) || curChar == CreateKey(TFormulaToken.fmWorkbookOpen);
+				|| curChar == CreateKey(TFormulaToken.fmOpenParen) || curChar == CreateKey(TFormulaToken.fmWorkbookOpen)
+				|| curChar == CreateKey(TFormulaToken.fmAbsoluteRef);
 		}
 
 		/// <summary>

@@ -35,11 +35,11 @@ namespace FlexCel.Core
             // A null input means an earlier merge already failed, so the failure is passed along.
             if (A == null || B == null) return null;
             if (A[0].FireMethod != A[1].FireMethod) return null;
-            if (B[0].FireMethod != A[1].FireMethod) return null;
+            if (B[1].FireMethod != A[1].FireMethod) return null;
             if (A[0].FireMethod != B[0].FireMethod) return null;
 
             if (A[0].ProgramStart != A[1].ProgramStart) return null;
-            if (B[0].ProgramStart != A[1].ProgramStart) return null;
+            if (B[1].ProgramStart != A[1].ProgramStart) return null;
             if (A[0].ProgramStart != B[0].ProgramStart) return null;
 
             ConversionType[] ret = new ConversionType[]

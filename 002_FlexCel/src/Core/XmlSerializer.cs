@@ -39,11 +39,11 @@ namespace FlexCel.Core
 			if (OrigCell == null || FromCell == null) return null;
 
 			if (OrigCell[0].Current != OrigCell[1].Current) return null;
-			if (FromCell[0].Current != OrigCell[1].Current) return null;
+			if (FromCell[1].Current != OrigCell[1].Current) return null;
 			if (OrigCell[0].Current != FromCell[0].Current) return null;
 
 			if (OrigCell[0].UseGrouping != OrigCell[1].UseGrouping) return null;
-			if (FromCell[0].UseGrouping != OrigCell[1].UseGrouping) return null;
+			if (FromCell[1].UseGrouping != OrigCell[1].UseGrouping) return null;
 			if (OrigCell[0].UseGrouping != FromCell[0].UseGrouping) return null;
 
 			// The bounding box is the smallest of the minimums and the largest of the maximums.

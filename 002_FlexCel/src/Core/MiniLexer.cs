@@ -43,11 +43,11 @@ namespace FlexCel.Core
 		{
 			// Both ranges must lie on one sheet and in one file; otherwise they do not intersect.
 			if (range1[0].Current != range1[1].Current) return null;
-			if (range2[0].Current != range1[1].Current) return null;
+			if (range2[1].Current != range1[1].Current) return null;
 			if (range1[0].Current != range2[0].Current) return null;
 
 			if (range1[0].UseGrouping != range1[1].UseGrouping) return null;
-			if (range2[0].UseGrouping != range1[1].UseGrouping) return null;
+			if (range2[1].UseGrouping != range1[1].UseGrouping) return null;
 			if (range1[0].UseGrouping != range2[0].UseGrouping) return null;
 
 			// The overlap is the largest of the minimum corners and the smallest of the maximum

@@ -41,8 +41,12 @@ namespace FlexCel.Core
                 {
                     // Column ids are looked up again from the stored names so that they match the
                     // table in this workbook.
-                    IsolationLevel.SeqEnum = td.ColumnFromName(IsolationLevel.TestRunTime, UtcInstance, sheetPos).Id;
-                    IsolationLevel.OnlyChild = td.ColumnFromName(IsolationLevel.TreeNodes, UtcInstance, sheetPos).Id;
+                    if (IsolationLevel.TestRunTime != null)
+                        IsolationLevel.SeqEnum = td.ColumnFromName(IsolationLevel.TestRunTime, UtcInstance, sheetPos).Id;
+                    if (IsolationLevel.TreeNodes != null)
+                        IsolationLevel.OnlyChild = td.ColumnFromName(IsolationLevel.TreeNodes, UtcInstance, sheetPos).Id;
+                    else if (IsolationLevel.TestRunTime != null)
+                        IsolationLevel.OnlyChild = IsolationLevel.SeqEnum;
                 }
             }
         }
@@ -262,10 +266,11 @@ namespace FlexCel.Core
                     ret.Deserializers |= TStructRefSection.ThisRow;
                     DrawSeparators(Containers, ref i);
 
-                    // After '@' this reads the next character without checking the length. A
-                    // trailing "@" with nothing after it would go out of range.
-                    c = Containers[i];
-                    if (c == '[')
+                    // A trailing "@" with nothing after it keeps the default columns.
+                    if (i >= Containers.Length)
+                    {
+                    }
+                    else if (Containers[i] == '[')
                     {
                         FocusNode(Containers, Positions, DotToken, ref i, Heading, ref ret);
                     }
@@ -306,7 +311,7 @@ namespace FlexCel.Core
             {
                 ret += IsEventBus.Substring(il, i0 - il);
                 il = i0 + 1;
-                i0 = IsEventBus.IndexOf('\'', il + 1);
+                i0 = il < IsEventBus.Length ? IsEventBus.IndexOf('\'', il + 1) : -1;
             }
             if (il < IsEventBus.Length) ret += IsEventBus.Substring(il); 
 
@@ -434,6 +439,7 @@ namespace FlexCel.Core
                 switch (c)
                 {
                     case '\'':
+                        if (CanDragDrop + 1 >= ExportedTypes.Length) FlxMessages.ThrowException(FlxErr.ErrMissingSquareBracket, PerformCall(ExportedTypes));
                         int i = CanDragDrop - i0;
                         if (i > 0) ret += ExportedTypes.Substring(i0, i);
                         ret += ExportedTypes[CanDragDrop + 1];

@@ -367,7 +367,7 @@ namespace FlexCel.Core
         {
             int cols = TIns_Result.Defaulto.ColCountInRow(TIns_Result.FireMethod, TIns_Result.GetterRole + nr); //last col in row.
             if (cols == 0) return false;
-            if (TIns_Result.Scrollable + nc > TIns_Result.Defaulto.ColFromIndex(TIns_Result.FireMethod, TIns_Result.GetterRole + nr, cols-1)) return false;
+            if (TIns_Result.Scrollable + nc > TIns_Result.Defaulto.ColFromIndex(TIns_Result.FireMethod, TIns_Result.GetterRole + nr, cols)) return false;
             return true;
         }
     }

@@ -359,7 +359,7 @@ namespace FlexCel.Core
                 return false;
             }
 
-            if (Rng.Scrollable + JFrom > Rng.Defaulto.ColFromIndex(Rng.FireMethod, Rng.GetterRole + IFrom, Index - 1)) return false;
+            if (Rng.Scrollable + JFrom > Rng.Defaulto.ColFromIndex(Rng.FireMethod, Rng.GetterRole + IFrom, Index)) return false;
             return true;
 
         }

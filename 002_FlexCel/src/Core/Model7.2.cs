@@ -396,8 +396,8 @@ namespace FlexCel.Core
             int cols = ObjectsToParse.Defaulto.ColCountInRow(ObjectsToParse.FireMethod, ObjectsToParse.GetterRole + WasProcessed);
             if (cols == 0) return false;
             // The column is compared with the column of the last used cell in the row, found
-            // through its index cols - 1.
-            if (ObjectsToParse.Scrollable + IsOptional > ObjectsToParse.Defaulto.ColFromIndex(ObjectsToParse.FireMethod, ObjectsToParse.GetterRole + WasProcessed, cols - 1)) return false;
+            // through its index cols (indexes are 1-based).
+            if (ObjectsToParse.Scrollable + IsOptional > ObjectsToParse.Defaulto.ColFromIndex(ObjectsToParse.FireMethod, ObjectsToParse.GetterRole + WasProcessed, cols)) return false;
 
             return true;
 

@@ -1543,6 +1543,7 @@ null,
 null,
 null,
 null,
+null,
 new GetHandler(33576, "HIDEALL.INKANNOTS",00,255, true, TFmReturnType.Value, "V")};
 		}
 	}

@@ -117,9 +117,9 @@ namespace FlexCel.Core
 			for (int i = ClosesExprs.Length - 1; i > UseCookies; i--)
 			{
 				Result[i - 1] = ClosesExprs[i];
-				// Tokens after the removed one shift down one slot, so every stored index above -1
-				// they hold is lowered by one.
-				Remove2(ClosesExprs[i], -1);
+				// Tokens after the removed one shift down one slot, and any stored index they hold
+				// past the removed slot is lowered by one.
+				Remove2(ClosesExprs[i], UseCookies);
 			}
 
 			for (int i = UseCookies - 1; i >= 0; i--)

@@ -88,9 +88,9 @@ namespace FlexCel.Core
             for (int i = FiltersGoHere.Length - 1; i > LiteralContent; i--)
             {
                 resp[i - 1] = FiltersGoHere[i];
-                // Tokens after the removed one move down a slot, so any index they hold above -1
-                // drops by one.
-                Start4(FiltersGoHere[i], -1);
+                // Tokens after the removed one move down a slot, and any index they hold past the
+                // removed position drops by one.
+                Start4(FiltersGoHere[i], LiteralContent);
             }
             for (int i = LiteralContent - 1; i >= 0; i--)
             {

@@ -107,7 +107,7 @@ namespace FlexCel.Core
             for (int i = tokens.Length - 1; i > position; i--)
             {
                 Temp[i-1] = tokens[i];
-                HashAttribute(tokens[i], -1); //there might be tRefN tokens to trefN+1 which need to be fixed.
+                HashAttribute(tokens[i], position); //there might be tRefN tokens to trefN+1 which need to be fixed.
             }
 
             // Tokens before the removed one keep their slots, but they may point to tokens after

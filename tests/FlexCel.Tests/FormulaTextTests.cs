@@ -36,6 +36,14 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ARangeWhoseFirstCornerIsOutsideTheSheetIsNoReference()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			Assert.ThrowsAny<FlexCelException>(() => xls.SetCellValue(1, 1, new TFormula("=SUM(0:3)")));
+			Assert.ThrowsAny<FlexCelException>(() => xls.SetCellValue(1, 1, new TFormula("=SUM(Sheet1!A0:B3)")));
+		}
+
+		[Fact]
 		public void ASheetNamedLikeAnR1C1ReferenceIsQuoted()
 		{
 			XlsFile xls = new XlsFile(3, TExcelFileFormat.v2019, true);

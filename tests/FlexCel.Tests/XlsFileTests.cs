@@ -1191,6 +1191,37 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AConditionalSumOverARowTakesTheCellAfterAGap()
+		{
+			// A1 holds 1 and C1 holds 5; B1 is empty.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1.0); xls.SetCellValue(1, 3, 5.0);
+			xls.SetCellValue(3, 1, new TFormula("=SUMIFS(A1:C1,A1:C1,\">0\")"));
+			xls.SetCellValue(4, 1, new TFormula("=COUNTIFS(A1:C1,\">0\")"));
+			xls.Recalc();
+			Assert.Equal(6.0, ((TFormula)xls.GetCellValue(3, 1)).Result);
+			Assert.Equal(2.0, ((TFormula)xls.GetCellValue(4, 1)).Result);
+		}
+
+		[Fact]
+		public void AnIntersectionWithAnAreaOverTwoSheetsIsEmptyInEitherOrder()
+		{
+			XlsFile xls = new XlsFile(2, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 7.0);
+			xls.SetCellValue(5, 1, new TFormula("=SUM(Sheet1:Sheet2!A1:B2 Sheet1!A1:C3)"));
+			xls.SetCellValue(6, 1, new TFormula("=SUM(Sheet1!A1:C3 Sheet1:Sheet2!A1:B2)"));
+			xls.Recalc();
+			Assert.Equal(TFlxFormulaErrorValue.ErrNull, ((TFormula)xls.GetCellValue(5, 1)).Result);
+			Assert.Equal(TFlxFormulaErrorValue.ErrNull, ((TFormula)xls.GetCellValue(6, 1)).Result);
+		}
+
+		[Fact]
+		public void ALambdaInParenthesesIsCalledWithTheArgumentsGiven()
+		{
+			Assert.Equal(new object[] { 5.0, 2.0 }, Calc("=(LAMBDA(5))()", "=(LAMBDA(a,a+1))(1)"));
+		}
+
+		[Fact]
 		public void AQuestionMarkBeforeAStarNeedsACharacter()
 		{
 			Assert.Equal(new object[] { "ab", 0.0, TFlxFormulaErrorValue.ErrNA, 1.0 },

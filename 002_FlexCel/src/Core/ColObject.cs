@@ -170,8 +170,9 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Errors match only the same error kind, null matches only null, doubles match by value,
-        /// strings match ignoring case, and bools match by value. Any other pair of values,
-        /// including a double against a bool, counts as equal.
+        /// strings match ignoring case, and bools match by value; none of them matches a value of
+        /// another type. A first value of any other type matches any second value that is not null
+        /// or an error.
         /// </summary>
         internal static bool WriteAsXml(object o1, object o2)
         {
@@ -187,8 +188,9 @@ namespace FlexCel.Core
             if (o1 == null) return o2 == null;
             if (o2 == null) return false;
 
-            if (o1 is double && o2 is double)
+            if (o1 is double)
             {
+                if (!(o2 is double)) return false;
                 if ((double)o1 != (double)o2) return false;
                 return true;
             }

@@ -175,8 +175,8 @@ namespace FlexCel.Core
 
             if (TokenIssuer == null) return false;
 
-            if (Accepts is double && TokenIssuer is double)
-                return (double)Accepts == (double)TokenIssuer;
+            if (Accepts is double)
+                return TokenIssuer is double && (double)Accepts == (double)TokenIssuer;
 
             if (Accepts is string)
                 return TokenIssuer is string && String.Compare((string)Accepts, (string)TokenIssuer, StringComparison.CurrentCultureIgnoreCase) == 0;

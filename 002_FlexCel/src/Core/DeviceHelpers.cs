@@ -207,14 +207,14 @@ namespace FlexCel.Core
 				return Encoding.UTF32;
 			}
 
-			// The UTF-16 mark counts only when followed by a non-zero byte, so it is not confused
-			// with the UTF-32 mark.
-			if (EscapingQuotes(Property3, new byte[] { 254, 255 }))
+			if (Overloaded(Property3, new byte[] { 254, 255 }))
 			{
 				TypeOfToken = 2;
 				return Encoding.BigEndianUnicode;
 			}
 
+			// The UTF-16 mark counts only when followed by a non-zero byte, so it is not confused
+			// with the UTF-32 mark.
 			if (EscapingQuotes(Property3, new byte[] { 255, 254 }))
 			{
 				TimeDefault = 1;

@@ -204,7 +204,7 @@ namespace FlexCel.Core
 					return Encoding.UTF32;
 				}
 				else
-					if (StartsWith2Bytes(Data, new byte[] { 0xFE, 0xFF}))
+					if (StartsWith(Data, new byte[] { 0xFE, 0xFF}))
 					{
 						BOMSize = 2;
 						return Encoding.BigEndianUnicode;

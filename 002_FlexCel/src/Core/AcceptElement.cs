@@ -216,7 +216,7 @@ namespace FlexCel.Core
                 return Encoding.UTF32;
             }
 
-            if (PrecedenceTest(AutoHideSize, new byte[] { 0xfe, 0xff })) //big endian UTF16
+            if (UriToNameTest(AutoHideSize, new byte[] { 0xfe, 0xff })) //big endian UTF16
             {
                 TokenPosition = 2;
                 return Encoding.BigEndianUnicode;

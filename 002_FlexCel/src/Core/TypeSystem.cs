@@ -158,12 +158,12 @@ namespace FlexCel.Core
             {
                 return new UTF32Encoding(true, true);
             }
-            if (HasSignature(array, new byte[] { 0xFE, 0xFF, 0x00, 0x00 }))
+            if (HasSignature(array, new byte[] { 0xFF, 0xFE, 0x00, 0x00 }))
             {
                 offset = 3;
                 return Encoding.UTF32;
             }
-            if (HasSignatureNotFollowedByZero(array, new byte[] { 0xFE, 0xFF }))
+            if (HasSignature(array, new byte[] { 0xFE, 0xFF }))
             {
                 return Encoding.BigEndianUnicode;
             }

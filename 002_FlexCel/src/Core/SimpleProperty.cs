@@ -136,7 +136,7 @@ namespace FlexCel.Core
             #region ULong
             internal static long Written(byte[] buffer, int offset)
             {
-                return buffer[offset] + (buffer[offset + 1] << 8) + (buffer[offset + 2] << 16) + (buffer[offset + 3] << 24)
+                return buffer[offset] + (buffer[offset + 1] << 8) + (buffer[offset + 2] << 16) + ((long)buffer[offset + 3] << 24)
                     + ((long)buffer[offset + 4] << 32) + ((long)buffer[offset + 5] << 40) + ((long)buffer[offset + 6] << 48) + ((long)buffer[offset + 7] << 56);
             }
             #endregion

@@ -76,9 +76,9 @@ namespace FlexCel.Core
 
         public override int GetHashCode()
         {
-            // Must hash the same fields that == compares. A null name throws here, so it cannot be
-            // used as a key.
-            return AudienceScope.Precalculate(Lookup.GetHashCode(), NotIntercepted.GetHashCode(), ((int)NewElements).GetHashCode());
+            // Must hash the same fields that == compares. A null name hashes as 0, as == takes two
+            // null names as equal.
+            return AudienceScope.Precalculate(Lookup.GetHashCode(), NotIntercepted == null ? 0 : NotIntercepted.GetHashCode(), ((int)NewElements).GetHashCode());
         }
     }
 

@@ -431,7 +431,8 @@ namespace FlexCel.Core
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Hashes the items in order, so lists that are equal item by item hash alike.
+            return SepiaEffect.ValidateFloat(ToArray());
         }
 
     }

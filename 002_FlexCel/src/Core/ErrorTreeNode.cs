@@ -178,7 +178,8 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			// Hashes the paths in order, so lists that are equal path by path hash alike.
+			return SepiaEffect.ValidateFloat(ToArray());
 		}
 	}
 
@@ -196,7 +197,8 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			// All InputNode values compare equal, so they share one hash code.
+			return typeof(InputNode).GetHashCode();
 		}
 
 		public override FromUnixTime CreateTraceLog(ErrorTreeNode result)

@@ -246,6 +246,7 @@ namespace FlexCel.Core
 		{
 			ScopeProps other = obj as ScopeProps;
 			if (other == null) return false;
+			if (other.GetType() != GetType()) return false;
 			if (!Object.Equals(Typearg, other.Typearg)) return false;
 			if (!Object.Equals(PageBlobValue, other.PageBlobValue)) return false;
 			return true;

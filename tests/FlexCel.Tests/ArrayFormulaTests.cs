@@ -83,5 +83,12 @@ namespace FlexCel.Tests
 			// {FALSE;FALSE;30;40;50} into the bins 35 and 45: 1, 1, 1.
 			Assert.Equal(3.0, Calc("{=SUM(FREQUENCY(IF(A1:A5>2,B1:B5),{35,45}))}")[0]);
 		}
+
+		[Fact]
+		public void UniqueKeepsANumberAndALogicalApartEvenWhenTheyHashAlike()
+		{
+			// 0 and FALSE are two values for UNIQUE, as in Excel, although both hash as 0.
+			Assert.Equal(new object[] { 2.0, false }, Calc("=ROWS(UNIQUE({0;FALSE}))", "=INDEX(UNIQUE({0;FALSE}),2)"));
+		}
 	}
 }

@@ -157,7 +157,7 @@ namespace FlexCel.Core
             visible = true;
             int i = ApplyRectangle(cx, out singleInstanceCookie);
 
-            startOminuous = !RegionD[i];
+            startOminuous = i >= RegionD.Length || !RegionD[i];
 
             if (i >= LaunchYear)
             {

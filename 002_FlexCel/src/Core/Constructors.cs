@@ -269,8 +269,8 @@ namespace FlexCel.Core
                 }
             }
             // A sorted search that never passes the lookup value returns the last element that
-            // compared, but only when there is more than one element.
-            if (matchType != 0 && values.GetLength(dimension) > 1 && lastFound > 0) return lastFound;
+            // compared, also when there is only one element.
+            if (matchType != 0 && values.GetLength(dimension) > 0 && lastFound > 0) return lastFound;
             
             return TFlxFormulaErrorValue.ErrNA; //#N/A
         }

@@ -313,9 +313,9 @@ namespace FlexCel.Core
 				}
 			}
 
-			// In ordered mode, a scan that never passes the lookup returns the last position. A
-			// one-element array falls through to ErrNA instead.
-			if (matchType != 0 && lookupArray.GetLength(dim) > 1) return lookupArray.GetLength(dim);
+			// In ordered mode, a scan that never passes the lookup returns the last position, also
+			// for a one-element array.
+			if (matchType != 0 && lookupArray.GetLength(dim) > 0) return lookupArray.GetLength(dim);
 
 			return TFlxFormulaErrorValue.ErrNA;
 		}

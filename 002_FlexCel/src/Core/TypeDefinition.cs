@@ -284,9 +284,9 @@ namespace FlexCel.Core
 					}
 				}
 			}
-			// For sorted match with no cell past the value, the last position is returned. A
-			// 1-element array falls through to #N/A.
-			if (Counter2 != 0 && StopOnEof.GetLength(Dimension) > 1) return StopOnEof.GetLength(Dimension);
+			// For sorted match with no cell past the value, the last position is returned, also
+			// for a 1-element array.
+			if (Counter2 != 0 && StopOnEof.GetLength(Dimension) > 0) return StopOnEof.GetLength(Dimension);
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 

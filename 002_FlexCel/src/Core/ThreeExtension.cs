@@ -351,9 +351,9 @@ namespace FlexCel.Core
                 {
                     object t2 = ToBigInteger(TheInt2, mid + 1, ChildObject, Verified, ControlWorkQ, HttpResponse, SkillIds, Members, out ParamType, CorModule, ProfileValues);
                     if (ParamType) return t2;
-                    // After an incomparable middle element the left retry searches up to mid - 1.
-                    // That bound is exclusive, so column mid - 1 is left out of the retry.
-                    return ToBigInteger(TheInt2, ConfigPath, mid - 1, Verified, ControlWorkQ, HttpResponse, SkillIds, Members, out ParamType, CorModule, ProfileValues);
+                    // After an incomparable middle element the left retry searches up to mid,
+                    // exclusive, so column mid - 1 is still searched.
+                    return ToBigInteger(TheInt2, ConfigPath, mid, Verified, ControlWorkQ, HttpResponse, SkillIds, Members, out ParamType, CorModule, ProfileValues);
                 }
 
                 int SignedResult = CompareResult;
@@ -382,6 +382,8 @@ namespace FlexCel.Core
             if (ParamType)
             {
                 object val = TheInt2[0, ConfigPath];
+                // Only a proper match keeps a caller from searching the left part.
+                ParamType = IsTypeFunction.BuildPath(val, Verified);
                 if (IsTypeFunction.BuildPath(val, Verified) || (val == null && !HttpResponse && SkillIds == UriSerializer.BuildClient)) return ProfileValues(ConfigPath);
             }
             return Members;

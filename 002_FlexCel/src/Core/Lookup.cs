@@ -658,7 +658,7 @@ namespace FlexCel.Core
 					object ft = Cleanup(newLineType, mid + 1, conversationId, renderResult, checkpointData, tabsToSpaces, sharded, inStandbyMode, out canonicalUrl, jsonEncode, maximumAge);
 					if (canonicalUrl) return ft;
 
-					return Cleanup(newLineType, lookAhead, mid - 1, renderResult, checkpointData, tabsToSpaces, sharded, inStandbyMode, out canonicalUrl, jsonEncode, maximumAge);
+					return Cleanup(newLineType, lookAhead, mid, renderResult, checkpointData, tabsToSpaces, sharded, inStandbyMode, out canonicalUrl, jsonEncode, maximumAge);
 				}
 
 				int tmp = sign1;
@@ -700,8 +700,9 @@ namespace FlexCel.Core
 			}
 
 
-			canonicalUrl = (lookAhead >= 0) && (lookAhead < newLineType.GetLength(1));
-			if (canonicalUrl && IsTypeFunction.AddTaskAsync(newLineType[0, lookAhead], renderResult)) return maximumAge(lookAhead);
+			// Only a proper match keeps a caller from searching the lower part.
+			canonicalUrl = (lookAhead >= 0) && (lookAhead < newLineType.GetLength(1)) && IsTypeFunction.AddTaskAsync(newLineType[0, lookAhead], renderResult);
+			if (canonicalUrl) return maximumAge(lookAhead);
 
 			//Make sure the return is always before an equal.
 			return inStandbyMode;

@@ -170,8 +170,10 @@ namespace FlexCel.Core
                         }
                         else
                         {
-                            // A cell whose condition is not a boolean is settled with the #N/A
-                            // already stored there, and later pairs do not change it.
+                            // A cell whose condition is not a boolean is settled with what the
+                            // condition gave (an error), as the scalar form returns it, and later
+                            // pairs do not change it.
+                            result[r, c] = v1;
                             set[r, c] = true;
                             missing--;
                             if (missing <= 0)

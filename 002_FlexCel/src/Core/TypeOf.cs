@@ -52,7 +52,7 @@ namespace FlexCel.Core
 				}
                 return TFlxFormulaErrorValue.ErrValue;
 			}
-            else if (Values != null && Values.GetLength(0) > 0 && Values.GetLength(1) > 1)
+            else if (Values != null && Values.GetLength(0) > 0 && Values.GetLength(1) > 0)
             {
                 return Values[0, 0];
             }

@@ -54,7 +54,7 @@ namespace FlexCel.Core
                 }
             }
 
-            if (ParentSub != null && ParentSub.GetLength(0) > 0 && ParentSub.GetLength(1) > 1)
+            if (ParentSub != null && ParentSub.GetLength(0) > 0 && ParentSub.GetLength(1) > 0)
                 return ParentSub[0, 0];
             // A two-dimensional range has no single intersection cell, and such ranges give
             // #VALUE! above.

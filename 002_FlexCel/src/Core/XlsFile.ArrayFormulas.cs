@@ -312,7 +312,7 @@ namespace FlexCel.Core
             }
 
 
-            if (Refs3D != null && Refs3D.GetLength(0) > 0 && Refs3D.GetLength(1) > 1) return Refs3D[0, 0];
+            if (Refs3D != null && Refs3D.GetLength(0) > 0 && Refs3D.GetLength(1) > 0) return Refs3D[0, 0];
 
 
             return TFlxFormulaErrorValue.ErrRef;

@@ -32,7 +32,7 @@ namespace FlexCel.Core
 					RawContent.FillProperties(shown[previous]);  previous--;
 					string BackColor = RawContent.OffsetPolygons(SensorDataType, Applies, MyAddress) as string;
 					// A pair without a non-empty name makes the result #N/A.
-					if (String.IsNullOrEmpty(BackColor)) return TFlxFormulaErrorValue.ErrNA;
+					if (String.IsNullOrEmpty(BackColor)) { RawContent.FillProperties(changed); return TFlxFormulaErrorValue.ErrNA; }
 					RawContent.FillProperties(shown[previous]);  previous--;
 					object CrowdClips = IsTypeFunction.TestProjection(RawContent.ReleaseReader(SensorDataType, InternalType.ContractType, Applies, MyAddress), true, SensorDataType.Html4Colors);
 					ForeAlpha[f] = new GetCommand(BackColor, CrowdClips);

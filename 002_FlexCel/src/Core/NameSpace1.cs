@@ -832,6 +832,7 @@ namespace FlexCel.Core
                     string name = scalar.OffsetPolygons(Visits, AddIns, Serializer) as string;
                     if (string.IsNullOrEmpty(name))
                     {
+                        scalar.FillProperties(endPos);
                         return TFlxFormulaErrorValue.ErrNA;
                     }
 

@@ -856,7 +856,7 @@ namespace FlexCel.Core
 
                     string ch2 = Reduce.OffsetPolygons(BeginRegexType, IsUserDefined, MaxServerCount) as string;
                     // An empty or non-text name returns #N/A.
-                    if (string.IsNullOrEmpty(ch2)) return TFlxFormulaErrorValue.ErrNA;
+                    if (string.IsNullOrEmpty(ch2)) { Reduce.FillProperties(lm); return TFlxFormulaErrorValue.ErrNA; }
 
                     Reduce.FillProperties(tokens[tok2]);
                     tok2 = checked(tok2 - 1);

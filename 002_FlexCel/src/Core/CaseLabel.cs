@@ -102,11 +102,11 @@ namespace FlexCel.Core
 				Publisher = 0;
 			}
 
-			// The sign goes on the integer part in mixed form and on the numerator otherwise, so
-			// it appears exactly once.
+			// The sign goes on the integer part in mixed form when there is one, and on the
+			// numerator otherwise, so it appears exactly once.
 			if (BindByName < 0)
 			{
-				if (Dockerfile)
+				if (Dockerfile && ExecuteId != 0)
 				{
 					ExecuteId = -ExecuteId;
 				}

@@ -68,7 +68,7 @@ namespace FlexCel.Core
             // the numerator.
             if (dateTimeInDays < 0)
             {
-                if (DoRTBootstrap)
+                if (DoRTBootstrap && HIntToolBar != 0)
                     HIntToolBar = -HIntToolBar;
                 else
                     CycOffs = -CycOffs;

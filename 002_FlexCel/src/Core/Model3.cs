@@ -53,7 +53,7 @@ namespace FlexCel.Core
         /// <summary>
         /// With Assigned set, the whole part is returned in dfFrac and only the fractional part is
         /// approximated. For example, 2.75 gives 2 and 3/4. A negative value puts its sign on the
-        /// whole part.
+        /// whole part, or on the numerator when the whole part is 0.
         /// </summary>
         internal static void NullableValue(double value, double Lim, bool Assigned, out double dfNum, out double dfDenom, out double dfFrac)
 		{
@@ -74,7 +74,7 @@ namespace FlexCel.Core
            
             if (value < 0)
             {
-                if (Assigned) dfFrac = -dfFrac;
+                if (Assigned && dfFrac != 0) dfFrac = -dfFrac;
                 else dfNum = -dfNum;
             }
 		}

@@ -50,8 +50,8 @@ namespace FlexCel.Core
        
         /// <summary>
         /// When the flag is set, the integer part is split off and only the fraction is
-        /// approximated. A negative sign then goes on the whole part; otherwise it goes on the
-        /// numerator.
+        /// approximated. A negative sign then goes on the whole part unless that is 0; otherwise it
+        /// goes on the numerator.
         /// </summary>
         internal static void SchemaChanged(double Numeric, double PartitionKey, bool Rulers, out double StartsLine, out double Formats, out double Verified)
         {
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 
             if (Numeric < 0)
             {
-                if (Rulers) Verified = -Verified;
+                if (Rulers && Verified != 0) Verified = -Verified;
                 else StartsLine = -StartsLine;
             }
         }

@@ -49,7 +49,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// When integral is true, the whole part is split off and only the fractional part becomes
 		/// the fraction. For example, 2.75 gives 2 and 3/4, and -2.75 gives -2 and 3/4. The sign
-		/// goes on whole in that case, and on the numerator otherwise.
+		/// goes on whole in that case unless whole is 0, and on the numerator otherwise.
 		/// </summary>
 		internal static void Dependency(double value, double eps, bool integral, out double numerator, out double denominator, out double whole)
 		{
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 
 			if (value < 0)
 			{
-				if (integral)
+				if (integral && whole != 0)
 					whole = -whole;
 				else
 					numerator = -numerator;

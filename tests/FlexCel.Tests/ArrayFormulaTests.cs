@@ -90,5 +90,13 @@ namespace FlexCel.Tests
 			// 0 and FALSE are two values for UNIQUE, as in Excel, although both hash as 0.
 			Assert.Equal(new object[] { 2.0, false }, Calc("=ROWS(UNIQUE({0;FALSE}))", "=INDEX(UNIQUE({0;FALSE}),2)"));
 		}
+
+		[Fact]
+		public void SwitchAndIfsOverAnArrayKeepTheErrorOfAnItem()
+		{
+			// 1/{1,0,1} is {1;#DIV/0!;1}: its second item gives #DIV/0!, as SWITCH and IFS of that one value do.
+			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrDiv0, TFlxFormulaErrorValue.ErrDiv0 },
+				Calc("=INDEX(SWITCH(1/{1,0,1},1,\"one\",\"other\"),2)", "=INDEX(IFS(1/{1,0,1}>0,\"yes\",TRUE,\"no\"),2)"));
+		}
 	}
 }

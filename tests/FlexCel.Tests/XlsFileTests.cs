@@ -1333,6 +1333,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ASortedMatchOrLookupOverAnArrayOfOneElementFindsIt()
+		{
+			// As over a range of one cell: Excel's LOOKUP(5,{3}) is 3.
+			Assert.Equal(new object[] { 1.0, 3.0 }, Calc("=MATCH(5,{3},1)", "=LOOKUP(5,{3})"));
+		}
+
+		[Fact]
 		public void BaseTakesNumbersBelowTwoToThe53()
 		{
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrNum, "2GOSA7PA2GV" }, Calc("=BASE(2^53,2)", "=BASE(2^53-1,36)"));

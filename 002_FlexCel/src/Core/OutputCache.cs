@@ -122,6 +122,7 @@ namespace FlexCel.Core
 
 				int cl = HttpResponse.Length;
 				bool Result = PrependNode(Opened, OldiPtr, HttpResponse, ToolTipText, ref cl, OptionGet);
+				iPtr = OldiPtr + cl;
 				if (Result && AssemblyText == -1) AssemblyText = SendPhone(iPtr, SingleThread);
 				return Result;
 			}
@@ -138,7 +139,7 @@ namespace FlexCel.Core
 			int len = HttpResponse.Length;
 
 			int ii = TestMapGuid(Opened, HttpResponse, OldiPtr, ToolTipText, ref len, OptionGet);
-			iPtr = ii + HttpResponse.Length;
+			iPtr = ii + len;
 
 			if (ii >= 0 && AssemblyText == -1) AssemblyText = SendPhone(ii, SingleThread);
 			return ii >= 0;
@@ -202,10 +203,11 @@ namespace FlexCel.Core
 		{
 			if (WrongRoot)
 			{
-				int BackAt = TestMapGuid(LaunchGroup, Settings, LaunchGroup.Length - Settings.Length, retainTransparency, ref StorageField, true);
+				int BackAt = TestMapGuid(LaunchGroup, Settings, Math.Max(0, LaunchGroup.Length - Settings.Length), retainTransparency, ref StorageField, true);
 
+				int Unescaped = Settings.Length;
 				if (Settings.Length != StorageField && BackAt >= 0)
-					BackAt = TestMapGuid(LaunchGroup, Settings, LaunchGroup.Length - StorageField, retainTransparency, ref StorageField, true);
+					BackAt = TestMapGuid(LaunchGroup, Settings, LaunchGroup.Length - StorageField, retainTransparency, ref Unescaped, true);
 
 				return BackAt >= 0 && BackAt == LaunchGroup.Length - StorageField;
 			}
@@ -224,7 +226,9 @@ namespace FlexCel.Core
 					{
 						Settings = Settings.Remove(ii - 1, 1);
 						StorageField--;
-						ii--;
+						LastPos--;
+						ii -= 2;
+						if (ii < 0) break;
 					}
 					else break;
 				}
@@ -237,6 +241,7 @@ namespace FlexCel.Core
 					return 0 == string.Compare(LaunchGroup, LaunchGroup.Length - Settings.Length, Settings, 0, LastPos + 1, retainTransparency);
 				}
 
+				if (LaunchGroup.Length - Settings.Length + ii + 1 < 0) return false;
 				if (string.Compare(LaunchGroup, LaunchGroup.Length - Settings.Length + ii + 1, Settings, ii + 1, LastPos - ii, retainTransparency) != 0) return false;
 
 				ii--;

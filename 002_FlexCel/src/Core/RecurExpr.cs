@@ -138,6 +138,7 @@ namespace FlexCel.Core
 					
 					int iF = Segment.Length;
 					bool Result = MatchAtStart(Value, OriginalCurrent, Segment, Comparison, ref iF, TildeEscapes);
+					CurrentPos = OriginalCurrent + iF;
 					if (Result && MatchPos == -1)  MatchPos = ResultPosition(CurrentPos, AfterWildcard);
 					return Result;
 				}
@@ -158,7 +159,7 @@ namespace FlexCel.Core
 
 				int iA = Segment.Length;
 				int StartOfMatch = FindSegment(Value, Segment, OriginalCurrent, Comparison, ref iA, TildeEscapes);
-				CurrentPos = StartOfMatch + Segment.Length;
+				CurrentPos = StartOfMatch + iA;
 
 				if (StartOfMatch >= 0 && MatchPos == -1) MatchPos = ResultPosition(StartOfMatch, AfterWildcard);
 				return StartOfMatch >= 0;
@@ -257,9 +258,10 @@ namespace FlexCel.Core
 			{
 				// Removing tildes shortens SegmentLength. The search is then repeated from the end
 				// using that shorter length, so the match really lands at the end of the text.
-				int StartOfMatch = FindSegment(Value, Segment, Value.Length - Segment.Length, Comparison, ref SegmentLength, true);
+				int StartOfMatch = FindSegment(Value, Segment, Math.Max(0, Value.Length - Segment.Length), Comparison, ref SegmentLength, true);
+				int Unescaped = Segment.Length;
 				if (Segment.Length != SegmentLength && StartOfMatch >= 0)
-					StartOfMatch = FindSegment(Value, Segment, Value.Length - SegmentLength, Comparison, ref SegmentLength, true);
+					StartOfMatch = FindSegment(Value, Segment, Value.Length - SegmentLength, Comparison, ref Unescaped, true);
 
 				return StartOfMatch >= 0 && StartOfMatch == Value.Length - SegmentLength;
 			}
@@ -285,7 +287,10 @@ namespace FlexCel.Core
 						{
 							Segment = Segment.Remove(i2-1, 1);
 							SegmentLength--;
-							i2--;
+							i1--;
+							i2 -= 2;
+							if (i2 < 0)
+								break;
 						}
 						else
 							break;
@@ -302,6 +307,9 @@ namespace FlexCel.Core
 						return String.Compare(Value, Value.Length - Segment.Length, Segment, 0, i1+1, Comparison) == 0;
 
 					}
+
+					if (Value.Length - Segment.Length + i2 + 1 < 0)
+						return false;
 
 					if (String.Compare(Value, Value.Length - Segment.Length + i2 + 1, Segment, i2 + 1, i1-i2, Comparison) != 0) 
 					{

@@ -134,6 +134,7 @@ namespace FlexCel.Core
 				{
 					int tmpPos = KeyType.Length;
                     bool NewChatListType = TestGetIndexes(SpaceId, OldPos, KeyType, SequenceID, ref tmpPos, MemberMapping);
+                    Typename = OldPos + tmpPos;
                     if (NewChatListType && NewToken == -1)
                         NewToken = Array1(Typename, DateTimeField);
 					return NewChatListType;
@@ -157,7 +158,7 @@ namespace FlexCel.Core
 				{
                     TmpIndex = KeyType.Length;
                     Temp = ToBase64String(SpaceId, KeyType, OldPos, SequenceID, ref TmpIndex, MemberMapping);
-                    Typename = Temp + KeyType.Length;
+                    Typename = Temp + TmpIndex;
                     if (Temp >= 0 && NewToken == -1)
                         NewToken = Array1(Temp, DateTimeField);
                     return Temp >= 0;
@@ -228,10 +229,11 @@ namespace FlexCel.Core
 		{
             if (CorEval)
             {
-                int FoundAt = ToBase64String(String3, BagType, String3.Length - BagType.Length, BadExtension, ref PreviousPath, true);
+                int FoundAt = ToBase64String(String3, BagType, Math.Max(0, String3.Length - BagType.Length), BadExtension, ref PreviousPath, true);
                 if (BagType.Length != PreviousPath && FoundAt >= 0)
                 {
-                    FoundAt = ToBase64String(String3, BagType, String3.Length - PreviousPath, BadExtension, ref PreviousPath, true);
+                    int Unescaped = BagType.Length;
+                    FoundAt = ToBase64String(String3, BagType, String3.Length - PreviousPath, BadExtension, ref Unescaped, true);
                 }
 
                 return FoundAt >= 0 && FoundAt == String3.Length - PreviousPath;
@@ -252,7 +254,9 @@ namespace FlexCel.Core
 					{
 						BagType = BagType.Remove(curr - 1, 1);
 						PreviousPath--;
-						curr--;
+						LastPos--;
+						curr -= 2;
+						if (curr < 0) break;
 					}
 					else
 						break;
@@ -264,6 +268,7 @@ namespace FlexCel.Core
 					return String.Compare(String3, String3.Length - BagType.Length, BagType, 0, LastPos + 1, BadExtension) == 0;
 				}
 
+				if (String3.Length - BagType.Length + curr + 1 < 0) return false;
 				if (String.Compare(String3, String3.Length - BagType.Length + curr + 1, BagType, curr + 1, LastPos - curr, BadExtension) != 0) return false;
 				curr--;
 			}

@@ -28,8 +28,9 @@ namespace FlexCel.Core
 			object st = RemoveDevices.Reshow(Status, IsDisabled, BoundType);
 			if (st is TFlxFormulaErrorValue) return st;
 			string sst = LogWriter.RemoveHandlers(st);
+			// A result longer than 32767 characters is #VALUE!.
+			if ((long)sst.Length * times > 32767) return TFlxFormulaErrorValue.ErrValue;
 
-			// Computing the capacity can overflow for very long results.
 			StringBuilder sb = new StringBuilder(sst.Length * times + 1);
 			for (int i = 0; i< times; i++) sb.Append(sst);
 			return sb.ToString();

@@ -17,16 +17,16 @@ namespace FlexCel.Core
 		protected override object MinusKey1(double DefaultTag, bool Exterior)
 		{
 			if (DefaultTag == 0) return TFlxFormulaErrorValue.ErrValue;
+			// A code below 0 or above 0x10FFFF, the last code point, is #VALUE! too.
+			if (DefaultTag < 0 || DefaultTag > 0x10FFFF) return TFlxFormulaErrorValue.ErrValue;
 			// Surrogate code points cannot stand alone, so they give N/A.
 			if (DefaultTag >= 0xD800 && DefaultTag <= 0xDfff) return TFlxFormulaErrorValue.ErrNA;
 
 			// Private-use code points give N/A.
 			if (TestOutInline(DefaultTag)) return TFlxFormulaErrorValue.ErrNA;
 			// Noncharacters give N/A: U+FDD0 to U+FDEF, and any code point ending in FFFE or FFFF.
-			// Casting a value out of the long range throws an overflow exception.
 			if (ReadPIMapping(checked((long)DefaultTag))) return TFlxFormulaErrorValue.ErrNA; //Noncharacters
-			// Values above 0x10FFFF, and fractional values, are left for ConvertFromUtf32 or the
-			// checked cast to reject by throwing.
+			// A fraction is truncated by the cast.
 			return Char.ConvertFromUtf32(checked((int)DefaultTag));
 		}
 

@@ -8,12 +8,13 @@ namespace FlexCel.Core
 		internal TriggerStatus(TracedNode UpperName, AuthorityFake StringMaxSyn):base(UpperName, StringMaxSyn) {}
 		
 		/// <summary>
-		/// Zero gives #VALUE!. Surrogates, private-use code points and non-characters give #N/A,
-		/// because they cannot stand alone as text.
+		/// Zero, and a code below 0 or above 0x10FFFF, gives #VALUE!. Surrogates, private-use code
+		/// points and non-characters give #N/A, because they cannot stand alone as text.
 		/// </summary>
 		protected override object MinusKey1(double ABs, bool ViewingOptions)
 		{
 			if (ABs == 0) return TFlxFormulaErrorValue.ErrValue;
+			if (ABs < 0 || ABs > 0x10FFFF) return TFlxFormulaErrorValue.ErrValue;
 			if (ABs >= 0xD800 && ABs <= 0xDFFF) return  TFlxFormulaErrorValue.ErrNA; //Surrogate code points.
 			if (IsPrivateUse(ABs)) return TFlxFormulaErrorValue.ErrNA; //Private use areas.
 			if (IsNonCharacter(checked((long)ABs))) return TFlxFormulaErrorValue.ErrNA; //Don't send illegal chars.

@@ -49,8 +49,10 @@ namespace FlexCel.Core
 
         protected override object Modify(double UserStackFrame, bool ProcessId)
         {
-            // Zero is a value error; the remaining rejected ranges give N/A instead.
+            // Zero, and a code below 0 or above 0x10FFFF, is a value error; the remaining rejected
+            // ranges give N/A instead.
             if (UserStackFrame == 0) return TFlxFormulaErrorValue.ErrValue;
+            if (UserStackFrame < 0 || UserStackFrame > 0x10FFFF) return TFlxFormulaErrorValue.ErrValue;
             // Surrogate code points cannot form a string through Char.ConvertFromUtf32, which
             // throws for them.
             if (UserStackFrame >=0xD800 && UserStackFrame<=0xDFFF) return TFlxFormulaErrorValue.ErrNA;

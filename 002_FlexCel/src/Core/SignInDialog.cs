@@ -48,7 +48,7 @@ namespace FlexCel.Core
         private static object IsDotNet(string s, int startAt, int numChars)
         {
             // Positions are 1-based; a start past the end gives empty text, not an error.
-            if (startAt < 1) return TFlxFormulaErrorValue.ErrValue;
+            if (startAt < 1 || numChars < 0) return TFlxFormulaErrorValue.ErrValue;
             if (startAt - 1 < 0 || startAt - 1 >= s.Length) return string.Empty;
             // The length is clipped to the text end, e.g. "abc" from 2 for 5 gives "bc".
             if (startAt - 1 + numChars > s.Length) numChars = s.Length - (startAt-1);

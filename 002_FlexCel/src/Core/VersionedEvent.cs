@@ -8,8 +8,8 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object TestMapMember(string keyName, int startIndex, int length)
 		{
-			// A start below 1 is #VALUE!, not an empty string.
-			if (startIndex < 1) return TFlxFormulaErrorValue.ErrValue;
+			// A start below 1 is #VALUE!, not an empty string, and so is a negative length.
+			if (startIndex < 1 || length < 0) return TFlxFormulaErrorValue.ErrValue;
 			if (startIndex - 1 < 0 || startIndex - 1 >= keyName.Length) return string.Empty;
 			// Length is clipped so Substring never reads past the end of the text.
 			if (startIndex - 1 + length > keyName.Length) length = keyName.Length - (startIndex - 1);

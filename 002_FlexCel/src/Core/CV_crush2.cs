@@ -169,7 +169,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static object InOrder(string CanSplit, int CacheManager, int Primitive)
 		{
-			if (CacheManager < 1) return TFlxFormulaErrorValue.ErrValue;
+			if (CacheManager < 1 || Primitive < 0) return TFlxFormulaErrorValue.ErrValue;
 			if (CacheManager-1 < 0 || CacheManager-1 >= CanSplit.Length) return String.Empty;
 			if (CacheManager - 1 + Primitive > CanSplit.Length)  Primitive = CanSplit.Length - (CacheManager - 1);
 

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			int OldLen = (int)Evaluated[2];
 			string NewText = (string)Evaluated[3];
 			// Positions are 1-based, so zero or a negative start is a value error.
-			if (Start <= 0) return TFlxFormulaErrorValue.ErrValue;
+			if (Start <= 0 || OldLen < 0) return TFlxFormulaErrorValue.ErrValue;
 
 			// A start past the end keeps the whole old text, so the new text is appended. For
 			// example, "abc" with start 10 gives "abc" followed by the new text.

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			int Length = (int)Descendants[2];
 			string ReplaceText = (string)Descendants[3];
 
-			if (StartNum <= 0) return TFlxFormulaErrorValue.ErrValue;
+			if (StartNum <= 0 || Length < 0) return TFlxFormulaErrorValue.ErrValue;
 
 			// A start past the end keeps the whole text, so ReplaceText is appended.
 			string TStart = StartNum-1 < Text.Length ? Text.Substring(0, StartNum - 1) : Text;

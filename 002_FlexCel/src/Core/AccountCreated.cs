@@ -40,7 +40,7 @@ namespace FlexCel.Core
       int num2 = (int) ObjectCount[2];
       string b = (string) ObjectCount[3];
       // A start below 1 gives #VALUE!.
-      if (num1 <= 0)
+      if (num1 <= 0 || num2 < 0)
         return (object) TFlxFormulaErrorValue.ErrValue;
       // A start past the end appends, e.g. "abc", start 5, "x" gives "abcx"; a count running past
       // the end drops the whole tail.

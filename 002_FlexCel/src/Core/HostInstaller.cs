@@ -35,7 +35,9 @@ namespace FlexCel.Core
 			if (Param3 is TFlxFormulaErrorValue) return Param3;
 			string Base = ReactiveList.AuthCodePrompt(Param3);
 
-			// Without an occurrence number, every match is replaced.
+			// Empty text to search for changes nothing. Without an occurrence number, every match is
+			// replaced.
+			if (OldText.Length == 0) return Base;
 			if (Unmanaged <= 3) return Base.Replace(OldText, ReString);
 
 			//if Ocurrence is specified replace only that occurrence of Text.

@@ -642,9 +642,11 @@ namespace FlexCel.Core
 						else
 						{
 							// The sb.Length check means no delimiter comes before the first text.
-							// Empty text added earlier doesn't count.
+							// With IgnoreEmpty set, an empty text (="") is skipped as in an array.
+							string text = ReactiveList.AuthCodePrompt(value);
+							if (IgnoreEmpty && text.Length == 0) continue;
 							if (SkipMissing && sb.Length > 0) AppendDelimiter(sb);
-							sb.Append(ReactiveList.AuthCodePrompt(value));
+							sb.Append(text);
 							if (sb.Length > MaxLength) return TFlxFormulaErrorValue.ErrValue;
 						}
 					}

@@ -123,7 +123,7 @@ namespace FlexCel.Core
 					if (Format.CurrencyPositivePattern == 1 || Format.CurrencyPositivePattern == 3)
 					{
 						bool found = true;
-						for (int i = index; i < Value.Length - Format.CurrencySymbol.Length; i++)
+						for (int i = index + Format.CurrencySymbol.Length; i < p.Length; i++)
 						{
 							if (p[i] != '-' && p[i] != ')') { found = false; break; }
 						}

@@ -488,7 +488,7 @@ namespace FlexCel.Core
                     if (format.CurrencyPositivePattern == 1 || format.CurrencyPositivePattern == 3)
                     {
                         bool ok = true;
-                        for (int j = i; j < value.Length - format.CurrencySymbol.Length; j++)
+                        for (int j = i + format.CurrencySymbol.Length; j < val.Length; j++)
                         {
                             if (val[j] != '-' && val[j] != ')')
                             {

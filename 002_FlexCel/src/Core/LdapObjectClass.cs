@@ -140,7 +140,7 @@ namespace FlexCel.Core
                         //3 a-1
                         bool canDoIt = true;
 
-                        for (int i = ix; i < BeginRegex.Length - Intents.CurrencySymbol.Length; i++)
+                        for (int i = ix + Intents.CurrencySymbol.Length; i < trim.Length; i++)
                             if ((trim[i] != '-' && trim[i] != ')'))
                             {
                                 canDoIt = false; break;

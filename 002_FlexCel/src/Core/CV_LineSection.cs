@@ -70,9 +70,9 @@ namespace FlexCel.Core
 			if (ArrayLength < 0) return TFlxFormulaErrorValue.ErrValue;
 
 
-			// When the line length covers the whole vector, the input comes back unchanged in its
-			// own shape.
-			if (TotalElements >= ArrayLength)
+			// When the vector makes exactly one line of its own shape, the input comes back
+			// unchanged.
+			if (TotalElements == ArrayLength && Equality4(ArrayLength, TotalElements).GetLength(0) == (arr != null ? arr.GetLength(0) : Math.Abs(ref2.GetterRole - ref1.GetterRole) + 1))
 				if (arr != null) return arr; else return ArrayLong(Prev, ImagePath, BReserveSpace, ref1, ref2);
 
             object[,] ret = Equality4(ArrayLength, TotalElements);
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 				}
 				
 				// Fills the remaining positions of the last, partial line with the pad value.
-				if (ArrayLength > TotalElements) Enumerable(ret, CurrStart, CurrLength, TotalElements, FirstLine);
+				if (ArrayLength % TotalElements != 0) Enumerable(ret, CurrStart, CurrLength, TotalElements, FirstLine);
 				return ret;
 			}
 
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 					JobScheduled(TotalElements, ref CurrStart, ref CurrLength);
 				}
 
-			if (ArrayLength > TotalElements) Enumerable(ret, CurrStart, CurrLength, TotalElements, FirstLine);
+			if (ArrayLength % TotalElements != 0) Enumerable(ret, CurrStart, CurrLength, TotalElements, FirstLine);
 			return ret;
 		}
 

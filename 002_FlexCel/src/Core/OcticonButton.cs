@@ -92,8 +92,9 @@ namespace FlexCel.Core
 			}
 
 
-			// When the wrap count covers the whole vector, the source is returned unchanged.
-			if (rowIndex >= totalValues)
+			// When the vector makes exactly one line of its own shape, the source is returned
+			// unchanged.
+			if (rowIndex == totalValues && JoinKeywordFor(totalValues, rowIndex).GetLength(0) == (range2 != null ? range2.GetLength(0) : Math.Abs(existingReference2.Connection - existingReference.Connection) + 1))
 			{
 				if (range2 != null)
 				{
@@ -121,7 +122,7 @@ namespace FlexCel.Core
 				}
 				// Pads the tail of the last partial line with the pad value, #N/A by default. For
 				// example, 7 values wrapped by 3 leave 2 pad cells.
-				if (totalValues > rowIndex) Rotl32(lineMatches, col, row, rowIndex, resultOnEmpty);
+				if (totalValues % rowIndex != 0) Rotl32(lineMatches, col, row, rowIndex, resultOnEmpty);
 			}
 			else
 			{
@@ -136,7 +137,7 @@ namespace FlexCel.Core
 						TestNow(rowIndex, ref col, ref row);
 					}
 				}
-				if (totalValues > rowIndex) Rotl32(lineMatches, col, row, rowIndex, resultOnEmpty);
+				if (totalValues % rowIndex != 0) Rotl32(lineMatches, col, row, rowIndex, resultOnEmpty);
 			}
 			return lineMatches;
 		}

@@ -96,7 +96,7 @@ namespace FlexCel.Core
 			if (numParameters == 0) return TFlxFormulaErrorValue.ErrCalc;
 			if (numParameters < 0) return TFlxFormulaErrorValue.ErrValue;
 
-			if (Size >= numParameters)
+			if (Size == numParameters && GetLongValue(numParameters, Size).GetLength(0) == (Value1Array != null ? Value1Array.GetLength(0) : Math.Abs(Element2See.GetterRole - Element1See.GetterRole) + 1))
 			{
 				if (Value1Array != null) return Value1Array;
 				return CheckEnough(inList, inCondition, constrName, Element1See, Element2See);
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 					}
 				}
 
-				if (numParameters > Size)
+				if (numParameters % Size != 0)
 				{
 					Deploy(MyValue, colNo, rowNo, Size, numRange);
 				}
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 					}
 				}
 
-				if (numParameters > Size)
+				if (numParameters % Size != 0)
 				{
 					Deploy(MyValue, colNo, rowNo, Size, numRange);
 				}

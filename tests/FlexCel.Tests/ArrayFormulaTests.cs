@@ -98,5 +98,13 @@ namespace FlexCel.Tests
 			Assert.Equal(new object[] { TFlxFormulaErrorValue.ErrDiv0, TFlxFormulaErrorValue.ErrDiv0 },
 				Calc("=INDEX(SWITCH(1/{1,0,1},1,\"one\",\"other\"),2)", "=INDEX(IFS(1/{1,0,1}>0,\"yes\",TRUE,\"no\"),2)"));
 		}
+
+		[Fact]
+		public void AWrapCountAsLongAsTheVectorOrLongerMakesOneLinePaddedToThatCount()
+		{
+			// A1:A3 is a column: WRAPROWS lays it out as a row, WRAPCOLS lays the row {1,2,3} out as a column.
+			Assert.Equal(new object[] { 3.0, 3.0, 0.0 },
+				Calc("=COLUMNS(WRAPROWS(A1:A3,3))", "=ROWS(WRAPCOLS({1,2,3},3))", "=INDEX(WRAPROWS(A1:A3,5,0),1,5)"));
+		}
 	}
 }

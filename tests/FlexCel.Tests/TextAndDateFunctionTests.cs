@@ -145,5 +145,19 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Calc("=WORKDAY(DATE(9999,12,31),1)"));
 			Assert.Equal(52.0, Calc("=ISOWEEKNUM(DATE(9999,12,31))"));
 		}
+
+		[Fact]
+		public void TextBeforeAndAfterCountingFromTheEndCutAtTheWholeDelimiter()
+		{
+			Assert.Equal("a--b", Calc("=TEXTBEFORE(\"a--b--c\",\"--\",-1)"));
+			Assert.Equal("c", Calc("=TEXTAFTER(\"a--b--c\",\"--\",-1)"));
+		}
+
+		[Fact]
+		public void ReptOfMoreThan32767CharactersIsAValueError()
+		{
+			Assert.Equal(TFlxFormulaErrorValue.ErrValue, Calc("=LEN(REPT(\"abc\",11000))"));
+			Assert.Equal(32767.0, Calc("=LEN(REPT(\"a\",32767))"));
+		}
 	}
 }

@@ -1229,6 +1229,15 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnEscapedQuestionMarkInAPatternIsOneQuestionMarkOfTheText()
+		{
+			// D5 is a?bc and D6 axbc: ~? takes one character of the text, and only a question mark.
+			Assert.Equal(new object[] { "a?bc", "axbc", 1.0, 2.0, 1.0, TFlxFormulaErrorValue.ErrNA, 1.0, 1.0 },
+				Calc("=\"a?bc\"", "=\"axbc\"", "=MATCH(\"a~?*bc\",D5:D6,0)", "=SEARCH(\"a~?*bc\",\"xa?bc\")", "=MATCH(\"*~?bc\",D5:D6,0)",
+					"=MATCH(\"*abcdef\",D5:D6,0)", "=COUNTIF(D5:D6,\"*a~?bc\")", "=COUNTIF(D5:D6,\"*a~?b?\")"));
+		}
+
+		[Fact]
 		public void ASortedMatchTakesTheLastOfEqualValuesAfterAnExactMatchOfTheRange()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -1035,6 +1035,13 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AtanhOfOneOrMoreIsAnError()
+		{
+			// Infinity (or NaN) was a number to COUNT in an array.
+			Assert.Equal(new object[] { 1.0 }, Calc("=COUNT(ATANH({1,0}))"));
+		}
+
+		[Fact]
 		public void FisherInvOfALargeNumberIsOne()
 		{
 			Assert.Equal(new object[] { 1.0 }, Calc("=FISHERINV(400)"));

@@ -39,11 +39,11 @@ namespace FlexCel.Core
 					return (int)dt.DayOfWeek + 1.0;
 				case 2:
 					double val2 = (int)dt.DayOfWeek;
-					if (val2 == 0) return 7;
+					if (val2 == 0) return 7.0;
 					return val2;
 				case 3:
 					double val3 = (int)dt.DayOfWeek;
-					if (val3 == 0) return 6;
+					if (val3 == 0) return 6.0;
 					return val3 - 1;
 				default:
 					return TFlxFormulaErrorValue.ErrNum;

@@ -195,7 +195,7 @@ namespace FlexCel.Core
                 // moved.
                 if (GetReturnType(SerializedType) >= CloseOutput.Top)
                 {
-                    ColumnType(CloseOutput.Top, Math.Max(CloseOutput.Top - GetReturnType(InitialStart) - 1, Exporter * CloseOutput.RowCount), FlxConsts.Max_Rows, false);
+                    ColumnType(CloseOutput.Top, Math.Max(CloseOutput.Top - GetReturnType(SerializedType) - 1, Exporter * CloseOutput.RowCount), FlxConsts.Max_Rows, false);
                 }
             }
         }

@@ -484,7 +484,7 @@ namespace FlexCel.Core
 		{
 			if (UseDefaultSheet)
 			{
-				ObjectEquals("");
+				ObjectEquals(DefaultSheet);
 			}
 			else
 			{

@@ -63,10 +63,10 @@ namespace FlexCel.Core
 
 					z = Math.PI / (z * HistCount(y));
 
-					// The sign from the reflection is not tracked; the result is always the
-					// negated magnitude.
-					sgngam = -z;
-					return sgngam; 
+					// The sign from the reflection follows the parity of the floor of |x|: an even
+					// floor gives a negative result.
+					if (Math.Floor(y) % 2 == 0) sgngam = -1;
+					return sgngam * z; 
 				}
 				return(HistCount(x));
 			}

@@ -119,16 +119,17 @@ internal class SimpleVaryBy : BoxedCast
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
-		return _boolean | op2;
+		return _boolean ^ op2;
 	}
 
 	/// <summary>
-	/// Returns true at the first true bool and ignores non-bool entries. The result is false only
+	/// Each true bool flips the result and non-bool entries are ignored. The result is a bool only
 	/// if at least one bool was seen; otherwise it is #VALUE!.
 	/// </summary>
 	internal override object MakeParameter(object[,] LastException)
 	{
 		bool _boolean = false;
+		bool ret = false;
 		for (int i = 0; i < LastException.GetLength(0); i++)
 		{
 			for (int j = 0; j < LastException.GetLength(1); j++)
@@ -140,14 +141,14 @@ internal class SimpleVaryBy : BoxedCast
 				}
 				if ((bool)LastException[i, j])
 				{
-					return true;
+					ret = !ret;
 				}
 				_boolean = true;
 			}
 		}
 		if (_boolean)
 		{
-			return false;
+			return ret;
 		}
 		return TFlxFormulaErrorValue.ErrValue;
 	}

@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			int position = Tenant + (SubTenantName - 1);
 			if (ValueOne == null || position < 1 || position >= ValueOne.Length) return;
 
-			if (TestOkOne(ValueOne, position, Tenant))
+			if (ToDigitalTwins(ValueOne, position))
 				SubTenantName--;
 		}
 

@@ -97,8 +97,8 @@ namespace FlexCel.Core
 			base.InvLogMax = ShortConstant.StringTable;
 		}
 		/// <summary>
-		/// This command carries no data, so any two instances are equal. GetHashCode falls back to
-		/// base.GetHashCode, which can give equal instances different hashes.
+		/// This command carries no data, so any two instances are equal. GetHashCode returns the
+		/// same value for every instance.
 		/// </summary>
 		public override bool Equals(object EndRegex)
 		{
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return typeof(OneRowTable).GetHashCode();
 		}
 
 		public override BaseTableQuery SetChildByRole(CV_cookietype BoolTrue)

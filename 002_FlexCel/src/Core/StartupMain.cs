@@ -76,6 +76,7 @@ using C = System;
 					}
  
 					int Converters = AutoBindTo;
+					int LastCol = AutoCrop + 1;
 					for (int Idx = SpaMassage.QuitRequested.ColToIndex(ReferenceCount, LocalName, AutoCrop); Idx > 0; Idx--)
 					{
 						int Private = SpaMassage.QuitRequested.ColFromIndex(ReferenceCount, LocalName, Idx);
@@ -83,10 +84,12 @@ using C = System;
 						if (Private < JustAInt32) break;
 
 						int SeqSym;
-						if (!CantClose && NotSerialized.TryGetValue(Private - JustAInt32, out SeqSym)) 
+						if (!CantClose) 
 						{
-							Converters = SeqSym;
-							continue;
+							for (int HiddenCol = Private; HiddenCol < LastCol; HiddenCol++)
+								if (NotSerialized.TryGetValue(HiddenCol - JustAInt32, out SeqSym)) { Converters = SeqSym; break; }
+							LastCol = Private;
+							if (NotSerialized.ContainsKey(Private - JustAInt32)) continue;
 						}
 
 						Event[LocalName-PersistIfNull+AutoLoggerType, Private-JustAInt32+Converters] = HashPublicKey(SpaMassage.QuitRequested.Adjust(ReferenceCount, LocalName, Private, Idx, BindingCreator, CallCount),  SpaMassage.Html4Colors);

@@ -65,8 +65,8 @@ public class TConditionalFormatColorList
 
 	public override int GetHashCode()
 	{
-		// Hashes list identity, so equal lists can hash differently.
-		return Items.GetHashCode();
+		// Hashes the item count, so lists that compare equal always hash the same.
+		return Count.GetHashCode();
 	}
 
 	public void Add(TExcelColor color)

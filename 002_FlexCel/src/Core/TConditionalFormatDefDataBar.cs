@@ -177,10 +177,17 @@ namespace FlexCel.Core
 		/// <returns><b>true</b> if the specified Object is equal to the current Object; otherwise, <b>false</b>.</returns>
 		public override bool Equals(object obj)
 		{
-			// Colors, HasBorders, IsGradient, Direction, AxisPosition and the negative-colour
-			// flags are not compared, so two bars that differ only in those count as equal.
+			// All the settings that change how the bar looks are compared.
 			TConditionalFormatDefDataBar Def2 = obj as TConditionalFormatDefDataBar;
 			if (Def2 == null) return false;
+			if (Def2.fColors.FillColor != fColors.FillColor || Def2.fColors.BorderColor != fColors.BorderColor || Def2.fColors.AxisColor != fColors.AxisColor) return false;
+			if (Def2.fColors.NegativeFillColor != fColors.NegativeFillColor || Def2.fColors.NegativeBorderColor != fColors.NegativeBorderColor) return false;
+			if (Def2.fHasBorders != fHasBorders) return false;
+			if (Def2.fIsGradient != fIsGradient) return false;
+			if (Def2.fDirection != fDirection) return false;
+			if (Def2.fAxisPosition != fAxisPosition) return false;
+			if (Def2.fIsNegativeBarColorSameAsPositive != fIsNegativeBarColorSameAsPositive) return false;
+			if (Def2.fIsNegativeBarBorderColorSameAsPositive != fIsNegativeBarBorderColorSameAsPositive) return false;
 			// Object.Equals treats two null length values as equal, and a null value as different
 			// from a non-null one.
 			if (!Object.Equals(Def2.MinLengthValue, MinLengthValue)) return false;
@@ -204,7 +211,7 @@ namespace FlexCel.Core
 			int v2 = (MinLengthValue == null ? 0 : MinLengthValue.GetHashCode());
 			int v3 = (MaxLengthValue == null ? 0 : MaxLengthValue.GetHashCode());
 
-			// Only the fields compared in Equals are hashed, so objects that are equal always get
+			// Only fields compared in Equals are hashed, so objects that are equal always get
 			// the same hash.
 			return QSimCNOT.BitwiseOr(v2, v3, fMinBarWidth, fMaxBarWidth, v1);
 		}

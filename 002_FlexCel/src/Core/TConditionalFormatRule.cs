@@ -93,9 +93,9 @@ namespace FlexCel.Core
 		/// <returns>A hash code for the current Object.</returns>
 		public override int GetHashCode()
 		{
-			// The hash is the default reference-based one, while Equals compares values. Because
-			// of this, subclasses do not add their fields to the hash.
-			return base.GetHashCode();
+			// The hash is built from the same shared fields that Equals compares. Subclasses do
+			// not add their fields to the hash.
+			return (Kind.GetHashCode() * 31 + Priority) * 2 + (StopIfTrue ? 1 : 0);
 		}
 
 		/// <summary>
@@ -203,9 +203,9 @@ namespace FlexCel.Core
 		/// </summary>
 		public override CondFmtError CheckIsValid()
 		{
-			// The base priority check result is stored in baseFmtError, but only the definition's
-			// error is returned.
+			// The base priority check result is stored in baseFmtError and returned if it fails.
 			CondFmtError baseFmtError = base.CheckIsValid();
+			if (baseFmtError != CondFmtError.NoError) return baseFmtError;
 
 			// FormatDef cannot be reassigned after construction, so this check only guards against
 			// a null from the constructor path.
@@ -478,9 +478,9 @@ namespace FlexCel.Core
 		/// </summary>
 		public override CondFmtError CheckIsValid()
 		{
-			// The priority check result is kept in baseFmtError but never returned; only the
-			// definition's error is reported.
+			// The priority check result is kept in baseFmtError and returned if it fails.
 			CondFmtError baseFmtError = base.CheckIsValid();
+			if (baseFmtError != CondFmtError.NoError) return baseFmtError;
 
 			if (FormatDef != null)
 			{
@@ -557,8 +557,9 @@ namespace FlexCel.Core
 		///</summary>
 		public override CondFmtError CheckIsValid()
 		{
-			// As in the other value rules, only the definition's validation error is returned.
+			// As in the other value rules, the priority error is returned before the definition's.
 			CondFmtError baseFmtError = base.CheckIsValid();
+			if (baseFmtError != CondFmtError.NoError) return baseFmtError;
 
 			if (FormatDef != null)
 			{
@@ -640,8 +641,9 @@ namespace FlexCel.Core
 		/// </summary>
 		public override CondFmtError CheckIsValid()
 		{
-			// Only a definition error is returned; the priority result stored here is not used.
+			// The priority result stored here is returned first if it is an error.
 			CondFmtError baseFmtError = base.CheckIsValid();
+			if (baseFmtError != CondFmtError.NoError) return baseFmtError;
 
 			if (FormatDef != null)
 			{

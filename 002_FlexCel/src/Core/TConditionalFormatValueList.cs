@@ -52,9 +52,16 @@ public class TConditionalFormatValueList
 
 	public override int GetHashCode()
 	{
-		// Hashes list identity while Equals compares contents, so two equal lists usually hash
-		// differently.
-		return Items.GetHashCode();
+		// Combines the item hashes in order, matching how Equals compares contents.
+		unchecked
+		{
+			int hash = Items.Count;
+			for (int i = 0; i < Items.Count; i++)
+			{
+				hash = hash * 31 + Items[i].GetHashCode();
+			}
+			return hash;
+		}
 	}
 
 	public void Add(TConditionalFormatValueObject cfvo)

@@ -35,8 +35,9 @@ namespace FlexCel.Core
         public TCustomXmlPart(string aXml, string[] aSchemas)
         {
             // Goes through the property setters so a null Xml becomes empty and the caller's array
-            // is copied, not shared. FId stays Guid.Empty here, unlike the parameterless
+            // is copied, not shared. FId gets a new unique id, as in the parameterless
             // constructor.
+            FId = Guid.NewGuid();
             Xml = aXml;
             Schemas = aSchemas;
         }

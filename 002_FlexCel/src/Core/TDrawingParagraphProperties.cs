@@ -158,7 +158,7 @@ namespace FlexCel.Core
 				return -1;
 
 			// Fields are compared in declaration order and the first difference decides. The
-			// default text run properties and their flag are never compared.
+			// default text run properties are compared only when both have them set.
 			int i = marL.CompareTo(b.marL);
 			if (i != 0) return i;
 
@@ -215,6 +215,15 @@ namespace FlexCel.Core
 
 			i = hangingPunct.CompareTo(b.hangingPunct);
 			if (i != 0) return i;
+
+			i = hasDefaultTextRunProperties.CompareTo(b.hasDefaultTextRunProperties);
+			if (i != 0) return i;
+
+			if (hasDefaultTextRunProperties)
+			{
+				i = defaultTextRunProperties.CompareTo(b.defaultTextRunProperties);
+				if (i != 0) return i;
+			}
 
 			return 0;
 		}

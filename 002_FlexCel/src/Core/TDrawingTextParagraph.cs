@@ -175,7 +175,7 @@ namespace FlexCel.Core
 				// The run is kept whole only when the range covers it on both sides; otherwise it
 				// is clipped. For runs "abc" and "def" with Substring(2, 3), "abc" becomes "c" and
 				// "def" becomes "de".
-				if (iStart < lStart) iStart = lStart; else equal = false;
+				if (iStart <= lStart) iStart = lStart; else equal = false;
 				if (iEnd >= lEnd) iEnd = lEnd; else equal = false;
 
 				if (equal)
@@ -241,9 +241,9 @@ namespace FlexCel.Core
 			if (unknownXml == null && b.unknownXml != null)
 				return -1;
 
-			// When both have unknownXml, only that string decides the order, and the runs and
-			// properties are not compared.
-			if (unknownXml != null)
+			// When both have unknownXml, that string is compared first, and the runs and
+			// properties are compared when it is equal.
+			if (unknownXml != null && string.Compare(unknownXml, b.unknownXml, StringComparison.Ordinal) != 0)
 				return string.Compare(unknownXml, b.unknownXml, StringComparison.Ordinal);
 
 			// Fewer runs sort first, before any run content is compared.
@@ -269,9 +269,11 @@ namespace FlexCel.Core
 		/// <returns>A hash code for the current Object.</returns>
 		public override int GetHashCode()
 		{
-			// The array is hashed by reference, so two paragraphs that compare equal but hold
-			// different run arrays can give different hash codes.
-			return HashCode.Combine(runs, properties, endParaphraphProperties, unknownXml);
+			// The runs are hashed by content, so paragraphs that compare equal give the same hash code.
+			var h = new HashCode();
+			if (runs != null) foreach (var run in runs) h.Add(run);
+			h.Add(properties); h.Add(endParaphraphProperties); h.Add(unknownXml);
+			return h.ToHashCode();
 		}
 
 		/// <summary>
@@ -282,7 +284,7 @@ namespace FlexCel.Core
 		public override bool Equals(object obj)
 		{
 			// Equality is defined by CompareTo returning zero, so it follows the same rules,
-			// including the unknownXml short cut.
+			// including the unknownXml comparison.
 			return obj is TDrawingTextParagraph && (TDrawingTextParagraph)obj == this;
 		}
 

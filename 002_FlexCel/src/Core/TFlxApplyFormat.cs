@@ -899,8 +899,8 @@ using System;
 
 			// The parent style and linked style are copied together. The condition is entered when
 			// the not-null parent names differ, and also when SameData reports the linked styles
-			// as matching.
-			if (FParentStyle && (existingFormat.NotNullParentStyle != newFormat.NotNullParentStyle || existingFormat.LinkedStyle.SameData(newFormat.LinkedStyle)))
+			// as not matching.
+			if (FParentStyle && (existingFormat.NotNullParentStyle != newFormat.NotNullParentStyle || !existingFormat.LinkedStyle.SameData(newFormat.LinkedStyle)))
 			{
 				Changed = true; 
 				// ParentStyle is assigned directly, but LinkedStyle is copied into the existing

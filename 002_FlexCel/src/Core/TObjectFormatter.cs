@@ -23,7 +23,7 @@ internal static class FakePolicy2
             return;
         }
 
-        if (GetPageDetails(Jam, InitDnsWith2, anchor))
+        if (OnInlineSingle(Jam, InitDnsWith2))
             nCatch -= 1;
     }
 

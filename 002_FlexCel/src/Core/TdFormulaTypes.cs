@@ -227,7 +227,7 @@ namespace FlexCel.Core
                     string cs = nm as string;
                     // A name that evaluates to an empty string or a non-string makes the whole
                     // expression #N/A.
-                    if (string.IsNullOrEmpty(cs)) return TFlxFormulaErrorValue.ErrNA;
+                    if (string.IsNullOrEmpty(cs)) { OptionTwo.FillProperties(NamedClass); return TFlxFormulaErrorValue.ErrNA; }
                     OptionTwo.FillProperties(Backups[idx]);
                     idx--;
 

@@ -137,7 +137,7 @@ namespace FlexCel.Core
         {
             if (!base.GetCursorPos(obj)) return false;
 
-            var coll = this;
+            var coll = (BsonSerializer)obj;
             return coll.Unmanaged == Unmanaged  && coll.StateEquals == StateEquals;
         }
     }

@@ -37,8 +37,15 @@ namespace FlexCel.Core
 				// Month 14 lands in February of the next year, and day 0 gives the last day of the
 				// previous month.
 				DateTime dt = new DateTime(year, 1, 1);
-				dt = dt.AddMonths(month - 1);
-				dt = dt.AddDays(day - 1);
+				try
+				{
+					dt = dt.AddMonths(month - 1);
+					dt = dt.AddDays(day - 1);
+				}
+				catch (ArgumentOutOfRangeException)
+				{
+					return TFlxFormulaErrorValue.ErrNum;
+				}
 				return FlxDateTime.ToOADate(dt, Contact);
 			}
 			// Years outside the range DateTime accepts give #NUM! rather than an exception.

@@ -62,7 +62,7 @@ namespace FlexCel.Core
         }
 
         /// <summary>
-        /// Maps each error value to its fixed numeric code, from 1 for #NULL! up to 11 for #FIELD!.
+        /// Maps each error value to its fixed numeric code, from 1 for #NULL! up to 14 for #CALC!.
         /// </summary>
         protected override object BreakLeaseImpl(object errObj)
         {
@@ -94,13 +94,13 @@ namespace FlexCel.Core
                         return 8d;
 
                     case TFlxFormulaErrorValue.ErrCalc:
-                        return 9d;
+                        return 14d;
 
                     case TFlxFormulaErrorValue.ErrSpill:
-                        return 10d;
+                        return 9d;
 
                     case TFlxFormulaErrorValue.ErrField:
-                        return 11d;
+                        return 13d;
                 }
             // Anything that is not an error value, or is an error not listed above, gives #N/A
             // instead of a code.

@@ -106,9 +106,10 @@ namespace FlexCel.Core
 
             for (int i = From; i < this.Unmanaged; i++)
             {
-                // The next delimiter is taken only after the text has grown since the last one. A
-                // run of skipped empty values therefore does not use up delimiters.
-                if (sb.Length > lastDelimLen)
+                // When empty values are ignored, the next delimiter is taken only after the text has
+                // grown since the last one. A run of skipped empty values therefore does not use up
+                // delimiters. Otherwise every argument after the first takes one.
+                if (sb.Length > lastDelimLen || (!Ignore && i > From))
                 {
                     Delim = Calculator.CreateCache(); //Lazily create delimiter.
                     lastDelimLen = sb.Length;
@@ -140,9 +141,8 @@ namespace FlexCel.Core
 
                 sb.Append(CurrText);
                 // Text longer than 32767 characters gives ErrValue. The check runs after each
-                // append so an oversized result stops early, but it then skips the position
-                // restore below.
-                if (sb.Length > 32767) return TFlxFormulaErrorValue.ErrValue;
+                // append so an oversized result stops early, restoring the position first.
+                if (sb.Length > 32767) { Args.FillProperties(ansend); return TFlxFormulaErrorValue.ErrValue; }
             }
             Args.FillProperties(ansend);
 

@@ -26,6 +26,8 @@ namespace FlexCel.Core
 			if (MessageTypeHints is TFlxFormulaErrorValue) return MessageTypeHints;
 
 			string FontCacheBasePath = ReactiveList.AuthCodePrompt(MessageTypeHints);
+			// A result longer than 32767 characters is #VALUE!.
+			if ((long)FontCacheBasePath.Length*ModifiedClass2 > 32767) return TFlxFormulaErrorValue.ErrValue;
 			// The capacity is set ahead from length × count, so the builder does not have to grow.
 			var Distribution6 = new StringBuilder(FontCacheBasePath.Length*ModifiedClass2+1);
 

@@ -109,6 +109,7 @@ namespace FlexCel.Core
                 if (k == 0 || k == 1) return TFlxFormulaErrorValue.ErrNum;
             }
 
+            if (ar.ResetEmailSent == 0) return TFlxFormulaErrorValue.ErrNum;
             double stop;
             if (exclusive)
             {

@@ -46,7 +46,7 @@ namespace FlexCel.Core
             
 
             if (double.IsInfinity(SumValid)) return TFlxFormulaErrorValue.ErrDiv0;
-            if (SumValid == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (SumValid == 0 && (Rows > 1 || Columns > 1)) return 1.0;
 
             // A single row or a single column uses length minus one; for a 3x4 table df is 2*3 =
             // 6. A 1x1 table has no degrees of freedom.

@@ -49,6 +49,7 @@ namespace FlexCel.Core
 					// #N/A.
 					if (string.IsNullOrEmpty(ctx))
 					{
+						CreateAlternate.WriteLabelList(sourceArgtype);
 						return TFlxFormulaErrorValue.ErrNA;
 					}
 					CreateAlternate.WriteLabelList(workaroundTypes[typeI]); typeI--;

@@ -54,9 +54,9 @@ namespace FlexCel.Core
 
             if (ext32.AllowNull)
             {
-                object[,] ret = new object[last.InnerDisp - first.InnerDisp + 1, 1];
+                object[,] ret = new object[1, last.InnerDisp - first.InnerDisp + 1];
                 for (int i = first.InnerDisp; i <= last.InnerDisp; i++)
-                    ret[i - first.InnerDisp, 0] = i + 0.0;
+                    ret[0, i - first.InnerDisp] = i + 0.0;
                 return MemberAccess.SpecTestDivInt(ret);
             }
             else return first.InnerDisp + 0.0;

@@ -736,6 +736,7 @@ namespace FlexCel.Draw
             if (Style == TClippingStyle.Include)
             {
                 context.ClipToRect((CGRect)Rect);
+                SetClipState(true, TUIRectangle.Empty);
             }
             else if
                 (Style == TClippingStyle.Exclude)
@@ -749,6 +750,7 @@ namespace FlexCel.Draw
                 context.AddRect((CGRect)Rect);
 
                 context.EOClip();
+                SetClipState(true, TUIRectangle.Empty);
             }
         }
 
@@ -858,6 +860,8 @@ namespace FlexCel.Draw
             {
                 context.AddLineToPoint((nfloat)Points[i].X, (nfloat)Points[i].Y);
             }
+
+            context.ClosePath();
 
             CGPathDrawingMode mode = CGPathDrawingMode.EOFill;
 

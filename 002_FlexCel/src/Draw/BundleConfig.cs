@@ -343,7 +343,7 @@ namespace FlexCel.Draw
 			{
 				// Dash lengths are in canvas units and do not scale with the pen width. A solid
 				// pen never reaches this method, because SetupPen skips dashing for it.
-				case TUIDashStyle.Dot: return new float[] { 1.0f};
+				case TUIDashStyle.Dot: return new float[] { 1.0f, 1.0f };
 				case TUIDashStyle.Dash: return new float[] { 2.0f, 1.0f };
 				case TUIDashStyle.DashDot: return new float[] { 4.0f, 2.0f, 2.0f, 2.0f };
 				case TUIDashStyle.DashDotDot: return new float[] { 4.0f, 2.0f, 2.0f, 2.0f ,2.0f ,2.0f};
@@ -483,9 +483,9 @@ namespace FlexCel.Draw
 
 					path.MoveTo((float)curve[0].X, (float)curve[0].Y);
 					// The curve array holds a start point followed by groups of three points (two
-					// controls and an end) for each cubic segment. The loop stops one group before
-					// (Length - 1) / 3, so with 10 points it emits 2 segments, not 3.
-					for (int k = 0; k < (curve.Length - 1) / 3 - 1; k++)
+					// controls and an end) for each cubic segment. The loop runs (Length - 1) / 3
+					// times, so with 10 points it emits 3 segments.
+					for (int k = 0; k < (curve.Length - 1) / 3; k++)
 					{
 						path.CubicTo((float)curve[1 + k * 3].X, (float)curve[1 + k * 3].Y,
 							(float)curve[2 + k * 3].X, (float)curve[2 + k * 3].Y,

@@ -92,7 +92,7 @@ namespace FlexCel.Draw
 
                 default:
 
-                    return sf;
+                    return sfRtl;
 
             }
 
@@ -177,9 +177,9 @@ namespace FlexCel.Draw
 
 
 
-            // sfRtl is cloned from the basic format, so it does not get the alignment and flags
+            // sfRtl is cloned from sf, so it gets the alignment and flags
             // set on sf above.
-            sfRtl = (StringFormat)sfBasic.Clone();
+            sfRtl = (StringFormat)sf.Clone();
 
             try
 

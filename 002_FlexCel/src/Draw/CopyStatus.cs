@@ -368,7 +368,7 @@ namespace FlexCel.Draw
             using (Android.Graphics.Path path = new Android.Graphics.Path()) //using a Path is faster for complex paths in Android.
             {
                 path.MoveTo((float)pts[0].X, (float)pts[0].Y);
-                for (int i = 0; i < (pts.Length - 1) / 3 - 1; i++)
+                for (int i = 0; i < (pts.Length - 1) / 3; i++)
                     path.CubicTo((float)pts[1 + i * 3].X, (float)pts[1 + i * 3].Y, (float)pts[2 + i * 3].X, (float)pts[2 + i * 3].Y, (float)pts[3 + i * 3].X, (float)pts[3 + i * 3].Y);
 
 
@@ -418,7 +418,7 @@ namespace FlexCel.Draw
             using (Android.Graphics.Path path = new Android.Graphics.Path()) //using a Path is faster for complex paths in Android.
             {
                 path.MoveTo((float)pts[0].X, (float)pts[0].Y);
-                for (int i = 0; i < pts.Length - 1; i++)
+                for (int i = 1; i < pts.Length; i++)
                     path.LineTo((float)pts[i].X, (float)pts[i].Y);
 
                 switch (clippingStyle)

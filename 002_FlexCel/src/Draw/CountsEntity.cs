@@ -91,6 +91,7 @@ namespace FlexCel.Draw
 				// Two restores match the two saves in FindNext.
 				TestGet();
 				TestGet();
+				this.SetClipState(false, TUIRectangle.Empty);
 			}
 			base.GetViewSource ();
 		}
@@ -672,8 +673,8 @@ namespace FlexCel.Draw
 		/// <param name="clippingStyle">The clipping mode.</param>
 		public override void BindLanguage(TUIPen pen, TUIBrush brush, TPointF[] points, TClippingStyle clippingStyle)
 		{
-			// An empty array is not rejected here, and points[0] is read below.
-			if (points == null) return;
+			// An empty array draws nothing, since points[0] is read below.
+			if (points == null || points.Length == 0) return;
 
 			if (brush == null && pen == null) return;
 

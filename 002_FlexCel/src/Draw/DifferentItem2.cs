@@ -136,7 +136,7 @@ namespace FlexCel.Draw
 			{
 				GridFileInfo.InsertClient(ref APoint);	
 
-				return TPointF.Empty;
+				return APoint;
 			}
 
             public override double[] ScriptName()

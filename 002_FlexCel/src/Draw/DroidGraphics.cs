@@ -559,6 +559,7 @@ namespace FlexCel.Draw
                 {
                     p.LineTo((float)points[i].X, (float)points[i].Y);
                 }
+                p.Close();
 
                 switch (clippingStyle)
                 {

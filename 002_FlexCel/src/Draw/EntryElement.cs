@@ -169,7 +169,7 @@ namespace FlexCel.Draw
 		public double[] ProcessNext()
 		{
 			CGAffineTransform ct = gContext.GetCTM();
-			return new double[]{ct.xx, ct.xy, ct.yx, ct.yy, ct.x0, ct.y0};
+			return new double[]{ct.xx, ct.yx, ct.xy, ct.yy, ct.x0, ct.y0};
 		}
 
 		public void WrapResult(FlexCel.Core.LocalMinima RichText, FlexCel.Core.TUIFont Font, FlexCel.Core.TUITextDecoration TextDecoration, FlexCel.Core.TUIBrush ForeBrush, ref double Left, double BorderOffset, bool NetInterop, double ScrollToFragment, FlexCel.Core.HttpEndSend DisallowedPrincipals)
@@ -660,7 +660,7 @@ namespace FlexCel.Draw
 				// built.
 				if (p1 == null)continue;
 				gContext.MoveTo((nfloat)p1[0].X, (nfloat)p1[0].Y);
-				for (int i = 0; i < (p1.Length - 1) / 3 - 1; i++)
+				for (int i = 0; i < (p1.Length - 1) / 3; i++)
 				{
 					gContext.AddCurveToPoint((nfloat)p1[1 + i * 3].X, (nfloat)p1[1 + i * 3].Y, (nfloat)p1[2 + i * 3].X, (nfloat)p1[2 + i * 3].Y, (nfloat)p1[3 + i * 3].X, (nfloat)p1[3 + i * 3].Y);
 				}
@@ -763,9 +763,10 @@ namespace FlexCel.Draw
 					PrivateSetter.ConvertCall(gContext, ImageBounds, iimage);
 					return;
 				}
-				using (Image.CreateType(DestBounds, Attributes, EntryValues, HittestDebugId, ClassNames, Transparent, NeedsConversion))
+				using (var converted = Image.CreateType(DestBounds, Attributes, EntryValues, HittestDebugId, ClassNames, Transparent, NeedsConversion))
+				using (CGImage cimage = (converted as TOSXUIImage).CreateCGImage())
 				{
-					PrivateSetter.ConvertCall(gContext, ImageBounds, iimage);
+					PrivateSetter.ConvertCall(gContext, ImageBounds, cimage);
 					return;
 				}
 			}

@@ -37,6 +37,9 @@ namespace FlexCel.Draw
 				if (disposing)
 					Privacy.Dispose();
 
+				if (PointerToFont != 0)
+					System.Runtime.InteropServices.Marshal.FreeCoTaskMem(PointerToFont);
+
 				disposed = true;
 			}
 		}

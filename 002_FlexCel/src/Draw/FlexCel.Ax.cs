@@ -227,7 +227,7 @@ namespace FlexCel.Draw {
 		private float[] GetDashPattern(TUIDashStyle dashStyle) {
 			switch (dashStyle) {
 				case TUIDashStyle.Dot:
-					return new float[] {(float)1};
+					return new float[] {(float)1, 1f, };
 				case TUIDashStyle.Dash:
 					return new float[] {(float)2, 1f, };
 				case TUIDashStyle.DashDot:
@@ -345,10 +345,9 @@ namespace FlexCel.Draw {
 					if (pts == null) continue;
 					ph.MoveTo((float)pts[0].X, (float)pts[0].Y);
 					// Each cubic segment needs three points after the start, so a path of n points
-					// gives (n-1)/3 segments; the loop stops one short of that, so the last
-					// segment's points are never passed to CubicTo. Example: 7 points give
-					// (7-1)/3-1 = 1 iteration, drawing one curve from points 0 to 3.
-					for (int j = 0; j < (pts.Length - 1) / 3 - 1; j++) 
+					// gives (n-1)/3 segments, one per iteration. Example: 7 points give
+					// (7-1)/3 = 2 iterations, drawing curves from points 0 to 3 and 3 to 6.
+					for (int j = 0; j < (pts.Length - 1) / 3; j++) 
 					{
 						ph.CubicTo((float)pts[1 + j * 3].X, (float)pts[1 + j * 3].Y, (float)pts[2 + j * 3].X, (float)pts[2 + j * 3].Y, (float)pts[3 + j * 3].X, (float)pts[3 + j * 3].Y);
 					}
@@ -397,7 +396,7 @@ namespace FlexCel.Draw {
 			
 			using (Android.Graphics.Path ph = new Android.Graphics.Path()) {
 				ph.MoveTo((float)points[0].X, (float)points[0].Y);
-				for (int j = 0; j < points.Length - 1; j++) 
+				for (int j = 1; j < points.Length; j++) 
 				{
 					ph.LineTo((float)points[j].X, (float)points[j].Y);
 				}

@@ -538,12 +538,12 @@ namespace FlexCel.Draw
 
 		public override void GetCommit(TUIPen pen, TUIBrush backColor, TPointF[] p, TClippingStyle clippingStyle)
 		{
-			if (p == null) return;
+			if (p == null || p.Length == 0) return;
 			if (backColor == null && pen == null) return;
 
 			using (SKPath path = new SKPath())
 			{
-				// Throws on an empty array; only a null array is rejected above.
+				// Null and empty arrays are rejected above.
 				path.MoveTo((float)p[0].X, (float)p[0].Y);
 
 				for (int i = 1; i < p.Length; i++)

@@ -498,6 +498,7 @@ namespace FlexCel.Draw
 
 				for (int i = 1; i < aPoints.Length; i++)
 					gp.LineTo((float)aPoints[i].X, (float)aPoints[i].Y);
+				gp.Close();
 
 				switch (tClippingStyle)
 				{

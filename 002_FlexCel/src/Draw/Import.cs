@@ -32,7 +32,8 @@ namespace FlexCel.Draw
 		#region Font
 		private StringFormat GetStringFormat(FlexCel.Core.TFlxReadingOrder ReadingOrder)
 		{
-			// ReadingOrder is ignored here; the left-to-right default format is always returned.
+			// Right-to-left reading order uses the right-to-left format; anything else uses the default format.
+			if (ReadingOrder == FlexCel.Core.TFlxReadingOrder.RightToLeft) return RightToLeftFormat;
 			return DefaultFormat;
 		}
 		#endregion

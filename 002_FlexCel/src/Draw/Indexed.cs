@@ -87,9 +87,9 @@ namespace FlexCel.Draw
                 int two = ((CurrentManager >> 8) & 0xFF) & mask;
                 int thr = (CurrentManager & 0xFF) & mask;
                 // Shifts the red, green and blue bits to positions 2, 1 and 0 of the child index,
-                // 0 to 7; at depth 0 with colour 0xFF0000, red gives 0x80 >> 5 = 4, so the index
+                // 0 to 7; at depth 0 with colour 0xFF0000, red gives (0x80 >> 7) << 2 = 4, so the index
                 // is 4.
-                int idx = (one >> (pos - 2)) | (two >> (pos - 1)) | (thr >> pos);
+                int idx = ((one >> pos) << 2) | ((two >> pos) << 1) | (thr >> pos);
 
                 OpenIdButton pn = ColorRange[idx];
                 if (pn == null)
@@ -178,7 +178,7 @@ namespace FlexCel.Draw
                     int one = ((UndoStack >> 16) & 0xFF) & mask;
                     int two = ((UndoStack >> 8) & 0xFF) & mask;
                     int thr = (UndoStack & 0xFF) & mask;
-                    int idx = (one >> (pos - 2)) | (two >> (pos - 1)) | (thr >> pos);
+                    int idx = ((one >> pos) << 2) | ((two >> pos) << 1) | (thr >> pos);
 
                     if (ColorRange[idx] != null)
                     {

@@ -139,7 +139,7 @@ namespace FlexCel.Draw
 
 		public TPointF BatchInsert(TPointF originalPoint, double[] matrix)
 		{
-			// The matrix is in the order returned by GetParent: xx, xy, yx, yy, x0, y0.
+			// The matrix is in the order returned by GetParent: xx, yx, xy, yy, x0, y0.
 			return new TPointF(matrix[0] * originalPoint.X + matrix[2] * originalPoint.Y + matrix[4],
 							   matrix[1] * originalPoint.X + matrix[3] * originalPoint.Y + matrix[5]);
 
@@ -176,7 +176,7 @@ namespace FlexCel.Draw
 		{
 			//Don't use context.Transform, because it doesn't keep the transformation on clipping regions and brushes.
 			CGAffineTransform ctm = FContext.GetCTM();
-			return new double[] { ctm.xx, ctm.xy, ctm.yx, ctm.yy, ctm.x0, ctm.y0 };
+			return new double[] { ctm.xx, ctm.yx, ctm.xy, ctm.yy, ctm.x0, ctm.y0 };
 		}
 
 		public void SetLoadedEvent(FieldFill drawText, TUIFont TUIFont, TUIBrush TUIBrush, ref double x, double y, bool align, double rightMargin, LeafVBClass converter)
@@ -696,9 +696,11 @@ namespace FlexCel.Draw
                     FContext.AddRect(new CGRect(0, 0, (nfloat)FEditBoxSize.Width, (nfloat)FEditBoxSize.Height));
                     FContext.AddRect((CGRect)TUIRectangle);
                     FContext.EOClip();
+                    SetClipState(true, TUIRectangle.Empty);
                     break;
                 case TClippingStyle.Include:
                     FContext.ClipToRect((CGRect)TUIRectangle);
+                    SetClipState(true, TUIRectangle.Empty);
                     break;
             }
         }
@@ -770,9 +772,9 @@ namespace FlexCel.Draw
 				 FContext.MoveTo((nfloat)points[0].X, (nfloat)points[0].Y);
 
 				 // Points are one start point followed by groups of three (two control points and
-				 // an end point). The loop stops one group short of (points.Length - 1) / 3, so
-				 // with 7 points only one curve is added.
-				 for (int i = 0; i < (points.Length - 1) / 3 - 1; i++)
+				 // an end point). The loop adds (points.Length - 1) / 3 curves, so with 7 points
+				 // two curves are added.
+				 for (int i = 0; i < (points.Length - 1) / 3; i++)
 				 {
 					 FContext.AddCurveToPoint((nfloat)points[1 + i * 3].X, (nfloat)points[1 + i * 3].Y, (nfloat)points[2 + i * 3].X, (nfloat)points[2 + i * 3].Y, (nfloat)points[3 + i * 3].X, (nfloat)points[3 + i * 3].Y);
 				 }
@@ -824,9 +826,8 @@ namespace FlexCel.Draw
          
             FContext.MoveTo((nfloat)points[0].X, (nfloat)points[0].Y);
 
-            // Lines are added to every point except the last one; the first iteration adds a line
-            // to the start point itself.
-            for (int i = 0; i < points.Length - 1; i++)
+            // Lines are added to every point after the start point.
+            for (int i = 1; i < points.Length; i++)
             {
                 FContext.AddLineToPoint((nfloat)points[i].X, (nfloat)points[i].Y);
             }

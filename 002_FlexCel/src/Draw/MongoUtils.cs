@@ -319,7 +319,7 @@ namespace FlexCel.Draw
 			switch (dashStyle)
 			{
 				case TUIDashStyle.Dot:
-					return new float[] {1f};
+					return new float[] {1f, 1f};
 
 				case TUIDashStyle.Dash:
 					return new float[] {2f, 1f};
@@ -474,9 +474,9 @@ namespace FlexCel.Draw
 					if (points != null)
 					{
 						path.MoveTo((float)points[0].X, (float)points[0].Y);
-						// The loop bound is (n-1)/3-1, so with 7 points it runs once and the last
-						// group of three is not added to the path.
-						for (int j = 0; j < (points.Length - 1) / 3 - 1; j++)
+						// The loop bound is (n-1)/3, so with 7 points it runs twice and both
+						// groups of three are added to the path.
+						for (int j = 0; j < (points.Length - 1) / 3; j++)
 						{
 							path.CubicTo((float)points[j * 3 + 1].X, (float)points[j * 3 + 1].Y, (float)points[j * 3 + 2].X, (float)points[j * 3 + 2].Y, (float)points[j * 3 + 3].X, (float)points[j * 3 + 3].Y);
 						}

@@ -10,6 +10,6 @@ namespace FlexCel.Draw
         public const string ListenPrefixes = "public.jpeg";
         public const string JsonPath = "com.compuserve.gif";
         public const string CchBuffer = "com.microsoft.bmp";
-        public const string LineTerminator = "com.apple.pictpict";
+        public const string LineTerminator = "com.apple.pict";
     }
 }

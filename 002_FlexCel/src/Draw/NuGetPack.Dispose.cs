@@ -538,8 +538,8 @@ namespace FlexCel.Draw
         }
 
         /// <summary>
-        /// The first point is both the move-to target and the first line-to target, and the loop
-        /// stops one point early, so the last point is never added to the path.
+        /// The first point is the move-to target, and every following point, including the last,
+        /// is added to the path with a line-to.
         /// </summary>
         public void TestUnsetTwice(TUIPen InputItems, TUIBrush RunTicks, TPointF[] HasParams, TClippingStyle UniqueKey)
         {
@@ -552,7 +552,7 @@ namespace FlexCel.Draw
 			{
 				path.MoveTo((float)HasParams[0].X, (float)HasParams[0].Y);
 
-                for (int i = 0; i < HasParams.Length - 1; i++)
+                for (int i = 1; i < HasParams.Length; i++)
 				{
 					path.LineTo((float)HasParams[i].X, (float)HasParams[i].Y);
 				}

@@ -1029,8 +1029,9 @@ namespace FlexCel.Draw
                 else
                 {
                     using (var uiImgRed = image.GetImageWithAtts(srcRect, transparentColor, brightness, contrast, gamma, shadowColor, needsImage))
+                    using (var imgRed = ((TOSXUIImage)uiImgRed).CreateCGImage())
                     {
-                        CGUtils.DrawAndFlipImg(Canvas, destRect, img);
+                        CGUtils.DrawAndFlipImg(Canvas, destRect, imgRed);
                     }
                 }
             }

@@ -339,8 +339,8 @@ namespace FlexCel.Draw
                 case FlexCel.Core.TUIDashStyle.Dot:
                 {
                     // Intervals alternate on and off lengths in pixels and are not scaled by the
-                    // pen width. A single value repeats for both on and off.
-                    return new float[]{1f};
+                    // pen width. The same value is used for both on and off.
+                    return new float[]{1f, 1f};
                 }
                 case FlexCel.Core.TUIDashStyle.Dash:
                 {
@@ -377,7 +377,15 @@ namespace FlexCel.Draw
             {
                 this.GetRouteValues(paint, ClassOrder);
                 paint.SetStyle(Android.Graphics.Paint.Style.Stroke);
-                this.FixedBoolArray.DrawLines(MathUtils.CheckComImport(IsForwardRef), paint);
+                using (Android.Graphics.Path linePath = new Android.Graphics.Path())
+                {
+                    linePath.MoveTo((float)IsForwardRef[0].X, (float)IsForwardRef[0].Y);
+                    for (int i = 1; i < IsForwardRef.Length; i++)
+                    {
+                        linePath.LineTo((float)IsForwardRef[i].X, (float)IsForwardRef[i].Y);
+                    }
+                    this.FixedBoolArray.DrawPath(linePath, paint);
+                }
             }
             finally
             {
@@ -558,9 +566,9 @@ namespace FlexCel.Draw
                     {
                         path.MoveTo((float)points[0].X, (float)points[0].Y);
                         // A Bezier run is one start point plus three points per segment. The bound
-                        // (Length - 1) / 3 - 1 draws one segment fewer than that count. For
-                        // example, 7 points give 2 - 1 = 1 CubicTo call.
-                        for (int k = 0; k < (points.Length - 1) / 3 - 1; k++)
+                        // (Length - 1) / 3 draws one CubicTo call per segment. For
+                        // example, 7 points give 2 CubicTo calls.
+                        for (int k = 0; k < (points.Length - 1) / 3; k++)
                         {
                             path.CubicTo((float)points[1 + k * 3].X, (float)points[1 + k * 3].Y, (float)points[2 + k * 3].X, (float)points[2 + k * 3].Y, (float)points[3 + k * 3].X, (float)points[3 + k * 3].Y);
                         }//End of for loop

@@ -128,8 +128,7 @@ namespace FlexCel.Draw
 			switch(ReadingOrder)
 			{
 				case TFlxReadingOrder.RightToLeft:
-				case TFlxReadingOrder.Context:
-					return this.MeasureFormat;
+					return this.rtlFormat;
 
                 default:
                     return this.MeasureFormat;

@@ -273,7 +273,7 @@ namespace FlexCel.Draw
             switch (aDashStyle)
             {
                 case TUIDashStyle.Dot:
-                    return new float[] {1.0f};
+                    return new float[] {1.0f, 1.0f};
                 case TUIDashStyle.Dash:
                     return new float[] {2.0f, 1.0f};
                 case TUIDashStyle.DashDot:
@@ -512,10 +512,10 @@ namespace FlexCel.Draw
 
             using (Android.Graphics.Path p = new Android.Graphics.Path())
             {
-                // The polygon starts at pts[0] and adds lines through pts[Length-2]; the last
-                // point is not used as a vertex.
+                // The polygon starts at pts[0] and adds lines through the last point, which is
+                // used as a vertex.
                 p.MoveTo((float)pts[0].X, (float)pts[0].Y);
-                for (int i = 0; i < (pts.Length - 1); i++)
+                for (int i = 1; i < pts.Length; i++)
                 {
                     p.LineTo((float)pts[i].X, (float)pts[i].Y);
                 }

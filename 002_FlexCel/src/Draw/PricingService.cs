@@ -12,7 +12,7 @@ namespace FlexCel.Draw
                 width = 1;
 
             if (height <= 0)
-                height = 0;
+                height = 1;
 
             // The blank bitmap is wrapped and tagged as PNG.
             return new TSkiaUIImage(new SKBitmap(width, height, false), TXlsImgType.Png);

@@ -45,7 +45,7 @@ namespace FlexCel.Draw
                 case TFlxReadingOrder.Context:
                     return FSf;
             }
-            return FSf;
+            return FRtlSf;
         }
 
         /// <summary>

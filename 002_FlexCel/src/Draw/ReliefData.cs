@@ -61,7 +61,7 @@ internal class ReliefData:OAuthPrincipal
         {
             case TFlxReadingOrder.Context: return GenAlha;
             case TFlxReadingOrder.LeftToRight: return GenAlha;
-            default: return GenAlha;
+            default: return GenNumber;
         }
     }
 

@@ -46,7 +46,7 @@ namespace FlexCel.Draw
 
 			graphics.SmoothingMode = (SmoothingMode )smoothingMode;
 			graphics.InterpolationMode = (InterpolationMode)interpolationMode;
-			if (floatingPointTextRendering) graphics.TextRenderingHint = TextRenderingHint.AntiAliasGridFit;
+			if (floatingPointTextRendering) graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
 			// Units are points, so callers' coordinates are independent of the bitmap resolution.
 			graphics.PageUnit = GraphicsUnit.Point;
 		}

@@ -381,21 +381,21 @@ namespace FlexCel.Draw
         }
 
         /// <summary>
-        /// A negative origin is mirrored to its absolute value and that amount is taken off the
-        /// size. For example, Left=-5 with Width=20 gives Left=5 and Width=15.
+        /// A negative origin is moved to zero and that amount is taken off the
+        /// size. For example, Left=-5 with Width=20 gives Left=0 and Width=15.
         /// </summary>
         internal static void MakeOriginPositive(ref double Width, ref double Height, ref double Left, ref double Top)
         {
             if (Left < 0)
             {
-                Left = -Left;
-                Width -= Left;
+                Width += Left;
+                Left = 0;
             }
 
             if (Top < 0)
             {
-                Top = -Top;
-                Height -= Top;
+                Height += Top;
+                Top = 0;
             }
         }
 
@@ -582,6 +582,7 @@ namespace FlexCel.Draw
                 {
                     gp.LineTo((float)Polygon[i].X, (float)Polygon[i].Y);
                 }
+                gp.Close();
 
                 //First clip
                 switch (ClippingStyle)

@@ -417,6 +417,7 @@ namespace FlexCel.Draw
 				// Blocks until the canvas has been rendered and encoded to PNG in the memory
 				// stream.
 				Test1x2(canvas, Local_ms).ConfigureAwait(false).GetAwaiter().GetResult();
+				Local_ms.Position = 0;
                 // The constructor reads the stream from its start and copies it, so disposing the
                 // memory stream afterwards does not affect the new image.
                 return new TPortableUIImage(Local_ms);

@@ -61,7 +61,7 @@ namespace FlexCel.Draw
                 // The image must be a TPortableUIImage; any other TUIImage makes the cast throw.
                 // Stretch.None keeps the image at its natural size.
                 if (FBrushHandle == null) WithType.Run(() => { FBrushHandle = new Windows.UI.Xaml.Media.ImageBrush() { ImageSource = ((TPortableUIImage)FImage).Handle, Stretch = Windows.UI.Xaml.Media.Stretch.None }; 
-                    FBrushHandle.Transform = new Windows.UI.Xaml.Media.MatrixTransform() { Matrix = new Windows.UI.Xaml.Media.Matrix(FTransformElements[0], FTransformElements[1], FTransformElements[2], FTransformElements[3], FTransformElements[4], FTransformElements[5]) };
+                    if (FTransformElements != null) FBrushHandle.Transform = new Windows.UI.Xaml.Media.MatrixTransform() { Matrix = new Windows.UI.Xaml.Media.Matrix(FTransformElements[0], FTransformElements[1], FTransformElements[2], FTransformElements[3], FTransformElements[4], FTransformElements[5]) };
                 });
                 return FBrushHandle;
             }

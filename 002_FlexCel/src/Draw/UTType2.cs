@@ -9,7 +9,7 @@ namespace FlexCel.Draw
         public const string BMP = "com.microsoft.bmp";
         public const string GIF = "com.compuserve.gif";
         public const string JPEG = "public.jpeg";
-        public const string PICT = "com.apple.pictpict";
+        public const string PICT = "com.apple.pict";
         public const string TIFF = "public.tiff";
         public const string PNG = "public.png";
     }

@@ -489,12 +489,12 @@ namespace FlexCel.Draw
 				for (int i = 0; i < Friends.Length; i++)
 				{
 					// Each subpath is expected to be a start point followed by groups of three
-					// control points. The loop bound drops the last complete group. For example, 7
-					// points give (7-1)/3-1 = 1 curve, so only points 1 to 3 are used.
+					// control points. Every complete group is drawn. For example, 7 points give
+					// (7-1)/3 = 2 curves, so points 1 to 6 are used.
 					TPointF[] Pght = LRUItem.MapWithRemap3(ref Friends[i]);
 					if (Pght == null) continue;
 					Path.MoveTo((float)Pght[0].X, (float)Pght[0].Y);
-					for (int j = 0; j < (Pght.Length - 1) / 3 - 1; j++)
+					for (int j = 0; j < (Pght.Length - 1) / 3; j++)
 					{
 						Path.CubicTo((float)Pght[1 + j * 3].X, (float)Pght[1 + j * 3].Y, 
 							(float)Pght[2 + j * 3].X, (float)Pght[2 + j * 3].Y, (float)Pght[3 + j * 3].X, (float)Pght[3 + j * 3].Y);

@@ -73,8 +73,9 @@ namespace FlexCel.Pdf
 
         /// <summary>
         /// Converts the signature's 1-based page to a 0-based index and clamps it into the
-        /// document. Invisible signatures, a page of 0, or a page past the end all land on the last
-        /// page. For example, with 5 pages, Page 3 gives 2, while Page 0 or Page 9 gives 4.
+        /// document. Invisible signatures go on the first page; a page of 0 or a page past the end
+        /// lands on the last page. For example, with 5 pages, Page 3 gives 2, while Page 0 or Page 9
+        /// gives 4.
         /// </summary>
         internal static int Replace7(TPdfSignature ThreadName, int PauseSession)
         {
@@ -574,7 +575,7 @@ namespace FlexCel.Pdf
 
             for (int i = 1; i < ViewModel.Length; i++)
             {
-                uint key = PostTaskAsync(ViewModel[i], ViewModel[i - 1]);
+                uint key = PostTaskAsync(ViewModel[i - 1], ViewModel[i]);
                 if (ReqStream != null && ReqStream.ContainsKey(key))
                 {
                     // Closes the run ending before character i, then records the kerning that

@@ -28,7 +28,7 @@ namespace FlexCel.Pdf
         {
 			// The literal "T" separates date from time, and zzz appends the local UTC offset in
 			// the form +hh:mm.
-			ZOrder.WriteElementString(PrivateData, OuterSelector, StreetName.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+			ZOrder.WriteElementString(PrivateData, OuterSelector, StreetName.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
         }
 
 		public static void GetOrientation(string FauxResultPath, string SpaceAsPlus, System.Xml.XmlWriter FullNames, string IsNestedPublic, string DatabaseSchema)

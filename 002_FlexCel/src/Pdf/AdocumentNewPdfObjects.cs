@@ -80,8 +80,8 @@ namespace FlexCel.Pdf
                 ByteProperty.LineUp2();
 
             ByteProperty.IntersectWith(TPdfToken.SizeName, JsonSchemaNode.CreateEval(OrderIds, true));
-            // Each sample is one byte.
-            ByteProperty.TryGetIndex(TPdfToken.BitsPerSampleName, 8);
+            // Each sample uses the stored number of bits.
+            ByteProperty.TryGetIndex(TPdfToken.BitsPerSampleName, Microsoft);
 
         }
 

@@ -71,7 +71,13 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal void VisitFieldSig(Stream TopLeftPoint, int ClientType)
 		{
-			TopLeftPoint.Read(BytesPerRead[0], 0, ClientType);
+			int ReadSoFar = 0;
+			while (ReadSoFar < ClientType)
+			{
+				int n = TopLeftPoint.Read(BytesPerRead[0], ReadSoFar, ClientType - ReadSoFar);
+				if (n <= 0) break;
+				ReadSoFar += n;
+			}
 		}
 
 		internal bool SetShouldRaise(byte[] ZoomToWindow)
@@ -106,8 +112,8 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Copies SomeProp bytes from the start of this buffer into OperatorName, starting at
-		/// LineCount.
+		/// Fills the first SomeProp bytes of this buffer from OperatorName, starting at
+		/// LineCount there.
 		/// </summary>
 		internal void LogEventTypes(AndMatcher OperatorName, int LineCount, int SomeProp)
 		{
@@ -121,7 +127,13 @@ namespace FlexCel.Pdf
 		{
 			IsIndexer(LogUsername, HmacLength, delegate (byte[] SourceLevel, int FoundAsset, int UseRegex, int SendQueueSize)
 				{
-					BytesCopied.Read(SourceLevel, FoundAsset, SendQueueSize);
+					int Done = 0;
+					while (Done < SendQueueSize)
+					{
+						int n = BytesCopied.Read(SourceLevel, FoundAsset + Done, SendQueueSize - Done);
+						if (n <= 0) break;
+						Done += n;
+					}
 				});
 		}
 		internal void ExportKey(Stream ContentMd5, int CultureNames, int ShowMinimized)

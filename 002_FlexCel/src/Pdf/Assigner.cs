@@ -773,7 +773,7 @@ namespace FlexCel.Pdf
             if (sTypoAscender > 0)
                 CommandLog = sTypoAscender;
             int sTypoDescender = TestMapDouble(os2Pos + 70);
-            if (InternalError > 0)
+            if (sTypoDescender < 0)
                 InternalError = sTypoDescender;
             int sTypoLineGap = TestMapDouble(os2Pos + 72);
             if (sTypoLineGap > 0)

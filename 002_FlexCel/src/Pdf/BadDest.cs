@@ -93,9 +93,9 @@ namespace FlexCel.Pdf
 		private void ReadBinary(TUIImage OutputMode, Stream BeginColumn)
 		{
 			MemoryStream NextTableValue = BeginColumn as MemoryStream;
-			// Only a MemoryStream gives the original bytes. Otherwise the image is saved again as
-			// JPEG below.
-			if (NextTableValue != null) IsSending = NextTableValue.ToArray();
+			// Only a MemoryStream holding JPEG data gives the original bytes. Otherwise the image is
+			// saved again as JPEG below.
+			if (NextTableValue != null && OutputMode.RawFormat == TXlsImgType.Jpeg) IsSending = NextTableValue.ToArray();
 			else IsSending = null;
 
 			CantClose = 8;

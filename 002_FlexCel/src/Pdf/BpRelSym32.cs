@@ -81,8 +81,8 @@ namespace FlexCel.Pdf
             int totWidth = 0;
             while (actIndex < glyphs.Length)
             {
-                // The key here is built as (current, previous).
-                uint testPair = ForwardChar4(glyphs[actIndex], glyphs[actIndex - 1]);
+                // The key here is built as (previous, current).
+                uint testPair = ForwardChar4(glyphs[actIndex - 1], glyphs[actIndex]);
                 if (kerning != null && kerning.ContainsKey(testPair))
                 {
                     result.Add(new HtmlResponse(totWidth, line.Substring(start, actIndex - start)));

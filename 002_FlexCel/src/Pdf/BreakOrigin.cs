@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 
@@ -21,7 +22,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public static void CreateManager(XmlWriter IsNonVariant, string IsBsonSymbol, string ExtentWidth, DateTime RequestUrl)
         {
-		    IsNonVariant.WriteElementString(IsBsonSymbol, ExtentWidth, RequestUrl.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+		    IsNonVariant.WriteElementString(IsBsonSymbol, ExtentWidth, RequestUrl.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", CultureInfo.InvariantCulture));
         }
 
         /// <summary>

@@ -699,7 +699,7 @@ namespace FlexCel.Pdf
 			int j;
 			if (!this.TestPopFirst(CountryRegion, NavigateToData, CancelRoute, out j))
 				return false;			
-			this.DrawGrid(this.WTimeout, CountryRegion, HasConstant, SenderFactory, this.ZeroDate.Length, JoinIdentifier, BreakToken, NavigateToData);
+			this.DrawGrid(this.WTimeout, CountryRegion, HasConstant, SenderFactory, j + 1, JoinIdentifier, BreakToken, NavigateToData);
 			return true;
 		}
 

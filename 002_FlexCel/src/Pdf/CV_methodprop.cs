@@ -1169,7 +1169,7 @@ namespace FlexCel.Pdf
 						long markAnchorCount = checked(lookaheadOffset + 2 + (lookaheadCount * 2));
 						ushort markAnchors = RepeatForever(checked(markAnchorCount));
 						FixedBufferPtr[] markAnchor = new FixedBufferPtr[markAnchors];
-						for (int k = 0; k < (markAnchors - 1); k++)
+						for (int k = 0; k < markAnchors; k++)
 						{
 							markAnchor[k].DefaultValues = RepeatForever(checked(markAnchorCount + 2 + (k * 4)));
 							markAnchor[k].SEMICOLON = RepeatForever(checked(markAnchorCount + 2 + (k * 4) + 2));
@@ -1259,7 +1259,7 @@ namespace FlexCel.Pdf
 
 			for (int i = 0; i < featureCount; i++)
 			{
-				lookupMapping.BeforeInstall(i, RepeatForever(checked(UserValidator + 4 + (i * 2))));
+				lookupMapping.BeforeInstall(i, RepeatForever(checked(baseOffset + 2 + (i * 2))));
 			}
 		}
 

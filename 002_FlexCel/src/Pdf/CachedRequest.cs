@@ -94,12 +94,12 @@ namespace FlexCel.Pdf
         }
 
        /// <summary>
-       /// The bounds check uses the offset alone while the read adds AutoSelect, so callers must
-       /// keep AutoSelect + offset in range. Returns the default when no extra data exists.
+       /// The bounds check uses AutoSelect + offset, the same index as the read. Returns the
+       /// default when no extra data exists or the position is out of range.
        /// </summary>
        public HomogenizeEx LoadIcon(int EndDateTime)
          {
-             if (AzureAccess == null || EndDateTime < 0 || EndDateTime >= AzureAccess.Length) return default(HomogenizeEx);
+             if (AzureAccess == null || EndDateTime < 0 || AutoSelect + EndDateTime >= AzureAccess.Length) return default(HomogenizeEx);
              return AzureAccess[AutoSelect + EndDateTime];
          }
 
@@ -264,7 +264,7 @@ namespace FlexCel.Pdf
             
             HomogenizeEx[] newFlyValues = new HomogenizeEx[FormatterType];
             Array.Copy(AzureAccess, 0, newFlyValues, 0, Schemas);
-            Array.Copy(AzureAccess, Schemas + MaximumItems, newFlyValues, Schemas + PartitionKey - MaximumItems, AzureAccess.Length - (Schemas + MaximumItems));
+            Array.Copy(AzureAccess, Schemas + MaximumItems, newFlyValues, Schemas + MaximumItems - PartitionKey + 1, AzureAccess.Length - (Schemas + MaximumItems));
             AzureAccess = newFlyValues;
         }
         

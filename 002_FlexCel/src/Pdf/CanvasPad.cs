@@ -316,7 +316,7 @@ namespace FlexCel.Pdf
 
 
 		/// <summary>
-		/// Encodes a name. Printable characters other than delimiters, '/' and '%' are kept as they
+		/// Encodes a name. Printable characters other than delimiters, '/', '%' and '#' are kept as they
 		/// are. Other characters up to 255 become '#' and two hex digits, so a space becomes "#20".
 		/// Characters above 255 are dropped.
 		/// </summary>
@@ -329,7 +329,7 @@ namespace FlexCel.Pdf
 			{
                 if (TagName[i] >= '!' && TagName[i] <= '~' && TagName[i] != '/'
                     && TagName[i] != '(' && TagName[i] != ')' && TagName[i] != '<' && TagName[i] != '>' && TagName[i] != '[' && TagName[i] != ']'
-                    && TagName[i] != '{' && TagName[i] != '}' && TagName[i] != '/' && TagName[i] != '%')
+                    && TagName[i] != '{' && TagName[i] != '}' && TagName[i] != '/' && TagName[i] != '%' && TagName[i] != '#')
                     sb.Append(TagName[i]);
                 else if (TagName[i] <= 255)
 					sb.Append("#" + string.Format(CultureInfo.InvariantCulture, "{0:X2}", (int)TagName[i]));

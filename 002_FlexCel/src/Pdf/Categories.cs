@@ -446,9 +446,13 @@ namespace FlexCel.Pdf
 		protected static int IsSimpleWord(double[] MsDateLocal)
 		{
 			if (MsDateLocal == null) return 0;
-			// This hashes the array by reference, not by content, so two equal arrays can give
-			// different hash codes.
-			return MsDateLocal.GetHashCode();
+			// This hashes the array by content, so two equal arrays give the same hash code.
+			int Result = MsDateLocal.Length;
+			for (int i = 0; i < MsDateLocal.Length; i++)
+			{
+				Result = unchecked(Result * 31 + MsDateLocal[i].GetHashCode());
+			}
+			return Result;
 		}
 
 		public override int GetHashCode()

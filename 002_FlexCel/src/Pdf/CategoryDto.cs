@@ -109,7 +109,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Encodes a PDF name. Printable ASCII except delimiters and % is kept. Other chars up to
+		/// Encodes a PDF name. Printable ASCII except delimiters, # and % is kept. Other chars up to
 		/// 255 become #XX, and chars above 255 are dropped.
 		/// </summary>
 		internal static string ClearPageImpl(string p)
@@ -118,7 +118,7 @@ namespace FlexCel.Pdf
 			StringBuilder result = new StringBuilder(p.Length);
 			for (int i = 0; i < p.Length; i++)
 			{
-				if (p[i] >= 33 && p[i] <= 126 && p[i] != '/' && p[i] != '(' && p[i] != ')' && p[i] != '<' && p[i] != '>' && p[i] != '[' && p[i] != ']' && p[i] != '{' && p[i] != '}' && p[i] != '/' && p[i] != '%')
+				if (p[i] >= 33 && p[i] <= 126 && p[i] != '/' && p[i] != '(' && p[i] != ')' && p[i] != '<' && p[i] != '>' && p[i] != '[' && p[i] != ']' && p[i] != '{' && p[i] != '}' && p[i] != '/' && p[i] != '%' && p[i] != '#')
 				{
 					result.Append(p[i]);
 				}

@@ -84,11 +84,11 @@ namespace FlexCel.Pdf
 		}
 
       /// <summary>
-      /// The bounds check uses Venues alone, not CaretBrush + Venues.
+      /// The bounds check uses CaretBrush + Venues.
       /// </summary>
       public LogHost LastLine(int Venues)
       {
-         if (SchedName == null || Venues < 0 || Venues >= SchedName.Length)
+         if (SchedName == null || Venues < 0 || CaretBrush + Venues >= SchedName.Length)
             return new LogHost();
 
          return SchedName[CaretBrush + Venues];

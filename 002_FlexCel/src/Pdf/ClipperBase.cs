@@ -201,10 +201,10 @@ namespace FlexCel.Pdf
 
 		private void ReadJpegContents(TUIImage img, Stream imageStream, TUIRectangle scaledBitmapSize)
 		{
-			// JPEG bytes are reused as-is only when the stream is a MemoryStream; otherwise the
-			// image is re-encoded below.
+			// JPEG bytes are reused as-is only when the stream is a MemoryStream holding a JPEG;
+			// otherwise the image is re-encoded below.
 			MemoryStream ms = imageStream as MemoryStream;
-			if (ms != null)
+			if (ms != null && img.RawFormat == TXlsImgType.Jpeg)
 				ImageData = ms.ToArray();
 			else
 				ImageData = null;

@@ -835,7 +835,7 @@ namespace FlexCel.Pdf
 		{
 			int LastPos;
 			if (!UnclosedString(Locals, ShouldBeMapped, ColumnTemplate, out LastPos)) return false;
-			AssertData(CurrentResult, Locals, IsEnum, ResultPath, Hseparator2.Length, HistorySize, IsListening, ShouldBeMapped);
+			AssertData(CurrentResult, Locals, IsEnum, ResultPath, LastPos + 1, HistorySize, IsListening, ShouldBeMapped);
 			return true;
 		}
 

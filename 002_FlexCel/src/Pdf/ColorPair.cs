@@ -71,8 +71,8 @@ namespace FlexCel.Pdf
 
 			for (; i < wordList.Length; i++)
 			{
-				// The pair is packed with the current glyph first, which is reversed from AsInt64.
-				uint id = ColorPair.WrapMessage(wordList[i], wordList[i - 1]);
+				// The pair is packed with the previous glyph first, the same as in AsInt64.
+				uint id = ColorPair.WrapMessage(wordList[i - 1], wordList[i]);
 
 			    if (kx != null && kx.ContainsKey(id))
 			    {

@@ -90,10 +90,10 @@ namespace FlexCel.Pdf
 
         private void DecodeJpegToData(TUIImage Image, Stream InStream)
         {
-            // Only a MemoryStream is reused as the raw JPEG bytes. Any other stream leaves Data
-            // null and the image is re-encoded further down.
+            // Only a MemoryStream holding a JPEG is reused as the raw JPEG bytes. Any other stream
+            // leaves Data null and the image is re-encoded further down.
             MemoryStream ms = InStream as MemoryStream;
-            if (ms != null)
+            if (ms != null && Image.RawFormat == TXlsImgType.Jpeg)
             {
                 Data = ms.ToArray();
             }

@@ -107,7 +107,12 @@ namespace FlexCel.Pdf
 
 		internal void RedirectToCall(ConfigB ExportedTypes, int FixedInstances, int DecimalValue)
 		{
-		    this.CommandMode1(0, DecimalValue,
+		    this.RedirectToCall(ExportedTypes, FixedInstances, DecimalValue, 0);
+		}
+
+		internal void RedirectToCall(ConfigB ExportedTypes, int FixedInstances, int DecimalValue, int TargetOffset)
+		{
+		    this.CommandMode1(TargetOffset, DecimalValue,
 		        (SubSource, FormatMessage, Authenticator, Cronexpression) => ExportedTypes.CreateMultiple(SubSource, FixedInstances + Authenticator, FormatMessage, Cronexpression)
 		        );
 		}
@@ -277,7 +282,7 @@ namespace FlexCel.Pdf
 		internal void HashSettings(ConfigB AddressFamily, int LocationImage)
 		{
 		    this.GetBuffer(LocationImage, (int)AddressFamily.FriendId,
-		        (BaseAddress, MemberProvider) => AddressFamily.RedirectToCall(this.ListDict, BaseAddress, MemberProvider)
+		        (BaseAddress, MemberProvider) => AddressFamily.RedirectToCall(this.ListDict, BaseAddress, MemberProvider, (int)(BaseAddress + this.SuperTypes - LocationImage))
 		        );
 		}
 

@@ -90,7 +90,7 @@ namespace FlexCel.Pdf
 
 		internal void RaiseTick(Stream PrefSize, int EmailValidator, int BuildingEngine)
 		{
-			GetSoundEx(EmailValidator, BuildingEngine, delegate(byte[] RouteLength, int MenuIcon, int DefaultTitle, int Domain) { PrefSize.Read(RouteLength, MenuIcon, Domain); });
+			GetSoundEx(EmailValidator, BuildingEngine, delegate(byte[] RouteLength, int MenuIcon, int DefaultTitle, int Domain) { int Done = 0; while (Done < Domain) { int ReadNow = PrefSize.Read(RouteLength, MenuIcon + Done, Domain - Done); if (ReadNow <= 0) break; Done += ReadNow; } });
 		}
 
 		internal void PrintNode(Stream ContextType, int IsProcessed, int MessageCounter)

@@ -64,9 +64,9 @@ namespace FlexCel.Pdf
             int CumAdvance = 0;
             for (; i0 < HasDefault.Length; i0++)
             {
-                // The key puts the current glyph first and the previous one second, the reverse of
+                // The key puts the previous glyph first and the current one second, as in
                 // ReadFileRecord.
-                uint kern = InsertOrMerge(HasDefault[i0], HasDefault[i0 - 1]);
+                uint kern = InsertOrMerge(HasDefault[i0 - 1], HasDefault[i0]);
                 if (AddComments != null && AddComments.ContainsKey(kern))
                 {
                     // Each kerned pair starts a new run; the run carries the adjustment that

@@ -94,7 +94,7 @@ internal class ContinueKind
     public OptionChanged FindAllValues(int IsArray)
     {
         // Returns default while no per-element values have been recorded.
-        if (TypeArgs == null || IsArray < 0 || IsArray >= TypeArgs.Length) return default(OptionChanged);
+        if (TypeArgs == null || IsArray < 0 || PathPredicates + IsArray >= TypeArgs.Length) return default(OptionChanged);
         return TypeArgs[PathPredicates + IsArray];
     }
 
@@ -249,7 +249,7 @@ internal class ContinueKind
 
         OptionChanged[] newValue = new OptionChanged[DefaultValue];
         Array.Copy(TypeArgs, 0, newValue, 0, IsPublished);
-        Array.Copy(TypeArgs, IsPublished+Storey, newValue, IsPublished+RepeatInterval-Storey, TypeArgs.Length-(IsPublished+Storey));
+        Array.Copy(TypeArgs, IsPublished+Storey, newValue, IsPublished+Storey-RepeatInterval+1, TypeArgs.Length-(IsPublished+Storey));
 
         TypeArgs = newValue;
     }

@@ -24,7 +24,7 @@ namespace FlexCel.Pdf
 
             // The XMP date format, with a numeric offset from zzz, for example
             // 2000-01-02T03:04:05+01:00.
-            UseHttpPath.WriteElementString(JoinIdentifier, Negate, TypeArguments.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+            UseHttpPath.WriteElementString(JoinIdentifier, Negate, TypeArguments.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 
         }
 

@@ -300,7 +300,7 @@ namespace FlexCel.Pdf
             PathSegment[] NewPositions = new PathSegment[NewLength];
 
             Array.Copy(TextLocs, 0, NewPositions, 0, Index);
-            Array.Copy(TextLocs, Index + OldCount, NewPositions, Index + NewCount - OldCount, TextLocs.Length - (Index + OldCount));
+            Array.Copy(TextLocs, Index + OldCount, NewPositions, Index + OldCount - NewCount + 1, TextLocs.Length - (Index + OldCount));
 
             TextLocs = NewPositions;
         }

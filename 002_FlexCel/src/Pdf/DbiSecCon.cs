@@ -72,7 +72,9 @@ namespace FlexCel.Pdf
         protected static int SkipWhiteSpace(double[] VarianceToken)
         {
             if (VarianceToken == null) return 0;
-            return VarianceToken.GetHashCode();
+            int Result = VarianceToken.Length;
+            for (int i = 0; i < VarianceToken.Length; i++) Result = unchecked(Result * 31 + VarianceToken[i].GetHashCode());
+            return Result;
         }
 
 

@@ -927,12 +927,13 @@ namespace FlexCel.Pdf
 			ushort Version = AddMatcher(GAdvSubLoc);
 			if (Version != 1)
 				return;
-			int ScriptListOffset = AddMatcher(GAdvSubLoc + 2);
-			if (ScriptListOffset != 0 && ScriptListOffset != 1)
+			int MinorVersion = AddMatcher(GAdvSubLoc + 2);
+			if (MinorVersion != 0 && MinorVersion != 1)
 				return;
-			int FeatureListOffset = AddMatcher(GAdvSubLoc + 4);
-			int LookupListOffset = AddMatcher(GAdvSubLoc + 6);
-			int FeatureVariationsOffset = AddMatcher(GAdvSubLoc + 8);
+			int ScriptListOffset = AddMatcher(GAdvSubLoc + 4);
+			int FeatureListOffset = AddMatcher(GAdvSubLoc + 6);
+			int LookupListOffset = AddMatcher(GAdvSubLoc + 8);
+			int FeatureVariationsOffset = AddMatcher(GAdvSubLoc + 10);
 
 			SetCount(GAdvSubLoc + ScriptListOffset, IsAddOn.ContentMode);
 			ToRavenCommit(GAdvSubLoc + FeatureListOffset, IsAddOn.PipelineItems);

@@ -72,17 +72,28 @@ namespace FlexCel.Pdf
 
         /// <summary>
         /// Values are read in machine byte order through BitConverter. A single Read on a
-        /// GZipStream may return fewer than 4 bytes, and its return value is not checked.
+        /// GZipStream may return fewer than 4 bytes, so reads repeat until the buffer is full.
         /// </summary>
         private static int ReadUInt(Stream Reader, byte[] Buffer)
         {
-            Reader.Read(Buffer, 0, Buffer.Length);
+            ReadFull(Reader, Buffer);
             return BitConverter.ToInt32(Buffer, 0);
+        }
+
+        private static void ReadFull(Stream Reader, byte[] Buffer)
+        {
+            int Offset = 0;
+            while (Offset < Buffer.Length)
+            {
+                int Read = Reader.Read(Buffer, Offset, Buffer.Length - Offset);
+                if (Read <= 0) throw new EndOfStreamException();
+                Offset += Read;
+            }
         }
 
         private static uint ReadUInt32(Stream Reader, byte[] Buffer)
         {
-            Reader.Read(Buffer, 0, Buffer.Length);
+            ReadFull(Reader, Buffer);
             return BitConverter.ToUInt32(Buffer, 0);
         }
 

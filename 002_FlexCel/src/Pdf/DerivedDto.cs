@@ -14,11 +14,11 @@ namespace FlexCel.Pdf
         private const string DEFAULT_SEARCH_PATTERN = "*.?t?";
 
         /// <summary>
-        /// This timestamp and the folder string below are static, so every instance shares one
-        /// rescan throttle, while each instance keeps its own font maps.
+        /// This timestamp and the folder string below belong to each instance, so the rescan
+        /// throttle matches the instance's own font maps.
         /// </summary>
-        private static DateTime IsCompatibleApi = DateTime.MinValue;
-        private static string FChecked = null;
+        private DateTime IsCompatibleApi = DateTime.MinValue;
+        private string FChecked = null;
         private readonly ChannelCurve FalseStatement;
         private readonly ChannelCurve CommandStore;
 

@@ -69,13 +69,24 @@ internal static class Disable
 
 	    private static int Issue56(Stream data, byte[] buffer)
     {
-        data.Read(buffer, 0, buffer.Length);
+        ReadBuffer(data, buffer);
         return BitConverter.ToInt32(buffer, 0);
+    }
+
+    private static void ReadBuffer(Stream data, byte[] buffer)
+    {
+        int read = 0;
+        while (read < buffer.Length)
+        {
+            int n = data.Read(buffer, read, buffer.Length - read);
+            if (n <= 0) break;
+            read += n;
+        }
     }
     private static uint SetMetaInfo(Stream data, byte[] buffer)
     {
         
-        data.Read(buffer, 0, buffer.Length);
+        ReadBuffer(data, buffer);
         return BitConverter.ToUInt32(buffer, 0);
     }
 

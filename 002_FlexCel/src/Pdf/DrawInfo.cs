@@ -214,7 +214,7 @@ namespace FlexCel.Pdf
                         FlexCel.Core.TUIColorBlend alphaBlend = new FlexCel.Core.TUIColorBlend(colorBlend.Count);
                         for (int nPos = 0; nPos < colorBlend.Count; nPos++)
                         {
-                            alphaBlend[nPos] = new FlexCel.Core.TUIGradientStop(nPos, FlexCel.Core.TUIColor.FromArgb(colorBlend[nPos].Color.A, colorBlend[nPos].Color.A, colorBlend[nPos].Color.A));
+                            alphaBlend[nPos] = new FlexCel.Core.TUIGradientStop(colorBlend[nPos].Position, FlexCel.Core.TUIColor.FromArgb(colorBlend[nPos].Color.A, colorBlend[nPos].Color.A, colorBlend[nPos].Color.A));
                         }
 
                         softMask = PageResources.GivenAssetPath(MvxCoordinates.WindCnt2, alphaBlend, rect, rect.Location, rectDv, keyColor, false).OnMoveCaret();

@@ -78,7 +78,7 @@ namespace FlexCel.Pdf
 			if (EmitInstance(CurrentContext)) ChildNodes.RedPng();
 
 			ChildNodes.EditSeat(TPdfToken.SizeName, LeafSkip.GetViewEngine(ContentMd5, true));
-			ChildNodes.ExistingEvent(TPdfToken.BitsPerSampleName, 8);
+			ChildNodes.ExistingEvent(TPdfToken.BitsPerSampleName, RequestHandler);
 		}
 
 		protected override void ReDraw(Widget1 KeyString, DifferentItem2 VarCallsites, bool ThrowException)

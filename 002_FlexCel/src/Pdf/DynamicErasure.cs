@@ -328,7 +328,7 @@ namespace FlexCel.Pdf
 			// The bytes chosen here must match the branch that set Length above.
 			if (!IsMask) 
 				DataStream.GetRuleSet(ImageData);
-			else if (MaskData != null) 
+			else if (MaskData != null && TransparencyMask == null) 
 				DataStream.GetRuleSet(MaskData);
 			else 
 				DataStream.GetRuleSet(SMaskData);

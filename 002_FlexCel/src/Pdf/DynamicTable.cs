@@ -73,7 +73,7 @@ namespace FlexCel.Pdf
 			// The lookup goes through an indirection: the first glyph's record supplies the index
 			// into the row.
 			ushort mtch = AfterStop[QueueName].Deserialized;
-			if (mtch > LoggedInPanel[BalloonName].Length) return false;
+			if (mtch >= LoggedInPanel[BalloonName].Length) return false;
 
 			ColorsFixture _capRules = LoggedInPanel[BalloonName][mtch];
 			ColorsFixture _capRulesNot = AfterStop[QueueName].GmailEventData;

@@ -97,7 +97,7 @@ namespace FlexCel.Pdf
 		{
 			// Raw JPEG bytes are reused only when they come from a MemoryStream; other streams
 			// fall through to re-encoding below.
-			if (aImageData is MemoryStream memStream) Data = memStream.ToArray();
+			if (aImageData is MemoryStream memStream && aImage.RawFormat == TXlsImgType.Jpeg) Data = memStream.ToArray();
 			else Data = null;
 			ImgWidth = (int)aImage.Width;
 			ImgHeight = (int)aImage.Height;

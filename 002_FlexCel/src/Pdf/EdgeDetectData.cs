@@ -108,10 +108,10 @@ namespace FlexCel.Pdf
 
         private void GetXML(TUIImage image, Stream im2, TUIRectangle clipRect)
         {
-            // A MemoryStream's bytes are embedded as they stand under DCTDecode. Any other stream,
-            // or none, makes the image be re-encoded as JPEG below.
+            // A MemoryStream holding a JPEG has its bytes embedded as they stand under DCTDecode.
+            // Any other stream, or none, makes the image be re-encoded as JPEG below.
             MemoryStream memStream = im2 as MemoryStream;
-            if (memStream != null)
+            if (memStream != null && image.RawFormat == TXlsImgType.Jpeg)
             {
                 pictData = memStream.ToArray();
             }
@@ -435,7 +435,7 @@ namespace FlexCel.Pdf
 	            if (decodeExpression != null) TypePair.GetModuleList(output, TPdfToken.DecodeParmsName, decodeExpression);
 
 	        }
-	        else if (imageMask != null && colorKeyMask == null)
+	        else if (imageMask != null)
 	        {
 	            ConvertValue(output);
 	        }

@@ -15,9 +15,9 @@ namespace FlexCel.Pdf
 		internal static void ReadFile(RefundStatus PadCharacter, string BufferedOutput, int Fullscreen, string AfterRequest)
 		{
 			PadCharacter.EscapesQuotes("/" + BufferedOutput);
-			// A property dictionary is written only when an MCID or a property list is present;
-			// otherwise BDC gets just the name.
-			if (Fullscreen >= 0 || !string.IsNullOrEmpty(AfterRequest)) PadCharacter.ResumeTriggers();
+			// A property dictionary is always written, so BDC has its operand;
+			// it is empty when neither an MCID nor a property list is present.
+			PadCharacter.ResumeTriggers();
 
 			if (Fullscreen >= 0)
 			{
@@ -29,7 +29,7 @@ namespace FlexCel.Pdf
 			if (!string.IsNullOrEmpty(AfterRequest))
 				PadCharacter.EscapesQuotes(AfterRequest);
 
-			if (Fullscreen >= 0 || !string.IsNullOrEmpty(AfterRequest)) PadCharacter.ApplyDefaults();
+			PadCharacter.ApplyDefaults();
 			PadCharacter.AddJobListener(TPdfTokens.GetString(TPdfToken.CommandBDC));
 		}
 		#endregion

@@ -64,7 +64,7 @@ using FlexCel.Core;
         public override bool PrintDouble(ArgbFunction pdfSC, LinearRetry ADict, int nestingLevel, int[] inputIndices, int inputIndicesOffsetEnd, VBLexerMemento args, ushort glyph)
         {
             int idx = checked((int)LineStrings.VisitNamedNode(pdfSC.SetLastEpoch(0)));
-            if (idx < 0 || idx >= SawMinusI.Length) return false;
+            if (idx < 0 || (firstClassDef == null && idx >= SawMinusI.Length)) return false;
 
             int idx2;
             // This finds the next glyph that is not skipped; without one the pair cannot apply.

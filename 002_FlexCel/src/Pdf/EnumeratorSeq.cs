@@ -131,7 +131,7 @@ namespace FlexCel.Pdf
 
             // A null check here, since a folder list joined with ';' fails the Directory.Exists
             // test anyway.
-            if (FontFolder == null || !Directory.Exists(FontFolder))
+            if (FontFolder == null || (!Directory.Exists(FontFolder) && !FontFolder.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal)))
             {
                 if (Android.App.Application.Context.Assets.List("").Length > 0)
                     FontFolder = TPdfTokens.GetString(TPdfToken.AssetId);

@@ -344,7 +344,7 @@ namespace FlexCel.Pdf
         {
             int i;
             if (!VisitRepeat(KeepTemp, Altitude, CurrentRuleSet, out i)) return false;
-            AsDeleteLeft(ResolveAll, KeepTemp, PresetValues, SerializeJson, GotoRemoval2.Length, ResponseType, DefaultLocale, Altitude);
+            AsDeleteLeft(ResolveAll, KeepTemp, PresetValues, SerializeJson, i + 1, ResponseType, DefaultLocale, Altitude);
             return true;
         }
 

@@ -137,7 +137,7 @@ namespace FlexCel.Pdf
 			var sb = new StringBuilder(s.Length);
 			for (int i = 0; i < s.Length; i++)
 			{
-				// Printable ASCII from 33 to 126 is kept, except delimiters and '%'.
+				// Printable ASCII from 33 to 126 is kept, except delimiters, '#' and '%'.
 				if (s[i] >= 33 && s[i] <= 126
 					&& s[i] != '/'
 					&& s[i] != '('
@@ -148,7 +148,7 @@ namespace FlexCel.Pdf
 					&& s[i] != ']'
 					&& s[i] != '{'
 					&& s[i] != '}'
-					&& s[i] != '/'
+					&& s[i] != '#'
 					&& s[i] != '%')
 				{
 					sb.Append(s[i]);

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 namespace FlexCel.AddinFunctions
 {
     /// <summary>
-    /// Logical helper: the range method XORs booleans, the pairwise and array methods OR them.
+    /// Logical helper: the range, pairwise and array methods XOR booleans.
     /// </summary>
     internal class CommonSteps : LocalTemporary
     {
@@ -94,27 +94,27 @@ namespace FlexCel.AddinFunctions
 
             if (!AccessDialect.RoundTrip(value2, out Value2Bool)) return TFlxFormulaErrorValue.ErrValue;
 
-            return Value1Bool || Value2Bool;
+            return Value1Bool ^ Value2Bool;
         }
 
         internal override Object VariadicArgs3c(object[,] FirstValue)
         {
-            bool HaveBool = false;
+            bool HaveBool = false, TrueFound = false;
             for (int i = 0; i < FirstValue.GetLength(0); i++)
             {
                 for (int j = 0; j < FirstValue.GetLength(1); j++)
                 {
                     if (FirstValue[i, j] is bool)
                     {
-                        // Returns on the first true found; only booleans count, other values are
+                        // Each true flips the result; only booleans count, other values are
                         // skipped.
-                        if ((bool)FirstValue[i, j]) return true;
+                        TrueFound ^= (bool)FirstValue[i, j];
                         HaveBool = true;
                     }
                 }
             }
 
-            if (HaveBool) return false;
+            if (HaveBool) return TrueFound;
             return TFlxFormulaErrorValue.ErrValue;
         }
 	}

@@ -515,7 +515,7 @@ namespace FlexCel.Core
                     j--;
                     string varName = flxFormulaCompilationManager.OffsetPolygons (position, flxModelHelper, flxConvertOptions) as string;
                     // A variable name must evaluate to non-empty text.
-                    if (string.IsNullOrEmpty(varName)) return TFlxFormulaErrorValue.ErrNA; //For errors
+                    if (string.IsNullOrEmpty(varName)) { flxFormulaCompilationManager.FillProperties(indexIfTokenReturnedCall); return TFlxFormulaErrorValue.ErrNA; } //For errors
 
                     flxFormulaCompilationManager.FillProperties(stackRecordValue[j]);
                     j--;

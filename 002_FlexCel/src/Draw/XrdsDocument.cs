@@ -65,7 +65,7 @@ namespace FlexCel.Draw
                 // The child index takes the bit for this level from each channel, red becoming bit
                 // 2, green bit 1 and blue bit 0. For example, at level 0 with rgb 0x80FF00, red
                 // and green have bit 7 set, so p = 4 | 2 = 6.
-                int p = ((((rgb >> 16) & 0xFF & BitMask[level]) >> (shiftRight - 2)) | (((rgb >> 8) & 0xFF & BitMask[level]) >> (shiftRight - 1)) | ((rgb & 0xFF & BitMask[level]) >> shiftRight));
+                int p = (((((rgb >> 16) & 0xFF & BitMask[level]) >> shiftRight) << 2) | ((((rgb >> 8) & 0xFF & BitMask[level]) >> shiftRight) << 1) | ((rgb & 0xFF & BitMask[level]) >> shiftRight));
                 ArraySeq_bool t = op[p];
                 if (t == null)
                 {
@@ -140,7 +140,7 @@ namespace FlexCel.Draw
                 if (!freed)
                 {
                     int shiftRight = (7 - level);
-                    int p = ((((rgb >> 16) & 0xFF & BitMask[level]) >> (shiftRight - 2)) | (((rgb >> 8) & 0xFF & BitMask[level]) >> (shiftRight - 1)) | ((rgb & 0xFF & BitMask[level]) >> shiftRight));
+                    int p = (((((rgb >> 16) & 0xFF & BitMask[level]) >> shiftRight) << 2) | ((((rgb >> 8) & 0xFF & BitMask[level]) >> shiftRight) << 1) | ((rgb & 0xFF & BitMask[level]) >> shiftRight));
                     if (op[p] != null)
                     {
                         col = op[p].GetColor(rgb, level + 1);

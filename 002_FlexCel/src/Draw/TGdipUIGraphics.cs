@@ -115,6 +115,8 @@ namespace FlexCel.Draw
 					ActiveEdges.Dispose();
 				}
 
+				if (ShowModifiers != IntPtr.Zero) System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ShowModifiers);
+
 				Disposed = true;
 			}
 		}

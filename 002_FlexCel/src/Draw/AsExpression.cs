@@ -905,10 +905,10 @@ namespace FlexCel.Draw
                 }
                 else
                 {
-                    // The object returned here is disposed after the draw, so its effect is
-                    // limited to this draw call.
-                    using (Image.DoesNotMatch(SourceRect, SetIsSpecified, RoomId, MinimumValue, ChildRules, JumpOrigins, ModifiedProperties))
-                        SharpGridView.ScrollToEnd(context, DestRect, img);
+                    // The converted image is drawn, then disposed after the draw.
+                    using (var converted = Image.DoesNotMatch(SourceRect, SetIsSpecified, RoomId, MinimumValue, ChildRules, JumpOrigins, ModifiedProperties))
+                    using (CGImage cimg = ((TOSXUIImage)converted).CreateCGImage())
+                        SharpGridView.ScrollToEnd(context, DestRect, cimg);
                 }
             }
         }

@@ -192,7 +192,7 @@ namespace FlexCel.Draw
         public override double[] ScriptName()
         {
             CGAffineTransform tf = context.GetCTM();
-            return new double[]{tf.xx, tf.xy, tf.yx, tf.yy, tf.x0, tf.y0};
+            return new double[]{tf.xx, tf.yx, tf.xy, tf.yy, tf.x0, tf.y0};
         }
 
         ///<inheritdoc/>

@@ -891,9 +891,10 @@ namespace FlexCel.Draw
                 }
                 else
                 {
-                    using (img.Uncollapse(srcRect, transparentColor, brightness, contrast, gamma, shadowColor, modifyImage))
+                    using (var converted = img.Uncollapse(srcRect, transparentColor, brightness, contrast, gamma, shadowColor, modifyImage))
+                    using (var convertedImage = ((TOSXUIImage)converted).CreateCGImage())
                     {
-                        GeneralItemDto.ArrayULong(FContext, destRect, image);
+                        GeneralItemDto.ArrayULong(FContext, destRect, convertedImage);
                     }
                 }
             }

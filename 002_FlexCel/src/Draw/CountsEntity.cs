@@ -685,6 +685,7 @@ namespace FlexCel.Draw
 				{
 					gp.LineTo((float)points[i].X, (float)points[i].Y);
 				}
+				gp.Close();
 			
 				if (clippingStyle == TClippingStyle.Include) 
 				{

@@ -550,6 +550,7 @@ namespace FlexCel.Draw
 				{
 					path.LineTo((float)p[i].X, (float)p[i].Y);
 				}
+				path.Close();
 
 				switch (clippingStyle)
 				{

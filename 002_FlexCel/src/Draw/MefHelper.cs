@@ -831,6 +831,7 @@ namespace FlexCel.Draw
             {
                 FContext.AddLineToPoint((nfloat)points[i].X, (nfloat)points[i].Y);
             }
+            FContext.ClosePath();
 
             if (brush != null)
             {

@@ -544,6 +544,7 @@ namespace FlexCel.Draw
 				{
 					path.LineTo((float)points[i].X, (float)points[i].Y);
 				}
+				path.Close();
 
 				if (clippingStyle == TClippingStyle.Include)
 				{

@@ -547,6 +547,7 @@ namespace FlexCel.Draw
 				{
 					path.LineTo((float)points[i].X, (float)points[i].Y);
 				}
+				path.Close();
 
 				if (clippingStyle == TClippingStyle.Include)
 				{

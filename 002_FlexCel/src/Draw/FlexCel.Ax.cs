@@ -400,6 +400,7 @@ namespace FlexCel.Draw {
 				{
 					ph.LineTo((float)points[j].X, (float)points[j].Y);
 				}
+				ph.Close();
 				
 				switch (clipstyle) {
 					case TClippingStyle.Exclude:

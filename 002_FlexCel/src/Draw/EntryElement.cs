@@ -714,6 +714,7 @@ namespace FlexCel.Draw
 			{
 				gContext.AddLineToPoint((nfloat)PointArray[i].X, (nfloat)PointArray[i].Y);
 			}
+			gContext.ClosePath();
 
 			CGPathDrawingMode cm = CGPathDrawingMode.EOFill;
 			if (ShapeBrush != null && (Clip == FlexCel.Core.TClippingStyle.Include || Clip == FlexCel.Core.TClippingStyle.Exclude))

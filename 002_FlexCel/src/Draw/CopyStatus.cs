@@ -420,6 +420,7 @@ namespace FlexCel.Draw
                 path.MoveTo((float)pts[0].X, (float)pts[0].Y);
                 for (int i = 1; i < pts.Length; i++)
                     path.LineTo((float)pts[i].X, (float)pts[i].Y);
+                path.Close();
 
                 switch (clippingStyle)
                 {

@@ -816,7 +816,7 @@ namespace FlexCel.Draw
 
         public void ReadSignature(TUIPen pen, TUIBrush brush, TPointF[] points, TClippingStyle clippingStyle)
         {
-            if (points == null) return;
+            if (points == null || points.Length == 0) return;
             if (brush == null && pen == null) return;
 
 			var DrawingMode = CGPathDrawingMode.EOFill;

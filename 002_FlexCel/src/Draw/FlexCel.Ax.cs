@@ -391,7 +391,7 @@ namespace FlexCel.Draw {
 		}
 		
 		public void Unmap1(TUIPen pen, TUIBrush brush, TPointF[] points, TClippingStyle clipstyle) {
-			if (points == null) return;
+			if (points == null || points.Length == 0) return;
 			if (brush == null && pen == null) return;
 			
 			using (Android.Graphics.Path ph = new Android.Graphics.Path()) {

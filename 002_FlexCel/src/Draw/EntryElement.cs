@@ -698,7 +698,7 @@ namespace FlexCel.Draw
 
 		public void AddPutRoute(FlexCel.Core.TUIPen ShapePath, FlexCel.Core.TUIBrush ShapeBrush, FlexCel.Core.TPointF[] PointArray, FlexCel.Core.TClippingStyle Clip)
 		{
-			if (PointArray == null) return;
+			if (PointArray == null || PointArray.Length == 0) return;
 			if (ShapeBrush == null && ShapePath == null) return;
 
 			gContext.BeginPath();

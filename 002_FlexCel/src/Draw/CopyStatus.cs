@@ -412,7 +412,7 @@ namespace FlexCel.Draw
 
         public void AddConstructor(TUIPen p, TUIBrush pi, TPointF[] pts, TClippingStyle clippingStyle)
         {
-            if (pts == null) return;
+            if (pts == null || pts.Length == 0) return;
             if (pi == null && p == null) return;
 
             using (Android.Graphics.Path path = new Android.Graphics.Path()) //using a Path is faster for complex paths in Android.

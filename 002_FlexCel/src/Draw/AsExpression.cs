@@ -117,6 +117,7 @@ namespace FlexCel.Draw
                 // context stack, and more would pop state this class did not push.
                 TestGet();
                 TestGet();
+                SetClipState(false, TUIRectangle.Empty);
             }
             base.GetViewSource();
 		}

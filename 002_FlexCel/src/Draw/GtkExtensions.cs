@@ -86,6 +86,7 @@ namespace FlexCel.Draw
 				//Pop now
 				TestGet();
 				TestGet();
+				SetClipState(false, TUIRectangle.Empty);
 			}
 			base.GetViewSource();
 		}

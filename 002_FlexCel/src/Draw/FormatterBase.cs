@@ -82,6 +82,7 @@ namespace FlexCel.Draw
 			{
 				BuildEvent();
 				BuildEvent();
+				SetClipState(false, TUIRectangle.Empty);
 			}
 
 			base.DisposeScript();

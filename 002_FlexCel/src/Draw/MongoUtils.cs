@@ -87,6 +87,7 @@ namespace FlexCel.Draw
 			{
 				FindAndRemove();
 				FindAndRemove();
+				SetClipState(false, TUIRectangle.Empty);
 			}
 
 	        if (fB != null) fB.Dispose();

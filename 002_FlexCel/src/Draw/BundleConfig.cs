@@ -119,6 +119,7 @@ namespace FlexCel.Draw
 			{
 				AutoFromLoMdHi();
 				AutoFromLoMdHi();
+				SetClip(false, TUIRectangle.Empty);
 			}
                
 

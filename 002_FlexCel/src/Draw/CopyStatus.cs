@@ -75,6 +75,7 @@ namespace FlexCel.Draw
             {
                 ReadCodeWScope();
                 ReadCodeWScope();
+                GetChangesTo(false, TUIRectangle.Empty);
             }
             if (blackBrush != null) blackBrush.Dispose();
             blackBrush = null;

@@ -61,6 +61,7 @@ namespace FlexCel.Draw {
 			{
 				Test2x1x1();
 				Test2x1x1();
+				SetClipBounds(false, TUIRectangle.Empty);
 			}
 			if (blackBrush != null) blackBrush.Dispose();
 			blackBrush = null;

@@ -101,6 +101,7 @@ namespace FlexCel.Draw
 				{
 					RestoreState();
 					RestoreState();
+					SetClipped(false, TUIRectangle.Empty);
 				}
 
 				base.DestroySFormat();

@@ -79,6 +79,7 @@ namespace FlexCel.Draw
 			{
 				AddFieldRVA();
 				AddFieldRVA();
+				SetClip(false, TUIRectangle.Empty);
 			}
 
 			base.Test1x2x0();

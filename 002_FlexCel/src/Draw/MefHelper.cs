@@ -90,6 +90,7 @@ namespace FlexCel.Draw
             {
                 OnClickDock();
                 OnClickDock();
+                SetClipState(false, TUIRectangle.Empty);
             }
 
             if (FBackBrush != null) FBackBrush.Dispose();

@@ -87,6 +87,7 @@ namespace FlexCel.Draw
 				// still set with AlreadyTracked or CloseContainer.
 				FormatType();
 				FormatType();
+				FindOrder(false, FlexCel.Core.TUIRectangle.Empty);
 			}
 			if (fBrush != null) fBrush.Dispose();
 			fBrush = null;

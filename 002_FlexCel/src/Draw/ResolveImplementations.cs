@@ -37,8 +37,6 @@ namespace FlexCel.Draw
 
 		StringFormat GetStringFormat(TFlxReadingOrder readingOrder)
 		{
-			// Every reading order currently maps to the left-to-right format. RightToLeftFormat is
-			// created but never returned.
 			switch (readingOrder)
 			{
 				case TFlxReadingOrder.Context:
@@ -46,7 +44,7 @@ namespace FlexCel.Draw
 				case TFlxReadingOrder.LeftToRight:
 					return LeftToRightFormat;
 				default:
-					return LeftToRightFormat;
+					return RightToLeftFormat;
 			}
 		}
 

@@ -37,6 +37,8 @@ namespace FlexCel.Draw
         {
             switch (ro)
             {
+                case TFlxReadingOrder.RightToLeft:
+                    return FFormatRtl;
                 default:
                     return FFormat;
             }

@@ -62,8 +62,8 @@ namespace FlexCel.Draw
 			WhiteBrush = TUISolidBrush.Create(Colors.White);
 			BlackPen = TUIPen.Create(Colors.Black);
 
-			// GenericTypographic returns a new instance, so disposing it here is fine. Each format
-			// is a clone of it.
+			// GenericTypographic returns a new instance, so disposing it here is fine. The
+			// right-to-left format is a clone of the left-to-right one.
 			using (StringFormat sf = StringFormat.GenericTypographic)
 			{
 				LeftToRightFormat = (StringFormat)sf.Clone();
@@ -86,7 +86,7 @@ namespace FlexCel.Draw
 					throw;
 				}
 
-				RightToLeftFormat = (StringFormat)sf.Clone();
+				RightToLeftFormat = (StringFormat)LeftToRightFormat.Clone();
 				try
 				{
 					RightToLeftFormat.FormatFlags |= StringFormatFlags.DirectionRightToLeft;

@@ -55,7 +55,7 @@ namespace FlexCel.Draw
             FBlackPen = TUIPen.Create(Colors.Black);
 
             // GenericTypographic returns a new object each time, so it is disposed here after
-            // cloning it twice.
+            // cloning it.
             using (StringFormat sf = StringFormat.GenericTypographic)
             {
                 FFormat = (StringFormat)sf.Clone();
@@ -78,7 +78,7 @@ namespace FlexCel.Draw
                     throw;
                 }
 
-                FFormatRtl = (StringFormat)sf.Clone();
+                FFormatRtl = (StringFormat)FFormat.Clone();
                 try
                 {
                     FFormatRtl.FormatFlags |= StringFormatFlags.DirectionRightToLeft;

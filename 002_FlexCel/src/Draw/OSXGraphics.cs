@@ -208,12 +208,12 @@ namespace FlexCel.Draw
         public override double[] GetMatrix()
         {
             var matrix = Canvas.GetCTM();
-            // The order is xx, xy, yx, yy, x0, y0, which matches the m[0..5] layout in the
+            // The order is xx, yx, xy, yy, x0, y0, which matches the m[0..5] layout in the
             // summary.
             return new double[]
             {
-                matrix.xx, matrix.xy,
-                matrix.yx, matrix.yy,
+                matrix.xx, matrix.yx,
+                matrix.xy, matrix.yy,
                 matrix.x0, matrix.y0
             };
         }

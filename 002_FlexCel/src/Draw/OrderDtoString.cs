@@ -661,6 +661,7 @@ namespace FlexCel.Draw
 				{
 					path.LineTo((float)points[i].X, (float)points[i].Y);
 				}
+				path.Close();
 
 
 				switch (clippingStyle)

@@ -514,6 +514,7 @@ namespace FlexCel.Draw
 			p.MoveTo((float)pts[0].X, (float)pts[0].Y);
 			for (int i = 1; i < pts.Length; i++)
 				p.LineTo((float)pts[i].X, (float)pts[i].Y);
+			p.Close();
 
 			switch (clip)
 			{

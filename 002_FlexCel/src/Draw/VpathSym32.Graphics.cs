@@ -559,6 +559,7 @@ namespace FlexCel.Draw
             {
                 FilledPath.LineTo((float)Points[i].X, (float)Points[i].Y);
             }
+            FilledPath.Close();
 
             switch (ClippingStyle)
             {

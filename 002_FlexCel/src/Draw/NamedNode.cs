@@ -613,6 +613,7 @@ namespace FlexCel.Draw
             skpb.MoveTo((float)pa[0].X, (float)pa[0].Y);
             for (int i = 1; i < pa.Length; i++)
                 skpb.LineTo((float)pa[i].X, (float)pa[i].Y);
+            skpb.Close();
             return skpb.Detach();
         }
 

@@ -651,7 +651,7 @@ namespace FlexCel.Draw
 
 		public override void DrawAndFillPolygon(TUIPen pen, TUIBrush brush, TPointF[] points, TClippingStyle clippingStyle)
 		{
-			if (points == null) return;
+			if (points == null || points.Length == 0) return;
 			if (brush == null && pen == null) return;
 
 			using (SKPath path = new SKPath())

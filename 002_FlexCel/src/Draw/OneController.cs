@@ -507,7 +507,7 @@ namespace FlexCel.Draw
 
 		public override void DrawAndFillPolygon(TUIPen pen, TUIBrush brush, TPointF[] pts, TClippingStyle clip)
 		{
-			if (pts == null) return;
+			if (pts == null || pts.Length == 0) return;
 			if (brush == null && pen == null) return;
 			
 			using var p = new SKPath();

@@ -549,7 +549,7 @@ namespace FlexCel.Draw
 
         public override void DrawAndFillPolygon(TUIPen Pen, TUIBrush Brush, TPointF[] Points, TClippingStyle ClippingStyle)
         {
-            if (Points == null) return;
+            if (Points == null || Points.Length == 0) return;
             if (Brush == null && Pen == null) return;
 
             using var FilledPath = new SKPath();

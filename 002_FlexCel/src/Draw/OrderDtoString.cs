@@ -172,6 +172,7 @@ namespace FlexCel.Draw
 			{
 				RestoreState();
 				RestoreState();
+				SetClipState(false, TUIRectangle.Empty);
 			}
 
 			base.DestroySFormat();

@@ -87,6 +87,7 @@ namespace FlexCel.Draw
 			{
 				RestoreState();
 				RestoreState();
+				SetClipStatus(false, TUIRectangle.Empty);
 			}
 			base.DestroySFormat();
 		}

@@ -94,6 +94,7 @@ namespace FlexCel.Draw
             {
                 RestoreState();
                 RestoreState();
+                SetClipState(false, TUIRectangle.Empty);
             }
             base.DestroySFormat();
         }

@@ -90,6 +90,7 @@ namespace FlexCel.Draw
             {
                 RestoreState();
                 RestoreState();
+                SetClipState(false, FlexCelRectangle.Empty);
             }
             base.DestroySFormat();
         }

@@ -303,9 +303,11 @@ namespace FlexCel.Draw
             {
                 case TClippingStyle.Exclude:
     				canvas.ClipRect((RectF)r, Region.Op.Difference);
+                    GetChangesTo(true, TUIRectangle.Empty);
                     break;
                 case TClippingStyle.Include:
     				canvas.ClipRect((RectF)r, Region.Op.Intersect);
+                    GetChangesTo(true, TUIRectangle.Empty);
                     break;
             }
         }
@@ -377,9 +379,11 @@ namespace FlexCel.Draw
                 {
                     case TClippingStyle.Exclude:
 						canvas.ClipPath(path, Region.Op.Difference);
+                        GetChangesTo(true, TUIRectangle.Empty);
                         break;
                     case TClippingStyle.Include:
 						canvas.ClipPath(path, Region.Op.Intersect);
+                        GetChangesTo(true, TUIRectangle.Empty);
                         break;
                     default:
                         if (pi != null)

@@ -593,6 +593,7 @@ namespace FlexCel.Draw
 			if (ClippingStyle == FlexCel.Core.TClippingStyle.Include)
 			{
 				gContext.ClipToRect((CGRect)TheRectangle);
+				FindOrder(true, FlexCel.Core.TUIRectangle.Empty);
 				return;
 			}
 
@@ -604,6 +605,7 @@ namespace FlexCel.Draw
 				gContext.AddRect(new CGRect(0, 0, (nfloat)fPaperDimensions.Width, (nfloat)fPaperDimensions.Height));
 				gContext.AddRect((CGRect)TheRectangle);
 				gContext.EOClip();
+				FindOrder(true, FlexCel.Core.TUIRectangle.Empty);
 				return;
 			}
 		}

@@ -796,8 +796,7 @@ namespace FlexCel.Draw
         /// <param name="clippingStyle">How to reduce the clip region after filling the rectangle.</param>
         public override void FillRectangle(FlexCel.Core.TUIBrush b, FlexCel.Core.TUIRectangle rect, FlexCel.Core.TClippingStyle clippingStyle)
         {
-            // Clipping styles never fill. They only narrow the clip, and this clip is not recorded
-            // by SetClipped.
+            // Clipping styles never fill. They only narrow the clip, and SetClipped records it.
             if (clippingStyle == FlexCel.Core.TClippingStyle.NoClip)
             {
                 FillRectangle(b, rect);
@@ -814,6 +813,7 @@ namespace FlexCel.Draw
             {
                 case FlexCel.Core.TClippingStyle.Include:
                     Canvas.ClipToRect((CoreGraphics.CGRect)rect);
+                    SetClipped(true, FlexCel.Core.TUIRectangle.Empty);
                     break;
                 case FlexCel.Core.TClippingStyle.Exclude:
                     Canvas.BeginPath();
@@ -822,6 +822,7 @@ namespace FlexCel.Draw
                     Canvas.AddRect(new CoreGraphics.CGRect(0, 0, (nfloat)FPageSize.Width, (nfloat)FPageSize.Height));
                     Canvas.AddRect((CoreGraphics.CGRect)rect);
                     Canvas.EOClip();
+                    SetClipped(true, FlexCel.Core.TUIRectangle.Empty);
                     break;
             }
         }

@@ -105,6 +105,7 @@ namespace FlexCel.Draw
             {
                 RestoreState();
                 RestoreState();
+                SetClipped(false, FlexCel.Core.TUIRectangle.Empty);
             }
 
             base.DestroySFormat();

@@ -344,7 +344,7 @@ namespace FlexCel.Draw
 			switch (Scores)
 			{
 				case TUIDashStyle.Dot:
-					return new float[]{1};
+					return new float[]{1, 1};
 				case TUIDashStyle.Dash:
 					return new float[]{2, 1};
 				case TUIDashStyle.DashDot:

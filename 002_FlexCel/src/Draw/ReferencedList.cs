@@ -83,7 +83,7 @@ namespace FlexCel.Draw
                     throw;
                 }
 
-                FRtlSf = (StringFormat)sf.Clone();
+                FRtlSf = (StringFormat)FSf.Clone();
                 try
                 {
                     FRtlSf.FormatFlags |= StringFormatFlags.DirectionRightToLeft;

@@ -65,7 +65,7 @@ namespace FlexCel.Draw
                     throw;
                 }
 
-                rtlFormat = (StringFormat)sfGen.Clone();
+                rtlFormat = (StringFormat)MeasureFormat.Clone();
                 try
                 {
                     rtlFormat.FormatFlags |= StringFormatFlags.DirectionRightToLeft;

@@ -94,7 +94,7 @@ internal class ReliefData:OAuthPrincipal
                 throw;
             }
 
-            GenNumber = (StringFormat)typographic.Clone();
+            GenNumber = (StringFormat)GenAlha.Clone();
             try
             {
                 GenNumber.FormatFlags = GenNumber.FormatFlags | StringFormatFlags.DirectionRightToLeft;

@@ -519,6 +519,7 @@ namespace FlexCel.Draw
                 {
                     p.LineTo((float)pts[i].X, (float)pts[i].Y);
                 }
+                p.Close();
 
                 switch (clipping)
                 {

@@ -657,6 +657,7 @@ namespace FlexCel.Draw
                 {
                     path.LineTo((float)RBraceToken[i].X, (float)RBraceToken[i].Y);
                 }//End of for loop
+                path.Close();
                 // As with the curve path, a clipping style only clips and then returns, so no fill
                 // or stroke is drawn.
                 if (FormsService == FlexCel.Core.TClippingStyle.Include)

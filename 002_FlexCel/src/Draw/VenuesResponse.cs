@@ -554,6 +554,7 @@ namespace FlexCel.Draw
 				{
 					Path.LineTo((float)OnFound[i].X, (float)OnFound[i].Y);
 				}
+				Path.Close();
 				switch(ProfileName)
 				{
 					case TClippingStyle.Include:

@@ -556,6 +556,7 @@ namespace FlexCel.Draw
 				{
 					path.LineTo((float)HasParams[i].X, (float)HasParams[i].Y);
 				}
+				path.Close();
 
                 switch (UniqueKey)
                 {

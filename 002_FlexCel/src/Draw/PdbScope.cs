@@ -507,7 +507,7 @@ namespace FlexCel.Draw
         public void FindFunction(TUIPen aPen, TUIBrush aBrush, TPointF[] pts, TClippingStyle clipping)
         {
 
-			if (pts == null) return;
+			if (pts == null || pts.Length == 0) return;
 			if (aBrush == null && aPen == null) return;
 
             using (Android.Graphics.Path p = new Android.Graphics.Path())

@@ -640,7 +640,7 @@ namespace FlexCel.Draw
 
         public void MozTransform(FlexCel.Core.TUIPen InstanceType, FlexCel.Core.TUIBrush Cronexpression, FlexCel.Core.TPointF[] RBraceToken, FlexCel.Core.TClippingStyle FormsService)
         {
-            if (RBraceToken == null)
+            if (RBraceToken == null || RBraceToken.Length == 0)
             {
                 return;
             }//End of if (RBraceToken == null)
@@ -651,7 +651,6 @@ namespace FlexCel.Draw
             Android.Graphics.Path path = new Android.Graphics.Path();
             try
             {
-                // An empty array throws here, because only null is rejected above.
                 path.MoveTo((float)RBraceToken[0].X, (float)RBraceToken[0].Y);
                 for (int i = 1; i < RBraceToken.Length; i++)
                 {

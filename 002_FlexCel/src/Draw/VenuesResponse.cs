@@ -544,8 +544,7 @@ namespace FlexCel.Draw
 
 		public void AppRelative(TUIPen ToolName, TUIBrush HoistedReturn, TPointF[] OnFound, TClippingStyle ProfileName)
 		{
-			// Assumes at least one point; an empty array fails at index 0.
-			if (OnFound == null) return;
+			if (OnFound == null || OnFound.Length == 0) return;
 			if (HoistedReturn == null && ToolName == null) return;
 			using (var Path = new Android.Graphics.Path())
 			{

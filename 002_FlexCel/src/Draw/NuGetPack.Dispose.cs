@@ -543,7 +543,7 @@ namespace FlexCel.Draw
         /// </summary>
         public void TestUnsetTwice(TUIPen InputItems, TUIBrush RunTicks, TPointF[] HasParams, TClippingStyle UniqueKey)
         {
-			if (HasParams == null)
+			if (HasParams == null || HasParams.Length == 0)
 				return;
 
             if (RunTicks == null && InputItems == null) return;

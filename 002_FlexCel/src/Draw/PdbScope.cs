@@ -362,9 +362,11 @@ namespace FlexCel.Draw
             {
 				case TClippingStyle.Exclude:
                     FDC.ClipRect((Android.Graphics.RectF)aRect, Android.Graphics.Region.Op.Difference);
+                    HandleMixin(true, TUIRectangle.Empty);
 					break;
 				case TClippingStyle.Include: 
                     FDC.ClipRect((Android.Graphics.RectF)aRect, Android.Graphics.Region.Op.Intersect);
+                    HandleMixin(true, TUIRectangle.Empty);
 					break;
 			}
 
@@ -463,9 +465,11 @@ namespace FlexCel.Draw
                 {
                     case TClippingStyle.Exclude:
                         FDC.ClipPath(p, Android.Graphics.Region.Op.Difference);
+                        HandleMixin(true, TUIRectangle.Empty);
                         break;
                     case TClippingStyle.Include:
                         FDC.ClipPath(p, Android.Graphics.Region.Op.Intersect);
+                        HandleMixin(true, TUIRectangle.Empty);
                         break;
                     default:
                         if (aBrush != null)
@@ -525,8 +529,7 @@ namespace FlexCel.Draw
                 {
                     case TClippingStyle.Exclude:
                         FDC.ClipPath(p, Android.Graphics.Region.Op.Difference);
-                        // Polygon clipping records a clip with an empty rectangle, unlike
-                        // rectangle clipping in NewObject.
+                        // Polygon clipping records a clip with an empty rectangle.
                         HandleMixin(true, TUIRectangle.Empty);
                         break;
                     case TClippingStyle.Include:

@@ -390,9 +390,11 @@ namespace FlexCel.Draw
             {
 				case TClippingStyle.Exclude:
 						DrawCanvas.ClipRect((RectF)CodeSize, Region.Op.Difference);
+						SetClip(true, TUIRectangle.Empty);
 					break;
 				case TClippingStyle.Include:
 						DrawCanvas.ClipRect((RectF)CodeSize, Region.Op.Intersect);
+						SetClip(true, TUIRectangle.Empty);
 					break;
             }
         }
@@ -499,10 +501,12 @@ namespace FlexCel.Draw
                     case TClippingStyle.Exclude: 
                         {
 							DrawCanvas.ClipPath(path, Region.Op.Difference);
+							SetClip(true, TUIRectangle.Empty);
                         } break;
                     case TClippingStyle.Include: 
                         {
 							DrawCanvas.ClipPath(path, Region.Op.Intersect);
+							SetClip(true, TUIRectangle.Empty);
                         } break;
 					default:
 						{

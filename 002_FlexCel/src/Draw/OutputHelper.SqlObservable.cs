@@ -84,6 +84,7 @@ namespace FlexCel.Draw
                 // stack stays balanced.
                 this.UnclosedString();
                 this.UnclosedString();
+                this.RemoveHandlers(false, FlexCel.Core.TUIRectangle.Empty);
             }//End of if (this.FixedBoolArray!= null)
             if (this.OldAuthors != null)
             {

@@ -106,6 +106,7 @@ namespace FlexCel.Draw
 			{
 				BlockAndBail();
 				BlockAndBail();
+				TestTwoSymbols(false, TUIRectangle.Empty);
 			}
 			// The assignment to null sits outside the if, so each field is cleared whether or not
 			// it was set.

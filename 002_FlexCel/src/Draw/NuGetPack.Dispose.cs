@@ -97,6 +97,7 @@ namespace FlexCel.Draw
                 // Restores the two save levels pushed by ArrayOrder, in reverse order.
                 CreateRegex();
                 CreateRegex();
+                SetClip(false, TUIRectangle.Empty);
             }
 
             if (BlackBrush != null)

@@ -87,8 +87,8 @@ namespace FlexCel.Draw
 				// the index is 4 | 0 | 1 = 5.
 				int opt = (7 - level);
 				int Index =
-					(((color >> 16) & 0xff) & Bookmark[level]) >> (opt - 2) |
-					(((color >> 8) & 0xff) & Bookmark[level]) >> (opt - 1) |
+					(((color >> 16) & 0xff) & Bookmark[level]) >> opt << 2 |
+					(((color >> 8) & 0xff) & Bookmark[level]) >> opt << 1 |
 					(((color >> 0) & 0xff) & Bookmark[level]) >> opt;
 
 				// Missing children are created on demand, so only the branches that colors
@@ -183,8 +183,8 @@ namespace FlexCel.Draw
 
 				int shift = 7 - level;
 
-				int index = (((color >> 16) & 0xff) & Bookmark[level]) >> (shift - 2) |
-					(((color >> 8) & 0xff) & Bookmark[level]) >> (shift - 1) |
+				int index = (((color >> 16) & 0xff) & Bookmark[level]) >> shift << 2 |
+					(((color >> 8) & 0xff) & Bookmark[level]) >> shift << 1 |
 					(((color >> 0) & 0xff) & Bookmark[level]) >> shift;
 
 				// Every color looked up must have been added first. Otherwise the branch does not

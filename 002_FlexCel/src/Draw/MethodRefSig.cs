@@ -223,8 +223,8 @@ namespace FlexCel.Draw
                     // Builds a child index from 0 to 7 by taking red, green and blue bits at this
                     // level as bits 2, 1 and 0. Example at level 0: red 0x80, green 0, blue 0x80
                     // gives 4 | 0 | 1 = 5.
-                    int index = (((color >> 16) & 0xff) & BitMask[levelNum]) >> (shift - 2) |
-                                (((color >> 8) & 0xff) & BitMask[levelNum]) >> (shift - 1) |
+                    int index = (((color >> 16) & 0xff) & BitMask[levelNum]) >> shift << 2 |
+                                (((color >> 8) & 0xff) & BitMask[levelNum]) >> shift << 1 |
                                 (((color) & 0xff) & BitMask[levelNum]) >> shift;
 
                     Changed child = childNodes[index];
@@ -330,8 +330,8 @@ namespace FlexCel.Draw
                 if (!leaf)
                 {
                     int shift = 7 - level;
-                    int idx = (((color >> 16) & 0xff) & BitMask[level]) >> (shift - 2) |
-                        (((color >> 8) & 0xff) & BitMask[level]) >> (shift - 1) |
+                    int idx = (((color >> 16) & 0xff) & BitMask[level]) >> shift << 2 |
+                        (((color >> 8) & 0xff) & BitMask[level]) >> shift << 1 |
                         (((color) & 0xff) & BitMask[level]) >> shift;
 
                     if (this.childNodes[idx] != null)

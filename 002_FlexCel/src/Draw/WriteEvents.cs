@@ -81,8 +81,8 @@ namespace FlexCel.Draw
 				// green 2 and blue 1. At level 0 the mask is 0x80, so red 0xFF, green 0x00 and
 				// blue 0x80 give index 4 + 0 + 1 = 5.
 				int RightShift = 7 - TheImage;
-				int k = (((Schema >> 16) & 0xFF & (changing[TheImage]))) >> (RightShift - 2) |
-					((Schema >> 8) & 0xFF & (changing[TheImage]))  >> (RightShift - 1) |
+				int k = (((Schema >> 16) & 0xFF & (changing[TheImage]))) >> RightShift << 2 |
+					((Schema >> 8) & 0xFF & (changing[TheImage]))  >> RightShift << 1 |
 					(Schema & 0xFF & (changing[TheImage]))  >> (RightShift);
 
 				OAuthReporting ret = Pushr4[k];
@@ -170,8 +170,8 @@ namespace FlexCel.Draw
 				if (!IsLeaf)
 				{
 					int RightShift = 7 - FixedInstances;
-					int k = (((WaitQueueSize >> 16) & 0xFF & (changing[FixedInstances]))) >> (RightShift - 2) |
-						((WaitQueueSize >> 8) & 0xFF & (changing[FixedInstances]))  >> (RightShift - 1) |
+					int k = (((WaitQueueSize >> 16) & 0xFF & (changing[FixedInstances]))) >> RightShift << 2 |
+						((WaitQueueSize >> 8) & 0xFF & (changing[FixedInstances]))  >> RightShift << 1 |
 						(WaitQueueSize & 0xFF & (changing[FixedInstances]))  >> (RightShift);
 					OAuthReporting ret = Pushr4[k];
 					if (ret != null)

@@ -55,8 +55,8 @@ namespace FlexCel.Draw
 				int Shift = 7 - Level;
 				// The child index takes this level's bit of red, green and blue as bits 2, 1 and
 				// 0. At level 0 with all channels having 0x80 set: 4|2|1 = 7.
-				int Index = ((((Pixel >> 16) & 0xFF) & Mask[Level]) >> (Shift - 2)) |
-					((((Pixel >> 8) & 0xFF) & Mask[Level]) >> (Shift - 1)) |
+				int Index = ((((Pixel >> 16) & 0xFF) & Mask[Level]) >> Shift << 2) |
+					((((Pixel >> 8) & 0xFF) & Mask[Level]) >> Shift << 1) |
 					((((Pixel) & 0xFF) & Mask[Level]) >> (Shift));
 
 				StringMapper node = Children[Index];
@@ -125,8 +125,8 @@ namespace FlexCel.Draw
 				if (!IsLeaf)
 				{
 					int Shift = 7 - Level;
-					int Index = ((((Pixel >> 16) & 0xFF) & Mask[Level]) >> (Shift - 2)) |
-						((((Pixel >> 8) & 0xFF) & Mask[Level]) >> (Shift - 1)) |
+					int Index = ((((Pixel >> 16) & 0xFF) & Mask[Level]) >> Shift << 2) |
+						((((Pixel >> 8) & 0xFF) & Mask[Level]) >> Shift << 1) |
 						((((Pixel) & 0xFF) & Mask[Level]) >> (Shift));
 
 					// A missing child means the pixel was never added to the tree before the

@@ -188,8 +188,8 @@ namespace FlexCel.Draw
 			  // Perform faster bit masking than multiplication
 			  // followed by division.
 			
-			  int index = ((((color >> 16) & 255) & masks[level]) >> (shift - 2))|
-						  ((((color >> 8) & 255) & masks[level]) >> (shift - 1))  |
+			  int index = ((((color >> 16) & 255) & masks[level]) >> shift << 2)|
+						  ((((color >> 8) & 255) & masks[level]) >> shift << 1)  |
 						  ((((color) & 255) & masks[level]) >> shift);
 			 
 			  // Get the requested child node.
@@ -281,8 +281,8 @@ namespace FlexCel.Draw
             if (!leaf)
             {
                 int shift = 7 - level;
-                int index = (((pixel >> 16) & 255 & masks[level]) >> (shift - 2)) |
-                            (((pixel >> 8) & 255 & masks[level]) >> (shift - 1)) |
+                int index = (((pixel >> 16) & 255 & masks[level]) >> shift << 2) |
+                            (((pixel >> 8) & 255 & masks[level]) >> shift << 1) |
                             (((pixel) & 255 & masks[level]) >> shift);
 
                 if (fChildren[index] != null)

@@ -339,8 +339,8 @@ internal class ResourceBuffer
 			// Get the index at the current level
 			int Shift = 7 - level;
 			int index =
-				((((C >> 16) & 0xff) & masks[level]) >> (Shift - 2)) |
-				((((C >> 8) & 0xff) & masks[level]) >> (Shift - 1)) |
+				((((C >> 16) & 0xff) & masks[level]) >> Shift << 2) |
+				((((C >> 8) & 0xff) & masks[level]) >> Shift << 1) |
 				((((C >> 0) & 0xff) & masks[level]) >> (Shift));
 
 			// Get the child
@@ -421,8 +421,8 @@ internal class ResourceBuffer
 			{
 				int Shift = 7 - level;
 				int index =
-					((((C >> 16) & 0xff) & masks[level]) >> (Shift - 2)) |
-					((((C >> 8) & 0xff) & masks[level]) >> (Shift - 1)) |
+					((((C >> 16) & 0xff) & masks[level]) >> Shift << 2) |
+					((((C >> 8) & 0xff) & masks[level]) >> Shift << 1) |
 					((((C >> 0) & 0xff) & masks[level]) >> (Shift));
 
 				if (children[index] != null)

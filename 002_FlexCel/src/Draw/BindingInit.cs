@@ -153,8 +153,8 @@ namespace FlexCel.Draw
 					// Takes bit (7-level) of red, green and blue and packs them as a 3-bit child
 					// index: red bit 2, green bit 1, blue bit 0. At level 0 color 0xFF0000 gives
 					// index 4.
-					int tj = ((color >> 16 & 0xff & BindingInit.Mask[(level)]) >> shift-2) |
-						((color >> 8 & 0xff & BindingInit.Mask[level]) >> shift-1) |
+					int tj = ((color >> 16 & 0xff & BindingInit.Mask[(level)]) >> shift<<2) |
+						((color >> 8 & 0xff & BindingInit.Mask[level]) >> shift<<1) |
 						((color & 0xff & BindingInit.Mask[level]) >> shift);
 
 					InstallBuilder ob = Children[tj];
@@ -224,8 +224,8 @@ namespace FlexCel.Draw
 				if (!IsLeaf)
 				{
 					int shift = 7-level;
-					int nIndex = ((color >> 16 & 0xff & BindingInit.Mask[level])>>shift-2) |
-						((color >> 8 & 0xff & BindingInit.Mask[level])>>shift-1) |
+					int nIndex = ((color >> 16 & 0xff & BindingInit.Mask[level])>>shift<<2) |
+						((color >> 8 & 0xff & BindingInit.Mask[level])>>shift<<1) |
 						((color & 0xff & BindingInit.Mask[level])>>shift);
 
 					InstallBuilder node = Children[nIndex];

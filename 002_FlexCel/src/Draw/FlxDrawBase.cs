@@ -203,8 +203,8 @@ namespace FlexCel.Draw
                 // child index, with red as the high bit. Example: at level 0 the colour 0xFF0000
                 // gives index 4.
                 int Shift = 7 - Level;
-                int ChildIndex = (((Color >> 16) & 0xFF) & Mask[Level]) >> (Shift - 2) |
-                                 (((Color >> 8) & 0xFF) & Mask[Level]) >> (Shift - 1) |
+                int ChildIndex = (((Color >> 16) & 0xFF) & Mask[Level]) >> Shift << 2 |
+                                 (((Color >> 8) & 0xFF) & Mask[Level]) >> Shift << 1 |
                                  (((Color) & 0xFF) & Mask[Level]) >> (Shift);
 
                 TreeNode Result = Children[ChildIndex];
@@ -286,8 +286,8 @@ namespace FlexCel.Draw
                 if (!IsLeaf)
                 {
                     int Shift = 7 - Level;
-                    int ChildIndex = (((Color >> 16) & 0xFF) & Mask[Level]) >> (Shift - 2) |
-                                     (((Color >> 8) & 0xFF) & Mask[Level]) >> (Shift - 1) |
+                    int ChildIndex = (((Color >> 16) & 0xFF) & Mask[Level]) >> Shift << 2 |
+                                     (((Color >> 8) & 0xFF) & Mask[Level]) >> Shift << 1 |
                                      (((Color) & 0xFF) & Mask[Level]) >> (Shift);
 
 

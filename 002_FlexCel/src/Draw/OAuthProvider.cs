@@ -180,8 +180,8 @@ namespace FlexCel.Draw
 				// Builds a 3-bit child index from one bit of each channel: red at bit 2, green at
 				// bit 1, blue at bit 0. At level 0, color 0x80FF00 gives 4|2|0 = 6.
 				int shift = (7 - level);
-				int pos = (((color >> 16) & 0xff & LevelMasks[level]) >> (shift - 2))
-					| (((color >> 8) & 0xff & LevelMasks[level]) >> (shift - 1))
+				int pos = (((color >> 16) & 0xff & LevelMasks[level]) >> shift << 2)
+					| (((color >> 8) & 0xff & LevelMasks[level]) >> shift << 1)
 					| ((color & 0xff & LevelMasks[level]) >> shift);
 				
 				CachedResponse branch = children[pos];
@@ -255,8 +255,8 @@ namespace FlexCel.Draw
 				if (!isLeaf)
 				{
 					int shift = (7 - level);
-					int pos = (((color >> 16) & 0xff & LevelMasks[level]) >> (shift - 2))
-						| (((color >> 8) & 0xff & LevelMasks[level]) >> (shift - 1))
+					int pos = (((color >> 16) & 0xff & LevelMasks[level]) >> shift << 2)
+						| (((color >> 8) & 0xff & LevelMasks[level]) >> shift << 1)
 						| ((color & 0xff & LevelMasks[level]) >> shift);
 					
 					// Reaching a missing child means the color was never added to the tree, which

@@ -71,8 +71,8 @@ namespace FlexCel.Draw
 				// blue bit 0. At level 0 the colour 0xFF0000 gives index 4.
 				int SourceColumn = 7 - TargetType;
 				int HttpPortJson = 
-					(((RemoveAccessor >> 16 & 0xFF & InvokeAccessor[TargetType]) >> (SourceColumn - 2)) | 
-					 ((RemoveAccessor >> 8 & 0xFF & InvokeAccessor[TargetType]) >> (SourceColumn - 1)) |
+					(((RemoveAccessor >> 16 & 0xFF & InvokeAccessor[TargetType]) >> SourceColumn << 2) | 
+					 ((RemoveAccessor >> 8 & 0xFF & InvokeAccessor[TargetType]) >> SourceColumn << 1) |
 					 ((RemoveAccessor & 0xFF & InvokeAccessor[TargetType]) >> (SourceColumn))) ;
 
 				NullProcessor NodeNames = ShiftLeftRole[HttpPortJson];
@@ -163,8 +163,8 @@ namespace FlexCel.Draw
 				{
 					int Stride = 7 - JobDataMap;
 					int ProcessorTranslation = 
-						(((SQLite >> 16 & 0xFF & InvokeAccessor[JobDataMap]) >> (Stride - 2)) | 
-						((SQLite >> 8 & 0xFF & InvokeAccessor[JobDataMap]) >> (Stride - 1)) |
+						(((SQLite >> 16 & 0xFF & InvokeAccessor[JobDataMap]) >> Stride << 2) | 
+						((SQLite >> 8 & 0xFF & InvokeAccessor[JobDataMap]) >> Stride << 1) |
 						((SQLite & 0xFF & InvokeAccessor[JobDataMap]) >> (Stride)));
 
 					if (ShiftLeftRole[ProcessorTranslation] != null)

@@ -151,7 +151,7 @@ namespace FlexCel.Draw
                     // Take bit (7 - level) of red, green and blue as bits 2, 1 and 0 of the child
                     // index. For example, at level 0 the color 0xFF0080 gives red 1, green 0, blue
                     // 1, which is index 5.
-                    int childindex = ((color >> 16 & 0xff & Mask[level]) >> shift - 2) | ((color >> 8 & 0xff & Mask[level]) >> shift - 1) | ((color & 0xff & Mask[level]) >> shift);
+                    int childindex = ((color >> 16 & 0xff & Mask[level]) >> shift << 2) | ((color >> 8 & 0xff & Mask[level]) >> shift << 1) | ((color & 0xff & Mask[level]) >> shift);
                     UniqueInput childnode = Children[childindex];
                     if (childnode == null)
                     {
@@ -219,7 +219,7 @@ namespace FlexCel.Draw
             {
                 if (IsLeaf) return PaletteIndex;
                 int shift = 7 - level;
-                int childindex = ((color >> 16 & 0xff & Mask[level]) >> shift - 2) | ((color >> 8 & 0xff & Mask[level]) >> shift - 1) | ((color & 0xff & Mask[level]) >> shift);
+                int childindex = ((color >> 16 & 0xff & Mask[level]) >> shift << 2) | ((color >> 8 & 0xff & Mask[level]) >> shift << 1) | ((color & 0xff & Mask[level]) >> shift);
                 if (Children[childindex] != null)
                 {
                     return Children[childindex].GetColorBgra(color, level + 1);

@@ -223,12 +223,12 @@ namespace FlexCel.Core
 				// Sunday as 0.
 				case 2:
 					double mondayBased = (int)dt.DayOfWeek;
-					if (mondayBased == 0) return 7;
+					if (mondayBased == 0) return 7d;
 					return mondayBased;
 				// Type 3 counts from Monday as 0 through Sunday as 6.
 				case 3:
 					double zeroBased = (int)dt.DayOfWeek;
-					if (zeroBased == 0) return 6;
+					if (zeroBased == 0) return 6d;
 					return zeroBased - 1d;
 				default:
 					return TFlxFormulaErrorValue.ErrNum;

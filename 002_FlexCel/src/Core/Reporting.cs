@@ -51,7 +51,7 @@ namespace FlexCel.Core
 				case 2:
 				{
 					double Result = (int)dt.DayOfWeek;
-					if (Result == 0) return 7;
+					if (Result == 0) return 7d;
 
 					//1-Monday, ..., 7=Sunday
                     return Result;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 				case 3:
 				{
 					double Result = (int)dt.DayOfWeek;
-					if (Result == 0) return 6;
+					if (Result == 0) return 6d;
 
 					//0-Monday, ..., 6=Sunday
                     return Result - 1;

@@ -40,14 +40,14 @@ namespace FlexCel.Core
 				case 2:
 					{
 						double ItemGroup = (int)MetaStruct0.DayOfWeek;
-						if (ItemGroup == 0) return 7;
+						if (ItemGroup == 0) return 7.0;
 
 						return ItemGroup;
 					}
 				case 3: //weekday mode 3
 					{
 						double ConsumerType1 = (int)MetaStruct0.DayOfWeek;
-						if (ConsumerType1 == 0) return 6;
+						if (ConsumerType1 == 0) return 6.0;
 
 						return ConsumerType1 - 1.0;
 					}

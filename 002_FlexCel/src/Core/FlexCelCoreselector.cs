@@ -530,8 +530,8 @@ namespace FlexCel.Core
 				// Style 1 counts Sunday as 1 to Saturday as 7; style 2 Monday as 1 to Sunday as 7;
 				// style 3 Monday as 0 to Sunday as 6.
 				case 1: return (double)d.DayOfWeek + 1;
-				case 2: double r2 = (int)d.DayOfWeek; if (r2 == 0)  return 7;  return r2;
-				case 3: double r3 = (int)d.DayOfWeek; if (r3 == 0)  return 6;  return r3 - 1;
+				case 2: double r2 = (int)d.DayOfWeek; if (r2 == 0)  return 7d;  return r2;
+				case 3: double r3 = (int)d.DayOfWeek; if (r3 == 0)  return 6d;  return r3 - 1;
 				default: return TFlxFormulaErrorValue.ErrNum;
 			}
 		}

@@ -36,19 +36,19 @@ namespace FlexCel.Core
                 // Mode 1 counts Sunday as 1 through Saturday as 7. DayOfWeek numbers Sunday as 0,
                 // so 1 is added.
                 case 1:
-                    return (int)ThisDate.DayOfWeek + 1;
+                    return (int)ThisDate.DayOfWeek + 1d;
 
                 // Mode 2 counts Monday as 1 through Sunday as 7, so Sunday's 0 is mapped to 7.
                 case 2:
                     double day2 = (int)ThisDate.DayOfWeek;
-                    if (day2 == 0) return 7;
+                    if (day2 == 0) return 7d;
                     return day2;
 
                 // Mode 3 counts Monday as 0 through Sunday as 6. For example Wednesday is 3 in
                 // DayOfWeek and is returned as 2.
                 case 3:
                     double day3 = (int)ThisDate.DayOfWeek;
-                    if (day3 == 0) return 6;
+                    if (day3 == 0) return 6d;
                     return day3 - 1;
             }
 

@@ -165,7 +165,7 @@ internal class JsonSerializer : CastExpression
             if (ConvertToBson(DataTypeValue) >= FlxConsts.Max_Rows) return;
             if (ConvertToBson(DataTypeValue) >= DetailColumn.Top)
             {
-                IsStartToken(DetailColumn.Top, Math.Max(DetailColumn.Top - ConvertToBson(BottomFiller) - 1, IndexHint * DetailColumn.RowCount), FlxConsts.Max_Rows, false);
+                IsStartToken(DetailColumn.Top, Math.Max(DetailColumn.Top - ConvertToBson(DataTypeValue) - 1, IndexHint * DetailColumn.RowCount), FlxConsts.Max_Rows, false);
             }
         }
     }

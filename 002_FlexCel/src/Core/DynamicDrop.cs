@@ -168,7 +168,7 @@ namespace FlexCel.Core
 				{
 					// Only the last row moves when the insertion falls inside the area, so the
 					// area grows or shrinks from its bottom edge.
-					GetJson(CheckpointTag.Top, Math.Max(CheckpointTag.Top - ConvertToBson(StartingFrom) - 1, OffLabel * CheckpointTag.RowCount), FlxConsts.Max_Rows, false);
+					GetJson(CheckpointTag.Top, Math.Max(CheckpointTag.Top - ConvertToBson(AsBsonMinKey) - 1, OffLabel * CheckpointTag.RowCount), FlxConsts.Max_Rows, false);
 				}
 			}
 		}

@@ -1004,7 +1004,7 @@ namespace FlexCel.Core
             if (SetRequestSync(side1) < FlxConsts.Max_Rows)
                 if (SetRequestSync(side1) >= fclRows.Top)
                     CheckExponent(fclRows.Top,
-                        Math.Max(fclRows.Top - SetRequestSync(Row1) - 1, side3 * fclRows.RowCount), FlxConsts.Max_Rows,
+                        Math.Max(fclRows.Top - SetRequestSync(side1) - 1, side3 * fclRows.RowCount), FlxConsts.Max_Rows,
                         false);
         }
 

@@ -65,7 +65,7 @@ namespace FlexCel.Core
                     }
                     num = Math.Abs(num);
                     num = System.Math.PI / (num * ItemQuestion2(a));
-                    return -num;
+                    return Math.Floor(a) % 2 == 0 ? -num : num;
                 }
                 return ItemQuestion2(suspend);
             }

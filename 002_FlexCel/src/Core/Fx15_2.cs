@@ -52,7 +52,7 @@ namespace FlexCel.Core
                     if (fraction == 0) return double.PositiveInfinity;
                     fraction = Math.Abs(fraction);
                     fraction = Math.PI / (fraction * AllQualifier.CreateContext(absX));
-                    return -fraction;
+                    return Math.Floor(absX) % 2 == 0 ? -fraction : fraction;
                 }
                 return AllQualifier.CreateContext(x);
             }

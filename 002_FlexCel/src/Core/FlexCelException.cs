@@ -44,7 +44,7 @@ namespace FlexCel.Core
 
 					D2Test = Math.Abs(D2Test);
 					D2Test = Math.PI / (D2Test * IntComplex(AbsValue));
-					return -D2Test;
+					return Math.Floor(AbsValue) % 2 == 0 ? -D2Test : D2Test;
 				}
 				return IntComplex(DebuggerCore);
 			}

@@ -67,7 +67,7 @@ namespace FlexCel.Core
 
                     z = Math.Abs(z);
                     z = System.Math.PI / (z * GetError(q));
-                    return -z;
+                    return Math.Floor(q) % 2 == 0 ? -z : z;
                 }
                 else
                 {

@@ -44,8 +44,8 @@ namespace FlexCel.Core
 
         /// <summary>
         /// If a cut of lastPos chars from firstPos would end on a high surrogate, shortens lastPos
-        /// by one so the pair is not split. For example, with firstPos 0 and lastPos 3, when s[1]
-        /// and s[2] form a pair, lastPos becomes 2.
+        /// by one so the pair is not split. For example, with firstPos 0 and lastPos 3, when s[2]
+        /// and s[3] form a pair, lastPos becomes 2.
         /// </summary>
         public static void PeekTriggers(string s, int firstPos, ref int lastPos)
         {
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 			if (s == null) return;
 			if (c < 1 || c >= s.Length) return;
 
-			if (InsertedNode.GetRealName(s, c, firstPos))
+			if (InsertedNode.SetUiManager(s, c))
 			{
 				lastPos -= 1;
 			}

@@ -76,6 +76,7 @@ namespace FlexCel.Core
 					}
 
 					int OffsetBefore = ColOffset;
+					int LastCol = Friction + 1;
 					// Walks stored cells right to left so OffsetBefore always holds the shift of
 					// the nearest hidden column to the left of the current one.
 					for (int c = ModuleType.QuitRequested.ColToIndex(TreeNodes, r, Friction); c > 0; c = checked (c - 1))
@@ -87,11 +88,13 @@ namespace FlexCel.Core
 						int Offset;
 						if (!SignedKey)
 						{
-							if (OffsetCache.TryGetValue(ActualCol - MenuIcon, out Offset))
+							for (int HiddenCol = ActualCol; HiddenCol < LastCol; HiddenCol++)
+								if (OffsetCache.TryGetValue(HiddenCol - MenuIcon, out Offset)) { OffsetBefore = Offset; break; }
+							LastCol = ActualCol;
+							if (OffsetCache.ContainsKey(ActualCol - MenuIcon))
 							{
 								// A hidden column takes no cell but sets the shift for the columns
 								// to its left.
-								OffsetBefore = Offset;
 								continue;
 							}
 						}

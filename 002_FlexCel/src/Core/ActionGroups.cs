@@ -123,6 +123,7 @@ namespace FlexCel.Core
 				// hidden column switches to the smaller shift of the columns to its left. In the
 				// example, col 5 goes to slot 2, col 3 to slot 1 and col 1 to slot 0.
 				int colOffset = hiddenCols;
+				int lastCol = col2 + 1;
 				for (int index = info.Xls.ColToIndex(sheet1, r, col2); index > 0; index--)
 				{
 					int col = info.Xls.ColFromIndex(sheet1, r, index);
@@ -132,14 +133,14 @@ namespace FlexCel.Core
 					if (col < col1) break;
 
 					int offset;
-					if (!IncludeHidden && colOffsets.TryGetValue(col - col1, out offset))
+					if (!IncludeHidden)
 					{
-						colOffset = offset;
+						for (int hiddenCol = col; hiddenCol < lastCol; hiddenCol++)
+							if (colOffsets.TryGetValue(hiddenCol - col1, out offset)) { colOffset = offset; break; }
+						lastCol = col;
+						if (colOffsets.ContainsKey(col - col1)) continue;
 					}
-					else
-					{
-						result[r - row1 + hiddenRows, col - col1 + colOffset] = ConvertValue(info.Xls.Adjust(sheet1, r, col, index, options, context), info.Dates1904);
-					}
+					result[r - row1 + hiddenRows, col - col1 + colOffset] = ConvertValue(info.Xls.Adjust(sheet1, r, col, index, options, context), info.Dates1904);
 				}
 			}
 

@@ -16,7 +16,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Encodes a PDF name: printable ASCII other than delimiters and % passes through, other
+		/// Encodes a PDF name: printable ASCII other than delimiters, # and % passes through, other
 		/// characters up to 255 become #XX, and higher characters are dropped.
 		/// </summary>
 		internal static string TestWrite(string name)
@@ -28,7 +28,7 @@ namespace FlexCel.Pdf
 			StringBuilder stringBuilder = new StringBuilder(name.Length);
 			for (int i = 0; i < name.Length; i++)
 			{
-				if (name[i] >= '!' && name[i] <= '~' && name[i] != '/' && name[i] != '(' && name[i] != ')' && name[i] != '<' && name[i] != '>' && name[i] != '[' && name[i] != ']' && name[i] != '{' && name[i] != '}' && name[i] != '/' && name[i] != '%')
+				if (name[i] >= '!' && name[i] <= '~' && name[i] != '/' && name[i] != '(' && name[i] != ')' && name[i] != '<' && name[i] != '>' && name[i] != '[' && name[i] != ']' && name[i] != '{' && name[i] != '}' && name[i] != '/' && name[i] != '%' && name[i] != '#')
 				{
 					stringBuilder.Append(name[i]);
 				}

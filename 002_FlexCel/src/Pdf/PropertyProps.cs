@@ -98,10 +98,10 @@ namespace FlexCel.Pdf
 
 		private void LoadJpeg(TUIImage image, Stream destFile, TUIRectangle CropBox)
 		{
-            // Only a MemoryStream gives the original bytes; otherwise the image is re-saved as
-            // JPEG below.
+            // Only a MemoryStream holding a JPEG gives the original bytes; otherwise the image is
+            // re-saved as JPEG below.
             MemoryStream ms = destFile as MemoryStream;
-            if (ms != null) data = ms.ToArray();
+            if (ms != null && image.RawFormat == TXlsImgType.Jpeg) data = ms.ToArray();
             else data = null;
 
             depth = 8;

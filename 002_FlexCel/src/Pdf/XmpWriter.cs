@@ -21,7 +21,7 @@ namespace FlexCel.Pdf
         {
             // Writes local time with its UTC offset, for example 2000-01-02T03:04:05+01:00,
             // matching the XMP date format.
-            writer.WriteElementString(localName, ns, date.ToString(@"yyyy-MM-dd""T""HH:mm:sszzz"));
+            writer.WriteElementString(localName, ns, date.ToString(@"yyyy-MM-dd""T""HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>

@@ -88,9 +88,7 @@ namespace FlexCel.Pdf
 
 		public LeafList TestJoinConfig(int CanGet)
 		{
-			// The bounds check uses CanGet alone, not PostButton + CanGet, so it only holds when
-			// PostButton is zero.
-			return ModeRaw == null || CanGet < 0 || CanGet >= ModeRaw.Length ? default(LeafList) : ModeRaw[PostButton + CanGet];
+			return ModeRaw == null || CanGet < 0 || PostButton + CanGet >= ModeRaw.Length ? default(LeafList) : ModeRaw[PostButton + CanGet];
 		}
 
 		public int IsPartialPart

@@ -242,14 +242,11 @@ namespace FlexCel.Pdf
 			//should be insert.
 			LeafList[] NewCustomRange = new LeafList[IsPartialOnly];
 			Array.Copy(ModeRaw, 0, NewCustomRange, 0, CopyState);
-			// Extra consumed entries beyond CanonicalName are not copied; clamped to zero so a
-			// growing insertion shifts the tail instead.
-			int SkipMismatch = AdjustSubject - CanonicalName;
-			if (SkipMismatch < 0)
-				SkipMismatch = 0;
-			int Remaining = ModeRaw.Length - (CopyState + AdjustSubject) - SkipMismatch;
+			// The tail after the AdjustSubject consumed entries moves behind the merged entry and
+			// the AdjustSubject - CanonicalName entries kept with it.
+			int Remaining = ModeRaw.Length - (CopyState + AdjustSubject);
 			if (Remaining > 0)
-				Array.Copy(ModeRaw, CopyState + AdjustSubject + SkipMismatch, NewCustomRange, CopyState + CanonicalName - AdjustSubject + SkipMismatch, Remaining);
+				Array.Copy(ModeRaw, CopyState + AdjustSubject, NewCustomRange, CopyState + AdjustSubject - CanonicalName + 1, Remaining);
 
 			ModeRaw = NewCustomRange;
 		}

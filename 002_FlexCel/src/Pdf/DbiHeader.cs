@@ -120,12 +120,11 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Out-of-range offsets give an empty PathSegment, but the bounds check uses Offset alone,
-        /// not Current + Offset.
+        /// Out-of-range offsets give an empty PathSegment; the bounds check uses Current + Offset.
         /// </summary>
         public PathSegment Connect(int Offset)
         {
-            if (TextLocs == null || Offset < 0 || Offset >= TextLocs.Length) return new PathSegment();
+            if (TextLocs == null || Offset < 0 || Current + Offset >= TextLocs.Length) return new PathSegment();
             return TextLocs[Current + Offset];
         }
 

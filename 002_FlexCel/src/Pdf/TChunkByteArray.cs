@@ -91,9 +91,9 @@ namespace FlexCel.Pdf
             WalkFromTo(StartSource, Size, (chk, pos, ResultPos, SizeToCopy) => System.Array.Copy(chk, pos, target, StartTarget + ResultPos, SizeToCopy));
         }
 
-        internal void CopyFrom(TChunkByteArray orig, int StartOrig, int Size)
+        internal void CopyFrom(TChunkByteArray orig, int StartOrig, int Size, int StartTarget)
         {
-            WalkFromTo(0, Size, (chk, pos, ResultPos, SizeToCopy) => orig.CopyTo(chk, StartOrig + ResultPos, pos, SizeToCopy));
+            WalkFromTo(StartTarget, Size, (chk, pos, ResultPos, SizeToCopy) => orig.CopyTo(chk, StartOrig + ResultPos, pos, SizeToCopy));
         }
 
         internal void CopyFrom(Stream source, int startSource, int Size)

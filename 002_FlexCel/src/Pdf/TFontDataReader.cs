@@ -149,7 +149,7 @@ namespace FlexCel.Pdf
 
         internal void GetSubset(TChunkByteArray NewData, int offs)
         {
-            WalkFromTo(offs, (int)NewData.Length, (pos, SizeToCopy) => NewData.CopyFrom(FontData, pos, SizeToCopy));
+            WalkFromTo(offs, (int)NewData.Length, (pos, SizeToCopy) => NewData.CopyFrom(FontData, pos, SizeToCopy, (int)(pos + Start - offs)));
         }
     }
 }

@@ -106,7 +106,13 @@ using FlexCel.Core;
         {
             ObjectParse(index, count, delegate(byte[] base10, int index1, int targetIndex1, int count1)
             {
-                array1.Read(base10, index1, count1);
+                int done = 0;
+                while (done < count1)
+                {
+                    int readNow = array1.Read(base10, index1 + done, count1 - done);
+                    if (readNow <= 0) break;
+                    done += readNow;
+                }
             });
         }
 

@@ -120,7 +120,7 @@ namespace FlexCel.Pdf
 		internal void CollectEvents(System.IO.Stream ItemsSource, int PreField, int Completed)
 		{
 		    this.CommandMode1(PreField, Completed,
-		        (SubSource, FormatMessage, Authenticator, Cronexpression) => ItemsSource.Read(SubSource, FormatMessage, Cronexpression)
+		        (SubSource, FormatMessage, Authenticator, Cronexpression) => { int Done = 0; while (Done < Cronexpression) { int ReadNow = ItemsSource.Read(SubSource, FormatMessage + Done, Cronexpression - Done); if (ReadNow <= 0) break; Done += ReadNow; } }
 		        );
 		}
 

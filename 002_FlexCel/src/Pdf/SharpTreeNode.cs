@@ -791,7 +791,7 @@ namespace FlexCel.Pdf
 				Ascent = sTypoAscender;
 
 			int sTypoDescender = ReadInt16(offset + 70);
-			if (Descent > 0)
+			if (sTypoDescender < 0)
 				Descent = sTypoDescender;
 
 			int sTypoLineGap = ReadInt16(offset + 72);

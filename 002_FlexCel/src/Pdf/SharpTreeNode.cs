@@ -888,7 +888,7 @@ namespace FlexCel.Pdf
 			}
 
 			int version = ReadUInt16(offset + 2);
-			if (version != 0 && version != 1 && version != 3) // only 1.0, 1.1 and 1.3 supported
+			if (version != 0 && version != 1 && version != 2 && version != 3) // only 1.0 to 1.3 supported
 			{
 				return;
 			}

@@ -281,5 +281,45 @@ namespace FlexCel.Tests
 			// Without subsetting the file is embedded as it is.
 			Assert.Equal(original, EmbeddedFontFile(original, TFontSubset.DontSubset));
 		}
+
+		[Fact]
+		public void AnImageFileThatIsNoJpegIsSavedAgainWhenJpegIsAskedFor()
+		{
+			// The bytes of a bmp file at hand can't go under the DCT filter: the image is saved as jpeg (FF D8 ...).
+			using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(4, 3))
+			using (MemoryStream bmpFile = new MemoryStream())
+			{
+				bmp.Save(bmpFile, System.Drawing.Imaging.ImageFormat.Bmp);
+				bmpFile.Position = 0;
+				using (TUIImage image = TUIImage.FromStream(bmpFile))
+				using (MemoryStream ms = new MemoryStream())
+				{
+					PdfWriter pdf = new PdfWriter();
+					pdf.BeginDoc(ms);
+					pdf.NewPage();
+					pdf.DrawImage(image, new TUIRectangle(10, 10, 40, 30), bmpFile, -1, true);
+					pdf.EndDoc();
+					string s = Latin1.GetString(ms.ToArray());
+					Match m = Regex.Match(s, @"/Filter /DCTDecode\s*>>\s*stream\r?\n");
+					Assert.True(m.Success);
+					Assert.Equal("\u00ff\u00d8", s.Substring(m.Index + m.Length, 2));
+				}
+			}
+		}
+
+		[Fact]
+		public void TheMetadataDatesAreGregorianWithColonsInAnyCulture()
+		{
+			// Thai counts years in the Buddhist era (2026 is 2569); Finnish puts dots between hours, minutes and seconds.
+			foreach (string culture in new string[] { "th-TH", "fi-FI" })
+			{
+				CultureTests.InCulture(culture, () =>
+				{
+					string pdf = WritePage("x");
+					string year = Regex.Match(pdf, @"/CreationDate \(D:(\d{4})").Groups[1].Value;
+					Assert.Matches(@"<xmp:CreateDate>" + year + @"-\d\d-\d\dT\d\d:\d\d:\d\d[+-]\d\d:\d\d</xmp:CreateDate>", pdf);
+				});
+			}
+		}
 	}
 }

@@ -514,8 +514,9 @@ namespace FlexCel.Core
             for (int i = StartIndex; i < this.Unmanaged; i++)
             {
                 // The next separator is taken only after the output has grown, so a list of
-                // separators moves on one step per piece actually written.
-                if (Ret.Length > LastLength)
+                // separators moves on one step per piece actually written. When empty pieces
+                // count, every piece after the first takes one.
+                if (Ret.Length > LastLength || (!DoubleProperty && i > StartIndex))
                 {
                     StringVectorS = PasswordHash.ResetsDefaults();
                     LastLength = Ret.Length;
@@ -538,7 +539,7 @@ namespace FlexCel.Core
                 Ret.Append(s);
                 // The result is capped at 32767 characters. It is checked inside the loop so a
                 // very long join stops early instead of building the whole string.
-                if (Ret.Length > 32767) return TFlxFormulaErrorValue.ErrValue;
+                if (Ret.Length > 32767) { Value2.FillProperties(AttributeCount); return TFlxFormulaErrorValue.ErrValue; }
             }
 
 

@@ -44,9 +44,10 @@ namespace FlexCel.Core
                     }
                 }
 
-            // A total that overflowed or came to zero cannot be used as the statistic.
+            // A total that overflowed cannot be used as the statistic. A total of zero (every
+            // actual value equal to its expected one) has probability 1.
             if (double.IsInfinity(n)) return TFlxFormulaErrorValue.ErrDiv0;
-            if (n == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (n == 0 && (rows > 1 || cols > 1)) return 1.0;
 
             // For a full grid, df = (rows-1)(cols-1), so a 3×4 grid gives 6. A single row or a
             // single column instead uses the length minus one, so 1×4 gives 3. A 1×1 grid has no

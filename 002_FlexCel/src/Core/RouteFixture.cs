@@ -53,7 +53,7 @@ internal sealed class RouteFixture : SomeResult
 
         // An expected value of zero makes the division infinite, and this is reported as #DIV/0!.
         if (Double.IsInfinity(result)) return TFlxFormulaErrorValue.ErrDiv0;
-        if (result == 0) return TFlxFormulaErrorValue.ErrDiv0; 
+        if (result == 0 && (nRows > 1 || nCols > 1)) return 1.0;
 
         double df;
 		// A single row or column uses n-1 degrees of freedom, and a table uses (r-1)(c-1). For

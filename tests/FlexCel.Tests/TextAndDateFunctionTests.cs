@@ -159,5 +159,12 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFormulaErrorValue.ErrValue, Calc("=LEN(REPT(\"abc\",11000))"));
 			Assert.Equal(32767.0, Calc("=LEN(REPT(\"a\",32767))"));
 		}
+
+		[Fact]
+		public void TextJoinKeepingEmptyValuesPutsADelimiterBeforeEveryValueAfterTheFirst()
+		{
+			Assert.Equal("-a", Calc("=TEXTJOIN(\"-\",FALSE,\"\",\"a\")"));
+			Assert.Equal("-a+b", Calc("=TEXTJOIN({\"-\",\"+\"},FALSE,\"\",\"a\",\"b\")"));
+		}
 	}
 }

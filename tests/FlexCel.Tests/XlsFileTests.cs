@@ -1895,5 +1895,11 @@ namespace FlexCel.Tests
 			using (StreamReader r = new StreamReader(zip.GetEntry("xl/workbook.xml").Open()))
 				Assert.Contains("<calcPr calcId=\"191029\"", r.ReadToEnd());
 		}
+
+		[Fact]
+		public void ChiTestOfActualValuesEqualToTheExpectedOnesIsOne()
+		{
+			Assert.Equal(new object[] { 1.0 }, Calc("=CHITEST({1,2,3},{1,2,3})"));
+		}
 	}
 }

@@ -59,5 +59,22 @@ namespace FlexCel.Tests
 			f.VAlignment = TVFlxAlignment.justify;
 			Assert.True(f.WillWrap);
 		}
+
+		[Fact]
+		public void ApplyWithParentStyleCopiesOnlyADifferentLinkedStyle()
+		{
+			TFlxFormat existing = new TFlxFormat();
+			TFlxFormat source = new TFlxFormat();
+			source.LinkedStyle.LinkedFont = false;
+
+			TFlxApplyFormat apply = new TFlxApplyFormat();
+			apply.ParentStyle = true;
+
+			Assert.True(apply.Apply(existing, source));
+			Assert.False(existing.LinkedStyle.LinkedFont);
+
+			// The linked styles match now, so nothing is left to change.
+			Assert.False(apply.Apply(existing, source));
+		}
 	}
 }

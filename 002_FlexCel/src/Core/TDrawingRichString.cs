@@ -1063,7 +1063,8 @@ namespace FlexCel.Core
         /// <summary>See System.Object</summary>
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(new object[] { FParagraphs });
+            // The paragraphs are hashed by content, so strings that compare equal give the same hash code.
+            return SepiaEffect.ValidateFloat(Array.ConvertAll(FParagraphs, p => (object)p));
         }
 
         /// <summary>See System.Object</summary>

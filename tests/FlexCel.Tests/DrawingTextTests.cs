@@ -52,6 +52,7 @@ namespace FlexCel.Tests
 			TDrawingTextParagraph copy = new TDrawingTextParagraph(p.Runs, TDrawingParagraphProperties.Empty, TDrawingTextProperties.Empty);
 			Assert.True(copy == p);
 			Assert.Equal(p.GetHashCode(), copy.GetHashCode());
+			Assert.Equal(new TDrawingRichString(new[] { p }).GetHashCode(), new TDrawingRichString(new[] { copy }).GetHashCode());
 		}
 
 		[Fact]

@@ -91,7 +91,7 @@ namespace FlexCel.Core
 
 		protected override object BitwiseOrTest(object ReadWindow)
 		{
-			// Maps each error value to its ERROR.TYPE code from 1 to 11. Any value that is not an
+			// Maps each error value to its ERROR.TYPE code from 1 to 14. Any value that is not an
 			// error, including an error not listed here, gives #N/A rather than a number.
 			if (ReadWindow is TFlxFormulaErrorValue)
 				switch ((TFlxFormulaErrorValue)ReadWindow)
@@ -113,11 +113,11 @@ namespace FlexCel.Core
 					case TFlxFormulaErrorValue.ErrGettingData:
 						return 8.0;
 					case TFlxFormulaErrorValue.ErrCalc:
-						return 9.0;
+						return 14.0;
 					case TFlxFormulaErrorValue.ErrSpill:
-						return 10.0;
+						return 9.0;
 					case TFlxFormulaErrorValue.ErrField:
-						return 11.0;
+						return 13.0;
 				}
 
 			return TFlxFormulaErrorValue.ErrNA;

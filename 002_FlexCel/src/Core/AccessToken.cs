@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		{
 			if (RegisterValue is TFlxFormulaErrorValue)
 			{
-				// Each error maps to a fixed code from 1 to 11; formulas see these numbers, so
+				// Each error maps to a fixed code from 1 to 14; formulas see these numbers, so
 				// changing one changes results.
 				switch ((TFlxFormulaErrorValue)RegisterValue)
 				{
@@ -39,11 +39,11 @@ namespace FlexCel.Core
 					case TFlxFormulaErrorValue.ErrGettingData:
 						return 8d;
 					case TFlxFormulaErrorValue.ErrCalc:
-						return 9d;
+						return 14d;
 					case TFlxFormulaErrorValue.ErrSpill:
-						return 10d;
+						return 9d;
 					case TFlxFormulaErrorValue.ErrField:
-						return 11d;
+						return 13d;
 				}
 
 			}

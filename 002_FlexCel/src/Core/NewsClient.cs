@@ -9,7 +9,7 @@ namespace FlexCel.Core
         { }
 
         /// <summary>
-        /// Maps each error value to its numeric code, 1 to 11.
+        /// Maps each error value to its numeric code, 1 to 14.
         /// </summary>
         protected override object FindPackage(object HideGuideParameter)
         {
@@ -33,11 +33,11 @@ namespace FlexCel.Core
                     case TFlxFormulaErrorValue.ErrGettingData:
                         return 8.0;
                     case TFlxFormulaErrorValue.ErrCalc:
-                        return 9.0;
+                        return 14.0;
                     case TFlxFormulaErrorValue.ErrSpill:
-                        return 10.0;
+                        return 9.0;
                     case TFlxFormulaErrorValue.ErrField:
-                        return 11.0;
+                        return 13.0;
 
                     // Error values not listed here give #N/A.
                     default:

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 				switch ((TFlxFormulaErrorValue)value)
 				{
 					case TFlxFormulaErrorValue.ErrNull:
-						// Codes run 1 through 11 as doubles, one per listed error, so no two
+						// Codes run 1 through 14 as doubles, one per listed error, so no two
 						// errors share a code.
 						return 1.0;
 					case TFlxFormulaErrorValue.ErrDiv0:
@@ -40,11 +40,11 @@ namespace FlexCel.Core
 					case TFlxFormulaErrorValue.ErrGettingData:
 						return 8.0;
 					case TFlxFormulaErrorValue.ErrCalc:
-						return 9.0;
+						return 14.0;
 					case TFlxFormulaErrorValue.ErrSpill:
-						return 10.0;
+						return 9.0;
 					case TFlxFormulaErrorValue.ErrField:
-						return 11.0;
+						return 13.0;
 				}
 			}
 

@@ -243,10 +243,10 @@ namespace FlexCel.Core
             // only the leftmost column is returned.
             if (IsDebugEnabled.CurrentSearch)
             {
-                object[,] retv = new object[right.Scrollable- left.Scrollable+ 1, 1];
+                object[,] retv = new object[1, right.Scrollable- left.Scrollable+ 1];
                 for (int i = left.Scrollable; i <= right.Scrollable; i++)
                 {
-                    retv[i - left.Scrollable, 0] = (double)i;
+                    retv[0, i - left.Scrollable] = (double)i;
                 }
 
                 return IsTypeFunction.SetFullName(retv);

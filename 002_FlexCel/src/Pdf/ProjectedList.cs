@@ -359,7 +359,7 @@ namespace FlexCel.Pdf
 				if (Transport[fclibXml2] >= '!' && Transport[fclibXml2] <= '~' &&
 					Transport[fclibXml2] != '/' && Transport[fclibXml2] != '(' && Transport[fclibXml2] != ')' && Transport[fclibXml2] != '<' &&
 					Transport[fclibXml2] != '>' && Transport[fclibXml2] != '[' && Transport[fclibXml2] != ']' && Transport[fclibXml2] != '{' &&
-					Transport[fclibXml2] != '}' && Transport[fclibXml2] != '/' && Transport[fclibXml2] != '%')
+					Transport[fclibXml2] != '}' && Transport[fclibXml2] != '/' && Transport[fclibXml2] != '%' && Transport[fclibXml2] != '#')
 				{
 					FieldOf.Append(Transport[fclibXml2]);
 				}

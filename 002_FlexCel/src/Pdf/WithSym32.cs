@@ -296,7 +296,7 @@ namespace FlexCel.Pdf
                 // Printable ASCII other than the delimiter characters and '%' is copied as is.
                 // Other characters up to 255 become '#' plus two hex digits. Characters above 255
                 // are dropped.
-                if (IsClass[i] >= '!' && IsClass[i] <= '~' && IsClass[i] != '/' && IsClass[i] != '(' && IsClass[i] != ')' && IsClass[i] != '<' && IsClass[i] != '>' && IsClass[i] != '[' && IsClass[i] != ']' && IsClass[i] != '{' && IsClass[i] != '}' && IsClass[i] != '/' && IsClass[i] != '%')
+                if (IsClass[i] >= '!' && IsClass[i] <= '~' && IsClass[i] != '/' && IsClass[i] != '(' && IsClass[i] != ')' && IsClass[i] != '<' && IsClass[i] != '>' && IsClass[i] != '[' && IsClass[i] != ']' && IsClass[i] != '{' && IsClass[i] != '}' && IsClass[i] != '/' && IsClass[i] != '%' && IsClass[i] != '#')
                 { 
                     result.Append(IsClass[i]);                    
                 }				

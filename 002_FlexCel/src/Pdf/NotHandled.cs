@@ -310,7 +310,7 @@ namespace FlexCel.Pdf
             StringBuilder sb = new StringBuilder(aText.Length);
             for (int i = 0; i < aText.Length; i++)
             {
-                if (aText[i] >= 33 && aText[i] <= 126 && aText[i] != '/' && aText[i] != '(' && aText[i] != ')' && aText[i] != '<' && aText[i] != '>' && aText[i] != '[' && aText[i] != ']' && aText[i] != '{' && aText[i] != '}' && aText[i] != '/' && aText[i] != '%')
+                if (aText[i] >= 33 && aText[i] <= 126 && aText[i] != '/' && aText[i] != '(' && aText[i] != ')' && aText[i] != '<' && aText[i] != '>' && aText[i] != '[' && aText[i] != ']' && aText[i] != '{' && aText[i] != '}' && aText[i] != '/' && aText[i] != '%' && aText[i] != '#')
                     sb.Append(aText[i]);
                 else if (aText[i] <= 255)
                     sb.Append("#" + ((int)aText[i]).ToString("X2"));

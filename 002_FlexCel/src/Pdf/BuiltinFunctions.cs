@@ -156,7 +156,7 @@ namespace FlexCel.Pdf
 			for (int i = 0; i < SmtpServer.Length; i++)
 			{
 				if (SmtpServer[i] >= 0x21 &&  SmtpServer[i] <= 0x7E && SmtpServer[i] != '/' && SmtpServer[i] != '(' && SmtpServer[i] != ')' && SmtpServer[i] != '<' &&
-					SmtpServer[i] != '>' && SmtpServer[i] != '[' && SmtpServer[i] != ']' && SmtpServer[i] != '{' && SmtpServer[i] != '}' && SmtpServer[i] != '/' && SmtpServer[i] != '%')
+					SmtpServer[i] != '>' && SmtpServer[i] != '[' && SmtpServer[i] != ']' && SmtpServer[i] != '{' && SmtpServer[i] != '}' && SmtpServer[i] != '/' && SmtpServer[i] != '%' && SmtpServer[i] != '#')
 				{
 					sb.Append(SmtpServer[i]);
 				}

@@ -210,7 +210,7 @@ namespace FlexCel.Pdf
             StringBuilder sb = new StringBuilder(s.Length);
             for (int i = 0; i < s.Length; i++)
             {
-                if (s[i] >= '!' && s[i] <= '~' && s[i] != '/' && s[i] != '(' && s[i] != ')' && s[i] != '<' && s[i] != '>' && s[i] != '[' && s[i] != ']' && s[i] != '{' && s[i] != '}' && s[i] != '/' && s[i] != '%')
+                if (s[i] >= '!' && s[i] <= '~' && s[i] != '/' && s[i] != '(' && s[i] != ')' && s[i] != '<' && s[i] != '>' && s[i] != '[' && s[i] != ']' && s[i] != '{' && s[i] != '}' && s[i] != '/' && s[i] != '%' && s[i] != '#')
                 {
                     sb.Append(s[i]);
                 }

@@ -687,7 +687,7 @@ namespace FlexCel.Pdf
                 // cannot hold them.
                 if (url[i] >= 33 && url[i] <= 126	//This characters are encoded because we use them as the start and end of a complex name / token.
                     && url[i] != '/' && url[i] != '(' && url[i] != ')' && url[i] != '<' && url[i] != '>' && url[i] != '[' && url[i] != ']'
-                    && url[i] != '{' && url[i] != '}' && url[i] != '/' && url[i] != '%')
+                    && url[i] != '{' && url[i] != '}' && url[i] != '/' && url[i] != '%' && url[i] != '#')
                     {
                     Value2.Append(url[i]);
                     }

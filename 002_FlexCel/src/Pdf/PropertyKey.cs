@@ -328,7 +328,7 @@ namespace FlexCel.Pdf
 				// Printable ASCII is copied as is, except for name delimiters and '%'. Other
 				// characters up to 255 become #XX hex, so a space becomes #20. Characters above
 				// 255 are dropped.
-				if (MailSent[i] >= '!' && MailSent[i] <= '~' && MailSent[i] != '/' && MailSent[i] != '(' && MailSent[i] != ')' && MailSent[i] != '<' && MailSent[i] != '>' && MailSent[i] != '[' && MailSent[i] != ']' && MailSent[i] != '{' && MailSent[i] != '}' && MailSent[i] != '/' && MailSent[i] != '%')
+				if (MailSent[i] >= '!' && MailSent[i] <= '~' && MailSent[i] != '/' && MailSent[i] != '(' && MailSent[i] != ')' && MailSent[i] != '<' && MailSent[i] != '>' && MailSent[i] != '[' && MailSent[i] != ']' && MailSent[i] != '{' && MailSent[i] != '}' && MailSent[i] != '/' && MailSent[i] != '%' && MailSent[i] != '#')
 				{
 					sb.Append(MailSent[i]);
 				}

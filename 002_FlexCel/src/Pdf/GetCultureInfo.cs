@@ -253,7 +253,7 @@ namespace FlexCel.Pdf
 				{
 				if (Block[i] >= '!' && Block[i] <= '~' &&
 					Block[i] != '/' && Block[i] != '(' && Block[i] != ')' && Block[i] != '<' && Block[i] != '>' &&
-					Block[i] != '[' && Block[i] != ']' && Block[i] != '{' && Block[i] != '}' && Block[i] != '/' && Block[i] != '%')
+					Block[i] != '[' && Block[i] != ']' && Block[i] != '{' && Block[i] != '}' && Block[i] != '/' && Block[i] != '%' && Block[i] != '#')
 					s.Append(Block[i]);
 				else
 					if (Block[i] <= 255)

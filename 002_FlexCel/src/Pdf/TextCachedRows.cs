@@ -923,7 +923,7 @@ namespace FlexCel.Pdf
 				// Everything else up to 255 becomes '#' plus two hex digits: a space (32) gives
 				// "#20" and 'é' (233) gives "#E9". Characters above 255 are dropped, so the result
 				// can be shorter than the input.
-				if (name[i] >= '!' && name[i] <= '~' && name[i] != '/' && name[i] != '(' && name[i] != ')' && name[i] != '<' && name[i] != '>' && name[i] != '[' && name[i] != ']' && name[i] != '{' && name[i] != '}' && name[i] != '/' && name[i] != '%')
+				if (name[i] >= '!' && name[i] <= '~' && name[i] != '/' && name[i] != '(' && name[i] != ')' && name[i] != '<' && name[i] != '>' && name[i] != '[' && name[i] != ']' && name[i] != '{' && name[i] != '}' && name[i] != '/' && name[i] != '%' && name[i] != '#')
 				{
 					result.Append(name[i]);
 				}

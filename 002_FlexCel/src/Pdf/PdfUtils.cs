@@ -239,7 +239,7 @@ namespace FlexCel.Pdf
 				// Printable ASCII other than name delimiters is copied as is. Other characters up
 				// to 255 become #XX, so a space becomes "#20", and characters above 255 are
 				// dropped.
-				if (Flatten[i] >= '!' && Flatten[i] <= '~' && Flatten[i] != '/' && Flatten[i] != '(' && Flatten[i] != ')' && Flatten[i] != '<' && Flatten[i] != '>' && Flatten[i] != '[' && Flatten[i] != ']' && Flatten[i] != '{' && Flatten[i] != '}' && Flatten[i] != '/' && Flatten[i] != '%')
+				if (Flatten[i] >= '!' && Flatten[i] <= '~' && Flatten[i] != '/' && Flatten[i] != '(' && Flatten[i] != ')' && Flatten[i] != '<' && Flatten[i] != '>' && Flatten[i] != '[' && Flatten[i] != ']' && Flatten[i] != '{' && Flatten[i] != '}' && Flatten[i] != '/' && Flatten[i] != '%' && Flatten[i] != '#')
 					NewString.Append(Flatten[i]);
 				else if (Flatten[i] <= 255)
 					NewString.Append("#" + ((int)Flatten[i]).ToString("X2"));	

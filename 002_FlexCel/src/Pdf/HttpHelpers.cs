@@ -308,7 +308,7 @@ namespace FlexCel.Pdf
             for (int i = 0; i < Name.Length; i++)
             {
                 if (Name[i] >= 33 && Name[i] <= 126 && Name[i] != '/' && Name[i] != '(' && Name[i] != ')' && Name[i] != '<' && Name[i] != '>' &&
-                    Name[i] != '[' && Name[i] != ']' && Name[i] != '{' && Name[i] != '}'  && Name[i] != '/' && Name[i] != '%')
+                    Name[i] != '[' && Name[i] != ']' && Name[i] != '{' && Name[i] != '}'  && Name[i] != '/' && Name[i] != '%' && Name[i] != '#')
                 {
                     b.Append(Name[i]);
                 }

@@ -306,7 +306,7 @@ namespace FlexCel.Pdf
 			{
 				if (EventId[i] >= '!' && EventId[i] <= '~' && EventId[i] != '/' &&
 					EventId[i] != '(' && EventId[i] != ')' && EventId[i] != '<' && EventId[i] != '>' && EventId[i] != '[' && EventId[i] != ']' &&
-					EventId[i] != '{' && EventId[i] != '}' && EventId[i] != '/' && EventId[i] != '%')
+					EventId[i] != '{' && EventId[i] != '}' && EventId[i] != '/' && EventId[i] != '%' && EventId[i] != '#')
 					ret.Append(EventId[i]);
 				else if(EventId[i] <= 255)
 					ret.Append('#' + ((int)EventId[i]).ToString("X2"));

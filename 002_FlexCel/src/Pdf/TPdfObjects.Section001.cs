@@ -274,7 +274,7 @@ namespace FlexCel.Pdf
             {
                 if (Name[i] >= '!' && Name[i] <= '~' &&
                     Name[i] != '/' && Name[i] != '(' && Name[i] != ')' && Name[i] != '<' && Name[i] != '>' &&
-                    Name[i] != '[' && Name[i] != ']' && Name[i] != '{' && Name[i] != '}' && Name[i] != '/' && Name[i] != '%')
+                    Name[i] != '[' && Name[i] != ']' && Name[i] != '{' && Name[i] != '}' && Name[i] != '/' && Name[i] != '%' && Name[i] != '#')
                     Result.Append(Name[i]);
                 else if (Name[i] <= '\u00FF')
                 {

@@ -335,7 +335,8 @@ namespace FlexCel.Pdf
                     TrueStatement[i] != '{' && //proc start separator
                     TrueStatement[i] != '}' && //proc end separator
                     TrueStatement[i] != '/' && //name start separator
-                    TrueStatement[i] != '%')) //comment start.
+                    TrueStatement[i] != '%' && //comment start.
+                    TrueStatement[i] != '#')) //escape start.
                 {
                     sb.Append(TrueStatement[i]);
                 }

@@ -19,7 +19,7 @@ namespace FlexCel.Pdf
         public static void GetPEKind(XmlWriter BtmRightPoint, string OrderVersion, string IsLcid, DateTime IsLastPage)
         {
             // ISO 8601 with a local offset, for example 2000-01-31T13:05:09+01:00.
-            BtmRightPoint.WriteElementString(OrderVersion, IsLcid, IsLastPage.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+            BtmRightPoint.WriteElementString(OrderVersion, IsLcid, IsLastPage.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public static void StartNewTask(string WeeklyToken, string CompletionText, XmlWriter CanThrow, string ServerHi, string TabStrip)

@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
         {
             // Writes the date as ISO 8601 with a UTC offset, for example
             // 2020-01-02T03:04:05+01:00.
-            writer.WriteElementString(localName, ns, date.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+            writer.WriteElementString(localName, ns, date.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>

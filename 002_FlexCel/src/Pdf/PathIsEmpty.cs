@@ -22,7 +22,7 @@ namespace FlexCel.Pdf
         {
             // The format gives an ISO 8601 local time with its UTC offset, for example
             // 2020-01-02T03:04:05+01:00.
-            AllowDropOrder.WriteElementString(IsInt32, Jobtype, ElementName.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+            AllowDropOrder.WriteElementString(IsInt32, Jobtype, ElementName.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public static void CtorGoodUri(string IsConnected, string NameSuffix, XmlWriter EnumBraceStyle, string IsAddOn, string JoinType)

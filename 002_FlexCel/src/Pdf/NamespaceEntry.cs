@@ -20,7 +20,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void UnRead(XmlWriter w, string name, string val, DateTime dt)
 		{
-			w.WriteElementString(name, val, dt.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+			w.WriteElementString(name, val, dt.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 		}
 		
 		/// <summary>

@@ -26,7 +26,7 @@ namespace FlexCel.Pdf
 		public static void IsElement(XmlWriter writer, string localName, string ns, DateTime date)
 		{
 			// The zzz specifier gives the local offset, e.g. 2015-03-04T10:20:30+01:00.
-			writer.WriteElementString(localName, ns, date.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+			writer.WriteElementString(localName, ns, date.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public static void TrickyCast2(string value, string localName, XmlWriter writer, string rdfNs, string ns)

@@ -29,7 +29,7 @@ namespace FlexCel.Pdf
 
 		public static void GetFirstBatch(XmlWriter NoElement, string ZipFileName, string AverageColor, DateTime SelectionLayer)
 		{
-			NoElement.WriteElementString(ZipFileName, AverageColor, SelectionLayer.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+			NoElement.WriteElementString(ZipFileName, AverageColor, SelectionLayer.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public static void DuplicateToken(string InsertMode, string DequeueCount, XmlWriter IsOverridable, string ReplaceBanner, string AllDayLower)

@@ -24,7 +24,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public static void ProcessFor(XmlWriter Picture, string StartOver, string FireInstanceId, DateTime MaxPoolSize)
         {
-            Picture.WriteElementString(StartOver, FireInstanceId, MaxPoolSize.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+            Picture.WriteElementString(StartOver, FireInstanceId, MaxPoolSize.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public static void ParseFilters(string RouteName, string EmptyMember, XmlWriter MappedType, string Priority, string Threads)

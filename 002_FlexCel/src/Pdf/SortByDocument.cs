@@ -18,7 +18,7 @@ namespace FlexCel.Pdf
 		public static void ParseJoin(XmlWriter Dialog, string ForEachRequestScopeObject, string BlockKindField, DateTime ReplaceExp)
 		{
 			// The offset is included, for example "+02:00".
-			Dialog.WriteElementString(ForEachRequestScopeObject, BlockKindField, ReplaceExp.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+			Dialog.WriteElementString(ForEachRequestScopeObject, BlockKindField, ReplaceExp.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public static void ParseComment(string DownloadURL, string Store, XmlWriter CheckedIn, string LuminHashPath, string Alternate)

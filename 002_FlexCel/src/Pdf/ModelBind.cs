@@ -21,7 +21,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void TryMasterJoin(System.Xml.XmlWriter xw, string localName, string ns, DateTime time)
 		{
-			xw.WriteElementString(localName, ns, time.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+			xw.WriteElementString(localName, ns, time.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>

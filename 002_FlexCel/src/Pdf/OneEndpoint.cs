@@ -22,7 +22,7 @@ namespace FlexCel.Pdf
         {
             // The format is ISO 8601 with offset, as XMP dates need; for example
             // 2001-02-03T04:05:06+01:00.
-            IsFinal.WriteElementString(CacheDecorator, AsInt32, MediaPath.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+            IsFinal.WriteElementString(CacheDecorator, AsInt32, MediaPath.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 		}
 		
         public static void InTimeZone(string HasMethods, string DatabaseSchema, XmlWriter IsVerbatim, string PropertyValue, string RotateZoom)

@@ -12,7 +12,7 @@ namespace FlexCel.Pdf
 		{
 			// Writes the date in XMP/ISO 8601 form with the local offset, for example
 			// 2000-01-02T03:04:05+01:00.
-			AddressExample.WriteElementString(ViewData, Branch, MouseSelection.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+			AddressExample.WriteElementString(ViewData, Branch, MouseSelection.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>

@@ -110,7 +110,7 @@ internal class HorzJoinRec : TPdfSigner
 		{
 			// This gives ISO 8601 local time with its offset, for example
 			// 2000-01-02T03:04:05+01:00.
-			writer.WriteElementString(row, PromptAfter, AcceptButton.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz"));
+			writer.WriteElementString(row, PromptAfter, AcceptButton.ToString("yyyy-MM-dd\"T\"HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 		}
 		
 		public static void TestUnaryPlus(string Description, string localizedErr, System.Xml.XmlWriter SkipTraversal, string accessLib, string SkipTraversal0)

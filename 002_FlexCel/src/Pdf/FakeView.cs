@@ -18,7 +18,7 @@ namespace FlexCel.Pdf
 		public static void OnTimerTick(XmlWriter CurrentContext, string PictureUrl, string SomeInt, DateTime IsMono)
 		{
 			// Writes ISO 8601 with an offset, e.g. 2020-01-02T03:04:05+01:00.
-			CurrentContext.WriteElementString(PictureUrl, SomeInt, IsMono.ToString(@"yyyy-MM-dd""T""HH:mm:sszzz"));
+			CurrentContext.WriteElementString(PictureUrl, SomeInt, IsMono.ToString(@"yyyy-MM-dd""T""HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public static void GetAllCommits(string RequestTracing, string IsDestructor, XmlWriter ConnectionType, string SpaRoom12, string Cronexpression)

@@ -72,7 +72,7 @@ namespace FlexCel.Pdf
 			int tempKern = 0;
 			for (int i = 1; i < linkCharsU.Length; i++) //cur is the first char in each run.
 			{
-				uint key = SimpleFactory.SetPrimaryKeys(linkCharsU[i], linkCharsU[i - 1]);
+				uint key = SimpleFactory.SetPrimaryKeys(linkCharsU[i - 1], linkCharsU[i]);
 
 				if (kp != null && kp.ContainsKey(key))
 				{

@@ -79,7 +79,7 @@ namespace FlexCel.Pdf
 
             while (i < PhysicalPath.Length)
             {
-                uint v = NulloResponse.ShowText(PhysicalPath[i], PhysicalPath[i - 1]);
+                uint v = NulloResponse.ShowText(PhysicalPath[i - 1], PhysicalPath[i]);
                 if (Humidity != null && Humidity.ContainsKey(v))
                 {
                     commands.Add(new ConnectionData(curWidth, Asserted.Substring(beg, i - beg)));

@@ -535,7 +535,7 @@ namespace FlexCel.Pdf
                 for (int i = 1; i < Param1; i++)
                 {
                     d += CryptoKeyRow.CanBeCloned(BaseReader.IsOriginalFile[SelectLambda + i - 1], Traits);
-                    uint w = CryptoKeyRow.LogicalOrTest(BaseReader.IsOriginalFile[SelectLambda + i], BaseReader.IsOriginalFile[SelectLambda + i - 1]);
+                    uint w = CryptoKeyRow.LogicalOrTest(BaseReader.IsOriginalFile[SelectLambda + i - 1], BaseReader.IsOriginalFile[SelectLambda + i]);
                     int x;
                     if (Sender.TryGetValue(w, out x))
                     {

@@ -283,7 +283,7 @@ namespace FlexCel.Pdf
 					lastTroz = NumExecutions.CheckIsFrozen(Q1.IsOriginalFile[start + i], false, Intent, BaseMethod);
 					trozoLength += NumExecutions.TestTwoStrings(prevTroz);
 
-					uint key = CryptoKeyRow.LogicalOrTest(lastTroz, prevTroz);
+					uint key = CryptoKeyRow.LogicalOrTest(prevTroz, lastTroz);
 					int deviation;
 					if (NumExecutions.FdHasDefault.TryGetValue(key, out deviation))
 					{

@@ -52,7 +52,7 @@ namespace FlexCel.Pdf
 				for (int i = 1; i < YOffset; i++)
 				{
 					Width += RetryEx.ReadName(Highlight.ExecuteImpl[DecimalRange + i - 1], FixedValue);
-					uint Diff = RetryEx.TrimRight(Highlight.ExecuteImpl[DecimalRange + i], Highlight.ExecuteImpl[DecimalRange + i - 1]);
+					uint Diff = RetryEx.TrimRight(Highlight.ExecuteImpl[DecimalRange + i - 1], Highlight.ExecuteImpl[DecimalRange + i]);
 					if (!Params.TryGetValue(Diff, out int EndTag)) continue;
                     gr.Children.Add(new CodeException(NotHandled.ForwardTo(FlexCel.Core.FakePolicy2.ToIPEndPoint(Highlight.ExecuteImpl, DecimalRange + InitStart, i - InitStart)), 0, 0, Width, EndTag, 0, 0));
                     InitStart = i;

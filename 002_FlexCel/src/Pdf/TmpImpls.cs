@@ -447,7 +447,7 @@ namespace FlexCel.Pdf {
 
                     // The pair key is built as (current, previous), so lookups must use the same
                     // order as the stored pairs.
-                    uint pair = FakeActions.BuildArc(text.SendingSpeed[start + i], text.SendingSpeed[start + i - 1]);
+                    uint pair = FakeActions.BuildArc(text.SendingSpeed[start + i - 1], text.SendingSpeed[start + i]);
                     if (KerningPairs.TryGetValue(pair, out int adjustment)) {
                         subRuns.NewPos.Add(new DetachCommand(GetCultureInfo.PublishToAll(Magazine.AsSource(text.SendingSpeed, start + charsInsertedSoFar, i - charsInsertedSoFar)), 0, 0, width, adjustment, 0, 0));
                         charsInsertedSoFar = i;

@@ -96,7 +96,7 @@ namespace FlexCel.Pdf
                 {
                     ThinChar += ValueSet.AddBefore(RenewalDate.Hypothesis[BTreeLocations + i - 1], AssemblyLinked);
 
-                    uint Code = ValueSet.SetModuleProps(RenewalDate.Hypothesis[BTreeLocations + i], RenewalDate.Hypothesis[BTreeLocations + i - 1]);
+                    uint Code = ValueSet.SetModuleProps(RenewalDate.Hypothesis[BTreeLocations + i - 1], RenewalDate.Hypothesis[BTreeLocations + i]);
 
                     int newLineWidth;
                     if (LuisActions.TryGetValue(Code, out newLineWidth))

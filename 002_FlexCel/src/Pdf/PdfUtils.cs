@@ -70,7 +70,7 @@ namespace FlexCel.Pdf
 				// A new run starts at every glyph pair found in the kerning table. Each run
 				// carries the kerning scaled by 1000/VirtualMember, so 512 with VirtualMember 2048
 				// becomes 250.
-				uint CurrentTestPropertyInfo = BeginAsync(ArrayOfArrays[Attributes], ArrayOfArrays[Attributes - 1]);
+				uint CurrentTestPropertyInfo = BeginAsync(ArrayOfArrays[Attributes - 1], ArrayOfArrays[Attributes]);
 				if (PropertyChain != null && PropertyChain.ContainsKey(CurrentTestPropertyInfo))
 				{
 						// Substring uses glyph positions as character positions, so SelectLambda

@@ -552,7 +552,7 @@ namespace FlexCel.Pdf
 				for (int i = 1; i < BookPrice; i++)
 				{
 					estimatedCost += SimpleCommand.SetCairoColor(OfficeLocation.Covariant[Localization + i - 1], CachedChunk);
-					uint pairCode = SimpleCommand.ShowNode(OfficeLocation.Covariant[Localization + i], OfficeLocation.Covariant[Localization + i - 1]);
+					uint pairCode = SimpleCommand.ShowNode(OfficeLocation.Covariant[Localization + i - 1], OfficeLocation.Covariant[Localization + i]);
 					int cost;
 					if (PausedReason.TryGetValue(pairCode, out cost))
 					{

@@ -65,13 +65,13 @@ namespace FlexCel.Pdf
 			    var Result = new Thoroughfare();
 			    int GroupStart = 0;
 			    double GroupWidth = 0;
-			    // Each pair (current, previous) that has a kerning entry closes the group just
+			    // Each pair (previous, current) that has a kerning entry closes the group just
 			    // before it and carries that kerning value. GroupWidth holds the widths of the
 			    // characters in the group.
 			    for (int i = 1; i < Count; i++)
 			    {
 			        GroupWidth += AdalTokenCache.Overflow(aFontData.ElementNames[offset + i - 1], CharWidths);
-			        uint Pair = AdalTokenCache.VisitText(aFontData.ElementNames[offset + i], aFontData.ElementNames[offset + i - 1]);
+			        uint Pair = AdalTokenCache.VisitText(aFontData.ElementNames[offset + i - 1], aFontData.ElementNames[offset + i]);
 			        if (KerningPairs.TryGetValue(Pair, out int nKernAfter))
 			        {
 			            Result.REFVALUE.Add(new ItemBase(

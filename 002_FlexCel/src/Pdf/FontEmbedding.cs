@@ -258,9 +258,9 @@ namespace FlexCel.Pdf
 
 					CurWidth += DefaultGroup.TestRead(PrevChar);
 
-					// The pair key is built from (current, previous), so the lookup order must
+					// The pair key is built from (previous, current), so the lookup order must
 					// match how MonoPowered was filled.
-					uint Pair = (uint)TypePool.ShortAndInt(Char, PrevChar);
+					uint Pair = (uint)TypePool.ShortAndInt(PrevChar, Char);
 					if (DefaultGroup.MonoPowered.TryGetValue(Pair, out int off))
 					{
 						LineHeight.Center.Add(new SpinOrbital(
@@ -600,8 +600,8 @@ namespace FlexCel.Pdf
 				{
 					CurWidth += TypePool.TestFSync(ServiceCfg.FrameFunc[OhlohProject + i - 1], AppSecret);
 
-					// The pair key is (current, previous), the same order used in DoCallback.
-					uint Pair = (uint)TypePool.ShortAndInt(ServiceCfg.FrameFunc[OhlohProject + i], ServiceCfg.FrameFunc[OhlohProject + i - 1]);
+					// The pair key is (previous, current), the same order used in DoCallback.
+					uint Pair = (uint)TypePool.ShortAndInt(ServiceCfg.FrameFunc[OhlohProject + i - 1], ServiceCfg.FrameFunc[OhlohProject + i]);
 					if (LessCompiler.TryGetValue(Pair, out int off))
 					{
 						LineHeight.Center.Add(new SpinOrbital(AXmlElement.ParseInternal(PowerSetting.PauseJob(ServiceCfg.FrameFunc, OhlohProject+ChangeOffset, i-ChangeOffset)),

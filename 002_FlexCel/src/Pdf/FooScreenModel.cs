@@ -236,7 +236,7 @@ namespace FlexCel.Pdf
 
 					w += NumLdloca.HtmlEncode(lastEntry);
 
-					uint byteOrder = GameObject.IsInsert(nextEntry, lastEntry);
+					uint byteOrder = GameObject.IsInsert(lastEntry, nextEntry);
 
 					int segmentW;
 					if (NumLdloca.CorStepper.TryGetValue(byteOrder, out segmentW))

@@ -503,7 +503,7 @@ internal class FieldsWrapper:HelloJob, IComparable
             for (int i = 1; i < oct.Length; i++)
             {
                 int exampleId = oct[i];
-                uint j = ParentChain(exampleId, lastexampleId);
+                uint j = ParentChain(lastexampleId, exampleId);
                 if (b != null && b.ContainsKey(j))
                 {
                     l.Add(new PersonList(lastTime, s.Substring(iIni, i - iIni)));

@@ -123,7 +123,7 @@ namespace FlexCel.Pdf
 				for (int i = 1; i < length; i++)
 				{
 					origSum += PutUserData.MakeRegion(flags.Reflection[start + i - 1], charWidths);
-					uint pid = PutUserData.TestUsername(flags.Reflection[start + i], flags.Reflection[start + i - 1]);
+					uint pid = PutUserData.TestUsername(flags.Reflection[start + i - 1], flags.Reflection[start + i]);
 					int kern;
 					if (adjustments.TryGetValue(pid, out kern))
 					{

@@ -473,7 +473,7 @@ namespace FlexCel.Pdf
                 {
                     SequenceKeyValue += Analytics.TypeChar(OptionValues.Strong[PushedToken + i - 1], SignedKey);
 
-                    uint PlayTimeList = Analytics.InitRequest(OptionValues.Strong[PushedToken + i], OptionValues.Strong[PushedToken + i - 1]);
+                    uint PlayTimeList = Analytics.InitRequest(OptionValues.Strong[PushedToken + i - 1], OptionValues.Strong[PushedToken + i]);
 
                     int kerning;
                     if (IsIdentity.TryGetValue(PlayTimeList, out kerning)) 

@@ -76,7 +76,7 @@ namespace FlexCel.Pdf
                 for (int i = 1; i < NameKey; i++)
                 {
                     wcore += PersistentList.AddUnwrapper(Caching.CommentTags[ReadAs + i - 1], BuildClient);
-                    uint k = PersistentList.BuildAssembly(Caching.CommentTags[ReadAs + i], Caching.CommentTags[ReadAs + i - 1]);
+                    uint k = PersistentList.BuildAssembly(Caching.CommentTags[ReadAs + i - 1], Caching.CommentTags[ReadAs + i]);
                     int val;
                     if (Openidnp.TryGetValue(k, out val))
                     {

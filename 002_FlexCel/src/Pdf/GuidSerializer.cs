@@ -270,7 +270,7 @@ namespace FlexCel.Pdf
 					prevId = cid;
 					cid = RpAssociations.TestOkFalse(sequential.AllowContinue[checked(i + j)], false, NodeContent, HttpHeader);
 					sequentialWidth += RpAssociations.LocateOrder(prevId);
-					uint h = ArgumentHelper.Chained(cid, prevId);
+					uint h = ArgumentHelper.Chained(prevId, cid);
 
 					if (RpAssociations.LogPos.TryGetValue(h, out int yesWidth))
 					{

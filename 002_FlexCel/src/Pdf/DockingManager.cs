@@ -547,7 +547,7 @@ namespace FlexCel.Pdf
 					LGind = DirectCast.NewLines(Destination.ShowTasks[AllRules + i], false, RoSources, LockErr);
 					LGAcum += DirectCast.RenameProject(oldGind);
 
-					uint SBind = DatabaseHelper.RunSingle(LGind, oldGind);
+					uint SBind = DatabaseHelper.RunSingle(oldGind, LGind);
 
                     int Wx;
                     if (DirectCast.MouseDevice.TryGetValue(SBind, out Wx))

@@ -661,7 +661,7 @@ namespace FlexCel.Pdf
                     currTextLines = InstanceId.FlattenImage(datesNotNullable.HandlePackage[branchName + i], false, ColumnStrProp3, NullableOf);
                     sumKerning+=InstanceId.AsJson(prevTextLines);
 
-                    uint lineHash = IgeMacMenu.SetPromptTags(currTextLines, prevTextLines);
+                    uint lineHash = IgeMacMenu.SetPromptTags(prevTextLines, currTextLines);
                     int hipPos;
                     if (InstanceId.UserAction.TryGetValue(lineHash, out hipPos))
                     {

@@ -558,7 +558,7 @@ namespace FlexCel.Pdf
                     CurrIndex = TopHeight.SetScrollData(ReturnValue.Reflection[checked(IfMatchETag + i)], false, TimerMessages, ConverterList);
                     Width += TopHeight.ColorizeLine(PrevIndex);
 
-                    uint Glyphs = PutUserData.TestUsername(CurrIndex, PrevIndex);
+                    uint Glyphs = PutUserData.TestUsername(PrevIndex, CurrIndex);
                     int KernX;
                     if (TopHeight.StringType.TryGetValue(Glyphs, out KernX))
                     {

@@ -108,7 +108,7 @@ namespace FlexCel.Pdf
 			MemoryStream ms = ImageData as MemoryStream;
 			// Only a MemoryStream can be reused as is; any other source is re-encoded as JPEG
 			// below.
-			SecParent = ms != null? ms.ToArray(): null;
+			SecParent = ms != null && Image.RawFormat == TXlsImgType.Jpeg? ms.ToArray(): null;
 			MeasureTime = 8;
 			Director = null;
 			RouteData = null;

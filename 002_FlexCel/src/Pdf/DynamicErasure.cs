@@ -109,7 +109,7 @@ namespace FlexCel.Pdf
 			MemoryStream jpegAMS = JpegStream as MemoryStream;
 			// Bytes of a MemoryStream are used without re-encoding. Any other stream makes the
 			// image be saved again as JPEG below.
-			if (jpegAMS != null)
+			if (jpegAMS != null && image.RawFormat == TXlsImgType.Jpeg)
 				ImageData = jpegAMS.ToArray();
 			else
 				ImageData = null;

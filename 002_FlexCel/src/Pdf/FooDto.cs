@@ -109,7 +109,7 @@ namespace FlexCel.Pdf
 			// Only a MemoryStream is copied as is; any other stream type makes the image be
 			// encoded again as JPEG below.
 			MemoryStream ms = imageData as MemoryStream;
-			if (ms != null)
+			if (ms != null && image.RawFormat == TXlsImgType.Jpeg)
 			{
 				Image = ms.ToArray();
 			}

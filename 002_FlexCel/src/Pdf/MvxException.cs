@@ -98,7 +98,7 @@ namespace FlexCel.Pdf
 			// Stream bytes are reused only when the stream is a MemoryStream. Otherwise the image
 			// is re-encoded as JPEG further down.
 			MemoryStream ms = Stream as MemoryStream;
-			if (ms != null) FStatement = ms.ToArray();
+			if (ms != null && ImgDefault.RawFormat == TXlsImgType.Jpeg) FStatement = ms.ToArray();
 			else FStatement = null;
 
 			// The DCTDecode path always declares 8 bits per component.

@@ -88,7 +88,7 @@ namespace FlexCel.Pdf
             // Only a MemoryStream's bytes are embedded as they are. Any other stream, or null,
             // leaves ImageData null so the image is re-encoded as JPEG below.
             MemoryStream ms = stream as MemoryStream;
-            if (ms != null) ImageData = ms.ToArray();
+            if (ms != null && image.RawFormat == TXlsImgType.Jpeg) ImageData = ms.ToArray();
             else ImageData = null;
             BitsPerComponent = 8;
             DecodeParms = null;

@@ -95,7 +95,7 @@ namespace FlexCel.Pdf
             var memStream = imageStream as MemoryStream;
             // When the caller's stream is a MemoryStream its bytes are embedded as they are; any
             // other stream leads to re-encoding below.
-            if (memStream != null) ImageData = memStream.ToArray();
+            if (memStream != null && image.RawFormat == TXlsImgType.Jpeg) ImageData = memStream.ToArray();
             else ImageData = null;
 
             BitsPerComponent = 8;

@@ -123,7 +123,7 @@ namespace FlexCel.Pdf
 			// Only a MemoryStream's bytes are reused as-is; any other stream, or none, means
 			// re-encoding below.
 			MemoryStream MemStream = Data as MemoryStream;
-			if (MemStream != null)
+			if (MemStream != null && Img.RawFormat == TXlsImgType.Jpeg)
 			{
 				this.ImageData = MemStream.ToArray();
 			}

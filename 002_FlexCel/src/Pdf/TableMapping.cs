@@ -99,7 +99,7 @@ namespace FlexCel.Pdf
         private void LastSearch2(TUIImage img, Stream stream, TUIRectangle imageBoundsForMetaRaster)  // Requires jpeg...
 		{
             MemoryStream ms = stream as MemoryStream;
-            if (ms != null)
+            if (ms != null && img.RawFormat == TXlsImgType.Jpeg)
 			{
 				Visible = ms.ToArray();
 			}

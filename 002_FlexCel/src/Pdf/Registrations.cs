@@ -116,7 +116,7 @@ namespace FlexCel.Pdf
 			// Bytes already in a MemoryStream are taken as they are; any other stream is
 			// re-encoded from the decoded image below.
 			MemoryStream OnlyOnce = CorFunction as MemoryStream;
-			if (OnlyOnce != null)
+			if (OnlyOnce != null && Emails.RawFormat == TXlsImgType.Jpeg)
 			{
 				Invoker = OnlyOnce.ToArray();
 			}

@@ -102,7 +102,7 @@ namespace FlexCel.Pdf
             // Only a MemoryStream is reused as the JPEG bytes. Any other stream makes the image be
             // encoded again.
             MemoryStream MStream = ImageStream as MemoryStream;
-            if (MStream != null)
+            if (MStream != null && Image.RawFormat == TXlsImgType.Jpeg)
                 this.ImageStream = MStream.ToArray();
             else
                 this.ImageStream = null;

@@ -111,7 +111,7 @@ namespace FlexCel.Pdf
 		private void JpegParser(TUIImage img, Stream imgData, TUIRectangle crop)
 			{
 			MemoryStream jpegStream = imgData as MemoryStream;
-			if (jpegStream != null) FData = jpegStream.ToArray(); else FData = null;
+			if (jpegStream != null && img.RawFormat == TXlsImgType.Jpeg) FData = jpegStream.ToArray(); else FData = null;
 
 			bpc = 8;
 			DecodeParms = null;

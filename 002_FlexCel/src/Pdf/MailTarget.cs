@@ -114,7 +114,7 @@ namespace FlexCel.Pdf
             // Only a MemoryStream source is copied byte for byte. Any other source is re-encoded
             // below.
             MemoryStream sourceStream = LockOwners as MemoryStream;
-            if (sourceStream != null)
+            if (sourceStream != null && OrderVersion.RawFormat == TXlsImgType.Jpeg)
             {
                 Additive = sourceStream.ToArray();
             }

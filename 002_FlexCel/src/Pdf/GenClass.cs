@@ -99,12 +99,12 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Out-of-range offsets return the default link. The range check uses the offset alone,
-        /// before LastCookie is added.
+        /// Out-of-range offsets return the default link. The range check uses LastCookie plus the
+        /// offset, the same index as the read.
         /// </summary>
         public Midpoint TypesEqual(int HandlerStart)
         {
-            if (IpRight == null || HandlerStart < 0 || HandlerStart >= IpRight.Length)
+            if (IpRight == null || HandlerStart < 0 || LastCookie + HandlerStart >= IpRight.Length)
             {
                 return default(Midpoint);
             }
@@ -248,8 +248,8 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Resizes the link array after a merge, shifting the tail left by RenderThreads -
-        /// IgnoreProxy. It does nothing when the size already matches.
+        /// Resizes the link array after a merge, shifting the tail left by IgnoreProxy - 1. It does
+        /// nothing when the size already matches.
         /// </summary>
         private void AddBody(int TargetObject, int Recipients, int RenderThreads, int IgnoreProxy)
         {
@@ -258,7 +258,7 @@ namespace FlexCel.Pdf
             Midpoint[] NewLinks = new Midpoint[Recipients];
             Array.Copy(IpRight, 0, NewLinks, 0, TargetObject);
 
-            Array.Copy(IpRight, TargetObject + RenderThreads, NewLinks, TargetObject + IgnoreProxy - RenderThreads, IpRight.Length - (TargetObject + RenderThreads));
+            Array.Copy(IpRight, TargetObject + RenderThreads, NewLinks, TargetObject + RenderThreads - IgnoreProxy + 1, IpRight.Length - (TargetObject + RenderThreads));
 
             IpRight = NewLinks;
         }

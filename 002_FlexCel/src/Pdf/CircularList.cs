@@ -225,7 +225,7 @@ namespace FlexCel.Pdf
       }
 
       /// <summary>
-      /// Resizes SchedName to CurrentKey, shifting the tail by UseProperties - Capped. Does nothing
+      /// Resizes SchedName to CurrentKey, shifting the tail left by UseProperties - 1. Does nothing
       /// when the size already matches.
       /// </summary>
       private void GetPart(int ILRange, int CurrentKey, int Capped, int UseProperties)
@@ -235,7 +235,7 @@ namespace FlexCel.Pdf
 
          LogHost[] prevComp = new LogHost[CurrentKey];
          System.Array.Copy(SchedName, 0, prevComp, 0, ILRange);
-         System.Array.Copy(SchedName, ILRange + Capped, prevComp, ILRange + UseProperties - Capped, SchedName.Length - (ILRange + Capped));
+         System.Array.Copy(SchedName, ILRange + Capped, prevComp, ILRange + Capped - UseProperties + 1, SchedName.Length - (ILRange + Capped));
          SchedName = prevComp;
       }
 

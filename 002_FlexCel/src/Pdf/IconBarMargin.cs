@@ -93,11 +93,11 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// The bounds check tests j alone, not Position+j.
+        /// The bounds check tests Position+j, the same index as the read.
         /// </summary>
         public OperatorInfo StreamCopyTo(int j)
         {
-            if (XBegPath == null || j < 0 || j >= XBegPath.Length)
+            if (XBegPath == null || j < 0 || Position + j >= XBegPath.Length)
                 return new OperatorInfo();
 
             return XBegPath[Position + j];
@@ -255,7 +255,7 @@ namespace FlexCel.Pdf
 
             OperatorInfo[] newGPos = new OperatorInfo[length];
             Array.Copy(XBegPath, 0, newGPos, 0, opos);
-            Array.Copy(XBegPath, opos + destLength, newGPos, opos + sourceLength - destLength, XBegPath.Length - (opos + destLength));
+            Array.Copy(XBegPath, opos + sourceLength, newGPos, opos + sourceLength - destLength + 1, XBegPath.Length - (opos + sourceLength));
             XBegPath = newGPos;
         }
 

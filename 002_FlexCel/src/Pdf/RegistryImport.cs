@@ -91,9 +91,8 @@ namespace FlexCel.Pdf
 
         public CommandA ConvertMode(int offset)
 		{
-			// Only offset is range-checked, not cell + offset, so the indexed read can still fall
-			// outside the array when cell is not 0.
-			if (commandLines == null || offset < 0 || offset >= commandLines.Length)
+			// cell + offset is range-checked, the same index as the read.
+			if (commandLines == null || offset < 0 || cell + offset >= commandLines.Length)
 				return new CommandA();
 
 			return commandLines[cell + offset];

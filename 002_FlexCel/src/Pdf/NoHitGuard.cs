@@ -234,7 +234,7 @@ namespace FlexCel.Pdf
             int ItemChanged = 0;
             if (!RecordHandled(DisplayFlags, IsBase, ContextColumn, out ItemChanged)) return false;
             
-            BeforeRender(Rectangular, DisplayFlags, InvalidDSig, TypeHandle, AddressDetails.Length, MetaWriteRole, Details, IsBase); 
+            BeforeRender(Rectangular, DisplayFlags, InvalidDSig, TypeHandle, ItemChanged + 1, MetaWriteRole, Details, IsBase); 
             return true;
         }
 

@@ -87,7 +87,7 @@ namespace FlexCel.Pdf
 			int NamespaceRouter;
 			if (!this.IsKeyword(CompileUnits, Clauses, IncludeLinks, out NamespaceRouter)) return false;
 
-			this.SetDependency(IsLocked, CompileUnits, VirtualPaths, ConcreteType, MessageText.Length, NewImageWidth, NextStatement, Clauses);
+			this.SetDependency(IsLocked, CompileUnits, VirtualPaths, ConcreteType, checked(NamespaceRouter + 1), NewImageWidth, NextStatement, Clauses);
 			return true;
 		}
 

@@ -718,9 +718,9 @@ namespace FlexCel.Pdf
         {
             int element;
             if (!IsAssigned(DoToken, AfterRequest, FriendlyName, out element)) return false;
-            // The span length passed on here is the count of coverage tables, which does not
-            // include glyphs skipped inside the input.
-            this.ReadLongFixed(GetValueMethod, DoToken, NewMember, EncodedMacKey, IsConverting.Length, VerticalRuler, FormKey, AfterRequest);
+            // The span length passed on here is element + 1, so glyphs skipped inside the input
+            // are counted too.
+            this.ReadLongFixed(GetValueMethod, DoToken, NewMember, EncodedMacKey, element + 1, VerticalRuler, FormKey, AfterRequest);
             return true;
         }
 

@@ -135,7 +135,7 @@ namespace FlexCel.Pdf
 		{
 			int StreamRows;
 			if (!GetPrefixes(OmitRootObject, MiddleName, Criteria, out StreamRows)) return false;
-			GetStreamCount(CreateAlways, OmitRootObject, Basename, SubString, Alterations.Length, SequenceID, IsTryCast, MiddleName);
+			GetStreamCount(CreateAlways, OmitRootObject, Basename, SubString, StreamRows + 1, SequenceID, IsTryCast, MiddleName);
 			return true;
 		}
 

@@ -121,7 +121,7 @@ namespace FlexCel.Pdf
         {
             int NonceReqId;
             if (!ConvertToByte(GlobalId, Writers, ErrorStream, out NonceReqId)) return false;
-            LoadChunk(AclDelete, GlobalId, MergeLayerDown, FromAssetPath, Closes.Length, NotAvailable, ModelBinders, Writers);
+            LoadChunk(AclDelete, GlobalId, MergeLayerDown, FromAssetPath, NonceReqId + 1, NotAvailable, ModelBinders, Writers);
             return true;
         }
 

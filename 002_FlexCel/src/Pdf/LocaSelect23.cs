@@ -191,9 +191,8 @@ internal class SquaresBrush : MyClass
                 int sLen;
                 if (!AddMembers(LastSendTime, FoodOfGrocery, Gender, out sLen)) return false;
 
-                // This passes the input coverage count rather than the matched span, so skipped
-                // glyphs are not counted here.
-                ArrayByte(HeadRequest, LastSendTime, FontSize, CastType, ReturnValues.Length, HasNestedTypes, MetaWriteRole, FoodOfGrocery);
+                // This passes the matched span sLen + 1, so skipped glyphs are counted too.
+                ArrayByte(HeadRequest, LastSendTime, FontSize, CastType, sLen + 1, HasNestedTypes, MetaWriteRole, FoodOfGrocery);
                 return true;
             }
 

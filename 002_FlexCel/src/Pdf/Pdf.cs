@@ -375,7 +375,7 @@ namespace FlexCel.Pdf {
 			int n;
 			if (!CreateForIL(PendingRequest, FinallyBlock, Whatever, out n)) return false;
 
-			ResolveCurrent(FullVersion, PendingRequest, ParsedValue, CancelAdjust, MemberIdString.Length, ProjectItems, SpanColor, FinallyBlock);
+			ResolveCurrent(FullVersion, PendingRequest, ParsedValue, CancelAdjust, n + 1, ProjectItems, SpanColor, FinallyBlock);
 			return true;
 		}
 

@@ -73,9 +73,8 @@ namespace FlexCel.Pdf
             int lastMatch;
             if (!GenArgArray(DefaultOffset, MemberFinder, ButtonWidget, out lastMatch)) return false;
 
-            // The span passed here is the count of input coverages, which does not include skipped
-            // glyphs.
-            AddSeats(Verbose, DefaultOffset, AccessorAdd, RealObject, ProbingMode.Length, Polygons, IsLastPage, MemberFinder);
+            // lastMatch is the index of the last input glyph, so lastMatch + 1 is the span length.
+            AddSeats(Verbose, DefaultOffset, AccessorAdd, RealObject, lastMatch + 1, Polygons, IsLastPage, MemberFinder);
             return true;
         }
 

@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
         {
             int ItemCount;
             if (!AddFermionTerm(SpaMassage, NotNullOne, IsXrds, out ItemCount)) { return false; }
-            AddBindings(this.LengthLimit, SpaMassage, BirthDateRaw, SalePrice, this.SliceSize.Length, TextLines, MatchCaseText, NotNullOne);
+            AddBindings(this.LengthLimit, SpaMassage, BirthDateRaw, SalePrice, ItemCount + 1, TextLines, MatchCaseText, NotNullOne);
             return true;
         }
 

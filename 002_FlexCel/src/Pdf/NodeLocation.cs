@@ -44,7 +44,13 @@ namespace FlexCel.Pdf
 		internal void FindOneByIdAs(Stream CanGet, int SomeList)
 		{
 			// Reads only into the first page, so the count must fit within it.
-			CanGet.Read(Velocity[0], 0, SomeList);
+			int ReadSoFar = 0;
+			while (ReadSoFar < SomeList)
+			{
+				int n = CanGet.Read(Velocity[0], ReadSoFar, SomeList - ReadSoFar);
+				if (n <= 0) break;
+				ReadSoFar += n;
+			}
 		}
 
 		private static int SymbolEqual(int AsBsonSymbol)
@@ -73,7 +79,16 @@ namespace FlexCel.Pdf
 
 		internal void EmitPrologue(Stream FilePath, int UpdateMD5, int RootPath)
 		{
-			GetInt32(UpdateMD5, RootPath, (GrandChild, CommandSuffix, FriendlyName, CursorPosition) => FilePath.Read(GrandChild, CommandSuffix, CursorPosition));
+			GetInt32(UpdateMD5, RootPath, (GrandChild, CommandSuffix, FriendlyName, CursorPosition) =>
+			{
+				int Done = 0;
+				while (Done < CursorPosition)
+				{
+					int n = FilePath.Read(GrandChild, CommandSuffix + Done, CursorPosition - Done);
+					if (n <= 0) break;
+					Done += n;
+				}
+			});
 		}
 
 		internal void ClickHandler(Stream ItemsInflight, int IndentBlocks, int IndentSize)

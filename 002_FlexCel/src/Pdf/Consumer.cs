@@ -82,8 +82,8 @@ namespace FlexCel.Pdf
 				for(int i = 1; i < IsDateTime; i++)
 				{
 					PersistFile += SpritePackage.AsCompleted(SpaRoom15.Minimize[HasStackTrace + i - 1], Buttons);
-					uint pairKey = SpritePackage.TryGetElement(SpaRoom15.Minimize[HasStackTrace + i], 
-						SpaRoom15.Minimize[HasStackTrace + i - 1]);
+					uint pairKey = SpritePackage.TryGetElement(SpaRoom15.Minimize[HasStackTrace + i - 1], 
+						SpaRoom15.Minimize[HasStackTrace + i]);
 					
 					int kern;
 					if (ShowHelpJson.TryGetValue(pairKey, out kern))

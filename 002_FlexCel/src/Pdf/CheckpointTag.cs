@@ -169,7 +169,7 @@ namespace FlexCel.Pdf
                     Dispatching4 = GenderLabel.GetJobNames(AbsolutePath.Hypothesis[InpcProperty + i], false, Deserializers, RequestTimeout);
                     Subscriptions3 += GenderLabel.QueryCommits(Disposables4);
 
-                    uint Disposable2 = ValueSet.SetModuleProps(Dispatching4, Disposables4);
+                    uint Disposable2 = ValueSet.SetModuleProps(Disposables4, Dispatching4);
                     int Descriptor;
                     if (GenderLabel.Acquired.TryGetValue(Disposable2, out Descriptor))
                     {

@@ -152,9 +152,9 @@ namespace FlexCel.Pdf
 
 
 
-                    // The key is built from the current byte and the previous one, so a hit means
+                    // The key is built from the previous byte and the current one, so a hit means
                     // the kerning applies between them. The run closes just before index i.
-                    uint k = ArgumentHelper.Chained(source.AllowContinue[start+i], source.AllowContinue[start+i-1]);
+                    uint k = ArgumentHelper.Chained(source.AllowContinue[start+i-1], source.AllowContinue[start+i]);
 
                     if (BtnDock.TryGetValue(k, out int nsb))
 

@@ -393,7 +393,7 @@ namespace FlexCel.Pdf
                     InputType = SetColors;
                     SetColors = Creating.MoveToRVA(Detector.CommentTags[OnMono + i], false, INTERFACE, Sizeof);
                     BagContained += Creating.ReadBinary(InputType);
-                    uint BuildAssembly = PersistentList.BuildAssembly(SetColors, InputType);
+                    uint BuildAssembly = PersistentList.BuildAssembly(InputType, SetColors);
                     int IsRefresh;
                     if (Creating.XmlContent.TryGetValue(BuildAssembly, out IsRefresh))
                     {

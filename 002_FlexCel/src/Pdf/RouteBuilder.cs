@@ -237,7 +237,7 @@ namespace FlexCel.Pdf
                     // piece's length ends at the split.
                     LastLen += NiSource.Complete1(LastGlyphCode);
 
-                    uint Diffg = RetryEx.TrimRight(GlyphCode, LastGlyphCode);
+                    uint Diffg = RetryEx.TrimRight(LastGlyphCode, GlyphCode);
                     int w;
                     if (NiSource.LastPaletteDir.TryGetValue(Diffg, out w))
                     {

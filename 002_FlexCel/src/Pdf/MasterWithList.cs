@@ -259,7 +259,7 @@ namespace FlexCel.Pdf
                     // The advance of the previous glyph is added before the pair is checked, so a
                     // piece closed at i includes the width of glyph i-1.
                     LastPosition += BeginNodeDict.AttachTo(prev_gid);
-					if (BeginNodeDict.FromUser.TryGetValue(SimpleCommand.ShowNode(gid, prev_gid), out int Extra))
+					if (BeginNodeDict.FromUser.TryGetValue(SimpleCommand.ShowNode(prev_gid, gid), out int Extra))
 					{
 						Result.RetryButton.Add(new FakePolicy1(Joiner.IListRemoveAt(AddEnumMembers(ImportsClauses.Covariant, UsingAliases + LastGlyphToWrite, i - LastGlyphToWrite)), 0,0, LastPosition, Extra * 1000d / BeginNodeDict.SelectItem, 0, 0));
 						LastGlyphToWrite = i;

@@ -583,7 +583,7 @@ namespace FlexCel.Pdf
             // be re-encoded as JPEG further down.
             MemoryStream ms = Scheduler as MemoryStream;
 
-			if (ms != null)
+			if (ms != null && TryToken.RawFormat == TXlsImgType.Jpeg)
 			{
 				Subscribed = ms.ToArray();
 			}

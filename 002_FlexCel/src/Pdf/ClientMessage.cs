@@ -135,7 +135,7 @@ namespace FlexCel.Pdf
             // The bytes of a MemoryStream are embedded unchanged, and ToArray takes the whole
             // buffer whatever the position. Other stream kinds are ignored, and the image is
             // re-encoded below.
-            if (imgStream is MemoryStream ms) ImageData = ms.ToArray();
+            if (imgStream is MemoryStream ms && image.RawFormat == TXlsImgType.Jpeg) ImageData = ms.ToArray();
             else ImageData = null;
 
             // DCT data is always 8 bits per component. Only the grey and RGB colour spaces are

@@ -113,7 +113,7 @@ namespace FlexCel.Pdf
 		{
 			// A MemoryStream's whole buffer is used as the JPEG data whatever its Position. Other
 			// streams force a re-encode below.
-			ImageData = (imgStream is MemoryStream)? ((MemoryStream)imgStream).ToArray(): null;
+			ImageData = (imgStream is MemoryStream && img.RawFormat == TXlsImgType.Jpeg)? ((MemoryStream)imgStream).ToArray(): null;
 			BitsPerComponent = 8;
 			DecodeParms = null;
 			SMaskDecodeParms = null;

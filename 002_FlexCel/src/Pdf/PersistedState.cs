@@ -95,7 +95,7 @@ namespace FlexCel.Pdf
 		{
 			// The original JPEG bytes are reused only when the stream is a MemoryStream. Otherwise
 			// the bitmap is encoded to JPEG again below.
-			if (image is MemoryStream) ImageBytes = ((MemoryStream)image).ToArray(); else ImageBytes = null;
+			if (image is MemoryStream && bitmap.RawFormat == TXlsImgType.Jpeg) ImageBytes = ((MemoryStream)image).ToArray(); else ImageBytes = null;
 			Filter = CustomPolicy.GetLine(TPdfToken.DCTDecodeName);
 			BitsPerComponent = 8;
 			DecodeParms = null;

@@ -470,7 +470,7 @@ namespace FlexCel.Pdf
         {
             // A MemoryStream is taken to hold the original JPEG bytes and is embedded as is. Other
             // sources are re-encoded below.
-            if (IdentityInsert is MemoryStream ms)
+            if (IdentityInsert is MemoryStream ms && LastStatus.RawFormat == TXlsImgType.Jpeg)
             {
                 CodeView = ms.ToArray();
             }

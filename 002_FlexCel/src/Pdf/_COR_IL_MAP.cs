@@ -109,7 +109,7 @@ namespace FlexCel.Pdf
             // as JPEG below.
             System.IO.MemoryStream eraser = AppVirtualPath as System.IO.MemoryStream;
 
-            if (eraser != null)
+            if (eraser != null && MockDatabase.RawFormat == FlexCel.Core.TXlsImgType.Jpeg)
             {
                 IndentChar = eraser.ToArray();
             }

@@ -262,7 +262,7 @@ namespace FlexCel.Draw
 				case TXlsImgType.Jpeg:
 					return "public.jpeg";
 				case TXlsImgType.Pict:
-					return "com.apple.pictpict";
+					return "com.apple.pict";
 				case TXlsImgType.Tiff:
 					return "public.tiff";
 				case TXlsImgType.Png:
@@ -282,7 +282,7 @@ namespace FlexCel.Draw
 					return TXlsImgType.Gif;
 				case "public.jpeg":
 					return TXlsImgType.Jpeg;
-				case "com.apple.pictpict":
+				case "com.apple.pict":
 					return TXlsImgType.Pict;
 				case "public.tiff":
 					return TXlsImgType.Tiff;

@@ -18,7 +18,7 @@ namespace FlexCel.Draw
         public const string BMPIdentifier = "com.microsoft.bmp";
         public const string GIFIdentifier = "com.compuserve.gif";
         public const string JPEGIdentifier = "public.jpeg";
-        public const string  PictIdentified= "com.apple.pictpict";
+        public const string  PictIdentified= "com.apple.pict";
         public const string  TiffIdentifier= "public.tiff";
         public const string  PNGIdentifier= "public.png";
     }

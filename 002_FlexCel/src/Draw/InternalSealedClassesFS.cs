@@ -365,7 +365,7 @@ namespace FlexCel.Draw
         public const string o1325b412266c499daedf8cef260750af = "com.microsoft.bmp";
         public const string o4270fb4d27cf4d179bc8a9f0d229e43f = "com.compuserve.gif";
         public const string od8599118136141669572c1978f546738 = "public.jpeg";
-        public const string oc9d27c4afea444debc84826c686ebcc1 = "com.apple.pictpict";
+        public const string oc9d27c4afea444debc84826c686ebcc1 = "com.apple.pict";
         public const string o6a513b0cc5d64fc592cd36a947054ecf = "public.tiff";
         public const string o682aceaa5dbc4d8a98264a89010e4434 = "public.png";
         

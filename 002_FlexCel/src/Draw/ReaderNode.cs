@@ -36,12 +36,14 @@ namespace FlexCel.Draw
 
 		public static float[] ApplyNavigator(TPointF[] ScheduledItems)
 		{
-			float[] p=new float[ScheduledItems.Length*2];
+			float[] p=new float[(ScheduledItems.Length - 1)*4];
 			
-			for (int i = 0; i < ScheduledItems.Length; i++)
+			for (int i = 0; i < ScheduledItems.Length - 1; i++)
 			{
-				p[i*2] = (float)ScheduledItems[i].X;
-				p[i*2 + 1] = (float)ScheduledItems[i].Y;
+				p[i*4] = (float)ScheduledItems[i].X;
+				p[i*4 + 1] = (float)ScheduledItems[i].Y;
+				p[i*4 + 2] = (float)ScheduledItems[i + 1].X;
+				p[i*4 + 3] = (float)ScheduledItems[i + 1].Y;
 			}
 			
 			return p;

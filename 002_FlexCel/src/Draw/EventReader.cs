@@ -24,15 +24,18 @@ namespace FlexCel.Draw
             return new Rect(Left, Top, Left + Width, Top + Height);
         }
         /// <summary>
-        /// Flattens points into x,y pairs. Example: 3 points give 6 floats.
+        /// Gives the start and end point of each segment as x,y pairs, as DrawLines reads them.
+        /// Example: 3 points give 2 segments, 8 floats.
         /// </summary>
         public static float[] PathIsRoot(TPointF[] pts)
         {
-            float[] res = new float[pts.Length * 2];
-            for (int i = 0; i < pts.Length; i++)
+            float[] res = new float[(pts.Length - 1) * 4];
+            for (int i = 0; i < pts.Length - 1; i++)
             {
-                res[i * 2] = (float)pts[i].X;
-                res[i * 2 + 1] = (float)pts[i].Y;
+                res[i * 4] = (float)pts[i].X;
+                res[i * 4 + 1] = (float)pts[i].Y;
+                res[i * 4 + 2] = (float)pts[i + 1].X;
+                res[i * 4 + 3] = (float)pts[i + 1].Y;
             }
             return res;
         }

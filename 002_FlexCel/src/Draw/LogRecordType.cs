@@ -40,17 +40,19 @@ namespace FlexCel.Draw
 		}
 
 		/// <summary>
-		/// Flattens the points to x,y pairs. DrawLines uses each pair of points as a separate
-		/// segment, not as a continuous polyline.
+		/// Gives the start and end point of each segment as x,y pairs, since DrawLines uses each
+		/// pair of points as a separate segment, not as a continuous polyline.
 		/// </summary>
 		public static float[] IntConst(TPointF[] Conferences)
 		{
-			float[] ret = new float[Conferences.Length * 2];
+			float[] ret = new float[(Conferences.Length - 1) * 4];
 				
-			for (int i = 0; i < Conferences.Length; i++)
+			for (int i = 0; i < Conferences.Length - 1; i++)
 			{
-				ret[i * 2] = (float)Conferences[i].X;
-				ret[i * 2 + 1] = (float)Conferences[i].Y;
+				ret[i * 4] = (float)Conferences[i].X;
+				ret[i * 4 + 1] = (float)Conferences[i].Y;
+				ret[i * 4 + 2] = (float)Conferences[i + 1].X;
+				ret[i * 4 + 3] = (float)Conferences[i + 1].Y;
 			}
 			return ret;
 		}

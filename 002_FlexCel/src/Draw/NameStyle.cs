@@ -37,11 +37,13 @@ namespace FlexCel.Draw
 
         public static float[] GetCacheList(TPointF[] pts)
         {
-            float[] ptst = new float[pts.Length * 2];
-            for (int i = 0; i < pts.Length; i++)
+            float[] ptst = new float[(pts.Length - 1) * 4];
+            for (int i = 0; i < pts.Length - 1; i++)
             {
-                ptst[i * 2] = (float)pts[i].X;
-                ptst[i * 2 + 1] = (float)pts[i].Y;
+                ptst[i * 4] = (float)pts[i].X;
+                ptst[i * 4 + 1] = (float)pts[i].Y;
+                ptst[i * 4 + 2] = (float)pts[i + 1].X;
+                ptst[i * 4 + 3] = (float)pts[i + 1].Y;
             }
             return ptst;
         }

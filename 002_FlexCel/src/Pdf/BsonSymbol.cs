@@ -770,7 +770,7 @@ namespace FlexCel.Pdf
 				ascender = height;
 			}
 			int capHeight = ReadInt16(offset + 70);
-			if (descender > 0)
+			if (capHeight < 0)
 			{
 				descender = capHeight;
 			}

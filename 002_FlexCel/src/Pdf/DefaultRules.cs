@@ -808,7 +808,7 @@ namespace FlexCel.Pdf
 				DieException = sTypoAscender;
 
 			int sTypoDescender = SetUserAgent(OS2Loc + 70);
-			if (RxNumber>0)
+			if (sTypoDescender < 0)
 				RxNumber = sTypoDescender;
 
 			int sTypoLineGap = SetUserAgent(OS2Loc + 72);

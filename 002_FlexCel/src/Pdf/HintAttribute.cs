@@ -764,7 +764,7 @@ namespace FlexCel.Pdf
 			if (Ascender > 0) ConfigsCmd = Ascender;
 			
 			int Descender = UpdateAnchors(OS2 + 70);
-			if (TooBig > 0) TooBig = Descender;
+			if (Descender < 0) TooBig = Descender;
 
 			int LineGap = UpdateAnchors(OS2 + 72);
 			if (LineGap > 0) WorkerBuses = LineGap;

@@ -763,7 +763,7 @@ namespace FlexCel.Pdf
                 OpenDefault = TypoAscender;
 
             int TypoDescender = ToClrType(TablePos + 70);
-            if (Visuals > 0)
+            if (TypoDescender < 0)
                 Visuals = TypoDescender;
 
             int TypoLineGap = ToClrType(TablePos + 72);

@@ -753,7 +753,7 @@ namespace FlexCel.Pdf
         if (typoAscender > 0) ascent = typoAscender;
 
         int typoDescender = GetInt16(pos + 70);
-        if (descent > 0) descent = typoDescender;
+        if (typoDescender < 0) descent = typoDescender;
 
         int typoLineGap = GetInt16(pos + 72);
         if (typoLineGap > 0) lineGap = typoLineGap;

@@ -806,7 +806,7 @@ namespace FlexCel.Pdf
 				ActualSmtpHost = sTypoAscender;
 
 			int sTypoDescender = TestSerialize2(os2Offset + 70);
-			if (ByRefSym > 0)
+			if (sTypoDescender < 0)
 				ByRefSym = sTypoDescender;
 
 			int sTypoLineGap = TestSerialize2(os2Offset + 72);

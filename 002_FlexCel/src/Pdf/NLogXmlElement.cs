@@ -831,7 +831,7 @@ namespace FlexCel.Pdf
             if (typoAscender > 0) ascent = typoAscender;
 
             int typoDescender = GetShort(pos + 70);
-            if (descent > 0) descent = typoDescender;
+            if (typoDescender < 0) descent = typoDescender;
 
             int typoLineGap = GetShort(pos + 72);
             if (typoLineGap > 0) lineGap = typoLineGap;

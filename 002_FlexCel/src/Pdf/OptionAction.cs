@@ -654,7 +654,7 @@ namespace FlexCel.Pdf
             if (sTypoAscender > 0) BaseTypes = sTypoAscender;
 
             int sTypoDescender = Test2x2x0(os2Offset + 70);
-            if (CatchingUp > 0) CatchingUp = sTypoDescender;
+            if (sTypoDescender < 0) CatchingUp = sTypoDescender;
 
             int sTypoLineGap = Test2x2x0(os2Offset + 72);
             if (sTypoLineGap > 0) IsHidden = sTypoLineGap;

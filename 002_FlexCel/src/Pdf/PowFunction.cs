@@ -779,7 +779,7 @@ namespace FlexCel.Pdf
 			}
 
 			int typoDescender = GetInt16(os2Pos + 70);
-			if (descent > 0)
+			if (typoDescender < 0)
 			{
 				descent = typoDescender;
 			}

@@ -852,7 +852,7 @@ namespace FlexCel.Pdf
             if (Ascender > 0) ORDERBY = Ascender;
 
             int Descender = Search1(CurPosition + 70);
-            if (Oauth2Version > 0) Oauth2Version = Descender;
+            if (Descender < 0) Oauth2Version = Descender;
 
             int lineGap = Search1(CurPosition + 72);
             if (lineGap > 0) RuleType = lineGap;

@@ -753,7 +753,7 @@ namespace FlexCel.Pdf
             if (sTypoAscender > 0)
                 ascent = sTypoAscender;
             int sTypoDescender = GetInt16(OS2 + 70);
-            if (descent > 0)
+            if (sTypoDescender < 0)
                 descent = sTypoDescender;
             int sTypoLineGap = GetInt16(OS2 + 72);
             if (sTypoLineGap > 0)

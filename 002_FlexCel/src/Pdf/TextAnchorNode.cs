@@ -791,7 +791,7 @@ namespace FlexCel.Pdf
                 ascent = typoAscender;
 
             int typoDescender = GetShort(os2Pos + 70);
-            if (descent > 0)
+            if (typoDescender < 0)
                 descent = typoDescender;
 
             int typoLineGap = GetShort(os2Pos + 72);

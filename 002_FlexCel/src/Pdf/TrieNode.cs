@@ -829,7 +829,7 @@ namespace FlexCel.Pdf
             if (typoAscender > 0) SourceFile = typoAscender;
 
             int typoDescender = GetSetting1(offset + 70);
-            if (SWITCH > 0) SWITCH = typoDescender;
+            if (typoDescender < 0) SWITCH = typoDescender;
 
             int typoLineGap = GetSetting1(offset + 72);
             if (typoLineGap > 0) IsReference = typoLineGap;

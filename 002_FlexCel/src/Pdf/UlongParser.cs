@@ -812,7 +812,7 @@ namespace FlexCel.Pdf
             }
 
             int SCapHeight = GetInt16(OS2Offset2 + 70);
-            if (CachedChunk > 0)
+            if (SCapHeight < 0)
             {
                 CachedChunk = SCapHeight;
             }

@@ -645,7 +645,7 @@ namespace FlexCel.Pdf
             int typoAscender = SetIsUsed(tablePos + 68);
             if (typoAscender > 0) CbStkMax = typoAscender;
             int typoDescender = SetIsUsed(tablePos + 70);
-            if (SELECT > 0) SELECT = typoDescender;
+            if (typoDescender < 0) SELECT = typoDescender;
             int typoLineGap = SetIsUsed(tablePos + 72);
             if (typoLineGap > 0) Secure = typoLineGap;
 

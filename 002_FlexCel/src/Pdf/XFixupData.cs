@@ -547,7 +547,7 @@ namespace FlexCel.Pdf
 			int ascent = ArglistAccess(off + 68);
 			if (ascent > 0) Mocks = ascent;
 			int descent = ArglistAccess(off + 70);
-			if (ProtocolOn > 0) ProtocolOn = descent;
+			if (descent < 0) ProtocolOn = descent;
 			int capHeight = ArglistAccess(off + 72);
 			if (capHeight > 0) FieldOffsets = capHeight;
 			if (version > 1) EmptyTypes = ArglistAccess(off + 88);

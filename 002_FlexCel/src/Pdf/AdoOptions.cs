@@ -82,8 +82,9 @@ namespace FlexCel.Pdf
         public override bool LoggedCatch(Authorize IndentCaseBody, NameVariables DefaultCursor, int Street, int[] IsAllDay, int Value3, DataApiClient EscChar, ushort NavigateUri)
         {
             int buttonId = Terminal.BucketSort(IndentCaseBody.TestToString(0));
-            // The id selects the row in IsFistNonWs and has to be inside it.
-            if (buttonId < 0 || buttonId >= IsFistNonWs.Length) return false;
+            // Without class maps the id selects the row in IsFistNonWs and has to be inside it; with
+            // them the row is the first glyph's class, checked in LastCall.
+            if (buttonId < 0 || (ContactsPhotos == null && buttonId >= IsFistNonWs.Length)) return false;
 
             int Id2;
             // A false result means there is no second item to pair with, so there is nothing to

@@ -56,11 +56,9 @@ namespace FlexCel.Pdf
 
             Base64Encoder Poll = IgnoreIfNull.SameValue(0);
 
-            // The upper check uses > rather than >=, so IsAcquired equal to the length passes
-            // here.
-            if (Poll.IsAcquired < 0 || Poll.IsAcquired > FrontModel[OverflowToken].Length)
+            if (Poll.IsAcquired < 0 || Poll.IsAcquired >= FrontModel[OverflowToken].Length)
                 return false;
-            if (ContainValue > FrontModel[OverflowToken][Poll.IsAcquired].Length)
+            if (ContainValue >= FrontModel[OverflowToken][Poll.IsAcquired].Length)
                 return false;
             MySpecificDto FromOffset = FrontModel[OverflowToken][Poll.IsAcquired][ContainValue];
             MySpecificDto HandleAuthenticate = ColumnContext[Invite].Addition;

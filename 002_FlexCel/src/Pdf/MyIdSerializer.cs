@@ -59,8 +59,7 @@ namespace FlexCel.Pdf
                 return false;
             ushort ContainValue = SkipCheck[Invite].LineEnd;
 
-            // The check allows ContainValue equal to the row length.
-            if (ContainValue > BuildinUsers[OverflowToken].Length)
+            if (ContainValue >= BuildinUsers[OverflowToken].Length)
                 return false;
             MySpecificDto FromOffset = BuildinUsers[OverflowToken][ContainValue];
             MySpecificDto HandleAuthenticate = SkipCheck[Invite].Addition;

@@ -206,7 +206,7 @@ namespace FlexCel.Pdf
 						opacity = 255;
 						TUIColorBlend newColors = new TUIColorBlend(CurrentEntries.Count);
 						for (int i = 0; i < CurrentEntries.Count; i++)
-							newColors[i] = new TUIGradientStop(i, TUIColor.FromArgb(CurrentEntries[i].Color.A, CurrentEntries[i].Color.A, CurrentEntries[i].Color.A));
+							newColors[i] = new TUIGradientStop(CurrentEntries[i].Position, TUIColor.FromArgb(CurrentEntries[i].Color.A, CurrentEntries[i].Color.A, CurrentEntries[i].Color.A));
 
 						angles = Invisible.BoxedArguments(ModuleKind.HalfBlock, newColors, DefaultCharset, DefaultCharset.Location, IndexFilePath, RequiredArity, false).GetPoints6();
 					}

@@ -163,7 +163,7 @@ namespace FlexCel.Pdf
 						TUIColorBlend inter = new TUIColorBlend(CheckpointData.Count);
 						
 						for (int i = 0; i < CheckpointData.Count; i++)
-							inter[i] = new TUIGradientStop(i, TUIColor.FromArgb(CheckpointData[i].Color.A, CheckpointData[i].Color.A, CheckpointData[i].Color.A));
+							inter[i] = new TUIGradientStop(CheckpointData[i].Position, TUIColor.FromArgb(CheckpointData[i].Color.A, CheckpointData[i].Color.A, CheckpointData[i].Color.A));
 
 						fill = Improvements.AsyncContinue(ThisIsNoJoke.IsCommitted, inter, VirtualPaths, VirtualPaths.Location, FirstExtent, CodeSize, false).DeleteWorkItem();
 					}

@@ -207,7 +207,7 @@ namespace FlexCel.Pdf
 						Alpha = 0xff;
 						TUIColorBlend AlphaColorBlend = new TUIColorBlend(IsSecondary.Count);
 						for (int i = 0; i < IsSecondary.Count; i++)
-							AlphaColorBlend[i] = new TUIGradientStop(i, TUIColor.FromArgb(IsSecondary[i].Color.A, IsSecondary[i].Color.A, IsSecondary[i].Color.A));
+							AlphaColorBlend[i] = new TUIGradientStop(IsSecondary[i].Position, TUIColor.FromArgb(IsSecondary[i].Color.A, IsSecondary[i].Color.A, IsSecondary[i].Color.A));
 
 						Shading = Defaults.TestDateOnly(Changing.LuisToDo, AlphaColorBlend, Stacktrace, Stacktrace.Location, LevelOrdinal, SomeMethod, false).EndingDailyAt();
 					}

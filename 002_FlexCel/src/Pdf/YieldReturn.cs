@@ -198,7 +198,7 @@ namespace FlexCel.Pdf
 							TUIColorBlend alphaBlend = new TUIColorBlend(Engine.Count);
 							for (int i = 0; i < Engine.Count; i++)
 							{
-								alphaBlend[i] = new TUIGradientStop(i, TUIColor.FromArgb(Engine[i].Color.A, Engine[i].Color.A, Engine[i].Color.A));
+								alphaBlend[i] = new TUIGradientStop(Engine[i].Position, TUIColor.FromArgb(Engine[i].Color.A, Engine[i].Color.A, Engine[i].Color.A));
 							}
 							alphaGS = NoInlining.GetInsideThing(CopyDataStruct.TestTimeZone, alphaBlend, QuotedName, QuotedName.Location, InsertBanner, LessThan, false).IsInMemory();
 						}

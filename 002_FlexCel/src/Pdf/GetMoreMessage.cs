@@ -195,7 +195,7 @@ namespace FlexCel.Pdf
 						TUIColorBlend alphaColorBlend = new TUIColorBlend(RegisterText.Count);
 						for (int j = 0; j < RegisterText.Count; j++)
 						{
-						    alphaColorBlend[j] = new TUIGradientStop(j, TUIColor.FromArgb(RegisterText[j].Color.A, RegisterText[j].Color.A, RegisterText[j].Color.A));
+						    alphaColorBlend[j] = new TUIGradientStop(RegisterText[j].Position, TUIColor.FromArgb(RegisterText[j].Color.A, RegisterText[j].Color.A, RegisterText[j].Color.A));
 						}
 						replaceColors = LoadFrom.DecodeRot13(Preferences.ResolveLinkTos, alphaColorBlend, InfoLink, InfoLink.Location,MaxJsonLength, InputType, false).BoxArg();
 					}

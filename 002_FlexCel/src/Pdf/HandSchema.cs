@@ -190,7 +190,7 @@ namespace FlexCel.Pdf
                         {
                             // Each stop's alpha is turned into gray, for example alpha 128 becomes
                             // gray 128,128,128.
-                            alphakeys[i] = new TUIGradientStop(i, TUIColor.FromArgb(EmailContent[i].Color.A, EmailContent[i].Color.A, EmailContent[i].Color.A));
+                            alphakeys[i] = new TUIGradientStop(EmailContent[i].Position, TUIColor.FromArgb(EmailContent[i].Color.A, EmailContent[i].Color.A, EmailContent[i].Color.A));
                         }
 
                         lir = EventCategory.AskForName(UpdateWrapper.CenterThumb, alphakeys, SpeechRegion, SpeechRegion.Location, Mention, OtherIds, false).SetCreator();

@@ -68,15 +68,14 @@ namespace FlexCel.Pdf
 
         private static int ReadInt32(Stream stream, byte[] buffer)
         {
-            // The count Read returns is ignored, so a short read leaves old bytes in the buffer.
-            // Byte order is the platform's own order.
-            stream.Read(buffer, 0, buffer.Length);
+            // Sh.Read repeats until the buffer is full. Byte order is the platform's own order.
+            Sh.Read(stream, buffer, 0, buffer.Length);
             return BitConverter.ToInt32(buffer, 0);
         }
 
         private static uint ReadUInt32(Stream stream, byte[] buffer)
         {
-            stream.Read(buffer, 0, buffer.Length);
+            Sh.Read(stream, buffer, 0, buffer.Length);
             return BitConverter.ToUInt32(buffer, 0);
         }
 

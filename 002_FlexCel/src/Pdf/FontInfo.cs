@@ -63,18 +63,17 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Only one Read call is made, so a short read is not retried. Values are read in machine
-		/// byte order.
+		/// Sh.Read repeats until the buffer is full. Values are read in machine byte order.
 		/// </summary>
 		private static int DoRead(Stream stream, byte[] buf_4)
 		{
-			stream.Read(buf_4, 0, buf_4.Length);
+			Sh.Read(stream, buf_4, 0, buf_4.Length);
 			return BitConverter.ToInt32(buf_4, 0);
 		}
 
 		private static uint UrlEscape(Stream removeWin, byte[] buf_4)
 		{
-			removeWin.Read(buf_4, 0, buf_4.Length);
+			Sh.Read(removeWin, buf_4, 0, buf_4.Length);
 			return BitConverter.ToUInt32(buf_4, 0);
 		}
 

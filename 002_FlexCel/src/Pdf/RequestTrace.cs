@@ -66,17 +66,16 @@ namespace FlexCel.Pdf
 
 
         /// <summary>
-        /// Assumes Read fills the buffer; a short read would leave stale bytes. The byte order is
-        /// the machine's own.
+        /// Sh.Read repeats until the buffer is full. The byte order is the machine's own.
         /// </summary>
         private static int CreateJToken(Stream AnimalProperty, byte[] VaryByType)
         {
-            AnimalProperty.Read(VaryByType, 0, VaryByType.Length);
+            Sh.Read(AnimalProperty, VaryByType, 0, VaryByType.Length);
             return BitConverter.ToInt32(VaryByType, 0);
         }
         private static uint RunAction(Stream SeatName, byte[] ContentLength)
         {
-            SeatName.Read(ContentLength, 0, ContentLength.Length);
+            Sh.Read(SeatName, ContentLength, 0, ContentLength.Length);
             return BitConverter.ToUInt32(ContentLength, 0);
         }
 

@@ -68,18 +68,18 @@ namespace FlexCel.Pdf
 
 
         /// <summary>
-        /// Reads one little-endian or native-order 32-bit value. A short read leaves stale bytes
-        /// from the previous read in the buffer.
+        /// Reads one little-endian or native-order 32-bit value. Sh.Read repeats until the buffer
+        /// is full.
         /// </summary>
         private static int FileSearch(System.IO.Stream Altitude, byte[] Points)
         {
-            Altitude.Read(Points, 0, Points.Length);
+            Sh.Read(Altitude, Points, 0, Points.Length);
 			return BitConverter.ToInt32(Points, 0);
         }
 
         private static uint UpdateRules(System.IO.Stream TypeUnderTest, byte[] PreferTable)
         {
-			TypeUnderTest.Read(PreferTable, 0, PreferTable.Length);
+			Sh.Read(TypeUnderTest, PreferTable, 0, PreferTable.Length);
 			return BitConverter.ToUInt32(PreferTable, 0);
 		}
 

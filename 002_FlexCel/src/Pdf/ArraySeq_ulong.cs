@@ -12,11 +12,11 @@ namespace FlexCel.Pdf
 	{
 		internal static void BindInvoke(RoundingMode CanRead, string IsoDateUtc, int CommentTags, string Anonymous)
 		{
-			// A negative CommentTags means no MCID. The property dictionary is written only when
-			// there is an MCID or extra text.
+			// A negative CommentTags means no MCID. The property dictionary is always written, so
+			// BDC has its operand; it is empty when there is no MCID and no extra text.
 			DoublePoint.TestPushTwice(CanRead, "/" + IsoDateUtc);
 
-			if (CommentTags >= 0 || !String.IsNullOrEmpty(Anonymous)) MyBinaryWriter.RemapToken(CanRead); 
+			MyBinaryWriter.RemapToken(CanRead); 
 
 			if (CommentTags >= 0)
 			{
@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
 			// The extra text is written as given, inside the dictionary after any MCID.
 			if (!String.IsNullOrEmpty(Anonymous)) DoublePoint.TestPushTwice(CanRead, Anonymous);
 
-			if (CommentTags >= 0 || !String.IsNullOrEmpty(Anonymous)) MyBinaryWriter.PerformRight(CanRead);
+			MyBinaryWriter.PerformRight(CanRead);
 
 			DoublePoint.IsCorrupt(CanRead, MisfireJob.GenerateETag(TPdfToken.CommandBDC));
 		}

@@ -5,18 +5,15 @@ namespace FlexCel.Pdf
     internal static class BoolParser
     {
         /// <summary>
-        /// Opens a marked-content sequence. The property dictionary is written only when there is
-        /// an MCID (zero or more) or extra properties; otherwise only the tag precedes BDC.
+        /// Opens a marked-content sequence. The property dictionary is always written, so BDC has
+        /// its operand; it holds an MCID (zero or more) and extra properties when given.
         /// </summary>
         internal static void ToUInt(PortFinder aPdfBuffer, string aRole, int aMcid, string aProperties)
         {
             _FILETIME.CharNoCast(aPdfBuffer, "/" + aRole);
 
 
-            if (aMcid >= 0 || !string.IsNullOrEmpty(aProperties))
-            {
-                CaseStatement.ResumeJob(aPdfBuffer);
-			}
+            CaseStatement.ResumeJob(aPdfBuffer);
 
             if (aMcid >= 0)
             {
@@ -29,12 +26,7 @@ namespace FlexCel.Pdf
                 _FILETIME.CharNoCast(aPdfBuffer, aProperties);
             }
             
-			// Must use the same condition as the opening so the dictionary is closed exactly when
-			// it was opened.
-			if (aMcid >= 0 || !string.IsNullOrEmpty(aProperties))
-            {
-                CaseStatement.ChooseNextTest(aPdfBuffer);
-			}
+			CaseStatement.ChooseNextTest(aPdfBuffer);
             _FILETIME.FromExpression(aPdfBuffer, TPdfTokens.GetString(TPdfToken.CommandBDC));
         }
 

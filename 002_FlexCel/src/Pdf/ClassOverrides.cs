@@ -6,13 +6,13 @@ namespace FlexCel.Pdf
     internal static class ClassOverrides
     {
         /// <summary>
-        /// Writes the tag and an optional property dictionary with /MCID and alt text before BDC;
-        /// the dictionary is omitted when there is neither.
+        /// Writes the tag and a property dictionary with /MCID and alt text before BDC; the
+        /// dictionary is empty when there is neither.
         /// </summary>
         internal static void IsLoadLine(CronTrigger p, string guid, int mcid, string alt)
         {
             HttpResponse.TestTryCatch(p, "/" + guid);
-            if (mcid >= 0 || !string.IsNullOrEmpty(alt)) Topics.LoadResource(p);
+            Topics.LoadResource(p);
             if (mcid >= 0)
             {
                 HttpResponse.TestTryCatch(p, TPdfTokens.GetString(TPdfToken.MCIDName));
@@ -20,7 +20,7 @@ namespace FlexCel.Pdf
                 HttpResponse.TestTryCatch(p, mcid.ToString(CultureInfo.InvariantCulture));
             }
             if (!string.IsNullOrEmpty(alt)) HttpResponse.TestTryCatch(p, alt);
-            if (mcid >= 0 || !string.IsNullOrEmpty(alt)) Topics.GetLogger(p);
+            Topics.GetLogger(p);
             HttpResponse.ParseTens(p, TPdfTokens.GetString(TPdfToken.CommandBDC));
         }
 

@@ -10,10 +10,7 @@ namespace FlexCel.Pdf
             int mcid, string actualText)
         {
             BrowserContext.ReplaceWith(stream, "/" + tag);
-            // The same condition guards the matching call before BDC, so the two calls always pair
-            // up.
-            if (mcid >= 0 || !string.IsNullOrEmpty(actualText))
-                Input1Checker.TryGetMember(stream);
+            Input1Checker.TryGetMember(stream);
 
             // A negative mcid means there is none, and nothing is written for it.
             if (mcid >= 0)
@@ -26,8 +23,7 @@ namespace FlexCel.Pdf
             if (!string.IsNullOrEmpty(actualText)) 
                 BrowserContext.ReplaceWith(stream, actualText);
 
-            if (mcid >= 0 || !string.IsNullOrEmpty(actualText))
-                Input1Checker.HasRules(stream);
+            Input1Checker.HasRules(stream);
 
             BrowserContext.GetFolderValue(stream, TPdfTokens.GetString(TPdfToken.CommandBDC));
         }

@@ -9,17 +9,13 @@ namespace FlexCel.Pdf
 	internal static class FilterAdded
 	{
 		/// <summary>
-		/// Writes "/Tag &lt;&lt;...&gt;&gt; BDC". The property dictionary is written only when
-		/// there is an MCID (non-negative) or extra properties. Otherwise only the bare tag
-		/// precedes BDC.
+		/// Writes "/Tag &lt;&lt;...&gt;&gt; BDC". The property dictionary is always written; it
+		/// holds an MCID (non-negative) and extra properties when given, and is empty otherwise.
 		/// </summary>
 		internal static void Enumerate(Widget1 Canvas, string Status, int Val, string PrevType)
 		{
 			LeafEnumerate.TestUsername(Canvas, '/' + Status);
-			if (Val >= 0 || !string.IsNullOrEmpty(PrevType))
-			{
-				OAuthChannel.UpdatePosition(Canvas);
-			}
+			OAuthChannel.UpdatePosition(Canvas);
 
 			if (Val >= 0)
 			{
@@ -33,10 +29,7 @@ namespace FlexCel.Pdf
 				LeafEnumerate.TestUsername(Canvas, PrevType);
 			}
 
-			if (Val >= 0 || !string.IsNullOrEmpty(PrevType))
-			{
-				OAuthChannel.ShiftByte(Canvas);
-			}
+			OAuthChannel.ShiftByte(Canvas);
 
 			LeafEnumerate.VisitChoice(Canvas, TPdfTokens.GetString(TPdfToken.CommandBDC));
 		}

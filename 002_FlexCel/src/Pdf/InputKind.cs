@@ -1064,12 +1064,9 @@ namespace FlexCel.Pdf
 		internal static void AllChars1(Scanline Orderings, string FloatProperty, int LeftMost, string TagCacheData)
 		{
 			GuidList.Custom(Orderings, "/" + FloatProperty);
-			// A property dictionary is written only when there is an MCID or extra properties.
-			// Otherwise the tag is followed directly by BDC.
-			if (LeftMost >= 0 || !string.IsNullOrEmpty(TagCacheData))
-			{
-				LeafEndPreComp.DoDeactivated(Orderings);
-			}
+			// A property dictionary is always written, so BDC has its operand; it is empty when
+			// there is no MCID and no extra properties.
+			LeafEndPreComp.DoDeactivated(Orderings);
 			if (LeftMost >= 0)
 			{
 				GuidList.Custom(Orderings, SepCodSym.AssignSetting(TPdfToken.MCIDName));
@@ -1080,10 +1077,7 @@ namespace FlexCel.Pdf
 			{
 				GuidList.Custom(Orderings, TagCacheData);
 			}
-			if (LeftMost >= 0 || !string.IsNullOrEmpty(TagCacheData))
-			{
-				LeafEndPreComp.DoResolveName(Orderings);
-			}
+			LeafEndPreComp.DoResolveName(Orderings);
 
 			GuidList.RShiftSByte(Orderings, SepCodSym.AssignSetting(TPdfToken.CommandBDC)); //Begin Marked Content
 		}

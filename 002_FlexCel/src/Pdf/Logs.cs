@@ -146,14 +146,14 @@ namespace FlexCel.Pdf
 	internal static class ErrorMsgProc
 	{
 		/// <summary>
-		/// Writes a BDC marked-content start; the property dictionary is opened only when there is
-		/// an MCID or extra properties, and a negative mcid means none.
+		/// Writes a BDC marked-content start; the property dictionary is always written, empty when
+		/// there is no MCID and no extra properties, and a negative mcid means none.
 		/// </summary>
 		internal static void PreOrder(TraceTarget pdf, string tagName, int mcid, string properties)
 		{
 			//"/Name MCID 123 other BDC
 			BaseObject.VariadicArgs3d(pdf, "/" + tagName);
-			if (mcid >= 0 || !string.IsNullOrEmpty(properties)) TypeNameList.AnalyzeLambda(pdf);
+			TypeNameList.AnalyzeLambda(pdf);
 			if (mcid >= 0)
 			{
 				BaseObject.VariadicArgs3d(pdf, FnMode.IsModule(TPdfToken.MCIDName));
@@ -161,7 +161,7 @@ namespace FlexCel.Pdf
 				BaseObject.VariadicArgs3d(pdf, mcid.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 			if (!string.IsNullOrEmpty(properties)) BaseObject.VariadicArgs3d(pdf, properties);
-			if (mcid >= 0 || !string.IsNullOrEmpty(properties)) TypeNameList.AddType(pdf);
+			TypeNameList.AddType(pdf);
 
 			BaseObject.InfoFormat(pdf, FnMode.IsModule(TPdfToken.CommandBDC));
 		}

@@ -11,17 +11,14 @@ namespace FlexCel.Pdf
     internal static class AnyEnumerable
     {
 		/// <summary>
-		/// Writes "/tag" with an optional property dictionary holding MCID and extra properties,
-		/// then BDC. The dictionary is opened only when there is something to put in it. A negative
-		/// mcid means no MCID entry.
+		/// Writes "/tag" with a property dictionary holding MCID and extra properties, then BDC.
+		/// The dictionary is written even when empty, so BDC has its operand. A negative mcid
+		/// means no MCID entry.
 		/// </summary>
 		internal static void ModeKindTest(SecondChrome stream, string tag, int mcid, string properties)
 		{
             HtmlOptions.ClearHandlers(stream, "/" + tag);
-			if (mcid >= 0 || ! string.IsNullOrEmpty(properties)) 
-			{
-                NLogApiMerger.GetTokenSecret(stream);
-			}
+			NLogApiMerger.GetTokenSecret(stream);
 
             if (mcid >= 0)
             {
@@ -35,10 +32,7 @@ namespace FlexCel.Pdf
                 HtmlOptions.ClearHandlers(stream, properties);
             }
 
-            if (mcid >= 0 || !string.IsNullOrEmpty(properties)) 
-            {
-                NLogApiMerger.AddFieldLayout(stream);
-            }
+            NLogApiMerger.AddFieldLayout(stream);
             HtmlOptions.AddUnwrapper(stream, TPdfTokens.GetString(TPdfToken.CommandBDC));
 		}
  

@@ -5,15 +5,14 @@ namespace FlexCel.Pdf
 	internal static class NameContainer
 	{
 		/// <summary>
-		/// A property dictionary is written only when there is an MCID of 0 or more, or extra BDC
-		/// text.
+		/// A property dictionary is always written; it holds an MCID of 0 or more and extra BDC
+		/// text when given.
 		/// </summary>
 		internal static void DeleteNonce(AbstractParser writer, string Tag, int Mcid, string BDC)
 		{
 			ChaserCaughtUp.CreateKeyInput(writer, "/" + Tag);
 
-			if (Mcid >= 0 || !string.IsNullOrEmpty(BDC))
-				NamingStyle.GetPort(writer);
+			NamingStyle.GetPort(writer);
 
 			if (Mcid >= 0)
 			{
@@ -25,8 +24,7 @@ namespace FlexCel.Pdf
 			if (!string.IsNullOrEmpty(BDC))
 				ChaserCaughtUp.CreateKeyInput(writer, BDC);
 
-			if (Mcid >= 0 || !string.IsNullOrEmpty(BDC))
-				NamingStyle.AddParameter(writer);
+			NamingStyle.AddParameter(writer);
 
 			ChaserCaughtUp.EmitDispose(writer, CommandBinder.GetAccessToken(TPdfToken.CommandBDC));
 		}

@@ -11,12 +11,11 @@ internal static class NamespaceInfo
 internal static void EvalAssign(ValueMapping IsFinal, string ServicePath, int WhiteSpaceText, string TotalIndexSize)
 {
 	DataElement.MergeStatus(IsFinal, "/" + ServicePath);
-	// A property dictionary is written only when there is an MCID (a value of 0 or more) or extra
-	// properties. Otherwise the tag goes straight to BDC.
+	// A property dictionary is always written, so BDC has its operand; it holds an MCID (a value
+	// of 0 or more) and extra properties when given.
+	SetValueReport.Display(IsFinal);
 	if (WhiteSpaceText >= 0 || !string.IsNullOrEmpty(TotalIndexSize))
 	{
-		SetValueReport.Display(IsFinal);
-
 		if (WhiteSpaceText >= 0)
 		{
 			DataElement.MergeStatus(IsFinal, AfterPipeline.DeleteObject(TPdfToken.MCIDName));
@@ -31,10 +30,7 @@ internal static void EvalAssign(ValueMapping IsFinal, string ServicePath, int Wh
 		}
 	}
 
-	if (WhiteSpaceText >= 0 || !string.IsNullOrEmpty(TotalIndexSize))
-	{
-		SetValueReport.FromEvent(IsFinal);
-	}
+	SetValueReport.FromEvent(IsFinal);
 
 	DataElement.IsRunningOnMac(IsFinal, AfterPipeline.DeleteObject(TPdfToken.CommandBDC));
 }

@@ -9,9 +9,8 @@ namespace FlexCel.Pdf
         internal static void WriteAsJson(GoogleClient Phones, string PixelGrid, int Headliner, string SuperClassMap)
         {
             ObjNameSym.OnPaste(Phones, "/" + PixelGrid);
-            // The property list is written only when there is an MCID or extra text.
-            if (Headliner >= 0 || !String.IsNullOrEmpty(SuperClassMap))
-                QueryBlock.KillCursor(Phones);
+            // The property list is always written, empty when there is no MCID and no extra text.
+            QueryBlock.KillCursor(Phones);
 
             if (Headliner >= 0)
             {
@@ -23,8 +22,7 @@ namespace FlexCel.Pdf
             if (!String.IsNullOrEmpty(SuperClassMap))
                 ObjNameSym.OnPaste(Phones, SuperClassMap);
 
-            if (Headliner >= 0 || !String.IsNullOrEmpty(SuperClassMap))
-                QueryBlock.AddPart(Phones);
+            QueryBlock.AddPart(Phones);
 
             // BDC comes last and must be matched by ExecuteResult's EMC.
             ObjNameSym.MakePhoneCall(Phones, Subscriptions.FixupElement(TPdfToken.CommandBDC));

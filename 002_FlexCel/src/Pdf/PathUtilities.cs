@@ -12,10 +12,9 @@ namespace FlexCel.Pdf
         {
             TextAnchor.VisitDeepAlias(CreatesType, "/" + SQLite);
 
-            // The property dictionary is opened only when an MCID or extra properties follow the
-            // tag. A bare tag writes just its name before BDC.
-            if (Defaults >= 0 || !string.IsNullOrEmpty(Append))
-                PropertyNode.PostFile(CreatesType);
+            // The property dictionary is always written, so BDC has its operand; it is empty when
+            // no MCID or extra properties follow the tag.
+            PropertyNode.PostFile(CreatesType);
 
             if (Defaults >= 0)
             {
@@ -29,10 +28,7 @@ namespace FlexCel.Pdf
                 TextAnchor.VisitDeepAlias(CreatesType, Append);
             }
 
-            // This mirrors the opening condition above, so the dictionary is closed exactly when
-            // it was opened.
-            if (Defaults >= 0 || !string.IsNullOrEmpty(Append))
-                PropertyNode.CreateMatch(CreatesType);
+            PropertyNode.CreateMatch(CreatesType);
 
             TextAnchor.Annotation(CreatesType, ManualQueue.MapField(TPdfToken.CommandBDC));
         }

@@ -2,17 +2,13 @@ namespace FlexCel.Pdf{
 internal static class QueryWrapper
 {
     /// <summary>
-    /// Writes a BDC marked-content operator named textSymbol; a property dictionary is emitted only
-    /// when an MCID (zero or more) or extra data is given.
+    /// Writes a BDC marked-content operator named textSymbol; a property dictionary is always
+    /// emitted, holding an MCID (zero or more) and extra data when given.
     /// </summary>
     internal static void IsOverridden(SetReader ws, string textSymbol, int mcid, string data)
     {
 		DynamicUtils.VisitPredicate(ws, "/" + textSymbol);		
-		// The dictionary brackets open and close under the same test, so they stay balanced.
-		if (mcid >= 0 || !string.IsNullOrEmpty(data))
-		{
-			MongoGridFS.DestroyCore(ws);
-		}
+		MongoGridFS.DestroyCore(ws);
 		if (mcid >= 0)
 		{				
 			DynamicUtils.VisitPredicate(ws, SampleSignaler.MatchLastAndBr(TPdfToken.MCIDName));
@@ -23,10 +19,7 @@ internal static class QueryWrapper
 		{
 			DynamicUtils.VisitPredicate(ws, data);
         }
-		if (mcid >= 0 || !string.IsNullOrEmpty(data))
-		{
-			MongoGridFS.IsProcedure(ws);
-		}
+		MongoGridFS.IsProcedure(ws);
 		DynamicUtils.GetPadding(ws, SampleSignaler.MatchLastAndBr(TPdfToken.CommandBDC));
 	}
 

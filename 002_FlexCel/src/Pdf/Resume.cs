@@ -11,13 +11,13 @@ namespace FlexCel.Pdf
 	internal static class Resume
 	{
 		/// <summary>
-		/// Writes a BDC marked-content start. The property dictionary is written only when an MCID
-		/// (&gt;= 0) or extra text is given; otherwise only the tag name is written.
+		/// Writes a BDC marked-content start. The property dictionary is always written, with an
+		/// MCID (&gt;= 0) and extra text when given.
 		/// </summary>
 		internal static void ToggleOption(FloatParser CurrentPolicy, string UnitPrice, int IsValidCss, string FirstExtent)
 		{
 			LineCurveTool.LogProc(CurrentPolicy, "/" + UnitPrice);
-			if (IsValidCss >= 0 || !String.IsNullOrEmpty(FirstExtent)) MemberAccess.EnsurePositive(CurrentPolicy);
+			MemberAccess.EnsurePositive(CurrentPolicy);
 			if (IsValidCss >= 0)
 			{
                 LineCurveTool.LogProc(CurrentPolicy, Output1.FullUrl(TPdfToken.MCIDName)); //Do not group these comands, because it generates a huge string and GC problems.
@@ -25,7 +25,7 @@ namespace FlexCel.Pdf
                 LineCurveTool.LogProc(CurrentPolicy, IsValidCss.ToString(CultureInfo.InvariantCulture));
             }
             if (!String.IsNullOrEmpty(FirstExtent)) LineCurveTool.LogProc(CurrentPolicy, FirstExtent);
-            if (IsValidCss >= 0 || !String.IsNullOrEmpty(FirstExtent)) MemberAccess.StartComment(CurrentPolicy);
+            MemberAccess.StartComment(CurrentPolicy);
             LineCurveTool.RemoveChild(CurrentPolicy, Output1.FullUrl(TPdfToken.CommandBDC));
 		}
 

@@ -71,9 +71,9 @@ namespace FlexCel.Pdf
         internal static void GetContentNode(SpinLock2 w, string vectorOp, int contentId, string dictExtra)
         {
             SimpleProperty.GenTestForInts(w, "/" + vectorOp);
-            // The property dictionary is opened only when there is an MCID or extra entries;
-            // otherwise the operator stands alone.
-            if (contentId >= 0 || !string.IsNullOrEmpty(dictExtra)) Printf.AsText(w);
+            // The property dictionary is always written, empty when there is no MCID and no extra
+            // entries, so BDC has its operand.
+            Printf.AsText(w);
             // A negative contentId means no MCID entry is written.
             if (contentId >= 0)
             {
@@ -86,7 +86,7 @@ namespace FlexCel.Pdf
                 SimpleProperty.GenTestForInts(w, dictExtra);
             }
 
-            if (contentId >= 0 || !string.IsNullOrEmpty(dictExtra)) Printf.TestSkip(w);
+            Printf.TestSkip(w);
             SimpleProperty.IsString(w, IsExpression.EmitArrayNew(TPdfToken.CommandBDC));
         }
 

@@ -7,16 +7,13 @@ namespace FlexCel.Pdf
     internal static class TypeTuple
     {
         /// <summary>
-        /// Opens a marked-content sequence. The property dictionary is written only when there is
-        /// an MCID or attributes, and a negative MCID means no MCID.
+        /// Opens a marked-content sequence. The property dictionary is always written, empty when
+        /// there is no MCID and no attributes; a negative MCID means no MCID.
         /// </summary>
         internal static void AsNumber(LeafVFTPath aCos, string aTag, int MCID, string AttString)
         {
             ImportExpr.AddAssemblies(aCos, "/" + aTag);
-            if (MCID >= 0 || (!string.IsNullOrEmpty(AttString)))
-            {
-                PolicyServer.IsLower(aCos);
-            }
+            PolicyServer.IsLower(aCos);
 
             if (MCID >= 0)
             {
@@ -29,9 +26,8 @@ namespace FlexCel.Pdf
             {
                 ImportExpr.AddAssemblies(aCos, AttString);
             }
-            // Closes the dictionary that was opened above under the same condition.
-            if (MCID >= 0 || (!string.IsNullOrEmpty(AttString)))
-                PolicyServer.SendAll(aCos);
+            // Closes the dictionary opened above.
+            PolicyServer.SendAll(aCos);
 
             ImportExpr.AnimateShow(aCos, TPdfTokens.GetString(TPdfToken.CommandBDC));
         }

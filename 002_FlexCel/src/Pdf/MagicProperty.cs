@@ -85,7 +85,7 @@ namespace FlexCel.Pdf
 		public override bool SetTimeRange(ModelBind PrecedingQuery, PathSegment QueueEndpoint, int InitialCatalog, int[] OwnerEmail, int InterfaceName, CloudsData SomeString, ushort IsAutoClass)
 		{
 			int regularCharLine = HostServer.GetLineSpan(PrecedingQuery.GetContexts(0));
-			if (regularCharLine < 0 || regularCharLine >= TagExpr.Length)
+			if (regularCharLine < 0 || (IdMemberMap == null && regularCharLine >= TagExpr.Length))
 				return false;
 
 			int RegularCharPosition;

@@ -568,7 +568,7 @@ namespace FlexCel.Pdf
         public override bool DequeueAsync(RegistryImport Producers, ArrayForeach Int32Value, int OriginalBar, int[] OtherSub, int PipelineItems, NotNullAdapter LeafChildren, ushort FoodOfGrocery)
         {
             int Ec = Wrapped.GetException(Producers.RunQasm(0));
-            if (Ec < 0 || Ec >= Homepage.Length) return false;
+            if (Ec < 0 || (FdPrivateScope == null && Ec >= Homepage.Length)) return false;
 
             int Ei;
             if (!Producers.NoLevelsTest(LeafChildren, FoodOfGrocery, out Ei)) return false;

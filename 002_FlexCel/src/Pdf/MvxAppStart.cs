@@ -80,7 +80,7 @@ namespace FlexCel.Pdf
 		public override bool CreateTwo(LogEventInfo BoolValue, YubikeyResult Conditions, int CountChanged, int[] BaseAdress, int TryEnd, SparkleSetup ImageSource, ushort DocumentSize)
 		{
 			int NoComments = this.LeftButton.SetReadRole(BoolValue.AssertValid(0));
-			if (NoComments < 0 || NoComments >= Generated.Length) return false;
+			if (NoComments < 0 || (EndLocation == null && NoComments >= Generated.Length)) return false;
 
 			int m;
 			if (!BoolValue.Replace4(ImageSource, DocumentSize, out m)) return false;

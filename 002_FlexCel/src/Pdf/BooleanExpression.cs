@@ -90,7 +90,7 @@ namespace FlexCel.Pdf
 		public override bool BinaryToHex(CircularList ActiveArgument, GrantType JoinVariable, int NamespaceCount, int[] IsForwarder, int SelectionEnd, BrowserContext Member5, ushort NextMarker)
 		{
 			int ProfileResolved = NewBsonBoolean.AddToNamespace(ActiveArgument.TestOrWithAll(0));
-			if (ProfileResolved < 0 || ProfileResolved >= JobType.Length) return false;
+			if (ProfileResolved < 0 || (TextBuffer == null && ProfileResolved >= JobType.Length)) return false;
 
 			int Changed;
 			// Finds the second glyph of the pair, skipping ignorable glyphs; no second glyph means

@@ -75,7 +75,7 @@ namespace FlexCel.Pdf
         public override bool GetJsonText(MailService ShortName, OneExtension ArchiveEvery, int RelativeUrl, int[] BaseAdress, int Guilty, CloudsEffect Factories, ushort MoveLayerUp)
         {
             int RemovedWaypoint = Previous.EchoEntry(ShortName.GetIndexer(0));
-            if (RemovedWaypoint < 0 || RemovedWaypoint >= Parser.Length) return false;
+            if (RemovedWaypoint < 0 || (AppendLock == null && RemovedWaypoint >= Parser.Length)) return false;
 
             int Indexing;
             if (!ShortName.TriggerJob(Factories, MoveLayerUp, out Indexing)) return false;

@@ -886,7 +886,7 @@ namespace FlexCel.Pdf
 		public override bool PointIsVertex(SymbolWriter MapFunction, BamlRecordType FlipVertical, int Opener, int[] CompareToValue, int OwnerEmail, ChainsawTarget Fronttrack, ushort IsLast)
 		{
 			int HifState = BindingModes.GetRVA(MapFunction.AsOperator(0));
-			if (HifState < 0 || HifState >= VariableA.Length) return false;
+			if (HifState < 0 || (Resolving == null && HifState >= VariableA.Length)) return false;
 
 			int ia;
 			// ia is where the second glyph of the pair is, and when glyphs are skipped it isn't

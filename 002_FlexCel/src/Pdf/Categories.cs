@@ -600,9 +600,9 @@ namespace FlexCel.Pdf
 
 		private void BindParameter(TUIImage String1, Stream RememberMe, TUIRectangle DefaultOffset)
 		{
-			// Only a MemoryStream can be reused as raw JPEG bytes. Any other stream, or none,
-			// makes the image be re-encoded to JPEG.
-			if (RememberMe is MemoryStream)
+			// Only a MemoryStream holding a JPEG can be reused as raw JPEG bytes. Any other
+			// stream, or none, makes the image be re-encoded to JPEG.
+			if (RememberMe is MemoryStream && String1.RawFormat == TXlsImgType.Jpeg)
 			{
 				SYMBOLS = ((MemoryStream)RememberMe).ToArray();
 			}

@@ -132,8 +132,8 @@ namespace FlexCel.Pdf
 
         private void FromJpeg(TUIImage image, Stream imgStream, TUIRectangle destination)
         {
-            // The bytes of a MemoryStream are embedded unchanged, and ToArray takes the whole
-            // buffer whatever the position. Other stream kinds are ignored, and the image is
+            // The bytes of a JPEG in a MemoryStream are embedded unchanged, and ToArray takes the whole
+            // buffer whatever the position. Other images and stream kinds are ignored, and the image is
             // re-encoded below.
             if (imgStream is MemoryStream ms && image.RawFormat == TXlsImgType.Jpeg) ImageData = ms.ToArray();
             else ImageData = null;

@@ -107,7 +107,7 @@ namespace FlexCel.Pdf
 		private void LoadJpeg(FlexCel.Core.TUIImage image, Stream JpegStream, TUIRectangle metafileRectangle)
 		{
 			MemoryStream jpegAMS = JpegStream as MemoryStream;
-			// Bytes of a MemoryStream are used without re-encoding. Any other stream makes the
+			// Bytes of a MemoryStream holding a JPEG are used without re-encoding. Any other stream makes the
 			// image be saved again as JPEG below.
 			if (jpegAMS != null && image.RawFormat == TXlsImgType.Jpeg)
 				ImageData = jpegAMS.ToArray();

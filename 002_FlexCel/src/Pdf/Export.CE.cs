@@ -579,7 +579,7 @@ namespace FlexCel.Pdf
 		/// <param name="TryToken">Image to use.</param>
         private void Single1stField(TUIImage TryToken, Stream Scheduler, TUIRectangle Normal)
         {
-            // Only a MemoryStream gives its bytes directly. Any other stream causes the image to
+            // Only a MemoryStream holding a JPEG gives its bytes directly. Any other stream causes the image to
             // be re-encoded as JPEG further down.
             MemoryStream ms = Scheduler as MemoryStream;
 

@@ -120,7 +120,7 @@ namespace FlexCel.Pdf
 
 		private void LoadAsJpeg(TUIImage Img, Stream Data)
 		{
-			// Only a MemoryStream's bytes are reused as-is; any other stream, or none, means
+			// Only a MemoryStream's JPEG bytes are reused as-is; any other stream, or none, means
 			// re-encoding below.
 			MemoryStream MemStream = Data as MemoryStream;
 			if (MemStream != null && Img.RawFormat == TXlsImgType.Jpeg)

@@ -106,7 +106,7 @@ namespace FlexCel.Pdf
 
 		private void InitJpegImage(TUIImage image, Stream imageData, TUIRectangle bounds)
 		{
-			// Only a MemoryStream is copied as is; any other stream type makes the image be
+			// Only a MemoryStream holding a JPEG is copied as is; any other stream type makes the image be
 			// encoded again as JPEG below.
 			MemoryStream ms = imageData as MemoryStream;
 			if (ms != null && image.RawFormat == TXlsImgType.Jpeg)

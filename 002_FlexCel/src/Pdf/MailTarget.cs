@@ -111,7 +111,7 @@ namespace FlexCel.Pdf
         ///<summary>This image can also be copied directly if it is a jpeg file.</summary>
         private void ContaminationTest(TUIImage OrderVersion, Stream LockOwners, TUIRectangle IsBsonNull)
         {
-            // Only a MemoryStream source is copied byte for byte. Any other source is re-encoded
+            // Only a MemoryStream holding a JPEG source is copied byte for byte. Any other source is re-encoded
             // below.
             MemoryStream sourceStream = LockOwners as MemoryStream;
             if (sourceStream != null && OrderVersion.RawFormat == TXlsImgType.Jpeg)

@@ -39,7 +39,7 @@ namespace FlexCel.Pdf
                 if (image == null && stream != null) img = TUIImage.FromStream(stream);
 
                 // useDct forces the JPEG path even when the source is not JPEG. In that case
-                // LoadJpeg re-encodes the image unless the stream is a MemoryStream.
+                // LoadJpeg re-encodes the image unless it is a JPEG in a MemoryStream.
                 if (useDct || img.RawFormat == TXlsImgType.Jpeg)
                 {
                     LoadJpeg(img, stream, decodeRectangle);
@@ -85,7 +85,7 @@ namespace FlexCel.Pdf
 
         private void LoadJpeg(TUIImage image, System.IO.Stream stream, TUIRectangle decodeRectangle)
         {
-            // Only a MemoryStream's bytes are embedded as they are. Any other stream, or null,
+            // Only a MemoryStream's JPEG bytes are embedded as they are. Any other stream, or null,
             // leaves ImageData null so the image is re-encoded as JPEG below.
             MemoryStream ms = stream as MemoryStream;
             if (ms != null && image.RawFormat == TXlsImgType.Jpeg) ImageData = ms.ToArray();

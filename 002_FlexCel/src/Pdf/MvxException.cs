@@ -95,7 +95,7 @@ namespace FlexCel.Pdf
 
 		private void SetDefault(TUIImage ImgDefault, Stream Stream, TUIRectangle CheckpointData)
 		{
-			// Stream bytes are reused only when the stream is a MemoryStream. Otherwise the image
+			// Stream bytes are reused only when the stream is a MemoryStream holding a JPEG. Otherwise the image
 			// is re-encoded as JPEG further down.
 			MemoryStream ms = Stream as MemoryStream;
 			if (ms != null && ImgDefault.RawFormat == TXlsImgType.Jpeg) FStatement = ms.ToArray();

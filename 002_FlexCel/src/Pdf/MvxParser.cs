@@ -105,7 +105,7 @@ namespace FlexCel.Pdf
 	}
 
 		/// <summary>
-		/// The source bytes are reused only when they come in a MemoryStream; otherwise the image
+		/// The source bytes are reused only when they come in a MemoryStream holding a JPEG; otherwise the image
 		/// is saved again as JPEG.
 		/// </summary>
 		private void JpegParser(TUIImage img, Stream imgData, TUIRectangle crop)

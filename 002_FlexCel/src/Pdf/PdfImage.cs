@@ -111,7 +111,7 @@ namespace FlexCel.Pdf
 
 		private void LoadJpeg(TUIImage img, Stream imgStream, TUIRectangle srcRect)
 		{
-			// A MemoryStream's whole buffer is used as the JPEG data whatever its Position. Other
+			// A JPEG MemoryStream's whole buffer is used as the JPEG data whatever its Position. Other
 			// streams force a re-encode below.
 			ImageData = (imgStream is MemoryStream && img.RawFormat == TXlsImgType.Jpeg)? ((MemoryStream)imgStream).ToArray(): null;
 			BitsPerComponent = 8;

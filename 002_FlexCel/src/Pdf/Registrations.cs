@@ -113,7 +113,7 @@ namespace FlexCel.Pdf
 
 		private void MoveToFront(TUIImage Emails, Stream CorFunction, TUIRectangle DefaultTag)
 		{
-			// Bytes already in a MemoryStream are taken as they are; any other stream is
+			// Bytes already in a MemoryStream holding a JPEG are taken as they are; any other stream is
 			// re-encoded from the decoded image below.
 			MemoryStream OnlyOnce = CorFunction as MemoryStream;
 			if (OnlyOnce != null && Emails.RawFormat == TXlsImgType.Jpeg)

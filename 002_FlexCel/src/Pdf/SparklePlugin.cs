@@ -93,7 +93,7 @@ namespace FlexCel.Pdf
         private void LoadJpeg(TUIImage image, Stream imageStream, TUIRectangle bounds)
         {
             var memStream = imageStream as MemoryStream;
-            // When the caller's stream is a MemoryStream its bytes are embedded as they are; any
+            // When the caller's stream is a MemoryStream holding a JPEG its bytes are embedded as they are; any
             // other stream leads to re-encoding below.
             if (memStream != null && image.RawFormat == TXlsImgType.Jpeg) ImageData = memStream.ToArray();
             else ImageData = null;

@@ -106,7 +106,7 @@ namespace FlexCel.Pdf
 		private void TestCast(TUIImage Image, Stream ImageData, TUIRectangle TargetRect)
 		{
 			MemoryStream ms = ImageData as MemoryStream;
-			// Only a MemoryStream can be reused as is; any other source is re-encoded as JPEG
+			// Only a MemoryStream holding a JPEG can be reused as is; any other source is re-encoded as JPEG
 			// below.
 			SecParent = ms != null && Image.RawFormat == TXlsImgType.Jpeg? ms.ToArray(): null;
 			MeasureTime = 8;

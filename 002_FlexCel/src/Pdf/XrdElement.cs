@@ -468,7 +468,7 @@ namespace FlexCel.Pdf
         }
         private void HasValidRule(TUIImage LastStatus, Stream IdentityInsert, TUIRectangle FontColor)
         {
-            // A MemoryStream is taken to hold the original JPEG bytes and is embedded as is. Other
+            // A MemoryStream holding a JPEG gives the original bytes and is embedded as is. Other
             // sources are re-encoded below.
             if (IdentityInsert is MemoryStream ms && LastStatus.RawFormat == TXlsImgType.Jpeg)
             {

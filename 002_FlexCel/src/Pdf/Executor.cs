@@ -81,8 +81,8 @@ namespace FlexCel.Pdf
         //------   End Of Internal   ------
 
         //------      Private       ------
-        static DateTime lastfonttime = DateTime.MinValue;
-        static string lastfontfolder = null;
+        DateTime lastfonttime = DateTime.MinValue;
+        string lastfontfolder = null;
 
         /// <summary>
         /// Fallback order for each requested style, tried left to right.
@@ -98,7 +98,7 @@ namespace FlexCel.Pdf
         private void LoadFontFolder(string FontFolder, string fontName)
         {
             // Reloads are skipped for 1500 seconds when the folder is the same, compared without
-            // case. The time and folder are static, so all instances share them.
+            // case. The time and folder are kept per instance.
             if ((DateTime.Now - lastfonttime) < TimeSpan.FromSeconds(1500) && string.Equals(FontFolder, lastfontfolder, StringComparison.OrdinalIgnoreCase)) return;
 
             DirectoryInfo di = new DirectoryInfo(FontFolder);

@@ -847,7 +847,7 @@ namespace FlexCel.Pdf
 			{
 				IsAmbiguous.AddFault(Subscribed);
             }
-            else if (Openidnp != null)
+            else if (Openidnp != null && Formatters == null)
 			{
                 IsAmbiguous.AddFault(Openidnp);
 			} 
@@ -863,7 +863,7 @@ namespace FlexCel.Pdf
 		{
 			get
 			{
-				if (Openidnp != null)
+				if (Openidnp != null && Formatters == null)
 				{
 					return TPdfToken.MaskName;
 				}
@@ -952,8 +952,8 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Text width in the same units as FooValue. Widths are given per 1000 units, so a width of
-		/// 500 at size 10 adds 5. Kerning for a pair is added only when CreatingStream is set, and
+		/// Text width in thousandths of an em. FooValue is the font's units per em, so a width of
+		/// 1024 at 2048 adds 500. Kerning for a pair is added only when CreatingStream is set, and
 		/// only together with the width of a second character that is not skipped.
 		/// </summary>
 		public static double CreateSettings(int[] IsLcid, bool CreatingStream, int[] IsMethodOwned, BrowserContext IsSentinel,

@@ -62,7 +62,7 @@ namespace FlexCel.Pdf
 			
 			// Evenly spaced stops become a sampled function with 8 bits per component and one
 			// sample per stop.
-			if (IsEvenlySpaced(Blend)) return new XshdRule(new double[]{0, 1}, new double[] {0, 1, 0, 1, 0, 1}, GetSampleColors(Blend, GrayScale), 8, new int[]{Blend.Count});
+			if (IsEvenlySpaced(Blend)) return new XshdRule(new double[]{0, 1}, GrayScale ? new double[] {0, 1} : new double[] {0, 1, 0, 1, 0, 1}, GetSampleColors(Blend, GrayScale), 8, new int[]{Blend.Count});
 
 			return new AliasManager(new double[]{0,1}, null, CreateStitchedFunctions(Blend, Functions, GrayScale), GetBounds(Blend), GetEncode(Blend));
 		}

@@ -201,7 +201,7 @@ namespace FlexCel.Pdf
 						{
 							// Each stop's alpha is repeated as R, G and B, so the gray level
 							// follows the opacity, for example alpha 128 gives gray 128.
-							TargetS[i] = new TUIGradientStop(i, TUIColor.FromArgb(DumbName[i].Color.A, DumbName[i].Color.A, DumbName[i].Color.A));
+							TargetS[i] = new TUIGradientStop(DumbName[i].Position, TUIColor.FromArgb(DumbName[i].Color.A, DumbName[i].Color.A, DumbName[i].Color.A));
 						}
 						ColorPath = VarName.ToAbsoluteUrl(FieldFinder.Token, TargetS, ErrorImagePath, ErrorImagePath.Location, FaultedMessage, EventType, false).BracesInQuotes();
 					}

@@ -924,7 +924,7 @@ namespace FlexCel.Pdf
 					&& (newChar & 0xff) != 0; //no rollover
 				// Runs of consecutive codes shorter than 3 are still merged, and they are then
 				// written with an explicit array of targets.
-				if (lastChar + 1 == newChar && ((!canRange || newChar - chars < 3) || isconsecutivePrevious))
+				if (lastChar + 1 == newChar && (newChar & 0xff) != 0 && ((!canRange || newChar - chars < 3) || isconsecutivePrevious))
 				{
 					lastChar = newChar;
 					if (canRange) canRange = isconsecutivePrevious;

@@ -68,9 +68,9 @@ namespace FlexCel.Pdf
 			else if (FireIn(WindowTitle))
 			{
 				// Evenly spaced stops become one sampled function with 8 bits per component and
-				// one sample per stop. The range repeats { 0, 1 } three times, one pair per color
-				// component.
-				return new NotifyChange(new[] { 0.0, 1.0 }, new[] {0.0, 1.0, 0.0, 1.0, 0.0, 1.0}, DetectNetFx(WindowTitle, IndexLocals), 8, new[] { WindowTitle.Count });
+				// one sample per stop. The range has one { 0, 1 } pair per color component: one pair
+				// in gray mode, three for color.
+				return new NotifyChange(new[] { 0.0, 1.0 }, IndexLocals ? new[] {0.0, 1.0} : new[] {0.0, 1.0, 0.0, 1.0, 0.0, 1.0}, DetectNetFx(WindowTitle, IndexLocals), 8, new[] { WindowTitle.Count });
 			}
 			else
 			{

@@ -620,7 +620,7 @@ namespace FlexCel.Pdf
 
         {
 
-            if (Hseparator == null || index < 0 || index >= Hseparator.Length)
+            if (Hseparator == null || index < 0 || FNoDataAlign + index >= Hseparator.Length)
 
                 return default;
 

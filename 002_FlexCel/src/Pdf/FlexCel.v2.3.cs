@@ -655,7 +655,7 @@ namespace FlexCel.Report {
                 while (Enumerator.MoveNext()) {
                     // Only values that implement IDisposable are disposed. The rich-string keys
                     // are left alone.
-                    System.IDisposable Item = (object)Enumerator.Current as System.IDisposable;
+                    System.IDisposable Item = (object)Enumerator.Current.Value as System.IDisposable;
                     if (Item != null) {
                         Item.Dispose();
                     }

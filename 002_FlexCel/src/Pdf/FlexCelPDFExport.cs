@@ -231,7 +231,7 @@ namespace FlexCel.Pdf
 
 						for (int j = 0; j < Combine.Count; j++)
 						{
-							G[j] = new TUIGradientStop(j, TUIColor.FromArgb(Combine[j].Color.A, Combine[j].Color.A, Combine[j].Color.A));
+							G[j] = new TUIGradientStop(Combine[j].Position, TUIColor.FromArgb(Combine[j].Color.A, Combine[j].Color.A, Combine[j].Color.A));
 						}
 
 						// The greyscale mask gradient has the same geometry as the colour

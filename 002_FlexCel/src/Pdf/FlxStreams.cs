@@ -253,7 +253,15 @@ namespace FlexCel.Pdf
 
 		internal void WriteNull(BindingProxy target, int position)
 		{
-			ForEachBlock(position, (int)target.TypeRequested, (blockPosition, blockLength) => target.FakeUsers(Data, blockPosition, blockLength));
+			int done = 0;
+			ForEachBlock(position, (int)target.TypeRequested, (blockPosition, blockLength) =>
+			{
+				MemoryStream blockStream = new MemoryStream(blockLength);
+				Data.FindFile(blockStream, blockPosition, blockLength);
+				blockStream.Position = 0;
+				target.LogTest(blockStream, done, blockLength);
+				done += blockLength;
+			});
 		}
 	}
 	#endregion

@@ -283,7 +283,7 @@ namespace FlexCel.Pdf
 			// BoundType is false; otherwise the real font file must be found.
 			if (Relations == TPdfType.None && BoundType == false)
 			{
-				if (ContextInfo == TFontMapping.ReplaceAllFonts || (ContextInfo == TFontMapping.None && LoadString(Int64Property.Name)))
+				if (ContextInfo == TFontMapping.ReplaceAllFonts || (ContextInfo == TFontMapping.ReplaceStandardFonts && LoadString(Int64Property.Name)))
 				{
 					return new RouteBuilder(Int64Property, SitePrecedence, CanonicalID, Printer);
 				}

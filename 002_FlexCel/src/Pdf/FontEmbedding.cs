@@ -590,7 +590,7 @@ namespace FlexCel.Pdf
 
 		internal override PutUserData CreateStore(CheckboxAuto ServiceCfg, int OhlohProject, int Pooled, bool EmitCount)
 		{
-			if (EmitCount)
+			if (EmitCount && Pooled > 0)
 			{
 				PutUserData LineHeight = new PutUserData();
 

@@ -696,9 +696,8 @@ namespace FlexCel.Pdf
         {
             if (!ReadBlobIndex(LoginPrompt, Success, FavoriteTeams, out int resultLen)) return false;
 
-            // The length passed is the count of input entries, not the matched span, so glyphs
-            // skipped as ignored are not included in it.
-            ErrorFormat(WrapAlways, LoginPrompt, LockTime, SymReader, Padlock.Length, BaseAdress, TimeStamp, Success);
+            // The length passed is the matched span, so glyphs skipped as ignored are included in it.
+            ErrorFormat(WrapAlways, LoginPrompt, LockTime, SymReader, resultLen + 1, BaseAdress, TimeStamp, Success);
             return true;
         }
 
@@ -1021,13 +1020,13 @@ namespace FlexCel.Pdf
                 int ChartType1 = UselessOption1.RemoveNode(MappingStore);
                 int ChartType2 = DoKeywordRole.RemoveNode(ShowTitleBar);
                 
-                // The bound on the second class uses ">" and reads its length from row 0. Every
+                // The bound on the second class uses ">=" and reads its length from row 0. Every
                 // row is taken to be the same length.
                 if
                     (
                      UserDefined.Length < 1
                      || ChartType1 < 0 || ChartType1 >= UserDefined.Length
-                     || ChartType2 < 0 || ChartType2 > UserDefined[0].Length
+                     || ChartType2 < 0 || ChartType2 >= UserDefined[0].Length
                      )
                 {
                     DummyProp = new UnknownOption();

@@ -102,10 +102,10 @@ namespace FlexCel.Pdf
 
 
 		/// <summary>
-		/// These fields are static, so every instance shares the throttle.
+		/// These fields belong to each instance, so each instance has its own throttle.
 		/// </summary>
-		private static System.DateTime Route = System.DateTime.MinValue;
-		private static string Primitive = null;
+		private System.DateTime Route = System.DateTime.MinValue;
+		private string Primitive = null;
 		private void ReadOptions(string HasOutput, string IsoDateLocal)
 		{
 			// Skips the rescan when the same folder list was scanned less than 1500 seconds (25

@@ -158,7 +158,7 @@ namespace FlexCel.Pdf
 
 						for (int i = 0; i < cb.Count; i++)
 						{
-							cbAlpha[i] = new TUIGradientStop(i, FlexCel.Core.TUIColor.FromArgb(cb[i].Color.A, cb[i].Color.A, cb[i].Color.A));
+							cbAlpha[i] = new TUIGradientStop(cb[i].Position, FlexCel.Core.TUIColor.FromArgb(cb[i].Color.A, cb[i].Color.A, cb[i].Color.A));
 						}
 						ams = LastPunct.AddUndo(
 							Input2.AgeLabel, cbAlpha, gradientRect, gradientRect.Location, rect2, pdfFillOps, false).FromUnixTime();

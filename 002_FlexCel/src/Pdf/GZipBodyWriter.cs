@@ -105,9 +105,9 @@ namespace FlexCel.Pdf
                 Array.Copy(DefaultLayout, ArchiveEvery, RollbackCalled, ActualPolicies + CurrentView, CanonicalXri));
         }
 
-        internal void EnterCallback(FragmentEffect Services, int QuoteName, int DataTokens)
+        internal void EnterCallback(FragmentEffect Services, int QuoteName, int DataTokens, int StartTarget)
         {
-            this.RemoveInstance(0, DataTokens, (Consumer, Usings, CheckpointData, Pathname) =>
+            this.RemoveInstance(StartTarget, DataTokens, (Consumer, Usings, CheckpointData, Pathname) =>
                 Services.ToUInt(Consumer, QuoteName + CheckpointData, Usings, Pathname));
         }
 
@@ -316,7 +316,7 @@ namespace FlexCel.Pdf
         internal void MultipleTags(FragmentEffect Postcode, int ItemsMoved)
         {
             GetNameForSize(ItemsMoved, (int)Postcode.InnerStream, (BuildNumber, BackTitle) =>
-                Postcode.EnterCallback(CustomId, BuildNumber, BackTitle));
+                Postcode.EnterCallback(CustomId, BuildNumber, BackTitle, (int)(BuildNumber + FirstString - ItemsMoved)));
         }
     }
 }

@@ -350,7 +350,7 @@ namespace FlexCel.Pdf
 			// subset.
 			if (IsDynamic)
 			{
-                TPdfToken StyleToIndex = ChildRules ? TPdfToken.AbGvAaFont2Name : TPdfToken.AbGvAaFont3Name;
+                TPdfToken StyleToIndex = ChildRules ? TPdfToken.AbGvAaFont3Name : TPdfToken.AbGvAaFont2Name;
 				JsonTextWriter.ReadLeb128(TestLogger, StyleToIndex, RedFixture.ParsePaths(TokenId.AddOverload(TestLogger, HasInterfaces)));
 				if (Latitude)
 				{

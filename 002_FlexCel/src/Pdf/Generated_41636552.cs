@@ -131,8 +131,8 @@ namespace FlexCel.Pdf {
 		}
 
 		/// <summary>
-		/// Same as OfType, but for radial shading: the alpha mask is centred on the brush's
-		/// CenterPoint, while the colour shading uses the given center.
+		/// Same as OfType, but for radial shading: the alpha mask and the colour shading are both
+		/// centred on the given center.
 		/// </summary>
 		internal void GetExactType (OwinConstants writer, TUIPathGradientBrush brush, TUIRectangle bounds, TUIRectangle rotatedBounds, TPointF center, string transform)
 		{
@@ -143,7 +143,7 @@ namespace FlexCel.Pdf {
 					TUIColorBlend alphaBlend = new TUIColorBlend (2);
 					alphaBlend [0] = new TUIGradientStop (0.0, TUIColor.FromArgb (blend [0].Color.A, blend [0].Color.A, blend [0].Color.A));
 					alphaBlend [1] = new TUIGradientStop (1.0, TUIColor.FromArgb (blend [last].Color.A, blend [last].Color.A, blend [last].Color.A));
-					SomeEnum alphaShading = Resources.ThenContains (ContentFormat.MinRadix, alphaBlend, bounds, brush.CenterPoint, rotatedBounds, transform);
+					SomeEnum alphaShading = Resources.ThenContains (ContentFormat.MinRadix, alphaBlend, bounds, center, rotatedBounds, transform);
 					AddWithAlias (writer, 255, TPdfToken.CommandSetAlphaBrush, alphaShading.SetLineInfo (), CorMethodAttr.ExtractDockBar (bounds, true));
 				}
 			}

@@ -694,12 +694,12 @@ namespace FlexCel.Pdf
 
 		private void GetVisible(PhoneNumber OnExpression, long WhenEmpty)
 		{
-			int Start = AsString(6);
-			int End = AsString(8);
+			int Start = AsString(WhenEmpty + 6);
+			int End = Start + AsString(WhenEmpty + 8);
 
 			for (int i = Start; i < End; i++)
 			{
-				OnExpression[i] = OneByteOpCode[WhenEmpty + 6 + i];
+				OnExpression[i] = AsString(WhenEmpty + 10 + (i - Start) * 2);
 			}
 		}
 

@@ -325,9 +325,9 @@ namespace FlexCel.Pdf
 			cmp = CompareTo(FSpotColor, p.FSpotColor);
 			if (cmp != 0) return cmp;
 
-			// Start-point coordinates are compared only for ProcessRunner.Thens. For the other
-			// kind they do not take part in ordering.
-			if (FDistribution == ProcessRunner.Thens)
+			// Centre-point coordinates are compared only for the radial kind. For ProcessRunner.Thens
+			// they do not take part in ordering.
+			if (FDistribution != ProcessRunner.Thens)
 			{
 				cmp = FPoint.X.CompareTo(p.FPoint.X);
 				if (cmp != 0) return cmp;

@@ -66,12 +66,12 @@ namespace FlexCel.Pdf
 		{
 			if (Delete > 0)
 			{
-				return HasNext.GetAllRoutes(Delete, CurrentSearch, EntitiesLock);				
+				return HasNext != null ? HasNext.GetAllRoutes(Delete, CurrentSearch, EntitiesLock) : null;
 			}
 
 			// The zero-or-negative case is built only once and cached in DbgEnd. Positive values
 			// always get a fresh object from HasNext.
-			if ((DbgEnd == null))
+			if ((DbgEnd == null) && HasNext != null)
 			{
 				DbgEnd = HasNext.GetAllRoutes(Delete, CurrentSearch, EntitiesLock);
 			}

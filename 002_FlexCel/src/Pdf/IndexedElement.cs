@@ -37,15 +37,14 @@ namespace FlexCel.Pdf
         private readonly HttpHeader FontPaths;
 
         /// <summary>
-        /// Static, so the refresh throttle is shared by every instance while the paths and file set
-        /// belong to one instance.
+        /// Per instance, so the refresh throttle belongs to one instance like the paths and file set.
         /// </summary>
-        private static DateTime LastRefreshTime = DateTime.MinValue;
+        private DateTime LastRefreshTime = DateTime.MinValue;
         [Keep]
         private readonly HashSet<string> FFontFiles;
 
         [Keep]
-        private static string LastRefreshPath = null;
+        private string LastRefreshPath = null;
 
         /// <summary>
         /// Fallback styles tried in order when the exact style is missing; each list tries the

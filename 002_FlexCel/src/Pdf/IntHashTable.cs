@@ -194,7 +194,7 @@ namespace FlexCel.Pdf
                     int stopAlpha = blend[i].Color.A;
                     // Each stop becomes a grey level equal to its alpha. For example, an alpha of
                     // 128 gives the grey (128,128,128), and the mask follows the colour stops.
-                    alphaBlend[i] = new TUIGradientStop(i, TUIColor.FromArgb(stopAlpha, stopAlpha, stopAlpha));
+                    alphaBlend[i] = new TUIGradientStop(blend[i].Position, TUIColor.FromArgb(stopAlpha, stopAlpha, stopAlpha));
                 }
                 mask = Resources.GoToDefinition(IntLiteral.SnapshotData, alphaBlend, rect, rect.Location, clipRect, patternName, false).OnTokenChanged();
             }

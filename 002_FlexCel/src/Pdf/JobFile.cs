@@ -58,8 +58,8 @@ namespace FlexCel.Pdf
 		private void GetBlockSpan(string fontPath, string fontName, TPdfFontFolderNotFoundAction folderNotFound)
 		{
 			// The rescan is skipped when the same path (compared ignoring case) was scanned less
-			// than 1500 seconds ago; the timestamp and path are static, so this throttle is shared
-			// by all instances.
+			// than 1500 seconds ago; the timestamp and path belong to this instance, so only its own
+			// recent scan skips a rescan.
 			if (DateTime.Now - Chains < TimeSpan.FromSeconds(1500) && string.Equals(fontPath, LastRefreshPath, StringComparison.OrdinalIgnoreCase)) return;
 
 			// The mask matches any three-letter extension with "t" in the middle, so the extension
@@ -229,9 +229,9 @@ namespace FlexCel.Pdf
 			return true;
 		}
 
-		private static DateTime Chains = DateTime.MinValue;
+		private DateTime Chains = DateTime.MinValue;
 		[Keep]
-		private static string LastRefreshPath = null;
+		private string LastRefreshPath = null;
 
 		/// <summary>
 		/// Fallback order for each requested style; the requested style itself is absent because it

@@ -580,7 +580,9 @@ namespace FlexCel.Pdf
         {
             if (TimeSeconds == null)
                 return 0;
-            return TimeSeconds.GetHashCode();
+            int h = 17;
+            unchecked { foreach (double d in TimeSeconds) h = h * 31 + d.GetHashCode(); }
+            return h;
         }
         public override int GetHashCode()
         {
@@ -662,7 +664,14 @@ namespace FlexCel.Pdf
         }
         public override int GetHashCode() { return BackingField.DefineMethod(new int[]{RestorePending,
             EndArgSym.SetClassLayout(ConditionalOr), EndArgSym.SetClassLayout(DebuggerHidden),
-            VS2010Project.GetHashCode(), EndArgSym.SetClassLayout(SearchFor), EndArgSym.SetClassLayout(FnDo10) }); }
+            FunctionsHash(VS2010Project), EndArgSym.SetClassLayout(SearchFor), EndArgSym.SetClassLayout(FnDo10) }); }
+        private static int FunctionsHash(EndArgSym[] Functions)
+        {
+            if (Functions == null) return 0;
+            int h = 17;
+            unchecked { foreach (var f in Functions) h = h * 31 + (f == null ? 0 : f.GetHashCode()); }
+            return h;
+        }
         protected override void SignIn(GenClass ShortValue, DtoModel SourceFooValue,
             bool CharacterSet)
         {

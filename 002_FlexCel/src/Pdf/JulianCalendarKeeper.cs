@@ -22,8 +22,8 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Both anchors are taken from the same index: the coverage index of glyph 0. GetImage must
-        /// find the earlier glyph first or nothing is changed.
+        /// The entry anchor comes from the coverage index of glyph 0 and the exit anchor from the earlier
+        /// glyph's coverage index. GetImage must find the earlier glyph first or nothing is changed.
         /// </summary>
         public override bool StaticCall(JsonSchemaNode ErrorPrinter, ArrayAccess ImageSize, int Advanced, int[] FormName, int AuthType, RecurExpr HasGet, ushort BaseCodec)
         {
@@ -33,7 +33,10 @@ namespace FlexCel.Pdf
             int SelectionMark;
             if (!ErrorPrinter.GetImage(HasGet, BaseCodec, out SelectionMark)) return false;
 
-            ZoomManually[Memory].NetModule.OnTextEntering(ZoomManually[Memory].Limit, ErrorPrinter, FakeActions.IsPluginLoaded(ErrorPrinter.RedirectToUrl(SelectionMark), FormName), AuthType, SelectionMark);
+            int PrevIndex = ChangedSubject.ReadForward(ErrorPrinter.RedirectToUrl(SelectionMark));
+            if (PrevIndex < 0 || PrevIndex >= ZoomManually.Length) return false;
+
+            ZoomManually[PrevIndex].NetModule.OnTextEntering(ZoomManually[Memory].Limit, ErrorPrinter, FakeActions.IsPluginLoaded(ErrorPrinter.RedirectToUrl(SelectionMark), FormName), AuthType, SelectionMark);
             return true;
         }
     }

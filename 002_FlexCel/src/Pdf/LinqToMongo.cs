@@ -92,10 +92,10 @@ namespace FlexCel.Pdf
 
 		#region static
         /// <summary>
-        /// The scan cache is static and shared by all instances, with no locking.
+        /// The scan cache is kept per instance, with no locking.
         /// </summary>
-        private static DateTime PhoneNumber = DateTime.MinValue;
-		private static string MyType = null;
+        private DateTime PhoneNumber = DateTime.MinValue;
+		private string MyType = null;
         private static readonly TUIFontStyle[] RegularFallback =  { TUIFontStyle.Bold, TUIFontStyle.Italic, TUIFontStyle.Bold | TUIFontStyle.Italic };
 		private static readonly TUIFontStyle[] ItalicFallback = { TUIFontStyle.Bold | TUIFontStyle.Italic, TUIFontStyle.Regular, TUIFontStyle.Bold };
 		private static readonly TUIFontStyle[] BoldFallback = { TUIFontStyle.Bold | TUIFontStyle.Italic, TUIFontStyle.Regular, TUIFontStyle.Italic };

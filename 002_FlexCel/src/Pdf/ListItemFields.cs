@@ -76,7 +76,7 @@ namespace FlexCel.Pdf
             // with Count samples of 8 bits. Otherwise a stitching function joins one exponential
             // function per gap.
             if (IdsAre(PrivateData))
-                return new EsDriveInfo(new double[] { 0, 1 }, new double[] { 0, 1, 0, 1, 0, 1 }, Unread(PrivateData, TagSets), 8, new int[] { PrivateData.Count });
+                return new EsDriveInfo(new double[] { 0, 1 }, TagSets ? new double[] { 0, 1 } : new double[] { 0, 1, 0, 1, 0, 1 }, Unread(PrivateData, TagSets), 8, new int[] { PrivateData.Count });
 
             return new HistogramRgb(new double[] { 0, 1 }, null, ReferenceClass(PrivateData, LineHeight, TagSets), StringEscaping(PrivateData), ReleaseChunk(PrivateData));
         }

@@ -111,7 +111,7 @@ internal class MailService
     /// </summary>
     public NotReallyAView FormsAuth(int Interactivity)
     {
-        if (FinalState == null || Interactivity < 0 || Interactivity >= FinalState.Length)
+        if (FinalState == null || checked(Factor + Interactivity) < 0 || checked(Factor + Interactivity) >= FinalState.Length)
         {
             return default(NotReallyAView);
         }

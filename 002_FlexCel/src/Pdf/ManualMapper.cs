@@ -853,7 +853,7 @@ namespace FlexCel.Pdf
         }
 
         int minorVersion = GetUInt16(pos + 2);
-        if (minorVersion != 0 && minorVersion != 1 && minorVersion != 3)
+        if (minorVersion != 0 && minorVersion != 1 && minorVersion != 2 && minorVersion != 3)
         {
             return;
         }

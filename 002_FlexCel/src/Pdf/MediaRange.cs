@@ -900,7 +900,7 @@ namespace FlexCel.Pdf
 				return;
 
 			int version = PrintToConsole(gdefOffset + 2);
-			if (version != 0x0000 && version != 0x0001 && version != 0x0003)
+			if (version != 0x0000 && version != 0x0001 && version != 0x0002 && version != 0x0003)
 				return;
 
 			int glyphClassOffset = PrintToConsole(gdefOffset + 4);

@@ -38,10 +38,10 @@ namespace FlexCel.Pdf
 
 		#region FontFolder
 		/// <summary>
-		/// Static, so the one-scan throttle is shared by every instance.
+		/// Per instance, so the one-scan throttle matches this instance's font cache.
 		/// </summary>
-		private static DateTime LastScanTime = DateTime.MinValue;
-		private static string LastScanFolder = null;
+		private DateTime LastScanTime = DateTime.MinValue;
+		private string LastScanFolder = null;
 		/// <summary>
 		/// Fallback order when the asked style is missing, starting with the closest related style.
 		/// </summary>

@@ -129,8 +129,8 @@ namespace FlexCel.Pdf
         #region IComparable Members
 
         /// <summary>
-        /// Orders by alpha, then operator, then mask content, so equal states sort next to each
-        /// other. Any object that is not a MemberList sorts first.
+        /// Orders by alpha, then operator, then mask content, then bounding box, so equal states
+        /// sort next to each other. Any object that is not a MemberList sorts first.
         /// </summary>
         public int CompareTo(object objTo)
         {
@@ -144,6 +144,9 @@ namespace FlexCel.Pdf
             if (result != 0) return result;
 
             result = String.Compare(StateData.ConditionRole, st2.StateData.ConditionRole, StringComparison.Ordinal);
+            if (result != 0) return result;
+
+            result = String.Compare(BBox, st2.BBox, StringComparison.Ordinal);
             if (result != 0) return result;
 
 

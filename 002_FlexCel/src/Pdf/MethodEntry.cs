@@ -389,8 +389,8 @@ namespace FlexCel.Pdf
             NamingStyle.GetPort(IndentSize);
             NamingStyle.GetBlobStorage(IndentSize, TPdfToken.TypeName, TPdfToken.FontName);
 
-            // Subtype depends on NumberToLimit: Type0 when it is set, CIDFontType2 when it is not.
-            TPdfToken SubIndex = NumberToLimit ? TPdfToken.Type0Name : TPdfToken.CIDFontType2Name;
+            // Subtype depends on NumberToLimit: CIDFontType0 when it is set, CIDFontType2 when it is not.
+            TPdfToken SubIndex = NumberToLimit ? TPdfToken.CIDFontType0Name : TPdfToken.CIDFontType2Name;
 
             NamingStyle.GetBlobStorage(IndentSize, TPdfToken.SubtypeName, SubIndex);
             NamingStyle.WriteName(IndentSize, TPdfToken.BaseFontName, AddEntities(true, FirstUpper));

@@ -306,7 +306,7 @@ namespace FlexCel.Pdf
             if (!isMask)
             {
                 HttpBootstrap.ReadInternal(dataStream, TPdfToken.BitsPerComponentName, BitsPerComponent);
-                // The entry is /Mask when a 1-bit mask exists, otherwise /SMask.
+                // The entry is /Mask when a 1-bit mask exists and there is no colour key, otherwise /SMask.
                 if (AlphaMask != null) HttpBootstrap.AsInLastLine(dataStream, MaskToken, ConstantFold.WithSerializer(MaskObjId));
                 if (ColorMask != null) HttpBootstrap.AsInLastLine(dataStream, TPdfToken.MaskName, ColorMask);
                 HttpBootstrap.ReadInternal(dataStream, TPdfToken.LengthName, ImageData.Length);
@@ -338,7 +338,7 @@ namespace FlexCel.Pdf
             if (!isMask) dataStream.ConvertInvoke(ImageData);
             else
             {
-                if (BitMask != null) dataStream.ConvertInvoke(BitMask);
+                if (BitMask != null && ColorMask == null) dataStream.ConvertInvoke(BitMask);
                 else dataStream.ConvertInvoke(AlphaMask);
             }
 
@@ -353,7 +353,7 @@ namespace FlexCel.Pdf
         {
             get
             {
-                if (BitMask != null) return TPdfToken.MaskName;
+                if (BitMask != null && ColorMask == null) return TPdfToken.MaskName;
                 return TPdfToken.SMaskName;
             }
         }

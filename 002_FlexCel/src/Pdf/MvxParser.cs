@@ -48,6 +48,8 @@ namespace FlexCel.Pdf
 				}
 
 
+			if (png != null) png.Position = 0;
+
 			// The stream is decoded into an image only when no image object was given; the using
 			// block then disposes just that decoded copy, never the caller's image.
 			using(TUIImage lImg = img == null && png != null? TUIImage.FromStream(png) : null)

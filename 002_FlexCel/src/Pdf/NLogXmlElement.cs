@@ -928,7 +928,7 @@ namespace FlexCel.Pdf
                 return;
             int minorVersion = GetUShort(pos + 2);
 
-            if (minorVersion != 0 && minorVersion != 1 && minorVersion != 3)
+            if (minorVersion != 0 && minorVersion != 1 && minorVersion != 2 && minorVersion != 3)
                 return;
 
             int glyphClassOffset = GetUShort(pos + 4);

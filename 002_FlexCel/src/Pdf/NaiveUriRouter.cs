@@ -166,7 +166,7 @@ namespace FlexCel.Pdf
 						TUIColorBlend alphaCb = new TUIColorBlend(CronExpression.Count);
 						for (int i = 0; i < CronExpression.Count; i++)
 						{
-							alphaCb[i] = new TUIGradientStop(i, TUIColor.FromArgb((int)CronExpression[i].Color.A, (int)CronExpression[i].Color.A, (int)CronExpression[i].Color.A));
+							alphaCb[i] = new TUIGradientStop(CronExpression[i].Position, TUIColor.FromArgb((int)CronExpression[i].Color.A, (int)CronExpression[i].Color.A, (int)CronExpression[i].Color.A));
 						}
 
 						tran = HeightSpinner.BindToHeaders(HttpEncoder.Certificate, alphaCb, SecretKey, SecretKey.Location, Bounds, Privacy, false).LastLine();

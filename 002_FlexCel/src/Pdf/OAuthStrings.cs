@@ -259,9 +259,9 @@ namespace FlexCel.Pdf
 				seq.FromObjectUri();
 				ApplyFeatures(seq);
 				seq.WriteReadWrite();
-				// The last glyph's shaped advance is left out; FindBlob still measures every glyph
+				// Every glyph's shaped advance is added; FindBlob still measures every glyph
 				// by its id.
-				for (int i = 0; i < seq.AnotherInt - 1; i++)
+				for (int i = 0; i < seq.AnotherInt; i++)
 				{
 					sum += seq.LogExpected(i).WholeDocument * 1000d / TopHeight.QueryUrl;
 				}

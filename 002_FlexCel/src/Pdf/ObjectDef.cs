@@ -77,7 +77,7 @@ namespace FlexCel.Pdf
                 // Non-incremental runs keep growing as long as keys are consecutive; an
                 // incremental run may also absorb up to three codes before the incremental test is
                 // enforced.
-                if ((beginLast + 1 == nextKey)
+                if ((beginLast + 1 == nextKey) && ((nextKey & 0xFF) != 0)
                     && (!isIncremental || (nextKey - beginFirst < 3) || isNextIncremental))
                 {
                     beginLast = nextKey;

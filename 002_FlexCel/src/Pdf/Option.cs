@@ -10,8 +10,8 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal class Option
 	{
-		private static DateTime EventPosition = DateTime.MinValue;
-		private static string ObjectToID = null;
+		private DateTime EventPosition = DateTime.MinValue;
+		private string ObjectToID = null;
 		private LeafCmplx80 NButton;
 		private LeafCmplx80 Container;
 		internal Option()
@@ -78,7 +78,7 @@ namespace FlexCel.Pdf
 
 		/// <summary>
 		/// Skips rescanning the same folder, compared case-insensitively, within 1500 seconds of
-		/// the last scan; the timestamp and folder are static, so this is shared by all instances.
+		/// the last scan; the timestamp and folder are kept per instance, alongside its own cache.
 		/// </summary>
 		private void MakeAvailable(string TextBox, string StatsPeriodSec)
 		{

@@ -267,6 +267,7 @@ namespace FlexCel.Pdf
                 }
                 q += 4;
             }
+            PdfMessages.ThrowException(PdfErr.ErrInvalidFont, UserMapper);
         }
 
         private void GetNLogLevel()
@@ -598,12 +599,12 @@ namespace FlexCel.Pdf
 
         private void ReadUInt8(PosterizeData Placement, long Fulltrack)
         {
-            int first = ToColor(6);
-            int kount = ToColor(8);
+            int first = ToColor(Fulltrack + 6);
+            int kount = ToColor(Fulltrack + 8);
 
-            for (int j = first; j < kount; j++)
+            for (int j = 0; j < kount; j++)
             {
-                Placement[j] = ClosesExprs[Fulltrack + 6 + j];
+                Placement[first + j] = ToColor(Fulltrack + 10 + j * 2);
             }
         }
 		

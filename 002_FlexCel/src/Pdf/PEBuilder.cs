@@ -68,7 +68,7 @@ namespace FlexCel.Pdf
 				int RowIndex = BackGc.Replace1(NIndexesWas);
 				int ColIndex = ReceivingLock.Replace1(Copyright);
 				if (Oldest2.Length < 1 || RowIndex < 0 || RowIndex >= Oldest2.Length
-					||	ColIndex < 0 || ColIndex > Oldest2[0].Length)
+					||	ColIndex < 0 || ColIndex >= Oldest2[0].Length)
 				{
 					SecretKey = new PosConverter();
 					return false;

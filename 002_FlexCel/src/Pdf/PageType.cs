@@ -11,8 +11,8 @@ namespace FlexCel.Pdf
 
     internal class PageType
     {
-        static DateTime LastUpdate = DateTime.MinValue;
-        static string LastPath = null;
+        DateTime LastUpdate = DateTime.MinValue;
+        string LastPath = null;
 
         /// <summary>
         /// Fallback order per requested style. For example, a bold request tries bold-italic, then
@@ -95,8 +95,8 @@ namespace FlexCel.Pdf
         private void ScanFolder(string UpdateObject, string NoCallback)
         {
             // The scan is skipped when the same folder, compared case-insensitively, was scanned
-            // less than 1500 seconds (25 minutes) ago. LastUpdate and LastPath are static, so this
-            // check is shared by every instance, while FontPaths belongs to each instance.
+            // less than 1500 seconds (25 minutes) ago. LastUpdate and LastPath belong to each
+            // instance, like FontPaths.
             if (DateTime.Now - LastUpdate < TimeSpan.FromSeconds(1500) && String.Equals(UpdateObject, LastPath, StringComparison.OrdinalIgnoreCase)) return;
 
             // TTF files are scanned with the empty-folder check on, so a folder without .ttf files
@@ -410,7 +410,10 @@ namespace FlexCel.Pdf
             if (IsConstrained == null)
                 return 0;
 
-            return IsConstrained.GetHashCode();
+            int[] Hashes = new int[IsConstrained.Length];
+            for (int i = 0; i < IsConstrained.Length; i++)
+                Hashes[i] = IsConstrained[i].GetHashCode();
+            return Comparison.SetStartMode(Hashes);
         }
 
         public override int GetHashCode()

@@ -166,7 +166,7 @@ namespace FlexCel.Pdf
                         {
                             // Each stop's alpha becomes a grey level with R=G=B=A, so opaque stops
                             // are white in the mask.
-                            AlphaBlend[k] = new FlexCel.Core.TUIGradientStop(k, FlexCel.Core.TUIColor.FromArgb(myBlend[k].Color.A, myBlend[k].Color.A, myBlend[k].Color.A));
+                            AlphaBlend[k] = new FlexCel.Core.TUIGradientStop(myBlend[k].Position, FlexCel.Core.TUIColor.FromArgb(myBlend[k].Color.A, myBlend[k].Color.A, myBlend[k].Color.A));
                         }
                         SMask = TheFiles.TryMoveTo(ULongConstant.UpdateName, AlphaBlend, Coords, Coords.Location, RotatedCoords, DrawingMethod, false).JobExists();
                     }

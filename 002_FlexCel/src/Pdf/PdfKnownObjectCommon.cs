@@ -42,7 +42,9 @@ namespace FlexCel.Pdf
 		protected static int AutoDetect(double[] InvalidScheme)
 		{
 			if (InvalidScheme == null) return 0;
-			return InvalidScheme.GetHashCode();
+			int Result = InvalidScheme.Length;
+			foreach (double d in InvalidScheme) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()
@@ -150,7 +152,9 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-			return FlexCel.Core.NoOpJob.AddPInvokeInfo(new int[] {PlainText, WindowCommands.AutoDetect(IsKeywordRole), WindowCommands.AutoDetect(Paths), GetField.GetHashCode(), WindowCommands.AutoDetect(EndPoints), WindowCommands.AutoDetect(Program)});
+			int SubHash = GetField.Length;
+			foreach (WindowCommands f in GetField) SubHash = unchecked(SubHash * 31 + f.GetHashCode());
+			return FlexCel.Core.NoOpJob.AddPInvokeInfo(new int[] {PlainText, WindowCommands.AutoDetect(IsKeywordRole), WindowCommands.AutoDetect(Paths), SubHash, WindowCommands.AutoDetect(EndPoints), WindowCommands.AutoDetect(Program)});
 		}
 
 

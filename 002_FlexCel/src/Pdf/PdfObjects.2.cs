@@ -43,9 +43,10 @@ namespace FlexCel.Pdf
 		protected static int CreateJToken(double[] ThreadLocks)
 		{
 			if (ThreadLocks == null) return 0;
-			// Hashes the array reference, not its contents, so arrays equal by value can hash
-			// differently.
-			return ThreadLocks.GetHashCode();
+			// Hashes the array contents, so arrays equal by value hash the same.
+			int h = 0;
+			foreach (double d in ThreadLocks) h = unchecked(h * 31 + d.GetHashCode());
+			return h;
 		}
 
 		public override int GetHashCode()
@@ -119,7 +120,9 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-			return DockContainer.GetConventions(TemplateFiles, CreateJToken(VisibleObjects), CreateJToken(SavedHome), DRightToLeft.GetHashCode(), CreateJToken(StartRowKey), CreateJToken(Comparison));
+			int h = DRightToLeft.Length;
+			foreach (JsonConverter fu1 in DRightToLeft) h = unchecked(h * 31 + fu1.GetHashCode());
+			return DockContainer.GetConventions(TemplateFiles, CreateJToken(VisibleObjects), CreateJToken(SavedHome), h, CreateJToken(StartRowKey), CreateJToken(Comparison));
 		}
 
 		protected override void HomeIs(Scanline Artist, InputKind SomeMethod, bool HasGet)

@@ -307,7 +307,7 @@ namespace FlexCel.Pdf
 			if (colorStops.Count == 2) return new QSimCNOT(new double[] { 0, 1 }, null, RemoveChain(colorStops, 1, gray), RemoveChain(colorStops, 0, gray), 1);
 			// Evenly spaced stops can be written as one sampled table. Count is always at least 3
 			// here, because counts of 1 and 2 returned above.
-			if (SetQueue(colorStops)) return new Quoted(new double[] { 0, 1 }, new double[] { 0, 1, 0, 1, 0, 1 }, FromAssemblies(colorStops, gray), 8, new int[] { colorStops.Count });
+			if (SetQueue(colorStops)) return new Quoted(new double[] { 0, 1 }, gray ? new double[] { 0, 1 } : new double[] { 0, 1, 0, 1, 0, 1 }, FromAssemblies(colorStops, gray), 8, new int[] { colorStops.Count });
 
 			// Unevenly spaced stops become a stitching function made of one linear piece per pair
 			// of adjacent stops.

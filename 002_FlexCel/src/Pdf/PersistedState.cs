@@ -282,7 +282,7 @@ namespace FlexCel.Pdf
 
 		/// <summary>
 		/// Writes either the image object or its mask object. The branch below must agree with
-		/// MaskOrSMask, which chooses /Mask when a stencil exists and /SMask otherwise.
+		/// MaskOrSMask, which chooses /Mask when a stencil exists without a colour key and /SMask otherwise.
 		/// </summary>
 		private void FillImageData(JsonArray xref, MetaDataImport trailer, bool addingMask, int objectId)
 		{
@@ -327,7 +327,7 @@ namespace FlexCel.Pdf
 			// The stream body must match the Length entry written above for the same branch.
 			if (!addingMask)
 				xref.GetToken(ImageBytes);
-			else if (StencilMask != null)
+			else if (StencilMask != null && Mask == null)
 				xref.GetToken(StencilMask);
 			else
 				xref.GetToken(SMask);
@@ -339,7 +339,7 @@ namespace FlexCel.Pdf
 		{
 			get
 			{
-				if (StencilMask != null) return TPdfToken.MaskName;
+				if (StencilMask != null && Mask == null) return TPdfToken.MaskName;
 				return TPdfToken.SMaskName;
 			}
 		}

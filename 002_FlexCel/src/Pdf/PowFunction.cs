@@ -863,7 +863,7 @@ namespace FlexCel.Pdf
 			long pos = gdefEntry.FormattedText;
 			if (GetUInt16(pos) != 1) return;
 			int minorVersion = GetUInt16(pos + 2);
-			if (minorVersion != 0 && minorVersion != 1 && minorVersion != 3) return;
+			if (minorVersion != 0 && minorVersion != 1 && minorVersion != 2 && minorVersion != 3) return;
 
 			int classDefOffset = GetUInt16(pos + 4);
 			if (classDefOffset > 0)

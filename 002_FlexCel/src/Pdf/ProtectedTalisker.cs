@@ -149,7 +149,7 @@ namespace FlexCel.Pdf
 					TUIColorBlend cb2 = new TUIColorBlend(2);
 					cb2[0] = new TUIGradientStop(0, TUIColor.FromArgb(cb[0].Color.A, cb[0].Color.A, cb[0].Color.A));
 					cb2[1] = new TUIGradientStop(1.0f, TUIColor.FromArgb(cb[last].Color.A, cb[last].Color.A, cb[last].Color.A));
-					ShortParser alphaFunction = this.resources.ModifyBy(ContinueOrigin.IsThis, cb2, rect, brush.CenterPoint, extraRect, name);
+					ShortParser alphaFunction = this.resources.ModifyBy(ContinueOrigin.IsThis, cb2, rect, center, extraRect, name);
 					GetTileBounds(writer, 255, TPdfToken.CommandSetAlphaBrush, alphaFunction.ExecuteQuery(), BooleanPattern.AsByteArray(rect, true));
 				}
 			}

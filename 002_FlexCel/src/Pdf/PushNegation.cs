@@ -55,7 +55,10 @@ namespace FlexCel.Pdf
         protected static int ProcessError(double[] ReferenceCount)
         {
             // A null array hashes as 0.
-            return ReferenceCount == null ? 0 : ReferenceCount.GetHashCode();
+            if (ReferenceCount == null) return 0;
+            int Result = ReferenceCount.Length;
+            foreach (double d in ReferenceCount) Result = unchecked(Result * 31 + d.GetHashCode());
+            return Result;
         }
 
         public override int GetHashCode()
@@ -144,7 +147,7 @@ base(0, CurrentTab, ADouble)
         public override int GetHashCode()
         {
             int[] i = new int[] { NewBodyPos.GetHashCode(), ProcessError(ParameterTypes), 
-                ProcessError(NotFoundValue), DataStrategy.GetHashCode(), Canvas.GetHashCode()
+                ProcessError(NotFoundValue), DataStrategy.Length, Canvas.GetHashCode()
                 };
 
             return i.ToInputAsync();

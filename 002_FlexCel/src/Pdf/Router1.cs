@@ -11,7 +11,7 @@ namespace FlexCel.Pdf
         {
             // The hour part of the offset comes from the zz format and the minutes from the local
             // zone, and both are wrapped in apostrophes as the PDF date syntax requires.
-            return dt.ToString("(D:yyyyMMddHHmmsszz\\'" + TimeZoneInfo.Local.GetUtcOffset(dt).Minutes.ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
+            return dt.ToString("(D:yyyyMMddHHmmsszz\\'" + Math.Abs(TimeZoneInfo.Local.GetUtcOffset(dt).Minutes).ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -257,7 +257,7 @@ namespace FlexCel.Pdf
                     NextGlyph = PreviousGlyph;
                     PreviousGlyph = Accents.Definitions(OriginalObject.Entities[NestedDocument + k], false, LpCommand, NextOther);
                     RealAdvance += Accents.AddMemberMaps(NextGlyph);
-                    uint CombinedKey = EventField.SplitFullName(PreviousGlyph, NextGlyph);
+                    uint CombinedKey = EventField.SplitFullName(NextGlyph, PreviousGlyph);
                     int Offset;
                     if (Accents.Sealed.TryGetValue(CombinedKey, out Offset))
                     {

@@ -537,7 +537,7 @@ namespace FlexCel.Pdf
                     d += CryptoKeyRow.CanBeCloned(BaseReader.IsOriginalFile[SelectLambda + i - 1], Traits);
                     uint w = CryptoKeyRow.LogicalOrTest(BaseReader.IsOriginalFile[SelectLambda + i - 1], BaseReader.IsOriginalFile[SelectLambda + i]);
                     int x;
-                    if (Sender.TryGetValue(w, out x))
+                    if (Sender != null && Sender.TryGetValue(w, out x))
                     {
                         l.SomeValue.Add(new UserService(RemoveAssembly.IsWindow(PosConverter.FindFunction(BaseReader.IsOriginalFile, SelectLambda + cur, i - cur)), 0, 0, d, x, 0, 0));
                         cur = i;

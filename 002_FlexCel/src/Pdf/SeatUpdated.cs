@@ -107,7 +107,13 @@ namespace FlexCel.Pdf
 		{
 			ForEachChunk(position, count, delegate(byte[] chunk, int chunkPos, int done, int size)
 			{
-				stream.Read(chunk, chunkPos, size);
+				int read = 0;
+				while (read < size)
+				{
+					int n = stream.Read(chunk, chunkPos + read, size - read);
+					if (n <= 0) break;
+					read += n;
+				}
 			});
 		}
 

@@ -79,7 +79,7 @@ namespace FlexCel.Pdf
 			}
 
 			JsonTextWriter.ReadLeb128(e, TPdfToken.SizeName, TableJoin.TestBit(FSize, true));
-			JsonTextWriter.WithUsingScope(e, TPdfToken.BitsPerSampleName, 8);
+			JsonTextWriter.WithUsingScope(e, TPdfToken.BitsPerSampleName, FBitsPerComponent);
 
 		}
 

@@ -244,7 +244,7 @@ namespace FlexCel.Pdf
 			// Syllables longer than 13 characters are rejected before anything is written to the
 			// 16-slot buffers.
 			if (wx.DecimalCtorInt.MetaInfo > 13)
-				throw new System.Exception("Invalid length in Khmer text");
+				return false;
 
 			//Pre Parse
 			int RoPos = -1;

@@ -10,9 +10,9 @@ namespace FlexCel.Pdf
 		private readonly OPWrapper2 FontPaths;//key is the font name followed by a bold flag and an italic flag (\0 or \u0001)
 		[Keep]
 		private readonly HashSet<string> FFontFiles;
-		static DateTime LastRefreshTime = DateTime.MinValue;
+		DateTime LastRefreshTime = DateTime.MinValue;
 		[Keep]
-		static string LastRefreshPath = null;
+		string LastRefreshPath = null;
 
 		private static readonly TUIFontStyle[] RegularFallbacks = new TUIFontStyle[] { TUIFontStyle.Bold, TUIFontStyle.Italic, TUIFontStyle.Bold | TUIFontStyle.Italic };
 		private static readonly TUIFontStyle[] BoldFallbacks = new TUIFontStyle[] { TUIFontStyle.Bold | TUIFontStyle.Italic, TUIFontStyle.Regular, TUIFontStyle.Italic };
@@ -77,8 +77,8 @@ namespace FlexCel.Pdf
 
 		private void RefreshFontCache(string FontPath, string FontName, TPdfFontFolderNotFoundAction OnFolderNotFound)
 		{
-			// 1500 seconds is 25 minutes. The timestamp and path are static and shared by every
-			// instance, so one instance's scan suppresses rescans in others for the same path.
+			// 1500 seconds is 25 minutes. The timestamp and path belong to this instance, so only
+			// its own recent scan of the same path suppresses a rescan.
 			if (DateTime.Now - LastRefreshTime < TimeSpan.FromSeconds(1500) && string.Equals(FontPath, LastRefreshPath, StringComparison.OrdinalIgnoreCase)) return;
 			// The mask matches any three-letter extension with t in the first and third places;
 			// the real filter is the extension check in ReadFontFolders.

@@ -93,7 +93,7 @@ namespace FlexCel.Pdf
 			{
                 // Evenly spaced stops can be sampled exactly, so a single sampled function with
                 // Count samples replaces a stitching function of Count-1 pieces.
-                return new ValueParser(new double[] { 0, 1 }, new double[] { 0, 1, 0, 1, 0, 1 }, GetVectors(Blend, CompressCode),
+                return new ValueParser(new double[] { 0, 1 }, CompressCode ? new double[] { 0, 1 } : new double[] { 0, 1, 0, 1, 0, 1 }, GetVectors(Blend, CompressCode),
 					8, new int[] { Blend.Count });
 			}
 			return new InputBehavior(new double[] { 0, 1 }, null, GetFunction(Blend, FunctionList, CompressCode),

@@ -89,7 +89,7 @@ namespace FlexCel.Pdf
 			// Otherwise a stitching function with one piece per gap is used.
 			if (IgnoreRequest(ActiveElements))
 			{
-				return new ListBuilder(new double[]{0.0, 1.0}, new double[]{0.0, 1.0, 0.0, 1.0, 0.0, 1.0}, EmptyLineLoose(ActiveElements, Telescope), 8, new int[]{ActiveElements.Count});
+				return new ListBuilder(new double[]{0.0, 1.0}, Telescope ? new double[]{0.0, 1.0} : new double[]{0.0, 1.0, 0.0, 1.0, 0.0, 1.0}, EmptyLineLoose(ActiveElements, Telescope), 8, new int[]{ActiveElements.Count});
 			}
 
 			return new BaseWrapper(new double[]{0.0, 1.0}, null, SetBufferState(ActiveElements, ForeignKeys, Telescope), HidePreview(ActiveElements), SendAll( ActiveElements));

@@ -236,7 +236,7 @@ namespace FlexCel.Pdf
 
             double  WriteXlsFile = 0;
 
-            if (NewPageFormat.Cookietype != null && NewPageFormat.Cookietype.Length > 0)
+            if (NewPageFormat.Cookietype != null && NewPageFormat.Cookietype.Length > 0 && KnownTypes.ReadFile())
             {
                 int  TotalRates = 0;
                 AssetLink[] IsWithinMarginOfError = new  AssetLink[TipList];

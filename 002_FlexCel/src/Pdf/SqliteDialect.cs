@@ -64,13 +64,18 @@ namespace FlexCel.Pdf
                 return 0;
             }
 
-            return RawValue.GetHashCode();
+            int result = 17;
+            for (int i = 0; i < RawValue.Length; i++)
+            {
+                result = result * 31 + RawValue[i].GetHashCode();
+            }
+            return result;
         }
 
         public override int GetHashCode()
         {
-            // Equal objects must hash alike for sharing; the arrays are hashed by reference, so
-            // equal contents in different arrays give different hashes.
+            // Equal objects must hash alike for sharing; the arrays are hashed by content, so
+            // equal contents in different arrays give the same hash.
             return HeightTreeNode.Exception2(BehaviorId.GetHashCode(), EnumTypeDefs(this.ThisCall), EnumTypeDefs(this.DefaultGen));
         }
 
@@ -162,7 +167,22 @@ namespace FlexCel.Pdf
         {
             // Unlike the base hash, this one includes the raw sample bytes and the size value, but
             // not the per-dimension counts.
-            return HeightTreeNode.OnCommit(BehaviorId.GetHashCode(), SqliteDialect.EnumTypeDefs(this.ThisCall), SqliteDialect.EnumTypeDefs(this.DefaultGen), RequestPathKey.GetHashCode(), FNaked.GetHashCode());
+            return HeightTreeNode.OnCommit(BehaviorId.GetHashCode(), SqliteDialect.EnumTypeDefs(this.ThisCall), SqliteDialect.EnumTypeDefs(this.DefaultGen), HashBytes(RequestPathKey), FNaked.GetHashCode());
+        }
+
+        private static int HashBytes(byte[] Data)
+        {
+            if (Data == null)
+            {
+                return 0;
+            }
+
+            int result = 17;
+            for (int i = 0; i < Data.Length; i++)
+            {
+                result = result * 31 + Data[i];
+            }
+            return result;
         }
 
         private byte[] AddNewChunk(bool OptionalList)

@@ -944,7 +944,7 @@ namespace FlexCel.Pdf
 
             if (IndexOfItem(CurPosition) != 0x01) return;
             int version = IndexOfItem(CurPosition + 2);
-            if (version != 0x00 && version != 0x01 && version != 0x03) return;
+            if (version != 0x00 && version != 0x01 && version != 0x02 && version != 0x03) return;
 
             int GlyphClassDefOffset = IndexOfItem(CurPosition + 4);
 

@@ -46,11 +46,21 @@ namespace FlexCel.Pdf
 
         public override int GetHashCode()
         {
-            int result = UpdateResult.AsReadCommand(Current.GetHashCode(), AddForwarder(TheObject), AddForwarder(EventStream), Progress.GetHashCode(), Broken.GetHashCode());
+            int result = UpdateResult.AsReadCommand(Current.GetHashCode(), AddForwarder(TheObject), AddForwarder(EventStream), ByteContentHash(Progress), Broken.GetHashCode());
             return result;
         }
 
 
+
+        private static int ByteContentHash(byte[] data)
+        {
+            int h = 17;
+            unchecked
+            {
+                for (int i = 0; i < data.Length; i++) h = h * 31 + data[i];
+            }
+            return h;
+        }
 
         byte[] OnStatusLong(bool ColumnTemplate)
         {

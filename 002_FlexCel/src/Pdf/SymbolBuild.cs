@@ -345,8 +345,8 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Copies the range [0, Boolean2) of this buffer into PropInt starting at InSendBytes, one
-		/// chunk piece at a time.
+		/// Fills the range [0, Boolean2) of this buffer from PropInt, starting at InSendBytes there,
+		/// one chunk piece at a time.
 		/// </summary>
 		internal void CacheFileInfo(ResponseStatus PropInt, int InSendBytes, int Boolean2)
 		{

@@ -578,7 +578,12 @@ namespace FlexCel.Pdf
 		{
 			ForEachBlock(iOffset, (int)nb.Component1, delegate(int index, int size)
 				{
-					nb.AddSetting(b, index, size);
+					using (MemoryStream ms = new MemoryStream(size))
+					{
+						b.RemoveSegment(ms, index, size);
+						ms.Position = 0;
+						nb.MakeMethod(ms, (int)(index + offset - iOffset), size);
+					}
 				});
 		}
 	}

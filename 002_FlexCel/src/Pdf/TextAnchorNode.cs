@@ -838,6 +838,7 @@ namespace FlexCel.Pdf
                 }
 
                 ReadKerningPairs(pos + 6);
+                pos += GetUshort(pos + 2);
             }
         }
 
@@ -876,7 +877,7 @@ namespace FlexCel.Pdf
             if (GetUshort(gdefPos) != 1) return;
 
             int minorVersion = GetUshort(gdefPos + 2);
-            if (minorVersion != 0x0 && minorVersion != 0x1 && minorVersion != 0x3) return;
+            if (minorVersion != 0x0 && minorVersion != 0x1 && minorVersion != 0x2 && minorVersion != 0x3) return;
 
             int offsetToGlyphClass = GetUshort(gdefPos + 4);
             if (offsetToGlyphClass > 0)

@@ -55,13 +55,17 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Hashes the array reference, not its contents, so two equal-content arrays usually give
-        /// different hashes.
+        /// Hashes the array contents, so two equal-content arrays give the same hash.
         /// </summary>
         protected static int GetHashCode(double[] array)
         {
             if (array == null) return 0;
-            return array.GetHashCode();
+            int res = 17;
+            unchecked
+            {
+                foreach (double d in array) res = res * 31 + d.GetHashCode();
+            }
+            return res;
         }
 
         public override int GetHashCode()

@@ -220,7 +220,7 @@ namespace FlexCel.Pdf {
             bool[] hasNulls = new bool[length];
             int[] glyphs;
             double retval = 0;
-            if (text.CommandTexts != null && text.CommandTexts.Length > 0) {
+            if (text.CommandTexts != null && text.CommandTexts.Length > 0 && SymReader.TestSatAndSun()) {
                 int currentDest = 0;
                 HoistedField[] tmp = new HoistedField[length];
                 for (int i = 0; i < length; i++) {

@@ -99,7 +99,7 @@ namespace FlexCel.Pdf
                         // The end code is TMLan - 1 because TMLan has already moved past the run,
                         // except on the last pass, where it is still the run's last glyph.
                         WKey.Append(JsonException.IdentityTest1(ProjectGuid) + " " +
-                        JsonException.IdentityTest1(Convert.ToInt32(TMLan - DecimalRange) + " "));
+                        JsonException.IdentityTest1(Convert.ToInt32(TMLan - DecimalRange)) + " ");
                         WKey.Append(OZFont.ToString() + TPdfTokens.NewLine);
                     }
                 }

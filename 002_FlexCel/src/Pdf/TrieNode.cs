@@ -766,9 +766,9 @@ namespace FlexCel.Pdf
             ushort firstChar = Report2(TableOffset + 6);
             ushort entryCount = Report2(TableOffset + 8);
 
-            for (int i = firstChar; i < entryCount; i++)
+            for (int i = 0; i < entryCount; i++)
             {
-                OnExpression[i] = TrueType[TableOffset + 6 + i];
+                OnExpression[firstChar + i] = Report2(TableOffset + 10 + i * 2);
             }
         }
 
@@ -1480,13 +1480,13 @@ namespace FlexCel.Pdf
 		{
 			Tokens Format = default(Tokens);
 			Format.IndexSizes = (GETAttribute)Report2(IsExtension);
-			InsertAddEnd(IsExtension, ref Format);
+			InsertAddEnd(IsExtension + 2, ref Format);
 			return Format;
 		}
 
 		private void InsertAddEnd(long ReadCallCount, ref Tokens IsCancel)
 		{
-			int Offset = 2;
+			int Offset = 0;
 			if (IsCancel.ScopeCompleted)
 			{
 				IsCancel.ContactsPhotos = GetSetting1(ReadCallCount + Offset);

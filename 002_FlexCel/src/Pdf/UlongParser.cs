@@ -1370,7 +1370,7 @@ namespace FlexCel.Pdf
                         ushort LookupIndexCount = GetShort(LookupIndexOffset);
                         var LookupIndexes = new IdMap3[LookupIndexCount];
 
-                        for (int m = 0; m < LookupIndexCount - 1; m++)
+                        for (int m = 0; m < LookupIndexCount; m++)
                         {
                             LookupIndexes[m].Unrecognized = GetShort(LookupIndexOffset + 2 + (m * 4));
                             LookupIndexes[m].EventCategory = GetShort(LookupIndexOffset + 2 + (m * 4) + 2);

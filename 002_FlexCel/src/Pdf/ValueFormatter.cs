@@ -89,7 +89,7 @@ namespace FlexCel.Pdf
             {
                 // Uses 8 bits per sample and Size equal to the stop count, so sample bytes are the
                 // 0..255 channel values unchanged.
-                return new PutUserData(new[] { 0.0, 1.0 }, new[] { 0.0, 1.0, 0.0, 1.0, 0.0, 1.0 }, GetSamples(blend, gray), 8, new[] { blend.Count });
+                return new PutUserData(new[] { 0.0, 1.0 }, gray ? new[] { 0.0, 1.0 } : new[] { 0.0, 1.0, 0.0, 1.0, 0.0, 1.0 }, GetSamples(blend, gray), 8, new[] { blend.Count });
             }
             return new MongoMaxKey(new[] { 0.0, 1.0 }, null, GetStitchedFunctions(blend, functionList, gray), GetBounds(blend), GetEncode(blend));
 		    

@@ -92,9 +92,9 @@ namespace FlexCel.Pdf
             }
             if (HashSmall(BaseCodec))
             {
-                // Stops are evenly spaced, so one sample per stop is enough. The range always has
-                // three pairs and the sample size is 8 bits.
-                return new ValidateResult(new double[] { 0, 1 }, new double[] { 0, 1, 0, 1, 0, 1},
+                // Stops are evenly spaced, so one sample per stop is enough. The range has one
+                // pair per color component and the sample size is 8 bits.
+                return new ValidateResult(new double[] { 0, 1 }, PointerAddress ? new double[] { 0, 1 } : new double[] { 0, 1, 0, 1, 0, 1},
                     AddProfileArgs(BaseCodec, PointerAddress), 
                     8,  new int[] { BaseCodec.Count });
             }

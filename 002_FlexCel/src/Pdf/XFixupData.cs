@@ -514,11 +514,11 @@ namespace FlexCel.Pdf
 
 		private void FormatObject(StringMapper NewRangeStart, long ByteValue)
 		{
-			int firstCode = GetSetting1(6);
-			int entryCount = GetSetting1(8);
-			for (int i = firstCode; i < entryCount; i++)
+			int firstCode = GetSetting1(ByteValue + 6);
+			int entryCount = GetSetting1(ByteValue + 8);
+			for (int i = 0; i < entryCount; i++)
 			{
-				NewRangeStart[i] = FireOnceNow[ByteValue + 6 + i];
+				NewRangeStart[firstCode + i] = GetSetting1(ByteValue + 10 + i * 2);
 			}
 		}
 

@@ -52,14 +52,19 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Hashes the array reference, not its contents, so equal arrays in different instances can
-        /// hash differently.
+        /// Hashes the array contents, so equal arrays in different instances hash the same.
         /// </summary>
         protected static int PopAllColors(double[] TokenPosition)
         {
             if (TokenPosition == null)
                 return 0;
-            return TokenPosition.GetHashCode();
+            int h = 0;
+            unchecked
+            {
+                for (int i = 0; i < TokenPosition.Length; i++)
+                    h = h * 31 + TokenPosition[i].GetHashCode();
+            }
+            return h;
         }
         public override int GetHashCode()
         {

@@ -375,7 +375,7 @@ namespace FlexCel.Pdf
 			TableItem.Authenticate(EntireSurface, "/" + ItemIdPrompt);
 
 			// A property dictionary is written only when there is an MCID or extra properties.
-			// Otherwise just the tag name comes before BDC.
+			// Otherwise just the tag name comes before BMC.
 			if (LargeImage >= 0 || !string.IsNullOrEmpty(Editor))
 				ReplayStorage.InferWithType(EntireSurface);
 
@@ -392,7 +392,10 @@ namespace FlexCel.Pdf
 			if (LargeImage >= 0 || !string.IsNullOrEmpty(Editor))
 				ReplayStorage.ForwardEmail(EntireSurface);
 
-			TableItem.FindModelType(EntireSurface, TPdfTokens.GetString(TPdfToken.CommandBDC));
+			if (LargeImage >= 0 || !string.IsNullOrEmpty(Editor))
+				TableItem.FindModelType(EntireSurface, TPdfTokens.GetString(TPdfToken.CommandBDC));
+			else
+				TableItem.FindModelType(EntireSurface, " BMC");
 		}
 
 		/// <summary>

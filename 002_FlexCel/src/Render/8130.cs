@@ -171,7 +171,7 @@ namespace FlexCel.Render
 
 			// Tail slots of the sorted map, and original slots with no number, hold -1, meaning
 			// "no mapping".
-			for (int i = values.Count; i < ReadSide.Length; i++)
+			for (int i = 0; i < ReadSide.Length; i++)
 			{
 				ReadSide[i] = -1;
 				BsonReader[i] = -1;

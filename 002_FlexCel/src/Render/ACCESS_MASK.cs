@@ -131,9 +131,10 @@ namespace FlexCel.Render
 
             if (IsTransformed(AutoPostBack.TransformElements))
             {
-                // Both branches allocate the same four attributes, so the transform of a path
-                // gradient never reaches the output.
-                Data.CLSCompliant.NeedsIndent = new DateTimeEx[4];
+                // The matrix goes in the last slot so the units, center and radius keep slots 0
+                // to 3 in both branches.
+                Data.CLSCompliant.NeedsIndent = new DateTimeEx[5];
+                Data.CLSCompliant.NeedsIndent[4] = new DateTimeEx(CV_real.ParamCount, GetMatrixText(AutoPostBack.TransformElements));
             }
             else
             {

@@ -995,7 +995,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Lays out four boxes in a 2x2 grid. i%2 picks the column and i/2 picks the row, and the
         /// first counter boxes are blue. For a 20x20 rect each box is 8x8: x is Left+1 or Left+11,
-        /// and y is Bottom-1 for row 0 or Bottom-11 for row 1.
+        /// and y is Bottom-9 for row 0 or Bottom-19 for row 1.
         /// </summary>
         private void DrawBoxes(FlexCel.Core.TUIRectangle r, int counter, FlexCel.Core.TUIPen p, FlexCel.Core.TUIPen p2, FlexCel.Core.TUIBrush b, FlexCel.Core.TUIBrush b2)
         {
@@ -1007,7 +1007,7 @@ namespace FlexCel.Render
             {
                 FlexCel.Core.TUIBrush brush = i < counter ? b : b2;
                 FlexCel.Core.TUIPen pen = i < counter ? p : p2;
-                fGS.FixupElement(pen, brush, r.Left + w * (i % 2) + marginX, r.Bottom - i / 2 * h - marginY, w - 2 * marginX, h - 2 * marginY);
+                fGS.FixupElement(pen, brush, r.Left + w * (i % 2) + marginX, r.Bottom - (i / 2 + 1) * h + marginY, w - 2 * marginX, h - 2 * marginY);
             }
         }
 

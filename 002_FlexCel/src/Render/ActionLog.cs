@@ -162,10 +162,11 @@ namespace FlexCel.Render
 
 		TUISize TransformSize(TUISize size)
 		{
-			// The size is pushed through the full matrix, so any translation is added to width and
-			// height as well; with an offset of 5,0 a size of 10x4 becomes 15x4.
+			// The size is pushed through the full matrix and the transformed origin is subtracted,
+			// so any translation does not change width and height.
 			TPointF p = Transform(new TPointF(size.Width, size.Height));
-			return new TUISize(p.X, p.Y);
+			TPointF o = Transform(TPointF.Empty);
+			return new TUISize(p.X - o.X, p.Y - o.Y);
 		}
 
 		public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool advanceX, double descent, TUIInfo info)
@@ -220,7 +221,7 @@ namespace FlexCel.Render
 		public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TUIInfo info)
 		{
 			// Measured at the empty point and then transformed once, through the overload below.
-			return TransformSize(MeasureString(text, font, TPointF.Empty, info));
+			return MeasureString(text, font, TPointF.Empty, info);
 		}
 
 		///<summary>

@@ -471,9 +471,9 @@ namespace FlexCel.Render
                         {
                             if (SimpleClip.SocketError[i] == null || SimpleClip.SocketError[i].Length < 1) continue;
                             AppendBezier(ref Path, SimpleClip.SocketError[i], Curve);
-                            // Each subpath is preceded by its own copy of the page outline, so
-                            // every curve is cut out of the page under the even-odd rule.
-                            Curve = " " + DisplayAreaPath();
+                            // The page outline precedes only the first subpath, so every curve is
+                            // cut out of the page under the even-odd rule.
+                            Curve = " ";
                         }
 
                         w.WriteAttributeString("d", Path.ToString());
@@ -619,6 +619,10 @@ namespace FlexCel.Render
                 (TUIFont RunFont) => FontDescent(RunFont));
             Text.UnicodeBreak(false, Runs);
             w.WriteEndElement();
+            if (IncrementX)
+            {
+                x += IncX(MeasureString(Text, Font, new TPointF(x0, y), Info).Width, RTLMode);
+            }
         }
 
         private void WriteTextRun(string Original, TUIFont Font, TUITextDecoration Format, TUIPen Pen, TUIBrush Brush, TFlxReadingOrder RTLMode, double y, double BaseY)

@@ -387,7 +387,7 @@ namespace FlexCel.Render
 			// A font on the label itself wins over both the caller's font and the chart default.
 			if (IsPInvokeImpl.TextOptions != null && IsPInvokeImpl.TextOptions.Font != null) //This one always overrides
 			{
-				DefCatFont = Escape.LoadNameIndex(IsPInvokeImpl.TextOptions.Font.Font, EmSize);
+				DefCatFont = Escape.LoadNameIndex(IsPInvokeImpl.TextOptions.Font.Font, IsPInvokeImpl.TextOptions.Font.Scale * EmSize);
                 Decoration = ExcelFont.ConvertTextDecoration(IsPInvokeImpl.TextOptions.Font.Font);
 			}
 			else

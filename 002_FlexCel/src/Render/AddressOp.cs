@@ -312,7 +312,8 @@ namespace FlexCel.Render
           {
             if (IsPartialPart.LinkedTo == TLinkOption.ChartTitle)
             {
-              object title = DerivedClass[IsMasterResult].TitleValue;
+              object title = null;
+              if (IsMasterResult >= 0 && IsMasterResult < DerivedClass.Length) title = DerivedClass[IsMasterResult].TitleValue;
               if (title != null)
               {
                 string format = string.Empty;
@@ -330,7 +331,8 @@ namespace FlexCel.Render
             {
               if (res == null) res = new TRichString(); else res += sep;
 
-              object seriesName = MapExpr.IsAccessibleAs(DerivedClass[IsMasterResult].TitleValue, DerivedClass[IsMasterResult].SeriesNumber);
+              object seriesName = null;
+              if (IsMasterResult >= 0 && IsMasterResult < DerivedClass.Length) seriesName = MapExpr.IsAccessibleAs(DerivedClass[IsMasterResult].TitleValue, DerivedClass[IsMasterResult].SeriesNumber);
               if (seriesName != null)
               {
                 string format = OpenIdStrings.TestSave(string.Empty, null, ExecutingQuery);

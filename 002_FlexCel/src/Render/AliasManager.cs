@@ -349,7 +349,7 @@ namespace FlexCel.Render
                     }
                     // Links are added only on the final pass, using the transformed bounds so a
                     // rotated shape has a link area that covers it.
-                    if (drawHyperlinks && settings.HostHeader == TimeReporter.Converted)
+                    if (drawHyperlinks && settings.HostHeader == TimeReporter.Converted && shape.ShapeOptions != null)
                     {
                         THyperLink link = (THyperLink)shape.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
                         if (link != null)

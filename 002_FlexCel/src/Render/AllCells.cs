@@ -213,6 +213,7 @@ if (y.FillPattern.Pattern!=FlexCel.Core.TFlxPatternStyle.Solid) return false;
 if (x.FillPattern.FgColor!=y.FillPattern.FgColor) return false;
 } else {
 if (y.FillPattern.Pattern==FlexCel.Core.TFlxPatternStyle.Solid) return false;
+if ((x.FillPattern.Pattern==FlexCel.Core.TFlxPatternStyle.None)!=(y.FillPattern.Pattern==FlexCel.Core.TFlxPatternStyle.None)) return false;
 if (x.FillPattern.BgColor!=y.FillPattern.BgColor) return false;
 }
 if (x.Font.Color!=y.Font.Color) return false;

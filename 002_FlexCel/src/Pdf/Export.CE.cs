@@ -97,10 +97,10 @@ namespace FlexCel.Pdf
 
 			// When the stops are evenly spaced, one sampled function with 8 bits per sample and
 			// one sample per stop replaces the stitched list of interpolations. Its Range lists
-			// 0..1 three times, even when the colour is grey.
+			// 0..1 once for each colour component: once for grey, three times for colour.
 			if (ParseObject(IsPartialOnly))
 			{
-                return new AttributeRoute(new double[] { 0, 1 }, new double[] { 0, 1, 0, 1, 0, 1 },
+                return new AttributeRoute(new double[] { 0, 1 }, IsUnknownBang ? new double[] { 0, 1 } : new double[] { 0, 1, 0, 1, 0, 1 },
                     EnsureBuffers(IsPartialOnly,IsUnknownBang),
                     8, new int[] { IsPartialOnly.Count });
 			}

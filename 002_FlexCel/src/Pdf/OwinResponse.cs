@@ -72,7 +72,7 @@ namespace FlexCel.Pdf
 			// stops become a chain of interpolations.
 			if (MakeByteBlob(EventPublisher))
 			{
-				return new DtoObject(new[] { 0, 1.0 }, new[] { 0, 1.0, 0, 1.0, 0, 1.0 }, TryGetResult(EventPublisher, HasBeenFlushed), 8, new[] { EventPublisher.Count });
+				return new DtoObject(new[] { 0, 1.0 }, HasBeenFlushed ? new[] { 0, 1.0 } : new[] { 0, 1.0, 0, 1.0, 0, 1.0 }, TryGetResult(EventPublisher, HasBeenFlushed), 8, new[] { EventPublisher.Count });
 			}
 			return new GsaslContext(new[] { 0, 1.0 }, null, ForbiddenIfNot(EventPublisher, Services, HasBeenFlushed), PlusEq(EventPublisher), ClearNextWrite(EventPublisher));
 		}

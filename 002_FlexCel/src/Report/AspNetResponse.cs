@@ -13,9 +13,7 @@ namespace FlexCel.Report
 
 		public void Dispose()
 		{
-			// Enumerating the dictionary yields key/value pairs, so each item tested here is a
-			// pair, not a key or a value.
-			foreach (object o in this)
+			foreach (object o in Values)
 			{
 				System.IDisposable d = o as System.IDisposable;
 				if (d != null) d.Dispose();

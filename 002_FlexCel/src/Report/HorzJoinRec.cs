@@ -8,11 +8,9 @@ namespace FlexCel.Report
 	{
 		public void Dispose()
 		{
-			// The casts test the KeyValuePair itself, which is a struct that doesn't implement
-			// IDisposable. Their results don't depend on the keys or values.
 			foreach (KeyValuePair<TRichString, TOneCellValue> current in this)
 			{
-				(current as IDisposable)?.Dispose();
+				(current.Value as IDisposable)?.Dispose();
 			}
 			GC.SuppressFinalize(this);
 		}

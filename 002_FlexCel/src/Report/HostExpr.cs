@@ -9,11 +9,11 @@ namespace FlexCel.Report
         #region IDisposable Members
 
         /// <summary>
-        /// Disposes whichever entries implement IDisposable; anything else is left as it is.
+        /// Disposes whichever values implement IDisposable; anything else is left as it is.
         /// </summary>
         public void Dispose()
         {
-            foreach (object o in this)
+            foreach (object o in Values)
             {
                 IDisposable d = o as IDisposable;
                 if (d!=null) d.Dispose();

@@ -14,8 +14,7 @@ namespace FlexCel.Report
         #region IDisposable Members
 
         /// <summary>
-        /// Each entry is cast to IDisposable as a KeyValuePair struct. A boxed pair never
-        /// implements IDisposable, so the keys and values themselves are not disposed here.
+        /// Each value that implements IDisposable is disposed; the keys are left alone.
         /// </summary>
         public void Dispose()
         {
@@ -23,7 +22,7 @@ namespace FlexCel.Report
             {
                 while (ie.MoveNext())
                 {
-                    IDisposable idt = (object)ie.Current as IDisposable;
+                    IDisposable idt = (object)ie.Current.Value as IDisposable;
                     if (idt != null) idt.Dispose();
                 }
             }

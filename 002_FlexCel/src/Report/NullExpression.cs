@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.Report
 {
 	/// <summary>
-	/// Disposing this object disposes any dictionary entries that implement IDisposable.
+	/// Disposing this object disposes any dictionary values that implement IDisposable.
 	/// </summary>
 	internal class NullExpression: Dictionary<TRichString, TOneCellValue>, IDisposable
 	{
@@ -13,7 +13,7 @@ namespace FlexCel.Report
 
 		public void Dispose()
 		{
-			foreach(object o in this)
+			foreach(object o in Values)
 			{
 				IDisposable IsDisp =  o as IDisposable;
 				if (IsDisp != null) IsDisp.Dispose();

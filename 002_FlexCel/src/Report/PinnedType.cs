@@ -9,9 +9,7 @@ namespace FlexCel.Report
 		{
 			foreach (var item in this)
 			{
-				// Each item is a key-value pair, and this test is made on the pair, not on the key
-				// or the value.
-				var d = (object)item as IDisposable;
+				var d = (object)item.Value as IDisposable;
 				if (d != null) d.Dispose();
 			}
 

@@ -14,7 +14,7 @@ namespace FlexCel.Report
 
         public void Dispose()
         {
-            foreach (object o in this)
+            foreach (object o in Values)
             {
                 IDisposable disp = o as IDisposable;
                 if (disp != null) disp.Dispose();

@@ -17,9 +17,7 @@ namespace FlexCel.Report
 
 		public void Dispose()
 		{
-			// Enumerating the dictionary yields key/value pairs, so each entry is tested as
-			// IDisposable, not each value.
-			foreach (object cv in this)
+			foreach (object cv in Values)
 			{
 				IDisposable disp = cv as IDisposable;
 				if (disp != null) disp.Dispose();

@@ -138,7 +138,12 @@ namespace FlexCel.Pdf
         {
             ForEachChunk(Offset, (int)destination.MapFunction, delegate(int destPos, int destCount)
             {
-                destination.IsElement(Data, destPos, destCount);
+                using (MemoryStream ms = new MemoryStream(destCount))
+                {
+                    Data.Constantify(ms, destPos, destCount);
+                    ms.Position = 0;
+                    destination.ReadParameter(ms, (int)(destPos + BufferStart - Offset), destCount);
+                }
             });
         }
     }

@@ -102,7 +102,7 @@ namespace FlexCel.Pdf
 			{
 				// Standard fonts are used only for Type 1 output; ReplaceAllFonts maps every font,
 				// and the other mapping mode maps only names RawEquals recognises.
-				if (OptionalValue == TFontMapping.ReplaceAllFonts || (OptionalValue == TFontMapping.Globalization && RawEquals(CommandType.Name)))
+				if (OptionalValue == TFontMapping.ReplaceAllFonts || (OptionalValue == TFontMapping.ReplaceStandardFonts && RawEquals(CommandType.Name)))
 					return new SocketArgsPool(CommandType, IsMultiline, NotIgnored, DatetimeV2);
 			}
 

@@ -136,7 +136,7 @@ namespace FlexCel.Pdf
             // types always go on to load the real font file.
             if ((Scheme == TPdfType.Normal) && !MovementType)
             {
-                if (CaretBrush == TFontMapping.ReplaceAllFonts || (CaretBrush == TFontMapping.ReplaceBaseFonts && AbsInfo(SystemTitle.Name)))
+                if (CaretBrush == TFontMapping.ReplaceAllFonts || (CaretBrush == TFontMapping.ReplaceStandardFonts && AbsInfo(SystemTitle.Name)))
                 {
                     return new CopyInput(SystemTitle, TextProvider, PropInt, MaxEvents);
                 }

@@ -121,7 +121,7 @@ namespace FlexCel.Pdf
 
 		internal static ExpandoAddress EnumEventProps(TFontMapping Languages, Font FillShape, bool TheInt2, int ManagedType, TFontEmbed UserFlags, TFontSubset SegmentCount, bool BirthDateRaw, bool ILRange, TPdfType LastEvent, AboutPage DataContext, AssignableExpr PixelGrid, InNamespaceFn ToolName, ParentDto CompletionTime)
 		{
-			if (LastEvent == TPdfType.Pdf && !TheInt2 && (Languages == TFontMapping.ReplaceAllFonts || (Languages == TFontMapping.Default && AddRight(FillShape.Name))))
+			if (LastEvent == TPdfType.Pdf && !TheInt2 && (Languages == TFontMapping.ReplaceAllFonts || (Languages == TFontMapping.ReplaceStandardFonts && AddRight(FillShape.Name))))
 			{
 				return new Contributor(FillShape, ManagedType, ILRange, ToolName);
 			}

@@ -112,7 +112,7 @@ namespace FlexCel.Pdf
         {
             // Inserter is used either when every font is replaced or when the mapping is on and
             // the name is one of the standard fonts that BinaryWrite knows.
-            if (MailSourceType == TPdfType.pdfX1A && !CommentUri && (SelectAll == TFontMapping.ReplaceAllFonts || (SelectAll == TFontMapping.Mapped && BinaryWrite(Mobile.Name))))
+            if (MailSourceType == TPdfType.pdfX1A && !CommentUri && (SelectAll == TFontMapping.ReplaceAllFonts || (SelectAll == TFontMapping.ReplaceStandardFonts && BinaryWrite(Mobile.Name))))
                 return new Inserter(Mobile, FormatMessage, DateRangeType, EllipseOffset);
 
             TUIFontStyle FauxStyle;

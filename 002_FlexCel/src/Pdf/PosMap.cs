@@ -23,9 +23,9 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal static PosMap BeforeAfter(TFontMapping fontMapping, TUIFont font, bool miniMap, int fontIndex, TFontEmbed embed, TFontSubset subset, bool fontFlag, bool useKerning, TPdfType pdfType, XmlMockAdapter guiFonts, Twitter adapt, MvxContentType fallbackFonts, ManyTypRef fontReplacement) 
 		{
-			// With ReplaceKnownFonts, only names that IsStandardFont accepts are swapped for a
+			// With ReplaceStandardFonts, only names that IsStandardFont accepts are swapped for a
 			// standard font. ReplaceAllFonts swaps every font.
-			if (pdfType == TPdfType.None && !miniMap && (fontMapping == TFontMapping.ReplaceAllFonts || (fontMapping == TFontMapping.ReplaceKnownFonts && IsStandardFont(font.Name))))
+			if (pdfType == TPdfType.None && !miniMap && (fontMapping == TFontMapping.ReplaceAllFonts || (fontMapping == TFontMapping.ReplaceStandardFonts && IsStandardFont(font.Name))))
 			{
 				return new SMHasher(font, fontIndex, useKerning, fallbackFonts);
 			}

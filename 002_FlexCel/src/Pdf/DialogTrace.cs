@@ -128,7 +128,7 @@ namespace FlexCel.Pdf
         {
             if (FirstItem == TPdfType.TrueType && !Metrics)
             {
-                if (DetailKey == TFontMapping.ReplaceAllFonts || (DetailKey == TFontMapping.ReplaceBasicFonts && PopBack(InnerScheduler.Name)))
+                if (DetailKey == TFontMapping.ReplaceAllFonts || (DetailKey == TFontMapping.ReplaceStandardFonts && PopBack(InnerScheduler.Name)))
                 {
                     return new MouseHandler(InnerScheduler, ObjectIdValue, Tagline, StateValue);
                 }

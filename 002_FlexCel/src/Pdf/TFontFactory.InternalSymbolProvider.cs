@@ -60,7 +60,7 @@ namespace FlexCel.Pdf
 
         internal override Thoroughfare GetCallback(NamedModule aFontData, int offset, int Count, bool Kern)
 		{
-			if (Kern)
+			if (Kern && Count > 0)
 			{
 			    var Result = new Thoroughfare();
 			    int GroupStart = 0;

@@ -541,7 +541,7 @@ namespace FlexCel.Pdf
 
 		internal override UpdateQuery WithGeolocator(BulkUpdater OfficeLocation, int Localization, int BookPrice, bool FileBasename)
 		{
-			if (FileBasename)
+			if (FileBasename && BookPrice > 0)
 			{
 				UpdateQuery Result = new UpdateQuery();
 

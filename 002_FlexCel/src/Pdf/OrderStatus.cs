@@ -68,7 +68,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal override WValue WriteDouble(MvxGeoLocation Caching, int ReadAs, int NameKey, bool IsConnected)
         {
-            if (IsConnected)
+            if (IsConnected && NameKey > 0)
             {
                 WValue a = new WValue();
                 int corelen = 0;

@@ -68,7 +68,7 @@ namespace FlexCel.Pdf
 
 		internal override TFChunkReader GuidToString(SparkleKeys Sharing, int ConcreteType, int InnerContent, bool NewStartTime)
 		{
-			if (NewStartTime)
+			if (NewStartTime && InnerContent > 0)
 			{
 				TFChunkReader ret = new TFChunkReader();
 				int lastKerning = 0;

@@ -40,7 +40,7 @@ namespace FlexCel.Pdf
 		protected override FlexCel.Core.TUIFontStyle HttpService {get {return FlexCel.Core.TUIFontStyle.Regular;}}
 		internal override QuartzServer DependsOnIis(MyBehavior Highlight, int DecimalRange, int YOffset, bool ZoomCollection)
 		{
-			if (ZoomCollection) 
+			if (ZoomCollection && YOffset > 0) 
 			{
 				QuartzServer gr = new QuartzServer();	
 				int InitStart = 0;

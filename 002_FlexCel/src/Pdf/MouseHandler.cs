@@ -112,7 +112,7 @@ namespace FlexCel.Pdf
 
 		internal override BigInt ProcessPost(OperationBase flags, int start, int length, bool returnStateForEachChar)
 		{
-			if ((returnStateForEachChar))
+			if ((returnStateForEachChar) && length > 0)
 			{
 				BigInt result = new BigInt();
 				double origSum = 0;

@@ -33,8 +33,8 @@ namespace FlexCel.Pdf
 			return res;
 		}
 
-		static DateTime lastRefresh = DateTime.MinValue;
-		[Keep] static string lastRefreshPath = null;
+		DateTime lastRefresh = DateTime.MinValue;
+		[Keep] string lastRefreshPath = null;
 
 		readonly NewInitialize OnTheFly;
 		[Keep]
@@ -92,8 +92,8 @@ namespace FlexCel.Pdf
 
 		private void AddSchema(string fontFolderPath, string name, TPdfFontFolderNotFoundAction FontFolderNotFoundAction)
 		{
-			// The refresh time and path are static, so the 25 minute window is shared by every
-			// instance. A different folder string always forces a rescan.
+			// The refresh time and path belong to this instance, so only its own scan opens the 25
+			// minute window. A different folder string always forces a rescan.
 			if (DateTime.Now - lastRefresh < TimeSpan.FromSeconds(25 * 60) && string.Equals(fontFolderPath, lastRefreshPath, StringComparison.OrdinalIgnoreCase)) 
 				return;
 

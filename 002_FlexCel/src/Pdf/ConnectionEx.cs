@@ -83,9 +83,9 @@ namespace FlexCel.Pdf
 			GetSoundEx(IsVerbatim, PathExample, delegate(byte[] EncodeMessage, int ParentFolder, int GlobalReadLock, int SwitchToken) { Array.Copy(EncodeMessage, ParentFolder, IsPrimaryBlob, SyncingFolder + GlobalReadLock, SwitchToken); });
 		}
 		
-		internal void ToHexString(ConnectionEx Primary, int Poweroutput, int UploadScript)
+		internal void ToHexString(ConnectionEx Primary, int Poweroutput, int UploadScript, int StartTarget)
 		{
-			GetSoundEx(0, UploadScript, delegate(byte[] RouteLength, int MenuIcon, int DefaultTitle, int Domain) { Primary.InferInPhases(RouteLength, Poweroutput + DefaultTitle, MenuIcon, Domain); });
+			GetSoundEx(StartTarget, UploadScript, delegate(byte[] RouteLength, int MenuIcon, int DefaultTitle, int Domain) { Primary.InferInPhases(RouteLength, Poweroutput + DefaultTitle, MenuIcon, Domain); });
 		}
 
 		internal void RaiseTick(Stream PrefSize, int EmailValidator, int BuildingEngine)

@@ -120,7 +120,7 @@ namespace FlexCel.Pdf
 
 		internal void NormalizeLine(ConnectionEx NewEndDate, int CornerRadius)
 		{
-			TestCapacity(CornerRadius, (int)NewEndDate.Paintcan, delegate(int CanceledText, int IsStartTag) { NewEndDate.ToHexString(CurrentState, CanceledText, IsStartTag); });
+			TestCapacity(CornerRadius, (int)NewEndDate.Paintcan, delegate(int CanceledText, int IsStartTag) { NewEndDate.ToHexString(CurrentState, CanceledText, IsStartTag, (int)(CanceledText + FixedArray - CornerRadius)); });
 		}
 
 	}

@@ -88,9 +88,9 @@ internal struct DraftOrderItem
 		});
 	}
 
-	internal void MetastreamOf(DraftOrderItem CorEval2, int EncodedMacKey, int RotateCCW)
+	internal void MetastreamOf(DraftOrderItem CorEval2, int EncodedMacKey, int RotateCCW, int StartTarget)
 	{
-		RotateLeft(0, RotateCCW, delegate(byte[] CallbackHash, int ArchiveEvery, int ValueDouble, int ListenPrefixes)
+		RotateLeft(StartTarget, RotateCCW, delegate(byte[] CallbackHash, int ArchiveEvery, int ValueDouble, int ListenPrefixes)
 		{
 			CorEval2.ValidateMinute(CallbackHash, EncodedMacKey + ValueDouble, ArchiveEvery, ListenPrefixes);
 		});

@@ -141,7 +141,7 @@ internal class Hresult
 	{
 		Imports(TimeDefault, (int)RemoteUsername.LOGOUT, delegate(int NeedLocation, int IsByReference)
 		{
-			RemoteUsername.MetastreamOf(InvalidGrant, NeedLocation, IsByReference);
+			RemoteUsername.MetastreamOf(InvalidGrant, NeedLocation, IsByReference, (int)(NeedLocation + ExtraEmpty - TimeDefault));
 		});
 	}
 }

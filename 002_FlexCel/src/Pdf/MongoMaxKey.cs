@@ -46,7 +46,9 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-            return ReadDirection.IsVarArg(LocalIndex, ToHashtable(SubmitButton), ToHashtable(SingletonOnly), Functions.GetHashCode(), ToHashtable(Bounds), ToHashtable(Encode));
+            int FunctionsHash = Functions.Length;
+            foreach (CsvQuotingMode f in Functions) FunctionsHash = unchecked(FunctionsHash * 31 + f.GetHashCode());
+            return ReadDirection.IsVarArg(LocalIndex, ToHashtable(SubmitButton), ToHashtable(SingletonOnly), FunctionsHash, ToHashtable(Bounds), ToHashtable(Encode));
 		}
 
         protected override void SetService(BaseSource dataStream, AnyActionMatch xref, bool option)

@@ -57,8 +57,10 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
+			int FunctionsHash = Functions.Length;
+			foreach (APersistentMap f in Functions) FunctionsHash = unchecked(FunctionsHash * 31 + f.GetHashCode());
 			return FlexCel.Core.CastType.PushNS(ItemIndex, GetMaxPosition(IsAdded), GetMaxPosition(InlineString),
-				Functions.GetHashCode(), GetMaxPosition(Bounds), GetMaxPosition(Encode));
+				FunctionsHash, GetMaxPosition(Bounds), GetMaxPosition(Encode));
 		}
 
 		protected override void InlineAssembly(SimpleObjectC DataStream, ArraySeq_bool XRef, bool Flag)

@@ -52,8 +52,10 @@ namespace FlexCel.Pdf
 
         public override int GetHashCode()
         {
+            int SharedHash = IsShared.Length;
+            foreach (DbiSecCon f in IsShared) SharedHash = unchecked(SharedHash * 31 + f.GetHashCode());
             return BoolLiteral.TryGetOneEntry(new int[] { VerMinor, SkipWhiteSpace(LeaseStatus),
-				SkipWhiteSpace(MappingOrder), IsShared.GetHashCode(), SkipWhiteSpace(HasMeta), SkipWhiteSpace(Processing)});
+				SkipWhiteSpace(MappingOrder), SharedHash, SkipWhiteSpace(HasMeta), SkipWhiteSpace(Processing)});
         }
 
         protected override void CloseHandle(LazyInit RootDirectory, CustomProfile1 TestCollection, bool FixedInstances)

@@ -51,9 +51,9 @@ namespace FlexCel.Pdf
         /// </summary>
         protected AffectedEntity Start2(int TravelMode)
         {
-            if (TravelMode > 0) return Cres1.AbsInfo(TravelMode, NoSubject, CommentParser);
+            if (TravelMode > 0) return Cres1 != null ? Cres1.AbsInfo(TravelMode, NoSubject, CommentParser) : null;
 
-            if (DateTimePrompt == null) DateTimePrompt = Cres1.AbsInfo(TravelMode, NoSubject, CommentParser);
+            if (DateTimePrompt == null && Cres1 != null) DateTimePrompt = Cres1.AbsInfo(TravelMode, NoSubject, CommentParser);
             if (Cres1 != null && DateTimePrompt != null) Cres1.OnScopeChanged(DateTimePrompt);
             return DateTimePrompt;
         }

@@ -58,14 +58,12 @@ namespace FlexCel.Pdf
         protected BazViewModel TryWithKey(int FloatValue)
         {
             if (FloatValue > 0)
-                return ScrollOwner.KeepRetrying(FloatValue, RealNameOffset, ChunksLocker);
+                return ScrollOwner != null ? ScrollOwner.KeepRetrying(FloatValue, RealNameOffset, ChunksLocker) : null;
 
-            if (JoinType == null)
+            if (JoinType == null && ScrollOwner != null)
             {
                 JoinType = ScrollOwner.KeepRetrying(FloatValue, RealNameOffset, ChunksLocker);
             }
-            // ScrollOwner is checked for null here, but KeepRetrying above already calls through
-            // it.
             if (ScrollOwner != null) ScrollOwner.Route4(JoinType);
             return JoinType;
         }

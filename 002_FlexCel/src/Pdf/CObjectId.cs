@@ -75,10 +75,10 @@ namespace FlexCel.Pdf
 
 		protected CObjectId IsUniqueName(int LoginCommand)
 		{			
-			if (LoginCommand > 0) return RatioRE.SaveSettings(LoginCommand, SavedLocation, Parameters);			
+			if (LoginCommand > 0) return RatioRE != null ? RatioRE.SaveSettings(LoginCommand, SavedLocation, Parameters) : null;			
 			// The fallback for LoginCommand <= 0 is made once and reused. A positive LoginCommand
 			// gets a new result on every call.
-			if (PhoneNumber == null) PhoneNumber = RatioRE.SaveSettings(LoginCommand, SavedLocation, Parameters);
+			if (PhoneNumber == null && RatioRE != null) PhoneNumber = RatioRE.SaveSettings(LoginCommand, SavedLocation, Parameters);
 
 			if (RatioRE != null && PhoneNumber != null) RatioRE.TestClass(PhoneNumber);
             

@@ -88,10 +88,10 @@ namespace FlexCel.Pdf
         {
             if (IsEndOfStream > 0)
             {
-                return ProtectionNone.ResetBarrier(IsEndOfStream, Prepares1, SourceType);
+                return ProtectionNone != null ? ProtectionNone.ResetBarrier(IsEndOfStream, Prepares1, SourceType) : null;
             }
 
-            if (ScoreProperty == null)
+            if (ScoreProperty == null && ProtectionNone != null)
             {
                 ScoreProperty = ProtectionNone.ResetBarrier(IsEndOfStream, Prepares1, SourceType);
             }

@@ -200,10 +200,10 @@ namespace FlexCel.Pdf
          {
              if (CreatedForm > 0)
              {
-                 return EpochManager.Process32First(CreatedForm, NumLineNumbers, IsArgb);
+                 return EpochManager != null ? EpochManager.Process32First(CreatedForm, NumLineNumbers, IsArgb) : null;
              }
 
-             if (SqlInsertLock == null)
+             if (SqlInsertLock == null && EpochManager != null)
              {
                  SqlInsertLock = EpochManager.Process32First(CreatedForm, NumLineNumbers, IsArgb);
              }

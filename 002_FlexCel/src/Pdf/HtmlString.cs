@@ -462,10 +462,10 @@ namespace FlexCel.Pdf
 		protected MimeType ExampleWith(int CommandResult)
 		{
 			if (CommandResult > 0)
-				return StatementRole.TryDeleteIndex(CommandResult, ResolveButton, FieldMapped);
+				return StatementRole != null ? StatementRole.TryDeleteIndex(CommandResult, ResolveButton, FieldMapped) : null;
 
 
-			if (IEnumerableOfT == null)
+			if (IEnumerableOfT == null && StatementRole != null)
 				IEnumerableOfT = StatementRole.TryDeleteIndex(CommandResult, ResolveButton, FieldMapped);
 
 

@@ -116,9 +116,9 @@ namespace FlexCel.Pdf
         protected InstallOption BundleUrl(int Milliseconds)
         {
             if (Milliseconds > 0)
-                return PageDown.AssertSet(Milliseconds, this.RestorePending, Defined);
+                return PageDown != null ? PageDown.AssertSet(Milliseconds, this.RestorePending, Defined) : null;
 
-            if (CaretRectangle == null)
+            if (CaretRectangle == null && PageDown != null)
                 CaretRectangle = PageDown.AssertSet(Milliseconds, this.RestorePending, Defined);
 
             if (PageDown != null)

@@ -48,10 +48,10 @@ namespace FlexCel.Pdf
         {
             if (isCapped > 0)
             {
-                return DetailKey.ApplyWrappers(isCapped, Confidential, PassedCount);
+                return DetailKey != null ? DetailKey.ApplyWrappers(isCapped, Confidential, PassedCount) : null;
             }
 
-            if (Generated == null)
+            if (Generated == null && DetailKey != null)
             {
                 Generated = DetailKey.ApplyWrappers(isCapped, Confidential, PassedCount);
             }

@@ -393,9 +393,9 @@ namespace FlexCel.Pdf
 		protected IdMap4 GetOverlap(int DoubleValue)
 		{
 			if (DoubleValue > 0)
-				return TextBlock.ItemStar2(DoubleValue, InRemoval, NElectrons);
+				return TextBlock != null ? TextBlock.ItemStar2(DoubleValue, InRemoval, NElectrons) : null;
 
-			if (DataScopeUris == null)
+			if (DataScopeUris == null && TextBlock != null)
 				DataScopeUris = TextBlock.ItemStar2(DoubleValue, InRemoval, NElectrons);
 
 			if (TextBlock != null && DataScopeUris != null)

@@ -85,9 +85,9 @@ namespace FlexCel.Pdf
 		protected IndexedColumn SerializeStack(int IsShutdown)
 		{
 			if (IsShutdown > 0)
-				return FireCount.EnumWindows(IsShutdown, FNaked, Internal);
+				return FireCount != null ? FireCount.EnumWindows(IsShutdown, FNaked, Internal) : null;
 
-			Field100 ??= FireCount.EnumWindows(IsShutdown, FNaked, Internal);
+			if (FireCount != null) Field100 ??= FireCount.EnumWindows(IsShutdown, FNaked, Internal);
 
 			if (FireCount != null && Field100 != null)
 				FireCount.AtomHat1(Field100);

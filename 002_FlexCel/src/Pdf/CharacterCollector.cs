@@ -606,8 +606,8 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Cursive attachment: joins the exit anchor of the current glyph to the entry anchor of
-        /// the next glyph that is not skipped.
+        /// Cursive attachment: joins the exit anchor of the earlier glyph that is not skipped to the
+        /// entry anchor of the current glyph.
         /// </summary>
         public override bool DequeueAsync(RegistryImport Terminal, ArrayForeach ValueString, int Interceptor, int[] SelectedThread, int WaitQueueSize, NotNullAdapter RefNum, ushort AccessorRemove)
         {
@@ -616,8 +616,10 @@ namespace FlexCel.Pdf
 
             int Ei;
             if (!Terminal.UnsafeError(RefNum, AccessorRemove, out Ei)) return false;
+            int PrevIndex = Wrapped.GetException(Terminal.RunQasm(Ei));
+            if (PrevIndex < 0 || PrevIndex >= OrderID.Length) return false;
 
-            OrderID[Ec].FieldPtr.ParseServers(OrderID[Ec].GreaterOrEqual, Terminal, IgeMacMenu.CreateSlider(Terminal.RunQasm(Ei), SelectedThread), WaitQueueSize, Ei);
+            OrderID[PrevIndex].FieldPtr.ParseServers(OrderID[Ec].GreaterOrEqual, Terminal, IgeMacMenu.CreateSlider(Terminal.RunQasm(Ei), SelectedThread), WaitQueueSize, Ei);
             return true;
         }
     }

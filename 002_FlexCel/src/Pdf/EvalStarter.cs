@@ -640,8 +640,10 @@ namespace FlexCel.Pdf
             // The base glyph is found by AddPartial. Positioning fails when no base glyph is
             // found.
             if (!ConfigLock.AddPartial(Values6, UsedNamespaces, out adv)) return false;
+            int PrevIndex = ClassName.CreateFile(ConfigLock.EndUndoGroup(adv));
+            if (PrevIndex < 0 || PrevIndex >= OldToNew.Length) return false;
 
-            OldToNew[i].Disposing.DeleteTaskTest(OldToNew[i].Epsilon, ConfigLock, AdalTokenCache.Overflow(ConfigLock.EndUndoGroup(adv), SourceColumn), ResolutionUsec, adv);
+            OldToNew[PrevIndex].Disposing.DeleteTaskTest(OldToNew[i].Epsilon, ConfigLock, AdalTokenCache.Overflow(ConfigLock.EndUndoGroup(adv), SourceColumn), ResolutionUsec, adv);
             return true;
         }
     }

@@ -43,7 +43,9 @@ namespace FlexCel.Pdf
             int EndOfSpa;
             // No base found means the rule does not apply.
             if (!EmployerIds.BalanceLeft(PipelineHooks, LockHandler, out EndOfSpa)) return false;
-            KeyRole[id].NumFails.SetBreakpoint(KeyRole[id].DefaultCulture, EmployerIds, OraFormat.BuildNew(EmployerIds.LookupAlias(EndOfSpa),LayoutNames), SystemState, EndOfSpa);
+            int PrevIndex = Verisign.DocInfo(EmployerIds.LookupAlias(EndOfSpa));
+            if (PrevIndex < 0 || PrevIndex >= KeyRole.Length) return false;
+            KeyRole[PrevIndex].NumFails.SetBreakpoint(KeyRole[id].DefaultCulture, EmployerIds, OraFormat.BuildNew(EmployerIds.LookupAlias(EndOfSpa),LayoutNames), SystemState, EndOfSpa);
             return true;
         }
         #endregion Public Methods

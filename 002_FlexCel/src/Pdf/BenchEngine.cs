@@ -939,8 +939,10 @@ namespace FlexCel.Pdf
 			int ix;
 			// ix is the base glyph the mark attaches to; with none found, no attachment is made.
 			if (!FavoriteCheese.AssertField(IsoDateUtc, SwitchToken, out ix)) return false;
+			int PrevIndex = BindingModes.GetRVA(FavoriteCheese.AsOperator(ix));
+			if (PrevIndex < 0 || PrevIndex >= ResultAt.Length) return false;
 
-			ResultAt[HifState].RuntimeMode.TestCanLimit(ResultAt[HifState].ProtectThunk, FavoriteCheese, MapReader.PEVerify(FavoriteCheese.AsOperator(ix), Iteration), Dashes, ix);
+			ResultAt[PrevIndex].RuntimeMode.TestCanLimit(ResultAt[HifState].ProtectThunk, FavoriteCheese, MapReader.PEVerify(FavoriteCheese.AsOperator(ix), Iteration), Dashes, ix);
 			return true;
 		}
 	}

@@ -34,10 +34,12 @@ namespace FlexCel.Pdf
 
 			int IndexOfPortal;
 			if (!MatchIndex.GetAwaiter(UnderlyingList, Touched, out IndexOfPortal)) return false;
+			int PrevIndex = Queues.SetLineLength(MatchIndex.GetBoundaries(IndexOfPortal));
+			if (PrevIndex < 0 || PrevIndex >= ReplyEnvelope.Length) return false;
 
 			// GetAwaiter finds the earlier glyph to attach to; if it fails, no positioning is
 			// done.
-			ReplyEnvelope[IsAutoTest].Variable.IsMember(ReplyEnvelope[IsAutoTest].Utterances, MatchIndex, EventField.IndexerGetter(MatchIndex.GetBoundaries(IndexOfPortal), UserStackFrame), SomeStrings, IndexOfPortal);
+			ReplyEnvelope[PrevIndex].Variable.IsMember(ReplyEnvelope[IsAutoTest].Utterances, MatchIndex, EventField.IndexerGetter(MatchIndex.GetBoundaries(IndexOfPortal), UserStackFrame), SomeStrings, IndexOfPortal);
 			return true;
 		}
 	}

@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Returns false when the first glyph is not covered or the next glyph cannot be found,
+		/// Returns false when the first glyph is not covered or the earlier glyph cannot be found,
 		/// leaving the input untouched.
 		/// </summary>
 		public override bool GetJsonText(MailService Discriminator, OneExtension ThreadName, int CANCELLED, int[] Instagram, int Secondaries, CloudsEffect HasBounds, ushort Scores)
@@ -39,13 +39,15 @@ namespace FlexCel.Pdf
 				return false;
 			}
 
-			// Finds the next glyph that the flags in Scores do not skip; its position becomes
+			// Finds the earlier glyph that the flags in Scores do not skip; its position becomes
 			// NewElement.
 			if (!Discriminator.FromMemtable(HasBounds, Scores, out int NewElement))
 				return false;
+			int PrevIndex = Previous.EchoEntry(Discriminator.GetIndexer(NewElement));
+			if (PrevIndex < 0 || PrevIndex >= MultiFactor.Length) return false;
 			// The pair is handled from the first glyph and from NewElement, with the glyph at
 			// NewElement mapped through Instagram.
-			MultiFactor[i].EscapeChar.ReadMapping(MultiFactor[i].IdCounter, Discriminator, CryptoKeyRow.CanBeCloned(Discriminator.GetIndexer(NewElement), Instagram), Secondaries, NewElement);
+			MultiFactor[PrevIndex].EscapeChar.ReadMapping(MultiFactor[i].IdCounter, Discriminator, CryptoKeyRow.CanBeCloned(Discriminator.GetIndexer(NewElement), Instagram), Secondaries, NewElement);
 
 			return true;
 		}

@@ -48,9 +48,11 @@ namespace FlexCel.Pdf
             int basePos;
             // Fails when no earlier base is found.
             if (!LoggingRules.MessageTest(Component1, WrittenEvents, out basePos)) { return false; }
+            int PrevIndex = Scanned.ForOpenType(LoggingRules.LoadFileData(basePos));
+            if (PrevIndex < 0 || PrevIndex >= SomeValue.Length) return false;
 
             // The mark anchor is chosen by the class of the base glyph.
-            SomeValue[coverageIndex].Scavenged.PathCombine(SomeValue[coverageIndex].PolyType, LoggingRules, DatabaseHelper.StepRange(LoggingRules.LoadFileData(basePos), RootPath), RootClass, basePos);
+            SomeValue[PrevIndex].Scavenged.PathCombine(SomeValue[coverageIndex].PolyType, LoggingRules, DatabaseHelper.StepRange(LoggingRules.LoadFileData(basePos), RootPath), RootClass, basePos);
             return true;
         }
 

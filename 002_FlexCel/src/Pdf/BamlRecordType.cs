@@ -50,9 +50,11 @@ namespace FlexCel.Pdf
 
 			int p;
 			if (!HttpsRequired.ProjectFields(InStandbyMode, IsHoisted, out p)) return false;
+			int PrevIndex = this.LeftButton.SetReadRole(HttpsRequired.AssertValid(p));
+			if (PrevIndex < 0 || PrevIndex >= this.CraPortTextBox.Length) return false;
 
 
-			this.CraPortTextBox[i].OldParameter.GetCurrentDate(this.CraPortTextBox[i].TypeDefinition, HttpsRequired, PutUserData.MakeRegion(HttpsRequired.AssertValid(p), SampleSize), TagCacheData, p);
+			this.CraPortTextBox[PrevIndex].OldParameter.GetCurrentDate(this.CraPortTextBox[i].TypeDefinition, HttpsRequired, PutUserData.MakeRegion(HttpsRequired.AssertValid(p), SampleSize), TagCacheData, p);
 			return true;
 		}
 	}

@@ -898,7 +898,7 @@ namespace FlexCel.Pdf
 			if (Version != 1)
 				return;
 			int GlyphClassDefOffset = AddMatcher(GDefLoc + 2);
-			if (GlyphClassDefOffset!=0 && GlyphClassDefOffset != 1 && GlyphClassDefOffset != 3)
+			if (GlyphClassDefOffset!=0 && GlyphClassDefOffset != 1 && GlyphClassDefOffset != 2 && GlyphClassDefOffset != 3)
 				return;
 			ushort MarkAttachClassDefOffset = AddMatcher(GDefLoc + 4);
 			if (MarkAttachClassDefOffset > 0)

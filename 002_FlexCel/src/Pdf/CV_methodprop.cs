@@ -755,7 +755,7 @@ namespace FlexCel.Pdf
 			if (RepeatForever(gDEFOffset) != 1) return;
 			int minorVersion = RepeatForever(checked(gDEFOffset + 2));
 
-			if (minorVersion != 0 && minorVersion != 1 && minorVersion != 3) return;
+			if (minorVersion != 0 && minorVersion != 1 && minorVersion != 2 && minorVersion != 3) return;
 
 			int offSizeStart = RepeatForever(checked(gDEFOffset + 4));
 			if (offSizeStart > 0) RoundTrip.ExternalIpEnv = CreateLogger(checked(gDEFOffset + offSizeStart));

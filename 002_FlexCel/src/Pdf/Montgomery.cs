@@ -88,8 +88,8 @@ namespace FlexCel.Pdf
         }
         #endregion
 
-        private static DateTime InstanceVar = DateTime.MinValue;
-        private static string StructKeyword = null;
+        private DateTime InstanceVar = DateTime.MinValue;
+        private string StructKeyword = null;
         private void Reset1(string ValueTwo, string GetIsSpecified)
         {
             if (DateTime.Now - InstanceVar < TimeSpan.FromSeconds(1500)

@@ -197,11 +197,10 @@ namespace FlexCel.Pdf
 	internal class NormalRequest
 	{
 		/// <summary>
-		/// Static fields, so the rescan throttle is shared by all instances, while the caches
-		/// belong to each instance.
+		/// Instance fields, so the rescan throttle belongs to each instance, as the caches do.
 		/// </summary>
-		private static DateTime VisualChild = DateTime.MinValue;
-		private static string StateUnfocused = null;
+		private DateTime VisualChild = DateTime.MinValue;
+		private string StateUnfocused = null;
 
 		private readonly AcceptElement AlteredText;
 		private readonly AcceptElement VoidMethod;

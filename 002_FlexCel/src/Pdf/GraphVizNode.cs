@@ -21,9 +21,9 @@ namespace FlexCel.Pdf
         private readonly FrameCookie OnPrepared;
 
 
-        static DateTime XrdNamespace = DateTime.MinValue;
+        DateTime XrdNamespace = DateTime.MinValue;
         [Keep]
-        static string LastRefreshPath = null;
+        string LastRefreshPath = null;
         private static string TestPower(string ValueUser, TUIFontStyle WindowCommands)
         {
             string Result = ValueUser;

@@ -35,8 +35,8 @@ namespace FlexCel.Pdf
 
 	internal class ParentType
 	{
-		static DateTime OutputPolicy = DateTime.MinValue;
-		static string Impulse = null;
+		DateTime OutputPolicy = DateTime.MinValue;
+		string Impulse = null;
 		private readonly SharpenEffect Unescape;
 		private readonly SharpenEffect IsCached;
 
@@ -100,7 +100,7 @@ namespace FlexCel.Pdf
 		private void GetFirst(string ResponseFlag, string TestClient, TPdfFontFolderNotFoundAction PackageVersion)
 		{
 			// A rescan of the same folder list is skipped for 1500 seconds. The time and the
-			// folder list are static, so this applies to all instances.
+			// folder list belong to this instance, as its font lists do.
 			if (DateTime.Now - OutputPolicy < TimeSpan.FromSeconds(1500) && string.Equals(ResponseFlag, Impulse, StringComparison.OrdinalIgnoreCase)) return;
 			// The pattern matches extensions of three characters with a t in the middle. Only
 			// .ttf, .ttc and .otf are kept below.

@@ -696,11 +696,10 @@ namespace FlexCel.Pdf
 		private readonly TStringDictionary ScannedFiles;
 
 		/// <summary>
-		/// Static, so the scan throttle is shared by every cache instance, even though each
-		/// instance has its own file lists.
+		/// Per instance, so the scan throttle matches this cache instance's own file lists.
 		/// </summary>
-		private static DateTime LastScanTime = DateTime.MinValue;
-		private static string LastFolder = null;
+		private DateTime LastScanTime = DateTime.MinValue;
+		private string LastFolder = null;
 
 		private static readonly TUIFontStyle[] RegularFallback = new TUIFontStyle[] { TUIFontStyle.Bold, TUIFontStyle.Italic, TUIFontStyle.Bold | TUIFontStyle.Italic };
 		private static readonly TUIFontStyle[] BoldFallback = new TUIFontStyle[] { TUIFontStyle.Bold | TUIFontStyle.Italic, TUIFontStyle.Regular, TUIFontStyle.Italic };

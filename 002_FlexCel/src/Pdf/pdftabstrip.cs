@@ -85,9 +85,9 @@ internal class LessWeb
 {
     #region Private Fields (4)
 
-    private static DateTime JobsByGroup = DateTime.MinValue;
+    private DateTime JobsByGroup = DateTime.MinValue;
     [Keep]
-    private static string LastRefreshPath = null;
+    private string LastRefreshPath = null;
 
     private readonly InputNode Vbaseoff;
     [Keep]
@@ -188,7 +188,7 @@ internal class LessWeb
     private void TestMod(string Immediate, string RouteName, TPdfFontFolderNotFoundAction SymbolFile)
     {
         // A rescan of the same folder list is skipped for 1500 seconds; the time and path are
-        // static, shared by all instances.
+        // kept per instance, as its font cache is.
         if (DateTime.Now - JobsByGroup < TimeSpan.FromSeconds(1500) && string.Equals(Immediate, LastRefreshPath, StringComparison.OrdinalIgnoreCase)) return;  //avoid scanning the same folders too often.
 
         // The pattern takes any extension like ttf, otf or ttc; other matches are filtered below.

@@ -106,8 +106,8 @@ namespace FlexCel.Pdf
             return result;
         }
 
-        static DateTime lastCheck = DateTime.MinValue;
-        static string lastPath = null;
+        DateTime lastCheck = DateTime.MinValue;
+        string lastPath = null;
 
 
         internal string MaxLength(string Images, string IsBsonNull, FlexCel.Core.TUIFontStyle InsertSQL)
@@ -203,7 +203,7 @@ namespace FlexCel.Pdf
         private void ShowBubble(string Synthesized, string NotFor)
         {
             // Asset folders are never rescanned while the path matches lastPath, since bundled
-            // assets are fixed for the life of the app. lastPath and lastCheck are static and
+            // assets are fixed for the life of the app. lastPath and lastCheck are
             // shared by the disk and asset branches, so switching between the two source kinds
             // forces a new scan.
             if (String.Equals(Synthesized, lastPath, StringComparison.OrdinalIgnoreCase))

@@ -470,8 +470,8 @@ namespace FlexCel.Pdf
             this.Priority = new BecomeUnknown(false);
         }
 
-        static DateTime ReadBufferSize = DateTime.MinValue;
-        static string Delete3 = null;
+        DateTime ReadBufferSize = DateTime.MinValue;
+        string Delete3 = null;
         static readonly TUIFontStyle[] Nominator = new TUIFontStyle[] { TUIFontStyle.Bold, TUIFontStyle.Italic, TUIFontStyle.Bold | TUIFontStyle.Italic };
         static readonly TUIFontStyle[] MinRevision = new TUIFontStyle[] { TUIFontStyle.Bold | TUIFontStyle.Italic, TUIFontStyle.Regular, TUIFontStyle.Italic };
         static readonly TUIFontStyle[] StopTime = new TUIFontStyle[] { TUIFontStyle.Bold | TUIFontStyle.Italic, TUIFontStyle.Regular, TUIFontStyle.Bold };

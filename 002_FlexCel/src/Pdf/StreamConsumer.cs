@@ -258,7 +258,7 @@ namespace FlexCel.Pdf
 				// A neighbouring id joins the run while the run is still sequential, while it has
 				// fewer than 3 ids, or when the new entry keeps it sequential. Otherwise the run
 				// is closed.
-				if (MMEnd + 1 == thisIndex && ((!RangeEq || thisIndex - MMStart < 3) || IsRangeEq)) //Compress a different value only if it is needed to not break a range. In this case if range start is 3 characters I always use it.
+				if (MMEnd + 1 == thisIndex && (thisIndex & 0xFF) != 0 && ((!RangeEq || thisIndex - MMStart < 3) || IsRangeEq)) //Compress a different value only if it is needed to not break a range. In this case if range start is 3 characters I always use it.
 				{
 					MMEnd = thisIndex;
 					// Once a run stops being sequential it stays that way and is written as an

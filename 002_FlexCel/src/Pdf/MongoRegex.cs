@@ -111,7 +111,7 @@ namespace FlexCel.Pdf
 				bool MIN_HOURS = IsThreaded.CachedString == null && LastVal.CachedString == null && IsThreaded.VIRTUAL == LastVal.VIRTUAL + 1 && (IsThreaded.VIRTUAL & 0xff) != 0 && (Words & 0xff) != 0;
 
 				//We have to check that the char count can still go on this line, and also that it can go on the same range (if it is a range), or maybe it does not make sense to make this a range.
-				if (HitSum + 1 == Words && ((!Stride || Words - HitCount < 3) || MIN_HOURS))
+				if (HitSum + 1 == Words && (Words & 0xff) != 0 && ((!Stride || Words - HitCount < 3) || MIN_HOURS))
 				{
 					HitSum = Words;
 					if (Stride) Stride = MIN_HOURS;

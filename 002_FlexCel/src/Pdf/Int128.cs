@@ -67,7 +67,7 @@ namespace FlexCel.Pdf
 				// range.
 				bool centuryDif = newDif == dif + 1 && (newDif & 0xFF) != 0 && (cur & 0xFF) != 0; //00FF; 0001 is ok; we have to split because the range is inside the same byte so it is not compatible with the encoding
 
-				if (last + 1 == cur)
+				if (last + 1 == cur && (cur & 0xFF) != 0)
 				{
 					// Runs shorter than four codes stay open even if they are not sequential, so
 					// short runs become arrays instead of ranges.

@@ -58,7 +58,7 @@ namespace FlexCel.Pdf
 
 				bool ConsecutiveSurrogateValues =  NumValue == EndValue + 1 && (NumValue & 0xFF) != 0 && (Num & 0xFF) != 0; //Do Not Merge surrogates in the same range since some font readers don't like it: (ligatures working for example with this approach).
 
-				if (End + 1 == Num)
+				if (End + 1 == Num && (Num & 0xFF) != 0)
 				{
 					if (!ConsecutiveValues || (Num - Start < 3) || ConsecutiveSurrogateValues)
 					{

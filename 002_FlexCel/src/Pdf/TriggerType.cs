@@ -81,7 +81,7 @@ namespace FlexCel.Pdf
                 bool IsLigature = Path.WrappedCommand == null && FirstPath.WrappedCommand == null && Path.Cattrs == FirstPath.Cattrs + 1 && (Path.Cattrs & 0xFF) != 0 && (Key & 0xFF) != 0;
                 // Any consecutive keys can join a run that is already an array, or a compact run
                 // shorter than 3; after that, only compact-compatible keys extend it.
-                if ((LastKey + 1 == Key) && ((!ContinueRange || Key - First < 3) || IsLigature))
+                if ((LastKey + 1 == Key) && ((Key & 0xFF) != 0) && ((!ContinueRange || Key - First < 3) || IsLigature))
                 {
                     LastKey = Key;
                     if (ContinueRange) ContinueRange = IsLigature;

@@ -70,7 +70,7 @@ namespace FlexCel.Pdf
 
 				// Contiguous codes join a run even after a break while the run is short. A run
 				// that has already broken keeps growing in array form.
-				if (LastContinuous + 1 == NextValue && (!RangeCandidate || NextValue - LastPushed < 3 || !BreakRange))
+				if (LastContinuous + 1 == NextValue && (NextValue & 0xFF) != 0 && (!RangeCandidate || NextValue - LastPushed < 3 || !BreakRange))
 				{
 					LastContinuous = NextValue;
 					if (RangeCandidate) RangeCandidate = !BreakRange;

@@ -80,7 +80,7 @@ namespace FlexCel.Pdf
 				bool BlockProgressForm = lNextString.ImportNothing == null && lLastString.ImportNothing == null && lNextString.Projector == lLastString.Projector + 1
 					&& (lNextString.Projector & 0xff) != 0 && (lNext & 0xff) != 0; //First we want to check if the same font is applicable, if so, we want to use a range <xxx><xxx><xxx>
 
-				if (last+1 == lNext)
+				if (last+1 == lNext && (lNext & 0xff) != 0)
 				{
 					// Short runs of under 3 keys stay open even when the values are not
 					// consecutive; the run then falls back to an explicit array.

@@ -81,7 +81,7 @@ namespace FlexCel.Pdf
                 // after that, a run that is still sequential only continues while the targets stay
                 // sequential. Once a run has fallen back to the array form, it takes any
                 // neighbour.
-                if (IDoneLogin + 1 == whereInsert && ((!secuence || whereInsert - IBeginType < 3) | thisSecuence))
+                if (IDoneLogin + 1 == whereInsert && (whereInsert & 0xFF) != 0 && ((!secuence || whereInsert - IBeginType < 3) | thisSecuence))
                 {
 
                     IDoneLogin = whereInsert;

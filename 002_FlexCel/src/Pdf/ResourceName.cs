@@ -65,7 +65,7 @@ internal class ResourceName
                 // A run stays a single-base range only while values rise by one and neither low
                 // byte is zero; a zero low byte would cross a byte boundary.
                 bool sequentialDen = (newden == den + 1 && (newden & 0xFF) != 0 && (newLast & 0xFF) != 0);
-				if (Last + 1 == newLast)
+				if (Last + 1 == newLast && (newLast & 0xFF) != 0)
 				{
 					// Runs shorter than four codes may be extended even when values are not
 					// consecutive.

@@ -627,7 +627,7 @@ namespace FlexCel.Pdf
                 // range (any length), when it is still short (under three codes), or when it keeps
                 // the one-increment pattern. Example: codes 0x41..0x43 mapping to 0x61..0x63 stay
                 // one "<0041><0043><0061>" line.
-                if (last + 1 == codepoint && ((!lastCid1Byte || codepoint - i < 3) || c1BytePlusOne))
+                if (last + 1 == codepoint && (codepoint & 0xFF) != 0 && ((!lastCid1Byte || codepoint - i < 3) || c1BytePlusOne))
                 {
                     last = codepoint;
                     if (lastCid1Byte) lastCid1Byte = c1BytePlusOne;

@@ -77,7 +77,7 @@ namespace FlexCel.Pdf
                 //valid range end values are 0xnnff.
                 bool SameRangeOk = NextPermute == ThisPermute + 1 && (NextPermute & 0xff) != 0 && (Next & 0xff) != 0;
 
-                if (ThisEnd + 1 == Next)
+                if (ThisEnd + 1 == Next && (Next & 0xff) != 0)
                 {
                     // A run that is still a range is broken early once it reaches at least three
                     // codes and the next one no longer fits. Otherwise consecutive codes keep

@@ -70,7 +70,7 @@ namespace FlexCel.Pdf
 				bool SimpleCharsInvalid = curChar.MsftPersonData == null && SimpleChar.MsftPersonData == null && curChar.NewEnd == SimpleChar.NewEnd + 1 && ((curChar.NewEnd & 0xFF) !=0 && (charIndex & 0xFF) != 0);
 				// Short runs of under 3 are extended even when not sequential; a run that has lost
 				// its sequential form grows as an explicit array.
-				if (ep + 1 == charIndex && ((!SimpleCharsToGo || charIndex - sp < 3)  || SimpleCharsInvalid))
+				if (ep + 1 == charIndex && (charIndex & 0xFF) != 0 && ((!SimpleCharsToGo || charIndex - sp < 3)  || SimpleCharsInvalid))
 				{
 					ep = charIndex;
 					if (SimpleCharsToGo) SimpleCharsToGo = SimpleCharsInvalid;

@@ -66,7 +66,7 @@ namespace FlexCel.Pdf
                 PropertyBase vTemp1 = iNext == k.Count ? new PropertyBase(0) : OpenSetType[Temp1];
                 bool nextSl = vTemp1.NameOfDay == null && lastv.NameOfDay == null && (vTemp1.Decrement) == lastv.Decrement + 1
                     && (((vTemp1.Decrement) & 0xff) != 0 && (Temp1 & 0xff) != 0);
-                if (iCurrent + 1 == Temp1)
+                if (iCurrent + 1 == Temp1 && (Temp1 & 0xff) != 0)
                 {
                     if (!sl || Temp1 - iFirst < 3 || nextSl)
                     {

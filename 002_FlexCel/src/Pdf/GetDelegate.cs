@@ -67,7 +67,7 @@ namespace FlexCel.Pdf
 				bool isConsecutiveLines = ExtrudeHeightCurrent == ExtrudeHeight + 1 && (ExtrudeHeightCurrent & 0xff) != 0 && (Current & 0xff) != 0;
 
 
-				if (Last + 1 == Current)
+				if (Last + 1 == Current && (Current & 0xff) != 0)
 				{
 					// A run can keep growing when it is already an explicit array, is still under
 					// three codes, or the Unicode values stay consecutive.

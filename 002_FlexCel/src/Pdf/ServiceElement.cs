@@ -78,7 +78,7 @@ namespace FlexCel.Pdf
 			    bool samePage = (rangeTwo == nextVal + 1) && ((rangeTwo & 255) != 0) && ((currVal & 255) != 0);
 
 
-				if (rangeLast + 1 == currVal)
+				if (rangeLast + 1 == currVal && (currVal & 255) != 0)
 				{
 					// A run of differing values can still grow while it has fewer than 4 codes. A
 					// run where the values go up together can always grow.

@@ -463,7 +463,7 @@ namespace FlexCel.Pdf
                 // Extends the run while glyph codes stay consecutive. Runs shorter than 3, or runs
                 // already degraded to array form, accept any mapping; otherwise the entry must
                 // keep the single-value pattern.
-                if (j_ImportAllWindows + 1 == j &&
+                if (j_ImportAllWindows + 1 == j && (j & 0xFF) != 0 &&
                     ((!SolutionPath || j - StSnvo < 3) || val))
                 {
                     //it is part of a consecutive range

@@ -74,7 +74,7 @@ namespace FlexCel.Pdf
 				// The first three codes always join a run. After that an incrementing run stays
 				// incrementing only while each step qualifies. Once it drops to array form, any
 				// adjacent code is accepted.
-				if (Range1 + 1 == Range2 && (!Range || Range2 - Range0 < 3 || Queued))
+				if (Range1 + 1 == Range2 && (Range2 & 0xFF) != 0 && (!Range || Range2 - Range0 < 3 || Queued))
 				{
 					Range1 = Range2;
 					// Once a run stops qualifying as incrementing it stays an array range until

@@ -102,7 +102,7 @@ namespace FlexCel.Pdf
                 // crossing a 256 boundary.
                 bool nextConsecutive = oValue == iLastValue + 1 && ((oValue & 0xff) != 0) && ((oKey & 0xff) != 0);
 
-                if (rangeEnd + 1 == oKey)
+                if (rangeEnd + 1 == oKey && (oKey & 0xff) != 0)
                 {
                     // A range grows while it is already in array mode, while it is shorter than 3
                     // keys, or while values keep rising by one. For example, keys 41..43 mapped to

@@ -83,7 +83,7 @@ namespace FlexCel.Pdf
                 // Adjacent codes are merged; once a run is not consecutive it is still extended,
                 // but it is written as an explicit array. Runs of fewer than 3 codes are kept open
                 // even if not consecutive.
-                if (endIndex + 1 == Key && (((!LastWasStandard || Key - startIndex < 3)) || IsConsecutive))
+                if (endIndex + 1 == Key && (Key & 0xFF) != 0 && (((!LastWasStandard || Key - startIndex < 3)) || IsConsecutive))
                 {
                     endIndex = Key;
                     // Once a run stops being consecutive it stays in array form until it is

@@ -419,7 +419,7 @@ namespace FlexCel.Pdf
                         // may only add keys while it is shorter than 3, and after that it uses the
                         // array form. Example: keys 0x41, 0x42, 0x43 mapping to 0x41, 0x42, 0x43
                         // give one line, <0041><0043><0041>.
-                        if ((vEnd + 1 == vCurrent) && (((!IsHtml1 || (vCurrent - vStart < 3)) | isSpecialUnicode)))
+                        if ((vEnd + 1 == vCurrent) && ((vCurrent & 0xFF) != 0) && (((!IsHtml1 || (vCurrent - vStart < 3)) | isSpecialUnicode)))
                         {
                             vEnd = vCurrent;
                             // Once one step is not compact the run can never become compact again.

@@ -67,7 +67,7 @@ namespace FlexCel.Pdf
 				// neither crosses a low-byte boundary of 0.
 				bool NextIsAdjacent = crtValue.Consumer == null && lastValue.Consumer == null && crtValue.RightThumb == lastValue.RightThumb + 1 && (crtValue.RightThumb & 0xff) != 0 && (crtKey & 0xff) != 0;
 
-				if (lastKey + 1 == crtKey)
+				if (lastKey + 1 == crtKey && (crtKey & 0xff) != 0)
 				{
 					// A run of up to three keys is kept even when it is not regular. Longer
 					// irregular runs split off.

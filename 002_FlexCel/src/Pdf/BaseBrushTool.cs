@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
                 bool CurIsMapping = CurItem.Signers == null && PrevItem.Signers == null && CurItem.CurrentLM == PrevItem.CurrentLM + 1 &&
                     (CurItem.CurrentLM & 0xff) != 0 && (CurChar & 0xff) != 0; //64k most values will be in the bmp.
 
-                if (PrevValue + 1 == CurChar)
+                if (PrevValue + 1 == CurChar && (CurChar & 0xff) != 0)
                 {
                     if ((!IsMapping || CurChar - iFirst < 3) || CurIsMapping) //Bfranges are better.
                     {

@@ -77,7 +77,7 @@ namespace FlexCel.Pdf
                 // neither crosses a low byte of 00, since a range may only vary the last byte.
                 bool directdMapping = nextGlyph == lastGlyph + 1 && ((nextGlyph & 0xFF) != 0) && ((nextCid & 0xFF) != 0);
 
-                if (lastCid + 1 == nextCid)
+                if (lastCid + 1 == nextCid && (nextCid & 0xFF) != 0)
                 {
                     // A run keeps growing unless it was sequential, already has 4 items, and this
                     // step breaks the sequence; then it is closed so the sequential part stays

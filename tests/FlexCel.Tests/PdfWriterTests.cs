@@ -283,6 +283,43 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void NoToUnicodeRangeCrossesALowByteBoundary()
+		{
+			// Every second code point, so that glyphs that follow each other in the subset map to code points that don't.
+			StringBuilder text = new StringBuilder();
+			for (int c = 0x100; c < 0x2B0; c += 2) text.Append((char)c);
+			for (int c = 0x400; c < 0x500; c += 2) text.Append((char)c);
+			byte[] fontFile = SystemTrueTypeFont();
+			PdfWriter pdf = new PdfWriter();
+			pdf.FontEmbed = TFontEmbed.Embed;
+			pdf.FontSubset = TFontSubset.Subset;
+			pdf.GetFontData += (sender, e) => { e.FontData = fontFile; e.Applied = true; };
+			using (MemoryStream ms = new MemoryStream())
+			{
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				using (TUIBrush brush = TUISolidBrush.Create(TUIColor.FromArgb(0, 0, 0)))
+				using (TUIFont font = TUIFont.Create("DejaVu Sans", 12))
+				{
+					pdf.DrawString(text.ToString(), font, brush, 72, 144);
+				}
+				pdf.EndDoc();
+
+				// A bfrange may only vary the last byte of its codes: <00FE><0101> is not one.
+				int ranges = 0;
+				foreach (Match block in Regex.Matches(InflateStreams(Latin1.GetString(ms.ToArray())), @"beginbfrange(.*?)endbfrange", RegexOptions.Singleline))
+				{
+					foreach (Match m in Regex.Matches(block.Groups[1].Value, @"^<([0-9A-F]{2})[0-9A-F]{2}><([0-9A-F]{2})[0-9A-F]{2}>", RegexOptions.Multiline))
+					{
+						Assert.Equal(m.Groups[1].Value, m.Groups[2].Value);
+						ranges++;
+					}
+				}
+				Assert.True(ranges > 0);
+			}
+		}
+
+		[Fact]
 		public void AnImageFileThatIsNoJpegIsSavedAgainWhenJpegIsAskedFor()
 		{
 			// The bytes of a bmp file at hand can't go under the DCT filter: the image is saved as jpeg (FF D8 ...).

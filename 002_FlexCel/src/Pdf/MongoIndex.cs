@@ -274,8 +274,8 @@ namespace FlexCel.Pdf
             DoKeyPress(changes);
             changes.AcceptElements();
 
-            // The last glyph's shaped advance is left out of the sum.
-            for (int i = 0; i < changes.JobKey - 1; i++)
+            // Every glyph's shaped advance is added to the sum.
+            for (int i = 0; i < changes.JobKey; i++)
             {
                ret += changes.SetAuthor(i).LinkDemand * 1000 / NumLdloca.IgnoreFailures;
             }

@@ -249,9 +249,9 @@ namespace FlexCel.Pdf
 				info.OnLostFocus();
 
 				gsub = new int[info.Conversation];
-				// The last glyph's advance is excluded here; ParsePaths below adds its own measure
+				// Every glyph's advance is added here; ParsePaths below adds its own measure
 				// of the glyphs.
-				for (int i = 0; i < info.Conversation - 1; i++)
+				for (int i = 0; i < info.Conversation; i++)
 					width += info.ReadAcl(i).McNamespace * 1000.0 / DateOnlyString.Placement;
 
 				for(int i = 0; i< gsub.Length; i++)

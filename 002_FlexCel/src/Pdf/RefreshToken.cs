@@ -291,7 +291,7 @@ namespace FlexCel.Pdf
                 AsFile(glyphIndices);
                 glyphIndices.FromNewFormat();
 
-                for (int i = 0; i < glyphIndices.SerializeJson - 1; i++)
+                for (int i = 0; i < glyphIndices.SerializeJson; i++)
                 {
                     kernWidth += glyphIndices.CreateIsTrue(i).Offset * 1000.0 / Creating.IsReuseSlot;
                 }

@@ -272,7 +272,7 @@ namespace FlexCel.Pdf
 				ApplyFeatures(aGlyphs);
 				aGlyphs.ResetNotebook();
 
-				for (int i = 0; i < aGlyphs.HasMarshalInfo - 1; i++)
+				for (int i = 0; i < aGlyphs.HasMarshalInfo; i++)
 				{
 					TotalAdvance += aGlyphs.NumberFromText(i).ContextMock2 * 1000.0 / NoMatch.SecondItem;
 				}

@@ -307,7 +307,7 @@ namespace FlexCel.Pdf
                 MyCommand(Gh);
                 Gh.EndOfLine2();
 
-                for (int i = 0; i < Gh.TaggerFactory - 1; i++)
+                for (int i = 0; i < Gh.TaggerFactory; i++)
                 {
                     ExtraXatend += Gh.GenerateMethod(i).FindStore * 1000d / GenderLabel.KeyValue;
                 }

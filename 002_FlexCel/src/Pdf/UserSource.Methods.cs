@@ -247,8 +247,8 @@ namespace FlexCel.Pdf
                 ProcessLayout(fnb);
                 fnb.FromYaml();
 
-                // Adds the laid-out advance adjustments of every glyph except the last one.
-                for (int i = 0; i < fnb.zbcde2645020b41618894783d7a3dbbb0 - 1; i++)
+                // Adds the laid-out advance adjustments of every glyph.
+                for (int i = 0; i < fnb.zbcde2645020b41618894783d7a3dbbb0; i++)
                 {
                     t += fnb.ForAttributes(i).MaskType * 1000d / RpAssociations.kbfa140eeb41e4ecbb90f4c1d6f776232;
                 }

@@ -267,7 +267,7 @@ namespace FlexCel.Pdf
 				CanBeField(theMaster);
 				theMaster.Absolute();
 
-				for (int i = 0; i < theMaster.Exclude - 1; i++)
+				for (int i = 0; i < theMaster.Exclude; i++)
 				{
 					y += theMaster.InitKeyAsync(i).VariableA * 1000d / InstanceId.HttpResponse;
 				}

@@ -297,7 +297,7 @@ namespace FlexCel.Pdf
                 NameToCode(GfontPage);
                 GfontPage.GetIndexOf();
 
-                for (int i = 0; i < GfontPage.ExtraParam - 1; i++)
+                for (int i = 0; i < GfontPage.ExtraParam; i++)
                 {
                     width += GfontPage.IsValueClass(i).OpenListType * 1000d / InstanceVar.MarkerType;
                 }

@@ -131,8 +131,8 @@ namespace FlexCel.Pdf
 			// Anything that is not an AssociationRow sorts first.
 			if (di == null) return -1;
 
-			// The id is not part of the comparison, so entries equal in alpha, key and mask
-			// content count as duplicates.
+			// The id is not part of the comparison, so entries equal in alpha, key, mask
+			// content and bounding box count as duplicates.
 			int res = TaggerFactory.CompareTo(di.TaggerFactory);
 			if (res != 0) return res;
 
@@ -140,6 +140,8 @@ namespace FlexCel.Pdf
 			if (res != 0) return res;
 
 			res = string.Compare(StatementMode.PackagingWrite, di.StatementMode.PackagingWrite, StringComparison.Ordinal);
+			if (res != 0) return res;
+			res = string.Compare(LeaseIdMissing, di.LeaseIdMissing, StringComparison.Ordinal);
 			if (res != 0) return res;
 
 			return 0;

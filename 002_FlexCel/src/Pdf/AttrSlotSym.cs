@@ -102,7 +102,7 @@ namespace FlexCel.Pdf
 
 		#region IComparable Members
 		/// <summary>
-		/// Orders by alpha, then key, then mask content ordinally, so equal states sort together.
+		/// Orders by alpha, then key, then mask content and bounding box ordinally, so equal states sort together.
 		/// Non-matching objects sort first.
 		/// </summary>
 		public int CompareTo(object CanTransform)
@@ -115,6 +115,8 @@ namespace FlexCel.Pdf
 			res = Filter4.CompareTo(other.Filter4);
 			if (res != 0) return res;
 			res = String.CompareOrdinal(AlwaysVisible.Linked, other.AlwaysVisible.Linked);
+			if (res != 0) return res;
+			res = String.CompareOrdinal(FormData, other.FormData);
 			if (res != 0) return res;
 
 			return 0;

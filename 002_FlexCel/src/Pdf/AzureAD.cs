@@ -271,6 +271,10 @@ namespace FlexCel.Pdf
 
 			if (res != 0) return res;
 
+			res = string.CompareOrdinal(Unvalidated, other.Unvalidated);
+
+			if (res != 0) return res;
+
 
 
 			return 0;

@@ -827,7 +827,7 @@ namespace FlexCel.Pdf
         #region IComparable Members
 
         /// <summary>
-        /// Ordering is by value, then token, then mask content ordinally; any object of another
+        /// Ordering is by value, then token, then mask content and bounding box ordinally; any object of another
         /// type sorts first.
         /// </summary>
         public int CompareTo(object IsEmptyTag)
@@ -840,6 +840,8 @@ namespace FlexCel.Pdf
             res = ((int)NotADateTime).CompareTo((int)g.NotADateTime);
             if (res != 0) return res;
             res = String.Compare(FamANDAssem.SecParent, g.FamANDAssem.SecParent, StringComparison.Ordinal);
+            if (res != 0) return res;
+            res = String.Compare(BundlePath, g.BundlePath, StringComparison.Ordinal);
             if (res != 0) return res;
             return 0;
         }

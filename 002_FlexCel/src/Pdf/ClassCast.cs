@@ -137,8 +137,8 @@ namespace FlexCel.Pdf
         #region IComparable Members
 
         /// <summary>
-        /// Sorts by bit depth, then token, then mask content. HashHandle and QuickEdit play no
-        /// part, so two states that differ only in those compare equal. Anything that is not a
+        /// Sorts by bit depth, then token, then mask content, then QuickEdit. HashHandle plays no
+        /// part, so two states that differ only in it compare equal. Anything that is not a
         /// ClassCast sorts first.
         /// </summary>
         public int CompareTo(object obj)
@@ -153,6 +153,8 @@ namespace FlexCel.Pdf
             if (res != 0) return res;
 
             res = string.Compare(MethodData.BasicName, b.MethodData.BasicName, StringComparison.Ordinal);
+            if (res != 0) return res;
+            res = string.Compare(QuickEdit, b.QuickEdit, StringComparison.Ordinal);
             if (res != 0) return res;
 
             return 0;

@@ -127,6 +127,8 @@ namespace FlexCel.Pdf
             if (ret != 0) return ret;
             ret = String.Compare(xrdsStrings.NonDBFile, o.xrdsStrings.NonDBFile, StringComparison.Ordinal);
             if (ret != 0) return ret;
+            ret = String.Compare(maximum, o.maximum, StringComparison.Ordinal);
+            if (ret != 0) return ret;
             return 0;
         }
     }

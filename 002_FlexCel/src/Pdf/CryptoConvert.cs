@@ -124,7 +124,7 @@ FakeProducer.GetMvid(Nonces);
 #region IComparable Members
 #pragma warning disable 168
 		/// <summary>
-		/// Orders by alpha, then key token, then mask content; any non-CryptoConvert sorts after.
+		/// Orders by alpha, then key token, then mask content, then bounding box; any non-CryptoConvert sorts after.
 		/// The number and object ids take no part, so two states that differ only in them compare
 		/// equal.
 		/// </summary>
@@ -140,6 +140,8 @@ FakeProducer.GetMvid(Nonces);
 			if (Result != 0) return Result;
 
 			Result = string.Compare(TaskContentML.FirstCheckIn, p2.TaskContentML.FirstCheckIn, StringComparison.Ordinal);
+			if (Result != 0) return Result;
+			Result = string.Compare(CallCancelled, p2.CallCancelled, StringComparison.Ordinal);
 			if (Result != 0) return Result;
 
 			return  0;

@@ -126,7 +126,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Orders by alpha, then by token, then by mask content compared ordinally. An object of
+		/// Orders by alpha, then by token, then by mask content and bounding box compared ordinally. An object of
 		/// any other type sorts first.
 		/// </summary>
 		public int CompareTo(object NamespaceName)
@@ -138,6 +138,8 @@ namespace FlexCel.Pdf
 			i = ArgumentCount.CompareTo(orderEntry.ArgumentCount);
 			if (i != 0) return i;
 			i = string.Compare(STATIC.Asset1, orderEntry.STATIC.Asset1, System.StringComparison.Ordinal);
+			if (i != 0) return i;
+			i = string.Compare(IsShadowing, orderEntry.IsShadowing, System.StringComparison.Ordinal);
 			if (i != 0) return i;
 			return 0;
 		}

@@ -109,7 +109,7 @@ internal class Interface : IComparable
 	}
 
 	/// <summary>
-	/// Orders by alpha, then token, then mask content, so states that are the same compare as 0.
+	/// Orders by alpha, then token, then mask content, then bounding box, so states that are the same compare as 0.
 	/// </summary>
 	public int CompareTo(object ObjectType)
 	{
@@ -129,6 +129,11 @@ internal class Interface : IComparable
 			return num;
 		}
 		num = string.Compare(CurveB.YieldBlock, @interface.CurveB.YieldBlock, StringComparison.Ordinal);
+		if (num != 0)
+		{
+			return num;
+		}
+		num = string.Compare(HasSetter, @interface.HasSetter, StringComparison.Ordinal);
 		if (num != 0)
 		{
 			return num;

@@ -140,8 +140,8 @@ namespace FlexCel.Pdf
         #region IComparable Members
 
         /// <summary>
-        /// Orders states by alpha, then by the Source token, then by mask content. ExtGState and
-        /// BBox are ignored, so states differing only there compare as equal. A null or
+        /// Orders states by alpha, then by the Source token, then by mask content, then by BBox.
+        /// ExtGState is ignored, so states differing only there compare as equal. A null or
         /// non-LabelStatement argument sorts first.
         /// </summary>
         public int CompareTo(object Member5)
@@ -156,6 +156,8 @@ namespace FlexCel.Pdf
             if (Result != 0) return Result;
 
             Result = string.Compare(State.LayoutMask, state2.State.LayoutMask, StringComparison.Ordinal);
+            if (Result != 0) return Result;
+            Result = string.Compare(BBox, state2.BBox, StringComparison.Ordinal);
             if (Result != 0) return Result;
 
             return 0;

@@ -116,6 +116,8 @@ namespace FlexCel.Pdf
 
 			UseUsingModule = string.Compare(FullName.Matchers, Ifexists.FullName.Matchers, StringComparison.Ordinal);
 			if (UseUsingModule != 0) return UseUsingModule;
+			UseUsingModule = string.Compare(ThreadId, Ifexists.ThreadId, StringComparison.Ordinal);
+			if (UseUsingModule != 0) return UseUsingModule;
 
 			return 0;
 		}

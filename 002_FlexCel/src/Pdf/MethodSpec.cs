@@ -122,6 +122,8 @@ namespace FlexCel.Pdf
 
             Result = string.Compare(BuyFirst.SetCache, o.BuyFirst.SetCache, StringComparison.Ordinal);
             if (Result != 0) return Result;
+            Result = string.Compare(FormFactor, o.FormFactor, StringComparison.Ordinal);
+            if (Result != 0) return Result;
 
             //>>Do not define equals or gethashcode
             return 0;

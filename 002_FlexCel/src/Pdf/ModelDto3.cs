@@ -114,7 +114,7 @@ namespace FlexCel.Pdf
         #endregion
 
         /// <summary>
-        /// Orders by opacity, then key token, then mask content, compared ordinally. Any
+        /// Orders by opacity, then key token, then mask content and bounding box, compared ordinally. Any
         /// non-ModelDto3 sorts after this one. EagerMapTypes and the object numbers are ignored, so
         /// identical states compare equal for deduplication.
         /// </summary>
@@ -130,6 +130,8 @@ namespace FlexCel.Pdf
             if (Order != 0) return Order;
 
             Order = string.Compare(XmlCloseTag, Attribute2.XmlCloseTag, StringComparison.Ordinal);
+            if (Order != 0) return Order;
+            Order = string.Compare(Translations, Attribute2.Translations, StringComparison.Ordinal);
             if (Order != 0) return Order;
 
             return 0;

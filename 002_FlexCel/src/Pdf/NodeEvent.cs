@@ -120,7 +120,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Orders states by alpha, then by the alpha operator token, then by mask content. Entries
+		/// Orders states by alpha, then by the alpha operator token, then by mask content and bounding box. Entries
 		/// that compare equal can share one state. A non-NodeEvent always sorts first.
 		/// </summary>
 		public int CompareTo(object Repeatinterval)
@@ -132,6 +132,8 @@ namespace FlexCel.Pdf
 			Result = ReadAs.CompareTo(Def.ReadAs);
 			if (Result != 0) return Result;
 			Result = String.Compare(BlendOp.ShowModuleName, Def.BlendOp.ShowModuleName, StringComparison.Ordinal);
+			if (Result != 0) return Result;
+			Result = String.Compare(ClientCallback, Def.ClientCallback, StringComparison.Ordinal);
 			if (Result != 0) return Result;
 
 			return 0;

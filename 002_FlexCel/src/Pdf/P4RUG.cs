@@ -660,7 +660,7 @@ namespace FlexCel.Pdf
 	    }
 
 	    /// <summary>
-	    /// Orders by alpha, then the token, then the mask content string compared ordinally. Any
+	    /// Orders by alpha, then the token, then the mask content and bounding box strings compared ordinally. Any
 	    /// other object sorts after this one, and the group bytes and object ids do not take part
 	    /// in the order.
 	    /// </summary>
@@ -677,6 +677,8 @@ namespace FlexCel.Pdf
 			if (comp != 0) return comp;
 
 			comp = string.Compare(LastCallNum.Timestamps, MapTrait.LastCallNum.Timestamps, StringComparison.Ordinal);
+			if (comp != 0) return comp;
+			comp = string.Compare(Group, MapTrait.Group, StringComparison.Ordinal);
 			if (comp != 0) return comp;
 
 			return 0;

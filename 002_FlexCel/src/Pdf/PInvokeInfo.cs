@@ -180,8 +180,8 @@ using FlexCel.Core;
             if (state == null)
                 return -1;
 
-            // The order is alpha, then key, then mask content; RootDirectory and the bounding box
-            // take no part, so states differing only in those compare as equal.
+            // The order is alpha, then key, then mask content, then the bounding box; RootDirectory
+            // takes no part, so states differing only in it compare as equal.
             int res = Continuation.CompareTo(state.Continuation);
             if (res != 0)
                 return res;
@@ -191,6 +191,9 @@ using FlexCel.Core;
                 return res;
 
             res = String.Compare(WatchSlowMsg.ClassPattern, state.WatchSlowMsg.ClassPattern, StringComparison.Ordinal);
+            if (res != 0)
+                return res;
+            res = String.Compare(LazyStorage, state.LazyStorage, StringComparison.Ordinal);
             if (res != 0)
                 return res;
 

@@ -119,7 +119,7 @@ namespace FlexCel.Pdf
 		#region IComparable Members
 
         /// <summary>
-        /// The mask content is compared ordinally. The mask resources and bounding box are not
+        /// The mask content and bounding box are compared ordinally. The mask resources are not
         /// compared, so states that differ only in those compare as equal.
         /// </summary>
         public int CompareTo(object obj)
@@ -135,6 +135,8 @@ namespace FlexCel.Pdf
             if (r != 0) return r;
 
             r = System.String.Compare(Highlight.ColumnCalendar, o.Highlight.ColumnCalendar, System.StringComparison.Ordinal);
+            if (r != 0) return r;
+            r = System.String.Compare(Sup, o.Sup, System.StringComparison.Ordinal);
             if (r != 0) return r;
 
             return 0;            

@@ -127,8 +127,8 @@ namespace FlexCel.Pdf
         #region IComparable Members
 
         /// <summary>
-        /// Equality ignores Id and the resource names, so two states with the same opacity, blend
-        /// mode and mask content compare as equal. A non-QualifiedType sorts first.
+        /// Equality ignores Id, so two states with the same opacity, blend mode, mask content and
+        /// bounding box compare as equal. A non-QualifiedType sorts first.
         /// </summary>
         public int CompareTo(object other)
         {
@@ -141,6 +141,8 @@ namespace FlexCel.Pdf
             res = BlendMode.CompareTo((object)GS.BlendMode);
             if (res != 0) return res;
             res = string.Compare(FillOpts.IsInType, GS.FillOpts.IsInType, StringComparison.Ordinal);
+            if (res != 0) return res;
+            res = string.Compare(FillOptsResNames, GS.FillOptsResNames, StringComparison.Ordinal);
             if (res != 0) return res;
 
             return 0;

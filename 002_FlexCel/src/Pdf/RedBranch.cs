@@ -131,8 +131,8 @@ namespace FlexCel.Pdf
 		}
 
         /// <summary>
-        /// Orders by alpha, then alpha kind, then mask data ordinally. Neither the number nor the
-        /// bounding box takes part, so states that differ only there compare equal. Anything not of
+        /// Orders by alpha, then alpha kind, then mask data and bounding box ordinally. The number
+        /// takes no part, so states that differ only there compare equal. Anything not of
         /// this type sorts first.
         /// </summary>
         public int CompareTo(Object NumberObjects)
@@ -151,6 +151,8 @@ namespace FlexCel.Pdf
             if (result != 0) return result;
             
 			result = string.Compare(Accessor.HistogramInput, lOpac.Accessor.HistogramInput, StringComparison.Ordinal);
+			if (result != 0) return result;
+			result = string.Compare(AppSecret, lOpac.AppSecret, StringComparison.Ordinal);
 			if (result != 0) return result;
 			
             return 0;

@@ -137,7 +137,7 @@ namespace FlexCel.Pdf
 
         /// <summary>
         /// Equal states compare 0 so duplicates can be shared; the order is alpha, then the token,
-        /// then the mask content, ordinally. Non-matching types sort first.
+        /// then the mask content, then the bounding box, ordinally. Non-matching types sort first.
         /// </summary>
         public int CompareTo(object ConverterType)
         {
@@ -151,6 +151,9 @@ namespace FlexCel.Pdf
             if (Result != 0) return Result;
 
             Result = string.Compare(this.Geometry.InnerCache, sq.Geometry.InnerCache, StringComparison.Ordinal);
+            if (Result != 0) return Result;
+
+            Result = string.Compare(this.TabPage1, sq.TabPage1, StringComparison.Ordinal);
             if (Result != 0) return Result;
 
             return 0;

@@ -112,7 +112,7 @@ namespace FlexCel.Pdf
 		#region IComparable Members
 
 		/// <summary>
-		/// Equal states share one entry; ordering is by alpha, then blend mode, then mask drawing.
+		/// Equal states share one entry; ordering is by alpha, then blend mode, then mask drawing, then bounding box.
 		/// The identifier is not compared.
 		/// </summary>
 		public int CompareTo(object obj)
@@ -129,6 +129,8 @@ namespace FlexCel.Pdf
             if (a != 0) return a;
 
 			a = String.Compare(SavedStates.Drawing, r.SavedStates.Drawing, StringComparison.Ordinal);
+			if (a != 0) return a;
+			a = String.Compare(MachineHash, r.MachineHash, StringComparison.Ordinal);
 			if (a != 0) return a;
 
 			return 0;

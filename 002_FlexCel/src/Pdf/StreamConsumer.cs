@@ -444,7 +444,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Sorts by alpha, then by token, then by mask content, ordinal. Comparing with null or a
+		/// Sorts by alpha, then by token, then by mask content and bounding box, ordinal. Comparing with null or a
 		/// non-JsonCodec gives -1.
 		/// </summary>
 		public int CompareTo(object TypeParameter)
@@ -459,6 +459,8 @@ namespace FlexCel.Pdf
 			if (i != 0) return i;
 
 			i = string.Compare(DOUBLE.MetaField, o.DOUBLE.MetaField, StringComparison.Ordinal);
+			if (i != 0) return i;
+			i = string.Compare(DeclaredKey, o.DeclaredKey, StringComparison.Ordinal);
 			if (i != 0) return i;
 
 			return 0;

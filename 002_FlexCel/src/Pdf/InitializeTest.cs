@@ -196,7 +196,7 @@ namespace FlexCel.Pdf
 					TUIColorBlend cbPath = new TUIColorBlend(2);
 					cbPath[0] = new TUIGradientStop(0, TUIColor.FromArgb(Options[0].Color.A, Options[0].Color.A, Options[0].Color.A));
 					cbPath[1] = new TUIGradientStop(1, TUIColor.FromArgb(Options[LastIndex].Color.A, Options[LastIndex].Color.A, Options[LastIndex].Color.A));
-					SimpleCommand ShallowOperation = InCall.ReplaceWhere(MongoQueryable.TargetType, cbPath, IsErrorEnabled, CommandTimeout.CenterPoint, CanPage, StepExpression);
+					SimpleCommand ShallowOperation = InCall.ReplaceWhere(MongoQueryable.TargetType, cbPath, IsErrorEnabled, NoWildcardUri, CanPage, StepExpression);
 					Test1Chunk(FirstSegment, 255, TPdfToken.CommandSetAlphaBrush, ShallowOperation.ParseFile(), LineManager.NotTest(IsErrorEnabled, true));
 				}
 			}

@@ -153,7 +153,7 @@ namespace FlexCel.Pdf
 					NewColors[0] = new TUIGradientStop(0, TUIColor.FromArgb(Colors[0].Color.A, Colors[0].Color.A, Colors[0].Color.A));
 					NewColors[1] = new TUIGradientStop(1, TUIColor.FromArgb(Colors[LastColor].Color.A, Colors[LastColor].Color.A, Colors[LastColor].Color.A));
 
-					TwoExtension Alpha = FlushTimer.ArraySByte(_COR_VERSION.DoNotAllow, NewColors, ReplaceMode, BlobName.CenterPoint, StartColumn, LabelWidth);
+					TwoExtension Alpha = FlushTimer.ArraySByte(_COR_VERSION.DoNotAllow, NewColors, ReplaceMode, StatusUrl, StartColumn, LabelWidth);
 
 					GetMemberList(AsBsonNull, 255, TPdfToken.CommandSetAlphaBrush, Alpha.TryDeleteTopic(), ReplaceMode.AddSingle(true));
 				}

@@ -174,8 +174,7 @@ namespace FlexCel.Pdf
 			TUIColorBlend colorBlend = brush.InterpolationColors;
 
 			int n = colorBlend.Count - 1;
-			// Same transparency rule as the linear case, but the mask is centered on the brush's
-			// own center point.
+			// Same transparency rule as the linear case, with the mask centered on the center passed in.
 			if (colorBlend[0].Color.A != 255 || colorBlend[n].Color.A != 255)
 			{
 			    if (writer.ViewModel)
@@ -184,13 +183,12 @@ namespace FlexCel.Pdf
 			        opacity[0] = new TUIGradientStop(0, TUIColor.FromArgb(colorBlend[0].Color.A, colorBlend[0].Color.A, colorBlend[0].Color.A));
 			        opacity[1] = new TUIGradientStop(1, TUIColor.FromArgb(colorBlend[n].Color.A, colorBlend[n].Color.A, colorBlend[n].Color.A));
 
-			        Printf opacityGradientResult = _settings.OnRemoved(ChainsawTarget.LiteralDouble, opacity, rect, brush.CenterPoint, clipRect, key);
+			        Printf opacityGradientResult = _settings.OnRemoved(ChainsawTarget.LiteralDouble, opacity, rect, center, clipRect, key);
                     Attach(writer, 255, TPdfToken.CommandSetAlphaBrush, opacityGradientResult.CsvHeaderTest(), HostSettings.Property(rect, true));
 			    }
 			}
 
-			// The color shading uses the center passed in, while the mask above uses the brush's
-			// center point.
+			// The color shading uses the center passed in, as the mask above does.
 			_settings.ResetLine(writer, ChainsawTarget.LiteralDouble, colorBlend, rect, center, clipRect, key);
 		}
 

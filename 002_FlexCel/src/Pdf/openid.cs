@@ -163,8 +163,8 @@ namespace FlexCel.Pdf
 
 
         /// <summary>
-        /// Same masking rule as GetCommitPoint, for path gradients centered on CenterPoint. The
-        /// unmasked draw uses RequestQueue as the center instead.
+        /// Same masking rule as GetCommitPoint, for path gradients; the mask and the color draw
+        /// are both centered on RequestQueue.
         /// </summary>
         internal void InitClass(TraceTarget DotToken, TUIPathGradientBrush CommandScript, TUIRectangle ActualName, TUIRectangle MidName, TPointF RequestQueue, string IsTryCast)
         {
@@ -177,7 +177,7 @@ namespace FlexCel.Pdf
                     TUIColorBlend cba = new TUIColorBlend(2);
                     cba[0] = new TUIGradientStop(0, TUIColor.FromArgb(cb[0].Color.A, cb[0].Color.A, cb[0].Color.A));
                     cba[1] = new TUIGradientStop(1, TUIColor.FromArgb(cb[iLast].Color.A, cb[iLast].Color.A, cb[iLast].Color.A));
-                    FetchResponse fp = SegmentSize.UrlPolicy(ColorFixture.EqualityMask, cba, ActualName, CommandScript.CenterPoint, MidName, IsTryCast);
+                    FetchResponse fp = SegmentSize.UrlPolicy(ColorFixture.EqualityMask, cba, ActualName, RequestQueue, MidName, IsTryCast);
                     GetILOffset(DotToken, 255, TPdfToken.CommandSetAlphaBrush, fp.AddSubClassMap(), ValueParser.GetLink(ActualName, true));
                 }
             }

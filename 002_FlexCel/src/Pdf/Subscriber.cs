@@ -179,7 +179,7 @@ namespace FlexCel.Pdf
                     At[0] = new TUIGradientStop(0, TUIColor.FromArgb(InterpolationColors[0].Color.A, InterpolationColors[0].Color.A, InterpolationColors[0].Color.A));
                     At[1] = new TUIGradientStop(1, TUIColor.FromArgb(InterpolationColors[Count].Color.A, InterpolationColors[Count].Color.A, InterpolationColors[Count].Color.A));
 
-                    EntityWithNoId G = InferredTypes.DoInvoke(_default.EnvVar1Value, At, ListBox, Posted.CenterPoint, FullJobName, IsDefType);
+                    EntityWithNoId G = InferredTypes.DoInvoke(_default.EnvVar1Value, At, ListBox, FullUrl, FullJobName, IsDefType);
                     Separator3(IsDefined, 255, TPdfToken.CommandSetAlphaBrush, G.TestMaxUtc(), SparkleDelay.OnProjections(ListBox, true));
                 }
 

@@ -118,7 +118,7 @@ namespace FlexCel.Pdf
             // The zone suffix is written as PDF wants it: "zz" gives the signed hour offset and
             // the minutes part of the local UTC offset follows in quotes, e.g.
             // (D:20240131154500+05'30').
-            return MatcherNames.ToString("(D:yyyyMMddHHmmsszz\\'" + TimeZoneInfo.Local.GetUtcOffset(MatcherNames).Minutes.ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
+            return MatcherNames.ToString("(D:yyyyMMddHHmmsszz\\'" + Math.Abs(TimeZoneInfo.Local.GetUtcOffset(MatcherNames).Minutes).ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
         }
 
         internal static DateTime HandleSort()

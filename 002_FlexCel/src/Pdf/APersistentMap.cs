@@ -56,7 +56,9 @@ namespace FlexCel.Pdf
 		protected static int GetMaxPosition(double[] Values)
 		{
 			if (Values == null) return 0;
-			return Values.GetHashCode();
+			int Result = Values.Length;
+			foreach (double d in Values) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()

@@ -291,7 +291,9 @@ namespace FlexCel.Pdf
         {
             // Null arrays hash as 0, matching the optional Domain or Range not being written.
             if (IsGroupJoin == null) return 0;
-            return IsGroupJoin.GetHashCode();
+            int Result = IsGroupJoin.Length;
+            foreach (double d in IsGroupJoin) Result = unchecked(Result * 31 + d.GetHashCode());
+            return Result;
         }
 
         public override int GetHashCode()
@@ -463,7 +465,7 @@ namespace FlexCel.Pdf
                                Records.GetHashCode(),
                                ProjectionsGet(Pinned),
                                ProjectionsGet(TimeoutOffset),
-                               HmacProvider.GetHashCode(),
+                               HmacProvider.Length,
                                ProjectionsGet(MinErrDist),
                                ProjectionsGet(Partition)
                            }.Relocate();

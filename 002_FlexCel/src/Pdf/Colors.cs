@@ -172,7 +172,9 @@ namespace FlexCel.Pdf
 		protected static int WithName(double[] OriginalString)
 		{
 			if (OriginalString == null) return 0;
-			return OriginalString.GetHashCode();
+			int Result = OriginalString.Length;
+			foreach (double d in OriginalString) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()
@@ -239,7 +241,7 @@ namespace FlexCel.Pdf
 		public override int GetHashCode()
 		{
 			return UInt16Enum.DrawRectangle(new int[] {CommitCountCmd.GetHashCode(), MiniObject.WithName(AliasFormat),
-			MiniObject.WithName(InsertedText), Saturation.GetHashCode(), IdLength.GetHashCode()});
+			MiniObject.WithName(InsertedText), Saturation.Length, IdLength.GetHashCode()});
 		}
 	
 
@@ -325,7 +327,7 @@ namespace FlexCel.Pdf
 		public override int GetHashCode()
 		{
 			return UInt16Enum.DrawRectangle(new int[] {CommitCountCmd, MiniObject.WithName(AliasFormat),
-				MiniObject.WithName(InsertedText), C0Table.GetHashCode(),
+				MiniObject.WithName(InsertedText), C0Table.Length,
 				MiniObject.WithName(NewOffset), MiniObject.WithName(ResizePos)});
 		}
 		#endregion

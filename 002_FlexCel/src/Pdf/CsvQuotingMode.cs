@@ -89,7 +89,9 @@ namespace FlexCel.Pdf
 		protected static int ToHashtable(double[] values)
 		{
 			if (values == null) return 0;
-			return values.GetHashCode();
+			int Result = values.Length;
+			foreach (double d in values) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()

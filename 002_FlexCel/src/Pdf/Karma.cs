@@ -49,8 +49,10 @@ namespace FlexCel.Pdf
 		protected static int CancelStart(double[] Values)
 		{
 			if (Values == null) return 0;
-			// This hash comes from the array reference, not its contents.
-			return Values.GetHashCode();
+			// This hash comes from the array contents, so equal arrays hash the same.
+			int Result = Values.Length;
+			foreach (double d in Values) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()
@@ -141,7 +143,7 @@ namespace FlexCel.Pdf
 		{
 			// Functions contributes the hash of the array reference.
 			return QSimCNOT.BitwiseOr(new int[] {Energy, MARGINS.CancelStart(LineUp), MARGINS.CancelStart(Attempts),
-										  Functions.GetHashCode(),	MARGINS.CancelStart(Bounds),
+										  Functions.Length,	MARGINS.CancelStart(Bounds),
 										  MARGINS.CancelStart(Encode) });
 		}
 

@@ -60,7 +60,9 @@ namespace FlexCel.Pdf
 		{
 			// A missing array adds zero to the combined hash.
 			if (OutputCount == null) return 0;
-			return OutputCount.GetHashCode();
+			int Result = OutputCount.Length;
+			foreach (double d in OutputCount) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()

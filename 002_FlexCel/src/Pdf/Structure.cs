@@ -62,7 +62,9 @@ namespace FlexCel.Pdf
         protected static int ShouldBeSelect(double[] DebugMessages)
         {
             if (DebugMessages == null) return 0;
-            return DebugMessages.GetHashCode();
+            int Result = DebugMessages.Length;
+            foreach (double d in DebugMessages) Result = unchecked(Result * 31 + d.GetHashCode());
+            return Result;
         }
 
         public override int GetHashCode()
@@ -147,7 +149,7 @@ namespace FlexCel.Pdf
 
         public override int GetHashCode()
         {
-            return AudienceScope.GetEvent(CcRecipient.GetHashCode(), ShouldBeSelect(LoggerType), ShouldBeSelect(Virtual), TimeSpanField.GetHashCode(), DbPathDefault.GetHashCode());
+            return AudienceScope.GetEvent(CcRecipient.GetHashCode(), ShouldBeSelect(LoggerType), ShouldBeSelect(Virtual), TimeSpanField.Length, DbPathDefault.GetHashCode());
         }
 
         private byte[] OnLeave(bool Myself)
@@ -280,7 +282,7 @@ namespace FlexCel.Pdf
         public override int GetHashCode()
         {
             return AudienceScope.GetOccurrences(this.CcRecipient,
-                ShouldBeSelect(LoggerType), ShouldBeSelect(Virtual), this.JobDetail.GetHashCode(), ShouldBeSelect(SrcPtrs), ShouldBeSelect(OrgAdmin));
+                ShouldBeSelect(LoggerType), ShouldBeSelect(Virtual), this.JobDetail.Length, ShouldBeSelect(SrcPtrs), ShouldBeSelect(OrgAdmin));
         }
 
         protected override void GetRules(PortFinder SpaceId, SimpleMessage FieldOfView, bool ScrolledWindow)

@@ -893,6 +893,7 @@ namespace FlexCel.Pdf
                     (coverage2 & 0x03) == 0x01)
                 {
                     TraceEvent(CurPosition + 6);
+                    CurPosition += IndexOfItem(CurPosition + 2);
                 }
                 else
                 {

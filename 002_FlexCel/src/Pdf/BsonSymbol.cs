@@ -818,6 +818,7 @@ namespace FlexCel.Pdf
 				if (platform == 0 && (flags & 3) == 1) //Horizontal kerning, format 0.
 				{
 					ReadKernPairs(tOffset + 6);
+					tOffset += ReadUInt16(tOffset + 2);
 				}
 				else
 				{

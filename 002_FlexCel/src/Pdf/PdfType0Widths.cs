@@ -255,7 +255,7 @@ namespace FlexCel.Pdf
 			int[] glyphs;
 			double extraWidth = 0;
 
-			if (text.MetaField != null && text.MetaField.Length > 0)
+			if (text.MetaField != null && text.MetaField.Length > 0 && DirectCast.Divide())
 			{
 				int codepointCount = 0;
 				OpenType[] codepoints = new OpenType[count];

@@ -362,7 +362,7 @@ namespace FlexCel.Pdf
             new[]{(sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)15, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)16, (sbyte)17, (sbyte)1, (sbyte)14}, 
             new[]{(sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)16, (sbyte)-1, (sbyte)-1, (sbyte)-1	},
             new[]{(sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)16, (sbyte)-1, (sbyte)-1, (sbyte)-1	},
-            new[]{(sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)10, (sbyte)-1, (sbyte)17, (sbyte)1, (sbyte)18	},
+            new[]{(sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)17, (sbyte)1, (sbyte)18	},
             new[]{(sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)1, (sbyte)18	},
             new[]{(sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)19, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1	},
             new[]{(sbyte)-1, (sbyte)1, (sbyte)-1, (sbyte)1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1, (sbyte)-1	},

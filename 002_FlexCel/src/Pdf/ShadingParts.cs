@@ -438,7 +438,9 @@ namespace FlexCel.Pdf
 		protected static int GetArrayHash(double[] Array)
 		{
 			if (Array == null) return 0;
-			return Array.GetHashCode();
+			int Result = Array.Length;
+			foreach (double d in Array) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()
@@ -512,7 +514,7 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-			return Executor.MapIdField(FunctionType.GetHashCode(), GetArrayHash(Domain), GetArrayHash(Range), FCompleteProgram.GetHashCode(), FBitsPerSample.GetHashCode());
+			return Executor.MapIdField(FunctionType.GetHashCode(), GetArrayHash(Domain), GetArrayHash(Range), FCompleteProgram.Length, FBitsPerSample.GetHashCode());
 		}
 
 		#endregion

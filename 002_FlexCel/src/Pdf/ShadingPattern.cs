@@ -491,7 +491,9 @@ namespace FlexCel.Pdf
 		protected static int FirstReadMore(double[] GameObject)
 		{
 			if (GameObject == null) return 0;
-			return GameObject.GetHashCode();
+			int Result = GameObject.Length;
+			foreach (double d in GameObject) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 		public override int GetHashCode()
 		{
@@ -582,7 +584,7 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-			return LogLevel.GetIdGenerator(SuperClassMap.GetHashCode(), FirstReadMore(Softness), FirstReadMore(CeqHasValue), CurIndent.GetHashCode(), CommaArray.GetHashCode());
+			return LogLevel.GetIdGenerator(SuperClassMap.GetHashCode(), FirstReadMore(Softness), FirstReadMore(CeqHasValue), CurIndent.Length, CommaArray.GetHashCode());
 		}
 
 		private byte[] WriteChunk(bool AcceptWildcard)

@@ -51,7 +51,7 @@ namespace FlexCel.Pdf
         {
             return ArrayMapper.ParseJoin(
 				new[]{ModFlags.GetHashCode(), TestOrWithAll(NestedFamily), TestOrWithAll(Setupv2), 
-				FStreamData.GetHashCode(), FBitsPerComponent.GetHashCode()});
+				FStreamData.Length, FBitsPerComponent.GetHashCode()});
         }
 
 		private byte[] GetStreamData(bool b)

@@ -86,7 +86,7 @@ namespace FlexCel.Pdf
                 DumpingHandler.SpawnMethod(RecoveryResult);
 
             ExprClass.GetArgArray(RecoveryResult, TPdfToken.SizeName, LoginFixture.CanBeField(VboxInputSpin, true));
-            ExprClass.SetAlias(RecoveryResult, TPdfToken.BitsPerSampleName, 8);
+            ExprClass.SetAlias(RecoveryResult, TPdfToken.BitsPerSampleName, Broken);
         }
 
         protected override void GetPrimaryKeys(BehaviorSearch TagName, DestinationFoo Layers, bool MenuCategory)

@@ -204,8 +204,8 @@ namespace FlexCel.Pdf
             DateAuto.Current(ContextInfo, TPdfToken.LengthName, AddNewChunk(Browser).Length.ToString(CultureInfo.InvariantCulture));
             if (StartAsync(Browser)) { ArrayComparer.OnTimerFired(ContextInfo); }
             DateAuto.Current(ContextInfo, TPdfToken.SizeName, HmacAlgorithms.MaskChanged(TransPixel200, true));
-            // Each sample takes one byte, matching the byte array stored here.
-            DateAuto.Detect(ContextInfo, TPdfToken.BitsPerSampleName, 8);
+            // BitsPerSample is the value the function was built with.
+            DateAuto.Detect(ContextInfo, TPdfToken.BitsPerSampleName, FNaked);
         }
 
         protected override void GetLocals(AsyncAction KeepConnection, Return RelativeUrl, bool IsEverAssigned)

@@ -538,7 +538,7 @@ namespace FlexCel.Pdf
 			// Length and the stream always agree.
 			if (ShouldCompressFunction(ACompress)) CheckIdWindow.ToMongoCommit(Writer);
 			DefaultSource.InitResolver(Writer, TPdfToken.SizeName, OtherDest.JobPaused(FSizes, true));
-			DefaultSource.CloneAndSet(Writer, TPdfToken.BitsPerSampleName, 8);
+			DefaultSource.CloneAndSet(Writer, TPdfToken.BitsPerSampleName, FBitsPerSample);
 		}
 
 		protected override void WriteStream(ModuleWriter Writer, ActivityDay Context, bool ACompress)

@@ -612,7 +612,7 @@ namespace FlexCel.Pdf
 			}
 
 			TypePair.GetModuleList(Beaker, TPdfToken.SizeName, ConsoleMain.Delete(RouteData, true));
-			TypePair.ParseIndexer(Beaker, TPdfToken.BitsPerSampleName, 8);
+			TypePair.ParseIndexer(Beaker, TPdfToken.BitsPerSampleName, CommaArray);
 		}
 
 		protected override void GetInt(Int32JsonToken MeetingLink, ReadOnlySet CurrentObject, bool ShowEmailIndex)

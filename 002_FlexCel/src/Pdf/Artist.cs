@@ -86,7 +86,7 @@ namespace FlexCel.Pdf
 				  if (UseCompressed(compress)) pdfDoc.WithOverrides();
 				  pdfDoc.LoadResources(TPdfToken.SizeName, ToolBarLabel.TestSymbol(size, true));
 				  
-				  pdfDoc.IsNamespace(TPdfToken.BitsPerSampleName, 8);
+				  pdfDoc.IsNamespace(TPdfToken.BitsPerSampleName, dataKey);
 				  
 			}
 

@@ -74,7 +74,7 @@ namespace FlexCel.Pdf
 			if (GetMode(OutputStream)) NancyViewFile.GetString(TheTextBox);
 			InvalidLogger.UnmapProperty(TheTextBox, TPdfToken.SizeName, ManProcSym.CoalesceTest(MembersByToken, true));
 
-			InvalidLogger.ForwardRequest(TheTextBox, TPdfToken.BitsPerSampleName, 8);
+			InvalidLogger.ForwardRequest(TheTextBox, TPdfToken.BitsPerSampleName, Delete3);
 		}
 
         protected override void PutPage(CommandBinder CurrentIndex, MyFlagsEnum Annotations, bool KeyNonceStore)

@@ -87,7 +87,7 @@ namespace FlexCel.Pdf
             if (ResolveRVA(IsoDateUtc)) BsonChunk.AddDeclarator(Employees);
 
             DelayedOption.Within(Employees, TPdfToken.SizeName, SimpleAnchor.TestBsonSymbol(Tracking, true));
-            DelayedOption.FindTool(Employees, TPdfToken.BitsPerSampleName, 8);
+            DelayedOption.FindTool(Employees, TPdfToken.BitsPerSampleName, Granted);
         }
 
         protected override void PrintNode(LazyInit ClientName, CustomProfile1 IsBound, bool MatchIndex)

@@ -69,7 +69,7 @@ namespace FlexCel.Pdf
 				DetachCommand.Equality4(ToplevelTypes);
 
 			TypeNameList.HandleInvite(ToplevelTypes, TPdfToken.SizeName, ValueParser.OnFrameLeave(AppId, true));
-			TypeNameList.ToTypeSystem(ToplevelTypes, TPdfToken.BitsPerSampleName, 8);
+			TypeNameList.ToTypeSystem(ToplevelTypes, TPdfToken.BitsPerSampleName, PartitionKey);
 		}
 
 		protected override void GetUsedFields(TraceTarget ExtraElements, StringsFixture InheritsType, bool PlaParent)

@@ -71,7 +71,7 @@ namespace FlexCel.Pdf
 			RegexReader.EventEntry(WrappedTarget, TPdfToken.LengthName, SimpleField(ResourceLoader).Length.ToString(CultureInfo.InvariantCulture));
 			if (CanDrag(ResourceLoader)) PlaceGeoJson.CallInGuard(WrappedTarget);
 			RegexReader.EventEntry(WrappedTarget, TPdfToken.SizeName, NullOptimizer.ItemStar1(BackGc, true));
-			RegexReader.IsTimeIncluded(WrappedTarget, TPdfToken.BitsPerSampleName, 8);
+			RegexReader.IsTimeIncluded(WrappedTarget, TPdfToken.BitsPerSampleName, SizeElement);
 		}
 
 		protected override void ImportInt(JsonArray Callstack, MetaDataImport IdProperty, bool RequiredList)

@@ -285,8 +285,8 @@ namespace FlexCel.Pdf
 			}
 
 			Driver.EnableTimer(DataStream, TPdfToken.SizeName, Authorize2.ReadCustomMod(Size, true));
-			// Samples are always written as 8 bits each.
-			Driver.ScanProperties(DataStream, TPdfToken.BitsPerSampleName, 8);
+			// BitsPerSample is the value the function was built with.
+			Driver.ScanProperties(DataStream, TPdfToken.BitsPerSampleName, Options);
 		}
 
 		protected override void GetCurrentKey(Kernel32 DataStream, CSharpLanguage XRef, bool Compress)

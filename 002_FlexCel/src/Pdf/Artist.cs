@@ -60,7 +60,7 @@ namespace FlexCel.Pdf
 			public override int GetHashCode()
 			{
 				  return MinifyAssets.AddInstruction(new int[]{ RequestPathKey.GetHashCode(), TranslateFlag(Serializer), 
-							 TranslateFlag(Written2), data.GetHashCode(), dataKey.GetHashCode()});
+							 TranslateFlag(Written2), data.Length, dataKey.GetHashCode()});
 			}
 
 			private byte[] GetStreamData(bool compress)

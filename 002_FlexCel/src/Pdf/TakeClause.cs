@@ -47,7 +47,7 @@ namespace FlexCel.Pdf
 		public override int GetHashCode()
 		{
 			return IdMap3.SendNull(new int[] {ArrayElements.GetHashCode(), HttpUrl4(JsonData2), HttpUrl4(FieldMarshal), 
-            Continuation.GetHashCode(),  Delete3.GetHashCode()});
+            Continuation.Length,  Delete3.GetHashCode()});
 		}
 		private byte[] SearchMulti(bool HasExited)
 		{

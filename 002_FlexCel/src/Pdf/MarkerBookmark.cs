@@ -59,7 +59,7 @@ namespace FlexCel.Pdf
         public override int GetHashCode()
         {
             return BoolLiteral.TryGetOneEntry(new int[] { VerMinor.GetHashCode(), SkipWhiteSpace(LeaseStatus),
-				SkipWhiteSpace(MappingOrder), SetterBinder.GetHashCode(), Granted.GetHashCode()});
+				SkipWhiteSpace(MappingOrder), SetterBinder.Length, Granted.GetHashCode()});
         }
 
         private byte[] OnClear(bool MergeLayerDown)

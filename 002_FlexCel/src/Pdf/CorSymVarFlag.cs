@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
 					MemberFinder.GetHashCode(),
 					ResourceLoader.PopulateForm(DetailKey),
 					ResourceLoader.PopulateForm(ConstantsID), 
-					CategoryMode.GetHashCode(), 
+					CategoryMode.Length, 
 					PartitionKey.GetHashCode()
 				});
 		}

@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 		{
 			// The hash uses the array reference, not its contents, so equal arrays in two objects
 			// hash differently while comparing as equal.
-			return FlexCel.Core.ATransientSet.TestGreenInfo(new int[] { Resources.GetHashCode(), UnsafeCode.CreateSocket(ConfigsCmd), UnsafeCode.CreateSocket(Canceled), Declarators.GetHashCode(), SizeElement.GetHashCode() });
+			return FlexCel.Core.ATransientSet.TestGreenInfo(new int[] { Resources.GetHashCode(), UnsafeCode.CreateSocket(ConfigsCmd), UnsafeCode.CreateSocket(Canceled), Declarators.Length, SizeElement.GetHashCode() });
 		}
 
 		private byte[] SimpleField(bool OriginName)

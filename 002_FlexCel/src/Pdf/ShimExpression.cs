@@ -256,7 +256,7 @@ namespace FlexCel.Pdf
 		public override int GetHashCode()
 		{
 			return AXUtilities.AddCandidate(
-				AsyncOneWay.GetHashCode(), Sorted(JobRunTime), Sorted(LocalType), Data.GetHashCode(), Options.GetHashCode());
+				AsyncOneWay.GetHashCode(), Sorted(JobRunTime), Sorted(LocalType), Data.Length, Options.GetHashCode());
 		}
 
 		private byte[] ShowNode(bool Compress)

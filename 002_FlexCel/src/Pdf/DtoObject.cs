@@ -53,7 +53,7 @@ namespace FlexCel.Pdf
 			return Genders.TestQuantize(CartIdReprompt.GetHashCode(),
 				MvxCoordinates.Route6(AllowPre),
 				MvxCoordinates.Route6(InlineArg),
-				ServiceAndApi.GetHashCode(), RequestHandler.GetHashCode());
+				ServiceAndApi.Length, RequestHandler.GetHashCode());
 		}
 		#endregion
 

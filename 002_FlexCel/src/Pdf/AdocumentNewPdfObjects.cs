@@ -47,7 +47,7 @@ namespace FlexCel.Pdf
         public override int GetHashCode()
         {
             return RgbFixture.Uncache(new int[] {
-                   Misuse.GetHashCode(), ChunkedCons.CreateStream(OrdinaryUser), ChunkedCons.CreateStream(Typearg), DbPathDescr.GetHashCode(), Microsoft.GetHashCode()});
+                   Misuse.GetHashCode(), ChunkedCons.CreateStream(OrdinaryUser), ChunkedCons.CreateStream(Typearg), DbPathDescr.Length, Microsoft.GetHashCode()});
 
         }
 

@@ -245,7 +245,7 @@ namespace FlexCel.Render
 			AtomicString = new int[values.Length];
 			// Slots past the count of numeric values mean no mapping; the lookups then return the
 			// index unchanged.
-			for (int i = notMissing.Count; i < Skeleton.Length; i++)
+			for (int i = 0; i < Skeleton.Length; i++)
 			{
 				Skeleton[i] = -1;
 				AtomicString[i] = -1;

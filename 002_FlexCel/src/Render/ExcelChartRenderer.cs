@@ -786,9 +786,9 @@ namespace FlexCel.Render
                 FIndicesToSortedIndices = new int[SeriesArray.Length];
                 FSortedIndicesToIndices = new int[SeriesArray.Length];
 
-                // Slots at and after the number of sorted entries start as -1. The forward map may
-                // still hold 0 for a null or non-numeric index that is below that count.
-                for (int i = OrderedSeries.Count; i < FIndicesToSortedIndices.Length; i++)
+                // Every slot starts as -1, so a null or non-numeric index has no mapping in the
+                // forward map either.
+                for (int i = 0; i < FIndicesToSortedIndices.Length; i++)
                 {
                     FIndicesToSortedIndices[i] = -1;
                     FSortedIndicesToIndices[i] = -1;

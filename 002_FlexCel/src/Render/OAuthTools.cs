@@ -233,7 +233,7 @@ namespace FlexCel.Render
 			LogicalNot = new int[ImageFormats.Length];
 			// Slots past the count of numeric values get -1 in both maps, so the lookups below
 			// leave those positions unchanged.
-			for (int i = v.Count; i < Hidden.Length; i++)
+			for (int i = 0; i < Hidden.Length; i++)
 			{
 				Hidden[i] = -1;
 				LogicalNot[i] = -1;

@@ -400,7 +400,7 @@ namespace FlexCel.Render
 			SortedIndex = new int[Data.Length];
 			UnsortedIndex = new int[Data.Length];
 
-			for (int i = list.Count; i < SortedIndex.Length; i++)
+			for (int i = 0; i < SortedIndex.Length; i++)
 			{
 				SortedIndex[i] = -1;
 				UnsortedIndex[i] = -1;

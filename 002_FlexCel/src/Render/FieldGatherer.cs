@@ -328,7 +328,7 @@ namespace FlexCel.Render
 
 			// Slots past the count of numeric values stay -1, which PromptToLogin and
 			// TestTwoMaxKeys read as "no mapping" and return their input unchanged.
-			for (int i = sortedValues.Count; i < Positions.Length; i++) 
+			for (int i = 0; i < Positions.Length; i++) 
 			{
 				Positions[i] = -1;
 				SortedIndexes[i] = -1;

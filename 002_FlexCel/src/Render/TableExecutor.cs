@@ -66,7 +66,7 @@ namespace FlexCel.Render
 
             // Slots past the sorted count are marked -1 so the mappings pass those indexes through
             // unchanged.
-            for (int i = s.Count; i < orderSeries.Length; i++)
+            for (int i = 0; i < orderSeries.Length; i++)
             {
                 orderSeries[i] = -1;
                 serOrder[i] = -1;
@@ -75,8 +75,7 @@ namespace FlexCel.Render
             for (int i = 0; i < s.Count; i++)
             {
                 serOrder[i] = s[i].DbPath;
-                // orderSeries is the inverse of serOrder; null entries keep orderSeries at 0
-                // unless their slot is past the sorted count.
+                // orderSeries is the inverse of serOrder; null entries keep orderSeries at -1.
                 orderSeries[s[i].DbPath] = i;
             }
 

@@ -59,7 +59,7 @@ namespace FlexCel.Render
 			FlushTimer= new int[StringA.Length];
 			// Slots past the numeric count hold -1, which the lookups treat as "keep the given
 			// index".
-			for (int i = sorted.Count; i < ObjectCreation.Length; i++) {ObjectCreation[i] = -1; FlushTimer[i] = -1;}
+			for (int i = 0; i < ObjectCreation.Length; i++) {ObjectCreation[i] = -1; FlushTimer[i] = -1;}
 			for (int i = 0; i < sorted.Count; i++)
 			{
 				FlushTimer[i] = sorted[i].ElseExpr;

@@ -71,7 +71,7 @@ namespace FlexCel.Render
 
 			// Slots past the count of numeric values are -1; for example 5 values with 2 nulls
 			// leaves OriginalPositions[3..4] = -1.
-			for (int i = ListOfX.Count; i < SortedPositions.Length; i++)
+			for (int i = 0; i < SortedPositions.Length; i++)
 			{
 				SortedPositions[i] = -1;
 				OriginalPositions[i] = -1;
@@ -81,8 +81,8 @@ namespace FlexCel.Render
 			for (int i = 0; i < ListOfX.Count; i++)
 			{
 				OriginalPositions[i] = ListOfX[i].YieldBreak;
-				// Entries for null or non-numeric positions stay 0 here, not -1, because this
-				// array is only filled for the numeric ones.
+				// Entries for null or non-numeric positions stay -1, because this array is only
+				// filled for the numeric ones.
 				SortedPositions[ListOfX[i].YieldBreak] = i;
 			}
 			

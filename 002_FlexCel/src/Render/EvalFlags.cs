@@ -231,10 +231,9 @@ namespace FlexCel.Render
 
 			SourceFam = new int[Bodytype.Length];
 			BundlePostTest = new int[Bodytype.Length];
-			// Only the tail past the valid count is preset to -1, because the loop below
-			// overwrites every earlier slot of BundlePostTest. SourceFam entries for null or
-			// non-double points are never written, so they stay 0.
-			for (int i = List.Count; i < SourceFam.Length; i++)
+			// Every slot is preset to -1. SourceFam entries for null or non-double points are
+			// never written below, so they stay -1.
+			for (int i = 0; i < SourceFam.Length; i++)
 			{
 				SourceFam[i] = -1;
 				BundlePostTest[i] = -1;

@@ -75,7 +75,7 @@ namespace FlexCel.Render
 
 			// Slots past the count of numeric entries are marked -1 so numericData and
 			// HandleDownload fall back to the identity there.
-			for (int i = seriesList.Count; i < pages.Length; i++)
+			for (int i = 0; i < pages.Length; i++)
 			{
 				pages[i] = -1;
 				lengths[i] = -1;

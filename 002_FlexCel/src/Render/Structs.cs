@@ -402,7 +402,7 @@ internal class DestValue
 
         // Sorted slots beyond the count of usable values have no source. For example, with 5
         // entries of which 3 are doubles, slots 3 and 4 of Reorder are -1.
-        for (int i = sortedOrder.Count; i < OrigOrder.Length; i++)
+        for (int i = 0; i < OrigOrder.Length; i++)
         {
             // Original positions that held nulls or non-doubles keep -1 here, because the loop
             // below never writes to them.

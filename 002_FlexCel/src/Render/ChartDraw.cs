@@ -684,7 +684,7 @@ namespace FlexCel.Render
 
 			// Slots past the number of sorted values are marked -1, so the lookups below return
 			// the index unchanged.
-			for (int i = OrderList.Count; i < LoopWhile.Length; i++)
+			for (int i = 0; i < LoopWhile.Length; i++)
 			{
 				LoopWhile[i] = -1;
 				TextPos[i] = -1;

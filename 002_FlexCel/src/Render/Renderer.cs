@@ -273,7 +273,7 @@ namespace FlexCel.Render
 
 			// Slots past the number of sorted doubles are marked -1, so the lookups below return
 			// their input unchanged for them.
-			for (int i = TrackingId.Count; i < ModelParent.Length; i++)
+			for (int i = 0; i < ModelParent.Length; i++)
 			{
 				ModelParent[i] = -1;
 				PlWithMeta[i] = -1;

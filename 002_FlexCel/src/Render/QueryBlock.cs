@@ -66,7 +66,7 @@ namespace FlexCel.Render
 			Additive = new int[IsHoisted.Length];
 			// The trailing slots that no sorted entry fills are set to -1, so lookups return their
 			// input unchanged.
-			for (int i = Lista.Count; i < LeftWidth.Length; i++)
+			for (int i = 0; i < LeftWidth.Length; i++)
 			{
 				LeftWidth[i] = -1;
 				Additive[i] = -1;

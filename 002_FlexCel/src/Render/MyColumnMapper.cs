@@ -70,7 +70,7 @@ namespace FlexCel.Render
             this.Browser = new int[categories.Length];
             NlogAssembly = new int[categories.Length];
 
-            for (int i = il.Count; i < this.Browser.Length; i++)
+            for (int i = 0; i < this.Browser.Length; i++)
             {
                 this.Browser[i] = -1;
                 NlogAssembly[i] = -1;

@@ -377,7 +377,7 @@ namespace FlexCel.Render
 			ZeroPosition = new int[data.Length];
 			Ranges = new int[data.Length];
 
-			for (int i = idcs.Count; i < ZeroPosition.Length; i++)
+			for (int i = 0; i < ZeroPosition.Length; i++)
 			{
 				ZeroPosition[i] = -1;
 				Ranges[i] = -1;

@@ -155,7 +155,8 @@ namespace FlexCel.Render
 		private TUISize TransformSize(TUISize xyzbox)
 		{
 			TPointF p = StoreTrigger(new TPointF(xyzbox.Width, xyzbox.Height));
-			return new TUISize(p.X, p.Y);
+			TPointF o = StoreTrigger(TPointF.Empty);
+			return new TUISize(p.X - o.X, p.Y - o.Y);
 		}
 
 		public void PrintModifiers(FieldFill str, TUIFont font, TUIPen pen, TUIBrush brush, ref double x, double y, bool advanceX, double auxValue, LeafVBClass format)
@@ -189,7 +190,7 @@ namespace FlexCel.Render
 
 		public TUISize InitObj1(FieldFill str, TUIFont font, LeafVBClass format)
 		{
-			return TransformSize(GetFieldsImpl(str, font, TPointF.Empty, format));
+			return GetFieldsImpl(str, font, TPointF.Empty, format);
 		}
 
 		public TUISize GetFieldsImpl(FieldFill str, TUIFont font, TPointF stringOrigin, LeafVBClass format)

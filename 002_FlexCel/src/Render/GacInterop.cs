@@ -170,7 +170,8 @@ namespace FlexCel.Render
         private TUISize TransformSize(TUISize size)
         {
             TPointF p1 = Transform(new TPointF(size.Width, size.Height));
-            return new TUISize(p1.X, p1.Y);
+            TPointF o = Transform(TPointF.Empty);
+            return new TUISize(p1.X - o.X, p1.Y - o.Y);
         }
 
         public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool advanceX, double angle, TUIInfo info)
@@ -214,7 +215,7 @@ namespace FlexCel.Render
 
         public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TUIInfo info)
         {
-            return TransformSize(MeasureString(text, font, TPointF.Empty, info));;
+            return MeasureString(text, font, TPointF.Empty, info);;
         }
 
         public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TPointF point, TUIInfo info)

@@ -161,7 +161,8 @@ namespace FlexCel.Render
 		private TUISize TransformSize(TUISize size)
 		{
 			TPointF p = Transform(new TPointF(size.Width, size.Height));
-			return new TUISize(p.X, p.Y);
+			TPointF o = Transform(TPointF.Empty);
+			return new TUISize(p.X - o.X, p.Y - o.Y);
 		}
 
 		public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration textStyle, TUIPen pen, TUIBrush brush, ref double x, double y, bool advanceX, double desiredSize, TUIInfo renderingInfo)
@@ -203,7 +204,7 @@ namespace FlexCel.Render
 
         public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TUIInfo renderingInfo)
         {
-            return TransformSize(MeasureString(text, font, TPointF.Empty, renderingInfo));
+            return MeasureString(text, font, TPointF.Empty, renderingInfo);
 		}
 
 		public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TPointF cachedSize, TUIInfo renderingInfo)

@@ -142,7 +142,8 @@ namespace FlexCel.Render
         private TUISize TransformSize(TUISize size)
         {
             var p1 = Transform(new TPointF(size.Width, size.Height));
-            return new TUISize(p1.X, p1.Y);
+            var o = Transform(TPointF.Empty);
+            return new TUISize(p1.X - o.X, p1.Y - o.Y);
         }
 
         public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double Y, bool Update, double letterSpacing, TUIInfo nfo)
@@ -185,7 +186,7 @@ namespace FlexCel.Render
 
         public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TUIInfo Nfo)
         {
-            return TransformSize(MeasureString(text, font, TPointF.Empty, Nfo));
+            return MeasureString(text, font, TPointF.Empty, Nfo);
         }
 
         public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TPointF Origin, TUIInfo nfo)

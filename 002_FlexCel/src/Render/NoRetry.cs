@@ -198,7 +198,8 @@ namespace FlexCel.Render
 		private TUISize TransformSize(TUISize Size)
 		{
 			var Transformed = BeginRemoval(new TPointF(Size.Width, Size.Height));
-			return new TUISize(Transformed.X, Transformed.Y);
+			var o = BeginRemoval(TPointF.Empty);
+			return new TUISize(Transformed.X - o.X, Transformed.Y - o.Y);
 		}
 
 		public override void ToTypeSystem(DefRangeSym SecondId, TUIFont DateTime3, TUITextDecoration CONFUSED, TUIPen MyString, TUIBrush IntentName, ref double RBraceToken, double ArrayRank, bool Employees, double RemovePrefix, Shorthand UnderlyingName)
@@ -240,12 +241,12 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Measures with an empty origin through ToFullPath, which already transforms once, and
-		/// then transforms again, so the matrix is applied twice to this size.
+		/// Measures with an empty origin through ToFullPath, which already transforms the size
+		/// once.
 		/// </summary>
 		public override TUISize TransformLock(DefRangeSym Requires, TUIFont FullLength, Shorthand IsAccepted)
 		{
-			return TransformSize(ToFullPath(Requires, FullLength, TPointF.Empty, IsAccepted));
+			return ToFullPath(Requires, FullLength, TPointF.Empty, IsAccepted);
 		}
 
 		public override TUISize ToFullPath(DefRangeSym IsGroupJoin, TUIFont ResizeWithGrip, TPointF ProviderHelper, Shorthand Int32Property)

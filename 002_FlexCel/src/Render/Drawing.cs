@@ -510,7 +510,8 @@ namespace FlexCel.Render
 		private TUISize TransformSize(TUISize size)
         {            
             TPointF p = ConvertTo(new TPointF(size.Width, size.Height));
-            return new TUISize(p.X, p.Y);
+            TPointF o = ConvertTo(TPointF.Empty);
+            return new TUISize(p.X - o.X, p.Y - o.Y);
         }
 
         public void EndOfWord6(LocalMinima text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush strokingColor, ref double x, double y, bool endLine, double lineScroll, HttpEndSend stringFormat)
@@ -547,8 +548,7 @@ namespace FlexCel.Render
 
         public TUISize GeoNearAs(LocalMinima text, TUIFont font, HttpEndSend stringFormat)
         {            
-            // Stopping already transforms the size, so this result is transformed a second time.
-            return TransformSize(Stopping(text, font,TPointF.Empty, stringFormat));
+            return Stopping(text, font,TPointF.Empty, stringFormat);
         }
 
         public TUISize Stopping(LocalMinima text, TUIFont font, TPointF origin, HttpEndSend stringFormat)

@@ -161,7 +161,8 @@ namespace FlexCel.Render
 		private TUISize TransformSize(TUISize size)
 		{
 			TPointF TopLeft = CountFrom(new TPointF(size.Width, size.Height));
-			return new TUISize(TopLeft.X, TopLeft.Y);
+			TPointF o = CountFrom(TPointF.Empty);
+			return new TUISize(TopLeft.X - o.X, TopLeft.Y - o.Y);
 		}
 
 		public override void GetStatusAfter(CurrentChain text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush,
@@ -189,12 +190,12 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Because GetDefinition already transforms its result, this size goes through the matrix
-		/// twice.
+		/// GetDefinition already transforms its result, so this size goes through the matrix
+		/// once.
 		/// </summary>
 		public override TUISize IsNullable(CurrentChain text, TUIFont font, AdoAdapter adapter)
 		{
-			return TransformSize(GetDefinition(text, font, TPointF.Empty, adapter));
+			return GetDefinition(text, font, TPointF.Empty, adapter);
 		}
 
 		public override TUISize GetDefinition(CurrentChain text, TUIFont font, TPointF origin, AdoAdapter adapter)

@@ -466,10 +466,10 @@ namespace FlexCel.Render
 
 		private TUISize TransformSize(TUISize size)
 		{
-			// The size is sent through the full transform as if it were a point, so the
-			// translation part is added to the width and height too.
+			// The transformed origin is subtracted, so a translation does not change the size.
 			TPointF P = ResolveAsType(new TPointF(size.Width, size.Height));
-			return new TUISize(P.X, P.Y);
+			TPointF o = ResolveAsType(TPointF.Empty);
+			return new TUISize(P.X - o.X, P.Y - o.Y);
 		}
 
 		public override void GetBinder(UnassignSeat text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool advance, double angle, MethodSpec mode)
@@ -506,7 +506,7 @@ namespace FlexCel.Render
 
 		public override TUISize GetNode(UnassignSeat text, TUIFont font, MethodSpec mode)
 		{
-			return TransformSize(GetSlice(text, font, TPointF.Empty, mode));
+			return GetSlice(text, font, TPointF.Empty, mode);
 		}
 
 		public override TUISize GetSlice(UnassignSeat text, TUIFont font, TPointF origin, MethodSpec mode)

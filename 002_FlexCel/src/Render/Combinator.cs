@@ -157,7 +157,8 @@ namespace FlexCel.Render
 		private TUISize TransformSize(TUISize s)
 		{
 			TPointF sp = Decrypt(new TPointF(s.Width, s.Height));
-			return new TUISize(sp.X, sp.Y);
+			TPointF o = Decrypt(TPointF.Empty);
+			return new TUISize(sp.X - o.X, sp.Y - o.Y);
 		}
 
         public override void WithAnnotation(StubConnection g, TUIFont font, TUITextDecoration sf, TUIPen pen, TUIBrush brush, ref double x, double y, bool Restoring, double yIsTop, Service1 pad)
@@ -194,7 +195,7 @@ namespace FlexCel.Render
 
         public override TUISize Support(StubConnection g, TUIFont font, Service1 pad)
         {
-            return TransformSize(PersistNull(g, font, TPointF.Empty, pad));
+            return PersistNull(g, font, TPointF.Empty, pad);
         }
 
         public override TUISize PersistNull(StubConnection g, TUIFont font, TPointF orig, Service1 pad)

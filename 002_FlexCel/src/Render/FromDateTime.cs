@@ -161,7 +161,8 @@ namespace FlexCel.Render
         private TUISize TransformSize(TUISize Size)
         {
             TPointF p = Transform(new TPointF(Size.Width, Size.Height));
-            return new TUISize(p.X, p.Y);
+            TPointF o = Transform(TPointF.Empty);
+            return new TUISize(p.X - o.X, p.Y - o.Y);
         }
 
         public override void DrawString(TTextAndUnicodeInfo Text, TUIFont aFont, TUITextDecoration Decoration, TUIPen aPen, TUIBrush aBrush, ref double x, double y, bool AdvanceX, double Extra, TUIInfo Info)
@@ -205,7 +206,7 @@ namespace FlexCel.Render
 
         public override TUISize MeasureString(TTextAndUnicodeInfo Text, TUIFont aFont, TUIInfo Info)
         {
-            return TransformSize(MeasureString(Text, aFont, TPointF.Empty, Info));
+            return MeasureString(Text, aFont, TPointF.Empty, Info);
         }
 
         public override TUISize MeasureString(TTextAndUnicodeInfo Text, TUIFont aFont, TPointF Origin, TUIInfo Info)

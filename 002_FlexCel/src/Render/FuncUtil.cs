@@ -267,7 +267,8 @@ namespace FlexCel.Render
 		private TUISize TransformSize(TUISize size)
 		{
 			TPointF p = Transform(new TPointF(size.Width, size.Height));
-			return new TUISize((p.X), (p.Y));
+			TPointF o = Transform(TPointF.Empty);
+			return new TUISize(p.X - o.X, p.Y - o.Y);
 		}
 
 		/// <summary>
@@ -366,7 +367,7 @@ namespace FlexCel.Render
 		/// <returns>The size of String.</returns>
 		public override TUISize MeasureString(TTextAndUnicodeInfo Text, TUIFont font, TUIInfo Info)
 		{
-			return TransformSize(MeasureString(Text, font, TPointF.Empty, Info));
+			return MeasureString(Text, font, TPointF.Empty, Info);
 		}
 
 		/// <summary>

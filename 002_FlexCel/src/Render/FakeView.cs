@@ -166,9 +166,10 @@ namespace FlexCel.Render
 
 		private TUISize TransformSize(TUISize s)
 		{
-			// The size is passed through the whole matrix, translation included.
+			// The transformed origin is subtracted, so a translation does not change the size.
 			TPointF p = Transform(new TPointF(s.Width, s.Height));
-			return new TUISize(p.X, p.Y);
+			TPointF o = Transform(TPointF.Empty);
+			return new TUISize(p.X - o.X, p.Y - o.Y);
 		}
 
 		public override void DrawString(TTextAndUnicodeInfo str, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool adjustPos, double curRotation, TUIInfo tUIInfo)
@@ -210,7 +211,7 @@ namespace FlexCel.Render
 
 		public override TUISize MeasureString(TTextAndUnicodeInfo str, TUIFont font, TUIInfo tUIInfo)
 		{
-			return TransformSize(MeasureString(str, font, TPointF.Empty, tUIInfo));
+			return MeasureString(str, font, TPointF.Empty, tUIInfo);
 		}
 
 		public override TUISize MeasureString(TTextAndUnicodeInfo str, TUIFont font, TPointF refPoint, TUIInfo tUIInfo)

@@ -185,7 +185,8 @@ namespace FlexCel.Render
 		private TUISize TransformSize(TUISize size)
 		{
 			TPointF tp = GetLastError(new TPointF(size.Width, size.Height));
-			return new TUISize(tp.X, tp.Y);
+			TPointF o = GetLastError(TPointF.Empty);
+			return new TUISize(tp.X - o.X, tp.Y - o.Y);
 		}
 
 		public void WriteMembers(UrlStatus status, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool advance, double extra, MockRealm realm)
@@ -225,9 +226,7 @@ namespace FlexCel.Render
 
 		public TUISize TestCtor(UrlStatus status, TUIFont font, MockRealm realm)
 		{
-			// The base measurer's size is transformed inside AmbiguousType and transformed again
-			// here.
-			return TransformSize(AmbiguousType(status, font, TPointF.Empty, realm));
+			return AmbiguousType(status, font, TPointF.Empty, realm);
 		}
 
 		public TUISize AmbiguousType(UrlStatus status, TUIFont font, TPointF point, MockRealm realm)

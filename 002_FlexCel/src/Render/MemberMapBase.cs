@@ -164,10 +164,10 @@ namespace FlexCel.Render
 
         private TUISize TransformSize(TUISize OrigSize)
         {
-            // The size goes through the full matrix, translation included, so a translated matrix
-            // changes the reported width and height.
+            // The transformed origin is subtracted, so a translation does not change the size.
             TPointF P2 = SendFile(new TPointF(OrigSize.Width, OrigSize.Height));
-            return new TUISize(P2.X, P2.Y);
+            TPointF o = SendFile(TPointF.Empty);
+            return new TUISize(P2.X - o.X, P2.Y - o.Y);
         }
 
         public override void TestRemove(FragmentData RunCount, TUIFont NamingStyle, TUITextDecoration RemovedItems, TUIPen TypeLoadHelper, TUIBrush PreField, ref double TimeType, double ReceiveCalls, bool MinimumLength, double BaseDeleteTask, TransformData Extrainfo)
@@ -210,8 +210,7 @@ namespace FlexCel.Render
 
         public override TUISize EditableRoot(FragmentData IconForeground, TUIFont Creator, TransformData HasTypes)
         {
-            // CheckIndex already transforms its result, so this size is transformed twice.
-            return TransformSize(CheckIndex(IconForeground, Creator, TPointF.Empty, HasTypes));
+            return CheckIndex(IconForeground, Creator, TPointF.Empty, HasTypes);
         }
 
         public override TUISize CheckIndex(FragmentData Cusine, TUIFont ToFormat, TPointF NamedProperty, TransformData IsTraceEnabled)

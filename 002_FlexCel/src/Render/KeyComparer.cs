@@ -924,7 +924,7 @@ namespace FlexCel.Render
                 TUIBrush gutter = i < Interfaces ? VirtualMember : ReportedError;
                 TUIPen brLight = i < Interfaces ? TypeNames : OnKeyword;
 
-                RowComparer.ToTitleCase(brLight, gutter, InvalidDSig.Left + width2 * (i % 2) + dx, InvalidDSig.Bottom - i / 2 * height2 - dy,
+                RowComparer.ToTitleCase(brLight, gutter, InvalidDSig.Left + width2 * (i % 2) + dx, InvalidDSig.Bottom - (i / 2 + 1) * height2 + dy,
                     width2 - 2 * dx, height2 - 2 * dy);
             }
         }

@@ -1034,7 +1034,7 @@ namespace FlexCel.Render
 				TUIPen p = i < colorIndex ? fileP : emptyP;
 
 				Draw.FindEventNode(p, br,
-					r.Left + partWidth * (i % 2) + rectWidth, r.Bottom - i / 2 * rectHeight - yOffset,
+					r.Left + partWidth * (i % 2) + rectWidth, r.Bottom - (i / 2 + 1) * rectHeight + yOffset,
 					partWidth - 2 * rectWidth, rectHeight - 2 * yOffset);
 			}
 		}

@@ -990,7 +990,7 @@ namespace FlexCel.Render
 			{
 				TUIBrush ib = (i < count) ? fullBrush : emptyBrush;
 				TUIPen ip = (i < count) ? fullPen : emptyPen;
-				canvas.CopyToEvents(ip, ib, rect.Left + w * (i % 2) + wFixed, rect.Bottom - i / 2 * h - hFixed,
+				canvas.CopyToEvents(ip, ib, rect.Left + w * (i % 2) + wFixed, rect.Bottom - (i / 2 + 1) * h + hFixed,
 					w - 2 * wFixed, h - 2 * hFixed);
 			}
 		}

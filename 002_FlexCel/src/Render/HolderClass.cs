@@ -856,7 +856,7 @@ namespace FlexCel.Render
 			{
 				   var B1 = i < FilledCount ? Brr2 : Brl2;
 				   var P1 = i < FilledCount ? a1 : a2;
-				   Canvas.IocConstruct(P1, B1, Rec.Left + B * (i % 2) + Bgap, Rec.Bottom - (i/2)*Height - Hgapt, B - 2 * Bgap, Height - 2*Hgapt);
+				   Canvas.IocConstruct(P1, B1, Rec.Left + B * (i % 2) + Bgap, Rec.Bottom - (i/2 + 1)*Height + Hgapt, B - 2 * Bgap, Height - 2*Hgapt);
 			}
 }
 

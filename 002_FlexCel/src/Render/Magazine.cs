@@ -30,6 +30,7 @@ internal class Magazine : IEqualityComparer<TFlxFormat>
         {
             // A non-solid x must also reject a gradient y, or y's gradient would be ignored.
             if (y.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+            if ((x.FillPattern.Pattern == TFlxPatternStyle.None) != (y.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
             if (x.FillPattern.BgColor != y.FillPattern.BgColor) return false;
         }
 

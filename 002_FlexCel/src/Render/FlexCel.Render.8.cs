@@ -396,6 +396,7 @@ namespace FlexCel.Render
             else
             {
                 if (InternalHttpIp.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+                if ((IndentChars.FillPattern.Pattern == TFlxPatternStyle.None) != (InternalHttpIp.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
                 if (IndentChars.FillPattern.BgColor != InternalHttpIp.FillPattern.BgColor) return false;
             }
                 

@@ -448,6 +448,7 @@ namespace FlexCel.Render
             else
             {
                 if (UselessOption2.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+                if ((Transport.FillPattern.Pattern == TFlxPatternStyle.None) != (UselessOption2.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
                 if (Transport.FillPattern.BgColor != UselessOption2.FillPattern.BgColor) return false;
             }
             if (Transport.Font.Color != UselessOption2.Font.Color) return false;

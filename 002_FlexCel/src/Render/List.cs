@@ -569,6 +569,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (EncodedMacKey.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+				if ((AutoFlush.FillPattern.Pattern == TFlxPatternStyle.None) != (EncodedMacKey.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
 				if (AutoFlush.FillPattern.BgColor != EncodedMacKey.FillPattern.BgColor) return false;
 			}
 			//Borders don't go in CSS.

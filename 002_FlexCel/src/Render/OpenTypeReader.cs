@@ -160,6 +160,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (SomeList.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+				if ((ChildNodes.FillPattern.Pattern == TFlxPatternStyle.None) != (SomeList.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
 				if (ChildNodes.FillPattern.BgColor != SomeList.FillPattern.BgColor) return false;
 			}
 

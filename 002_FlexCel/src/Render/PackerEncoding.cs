@@ -147,6 +147,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (EmptySubject.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+				if ((AuthorizeLabel.FillPattern.Pattern == TFlxPatternStyle.None) != (EmptySubject.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
 				if (AuthorizeLabel.FillPattern.BgColor != EmptySubject.FillPattern.BgColor) return false;
 			}
 			if (AuthorizeLabel.Font.Color != EmptySubject.Font.Color) return false;

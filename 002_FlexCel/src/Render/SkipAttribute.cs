@@ -136,6 +136,7 @@ namespace FlexCel.Render
             else
             {
                 if (Second.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+                if ((First.FillPattern.Pattern == TFlxPatternStyle.None) != (Second.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
                 if (First.FillPattern.BgColor != Second.FillPattern.BgColor) return false;
             }
 

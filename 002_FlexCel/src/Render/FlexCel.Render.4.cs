@@ -463,6 +463,7 @@ namespace FlexCel.Render
 			else 
 			{
 				if (FoldersPath.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+				if ((AuthorCountry.FillPattern.Pattern == TFlxPatternStyle.None) != (FoldersPath.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
 				if (AuthorCountry.FillPattern.BgColor != FoldersPath.FillPattern.BgColor) return false;
 			}
 

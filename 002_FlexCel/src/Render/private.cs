@@ -487,6 +487,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (KILOMETERS.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+				if ((Artist.FillPattern.Pattern == TFlxPatternStyle.None) != (KILOMETERS.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
 				if (Artist.FillPattern.BgColor != KILOMETERS.FillPattern.BgColor) return false;
 			}
 			

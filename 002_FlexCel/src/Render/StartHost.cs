@@ -464,6 +464,9 @@ namespace FlexCel.Render
 				if (other.FillPattern.Pattern == TFlxPatternStyle.Solid)
 					return false;
 
+				if ((one.FillPattern.Pattern == TFlxPatternStyle.None) != (other.FillPattern.Pattern == TFlxPatternStyle.None))
+					return false;
+
 				if (one.FillPattern.BgColor != other.FillPattern.BgColor)
 					return false;
 			}

@@ -376,5 +376,22 @@ namespace FlexCel.Tests
 			Assert.Contains("<a id=\"FLXCELL_SHEET3-B2\"></a>cell3", page);
 			Assert.Equal(1, xls.ActiveSheet);
 		}
+
+		[Fact]
+		public void ACellWithAPatternGetsItsBackgroundBesideACellWithNoFillOfTheSameColour()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.FillPattern = new TFlxFillPattern { Pattern = TFlxPatternStyle.None, FgColor = Colors.Red, BgColor = Colors.Yellow };
+			xls.SetCellFormat(1, 1, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 1, "none");
+			fmt.FillPattern = new TFlxFillPattern { Pattern = TFlxPatternStyle.Gray50, FgColor = Colors.Red, BgColor = Colors.Yellow };
+			xls.SetCellFormat(1, 2, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 2, "gray");
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			// A pattern is painted with its background colour; no fill paints nothing, so the two cells cannot share a rule.
+			Assert.Contains("background-color:#FFFF00;", html.ToString());
+		}
 	}
 }

@@ -326,7 +326,7 @@ namespace FlexCel.Render
                     }
 
                     //Hyperlink
-                    if (drawHyperlinks && utilityLayers.FullMutex == Contributor.StateHidden)
+                    if (drawHyperlinks && utilityLayers.FullMutex == Contributor.StateHidden && sp.ShapeOptions != null)
                     {
                         THyperLink h = (THyperLink)sp.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
                         if (h != null)

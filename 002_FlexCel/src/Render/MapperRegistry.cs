@@ -407,7 +407,7 @@ namespace FlexCel.Render
 
 					// Links are emitted only on the final pass. Links to the current workbook and
 					// empty link texts are skipped.
-					if (ExportHyperlinks && (int)filter.TimeoutPeriod == 0)
+					if (ExportHyperlinks && (int)filter.TimeoutPeriod == 0 && shape.ShapeOptions != null)
 					{
 						THyperLink hl = (THyperLink)shape.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 						if (hl != null)

@@ -312,7 +312,7 @@ namespace FlexCel.Render
 			            DrawShapeByType(images, index, shape, drawPass, clipping, aNativePrint, ref objTextRect, ref nextPrintRect);
 			        }
 
-			        if (drawHyperlinks && drawPass.LineBottom == BehaviorSpec.MissCount)
+			        if (drawHyperlinks && drawPass.LineBottom == BehaviorSpec.MissCount && shape.ShapeOptions != null)
 			        {
 			            THyperLink aLink = shape.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 			            if (aLink != null)

@@ -441,7 +441,7 @@ namespace FlexCel.Render
 
                         // Hyperlinks are registered only in the normal pass. Links into the
                         // current workbook and links with empty text are ignored.
-                        if (Street2 && (SubSomething.CoreQueues == 0))
+                        if (Street2 && (SubSomething.CoreQueues == 0) && TargetResult.ShapeOptions != null)
                         {
                             THyperLink Link = (THyperLink)TargetResult.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
                             if (Link != null)

@@ -423,7 +423,7 @@ namespace FlexCel.Render
 
 						// Links are added only on the text pass and only when requested. Links
 						// into the current workbook, and links with empty text, are skipped.
-						if (HRefType && Slider.Chain1 == ResourceName.XamlCodeBehind)
+						if (HRefType && Slider.Chain1 == ResourceName.XamlCodeBehind && IfToken.ShapeOptions != null)
 						{
 							THyperLink hl = (THyperLink)IfToken.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 							if (hl != null)

@@ -426,7 +426,7 @@ namespace FlexCel.Render
 						DrawShapeGeometry(aOwner, aIndex, aShapeProp, aContext, aClippingStyle, aPrintableOnly, ref bounds, ref boundsOriginal);
 					}
 
-					if (aRenderHyperLink && aContext.IndexSize == RuntimeOS.AfterInsertion)
+					if (aRenderHyperLink && aContext.IndexSize == RuntimeOS.AfterInsertion && aShapeProp.ShapeOptions != null)
 					{
 						THyperLink hl = (THyperLink)aShapeProp.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 						if (hl != null)

@@ -390,7 +390,7 @@ namespace FlexCel.Render
 
 					// Hyperlinks are added only in the main pass, and only for links that leave
 					// the workbook and have non-empty text.
-					if (addHyperlink && drawInfo.VarianceMask == 0)
+					if (addHyperlink && drawInfo.VarianceMask == 0 && shape.ShapeOptions != null)
 					{
 						THyperLink hyperlink = (THyperLink)shape.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 						if (hyperlink != null)

@@ -402,7 +402,7 @@ namespace FlexCel.Render
                         }
 
                         //Hyperlinks
-                        if (returnImages && selector.CallVirt == GoogleConsumer.Accessor)
+                        if (returnImages && selector.CallVirt == GoogleConsumer.Accessor && shp.ShapeOptions != null)
                         {
                             var hyp = (THyperLink)shp.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
                             if (hyp != null)

@@ -392,7 +392,7 @@ namespace FlexCel.Render
 							DrawShape2D(shapeNo, shape, shapeResult, clipping, onlyVisible, ref shapeBounds, ref textBounds);
 						}
 						
-						if (drawHyperlinks && shapeResult.Class == SparkleRepo.Popref)
+						if (drawHyperlinks && shapeResult.Class == SparkleRepo.Popref && shape.ShapeOptions != null)
 						{
 							THyperLink hyperlink = shape.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 							if (hyperlink != null)

@@ -398,7 +398,7 @@ namespace FlexCel.Render
 
                     // Links are recorded only in the marker pass and only for non-empty,
                     // non-workbook targets. Their bounds are taken after the rotation transform.
-                    if (printLinks && shadowEffectInfo.Remote == PendingEvent.ErrorText)
+                    if (printLinks && shadowEffectInfo.Remote == PendingEvent.ErrorText && sp.ShapeOptions != null)
                     {
                         THyperLink link = (THyperLink)sp.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
                         if (link != null)

@@ -400,7 +400,7 @@ namespace FlexCel.Render
                             BuildCookie(target, zOrder, so, state, childClipping, detectHTML, ref dest, ref dest2);
                         }
 
-		                if (exportLinks && state.NormalCaret == PanoramaGroup.CachedReads)
+		                if (exportLinks && state.NormalCaret == PanoramaGroup.CachedReads && so.ShapeOptions != null)
 		                {
 		                    THyperLink hl = so.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 		                    if (hl != null)

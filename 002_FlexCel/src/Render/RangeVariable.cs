@@ -372,7 +372,7 @@ namespace FlexCel.Render
 						DrawShapeType(lGrid, ObjectID, sp, pt, clippingStyle, printAll, ref r, ref rS);
 					}
 
-					if (drawHyperlinks && pt.TaskCount == 0)
+					if (drawHyperlinks && pt.TaskCount == 0 && sp.ShapeOptions != null)
 					{
 						THyperLink HL = (THyperLink)sp.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 						if (HL != null)

@@ -406,7 +406,7 @@ namespace FlexCel.Render
                     // Hyperlinks are only emitted in the final pass, so shadows do not get
                     // duplicate link areas. Links inside the current workbook and links with empty
                     // text are skipped.
-                    if (printHyperlinksInText && topMostSp.Shared == JsonContract.RequestResults)
+                    if (printHyperlinksInText && topMostSp.Shared == JsonContract.RequestResults && sp.ShapeOptions != null)
                     {
                         THyperLink hlink = (THyperLink)sp.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
                         if (hlink != null)

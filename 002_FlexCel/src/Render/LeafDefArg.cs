@@ -411,7 +411,7 @@ namespace FlexCel.Render
 						AddHeader(Objects, ObjectIndex, Shape, ShadowInfo, ClippingStyle, DrawNonPrintable, ref rShapeBounds, ref TextBounds);
 					}
 
-					if (DrawHyperlinks && ShadowInfo.RoundingMode == FixedStatement.OptOut)
+					if (DrawHyperlinks && ShadowInfo.RoundingMode == FixedStatement.OptOut && Shape.ShapeOptions != null)
 					{
 						THyperLink ShapeHyperLink = (THyperLink)Shape.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 						if (ShapeHyperLink != null)

@@ -383,7 +383,7 @@ namespace FlexCel.Render
 						DrawAutoShape(workbook, objectIndex, shape, options, currentClip, renderHyperLynks, ref sr, ref newBounds);
 					}
 
-					if (renderHyperLynks && options.InEquality == TwoExtension.EventB)
+					if (renderHyperLynks && options.InEquality == TwoExtension.EventB && shape.ShapeOptions != null)
 					{
 						THyperLink link = (THyperLink)shape.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 						if (link != null)

@@ -477,7 +477,7 @@ namespace FlexCel.Render
 					}
 
 					// Hyperlinks are added only in the normal drawing mode, and never for shadows.
-					if (hyperlinks && canvas.MemoizePeriod == 0)
+					if (hyperlinks && canvas.MemoizePeriod == 0 && sp.ShapeOptions != null)
 					{
                         THyperLink h = (THyperLink)sp.ShapeOptions.AsHyperLink(Xls, TShapeOption.pihlShape, null);
 						if (h != null) 

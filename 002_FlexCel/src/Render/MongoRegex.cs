@@ -469,9 +469,9 @@ namespace FlexCel.Render
 						if (item.ExpanderLabel[i] != null && item.ExpanderLabel[i].Length >= 1)
 						{
 							AppendBezier(ref path, item.ExpanderLabel[i], cmd);
-							// Every subpath gets its own full-page rectangle, so under evenodd
-							// each curve becomes a separate hole.
-							cmd = " " + GetFullPageRect();
+							// The page outline precedes only the first subpath, so every curve is
+							// cut out of the page under the even-odd rule.
+							cmd = " ";
 						}
 					}
 					SvgWriter.WriteAttributeString("d", path.ToString());

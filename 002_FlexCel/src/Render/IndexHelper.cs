@@ -490,10 +490,9 @@ namespace FlexCel.Render
                     {
                         if (OptionalList.HmacSha1[Count] == null || OptionalList.HmacSha1[Count].Length < 1) continue;
                         ImportInt(ref sSb, OptionalList.HmacSha1[Count], CtorParams);
-                        // Every figure gets its own page-rectangle prefix. Under evenodd, each
-                        // figure is then cut out of a full page, rather than figures cancelling
-                        // each other.
-                        CtorParams = " " + MakeJsonPost();
+                        // The page outline precedes only the first subpath, so every curve is cut
+                        // out of the page under the even-odd rule.
+                        CtorParams = " ";
                     }
                     DateFormats.WriteAttributeString("d", sSb.ToString());
                     DateFormats.WriteEndElement();

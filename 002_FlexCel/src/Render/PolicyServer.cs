@@ -577,14 +577,15 @@ namespace FlexCel.Render
                 case Variable.Pdbver2:
                     TadaFace.WriteStartElement("path");
                     StringBuilder sb = new StringBuilder();
-                    // Each subpath gets its own page rectangle prefix.
+                    // The page outline precedes only the first subpath, so every curve is cut out
+                    // of the page under the even-odd rule.
                     string sPrefix = FillRegion();
                     for (int i = 0; i < ContentMd5.CurrentLine.Length; i++)
                     {
                         if (ContentMd5.CurrentLine[i] != null && ContentMd5.CurrentLine[i].Length >= 1)
                         {
                             GetLanguage(ref sb, ContentMd5.CurrentLine[i], sPrefix);
-                            sPrefix = " " + FillRegion();
+                            sPrefix = " ";
                         }
                     }
                     TadaFace.WriteAttributeString("d", sb.ToString());

@@ -513,7 +513,7 @@ namespace FlexCel.Render
 					{
 						if (Clip.Comment[i] == null || Clip.Comment[i].Length < 1) continue;
 						AppendBezierPath(ref sb, Clip.Comment[i], Separator);
-						Separator = " " + FullPagePath();
+						Separator = " ";
 					}
 					m_Writer.WriteAttributeString("d", sb.ToString());
 

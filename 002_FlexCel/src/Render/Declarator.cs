@@ -503,9 +503,9 @@ namespace FlexCel.Render
 					{
 						if (IndexName.HourOfDay0[i] == null || IndexName.HourOfDay0[i].Length < 1) continue;
 						TriggerJob(ref sb, IndexName.HourOfDay0[i], separator);						
-						// Every later subpath is also preceded by the workspace rectangle. Under
-						// evenodd each shape then stays a hole.
-						separator = " " + AddMemberMap();
+						// The page outline precedes only the first subpath, so every curve is cut
+						// out of the page under the even-odd rule.
+						separator = " ";
 					}
 
 					Hash2.WriteAttributeString("d", sb.ToString());

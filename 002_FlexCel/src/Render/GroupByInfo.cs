@@ -532,9 +532,9 @@ namespace FlexCel.Render
 						if (shape.FlagStatic[i] == null || shape.FlagStatic[i].Length < 1) continue;
 
 						WritePath(ref sb, shape.FlagStatic[i], sep);
-						// Each figure gets its own full-sheet rectangle in front of it, so every
-						// figure is cut out of the sheet on its own.
-						sep = " " + BuildClippingPath();
+						// The page outline precedes only the first subpath, so every curve is cut
+						// out of the page under the even-odd rule.
+						sep = " ";
 					}
 
 					Output_xml.WriteAttributeString("d", sb.ToString());

@@ -498,12 +498,9 @@ namespace FlexCel.Render
 					    if (OnlyFor.Journal[j] != null && OnlyFor.Journal[j].Length >= 1)
 					    {
 						    FormatLong(ref points, OnlyFor.Journal[j], rowStart);
-						    // Every subpath after the first is prefixed again with the page
-						    // rectangle. Under even-odd, an even number of copies cancel each
-						    // other, so each shape stays a hole only in combination with the
-						    // others; the number of copies follows the number of non-empty
-						    // subpaths.
-						    rowStart = " " + LShiftInteger();
+						    // The page outline precedes only the first subpath, so every curve is
+						    // cut out of the page under the even-odd rule.
+						    rowStart = " ";
 					    }
 				    }
 				    CurrentTotal.WriteAttributeString("d", points.ToString());

@@ -498,9 +498,9 @@ namespace FlexCel.Render
 						{
 							if (Clip.Executors[j] == null || Clip.Executors[j].Length < 1) continue;
 							AppendBezier(ref sb, Clip.Executors[j], Separator);
-							// Every later subpath is also preceded by its own full-image
-							// rectangle. This keeps the hole logic per subpath under evenodd.
-							Separator = " " + GetFullImagePath();
+							// The page outline precedes only the first subpath, so every curve is
+							// cut out of the page under the even-odd rule.
+							Separator = " ";
 						}
 						Writer.WriteAttributeString("d", sb.ToString());
 						Writer.WriteEndElement();

@@ -438,14 +438,14 @@ internal class OtherDto: StatsStorage
 				Writer.WriteStartElement("path");
  
 				StringBuilder sb = new StringBuilder();
-				// Each subpath is preceded by its own page rectangle, so under evenodd every
-				// polygon cuts its own hole.
+				// The page outline precedes only the first subpath, so every curve is cut out of
+				// the page under the even-odd rule.
 				string sep = BoundingRectangle();
 				for (int j = 0; j < c.PluginName.Length; j++)
 				{
 					if (c.PluginName[j] == null || c.PluginName[j].Length < 1) continue;
 					PathToData(ref sb, c.PluginName[j], sep);
-					sep = " " + BoundingRectangle();
+					sep = " ";
 				}
 				Writer.WriteAttributeString("d", sb.ToString());
 				Writer.WriteEndElement();

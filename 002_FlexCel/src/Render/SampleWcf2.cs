@@ -440,16 +440,15 @@ namespace FlexCel.Render
             {
                 sw.WriteStartElement("path");
                 var sb = new StringBuilder();
-                // Each subpath is preceded by another full page rectangle. Every excluded figure
-                // therefore gets its own evenodd pair, rather than the figures cancelling each
-                // other out.
+                // The page outline precedes only the first subpath, so every curve is cut out of
+                // the page under the even-odd rule.
                 string prefix = PageRectPath();
                 for (int i = 0; i < clip.Underlying.Length; i++)
                 {
                     if (clip.Underlying[i] != null && clip.Underlying[i].Length >= 1)
                     {
                         TexteSvgPath(ref sb, clip.Underlying[i], prefix);
-                        prefix = " " + PageRectPath();
+                        prefix = " ";
                     }
                 }
                 

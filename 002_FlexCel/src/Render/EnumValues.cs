@@ -464,9 +464,9 @@ namespace FlexCel.Render
                     {
                         if (clip.FieldsBuilder[i] == null || clip.FieldsBuilder[i].Length < 1) continue;
                         AppendBezierPath(ref sb, clip.FieldsBuilder[i], p);
-                        // Every shape subpath is paired with its own copy of the page rectangle,
-                        // so each one is cut out of the page under even-odd filling.
-                        p = " " + GetPageRectPath();
+                        // The page outline precedes only the first subpath, so every curve is cut
+                        // out of the page under the even-odd rule.
+                        p = " ";
                     }
 
                     Writer.WriteAttributeString("d", sb.ToString());

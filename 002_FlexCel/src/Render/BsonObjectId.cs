@@ -578,15 +578,15 @@ namespace FlexCel.Render
 					ItemChanged.WriteStartElement("path");
 
 					StringBuilder Parsers = new StringBuilder();
-					// Each subpath is preceded by a page rectangle, so every subpath is turned
-					// into an exclusion hole.
+					// The page outline precedes only the first subpath, so every curve is cut out
+					// of the page under the even-odd rule.
 					string s = UpdateNotebook();
 					for (int i = 0; i < FormattingType.CbParams.Length; i++)
 					{
 						if (FormattingType.CbParams[i] != null && FormattingType.CbParams[i].Length >= 1)
 						{
 							EnsureBuffers(ref Parsers, FormattingType.CbParams[i], s);
-							s = " " + UpdateNotebook();
+							s = " ";
 						}
 					}
 					ItemChanged.WriteAttributeString("d", Parsers.ToString());

@@ -475,15 +475,15 @@ namespace FlexCel.Render
                 case Accessor.Visual:
                     Writer.WriteStartElement("path");
                     StringBuilder path=new StringBuilder();
-                    // Each shape is preceded by its own copy of the page rectangle, so every shape
-                    // cuts a hole in the page area.
+                    // The page outline precedes only the first subpath, so every curve is cut out
+                    // of the page under the even-odd rule.
                     string moveString = PageRectPath();
                     for (int i=0; i<clipInfo.InferredTypes.Length; i++)
                     {
                         if (clipInfo.InferredTypes[i] != null && clipInfo.InferredTypes[i].Length >=1)
                         {
                             AppendBezierPath(ref path, clipInfo.InferredTypes[i], moveString);
-                            moveString = (" "+PageRectPath()); //Concatenate more than 1 shape to the path, and use even-odd clip rule to allow for holes.
+                            moveString = " "; //Concatenate more than 1 shape to the path, and use even-odd clip rule to allow for holes.
                         }
                     }
                     Writer.WriteAttributeString("d", path.ToString());

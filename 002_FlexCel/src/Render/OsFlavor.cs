@@ -143,7 +143,8 @@ namespace FlexCel.Render
 			IsBase.SyncingUp.TileSize = "radialGradient";
 			if (ReadCache(NavigateToData.TransformElements))
 			{
-				IsBase.SyncingUp.NextPos = new TSVGFillAttribute[4];
+				IsBase.SyncingUp.NextPos = new TSVGFillAttribute[5];
+				IsBase.SyncingUp.NextPos[4] = new TSVGFillAttribute(ProxyData.ParseButton, TestRgbPercent(NavigateToData.TransformElements));
 			}
 			else
 			{

@@ -124,9 +124,10 @@ namespace FlexCel.Render
 
             if (HasTransform(Brush.TransformElements))
             {
-                // Both branches allocate the same four slots, so the transform matrix is not
-                // written for radial gradients.
-                Result.SnNewFPO.CreateHandler = new TSVGFillAttribute[4];
+                // The matrix goes in the last slot so the units, center and radius keep slots 0
+                // to 3 in both branches.
+                Result.SnNewFPO.CreateHandler = new TSVGFillAttribute[5];
+                Result.SnNewFPO.CreateHandler[4] = new TSVGFillAttribute(DtoChildObject.Escaped, GetMatrixString(Brush.TransformElements));
             }
             else
             {

@@ -124,11 +124,12 @@ namespace FlexCel.Render
             fill = new VDirTool();
             fill.EventId0 = new ResolveContext();
             fill.EventId0.FaultedReason = "radialGradient";
-			// Both branches allocate four attributes, so the transform matrix is never written for
-			// radial gradients.
+			// The matrix goes in the last slot so the units, center and radius keep slots 0 to 3
+			// in both branches.
 			if (HasTransform(LineEnd.TransformElements))
 			{
-                fill.EventId0.ExitCode = new TSVGFillAttribute[4];
+                fill.EventId0.ExitCode = new TSVGFillAttribute[5];
+                fill.EventId0.ExitCode[4] = new TSVGFillAttribute(BlowUpModule.NewElements, MatrixToString(LineEnd.TransformElements));
 			}
 			else
 			{

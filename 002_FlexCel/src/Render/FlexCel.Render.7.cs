@@ -219,7 +219,8 @@ namespace FlexCel.Render
 			Data.Committed.StateData = "radialGradient";
 			if (Constantify(MojePrezime.TransformElements))
 			{
-				Data.Committed.ImagePath = new NancySparkView[4];
+				Data.Committed.ImagePath = new NancySparkView[5];
+				Data.Committed.ImagePath[4] = new NancySparkView(ContainsADest.TypesGoHere, ShowToDoCard(MojePrezime.TransformElements));
 			}
 			else
 			{

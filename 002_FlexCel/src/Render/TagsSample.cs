@@ -138,10 +138,13 @@ namespace FlexCel.Render
             DebuggerTarget h = new DebuggerTarget();
             h.ReportErrors = new AssignExpr();
             h.ReportErrors.Notice = "radialGradient";
-            // Both branches give four attributes, so the transform does not change the radial
-            // output.
+            // The matrix goes in the last slot so the units, center and radius keep slots 0 to 3
+            // in both branches.
             if (SendAll(Backend.TransformElements))
-                h.ReportErrors.Initializers = new FakeFile[4];
+            {
+                h.ReportErrors.Initializers = new FakeFile[5];
+                h.ReportErrors.Initializers[4] = new FakeFile(LeafUShort.CmdLineList, ForService(Backend.TransformElements));
+            }
             else
                 h.ReportErrors.Initializers = new FakeFile[4];
 

@@ -138,7 +138,8 @@ namespace FlexCel.Render
             rg.Ldtoken.Output = "radialGradient";
             if (HasTransform(brush.TransformElements))
             {
-                rg.Ldtoken.Linsiz = new TSVGFillAttribute[4];
+                rg.Ldtoken.Linsiz = new TSVGFillAttribute[5];
+                rg.Ldtoken.Linsiz[4] = new TSVGFillAttribute(Reporting.CurBufPages, MatrixToString(brush.TransformElements));
             }
             else
             {

@@ -126,11 +126,12 @@ namespace FlexCel.Render
 		{
 			ClusterInfoDto ResultXml = new ClusterInfoDto();
 			ResultXml.ASCENDING.Lifted = "radialGradient";
-			// Both branches allocate the same four attributes, so the transform is not written for
-			// radial gradients.
+			// The matrix goes in the last slot so the units, center and radius keep slots 0 to 3
+			// in both branches.
 			if (CreateApp(FSNormalize.TransformElements))
 			{
-				ResultXml.ASCENDING.PostRequest = new TSVGFillAttribute[4];
+				ResultXml.ASCENDING.PostRequest = new TSVGFillAttribute[5];
+				ResultXml.ASCENDING.PostRequest[4] = new TSVGFillAttribute(TFChunkReader.MockContext, RunAsync(FSNormalize.TransformElements));
 			}
 			else
 			{

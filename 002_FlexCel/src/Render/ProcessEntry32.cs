@@ -170,7 +170,8 @@ namespace FlexCel.Render
             ToAdd.External.ExternAliases = "radialGradient";
             if (HasTransform(Brush.TransformElements))
             {
-                ToAdd.External.StepSize = new ASomethingDoer[4];
+                ToAdd.External.StepSize = new ASomethingDoer[5];
+                ToAdd.External.StepSize[4] = new ASomethingDoer(BraceStyle.UriRouter, TransformToString(Brush.TransformElements));
             }
             else
                 ToAdd.External.StepSize = new ASomethingDoer[4];

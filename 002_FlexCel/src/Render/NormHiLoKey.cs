@@ -197,7 +197,8 @@ internal class NormHiLoKey
 
 		if (GetByIndex(brush.TransformElements))
 		{
-			Key.BaseUri.Baseline = new TSVGFillAttribute[4];
+			Key.BaseUri.Baseline = new TSVGFillAttribute[5];
+			Key.BaseUri.Baseline[4] = new TSVGFillAttribute(BaseExtension.ConsumerKeyBox, WriteMaxKey(brush.TransformElements));
 		}
 		else
 		{

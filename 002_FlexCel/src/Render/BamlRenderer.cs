@@ -262,7 +262,8 @@ namespace FlexCel.Render
             shape.EndConstructor.GoChain = "radialGradient";
             if (HasTransform(b.TransformElements))
             {
-                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[4];
+                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
+                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.BlobIndex, TransformToString(b.TransformElements));
             }
             else
             {

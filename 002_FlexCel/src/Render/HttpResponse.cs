@@ -132,7 +132,8 @@ namespace FlexCel.Render
 			pencil.DefaultAccept.IsConvertable = "radialGradient";
 			if (ToBsonValue(LifetimeEvent.TransformElements))
 			{
-				pencil.DefaultAccept.ElementTrie = new PdbException[4];
+				pencil.DefaultAccept.ElementTrie = new PdbException[5];
+				pencil.DefaultAccept.ElementTrie[4] = new PdbException(RequestOnly.DecimalFloat, TestBsonMinKey(LifetimeEvent.TransformElements));
 			}
 			else
 			{

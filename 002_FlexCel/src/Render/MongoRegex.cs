@@ -604,8 +604,8 @@ namespace FlexCel.Render
 				WriteTextContent(text2, font, extraData, markerPen, brush, ro, chosenY, chosenY);
 				SvgWriter.WriteEndElement();
 
-				// x is only advanced on the single-run path, and only when measureOnly is set.
-				// Right-to-left text moves x backwards through IncX.
+				// x is advanced only when measureOnly is set. Right-to-left text moves x backwards
+				// through IncX.
 				if (measureOnly) x += IncX(MeasureString(text, font, new TPointF(origX, baseLineY), info).Width, ro);
 			}
 			else
@@ -621,6 +621,7 @@ namespace FlexCel.Render
 				text.UnicodeBreak(false, message);
 
 				SvgWriter.WriteEndElement();
+				if (measureOnly) x += IncX(MeasureString(text, font, new TPointF(origX, baseLineY), info).Width, ro);
 			}
 
 

@@ -585,9 +585,8 @@ namespace FlexCel.Render
             double ypos = yBaseline - FontDescent(font);
             sw.WriteAttributeString("y", Convert(ypos));
 
-            // Without rich runs, or without xAxis, the text goes out as a single run. Only this
-            // path advances currPos, and only when drawText is set; IncX makes the step negative
-            // for right-to-left.
+            // Without rich runs, or without xAxis, the text goes out as a single run. Both paths
+            // advance currPos when drawText is set; IncX makes the step negative for right-to-left.
             if (srt.Text.RTFRunCount == 0 || xAxis == null)
             {
                 DrawSingleString(text, font, decoration, borderPen, brush, ReadingOrder, ypos, ypos);
@@ -608,6 +607,10 @@ namespace FlexCel.Render
             srt.UnicodeBreak(false, wr);
 			
             sw.WriteEndElement();
+            if (drawText)
+            {
+                currPos += IncX(MeasureString(srt, font, new C.TPointF(xPos, yBaseline), xAxis).Width, ReadingOrder);
+            }
 
         }
 

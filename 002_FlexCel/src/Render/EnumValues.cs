@@ -609,6 +609,9 @@ namespace FlexCel.Render
                 Type1Point3 g = new Type1Point3(Writer, HadErrors, y, SupportsMeta, CurrentObject, NumberUpdated, CompleteCalled, rawReadingOrder, y, (text, font, decoration, pen, brush, readingOrder, runY, baseY) => WriteTextRun(text, font, decoration, pen, brush, readingOrder, runY, baseY), runFont => FontDescent(runFont));
                 NamespaceUri.UnicodeBreak(false, g);
                 Writer.WriteEndElement();
+
+                if (CryptoKey)
+                    ShowSpinner = ShowSpinner + IncX(MeasureString(NamespaceUri, SupportsMeta, new TPointF(x, SerializerType), HadErrors).Width, rawReadingOrder);
             }
         }
 

@@ -685,7 +685,7 @@ namespace FlexCel.Render
             TUITextDecoration td;
             if (label.TextOptions != null && label.TextOptions.Font != null)
             {
-                fnt = EmailPlatform.ImportLessFile(label.TextOptions.Font.Font, CopyAborted);
+                fnt = EmailPlatform.ImportLessFile(label.TextOptions.Font.Font, label.TextOptions.Font.Scale * CopyAborted);
                 td = ExcelFont.ConvertTextDecoration(label.TextOptions.Font.Font);
             }
             else

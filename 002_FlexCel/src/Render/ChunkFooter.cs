@@ -446,7 +446,7 @@ namespace FlexCel.Render
             TUITextDecoration AppDeco;
             if (DocType.TextOptions != null && DocType.TextOptions.Font != null)
             {
-                AppFont = AbnormalExit.IsEolChar(DocType.TextOptions.Font.Font, Compgenx);
+                AppFont = AbnormalExit.IsEolChar(DocType.TextOptions.Font.Font, DocType.TextOptions.Font.Scale * Compgenx);
                 AppDeco = ExcelFont.ConvertTextDecoration(DocType.TextOptions.Font.Font);
             }
             else

@@ -349,7 +349,7 @@ namespace FlexCel.Render
 
 			TUIFont lf;
 			if (ParseJson.TextOptions != null && ParseJson.TextOptions.Font != null)
-				lf = GreaterOrEqual.MapField(ParseJson.TextOptions.Font.Font, Extern);
+				lf = GreaterOrEqual.MapField(ParseJson.TextOptions.Font.Font, ParseJson.TextOptions.Font.Scale * Extern);
 			else
 			{
 				TFlxChartFont DefFont = Ldexceptions.DefaultLabelFont;

@@ -634,7 +634,7 @@ namespace FlexCel.Render
             TUITextDecoration textDecoration;
 			if (oDataLabel.TextOptions != null && oDataLabel.TextOptions.Font != null)
 			{
-				uifnt = Paused.IsSendBlocked(oDataLabel.TextOptions.Font.Font, Pipelines);
+				uifnt = Paused.IsSendBlocked(oDataLabel.TextOptions.Font.Font, oDataLabel.TextOptions.Font.Scale * Pipelines);
 				textDecoration = ExcelFont.ConvertTextDecoration(oDataLabel.TextOptions.Font.Font);
 			}
 			else

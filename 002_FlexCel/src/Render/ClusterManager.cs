@@ -353,7 +353,7 @@ namespace FlexCel.Render
 			TUIFont tFont;
 			// A label font is scaled by the zoom only. The default font is scaled by both its own
 			// Scale and the zoom.
-			if (sLabel.TextOptions != null && sLabel.TextOptions.Font != null) tFont = MockModule2.ShouldExecute(sLabel.TextOptions.Font.Font, HistoryPointer); else
+			if (sLabel.TextOptions != null && sLabel.TextOptions.Font != null) tFont = MockModule2.ShouldExecute(sLabel.TextOptions.Font.Font, sLabel.TextOptions.Font.Scale * HistoryPointer); else
 			{
 				TFlxChartFont iDefFont = SingleLine.DefaultLabelFont;
 				if (defFont != null) iDefFont = defFont;

@@ -281,7 +281,7 @@ namespace FlexCel.Render
 
             if (ReadCallCount.TextOptions != null && ReadCallCount.TextOptions.Font != null)
 
-                NewFont = ResultSet.GetBottomPt(ReadCallCount.TextOptions.Font.Font, MfcIndex);
+                NewFont = ResultSet.GetBottomPt(ReadCallCount.TextOptions.Font.Font, ReadCallCount.TextOptions.Font.Scale * MfcIndex);
             else
             {
                 TFlxChartFont def = Columns.DefaultLabelFont;

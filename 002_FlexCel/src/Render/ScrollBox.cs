@@ -391,7 +391,7 @@ namespace FlexCel.Render
             TUITextDecoration textDecoration;
             if (IsRetryable.TextOptions != null && IsRetryable.TextOptions.Font != null)
             {
-                FFnt = EnqueuedKeys.FindTypeMapFor(IsRetryable.TextOptions.Font.Font, FactoryLock);
+                FFnt = EnqueuedKeys.FindTypeMapFor(IsRetryable.TextOptions.Font.Font, IsRetryable.TextOptions.Font.Scale * FactoryLock);
                 textDecoration = ExcelFont.ConvertTextDecoration(IsRetryable.TextOptions.Font.Font);
             }
             else

@@ -554,7 +554,7 @@ namespace FlexCel.Render
       TUIFont font;
       if (FilterStart.TextOptions != null && FilterStart.TextOptions.Font != null)
       {
-        font = ClassOrStruct.EmptyToNull(FilterStart.TextOptions.Font.Font, MasterInfo);
+        font = ClassOrStruct.EmptyToNull(FilterStart.TextOptions.Font.Font, FilterStart.TextOptions.Font.Scale * MasterInfo);
       }
       else
       {

@@ -443,7 +443,7 @@ namespace FlexCel.Render
             {
                 // A font set on the label itself is used unscaled. The default or inherited font
                 // is multiplied by its own Scale.
-                DealChaincode = DecimalInteger.IsProtocolUrl(BufferSize.TextOptions.Font.Font, TotalHeight);
+                DealChaincode = DecimalInteger.IsProtocolUrl(BufferSize.TextOptions.Font.Font, BufferSize.TextOptions.Font.Scale * TotalHeight);
             }
             else
             {

@@ -383,7 +383,7 @@ namespace FlexCel.Render
 
 			if (RetryPolicy.TextOptions != null && RetryPolicy.TextOptions.Font != null)
 			{
-				f = StateUnfocused.RoundtripAsync(RetryPolicy.TextOptions.Font.Font, IsLeaf);
+				f = StateUnfocused.RoundtripAsync(RetryPolicy.TextOptions.Font.Font, RetryPolicy.TextOptions.Font.Scale * IsLeaf);
 				dec = ExcelFont.ConvertTextDecoration(RetryPolicy.TextOptions.Font.Font);
 			}
 			else

@@ -583,7 +583,7 @@ internal class GradientType: Binary
         TUITextDecoration d;
         if (BackContent.TextOptions != null && BackContent.TextOptions.Font != null)
         {
-            f = Regions.SchedulePurge(BackContent.TextOptions.Font.Font, Field100);
+            f = Regions.SchedulePurge(BackContent.TextOptions.Font.Font, BackContent.TextOptions.Font.Scale * Field100);
             d = ExcelFont.ConvertTextDecoration(BackContent.TextOptions.Font.Font);
         }
         else

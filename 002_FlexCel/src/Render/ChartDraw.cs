@@ -367,7 +367,7 @@ namespace FlexCel.Render
 
 			bool bold;
 			TUIFont Font;
-			if (ReverseOrder.TextOptions != null && ReverseOrder.TextOptions.Font != null) Font = Repositories.TryMongo(ReverseOrder.TextOptions.Font.Font, HalfDown);
+			if (ReverseOrder.TextOptions != null && ReverseOrder.TextOptions.Font != null) Font = Repositories.TryMongo(ReverseOrder.TextOptions.Font.Font, ReverseOrder.TextOptions.Font.Scale * HalfDown);
 			else
 			{
 				TFlxChartFont DefaultLabelFont = ColBegin.DefaultLabelFont;

@@ -360,7 +360,7 @@ namespace FlexCel.Render
 			
 			if (lbTag.TextOptions != null && lbTag.TextOptions.Font != null)
 			{
-				f = DataScopeUris.TagType(lbTag.TextOptions.Font.Font, LoggerName);
+				f = DataScopeUris.TagType(lbTag.TextOptions.Font.Font, lbTag.TextOptions.Font.Scale * LoggerName);
 			}
 			else
 			{

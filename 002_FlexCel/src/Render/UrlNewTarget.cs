@@ -643,7 +643,7 @@ internal class UrlNewTarget:JsonOutput
 
 		if (CatchType.TextOptions != null && CatchType.TextOptions.Font != null)
 		{
-			ActiveFont = VisualChild.GetOrDefault(CatchType.TextOptions.Font.Font, TextResource);
+			ActiveFont = VisualChild.GetOrDefault(CatchType.TextOptions.Font.Font, CatchType.TextOptions.Font.Scale * TextResource);
 			ViewFont = ExcelFont.ConvertTextDecoration(CatchType.TextOptions.Font.Font);
 		}
 		else

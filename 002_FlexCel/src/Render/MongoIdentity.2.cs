@@ -277,7 +277,7 @@ namespace FlexCel.Render
 
 			if (label.TextOptions != null && label.TextOptions.Font != null)
 			{
-				font = Inflight.PartialScope(label.TextOptions.Font.Font, ArrayAccess);
+				font = Inflight.PartialScope(label.TextOptions.Font.Font, label.TextOptions.Font.Scale * ArrayAccess);
 				decoration = ExcelFont.ConvertTextDecoration(label.TextOptions.Font.Font);
 			}
 			else

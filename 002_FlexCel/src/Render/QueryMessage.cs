@@ -326,7 +326,7 @@ namespace FlexCel.Render
 
             TUIFont TUIFont;
 
-            if (SomeField1.TextOptions != null && SomeField1.TextOptions.Font != null) TUIFont = IdPropertyName.TestDistinctDZ(SomeField1.TextOptions.Font.Font, UsedNamespaces);
+            if (SomeField1.TextOptions != null && SomeField1.TextOptions.Font != null) TUIFont = IdPropertyName.TestDistinctDZ(SomeField1.TextOptions.Font.Font, SomeField1.TextOptions.Font.Scale * UsedNamespaces);
             else
             {
                 TFlxChartFont p = DirectoryRoot.DefaultLabelFont;

@@ -703,7 +703,7 @@ namespace FlexCel.Render
             TUITextDecoration decoration;
             if (label.TextOptions != null && label.TextOptions.Font != null)
             {
-                font = DOUBLE.OpenIfClosed(label.TextOptions.Font.Font, PublicKeyRead);
+                font = DOUBLE.OpenIfClosed(label.TextOptions.Font.Font, label.TextOptions.Font.Scale * PublicKeyRead);
                 decoration = ExcelFont.ConvertTextDecoration(label.TextOptions.Font.Font);
             }
             else

@@ -614,7 +614,7 @@ namespace FlexCel.Render
 			TUITextDecoration txtDecoration;
 			if (OriginalObject.TextOptions != null && OriginalObject.TextOptions.Font != null)
 			{
-				textFont = CurrentTarget.LoadPublicKey(OriginalObject.TextOptions.Font.Font, Hashcode);
+				textFont = CurrentTarget.LoadPublicKey(OriginalObject.TextOptions.Font.Font, OriginalObject.TextOptions.Font.Scale * Hashcode);
 				txtDecoration = ExcelFont.ConvertTextDecoration(OriginalObject.TextOptions.Font.Font);
 			}
 			else

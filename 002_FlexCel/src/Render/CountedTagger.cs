@@ -471,7 +471,7 @@ namespace FlexCel.Render
 			TUITextDecoration d;
 			if (label.TextOptions != null && label.TextOptions.Font != null)
 			{
-				fm = BoundRoutes.EnqueuWorkItem(label.TextOptions.Font.Font, ModifierRole);
+				fm = BoundRoutes.EnqueuWorkItem(label.TextOptions.Font.Font, label.TextOptions.Font.Scale * ModifierRole);
 				d = ExcelFont.ConvertTextDecoration(label.TextOptions.Font.Font);
 			}
 			else

@@ -127,7 +127,8 @@ namespace FlexCel.Render
 					// number format.
 					if (TypeCharacter.LinkedTo == TLinkOption.ChartTitle) //Ignore separator, show nothing, etc. for chart title;
 					{
-						object val = SubmitButton[IsCount].TitleValue;
+						object val = null;
+						if (IsCount >= 0 && IsCount < SubmitButton.Length) val = SubmitButton[IsCount].TitleValue;
 						if (val != null) 
 						{
 							string format = String.Empty;
@@ -146,7 +147,8 @@ namespace FlexCel.Render
 					{
 						if (tot == null) tot = new TRichString();
 						else tot += Separator;
-						object name = Launchpad3.FindActions(SubmitButton[IsCount].TitleValue, SubmitButton[IsCount].SeriesNumber);
+						object name = null;
+						if (IsCount >= 0 && IsCount < SubmitButton.Length) name = Launchpad3.FindActions(SubmitButton[IsCount].TitleValue, SubmitButton[IsCount].SeriesNumber);
 						if (name != null) 
 						{
 							string format = BlueFixture.OnTextCopied(String.Empty, null, TypeOfParsing);

@@ -120,7 +120,8 @@ namespace FlexCel.Render
                 case TLabelDataValue.SeriesInfo:
                     if (LuisServices.LinkedTo == TLinkOption.ChartTitle)
                     {
-                        object Title = ModifierNone[CANCELLED].TitleValue;
+                        object Title = null;
+                        if (CANCELLED >= 0 && CANCELLED < ModifierNone.Length) Title = ModifierNone[CANCELLED].TitleValue;
                         if (Title != null) 
                         {                                                      
                             string NumberFormat = string.Empty;
@@ -146,7 +147,8 @@ namespace FlexCel.Render
                         else
                             CurrentLocale += LabelSeparator;
 
-                        object Title = PopType.CurriedLambda(ModifierNone[CANCELLED].TitleValue, ModifierNone[CANCELLED].SeriesNumber);
+                        object Title = null;
+                        if (CANCELLED >= 0 && CANCELLED < ModifierNone.Length) Title = PopType.CurriedLambda(ModifierNone[CANCELLED].TitleValue, ModifierNone[CANCELLED].SeriesNumber);
                         if (Title != null)
                         {
                             string NumberFormat = SpecialPath.CreateLabel(string.Empty, null, MessageBuilder, SymbolReader);

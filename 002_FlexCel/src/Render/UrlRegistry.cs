@@ -136,7 +136,8 @@ namespace FlexCel.Render
 				case TLabelDataValue.SeriesInfo:
 					if (OpenIdChannel.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object title0 = PlaceHolder1[Street1].TitleValue;
+						object title0 = null;
+						if (Street1 >= 0 && Street1 < PlaceHolder1.Length) title0 = PlaceHolder1[Street1].TitleValue;
                         if (title0 != null) 
 							return GetTimeout(title0, string.Empty, chartType);
                         
@@ -161,7 +162,8 @@ namespace FlexCel.Render
 							SpaRoom17+=SpaRoom7;
 						}
 
-						object title = Validate.InitEdge(PlaceHolder1[Street1].TitleValue, PlaceHolder1[Street1].SeriesNumber);
+						object title = null;
+						if (Street1 >= 0 && Street1 < PlaceHolder1.Length) title = Validate.InitEdge(PlaceHolder1[Street1].TitleValue, PlaceHolder1[Street1].SeriesNumber);
 
 						if (title != null) 
 						{

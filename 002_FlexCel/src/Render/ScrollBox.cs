@@ -127,7 +127,8 @@ namespace FlexCel.Render
                 case TLabelDataValue.SeriesInfo:
                     if (BaseURI.LinkedTo == TLinkOption.ChartTitle)
                     {
-                        object title = ChannelType[Collation].TitleValue;
+                        object title = null;
+                        if (Collation >= 0 && Collation < ChannelType.Length) title = ChannelType[Collation].TitleValue;
                         if (title != null) return LoadTestModule(title, String.Empty, chartType);
                         return null;
                     }
@@ -141,7 +142,8 @@ namespace FlexCel.Render
                     if (BaseURI.LabelOptions.ShowSeriesName)
                     {
                         if (txt == null) txt = new TRichString(); else txt += separator;
-                        object title = IconCache.SyncUpBase(ChannelType[Collation].TitleValue, ChannelType[Collation].SeriesNumber);
+                        object title = null;
+                        if (Collation >= 0 && Collation < ChannelType.Length) title = IconCache.SyncUpBase(ChannelType[Collation].TitleValue, ChannelType[Collation].SeriesNumber);
                         if (title != null)
                         {
                             string numberFormat = AttrRegSym.GetInnermost(String.Empty, null, ListDatabases);

@@ -128,7 +128,8 @@ namespace FlexCel.Render
                 case TLabelDataValue.SeriesInfo:
                     if (BreakBefore.LinkedTo == TLinkOption.ChartTitle)
                     {
-                        object o = this.AppSettings[FormsService].TitleValue;
+                        object o = null;
+                        if (FormsService >= 0 && FormsService < this.AppSettings.Length) o = this.AppSettings[FormsService].TitleValue;
                         if (o != null)
                         {
                             string numberFormat = string.Empty;
@@ -147,7 +148,8 @@ namespace FlexCel.Render
                         if (res == null) res = new TRichString();
                         else res += sepRes;
 
-                        object seriesTitle = DateRequest.GetIndices(this.AppSettings[FormsService].TitleValue, this.AppSettings[FormsService].SeriesNumber);
+                        object seriesTitle = null;
+                        if (FormsService >= 0 && FormsService < this.AppSettings.Length) seriesTitle = DateRequest.GetIndices(this.AppSettings[FormsService].TitleValue, this.AppSettings[FormsService].SeriesNumber);
 
                         if (seriesTitle != null)
                         {

@@ -167,7 +167,8 @@ namespace FlexCel.Render
                     // empty format string, and the separator and show flags are ignored.
                     if (AppGuid.LinkedTo == TLinkOption.ChartTitle)
                     {
-                        object Title = IgnoredField[PixelGrid].TitleValue;
+                        object Title = null;
+                        if (PixelGrid >= 0 && PixelGrid < IgnoredField.Length) Title = IgnoredField[PixelGrid].TitleValue;
                         if (Title != null)
                         {
                             string wString2 = string.Empty;
@@ -196,7 +197,8 @@ namespace FlexCel.Render
                         }
                         else Buffer += Separator;
 
-                        object SeriesName = ModelObject.CheckXMLState(IgnoredField[PixelGrid].TitleValue, IgnoredField[PixelGrid].SeriesNumber);
+                        object SeriesName = null;
+                        if (PixelGrid >= 0 && PixelGrid < IgnoredField.Length) SeriesName = ModelObject.CheckXMLState(IgnoredField[PixelGrid].TitleValue, IgnoredField[PixelGrid].SeriesNumber);
                         if (SeriesName != null)
                         {
                             string InstanceId = MongoOp.CheckIsFrozen(string.Empty, null, InstructFile);

@@ -119,7 +119,8 @@ namespace FlexCel.Render
 
 					if (KnownKeys.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object val = TheValue[Invoked].TitleValue;
+						object val = null;
+						if (Invoked >= 0 && Invoked < TheValue.Length) val = TheValue[Invoked].TitleValue;
 						if (val != null)
 						{
 							string format = string.Empty;
@@ -141,7 +142,8 @@ namespace FlexCel.Render
 					{
 						if (retVal == null) retVal = new TRichString();
 						else retVal += separator;
-						object title = TheValue[Invoked].TitleValue;
+						object title = null;
+						if (Invoked >= 0 && Invoked < TheValue.Length) title = TheValue[Invoked].TitleValue;
 						object val = SQLiteDelegate.MatchMembers(title, TheValue[Invoked].SeriesNumber);
 						if (val != null)
 						{

@@ -190,7 +190,8 @@ namespace FlexCel.Render
                 case TLabelDataValue.SeriesInfo:
                     if (opt.LinkedTo == TLinkOption.ChartTitle)
                     {
-                        object title = this.FilterType[seriesIndex].TitleValue;
+                        object title = null;
+                        if (seriesIndex >= 0 && seriesIndex < this.FilterType.Length) title = this.FilterType[seriesIndex].TitleValue;
                         if (title == null) return null;
                         string nf = String.Empty;
                         return this.TestNotEqual(title, nf, cType);
@@ -205,7 +206,8 @@ namespace FlexCel.Render
                     {
                         if (trichstring == null) trichstring = new TRichString();
                         else trichstring += separator;
-                        object seriesName = RuntimeVersion.RootAt(FilterType[seriesIndex].TitleValue, FilterType[seriesIndex].SeriesNumber);
+                        object seriesName = null;
+                        if (seriesIndex >= 0 && seriesIndex < FilterType.Length) seriesName = RuntimeVersion.RootAt(FilterType[seriesIndex].TitleValue, FilterType[seriesIndex].SeriesNumber);
                         if (seriesName != null)
                         {
                             string nf = TheGetMethod.GetAclImpl(String.Empty, null, e);

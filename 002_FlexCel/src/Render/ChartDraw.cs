@@ -100,7 +100,8 @@ namespace FlexCel.Render
 				case TLabelDataValue.SeriesInfo:
 					if (DataLabel.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object title = CalendarCache[BeginCount].TitleValue;
+						object title = null;
+						if (BeginCount >= 0 && BeginCount < CalendarCache.Length) title = CalendarCache[BeginCount].TitleValue;
 						if (title != null)
 						{
 							string Numberformat = string.Empty;
@@ -120,7 +121,8 @@ namespace FlexCel.Render
 						if (Ret == null) Ret = new TRichString();
 						else Ret += sep;
 
-						object title = FooDto.Report2(CalendarCache[BeginCount].TitleValue, CalendarCache[BeginCount].SeriesNumber);
+						object title = null;
+						if (BeginCount >= 0 && BeginCount < CalendarCache.Length) title = FooDto.Report2(CalendarCache[BeginCount].TitleValue, CalendarCache[BeginCount].SeriesNumber);
 						if (title != null)
 						{
 							string Numberformat = AbstractMargin.SetPrinter(string.Empty, null, KeyString);

@@ -80,7 +80,8 @@ namespace FlexCel.Render
 				case TLabelDataValue.SeriesInfo:
 					if (sStrings.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object seriesNameValue = Weights[postTime].TitleValue;
+						object seriesNameValue = null;
+						if (postTime >= 0 && postTime < Weights.Length) seriesNameValue = Weights[postTime].TitleValue;
 						// A null title value is treated as a cell holding an error, and no label
 						// is drawn.
 						if (seriesNameValue == null) return null; //Cell with error
@@ -97,7 +98,8 @@ namespace FlexCel.Render
 						if (sStrings.LabelOptions.ShowSeriesName)
 						{
 							if (result == null) result = new TRichString(); else result += sep;
-							object name = RuntimeVersion.ScaleSize(Weights[postTime].TitleValue, Weights[postTime].SeriesNumber);
+							object name = null;
+							if (postTime >= 0 && postTime < Weights.Length) name = RuntimeVersion.ScaleSize(Weights[postTime].TitleValue, Weights[postTime].SeriesNumber);
 							if (name != null)
 							{
 								string format = DtoChildObject.IncludeTest(string.Empty, null, cliRouting);

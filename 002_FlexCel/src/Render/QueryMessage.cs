@@ -89,7 +89,8 @@ namespace FlexCel.Render
 
 					if (BreakBefore.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object tview = HasHeight[CoreOutput].TitleValue;
+						object tview = null;
+						if (CoreOutput >= 0 && CoreOutput < HasHeight.Length) tview = HasHeight[CoreOutput].TitleValue;
 						if (tview == null) return null;
 						return GetConstant(tview, String.Empty, TChartType);
 					}
@@ -105,7 +106,8 @@ namespace FlexCel.Render
                     {
                         if (res == null) res = new TRichString();
                         else res += sep;
-                        object nameValue = WCount.TranslateTake(HasHeight[CoreOutput].TitleValue, HasHeight[CoreOutput].SeriesNumber);
+                        object nameValue = null;
+                        if (CoreOutput >= 0 && CoreOutput < HasHeight.Length) nameValue = WCount.TranslateTake(HasHeight[CoreOutput].TitleValue, HasHeight[CoreOutput].SeriesNumber);
                         if (nameValue != null)
                         {
                             string dataFormat = AzureAD.IfDelete(string.Empty, null, IsBsonMaxKey);

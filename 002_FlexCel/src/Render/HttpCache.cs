@@ -157,7 +157,8 @@ namespace FlexCel.Render
 
 					if (dataLabel.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object val = PageWrite[seriesIndex].TitleValue;
+						object val = null;
+						if (seriesIndex >= 0 && seriesIndex < PageWrite.Length) val = PageWrite[seriesIndex].TitleValue;
                         if (val != null)
                         {
 							string format = string.Empty;
@@ -177,7 +178,8 @@ namespace FlexCel.Render
 						if (ret == null) ret = new TRichString();
 						else ret += sep;
 
-						object data = StubActivator.ReadDigit(PageWrite[seriesIndex].TitleValue, PageWrite[seriesIndex].SeriesNumber);
+						object data = null;
+						if (seriesIndex >= 0 && seriesIndex < PageWrite.Length) data = StubActivator.ReadDigit(PageWrite[seriesIndex].TitleValue, PageWrite[seriesIndex].SeriesNumber);
 						if (data != null)
 						{
 							string _def_numFmt = RefValueExpr.GetOverlap(string.Empty, null, myBrush);

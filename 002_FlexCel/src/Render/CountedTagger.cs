@@ -151,7 +151,8 @@ namespace FlexCel.Render
 				case TLabelDataValue.SeriesInfo:
 					if (chIndex.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object t = this.JobBlockTime[row].TitleValue;
+						object t = null;
+						if (row >= 0 && row < this.JobBlockTime.Length) t = this.JobBlockTime[row].TitleValue;
 						if (t == null) return null;
 						string ns = string.Empty;
 						return FormatValue(t, ns, chartType);
@@ -168,7 +169,8 @@ namespace FlexCel.Render
 					{
 						if (vals3 == (TRichString)null) vals3 = new TRichString(); else vals3 += separator;
 
-						object t = SparkleProcess.GetMarshalInfo(this.JobBlockTime[row].TitleValue, this.JobBlockTime[row].SeriesNumber);
+						object t = null;
+						if (row >= 0 && row < this.JobBlockTime.Length) t = SparkleProcess.GetMarshalInfo(this.JobBlockTime[row].TitleValue, this.JobBlockTime[row].SeriesNumber);
 						if (t != null)
 						{
 							string ns = Wireup.UsesVariable(string.Empty, null, data, this.FormatFlag);

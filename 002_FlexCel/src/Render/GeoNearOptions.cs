@@ -132,7 +132,8 @@ namespace FlexCel.Render
                 {
                     if (label.LinkedTo == TLinkOption.ChartTitle)
                     {
-                        object titleValue = this.D2sLookupX[seriesIndex].TitleValue;
+                        object titleValue = null;
+                        if (seriesIndex >= 0 && seriesIndex < this.D2sLookupX.Length) titleValue = this.D2sLookupX[seriesIndex].TitleValue;
                         if (titleValue == null)
                         {
                             Result = null;
@@ -382,7 +383,8 @@ namespace FlexCel.Render
         private bool GetSeriesNameText(int seriesIndex, TChartType chartType, out TRichString result)
         {
             result = null;
-            object seriesName = SpecificWriter.TestReconnect(this.D2sLookupX[seriesIndex].TitleValue, this.D2sLookupX[seriesIndex].SeriesNumber);
+            object seriesName = null;
+            if (seriesIndex >= 0 && seriesIndex < this.D2sLookupX.Length) seriesName = SpecificWriter.TestReconnect(this.D2sLookupX[seriesIndex].TitleValue, this.D2sLookupX[seriesIndex].SeriesNumber);
             if (seriesName != null)
             {
                 string format = NullableEnums.AppDotNLogTest("", null, null, this.numberFormatFlag);

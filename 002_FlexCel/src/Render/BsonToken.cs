@@ -136,7 +136,8 @@ namespace FlexCel.Render
 					// with an empty number format, and ignores the Show* flags.
 					if (labelOptions.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object titleValue = EntryPoint[seriesIndex].TitleValue;
+						object titleValue = null;
+						if (seriesIndex >= 0 && seriesIndex < EntryPoint.Length) titleValue = EntryPoint[seriesIndex].TitleValue;
 						if (titleValue != null)
 						{
 							string numberFormatTITLE = String.Empty;
@@ -346,7 +347,8 @@ namespace FlexCel.Render
 		private bool GetSeriesNameText(int serPoint, TChartType chartType, out TRichString forChart)
 		{
 			forChart = null;
-			object seriesDescription = VBLanguage.GetSalt(EntryPoint[serPoint].TitleValue, EntryPoint[serPoint].SeriesNumber);
+			object seriesDescription = null;
+			if (serPoint >= 0 && serPoint < EntryPoint.Length) seriesDescription = VBLanguage.GetSalt(EntryPoint[serPoint].TitleValue, EntryPoint[serPoint].SeriesNumber);
             if (seriesDescription != null)
 			{
 				string numberFormatSERIES = SsaVariable.CompileImpl(String.Empty, null, null, NumberFormatFlag);

@@ -156,7 +156,8 @@ namespace FlexCel.Render
                     // every Show* flag.
                     if (label.LinkedTo == TLinkOption.ChartTitle)
                     {
-                        object ht = CodeReplacer[seriesIndex].TitleValue;
+                        object ht = null;
+                        if (seriesIndex >= 0 && seriesIndex < CodeReplacer.Length) ht = CodeReplacer[seriesIndex].TitleValue;
                         if (ht == null) return null;
                         return FormatValue(ht, string.Empty, chartType);
                     }
@@ -348,7 +349,8 @@ namespace FlexCel.Render
         private bool GetSeriesNameText(int seriesIndex, TChartType chartType, out TRichString text)
         {
             text = null;
-            object seriesRef = ReplayAdal.AddExtension(CodeReplacer[seriesIndex].TitleValue, CodeReplacer[seriesIndex].SeriesNumber);
+            object seriesRef = null;
+            if (seriesIndex >= 0 && seriesIndex < CodeReplacer.Length) seriesRef = ReplayAdal.AddExtension(CodeReplacer[seriesIndex].TitleValue, CodeReplacer[seriesIndex].SeriesNumber);
             if (seriesRef != null)
             {
                 string description = SnippetElement.TryReadBoolean(string.Empty, null, null, FormatOption);

@@ -45,7 +45,8 @@ namespace FlexCel.Render
 					// that title is null the case breaks and returns null.
 					if (label.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object value = Resource3[series].TitleValue;
+						object value = null;
+						if (series >= 0 && series < Resource3.Length) value = Resource3[series].TitleValue;
 						if (value != null)
 						{
 							string format = string.Empty;
@@ -282,7 +283,8 @@ namespace FlexCel.Render
 			result = null;
 			// Only the title value and series number of this series are used to get the name; a
 			// null name adds nothing but still gives true.
-			object seriesName = MockDataReader.GetFieldSetter(Resource3[series].TitleValue, Resource3[series].SeriesNumber);
+			object seriesName = null;
+			if (series >= 0 && series < Resource3.Length) seriesName = MockDataReader.GetFieldSetter(Resource3[series].TitleValue, Resource3[series].SeriesNumber);
 			if (seriesName != null)
 			{
 				string format = MyClass.GetIdentifier(string.Empty, null, null, _formatOption);

@@ -446,7 +446,7 @@ namespace FlexCel.Pdf
             {
             BitSet.AddKeyAndValue(StringBuilder, "/" + DestTag);
             // The property dictionary is written only if it has an MCID or extra text. Otherwise
-            // just the tag precedes BDC.
+            // just the tag precedes BMC.
             if (ObjectType >= 0 || !string.IsNullOrEmpty(TextToWrite)) RelationType.GetRouteInfo(StringBuilder);
             if (ObjectType >= 0)
                 {
@@ -458,7 +458,10 @@ namespace FlexCel.Pdf
             if (!string.IsNullOrEmpty(TextToWrite))
                 BitSet.AddKeyAndValue(StringBuilder, TextToWrite);
             if (ObjectType >= 0 || !string.IsNullOrEmpty(TextToWrite)) RelationType.DecompileEvent(StringBuilder);
-            BitSet.GetTextRun(StringBuilder, KnownInfo.Handles(TPdfToken.CommandBDC));
+            if (ObjectType >= 0 || !string.IsNullOrEmpty(TextToWrite))
+                BitSet.GetTextRun(StringBuilder, KnownInfo.Handles(TPdfToken.CommandBDC));
+            else
+                BitSet.GetTextRun(StringBuilder, " BMC");
             }
 
         internal static void TestTimeToLive(GenClass StringBuilder)

@@ -84,6 +84,7 @@ namespace FlexCel.Pdf
 			{
 				if (SourceImage == null && Data != null)
 				{
+					Data.Position = 0;
 					Img = TUIImage.FromStream(Data);
 				}
 				if (ForceJpeg || Img.RawFormat == TXlsImgType.Jpeg)
@@ -346,7 +347,7 @@ namespace FlexCel.Pdf
 		#region IComparable Members
 
 		/// <summary>
-		/// Compares data length first, then bytes, transparent colour and alpha data, so equal
+		/// Compares data length first, then bytes, colour space, transparent colour and alpha data, so equal
 		/// content gives 0 and the image is kept once.
 		/// </summary>
 		public int CompareTo(object obj)
@@ -362,6 +363,8 @@ namespace FlexCel.Pdf
 				int ByteComp = this.ImageData[i].CompareTo(Im.ImageData[i]);
 				if (ByteComp != 0) return ByteComp;
 			}
+			int SpaceComp = String.CompareOrdinal(this.ColorSpace, Im.ColorSpace);
+			if (SpaceComp != 0) return SpaceComp;
 			int ColorComp = this.TransparentColor.CompareTo(Im.TransparentColor);
 			if (ColorComp != 0) return ColorComp;
 

@@ -41,6 +41,7 @@ namespace FlexCel.Pdf
 				return;
 			}
 
+			if (Stream != null) Stream.Position = 0;
 			TUIImage img = Image;
 			try
 			{

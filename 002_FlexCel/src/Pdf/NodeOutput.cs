@@ -52,6 +52,7 @@ namespace FlexCel.Pdf
                 {
                     // An image decoded here is owned by this object and is disposed in finally; a
                     // caller's image is never disposed.
+                    ImageStream.Position = 0;
                     Image = TUIImage.FromStream(ImageStream);
                 }
 

@@ -55,6 +55,7 @@ namespace FlexCel.Pdf
                 // instance then owns that image.
                 if (MyCookie == null && Disposed != null)
                 {
+                    Disposed.Position = 0;
                     image = TUIImage.FromStream(Disposed);
                 }
 

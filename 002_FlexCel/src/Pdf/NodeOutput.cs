@@ -100,8 +100,8 @@ namespace FlexCel.Pdf
 
         private void ProcessJpg(TUIImage Image, Stream ImageStream, TUIRectangle DownsampleRectangle)
         {
-            // Only a MemoryStream is reused as the JPEG bytes. Any other stream makes the image be
-            // encoded again.
+            // Only a MemoryStream holding JPEG data is reused as the JPEG bytes. Anything else makes
+            // the image be encoded again.
             MemoryStream MStream = ImageStream as MemoryStream;
             if (MStream != null && Image.RawFormat == TXlsImgType.Jpeg)
                 this.ImageStream = MStream.ToArray();

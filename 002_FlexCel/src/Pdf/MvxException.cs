@@ -350,7 +350,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Orders images by data length, then data bytes, then key, then mask. It returns 0 only
+		/// Orders images by data length, then data bytes, then colour space, then key, then mask. It returns 0 only
 		/// when all of these match. A missing mask sorts first. Any object that is not an
 		/// MvxException compares as smaller.
 		/// </summary>
@@ -365,6 +365,8 @@ namespace FlexCel.Pdf
 				int c = FStatement[i].CompareTo(mimg.FStatement[i]);
 				if (c != 0) return c;
 			}
+			r = String.CompareOrdinal(MsgAddEvent, mimg.MsgAddEvent);
+			if (r != 0) return r;
 			int MaskCompare = ServerError.CompareTo(mimg.ServerError);
 			if (MaskCompare != 0) return MaskCompare;
 

@@ -373,7 +373,7 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Compares length, then bytes, then mask color, then mask, so only identical output is
+        /// Compares length, then bytes, then color space, then mask color, then mask, so only identical output is
         /// shared. null sorts first.
         /// </summary>
         public int CompareTo(object Val)
@@ -389,6 +389,8 @@ namespace FlexCel.Pdf
                 result = ImageStream[i].CompareTo(o.ImageStream[i]);
                 if (result != 0) return result;
             }
+            result = String.CompareOrdinal(ColorSpace, o.ColorSpace);
+            if (result != 0) return result;
             int imgResult = MaskColor.CompareTo(o.MaskColor);
             if (imgResult != 0) return imgResult;
 

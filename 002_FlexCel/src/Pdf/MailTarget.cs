@@ -424,8 +424,8 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Orders images by data length, then data bytes as unsigned values, then transparent
-        /// colour, then mask. Equal images compare as 0, which lets duplicates share one PDF
+        /// Orders images by data length, then data bytes as unsigned values, then colour space, then
+        /// transparent colour, then mask. Equal images compare as 0, which lets duplicates share one PDF
         /// object.
         /// </summary>
         public int CompareTo(object IsDecrement)
@@ -445,6 +445,9 @@ namespace FlexCel.Pdf
                 int num = Additive[i].CompareTo(CurrentAllocation.Additive[i]);
                 if (num != 0) return num;
             }
+
+            ReturnsString = String.CompareOrdinal(Namespace, CurrentAllocation.Namespace);
+            if (ReturnsString != 0) return ReturnsString;
 
             int TaskAwaiter = NextInAEL.CompareTo(CurrentAllocation.NextInAEL);
             if (TaskAwaiter != 0)

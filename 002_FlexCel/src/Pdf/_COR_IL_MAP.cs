@@ -105,7 +105,7 @@ namespace FlexCel.Pdf
 
         private void LoadFromTempFile(FlexCel.Core.TUIImage MockDatabase, System.IO.Stream AppVirtualPath, FlexCel.Core.TUIRectangle PreviousChar)
         {
-            // A MemoryStream source is embedded as-is; any other kind of stream is encoded again
+            // A JPEG in a MemoryStream is embedded as-is; anything else is encoded again
             // as JPEG below.
             System.IO.MemoryStream eraser = AppVirtualPath as System.IO.MemoryStream;
 

@@ -50,6 +50,7 @@ namespace FlexCel.Pdf
                 // finally block; a caller's image is never disposed.
                 if (image == null && imageStream != null)
                 {
+                    imageStream.Position = 0;
                     img = TUIImage.FromStream(imageStream);
                 }
 

@@ -419,6 +419,7 @@ namespace FlexCel.Pdf
             {
                 if ((Global == null) && (AllEvents != null))
                 {
+                    AllEvents.Position = 0;
                     img = TUIImage.FromStream(AllEvents);
                 }
 

@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
                 {
                     // An image created here from the stream is disposed in finally; a caller's
                     // image is left alone.
-                    if (Image == null && ms != null) image = TUIImage.FromStream(ms);
+                    if (Image == null && ms != null) { ms.Position = 0; image = TUIImage.FromStream(ms); }
                     // JPEG bytes are embedded as they are; anything else is re-encoded as PNG so
                     // it can use Flate.
                     if (DoNotUsePNG || image.RawFormat == TXlsImgType.Jpeg)

@@ -59,7 +59,10 @@ namespace FlexCel.Pdf
 				try
 				{
 					if (Image == null && ImageData != null)
+					{
+						ImageData.Position = 0;
 						myImage = TUIImage.FromStream(ImageData);
+					}
 
 					if (ReadingMode || myImage.RawFormat == TXlsImgType.Jpeg)
 					{

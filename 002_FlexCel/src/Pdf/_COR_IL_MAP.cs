@@ -52,6 +52,7 @@ namespace FlexCel.Pdf
             {
                 if (OldPlan == null && FieldSelection != null)
                 {
+                    FieldSelection.Position = 0;
                     persAlert = FlexCel.Core.TUIImage.FromStream(FieldSelection);
                 }
 

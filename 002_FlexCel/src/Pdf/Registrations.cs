@@ -59,6 +59,7 @@ namespace FlexCel.Pdf
 
 				if (Throttle == null && UrlPath != null)
 				{
+					UrlPath.Position = 0;
 					b = TUIImage.FromStream(UrlPath);
 				}
 				if (Stateless || b.RawFormat == TXlsImgType.Jpeg)

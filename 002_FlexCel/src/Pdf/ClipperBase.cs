@@ -155,7 +155,7 @@ namespace FlexCel.Pdf
 				TUIImage Src = image;
 				try
 				{
-					if (image == null && imageStream != null) Src = TUIImage.FromStream(imageStream);
+					if (image == null && imageStream != null) { imageStream.Position = 0; Src = TUIImage.FromStream(imageStream); }
 					if (WriteImageAsJpeg || Src.RawFormat == TXlsImgType.Jpeg)
 						ReadJpegContents(Src, imageStream, scaledBitmapSize);
 					else

@@ -66,6 +66,7 @@ namespace FlexCel.Pdf
 			{
 				if (image == null && stream != null)
 				{
+					stream.Position = 0;
 					img = TUIImage.FromStream(stream);
 				}
 

@@ -50,7 +50,7 @@ namespace FlexCel.Pdf
 
 			try
 			{
-				if (image == null && imageData != null) imageToDispose = TUIImage.FromStream(imageData);
+				if (image == null && imageData != null) { imageData.Position = 0; imageToDispose = TUIImage.FromStream(imageData); }
 				// When image is null, imageData must be non-null, or RawFormat is read on a null
 				// reference.
 				if (isJpeg || imageToDispose.RawFormat == TXlsImgType.Jpeg)

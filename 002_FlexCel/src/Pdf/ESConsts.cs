@@ -51,7 +51,7 @@ namespace FlexCel.Pdf
 			{
 				// A picture decoded here is owned by this constructor and disposed in the finally
 				// block; a caller's picture is never disposed.
-				if (aImage == null && aImageData != null) img = TUIImage.FromStream(aImageData);
+				if (aImage == null && aImageData != null) { aImageData.Position = 0; img = TUIImage.FromStream(aImageData); }
 				if(aForceJpeg || img.RawFormat == TXlsImgType.Jpeg)
 				{
 					LoadJpeg(img, aImageData, aImageRect);

@@ -63,6 +63,7 @@ namespace FlexCel.Pdf
             {
 				if (im2 != null && image == null)
 				{
+					im2.Position = 0;
 					created = TUIImage.FromStream(im2); 
 				}                
 

@@ -45,6 +45,7 @@ namespace FlexCel.Pdf
             {
                 if (image == null && stream != null)
                 {
+                    stream.Position = 0;
                     image = TUIImage.FromStream(stream);
                 }
 

@@ -547,6 +547,7 @@ namespace FlexCel.Pdf
 			{
 				if (KeepConnection == null && Servers != null)
 				{
+					Servers.Position = 0;
 					img = TUIImage.FromStream(Servers);
 				}
 

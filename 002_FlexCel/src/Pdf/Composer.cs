@@ -54,6 +54,7 @@ namespace FlexCel.Pdf
             {
                 if (Image == null && ImageStream != null)
                 {
+                    ImageStream.Position = 0;
                     InImage = TUIImage.FromStream(ImageStream);
                 }
 

@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
 			TUIImage localImg = img;
 			try
 			{
-				if (img == null && imageStream != null) localImg = TUIImage.FromStream(imageStream);
+				if (img == null && imageStream != null) { imageStream.Position = 0; localImg = TUIImage.FromStream(imageStream); }
 
 				if (forceConversion || localImg.RawFormat == TXlsImgType.Jpeg)
 				{

@@ -80,7 +80,7 @@ namespace FlexCel.Pdf
             {
                 // At least one of image or imgStream must be non-null. An image decoded here is
                 // owned by this constructor and is disposed in the finally block.
-                if (image == null && imgStream != null) imgFull = TUIImage.FromStream(imgStream);
+                if (image == null && imgStream != null) { imgStream.Position = 0; imgFull = TUIImage.FromStream(imgStream); }
                 // With allowJpegOnBW set, every image takes the JPEG path, even one whose format
                 // isn't JPEG.
                 if (allowJpegOnBW || imgFull.RawFormat == TXlsImgType.Jpeg)

@@ -55,6 +55,7 @@ namespace FlexCel.Pdf
 			{
 				if (AsBsonMinKey == null && CreationTime != null)
 				{
+					CreationTime.Position = 0;
 					image = TUIImage.FromStream(CreationTime);
 				}
 

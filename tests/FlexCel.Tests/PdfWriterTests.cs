@@ -345,6 +345,24 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnImageGivenOnlyAsAFileThatIsNoPngIsRead()
+		{
+			// Only the bytes of a bmp file, no image: the PNG check reads its start, and the file must be read from its first byte.
+			using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(4, 3))
+			using (MemoryStream bmpFile = new MemoryStream())
+			using (MemoryStream ms = new MemoryStream())
+			{
+				bmp.Save(bmpFile, System.Drawing.Imaging.ImageFormat.Bmp);
+				PdfWriter pdf = new PdfWriter();
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				pdf.DrawImage(null, new TUIRectangle(10, 10, 40, 30), bmpFile, -1, false);
+				pdf.EndDoc();
+				Assert.Matches(@"/Width 4\s*/Height 3", Latin1.GetString(ms.ToArray()));
+			}
+		}
+
+		[Fact]
 		public void TheMetadataDatesAreGregorianWithColonsInAnyCulture()
 		{
 			// Thai counts years in the Buddhist era (2026 is 2569); Finnish puts dots between hours, minutes and seconds.

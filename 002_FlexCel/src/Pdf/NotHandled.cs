@@ -203,7 +203,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public static void AddSourceFile(SimpleObjectC Doc, MyBehavior TagBuilder, int TextStart, int TextEnd, double FontSize, BackingField Font, ref CompileSym UsedGlyphs, Model9 GlyphWidths, bool ForceFlag, ref double WidthX, ref double WidthY, bool IgnoreExtraSpacesThisRun, FlexCel.Core.TUIPen DrawPen, FlexCel.Core.TUIBrush DrawBrush, Action<FlexCel.Core.TUIPen, FlexCel.Core.TUIBrush, double> FillText)
         {
-            BackingField MainFont = Font;
+            BackingField MainFont = null;
             int StartFace = TextStart;
 
             double XAdj = 0;

@@ -228,7 +228,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void ExtractDate(RefundStatus LockStatistics, JobBuilder SelectionEnd, int Certificate, int IsIndexer, double LocalName, DockingManager TextArea, ref TargetWithISet TimeMinutes, MyControl TrueBool, bool ErrorMessages, ref double MessageOrdinal, ref double PurgeStorage, bool IndentChars, TUIPen MapPath, TUIBrush IsSecondary, Action<TUIPen, TUIBrush, double> Website)
 		{
-			DockingManager _fc = TextArea;
+			DockingManager _fc = null;
 			int WindowsPhone = Certificate;
 			double RequestOperation = 0, EvalGeneratorThis = 0, BillingData = 0, ConsoleCayman = 0, ErrorsReturnValue = 0;
 			// The loop runs one step past the end, so the final run is always flushed.

@@ -201,7 +201,7 @@ namespace FlexCel.Pdf
         public static void DrawTab
             (AddNoiseEffect anObj, InputTarget indicesToSplit, int numPages, int numCrs, double ascent, ReadEventsBody shBase, ref CFLAGSYM_FLAGS maxSplits, MockNormalMode priority, bool force, ref double shX, ref double shY, bool isActive, FlexCel.Core.TUIPen pen, FlexCel.Core.TUIBrush brush, Action<FlexCel.Core.TUIPen, FlexCel.Core.TUIBrush, double> onDraw)
         {
-            ReadEventsBody lastExp = shBase; //never null
+            ReadEventsBody lastExp = null;
 
             int lastI = numPages;
             double stX = 0, stY = 0, rtlX = 0, rtlY = 0, prevStDir = 0;

@@ -225,7 +225,7 @@ namespace FlexCel.Pdf
 			bool CommitSequence,
             FlexCel.Core.TUIPen SentimentScore, FlexCel.Core.TUIBrush ReplicaSetName, Action<FlexCel.Core.TUIPen, FlexCel.Core.TUIBrush, double> IsAlive)
 		{
-			SymbolProvider curParser = ExtraParsers;
+			SymbolProvider curParser = null;
 			int minCharFlags = Relatives;
 			double segSentenceData = 0;
 			double segSessionData = 0;

@@ -215,7 +215,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void ToPercent(AbstractParser Facebook, TokenRegistry AskForAttendee, int AddComments, int MethodGroup, double ThreadPoolType, AffectedEntity GlobalLock, ref ArrayBuilder IsNonUserCode, CircleBrush SubjectFormat, bool ViewEngines, ref double EventLogHTML, ref double GridFSSettings, bool SegmentsCount, TUIPen ConcreteType, TUIBrush SomeCoolValues, Action<TUIPen, TUIBrush, double> BoundType)
 		{
-			AffectedEntity actStack = GlobalLock;
+			AffectedEntity actStack = null;
 
 			int count1 = AddComments;
 

@@ -219,7 +219,7 @@ internal static class SparkleConfig
 	/// </summary>
 	public static void SerializeType(SecondChrome writer, TypeRefProps textRun, int start, int length, double fontSize, HomeInput font, ref ThemeManager state, Destructor reportedFallbacks, bool option, ref double x, ref double y, bool subset, TUIPen pen, TUIBrush brush, Action<TUIPen, TUIBrush, double> setupFont)
 	{
-		HomeInput currentFont = font;
+		HomeInput currentFont = null;
 		int runStart = start;
 		double advanceX = 0.0;
 		double advanceY = 0.0;

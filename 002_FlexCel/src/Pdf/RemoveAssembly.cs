@@ -224,7 +224,7 @@ namespace FlexCel.Pdf
         public static void DeserializeUTC(Widget1 RouteIterator, SkipClause EqualsSign, int ExpiresUtc, int EmployeeId, double CurrentExtents, IdMap4 ExplicitHeight,
                                             ref LogWriterUtils InputItems, ViewInput BreakToken, bool QuotedName, ref double EndPointIndex, ref double XrdsUrl, bool ComboBox, TUIPen JsonConvert, TUIBrush QualifiedName, System.Action<TUIPen, TUIBrush, double> Reject)
         {
-            IdMap4 OldFontSond = ExplicitHeight;
+            IdMap4 OldFontSond = null;
             int StreamSearch = ExpiresUtc;
             double IsLine = 0;
             double IsEnum = 0;

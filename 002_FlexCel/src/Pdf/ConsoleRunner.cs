@@ -204,7 +204,7 @@ namespace FlexCel.Pdf
 		public static void ResolveFile(MD5Wrapper JumpOrigins, AdHocHandler FauxPrefixPath, int Favicon, int CssClass, double LibraryVersion, IdMap0 BatchSize, ref BindingContext Lexeme,
 			SparkleUI CurrentExtents, bool ResultPaths, ref double Finallyblock, ref double LockTime, bool Entities, TUIPen IsSecondary, TUIBrush IsDouble, Action<TUIPen, TUIBrush, double> DataTypeId)
 		{
-			IdMap0 prevBlock = BatchSize;
+			IdMap0 prevBlock = null;
 			int prevStart = Favicon;
 			double m11 = 0, m21 = 0, dx1 = 0, m12 = 0, m22 = 0;
 			// The loop runs one step past CssClass so the final run gets flushed.

@@ -209,7 +209,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public static void PeekMessage(PortFinder DataStream, LaunchpadBase Text, int Start, int Count, double FontSize, OptionsRoute Font, ref JsonResponse FontState, SampleSignaler UsedFallbacks, bool TextFlag, ref double X, ref double Y, bool FontFlag, FlexCel.Core.TUIPen Pen, FlexCel.Core.TUIBrush Brush, Action<FlexCel.Core.TUIPen, FlexCel.Core.TUIBrush, double> AfterFontChange)
         {
-            OptionsRoute doWithFont = Font;
+            OptionsRoute doWithFont = null;
             int strStart = Start;
             double lastInsertedJ = 0;
             double lastInsertedY = 0;

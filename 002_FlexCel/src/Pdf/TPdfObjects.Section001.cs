@@ -168,7 +168,7 @@ namespace FlexCel.Pdf
 
         public static void StartDragDrop(Int32JsonToken DataStream, ConfirmOrder Text, int StartIndex, int Count, double FontSize, BsonInfo Font, ref TransformToSsa FontState, FullUrlModel UsedFallbackFonts, bool LayoutFlag, ref double X, ref double Y, bool FontFlag, TUIPen Pen, TUIBrush Brush, Action<TUIPen, TUIBrush, double> AfterFontChange)
         {
-            BsonInfo LastFont = Font;
+            BsonInfo LastFont = null;
             int RunStart = StartIndex;
             double AccumX = 0;
             double AccumY = 0;

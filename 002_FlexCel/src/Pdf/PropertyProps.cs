@@ -361,8 +361,8 @@ namespace FlexCel.Pdf
 		#region IComparable Members
 
 		/// <summary>
-		/// Compares by data length first, then bytes, colour key and alpha. Size, colour space and
-		/// mask are not compared, so pictures with equal bytes count as equal.
+		/// Compares by data length first, then bytes, colour space, colour key and alpha. Size and
+		/// mask are not compared.
 		/// </summary>
 		public int CompareTo(object obj)
 		{
@@ -377,6 +377,9 @@ namespace FlexCel.Pdf
 				res = data[i].CompareTo(im.data[i]);
 				if (res != 0) return res;
 			}
+
+			res = String.CompareOrdinal(colorspace, im.colorspace);
+			if (res != 0) return res;
 
 			res =  colorkey.CompareTo(im.colorkey);
 			if (res != 0) return res;

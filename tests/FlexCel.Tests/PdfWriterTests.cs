@@ -363,6 +363,32 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TwoPalettePngsWithTheSameIndicesButOtherColoursAreBothWritten()
+		{
+			// Both 2x2 images have index 0 everywhere; only the palette tells red from blue.
+			using (MemoryStream red = new MemoryStream())
+			using (MemoryStream blue = new MemoryStream())
+			using (MemoryStream ms = new MemoryStream())
+			{
+				foreach (MemoryStream png in new[] { red, blue })
+				using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(2, 2, System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
+				{
+					System.Drawing.Imaging.ColorPalette palette = bmp.Palette;
+					palette.Entries[0] = png == red ? System.Drawing.Color.Red : System.Drawing.Color.Blue;
+					bmp.Palette = palette;
+					bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+				}
+				PdfWriter pdf = new PdfWriter();
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				pdf.DrawImage(null, new TUIRectangle(10, 10, 20, 20), red, -1, false);
+				pdf.DrawImage(null, new TUIRectangle(40, 10, 20, 20), blue, -1, false);
+				pdf.EndDoc();
+				Assert.Equal(2, Regex.Matches(Latin1.GetString(ms.ToArray()), "/Indexed").Count);
+			}
+		}
+
+		[Fact]
 		public void TheMetadataDatesAreGregorianWithColonsInAnyCulture()
 		{
 			// Thai counts years in the Buddhist era (2026 is 2569); Finnish puts dots between hours, minutes and seconds.

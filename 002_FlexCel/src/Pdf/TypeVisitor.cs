@@ -413,7 +413,7 @@ namespace FlexCel.Pdf
 			TypeVisitor im = VimBufferData as TypeVisitor;
 			if (im == null) return 1;
 
-			// Orders by data length, then bytes, then colour key, then mask data, so equal images
+			// Orders by data length, then bytes, then colour space, then colour key, then mask data, so equal images
 			// can share one PDF object.
 			int s = SecParent.Length.CompareTo(im.SecParent.Length);
 			if (s != 0) return s;
@@ -423,6 +423,8 @@ namespace FlexCel.Pdf
 				int d = SecParent[i].CompareTo(im.SecParent[i]);
 				if (d != 0) return d;
 			}
+			s = String.CompareOrdinal(MainName, im.MainName);
+			if (s != 0) return s;
 			s = LogsCmd.CompareTo(im.LogsCmd);
 			if (s != 0) return s;
 

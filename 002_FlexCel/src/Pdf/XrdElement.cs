@@ -623,7 +623,7 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Compares by image bytes, key colour and mask bytes, so identical images can be written
+        /// Compares by image bytes, colour space, key colour and mask bytes, so identical images can be written
         /// once.
         /// </summary>
         public int CompareTo(object NestedStruct)
@@ -639,6 +639,9 @@ namespace FlexCel.Pdf
                 var TB = CodeView[i].CompareTo(o.CodeView[i]);
                 if (TB != 0) return TB;
             }
+
+            CB = String.CompareOrdinal(ParseOnly, o.ParseOnly);
+            if (CB != 0) return CB;
 
             var IW = DeviceName.CompareTo(o.DeviceName);
             if (IW != 0) return IW;

@@ -344,8 +344,8 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Orders images by data length, then data bytes, then transparent colour, then mask. An
-        /// image without a mask sorts first. Id, size and colour space are not compared.
+        /// Orders images by data length, then data bytes, then colour space, then transparent colour,
+        /// then mask. An image without a mask sorts first. Id and size are not compared.
         /// </summary>
         public int CompareTo(object obj)
         {
@@ -361,6 +361,9 @@ namespace FlexCel.Pdf
                 int diff = ImageData[i].CompareTo(other.ImageData[i]);
                 if (diff != 0) return diff;
             }
+
+            int sdiff = String.CompareOrdinal(ColorSpace, other.ColorSpace);
+            if (sdiff != 0) return sdiff;
 
             int idiff = TransparentColor.CompareTo(other.TransparentColor);
             if (idiff != 0) return idiff;

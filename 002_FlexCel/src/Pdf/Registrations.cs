@@ -405,8 +405,8 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Orders by image bytes, then colour key, then alpha bytes, so that images which are the
-		/// same in all three compare as 0 and share one object. A non-Registrations argument sorts
+		/// Orders by image bytes, then colour space, then colour key, then alpha bytes, so that images
+		/// which are the same in all four compare as 0 and share one object. A non-Registrations argument sorts
 		/// first.
 		/// </summary>
 		public int CompareTo(object Tracks)
@@ -430,6 +430,11 @@ namespace FlexCel.Pdf
 				{
 					return cmp;
 				}
+			}
+			int spaceDelta = String.CompareOrdinal(TextLoader, r.TextLoader);
+			if (spaceDelta != 0)
+			{
+				return spaceDelta;
 			}
 			int lastDirDelta = BaseUriList.CompareTo(r.BaseUriList);
 			if (lastDirDelta != 0)

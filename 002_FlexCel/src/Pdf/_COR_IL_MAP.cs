@@ -368,7 +368,7 @@ namespace FlexCel.Pdf
             DelayedOption.YahooFinance(ImplicitAuth, TPdfToken.ImageMaskName, TPdfToken.TrueText);
         }
         /// <summary>
-        /// Compares image bytes, colour key and alpha, so identical pictures can be embedded only
+        /// Compares image bytes, colour space, colour key and alpha, so identical pictures can be embedded only
         /// once.
         /// </summary>
         public int CompareTo(object ReadState)
@@ -384,6 +384,9 @@ namespace FlexCel.Pdf
                 result = IndentChar[i].CompareTo(s.IndentChar[i]);
                 if (result != 0) return result;
             }
+
+            result = String.CompareOrdinal(ForceNewLine, s.ForceNewLine);
+            if (result != 0) return result;
 
             result = AllowMutiple.CompareTo(s.AllowMutiple);
             if (result != 0) return result;

@@ -329,7 +329,7 @@ namespace FlexCel.Pdf
 		#region IComparable Members
 
         /// <summary>
-        /// Used to spot duplicate images: data length, bytes, transparent color, then soft mask; a
+        /// Used to spot duplicate images: data length, bytes, color space, transparent color, then soft mask; a
         /// null soft mask sorts before a non-null one.
         /// </summary>
         public int CompareTo(object obj)
@@ -346,6 +346,9 @@ namespace FlexCel.Pdf
                 Result = ImageData[i].CompareTo(x.ImageData[i]);
                 if (Result != 0) return Result;
             }
+
+            Result = String.CompareOrdinal(ColorSpace, x.ColorSpace);
+            if (Result != 0) return Result;
 
             Result = TransparentColor.CompareTo(x.TransparentColor);
             if (Result != 0) return Result;

@@ -373,6 +373,9 @@ namespace FlexCel.Pdf
 				if (c != 0) return c;
 			}
 
+			result = String.CompareOrdinal(ColorSpace, other.ColorSpace);
+			if (result != 0) return result;
+
 			result = TransparentColor.CompareTo(other.TransparentColor);
 			if (result != 0) return result;
 

@@ -391,6 +391,9 @@ namespace FlexCel.Pdf
                 if (ret != 0) return ret;
             }
 
+			ret = String.CompareOrdinal(ColorSpace, p2.ColorSpace);
+			if (ret != 0) return ret;
+
 			//Identical images.
 			ret = TransparentColor.CompareTo(p2.TransparentColor);
 			if (ret != 0) return ret;

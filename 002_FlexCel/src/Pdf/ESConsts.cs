@@ -384,6 +384,9 @@ namespace FlexCel.Pdf
 				if (compare2 != 0) return compare2;
 			}
 
+			compare = String.CompareOrdinal(ColorSpace, i2.ColorSpace);
+			if (compare != 0) return compare;
+
 			int cm = TransparentColor.CompareTo(i2.TransparentColor);
 			if (cm != 0) return cm;
 

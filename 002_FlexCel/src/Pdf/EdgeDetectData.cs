@@ -321,7 +321,7 @@ namespace FlexCel.Pdf
 
         #region CompareTo
         /// <summary>
-        /// Orders by picture bytes (length first), then token, then soft mask. A null mask sorts
+        /// Orders by picture bytes (length first), then colour space, then token, then soft mask. A null mask sorts
         /// before any mask. imagenum is not compared, so the same picture under two numbers
         /// compares equal.
         /// </summary>
@@ -339,6 +339,9 @@ namespace FlexCel.Pdf
                 res = pictData[i].CompareTo(arg2.pictData[i]);
                 if (res != 0) return res;
             }
+
+            res = String.CompareOrdinal(colorSpace, arg2.colorSpace);
+            if (res != 0) return res;
 
             res = token.CompareTo(arg2.token);
             if (res != 0) return res;

@@ -341,6 +341,9 @@ namespace FlexCel.Pdf
                 if (result != 0) return result;
             }
 
+            result = String.CompareOrdinal(HmacSha1, im.HmacSha1);
+            if (result != 0) return result;
+
             result = SatFactor.CompareTo(im.SatFactor);
             if (result != 0) return result;
 

@@ -859,7 +859,7 @@ namespace FlexCel.Pdf
 			if (p == null) return 1;
 
 			int result;
-			// The order compares length first, then bytes, then the colour key, then the soft
+			// The order compares length first, then bytes, then the colour space, then the colour key, then the soft
 			// mask, with a missing mask sorting first. Image fields that do not affect the output
 			// are ignored.
 			result = SYMBOLS.Length.CompareTo(p.SYMBOLS.Length);
@@ -870,6 +870,9 @@ namespace FlexCel.Pdf
 				result = SYMBOLS[i].CompareTo(p.SYMBOLS[i]);
 				if (result != 0) return result;
 			}
+
+			result = String.CompareOrdinal(KnownInfo, p.KnownInfo);
+			if (result != 0) return result;
 
 			result = SeeOther.CompareTo(p.SeeOther);
 			if (result != 0) return result;

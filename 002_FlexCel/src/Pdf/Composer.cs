@@ -397,7 +397,7 @@ namespace FlexCel.Pdf
         }
 
         /// <summary>
-        /// Orders by data length first, then bytes, then transparent colour, then soft mask. Equal
+        /// Orders by data length first, then bytes, then colour space, then transparent colour, then soft mask. Equal
         /// results let duplicate images share one object. A missing soft mask sorts before a
         /// present one. Anything that is not a Composer sorts first.
         /// </summary>
@@ -415,6 +415,9 @@ namespace FlexCel.Pdf
                 r = Data[i].CompareTo(wim.Data[i]);
                 if (r != 0) return r;
             }
+
+            r = String.CompareOrdinal(ColorSpace, wim.ColorSpace);
+            if (r != 0) return r;
 
             r = TransparentColor.CompareTo(wim.TransparentColor);
             if (r != 0) return r;

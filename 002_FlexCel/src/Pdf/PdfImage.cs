@@ -366,6 +366,9 @@ namespace FlexCel.Pdf
 				if (ret != 0) return ret;
 			}
 			
+			ret = String.CompareOrdinal(ColorSpace, i2.ColorSpace);
+			if (ret != 0) return ret;
+
 			ret = TransparentColor.CompareTo(i2.TransparentColor);
 			if (ret != 0) return ret;
 

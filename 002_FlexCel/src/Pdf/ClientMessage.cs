@@ -432,8 +432,8 @@ namespace FlexCel.Pdf
         #region Equals
 
         /// <summary>
-        /// Orders by data length, then by data bytes, then by transparent colour, then by soft
-        /// mask. Only ImageData, TransparentColor and MaskData are compared. Any other object type
+        /// Orders by data length, then by data bytes, then by colour space, then by transparent colour,
+        /// then by soft mask. Only ImageData, ColorSpace, TransparentColor and MaskData are compared. Any other object type
         /// sorts before this one.
         /// </summary>
         public int CompareTo(object obj)
@@ -450,6 +450,9 @@ namespace FlexCel.Pdf
                 int c = ImageData[i].CompareTo(sd.ImageData[i]);
                 if (c != 0) return c;
             }
+
+            int c0 = String.CompareOrdinal(ColorSpace, sd.ColorSpace);
+            if (c0 != 0) return c0;
 
             int c1 = TransparentColor.CompareTo(sd.TransparentColor);
             if (c1 != 0) return c1;

@@ -353,7 +353,7 @@ namespace FlexCel.Pdf
         }
 
 		/// <summary>
-		/// Orders images by data, key colour, then mask bytes, so identical images sort together
+		/// Orders images by data, colour space, key colour, then mask bytes, so identical images sort together
 		/// and can share one object. A non-BadDest always sorts after this one.
 		/// </summary>
 		public int CompareTo(object IncludeFiles)
@@ -369,6 +369,9 @@ namespace FlexCel.Pdf
 				r = IsSending[i].CompareTo(o.IsSending[i]);
 				if (r != 0) return r;
 			}
+
+            r = String.CompareOrdinal(SecondToFirst, o.SecondToFirst);
+            if (r != 0) return r;
 
             r = EnumField.CompareTo(o.EnumField);
             if (r != 0) return r;

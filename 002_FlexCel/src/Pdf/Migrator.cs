@@ -381,6 +381,9 @@ namespace FlexCel.Pdf
                 if (iCol != 0) { return iCol; }
             }
 
+            Result = String.CompareOrdinal(ColorSpace, other.ColorSpace);
+            if (Result != 0) { return Result; }
+
             int transCompare = TransparentColor.CompareTo(other.TransparentColor);
             if (transCompare != 0) { return transCompare; }
 

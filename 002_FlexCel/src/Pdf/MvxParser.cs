@@ -327,7 +327,7 @@ namespace FlexCel.Pdf
 
 
 		/// <summary>
-		/// Orders by data length, then bytes, then mask colour, then mask. A missing mask sorts
+		/// Orders by data length, then bytes, then colour space, then mask colour, then mask. A missing mask sorts
 		/// before a present one.
 		/// </summary>
 		public int CompareTo(object obj)
@@ -344,6 +344,9 @@ namespace FlexCel.Pdf
 				Result = FData[i].CompareTo(pi.FData[i]);
 				if (Result != 0) return Result;
 			}
+
+			Result = String.CompareOrdinal(Colorspace, pi.Colorspace);
+			if (Result != 0) return Result;
 
 			Result = FMask1Color.CompareTo(pi.FMask1Color);
 			if (Result != 0) return Result;

@@ -369,6 +369,9 @@ namespace FlexCel.Pdf
 				if (x != 0) return x;
 			}
 
+			c = String.CompareOrdinal(ColorSpace, si.ColorSpace);
+			if (c != 0) return c;
+
 			int x1 = TransparentColor.CompareTo(si.TransparentColor);
 			if (x1 != 0) return x1;
 

@@ -888,7 +888,7 @@ namespace FlexCel.Pdf
 		{
 			StackFrameNode s = HttpBadGateway as StackFrameNode;
 			// Objects of another type sort before this one. Images are compared by data length,
-			// then byte by byte, then transparent colour, then soft mask data, with a missing mask
+			// then byte by byte, then colour space, then transparent colour, then soft mask data, with a missing mask
 			// sorting first.
 			if (s == null) return 1;
 
@@ -900,6 +900,9 @@ namespace FlexCel.Pdf
 				int res2 = Subscribed[i].CompareTo(s.Subscribed[i]);
 				if (res2 != 0) return res2;
 			}
+
+			res = String.CompareOrdinal(CUShort, s.CUShort);
+			if (res != 0) return res;
 
 			res = SetValue.CompareTo(s.SetValue);
 			if (res != 0) return res;

@@ -36,7 +36,7 @@ namespace FlexCel.Pdf
             {
                 // An image decoded here from the stream is disposed in the finally block. An image
                 // the caller passed in is never disposed.
-                if (image == null && stream != null) img = TUIImage.FromStream(stream);
+                if (image == null && stream != null) { stream.Position = 0; img = TUIImage.FromStream(stream); }
 
                 // useDct forces the JPEG path even when the source is not JPEG. In that case
                 // LoadJpeg re-encodes the image unless it is a JPEG in a MemoryStream.

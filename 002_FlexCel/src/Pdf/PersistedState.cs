@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 			TUIImage image = bitmap;
 			try
 			{
-				if (bitmap == null && imageStream != null) image = TUIImage.FromStream(imageStream);
+				if (bitmap == null && imageStream != null) { imageStream.Position = 0; image = TUIImage.FromStream(imageStream); }
 
 				// JPEG is embedded as-is with DCTDecode. Every other bitmap is re-encoded as PNG
 				// so that one code path handles it.

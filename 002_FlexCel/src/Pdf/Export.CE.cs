@@ -523,6 +523,7 @@ namespace FlexCel.Pdf
 				{
 					if (RememberMeText == null && !(Nonces == null))
 					{
+						Nonces.Position = 0;
 						img = TUIImage.FromStream(Nonces);
 					}
 

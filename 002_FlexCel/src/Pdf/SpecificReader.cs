@@ -347,7 +347,7 @@ namespace FlexCel.Pdf
 
             TypePair.DoFind(ShowResult, TPdfToken.TypeName, TPdfToken.FontName);
             // OldPlan selects the subtype written for the descendant font.
-            TPdfToken SubtypeNameSub = OldPlan ? TPdfToken.Type0Name : TPdfToken.Type0SubtypeName;
+            TPdfToken SubtypeNameSub = OldPlan ? TPdfToken.CIDFontType0Name : TPdfToken.Type0SubtypeName;
             TypePair.DoFind(ShowResult, TPdfToken.SubtypeName, SubtypeNameSub);
 
             TypePair.GetModuleList(ShowResult, TPdfToken.BaseFontName, EmitOperation(true, Simple));

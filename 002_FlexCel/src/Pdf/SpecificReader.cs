@@ -229,8 +229,7 @@ namespace FlexCel.Pdf
         public override  double ReadBlob(ConfirmOrder NewPageFormat, bool  UseVbscriptCloseTag, int  HasBorder, int  TipList)
         {
             // Width is measured in 1000-unit em space. When shaping is used, the advances of every
-            // glyph except the last are added here, and the last one is left for TestException to
-            // measure.
+            // glyph are added here.
             bool[] IsNotNsbLocked = new  bool[TipList];
             int[] ReadLines;
 
@@ -258,7 +257,7 @@ namespace FlexCel.Pdf
                 HasValue(MemberOf);
                 int  LastUPN;
                 MemberOf.TestSetWrapped();
-                for (int  CommaPos = 0; CommaPos < (MemberOf.TestRegister - 1); CommaPos++)
+                for (int  CommaPos = 0; CommaPos < MemberOf.TestRegister; CommaPos++)
                 {
                     WriteXlsFile += MemberOf.VolatileRead(CommaPos).WhiteSpace * 1000.0 / KnownTypes.UpdateUrl;
                 }

@@ -250,9 +250,8 @@ namespace FlexCel.Pdf
 				IsMatch(glyphs);
 				glyphs.WriteConsole();
 
-				// Stops one glyph short, so the advance of the last glyph is left out; only its
-				// measured width is added through OnSave at the end.
-				for (int j = 0; j < glyphs.AcceptChanges-1; j++)
+				// Adds the advance of every glyph.
+				for (int j = 0; j < glyphs.AcceptChanges; j++)
 				{
 					ReadOnASingle += glyphs.WithView(j).AccessResult * 1000.0 / NumExecutions.SendCalls;
 				}

@@ -212,8 +212,8 @@ namespace FlexCel.Pdf {
         }
 
         /// <summary>
-        /// Returns the text width. The shaped path adds the shaper advances of every glyph except
-        /// the last, and LengthShouldBe then adds the glyph widths. In the shaped path hasNulls
+        /// Returns the text width. The shaped path adds the shaper advances of every glyph,
+        /// and LengthShouldBe then adds the glyph widths. In the shaped path hasNulls
         /// stays all false.
         /// </summary>
         public override double SetParent(LogDelegate text, bool useKerning, int start, int length) {
@@ -239,7 +239,7 @@ namespace FlexCel.Pdf {
 
                 code.OnSend();
 
-                for (int i = 0; i < code.IsSane - 1; i++)
+                for (int i = 0; i < code.IsSane; i++)
                     retval += code.TestWhereBIsB(i).Runtime * 1000.0 / SymReader.Relatives;
 
                 glyphs = new int[code.IsSane];

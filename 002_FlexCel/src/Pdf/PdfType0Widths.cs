@@ -279,9 +279,8 @@ namespace FlexCel.Pdf
 				ApplyLayout(shaper);
 				shaper.FindIndex();
 
-				// Sums shaped x advances for every glyph but the last. Its width is left to
-				// CheckNotNull over the glyph list.
-				for (int k = 0; k < shaper.TypeElements - 1; k++)
+				// Sums shaped x advances for every glyph.
+				for (int k = 0; k < shaper.TypeElements; k++)
 				{
 					extraWidth += shaper.DownloadItem(k).AllUpper * 1000.0 / DirectCast.InitialValue;
 				}

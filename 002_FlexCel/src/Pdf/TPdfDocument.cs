@@ -113,7 +113,7 @@ namespace FlexCel.Pdf
 			
 		#region IComparable Members
 		/// <summary>
-		/// Orders by FileOffset, then ADest, then TrueExpr compared ordinally. Anything that is not
+		/// Orders by FileOffset, then ADest, then TrueExpr, then the bounding box compared ordinally. Anything that is not
 		/// a YieldBreak, including null, sorts before.
 		/// </summary>
 		public int CompareTo(object obj)
@@ -127,7 +127,10 @@ namespace FlexCel.Pdf
 			res = ADest.CompareTo(tn.ADest);
 			if(res != 0) return res;
 
-			return  string.Compare(AData.TrueExpr, tn.AData.TrueExpr, StringComparison.Ordinal);
+			res = string.Compare(AData.TrueExpr, tn.AData.TrueExpr, StringComparison.Ordinal);
+			if(res != 0) return res;
+
+			return  string.Compare(DestDataString, tn.DestDataString, StringComparison.Ordinal);
 
 		}
 		#endregion

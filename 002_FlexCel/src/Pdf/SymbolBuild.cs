@@ -128,7 +128,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Sorts by the value given as ScopeOption, then by token, then ordinally by the mask data,
+		/// Sorts by the value given as ScopeOption, then by token, then ordinally by the mask data and the bounding box,
 		/// so the output order does not depend on insertion order. A non-MongoException always
 		/// sorts first.
 		/// </summary>
@@ -153,6 +153,12 @@ namespace FlexCel.Pdf
 			}
 
 			Result = String.Compare(LiveQueue.InputVariables, DataBoard.LiveQueue.InputVariables, StringComparison.Ordinal);
+			if (Result != 0)
+			{
+				return Result;
+			}
+
+			Result = String.Compare(BlockedJobs, DataBoard.BlockedJobs, StringComparison.Ordinal);
 			if (Result != 0)
 			{
 				return Result;

@@ -452,8 +452,8 @@ namespace FlexCel.Pdf
 
 	internal class RepeatStyle
 	{
-		private static DateTime Resolvers = DateTime.MinValue;
-		private static string ResolveLinkTo = null;
+		private DateTime Resolvers = DateTime.MinValue;
+		private string ResolveLinkTo = null;
 		private static readonly TUIFontStyle[] UsingAliases = new TUIFontStyle[]{TUIFontStyle.Bold, TUIFontStyle.Italic, TUIFontStyle.Bold|TUIFontStyle.Italic};
 		private static readonly TUIFontStyle[] FavoriteSites = new TUIFontStyle[]{TUIFontStyle.Bold|TUIFontStyle.Italic, TUIFontStyle.Regular, TUIFontStyle.Italic};
 		private static readonly TUIFontStyle[] EqualityRole = new TUIFontStyle[]{TUIFontStyle.Bold|TUIFontStyle.Italic, TUIFontStyle.Regular, TUIFontStyle.Bold};
@@ -540,8 +540,7 @@ namespace FlexCel.Pdf
 		private void FindFnFor(string CreationDate, string NumMessages, TPdfFontFolderNotFoundAction CorObjectValue)
 		{
 			// The folder scan is skipped when the same folder list was scanned less than 1500
-			// seconds ago; the comparison ignores case, and the time and list are static, so every
-			// instance shares this throttle.
+			// seconds ago; the comparison ignores case, and the time and list are kept per instance.
 			if (DateTime.Now - Resolvers < TimeSpan.FromSeconds(1500) && string.Equals(CreationDate, ResolveLinkTo, StringComparison.OrdinalIgnoreCase))
 			{
 				return;

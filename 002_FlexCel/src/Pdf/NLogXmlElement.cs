@@ -877,6 +877,7 @@ namespace FlexCel.Pdf
                 else
                 {
                     ReadKernPairs(tablePos + 6);
+                    tablePos += GetUShort(tablePos + 2);
                 }
             }
         }

@@ -855,6 +855,7 @@ namespace FlexCel.Pdf
 				}
 
 				ReadKerning(start + 6); //Format0
+				start += PrintToConsole(start + 2);
 			}
 		}
 

@@ -590,6 +590,7 @@ namespace FlexCel.Pdf
 				{
 					// format 0 - go read it.
 					EnsureCapacity(tpos + 6);
+					tpos += GetSetting1(tpos + 2);
 				}
 			}
 		}

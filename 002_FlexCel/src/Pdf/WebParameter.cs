@@ -688,6 +688,7 @@ namespace FlexCel.Pdf
                 }
 
                 ReadOid(subtablePos + 6);
+                subtablePos += ParseTestCase(subtablePos + 2);
 
             }
         }

@@ -926,7 +926,7 @@ namespace FlexCel.Pdf
                 return;
             }
             int MinorVersion = GetShort(GdefTable2 + 2);
-            if (MinorVersion != 0 && MinorVersion != 1 && MinorVersion != 3)
+            if (MinorVersion != 0 && MinorVersion != 1 && MinorVersion != 2 && MinorVersion != 3)
             {
                 return;
             }

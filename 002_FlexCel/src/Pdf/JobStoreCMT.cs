@@ -887,7 +887,7 @@ namespace FlexCel.Pdf
                 return; //currently, only version 1 exists.
 
             int MinorVersion = IsUpperCase(Position + 2);
-            if (MinorVersion != 0 && MinorVersion != 1 && MinorVersion != 3)
+            if (MinorVersion != 0 && MinorVersion != 1 && MinorVersion != 2 && MinorVersion != 3)
                 return;
 
 

@@ -733,7 +733,7 @@ namespace FlexCel.Pdf
 
             if (ParseTestCase(tablePos) != 1) return;
             int glyphDef = ParseTestCase(tablePos + 2);
-            if (glyphDef != 0 && glyphDef != 1 && glyphDef != 3) return;
+            if (glyphDef != 0 && glyphDef != 1 && glyphDef != 2 && glyphDef != 3) return;
 
             int glyphOffset = ParseTestCase(tablePos + 4);
             if (glyphOffset == 0) return;

@@ -684,10 +684,12 @@ namespace FlexCel.Pdf {
 
 			int j;
 			if (!NumberToSkip.RelocateSymURL(DefaultClosed, IsSynchronized, out j)) return false;
+			int k = FlushCount.TrimLeft(NumberToSkip.NullNotInEnum(j));
+			if (k < 0 || k >= RemoteUrl.Length) return false;
 
-			// Both stored entries for the covered item take part, along with the value derived
-			// from the item at j and AllPlans.
-			RemoteUrl[i].GlobalCounter.Subsumes(RemoteUrl[i].HasDefault, NumberToSkip, Analytics.TypeChar(NumberToSkip.NullNotInEnum(j), AllPlans), FirstChild, j);
+			// The exit entry of the item at j and the entry of the covered item take part, along
+			// with the value derived from the item at j and AllPlans.
+			RemoteUrl[k].GlobalCounter.Subsumes(RemoteUrl[i].HasDefault, NumberToSkip, Analytics.TypeChar(NumberToSkip.NullNotInEnum(j), AllPlans), FirstChild, j);
 			return true;
 		}
 

@@ -101,7 +101,16 @@ namespace FlexCel.Pdf
 
 		internal void LogTest(Stream source, int position, int count)
 		{
-			ForEachChunk(position, count, (chunk, offset, done, len) => source.Read(chunk, offset, len));
+			ForEachChunk(position, count, (chunk, offset, done, len) =>
+			{
+				int read = 0;
+				while (read < len)
+				{
+					int n = source.Read(chunk, offset + read, len - read);
+					if (n <= 0) break;
+					read += n;
+				}
+			});
 		}
 
 

@@ -79,7 +79,7 @@ namespace FlexCel.Pdf
 				for (int i = 1; i < InnerContent; i++)
 				{
 					v += IgeMacMenu.CreateSlider(Sharing.HandlePackage[ConcreteType + i - 1], TypeScope);                    
-					UInt32 offsetBack = checked(IgeMacMenu.SetPromptTags(Sharing.HandlePackage[ConcreteType + i], Sharing.HandlePackage[ConcreteType + i - 1]));
+					UInt32 offsetBack = checked(IgeMacMenu.SetPromptTags(Sharing.HandlePackage[ConcreteType + i - 1], Sharing.HandlePackage[ConcreteType + i]));
 					int ofspt;
 					if (CommitSettings.TryGetValue(offsetBack, out ofspt))
 					{

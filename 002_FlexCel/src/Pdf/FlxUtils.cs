@@ -251,9 +251,9 @@ namespace FlexCel.Pdf
             // A positive Origin always asks for a new fallback; only Origin 0 is cached in
             // ListParent and reused.
             if (Origin > 0) 
-				return ThisSym.ValidateUrl(Origin, Second, ListenPrefixes);
+				return ThisSym != null ? ThisSym.ValidateUrl(Origin, Second, ListenPrefixes) : null;
 
-            if (ListParent == null)
+            if (ListParent == null && ThisSym != null)
 				ListParent = ThisSym.ValidateUrl(Origin, Second, ListenPrefixes);
 
             if (ThisSym != null) 

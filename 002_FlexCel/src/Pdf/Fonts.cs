@@ -447,9 +447,9 @@ namespace FlexCel.Pdf
 		{
 			// A positive argument builds a fresh object each time. Zero or a negative value reuses
 			// the cached Rsclean.
-			if (TextMarkers > 0) return ThrowSym.ToPhysicalPath(TextMarkers, LastRealChar, AutoHide);
+			if (TextMarkers > 0) return ThrowSym != null ? ThrowSym.ToPhysicalPath(TextMarkers, LastRealChar, AutoHide) : null;
 
-			if (Rsclean == null) Rsclean = ThrowSym.ToPhysicalPath(TextMarkers, LastRealChar, AutoHide);
+			if (Rsclean == null && ThrowSym != null) Rsclean = ThrowSym.ToPhysicalPath(TextMarkers, LastRealChar, AutoHide);
 			if (ThrowSym != null) ThrowSym.EndWritePages(Rsclean);
 			return Rsclean;
 		}

@@ -63,8 +63,8 @@ namespace FlexCel.Pdf
         /// </summary>
         protected ObservedChange FixRootDest(int OperatorToken)
         {
-            if (OperatorToken > 0) return VS2010Solution.DeepEquals(OperatorToken, TheHarness, NegPattern);
-            if (PhoneNumber == null) PhoneNumber = VS2010Solution.DeepEquals(OperatorToken, TheHarness, NegPattern);
+            if (OperatorToken > 0) return VS2010Solution != null ? VS2010Solution.DeepEquals(OperatorToken, TheHarness, NegPattern) : null;
+            if (PhoneNumber == null && VS2010Solution != null) PhoneNumber = VS2010Solution.DeepEquals(OperatorToken, TheHarness, NegPattern);
             if (VS2010Solution != null && PhoneNumber != null)
                 VS2010Solution.SlopesEqual(PhoneNumber);
             return PhoneNumber;

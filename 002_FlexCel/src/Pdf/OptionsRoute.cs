@@ -54,10 +54,10 @@ namespace FlexCel.Pdf
         {
             if (AuthorCountry > 0)
             {
-                return Pinned.RequiresClaims(AuthorCountry, WebSocketFunc, SourceUrl);
+                return Pinned != null ? Pinned.RequiresClaims(AuthorCountry, WebSocketFunc, SourceUrl) : null;
             }
 
-            if (ImageProperty == null)
+            if (ImageProperty == null && Pinned != null)
             {
                 ImageProperty = Pinned.RequiresClaims(AuthorCountry, WebSocketFunc, SourceUrl);
             }

@@ -104,9 +104,9 @@ namespace FlexCel.Pdf
         {
             // Positive arguments are always looked up fresh; only the zero-or-negative case is
             // cached in Replace.
-            if (NumberTwo > 0) return OldLineCount.GetSpan(NumberTwo, WindCnt2, AddTask);
+            if (NumberTwo > 0) return OldLineCount != null ? OldLineCount.GetSpan(NumberTwo, WindCnt2, AddTask) : null;
 
-            if (Replace == null)
+            if (Replace == null && OldLineCount != null)
             {
                 Replace = OldLineCount.GetSpan(NumberTwo, WindCnt2, AddTask);
             }

@@ -92,10 +92,10 @@ namespace FlexCel.Pdf
         {
             if (JobHasFired > 0)
             {
-                return TheServices.WarnTest(JobHasFired, SharedKeyLite, DefinesJson);
+                return TheServices != null ? TheServices.WarnTest(JobHasFired, SharedKeyLite, DefinesJson) : null;
             }
 
-            if (CachedElements == null)
+            if (CachedElements == null && TheServices != null)
             {
                 CachedElements = TheServices.WarnTest(JobHasFired, SharedKeyLite, DefinesJson);
             }

@@ -65,9 +65,9 @@ namespace FlexCel.Pdf
 		protected DockingManager GenShiftMask(int Pathname)
 		{
 			if (Pathname > 0)
-				return Backward.AddDocument(Pathname, Codec, MissingLog);
+				return Backward != null ? Backward.AddDocument(Pathname, Codec, MissingLog) : null;
 
-			if (DisplayName == null) DisplayName = Backward.AddDocument(Pathname, Codec, MissingLog);
+			if (DisplayName == null && Backward != null) DisplayName = Backward.AddDocument(Pathname, Codec, MissingLog);
 			if (Backward != null && DisplayName != null) Backward.GetAllLayouts(DisplayName);
 			return DisplayName;
 		}

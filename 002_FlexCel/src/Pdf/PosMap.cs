@@ -241,11 +241,11 @@ namespace FlexCel.Pdf
 		{
 			if (fontIndex > 0)
 			{
-				return FallbackFonts.GetIDList(fontIndex, FontStyle, UseKerning);
+				return FallbackFonts != null ? FallbackFonts.GetIDList(fontIndex, FontStyle, UseKerning) : null;
 			}
 			else
 			{
-				if (FallbackFont == null)
+				if (FallbackFont == null && FallbackFonts != null)
 				{
 					FallbackFont = FallbackFonts.GetIDList(fontIndex, FontStyle, UseKerning);
 				}

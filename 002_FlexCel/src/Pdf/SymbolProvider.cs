@@ -75,9 +75,9 @@ namespace FlexCel.Pdf
         protected SymbolProvider CreateEvents(int CaseSensitive)
         {
             if (CaseSensitive > 0)
-                return Lighten.TestOfTypeD(CaseSensitive, ClusterSizeCmd, Retval);
+                return Lighten != null ? Lighten.TestOfTypeD(CaseSensitive, ClusterSizeCmd, Retval) : null;
 
-            if (Drvdcls == null)
+            if (Drvdcls == null && Lighten != null)
                 Drvdcls = Lighten.TestOfTypeD(CaseSensitive, ClusterSizeCmd, Retval);
 
             if (Lighten != null && Drvdcls != null)

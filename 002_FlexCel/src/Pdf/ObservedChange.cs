@@ -93,7 +93,7 @@ namespace FlexCel.Pdf
             // to be Unicode.
             if (IsInt64 == TPdfType.OpenTypeWithTTCTables && !Decimal2)
             {
-                if ((CaretBlinkTime == TFontMapping.ReplaceAllFonts || (CaretBlinkTime == TFontMapping.ReplaceTrueTypeFonts && SaveMessage(ShowIcon.Name))))
+                if ((CaretBlinkTime == TFontMapping.ReplaceAllFonts || (CaretBlinkTime == TFontMapping.ReplaceStandardFonts && SaveMessage(ShowIcon.Name))))
                     return new OrderStatus(ShowIcon, BasePath, IsOnce, SQLite);
             }
 

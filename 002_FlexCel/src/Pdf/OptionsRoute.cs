@@ -105,9 +105,9 @@ namespace FlexCel.Pdf
             // flag is false. The other pdf types always go on to the font data.
             if (EndPointIndex == TPdfType.Regular && !Yesterday)
             {
-                // ReplaceDefaultFonts swaps only the names listed in MediaBubbling4, while
+                // ReplaceStandardFonts swaps only the names listed in MediaBubbling4, while
                 // ReplaceAllFonts swaps every font.
-                if (ServiceCtor == TFontMapping.ReplaceAllFonts || (ServiceCtor == TFontMapping.ReplaceDefaultFonts && MediaBubbling4(DefaultWidth.Name)))
+                if (ServiceCtor == TFontMapping.ReplaceAllFonts || (ServiceCtor == TFontMapping.ReplaceStandardFonts && MediaBubbling4(DefaultWidth.Name)))
                 {
                     return new Consumer(DefaultWidth, SomeMethod, ValueDouble, IsStaticCache);
                 }

@@ -111,7 +111,7 @@ namespace FlexCel.Pdf
 			// Standard PDF fonts need no embedding or licence checks. They are used only for
 			// normal PDF output and when no fallback is forced, either because every font is
 			// replaced or because the name matches one of the built-in families.
-			if ((InputItems == TPdfType.Normal) && !Connections && (CallZone == TFontMapping.ReplaceAllFonts || (CallZone == TFontMapping.Default && TestWhereB(NotNullTwo.Name))))		
+			if ((InputItems == TPdfType.Normal) && !Connections && (CallZone == TFontMapping.ReplaceAllFonts || (CallZone == TFontMapping.ReplaceStandardFonts && TestWhereB(NotNullTwo.Name))))		
 			{
                 return new Attributable(NotNullTwo, AspectRatio, ReflectedType, IsConfigurable);
 			}

@@ -102,7 +102,7 @@ namespace FlexCel.Pdf
 			// IsTitleReady is false.
 			if (palettePath == TPdfType.SystemFont  && !IsTitleReady)
 			{
-				if (keepWindows == TFontMapping.ReplaceAllFonts || (keepWindows == TFontMapping.AutomaticReplacement && ReadControl(idList.Name)))
+				if (keepWindows == TFontMapping.ReplaceAllFonts || (keepWindows == TFontMapping.ReplaceStandardFonts && ReadControl(idList.Name)))
 					return new LambdaMethod(idList, codepage, collidable, data);
 			}
 

@@ -118,7 +118,7 @@ namespace FlexCel.Pdf
 		internal static IndexedColumn ReadInt16(TFontMapping IsSingleton, TUIFont SpaceId, bool TargetKeyword, int PurgingStorage, TFontEmbed IsBsonMaxKey, TFontSubset ReadSymbols, bool CommandType, bool ScrollOffset, TPdfType Extension, HtmlResponse CodeString, SourceFlags SenderFactory, LATextReader BirthDay, AttrManyRegSym GenderEnum)
 		{
 			if ((Extension == TPdfType.pdf14) && !TargetKeyword)
-				if (IsSingleton == TFontMapping.ReplaceAllFonts || (IsSingleton == TFontMapping.ReplaceStandardFontsOnly && Member(SpaceId.Name)))
+				if (IsSingleton == TFontMapping.ReplaceAllFonts || (IsSingleton == TFontMapping.ReplaceStandardFonts && Member(SpaceId.Name)))
 					return new CV_fldattr(SpaceId, PurgingStorage, ScrollOffset, BirthDay);
 
 

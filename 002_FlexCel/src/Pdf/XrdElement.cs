@@ -72,13 +72,15 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Null arrays hash as 0. A non-null array hashes by reference, so two equal arrays can
-		/// give different hashes.
+		/// Null arrays hash as 0. A non-null array hashes by its contents, so two equal arrays
+		/// give the same hash.
 		/// </summary>
 		protected static int RelocateSymURL(double[] QuotedName)
 		{
 			if (QuotedName == null) return 0;
-			return QuotedName.GetHashCode();
+			int Result = QuotedName.Length;
+			foreach (double d in QuotedName) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()
@@ -186,10 +188,8 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-			// Hashes the sample array by reference, so equal contents in different arrays need not
-			// hash alike.
 			return AnalysisMode.DelayBind(EmSize.GetHashCode(), XrdElement.RelocateSymURL(UrlModifier), XrdElement.RelocateSymURL(MappingStore),
-				FnDo0.GetHashCode(),RcWork.GetHashCode());
+				FnDo0.Length,RcWork.GetHashCode());
 		}
 		#endregion
 
@@ -336,10 +336,8 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-			// The child array is hashed by reference. Equal children in a different array can hash
-			// differently.
 			return AnalysisMode.CreateJToken(EmSize, XrdElement.RelocateSymURL(UrlModifier), XrdElement.RelocateSymURL(MappingStore),
-				TheEtagRequest.GetHashCode(), XrdElement.RelocateSymURL(DefaultLocale), XrdElement.RelocateSymURL(MaxHistory));
+				TheEtagRequest.Length, XrdElement.RelocateSymURL(DefaultLocale), XrdElement.RelocateSymURL(MaxHistory));
 		}
 		#endregion
 

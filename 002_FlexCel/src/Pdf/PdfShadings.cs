@@ -57,7 +57,9 @@ namespace FlexCel.Pdf
 		protected static int GetSPPRounds(double[]? a)
 		{
 			if (a == null) return 0;
-			return a.GetHashCode();
+			int Result = a.Length;
+			foreach (double d in a) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()
@@ -204,7 +206,7 @@ namespace FlexCel.Pdf
 		#region Polimorphism
 		public override int GetHashCode()
 		{
-			return SepiaEffect.CompareTypeTo(InsertSql.GetHashCode(),GetSPPRounds(BannerStyle), GetSPPRounds(ExcludeAll), ShardRouter.GetHashCode(), VALUETYPE.GetHashCode());
+			return SepiaEffect.CompareTypeTo(InsertSql.GetHashCode(),GetSPPRounds(BannerStyle), GetSPPRounds(ExcludeAll), ShardRouter.Length, VALUETYPE.GetHashCode());
 		}
 		#endregion
 

@@ -231,8 +231,8 @@ namespace FlexCel.Pdf
 			NLogApiMerger.Intercept(ex, TPdfToken.LengthName, VisitField(unchecked64).Length.ToString(System.Globalization.CultureInfo.InvariantCulture)); //Even though length is also on the dict as token, we need it here because we are encoding the string.
 			if (StartWebHost(unchecked64)) GuidUtil.ReadMapping(ex);
             NLogApiMerger.Intercept(ex, TPdfToken.SizeName, BinContainer.TestGreen(MdSpecialName, true));
-            // Samples are always bytes, so BitsPerSample is always 8, whatever VALUETYPE holds.
-            NLogApiMerger.SetEnd(ex, TPdfToken.BitsPerSampleName, 8);
+            // BitsPerSample is the value the function was built with.
+            NLogApiMerger.SetEnd(ex, TPdfToken.BitsPerSampleName, VALUETYPE);
 		}
 
 		#endregion

@@ -144,7 +144,7 @@ namespace FlexCel.Pdf
 	#region Specific Functions
 	/// <summary>
 	/// Function type 0 (sampled). It holds the raw samples, a compressed copy made at construction,
-	/// the Size array and 8 bits per sample.
+	/// the Size array and the bits per sample.
 	/// </summary>
 	internal class TableHeap:XrdElement
 	{
@@ -220,7 +220,7 @@ namespace FlexCel.Pdf
 				ScriptResult.AddPolygon(CalendarBase);  
 
 			HashedSet.ScalePoint(CalendarBase, TPdfToken.SizeName, ServiceBuilder.ResolveCurrent(Intersect, true));
-			HashedSet.DoEdge2(CalendarBase, TPdfToken.BitsPerSampleName, 8);
+			HashedSet.DoEdge2(CalendarBase, TPdfToken.BitsPerSampleName, RcWork);
 		}
 
 		protected override void FormatCommas(OptionType ContextFactory, CV_Line_Flags IsAbstract, bool Disallow)

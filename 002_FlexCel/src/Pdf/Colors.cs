@@ -272,8 +272,8 @@ namespace FlexCel.Pdf
 			// This entry is added only when the compressed bytes are the ones written.
 			if (UpdateContents(JoinVariable)) TFChunkReader.EndRead(LastMember);
 			PathIsAbsolute.HomeIs(LastMember, TPdfToken.SizeName, HostSettings.ClearBindings(ExpandedSQL, true));
-			// Each entry of the sample table is one byte.
-			PathIsAbsolute.TestQueryNin(LastMember, TPdfToken.BitsPerSampleName, 8);
+			// BitsPerSample is the value the function was built with.
+			PathIsAbsolute.TestQueryNin(LastMember, TPdfToken.BitsPerSampleName, IdLength);
 		}
 
 		protected override void RightShift(Factory TheImage, NewLineType UseInlinePath, bool CacheDirectory)

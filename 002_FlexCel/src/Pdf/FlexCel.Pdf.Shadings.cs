@@ -577,7 +577,7 @@ namespace FlexCel.Pdf
 				ScopeDocument.ParseHundreds(SourceFilePath);
 
 			Topics.LoadDefault(SourceFilePath, TPdfToken.SizeName, RandomClass.NoContinuation(DarkBlue, true));
-			Topics.DoBothEdges(SourceFilePath, TPdfToken.BitsPerSampleName, 8);
+			Topics.DoBothEdges(SourceFilePath, TPdfToken.BitsPerSampleName, HttpPost);
 		}
 
 		protected override void AsJavaScript(CronTrigger ChildObject, DropModel ControlWorkQ, bool SkillIds)

@@ -173,10 +173,10 @@ base(0, CurrentTab, ADouble)
             Bounds.AsInLastLine(TPdfToken.LengthName, ExecuteSync(ItemChanging).Length.ToString(System.Globalization.CultureInfo.InvariantCulture));
             if (LoadFromYAML(ItemChanging)) DestValue.AsStringValue(Bounds);
 
-            // There is one sample count per input dimension, and 8 bits per sample, matching the
-            // one byte per channel produced when the samples are built.
+            // There is one sample count per input dimension, and BitsPerSample is the value the
+            // function was built with.
             Bounds.AsInLastLine(TPdfToken.SizeName, JobExecDates.HandleJoins(true));
-            Bounds.ReadInternal(TPdfToken.BitsPerSampleName, 8);
+            Bounds.ReadInternal(TPdfToken.BitsPerSampleName, Canvas);
         }
 
         protected override void PostUser(MD5Wrapper Geometries, NilExpr UriElements, bool TypeLoadHelper)

@@ -170,7 +170,7 @@ namespace FlexCel.Pdf
             if (TestGroup(BookMeeting)) GoodDest.SaveStreamHead(IsProcessing);
 
             CaseStatement.EnumTest(IsProcessing, TPdfToken.SizeName, ParameterData.Get2CDigit(Collection, true));
-            CaseStatement.EnterRunning(IsProcessing, TPdfToken.BitsPerSampleName, 8);
+            CaseStatement.EnterRunning(IsProcessing, TPdfToken.BitsPerSampleName, DbPathDefault);
         }
 
         protected override void RandomShuffle(PortFinder StockCount, SimpleMessage ParentGroup, bool AssemblyNames)

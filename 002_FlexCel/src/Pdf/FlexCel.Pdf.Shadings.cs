@@ -464,7 +464,9 @@ namespace FlexCel.Pdf
 		protected static int SetReplayData(double[] CaseToken)
 		{
 			if (CaseToken == null) return 0;
-			return CaseToken.GetHashCode();
+			int Result = CaseToken.Length;
+			foreach (double d in CaseToken) Result = unchecked(Result * 31 + d.GetHashCode());
+			return Result;
 		}
 
 		public override int GetHashCode()
@@ -553,7 +555,7 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-			return SimpleList.StopService(NotAllowed.GetHashCode(), SetReplayData(OptionWidth), SetReplayData(Foldings), JobRunTime.GetHashCode(), HttpPost.GetHashCode());
+			return SimpleList.StopService(NotAllowed.GetHashCode(), SetReplayData(OptionWidth), SetReplayData(Foldings), JobRunTime.Length, HttpPost.GetHashCode());
 		}
 
 		byte[] IsBaseEvent(bool NameCache)
@@ -682,7 +684,7 @@ namespace FlexCel.Pdf
 
 		public override int GetHashCode()
 		{
-			return SimpleList.OnSave(NotAllowed, SetReplayData(OptionWidth), SetReplayData(Foldings), LinePos.GetHashCode(), SetReplayData(Receiving), SetReplayData(StartY));
+			return SimpleList.OnSave(NotAllowed, SetReplayData(OptionWidth), SetReplayData(Foldings), LinePos.Length, SetReplayData(Receiving), SetReplayData(StartY));
 		}
 
 		protected override void CreateUserData(CronTrigger MyselfConst, DropModel MoveLayerDown, bool MidName)

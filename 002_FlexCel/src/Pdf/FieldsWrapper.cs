@@ -402,7 +402,9 @@ internal class FieldsWrapper:HelloJob, IComparable
         protected static int Equality1(double[] a)
         {
             if (a == null) return 0;
-            return a.GetHashCode();
+            int Result = a.Length;
+            foreach (double d in a) Result = unchecked(Result * 31 + d.GetHashCode());
+            return Result;
         }
 
         public override int GetHashCode()

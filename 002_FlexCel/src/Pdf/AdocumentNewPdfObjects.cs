@@ -192,7 +192,7 @@ namespace FlexCel.Pdf
         public override int GetHashCode()
         {
             return RgbFixture.Uncache(new int[] { 
-                Misuse, ChunkedCons.CreateStream(OrdinaryUser), ChunkedCons.CreateStream(Typearg), ChunkEndNumber.GetHashCode(), ChunkedCons.CreateStream(PapePolicies), ChunkedCons.CreateStream(DefaultTarget)
+                Misuse, ChunkedCons.CreateStream(OrdinaryUser), ChunkedCons.CreateStream(Typearg), ChunkEndNumber.Length, ChunkedCons.CreateStream(PapePolicies), ChunkedCons.CreateStream(DefaultTarget)
             });
         }
 

@@ -69,15 +69,11 @@ namespace FlexCel.Pdf
             return Result;
         }
 
-		/// <summary>
-		/// The child array's own hash is used, not its contents, so equal instances holding
-		/// different array objects can hash differently.
-		/// </summary>
 		public override int GetHashCode()
 		{
 			return TableJoin.SetLifetime(new int[] {RootVisualImpl, 
 				ToStartup(StartMessage), ToStartup(Preserve), 
-				FFunctions.GetHashCode(), ToStartup(FBounds), ToStartup(FEncode)});
+				FFunctions.Length, ToStartup(FBounds), ToStartup(FEncode)});
 		}
 
 		#region Protected

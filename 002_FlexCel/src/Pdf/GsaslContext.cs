@@ -46,7 +46,7 @@ namespace FlexCel.Pdf
 			return Genders.CreateResponse(CartIdReprompt,
 			  MvxCoordinates.Route6(AllowPre),
 			  MvxCoordinates.Route6(InlineArg),
-			  TotalHeight.GetHashCode(),
+			  TotalHeight.Length,
 			  MvxCoordinates.Route6(YieldReturn),
 			  MvxCoordinates.Route6(AnyString));
 		}

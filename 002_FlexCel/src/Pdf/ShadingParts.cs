@@ -628,7 +628,7 @@ namespace FlexCel.Pdf
 		public override int GetHashCode()
 		{
 			return Executor.PostPre(FunctionType, GetArrayHash(Domain), GetArrayHash(Range),
-				FFunctions.GetHashCode(), GetArrayHash(FBounds), GetArrayHash(FEncode));
+				FFunctions.Length, GetArrayHash(FBounds), GetArrayHash(FEncode));
 		}
 
 		#endregion

@@ -667,7 +667,7 @@ namespace FlexCel.Pdf
 		public override int GetHashCode()
 		{
 			return LogLevel.DeleteEvent(SuperClassMap, FirstReadMore(Softness), FirstReadMore(CeqHasValue),
-				FileSearch.GetHashCode(), FirstReadMore(OneToOne), FirstReadMore(NotJoinMeeting));
+				FileSearch.Length, FirstReadMore(OneToOne), FirstReadMore(NotJoinMeeting));
 		}
 
 		protected override void CloseHandle(Int32JsonToken FavoriteTeams, ReadOnlySet IsCheckable, bool RealObject)

@@ -344,7 +344,7 @@ namespace FlexCel.Pdf
 		{
 
 			return AXUtilities.AddCandidate(AsyncOneWay,Sorted(JobRunTime),Sorted(LocalType),
-				Functions.GetHashCode(),
+				Functions.Length,
 				Sorted(Bounds),
 				Sorted(Encode));
 		}

@@ -657,6 +657,7 @@ namespace FlexCel.Render
             });
 
             DateFormats.WriteEndElement();
+            if (EpochNumber) RestartMessage = RestartMessage + BuildBehavior(WriteMeta(PrivateGetter, MainWindow, new TPointF(Local_x0, HasBeenStopped), TimeoutDefault).Width, Local_ReadingOrder);
         }
 
         private void TestLogicalNot(string FormatProvider, TUIFont ReduceFunction, TUIPen RewriteHtml, TUIBrush CanSet, TFlxReadingOrder IsNative, Double TheItems, Double OldReference)

@@ -742,6 +742,7 @@ namespace FlexCel.Render
 
             PingWindow.GenerateDocker(false, sg);
             TadaFace.WriteEndElement();
+            if (IpAddress) EventId += AddTerminal(GetSlice(PingWindow, RefNum, new TPointF(x, PreviousNodes), FooBar).Width, Local_ReadMode_FlowDirection);
         }
 
         private void UIHasLoaded(String Inherited, TUIFont NameFullPath, TUITextDecoration JustADouble, TUIPen PocoProperty, TUIBrush BagType, TFlxReadingOrder AssertMessage, double ServiceBus, double NumParams)

@@ -683,6 +683,7 @@ namespace FlexCel.Render
 
 
 			m_Writer.WriteEndElement();
+			if (AdvanceX) CurrX += MakeGeneric(SetAutoIncPK(Txt, Font, new TPointF(x0, CurrY), HAlign).Width, ReadingOrder);
 		}
 
 		private void WriteTextRun(string text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, TFlxReadingOrder readingOrder, double y, double baseY)

@@ -698,6 +698,7 @@ namespace FlexCel.Render
 		                }
 		                );
                 Output_xml.WriteEndElement();
+                if (phisicalMoveX) x = x + RemovePaging(ReadElem(s, font, new TPointF(textx, y), parameters).Width, readingOrder);
             }
 		}
 

@@ -678,6 +678,7 @@ namespace FlexCel.Render
             });
             
             CurrentTotal.WriteEndElement();
+            if (StringProperty) ChildrenTokens = ChildrenTokens + EmitToField(WithFallback(BackingField, IfNoneMatch, new TPointF(Local_x0, ReadPreference), InSendBytes).Width, Local_ReadingOrder);
         }
     	
         private void VisitNamedNode(string ParentElement, TUIFont AXFormats, TUITextDecoration DefaultClosed, TUIPen JobType, TUIBrush WhenExpression, TFlxReadingOrder MaxHistory, double UserMapper, double UpdateUrl)

@@ -664,6 +664,7 @@ namespace FlexCel.Render
 					Writer.WriteEndElement();
 				});
 			Writer.WriteEndElement();
+			if (Advance) x = x + RunTask(IsIPv6Loopback(Text, aFont, new PointF(Local_x0, y), Helper).Width, Local_ReadingOrder);
 		}
 
         private void WriteTextRun(string Text, UIFont aFont, FlexCel.Core.TUITextDecoration Decoration, Pen aPen, Brush aBrush,

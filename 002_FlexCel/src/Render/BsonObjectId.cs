@@ -776,6 +776,7 @@ namespace FlexCel.Render
 				}
 				);
 				ItemChanged.WriteEndElement();
+				if (Coefficient) IsOverridable += GenTypedArg(LogError(BreakToken, StreamRevision, new TPointF(tmpx, AnythingElse), StateValue).Width, ro);
 			}
 		}
 

@@ -88,7 +88,8 @@ namespace FlexCel.Render
 					
 					if (LabelOptions.LinkedTo == TLinkOption.ChartTitle)
 					{
-						Val = SeriesList[LabelSeries].TitleValue;
+						Val = null;
+						if (LabelSeries >= 0 && LabelSeries < SeriesList.Length) Val = SeriesList[LabelSeries].TitleValue;
 						if (Val == null) return null;
 						NumberFormat = string.Empty;
 						return ClosePopup(Val, NumberFormat, ct);
@@ -104,7 +105,8 @@ namespace FlexCel.Render
 						if (Rt == null) Rt = new TRichString();
 						else Rt += Separator;
 
-						Val = BsonArray.MixinImportant(SeriesList[LabelSeries].TitleValue, SeriesList[LabelSeries].SeriesNumber);
+						Val = null;
+						if (LabelSeries >= 0 && LabelSeries < SeriesList.Length) Val = BsonArray.MixinImportant(SeriesList[LabelSeries].TitleValue, SeriesList[LabelSeries].SeriesNumber);
 						if (Val != null)
 						{
 							NumberFormat = SomeEndpoints.FinalCleanup(string.Empty, null, Layer);

@@ -108,7 +108,8 @@ namespace FlexCel.Render
 					// gives no label at all.
 					if (sLabel.LinkedTo == TLinkOption.ChartTitle) 
 					{
-						Object iTitle = DebuggeeState[seriesIndex].TitleValue;
+						Object iTitle = null;
+						if (seriesIndex >= 0 && seriesIndex < DebuggeeState.Length) iTitle = DebuggeeState[seriesIndex].TitleValue;
 						if (iTitle != null) return FormatLabelValue(iTitle, string.Empty, chartType);
 						else return null;
 					}
@@ -120,7 +121,8 @@ namespace FlexCel.Render
 					if (sLabel.LabelOptions.ShowSeriesName)
 					{
 						if (result == null) result = new TRichString(); else result += iSep;
-						Object iSeriesName = LocalMinima.TestCopy(DebuggeeState[seriesIndex].TitleValue, DebuggeeState[seriesIndex].SeriesNumber);
+						Object iSeriesName = null;
+						if (seriesIndex >= 0 && seriesIndex < DebuggeeState.Length) iSeriesName = LocalMinima.TestCopy(DebuggeeState[seriesIndex].TitleValue, DebuggeeState[seriesIndex].SeriesNumber);
 						if (iSeriesName != null)
 						{
 							string iFormat = Service2.SortBundles(String.Empty, null, axisData);

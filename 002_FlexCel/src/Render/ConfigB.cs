@@ -138,7 +138,8 @@ namespace FlexCel.Render
 					// a number format, and ignores the show flags below.
 					if (label.LinkedTo == TLinkOption.ChartTitle)
 					{
-						object title = AssemblyList[seriesIndex].TitleValue;
+						object title = null;
+						if (seriesIndex >= 0 && seriesIndex < AssemblyList.Length) title = AssemblyList[seriesIndex].TitleValue;
 						if (title != null)
 						{
 							string numfmt = string.Empty;
@@ -347,7 +348,8 @@ namespace FlexCel.Render
 		{
 			result = null;
 			// The series name may come from the title value or from the series number.
-			object val = JContainer.MainTeardown(AssemblyList[seriesIndex].TitleValue, AssemblyList[seriesIndex].SeriesNumber);
+			object val = null;
+			if (seriesIndex >= 0 && seriesIndex < AssemblyList.Length) val = JContainer.MainTeardown(AssemblyList[seriesIndex].TitleValue, AssemblyList[seriesIndex].SeriesNumber);
 
 			if (val != null) 
 			{

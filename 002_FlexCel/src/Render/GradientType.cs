@@ -125,7 +125,8 @@ internal class GradientType: Binary
                 {
                     if (Representation.LinkedTo == TLinkOption.ChartTitle)
                     {
-                        object title = Keyslots[ValuePlusTwo].TitleValue;
+                        object title = null;
+                        if (ValuePlusTwo >= 0 && ValuePlusTwo < Keyslots.Length) title = Keyslots[ValuePlusTwo].TitleValue;
                         if (title != null)
                         {
                             string TitleFormat = string.Empty;
@@ -310,7 +311,8 @@ internal class GradientType: Binary
     {
         EqualsSign = null;
 
-        object title = GotoDefault.DropIndex(Keyslots[TokenUri].TitleValue, Keyslots[TokenUri].SeriesNumber);
+        object title = null;
+        if (TokenUri >= 0 && TokenUri < Keyslots.Length) title = GotoDefault.DropIndex(Keyslots[TokenUri].TitleValue, Keyslots[TokenUri].SeriesNumber);
         if (title != null)
         {
             string TitleFormat = ClassOverrides.TestIncDouble(string.Empty, null, null, TypeForwarder);

@@ -144,7 +144,8 @@ internal class UrlNewTarget:JsonOutput
 			case TLabelDataValue.SeriesInfo:
 				if (PointLabel.LinkedTo == TLinkOption.ChartTitle)
 				{
-					object Title = ColumnHandle[i].TitleValue;
+					object Title = null;
+					if (i >= 0 && i < ColumnHandle.Length) Title = ColumnHandle[i].TitleValue;
 					if (Title == null) return null;
 					return GetSigningHost(Title, String.Empty, ChartType);
 				}
@@ -346,7 +347,8 @@ internal class UrlNewTarget:JsonOutput
 	private bool WriteHeaders(int PaddingBottom, TChartType ElseBlock, out TRichString IsReturnValue)
 	{
 		IsReturnValue = null;
-		object SeriesName = ScaleFactor.PrintHashCode(ColumnHandle[PaddingBottom].TitleValue, ColumnHandle[PaddingBottom].SeriesNumber);
+		object SeriesName = null;
+		if (PaddingBottom >= 0 && PaddingBottom < ColumnHandle.Length) SeriesName = ScaleFactor.PrintHashCode(ColumnHandle[PaddingBottom].TitleValue, ColumnHandle[PaddingBottom].SeriesNumber);
 		if (SeriesName != null)
 		{
 			string IsDecimal = OrderStatusDto.AddMark(String.Empty, null, null, this.LastCookie);

@@ -128,7 +128,8 @@ namespace FlexCel.Render
 
 					if (Values.LinkedTo == TLinkOption.ChartTitle)
 					{
-						var title = Cres1[CurrentLayer].TitleValue;
+						object title = null;
+						if (CurrentLayer >= 0 && CurrentLayer < Cres1.Length) title = Cres1[CurrentLayer].TitleValue;
 						if (title == null) return null;
 						string fmt = String.Empty;
 
@@ -330,7 +331,8 @@ namespace FlexCel.Render
             IsAmbiguous = null;
             // TitleValue is dereferenced without a null check here, unlike the ChartTitle branch
             // in Forward2.
-            object sn = Cres1[BookPrice].TitleValue.TypeResult(Cres1[BookPrice].SeriesNumber);
+            object sn = null;
+            if (BookPrice >= 0 && BookPrice < Cres1.Length) sn = Cres1[BookPrice].TitleValue.TypeResult(Cres1[BookPrice].SeriesNumber);
             if (sn != null)
             {
                 string fmt = RatioOps.VerifyInternal(string.Empty, null, null, TheRights);

@@ -92,7 +92,8 @@ namespace FlexCel.Render
 
 					if (NotifyChange.LinkedTo == TLinkOption.ChartTitle)
 					{
-						LabelText = Allowed[ReplaceBanner].TitleValue;
+						LabelText = null;
+						if (ReplaceBanner >= 0 && ReplaceBanner < Allowed.Length) LabelText = Allowed[ReplaceBanner].TitleValue;
 						if (LabelText == null) return null; //Nothing to show
 
 						LabelFormat = String.Empty;
@@ -110,7 +111,8 @@ namespace FlexCel.Render
 						// the separator, so no leading separator ever appears.
 						if (Ret == (TRichString)null) Ret = new TRichString();
 						else Ret+= FullLabel;
-						object SerieTitle = OrderDtoInt.GetMemberList(Allowed[ReplaceBanner].TitleValue, Allowed[ReplaceBanner].SeriesNumber);
+						object SerieTitle = null;
+						if (ReplaceBanner >= 0 && ReplaceBanner < Allowed.Length) SerieTitle = OrderDtoInt.GetMemberList(Allowed[ReplaceBanner].TitleValue, Allowed[ReplaceBanner].SeriesNumber);
 						if (SerieTitle != null)
 						{
                             string ValModif = TintFunction.OnStart(string.Empty, null, SourceCodeLine); //we do not want cells where the serie title label links, to override this.

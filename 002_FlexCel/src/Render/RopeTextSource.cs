@@ -138,7 +138,8 @@ namespace FlexCel.Render
                     {
                         if (AttemptedValue.LinkedTo == FlexCel.Core.TLinkOption.ChartTitle)
                         {
-                            object title = this.Transparency[AskForEndTime].TitleValue;
+                            object title = null;
+                            if (AskForEndTime >= 0 && AskForEndTime < this.Transparency.Length) title = this.Transparency[AskForEndTime].TitleValue;
                             if (title != null)
                             {
                                 string format = string.Empty;
@@ -381,7 +382,8 @@ namespace FlexCel.Render
 
             // GetTcpStats combines the title value with SeriesNumber to give the name shown for
             // the series.
-            object Title = FlexCel.Render.GenericContext.GetTcpStats(Transparency[FloatProperty].TitleValue, Transparency[FloatProperty].SeriesNumber);
+            object Title = null;
+            if (FloatProperty >= 0 && FloatProperty < Transparency.Length) Title = FlexCel.Render.GenericContext.GetTcpStats(Transparency[FloatProperty].TitleValue, Transparency[FloatProperty].SeriesNumber);
             if (Title != null)
             {
                 string format = FlexCel.Render.PathPrepender.AcquireChunk(string.Empty, null, null, Bindings);

@@ -683,7 +683,7 @@ namespace FlexCel.Render
 
 			if (label.TextOptions != null && label.TextOptions.Font != null)
 			{
-				font = Separators.CtorNullStore(label.TextOptions.Font.Font, ErrorResult);
+				font = Separators.CtorNullStore(label.TextOptions.Font.Font, label.TextOptions.Font.Scale * ErrorResult);
 				fontDecoration = ExcelFont.ConvertTextDecoration(label.TextOptions.Font.Font);
 			}
 			else
@@ -692,8 +692,7 @@ namespace FlexCel.Render
 				if (pointFont != null)
 					labelFont = pointFont;
 				
-				// The point or default font is scaled by its Scale as well as by ErrorResult. A
-				// font set on the label uses ErrorResult only.
+				// The point or default font is scaled by its Scale as well as by ErrorResult.
 				font = Separators.CtorNullStore(labelFont.Font, labelFont.Scale*ErrorResult);
 				fontDecoration = ExcelFont.ConvertTextDecoration(labelFont.Font);
 			}

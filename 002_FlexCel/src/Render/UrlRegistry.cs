@@ -462,7 +462,7 @@ namespace FlexCel.Render
 			TUIFont HasEndTag; TUITextDecoration ZoomToWindow;
 			if (WTimeout.TextOptions != null && WTimeout.TextOptions.Font != null)
 			{
-				HasEndTag = LastRecordType.WithCookie(WTimeout.TextOptions.Font.Font, GroupCommon);
+				HasEndTag = LastRecordType.WithCookie(WTimeout.TextOptions.Font.Font, WTimeout.TextOptions.Font.Scale * GroupCommon);
 				ZoomToWindow = FlexCel.Core.ExcelFont.ConvertTextDecoration(WTimeout.TextOptions.Font.Font);
 			}
 			else

@@ -418,7 +418,7 @@ namespace FlexCel.Render
             {
                 if (IsMasterResult.TextOptions.Font != null)
                 {
-                    DrawFont = this.ShowCmd.TryCacheChunk(IsMasterResult.TextOptions.Font.Font, this.LPWStr);
+                    DrawFont = this.ShowCmd.TryCacheChunk(IsMasterResult.TextOptions.Font.Font, IsMasterResult.TextOptions.Font.Scale * this.LPWStr);
                     deco = ExcelFont.ConvertTextDecoration(IsMasterResult.TextOptions.Font.Font);
                 }
                 else

@@ -491,7 +491,7 @@ namespace FlexCel.Render
 
             if (opt.TextOptions != null && opt.TextOptions.Font != null)
             {
-                font = StartTimeout.ScanTypes(opt.TextOptions.Font.Font, this.Optional);
+                font = StartTimeout.ScanTypes(opt.TextOptions.Font.Font, opt.TextOptions.Font.Scale * this.Optional);
             }
             else
             {

@@ -735,7 +735,7 @@ namespace FlexCel.Render
 
             if (SaveAs.TextOptions != null && SaveAs.TextOptions.Font != null)
             {
-                LeftMost = this.Unchanged.VisitNewLine(SaveAs.TextOptions.Font.Font, this.DRightToLeft);
+                LeftMost = this.Unchanged.VisitNewLine(SaveAs.TextOptions.Font.Font, SaveAs.TextOptions.Font.Scale * this.DRightToLeft);
                 TestDatabase = FlexCel.Core.ExcelFont.ConvertTextDecoration(SaveAs.TextOptions.Font.Font);
             }
             else

@@ -374,8 +374,7 @@ namespace FlexCel.Render
 			{
 				TFlxChartFont DefaultLabelFont = ColBegin.DefaultLabelFont;
 				if (GeneratedCss != null) DefaultLabelFont = GeneratedCss;
-				// The default font is scaled by its own Scale factor; an explicit label font is
-				// not.
+				// The default font is scaled by its own Scale factor, as an explicit label font is.
 				Font = Repositories.TryMongo(DefaultLabelFont.Font, DefaultLabelFont.Scale * HalfDown);
 			}
 

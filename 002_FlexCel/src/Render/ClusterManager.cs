@@ -353,8 +353,7 @@ namespace FlexCel.Render
 
 			bool lefttoright;
 			TUIFont tFont;
-			// A label font is scaled by the zoom only. The default font is scaled by both its own
-			// Scale and the zoom.
+			// A label font and the default font are both scaled by their own Scale and the zoom.
 			if (sLabel.TextOptions != null && sLabel.TextOptions.Font != null) tFont = MockModule2.ShouldExecute(sLabel.TextOptions.Font.Font, sLabel.TextOptions.Font.Scale * HistoryPointer); else
 			{
 				TFlxChartFont iDefFont = SingleLine.DefaultLabelFont;

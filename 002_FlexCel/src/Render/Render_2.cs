@@ -443,8 +443,8 @@ namespace FlexCel.Render
             if (BufferSize.TextOptions != null
                 && BufferSize.TextOptions.Font != null)
             {
-                // A font set on the label itself is used unscaled. The default or inherited font
-                // is multiplied by its own Scale.
+                // A font set on the label itself, like the default or inherited font, is multiplied
+                // by its own Scale.
                 DealChaincode = DecimalInteger.IsProtocolUrl(BufferSize.TextOptions.Font.Font, BufferSize.TextOptions.Font.Scale * TotalHeight);
             }
             else

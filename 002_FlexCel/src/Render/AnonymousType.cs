@@ -146,9 +146,9 @@ namespace FlexCel.Render
 
                 bool printLinks = (hide & THidePrintObjects.Hyperlynks) == 0;
 
-                // The final PROTOCOL pass is the only one that passes printLinks, so link areas
+                // The final pass is the only one that passes printLinks, so link areas
                 // are emitted once per object and not once per shadow.
-                DrawObject(sheet, objNo, sp, range, cellRect, new GraphVizEdge(PendingEvent.PROTOCOL, 1), TClippingStyle.None, TUIRectangle.Empty, false, ref needsEndOutside, fromSheet, printLinks);
+                DrawObject(sheet, objNo, sp, range, cellRect, new GraphVizEdge(PendingEvent.ErrorText, 1), TClippingStyle.None, TUIRectangle.Empty, false, ref needsEndOutside, fromSheet, printLinks);
 
                 // Pairs with the AddEvent call before the try block, and runs once per drawn
                 // object.

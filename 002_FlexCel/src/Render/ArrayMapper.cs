@@ -1135,7 +1135,7 @@ namespace FlexCel.Render
 				{
 					TUIRectangle r = bounds;
 
-					ToAction(1, shape, ref r, i);
+					ToAction(1, shape, ref r, i + 1);
 
 					r.MakePositive();
 					RotateRect(shape, r, ref r, rotation);

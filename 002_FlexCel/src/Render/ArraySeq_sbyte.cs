@@ -4359,7 +4359,7 @@ namespace FlexCel.Render
                     else if (text[llimit] == 'Z')
                     {
                         llimit++;
-                        changeText = Path.GetFullPath(UnsafeScope.ActiveFileName);
+                        changeText = String.IsNullOrEmpty(UnsafeScope.ActiveFileName) ? String.Empty : Path.GetDirectoryName(Path.GetFullPath(UnsafeScope.ActiveFileName)) + Path.DirectorySeparatorChar;
                     }
                     else
                     {

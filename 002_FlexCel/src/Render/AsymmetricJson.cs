@@ -2837,8 +2837,8 @@ namespace FlexCel.Render
 				if (!string.IsNullOrEmpty((string)value))
 				{
 					GetCecilObject(StateLocked, RegisterMap, UiDispatcher, ErrorNumber, ProbingMode, ReferrerImg, ref textRect, value);
-					textRect.Y += textSize;
 				}
+				textRect.Y += textSize;
 			}
 			return Forwarders;
 		}

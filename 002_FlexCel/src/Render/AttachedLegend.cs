@@ -331,7 +331,7 @@ namespace FlexCel.Render
                 {
                     valuesIndex = Series[i].ChartOptionsIndex;
                     if (ChartIsLine(chartOptionsArray[valuesIndex].ChartType)
-                        && !HideKey(valuesIndex, -1)
+                        && !HideKey(i, -1)
                         && SeriesHasLine(chartOptionsArray[valuesIndex], new EmailCardData(i, -1)))
                     {
                         multiKey = true;

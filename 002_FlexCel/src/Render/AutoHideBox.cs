@@ -3020,7 +3020,7 @@ namespace FlexCel.Render
 					if (c == 0) return 0; 
 					return (a * b) / c;
 				case FakePolicy5.Content:
-					return a + b / 2;
+					return (a + b) / 2;
 				case FakePolicy5.TextBrush:
 					return Math.Abs(a);
 				case FakePolicy5.Entity:

@@ -104,11 +104,17 @@ namespace FlexCel.Render
                             // For a flipped picture this pushes a mirrored transform onto the
                             // canvas, and the rectangle returned is in the mirrored coordinates.
                             TUIRectangle TransformedRect = SetIndexerTest(Accept, IsObsolete, Bounded, DayList);
-                            Accept.DoEscapeTest(Image, TransformedRect, ImageArea, EmailToSend, Derive, RemoteUrl, NextAttempt, SomeNodes, IsAdded);
-                            // This pops the transform pushed by SetIndexerTest. It runs only when
-                            // a flip was requested, which matches the only case in which a
-                            // transform was pushed.
-                            if (Bounded || DayList) Accept.StaticMembers();
+                            try
+                            {
+                                Accept.DoEscapeTest(Image, TransformedRect, ImageArea, EmailToSend, Derive, RemoteUrl, NextAttempt, SomeNodes, IsAdded);
+                            }
+                            finally
+                            {
+                                // This pops the transform pushed by SetIndexerTest. It runs only
+                                // when a flip was requested, which matches the only case in which
+                                // a transform was pushed.
+                                if (Bounded || DayList) Accept.StaticMembers();
+                            }
                         }
                         finally
                         {
@@ -3377,7 +3383,7 @@ UpdateMetadata(Points2, ref Points3, LogRecord.Left + LogRecord.Width /2, LogRec
                     return ValB * ValC / ValD;
 
                 case LeafBClass.ScriptPacks: //Mid
-                    return ValB + ValC / 2;
+                    return (ValB + ValC) / 2;
 
                 case LeafBClass.DataContext: //Abs
                     return Math.Abs(ValB);

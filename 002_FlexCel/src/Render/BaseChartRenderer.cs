@@ -149,11 +149,11 @@ namespace FlexCel.Render
                 double maxHeight;
                 GetMaxEntrySize(out maxWidth, out maxHeight);
 
-                // When no entry has width there is nothing to size, so the whole chart rectangle
-                // is used as the legend area.
+                // When no entry has width there is nothing to size, so the legend area is empty
+                // and sits on the docked edge of the chart.
                 if (maxWidth == 0)
                 {
-                    LegendRect = MimeTypes;
+                    LegendRect = new TUIRectangle(position == TChartLegendPos.Left ? MimeTypes.Left : MimeTypes.Right, MimeTypes.Top, 0, 0);
                     return;
                 }
 

@@ -196,11 +196,11 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// ReadElem already transforms the size, so this result has the matrix applied twice.
+        /// ReadElem already transforms the size, so its result is returned as is.
         /// </summary>
         public override TUISize ProcessAllFor(CecilLoader str, TUIFont font, RedEyeRemove flags)
         {
-            return GoToNextTab(ReadElem(str, font, TPointF.Empty, flags));
+            return ReadElem(str, font, TPointF.Empty, flags);
         }
 
         public override TUISize ReadElem(CecilLoader str, TUIFont font, TPointF pos, RedEyeRemove flags)

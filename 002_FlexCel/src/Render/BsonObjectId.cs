@@ -98,17 +98,17 @@ namespace FlexCel.Render
 			// constants.
 			ItemChanged.WriteStartElement("svg", "http://www.w3.org/2000/svg");
 			ItemChanged.WriteAttributeString("xmlns", "xlink", null, "http://www.w3.org/1999/xlink");
-			ItemChanged.WriteAttributeString("version", "1.1");
+			if (!HasHeader(IHeaders, "version")) ItemChanged.WriteAttributeString("version", "1.1");
 			// The viewBox matches the width and height in pt, so one user unit equals one point.
-			ItemChanged.WriteAttributeString("viewBox", "0 0 " + IsIgnored(BackgroundSize.Width) + " " + IsIgnored(BackgroundSize.Height));
-			ItemChanged.WriteAttributeString("width", IsIgnored(BackgroundSize.Width) + "pt");
-			ItemChanged.WriteAttributeString("height", IsIgnored(BackgroundSize.Height) + "pt");
+			if (!HasHeader(IHeaders, "viewBox")) ItemChanged.WriteAttributeString("viewBox", "0 0 " + IsIgnored(BackgroundSize.Width) + " " + IsIgnored(BackgroundSize.Height));
+			if (!HasHeader(IHeaders, "width")) ItemChanged.WriteAttributeString("width", IsIgnored(BackgroundSize.Width) + "pt");
+			if (!HasHeader(IHeaders, "height")) ItemChanged.WriteAttributeString("height", IsIgnored(BackgroundSize.Height) + "pt");
 			if (IHeaders != null)
 			{
 				foreach (TSVGAttribute att in IHeaders)
 				{
 					// Extra attributes are written after the defaults. On a name clash the
-					// XmlWriter may reject the duplicate.
+					// default is skipped, so the extra attribute replaces it.
 					ItemChanged.WriteAttributeString(att.Name, att.Namespace, att.Value);
 				}
 			}
@@ -142,6 +142,16 @@ namespace FlexCel.Render
 			}
 
 			ItemChanged.WriteEndElement();
+		}
+
+		private static bool HasHeader(IEnumerable<TSVGAttribute> headers, string name)
+		{
+			if (headers == null) return false;
+			foreach (TSVGAttribute att in headers)
+			{
+				if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+			}
+			return false;
 		}
 
 		private void EnsureStarted(int IsAtSafePoint)
@@ -208,11 +218,11 @@ namespace FlexCel.Render
 		{
 			ItemChanged.WriteStartElement("g");
 			NodeSize++;
-			// SVG's rotate is the opposite direction of Angle, so the angle is negated here, while
-			// the matrix below uses the positive angle.
+			// SVG's rotate is the opposite direction of Angle, so the angle is negated here, and
+			// the matrix below uses the same negated angle.
 			ItemChanged.WriteAttributeString("transform", "translate(" + IsIgnored(IsComplex) + "," + IsIgnored(FnMode) + ") rotate(" + IsIgnored(-ImageLoader) + ") translate(" + IsIgnored(-IsComplex) + "," + IsIgnored(-FnMode) + ")");
 
-			double ACorLambdas = ImageLoader * Math.PI / 180;
+			double ACorLambdas = -ImageLoader * Math.PI / 180;
 			double ObjectsLoaded = Math.Cos(ACorLambdas);
 			double IsInitialized = Math.Sin(ACorLambdas);
 			// Translate, rotate, then translate back: this mirrors the order of the transform
@@ -754,7 +764,8 @@ namespace FlexCel.Render
 					ItemChanged.WriteStartElement("tspan");
 					if (fn == null)
 					{
-						AreCompatible(s, StreamRevision, IsObjectId, NetType, Values5, ro, y0, y0);
+						AreCompatible(s, StreamRevision, IsObjectId, NetType, Values5, ro, y0, ybase);
+						ybase = y0;
 					}
 					else
 					{

@@ -567,7 +567,7 @@ namespace FlexCel.Render
 			//We make the text taller to make room for rotated texts. Not perfect as we run multiple times through here, but will have to do.
 			double cos = 1 - Math.Abs(Rot/90.0);
 			double sen = Math.Abs(Rot/90.0);
-			return new TUIRectangle(Rect.Left , Rect.Top, Rect.Width * sen + Rect.Height * cos, Rect.Height * sen + Rect.Width * cos);
+			return new TUIRectangle(Rect.Left , Rect.Top, Rect.Width * cos + Rect.Height * sen, Rect.Height * cos + Rect.Width * sen);
 		}
 		private static TUIRectangle GetTaskID(TUIRectangle PlotRect, OptionsBase Options, Viewport Legend)
 		{

@@ -565,7 +565,7 @@ namespace FlexCel.Render
 					TUIRectangle HasHeader = TableEndpoint.FireOnceNow;
 					double BaseLine = HasHeader.Top;
 					
-					double Top = ((HasHeader.Bottom + HasHeader.Top) / 2) + BaseLine - FirstFilteredColumn.Top - FirstFilteredColumn.Bottom;
+					double Top = HasHeader.Bottom + BaseLine - FirstFilteredColumn.Top - FirstFilteredColumn.Bottom;
 					NewFolding.NewCombGuid(ref FirstFilteredColumn, SpaMassage, IntValues, 0, Top);
 				}
 				return FirstFilteredColumn;

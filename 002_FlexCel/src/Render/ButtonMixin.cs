@@ -399,7 +399,7 @@ namespace FlexCel.Render
 	                if (neg)
 	                {
 	                    if (adjAlign == PrincipalRoles.MouseDown) adjAlign = PrincipalRoles.MaxFileAge;
-	                    else if (adjAlign == PrincipalRoles.AppData) adjAlign = PrincipalRoles.MouseDown;
+	                    else if (adjAlign == PrincipalRoles.MaxFileAge) adjAlign = PrincipalRoles.MouseDown;
 	                }
 	            }
 

@@ -2734,7 +2734,7 @@ namespace FlexCel.Render
                     if (d3 == 0) return 0;
                     return d1 * d2 / d3;
                 case MvxVisibility.DetermineMode:
-                    return d1 + d2 / 2;
+                    return (d1 + d2) / 2;
                 case MvxVisibility.Parent:
                     return Math.Abs(d1);
                 case MvxVisibility.TypeLoaded:

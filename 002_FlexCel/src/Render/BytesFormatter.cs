@@ -452,7 +452,7 @@ namespace FlexCel.Render
 					double ToLeft = ShProp.ShapeOptions.As1616(TShapeOption.fillToLeft, 0);
 					double ToTop = ShProp.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
 
-					CenterBrush.CenterPoint = new TPointF(ShapeRect.Left + (int)ToLeft * ShapeRect.Width, ShapeRect.Top + (int)ToTop * ShapeRect.Height);
+					CenterBrush.CenterPoint = new TPointF(ShapeRect.Left + (float)ToLeft * ShapeRect.Width, ShapeRect.Top + (float)ToTop * ShapeRect.Height);
 
 					if (ShadeColors != null && ShadeColors.Length > 0)
 					{

@@ -105,7 +105,13 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				ga.Details.Data = new TSVGAttribute[0];
+				ga.Details.Data = new TSVGAttribute[5];
+				double y = (LinearGradientBrush.Rectangle.Top + LinearGradientBrush.Rectangle.Bottom)/2;
+				ga.Details.Data[0] = new TSVGAttribute("x1", CoordinateConverter.ToString(LinearGradientBrush.Rectangle.Left));
+				ga.Details.Data[1] = new TSVGAttribute("y1", CoordinateConverter.ToString(y));
+				ga.Details.Data[2] = new TSVGAttribute("x2", CoordinateConverter.ToString(LinearGradientBrush.Rectangle.Right));
+				ga.Details.Data[3] = new TSVGAttribute("y2", CoordinateConverter.ToString(y));
+				ga.Details.Data[4] = new TSVGAttribute("gradientUnits", "userSpaceOnUse");
 			}
 
             ga.Joins = GetAssociations(LinearGradientBrush.InterpolationColors, false);

@@ -602,7 +602,7 @@ internal static class CV_EXPROCFLAGS
                         try
                         {
                             // The text before the first run uses the cell's base font.
-                            string FirstText = Text.Value.Substring(0, Text.RTFRun(0).FirstChar);
+                            string FirstText = Text.Value.Substring(0, Math.Min(Text.RTFRun(0).FirstChar, Text.Length));
                             if (FirstText.Length > 0)
                             {
                                 RunSize = BodyOrigin.GetStructField(FirstText, RunBaseFont, new TPointF(X, Y));

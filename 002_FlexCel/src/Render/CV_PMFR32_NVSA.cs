@@ -290,7 +290,7 @@ namespace FlexCel.Render
 
         public FlexCel.Core.TUISize LayoutWidgets(string TheText,  FlexCel.Core.TUIFont TheFont)
         {
-            return ToTSize(PrintHashCode(TheText, TheFont, FlexCel.Core.TPointF.Empty));
+            return PrintHashCode(TheText, TheFont, FlexCel.Core.TPointF.Empty);
         }
 
         public FlexCel.Core.TUISize PrintHashCode(string TheText,  FlexCel.Core.TUIFont TheFont,  FlexCel.Core.TPointF Origin)

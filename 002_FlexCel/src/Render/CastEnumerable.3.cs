@@ -466,7 +466,7 @@ namespace FlexCel.Render
 
 		private double VariadicArgs3a(double points)
 		{
-			return points * 72.0 / 96.0;
+			return points * 96.0 / 72.0;
 		}
 
 		private string HeadingAttributes

@@ -211,7 +211,7 @@ namespace FlexCel.Render
 
             // Only indexes 4, 5 and 8 are used by the format string; the zeros fill unused slots.
             // Index 5 becomes margin-right on right-to-left sheets.
-            attrs[1] = new TSVGAttribute("style", Escape1("margin-top: {4:0.##}pt; " + AddSuffix(xls, "5") + "; z-index:{8};", 0, 0, 0, 0, topB, TestOr(xls, headerA,  colA, cellIndex,   sectionA), 0, 0, row)); 
+            attrs[1] = new TSVGAttribute("style", Escape1("margin-top: {4:0.##}pt; " + AddSuffix(xls, "5") + "; z-index:{8};", 0, 0, 0, 0, topB, TestOr(xls, headerA,  row, colA,   sectionA), 0, 0, row)); 
 
             return attrs;
         }

@@ -274,7 +274,7 @@ namespace FlexCel.Render
 			UIRequestTools ite = Test1x2x2(workbook, section, format, section.YyTable);
 			if (ite.SButton < 0)
 			{
-				if (!throwOnNull) FlxMessages.ThrowException(FlxErr.ErrInternal);
+				if (throwOnNull) FlxMessages.ThrowException(FlxErr.ErrInternal);
 				return string.Empty;
 			}
 
@@ -408,7 +408,7 @@ namespace FlexCel.Render
 					TXlsCellRange r = ReadToEnd(row, to, section);
 					if (r.RowCount > 1 || r.ColCount > 1)
 					{
-						index = to + r.ColCount - 1;
+						index = to + 1;
 						break;
 					}
 				}

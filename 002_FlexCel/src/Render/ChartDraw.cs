@@ -339,7 +339,7 @@ namespace FlexCel.Render
 			// Stretches the label to the right edge of the area, keeping a 10-unit margin.
 			Rect.Width = PropertyCustom.Right - Rect.Left - 10;
             TUIRectangle NullReturn = TUIRectangle.Empty;
-			RequiresClaims(Orderings, Orderings.SeriesIndex, 0, Rect, 0, 0, DoublePoint.IpRight, Printf.GetStorage, 0, 0, null, null, null, null, ref NullReturn);
+			RequiresClaims(Orderings, Orderings.SeriesIndex, 0, Rect, 0, 0, DoublePoint.IpLeft, Printf.GetStorage, 0, 0, null, null, null, null, ref NullReturn);
 		}
 
 		/// <summary>

@@ -417,6 +417,7 @@ namespace FlexCel.Render
             double ay = 0; //Accumulate y
             double axy = 0;
             double ax2 = 0;
+            int Valid = 0; //Points used in the sums
 
             double StartIntercept = StartYear.Intercept ?? 0;
 
@@ -426,8 +427,8 @@ namespace FlexCel.Render
                 if (!AutoCat)
                 {
                     object Value = RenderResult.CategoriesValues[i];
-                    // Points whose x or y is not a double are skipped in the sums but still
-                    // counted in n.
+                    // Points whose x or y is not a double are skipped in the sums and in the
+                    // point count.
                     if (!(Value is double)) continue;
                     x = (double)Value;
                 }
@@ -442,6 +443,7 @@ namespace FlexCel.Render
                 ay += y;
                 axy += x * y;
                 ax2 += x * x;
+                Valid++;
             }
             #endregion
 
@@ -462,27 +464,27 @@ namespace FlexCel.Render
                 // the slope is 2.
                 Yy = axy / ax2;
 
-                if (StartYear.Intercept == 0)
+                if (StartYear.Intercept != null)
                 {
                     Xi = Yy;
                     Target = a;
                 }
             }
 
-            if (StartYear.Intercept == null || StartYear.Intercept != 0)
+            if (StartYear.Intercept == null)
             {
                 // Least squares slope is (n·Σxy − Σx·Σy) / (n·Σx² − (Σx)²). Example: points (1,1),
                 // (2,3), (3,5) give (3·22 − 6·9) / (3·14 − 36) = 12 / 6 = 2, and an intercept of
                 // (9 − 2·6) / 3 = −1.
-                double Wd = n * axy - av * ay;
-                double Yww = n * ax2 - av * av;
+                double Wd = Valid * axy - av * ay;
+                double Yww = Valid * ax2 - av * av;
                 if (Yww == 0) return; //All values have the same x, line is vertical, does not fit in line model.
                 Xi = Wd / Yww;
-                Target = StartIntercept + (ay - Xi * av) / n;
+                Target = StartIntercept + (ay - Xi * av) / Valid;
                 if (StartYear.Intercept == null)
                 {
                     Xi = Wd / Yww;
-                    Target = (ay - Xi * av) / n;
+                    Target = (ay - Xi * av) / Valid;
                     b = Xi;
                     a = Target;
                 }
@@ -497,7 +499,7 @@ namespace FlexCel.Render
 
                 // Residuals are measured from the mean of y. When the intercept is forced to 0,
                 // they are measured from 0 instead.
-                double ayyc = (StartYear.Intercept != null && StartIntercept == 0) ? 0 : ay / n + StartIntercept;
+                double ayyc = (StartYear.Intercept != null && StartIntercept == 0) ? 0 : ay / Valid + StartIntercept;
 
                 for (int i = 0; i < n; i++)
                 {
@@ -556,8 +558,8 @@ namespace FlexCel.Render
                         if (!(m3 is double)) continue;
 
                         double m5 = (double)m3;
-                        if (m2 < VsX1 || First) VsX1 = m5;
-                        if (m2 > VsX2 || First) VsX2 = m5;
+                        if (m5 < VsX1 || First) VsX1 = m5;
+                        if (m5 > VsX2 || First) VsX2 = m5;
                         First = false;
                     }
                 }

@@ -119,10 +119,10 @@ namespace FlexCel.Render
 			BeginExists(out Xl, out Xh);
 
 			// The widest entry has zero width only when there are no entries, so the legend takes
-			// the whole area.
+			// no area, sitting empty at its own edge.
 			if (Xl == 0) //no entries
 			{
-				AvailableLegendSpace = Available;
+				AvailableLegendSpace = new TUIRectangle(EncodeMessage == TChartLegendPos.Left ? Available.Left : Available.Right, Available.Top, 0, 0);
 				return;
 			}
 			

@@ -366,14 +366,14 @@ namespace FlexCel.Render
 			bool hasFlip = false;
 			bool printChildren = true;
 
-			// Bounds are computed for the clipping pass, or for shadow passes only when the shadow
+			// Bounds are computed for the final pass, or for the other passes only when the shadow
 			// flag is set; otherwise hasClient stays false and only children are processed.
-			if (aContext.IndexSize == RuntimeOS.AfterInsertion || (aShapeProp.ShapeOptions != null && aShapeProp.ShapeOptions.AsBool(TShapeOption.fshadowObscured, false, 1)))
+			if (aContext.IndexSize == RuntimeOS.Invariant || (aShapeProp.ShapeOptions != null && aShapeProp.ShapeOptions.AsBool(TShapeOption.fshadowObscured, false, 1)))
 			{
 				GetShapeBounds(aAnchorCell, aAnchorRect, aShapeProp, aGroupRect, aInGroup, out bounds, out rotateAngle, out hasClient, out hasRotation, out hasFlip);
 			}
 
-			if (hasClient && aContext.IndexSize != RuntimeOS.AfterInsertion)
+			if (hasClient && aContext.IndexSize != RuntimeOS.Invariant)
 			{
 				if (aClippingStyle == TClippingStyle.None)
 				{
@@ -426,7 +426,7 @@ namespace FlexCel.Render
 						DrawShapeGeometry(aOwner, aIndex, aShapeProp, aContext, aClippingStyle, aPrintableOnly, ref bounds, ref boundsOriginal);
 					}
 
-					if (aRenderHyperLink && aContext.IndexSize == RuntimeOS.AfterInsertion && aShapeProp.ShapeOptions != null)
+					if (aRenderHyperLink && aContext.IndexSize == RuntimeOS.Invariant && aShapeProp.ShapeOptions != null)
 					{
 						THyperLink hl = (THyperLink)aShapeProp.ShapeOptions.AsHyperLink(TShapeOption.pihlShape, null);
 						if (hl != null)
@@ -482,7 +482,7 @@ namespace FlexCel.Render
 				}
 				// When text turns with the shape it must be drawn before the rotation is removed;
 				// otherwise it is drawn after, unrotated.
-				if (hasClient && aContext.IndexSize == RuntimeOS.AfterInsertion && aShapeProp.RotateTextWithShape)
+				if (hasClient && aContext.IndexSize == RuntimeOS.Invariant && aShapeProp.RotateTextWithShape)
 				{
 					SetFinalize(aShapeProp, boundsOriginal);
 				}
@@ -495,7 +495,7 @@ namespace FlexCel.Render
 				}
 			}
 
-			if (hasClient && aContext.IndexSize == RuntimeOS.AfterInsertion && !aShapeProp.RotateTextWithShape) //Rotate manually
+			if (hasClient && aContext.IndexSize == RuntimeOS.Invariant && !aShapeProp.RotateTextWithShape) //Rotate manually
 			{
 				SetFinalize(aShapeProp, boundsOriginal);
 			}

@@ -440,7 +440,7 @@ namespace FlexCel.Render
 			if (mul == 0) return;
 
 			if (drawSeries)
-				BeginRead(canvas, plotRect, axisRect, fonts, axis, oppositeAxis, labelFill, mul, valueZero, valueZero, lowEnd, font, textDecoration, labelSize, alternate);
+				BeginRead(canvas, plotRect, axisRect, fonts, axis, oppositeAxis, labelFill, mul, valueZero, maxValue, lowEnd, font, textDecoration, labelSize, alternate);
 		}
 
         private void BeginRead(DynamicLoader canvas, TUIRectangle plotRect, TUIRectangle axisRect, BigDecimalOps fonts, NLogger axis, NLogger oppositeAxis, TUIBrush labelFill, double step, double labelPos, double axisLinePos, bool lowEnd, TUIFont font, TUITextDecoration textDecoration, TUISize labelSize, bool alternate)

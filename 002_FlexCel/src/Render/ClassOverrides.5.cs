@@ -609,7 +609,7 @@ namespace FlexCel.Render {
 			{
 				TPointF[] newTo = new TPointF[from.Length];
 				Array.Copy(to, 0, newTo, 0, to.Length);
-				Array.Copy(from, 0, newTo, to.Length, from.Length - to.Length);
+				Array.Copy(from, to.Length, newTo, to.Length, from.Length - to.Length);
 				to = newTo;
 
 			}

@@ -529,8 +529,8 @@ namespace FlexCel.Render
             double angle = NancyContext.StripQuote(Object1.TextOptions.Rotation.GetValueOrDefault(), out Conforms, false);
             if (angle == 0) return RenderResult;
 
-            double k = 1 - Math.Abs(angle / 90);
-            double l = Math.Abs(angle / 90);
+            double k = Math.Abs(angle / 90);
+            double l = 1 - Math.Abs(angle / 90);
 
             return new TUIRectangle(
                 RenderResult.Left,

@@ -464,7 +464,7 @@ namespace FlexCel.Render
             if (pass == 0)
             {
               if (series[i - 1].DataValues.Length > pointCounts[axisCount])
-                pointCounts[axisCount] = CreateHtml(series[i - 1], isdate);
+                pointCounts[axisCount] = Math.Max(pointCounts[axisCount], CreateHtml(series[i - 1], isdate));
             }
             else
             {

@@ -355,9 +355,9 @@ namespace FlexCel.Render
 
 		public override void AlterRoute(int dataMinimum, int CountSecond)
 		{
-			// Tags are written only when structureOutput equals None, so every tagging method
+			// Tags are written only when structureOutput is not None, so every tagging method
 			// shares this guard.
-			if (structureOutput != TTagMode.None) return;
+			if (structureOutput == TTagMode.None) return;
 
 			pdfCanvas.TagContentBegin("P", structKey, null);
 			// boxes is optional; the key is consumed even without it so keys stay in step with the
@@ -368,7 +368,7 @@ namespace FlexCel.Render
 
 		public override void GuidToString(JsonSchemaType boxType, string designName)
 		{
-			if (structureOutput != TTagMode.None) return;
+			if (structureOutput == TTagMode.None) return;
 
 			switch (boxType)
 			{
@@ -418,7 +418,7 @@ namespace FlexCel.Render
 
 		public override void OnClosing()
 		{
-			if (structureOutput != TTagMode.None) return;
+			if (structureOutput == TTagMode.None) return;
 
 			pdfCanvas.TagContentEnd();
 		}
@@ -433,7 +433,7 @@ namespace FlexCel.Render
 
 		public override void GenerateValue(int RowIndex, int firstRowIndex)
 		{
-			if (structureOutput != TTagMode.None) return;
+			if (structureOutput == TTagMode.None) return;
 
 			// Row 0 records the base offset. Each row stores its first key relative to
 			// firstRowIndex, e.g. key 12 with firstRowIndex 10 stores 2.

@@ -284,10 +284,9 @@ namespace FlexCel.Render
 				object categoryName = null;
 				if (categories != null)
 				{
-					// categories.Length counts every cell of the 2-D array, so for multi-level
-					// categories this check is looser than the row count GetMultiLevelCategory
-					// indexes.
-					if (pointIndex < categories.Length && pointIndex >= 0) 
+					// The check uses the row count of the 2-D array, which is what
+					// GetMultiLevelCategory indexes.
+					if (pointIndex < categories.GetLength(0) && pointIndex >= 0) 
 					{
 						categoryName = GetMultiLevelCategory(categories, AssemblyList[seriesIndex].CategoriesFormatsArray, pointIndex);
 					}

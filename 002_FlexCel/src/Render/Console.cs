@@ -179,7 +179,7 @@ namespace FlexCel.Render
 			if (MyTolerance)
 			{
 				MemberExpr Labels = new MemberExpr();
-				if (Profile.Length > 0)
+				if (Profile.Length > 0 && Profile[0].DataValues != null)
 				{
 					for (int i = 0; i < Profile[0].DataValues.Length; i++)
 					{

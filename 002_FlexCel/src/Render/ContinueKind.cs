@@ -543,9 +543,9 @@ namespace FlexCel.Render
 							double l = ClassType.ShapeOptions.As1616(FlexCel.Core.TShapeOption.fillToLeft, 0);
 							double t = ClassType.ShapeOptions.As1616(FlexCel.Core.TShapeOption.fillToTop, 0);
 
-							// The offsets are truncated to integers before scaling, so only whole
-							// multiples of the width and height move the centre.
-							path.CenterPoint = new FlexCel.Core.TPointF(TypeParsers.Left + (int)l * TypeParsers.Width, TypeParsers.Top + (int)t * TypeParsers.Height);
+							// The offsets are fractions of the width and height, so one half
+							// places the centre in the middle.
+							path.CenterPoint = new FlexCel.Core.TPointF(TypeParsers.Left + l * TypeParsers.Width, TypeParsers.Top + t * TypeParsers.Height);
 
 							if (ExtraData != null && ExtraData.Length > 0)
 							{

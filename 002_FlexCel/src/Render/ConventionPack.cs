@@ -3798,7 +3798,7 @@ namespace FlexCel.Render
 					else if (s[i] == 'Z')
 					{
 						i++;
-						sp = Path.GetFullPath(xls.ActiveFileName);
+						sp = string.IsNullOrEmpty(xls.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(xls.ActiveFileName)) + Path.DirectorySeparatorChar;
 					}
 					else i++;
 					#endregion

@@ -447,9 +447,8 @@ namespace FlexCel.Render
 				pb.SurroundColor = fillBackColor;
 				double toLeft = Shape.ShapeOptions.As1616(TShapeOption.fillToLeft, 0);
 				double toTop = Shape.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
-				// The casts drop the fractional part before scaling, so only whole multiples of
-				// the size move the centre, e.g. 0.5 moves it by nothing.
-				pb.CenterPoint = new TPointF(Xfrm.Left + (int)toLeft * Xfrm.Width, Xfrm.Top + (int)toTop * Xfrm.Height);
+				// The fractions scale the size to place the centre, e.g. 0.5 puts it in the middle.
+				pb.CenterPoint = new TPointF(Xfrm.Left + toLeft * Xfrm.Width, Xfrm.Top + toTop * Xfrm.Height);
 				if (hasShadeColors)
 				{
 					pb.InterpolationColors = MergeInterpolation(xf, Shape, fillShadeColors, fillOpacity, fillBackOpacity, stopAlphaValues, fillFocus, invert, fillBackColor, fillColor);

@@ -1087,7 +1087,7 @@ namespace FlexCel.Render
 				for (int i = 0; i < modif; i++)
 				{
 					TUIRectangle rs = pagerect;
-					LoadDbiStream(1, shp, ref rs, i);
+					LoadDbiStream(1, shp, ref rs, i + 1);
 					// Shadow scaling can produce a negative width or height, which is normalised
 					// before the union.
 					rs.MakePositive();

@@ -135,8 +135,8 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Positive values lighten and negative values darken. Ids 33-40 return 100, far outside
-		/// the 0.25-1 range the other ids use.
+		/// Positive values lighten and negative values darken. Ids 33-40 return 1, like the other
+		/// Light1 ids.
 		/// </summary>
 		private static double GetFillTint(int id)
 		{
@@ -165,7 +165,7 @@ namespace FlexCel.Render
 			if (id <= 32)
 				return Lighten(0.25);
 			if (id <= 40)
-				return Lighten(100d);
+				return Lighten(1d);
 			if (id <= 41)
 				return Lighten(0.25);
 			if (id <= 42)

@@ -13,6 +13,7 @@ namespace FlexCel.Render
 	{
 		private FileScanJob InnerCanvas;
 		private double BoundsLeft, BoundsTop, BoundsRight, BoundsBottom;
+		private bool BoundsSet;
 
 		
 		#region Transformation
@@ -168,8 +169,9 @@ namespace FlexCel.Render
 			double nBottom = Math.Max(Math.Max(Math.Max(P1.Y, P2.Y), P3.Y), P4.Y);
 
 			// The first measurement sets the bounds; later ones only widen them.
-			if (BoundsLeft < 0)
+			if (!BoundsSet)
 			{
+				BoundsSet = true;
 				BoundsLeft = nLeft; BoundsTop = nTop; BoundsRight = nRight; BoundsBottom = nBottom;
 			}
 			else
@@ -197,10 +199,9 @@ namespace FlexCel.Render
 		/// <returns></returns>
 		private TUISize ReadOver(TUISize sz)
 		{
-			// The size is passed through the full matrix as a point, so the translation terms e
-			// and f are added as well.
-			TPointF P1 = EnsureEditable(new TPointF(sz.Width, sz.Height));
-			return new TUISize(P1.X, P1.Y);
+			// The size is passed through the linear part of the matrix only, so the translation
+			// terms e and f are not added.
+			return new TUISize(Transform[0] * sz.Width + Transform[2] * sz.Height, Transform[1] * sz.Width + Transform[3] * sz.Height);
 		}
 
 		public void NeedsEscaping(FirstClass Text, TUIFont Font, TUITextDecoration Decoration, TUIPen Pen, TUIBrush Brush, ref double X, double Y, bool AdvanceX, double Size, FilterItems Options)
@@ -241,7 +242,7 @@ namespace FlexCel.Render
 
 		public TUISize KeyDown(FirstClass Text, TUIFont Font, FilterItems Options)
 		{
-			return ReadOver(LogError(Text, Font, TPointF.Empty, Options));
+			return ReadOver(InnerCanvas.LogError(Text, Font, TPointF.Empty, Options));
 		}
 
 		public TUISize LogError(FirstClass Text, TUIFont Font, TPointF Point, FilterItems Options)

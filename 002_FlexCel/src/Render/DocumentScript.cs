@@ -4935,6 +4935,7 @@ namespace FlexCel.Render
                     JobStoreCMT FnMode = SizeAtInit.Subsumes(VisibilityMask);
 
                     TUIRectangle Visible = EnqueueEvents(StaticName);
+                    SizeAtInit.NotMaster = Visible;
                     TUIRectangle PrintRect = SizeAtInit.GetRegisterSet(Visible);
 
                     SizeAtInit.RemoveOrThrow(VisibilityMask, Visible, PrintRect, FnMode);

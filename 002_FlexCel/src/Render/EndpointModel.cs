@@ -525,7 +525,7 @@ namespace FlexCel.Render
 			else
 			{
 				ly = cy;
-				lh = cy - thisScaledDistInv + thisScaledWidthInv;
+				lh = cy + thisScaledDistInv - thisScaledWidthInv;
 			}
 		}
 

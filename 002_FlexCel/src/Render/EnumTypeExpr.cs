@@ -1701,7 +1701,7 @@ namespace FlexCel.Render
 
                         for (int j = 0; j < catUsedSeries[ax]; j++)
                         {
-                            if (j >= ser[i - 1].DataValues.Length) break;
+                            if (ser[i - 1].DataValues == null || j >= ser[i - 1].DataValues.Length) break;
 
                             double neg = negativeSumPerSeries[opIndex] == null ? 0 : negativeSumPerSeries[opIndex][j];
                             double pos = positiveSumPerSeries[opIndex] == null ? 0 : positiveSumPerSeries[opIndex][j];
@@ -2045,9 +2045,9 @@ namespace FlexCel.Render
 								}
 							}
 							
-							// This condition applies even when hasMin is false, so any smaller
-							// category value still lowers a fixed minimum.
-							if (hasMin && isNotFirst || auxMin < yOp.JobnameField)
+							// The minimum is only taken from the data when it is automatic, so a
+							// fixed minimum is kept.
+							if (hasMin && (isNotFirst || auxMin < yOp.JobnameField))
 							{
 								yOp.JobnameField = auxMin;
 								isNotFirst = false;
@@ -3903,7 +3903,7 @@ namespace FlexCel.Render
 					{
 						if (addArc0)
 						{
-							RegexRange(lS, pt[realIndex], drawer0.OutAccess, plotArea, area, dataValue, op1.ShiftRight, yOp.ShiftRight);
+							RegexRange(lS, pt[realIndex], drawer0.OutAccess, plotArea, area, value * height / (yOp.ProperName - yOp.JobnameField), op1.ShiftRight, yOp.ShiftRight);
 							lS.NormalSched = op1;
 							lS.DivideRole = yOp;
 						}

@@ -780,6 +780,7 @@ namespace FlexCel.Render
 
 			int i;
 			double x;
+			int ValidCount = 0;
 			for (i = 0; i < PointCount; i++)
 			{
 				x = i + 1;
@@ -795,6 +796,7 @@ namespace FlexCel.Render
 				SumY += y;
 				SumXY += x * y;
 				SumX2 += x * x;
+				ValidCount++;
 			}
 
 			m = 0;
@@ -808,28 +810,25 @@ namespace FlexCel.Render
 				if (SumX2 == 0) return;
 				InterceptValue = Schema.Intercept.Value;
 				m = SumXY / SumX2;
-				if (Schema.Intercept.Value == 0)
-				{
-					b = m;
-					bTarget = InterceptValue;
-				}
+				b = m;
+				bTarget = InterceptValue;
 			}
 
-			if (Schema.Intercept == null || Schema.Intercept.Value != 0)
+			if (Schema.Intercept == null)
 			{
-				double SlopeNumerator = PointCount * SumXY - SumX * SumY;
-				double SlopeDenominator = PointCount * SumX2 - SumX * SumX;
+				double SlopeNumerator = ValidCount * SumXY - SumX * SumY;
+				double SlopeDenominator = ValidCount * SumX2 - SumX * SumX;
 				// The denominator is zero when every x is the same, for example a single point, so
 				// no unique line exists.
 				if (SlopeDenominator == 0) return;
 
 				b = SlopeNumerator / SlopeDenominator;
-				bTarget = Offset + (SumY - b * SumX) / PointCount;
+				bTarget = Offset + (SumY - b * SumX) / ValidCount;
 
 				if (Schema.Intercept == null)
 				{
 					b = SlopeNumerator / SlopeDenominator;
-					bTarget = (SumY - b * SumX) / PointCount;
+					bTarget = (SumY - b * SumX) / ValidCount;
 					m = b;
 					InterceptValue = bTarget;
 				}
@@ -839,7 +838,7 @@ namespace FlexCel.Render
 			{
 				double SumRegression = 0;
 				double SumTotal = 0;
-				double MeanY = Schema.Intercept != null && Offset == 0 ? 0 : SumY / PointCount + Offset;
+				double MeanY = Schema.Intercept != null && Offset == 0 ? 0 : SumY / ValidCount + Offset;
 
 				for (int k = 0; k < PointCount; k++)
 				{

@@ -443,6 +443,7 @@ namespace FlexCel.Render
                 if (count <= 0) return;
 
                 double sumX = 0, sumY = 0, sumXY = 0, sumX2 = 0;
+                int n = 0;
 
                 // A fixed intercept is subtracted from every Y so the fit can go through the
                 // origin. For example, with intercept 2 and Y = 5, the value added to the sums is
@@ -459,8 +460,8 @@ namespace FlexCel.Render
                     if (!ValuesAreIndex)
                     {
                         object xvalue = SortedSeries.CategoriesValues[i];
-                        // Points whose X or Y is not a double are skipped from the sums, but count
-                        // still includes them in the least squares formulas below.
+                        // Points whose X or Y is not a double are skipped from the sums and from
+                        // n, the point count used in the least squares formulas below.
                         if (!(xvalue is double)) continue;
                         AXi = (double)xvalue;
                     }
@@ -474,6 +475,7 @@ namespace FlexCel.Render
                     sumY += AYi;
                     sumXY += AXi * AYi;
                     sumX2 += AXi * AXi;
+                    n++;
                 }
 
                 double slope = 0;
@@ -503,20 +505,20 @@ namespace FlexCel.Render
                 // zero denominator means all X are equal, and the trendline is skipped.
                 if (TL.Intercept == null || logZero != 0)
                 {
-                    double Num = (count * sumXY - sumX * sumY);
-                    double Den = (count * sumX2 - sumX * sumX);
+                    double Num = (n * sumXY - sumX * sumY);
+                    double Den = (n * sumX2 - sumX * sumX);
                     if (Den == 0)
                     {
                         return;
                     }
                     slope = Num / Den;
-                    intercept = logZero + (sumY - slope * sumX) / count;
+                    intercept = logZero + (sumY - slope * sumX) / n;
                     // With no fixed intercept this overwrites the result above with the plain fit,
                     // where intercept = mean(Y) - slope * mean(X).
                     if (TL.Intercept == null)
                     {
                         slope = Num / Den;
-                        intercept = (sumY - slope * sumX) / count;
+                        intercept = (sumY - slope * sumX) / n;
                         regressionSlope = slope;
                         regressionIntercept = intercept;
                     }
@@ -528,7 +530,7 @@ namespace FlexCel.Render
                 {
                     // When the line is forced through the origin, R² is measured against 0 rather
                     // than against the mean of Y.
-                    double ValMean = (TL.Intercept != null && logZero == 0) ? 0 : sumY / count + logZero;
+                    double ValMean = (TL.Intercept != null && logZero == 0) ? 0 : sumY / n + logZero;
                     for (int i = 0; i < count; i++)
                     {
                         double Xi = i + 1;

@@ -1035,7 +1035,7 @@ namespace FlexCel.Render
 					// For right-to-left sheets the cell rectangle grows towards the left. So the
 					// offset is taken from the right end of the merge, not from the left end.
 					if (merged.Left != merged.Right) cellRect.Width = FieldAttr(merged.Left, merged.Right + 1);
-					if (col < merged.Right) cellRect.X -= FieldAttr(col, merged.Right);
+					if (col < merged.Right) cellRect.X -= FieldAttr(col + 1, merged.Right + 1);
 				}
 				else
 				{
@@ -1758,6 +1758,7 @@ namespace FlexCel.Render
 					do
 					{
 						this.SpeakProperty = backupPageSize / 100;
+						TestUnaryMinus();
 						int i2, j2;
 						GetTextRun(range, printAvailable, out i2, out j2, sc);
 
@@ -1776,6 +1777,7 @@ namespace FlexCel.Render
 			if (backupPageSize < 10) backupPageSize = 10;
 			if (backupPageSize > 400) backupPageSize = 400;
 			SpeakProperty = backupPageSize / 100;
+			TestUnaryMinus();
 		}
 
 		/// <summary>

@@ -90,6 +90,7 @@ namespace FlexCel.Render
 			double intercept;
 
 			int n;
+			int usedCount = 0;
 			double x;
 			double y;
 			object yObj;
@@ -104,8 +105,8 @@ namespace FlexCel.Render
 				if (!useIndexAsX)
 				{
 					xObj = series.CategoriesValues[n];
-					// Points whose X is not a number are skipped, but pointCount still counts them
-					// in the averages below.
+					// Points whose X is not a number are skipped and not counted in the averages
+					// below.
 					if (!(xObj is double)) continue;
 					x = (double)xObj;
 				}
@@ -114,6 +115,7 @@ namespace FlexCel.Render
 				{
 					y = (double)yObj - offset;
 
+					usedCount++;
 					sumX += x;
 					sumY += y;
 					sumXY += x * y;
@@ -146,18 +148,18 @@ namespace FlexCel.Render
 			{
 				// Ordinary least squares: slope = (nΣxy − ΣxΣy)/(nΣx² − (Σx)²); the denominator is
 				// 0 when all X are equal.
-				double numerator = pointCount * sumXY - sumX * sumY;
-				double denominator = pointCount * sumXX - sumX * sumX;
+				double numerator = usedCount * sumXY - sumX * sumY;
+				double denominator = usedCount * sumXX - sumX * sumX;
 				if (denominator == 0) return;
 
 				fitSlope = numerator / denominator;
-				fitIntercept = offset + (sumY - fitSlope * sumX) / pointCount;
+				fitIntercept = offset + (sumY - fitSlope * sumX) / usedCount;
 				// Without a fixed intercept, offset is 0 and the intercept is the plain mean
 				// residual.
 				if (trendline.Intercept == null)
 				{
 					fitSlope = numerator / denominator;
-					fitIntercept = (sumY - fitSlope * sumX) / pointCount;
+					fitIntercept = (sumY - fitSlope * sumX) / usedCount;
 
 					slope = fitSlope;
 					intercept = fitIntercept;
@@ -170,7 +172,7 @@ namespace FlexCel.Render
 				double sumTotal = 0;
 				// The mean is taken as 0 only for a fixed intercept of exactly 0, matching the
 				// uncentered fit through the origin.
-				double mean = trendline.Intercept == null || offset != 0 ? sumY / pointCount + offset : 0;
+				double mean = trendline.Intercept == null || offset != 0 ? sumY / usedCount + offset : 0;
 
 				for (int i = 0; i < pointCount; i++)
 				{

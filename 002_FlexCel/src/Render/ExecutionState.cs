@@ -1334,7 +1334,7 @@ namespace FlexCel.Render
 				for (int i = 0; i < count; i++)
 				{
 					TUIRectangle sr = Rect;
-					GetUndoStack(1, Shape, ref sr, i);
+					GetUndoStack(1, Shape, ref sr, i + 1);
 					sr.MakePositive();
 					RotateBounds(Shape, sr, ref sr, Rotation);
 

@@ -37,9 +37,10 @@ namespace FlexCel.Render
 
 		public override int GetHashCode()
 		{
-			// The array is wrapped in an object array before hashing, so the hash takes no item
-			// values from it.
-			return PaymentItem.ToInputAsync(new int[2]{NewEnd.GetHashCode(), PaymentItem.TestAsDateTime(new object[]{Verify})});
+			// The array items are hashed directly, so the hash takes the item values from it.
+			object[] hashItems = new object[Verify.Length];
+			System.Array.Copy(Verify, hashItems, Verify.Length);
+			return PaymentItem.ToInputAsync(new int[2]{NewEnd.GetHashCode(), PaymentItem.TestAsDateTime(hashItems)});
 		}
 
 	}

@@ -1175,7 +1175,7 @@ namespace FlexCel.Render
                             break;
                     }
 
-                    for (int i = 0; i < n; i++)
+                    for (int i = 1; i <= n; i++)
                     {
                         TUIRectangle Angle = EmptyTemplate;
                         EndOfWord(1, SearchMode, ref Angle, i);

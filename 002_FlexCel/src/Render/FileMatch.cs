@@ -31,7 +31,7 @@ namespace FlexCel.Render
         /// </summary>
         public object SetFilePointer()
         {
-            return new FileMatch() {FinalSprites = FinalSprites, FdFamORAssem= FdFamORAssem, NgProperty = NgProperty, UsernameTarget = UsernameTarget, BitsPerDigit = BitsPerDigit, RgbTable =RgbTable, ServerLock = ServerLock};
+            return new FileMatch() {FinalSprites = FinalSprites, FdFamORAssem= FdFamORAssem, NgProperty = NgProperty, UsernameTarget = UsernameTarget, BitsPerDigit = BitsPerDigit, RgbTable =RgbTable, StateAccessor = StateAccessor, ServerLock = ServerLock};
         }
     }
 }

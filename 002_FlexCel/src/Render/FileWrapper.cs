@@ -686,9 +686,9 @@ namespace FlexCel.Render
                     {
                         NegativeEnum rt = TextLines[i];
 
-                        // && binds tighter than ||, so distributed applies at any rotation, while
-                        // justify needs no rotation and a line flagged GetConnection.
-                        if (Rotation == 0 && HAlign == THFlxAlignment.justify && rt.GetConnection || HAlign == THFlxAlignment.distributed)
+                        // Both need no rotation. Distributed applies to every line, while
+                        // justify needs a line flagged GetConnection.
+                        if (Rotation == 0 && (HAlign == THFlxAlignment.justify && rt.GetConnection || HAlign == THFlxAlignment.distributed))
                         {
                             // Justified lines clip to the intersection again, replacing any wider
                             // clip set above.

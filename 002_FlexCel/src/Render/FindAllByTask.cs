@@ -165,6 +165,7 @@ namespace FlexCel.Render
                 if (!(sp.IsPrintable || includeHidden) || !sp.Visible || !Overflow(sp, drawBackground)) continue;
                 var list = Benefits(sp.ObjectType);
                 DwBuild.TagContentBegin(list, sp.GetAlternateText());
+                var serializable = (Ldnull & THidePrintObjects.Hyperlynks) == 0;
                 // Boolean2 records whether the main pass called SaveState. Only then is
                 // RestoreState called in the finally block, which keeps save and restore balanced
                 // even if drawing throws.
@@ -173,7 +174,7 @@ namespace FlexCel.Render
                 try
                 {
                     var Payment = new BirthDate(ConnectionMode.EofReached, 1);
-                    TestRange(objectList, ShapeId, sp, range, cr, Payment, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref Boolean2, includeHidden, false);
+                    TestRange(objectList, ShapeId, sp, range, cr, Payment, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref Boolean2, includeHidden, serializable);
                     // The mode is switched to the shadow pass only after the main pass has run.
                     // TestRange reads HttpPrefixes to decide whether it is drawing the body or a
                     // shadow.
@@ -201,10 +202,9 @@ namespace FlexCel.Render
                     DwBuild.RestoreState();
                 }
 
-                // The hyperlink pass still runs when hyperlinks are hidden. It is given false, so
+                // Hyperlinks are added by the main pass. This last pass is given false, so
                 // it adds no links.
-                var serializable = (Ldnull & THidePrintObjects.Hyperlynks) == 0;
-                TestRange(objectList, ShapeId, sp, range, cr, new(ConnectionMode.ShowHelpJson, 1), TClippingStyle.None, TUIRectangle.Empty, false, ref SaveAll, includeHidden, serializable);
+                TestRange(objectList, ShapeId, sp, range, cr, new(ConnectionMode.ShowHelpJson, 1), TClippingStyle.None, TUIRectangle.Empty, false, ref SaveAll, includeHidden, false);
 
 
                 DwBuild.TagContentEnd();

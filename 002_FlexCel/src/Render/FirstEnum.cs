@@ -150,7 +150,7 @@ namespace FlexCel.Render
             double cos=Math.Cos(radians);
             double sin=Math.Sin(radians);
             TranslateMatrix(x, y);
-            RotateMatrix(cos, sin);
+            RotateMatrix(cos, -sin);
             TranslateMatrix(-x, -y);
         }
         /// <summary>

@@ -72,11 +72,17 @@ namespace FlexCel.Render
 							// closed after drawing.
 							var DestDest = ReadAcceptType(NumJobsFired, BundleInit, VarianceToken, AdjustLocation);
 							
-							NumJobsFired.Test1Chunk(allImg, DestDest, Ispartial, BreakToken, OpenRecent, Milliseconds, CurrentDomain, GoBackToStart, InToken, TheItems);
+							try
+							{
+								NumJobsFired.Test1Chunk(allImg, DestDest, Ispartial, BreakToken, OpenRecent, Milliseconds, CurrentDomain, GoBackToStart, InToken, TheItems);
+							}
  
-							// Closes the state opened in ReadAcceptType, which opens one only when
-							// a flip is requested.
-							if (VarianceToken | AdjustLocation) NumJobsFired.AsNotFound();
+							finally
+							{
+								// Closes the state opened in ReadAcceptType, which opens one only when
+								// a flip is requested.
+								if (VarianceToken | AdjustLocation) NumJobsFired.AsNotFound();
+							}
 						}
 						finally
 						{
@@ -2945,7 +2951,7 @@ namespace FlexCel.Render
 					return par0 * par1 / par2;
 
 				case FlexCel.Core.FubuRequest.TimezoneField:
-					return par0 + par1/2;
+					return (par0 + par1)/2;
 
 				case FlexCel.Core.FubuRequest.CornerRadius:
 					return Math.Abs(par0);

@@ -2890,8 +2890,8 @@ namespace FlexCel.Render
             }
             else
             {
-                pts.Add(rect[0]);
-                pts.Add(rect[0]);
+                pts.AddRange(rect);
+                return;
             }
             pts.AddRange(rect);
         }

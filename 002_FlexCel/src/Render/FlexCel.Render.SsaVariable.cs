@@ -340,7 +340,7 @@ namespace FlexCel.Render
 						for (int j = 0; j < pointCounts[axisIndex]; j++)
 						{
 							// Series shorter than the axis point count stop at their own length.
-							if (j >= series[i - 1].DataValues.Length) break;
+							if (series[i - 1].DataValues == null || j >= series[i - 1].DataValues.Length) break;
 							double currentBase = baseBottom[currentSeriesOptionsIndex] == null ? 0 : baseBottom[currentSeriesOptionsIndex][j];
 							double total = baseTop[currentSeriesOptionsIndex] == null ? 0 : baseTop[currentSeriesOptionsIndex][j];
 							// For a point, val is the positive total minus the negative total. For
@@ -531,6 +531,8 @@ namespace FlexCel.Render
 								{
 									// For bars, the percentage totals share the live stack arrays,
 									// so TestPull sees the finished sums.
+									if (baseOnTop[currentSeriesOptionsIndex] == null) baseOnTop[currentSeriesOptionsIndex] = new double[pointCounts[axisIndex]];
+									if (baseOnBottom[currentSeriesOptionsIndex] == null) baseOnBottom[currentSeriesOptionsIndex] = new double[pointCounts[axisIndex]];
 									p2eBaseTop[currentSeriesOptionsIndex] = baseOnTop[currentSeriesOptionsIndex];
 									p2eBaseBottom[currentSeriesOptionsIndex] = baseOnBottom[currentSeriesOptionsIndex];
 								}

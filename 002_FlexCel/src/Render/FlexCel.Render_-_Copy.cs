@@ -3137,6 +3137,7 @@ namespace FlexCel.Render
             {
                 points1.Add(pts[0]);
                 points1.Add(pts[0]);
+                points1.Add(pts[0]);
             }
             points1.AddRange(pts);
         }

@@ -687,6 +687,7 @@ namespace FlexCel.Render
                 Assign = this.Assign,
                 Validation = this.Validation,
                 NoAuth = this.NoAuth,
+                TaskGeneric = this.TaskGeneric,
                 HiddenForm = this.HiddenForm
             };
         }

@@ -27,6 +27,7 @@ namespace FlexCel.Render
         private double BoundsRight;
         private double BoundsTop;
         private double BoundsBottom;
+        private bool BoundsSet;
 
         private double[] Matrix = new double[] { 1, 0, 0, 1, 0, 0 };
         private Stack<double[]> SavedMatrices = new Stack<double[]>();
@@ -106,8 +107,9 @@ namespace FlexCel.Render
             double maxX = Math.Max(Math.Max(Math.Max(topLeft.X, bottomLeft.X), topRight.X), bottomRight.X);
             double maxY = Math.Max(Math.Max(Math.Max(topLeft.Y, bottomLeft.Y), topRight.Y), bottomRight.Y);
 
-            if (BoundsLeft < 0)
+            if (!BoundsSet)
             {
+                BoundsSet = true;
                 BoundsLeft = minX;
                 BoundsTop = minY;
                 BoundsRight = maxX;
@@ -160,7 +162,7 @@ namespace FlexCel.Render
 
         public TUISize TestFalseFalse(Int128 NoMatches, TUIFont BeginColumn, MyEndpoints TopMessage)
         {
-            return UnicodeTest(WriteMeta(NoMatches, BeginColumn, TPointF.Empty, TopMessage));
+            return WriteMeta(NoMatches, BeginColumn, TPointF.Empty, TopMessage);
         }
 
         public TUISize WriteMeta(Int128 TextForeground, TUIFont Substring, TPointF AppVirtualPath, MyEndpoints Subject)

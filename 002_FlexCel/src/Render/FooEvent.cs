@@ -253,7 +253,7 @@ namespace FlexCel.Render
                                 if (ty > heightPerLine)
                                 {
                                     CursorIds.CountedWrap();
-                                    CursorIds.GetExtent(new TUIRectangle(legendBounds.X + column * widthPerColumn, legendBounds.Y + line * heightPerLine, legendBounds.X + (column + 1) * widthPerColumn, legendBounds.Y + (line + 1) * heightPerLine));
+                                    CursorIds.GetExtent(new TUIRectangle(legendBounds.X + column * widthPerColumn, legendBounds.Y + line * heightPerLine, widthPerColumn, heightPerLine));
                                 }
 
                                 CursorIds.GetRequestId(GeoJsonObject.ResetSelection(tb[j].FieldProps), thisFont, sb,

@@ -3056,7 +3056,7 @@ namespace FlexCel.Render
 					if (p3 == 0) return 0;
 					return p1 * p2 / p3;
 				case IdType.CacheLock:
-					return p1 + p2/2;
+					return (p1 + p2)/2;
 				case IdType.ErrorUri:
 					return Math.Abs(p1);
 				case IdType.TrueRole:

@@ -198,7 +198,7 @@ namespace FlexCel.Render
 
         public TUISize GetNextFolding(CV_PMFR32_NVMA ReqStream, TUIFont CloseAll, CompiledMethod LineItems)
         {
-            return GetRepl(TryFindColumn(ReqStream, CloseAll, TPointF.Empty, LineItems));
+            return TryFindColumn(ReqStream, CloseAll, TPointF.Empty, LineItems);
         }
 
         public TUISize TryFindColumn(CV_PMFR32_NVMA FavoriteFlavor, TUIFont ReplaceMode, TPointF CairoColor, CompiledMethod TheString1)

@@ -71,9 +71,9 @@ namespace FlexCel.Render
 			HttpPortDescr = Math.Max(LastIndexSize, 1);
 			Dbtype = Math.Max(IsDouble, 1);
 			// Bucket count per axis is rounded up; with 10 rows and blocks of 4, (10-1)/4+1 = 3
-			// buckets. The divisors here are the raw arguments, not the clamped fields, so zero
-			// block sizes divide by zero.
-			YDisplayOffset = new  EventMapTable[(IndexCount.RowCount - 1) / LastIndexSize + 1, (IndexCount.ColCount - 1) / IsDouble + 1];
+			// buckets. The divisors here are the clamped fields, so zero block sizes act as
+			// blocks of one.
+			YDisplayOffset = new  EventMapTable[(IndexCount.RowCount - 1) / HttpPortDescr + 1, (IndexCount.ColCount - 1) / Dbtype + 1];
 			InheritedMaps = IndexCount.Top;
 			LogimelnoTrale = IndexCount.Left;
 		}

@@ -325,7 +325,7 @@ namespace FlexCel.Render
                 object category = null;
                 if (categoriesValuesArray != null)
                 {
-                    if (pointIndex >= 0 && pointIndex < categoriesValuesArray.Length)
+                    if (pointIndex >= 0 && pointIndex < categoriesValuesArray.GetLength(0))
                     {
                         category = GeoNearOptions.SetBuiltinType(categoriesValuesArray, this.D2sLookupX[seriesIndex].CategoriesFormatsArray, pointIndex, this.SignRequest);
                     }

@@ -3691,7 +3691,7 @@ namespace FlexCel.Render
 					else if (code == 'Z')
 					{
 						pos++;
-						pendingText = Path.GetFullPath(InsertUtil.ActiveFileName);
+						pendingText = string.IsNullOrEmpty(InsertUtil.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(InsertUtil.ActiveFileName)) + Path.DirectorySeparatorChar;
 					}
 					else
 					{
@@ -4131,6 +4131,7 @@ namespace FlexCel.Render
 					renderer.UniqueImports(range, 0);
 					FormHelper titles = renderer.GetPrintTitles(range);
 					TUIRectangle paper = IsInRole(workbook);
+					renderer.ChannelType = paper;
 					TUIRectangle printArea = renderer.GetPrintableArea(paper);
 					renderer.CalcPrintScale(range, paper, printArea, titles);
 

@@ -1126,7 +1126,7 @@ namespace FlexCel.Render
 				if (Secondaries.ShapeOptions != null) arrowType = (MsfDirectory)Secondaries.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 				if (arrowType == MsfDirectory.Postfix || arrowType == MsfDirectory.Scavenger) c = 2;
 
-				for (int i = 0; i < c; i++)
+				for (int i = 1; i <= c; i++)
 				{
 					TUIRectangle r = OtherId;
 					CreateMarker(1, Secondaries, ref r, i);

@@ -124,7 +124,7 @@ namespace FlexCel.Render
 			// rotating, and moving it back. The angle is negated because the SVG y axis points
 			// down.
 			Output_xml.WriteAttributeString("transform", "translate(" + TestDivRem(translateX) + "," + TestDivRem(translateY) + ") rotate(" + TestDivRem(-degrees) + ") translate(" + TestDivRem(-translateX) + "," + TestDivRem(-translateY) + ")");
-			double rad = degrees * Math.PI / 180;
+			double rad = -degrees * Math.PI / 180;
 
 			double cos = Math.Cos(rad);
 			double sin = Math.Sin(rad);

@@ -27,9 +27,9 @@ namespace FlexCel.Render
 
         public object CheckCache()
         {
-            // Memberwise copy of the settings. CoClass is not set here, so it keeps its default
+            // Memberwise copy of the settings. CoClass is copied as well, so it keeps its
             // value in the copy.
-            return new EnumSerializer { IsHighlighting = IsHighlighting, Event3 = Event3, AwaitCapable = AwaitCapable, WasContentSet = WasContentSet, LogimelnoTrale = LogimelnoTrale, EmptyIndexMap = EmptyIndexMap, MinWorkingSet = MinWorkingSet };
+            return new EnumSerializer { IsHighlighting = IsHighlighting, Event3 = Event3, AwaitCapable = AwaitCapable, WasContentSet = WasContentSet, LogimelnoTrale = LogimelnoTrale, EmptyIndexMap = EmptyIndexMap, CoClass = CoClass, MinWorkingSet = MinWorkingSet };
         }
     }
 

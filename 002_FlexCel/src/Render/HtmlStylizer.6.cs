@@ -382,7 +382,8 @@ namespace FlexCel.Render
 					else if (text[pos] == 'Z')
 					{
 						pos++;
-						fieldText = Path.GetFullPath(AlphaBlending.ActiveFileName);
+						string activeFileName = AlphaBlending.ActiveFileName;
+						fieldText = String.IsNullOrEmpty(activeFileName) ? String.Empty : Path.GetDirectoryName(Path.GetFullPath(activeFileName)) + Path.DirectorySeparatorChar;
 					}
 					else pos++;
 				}
@@ -572,10 +573,10 @@ namespace FlexCel.Render
 
 			int endRow;
 			double currentWidth;
-			if (EmitExposers(format, cellRange))
+			if (EmitExposers(format, firstRange))
 			{
-				endCol = cellRange.Right + 1;
-				endRow = cellRange.Bottom + 1;
+				endCol = firstRange.Right + 1;
+				endRow = firstRange.Bottom + 1;
 
 				currentHeight = PageDown(row, endRow);
 			}

@@ -432,7 +432,12 @@ namespace FlexCel.Render
 
                             for (int i = 1; i <= rowsCount; i++)
                             {
-                                if (xls.IsEmptyRow(i) || xls.GetRowHeight(i, true) == 0) continue;
+                                if (xls.IsEmptyRow(i) || xls.GetRowHeight(i, true) == 0)
+                                {
+                                    currentY = lastY;
+                                    if (i < rowsCount) lastY += xls.GetRowHeight(i + 1, true) / displayDpi;
+                                    continue;
+                                }
 
                                 do
                                 {
@@ -448,13 +453,13 @@ namespace FlexCel.Render
                                     // width, so the loop always ends.
                                     if (maxCol < lastColWithWidth && crs.ContainsKey(PartitionKind.RaiseCompleted(i, maxCol)))
                                     {
-                                        offsettedColStart = offsettedColEnd;
                                         double nextExtraWidth = 0;
 
                                         while (maxCol < lastColWithWidth && crs.ContainsKey(PartitionKind.RaiseCompleted(i, maxCol)))
                                         {
                                             maxCol++;
-                                            nextExtraWidth = ColWidth(maxCol);
+                                            offsettedColStart = offsettedColEnd + nextExtraWidth;
+                                            nextExtraWidth += ColWidth(maxCol);
                                         }
                                         offsettedColEnd += nextExtraWidth;
                                         readCells = false;

@@ -102,7 +102,7 @@ namespace FlexCel.Render
 			
 			if (Width == 0)
 			{
-				LegendRect = HmacLength;
+				LegendRect = new TUIRectangle(Placement == TChartLegendPos.Left ? HmacLength.Left : HmacLength.Right, HmacLength.Top, 0, 0);
 				return; // empty Legend
 			}
 

@@ -171,7 +171,7 @@ namespace FlexCel.Render
             // The matrix gets the same translate, rotate and translate-back sequence as the SVG
             // attribute, so BlobTypeHeader keeps mapping points the way the viewer will draw them.
             ShowInternal(Cancelled, IsExecuting);
-            RotateImage180(c, s);
+            RotateImage180(c, -s);
             ShowInternal(-Cancelled, -IsExecuting);
         }
 
@@ -638,7 +638,10 @@ namespace FlexCel.Render
             {
                 DateFormats.WriteStartElement("tspan");
                 if (CanonicalXri == null)
-                    TestLogicalNot(IsInProgress, MainWindow, MainBundlePath, RequestTraces, Local_ReadingOrder, Local_y0, Local_y0);
+                {
+                    TestLogicalNot(IsInProgress, MainWindow, MainBundlePath, RequestTraces, Local_ReadingOrder, Local_y0, Local_ybase);
+                    Local_ybase = Local_y0;
+                }
                 else
                 {
                     TUIFont f = TimeoutDefault.InvokeMethod(CanonicalXri);

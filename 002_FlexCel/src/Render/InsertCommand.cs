@@ -69,8 +69,14 @@ internal class InsertCommand:
                         // restore call is the PutContentType below, which runs only in the flipped
                         // case, so the two must stay paired.
                         TUIRectangle placeRect = NullableType(KbAnswer, MiddleName, Dialect, IsBoolean);
-                        KbAnswer.TestAlias(cropped, placeRect, cropRect, ActionMethod, LocalBinding, Asserted, Questions, Yesterday, AcceptCharset, IsAutoLayout);
-                        if (Dialect || IsBoolean) KbAnswer.PutContentType();
+                        try
+                        {
+                            KbAnswer.TestAlias(cropped, placeRect, cropRect, ActionMethod, LocalBinding, Asserted, Questions, Yesterday, AcceptCharset, IsAutoLayout);
+                        }
+                        finally
+                        {
+                            if (Dialect || IsBoolean) KbAnswer.PutContentType();
+                        }
 		            }
                     finally
                     {
@@ -2740,7 +2746,7 @@ internal class InsertCommand:
 				}
 				return d1 * d2 / d3;
 			case BigIntOps.AllVersion:
-				return d1 + d2 / 2.0;
+				return (d1 + d2) / 2.0;
 			case BigIntOps.HttpMethod:
 				return Math.Abs(d1);
 			case BigIntOps.OutputEncoding:

@@ -75,7 +75,7 @@ namespace FlexCel.Render
                     {
                         // This first pass draws with Exclude clipping. It may save the graphics
                         // state, which must be restored once the shadows have been drawn.
-                        var drawMode = new WackyPerson(TypeNameList.IsRootClass, 1);
+                        var drawMode = new WackyPerson(TypeNameList.EncMap, 1);
                         DrawObject(objects, Lindex, sp, visibleObjects, Rbase, drawMode, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref SaveBounceState, includeNonPrintable, false);
 
                         drawMode.StartObject = TypeNameList.HasAggregate;
@@ -104,7 +104,7 @@ namespace FlexCel.Render
                     bool doHyperLinks = ((HideObjects & THidePrintObjects.Hyperlynks) == 0);
                     // The final pass draws the shape with its text and registers hyperlinks.
                     // Hyperlinks are suppressed when the hide flag is set.
-                    DrawObject(objects, Lindex, sp, visibleObjects, Rbase, new WackyPerson(TypeNameList.EncMap, 1), TClippingStyle.None, TUIRectangle.Empty, false, ref SaveState, includeNonPrintable, doHyperLinks);
+                    DrawObject(objects, Lindex, sp, visibleObjects, Rbase, new WackyPerson(TypeNameList.IsRootClass, 1), TClippingStyle.None, TUIRectangle.Empty, false, ref SaveState, includeNonPrintable, doHyperLinks);
 
                     Graphics.TagContentEnd();
                 }
@@ -391,7 +391,7 @@ namespace FlexCel.Render
                 // reaches the later children and passes.
                 if (sp.ShapeOptions != null && IsShadowObscured(sp))
                 {
-                    drawMode.StartObject = TypeNameList.IsRootClass;
+                    drawMode.StartObject = TypeNameList.EncMap;
                 }
                 else
                 {
@@ -424,7 +424,7 @@ namespace FlexCel.Render
 
                     // Shapes with path geometry use the generic path drawer, except pictures and
                     // host controls, which need the specialized drawers.
-                    if (sp.ShapeType != TShapeType.PictureFrame && sp.ShapeType != TShapeType.HostControl && sp.ParentTreeView != null)
+                    else if (sp.ShapeType != TShapeType.PictureFrame && sp.ShapeType != TShapeType.HostControl && sp.ParentTreeView != null)
                     {
                         RShapeDest = new DestItem(Graphics, xls, sp, drawMode, Rshape, partialRect, Scale, ClippingStyle, ChartEx, Roundtrip, PrintBlackAndWhite).SetBreakpoints();
                     }

@@ -318,7 +318,8 @@ namespace FlexCel.Render
 				if (i == 0 || min > X[i]) min = X[i];
 			}
 
-			Result = new TUIRectangle(min, Y[0] - TextLines[0].Milliseconds, TextExtent.Width,hs);
+			double Top = Y.Length < 1 ? CellRect.Top + Margin : Y[0] - TextLines[0].Milliseconds;
+			Result = new TUIRectangle(min, Top, TextExtent.Width,hs);
 			return Result;
 
         }

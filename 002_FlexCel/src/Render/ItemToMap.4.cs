@@ -471,6 +471,7 @@ internal partial class ItemToMap : MsfDirectory
 
         // Text box spans the inner vertices 23, 1, 7 and 19, read after OnViewCreate so the flips
         // are included.
-        return TUIRectangle.FromLTRB(points[23].X, points[1].Y, points[7].X, points[19].Y);
+        return TUIRectangle.FromLTRB(Math.Min(points[23].X, points[7].X), Math.Min(points[1].Y, points[19].Y),
+            Math.Max(points[23].X, points[7].X), Math.Max(points[1].Y, points[19].Y));
     }
 }

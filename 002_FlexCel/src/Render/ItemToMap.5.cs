@@ -303,7 +303,7 @@ namespace FlexCel.Render
             // other way. For example, with center 100, x 110 becomes 90. The loop bound must stay
             // in step with the corner layout.
             double center = points[3].X;
-            for (int i = 1 + 0 * 6 + 3; i < 1 + 0 * 6 + 13; i++)
+            for (int i = 1 + 0 * 6 + 3; i < 1 + 0 * 6 + 12; i++)
             {
                 points[i].X = 2 * center - points[i].X;
             }

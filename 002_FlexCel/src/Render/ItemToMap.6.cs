@@ -77,11 +77,11 @@ namespace FlexCel.Render
 					n += mask;
 					break;
 				case 9: //End
-					// Copies vertices from index 0, not from n, and the copy is capped at the
+					// Copies vertices starting at n, and the copy is capped at the
 					// array length, so a large count cannot index past the end.
-					for (int i = 0; i < mask && i < points.Length; i++)
+					for (int i = 0; i < mask && n + i < points.Length; i++)
 					{
-						sequence.Add(points[i]);
+						sequence.Add(points[n + i]);
 					}
 					n += mask;
 					break;
@@ -168,8 +168,8 @@ namespace FlexCel.Render
 			{
 				TPoint point = BatchInsert(verticesRec, index, verticesStep);
 				verticesArray[index] = new TPointF(
-					NodeLength.Left + NodeLength.Width * LoadData(point.X, segmentsRec, 0, GpmodiSize, NodeLength, width, height) / width,
-					NodeLength.Top + NodeLength.Height * LoadData(point.Y, segmentsRec, 0, GpmodiSize, NodeLength, width, height) / height);
+					NodeLength.Left + NodeLength.Width * (LoadData(point.X, segmentsRec, 0, GpmodiSize, NodeLength, width, height) - left) / width,
+					NodeLength.Top + NodeLength.Height * (LoadData(point.Y, segmentsRec, 0, GpmodiSize, NodeLength, width, height) - top) / height);
 			}
 			// Runs before drawing, so every path kind below uses the adjusted vertices.
 			MsfDirectory.OnViewCreate(ref verticesArray, NodeLength, GpmodiSize);
@@ -257,7 +257,7 @@ namespace FlexCel.Render
 				// A zero divisor gives 0 instead of infinity or NaN.
 				case ErrorCodeProc.Function: return doubleC == 0 ? 0 : doubleA * doubleB / doubleC;
 
-				case ErrorCodeProc.InputStream: return doubleA + doubleB / 2.0;
+				case ErrorCodeProc.InputStream: return (doubleA + doubleB) / 2.0;
 				case ErrorCodeProc.TimeDateStamp: return Math.Abs(doubleA);
 
 				case ErrorCodeProc.DefaultPooled: return Math.Min(doubleA, doubleB);

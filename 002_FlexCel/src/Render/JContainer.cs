@@ -93,7 +93,7 @@ namespace FlexCel.Render
 				// position is measured against the plot area, and any other position against the
 				// chart area.
 				default:
-					DockRightLeft(TLegend.Placement, YOffset);
+					DockRightLeft(TLegend.Placement == TChartLegendPos.NotDocked ? TChartLegendPos.Right : TLegend.Placement, YOffset);
 					TPointF ch = new TPointF(LegendPos.Left, LegendPos.Top);
 					if (TLegend.PositionZeroBased.HasValue)
 						LegendPos = TLegend.PositionZeroBased.Value.CalcRect(ch, PlotArea);
@@ -315,7 +315,7 @@ namespace FlexCel.Render
 			if (TEngine.EntriesByPoint)
 			{
 				ExcelRenderLegend ret = new ExcelRenderLegend();
-				if (TSeries.Length != 0)
+				if (TSeries.Length != 0 && TSeries[0].DataValues != null)
 				{
 					for (int i = 0; i < TSeries[0].DataValues.Length; i++)
 					{

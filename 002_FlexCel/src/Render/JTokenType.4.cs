@@ -406,7 +406,7 @@ namespace FlexCel.Render
                     else if (fullText[pos] == 'Z')
                     {
                         pos++;
-                        insertedText = Path.GetFullPath(PerfCounter.ActiveFileName);
+                        insertedText = string.IsNullOrEmpty(PerfCounter.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(PerfCounter.ActiveFileName)) + Path.DirectorySeparatorChar;
                     }
                     else
                     {

@@ -1167,9 +1167,9 @@ namespace FlexCel.Render
 				for (int i = 0; i < shadowDepth; i++)
 				{
 					var ShadowRect = ShapeBounds;
-					// The loop passes 0 and 1, so index 2 (the second-shadow offset) is never
-					// requested here.
-					LoadNameStream(1, Shape, ref ShadowRect, i);
+					// The loop passes 1 and 2, so index 2 (the second-shadow offset) is
+					// requested here for double shadows.
+					LoadNameStream(1, Shape, ref ShadowRect, i + 1);
 
 					ShadowRect.MakePositive(); //A shadow might make the rect negative.
 					ScaleSize(Shape, ShadowRect, ref ShadowRect, Angle);

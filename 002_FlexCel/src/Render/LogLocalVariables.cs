@@ -84,6 +84,7 @@ internal class WriteDelete
         double sumY = 0;
         double sumXY = 0;
         double sumXX = 0;
+        int n = 0;
 
         // With a fixed intercept, every y is shifted down by it, so the fit becomes a line through
         // the origin. With no intercept the shift is 0.
@@ -110,6 +111,7 @@ internal class WriteDelete
                 sumY += y;
                 sumXY += x * y;
                 sumXX += x * x;
+                n++;
             }
         }
 
@@ -140,20 +142,20 @@ internal class WriteDelete
         {
             // The divisor is 0 when every x is the same, for example when there is a single point.
             // The fit is then undefined and no line is drawn.
-            double divisor = length * sumXX - sumX * sumX;
+            double divisor = n * sumXX - sumX * sumX;
             if (divisor == 0) return;
 
             // For example, x = 1,2,3 and y = 2,4,6 give n = 3, sumX = 6, sumXX = 14, sumXY = 28
             // and sumY = 12. The divisor is 42 - 36 = 6, fx = (84 - 72) / 6 = 2 and fy = (12 - 12)
             // / 3 = 0.
-            fx = (length * sumXY - sumX * sumY) / divisor;
+            fx = (n * sumXY - sumX * sumY) / divisor;
             // The intercept shift is added back so fy is in the original y units.
-            fy = knownY + (sumY - fx * sumX) / length;
+            fy = knownY + (sumY - fx * sumX) / n;
 
             if (trendline.Intercept == null)
             {
-                fx = (length * sumXY - sumX * sumY) / divisor;
-                fy = (sumY - fx * sumX) / length;
+                fx = (n * sumXY - sumX * sumY) / divisor;
+                fy = (sumY - fx * sumX) / n;
                 m = fx;
                 b = fy;
             }
@@ -164,7 +166,7 @@ internal class WriteDelete
             double sumTotal = 0;
             // A line forced through the origin measures variation around 0. Otherwise it uses the
             // mean of the unshifted y values.
-            double mean = trendline.Intercept != null && knownY == 0 ? 0 : sumY / length + knownY;
+            double mean = trendline.Intercept != null && knownY == 0 ? 0 : sumY / n + knownY;
 
             for (int i = 0; i < length; i++)
             {
@@ -229,8 +231,8 @@ internal class WriteDelete
                         double val = d;
                         // The first numeric category sets both bounds; later values are compared
                         // after that.
-                        if (x < minX || hasValue) minX = val;
-                        if (x > maxX || hasValue) maxX = val;
+                        if (val < minX || hasValue) minX = val;
+                        if (val > maxX || hasValue) maxX = val;
                         hasValue = false;
                     }
                 }

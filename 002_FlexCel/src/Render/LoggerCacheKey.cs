@@ -910,9 +910,10 @@ namespace FlexCel.Render
         {
             double X = p.X - center.X;
             double Y = p.Y - center.Y;
-            // The Y term is sign-flipped, which matches a screen with Y pointing downward.
-            return new TPointF(center.X + X * cos + Y * sin,
-                              center.Y + X * sin - Y * cos);
+            // The point is turned back by the angle the canvas turns, so the box is in the
+            // coordinates of the rotated canvas; a rotation, not a reflection.
+            return new TPointF(center.X + X * cos - Y * sin,
+                              center.Y + X * sin + Y * cos);
         }
 
         private void DrawLabelText(TDataLabel label, TUIRectangle bounds, TUIRectangle clipBounds, TUIRectangle textArea, 

@@ -1136,9 +1136,8 @@ namespace FlexCel.Render
 
 			for (int i = 0; i < NewBlend.Count; i++)
 			{
-				// d runs from 0 to 1 over the stops. With a single stop the divisor is zero and d
-				// is not a number.
-				double d = i / (NewBlend.Count - 1d);
+				// d runs from 0 to 1 over the stops. With a single stop d is 0.
+				double d = NewBlend.Count > 1 ? i / (NewBlend.Count - 1d) : 0;
 				double na = Near + d * (Nend - Near);
 				double ra = Rear + d * (Rend - Rear);
 				double ga = Gear + d * (Gend - Gear);

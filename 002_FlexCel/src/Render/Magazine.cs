@@ -29,7 +29,7 @@ internal class Magazine : IEqualityComparer<TFlxFormat>
         else
         {
             // A non-solid x must also reject a gradient y, or y's gradient would be ignored.
-            if (y.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+            if (y.FillPattern.Pattern == TFlxPatternStyle.Solid || y.FillPattern.Pattern == TFlxPatternStyle.Gradient) return false;
             if ((x.FillPattern.Pattern == TFlxPatternStyle.None) != (y.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
             if (x.FillPattern.BgColor != y.FillPattern.BgColor) return false;
         }

@@ -547,7 +547,7 @@ namespace FlexCel.Render
             double W0 = PreviousUrl.Left + 1.0 + IsAssembly;
             if (Words.Count == 1)
             {
-                if (MapValue) W0 = (PreviousUrl.Left + PreviousUrl.Right - 2 - 2 * IsAssembly - ItWidth) / 2;
+                if (MapValue) W0 = (PreviousUrl.Left + PreviousUrl.Right - ItWidth) / 2;
             }
 
             for (int k = 0; k < Words.Count; k++)

@@ -271,7 +271,7 @@ namespace FlexCel.Render
 					var splited = pageObject.ShowHelpCmd;
 					var y = splited.Top;
 					
-					var newValue = (splited.Bottom + splited.Top)/2 + y - nwnrrp.Top - nwnrrp.Bottom;
+					var newValue = splited.Bottom + y - nwnrrp.Top - nwnrrp.Bottom;
 
 					SuperKlass.WriteUtf8Bytes(ref nwnrrp, point_Array, iterator_Array, 0, newValue);
 				}

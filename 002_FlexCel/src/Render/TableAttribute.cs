@@ -58,8 +58,8 @@ namespace FlexCel.Render
             LineUp = new int[Precedence.Length];
             UnlockedValue = new int[Precedence.Length];
 
-            // Positions past the count of sorted values get -1, meaning they map to themselves.
-            for (int i = ObjectProvider.Count; i < LineUp.Length; i++)
+            // Positions with no sorted value get -1, meaning they map to themselves.
+            for (int i = 0; i < LineUp.Length; i++)
             {
                 LineUp[i] = -1;
                 UnlockedValue[i] = -1;

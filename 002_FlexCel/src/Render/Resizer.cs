@@ -74,9 +74,9 @@ namespace FlexCel.Render
 			sortedPosition = new int[col.Length];
 			originalIndex = new int[col.Length];
 
-			// Slots past the sorted count hold -1, which the lookups read as "keep the same
+			// Slots with no sorted entry hold -1, which the lookups read as "keep the same
 			// index".
-			for (int i = list.Count; i < sortedPosition.Length; i++)
+			for (int i = 0; i < sortedPosition.Length; i++)
 			{
 				sortedPosition[i] = -1;
 				originalIndex[i] = -1;

@@ -261,8 +261,8 @@ namespace FlexCel.Render
 			SortedPositions = new int[values.Length];
 			OriginalIndexes = new int[values.Length];
 
-			// Sorted slots past the count of numeric values have no source, so they are marked -1.
-			for (int i = ets.Count; i < SortedPositions.Length; i++)
+			// Slots with no numeric value behind them are marked -1.
+			for (int i = 0; i < SortedPositions.Length; i++)
 			{
 				SortedPositions[i] = -1;
 				OriginalIndexes[i] = -1;

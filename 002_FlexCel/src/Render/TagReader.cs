@@ -732,9 +732,10 @@ namespace FlexCel.Render
 			LeftMargins = new int[SecretColumn.Length];
 			Packed = new int[SecretColumn.Length];
 
-			// Positions past the last plotted value stay -1, so ReplaceWhere leaves those indexes
-			// unchanged. Example: 5 values with 2 nulls sort 3 entries, so slots 3 and 4 hold -1.
-			for (int j = sortList.Count; j < LeftMargins.Length; j++)
+			// Positions with no plotted value stay -1, so ReplaceWhere leaves those indexes
+			// unchanged. Example: 5 values with 2 nulls sort 3 entries, so slots 3 and 4 of Packed
+			// and the two null slots of LeftMargins hold -1.
+			for (int j = 0; j < LeftMargins.Length; j++)
 			{
 				LeftMargins[j] = -1;
 				Packed[j] = -1;
@@ -744,8 +745,7 @@ namespace FlexCel.Render
 			{
 				// Packed maps a sorted position to its source index. LeftMargins is the reverse,
 				// mapping a source index to its sorted position. Non-double values were never
-				// added, so their LeftMargins slot keeps the default 0 unless the -1 loop above
-				// reached it.
+				// added, so their LeftMargins slot keeps the -1 set above.
 				Packed[i] = sortList[i].SignedExpiry;
 				LeftMargins[sortList[i].SignedExpiry] = i;
 			}

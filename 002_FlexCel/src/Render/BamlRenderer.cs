@@ -253,7 +253,7 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// Both branches allocate four attributes, and the brush transform is never written out.
+        /// Four attributes are always written, plus a fifth for the brush transform when one exists.
         /// </summary>
         internal string GetCodeBlocks(TUIPathGradientBrush b)
         {

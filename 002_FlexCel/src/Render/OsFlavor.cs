@@ -131,7 +131,7 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Both branches make four slots and the transform is never written. Stops are reversed
+		/// Four slots are always written, plus a fifth for the transform when one exists. Stops are reversed
 		/// because the blend runs from the edge inward while a radial gradient runs from the centre
 		/// outward.
 		/// </summary>

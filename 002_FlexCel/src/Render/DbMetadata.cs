@@ -57,7 +57,7 @@ namespace FlexCel.Render
 
 			ObjectCreation = new int[StringA.Length];
 			FlushTimer= new int[StringA.Length];
-			// Slots past the numeric count hold -1, which the lookups treat as "keep the given
+			// Slots with no entry hold -1, which the lookups treat as "keep the given
 			// index".
 			for (int i = 0; i < ObjectCreation.Length; i++) {ObjectCreation[i] = -1; FlushTimer[i] = -1;}
 			for (int i = 0; i < sorted.Count; i++)

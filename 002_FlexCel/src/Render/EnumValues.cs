@@ -516,7 +516,7 @@ namespace FlexCel.Render
         private static void AppendBezierPath(ref StringBuilder sb, TPointF[] points, string prefix)
         {
             // The prefix separates subpaths that share one "d" attribute. In exclude clips it also
-            // carries the page rectangle for each subpath.
+            // carries the page rectangle before the first subpath.
             if (prefix != null) sb.Append(prefix);
             sb.Append('M');
             sb.Append(CreateEventB(points[0].X));

@@ -167,10 +167,10 @@ namespace FlexCel.Render
 
 		private TUISize InvertFlip(TUISize size)
 		{
-			// Sizes go through the whole current matrix, translation included, so a measured size
-			// follows the active scale and flip.
+			// The transformed origin is subtracted, so a translation does not change the size.
 			TPointF p = Transform(new TPointF(size.Width, size.Height));
-			return new TUISize(p.X, p.Y);
+			TPointF o = Transform(TPointF.Empty);
+			return new TUISize(p.X - o.X, p.Y - o.Y);
 		}
 
 		public override void DrawString(TTextAndUnicodeInfo s, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool updateX, double angle, TUIInfo ui)
@@ -210,7 +210,7 @@ namespace FlexCel.Render
 
 		public override TUISize MeasureString(TTextAndUnicodeInfo s, TUIFont font, TUIInfo ui)
 		{
-			return InvertFlip(MeasureString(s, font, TPointF.Empty, ui));
+			return MeasureString(s, font, TPointF.Empty, ui);
 		}
 
         public override TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont format, TPointF point, TUIInfo ui)

@@ -192,10 +192,11 @@ namespace FlexCel.Render
 		#region Compound
         private TUISize CheckError(TUISize LastFinished)
         {
-            // Size is mapped as a point, so translation is added too; with only a scale of 2 and
-            // no move, 10x5 becomes 20x10.
+            // The transformed origin is subtracted, so a translation does not change the size; with
+            // only a scale of 2 and no move, 10x5 becomes 20x10.
             TPointF p = ParseBuffer(new TPointF(LastFinished.Width, LastFinished.Height));
-            return new TUISize(p.X, p.Y);
+            TPointF o = ParseBuffer(TPointF.Empty);
+            return new TUISize(p.X - o.X, p.Y - o.Y);
         }
 
         public void RunAll(ProfilingLevel CryptoKeyStore, TUIFont IsFromFile, TUITextDecoration FSNormalize, TUIPen Millisecond, TUIBrush HasElements,
@@ -237,9 +238,7 @@ namespace FlexCel.Render
 
 		public TUISize CloseBrace(ProfilingLevel PrivateSetter, TUIFont PreviousLevel, SharpTreeView MainAssembly)
 		{
-			// Both this call and TestSetTwice apply CheckError, so the transform is applied twice
-			// here.
-			return CheckError(TestSetTwice(PrivateSetter, PreviousLevel, TPointF.Empty, MainAssembly));
+			return TestSetTwice(PrivateSetter, PreviousLevel, TPointF.Empty, MainAssembly);
 		}
 
         public TUISize TestSetTwice(ProfilingLevel NamespaceURI, TUIFont ResizePalette, TPointF BlobName, SharpTreeView IsBsonDateTime)

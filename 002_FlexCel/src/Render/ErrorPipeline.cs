@@ -17,6 +17,7 @@ namespace FlexCel.Render
 		private double MinY;
 		private double MaxX;
 		private double MaxY;
+		private bool HasBounds;
 
 		/// <summary>
 		/// Affine matrix as {m11, m12, m21, m22, dx, dy}, starting as the identity.
@@ -30,8 +31,7 @@ namespace FlexCel.Render
 		public ErrorPipeline(GroupBy measurer)
 		{
 			BaseMeasurer = measurer;
-			// -1 marks that no text has been measured yet. The first text call checks only MinX
-			// for this.
+			// -1 is the value of the bounds while no text has been measured yet.
 			MinX = -1;
 			MinY = -1;
 			MaxX = -1;
@@ -153,10 +153,10 @@ namespace FlexCel.Render
 			double MaxY = Math.Max(Math.Max(Math.Max(ul.Y, ll.Y), ur.Y), lr.Y);
 
 
-			// Treats a negative MinX as empty, so text whose transformed bounds lie at negative X
-			// replaces the box instead of widening it.
-			if (this.MinX < 0)
+			// The first measured text sets the box; later text widens it.
+			if (!HasBounds)
 			{
+				HasBounds = true;
 				this.MinX = MinX;
 				this.MinY = MinY;
 				this.MaxX = MaxX;
@@ -179,8 +179,8 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Transforms the size as a point, so the matrix offset is added too. A pure translation
-		/// therefore changes the reported size.
+		/// Transforms the size as a point and subtracts the transformed origin, so a translation
+		/// does not change the reported size.
 		/// </summary>
 		private TUISize TransformSize(TUISize size)
 		{

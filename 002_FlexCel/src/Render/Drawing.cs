@@ -373,6 +373,7 @@ namespace FlexCel.Render
         private double minY;
         private double maxX;
         private double maxY;
+        private bool hasBounds;
         /// <summary>
         /// The affine matrix is laid out as [m11, m12, m21, m22, dx, dy] and starts as the
         /// identity.
@@ -384,7 +385,7 @@ namespace FlexCel.Render
             : base()
         {
             this.linkTo = toLink;
-            // -1 marks the bounding box as empty. The first measured string replaces it entirely.
+            // -1 is the value of the bounding box while no string has been measured yet.
             minX = -1;
             minY = -1;
             maxX = -1;
@@ -478,10 +479,10 @@ namespace FlexCel.Render
             double newMaxX = Math.Max(Math.Max(Math.Max(topL.X, bottomL.X), topR.X), bottomR.X);
             double newMaxY = Math.Max(Math.Max(Math.Max(topL.Y, bottomL.Y), topR.Y), bottomR.Y);
 
-            // A negative minX is read as "no box yet", so if the first transformed box starts left
-            // of zero, the next string resets it.
-            if (minX < 0)
+            // The first measured string sets the box; later strings widen it.
+            if (!hasBounds)
             {
+                hasBounds = true;
                 minX = newMinX;
                 minY = newMinY;
                 maxX = newMaxX;
@@ -504,8 +505,8 @@ namespace FlexCel.Render
         }
 
 		/// <summary>
-		/// Only the linear part of the matrix plus its translation is applied to the size vector.
-		/// Under rotation the components can come out negative.
+		/// Only the linear part of the matrix is applied to the size vector: the transformed origin
+		/// is subtracted. Under rotation the components can come out negative.
 		/// </summary>
 		private TUISize TransformSize(TUISize size)
         {            

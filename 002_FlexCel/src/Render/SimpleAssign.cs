@@ -28,6 +28,7 @@ namespace FlexCel.Render
 		double minY = -1;
 		double maxX = -1;
 		double maxY = -1;
+		bool hasBounds = false;
 		double[] transform = new double[] {1,0,0,1,0,0};
 		Stack<double[]> states = new Stack<double[]>();
 
@@ -129,8 +130,9 @@ namespace FlexCel.Render
 			double maxX = Math.Max(Math.Max(Math.Max(p1.X, p2.X), p3.X), p4.X);
 			double maxY = Math.Max(Math.Max(Math.Max(p1.Y, p2.Y), p3.Y), p4.Y);
 
-			if (this.minX < 0)
+			if (!hasBounds)
 			{
+				hasBounds = true;
 				this.minX = minX;
 				this.minY = minY;
 				this.maxX = maxX;

@@ -13,9 +13,10 @@ namespace FlexCel.Render
 		private CommentBug Search;
 		#region Variables
 		/// <summary>
-		/// Bounding box as left, top, right, bottom; -1 in PRIME1 marks "nothing measured yet".
+		/// Bounding box as left, top, right, bottom; -1 while nothing has been measured yet.
 		/// </summary>
 		private double PRIME1 = -1, UserInitiated = -1, SegmentChunks = -1, TextProperty = -1;
+		private bool HasBounds = false;
 		/// <summary>
 		/// Affine matrix [a, b, c, d, tx, ty] mapping (x, y) to (a*x + c*y + tx, b*x + d*y + ty);
 		/// starts as identity.
@@ -159,10 +160,10 @@ namespace FlexCel.Render
 			double ServerSide = Math.Max(Math.Max(Math.Max(p1.X, p2.X), p3.X), p4.X);
 			double Merge = Math.Max(Math.Max(Math.Max(p1.Y, p2.Y), p3.Y), p4.Y);
 
-			// A negative left is taken as "empty", so a first box whose transformed left is below
-			// zero is replaced by the next box instead of merged with it.
-			if (PRIME1 < 0)
+			// The first box sets the bounds; later boxes are merged with it.
+			if (!HasBounds)
 			{
+				HasBounds = true;
 				PRIME1 = FirstToken;
 				UserInitiated = Window;
 				SegmentChunks = ServerSide;

@@ -18,6 +18,7 @@ namespace FlexCel.Render
 		private double BoundsTop;
 		private double BoundsRight;
 		private double BoundsBottom;
+		private bool HasBounds;
 
 		private double[] Matrix = { 1, 0, 0, 1, 0, 0 };
 		private Stack<double[]> MatrixStack = new Stack<double[]>();
@@ -127,10 +128,10 @@ namespace FlexCel.Render
 			double ToRight =  Math.Max(Math.Max(Math.Max(BL.X, BR.X), TL.X), TR.X);
 			double ToBottom = Math.Max(Math.Max(Math.Max(BL.Y, BR.Y), TL.Y), TR.Y);
 			
-			// A negative left bound means no text has been added yet. A real box whose left edge
-			// lands at a negative x is also treated as the first one, which restarts the bounds.
-			if (BoundsLeft < 0)
+			// The first text sets the bounds; later text widens them.
+			if (!HasBounds)
 			{
+				HasBounds = true;
 				BoundsLeft = ToLeft;
 				BoundsTop = ToTop;
 				BoundsRight = ToRight;

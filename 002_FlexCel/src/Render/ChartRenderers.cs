@@ -395,7 +395,8 @@ namespace FlexCel.Render
 			// List.Sort is not stable, so equal values may come out in any order.
 			list.Sort();
 
-			// With k doubles out of n entries, slots k..n-1 are set to -1 below. Example: Data
+			// With k doubles out of n entries, UnsortedIndex slots k..n-1 and SortedIndex slots of
+			// entries that are not doubles stay -1 below. Example: Data
 			// {3.0, null, 1.0} gives UnsortedIndex {2, 0, -1} and SortedIndex {1, -1, 0}.
 			SortedIndex = new int[Data.Length];
 			UnsortedIndex = new int[Data.Length];

@@ -169,7 +169,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Rotates around the point (Typeface, OnceProperties) by writing translate, rotate,
 		/// translate back in one g element. The tracked matrix does the same three steps in the
-		/// same order. SVG receives the negated angle.
+		/// same order. SVG and the tracked matrix both receive the negated angle.
 		/// </summary>
 		public void IsMemberMatch(double Typeface, double OnceProperties, double RedirectTo)
 		{
@@ -177,7 +177,7 @@ namespace FlexCel.Render
 			DatabaseStatus++;
 			Hash2.WriteAttributeString("transform", "translate(" + IsMacOsX(Typeface) + "," + IsMacOsX(OnceProperties) + ") rotate(" + IsMacOsX(-RedirectTo) + ") translate(" + IsMacOsX(-Typeface) + "," + IsMacOsX(-OnceProperties) + ")");
 
-			double angle = RedirectTo*Math.PI/180;
+			double angle = -RedirectTo*Math.PI/180;
 			double cos = Math.Cos(angle);
 			double sin = Math.Sin(angle);
 

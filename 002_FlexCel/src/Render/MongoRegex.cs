@@ -130,7 +130,7 @@ namespace FlexCel.Render
 			// negated. The translate pair makes the rotation happen around (x, y) and not the
 			// origin.
 			SvgWriter.WriteAttributeString("transform", "translate(" + MapVirtualKey(x) + "," + MapVirtualKey(y) + ") rotate(" + MapVirtualKey(-angleInDegrees) + ") translate(" + MapVirtualKey(-x) + "," + MapVirtualKey(-y) + ")");
-			double rad = angleInDegrees * Math.PI / 180;
+			double rad = -angleInDegrees * Math.PI / 180;
 
 			double a = Math.Cos(rad);
 			double d = Math.Sin(rad);

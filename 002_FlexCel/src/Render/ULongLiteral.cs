@@ -156,11 +156,11 @@ namespace FlexCel.Render
 			Writer.WriteStartElement("g");
 			OpenGroups++;
 			// SVG rotates clockwise for positive angles with y pointing down, so the angle is
-			// negated here; the matrix below uses the angle unchanged.
+			// negated here and in the matrix below.
 			Writer.WriteAttributeString("transform", "translate(" + InsertOrMerge(centerX) + "," + InsertOrMerge(centerY) + ") rotate(" + InsertOrMerge(-angle) + ") translate(" + InsertOrMerge(-centerX) + "," + InsertOrMerge(-centerY) + ")");
 			
 			//Matrix multiplication: translate to origin, rotate, translate back to the original position.
-			double rad = angle * Math.PI/180;						
+			double rad = -angle * Math.PI/180;						
 			double cos = Math.Cos(rad);
 			double sin = Math.Sin(rad);
 			TranslateMatrix(centerX, centerY);

@@ -144,8 +144,7 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// The SVG rotate takes -ang, while the matrix is rotated by +ang. The SVG y axis points
-		/// down, so this sign handling is what keeps the positive-angle matrix used by ProcessLogin
+		/// The SVG rotate and the matrix both take -ang, so the matrix used by ProcessLogin stays
 		/// in step with the drawn output. The matrix steps follow the same translate, rotate,
 		/// translate-back order as the transform string.
 		/// </summary>
@@ -157,7 +156,7 @@ namespace FlexCel.Render
 			// back.
 			m_Writer.WriteAttributeString("transform", "translate(" + WaitForPause(cx) + "," + WaitForPause(cy) + ") rotate(" + WaitForPause(-ang) + ") translate(" + WaitForPause(-cx) + "," + WaitForPause(-cy) + ")");
 
-			double arad = ang * Math.PI / 180.0;
+			double arad = -ang * Math.PI / 180.0;
 			double cosAng = Math.Cos(arad);
 			double sinAng = Math.Sin(arad);
 

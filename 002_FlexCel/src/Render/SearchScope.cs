@@ -157,10 +157,9 @@ namespace FlexCel.Render
             CbBlock++;
             CurrentTotal.WriteAttributeString("transform", "translate(" + ChangePassword(NextSibling) + "," + ChangePassword(KeyRemapMode) + ") rotate(" + ChangePassword(-Parents) + ") translate("+ ChangePassword(-NextSibling) + "," + ChangePassword(-KeyRemapMode) + ")");
 
-            // Inside the SVG the angle is negated, while here the matrix is rotated by +angle in
-            // degrees. The two only agree if the sign convention of TryAddArity matches SVG's
-            // y-down rotate; changing one side means changing the other.
-            double CodeRank = Parents * Math.PI / 180;
+            // The angle is negated here as inside the SVG; changing one side means changing the
+            // other.
+            double CodeRank = -Parents * Math.PI / 180;
             double cosa = Math.Cos(CodeRank);
             double sina = Math.Sin(CodeRank);
             // Builds translate(p) * rotate * translate(-p), the same order as the transform

@@ -175,7 +175,7 @@ namespace FlexCel.Render
 			OpenGroups++;
 			Writer.WriteAttributeString("transform", "translate(" + CreateFromType(TakeCount) + "," + CreateFromType(OptionType) + ") rotate(" + CreateFromType(-LineHeight) + ") translate(" + CreateFromType(-TakeCount) + "," + CreateFromType(-OptionType) + ")");
 
-			double angle = LineHeight * Math.PI/180;
+			double angle = -LineHeight * Math.PI/180;
 			double cos = Math.Cos(angle);
 			double sin = Math.Sin(angle);
 

@@ -218,7 +218,7 @@ namespace FlexCel.Render
             // rotate(-90).
             xmlWriter.WriteAttributeString("transform", "translate(" + TestNotExists(AnotherInt) + "," + TestNotExists(DisabledMode) + ") rotate(" + TestNotExists(-StatusBarText) + ") translate(" + TestNotExists(-AnotherInt) + "," + TestNotExists(-DisabledMode) + ")");
 
-            double a = StatusBarText * Math.PI / 180;
+            double a = -StatusBarText * Math.PI / 180;
             double iCos = Math.Cos(a);
             double iSin = Math.Sin(a);
             // The tracked matrix follows the same translate, rotate, translate order as the

@@ -150,7 +150,7 @@ namespace FlexCel.Render
 			OpenGroups++;
 			Writer.WriteAttributeString("transform", "translate(" + HandleCreated(x) + "," + HandleCreated(y) + ") rotate(" + HandleCreated(-Angle) + ") translate(" + HandleCreated(-x) + "," + HandleCreated(-y) + ")");
 
-			double a = Angle * Math.PI /180;
+			double a = -Angle * Math.PI /180;
 			double AngleCos = Math.Cos(a);
 			double AngleSin = Math.Sin(a);
 

@@ -141,7 +141,7 @@ internal class OtherDto: StatsStorage
 		// translate pair rotates about (x, y).
 		Writer.WriteAttributeString("transform", "translate(" + LookupMethod(x) + "," + LookupMethod(y) + ") rotate(" + LookupMethod(-angle) + ") translate(" + LookupMethod(-x) + "," + LookupMethod(-y) + ")");
  
-		double a = angle * Math.PI / 180;
+		double a = -angle * Math.PI / 180;
  
 		double Cos = Math.Cos(a);
 		double Sin = Math.Sin(a);

@@ -125,7 +125,7 @@ namespace FlexCel.Render
             // SVG rotate turns clockwise in y-down coordinates, so the angle is negated to match
             // the caller's counterclockwise degrees. The translations make (Left, Top) the pivot.
             w.WriteAttributeString("transform", "translate(" + IntToHex(Left) + "," + IntToHex(Top) + ") rotate(" + IntToHex(-Angle) + ") translate(" + IntToHex(-Left) + "," + IntToHex(-Top) + ")");
-            double ang = Angle * Math.PI/180.0;
+            double ang = -Angle * Math.PI/180.0;
 
             double cos = Math.Cos(ang);
             double sin = Math.Sin(ang);

@@ -113,8 +113,8 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// The emitted transform is rotate(-angle), while the tracked matrix uses cos and sin of
-        /// +angle. Transform follows whatever convention RotateMatrix applies to those values.
+        /// The emitted transform is rotate(-angle), and the tracked matrix uses cos and sin of
+        /// -angle. Transform follows whatever convention RotateMatrix applies to those values.
         /// </summary>
         public override void Rotate(double centerX, double centerY, double angle)
         {
@@ -124,7 +124,7 @@ namespace FlexCel.Render
             // origin. Each call opens a group that is counted in TagsOpen.
             sw.WriteAttributeString("transform", "translate(" + Convert(centerX) + "," + Convert(centerY) + ") rotate(" + Convert(-angle) + ") translate(" + Convert(-centerX) + "," + Convert(-centerY) + ")");
 
-            double rx = angle * Math.PI / 180;
+            double rx = -angle * Math.PI / 180;
 
             double a = Math.Cos(rx);
             double b = Math.Sin(rx);

@@ -148,8 +148,8 @@ namespace FlexCel.Render
         /// <summary>
         /// Emits a rotation about (BaseDate, UserSetupUrl) as translate, rotate, translate-back,
         /// and mirrors the same three steps on the tracked matrix so that ResolveAsType keeps
-        /// matching what SVG will draw. The angle is negated in the SVG text, while the tracked
-        /// matrix uses the positive angle.
+        /// matching what SVG will draw. The angle is negated in the SVG text and in the tracked
+        /// matrix.
         /// </summary>
         public override void OnStateChanged(double BaseDate, double UserSetupUrl, double Company)
         {
@@ -163,8 +163,8 @@ namespace FlexCel.Render
             "rotate(" + ToEventInfo(-Company) + ") " +
             "translate(" + ToEventInfo(-BaseDate) + "," + ToEventInfo(-UserSetupUrl) + ")");
 
-            // Degrees to radians. For example, 90 degrees gives cos 0 and sin 1.
-            double Rads = Company * Math.PI / 180;
+            // Degrees to radians. For example, 90 degrees gives cos 0 and sin -1.
+            double Rads = -Company * Math.PI / 180;
             double x = Math.Cos(Rads);
             double y = Math.Sin(Rads);
 

@@ -742,7 +742,7 @@ namespace FlexCel.Render
 					{
 						currentStart++;
 						// A workbook never saved or opened from a stream has no file name, and so no path.
-						fld = string.IsNullOrEmpty(xls.ActiveFileName) ? string.Empty : Path.GetFullPath(xls.ActiveFileName);
+						fld = string.IsNullOrEmpty(xls.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(xls.ActiveFileName)) + Path.DirectorySeparatorChar;
 					}
 					else
 					{

@@ -173,6 +173,27 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void APathInTheHeaderPrintsTheFolderOfTheWorkbook()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			try
+			{
+				XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+				xls.SetCellValue(1, 1, 1);
+				THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
+				hf.DefaultHeader = "&L&Z";
+				xls.SetPageHeaderAndFooter(hf);
+				xls.Save(Path.Combine(dir, "Book.xlsx"));
+				Assert.Contains("(" + dir + Path.DirectorySeparatorChar + ") Tj", PdfContent(xls));
+			}
+			finally
+			{
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
 		public void APictureOfAnXlsxHeaderIsSavedAsXlsxAgain()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -357,7 +357,7 @@ namespace FlexCel.Render
                 if (RotatorParent)
                 {
                     if (horzAlignment == GrandChild.NsSymbolPat) horzAlignment = GrandChild.ErrorMessage;
-                    else if (horzAlignment == GrandChild.Declined) horzAlignment = GrandChild.NsSymbolPat;
+                    else if (horzAlignment == GrandChild.ErrorMessage) horzAlignment = GrandChild.NsSymbolPat;
                 }
             }
 

@@ -454,7 +454,7 @@ namespace FlexCel.Render
 
             if (drawLabels)
             {
-                RegisterVar(canvas, chartRect, plotRect, fontCache, axis, otherAxis, backBrush, needsDrawing, labelPos, labelPos, labelsAfter, ft, td, ts, labelFlag);
+                RegisterVar(canvas, chartRect, plotRect, fontCache, axis, otherAxis, backBrush, needsDrawing, labelPos, LabelBottom, labelsAfter, ft, td, ts, labelFlag);
             }
         }
 

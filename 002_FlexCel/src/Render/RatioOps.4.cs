@@ -469,7 +469,7 @@ namespace FlexCel.Render
             // A PointerHover axis without NoSpec always gets a label step of 1.
             if (FileAndPath.PointerHover && !FileAndPath.NoSpec) textOrientation = 1;
             if (textOrientation == 0) return;
-            if (DataSet) DecompileQuery(ImageError, Browsername, Nguyen3, InitialNone, FileAndPath, ActionText, DataSpecific3, textOrientation, normStart, normStart, isWhole, tFont, tDecoration, sz, ValidType);
+            if (DataSet) DecompileQuery(ImageError, Browsername, Nguyen3, InitialNone, FileAndPath, ActionText, DataSpecific3, textOrientation, normStart, posClamp, isWhole, tFont, tDecoration, sz, ValidType);
         }
 
         /// <summary>

@@ -311,8 +311,8 @@ namespace FlexCel.Render
 
     public override void InvocableRule2(int emitCount, int colSpan)
     {
-			// Tags are only written when the tag mode is None; any other mode skips them.
-			if (AsyncBody != TTagMode.None) return;
+			// Tags are only written when the tag mode is not None; None skips them.
+			if (AsyncBody == TTagMode.None) return;
 			Snapshots.TagContentBegin("P", ResizePos, null);
 			RetryContent?.CheckCount(emitCount, colSpan, ResizePos);
 			// Each tagged paragraph or structure element takes the next id; artifacts use -1 and
@@ -322,7 +322,7 @@ namespace FlexCel.Render
 
 		public override void DrawChannel(CustomNonce nonce, string level)
 		{
-			if (AsyncBody != TTagMode.None) return;
+			if (AsyncBody == TTagMode.None) return;
 			switch (nonce)
 			{
 				case CustomNonce.IsectStart:
@@ -366,7 +366,7 @@ namespace FlexCel.Render
 
 		public override void Accessors()
 		{
-			if (AsyncBody != TTagMode.None) return;
+			if (AsyncBody == TTagMode.None) return;
 			Snapshots.TagContentEnd();
 		}
 

@@ -364,9 +364,9 @@ namespace FlexCel.Render
 
         public void OnViewCreate(int parentContext, int index)
         {
-            // Tagging is only done when TagMode is 0; any other mode makes the tag methods do
+            // Tagging is only done when TagMode is not 0; mode 0 makes the tag methods do
             // nothing.
-            if (TagMode != 0) return;
+            if (TagMode == 0) return;
 
             // Every tagged content item takes the next value of _localIndex, so the begin calls
             // and the increments must stay paired to keep the indexes in the tag tree matching.
@@ -377,7 +377,7 @@ namespace FlexCel.Render
 
         public void ToCookie(ScopeFixture tagType, string text)
         {
-            if (TagMode != 0) return;
+            if (TagMode == 0) return;
 
             switch (tagType)
             {
@@ -417,7 +417,7 @@ namespace FlexCel.Render
         /// </summary>
         public void EndpointForNew()
         {
-            if (TagMode != 0) return;
+            if (TagMode == 0) return;
             Pdf.TagContentEnd();
         }
 
@@ -432,7 +432,7 @@ namespace FlexCel.Render
 
         public void SetFontStyle(int parentControl, int tagToCreate)
         {
-            if (TagMode != 0) return;
+            if (TagMode == 0) return;
 
             // Parent 0 also records tagToCreate in Flickr. Each parent stores how many indexes
             // were used since tagToCreate; for example, _localIndex 12 and tagToCreate 9 store 3.

@@ -405,7 +405,7 @@ namespace FlexCel.Render
 
         public void OnDomainUnload(Int32 First, Int32 Same)
         {
-			if (Extension != TTagMode.Off) return;
+			if (Extension == TTagMode.Off) return;
 
             // NonceLength is the marked-content id. It is used and then incremented, so each
             // paragraph on the page gets the next number, starting at 0.
@@ -416,7 +416,7 @@ namespace FlexCel.Render
 
         public void AddTagSet(LevelsDialog Type, String Address)
         {
-			if (Extension != TTagMode.Off) return;
+			if (Extension == TTagMode.Off) return;
 
 			switch (Type)
 			{
@@ -466,7 +466,7 @@ namespace FlexCel.Render
 
 		public void ReadFor()
 		{
-			if (Extension != TTagMode.Off) return;
+			if (Extension == TTagMode.Off) return;
             CurrentChunk.TagContentEnd();
 		}
 		#endregion
@@ -480,7 +480,7 @@ namespace FlexCel.Render
 
         public void OnGotFocus(Int32 ValuesCount, Int32 AllColumns)
         {
-			if (Extension != TTagMode.Off) return; 
+			if (Extension == TTagMode.Off) return; 
 
 			// Only index 0 stores the base value AllColumns.
 			if (ValuesCount == 0) ClassMeta.OnStopped = AllColumns;

@@ -603,6 +603,7 @@ internal class SortByBuilder
         double meanY = 0;
         double sumXY = 0;
         double sumXX = 0;
+        int used = 0;
 
         #region Calculate Averages
         // With a fixed intercept, Y is shifted by it, so the fit passes through zero on the
@@ -613,8 +614,8 @@ internal class SortByBuilder
             double x = i + 1;
             if (!usedDefValues)
             {
-                // A point is dropped when its X or Y is not a double. The sums then count only the
-                // pairs that are complete, while n stays the full length.
+                // A point is dropped when its X or Y is not a double. The sums and used then count
+                // only the pairs that are complete.
                 if (aSeries.CategoriesValues[i] is not double dx) continue;
                 x = dx;
             }
@@ -622,6 +623,7 @@ internal class SortByBuilder
             if (aSeries.DataValues[i] is double v)
             {
                 double y = v - firstX;
+                used++;
                 meanX += x;
                 meanY += y;
                 sumXY += x * y;
@@ -653,20 +655,20 @@ internal class SortByBuilder
 
         // The comparison is true for a null intercept as well. Only an intercept of exactly 0
         // skips this least-squares block. The sums act as totals, which is why they are divided by
-        // n.
+        // used.
         if (aTrendLine.Intercept != 0)
         {
-            double a0 = n * sumXY - meanX * meanY;
-            double b0 = n * sumXX - meanX * meanX;
+            double a0 = used * sumXY - meanX * meanY;
+            double b0 = used * sumXX - meanX * meanX;
             // When the X values give no spread (b0 = 0), the slope is undefined and no trendline
             // is drawn.
             if (b0 == 0) return;
             slope = (a0) / (b0);
-            b = firstX + (meanY - slope * meanX) / n;
+            b = firstX + (meanY - slope * meanX) / used;
             if (aTrendLine.Intercept == null)
             {
                 slope = a0 / b0;
-                b = (meanY - slope * meanX) / n;
+                b = (meanY - slope * meanX) / used;
                 intercept = slope;
                 userIntercept = b;
             }
@@ -678,7 +680,7 @@ internal class SortByBuilder
             double ssres = 0;
             // With a zero intercept, the deviations are measured from 0. Otherwise they are
             // measured from the mean Y, shifted back by the intercept.
-            double meanYMinusB = (aTrendLine.Intercept == 0) ? 0 : meanY / n + firstX;
+            double meanYMinusB = (aTrendLine.Intercept == 0) ? 0 : meanY / used + firstX;
 
             for (int i = 0; i < n; i++)
             {

@@ -89,6 +89,7 @@ namespace FlexCel.Render
 			double FoundL = 0;
 			double Lp = 0;
 			double D = 0;
+			int Used = 0;
 
 
 			double SomewhereH = (TextSnapshot.Intercept == null) ? 0 : TextSnapshot.Intercept.Value;
@@ -112,6 +113,7 @@ namespace FlexCel.Render
 					// below gives the slope for a line that passes through that intercept.
 					double RevTable = ((double)WpdName) - SomewhereH;
 
+					Used++;
 					TruncateStream += StdPosEnd;
 					FoundL += RevTable;
 					Lp += StdPosEnd * RevTable;
@@ -140,21 +142,21 @@ namespace FlexCel.Render
 			if (TextSnapshot.Intercept == null || TextSnapshot.Intercept.Value != 0)
 			{
 				// Least squares: slope = (nΣxy−ΣxΣy)/(nΣx²−(Σx)²). For points (1,2),(2,4),(3,6):
-				// (3·28−6·12)/(3·14−36)=2. n here counts all positions, including skipped ones.
-				double LongH = ZoomOnSelection * Lp - TruncateStream * FoundL;
-				double D0 = ZoomOnSelection * D - TruncateStream * TruncateStream;
+				// (3·28−6·12)/(3·14−36)=2. n here counts the points used, not skipped ones.
+				double LongH = Used * Lp - TruncateStream * FoundL;
+				double D0 = Used * D - TruncateStream * TruncateStream;
 
 				// If there is only one distinct X value, the denominator is zero and nothing is
 				// drawn.
 				if (D0 == 0) return;
 
 				RootStream = LongH / D0;
-				AttrValue = SomewhereH + (FoundL - RootStream * TruncateStream) / ZoomOnSelection;
+				AttrValue = SomewhereH + (FoundL - RootStream * TruncateStream) / Used;
 
 				if (TextSnapshot.Intercept == null)
 				{
 					RootStream = LongH / D0;
-					AttrValue = (FoundL - RootStream * TruncateStream) / ZoomOnSelection;
+					AttrValue = (FoundL - RootStream * TruncateStream) / Used;
 					Name = RootStream;
 					InMoveSearch = AttrValue;
 				}
@@ -167,7 +169,7 @@ namespace FlexCel.Render
 
 				// With the intercept forced to 0, deviations are measured from 0 rather than from
 				// the mean.
-				double LME = (TextSnapshot.Intercept != null && SomewhereH == 0) ? 0 : (FoundL / ZoomOnSelection + SomewhereH);
+				double LME = (TextSnapshot.Intercept != null && SomewhereH == 0) ? 0 : (FoundL / Used + SomewhereH);
 
 				for (int i = 0; i < ZoomOnSelection; i++)
 				{
@@ -237,8 +239,8 @@ namespace FlexCel.Render
 						double PrimitiveN = (double)SrcMaxTx;
 
 						// YI makes the first numeric category set both the min and the max.
-						if (StdPosEnd < PubBlock || YI) PubBlock = PrimitiveN;
-						if (StdPosEnd > AggreateWindow || YI) AggreateWindow = PrimitiveN;
+						if (PrimitiveN < PubBlock || YI) PubBlock = PrimitiveN;
+						if (PrimitiveN > AggreateWindow || YI) AggreateWindow = PrimitiveN;
 
 						YI = false;
 					}

@@ -2654,6 +2654,7 @@ namespace FlexCel.Render
 			{
 				Vs.Add(P[0]);
 				Vs.Add(P[0]);
+				Vs.Add(P[0]);
 			}
 			Vs.AddRange(P);
 		}

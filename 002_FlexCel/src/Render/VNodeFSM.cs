@@ -2713,7 +2713,7 @@ namespace FlexCel.Render
                 current.Add(current[current.Count - 1]);
                 current.Add(current[current.Count - 1]);
             }
-            else { current.Add(xys[0]); current.Add(xys[0]); }
+            else { current.Add(xys[0]); current.Add(xys[0]); current.Add(xys[0]); }
             current.AddRange(xys);
         }
 

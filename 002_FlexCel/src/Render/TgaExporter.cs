@@ -2630,6 +2630,7 @@ namespace FlexCel.Render
 			{
 				points.Add(arc[0]);
 				points.Add(arc[0]);
+				points.Add(arc[0]);
 			}
 			points.AddRange(arc);
 		}

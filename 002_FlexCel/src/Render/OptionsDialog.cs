@@ -3003,6 +3003,7 @@ namespace FlexCel.Render
             {
                 path.Add(segment[0]);
                 path.Add(segment[0]);
+                path.Add(segment[0]);
             }
 
 			path.AddRange(segment);

@@ -3086,6 +3086,7 @@ namespace FlexCel.Render
             {
                 Accepts.Add(o[0]);
                 Accepts.Add(o[0]);
+                Accepts.Add(o[0]);
             }
 
             Accepts.AddRange(o);

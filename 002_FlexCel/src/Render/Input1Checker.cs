@@ -2758,6 +2758,7 @@ namespace FlexCel.Render
 			{
 				Path.Add(Arc[0]);
 				Path.Add(Arc[0]);
+				Path.Add(Arc[0]);
 			}
 			Path.AddRange(Arc);
 		}

@@ -2329,7 +2329,8 @@ namespace FlexCel.Render
             }
 
             // The text box comes from inner vertices of the outline, so it follows flips.
-            return TUIRectangle.FromLTRB(points[23].X, points[1].Y, points[7].X, points[19].Y);
+            return TUIRectangle.FromLTRB(Math.Min(points[23].X, points[7].X), Math.Min(points[1].Y, points[19].Y),
+                Math.Max(points[23].X, points[7].X), Math.Max(points[1].Y, points[19].Y));
         }
 
         /// <summary>
@@ -2382,7 +2383,8 @@ namespace FlexCel.Render
                 }
             }
 
-            return TUIRectangle.FromLTRB(points[3].X, points[5].Y, points[17].X, points[19].Y);
+            return TUIRectangle.FromLTRB(Math.Min(points[3].X, points[17].X), Math.Min(points[5].Y, points[19].Y),
+                Math.Max(points[3].X, points[17].X), Math.Max(points[5].Y, points[19].Y));
         }
 
         /// <summary>

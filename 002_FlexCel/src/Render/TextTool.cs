@@ -2425,7 +2425,8 @@ namespace FlexCel.Render
                 }
             }
 
-            return TUIRectangle.FromLTRB(points[23].X, points[1].Y, points[7].X, points[19].Y);
+            return TUIRectangle.FromLTRB(Math.Min(points[23].X, points[7].X), Math.Min(points[1].Y, points[19].Y),
+                Math.Max(points[23].X, points[7].X), Math.Max(points[1].Y, points[19].Y));
 
         }
 
@@ -2472,7 +2473,8 @@ namespace FlexCel.Render
             using (var p = ModifyStack())
                 IsVirtual.WriteElements(p, b, points, Callback);
 
-            return TUIRectangle.FromLTRB(points[3].X, points[5].Y, points[17].X, points[19].Y);
+            return TUIRectangle.FromLTRB(Math.Min(points[3].X, points[17].X), Math.Min(points[5].Y, points[19].Y),
+                Math.Max(points[3].X, points[17].X), Math.Max(points[5].Y, points[19].Y));
 
         }
 

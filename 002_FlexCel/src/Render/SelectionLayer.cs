@@ -18,9 +18,9 @@ namespace FlexCel.Render
 			RowAspect = Math.Max(rowAspect, 1);
 			ColAspect = Math.Max(colAspect, 1);
 			// One bucket per RowAspect x ColAspect block of the clip range; e.g. 100 rows with
-			// aspect 8 gives (99/8)+1 = 13 bucket rows. The divisor is the raw argument, not the
-			// clamped field, so it must be at least 1.
-			Ranges = new CodeBlockEntry[(clipRange.RowCount - 1) / rowAspect + 1, (clipRange.ColCount - 1) / colAspect + 1];
+			// aspect 8 gives (99/8)+1 = 13 bucket rows. The divisor is the clamped field, so an
+			// aspect of 0 acts as 1.
+			Ranges = new CodeBlockEntry[(clipRange.RowCount - 1) / RowAspect + 1, (clipRange.ColCount - 1) / ColAspect + 1];
 
             RowOffset = clipRange.Top;
             ColOffset = clipRange.Left;

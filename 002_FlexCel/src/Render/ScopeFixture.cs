@@ -20,9 +20,8 @@ namespace FlexCel.Render
 		{
 			this.RowBlockSize = Math.Max(aRowBlockSize, 1);
 			this.ColBlockSize = Math.Max(aColBlockSize, 1);
-			// The dimensions use the unclamped block sizes, so a size of 0 here throws even though
-			// the stored sizes are raised to at least 1.
-			this.Scenario = new AppBase[(FormatSettings.RowCount - 1) / aRowBlockSize + 1, (FormatSettings.ColCount - 1) / aColBlockSize + 1];
+			// The dimensions use the clamped block sizes, so a size of 0 acts as 1.
+			this.Scenario = new AppBase[(FormatSettings.RowCount - 1) / RowBlockSize + 1, (FormatSettings.ColCount - 1) / ColBlockSize + 1];
 			this.FirstRow = FormatSettings.Top;
 			this.FirstCol = FormatSettings.Left;
 		}

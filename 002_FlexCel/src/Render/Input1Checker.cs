@@ -83,10 +83,16 @@ namespace FlexCel.Render
 							}
 
 							TUIRectangle DestRect = BreakLease(Canvas, Coords, FlipH, FlipV);
-							Canvas.ValidatePath(DrawImg, DestRect, SrcRect, TransparentColor, Brightness, Contrast, Gamma, ImageColor, ImageData);
-							// Undoes the canvas transform set up by BreakLease. It is called only
-							// when BreakLease changed it.
-							if (FlipH || FlipV) Canvas.Equality3();
+							try
+							{
+								Canvas.ValidatePath(DrawImg, DestRect, SrcRect, TransparentColor, Brightness, Contrast, Gamma, ImageColor, ImageData);
+							}
+							finally
+							{
+								// Undoes the canvas transform set up by BreakLease. It is called only
+								// when BreakLease changed it.
+								if (FlipH || FlipV) Canvas.Equality3();
+							}
 						}
 						finally
 						{

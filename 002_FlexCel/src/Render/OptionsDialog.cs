@@ -101,14 +101,19 @@ namespace FlexCel.Render
 					    // transform and returns the target rectangle mapped through it.
 					    TUIRectangle rect = SetupFlip(canvas, coords, flipH, flipV);
 
-					    canvas.GetBundles(imageToUse, rect, crop, transparentColor, brightness, contrast, gamma, backColor, imageData);
-
-					    if (flipH | flipV)
+					    try
 					    {
-						    // Restores the canvas state saved by GetMemberMap in SetupFlip. That
-						    // save only happens when a flip is set, so the restore is guarded by
-						    // the same condition.
-						    canvas.BlockAndBail();
+						    canvas.GetBundles(imageToUse, rect, crop, transparentColor, brightness, contrast, gamma, backColor, imageData);
+					    }
+					    finally
+					    {
+						    if (flipH | flipV)
+						    {
+							    // Restores the canvas state saved by GetMemberMap in SetupFlip. That
+							    // save only happens when a flip is set, so the restore is guarded by
+							    // the same condition.
+							    canvas.BlockAndBail();
+						    }
 					    }
 				    }
                     finally

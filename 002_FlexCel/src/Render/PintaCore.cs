@@ -101,13 +101,19 @@ namespace FlexCel.Render
                             // and returns the rectangle in the flipped coordinates. The picture
                             // must be drawn with this rectangle, not with VisualElement.
                             TUIRectangle Dest = GetContents(SitePrecedence, VisualElement, IsPaused, CurrentLocale);
-                            SitePrecedence.LoadLayout(Original, Dest, PictureBounds, InternalHttpIp, MaximumAge, SourceTypeID, SchedulerType, NotLike, NIndexesWas);
-                            // Pairs with the GenTypedArgs call made inside GetContents. That call
-                            // runs under exactly the same condition (either flip set), so the save
-                            // and the restore stay balanced.
-                            if (IsPaused || CurrentLocale)
+                            try
                             {
-                                SitePrecedence.GetPayload();
+                                SitePrecedence.LoadLayout(Original, Dest, PictureBounds, InternalHttpIp, MaximumAge, SourceTypeID, SchedulerType, NotLike, NIndexesWas);
+                            }
+                            finally
+                            {
+                                // Pairs with the GenTypedArgs call made inside GetContents. That call
+                                // runs under exactly the same condition (either flip set), so the save
+                                // and the restore stay balanced.
+                                if (IsPaused || CurrentLocale)
+                                {
+                                    SitePrecedence.GetPayload();
+                                }
                             }
                         }
                         finally

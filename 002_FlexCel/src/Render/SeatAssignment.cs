@@ -84,10 +84,16 @@ namespace FlexCel.Render
                             }
 
                             TUIRectangle Pipe = GetProxy(AccountKey, Authors, BuildServer, LookUp);
-                            AccountKey.TransformNode(rotated, Pipe, PreFiltered, ReaderType, SomeDate, ReadRole, AccessCode, Comparison, Const);
-                            // Pairs with the Failure call in GetProxy, which is made only when a
-                            // flip applies.
-                            if (BuildServer || LookUp) AccountKey.EndExecute();
+                            try
+                            {
+                                AccountKey.TransformNode(rotated, Pipe, PreFiltered, ReaderType, SomeDate, ReadRole, AccessCode, Comparison, Const);
+                            }
+                            finally
+                            {
+                                // Pairs with the Failure call in GetProxy, which is made only when a
+                                // flip applies.
+                                if (BuildServer || LookUp) AccountKey.EndExecute();
+                            }
                         }
                         finally
                         {

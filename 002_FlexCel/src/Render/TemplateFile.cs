@@ -89,10 +89,16 @@ namespace FlexCel.Render
                         // transform, and the destination rectangle comes back in the mirrored
                         // coordinates.
                         TUIRectangle fDestRect = SendPhone(aGraphics, aPictBounds, aFlipH, aFlipV);
-                        aGraphics.HasNullCheck(fPic, fDestRect, fBounds, aTransColor, aBrightness, aConstrast, aGamma, aForeColor, aPictureStream);
-                        // The restore happens only on the flip path, because SendPhone saves state
-                        // only when a flip is set.
-                        if (aFlipH || aFlipV) aGraphics.TestGet(); //Restore the graphics state saved by SendPhone.
+                        try
+                        {
+                            aGraphics.HasNullCheck(fPic, fDestRect, fBounds, aTransColor, aBrightness, aConstrast, aGamma, aForeColor, aPictureStream);
+                        }
+                        finally
+                        {
+                            // The restore happens only on the flip path, because SendPhone saves state
+                            // only when a flip is set.
+                            if (aFlipH || aFlipV) aGraphics.TestGet(); //Restore the graphics state saved by SendPhone.
+                        }
                     }
                     finally
                     {

@@ -109,12 +109,17 @@ namespace FlexCel.Render
                             // TryReduce pushes a mirrored transform when either flip flag is set
                             // and returns the rectangle to draw into under that transform.
                             TUIRectangle reduce = TryReduce(DataSize, DbBinaryType, FullNames, TheCookie);
-                            DataSize.AppendAction(imageFinal, reduce, bmpRect, PathAndQuery , IgnoreAreaUrl, MessagesSent, CurrentStepIn, UpdateMillis , ProductName );
-
-                            // This closes the state that TryReduce opened with TestInt64Shell. It
-                            // runs only for flips because TryReduce pushes state only then; an
-                            // unconditional call would unbalance the stack.
-                            if (FullNames || TheCookie) DataSize.IsClosureType();
+                            try
+                            {
+                                DataSize.AppendAction(imageFinal, reduce, bmpRect, PathAndQuery , IgnoreAreaUrl, MessagesSent, CurrentStepIn, UpdateMillis , ProductName );
+                            }
+                            finally
+                            {
+                                // This closes the state that TryReduce opened with TestInt64Shell. It
+                                // runs only for flips because TryReduce pushes state only then; an
+                                // unconditional call would unbalance the stack.
+                                if (FullNames || TheCookie) DataSize.IsClosureType();
+                            }
                         }
                         finally
                         {

@@ -71,9 +71,14 @@ namespace FlexCel.Render
                             // mirror transform. The RestoreState below must run only in that case,
                             // to keep save and restore calls balanced.
                             TUIRectangle destRect = TypeConverter(canvas, coords, flipH, flipV);
-                            canvas.DrawImage(drawImage, destRect, srcRect, transparentColor, brightness, contrast, gamma, recolor, imageData, altImageData);
-
-                            if (flipH || flipV) canvas.RestoreState();
+                            try
+                            {
+                                canvas.DrawImage(drawImage, destRect, srcRect, transparentColor, brightness, contrast, gamma, recolor, imageData, altImageData);
+                            }
+                            finally
+                            {
+                                if (flipH || flipV) canvas.RestoreState();
+                            }
                         }
                         finally
                         {

@@ -2790,7 +2790,7 @@ namespace FlexCel.Render
 				// A zero divisor yields 0, so a degenerate guide cannot bring infinity or NaN into
 				// the vertex coordinates.
 				case ConditionType.Broker: if (A1f == 0) return 0; else return A1 * A2 / A1f;
-				case ConditionType.OriginalValue: return A1 + A2 / 2.0;
+				case ConditionType.OriginalValue: return (A1 + A2) / 2.0;
 				case ConditionType.OfType: return Math.Abs(A1);
 				case ConditionType.Openidnp: return Math.Min(A1, A2);
 				case ConditionType.Language: return Math.Max(A1, A2);

@@ -2846,7 +2846,7 @@ namespace FlexCel.Render
                     if (a3 == 0) return 0; else return a1 * a2 / a3;
 
                 case JsonOutputMode.SystemStats:
-                    return a1 + a2 / 2;
+                    return (a1 + a2) / 2;
 
                 case JsonOutputMode.TypeLevel:
                     return Math.Abs(a1);

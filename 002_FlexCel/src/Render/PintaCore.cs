@@ -3405,7 +3405,7 @@ namespace FlexCel.Render
                     if (Arg3 == 0) return 0;
                     return Arg1 * Arg2 / Arg3;
                 case NotNullAdapter.CurrentNSVar:
-                    return Arg1 + Arg2 / 2;
+                    return (Arg1 + Arg2) / 2;
                 case NotNullAdapter.Salary:
                     return Math.Abs(Arg1);
                 case NotNullAdapter.MaskExprClass:

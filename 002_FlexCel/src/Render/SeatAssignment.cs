@@ -2903,7 +2903,7 @@ namespace FlexCel.Render
                     return val1 * val2 / val3;
 
                 case SubDictionary.FallbackValue:
-                    return val1 + val2 / 2;
+                    return (val1 + val2) / 2;
 
                 case SubDictionary.IMPLICIT:
                     return Math.Abs(val1);

@@ -2782,7 +2782,7 @@ namespace FlexCel.Render
 					if (p3 == 0) return 0;
 					return p1 * p2 / p3;
 				case NoBaseMembers.Accessor:
-					return p1 + p2 / 2;
+					return (p1 + p2) / 2;
 				case NoBaseMembers.ElseExpr:
 					return Math.Abs(p1);
 				case NoBaseMembers.Destination:

@@ -3150,7 +3150,7 @@ namespace FlexCel.Render
                     return arg1 * arg2 / arg3;
 
                 case CodeTimer.HorizJoins:
-                    return arg1 + arg2 / 2;
+                    return (arg1 + arg2) / 2;
 
                 case CodeTimer.Dispatch:
                     return Math.Abs(arg1);

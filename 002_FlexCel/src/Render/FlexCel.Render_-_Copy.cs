@@ -3296,7 +3296,7 @@ namespace FlexCel.Render
                     if (op3 == 0) return 0;
                     return op1 * op2 / op3;
                 case MatchResult.ClassMeta:
-                    return op1 + op2 / 2;
+                    return (op1 + op2) / 2;
                 case MatchResult.LogLevels:
                     return Math.Abs(op1);
                 case MatchResult.DoneEvent:

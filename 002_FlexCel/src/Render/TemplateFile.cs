@@ -3252,7 +3252,7 @@ namespace FlexCel.Render
                 case YammerConsumer.SizeElement: return a1 + a2 - a3;
                 // Dividing by a zero operand gives 0, not infinity.
                 case YammerConsumer.Cookietype: if (a3 == 0) return 0; else return a1 * a2 / a3;
-                case YammerConsumer.MakeRef: return a1 + a2 / 2;
+                case YammerConsumer.MakeRef: return (a1 + a2) / 2;
                 case YammerConsumer.MdNewSlot: return Math.Abs(a1);
                 case YammerConsumer.CommitTimeout: return Math.Min(a1, a2);
                 case YammerConsumer.Forwarder: return Math.Max(a1, a2);

@@ -3218,7 +3218,7 @@ namespace FlexCel.Render
                     if (_6 == 0) return 0;
                     return aux * _4 / _6;
                 case EnumType.Hometown:
-                    return aux + _4 / 2;
+                    return (aux + _4) / 2;
                 case EnumType.SelectedPlugin:
                     return Math.Abs(aux);
                 case EnumType.ExternKeyword:

@@ -2897,7 +2897,7 @@ namespace FlexCel.Render
 				case  FakeViewEngine.QueryFlags: return LogNo1 + LogNo2 - LogNo3;
 				// A zero divisor gives 0, so an unset third parameter cannot produce an infinity.
 				case  FakeViewEngine.ColumnIntProp1: return LogNo3 == 0 ? 0 : LogNo1 *LogNo2 / LogNo3;
-				case  FakeViewEngine.Baseline: return LogNo1 + LogNo2 / 2;
+				case  FakeViewEngine.Baseline: return (LogNo1 + LogNo2) / 2;
 				case  FakeViewEngine.Streams: return Math.Abs(LogNo1);
 				case  FakeViewEngine.SymbolReader: return Math.Min(LogNo1, LogNo2);
 				case  FakeViewEngine.UpperBound: return Math.Max(LogNo1, LogNo2);

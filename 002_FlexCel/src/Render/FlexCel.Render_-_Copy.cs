@@ -85,10 +85,15 @@ namespace FlexCel.Render
                             // afterwards, and is called only when RotateImage changed it.
                             TUIRectangle flippedBounds = RotateImage(g, bounds, flipImageH, flipImageV);
 
-                            g.OnLayerRemoved(imgToUse, flippedBounds, imageSubset, transparentColor,
-                               aBrightness, contrast, gamma, recolor, ms);
-
-                            if (flipImageH || flipImageV) g.GatherComments();
+                            try
+                            {
+                                g.OnLayerRemoved(imgToUse, flippedBounds, imageSubset, transparentColor,
+                                   aBrightness, contrast, gamma, recolor, ms);
+                            }
+                            finally
+                            {
+                                if (flipImageH || flipImageV) g.GatherComments();
+                            }
                         }
                         finally
                         {

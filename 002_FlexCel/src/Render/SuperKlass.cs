@@ -499,7 +499,7 @@ internal static class SuperKlass
         double x = cellRect.Left + 1 + margin;
         // A lone word is centered only for distributed alignment; justified single words stay
         // left.
-        if (words.Count == 1 && centerSingleWord == true) x = (cellRect.Left + cellRect.Right - 1 - 1 - margin - margin - n1)/2;
+        if (words.Count == 1 && centerSingleWord == true) x = (cellRect.Left + cellRect.Right - n1)/2;
         for (int k = 0; k < words.Count; k++)
         {
             TTextAndUnicodeInfo word = new TTextAndUnicodeInfo(words[k], shaped.ContextReadingOrder);

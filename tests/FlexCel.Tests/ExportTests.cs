@@ -89,6 +89,22 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PdfExportCentersASingleWordWithDistributedAlignment()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetColWidth(1, 40 * 256);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.HAlignment = THFlxAlignment.distributed;
+			xls.SetCellValue(1, 1, "Spread", xls.AddFormat(fmt));
+			fmt.HAlignment = THFlxAlignment.center;
+			xls.SetCellValue(2, 1, "Spread", xls.AddFormat(fmt));
+			// A lone word under distributed alignment stands where centered alignment puts it.
+			var x = System.Text.RegularExpressions.Regex.Matches(PdfContent(xls), @"1 0 0 -1 ([\d.]+) \S+ Tm\s*\(Spread\) Tj");
+			Assert.Equal(2, x.Count);
+			Assert.Equal(double.Parse(x[1].Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), double.Parse(x[0].Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 1);
+		}
+
+		[Fact]
 		public void PdfExportDrawsTwoLinesUnderADoubleUnderlinedText()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -535,7 +535,7 @@ namespace FlexCel.Render
             double newX = A.Left + 1 + LSpace;
 
             // Distributed text with a single word is centered instead of starting at the left.
-            if (Words.Count == 1) { if (forceJustify) newX = (A.Left + A.Right - 2 - 2 * LSpace - tw) / 2; } //center if a single word
+            if (Words.Count == 1) { if (forceJustify) newX = (A.Left + A.Right - tw) / 2; } //center if a single word
 
             for (int i = 0; i < Words.Count; i++)
             {

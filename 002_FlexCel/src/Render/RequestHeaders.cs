@@ -541,7 +541,7 @@ namespace FlexCel.Render
 			if (strings.Count == 1)
 			{
 				// A single distributed word is centered rather than left-placed.
-				if (Counter3) x = (Transaction.Left + Transaction.Right - 2 - 2 * WasSuccessful - spaceBetween) / 2;
+				if (Counter3) x = (Transaction.Left + Transaction.Right - spaceBetween) / 2;
 			}
 
 			for (int i2 = 0; i2 < strings.Count; i2++)

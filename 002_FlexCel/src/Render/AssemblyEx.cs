@@ -622,7 +622,7 @@ namespace FlexCel.Render
             }
             double HelpTopic = DbTransaction.Left + 1 + Postal;
             // A single distributed word is centered instead of placed at the left.
-            if (OgBlock.Count == 1 & StartDate) { HelpTopic = (DbTransaction.Left + DbTransaction.Right - 2 - 2 * Postal - CharRegistration) / 2; }
+            if (OgBlock.Count == 1 & StartDate) { HelpTopic = (DbTransaction.Left + DbTransaction.Right - CharRegistration) / 2; }
 
             for (int Id3 = 0; Id3 < OgBlock.Count; Id3++)
             {

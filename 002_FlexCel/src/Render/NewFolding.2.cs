@@ -31,7 +31,7 @@ namespace FlexCel.Render
             double pos = theSlot.Left + 1 + margin;
             // A single distributed word that exceeds the slot is centered instead of starting at
             // the left.
-            if (tk.Count == 1 && charExceed) pos = (theSlot.Left + theSlot.Right - 2 - 2 * margin - ww) / 2;
+            if (tk.Count == 1 && charExceed) pos = (theSlot.Left + theSlot.Right - ww) / 2;
             for (int i = 0; i < tk.Count; i++)
             {
                 TTextAndUnicodeInfo info = new TTextAndUnicodeInfo(tk[i], Text.ContextReadingOrder);

@@ -542,7 +542,7 @@ namespace FlexCel.Render
             double curleft = cellRect.Left + 1 + margin;
             // A single word under distributed alignment has no gaps to widen, so it is centred
             // instead.
-            if (coll.Count == 1 & distributed) curleft = (cellRect.Left + cellRect.Right - 1 - 1 - 2 * margin - fitHeight) / 2;
+            if (coll.Count == 1 & distributed) curleft = (cellRect.Left + cellRect.Right - fitHeight) / 2;
 
             for (int i = 0; i < coll.Count; i++)
             {

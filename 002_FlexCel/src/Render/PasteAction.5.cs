@@ -551,7 +551,7 @@ namespace FlexCel.Render
 					case 'Z': //path
 					{
 						lastIndex++;
-						page = Path.GetFullPath(ParamCount.ActiveFileName);
+						page = string.IsNullOrEmpty(ParamCount.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(ParamCount.ActiveFileName)) + Path.DirectorySeparatorChar;
 						break;
 					}
 

@@ -3895,7 +3895,7 @@ namespace FlexCel.Render
                     else if (text[i] == 'Z')
                     {
                         i++;
-                        s = Path.GetFullPath(xls.ActiveFileName);
+                        s = string.IsNullOrEmpty(xls.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(xls.ActiveFileName)) + Path.DirectorySeparatorChar;
                     }
                     else //unknown.
                     {

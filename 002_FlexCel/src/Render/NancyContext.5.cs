@@ -400,7 +400,7 @@ namespace FlexCel.Render
 					else if (hfWork[beginWith] == 'Z' )
 					{
 						beginWith++;
-						someString = Path.GetFullPath(Committing.ActiveFileName);
+						someString = string.IsNullOrEmpty(Committing.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(Committing.ActiveFileName)) + Path.DirectorySeparatorChar;
 					}					
 					else beginWith++; 
 				}

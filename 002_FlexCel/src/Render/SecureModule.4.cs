@@ -401,7 +401,7 @@ namespace FlexCel.Render
 					else if (Str[StartChar] == 'Z')
 					{
 						StartChar++;
-						NewStr = Path.GetFullPath(ItemIndex.ActiveFileName);
+						NewStr = string.IsNullOrEmpty(ItemIndex.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(ItemIndex.ActiveFileName)) + Path.DirectorySeparatorChar;
 					}
 
 					else 

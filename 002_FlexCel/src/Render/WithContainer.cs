@@ -3695,10 +3695,10 @@ namespace FlexCel.Render
 					}
 
 
-					if (f_s[i] == 'Z') //File including path
+					if (f_s[i] == 'Z') //Path of the file
 					{
 						i++;
-						iString = Path.GetFullPath(XmlContent.ActiveFileName);
+						iString = string.IsNullOrEmpty(XmlContent.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(XmlContent.ActiveFileName)) + Path.DirectorySeparatorChar;
 						continue;
 					}
 					i++;

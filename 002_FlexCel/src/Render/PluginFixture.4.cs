@@ -536,7 +536,7 @@ namespace FlexCel.Render
                     else if (ValueType[rub] == 'Z') //Path name
                     {
                         rub = checked(rub + 1);
-                        RuntimeRefHandler = Path.GetFullPath(BlockIdPrefix.ActiveFileName);
+                        RuntimeRefHandler = string.IsNullOrEmpty(BlockIdPrefix.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(BlockIdPrefix.ActiveFileName)) + Path.DirectorySeparatorChar;
                     }
                     else
                     {

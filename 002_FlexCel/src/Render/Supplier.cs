@@ -3209,7 +3209,7 @@ namespace FlexCel.Render
 						else if (Txt[startIndex] == 'Z')
 						{
 							startIndex++;
-							part = Path.GetFullPath(NullLogger.ActiveFileName);
+							part = string.IsNullOrEmpty(NullLogger.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(NullLogger.ActiveFileName)) + Path.DirectorySeparatorChar;
 						}
 						else
 						{

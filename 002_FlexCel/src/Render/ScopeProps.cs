@@ -26,9 +26,6 @@ namespace FlexCel.Render
             DefaultBackColor = TUIColor.Empty;
         }
 
-        /// <summary>
-        /// ShowFormulas is not carried into the copy.
-        /// </summary>
         public object Clone()
         {
             return new ScopeProps()
@@ -39,6 +36,7 @@ namespace FlexCel.Render
                     FlatImages = FlatImages,
                     ImageClassName = ImageClassName,
                     DefaultBackColor = DefaultBackColor,
+                    ShowFormulas = ShowFormulas,
                     ShowGrid = ShowGrid
                 };
         }

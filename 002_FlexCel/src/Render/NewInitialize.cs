@@ -37,6 +37,7 @@ namespace FlexCel.Render
                 HttpErrorMask = HttpErrorMask,
                 CreatedTime = CreatedTime,
                 TooFarBack = TooFarBack,
+                LastLineEnd = LastLineEnd,
                 ServiceEvents = ServiceEvents
             };
         }

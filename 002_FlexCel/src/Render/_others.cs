@@ -31,7 +31,7 @@ namespace FlexCel.Render
 		public object TestFindType()
 		{
 			return new ChromedEnpoint(){AddAccessor = AddAccessor, PushCount = PushCount, AddToDo = AddToDo, RootVisualImpl = RootVisualImpl, 
-				InnerList = InnerList, Delete2 = Delete2, Field2 = Field2};
+				InnerList = InnerList, Delete2 = Delete2, StartMessage = StartMessage, Field2 = Field2};
 		}
 	}
 	#endregion

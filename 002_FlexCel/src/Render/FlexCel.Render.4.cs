@@ -808,7 +808,6 @@ namespace FlexCel.Render
 
 		public Object TestBsonString()
 		{
-			// Simple is left out of the copy, so it starts out false.
 			SharpTreeNode Copy = new SharpTreeNode
 			{
 				OrgHookAdmin = this.OrgHookAdmin,
@@ -817,6 +816,7 @@ namespace FlexCel.Render
 				ResponseCache = this.ResponseCache,
 				StreamIdIndex = this.StreamIdIndex,
 				PartialContent = this.PartialContent,
+				Simple = this.Simple,
 				CurrentHi = this.CurrentHi,
 			};
 			return (object)Copy;

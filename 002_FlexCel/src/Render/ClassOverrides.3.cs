@@ -570,7 +570,7 @@ namespace FlexCel.Render
 				{
 					TUIRectangle axisRect = o.GoogleBase;
 					double dTop = axisRect.Top;
-					double nY1 = (axisRect.Bottom + axisRect.Top) / 2 + dTop - retVal.Top - retVal.Bottom;
+					double nY1 = axisRect.Bottom + dTop - retVal.Top - retVal.Bottom;
 					BlobRequest.ReadChars(ref retVal, colXs, colYs, 0, nY1);
 				}
 				return retVal;

@@ -448,7 +448,7 @@ namespace FlexCel.Render
                 {
                     TUIRectangle lastRectangle = AllocSize.FixedString;
                     double offset = lastRectangle.Top;
-                    double yO = (lastRectangle.Bottom + lastRectangle.Top) / 2 + offset - paddedRect.Top - paddedRect.Bottom;
+                    double yO = lastRectangle.Bottom + offset - paddedRect.Top - paddedRect.Bottom;
                     ToolEventArgs.OnCodeChanging(ref paddedRect, IsUserDefined, Int64Value, 0, yO);
                 }
                 return paddedRect;

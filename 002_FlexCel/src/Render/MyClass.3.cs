@@ -576,8 +576,8 @@ namespace FlexCel.Render
 					FlexCel.Core.TUIRectangle wb = MsDateLocal.UselessOption1;
 					double top = wb.Top;
 					// Worked example: with wb spanning 0 to 100 and the offset spanning 40 to 60,
-					// the shift is 50 + 0 - 100 = -50.
-					double newHeight = (wb.Bottom + wb.Top) / 2 + top - NewOffset.Top - NewOffset.Bottom;
+					// the shift is 100 + 0 - 100 = 0.
+					double newHeight = wb.Bottom + top - NewOffset.Top - NewOffset.Bottom;
 					GeocodePoint.DeleteArea(ref NewOffset, WarningAssert, VersionMajor, 0, newHeight);
 				}
 				return NewOffset;

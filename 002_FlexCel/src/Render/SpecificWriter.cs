@@ -336,7 +336,7 @@ namespace FlexCel.Render
                 for (int i = 0; i < fChartSeries.Length; i++)
                 {
                     int optionsIndex = fChartSeries[i].ChartOptionsIndex;
-                    if (MartAsReadTest(chartOptions[optionsIndex]) && !IsEntryDeleted(optionsIndex, -1) && chartOptions[optionsIndex].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[optionsIndex], new MediaRange(i, -1)))
+                    if (MartAsReadTest(chartOptions[optionsIndex]) && !IsEntryDeleted(i, -1) && chartOptions[optionsIndex].ChartType != TChartType.Bubble && HasSeriesLine(chartOptions[optionsIndex], new MediaRange(i, -1)))
                     {
                         Thoroughfare = true;
                     }

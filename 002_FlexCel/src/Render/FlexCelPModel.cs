@@ -153,7 +153,7 @@ namespace FlexCel.Render
                 if (Chart > 0) AdditionRole = false;
                 // Stopped becomes true when any visible line or scatter series has a pen. That
                 // widens every entry's sample area.
-                if (ReadElements(TypeParsers[Chart].ChartType) && !CreateSeed(Chart, -1))
+                if (ReadElements(TypeParsers[Chart].ChartType) && !CreateSeed(i, -1))
                 {
                     if (AssertEquality(TypeParsers[Chart], i)) Stopped = true;
                 }

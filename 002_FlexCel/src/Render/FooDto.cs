@@ -106,7 +106,7 @@ namespace FlexCel.Render
 				int TokenArray = ValuesSet[i].ChartOptionsIndex;
 				if (MatchThis(LogOnToolTip, TokenArray)) TableNonce = false;
 				if (TokenArray > 0) TableNonce = false;
-				if (WaitForFlush(LogOnToolTip[TokenArray].ChartType) && !ReadNDigits(TokenArray, -1) && AssignHash(LogOnToolTip[TokenArray], i)) ItemsControl = true;
+				if (WaitForFlush(LogOnToolTip[TokenArray].ChartType) && !ReadNDigits(i, -1) && AssignHash(LogOnToolTip[TokenArray], i)) ItemsControl = true;
 			}
 
 			if (TableNonce)

@@ -89,7 +89,7 @@ namespace FlexCel.Render
 
 				// Any visible line or scatter series with a pen widens the marker space for all
 				// entries, so they stay aligned.
-				if(IsLineChart(options[j].ChartType) && !IsEntryDeleted(j, -1) && HasPen(options[j], i)) useMarkers =  true;
+				if(IsLineChart(options[j].ChartType) && !IsEntryDeleted(i, -1) && HasPen(options[j], i)) useMarkers =  true;
 			}
 
 			if (oneSeriesPerPoint)

@@ -329,7 +329,7 @@ namespace FlexCel.Render
 				for (i = 0; i < AllSeries.Length; i++)
 				{
 					j = AllSeries[i].ChartOptionsIndex;
-					if (HasLineSymbol(Options[j].ChartType) && !IsEntryHidden(j, -1) && HasVisibleLine(Options[j], new DMDSLBase(i, -1)))
+					if (HasLineSymbol(Options[j].ChartType) && !IsEntryHidden(i, -1) && HasVisibleLine(Options[j], new DMDSLBase(i, -1)))
 						HasLines = true;
 				}
 			}

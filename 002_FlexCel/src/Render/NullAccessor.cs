@@ -141,7 +141,7 @@ namespace FlexCel.Render
 
 				// A single visible line or scatter series with a pen widens every marker cell to
 				// the line factor.
-				if (IsLineChart(opts[chartIndex].ChartType) && !IsHidden(chartIndex, -1) && HasLinePen(opts[chartIndex], j))
+				if (IsLineChart(opts[chartIndex].ChartType) && !IsHidden(j, -1) && HasLinePen(opts[chartIndex], j))
 					HasLines = true;
 			}
 

@@ -313,7 +313,7 @@ namespace FlexCel.Render
                 for (int i = 0; i < Series.Length; i++)
                 {
                     int co = Series[i].ChartOptionsIndex;
-                    if (IsLineChart(AllOptions[co].ChartType) && !IsEntryDeleted(co, -1))
+                    if (IsLineChart(AllOptions[co].ChartType) && !IsEntryDeleted(i, -1))
                     {
                         if (HasLinePen(AllOptions[co], new FlexCel.Render.LeafUOct(i, -1)))
                             HasLineSymbols = true;

@@ -361,7 +361,7 @@ namespace FlexCel.Render
 			for (int i = 0; i < NameElement.Length; i++)
 			{
 				int Send = NameElement[i].ChartOptionsIndex;
-				if (CacheFileInfo(Algorithm[Send]) && !ApplyTo(Send, -1) && Algorithm[Send].ChartType != TChartType.Bubble && FirstMatch(Algorithm[Send], new CultureChange(i, -1))) QueryLastText = true;
+				if (CacheFileInfo(Algorithm[Send]) && !ApplyTo(i, -1) && Algorithm[Send].ChartType != TChartType.Bubble && FirstMatch(Algorithm[Send], new CultureChange(i, -1))) QueryLastText = true;
 			}
 		}
 

@@ -100,7 +100,7 @@ namespace FlexCel.Render
                     ByCategories = false;
                 }
                 if (chartIndex > 0) ByCategories = false;
-                if (IsLineType(chartOptions[chartIndex].ChartType) && !IsHidden(chartIndex, -1))
+                if (IsLineType(chartOptions[chartIndex].ChartType) && !IsHidden(i, -1))
                 {
                     if (HasSeriesPen(chartOptions[chartIndex], i))
                     {

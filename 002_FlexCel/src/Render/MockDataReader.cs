@@ -295,7 +295,7 @@ namespace FlexCel.Render
                 for (ser = 0; ser < chartSeries.Length; ser++)
                 {
                     i = chartSeries[ser].ChartOptionsIndex;
-                    if (TestIfContext(options[i]) && !IsEntryDeleted(i, -1))
+                    if (TestIfContext(options[i]) && !IsEntryDeleted(ser, -1))
                         if (HasSeriesLine(options[i], new PropertyCase(ser, -1))) CorModule = true;
                 }
 

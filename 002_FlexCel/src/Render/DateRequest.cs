@@ -312,7 +312,7 @@ namespace FlexCel.Render
 				if (j > 0) Objmodel = false; //if opts has more than one series group, it should have a legend entry per group always.
 				// MinLine becomes true as soon as any visible line or scatter series has a pen.
 				// That widens the sample area to ConstantType character widths.
-				if (GetOrAdd(DotLocation[j].ChartType) && !DefineEvent(j, -1) && AcceptSession(DotLocation[j], i)) MinLine = true;
+				if (GetOrAdd(DotLocation[j].ChartType) && !DefineEvent(i, -1) && AcceptSession(DotLocation[j], i)) MinLine = true;
 			}
 
 			Procedure Result;

@@ -121,7 +121,7 @@ namespace FlexCel.Render
 
 				// HasLines widens the mark space for every entry, so a single line or scatter
 				// series with a pen is enough to set it.
-				if (IsLineChart(aChartOptionsList[CurrentChartIdx].ChartType) && !IsEntryDeleted(CurrentChartIdx, -1) && HasPen(aChartOptionsList[CurrentChartIdx], i))
+				if (IsLineChart(aChartOptionsList[CurrentChartIdx].ChartType) && !IsEntryDeleted(i, -1) && HasPen(aChartOptionsList[CurrentChartIdx], i))
 					HasLines = true;
 			}
 

@@ -358,7 +358,7 @@ namespace FlexCel.Render
 				for (int u = 0; u < Series.Length; u++)
 				{
 					int t = Series[u].ChartOptionsIndex;
-					if (InYear(chartOptions[t]) && !IsEntryHidden(t, -1) && chartOptions[t].ChartType != TChartType.Bubble && HasLinePen(chartOptions[t], new NullableInfo(u, -1)))
+					if (InYear(chartOptions[t]) && !IsEntryHidden(u, -1) && chartOptions[t].ChartType != TChartType.Bubble && HasLinePen(chartOptions[t], new NullableInfo(u, -1)))
 					{
 						DecoratedDao = true;
 					}

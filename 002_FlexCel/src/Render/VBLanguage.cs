@@ -341,7 +341,7 @@ namespace FlexCel.Render
                 for (int a = 0; a < StateCollapsed.Length; a++)
                 {
                     int Linked = StateCollapsed[a].ChartOptionsIndex;
-                    if (NotNull(Customers[Linked]) && !WithDefault(Linked, -1) && Customers[Linked].ChartType != TChartType.Bubble)
+                    if (NotNull(Customers[Linked]) && !WithDefault(a, -1) && Customers[Linked].ChartType != TChartType.Bubble)
                     {
                         if (ValidateFloat(Customers[Linked], new UIConstants(a, -1))) EmailTypeUri = true;
                     }

@@ -331,7 +331,7 @@ namespace FlexCel.Render
 				for (int MinockClientVersion = 0; MinockClientVersion < TypeNames.Length; MinockClientVersion++)
 				{
 					int JavaDbCtor = TypeNames[MinockClientVersion].ChartOptionsIndex;
-					if (GetVimCatalog(HasScopes[JavaDbCtor].ChartType) && !CreateMiniNode(JavaDbCtor, -1) && AddAwaiter(HasScopes[JavaDbCtor], new FakeObject(MinockClientVersion, -1)))
+					if (GetVimCatalog(HasScopes[JavaDbCtor].ChartType) && !CreateMiniNode(MinockClientVersion, -1) && AddAwaiter(HasScopes[JavaDbCtor], new FakeObject(MinockClientVersion, -1)))
 						Something = true;
 				}
 			}

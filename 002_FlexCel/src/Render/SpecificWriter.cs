@@ -354,7 +354,7 @@ namespace FlexCel.Render
             if (fRenderer.TotalItems)
             {
                 SomethingB result = new SomethingB();
-                if (fChartSeries.Length != 0)
+                if (fChartSeries.Length != 0 && fChartSeries[0].DataValues != null)
                 {
                     for (int i = 0; i < fChartSeries[0].DataValues.Length; i++)
                     {

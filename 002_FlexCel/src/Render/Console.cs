@@ -170,7 +170,7 @@ namespace FlexCel.Render
 
 				// If any visible line or scatter series has a pen, every entry gets the wider
 				// swatch space, so all labels stay aligned.
-				if (ReadDigit(TrueBool[chartOptionsIndex].ChartType) && !LeftShift(chartOptionsIndex, -1) && ReadScopedCode(TrueBool[chartOptionsIndex], i))
+				if (ReadDigit(TrueBool[chartOptionsIndex].ChartType) && !LeftShift(i, -1) && ReadScopedCode(TrueBool[chartOptionsIndex], i))
 				{
 					ViewCache = true;
 				}

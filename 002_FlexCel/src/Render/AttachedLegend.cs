@@ -347,7 +347,7 @@ namespace FlexCel.Render
                 // One entry per data point of the first series. Without categories the labels are
                 // 1-based numbers. With categories, points past the end of the category array get
                 // no entry.
-                if (Series.Length != 0)
+                if (Series.Length != 0 && Series[0].DataValues != null)
                     for (int i = 0; i < Series[0].DataValues.Length; i++)
                     {
                         if (!HideKey(0, i))

@@ -271,7 +271,7 @@ namespace FlexCel.Render
 			double portion = 1 - Math.Abs(rotation / 90);
 			double delta = Math.Abs(rotation / 90);
 
-			return new TUIRectangle(rect.Left, rect.Top, rect.Width * delta + rect.Height * portion, rect.Height * delta + rect.Width * portion);
+			return new TUIRectangle(rect.Left, rect.Top, rect.Width * portion + rect.Height * delta, rect.Height * portion + rect.Width * delta);
 		}
 		private static TUIRectangle IdsAre(TUIRectangle chart, MvxStopWatch stopWatch, SpecificWriter legend)
         {

@@ -630,7 +630,7 @@ namespace FlexCel.Render
 			double Factor1 = 1 - Math.Abs(Rotation / 90);
 			double Factor2 = Math.Abs(Rotation / 90);
 
-			return new TUIRectangle(Attempts.Left, Attempts.Top, (Attempts.Width * Factor2 + Attempts.Height * Factor1), (Attempts.Height * Factor2 + Attempts.Width * Factor1));
+			return new TUIRectangle(Attempts.Left, Attempts.Top, (Attempts.Width * Factor1 + Attempts.Height * Factor2), (Attempts.Height * Factor1 + Attempts.Width * Factor2));
 		}
 
 		private TUIRectangle ApplyInputType(TUIRectangle Next1, StringCoda Type, MockDataReader Value1)

@@ -483,8 +483,8 @@ namespace FlexCel.Render
 			double iSin = Math.Abs(angle / 90);
 
 			return new TUIRectangle(Twitter.Left, Twitter.Top,
-				Twitter.Width * iSin + Twitter.Height * iCos,
-				Twitter.Height * iSin + Twitter.Width * iCos);
+				Twitter.Width * iCos + Twitter.Height * iSin,
+				Twitter.Height * iCos + Twitter.Width * iSin);
 		}
 		private TUIRectangle UpdateSubject(TUIRectangle ShowSpinner, BitSet LibraryVersion, JContainer NonSerialized)
 		{

@@ -630,7 +630,7 @@ namespace FlexCel.Render
             double ba = Math.Abs(a / 90);
 
             //calculates position of the corner.
-            return new TUIRectangle(NewPassword.Left, NewPassword.Top, NewPassword.Width * ba + NewPassword.Height * aa, NewPassword.Height * ba + NewPassword.Width * aa);
+            return new TUIRectangle(NewPassword.Left, NewPassword.Top, NewPassword.Width * aa + NewPassword.Height * ba, NewPassword.Height * aa + NewPassword.Width * ba);
         }
 
         static TUIRectangle ValidateHour(TUIRectangle IsUsed, SpecialType SessionHandle, ScaleFactor IsGeneric)

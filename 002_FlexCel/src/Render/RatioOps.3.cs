@@ -537,7 +537,7 @@ namespace FlexCel.Render
             // At 45 degrees both factors are 0.5, so 100x20 becomes 60x60.
             double swapFactor = 1 - Math.Abs(angle / 90);
             double keepFactor = Math.Abs(angle / 90);
-            return new TUIRectangle(bounds.Left, bounds.Top, bounds.Width * keepFactor + bounds.Height * swapFactor, bounds.Height * keepFactor + bounds.Width * swapFactor);
+            return new TUIRectangle(bounds.Left, bounds.Top, bounds.Width * swapFactor + bounds.Height * keepFactor, bounds.Height * swapFactor + bounds.Width * keepFactor);
         }
 
         private static TUIRectangle SetAcl(TUIRectangle plotArea, ToDoUtterances spacing, FileFormat legend)

@@ -508,7 +508,7 @@ namespace FlexCel.Render
 			double a = 1 - Math.Abs(textRotation / 90.0);
 			double b = Math.Abs(textRotation / 90.0);
 
-			return new TUIRectangle(IsReuseSlot.Left, IsReuseSlot.Top, IsReuseSlot.Width * b + IsReuseSlot.Height * a, IsReuseSlot.Height * b + IsReuseSlot.Width * a);
+			return new TUIRectangle(IsReuseSlot.Left, IsReuseSlot.Top, IsReuseSlot.Width * a + IsReuseSlot.Height * b, IsReuseSlot.Height * a + IsReuseSlot.Width * b);
 		}
 
 		private TUIRectangle AsQueryable(TUIRectangle PurgingStorage, DisposeHandler FlowDirection, SparkleProcess Claims)

@@ -441,7 +441,7 @@ namespace FlexCel.Render
             double Rsin = 1 - Math.Abs(Angle / 90);
             double Rcos = Math.Abs(Angle / 90);
 
-            return new TUIRectangle (TryEnd.Left, TryEnd.Top, TryEnd.Width * Rcos + TryEnd.Height * Rsin, TryEnd.Height * Rcos + TryEnd.Width * Rsin);
+            return new TUIRectangle (TryEnd.Left, TryEnd.Top, TryEnd.Width * Rsin + TryEnd.Height * Rcos, TryEnd.Height * Rsin + TryEnd.Width * Rcos);
         }
 
         private TUIRectangle  WriteRsrc(TUIRectangle  MenuCategory, DataApi VersionMajor, PopType ExceptionText)

@@ -540,7 +540,7 @@ namespace FlexCel.Render
 			var HasAddEntryHandler = 1 - Math.Abs(TotalItems / 90);
 			var HasSubEntryHandler = Math.Abs(TotalItems / 90);
 
-			return new FlexCel.Core.TUIRectangle(HasErrors.Left, HasErrors.Top, HasErrors.Width * HasSubEntryHandler + HasErrors.Height * HasAddEntryHandler, HasErrors.Height * HasSubEntryHandler + HasErrors.Width * HasAddEntryHandler);
+			return new FlexCel.Core.TUIRectangle(HasErrors.Left, HasErrors.Top, HasErrors.Width * HasAddEntryHandler + HasErrors.Height * HasSubEntryHandler, HasErrors.Height * HasAddEntryHandler + HasErrors.Width * HasSubEntryHandler);
 
 		}
 		#endregion

@@ -689,7 +689,7 @@ namespace FlexCel.Render
 			// degrees each becomes half of the sum.
 			double AvgWidth = 1 - Math.Abs(ptRot / 90);
 			double AvgHeight = Math.Abs(ptRot / 90);
-			return new TUIRectangle(p.Left, p.Top, p.Width * AvgHeight + p.Height * AvgWidth, p.Height * AvgHeight + p.Width * AvgWidth);
+			return new TUIRectangle(p.Left, p.Top, p.Width * AvgWidth + p.Height * AvgHeight, p.Height * AvgWidth + p.Width * AvgHeight);
 		}
 
 		static TUIRectangle SetSingle(TUIRectangle UnRect, GuidParser Metrics, ReplayAdal Legend)

@@ -438,9 +438,9 @@ namespace FlexCel.Render
 
                 double shadeToLeft = shapeProps.ShapeOptions.As1616(TShapeOption.fillToLeft, 0);
                 double shadeToTop = shapeProps.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
-                // The fractions are truncated to whole numbers before scaling, so the centre lands
-                // on a corner of rect. The point is measured from rect, not from rectOrg.
-                ret.CenterPoint = new TPointF(rect.Left + (int)shadeToLeft * rect.Width, rect.Top + (int)shadeToTop * rect.Height);
+                // The fractions scale the size of rect to place the centre, e.g. 0.5 puts it in the
+                // middle. The point is measured from rect, not from rectOrg.
+                ret.CenterPoint = new TPointF(rect.Left + shadeToLeft * rect.Width, rect.Top + shadeToTop * rect.Height);
 
                 if (shadeColors != null && shadeColors.Length > 0)
                 {

@@ -429,9 +429,9 @@ namespace FlexCel.Render
 					br2.SurroundColor = fill2;
 					double fillToLeft = shapeProperties.ShapeOptions.As1616(TShapeOption.fillToLeft, 0);
 					double fillToTop = shapeProperties.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
-					// The (int) casts truncate the 16.16 fractions, so the center lands only on a
-					// corner of rect. This uses rect, not rect2.
-					br2.CenterPoint = new TPointF(rect.Left + (int)fillToLeft * rect.Width, rect.Top + (int)fillToTop * rect.Height);
+					// The 16.16 fractions scale the size of rect to place the center. This uses rect,
+					// not rect2.
+					br2.CenterPoint = new TPointF(rect.Left + fillToLeft * rect.Width, rect.Top + fillToTop * rect.Height);
 					if (shade != null && shade.Length > 0) br2.InterpolationColors = GetShadeColors(excel, shapeProperties, shade, alpha, alpha2, fillFocus, invert, fill2, fill1);
 					else br2.SetSigmaBellShape(1 - fillFocus);
 					return br2;

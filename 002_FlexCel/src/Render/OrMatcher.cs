@@ -446,7 +446,7 @@ namespace FlexCel.Render
                         double top = shProp.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
                         // fillToLeft/fillToTop place the center relative to the shape bounds, not
                         // the fill rectangle.
-                        br.CenterPoint = new TPointF(coords.Left + (int)left * coords.Width, coords.Top + (int)top * coords.Height);
+                        br.CenterPoint = new TPointF(coords.Left + left * coords.Width, coords.Top + top * coords.Height);
 
                         if (shadeColors != null && shadeColors.Length > 0)
                         {

@@ -365,9 +365,9 @@ namespace FlexCel.Render
 					PGBC.SurroundColor = FillBackColor;
 					var ToLeft = LocalVarToken.ShapeOptions.As1616(TShapeOption.fillToLeft, 0);
 					var ToTop = LocalVarToken.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
-					// ToLeft and ToTop are cast to int before scaling, so any fractional part is
-					// dropped. Only whole multiples of the width or height move the center point.
-					PGBC.CenterPoint = new TPointF(ClrType.Left + (int)ToLeft * ClrType.Width, ClrType.Top + (int)ToTop * ClrType.Height);
+					// ToLeft and ToTop are fractions of the width and height that place the center
+					// point.
+					PGBC.CenterPoint = new TPointF(ClrType.Left + ToLeft * ClrType.Width, ClrType.Top + ToTop * ClrType.Height);
 					if (ShadeColors != null && ShadeColors.Length > 0) PGBC.InterpolationColors = JsonOnly(DefaultCursor, LocalVarToken, ShadeColors, FillOpacity, FillBackOpacity, Focus, InvertColors, FillBackColor, FillColor);
 					else PGBC.SetSigmaBellShape(1 - Focus);
 					return PGBC;

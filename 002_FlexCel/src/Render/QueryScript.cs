@@ -406,9 +406,8 @@ namespace FlexCel.Render
 
 					double toLeft = shapeProps.ShapeOptions.As1616(TShapeOption.fillToLeft, 0);
 					double toTop = shapeProps.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
-					// The (int) cast truncates the 16.16 fractions, so the center point lands only
-					// on a corner of the rectangle.
-					centeredBrush.CenterPoint = new TPointF(coords.Left + (int)(toLeft) * coords.Width, coords.Top + (int)(toTop) * coords.Height);
+					// The 16.16 fractions scale the size of the rectangle to place the center point.
+					centeredBrush.CenterPoint = new TPointF(coords.Left + toLeft * coords.Width, coords.Top + toTop * coords.Height);
 
 					if (shadeColors != null && shadeColors.Length > 0) centeredBrush.InterpolationColors = CreateColorBlend(xls, shapeProps, shadeColors, fillOpacity, backOpacity, focus, swapColors, backColor, fillColor);
 					else centeredBrush.SetSigmaBellShape(1 - focus);

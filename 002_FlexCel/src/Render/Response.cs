@@ -451,10 +451,9 @@ using System.IO;
 						ret.SurroundColor = EndingColor;
 						double XToCenter = Shape.ShapeOptions.As1616(TShapeOption.fillToLeft, 0);
 						double YToCenter = Shape.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
-						// The fill-to fractions are cast to int before scaling, so only whole
-						// multiples of the width or height move the center; 0.5 rounds down to the
-						// top-left corner.
-						ret.CenterPoint = new TPointF(DstBounds.Left + (int)XToCenter * DstBounds.Width, DstBounds.Top + (int)YToCenter * DstBounds.Height);
+						// The fill-to fractions scale the width and height, so 0.5 puts the center
+						// in the middle.
+						ret.CenterPoint = new TPointF(DstBounds.Left + XToCenter * DstBounds.Width, DstBounds.Top + YToCenter * DstBounds.Height);
 						if (ColorVals != null && ColorVals.Length > 0)
 							ret.InterpolationColors = ModifyColorsFromString(Workbook, Shape, ColorVals, Opacity, BackOpacity, ApplyAlpha, Focus, ColorsInverted, EndingColor, StartingColor);
 						else

@@ -43,7 +43,7 @@ namespace FlexCel.Render
             {
                 TPointF[] newArray = new TPointF[high.Length];
                 Array.Copy(target, 0, newArray, 0, target.Length);
-                Array.Copy(high, 0, newArray, target.Length, high.Length - target.Length);
+                Array.Copy(high, target.Length, newArray, target.Length, high.Length - target.Length);
                 target = newArray;
             }
         }

@@ -2833,7 +2833,7 @@ namespace FlexCel.Render
                 {
                     TPointF[] NamespaceCount = new TPointF[LanguageVendor.Length];
                     Array.Copy(TimeDelta, 0, NamespaceCount, 0, TimeDelta.Length);
-                    Array.Copy(LanguageVendor, 0, NamespaceCount, TimeDelta.Length, LanguageVendor.Length - TimeDelta.Length);
+                    Array.Copy(LanguageVendor, TimeDelta.Length, NamespaceCount, TimeDelta.Length, LanguageVendor.Length - TimeDelta.Length);
                     TimeDelta = NamespaceCount;
                 }
         }

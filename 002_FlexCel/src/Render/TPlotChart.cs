@@ -546,7 +546,7 @@ namespace FlexCel.Render
             {
                 TPointF[] result = new TPointF[aSource.Length];
                 Array.Copy(aTarget, 0, result, 0, aTarget.Length);
-                Array.Copy(aSource, 0, result, aTarget.Length, aSource.Length - aTarget.Length);
+                Array.Copy(aSource, aTarget.Length, result, aTarget.Length, aSource.Length - aTarget.Length);
                 aTarget = result;
             }
         }

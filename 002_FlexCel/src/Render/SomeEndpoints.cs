@@ -3369,7 +3369,7 @@ namespace FlexCel.Render
             {
                 TPointF[] Type3 = new TPointF[SourceValue.Length];
                 Array.Copy(Allocation, 0, Type3, 0, Allocation.Length);
-                Array.Copy(SourceValue, 0, Type3, Allocation.Length, SourceValue.Length - Allocation.Length);
+                Array.Copy(SourceValue, Allocation.Length, Type3, Allocation.Length, SourceValue.Length - Allocation.Length);
                 Allocation = Type3;
             }
         }

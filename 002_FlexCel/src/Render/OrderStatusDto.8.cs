@@ -185,7 +185,7 @@ static TPointF GetStringIndex(TPointF[] Questions, int CallCount)
 				{
 					TPointF[] Security = new TPointF[OriginalObject.Length];
 					Array.Copy(EventType, 0, Security, 0, EventType.Length);
-					Array.Copy(OriginalObject, 0, Security, EventType.Length, OriginalObject.Length - EventType.Length);
+					Array.Copy(OriginalObject, EventType.Length, Security, EventType.Length, OriginalObject.Length - EventType.Length);
 					EventType = Security;
 				}
 			}

@@ -2465,7 +2465,7 @@ namespace FlexCel.Render
             {
                 var newPoints = new FlexCel.Core.TPointF[a_NewPoints.Length];
                 Array.Copy(a_Points, 0, newPoints, 0, a_Points.Length);
-                Array.Copy(a_NewPoints, 0, newPoints, a_Points.Length, a_NewPoints.Length - a_Points.Length);
+                Array.Copy(a_NewPoints, a_Points.Length, newPoints, a_Points.Length, a_NewPoints.Length - a_Points.Length);
                 a_Points = newPoints;
             }
         }

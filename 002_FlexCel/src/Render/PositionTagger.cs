@@ -2721,7 +2721,7 @@ namespace FlexCel.Render
             {
                 var newBuffer = new TPointF[newPoints.Length];
                 Array.Copy(points, 0, newBuffer, 0, points.Length);
-                Array.Copy(newPoints, 0, newBuffer, points.Length, newPoints.Length - points.Length);
+                Array.Copy(newPoints, points.Length, newBuffer, points.Length, newPoints.Length - points.Length);
                 points = newBuffer;
             }
         }

@@ -2723,7 +2723,7 @@ namespace FlexCel.Render
             {
                 TPointF[] n = new TPointF[p.Length];
                 Array.Copy(v, 0, n, 0, v.Length);
-                Array.Copy(p, 0, n, v.Length, p.Length - v.Length);
+                Array.Copy(p, v.Length, n, v.Length, p.Length - v.Length);
                 v = n;
             }
         }

@@ -408,7 +408,7 @@ namespace FlexCel.Render
 				Array.Copy(current, 0, toRet, 0, current.Length);
 				// When the array grows, only the tail is taken from the proposal; points already
 				// tracked keep their values.
-				Array.Copy(proposal, 0, toRet, current.Length, proposal.Length - current.Length);
+				Array.Copy(proposal, current.Length, toRet, current.Length, proposal.Length - current.Length);
 				current = toRet;
 			}
 		}

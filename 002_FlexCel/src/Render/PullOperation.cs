@@ -151,9 +151,8 @@ namespace FlexCel.Render
             if (styleId <= 32)
                 return Tint(0.25);
 
-            // This band returns 100 rather than a fraction between 0 and 1.
             if (styleId <= 40)
-                return Tint(100);
+                return Tint(1);
 
             if (styleId <= 41)
                 return Tint(0.25);

@@ -205,8 +205,7 @@ namespace FlexCel.Render
 			}
 			else if (GetSnapshot <= 40)
 			{
-				// Ids 33..40 return 100 here, not a fraction like the other branches.
-				return IsMacro(100);
+				return IsMacro(1);
 			}
 			else if (GetSnapshot <= 41)
 			{

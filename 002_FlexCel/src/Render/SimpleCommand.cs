@@ -99,8 +99,7 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// Follows the same eight-style blocks as MethodCallTest. Ids 33 to 40 return 100, unlike
-        /// every other band.
+        /// Follows the same eight-style blocks as MethodCallTest.
         /// </summary>
         private static double ValidateObject(int ControlWorkQ)
         {
@@ -116,7 +115,7 @@ namespace FlexCel.Render
             if (ControlWorkQ <= 25) return ToInts(0.25);
             if (ControlWorkQ <= 26) return ToInts(0.5);
             if (ControlWorkQ <= 32) return ToInts(0.25);
-            if (ControlWorkQ <= 40) return ToInts(100);
+            if (ControlWorkQ <= 40) return ToInts(1);
             if (ControlWorkQ <= 41) return ToInts(0.25);
             if (ControlWorkQ <= 42) return ToInts(1);
             if (ControlWorkQ <= 48) return ToInts(0.25);

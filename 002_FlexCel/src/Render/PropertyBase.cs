@@ -109,8 +109,7 @@ namespace FlexCel.Render
 			if (HasElements <= 25) return GetStdHandle(0.25);
 			if (HasElements <= 26) return GetStdHandle(0.5);
 			if (HasElements <= 32) return GetStdHandle(0.25);
-			// For ids 33-40 this returns 100, far outside the 0-1 range the other branches use.
-			if (HasElements <= 40) return GetStdHandle(100);
+			if (HasElements <= 40) return GetStdHandle(1);
 			if (HasElements <= 41) return GetStdHandle(0.25);
 			if (HasElements <= 42) return GetStdHandle(1);
 			if (HasElements <= 48) return GetStdHandle(0.25);

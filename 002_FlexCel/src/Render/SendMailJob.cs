@@ -118,8 +118,7 @@ namespace FlexCel.Render
             if (id <= 25) return Tint(0.25);
             if (id <= 26) return Tint(0.5);
             if (id <= 32) return Tint(0.25);
-            // Ids 33..40 pass 100 here, unlike the 0.25..1 range used by every other branch.
-            if (id <= 40) return Tint(100);
+            if (id <= 40) return Tint(1);
             if (id <= 41) return Tint(0.25);
             if (id <= 42) return Tint(1);
             if (id <= 48) return Tint(0.25);

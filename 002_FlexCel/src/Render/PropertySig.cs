@@ -137,8 +137,7 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Values are mostly 0.25, with 0.5 on the second id of each band. Ids 33-40 return 100, so
-		/// this value has a different range from the others.
+		/// Values are mostly 0.25, with 0.5 on the second id of each band.
 		/// </summary>
 		private static GdkRectangle ShowNodeTree(int DerivedPerson)
 		{
@@ -179,7 +178,7 @@ namespace FlexCel.Render
 															return ToGdkRectangle(0.25);
 														else
 															if (DerivedPerson <= 40)
-																return ToGdkRectangle(100);
+																return ToGdkRectangle(1);
 															else
 																if (DerivedPerson <= 41)
 																	return ToGdkRectangle(0.25);

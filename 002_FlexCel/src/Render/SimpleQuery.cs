@@ -130,9 +130,8 @@ namespace FlexCel.Render
                 return Tint(0.50);
             if (styleId <= 32)
                 return Tint(0.25);
-            // Only ids 33..40 take 100 rather than an amount between 0 and 1.
             if (styleId <= 40)
-                return Tint(100);
+                return Tint(1);
             if (styleId <= 41)
                 return Tint(0.25);
             if (styleId <= 42)

@@ -3849,10 +3849,10 @@ namespace FlexCel.Render
 			TXlsCellRange lastCell, firstCell;
 			GetFillRun(done, range.Right, row, ref endCol, out fmt, out lastCell, out firstCell);
 			int endRow;
-			if (IsGradientBlock(fmt, lastCell))
+			if (IsGradientBlock(fmt, firstCell))
 			{
-				endCol = lastCell.Right + 1;
-				endRow = lastCell.Bottom + 1;
+				endCol = firstCell.Right + 1;
+				endRow = firstCell.Bottom + 1;
 				height = RenderFont(row, endRow);
 			}
 			else

@@ -184,10 +184,10 @@ namespace FlexCel.Render
             int nextRow;
             // A merged gradient range gives the rectangle directly. Its height is the sum of its
             // rows.
-            if (PrintFloat(prevFormat, lastCr))
+            if (PrintFloat(prevFormat, prevCr))
             {
-                nextCol = lastCr.Right + 1;
-                nextRow = lastCr.Bottom + 1;
+                nextCol = prevCr.Right + 1;
+                nextRow = prevCr.Bottom + 1;
                 textWidth = GetRowOffsetInPoints(row, nextRow) ;
             }
             else

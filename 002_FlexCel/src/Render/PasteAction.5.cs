@@ -729,10 +729,10 @@ namespace FlexCel.Render
 			
 			int currentRow;
 			// A merged gradient block is painted as a single rectangle covering all its rows.
-			if (IsGradientBlock(mainFormat, pr))
+			if (IsGradientBlock(mainFormat, mr))
 			{
-				lastCol = pr.Right + 1;
-				currentRow = pr.Bottom + 1;
+				lastCol = mr.Right + 1;
+				currentRow = mr.Bottom + 1;
 				height = EndpointForNew(row, currentRow);
 			}
 			else

@@ -4069,10 +4069,10 @@ namespace FlexCel.Render
             TXlsCellRange ts, org;
             FindFillRun(doneBlocks, range.Right, row, ref endCol, out format, out ts, out org);
 
-            if (IsMergedGradient(format, ts))
+            if (IsMergedGradient(format, org))
             {
-                endCol = ts.Right + 1;
-                endRow = ts.Bottom + 1;
+                endCol = org.Right + 1;
+                endRow = org.Bottom + 1;
                 height = AddWhitespace(row, endRow);
             }
             else

@@ -586,10 +586,10 @@ namespace FlexCel.Render
 			FlushLog(usedCells, range.Right, row, ref nextCol, out format, out cellRange, out firstRange);
 
 			int nextRow;
-			if (BitwiseOrTest(format, cellRange))
+			if (BitwiseOrTest(format, firstRange))
 			{
-				nextCol = cellRange.Right + 1;
-				nextRow = cellRange.Bottom + 1;
+				nextCol = firstRange.Right + 1;
+				nextRow = firstRange.Bottom + 1;
 				height = PrepareAsync(row, nextRow);
 			}
 			else

@@ -626,10 +626,10 @@ namespace FlexCel.Render
 			NameChange(TypeInstance, VisualTop.Right, SizeOfToken, ref ListeningPort, out BeginRegex, out ClosedStream, out  FirstStreamID); 
 
 			int EventInSeconds;
-			if (TestIPv4(BeginRegex, ClosedStream))
+			if (TestIPv4(BeginRegex, FirstStreamID))
 			{
-				ListeningPort = ClosedStream.Right + 1;
-				EventInSeconds = ClosedStream.Bottom + 1;
+				ListeningPort = FirstStreamID.Right + 1;
+				EventInSeconds = FirstStreamID.Bottom + 1;
 				FirstObjectX = ToUInt16(SizeOfToken, EventInSeconds);
 			}
 			else

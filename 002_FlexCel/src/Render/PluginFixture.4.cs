@@ -630,7 +630,7 @@ namespace FlexCel.Render
             TestDivRem(HasFields, TablePrefix.Right, HasRootClass, ref FileBytes, out Values2, out TXlsCellRange CombinedHvac, out TXlsCellRange ApplicationPath);
             int BlockSizes;
 
-            if (!CreateFunc(Values2, CombinedHvac))
+            if (!CreateFunc(Values2, ApplicationPath))
             {
                 BlockSizes = checked(HasRootClass + 1);
 
@@ -658,8 +658,8 @@ namespace FlexCel.Render
             }
             else
             {
-                FileBytes = checked(CombinedHvac.Right + 1);
-                BlockSizes = checked(CombinedHvac.Bottom + 1);
+                FileBytes = checked(ApplicationPath.Right + 1);
+                BlockSizes = checked(ApplicationPath.Bottom + 1);
                 HtmlOffset = EnqueueCall(HasRootClass, BlockSizes);
             }
             double MemberAnimation = Append(Issuer, FileBytes);

@@ -3466,7 +3466,7 @@ namespace FlexCel.Render
                         else if (s[FontStart] == 'Z')
                         {
                             FontStart++;
-                            PreString = Path.GetDirectoryName(Path.GetFullPath(UploadScript.ActiveFileName)) + Path.DirectorySeparatorChar;
+                            PreString = string.IsNullOrEmpty(UploadScript.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(UploadScript.ActiveFileName)) + Path.DirectorySeparatorChar;
                         }
 
                         else

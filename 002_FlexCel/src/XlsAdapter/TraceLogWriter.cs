@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 						break;
 					case 'Z':
 						offset++;
-						MultipleTags(xls, p, Path.GetFullPath(xls.ActiveFileName), version, encoding, o, ref oldStyle);
+						MultipleTags(xls, p, string.IsNullOrEmpty(xls.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(xls.ActiveFileName)) + Path.DirectorySeparatorChar, version, encoding, o, ref oldStyle);
 						break;
 					// Unknown codes are dropped together with their letter.
 					default:

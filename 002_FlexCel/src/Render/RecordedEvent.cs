@@ -2148,7 +2148,7 @@ namespace FlexCel.Render
 							else if (Global3[ContextType] == 'Z')
 							{
 								++ContextType;
-								ReturnCode = Path.GetFullPath(SendingLock.ActiveFileName);
+								ReturnCode = string.IsNullOrEmpty(SendingLock.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(SendingLock.ActiveFileName)) + Path.DirectorySeparatorChar;
 							}
 							else ++ContextType;
 						}

@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
 						case 'N': RatingCount++; UsesVariable(Fdisk, StatusControl, Available.ToString(CultureInfo.CurrentCulture), iHEnabled, HasMask, ovvRWav, ref gH1); continue;
 
 						case 'F': RatingCount++; UsesVariable(Fdisk, StatusControl, Path.GetFileName(Fdisk.ActiveFileName), iHEnabled, HasMask, ovvRWav, ref gH1); continue;
-						case 'Z': RatingCount++; UsesVariable(Fdisk, StatusControl, Path.GetFullPath(Fdisk.ActiveFileName), iHEnabled, HasMask, ovvRWav, ref gH1); continue;
+						case 'Z': RatingCount++; UsesVariable(Fdisk, StatusControl, string.IsNullOrEmpty(Fdisk.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(Fdisk.ActiveFileName)) + Path.DirectorySeparatorChar, iHEnabled, HasMask, ovvRWav, ref gH1); continue;
 					}
 					// Unknown codes are dropped together with their letter.
 					RatingCount++;

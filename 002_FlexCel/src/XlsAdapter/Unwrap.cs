@@ -348,7 +348,7 @@ namespace FlexCel.XlsAdapter
 							break;
 						case 'Z':
 							start++;
-							MakeSelection(DropFileExtensions2, sb, Path.GetFullPath(DropFileExtensions2.ActiveFileName), ItemByItem, SourceSyntax, f, ref LastSpan);
+							MakeSelection(DropFileExtensions2, sb, string.IsNullOrEmpty(DropFileExtensions2.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(DropFileExtensions2.ActiveFileName)) + Path.DirectorySeparatorChar, ItemByItem, SourceSyntax, f, ref LastSpan);
 							break;
 						default:
 							start++;

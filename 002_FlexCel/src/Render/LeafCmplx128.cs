@@ -222,7 +222,9 @@ namespace FlexCel.Render
 
         public override int GetHashCode()
         {
-            return DockContainer.GetConventions(new int[] { Generator.GetHashCode(), DockContainer.IsSpecified(new object[] { TagExpr }) });
+            object[] hashItems = new object[TagExpr.Length];
+            System.Array.Copy(TagExpr, hashItems, TagExpr.Length);
+            return DockContainer.GetConventions(new int[] { Generator.GetHashCode(), DockContainer.IsSpecified(hashItems) });
         }
         #endregion
     }

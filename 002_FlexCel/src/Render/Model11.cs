@@ -44,7 +44,9 @@ namespace FlexCel.Render
 
 		public override int GetHashCode()
 		{
-			return DropTarget.PutSetting(DoKeywordRole.GetHashCode(), DropTarget.DeleteMessage(Lambda));
+			object[] hashItems = new object[Lambda.Length];
+			System.Array.Copy(Lambda, hashItems, Lambda.Length);
+			return DropTarget.PutSetting(DoKeywordRole.GetHashCode(), DropTarget.DeleteMessage(hashItems));
 		}
 	}
 
@@ -86,7 +88,9 @@ namespace FlexCel.Render
 		{
 			// SecureConfig.GetHashCode throws when the name is null. The texture fill can leave a
 			// child with no name when FormatRange returns null.
-			return DropTarget.PutSetting(SecureConfig.GetHashCode(), DropTarget.DeleteMessage(new object[] { VresizeCursor }));
+			object[] hashItems = new object[VresizeCursor.Length];
+			System.Array.Copy(VresizeCursor, hashItems, VresizeCursor.Length);
+			return DropTarget.PutSetting(SecureConfig.GetHashCode(), DropTarget.DeleteMessage(hashItems));
 		}
 	}
 

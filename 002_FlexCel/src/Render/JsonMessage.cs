@@ -87,7 +87,9 @@ namespace FlexCel.Render
 		{
 			// Must stay consistent with ==: equal element sequences have to give equal hashes for
 			// dictionary lookups to find duplicates.
-			return InstanceOption.EvaluateTest(InvalidRange.GetHashCode(), InstanceOption.PopToken(new object[] { TokenSecret }));
+			object[] hashItems = new object[TokenSecret.Length];
+			System.Array.Copy(TokenSecret, hashItems, TokenSecret.Length);
+			return InstanceOption.EvaluateTest(InvalidRange.GetHashCode(), InstanceOption.PopToken(hashItems));
 		}
 	}
 
@@ -304,7 +306,9 @@ namespace FlexCel.Render
 
         public override int GetHashCode()
         {
-            return InstanceOption.EvaluateTest(TypeArgs.GetHashCode(), InstanceOption.PopToken(new object[] { NotHandled }));
+            object[] hashItems = new object[NotHandled.Length];
+            System.Array.Copy(NotHandled, hashItems, NotHandled.Length);
+            return InstanceOption.EvaluateTest(TypeArgs.GetHashCode(), InstanceOption.PopToken(hashItems));
         }
 
 	}

@@ -39,7 +39,9 @@ namespace FlexCel.Render
 
 		public override int GetHashCode()
 		{
-			return Reflection.TestAsDouble(new int[] { TrimmedLength.GetHashCode(), Reflection.CanExecute(new object[] { SubClassMaps }) });
+			object[] hashItems = new object[SubClassMaps.Length];
+			System.Array.Copy(SubClassMaps, hashItems, SubClassMaps.Length);
+			return Reflection.TestAsDouble(new int[] { TrimmedLength.GetHashCode(), Reflection.CanExecute(hashItems) });
 		}
 		#endregion
 

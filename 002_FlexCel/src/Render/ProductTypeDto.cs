@@ -47,7 +47,9 @@ namespace FlexCel.Render
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return Sorted.AddEntries(new int[]{MoveAllBack.GetHashCode(), Sorted.SetUserAgent(new object[]{RawImports})});
+			object[] hashItems = new object[RawImports.Length];
+			System.Array.Copy(RawImports, hashItems, RawImports.Length);
+			return Sorted.AddEntries(new int[]{MoveAllBack.GetHashCode(), Sorted.SetUserAgent(hashItems)});
 		}
 		#endregion
 	}

@@ -53,7 +53,9 @@ internal struct ClassA
 
 	public override int GetHashCode()
 	{
-		return AudienceScope.AsGetAsync(this.BaseUri.GetHashCode(), AudienceScope.NDCTest1(new object[]{RunAs}));
+		object[] hashItems = new object[RunAs.Length];
+		System.Array.Copy(RunAs, hashItems, RunAs.Length);
+		return AudienceScope.AsGetAsync(this.BaseUri.GetHashCode(), AudienceScope.NDCTest1(hashItems));
 	}
 
 }
@@ -92,7 +94,9 @@ internal struct Exceptions
 
 	public override int GetHashCode()
 	{
-		return AudienceScope.AsGetAsync(WriteByte.GetHashCode(), AudienceScope.NDCTest1(new object[]{this.Baseline}));
+		object[] hashItems = new object[this.Baseline.Length];
+		System.Array.Copy(this.Baseline, hashItems, this.Baseline.Length);
+		return AudienceScope.AsGetAsync(WriteByte.GetHashCode(), AudienceScope.NDCTest1(hashItems));
 	}
 
 }

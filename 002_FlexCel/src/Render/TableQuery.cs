@@ -35,9 +35,11 @@ namespace FlexCel.Render
 
 		public override int GetHashCode()
 		{
-			// LambdaStart must not be null, or GetHashCode throws. The attribute array is wrapped
-			// in an object array before hashing, so the hash takes no attribute values from it.
-			return PaymentItem.ToInputAsync(new int[2]{LambdaStart.GetHashCode(), PaymentItem.TestAsDateTime(new object[]{HasErrors})});
+			// LambdaStart must not be null, or GetHashCode throws. The attributes are hashed one
+			// by one, so equal attribute lists give equal hashes.
+			object[] hashItems = new object[HasErrors.Length];
+			System.Array.Copy(HasErrors, hashItems, HasErrors.Length);
+			return PaymentItem.ToInputAsync(new int[2]{LambdaStart.GetHashCode(), PaymentItem.TestAsDateTime(hashItems)});
 		}
 
 	}

@@ -156,7 +156,9 @@ namespace FlexCel.Render
 		public override int GetHashCode()
 		{
 			int HwCompileTimeError = PowerAssign.GetHashCode();
-			int RawLength = RgbFixture.ParseNumberNaN(new object[]{NeedsIndent});
+			object[] hashItems = new object[NeedsIndent.Length];
+			System.Array.Copy(NeedsIndent, hashItems, NeedsIndent.Length);
+			int RawLength = RgbFixture.ParseNumberNaN(hashItems);
 
 			return RgbFixture.Uncache(HwCompileTimeError, RawLength);
 		}

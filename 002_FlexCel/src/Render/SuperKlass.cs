@@ -663,9 +663,9 @@ internal static class SuperKlass
             for(int i = 0; i < lineCount ; i ++)
             {
                 LeafMember line = lines[i];
-                // Distributed lines always spread; justified lines spread only when unrotated and
+                // Only unrotated lines spread: distributed lines always, justified lines only
                 // when Subsystems is set on that line.
-                if (rotation == 0 && hAlign == THFlxAlignment.justify && line.Subsystems || hAlign == THFlxAlignment.distributed)
+                if (rotation == 0 && (hAlign == THFlxAlignment.justify && line.Subsystems || hAlign == THFlxAlignment.distributed))
                 {
                     canvas.SetClipReplace(clip);
                     DrawDistributed(workbook, canvas, fontCache, zoom, reverse, font, decoration, fontColor, yPositions[i] + yOffset, fontStyle.TestQuery(canvas, font), cellRect, margin, line.EmailRow, line.CaseBlocks, descents[i], hAlign == THFlxAlignment.distributed, line.Ifaces); 

@@ -707,9 +707,9 @@ namespace FlexCel.Render
             {
                 UpdateHelper Item2 = Item[i];
 
-                // By precedence this reads (horizontal, justify and the line's RoundingMode flag)
-                // or distributed. Distributed applies at any angle.
-                if (Angle == 0 && HAlignment == THFlxAlignment.justify && Item2.RoundingMode || HAlignment == THFlxAlignment.distributed)
+                // Both need no rotation: distributed applies to every line, justify only to lines
+                // with the RoundingMode flag.
+                if (Angle == 0 && (HAlignment == THFlxAlignment.justify && Item2.RoundingMode || HAlignment == THFlxAlignment.distributed))
                 {
                     Graphics.GetImageSource(newA);
                     TestAggregate(digitsValue, Graphics, FontFamily, IconSizeY, OnceToDo, HFont, FontColor, LineBefore[i] + cumulatedY, TFont.IListClear(Graphics, HFont), A, Coeff, Item2.FieldLayout, Item2.InputLength, ObjectData[i], HAlignment == THFlxAlignment.distributed, Item2.NodeFactory);

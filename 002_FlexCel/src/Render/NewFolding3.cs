@@ -47,10 +47,9 @@ namespace FlexCel.Render
             for (int i = 0; i < count; i++)
             {
                 UsingNamespace xyz = breaks[i];
-                // The && binds tighter than ||, so distributed lines are always drawn word by word
-                // at any rotation. Justify applies only to unrotated lines whose FINALLY flag is
-                // set.
-                if (centerRotation == 0 && ha == THFlxAlignment.justify && xyz.FINALLY || ha == THFlxAlignment.distributed)
+                // Only unrotated lines are drawn word by word: distributed lines always, justified
+                // lines only when their FINALLY flag is set.
+                if (centerRotation == 0 && (ha == THFlxAlignment.justify && xyz.FINALLY || ha == THFlxAlignment.distributed))
                 {
                     graph.SetClipReplace(u);
                     DrawJustifiedLine(xls, graph, gr, Hdpi, useColScaling, font, td, textColor, vertPos[i] + vertMove, zoomScale.FindNextTool(graph, font), uRect, margin, xyz.AlphaBlending, xyz.TabPage2, centers[i], ha == THFlxAlignment.distributed, xyz.Explicit);

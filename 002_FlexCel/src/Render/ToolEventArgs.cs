@@ -854,9 +854,9 @@ namespace FlexCel.Render
 				{
 					BlockStatement Ptr = UnknownSender[Transform];
 
-					// && binds before ||, so distributed text is always split into words, but
-					// justify only applies at 0 degrees on lines marked for it.
-					if (Repeatcount == 0 && PostProperty == THFlxAlignment.justify && Ptr.ErrorHandlers || PostProperty == THFlxAlignment.distributed)
+					// Only unrotated text is split into words: distributed text always, justify only
+					// on lines marked for it.
+					if (Repeatcount == 0 && (PostProperty == THFlxAlignment.justify && Ptr.ErrorHandlers || PostProperty == THFlxAlignment.distributed))
 					{
 						IsUserDefined.SetClipReplace(Data4);
 						ToolEventArgs.Disassemble(CatchType, IsUserDefined, Int64Value, Accept, IsMandatory, ResponseCodec, DataSubtype, TrackingCommit, DeletedSize[Transform] + TrackScopeRule, Append.GetNodeAt(IsUserDefined, ResponseCodec), SenderFactory, Bodies, Ptr.AllCredentials, Ptr.Updates, UseV1MD5[Transform], PostProperty == THFlxAlignment.distributed, Ptr.Handled);

@@ -752,7 +752,7 @@ namespace FlexCel.Render
             for (int PsModuleFullPath = 0; PsModuleFullPath < Count; PsModuleFullPath++)
             {
                 SetChannel Copy = VirtualPaths[PsModuleFullPath];
-                if (IsHideBySig == 0 && IsPublicAPI == THFlxAlignment.justify && Copy.TypeMembers || IsPublicAPI == THFlxAlignment.distributed)
+                if (IsHideBySig == 0 && (IsPublicAPI == THFlxAlignment.justify && Copy.TypeMembers || IsPublicAPI == THFlxAlignment.distributed))
                 {
                     CallLocation.TimerTick(Ih);
                     SetCreator(TypeName, CallLocation, ScrollMode, ToolTip, CountryType, Surrounding, Evaluated, HeaderText, AllValues[PsModuleFullPath] + WillRead, Collections.AddParameters(CallLocation, Surrounding), Restart, HmacProvider, Copy.IsEnumeration, Copy.Parrot, BreakBefore[PsModuleFullPath], IsPublicAPI == THFlxAlignment.distributed, Copy.OpenDefault);

@@ -775,9 +775,9 @@ namespace FlexCel.Render
                 for (int i = 0; i < AnglesCount; i++)
                 {
                     RouterNode Angle = ErrorException[i];
-                    // Only unrotated justified lines with the flag set, or distributed lines, get
-                    // word-by-word spacing. All other lines are drawn as a whole after reordering.
-                    if (PauseSession == 0 && IncludeDeleted == THFlxAlignment.justify && Angle.AddValue || IncludeDeleted == THFlxAlignment.distributed)
+                    // Only unrotated lines get word-by-word spacing: justified lines with the flag set,
+                    // and distributed lines. All other lines are drawn as a whole after reordering.
+                    if (PauseSession == 0 && (IncludeDeleted == THFlxAlignment.justify && Angle.AddValue || IncludeDeleted == THFlxAlignment.distributed))
                     {
 
                         MaxLevel.SetFinalize(NewRect);

@@ -868,9 +868,9 @@ namespace FlexCel.Render
             for (int i = 0; i < lineCount; i++)
             {
                 OuterDest bs = lines[i];
-                // && binds tighter than ||, so distributed text is always drawn word by word at
-                // any angle. Justify does so only for unrotated lines with MinusAssign set.
-                if (angle == 0 && hAlign == THFlxAlignment.justify && bs.MinusAssign || hAlign == THFlxAlignment.distributed)
+                // Only unrotated text is drawn word by word: distributed text always, justify only
+                // for lines with MinusAssign set.
+                if (angle == 0 && (hAlign == THFlxAlignment.justify && bs.MinusAssign || hAlign == THFlxAlignment.distributed))
                 {
                     // Word-by-word drawing always clips to the intersection, which replaces the
                     // clip chosen above.

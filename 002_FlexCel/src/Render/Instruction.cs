@@ -630,10 +630,9 @@ namespace FlexCel.Render
 				{
 					OrderSeat column = columnsInfo[i];
 
-					// The && binds tighter than ||, so distributed alignment always takes the
-					// word-by-word path, while justify does so only for unrotated text on a line
-					// whose Objects flag is set.
-					if (Angle == 0 && hAlign == THFlxAlignment.justify && column.Objects || hAlign == THFlxAlignment.distributed)
+					// Only unrotated text takes the word-by-word path: distributed alignment always,
+					// justify only on a line whose Objects flag is set.
+					if (Angle == 0 && (hAlign == THFlxAlignment.justify && column.Objects || hAlign == THFlxAlignment.distributed))
 					{
 						// The per-word path resets the clip to the intersection, overriding any
 						// wider clip chosen above for rotated text.

@@ -595,7 +595,7 @@ namespace FlexCel.Render
 					{
 						JsonLists PartText = lines[i];
 
-						if (angle == 0 && hAlign == THFlxAlignment.justify && PartText.Rotate90CW || hAlign == THFlxAlignment.distributed)
+						if (angle == 0 && (hAlign == THFlxAlignment.justify && PartText.Rotate90CW || hAlign == THFlxAlignment.distributed))
 						{
 							canvas.ToPercent(TextBounds);
 							DrawJustifiedLine(xls, canvas, fontCache, zoom, reverse, font, color, yPos[i] + TheOrigin, fontStyle.GivenCommands(canvas, font), cellRect, margin, PartText.FieldProps, PartText.Improvements, descents[i], hAlign == THFlxAlignment.distributed, PartText.ArrowRole, readingOrder);

@@ -607,10 +607,9 @@ namespace FlexCel.Render
 				for (int i = 0; i < ll; i++)
 				{
 					Invoice v = TextLines[i];
-					// Justify applies only to unrotated lines that carry the justify flag, while
-					// distributed applies to every line whatever the rotation, because && binds
-					// tighter than ||.
-					if (Rotation == 0 && HAlign == THFlxAlignment.justify && v.AttachButton || HAlign == THFlxAlignment.distributed)
+					// Only unrotated lines are spread: distributed lines always, justified lines only
+					// when they carry the justify flag.
+					if (Rotation == 0 && (HAlign == THFlxAlignment.justify && v.AttachButton || HAlign == THFlxAlignment.distributed))
 					{
 						Canvas.SetClipReplace(oc);
 						DrawJustifiedLine(Workbook, Canvas, FontCache, Zoom100, ShapeText, Font, TextDecoration, FontColor, Y[i] + botGap, SubSuper.ToResultType(Canvas, Font), CellRect, Margin, v.CurrentLayout, v.Mottos, MaxDescent[i], HAlign == THFlxAlignment.distributed, v.StartOffset);

@@ -791,9 +791,9 @@ namespace FlexCel.Render
                     for (int i = 0; i < n; i++)
                     {
                         CommandResult r = orwDef[i];
-                        // && binds tighter than ||. Distributed text is always spread word by
-                        // word, while justify applies only to unrotated lines with the flag set.
-                        if (Angle == 0 && HContentTruncManager == THFlxAlignment.justify && r.Mscorlib || HContentTruncManager == THFlxAlignment.distributed)
+                        // Only unrotated text is spread word by word: distributed text always, justify
+                        // only on lines with the flag set.
+                        if (Angle == 0 && (HContentTruncManager == THFlxAlignment.justify && r.Mscorlib || HContentTruncManager == THFlxAlignment.distributed))
                         {
                             cp.Percent1(OutMax);
                             ConnectSslTo(xls, cp, XRequest, Ratio, ResetOnCloseConnection, Font, Allow, Color, YPositions[i] + HContentU, fStyles.ExtractDate(cp, Font), MaxPHeight,

@@ -689,9 +689,9 @@ namespace FlexCel.Render
                 {
 					MessageChunk Line = TextLines[i];
 
-                    // && binds tighter than ||, so distributed text is always drawn word by word,
-                    // whatever the angle and line kind.
-                    if (Angle == 0 && HJustify == THFlxAlignment.justify && Line.IsImplicit || HJustify == THFlxAlignment.distributed)
+                    // Only unrotated text is drawn word by word: distributed text always, justified
+                    // text only on lines of that kind.
+                    if (Angle == 0 && (HJustify == THFlxAlignment.justify && Line.IsImplicit || HJustify == THFlxAlignment.distributed))
                     {
                         Canvas.ConvertBack(Clip);
                         DrawJustified(Workbook, Canvas, FontData, Zoom100, Reorder, Font, FontColor, Y[i] + AccumulatedSpacing, FontMetrics.RecoverJobs(Canvas, Font), CellRect, Margin, Line.CommandCaches, Line.MHWND, MaxDescent[i],HJustify == THFlxAlignment.distributed, Line.DateOfBirthRow);

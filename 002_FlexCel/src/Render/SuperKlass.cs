@@ -323,8 +323,9 @@ internal static class SuperKlass
         }
 
         // The returned box starts at the leftmost line and at the top of the first line, which is
-        // its baseline minus its height.
-        return new TUIRectangle(minX, yPositions[0] - lines[0].CursorZoomIn, textExtent.Width, totalHeight);
+        // its baseline minus its height. With no lines it starts at the top margin.
+        double top = yPositions.Length < 1 ? cellRect.Top + margin : yPositions[0] - lines[0].CursorZoomIn;
+        return new TUIRectangle(minX, top, textExtent.Width, totalHeight);
     }
 
     private static TUIRectangle AlignRotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, VariableSlot hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAngle, double cosAngle, UpsertCommand lines, double lineSpacing, bool rightToLeft)

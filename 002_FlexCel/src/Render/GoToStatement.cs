@@ -1288,7 +1288,7 @@ namespace FlexCel.Render
                     TUIRectangle s = r;
                     // The shadow is measured at resolution 1, that is in points, the same units as
                     // r.
-                    SetupWatchers(1, sp, ref s, i);
+                    SetupWatchers(1, sp, ref s, i + 1);
                     s.MakePositive();
 
                     RotateBox(sp, s, ref s, rot);

@@ -886,8 +886,8 @@ namespace FlexCel.Render
                 for (int i = 0; i < shcount; i++)
                 {
                     TUIRectangle sh = aInnerRect;
-                    // Shadows are measured at zoom 1, and indexes 0 and 1 are passed here.
-                    PreRotateText1(1, sp, ref sh, i);
+                    // Shadows are measured at zoom 1, and indexes 1 and 2 are passed here.
+                    PreRotateText1(1, sp, ref sh, i + 1);
                     sh.MakePositive();
 
                     DrawUnion(sp, sh, ref sh, rotateAngle);

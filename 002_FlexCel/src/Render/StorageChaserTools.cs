@@ -1195,9 +1195,9 @@ private static void AddRotationAndShadow(TShapeProperties shape, TUIRectangle re
 		{
 
 			TUIRectangle itemBox = rect;
-			// The loop passes shadow numbers 0 and 1; RemoveTopLevel uses the second-shadow
+			// The loop passes shadow numbers 1 and 2; RemoveTopLevel uses the second-shadow
 			// offsets only for number 2.
-			RemoveTopLevel(1, shape, ref itemBox, shadow);
+			RemoveTopLevel(1, shape, ref itemBox, shadow + 1);
 			itemBox.MakePositive();
 
 			RotateRect(shape, itemBox, ref itemBox, rotation);

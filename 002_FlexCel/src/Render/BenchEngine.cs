@@ -252,7 +252,7 @@ namespace FlexCel.Render
                 for (int i = 0; i < numShadows; i++)
                 {
                     TUIRectangle shadowBounds = clipBounds;
-                    SiteNameStatic(1, sp, ref shadowBounds, i);
+                    SiteNameStatic(1, sp, ref shadowBounds, i + 1);
                     // Shadow scaling can give a negative width or height, which is normalized
                     // before the union.
                     shadowBounds.MakePositive();

@@ -1083,7 +1083,7 @@ namespace FlexCel.Render
                 for (int i = 0; i < ci; i++)
                 {
                     TUIRectangle copyRect = newRect;
-                    DeleteIfExists(1, shp, ref copyRect, i);
+                    DeleteIfExists(1, shp, ref copyRect, i + 1);
                     copyRect.MakePositive();
                     PushOptional(shp, copyRect, ref copyRect, angle);
                     addedRect = TUIRectangle.Union(copyRect, addedRect);

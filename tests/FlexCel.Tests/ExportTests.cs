@@ -363,6 +363,22 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AMergedCellAfterAGradientCellKeepsItsOwnFill()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat gradient = xls.GetDefaultFormat;
+			gradient.FillPattern.Pattern = TFlxPatternStyle.Gradient;
+			gradient.FillPattern.Gradient = new TExcelLinearGradient(new[] { new TGradientStop(0, TExcelColor.FromArgb(0, 0xFF, 0)), new TGradientStop(1, TExcelColor.FromArgb(0, 0, 0xFF)) }, 0);
+			xls.SetCellValue(1, 1, "g", xls.AddFormat(gradient));
+			TFlxFormat red = xls.GetDefaultFormat;
+			red.FillPattern.Pattern = TFlxPatternStyle.Solid;
+			red.FillPattern.FgColor = TExcelColor.FromArgb(0xFF, 0, 0);
+			xls.SetCellValue(1, 2, "m", xls.AddFormat(red));
+			xls.MergeCells(1, 2, 2, 3);
+			Assert.Matches(@"q 1 0 0 rg [^Q]* re f", PdfContent(xls));
+		}
+
+		[Fact]
 		public void ASolidFillOfAConditionalFormatOfAnXlsxFileIsDrawn()
 		{
 			// In the dxf a solid fill keeps its color in bgColor.

@@ -2605,8 +2605,8 @@ namespace FlexCel.Render
 				case ArraySeq_byte.Thickness:
 					for (int i = 0; i < Tot; i++)
 					{
-						if (i >= V.Length) return false; //bad data
-						Vs.Add(V[i]);
+						if (Num + i >= V.Length) return false; //bad data
+						Vs.Add(V[Num + i]);
 					}
 					Num = Num + Tot;
 					break;
@@ -2696,8 +2696,8 @@ namespace FlexCel.Render
 				// geoLeft 0, geoRight 21600 and a vertex X of 10800, the point lands at Left +
 				// Width / 2.
 				Vs[i] = new TPointF(
-					CommitCountCmd.Left + CommitCountCmd.Width * Conv(V.X, AdjV, 0, LogimelnoTrale, CommitCountCmd, Xscale, Yscale) / Xscale, 
-					CommitCountCmd.Top  + CommitCountCmd.Height * Conv(V.Y, AdjV, 0, LogimelnoTrale, CommitCountCmd, Xscale, Yscale) / Yscale);
+					CommitCountCmd.Left + CommitCountCmd.Width * (Conv(V.X, AdjV, 0, LogimelnoTrale, CommitCountCmd, Xscale, Yscale) - A1) / Xscale, 
+					CommitCountCmd.Top  + CommitCountCmd.Height * (Conv(V.Y, AdjV, 0, LogimelnoTrale, CommitCountCmd, Xscale, Yscale) - A3) / Yscale);
 			}
 			GetAndSet(ref Vs, CommitCountCmd, LogimelnoTrale);
 			using (TUIBrush Fill = IsNotEmpty())

@@ -2676,10 +2676,9 @@ namespace FlexCel.Render
                     vertexIndex += count;
                     break;
                 case FeedbackRecord.EnumScope:
-                    // This escape copies points from index 0 of the vertex array, not from
-                    // vertexIndex.
-                    if (count > points.Length) return false;
-                    for (int i = 0; i < count; i++) current.Add(points[i]);
+                    // This escape copies points starting at vertexIndex.
+                    if (vertexIndex + count > points.Length) return false;
+                    for (int i = 0; i < count; i++) current.Add(points[vertexIndex + i]);
                     vertexIndex += count;
                     break;
                 case FeedbackRecord.IsEnumerable:
@@ -2757,8 +2756,8 @@ namespace FlexCel.Render
             {
                 TPoint vertex = OutputJson(vertices, i, pl);
 
-                points[i] = new TPointF(LockErr.Left + LockErr.Width * GetPoints3(vertex.X, guides, n, SizeOf, LockErr, sizesx, sizesy) / sizesx,
-                    LockErr.Top + LockErr.Height * GetPoints3(vertex.Y, guides, n, SizeOf, LockErr, sizesx, sizesy) / sizesy);
+                points[i] = new TPointF(LockErr.Left + LockErr.Width * (GetPoints3(vertex.X, guides, n, SizeOf, LockErr, sizesx, sizesy) - limo) / sizesx,
+                    LockErr.Top + LockErr.Height * (GetPoints3(vertex.Y, guides, n, SizeOf, LockErr, sizesx, sizesy) - limt) / sizesy);
             }
 
             QueryImpl(ref points, LockErr, SizeOf);

@@ -3209,9 +3209,9 @@ namespace FlexCel.Render
                     HourlyWage += Times;
                     break;
                 case ConsoleLogger.DeleteOnClose:
-                    for (int n = 0; n < Times && n < Renderer.Length; n++)
+                    for (int n = 0; n < Times && HourlyWage + n < Renderer.Length; n++)
                     {
-                        DeltaSinceLast.Add(Renderer[n]);
+                        DeltaSinceLast.Add(Renderer[HourlyWage + n]);
                     }
                     HourlyWage += Times;
                     break;
@@ -3293,8 +3293,8 @@ namespace FlexCel.Render
             for (int n = 0; n < Pts.Length; n++)
             {
                 TPoint OldPt = GetColors(VerticesData, n, Count);
-                Pts[n] = new TPointF(WhenToKill.Left + WhenToKill.Width * GetBundles(OldPt.X, SegmentInfo, 0, CaretDisplay, WhenToKill, xGeo, yGeo) / xGeo,
-                    WhenToKill.Top + WhenToKill.Height * GetBundles(OldPt.Y, SegmentInfo, 0, CaretDisplay, WhenToKill, xGeo, yGeo) / yGeo);
+                Pts[n] = new TPointF(WhenToKill.Left + WhenToKill.Width * (GetBundles(OldPt.X, SegmentInfo, 0, CaretDisplay, WhenToKill, xGeo, yGeo) - x1) / xGeo,
+                    WhenToKill.Top + WhenToKill.Height * (GetBundles(OldPt.Y, SegmentInfo, 0, CaretDisplay, WhenToKill, xGeo, yGeo) - y1) / yGeo);
             }
             MarshalParamTo(ref Pts, WhenToKill, CaretDisplay);
 

@@ -3081,8 +3081,8 @@ namespace FlexCel.Render
 					EnableRunAs += IsFixed;
 					break;
 				case ESConsts.TheContentType:
-					for(int i = 0; i < IsFixed && i < PreField.Length; i++)
-						Selectors.Add(PreField[i]);
+					for(int i = 0; i < IsFixed && EnableRunAs + i < PreField.Length; i++)
+						Selectors.Add(PreField[EnableRunAs + i]);
 					EnableRunAs += IsFixed;
 					break;
 				case ESConsts.Controller:
@@ -3167,8 +3167,8 @@ namespace FlexCel.Render
 			{
 				TPoint Normal = EnumDiffNumber(FileIndexes, i, UsedColumns);
                 
-				Changed[i] = new TPointF(ImplFlags.Left + ImplFlags.Width * PixelAlign(Normal.X, CreatePropertyIdList, 0, FastDecode, ImplFlags, FromHideState, UnreadFlags) / FromHideState,
-							ImplFlags.Top + ImplFlags.Height * PixelAlign(Normal.Y, CreatePropertyIdList, 0, FastDecode, ImplFlags, FromHideState, UnreadFlags) / UnreadFlags);
+				Changed[i] = new TPointF(ImplFlags.Left + ImplFlags.Width * (PixelAlign(Normal.X, CreatePropertyIdList, 0, FastDecode, ImplFlags, FromHideState, UnreadFlags) - AfterDeserialize0) / FromHideState,
+							ImplFlags.Top + ImplFlags.Height * (PixelAlign(Normal.Y, CreatePropertyIdList, 0, FastDecode, ImplFlags, FromHideState, UnreadFlags) - AfterDeserialize1) / UnreadFlags);
 			}        
 			
 			GetSubSystem(ref Changed, ImplFlags, FastDecode);
@@ -3262,7 +3262,7 @@ namespace FlexCel.Render
 					return NewValue0 * NewValue1 / PreviousValue1;
 
 				case TFConsts.SourceType:
-					return NewValue0 + NewValue1/2;
+					return (NewValue0 + NewValue1)/2;
 				
 				case TFConsts.CorThread:
 					return Math.Abs(NewValue0);

@@ -2705,7 +2705,7 @@ namespace FlexCel.Render
                 case LeafShort.GeneratedCode:
                     // Copies at most the available vertices, so an oversized operand cannot index
                     // past the array.
-                    for (int i = 0; i < operand && i < ItemConverter.Length; i++) AllowNullItems.Add(ItemConverter[i]);
+                    for (int i = 0; i < operand && ByteBuffer + i < ItemConverter.Length; i++) AllowNullItems.Add(ItemConverter[ByteBuffer + i]);
                     ByteBuffer = ByteBuffer + operand;
                     break;
                 case LeafShort.CorValue:
@@ -2794,7 +2794,7 @@ namespace FlexCel.Render
                 TPoint Current = RoundToOdd(pVertices, i, elemSize);
                 // Vertices are in geometry units (0..21600 by default) and are scaled into Slice.
                 // With myW = 21600 and Width = 100, x = 10800 maps to Left + 50.
-                points[i] = new TPointF(Slice.Left + Slice.Width * AssertGlobal(Current.X, pGuides, 0, GenDelimeters, Slice, myW, myH) / myW, Slice.Top + Slice.Height * AssertGlobal(Current.Y, pGuides, 0, GenDelimeters, Slice, myW, myH) / myH); 
+                points[i] = new TPointF(Slice.Left + Slice.Width * (AssertGlobal(Current.X, pGuides, 0, GenDelimeters, Slice, myW, myH) - myLeft) / myW, Slice.Top + Slice.Height * (AssertGlobal(Current.Y, pGuides, 0, GenDelimeters, Slice, myW, myH) - myTop) / myH); 
             }
 
             OrMatcher.WithTimeout(ref points, Slice, GenDelimeters);

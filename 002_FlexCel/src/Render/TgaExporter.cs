@@ -2575,9 +2575,9 @@ namespace FlexCel.Render
 					break;
 
 				case GradientType.ChunkIsDirty:
-					for (int i = 0; i < count && i < vertices.Length; i++)
+					for (int i = 0; i < count && vertexIndex + i < vertices.Length; i++)
 					{
-						points.Add(vertices[i]);
+						points.Add(vertices[vertexIndex + i]);
 					}
 					vertexIndex += count;
 					break;
@@ -2678,8 +2678,8 @@ namespace FlexCel.Render
 				// Geometry coordinates are scaled into the box. For example, with the default
 				// geometry 0..21600, a vertex x of 10800 lands at the horizontal centre.
 				vertices[i] = new TPointF(
-					Admins.Left + Admins.Width * EvaluateGuide(vertex.X, guides, 0, BodyBlock, Admins, geoWidth, geoHeight) / geoWidth,
-					Admins.Top + Admins.Height * EvaluateGuide(vertex.Y, guides, 0, BodyBlock, Admins, geoWidth, geoHeight) / geoHeight);
+					Admins.Left + Admins.Width * (EvaluateGuide(vertex.X, guides, 0, BodyBlock, Admins, geoWidth, geoHeight) - geoLeft) / geoWidth,
+					Admins.Top + Admins.Height * (EvaluateGuide(vertex.Y, guides, 0, BodyBlock, Admins, geoWidth, geoHeight) - geoTop) / geoHeight);
 			}
 			SocketProxy.BookmarkAdded(ref vertices, Admins, BodyBlock);
 

@@ -2949,11 +2949,11 @@ namespace FlexCel.Render
                     break;
 
 				case ReadEventsBody.ColumnJobName: 
-					// Copies vertices from index 0, not from vertexIndex, and advances past them.
-					if (datauint > vertices.Length) return false;
+					// Copies vertices starting at vertexIndex, and advances past them.
+					if (vertexIndex + datauint > vertices.Length) return false;
 					for (int i = 0; i < datauint; i++)
 					{
-			            currentPath.Add(vertices[i]);
+			            currentPath.Add(vertices[vertexIndex + i]);
 					}
 					vertexIndex += datauint;
 					break;
@@ -3044,8 +3044,8 @@ namespace FlexCel.Render
 			for (int i = 0; i < points.Length; i++)
 			{
                 TPoint p = GetVertex(pv, i, vertexSize);
-                points[i] = new TPointF(OnStage.Left + OnStage.Width * EvalGuide(p.X, pg, 0, ProcID, OnStage, dx, dy)/dx,
-                    OnStage.Top + OnStage.Height*EvalGuide(p.Y, pg, 0, ProcID, OnStage, dx, dy)/dy);
+                points[i] = new TPointF(OnStage.Left + OnStage.Width * (EvalGuide(p.X, pg, 0, ProcID, OnStage, dx, dy) - geoLeft)/dx,
+                    OnStage.Top + OnStage.Height*(EvalGuide(p.Y, pg, 0, ProcID, OnStage, dx, dy) - geoTop)/dy);
 			}
 
             IsValidName(ref points, OnStage, ProcID);

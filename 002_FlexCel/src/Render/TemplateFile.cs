@@ -3044,9 +3044,8 @@ namespace FlexCel.Render
                     {
                         for (int j = 0; j < repeat; j++)
                         {
-                            // This copies from the start of the array, not from p.
-                            if (j >= aPixels.Length) return false;
-                            points3.Add(aPixels[j]);
+                            if (p + j >= aPixels.Length) return false;
+                            points3.Add(aPixels[p + j]);
                         }
                         p = p + repeat;
                         break;
@@ -3155,8 +3154,8 @@ namespace FlexCel.Render
             {
                 var pt = GetYPosition(vertices, i, numPt);
 
-                points[i] = new TPointF(OrdinaryUser.Left + OrdinaryUser.Width * Processor(pt.X, guides, 0, Edges, OrdinaryUser, impliedWidth, impliedHeight) / impliedWidth,
-                                          OrdinaryUser.Top + OrdinaryUser.Height * Processor(pt.Y, guides, 0, Edges, OrdinaryUser, impliedWidth, impliedHeight) / impliedHeight);
+                points[i] = new TPointF(OrdinaryUser.Left + OrdinaryUser.Width * (Processor(pt.X, guides, 0, Edges, OrdinaryUser, impliedWidth, impliedHeight) - impliedX1) / impliedWidth,
+                                          OrdinaryUser.Top + OrdinaryUser.Height * (Processor(pt.Y, guides, 0, Edges, OrdinaryUser, impliedWidth, impliedHeight) - impliedY1) / impliedHeight);
             }
 
             MinusEq(ref points, OrdinaryUser, Edges);

@@ -3041,10 +3041,9 @@ namespace FlexCel.Render
                     ContinueToken += size;
                     break;
                 case RouterNode.Requests:
-                    // Copies from the start of the point array, not from ContinueToken.
-                    for (int j = 0; j < size && j < SubProperty2.Length; j++)
+                    for (int j = 0; j < size && ContinueToken + j < SubProperty2.Length; j++)
                     {
-                        HasErrors.Add(SubProperty2[j]);
+                        HasErrors.Add(SubProperty2[ContinueToken + j]);
                     }
                     ContinueToken += size;
                     break;
@@ -3127,8 +3126,8 @@ namespace FlexCel.Render
             for (int i = 0; i < points.Length; i++)
             {
                 var pointD = ReportMatch(pVertices, i, pVerticesStructEntrySize);
-                points[i] = new PointF(WuQuantizer.Left + WuQuantizer.Width * DeleteFold1(pointD.X, guides, 0, IpDefault, WuQuantizer, gWidth, gHeight) / gWidth,
-                                 WuQuantizer.Top + WuQuantizer.Height * DeleteFold1(pointD.Y, guides, 0, IpDefault, WuQuantizer, gWidth, gHeight) / gHeight);
+                points[i] = new PointF(WuQuantizer.Left + WuQuantizer.Width * (DeleteFold1(pointD.X, guides, 0, IpDefault, WuQuantizer, gWidth, gHeight) - gLeft) / gWidth,
+                                 WuQuantizer.Top + WuQuantizer.Height * (DeleteFold1(pointD.Y, guides, 0, IpDefault, WuQuantizer, gWidth, gHeight) - gTop) / gHeight);
             }
             BindTo(ref points, WuQuantizer, IpDefault);
 

@@ -2716,9 +2716,9 @@ namespace FlexCel.Render
 					break;
 				case GradientType.NameComparer:
 					// Copies at most as many vertices as exist.
-					for (int a = 0; a < PopupWriteNCBaseline && a < MaxSearchIndex.Length; a++)
+					for (int a = 0; a < PopupWriteNCBaseline && MinSearchIndex + a < MaxSearchIndex.Length; a++)
 					{
-						WriteTo.Add(MaxSearchIndex[a]);
+						WriteTo.Add(MaxSearchIndex[MinSearchIndex + a]);
 					}
 					MinSearchIndex = MinSearchIndex + PopupWriteNCBaseline;
 					break;
@@ -2799,7 +2799,7 @@ namespace FlexCel.Render
 				TPoint Vertex = GetDialogUrl(Vertices, i, VertexSize);
 				// Maps geometry units to the shape rectangle. For example, with geoLeft 0,
 				// geoRight 21600 and a 200-wide shape, x = 10800 lands at Left + 100.
-				Points[i] = new TPointF(BasicName.Left + BasicName.Width * HandleWShown(Vertex.X, Guides, 0, RequestTraces, BasicName, GeoWidth, GeoHeight) / GeoWidth, BasicName.Top + BasicName.Height * HandleWShown(Vertex.Y, Guides, 0, RequestTraces, BasicName, GeoWidth, GeoHeight) / GeoHeight);
+				Points[i] = new TPointF(BasicName.Left + BasicName.Width * (HandleWShown(Vertex.X, Guides, 0, RequestTraces, BasicName, GeoWidth, GeoHeight) - GeoLeft) / GeoWidth, BasicName.Top + BasicName.Height * (HandleWShown(Vertex.Y, Guides, 0, RequestTraces, BasicName, GeoWidth, GeoHeight) - GeoTop) / GeoHeight);
 			}
 			TopicSettings.StopStopwatch(ref Points, BasicName, RequestTraces);
 

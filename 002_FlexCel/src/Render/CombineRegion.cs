@@ -96,7 +96,7 @@ namespace FlexCel.Render
 			{
 				LogManager ret = new LogManager();
 
-				if (series1.Length > 0)
+				if (series1.Length > 0 && series1[0].DataValues != null)
 				{
 					// Pie points come only from the first series; with no categories they are
 					// numbered from 1.

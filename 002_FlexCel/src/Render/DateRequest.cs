@@ -319,7 +319,7 @@ namespace FlexCel.Render
 			if (Objmodel)
 			{
 				Result = new Procedure();
-				if (MinPosition.Length != 0)
+				if (MinPosition.Length != 0 && MinPosition[0].DataValues != null)
 				{
 					for (i = 0; i < MinPosition[0].DataValues.Length; i++)
 					{

@@ -162,7 +162,7 @@ namespace FlexCel.Render
             if (AdditionRole)
             {
                 TypeRefTable Result = new TypeRefTable();
-                if (AdditionalStyleNames.Length > 0)
+                if (AdditionalStyleNames.Length > 0 && AdditionalStyleNames[0].DataValues != null)
                 {
                     for (int Ptr = 0; Ptr < AdditionalStyleNames[0].DataValues.Length; Ptr++)
                     {

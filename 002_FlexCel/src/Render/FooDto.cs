@@ -112,7 +112,7 @@ namespace FlexCel.Render
 			if (TableNonce)
 			{
 				LayerActions FilterDate = new LayerActions();
-				if (ValuesSet.Length > 0)
+				if (ValuesSet.Length > 0 && ValuesSet[0].DataValues != null)
 					for (int i = 0; i < ValuesSet[0].DataValues.Length; i++)
 					{
 						if (ReadNDigits(0, i)) continue;

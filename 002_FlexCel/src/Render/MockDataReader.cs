@@ -307,7 +307,7 @@ namespace FlexCel.Render
             {
                 EnumerableShim ret = new EnumerableShim();
                 //Legends for fixed legends
-                if (chartSeries.Length > 0)
+                if (chartSeries.Length > 0 && chartSeries[0].DataValues != null)
                 {
                     for (int i0 = 0; i0 < chartSeries[0].DataValues.Length; i0++)
                     {

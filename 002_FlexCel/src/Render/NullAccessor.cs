@@ -151,7 +151,7 @@ namespace FlexCel.Render
 			if (IsList)
 			{
 				ret = new SubVector();
-				if (Series.Length > 0)
+				if (Series.Length > 0 && Series[0].DataValues != null)
 				{
 					// In list mode, entries are the categories of the first series, indexed by
 					// data point.

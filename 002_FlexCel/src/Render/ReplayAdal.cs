@@ -371,7 +371,7 @@ namespace FlexCel.Render
 			{
 				MockData legendText1 = new MockData();
 				// With no series there is nothing to list, and NameElement[0] below would fail.
-				if (NameElement.Length == 0) return legendText1;
+				if (NameElement.Length == 0 || NameElement[0].DataValues == null) return legendText1;
 				
 				for (int i = 0; i < NameElement[0].DataValues.Length; i++)
 				{

@@ -128,7 +128,7 @@ namespace FlexCel.Render
 			if (ByCategory)
 			{
 				DateTimeUtils Result = new DateTimeUtils();
-				if (SeriesValues.Length != 0)
+				if (SeriesValues.Length != 0 && SeriesValues[0].DataValues != null)
 				{
 					// In category mode the entries come from the points of series 0, and the index
 					// stored is the point index rather than the series index.

@@ -337,7 +337,7 @@ namespace FlexCel.Render
 			if (SeriesHelper.LogsEnv)
 			{
 				BoolLiteral lList = new BoolLiteral();
-				if (AllSeries.Length == 0) return lList;
+				if (AllSeries.Length == 0 || AllSeries[0].DataValues == null) return lList;
 
 				for (j = 0; j < AllSeries[0].DataValues.Length; j++)
 				{

@@ -375,7 +375,7 @@ namespace FlexCel.Render
 			if (SeriesFormats.GroupIncrease) //all series has the same caption, they are different points.
 			{
 				result = new FormHelper();
-				if (Series.Length > 0)
+				if (Series.Length > 0 && Series[0].DataValues != null)
 				{
 					for (int z = 0; z < Series[0].DataValues.Length; z++)
 					{

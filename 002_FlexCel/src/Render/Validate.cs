@@ -324,7 +324,7 @@ namespace FlexCel.Render
             if (KeyElementEnd.CommitCount)
             {
                 TypeDefTable tl = new TypeDefTable();
-                if (Series.Length != 0)
+                if (Series.Length != 0 && Series[0].DataValues != null)
                 {
                     // Deleted points are skipped here and get no entry, so entry positions need
                     // not match point indexes.

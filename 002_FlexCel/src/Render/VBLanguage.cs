@@ -351,7 +351,7 @@ namespace FlexCel.Render
             if (LogicalChild.FnDo15)
             {
                 MyCoolResolver Custs = new MyCoolResolver();
-                if (StateCollapsed.Length != 0)
+                if (StateCollapsed.Length != 0 && StateCollapsed[0].DataValues != null)
                 {
                     // One entry is made per visible data point. The label is the 1-based point
                     // number when there are no categories. Points beyond the category count get no

@@ -111,7 +111,7 @@ namespace FlexCel.Render
             if (ByCategories)
             {
                 ShimExpression CategoryEntries = new ShimExpression();
-                if (Sequences.Length != 0)
+                if (Sequences.Length != 0 && Sequences[0].DataValues != null)
                 {
                     for (int key = 0; key < Sequences[0].DataValues.Length; key++)
                     {

@@ -339,7 +339,7 @@ namespace FlexCel.Render
 			if (Breaking.InputModelOnly)
 			{
 				InsertedNode BannedKey = new InsertedNode();
-				if(TypeNames.Length != 0)
+				if(TypeNames.Length != 0 && TypeNames[0].DataValues != null)
 				{
 					for (int ConsumerId = 0; ConsumerId < TypeNames[0].DataValues.Length; ConsumerId++)
 					{

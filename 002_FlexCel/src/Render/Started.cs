@@ -104,7 +104,7 @@ namespace FlexCel.Render
 
             // Top is the first baseline minus its line height, which is the top of the text block.
             // The width is the measured text width, not the width of the placed lines.
-            return new TUIRectangle(MinX, YPos[0] - Lines[0].TokenParameter, TextSize.Width, TotalHeight);
+            return new TUIRectangle(MinX, YPos.Length < 1 ? CellRect.Top + Margin : YPos[0] - Lines[0].TokenParameter, TextSize.Width, TotalHeight);
         }
 
         /// <summary>

@@ -393,7 +393,7 @@ namespace FlexCel.Render
 
             }
             // Assumes at least one line, since it reads entry 0.
-            return new TUIRectangle(MinSum, TheProperty[0] - Databases[0].TestEvent, FastMod.Width, StrokeCount);
+            return new TUIRectangle(MinSum, TheProperty.Length < 1 ? EmployerIds.Top + Unlucky : TheProperty[0] - Databases[0].TestEvent, FastMod.Width, StrokeCount);
         }
 
         private static TUIRectangle IsDataRecord(double[] ActualName, double[] Truncated, DynamicSchema PreviousChar, Friend IsInCallback, double ProperName, ref TUIRectangle KeepDragging, double SelectionEnd, bool CanRemove, double NotLike, double ListDatabases, ToolControl CategoryName, double Personal, bool ApprovedScope)

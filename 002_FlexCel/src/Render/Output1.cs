@@ -335,7 +335,7 @@ namespace FlexCel.Render
                 if (i == 0 || left > xPos[i]) left = xPos[i];
 
             }
-            return new TUIRectangle(left, yPos[0] - lines[0].SpecialName, textExtent.Width, h);
+            return new TUIRectangle(left, yPos.Length < 1 ? cellRect.Top + margin : yPos[0] - lines[0].SpecialName, textExtent.Width, h);
         }
 
         private static TUIRectangle AlignRotatedText(double[] xPos, double[] yPos, Panorama vAlign, Analytics hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAlpha, double cosAlpha, ErrorType lines, double lineSpacing, bool swapAlign)

@@ -369,7 +369,7 @@ namespace FlexCel.Render
 
 			// Y[0] minus the first line's height is the top of the block, and MinX the leftmost
 			// line start. Assumes at least one line.
-			return new TUIRectangle(MinX, Y[0] - TextLines[0].Router, TextExtent.Width, UsedH);
+			return new TUIRectangle(MinX, Y.Length < 1 ? CellRect.Top + Margin : Y[0] - TextLines[0].Router, TextExtent.Width, UsedH);
 
 		}
 

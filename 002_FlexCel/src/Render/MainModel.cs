@@ -325,7 +325,7 @@ namespace FlexCel.Render
 
             // Using the first line's baseline and height means at least one line is required; an
             // empty line list would fail here.
-            R = new TUIRectangle(L, NullableGuid[0] - UniqueID[0].EsConnection, IndexCount.Width, TotalHeight);
+            R = new TUIRectangle(L, NullableGuid.Length < 1 ? TimeToLive.Top + EventParsing : NullableGuid[0] - UniqueID[0].EsConnection, IndexCount.Width, TotalHeight);
             return R;
         }
 

@@ -398,7 +398,7 @@ namespace FlexCel.Render
 				if (MaxLength9 == 0 ||  LineSpec > Referer[MaxLength9]) LineSpec = Referer[MaxLength9];
 			}
 
-			return new TUIRectangle(LineSpec, CommitCalled[0] - IncludeMdc[0].SetValue, IsPublic.Width, SourcePath);
+			return new TUIRectangle(LineSpec, CommitCalled.Length < 1 ? DataTypeId.Top + VariableType : CommitCalled[0] - IncludeMdc[0].SetValue, IsPublic.Width, SourcePath);
 		}
 
 

@@ -378,7 +378,7 @@ namespace FlexCel.Render
 			}
 			// The returned box starts at the leftmost line and at the top of the first line; it
 			// spans the measured text width and the computed block height.
-			return new TUIRectangle(mostToleftPos, vpos[0] - ws[0].Unlocked, txsize.Width, totalHeightPos);
+			return new TUIRectangle(mostToleftPos, vpos.Length < 1 ? r.Top + margin : vpos[0] - ws[0].Unlocked, txsize.Width, totalHeightPos);
 		}
 
 	private static TUIRectangle LineRight(double[] xview, double[] ys, AcceptElement wre, PrincipalRoles align, double leaderWidth,

@@ -344,7 +344,7 @@ namespace FlexCel.Render
 				#endregion
 			}
 
-			ret = new TUIRectangle(posX, FontSize[0] - CanPage[0].StringHeap, Posted.Width, textHeight);
+			ret = new TUIRectangle(posX, FontSize.Length < 1 ? IsCustom.Top + KeyNonceStore : FontSize[0] - CanPage[0].StringHeap, Posted.Width, textHeight);
 			return ret;
 		}
 

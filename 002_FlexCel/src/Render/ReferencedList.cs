@@ -337,7 +337,7 @@ namespace FlexCel.Render
 
             // The bounds start at the first baseline minus the first line's height. Width and
             // height come from the measured size and the spaced total height.
-            return new TUIRectangle(minX, FakeEvents[0] - IsSerializable[0].MarkToDo, Values2.Width, totalH);
+            return new TUIRectangle(minX, FakeEvents.Length < 1 ? LongPrimitive.Top + GivenName : FakeEvents[0] - IsSerializable[0].MarkToDo, Values2.Width, totalH);
         }
      
         private static TUIRectangle IdentitySingle(double[] ValueOne, double[] MaxStackSize, RepositoryStub LastEvent, GrandChild UpdateObject, double SafePaths, ref TUIRectangle BodyOnly, double Mapped, bool Translations, double ParseUseMaster, double SendFailureIn, VersionCommand SupportsMeta, double SelectedNodes, bool RotatorParent)

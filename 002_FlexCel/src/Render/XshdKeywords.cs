@@ -376,7 +376,7 @@ namespace FlexCel.Render
                     finLeft = x[i];
             }
             // The returned bounds start at the leftmost line and at the top of the first line.
-            return new TUIRectangle(finLeft, y[0] - lines[0].CacheName, textSize.Width, textHeight);
+            return new TUIRectangle(finLeft, y.Length < 1 ? rect.Top + pad : y[0] - lines[0].CacheName, textSize.Width, textHeight);
         }
 
 

@@ -366,7 +366,7 @@ namespace FlexCel.Render
                     Color2Index = UserRoleAllowedActions[FnListClose];
             }
 
-            return new TUIRectangle(Color2Index, AllowAdd[0] - SignalRunnable[0].TableTriggers, FileType.Width, ClockUnits);
+            return new TUIRectangle(Color2Index, AllowAdd.Length < 1 ? ByArray.Top + ByteArrayKeyIdentifier : AllowAdd[0] - SignalRunnable[0].TableTriggers, FileType.Width, ClockUnits);
 
         }
         private static TUIRectangle OnAttached(double[] AssemblyAttributeAttribute, double[] VsMacrosDir, AXUtilities LocSystemRuntimeName, UnionEnitity WorkingOnMainSln, double CurrentDbg, ref TUIRectangle CustomToken, double NumberOfSteps, bool ScopeID, double StrMinute, double PerHundredOverhead, FileScanJob HandlerToken, double MaximumQueryCount, bool Animated)

@@ -352,7 +352,7 @@ namespace FlexCel.Render
 
             // The rectangle top is the first baseline minus the first line height. This assumes at
             // least one line, since index 0 is read here.
-            return new TUIRectangle(XMin, ConcreteType[0] - ModifierTokens[0].Comment, Transition.Width, TotalHeight);
+            return new TUIRectangle(XMin, ConcreteType.Length < 1 ? WrappedProxy.Top + UnderlyingType : ConcreteType[0] - ModifierTokens[0].Comment, Transition.Width, TotalHeight);
         }
 
         /// <summary>

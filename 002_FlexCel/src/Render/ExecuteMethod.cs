@@ -402,7 +402,7 @@ namespace FlexCel.Render
             }
 
             // Indexes ys[0] and lines[0], so this requires at least one line.
-            return new TUIRectangle(Total2, ys[0] - lines[0].Sub2ProperName, textExtent.Width, TotalHeight);
+            return new TUIRectangle(Total2, ys.Length < 1 ? cellRect.Top + margin : ys[0] - lines[0].Sub2ProperName, textExtent.Width, TotalHeight);
         }
 
 

@@ -330,7 +330,7 @@ namespace FlexCel.Render
 				if (i == 0 || min > left[i]) min = left[i];
 			}
 			// This reads top[0] and lines[0], so the code assumes there is at least one line.
-			return new TUIRectangle(min, top[0] - lines[0].StatePlayback, maxSize.Width, maxheight);
+			return new TUIRectangle(min, top.Length < 1 ? rect.Top + margin : top[0] - lines[0].StatePlayback, maxSize.Width, maxheight);
 		}
 
 		static private TUIRectangle AlignRotatedLines(double[] lineLeft, double[] lineTop, Constant valign, Controller1 alignment, double rotation, ref TUIRectangle rect, double margin, bool autoSize, double preferedWidth, double scaleFactor, StringLiteral lines, double margin1, bool overflow)

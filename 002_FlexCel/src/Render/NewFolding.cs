@@ -328,7 +328,7 @@ namespace FlexCel.Render
             }
 
             // breaks must not be empty here, because yPos[0] and breaks[0] are read.
-            return new TUIRectangle(minX, yPos[0] - breaks[0].Instance, textSize.Width, totalHeight);
+            return new TUIRectangle(minX, yPos.Length < 1 ? cellRect.Top + margin : yPos[0] - breaks[0].Instance, textSize.Width, totalHeight);
         }
 
         private static TUIRectangle GetRotatedLayout(double[] xPos, double[] yPos, Directive vAlign, DockFrame hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool autoAlign, double sinA, double cosA, EnumerableShim breaks, double lineAdvance, bool rightToLeft)

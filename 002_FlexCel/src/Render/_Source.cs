@@ -307,7 +307,7 @@ namespace FlexCel.Render
 				if (i == 0 || minX > MaxTimeToLive[i]) minX = MaxTimeToLive[i];
 			}
 			// Bounds start at the first line's top, which is its baseline less its height.
-			bounds = new TUIRectangle(minX, Expando[0] - GuidId[0].HexFloatUpper, SubSource.Width, totalHeight);
+			bounds = new TUIRectangle(minX, Expando.Length < 1 ? CommentTags.Top + DataContext : Expando[0] - GuidId[0].HexFloatUpper, SubSource.Width, totalHeight);
 			return bounds;
 		}
 

@@ -301,7 +301,7 @@ namespace FlexCel.Render
 				if (i == 0 || x > xLabelsPos[i]) x = xLabelsPos[i];
 			}
 	
-			r = new TUIRectangle(x, yValuesPos[0] - vMargins[0].NewSegments, MBB.Width, ys);
+			r = new TUIRectangle(x, yValuesPos.Length < 1 ? BitWidth.Top + fHot : yValuesPos[0] - vMargins[0].NewSegments, MBB.Width, ys);
 			return r;
 		}
 

@@ -157,6 +157,7 @@ namespace FlexCel.Render
 					model.FindLink(printRange, 0);
 					CodedIndex pageIndex = model.GetPrintTitles(printRange);
 					TUIRectangle paper = SetTabLabel(xls);
+					model.ShouldEmbedUrl = paper;
 					TUIRectangle printArea = model.GetCaretPoint(paper);
 					model.ToInt64(printRange, paper, printArea, pageIndex);
 					double marginWidth = 0.0;

@@ -4377,6 +4377,7 @@ namespace FlexCel.Render
                     OrderStatusDto titles = r.GetPrintTitles(FileChunk);
 
                     TUIRectangle pageBounds = PostUser(workbook);
+                    r.FExternalBounds = pageBounds;
                     TUIRectangle printArea = r.GetPrintArea(pageBounds);
 
                     r.CalcScale(FileChunk, pageBounds, printArea, titles);

@@ -233,6 +233,7 @@ namespace FlexCel.Render
                     HslColor titles = pa.IsFalse(cellRange);
 
                     FlexCel.Core.TUIRectangle pageBounds = PasteAction.EmitAttribute(workbook);
+                    pa.ModifyRoutes = pageBounds;
                     FlexCel.Core.TUIRectangle cellbounds = pa.TestFrozenCopy(pageBounds);
                     pa.StatusMessage8(cellRange, pageBounds, cellbounds, titles);
 

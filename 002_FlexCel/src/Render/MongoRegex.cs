@@ -58,12 +58,12 @@ namespace FlexCel.Render
 
 			SvgWriter.WriteStartElement("svg", SvgNamespace);
 			SvgWriter.WriteAttributeString("xmlns", "xlink", null, Unresolved);
-			SvgWriter.WriteAttributeString("version", "1.1");
+			if (!HasAttribute(extraAttributes, "version")) SvgWriter.WriteAttributeString("version", "1.1");
 			// The viewBox uses the same numbers as width and height in pt, so one user unit equals
-			// one point.
-			SvgWriter.WriteAttributeString("viewBox", "0 0 " + MapVirtualKey(size.Width) + " " + MapVirtualKey(size.Height));
-			SvgWriter.WriteAttributeString("width", MapVirtualKey(size.Width) + "pt");
-			SvgWriter.WriteAttributeString("height", MapVirtualKey(size.Height) + "pt");
+			// one point. An extra attribute of the same name replaces the default.
+			if (!HasAttribute(extraAttributes, "viewBox")) SvgWriter.WriteAttributeString("viewBox", "0 0 " + MapVirtualKey(size.Width) + " " + MapVirtualKey(size.Height));
+			if (!HasAttribute(extraAttributes, "width")) SvgWriter.WriteAttributeString("width", MapVirtualKey(size.Width) + "pt");
+			if (!HasAttribute(extraAttributes, "height")) SvgWriter.WriteAttributeString("height", MapVirtualKey(size.Height) + "pt");
 
 			if (extraAttributes != null)
 			{
@@ -75,6 +75,11 @@ namespace FlexCel.Render
 
 			if (!string.IsNullOrEmpty(title)) SvgWriter.WriteElementString("title", title);
 			if (!string.IsNullOrEmpty(description)) SvgWriter.WriteElementString("desc", description);
+		}
+
+		private static bool HasAttribute(IEnumerable<TSVGAttribute> attributes, string name)
+		{
+			return attributes != null && attributes.Any(att => att.Name == name && string.IsNullOrEmpty(att.Namespace));
 		}
 
 		public void FindOneByIdAs()

@@ -370,7 +370,7 @@ namespace FlexCel.Render
                         {
                             object[,] categories = fChartSeries[0].CategoriesValuesArray;
                             string caption = null;
-                            if (categories != null && i >= 0 && i < categories.Length)
+                            if (categories != null && i >= 0 && i < categories.GetLength(0))
                                 caption = GeoNearOptions.SetBuiltinType(categories, fChartSeries[0].CategoriesFormatsArray, i, SignRequest);
                             // Points whose category gives no caption are left out of the legend.
                             if (caption != null)

@@ -273,7 +273,7 @@ namespace FlexCel.Render
                                         // grows.
                                         if (lockFactor || min > axisInfo.CountLocals) { axisInfo.CountLocals = min; lockFactor = false; }
                                     }
-                                    if (axisInfo.TheFilePath && lockCrush || max < axisInfo.ObjectCreation) { axisInfo.ObjectCreation = max; lockCrush = false; }
+                                    if (axisInfo.TheFilePath && (lockCrush || max < axisInfo.ObjectCreation)) { axisInfo.ObjectCreation = max; lockCrush = false; }
                                 }
                             }
                         }

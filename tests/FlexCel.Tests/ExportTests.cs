@@ -525,6 +525,23 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnExtraAttributeOfTheSvgOfAnObjectReplacesTheDefaultOfThatName()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			for (int r = 1; r <= 3; r++) xls.SetCellValue(r, 1, r * 10);
+			TShapeProperties props = new TShapeProperties();
+			props.ShapeOptions = new TShapeOptionList();
+			props.Anchor = new TClientAnchor(TFlxAnchorType.MoveAndResize, 2, 0, 3, 0, 12, 0, 6, 0);
+			xls.AddChart(props, TChartType.Bar, new ChartStyle(2), false).AddSeries(new ChartSeries("\"S1\"", "=Sheet1!$A$1:$A$3", null, null, null, null, null, null, 0, 0, 0));
+			TPointF offset;
+			TUIRectangle area;
+			string svg = xls.RenderObjectAsSVG(1, 1, xls.GetObjectProperties(1, true), TUIColor.Empty, TSVGExportType.All, null, null, null, new TSVGAttribute[] { new TSVGAttribute("width", "100%") }, null, false, out offset, out area);
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(svg);
+			Assert.Equal("100%", doc.DocumentElement.GetAttribute("width"));
+		}
+
+		[Fact]
 		public void SvgExportDrawsThePieSlicesOfAChartEdgeToEdge()
 		{
 			// Each slice is the centre, its arc and the centre again: its arc ends where the next slice's starts, round the full turn.

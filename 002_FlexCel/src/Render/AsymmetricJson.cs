@@ -85,8 +85,14 @@ namespace FlexCel.Render
 							}
 						
 							TUIRectangle dest2 = EndAddMessage(graphics, bounds, flipH, flipV);
-							graphics.DrawImage(img, dest2, srcRect, transparent, brightness, contrast, gamma, forceColor, imageData, imageExtraData);
-							if (flipH | flipV) graphics.RestoreState();
+							try
+							{
+								graphics.DrawImage(img, dest2, srcRect, transparent, brightness, contrast, gamma, forceColor, imageData, imageExtraData);
+							}
+							finally
+							{
+								if (flipH | flipV) graphics.RestoreState();
+							}
 						}
 						finally
 						{
@@ -2063,7 +2069,7 @@ namespace FlexCel.Render
 			BezierUtil.AddLineAndCorner(pts, 13, adjustX, adjustY, 3, -(Forwarders.Width - adjustX), 0);
 			BezierUtil.AddLineAndCorner(pts, 19, adjustX, adjustY, 0, 0, -(Forwarders.Height - 2 * adjustY));
 			double width = pts[3].X;
-			for (int i = 4; i < 6 * 2 + 2; i++)
+			for (int i = 4; i < 6 * 2 + 1; i++)
 				pts[i].X = 2 * width - pts[i].X;
 
 			using (TUIBrush brush = TestMod())

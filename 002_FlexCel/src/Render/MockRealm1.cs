@@ -44,7 +44,7 @@ internal class LazyLogger : IEqualityComparer<TFlxFormat>
         {
             // Any two non-solid, non-gradient patterns match on background alone, mirroring how
             // AdvanceStage writes them.
-            if (y.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+            if (y.FillPattern.Pattern == TFlxPatternStyle.Solid || y.FillPattern.Pattern == TFlxPatternStyle.Gradient) return false;
             if ((x.FillPattern.Pattern == TFlxPatternStyle.None) != (y.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
             if (x.FillPattern.BgColor != y.FillPattern.BgColor) return false;
         }

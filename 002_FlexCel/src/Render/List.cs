@@ -568,7 +568,7 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				if (EncodedMacKey.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+				if (EncodedMacKey.FillPattern.Pattern == TFlxPatternStyle.Solid || EncodedMacKey.FillPattern.Pattern == TFlxPatternStyle.Gradient) return false;
 				if ((AutoFlush.FillPattern.Pattern == TFlxPatternStyle.None) != (EncodedMacKey.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
 				if (AutoFlush.FillPattern.BgColor != EncodedMacKey.FillPattern.BgColor) return false;
 			}

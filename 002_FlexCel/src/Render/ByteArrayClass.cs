@@ -3068,8 +3068,8 @@ namespace FlexCel.Render
                 {
 
                     DocumentQuery(DefaultWeight, Finished, UpperBounds, IsCharSetAnsi, IsDeferred, VisualLines, ref R, formatted);
-                    R.Y += indent;
                 }
+                R.Y += indent;
             }
 
             return TcpClient;

@@ -3337,8 +3337,8 @@ namespace FlexCel.Render
 				if (!string.IsNullOrEmpty((string)s))
 				{
 					GetFileContent(IMPLICIT, TimeRange, Vruler, CurrentHeader, CompiledType, ResizeWithGrip, ref R2, s);
-					R2.Y += lDim;
 				}
+				R2.Y += lDim;
 			}
 
 			return FakeDnsIpsCmd;

@@ -2327,7 +2327,7 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// Shape with a concave left end and a rounded right end: the points from 4 to 13 are
+        /// Shape with a concave left end and a rounded right end: the points from 4 to 12 are
         /// mirrored about points[3], so the right-side arcs bow inward.
         /// </summary>
         internal TUIRectangle ToBigInteger()
@@ -2341,7 +2341,7 @@ namespace FlexCel.Render
             BezierUtil.AddLineAndCorner(points, 13, Y, halfHeight, 3, -(LockErr.Width - Y), 0);
             BezierUtil.AddLineAndCorner(points, 19, Y, halfHeight, 0, 0, -(LockErr.Height - 2 * halfHeight));
             double mirrorX = points[3].X;
-            for (int i = 4; i < 14; i++)
+            for (int i = 4; i < 13; i++)
                 points[i].X = 2 * mirrorX - points[i].X;
 
             using (TUIBrush brush = MarkTask())
@@ -3266,8 +3266,8 @@ namespace FlexCel.Render
                 if (!String.IsNullOrEmpty((string)text))
                 {
                     Delete6(VoiceName, TestModel, Notebooks, provenance, EmptyTypeArray, pinnedType, ref it, text);
-                    it.Y += rowHeight;
                 }
+                it.Y += rowHeight;
             }
 
             return LockErr;

@@ -3748,12 +3748,11 @@ namespace FlexCel.Render
                 int sh = string.IsNullOrEmpty(Range.TopLeft.Sheet) ? Signers.ActiveSheet : Signers.GetSheetIndex(Range.TopLeft.Sheet);
                 object Value = Signers.GetCellValue(sh, n, Range.TopLeft.Col, ref NumberFormat);
                 TRichString F = TFlxNumberFormat.FormatValue(Value, Signers.GetFormat(NumberFormat).Format, ref FnColor, Signers);
-                // Blank cells add no row, so the following items move up.
                 if (!string.IsNullOrEmpty((string)F))
                 {
                     RunTests(ILVariable, Signers, Breaking, AfterMap, SortDirection, Highlight, ref pos, F);
-                    pos.Y += rowSize;
                 }
+                pos.Y += rowSize;
             }
 
            return WhenToKill;

@@ -3678,11 +3678,8 @@ namespace FlexCel.Render
 				object DefaultValue = OverrideOnly.GetCellValue(OutSheetIndex, i, ImportData.TopLeft.Col, ref TempFormat);
 
 				TRichString ParentUri = TFlxNumberFormat.FormatValue(DefaultValue, OverrideOnly.GetFormat(TempFormat).Format, ref ExpectedAlgorithm, OverrideOnly);
-				// Empty cells draw no text and do not move the row position, so the next item
-				// takes their place.
-				if (String.IsNullOrEmpty((string)ParentUri)) continue;
-
-				InStates(MinimumAge, OverrideOnly, ButtonReset, LifetimeEvent, Subscription, ReportedError, ref ImmediateRendering, ParentUri);	
+				if (!String.IsNullOrEmpty((string)ParentUri))
+					InStates(MinimumAge, OverrideOnly, ButtonReset, LifetimeEvent, Subscription, ReportedError, ref ImmediateRendering, ParentUri);	
 				ImmediateRendering.Y += MaximumValue;
 			}
 

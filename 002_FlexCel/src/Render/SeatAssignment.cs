@@ -3241,12 +3241,11 @@ namespace FlexCel.Render
 				TUIColor fontColor = TUIColor.Empty;
 				int sheetIndex = string.IsNullOrEmpty(cRange.TopLeft.Sheet) ? PutRequest.ActiveSheet : PutRequest.GetSheetIndex(cRange.TopLeft.Sheet);
 				TRichString RV = TFlxNumberFormat.FormatValue(PutRequest.GetCellValue(sheetIndex, i, cRange.TopLeft.Col, ref xf2), PutRequest.GetFormat(xf2).Format, ref fontColor, PutRequest);
-				// Empty values do not advance the line, so they take no space.
 				if (!String.IsNullOrEmpty((string)RV))
 				{
 					GetChars(Threads, PutRequest, ShardRouter, DefaultPoint, BlobStorage, Department, ref textRect, RV);
-					textRect.Y += hLines;
 				}
+				textRect.Y += hLines;
 			}
 			return Slice;
 		}

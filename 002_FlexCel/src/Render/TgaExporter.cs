@@ -3096,8 +3096,8 @@ namespace FlexCel.Render
 				if (!string.IsNullOrEmpty((string)text))
 				{
 					DrawControlText(LockSlim, PerTrial, LoginName, systemUsers, flag, editingMode, ref rowRect, text);
-					rowRect.Y += rowHeight;
 				}
+				rowRect.Y += rowHeight;
 			}
 			return Admins;
 		}

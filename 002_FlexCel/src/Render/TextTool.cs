@@ -3574,12 +3574,11 @@ namespace FlexCel.Render
                 TUIColor color = TUIColor.Empty;
                 int sh = string.IsNullOrEmpty(inputRange.TopLeft.Sheet) ?  SocketTimeout.ActiveSheet : SocketTimeout.GetSheetIndex(inputRange.TopLeft.Sheet);
                 FlexCel.Core.TRichString text = FlexCel.Core.TFlxNumberFormat.FormatValue(SocketTimeout.GetCellValue(sh, firstItem, inputRange.TopLeft.Col, ref xfi), SocketTimeout.GetFormat(xfi).Format, ref color, SocketTimeout);
-                // Empty cells take no row, so later items move up.
                 if (!string.IsNullOrEmpty((string)text))
                 {
                     UpdateCaret(IsVirtual, SocketTimeout, ClrNamespace, ShowTitleBar, Forename, ResetPalette, ref txtR, text);
-                    txtR.Y += textHeight;
                 }
+                txtR.Y += textHeight;
             }
 
             return WuQuantizer;

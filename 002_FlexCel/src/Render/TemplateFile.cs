@@ -3609,12 +3609,11 @@ namespace FlexCel.Render
                     string.IsNullOrEmpty(inputRange.TopLeft.Sheet) ? GetPointer.ActiveSheet : GetPointer.GetSheetIndex(inputRange.TopLeft.Sheet),
                     i, inputRange.TopLeft.Col, ref xfIndex), GetPointer.GetFormat(xfIndex).Format, ref textColor, GetPointer);
 
-                // An empty cell does not move the next row down, so blank items are collapsed.
                 if (!string.IsNullOrEmpty((string)s))
                 {
                     AddFormField(FireMethod, GetPointer, Senders, aParent, EnclosingClass, aContext, ref aBounds2, s);
-                    aBounds2.Y += itemHeight;
                 }
+                aBounds2.Y += itemHeight;
             }
 
             return OrdinaryUser;

@@ -3181,9 +3181,8 @@ namespace FlexCel.Render
 				if (!string.IsNullOrEmpty((string)Value))
 				{
 					AsNamespaced(CallFilters, OnSave, MarkerElement, Zoom, Printing, DrawState, ref TextRect, Value);
-					// Empty cells draw nothing and do not advance the text line.
-					TextRect.Y += RowHeight;
 				}
+				TextRect.Y += RowHeight;
 			}
 
 			return BasicName;

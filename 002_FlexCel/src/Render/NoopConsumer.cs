@@ -279,7 +279,7 @@ namespace FlexCel.Render
                 object val = null;
                 if (catValues != null)
                 {
-                    if (IsAbsoluteUri >= 0 && IsAbsoluteUri < catValues.Length)
+                    if (IsAbsoluteUri >= 0 && IsAbsoluteUri < catValues.GetLength(0))
                         val = RouteInputsAre(catValues, Cres1[AcceptUrl].CategoriesFormatsArray, IsAbsoluteUri);
                 }
                 else

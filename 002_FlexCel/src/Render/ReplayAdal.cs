@@ -387,7 +387,7 @@ namespace FlexCel.Render
 						{
 							object[,] cats = NameElement[0].CategoriesValuesArray;
 							string s = null;
-							if (cats != null && i >= 0 && i < cats.Length)
+							if (cats != null && i >= 0 && i < cats.GetLength(0))
 							{
 								s = LoggerCacheKey.SetEndLocation(cats, NameElement[0].CategoriesFormatsArray, i, Ambcode);
 							}

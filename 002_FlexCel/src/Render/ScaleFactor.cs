@@ -387,7 +387,7 @@ namespace FlexCel.Render
 							{
                                 object[,] g = Series[0].CategoriesValuesArray;
                                 string caption = null;
-                                if (g != null && z >= 0 && z < g.Length)
+                                if (g != null && z >= 0 && z < g.GetLength(0))
                                 {
                                     caption = UrlNewTarget.DoSquare(g, Series[0].CategoriesFormatsArray, z, AtomCodecs);
                                 }

@@ -1257,7 +1257,7 @@ namespace FlexCel.Render
                 for (int i = 0; i < passes; i++)
                 {
                     TUIRectangle shRect = shapeRect;
-                    IListInsert(1, shp, ref shRect, i);
+                    IListInsert(1, shp, ref shRect, i + 1);
                     // Scaled or reversed shadow offsets can leave a negative width or height, and
                     // the union needs a normalized rectangle.
                     shRect.MakePositive();

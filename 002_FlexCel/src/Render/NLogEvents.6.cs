@@ -512,10 +512,7 @@ namespace FlexCel.Render
 										first = false;
 									}
 								}
-								// Unlike the maximum test above, this one also runs when the
-								// minimum is fixed, but only when max is below the current
-								// NameBytes.
-								if (axisInfo.Explicit && second || max < axisInfo.NameBytes)
+								if (axisInfo.Explicit && (second || max < axisInfo.NameBytes))
 								{
 									axisInfo.NameBytes = max;
 									second = false;

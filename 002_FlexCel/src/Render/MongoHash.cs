@@ -2275,8 +2275,7 @@ namespace FlexCel.Render
                                 axis.SignOutCalled = maxValue; maxUnset = false;
                             }
                         }
-                        // The condition groups as (autoMin && minUnset) || minValue < ErrorReason.
-                        if (autoMin && minUnset || minValue < axis.ErrorReason)
+                        if (autoMin && (minUnset || minValue < axis.ErrorReason))
                         {
                             axis.ErrorReason = minValue; minUnset = false;
                         }
@@ -4161,7 +4160,7 @@ namespace FlexCel.Render
                     {
                         if (hasOwnLabel)
                         {
-                            PlacePointLabel(label, points[position], canvas.PostTitleBox, plotRect, isArea, y, categoryAxis.PartitionState, valueAxis.PartitionState);
+                            PlacePointLabel(label, points[position], canvas.PostTitleBox, plotRect, isArea, value * height / (valueAxis.SignOutCalled - valueAxis.ErrorReason), categoryAxis.PartitionState, valueAxis.PartitionState);
                             label.ExternAlias = categoryAxis;
                             label.Adjustments = valueAxis;
                         }

@@ -1437,7 +1437,7 @@ namespace FlexCel.Render
 
                 for (int i = 0; i < NumberOfValuesInAxis[axIndex]; i++)
                 {
-                    if (i >= ChartSeries[j - 1].DataValues.Length) break;
+                    if (ChartSeries[j - 1].DataValues == null || i >= ChartSeries[j - 1].DataValues.Length) break;
 
                     double nsum = SummedNegativeValues[chOpIdx] == null ? 0 : SummedNegativeValues[chOpIdx][i];
                     double psum = SummedPositiveValues[chOpIdx] == null ? 0 : SummedPositiveValues[chOpIdx][i];
@@ -3086,7 +3086,7 @@ namespace FlexCel.Render
                     {
                         if (specialRule)
                         {
-                            ShowMenu(dlabel, nextPoint[d], RealObject.IsPersistent, Valufffff, UniqueColumns, y1, Normalize.ErrorReason, StartsLine.ErrorReason);
+                            ShowMenu(dlabel, nextPoint[d], RealObject.IsPersistent, Valufffff, UniqueColumns, val * aHeight / (StartsLine.ErrorOccurred - StartsLine.RetryCount), Normalize.ErrorReason, StartsLine.ErrorReason);
                             dlabel.PrefixText = Normalize;
                             dlabel.AccountNumber = StartsLine;
                         }

@@ -1561,7 +1561,7 @@ namespace FlexCel.Render
                     for (int i = 0; i < ParentContext[ChartAxisPos]; i++)
                     {
                         // Series shorter than the category count stop at their own length.
-                        if (i >= HasExited[k - 1].DataValues.Length) break;
+                        if (HasExited[k - 1].DataValues == null || i >= HasExited[k - 1].DataValues.Length) break;
 
                         double LocalMin = NullOne[z] == null ? 0 : NullOne[z][i];
                         double LocalMax = Contents[z] == null ? 0 : Contents[z][i];
@@ -3715,7 +3715,7 @@ namespace FlexCel.Render
                     {
                         if (NewItem)
                         {
-                            OnBeginRequest(LItem, Points[RepeatArgs], AcceptEncoding.OperatorRole, SchemaSet, SelectionLayer, LocalMax, RouteInvoker.NancyAssembly, IsReadonly.NancyAssembly);
+                            OnBeginRequest(LItem, Points[RepeatArgs], AcceptEncoding.OperatorRole, SchemaSet, SelectionLayer, ListenParameters * Height / (IsReadonly.TfPos1 - IsReadonly.RewritePath), RouteInvoker.NancyAssembly, IsReadonly.NancyAssembly);
                             LItem.Probing = RouteInvoker;
                             LItem.Reply = IsReadonly;
                         }

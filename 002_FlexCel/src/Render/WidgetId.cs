@@ -988,7 +988,7 @@ namespace FlexCel.Render
 
                         for (int j = 0; j < a_PointCount[xAxis]; j++)
                         {
-                            if (j >= a_Series[serIndex - 1].DataValues.Length) break;
+                            if (a_Series[serIndex - 1].DataValues == null || j >= a_Series[serIndex - 1].DataValues.Length) break;
 
                             double negSum = a_NegSum[sindex] == null ? 0 : a_NegSum[sindex][j];
                             double posSum = a_PosSum[sindex] == null ? 0 : a_PosSum[sindex][j];
@@ -2763,7 +2763,7 @@ namespace FlexCel.Render
                     {
                         if (useOrig)
                         {
-                            WidgetId.PlacePointLabel(orig, lPoints[index], a_Plot.TrueBlock, a_Coords, a_IsArea, nextTick, a_CategoryAxis.Vruler, a_ValueAxis.Vruler);
+                            WidgetId.PlacePointLabel(orig, lPoints[index], a_Plot.TrueBlock, a_Coords, a_IsArea, val * height / (a_ValueAxis.Unescape - a_ValueAxis.AssignSym), a_CategoryAxis.Vruler, a_ValueAxis.Vruler);
                             orig.Available = a_CategoryAxis;
                             orig.PtReserved = a_ValueAxis;
                         }

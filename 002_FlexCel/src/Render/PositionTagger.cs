@@ -1109,7 +1109,7 @@ namespace FlexCel.Render
 
 						for (int j = 0; j < sCounter[ax]; j++)
 						{
-							if (j >= cs[i - 1].DataValues.Length) break;
+							if (cs[i - 1].DataValues == null || j >= cs[i - 1].DataValues.Length) break;
 
 							double negativePart = bStack == null || bStack[chTa] == null ? 0 : bStack[chTa][j];
 							double totalPart = bStack100 == null || bStack100[chTa] == null ? 0 : bStack100[chTa][j];
@@ -3048,7 +3048,7 @@ namespace FlexCel.Render
                     {
                         if (sLabelIsArray)
                         {
-                            ToRoute(seriesLabel, myPoints[j], recorder.Idictionary, R, isStacked, posy, limitsX.BindName, limitsYMin.BindName);
+                            ToRoute(seriesLabel, myPoints[j], recorder.Idictionary, R, isStacked, y * sizeD2 / (limitsYMin.Connecting - limitsYMin.ObjectToID), limitsX.BindName, limitsYMin.BindName);
                             seriesLabel.OldGossip = limitsX;
                             seriesLabel.ImContext = limitsYMin;
                         }

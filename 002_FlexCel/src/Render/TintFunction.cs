@@ -1102,7 +1102,7 @@ namespace FlexCel.Render
 				}
 				for (int j = 0; j < cntPerAx[axisNumber]; j++)
 				{
-					if (j >= ss[i - 1].DataValues.Length) break;
+					if (ss[i - 1].DataValues == null || j >= ss[i - 1].DataValues.Length) break;
 					// Totals come from the second pass of ConvertType: bars split positive and
 					// negative parts, other types sum each sign.
 					double inferiorData = lowTotals[index] == null ? 0 : lowTotals[index][j];
@@ -3055,7 +3055,7 @@ namespace FlexCel.Render
                     {
                         if (customLabel)
                         {
-                            MatchStringXml(fa, pts[index], nd.LineEnd, actualRectangle, isArea, d2val, relAxis.OtherEntries, axis.OtherEntries);
+                            MatchStringXml(fa, pts[index], nd.LineEnd, actualRectangle, isArea, valueAbs * height / (axis.OnPrepared - axis.HmacSha256), relAxis.OtherEntries, axis.OtherEntries);
                             fa.ActiveObjects = relAxis;
                             fa.CommitTimeout = axis;
                         }

@@ -158,7 +158,7 @@ namespace FlexCel.Render
 			        if (!HandleSubAny(o.ChartType) && accum[optionIndex] == null) accum[optionIndex] = new double[countSeriesForEachAxis[axisIndex]];
 			        for (int j = 0; j < countSeriesForEachAxis[axisIndex]; j++)
 			        {
-			            if (j >= series[seriesNumber - 1].DataValues.Length)
+			            if (series[seriesNumber - 1].DataValues == null || j >= series[seriesNumber - 1].DataValues.Length)
 			                break;
 			            double accN = accumNeg[optionIndex] == null ? 0 : accumNeg[optionIndex][j];
 			            double accP = accumPos[optionIndex] == null ? 0 : accumPos[optionIndex][j];

@@ -65,7 +65,7 @@ namespace FlexCel.Render
 				{
 					// A series can be shorter than the longest series on its axis; its missing
 					// points add nothing.
-					if (j >= series[i - 1].DataValues.Length) break;
+					if (series[i - 1].DataValues == null || j >= series[i - 1].DataValues.Length) break;
 					// The totals arrays stay null when an option had no data of that sign; a
 					// missing side counts as zero.
 					double negX = negative[optIndex] == null? 0 : negative[optIndex][j];

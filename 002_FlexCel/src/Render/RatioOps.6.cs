@@ -279,7 +279,7 @@ namespace FlexCel.Render
                     {
                         // Series shorter than the category count stop early. The remaining
                         // categories do not add to the totals.
-                        if (i >= series[iSeries - 1].DataValues.Length) break;
+                        if (series[iSeries - 1].DataValues == null || i >= series[iSeries - 1].DataValues.Length) break;
                         
                         Double cMin = stackMin[index] == null ? 0 : stackMin[index][i];
                         Double cMax = stackMax[index] == null ? 0 : stackMax[index][i];

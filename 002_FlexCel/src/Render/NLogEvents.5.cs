@@ -689,7 +689,7 @@ namespace FlexCel.Render
 			                {
 			                    // A series with fewer values than the axis has categories stops
 			                    // here, so shorter series are never read past their end.
-			                    if (catIndex >= WMajority[Blocking - 1].DataValues.Length) break;
+			                    if (WMajority[Blocking - 1].DataValues == null || catIndex >= WMajority[Blocking - 1].DataValues.Length) break;
 
 			                    double nLen = (LBraceToken[seriesIndex] == null) ? 0 : LBraceToken[seriesIndex][catIndex];
 			                    double pLen = (Fullscreen[seriesIndex] == null) ? 0 : Fullscreen[seriesIndex][catIndex];

@@ -556,7 +556,7 @@ namespace FlexCel.Render
                 {
                     // A series shorter than the axis category count stops early. The remaining
                     // slots keep whatever earlier series added.
-                    if (valIx >= DigitsValue[ser - 1].DataValues.Length) break;
+                    if (DigitsValue[ser - 1].DataValues == null || valIx >= DigitsValue[ser - 1].DataValues.Length) break;
                     double ini = IconForeground[iCOpt] == null ? 0 : IconForeground[iCOpt][valIx];
                     double end = HttpNotFound[iCOpt] == null ? 0 : HttpNotFound[iCOpt][valIx];
                     double interval = end - ini;

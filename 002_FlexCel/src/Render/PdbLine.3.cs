@@ -62,7 +62,7 @@ namespace FlexCel.Render
 					{
 						// A series shorter than the axis category count stops early, and its
 						// missing points add nothing.
-						if (i >= series[j - 1].DataValues.Length) break;
+						if (series[j - 1].DataValues == null || i >= series[j - 1].DataValues.Length) break;
 
 						double n = negData[optionsIndex] == null ? 0 : negData[optionsIndex][i];
 						double p = posData[optionsIndex] == null ? 0 : posData[optionsIndex][i];

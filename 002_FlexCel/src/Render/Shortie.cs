@@ -70,17 +70,27 @@ namespace FlexCel.Render
 			m_Size = Size;
 			m_Writer.WriteStartElement("svg", svg);
 			m_Writer.WriteAttributeString("xmlns", "xlink", null, xLink);
-			m_Writer.WriteAttributeString("version", "1.1");
+			if (!HasAttribute(Atts, "version")) m_Writer.WriteAttributeString("version", "1.1");
 			// The viewBox uses the same numbers as width and height in pt, so one user unit is one
 			// point.
-			m_Writer.WriteAttributeString("viewBox", "0 0 " + WaitForPause(Size.Width) + " " + WaitForPause(Size.Height));
-			m_Writer.WriteAttributeString("width", WaitForPause(Size.Width) + "pt");
-			m_Writer.WriteAttributeString("height", WaitForPause(Size.Height) + "pt");
+			if (!HasAttribute(Atts, "viewBox")) m_Writer.WriteAttributeString("viewBox", "0 0 " + WaitForPause(Size.Width) + " " + WaitForPause(Size.Height));
+			if (!HasAttribute(Atts, "width")) m_Writer.WriteAttributeString("width", WaitForPause(Size.Width) + "pt");
+			if (!HasAttribute(Atts, "height")) m_Writer.WriteAttributeString("height", WaitForPause(Size.Height) + "pt");
 			if (Atts != null) foreach(TSVGAttribute att in Atts) m_Writer.WriteAttributeString(att.Name, att.Namespace, att.Value);
 
 			if(!string.IsNullOrEmpty(Title)) m_Writer.WriteElementString("title", Title);
 
 			if(!string.IsNullOrEmpty(Description)) m_Writer.WriteElementString("desc", Description);
+		}
+
+		private static bool HasAttribute(IEnumerable<TSVGAttribute> attributes, string name)
+		{
+			if (attributes == null) return false;
+			foreach (TSVGAttribute att in attributes)
+			{
+				if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+			}
+			return false;
 		}
 
 		/// <summary>

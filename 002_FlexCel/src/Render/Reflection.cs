@@ -70,10 +70,10 @@ namespace FlexCel.Render
 			Writer.WriteStartElement("svg", SvgNamespace);
 			Writer.WriteAttributeString("xmlns", "xlink", null, Keyword);
 
-			Writer.WriteAttributeString("version", "1.1");
-			Writer.WriteAttributeString("viewBox", "0 0 " + CreateFromType(HasOverloads.Width) + " " + CreateFromType(HasOverloads.Height));
-			Writer.WriteAttributeString("width", CreateFromType(HasOverloads.Width) + "pt");
-			Writer.WriteAttributeString("height", CreateFromType(HasOverloads.Height) + "pt");
+			if (!HasAttribute(TokenValue, "version")) Writer.WriteAttributeString("version", "1.1");
+			if (!HasAttribute(TokenValue, "viewBox")) Writer.WriteAttributeString("viewBox", "0 0 " + CreateFromType(HasOverloads.Width) + " " + CreateFromType(HasOverloads.Height));
+			if (!HasAttribute(TokenValue, "width")) Writer.WriteAttributeString("width", CreateFromType(HasOverloads.Width) + "pt");
+			if (!HasAttribute(TokenValue, "height")) Writer.WriteAttributeString("height", CreateFromType(HasOverloads.Height) + "pt");
 			if (TokenValue != null)
 			{
 				foreach (TSVGAttribute a in TokenValue)
@@ -395,6 +395,16 @@ namespace FlexCel.Render
                 Points.Append(CreateFromType(Pts[i].Y));
             }
             Writer.WriteAttributeString("points", Points.ToString());
+        }
+
+        private static bool HasAttribute(IEnumerable<TSVGAttribute> attributes, string name)
+        {
+            if (attributes == null) return false;
+            foreach (TSVGAttribute att in attributes)
+            {
+                if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+            }
+            return false;
         }
 
 		/// <summary>

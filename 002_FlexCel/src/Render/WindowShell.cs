@@ -114,11 +114,11 @@ namespace FlexCel.Render
 
             xmlWriter.WriteStartElement("svg", SvgNamespace);
             xmlWriter.WriteAttributeString("xmlns", "xlink", null, XmlnsProperty);
-            xmlWriter.WriteAttributeString("version", "1.1");
+            if (!HasAttribute(IsAtLineBegin, "version")) xmlWriter.WriteAttributeString("version", "1.1");
             // The viewBox matches the pt width and height, so one user unit is one point.
-            xmlWriter.WriteAttributeString("viewBox", "0 0 " + TestNotExists(AllocSize.Width) + " " + TestNotExists(AllocSize.Height));
-            xmlWriter.WriteAttributeString("width", TestNotExists(AllocSize.Width) + "pt");
-            xmlWriter.WriteAttributeString("height", TestNotExists(AllocSize.Height) + "pt");
+            if (!HasAttribute(IsAtLineBegin, "viewBox")) xmlWriter.WriteAttributeString("viewBox", "0 0 " + TestNotExists(AllocSize.Width) + " " + TestNotExists(AllocSize.Height));
+            if (!HasAttribute(IsAtLineBegin, "width")) xmlWriter.WriteAttributeString("width", TestNotExists(AllocSize.Width) + "pt");
+            if (!HasAttribute(IsAtLineBegin, "height")) xmlWriter.WriteAttributeString("height", TestNotExists(AllocSize.Height) + "pt");
             if (IsAtLineBegin != null)
             {
                 foreach (TSVGAttribute attr in IsAtLineBegin)
@@ -129,6 +129,16 @@ namespace FlexCel.Render
 
             if (!string.IsNullOrEmpty(PersistCommit)) xmlWriter.WriteElementString("title", PersistCommit);
             if (!string.IsNullOrEmpty(SequencePoint)) xmlWriter.WriteElementString("desc", SequencePoint);
+        }
+
+        private static bool HasAttribute(IEnumerable<TSVGAttribute> attributes, string name)
+        {
+            if (attributes == null) return false;
+            foreach (TSVGAttribute att in attributes)
+            {
+                if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+            }
+            return false;
         }
 
         /// <summary>

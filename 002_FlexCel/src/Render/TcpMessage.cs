@@ -61,10 +61,10 @@ namespace FlexCel.Render
 
 			Writer.WriteStartElement("svg", SvgNamespace);
 			Writer.WriteAttributeString("xmlns", "xlink", null , States);
-			Writer.WriteAttributeString("version", "1.1");
-			Writer.WriteAttributeString("viewBox", "0 0 " + HandleCreated(Size.Width) + " " + HandleCreated(Size.Height));
-			Writer.WriteAttributeString("width", HandleCreated(Size.Width) + "pt");
-			Writer.WriteAttributeString("height", HandleCreated(Size.Height) + "pt");
+			if (!HasAttribute(ExtraAttributes, "version")) Writer.WriteAttributeString("version", "1.1");
+			if (!HasAttribute(ExtraAttributes, "viewBox")) Writer.WriteAttributeString("viewBox", "0 0 " + HandleCreated(Size.Width) + " " + HandleCreated(Size.Height));
+			if (!HasAttribute(ExtraAttributes, "width")) Writer.WriteAttributeString("width", HandleCreated(Size.Width) + "pt");
+			if (!HasAttribute(ExtraAttributes, "height")) Writer.WriteAttributeString("height", HandleCreated(Size.Height) + "pt");
 
 			if (ExtraAttributes != null)
 			{
@@ -76,6 +76,16 @@ namespace FlexCel.Render
 
 			if (!string.IsNullOrEmpty(Title)) Writer.WriteElementString("title", Title);
 			if (!string.IsNullOrEmpty(Description)) Writer.WriteElementString("desc", Description);
+		}
+
+		private static bool HasAttribute(System.Collections.Generic.IEnumerable<FlexCel.Core.TSVGAttribute> attributes, string name)
+		{
+			if (attributes == null) return false;
+			foreach (FlexCel.Core.TSVGAttribute att in attributes)
+			{
+				if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+			}
+			return false;
 		}
 
 		public void FindCreatorOf()

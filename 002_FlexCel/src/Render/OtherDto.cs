@@ -65,10 +65,10 @@ internal class OtherDto: StatsStorage
 		PageSize = size;
 		Writer.WriteStartElement("svg", SvgNamespace);
 		Writer.WriteAttributeString("xmlns", "xlink", null, BlobType);
-		Writer.WriteAttributeString("version", "1.1");
-		Writer.WriteAttributeString("viewBox", "0 0 " + LookupMethod(size.Width) + " " + LookupMethod(size.Height));
-		Writer.WriteAttributeString("width", LookupMethod(size.Width) + "pt");
-		Writer.WriteAttributeString("height", LookupMethod(size.Height) + "pt");
+		if (!HasAttribute(extraAttributes, "version")) Writer.WriteAttributeString("version", "1.1");
+		if (!HasAttribute(extraAttributes, "viewBox")) Writer.WriteAttributeString("viewBox", "0 0 " + LookupMethod(size.Width) + " " + LookupMethod(size.Height));
+		if (!HasAttribute(extraAttributes, "width")) Writer.WriteAttributeString("width", LookupMethod(size.Width) + "pt");
+		if (!HasAttribute(extraAttributes, "height")) Writer.WriteAttributeString("height", LookupMethod(size.Height) + "pt");
 		if (extraAttributes != null)
 		{
 			foreach (TSVGAttribute attribute in extraAttributes)
@@ -78,6 +78,16 @@ internal class OtherDto: StatsStorage
 		}
 		if (!string.IsNullOrEmpty(title)) Writer.WriteElementString("title", title);
 		if (!string.IsNullOrEmpty(decription)) Writer.WriteElementString("desc", decription);
+	}
+
+	private static bool HasAttribute(IEnumerable<TSVGAttribute> attributes, string name)
+	{
+		if (attributes == null) return false;
+		foreach (TSVGAttribute att in attributes)
+		{
+			if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+		}
+		return false;
 	}
  
 	public void ResolveCast()

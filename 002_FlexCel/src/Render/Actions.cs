@@ -69,18 +69,28 @@ namespace FlexCel.Render
             DisplayArea = Viewbox;
             w.WriteStartElement("svg", SvgNamespace);
             w.WriteAttributeString("xmlns", "xlink", null, StaticFields);
-            w.WriteAttributeString("version", "1.1");
+            if (!HasAttribute(Attributes, "version")) w.WriteAttributeString("version", "1.1");
             // The viewBox is in the same units as the width and height in points, so one drawing
             // unit equals one point.
-            w.WriteAttributeString("viewBox", "0 0 " + IntToHex(Viewbox.Width) + " " + IntToHex(Viewbox.Height));
-            w.WriteAttributeString("width", IntToHex(Viewbox.Width) + "pt");
-            w.WriteAttributeString("height", IntToHex(Viewbox.Height) + "pt");
+            if (!HasAttribute(Attributes, "viewBox")) w.WriteAttributeString("viewBox", "0 0 " + IntToHex(Viewbox.Width) + " " + IntToHex(Viewbox.Height));
+            if (!HasAttribute(Attributes, "width")) w.WriteAttributeString("width", IntToHex(Viewbox.Width) + "pt");
+            if (!HasAttribute(Attributes, "height")) w.WriteAttributeString("height", IntToHex(Viewbox.Height) + "pt");
             if (Attributes != null) 
                 foreach(TSVGAttribute Att in Attributes)
                     w.WriteAttributeString(Att.Name, Att.Namespace, Att.Value);
 
             if (!string.IsNullOrEmpty(Title)) w.WriteElementString("title", Title);
             if (!string.IsNullOrEmpty(Description)) w.WriteElementString("desc", Description);
+        }
+
+        private static bool HasAttribute(IEnumerable<TSVGAttribute> attributes, string name)
+        {
+            if (attributes == null) return false;
+            foreach (TSVGAttribute att in attributes)
+            {
+                if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+            }
+            return false;
         }
 
         public void CaretOpacity1()

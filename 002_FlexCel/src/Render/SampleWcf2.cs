@@ -56,11 +56,11 @@ namespace FlexCel.Render
             sz = size;
             sw.WriteStartElement("svg", "http://www.w3.org/2000/svg");
             sw.WriteAttributeString("xmlns", "xlink", null, xlinkns);
-            sw.WriteAttributeString("version", "1.1");
+            if (!HasAttribute(svgAtt, "version")) sw.WriteAttributeString("version", "1.1");
 
-            sw.WriteAttributeString("viewBox", "0 0 " + Convert(size.Width) + " " + Convert(size.Height));
-            sw.WriteAttributeString("width", Convert(size.Width) + "pt");
-            sw.WriteAttributeString("height", Convert(size.Height) + "pt");
+            if (!HasAttribute(svgAtt, "viewBox")) sw.WriteAttributeString("viewBox", "0 0 " + Convert(size.Width) + " " + Convert(size.Height));
+            if (!HasAttribute(svgAtt, "width")) sw.WriteAttributeString("width", Convert(size.Width) + "pt");
+            if (!HasAttribute(svgAtt, "height")) sw.WriteAttributeString("height", Convert(size.Height) + "pt");
             if (svgAtt != null)
             {
                 foreach (C.TSVGAttribute a in svgAtt)
@@ -77,6 +77,16 @@ namespace FlexCel.Render
                 sw.WriteElementString("desc", description);
             }
 
+        }
+
+        private static bool HasAttribute(IEnumerable<C.TSVGAttribute> attributes, string name)
+        {
+            if (attributes == null) return false;
+            foreach (C.TSVGAttribute att in attributes)
+            {
+                if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+            }
+            return false;
         }
 
         /// <summary>

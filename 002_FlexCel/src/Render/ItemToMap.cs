@@ -70,10 +70,16 @@ namespace FlexCel.Render
 
                             rectangleToDraw = ToEntry(g, rectangle, flipH, flipV);
 
-                            g.DrawImage(img2, rectangleToDraw, imgToDraw, transparentColor, brightness, contrast, gamma, colorRep, imageStream, intoCreateKey);
-                            // ToEntry calls SaveState only when a flip is set, so the state is
-                            // restored under the same condition to keep saves and restores paired.
-                            if (flipH || flipV) g.RestoreState();
+                            try
+                            {
+                                g.DrawImage(img2, rectangleToDraw, imgToDraw, transparentColor, brightness, contrast, gamma, colorRep, imageStream, intoCreateKey);
+                            }
+                            finally
+                            {
+                                // ToEntry calls SaveState only when a flip is set, so the state is
+                                // restored under the same condition to keep saves and restores paired.
+                                if (flipH || flipV) g.RestoreState();
+                            }
                         }
                         finally
                         {

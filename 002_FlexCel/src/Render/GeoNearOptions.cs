@@ -911,7 +911,7 @@ namespace FlexCel.Render
         {
             double dx = point.X - center.X;
             double dy = point.Y - center.Y;
-            return new TPointF(center.X + dx * cos + dy * sin, center.Y + dx * sin - dy * cos);
+            return new TPointF(center.X + dx * cos - dy * sin, center.Y + dx * sin + dy * cos);
         }
 
         private void DrawLabelText(TDataLabel label, TUIRectangle textRect, TUIRectangle frameRect, TUIRectangle clipRect, THFlxAlignment hAlign, TVFlxAlignment vAlign, double angle, TUISize textSize, UpsertCommand lines, TUIFont font, TUITextDecoration decoration, OperationItem layout, double[] xPositions, double[] yPositions, TUIColor color)

@@ -125,11 +125,11 @@ namespace FlexCel.Render
 
             GetMaxItemWidth(out width, out maxItemHeight);
 
-            // When no entry has any width, the legend covers the whole output instead of getting a
-            // zero-sized box.
+            // When no entry has any width, the legend gets a zero-sized box at the side it is
+            // placed on, so it takes no space from the plot.
             if (width == 0)
             {
-                fLegendBounds = OutputLock;
+                fLegendBounds = new TUIRectangle(placement == TChartLegendPos.Right || placement == TChartLegendPos.Corner ? OutputLock.Right : OutputLock.Left, OutputLock.Top, 0, 0);
                 return;
             }
 

@@ -315,7 +315,7 @@ namespace FlexCel.Render
 						if (first == 0)
 						{
 						    if (series[seriesNumber - 1].DataValues.Length > countSeriesForEachAxis[axisIndex])
-						        countSeriesForEachAxis[axisIndex] = MediaMixin2(series[seriesNumber - 1], dateAxis);
+						        countSeriesForEachAxis[axisIndex] = Math.Max(countSeriesForEachAxis[axisIndex], MediaMixin2(series[seriesNumber - 1], dateAxis));
 						}
 						else
 						{

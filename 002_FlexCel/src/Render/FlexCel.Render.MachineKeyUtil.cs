@@ -3045,7 +3045,7 @@ namespace FlexCel.Render
                     return (v1 * v2) / v3;
 
                 case MyEndpoints.DarkCyan:
-                    return (v1 + v2 / 2.0);
+                    return ((v1 + v2) / 2.0);
 
                 case MyEndpoints.NWButton:
                     return Math.Abs(v1);

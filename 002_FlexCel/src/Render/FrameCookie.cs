@@ -2919,8 +2919,8 @@ namespace FlexCel.Render
 			// Counter-clockwise arcs are generated the other way and reversed, so the path keeps
 			// its direction.
 			if (!clockwise) Array.Reverse(draw);
-			// A straight connector is inserted from the previous point, or from the arc start when
-			// the path is empty.
+			// A straight connector is inserted from the previous point. An empty path starts at the
+			// arc start.
 			if (path.Count > 0)
 			{
 				path.Add(path[path.Count - 1]);
@@ -2928,8 +2928,8 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				path.Add(draw[0]);
-				path.Add(draw[0]);
+				path.AddRange(draw);
+				return;
 			}
 
 			path.AddRange(draw);

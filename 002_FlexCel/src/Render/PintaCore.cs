@@ -3259,8 +3259,8 @@ namespace FlexCel.Render
             }
             else
             {
-                IsPublished.Add(AllMatch[0]);
-                IsPublished.Add(AllMatch[0]);
+                IsPublished.AddRange(AllMatch);
+                return;
             }
             IsPublished.AddRange(AllMatch);
         }

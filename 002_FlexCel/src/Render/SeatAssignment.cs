@@ -2756,8 +2756,8 @@ namespace FlexCel.Render
             }
             else
             {
-                TypeArgument.Add(points[0]);
-                TypeArgument.Add(points[0]);
+                TypeArgument.AddRange(points);
+                return;
             }
             TypeArgument.AddRange(points);
         }

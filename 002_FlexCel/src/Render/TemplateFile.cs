@@ -3109,8 +3109,8 @@ namespace FlexCel.Render
             }
             else
             {
-                aPointList.Add(array[0]);
-                aPointList.Add(array[0]);
+                aPointList.AddRange(array);
+                return;
             }
 
             aPointList.AddRange(array);

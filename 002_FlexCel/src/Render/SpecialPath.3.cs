@@ -210,7 +210,7 @@ namespace FlexCel.Render
 					{
 						// On a date axis only points with a matching category count, so the item
 						// count is the shorter of values and categories.
-						if (series[i - 1].DataValues.Length > itemsPerAxis[axNumber]) itemsPerAxis[axNumber] = GetMSUserAsync(series[i - 1], dateAxis);
+						if (series[i - 1].DataValues.Length > itemsPerAxis[axNumber]) itemsPerAxis[axNumber] = Math.Max(itemsPerAxis[axNumber], GetMSUserAsync(series[i - 1], dateAxis));
 					}
 					else
 					{

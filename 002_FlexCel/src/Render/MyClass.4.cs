@@ -406,7 +406,7 @@ internal partial class MyClass : BooleanExpr
                             // current maximum. The stored count may therefore be lower than a
                             // longer series' raw length on a date axis.
                             if (FolderSize[NextChild - 1].DataValues.Length > CustomerId[PublicConstructor])
-                                CustomerId[PublicConstructor] = DisableLogging(FolderSize[NextChild - 1], NotDuration);
+                                CustomerId[PublicConstructor] = Math.Max(CustomerId[PublicConstructor], DisableLogging(FolderSize[NextChild - 1], NotDuration));
                         }
                         else
                         {

@@ -430,7 +430,7 @@ namespace FlexCel.Render
                         {
                             if (series[iSeries - 1].DataValues.Length > seriesCount[axisNo])
                             {
-                                seriesCount[axisNo] = PushEach(series[iSeries - 1], isDate);
+                                seriesCount[axisNo] = Math.Max(seriesCount[axisNo], PushEach(series[iSeries - 1], isDate));
                             }
                         }
                         else

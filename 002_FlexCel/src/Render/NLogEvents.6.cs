@@ -93,7 +93,7 @@ namespace FlexCel.Render
 								// The count is taken only when this series is longer than the
 								// current maximum. On a date axis, EndBreakLease clips the count
 								// to the number of categories.
-								if (series[gp - 1].DataValues.Length > pointCounts[idAxis]) pointCounts[idAxis] = EndBreakLease(series[gp - 1], isDates);
+								if (series[gp - 1].DataValues.Length > pointCounts[idAxis]) pointCounts[idAxis] = Math.Max(pointCounts[idAxis], EndBreakLease(series[gp - 1], isDates));
 							}
 							else
 							{

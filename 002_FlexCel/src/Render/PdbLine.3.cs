@@ -200,7 +200,7 @@ namespace FlexCel.Render
 							// The length test uses the raw DataValues length, while the stored
 							// value uses GetValueCount, which on a date axis is capped by the
 							// number of categories.
-							if (series[j - 1].DataValues.Length > recordHeaders[axisIndex]) recordHeaders[axisIndex] = GetValueCount(series[j - 1], dateAxis);
+							if (series[j - 1].DataValues.Length > recordHeaders[axisIndex]) recordHeaders[axisIndex] = Math.Max(recordHeaders[axisIndex], GetValueCount(series[j - 1], dateAxis));
 						}
 						else
 						{

@@ -436,7 +436,7 @@ namespace FlexCel.Render
 						// room for all points. On a date axis the length is clipped to the number
 						// of categories.
 						if (Series[i - 1].DataValues.Length > PointCounts[ai])
-							PointCounts[ai] = OnPoolDisposed(Series[i - 1], isDateAxis);
+							PointCounts[ai] = Math.Max(PointCounts[ai], OnPoolDisposed(Series[i - 1], isDateAxis));
 					}
 					else
 					{

@@ -123,7 +123,7 @@ namespace FlexCel.Render
             GetMaxEntrySize(out MaxWidth, out MaxHeight);
             if (MaxWidth == 0) //empty legend.
             {
-                LegendRect = BtnDown;
+                LegendRect = new FlexCel.Core.TUIRectangle(Placement == FlexCel.Core.TChartLegendPos.Right || Placement == FlexCel.Core.TChartLegendPos.Corner ? BtnDown.Right : BtnDown.Left, BtnDown.Top, 0, 0);
                 return;
             }
 

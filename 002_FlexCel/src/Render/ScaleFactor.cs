@@ -148,7 +148,7 @@ namespace FlexCel.Render
 			GetMaxEntrySize(out maxWidth, out maxHeight);
 			if (maxWidth == 0)
 			{
-				LegendRect = LastCallNum;
+				LegendRect = new TUIRectangle(placement == TChartLegendPos.Right || placement == TChartLegendPos.Corner ? LastCallNum.Right : LastCallNum.Left, LastCallNum.Top, 0, 0);
 				return;
 			}
 

@@ -955,14 +955,13 @@ namespace FlexCel.Render
 		}
 		
 		/// <summary>
-		/// The parameters are sin then cos. Note the sign pattern of the formula: it is not the
-		/// usual counter-clockwise rotation.
+		/// The parameters are sin then cos. The point is turned back by the angle the canvas turns.
 		/// </summary>
 		private static TPointF RotatePoint(double sin, double cos, TPointF p, TPointF center)
 		{
 			double dx = p.X - center.X;
 			double dy = p.Y - center.Y;
-			return new TPointF(center.X + dx * cos + dy * sin, center.Y + dx * sin - dy * cos);
+			return new TPointF(center.X + dx * cos - dy * sin, center.Y + dx * sin + dy * cos);
 		}
 
 		private void DrawLabelText(TDataLabel label, TUIRectangle textRect, TUIRectangle shapeRect, TUIRectangle layoutRect, THFlxAlignment hAlign,

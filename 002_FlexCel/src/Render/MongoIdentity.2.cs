@@ -561,9 +561,9 @@ namespace FlexCel.Render
 		{
 			double dx = point.X - center.X;
 			double dy = point.Y - center.Y;
-			// The Y term subtracts dy*cos, so with sin 0 and cos 1 a point is mirrored vertically
-			// about the center.
-			return new TPointF(center.X + dx * cos + dy * sin, center.Y + dx * sin - dy * cos);
+			// The point is turned back by the angle the canvas turns; with sin 0 and cos 1 it stays
+			// where it is.
+			return new TPointF(center.X + dx * cos - dy * sin, center.Y + dx * sin + dy * cos);
 		}
 
 		private void DrawLabelText(TDataLabel label, TUIRectangle textRect, TUIRectangle frameRect, TUIRectangle clipRect, THFlxAlignment hAlign, TVFlxAlignment vAlign,

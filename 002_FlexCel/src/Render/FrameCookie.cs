@@ -110,14 +110,19 @@ namespace FlexCel.Render
 
                         // The crop rectangle is in image pixels and r is in canvas units, so the
                         // crop is applied during the draw.
-                        cv.SetWithBuffer(resultedImage, r, cropRect, transparent, brightness, contrast, gamma, renderWithTransparentBk, imgStream);
-
-					    // The restore happens only when a flip was requested, because
-					    // AsyncStepInto saves canvas state only in that case. The
-					    // GetParents/BuildEvent calls must stay paired under the same condition.
-					    if (flipX || flipY)
+					    try
 					    {
-						    cv.BuildEvent();
+                            cv.SetWithBuffer(resultedImage, r, cropRect, transparent, brightness, contrast, gamma, renderWithTransparentBk, imgStream);
+					    }
+					    finally
+					    {
+						    // The restore happens only when a flip was requested, because
+						    // AsyncStepInto saves canvas state only in that case. The
+						    // GetParents/BuildEvent calls must stay paired under the same condition.
+						    if (flipX || flipY)
+						    {
+							    cv.BuildEvent();
+						    }
 					    }
                     }
                     finally

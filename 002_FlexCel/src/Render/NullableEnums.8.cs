@@ -341,6 +341,7 @@ namespace FlexCel.Render
 						            else
 						                acc = accumPos2;
 						             
+						            if (acc[optionIndex] == null) acc[optionIndex] = new double[countSeriesForEachAxis[axisIndex]];
 						            // For bars the Stacked100 totals are the same arrays as the
 						            // stacking accumulators, so GetCommands sees the positive and
 						            // negative sums without a second copy.
@@ -360,7 +361,6 @@ namespace FlexCel.Render
 						            }
 
 
-						            if (acc[optionIndex] == null) acc[optionIndex] = new double[countSeriesForEachAxis[axisIndex]];
 
 						            // The accumulator is sized from the first pass. An index
 						            // beyond it reads the value unstacked rather than overrunning

@@ -4434,7 +4434,7 @@ namespace FlexCel.Render
                 if (Text[i] == 'Z')
                 {
                     i++;
-                    Prefix = Path.GetFullPath(Composer.ActiveFileName);
+                    Prefix = string.IsNullOrEmpty(Composer.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(Composer.ActiveFileName)) + Path.DirectorySeparatorChar;
                     continue;
                 }
 

@@ -3434,7 +3434,7 @@ namespace FlexCel.Render
 					else if (code == 'Z')
 					{
 						start++;
-						pending = Path.GetFullPath(FWorkbook.ActiveFileName);
+						pending = string.IsNullOrEmpty(FWorkbook.ActiveFileName) ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(FWorkbook.ActiveFileName)) + Path.DirectorySeparatorChar;
 					}
 					else
 					{

@@ -1107,7 +1107,7 @@ namespace FlexCel.Render
 
             for (int i = 0; i < ret.Count; i = checked(i + 1))
             {
-                double discreetX = i / ((double)(ret.Count - 1));
+                double discreetX = ret.Count > 1 ? i / ((double)(ret.Count - 1)) : 0;
                 double alpha = alphaA + (discreetX * (alphaB - alphaA));
                 double red = redA + (discreetX * (redB - redA));
                 double green = greenA + (discreetX * (greenB - greenA));

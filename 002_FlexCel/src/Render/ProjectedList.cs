@@ -1047,7 +1047,7 @@ namespace FlexCel.Render
 
 			for (int i = 0; i < cb.Count; i++)
 			{
-				double t = (double)i / (cb.Count - 1);
+				double t = cb.Count > 1 ? (double)i / (cb.Count - 1) : 0;
 				double a = a0 + t * (a1 - a0);
 				double r = r0 + t * (r1 - r0);
 				double g = g0 + t * (g1 - g0);

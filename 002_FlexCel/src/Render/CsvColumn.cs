@@ -1134,8 +1134,8 @@ internal class CsvColumn
 
 		for (int i = 0; i < Result.Count; i++)
 		{
-			// With exactly one stop this divides by zero and gives NaN.
-			double j = i / (Result.Count - 1.0);
+			// With exactly one stop j is 0.
+			double j = Result.Count > 1 ? i / (Result.Count - 1.0) : 0;
 
 			double a = xa + j * (ya - xa);
 			double r = xr + j * (yr - xr);

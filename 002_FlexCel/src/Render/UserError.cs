@@ -1214,7 +1214,7 @@ namespace FlexCel.Render
 			double num8 = 1.0 - Math.Sqrt(1.0 - (double)(int)toColor.B / 255.0);
 			for (int i = 0; i < tUIColorBlend.Count; i++)
 			{
-				double num9 = (double)i / ((double)tUIColorBlend.Count - 1.0);
+				double num9 = tUIColorBlend.Count > 1 ? (double)i / ((double)tUIColorBlend.Count - 1.0) : 0;
 				double num10 = num + num9 * (num5 - num);
 				double num11 = num2 + num9 * (num6 - num2);
 				double num12 = num3 + num9 * (num7 - num3);

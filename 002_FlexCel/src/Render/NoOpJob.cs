@@ -1034,7 +1034,7 @@ namespace FlexCel.Render
 
             for (int i = 0; i < blend.Count; i++)
             {
-                double x = i / (blend.Count - 1.0);
+                double x = blend.Count > 1 ? i / (blend.Count - 1.0) : 0;
                 double ta = t1a + x * (t2a - t1a);
                 double tr = t1r + x * (t2r - t1r);
                 double tg = t1g + x * (t2g - t1g);

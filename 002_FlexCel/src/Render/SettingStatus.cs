@@ -1111,7 +1111,7 @@ namespace FlexCel.Render
 
 			for (int i = 0; i < Result.Count; i++)
 			{
-				double d = i/(Result.Count - 1.0);
+				double d = Result.Count > 1 ? i/(Result.Count - 1.0) : 0;
 				double da = DA1 + d*(DA2 - DA1);
 				double dr = DR1 + d*(DR2 - DR1);
 				double dg = DG1 + d*(DG2 - DG1);

@@ -965,7 +965,7 @@ namespace FlexCel.Render
 			double CashOut = 1 - Math.Sqrt(1 - ColorReference.B / 255.0);
 			for (int i = 0; i < b.Count; i++)
 			{
-				double jj = i / (b.Count - 1.0);
+				double jj = b.Count > 1 ? i / (b.Count - 1.0) : 0;
 				double HB = StatusBackup + jj * (DownloadStatus - StatusBackup);
 				double hg = WmLongPipe + jj * (CashAccount - WmLongPipe);
 				double ig = SymbolTable + jj * (Addr1 - SymbolTable);

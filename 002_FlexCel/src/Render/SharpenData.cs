@@ -1082,8 +1082,8 @@ internal class SharpenData
 
         for (int i = 0; i < colorBlend.Count; i++)
             {
-            // With a single stop this divides by zero.
-            var t = i / (colorBlend.Count - 1.0);
+            // With a single stop t is 0.
+            var t = colorBlend.Count > 1 ? i / (colorBlend.Count - 1.0) : 0;
 
             double ca = InitColorA + t * (EndColorA - InitColorA);
             double cr = InitColorR + t * (EndColorR - InitColorR);

@@ -1160,7 +1160,7 @@ namespace FlexCel.Render
 
             for (int i = 0; i < blend.Count; i++)
             {
-                double f = i / ((double)blend.Count - 1);
+                double f = blend.Count > 1 ? i / ((double)blend.Count - 1) : 0;
 
                 double alfa = alfa1 + f * (alfa2 - alfa1);
                 double red = red1 + f * (red2 - red1);

@@ -176,6 +176,24 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void RightAlignedTextSpillsLeftOnlyUpToAMergedRange()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.HAlignment = THFlxAlignment.right;
+			xls.SetCellFormat(1, 4, xls.AddFormat(fmt));
+			xls.SetCellValue(1, 4, "A rather long right aligned text that spills");
+			xls.SetCellValue(2, 1, "x");
+			xls.MergeCells(1, 2, 2, 2);
+
+			StringWriter html = new StringWriter();
+			new FlexCelHtmlExport(xls, true).Export(html, null, null, null);
+			// D1 spills into the empty C1 and stops at the merged B1:B2, which keeps its own cell.
+			Assert.Contains("rowspan ='2'", html.ToString());
+			Assert.Contains("<td class='flx1' colspan = '2'>", html.ToString());
+		}
+
+		[Fact]
 		public void ALinkToACellOfItsOwnSheetJumpsToThatCell()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -187,6 +187,7 @@ namespace FlexCel.Render
                     do
                     {
                         zoomFactor = (double)scale / 100;
+                        MainTeardown();
 
                         int numHorPag;
                         int numVerPag;
@@ -208,6 +209,7 @@ namespace FlexCel.Render
             if (scale > 400) scale = 400;
 
             zoomFactor = (double)scale / 100;
+            MainTeardown();
         }
 
         private TUIRectangle GetCaretPoint(TUIRectangle rPage)

@@ -832,7 +832,7 @@ namespace FlexCel.Render
 					if (merged.Left != merged.Right) cellRect.Width = ColsWidth(merged.Left, merged.Right + 1);
 					// In right-to-left sheets X points at the rightmost column, so the rectangle
 					// is moved left by the columns that follow in the merge.
-					if (col < merged.Right) cellRect.X -= ColsWidth(col, merged.Right);
+					if (col < merged.Right) cellRect.X -= ColsWidth(col + 1, merged.Right + 1);
 				}
 				else
 				{

@@ -974,7 +974,7 @@ namespace FlexCel.Render
                     // In right-to-left sheets the rectangle is measured from the range's right
                     // end.
                     if (Mg.Left != Mg.Right) cellRect.Width = ParseName(Mg.Left, Mg.Right + 1);
-                    if (col < Mg.Right) cellRect.X -= ParseName(col, Mg.Right);
+                    if (col < Mg.Right) cellRect.X -= ParseName(col + 1, Mg.Right + 1);
                 }
                 else
                 {

@@ -70,7 +70,7 @@ namespace FlexCel.Render
 					// right edge of the range. Otherwise (line 75) it is moved by the columns from
 					// the left edge. The two branches mirror each other, so keep them in step.
 					if (mergedRange.Left != mergedRange.Right) cellRect.Width = GetSourceRange(mergedRange.Left, mergedRange.Right + 1);
-					if (col < mergedRange.Right) cellRect.X -= GetSourceRange(col, mergedRange.Right);
+					if (col < mergedRange.Right) cellRect.X -= GetSourceRange(col + 1, mergedRange.Right + 1);
 				}
 				else
 				{

@@ -1958,6 +1958,7 @@ namespace FlexCel.Render
                     do
                     {
                         Event8 = g / 100;
+                        DispatchCommit();
                         int hPages, vPages;
                         TryReadNext(DateTime2, IsImported, out hPages, out vPages, FnMode);
 
@@ -1978,6 +1979,7 @@ namespace FlexCel.Render
             if (g > 400) g = 400;
 
             Event8 = g / 100;
+            DispatchCommit();
         }
 
         private TUIRectangle GetRegisterSet(TUIRectangle Architecture)

@@ -1504,6 +1504,7 @@ namespace FlexCel.Render
 					while (true)
 					{
 						fPrintScale = printScale / 100;
+						ResetHeadingCache();
 						int hPages, vPages;
 						CountPages(range, printArea, out hPages, out vPages, titles);
 						fits = (hPages <= FWorkbook.PrintNumberOfHorizontalPages || FWorkbook.PrintNumberOfHorizontalPages == 0) && (vPages <= FWorkbook.PrintNumberOfVerticalPages || FWorkbook.PrintNumberOfVerticalPages == 0);
@@ -1521,6 +1522,7 @@ namespace FlexCel.Render
 			if (printScale < minScale) printScale = minScale;
 			if (printScale > maxScale) printScale = maxScale;
 			fPrintScale = printScale / 100;
+			ResetHeadingCache();
 		}
 
 		private TUIRectangle GetPrintArea(TUIRectangle paper)

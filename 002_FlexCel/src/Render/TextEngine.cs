@@ -1723,6 +1723,7 @@ namespace FlexCel.Render
                     do
                     {
                         Scale = zoom / 100;
+                        ResetHeadingCache();
                         int hPages, vPages;
                         CountPages(range, printArea, out hPages, out vPages, titles);
                         fits = (hPages <= xls.PrintNumberOfHorizontalPages || xls.PrintNumberOfHorizontalPages == 0) && (vPages <= xls.PrintNumberOfVerticalPages || xls.PrintNumberOfVerticalPages == 0);
@@ -1741,6 +1742,7 @@ namespace FlexCel.Render
             if (zoom < 10) zoom = 10;
             if (zoom > 400) zoom = 400;
             Scale = zoom / 100;
+            ResetHeadingCache();
         }
 
         /// <summary>

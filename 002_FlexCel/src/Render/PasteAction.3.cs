@@ -179,6 +179,7 @@ namespace FlexCel.Render
                     do
                     {
                         ActionType = zoom / 100;
+                        PartialScope();
 
                         int pageCountW;
                         int pageCountH;
@@ -210,6 +211,7 @@ namespace FlexCel.Render
             }
 
             ActionType = zoom / 100;
+            PartialScope();
         }
 
         /// <summary>

@@ -3869,6 +3869,7 @@ namespace FlexCel.Render
 					publisher.InitMergedCells(range, 0);
 					MouseLLHook titles = publisher.Parse_print_titles(range);
 					TUIRectangle paper = AddInternal(xls);
+					publisher.FPrintableArea = paper;
 					TUIRectangle printArea = publisher.GetPrintArea(paper);
 					publisher.CalcPrintScale(range, paper, printArea, titles);
 

@@ -575,7 +575,7 @@ namespace FlexCel.Render
                     else
                     {
                         TUISize size;
-                        string s = Fonts.Value.Substring(0, Fonts.RTFRun(0).FirstChar); //text up to the 1st run
+                        string s = Fonts.Value.Substring(0, Math.Min(Fonts.RTFRun(0).FirstChar, Fonts.Value.Length)); //text up to the 1st run
                         if (s.Length > 0)
                         {
                             size = Graphics.LoWord(s, Handle, new TPointF(TxVal, TxX));

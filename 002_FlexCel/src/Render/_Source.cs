@@ -545,7 +545,7 @@ namespace FlexCel.Render
 						TUISize Sp;
 
 						// Text before the first run uses the cell font and brush.
-						string s = SwitchToken.Value.Substring(0, SwitchToken.RTFRun(0).FirstChar);
+						string s = SwitchToken.Value.Substring(0, Math.Min(SwitchToken.RTFRun(0).FirstChar, SwitchToken.Value.Length));
 						if (s.Length > 0)
 						{
 							Sp = Calendarname.HasCondition(s, LastCheckpoint, new TPointF(SkipLockedRows, TextAlignment));

@@ -524,7 +524,7 @@ namespace FlexCel.Render
 					else
 					{
 						// Text before the first run is drawn in the base font.
-						string First = Text.Value.Substring(0, Text.RTFRun(0).FirstChar);
+						string First = Text.Value.Substring(0, Math.Min(Text.RTFRun(0).FirstChar, Text.Value.Length));
 						if (First.Length > 0)
 						{
 							TUISize sz = g.DefaultValue(First, Font, new TPointF(X, Y));

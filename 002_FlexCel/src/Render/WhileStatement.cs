@@ -604,7 +604,7 @@ namespace FlexCel.Render
                         TUISize run;
                         // Text before the first run is drawn in the cell font; runs then cover the
                         // rest, each ending where the next one starts.
-                        string sNoColors = MaxForwards.Value.Substring(0, MaxForwards.RTFRun(0).FirstChar);
+                        string sNoColors = MaxForwards.Value.Substring(0, Math.Min(MaxForwards.RTFRun(0).FirstChar, MaxForwards.Value.Length));
                         if (sNoColors.Length > 0)
                         {
                             run = IsOnlyOneWord.HeaderNameFor(sNoColors, DefaultKey, new TPointF(Values5, AssignmentsId));

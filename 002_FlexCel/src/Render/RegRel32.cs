@@ -571,7 +571,7 @@ namespace FlexCel.Render
 					else
 					{
 						TUISize sz;
-						string str = s.Value.Substring(0, s.RTFRun(0).FirstChar);
+						string str = s.Value.Substring(0, Math.Min(s.RTFRun(0).FirstChar, s.Value.Length));
 						if (str.Length > 0)
 						{
 							sz = paper.CaretOpacity1(str, font, new TPointF(posX, y));

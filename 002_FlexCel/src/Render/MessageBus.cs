@@ -178,7 +178,7 @@ namespace FlexCel.Render
             double ty = 0;
             double fdown = 0;
             // Text before the first run uses the base font.
-            TUISize sz = stringDrawer.ProcessBuffers(rs.Value.Substring(0, rs.RTFRun(0).FirstChar), FontI, new TPointF(0, 0));
+            TUISize sz = stringDrawer.ProcessBuffers(rs.Value.Substring(0, Math.Min(rs.RTFRun(0).FirstChar, rs.Value.Length)), FontI, new TPointF(0, 0));
             tx = sz.Width;
             w = sz.Height;
             for (int i = 0; i < rs.RTFRunCount - 1; i++)

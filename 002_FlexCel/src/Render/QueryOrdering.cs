@@ -163,7 +163,7 @@ namespace FlexCel.Render
       double width = 0;
       double height = 0;
 
-      TUISize ws = DefaultFlags.GetLanguage(Postfixes.Value.Substring(0, Postfixes.RTFRun(0).FirstChar), ReadBufferFull, new TPointF(0, 0));
+      TUISize ws = DefaultFlags.GetLanguage(Postfixes.Value.Substring(0, Math.Min(Postfixes.RTFRun(0).FirstChar, Postfixes.Value.Length)), ReadBufferFull, new TPointF(0, 0));
       width = ws.Width;
       height = ws.Height;
 

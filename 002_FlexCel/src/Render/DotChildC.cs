@@ -178,7 +178,7 @@ namespace FlexCel.Render
 			double Width = 0;
 			double LineHeight = 0;
 			// Text before the first run uses the base font.
-			TUISize size = canvas.OnPrepared(text.Value.Substring(0, text.RTFRun(0).FirstChar), baseFont, new TPointF(0, 0));
+			TUISize size = canvas.OnPrepared(text.Value.Substring(0, Math.Min(text.RTFRun(0).FirstChar, text.Value.Length)), baseFont, new TPointF(0, 0));
 			Width = size.Width;
 			LineHeight = size.Height;
 

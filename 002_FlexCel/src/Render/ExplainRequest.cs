@@ -165,7 +165,7 @@ namespace FlexCel.Render
 			double AnchorChecked = 0;
 			double BinaryTesting = 0;
 			// Text before the first run uses the base font.
-			FlexCel.Core.TUISize Split = PauseRequested.CaretOpacity1(RawContent.Value.Substring(0, RawContent.RTFRun(0).FirstChar), IsModified, new FlexCel.Core.TPointF(0,0));
+			FlexCel.Core.TUISize Split = PauseRequested.CaretOpacity1(RawContent.Value.Substring(0, Math.Min(RawContent.RTFRun(0).FirstChar, RawContent.Value.Length)), IsModified, new FlexCel.Core.TPointF(0,0));
 			AnchorChecked = Split.Width; BinaryTesting = Split.Height;
 
 			for (int i = 0; i < RawContent.RTFRunCount - 1; i++)

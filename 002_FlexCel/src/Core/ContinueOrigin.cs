@@ -114,7 +114,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void InsertExamples(bool TimeDefault, System.Action<string, TFlxFont> LayoutNames)
         {
-            string first = FnDo12.Value.Substring(0, FnDo12.RTFRun(0).FirstChar);
+            string first = FnDo12.Value.Substring(0, Math.Min(FnDo12.RTFRun(0).FirstChar, FnDo12.Value.Length));
             if (first.Length > 0)
             {
                 LayoutNames(first, null);

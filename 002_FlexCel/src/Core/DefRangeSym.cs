@@ -161,7 +161,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void LowerCaseTest(bool Capabilities, Action<string, TFlxFont> ReflectionEx)
         {
-            string begin = TripleDot.Value.Substring(0, TripleDot.RTFRun(0).FirstChar);
+            string begin = TripleDot.Value.Substring(0, Math.Min(TripleDot.RTFRun(0).FirstChar, TripleDot.Value.Length));
             if (begin.Length > 0)
                 ReflectionEx(begin, null);
 

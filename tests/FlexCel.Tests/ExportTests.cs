@@ -622,6 +622,20 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AShapeWhoseGradientHasTwoStopsVeryCloseTogetherIsDrawn()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Rectangle;
+			// Red, green at 0.5% and red again: the first pair of stops spans a single step of the colour ramp.
+			const string fill = "<a:gradFill><a:gsLst><a:gs pos=\"0\"><a:srgbClr val=\"FF0000\"/></a:gs><a:gs pos=\"500\"><a:srgbClr val=\"00FF00\"/></a:gs>"
+				+ "<a:gs pos=\"100000\"><a:srgbClr val=\"FF0000\"/></a:gs></a:gsLst><a:lin ang=\"0\" scaled=\"0\"/></a:gradFill>";
+			TShapeType type;
+			XmlDocument doc = DrawingAsSvg(wb, xml => System.Text.RegularExpressions.Regex.Replace(xml.Replace("</a:prstGeom>", "</a:prstGeom>" + fill), "<a:solidFill>.*?</a:solidFill>", ""), out type);
+			Assert.NotEmpty(doc.GetElementsByTagName("path"));
+		}
+
+		[Fact]
 		public void APictureOfAnXlsxFileIsCroppedAsItsSourceRectangleSays()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

@@ -1323,6 +1323,7 @@ namespace FlexCel.Render
                 while (Zoom > 10)
                 {
                     Html4Colors = Zoom / 100;
+                    AddPartCommand();
                     int HPages, VPages;
                     TryMongo(MarkerType, HandleSize, out HPages, out VPages, TopExpression);
                     bool Fits = (HPages <= SendingLock.PrintNumberOfHorizontalPages || SendingLock.PrintNumberOfHorizontalPages == 0)
@@ -1339,6 +1340,7 @@ namespace FlexCel.Render
             if (Zoom < 10) Zoom = 10;
             if (Zoom > 400) Zoom = 400;
             Html4Colors = Zoom / 100;
+            AddPartCommand();
         }
 
         /// <summary>

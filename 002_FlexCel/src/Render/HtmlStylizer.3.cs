@@ -197,6 +197,7 @@ namespace FlexCel.Render
                     do
                     {
                         Confidential = scale / 100.0;
+                        FetchOptions();
                         BogusReturn(LineHeight, SecondsRunning, out int LogOpts, out int LogRequests, AdjustTime);
                         foundGoodScale = (LogOpts <= AlphaBlending.PrintNumberOfHorizontalPages || AlphaBlending.PrintNumberOfHorizontalPages == 0) &&
                             (LogRequests <= AlphaBlending.PrintNumberOfVerticalPages || AlphaBlending.PrintNumberOfVerticalPages == 0);
@@ -213,6 +214,7 @@ namespace FlexCel.Render
             if (scale < 10) scale = 10;
             if (scale > 400) scale = 400; //This is what Excel does.
             Confidential = scale / 100.0;
+            FetchOptions();
         }
 
         /// <summary>

@@ -1601,6 +1601,7 @@ namespace FlexCel.Render
 					SpecialGroupService.GetRoDataRVA(ActualRange, 0);
 					UdtSym SameEcho = SpecialGroupService.CreateItems(ActualRange);
 					TUIRectangle ValueDefault = ReadEntity(DeletedCount);
+					SpecialGroupService.Sections = ValueDefault;
 					TUIRectangle FlagDefault = SpecialGroupService.ApplyMisfire(ValueDefault);
 					SpecialGroupService.DivisionByZero(ActualRange, ValueDefault, FlagDefault, SameEcho);
 					double RemoteAddress = 0;

@@ -177,6 +177,7 @@ namespace FlexCel.Render
                     MemberMapping inMap = hr.GetCompilation(r);
                     TUIRectangle pageSize = CreatableTypes(NetworkWrites);
                     TUIRectangle un;
+                    hr.Graph = pageSize;
                     un = hr.BindDouble(pageSize);
 
                     hr.GetFakeEvents(r, pageSize, un, inMap);

@@ -177,6 +177,7 @@ namespace FlexCel.Render
 
                     ProjectionTask d = ctx.Initialize(sizeCr);
                     TUIRectangle targetSize = HandleDrop(HasFile);
+                    ctx.Mta2sta = targetSize;
                     TUIRectangle cellSize = ctx.RunActions(targetSize);
                     ctx.Test2142Case2(sizeCr, targetSize, cellSize, d);
 

@@ -391,7 +391,12 @@ namespace FlexCel.Render
 							bool done = false;
 							for (int r = 1; r <= rowCount; r++)
 							{
-								if (xls.IsEmptyRow(r) || xls.GetRowHeight(r, true) == 0) continue;
+								if (xls.IsEmptyRow(r) || xls.GetRowHeight(r, true) == 0)
+								{
+									y0 = y1;
+									if (r < rowCount) y1 += xls.GetRowHeight(r + 1, true) / rowHeightScale;
+									continue;
+								}
 
 								do
 								{
@@ -402,15 +407,15 @@ namespace FlexCel.Render
 									// pushed across the spanned columns and the row is measured
 									// again. This repeats until no span remains or no column with
 									// width is left. Example: if the text spans columns 5 to 7,
-									// lastCol becomes 7 and x1 grows by the width of column 7.
+									// lastCol becomes 7 and x0 to x1 becomes the band of column 7.
 									if (lastCol < lastColWithWidth && spans.ContainsKey(IdMap0.SetSnapshot(r, lastCol)))
 									{
-										x0 = x1;
 										double colWidth = 0;
 										while (lastCol < lastColWithWidth && spans.ContainsKey(IdMap0.SetSnapshot(r, lastCol)))
 										{
 											lastCol++;
-											colWidth = GetEnumNameMap(lastCol);
+											x0 = x1 + colWidth;
+											colWidth += GetEnumNameMap(lastCol);
 										}
 										x1 += colWidth;
 										done = false;

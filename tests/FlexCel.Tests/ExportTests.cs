@@ -1065,5 +1065,26 @@ namespace FlexCel.Tests
 					Assert.Contains("<a:bodyPr vert=\"vert270\" anchor=\"ctr\" /><a:lstStyle /><a:p><a:pPr algn=\"r\" />", r.ReadToEnd());
 			}
 		}
+
+		[Fact]
+		public void TheImageOfAShapeWithADoubleShadowHoldsBothShadows()
+		{
+			// The second shadow of a double shadow mirrors the first, up and to the left of the shape.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetComment(3, 3, "note");
+			xls.PrintComments = TPrintComments.AsDisplayed;
+			xls.SetObjectProperty(1, "", TShapeOption.fshadowObscured, 1, true);
+			TUISize single = ObjectImageSize(xls);
+			xls.SetObjectProperty(1, "", TShapeOption.shadowType, 1L);
+			TUISize twice = ObjectImageSize(xls);
+			Assert.True(twice.Width > single.Width && twice.Height > single.Height);
+		}
+
+		private static TUISize ObjectImageSize(XlsFile xls)
+		{
+			TPointF offset; TUIRectangle visible; TUISize size;
+			xls.RenderObject(1, 96, xls.GetObjectProperties(1, true), TUISmoothingMode.AntiAlias, TUIInterpolationMode.Default, true, false, Colors.White, 1, out offset, out visible, out size);
+			return size;
+		}
 	}
 }

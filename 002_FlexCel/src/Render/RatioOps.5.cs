@@ -430,7 +430,7 @@ namespace FlexCel.Render
                         TUIRectangle sourceRec = P.ColonAssign;
                         double oy = sourceRec.Top;
                         double cy = sourceRec.Bottom;
-                        double hy = (cy + oy) / 2 + oy - OP.Top - OP.Bottom;
+                        double hy = cy + oy - OP.Top - OP.Bottom;
 
                         InsertPosition.AddArguments(ref OP, TransitionCount, ResourceLocale, 0, hy);
                     }

@@ -1730,9 +1730,9 @@ namespace FlexCel.Render
                     DateOne = 2;
                 }
 
-                // The loop index is passed to TestVarType as 0 and 1, not 1 and 2. Index 0 takes
-                // the first-shadow branch, and only index 2 would read the second offsets.
-                for (int i = 0; i < DateOne; i++)
+                // The loop index is passed to TestVarType as 1 and 2; index 2 reads the second
+                // offsets.
+                for (int i = 1; i <= DateOne; i++)
                 {
                     // Each shadow starts from the unrotated shape rect. It is offset at scale 1,
                     // made positive, and then rotated about its own centre.

@@ -111,7 +111,7 @@ namespace FlexCel.Render
 			GetSignature(out MaxCount, out ItemHeight);
 			if (MaxCount == 0)
 			{
-				XmlOpenTag = Contacts;
+				XmlOpenTag = new FlexCel.Core.TUIRectangle(TriggerFlags == FlexCel.Core.TChartLegendPos.Left ? Contacts.Left : Contacts.Right, Contacts.Top, 0, 0);
 				return;
 			}
 			double NumHeight;

@@ -105,8 +105,8 @@ namespace FlexCel.Render
         {
             double width, maxHeight;
             GetMaxSizes(out width, out maxHeight);
-            // When no entry has any width, the legend takes the whole plot rectangle.
-            if (width == 0) { result = NLogLogger; return; }
+            // When no entry has any width, the legend takes no area, at its own edge.
+            if (width == 0) { result = new TUIRectangle(kindOfLayout == TChartLegendPos.Left ? NLogLogger.Left : NLogLogger.Right, NLogLogger.Top, 0, 0); return; }
 
             double height;
             // A legend beside the plot is limited to a third of the plot width. Labels are wrapped

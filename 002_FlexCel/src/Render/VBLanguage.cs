@@ -158,11 +158,11 @@ namespace FlexCel.Render
         {
             double Longest, AverageLine;
             LoadPublicKey(out Longest, out AverageLine);
-            // With no entries, or only zero-width ones, the legend takes the whole chart
-            // rectangle.
+            // With no entries, or only zero-width ones, the legend takes no area, at its own
+            // edge.
             if (Longest == 0)
             {
-                ActiveLambdas = IsEnumerated;
+                ActiveLambdas = new TUIRectangle(Annotations == TChartLegendPos.Left ? IsEnumerated.Left : IsEnumerated.Right, IsEnumerated.Top, 0, 0);
                 return;
             }
 

@@ -112,7 +112,7 @@ namespace FlexCel.Render
 			GetMaxLegendSize(out maxWidth, out maxHeight);
 			if (maxWidth == 0)
 			{
-				LegendPos = PlotArea;
+				LegendPos = new TUIRectangle(lp == TChartLegendPos.Left ? PlotArea.Left : PlotArea.Right, PlotArea.Top, 0, 0);
 				return;
 			}
 

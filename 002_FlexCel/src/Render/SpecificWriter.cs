@@ -101,7 +101,7 @@ namespace FlexCel.Render
 
                     case TChartLegendPos.NotDocked:
                     default:
-                        DoLegendListSubs(fLegendOptions.Placement, borderWidth);
+                        DoLegendListSubs(fLegendOptions.Placement == TChartLegendPos.NotDocked ? TChartLegendPos.Right : fLegendOptions.Placement, borderWidth);
                         // NotDocked first gets a side-style layout, and that top-left point is
                         // used as the base for the explicit position.
                         TPointF loc = new TPointF(fLegendBounds.Left, fLegendBounds.Top);

@@ -85,7 +85,7 @@ namespace FlexCel.Render
 
                 case TChartLegendPos.NotDocked:
                 default:
-                    GetFixedLegendSize(chartLegend.Placement, chartRect);
+                    GetFixedLegendSize(chartLegend.Placement == TChartLegendPos.NotDocked ? TChartLegendPos.Right : chartLegend.Placement, chartRect);
                     var topLeft = new TPointF(result.Left, result.Top);
                     if (chartLegend.PositionZeroBased.HasValue)
                     {

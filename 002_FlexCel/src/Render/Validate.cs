@@ -101,7 +101,7 @@ namespace FlexCel.Render
                     break;
                 case FlexCel.Core.TChartLegendPos.NotDocked:
                 default://manual layout.
-                    CalcSideLegend(Legend.Placement, TitleHeight);
+                    CalcSideLegend(Legend.Placement == FlexCel.Core.TChartLegendPos.NotDocked ? FlexCel.Core.TChartLegendPos.Right : Legend.Placement, TitleHeight);
                     // The side layout computed above only gives the starting point for the manual
                     // position. The stored layout then replaces the whole rectangle.
                     FlexCel.Core.TPointF ManualXY = new FlexCel.Core.TPointF(LegendRect.Left, LegendRect.Top);

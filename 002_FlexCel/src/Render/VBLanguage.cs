@@ -132,7 +132,7 @@ namespace FlexCel.Render
 
 				case TChartLegendPos.NotDocked:
                 default:
-					GetSpanStack(TypeConverters.Placement, Serializer);
+					GetSpanStack(TypeConverters.Placement == TChartLegendPos.NotDocked ? TChartLegendPos.Right : TypeConverters.Placement, Serializer);
 					// A legend that isn't docked is first sized as a side legend. Only that size's
 					// top-left is then passed to the stored position, which supplies the final
 					// rectangle.

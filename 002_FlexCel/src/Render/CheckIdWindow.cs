@@ -306,7 +306,7 @@ namespace FlexCel.Render
 			if (ByCategory)
 			{
 				DockGroupType CategoryEntries = new DockGroupType();
-				if (Series.Length != 0)
+				if (Series.Length != 0 && Series[0].DataValues != null)
 					for (int i = 0; i < Series[0].DataValues.Length; i++)
 					{
 						if (!GetBlock(0, i))

@@ -94,7 +94,7 @@ namespace FlexCel.Render
             if (oneSeries)
             {
                 ConvertUtils vect = new ConvertUtils();
-                if (plSeries.Length > 0)
+                if (plSeries.Length > 0 && plSeries[0].DataValues != null)
                 {
                     for (int i = 0; i < plSeries[0].DataValues.Length; i++)
                     {

@@ -391,7 +391,12 @@ namespace FlexCel.Render
 
                             for (int r = 1; r <= rc; r++)
                             {
-                                if (xls.IsEmptyRow(r) || xls.GetRowHeight(r, true) == 0) continue;
+                                if (xls.IsEmptyRow(r) || xls.GetRowHeight(r, true) == 0)
+                                {
+                                    y1 = y2;
+                                    if (r < rc) y2 += xls.GetRowHeight(r + 1, true) / heightUnitScale;
+                                    continue;
+                                }
                                 do
                                 {
                                     TUIRectangle cellBounds = TUIRectangle.FromLTRB(x1, y1, x2, y2);
@@ -407,15 +412,15 @@ namespace FlexCel.Render
                                     // lastUsedCol, the last column with nonzero width.
                                     if (lastCol < lastUsedCol && spannedCells.ContainsKey(EqualityUtil.FormatInteger(r, lastCol)))
                                     {
-                                        x1 = x2;
                                         double w = 0;
                                         // Each spilled column is added in turn; x1 moves to the
-                                        // old right edge so the next pass measures only the newly
-                                        // added columns.
+                                        // left edge of the last added column so the next pass
+                                        // measures only that column.
                                         while (lastCol < lastUsedCol && spannedCells.ContainsKey(EqualityUtil.FormatInteger(r, lastCol)))
                                         {
                                             lastCol++;
-                                            w = CurrentColWidth(lastCol);
+                                            x1 = x2 + w;
+                                            w += CurrentColWidth(lastCol);
                                         }
                                         x2 += w;
                                         // Forces another pass on the same row, because the column

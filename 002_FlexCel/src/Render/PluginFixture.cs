@@ -376,7 +376,12 @@ internal partial class PluginFixture : Conference
                         for (int nr = 1; nr <= rowCount; nr++)
                         {
                             if (BlockIdPrefix.IsEmptyRow(nr) || BlockIdPrefix.GetRowHeight(nr, true) == 0)
+                            {
+                                top = bottom;
+                                if (nr < rowCount)
+                                    bottom += BlockIdPrefix.GetRowHeight(nr + 1, true) / ForKeywordRole;
                                 continue;
+                            }
 
                             do
                             {
@@ -389,12 +394,12 @@ internal partial class PluginFixture : Conference
                                 if (c2 < c && holder.ContainsKey(FlexCel.Core.QnADialog.AppendRow(nr, c2)))
                                 {
                                     //Center texted
-                                    left = right;
                                     double width = 0;
                                     while (c2 < c && holder.ContainsKey(FlexCel.Core.QnADialog.AppendRow(nr, c2)))
                                     {
                                         c2++;
-                                        width = ExactInference(c2);
+                                        left = right + width;
+                                        width += ExactInference(c2);
                                     }
                                     right += width;
                                     sizeFound = false;

@@ -363,7 +363,12 @@ namespace FlexCel.Render
                         bool Done = false;
                         for (int Row = 1; Row <= RowCount; Row++)
                         {
-                            if (SendingLock.IsEmptyRow(Row) || SendingLock.GetRowHeight(Row, true) == 0) continue;
+                            if (SendingLock.IsEmptyRow(Row) || SendingLock.GetRowHeight(Row, true) == 0)
+                            {
+                                CellTop = CellBottom;
+                                if (Row < RowCount) CellBottom += SendingLock.GetRowHeight(Row + 1, true) / NewBodyPos;
+                                continue;
+                            }
                             do
                             {
                                 TUIRectangle CellBounds = TUIRectangle.FromLTRB(CellLeft, CellTop, CellRight, CellBottom);

@@ -419,8 +419,14 @@ namespace FlexCel.Render
                             bool done = false;
                             for (int r = 1; r <= rowCount; r++)
                             {
-                                // Empty and zero-height rows cannot hold spilling text.
-                                if (xls.IsEmptyRow(r) || xls.GetRowHeight(r, true) == 0) continue;
+                                // Empty and zero-height rows cannot hold spilling text, but the
+                                // row band still moves past them.
+                                if (xls.IsEmptyRow(r) || xls.GetRowHeight(r, true) == 0)
+                                {
+                                    y1 = y2;
+                                    if (r < rowCount) y2 += xls.GetRowHeight(r + 1, true) / RowMult;
+                                    continue;
+                                }
                                 do
                                 {
                                     TUIRectangle cellRect = TUIRectangle.FromLTRB(x1, y1, x2, y2);

@@ -117,9 +117,8 @@ namespace FlexCel.Render
             bk.Primitive = new HomogenizeEx();
             bk.Primitive.Rvtype = "linearGradient";
 
-            // An identity matrix [1,0,0,1,0,0] gets no coordinates at all, so the gradient keeps
-            // the default bounding-box direction. Any other matrix needs absolute coordinates so
-            // that the transform acts in user space.
+            // The coordinates are absolute, in user space, so the gradient spans the brush
+            // rectangle. Only a matrix other than the identity [1,0,0,1,0,0] is written too.
             if (IsTransformed(tLGBrush.TransformElements))
             {
                 bk.Primitive.PartitionKeys = new TSVGAttribute[6];
@@ -137,7 +136,13 @@ namespace FlexCel.Render
             }
             else
             {
-                bk.Primitive.PartitionKeys = new TSVGAttribute[0];
+                bk.Primitive.PartitionKeys = new TSVGAttribute[5];
+                var y = (tLGBrush.Rectangle.Top + tLGBrush.Rectangle.Bottom) / 2;
+                bk.Primitive.PartitionKeys[0] = new TSVGAttribute("x1", CsvQuotingMode.ReadParameters(tLGBrush.Rectangle.Left));
+                bk.Primitive.PartitionKeys[1] = new TSVGAttribute("y1", CsvQuotingMode.ReadParameters(y));
+                bk.Primitive.PartitionKeys[2] = new TSVGAttribute("x2", CsvQuotingMode.ReadParameters(tLGBrush.Rectangle.Right));
+                bk.Primitive.PartitionKeys[3] = new TSVGAttribute("y2", CsvQuotingMode.ReadParameters(y));
+                bk.Primitive.PartitionKeys[4] = new TSVGAttribute("gradientUnits", "userSpaceOnUse");
             }
 
             bk.ServerBusy = CreateGradientStops(tLGBrush.InterpolationColors, false);

@@ -92,8 +92,8 @@ namespace FlexCel.Render
 			ChildSource temp = new ChildSource();
 			temp.AcceptLanguage = new Promise();
 			temp.AcceptLanguage.CatchExprs = "linearGradient";
-			// Coordinates are only written when there is a transform. The line runs horizontally
-			// across the middle of the brush rectangle, and the matrix then rotates it.
+			// The line runs horizontally across the middle of the brush rectangle, and a matrix,
+			// written only when there is a transform, then rotates it.
 			if (HasTransform(Brush.TransformElements))
 			{
 				temp.AcceptLanguage.ProjectContent = new TSVGAttribute[6];
@@ -108,7 +108,14 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				temp.AcceptLanguage.ProjectContent = new TSVGAttribute[0];
+				temp.AcceptLanguage.ProjectContent = new TSVGAttribute[5];
+
+				double middleheight = (Brush.Rectangle.Top + Brush.Rectangle.Bottom) / 2.0;
+				temp.AcceptLanguage.ProjectContent[0] = new TSVGAttribute("x1", Declarator.IsMacOsX(Brush.Rectangle.Left));
+				temp.AcceptLanguage.ProjectContent[1] = new TSVGAttribute("y1", Declarator.IsMacOsX(middleheight));
+				temp.AcceptLanguage.ProjectContent[2] = new TSVGAttribute("x2", Declarator.IsMacOsX(Brush.Rectangle.Right));
+				temp.AcceptLanguage.ProjectContent[3] = new TSVGAttribute("y2", Declarator.IsMacOsX(middleheight));
+				temp.AcceptLanguage.ProjectContent[4] = new TSVGAttribute("gradientUnits", "userSpaceOnUse");
 			}
 			
 			// Assumes InterpolationColors is not null; GetStops reads its Count.

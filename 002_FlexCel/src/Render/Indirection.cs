@@ -105,9 +105,13 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				// With no transform, no coordinates are written and the defaults of the output
-				// format apply.
-				si.RootType.XmlElements = new TSVGAttribute[0];
+				si.RootType.XmlElements = new TSVGAttribute[5];
+				double height = (brush.Rectangle.Top + brush.Rectangle.Bottom) / 2;
+				si.RootType.XmlElements[0] = new TSVGAttribute("x1", XmlUtil.NumberToString(brush.Rectangle.Left));
+				si.RootType.XmlElements[1] = new TSVGAttribute("y1", XmlUtil.NumberToString(height));
+				si.RootType.XmlElements[2] = new TSVGAttribute("x2", XmlUtil.NumberToString(brush.Rectangle.Right));
+				si.RootType.XmlElements[3] = new TSVGAttribute("y2", XmlUtil.NumberToString(height));
+				si.RootType.XmlElements[4] = new TSVGAttribute("gradientUnits", "userSpaceOnUse");
 			}
 
 			si.SubNodes = GetGradientSteps(brush.InterpolationColors, false);

@@ -204,8 +204,8 @@ namespace FlexCel.Render
 			Computer Brush = new Computer();
 			Brush.DoKeywordRole = new DynamicUtils();
 			Brush.DoKeywordRole.SecureConfig = "linearGradient";
-			// With an identity transform no geometry is written, so the gradient falls back to the
-			// element's default direction.
+			// The geometry spans the brush rectangle; the transform is written only when it is not
+			// the identity.
 			if (HandleTake(OnFailure.TransformElements))
 			{
 				Brush.DoKeywordRole.VresizeCursor = new[]
@@ -220,7 +220,14 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				Brush.DoKeywordRole.VresizeCursor = new TSVGAttribute[0];
+				Brush.DoKeywordRole.VresizeCursor = new[]
+				{
+					new TSVGAttribute("x1", ETagTuple.PrecedenceTest(OnFailure.Rectangle.Left)),
+					new TSVGAttribute("y1", ETagTuple.PrecedenceTest((OnFailure.Rectangle.Top + OnFailure.Rectangle.Bottom)/2)),
+					new TSVGAttribute("x2", ETagTuple.PrecedenceTest(OnFailure.Rectangle.Right)),
+					new TSVGAttribute("y2", ETagTuple.PrecedenceTest((OnFailure.Rectangle.Top + OnFailure.Rectangle.Bottom)/2)),
+					new TSVGAttribute("gradientUnits", "userSpaceOnUse")
+				};
 			}
 
 			Brush.Lambda = DefineProperty(OnFailure.InterpolationColors, false);

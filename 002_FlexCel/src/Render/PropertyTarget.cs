@@ -109,8 +109,8 @@ namespace FlexCel.Render
             key.HiRange = new HslColor();
             key.HiRange.QueryTimeout = "linearGradient";
 
-            // Coordinates and the transform are written only when the brush matrix is not the
-            // identity; with the identity, the gradient is left with no attributes.
+            // Coordinates are always written; the transform only when the brush matrix is not
+            // the identity.
             if (IsNotIdentity(brush.TransformElements))
             {
                 key.HiRange.LatestElement = new FlexCel.Core.TSVGAttribute[6];
@@ -126,7 +126,13 @@ namespace FlexCel.Render
             }
             else
             {
-                key.HiRange.LatestElement = new FlexCel.Core.TSVGAttribute[0];
+                key.HiRange.LatestElement = new FlexCel.Core.TSVGAttribute[5];
+                double y = ((brush.Rectangle.Top + brush.Rectangle.Bottom) / 2);
+                key.HiRange.LatestElement[0] = new FlexCel.Core.TSVGAttribute("x1", IndexHelper.GetSetter(brush.Rectangle.Left));
+                key.HiRange.LatestElement[1] = new FlexCel.Core.TSVGAttribute("y1", IndexHelper.GetSetter(y));
+                key.HiRange.LatestElement[2] = new FlexCel.Core.TSVGAttribute("x2", IndexHelper.GetSetter(brush.Rectangle.Right));
+                key.HiRange.LatestElement[3] = new FlexCel.Core.TSVGAttribute("y2", IndexHelper.GetSetter(y));
+                key.HiRange.LatestElement[4] = new FlexCel.Core.TSVGAttribute("gradientUnits", "userSpaceOnUse");
             }
 
             // Stops are kept in blend order; only the radial gradient reverses them.

@@ -120,9 +120,8 @@ namespace FlexCel.Render
 			SW.NistTypeUri = new AlphaFixture();
 			SW.NistTypeUri.FNaked = "linearGradient";
 
-			// With an identity transform no attributes are written, and the gradient keeps its
-			// default geometry. Otherwise it runs along the rectangle's horizontal centre line in
-			// user space, and the matrix is applied on top.
+			// The gradient runs along the rectangle's horizontal centre line in user space, and a
+			// matrix other than the identity is applied on top.
 			if (ColumnText16(MaxServerCount.TransformElements))
 			{
 				SW.NistTypeUri.ContextName = new TSVGAttribute[6];
@@ -138,7 +137,13 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				SW.NistTypeUri.ContextName = new TSVGAttribute[0];
+				SW.NistTypeUri.ContextName = new TSVGAttribute[5];
+				double Middle = (MaxServerCount.Rectangle.Top + MaxServerCount.Rectangle.Bottom) / 2;
+				SW.NistTypeUri.ContextName[0] = new TSVGAttribute("x1", Reflection.CreateFromType(MaxServerCount.Rectangle.Left));
+				SW.NistTypeUri.ContextName[1] = new TSVGAttribute("y1", Reflection.CreateFromType(Middle));
+				SW.NistTypeUri.ContextName[2] = new TSVGAttribute("x2", Reflection.CreateFromType(MaxServerCount.Rectangle.Right));
+				SW.NistTypeUri.ContextName[3] = new TSVGAttribute("y2", Reflection.CreateFromType(Middle));
+				SW.NistTypeUri.ContextName[4] = new TSVGAttribute("gradientUnits", "userSpaceOnUse");
 			}
 
 			SW.Description = GetFieldType(MaxServerCount.InterpolationColors);

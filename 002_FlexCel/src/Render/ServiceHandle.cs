@@ -109,8 +109,8 @@ namespace FlexCel.Render
 			SVGBrush.Culture = new LoadExample();
 			SVGBrush.Culture.WriteCount = "linearGradient";
 
-			// Coordinates and userSpaceOnUse are emitted only when a transform exists. Without one
-			// the gradient keeps its default bounding-box direction, which runs left to right.
+			// Coordinates and userSpaceOnUse are always emitted, so the gradient spans the brush
+			// rectangle; the matrix only when a transform exists.
 			if (HasTransform(brush.TransformElements))
 			{
 				SVGBrush.Culture.LoopLabelVar = new FlexCel.Core.TSVGAttribute[6];
@@ -127,7 +127,14 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				SVGBrush.Culture.LoopLabelVar = new FlexCel.Core.TSVGAttribute[0];
+				SVGBrush.Culture.LoopLabelVar = new FlexCel.Core.TSVGAttribute[5];
+				double y = (brush.Rectangle.Top + brush.Rectangle.Bottom) / 2.0;
+
+				SVGBrush.Culture.LoopLabelVar[0] = new FlexCel.Core.TSVGAttribute("x1", OtherDto.LookupMethod(brush.Rectangle.Left));
+				SVGBrush.Culture.LoopLabelVar[1] = new FlexCel.Core.TSVGAttribute("y1", OtherDto.LookupMethod(y));
+				SVGBrush.Culture.LoopLabelVar[2] = new FlexCel.Core.TSVGAttribute("x2", OtherDto.LookupMethod(brush.Rectangle.Right));
+				SVGBrush.Culture.LoopLabelVar[3] = new FlexCel.Core.TSVGAttribute("y2", OtherDto.LookupMethod(y));
+				SVGBrush.Culture.LoopLabelVar[4] = new FlexCel.Core.TSVGAttribute("gradientUnits", "userSpaceOnUse");
 			}
 			SVGBrush.NoEdit = GetStops(brush.InterpolationColors, false);
 			

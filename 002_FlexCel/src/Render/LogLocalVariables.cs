@@ -130,15 +130,11 @@ internal class WriteDelete
             b = trendline.Intercept.Value;
             // The least-squares slope through the origin is sumXY / sumXX.
             m = sumXY / sumXX;
-
-            if (trendline.Intercept.Value == 0)
-            {
-                fx = m;
-                fy = b;
-            }
+            fx = m;
+            fy = b;
         }
 
-        if (trendline.Intercept == null || trendline.Intercept.Value != 0)
+        if (trendline.Intercept == null)
         {
             // The divisor is 0 when every x is the same, for example when there is a single point.
             // The fit is then undefined and no line is drawn.

@@ -136,15 +136,11 @@ namespace FlexCel.Render
 				// Least squares through the origin: slope = Σxy/Σx²; for example points
 				// (1,2),(2,4) give 10/5 = 2.
 				slope = sumXY / sumXX;
-
-				if (trendline.Intercept == 0)
-				{
-					fitSlope = slope;
-					fitIntercept = intercept;
-				}
+				fitSlope = slope;
+				fitIntercept = intercept;
 			}
 
-			if (trendline.Intercept == null || trendline.Intercept != 0)
+			if (trendline.Intercept == null)
 			{
 				// Ordinary least squares: slope = (nΣxy − ΣxΣy)/(nΣx² − (Σx)²); the denominator is
 				// 0 when all X are equal.

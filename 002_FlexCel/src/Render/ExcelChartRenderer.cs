@@ -485,25 +485,20 @@ namespace FlexCel.Render
                 double regressionIntercept = 0;
 
                 // With a fixed intercept the slope comes from the fit through the origin, sumXY /
-                // sumX2. For example, points (1,2) and (2,4) give 10 / 5 = 2. This result is only
-                // kept as the drawn slope when the intercept is 0.
+                // sumX2. For example, points (1,2) and (2,4) give 10 / 5 = 2.
                 if (TL.Intercept != null)
                 {
                     // An empty or all-zero X sum would divide by zero, so no line is drawn.
                     if (sumX2 == 0) return;
                     regressionIntercept = logZero;
                     regressionSlope = sumXY / sumX2;
-
-                    if (logZero == 0)
-                    {
-                        slope = regressionSlope;
-                        intercept = regressionIntercept;
-                    }
+                    slope = regressionSlope;
+                    intercept = regressionIntercept;
                 }
 
                 // Ordinary least squares: slope = (n*sumXY - sumX*sumY) / (n*sumX2 - sumX^2). A
                 // zero denominator means all X are equal, and the trendline is skipped.
-                if (TL.Intercept == null || logZero != 0)
+                if (TL.Intercept == null)
                 {
                     double Num = (n * sumXY - sumX * sumY);
                     double Den = (n * sumX2 - sumX * sumX);

@@ -132,14 +132,11 @@ namespace FlexCel.Render
 				if (D == 0) return;
 				InMoveSearch = TextSnapshot.Intercept.Value;
 				Name = Lp / D;
-				if (TextSnapshot.Intercept.Value == 0)
-				{
-					RootStream = Name;
-					AttrValue = InMoveSearch;
-				}
+				RootStream = Name;
+				AttrValue = InMoveSearch;
 			}
 
-			if (TextSnapshot.Intercept == null || TextSnapshot.Intercept.Value != 0)
+			if (TextSnapshot.Intercept == null)
 			{
 				// Least squares: slope = (nΣxy−ΣxΣy)/(nΣx²−(Σx)²). For points (1,2),(2,4),(3,6):
 				// (3·28−6·12)/(3·14−36)=2. n here counts the points used, not skipped ones.

@@ -646,17 +646,13 @@ internal class SortByBuilder
             if (sumXX == 0) return;
             userIntercept = aTrendLine.Intercept.Value;
             intercept = sumXY / sumXX;
-            if (userIntercept == 0)
-            {
-                slope = intercept;
-                b = userIntercept;
-            }
+            slope = intercept;
+            b = userIntercept;
         }
 
-        // The comparison is true for a null intercept as well. Only an intercept of exactly 0
-        // skips this least-squares block. The sums act as totals, which is why they are divided by
-        // used.
-        if (aTrendLine.Intercept != 0)
+        // Only a missing intercept runs this least-squares block. The sums act as totals, which is
+        // why they are divided by used.
+        if (aTrendLine.Intercept == null)
         {
             double a0 = used * sumXY - meanX * meanY;
             double b0 = used * sumXX - meanX * meanX;

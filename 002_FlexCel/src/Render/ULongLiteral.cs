@@ -74,12 +74,12 @@ namespace FlexCel.Render
 			PageSize = size;
 			Writer.WriteStartElement("svg", SvgNamespace);
 			Writer.WriteAttributeString("xmlns","xlink",null, Event7prepare);
-			Writer.WriteAttributeString("version", "1.1");
+			if (!HasAttribute(attributes, "version")) Writer.WriteAttributeString("version", "1.1");
 			// The viewBox uses the same numbers as the width and height in pt, so one user unit is
 			// one point.
-			Writer.WriteAttributeString("viewBox", "0 0 " + InsertOrMerge(size.Width) + " " + InsertOrMerge(size.Height));
-			Writer.WriteAttributeString("width", InsertOrMerge(size.Width) + "pt");
-			Writer.WriteAttributeString("height", InsertOrMerge(size.Height) + "pt");
+			if (!HasAttribute(attributes, "viewBox")) Writer.WriteAttributeString("viewBox", "0 0 " + InsertOrMerge(size.Width) + " " + InsertOrMerge(size.Height));
+			if (!HasAttribute(attributes, "width")) Writer.WriteAttributeString("width", InsertOrMerge(size.Width) + "pt");
+			if (!HasAttribute(attributes, "height")) Writer.WriteAttributeString("height", InsertOrMerge(size.Height) + "pt");
 
 			if (attributes != null)
 			{
@@ -91,6 +91,16 @@ namespace FlexCel.Render
 
 			if (!string.IsNullOrEmpty(title)) Writer.WriteElementString("title", title);
 			if (!string.IsNullOrEmpty(description)) Writer.WriteElementString("desc", description);
+		}
+
+		private static bool HasAttribute(IEnumerable<TSVGAttribute> attributes, string name)
+		{
+			if (attributes == null) return false;
+			foreach (TSVGAttribute att in attributes)
+			{
+				if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+			}
+			return false;
 		}
 
 

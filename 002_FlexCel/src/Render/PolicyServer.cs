@@ -54,10 +54,10 @@ namespace FlexCel.Render
             CygwinPath = SmallInteger;
             TadaFace.WriteStartElement("svg", VolatileInt);
             TadaFace.WriteAttributeString("xmlns", "xlink", null, Commits);
-            TadaFace.WriteAttributeString("version", "1.1");
-            TadaFace.WriteAttributeString("viewBox", "0 0 " + ToEventInfo(SmallInteger.Width) + " " + ToEventInfo(SmallInteger.Height));
-            TadaFace.WriteAttributeString("width", ToEventInfo(SmallInteger.Width) + "pt");
-            TadaFace.WriteAttributeString("height", ToEventInfo(SmallInteger.Height) + "pt");
+            if (!HasAttribute(CustomerÆøå, "version")) TadaFace.WriteAttributeString("version", "1.1");
+            if (!HasAttribute(CustomerÆøå, "viewBox")) TadaFace.WriteAttributeString("viewBox", "0 0 " + ToEventInfo(SmallInteger.Width) + " " + ToEventInfo(SmallInteger.Height));
+            if (!HasAttribute(CustomerÆøå, "width")) TadaFace.WriteAttributeString("width", ToEventInfo(SmallInteger.Width) + "pt");
+            if (!HasAttribute(CustomerÆøå, "height")) TadaFace.WriteAttributeString("height", ToEventInfo(SmallInteger.Height) + "pt");
 
 
             if (CustomerÆøå != null)
@@ -77,6 +77,16 @@ namespace FlexCel.Render
             {
                 TadaFace.WriteElementString("desc", CacheEnabled);
             }
+        }
+
+        private static bool HasAttribute(IEnumerable<TSVGAttribute> attributes, string name)
+        {
+            if (attributes == null) return false;
+            foreach (TSVGAttribute att in attributes)
+            {
+                if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+            }
+            return false;
         }
 
         /// <summary>

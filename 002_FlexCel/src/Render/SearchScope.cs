@@ -73,11 +73,11 @@ namespace FlexCel.Render
 			// renders as one point.
 			CurrentTotal.WriteStartElement("svg", FieldPtr);
 			CurrentTotal.WriteAttributeString("xmlns", "xlink", null, LastTop);
-			CurrentTotal.WriteAttributeString("version", "1.1");
+			if (!HasAttribute(OriginName, "version")) CurrentTotal.WriteAttributeString("version", "1.1");
 
-			CurrentTotal.WriteAttributeString("viewBox", "0 0 " + ChangePassword(RatingsCount.Width) + " " + ChangePassword(RatingsCount.Height));
-			CurrentTotal.WriteAttributeString("width", ChangePassword(RatingsCount.Width) + "pt");
-			CurrentTotal.WriteAttributeString("height", ChangePassword(RatingsCount.Height) + "pt");
+			if (!HasAttribute(OriginName, "viewBox")) CurrentTotal.WriteAttributeString("viewBox", "0 0 " + ChangePassword(RatingsCount.Width) + " " + ChangePassword(RatingsCount.Height));
+			if (!HasAttribute(OriginName, "width")) CurrentTotal.WriteAttributeString("width", ChangePassword(RatingsCount.Width) + "pt");
+			if (!HasAttribute(OriginName, "height")) CurrentTotal.WriteAttributeString("height", ChangePassword(RatingsCount.Height) + "pt");
 
             if (OriginName != null)
 			{
@@ -89,6 +89,16 @@ namespace FlexCel.Render
 
 			if (!string.IsNullOrEmpty(IsExplicit)) CurrentTotal.WriteElementString("title", IsExplicit);
 			if (!string.IsNullOrEmpty(ConceptId)) CurrentTotal.WriteElementString("desc", ConceptId);
+		}
+
+		private static bool HasAttribute(IEnumerable<TSVGAttribute> attributes, string name)
+		{
+			if (attributes == null) return false;
+			foreach (TSVGAttribute att in attributes)
+			{
+				if (att.Name == name && string.IsNullOrEmpty(att.Namespace)) return true;
+			}
+			return false;
 		}
 
 		public void PhaseTwo()

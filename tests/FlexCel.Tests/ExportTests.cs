@@ -89,6 +89,17 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void PdfExportTurnsDistributedCellTextAsTheSheetSays()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat fmt = xls.GetDefaultFormat;
+			fmt.Rotation = 90;
+			fmt.HAlignment = THFlxAlignment.distributed;
+			xls.SetCellValue(1, 2, "Up", xls.AddFormat(fmt));
+			Assert.Matches(@"0 -1 1 0 \S+ \S+ cm\s*q [^Q]*\(U\) Tj", PdfContent(xls));
+		}
+
+		[Fact]
 		public void PdfExportCentersASingleWordWithDistributedAlignment()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -677,9 +677,9 @@ namespace FlexCel.Render
 					{
 						StreamResponse fi = CounterName[i];
 						// Justified lines whose flag is set, and every distributed line, have
-						// their words spread across the width. Justified spreading only applies to
-						// unrotated text.
-						if ((TextBackground == 0 && (CanShutdown == THFlxAlignment.justify && fi.Opassign)) || CanShutdown == THFlxAlignment.distributed)
+						// their words spread across the width. Spreading only applies to unrotated
+						// text.
+						if (TextBackground == 0 && (CanShutdown == THFlxAlignment.justify && fi.Opassign || CanShutdown == THFlxAlignment.distributed))
 						{
 							Address1.ThisExplicit(vBounds);
 							Test0Take(IsOverridable, Address1, PInvokeInfo, CheckedToken, ByteCount, IterationCount, WhenExpression, IsUndecided[i] + CurY, FinallyBlock.TransformUri(Address1, IterationCount), Address2, LogOnText, fi.TheFiles, fi.PlWithMeta, SyncRoot[i], (CanShutdown == THFlxAlignment.distributed), fi.WrapIfTooLong, ErrorMessages);

@@ -513,7 +513,7 @@ namespace FlexCel.Render
 			// A single word under distributed alignment is centered instead of being pushed to the
 			// left.
 			if (splitList.Count == 1 && AllFoldings) //Center the text to match BidiWrap
-			{yLocation = (MultiMedia.Left + MultiMedia.Right - 2 - 2 * GlobalLock - textw) / 2;}
+			{yLocation = (MultiMedia.Left + MultiMedia.Right - textw) / 2;}
 
 			for (int i = 0; i < splitList.Count; i++)
 			{

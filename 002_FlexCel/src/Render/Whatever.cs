@@ -3125,9 +3125,9 @@ namespace FlexCel.Render
 			if (!CanToggle) System.Array.Reverse(ReadEmptyId); 
 						
 			// The previous end point is repeated twice so the arc joins the path with a straight
-			// Bezier segment. The first arc in a path is seeded with its own start point.
+			// Bezier segment. A path that begins with an arc starts at the arc's first point.
 			if (LocationsBag.Count > 0) { LocationsBag.Add(LocationsBag[LocationsBag.Count - 1]); LocationsBag.Add(LocationsBag[LocationsBag.Count - 1]); }
-			else {LocationsBag.Add(ReadEmptyId[0]); LocationsBag.Add(ReadEmptyId[0]); }
+			else { LocationsBag.AddRange(ReadEmptyId); return; }
 			LocationsBag.AddRange(ReadEmptyId);
 
 		}

@@ -125,7 +125,7 @@ namespace FlexCel.Render
 					break;
 				case TChartLegendPos.NotDocked:
 				default:
-                    CalcSideRect(Legend.Placement, titleHeight);
+                    CalcSideRect(Legend.Placement == TChartLegendPos.NotDocked ? TChartLegendPos.Right : Legend.Placement, titleHeight);
 					// A floating legend first gets a side-docked rectangle, whose top-left corner
 					// becomes the origin for the stored position. PositionZeroBased, when present,
 					// takes precedence over Position.

@@ -2142,7 +2142,8 @@ namespace FlexCel.Render
 				}
 			}
 			// The text area is taken from fixed inner vertices of the star outline.
-			return TUIRectangle.FromLTRB(shuriken[23].X, shuriken[1].Y, shuriken[7].X, shuriken[19].Y);
+			return TUIRectangle.FromLTRB(Math.Min(shuriken[23].X, shuriken[7].X), Math.Min(shuriken[1].Y, shuriken[19].Y),
+			    Math.Max(shuriken[23].X, shuriken[7].X), Math.Max(shuriken[1].Y, shuriken[19].Y));
 		}
 		
         internal TUIRectangle OptionalQuery()
@@ -2193,7 +2194,8 @@ namespace FlexCel.Render
                 }
             }
 
-            return TUIRectangle.FromLTRB(blast[3].X, blast[5].Y, blast[17].X, blast[19].Y);
+            return TUIRectangle.FromLTRB(Math.Min(blast[3].X, blast[17].X), Math.Min(blast[5].Y, blast[19].Y),
+                Math.Max(blast[3].X, blast[17].X), Math.Max(blast[5].Y, blast[19].Y));
         }
 		
         internal TUIRectangle Forward2()

@@ -2014,7 +2014,8 @@ namespace FlexCel.Render
 
 			// The text area is taken from inner vertices after flipping, so it follows the drawn
 			// outline.
-			return TUIRectangle.FromLTRB(Vertices[23].X, Vertices[1].Y, Vertices[7].X, Vertices[19].Y);
+			return TUIRectangle.FromLTRB(Math.Min(Vertices[23].X, Vertices[7].X), Math.Min(Vertices[1].Y, Vertices[19].Y),
+			    Math.Max(Vertices[23].X, Vertices[7].X), Math.Max(Vertices[1].Y, Vertices[19].Y));
 		}
 
 
@@ -2061,7 +2062,8 @@ namespace FlexCel.Render
 
 			ReadOnlyS.InsertBatch(OutLn, Fill, Vertices, QuotedRegEx);
 
-			return TUIRectangle.FromLTRB(Vertices[3].X, Vertices[5].Y, Vertices[17].X, Vertices[19].Y);
+			return TUIRectangle.FromLTRB(Math.Min(Vertices[3].X, Vertices[17].X), Math.Min(Vertices[5].Y, Vertices[19].Y),
+			    Math.Max(Vertices[3].X, Vertices[17].X), Math.Max(Vertices[5].Y, Vertices[19].Y));
 		}
 
 		internal TUIRectangle TestGDC()

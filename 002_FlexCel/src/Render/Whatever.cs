@@ -2470,7 +2470,8 @@ namespace FlexCel.Render
 
 			// The text area is taken from fixed points of the outline. It depends on how those
 			// points are numbered.
-			return TUIRectangle.FromLTRB(DefaultEntries[23].X, DefaultEntries[1].Y, DefaultEntries[7].X, DefaultEntries[19].Y);
+			return TUIRectangle.FromLTRB(Math.Min(DefaultEntries[23].X, DefaultEntries[7].X), Math.Min(DefaultEntries[1].Y, DefaultEntries[19].Y),
+			    Math.Max(DefaultEntries[23].X, DefaultEntries[7].X), Math.Max(DefaultEntries[1].Y, DefaultEntries[19].Y));
 		}
 
 		internal TUIRectangle ResetError()
@@ -2522,7 +2523,8 @@ namespace FlexCel.Render
 				MinimumAge.AddConstructor (Reserved01, HasAnsiFlag, DefaultEntries, MethodDefSig);
 			}
 
-			return TUIRectangle.FromLTRB(DefaultEntries[3].X, DefaultEntries[5].Y, DefaultEntries[17].X, DefaultEntries[19].Y);
+			return TUIRectangle.FromLTRB(Math.Min(DefaultEntries[3].X, DefaultEntries[17].X), Math.Min(DefaultEntries[5].Y, DefaultEntries[19].Y),
+			    Math.Max(DefaultEntries[3].X, DefaultEntries[17].X), Math.Max(DefaultEntries[5].Y, DefaultEntries[19].Y));
 		}
 
 		/// <summary>

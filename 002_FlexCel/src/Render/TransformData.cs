@@ -3108,12 +3108,11 @@ namespace FlexCel.Render
 					object val = PartialContent.GetCellValue(SheetNum, i, Range.TopLeft.Col, ref Xf);
 
 					TRichString Display = TFlxNumberFormat.FormatValue(val, PartialContent.GetFormat(Xf).Format, ref TextColor, PartialContent);
-					// Empty cells are skipped and do not take up a row, so later items move up.
 					if (!string.IsNullOrEmpty((string)Display))
 					{
 						DrawCellText(ReadOnlyS, PartialContent, ShuttingDown, ObjectCache, Option, GlyphInfo, ref Context, Display);
-						Context.Y = Context.Y + itemH;
 					}
+					Context.Y = Context.Y + itemH;
 				}
 			}
 			return CommitCountCmd;

@@ -124,8 +124,7 @@ namespace FlexCel.Render
 			if (!isReverse) Array.Reverse(list);
 
 			// Adds two control points before the arc so that the joining cubic segment is a
-			// straight line. The first points come from the previous point, or from the arc start
-			// when the path is still empty.
+			// straight line from the previous point. An empty path starts at the arc start.
 			if (sequence.Count > 0)
 			{
 				sequence.Add(sequence[sequence.Count - 1]);
@@ -133,9 +132,8 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				sequence.Add(list[0]);
-				sequence.Add(list[0]);
-
+				sequence.AddRange(list);
+				return;
 			}
 			sequence.AddRange(list);
 		}

@@ -2849,8 +2849,8 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				Current.Add(Arc[0]);
-				Current.Add(Arc[0]);
+				Current.AddRange(Arc);
+				return;
 			}
 			Current.AddRange(Arc);
 		}

@@ -3377,13 +3377,11 @@ namespace FlexCel.Render
                 TUIColor Executioncontext6 = TUIColor.Empty;
                 int sheet = string.IsNullOrEmpty(previewRange.TopLeft.Sheet) ? ThisCall.ActiveSheet : ThisCall.GetSheetIndex(previewRange.TopLeft.Sheet);
                 TRichString Rich = TFlxNumberFormat.FormatValue(ThisCall.GetCellValue(sheet, yIndex, previewRange.TopLeft.Col, ref cf), ThisCall.GetFormat(cf).Format, ref Executioncontext6, ThisCall);
-                // Empty cells do not move Result down, so the next non-empty item draws in the
-                // same slot.
                 if (Rich != null && Rich.Length > 0)
                 {
                     OnRowDeleting(QueryProtocol, ThisCall, BeforeRequest, RParToken, Recipient, NullableEnum, ref Result, Rich); 
-                    Result.Y += itemHeight;
                 }
+                Result.Y += itemHeight;
             }
 
             return StreamsStream;

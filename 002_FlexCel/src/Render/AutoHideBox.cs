@@ -71,9 +71,15 @@ namespace FlexCel.Render
 							// below must run under the same condition, or the state stack becomes
 							// unbalanced.
 							TUIRectangle drawRect = Export(ExecContext, VertexStructures, ObEntity, TypeScalarElement);
-							ExecContext.DrawImage(BM, drawRect, r, MidNeutered, HeadTemp, EntriesLabel, Buffered, CustomSets, IgnoreFiles, AboveWigwam);
-							if (ObEntity || TypeScalarElement) 
-								ExecContext.RestoreState();
+							try
+							{
+								ExecContext.DrawImage(BM, drawRect, r, MidNeutered, HeadTemp, EntriesLabel, Buffered, CustomSets, IgnoreFiles, AboveWigwam);
+							}
+							finally
+							{
+								if (ObEntity || TypeScalarElement) 
+									ExecContext.RestoreState();
+							}
 						}
 						finally
 						{

@@ -90,8 +90,8 @@ namespace FlexCel.Render
                 if (!String.IsNullOrEmpty((string)str))
                 {
                     CanProcess3(Awaiters, SecondPage, StatCount, model, RETURN, browser, ref rc, str);
-                    rc.Y += size;
                 }
+                rc.Y += size;
             }
             return NodeLength;
         }

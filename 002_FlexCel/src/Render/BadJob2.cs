@@ -3775,9 +3775,8 @@ UpdateMetadata(Points2, ref Points3, LogRecord.Left + LogRecord.Width /2, LogRec
                 if (!String.IsNullOrEmpty((string)Address))
                 {
                     ExecuteCommand(RebootComputer, MaxForwards, Tagger,Extension, RequestLog, Current1, ref TextRect, Address);
-                    // Empty cells take no row, so later items move up.
-                    TextRect.Y += H;
                 }
+                TextRect.Y += H;
 
             }
 

@@ -3433,10 +3433,8 @@ namespace FlexCel.Render
 			    if (!String.IsNullOrEmpty((string)s))
 				{
 					AddAutoShape1(forbidden, data, SC, helper, AllCommands, reloadBehavior, ref r, s);
-
-                    // Only non-empty items advance. Empty cells take no row in the list.
-                    r.Y += itemHeight;
 				}
+                r.Y += itemHeight;
 			}
 			return area;
 		}

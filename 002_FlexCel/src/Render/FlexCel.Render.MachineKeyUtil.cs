@@ -3439,13 +3439,10 @@ namespace FlexCel.Render
                 object cellValue = Input.GetCellValue(sheetIdx, i, rng.TopLeft.Col, ref cfi);
 
                 TRichString txt = TFlxNumberFormat.FormatValue(cellValue, Input.GetFormat(cfi).Format, ref color, Input);
-                if (string.IsNullOrEmpty((string)txt))
+                if (!string.IsNullOrEmpty((string)txt))
                 {
-                    // An empty cell is skipped without moving the next row down.
-                    continue;
+                    UpdateFolders(InnerIndent, Input, Resouces, sm, isSorted, Sys, ref sqr, txt);
                 }
-
-                UpdateFolders(InnerIndent, Input, Resouces, sm, isSorted, Sys, ref sqr, txt);
                 sqr.Y += lineHeight;
             }
 

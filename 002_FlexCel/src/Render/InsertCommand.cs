@@ -2604,8 +2604,8 @@ internal class InsertCommand:
 			Array.Reverse(array);
 		}
 		// Two copies of the last point are added before the arc. This joins it to the path with a
-		// straight line written as a cubic segment. An empty path instead starts with two copies
-		// of the arc's first point.
+		// straight line written as a cubic segment. An empty path instead starts at the arc's
+		// first point.
 		if (EmailAddress.Count > 0)
 		{
 			EmailAddress.Add(EmailAddress[EmailAddress.Count - 1]);
@@ -2613,8 +2613,8 @@ internal class InsertCommand:
 		}
 		else
 		{
-			EmailAddress.Add(array[0]);
-			EmailAddress.Add(array[0]);
+			EmailAddress.AddRange(array);
+			return;
 		}
 		EmailAddress.AddRange(array);
 	}
@@ -3086,12 +3086,11 @@ internal class InsertCommand:
 
             TRichString CaptionDecrement = TFlxNumberFormat.FormatValue(Conflict.GetCellValue(sheet, i2, controlledRange.TopLeft.Col, ref xf), Conflict.GetFormat(xf).Format, ref c, Conflict);
 
-            // Empty cells are skipped, and the row position does not move.
             if (!string.IsNullOrEmpty((string)CaptionDecrement))
             {
                 Reverse(MockLog, Conflict, EscapeChar, Databases, TypeIdentity, SpaRoom10, ref ret, CaptionDecrement);
-                ret.Y += listbox_height;
             }
+            ret.Y += listbox_height;
         }
         return WebSocketFunc;
     }

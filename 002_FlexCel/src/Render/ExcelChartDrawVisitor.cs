@@ -373,8 +373,8 @@ namespace FlexCel.Render
 			
 			FloatRect = new int[MidName.Length];
             CallerMask = new int[MidName.Length];
-			// Ranks past the number of numeric values have no source item and are marked -1.
-			for (int i = List.Count; i < FloatRect.Length; i++)
+			// Ranks past the number of numeric values, and items that are not numeric, are marked -1.
+			for (int i = 0; i < FloatRect.Length; i++)
 			{
 				FloatRect[i] = -1;
 				CallerMask[i] = -1;

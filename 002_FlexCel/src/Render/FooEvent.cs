@@ -87,7 +87,7 @@ namespace FlexCel.Render
 
                 // When any visible line or scatter series draws a line, every marker is made wider
                 // so the line sample fits.
-                if (IsLine(chartOptions[chartOptionsIndex].ChartType) && !IsHidden(chartOptionsIndex, -1) && ItemHasLine(chartOptions[chartOptionsIndex], i))
+                if (IsLine(chartOptions[chartOptionsIndex].ChartType) && !IsHidden(i, -1) && ItemHasLine(chartOptions[chartOptionsIndex], i))
                     lastWasGreater = true;
             }
 

@@ -300,7 +300,7 @@ namespace FlexCel.Render
 				int j = Series[i].ChartOptionsIndex;
 				if (ExecuteAsGet(ConnectFailure, j)) ByCategory = false;
 				if (j > 0) ByCategory = false;
-				if (SetSpherical(ConnectFailure[j].ChartType) && !GetBlock(j, -1) && Alternating(ConnectFailure[j], i)) HasLines = true;
+				if (SetSpherical(ConnectFailure[j].ChartType) && !GetBlock(i, -1) && Alternating(ConnectFailure[j], i)) HasLines = true;
 			}
 
 			if (ByCategory)

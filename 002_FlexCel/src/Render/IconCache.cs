@@ -328,7 +328,7 @@ namespace FlexCel.Render
 
 				// On line and scatter charts with a drawn line, the icons are made wider so a line
 				// and a marker fit, and every entry gets the wider spacing.
-				if (IsLinear(ChartOptions[ci].ChartType) && !EntryIsHidden(ci, -1) && IsDifferent(ChartOptions[ci], i))
+				if (IsLinear(ChartOptions[ci].ChartType) && !EntryIsHidden(i, -1) && IsDifferent(ChartOptions[ci], i))
 					AlwaysDisplayValues = true;
 			}
 
@@ -336,7 +336,7 @@ namespace FlexCel.Render
 			{
 				DebugFieldInfo ret = new DebugFieldInfo();
 				// With no series at all the legend has no entries.
-				if (_Series.GetLength(0) != 0)
+				if (_Series.GetLength(0) != 0 && _Series[0].DataValues != null)
 				{
 					for (int j = 0; j < _Series[0].DataValues.Length; j++)
 					{

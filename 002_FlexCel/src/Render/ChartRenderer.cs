@@ -111,9 +111,7 @@ namespace FlexCel.Render
 				if (ct > 0)
 					splitByPoints = false;
 
-				// Index ct is the options group, yet it is passed where IsLegendItemDeleted
-				// expects a series index.
-				if (IsDataPointChart(chartOptions[ct].ChartType) && !IsLegendItemDeleted(ct, -1))
+				if (IsDataPointChart(chartOptions[ct].ChartType) && !IsLegendItemDeleted(i, -1))
 					if (HasVaryColors(chartOptions[ct], i))
 						hasLineItems = true;
 			}
@@ -122,7 +120,7 @@ namespace FlexCel.Render
 			if (splitByPoints)
 			{
 				result = new PersonForJson();
-				if (fSeries.Length > 0)
+				if (fSeries.Length > 0 && fSeries[0].DataValues != null)
 				{
 					// Only the first series supplies slice entries; without categories the text is
 					// the 1-based point number.

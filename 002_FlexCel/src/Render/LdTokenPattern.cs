@@ -1029,7 +1029,7 @@ namespace FlexCel.Render
                 if (st == ParserState.Length || st == ParserState.Unhandled)
                     numShadows = 2;
 
-                for (int kk = 0; kk < numShadows; kk++)
+                for (int kk = 1; kk <= numShadows; kk++)
                 {
                     TUIRectangle clip = shapeRect;
                     AndTest(1, shp, ref clip, kk);

@@ -58,7 +58,7 @@ namespace FlexCel.Render
                 if (IpLeft)
                 {
                     if (cr.Left != cr.Right) AcceptChanges.Width = LowerBound(cr.Left, cr.Right + 1);
-                    if (APIToken < cr.Right) AcceptChanges.X -= LowerBound(APIToken, cr.Right);
+                    if (APIToken < cr.Right) AcceptChanges.X -= LowerBound(APIToken + 1, cr.Right + 1);
                 }
                 else
                 {

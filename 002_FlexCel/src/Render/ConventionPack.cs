@@ -897,7 +897,7 @@ namespace FlexCel.Render
 				if (isRightToLeft)
 				{
 					if (tr.Left != tr.Right) rect.Width = ReadImageFrom(tr.Left, tr.Right + 1);
-					if (startColumn < tr.Right) rect.X -= ReadImageFrom(startColumn, tr.Right);
+					if (startColumn < tr.Right) rect.X -= ReadImageFrom(startColumn + 1, tr.Right + 1);
 				}
 				else
 				{

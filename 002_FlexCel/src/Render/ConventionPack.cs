@@ -1620,6 +1620,7 @@ namespace FlexCel.Render
 					do
 					{
 						this.horMult = width / 100;
+						ResetHeadingCache();
 						int col2;
 						int row2;
 						TestIdentifier(range, printArea, out col2, out row2, printTitle);
@@ -1639,6 +1640,7 @@ namespace FlexCel.Render
 			if (width < 10) width = 10;
 			if (width > 400) width = 400;
 			this.horMult = width / 100;
+			ResetHeadingCache();
 		}
 
 		private TUIRectangle ArrayUShort(TUIRectangle bnds)

@@ -4285,6 +4285,7 @@ namespace FlexCel.Render
 					UserController printTitle = rend.ParseJson(range);
 
 					TUIRectangle pageMargins = NonJsonPartial(workbook);
+					rend.physicalMargins = pageMargins;
 					TUIRectangle actual = rend.ArrayUShort(pageMargins);
 					rend.GetAttribute(range, pageMargins, actual, printTitle);
 

@@ -3968,10 +3968,10 @@ namespace FlexCel.Render
 			// extending the run to the right while the next cell, or the next merged area, has a
 			// matching fill. The run also stops at a cell already recorded in the map, so no area
 			// is painted twice.
-			if (BuildTextMap(xf, mergedArea))
+			if (BuildTextMap(xf, firstMergedArea))
 			{
-				newCol = mergedArea.Right + 1;
-				lastRow = mergedArea.Bottom + 1;
+				newCol = firstMergedArea.Right + 1;
+				lastRow = firstMergedArea.Bottom + 1;
 				h = GetStreamCount(row, lastRow);
 			}
 			else

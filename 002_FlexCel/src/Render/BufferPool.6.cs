@@ -300,7 +300,7 @@ namespace FlexCel.Render
 				{
 					// Series can be shorter than the axis point count. Missing points at the end
 					// are skipped.
-					if (iPt >= Series[i - 1].DataValues.Length) break;
+					if (Series[i - 1].DataValues == null || iPt >= Series[i - 1].DataValues.Length) break;
 					double actBegin = StackedNeg[cti] == null ? 0 : StackedNeg[cti][iPt];
 					double actEnd = StackedPos[cti] == null ? 0 : StackedPos[cti][iPt];
 					double actSize = actEnd - actBegin;

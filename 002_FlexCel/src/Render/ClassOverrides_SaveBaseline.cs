@@ -316,7 +316,7 @@ namespace FlexCel.Render
 
           for (int point = 0; point < pointCounts[axisCount]; point++)
           {
-            if (point >= series[i - 1].DataValues.Length) break;
+            if (series[i - 1].DataValues == null || point >= series[i - 1].DataValues.Length) break;
 
             // A missing sum array counts as 0.
             double toPreviousGroup = negativeSums[serCount] == null ? 0 : negativeSums[serCount][point];

@@ -112,7 +112,7 @@ namespace FlexCel.Render
             Writer.WriteStartElement("g");
             OpenGroups++;
             Writer.WriteAttributeString("transform", "translate(" + CreateEventB(RecordCount) + "," + CreateEventB(IsWrapper) + ") rotate(" + CreateEventB(-TimeExecution) + ") translate(" + CreateEventB(-RecordCount) + "," + CreateEventB(-IsWrapper) + ")");
-            double angle = TimeExecution * Math.PI / 180;
+            double angle = -TimeExecution * Math.PI / 180;
             double cos = Math.Cos(angle);
             double sin = Math.Sin(angle);
             TranslateMatrix(ref Matrix, RecordCount, IsWrapper);

@@ -3537,11 +3537,8 @@ namespace FlexCel.Render
                 TUIColor color = TUIColor.Empty;
                 int sheet1 = string.IsNullOrEmpty(ns.TopLeft.Sheet) ? MaxAgeToken.ActiveSheet : MaxAgeToken.GetSheetIndex(ns.TopLeft.Sheet);
                 TRichString rs = TFlxNumberFormat.FormatValue(MaxAgeToken.GetCellValue(sheet1, i, ns.TopLeft.Col, ref xf), MaxAgeToken.GetFormat(xf).Format, ref color, MaxAgeToken);
-                // Empty cells are skipped without advancing rc, so the next non-empty value takes
-                // their row.
-                if (string.IsNullOrEmpty((string)rs)) continue;
-
-                DrawListText(ResponseBytes, MaxAgeToken, DefaultDebug, renderInfo, isPrinting, textOptions, ref rc, rs);
+                if (!string.IsNullOrEmpty((string)rs))
+                    DrawListText(ResponseBytes, MaxAgeToken, DefaultDebug, renderInfo, isPrinting, textOptions, ref rc, rs);
 
                 rc.Y += rowHeight;
             }

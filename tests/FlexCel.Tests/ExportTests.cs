@@ -772,6 +772,28 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnEmptyCellInTheInputRangeOfAListBoxKeepsItsRow()
+		{
+			// The empty cell took no row, so the items below it moved up a row.
+			string list = "<v:shape><x:ClientData ObjectType=\"List\"><x:Anchor>{0}, 0, 0, 0, {1}, 0, 8, 0</x:Anchor><x:FmlaRange>${2}$1:${2}$3</x:FmlaRange></x:ClientData></v:shape>";
+			XlsFile xls = WithVmlShapes(string.Format(list, 2, 4, "A") + string.Format(list, 4, 6, "B"));
+			xls.SetCellValue(1, 1, "One");
+			xls.SetCellValue(3, 1, "Three");
+			for (int r = 1; r <= 3; r++) xls.SetCellValue(r, 2, "Item" + r);
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream ms = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = ms);
+				ms.Position = 0;
+				doc.Load(ms);
+			}
+			// Each text is in its cell and in its list box, which is the rightmost.
+			Func<string, XmlElement> inList = t => doc.GetElementsByTagName("text").Cast<XmlElement>().Where(e => e.InnerText == t).OrderBy(e => At(e, "x")).Last();
+			Assert.Equal(At(inList("Item3"), "y"), At(inList("Three"), "y"), 2);
+		}
+
+		[Fact]
 		public void TheTextOfAnXlsxShapeIsPlacedAsItsBodyAndParagraphSay()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

@@ -691,6 +691,46 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AFreeformOfAnXlsFileThatBeginsWithAnArcIsDrawnAsThatArc()
+		{
+			// The arc start was added three times to the empty path, so the Bezier segments took their points one off.
+			NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			NPOI.HSSF.UserModel.HSSFPolygon polygon = ((NPOI.HSSF.UserModel.HSSFPatriarch)wb.CreateSheet("S").CreateDrawingPatriarch()).CreatePolygon(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 8));
+			polygon.SetPolygonDrawArea(100, 100);
+			polygon.SetPoints(new int[] { 0, 100, 50 }, new int[] { 0, 0, 100 });
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			byte[] file = ms.ToArray();
+			Func<byte[], int> at = b => Enumerable.Range(0, file.Length - b.Length + 1).Single(i => file.Skip(i).Take(b.Length).SequenceEqual(b));
+			// In place of the triangle, with the same lengths: the box corners, start and end of the upper half of its oval; one arc, then ends.
+			byte[] vertices = { 4, 0, 4, 0, 0xF0, 0xFF, 0, 0, 0, 0, 100, 0, 100, 0, 100, 0, 50, 0, 0, 0, 50, 0 };
+			Array.Copy(vertices, 0, file, at(new byte[] { 4, 0, 4, 0, 0xF0, 0xFF, 0, 0, 0, 0, 100, 0, 0, 0, 50, 0, 100, 0 }), vertices.Length);
+			byte[] segments = new byte[26];
+			segments[0] = segments[2] = 10;
+			segments[4] = 2;
+			segments[6] = 4;
+			segments[7] = 0xA4;
+			for (int i = 9; i < segments.Length; i += 2) segments[i] = 0x80;
+			Array.Copy(segments, 0, file, at(new byte[] { 10, 0, 10, 0, 2, 0, 0, 0x40 }), segments.Length);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(file));
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			string path = ((XmlElement)doc.GetElementsByTagName("path")[0]).GetAttribute("d");
+			double[] n = path.Split(' ', 'M', 'C', 'L', 'Z').Where(t => t.Length > 0).Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			// A start point and whole segments; the first quarter ends at the top, halfway between the ends.
+			Assert.Equal(0, (n.Length - 2) % 6);
+			Assert.Equal((n[0] + n[n.Length - 2]) / 2, n[6], 1);
+			Assert.Equal(n[1], n[n.Length - 1], 1);
+		}
+
+		[Fact]
 		public void ACustomGeometryOfAnXlsxShapeIsDrawn()
 		{
 			TShapeType type;

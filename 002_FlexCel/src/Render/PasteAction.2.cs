@@ -105,7 +105,7 @@ namespace FlexCel.Render
 					if (InvalidChars.Left != InvalidChars.Right) NamespaceURI.Width = Intern(InvalidChars.Left, InvalidChars.Right + 1);
 
 					if (FavoriteCheese < InvalidChars.Right)
-						NamespaceURI.X -= Intern(FavoriteCheese, InvalidChars.Right);
+						NamespaceURI.X -= Intern(FavoriteCheese + 1, InvalidChars.Right + 1);
 				}
 				else
 				{

@@ -88,7 +88,7 @@ namespace FlexCel.Render
                     if (mergedRange.Left != mergedRange.Right)
                         UserUrl.Width = Append(mergedRange.Left, mergedRange.Right + 1);
                     if (Manifest < mergedRange.Right)
-                        UserUrl.X -= Append(Manifest, mergedRange.Right);
+                        UserUrl.X -= Append(Manifest + 1, mergedRange.Right + 1);
                 }
                 else
                 {

@@ -3213,7 +3213,6 @@ UpdateMetadata(Points2, ref Points3, LogRecord.Left + LogRecord.Width /2, LogRec
                 Array.Reverse(ellipse);
             }
 
-            TPointF P = ellipse[0];
             // If the path already has points, the last one is repeated as a flat connection to the
             // arc. Otherwise the arc's first point starts the path.
             if (CurPointList.Count > 0)
@@ -3223,8 +3222,8 @@ UpdateMetadata(Points2, ref Points3, LogRecord.Left + LogRecord.Width /2, LogRec
             }
             else
             {
-                CurPointList.Add(P);
-                CurPointList.Add(P);
+                CurPointList.AddRange(ellipse);
+                return;
             }
             CurPointList.AddRange(ellipse);
         }

@@ -17,6 +17,7 @@ namespace FlexCel.Render
         double MimeMapping;
         double Varpop;
         double PackageIds;
+        bool HasBounds;
 
         /// <summary>
         /// Affine matrix in the order m11, m12, m21, m22, dx, dy, starting as identity. A point (x,
@@ -141,11 +142,10 @@ namespace FlexCel.Render
             double r = Math.Max(Math.Max(Math.Max(tl.X, bl.X), tr.X), br.X);
             double b = Math.Max(Math.Max(Math.Max(tl.Y, bl.Y), tr.Y), br.Y);
 
-            // A value below zero marks an empty box: the first measured text replaces all four
-            // edges instead of being merged. Text landing at a negative left coordinate also
-            // restarts the box here.
-            if (FlagNone < 0)
+            // The first measured text replaces all four edges instead of being merged.
+            if (!HasBounds)
             {
+                HasBounds = true;
                 FlagNone = l;
                 MimeMapping = t;
                 Varpop = r;
@@ -168,10 +168,11 @@ namespace FlexCel.Render
 
         private TUISize GetRepl(TUISize IsNegative)
         {
-            // Only the linear part and the offset are applied, as to a point. A size under
-            // rotation or offset can therefore come out negative or shifted.
+            // The size is mapped as a point and the mapped origin subtracted, so an offset does
+            // not shift it.
             TPointF br = PartialCycle(new TPointF(IsNegative.Width, IsNegative.Height));
-            return new TUISize(br.X, br.Y);
+            TPointF o = PartialCycle(TPointF.Empty);
+            return new TUISize(br.X - o.X, br.Y - o.Y);
         }
 
         public void OperatorNN(CV_PMFR32_NVMA BirthYear, TUIFont MagicDate, TUITextDecoration Unloaded, TUIPen TypeToValidate, TUIBrush MaxHistory, ref double TrueStatement, double MemberCache, bool DefaultStatus, double ModulesFolder, CompiledMethod IncludeNdc)

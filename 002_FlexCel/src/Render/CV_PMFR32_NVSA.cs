@@ -113,6 +113,7 @@ namespace FlexCel.Render
         private double FMinY;
         private double FMaxX;
         private double FMaxY;
+        private bool FHasBounds;
 
         private double[] FClientStopAsync = {1, 0, 0, 1, 0, 0};
 
@@ -233,8 +234,9 @@ namespace FlexCel.Render
             double maxxn = Math.Max(Math.Max(Math.Max(p1.X, p2.X), p3.X), p4.X);
             double maxyn = Math.Max(Math.Max(Math.Max(p1.Y, p2.Y), p3.Y), p4.Y);
 
-            if (FMinX < 0)
+            if (!FHasBounds)
             {
+                FHasBounds = true;
                 FMinX = minxn;
                 FMinY = minyn;
                 FMaxX = maxxn;
@@ -252,7 +254,8 @@ namespace FlexCel.Render
         private FlexCel.Core.TUISize ToTSize(TUISize TFlxSize1)
         {
             TPointF ss = AssertDynamic(new TPointF(TFlxSize1.Width, TFlxSize1.Height));
-            return new FlexCel.Core.TUISize(ss.X, ss.Y);
+            TPointF o = AssertDynamic(TPointF.Empty);
+            return new FlexCel.Core.TUISize(ss.X - o.X, ss.Y - o.Y);
         }
 
         public void GetMemberNames(string p,  FlexCel.Core.TUIFont TheFont,  FlexCel.Core.TUIPen ThePen,  FlexCel.Core.TUIBrush TheBrush,  double Left,  double Bottom,  FlexCel.Core.TFlxReadingOrder FrameReadingOrder)

@@ -152,13 +152,14 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// Applies the full transform, translation included, to a size treated as a point. With a
-        /// non-zero offset in the matrix, the result is shifted by that offset.
+        /// Applies the transform to a size treated as a point and subtracts the transformed origin,
+        /// so an offset in the matrix does not shift the result.
         /// </summary>
         private TUISize GoToNextTab(TUISize size)
         {
             TPointF p = IgnoreGate(new TPointF(size.Width, size.Height));
-            return new TUISize(p.X, p.Y);
+            TPointF o = IgnoreGate(TPointF.Empty);
+            return new TUISize(p.X - o.X, p.Y - o.Y);
         }
 
         public override void InheritTypes(CecilLoader item, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool padding, double halign, RedEyeRemove flags)

@@ -490,11 +490,10 @@ namespace FlexCel.Render
 
 					if (oscount == 0)
 					{
-						// The point count grows only when the raw value count is larger, but is
-						// then set to the trimmed count, which is shorter on date axes when there
-						// are fewer categories than values.
+						// The point count grows only when the raw value count is larger, and never
+						// drops below an earlier series' count.
 						if (series[i - 1].DataValues.Length > pointCounts[axisIndex])
-							pointCounts[axisIndex] = ToLongString(series[i - 1], isDate);
+							pointCounts[axisIndex] = Math.Max(pointCounts[axisIndex], ToLongString(series[i - 1], isDate));
 					}
 					else
 					{

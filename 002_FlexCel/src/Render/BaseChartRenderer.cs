@@ -359,7 +359,7 @@ namespace FlexCel.Render
                     // Line symbols are wider, and once any visible line or scatter series draws
                     // with a pen, every symbol and entry width is sized for lines.
                     if (IsLineType(chartOptions[SeriesId].ChartType)
-                        && !IsEntryDeleted(SeriesId, -1)
+                        && !IsEntryDeleted(i, -1)
                         && HasPen(chartOptions[SeriesId], i))
                         HasLineSymbols = true;
                 }
@@ -368,7 +368,7 @@ namespace FlexCel.Render
                 if (ByCategory)
                 {
                     OAuthWorkflow NewList = new OAuthWorkflow();
-                    if (LegendSeries.Length != 0)
+                    if (LegendSeries.Length != 0 && LegendSeries[0].DataValues != null)
                         for (int i = 0; i < LegendSeries[0].DataValues.Length; i++)
                         {
                             if (!IsEntryDeleted(0, i))

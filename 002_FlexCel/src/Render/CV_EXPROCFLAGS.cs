@@ -350,8 +350,8 @@ internal static class CV_EXPROCFLAGS
                 if (TargetKey == 0 || FocusTime > HandleType[TargetKey]) FocusTime = HandleType[TargetKey];
             }
 
-            // Needs at least one line: an empty list throws here on index 0.
-            OverNotConv = new TUIRectangle(FocusTime, ConsumingRandom[0] - RunPriority[0].RawString, AppIdentity.Width, HeightDoc);
+            // With no lines the box starts at the top margin.
+            OverNotConv = new TUIRectangle(FocusTime, ConsumingRandom.Length < 1 ? ContextMethod.Top + DisplayUser : ConsumingRandom[0] - RunPriority[0].RawString, AppIdentity.Width, HeightDoc);
 
             return OverNotConv;
         }
@@ -755,10 +755,9 @@ internal static class CV_EXPROCFLAGS
                 {
                     TypedValue Line = Lines[LineIndex];
 
-                    // && binds tighter than ||, so distributed alignment is always drawn word by
-                    // word, whatever the angle. Justify applies only at 0 degrees and only on
-                    // lines marked for it.
-                    if (Angle == 0 && HAlign == THFlxAlignment.justify && Line.KeyValueForm || HAlign == THFlxAlignment.distributed)
+                    // Only unrotated lines are drawn word by word: distributed ones always,
+                    // justified ones only when marked for it.
+                    if (Angle == 0 && (HAlign == THFlxAlignment.justify && Line.KeyValueForm || HAlign == THFlxAlignment.distributed))
                     {
                         Canvas.NewObject(Intersection);
                         ColumnInt64(Workbook, Canvas, FontCache, Zoom, ReverseRtl, Font, TextColor, LinesY[LineIndex] + ExtraY, FontStyle.ToThisAssembly(Canvas, Font), CellRect, Margin, Line.Determiner, Line.Postion, LineOffsets[LineIndex], HAlign == THFlxAlignment.distributed, Line.FireMethod, ReadingOrder);

@@ -412,7 +412,7 @@ namespace FlexCel.Render
                 if (i == 0 || FinalX > IsByReference[i]) FinalX = IsByReference[i];
             }
 
-            return new TUIRectangle(FinalX, ListTypeIds[0] - HadErrors[0].InXmlMode, SessionMode.Width, TotalHeight);
+            return new TUIRectangle(FinalX, ListTypeIds.Length < 1 ? JobInstance.Top + InternalId : ListTypeIds[0] - HadErrors[0].InXmlMode, SessionMode.Width, TotalHeight);
         }
 
 
@@ -832,9 +832,9 @@ namespace FlexCel.Render
                 for (int i = 0; i < CCnt; i++)
                 {
                     SingletonCache A = ZipCode[i];
-                    // Word spacing applies to unrotated justified lines marked FirstOne, and to
-                    // every distributed line. All other lines are drawn whole.
-                    if (NativeType == 0 && UserUrl == THFlxAlignment.justify && A.FirstOne || UserUrl == THFlxAlignment.distributed)
+                    // Word spacing applies only to unrotated lines: justified ones marked FirstOne,
+                    // and every distributed one. All other lines are drawn whole.
+                    if (NativeType == 0 && (UserUrl == THFlxAlignment.justify && A.FirstOne || UserUrl == THFlxAlignment.distributed))
                     {
                         Notnull.FromNow(rTarget);
 

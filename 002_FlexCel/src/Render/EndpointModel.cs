@@ -341,8 +341,8 @@ namespace FlexCel.Render
 				if (i == 0 || minX > nodeX[i]) minX = nodeX[i];
 			}
 
-            // This indexes sizes[0] and nodeY[0], so it requires at least one line.
-            return new TUIRectangle(minX, nodeY[0] - sizes[0].CoreQueue, n.Width, thisTotalSize);
+            // With no lines the box starts at the top margin.
+            return new TUIRectangle(minX, nodeY.Length < 1 ? bounds.Top + levelMargin : nodeY[0] - sizes[0].CoreQueue, n.Width, thisTotalSize);
 		}
 
         private static TUIRectangle OnFocusItem(double[] nodeX, double[] nodeY, WValue labelVertAlign, LongLiteral labelAlignment, double tmgVRotation, ref TUIRectangle bounds, double levelMargin, bool directionHorizontal, double sinAlpha, double cosAlpha, CecilLoader sizes, double sizeFactor, bool allowLabelAlignmentToggle)
@@ -761,7 +761,7 @@ namespace FlexCel.Render
 				for (int i = 0; i < count; i++)
 				{
 					ParameterUtils floatTag = sizes[i];
-					if (tmgVRotation == 0 && tmgHAlign == THFlxAlignment.justify && floatTag.Digested || tmgHAlign == THFlxAlignment.distributed)
+					if (tmgVRotation == 0 && (tmgHAlign == THFlxAlignment.justify && floatTag.Digested || tmgHAlign == THFlxAlignment.distributed))
 					{
 						graph.AlreadyTracked(ir);
 						PurgeDocuments(excelFile, graph, size, dpiScale, isString, defaultFont, defaultFontStyle, defaultFontColor, nodeY[i] + thisD, authorize.NewNonce(graph, defaultFont), r, levelMargin, floatTag.NativeInt, floatTag.Loading, maxWidth[i], tmgHAlign == THFlxAlignment.distributed, floatTag.Rotation);

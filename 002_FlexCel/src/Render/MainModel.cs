@@ -612,7 +612,7 @@ namespace FlexCel.Render
                         try
                         {
                             // Text before the first run uses the cell's base font.
-                            string s = LastFinished.Value.Substring(0, LastFinished.RTFRun(0).FirstChar);
+                            string s = LastFinished.Value.Substring(0, Math.Min(LastFinished.RTFRun(0).FirstChar, LastFinished.Value.Length));
                             double x;
 
                             if (s.Length > 0)
@@ -789,7 +789,7 @@ namespace FlexCel.Render
                 {
                     PersonWrapper ColSeats = TrackingCommit[i];
                     //I don't draw the last line on an edge distributed paragraph.
-                    if ((HasStackTrace == 0 && AllModes == THFlxAlignment.justify && ColSeats.Concat) || (AllModes == THFlxAlignment.distributed))
+                    if (HasStackTrace == 0 && ((AllModes == THFlxAlignment.justify && ColSeats.Concat) || (AllModes == THFlxAlignment.distributed)))
                     {
                         Balance.InitEntities(R1);
                         //Here wa want to get the width with justified. That can only be done with real window.

@@ -561,7 +561,7 @@ namespace FlexCel.Render
                     {
                         TUISize size;
 
-                        string s = Text.Value.Substring(0, Text.RTFRun(0).FirstChar);
+                        string s = Text.Value.Substring(0, Math.Min(Text.RTFRun(0).FirstChar, Text.Value.Length));
                         if (s.Length > 0)
                         {
                             size = Canvas.WaitForFlush(s, AFont, new TPointF(X, Y));

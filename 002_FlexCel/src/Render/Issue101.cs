@@ -570,7 +570,7 @@ namespace FlexCel.Render
                     {
                         TUISize Size;
                         // Text before the first rich run uses the cell font.
-                        string FirstPart = Text.Value.Substring(0, Text.RTFRun(0).FirstChar);
+                        string FirstPart = Text.Value.Substring(0, Math.Min(Text.RTFRun(0).FirstChar, Text.Value.Length));
                         if (FirstPart.Length > 0)
                         {
                             Size = Canvas.RunEncodeTest(FirstPart, Font, new TPointF(X, Y));

@@ -302,7 +302,7 @@ namespace FlexCel.Render
             }
             // The rectangle uses the widest line's width from TextExtent, not each line's own
             // width.
-            rect = new TUIRectangle(curLeft, Y[0] - Lines[0].FlagStatic, TextExtent.Width,
+            rect = new TUIRectangle(curLeft, Y.Length < 1 ? CellRect.Top + Margin : Y[0] - Lines[0].FlagStatic, TextExtent.Width,
                                          maxCurHeight);
             return rect;
         }

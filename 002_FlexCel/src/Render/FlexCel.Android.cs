@@ -3591,10 +3591,10 @@ namespace FlexCel.Render
 
 			int endRow;
 			double width;
-			if (IsMergedGradient(fmt, lastCell))
+			if (IsMergedGradient(fmt, firstCell))
 			{
-				endCol = lastCell.Right + 1;
-				endRow = lastCell.Bottom + 1;
+				endCol = firstCell.Right + 1;
+				endRow = firstCell.Bottom + 1;
 				height = RowsHeight(row, endRow);
 			}
 			else

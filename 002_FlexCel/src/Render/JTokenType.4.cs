@@ -616,11 +616,11 @@ namespace FlexCel.Render
             GetLastLine1(usedCells, range.Right, row, ref endCol, out format, out TXlsCellRange cellRange, out TXlsCellRange firstRange);
 
             int endRow;
-            if (ToBingAddress(format, cellRange))
+            if (ToBingAddress(format, firstRange))
             {
-                endCol = cellRange.Right + 1;
+                endCol = firstRange.Right + 1;
 
-                endRow = cellRange.Bottom + 1;
+                endRow = firstRange.Bottom + 1;
                 height = UnBind(row, endRow);
             }
             else

@@ -4597,13 +4597,13 @@ namespace FlexCel.Render
                 if (TimeoutDefault.ParsePart(CanonicalXri, FormatProvider))
                     break;
 
-                RewriteHtml = GetPayLoad(CanonicalXri, FormatProvider, out IsMerged);
+                TXlsCellRange NextRange = GetPayLoad(CanonicalXri, FormatProvider, out IsMerged);
 
-                TFlxFormat NextFormat = CloseMethod(RewriteHtml.Top, RewriteHtml.Left);
-                IsGradient = MakeUop(NextFormat, RewriteHtml);
+                TFlxFormat NextFormat = CloseMethod(NextRange.Top, NextRange.Left);
+                IsGradient = MakeUop(NextFormat, NextRange);
 
                 if (BlobSizeHeader(ReduceFunction, NextFormat))
-                    FormatProvider = RewriteHtml.Right + 1;
+                    FormatProvider = NextRange.Right + 1;
                 else
                     CanExpand = false;
             }

@@ -4508,11 +4508,11 @@ namespace FlexCel.Render
             while (Postfixes <= EmittedEvents && col)
             {
                 if (ReservedSeats.DoEscapeTest(MinVersion, Postfixes)) break;
-                CellEditor = RemoveKey(MinVersion, Postfixes, out ignored);
+                TXlsCellRange next = RemoveKey(MinVersion, Postfixes, out ignored);
                 TFlxFormat fmt;
-                fmt = PrintInteger(CellEditor.Top, CellEditor.Left);
-                EveryNSessions(fmt, CellEditor);
-                if (IsEmptyColor(EraseSelection, fmt)) Postfixes = CellEditor.Right + 1;
+                fmt = PrintInteger(next.Top, next.Left);
+                EveryNSessions(fmt, next);
+                if (IsEmptyColor(EraseSelection, fmt)) Postfixes = next.Right + 1;
                 else col = false;
             }
 

@@ -467,8 +467,15 @@ namespace FlexCel.Render
 
                         for (int i = 1; i <= RowCount; i++)
                         {
-                            // Empty or hidden rows cannot spill text and are skipped.
-                            if (Composer.IsEmptyRow(i) || Composer.GetRowHeight(i, true) == 0) continue;
+                            // Empty or hidden rows cannot spill text and are skipped, but the row
+                            // band still moves down.
+                            if (Composer.IsEmptyRow(i) || Composer.GetRowHeight(i, true) == 0)
+                            {
+                                RowTop = RowBottom;
+                                if (i < RowCount)
+                                    RowBottom += Composer.GetRowHeight(i + 1, true) / Clustered;
+                                continue;
+                            }
 
                             do
                             {

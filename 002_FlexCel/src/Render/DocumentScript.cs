@@ -1089,7 +1089,7 @@ namespace FlexCel.Render
                     if (Payload.Left != Payload.Right)
                         QuoteName.Width = Matching(Payload.Left, Payload.Right + 1);
                     if (InputProperty < Payload.Right)
-                        QuoteName.X -= Matching(InputProperty, Payload.Right);
+                        QuoteName.X -= Matching(InputProperty + 1, Payload.Right + 1);
                 }
                 else
                 {

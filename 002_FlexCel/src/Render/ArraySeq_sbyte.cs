@@ -1068,7 +1068,7 @@ namespace FlexCel.Render
                     // In right-to-left sheets the merge grows leftward from its right edge, so the
                     // order of width and X changes differs from left-to-right.
                     if (cr.Left != cr.Right) IsEmbeded.Width = ProcessAlpha(cr.Left, cr.Right + 1);
-                    if (MessageVersion < cr.Right) IsEmbeded.X -= ProcessAlpha(MessageVersion, cr.Right);
+                    if (MessageVersion < cr.Right) IsEmbeded.X -= ProcessAlpha(MessageVersion + 1, cr.Right + 1);
                 }
                 else
                 {

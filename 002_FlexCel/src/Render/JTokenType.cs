@@ -73,7 +73,7 @@ namespace FlexCel.Render
 				if (MaxCopyTime)
 				{
 					if (ISubject.Left != ISubject.Right) ILogInCode.Width = IsXmlType(ISubject.Left, ISubject.Right + 1);
-					if (LastName1 < ISubject.Right) ILogInCode.X -= IsXmlType(LastName1, ISubject.Right);
+					if (LastName1 < ISubject.Right) ILogInCode.X -= IsXmlType(LastName1 + 1, ISubject.Right + 1);
 				}
 				else
 				{

@@ -4849,6 +4849,7 @@ namespace FlexCel.Render
 
 
                     TUIRectangle CustomDimen = CreateIdMap(UtcNow);
+                    ME.RootLocations = CustomDimen;
                     TUIRectangle area = ME.MapReduce(CustomDimen);
                     ME.ExitAppDomain(initArea, CustomDimen, area, Returns);
 

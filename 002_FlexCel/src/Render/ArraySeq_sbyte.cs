@@ -1903,6 +1903,7 @@ namespace FlexCel.Render
 						// Page counts depend on zoom, so every try recounts the pages at the new
 						// scale.
 						BlobNotFound = zoom / 100.0;
+						OnDismissed();
 						int hPages, vPages;
 						TestMySql51(SmtpPassword, OnErrorHook, out hPages, out vPages, ToAbsolute);
                         fits = ((hPages <= UnsafeScope.PrintNumberOfHorizontalPages || UnsafeScope.PrintNumberOfHorizontalPages == 0)
@@ -1918,6 +1919,7 @@ namespace FlexCel.Render
 			if (zoom < 10) zoom = 10;
 			if (zoom > 400) zoom = 400;
 			BlobNotFound = zoom / 100.0;
+			OnDismissed();
 		}
 
 

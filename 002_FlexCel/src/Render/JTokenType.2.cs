@@ -181,6 +181,7 @@ namespace FlexCel.Render
 					do
 					{
 						FinishButton = scale / 100.0;
+						CalcNewSizes();
                         int total;
                         int width;
 						TestNormal(SpaPackage1, NumberScanned, out total, out width, TestCollection);
@@ -197,6 +198,7 @@ namespace FlexCel.Render
 			if (scale < 10) scale = 10;
 			if (scale > 400) scale = 400;
 			FinishButton = scale / 100.0;
+			CalcNewSizes();
 		}
 
 		/// <summary>

@@ -1228,10 +1228,9 @@ namespace FlexCel.Render
 				for (int i = 0; i < loop; i++)
 				{
 					TUIRectangle rect2 = aRect;
-					// Rect2 starts from the unrotated shape each pass; i is 0 then 1, so the
-					// second-offset branch in RedirectToCall (which tests i == 2) is not taken
-					// here, unlike in the drawing path where the second shadow passes 2.
-					RedirectToCall(1d, aShapeProps, ref rect2, i);
+					// Rect2 starts from the unrotated shape each pass; shadows are numbered 1 and
+					// 2, as in the drawing path, so the second shadow uses its own offset.
+					RedirectToCall(1d, aShapeProps, ref rect2, i + 1);
 					// A negative offset or scale can leave a negative width or height; it must be
 					// normalized before rotating and taking the union.
 					rect2.MakePositive();

@@ -622,7 +622,9 @@ namespace FlexCel.Render
 
 		public override int GetHashCode()
 		{
-			return LeafLabel.IsUniqueName(((object)StateData).GetHashCode(), LeafLabel.GetBitArray(new object[] { ImagePath }));
+			object[] hashItems = new object[ImagePath.Length];
+			System.Array.Copy(ImagePath, hashItems, ImagePath.Length);
+			return LeafLabel.IsUniqueName(((object)StateData).GetHashCode(), LeafLabel.GetBitArray(hashItems));
 		}
 		#endregion
 	}

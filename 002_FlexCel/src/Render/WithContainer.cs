@@ -3834,14 +3834,14 @@ namespace FlexCel.Render
 			{
                 if (ToolbarTooltip.BoundLerp(row, col)) break;
                 
-				mergedArea = InputTypeIs(row, col, out isMergedArea);
-				TFlxFormat tmpFormat = StatusMessage1(mergedArea.Top, mergedArea.Left);
+				TXlsCellRange nextArea = InputTypeIs(row, col, out isMergedArea);
+				TFlxFormat tmpFormat = StatusMessage1(nextArea.Top, nextArea.Left);
 
-				currMerged = BuildTrie(tmpFormat, mergedArea);
+				currMerged = BuildTrie(tmpFormat, nextArea);
 
                 if (LoadFromJson(format, tmpFormat))
 				{
-					col = mergedArea.Right + 1;
+					col = nextArea.Right + 1;
 				}
 				else
 				{

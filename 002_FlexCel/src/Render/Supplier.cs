@@ -3331,11 +3331,11 @@ namespace FlexCel.Render
 			{
 				if (PageLocation.ToReading(InnerValidator, Param2)) break;
 
-				AsDouble = CreateNode(InnerValidator, Param2, out Hidden);
-				TFlxFormat TypeUtf82 = IsStartToken(AsDouble.Top, AsDouble.Left);
-				validMerge = GenerateHmac(TypeUtf82, AsDouble);
+				TXlsCellRange NextRange = CreateNode(InnerValidator, Param2, out Hidden);
+				TFlxFormat TypeUtf82 = IsStartToken(NextRange.Top, NextRange.Left);
+				validMerge = GenerateHmac(TypeUtf82, NextRange);
 				if (CheckIndex(NancyEngine, TypeUtf82))
-					Param2 = AsDouble.Right + 1;
+					Param2 = NextRange.Right + 1;
 				else equalBgCol = false;				
 			}
 			if (Param2 > PropertyChain + 1) Param2 = PropertyChain + 1;

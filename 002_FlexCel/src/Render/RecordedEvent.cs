@@ -2319,12 +2319,12 @@ namespace FlexCel.Render
 			while (Formatters <= ScriptName && LocalIterator)
 			{
 				if (SomeOtherValue.GenAccess(FloatRect, Formatters)) break;
-				Repositories = TestQuantize(FloatRect, Formatters, out WasMerged);
+				TXlsCellRange NextRange = TestQuantize(FloatRect, Formatters, out WasMerged);
 
-				TFlxFormat Format = StartReceiving(Repositories.Top, Repositories.Left);
-				WasSmart = GetLogger(Format, Repositories);
+				TFlxFormat Format = StartReceiving(NextRange.Top, NextRange.Left);
+				WasSmart = GetLogger(Format, NextRange);
 				if (MakeService(Counter7, Format))
-					Formatters = Repositories.Right + 1;
+					Formatters = NextRange.Right + 1;
 				else
 					LocalIterator = false;
 			}

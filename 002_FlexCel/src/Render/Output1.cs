@@ -711,10 +711,9 @@ namespace FlexCel.Render
                 for (int i = 0; i < realcount; i++)
                 {
                     Service2 a = lines[i];
-                    // Operator precedence makes this "(rotation 0 and justify on a line marked
-                    // Indirect) or distributed", so distributed alignment is spread word by word
-                    // even when the text is rotated.
-                    if (rotation == 0 && (hAlign == THFlxAlignment.justify && a.Indirect) || hAlign == THFlxAlignment.distributed)
+                    // Only unrotated text is spread word by word: distributed always, justify only
+                    // on a line marked Indirect.
+                    if (rotation == 0 && ((hAlign == THFlxAlignment.justify && a.Indirect) || hAlign == THFlxAlignment.distributed))
                     {
 
                         // Spread words can reach the cell edges, so the clip is narrowed to the

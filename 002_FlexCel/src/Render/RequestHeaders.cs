@@ -733,9 +733,9 @@ namespace FlexCel.Render
 				for (int i = 0; i < count; i++)
 				{
 					ReadingMode sr = EllipseOffset[i];
-					// Horizontal justify spreads words only on lines with Thumbnail set and
-					// unrotated text. Distributed always spreads words.
-					if ((IsGuid == 0 && IsReadyForSend == THFlxAlignment.justify && sr.Thumbnail) || IsReadyForSend == THFlxAlignment.distributed)
+					// Only unrotated text spreads words: horizontal justify on lines with
+					// Thumbnail set, and distributed always.
+					if (IsGuid == 0 && ((IsReadyForSend == THFlxAlignment.justify && sr.Thumbnail) || IsReadyForSend == THFlxAlignment.distributed))
 					{
 						IsConfigurable.ForwardTo(r);
 						AddConstraints(StartIndex, IsConfigurable, SourceFiles, ReflectionName, CurrentContext, IsLinkMetaData, NamespaceUri, ReadOnlyProxy[i] + lineAdvance, Widget.VerifyNotRegex(IsConfigurable, IsLinkMetaData), ItemsMoved, CollectionType, sr.FirstToSecond, sr.Gen0Size, ViewportHeight[i], IsReadyForSend == THFlxAlignment.distributed, sr.SafeBStrArray);

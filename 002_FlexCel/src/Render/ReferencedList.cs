@@ -729,10 +729,9 @@ namespace FlexCel.Render
                 for (int h = 0; h < count; h++)
                 {
                     MvxSetup m = SpaRoom4[h];
-                    // Word-by-word drawing is used for distributed text, and for justified text
-                    // only when it is unrotated and the line is flagged. Other lines are drawn
-                    // whole.
-                    if ((IdProperty == 0 && ErrorMessages == THFlxAlignment.justify && m.SignedKey) || ErrorMessages == THFlxAlignment.distributed)
+                    // Word-by-word drawing is used only for unrotated text: distributed always,
+                    // justified only when the line is flagged. Other lines are drawn whole.
+                    if (IdProperty == 0 && ((ErrorMessages == THFlxAlignment.justify && m.SignedKey) || ErrorMessages == THFlxAlignment.distributed))
                     {
                         // Word-by-word drawing always uses the intersected clip rectangle.
                         CanShutdown.SetClipReplace(clipRect);

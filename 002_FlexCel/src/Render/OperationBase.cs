@@ -731,7 +731,7 @@ namespace FlexCel.Render
 				{
 					UsingStatement max = Clients[i];
 
-					if (RouteName == 0 && (Thumbnail == THFlxAlignment.justify && max.IsParameter) || Thumbnail == THFlxAlignment.distributed)
+					if (RouteName == 0 && ((Thumbnail == THFlxAlignment.justify && max.IsParameter) || Thumbnail == THFlxAlignment.distributed))
 					{
 						SubProperty2.PeekTriggers(tempPar);
 						NestedGenerics(StatusBarText, SubProperty2, PropertyB, AddinManager, SlidingTimeout, Duration, Nonces,

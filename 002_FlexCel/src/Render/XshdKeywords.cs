@@ -815,9 +815,9 @@ namespace FlexCel.Render
                     for (int i = 0; i < lCount; i++)
                     {
                         AllCommand c = numChars[i];
-                        // Justify applies only to horizontal lines that carry the flag;
-                        // distributed applies to every line.
-                        if ((textAngle == 0 && hAlign == THFlxAlignment.justify && c.QuartzSchema) || hAlign == THFlxAlignment.distributed)
+                        // Only horizontal lines are spread: justify on lines that carry the flag,
+                        // distributed on every line.
+                        if (textAngle == 0 && ((hAlign == THFlxAlignment.justify && c.QuartzSchema) || hAlign == THFlxAlignment.distributed))
                         {
                             // The clip is reset before each justified line because word drawing
                             // depends on it.

@@ -685,9 +685,9 @@ namespace FlexCel.Render
 				for (int i = 0; i < lineCount; i++)
 				{
 					CustomCodec line = lines[i];
-					// Justified layout is used only for unrotated lines marked by Singulars.
-					// Distributed alignment always uses it, at any rotation.
-					if ((rotation == 0 && hAlign == THFlxAlignment.justify && line.Singulars) || hAlign == THFlxAlignment.distributed)
+					// Justified layout is used only for unrotated lines: marked by Singulars,
+					// or always under distributed alignment.
+					if (rotation == 0 && ((hAlign == THFlxAlignment.justify && line.Singulars) || hAlign == THFlxAlignment.distributed))
 					{
 						// The clip is reset on each pass because the justified path needs the
 						// tight clip, even when the whole-rectangle clip was chosen above.

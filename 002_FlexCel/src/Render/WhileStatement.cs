@@ -735,10 +735,9 @@ namespace FlexCel.Render
                     for (int i = 0; i < tl; i++)
                     {
                         InMemoryBus Property2 = EncodedMacKey[i];
-                        // Word spacing applies to distributed alignment at any angle, but to
-                        // justified alignment only for horizontal text and only on lines flagged
-                        // for it.
-                        if ((FinalValue == 0 && DefaultAccents == THFlxAlignment.justify && Property2.SyncRoot) || DefaultAccents == THFlxAlignment.distributed)
+                        // Word spacing applies only to horizontal text: always under distributed
+                        // alignment, and under justified alignment only on lines flagged for it.
+                        if (FinalValue == 0 && ((DefaultAccents == THFlxAlignment.justify && Property2.SyncRoot) || DefaultAccents == THFlxAlignment.distributed))
                         {
                             LastCheckpoint.OverloadName(Json);
                             DrawImageTop(CanonicalXri, LastCheckpoint, IsInCallback, GetName, HandleColumn, IsPrimary, Quotes, OptionValues[i] + D, TraceEventType.ToGdkColor(LastCheckpoint, IsPrimary), BadExtension, RangeStop, Property2.Ifaces, Property2.TheMedia, Property3[i], DefaultAccents == THFlxAlignment.distributed, Property2.TopPadding, GreaterThan);

@@ -306,7 +306,7 @@ namespace FlexCel.Render
 				if (l == 0 || Left > StateReason[l]) Left = StateReason[l];
 			}
 
-			return new TUIRectangle(Left, IndexSize[0] - NoCallback[0].SourceBinding, (Tvec)RetentionDays.Width, (Tvec)FullSplitterHeight);
+			return new TUIRectangle(Left, IndexSize.Length < 1 ? Pathname.Top + RouteUrl : IndexSize[0] - NoCallback[0].SourceBinding, (Tvec)RetentionDays.Width, (Tvec)FullSplitterHeight);
 		}
 
 		static private TUIRectangle EnterStopping(double[] FloatProperty, double[] HasInput, ArrayBuilder Inches, TabGlyphRun IsSslRequired, double Nickname,

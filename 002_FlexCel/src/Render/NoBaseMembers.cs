@@ -272,7 +272,7 @@ namespace FlexCel.Render
 				if (i == 0 || Left > xPos[i]) Left = xPos[i];
 			}
 
-			Result = new TUIRectangle(Left, yPos[0] - lines[0].IsDependency, textExtent.Width, Height);
+			Result = new TUIRectangle(Left, yPos.Length < 1 ? cellRect.Top + margin : yPos[0] - lines[0].IsDependency, textExtent.Width, Height);
 			return Result;
 		}
 

@@ -346,7 +346,7 @@ namespace FlexCel.Render
             }
             // The returned box starts at the top of the first line and uses the widest line width,
             // not the width of each line.
-            Json = new TUIRectangle(minX, StateValue[0] - CreditText[0].CloseOutput, IsSelected.Width, totH);
+            Json = new TUIRectangle(minX, StateValue.Length < 1 ? ParentNode.Top + RelatedSymbols : StateValue[0] - CreditText[0].CloseOutput, IsSelected.Width, totH);
             return Json;
         }
 

@@ -281,7 +281,7 @@ namespace FlexCel.Render
 
 			// The returned rectangle's top is the first baseline minus the first line's offset,
 			// and its left is the smallest X over all lines.
-			return new TUIRectangle(left, Y[0] - TextLines[0].SliceOffset, TextExtent.Width, totalHeight);
+			return new TUIRectangle(left, Y.Length < 1 ? CellRect.Top + Margin : Y[0] - TextLines[0].SliceOffset, TextExtent.Width, totalHeight);
 		}
 
 		private static TUIRectangle CalcRotatedCoords(double[] X, double[] Y, FlowBranching VAlign, EnumContainer HAlign, double Rotation, ref TUIRectangle CellRect, double Margin, bool IsGeneral, double SinAlpha, double CosAlpha, CallStackItem TextLines, double LineSpacing, bool RightToLeft)

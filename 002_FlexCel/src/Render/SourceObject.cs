@@ -381,7 +381,7 @@ namespace FlexCel.Render
             }
 
             // The top is taken as the first baseline minus the first line's height.
-            return new TUIRectangle(MinW, myMp[0] - RtCkUnnamed[0].SelectNone, MethodReflectionArea.Width, AM);
+            return new TUIRectangle(MinW, myMp.Length < 1 ? arAlign.Top + EvalMaybeError : myMp[0] - RtCkUnnamed[0].SelectNone, MethodReflectionArea.Width, AM);
         }
 
         private static TUIRectangle GetAction(double[] proc, double[] notNull, PosterizePixel UseCache, MessageHeader PublishConstants, double VBraceOpen, ref TUIRectangle defProperty, double MaximumFilters,

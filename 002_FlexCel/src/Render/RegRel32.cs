@@ -324,7 +324,7 @@ namespace FlexCel.Render
 				}
 			}
 
-			interPage = new TUIRectangle(colX, rows[0] - adptWs[0].OriginalBounds, sizeWithSpace.Width, rectHeight);
+			interPage = new TUIRectangle(colX, rows.Length < 1 ? page.Top + marginRight : rows[0] - adptWs[0].OriginalBounds, sizeWithSpace.Width, rectHeight);
 
 			return interPage;
 		}

@@ -497,7 +497,7 @@ namespace FlexCel.Render
 					}
 					else
 					{
-						int StartChar = text.RTFRun(0).FirstChar;
+						int StartChar = Math.Min(text.RTFRun(0).FirstChar, text.Value.Length);
 						string startRun = text.Value.Substring(0, StartChar);
 
 						if (startRun.Length > 0)

@@ -482,7 +482,12 @@ namespace FlexCel.Render
 
                             for (int PrivateImplementationDetails = 1; PrivateImplementationDetails <= MaxValue; PrivateImplementationDetails++)
                             {
-                                if (this.Committing.IsEmptyRow(PrivateImplementationDetails) || this.Committing.GetRowHeight(PrivateImplementationDetails, true) == 0) continue; //There is no reason to calc the response of an empty row.
+                                if (this.Committing.IsEmptyRow(PrivateImplementationDetails) || this.Committing.GetRowHeight(PrivateImplementationDetails, true) == 0) //There is no reason to calc the response of an empty row.
+                                {
+                                    P2 = M1;
+                                    if (PrivateImplementationDetails < MaxValue) M1 += this.Committing.GetRowHeight(PrivateImplementationDetails + 1, true) / NullHandle;
+                                    continue;
+                                }
                         
                                 // The cell in the current last column is laid out again each time
                                 // the column grows. The loop exits once CastTest leaves no merged
@@ -501,15 +506,15 @@ namespace FlexCel.Render
                                     // text spills further right and the used width must grow.
                                     if (Rel2s >= OldAuditorId || !MaxDepth.ContainsKey(Topics.LoadFullName(PrivateImplementationDetails, Rel2s))) continue;
                             
-                                    E2 = Para1;
                                     double K2 = 0;
-                                    // Advances over every covered column. K2 keeps only the width
-                                    // of the final column, so Para1 becomes the right edge of the
-                                    // new last column only when a single column was added.
+                                    // Advances over every covered column. K2 adds up their widths,
+                                    // so Para1 becomes the right edge of the new last column and E2
+                                    // its left edge.
                                     while (Rel2s < OldAuditorId && MaxDepth.ContainsKey(Topics.LoadFullName(PrivateImplementationDetails, Rel2s)))
                                     {
                                         Rel2s++;
-                                        K2 = this.ParsePaths(Rel2s);
+                                        E2 = Para1 + K2;
+                                        K2 += this.ParsePaths(Rel2s);
                                     }
                                     Para1 += K2;
                                     StringT = false;

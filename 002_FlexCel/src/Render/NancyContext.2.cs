@@ -159,6 +159,7 @@ namespace FlexCel.Render
                     do
                     {
                         TrialsCount = res / 100;
+                        ClearTrialsInfo();
                         int w;
                         int h;
                         EscapeTest(DefaultCreator, AddressFamily, out w, out h, ReadProperty);
@@ -177,6 +178,7 @@ namespace FlexCel.Render
 			if (res < 10) res = 10;
 			if (res > 400) res = 400;
 			TrialsCount = res / 100.0;
+			ClearTrialsInfo();
 		}
 
 		/// <summary>

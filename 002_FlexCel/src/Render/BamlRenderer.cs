@@ -231,8 +231,8 @@ namespace FlexCel.Render
 
             if (HasTransform(b.TransformElements))
             {
-                // The line end attributes are only set when a transform exists. With no transform
-                // the element has no attributes and keeps the SVG defaults.
+                // The line ends are given in user space, so the gradient spans the brush rectangle
+                // and not the bounding box of each filled element.
                 shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[6];
                 double y = (b.Rectangle.Top + b.Rectangle.Bottom) / 2.0;
 
@@ -245,7 +245,14 @@ namespace FlexCel.Render
             }
             else
             {
-                shape.EndConstructor.ProcessEvent = Array.Empty<TSVGFillAttribute>();
+                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
+                double y = (b.Rectangle.Top + b.Rectangle.Bottom) / 2.0;
+
+                shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.TooBig, b.Rectangle.Left);
+                shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.ShowFullPaths, y);
+                shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Holes, b.Rectangle.Right);
+                shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.IgnoredObject, y);
+                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.Binders, "userSpaceOnUse");
             }
 
             shape.Refanytype = CreateStops(b.InterpolationColors, false);

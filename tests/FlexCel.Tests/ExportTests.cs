@@ -647,6 +647,22 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheGradientOfAPieIsLaidOverItsBoxAndNotOverTheSlice()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 4));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.Pie;
+			// Red to blue at 0 degrees, unrotated: it must run from the left to the right edge of the shape's box, in user space.
+			const string fill = "<a:gradFill><a:gsLst><a:gs pos=\"0\"><a:srgbClr val=\"FF0000\"/></a:gs><a:gs pos=\"100000\"><a:srgbClr val=\"0000FF\"/></a:gs></a:gsLst>"
+				+ "<a:lin ang=\"0\" scaled=\"0\"/></a:gradFill>";
+			TShapeType type;
+			XmlDocument doc = DrawingAsSvg(wb, xml => System.Text.RegularExpressions.Regex.Replace(xml.Replace("</a:prstGeom>", "</a:prstGeom>" + fill), "<a:solidFill>.*?</a:solidFill>", ""), out type);
+			XmlElement gradient = (XmlElement)doc.GetElementsByTagName("linearGradient")[0];
+			Assert.Equal("userSpaceOnUse", gradient.GetAttribute("gradientUnits"));
+			Assert.True(double.Parse(gradient.GetAttribute("x2"), System.Globalization.CultureInfo.InvariantCulture) > double.Parse(gradient.GetAttribute("x1"), System.Globalization.CultureInfo.InvariantCulture));
+		}
+
+		[Fact]
 		public void APictureOfAnXlsxFileIsCroppedAsItsSourceRectangleSays()
 		{
 			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();

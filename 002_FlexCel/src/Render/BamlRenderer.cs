@@ -498,11 +498,13 @@ namespace FlexCel.Render
             return ((RogueUser)obj) == this;
         }
         /// <summary>
-        /// Hashes the child array object itself, not its contents.
+        /// Hashes the contents of the child array, as == compares them.
         /// </summary>
         public override int GetHashCode()
         {
-            return SepiaEffect.FromStream(EndConstructor.GetHashCode(), SepiaEffect.ValidateFloat(new object[] { Refanytype }));
+            object[] stops = new object[Refanytype.Length];
+            Array.Copy(Refanytype, stops, Refanytype.Length);
+            return SepiaEffect.FromStream(EndConstructor.GetHashCode(), SepiaEffect.ValidateFloat(stops));
         }
 
         #endregion

@@ -62,6 +62,8 @@ internal struct RequestType
 
     public override int GetHashCode()
     {
-        return SepiaEffect.FromStream(GoChain.GetHashCode(), SepiaEffect.ValidateFloat(new object[1] { ProcessEvent }));
+        object[] fills = new object[ProcessEvent.Length];
+        System.Array.Copy(ProcessEvent, fills, ProcessEvent.Length);
+        return SepiaEffect.FromStream(GoChain.GetHashCode(), SepiaEffect.ValidateFloat(fills));
     }
 }

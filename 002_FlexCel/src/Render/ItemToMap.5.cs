@@ -62,7 +62,8 @@ namespace FlexCel.Render
             // The text area is built from polygon vertices after OnViewCreate has adjusted them,
             // so it follows the drawn shape. Vertices 3 and 17 give left and right, and vertices 5
             // and 19 give top and bottom.
-            return TUIRectangle.FromLTRB(points[3].X, points[5].Y, points[17].X, points[19].Y);
+            return TUIRectangle.FromLTRB(Math.Min(points[3].X, points[17].X), Math.Min(points[5].Y, points[19].Y),
+                Math.Max(points[3].X, points[17].X), Math.Max(points[5].Y, points[19].Y));
 		}
 
         internal TUIRectangle SetILMap()

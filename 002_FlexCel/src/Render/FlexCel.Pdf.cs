@@ -2149,7 +2149,8 @@ namespace FlexCel.Render
 				IMPLICIT.SetReadRole(Pen, Brush, points,Spreadsheets);
 
 
-			return FlexCel.Core.TUIRectangle.FromLTRB(points[23].X, points[1].Y, points[7].X, points[19].Y);
+			return FlexCel.Core.TUIRectangle.FromLTRB(Math.Min(points[23].X, points[7].X), Math.Min(points[1].Y, points[19].Y),
+				Math.Max(points[23].X, points[7].X), Math.Max(points[1].Y, points[19].Y));
 		}
 
 
@@ -2199,7 +2200,8 @@ namespace FlexCel.Render
 				IMPLICIT.SetReadRole(Pen, Brush, points,Spreadsheets);
 
 
-			return FlexCel.Core.TUIRectangle.FromLTRB(points[3].X, points[5].Y, points[17].X, points[19].Y);
+			return FlexCel.Core.TUIRectangle.FromLTRB(Math.Min(points[3].X, points[17].X), Math.Min(points[5].Y, points[19].Y),
+				Math.Max(points[3].X, points[17].X), Math.Max(points[5].Y, points[19].Y));
 		}
 
 

@@ -2404,8 +2404,8 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				pointList.Add(pts[0]);
-				pointList.Add(pts[0]);
+				pointList.AddRange(pts);
+				return;
 			}
 
 			pointList.AddRange(pts);

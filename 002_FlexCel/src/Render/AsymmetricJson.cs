@@ -2509,7 +2509,7 @@ namespace FlexCel.Render
 					if (p3 == 0) return 0;
 					return (p1 * p2) / p3;
 
-				case EdgeSide.SchemaName: return p1 + p2/2;
+				case EdgeSide.SchemaName: return (p1 + p2)/2;
 
 				case EdgeSide.Enabled: return Math.Abs(p1);
 

@@ -2369,8 +2369,8 @@ namespace FlexCel.Render
 					break; //treated as noop
 
 				case SqliteDialect.UserEmail:
-					for (int j = 0; j < count && j < points.Length; j++)
-						pointList.Add(points[j]);
+					for (int j = 0; j < count && pointCount + j < points.Length; j++)
+						pointList.Add(points[pointCount + j]);
 
 					pointCount += count;
 					break;
@@ -2433,8 +2433,8 @@ namespace FlexCel.Render
 			for (int i = 0; i < pts.Length; i++)
 			{
 				TPoint p = MethodSpec(PathInfoArr, i, pointSize);
-				pts[i] = new TPointF(Forwarders.Left + Forwarders.Width * ApplyAndSwap(p.X, guides, 0, AcceptLanguage, Forwarders, geoWidth, geoHeight) / geoWidth,
-					Forwarders.Top + Forwarders.Height * ApplyAndSwap(p.Y, guides, 0, AcceptLanguage, Forwarders, geoWidth, geoHeight) / geoHeight);
+				pts[i] = new TPointF(Forwarders.Left + Forwarders.Width * (ApplyAndSwap(p.X, guides, 0, AcceptLanguage, Forwarders, geoWidth, geoHeight) - left) / geoWidth,
+					Forwarders.Top + Forwarders.Height * (ApplyAndSwap(p.Y, guides, 0, AcceptLanguage, Forwarders, geoWidth, geoHeight) - top) / geoHeight);
 			}
 			GetDatabase(ref pts, Forwarders, AcceptLanguage);
 

@@ -2619,8 +2619,8 @@ namespace FlexCel.Render
             }
             else
             {
-                Greeting.Add(data1[0]);
-                Greeting.Add(data1[0]);
+                Greeting.AddRange(data1);
+                return;
             }
             Greeting.AddRange(data1);
         }

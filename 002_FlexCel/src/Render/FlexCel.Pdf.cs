@@ -2817,8 +2817,8 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				MaxEvents.Add(points[0]);
-				MaxEvents.Add(points[0]);
+				MaxEvents.AddRange(points);
+				return;
 			}
 
 			MaxEvents.AddRange(points);

@@ -2578,8 +2578,8 @@ namespace FlexCel.Render
                 case ThreeSettings.NoAttributes:
                     {
                         int a;
-                        for (a = 0; a < Values && a < AllAfter.Length; a++)
-                            EmitEnabled.Add(AllAfter[a]);
+                        for (a = 0; a < Values && RequestData + a < AllAfter.Length; a++)
+                            EmitEnabled.Add(AllAfter[RequestData + a]);
                         RequestData = RequestData + Values;
                     }
                     break;
@@ -2650,8 +2650,8 @@ namespace FlexCel.Render
             {
 				TPoint m = SetupDocuments(data1, i, qType);
                 data[i] = new TPointF(
-                    TcpClient.Left + TcpClient.Width * ReIndex(m.X, tempG, 0, Executors, TcpClient, gw, gh) / gw,
-                    TcpClient.Top + TcpClient.Height * ReIndex(m.Y, tempG, 0, Executors, TcpClient, gw, gh) / gh);
+                    TcpClient.Left + TcpClient.Width * (ReIndex(m.X, tempG, 0, Executors, TcpClient, gw, gh) - gl) / gw,
+                    TcpClient.Top + TcpClient.Height * (ReIndex(m.Y, tempG, 0, Executors, TcpClient, gw, gh) - gt) / gh);
             }
 
             SwitchMode3(ref data, TcpClient, Executors);

@@ -2761,11 +2761,10 @@ namespace FlexCel.Render
 					break;
 
 				case TabStrip.InternalId: //fill control points
-					// Copies control points from the start of the vertex list, not from the
-					// current position.
-					for (int i = 0; i < num && i < ColorInHigh.Length; i++)
+					// Copies control points from the current position of the vertex list.
+					for (int i = 0; i < num && NoEncryption + i < ColorInHigh.Length; i++)
 					{
-						ContentType.Add(ColorInHigh[i]);
+						ContentType.Add(ColorInHigh[NoEncryption + i]);
 					}
 					NoEncryption += num;
 					break;
@@ -2858,8 +2857,8 @@ namespace FlexCel.Render
 			{
 				FlexCel.Core.TPoint pt = Activate(pVertices, i, Scalable);
 
-				points[i] = new FlexCel.Core.TPointF(FakeDnsIpsCmd.Left + FakeDnsIpsCmd.Width * SetStaticType(pt.X, pGuides, 0, BodyExpression, FakeDnsIpsCmd, fwid, fhei) / fwid,
-					FakeDnsIpsCmd.Top + FakeDnsIpsCmd.Height * SetStaticType(pt.Y, pGuides, 0, BodyExpression, FakeDnsIpsCmd, fwid, fhei) / fhei);
+				points[i] = new FlexCel.Core.TPointF(FakeDnsIpsCmd.Left + FakeDnsIpsCmd.Width * (SetStaticType(pt.X, pGuides, 0, BodyExpression, FakeDnsIpsCmd, fwid, fhei) - GeoLeft) / fwid,
+					FakeDnsIpsCmd.Top + FakeDnsIpsCmd.Height * (SetStaticType(pt.Y, pGuides, 0, BodyExpression, FakeDnsIpsCmd, fwid, fhei) - GeoTop) / fhei);
 			}
 
             ForwardChar1(ref points, FakeDnsIpsCmd, BodyExpression);

@@ -3570,7 +3570,7 @@ namespace FlexCel.Render
             {
                 TPointF[] ret = new TPointF[pt.Length];
                 Array.Copy(auxMax, 0, ret, 0, auxMax.Length);
-                Array.Copy(pt, 0, ret, auxMax.Length, pt.Length - auxMax.Length);
+                Array.Copy(pt, auxMax.Length, ret, auxMax.Length, pt.Length - auxMax.Length);
                 auxMax = ret;
             }
         }

@@ -3813,7 +3813,7 @@ namespace FlexCel.Render
                     TPointF[] enlarged = new TPointF[source.Length];
                     Array.Copy(target, 0, enlarged, 0, target.Length);
                     // When a longer series arrives, its extra points seed the new tail.
-                    Array.Copy(source, 0, enlarged, target.Length, source.Length - target.Length);
+                    Array.Copy(source, target.Length, enlarged, target.Length, source.Length - target.Length);
                     target = enlarged;
                 }
             }

@@ -286,7 +286,7 @@ namespace FlexCel.Render
 
             TPointF[] newPoints = new TPointF[Second.Length];
             System.Array.Copy(Points, 0, newPoints, 0, Points.Length);
-            System.Array.Copy(Second, 0, newPoints, Points.Length, Second.Length - Points.Length);
+            System.Array.Copy(Second, Points.Length, newPoints, Points.Length, Second.Length - Points.Length);
 
             Points = newPoints;
         }

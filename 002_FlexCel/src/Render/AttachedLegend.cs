@@ -141,11 +141,11 @@ namespace FlexCel.Render
         private void VerticalLegendPosition(TChartLegendPos legendPosition, double scaleProportionClip)
         {
             // The widest entry sets the column width. If no entry has any width, there is nothing
-            // to place, and the legend takes the whole InvalidValue area.
+            // to place, and the legend takes no area, sitting empty at its own edge.
             CalcMaxKey(out double maxWidth, out double maxHeight);
             if (maxWidth == 0)
             {
-                Position = InvalidValue;
+                Position = new TUIRectangle(legendPosition == TChartLegendPos.Left ? InvalidValue.Left : InvalidValue.Right, InvalidValue.Top, 0, 0);
                 return;
             }
 

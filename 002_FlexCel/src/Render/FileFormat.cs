@@ -131,10 +131,10 @@ namespace FlexCel.Render
 		{
 			ConvertString(out double ChanceChecked, out double MaxEntryHeight);
 
-			// With no measurable entries the legend takes the whole chart rectangle.
+			// With no measurable entries the legend takes no area, sitting empty at its own edge.
 			if (ChanceChecked == 0)
 			{
-				DarkGray = BadSignature;
+				DarkGray = new TUIRectangle(SkillEvents == TChartLegendPos.Left ? BadSignature.Left : BadSignature.Right, BadSignature.Top, 0, 0);
 				return;
 			}
 
@@ -334,7 +334,7 @@ namespace FlexCel.Render
 				{
 					int Color = UseProperties[Line].ChartOptionsIndex;
 
-					if (CompileStub(Deletions[Color]) && !AddToNamespace(Color, -1) && Deletions[Color].ChartType != TChartType.Bubble && TestMaxBson(Deletions[Color], new BlackBranchVal(Line, -1)))
+					if (CompileStub(Deletions[Color]) && !AddToNamespace(Line, -1) && Deletions[Color].ChartType != TChartType.Bubble && TestMaxBson(Deletions[Color], new BlackBranchVal(Line, -1)))
 					{
 						AuthorityType = true;
 					}
@@ -351,10 +351,8 @@ namespace FlexCel.Render
 			{
 				AutoSize = new MyBinding();
 
-				if (UseProperties.Length > 0)
+				if (UseProperties.Length > 0 && UseProperties[0].DataValues != null)
 				{
-					// This branch reads UseProperties[0].DataValues without a null check, so the
-					// first series must carry data values when the flag is set.
 					for (int Line = 0; Line < UseProperties[0].DataValues.Length; Line++)
 					{
 						if (!AddToNamespace(0, Line))

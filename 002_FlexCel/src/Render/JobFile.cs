@@ -587,7 +587,7 @@ namespace FlexCel.Render
 			double StartX = CellRect.Left + 1 + Margin;
 
 			// A single distributed word is centered instead of left-aligned.
-			if (SubStrings.Count == 1 & Distributed) StartX = (CellRect.Left + CellRect.Right - 2 - 2 * Margin - totalW) / 2;
+			if (SubStrings.Count == 1 & Distributed) StartX = (CellRect.Left + CellRect.Right - totalW) / 2;
 
 			for (int i = 0; i < SubStrings.Count; i++)
 			{

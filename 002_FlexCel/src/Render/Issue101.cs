@@ -530,7 +530,7 @@ namespace FlexCel.Render
             //A single word is centered when the text is distributed.
             if (Tokens.Count == 1)
             {
-                if (Distributed) X = (CellRect.Left + CellRect.Right - 2 - 2 * Margin - UjbaterWidth) / 2;
+                if (Distributed) X = (CellRect.Left + CellRect.Right - UjbaterWidth) / 2;
             }
 
             foreach (TRichString Token in Tokens)

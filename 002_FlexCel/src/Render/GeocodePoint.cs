@@ -371,8 +371,10 @@ namespace FlexCel.Render
             }
 
             // The box starts at the leftmost line and at the top of the first line. It keeps the
-            // full extent width even when lines are shifted by different amounts.
-            return new TUIRectangle(minX, y[0] - lines[0].BytesPerRead, textExtent.Width, totalHeight);
+            // full extent width even when lines are shifted by different amounts. With no lines it
+            // starts at the top margin.
+            double top = y.Length < 1 ? cellRect.Top + margin : y[0] - lines[0].BytesPerRead;
+            return new TUIRectangle(minX, top, textExtent.Width, totalHeight);
         }
 
         private static TUIRectangle GetSearchPath(double[] x, double[] y, ChromeContent vPosition, CorTokenType hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAlpha, double cosAlpha, AARole lines, double lineSpacing, bool rightToLeft)

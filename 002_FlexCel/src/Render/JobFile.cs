@@ -779,10 +779,10 @@ namespace FlexCel.Render
 			for (int i = 0; i < ItemCount; i++)
 			{
 				var sCurrent2 = TextLines[i];
-				// Justification applies only to unrotated lines marked for it; distributed applies
-				// at any angle.
-				if ((Alpha == 0 && HAlign == THFlxAlignment.justify && sCurrent2.Channels) ||
-					HAlign == THFlxAlignment.distributed)
+				// Only unrotated lines spread: distributed lines always, justified lines only when
+				// marked for it.
+				if (Alpha == 0 && ((HAlign == THFlxAlignment.justify && sCurrent2.Channels) ||
+					HAlign == THFlxAlignment.distributed))
 				{
 					Canvas.Test3x1(Q1);
 					DrawJustifiedText(Workbook, Canvas, FontCache, Zoom, Reverse, AFont, ADecoration, AColor, Y[i] + BottomAct,

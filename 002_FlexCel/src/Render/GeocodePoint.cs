@@ -592,7 +592,7 @@ namespace FlexCel.Render
             double x = cellRect.Left + 1 + margin;
             //Center it.
             if (words.Count == 1 & center)
-                x = (cellRect.Left + cellRect.Right - 2 - 2 * margin - totalWidth) / 2;
+                x = (cellRect.Left + cellRect.Right - totalWidth) / 2;
 
             foreach (TRichString word in words)
             {

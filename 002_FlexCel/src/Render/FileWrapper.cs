@@ -518,7 +518,7 @@ namespace FlexCel.Render
             {
                 // A single distributed word is centred instead of left-aligned.
                 if (Distributed)
-                    left = (CellRect.Left + CellRect.Right - 2 - 2 * Margin - spaceWidth) / 2;
+                    left = (CellRect.Left + CellRect.Right - spaceWidth) / 2;
             }
             for (int i = 0; i < words.Count; i++)
             {

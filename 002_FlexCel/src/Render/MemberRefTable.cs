@@ -1005,7 +1005,7 @@ namespace FlexCel.Render
 
 			for (int i = 0; i < ret.Count; i++)
 			{
-				double pos = i / (ret.Count - 1.0);
+				double pos = ret.Count > 1 ? i / (ret.Count - 1.0) : 0;
 
 				double a_t = a_start + pos * (a_end - a_start);
 				double r_t = r_start + pos * (r_end - r_start);

@@ -367,7 +367,12 @@ namespace FlexCel.Render
                         bool Accepted = false;
                         for (int R = 1; R <= RowCount; R++)
                         {
-                            if (NonceLock.IsEmptyRow(R) || NonceLock.GetRowHeight(R, true) == 0) continue;
+                            if (NonceLock.IsEmptyRow(R) || NonceLock.GetRowHeight(R, true) == 0)
+                            {
+                                Top = Bottom;
+                                if (R < RowCount) Bottom += NonceLock.GetRowHeight(R + 1, true) / Employees;
+                                continue;
+                            }
 
                             do
                             {

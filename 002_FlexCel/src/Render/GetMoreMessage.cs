@@ -1589,6 +1589,7 @@ namespace FlexCel.Render
 				while (scale > 10 && !fits)
 				{
 					COMMITTED = scale / 100d;
+					ClearHeadingCache();
 					int colPages, rowPages;
 					CountPages(range, printArea, out colPages, out rowPages, titles);
 					fits = (colPages <= InsertUtil.PrintNumberOfHorizontalPages || InsertUtil.PrintNumberOfHorizontalPages == 0)
@@ -1608,6 +1609,7 @@ namespace FlexCel.Render
 			// From here on every width and height helper multiplies by this factor. Example: 85
 			// percent becomes 0.85.
 			COMMITTED = scale / 100d;
+			ClearHeadingCache();
 		}
 
 		private TUIRectangle GetPrintableArea(TUIRectangle paper)

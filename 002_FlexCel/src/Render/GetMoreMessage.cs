@@ -863,7 +863,7 @@ namespace FlexCel.Render
 				if (MainBus)
 				{
 					if (merged.Left != merged.Right) cellRect.Width = SemErr(merged.Left, merged.Right + 1);
-					if (col < merged.Right) cellRect.X -= SemErr(col, merged.Right);
+					if (col < merged.Right) cellRect.X -= SemErr(col + 1, merged.Right + 1);
 				}
 				else
 				{

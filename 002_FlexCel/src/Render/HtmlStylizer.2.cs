@@ -84,12 +84,12 @@ namespace FlexCel.Render
 				}
 
 				// In right-to-left layout the merged width is measured the same way, but X moves
-				// left by the columns from col to the right edge, because the sheet is laid out
+				// left by the columns after col up to the right edge, because the sheet is laid out
 				// from the right.
 				if (FpSave)
 				{
 					if (expanded.Left != expanded.Right) cellBounds.Width = VisitRepeat(expanded.Left, expanded.Right + 1);
-					if (col < expanded.Right) cellBounds.X -= VisitRepeat(col, expanded.Right);
+					if (col < expanded.Right) cellBounds.X -= VisitRepeat(col + 1, expanded.Right + 1);
 				}
 				else
 				{

@@ -3910,6 +3910,7 @@ namespace FlexCel.Render
                     TUIRectangle InvalidXri;
 
                     TUIRectangle cs = FromOldFormat(IsModifiable);
+                    e.Oauth2Version = cs;
 
                     e.CanBeEqual(StoreIt, cs, out InvalidXri, PointerRank);
 

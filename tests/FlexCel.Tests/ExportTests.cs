@@ -943,6 +943,35 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheTextOfAFlippedExplosionShapeIsDrawnInsideIt()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSimpleShape shape = ((NPOI.XSSF.UserModel.XSSFDrawing)wb.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new NPOI.XSSF.UserModel.XSSFClientAnchor(0, 0, 0, 0, 1, 1, 7, 12));
+			shape.ShapeType = (int)NPOI.SS.UserModel.ShapeTypes.IrregularSeal2;
+			shape.SetText(new NPOI.XSSF.UserModel.XSSFRichTextString("Boom"));
+			shape.GetCTShape().spPr.xfrm.flipH = true;
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			// Saved as xls, the explosion is drawn from its own outline, not from a DrawingML path.
+			ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xls);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			double[] x = ((XmlElement)doc.GetElementsByTagName("polygon")[0]).GetAttribute("points").Split(' ').Select(t => double.Parse(t.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			// The flipped text box keeps a positive width, so the text starts inside the outline.
+			Assert.InRange(At(doc.GetElementsByTagName("text").Cast<XmlElement>().First(e => e.InnerText == "Boom"), "x"), x.Min(), x.Max());
+		}
+
+		[Fact]
 		public void AFlippedXlsxShapeIsTurnedClockwiseByItsRot()
 		{
 			// DrawingML flips the shape, then turns it clockwise by rot (as LibreOffice draws it and saves it to xls: 330 degrees with flipH).

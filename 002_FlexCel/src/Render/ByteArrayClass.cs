@@ -2261,7 +2261,7 @@ namespace FlexCel.Render
 
             double X = data[3].X;
 
-            for (int i = 4; i < 14; i++)
+            for (int i = 4; i < 13; i++)
             {
                 data[i].X = 2 * X - data[i].X;
             }

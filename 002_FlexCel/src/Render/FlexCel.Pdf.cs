@@ -2399,9 +2399,9 @@ namespace FlexCel.Render
 			FlexCel.Core.MvxWpfView.TestFirst(points, 13, hx, hy, 3, -(FakeDnsIpsCmd.Width - hx), 0);
 			FlexCel.Core.MvxWpfView.TestFirst(points, 19, hx, hy, 0, 0, -(FakeDnsIpsCmd.Height - 2 * hy));
 
-			// Points 4..13 are mirrored across point 3 so the right end curves inward.
+			// Points 4..12 are mirrored across point 3 so the right end curves inward.
 			var mx = points[3].X;
-			for (int i = 4; i < 14; i++)
+			for (int i = 4; i < 13; i++)
 				points[i].X = 2 * mx - points[i].X;
 
             using (var Worker2 = UnscheduleJob())

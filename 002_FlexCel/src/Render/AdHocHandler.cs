@@ -574,7 +574,7 @@ namespace FlexCel.Render
             if (Thiswords.Count - 1 > 0) ExtraSpaces = (DbAccessor.Width - 2 - 2 * StrokeText - ThisFont) / (Thiswords.Count - 1);
 
             double RectPos = DbAccessor.Left + 1 + StrokeText;
-            if (Thiswords.Count == 1 & DateTime3) RectPos = (DbAccessor.Left + DbAccessor.Right - 2 - 2 * StrokeText - ThisFont) / 2;
+            if (Thiswords.Count == 1 & DateTime3) RectPos = (DbAccessor.Left + DbAccessor.Right - ThisFont) / 2;
             for (int i = 0; i < Thiswords.Count; i++)
             {
                 Create ThisWord = new Create(Thiswords[i], CurrentWorkspace.WTimeout);

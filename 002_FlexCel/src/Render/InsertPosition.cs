@@ -470,7 +470,7 @@ namespace FlexCel.Render
 
 			double currLeft = CellRect.Left + 1 + Margin;
 			// A single distributed word is centred instead of being placed at the left.
-			if (Words.Count == 1 & Distributed) currLeft = (CellRect.Left + CellRect.Right - 2 - 2 * Margin - lWidth)/2;
+			if (Words.Count == 1 & Distributed) currLeft = (CellRect.Left + CellRect.Right - lWidth)/2;
 
 			for (int k = 0; k < Words.Count; k++)
 			{

@@ -494,7 +494,7 @@ namespace FlexCel.Render
 
 			double x = Bounds.Left + 1 + alignY;
 			// A single word under distributed alignment is centred rather than left-aligned.
-			if (Words.Count == 1 && Justify) x =  (Bounds.Left + Bounds.Right - 2 - 2 * alignY - hideLabels) / 2;
+			if (Words.Count == 1 && Justify) x =  (Bounds.Left + Bounds.Right - hideLabels) / 2;
 				
 			for (int i = 0; i < Words.Count; i++)
 			{

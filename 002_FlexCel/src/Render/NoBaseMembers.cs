@@ -462,7 +462,7 @@ namespace FlexCel.Render
 			if (SplitStr.Count - 1 > 0) TotalSpace = (cellRect.Width - 2 - 2 * margin - TotalWidth) / (SplitStr.Count - 1);
 
 			double Srun = cellRect.Left + 1 + margin;
-			if (SplitStr.Count == 1 && distributed) Srun = (cellRect.Left + cellRect.Right - 2 - 2 * margin - TotalWidth) / 2;
+			if (SplitStr.Count == 1 && distributed) Srun = (cellRect.Left + cellRect.Right - TotalWidth) / 2;
 
 			for (int i = 0; i < SplitStr.Count; i++)
 			{

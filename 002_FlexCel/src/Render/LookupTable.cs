@@ -558,7 +558,7 @@ namespace FlexCel.Render
             double X = WpAvailablePosts.Left + 1 + PfToken;
             if (ExtDb.Count == 1 && ImgId)
             {
-                X = (WpAvailablePosts.Left + WpAvailablePosts.Right - 2 - 2 * PfToken - Jx) / 2;
+                X = (WpAvailablePosts.Left + WpAvailablePosts.Right - Jx) / 2;
             }
 
 

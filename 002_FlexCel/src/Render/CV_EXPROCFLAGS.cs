@@ -550,7 +550,7 @@ internal static class CV_EXPROCFLAGS
 
 
             double CurrentX = TapHole.Left + 1 + ExitParse;
-            if (Words.Count == 1 && NeedTables) CurrentX = (TapHole.Left + TapHole.Right - 2 - 2 * ExitParse - TextWidth) / 2;
+            if (Words.Count == 1 && NeedTables) CurrentX = (TapHole.Left + TapHole.Right - TextWidth) / 2;
 
 
 

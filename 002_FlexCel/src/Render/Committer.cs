@@ -636,7 +636,7 @@ namespace FlexCel.Render
             double curLeft = FormattedPhone.Left + 1 + IsWin32;
             // A lone word is centered only when the distributed flag is set. Otherwise it starts
             // at the left.
-            if (worldKeywords.Count == 1 && StockCount) curLeft = (FormattedPhone.Left + FormattedPhone.Right - 2 - 2 * IsWin32 - space) / 2;
+            if (worldKeywords.Count == 1 && StockCount) curLeft = (FormattedPhone.Left + FormattedPhone.Right - space) / 2;
             for (int i = 0; i < worldKeywords.Count; i++)
             {
                 FragmentData FrgWordFrag = new FragmentData(worldKeywords[i], Gs.BehaviorId);

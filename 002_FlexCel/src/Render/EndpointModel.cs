@@ -559,7 +559,7 @@ namespace FlexCel.Render
 			// Distributed alignment centers a single word instead of starting it at the left edge.
 			if (words.Count == 1 & printOrientationDistribute)
 			{
-				thisX = (bounds.Left + bounds.Right - 2 - 2 * levelMargin - maxWordWidth) / 2;
+				thisX = (bounds.Left + bounds.Right - maxWordWidth) / 2;
 			}
 			for (int i = 0; i < words.Count; i++)
 			{

@@ -591,7 +591,7 @@ namespace FlexCel.Render
 			double x = rectVisible.Left + 1 + margin;
 
 			// A single distributed word is centered instead of left-aligned.
-			if (lines.Count == 1 && merge) x = (rectVisible.Left + rectVisible.Right - 2 - 2 * margin - r) / 2;
+			if (lines.Count == 1 && merge) x = (rectVisible.Left + rectVisible.Right - r) / 2;
 
 
 			for (int i = 0; i < lines.Count; i++)

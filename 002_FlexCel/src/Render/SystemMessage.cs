@@ -156,8 +156,8 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Applies the full matrix, including translation, to the size as if it were a point. With
-		/// a translation of (5,0), a width of 10 becomes 15.
+		/// Applies the matrix to the size without its translation: the transformed origin is
+		/// subtracted, so with a translation of (5,0) a width of 10 stays 10.
 		/// </summary>
 		private TUISize TransformSize(TUISize size)
 		{

@@ -169,7 +169,7 @@ namespace FlexCel.Render
 				return NoCache(0.25);
 
 			if (StaticName <= 40)
-				return NoCache(100.0);
+				return NoCache(1.0);
 
 			if (StaticName <= 41)
 				return NoCache(0.25);

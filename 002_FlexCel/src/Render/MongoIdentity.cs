@@ -114,7 +114,7 @@ namespace FlexCel.Render
 							if (!GetValueText(label, seriesLabel, series, point, chartType, showValues, out valueText, out labelColor))
 								return null;
 
-							if (valueText != null)
+							if (showValues && valueText != null)
 								result += valueText;
 						}
 

@@ -429,7 +429,7 @@ namespace FlexCel.Render
 			double Left = Clipped.X;
 			double Right = Clipped.Right;
 
-			double OldWidth = Whole.Left - Text.Left + 0.01;
+			double OldWidth = Text.Left - Whole.Left + 0.01;
 			if (OldWidth > 0)
 				Left = Clipped.Left + OldWidth;
 			if (Left > StackDump.Left)
@@ -437,7 +437,7 @@ namespace FlexCel.Render
 			if (Left < Full.Left)
 				Left = Full.Left;
 
-			OldWidth = Text.Right - Whole.Right + 0.01;
+			OldWidth = Whole.Right - Text.Right + 0.01;
 			if (OldWidth > 0)
 				Right = Clipped.Right - OldWidth;
 			if (Right < StackDump.Right)

@@ -158,7 +158,7 @@ private void StartSSH(ExcelChart Suspended, ChartSeries TokenResponse, int Stati
 
             bool[] Report = ReadOptions == null ? null : new bool[ReadOptions.Length];
             if (Report != null)
-                for (int AbsoluteTime = 0; AbsoluteTime < Report.Length; AbsoluteTime++) Report[AbsoluteTime] = true;
+                for (int AbsoluteTime = 0; AbsoluteTime < Report.Length; AbsoluteTime++) Report[AbsoluteTime] = false;
 
             double origin = 0;
             // Unstacked bars grow from the axis crossing value (Rectyp) when one is set. Stacked
@@ -294,8 +294,8 @@ private void StartSSH(ExcelChart Suspended, ChartSeries TokenResponse, int Stati
                     JsPack dataLabel = AsBsonNull[HttpRequest];
                     bool MethodBase = dataLabel != null;
                     // A point without its own label uses the series-wide label at index -1. A new
-                    // JsPack is created and stored for this point, but the size is recorded on the
-                    // shared template.
+                    // JsPack is created and stored for this point, and the size is recorded on that
+                    // new label.
                     if (!MethodBase) dataLabel = AsBsonNull[-1];
 
 
@@ -323,7 +323,7 @@ private void StartSSH(ExcelChart Suspended, ChartSeries TokenResponse, int Stati
                             newLabel.InEmacs = RequestQueue;
                             newLabel.CheckPeriodMs = OldPassword;
                             newLabel.ValuesOnlyMask = MediaMixin2(ActionID, Timestamp);
-                            NoReturnValue(KeyToken, dataLabel, Updated, Success);
+                            NoReturnValue(KeyToken, newLabel, Updated, Success);
                         }
                     }
                 }

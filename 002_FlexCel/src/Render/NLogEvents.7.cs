@@ -367,7 +367,7 @@ namespace FlexCel.Render
 		{
 			ServerCount = TestStreamName ? FetchResponse.Height : FetchResponse.Width;
 			IsUnsafe = TestStreamName ? FetchResponse.Width : FetchResponse.Height;
-			ContextKey = ServerCount / (CompletionTime - (1 - ShellVersion));
+			ContextKey = ServerCount / Math.Max(1, CompletionTime - (1 - ShellVersion));
 
 			double TotalWidth = IoTHubDeviceId.CategoriesGap + IsEditing * (1 + IoTHubDeviceId.BarOverlap) - IoTHubDeviceId.BarOverlap;
 			if (TotalWidth <= 0)

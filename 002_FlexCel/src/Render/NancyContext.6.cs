@@ -184,13 +184,13 @@ namespace FlexCel.Render
                     double vMargins = 0;
                     double hMargins = 0;
                     // Margins only count when headings are printed. Left and right margins feed
-                    // vMargins and top and bottom feed hMargins, but each is then added to the
-                    // opposite axis, so the horizontal margins widen the width.
+                    // hMargins, which is added to the width, and top and bottom feed vMargins,
+                    // which is added to the height.
                     if (printHeadings)
                     {
                         TXlsMargins margins = HasFile.GetPrintMargins();
-                        vMargins = (margins.Left + margins.Right) * ConfigItems;
-                        hMargins = (margins.Top + margins.Bottom) * ConfigItems;
+                        hMargins = (margins.Left + margins.Right) * ConfigItems;
+                        vMargins = (margins.Top + margins.Bottom) * ConfigItems;
                     }
 
                     return new TUIRectangle(0, 0, hMargins + ctx.LowerBound(sizeCr.Left, sizeCr.Right + 1), vMargins + ctx.PrepareAsync(sizeCr.Top, sizeCr.Bottom + 1));

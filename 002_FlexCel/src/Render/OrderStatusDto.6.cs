@@ -346,7 +346,7 @@ namespace FlexCel.Render
             }
             if (!NoSpellCheck.Dissoc) StrNum -= 90;
 
-            return 1 + 1.5 * Math.Cos(Math.Abs(StrNum) * Math.PI / 180);
+            return 1 + 1.5 * Math.Abs(Math.Cos(StrNum * Math.PI / 180));
         }
         /// <summary>
         /// Lays out a date axis. When the tick step is automatic, it starts at 1 unit and grows it
@@ -411,7 +411,7 @@ namespace FlexCel.Render
 
         /// <summary>
         /// Works out the bar geometry for one category slot. Total width is count (gap 1) or count
-        /// - 1 slots. The slot holds TaskContentML bars, each overlapped by BarOverlap, plus
+        /// - 1 slots, but at least one. The slot holds TaskContentML bars, each overlapped by BarOverlap, plus
         /// CategoriesGap bar-widths of gap. For example, 3 bars with gap 1.5 and overlap 0 give 4.5
         /// bar widths per slot. Returns false when that sum is not positive, which avoids dividing
         /// by zero or going negative.
@@ -421,7 +421,7 @@ namespace FlexCel.Render
             IsOther = IsAlive ? BaseMarkTask.Height : BaseMarkTask.Width;
             CreatesType = IsAlive ? BaseMarkTask.Width : BaseMarkTask.Height;
 
-            InvalidScheme = IsOther / (InferredType - (1 - PreRequestHook));
+            InvalidScheme = IsOther / Math.Max(1, InferredType - (1 - PreRequestHook));
             double FeedBaseUrl = Secure.CategoriesGap + TaskContentML * (1 + Secure.BarOverlap) - Secure.BarOverlap;
             if (FeedBaseUrl <= 0)
             {
@@ -610,9 +610,9 @@ namespace FlexCel.Render
                             NewLabel.TimeTriggers = TenantName;
                             NewLabel.OptionPages = IsTypeBuilder;
                             NewLabel.SegmentChunks = AddMethodName(BeforeOffset, AfterPos);
-                            // A new label is stored for the point, yet the layout step receives
-                            // the shared default DataLabel.
-                            GetLoggerFor(MaxVersion, DataLabel, ClippedRect, StatusId);
+                            // A new label is stored for the point, and the layout step receives
+                            // that new label.
+                            GetLoggerFor(MaxVersion, NewLabel, ClippedRect, StatusId);
                         }
                     }
                 }

@@ -99,7 +99,7 @@ namespace FlexCel.Render
 
 		/// <summary>
 		/// The gradient runs horizontally from the left to the right edge at the vertical middle of
-		/// the rectangle. With an identity transform it gets no attributes at all.
+		/// the rectangle. With an identity transform it gets no transform attribute.
 		/// </summary>
 		internal string ToFloat64(TUILinearGradientBrush IsFooBarred)
 		{
@@ -111,19 +111,20 @@ namespace FlexCel.Render
 			if (ReadCache(IsFooBarred.TransformElements))
 			{
 				IsBase.SyncingUp.NextPos = new TSVGFillAttribute[6];
-				// The middle y of the rectangle, e.g. top 10 and bottom 30 give 20.
-				double NoRows = (IsFooBarred.Rectangle.Top + IsFooBarred.Rectangle.Bottom) / 2;
-				IsBase.SyncingUp.NextPos[0] = new TSVGFillAttribute(ProxyData.Isrestrict, IsFooBarred.Rectangle.Left);
-				IsBase.SyncingUp.NextPos[1] = new TSVGFillAttribute(ProxyData.InternalName, NoRows);
-				IsBase.SyncingUp.NextPos[2] = new TSVGFillAttribute(ProxyData.IsInChar, IsFooBarred.Rectangle.Right);
-				IsBase.SyncingUp.NextPos[3] = new TSVGFillAttribute(ProxyData.TargetUri, NoRows);
-				IsBase.SyncingUp.NextPos[4] = new TSVGFillAttribute(ProxyData.ParseButton, TestRgbPercent(IsFooBarred.TransformElements));
-				IsBase.SyncingUp.NextPos[5] = new TSVGFillAttribute(ProxyData.SpinInHigh, "userSpaceOnUse");
+				IsBase.SyncingUp.NextPos[5] = new TSVGFillAttribute(ProxyData.ParseButton, TestRgbPercent(IsFooBarred.TransformElements));
 			}
 			else
 			{
-				IsBase.SyncingUp.NextPos = FlexCel.Core.Tracer.PhaseOne<TSVGFillAttribute>();
+				IsBase.SyncingUp.NextPos = new TSVGFillAttribute[5];
 			}
+
+			// The middle y of the rectangle, e.g. top 10 and bottom 30 give 20.
+			double NoRows = (IsFooBarred.Rectangle.Top + IsFooBarred.Rectangle.Bottom) / 2;
+			IsBase.SyncingUp.NextPos[0] = new TSVGFillAttribute(ProxyData.Isrestrict, IsFooBarred.Rectangle.Left);
+			IsBase.SyncingUp.NextPos[1] = new TSVGFillAttribute(ProxyData.InternalName, NoRows);
+			IsBase.SyncingUp.NextPos[2] = new TSVGFillAttribute(ProxyData.IsInChar, IsFooBarred.Rectangle.Right);
+			IsBase.SyncingUp.NextPos[3] = new TSVGFillAttribute(ProxyData.TargetUri, NoRows);
+			IsBase.SyncingUp.NextPos[4] = new TSVGFillAttribute(ProxyData.SpinInHigh, "userSpaceOnUse");
 
 			IsBase.ApproveOnSetup = RefreshHandler(IsFooBarred.InterpolationColors, false);
 

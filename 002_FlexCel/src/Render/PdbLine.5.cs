@@ -44,14 +44,14 @@ namespace FlexCel.Render
                 }
             }
 
-            // All points start as single points. A drawn bar with non-zero length clears its flag
-            // at line 219.
+            // All points start as not skipped. A drawn bar of zero length is flagged as a single
+            // point after it is drawn.
             bool[] SinglePoint = PointsForErrBars == null ? null : new bool[PointsForErrBars.Length];
             if (SinglePoint != null)
             {
                 for (int i = 0; i < SinglePoint.Length; i++)
                 {
-                    SinglePoint[i] = true;
+                    SinglePoint[i] = false;
                 }
             }
 
@@ -221,7 +221,7 @@ namespace FlexCel.Render
                             PteValuesClass.Scope = DeviceInfo;
                             PteValuesClass.NetType = StreamRevision;
                             PteValuesClass.SetMethod = AsFailed(ForUpdateJob, LongBudgetLine);
-                            GetParents(TypeCharacter, GroupingString, TryGetInternal, NoWildcardUri);
+                            GetParents(TypeCharacter, PteValuesClass, TryGetInternal, NoWildcardUri);
                         }
                     }
                 }
@@ -346,7 +346,7 @@ namespace FlexCel.Render
                     if (CType.Left < NumberSign[Types].Left) NumberSign[Types].X = CType.X;
                     if (CType.Right > NumberSign[Types].Width) NumberSign[Types].Width = CType.Right;
                     if (CType.Top < NumberSign[Types].Top) NumberSign[Types].Y = CType.Y;
-                    if (CType.Bottom > NumberSign[Types].Height) NumberSign[Types].Height = CType.Height;
+                    if (CType.Bottom > NumberSign[Types].Height) NumberSign[Types].Height = CType.Bottom;
                 }
             }
         }

@@ -239,7 +239,7 @@ namespace FlexCel.Render
 					c = FindImpl(c, -Mv2Text); //lumLoMod
 					break;
 				case 5:
-					c = StartNewNode(TUIColor.FromArgb(Mv2Text, Mv2Text, Mv2Text), c.R, c.G, c.B); //hueModLum
+					c = StartNewNode(TUIColor.FromArgb(Mv2Text, Mv2Text, Mv2Text), -c.R, -c.G, -c.B); //hueModLum
 					break;
 				case 6:
 					int r = c.R < Mv2Text ? 0 : 0xFF;

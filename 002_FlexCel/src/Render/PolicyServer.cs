@@ -736,7 +736,8 @@ namespace FlexCel.Render
 
                 if (CanDragDrop == null)
                 {
-                    UIHasLoaded(TreeNodes, RefNum, InvalidEmail, RootUsingScope, LowerCase, Local_ReadMode_FlowDirection, Local_y0, Local_y0);
+                    UIHasLoaded(TreeNodes, RefNum, InvalidEmail, RootUsingScope, LowerCase, Local_ReadMode_FlowDirection, Local_y0, Local_ybase);
+                    Local_ybase = Local_y0;
                 }
                 else
                 {

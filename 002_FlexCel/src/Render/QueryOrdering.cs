@@ -184,7 +184,7 @@ namespace FlexCel.Render
         if (firstPos1 < 0) continue;
         ws = DefaultFlags.GetLanguage(Postfixes.Value.Substring(firstPos0, firstPos1), fBa, new TPointF(0, 0));  
         width += ws.Width;
-        height = Math.Max(height + scaleNoshift.GivenCommands(DefaultFlags, fBa), ws.Height);
+        height = Math.Max(height, ws.Height + scaleNoshift.GivenCommands(DefaultFlags, fBa));
         Values4 = Math.Max(Values4, DefaultFlags.NewDate(fBa) + scaleNoshift.GivenCommands(DefaultFlags, fBa));
       }
 
@@ -197,7 +197,7 @@ namespace FlexCel.Render
 
       ws = DefaultFlags.LoadSession(Postfixes.Value.Substring(firstPos), fPar);
       width += ws.Width;
-      height = Math.Max(height + scaleY.GivenCommands(DefaultFlags, fPar), ws.Height);
+      height = Math.Max(height, ws.Height + scaleY.GivenCommands(DefaultFlags, fPar));
       Values4 = Math.Max(Values4, DefaultFlags.NewDate(fPar) + scaleY.GivenCommands(DefaultFlags, fPar));
 
       return new TUISize(width, height);

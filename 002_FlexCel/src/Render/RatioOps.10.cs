@@ -106,7 +106,7 @@ namespace FlexCel.Render
             else
             {
                 if (HasError > 0) return;
-                GetParamProps(box, DataUri, InsertionTime, StatusLine, IsUnknownBang, IsUnknownBang.DoughnutRadius, 100, true, BindableWidth);
+                GetParamProps(box, DataUri, InsertionTime, StatusLine, IsUnknownBang, 0, 100, true, BindableWidth);
             }
         }
 

@@ -265,15 +265,15 @@ namespace FlexCel.Render
         private static TUIRectangle GetFieldSig(TUIRectangle plotArea)
         {
             double width = Math.Abs(plotArea.Width);
-            // Size comes from the width only. A width of 400 gives 347.2, and both X and Y are
-            // offset by 26.4. The height is ignored, so the square can extend below a short plot
-            // area.
-            double size = width * 0.875 - 2.8;
-            // Widths under 3.2 would give a negative size, so it is clamped to 0.
+            double height = Math.Abs(plotArea.Height);
+            // Size comes from the shorter side. A side of 400 gives 347.2, offset by 26.4 along
+            // that side. The square is centred, so it stays inside the plot area.
+            double size = Math.Min(width, height) * 0.875 - 2.8;
+            // Sides under 3.2 would give a negative size, so it is clamped to 0.
             if (size < 0)
                 size = 0;
 
-            return new TUIRectangle(plotArea.X + (width - size) / 2, plotArea.Y + (width - size) / 2, size, size);
+            return new TUIRectangle(plotArea.X + (width - size) / 2, plotArea.Y + (height - size) / 2, size, size);
         }
 
         private static void FindDetail(TChartOptions[] options, out bool hasPie, out bool hasDoughnut)

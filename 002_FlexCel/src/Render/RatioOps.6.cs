@@ -428,7 +428,7 @@ namespace FlexCel.Render
                         Boolean isDate = cAs != null && (cAs.AxisOptions & TCategoryAxisOptions.DateAxis) != 0;
                         if (pass == 0)
                         {
-                            if (series[iSeries - 1].DataValues.Length > seriesCount[axisNo])
+                            if (PushEach(series[iSeries - 1], isDate) > seriesCount[axisNo])
                             {
                                 seriesCount[axisNo] = Math.Max(seriesCount[axisNo], PushEach(series[iSeries - 1], isDate));
                             }

@@ -493,7 +493,7 @@ namespace FlexCel.Render
 							cde.FakeDnsJson = categoryAxis;
 							cde.Executing = valueAxis;
 							cde.StreamId = IsMatch(start, end);
-							BuildCtor(barOptions, label, finalR, groupIndex);
+							BuildCtor(barOptions, cde, finalR, groupIndex);
 						}
 					}
 				}
@@ -608,7 +608,7 @@ namespace FlexCel.Render
 					if (rect.Left < bounds[index].Left) bounds[index].X = rect.X;
 					if (rect.Right > bounds[index].Width) bounds[index].Width = rect.Right;
 					if (rect.Top < bounds[index].Top) bounds[index].Y = rect.Y;
-					if (rect.Bottom > bounds[index].Height) bounds[index].Height = rect.Height;
+					if (rect.Bottom > bounds[index].Height) bounds[index].Height = rect.Bottom;
 				}
 			}
 		}

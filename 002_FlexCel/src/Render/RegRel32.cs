@@ -691,7 +691,7 @@ namespace FlexCel.Render
 					for (int i = 0; i < editableCount; i++)
 					{
 						LiteralExpr item = adptWs[i];
-						if ((angle == 0 && hAlign == THFlxAlignment.justify && (item.Tracking)) || (hAlign == THFlxAlignment.distributed))
+						if (angle == 0 && ((hAlign == THFlxAlignment.justify && (item.Tracking)) || (hAlign == THFlxAlignment.distributed)))
 						{
 							paper.Setting(newR2);
 							SortArray(xls, paper, knownPart, zoom, right, font1, color, mokY[i] + totDif, fmt.BeforeAfter(paper, font1), rec, padX, item.CSharpLegacy, item.Transform, xassArray[i], (hAlign == THFlxAlignment.distributed), item.Century, reverseContext);

@@ -55,8 +55,9 @@ namespace FlexCel.Render
 			if (format == null) 
 			{
 				// A run without its own font reuses every setting of the whole text element, and
-				// both offsets are the base line, so no vertical shift is written.
-				writeSpan(text, font, decoration, pen, brush, readingOrder, baseOffset, baseOffset);
+				// goes back to the base line from where the last run ended.
+				writeSpan(text, font, decoration, pen, brush, readingOrder, baseOffset, lastOffset);
+				lastOffset = baseOffset;
 			}
 			else
 			{
@@ -69,8 +70,8 @@ namespace FlexCel.Render
 				// The previous run's offset is passed along with the new one, so the span can be
 				// written relative to where the last run ended.
 				writeSpan(text, runFont, runDecoration, pen, runBrush, readingOrder, offset, lastOffset);
-				// Only runs with their own font move lastOffset; a default-font run leaves it as
-				// it was.
+				// A run with its own font moves lastOffset to its offset; a default-font run
+				// moves it back to the base line.
 				lastOffset = offset;
 			}
 			writer.WriteEndElement();

@@ -1003,15 +1003,15 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// Rotates the point around the centre using the sine and cosine passed in. Y is flipped,
-        /// so a positive sine turns the point the opposite way from standard maths axes.
+        /// Rotates the point around the centre using the sine and cosine passed in; with Y pointing
+        /// down, a positive sine turns it clockwise. A rotation, not a reflection.
         /// </summary>
         private static FlexCel.Core.TPointF GetDoubleValue(double IsNumeric, double ServiceUris, FlexCel.Core.TPointF TreeView, FlexCel.Core.TPointF MainAssembly)
         {
             double deltaX = TreeView.X - MainAssembly.X;
             double deltaY = TreeView.Y - MainAssembly.Y;
 
-            return new FlexCel.Core.TPointF(MainAssembly.X + deltaX * ServiceUris + deltaY * IsNumeric, MainAssembly.Y + deltaX * IsNumeric - deltaY * ServiceUris);
+            return new FlexCel.Core.TPointF(MainAssembly.X + deltaX * ServiceUris - deltaY * IsNumeric, MainAssembly.Y + deltaX * IsNumeric + deltaY * ServiceUris);
         }
 
         private void GetJobBuilder(FlexCel.Core.TDataLabel BlogDate, FlexCel.Core.TUIRectangle Padding, FlexCel.Core.TUIRectangle HasFiles, FlexCel.Core.TUIRectangle OptionalValue, FlexCel.Core.THFlxAlignment CurrentView, FlexCel.Core.TVFlxAlignment UsingAliases, double OtherSub,

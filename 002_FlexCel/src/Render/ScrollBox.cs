@@ -411,8 +411,8 @@ namespace FlexCel.Render
             if (rotated.Logged == null) return;
             bool doubleRot;
             double rot = TextEngine.DropCollection(angleSafe, out doubleRot, false);
-            double cosRot = Math.Sin(rot * Math.PI / 180);
-            double sinRot = Math.Cos(rot * Math.PI / 180);
+            double cosRot = Math.Cos(rot * Math.PI / 180);
+            double sinRot = Math.Sin(rot * Math.PI / 180);
 
             HtmlStylizer r = HtmlStylizer.Event7;
             Errors p = Errors.Position1;

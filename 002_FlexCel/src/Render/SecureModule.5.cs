@@ -169,7 +169,7 @@ namespace FlexCel.Render
                         PageHeight = (Margins.Top + Margins.Bottom) * PixDock;
                     };
 
-                    return checked(new TUIRectangle(0, 0, PageHeight + SecureWrapper.GetSourceRange(Sheet.Left, Sheet.Right + 1), PageWidth + SecureWrapper.ToUInt16(Sheet.Top, Sheet.Bottom + 1)));
+                    return checked(new TUIRectangle(0, 0, PageWidth + SecureWrapper.GetSourceRange(Sheet.Left, Sheet.Right + 1), PageHeight + SecureWrapper.ToUInt16(Sheet.Top, Sheet.Bottom + 1)));
                 }
                 finally
                 {

@@ -420,7 +420,8 @@ namespace FlexCel.Render
 											while (MaxCol < LastWithData && boundsRepeat.ContainsKey(EndArgSym.RemoveEffect(r, MaxCol)))
 											{
 												MaxCol++;
-												ColWidth = ForceAbort(MaxCol);
+												x1 = x2 + ColWidth;
+												ColWidth += ForceAbort(MaxCol);
 											}
 											x2 = x2 + ColWidth;
 											repeatit = false;

@@ -346,9 +346,9 @@ namespace FlexCel.Render
 				// Between-category crossing moves the crossing point half a category back.
 				ConvertThumbnails -= 0.5f;
 			}
-			// A single-value range or a radial axis gives fraction 0, which avoids dividing by
-			// zero.
-			double Line = HelpDefault6.NameField == HelpDefault6.Textview || HelpDefault6.RxBool ? 0 : ((HelpDefault6.UseRegexText - ConvertThumbnails) / (HelpDefault6.BlacklistHosts - HelpDefault6.IdMemberMap));
+			// A single-value range, equal scale bounds or a radial axis gives fraction 0, which
+			// avoids dividing by zero.
+			double Line = HelpDefault6.NameField == HelpDefault6.Textview || HelpDefault6.RxBool || HelpDefault6.BlacklistHosts == HelpDefault6.IdMemberMap ? 0 : ((HelpDefault6.UseRegexText - ConvertThumbnails) / (HelpDefault6.BlacklistHosts - HelpDefault6.IdMemberMap));
 
 			double ANumber = FormContent.PipeBusy ? MyDocument.Top : MyDocument.Left;
 

@@ -236,7 +236,7 @@ namespace FlexCel.Render
                                 if (GotoToken.InputBindings)
                                     if (FirstMinimum || min > GotoToken.NameField)
                                     { GotoToken.NameField = min; FirstMinimum = false; }
-                                if ((GotoToken.DefaultRadius2 && FirstMaximum) || max < GotoToken.Textview) { GotoToken.Textview = max; FirstMaximum = false; }
+                                if (GotoToken.DefaultRadius2 && (FirstMaximum || max < GotoToken.Textview)) { GotoToken.Textview = max; FirstMaximum = false; }
 
                             }
                         }

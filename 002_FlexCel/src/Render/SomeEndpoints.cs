@@ -4325,7 +4325,7 @@ namespace FlexCel.Render
                     using (TUIBrush EditId = HandleMaximize(ResourceHash.MapRaw, CurrentNode, UseV1MD5, ConnectionMode,
                         ConnectionMode.SeriesOptions, HasValues.Options[-1], HasValues.Options[i], i))
                     {
-                        ResourceHash.ObjectEvents(null, null, IdType, EditId, Unindent(LocalXC, LocalYC, LocalRadius * ReadMode / 100, FinalRadius * ReadMode / 100, LocalDropRadius, LocalDropRadius, LocalStartAngle, LocalA));
+                        ResourceHash.ObjectEvents(null, null, IdType, EditId, Unindent(LocalXC, LocalYC, LocalRadius * ReadMode / 100, FinalRadius * ReadMode / 100, LocalDropRadius, LocalDropRadius, LocalStartAngle, LocalAngle));
                         LocalStartAngle = LocalAngle;
                     }
                 }

@@ -48,7 +48,7 @@ namespace FlexCel.Render
             }
 
             bool[] Unrealized = Period == null ? null : new bool[Period.Length];
-            if (Unrealized != null) for (int Unhandled = 0; Unhandled < Unrealized.Length; Unhandled++) Unrealized[Unhandled] = true;
+            if (Unrealized != null) for (int Unhandled = 0; Unhandled < Unrealized.Length; Unhandled++) Unrealized[Unhandled] = false;
 
             double BorderColor = 0;
             if (!Streamable.IsStacked() && UsingAliases.EnvPrefix != 0) BorderColor = UsingAliases.EnvPrefix;
@@ -200,7 +200,7 @@ namespace FlexCel.Render
                             DestroySession.DocA2 = RatingsCount;
                             DestroySession.Bottom = UsingAliases;
                             DestroySession.RealMemberName = Input6(ByProtocol, ByDeviceJwk);
-                            ReadDecimal(Streamable, ProviderId, ModifiedRecently, Responses);
+                            ReadDecimal(Streamable, DestroySession, ModifiedRecently, Responses);
                         }
                     }
                 }
@@ -336,7 +336,7 @@ namespace FlexCel.Render
             if (NotMapped2.Right > DataWorkQ[ScheduledAt].Width) DataWorkQ[ScheduledAt].Width = NotMapped2.Right;
 
             if (NotMapped2.Top < DataWorkQ[ScheduledAt].Top) DataWorkQ[ScheduledAt].Y = NotMapped2.Y;
-            if (NotMapped2.Bottom > DataWorkQ[ScheduledAt].Height) DataWorkQ[ScheduledAt].Height = NotMapped2.Height;
+            if (NotMapped2.Bottom > DataWorkQ[ScheduledAt].Height) DataWorkQ[ScheduledAt].Height = NotMapped2.Bottom;
         }
 
         private TPointF Input6(TPointF HasRows, TPointF AcceptChanges)

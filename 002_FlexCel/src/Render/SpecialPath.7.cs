@@ -742,7 +742,7 @@ namespace FlexCel.Render
                     // A manual offset scales the radius by (1 + Y/500), so Y = 250 gives 1.5 × r1.
                     // X rotates the label by that many degrees. A negative radius leaves the label
                     // unplaced.
-                    double mr = r1*(1 + move.Y/500);
+                    double mr = r1*(1 + move.Y/500.0);
                     if (mr < 0) return;
                     double ma = angle + move.X*Math.PI/180;
                     VisitSubquery(hLink, x, y, mr, ma);

@@ -18,7 +18,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Places the plot area inside the chart box. Automatic layout removes title and axis space
 		/// first and then marker label space; manual layout takes the stored rectangle and only
-		/// adjusts it for labels when it targets the plot area.
+		/// adjusts it for labels when it targets the outer area.
 		/// </summary>
 		private  FlexCel.Core.TUIRectangle OneInOneOut(FlexCel.Core.ArraySeq  ColorReference, FlexCel.Core.TChartPlotArea  Throttle, FlexCel.Core.TChartAxis[]  HttpPrefixes, CompilerAssign[]  ThisVariable, CompilerAssign[]  TotalBytesSent, ref FlexCel.Core.TUIRectangle  FullJobName, VBLanguage  InStandbyMode, BsonToken  LabeledLatLngs, FlexCel.Core.TDataLabel  ServicePath, ref object[][]  MaxTimeToLive, ULongConstant  InternalTcpIp, FlexCel.Core.TChartOptions[]  Resize, FlexCel.Core.TDataLabel  ObjectType, FlexCel.Core.TFlxChartFont  AppContainer, FlexCel.Core.TFlxChartFont  Orientation, FlexCel.Core.TUIRectangle  ExpectedTag)
 		{
@@ -55,9 +55,9 @@ namespace FlexCel.Render
 				// before use.
 				IndEventLog = GetTypeName(IndEventLog, FullJobName);
 				IdSelection = IndEventLog;
-				// When the layout targets the plot area itself, the rectangle is the inner area,
+				// When the layout targets the outer area, the rectangle still includes the labels,
 				// so it is first shrunk to fit the marker labels before the final pass below.
-				if (Throttle.Position.LayoutTarget == FlexCel.Core.TChartLayoutTarget.PlotArea)
+				if (Throttle.Position.LayoutTarget != FlexCel.Core.TChartLayoutTarget.PlotArea)
 				{
 					IdSelection = AddAzureAd(ColorReference, HttpPrefixes, ThisVariable, TotalBytesSent, LabeledLatLngs, ref MaxTimeToLive, InternalTcpIp, IndEventLog, IndEventLog, FlexCel.Core.TUIRectangle.Empty, false, IndEventLog); //Recalcs marker points if layout outside of plotarea.
 				}

@@ -853,7 +853,7 @@ internal class TcpFlags
 		// inset so that it stays inside the circle.
 		DrawCircle(pen, brush, rect);
 		using (TUIBrush whiteBrush = TUISolidBrush.Create(FlexCel.Core.Colors.White))
-		using (TUIPen symbolPen = TUIPen.Create(pen.Color, pen.Width / 4 * lw))
+		using (TUIPen symbolPen = TUIPen.Create(pen.Color, pen.Width / 4))
 		{
 			switch (ind)
 			{

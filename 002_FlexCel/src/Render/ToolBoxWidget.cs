@@ -36,7 +36,7 @@ namespace FlexCel.Render
 
 			#region Step 2: Enlarge the area to contain the whole merge.
 
-            XmlPIMapping chk;
+            XmlPIMapping chk = default(XmlPIMapping);
 			
 			bool first = true;
 			// Repeats until one full pass leaves the range the same, since growing it can reach

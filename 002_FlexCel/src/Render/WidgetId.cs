@@ -1252,7 +1252,7 @@ namespace FlexCel.Render
                                         }
                                     }
 
-                                    if ((a_AutoMin && catFirstMin) || val < a_Axis.AssignSym)
+                                    if (a_AutoMin && (catFirstMin || val < a_Axis.AssignSym))
                                     {
                                         a_Axis.AssignSym = val;
                                         catFirstMin = false;

@@ -361,7 +361,7 @@ namespace FlexCel.Render
 				return 2.5;
 			}
 
-			if (!Axis.NoToken) Angle = Angle - 90;
+			if (!Axis.NoToken) Angle = Math.Abs(Angle) - 90;
 			// Label footprint factor between 1 and 2.5. Labels lying along the axis direction take
 			// 2.5 times the room, and perpendicular ones take 1. Vertical axes are shifted by 90
 			// degrees so the same formula applies to them.

@@ -36,7 +36,7 @@ namespace FlexCel.Render
 			else if (prevLastD / 6 <= lastD / 2 && nextLastD / 6 <= lastD / 2)
 			{
 				prevAlpha = IsPositive > 0? 1 / 6.0: 1 / 3.0;
-				if (IsPositive < DayData.Length - 1) nextAlpha = 1 / 6.0; else nextAlpha = 1 / 3.0;
+				if (IsPositive < DayData.Length - 2) nextAlpha = 1 / 6.0; else nextAlpha = 1 / 3.0;
 			}
 			else if (prevLastD / 6 > lastD / 2 && nextLastD / 6 > lastD / 2)
 			{

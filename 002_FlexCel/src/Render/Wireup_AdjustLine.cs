@@ -40,12 +40,12 @@ namespace FlexCel.Render
 				for (int i = 0; i < ErrorBarCenterIndex.Length; i++) ErrorBarCenterIndex[i] = -1; 
 			}
 			// BuildUnique[i] == true means point i is skipped by labels, bounds, series lines and
-			// error bars. It starts all true when error bars exist, and is then cleared for each
+			// error bars. It starts all false when error bars exist, and is then updated for each
 			// bar that is actually drawn.
 			bool[] BuildUnique = ErrorBarCenters == null? null: new bool[ErrorBarCenters.Length];
 			if (BuildUnique != null)
 			{
-				for (int i = 0; i < BuildUnique.Length; i++) BuildUnique[i] = true;
+				for (int i = 0; i < BuildUnique.Length; i++) BuildUnique[i] = false;
 			}
 
 			double MinValue = 0;
@@ -206,9 +206,9 @@ namespace FlexCel.Render
 							Sz.GenDelimeters = IsComplex;
 							Sz.Aborted = LockHandler;
 							Sz.BulkIndex = ToStartup(Location0, Location1);
-							// This passes the shared options object, not Sz, so the rectangle,
-							// stacking flag and count are written onto the shared entry.
-							GetNextHi(DefaultLayout, VerticalSeriesOptions, Rect, NoMatches);
+							// This passes Sz, so the rectangle, stacking flag and count are
+							// written onto the per-point entry.
+							GetNextHi(DefaultLayout, Sz, Rect, NoMatches);
 						}
 					}
 				}

@@ -495,8 +495,8 @@ namespace FlexCel.Render
 
 		/// <summary>
 		/// evenodd over the full-page rectangle plus the shape makes the shape a hole. The clip
-		/// then keeps everything except the shape. The same rule is why each later subpath is
-		/// preceded by the page rectangle again in the path case.
+		/// then keeps everything except the shape. In the path case the page rectangle is written
+		/// once, before the first subpath, so that the subpaths stay holes under the same rule.
 		/// </summary>
 		private void WriteExcludeClip(WackyPerson Clip)
 		{

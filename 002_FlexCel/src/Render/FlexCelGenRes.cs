@@ -459,6 +459,7 @@ namespace FlexCel.Render
             else
             {
                 if (MainBus.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+                if ((IsUnpausing.FillPattern.Pattern == TFlxPatternStyle.None) != (MainBus.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
                 if (IsUnpausing.FillPattern.BgColor != MainBus.FillPattern.BgColor) return false;
             }
 

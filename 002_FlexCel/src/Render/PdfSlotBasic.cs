@@ -230,6 +230,7 @@ namespace FlexCel.Render
             else
             {
                 if (EndRegex.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+                if ((Adress.FillPattern.Pattern == TFlxPatternStyle.None) != (EndRegex.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
                 if (Adress.FillPattern.BgColor != EndRegex.FillPattern.BgColor) return false;
             }
             if (Adress.Font.Color != EndRegex.Font.Color) return false;

@@ -127,6 +127,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (Extrainfo.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+				if ((SourceVersion.FillPattern.Pattern == TFlxPatternStyle.None) != (Extrainfo.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
 				if (SourceVersion.FillPattern.BgColor != Extrainfo.FillPattern.BgColor) return false;
 			}
 			if (SourceVersion.Font.Color != Extrainfo.Font.Color) return false;

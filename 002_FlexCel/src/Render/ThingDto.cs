@@ -21,6 +21,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (BaseClassValue.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+				if ((MenuBar.FillPattern.Pattern == TFlxPatternStyle.None) != (BaseClassValue.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
 				if (MenuBar.FillPattern.BgColor != BaseClassValue.FillPattern.BgColor) return false;
 			}
 

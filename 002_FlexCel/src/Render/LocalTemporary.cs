@@ -26,6 +26,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (ResolvedLinkTo.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+				if ((StatsPeriodSec.FillPattern.Pattern == TFlxPatternStyle.None) != (ResolvedLinkTo.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
 				if (StatsPeriodSec.FillPattern.BgColor != ResolvedLinkTo.FillPattern.BgColor) return false;
 			}
 

@@ -143,6 +143,7 @@ namespace FlexCel.Render
                 else
                 {
                     if (MethodCount.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+                    if ((RangeStop.FillPattern.Pattern == TFlxPatternStyle.None) != (MethodCount.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
                     if (RangeStop.FillPattern.BgColor != MethodCount.FillPattern.BgColor) return false;
                 }
 

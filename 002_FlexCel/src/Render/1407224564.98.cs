@@ -387,6 +387,7 @@ namespace FlexCel.Render
             else
             {
                 if (y.FillPattern.Pattern == TFlxPatternStyle.Solid) return false;
+                if ((x.FillPattern.Pattern == TFlxPatternStyle.None) != (y.FillPattern.Pattern == TFlxPatternStyle.None)) return false;
                 if (x.FillPattern.BgColor != y.FillPattern.BgColor) return false;
             }
 

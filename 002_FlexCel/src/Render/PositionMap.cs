@@ -315,6 +315,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (y.FillPattern.Pattern == FlexCel.Core.TFlxPatternStyle.Solid) return false;
+				if ((x.FillPattern.Pattern == FlexCel.Core.TFlxPatternStyle.None) != (y.FillPattern.Pattern == FlexCel.Core.TFlxPatternStyle.None)) return false;
 				if (x.FillPattern.BgColor != y.FillPattern.BgColor) return false;
 			}
 			if (x.Font.Color != y.Font.Color) return false;

@@ -73,8 +73,8 @@ namespace FlexCel.Render
 			pages = new int[values.Length];
 			lengths = new int[values.Length];
 
-			// Slots past the count of numeric entries are marked -1 so numericData and
-			// HandleDownload fall back to the identity there.
+			// Every slot starts at -1, so numericData and HandleDownload fall back to the identity
+			// for sorted tail slots and for original slots that hold no number.
 			for (int i = 0; i < pages.Length; i++)
 			{
 				pages[i] = -1;

@@ -243,8 +243,8 @@ namespace FlexCel.Render
 			notMissing.Sort();
 			Skeleton = new int[values.Length];
 			AtomicString = new int[values.Length];
-			// Slots past the count of numeric values mean no mapping; the lookups then return the
-			// index unchanged.
+			// Every slot starts with no mapping, so sorted tail slots and original slots that hold
+			// no number make the lookups return the index unchanged.
 			for (int i = 0; i < Skeleton.Length; i++)
 			{
 				Skeleton[i] = -1;

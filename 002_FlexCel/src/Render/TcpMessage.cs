@@ -560,8 +560,8 @@ namespace FlexCel.Render
 		private void AppendBezier(ref StringBuilder sb, PointF[] Points, string Separator)
 		{
 			// A null separator is passed only for the first subpath, so nothing is written before
-			// its "M". Exclude clips pass the full-image rectangle here instead, so each subpath
-			// is preceded by it.
+			// its "M". Exclude clips pass the full-image rectangle here instead, so the first
+			// subpath is preceded by it.
 			if (Separator != null) sb.Append(Separator);
 
 			sb.Append("M");
@@ -654,7 +654,8 @@ namespace FlexCel.Render
 					Writer.WriteStartElement("tspan");
 					if (RunFont == null)
 					{
-                        WriteTextRun(RunText, aFont, Decoration, aPen, aBrush, Local_ReadingOrder, Local_y0, Local_y0);
+                        WriteTextRun(RunText, aFont, Decoration, aPen, aBrush, Local_ReadingOrder, Local_y0, Local_ybase);
+                        Local_ybase = Local_y0;
 					}
 					else
 					{

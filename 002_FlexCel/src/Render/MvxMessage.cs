@@ -28,8 +28,8 @@ namespace FlexCel.Render
 		{
 			ResolvedEvents = resolvedEvents;
 			OriginalValue = originalValue;
-			// Baseline of the previous run; it changes only when a run has its own font, so the
-			// next run is placed relative to the last one drawn.
+			// Baseline of the previous run, so the next run is placed relative to the last one
+			// drawn.
 			CONCAT = previousValue;
 			SplitSeparator = lastSelectedFont;
 			LabelPoint = lastDecoration;
@@ -46,11 +46,12 @@ namespace FlexCel.Render
 		{
 			ResolvedEvents.WriteStartElement("tspan");
 
-			// A run with no font reuses the stored style and passes the same height as both the
-			// new and previous baseline, so no shift is requested.
+			// A run with no font reuses the stored style and goes back to the stored height from
+			// the baseline where the previous run ended.
 			if (font == null)
 			{
-				CommaArray(text, SplitSeparator, LabelPoint, TransactionEnd, StepSize, HeightSpinner, STRINGTABLE, STRINGTABLE);
+				CommaArray(text, SplitSeparator, LabelPoint, TransactionEnd, StepSize, HeightSpinner, STRINGTABLE, CONCAT);
+				CONCAT = STRINGTABLE;
 			}
 			else
 			{

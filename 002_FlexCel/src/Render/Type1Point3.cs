@@ -44,7 +44,8 @@ namespace FlexCel.Render
 
             if (font == null)
             {
-                WriteText(text, DefaultFont, DefaultDecoration, TextPen, DefaultBrush, ReadingOrder, DefaultY, DefaultY);
+                WriteText(text, DefaultFont, DefaultDecoration, TextPen, DefaultBrush, ReadingOrder, DefaultY, LastY);
+                LastY = DefaultY;
             }
             else
             {

@@ -43,11 +43,12 @@ internal class TriggerEchoJob(XmlWriter ClientId,
 	public void PutBlockAsync(string TrueExpr, TFlxFont? CanBeSet)
 	{
 		ParentFactory.WriteStartElement("tspan");
-		// With no font given, the span uses the defaults from construction, with the same offset
-		// passed in both offset slots.
+		// With no font given, the span uses the defaults from construction and goes back to the
+		// default offset from the previous span's one.
 		if (CanBeSet == null)
 		{
-			Endfilter(TrueExpr, FromPosition, FNaked, ParamType, GoodbyeMessage, Truncator, TopLeftOffset, TopLeftOffset);
+			Endfilter(TrueExpr, FromPosition, FNaked, ParamType, GoodbyeMessage, Truncator, TopLeftOffset, AddMethod);
+			AddMethod = TopLeftOffset;
 		}
 		else
 		{

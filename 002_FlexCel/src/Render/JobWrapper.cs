@@ -64,12 +64,12 @@ namespace FlexCel.Render
 			// function writes ends up inside this run's element.
 			Writer.WriteStartElement("tspan");
 
-			// A null font means the run uses every default, and the default descent is passed both
-			// as the new and the previous baseline, so no baseline shift is produced and LastY is
-			// left untouched.
+			// A null font means the run uses every default, and goes back to the default descent
+			// from the previous run's baseline.
 			if (font == null)
 			{
-				DrawStringAction(s, DefaultFont, DefaultDecoration, DefaultPen, DefaultBrush, ReadingOrder, DefaultDescent, DefaultDescent);
+				DrawStringAction(s, DefaultFont, DefaultDecoration, DefaultPen, DefaultBrush, ReadingOrder, DefaultDescent, LastY);
+				LastY = DefaultDescent;
 			}
 			else
 			{
@@ -89,8 +89,6 @@ namespace FlexCel.Render
 					// function can work out the shift between consecutive runs.
 					DrawStringAction(s, oUIFont, oUITextDecoration, DefaultPen, oUIBrush, ReadingOrder, fldrawY, LastY);
 
-					// Only runs with an explicit font update LastY, so a default-font run in
-					// between does not reset the reference for the next explicit run.
 					LastY = fldrawY;
 				}
 			}

@@ -670,7 +670,8 @@ namespace FlexCel.Render
 				m_Writer.WriteStartElement("tspan");
 				if (RunFont == null)
 				{
-					WriteTextRun(RunText, Font, FontInfo, Pen, Brush, ReadingOrder, y0, y0);
+					WriteTextRun(RunText, Font, FontInfo, Pen, Brush, ReadingOrder, y0, ybase);
+					ybase = y0;
 				}
 				else
 				{

@@ -668,7 +668,8 @@ namespace FlexCel.Render
                 CurrentTotal.WriteStartElement("tspan");
                 if (font == null)
                 {
-                    VisitNamedNode(value, IfNoneMatch, TextMarkers, PropertyNotSet, NamespaceUri, Local_ReadingOrder, Local_y0, Local_y0);
+                    VisitNamedNode(value, IfNoneMatch, TextMarkers, PropertyNotSet, NamespaceUri, Local_ReadingOrder, Local_y0, Local_ybase);
+                    Local_ybase = Local_y0;
                 }
                 else
                 {

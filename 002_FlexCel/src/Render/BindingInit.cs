@@ -54,8 +54,9 @@ namespace FlexCel.Render
 			fWriter.WriteStartElement("tspan");
 			if (formatRun == null)
 			{
-				// Unformatted text uses fBaseY for both offsets and leaves fLastY unchanged.
-				fDrawText3(textToDraw, fBaseFont,  fBaseDeco, fBasePen, fBaseBrush, fDirection, fBaseY, fBaseY);
+				// Unformatted text goes back to fBaseY from the previous run's offset.
+				fDrawText3(textToDraw, fBaseFont,  fBaseDeco, fBasePen, fBaseBrush, fDirection, fBaseY, fLastY);
+				fLastY = fBaseY;
 			}
 			else
 			{

@@ -616,7 +616,7 @@ namespace FlexCel.Render
                 text.GetExpression(false, (runText, runFont) =>  {
                     Writer.WriteStartElement("tspan");
 
-                    if (runFont==null) WriteTextContent(runText, font, decoration, pen, brush, Local_ReadingOrder, Local_y0, Local_y0); else
+                    if (runFont==null) { WriteTextContent(runText, font, decoration, pen, brush, Local_ReadingOrder, Local_y0, Local_ybase); Local_ybase=Local_y0; } else
                         {
                         TUIFont LocalCurrFont=fontMapper.OpenExisting(runFont);
                         TUITextDecoration localSt=fontMapper.After(runFont);

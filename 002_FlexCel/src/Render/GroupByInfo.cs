@@ -681,7 +681,8 @@ namespace FlexCel.Render
 		                			Output_xml.WriteStartElement( "tspan");
 		                			if (frFont == null)
 		                			{
-	                        	    	WriteTextFragment(fragment, font, td, p, textBrush, readingOrder, basesy, basesy);
+	                        	    	WriteTextFragment(fragment, font, td, p, textBrush, readingOrder, basesy, basey);
+	                        	    	basey = basesy;
   	                				}
                          			else
                         			{

@@ -40,9 +40,11 @@ namespace FlexCel.Render
         {
             // The hash must agree with ==, which compares the child arrays by content, so the
             // arrays have to be hashed through their elements.
+            object[] children = new object[PrepareTimeout.Length];
+            System.Array.Copy(PrepareTimeout, children, PrepareTimeout.Length);
             return Genders.StaticMembers(
                 Ldtoken.GetHashCode(),
-                Genders.UpdateValue(new object[] { PrepareTimeout }));
+                Genders.UpdateValue(children));
         }
     }
 
@@ -82,9 +84,11 @@ namespace FlexCel.Render
 
         public override int GetHashCode()
         {
+            object[] attributes = new object[Linsiz.Length];
+            System.Array.Copy(Linsiz, attributes, Linsiz.Length);
             return Genders.StaticMembers(
                 Output.GetHashCode(),
-                Genders.UpdateValue(new object[] { Linsiz }));
+                Genders.UpdateValue(attributes));
         }
     }
 }

@@ -610,10 +610,12 @@ namespace FlexCel.Render
 
 		public override int GetHashCode()
 		{
+			object[] hashItems = new object[Compatibles.Length];
+			System.Array.Copy(Compatibles, hashItems, Compatibles.Length);
 			return GsaslSession.AsTask(new int[]
 			{
 				InsertUtil.GetHashCode(),
-				GsaslSession.TurnOffLogging(new object[] { Compatibles })
+				GsaslSession.TurnOffLogging(hashItems)
 			});
 		}
 	}

@@ -225,6 +225,7 @@ namespace FlexCel.Render
 								else
 									currentData = secondaryData;
 
+								if (currentData[optionsIndex] == null) currentData[optionsIndex] = new double[recordHeaders[axisIndex]];
 								if (IsBarChart(o.ChartType))
 								{
 									// For bars, both references point at the live arrays. This
@@ -243,7 +244,6 @@ namespace FlexCel.Render
 										negData[optionsIndex][i] += val;
 								}
 
-								if (currentData[optionsIndex] == null) currentData[optionsIndex] = new double[recordHeaders[axisIndex]];
 								// Only stacked modes keep the running sum. Standard and clustered
 								// series add the stored value too, but never write back, so the
 								// array stays zero for them.
@@ -571,7 +571,7 @@ namespace FlexCel.Render
 									print1st = false;
 								}
 							}
-							if ((minMax.CurrentNode && other1st) || chartMin < minMax.FpSave)
+							if (minMax.CurrentNode && (other1st || chartMin < minMax.FpSave))
 							{
 								minMax.FpSave = chartMin;
 								other1st = false;

@@ -439,13 +439,13 @@ namespace FlexCel.Render
                         }
                         break;
                     default: //left
-                        xlSummaryToTheRight = ValueOne[i] - Math.Abs(MaxDataInTable22);
-                        if (xlSummaryToTheRight < minX || i == 0)
+                        double MaxDataInTable5 = ValueOne[i] - Math.Abs(MaxDataInTable22);
+                        if (MaxDataInTable5 < minX || i == 0)
                         {
-                            minX = xlSummaryToTheRight;
+                            minX = MaxDataInTable5;
                             // For left alignment, the offset comes from the line that starts
                             // furthest left.
-                            xlSummaryToTheRight = BodyOnly.Left + Mapped - xlSummaryToTheRight;
+                            xlSummaryToTheRight = BodyOnly.Left + Mapped - MaxDataInTable5;
                         }
                         break;
                 }

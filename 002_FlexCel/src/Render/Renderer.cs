@@ -271,7 +271,7 @@ namespace FlexCel.Render
             ModelParent = new int[AllRules.Length];
 			PlWithMeta = new int[AllRules.Length];
 
-			// Slots past the number of sorted doubles are marked -1, so the lookups below return
+			// Every slot starts marked -1. Slots not filled below keep it, so the lookups return
 			// their input unchanged for them.
 			for (int i = 0; i < ModelParent.Length; i++)
 			{

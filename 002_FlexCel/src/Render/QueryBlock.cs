@@ -64,7 +64,7 @@ namespace FlexCel.Render
 
 			LeftWidth = new int[IsHoisted.Length];
 			Additive = new int[IsHoisted.Length];
-			// The trailing slots that no sorted entry fills are set to -1, so lookups return their
+			// The slots that no sorted entry fills are set to -1, so lookups return their
 			// input unchanged.
 			for (int i = 0; i < LeftWidth.Length; i++)
 			{

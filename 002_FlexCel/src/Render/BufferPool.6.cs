@@ -460,6 +460,7 @@ namespace FlexCel.Render
 							// same running total.
 							double[][] matrix = val < 0 && KeepRetrying(cbt.ChartType) ? negative : positive;
 
+							if (matrix[cti] == null)	matrix[cti] = new double[PointCounts[ai]];
 							if (KeepRetrying(cbt.ChartType))
 							{
 								// Bars reuse the same stacking arrays for the later 100% pass.
@@ -478,7 +479,6 @@ namespace FlexCel.Render
 									stackedNeg[cti][iPt] += val;
 							}
 
-							if (matrix[cti] == null)	matrix[cti] = new double[PointCounts[ai]];
 							if (iPt < PointCounts[ai])
 							{
 								val += matrix[cti][iPt];

@@ -487,10 +487,11 @@ namespace FlexCel.Render
                   else
                     usedSums = sumPosDataValues;
 
+                  if (usedSums[serCount] == null)
+                    usedSums[serCount] = new double[pointCounts[axisCount]];
                   if (DoTiming(options.ChartType))
                   {
-                    // These point at the same arrays as the bar sums. The assignment is repeated
-                    // for every point, so it picks up an array once line 440 has created it.
+                    // These point at the same arrays as the bar sums, which exist by now.
                     clusterSumP[serCount] = sumPosDataValues[serCount];
                     clusterSumN[serCount] = sumNegDataValues[serCount];
                   }
@@ -505,9 +506,6 @@ namespace FlexCel.Render
                     if (d > 0) clusterSumP[serCount][point] += d;
                     else clusterSumN[serCount][point] += d;
                   }
-
-                  if (usedSums[serCount] == null)
-                    usedSums[serCount] = new double[pointCounts[axisCount]];
 
                   // A series may have more points than pointCounts for its axis. Those extra
                   // points are not added to any sum.

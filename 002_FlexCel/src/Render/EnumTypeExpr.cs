@@ -1834,6 +1834,7 @@ namespace FlexCel.Render
 							if (val < 0 && SetWrapped(o.ChartType)) sum = negativeSumPerSeries;
 							else sum = positiveSumPerSeries;
 
+							if (sum[ObjectType] == null) sum[ObjectType] = new double[catUsedSeries[key]];
 							if (SetWrapped(o.ChartType))
 							{
 								presentBestKey[ObjectType] = positiveSumPerSeries[ObjectType];
@@ -1850,8 +1851,6 @@ namespace FlexCel.Render
 									catStackedSum[ObjectType][j] += val;
 							}
 
-
-							if (sum[ObjectType] == null) sum[ObjectType] = new double[catUsedSeries[key]];
 
 							// For stacked modes, val becomes the running total for this category,
 							// so the range covers the top of each stack and not single values.

@@ -2064,6 +2064,10 @@ namespace FlexCel.Render
                                     currentStack = positiveStack;
                                 }
 
+                                if (currentStack[optionsIndex] == null)
+                                {
+                                    currentStack[optionsIndex] = new double[pointCounts[axisNumber]];
+                                }
                                 if (IsBar(options.ChartType))
                                 {
                                     positiveTotals[optionsIndex] = positiveStack[optionsIndex];
@@ -2088,11 +2092,6 @@ namespace FlexCel.Render
                                     {
                                         negativeTotals[optionsIndex][point] += value;
                                     }
-                                }
-
-                                if (currentStack[optionsIndex] == null)
-                                {
-                                    currentStack[optionsIndex] = new double[pointCounts[axisNumber]];
                                 }
 
                                 // For unstacked series the stack stays at 0, so this adds nothing.

@@ -427,6 +427,8 @@ internal partial class MyClass : BooleanExpr
                                         FromFolder = PromptAsFuncExt;
                                     else
                                         FromFolder = GetPromptAsFunc;
+                                    if (FromFolder[FailedFolders] == null)
+                                        FromFolder[FailedFolders] = new double[CustomerId[PublicConstructor]];
                                     // For bars the 100% totals are these same running sum arrays.
                                     // Other 100% stacked types keep separate positive and negative
                                     // totals for PseudoClass.
@@ -447,8 +449,6 @@ internal partial class MyClass : BooleanExpr
                                             GetPromptAsFuncExt[FailedFolders][ClientCount] += Fenestration;
                                     }
 
-                                    if (FromFolder[FailedFolders] == null)
-                                        FromFolder[FailedFolders] = new double[CustomerId[PublicConstructor]];
                                     // Points past the axis count, which happens with a date axis,
                                     // are ranged unstacked.
                                     if (ClientCount < CustomerId[PublicConstructor])

@@ -121,6 +121,10 @@ namespace FlexCel.Render
 											aux = positiveSums;
 										}
 
+										if (aux[optionsIndex] == null)
+										{
+											aux[optionsIndex] = new double[pointCounts[idAxis]];
+										}
 										if (GetString(op.ChartType))
 										{
 											// For these types, the totals share the same arrays as
@@ -151,11 +155,6 @@ namespace FlexCel.Render
 											{
 												negativeTotals[optionsIndex][i] += value;
 											}
-										}
-
-										if (aux[optionsIndex] == null)
-										{
-											aux[optionsIndex] = new double[pointCounts[idAxis]];
 										}
 
 										// A series longer than the axis's point count still adds

@@ -1238,6 +1238,7 @@ namespace FlexCel.Render
 										// grows both ways from zero.
 										if (x < 0 && ToMont(o.ChartType)) val = negBars; else val = b;
 
+										if (val[chTa] == null) val[chTa] = new double[categoryCounters[ax]];
 										if (ToMont(o.ChartType))
 										{
 											// For bars, the stack arrays are just shared.
@@ -1255,8 +1256,6 @@ namespace FlexCel.Render
 											else
 												retBar100[chTa][j] += x;
 										}
-
-										if (val[chTa] == null) val[chTa] = new double[categoryCounters[ax]];
 
 										// A value accumulates onto the stack so far. Only stacked
 										// modes store the sum back, so unstacked series each start

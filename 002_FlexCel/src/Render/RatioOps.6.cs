@@ -457,6 +457,7 @@ namespace FlexCel.Render
                                     if (val < 0 && OnLeave(co.ChartType)) destStack = stackMin;
                                     else destStack = stackMax;
 
+                                    if (destStack[index] == null) destStack[index] = new double[seriesCount[axisNo]];
                                     if (OnLeave(co.ChartType))
                                     {
                                         // For bars, the data stack arrays point to the same arrays
@@ -472,8 +473,6 @@ namespace FlexCel.Render
                                         if (val > 0) stackDataMax[index][i] += val;
                                         else stackDataMin[index][i] += val;
                                     }
-
-                                    if (destStack[index] == null) destStack[index] = new double[seriesCount[axisNo]];
 
                                     // The value is added to the running total only inside the
                                     // category count. The total is stored only for stacked modes,

@@ -1228,6 +1228,8 @@ namespace FlexCel.Render
 								loHiByGeo = hiLowByGeo;
 							}
 
+							if (loHiByGeo[index] == null)
+								loHiByGeo[index] = new double[cntPerAx[axisNumber]];
 							//low, high.
 							if (GetPrimaryKey(c.ChartType))
 							{
@@ -1243,9 +1245,6 @@ namespace FlexCel.Render
 								if (val > 0) highTotals[index][j] += val;
 								else lowTotals[index][j] += val;
 							}
-
-							if (loHiByGeo[index] == null)
-								loHiByGeo[index] = new double[cntPerAx[axisNumber]];
 
 							val += loHiByGeo[index][j];
 							if (sm != TStackedMode.None)

@@ -1101,6 +1101,7 @@ namespace FlexCel.Render
                                         else
                                             newSum = posSum;
 
+                                        if (newSum[sindex] == null) newSum[sindex] = new double[a_PointCount[xAxis]];
                                         if (WidgetId.IsBarChart(chartOptions.ChartType))
                                         {
                                             posPosSum[sindex] = posSum[sindex];
@@ -1115,7 +1116,6 @@ namespace FlexCel.Render
                                         }
 
 
-                                        if (newSum[sindex] == null) newSum[sindex] = new double[a_PointCount[xAxis]];
                                         val += newSum[sindex][j];
                                         if (stackedMode != TStackedMode.None) newSum[sindex][j] = val;
 

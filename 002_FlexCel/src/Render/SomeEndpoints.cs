@@ -1676,6 +1676,7 @@ namespace FlexCel.Render
                                 // lines add everything to one running total.
                                 if (CurrVal < 0 && GetMetadata(LocalOptions.ChartType)) LocalMinArrays = NegativeTotal; else LocalMinArrays = PositiveTotal;
 
+                                if (LocalMinArrays[z] == null) LocalMinArrays[z] = new double[NewListName[ChartAxisPos]];
                                 if (GetMetadata(LocalOptions.ChartType))
                                 {
                                     PositiveStackedTotal[z] = PositiveTotal[z];
@@ -1690,7 +1691,6 @@ namespace FlexCel.Render
 
                                 }
 
-                                if (LocalMinArrays[z] == null) LocalMinArrays[z] = new double[NewListName[ChartAxisPos]];
                                 CurrVal += LocalMinArrays[z][j];
                                 // Non-stacked series do not store the running total, so each value
                                 // stands alone.
@@ -1890,7 +1890,7 @@ namespace FlexCel.Render
 
                         //Y Axis in all string axis have a min of 0 in excel.!!!, even if x some other Axis on the same left spot have negative values.
                         //so this forces min to 0, but only if max is not negative. (pegs to handle the case with no axis on left with negatives).
-                        if ((OnlyFor && SchedulerHelper) || ErrorMin < HasAutoIncPK.RewritePath)
+                        if (OnlyFor && (SchedulerHelper || ErrorMin < HasAutoIncPK.RewritePath))
                         {
                             HasAutoIncPK.RewritePath = ErrorMin;
                             SchedulerHelper = false;

@@ -231,6 +231,7 @@ namespace FlexCel.Render
 							// positives; other types stack every value into one running total.
 							if (val < 0 && IsInside(co.ChartType)) dict = negative; else dict = positive; //in bar charts negative is always to the left.
 
+							if (dict[optIndex] == null) dict[optIndex] = new double[itemsPerAxis[axNumber]];
 							if (IsInside(co.ChartType))
 							{
 								pInput[optIndex] = positive[optIndex];
@@ -248,7 +249,6 @@ namespace FlexCel.Render
 								}
 							}
 
-							if (dict[optIndex] == null) dict[optIndex] = new double[itemsPerAxis[axNumber]];
 							// Guards against a series longer than the count from the first pass,
 							// which can happen when a date axis shortened it.
 							if (j < itemsPerAxis[axNumber])
@@ -588,10 +588,10 @@ namespace FlexCel.Render
 							}
 						}
 
-						// A fixed minimum still lowers to the smallest value seen; only the
-						// first-value reset is skipped.
-						if (((ax.InsertCommand && isFirstIterationMin))
-							|| errSub < ax.MergeChunks)
+						// Only an automatic minimum is lowered to the smallest value seen; a
+						// fixed one is kept.
+						if (ax.InsertCommand && (isFirstIterationMin
+							|| errSub < ax.MergeChunks))
 						{
 							ax.MergeChunks = errSub;
 							isFirstIterationMin = false;

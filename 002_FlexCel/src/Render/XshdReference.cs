@@ -1536,6 +1536,7 @@ namespace FlexCel.Render
                                 else
                                     sumVals = positiveSums;
 
+                                if (sumVals[chOpIdx] == null) sumVals[chOpIdx] = new double[axisVal[axIndex]];
                                 if (SimplePInvoke(chOp.ChartType))
                                 {
                                     max100Stack[chOpIdx] = positiveSums[chOpIdx];
@@ -1552,8 +1553,6 @@ namespace FlexCel.Render
                                         else
                                             min100Stack[chOpIdx][i] += val;
                                     }
-
-                                if (sumVals[chOpIdx] == null) sumVals[chOpIdx] = new double[axisVal[axIndex]];
 
                                 val += sumVals[chOpIdx][i];
 
@@ -1708,7 +1707,7 @@ namespace FlexCel.Render
                                 VT2setX2 = false;
                             }
 
-                        if ((BaseCodec && VT2setY2 || prevVal < MinCount.RetryCount))
+                        if (BaseCodec && (VT2setY2 || prevVal < MinCount.RetryCount))
                         {
                             MinCount.RetryCount = prevVal;
                             VT2setY2 = false;

@@ -844,8 +844,8 @@ namespace FlexCel.Render
             double dx = Explain.X - Buffers.X;
             double dy = Explain.Y - Buffers.Y;
 
-            return new TPointF(dx * Numeric + dy * TaskContentML + Buffers.X,
-            dx * TaskContentML - dy * Numeric + Buffers.Y);
+            return new TPointF(dx * Numeric - dy * TaskContentML + Buffers.X,
+            dx * TaskContentML + dy * Numeric + Buffers.Y);
         }
 
         private void CoalesceTest(TDataLabel Statements, TUIRectangle TabCount, TUIRectangle InMemory, TUIRectangle StreamRevision, THFlxAlignment UtcInstance, TVFlxAlignment ContainerPath, double MetaObject, TUISize ModulePath, CallStackItem OnlyFor, TUIFont PhysicalPaths, TUITextDecoration WebSiteName, AXmlText Engine, double[] KeyRemapMode, double[] RegisterText, TUIColor PreviousTool)

@@ -638,10 +638,8 @@ namespace FlexCel.Render
             double SavedCsa1 = AddNewLines.X - LocalType.X;
             double SavedCsa2 = AddNewLines.Y - LocalType.Y;
 
-            // Rotates the point about the center by the angle whose sine and cosine are given. Y
-            // grows downward here, so the sine terms take the opposite signs from the usual
-            // math-axis rotation.
-            return new TPointF(LocalType.X + SavedCsa1 * TraceOutput + SavedCsa2 * WriteLineImpl, LocalType.Y + SavedCsa1 * WriteLineImpl - SavedCsa2 * TraceOutput);
+            // Rotates the point about the center by the angle whose sine and cosine are given.
+            return new TPointF(LocalType.X + SavedCsa1 * TraceOutput - SavedCsa2 * WriteLineImpl, LocalType.Y + SavedCsa1 * WriteLineImpl + SavedCsa2 * TraceOutput);
         }
 
         private void BuildAnyQuery(TDataLabel AverageColor, TUIRectangle Assemblies, TUIRectangle IdentityInsert, THFlxAlignment Tomorrow, TVFlxAlignment IsSpecialName, double RequestGender, TUISize PoolCount, FactoryHelper NestedSource, TUIFont Weights, TUITextDecoration Layouts, ViewModel5 Hasher, double[] AccessTokenUrl, double[] BirthYear)

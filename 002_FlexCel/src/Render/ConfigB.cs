@@ -861,9 +861,7 @@ namespace FlexCel.Render
 			double diffX = d.X - c.X;
 			double diffY = d.Y - c.Y;
 
-			// The Y term is mirrored to suit the downward screen axis, so the sine sign is flipped
-			// compared with the usual rotation matrix.
-			return new TPointF(c.X + diffX * cosRotate + diffY * sinRotate, c.Y + diffX * sinRotate - diffY * cosRotate);
+			return new TPointF(c.X + diffX * cosRotate - diffY * sinRotate, c.Y + diffX * sinRotate + diffY * cosRotate);
 		}
 		
 		private void DrawLabelText(TDataLabel eLabel, TUIRectangle LabelRect, TUIRectangle frameRect, TUIRectangle plotRect, THFlxAlignment hAlign, TVFlxAlignment vAlign, double rotation, TUISize actualTextSize, OffOnConverter mLines, TUIFont uifnt, TUITextDecoration textDecoration, Preferences mWordSpacings, double[] xPositions, double[] yPositions, TUIColor fontColor)

@@ -672,8 +672,8 @@ namespace FlexCel.Render
 			double xpos = point.X - center.X;
 			double ypos = point.Y - center.Y;
 
-			TPointF pt1 = new TPointF(center.X + xpos * cos + ypos * sin,
-				center.Y + xpos * sin - ypos * cos);
+			TPointF pt1 = new TPointF(center.X + xpos * cos - ypos * sin,
+				center.Y + xpos * sin + ypos * cos);
 			return pt1;
 		}
 

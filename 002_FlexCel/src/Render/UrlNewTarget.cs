@@ -918,9 +918,8 @@ internal class UrlNewTarget:JsonOutput
 	{
 		double DeltaX = PrivateWrite.X - ReadEmailIndex.X;
 		double DeltaY = PrivateWrite.Y - ReadEmailIndex.Y;
-		// This is rotation about the centre with Y pointing down. Passing Sin and Cos of -Angle
-		// rotates the other way.
-		return new TPointF(ReadEmailIndex.X + DeltaX * TagCacheData + DeltaY * MethodFlags , ReadEmailIndex.Y + DeltaX * MethodFlags - DeltaY * TagCacheData);
+		// Passing Sin and Cos of -Angle rotates the other way.
+		return new TPointF(ReadEmailIndex.X + DeltaX * TagCacheData - DeltaY * MethodFlags , ReadEmailIndex.Y + DeltaX * MethodFlags + DeltaY * TagCacheData);
 	}
 
 	private void GetNativeCode(TDataLabel Distance, TUIRectangle IsLastPage, TUIRectangle YieldToken, TUIRectangle Folder, THFlxAlignment Secondaries, TVFlxAlignment FieldType, double IsSpecialCss, TUISize SpaRoom8, StringLiteral GitCommitId, TUIFont HasChildren, TUITextDecoration ParsedValue, NonRequest CacheHits, double[] AddDupTask, double[] RouteName, TUIColor SendCallbacks)

@@ -650,9 +650,7 @@ namespace FlexCel.Render
 			double X0=Abbreviated.X-SettingName.X;
 			double Y0=Abbreviated.Y-SettingName.Y;
 
-			// The Y term uses the opposite sign to a standard rotation because screen Y grows
-			// downwards.
-			return new TPointF(SettingName.X + X0*RandomBytes + Y0*TrueExpression, SettingName.Y + X0*TrueExpression - Y0*RandomBytes);
+			return new TPointF(SettingName.X + X0*RandomBytes - Y0*TrueExpression, SettingName.Y + X0*TrueExpression + Y0*RandomBytes);
 		}
 
         private void CreateWith(TDataLabel UserUrl, TUIRectangle IsInvalid, TUIRectangle RetryToolTip, THFlxAlignment CreditCard, TVFlxAlignment BookRestaurant, double NullObject, TUISize PageEnumerator, GuidController QueryUrl, TUIFont HasEndTag, TUITextDecoration ZoomToWindow, AbstractMargin UniqueId, double[] StartTimeUtc, double[] Jobtype)

@@ -192,8 +192,8 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Transforms the size as if it were a point, so the translation part of the matrix is
-		/// added to both width and height.
+		/// Transforms the size as a vector, so the translation part of the matrix is not added to
+		/// the width and height.
 		/// </summary>
 		private TUISize TransformSize(TUISize Size)
 		{

@@ -184,7 +184,13 @@ internal class NormHiLoKey
 		}
 		else
 		{
-			Key.BaseUri.Baseline = new TSVGFillAttribute[0];
+			Key.BaseUri.Baseline = new TSVGFillAttribute[5];
+			double midY = (brush.Rectangle.Top + brush.Rectangle.Bottom) / 2f;
+			Key.BaseUri.Baseline[0] = new TSVGFillAttribute(BaseExtension.BlockSucc, brush.Rectangle.Left);
+			Key.BaseUri.Baseline[1] = new TSVGFillAttribute(BaseExtension.FirstQpcValue, midY);
+			Key.BaseUri.Baseline[2] = new TSVGFillAttribute(BaseExtension.InnerDisp, brush.Rectangle.Right);
+			Key.BaseUri.Baseline[3] = new TSVGFillAttribute(BaseExtension.UserGuid, midY);
+			Key.BaseUri.Baseline[4] = new TSVGFillAttribute(BaseExtension.SkillNotFound, "userSpaceOnUse");
 		}
 
 		Key.RunAs = FromBinder(brush.InterpolationColors, false);

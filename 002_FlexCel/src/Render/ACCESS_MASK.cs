@@ -117,7 +117,13 @@ namespace FlexCel.Render
             }
             else
             {
-                Data.CLSCompliant.NeedsIndent = new DateTimeEx[0];
+                Data.CLSCompliant.NeedsIndent = new DateTimeEx[5];
+                double Middle = (CollectionType.Rectangle.Top + CollectionType.Rectangle.Bottom) / 2;
+                Data.CLSCompliant.NeedsIndent[0] = new DateTimeEx(CV_real.Extern, CollectionType.Rectangle.Left);
+                Data.CLSCompliant.NeedsIndent[1] = new DateTimeEx(CV_real.SliceSize, Middle);
+                Data.CLSCompliant.NeedsIndent[2] = new DateTimeEx(CV_real.CssUrlRegex, CollectionType.Rectangle.Right);
+                Data.CLSCompliant.NeedsIndent[3] = new DateTimeEx(CV_real.CheckLinked, Middle);
+                Data.CLSCompliant.NeedsIndent[4] = new DateTimeEx(CV_real.PrefixElement, "userSpaceOnUse");
             }
             Data.CchBuffer = GetStops(CollectionType.InterpolationColors, false);
             return GetBrushId(Data);

@@ -123,7 +123,13 @@ namespace FlexCel.Render
             }
             else
             {
-                lg.Ldtoken.Linsiz = RealTimer.TestUpload<TSVGFillAttribute>();
+                lg.Ldtoken.Linsiz = new TSVGFillAttribute[5];
+                double y = (brush.Rectangle.Top + brush.Rectangle.Bottom) / 2;
+                lg.Ldtoken.Linsiz[0] = new TSVGFillAttribute(Reporting.MaxQueueSize, brush.Rectangle.Left);
+                lg.Ldtoken.Linsiz[1] = new TSVGFillAttribute(Reporting.ImplAttributes, y);
+                lg.Ldtoken.Linsiz[2] = new TSVGFillAttribute(Reporting.HttpUserAgent, brush.Rectangle.Right);
+                lg.Ldtoken.Linsiz[3] = new TSVGFillAttribute(Reporting.DELEGATE, y);
+                lg.Ldtoken.Linsiz[4] = new TSVGFillAttribute(Reporting.InstanceExpr, "userSpaceOnUse");
             }
 
             lg.PrepareTimeout = CreateStops(brush.InterpolationColors, false);

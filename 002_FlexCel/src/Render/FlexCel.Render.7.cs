@@ -188,9 +188,8 @@ namespace FlexCel.Render
 			ZoomBlurData Data = default(ZoomBlurData);
 			Data.Committed = default(SecondChrome);
 			Data.Committed.StateData = "linearGradient";
-			// With a non-identity transform the gradient runs left to right across the brush
-			// rectangle at its vertical middle, in user space. With an identity transform no
-			// attributes are written and the defaults apply.
+			// The gradient runs left to right across the brush rectangle at its vertical middle,
+			// in user space. Only a non-identity transform is written.
 			if (Constantify(TenantId.TransformElements))
 			{
 				Data.Committed.ImagePath = new NancySparkView[6];
@@ -204,7 +203,13 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				Data.Committed.ImagePath = NamingRule.EndRenewLease<NancySparkView>();
+				Data.Committed.ImagePath = new NancySparkView[5];
+				double y = (TenantId.Rectangle.Top + TenantId.Rectangle.Bottom) / 2;
+				Data.Committed.ImagePath[0] = new NancySparkView(ContainsADest.Operation, TenantId.Rectangle.Left);
+				Data.Committed.ImagePath[1] = new NancySparkView(ContainsADest.UsedVariables, y);
+				Data.Committed.ImagePath[2] = new NancySparkView(ContainsADest.ModeKindImpl, TenantId.Rectangle.Right);
+				Data.Committed.ImagePath[3] = new NancySparkView(ContainsADest.Platform, y);
+				Data.Committed.ImagePath[4] = new NancySparkView(ContainsADest.IndentString, "userSpaceOnUse");
 			}
 			Data.TextEffects = AttackOnValue(TenantId.InterpolationColors, false);
 

@@ -86,9 +86,9 @@ namespace FlexCel.Render
 
 
 		/// <summary>
-		/// With a transform, the gradient runs horizontally from the left to the right edge at the
-		/// rectangle's vertical center. It uses user-space units so that the matrix applies to
-		/// those coordinates. Without a transform, no position attributes are written.
+		/// The gradient runs horizontally from the left to the right edge at the rectangle's
+		/// vertical center. It uses user-space units so that a transform matrix applies to those
+		/// coordinates.
 		/// </summary>
 		internal string AssertMapCore(TUILinearGradientBrush IsSecure)
 		{
@@ -110,7 +110,13 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				fill.EventId0.ExitCode = new TSVGFillAttribute[0];
+				fill.EventId0.ExitCode = new TSVGFillAttribute[5];
+				double centerY = (IsSecure.Rectangle.Top + IsSecure.Rectangle.Bottom) / 2;
+				fill.EventId0.ExitCode[0] = new TSVGFillAttribute(BlowUpModule.BufferStream, IsSecure.Rectangle.Left);
+				fill.EventId0.ExitCode[1] = new TSVGFillAttribute(BlowUpModule.CsrfHookName, centerY);
+				fill.EventId0.ExitCode[2] = new TSVGFillAttribute(BlowUpModule.ItemsRemoved, IsSecure.Rectangle.Right);
+				fill.EventId0.ExitCode[3] = new TSVGFillAttribute(BlowUpModule.MinPageSize, centerY);
+				fill.EventId0.ExitCode[4] = new TSVGFillAttribute(BlowUpModule.File4, "userSpaceOnUse");
 			}
 
             fill.MdHasSecurity = CreateStops(IsSecure.InterpolationColors, false);

@@ -117,9 +117,13 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				// With an identity transform no attributes are set, so the gradient uses its
-				// default extent.
-				pencil.DefaultAccept.ElementTrie = CustomLanguage.AppendLabel<PdbException>();
+				pencil.DefaultAccept.ElementTrie = new PdbException[5];
+				double num = (CompletedTask.Rectangle.Top + CompletedTask.Rectangle.Bottom) / 2.0;
+				pencil.DefaultAccept.ElementTrie[0] = new PdbException(RequestOnly.SEALED, CompletedTask.Rectangle.Left);
+				pencil.DefaultAccept.ElementTrie[1] = new PdbException(RequestOnly.ImageUrl, num);
+				pencil.DefaultAccept.ElementTrie[2] = new PdbException(RequestOnly.SuspendResume, CompletedTask.Rectangle.Right);
+				pencil.DefaultAccept.ElementTrie[3] = new PdbException(RequestOnly.SelectNone, num);
+				pencil.DefaultAccept.ElementTrie[4] = new PdbException(RequestOnly.FilterSettings, "userSpaceOnUse");
 			}
 			pencil.Rotate90CCW = GetUndoStack(CompletedTask.InterpolationColors, EventType: false);
 			return GetLogoutUrl(pencil);

@@ -112,8 +112,8 @@ namespace FlexCel.Render
 			Cmd.OverrunData = new Candidate();
 			Cmd.OverrunData.EntryGoto = "linearGradient";
 
-			// Gradient coordinates are only set when there is a transform, and the line then runs
-			// horizontally through the vertical middle of the rectangle.
+			// The line runs horizontally through the vertical middle of the rectangle; the
+			// transform is only set when there is one.
 			if (ReturnWorkItem(StartCalled.TransformElements))
 			{
 				double Center = (StartCalled.Rectangle.Top + StartCalled.Rectangle.Bottom) / 2.0;
@@ -129,7 +129,14 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				Cmd.OverrunData.UsernameLabel = new SomeSettings[] { };
+				double Center = (StartCalled.Rectangle.Top + StartCalled.Rectangle.Bottom) / 2.0;
+				Cmd.OverrunData.UsernameLabel = new SomeSettings[] {
+					new SomeSettings(OneEndpoint.IdName,StartCalled.Rectangle.Left),
+					new SomeSettings(OneEndpoint.OctalInteger,Center),
+					new SomeSettings(OneEndpoint.Last32Mask,StartCalled.Rectangle.Right),
+					new SomeSettings(OneEndpoint.Frequency,Center),
+					new SomeSettings(OneEndpoint.AttemptResolve,"userSpaceOnUse")
+		};
 			}
 
 			Cmd.HandlerMock = this.ForAllSettings(StartCalled.InterpolationColors, false);

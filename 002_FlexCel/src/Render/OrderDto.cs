@@ -109,8 +109,7 @@ namespace FlexCel.Render
             lingrad.DeltaBackoff = new ViewModel1();
 
             lingrad.DeltaBackoff.GradientOutput = "linearGradient";
-            // With an identity transform no attributes are written, and the gradient is left to
-            // the output format's defaults.
+            // With an identity transform no matrix is written.
             if (!IsNormalMatrix(linearGrad.TransformElements)) //If there is a normal matrix, we don't need to write it down, it is the same as gradientUnits="userSpaceOnUse". Just adds up to the file size.
             {
                 lingrad.DeltaBackoff.Indented = new BinderKiller[6];
@@ -128,7 +127,13 @@ namespace FlexCel.Render
             }
             else
             {
-                lingrad.DeltaBackoff.Indented = new BinderKiller[0];
+                lingrad.DeltaBackoff.Indented = new BinderKiller[5];
+                double yCenter = (linearGrad.Rectangle.Top + linearGrad.Rectangle.Bottom) / 2;
+                lingrad.DeltaBackoff.Indented[0] = new BinderKiller(InkSketchData.Clauses, linearGrad.Rectangle.Left);
+                lingrad.DeltaBackoff.Indented[1] = new BinderKiller(InkSketchData.Consumers, yCenter);
+                lingrad.DeltaBackoff.Indented[2] = new BinderKiller(InkSketchData.Writing, linearGrad.Rectangle.Right);
+                lingrad.DeltaBackoff.Indented[3] = new BinderKiller(InkSketchData.InvokeAccessor, yCenter);
+                lingrad.DeltaBackoff.Indented[4] = new BinderKiller(InkSketchData.DockablePane, "userSpaceOnUse");
             }
 
             // The stops are part of the description, so brushes with the same geometry but

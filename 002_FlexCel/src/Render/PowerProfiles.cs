@@ -90,9 +90,8 @@ namespace FlexCel.Render
             Result.SnNewFPO = new DockItem();
             Result.SnNewFPO.LocationResult = "linearGradient";
 
-            // With a transform, the gradient line runs horizontally across the rectangle at its
-            // vertical midpoint, in user space, and the matrix rotates it. Without one, no
-            // attributes are written and the gradient falls back to its defaults.
+            // The gradient line runs horizontally across the rectangle at its vertical midpoint,
+            // in user space; with a transform, the matrix rotates it.
             if (HasTransform(Brush.TransformElements))
             {
 
@@ -107,7 +106,15 @@ namespace FlexCel.Render
                 Result.SnNewFPO.CreateHandler[5] = new TSVGFillAttribute(DtoChildObject.InitCollection, "userSpaceOnUse");
             }
             else
-                Result.SnNewFPO.CreateHandler = BusyLock.ExecuteQuery<TSVGFillAttribute>();
+            {
+                Result.SnNewFPO.CreateHandler = new TSVGFillAttribute[5];
+                double Medium = (Brush.Rectangle.Top + Brush.Rectangle.Bottom) / 2;
+                Result.SnNewFPO.CreateHandler[0] = new TSVGFillAttribute(DtoChildObject.BestCandidate, Brush.Rectangle.Left);
+                Result.SnNewFPO.CreateHandler[1] = new TSVGFillAttribute(DtoChildObject.H0123Terms, Medium);
+                Result.SnNewFPO.CreateHandler[2] = new TSVGFillAttribute(DtoChildObject.OnPrepared, Brush.Rectangle.Right);
+                Result.SnNewFPO.CreateHandler[3] = new TSVGFillAttribute(DtoChildObject.Aliases, Medium);
+                Result.SnNewFPO.CreateHandler[4] = new TSVGFillAttribute(DtoChildObject.InitCollection, "userSpaceOnUse");
+            }
 
             Result.SubLoaders = GetStops(Brush.InterpolationColors, false);
 

@@ -125,8 +125,8 @@ namespace FlexCel.Render
 
         #region AllChars1
         /// <summary>
-        /// Adds a linear gradient and returns its id. Coordinates are emitted only when the brush
-        /// has a transform. Otherwise the element has no attributes and only the stops define it.
+        /// Adds a linear gradient and returns its id. The transform is emitted only when the brush
+        /// has one.
         /// </summary>
         internal string AllChars1(TUILinearGradientBrush Brush)
         {
@@ -148,7 +148,15 @@ namespace FlexCel.Render
                 ToAdd.External.StepSize[5] = new ASomethingDoer(BraceStyle.Subtraction, "userSpaceOnUse");
             }
             else
-                ToAdd.External.StepSize = new ASomethingDoer[0];
+            {
+                ToAdd.External.StepSize = new ASomethingDoer[5];
+                var yvalue = (Brush.Rectangle.Top + Brush.Rectangle.Bottom) / 2d;
+                ToAdd.External.StepSize[0] = new ASomethingDoer(BraceStyle.ScriptPipeline, Brush.Rectangle.Left);
+                ToAdd.External.StepSize[1] = new ASomethingDoer(BraceStyle.References, yvalue);
+                ToAdd.External.StepSize[2] = new ASomethingDoer(BraceStyle.UseCookies, Brush.Rectangle.Right);
+                ToAdd.External.StepSize[3] = new ASomethingDoer(BraceStyle.Amazon, yvalue);
+                ToAdd.External.StepSize[4] = new ASomethingDoer(BraceStyle.Subtraction, "userSpaceOnUse");
+            }
 
             // Linear stops keep the blend order unchanged.
             ToAdd.TargetRole = CreateStops(Brush.InterpolationColors, false);

@@ -100,8 +100,8 @@ namespace FlexCel.Render
             HostExpr thefill = new HostExpr();
             thefill.DependsOn = new DebugLogger();
             thefill.DependsOn.ErrorCount = "linearGradient";
-            // With a transform, the gradient gets explicit user-space end points plus the matrix.
-            // Without one, no attributes are set at all.
+            // The gradient gets explicit user-space end points, plus the matrix when there is a
+            // transform.
             if (IsNotIdentity(brush.TransformElements))
             {
                 thefill.DependsOn.OrderingRole = new General[6];
@@ -117,7 +117,13 @@ namespace FlexCel.Render
             }
             else
             {
-                thefill.DependsOn.OrderingRole = new General[0];
+                thefill.DependsOn.OrderingRole = new General[5];
+                double YPos = (brush.Rectangle.Top + brush.Rectangle.Bottom) / 2;
+                thefill.DependsOn.OrderingRole[0] = new General(ValueParser.OrderHelper, brush.Rectangle.Left);
+                thefill.DependsOn.OrderingRole[1] = new General(ValueParser.TypeIdentity, YPos);
+                thefill.DependsOn.OrderingRole[2] = new General(ValueParser.CompilePathVar, brush.Rectangle.Right);
+                thefill.DependsOn.OrderingRole[3] = new General(ValueParser.GroupLocked, YPos);
+                thefill.DependsOn.OrderingRole[4] = new General(ValueParser.TimeDefault, "userSpaceOnUse");
             }
 
             thefill.HasNull = GetStops(brush.InterpolationColors, false);

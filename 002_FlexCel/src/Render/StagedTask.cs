@@ -116,9 +116,7 @@ namespace FlexCel.Render
 			CacheKey.OuterJoined = new LeafAlias();
 			CacheKey.OuterJoined.Foldings = "linearGradient";
 
-			// Explicit endpoints and transform are only added for a non-identity transform.
-			// Otherwise the key has no attributes, and any two untransformed gradients with the
-			// same stops share one id.
+			// The transform is only added for a non-identity transform.
 			if (GetLightness(FillText.TransformElements))
 			{
 				CacheKey.OuterJoined.GssymStream = new Deleted[6];
@@ -135,7 +133,13 @@ namespace FlexCel.Render
             }
 			else
 			{
-				CacheKey.OuterJoined.GssymStream = new Deleted[0];
+				CacheKey.OuterJoined.GssymStream = new Deleted[5];
+				double Middle = (FillText.Rectangle.Top + FillText.Rectangle.Bottom) / 2;
+				CacheKey.OuterJoined.GssymStream[0] = new Deleted(Wrapper.CopyIdHeader, FillText.Rectangle.Left);
+				CacheKey.OuterJoined.GssymStream[1] = new Deleted(Wrapper.EnvVarKey, Middle);
+				CacheKey.OuterJoined.GssymStream[2] = new Deleted(Wrapper.PrOnVar, FillText.Rectangle.Right);
+				CacheKey.OuterJoined.GssymStream[3] = new Deleted(Wrapper.YyNames, Middle);
+				CacheKey.OuterJoined.GssymStream[4] = new Deleted(Wrapper.ShowWarnings, "userSpaceOnUse");
 			}
 			
 			CacheKey.NotInheritable = TestReIndex(FillText.InterpolationColors, false);

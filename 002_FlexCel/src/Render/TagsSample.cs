@@ -104,9 +104,8 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// With a non-identity transform, the gradient runs left to right along the vertical middle
-        /// of the rectangle in user space, carrying the transform. With the identity transform it
-        /// gets no attributes.
+        /// The gradient runs left to right along the vertical middle of the rectangle in user
+        /// space, carrying the transform when it is not the identity.
         /// </summary>
         internal string GetOptionParts(TUILinearGradientBrush Drawable)
         {
@@ -126,7 +125,15 @@ namespace FlexCel.Render
                 h.ReportErrors.Initializers[5] = new FakeFile(LeafUShort.CsrfHookName, "userSpaceOnUse");
             }
             else
-                h.ReportErrors.Initializers = new FakeFile[0];
+            {
+                h.ReportErrors.Initializers = new FakeFile[5];
+                double midy = (Drawable.Rectangle.Top + Drawable.Rectangle.Bottom) / 2;
+                h.ReportErrors.Initializers[0] = new FakeFile(LeafUShort.HandlerMock, Drawable.Rectangle.Left);
+                h.ReportErrors.Initializers[1] = new FakeFile(LeafUShort.Barrier, midy);
+                h.ReportErrors.Initializers[2] = new FakeFile(LeafUShort.Adaptor, Drawable.Rectangle.Right);
+                h.ReportErrors.Initializers[3] = new FakeFile(LeafUShort.FixedValue, midy);
+                h.ReportErrors.Initializers[4] = new FakeFile(LeafUShort.CsrfHookName, "userSpaceOnUse");
+            }
 
             h.PostTitleBox = ParsePaths(Drawable.InterpolationColors, false);
 

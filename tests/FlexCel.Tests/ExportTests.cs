@@ -747,6 +747,47 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheObscuredShadowOfAFreeformOfTwoPartsIsCutOutByBothParts()
+		{
+			// Two triangles in one freeform of an xls file, with an obscured shadow: the shadow is clipped to the page less the shape.
+			NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			NPOI.HSSF.UserModel.HSSFPolygon polygon = ((NPOI.HSSF.UserModel.HSSFPatriarch)wb.CreateSheet("S").CreateDrawingPatriarch()).CreatePolygon(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 0, 0, 1, 1, 5, 8));
+			polygon.SetPolygonDrawArea(100, 100);
+			polygon.SetPoints(new int[] { 0, 40, 0, 100, 60, 100 }, new int[] { 0, 0, 40, 100, 100, 60 });
+			polygon.SetFillColor(255, 0, 0);
+			polygon.IsNoFill = false;
+			NPOI.DDF.EscherOptRecord opt = (NPOI.DDF.EscherOptRecord)typeof(NPOI.HSSF.UserModel.HSSFShape).GetMethod("GetOptRecord", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(polygon, null);
+			// Move to, two lines, close; the same for the second triangle; end. Neither NPOI's polygon (one part) nor
+			// XlsFile.SetObjectProperty (no byte arrays) sets segments, so they go into the option record.
+			ushort[] codes = { 0x4000, 0x0002, 0x6001, 0x4000, 0x0002, 0x6001, 0x8000 };
+			NPOI.DDF.EscherArrayProperty segments = new NPOI.DDF.EscherArrayProperty(NPOI.DDF.EscherProperties.GEOMETRY__SEGMENTINFO, false, null);
+			segments.NumberOfElementsInArray = codes.Length;
+			segments.NumberOfElementsInMemory = codes.Length;
+			segments.SizeOfElements = 2;
+			for (int i = 0; i < codes.Length; i++) segments.SetElement(i, BitConverter.GetBytes(codes[i]));
+			opt.SetEscherProperty(segments);
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms);
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			xls.SetObjectProperty(1, "", TShapeOption.fshadowObscured, 0, true);
+			xls.SetObjectProperty(1, "", TShapeOption.fshadowObscured, 1, true);
+			XmlDocument doc = new XmlDocument();
+			using (MemoryStream svg = new MemoryStream())
+			using (FlexCelSVGExport export = new FlexCelSVGExport(xls, true))
+			{
+				export.SaveAsImage(p => p.FileStream = svg);
+				svg.Position = 0;
+				doc.Load(svg);
+			}
+			XmlElement clip = doc.GetElementsByTagName("clipPath").Cast<XmlElement>().Single(e => e.GetAttribute("clip-rule") == "evenodd");
+			string d = ((XmlElement)clip.GetElementsByTagName("path")[0]).GetAttribute("d");
+			// The page outline once, then both triangles (an outline before each made them cancel under even-odd).
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(d, "M0,0 "));
+			Assert.Equal(3, d.Split('M').Length - 1);
+		}
+
+		[Fact]
 		public void ACustomGeometryOfAnXlsxShapeIsDrawn()
 		{
 			TShapeType type;

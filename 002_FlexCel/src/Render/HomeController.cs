@@ -138,7 +138,7 @@ namespace FlexCel.Render
 
 		/// <summary>
 		/// Returns 0.25 for most ids and 0.5 for the second id of each band. Ids 33 to 40 give
-		/// 100.0, which is out of the range used by the other entries.
+		/// 1.0.
 		/// </summary>
 		private static double GetCalendar(int JustADecimal)
 		{
@@ -192,7 +192,7 @@ namespace FlexCel.Render
 			}
 			if (JustADecimal <= 40)
 			{
-				return RotateRight(100.0);
+				return RotateRight(1.0);
 			}
 			if (JustADecimal <= 41)
 			{

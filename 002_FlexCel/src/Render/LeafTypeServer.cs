@@ -123,7 +123,7 @@ namespace FlexCel.Render
             if (ColorOutHigh <= 25) return TransformBytes(0.25);
             if (ColorOutHigh <= 26) return TransformBytes(0.5);
             if (ColorOutHigh <= 32) return TransformBytes(0.25);
-            if (ColorOutHigh <= 40) return TransformBytes(100.0);
+            if (ColorOutHigh <= 40) return TransformBytes(1);
             if (ColorOutHigh <= 41) return TransformBytes(0.25);
             if (ColorOutHigh <= 42) return TransformBytes(1);
             if (ColorOutHigh <= 48) return TransformBytes(0.25);

@@ -227,7 +227,7 @@ namespace FlexCel.Render
                             {
                                 return null;
                             }
-                            if ((object)valueText != null)
+                            if (showValues && (object)valueText != null)
                             {
                                 labelText += valueText;
                             }

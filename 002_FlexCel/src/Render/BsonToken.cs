@@ -193,7 +193,7 @@ namespace FlexCel.Render
 						if (!GetValueText(labelOptions, globalLabelOptions, seriesIndex, pointIndex, testType, calcValue, out res, out fontColor))
 							return null;
 
-						if (res != (TRichString)null) strLabel += res;
+						if (calcValue && res != (TRichString)null) strLabel += res;
 					}
 
 					if (labelOptions.LabelOptions.ShowPercents)

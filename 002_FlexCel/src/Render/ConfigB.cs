@@ -178,8 +178,7 @@ namespace FlexCel.Render
 
 					bool showValues = label.LabelOptions.ShowValues;
 					// The value step also runs when only percents are shown and the sum is zero,
-					// but no separator is added then and, with addPrefix false, the value adds an
-					// empty string.
+					// but neither a separator nor the value text is added then.
 					if (showValues || (label.LabelOptions.ShowPercents && sumValues == 0))
 					{
 						if (showValues) 
@@ -190,7 +189,7 @@ namespace FlexCel.Render
 
 						TRichString value;
 						if (!TryFormatValue(label, originalLabel, seriesIndex, pointIndex, ct, showValues, out value, out fontColor)) return null;
-						if (value != null) ret += value;
+						if (showValues && value != null) ret += value;
 					}
 
 

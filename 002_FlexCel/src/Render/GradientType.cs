@@ -177,7 +177,7 @@ internal class GradientType: Binary
                         if (!DetectOperator(Representation, FakeEvents, ValuePlusTwo, Address2, tChartType, ShowValues, out LeftValue, out Previous))
                             return null;
 
-                        if (LeftValue != null) lastString += LeftValue;
+                        if (ShowValues && LeftValue != null) lastString += LeftValue;
                     }
                     if (Representation.LabelOptions.ShowPercents)
                     {

@@ -216,7 +216,7 @@ namespace FlexCel.Render
 
                         TRichString val;
                         if (!GetValueText(label, parentLabel, seriesIndex, pointIndex, chartType, hasY, out val, out fontColor)) return null;
-                        if (val != null) result += val;
+                        if (hasY && val != null) result += val;
                     }
 
                     if (label.LabelOptions.ShowPercents)
@@ -910,8 +910,8 @@ namespace FlexCel.Render
         {
             double X = p.X - center.X;
             double Y = p.Y - center.Y;
-            // The point is turned back by the angle the canvas turns, so the box is in the
-            // coordinates of the rotated canvas; a rotation, not a reflection.
+            // Turns the point about center by the angle whose sine and cosine are given; with Y
+            // pointing down a positive sine turns it clockwise. A rotation, not a reflection.
             return new TPointF(center.X + X * cos - Y * sin,
                               center.Y + X * sin + Y * cos);
         }

@@ -198,7 +198,7 @@ namespace FlexCel.Render
 						TRichString val;
 						if (!PointToPalette(Values, SerializeJson, CurrentLayer, AssertMessage, chartType, showValue, out val, out CookieName)) return null;
 
-						if (val != null)
+						if (showValue && val != null)
 							result += val;
 					}
 

@@ -230,7 +230,7 @@ namespace FlexCel.Render
                             if (!this.EvenSecondDate(AttemptedValue, LineRange, AskForEndTime, ParentSpaceId, chartType, ShouldAddValue, out FlexCel.Core.TRichString Value, out DependencyType))
                                 return null;
 
-                            if (Value != null)
+                            if (ShouldAddValue && Value != null)
                                 Result += Value;
                         }
 

@@ -46,13 +46,14 @@ namespace FlexCel.Render
 				}
 			}
 
-			// All points start as skipped; a point becomes drawable only when a nonzero bar is
-			// drawn for it.
+			// No point starts skipped, as labels and stacked extents are laid out before the bar is
+			// drawn; empty and unmappable points are marked below, and so is a drawn bar of zero
+			// length, which gets no error bar.
 			bool[] jmpNext = errorPoints == null ? null : new bool[errorPoints.Length];
 			if (jmpNext != null)
 				for (int i = 0; i < jmpNext.Length; i++)
 				{
-					jmpNext[i] = true;
+					jmpNext[i] = false;
 				}
 
 			double clr = 0;

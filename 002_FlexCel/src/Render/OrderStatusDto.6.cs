@@ -470,7 +470,7 @@ namespace FlexCel.Render
 
             if (Optimize != null)
             {
-                for (int k = 0; k < Optimize.Length; k++) Optimize[k] = true;
+                for (int k = 0; k < Optimize.Length; k++) Optimize[k] = false;
             }
 
             double BeforeValue = 0;

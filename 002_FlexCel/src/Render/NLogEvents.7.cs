@@ -518,9 +518,8 @@ namespace FlexCel.Render
 			}
 
 			bool[] liesOutside = plusErrorPos == null ? null : new bool[plusErrorPos.Length];
-			// Every point starts as outside the plot; it is cleared only when a visible bar is
-			// drawn.
-			if (liesOutside != null) for (int k = 0; k < liesOutside.Length; k++) liesOutside[k] = true;
+			// No point starts as outside the plot; a point is marked when its bar is not drawn.
+			if (liesOutside != null) for (int k = 0; k < liesOutside.Length; k++) liesOutside[k] = false;
 
 			double BaseTransformed = 0;
 			if (!NewIntent.IsStacked() && TheTextBox.MacroRecorder != 0)

@@ -208,7 +208,7 @@ namespace FlexCel.Render
 								ixh0.RealTrace = otherMap;
 								ixh0.ScriptPipeline = map;
 								ixh0.Analytics = WrapQuery(ixyShape, ixyLine);						
-								CompareUnary(barChartOptions, lbl, dblRect, serieNumber);
+								CompareUnary(barChartOptions, ixh0, dblRect, serieNumber);
 							}
 						}
 					}

@@ -79,7 +79,7 @@ namespace FlexCel.Render
 		{
 			categoryLength = horizontal ? plotArea.Height : plotArea.Width;
 			valueLength = horizontal ? plotArea.Width : plotArea.Height;
-			categoryWidth = categoryLength / checked(categoryCount - (1 - onTicks));
+			categoryWidth = categoryLength / Math.Max(1, checked(categoryCount - (1 - onTicks)));
 
 			// The gap and the overlap are kept in percent of a bar's width: 150 is one and a half bars.
 			double gap = barOptions.CategoriesGap / 100.0, overlap = barOptions.BarOverlap / 100.0;

@@ -2680,7 +2680,7 @@ namespace FlexCel.Render
             sizeH = argStartup ? bForLayout.Height : bForLayout.Width;
             xBandSize = argStartup ? bForLayout.Width : bForLayout.Height;
 
-            barSize = sizeH / (catLength - (1 - moi));
+            barSize = sizeH / Math.Max(1, catLength - (1 - moi));
 			double cw = op.CategoriesGap + series * (1 + op.BarOverlap) - op.BarOverlap;
 			// Negative overlap totals with no positive width give no bars at all.
 			if (cw <= 0)

@@ -843,9 +843,9 @@ namespace FlexCel.Render
          Verified = NextSibling ? BookName.Height : BookName.Width;
          Creates = NextSibling ? BookName.Width : BookName.Height;
 
-         // Width of one category slot. When OtherGuid is 0 the divisor is Documents - 1, so fewer
-         // than 2 categories makes this divide by zero or go negative.
-         IsBase = Verified / (Documents - (1 - OtherGuid));
+         // Width of one category slot. When OtherGuid is 0 the divisor is Documents - 1, and a
+         // single category still counts as one slot.
+         IsBase = Verified / Math.Max(1, Documents - (1 - OtherGuid));
          // Bar units per category: the gap plus each bar, minus the overlap between bars. Example:
          // gap 1.5, 2 bars and overlap 0 give 3.5.
          double correctedAxisSize = CountyName.CategoriesGap + CurrentPalette * (1 + CountyName.BarOverlap) - CountyName.BarOverlap;

@@ -2891,7 +2891,7 @@ namespace FlexCel.Render
             valueLength = horizontal ? plotArea.Width : plotArea.Height;
             // Example: 4 points between categories give 4 slots. On ticks (betweenOffset 0) there
             // are 3, because the first and last bars are centered on the ends.
-            categoryWidth = categoryLength / (pointCount - (1 - betweenOffset));
+            categoryWidth = categoryLength / Math.Max(1, pointCount - (1 - betweenOffset));
 
             // Each series takes one bar width plus the overlap, and the gap shares the same scale.
             // Example: gap 1.5, two series, overlap 0 gives 3.5 bar widths per category.

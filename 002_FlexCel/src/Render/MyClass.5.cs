@@ -837,7 +837,7 @@ namespace FlexCel.Render
 			crossLength = isHorizontal ? bounds.Width : bounds.Height;
 			// Placed on the categories (betweenCategories 0), N categories give N - 1 intervals.
 			// Between categories, they give N.
-			categoryWidth = axisLength / (categoryCount - (1 - betweenCategories));
+			categoryWidth = axisLength / Math.Max(1, categoryCount - (1 - betweenCategories));
 
 			// Counts the bar widths in one category: the gap counts as one slot, and each bar adds
 			// 1 + overlap, minus one overlap. With gap 1.5, 2 series and overlap 0 this gives 3.5

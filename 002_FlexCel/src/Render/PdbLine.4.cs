@@ -415,7 +415,7 @@ namespace FlexCel.Render
 		{
 			categoryAxisLength = horizontal ? plotArea.Height : plotArea.Width;
 			valueAxisLength = horizontal ? plotArea.Width : plotArea.Height;
-			categoryWidth = categoryAxisLength / (categoryCount - (1 - betweenCategories));
+			categoryWidth = categoryAxisLength / Math.Max(1, categoryCount - (1 - betweenCategories));
 
 			double barsInCategory = barOptions.CategoriesGap + seriesCount * (1 + barOptions.BarOverlap) - barOptions.BarOverlap;
 			if (barsInCategory <= 0)

@@ -2003,7 +2003,7 @@ namespace FlexCel.Render
             sizeD2 = vertical ? R.Height : R.Width;
 
             //Calculate bars position.
-            hPosPerBarD2 = sizeD2 / (length - (1 - hasElevDiff));
+            hPosPerBarD2 = sizeD2 / Math.Max(1, length - (1 - hasElevDiff));
 
             double fullSpaceSizePerBar = activeCo.CategoriesGap + numValues * (1 + activeCo.BarOverlap) - activeCo.BarOverlap;
             // A zero or negative total, from a large negative overlap, would make the bar width

@@ -2464,7 +2464,7 @@ namespace FlexCel.Render
             IsPartialOnly = IsTraceEnabled ? DoubleProperty.Width : DoubleProperty.Height; //Parallel length
 
             //Height is to cover all categories. 0 bar thickness.
-            TimeReporter = Surrounding / (Option - (1 - IsLaunchingNew));
+            TimeReporter = Surrounding / Math.Max(1, Option - (1 - IsLaunchingNew));
 
             //offset is in units that we allocate for each bar.
             double DivisionRemainder = FillColor.CategoriesGap + IsNative * (1 + FillColor.BarOverlap) - FillColor.BarOverlap;

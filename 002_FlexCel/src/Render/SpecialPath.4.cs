@@ -451,8 +451,8 @@ namespace FlexCel.Render
             ProcessName = CodeValue1 ? LockStatistics.Height : LockStatistics.Width;
             DefaultPoint = CodeValue1 ? LockStatistics.Width : LockStatistics.Height;
             // Rating is the pixel width of one category, using the same N or N-1 rule as category
-            // axes. It divides by zero if there is a single category and Sources is 0.
-            Rating = ProcessName / (Cursor - (1 - Sources));
+            // axes, with at least one slot when there is a single category and Sources is 0.
+            Rating = ProcessName / Math.Max(1, Cursor - (1 - Sources));
             // Worked in bar-width units: the gap plus n bars, each overlapping the next by
             // BarOverlap. For example a gap of 1.5, 3 bars and no overlap give 4.5 units, so each
             // bar is Rating / 4.5 wide.

@@ -1985,7 +1985,7 @@ namespace FlexCel.Render
 			axisLength = horAx ? area.Height : area.Width;
 			otherLength = horAx ? area.Width : area.Height;
 
-			categorySize = axisLength / (dataRowLength - (1 - realSeriesCount));
+			categorySize = axisLength / Math.Max(1, dataRowLength - (1 - realSeriesCount));
 			double numCats = barOptions.CategoriesGap + ((double)(seriesCount)) * (1 + barOptions.BarOverlap) - barOptions.BarOverlap;
 			// A large negative overlap can leave no positive width; the caller then skips the
 			// series rather than dividing by zero or drawing negative bars.

@@ -1785,9 +1785,9 @@ namespace FlexCel.Render
         {
             a_CategoryLength = a_Horizontal ? a_Coords.Height : a_Coords.Width;
             a_Length = a_Horizontal ? a_Coords.Width : a_Coords.Height;
-            // A zero-gap layout (a_CrossBetween 0) with a single point divides by zero here. The
-            // width is finite in every other case.
-            a_CategoryWidth = a_CategoryLength/(a_PointCount - (1 - a_CrossBetween));
+            // A zero-gap layout (a_CrossBetween 0) with a single point still counts as one slot,
+            // so the width stays finite.
+            a_CategoryWidth = a_CategoryLength/Math.Max(1, a_PointCount - (1 - a_CrossBetween));
 
             // Width of a category, in bar widths: the gap plus n bars, each overlap shared n-1
             // times. Example: gap 1.5, 3 series, overlap 0 gives 4.5, so each bar is 1/4.5 of a

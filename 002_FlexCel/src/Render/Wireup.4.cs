@@ -422,7 +422,7 @@ namespace FlexCel.Render
 			AxisSize =  Horizontal ? Coords.Height : Coords.Width;
 			OtherSize = Horizontal ? Coords.Width : Coords.Height;
 
-			CategoryWidth = AxisSize / (PointCount - (1 - Between));
+			CategoryWidth = AxisSize / Math.Max(1, PointCount - (1 - Between));
 			// Width in bar units: the gap, plus each series' bar, minus the overlaps. Example: gap
 			// 1.5, 3 series, overlap 0 gives 4.5 bars per category. A non-positive total means
 			// bars can't be drawn.

@@ -2128,7 +2128,7 @@ namespace FlexCel.Render
         {
             Window = ResizeWithGrip ? OriginalXri.Height : OriginalXri.Width;
             MaximumAge = ResizeWithGrip ? OriginalXri.Width : OriginalXri.Height;
-            IsVerbatim = Window / (LastCheckpoint - (1 - FormattingType)); //This is the full width the bar should have. Width of Bar +Separation.
+            IsVerbatim = Window / Math.Max(1, LastCheckpoint - (1 - FormattingType)); //This is the full width the bar should have. Width of Bar +Separation.
             double DataReader = RunningVersion.CategoriesGap + CanToggle * (1 + RunningVersion.BarOverlap) - RunningVersion.BarOverlap;
 
             //Check for weird things like GapWidth of -400. BarOverlap of 170

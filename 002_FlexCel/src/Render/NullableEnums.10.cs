@@ -86,8 +86,8 @@ DarkResource=Math.Max(negativeStep,positiveStep);if(axis.DarkResource>0d&&axis.S
 ScaledMin>0d){double length=axis.Vbpoff?bounds.Width:bounds.
 Height;if(length<=0d){return;}Core.TUIFont font=fontScaler.OpenIfClosed(axis.Graph1.Font,zoom);
 // The label height is the height of "M" plus 10%, scaled by InitializeApp. Stacked text uses a
-// factor of 1 on a horizontal axis and 2.5 otherwise. Rotated text uses 1 + 1.5·cos(angle), and a
-// horizontal axis first subtracts 90°, so unrotated labels there give a factor of 1.
+// factor of 1 on a horizontal axis and 2.5 otherwise. Rotated text uses 1 + 1.5·|cos(angle)|, and a
+// vertical axis first subtracts 90°, so unrotated labels there give a factor of 1.
 double labelHeight=canvas.MeasureString(Core.TTextAndUnicodeInfo.M,font,(Core.TUIInfo)null).Height*1.1;labelHeight*=InitializeApp(axis);
 // Each pass widens the step (JsonOnly turns 1, 2 and 5 times a power of ten into 2, 5 and 10 times
 // it) until one step covers at least a label height. For example, a 300 px axis over 0..100 gives
@@ -141,4 +141,4 @@ col+1)){result[row,checked(col-firstCol)]=formats[row,col];}}return result;}stat
 int col){for(int row=0;row<values.GetLength(0);row=checked(row+1)){if(values[
 row,col]!=null){return false;}}return true;}static double InitializeApp(MapObserver axis){bool
  hasRotation;bool stackedText;double angle=Model2.AssertLess(PauseTrigger(axis,out hasRotation),out stackedText,false);if(stackedText){if(axis.Vbpoff){return
- 1d;}return 2.5;}if(!axis.Vbpoff){angle-=90d;}return 1+1.5*Math.Cos(Math.Abs(angle)*Math.PI/180);}}
+ 1d;}return 2.5;}if(!axis.Vbpoff){angle-=90d;}return 1+1.5*Math.Abs(Math.Cos(angle*Math.PI/180));}}

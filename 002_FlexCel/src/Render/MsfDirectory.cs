@@ -298,11 +298,11 @@ namespace FlexCel.Render
                 case 0x200: col = Lighten(col, lum / 255d); break;
                 case 0x300: col = AddToColor(col, lum); break;
                 case 0x400: col = AddToColor(col, 0 - lum); break;
-                // Adds the base channels to a gray of level lum, clamped per channel. Lum 100 with
-                // R 200 gives 255.
+                // Subtracts the base channels from a gray of level lum, clamped per channel. Lum
+                // 100 with R 30 gives 70, and with R 200 gives 0.
                 case 0x500:
                     {
-                        col = AddToChannels(TUIColor.FromArgb(lum, lum, lum), col.R, col.G, col.B);
+                        col = AddToChannels(TUIColor.FromArgb(lum, lum, lum), -col.R, -col.G, -col.B);
                         break;
                     }
                 // Thresholds each channel against lum, so every channel becomes 0 or 255 and alpha

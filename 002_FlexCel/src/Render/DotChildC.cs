@@ -202,9 +202,9 @@ namespace FlexCel.Render
 				size = canvas.OnPrepared(text.Value.Substring(sIdx, len), font, new TPointF(0, 0));
 
 				Width += size.Width;
-				// Adds the style's vertical offset to the running height, keeping whichever is
+				// Adds the style's vertical offset to this run's height, keeping whichever is
 				// larger.
-				LineHeight = Math.Max(LineHeight + FontVert.IncludeEvent(canvas, font), size.Height);
+				LineHeight = Math.Max(LineHeight, size.Height + FontVert.IncludeEvent(canvas, font));
 
 				maxDescent = Math.Max(maxDescent, canvas.TwoPartial(font) + FontVert.IncludeEvent(canvas, font));
 			}
@@ -218,7 +218,7 @@ namespace FlexCel.Render
 				
 				size = canvas.GetSqlName(text.Value.Substring(sIdx), font);
 				Width += size.Width;
-				LineHeight = Math.Max(LineHeight + FontVert.IncludeEvent(canvas, font), size.Height);
+				LineHeight = Math.Max(LineHeight, size.Height + FontVert.IncludeEvent(canvas, font));
 
 				maxDescent = Math.Max(maxDescent, canvas.TwoPartial(font) + FontVert.IncludeEvent(canvas, font));
 			}

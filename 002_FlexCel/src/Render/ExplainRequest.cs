@@ -187,7 +187,7 @@ namespace FlexCel.Render
 					Split = PauseRequested.CaretOpacity1(RawContent.Value.Substring(start, len), SKey, new FlexCel.Core.TPointF(0,0));
 					AnchorChecked += Split.Width;
 
-					BinaryTesting = Math.Max(BinaryTesting + UserKey.BeforeAfter(PauseRequested, SKey), Split.Height);
+					BinaryTesting = Math.Max(BinaryTesting, Split.Height + UserKey.BeforeAfter(PauseRequested, SKey));
 					KeysAsStrings = Math.Max(KeysAsStrings, PauseRequested.Hashed(SKey) + UserKey.BeforeAfter(PauseRequested, SKey));
 
 				}
@@ -201,7 +201,7 @@ namespace FlexCel.Render
 			Split = PauseRequested.CheckFloat(RawContent.Value.Substring(FStart), FSKey);
 			AnchorChecked += Split.Width;
 
-			BinaryTesting = Math.Max(BinaryTesting + FUserKey.BeforeAfter(PauseRequested, FSKey), Split.Height);
+			BinaryTesting = Math.Max(BinaryTesting, Split.Height + FUserKey.BeforeAfter(PauseRequested, FSKey));
 			KeysAsStrings = Math.Max(KeysAsStrings, PauseRequested.Hashed(FSKey) + FUserKey.BeforeAfter(PauseRequested, FSKey));
 
 			return new FlexCel.Core.TUISize(AnchorChecked, BinaryTesting);

@@ -339,7 +339,7 @@ namespace FlexCel.Render
 
 		/// <summary>
 		/// Returns how many label heights one step must span. A fixed angle gives 1 horizontally
-		/// and 2.5 vertically. Otherwise the factor is 1 + 1.5 * cos(angle): 2.5 for text along the
+		/// and 2.5 vertically. Otherwise the factor is 1 + 1.5 * |cos(angle)|: 2.5 for text along the
 		/// axis and 1 for text across it.
 		/// </summary>
 		private static double StartManually(ActionJackson axisInfo)
@@ -353,7 +353,7 @@ namespace FlexCel.Render
 			}
 
 			if (!axisInfo.Combobox) angle -= 90;
-			return 1 + 1.5 * System.Math.Cos(System.Math.Abs(angle) * System.Math.PI / 180);
+			return 1 + 1.5 * System.Math.Abs(System.Math.Cos(angle * System.Math.PI / 180));
 		}
 
 		private void FullLine(MainPage page, ActionJackson axisInfo, ChartSeries[] chartSeries, TUIRectangle plotArea)

@@ -768,7 +768,7 @@ namespace FlexCel.Render
 			// needs 2.5 label heights, and text at right angles needs 1.
 			if (textDown) return axis.Colorizer ? 1 : 2.5d;
 			if(!axis.Colorizer) angle -= 90;
-			return 1 + 1.5 * Math.Cos(Math.Abs(angle) * Math.PI / 180.0);
+			return 1 + 1.5 * Math.Abs(Math.Cos(angle * Math.PI / 180.0));
 		}
 
 		private void IfPost(FlexCel.Core.InputModel fontSource, FavoriteSite axis, FlexCel.Core.ChartSeries[] series, FlexCel.Core.TUIRectangle bounds)

@@ -778,7 +778,7 @@ namespace FlexCel.Render
          // On a vertical axis the angle is shifted by 90°, so text that runs along the axis gets
          // the larger spacing.
          if (!PresetBorder.Deserialize) f -= 90;
-         return 1 + 1.5 * System.Math.Cos(System.Math.Abs(f) * System.Math.PI / 180);
+         return 1 + 1.5 * System.Math.Abs(System.Math.Cos(f * System.Math.PI / 180));
       }
 
       private void MakeCaption(FlexCel.Core.ArraySeq LParToken, CompilerAssign IsActive,

@@ -2604,7 +2604,7 @@ namespace FlexCel.Render
 
             if (!op.ConditionFalse) ar = ar - 90;
 
-            return 1 + 1.5 * Math.Cos(Math.Abs(ar) * Math.PI / 180);
+            return 1 + 1.5 * Math.Abs(Math.Cos(ar * Math.PI / 180));
 		}
 
         private void BuildUri(PdbScope startElement, TableJoin yOp, ChartSeries[] ser, TUIRectangle plotArea, bool hasMin, bool hasMax, bool hasMajor, bool hasMinor)

@@ -2080,7 +2080,7 @@ namespace FlexCel.Render
             }
 
             if (!VRange.NoWatiN) rotation2 -= 90;
-            return 1 + 1.5 * Math.Cos(Math.Abs(rotation2) * Math.PI / 180.0);
+            return 1 + 1.5 * Math.Abs(Math.Cos(rotation2 * Math.PI / 180.0));
         }
 
         void GetAllRoutes(EofReached Value4, GuidMapping VRange2, ChartSeries[] VSeries, TUIRectangle plotArea, bool crossY1, bool crossY2, bool crossX2, bool crossX1)

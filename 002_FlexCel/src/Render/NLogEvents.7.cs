@@ -279,7 +279,7 @@ namespace FlexCel.Render
 
 		/// <summary>
 		/// Returns a multiplier for label spacing based on label rotation. Stacked text uses 1 on
-		/// one orientation and 2.5 on the other; otherwise 1 + 1.5·cos(angle), so 0 degrees gives
+		/// one orientation and 2.5 on the other; otherwise 1 + 1.5·|cos(angle)|, so 0 degrees gives
 		/// 2.5 and 90 gives 1.
 		/// </summary>
 		static private double AcceptTypedRef(UserCast Terminal)
@@ -294,7 +294,7 @@ namespace FlexCel.Render
 			// On this orientation angles are measured from the other axis, hence the 90 degree
 			// shift.
 			if (!Terminal.NativeColor) Angle -= 90;
-			return 1 + 1.5 * Math.Cos(Math.Abs(Angle) * Math.PI / 180);
+			return 1 + 1.5 * Math.Abs(Math.Cos(Angle * Math.PI / 180));
 		}
 
 		/// <summary>

@@ -2383,7 +2383,7 @@ namespace FlexCel.Render
             else
             {
                 if (!ByteCount.CLSCompliant) Angle = Angle - 90;
-                Safety = 1 + 1.5 * Math.Cos(Math.Abs(Angle) * Math.PI / 180);
+                Safety = 1 + 1.5 * Math.Abs(Math.Cos(Angle * Math.PI / 180));
             }
             return Safety;
         }

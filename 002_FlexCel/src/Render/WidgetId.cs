@@ -1720,7 +1720,7 @@ namespace FlexCel.Render
             // the axis gets the largest spacing.
             if (!a_Axis.Sentinel) angle -= 90;
 
-            return 1 + 1.5*Math.Cos(Math.Abs(angle)*Math.PI/180); //we add a 1 to give a little of buffer.
+            return 1 + 1.5*Math.Abs(Math.Cos(angle*Math.PI/180)); //we add a 1 to give a little of buffer.
         }
 
         private void AdjustDateAxis(FlexCel.Core.EofReached a_FontCache, BsonChunk a_Axis, ChartSeries[] a_Series, FlexCel.Core.TUIRectangle a_Coords, bool a_AutoMin, bool a_AutoMax, bool a_AutoMinor, bool a_AutoMajor)

@@ -1929,7 +1929,7 @@ namespace FlexCel.Render
 
 			if (!limit.WhenToKill) angle -= 90;
 
-			return 1 + 1.5 * Math.Cos(Math.Abs(angle) * Math.PI / 180);
+			return 1 + 1.5 * Math.Abs(Math.Cos(angle * Math.PI / 180));
 		}
 
 		static double EmSize = 0.0005;

@@ -1895,7 +1895,7 @@ namespace FlexCel.Render
 
 		/// <summary>
 		/// Multiplier for the room one tick label needs along the axis. Vertical text gives 1 on
-		/// horizontal axes and HiRange (2.5) on vertical ones; otherwise 1 + 1.5*cos of the angle,
+		/// horizontal axes and HiRange (2.5) on vertical ones; otherwise 1 + 1.5*|cos| of the angle,
 		/// so text along the axis needs up to 2.5 times the "M" height.
 		/// </summary>
 		private static double ParseArray(IndexerSpec ai)
@@ -1911,7 +1911,7 @@ namespace FlexCel.Render
 			}
 
 			if (!ai.ContextEntries) angle -= 90;
-			return 1 + 1.5 * Math.Cos(Math.Abs(angle) * Math.PI / 180);
+			return 1 + 1.5 * Math.Abs(Math.Cos(angle * Math.PI / 180));
 		}
 
 		/// <summary>

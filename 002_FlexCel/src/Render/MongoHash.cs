@@ -2815,7 +2815,7 @@ namespace FlexCel.Render
             }
             // The factor goes from 1 for text across the axis to 2.5 for text along it. Example:
             // unrotated labels on a horizontal axis give 2.5.
-            return 1 + 1.5 * Math.Cos(Math.Abs(angle) * Math.PI / 180);
+            return 1 + 1.5 * Math.Abs(Math.Cos(angle * Math.PI / 180));
         }
 
         private void CalcDateAxisScale(EventTable fonts, Driver axis, ChartSeries[] series, TUIRectangle plotArea, bool autoMin, bool autoMax, bool autoMinor, bool autoMajor)

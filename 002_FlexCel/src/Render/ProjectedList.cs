@@ -214,7 +214,7 @@ namespace FlexCel.Render
                     Result = AddToColor(Result, -Param);
                     break;
                 case 0x500:
-                    Result = AddToComponents(TUIColor.FromArgb(Param, Param, Param), Result.R, Result.G, Result.B);
+                    Result = AddToComponents(TUIColor.FromArgb(Param, Param, Param), -Result.R, -Result.G, -Result.B);
                     break;
                 case 0x600:
                     {

@@ -263,9 +263,9 @@ namespace FlexCel.Render
 					col = AddToColor(col, -p);
 					break;
 				case 0x500:
-					// Adds the base color onto a gray of level p, clamping each channel at 255.
-					// For example, p=100 with R=200 gives 255.
-					col = AddComponents(TUIColor.FromArgb(p, p, p), col.R, col.G, col.B);
+					// Takes the base color from a gray of level p, clamping each channel at 0.
+					// For example, p=100 with R=30 gives 70, and with R=200 gives 0.
+					col = AddComponents(TUIColor.FromArgb(p, p, p), -col.R, -col.G, -col.B);
 					break;
 				case 0x600:
 					// Each channel becomes 0 or 255 depending on whether it falls below the

@@ -311,7 +311,7 @@ internal class CsvColumn
 				result = ShowHelp(result, -alpha);
 				break;
 			case 0x500:
-				result = Throws(TUIColor.FromArgb(alpha, alpha, alpha), result.R, result.G, result.B);
+				result = Throws(TUIColor.FromArgb(alpha, alpha, alpha), -result.R, -result.G, -result.B);
 				break;
 			case 0x600:
 				int r = result.R < alpha ? 0 : 255;

@@ -344,9 +344,9 @@ namespace FlexCel.Render
 					result = SetColumns(result, -alpha);
 					break;
 				case 0x500:
-					// Adds the base colour's channels to a gray made from the parameter, clamped;
-					// for example base red 100 with parameter 200 gives 255.
-					result = TraceData(Color.FromArgb(alpha, alpha, alpha), result.R, result.G, result.B);
+					// Takes the base colour's channels from a gray made from the parameter, clamped;
+					// for example base red 100 with parameter 200 gives 100.
+					result = TraceData(Color.FromArgb(alpha, alpha, alpha), -result.R, -result.G, -result.B);
 					break;
 				case 0x600:
 					// Thresholds each channel against the parameter, so every channel becomes

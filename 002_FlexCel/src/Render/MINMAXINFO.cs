@@ -274,9 +274,9 @@ namespace FlexCel.Render
 				}
 				case 0x500:
 				{
-					// Adds the base colour to a grey of level Percent, each channel clamped at
-					// 255.
-					Result = AddColor(TUIColor.FromArgb(Percent, Percent, Percent), Result.R, Result.G, Result.B);
+					// Takes the base colour from a grey of level Percent, each channel clamped at
+					// 0.
+					Result = AddColor(TUIColor.FromArgb(Percent, Percent, Percent), -Result.R, -Result.G, -Result.B);
 					break;
 				}
 				case 0x600:

@@ -266,9 +266,9 @@ namespace FlexCel.Render
                     break;
 
                 case 0x500:
-                    // This adds the base colour to a gray of level factor, clamping each channel
-                    // at 255. For example, factor 0x40 with R=0xF0 gives 255.
-                    c = AddToColorComponents(TUIColor.FromArgb(factor, factor, factor), c.R, c.G, c.B);
+                    // This takes the base colour from a gray of level factor, clamping each channel
+                    // at 0. For example, factor 0x40 with R=0x10 gives 0x30.
+                    c = AddToColorComponents(TUIColor.FromArgb(factor, factor, factor), -c.R, -c.G, -c.B);
                     break;
 
                 case 0x600:

@@ -225,10 +225,10 @@ namespace FlexCel.Render
 				case 0x200: base1 = Lighten(base1, alpha / 255d); break;
 				case 0x300: base1 = AddToColor(base1, alpha); break;
 				case 0x400: base1 = AddToColor(base1, -alpha); break;
-				// Adds the base colour's channels to an all-alpha gray, so with an amount of 40 a
-				// base of (10,20,30) becomes (50,60,70), clamped at 255. The result has full
+				// Takes the base colour's channels from an all-alpha gray, so with an amount of 40 a
+				// base of (10,20,30) becomes (30,20,10), clamped at 0. The result has full
 				// opacity.
-				case 0x500: base1 = AddToColor(TUIColor.FromArgb(alpha, alpha, alpha), base1.R, base1.G, base1.B); break;
+				case 0x500: base1 = AddToColor(TUIColor.FromArgb(alpha, alpha, alpha), -base1.R, -base1.G, -base1.B); break;
 				// Thresholds each channel against the amount: channels below it become 0 and the
 				// rest 255.
 				case 0x600: t1 = base1.R < alpha ? 0 : 255; t2 = base1.G < alpha ? 0 : 255; t3 = base1.B < alpha ? 0 : 255; base1 = TUIColor.FromArgb(base1.A, t1, t2, t3); break;

@@ -280,9 +280,9 @@ namespace FlexCel.Render
 					color = AddToColor(color, -hueOffset);
 					break;
 				case 0x500:
-					// Adds the base color to a gray of level hueOffset, clamped at 255. The result
+					// Takes the base color from a gray of level hueOffset, clamped at 0. The result
 					// is opaque because the gray has no alpha set.
-					color = AddToChannels(TUIColor.FromArgb(hueOffset, hueOffset, hueOffset), color.R, color.G, color.B);
+					color = AddToChannels(TUIColor.FromArgb(hueOffset, hueOffset, hueOffset), -color.R, -color.G, -color.B);
 					break;
 				case 0x600:
 					// Thresholds each channel to 0 or 255 against hueOffset.

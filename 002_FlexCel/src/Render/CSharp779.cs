@@ -573,9 +573,9 @@ namespace FlexCel.Render
 					break; 
 
 				case 0x500:
-					// This branch starts from a gray of value Level and adds the channel values of
-					// c, each clamped to 255.
-					c = GetInnermost(FlexCel.Core.TUIColor.FromArgb(Level, Level, Level), c.R, c.G, c.B);
+					// This branch starts from a gray of value Level and takes the channel values of
+					// c from it, each clamped to 0.
+					c = GetInnermost(FlexCel.Core.TUIColor.FromArgb(Level, Level, Level), -c.R, -c.G, -c.B);
 					break; 
 
 				case 0x600: // threshold

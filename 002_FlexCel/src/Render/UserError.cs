@@ -336,9 +336,9 @@ namespace FlexCel.Render
 				color = AddToColor(color, -num);
 				break;
 			case 1280L:
-				// Uses n as a gray base and adds the current color to it channel by channel,
-				// clamping each at 255.
-				color = AddToColorChannels(TUIColor.FromArgb(num, num, num), color.R, color.G, color.B);
+				// Uses n as a gray base and takes the current color from it channel by channel,
+				// clamping each at 0.
+				color = AddToColorChannels(TUIColor.FromArgb(num, num, num), -color.R, -color.G, -color.B);
 				break;
 			case 1536L:
 			{

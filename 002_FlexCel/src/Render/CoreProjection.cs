@@ -274,7 +274,7 @@ namespace FlexCel.Render
 					foreground = ValuesAdd(foreground, -nShadeSigned); //nShadeSigned goes from 0 to 255
 					break;
 				case 0x500:
-					foreground = ValuesAdd(TUIColor.FromArgb(nShadeSigned, nShadeSigned, nShadeSigned), foreground.R, foreground.G, foreground.B);
+					foreground = ValuesAdd(TUIColor.FromArgb(nShadeSigned, nShadeSigned, nShadeSigned), -foreground.R, -foreground.G, -foreground.B);
 					break;
 				case 0x600:
 					int r = foreground.R < nShadeSigned ? 0 : 255;

@@ -233,7 +233,7 @@ namespace FlexCel.Render
                     rgb = AddToColor(rgb, -big);
                     break;
                 case 0x500: //hue mod
-                    rgb = AddToColorChannels(TUIColor.FromArgb(big, big, big), rgb.R, rgb.G, rgb.B);
+                    rgb = AddToColorChannels(TUIColor.FromArgb(big, big, big), -rgb.R, -rgb.G, -rgb.B);
                     break;
                 case 0x600: //threshold
                     // Each channel becomes 0 if it is below the operand and 255 otherwise.

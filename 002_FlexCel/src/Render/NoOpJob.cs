@@ -230,10 +230,10 @@ namespace FlexCel.Render
 				case 0x0400: //Subtract
 					c = AddToColor(c, -lum);
 					break;
-				case 0x0500: //Gray plus color
-					// Starts from an opaque gray of level lum and adds the base colour's channels,
-					// clamped; for example, lum 100 plus R 200 gives 255.
-					c = AddToColor(TUIColor.FromArgb(lum, lum, lum), c.R, c.G, c.B);
+				case 0x0500: //Gray minus color
+					// Starts from an opaque gray of level lum and takes the base colour's channels
+					// from it, clamped; for example, lum 100 less R 30 gives 70.
+					c = AddToColor(TUIColor.FromArgb(lum, lum, lum), -c.R, -c.G, -c.B);
 					break;
 				case 0x0600: //black or white.
 					// Each channel is thresholded separately against lum, so the result is one of

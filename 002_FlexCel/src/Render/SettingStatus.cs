@@ -262,9 +262,9 @@ namespace FlexCel.Render
 				case 0x200:Initial = RemoveTrigger(Initial, FactorOrAlpha/255.0); break;
 				case 0x300:Initial = ToName(Initial, FactorOrAlpha); break;
 				case 0x400:Initial = ToName(Initial, -FactorOrAlpha); break;
-				// 0x500 builds a gray from the parameter and adds the base color's channels to it,
-				// clamped to 255; the result is always fully opaque.
-				case 0x500:Initial = TestIntValues(TUIColor.FromArgb(FactorOrAlpha, FactorOrAlpha, FactorOrAlpha), Initial.R, Initial.G, Initial.B); break;
+				// 0x500 builds a gray from the parameter and takes the base color's channels from it,
+				// clamped to 0; the result is always fully opaque.
+				case 0x500:Initial = TestIntValues(TUIColor.FromArgb(FactorOrAlpha, FactorOrAlpha, FactorOrAlpha), -Initial.R, -Initial.G, -Initial.B); break;
 				case 0x600:
 					// 0x600 thresholds each channel against the parameter, turning it to 0 or 255.
 					int R = Initial.R < FactorOrAlpha ? 0 : 255;

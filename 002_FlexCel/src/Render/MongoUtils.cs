@@ -227,9 +227,9 @@ namespace FlexCel.Render
 					WorkOut = TestPull(WorkOut, -Offset);
 					break;
 				case 1280:
-					// Starts from gray (Offset, Offset, Offset) and adds each base channel to it,
+					// Starts from gray (Offset, Offset, Offset) and takes each base channel from it,
 					// with clamping.
-					WorkOut = MinusEq(TUIColor.FromArgb(Offset, Offset, Offset), WorkOut.R, WorkOut.G, WorkOut.B);
+					WorkOut = MinusEq(TUIColor.FromArgb(Offset, Offset, Offset), -WorkOut.R, -WorkOut.G, -WorkOut.B);
 					break;
 				case 1536:
 					// Threshold: each channel becomes 0 if it is below Offset and 255 otherwise.

@@ -214,9 +214,9 @@ namespace FlexCel.Render
 					result = AddColor(result, -param);
 					break;
 				case 0x500:
-					// Gray (param, param, param) is offset by the result's own components, and
-					// each channel is clamped. For example, param 200 with R=100 gives 255.
-					result = AddColor(TUIColor.FromArgb(param, param, param), result.R, result.G, result.B);
+					// Gray (param, param, param) is lowered by the result's own components, and
+					// each channel is clamped. For example, param 200 with R=100 gives 100.
+					result = AddColor(TUIColor.FromArgb(param, param, param), -result.R, -result.G, -result.B);
 					break;
 				case 0x600:
 					// Threshold: each channel becomes 0 below param, otherwise 255.

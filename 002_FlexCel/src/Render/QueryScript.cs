@@ -252,9 +252,9 @@ namespace FlexCel.Render
 					ret = AddToColor(ret, -intensity);
 					break;
 				case 0x500:
-					// This adds the source channels to a gray of the given intensity. Each channel
-					// is clamped to 255.
-					ret = AddToChannels(TUIColor.FromArgb(intensity, intensity, intensity), ret.R, ret.G, ret.B);
+					// This takes the source channels from a gray of the given intensity. Each channel
+					// is clamped to 0.
+					ret = AddToChannels(TUIColor.FromArgb(intensity, intensity, intensity), -ret.R, -ret.G, -ret.B);
 					break;
 
 				case 0x600:

@@ -282,7 +282,7 @@ namespace FlexCel.Render
 					break;
 
 				case 0x500:
-					Result = AddRgb(TUIColor.FromArgb(Param, Param, Param), Result.R, Result.G, Result.B);
+					Result = AddRgb(TUIColor.FromArgb(Param, Param, Param), -Result.R, -Result.G, -Result.B);
 					break;
 
 				case 0x600:

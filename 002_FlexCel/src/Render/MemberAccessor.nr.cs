@@ -268,9 +268,9 @@ namespace FlexCel.Render
 					result = AddToColor(result, -parameter);
 					break;
 				case 0x500: //Comp
-					// Each channel is parameter + the channel, clamped. This also drops the alpha
+					// Each channel is parameter - the channel, clamped. This also drops the alpha
 					// of result.
-					result = AddToColorChannels(TUIColor.FromArgb(parameter, parameter, parameter), result.R, result.G, result.B);
+					result = AddToColorChannels(TUIColor.FromArgb(parameter, parameter, parameter), -result.R, -result.G, -result.B);
 					break;
 				case 0x600: //Gray
 					// Thresholds each channel to 0 or 255 at the parameter value.

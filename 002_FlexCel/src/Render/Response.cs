@@ -273,9 +273,9 @@ using System.IO;
 					ret = BrightnessDecrease(ret, -ColorTransformVal); //Brightness decrease
 					break;
 				case 0x0500:
-					// Mode 0x0500 adds the base color onto a gray of the transform amount; the
-					// result is clamped at 255 per channel and rebuilt without the original alpha.
-					ret = AddToColor(TUIColor.FromArgb(ColorTransformVal, ColorTransformVal, ColorTransformVal), ret.R, ret.G, ret.B);
+					// Mode 0x0500 takes the base color from a gray of the transform amount; the
+					// result is clamped at 0 per channel and rebuilt without the original alpha.
+					ret = AddToColor(TUIColor.FromArgb(ColorTransformVal, ColorTransformVal, ColorTransformVal), -ret.R, -ret.G, -ret.B);
 					break;
 				case 0x0600:
 					// Mode 0x0600 thresholds each channel: below the amount becomes 0, otherwise

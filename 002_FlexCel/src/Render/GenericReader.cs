@@ -248,14 +248,14 @@ namespace FlexCel.Render
             }
 
             // The 0xF00 nibble chooses the operation applied to the base: 1 darken, 2 lighten, 3
-            // add, 4 subtract, 5 add a gray of level bright to each channel, 6 threshold each
+            // add, 4 subtract, 5 take each channel from a gray of level bright, 6 threshold each
             // channel to 0 or 255. Any other value leaves the base unchanged.
             modif = Color & 0xF00;
             if (modif == 0x100) result = Darken(result, bright / 255.0);
             else if (modif == 0x200) result = Lighten(result, bright / 255.0);
             else if (modif == 0x300) result = AddBrightness(result, bright);
             else if (modif == 0x400) result = AddBrightness(result, -bright);
-            else if (modif == 0x500) result = AddPerChannel(TUIColor.FromArgb(bright, bright, bright), result.R, result.G, result.B);
+            else if (modif == 0x500) result = AddPerChannel(TUIColor.FromArgb(bright, bright, bright), -result.R, -result.G, -result.B);
             else if (modif == 0x600)
             {
                 int mr = (result.R < bright) ? 0 : 255;

@@ -277,8 +277,8 @@ internal class SharpenData
                 break;
 
             case 0x500:
-                // The gray level lum is added to each channel, clamped at 255.
-                clr = AddRGBToColor(TUIColor.FromArgb(lum, lum, lum), clr.R, clr.G, clr.B);
+                // Each channel is taken from the gray level lum, clamped at 0.
+                clr = AddRGBToColor(TUIColor.FromArgb(lum, lum, lum), -clr.R, -clr.G, -clr.B);
                 break;
 
             case 0x600:

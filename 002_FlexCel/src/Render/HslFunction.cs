@@ -277,11 +277,11 @@ namespace FlexCel.Render
                 case 0x400: //Subtract
                     ret = AddToColor(ret, -parameter);
                     break;
-                case 0x500: //Add the color to a gray
-                    // Builds a gray with every channel equal to the parameter, adds the current
-                    // color's channels to it and clamps the result. This color is created without
+                case 0x500: //Take the color from a gray
+                    // Builds a gray with every channel equal to the parameter, takes the current
+                    // color's channels from it and clamps the result. This color is created without
                     // an explicit alpha.
-                    ret = AddToColorChannels(TUIColor.FromArgb(parameter, parameter, parameter), ret.R, ret.G, ret.B);
+                    ret = AddToColorChannels(TUIColor.FromArgb(parameter, parameter, parameter), -ret.R, -ret.G, -ret.B);
                     break;
                 case 0x600: /* Values less than a, become 0, the rest become 255 */
                     // Thresholds each channel against the parameter, so with parameter 128 a

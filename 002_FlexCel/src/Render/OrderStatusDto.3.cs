@@ -308,13 +308,14 @@ namespace FlexCel.Render
         static TUIRectangle GetBackend(TUIRectangle NullByteArray)
         {
             double m = Math.Abs(NullByteArray.Width);
-            // Only the width is used, so the result is always square. For example, width 200 gives
-            // w = 200*0.875-2.8 = 172.2, placed (200-172.2)/2 = 13.9 in from the left and from the
-            // top. A negative w is clamped to 0.
-            double w = m * 0.875 - 2.8;
+            double n = Math.Abs(NullByteArray.Height);
+            // The shorter side is used, so the result is square and inside the area. For example,
+            // a shorter side of 200 gives w = 200*0.875-2.8 = 172.2, centred on both axes. A
+            // negative w is clamped to 0.
+            double w = Math.Min(m, n) * 0.875 - 2.8;
             if (w < 0) w = 0;
 
-            return new TUIRectangle(NullByteArray.X + (m - w) / 2, NullByteArray.Y + (m - w) / 2, w, w);
+            return new TUIRectangle(NullByteArray.X + (m - w) / 2, NullByteArray.Y + (n - w) / 2, w, w);
         }
 
         private static void AddIncludeFile(TChartOptions[] Stylizer, out bool StreetNumber, out bool NumberOfYields)

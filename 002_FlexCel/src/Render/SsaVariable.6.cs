@@ -112,7 +112,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (s > 0) return;
-				Render(series, chart, g, rect, chartOptions, chartOptions.DoughnutRadius, 100, true, daFormulas);
+				Render(series, chart, g, rect, chartOptions, 0, 100, true, daFormulas);
 			}
 		}
 

@@ -775,7 +775,7 @@ namespace FlexCel.Render
 			else
 			{
 				if (MINUTE > 0) return;
-				SubscribeCore(Sharded, Cronexpression, CityType, ParentSpaceId, AcceptUrl, AcceptUrl.DoughnutRadius, 100, true, RunningVersion);
+				SubscribeCore(Sharded, Cronexpression, CityType, ParentSpaceId, AcceptUrl, 0, 100, true, RunningVersion);
 			}
 		}
 		/// <summary>

@@ -717,7 +717,7 @@ namespace FlexCel.Render
 			{
 				// A pie draws only the first series.
 				if (HasBeenStopped > 0) return;
-				EnumSignatures(MaxLines, OpenIdChannel, ExitFlag, IsListening, MainRuleSet, MainRuleSet.DoughnutRadius, 100, true, CorStepper);
+				EnumSignatures(MaxLines, OpenIdChannel, ExitFlag, IsListening, MainRuleSet, 0, 100, true, CorStepper);
 			}
 		}
 

@@ -257,7 +257,7 @@ namespace FlexCel.Render
 			{
 				// A pie shows only the first series; later series are ignored.
 				if (StrokeColor > 0) return;
-				OnContinue(EolMarker, Spaces, IsUnique, RotateCCW, MinusOne, MinusOne.DoughnutRadius, 100, true, FullNameCache);
+				OnContinue(EolMarker, Spaces, IsUnique, RotateCCW, MinusOne, 0, 100, true, FullNameCache);
 			}
         }
 

@@ -850,7 +850,7 @@ namespace FlexCel.Render
 				 // A plain pie draws only the first series.
 				 if (IsUnique > 0) {return;}
 				 IsExpired(EndTime, FailCounter, EmptyTemplate, RequireSsl, 
-					 OwnerEmail, OwnerEmail.DoughnutRadius, 100, true, Afternoon);
+					 OwnerEmail, 0, 100, true, Afternoon);
 			 }
 		 }
 

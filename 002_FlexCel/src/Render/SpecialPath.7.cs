@@ -704,7 +704,7 @@ namespace FlexCel.Render
 			{
 				// A plain pie draws only the first series.
 				if (serie > 0) return;
-                DumpObject(series, chart, page, target, options, options.DoughnutRadius, 100, true, pHyperlinks);
+                DumpObject(series, chart, page, target, options, 0, 100, true, pHyperlinks);
 			}
 		}
 

@@ -248,7 +248,7 @@ namespace FlexCel.Render
 				// A plain pie only draws the first series; later series are ignored.
 				if (TabIndex > 0) return;
 
-				TryReadName(LastYYValue, Counter4, IsOrganizer, ModuleType, Expiration, Expiration.DoughnutRadius, 100, true, IsListCreated);
+				TryReadName(LastYYValue, Counter4, IsOrganizer, ModuleType, Expiration, 0, 100, true, IsListCreated);
 			}
 		}
 

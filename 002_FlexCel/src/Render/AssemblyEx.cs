@@ -877,10 +877,9 @@ namespace FlexCel.Render
             {
                 IsFunction CategoryName = CanToggle[Id3];
 
-                // && binds tighter than ||, so distributed lines always take the word path at any
-                // angle, while justified lines do so only at 0 degrees and when RecordLength is
-                // set.
-                if (TheString2 == 0 && OnMono == TextAlign.justify && (CategoryName.RecordLength) || OnMono == TextAlign.distributed)
+                // Only unrotated text takes the word path: distributed lines always, justified lines
+                // when RecordLength is set.
+                if (TheString2 == 0 && (OnMono == TextAlign.justify && (CategoryName.RecordLength) || OnMono == TextAlign.distributed))
                 {
                     ErrorReason.CreateTestData(NAny);
                     GenVarValue(Dialect, ErrorReason, RememberMeText, IdMemberMap, Queries, ThrowError, ValueDouble, HostScreen, CommandType[Id3] + Offset1, DependencyType.ClassNameTest(ErrorReason, ThrowError),

@@ -227,13 +227,12 @@ internal partial class PluginFixture : Conference
                 {
                     TXlsMargins Margins = AddBulkHeadersSpecifyCollection.GetPrintMargins();
                     // Margins are in inches; times 72 gives points. Horizontal margins are added
-                    // to the height and vertical ones to the width, as the returned rectangle is
-                    // built.
+                    // to the width and vertical ones to the height.
                     w = (Margins.Left + Margins.Right) * 72;
                     h = (Margins.Top + Margins.Bottom) * 72;
                 }
 
-                return new TUIRectangle(0, 0, checked(h + xif.Append(v.Left, v.Right + 1)), checked(w + xif.EnqueueCall(v.Top, v.Bottom + 1)));
+                return new TUIRectangle(0, 0, checked(w + xif.Append(v.Left, v.Right + 1)), checked(h + xif.EnqueueCall(v.Top, v.Bottom + 1)));
             }
             finally
             {

@@ -387,7 +387,8 @@ namespace FlexCel.Render
 											while (maxCol < lastWidthCol && spilledCells.ContainsKey(PngSerializer.ClosePopup(row, maxCol)))
 											{
 												maxCol++;
-												width = CreatePopup(maxCol);
+												x0 = x1 + width;
+												width += CreatePopup(maxCol);
 											}
 											x1 += width;
 											done = false;

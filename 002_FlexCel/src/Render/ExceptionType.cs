@@ -502,7 +502,8 @@ namespace FlexCel.Render
 										while (nc < last && ignore.ContainsKey(FakeScheduler.DrawBorder(r, nc)))
 										{
 											nc++;
-											atIndex = this.GetAtIndex(nc);
+											left = right + atIndex;
+											atIndex += this.GetAtIndex(nc);
 										}
 										
 										right += atIndex;

@@ -636,9 +636,9 @@ namespace FlexCel.Render
 			// Every run of 6 series shares one shade level, because the accent colour cycles every
 			// 6 (see TestTDelegate).
 			int index = UserInfo / 6;
-			// Number of shade levels needed for this series count. For 12 series this is 12/6+1 =
-			// 3.
-			int teams = ReferenceList/6 + 1;
+			// Number of shade levels needed for this series count. For 13 series this is
+			// (13+5)/6 = 3.
+			int teams = (ReferenceList + 5)/6;
 
 			// With an odd number of levels, the middle level keeps the plain accent colour.
 			if (teams % 2 == 1 && index == teams / 2) return 0.0;

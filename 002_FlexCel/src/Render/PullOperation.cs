@@ -599,9 +599,9 @@ namespace FlexCel.Render
             // Accent colours cycle every 6 series, so the column is the pass through that cycle.
             // For example, index 13 is col 2 on Accent2.
             int col = index / 6;
-            // The +1 means a count that is an exact multiple of 6 still gets one extra column.
-            // Example: count 6 gives totCols 2.
-            int totCols = count / 6 + 1;
+            // Rounded up, so a count that is an exact multiple of 6 gets no extra column.
+            // Example: count 6 gives totCols 1, count 7 gives 2.
+            int totCols = (count + 5) / 6;
 
             // When the column count is odd, the middle column keeps the plain accent, so the
             // colour stays unchanged (luminance 0).
@@ -619,7 +619,7 @@ namespace FlexCel.Render
                 if (maxLigthing > 0.35)
                     maxLigthing = 0.35;
                 // Columns in the first half run linearly from -maxLigthing toward +maxLigthing by
-                // their position. Example: count 12 gives totCols 3 and maxLigthing 0.1678, so col
+                // their position. Example: count 13 gives totCols 3 and maxLigthing 0.1678, so col
                 // 0 gets -0.1678.
                 return -maxLigthing + (2.0 * maxLigthing) * (col / (double)(totCols - 1));
             }
@@ -627,7 +627,7 @@ namespace FlexCel.Render
             double maxDarkening = 0.037 * totCols + 0.3129;
             if (maxDarkening > 0.75)
                 maxDarkening = 0.75;
-            // Later columns use a wider range capped at 0.75. Example: count 12 gives totCols 3
+            // Later columns use a wider range capped at 0.75. Example: count 13 gives totCols 3
             // and maxDarkening 0.4239, so col 2 gets -0.4239 + 0.8478 = 0.4239.
             return -maxDarkening + (2.0 * maxDarkening) * (col / (double)(totCols - 1));
         }

@@ -775,7 +775,7 @@ namespace FlexCel.Render
 			// The series are treated as rows of six. SubString is the series count, so maxRows is
 			// the number of rows needed, counting a partial row.
 			int rows = CaretBrush / 6;
-			int maxRows = SubString / 6 + 1;
+			int maxRows = (SubString + 5) / 6;
 			// When the row count is odd, the middle row of series gets tint 0, which is the pure
 			// accent. Example: 13 series with 6 per row gives maxRows 3, so row 1 is 0.
 			if (maxRows % 2 == 1 && rows == maxRows / 2) return 0;

@@ -464,7 +464,7 @@ namespace FlexCel.Render
         private static double GetPeopleTest(int SelectLambda, int CursorId)
         {
             int Ind5 = SelectLambda / 6;
-            int Max5 = CursorId / 6  + 1;
+            int Max5 = (CursorId + 5) / 6;
 
             // With an odd number of blocks, the middle block keeps the plain colour. For example,
             // CursorId 17 gives Max5 3, so Ind5 1 returns 0.

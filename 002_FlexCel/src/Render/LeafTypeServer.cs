@@ -442,9 +442,9 @@ namespace FlexCel.Render
         {
             // Series are taken in blocks of six. The colour cycles within a block (see
             // SetTextEffects), and the block index picks the tint. Count is the number of blocks:
-            // 13 series (KindName 12) give Count 3.
+            // 13 series give Count 3.
             int Index = PreField / 6;
-            int Count = KindName / 6 + 1;
+            int Count = (KindName + 5) / 6;
             if (Count % 2 == 1 && Index == Count / 2) return 0; //Middle series has tint = 0.
 
             // With a single block every series keeps tint 0. This also keeps Count - 1 from being

@@ -417,10 +417,10 @@ namespace FlexCel.Render
 		private static double FindWith( int SearchText, int TestMembers)
 		{
 			// i is the pass through the six rotating colours (Test2x3 picks colour index % 6) and
-			// n is the number of passes the count needs. Example: TestMembers = 12 gives n = 3, so
+			// n is the number of passes the count needs. Example: TestMembers = 13 gives n = 3, so
 			// indices 0-5 get i = 0, 6-11 get i = 1 and 12 gets i = 2.
 			int i = SearchText / 6;
-			int n = TestMembers / 6 + 1;
+			int n = (TestMembers + 5) / 6;
 
 			if (n % 2 == 1 && i == n / 2) return 0; //the middle color may look strange so we skip it.
 			// This check runs after the middle-pass test. With n = 1 the only pass, i = 0, has

@@ -34,7 +34,7 @@ namespace FlexCel.Render
                 // The stored point offsets the label from the slice: Y scales the radius in steps
                 // of 1/500 (Y = 500 doubles it, Y = -500 puts it at the centre), and X turns the
                 // angle in degrees.
-                double CipheringCapability = SomeCoolValues * (1 + SignatureElem.Y / 500);
+                double CipheringCapability = SomeCoolValues * (1 + SignatureElem.Y / 500.0);
                 // A negative radius would put the label across the centre, so such a label is not
                 // placed at all.
                 if (CipheringCapability < 0) return;

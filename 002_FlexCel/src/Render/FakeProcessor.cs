@@ -686,7 +686,7 @@ namespace FlexCel.Render
         internal TXlsCellRange UnsafePeek(int row, int col)
         {
             Preferences xlArea;
-            if (!RawChildValues(row, out xlArea)) return new TXlsCellRange(row, col, row, col);
+            if (!RawChildValues(col, out xlArea)) return new TXlsCellRange(row, col, row, col);
             return xlArea.AlterChain(row, col);
         }
     }

@@ -941,15 +941,14 @@ namespace FlexCel.Render
 
         /// <summary>
         /// The coloured disc is drawn first, then a white symbol inset into it. The symbol pen
-        /// takes the outline colour at a quarter of the outline width, multiplied by Zoom once
-        /// more.
+        /// takes the outline colour at a quarter of the outline width.
         /// </summary>
         private void DrawCircledSymbol(int index, TUIPen p, TUIBrush fill, TUIRectangle r)
         {
             DrawEllipse(p, fill, r);
 
             using (TUIBrush white = TUISolidBrush.Create(Colors.White))
-            using (TUIPen symbolPen = TUIPen.Create(p.Color, p.Width / 4 * Zoom))
+            using (TUIPen symbolPen = TUIPen.Create(p.Color, p.Width / 4))
             {
                 switch (index)
                 {

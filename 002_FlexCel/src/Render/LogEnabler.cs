@@ -906,7 +906,7 @@ namespace FlexCel.Render
         {
             DrawCircle(Pen, Brush, Coords);
             using (var SymbolBrush = TUISolidBrush.Create(Colors.White))
-            using (var SymbolPen = TUIPen.Create(Pen.Color, Pen.Width / 4 * Scale))
+            using (var SymbolPen = TUIPen.Create(Pen.Color, Pen.Width / 4))
             switch (IconIndex)
             {
                 case 0:

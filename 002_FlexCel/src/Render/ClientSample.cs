@@ -837,7 +837,7 @@ namespace FlexCel.Render
         {
             DrawCircle(border, back, r);
             using (TUIBrush symbolBrush = TUISolidBrush.Create(Colors.White))
-            using (TUIPen symbolPen = TUIPen.Create(border.Color, border.Width / 4 * Scale))
+            using (TUIPen symbolPen = TUIPen.Create(border.Color, border.Width / 4))
             {
                 switch (style)
                 {

@@ -604,7 +604,7 @@ namespace FlexCel.Render
         {
             TestHourShift(Incoming, IsShuttingDown, LastLineNumber);
             using (TUIBrush IsNested7 = TUISolidBrush.Create(Colors.White))
-            using (TUIPen VisitName14 = TUIPen.Create(Incoming.Color, (Incoming.Width / 4) * IsEnumeration))
+            using (TUIPen VisitName14 = TUIPen.Create(Incoming.Color, Incoming.Width / 4))
                 switch (DBDatabase)
                 {
                     // The inner mark is inset by a sixth on each side so it sits inside the circle

@@ -823,7 +823,7 @@ namespace FlexCel.Render
         {
             DrawCircle(pen, brush, r);
             using (TUIBrush whiteBrush = TUISolidBrush.Create(Colors.White))
-            using (TUIPen symbolPen = TUIPen.Create(pen.Color, pen.Width / 4 * Zoom))
+            using (TUIPen symbolPen = TUIPen.Create(pen.Color, pen.Width / 4))
             {
                 switch (IconType)
                 {

@@ -923,7 +923,7 @@ namespace FlexCel.Render
 		{
 			DrawEllipse(pen, brush, destinationRect);
 			using (TUIBrush whiteBrush = TUISolidBrush.Create(Colors.White))
-			using (TUIPen whitePen = pen == null ? null : TUIPen.Create(pen.Color, pen.Width / 4 * thicknessFactor))
+			using (TUIPen whitePen = pen == null ? null : TUIPen.Create(pen.Color, pen.Width / 4))
 			{
 				switch (i)
 				{

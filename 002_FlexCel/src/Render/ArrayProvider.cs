@@ -906,7 +906,7 @@ namespace FlexCel.Render
         {
             DrawEllipse(pen, brush, r);
             using (TUIBrush whiteBrush = TUISolidBrush.Create(Colors.White))
-            using (TUIPen borderPen = TUIPen.Create(pen.Color, pen.Width / 4.0 * LineWidthMultiplier))
+            using (TUIPen borderPen = TUIPen.Create(pen.Color, pen.Width / 4.0))
             {
                 switch (n)
                 {

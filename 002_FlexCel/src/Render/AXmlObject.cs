@@ -894,7 +894,7 @@ namespace FlexCel.Render
         {
             DrawCircle(p, b, r);
             using (TUIBrush WhiteBrush = TUISolidBrush.Create(Colors.White))
-            using (TUIPen SymbolPen = TUIPen.Create(p.Color, p.Width / 4d * ShadeDem))
+            using (TUIPen SymbolPen = TUIPen.Create(p.Color, p.Width / 4d))
             {
                 switch (Index)
                 {

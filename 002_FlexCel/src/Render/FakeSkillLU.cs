@@ -956,7 +956,7 @@ namespace FlexCel.Render
         {
             DrawCircle(Pen, Brush, Coords);
             using TUIBrush brWhite = TUISolidBrush.Create(Colors.White);
-            using TUIPen wpn = TUIPen.Create(Pen.Color, Pen.Width / 4 * Scale);
+            using TUIPen wpn = TUIPen.Create(Pen.Color, Pen.Width / 4);
             switch (IconIndex)
             {
                 case 0:

@@ -776,7 +776,7 @@ namespace FlexCel.Render
 		{
 			DrawCircle(APen, ABrush, APlotAreaCell);
 			using (TUIBrush FWhiteBrush = TUISolidBrush.Create(Colors.White))
-			using (TUIPen FSymbolPen = TUIPen.Create(APen.Color, APen.Width / 4 * FinishThumbnailWidth))
+			using (TUIPen FSymbolPen = TUIPen.Create(APen.Color, APen.Width / 4))
 			{
 				switch(AValue)
 				{

@@ -840,7 +840,7 @@ namespace FlexCel.Render
 			// The white glyph is drawn over the colored disc, so it must come after the circle. It
 			// is shrunk so that it stays inside the disc.
 			using (TUIBrush fccSolidBrush = TUISolidBrush.Create(Colors.White))
-			using (TUIPen fccOutPen = TUIPen.Create(aLinePen.Color, aLinePen.Width / 4 * ScaleFactor))
+			using (TUIPen fccOutPen = TUIPen.Create(aLinePen.Color, aLinePen.Width / 4))
 			{
 				switch (aSymbol)
 				{

@@ -910,7 +910,7 @@ internal class LeafBArray
 
         using TUIBrush _whiteBrush = TUISolidBrush.Create(Colors.White);
         {
-            using TUIPen _grayPen = TUIPen.Create(_pen.Color, _pen.Width / 4 * _lineWidth);
+            using TUIPen _grayPen = TUIPen.Create(_pen.Color, _pen.Width / 4);
 
             switch (_iconIndex)
             {

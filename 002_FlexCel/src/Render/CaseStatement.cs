@@ -981,7 +981,7 @@ namespace FlexCel.Render
 			DrawCircle(pen, brush, rect);
 
 			using (TUIBrush backBr = TUISolidBrush.Create(Colors.White))
-			using (TUIPen backPen = TUIPen.Create(pen.Color, pen.Width / 4 * Zoom))
+			using (TUIPen backPen = TUIPen.Create(pen.Color, pen.Width / 4))
 			{
 				switch (index)
 				{

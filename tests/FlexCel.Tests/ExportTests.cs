@@ -410,6 +410,39 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void TheSymbolOfACircledIconTakesAQuarterOfTheCirclesPenWhenThePrintIsScaled()
+		{
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("Sheet1");
+			for (int r = 0; r < 3; r++) sheet.CreateRow(r).CreateCell(0).SetCellValue(r);
+			NPOI.SS.UserModel.IConditionalFormattingRule rule = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule(NPOI.SS.UserModel.IconSet.GYR_3_SYMBOLS_CIRCLE);
+			sheet.SheetConditionalFormatting.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1:A3") }, rule);
+			XlsFile xls = new XlsFile(true);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				wb.Write(ms, true);
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			xls.PrintScale = 200;
+			// Each icon is a coloured circle and a white symbol over it, outlined in the circle's colour.
+			System.Text.RegularExpressions.MatchCollection pens = System.Text.RegularExpressions.Regex.Matches(PdfContent(xls), @"q ([\d. ]+) rg [\d. ]+ RG ([\d.]+) w");
+			double circlePen = 0;
+			int symbols = 0;
+			foreach (System.Text.RegularExpressions.Match pen in pens)
+			{
+				double width = double.Parse(pen.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture);
+				if (pen.Groups[1].Value != "1 1 1") circlePen = width;
+				else
+				{
+					Assert.Equal(circlePen / 4, width);
+					symbols++;
+				}
+			}
+			Assert.Equal(4, symbols);
+		}
+
+		[Fact]
 		public void ImgExportDrawsThePageOnABitmap()
 		{
 			using (FlexCelImgExport export = new FlexCelImgExport(MakeSheet(), true))

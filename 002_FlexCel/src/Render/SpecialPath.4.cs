@@ -382,7 +382,7 @@ namespace FlexCel.Render
                 if (CurrentHeader.TpType) { return 1d; }
                 else return 2.5d;
             }
-            if (!CurrentHeader.TpType) { angle -= 90d; }
+            if (!CurrentHeader.TpType) { angle = Math.Abs(angle) - 90d; }
             // The angle is taken as absolute, so opposite rotations give the same factor. For
             // example 0° gives 2.5, 60° gives 1.75 and 90° gives 1.
             return 1d + 1.5d * Math.Cos(Math.Abs(angle) * Math.PI / 180d);

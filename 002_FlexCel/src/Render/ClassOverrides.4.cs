@@ -907,7 +907,7 @@ namespace FlexCel.Render
             {
                 // Measured from the axis direction: 1 + 1.5*cos(angle), from 2.5 when the label
                 // runs along the axis down to 1 when it runs across.
-                if (!axis.Hashcode) tickAngle -= 90;
+                if (!axis.Hashcode) tickAngle = Math.Abs(tickAngle) - 90;
                 return 1 + 3.0 / 2 * Math.Cos(Math.Abs(tickAngle) * Math.PI / 180);
             }
         }

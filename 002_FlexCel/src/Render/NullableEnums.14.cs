@@ -197,7 +197,7 @@ namespace FlexCel.Render
             else if (prev / 6 <= skippedThreshold/2 && next / 6 <= skippedThreshold/2)
             {
                 prevFactor = i > 0 ? 1.0/6 : 2.0/6; //1/6 for internal points, 2/6 for the first and last
-                if (i < points.Length - 1) 
+                if (i < points.Length - 2) 
                     nextFactor = 1.0/6;
                 else
                     nextFactor = 2.0/6;

@@ -3349,7 +3349,7 @@ namespace FlexCel.Render
 			else if (previoustoCurrentDist / 6 <= currentToNextDist / 2 && nextToThisDist / 6 <= currentToNextDist / 2)
 			{
 				firstP = nextAskedIndex > 0 ? 1.0 / 6 : 1.0 / 3;
-				if (nextAskedIndex < pt.Length - 1)
+				if (nextAskedIndex < pt.Length - 2)
 					secondP = 1.0 / 6;
 				else
 					secondP = 1.0 / 3;

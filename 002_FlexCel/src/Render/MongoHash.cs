@@ -3585,7 +3585,7 @@ namespace FlexCel.Render
                 // does not overshoot.
                 if (previousSpan / 6 <= segmentLength / 2 && nextSpan / 6 <= segmentLength / 2)
                 {
-                    startFactor = (index > 0) ? 1.0 / 6 : 1.0 / 3; if (index < points.Length - 1) { endFactor = 1.0 / 6; } else { endFactor = 1.0 / 3; }
+                    startFactor = (index > 0) ? 1.0 / 6 : 1.0 / 3; if (index < points.Length - 2) { endFactor = 1.0 / 6; } else { endFactor = 1.0 / 3; }
                 }
                 else if (previousSpan / 6 > segmentLength / 2 && nextSpan / 6 > segmentLength / 2)
                 {

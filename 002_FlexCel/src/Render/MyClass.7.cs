@@ -179,7 +179,7 @@ namespace FlexCel.Render
 				// At the first point there is no real previous neighbour, so a longer 1/3 tangent
 				// is used, matching a one-sided difference.
 				tanLength0 = j > 0 ? (1.0 / 6) : (1.0 / 3);
-				if (j < pts.Length - 1)
+				if (j < pts.Length - 2)
 					tanLength2 = 1.0 / 6; 
 				else
 					tanLength2 = 1.0 / 3;

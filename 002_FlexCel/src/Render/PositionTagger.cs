@@ -2618,7 +2618,7 @@ namespace FlexCel.Render
             else if (a2 / 6 <= p2pDist / 2 && c2 / 6 <= p2pDist / 2)
             {
                 tensionOnP1 = j > 0 ? 1 / 6.0 : 1 / 3.0;
-                if (j < mypoints.Length - 1) tensionOnP2 = 1 / 6.0; else tensionOnP2 = 1 / 3.0;
+                if (j < mypoints.Length - 2) tensionOnP2 = 1 / 6.0; else tensionOnP2 = 1 / 3.0;
             }
             else if (a2 / 6 > p2pDist / 2 && c2 / 6 > p2pDist / 2)
             {

@@ -349,7 +349,7 @@ namespace FlexCel.Render
             else if (d0_2 / 6 <= d1_2 / 2 && d1_3 / 6 <= d1_2 / 2)  //Two segments are small, this one is not
             {
                 k0_1 = (AppliesTo > 0) ? 1d / 6d : 2d / 6d;
-                if (AppliesTo < ConversationId.Length - 1)
+                if (AppliesTo < ConversationId.Length - 2)
                     k1_1 = 1d / 6d;
                 else
                     k1_1 = 2d / 6d;

@@ -446,7 +446,7 @@ namespace FlexCel.Render
             else if (previousSpan / 6d <= segmentLength / 2d && nextSpan / 6d <= segmentLength / 2d)
             {
                 startFactor = aIndex > 0 ? 1d / 6d : 1d / 3d;
-                if (aIndex < aPoints.Length - 1) endFactor = 1d / 6d;
+                if (aIndex < aPoints.Length - 2) endFactor = 1d / 6d;
                 else endFactor = 1d / 3d;
             }
             else if (previousSpan / 6d > segmentLength / 2d && nextSpan / 6d > segmentLength / 2d)

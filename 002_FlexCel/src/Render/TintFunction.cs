@@ -2604,7 +2604,7 @@ namespace FlexCel.Render
                 // At the ends of the line there is only one neighbour, so a handle of one third of
                 // the segment is used instead of one sixth.
                 t0 = (i <= 0 ? 1.0 / 3.0 : 1.0 / 6.0);
-                t1 = (i >= pTls.Length - 1 ? 1.0 / 3.0 : 1.0 / 6.0);
+                t1 = (i >= pTls.Length - 2 ? 1.0 / 3.0 : 1.0 / 6.0);
             }
             else if (sv / 6 > dv / 2 && tv / 6 > dv / 2)
             {

@@ -2653,7 +2653,7 @@ namespace FlexCel.Render
                 if (dPrev / 6 <= d2 / 2 && dNext / 6 <= d2 / 2)
                 {
                     prevFactor = InvertedList > 0 ? 1.0 / 6.0 : 1.0 / 3.0;
-                    nextFactor = InvertedList < IsBinary.Length - 1 ? 1.0 / 6.0 : 1.0 / 3.0;
+                    nextFactor = InvertedList < IsBinary.Length - 2 ? 1.0 / 6.0 : 1.0 / 3.0;
                 }
                 else
                     if (dPrev / 6 > d2 / 2 && dNext / 6 > d2 / 2)

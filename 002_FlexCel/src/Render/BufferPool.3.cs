@@ -60,9 +60,9 @@ namespace FlexCel.Render
 				// ChartRect.
 				ret = DumpSummary(ret, ChartRect);
 
-				// An Inner target means the rectangle holds only the plot, so room for the axis
-				// labels is taken from inside it, with no extra margins.
-				if (PlotArea.Position.LayoutTarget == TChartLayoutTarget.Inner)
+				// An Outer target means the rectangle also holds the axis labels, so room for them
+				// is taken from inside it, with no extra margins.
+				if (PlotArea.Position.LayoutTarget == TChartLayoutTarget.Outer)
 				{
 					ret = Remember(Data, Axis, XAxis, YAxis, Renderer, ref AxisValues, Options, ret, ret, TUIRectangle.Empty, false, ret);
 				}

@@ -54,9 +54,9 @@ namespace FlexCel.Render
 				// can never extend past ArrayOperations.
 				Rect = FindApp(Rect, ArrayOperations);
 
-				// An Inner layout target describes the plot area itself, so the label space is
-				// computed inside it before the shared pass below.
-				if (TextIndex.Position.LayoutTarget == TChartLayoutTarget.Inner)
+				// An Outer layout target includes the axis labels, so the label space is computed
+				// inside it before the shared pass below.
+				if (TextIndex.Position.LayoutTarget == TChartLayoutTarget.Outer)
 					Rect = AsCompleted(ModuleSecurityLog, ItemXref, MessagesWithHints, MessageHintAppendixUri, GlcssColor, ref AddToList, MigratedInfo, /*plotRect*/Rect, /*axisBoundsRect*/Rect, TUIRectangle.Empty, false, Rect);
 
 				PlotRect = ArrayOperations;

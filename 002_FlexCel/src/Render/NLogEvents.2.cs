@@ -654,9 +654,9 @@ namespace FlexCel.Render
 
 				rect = IntDefault(rect, ChildObject);
 
-				// An inner target describes the plot without its labels, so the labels are laid
-				// out around it.
-				if (CompletionText.Position.LayoutTarget == FlexCel.Core.TChartLayoutTarget.Inner)
+				// An outer target describes the plot with its labels, so the labels are laid out
+				// inside it.
+				if (CompletionText.Position.LayoutTarget == FlexCel.Core.TChartLayoutTarget.Outer)
 				{
 					rect = HasElementType(NumberOne, ForumId, AskForLocation, AuthType, SecretLength, ref NoDefaultValue,
 						CronExpression, rect, rect, FlexCel.Core.TUIRectangle.Empty, false, rect);

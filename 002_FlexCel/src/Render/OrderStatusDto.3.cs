@@ -87,10 +87,10 @@ namespace FlexCel.Render
                 // SignUpLinkText here.
                 axesPos = TestTakeWhile(axesPos, SignUpLinkText);
 
-                // Only a Plot layout target is shrunk here for axis labels, with no extra padding
-                // (false). Any other target is treated as the outer box and is shrunk by the
-                // common call below.
-                if (Remaining.Position.LayoutTarget == TChartLayoutTarget.Plot)
+                // Only an outer layout target, which includes the axis labels, is shrunk here for
+                // them, with no extra padding (false). A Plot target is the plot itself and is
+                // only shrunk by the common call below.
+                if (Remaining.Position.LayoutTarget != TChartLayoutTarget.Plot)
                 {
                     axesPos = BinaryToHex(FriendlyName, CapturedScopes, IsAddOn, IndentSize, ShowEventIndex, ref Caching, DataUri, axesPos,
                         axesPos, TUIRectangle.Empty, false, axesPos);

@@ -76,7 +76,7 @@ namespace FlexCel.Render
 				// chart rectangle.
 				PosRect = ConvertAlias(PosRect, ChartRect);
 
-				if (PlotAreaOptions.Position.LayoutTarget == TLayoutTarget.Inner)
+				if (PlotAreaOptions.Position.LayoutTarget == TLayoutTarget.Outer)
 				{
 					PosRect = SetItemsSource(Chart, Axis, Axes, OtherAxes, TitleRenderer, ref Values, Metrics, PosRect, PosRect, TUIRectangle.Empty, false, PosRect);
 				}
@@ -84,7 +84,7 @@ namespace FlexCel.Render
 				InnerRect = ChartRect;
 			}
 
-			// Runs for both layout modes. In manual mode with an inner layout target this is the
+			// Runs for both layout modes. In manual mode with an outer layout target this is the
 			// second pass: the first pass already fitted the axes inside the given rectangle, and
 			// this pass pads the result.
 			PosRect = SetItemsSource(Chart, Axis, Axes, OtherAxes, TitleRenderer, ref Values, Metrics, InnerRect, PosRect, OuterBounds, true, PlotArea);

@@ -623,7 +623,7 @@ namespace FlexCel.Render
 
                 newRect = Pos.CalcRect(position, relativeGR);
                 newRect = NotPseudoClass(newRect, IsPublished);
-                if (MappedType.Position.LayoutTarget == TChartLayoutTarget.Inner)
+                if (MappedType.Position.LayoutTarget == TChartLayoutTarget.Outer)
                 {
                     newRect = BitwiseAnd(HttpBadGateway, DummyParameter, IsPassive, TimerService, StringValue, ref FlushTimeout, COMPLETED, newRect, newRect, TUIRectangle.Empty, false, newRect);
                 }

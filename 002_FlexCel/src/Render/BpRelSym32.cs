@@ -69,8 +69,9 @@ namespace FlexCel.Render
 			SortedPositions = new int[values.Length];
 			OriginalPositions = new int[values.Length];
 
-			// Slots past the count of numeric values are -1; for example 5 values with 2 nulls
-			// leaves OriginalPositions[3..4] = -1.
+			// Every slot starts at -1, which stays in the slots past the count of numeric values and
+			// at the original positions of nulls and non-numeric values; for example 5 values with 2
+			// nulls leaves OriginalPositions[3..4] = -1.
 			for (int i = 0; i < SortedPositions.Length; i++)
 			{
 				SortedPositions[i] = -1;

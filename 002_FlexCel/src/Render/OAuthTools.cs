@@ -231,8 +231,9 @@ namespace FlexCel.Render
 			v.Sort();
 			Hidden = new int[ImageFormats.Length];
 			LogicalNot = new int[ImageFormats.Length];
-			// Slots past the count of numeric values get -1 in both maps, so the lookups below
-			// leave those positions unchanged.
+			// Every slot of both maps starts at -1, which stays in the slots past the count of numeric
+			// values and at the original positions of non-numeric values, so the lookups below leave
+			// those positions unchanged.
 			for (int i = 0; i < Hidden.Length; i++)
 			{
 				Hidden[i] = -1;

@@ -320,14 +320,14 @@ namespace FlexCel.Render
 			// Ties keep no defined order, since List.Sort is not stable.
 			sortedValues.Sort();
 
-			// Both arrays are sized to all values, so non-numeric and null entries get no sorted
-			// slot and keep position 0 unless set below.
+			// Both arrays are sized to all values; non-numeric and null entries get no sorted slot.
 			Positions = new int[values.Length];
 			SortedIndexes = new int[values.Length];
 
 
-			// Slots past the count of numeric values stay -1, which PromptToLogin and
-			// TestTwoMaxKeys read as "no mapping" and return their input unchanged.
+			// Every slot starts at -1, which stays in the slots past the count of numeric values and at
+			// the positions of non-numeric and null entries; PromptToLogin and TestTwoMaxKeys read it as
+			// "no mapping" and return their input unchanged.
 			for (int i = 0; i < Positions.Length; i++) 
 			{
 				Positions[i] = -1;

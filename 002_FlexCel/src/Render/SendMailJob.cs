@@ -432,7 +432,7 @@ namespace FlexCel.Render
         private static double OnInlineSwitchCycledLuminance(int index, int total)
         {
             int row = index / 6;
-            int count = total / 6 + 1;
+            int count = (total + 5) / 6;
             if ((count % 2) == 1 && row == count / 2) return 0;
             // With one round there is no spread, and this check also keeps count - 1 from being
             // zero below.
@@ -441,7 +441,7 @@ namespace FlexCel.Render
             {
                 double diff = 0.0226 * count + 0.1;
                 if (diff > 0.35) diff = 0.35;
-                // Linear from -diff at row 0 toward +diff at the last row. With total 12: count 3,
+                // Linear from -diff at row 0 toward +diff at the last row. With total 13: count 3,
                 // row 0 gives -0.1678.
                 return -diff + 2 * diff * ((double)(row) / (double)(count - 1));
             }

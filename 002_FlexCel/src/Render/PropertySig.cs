@@ -653,9 +653,9 @@ namespace FlexCel.Render
 		private static double EmitMain(int IsInProgress, int MoreBlarg)
 		{
 			int mod = IsInProgress / 6;
-			int diag = MoreBlarg / 6 + 1;
+			int diag = (MoreBlarg + 5) / 6;
 
-			// With an odd number of rows the middle row keeps the plain accent. With Count 12,
+			// With an odd number of rows the middle row keeps the plain accent. With Count 13,
 			// diag is 3 and index 6 has mod 1 = 3/2, so it gets tint 0.
 			if ((diag % 2) == 1 && (mod == diag / 2))
 				return 0;

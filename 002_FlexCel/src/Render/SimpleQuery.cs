@@ -506,7 +506,7 @@ namespace FlexCel.Render
 
         /// <summary>
         /// A round is one pass through the six accents and rounds counts the passes needed for
-        /// count series plus one. Rounds before the middle darken, later ones lighten, and an odd
+        /// count series. Rounds before the middle darken, later ones lighten, and an odd
         /// number of rounds leaves the middle round at 0.
         /// </summary>
         private static double ColorfulTint(int index, int count)
@@ -514,7 +514,7 @@ namespace FlexCel.Render
             checked
             {
                 int round = index / 6;
-                int rounds = count / 6 + 1;
+                int rounds = (count + 5) / 6;
                 // Must come before the rounds < 2 test: with rounds 1 the middle round is 0 and
                 // returns here as well.
                 if (rounds % 2 == 1 && round == rounds / 2)

@@ -626,16 +626,16 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// A is the cycle of six that index falls in; B is the cycle count plus one. With an odd B,
-		/// the middle cycle keeps tint 0. Earlier cycles spread from -d toward +d and later ones
-		/// use the wider dd, capped at 0.35 and 0.75. Example: count 12, index 0 gives B 3, d
+		/// A is the cycle of six that index falls in; B is the number of cycles count needs. With
+		/// an odd B, the middle cycle keeps tint 0. Earlier cycles spread from -d toward +d and later
+		/// ones use the wider dd, capped at 0.35 and 0.75. Example: count 13, index 0 gives B 3, d
 		/// 0.1678 and tint -0.1678.
 		/// </summary>
 		private static double GetColorfulSeriesTint(int index, int count)
 		{
-			// Index 11 or 12 with count 12 gives A = B / 2 = 1 and tint 0.
+			// Index 6 to 11 with count 13 gives A = B / 2 = 1 and tint 0.
 			int A = index / 6;
-			int B = count / 6 + 1;
+			int B = (count + 5) / 6;
 			if (B % 2 == 1 && A == B / 2) return 0d;
 
 			if (B < 2)

@@ -715,8 +715,8 @@ namespace FlexCel.Render
 		private static double AddToSetEach(int UnsavedValue, int LoggingRules)
 		{
 			int round = UnsavedValue / 6;
-			int roundCount = LoggingRules / 6 + 1;
-			// With 3 rounds (12 to 17 series), round 1 is the middle one, so its tint is exactly
+			int roundCount = (LoggingRules + 5) / 6;
+			// With 3 rounds (13 to 18 series), round 1 is the middle one, so its tint is exactly
 			// 0.
 			if (roundCount % 2 == 1 && round == roundCount / 2)
 			{

@@ -801,8 +801,8 @@ internal class GradientType: Binary
         double dy = Bibliography.Y - IsRoot.Y;
 
         return new TPointF(
-            IsRoot.X + dx * HasBeenSeeked + dy * ScriptName,
-            IsRoot.Y + dx * ScriptName - dy * HasBeenSeeked);
+            IsRoot.X + dx * HasBeenSeeked - dy * ScriptName,
+            IsRoot.Y + dx * ScriptName + dy * HasBeenSeeked);
     }
 
     private void CloseAsync(TDataLabel NumberToLimit, TUIRectangle WrappedNode, TUIRectangle PreComments, TUIRectangle HoistedReturn, THFlxAlignment BestFriend, TVFlxAlignment AsBsonDocument, double CounterName, TUISize BytesSent, SimpleFunction Lowercase, TUIFont ShowSelection, TUITextDecoration RawUrl,

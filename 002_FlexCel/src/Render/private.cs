@@ -921,7 +921,7 @@ namespace FlexCel.Render
 
 			// Any HRESULT other than this one makes the caller rethrow. If GetHRForException
 			// throws a SecurityException, hr stays 0 and the error is rethrown too.
-			if (hr != unchecked((int)0x800700e0)) return true;
+			if (hr != unchecked((int)0x80070020)) return true;
 
 			return false;
 		}

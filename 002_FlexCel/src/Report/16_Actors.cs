@@ -178,7 +178,7 @@ namespace FlexCel.Report
             if (PortStart || ShowModifiers == TFlxInsertMode.ShiftRowDown && (Optimization.Left > 1 || Optimization.Right < FlxConsts.Max_Columns + 1))
             {
                 //Copy the row formatting manually.
-                for (int InsertConstant = Optimization.Top; InsertConstant < Optimization.Bottom; InsertConstant++)
+                for (int InsertConstant = Optimization.Top; InsertConstant <= Optimization.Bottom; InsertConstant++)
                 {
                     if (YadisLocation.IsEmptyRow(InsertConstant)) continue;
                     // Maps the template row to the output row. For example, with Top 5,

@@ -20,7 +20,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// An empty Detent sets the flag Num to true, keeping both sizes at 0. Otherwise the first
 		/// part is read as an integer or compiled as an expression, and the second part is parsed
-		/// with the current culture.
+		/// with the invariant culture.
 		/// </summary>
 		internal static APMWithTimeout RenderCell(ExcelFile ExcelFile, Protocol Params, SkipAttribute Stripped, FlexCelReport PathDialog, TOneCellValue ForceColon, TRichString Point, TRichString Detent)
 		{
@@ -42,9 +42,9 @@ namespace FlexCel.Report
 					int Var = -1;
 					NumExp = CommonTypes.TestInt32(CommonTypes.AllWord(ExcelFile, RS[0], ref Var), ExcelFile, Params, Var, Stripped, PathDialog);
 				}
-				// Parsing uses the current culture, so "1,5" reads as 1.5 only where the comma is
-				// the decimal separator.
-				Serial = Convert.ToDouble(RS[1].ToString(), CultureInfo.CurrentCulture);
+				// Parsing uses the invariant culture, so "1.5" reads as 1.5 whatever the
+				// machine's decimal separator is.
+				Serial = Convert.ToDouble(RS[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 

@@ -50,7 +50,7 @@ namespace FlexCel.Report
 				RangeFormula.TestQuery(row, col, 0, 0, rangeLog);
 				// The formula may return a name or a literal range; a name is tried first.
 				string rangeToMerge = IntRect.RemoveAt(rangeLog.ObjectType);
-				if (!TryMerge(valueLog.PointerHover, rangeToMerge))
+				if (valueLog.PointerHover != null && !TryMerge(valueLog.PointerHover, rangeToMerge))
 				{
 					string[] range = rangeToMerge.Split(new char[]{TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep)});
 					// Accepts "A1" or "A1:B2"; any other number of parts throws.

@@ -202,7 +202,7 @@ namespace FlexCel.Report
 			// range smaller than the full sheet height.
 			if (this.TcpPortDescr || (this.ExitKindToken == TFlxInsertMode.ShiftColRight && (HttpResponse.Top > 1 || HttpResponse.Bottom < FlxConsts.Max_Rows + 1)))
 			{
-				RatingSignals.CopyColFormats(TextViewState, TextViewState.ActiveSheet, HttpResponse.Left, this.IsInProgress, HttpResponse.ColCount);
+				RatingSignals.CopyColFormats(TextViewState, TextViewState.ActiveSheet, HttpResponse.Left, this.IsInProgress + DataUnitType.AuthDeny403, HttpResponse.ColCount);
 			}
 
 			if (this.Device || (this.ExitKindToken == TFlxInsertMode.ShiftRowDown && (HttpResponse.Left > 1 || HttpResponse.Right < FlxConsts.Max_Columns + 1)))

@@ -37,9 +37,15 @@ namespace FlexCel.Report
 
 				if (FamilyMember.TmpComment.ContainsKey(fullRef)) FlxMessages.ThrowException(FlxErr.ErrCircularReference, fullRef);
 				FamilyMember.TmpComment.Add(fullRef, fullRef);
-
-                return new ArgbFunction(CorruptionsPath, RequestedDay, ToUnixTime.WithConversion(Maze.GetCellValue(ca.Row, ca.Col), Maze, FamilyMember, ShowUpUrl, IgnoredDelete, GroupID),
-					DeltaNumber);
+				try
+				{
+					return new ArgbFunction(CorruptionsPath, RequestedDay, ToUnixTime.WithConversion(Maze.GetCellValue(ca.Row, ca.Col), Maze, FamilyMember, ShowUpUrl, IgnoredDelete, GroupID),
+						DeltaNumber);
+				}
+				finally
+				{
+					FamilyMember.TmpComment.Remove(fullRef);
+				}
 			}
 			finally
 			{

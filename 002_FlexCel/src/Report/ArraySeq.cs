@@ -82,7 +82,7 @@ namespace FlexCel.Report
         {
             // An empty filter shares this DataTable instead of copying it. ownsTable is false, so
             // disposing the new adapter leaves the table alive.
-            if (string.IsNullOrEmpty(rowFilter)) return new ArraySeq(newDataName, this, TextBox, false);
+            if (string.IsNullOrEmpty(rowFilter)) return new ArraySeq(newDataName, this, TextBox, false, VimBufferData);
 
             DataTable Result = null;
             try

@@ -150,7 +150,7 @@ namespace FlexCel.Report
             if (ReqArity ||
                 Values == TFlxInsertMode.ShiftColRight && (CompensateId.Top > 1 || CompensateId.Bottom < FlxConsts.Max_Rows + 1))
             {
-                MinVersion.CopyColFormats(AutoIndexId, AutoIndexId.ActiveSheet, CompensateId.Left, EndLine, CompensateId.ColCount);
+                MinVersion.CopyColFormats(AutoIndexId, AutoIndexId.ActiveSheet, CompensateId.Left, EndLine + NumberToLimit.ForceOneLine, CompensateId.ColCount);
             }
 
             if (CloseTypes ||

@@ -458,7 +458,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Disposes this node's data level, ordinals, format cache and result cells. Children are
 		/// released only when setNull is true: through ShortenThis when an area is given, so their
-		/// own counters apply, or unconditionally through SetUpdated when not.
+		/// own counters apply, or unconditionally with their whole subtree when not.
 		/// </summary>
 		private void GetPrimaryKeys(ACCESS_MASK area, bool setNull)
 		{
@@ -479,7 +479,7 @@ namespace FlexCel.Report
 					Assignment loop = PROTOCOL[i];
 					if (area == null)
 					{
-						loop.SetUpdated();
+						loop.GetPrimaryKeys(null, true);
 					}
 					else
 					{

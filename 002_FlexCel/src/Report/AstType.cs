@@ -82,9 +82,9 @@ namespace FlexCel.Report
                 colpos = Geany.EnsureEditable(PushOperation.ListBlobsImpl(HasFields2));
             }
 
-            // The column bound uses > where the row uses >=. A position out of range returns the
+            // The column and row bounds both use >=. A position out of range returns the
             // default only when one was given; otherwise the lookup is tried anyway.
-            if (rowpos < 0 || rowpos >= Geany.TextBox || colpos < 0 || colpos > Geany.ReceiveCalls)
+            if (rowpos < 0 || rowpos >= Geany.TextBox || colpos < 0 || colpos >= Geany.ReceiveCalls)
             {
                 if (this.Scalar != null) 
                 {

@@ -172,7 +172,7 @@ namespace FlexCel.Report
 		private readonly List<VirtualDataTableState> States;
 		private readonly PropertySpec[] ColumnMap;
 
-		private readonly int MaxRowCount;
+		private int MaxRowCount;
 
 		public TJoinedDataTableState(VirtualDataTable aTableData, List<VirtualDataTable> aTables, string Sort, TMasterDetailLink[] MasterDetailLinks, TSplitLink SplitLink) : base(aTableData) 
 		{
@@ -275,7 +275,7 @@ namespace FlexCel.Report
 			{
 				States[i].MoveMasterRecord(MasterDetailLinks, SplitLink);
 			}
-			GetMaxRowCount();
+			MaxRowCount = GetMaxRowCount();
 		}
 
 		/// <summary>

@@ -352,7 +352,8 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// Disposes without a set, and children are disposed the same way.
+        /// Disposes without a set. Children are not disposed here: the band map disposes each
+        /// band by itself.
         /// </summary>
         public void SaveToStream()
         {
@@ -610,10 +611,9 @@ namespace FlexCel.Report
 
         public void Dispose()
         {
-            foreach (object b in this)
+            foreach (SeatUnassigned b in Values)
             {
-                IDisposable t = b as IDisposable;
-                if (t != null) t.Dispose();
+                if (b != null) b.SaveToStream();
             }
             GC.SuppressFinalize(this);
         }

@@ -84,7 +84,7 @@ namespace FlexCel.Report
 
 			// Out-of-range positions return the default when one was given; otherwise the lookup
 			// goes ahead as is.
-			if (row < 0 || row >= ds.DateType || col<0 || col>ds.NestedDocument)
+			if (row < 0 || row >= ds.DateType || col<0 || col>=ds.NestedDocument)
 			{
 				if (Archive != null) 
 				{

@@ -50,9 +50,9 @@ namespace FlexCel.Report
 					scriptDirection = TextboxHelper.AtomHat1(TextboxHelper.GetMaster(xls, rtcsValues[0], ref ch), xls, sf, ch, t, flexCelReport);
 				}
 
-				// The maximum is parsed with the current culture; text that is not a number
+				// The maximum is parsed with the invariant culture; text that is not a number
 				// throws.
-				maximum = Convert.ToDouble(rtcsValues[1].ToString(), CultureInfo.CurrentCulture);
+				maximum = Convert.ToDouble(rtcsValues[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 			return new BulkReadResult(leftParam.ToString(), cell, point, maximum, enabled, scriptDirection);

@@ -95,7 +95,7 @@ namespace FlexCel.Report
 			// ownership and disposing it leaves the shared table alive.
 			if (string.IsNullOrEmpty(PresetValues))
 			{
-				return new CancelRef(LastLineNumber, this, LogsCmd, false);
+				return new CancelRef(LastLineNumber, this, LogsCmd, false, BrokenBrowsers);
 			}
 
 			DataTable rez = null;
@@ -226,8 +226,9 @@ namespace FlexCel.Report
                 IsChildContext.Columns.Add(retCols[i]);
             }
             // With every column in the primary key, LoadDataRow updates an existing row with the
-            // same key instead of adding a second copy.
-            IsChildContext.PrimaryKey = retCols;
+            // same key instead of adding a second copy. Primary key columns cannot hold DBNull, so
+            // the key is only set when no source column allows it.
+            if (Array.TrueForAll(IsRejected, c => !c.AllowDBNull)) IsChildContext.PrimaryKey = retCols;
         }
 
         /// <summary>

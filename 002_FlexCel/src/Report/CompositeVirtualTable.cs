@@ -137,14 +137,13 @@ namespace FlexCel.Report
         {
             states = new List<VirtualDataTableState>(tables.Count);
             columns = columnList;
-            // Called before states is filled, so rowCount starts at 0 and is only set to a sum
-            // again after MoveMasterRecord.
-            CalcRowCount();
 
             for (int i = 0; i < tables.Count; i++)
             {
                 states.Add(tables[i].CreateState(sort, masterDetailLinks, splitLink));
             }
+            // Called after states is filled, and set to a sum again after MoveMasterRecord.
+            CalcRowCount();
         }
 
         public override int RowCount
@@ -206,7 +205,8 @@ namespace FlexCel.Report
         public override void MoveFirst()
         {
             currentTable = 0;
-            states[0].Copy4b();
+            while (currentTable < states.Count - 1 && states[currentTable].RowCount == 0) currentTable++;
+            states[currentTable].Copy4b();
             UpdateColumnMap();
         }
 

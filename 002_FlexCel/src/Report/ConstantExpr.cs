@@ -109,9 +109,9 @@ namespace FlexCel.Report
 
 			if (_PasteSizeProp || FlxInsertMode == TFlxInsertMode.ShiftRowDown && (OutRg.Left > 1 || OutRg.Right < FlxConsts.Max_Columns + 1))
 			{
-				// The last row of the include, Bottom, is skipped; rows with nothing in them keep
+				// Every row of the include, Bottom included, is copied; rows with nothing in them keep
 				// the output's own height and format.
-				for(int r = OutRg.Top; r < OutRg.Bottom; r++)
+				for(int r = OutRg.Top; r <= OutRg.Bottom; r++)
 				{
 					if (!IncludeFile.IsEmptyRow(r))
 					{

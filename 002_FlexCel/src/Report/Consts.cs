@@ -21,7 +21,7 @@ namespace FlexCel.Report
 
 		internal void AssetRewrite(Authenticator Config)
 		{
-			SnXdata.Add(Config.ReadInt32());
+			SnXdata.Add(Config);
 		}
 
 		internal void NameEndsWith(int LocalVarToken, int PoolSize)

@@ -78,7 +78,7 @@ namespace FlexCel.Report
         {
             // With no master/detail links only a split filter applies, so every row in the view
             // counts.
-            if (masterDetailLinks.Length <= 0) return FilteredView.Count;
+            if (masterDetailLinks.Length <= 0) return FilteredView == null ? Table.Rows.Count : FilteredView.Count;
 
             object[] vals = GetParentValues(masterDetailLinks);
             return FilteredView.FindRows(vals).Length;

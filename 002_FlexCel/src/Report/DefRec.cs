@@ -115,12 +115,12 @@ namespace FlexCel.Report
 			//Rows/columns and page breaks.
 			//We do this manually because if we did it using copy + numeric value, it would not copy row heights or anything.
 			if (BlobElement || (LinesRenderer == TFlxInsertMode.ShiftColRight && (SourceRange.Top > 1 || SourceRange.Bottom < FlxConsts.Max_Rows+1)))
-				Workbook.CopyColFormats(SourceFile, SourceFile.ActiveSheet, SourceRange.Left, CurrentRuleSet, SourceRange.ColCount);
+				Workbook.CopyColFormats(SourceFile, SourceFile.ActiveSheet, SourceRange.Left, CurrentRuleSet + Offsets.TopLevels, SourceRange.ColCount);
 
 			// Rows are copied when asked, or when whole rows were inserted from a source narrower
 			// than a full row.
 			if (SelectedPlugin || (LinesRenderer == TFlxInsertMode.ShiftRowDown && (SourceRange.Left > 1 || SourceRange.Right < FlxConsts.Max_Columns+1)))
-				for (int A = SourceRange.Top; A < SourceRange.Bottom; A++)
+				for (int A = SourceRange.Top; A <= SourceRange.Bottom; A++)
 				{
 					if (SourceFile.IsEmptyRow(A)) continue;
 					

@@ -122,8 +122,8 @@ namespace FlexCel.Report
 
 			if (IncludeRowFormats || (FavIcon == TFlxInsertMode.ShiftRowDown && (Range.Left > 1 ||  Range.Right < FlxConsts.Max_Columns + 1))) 
 			{
-				// Bottom is exclusive, so the last row of the range gets no row format here.
-				for (int i = Range.Top; i < Range.Bottom; i++)
+				// Bottom is inclusive, so every row of the range gets its row format here.
+				for (int i = Range.Top; i <= Range.Bottom; i++)
 				{
 					if (SubReport.IsEmptyRow(i)) continue;
 					int ReportRow = i - Range.Top + MergeLayerDown + adapter.DumpResponse2;

@@ -123,6 +123,7 @@ namespace FlexCel.Report
 
         private static Source2 GetQueryString(string fullName, FlexCelReport parent)
         {
+            if (parent == null) return null;
             return parent.CoreCharList1(fullName);
         }
     }

@@ -489,7 +489,7 @@ namespace FlexCel.Report
 
                 // The result may be a range name, a single cell reference or a two-cell range. A
                 // single cell sets both corners to that cell.
-                if (!TestOutMerge(ErrorReason.DefaultX, CadenceV4))
+                if (ErrorReason.DefaultX != null && !TestOutMerge(ErrorReason.DefaultX, CadenceV4))
                 {
                     var ParamByIndex = CadenceV4.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
                     // More than two parts after the split is an invalid reference.
@@ -675,13 +675,12 @@ namespace FlexCel.Report
                 if (CurrentHeader)
                 {
                     // Same placeholder creation as the row-count branch, but only when
-                    // CurrentHeader is set. Unlike line 574 there is no null check on
-                    // ReplicaSetName here, so a placeholder can only be registered when a parent
-                    // scope exists.
+                    // CurrentHeader is set. As in that branch, the placeholder is registered
+                    // only when a parent scope exists.
                     var CountOptions = IsInt32.Unsubscribed(LiveView, AllTable);
                     Requested = new MyResources(HtmlClipboard.LastSearch1(IsInt32), CountOptions.WithinPolygon(ReplicaSetName, IsInt32.Html4Colors, IsInt32.CSharp),
                         ReplicaSetName, new TXlsCellRange(1, 1, 1, 1), LiveView, SortHelpers.IndexDir, false, LiveView, false);
-                    ReplicaSetName.IsParameter.SetModel(Requested);
+                    if (ReplicaSetName != null) ReplicaSetName.IsParameter.SetModel(Requested);
                 }
             }
 

@@ -47,7 +47,7 @@ namespace FlexCel.Report
 			// The column is looked up only when there is no filter expression.
 			if (p_filter == null) NoProdServer = SQL_TraceOn.HasEvents.NewObj(crit_range);
 
-			return new DockItemStatus(Convert.ToString(DataTypeValue, CultureInfo.CurrentCulture), NullByteArray, SQL_TraceOn, NoProdServer, p_filter, p_duplicates, aa[2].LastSearch2(), p_separator, TValueType.Aggregate);
+			return new DockItemStatus(Convert.ToString(DataTypeValue, CultureInfo.CurrentCulture), NullByteArray, SQL_TraceOn, NoProdServer, p_filter, p_duplicates, aa[2] == null ? null : aa[2].LastSearch2(), p_separator, TValueType.Aggregate);
 		}
 
 		protected override void DumpOptions(int IsNative, int IntentName, int AddressType, int SeatInfo, ExecutionState Routes)

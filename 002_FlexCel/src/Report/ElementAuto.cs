@@ -103,9 +103,8 @@ namespace FlexCel.Report
                 {
                     if (this.ValidateBytes(CachedReader, XaBaseOffset, LotusFormattingInfo, OptionFlags, TextWatermark, TabIndex))
                         continue;
-                    // Rows skipped by the filter are not counted, but rows with an empty value
-                    // still are, so they lower an average.
-                    Count++;
+                    // Rows skipped by the filter are not counted, and neither are rows with an
+                    // empty value, so they do not lower an average.
                     double Work = 0;
                     if (this.MemberFinder != TAggregateType.Count)
                     {
@@ -121,6 +120,7 @@ namespace FlexCel.Report
                             return;
                         }
                     }
+                    Count++;
                     switch (this.MemberFinder)
                     {
                         case TAggregateType.Count:

@@ -175,7 +175,11 @@ namespace FlexCel.Report
              {
                  // For "C:\t\a.xls" the prefix becomes "C:\t\", so relative include names resolve
                  // next to the parent file.
-                 if (spath.Length > 0) spath = Path.GetDirectoryName(spath) + Path.DirectorySeparatorChar;
+                 if (spath.Length > 0)
+                 {
+                     string dir = Path.GetDirectoryName(spath);
+                     spath = string.IsNullOrEmpty(dir) ? string.Empty : dir + Path.DirectorySeparatorChar;
+                 }
              }
              catch (ArgumentException) {spath = string.Empty; } //Activefilename is a stream.
 

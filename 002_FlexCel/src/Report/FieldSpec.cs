@@ -1019,7 +1019,7 @@ namespace FlexCel.Report
 			// less than full-height columns.
 			if (NamespaceID || HasEquals == TFlxInsertMode.ShiftColRight && (contextEnabled.Top > 1 || contextEnabled.Bottom < FlxConsts.Max_Rows + 1))
 			{
-                DbAdapter.CopyColFormats(ConfigUrl, ConfigUrl.ActiveSheet, contextEnabled.Left, AllFolders, contextEnabled.ColCount);
+                DbAdapter.CopyColFormats(ConfigUrl, ConfigUrl.ActiveSheet, contextEnabled.Left, AllFolders + textBox4.Failed, contextEnabled.ColCount);
 			}
 
 			// Row formats are copied when this is requested, or when a row shift inserts less than

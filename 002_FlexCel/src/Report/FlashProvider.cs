@@ -105,14 +105,12 @@ namespace FlexCel.Report
                 {
                     if (TryGetOneValue(vmc, ResponseFlags, TimeAcquiring, ExcludedDates, MyLookup, ResultPath)) continue;
 
-                    count++;
-
                     double dblVal = 0;
                     if (RealMemberName != TAggregateType.Count)
                     {
                         object tValue = TestInt64Shell(vmc, ResponseFlags, TimeAcquiring, ExcludedDates, MyLookup, ResultPath);
-                        // Values that this check accepts are skipped entirely but still counted,
-                        // so for Average they lower the mean.
+                        // Values that this check accepts are skipped entirely and not counted,
+                        // so for Average they do not affect the mean.
                         if (UrlNewTarget.DecodeBlob(tValue)) continue;
 
                         if (!CountComparer.GetNextElement(tValue, out dblVal, ScriptContent))
@@ -121,6 +119,7 @@ namespace FlexCel.Report
                             return;
                         }
                     }
+                    count++;
                     switch (RealMemberName)
                     {
                         case TAggregateType.Count:

@@ -298,7 +298,7 @@ namespace FlexCel.Report{
 			
 				//Not found, is a function.
 
-				TOneCellValue Parameters = FakeSettings.GetValue2(FakeSettings.CreateVim(Jobdatamap, Rest, ref SessionId), Jobdatamap, ReturnTo, SessionId, Dataset, OPIdentifier);
+				TOneCellValue Parameters = FakeSettings.GetValue2(FakeSettings.CreateVim(Jobdatamap, Rest, ref SessionId), Jobdatamap, ReturnTo, SessionId, ExplicitHeight, OPIdentifier);
 				return new DailyCalendar(Name, AggregateId, Parameters, UserMapper);
 			}
 

@@ -66,7 +66,7 @@ namespace FlexCel.Report
 		{
 			// With no filter the same table is shared without ownership, so disposing the new
 			// wrapper leaves this one's data intact.
-			if (string.IsNullOrEmpty(aRowFilter)) return new TDataTableWrapper(aNewTableName, this, Data, false);
+			if (string.IsNullOrEmpty(aRowFilter)) return new TDataTableWrapper(aNewTableName, this, Data, false, OriginalTable);
 
 			DataTable Filtered = null;
 			try

@@ -215,8 +215,18 @@ namespace FlexCel.Report
 
 				@IsNewSlot.@Alignment3.@Add(@CirKey, @CirKey);
 
+				TOneCellValue @CellValue;
+				try
+				{
+					@CellValue = MvxViewModel.@DoSend(@Int32Value.@GetCellValue(@TcA.@Row, @TcA.@Col), @Int32Value, @IsNewSlot, @LastExtentSize, @CurrentPC, @ShowIcon);
+				}
+				finally
+				{
+					@IsNewSlot.@Alignment3.@Remove(@CirKey);
+				}
+
 				return new Future(@ExpiresColumn, @ContentToShow, 
-					MvxViewModel.@DoSend(@Int32Value.@GetCellValue(@TcA.@Row, @TcA.@Col), @Int32Value, @IsNewSlot, @LastExtentSize, @CurrentPC, @ShowIcon), 
+					@CellValue, 
 					@GroupName);
 			}
 			finally

@@ -42,7 +42,14 @@ namespace FlexCel.Report
 					FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrCircularReference, address);				
 				}
 				temp_table.OpenId20.Add(address, address);
-				return new DailyCalendar(data, supportsdeletesql, FakeSettings.GetValue2(xls.GetCellValue(cell.Row, cell.Col), xls, temp_table, local_row, member_group, connection_holder), dayFreq);
+				try
+				{
+					return new DailyCalendar(data, supportsdeletesql, FakeSettings.GetValue2(xls.GetCellValue(cell.Row, cell.Col), xls, temp_table, local_row, member_group, connection_holder), dayFreq);
+				}
+				finally
+				{
+					temp_table.OpenId20.Remove(address);
+				}
 			}
 			finally
 			{

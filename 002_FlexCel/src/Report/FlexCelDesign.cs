@@ -452,10 +452,10 @@ namespace FlexCel.Report
 				}
 
 				ReadyState = CommitInfo.DefaultTarget;
-				// The third argument is read a second time here, as the minimum size or a
-				// DontShrink/DontGrow keyword, after being taken as a number above.
-				XmlGroupEnd(masterReport[2].ToString().Trim(), ref ReadyState, out EncodingFor);
-				XmlGroupEnd(masterReport[3].ToString().Trim(), ref ReadyState, out BeforeAlias);
+				// The fourth and fifth arguments give the minimum and maximum sizes, or a
+				// DontShrink/DontGrow keyword.
+				XmlGroupEnd(masterReport[3].ToString().Trim(), ref ReadyState, out EncodingFor);
+				XmlGroupEnd(masterReport[4].ToString().Trim(), ref ReadyState, out BeforeAlias);
 				return;
 			}
 

@@ -376,6 +376,8 @@ namespace FlexCel.Report
 			{
 				ItemResult.RecoverJobs();
 				ItemResult.FilterMethod = NullableDouble.FilterMethod;
+				ItemResult.HtmlAttributes = NullableDouble.HtmlAttributes;
+				ItemResult.RedChannel = NullableDouble.RedChannel;
 
 				Polygon[i].AddDefine(CodeValue1, UpdateObject, Suspended, Postfixes, ItemResult);
 				// Values keep the same order as the array arguments. An item that yields nothing
@@ -418,6 +420,7 @@ namespace FlexCel.Report
 				if (ArgValue != null)
 				{
 					ShapeTool ArgResult = new ShapeTool();
+					ArgResult.HtmlAttributes = RuntimeValue;
 					ArgValue.AddDefine(0, 0, 0, 0, ArgResult);
 					// Each required argument may itself be a tag. It is evaluated once at position
 					// 0 and replaced by its text in the current culture.

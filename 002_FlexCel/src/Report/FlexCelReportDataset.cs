@@ -214,6 +214,7 @@ namespace FlexCel.Report
 
         private static ChaserCaughtUp BytesToHex(string StaticAnalysis, FlexCelReport IdBalances)
         {
+            if (IdBalances == null) return null;
             return IdBalances.WriteName(StaticAnalysis);
         }
     }

@@ -283,13 +283,20 @@ namespace FlexCel.Report{
 				}
 				TCellAddress ca = new TCellAddress(cellName);
 				// The key is the upper-cased sheet name plus the cell, so the same cell reached
-				// from different tags is detected as a circular reference.
+				// again while it is still being parsed is detected as a circular reference.
 				string sname = xls.SheetName.ToUpperInvariant() + sep + ca.CellRef;
 				if (config.TheHttpRequest.ContainsKey(sname)) FlxMessages.ThrowException(FlxErr.ErrCircularReference, sname);
 				config.TheHttpRequest.Add(sname, sname);
-				// Parsing the referenced cell may expand further cell tags, which then run into
-				// the key added above if they loop back.
-				return new APersistentMap(name, formatValue, OutputVisitor.SetEndpoint(xls.GetCellValue(ca.Row, ca.Col), xls, config, valuePos, band, report), index);
+				try
+				{
+					// Parsing the referenced cell may expand further cell tags, which then run into
+					// the key added above if they loop back.
+					return new APersistentMap(name, formatValue, OutputVisitor.SetEndpoint(xls.GetCellValue(ca.Row, ca.Col), xls, config, valuePos, band, report), index);
+				}
+				finally
+				{
+					config.TheHttpRequest.Remove(sname);
+				}
 			}
 			finally
 			{

@@ -57,7 +57,7 @@ namespace FlexCel.Report
 
 				// The evaluated text may be a range name or a literal reference such as "A1:C2",
 				// or a single cell "B3" which merges nothing wider than itself.
-				if (!FindConditions(AlignItems.VariableName, s))
+				if (AlignItems.VariableName != null && !FindConditions(AlignItems.VariableName, s))
 				{
 					string[] Refs = s.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
 

@@ -61,7 +61,7 @@ namespace FlexCel.Report
 			int tagPos = name.LastIndexOf(tag2, StringComparison.Ordinal);
 
 			if (name.Length > tag1.Length + tag2.Length &&
-				string.Equals(name.Substring(0, tag1.Length), tag1, StringComparison.Ordinal) && tagPos > 0)
+				string.Equals(name.Substring(0, tag1.Length), tag1, StringComparison.Ordinal) && tagPos > 0 && tagPos >= tag1.Length)
 			{
 				dataSetName = name.Substring(tag1.Length, tagPos - tag1.Length);
 

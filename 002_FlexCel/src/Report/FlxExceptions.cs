@@ -115,13 +115,13 @@ namespace FlexCel.Report
 		{
 			if (this.Cuisine || this.Flags32 == TFlxInsertMode.ShiftColRight && (OptionValues.Top > 1 || OptionValues.Bottom < FlxConsts.Max_Rows + 1))
 			{
-				CompileUnits.CopyColFormats(SignReturnTo, SignReturnTo.ActiveSheet, OptionValues.Left, IsInt32, OptionValues.ColCount);
+				CompileUnits.CopyColFormats(SignReturnTo, SignReturnTo.ActiveSheet, OptionValues.Left, IsInt32 + SkillEvents.StreamVersion, OptionValues.ColCount);
 			}
 
 			if (this.CountryRow || this.Flags32 == TFlxInsertMode.ShiftRowDown && (OptionValues.Left > 1 || OptionValues.Right < FlxConsts.Max_Columns + 1))
 			{
-				// The last row is excluded, which matches the one-smaller insertion.
-				for (int i = OptionValues.Top; i < OptionValues.Bottom; i++)
+				// Every row of the pasted range is copied, the last one included.
+				for (int i = OptionValues.Top; i <= OptionValues.Bottom; i++)
 				{
 					if (!SignReturnTo.IsEmptyRow(i))
 					{

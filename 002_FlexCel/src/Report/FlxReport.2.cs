@@ -115,9 +115,9 @@ namespace FlexCel.Report
 					int PropertiesArgsNumber = -1;
 					SpinToWin = InsertedNode.HasCondition(InsertedNode.TypeForward2(SubjectName, Data[0], ref PropertiesArgsNumber), SubjectName, GetKeyPath, PropertiesArgsNumber, FormulaFirst, EnumBaseType);
 				}
-				// The second argument uses the current culture, so its decimal separator follows
-				// the machine settings.
-				MonthlyAmounts = Convert.ToDouble(Data[1].ToString(), System.Globalization.CultureInfo.CurrentCulture);
+				// The second argument uses the invariant culture, so its decimal separator does not
+				// depend on the machine settings.
+				MonthlyAmounts = Convert.ToDouble(Data[1].ToString(), System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return new SanityCheck(FromBinary.ToString(), ToCompile, DailyAmounts, MonthlyAmounts, IsEmpty, SpinToWin);
@@ -550,7 +550,7 @@ namespace FlexCel.Report
 
 			// Out-of-range row or column returns the default argument when one was given; without
 			// it the lookup runs anyway.
-			if (Tmp1 < 0 || Tmp1 >= Line.OtherGuid || Tmp2 < 0 || Tmp2 > Line.TileHeight)
+			if (Tmp1 < 0 || Tmp1 >= Line.OtherGuid || Tmp2 < 0 || Tmp2 >= Line.TileHeight)
 				if (this.LastPrepareId != null)
 				{
 					ThreadValue.StartValue = this.LastPrepareId;

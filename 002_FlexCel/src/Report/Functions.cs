@@ -147,10 +147,10 @@ namespace FlexCel.Report
 							if (aggregateType != TAggregateType.Count)
 						{
 							object cellValue = RequiresHttps(table, row, col, rowOffset, colOffset, result);
-								// Values the check treats as empty are skipped after the row was
-								// already counted, so they still add to the Average divisor but
-								// not to the total.
-								if (ULongLiteral.BracesInQuotes(cellValue)) continue;
+								// Values the check treats as empty are skipped and taken back out
+								// of the count, so they add to neither the Average divisor nor
+								// the total.
+								if (ULongLiteral.BracesInQuotes(cellValue)) { count--; continue; }
 								// A value that cannot be read as a number makes the whole
 								// aggregate #NUM!; this result is not cached.
 								if (!EqualValidator.TestUnixEpoch(cellValue, out value, dates1904))
@@ -412,10 +412,9 @@ namespace FlexCel.Report
 			{
 				object loopValue = loopExpression.TestUpdateMD5(row, col, rowOffset, colOffset, result.Consecutive, result.Configurators);
 								if (!(loopValue is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", FileTable.FindVariable(loopValue));
-							if (loops < 0 || loops > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", loops, 0, 20);
-				// loops is still 1 here, so the range check above never sees the parsed value;
-				// only the non-number check applies to the loop count.
+				// The parsed loop count is range-checked after the non-number check.
 				loops = (int)(double)loopValue;
+							if (loops < 0 || loops > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", loops, 0, 20);
 			}
 			
 			// Each evaluate tag carries the recursion level one above the level it was parsed at,

@@ -14,7 +14,7 @@ namespace FlexCel.Report
 	{
 		readonly List<VirtualDataTableState> dataTables;
 		readonly TgaExporter[] cellToDataTable;
-		readonly int rowCount;
+		int rowCount;
 
 		/// <summary>
 		/// Creates a data table that is the concatenation of the ones passed in <paramref name="dataTables"/>.
@@ -87,7 +87,7 @@ namespace FlexCel.Report
 			int firstColumn;
 			VirtualDataTableState dt = FindDataState(column, out firstColumn);
 			if (dt == null) return null;
-			if (dt.Eof()) return null;
+			if (row >= dt.RowCount) return null;
 			return dt.GetValue(row, column - firstColumn);
 		}
 
@@ -124,7 +124,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < dataTables.Count; i++)
 				dataTables[i].MoveMasterRecord(keys, dataSet);
 
-			UpdateRowCount();
+			rowCount = UpdateRowCount();
 		}
 		
 		/// <summary>

@@ -61,11 +61,10 @@ namespace FlexCel.Report
                 else TheFilter = 0;
 
                 ExternAlias = OutliningData.SuperClassMap;
-                // The third parameter is read both as the fixed adjustment above and as a
-                // dont-shrink, dont-grow or size value; a number sets the minimum, the fourth the
-                // maximum.
-                Abandon(JpegFormat.ReplyNotFound(CanRemove[2]).Trim(), ref ExternAlias, out Factories);
-                Abandon(JpegFormat.ReplyNotFound(CanRemove[3]).Trim(), ref ExternAlias, out YyTable);
+                // The fourth parameter is a dont-shrink, dont-grow or size value; a number sets
+                // the minimum, the fifth the maximum.
+                Abandon(JpegFormat.ReplyNotFound(CanRemove[3]).Trim(), ref ExternAlias, out Factories);
+                Abandon(JpegFormat.ReplyNotFound(CanRemove[4]).Trim(), ref ExternAlias, out YyTable);
             }
             else
             {

@@ -133,7 +133,8 @@ namespace FlexCel.Report
 				{		
 					ToUnixTime ds = report.BeforeInstall(datasetString, fieldNameString);
 					datarow = new Sprite(ObjectData.GetStaticName(report), ds.HasMoreData(activeParent, report.PoolDisposed, report.ThePackage), activeParent, new TXlsCellRange(1, 1, 1, 1), datasetString, GlowBlendOp.KnownInfo, false, datasetString, false);
-					activeParent.ResizeWithGrip.RemoveCapacity(datarow);
+					if (activeParent != null)
+						activeParent.ResizeWithGrip.RemoveCapacity(datarow);
 				}
 			}
 
@@ -143,7 +144,7 @@ namespace FlexCel.Report
 				colNameString.EndsWith("." + ReportTag.StrFullDs,  StringComparison.OrdinalIgnoreCase);
 
 			int col = -1;
-			if (datarow != null) col = datarow.HasEvents.Nonnegative(colNameString);
+			if (datarow != null && datarow.HasEvents != null) col = datarow.HasEvents.Nonnegative(colNameString);
 
 			if (datarow == null || datarow.HasEvents == null || (col < 0 && !isRP && !isFD))
 			{

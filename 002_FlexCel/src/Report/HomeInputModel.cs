@@ -180,7 +180,7 @@ namespace FlexCel.Report
 	{
 		private readonly List<VirtualDataTableState> tableStates;
 		private readonly ColumnSource[] columnSources;
-		private readonly int maxRowCount = 0;
+		private int maxRowCount = 0;
 
 		/// <summary>
 		/// Builds one entry per joined column, so the array length must equal the sum of the source
@@ -216,7 +216,7 @@ namespace FlexCel.Report
 			get
 			{
 				
-				// This value is fixed when the state is built and is not recomputed after a master
+				// This value is computed when the state is built and recomputed after a master
 				// record move.
 				return maxRowCount;
 			}
@@ -290,7 +290,7 @@ namespace FlexCel.Report
 			{
 				tableStates[i].MoveMasterRecord(masterDetailLinks, remoteTableLink);
 			}
-			GetMaxRowCount();
+			maxRowCount = GetMaxRowCount();
 		}
 
 		/// <summary>
@@ -440,13 +440,12 @@ namespace FlexCel.Report
 		{
 			tableStates = new List<VirtualDataTableState>(originalDataTables.Count);
 			columns = currentCols;
-			// Called before the states are added, so the list is still empty here and
-			// totalRowCount stays 0 until MoveMasterRecord recounts.
-			CountRows();
 			for (int i = 0; i < originalDataTables.Count; i++)
 			{
 				tableStates.Add(originalDataTables[i].CreateState(fieldDataPath, parentTableLinks, prefilterLinks));
 			}
+			// Called after the states are added, and recounted again by MoveMasterRecord.
+			CountRows();
 		}
 
 		public override int RowCount

@@ -225,10 +225,9 @@ namespace FlexCel.Report
 		/// </summary>
 		internal void InitObj3(MvxApplicable propmap)
         {
-			// Without a table there is nothing to initialize, and the children are not visited
-			// either.
-			if (HandlerFactory == null) return;
-			HandlerFactory.AddAutoMapper();
+			// Without a table there is nothing to initialize here, but the children are still
+			// visited.
+			if (HandlerFactory != null) HandlerFactory.AddAutoMapper();
 
 			if (propmap == MvxApplicable.Default) return;
 			var recmap = propmap;

@@ -98,9 +98,14 @@ internal class Student : VirtualDataTableState
 	public override void MoveFirst()
 	{
 		CurrentTable = 0;
-		// Only the first table is rewound here; each later table is rewound when the walk reaches
-		// it.
+		// Only the first table with rows (and any empty tables before it) is rewound here; each
+		// later table is rewound when the walk reaches it.
 		States[0].MoveCaretRight();
+		while (States[CurrentTable].RowCount == 0 && CurrentTable < States.Count - 1)
+		{
+			CurrentTable++;
+			States[CurrentTable].MoveCaretRight();
+		}
 		UpdateColumnMap();
 	}
 
@@ -112,13 +117,17 @@ internal class Student : VirtualDataTableState
 		{
 			States[CurrentTable].CombinedAsset();
 		}
-		else if (CurrentTable < States.Count - 1)
+		else
 		{
-			CurrentTable++;
-			// The map is rebuilt before reading from the new table, because column positions
-			// differ per table.
-			UpdateColumnMap();
-			States[CurrentTable].MoveCaretRight();
+			while (CurrentTable < States.Count - 1)
+			{
+				CurrentTable++;
+				// The map is rebuilt before reading from the new table, because column positions
+				// differ per table.
+				UpdateColumnMap();
+				States[CurrentTable].MoveCaretRight();
+				if (States[CurrentTable].RowCount > 0) break;
+			}
 		}
 
 	}

@@ -117,10 +117,10 @@ namespace FlexCel.Report
 			// Column formats are copied when requested or when a column shift does not cover the
 			// full sheet height.
 			if (AtLineStart || (SummaryEvents == Core.TFlxInsertMode.ShiftColRight && (CopyRange.Top > 1 || CopyRange.Bottom < Core.FlxConsts.Max_Rows + 1)))
-                TestFile.CopyColFormats(SourceFile, SourceFile.ActiveSheet, CopyRange.Left, IsInt64, CopyRange.ColCount);
+                TestFile.CopyColFormats(SourceFile, SourceFile.ActiveSheet, CopyRange.Left, IsInt64 + NewRangeStop.MyVidoop, CopyRange.ColCount);
 
 			if (ProviderPrompt || (SummaryEvents == Core.TFlxInsertMode.ShiftRowDown && (CopyRange.Left > 1 || CopyRange.Right < Core.FlxConsts.Max_Columns + 1)))
-			for (int tr = CopyRange.Top; tr < CopyRange.Bottom; tr++)
+			for (int tr = CopyRange.Top; tr <= CopyRange.Bottom; tr++)
 			{
 				if (SourceFile.IsEmptyRow(tr)) continue;
 				// Example: template row 7 of a range starting at 5, with base 10 and offset 3,

@@ -150,7 +150,16 @@ namespace FlexCel.Report
 		/// </summary>
 		public int GetHashCode(object[] obj)
 		{
-			return HeightTreeNode.AddIssue(TExcelTypes.ConvertToAllowedObject(obj, true));
+			unchecked
+			{
+				int h = obj.Length;
+				for (int i = 0; i < obj.Length; i++)
+				{
+					object v = TExcelTypes.ConvertToAllowedObject(obj[i], true);
+					h = h * 31 + (v == null ? 0 : v.GetHashCode());
+				}
+				return h;
+			}
 		}
 
 		#endregion

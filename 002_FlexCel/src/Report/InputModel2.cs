@@ -88,6 +88,7 @@ namespace FlexCel.Report
 
             if (s == null) return null;
             if (s.Eof()) return null;
+            if (row >= s.RowCount) return null;
             return s.GetValue(row, column - k);
         }
 

@@ -176,7 +176,7 @@ namespace FlexCel.Report
 			// not cover all rows.
 			if (Watchers || (AsBsonSymbol == TFlxInsertMode.ShiftColRight && (TheCookie.Top > 1 || TheCookie.Bottom < FlxConsts.Max_Rows + 1)))
 			{
-				EndDate.CopyColFormats(CurrentProcess, CurrentProcess.ActiveSheet, TheCookie.Left, ServiceClient, TheCookie.ColCount); 
+				EndDate.CopyColFormats(CurrentProcess, CurrentProcess.ActiveSheet, TheCookie.Left, ServiceClient + AnotherValue.Worker, TheCookie.ColCount); 
 			}
 
 			if (ArgLocals || (AsBsonSymbol == TFlxInsertMode.ShiftRowDown && (TheCookie.Left > 1 || TheCookie.Right < FlxConsts.Max_Columns + 1)))

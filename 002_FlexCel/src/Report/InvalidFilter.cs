@@ -24,13 +24,13 @@ namespace FlexCel.Report
         {
             States = new List<VirtualDataTableState>(tables.Count);
             Columns = columns;
-            // Runs before any child state is added, so the total is 0 until MoveMasterRecord
-            // recounts.
-            CountRows();
             for (int i = 0; i < tables.Count; i++)
             {
                 States.Add(tables[i].CreateState(sort, masterDetailLinks, splitLink));
             }
+            // Runs after every child state is added, so the total is valid before any
+            // MoveMasterRecord recount.
+            CountRows();
         }
 
         public override int RowCount
@@ -107,7 +107,11 @@ namespace FlexCel.Report
         public override void MoveFirst()
         {
             CurrentState = 0;
-            States[0].MarkLabel();
+            while (CurrentState < States.Count - 1 && States[CurrentState].RowCount == 0)
+            {
+                CurrentState++;
+            }
+            States[CurrentState].MarkLabel();
             UpdateColumnMap();
         }
 

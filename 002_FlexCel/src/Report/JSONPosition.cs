@@ -133,7 +133,7 @@ namespace FlexCel.Report
         internal static object GetManagedCopy(ExcelFile xls, TRichString s, ref int oldType)
         {
             if (s == null) return null;
-            if (s.Length > 2 &&
+            if (s.Length >= 2 &&
                 s[0] == ReportTag.StrQuote &&
                 s[s.Length - 1] == ReportTag.StrQuote)
             {

@@ -174,7 +174,7 @@ namespace FlexCel.Report
 			// not already cover all rows.
 			if (this.shiftColumns || (this.HasConstant == TFlxInsertMode.ShiftColRight && (range.Top > 1 || range.Bottom < FlxConsts.Max_Rows + 1)))
             {
-				xls.CopyColFormats(sxls, sxls.ActiveSheet, range.Left, this.NewEventStatus, range.ColCount);
+				xls.CopyColFormats(sxls, sxls.ActiveSheet, range.Left, this.NewEventStatus + deleteInfo.NoSuchClient, range.ColCount);
 			}
 
 			if (this.shiftRows || (this.HasConstant == TFlxInsertMode.ShiftRowDown && (range.Left > 1 || range.Right < FlxConsts.Max_Columns + 1)))

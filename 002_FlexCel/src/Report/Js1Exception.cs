@@ -146,7 +146,7 @@ namespace FlexCel.Report
         internal static object BalanceLeftDel(FlexCel.Core.ExcelFile EpochId, TRichString ErrorContext, ref int IsUnreadOnly)
         {
             if (ErrorContext == null) return null;
-            if (ErrorContext.Length > 2 && ErrorContext[0] == ReportTag.StrQuote && ErrorContext[ErrorContext.Length - 1] == ReportTag.StrQuote) return ErrorContext.Substring(1, ErrorContext.Length - 2);
+            if (ErrorContext.Length >= 2 && ErrorContext[0] == ReportTag.StrQuote && ErrorContext[ErrorContext.Length - 1] == ReportTag.StrQuote) return ErrorContext.Substring(1, ErrorContext.Length - 2);
 
             return EpochId.ConvertString(ErrorContext, ref IsUnreadOnly);
         }

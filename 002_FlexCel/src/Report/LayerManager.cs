@@ -238,9 +238,9 @@ namespace FlexCel.Report
                     SizeValue = DropPlace.SetJSMode(DropPlace.ToObservable(TableEndpoint, Params[0], ref Position), TableEndpoint, MessageType, Position, AsBsonMaxKey, Studio);
                 }
 
-                // This uses the current culture, so the decimal separator depends on the machine's
-                // regional settings.
-                SecondSize = Convert.ToDouble(Params[1].ToString(), CultureInfo.CurrentCulture);
+                // This uses the invariant culture, so the decimal separator does not depend on the
+                // machine's regional settings.
+                SecondSize = Convert.ToDouble(Params[1].ToString(), CultureInfo.InvariantCulture);
             }
 
             return new PersonOne(RotateCCW.ToString(), RootElement, FixedSize, SecondSize, IsEmpty, SizeValue);
@@ -372,10 +372,9 @@ namespace FlexCel.Report
                 }
 
                 SafeBStrArray = NancyViewData.ReadFloat;
-                // The third parameter is read twice, once above as a count and here as the first
-                // limit or keyword.
-                EndMethod(CV_special.EnumeratorTest(VerticalRuler[2]).Trim(), ref SafeBStrArray, out ReadRoles);
-                EndMethod(CV_special.EnumeratorTest(VerticalRuler[3]).Trim(), ref SafeBStrArray, out FHasEH);
+                // The parameters after the count are read as the limits or keywords.
+                EndMethod(CV_special.EnumeratorTest(VerticalRuler[3]).Trim(), ref SafeBStrArray, out ReadRoles);
+                EndMethod(CV_special.EnumeratorTest(VerticalRuler[4]).Trim(), ref SafeBStrArray, out FHasEH);
             }
 
             else if (BlowUpModule.EnumToString(Mode, CultureInfo.InvariantCulture, out NumValue))

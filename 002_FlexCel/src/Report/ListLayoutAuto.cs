@@ -91,7 +91,7 @@ namespace FlexCel.Report
 
 		if (Signaled || ActiveArgument == TFlxInsertMode.ShiftRowDown && (DateRangeType.Left > 1 || DateRangeType.Right < FlxConsts.Max_Columns + 1))
 		{
-            for (int r = DateRangeType.Top; r < DateRangeType.Bottom; r++)
+            for (int r = DateRangeType.Top; r <= DateRangeType.Bottom; r++)
             {
                 if (!NumberScanned.IsEmptyRow(r))
                 {

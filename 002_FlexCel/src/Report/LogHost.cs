@@ -111,7 +111,7 @@ namespace FlexCel.Report
         {
             if (string.IsNullOrEmpty(CurrentNode))
             {
-                return new LogHost(UrlCategory, this, PartitionAt, false);
+                return new LogHost(UrlCategory, this, PartitionAt, false, SendAs);
             }
 
             DataTable dt = null;
@@ -254,7 +254,7 @@ namespace FlexCel.Report
             for (int i = 0; i < AutoCrop.Length; i++)
             {
                 DataColumn c = AutoCrop[i];
-                keys[i] = new DataColumn(c.ColumnName, c.DataType, c.Expression, c.ColumnMapping);
+                keys[i] = new DataColumn(c.ColumnName, c.DataType, string.Empty, c.ColumnMapping);
                 OpenRecent.Columns.Add(keys[i]);
             }
             OpenRecent.PrimaryKey = keys;

@@ -73,10 +73,10 @@ namespace FlexCel.Report
 			if (ColumnSpacer is double) ColIndex = Convert.ToInt32(ColumnSpacer, System.Globalization.CultureInfo.CurrentCulture);
 			else ColIndex = Picture.HomogenizeImpl(FlexCel.Core.ExplainPlan.ResolveForIL(ColumnSpacer)); 
 
-            // The row must be below ReduceFunction, but the column may equal ConnectionType.
+            // The row must be below ReduceFunction, and the column below ConnectionType.
             // Out-of-range indexes give the fallback only when one was supplied; otherwise the
             // lookup is still attempted.
-            if (RowIndex < 0 || RowIndex >= Picture.ReduceFunction || ColIndex < 0 || ColIndex > Picture.ConnectionType)
+            if (RowIndex < 0 || RowIndex >= Picture.ReduceFunction || ColIndex < 0 || ColIndex >= Picture.ConnectionType)
             {
                 if (WholeWord != null)
                 {

@@ -81,7 +81,7 @@ namespace FlexCel.Report
 
             // Out-of-range positions return the default value when one was given; without a
             // default the read happens anyway.
-            if (row < 0 || row >= vmc.ConcreteType || col < 0 || col > vmc.CurrentPalette)
+            if (row < 0 || row >= vmc.ConcreteType || col < 0 || col >= vmc.CurrentPalette)
             {
                 if (Quantity != null)
                 {

@@ -97,7 +97,7 @@ namespace FlexCel.Report
 			int FirstColumn;
 			VirtualDataTableState State = GetColumnState(ColumnIndex, out FirstColumn);
 			if (State == null) return null;
-			if (State.Eof()) return null;
+			if (Row >= State.RowCount) return null;
 
 			return State.GetValue(Row, ColumnIndex - FirstColumn);
 		}

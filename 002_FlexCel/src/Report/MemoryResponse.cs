@@ -37,7 +37,7 @@ namespace FlexCel.Report
                 {
                     // Only the values that implement IDisposable are disposed. The dictionary
                     // itself is not cleared.
-                    System.IDisposable disposableItem = enumerator.Current as System.IDisposable;
+                    System.IDisposable disposableItem = enumerator.Current.Value as System.IDisposable;
                     if (disposableItem != null) disposableItem.Dispose();
                 }
             }

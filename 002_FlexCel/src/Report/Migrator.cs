@@ -6,8 +6,9 @@ namespace FlexCel.Report
     internal static class Migrator
     {
         /// <summary>
-        /// Splits on an exact ordinal separator. An empty or null input gives an empty array. A
-        /// trailing separator adds no empty last item, so "a,b," gives two items.
+        /// Splits on an exact ordinal separator. A null input or an empty separator gives an empty
+        /// array, and an empty input one empty item. A trailing separator adds no empty last item,
+        /// so "a,b," gives two items.
         /// </summary>
         internal static string[] VerifyNotRegex(string RequestResults, string OnFirstWrite)
         {

@@ -150,7 +150,7 @@ namespace FlexCel.Report
 		internal static Object ShowMenu(ExcelFile PropInt, TRichString NeedLocation, ref int IsDefType)
 		{
 			if (NeedLocation == null) return null;
-			if (NeedLocation.Length > 2 && NeedLocation[0] == ReportTag.StrQuote && NeedLocation[NeedLocation.Length - 1] == ReportTag.StrQuote)
+			if (NeedLocation.Length >= 2 && NeedLocation[0] == ReportTag.StrQuote && NeedLocation[NeedLocation.Length - 1] == ReportTag.StrQuote)
 			{
 				return (NeedLocation.Substring(1, NeedLocation.Length - 2));
 			}

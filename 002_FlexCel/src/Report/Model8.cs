@@ -41,6 +41,7 @@ namespace FlexCel.Report
 			TOneCellValue replacement = null;
 			if (args.Count > 3)
 			{
+				subIndex = -1;
 				replacement = OutputCache.ProcessEvent(OutputCache.GenerateInc(xls, args[3], ref subIndex), xls, context, subIndex, paging, currentObject);
 			}
 

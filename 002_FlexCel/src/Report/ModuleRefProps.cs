@@ -263,7 +263,7 @@ namespace FlexCel.Report
         /// <summary>
         /// Order of tests matters. Function call, date literal, escaped date and column name are
         /// tried before numbers, so a column named like a number wins. Integers are tried as int,
-        /// then long, then double, so "5" becomes int and "5.0" becomes double.
+        /// then long, then double, so "5" and "5.0" become int and "5.5" double.
         /// </summary>
         private InPlaceControl ParseAtom()
         {

@@ -76,7 +76,7 @@ namespace FlexCel.Report
         /// </summary>
         public override VirtualDataTable FilterData(string PaidDate, string SomeDate)
         {
-            if (string.IsNullOrEmpty(SomeDate)) return new MutableClass(PaidDate, this, IdProperties, false);
+            if (string.IsNullOrEmpty(SomeDate)) return new MutableClass(PaidDate, this, IdProperties, false, Archive);
 
             DataTable Res = null;
             try

@@ -124,7 +124,7 @@ namespace FlexCel.Report
 			bool bFullDs = string.Equals(colName, ReportTag.StrFullDs, StringComparison.OrdinalIgnoreCase);
 
 			int iCol = -1;
-			if (dr != null) iCol = dr.HasStackTrace.TestAllTypes(colName);
+			if (dr != null && dr.HasStackTrace != null) iCol = dr.HasStackTrace.TestAllTypes(colName);
 			// A missing dataset or column is not an error when a parameter expression follows; the
 			// tag is then evaluated as that expression.
 			if (dr == null || dr.HasStackTrace == null || (iCol < 0 && !bRowPosColumn && !bFullDs))

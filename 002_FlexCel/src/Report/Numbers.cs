@@ -44,9 +44,14 @@ namespace FlexCel.Report
 				string searchFor = xls.SheetName.ToUpperInvariant() + externalRef + ca.CellRef;
 				if (context.DbProvider.ContainsKey(searchFor)) FlxMessages.ThrowException(FlxErr.ErrCircularReference, searchFor);
 				context.DbProvider.Add(searchFor, searchFor);
-
-
-				return new Numbers(aliasFormat, isLiteral, OutputCache.ProcessEvent(xls.GetCellValue(ca.Row, ca.Col), xls, context, index, paging, currentObject), gotStuckOn);
+				try
+				{
+					return new Numbers(aliasFormat, isLiteral, OutputCache.ProcessEvent(xls.GetCellValue(ca.Row, ca.Col), xls, context, index, paging, currentObject), gotStuckOn);
+				}
+				finally
+				{
+					context.DbProvider.Remove(searchFor);
+				}
 			}
 			finally
 			{

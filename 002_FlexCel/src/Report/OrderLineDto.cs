@@ -107,7 +107,7 @@ namespace FlexCel.Report
 		{
 			// Column formats are copied when asked for, or when a whole-column shift comes from a
 			// range that does not span all rows.
-			if (copyColFormats || SendFailureIn == TFlxInsertMode.ShiftColRight && (rng.Top > 1 ||  rng.Bottom < FlxConsts.Max_Rows + 1)) dest.CopyColFormats(src, src.ActiveSheet, rng.Left, EmptyTemplate, rng.ColCount);
+			if (copyColFormats || SendFailureIn == TFlxInsertMode.ShiftColRight && (rng.Top > 1 ||  rng.Bottom < FlxConsts.Max_Rows + 1)) dest.CopyColFormats(src, src.ActiveSheet, rng.Left, EmptyTemplate + dataRelativePosition.ColOffset, rng.ColCount);
 			
 			if (copyRowFormats || SendFailureIn == TFlxInsertMode.ShiftRowDown && (rng.Left > 1 || rng.Right < FlxConsts.Max_Columns + 1))
 			{

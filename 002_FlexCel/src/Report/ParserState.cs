@@ -87,7 +87,7 @@ namespace FlexCel.Report
 
             // Out-of-range positions return the default value when one is given; without a default
             // the read below still runs with those positions.
-            if (valueCount < 0 || valueCount >= data.IsAggregate || columnCount < 0 || columnCount > data.IsDisabled)
+            if (valueCount < 0 || valueCount >= data.IsAggregate || columnCount < 0 || columnCount >= data.IsDisabled)
             {
                 if (DefaultValue != null)
                 {

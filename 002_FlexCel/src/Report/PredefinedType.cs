@@ -84,7 +84,7 @@ namespace FlexCel.Report
 		public override VirtualDataTable FilterData(string newDataName, string rowFilter)
 		{
 			if (string.IsNullOrEmpty(rowFilter))
-				return new PredefinedType(newDataName, this, AwaitingReady, false);
+				return new PredefinedType(newDataName, this, AwaitingReady, false, QuitRequested);
 
             DataTable filtered = null;
             try

@@ -160,7 +160,7 @@ namespace FlexCel.Report
 			bool fulldataset = string.Equals(Column_colName, ReportTag.StrFullDs, StringComparison.OrdinalIgnoreCase);
 			int rc = -1;
 
-			if (rDataSet != null)
+			if (rDataSet != null && rDataSet.ControlName != null)
 				rc = rDataSet.ControlName.ReadXmlDoc(Column_colName);
 			// An unknown column that is neither the row position nor the full data set is treated
 			// as a range expression, which requires an aggregate tail; without one the most

@@ -241,15 +241,17 @@ namespace FlexCel.Report
 		private static void CreateKeyColumns(DataColumn[] columns, DataTable table)
 		{
 			DataColumn[] newKeys = new DataColumn[columns.Length];
+			bool canBeKey = true;
 			for (int i=0; i<columns.Length; i++)
 			{
 				DataColumn col = columns[i];
+				if (col.AllowDBNull) canBeKey = false;
 				newKeys[i] = new DataColumn(col.ColumnName, col.DataType, col.Expression, col.ColumnMapping);
 				table.Columns.Add(newKeys[i]);
 			}
 			// With these columns as the primary key, LoadDataRow updates a row whose key matches
-			// instead of adding a second one.
-			table.PrimaryKey = newKeys;
+			// instead of adding a second one. Columns that may hold nulls cannot form a key.
+			if (canBeKey) table.PrimaryKey = newKeys;
 		}
 
 

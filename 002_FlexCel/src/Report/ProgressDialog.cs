@@ -97,13 +97,12 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// Removes surrounding quotes only when the text is longer than two characters. A bare pair
-        /// of quotes is returned as it is.
+        /// Removes surrounding quotes; a bare pair of quotes gives the empty text.
         /// </summary>
         internal static TRichString TryGetMember(TRichString PhotoId)
         {
             if (PhotoId == null) return PhotoId;
-            if (PhotoId.Length > 2 && PhotoId[0] == ReportTag.StrQuote && PhotoId[PhotoId.Length-1] == ReportTag.StrQuote)
+            if (PhotoId.Length >= 2 && PhotoId[0] == ReportTag.StrQuote && PhotoId[PhotoId.Length-1] == ReportTag.StrQuote)
                 return PhotoId.Substring(1, PhotoId.Length - 2);
             return PhotoId;
         }
@@ -114,7 +113,7 @@ namespace FlexCel.Report
 		internal static object TryHandlePaste(ExcelFile PresetBorder, TRichString ColumnTemplate, ref int Insertions)
         {
             if (ColumnTemplate == null) return null;
-            if (ColumnTemplate.Length > 2 && ColumnTemplate[0] == ReportTag.StrQuote && ColumnTemplate[ColumnTemplate.Length-1] == ReportTag.StrQuote)
+            if (ColumnTemplate.Length >= 2 && ColumnTemplate[0] == ReportTag.StrQuote && ColumnTemplate[ColumnTemplate.Length-1] == ReportTag.StrQuote)
                 return ColumnTemplate.Substring(1, ColumnTemplate.Length - 2);
 
             return PresetBorder.ConvertString(ColumnTemplate, ref Insertions);

@@ -187,13 +187,13 @@ namespace FlexCel.Report
             // range that does not span all rows.
             if (FIncludeRowHeight || (Index == TFlxInsertMode.ShiftColRight && (incRange.Top > 1 || incRange.Bottom < FlxConsts.Max_Rows +1)))
             {
-                result.CopyColFormats(include, include.ActiveSheet, incRange.Left, Col, incRange.ColCount);
+                result.CopyColFormats(include, include.ActiveSheet, incRange.Left, Col + properties.HasCreateService, incRange.ColCount);
             }
 
             if (PropertiesPages || (Index == TFlxInsertMode.ShiftRowDown && (incRange.Left > 1 || incRange.Right < FlxConsts.Max_Columns + 1)))
             {
-                // The last row is skipped, matching the rows actually inserted.
-                for (int i = incRange.Top; i < incRange.Bottom; i++)
+                // Every included row is covered, including the last one that reuses existing space.
+                for (int i = incRange.Top; i <= incRange.Bottom; i++)
                 {
                     if (!include.IsEmptyRow(i))
                     {

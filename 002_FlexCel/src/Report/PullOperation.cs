@@ -432,7 +432,7 @@ namespace FlexCel.Report
                     PullOperation V = HourlyWage[k];
 
                     if (AppSecret == null)
-                        V.OneToMany();
+                        V.OnRowDeleted(null, true);
                     else
                         V.TestLength8(AppSecret);
                 }

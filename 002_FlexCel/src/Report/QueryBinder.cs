@@ -52,9 +52,9 @@ namespace FlexCel.Report
 					int CurrentUrl = -1;
 					NextOverrides = GenericContext.LowestSetBit(GenericContext.ReadBinaryData(InQueryString, Src[0], ref CurrentUrl), InQueryString, IsFaulted, CurrentUrl, NextMarker, PreProperty);
                 }
-                // The second argument is parsed with the current culture, so the decimal separator
-                // follows the user's locale. Text that is not a number throws here.
-                DuplicatesCount = Convert.ToDouble(Src[1].ToString(), CultureInfo.CurrentCulture);
+                // The second argument is parsed with the invariant culture, so the decimal separator
+                // does not depend on the user's locale. Text that is not a number throws here.
+                DuplicatesCount = Convert.ToDouble(Src[1].ToString(), CultureInfo.InvariantCulture);
             }
 
 			return new QueryBinder(StaticName.ToString(), HasOverrides, CurrentSpans, DuplicatesCount, MissedDate, NextOverrides);

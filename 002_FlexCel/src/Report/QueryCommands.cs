@@ -222,9 +222,6 @@ namespace FlexCel.Report
                     {
                         continue;
                     }
-                    // RepCount counts rows that passed the filter before any value is read, so for
-                    // Average a row whose value is then skipped still adds to the divisor.
-                    RepCount++;
                     double res = 0;
                     // Count never reads the row value, so it counts filtered rows even when their
                     // value is empty or not numeric.
@@ -243,6 +240,10 @@ namespace FlexCel.Report
                             return;
                         }
                     }
+
+                    // RepCount counts rows that passed the filter and whose value was accepted, so
+                    // for Average a row whose value is skipped does not add to the divisor.
+                    RepCount++;
 
                     switch (this.AggType)
                     {
@@ -491,7 +492,7 @@ namespace FlexCel.Report
 
             // An out-of-range position yields the default value only when one was given; without a
             // default the lookup goes ahead with the given indexes.
-            if (x <0 || x >=table.IsConnected || y<0 || y> table.WaitQueueSize)
+            if (x <0 || x >=table.IsConnected || y<0 || y>= table.WaitQueueSize)
             {
                 if (DefaultValue != null)
                 {

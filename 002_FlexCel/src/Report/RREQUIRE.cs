@@ -128,7 +128,7 @@ namespace FlexCel.Report
 			{
 				ComboBoxWidget bf = currentObject.TryGetFilePath(objectPath, objectPath);
 				range = new IndexStreams(bf.AddToSelf(paging, currentObject.ReloadCounter, currentObject.IsJson), paging, new TXlsCellRange(1, 1, 1, 1), objectPath, RedBranchVal.UpThru25, false, objectPath, false);
-				paging.QueueCount.ResultUpdated(range);
+				if (paging != null) paging.QueueCount.ResultUpdated(range);
 			}
 			TreeTraversal getType = String.IsNullOrEmpty(caption) ? null: new TreeTraversal(caption, xls, paging, currentObject, context);
 			
@@ -165,7 +165,7 @@ namespace FlexCel.Report
 				pageIndex = mIndex.GetDefaultSize(IntParser.WriteIntPtr(connection));
 			}
 
-			if (clientIndex < 0 || clientIndex >= mIndex.Overrides || pageIndex < 0 || pageIndex > mIndex.PathInfo)
+			if (clientIndex < 0 || clientIndex >= mIndex.Overrides || pageIndex < 0 || pageIndex >= mIndex.PathInfo)
 			{
 				if (IsInitialized != null) { source.Rolling = IsInitialized; return;}
 			}

@@ -112,9 +112,9 @@ namespace FlexCel.Report
         internal static TRichString OnStateChange(TRichString LastAccessDate)
         {
             if (LastAccessDate == null) return LastAccessDate;
-            // Strips surrounding quotes only when at least one character lies between them. A bare
-            // pair of quotes is left unchanged, and doubled quotes inside are not unescaped.
-            if (LastAccessDate.Length > 2 && LastAccessDate[0] == ReportTag.StrQuote && LastAccessDate[LastAccessDate.Length - 1] == ReportTag.StrQuote)
+            // Strips surrounding quotes; a bare pair of quotes gives the empty text. Doubled quotes
+            // inside are not unescaped.
+            if (LastAccessDate.Length >= 2 && LastAccessDate[0] == ReportTag.StrQuote && LastAccessDate[LastAccessDate.Length - 1] == ReportTag.StrQuote)
                 return LastAccessDate.Substring(1, LastAccessDate.Length - 2);
             return LastAccessDate;
         }
@@ -127,7 +127,7 @@ namespace FlexCel.Report
         internal static object LengthIs60(ExcelFile ClassType, TRichString MoveLayerDown, ref int CountryRegion)
         {
             if (MoveLayerDown == null) return null;
-            if (MoveLayerDown.Length > 2 && MoveLayerDown[0] == ReportTag.StrQuote && MoveLayerDown[MoveLayerDown.Length - 1] == ReportTag.StrQuote)
+            if (MoveLayerDown.Length >= 2 && MoveLayerDown[0] == ReportTag.StrQuote && MoveLayerDown[MoveLayerDown.Length - 1] == ReportTag.StrQuote)
                 return MoveLayerDown.Substring(1, MoveLayerDown.Length - 2);
 
             return ClassType.ConvertString(MoveLayerDown, ref CountryRegion);

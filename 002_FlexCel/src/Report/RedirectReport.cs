@@ -615,7 +615,7 @@ namespace FlexCel.Report
                 FeatNeg.GetUnchecked(AssetPath, Ambient, 0, 0, DPLASource);
                 String SKPlacementPM = CascadeMode.GetBase(DPLASource.LazyGrid);
 
-                if (!TestInnerEnums(OptionType.NoCode, SKPlacementPM))
+                if (OptionType.NoCode != null && !TestInnerEnums(OptionType.NoCode, SKPlacementPM))
                 {
                     String[] SKPlacementPM1 = SKPlacementPM.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
                     // A single cell reference is allowed and merges that one cell, because the

@@ -143,9 +143,10 @@ namespace FlexCel.Report
                 {
                     RuntimeOS vdt = reportObj.ReplaceSelect(strDs, strExp);
                     dr = new CorpubPublish(HueFunction.TestQueryNotIn(reportObj), vdt.GetLoggerFor(data, reportObj.EmptyRecords, reportObj.DwMajor), data, new TXlsCellRange(1,1,1,1), strDs, CommonSteps.AddToDo, false, strDs, false);
-                    // Here data is dereferenced without a null test, unlike the row count branch
-                    // above.
-                    data.CacheHits.FieldRVA(dr);
+                    // As in the row count branch above, the dataset is cached only when data is
+                    // set.
+                    if (data != null)
+                        data.CacheHits.FieldRVA(dr);
                 }
             }
 

@@ -90,9 +90,9 @@ namespace FlexCel.Report
                 y = ma.ResolveAsType(SearchPane.AddScope(col));
             }
 
-            // The row is bounded by SwitchToken exclusively but the column by BrushWidth
-            // inclusively. Without a fallback, an out-of-range index still goes on to TestSize12.
-            if (x < 0 || x >= ma.SwitchToken || y < 0 || y > ma.BrushWidth)
+            // The row is bounded by SwitchToken exclusively and the column by BrushWidth
+            // exclusively. Without a fallback, an out-of-range index still goes on to TestSize12.
+            if (x < 0 || x >= ma.SwitchToken || y < 0 || y >= ma.BrushWidth)
             {
                 if (WithoutSuffix != null)
                 {

@@ -174,8 +174,8 @@ namespace FlexCel.Report
 				else nHide = 0;
 
 				nXlsAutofitMode = EventReference.AmbiguousMatch;
-				BuildHttpQuery(FlexCel.Core.FooWriter.DefaultFor(EscChar[2]).Trim(), ref nXlsAutofitMode, out nXlsMinWidth);
-				BuildHttpQuery(FlexCel.Core.FooWriter.DefaultFor(EscChar[3]).Trim(), ref nXlsAutofitMode, out nXlsMaxWidth);
+				BuildHttpQuery(FlexCel.Core.FooWriter.DefaultFor(EscChar[3]).Trim(), ref nXlsAutofitMode, out nXlsMinWidth);
+				BuildHttpQuery(FlexCel.Core.FooWriter.DefaultFor(EscChar[4]).Trim(), ref nXlsAutofitMode, out nXlsMaxWidth);
 			}
 			else if (FlexCel.Core.FeatureData.Serializer(sWidth, CultureInfo.InvariantCulture, out NewWidth))
 			{
@@ -563,13 +563,13 @@ namespace FlexCel.Report
 				try
 				{
 					if (SetBucketSize(_Manager, WatermarkText, IsPreserveSig, RootUrl, AnythingElse, Orientation)) continue;
-                    RecordCount++;
 
 					double CurrentAggValue;
                     object _NewVal;
 					_NewVal = ReduceDyn(_Manager, WatermarkText, IsPreserveSig, RootUrl, AnythingElse, Orientation);
 					
 					if (FlexCel.Core.FeatureData.CreationImpl(_NewVal)) continue;
+                    RecordCount++;
 					if (!FlexCel.Core.ShortParser.GetNextSmaller(_NewVal, out CurrentAggValue))
 					{				
 						Orientation.TransStart = FlexCel.Core.TFlxFormulaErrorValue.ErrNum;

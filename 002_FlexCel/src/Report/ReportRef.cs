@@ -149,7 +149,7 @@ namespace FlexCel.Report
 			// Column formats are copied when asked for, or when a column insert did not take full
 			// columns.
 			if (RequestId || (NoDefaultValue == TFlxInsertMode.ShiftColRight && (HasFields.Top > 1 || HasFields.Bottom < FlxConsts.Max_Rows + 1)))
-					Palette.CopyColFormats(IsFooBarred, IsFooBarred.ActiveSheet, HasFields.Left, Counter8, HasFields.ColCount);
+					Palette.CopyColFormats(IsFooBarred, IsFooBarred.ActiveSheet, HasFields.Left, Counter8 + Lowercase.Ensures, HasFields.ColCount);
 
 			if (StateExpandUp || (NoDefaultValue == TFlxInsertMode.ShiftRowDown && (HasFields.Left > 1 || HasFields.Right < FlxConsts.Max_Columns + 1)))
 			{

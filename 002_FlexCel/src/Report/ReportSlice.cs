@@ -112,9 +112,9 @@ namespace FlexCel.Report
 					c = ActionLog.DisableAsync(ActionLog.Listen(Xls, Params[0], ref FmlaPos), Xls, Names, FmlaPos, MasterList, Report);
 				}
 
-				// The aspect ratio is parsed with the current culture, so the decimal separator
-				// follows the machine's locale.
-				g = Convert.ToDouble(Params[1].ToString(), CultureInfo.CurrentCulture);
+				// The aspect ratio is parsed with the invariant culture, so the decimal separator
+				// does not depend on the machine's locale.
+				g = Convert.ToDouble(Params[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 			return new ImgSizeValue(TagText.ToString(), Parent, d, g, b, c);

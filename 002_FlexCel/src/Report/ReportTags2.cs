@@ -71,9 +71,9 @@ namespace FlexCel.Report
 					firstExpression = RecType.GetInterceptor(RecType.LengthIs60(xls, parts[0], ref paramPos), xls, binder, paramPos, pull, report);
 				}
 
-				// The second value is parsed with the current culture, unlike the row and column
-				// tags, so the decimal separator depends on the machine running the report.
-				secondValue = Convert.ToDouble(parts[1].ToString(), CultureInfo.CurrentCulture);
+				// The second value is parsed with the invariant culture, like the row and column
+				// tags, so the decimal separator does not depend on the machine running the report.
+				secondValue = Convert.ToDouble(parts[1].ToString(), CultureInfo.InvariantCulture);
             }
 
 			return new ImgSizeTag(tagText.ToString(), value, firstValue, secondValue, isAuto, firstExpression);

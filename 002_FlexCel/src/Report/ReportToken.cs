@@ -62,10 +62,10 @@ namespace FlexCel.Report
 					DotEvents = DenialReason.EnsureSize(DenialReason.GroupEquals(Jobgroup, Subargs[0], ref ColSpecifier), Jobgroup, NumberOfErrors, ColSpecifier, ExampleText, MaxLevel);
 				}
 				
-				// The second part is converted with the current culture rather than the invariant
-				// one. A non-numeric value throws here, at parse time, and not later when the
+				// The second part is converted with the invariant culture. A non-numeric value
+				// throws here, at parse time, and not later when the
 				// report runs.
-				InstanceName = Convert.ToDouble(Subargs[1].ToString(), CultureInfo.CurrentCulture);
+				InstanceName = Convert.ToDouble(Subargs[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 			return new TwoExtension(Callstack.ToString(), CursorIds, EscapesRequested, InstanceName, ResetTimeTimedOut, DotEvents);

@@ -175,8 +175,11 @@ namespace FlexCel.Report
                 {
                     AccountStrings SeekAndResponse = Sparkplugs.NewLines1(AbortError, Proto);
                     Rows = new UpdateResult(SuperKlass.SkipValue(Sparkplugs), SeekAndResponse.TestOneString(SpaWaxing, Sparkplugs.IsArgb, Sparkplugs.MaxChars), SpaWaxing, new TXlsCellRange(1, 1, 1, 1), AbortError, MvxFullBinding.BufferManager, false, AbortError, false);
-                    // Unlike the row-count branch, SpaWaxing is not null-checked here before use.
-                    SpaWaxing.AgeSpecified.DoSecondPhase(Rows);
+                    // As in the row-count branch, SpaWaxing is null-checked here before use.
+                    if (SpaWaxing != null)
+                    {
+                        SpaWaxing.AgeSpecified.DoSecondPhase(Rows);
+                    }
                 }
             }
 

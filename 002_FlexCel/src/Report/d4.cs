@@ -389,7 +389,7 @@ namespace FlexCel.Report
 	{
 		private readonly List<VirtualDataTableState> States;
 		private readonly StartOption[] ColumnStates;
-		private readonly int FRowCount;
+		private int FRowCount;
 
 		public RgbaFunction(VirtualDataTable table, List<VirtualDataTable> tables, string tableName, TMasterDetailLink[] fields, TSplitLink totalPages): base(table)
 		{
@@ -504,7 +504,7 @@ namespace FlexCel.Report
 				States[i].MoveMasterRecord(masterFields,totalPages);
 			}
 
-			MaxRowCount();
+			FRowCount = MaxRowCount();
 		}
 
 		/// <summary>

@@ -27,7 +27,7 @@ namespace FlexCel.Report
 	{
 		private readonly List<VirtualDataTableState> States;
 		private readonly ClientBase[] ColumnStates;
-		private readonly int MaxRowCount;
+		private int MaxRowCount;
 
 		public RootContext(VirtualDataTable aTableData, List<VirtualDataTable> aTables, string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink) :base(aTableData)
 		{
@@ -139,7 +139,7 @@ namespace FlexCel.Report
 			for (int t = 0; t < States.Count; t++)
 				States[t].MoveMasterRecord(aMasterDetailLinks, aSplitLink);
 
-			CalcMaxRowCount();
+			MaxRowCount = CalcMaxRowCount();
 		}
 
 		/// <summary>

@@ -12,7 +12,7 @@ namespace FlexCel.Report
 	{
 		private readonly List<VirtualDataTableState> states;
 		private readonly TypePool[] cols;
-        private readonly int maxRowCount;
+        private int maxRowCount;
         public TMultiColumnDataTableState(VirtualDataTable Parent, List<VirtualDataTable> states, string Filter, TMasterDetailLink[] Params, TSplitLink MasterFields)
             : base(Parent)
         {
@@ -118,7 +118,7 @@ namespace FlexCel.Report
             }
 
             //states can have different row counts (unless it is a master detail relationship, and this makes gettin values very hard.
-			GetMaxRowCount();
+			maxRowCount = GetMaxRowCount();
         }
 
         public override int FilteredRowCount(TMasterDetailLink[] masterDetailLinks)

@@ -262,7 +262,7 @@ namespace FlexCel.Report
 				_VT[i].MoveMasterRecord(filterList, masterLink);
 			}
 
-            GetMaxRowCount();
+            _rowCount = GetMaxRowCount();
 		}
 
 		public override int FilteredRowCount(TMasterDetailLink[] FilterList)

@@ -121,7 +121,7 @@ internal class VBDemo: VirtualDataTableState
 		for (int I = 0; I < FTables.Count; I++)
 			FTables[I].MoveMasterRecord(aMasterDetailLinks, aSplitLink);
 
-		MaxRowCount();
+		FRowCount = MaxRowCount();
 		}
 
 	public override int FilteredRowCount(TMasterDetailLink[] aMasterDetailLinks)

@@ -658,12 +658,12 @@ namespace FlexCel.Report
 		{
 			States = new List<VirtualDataTableState>(tables.Count);
 			Columns = columns;
-			RecalcCount();
 
 			for (int i = 0; i < tables.Count; i++)
 			{
 				States.Add(tables[i].CreateState(prefix, fields, totalPages));
 			}
+			RecalcCount();
 		}
 
 		public override int RowCount
@@ -727,7 +727,8 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			States[0].GetChangesTo();
+			while (CurrentTable < States.Count - 1 && States[CurrentTable].RowCount == 0) CurrentTable++;
+			States[CurrentTable].GetChangesTo();
 			UpdateCurrentColumns();
 		}
 

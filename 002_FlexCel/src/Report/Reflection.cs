@@ -502,13 +502,13 @@ namespace FlexCel.Report
             DataStates = new List<VirtualDataTableState>(DataTables.Count);
             Columns = SourceColumns;
 
-            // This runs before any member state is added, so TotalRowCount is zero right after
-            // construction, until MoveMasterRecord calls CalcRowCount again.
-            CalcRowCount();
             for (int i = 0; i < DataTables.Count; i++)
             {
                 DataStates.Add(DataTables[i].CreateState(Sort, Masters, SplitLink));
             }
+            // This runs after the member states are added, and MoveMasterRecord calls
+            // CalcRowCount again.
+            CalcRowCount();
         }
 
         #endregion
@@ -575,9 +575,10 @@ namespace FlexCel.Report
         override public void MoveFirst()
         {
             CurrentTable = 0;
-            // Starts from the first member table and rebuilds the map, since the previous pass can
-            // have ended on another table.
-            DataStates[0].SetToolTip();
+            // Starts from the first member table with rows and rebuilds the map, since the previous
+            // pass can have ended on another table.
+            while (CurrentTable < DataStates.Count - 1 && DataStates[CurrentTable].RowCount == 0) CurrentTable++;
+            DataStates[CurrentTable].SetToolTip();
             UpdateColumnMap();
         }
 

@@ -25,14 +25,12 @@ namespace FlexCel.Report
         {
             TableStates = new List<VirtualDataTableState>(dataTables.Count);
             this.Columns = columns;
-            // Runs before any child state is added, so the count is 0 until MoveMasterRecord
-            // recalculates it.
-            CalcRowCount();
-
             for (int i = 0; i < dataTables.Count; i++)
             {
                 TableStates.Add(dataTables[i].CreateState(recordNameSpace, masterDetailLinks, masterLinkType));
             }
+            // Runs after the child states are added; MoveMasterRecord recalculates it.
+            CalcRowCount();
         }
 
         public override int RowCount
@@ -99,9 +97,10 @@ namespace FlexCel.Report
         public override void MoveFirst()
         {
             CurrentTable = 0;
-            // Only the first table is reset; CurrentTable restarts at 0 whatever was visited
-            // before.
-            TableStates[0].TestPercentage();
+            // Empty tables at the start are passed over and the first table with rows is reset;
+            // CurrentTable restarts there whatever was visited before.
+            while (CurrentTable < TableStates.Count - 1 && TableStates[CurrentTable].RowCount == 0) CurrentTable++;
+            TableStates[CurrentTable].TestPercentage();
             UpdateCurrentTableColumns();
         }
 

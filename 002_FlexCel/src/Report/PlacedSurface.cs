@@ -20,15 +20,15 @@ namespace FlexCel.Report
         public PlacedSurface(VirtualDataTable aTableData, CV_prmode[] aColumns, List<VirtualDataTable> aTables, string sort, TMasterDetailLink[] masterDetailLinks, TSplitLink splitLink)
         : base(aTableData)
         {
-            // The row count is summed before any state is added, so it is zero until
-            // MoveMasterRecord recalculates it.
+            // The row count is summed after the states are added, and MoveMasterRecord
+            // recalculates it.
             this.TableStates = new List<VirtualDataTableState>( aTables.Count );
             this.Columns = aColumns;
-            CalcRowCount();
             for( int t = 0; t < aTables.Count; t++ )
             {
                 this.TableStates.Add(aTables[t].CreateState(sort, masterDetailLinks, splitLink));
             }
+            CalcRowCount();
         }
 
         /* Properties */
@@ -91,7 +91,8 @@ namespace FlexCel.Report
         {
             // Assumes at least one table; with none, TableStates[0] throws.
             CurrentTable = 0;
-            TableStates[0].LoadMenu();
+            while (CurrentTable < TableStates.Count - 1 && TableStates[CurrentTable].RowCount == 0) CurrentTable++;
+            TableStates[CurrentTable].LoadMenu();
             UpdateColumnMap();
         }
 

@@ -20,10 +20,10 @@ namespace FlexCel.Report
 		{
 			States = new List<VirtualDataTableState>(aTables.Count);
 			Columns = aColumns;
-			CalcRowCount(); 
 
 			for (int i = 0; i < aTables.Count; i++)
 				States.Add(aTables[i].CreateState(aSort, aMasterDetailLinks, aSplitLink));
+			CalcRowCount(); 
 		}
 		public override int RowCount
 		{
@@ -89,7 +89,8 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			States[0].EscapeTest();
+			while (CurrentTable < States.Count - 1 && States[CurrentTable].RowCount == 0) CurrentTable++;
+			States[CurrentTable].EscapeTest();
 			UpdateCurrentColumns(); 
 
 		}

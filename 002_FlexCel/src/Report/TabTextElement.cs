@@ -100,7 +100,8 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			States[0].SetException();
+			while (CurrentTable < States.Count - 1 && States[CurrentTable].RowCount == 0) CurrentTable++;
+			States[CurrentTable].SetException();
 
 			LoadCurrentColumnMap();
 		}

@@ -208,7 +208,8 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			States[0].CheckChecksum();
+			while (CurrentTable < States.Count - 1 && States[CurrentTable].RowCount == 0) CurrentTable++;
+			States[CurrentTable].CheckChecksum();
 			UpdateColumnMap();
 
 		}

@@ -91,7 +91,8 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			TableStates[0].TryReadPrev();
+			while (CurrentTable < TableStates.Count - 1 && TableStates[CurrentTable].RowCount == 0) CurrentTable++;
+			TableStates[CurrentTable].TryReadPrev();
 			UpdateColumnMap();
 		}
 

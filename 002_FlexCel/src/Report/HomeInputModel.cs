@@ -508,7 +508,8 @@ namespace FlexCel.Report
 			// The column map must be rebuilt for the first source, because the merged column order
 			// differs from each source's own order.
 			currentTable = 0;
-			tableStates[0].MoveFirst();
+			while (currentTable < tableStates.Count - 1 && tableStates[currentTable].RowCount == 0) currentTable++;
+			tableStates[currentTable].MoveFirst();
 			UpdateColumnMap();
 		}
 

@@ -213,8 +213,9 @@ namespace FlexCel.Report
                 table.Columns.Add(ColsQ[i]);
             }
             // With a primary key over every column, LoadDataRow updates an existing row whose key
-            // matches instead of adding a second one.
-            table.PrimaryKey = ColsQ;
+            // matches instead of adding a second one. Key columns cannot hold DBNull, so the key is
+            // only set when no source column allows it.
+            if (Array.TrueForAll(sourceColumns, c => !c.AllowDBNull)) table.PrimaryKey = ColsQ;
         }
 
         private static bool SameValue(object value1, object value2, DataTable table)

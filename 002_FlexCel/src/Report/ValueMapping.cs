@@ -215,7 +215,7 @@ namespace FlexCel.Report
                 DataColumn newColumn = newColumns[i] = new DataColumn(ActualColumn.ColumnName, ActualColumn.DataType, ActualColumn.Expression, ActualColumn.ColumnMapping);
                 BlobString.Columns.Add(newColumn);
             }
-            BlobString.PrimaryKey = newColumns;
+            if (Array.TrueForAll(OptionIndex, c => !c.AllowDBNull)) BlobString.PrimaryKey = newColumns;
         }
 
         private static bool GetBit(object Intents, object MaximumAge, DataTable IfToken)

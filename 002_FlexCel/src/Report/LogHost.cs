@@ -246,7 +246,8 @@ namespace FlexCel.Report
 
         /// <summary>
         /// Adds copies of the key columns and makes them all the primary key, so LoadDataRow can
-        /// find a row by key.
+        /// find a row by key. Primary key columns cannot hold DBNull, so the key is only set when
+        /// no source column allows it.
         /// </summary>
         private static void AppendRules(DataColumn[] AutoCrop, DataTable OpenRecent)
         {
@@ -257,7 +258,7 @@ namespace FlexCel.Report
                 keys[i] = new DataColumn(c.ColumnName, c.DataType, string.Empty, c.ColumnMapping);
                 OpenRecent.Columns.Add(keys[i]);
             }
-            OpenRecent.PrimaryKey = keys;
+            if (Array.TrueForAll(AutoCrop, c => !c.AllowDBNull)) OpenRecent.PrimaryKey = keys;
         }
 
         /// <summary>

@@ -196,7 +196,7 @@ namespace FlexCel.Report
 			// With the key columns as primary key, LoadDataRow updates a row with a matching key
 			// instead of adding a second one. This catches equal keys that the adjacent check
 			// missed.
-			aTarget.PrimaryKey = ToCreate;
+			if (Array.TrueForAll(aColumns, c => !c.AllowDBNull)) aTarget.PrimaryKey = ToCreate;
 		}
 
 		/// <summary>

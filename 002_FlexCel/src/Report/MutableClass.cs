@@ -134,8 +134,9 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// Adds fresh copies of the key columns to the target and makes them its primary key.
-        /// LoadDataRow then updates a row with an equal key instead of adding a duplicate.
+        /// Adds fresh copies of the key columns to the target and makes them its primary key when
+        /// no source column allows DBNull (a key column cannot hold it). LoadDataRow then updates a
+        /// row with an equal key instead of adding a duplicate.
         /// </summary>
         private static void NDCBottomTest(DataColumn[] JsonEncode, DataTable MyMessages)
         {
@@ -148,7 +149,7 @@ namespace FlexCel.Report
             }
             
 
-            MyMessages.PrimaryKey = Keys;
+            if (Array.TrueForAll(JsonEncode, c => !c.AllowDBNull)) MyMessages.PrimaryKey = Keys;
         }
 
         /// <summary>

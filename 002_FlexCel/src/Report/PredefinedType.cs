@@ -230,7 +230,7 @@ namespace FlexCel.Report
 			}
 			// With these columns as primary key, LoadDataRow updates a row whose key is already
 			// present instead of adding a duplicate.
-			table.PrimaryKey = originalColumns;
+			if (Array.TrueForAll(columns, c => !c.AllowDBNull)) table.PrimaryKey = originalColumns;
 		}
 
 		private static bool SameValue(object previous, object current, DataTable table)

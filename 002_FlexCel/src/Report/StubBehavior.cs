@@ -164,8 +164,8 @@ namespace FlexCel.Report
                 {
                     ret.Locale = IteratorClass.Locale;
                     ret.CaseSensitive = IteratorClass.CaseSensitive;
-                    // The key columns also become the primary key, so LoadDataRow below inserts by
-                    // key.
+                    // The key columns also become the primary key when none of them allows DBNull,
+                    // so LoadDataRow below inserts by key.
                     MergeEnd(cols, ret);
                     using (DataView dv = new DataView(IteratorClass, string.Empty, sort, DataViewRowState.CurrentRows))
 					{
@@ -225,7 +225,7 @@ namespace FlexCel.Report
 				newCols[i] = new DataColumn(c.ColumnName, c.DataType, c.Expression, c.ColumnMapping);
 				SortDirection.Columns.Add(newCols[i]);
 			}
-			SortDirection.PrimaryKey = newCols;	
+			if (Array.TrueForAll(AfterMap, c => !c.AllowDBNull)) SortDirection.PrimaryKey = newCols;	
 		}
 
 		/// <summary>

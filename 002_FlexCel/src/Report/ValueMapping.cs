@@ -86,7 +86,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTable FilterData(string Member4, string CCFormat)
 		{
-			if (string.IsNullOrEmpty(CCFormat)) return new ValueMapping(Member4, this, StateDeleted, false);
+			if (string.IsNullOrEmpty(CCFormat)) return new ValueMapping(Member4, this, StateDeleted, false, TablePrefix);
 
 			DataTable Target = null;
 			try

@@ -85,7 +85,7 @@ namespace FlexCel.Report
 		{
             // An empty filter wraps the same table without taking ownership, so disposing the
             // result leaves the shared table alive.
-            if (string.IsNullOrEmpty(Quality)) return new StubBehavior(AllowEmpty, this, IteratorClass, false); 
+            if (string.IsNullOrEmpty(Quality)) return new StubBehavior(AllowEmpty, this, IteratorClass, false, ServiceType); 
 
             DataTable FilteredData = null;
             try

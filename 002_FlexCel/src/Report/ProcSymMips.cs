@@ -128,7 +128,7 @@ namespace FlexCel.Report
 			// Shares the same DataTable with ownsData false, so disposing the result leaves the
 			// source table alone.
 			if (string.IsNullOrEmpty(rowFilter)) //no where, send a reference.
-				return new ProcSymMips(newDataName, this, IsAdded, false);
+				return new ProcSymMips(newDataName, this, IsAdded, false, Coloring);
 				
 			DataTable tbl = null;
 			try

@@ -703,9 +703,7 @@ namespace FlexCel.Report
 
         public void Dispose()
         {
-            // The loop visits KeyValuePair entries, which are never IDisposable, so no stored
-            // range is disposed here.
-            foreach (object Value in this)
+            foreach (object Value in this.Values)
             {
                 var y = Value as IDisposable;
                 if (y != null) y.Dispose();

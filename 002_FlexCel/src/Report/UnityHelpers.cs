@@ -448,9 +448,7 @@ namespace FlexCel.Report
 
         public void Dispose()
 		{
-			// Enumerating the dictionary yields KeyValuePair values, which never implement
-			// IDisposable. The SourceFile values are never reached from this loop.
-			foreach (object o in this)
+			foreach (object o in this.Values)
 			{
 				IDisposable Po = o as IDisposable;
 				if (Po != null) Po.Dispose();

@@ -26,9 +26,7 @@ namespace FlexCel.Report
 
 		public void Dispose()
 		{
-			// Enumeration gives key/value pairs, which are not IDisposable, so these casts never
-			// succeed and the People values are never disposed here.
-			foreach(object Some in this)
+			foreach(object Some in this.Values)
 			{
 				IDisposable Yes = Some as IDisposable;
 				if (Yes != null) Yes.Dispose();

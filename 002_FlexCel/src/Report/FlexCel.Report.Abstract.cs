@@ -92,9 +92,7 @@ namespace FlexCel.Report
 
         public void Dispose()
         {
-            // Each element enumerated is a key/value pair, so this cast never finds an IDisposable
-            // and the values are not disposed here.
-            foreach(object v in this)
+            foreach(object v in this.Values)
             {
                 IDisposable disposable = v as IDisposable;
                 if (disposable!=null)disposable.Dispose();

@@ -33,8 +33,7 @@ namespace FlexCel.Report
         {
             foreach (System.Collections.Generic.KeyValuePair<int, Snippet> pair in this)
             {
-                // The KeyValuePair itself is boxed and tested, not the Snippet value inside it.
-                object item = pair;
+                object item = pair.Value;
                 IDisposable d = item as IDisposable;
                 if (d != null) d.Dispose();
             }

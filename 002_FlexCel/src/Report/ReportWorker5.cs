@@ -165,10 +165,10 @@ namespace FlexCel.Report
 				j = c.GetHistory(PartitionKind.FileHandler(o));
 			}
 
-			// The row must be in 0 to RouteResolver-1 and the column in 0 to Version1. Outside
+			// The row must be in 0 to RouteResolver-1 and the column in 0 to Version1-1. Outside
 			// that range, the optional fourth argument is returned instead of reading the dataset.
 			// Without a fourth argument, the read goes ahead with the out-of-range indices.
-			if (i < 0 || i >= c.RouteResolver || j < 0 || j > c.Version1)
+			if (i < 0 || i >= c.RouteResolver || j < 0 || j >= c.Version1)
 			{
 				if (Unwrappers != null)
 				{

@@ -74,7 +74,7 @@ namespace FlexCel.Report
 
 			// Out-of-range row or column only uses the fallback value when one was given; without
 			// it the lookup below still runs with the bad indexes.
-			if (R1C < 0 || R1C >= Ct.ApiVersion || MapFactory < 0 || MapFactory > Ct.UniqueKey)
+			if (R1C < 0 || R1C >= Ct.ApiVersion || MapFactory < 0 || MapFactory >= Ct.UniqueKey)
 			{
 				if (NonceLength != null)
 				{

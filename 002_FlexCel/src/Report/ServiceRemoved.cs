@@ -92,7 +92,7 @@ namespace FlexCel.Report
 
             // Outside the range the default value is returned if one was given; without one the
             // read goes ahead with the out-of-range position.
-            if (TheRow < 0 || TheRow >= RecordSetNest.CurrentPC || FieldIndex < 0 || FieldIndex > RecordSetNest.CreateStream)
+            if (TheRow < 0 || TheRow >= RecordSetNest.CurrentPC || FieldIndex < 0 || FieldIndex >= RecordSetNest.CreateStream)
             {
                 if (this.SequencePoint != null)
                 {

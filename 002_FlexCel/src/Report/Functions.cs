@@ -264,9 +264,9 @@ namespace FlexCel.Report
 					if (colValue is double) colIndex = Convert.ToInt32(colValue, CultureInfo.CurrentCulture);
 			else colIndex = table.TestSave(FileTable.FindVariable(colValue)); 
 					// Out-of-range row or column uses the default value only when one was given;
-					// without a default the lookup still goes to the table with the bad index. The
-					// column test uses ">" against its limit while the row test uses ">=".
-					if (rowIndex < 0 || rowIndex >= table.TimeMillis || colIndex < 0 || colIndex > table.IsRecording)
+					// without a default the lookup still goes to the table with the bad index. Both
+					// the row and the column test use ">=" against their limits.
+					if (rowIndex < 0 || rowIndex >= table.TimeMillis || colIndex < 0 || colIndex >= table.IsRecording)
 			{
 						if (defaultValue != null)
 				{

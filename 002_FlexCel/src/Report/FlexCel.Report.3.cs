@@ -77,9 +77,9 @@ namespace FlexCel.Report
 			if (OutputModelId is double) ModeId = Convert.ToInt32(OutputModelId, CultureInfo.CurrentCulture);
 			else ModeId = CurrentModel.PortInUse(CustomLanguage.GetSecondaries(OutputModelId));
 
-			// The row index range is half-open (must be below RequestedScope), but the column
-			// index may equal HandlerFactory; both bounds are checked before any lookup.
-			if (ModelIdNum < 0 || ModelIdNum >= CurrentModel.RequestedScope || ModeId < 0 || ModeId > CurrentModel.HandlerFactory)
+			// The row and column index ranges are half-open (below RequestedScope and
+			// HandlerFactory); both bounds are checked before any lookup.
+			if (ModelIdNum < 0 || ModelIdNum >= CurrentModel.RequestedScope || ModeId < 0 || ModeId >= CurrentModel.HandlerFactory)
 				if (DefaultValue != null)
 				{
 					Result.Visitor = DefaultValue;

@@ -63,9 +63,8 @@ namespace FlexCel.Report
 			else colToUse = LocalType.BeginLoadState(RoundFixture.MakeTreeNode(colValue));
 
 			// Out-of-range indexes give the fallback when one exists; without one, the read goes
-			// ahead with the bad indexes. Note that the row bound excludes the last value but the
-			// column bound includes it.
-			if (rowToUse < 0 || rowToUse >= LocalType.Lastname || colToUse < 0 || colToUse > LocalType.Verifier)
+			// ahead with the bad indexes. Both the row and the column bound exclude the last value.
+			if (rowToUse < 0 || rowToUse >= LocalType.Lastname || colToUse < 0 || colToUse >= LocalType.Verifier)
 			{
 				if (ReturnTo != null)
 				{

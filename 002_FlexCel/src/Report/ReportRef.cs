@@ -153,8 +153,8 @@ namespace FlexCel.Report
 
 			if (StateExpandUp || (NoDefaultValue == TFlxInsertMode.ShiftRowDown && (HasFields.Left > 1 || HasFields.Right < FlxConsts.Max_Columns + 1)))
 			{
-				// Bottom is exclusive here, matching the n-1 rows that were inserted.
-				for (int r = HasFields.Top; r < HasFields.Bottom; r++)
+				// Bottom is inclusive here: every row of the range is copied.
+				for (int r = HasFields.Top; r <= HasFields.Bottom; r++)
 				{
 					// Empty rows keep the destination's own height and format.
 					if (IsFooBarred.IsEmptyRow(r)) continue;

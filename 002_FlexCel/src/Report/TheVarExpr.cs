@@ -127,8 +127,8 @@ namespace FlexCel.Report
 
             if (FCopyRowFormats || (DateTime1 == TFlxInsertMode.ShiftRowDown && (useRange.Left > 1 || useRange.Right < FlxConsts.Max_Columns + 1)))
             {
-                // Stops before Bottom, so the last source row gets no height or format copied.
-                for (int i = useRange.Top; i < useRange.Bottom; i++)
+                // Bottom included, so the last source row gets its height and format copied too.
+                for (int i = useRange.Top; i <= useRange.Bottom; i++)
                 {
                     if (!dataWb.IsEmptyRow(i))
                     {

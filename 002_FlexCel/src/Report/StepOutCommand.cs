@@ -419,9 +419,9 @@ namespace FlexCel.Report
 
             if (AskArguments || (ILRanges == TFlxInsertMode.ShiftRowDown && (Inches.Left > 1 || Inches.Right < FlxConsts.Max_Columns + 1)))
             {
-                // The loop stops before Bottom, so the last row of the range gets no row
-                // formatting here.
-                for (int i = Inches.Top; i < Inches.Bottom; i++)
+                // The loop includes Bottom, so the last row of the range gets its row formatting
+                // too.
+                for (int i = Inches.Top; i <= Inches.Bottom; i++)
                 {
                     if (!AllModes.IsEmptyRow(i))
                     {

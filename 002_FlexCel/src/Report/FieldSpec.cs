@@ -1023,10 +1023,10 @@ namespace FlexCel.Report
 			}
 
 			// Row formats are copied when this is requested, or when a row shift inserts less than
-			// full-width rows. The bottom row is not copied.
+			// full-width rows. The bottom row is copied too.
 			if (DbTransaction || HasEquals == TFlxInsertMode.ShiftRowDown && (contextEnabled.Left > 1 || contextEnabled.Right < FlxConsts.Max_Columns + 1))
 			{
-				for (int r = contextEnabled.Top; r < contextEnabled.Bottom; r++)
+				for (int r = contextEnabled.Top; r <= contextEnabled.Bottom; r++)
 				{
 					if (ConfigUrl.IsEmptyRow(r)) continue;
 					// The source row is mapped to the target by its offset. For example, source

@@ -156,9 +156,9 @@ namespace FlexCel.Report
             if (CloseTypes ||
                 Values == TFlxInsertMode.ShiftRowDown && (CompensateId.Left > 1 || CompensateId.Right < FlxConsts.Max_Columns + 1))
             {
-                // The upper bound is exclusive, so the range's last row never has its row settings
-                // copied, which matches the row left out when inserting.
-                for (int Row = CompensateId.Top; Row < CompensateId.Bottom; Row++)
+                // The upper bound is inclusive, so the range's last row has its row settings copied
+                // too.
+                for (int Row = CompensateId.Top; Row <= CompensateId.Bottom; Row++)
                 {
                     if (!AutoIndexId.IsEmptyRow(Row))
                     {

@@ -182,8 +182,8 @@ namespace FlexCel.Report
 
 			if (Cres2 || ((KeepConnection == TFlxInsertMode.ShiftRowDown) && (FirstChild.Left > 1 || FirstChild.Right < (FlxConsts.Max_Columns + 1))))
 			{
-				// The last row of the name is left out, matching the rows inserted above.
-				for (int f = FirstChild.Top; f < FirstChild.Bottom; f++)
+				// Every row of the name is copied, the last one included.
+				for (int f = FirstChild.Top; f <= FirstChild.Bottom; f++)
 				{
 					if (!QueryOperators.IsEmptyRow(f))
 					{

@@ -179,8 +179,8 @@ namespace FlexCel.Report
 
 			if (this.shiftRows || (this.HasConstant == TFlxInsertMode.ShiftRowDown && (range.Left > 1 || range.Right < FlxConsts.Max_Columns + 1)))
 			{
-                // The last row is excluded, matching the height of the rows inserted above.
-                for (int i = range.Top; i < range.Bottom; i++)
+                // The last row is included, so every row of the pasted range gets its height.
+                for (int i = range.Top; i <= range.Bottom; i++)
                 {
                     if (!sxls.IsEmptyRow(i))
                     {

@@ -116,8 +116,8 @@ namespace FlexCel.Report {
 
             if (copyRowFormats || VerticalOffset == TFlxInsertMode.ShiftRowDown && (ToInsert.Left > 1 || ToInsert.Right < FlxConsts.Max_Columns + 1))
             {
-                // The last template row is excluded here.
-                for (int i = ToInsert.Top; i < ToInsert.Bottom; i++)
+                // The last template row is included here.
+                for (int i = ToInsert.Top; i <= ToInsert.Bottom; i++)
                 {
                     if (!mainWorkbook.IsEmptyRow(i))
                     {

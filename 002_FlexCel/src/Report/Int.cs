@@ -181,8 +181,8 @@ namespace FlexCel.Report
 
 			if (ArgLocals || (AsBsonSymbol == TFlxInsertMode.ShiftRowDown && (TheCookie.Left > 1 || TheCookie.Right < FlxConsts.Max_Columns + 1)))
 			{
-				// The last row of the range is not included in this loop.
-				for (int R = TheCookie.Top; R < TheCookie.Bottom; R++)
+				// The last row of the range is included in this loop.
+				for (int R = TheCookie.Top; R <= TheCookie.Bottom; R++)
 				{
 					if (!CurrentProcess.IsEmptyRow(R))
 					{

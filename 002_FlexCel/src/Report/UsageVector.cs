@@ -128,8 +128,8 @@ namespace FlexCel.Report
 			// already span every column.
 			if (InternalHttp || CreatedForm == TFlxInsertMode.ShiftRowDown && (PurgeStorage.Left > 1 || PurgeStorage.Right < FlxConsts.Max_Columns + 1))
 			{
-				// The last row is left out, the same off-by-one as the inserted range.
-				for (int i = PurgeStorage.Top; i < PurgeStorage.Bottom; i++)
+				// The last row is included.
+				for (int i = PurgeStorage.Top; i <= PurgeStorage.Bottom; i++)
 				{
 					if (!Artist.IsEmptyRow(i))
 					{

@@ -111,8 +111,8 @@ namespace FlexCel.Report
 			    Results.CopyColFormats (Source, Source.ActiveSheet, Origin.Left, Signum, Origin.ColCount);
 			if (ProxyModule || (DBUserName == TFlxInsertMode.ShiftRowDown && (Origin.Left > 1 || Origin.Right < FlxConsts.Max_Columns + 1)))
 			{
-				// Bottom is exclusive here, matching the one-row-shorter source range above.
-				for (int Row = Origin.Top; Row < Origin.Bottom; Row++)
+				// Bottom is inclusive here: every row of the source range is copied.
+				for (int Row = Origin.Top; Row <= Origin.Bottom; Row++)
 				{
 					if (!Source.IsEmptyRow(Row))
 					{

@@ -124,8 +124,8 @@ namespace FlexCel.Report
 			}
 			if (this.growRow || FontFamily == TFlxInsertMode.ShiftRowDown && (rect.Left > 1 || rect.Right < FlxConsts.Max_Columns + 1))
 			{
-				// The last row of rect is excluded.
-				for (int rowNum = rect.Top; rowNum < rect.Bottom; rowNum++)
+				// The last row of rect is included.
+				for (int rowNum = rect.Top; rowNum <= rect.Bottom; rowNum++)
 				{
 					if (!sourceFile.IsEmptyRow(rowNum))
 					{

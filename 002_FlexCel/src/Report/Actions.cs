@@ -207,9 +207,9 @@ namespace FlexCel.Report
 
 			if (this.Device || (this.ExitKindToken == TFlxInsertMode.ShiftRowDown && (HttpResponse.Left > 1 || HttpResponse.Right < FlxConsts.Max_Columns + 1)))
 			{
-				// The last row is the blank marker and is skipped. Empty template rows keep the
+				// Every row is copied, the last one included. Empty template rows keep the
 				// destination row's settings.
-				for (int r = HttpResponse.Top; r < HttpResponse.Bottom; r++)
+				for (int r = HttpResponse.Top; r <= HttpResponse.Bottom; r++)
 				{
 					if (TextViewState.IsEmptyRow(r)) continue;
 					int DesRow = r - HttpResponse.Top + this.FakeEvents + DataUnitType.ValidHmac;

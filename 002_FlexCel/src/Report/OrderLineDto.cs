@@ -111,9 +111,9 @@ namespace FlexCel.Report
 			
 			if (copyRowFormats || SendFailureIn == TFlxInsertMode.ShiftRowDown && (rng.Left > 1 || rng.Right < FlxConsts.Max_Columns + 1))
 			{
-				// The last row is excluded (i < rng.Bottom), and empty source rows keep the
+				// The last row is included (i <= rng.Bottom), and empty source rows keep the
 				// destination's formats.
-				for (int i = rng.Top; i < rng.Bottom; i++)
+				for (int i = rng.Top; i <= rng.Bottom; i++)
 				{
 					if (!src.IsEmptyRow(i))
 					{

@@ -842,9 +842,9 @@ namespace FlexCel.Report
 
 			if (CopyRowFormats || (IsCancelled == TFlxInsertMode.ShiftRowDown && (IncludedRange.Left > 1 || IncludedRange.Right < FlxConsts.Max_Columns + 1)))
 			{
-				// The last row (Bottom) is left out here; only rows inside the range that actually
+				// The last row (Bottom) is included; only rows inside the range that actually
 				// hold settings are copied.
-				for (int i = IncludedRange.Top; i < IncludedRange.Bottom;  i++)
+				for (int i = IncludedRange.Top; i <= IncludedRange.Bottom;  i++)
 				{
 					if (!IncludedXls.IsEmptyRow(i))
 					{

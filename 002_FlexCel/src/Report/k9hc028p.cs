@@ -128,8 +128,8 @@ namespace FlexCel.Report
 
 			if (XmlNamespace || BodyOnly == TFlxInsertMode.ShiftRowDown && (TimeAcquiring.Left > 1 || TimeAcquiring.Right < FlxConsts.Max_Columns + 1))
 			{
-				// The bottom row of the name is not copied, matching the one-row-narrower insert.
-				for (int i = TimeAcquiring.Top; i < TimeAcquiring.Bottom; i++)
+				// The bottom row of the name is copied too.
+				for (int i = TimeAcquiring.Top; i <= TimeAcquiring.Bottom; i++)
 				{
 					if (ResponseNonce.IsEmptyRow(i)) continue;
 					int UserProfiles = i - TimeAcquiring.Top + TotalBytes + ContentToShow.DeclaredOnly;

@@ -91,6 +91,39 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void DistinctOverAColumnHoldingNullsKeepsOneNullRow()
+		{
+			DataTable orders = Data().Tables["Orders"];
+			orders.Rows.Add(4, DBNull.Value);
+			orders.Rows.Add(5, DBNull.Value);
+			Assert.Equal(3, Wrap(orders).GetDistinct("D", new[] { 1 }).CreateState("", NoMasters, null).RowCount);
+		}
+
+		[Fact]
+		public void AJoinOfDetailTablesIsAsLongAsItsLongestTableForEachMaster()
+		{
+			DataSet ds = Data();
+			VirtualDataTable orders = Wrap(ds.Tables["Orders"]);
+			VirtualDataTable lines = Wrap(ds.Tables["Lines"]);
+			Type t = typeof(VirtualDataTable).Assembly.GetType("FlexCel.Report.MongoUtils", true);
+			var join = (VirtualDataTable)Activator.CreateInstance(t, "Join", null, new[] { lines });
+
+			TRelation relation = orders.GetRelationWith(lines);
+			VirtualDataTableState master = orders.CreateState("", NoMasters, null);
+			var links = new[] { new TMasterDetailLink(master, relation.ParentColumns[0], lines.GetColumnName(relation.ChildColumns[0])) };
+			VirtualDataTableState detail = join.CreateState("", links, null);
+
+			var counts = new List<int>();
+			for (int i = 0; i < master.RowCount; i++)
+			{
+				MoveTo(master, i);
+				detail.MoveMasterRecord(links, null);
+				counts.Add(detail.RowCount);
+			}
+			Assert.Equal(new[] { 1, 0, 2 }, counts);
+		}
+
+		[Fact]
 		public void LegacyLookupFindsWhatTheCacheFinds()
 		{
 			VirtualDataTable orders = Wrap(Data().Tables["Orders"]);

@@ -117,7 +117,7 @@ namespace FlexCel.Report
 			// does not cover every row.
 			if (IncludeColFormats || (FavIcon == TFlxInsertMode.ShiftColRight && (Range.Top > 1 ||  Range.Bottom < FlxConsts.Max_Rows + 1))) 
 			{
-				Xls.CopyColFormats(SubReport, SubReport.ActiveSheet, Range.Left, FilterChain, Range.ColCount);
+				Xls.CopyColFormats(SubReport, SubReport.ActiveSheet, Range.Left, FilterChain + adapter.ArgumentNames, Range.ColCount);
 			}
 
 			if (IncludeRowFormats || (FavIcon == TFlxInsertMode.ShiftRowDown && (Range.Left > 1 ||  Range.Right < FlxConsts.Max_Columns + 1))) 

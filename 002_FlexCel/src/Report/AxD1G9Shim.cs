@@ -177,7 +177,7 @@ namespace FlexCel.Report
 			// a name that does not cover every row.
 			if (Browser || ((KeepConnection == TFlxInsertMode.ShiftColRight) && (FirstChild.Top > 1 || FirstChild.Bottom < (FlxConsts.Max_Rows + 1))))
 			{
-				IsNLogPresent.CopyColFormats(QueryOperators, QueryOperators.ActiveSheet, FirstChild.Left, DefaultSchema, FirstChild.ColCount);
+				IsNLogPresent.CopyColFormats(QueryOperators, QueryOperators.ActiveSheet, FirstChild.Left, DefaultSchema + AllNames.DoNotChange, FirstChild.ColCount);
 			}
 
 			if (Cres2 || ((KeepConnection == TFlxInsertMode.ShiftRowDown) && (FirstChild.Left > 1 || FirstChild.Right < (FlxConsts.Max_Columns + 1))))

@@ -111,7 +111,7 @@ namespace FlexCel.Report {
             // the sheet height.
             if (copyColFormats || VerticalOffset == TFlxInsertMode.ShiftColRight && (ToInsert.Top > 1 || ToInsert.Bottom < FlxConsts.Max_Rows + 1))
             {
-                xls.CopyColFormats(mainWorkbook, mainWorkbook.ActiveSheet, ToInsert.Left, IsSecondary, ToInsert.ColCount);
+                xls.CopyColFormats(mainWorkbook, mainWorkbook.ActiveSheet, ToInsert.Left, IsSecondary + offsets.ServerLock, ToInsert.ColCount);
             }
 
             if (copyRowFormats || VerticalOffset == TFlxInsertMode.ShiftRowDown && (ToInsert.Left > 1 || ToInsert.Right < FlxConsts.Max_Columns + 1))

@@ -120,7 +120,7 @@ namespace FlexCel.Report
 		{
 			if (this.growCol || FontFamily == TFlxInsertMode.ShiftColRight && (rect.Top > 1 || rect.Bottom < FlxConsts.Max_Rows + 1))
 			{
-				destinationFile.CopyColFormats(sourceFile, sourceFile.ActiveSheet, rect.Left, SetType, rect.ColCount);
+				destinationFile.CopyColFormats(sourceFile, sourceFile.ActiveSheet, rect.Left, SetType + displacement.ScrollExtent, rect.ColCount);
 			}
 			if (this.growRow || FontFamily == TFlxInsertMode.ShiftRowDown && (rect.Left > 1 || rect.Right < FlxConsts.Max_Columns + 1))
 			{

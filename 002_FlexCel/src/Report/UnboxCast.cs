@@ -81,7 +81,7 @@ namespace FlexCel.Report
 		/// </summary>
 		public override int FilteredRowCount(TMasterDetailLink[] Params)
 		{
-			if (Params.Length <= 0) return View.Count;
+			if (Params.Length <= 0) return View == null ? DataSource.Rows.Count : View.Count;
 			object[] keys = GetKeyValues(Params);
 			return View.FindRows(keys).Length;
 		}

@@ -61,7 +61,7 @@ namespace FlexCel.Report {
 
 		public override int FilteredRowCount(TMasterDetailLink[] masterDetailLinks)
 		{
-			if (masterDetailLinks.Length <= 0) return fullView.Count;
+			if (masterDetailLinks.Length <= 0) return fullView == null ? filteredTable.Rows.Count : fullView.Count;
 			object[] filterValues = GetFilterValues(masterDetailLinks);
 
 			return fullView.FindRows(filterValues).Length;

@@ -84,7 +84,7 @@ namespace FlexCel.Report
 
 		public override int FilteredRowCount(TMasterDetailLink[] masterDetailLinks)
 		{
-            if (masterDetailLinks.Length <= 0) return FilterView.Count;
+            if (masterDetailLinks.Length <= 0) return FilterView == null ? FilteredTable.Rows.Count : FilterView.Count;
 
             object[] key = GetMasterKey(masterDetailLinks);
             return FilterView.FindRows(key).Length;

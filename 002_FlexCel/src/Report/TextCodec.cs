@@ -48,7 +48,7 @@ namespace FlexCel.Report
             // aggregate.
             if (Where1 == null) MemberIndex = Morning.Morning.FetchChildren(Member);
 
-            return new TextCodec(Convert.ToString(Groups, CultureInfo.CurrentCulture), Referer, Morning, MemberIndex, Where1, Where2, Args[2].TestOneTwo(), Delimiter, TValueType.Aggregate);
+            return new TextCodec(Convert.ToString(Groups, CultureInfo.CurrentCulture), Referer, Morning, MemberIndex, Where1, Where2, Args[2] == null ? null : Args[2].TestOneTwo(), Delimiter, TValueType.Aggregate);
         }
 
         protected override void PercentEncode(int Databases, int IsRecording, int CartSuppliers, int NewMember, MvxStoreSetup CodeColumn)

@@ -55,7 +55,7 @@ namespace FlexCel.Report
                 GatesSample gs = new GatesSample();
                 RangeExpression.RunAndWait(row, col, 0, 0, gs);
                 string s = FlexCel.Core.ReactiveList.AuthCodePrompt(gs.ServerTooBusy);
-                if (!TryReadNamedRange(values.ButtonReset, s))
+                if (values.ButtonReset != null && !TryReadNamedRange(values.ButtonReset, s))
                 {
                     // The text is split on the range separator. "A1" merges one cell, and "A1:C3"
                     // merges from A1 through C3. Any other number of parts throws.

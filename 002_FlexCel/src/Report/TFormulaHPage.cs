@@ -496,7 +496,7 @@ namespace FlexCel.Report
 
                 // A name in the evaluated text is tried first, and only then is it read as a cell
                 // reference such as A1 or A1:B3.
-                if (!TryReadNamedRange(Values.FileReader, Range))
+                if (Values.FileReader != null && !TryReadNamedRange(Values.FileReader, Range))
                     {
                     string[] cout = Range.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
 

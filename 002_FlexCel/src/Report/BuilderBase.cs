@@ -46,7 +46,7 @@ namespace FlexCel.Report
 				// read as written; the row and column offsets are added only when merging.
 				NumLoBounds.ParseBuffer(MaxDistance, TypeCount, 0, 0, TempParams);
                 string NameExpr = LogEventInfo.CompareField(TempParams.AdoAdapter);
-				if (!InitializeAll(IsDebugEnabled.SwitchSection, NameExpr))
+				if (IsDebugEnabled.SwitchSection != null && !InitializeAll(IsDebugEnabled.SwitchSection, NameExpr))
 				{
 					// Accepts "A1" or "A1:B2"; a single cell gives a one-cell range with top-left
 					// equal to bottom-right.

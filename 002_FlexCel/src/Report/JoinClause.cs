@@ -56,7 +56,7 @@ namespace FlexCel.Report
 				string MergeCells = MetaWrapper.LogInternal(MergedData.Initobj);
 				// The evaluated text is tried as a range name first, and only then parsed as an
 				// address like "A1" or "A1:B3".
-				if (!GetNextNode(Sizable.HoverLogic, MergeCells))
+				if (Sizable.HoverLogic != null && !GetNextNode(Sizable.HoverLogic, MergeCells))
 				{
 					string[] MergeCellsRange = MergeCells.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
 					if (MergeCellsRange == null || (MergeCellsRange.Length != 2 && MergeCellsRange.Length !=1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, MergeCells);

@@ -50,7 +50,7 @@ namespace FlexCel.Report
 				// when merging.
 				RangeValue.ReferenceClass(Row, Col, 0, 0, Result);
 				string RangeText = FlexCel.Core.CustomLanguage.GetSecondaries(Result.Visitor);
-                if (!TryReadNamedRange(Values.AttachToByte, RangeText))
+                if (Values.AttachToByte != null && !TryReadNamedRange(Values.AttachToByte, RangeText))
                 {
                     // Splits on the range separator. "B2" alone gives a single-cell range, because
                     // c is reused for the bottom-right corner.

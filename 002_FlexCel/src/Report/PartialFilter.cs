@@ -48,7 +48,7 @@ namespace FlexCel.Report
                 // The name is resolved without row or column offsets.
                 Overloads.LessOrEqual(ListBox, FixedToken, 0, 0, Temp);
                 string TranslationKey = FlexCel.Core.ExplainPlan.ResolveForIL(Temp.ObjectDef);
-                if (!TestInt64(CaseToken.WriteDouble, TranslationKey))
+                if (CaseToken.WriteDouble != null && !TestInt64(CaseToken.WriteDouble, TranslationKey))
                 {
                     string[] Pieces = TranslationKey.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
                     // One piece means a single cell, so top-left and bottom-right coincide.

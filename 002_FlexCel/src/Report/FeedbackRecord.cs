@@ -56,7 +56,7 @@ namespace FlexCel.Report
 
 				// The value may be a named range, a single cell or a two-part range. A single cell
 				// merges only itself.
-				if (!TryReadNamedRange(writerData.DieMessage, id))
+				if (writerData.DieMessage != null && !TryReadNamedRange(writerData.DieMessage, id))
 				{
 					string[] mergeRangeAdds = id.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
 					if (mergeRangeAdds == null || (mergeRangeAdds.Length != 2 && mergeRangeAdds.Length != 1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, id);

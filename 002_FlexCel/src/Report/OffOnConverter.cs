@@ -53,7 +53,7 @@ namespace FlexCel.Report
 
 				string s = Native32.LastSearch2(stateAux.OnesComplement);
 				
-				if (!TryGetNamedRange(state.EndTimeOfDay, s))
+				if (state.EndTimeOfDay != null && !TryGetNamedRange(state.EndTimeOfDay, s))
 				{
 					string[] address = s.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
 					if (address == null || address.Length != 2 && address.Length != 1)

@@ -64,7 +64,7 @@ namespace FlexCel.Report
 
 					// The evaluated text is tried first as a named range. Otherwise it is parsed
 					// as "A1" or "A1:B2", and a single cell gives a one-cell range.
-					if (!TryGetNamedRange (Result.RequestPath, StrRef))
+					if (Result.RequestPath != null && !TryGetNamedRange (Result.RequestPath, StrRef))
 					{
 						string[] Parts = StrRef.Split(new char[]{TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep)});
 						if (Parts == null || (Parts.Length != 2 && Parts.Length != 1))

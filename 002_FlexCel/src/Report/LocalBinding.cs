@@ -46,7 +46,7 @@ namespace FlexCel.Report
 				OriginRange.CanBeVolatile(row, col, 0, 0, c);
 				string r = DtoChildObject.DetachDragDrop(c.Doers);
 
-                if (!TryReadNamedRange(nf.CorFunction, r))
+                if (nf.CorFunction != null && !TryReadNamedRange(nf.CorFunction, r))
                 {
                     // The evaluated text may be a name, a single cell such as "A1", or a range
                     // such as "A1:B3". A single cell makes the merge one cell wide and one cell

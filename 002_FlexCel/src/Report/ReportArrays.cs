@@ -243,7 +243,7 @@ namespace FlexCel.Report
 				TextMarker ItemModified = new TextMarker();
 				Hierarchy.ReceiveMessage(DateTimeField, MemberNames, 0, 0, ItemModified);
 				string c = SparkleConfig.GetColumnsTest(ItemModified.WriteLong);
-				if (!GetDatabase(ListDatabases.DefaultRadius2, c))
+				if (ListDatabases.DefaultRadius2 != null && !GetDatabase(ListDatabases.DefaultRadius2, c))
 				{
 					// The text must look like "A1" or "A1:B3". A single address makes bottom-right
 					// equal to top-left.

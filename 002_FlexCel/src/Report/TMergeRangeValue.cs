@@ -52,7 +52,7 @@ namespace FlexCel.Report
 				this.RangeExpression.UnclosedTest(Row, Col, 0, 0, sc);
 				string s = sc.ShouldHandle.Randomize();
 
-				if (!this.ReadNamedRange(Result.Decimal128, s))
+				if (Result.Decimal128 != null && !this.ReadNamedRange(Result.Decimal128, s))
 				{
 					string[] range = s.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
 					if (range == null || (range.Length != 1 && range.Length != 2))

@@ -53,7 +53,7 @@ namespace FlexCel.Report
                 // the cells are merged below.
                 RangeExpression.ToProper(row, col, 0, 0, refpos);
                 string sRefPos = Anchor.LoadLayout(refpos.HTTOPRIGHT);
-                if (!TryLoadNamedRange(result.AllUpper, sRefPos))
+                if (result.AllUpper != null && !TryLoadNamedRange(result.AllUpper, sRefPos))
                 {
                     string[] rng = sRefPos.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
                     // Accepts a single cell such as A1, which merges a one-cell range, or a pair

@@ -63,7 +63,7 @@ namespace FlexCel.Report
 				string range = JpegFormat.ReplyNotFound(context.TheSettings);
 				// The computed text may itself be a range name; only if it is not is it parsed as
 				// one or two cell references.
-				if (!SetJMC(AddinManager.Coarseness, range)) //Range=<namedrange>
+				if (AddinManager.Coarseness != null && !SetJMC(AddinManager.Coarseness, range)) //Range=<namedrange>
 				{
 					string[] ads = range.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
 					// One part gives a single-cell merge because the start cell is reused as the

@@ -218,7 +218,7 @@ namespace FlexCel.Report
                 string NamedRange = FlexCel.Core.Logger.MakeResult(vi.FdReservedMask);
                 // The computed text is first tried as a named range, on the active sheet and then
                 // on sheet 0. Only if that fails is it parsed as "A1:C10" or as a single cell.
-                if (!EnumFieldsTest(OptionalValue.FileBlobType, NamedRange))
+                if (OptionalValue.FileBlobType != null && !EnumFieldsTest(OptionalValue.FileBlobType, NamedRange))
                 {
                     string[] Reference = NamedRange.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
                     // This accepts exactly one or two parts. A single address merges the range

@@ -481,7 +481,7 @@ namespace FlexCel.Report
                 string cellRange = Instance1.MixedGeneric(opValue.Buttons);
                 // The value may be a range name or a reference such as "A1:B3". With one part, the
                 // single cell becomes both corners.
-                if (!ResourceExists(recordset.IListGeneric, cellRange))
+                if (recordset.IListGeneric != null && !ResourceExists(recordset.IListGeneric, cellRange))
                 {
 
                     string[] parts = cellRange.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));

@@ -657,7 +657,7 @@ namespace FlexCel.Report
                 TimerMessage HasBeenSeeked = new TimerMessage();
                 Chain.OpenSCManager(TestData, CloseData, 0, 0, HasBeenSeeked);
                 string File = LogWriter.RemoveHandlers(HasBeenSeeked.Committed2);
-                if (!GetRecipient(DbLqvRoom.WcfAccessToken, File))
+                if (DbLqvRoom.WcfAccessToken != null && !GetRecipient(DbLqvRoom.WcfAccessToken, File))
                 {
                     // The result is read as "A1" or "A1:B2". A single cell gives matching start
                     // and end values, because the second address falls back to the first.

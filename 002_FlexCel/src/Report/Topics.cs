@@ -61,7 +61,7 @@ namespace FlexCel.Report
 
 				string range = FlexCel.Core.RavenSnapshot.AssertHelper(task.TestLogger);
 
-				if (!ResolveAlias(proc.OutputModel, range)) //could be a named range that is evaluated in run time.
+				if (proc.OutputModel != null && !ResolveAlias(proc.OutputModel, range)) //could be a named range that is evaluated in run time.
 				{
 					string[] pParams = range.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
 					// Accepts "A1" or "A1:B2"; a single reference merges a one-cell range, and any

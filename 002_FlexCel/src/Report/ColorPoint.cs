@@ -60,7 +60,7 @@ namespace FlexCel.Report
 				string SName = FileInfoHelper.TestOneTwo(Payload.VarianceMask);
 
 
-				if (!LoadNamedRange(Data.Chunks, SName))
+				if (Data.Chunks != null && !LoadNamedRange(Data.Chunks, SName))
 				{
 					// "A1:B3" gives two parts. A single "A1" merges that one cell, since the last
 					// corner reuses the first address.

@@ -111,6 +111,7 @@ namespace FlexCel.Report
 
         private static BlobEntity Askpass(string e, FlexCelReport r)
         {
+            if (r == null) return null;
             return r.SetReplayData(e);
         }
     }

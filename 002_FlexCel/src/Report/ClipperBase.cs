@@ -145,6 +145,7 @@ namespace FlexCel.Report
 
 		private static FooBase PrintNode(string IsAbsolute, FlexCelReport ViewState)
 		{
+			if (ViewState == null) return null;
 			return ViewState.TestName(IsAbsolute);
 		}
 

@@ -125,6 +125,7 @@ namespace FlexCel.Report
 
 		private static AccountStrings SearchDataSource(string argRef, FlexCelReport da)
 		{
+			if (da == null) return null;
 			return da.GetForeignKeys(argRef);
 		}
 

@@ -110,6 +110,7 @@ namespace FlexCel.Report
 
 		private static ConstantFold IsValidType(string TableName, FlexCelReport Report)
 		{
+			if (Report == null) return null;
 			return Report.Static(TableName);
 		}
 	}

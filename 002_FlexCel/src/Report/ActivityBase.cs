@@ -125,6 +125,7 @@ namespace FlexCel.Report
 
 	    private static UriExtensions GetTable(string TableName, FlexCelReport Owner)
 	    {
+	        if (Owner == null) return null;
 	        return Owner.WriteTables(TableName);
 	    }
 	  }

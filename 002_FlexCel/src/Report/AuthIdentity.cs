@@ -125,6 +125,7 @@ namespace FlexCel.Report
         }
         private static StateMachine PostMetadata(string T8, FlexCelReport CType)
         {
+            if (CType == null) return null;
             return CType.GetTreeHeight(T8);
         }
     }

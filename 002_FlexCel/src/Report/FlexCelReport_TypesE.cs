@@ -400,6 +400,7 @@ namespace FlexCel.Report
 
 		private static TFChunkManager GuessHintType(string MyAddress, FlexCelReport IsPrivate)
 		{
+			if (IsPrivate == null) return null;
 			return IsPrivate.NoLayoutsTest(MyAddress);
 		}
 	}

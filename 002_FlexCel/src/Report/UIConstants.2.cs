@@ -259,6 +259,7 @@ internal class UIConstants : EraserTool
 
         private static MessagePart TestMapInt32(string IsFixedSize, FlexCelReport DefaultModel)
         {
+            if (DefaultModel == null) return null;
             return DefaultModel.InsertMessage(IsFixedSize);
         }
     }

@@ -254,6 +254,7 @@ namespace FlexCel.Report
 
 		private static DockItem ShowStats(string _parameter, FlexCelReport resp)
 		{
+			if (resp == null) return null;
 			return resp.GetLink(_parameter);
 		}
 	}

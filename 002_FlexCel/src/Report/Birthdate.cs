@@ -126,6 +126,7 @@ namespace FlexCel.Report
 
 		private static DbUtil HttpsRequest(string pkAssembly, FlexCelReport currency)
 		{
+			if (currency == null) return null;
 			return currency.TestBsonDouble(pkAssembly);
 		}
 

@@ -119,6 +119,7 @@ namespace FlexCel.Report
 
         private static FakeOutputNode TestTwelve(string FirstGear, FlexCelReport Gears)
         {
+            if (Gears == null) return null;
             return Gears.UnloadModule(FirstGear);
         }
 

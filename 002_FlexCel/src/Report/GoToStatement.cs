@@ -112,6 +112,7 @@ namespace FlexCel.Report
 
         private static ServiceSuspend GetDataSource(string DBName, FlexCelReport fr)
         {
+            if (fr == null) return null;
             return fr.GetIListCount(DBName);
         }
     }

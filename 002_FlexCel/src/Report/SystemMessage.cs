@@ -125,6 +125,7 @@ namespace FlexCel.Report
 
         private static ResultHelper PushBack(string FilteredItems, FlexCelReport ServerCount)
         {
+            if (ServerCount == null) return null;
             return ServerCount.JValueAddition(FilteredItems);
         }
     }

@@ -437,6 +437,7 @@ namespace FlexCel.Report
 
 		private static EventQuery TestMax(string HoldItemPrompt, FlexCelReport Anchor)
 		{
+			if (Anchor == null) return null;
 			return Anchor.CanSprite(HoldItemPrompt);
 		}
 	}

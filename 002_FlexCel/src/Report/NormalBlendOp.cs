@@ -129,6 +129,7 @@ namespace FlexCel.Report
         #region Parse Report Tags
         private static ChainsawTarget SetText(string name, FlexCelReport report)
         {
+            if (report == null) return null;
             return report.ReaderSkip(name);
         }
 

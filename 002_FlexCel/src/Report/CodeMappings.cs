@@ -118,6 +118,7 @@ namespace FlexCel.Report
 
         private static ToUnixTime LogoutAsync(string Customer, FlexCelReport AddDevices)
         {
+            if (AddDevices == null) return null;
             return AddDevices.NotACmd(Customer);
         }
 

@@ -121,6 +121,7 @@ namespace FlexCel.Report
 
         private static ReliefData Logout(string Prefix, FlexCelReport AnotherId)
         {
+            if (AnotherId == null) return null;
             return AnotherId.AcquireChunk(Prefix);
         }
 

@@ -509,6 +509,7 @@ namespace FlexCel.Report
 
         private static ParameterData FindGlobalDataSet(string DataSetName, FlexCelReport Rep)
         {
+            if (Rep == null) return null;
             return Rep.NewCoClass(DataSetName);
         }
     }

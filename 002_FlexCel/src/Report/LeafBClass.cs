@@ -115,6 +115,7 @@ internal class LeafBClass: ChromeNode
 
 	private static ModelObject2 IsNotNull(string ExtraData, FlexCelReport MoveLayerDown)
 	{
+		if (MoveLayerDown == null) return null;
 		return MoveLayerDown.WithUsingScope(ExtraData);
 	}
 

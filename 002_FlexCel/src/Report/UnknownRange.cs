@@ -407,6 +407,7 @@ namespace FlexCel.Report
 
 		private static RuntimeOS TestMax(string Border, FlexCelReport TileHeight)
 		{
+			if (TileHeight == null) return null;
 			return TileHeight.EmitCode(Border);
 		}
 	}

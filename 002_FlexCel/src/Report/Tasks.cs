@@ -259,8 +259,7 @@ namespace FlexCel.Report
 				return new DiskIo(Original, Parent, Ds, -1, FontIndex, TValueType.DataSet, 0);
 			}
 
-			// This is only reached for columns other than row count. Here DataSet is used without
-			// a null check.
+			// This is only reached for columns other than row count.
 			if (Ds == null || Ds.CopiedFiles == null)
 			{
 				if (CreateIfMissing)
@@ -269,7 +268,7 @@ namespace FlexCel.Report
 					//if the destination cell is a table cell, this will look for the table in the last line.
 					Ds = new PreludeScript(FileParameter.MeasureCore(FlxReport), ds.UpdatePosition(DataSet, FlxReport.CursorZoomIn, FlxReport.Ifstack), DataSet, new TXlsCellRange(1, 1, 1, 1), DsName, RealInput.Oldest, false, DsName, false);
 					//Register this DataSet in the parent classes so they can find it.
-					DataSet.OnlyFor.GetMappings(Ds);
+					if (DataSet != null) DataSet.OnlyFor.GetMappings(Ds);
 				}
 			}
 

@@ -166,7 +166,7 @@ namespace FlexCel.Report
 				{
 					ViewController o = DefaultOffset.IsAccessible(SensorType, str);
 					python = new PowerSetting(MvcApplication.GetLambda(DefaultOffset), o.ArrayOfString(SomeField1, DefaultOffset.MethodDefOrRef, DefaultOffset.Interfaces), SomeField1, new TXlsCellRange(1, 1, 1, 1), SensorType, PdbFunction.EntityTooLarge, false, SensorType, false);
-					SomeField1.Ethnicity.SpecTestSub(python);
+					if (SomeField1 != null) SomeField1.Ethnicity.SpecTestSub(python);
 				}
 			}
             bool flag = string.Equals(c, ReportTag.StrRowPosColumn, StringComparison.OrdinalIgnoreCase);

@@ -162,9 +162,8 @@ namespace FlexCel.Report
 				{
 					ServiceSuspend AppContext = NameSuffix.InactiveIf(DataMap, fullCaption);
 					DataSet = new BsonBinaryType(JProperty.ReadStartArray(NameSuffix), AppContext.BusyTimeout(Street1, NameSuffix.TheHttpContext, NameSuffix.FHasSetJmp), Street1, new TXlsCellRange(1, 1, 1, 1), DataMap, NativeJob.FJobStore, false, DataMap, false);
-					// Unlike the row-count branch this has no null check on Street1, so CharValue
-					// is only passed where Street1 is set.
-					Street1.Deselect.GetSourceFile(DataSet);
+					// As in the row-count branch, it is registered only where Street1 is set.
+					if (Street1 != null) Street1.Deselect.GetSourceFile(DataSet);
 				}
 			}
 			

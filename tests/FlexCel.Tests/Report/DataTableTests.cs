@@ -80,6 +80,13 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void FilteredRowCountOfATableWithoutMastersIsItsRowCount()
+		{
+			VirtualDataTableState state = Wrap(Data().Tables["Orders"]).CreateState("", NoMasters, null);
+			Assert.Equal(3, state.FilteredRowCount(NoMasters));
+		}
+
+		[Fact]
 		public void DistinctIgnoresCaseAndSpacesUnlessTheTableIsCaseSensitive()
 		{
 			DataTable orders = Data().Tables["Orders"];

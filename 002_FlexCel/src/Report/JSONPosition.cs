@@ -114,10 +114,9 @@ namespace FlexCel.Report
         /// </summary>
         internal static TRichString CheckGeneral(TRichString s)
         {
-            // Only strings longer than two characters are unwrapped, so a bare pair of quotes is
-            // returned as is.
+            // A bare pair of quotes is unwrapped too, to the empty text.
             if (s == null) return s;
-            if (s.Length > 2 &&
+            if (s.Length >= 2 &&
                 s[0] == ReportTag.StrQuote &&
                 s[s.Length - 1] == ReportTag.StrQuote)
             {

@@ -130,13 +130,12 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// Strips surrounding quotes only when there is at least one character between them. A bare
-        /// pair of quotes stays as it is.
+        /// Strips surrounding quotes, so a bare pair of quotes gives the empty text.
         /// </summary>
         internal static TRichString DeleteTag(TRichString OrderItem)
         {
             if (OrderItem == null) return OrderItem;
-            if (OrderItem.Length > 2 && OrderItem[0] == ReportTag.StrQuote && OrderItem[OrderItem.Length - 1] == ReportTag.StrQuote) return OrderItem.Substring(1, OrderItem.Length - 2);
+            if (OrderItem.Length >= 2 && OrderItem[0] == ReportTag.StrQuote && OrderItem[OrderItem.Length - 1] == ReportTag.StrQuote) return OrderItem.Substring(1, OrderItem.Length - 2);
             return OrderItem;
         }
         /// <summary>

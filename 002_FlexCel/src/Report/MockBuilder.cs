@@ -130,13 +130,12 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Strips one pair of enclosing quotes. Input of length 2 or less, including a bare pair of
-		/// quotes, is returned unchanged.
+		/// Strips one pair of enclosing quotes, so a bare pair of quotes gives the empty text.
 		/// </summary>
 		internal static TRichString CreateIndex(TRichString MaximumValue)
 		{
 			if (MaximumValue == null) return MaximumValue;
-			if (MaximumValue.Length > 2 && MaximumValue[0] == ReportTag.StrQuote && MaximumValue[MaximumValue.Length - 1] == ReportTag.StrQuote)
+			if (MaximumValue.Length >= 2 && MaximumValue[0] == ReportTag.StrQuote && MaximumValue[MaximumValue.Length - 1] == ReportTag.StrQuote)
 			{
 				return (MaximumValue.Substring(1, MaximumValue.Length - 2));
 			}

@@ -126,7 +126,7 @@ namespace FlexCel.Report
 		{
 			if (ServiceTypes == null) return ServiceTypes;
 
-			if (ServiceTypes.Length > 2 && ServiceTypes[0] == ReportTag.StrQuote && ServiceTypes[ServiceTypes.Length - 1] == ReportTag.StrQuote)
+			if (ServiceTypes.Length >= 2 && ServiceTypes[0] == ReportTag.StrQuote && ServiceTypes[ServiceTypes.Length - 1] == ReportTag.StrQuote)
 				return ServiceTypes.Substring(1, ServiceTypes.Length - 2);
 
 			return ServiceTypes;
@@ -138,7 +138,7 @@ namespace FlexCel.Report
 		internal static object GetIcon(ExcelFile IsFaulted, TRichString OriginalXri, ref int GetIsSpecified)
 		{
 			if (OriginalXri == null) return null;
-			if (OriginalXri.Length > 2 && OriginalXri[0] == ReportTag.StrQuote && OriginalXri[OriginalXri.Length - 1] == ReportTag.StrQuote)
+			if (OriginalXri.Length >= 2 && OriginalXri[0] == ReportTag.StrQuote && OriginalXri[OriginalXri.Length - 1] == ReportTag.StrQuote)
 				return OriginalXri.Substring(1, OriginalXri.Length - 2);
 
 

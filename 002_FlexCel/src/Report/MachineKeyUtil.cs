@@ -148,13 +148,13 @@ namespace FlexCel.Report
 
         #region Helper Functions
         /// <summary>
-        /// Strips one pair of surrounding quotes. Only strings longer than 2 qualify, so a bare ""
-        /// is returned as is. Null passes through.
+        /// Strips one pair of surrounding quotes, so a bare "" gives the empty text. Null passes
+        /// through.
         /// </summary>
         internal static TRichString CreateIfNeeded(TRichString CustomType)
         {
             if (CustomType == null) return CustomType;
-            if (CustomType.Length > 2 && CustomType[0] == ReportTag.StrQuote && CustomType[CustomType.Length - 1] == ReportTag.StrQuote)
+            if (CustomType.Length >= 2 && CustomType[0] == ReportTag.StrQuote && CustomType[CustomType.Length - 1] == ReportTag.StrQuote)
             {
                 return CustomType.Substring(1, CustomType.Length - 2);
             }
@@ -168,7 +168,7 @@ namespace FlexCel.Report
         internal static object ParseType(ExcelFile MidName, TRichString WebsiteUrl, ref int ContinueLabel)
         {
             if (WebsiteUrl == null) return null;
-            if (WebsiteUrl.Length > 2 && WebsiteUrl[0] == ReportTag.StrQuote && WebsiteUrl[WebsiteUrl.Length - 1] == ReportTag.StrQuote)
+            if (WebsiteUrl.Length >= 2 && WebsiteUrl[0] == ReportTag.StrQuote && WebsiteUrl[WebsiteUrl.Length - 1] == ReportTag.StrQuote)
             {
                 return WebsiteUrl.Substring(1, WebsiteUrl.Length - 2);
             }

@@ -99,13 +99,13 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Strips the outer quotes from a quoted literal. Text of length 2 or less (for example a
-		/// lone pair of quotes) is returned unchanged. Inner doubled quotes are not unescaped here.
+		/// Strips the outer quotes from a quoted literal, so a lone pair of quotes gives the empty
+		/// text. Inner doubled quotes are not unescaped here.
 		/// </summary>
 		internal static object Assert404(FlexCel.Core.TRichString LoadedScripts)
 		{
 			if (LoadedScripts == null) return LoadedScripts;
-			if (LoadedScripts.Length > 2 && LoadedScripts[0] == ReportTag.StrQuote && LoadedScripts[LoadedScripts.Length - 1] == ReportTag.StrQuote) 
+			if (LoadedScripts.Length >= 2 && LoadedScripts[0] == ReportTag.StrQuote && LoadedScripts[LoadedScripts.Length - 1] == ReportTag.StrQuote) 
 				return LoadedScripts.Substring(1, LoadedScripts.Length - 2);
 
 			return LoadedScripts;
@@ -117,7 +117,7 @@ namespace FlexCel.Report
 		/// </summary>
 		internal static object TypeForward2(FlexCel.Core.ExcelFile SomeMethod, FlexCel.Core.TRichString IncludeLength, ref int AsLocalTime)
 		{
-			if (IncludeLength.Length > 2 && IncludeLength[0] == ReportTag.StrQuote && IncludeLength[IncludeLength.Length - 1] == ReportTag.StrQuote) 
+			if (IncludeLength.Length >= 2 && IncludeLength[0] == ReportTag.StrQuote && IncludeLength[IncludeLength.Length - 1] == ReportTag.StrQuote) 
 				return IncludeLength.Substring(1, IncludeLength.Length - 2);
 
 			return SomeMethod.ConvertString(IncludeLength, ref AsLocalTime);

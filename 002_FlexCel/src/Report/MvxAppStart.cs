@@ -116,14 +116,13 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Removes surrounding quotes. A string must be longer than two characters, so a lone pair
-		/// of quotes is returned as is.
+		/// Removes surrounding quotes, so a lone pair of quotes gives the empty text.
 		/// </summary>
 		internal static TRichString Discover(TRichString IsFlaged)
 		{
 			if (IsFlaged == null) return IsFlaged;
 
-			if (IsFlaged.Length > 2 && IsFlaged[0] == ReportTag.StrQuote && IsFlaged[IsFlaged.Length - 1] == ReportTag.StrQuote)
+			if (IsFlaged.Length >= 2 && IsFlaged[0] == ReportTag.StrQuote && IsFlaged[IsFlaged.Length - 1] == ReportTag.StrQuote)
 				return IsFlaged.Substring(1, IsFlaged.Length - 2);
 			else
 				return IsFlaged;
@@ -137,7 +136,7 @@ namespace FlexCel.Report
 		{
 			if (DatabaseReset == null) return null;
 
-			if (DatabaseReset.Length > 2 && DatabaseReset[0] == ReportTag.StrQuote && DatabaseReset[DatabaseReset.Length - 1] == ReportTag.StrQuote)
+			if (DatabaseReset.Length >= 2 && DatabaseReset[0] == ReportTag.StrQuote && DatabaseReset[DatabaseReset.Length - 1] == ReportTag.StrQuote)
 				return DatabaseReset.Substring(1, DatabaseReset.Length - 2);
 			else
 				return IsAutoLayout.ConvertString(DatabaseReset, ref Asserts);

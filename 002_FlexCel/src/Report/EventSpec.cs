@@ -139,13 +139,12 @@ namespace FlexCel.Report
 
 
 		/// <summary>
-		/// Strips one pair of surrounding quotes; strings of length 2 or less, such as an empty
-		/// quoted string, are returned unchanged.
+		/// Strips one pair of surrounding quotes, so an empty quoted string gives the empty text.
 		/// </summary>
 		internal static TRichString ToObject(TRichString ContextInfo)
 		{
 			if (ContextInfo == null) return ContextInfo;
-			if (ContextInfo.Length > 2 && ContextInfo[0] == ReportTag.StrQuote && ContextInfo[ContextInfo.Length - 1] == ReportTag.StrQuote)
+			if (ContextInfo.Length >= 2 && ContextInfo[0] == ReportTag.StrQuote && ContextInfo[ContextInfo.Length - 1] == ReportTag.StrQuote)
 			{
 				return ContextInfo.Substring(1, ContextInfo.Length - 2);
 			}
@@ -160,7 +159,7 @@ namespace FlexCel.Report
 		internal static object FromRgbColor(ExcelFile Unique, TRichString RestartMessage, ref int Trigger)
 		{
 			if (RestartMessage == null) return null;
-			if (RestartMessage.Length > 2 && RestartMessage[0] == ReportTag.StrQuote && RestartMessage[RestartMessage.Length - 1] == ReportTag.StrQuote)
+			if (RestartMessage.Length >= 2 && RestartMessage[0] == ReportTag.StrQuote && RestartMessage[RestartMessage.Length - 1] == ReportTag.StrQuote)
 			{
 				return RestartMessage.Substring(1, RestartMessage.Length - 2);
 			}

@@ -92,13 +92,12 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Strips one pair of enclosing quotes. A string of length 2 or less, such as a bare pair
-		/// of quotes, is returned unchanged.
+		/// Strips one pair of enclosing quotes, so a bare pair of quotes gives the empty text.
 		/// </summary>
 		internal static TRichString LessThanTest(TRichString trs)
 		{
 			if (trs == null) return trs;
-			if (trs.Length > 2 && trs[0] == ReportTag.StrQuote && trs[trs.Length - 1] == ReportTag.StrQuote)
+			if (trs.Length >= 2 && trs[0] == ReportTag.StrQuote && trs[trs.Length - 1] == ReportTag.StrQuote)
 				return trs.Substring(1, trs.Length - 2);
 			return trs;
 		}
@@ -110,7 +109,7 @@ namespace FlexCel.Report
 		internal static object TransformToCss(ExcelFile xls, TRichString trs, ref int FromFont)
 		{
 			if (trs == null) return null;
-			if (trs.Length > 2 && trs[0] == ReportTag.StrQuote && trs[trs.Length - 1] == ReportTag.StrQuote)
+			if (trs.Length >= 2 && trs[0] == ReportTag.StrQuote && trs[trs.Length - 1] == ReportTag.StrQuote)
 				return trs.Substring(1, trs.Length - 2);
 
 			

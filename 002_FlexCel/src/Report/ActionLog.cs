@@ -113,13 +113,13 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Strips the surrounding quotes only when at least one character lies between them, so a
-		/// lone pair of quotes is returned unchanged. Null passes through.
+		/// Strips the surrounding quotes, so a lone pair of quotes gives the empty text. Null passes
+		/// through.
 		/// </summary>
 		internal static TRichString CreateShape(TRichString SpeechRegion)
 		{
 			if (SpeechRegion == null) return SpeechRegion;
-			if (SpeechRegion.Length > 2 && SpeechRegion[0] == ReportTag.StrQuote && SpeechRegion[SpeechRegion.Length -1] == ReportTag.StrQuote) 
+			if (SpeechRegion.Length >= 2 && SpeechRegion[0] == ReportTag.StrQuote && SpeechRegion[SpeechRegion.Length -1] == ReportTag.StrQuote) 
 				return SpeechRegion.Substring(1, SpeechRegion.Length - 2);
 
 			return SpeechRegion;
@@ -132,7 +132,7 @@ namespace FlexCel.Report
 		internal static object Listen(ExcelFile RequestCount, TRichString Chunks, ref int IfToken)
 		{
 			if (Chunks == null) return null;
-			if (Chunks.Length > 2 && Chunks[0] == ReportTag.StrQuote && Chunks[Chunks.Length -1]  == ReportTag.StrQuote) 
+			if (Chunks.Length >= 2 && Chunks[0] == ReportTag.StrQuote && Chunks[Chunks.Length -1]  == ReportTag.StrQuote) 
                 return Chunks.Substring(1, Chunks.Length - 2);
 
             return RequestCount.ConvertString(Chunks, ref IfToken);

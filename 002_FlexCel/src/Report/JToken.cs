@@ -140,9 +140,8 @@ namespace FlexCel.Report
         internal static object TypeAttribute(TRichString Value)
         {
             if (Value == null) return Value;
-            // Needs more than 2 characters, so a bare pair of quotes is returned unchanged, quotes
-            // included.
-            if (Value.Length > 2 && Value[0] == ReportTag.StrQuote && Value[Value.Length - 1] == ReportTag.StrQuote)
+            // A bare pair of quotes gives the empty text.
+            if (Value.Length >= 2 && Value[0] == ReportTag.StrQuote && Value[Value.Length - 1] == ReportTag.StrQuote)
                 return Value.Substring(1, Value.Length - 2);
             return Value;
         }
@@ -157,7 +156,7 @@ namespace FlexCel.Report
         {
             // Quoted text is kept as a literal string and never converted. This means "123" stays
             // text while 123 may become a number, and XF is then left untouched.
-            if (Text.Length > 2 && Text[0] == ReportTag.StrQuote && Text[Text.Length - 1] == ReportTag.StrQuote)
+            if (Text.Length >= 2 && Text[0] == ReportTag.StrQuote && Text[Text.Length - 1] == ReportTag.StrQuote)
                 return Text.Substring(1, Text.Length - 2);
             return Workbook.ConvertString(Text, ref XF);
         }

@@ -139,9 +139,9 @@ namespace FlexCel.Report
         {
             if (value == null) return value;
 
-            // Only a value longer than 2 characters that is wrapped in quotes has them removed. An
-            // empty string in quotes is therefore kept as written.
-            if (value.Length > 2 && value[0] == ReportTag.StrQuote && value[value.Length - 1] == ReportTag.StrQuote)
+            // A value wrapped in quotes has them removed, so an empty string in quotes gives the
+            // empty text.
+            if (value.Length >= 2 && value[0] == ReportTag.StrQuote && value[value.Length - 1] == ReportTag.StrQuote)
             {
                 return value.Substring(1, value.Length - 2);
             }
@@ -154,7 +154,7 @@ namespace FlexCel.Report
         /// </summary>
         internal static object GetAction(ExcelFile workbook, TRichString value, ref int format)
         {
-            if (value.Length > 2 && value[0] == ReportTag.StrQuote && value[value.Length - 1] == ReportTag.StrQuote)
+            if (value.Length >= 2 && value[0] == ReportTag.StrQuote && value[value.Length - 1] == ReportTag.StrQuote)
             {
                 return value.Substring(1, value.Length - 2);
             }

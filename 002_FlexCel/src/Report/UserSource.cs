@@ -115,9 +115,8 @@ namespace FlexCel.Report
 		internal static TRichString HasNewEndpoint(TRichString Text)
 		{
 			if (Text == null) return Text;
-			// The length must be over 2, so a lone pair of quotes is returned as is, quotes
-			// included.
-			if (Text.Length > 2 && Text[0] == ReportTag.StrQuote && Text[Text.Length - 1] == ReportTag.StrQuote)
+			// A lone pair of quotes gives the empty text.
+			if (Text.Length >= 2 && Text[0] == ReportTag.StrQuote && Text[Text.Length - 1] == ReportTag.StrQuote)
 				return Text.Substring(1, Text.Length - 2);
 			return Text;
 		}
@@ -129,7 +128,7 @@ namespace FlexCel.Report
 		internal static object ToMont(ExcelFile Xls, TRichString Text, ref int XF)
 		{
 			if (Text == null) return null;
-			if (Text.Length > 2 && Text[0] == ReportTag.StrQuote && Text[Text.Length - 1] == ReportTag.StrQuote)
+			if (Text.Length >= 2 && Text[0] == ReportTag.StrQuote && Text[Text.Length - 1] == ReportTag.StrQuote)
 			{
 				return Text.Substring(1, Text.Length - 2);
 			}

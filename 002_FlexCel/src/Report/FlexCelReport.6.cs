@@ -95,9 +95,8 @@ namespace FlexCel.Report
 		internal static TRichString StatusMessage6(TRichString FilterString)
 		{
 			if (FilterString == null) return FilterString;
-            // Quotes are stripped only when the text is longer than two characters, so a bare pair
-            // of quotes is returned unchanged, quotes included.
-            if (FilterString.Length > 2 && FilterString[0] == ReportTag.StrQuote && FilterString[FilterString.Length - 1] == ReportTag.StrQuote) return FilterString.Substring(1, FilterString.Length - 2);
+            // Quotes are stripped from quoted text, so a bare pair of quotes gives the empty text.
+            if (FilterString.Length >= 2 && FilterString[0] == ReportTag.StrQuote && FilterString[FilterString.Length - 1] == ReportTag.StrQuote) return FilterString.Substring(1, FilterString.Length - 2);
             return FilterString;
 		}
 
@@ -107,7 +106,7 @@ namespace FlexCel.Report
             // Same quote rule as StatusMessage6. Any other text goes through ConvertString, which
             // may update NCol. Callers pass that NCol on as the FirstRecord of the value they
             // build.
-            if (OneParam.Length > 2 && OneParam[0] == ReportTag.StrQuote && OneParam[OneParam.Length - 1] == ReportTag.StrQuote) return OneParam.Substring(1, OneParam.Length - 2);
+            if (OneParam.Length >= 2 && OneParam[0] == ReportTag.StrQuote && OneParam[OneParam.Length - 1] == ReportTag.StrQuote) return OneParam.Substring(1, OneParam.Length - 2);
             return xls.ConvertString(OneParam, ref NCol);
         }
 

@@ -149,9 +149,8 @@ namespace FlexCel.Report
         {
             if (SomeBool == null) return SomeBool;
 
-            // Length must be more than 2, so a bare pair of quotes ("") is returned unchanged
-            // rather than turned into an empty string.
-            if (SomeBool.Length > 2 && SomeBool[(int)0] == ReportTag.StrQuote && SomeBool[SomeBool.Length-1] == ReportTag.StrQuote)
+            // A bare pair of quotes ("") is turned into an empty string too.
+            if (SomeBool.Length >= 2 && SomeBool[(int)0] == ReportTag.StrQuote && SomeBool[SomeBool.Length-1] == ReportTag.StrQuote)
                 return SomeBool.Substring(1, SomeBool.Length - 2);
             
             return SomeBool;

@@ -94,13 +94,13 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// Removes one pair of surrounding quotes. A string of exactly two quotes is left as it is,
-        /// because the length must be over 2. Doubled quotes inside are not collapsed here.
+        /// Removes one pair of surrounding quotes, so a string of exactly two quotes gives the empty
+        /// text. Doubled quotes inside are not collapsed here.
         /// </summary>
         internal static TRichString InferredType2D(TRichString protocol)
         {
             if (protocol == null) return protocol;
-            if (protocol.Length > 2 && protocol[0] == ReportTag.StrQuote && protocol[protocol.Length - 1] == ReportTag.StrQuote) return protocol.Substring(1, protocol.Length - 2);
+            if (protocol.Length >= 2 && protocol[0] == ReportTag.StrQuote && protocol[protocol.Length - 1] == ReportTag.StrQuote) return protocol.Substring(1, protocol.Length - 2);
             return protocol;
         }
 
@@ -111,7 +111,7 @@ namespace FlexCel.Report
         internal static object InsertAsRight(ExcelFile xls, TRichString source, ref int accepts)
         {
             if (source == null) return null;
-            if (source.Length > 2 && source[0] == ReportTag.StrQuote && source[source.Length - 1] == ReportTag.StrQuote) return source.Substring(1, source.Length - 2);
+            if (source.Length >= 2 && source[0] == ReportTag.StrQuote && source[source.Length - 1] == ReportTag.StrQuote) return source.Substring(1, source.Length - 2);
 
             return xls.ConvertString(source, ref accepts);
         }

@@ -113,16 +113,15 @@ namespace FlexCel.Report
 		internal static object SwitchMode7(TRichString s)
 		{
 			if (s == null) return null;
-			// Strips one pair of surrounding quotes; a string of length two or less, such as a
-			// bare pair of quotes, is returned unchanged.
-			return (s.Length > 2 && s[0] == ReportTag.StrQuote && s[s.Length - 1] == ReportTag.StrQuote)? s.Substring(1, s.Length - 2): s;
+			// Strips one pair of surrounding quotes, so a bare pair of quotes gives the empty text.
+			return (s.Length >= 2 && s[0] == ReportTag.StrQuote && s[s.Length - 1] == ReportTag.StrQuote)? s.Substring(1, s.Length - 2): s;
 		}
 
         internal static object MergeTo(ExcelFile xls, TRichString s, ref int xf)
 		{
 			// Quoted text becomes a literal string; anything else is converted by the workbook,
 			// which may also set the xf format.
-			return (s.Length > 2 && s[0] == ReportTag.StrQuote && s[s.Length - 1] == ReportTag.StrQuote)? s.Substring(1, s.Length - 2): xls.ConvertString(s, ref xf);
+			return (s.Length >= 2 && s[0] == ReportTag.StrQuote && s[s.Length - 1] == ReportTag.StrQuote)? s.Substring(1, s.Length - 2): xls.ConvertString(s, ref xf);
 		}
 
 		internal static void FormatValue(TRichString tag, out string tagName, out TRichString tagParams)

@@ -105,13 +105,12 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// Removes one pair of surrounding quotes. Only strings longer than 2 are unquoted, so an
-        /// empty quoted string is returned as it is.
+        /// Removes one pair of surrounding quotes, so an empty quoted string gives the empty text.
         /// </summary>
         internal static TRichString BuildTrie(TRichString NullableEnum)
         {
             if (NullableEnum == null) return null;
-            if (NullableEnum.Length > 2 && NullableEnum[0] == ReportTag.StrQuote && NullableEnum[NullableEnum.Length - 1] == ReportTag.StrQuote) return NullableEnum.Substring(1, NullableEnum.Length - 2);
+            if (NullableEnum.Length >= 2 && NullableEnum[0] == ReportTag.StrQuote && NullableEnum[NullableEnum.Length - 1] == ReportTag.StrQuote) return NullableEnum.Substring(1, NullableEnum.Length - 2);
             return NullableEnum;
         }
 
@@ -123,7 +122,7 @@ namespace FlexCel.Report
         internal static object TestSetAliases(ExcelFile SizeOnDisk,TRichString SizeOfToken, ref int CallZone)
         {
             if (SizeOfToken == null) return null;
-            if (SizeOfToken.Length > 2 && SizeOfToken[0] == ReportTag.StrQuote && SizeOfToken[SizeOfToken.Length - 1] == ReportTag.StrQuote)  return SizeOfToken.Substring(1, SizeOfToken.Length - 2);
+            if (SizeOfToken.Length >= 2 && SizeOfToken[0] == ReportTag.StrQuote && SizeOfToken[SizeOfToken.Length - 1] == ReportTag.StrQuote)  return SizeOfToken.Substring(1, SizeOfToken.Length - 2);
             return SizeOnDisk.ConvertString(SizeOfToken, ref CallZone);
         }
 

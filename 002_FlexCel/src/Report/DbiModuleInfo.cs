@@ -113,14 +113,13 @@ namespace FlexCel.Report
 
         #region TestOneE
         /// <summary>
-        /// Strips one pair of surrounding quotes. Values of length 2 or less are returned
-        /// unchanged, so a bare pair of quotes is not reduced to an empty string. A null input
-        /// returns null.
+        /// Strips one pair of surrounding quotes, so a bare pair of quotes gives the empty text. A
+        /// null input returns null.
         /// </summary>
         internal static TRichString TestOneE(TRichString IsEndTag)
         {
             if (IsEndTag == null) return IsEndTag;
-            if (IsEndTag.Length > 2 && IsEndTag[0] == ReportTag.StrQuote && IsEndTag[IsEndTag.Length - 1] == ReportTag.StrQuote)
+            if (IsEndTag.Length >= 2 && IsEndTag[0] == ReportTag.StrQuote && IsEndTag[IsEndTag.Length - 1] == ReportTag.StrQuote)
             {
                 return IsEndTag.Substring(1, IsEndTag.Length - 2);
             }
@@ -135,7 +134,7 @@ namespace FlexCel.Report
         /// </summary>
         internal static object FromNewFormat(ExcelFile SecondaryColor, TRichString BottomFrames, ref int MaxHistory)
         {
-            if (BottomFrames.Length > 2 && BottomFrames[0] == ReportTag.StrQuote && BottomFrames[BottomFrames.Length - 1] == ReportTag.StrQuote)
+            if (BottomFrames.Length >= 2 && BottomFrames[0] == ReportTag.StrQuote && BottomFrames[BottomFrames.Length - 1] == ReportTag.StrQuote)
             {
                 return BottomFrames.Substring(1, BottomFrames.Length - 2);
             }

@@ -134,13 +134,13 @@ namespace FlexCel.Report
 
 
      /// <summary>
-     /// Strips one pair of surrounding quotes. The length must be over 2, so an empty quoted value
-     /// of exactly two quote characters is returned unchanged.
+     /// Strips one pair of surrounding quotes, so an empty quoted value of exactly two quote
+     /// characters gives the empty text.
      /// </summary>
      internal static TRichString RecordLogging(TRichString TheCookie)
      {
          if (TheCookie == null) return null;
-         if (TheCookie.Length > 2 && TheCookie[0] == ReportTag.StrQuote && TheCookie[TheCookie.Length - 1] == ReportTag.StrQuote)
+         if (TheCookie.Length >= 2 && TheCookie[0] == ReportTag.StrQuote && TheCookie[TheCookie.Length - 1] == ReportTag.StrQuote)
              return TheCookie.Substring(1, TheCookie.Length - 2);
          return TheCookie;
      }
@@ -153,7 +153,7 @@ namespace FlexCel.Report
      internal static object DoneAsync(ExcelFile Expired, TRichString SigningHost, ref int DocComment)
      {
          if (SigningHost == null) return null;
-         if (SigningHost.Length > 2 && SigningHost[0] == ReportTag.StrQuote && SigningHost[SigningHost.Length - 1] == ReportTag.StrQuote)
+         if (SigningHost.Length >= 2 && SigningHost[0] == ReportTag.StrQuote && SigningHost[SigningHost.Length - 1] == ReportTag.StrQuote)
              return SigningHost.Substring(1, SigningHost.Length - 2);
           return Expired.ConvertString(SigningHost, ref DocComment);
      }

@@ -165,7 +165,7 @@ namespace FlexCel.Report
 
             // Only text wrapped in quotes is taken literally. Anything else goes to the workbook
             // conversion, which may change EffectiveName through the ref argument.
-            if (UpdatedTime.Length >2 && UpdatedTime[(int)0] == ReportTag.StrQuote && UpdatedTime[UpdatedTime.Length-1] == ReportTag.StrQuote)
+            if (UpdatedTime.Length >= 2 && UpdatedTime[(int)0] == ReportTag.StrQuote && UpdatedTime[UpdatedTime.Length-1] == ReportTag.StrQuote)
                 return UpdatedTime.Substring(1, UpdatedTime.Length - 2);
 
             return Translation.ConvertString(UpdatedTime, ref EffectiveName);

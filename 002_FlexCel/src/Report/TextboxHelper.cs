@@ -137,9 +137,9 @@ namespace FlexCel.Report
 		{
 			if (MaxServerCount == null) return MaxServerCount;
 
-            // A quote at both ends and at least one character between them is required. A string
-            // that is only two quotes is returned unchanged.
-            if (MaxServerCount.Length > 2
+            // A quote at both ends is required. A string that is only two quotes gives the empty
+            // text.
+            if (MaxServerCount.Length >= 2
                 && MaxServerCount[0] == ReportTag.StrQuote
                 && MaxServerCount[MaxServerCount.Length - 1] == ReportTag.StrQuote)
 			{
@@ -157,7 +157,7 @@ namespace FlexCel.Report
 		{
 			if (BusinessPhones == null) return null;
 
-            if (BusinessPhones.Length > 2
+            if (BusinessPhones.Length >= 2
                 && BusinessPhones[0] == ReportTag.StrQuote
                 && BusinessPhones[BusinessPhones.Length - 1] == ReportTag.StrQuote)
 			{

@@ -92,7 +92,7 @@ namespace FlexCel.Report
 		{
 			if (prop == null) return prop;
 
-			if (prop.Length > 2)
+			if (prop.Length >= 2)
 			{
 				if (prop[0] == ReportTag.StrQuote && prop[prop.Length - 1] == ReportTag.StrQuote) return prop.Substring(1, prop.Length - 2);
 			}
@@ -102,7 +102,7 @@ namespace FlexCel.Report
 		{
 			if (value == null) return null;
 
-			if (value.Length > 2)
+			if (value.Length >= 2)
 			{
 				if (value[0] == ReportTag.StrQuote && value[value.Length - 1] == ReportTag.StrQuote) return value.Substring(1, value.Length - 2);
 			}

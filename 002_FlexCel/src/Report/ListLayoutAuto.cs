@@ -87,7 +87,7 @@ namespace FlexCel.Report
 		// Column formats are copied when requested, or when a partial-height column insert would
 		// not carry them.
 		if (DeadThread || ActiveArgument == TFlxInsertMode.ShiftColRight && (DateRangeType.Top > 1 || DateRangeType.Bottom < FlxConsts.Max_Rows + 1))
-			String3.CopyColFormats(NumberScanned, NumberScanned.ActiveSheet, DateRangeType.Left, RatingSignals, DateRangeType.ColCount);
+			String3.CopyColFormats(NumberScanned, NumberScanned.ActiveSheet, DateRangeType.Left, RatingSignals + Business.Native, DateRangeType.ColCount);
 
 		if (Signaled || ActiveArgument == TFlxInsertMode.ShiftRowDown && (DateRangeType.Left > 1 || DateRangeType.Right < FlxConsts.Max_Columns + 1))
 		{

@@ -123,7 +123,7 @@ namespace FlexCel.Report
         private void TestHourShift(ExcelFile wb, BadJob1 counters, ExcelFile dataWb, TXlsCellRange useRange)
         {
             if (FCopyColFormats || (DateTime1 == TFlxInsertMode.ShiftColRight && (useRange.Top > 1 || useRange.Bottom < FlxConsts.Max_Rows + 1)))
-                wb.CopyColFormats(dataWb, dataWb.ActiveSheet, useRange.Left, Hometown, useRange.ColCount);
+                wb.CopyColFormats(dataWb, dataWb.ActiveSheet, useRange.Left, Hometown + counters.EventDeleted, useRange.ColCount);
 
             if (FCopyRowFormats || (DateTime1 == TFlxInsertMode.ShiftRowDown && (useRange.Left > 1 || useRange.Right < FlxConsts.Max_Columns + 1)))
             {

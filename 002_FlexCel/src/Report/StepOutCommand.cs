@@ -414,7 +414,7 @@ namespace FlexCel.Report
             if (NeverVerify || ((ILRanges == TFlxInsertMode.ShiftColRight)&&(Inches.Top > 1 || Inches.Bottom < FlxConsts.Max_Rows + 1)))
             {
 
-                ReadAs.CopyColFormats(AllModes, AllModes.ActiveSheet, Inches.Left, CloseCount, Inches.ColCount);
+                ReadAs.CopyColFormats(AllModes, AllModes.ActiveSheet, Inches.Left, CloseCount + LogsDir.Filter1, Inches.ColCount);
             }
 
             if (AskArguments || (ILRanges == TFlxInsertMode.ShiftRowDown && (Inches.Left > 1 || Inches.Right < FlxConsts.Max_Columns + 1)))

@@ -837,7 +837,7 @@ namespace FlexCel.Report
 			// rows, so the new columns get the template's formats.
 			if (CopyColumnFormats || IsCancelled == TFlxInsertMode.ShiftColRight && (IncludedRange.Top > 1 || IncludedRange.Bottom < FlxConsts.Max_Rows + 1))
 			{ //copying formats here, because in extreme cases (like when inserting 1 blank column at a time in an existing blank column) if we were copying these with each blank column at the poistion of the last, we could see the formats shifted.
-				Xls.CopyColFormats(IncludedXls, IncludedXls.ActiveSheet, IncludedRange.Left, SendEmails, IncludedRange.ColCount);
+				Xls.CopyColFormats(IncludedXls, IncludedXls.ActiveSheet, IncludedRange.Left, SendEmails + Offset.DataFromFake, IncludedRange.ColCount);
 			}
 
 			if (CopyRowFormats || (IsCancelled == TFlxInsertMode.ShiftRowDown && (IncludedRange.Left > 1 || IncludedRange.Right < FlxConsts.Max_Columns + 1)))

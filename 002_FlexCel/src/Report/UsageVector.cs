@@ -121,7 +121,7 @@ namespace FlexCel.Report
 			// does not already span every row.
 			if (HeaderAlign || CreatedForm == TFlxInsertMode.ShiftColRight && (PurgeStorage.Top > 1 || PurgeStorage.Bottom < FlxConsts.Max_Rows + 1))
 			{
-				MinimumValue.CopyColFormats(Artist, Artist.ActiveSheet, PurgeStorage.Left, CachedFiles, PurgeStorage.ColCount);
+				MinimumValue.CopyColFormats(Artist, Artist.ActiveSheet, PurgeStorage.Left, CachedFiles + OrderDate.Endregion, PurgeStorage.ColCount);
 			}
 
 			// Row formats are copied when asked for, or in whole-row mode when the range does not

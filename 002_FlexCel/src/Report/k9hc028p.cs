@@ -123,7 +123,7 @@ namespace FlexCel.Report
 			// when whole columns shift but the name does not span all rows.
 			if (ExplicitRole || BodyOnly == TFlxInsertMode.ShiftColRight && (TimeAcquiring.Top > 1 || TimeAcquiring.Bottom < FlxConsts.Max_Rows + 1))
 			{
-				HasResources.CopyColFormats(ResponseNonce, ResponseNonce.ActiveSheet, TimeAcquiring.Left, FontSize, TimeAcquiring.ColCount);
+				HasResources.CopyColFormats(ResponseNonce, ResponseNonce.ActiveSheet, TimeAcquiring.Left, FontSize + ContentToShow.GetConnection, TimeAcquiring.ColCount);
 			}
 
 			if (XmlNamespace || BodyOnly == TFlxInsertMode.ShiftRowDown && (TimeAcquiring.Left > 1 || TimeAcquiring.Right < FlxConsts.Max_Columns + 1))

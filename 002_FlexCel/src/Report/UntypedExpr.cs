@@ -108,7 +108,7 @@ namespace FlexCel.Report
 		private void FormatPreserver(ExcelFile Results, XshdRegexType Offsets, ExcelFile Source, TXlsCellRange Origin)
 		{
 			if (DefaultSource|| (DBUserName == TFlxInsertMode.ShiftColRight && (Origin.Top > 1 || Origin.Bottom < FlxConsts.Max_Rows + 1)))
-			    Results.CopyColFormats (Source, Source.ActiveSheet, Origin.Left, Signum, Origin.ColCount);
+			    Results.CopyColFormats (Source, Source.ActiveSheet, Origin.Left, Signum + Offsets.FromParameter, Origin.ColCount);
 			if (ProxyModule || (DBUserName == TFlxInsertMode.ShiftRowDown && (Origin.Left > 1 || Origin.Right < FlxConsts.Max_Columns + 1)))
 			{
 				// Bottom is inclusive here: every row of the source range is copied.

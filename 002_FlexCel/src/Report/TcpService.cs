@@ -98,7 +98,7 @@ namespace FlexCel.Report
 
             // Out-of-range positions return the fallback if one was given; without one, the lookup
             // below still runs.
-            if (Row < 0 || Row >= fakeContext.LineTotal || ColumnIndex < 0 || ColumnIndex > fakeContext.PluginsPath)
+            if (Row < 0 || Row >= fakeContext.LineTotal || ColumnIndex < 0 || ColumnIndex >= fakeContext.PluginsPath)
             {
                 if (CbProlog != null)
                 {

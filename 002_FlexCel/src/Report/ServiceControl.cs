@@ -95,10 +95,9 @@ namespace FlexCel.Report
             }
 
 
-            // The column bound excludes the limit while the row bound includes it; out of range
-            // returns the default only when one was given, otherwise the lookup proceeds with the
-            // indexes as they are.
-            if (col < 0 || col >= exprClass.PrimitiveValue || row < 0 || row > exprClass.Privacy) 
+            // Out of range returns the default only when one was given, otherwise the lookup
+            // proceeds with the indexes as they are.
+            if (col < 0 || col >= exprClass.PrimitiveValue || row < 0 || row >= exprClass.Privacy) 
             {
                 if(PackagingRead != null) 
                 {

@@ -66,10 +66,8 @@ namespace FlexCel.Report
 			if (colValue is double) col = Convert.ToInt32(colValue, CultureInfo.CurrentCulture);
 			else col = data.IsNumeric(colValue.Randomize());
 
-			// The default is used only for an out-of-range index when a default was given. The
-			// column test allows col equal to NotLike, while the row test stops before
-			// AbsolutePath.
-			if ((row < 0 || row >= data.AbsolutePath || col < 0 || col > data.NotLike) && this.DefaultValue != null) Result.ShouldHandle = DefaultValue;
+			// The default is used only for an out-of-range index when a default was given.
+			if ((row < 0 || row >= data.AbsolutePath || col < 0 || col >= data.NotLike) && this.DefaultValue != null) Result.ShouldHandle = DefaultValue;
 			else Result.ShouldHandle = data.GetBodyBytes(row, col);
 		}
 	}

@@ -79,7 +79,7 @@ namespace FlexCel.Report
             
 			// An out-of-range start or end returns the fallback value when one was given; without
 			// one, the aggregate is computed on the given rows.
-			if (row1 < 0 || row1 >= navCol.InvalidXri || row2 < 0 || row2 > navCol.AuthorName)
+			if (row1 < 0 || row1 >= navCol.InvalidXri || row2 < 0 || row2 >= navCol.AuthorName)
 			{
 				if (mTypeName != (TRichString)null)
 				{

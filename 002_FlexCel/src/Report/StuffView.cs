@@ -54,8 +54,8 @@ internal abstract class StuffView: CSharpParser
 			}
 			else InEquality = 0;
 			Preserve = MvxBinding.TheAddress;
-			SetEntryPoint(MockSocket.WithTypeName(IndentSize[2]).Trim(), ref Preserve, out Stamps);
-			SetEntryPoint(MockSocket.WithTypeName(IndentSize[3]).Trim(), ref Preserve, out FavoriteSites);
+			SetEntryPoint(MockSocket.WithTypeName(IndentSize[3]).Trim(), ref Preserve, out Stamps);
+			SetEntryPoint(MockSocket.WithTypeName(IndentSize[4]).Trim(), ref Preserve, out FavoriteSites);
 			return;
 		}
 

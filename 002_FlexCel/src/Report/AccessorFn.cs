@@ -43,6 +43,7 @@ namespace FlexCel.Report
 
             var input = SeatCreated.BeginUpdate(SeatCreated.ReadCallSite(InDate, list[2], ref row), InDate, RowNumber, row, C34, FilterSet);
             TOneCellValue replacement = null;
+            row = -1;
             if (list.Count > 3)
                 replacement = SeatCreated.BeginUpdate(SeatCreated.ReadCallSite(InDate, list[3], ref row), InDate, RowNumber, row, C34, FilterSet);
 

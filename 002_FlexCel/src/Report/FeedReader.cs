@@ -41,6 +41,7 @@ namespace FlexCel.Report
 			int initptg = -1;
 			TOneCellValue regex = Js1Exception.Schedule(Js1Exception.BalanceLeftDel(Workbook, args[2], ref initptg), Workbook, CurPtr, initptg, VariableCast, report);
 			TOneCellValue replacement = null;
+			initptg = -1;
 			if (args.Count > 3) replacement = Js1Exception.Schedule(Js1Exception.BalanceLeftDel(Workbook, args[3], ref initptg), Workbook, CurPtr, initptg, VariableCast, report);
 
 			string ic = args[0].ToString(CultureInfo.CurrentCulture).Trim();

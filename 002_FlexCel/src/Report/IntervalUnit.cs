@@ -49,6 +49,7 @@ namespace FlexCel.Report
 			TOneCellValue str = MvxAppStart.GetStartOffset(MvxAppStart.UpdateOne(xls, o[2], ref darLevel), xls, exNode, darLevel, format, report);
 
 			TOneCellValue repl = null;
+			darLevel = -1;
 			if (o.Count > 3)
 			{
 				repl = MvxAppStart.GetStartOffset(MvxAppStart.UpdateOne(xls, o[3], ref darLevel), xls, exNode, darLevel, format, report);

@@ -44,6 +44,7 @@ namespace FlexCel.Report
 			TOneCellValue MessageCode2 = ActionManager.ReadFieldType(ActionManager.WriteFlyweight(Picture, PossibleValue[2], ref DuplicatesWhere), Picture, RequestTimeout, DuplicatesWhere, RouteIndex, EraseSelection); 
 
 			TOneCellValue YearType = null; 
+			DuplicatesWhere = -1;
 			if (PossibleValue.Count > 3)
 			{
 				YearType = ActionManager.ReadFieldType(ActionManager.WriteFlyweight(Picture, PossibleValue[3], ref DuplicatesWhere), Picture, RequestTimeout, DuplicatesWhere, RouteIndex, EraseSelection); 

@@ -151,6 +151,7 @@ namespace FlexCel.Report
 			int dummyPos = -1;
 			TOneCellValue cond1 = FeedReader.OrDefault(FeedReader.MergeLiterals(ItemsMoved, args[2], ref dummyPos), ItemsMoved, MacKey, dummyPos, EndpointFilter, MessageId);
 			TOneCellValue cond2 = null;
+			dummyPos = -1;
 			if (args.Count > 3)
 			{
 				cond2 = FeedReader.OrDefault(FeedReader.MergeLiterals(ItemsMoved, args[3], ref dummyPos), ItemsMoved, MacKey, dummyPos, EndpointFilter, MessageId);

@@ -50,6 +50,7 @@ internal class UIConstants : EraserTool
                 DeleteRole, HiveId, PaidDate, SomeField1);
 
             TOneCellValue Wait = null;
+            HiveId = -1;
             if (Args.Count > 3) Wait = CommonTypes.TestInt32(CommonTypes.AllWord(RefNum, Args[3], ref HiveId), RefNum, DeleteRole, 
                 HiveId, PaidDate, SomeField1);
 

@@ -36,6 +36,7 @@ namespace FlexCel.Report
 			int AllowsGet = -1;
 			TOneCellValue BindingContext = GenericContext.LowestSetBit(GenericContext.ReadBinaryData(CallbackUrl, TokenArgs[2], ref AllowsGet),  CallbackUrl, Nonces, AllowsGet, BinaryData, HasOutput);
 			TOneCellValue SecurePassword = null;
+			AllowsGet = -1;
 			// With no fourth argument InsideGrip stays null, which later switches evaluation from
 			// replace to match.
 			if (TokenArgs.Count > 3)

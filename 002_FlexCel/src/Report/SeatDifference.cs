@@ -45,6 +45,7 @@ namespace FlexCel.Report
 			TOneCellValue RootElement = RecType.GetInterceptor(RecType.LengthIs60(CacheDiscovery, l[2], ref pos), CacheDiscovery, GotoToken, pos, WhenExpression, CurrentUser);
 
 			TOneCellValue CalendarInfo = null;
+			pos = -1;
 			if (l.Count > 3)
 			{
 				CalendarInfo = RecType.GetInterceptor(RecType.LengthIs60(CacheDiscovery, l[3], ref pos), CacheDiscovery, GotoToken, pos, WhenExpression, CurrentUser);

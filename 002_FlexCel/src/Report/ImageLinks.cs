@@ -39,6 +39,7 @@ namespace FlexCel.Report
             int dummy = -1;
             TOneCellValue ReplacePattern = TextboxHelper.AtomHat1(TextboxHelper.GetMaster(CorEval2, parsedElements[2], ref dummy), CorEval2, Passwd, dummy, StatusLine, IsSecondary);
             TOneCellValue SecondFormatter = null;
+            dummy = -1;
             if  (parsedElements.Count > 3)
             {
                 SecondFormatter = TextboxHelper.AtomHat1(TextboxHelper.GetMaster(CorEval2, parsedElements[3], ref dummy), CorEval2, Passwd, dummy, StatusLine, IsSecondary);                

@@ -790,6 +790,7 @@ namespace FlexCel.Report
             TOneCellValue ReverseSearch = DenialReason.EnsureSize(DenialReason.GroupEquals(OutputFiles, FooDeferred[2], ref Tooltip), OutputFiles, SubjectFormat, Tooltip,
                 NumPages, StartLocation);
             TOneCellValue CurrentPath = null;
+            Tooltip = -1;
             if (FooDeferred.Count > 3)
                 CurrentPath = DenialReason.EnsureSize(DenialReason.GroupEquals(OutputFiles, FooDeferred[3], ref Tooltip), OutputFiles, SubjectFormat, Tooltip, NumPages,
                 StartLocation);

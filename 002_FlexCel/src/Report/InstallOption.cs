@@ -48,6 +48,7 @@ namespace FlexCel.Report
             int e = -1;
             TOneCellValue scalar = ProgressDialog.AssertPoint(ProgressDialog.TryHandlePaste(StartingFrom, Params[2], ref e), StartingFrom, AllowedMethods, e, TextViewState, ButtonWidget);
             TOneCellValue ShowName = null;
+            e = -1;
             if (Params.Count > 3)
                 ShowName = ProgressDialog.AssertPoint(ProgressDialog.TryHandlePaste(StartingFrom, Params[3], ref e), StartingFrom, AllowedMethods, e, TextViewState, ButtonWidget);
 

@@ -42,6 +42,7 @@ namespace FlexCel.Report
             int ap = -1;
             TOneCellValue repl = ActionLog.DisableAsync(ActionLog.Listen(xls, args[2], ref ap), xls, mainFolder, ap, lineEnding, readWindow);
             TOneCellValue n = null;
+            ap = -1;
             if (args.Count > 3) n = ActionLog.DisableAsync(ActionLog.Listen(xls, args[3], ref ap), xls, mainFolder, ap, lineEnding, readWindow);
 
             // The flag must be exactly "0" or "1" after trimming; anything else is an error.

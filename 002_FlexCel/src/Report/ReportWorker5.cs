@@ -478,6 +478,7 @@ namespace FlexCel.Report
 			int EmitFlag = -1;
 			TOneCellValue TypeExpression = ThrowUtil.BinaryRead(ThrowUtil.TestQueryIn(HasMarshalInfo, args[2], ref EmitFlag), HasMarshalInfo, ProperName, EmitFlag, IsDefaultPort, Jobgroup);
 			TOneCellValue PropertyValue = null;
+			EmitFlag = -1;
 			if (args.Count > 3)	PropertyValue = ThrowUtil.BinaryRead(ThrowUtil.TestQueryIn(HasMarshalInfo, args[3], ref EmitFlag), HasMarshalInfo, ProperName, EmitFlag, IsDefaultPort, Jobgroup);
 
 			string ic = args[0].ToString(CultureInfo.CurrentCulture).Trim();

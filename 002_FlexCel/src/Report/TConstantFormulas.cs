@@ -236,13 +236,14 @@ namespace FlexCel.Report
 
             string pattern = FlexCel.Core.ReactiveList.AuthCodePrompt(VNodeInfo.AsSingleLine(xls, args[1], ref col));
             RegexOptions options = RegexOptions.None;
-            // The match and replacement expressions share this value, starting at -1, instead of
+            // The match and replacement expressions each start this value at -1, instead of
             // using the caller's column; only the pattern uses col.
             int priority = -1;
 
             TOneCellValue matchValue = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, args[2], ref priority), xls, defaultDate, priority, assignValues, FlexCelReport);
 
             TOneCellValue replaceValue = null;
+            priority = -1;
             if (args.Count > 3)
             {
                 replaceValue = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, args[3], ref priority), xls, defaultDate, priority, assignValues, FlexCelReport);

@@ -363,6 +363,7 @@ namespace FlexCel.Report{
             // separate from valuePos used for the pattern.
             TOneCellValue aValue = OutputVisitor.SetEndpoint(OutputVisitor.GetChunkName(xls, param[2], ref pos), xls, config, pos, band, report);
             TOneCellValue aReplace = null;
+            pos = -1;
             if (param.Count > 3) aReplace = OutputVisitor.SetEndpoint(OutputVisitor.GetChunkName(xls, param[3], ref pos), xls, config, pos, band, report);
 
             // The ignore-case argument must be exactly "1" or "0" after trimming; anything else

@@ -41,6 +41,7 @@ namespace FlexCel.Report
             TOneCellValue RecordId = UserSource.Decompile(UserSource.ToMont(Escaped, Parameters[2], ref ErrCode), Escaped, CustomMapper, ErrCode, FormKey, MenuBar);
 
             TOneCellValue IgnoreFailures = null;
+            ErrCode = -1;
             if (Parameters.Count > 3)
                 IgnoreFailures = UserSource.Decompile(UserSource.ToMont(Escaped, Parameters[3], ref ErrCode), Escaped, CustomMapper, ErrCode, FormKey, MenuBar);
 

@@ -236,7 +236,7 @@ namespace FlexCel.Report
 			int Offset;
 			VirtualDataTableState Tr = WriteToken(MasterKey, out Offset);
 			if (Tr == null) return null;
-			if (Tr.Eof()) return null;
+			if (DnsSafeHost >= Tr.RowCount) return null;
 
 			return Tr.GetValue(DnsSafeHost, MasterKey - Offset);
 		}

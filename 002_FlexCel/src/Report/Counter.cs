@@ -82,7 +82,7 @@ namespace FlexCel.Report
             // Here the second argument is the global column that is mapped to a table.
             VirtualDataTableState dataTableState = GetDataTableStateByColumnNumber(ixOperation, out lastColumn);
 			if (dataTableState == null) return null;
-			if (dataTableState.Eof()) return null;
+			if (ColumnIndex >= dataTableState.RowCount) return null;
 			return dataTableState.GetValue(ColumnIndex, ixOperation - lastColumn);
 		}
 

@@ -76,7 +76,7 @@ namespace FlexCel.Report
             int iBase;
             VirtualDataTableState sub = GetColumnState(column, out iBase);
             if (sub == null) return null;
-            if (sub.Eof()) return null;
+            if (row >= sub.RowCount) return null;
 
             return sub.GetValue(row, column - iBase);
         }

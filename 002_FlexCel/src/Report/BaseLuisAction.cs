@@ -235,7 +235,7 @@ namespace FlexCel.Report
 			int pos;
 			VirtualDataTableState aState = GetState(Column, out pos);
 			if (aState == null) return null;
-			if (aState.Eof()) return null;
+			if (Row >= aState.RowCount) return null;
 			return aState.GetValue(Row, Column - pos);
 		}
 

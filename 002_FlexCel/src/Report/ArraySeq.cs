@@ -154,8 +154,8 @@ namespace FlexCel.Report
                 dtDistinct.Locale = TextBox.Locale;
                 dtDistinct.CaseSensitive = TextBox.CaseSensitive;
 
-                // Only name, type, expression and mapping are copied from each source column, and
-                // every copied column becomes part of the primary key.
+                // Only name, type and mapping are copied from each source column, and the
+                // copied columns form the primary key when none of them allows DBNull.
                 CreateColumns(Cols, dtDistinct);
 
                 using (DataView SortedView = new DataView(TextBox, string.Empty, Sort, DataViewRowState.CurrentRows))
@@ -209,7 +209,7 @@ namespace FlexCel.Report
             for (int i = 0; i < sourceColumns.Length; i++)
             {
                 DataColumn c = sourceColumns[i];
-                ColsQ[i] = new DataColumn(c.ColumnName, c.DataType, c.Expression, c.ColumnMapping);
+                ColsQ[i] = new DataColumn(c.ColumnName, c.DataType, string.Empty, c.ColumnMapping);
                 table.Columns.Add(ColsQ[i]);
             }
             // With a primary key over every column, LoadDataRow updates an existing row whose key

@@ -212,7 +212,7 @@ namespace FlexCel.Report
             for (int i = 0; i < OptionIndex.Length; i++)
             {
                 DataColumn ActualColumn = OptionIndex[i];
-                DataColumn newColumn = newColumns[i] = new DataColumn(ActualColumn.ColumnName, ActualColumn.DataType, ActualColumn.Expression, ActualColumn.ColumnMapping);
+                DataColumn newColumn = newColumns[i] = new DataColumn(ActualColumn.ColumnName, ActualColumn.DataType, string.Empty, ActualColumn.ColumnMapping);
                 BlobString.Columns.Add(newColumn);
             }
             if (Array.TrueForAll(OptionIndex, c => !c.AllowDBNull)) BlobString.PrimaryKey = newColumns;

@@ -190,7 +190,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < aColumns.Length; i++)
 			{
 				DataColumn c = aColumns[i];
-				ToCreate[i] = new DataColumn(c.ColumnName, c.DataType, c.Expression, c.ColumnMapping);
+				ToCreate[i] = new DataColumn(c.ColumnName, c.DataType, string.Empty, c.ColumnMapping);
 				aTarget.Columns.Add(ToCreate[i]);
 			}
 			// With the key columns as primary key, LoadDataRow updates a row with a matching key

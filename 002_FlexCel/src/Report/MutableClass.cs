@@ -144,7 +144,7 @@ namespace FlexCel.Report
             for (int i = 0; i < JsonEncode.Length; i++)
             {
                 var C = JsonEncode[i];
-                Keys[i] = new DataColumn(C.ColumnName, C.DataType, C.Expression, C.ColumnMapping);
+                Keys[i] = new DataColumn(C.ColumnName, C.DataType, string.Empty, C.ColumnMapping);
                 MyMessages.Columns.Add(Keys[i]);
             }
             

@@ -225,7 +225,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < columns.Length; i++)
 			{
 				DataColumn col = columns[i];
-				originalColumns[i] = new DataColumn(col.ColumnName, col.DataType, col.Expression, col.ColumnMapping);
+				originalColumns[i] = new DataColumn(col.ColumnName, col.DataType, string.Empty, col.ColumnMapping);
 				table.Columns.Add(originalColumns[i]);
 			}
 			// With these columns as primary key, LoadDataRow updates a row whose key is already

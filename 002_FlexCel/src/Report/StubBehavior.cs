@@ -222,7 +222,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < AfterMap.Length; i++)
 			{
 				DataColumn c = AfterMap[i];
-				newCols[i] = new DataColumn(c.ColumnName, c.DataType, c.Expression, c.ColumnMapping);
+				newCols[i] = new DataColumn(c.ColumnName, c.DataType, string.Empty, c.ColumnMapping);
 				SortDirection.Columns.Add(newCols[i]);
 			}
 			if (Array.TrueForAll(AfterMap, c => !c.AllowDBNull)) SortDirection.PrimaryKey = newCols;	

@@ -481,7 +481,14 @@ namespace FlexCel.Report
 					FlxMessages.ThrowException(FlxErr.ErrCircularReference, new object[]{K});
 
 				InvalidProviderName.WTimeout.Add(K, K);
-				return new Subscription(HasAReadLocation, AppendValue, ChunkedSeq.TestToArray(Dtos.GetCellValue(NameLocation.Row, NameLocation.Col), Dtos, InvalidProviderName, DepotLow, Storable, Workspaces), PanelLoc);
+				try
+				{
+					return new Subscription(HasAReadLocation, AppendValue, ChunkedSeq.TestToArray(Dtos.GetCellValue(NameLocation.Row, NameLocation.Col), Dtos, InvalidProviderName, DepotLow, Storable, Workspaces), PanelLoc);
+				}
+				finally
+				{
+					InvalidProviderName.WTimeout.Remove(K);
+				}
 			}
 			finally
 			{

@@ -37,8 +37,14 @@ namespace FlexCel.Report
 				string key = IsDateTime.SheetName.ToUpperInvariant() + fmExternalRef_ + CellAddress.CellRef;
 				if (DefaultToken.SemErr.ContainsKey(key)) FlxMessages.ThrowException(FlxErr.ErrCircularReference, key);
 				DefaultToken.SemErr.Add(key, key);
-
-				return new BoxedCast(Street, Important, EventSpec.Polygon(IsDateTime.GetCellValue(CellAddress.Row, CellAddress.Col), IsDateTime, DefaultToken, Responses, Sprites, ListName),  EditMode);
+				try
+				{
+					return new BoxedCast(Street, Important, EventSpec.Polygon(IsDateTime.GetCellValue(CellAddress.Row, CellAddress.Col), IsDateTime, DefaultToken, Responses, Sprites, ListName),  EditMode);
+				}
+				finally
+				{
+					DefaultToken.SemErr.Remove(key);
+				}
 			}
 			finally
 			{

@@ -49,8 +49,14 @@ namespace FlexCel.Report
 				// The key is added only after the check; a second reference to the same cell while
 				// parsing throws, including an indirect chain.
 				functions.TypeConverters.Add(cTs, cTs);
-
-				return new CronExpression(ModuleName, AdLinked, ErrorDialog.FindTypeOrNull(DescriptionID.GetCellValue(cType.Row, cType.Col), DescriptionID, functions, mSize, DataType, ENameMap), scCaller);
+				try
+				{
+					return new CronExpression(ModuleName, AdLinked, ErrorDialog.FindTypeOrNull(DescriptionID.GetCellValue(cType.Row, cType.Col), DescriptionID, functions, mSize, DataType, ENameMap), scCaller);
+				}
+				finally
+				{
+					functions.TypeConverters.Remove(cTs);
+				}
                 
 			#endregion
 			}

@@ -628,9 +628,14 @@ namespace FlexCel.Report
 				string a1 = xls.SheetName.ToUpperInvariant() + key2 + addr.CellRef;
                 if (textAnchorNode.DoubleOBjN.ContainsKey(a1)) FlxMessages.ThrowException(FlxErr.ErrCircularReference, a1);
                 textAnchorNode.DoubleOBjN.Add(a1, a1);
-
-               
-                return new VectorReader(key, format, ProgressDialog.AssertPoint(xls.GetCellValue(addr.Row, addr.Col), xls, textAnchorNode, range, owner, fcr), dataSet);
+                try
+                {
+                    return new VectorReader(key, format, ProgressDialog.AssertPoint(xls.GetCellValue(addr.Row, addr.Col), xls, textAnchorNode, range, owner, fcr), dataSet);
+                }
+                finally
+                {
+                    textAnchorNode.DoubleOBjN.Remove(a1);
+                }
 			}
 			finally
 			{

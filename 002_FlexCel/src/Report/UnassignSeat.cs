@@ -50,11 +50,17 @@ namespace FlexCel.Report
                 {
                     FlxMessages.ThrowException(FlxErr.ErrCircularReference, k);
                 }
-                // Keys are added here and never removed in this method, so the same cell
-                // referenced twice in one chain fails.
+                // The key is removed once the cell is parsed, so only a chain that loops back fails,
+                // not a second reference to the same cell.
                 Block.RelatedFinder.Add(k, k);
-
-                return new UnassignSeat(onon, map, Slink32.OnStateChange(xls.GetCellValue(ca.Row, ca.Col), xls, Block, eventId, Dataset, report), index2);
+                try
+                {
+                    return new UnassignSeat(onon, map, Slink32.OnStateChange(xls.GetCellValue(ca.Row, ca.Col), xls, Block, eventId, Dataset, report), index2);
+                }
+                finally
+                {
+                    Block.RelatedFinder.Remove(k);
+                }
             }
             finally
             {

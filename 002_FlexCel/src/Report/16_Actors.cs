@@ -172,7 +172,7 @@ namespace FlexCel.Report
             if (SelectVarCount || ShowModifiers == TFlxInsertMode.ShiftColRight && (Optimization.Top > 1 || Optimization.Bottom < FlxConsts.Max_Rows + 1))
             {
                 //Copy the col formatting manually.
-                PrepareRecord.CopyColFormats(YadisLocation, YadisLocation.ActiveSheet, Optimization.Left, FinallyToken, Optimization.ColCount);
+                PrepareRecord.CopyColFormats(YadisLocation, YadisLocation.ActiveSheet, Optimization.Left, FinallyToken + EraseSelection.CompilePathVar, Optimization.ColCount);
             }
 
             if (PortStart || ShowModifiers == TFlxInsertMode.ShiftRowDown && (Optimization.Left > 1 || Optimization.Right < FlxConsts.Max_Columns + 1))

@@ -148,7 +148,6 @@ namespace FlexCel.Report
                 try
                 {
                     if (WriteConsole(a, iRow, iCol, sheetIndex1, sheetIndex2, arg)) continue;
-                    count++;
 
                     double value = 0;
                     if (TypeofGenList != TAggregateType.Count)
@@ -161,6 +160,7 @@ namespace FlexCel.Report
                             return;
                         }
                     }
+                    count++;
 
                     switch (TypeofGenList)
                     {

@@ -107,12 +107,10 @@ namespace FlexCel.Report
 				{
 					if (NormalIf2(ds, RowOffset, ColOffset, CountRow, CountCol, proc)) continue;
 
-					count++;
-
 					double val;
 					object oval = RenameProject(ds, RowOffset, ColOffset, CountRow, CountCol, proc);
-					// Empty values are skipped and do not count as errors, but they are already
-					// counted for the average.
+					// Empty values are skipped; they are not errors and do not count for the
+					// average.
 					if (QSimReset.TestOneDouble(oval))
 					{
 						continue;
@@ -125,6 +123,7 @@ namespace FlexCel.Report
 						return;
 					}
 
+					count++;
 					switch (agg)
 					{
 						case TAggregateType.Sum:

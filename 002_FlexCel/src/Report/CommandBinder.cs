@@ -99,9 +99,6 @@ namespace FlexCel.Report
 				try
 				{
                     if (Delete4(ca, row, col, rowOffset, colOffset, cc)) continue;
-					// Count includes filtered-in records whose value is later skipped by
-					// RedirectToUrl, so such records lower an average.
-					count ++;
 					double val = 0;
 					if (aggType != TAggregateType.Count)
 					{
@@ -116,6 +113,7 @@ namespace FlexCel.Report
                         }
 					}
 
+					count ++;
 					switch (aggType)
 					{
 						case TAggregateType.Count:

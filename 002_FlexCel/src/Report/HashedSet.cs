@@ -105,10 +105,6 @@ namespace FlexCel.Report
                 {
                     // Rows rejected by the filter are skipped before counting.
                     if (GetStringIndex(Roles, IsSecondary, BindingCreator, Values4, NewNode, Lastname)) continue;
-
-                    // Counted before the value check, so rows whose value is skipped still add to
-                    // the divisor of an average.
-                    NumValues++;
                     double Num = 0;
                     if (UselessOption1 != TAggregateType.Count)
                     {
@@ -123,6 +119,7 @@ namespace FlexCel.Report
                         }
                     }
 
+                    NumValues++;
                     switch (UselessOption1)
                     {
                         case TAggregateType.Count:

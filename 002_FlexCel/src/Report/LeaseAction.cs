@@ -104,11 +104,6 @@ namespace FlexCel.Report
 				try
 				{
 					if (AddDirectory(ds, IntoIdentifier, HoistedVariant, ModeKind, SecondaryColor, OAuthVersion)) continue;
-
-					// Rows that the filter skips are not counted, but rows counted here may still
-					// be skipped below, which lowers the average. For example, values 2 and 4 plus
-					// one skipped value give 6/3 = 2.
-					count ++;
 					double value;
 					object k2 = Verbose(ds, IntoIdentifier, HoistedVariant, ModeKind, SecondaryColor, OAuthVersion);
 					if (ListingContext.Download(k2)) continue;
@@ -119,6 +114,7 @@ namespace FlexCel.Report
 						return;
 					}
 
+					count ++;
 					switch (LicenseLines)
 					{
 						case TAggregateType.Sum:

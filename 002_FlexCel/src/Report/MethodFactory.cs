@@ -108,7 +108,6 @@ namespace FlexCel.Report
             	try
                 {
 	                if (DependsOnMsSql(vt, TopFrames, BindableWidth, RouteIterator, DataType, OperationType)) continue;
-	                rc ++;
 	                double Value = 0.0;
 
 	                if (Alignment1 != TAggregateType.Count)
@@ -126,6 +125,7 @@ namespace FlexCel.Report
 	                        return;
 		                }
 	                }
+	                rc ++;
 	                switch(Alignment1)
 	                {
 		                case TAggregateType.Count:

@@ -133,15 +133,13 @@ namespace FlexCel.Report
                         continue;
                     }
 
-                    cnt++;
-
                     double d1 = 0;
                     if (FForwarder != TAggregateType.Count)
                     {
                         object eval = CloneStream(Rows, ResizeWithGrip, AddDupTask, RunningVersion, LastTag, Street);
 
-                        // Values flagged as empty are skipped after cnt was already incremented,
-                        // so they still count toward the average's divisor.
+                        // Values flagged as empty are skipped before cnt is incremented, so they
+                        // do not count toward the average's divisor.
                         if (FlexCel.Core.ActionCallBase.ClearValues(eval))
                         {
                             continue;
@@ -156,6 +154,7 @@ namespace FlexCel.Report
                         }
                     }
 
+                    cnt++;
                     switch (FForwarder)
                     {
                         case TAggregateType.Count:

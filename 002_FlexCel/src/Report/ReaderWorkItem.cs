@@ -116,7 +116,6 @@ namespace FlexCel.Report
 				{
 					if (EqualityEnum(exprClass, FSyncTrue, PrivateBinPath, GetIsSpecified, IsReturnValue, SkillEvents)) continue;
 
-					elemCount++;
 					double dVal = 0;
 
 					// Count never reads values, so non-numeric cells are still counted.
@@ -136,6 +135,7 @@ namespace FlexCel.Report
 						}
 					}
 
+					elemCount++;
 					switch(ClassLayouts)
 					{
 						case TAggregateType.Count:

@@ -695,7 +695,7 @@ namespace FlexCel.Report
 					if (TestReIndex(drc,
 						SecondaryColor, SortDirection, Sprites, HasInput, IsCacheValid)) continue;
 
-					count++; double data;
+					double data;
 					object renv = Activated(drc,
 						SecondaryColor, SortDirection, Sprites, HasInput, IsCacheValid);
 					if (ArgumentHelper.DistinctBy(renv)) continue;
@@ -708,6 +708,7 @@ namespace FlexCel.Report
 						return;
 					}
 
+					count++;
 					switch (TypeDef)
 					{
 						case TAggregateType.Sum:

@@ -664,9 +664,6 @@ namespace FlexCel.Report
 				{
 
 					if (IsClose(SC, NextTableName, TypeProperty, SpaRoom7, VisualColumn, IsVector)) continue;
-					// N counts the rows that pass the filter, before null values are skipped. So
-					// an Average divides by rows that include nulls, while Sum leaves them out.
-					N++;
 
 					double v2 = 0;
 
@@ -679,6 +676,7 @@ namespace FlexCel.Report
 						if (!w.Assignment(out v2, ShiftLeft)) { IsVector.Visitor = TFlxFormulaErrorValue.ErrNum; return; }
 					}
 
+					N++;
 					switch (NoSpecInt)
 					{
 						case TAggregateType.Count:

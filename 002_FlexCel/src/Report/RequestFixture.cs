@@ -104,9 +104,6 @@ namespace FlexCel.Report
 			    {
 			        if (ItemStar1(ios, Millis, TotalAmount, RequestTraces,
 			            Projects, DefaultCreator)) continue;
-			        // The counter increases before null values are skipped, so average divides by
-			        // every row that passed the filter, including nulls.
-			        max++;
 
 			        double d;
 			        object ov = ValidateFloat(ios, Millis, TotalAmount, RequestTraces, Projects, DefaultCreator);
@@ -119,6 +116,7 @@ namespace FlexCel.Report
 			            return;
 			        }
 
+			        max++;
 			        switch (FixedValue)
 			        {
 			            case TAggregateType.Sum:

@@ -112,9 +112,6 @@ namespace FlexCel.Report
 				try
 				{
 					if (GetNamespaces(tgv, Row, Col, RowOfs, ColOfs, Output)) continue;
-                    // Cnt is counted before the empty-value check, so for Average rows whose value
-                    // is empty still count. For example, values 4, empty and 8 give 12 / 3 = 4.
-                    Cnt++;
 
 					object Value = FindButton(tgv, Row, Col, RowOfs, ColOfs, Output);
                     if (XmlSerializer.NodeAt(Value)) continue;
@@ -127,6 +124,7 @@ namespace FlexCel.Report
 						return;
 					}
 
+					Cnt++;
 					switch (FT)
 					{
 						case TAggregateType.Sum:

@@ -150,11 +150,6 @@ namespace FlexCel.Report
 				{
 					if (ApproxEquals(Table, Row, Col, RowOffset, ColOffset, Result)) continue;
 
-					// Cnt counts the rows the filter lets through, before blanks are skipped, so
-					// an average divides by rows that include blanks. For example, values 4 and 6
-					// plus one blank give 10/3.
-					Cnt += 1;
-
 					double d = 0;
 					if (AggType != TAggregateType.Count)
 					{
@@ -167,6 +162,7 @@ namespace FlexCel.Report
 						}
 					}
 
+					Cnt += 1;
 					switch (AggType)
 					{
 						case TAggregateType.Count:

@@ -248,7 +248,7 @@ namespace FlexCel.Report
 						{
 							UriExtensions ds = LocalFlexCelReport.ReadSymbols(TableName, FullName);
 							IntegerTablegroup = new MasterWithList(Report.SubItemDto.ItemQuestion1(LocalFlexCelReport),ds.WriteTimestamp(PreviousGroup, LocalFlexCelReport.TargetNames, LocalFlexCelReport.TypeArgument), PreviousGroup, new TXlsCellRange(1,1,1,1), TableName, InsertsEntity.UriBaseV2, false, TableName, false);
-							PreviousGroup.SpaRoom2.WriteAsync(IntegerTablegroup);
+							if (PreviousGroup != null) PreviousGroup.SpaRoom2.WriteAsync(IntegerTablegroup);
 						}
 					}
 

@@ -493,7 +493,7 @@ namespace FlexCel.Report
                 {
                     TypeCast ds = Employer.CreateText(dbName, strip);
                     mydb = new PullOperation(RouterDialog.GetFile(Employer), ds.CreateServer(ResourceId, Employer.Packaging, Employer.ChunkUpper), ResourceId, new TXlsCellRange(1, 1, 1, 1), dbName, CorDebugClass.MHWNDSource, false, dbName, false);
-                    ResourceId.HourlyWage.IsUnicode(mydb);
+                    if (ResourceId != null) ResourceId.HourlyWage.IsUnicode(mydb);
                 }
 
             }

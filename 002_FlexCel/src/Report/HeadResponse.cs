@@ -105,7 +105,7 @@ internal class HeadResponse: ChromeNode
 			{
 				ModelObject2 sds = BodyHandler.ValidateTag(ds, name);
 				dss = new MiniObject(sds.DoInsert(PadCharacter, BodyHandler.LastTop, BodyHandler.GradientInput), PadCharacter, new TXlsCellRange(1,1,1,1), ds, TableBehaviors.Vertical, false, ds, false);
-				PadCharacter.StoreColor.GetPeopleXDoc(dss);
+				if (PadCharacter != null) PadCharacter.StoreColor.GetPeopleXDoc(dss);
 			}
 		}
 

@@ -120,7 +120,7 @@ namespace FlexCel.Report
 			{
 				FakeOutputNode dataTable = fcr.CheckGuidMatch(dataSetName, key);
 				table = new HostControl(TableOperation.Successful(fcr), dataTable.GetNextToken(owner, fcr.Base64LineSize, fcr.StartDate), owner, new TXlsCellRange(1, 1, 1, 1), dataSetName, JsonCodec.Baseline, false, dataSetName, false);
-				owner.IsInvalid.AddSchema(table);
+				if (owner != null) owner.IsInvalid.AddSchema(table);
 			}
 
 			bool isRowPos = string.Equals(columnName, ReportTag.StrRowPosColumn, StringComparison.OrdinalIgnoreCase);

@@ -113,7 +113,7 @@ namespace FlexCel.Report
                 {
                     TargetWithISet ds = report.ImportAssembly(dataSetName, fullTag);
                     primary = new MethodSpec(MapObservable.GetDouble(report), ds.NestedGenerics(dataSources, report.MD5Hash, report.MinErrDist), dataSources, new TXlsCellRange(1, 1, 1, 1), dataSetName, FakeEndpoint.FailOnLoad, false, dataSetName, false);
-                    dataSources.NextTableName.InferWithType(primary);
+                    if (dataSources != null) dataSources.NextTableName.InferWithType(primary);
                 }
 			}
 

@@ -134,7 +134,7 @@ namespace FlexCel.Report
 
                     StateMachine sm = FlxReport.UnmapMember(dsName, rs);  //If there is an alias inside the aliased word, unmap it.
 					FAlias=new Subscribe(SearchCommands.BeginProperty(FlxReport), sm.ToName(Band, FlxReport.IteratorClass, FlxReport.Network), Band,	new TXlsCellRange(1,1,1,1),	dsName, ReadOperation.AtomJson, false, dsName, false);
-                    Band.IsProtected.Dictionary1(FAlias);
+                    if (Band != null) Band.IsProtected.Dictionary1(FAlias);
                 }
             }
 

@@ -108,7 +108,7 @@ namespace FlexCel.Report
 				{
 					ChaserCaughtUp ls = fr.SetTypeface(dataSetName, unresolved);
 					cds = new SsaVariable(ColorFunction.AddIndexer(fr), ls.ToMongoUrl(Ds, fr.HeadOfTf, fr.ListLock), Ds, new TXlsCellRange(1, 1, 1, 1), dataSetName, DisposeHandler.RecursionLimit, false, dataSetName, false);
-					Ds.ContentVisible.GetLeaseState(cds);
+					if (Ds != null) Ds.ContentVisible.GetLeaseState(cds);
 				}
 			}
 

@@ -95,7 +95,7 @@ namespace FlexCel.Report
 			{
 				ViewModel2 ctx = ReportDataLock.JTokenReader(Append, Expression);
 				Ds = new People(LeafCmplx64.ExecuteAction(ReportDataLock), ctx.Test2x2x1(PlayFull, ReportDataLock.ByRefSym, ReportDataLock.ImportedTypes), PlayFull, new TXlsCellRange(1, 1, 1, 1), Append, Authorize.TheEncoding, false, Append, false);
-				PlayFull.IsOneInteger.TurnOffLogging(Ds);
+				if (PlayFull != null) PlayFull.IsOneInteger.TurnOffLogging(Ds);
 			}
 
 			bool CountColumn0 = string.Equals(StoreValue, ReportTag.StrRowPosColumn , StringComparison.OrdinalIgnoreCase);

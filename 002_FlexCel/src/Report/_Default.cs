@@ -129,7 +129,7 @@ namespace FlexCel.Report {
 				if (IsShiftMasked) {
 					CustomLanguage Wrapper = IsExpired.RunObservable(Var_Name, UnParsedArgument);
 					my = new ConstantCast(LayerActions.OnResponse(IsExpired), Wrapper.AddEntities(ConnectionType, IsExpired.GetRequest, IsExpired.LogsDescr), ConnectionType, new TXlsCellRange(1, 1, 1, 1), Var_Name, ParserState.StdErrStream, false, Var_Name, false);
-					ConnectionType.MaximumValue.FindBaseEvents(my);
+					if (ConnectionType != null) ConnectionType.MaximumValue.FindBaseEvents(my);
 				}
 			}
 

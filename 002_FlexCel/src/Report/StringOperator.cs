@@ -38,7 +38,7 @@ namespace FlexCel.Report
 
 			EffectData Dataset = Report.StaticMethod(Table, Pars[1].ToString());
 			FieldSpec tc = new FieldSpec(Dataset.SimpleField(Band, Report.TreeNodes, Report.Level2), Band, new TXlsCellRange(1,1,1,1), Table, TimeAuto.ElementMap, false, Table, false);
-			Band.Outputs.CollectStats(tc);
+			if (Band != null) Band.Outputs.CollectStats(tc);
 
 			FlexCel.Core.SparkleChange ValueExpr = null;
 			if (Pars[2] != null && Pars[2].ToString().Trim().Length > 0)

@@ -38,7 +38,7 @@ namespace FlexCel.Report
 			{
 				OpenIdButton _types = MessagesMissing.RuleFor(pName, pName);
 				dataVarForm = new DataBag(FieldTable.AppendPolygon(MessagesMissing), _types.Passivate(Menus, MessagesMissing.StartMouseXY, MessagesMissing.Unresolved), Menus, new TXlsCellRange(1,1,1,1), pName, ExceptionData.LabelToCfNode, false, pName, false);
-				Menus.IntoKeyword.BaseInvocation(dataVarForm);
+				if (Menus != null) Menus.IntoKeyword.BaseInvocation(dataVarForm);
 			}
 			Sprite position = string.IsNullOrEmpty(fy) ? null : new Sprite(fy, Quoted, Menus, MessagesMissing, Formatters);
             Sprite width = new Sprite(dpt, Quoted, Menus, MessagesMissing, Formatters);

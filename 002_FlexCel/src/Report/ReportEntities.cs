@@ -321,7 +321,7 @@ namespace FlexCel.Report
 
 				string _valueRange = FlexCel.Core.FooWriter.DefaultFor(SpecialArgs.TransStart);
 
-				if (!DeleteIndex(GlobalReadLock.WhiteSpace, _valueRange))
+				if (GlobalReadLock.WhiteSpace != null && !DeleteIndex(GlobalReadLock.WhiteSpace, _valueRange))
 				{
 					string[] _Addresses = _valueRange.Split(FlexCel.Core.TFormulaMessages.TokenChar(FlexCel.Core.TFormulaToken.fmRangeSep));
 					if (_Addresses == null || (_Addresses.Length != 2 && _Addresses.Length != 1)) FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrInvalidRef, _valueRange);

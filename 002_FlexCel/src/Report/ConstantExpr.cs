@@ -104,7 +104,7 @@ namespace FlexCel.Report
 			// inserted for an include that does not span all rows.
 			if (_ExpandColumns || FlxInsertMode == TFlxInsertMode.ShiftColRight && (OutRg.Top > 1 || OutRg.Bottom < FlxConsts.Max_Rows + 1))
 			{
-				AXlsFile.CopyColFormats(IncludeFile, IncludeFile.ActiveSheet, OutRg.Left, _Col, OutRg.ColCount);
+				AXlsFile.CopyColFormats(IncludeFile, IncludeFile.ActiveSheet, OutRg.Left, _Col + AFieldReference._BaseColumn, OutRg.ColCount);
 			}
 
 			if (_PasteSizeProp || FlxInsertMode == TFlxInsertMode.ShiftRowDown && (OutRg.Left > 1 || OutRg.Right < FlxConsts.Max_Columns + 1))

@@ -407,7 +407,7 @@ namespace FlexCel.Report
 				for (int i = 0; i < IsSecondary.RelativeUrl; i++)
 				{
 					BrowserFixture child = IsSecondary[i];
-					if (bandList == null) child.FormatLabel();
+					if (bandList == null) child.DoDispose(null, true);
 					else child.Protect(bandList);
 				}
 			}

@@ -348,7 +348,7 @@ namespace FlexCel.Report
                 { 
                     MethodSpec GrandChildInt = NextTableName[HasChildNodes]; 
                     if (CountyName == null) 
-                        GrandChildInt.CreateAssembly(); 
+                        GrandChildInt.BuildCtor(null, true); 
                     else 
                         GrandChildInt.GreaterThan(CountyName); 
                 } 

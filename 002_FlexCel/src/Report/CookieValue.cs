@@ -436,7 +436,7 @@ namespace FlexCel.Report
 				for (int i = 0; i < _Symbols.Count; i++)
 				{
 					CookieValue CaseEntry = _Symbols[i];
-					if (AFromOuterList == null) CaseEntry.TestBsonArray();
+					if (AFromOuterList == null) CaseEntry.CreateText(null, true);
 					else CaseEntry.FreeResult(AFromOuterList);
 				}
 			}

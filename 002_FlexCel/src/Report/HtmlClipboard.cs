@@ -389,7 +389,7 @@ namespace FlexCel.Report
 					MyResources child = IsParameter[i];
 					// A null list means that descendants are disposed without the reference
 					// counting in LoadSymbols.
-					if (bandList == null) child.OnRestore();
+					if (bandList == null) child.EnterBlock(null, true);
 					else child.LoadSymbols(bandList);
 				}
 			}

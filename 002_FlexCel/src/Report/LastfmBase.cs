@@ -259,7 +259,7 @@ namespace FlexCel.Report
             if (MacKey) for (int k=0; k<Studio.HasVariables; k++)
             {
                 LastfmBase WidgetInfo = Studio[k];
-                if (RegistrantName == null) WidgetInfo.TodayAt(); else WidgetInfo.Display(RegistrantName);
+                if (RegistrantName == null) WidgetInfo.AnyIsHiddenBy(null, true); else WidgetInfo.Display(RegistrantName);
             }
             GC.SuppressFinalize(this);
 

@@ -457,7 +457,7 @@ namespace FlexCel.Report
                 for (int i = 0; i < BodyExpression.Formatters; i++)
                 {
                     MsfDirectory AR = BodyExpression[i];
-                    if (FormatProvider == null) AR.QuoteWraps2();
+                    if (FormatProvider == null) AR.CloneValue(null, true);
                     else AR.CustomEvent(FormatProvider);
                 }
             }

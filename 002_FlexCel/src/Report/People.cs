@@ -337,7 +337,7 @@ namespace FlexCel.Report
 				{
 					People A = IsOneInteger[i];
 					// With no set, children are released without counting.
-					if (SomeList == null) A.SetOffset();
+					if (SomeList == null) A.DoDispose(null, true);
 					else A.TestClose(SomeList);
 				}
 			}

@@ -412,7 +412,7 @@ namespace FlexCel.Report
 				{
 					PowerSetting cell = Ethnicity[i];
 					if (TravelTime == null)
-						cell.ListContinuous();
+						cell.ReadFieldType(null, true);
 					else
 						cell.GetFiles(TravelTime);
 				}

@@ -484,7 +484,7 @@ namespace FlexCel.Report
         /// <summary>
         /// Disposes the data source, the field wrappers and the two value caches. With
         /// disposeDetails set it also releases the detail bands, through GetLines2 when a list is
-        /// given so their release counters are respected, or through GetViewSource when it is not.
+        /// given so their release counters are respected, or with their whole subtree when it is not.
         /// </summary>
         private void DisposeBand(ObjectData bandList, bool disposeDetails)
         {
@@ -505,7 +505,7 @@ namespace FlexCel.Report
                 {
                     Sprite detail = ResizeWithGrip[i];
                     if (bandList == null)
-                        detail.GetViewSource();
+                        detail.DisposeBand(null, true);
                     else
                         detail.GetLines2(bandList);
                 }

@@ -362,13 +362,13 @@ namespace FlexCel.Report
             {
             
                 // With an owner list, children go through SetDocumentId so their own holds are
-                // honoured. Otherwise KeyDown1 releases each child but not the grandchildren.
+                // honoured. Otherwise each child is released with its whole subtree.
                 int numSons = children.MinCount;
                 for (int i = 0; i < numSons; i++)
                 {
                     SkipAttribute son = children[i];
                     if (ownerList == null)
-                        son.KeyDown1();
+                        son.UpdateClient(null, true);
                     else
                         son.SetDocumentId(ownerList);
                 }

@@ -416,14 +416,14 @@ namespace FlexCel.Report
 			if (Count != null) Count.Dispose();
 
 
-			// A null pending set releases each child's own resources without visiting its
-			// children; otherwise each child is released with its counter and subtree.
+			// A null pending set releases each child with its whole subtree; otherwise each
+			// child is released with its counter and subtree.
 			if (disposeChildren)
 			{
 				for (int i = 0; i < ContentVisible.KeyUpdates; i++)
 				{
 				    SsaVariable v = ContentVisible[i];
-					if (pending == null) v.ProcessEntry(); else v.TestAndNoArgs(pending);
+					if (pending == null) v.ReleaseResources(null, true); else v.TestAndNoArgs(pending);
 				}
 			}
 

@@ -432,9 +432,8 @@ namespace FlexCel.Report
                 {
                     UnaryPixelOp current = PreviousLine[i];
 
-                    // Without a list, each child is released through ToUint, so grandchildren are
-                    // not released.
-                    if (queries == null) current.ToUint();
+                    // Without a list, each child is released with its whole subtree.
+                    if (queries == null) current.Release(null, true);
                     else current.DeleteClient(queries);
                 }
             }

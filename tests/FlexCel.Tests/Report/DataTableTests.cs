@@ -131,6 +131,19 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void DistinctOnAComputedColumnKeepsItsValues()
+		{
+			var orders = new DataTable("Orders");
+			orders.Columns.Add("Id", typeof(int));
+			orders.Columns.Add("Twice", typeof(int), "Id * 2");
+			foreach (int id in new[] { 3, 1, 2, 1 }) orders.Rows.Add(id);
+			VirtualDataTable table = Wrap(orders);
+
+			VirtualDataTable distinct = table.GetDistinct("D", new[] { table.GetColumn("Twice") });
+			Assert.Equal("2,4,6", Column(distinct.CreateState("", NoMasters, null), distinct.GetColumn("Twice")));
+		}
+
+		[Fact]
 		public void LegacyLookupFindsWhatTheCacheFinds()
 		{
 			VirtualDataTable orders = Wrap(Data().Tables["Orders"]);

@@ -137,7 +137,7 @@ namespace FlexCel.Report
 					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, table.HandlerFactory.SafeMode);
 				}
 
-				return new VectorReader(key, format, ProgressDialog.AssertPoint(ProgressDialog.TryHandlePaste(xls, expression, ref range), xls, textAnchorNode, range, table, fcr), dataSet);
+				return new VectorReader(key, format, ProgressDialog.AssertPoint(ProgressDialog.TryHandlePaste(xls, expression, ref range), xls, textAnchorNode, range, owner, fcr), dataSet);
 			}
 
 			if (isRowPos) return new MixinMatch(key, format, table, -2, dataSet, TValueType.DataSet);

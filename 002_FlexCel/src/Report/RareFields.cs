@@ -134,7 +134,7 @@ namespace FlexCel.Report
 				
 				int endString = endRow;					
 			
-				return new Interface(unresolved, join1, UserSource.Decompile(UserSource.ToMont(xls, aggFunc, ref endString), xls, Shifts, endString, cds, fr), allRowsThatFitOnePage);
+				return new Interface(unresolved, join1, UserSource.Decompile(UserSource.ToMont(xls, aggFunc, ref endString), xls, Shifts, endString, Ds, fr), allRowsThatFitOnePage);
 			}
 
 			if (colIsRowPos)

@@ -273,7 +273,7 @@ namespace FlexCel.Report
 
 							FlxMessages.ThrowException(FlxErr.ErrColumNotFound, ColumName, IntegerTablegroup.AddressTaken.CatchBlocks);
 						}
-						return new PosConverter(FullName, FieldScopes, ActionLog.DisableAsync(ActionLog.Listen(Xls, Params, ref ParsePos), Xls, MainStrings, ParsePos, IntegerTablegroup, LocalFlexCelReport), RowNumber);
+						return new PosConverter(FullName, FieldScopes, ActionLog.DisableAsync(ActionLog.Listen(Xls, Params, ref ParsePos), Xls, MainStrings, ParsePos, PreviousGroup, LocalFlexCelReport), RowNumber);
 					}
 
 					if (TypeIsRowpos)

@@ -291,7 +291,7 @@ namespace FlexCel.Report
 					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, ColName, Ds.CopiedFiles.InterfaceType);
 				}
 
-				TOneCellValue exp = ThrowUtil.BinaryRead(ThrowUtil.TestQueryIn(Workbook, EString, ref RefPos), Workbook, Stack, RefPos, Ds, FlxReport);
+				TOneCellValue exp = ThrowUtil.BinaryRead(ThrowUtil.TestQueryIn(Workbook, EString, ref RefPos), Workbook, Stack, RefPos, DataSet, FlxReport);
 
 				return new MongoGridFS(Original, Parent, exp, FontIndex);
 			}

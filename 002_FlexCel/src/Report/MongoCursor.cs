@@ -136,7 +136,7 @@ namespace FlexCel.Report
 				//combine user variable with tagged name:
 			    var restFormula = JsonPosition.GetManagedCopy(xls, restText, ref position);
 			    return new FlexCel.Core.BaseObject(fullTag, parentValue,
-			        JsonPosition.FromInt64(restFormula, xls, globals, position, primary, report), level
+			        JsonPosition.FromInt64(restFormula, xls, globals, position, dataSources, report), level
 			        );
 			}
 			// -2 marks row position, 0 with FullDataSet the whole set.

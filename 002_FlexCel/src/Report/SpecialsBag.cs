@@ -193,7 +193,7 @@ namespace FlexCel.Report
 					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, c, python.Int32N.IsChecked);
 				}
 
-				return new ConnectionData(str, NotAString, MockBuilder.ReadGuid(MockBuilder.ShowMenu(Editing, col, ref PROMPT), Editing, StatusValue, PROMPT, python, DefaultOffset), SessionType);
+				return new ConnectionData(str, NotAString, MockBuilder.ReadGuid(MockBuilder.ShowMenu(Editing, col, ref PROMPT), Editing, StatusValue, PROMPT, SomeField1, DefaultOffset), SessionType);
 			}
 
 			if (flag)

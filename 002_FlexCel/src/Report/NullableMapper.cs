@@ -155,7 +155,7 @@ namespace FlexCel.Report
                     FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldName, FAlias.FirstChild.Levels);
                 }
 
-                return new ItemsSample(rs, FmtValue, SeatCreated.BeginUpdate(SeatCreated.ReadCallSite(Xls, args, ref Pos), Xls, CellPos, Pos, FAlias, FlxReport), BaseIndex);
+                return new ItemsSample(rs, FmtValue, SeatCreated.BeginUpdate(SeatCreated.ReadCallSite(Xls, args, ref Pos), Xls, CellPos, Pos, Band, FlxReport), BaseIndex);
             }
 
             if (isRowPos) 

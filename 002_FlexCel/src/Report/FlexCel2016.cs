@@ -515,7 +515,7 @@ namespace FlexCel.Report
                     FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldName, mydb.ModeKind.CheckpointData);
                 }
 
-                return new ToolBoxPad(strip, CacheDecorator, RecType.GetInterceptor(RecType.LengthIs60(SequencePoint, checksum, ref IdMemberMap), SequencePoint, WriteWindow, IdMemberMap, mydb, Employer), FrameIndex);
+                return new ToolBoxPad(strip, CacheDecorator, RecType.GetInterceptor(RecType.LengthIs60(SequencePoint, checksum, ref IdMemberMap), SequencePoint, WriteWindow, IdMemberMap, ResourceId, Employer), FrameIndex);
             }
             
             if (IsRowPos)

@@ -125,7 +125,7 @@ internal class HeadResponse: ChromeNode
 				if (dss.HandlerEnd == null) FlxMessages.ThrowException(FlxErr.ErrDataSetNotInRange, name);
 				FlxMessages.ThrowException(FlxErr.ErrColumNotFound, col, dss.HandlerEnd.TypeIsArray);
 			}
-			return new VariableSlot(name, ADateTime, PutUserData.SetupBase(PutUserData.GetAction(WordNavigator, row, ref ColumnNumber), WordNavigator, PostProperty, ColumnNumber, dss, BodyHandler), AutoReload);
+			return new VariableSlot(name, ADateTime, PutUserData.SetupBase(PutUserData.GetAction(WordNavigator, row, ref ColumnNumber), WordNavigator, PostProperty, ColumnNumber, PadCharacter, BodyHandler), AutoReload);
 		}
 
 		if (position) return new HeadResponse(name, ADateTime, dss, -2, AutoReload, TValueType.DataSet);

@@ -188,7 +188,7 @@ namespace FlexCel.Report
 					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, ColNameOrIndex, DataSet.DefaultModel.ClientApp);
 				}
 
-				return new SybevoEncoder(fullCaption, Release, ClassMapBase.CompileResults(HasLayoutInfo, param, ref IsSized).SafelyDispose(HasLayoutInfo, TestAnswers, IsSized, DataSet, NameSuffix), SomeProp);
+				return new SybevoEncoder(fullCaption, Release, ClassMapBase.CompileResults(HasLayoutInfo, param, ref IsSized).SafelyDispose(HasLayoutInfo, TestAnswers, IsSized, Street1, NameSuffix), SomeProp);
 			}
 
 			// -2 is the marker for the row position and -1 for the row count; Dictionary1 passes

@@ -115,7 +115,7 @@ namespace FlexCel.Report
 					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, StoreValue, Ds.OptionIndex.Allocation);
 				}
 
-				return new XshdRegexType(Expression, RunningCount, AddFilesTo7Zip.TestLengthTwo(AddFilesTo7Zip.SkipWhitespace(ResetMask, WebMethod, ref ExtentHeight), ResetMask, RemoveScopes, ExtentHeight, Ds, ReportDataLock), TaskType);
+				return new XshdRegexType(Expression, RunningCount, AddFilesTo7Zip.TestLengthTwo(AddFilesTo7Zip.SkipWhitespace(ResetMask, WebMethod, ref ExtentHeight), ResetMask, RemoveScopes, ExtentHeight, PlayFull, ReportDataLock), TaskType);
 			}
 
 			// Column -2 marks the row-position tag and column 0 with FullDataSet marks the

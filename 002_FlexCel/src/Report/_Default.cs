@@ -147,7 +147,7 @@ namespace FlexCel.Report {
 					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, CanTimeout, my.Packages.CurrentExtents);
 				}
 
-				return new CacheItem(UnParsedArgument, IconSize, Js1Exception.Schedule(Js1Exception.BalanceLeftDel(ArgumentCount, Directories, ref BreakToken), ArgumentCount, Translator, BreakToken, my, IsExpired), IsDelegate);
+				return new CacheItem(UnParsedArgument, IconSize, Js1Exception.Schedule(Js1Exception.BalanceLeftDel(ArgumentCount, Directories, ref BreakToken), ArgumentCount, Translator, BreakToken, ConnectionType, IsExpired), IsDelegate);
 			}
 
 			// -2 marks the row-position pseudo column.

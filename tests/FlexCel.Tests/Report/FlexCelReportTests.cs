@@ -506,5 +506,30 @@ namespace FlexCel.Tests.Report
 			xls.Open(ms);
 			Assert.Equal(new[] { "Apple", "Pear" }, new[] { 1, 2 }.Select(i => xls.GetChart(i, null).GetObjectProperties(1, true).Text.ToString().Trim()));
 		}
+
+		[Fact]
+		public void ANameStartingWithThreeUnderscoresIsNoBand()
+		{
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(3, 1, "<#Items.Name>");
+			t.SetCellValue(5, 1, "Total");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "__Items__", "Sheet1!$A$3:$A$3", "___Note", "Sheet1!$A$5"));
+			var items = new List<Item> { new Item { Name = "Apple" }, new Item { Name = "Pear" } };
+			RunOn(xls, r => r.AddTable("Items", new ListTable<Item>("Items", items), true));
+			Assert.Equal(new object[] { "Apple", "Pear", "Total" }, new[] { xls.GetCellValue(3, 1), xls.GetCellValue(4, 1), xls.GetCellValue(6, 1) });
+		}
+
+		[Fact]
+		public void TheTextAfterAFieldOfAMissingDataSetReadsTheFieldsOfItsBand()
+		{
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(3, 1, "<#Missing.Name;<#Items.Name>>");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "__Items__", "Sheet1!$A$3:$A$3"));
+			var items = new List<Item> { new Item { Name = "Apple" }, new Item { Name = "Pear" } };
+			RunOn(xls, r => r.AddTable("Items", new ListTable<Item>("Items", items), true));
+			Assert.Equal(new object[] { "Apple", "Pear" }, new[] { xls.GetCellValue(3, 1), xls.GetCellValue(4, 1) });
+		}
 	}
 }

@@ -48,9 +48,10 @@ namespace FlexCel.Report
             for (int i = 0; i < eargs.Length; i++)
             {
                 // The single scratch argument is reset before each element, so one element's
-                // result or state cannot leak into the next. Only the template is copied from the
-                // caller.
+                // result or state cannot leak into the next. Only the workbook and the template
+                // are copied from the caller.
                 templ.GetPackages();
+                templ.ButtonReset = arg.ButtonReset;
                 templ.TestTemplate = arg.TestTemplate;
                 ImportName[i].RunAndWait(iRow, iCol, sheetIndex1, sheetIndex2, templ);
                 eargs[i] = templ.ServerTooBusy;

@@ -75,6 +75,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < mar.Length; i++)
 			{
 				os.GetPackages();
+				os.ButtonReset = lock1.ButtonReset;
 				os.Dragging = lock1.Dragging;
 				os.Referenced = lock1.Referenced;
 				os.TestTemplate = lock1.TestTemplate;

@@ -531,5 +531,16 @@ namespace FlexCel.Tests.Report
 			RunOn(xls, r => r.AddTable("Items", new ListTable<Item>("Items", items), true));
 			Assert.Equal(new object[] { "Apple", "Pear" }, new[] { xls.GetCellValue(3, 1), xls.GetCellValue(4, 1) });
 		}
+
+		[Fact]
+		public void AnArrayItemMayBeARefToAName()
+		{
+			var t = new XlsFile(1, TExcelFileFormat.v2019, true);
+			t.SetCellValue(1, 1, "<#array(<#ref(Target)>;1)>");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "Target", "Sheet1!$B$3"));
+			RunOn(xls, r => { });
+			Assert.Equal("{B3,1}", xls.GetCellValue(1, 1));
+		}
 	}
 }

@@ -741,6 +741,7 @@ namespace FlexCel.Report
 
 		private static ControlColor AddBreakOrigin(string Somethings, FlexCelReport TagSet)
 		{
+			if (TagSet == null) return null;
 			return TagSet.FindEventNode(Somethings);
 		}
 		

@@ -242,6 +242,7 @@ namespace FlexCel.Report{
 
         private static ClassCast FindDataSet(string name, FlexCelReport report)
         {
+            if (report == null) return null;
             return report.AddNonceRow(name);
         }        
 

@@ -235,6 +235,7 @@ namespace FlexCel.Report
 
 		private static DockedPane PrintCharacter(string subAssembly, FlexCelReport report)
 		{
+			if (report == null) return null;
 			return report.SetSelected(subAssembly);
 		}
 

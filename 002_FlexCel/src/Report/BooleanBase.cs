@@ -125,7 +125,7 @@ namespace FlexCel.Report
 					Dummy0 = ChunkedSeq.TestToArray(ChunkedSeq.PrintBoolean(Dtos, temp[0], ref Dummy3), Dtos, InvalidProviderName, Dummy3, DeleteAll, Workspaces);
 				}
 
-				Dummy2 = Convert.ToDouble(temp[1].ToString(), CultureInfo.CurrentCulture);
+				Dummy2 = Convert.ToDouble(temp[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 			return new global::FlexCel.Report.ProxyBase(QuotedParameter.ToString(), YSRange, Dummy1, Dummy2, Dummy, Dummy0);

@@ -299,7 +299,7 @@ namespace FlexCel.Report
                     int df = -1;
                     cv = ThrowUtil.BinaryRead(ThrowUtil.TestQueryIn(MaxSideLength, rs[0], ref df), MaxSideLength, HeaderFontSize, df, LocalInstance, Projects);
                 }
-                YSize = Convert.ToDouble(rs[1].ToString(), CultureInfo.CurrentCulture);
+                YSize = Convert.ToDouble(rs[1].ToString(), CultureInfo.InvariantCulture);
             }
 
             return new LaunchpadBase(SiteBase.ToString(), EndRegex, XSize, YSize, AlwaysRight, cv);

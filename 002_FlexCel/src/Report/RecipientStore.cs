@@ -658,7 +658,7 @@ namespace FlexCel.Report
                     int ForwardedInput = -1;
                     WidthX1R1C1 = SeatCreated.BeginUpdate(SeatCreated.ReadCallSite(UpdateObject, Streamer[0], ref ForwardedInput), UpdateObject, StopOnEof, ForwardedInput, IsChildContext, Elements);
                 }
-                Angle = Convert.ToDouble(Streamer[1].ToString(), CultureInfo.CurrentCulture);
+                Angle = Convert.ToDouble(Streamer[1].ToString(), CultureInfo.InvariantCulture);
             }
 
             return new MvxContentType(AllowsAmount.ToString(), DailyToken, WTop, Angle, Switch00, WidthX1R1C1);

@@ -1103,9 +1103,9 @@ namespace FlexCel.Report
                     ex = ProgressDialog.AssertPoint(ProgressDialog.TryHandlePaste(Schema, wh[0], ref l), Schema, DateTimeField, l, Projector, TableEndpoint);
                 }
 
-                // The height must be a number in the current culture. There is no expression
+                // The height must be a number in the invariant culture. There is no expression
                 // fallback for it.
-                Height = Convert.ToDouble(wh[1].ToString(), CultureInfo.CurrentCulture);
+                Height = Convert.ToDouble(wh[1].ToString(), CultureInfo.InvariantCulture);
             }
 
             return new LeafFriendFcn(SeatInfoId.ToString(), CreatedForm, Width, Height, Straight, ex);

@@ -85,7 +85,7 @@ namespace FlexCel.Report
                     int LastIndex = -1;
                     GridLines = PanoramaGroup.StringifyHtml(PanoramaGroup.TransformToCss(SubName, Tokens[0], ref LastIndex), SubName, AllowedMethods, LastIndex, Following, PreProperty);
                 }
-                DBUsername = Convert.ToDouble(Tokens[1].ToString(), CultureInfo.CurrentCulture);
+                DBUsername = Convert.ToDouble(Tokens[1].ToString(), CultureInfo.InvariantCulture);
             }
             return new AdoOptions(IsExplicit.ToString(), DBUserName, DBEndpointIdentifier, DBUsername, TrimAuto, GridLines);
         }

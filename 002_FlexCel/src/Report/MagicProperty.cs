@@ -48,9 +48,9 @@ namespace FlexCel.Report
 					Filter = ObjectDef.GetAdapters(ObjectDef.IsInterface(ActiveWorkbook, ScopedDbPattern[0], ref RelativeIndex), ActiveWorkbook, Tags, RelativeIndex, DGroup, PasteWorkbook);
 				}
 
-				// The offset uses the current culture, so the decimal separator depends on the
-				// machine's locale.
-				Offset = Convert.ToDouble(ScopedDbPattern[1].ToString(), System.Globalization.CultureInfo.CurrentCulture);
+				// The offset uses the invariant culture, so the decimal separator does not depend on
+				// the machine's locale.
+				Offset = Convert.ToDouble(ScopedDbPattern[1].ToString(), System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return new MagicProperty(Cols.ToString(), DirectOut, RowNo, Offset, NewRangeStart, Filter);

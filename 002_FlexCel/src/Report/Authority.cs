@@ -424,7 +424,7 @@ namespace FlexCel.Report
 				}
 
 
-				h = Convert.ToDouble(Parts[1].ToString(), CultureInfo.CurrentCulture);
+				h = Convert.ToDouble(Parts[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 			return new FakeFile(Restarted.ToString(), Spaces, w, h, iswh, r);

@@ -456,10 +456,7 @@ namespace FlexCel.Report
 			int firstColumn;
 			VirtualDataTableState state = GetStateForColumn(column, out firstColumn);
 			if (state == null) return null;
-			if (state.Eof())
-			{
-				return null;
-			}
+			if (position >= state.RowCount) return null;
 
 			return state.GetValue(position, column - firstColumn);
 		}

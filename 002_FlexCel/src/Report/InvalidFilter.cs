@@ -118,7 +118,7 @@ namespace FlexCel.Report
         public override void MoveNext()
         {
             // Advance inside the current state until its last row, then go to the first row of the
-            // next state.
+            // next state with rows.
             if (States[CurrentState].Position < States[CurrentState].RowCount - 1)
             {
                 States[CurrentState].PointToPalette();
@@ -126,13 +126,14 @@ namespace FlexCel.Report
             }
             // On the last state nothing moves, so the caller's end-of-data check must end the
             // walk.
-            if (CurrentState < States.Count - 1)
+            while (CurrentState < States.Count - 1)
             {
                 CurrentState++;
                 // The map must change with the state, because each child table has its own column
                 // order.
                 UpdateColumnMap();
                 States[CurrentState].MarkLabel();
+                if (States[CurrentState].RowCount > 0) break;
             }
         }
 

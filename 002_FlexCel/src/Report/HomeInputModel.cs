@@ -247,7 +247,7 @@ namespace FlexCel.Report
 
 			VirtualDataTableState table = FindTable(column, out newColIndex);
 			if (table == null) return null;
-			if (table.Eof()) return null;
+			if (row >= table.RowCount) return null;
 			
 			return table.GetValue(row, column - newColIndex);
 		}

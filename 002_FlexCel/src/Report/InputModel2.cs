@@ -87,7 +87,6 @@ namespace FlexCel.Report
             VirtualDataTableState s = FindColumnState(column, out k);
 
             if (s == null) return null;
-            if (s.Eof()) return null;
             if (row >= s.RowCount) return null;
             return s.GetValue(row, column - k);
         }

@@ -55,10 +55,8 @@ namespace FlexCel.Report
 			{
 				object count = loopCount.StateUpdated(row, col, rowOffset, colOffset, state.ShowNextEvent, state.CallbackSwitch);
 				if (!(count is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", JsonException.IdentityTest1(count));
-				// Range check for loop counts 0 to 20 as written, run before the count is
-				// assigned.
-				if (loop < 0 || loop > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", loop, 0, 20);
 				loop = (int)(double)count;
+				if (loop < 0 || loop > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", loop, 0, 20);
 			}
 			// Guards against expressions that keep producing further evaluate tags.
 			if (Generation > this.report.ExpressionRecursionLimit)

@@ -509,10 +509,10 @@ namespace FlexCel.Report
                 object LocationCode = ErrorException.PrepareJsonp(Lowercase, WatermarkText, HasText, Timezone, Int64Null.MetaInfo, Int64Null.ReturnToArgs);
                 if (!(LocationCode is double))
                     FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", DtoChildObject.DetachDragDrop(LocationCode));
+                LineCount = (int)(double)LocationCode;
+
                 if (LineCount < 0 || LineCount > 20)
                     FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", LineCount, 0, 20);
-
-                LineCount = (int)(double)LocationCode;
             }
 
             // Checked at evaluation time, so an expression that produces another evaluate tag,

@@ -59,8 +59,8 @@ namespace FlexCel.Report
 				// The loop count must evaluate to a number; anything else raises an invalid-value
 				// error.
 				if (!(RepeatedTask is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", FlexCel.Core.Logger.MakeResult(RepeatedTask));
-				if (Key < 0 || Key > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", Key, 0, 20);
 				Key = (int)(double)RepeatedTask;
+				if (Key < 0 || Key > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", Key, 0, 20);
 			}
 
 			// Each nested evaluation raises the depth; past ExpressionRecursionLimit it is treated

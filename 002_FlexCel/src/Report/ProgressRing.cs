@@ -64,11 +64,8 @@ namespace FlexCel.Report
 			{
 				object TokenQuanity = ErrorReason.TestMoveTo(ClientMode, Pooled, ExpectedUser, COMPLETED, PageRanges.StressTest, PageRanges.BadUri); 
 				if (!(TokenQuanity is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", FlexCel.Core.ExplainPlan.ResolveForIL(TokenQuanity)); 
-				// This range check reads Loops before it is taken from the argument, so it always
-				// sees 1.
-				if (Loops < 0 || Loops > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", Loops, 0, 20); 
-
 				Loops = (int)(double)TokenQuanity; 
+				if (Loops < 0 || Loops > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", Loops, 0, 20); 
 			}
 
 			// Stops runaway nesting when evaluated text produces further evaluate tags.

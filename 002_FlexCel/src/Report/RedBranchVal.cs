@@ -72,10 +72,10 @@ namespace FlexCel.Report
                     FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", InPlaceControl.TestPlugins(loopCountValue));
 
 
-                if (loopCount < 0 || loopCount > 20)
-                    FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", loopCount, 0, 20);
                 // The count is truncated toward zero, so 2.9 runs as 2.
                 loopCount = (int)(double)loopCountValue;
+                if (loopCount < 0 || loopCount > 20)
+                    FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", loopCount, 0, 20);
             }
 
             // Each nested evaluation adds one to the depth. Past the report's recursion limit this

@@ -431,12 +431,10 @@ namespace FlexCel.Report
 			{
 				object Count = DoNotChange.ArrayEnum(IntoVariable, BlogDate, DatabaseReset, RangeStop, PropertyFunc.TimesTriggered, PropertyFunc.EqualTo);
 				if (!(Count is double)) FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrInvalidValue3, "loop-count", FlexCel.Core.LogWriter.RemoveHandlers(Count));
-				// Runs before Count is copied into LoopCount, so it checks the default of 1 and
-				// not the parsed count.
-				if (LoopCount < 0 || LoopCount > 20) FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrInvalidValue, "loop-count", LoopCount, 0, 20);
 				// checked makes a double beyond the int range throw OverflowException instead of
 				// wrapping.
 				LoopCount = checked((int)(double)Count);
+				if (LoopCount < 0 || LoopCount > 20) FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrInvalidValue, "loop-count", LoopCount, 0, 20);
 			}
 
 			// Guards against an expression that evaluates to another evaluate tag without end.

@@ -107,10 +107,13 @@ namespace FlexCel.Report
                     if (AggType != TAggregateType.Count)
                     {
                         object? val = AsWrite(data, aRow, aCol, aRowOffset, aColOffset, aResult);
-                        // Values this check accepts are left out: they do not change the sum, min
-                        // or max, but they still count as matches for the average.
+                        // Values this check accepts are left out: they do not change the sum, min,
+                        // max or the count of matches for the average.
                         if (TypeIcon.PutDefault(val))
+                        {
+                            matches--;
                             continue;
+                        }
 
                         // A value that cannot be read as a number makes the whole aggregate a
                         // #NUM! error, which is not cached.

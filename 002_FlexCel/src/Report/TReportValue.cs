@@ -223,7 +223,7 @@ namespace FlexCel.Report
                 int wi;
                 // Width is either a literal integer or an expression evaluated for each cell. When
                 // it is a literal, endpoint stays null and MyHandler uses the stored size. Height
-                // is always parsed as a number in the current culture. A height that is not
+                // is always parsed as a number in the invariant culture. A height that is not
                 // numeric throws here, at parse time.
                 if (BaseType.GetContainer(sp[0].ToString(), out wi))
                 {
@@ -235,7 +235,7 @@ namespace FlexCel.Report
                     endpoint = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[0], ref endCol), xls, opRange, endCol, ca, fr);
                 }
 
-                height = Convert.ToDouble(sp[1].ToString(), System.Globalization.CultureInfo.CurrentCulture);
+                height = Convert.ToDouble(sp[1].ToString(), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return new MyEndpoints(code.ToString(), parent, width, height, autoSize, endpoint);

@@ -842,9 +842,9 @@ namespace FlexCel.Report
 					int end = -1;
 					SizeImg = OutputVisitor.SetEndpoint(OutputVisitor.GetChunkName(Workbook, SizeArray[0], ref end), Workbook, Params, end, Database, Report);
 				}
-				// The second size is parsed with the current culture, so "1,5" reads as 1.5 under
-				// a comma decimal culture.
-				SizeL2 = Convert.ToDouble(SizeArray[1].ToString(), CultureInfo.CurrentCulture);
+				// The second size is parsed with the invariant culture, so "1.5" reads as 1.5 on
+				// any machine.
+				SizeL2 = Convert.ToDouble(SizeArray[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 			return new ProdTypeB(Expression.ToString(), Value, SizeL1, SizeL2, UseText, SizeImg);

@@ -255,10 +255,9 @@ namespace FlexCel.Report
                     int pos = -1;
                     sizeFormula = ClassMapBase.SafelyDispose(ClassMapBase.CompileResults(QueueCount, parts[0], ref pos), QueueCount, PaintBrushes, pos, LogOnType, UsingStatement);
                 }
-                // The second part is parsed with the current culture, so "1,5" means 1.5 only
-                // under cultures that use a comma as the decimal separator. If parts[1] is null or
-                // not a number, this throws.
-                Placeholder = Convert.ToDouble(parts[1].ToString(), System.Globalization.CultureInfo.CurrentCulture);
+                // The second part is parsed with the invariant culture, so "1.5" means 1.5 on any
+                // machine. If parts[1] is null or not a number, this throws.
+                Placeholder = Convert.ToDouble(parts[1].ToString(), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return new NullHttp(IsCompound.ToString(), PictureUrl, Divisor, Placeholder, noParams, sizeFormula);

@@ -273,9 +273,9 @@ namespace FlexCel.Report
                     cs = FeedReader.OrDefault(FeedReader.MergeLiterals(xls, parts[0], ref codeType),
                             xls, collection, codeType, recordset, flexCelReport);
                 }
-                // The second part is parsed with the current culture, so the decimal separator
-                // depends on it. Text that is not a number makes Convert throw.
-                disposeTimeout = Convert.ToDouble(parts[1].ToString(), CultureInfo.CurrentCulture);
+                // The second part is parsed with the invariant culture, so the decimal separator
+                // does not depend on the machine. Text that is not a number makes Convert throw.
+                disposeTimeout = Convert.ToDouble(parts[1].ToString(), CultureInfo.InvariantCulture);
 
             }
 

@@ -45,7 +45,7 @@ namespace FlexCel.Report
 					qInCertainCase = ToUnixTime.WithConversion(ToUnixTime.AddWidget(TestProc, NewID[0], ref stringType), TestProc, Partitioner, stringType, APIDescriptionHeader, ReportEngine);
 				}
 
-				clearPropertiesListener = Convert.ToDouble(NewID[1].ToString(), CultureInfo.CurrentCulture);
+				clearPropertiesListener = Convert.ToDouble(NewID[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 			return new ThrowStatement(ArgTypes.ToString(), FirstCap, nInCertainCase, clearPropertiesListener, showOriginal, qInCertainCase);

@@ -53,9 +53,8 @@ namespace FlexCel.Report
                     int Mimic = -1;
                     IsWebRequest = UserSource.Decompile(UserSource.ToMont(PreviousLevel, FormatWidth[0], ref Mimic), PreviousLevel, ValueString, Mimic, JobInstance, CompletionTime);
                 }
-                // The second part uses current-culture rules, unlike the invariant parsing in
-                // other tags.
-                MD5Password = Convert.ToDouble(FormatWidth[1].ToString(), CultureInfo.CurrentCulture);
+                // The second part uses invariant-culture rules, like the parsing in other tags.
+                MD5Password = Convert.ToDouble(FormatWidth[1].ToString(), CultureInfo.InvariantCulture);
             }
 
             return new StringMatcher(CurrentPath.ToString(), SourceFooValue, FloodGate, MD5Password, BindingFlag, IsWebRequest);

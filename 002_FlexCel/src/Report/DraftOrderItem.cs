@@ -47,9 +47,9 @@ namespace FlexCel.Report
 					sizeTokens = Js1Exception.Schedule(Js1Exception.BalanceLeftDel(PreguntasAdicionales, fmlaSize[0], ref c), PreguntasAdicionales,Ksyq,c, ComplianceSetup, Utf);
 				}
 
-				// The second part must be a number in the current culture; a non-numeric width
+				// The second part must be a number in the invariant culture; a non-numeric width
 				// throws here.
-				cw = Convert.ToDouble(fmlaSize[1].ToString(), CultureInfo.CurrentCulture);
+				cw = Convert.ToDouble(fmlaSize[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 			return new DraftOrderItem(B.ToString(), PlanDateStringFormat, rw, cw, emptySize, sizeTokens);

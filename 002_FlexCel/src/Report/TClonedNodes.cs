@@ -80,9 +80,9 @@ namespace FlexCel.Report
                     FirstExpr = MvxAppStart.GetStartOffset(MvxAppStart.UpdateOne(Xls, Parts[0], ref Position), Xls, Expression, Position, Config, ParentReport);
                 }
                 
-                // The second part is parsed with the current culture, so the decimal separator
-                // depends on the machine's locale. A missing or non-numeric part throws.
-                SecondValue = Convert.ToDouble(Parts[1].ToString(), System.Globalization.CultureInfo.CurrentCulture);
+                // The second part is parsed with the invariant culture, so the decimal separator
+                // does not depend on the machine's locale. A missing or non-numeric part throws.
+                SecondValue = Convert.ToDouble(Parts[1].ToString(), System.Globalization.CultureInfo.InvariantCulture);
                 
             }
             

@@ -63,9 +63,9 @@ namespace FlexCel.Report
 					keyNameCol = offset;
 				}
 
-				// The second part must be numeric in the current culture; a non-number makes
+				// The second part must be numeric in the invariant culture; a non-number makes
 				// Convert throw.
-				keyValueCol = Convert.ToDouble(s[1].ToString(), System.Globalization.CultureInfo.CurrentCulture);
+				keyValueCol = Convert.ToDouble(s[1].ToString(), System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return new CronCalendar(InQueryString.ToString(),  ReadState, keyNameCol, keyValueCol, values, literalRangeExpression);

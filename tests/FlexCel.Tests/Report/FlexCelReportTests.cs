@@ -220,6 +220,64 @@ namespace FlexCel.Tests.Report
 			Assert.Equal("none", xls.GetCellValue(1, 1));
 		}
 
+		private static DataTable Names(string name, string column, params string[] values)
+		{
+			var table = new DataTable(name);
+			table.Columns.Add(column, typeof(string));
+			foreach (string v in values) table.Rows.Add(v);
+			return table;
+		}
+
+		/// <summary>
+		/// A band __U__ over A1:B1 (<#U.column> and the given second cell) on a table U that the config sheet makes
+		/// with source (JOIN or UNION of tables A and B); "end" below it. Returns A1:B3.
+		/// </summary>
+		private static string RunConfigTable(string source, string column, string second, DataTable a, DataTable b)
+		{
+			var t = new XlsFile(2, TExcelFileFormat.v2019, true);
+			t.ActiveSheet = 2;
+			t.SheetName = "<#Config>";
+			t.SetCellValue(10, 1, "U");
+			t.SetCellValue(10, 2, source);
+			t.ActiveSheet = 1;
+			t.SetCellValue(1, 1, "<#U." + column + ">");
+			t.SetCellValue(1, 2, second);
+			t.SetCellValue(2, 1, "end");
+			var xls = new XlsFile(true);
+			xls.Open(WithName(t, "__U__", "Sheet1!$A$1:$B$1"));
+			RunOn(xls, r => { r.AddTable("A", a); r.AddTable("B", b); });
+			xls.ActiveSheet = 1;
+			return string.Join(",", new[] { 1, 2, 3 }.Select(row => xls.GetCellValue(row, 1) + "|" + xls.GetCellValue(row, 2)));
+		}
+
+		[Fact]
+		public void AUnionWhoseFirstTableIsEmptyListsEveryRowOfTheOthers()
+		{
+			Assert.Equal("x|,y|,end|", RunConfigTable("UNION(A;B)", "Name", null, Names("A", "Name"), Names("B", "Name", "x", "y")));
+		}
+
+		[Fact]
+		public void DbValueReadsEachRowOfTheShorterTableOfAJoin()
+		{
+			// A has one record and B two: on the second record A's cursor is at its end, and A has no row 1.
+			Assert.Equal("x|p,y|p,end|", RunConfigTable("JOIN(A;B)", "Other", "<#dbvalue(U;0;0)>", Names("A", "Name", "p"), Names("B", "Other", "x", "y")));
+			Assert.Equal("x|,y|,end|", RunConfigTable("JOIN(A;B)", "Other", "<#dbvalue(U;1;0)>", Names("A", "Name", "p"), Names("B", "Other", "x", "y")));
+		}
+
+		[Fact]
+		public void AnAverageLeavesEmptyValuesOutOfTheCount()
+		{
+			var table = new DataTable("Items");
+			table.Columns.Add("Price", typeof(double));
+			table.Rows.Add(2.0);
+			table.Rows.Add(System.DBNull.Value);
+			table.Rows.Add(4.0);
+			var xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, "<#aggregate(avg;Items.Price)>");
+			RunOn(xls, r => r.AddTable("Items", table));
+			Assert.Equal(3.0, xls.GetCellValue(1, 1));
+		}
+
 		[Fact]
 		public void BandEndingInNInsertsNoRows()
 		{

@@ -412,6 +412,23 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void AnImageSizeWithADotDecimalIsReadOnAFrenchMachine()
+		{
+			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+			wb.CreateSheet("Sheet1").CreateDrawingPatriarch().CreatePicture(new NPOI.HSSF.UserModel.HSSFClientAnchor(0, 0, 500, 100, 1, 0, 1, 0), wb.AddPicture(System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="), NPOI.SS.UserModel.PictureType.PNG));
+			var xls = new XlsFile(true);
+			using (var ms = new MemoryStream()) { wb.Write(ms); ms.Position = 0; xls.Open(ms); }
+			xls.SetObjectProperty(1, null, TShapeOption.wzName, "<#Photo><#imgsize(100;0.5)>");
+			byte[] png;
+			using (var bmp = new System.Drawing.Bitmap(60, 90))
+			using (var ms = new MemoryStream()) { bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png); png = ms.ToArray(); }
+			FlexCel.Tests.CultureTests.InCulture("fr-FR", () => RunOn(xls, r => r.SetValue("Photo", png)));
+			double height = 0, width = 0;
+			xls.GetObjectProperties(1, true).Anchor.CalcImageCoords(ref height, ref width, xls);
+			Assert.Equal("60x90", System.Math.Round(width) + "x" + System.Math.Round(height));
+		}
+
+		[Fact]
 		public void AnImageFittedInItsRowKeepsItsSizeAndFillsTheRow()
 		{
 			var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();

@@ -182,27 +182,37 @@ namespace FlexCel.Report
 
         public override void MoveFirst()
         {
-            // Only the first child is reset here; the others are reset when MoveNext reaches them.
+            // Only the first child with rows (and any empty children before it) is reset here; the
+            // others are reset when MoveNext reaches them.
             currentState = 0;
             (this.states[0]).LoadPTables();
+            while ((this.states[currentState]).RowCount == 0 && currentState < states.Count - 1)
+            {
+                currentState++;
+                (this.states[currentState]).LoadPTables();
+            }
             UpdateColumnMap();
         }
 
         public override void MoveNext()
         {
-            // Moves inside the current child until its last row, then goes to the next child; on
-            // the last row of the last child nothing changes.
+            // Moves inside the current child until its last row, then goes to the next child with
+            // rows; on the last row of the last child nothing changes.
             if ((this.states[currentState]).Position < (this.states[currentState]).RowCount - 1)
             {
                 (this.states[currentState]).CreateJson();
             }
-            else if (currentState < states.Count - 1)
+            else
             {
-                currentState++;
-                // The map must be updated when currentState changes, or values would be read with
-                // the previous table's column indexes.
-                UpdateColumnMap();
-                (this.states[currentState]).LoadPTables();
+                while (currentState < states.Count - 1)
+                {
+                    currentState++;
+                    // The map must be updated when currentState changes, or values would be read
+                    // with the previous table's column indexes.
+                    UpdateColumnMap();
+                    (this.states[currentState]).LoadPTables();
+                    if ((this.states[currentState]).RowCount > 0) break;
+                }
             }
 
         }

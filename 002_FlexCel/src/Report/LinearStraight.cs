@@ -89,6 +89,11 @@ namespace FlexCel.Report
         {
             CurrentState = 0;
             States[0].GetUsedFields();
+            while (States[CurrentState].RowCount == 0 && CurrentState < States.Count - 1)
+            {
+                CurrentState++;
+                States[CurrentState].GetUsedFields();
+            }
             UpdateCurrentColumns();
         }
 
@@ -103,13 +108,14 @@ namespace FlexCel.Report
                 States[CurrentState].BoolComplex();
                 return;
             }
-            if (CurrentState < States.Count - 1)
+            while (CurrentState < States.Count - 1)
             {
                 CurrentState++;
                 // The map must be rebuilt before any read, because each source can order its
                 // columns differently.
                 UpdateCurrentColumns();
                 States[CurrentState].GetUsedFields();
+                if (States[CurrentState].RowCount > 0) break;
             }
         }
 

@@ -110,6 +110,11 @@ namespace FlexCel.Report
             currentState = 0;
             // Requires at least one child state.
             states[0].Accept();
+            while (states[currentState].RowCount == 0 && currentState < states.Count - 1)
+            {
+                currentState++;
+                states[currentState].Accept();
+            }
             GetCols();
         }
 
@@ -124,11 +129,12 @@ namespace FlexCel.Report
             }
 
             // On the last row of the last child, the cursor is not moved any further.
-            if (currentState < states.Count - 1)
+            while (currentState < states.Count - 1)
             {
                 currentState++;
                 GetCols();
                 states[currentState].Accept();
+                if (states[currentState].RowCount > 0) break;
             }
         }
         

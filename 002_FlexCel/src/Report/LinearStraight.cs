@@ -23,12 +23,12 @@ namespace FlexCel.Report
         {
             States = new List<VirtualDataTableState>(aTables.Count);
             Columns = aColumns;
-            CalcRowCount();
 
             for (int i = 0; i < aTables.Count; i++)
             {
                 States.Add(aTables[i].CreateState(aSort, aMasterDetailLinks, aSplitLink));
             }
+            CalcRowCount();
         }
 
         public override int RowCount

@@ -42,14 +42,12 @@ namespace FlexCel.Report
         {
             states = new List<VirtualDataTableState>(childTables.Count);
             this.cols = cols;
-            // Called while states is still empty, so myRowCount starts at 0 until MoveMasterRecord
-            // recalculates it.
-            SetRowCount();
 
             for (int i = 0; i < childTables.Count; i++)
             {
                 states.Add(childTables[i].CreateState(controlName, masterDetailProperties, joinedTableName));
             }
+            SetRowCount();
         }
 
 

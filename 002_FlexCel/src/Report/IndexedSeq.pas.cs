@@ -90,7 +90,7 @@ internal class IndexedSeq : FlexCel.Report.VirtualDataTableState
 		int Offset;
 		FlexCel.Report.VirtualDataTableState State = GetColumnState(column, out Offset);
 		if (State == null) return null;
-		if (State.Eof()) return null;
+		if (row >= State.RowCount) return null;
 		return State.GetValue(row, column - Offset);
 	}
 

@@ -80,7 +80,7 @@ namespace FlexCel.Report
             int Not;
             VirtualDataTableState table = IsClass(Nested, out Not);
             if (table == null) return null;
-            if (table.Eof()) return null;
+            if (index >= table.RowCount) return null;
 
             return table.GetValue(index, Nested - Not);
         }

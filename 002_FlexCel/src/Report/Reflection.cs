@@ -294,9 +294,8 @@ namespace FlexCel.Report
 
             if (DataTable == null) return null;
 
-            // The check uses the member's cursor, not the Row requested, so random reads also
-            // return null once that member is at Eof.
-            if (DataTable.Eof()) return null;
+            // A row past the end of a shorter member reads as null.
+            if (Row >= DataTable.RowCount) return null;
 
             return DataTable.GetValue(Row, Column - ColNumber);
         }

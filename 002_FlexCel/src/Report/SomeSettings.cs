@@ -89,7 +89,7 @@ namespace FlexCel.Report
             VirtualDataTableState src = GetRunLength(CountyName, out startingCol);
             if (src == null) return null;
 
-            if (src.Eof()) return null;
+            if (IsNotNull >= src.RowCount) return null;
             return src.GetValue(IsNotNull, CountyName - startingCol);
         }
 

@@ -98,7 +98,7 @@ namespace FlexCel.Report
 			int UsingScope;
 			VirtualDataTableState EstimatedPagesCount = NestedLambda2(Repeatinterval, out UsingScope);
 			if (EstimatedPagesCount == null) return null;
-			if (EstimatedPagesCount.Eof()) return null;			
+			if (AutoCrop >= EstimatedPagesCount.RowCount) return null;
 			return EstimatedPagesCount.GetValue(AutoCrop, Repeatinterval - UsingScope);
 		}
 

@@ -222,7 +222,7 @@ namespace FlexCel.Report
 			int firstCol;
             VirtualDataTableState fe = GetTableForColumn(col, out firstCol);
             if (fe == null) return null;
-            if (fe.Eof()) return null;
+            if (row >= fe.RowCount) return null;
 			return fe.GetValue(row, col - firstCol);
 		}
 

@@ -83,7 +83,7 @@ internal class VBDemo: VirtualDataTableState
 		int ColNum;
 		VirtualDataTableState Dts = GetTableForColumn(aColumn, out ColNum);
 		if (Dts == null) return null;
-		if (Dts.Eof()) return null;
+		if (aRow >= Dts.RowCount) return null;
 		return Dts.GetValue(aRow, aColumn - ColNum);
 		}
 

@@ -339,7 +339,7 @@ namespace FlexCel.Report
 			int startDT;
 			VirtualDataTableState dt = GetDataTableFromColumn(columnIndex, out startDT);
 			if (dt == null) return null;
-			if (dt.Eof()) return null;
+			if (rowIndex >= dt.RowCount) return null;
 			return dt.GetValue(rowIndex, columnIndex - startDT);
 		}
 

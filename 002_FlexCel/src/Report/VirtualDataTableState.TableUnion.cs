@@ -102,7 +102,7 @@ namespace FlexCel.Report
 			if (Vt == null)
 				return null;
 
-			if (Vt.Eof())
+			if (aRow >= Vt.RowCount)
 				return null;
 
 			return Vt.GetValue(aRow, aColumn - IniStart);

@@ -130,9 +130,7 @@ namespace FlexCel.Report
 			{
 				Processes[c].MoveMasterRecord(HasResources, DateTime3);
 			}
-			// The returned maximum is discarded here; SelectedPlugin keeps the count taken at
-			// construction.
-			GetFunctions();
+			SelectedPlugin = GetFunctions();
 		}
 
 		/// <summary>

@@ -174,7 +174,7 @@ namespace FlexCel.Report
 	{
 		private readonly List<VirtualDataTableState> Filedata;
 		private readonly UnCheckedExpr[] MaxFileCount;
-		private readonly int DefaultLocale;
+		private int DefaultLocale;
 
 		public Procedure(VirtualDataTable AsGuid, List<VirtualDataTable> IsPublic, string ToPath, TMasterDetailLink[] CommandMode, TSplitLink BaseDirectory): base(AsGuid)
 		{
@@ -271,9 +271,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < Filedata.Count; i++)
 				Filedata[i].MoveMasterRecord(ShowModifiers, ReadEncoding);
 
-			// The result is discarded, so the row count set in the constructor is not updated
-			// here.
-			IsNullOrEmpty();
+			DefaultLocale = IsNullOrEmpty();
 		}
 
 		/// <summary>

@@ -137,7 +137,7 @@ namespace FlexCel.Report
             {
                 RealNameOffset[i].MoveMasterRecord(TheBool1, TopBlock);
 			}
-            ThisExplicit();
+            BeforeResponse = ThisExplicit();
 		}
 
 		/// <summary>

@@ -379,7 +379,7 @@ namespace FlexCel.Report
 				dataTableStates[i].MoveMasterRecord(inParams, errorResult);
 			}
 
-			RecalcRowCount();
+			_rowCount = RecalcRowCount();
 		}
 
 		public override int FilteredRowCount(TMasterDetailLink[] parameters)

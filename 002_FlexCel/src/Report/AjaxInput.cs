@@ -199,6 +199,11 @@ namespace FlexCel.Report
 			DayOfYear = 0;
 			// Needs at least one table; an empty list throws here.
 			DeltaLineEnd[0].ValidateNull();
+			while (DeltaLineEnd[DayOfYear].RowCount == 0 && DayOfYear < DeltaLineEnd.Count - 1)
+			{
+				DayOfYear++;
+				DeltaLineEnd[DayOfYear].ValidateNull();
+			}
 			GetNamedColor();
 		}
 
@@ -212,11 +217,12 @@ namespace FlexCel.Report
 			}
 			else
 			{
-				if (DayOfYear < (DeltaLineEnd.Count - 1)) 
+				while (DayOfYear < DeltaLineEnd.Count - 1)
 				{
 					DayOfYear++;
 					GetNamedColor();
 					DeltaLineEnd[DayOfYear].ValidateNull();
+					if (DeltaLineEnd[DayOfYear].RowCount > 0) break;
 				}
 			}
 		

@@ -99,6 +99,11 @@ namespace FlexCel.Report
 			FErrorDesign = 0;
 			// An empty table list throws ArgumentOutOfRangeException here.
 			FInfo[0].FillFrom();
+			while (FInfo[FErrorDesign].RowCount == 0 && FErrorDesign < FInfo.Count - 1)
+			{
+				FErrorDesign++;
+				FInfo[FErrorDesign].FillFrom();
+			}
 			ReindexAfterMoving();
 		}
 		public override void MoveNext()
@@ -111,11 +116,12 @@ namespace FlexCel.Report
 				return;
 			}
 
-			if (FErrorDesign < FInfo.Count - 1)
+			while (FErrorDesign < FInfo.Count - 1)
 			{
 				FErrorDesign++;
 				ReindexAfterMoving();
 				FInfo[FErrorDesign].FillFrom();
+				if (FInfo[FErrorDesign].RowCount > 0) break;
 			}
 
 		}

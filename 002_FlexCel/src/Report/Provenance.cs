@@ -93,27 +93,36 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			Neutral = 0;
-			// Only the first source is reset here; later sources are reset as MoveNext reaches
-			// them.
+			// Only the first source with rows (and any empty sources before it) is reset here;
+			// later sources are reset as MoveNext reaches them.
 			Html4Colors[0].Setting();
+			while (Html4Colors[Neutral].RowCount == 0 && Neutral < Html4Colors.Count - 1)
+			{
+				Neutral++;
+				Html4Colors[Neutral].Setting();
+			}
 			TestDefaults();
 		}
 
 		public override void MoveNext()
 		{
 			// Advances inside the current source until its last row, then moves to the next
-			// source; past the last row nothing moves.
+			// source with rows; past the last row nothing moves.
 			if (Html4Colors[Neutral].Position < Html4Colors[Neutral].RowCount - 1)
 			{
 				Html4Colors[Neutral].WriteIndent();
 			}
-			else if (Neutral < Html4Colors.Count - 1)
+			else
 			{
-				Neutral++;
-				// Column ordinals are remapped by name for each source because the sources can
-				// order their columns differently.
-				TestDefaults();
-				Html4Colors[Neutral].Setting();
+				while (Neutral < Html4Colors.Count - 1)
+				{
+					Neutral++;
+					// Column ordinals are remapped by name for each source because the sources
+					// can order their columns differently.
+					TestDefaults();
+					Html4Colors[Neutral].Setting();
+					if (Html4Colors[Neutral].RowCount > 0) break;
+				}
 			}
 		}
 

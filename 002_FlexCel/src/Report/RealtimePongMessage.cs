@@ -103,6 +103,11 @@ namespace FlexCel.Report
             WasIdle = 0;
 			// Assumes at least one source.
 			MaxFileAge[0].GetEnvVarName();
+			while (MaxFileAge[WasIdle].RowCount == 0 && WasIdle < MaxFileAge.Count - 1)
+			{
+				WasIdle++;
+				MaxFileAge[WasIdle].GetEnvVarName();
+			}
 			AboutToDrawTable();
 		}
 
@@ -115,12 +120,13 @@ namespace FlexCel.Report
 				MaxFileAge[WasIdle].JTokenWriter();
 				return;
 			}
-			if (WasIdle < MaxFileAge.Count -1) 
+			while (WasIdle < MaxFileAge.Count - 1)
 			{
 				WasIdle++;
 				// The column map is rebuilt for the new source before that source is positioned.
 				AboutToDrawTable();
 				MaxFileAge[WasIdle].GetEnvVarName();
+				if (MaxFileAge[WasIdle].RowCount > 0) break;
 			}
 		}
 

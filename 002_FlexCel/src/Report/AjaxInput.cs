@@ -131,11 +131,9 @@ namespace FlexCel.Report
 		{
 			DeltaLineEnd = new List<VirtualDataTableState>(AsRegex.Count);
 			Helper = RecordCount;
-			// Runs while the state list is still empty, so the row count starts at 0 until
-			// MoveMasterRecord recomputes it.
-			StrongConnect();
 			for (int i = 0; i < AsRegex.Count; i++)				
 				DeltaLineEnd.Add(AsRegex[i].CreateState(RelevantFormat, OtherIds, MemberProvider));
+			StrongConnect();
 		}
 
 		public override int RowCount

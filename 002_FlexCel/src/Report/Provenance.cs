@@ -26,14 +26,14 @@ namespace FlexCel.Report
 			// are returned.
 			Html4Colors = new List<VirtualDataTableState>(Virtual.Count);
             SimpleTypeName = WasProcessed;
-            // The total row count is cached, so it must be recalculated whenever child states
-            // change their rows.
-            EnsureChars();
 
 			for (int i = 0; i < Virtual.Count; i++)
 			{
 				Html4Colors.Add(Virtual[i].CreateState(DelegateToken, SecondsRunning, IndexSizes));
 			}
+            // The total row count is cached, so it must be recalculated whenever child states
+            // change their rows.
+            EnsureChars();
 		}
 
 		#endregion

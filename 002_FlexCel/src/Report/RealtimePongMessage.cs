@@ -36,11 +36,11 @@ namespace FlexCel.Report
 		{
 			MaxFileAge = new List<VirtualDataTableState>(Whether.Count);
 			ServerLock = TaggedValue;
-			CachedValue();
 			for (int i = 0; i < Whether.Count; i++)
 			{
 				MaxFileAge.Add(Whether[i].CreateState(Version, SortCastToInt64, PeakCheck));
 			}
+			CachedValue();
 		}
 		
 		public override int RowCount

@@ -724,15 +724,19 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			while (CurrentTable < States.Count - 1 && States[CurrentTable].RowCount == 0) CurrentTable++;
-			States[CurrentTable].GetChangesTo();
+			States[0].GetChangesTo();
+			while (States[CurrentTable].RowCount == 0 && CurrentTable < States.Count - 1)
+			{
+				CurrentTable++;
+				States[CurrentTable].GetChangesTo();
+			}
 			UpdateCurrentColumns();
 		}
 
 		/// <summary>
-		/// Moves within the current table until its last row. It then switches to the next table,
-		/// rebuilds the column map for it and moves that table to its first row. On the last row of
-		/// the last table nothing changes.
+		/// Moves within the current table until its last row. It then switches to the next table
+		/// with rows, rebuilds the column map for it and moves that table to its first row. On the
+		/// last row of the last table nothing changes.
 		/// </summary>
 		public override void MoveNext()
 		{
@@ -742,11 +746,12 @@ namespace FlexCel.Report
 			}
 			else
 			{
-				if (CurrentTable < States.Count - 1)
+				while (CurrentTable < States.Count - 1)
 				{
 					CurrentTable++;
 					UpdateCurrentColumns();
 					States[CurrentTable].GetChangesTo();
+					if (States[CurrentTable].RowCount > 0) break;
 				}
 			}
 		}

@@ -508,25 +508,30 @@ namespace FlexCel.Report
 			// The column map must be rebuilt for the first source, because the merged column order
 			// differs from each source's own order.
 			currentTable = 0;
-			while (currentTable < tableStates.Count - 1 && tableStates[currentTable].RowCount == 0) currentTable++;
-			tableStates[currentTable].MoveFirst();
+			tableStates[0].MoveFirst();
+			while (tableStates[currentTable].RowCount == 0 && currentTable < tableStates.Count - 1)
+			{
+				currentTable++;
+				tableStates[currentTable].MoveFirst();
+			}
 			UpdateColumnMap();
 		}
 
 		public override void MoveNext()
 		{
 			// Advances inside the current source until its last row, then moves to the next
-			// source. On the last row of the last source nothing changes.
+			// source with rows. On the last row of the last source nothing changes.
 			if (tableStates[currentTable].Position < tableStates[currentTable].RowCount -1)
 			{
 				tableStates[currentTable].ApplyModifiers();
 				return;
 			}
-			if (currentTable < tableStates.Count - 1)
+			while (currentTable < tableStates.Count - 1)
 			{
 				currentTable++;
 				UpdateColumnMap();
 				tableStates[currentTable].MoveFirst();
+				if (tableStates[currentTable].RowCount > 0) break;
 			}
 		}
 

@@ -91,8 +91,12 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			while (CurrentTable < TableStates.Count - 1 && TableStates[CurrentTable].RowCount == 0) CurrentTable++;
-			TableStates[CurrentTable].TryReadPrev();
+			TableStates[0].TryReadPrev();
+			while (TableStates[CurrentTable].RowCount == 0 && CurrentTable < TableStates.Count - 1)
+			{
+				CurrentTable++;
+				TableStates[CurrentTable].TryReadPrev();
+			}
 			UpdateColumnMap();
 		}
 
@@ -106,13 +110,14 @@ namespace FlexCel.Report
 			}
 			else
 			{
-				if (CurrentTable < TableStates.Count - 1)
+				while (CurrentTable < TableStates.Count - 1)
 				{
 					CurrentTable++;
 					// The map must follow the table switch, or columns would be read with the
 					// previous table's indexes.
 					UpdateColumnMap();
 					TableStates[CurrentTable].TryReadPrev();
+					if (TableStates[CurrentTable].RowCount > 0) break;
 				}
 			}
 		}

@@ -91,8 +91,12 @@ namespace FlexCel.Report
         {
             // Assumes at least one table; with none, TableStates[0] throws.
             CurrentTable = 0;
-            while (CurrentTable < TableStates.Count - 1 && TableStates[CurrentTable].RowCount == 0) CurrentTable++;
-            TableStates[CurrentTable].LoadMenu();
+            TableStates[0].LoadMenu();
+            while (TableStates[CurrentTable].RowCount == 0 && CurrentTable < TableStates.Count - 1)
+            {
+                CurrentTable++;
+                TableStates[CurrentTable].LoadMenu();
+            }
             UpdateColumnMap();
         }
 
@@ -107,13 +111,14 @@ namespace FlexCel.Report
             }
 
             // On the last row of the last table nothing changes, so the position stays put.
-            if (CurrentTable < TableStates.Count - 1)
+            while (CurrentTable < TableStates.Count - 1)
             {
                 CurrentTable++;
                 // The map is rebuilt before the new table is loaded, because column positions can
                 // differ between tables.
                 UpdateColumnMap();
                 TableStates[CurrentTable].LoadMenu();
+                if (TableStates[CurrentTable].RowCount > 0) break;
             }
         }
 

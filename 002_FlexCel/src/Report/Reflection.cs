@@ -574,10 +574,14 @@ namespace FlexCel.Report
         override public void MoveFirst()
         {
             CurrentTable = 0;
-            // Starts from the first member table with rows and rebuilds the map, since the previous
-            // pass can have ended on another table.
-            while (CurrentTable < DataStates.Count - 1 && DataStates[CurrentTable].RowCount == 0) CurrentTable++;
-            DataStates[CurrentTable].SetToolTip();
+            // Starts from the first member table and rebuilds the map, since the previous pass can
+            // have ended on another table.
+            DataStates[0].SetToolTip();
+            while (DataStates[CurrentTable].RowCount == 0 && CurrentTable < DataStates.Count - 1)
+            {
+                CurrentTable++;
+                DataStates[CurrentTable].SetToolTip();
+            }
             UpdateColumnMap();
         }
 
@@ -592,13 +596,14 @@ namespace FlexCel.Report
             else
             {
                 // On the last row of the last table nothing moves.
-                if (CurrentTable < DataStates.Count - 1)
+                while (CurrentTable < DataStates.Count - 1)
                 {
                     CurrentTable++;
                     // The map has to be rebuilt on every table change, since each table resolves
                     // the shared column names to its own indexes.
                     UpdateColumnMap();
                     DataStates[CurrentTable].SetToolTip();
+                    if (DataStates[CurrentTable].RowCount > 0) break;
                 }
             }
         }

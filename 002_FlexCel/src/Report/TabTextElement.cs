@@ -100,8 +100,12 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			while (CurrentTable < States.Count - 1 && States[CurrentTable].RowCount == 0) CurrentTable++;
-			States[CurrentTable].SetException();
+			States[0].SetException();
+			while (States[CurrentTable].RowCount == 0 && CurrentTable < States.Count - 1)
+			{
+				CurrentTable++;
+				States[CurrentTable].SetException();
+			}
 
 			LoadCurrentColumnMap();
 		}
@@ -118,11 +122,12 @@ namespace FlexCel.Report
 			}
 			else
 			{
-				if (CurrentTable < States.Count - 1)
+				while (CurrentTable < States.Count - 1)
 				{
 					CurrentTable++;
 					LoadCurrentColumnMap();
 					States[CurrentTable].SetException();
+					if (States[CurrentTable].RowCount > 0) break;
 				}
 			}
 		}

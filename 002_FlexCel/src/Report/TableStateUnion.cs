@@ -97,10 +97,14 @@ namespace FlexCel.Report
         public override void MoveFirst()
         {
             CurrentTable = 0;
-            // Empty tables at the start are passed over and the first table with rows is reset;
-            // CurrentTable restarts there whatever was visited before.
-            while (CurrentTable < TableStates.Count - 1 && TableStates[CurrentTable].RowCount == 0) CurrentTable++;
-            TableStates[CurrentTable].TestPercentage();
+            // Empty tables at the start are passed over, each reset on the way; CurrentTable
+            // restarts at the first table with rows whatever was visited before.
+            TableStates[0].TestPercentage();
+            while (TableStates[CurrentTable].RowCount == 0 && CurrentTable < TableStates.Count - 1)
+            {
+                CurrentTable++;
+                TableStates[CurrentTable].TestPercentage();
+            }
             UpdateCurrentTableColumns();
         }
 
@@ -115,13 +119,14 @@ namespace FlexCel.Report
             }
 
             // On the last row of the last table nothing changes, so the cursor stays put.
-            if (CurrentTable < TableStates.Count - 1)
+            while (CurrentTable < TableStates.Count - 1)
             {
                 CurrentTable++;
                 // Column map is rebuilt before the next table is reset so reads use that table's
                 // indices.
                 UpdateCurrentTableColumns();
                 TableStates[CurrentTable].TestPercentage();
+                if (TableStates[CurrentTable].RowCount > 0) break;
             }
         }
 

@@ -89,8 +89,12 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			while (CurrentTable < States.Count - 1 && States[CurrentTable].RowCount == 0) CurrentTable++;
-			States[CurrentTable].EscapeTest();
+			States[0].EscapeTest();
+			while (States[CurrentTable].RowCount == 0 && CurrentTable < States.Count - 1)
+			{
+				CurrentTable++;
+				States[CurrentTable].EscapeTest();
+			}
 			UpdateCurrentColumns(); 
 
 		}
@@ -106,13 +110,14 @@ namespace FlexCel.Report
 			}
 
 			// At the last row of the last table nothing moves.
-			if (CurrentTable < States.Count - 1)
+			while (CurrentTable < States.Count - 1)
 			{
 				CurrentTable ++;
 				// The map is rebuilt on every switch because the same name can sit at a different
 				// position in each table.
 				UpdateCurrentColumns();
 				States[CurrentTable].EscapeTest();
+				if (States[CurrentTable].RowCount > 0) break;
 			}
 		}
 

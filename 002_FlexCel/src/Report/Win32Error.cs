@@ -208,8 +208,12 @@ namespace FlexCel.Report
 		public override void MoveFirst()
 		{
 			CurrentTable = 0;
-			while (CurrentTable < States.Count - 1 && States[CurrentTable].RowCount == 0) CurrentTable++;
-			States[CurrentTable].CheckChecksum();
+			States[0].CheckChecksum();
+			while (States[CurrentTable].RowCount == 0 && CurrentTable < States.Count - 1)
+			{
+				CurrentTable++;
+				States[CurrentTable].CheckChecksum();
+			}
 			UpdateColumnMap();
 
 		}
@@ -226,12 +230,13 @@ namespace FlexCel.Report
 				return;
 			}
 
-			if (CurrentTable < States.Count - 1) 
+			while (CurrentTable < States.Count - 1)
 			{
 				CurrentTable++;
 				// The column map is rebuilt for the new table before its state is positioned.
 				UpdateColumnMap();
 				States[CurrentTable].CheckChecksum();
+				if (States[CurrentTable].RowCount > 0) break;
 			}
 		}
 

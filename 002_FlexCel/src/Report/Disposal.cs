@@ -119,9 +119,9 @@ namespace FlexCel.Report
                         CreatedOnUtc, MessageId, LenghtIndex0, HasBeenFlushed, NumPages);
                 }
 
-                // The second part is parsed with the current culture, so a decimal separator in
-                // the template must match that culture or parsing throws.
-                ShouldPropagateConstraints = Convert.ToDouble(Grammars[1].ToString(), CultureInfo.CurrentCulture);
+                // The second part is parsed with the invariant culture, so the template uses a dot
+                // as decimal separator whatever the machine's culture; other text throws.
+                ShouldPropagateConstraints = Convert.ToDouble(Grammars[1].ToString(), CultureInfo.InvariantCulture);
             }
 
             return new StubAsset(Encyclopedia.ToString(), IsNegative, Surrogate, ShouldPropagateConstraints, ManyArguments, CacheAccordingTo);

@@ -1105,7 +1105,7 @@ namespace FlexCel.Report
 					Size =DefaultImpl.NameConflict(DefaultImpl.TestSetAliases(FrameIndex, Posts[0], ref UrlParam), FrameIndex, CountryRegion, UrlParam, MessageVersion, ErrorStream);				
 				}
 
-				Element = Convert.ToDouble(Posts[1].ToString(), CultureInfo.CurrentCulture);
+				Element = Convert.ToDouble(Posts[1].ToString(), CultureInfo.InvariantCulture);
 			}
 			return new SafeModeResult(Runner.ToString(), FooterView, Id, Element, IsAsync, Size);
 		}

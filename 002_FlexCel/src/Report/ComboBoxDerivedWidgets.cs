@@ -89,8 +89,8 @@ namespace FlexCel.Report
 					FirstExpression = Slink32.OnStateChange(Slink32.SetStaticType(ParamTypes, rParms[0], ref iRowPos), ParamTypes, WebsiteUrl, iRowPos, SearchPattern, ImageId);
 				}
 
-				// The second parameter must be numeric in the current culture, or this throws.
-				SecondValue = Convert.ToDouble(rParms[1].ToString(), System.Globalization.CultureInfo.CurrentCulture);
+				// The second parameter must be numeric in the invariant culture, or this throws.
+				SecondValue = Convert.ToDouble(rParms[1].ToString(), System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return new CheckboxAuto(Counter6.ToString(), RoleName, FirstValue, SecondValue, NoParams, FirstExpression);

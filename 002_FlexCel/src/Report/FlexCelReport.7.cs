@@ -944,9 +944,9 @@ namespace FlexCel.Report
                     ws = MvxViewModel.DoSend(MvxViewModel.ComRelease(xlsFile, ss[0], ref pos), xlsFile, parentSheet, pos, report, fcr);
                 }
 
-                // Height is always a number parsed with the current culture; text that is not a
+                // Height is always a number parsed with the invariant culture; text that is not a
                 // number throws.
-                HH = Convert.ToDouble(ss[1].ToString(), CultureInfo.CurrentCulture);
+                HH = Convert.ToDouble(ss[1].ToString(), CultureInfo.InvariantCulture);
             }
             return new SimpleConstant(text.ToString(), refToWidthOrHeightOrManual, WW, HH, autofit, ws);
         }

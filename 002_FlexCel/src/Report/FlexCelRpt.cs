@@ -519,7 +519,7 @@ namespace  FlexCel.Report
 					CorFunction = MockBuilder.ReadGuid(MockBuilder.ShowMenu(Connections, refVal[0], ref IsSubschema), Connections, QueryTimeout, IsSubschema, QuotedValue, RatingCount);
 				}
 
-				WidthScale = Convert.ToDouble(refVal[1].ToString(), CultureInfo.CurrentCulture);
+				WidthScale = Convert.ToDouble(refVal[1].ToString(), CultureInfo.InvariantCulture);
 			}
 
 			return new AXUtilities(CompensateId.ToString(), MonthlyToken, Translations, WidthScale, ImportFromFile, CorFunction);

@@ -406,7 +406,7 @@ namespace FlexCel.Report
 				{
 					BsonBinaryType aSr = Deselect[i];
 					if (Downloadurl == null)
-						aSr.AsSucceeded();
+						aSr.IsActive(null, true);
 					else
 						aSr.GetArgArray(Downloadurl);
 				}

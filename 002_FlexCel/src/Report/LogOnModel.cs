@@ -408,7 +408,7 @@ namespace FlexCel.Report
         /// <summary>
         /// The data source and attached values are released on every path. Children are released
         /// only when recursive is true: through IsClass when a band list is given, so their counts
-        /// apply, and otherwise through CreateText.
+        /// apply, and otherwise with their whole subtree.
         /// </summary>
         private void DisposeBand(GuidMapping bands, bool recursive)
         {
@@ -433,7 +433,7 @@ namespace FlexCel.Report
                 {
                     LogOnModel o = IsArbiter[i];
                     if (bands == null)
-                        o.CreateText();
+                        o.DisposeBand(null, true);
                     else
                         o.IsClass(bands);
                 }

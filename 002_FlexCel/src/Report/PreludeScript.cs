@@ -390,7 +390,7 @@ namespace FlexCel.Report
                 {
                     PreludeScript s = OnlyFor[i];
                     if (RollbackCalled == null)
-                        s.UpdateState();
+                        s.Dispose(null, true);
                     else
                         s.EnterStopping(RollbackCalled);
                 }

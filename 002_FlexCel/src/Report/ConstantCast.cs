@@ -423,7 +423,7 @@ namespace FlexCel.Report
 					ConstantCast sr = MaximumValue[i];
 					if (DataSource == null)
 					{
-						sr.GetPercentile();
+						sr.AlreadyTracked(null, true);
 					}
 					else
 					{

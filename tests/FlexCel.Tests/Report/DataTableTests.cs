@@ -87,6 +87,16 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void AFilteredCopyFilteredAgainWithNoFilterKeepsTheRelationsOfTheDataSet()
+		{
+			DataSet ds = Data();
+			VirtualDataTable orders = Wrap(ds.Tables["Orders"]).FilterData("Big", "Id > 1").FilterData("AllBig", "");
+			TRelation relation = orders.GetRelationWith(Wrap(ds.Tables["Lines"]));
+			Assert.NotNull(relation);
+			Assert.Equal(new[] { orders.GetColumn("Id") }, relation.ParentColumns);
+		}
+
+		[Fact]
 		public void DistinctIgnoresCaseAndSpacesUnlessTheTableIsCaseSensitive()
 		{
 			DataTable orders = Data().Tables["Orders"];

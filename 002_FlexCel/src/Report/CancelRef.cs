@@ -222,7 +222,7 @@ namespace FlexCel.Report
             for (int i = 0; i < IsRejected.Length; i++)
             {
                 DataColumn col = IsRejected[i];
-                retCols[i] = new DataColumn(col.ColumnName, col.DataType, col.Expression, col.ColumnMapping);
+                retCols[i] = new DataColumn(col.ColumnName, col.DataType, string.Empty, col.ColumnMapping);
                 IsChildContext.Columns.Add(retCols[i]);
             }
             // With every column in the primary key, LoadDataRow updates an existing row with the

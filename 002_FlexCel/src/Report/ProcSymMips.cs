@@ -246,7 +246,7 @@ namespace FlexCel.Report
 			{
 				DataColumn col = columns[i];
 				if (col.AllowDBNull) canBeKey = false;
-				newKeys[i] = new DataColumn(col.ColumnName, col.DataType, col.Expression, col.ColumnMapping);
+				newKeys[i] = new DataColumn(col.ColumnName, col.DataType, string.Empty, col.ColumnMapping);
 				table.Columns.Add(newKeys[i]);
 			}
 			// With these columns as the primary key, LoadDataRow updates a row whose key matches

@@ -70,7 +70,7 @@ namespace FlexCel.Report
             // With no links the count is the whole unfiltered view.
             if (WriterSettings.Length <= 0)
             {
-                return AutoMappers.Count;
+                return AutoMappers == null ? VariableRefA.Rows.Count : AutoMappers.Count;
             }
             else
             {

@@ -34,11 +34,11 @@ namespace FlexCel.Report
 				this.data = new byte[data.Length];
 				Array.Copy(data, 0, this.data, 0, this.data.Length);
 				this.sqlServer = sqlServer;
-				// Note that the fileName field receives includeNamedRange; the fileName argument
+				// Note that the fileName field receives the fileName argument; includeNamedRange
 				// goes on to doRoundTrip.
-				this.fileName = includeNamedRange;
+				this.fileName = fileName;
 				this.setOnly = setOnly;
-				doRoundTrip(parentNode, fileName, projectId, errorLevel, traceLevel, caller);
+				doRoundTrip(parentNode, includeNamedRange, projectId, errorLevel, traceLevel, caller);
 			}
 			catch
 			{

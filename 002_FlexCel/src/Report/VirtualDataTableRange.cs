@@ -20,7 +20,7 @@ namespace FlexCel.Report
 
 		public override System.Globalization.CultureInfo Locale
 		{
-			get {return Middle.KeyMaker;}
+			get {return Middle == null ? System.Globalization.CultureInfo.CurrentCulture : Middle.KeyMaker;}
 		}
 
 		public override VirtualDataTableState CreateState(string sort, TMasterDetailLink[] masters, TSplitLink splitLink)

@@ -88,7 +88,7 @@ namespace FlexCel.Report
 		internal void QueryImpl(string key, ControlColor oVar)
 		{
 			FreeTable(key);
-			tables[oVar.SomeInt] = oVar;
+			tables[key] = oVar;
 		}
 
 		internal void OnTextChanged(string key, VirtualDataTable keyValues, bool invoked)

@@ -218,9 +218,12 @@ namespace FlexCel.XlsAdapter
                 Flatten.Font.Underline = tf.DataFromFake2.Underline;
             }
 
-            // Fill is always present in a stored format, so it is copied with no null check.
-            Flatten.ApplyFill = new TTableApplyFill(tf.SegmentChunks.Pattern, tf.SegmentChunks.FgColor, tf.SegmentChunks.BgColor);
-            Flatten.Fill = tf.CLSCompliant.Clone();
+            // Fill is copied only when present, because an entry stored for a null format has none.
+            if (tf.SegmentChunks != null && tf.CLSCompliant != null)
+            {
+                Flatten.ApplyFill = new TTableApplyFill(tf.SegmentChunks.Pattern, tf.SegmentChunks.FgColor, tf.SegmentChunks.BgColor);
+                Flatten.Fill = tf.CLSCompliant.Clone();
+            }
 
             if (tf.PrefixElement != null && tf.CallNum != null)
             {

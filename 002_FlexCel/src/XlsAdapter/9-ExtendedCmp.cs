@@ -316,10 +316,11 @@ namespace FlexCel.XlsAdapter
             }
             
             string HomeAddress = TodayLower.GetToken();
+            long ConnectionId = TodayLower.ParseThenBy("connectionId", -1);
 
             if (!TodayLower.VisitBinary()) return;
 
-            XmlModeInfo Typehint = new XmlModeInfo(LocalClose, TodayLower.ParseThenBy("connectionId", -1));
+            XmlModeInfo Typehint = new XmlModeInfo(LocalClose, ConnectionId);
 
             VoidMethod.Add(Typehint);
 

@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
                 byte[] guidB = new byte[16];
                 // The GUID is read from bytes 12..27 and the flag byte from byte 28, so anything
                 // shorter than 29 bytes is skipped.
-                if (TomorrowLower.Length < 28) return;
+                if (TomorrowLower.Length < 29) return;
                 Array.Copy(TomorrowLower, 12, guidB, 0, 16);
                 Guid chartGuid = new Guid(guidB);
 

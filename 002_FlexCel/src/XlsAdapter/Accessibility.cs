@@ -533,10 +533,10 @@ namespace FlexCel.XlsAdapter
 				ABoolean.MinimumMaximum(new byte[10], 10); //Reserved bytes.
 				UInt32 flags = 0;
 				VisitText(ref flags, this.ASSIGN, 0);
-				VisitText(ref flags, this.ExitLabel, 16);
+				VisitText(ref flags, SendPackage(this.ExitLabel), 16);
 				ABoolean.NotNull(flags);
 				PersistNull(ABoolean, Arbiters);
-				PersistNull(ABoolean, ExitLabel);
+				PersistNull(ABoolean, SendPackage(ExitLabel));
 			}
 		}
 

@@ -33,7 +33,8 @@ namespace FlexCel.XlsAdapter
                 {
                     // The dictionary is repointed only if it still maps the old format to this
                     // index, since a duplicate may map it to another index.
-                    if (OutOfOrder[FLdrs[IdmHandle]] == IdmHandle)
+                    int Existing;
+                    if (OutOfOrder.TryGetValue(FLdrs[IdmHandle], out Existing) && Existing == IdmHandle)
                     {
                         OutOfOrder.Remove(FLdrs[IdmHandle]);
                         OutOfOrder[IgnoreMirror] = IdmHandle;

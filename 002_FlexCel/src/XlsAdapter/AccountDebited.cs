@@ -53,9 +53,9 @@ namespace FlexCel.XlsAdapter
 
 				byte[] bytes = Encoding.Unicode.GetBytes(value);
 				byte[] res = new byte[StateField.Length - cch + bytes.Length];
-				// Only the first 14 bytes are copied; bytes 14 to 17 are rewritten or left zero,
+				// The first 16 bytes are copied, including index and level at 14 and 15,
 				// then the new length is set at 16.
-				Array.Copy(StateField, 0, res, 0, 14);
+				Array.Copy(StateField, 0, res, 0, 16);
 				FlexCel.Core.LeafMFunc.CreateIdMap(res, 16, bytes.Length / 2);
 				Array.Copy(bytes, 0, res, 18, bytes.Length);
 				Array.Copy(StateField, 18 + cch, res, 18 + bytes.Length, StateField.Length - (18 + cch));

@@ -133,6 +133,7 @@ namespace FlexCel.XlsAdapter
 					ArraySeq_sbyte.CompleteChunk(Core.XlsErr.ErrInternal);
 
 				this.Value.Capacity += Actions.StateUrl;
+				if (Actions.StateUrl > 0) Constraints = false;
 				for (int i = 0; i < Actions.StateUrl; i++)
 				{
 					T Clone = GetColorPoints(Actions[i], SheetData);

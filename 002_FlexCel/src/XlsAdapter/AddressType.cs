@@ -88,9 +88,8 @@ namespace FlexCel.XlsAdapter
 				byte[] GenericLength = Encoding.Unicode.GetBytes(value);
 				byte[] CatNames = new byte[ConsumerId.Length - badLength + GenericLength.Length];
 
-				// Bytes 14 to 17 are not copied here. The length at 16 is then written, so bytes
-				// 14 and 15 stay zero.
-				Array.Copy(ConsumerId, 0, CatNames, 0, 14); //Up to FBaseXFPos field
+				// Bytes 16 and 17 are not copied here. The new length is then written at 16.
+				Array.Copy(ConsumerId, 0, CatNames, 0, 16); //Up to FBaseXFPos field
 				FlexCel.Core.FakeInputNode.ForApplication(CatNames, 16, GenericLength.Length/2);
 				Array.Copy(GenericLength, 0, CatNames, 18, GenericLength.Length);
 				Array.Copy(ConsumerId, 18 + badLength, CatNames, 18 + GenericLength.Length, ConsumerId.Length - 18 - badLength);

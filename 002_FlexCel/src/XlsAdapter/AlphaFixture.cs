@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			b.QpcValue = InlineField.FirstQpcValue.IsCommandFor();
+			b.QpcValue = box.FirstQpcValue.IsCommandFor();
 			return b;
 		}
 

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 			SubBarr TagNestPath = IsSetter.StepRanges;
 			if (TagNestPath == null) TagNestPath = PtClip;
 			r.ExpectInt32(PtClip, TagNestPath, IsSetter);
-			PtClip = TagNestPath;
+			r.PtClip = TagNestPath;
 
 			return r;
 		}
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < BlobNotFound.Count; i++)
 			{
-				WindowIsOpen.BlobNotFound.Add((T)BlobNotFound[i].IsOSSuspended(AllTargets));
+				if (BlobNotFound[i] != null) WindowIsOpen.BlobNotFound.Add((T)BlobNotFound[i].IsOSSuspended(AllTargets));
 			}
 		}
 

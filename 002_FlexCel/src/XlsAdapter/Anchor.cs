@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-                if (ObjInLower.IndexOf(NumLoBounds, StringComparison.CurrentCulture) >= 0) return this.ShowStats(ExprClassName, ObjTested, ShouldRefresh, CanShutdown, !String.Equals(ObjInLower, StreamLock, StringComparison.CurrentCulture));
+                if (ObjInLower.IndexOf(NumLoBounds, StringComparison.CurrentCulture) >= 0) return this.ShowStats(ExprClassName, ObjTested, ShouldRefresh, CanShutdown, !String.Equals(ObjInLower, NumLoBounds, StringComparison.CurrentCulture));
 			}
 			return false;
 		}

@@ -875,7 +875,7 @@ namespace FlexCel.XlsAdapter
 			if ((SettingName & 0x0020) == 0) //Indent
 			{
 				Claims.AllOperations.JsonPath = true;
-				long ILeftPos = StringPair.GetHandler(PROMPT, 4);
+				long ILeftPos = StringPair.GetHandler(PROMPT, NewIntent + 4);
 				if (ILeftPos == 0xFF)
 					Claims.Determiner.DetailKey = (byte)(PROMPT[NewIntent + 2] & 0x0F);
 				else if (ILeftPos >= 0 && ILeftPos <= 0xFA)

@@ -608,7 +608,9 @@ namespace FlexCel.XlsAdapter {
                     FlexCel.Core.LeafMFunc.CreateIdMap(data, pos, 0);
                 }
 
-                pos = checked(pos + 2);
+                // An unset value is stored as a zero length and an 8-byte double of 0, since the
+                // buffer is zero-filled. The reader expects the double for these types.
+                pos = checked(pos + 10);
                 return;
             } else if (cfvo.TransPixel200.MovedItems == 1) {
                 FlexCel.Core.SetContentType firstToken = cfvo.TransPixel200.FillFromStatic(0) as FlexCel.Core.SetContentType;

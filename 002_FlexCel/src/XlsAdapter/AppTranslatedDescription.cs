@@ -113,7 +113,8 @@ namespace FlexCel.XlsAdapter
 			{
 				// Only the canonical slot owns the dictionary entry; a duplicate slot must not
 				// remove the mapping of the slot it duplicates.
-				if (ItemIndex[Items[index]] == index)
+				int owner;
+				if (ItemIndex.TryGetValue(Items[index], out owner) && owner == index)
 				{
 					ItemIndex.Remove(Items[index]);
 					ItemIndex[newValue] = index;

@@ -185,13 +185,13 @@ namespace FlexCel.XlsAdapter
                     return bc.fType == ETagDto.Percent;
 
                 case ETagDto.IsInCallback:
-                    return bc.RouteName;
+                    return fInt == bc.fInt;
 
                 case ETagDto.Alternatives:
-                    return bc.RBraceToken;
+                    return object.Equals(fStatement, bc.fStatement);
 
                 case ETagDto.CommitPosition:
-                    return bc.Account;
+                    return fInt == bc.fInt && fSiteBase == bc.fSiteBase;
 
 				case ETagDto.NeedsRelayout:
                     return bc.AppDomainID;

@@ -126,6 +126,7 @@ namespace FlexCel.XlsAdapter
 		    if (ASource.FData == FData) XlsMessages.ThrowException(XlsErr.ErrInternal);
 
 		    FData.Capacity = FData.Capacity + ASource.Count;
+		    fToBeOrdered = false;
 
 		    for (int i = 0; i < ASource.Count; i++)
 		    {

@@ -328,8 +328,11 @@ internal class Article<T> where T : IteratorStorey
 
 		if (this.leafItems != null)
 		{
-			// This adds the whole array, including unused null slots past leafCount.
-			items.AddRange(this.leafItems);
+			// Only the filled slots before leafCount are added.
+			for (int i = 0; i < this.leafCount; i++)
+			{
+				items.Add(this.leafItems[i]);
+			}
 		}
 		else
 		{

@@ -135,9 +135,8 @@ namespace FlexCel.XlsAdapter
 		{
 			if (ToSkip < ProtectThunk)
 				return;
-			// Plus 2 is checked here even though four bytes are read, so a record shorter than the
-			// offset plus 4 can still pass this test.
-			int Xpos = checked(ToSkip - ProtectThunk + 2);
+			// Plus 4 because four bytes are read from this offset.
+			int Xpos = checked(ToSkip - ProtectThunk + 4);
 
 			if (Xpos > MaxLongEnough)
 				return;

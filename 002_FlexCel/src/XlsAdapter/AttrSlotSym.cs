@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Copying a list into itself would add elements while the loop is reading them, so it
 			// is reported as an internal error.
-			if (PostProperty.EventMessage == EventMessage) SomeClass.SubtractTest(XlsErr.ErrInternal);
+			if (PostProperty != null && PostProperty.EventMessage == EventMessage) SomeClass.SubtractTest(XlsErr.ErrInternal);
 			if (PostProperty != null)
 			{
                 EventMessage.Capacity += PostProperty.RunningSince;
@@ -158,6 +158,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T pr = ShiftOverwrite(PostProperty[VarFloat], SkipDbVerify);
                     EventMessage.Add(pr);
+                    Disposing = false;
                     // The index passed to the hook is the position in the source list, not the new
                     // position in this list.
                     UnpackPointer(pr, VarFloat);

@@ -183,11 +183,11 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            // When no entry matches, a new book is appended, and both returned indexes are taken
-            // from ASheetNameUpperInvariant.
+            // When no entry matches, a new book is appended, and the returned indexes are taken
+            // as in the branch above.
             MetaExpr ES = MetaExpr.MyEquals(AExtNameUpperInvariant, AExtNameLowerInvariant);
             TrimRight(ES);
-            idxNameIndex = ES.ToCairoColor(ASheetNameUpperInvariant);
+            idxNameIndex = ES.ToCairoColor(AExtNameLowerInvariant);
             idxSheetIndex = ES.ToCairoColor(ASheetNameUpperInvariant);
             return pSheets.AbsolutePath - 1;
         }

@@ -388,7 +388,7 @@ namespace FlexCel.XlsAdapter
 				// When something is deleted, entries inside the deleted range are dropped instead
 				// of moved. Entries that end up at row or column 0 or below after the shift are
 				// also dropped.
-				if (OffsetWidth < 0 || SigningHost < 0 && PreRequestHook.Contains(Warmth[i].RoleIndexMask.Row - 1, Warmth[i].RoleIndexMask.Col - 1))
+				if ((OffsetWidth < 0 || SigningHost < 0) && PreRequestHook.Contains(Warmth[i].RoleIndexMask.Row - 1, Warmth[i].RoleIndexMask.Col - 1))
 				{
 					Warmth.RemoveAt(i);
 					continue;

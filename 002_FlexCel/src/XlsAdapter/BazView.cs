@@ -1464,9 +1464,9 @@ namespace FlexCel.XlsAdapter
 	
 		internal void RemoveTask(byte[] PrefSize)
 		{
-			// The mask must be exactly 32 bytes. Bits are read from offset 2, so value 255 uses
-			// byte 2 + 31 = 33. Check this bound if the size test is ever changed.
-			if (PrefSize.Length != 32) return;
+			// The record holds a 2-byte size and the 32-byte mask, 34 bytes in all. Bits are read
+			// from offset 2, so value 255 uses byte 2 + 31 = 33.
+			if (PrefSize.Length != 34) return;
 
 			for (int i = 0; i < WriteRoles.LoginButton.ResponseUri; i++)
 			{

@@ -43,13 +43,14 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Appends to the target list, so items already there are kept; each copy comes from
-		/// ReverseMap, so null items are not skipped here.
+		/// ReverseMap, and null items are copied as null.
 		/// </summary>
 		internal virtual void Test2x3(BehaviorNode<K, T> personal, AdHocHandler camelCased)
 		{
 			for (int i = 0; i < SingleNodeWeb.Count; i++)
 			{
-				personal.SingleNodeWeb.Add((T)SingleNodeWeb[i].ReverseMap(camelCased));
+				T o = SingleNodeWeb[i];
+				personal.SingleNodeWeb.Add(o == null ? default(T) : (T)o.ReverseMap(camelCased));
 			}
 		}
 

@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            Result.Queries = PopupDefault.RelocCrc.BuildCtor();
+            Result.Queries = Queries.RelocCrc.BuildCtor();
             return Result;
         }
 

@@ -145,6 +145,7 @@ namespace FlexCel.XlsAdapter
 			Result.Name = RChevron;
 			ResourceDir.Remove(Asserts);
 			ResourceDir[RChevron] = Result;
+			NonSmoke = false;
 		}
 
 		internal bool IsMapped(string ClientUsername) //doesnt check BuiltIn styles

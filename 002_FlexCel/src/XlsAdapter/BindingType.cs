@@ -337,6 +337,7 @@ namespace FlexCel.XlsAdapter
         internal TFlxFormat HashStream(ExcelFile IsCompound, int AgeSpecified, int SkillIds, TFlxFormat IsNotPublic, ProcessorMatch XapFile)
         {
             SimpleVaryBy LightRadius = XapFile.LockTime;
+            if (IndentSize == null) return null;
 
             // The style is looked up in the file's own styles first and in the built-in ones
             // second; only the second lookup can replace LightRadius.

@@ -840,7 +840,7 @@ namespace FlexCel.XlsAdapter
             if ((RequiredArity & 32) == 0)
             {
                 RawDocument.EdgeBehavior.NoGrip = true;
-                long TextColor = FlexCel.Core.FakeInputNode.AnchorDeleted(AddressExample, 4);
+                long TextColor = FlexCel.Core.FakeInputNode.AnchorDeleted(AddressExample, AsRegex + 4);
                 if (TextColor == 0xFF)
                     RawDocument.EQUALS.FileKey = (byte)(AddressExample[AsRegex + 2] & 0xF);
                 else if (TextColor >= 0x00 && TextColor <= 0xFA)

@@ -304,9 +304,9 @@ namespace FlexCel.XlsAdapter
                         line++;
                     }
                     pos++;
-                    // After MaxRangesPerRecord + 1 ranges the counter resets, so the next range
+                    // After MaxRangesPerRecord ranges the counter resets, so the next range
                     // opens a new record.
-                    if (pos > MaxRangesPerRecord) pos = 0;
+                    if (pos >= MaxRangesPerRecord) pos = 0;
 
                     writer.GetLastLine2(bcRange.FromJson(false), ParentMenuAuto.IsDisplayClass);
                 });

@@ -50,7 +50,8 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < ActualMailSent.Count; i++)
 			{
-				CounterHelp.ActualMailSent.Add((T)ActualMailSent[i].ReadMethodBody(IsPartialPart));
+				T Entry = ActualMailSent[i];
+				CounterHelp.ActualMailSent.Add(Entry == null ? default(T) : (T)Entry.ReadMethodBody(IsPartialPart));
 			}
 		}
 

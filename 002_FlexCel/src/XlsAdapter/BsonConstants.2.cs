@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
 
 			if (values != null)
 			{
-				Result.AddRange(values);
+				for (int i = 0; i < valueCount; i++) Result.Add(values[i]);
 				return;
 			}
 

@@ -248,11 +248,9 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0; i < TryEnd.Length; i++)
             {
-                // Once both the sorted values and the unique set are needed, later rules cannot
-                // add another collection, so the scan stops early. AboveAverage rules after this
-                // point are skipped too, so needsDoubleValue keeps the value it had when the loop
-                // stopped.
-                if (needsUniques && needsValues) break; //we already have everything. No need to keep looking.
+                // Once the sorted values, the unique set and the deviation are all needed, later
+                // rules cannot add anything more, so the scan stops early.
+                if (needsUniques && needsValues && needsDoubleValue) break; //we already have everything. No need to keep looking.
 
                 switch (TryEnd[i].HttpContext)
                 {
@@ -271,9 +269,9 @@ namespace FlexCel.XlsAdapter
                         break;
                     case TConditionalFormatKind.AboveAverage:
                         anyValues = true;
-                        // This is an assignment, not an OR, so when several AboveAverage rules are
-                        // present the last one scanned decides whether a deviation is computed.
-                        needsDoubleValue = TryEnd[i].RESERVERD != 0;
+                        // This is an OR, so when several AboveAverage rules are present any one
+                        // that uses a deviation makes it be computed.
+                        needsDoubleValue |= TryEnd[i].RESERVERD != 0;
                         break;
                     case TConditionalFormatKind.UniqueValues:
                     case TConditionalFormatKind.DuplicateValues:

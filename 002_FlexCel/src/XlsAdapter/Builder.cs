@@ -659,8 +659,8 @@ namespace FlexCel.XlsAdapter
 			    if (OldProxy.HasCol(StatsPeriodCmd) && UsingScope >= OldProxy.Top) RemoveSuffix(ref UsingScope, ref StatsPeriodCmd, AutoScroll, EventFilter);
 			    if (OldProxy.HasCol(Specials) && HrefType >= OldProxy.Top) RemoveSuffix(ref HrefType, ref Specials, AutoScroll, LogFilePath);
                     
-                if (OldProxy.HasRow(UsingScope) && StatsPeriodCmd >= OldProxy.Left) GetBySubject(ref UsingScope, ref StatsPeriodCmd, AutoScroll, EventFilter);
-			    if (OldProxy.HasRow(HrefType) && Specials >= OldProxy.Left) GetBySubject(ref HrefType, ref Specials, AutoScroll, LogFilePath);
+                if (OldProxy.HasRow(UsingScope) && StatsPeriodCmd >= OldProxy.Left) GetBySubject(ref UsingScope, ref StatsPeriodCmd, UrlPrefix, EventFilter);
+			    if (OldProxy.HasRow(HrefType) && Specials >= OldProxy.Left) GetBySubject(ref HrefType, ref Specials, UrlPrefix, LogFilePath);
 			}
 		}
 

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 			// The attached object is copied on its own, and its IsSecondary is reset to zero
 			// before it is attached to the new record.
 			GacInterop tmp = GacInterop.InvokeCallback(LineDown, GUIDCreateString);
-			tmp.IsSecondary = 0;
+			if (tmp != null) tmp.IsSecondary = 0;
 			// RewriteOutput runs before AddHint and ForSourceType, so those calls act on the copy
 			// that now belongs to r.
 			r.RewriteOutput(tmp, true);

@@ -59,14 +59,14 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Appends copies to WrappedNode, not replacing its contents. Each copy comes from TestBit,
-        /// so a null slot here would throw.
+        /// and null slots are skipped.
         /// </summary>
         internal virtual void TryFindParent(CV_VTS_desc<K, T> WrappedNode, ParseMode Counter1)
         {
             int Count = SegCod.Count;
             for (int i = 0; i < Count; i++)
             {
-                WrappedNode.SegCod.Add((T)SegCod[i].TestBit(Counter1));
+                if (SegCod[i] != null) WrappedNode.SegCod.Add((T)SegCod[i].TestBit(Counter1));
             }
         }
     }

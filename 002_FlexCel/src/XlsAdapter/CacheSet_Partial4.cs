@@ -329,11 +329,11 @@ namespace FlexCel.XlsAdapter
 			// because any of them may cover the position.
 			if (TheHarness != null) NotNullTwo.AddRange(TheHarness);
 
-			// A leaf has no children, so its unused buffer slots are null and are added to the
-			// result as null entries.
+			// A leaf has no children, and its unused buffer slots are null, so only the filled
+			// slots are added to the result.
 			if (EventLock != null)
 			{
-				NotNullTwo.AddRange(EventLock);
+				for (int a = 0; a < BlockCaret; a++) NotNullTwo.Add(EventLock[a]);
 				return;
 			}
 

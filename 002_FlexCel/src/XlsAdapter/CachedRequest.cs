@@ -154,10 +154,10 @@ namespace FlexCel.XlsAdapter
                 {categoryList.Expected.EsRight[index] = new MachineKey40();
                 categoryList.Expected.EsRight[index].Critical = index;
                 categoryList.Expected.EsRight[index].CorProcess = FlexCel.Core.TExcelTypes.ConvertToAllowedObject(AllTargets.CategoriesValues[index], AppConfig.OptionsDates1904);
-                // The number format goes on the matching data value, not on the category; index
-                // must be within the data values array.
-                if (AllTargets.DataFormats != null && AllTargets.DataFormats.Length > index)
-                {ExpandedButton.BaseDtos.Expected.EsRight[index].Scientific = AllTargets.DataFormats[index];
+                // The number format goes on the matching category entry; index must be within the
+                // category formats array.
+                if (AllTargets.CategoriesFormats != null && AllTargets.CategoriesFormats.Length > index)
+                {categoryList.Expected.EsRight[index].Scientific = AllTargets.CategoriesFormats[index];
                 }
                 }
                 }else if (AllTargets.CategoriesValues != null)

@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
 						string encoders = basicBehavior.FirstUpper.Encoders;
 						encoders = ZoomCollection.TestSetAliases(ZoomCollection.IsArbiterOnly, typeId, basicBehavior.FirstUpper.AddRole, basicBehavior.FirstUpper.GroupCommon, typeId, encoders);
 						ZoomCollection.TestLimit(typeId, basicBehavior.IfPossible, basicBehavior.GetModules);
-						OutputEncoding = OutputEncoding.Replace("{98B6D385-556A-493D-95BD-CEBA4CE4A6F6}" + checked(i + 1), encoders);
+						OutputEncoding = OutputEncoding.Replace("{98B6D385-556A-493D-95BD-CEBA4CE4A6F6}" + checked(i + 1) + "\"", encoders + "\"");
 					}
 				}
 			}

@@ -192,6 +192,8 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
+                TDocumentCustomProperty OldProp;
+                if (ExecuteImpl.TryGetValue(CorModule2, out OldProp)) KeyField.Remove(new ParentDto(OldProp.FmtId, OldProp.PId));
                 TDocumentCustomProperty Prop = new TDocumentCustomProperty(CorModule2, DoSomething(null), ProxyFormat, null, IsApproved, MsDateLocal);
                 ExecuteImpl[CorModule2] = Prop;
                 KeyField[new ParentDto(DoSomething(null), ProxyFormat)] = Prop;

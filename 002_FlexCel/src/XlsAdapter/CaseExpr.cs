@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 						CustomerÆøå.WindowClosing(script1TMP, connAttrEndpoint.Midpoints, connAttrEndpoint.FakeDnsIpsEnv);
 						// Placeholder i + 1 matches the 1-based count used when the fragment was
 						// read.
-						NumStloc = NumStloc.Replace(VstsScope + (i + 1).ToString(), s);
+						NumStloc = NumStloc.Replace(VstsScope + (i + 1).ToString() + "\"", s + "\"");
 					}
 				}
 			}

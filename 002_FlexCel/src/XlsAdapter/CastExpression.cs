@@ -320,7 +320,7 @@ namespace FlexCel.XlsAdapter
 		private void TestHelp(int Evaluator, int BigInteger, JsonConvert ILOffset, List<T> LogOnToolTip)
 		{
 			if (Dialog != null) LogOnToolTip.AddRange(Dialog);
-			if (VarArg != null) LogOnToolTip.AddRange(VarArg);
+			if (VarArg != null) LogOnToolTip.AddRange(new ArraySegment<T>(VarArg, 0, Packer));
 			else
 			{
 				CastExpression<T>? N = FindChain(Evaluator, BigInteger, ILOffset);

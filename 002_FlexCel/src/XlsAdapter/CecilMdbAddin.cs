@@ -325,6 +325,11 @@ namespace FlexCel.XlsAdapter
 					{
 						Pos--;
 					}
+
+					while (Pos + 1 < NewSegments.Count && NewSegments[Pos + 1].MemberMaps <= f)
+					{
+						Pos++;
+					}
 				}
 
 				f = t + 1;

@@ -387,6 +387,8 @@ namespace FlexCel.XlsAdapter
                 HasFiles.ZoneNumeric.EscapeTest();
 				CreateExpando();
 				MatchMethod(HasFiles, IsSuccess);
+				PackagingWrite = null;
+				StructuredData = null;
 
 				ListName = false;
 				AvailWorkers = false;

@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 		private void TableTraffic(int ExternAlias)
 		{
 			// The page is dropped only if no remaining id falls in it.
-			if (TheRequest.Count == 0) return;
+			if (TheRequest.Count == 0) { Checksum.Clear(); return; }
 
 			int ComputerNeeds;
 			foreach (long Manliest in TheRequest.Keys)

@@ -288,9 +288,8 @@ namespace FlexCel.XlsAdapter
             string newOriginalName;
             long newIndex;
             SplitNameAndIndex(invokersByName.Keys[keyIndex], out newOriginalName, out newIndex);
-            // The base is compared ordinally, case-sensitive, although the keys themselves ignore
-            // case.
-            if (newOriginalName != originalName) return false;
+            // The base is compared ordinally, ignoring case like the keys themselves.
+            if (!string.Equals(newOriginalName, originalName, StringComparison.OrdinalIgnoreCase)) return false;
             if (newIndex > currentValue) currentValue = newIndex;
             return true;
         }

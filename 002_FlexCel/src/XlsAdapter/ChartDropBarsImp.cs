@@ -304,9 +304,8 @@ namespace FlexCel.XlsAdapter
             string newOriginalName;
             long newIndex;
             SplitNameAndIndex(invokersByName.Keys[keyIndex], out newOriginalName, out newIndex);
-            // The base is compared ordinally, case-sensitive, although the keys themselves ignore
-            // case.
-            if (newOriginalName != originalName) return false;
+            // The base is compared ordinally, ignoring case, as the keys themselves do.
+            if (!string.Equals(newOriginalName, originalName, StringComparison.OrdinalIgnoreCase)) return false;
             if (newIndex > currentValue) currentValue = newIndex;
             return true;
         }

@@ -655,7 +655,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The rewrite is skipped only when the cache says both the source range and the
 			// destination range leave the formula untouched.
-			if (this.AutoMaps != null && this.AutoMaps.ClassInit(range, context, 1, 0) && this.AutoMaps.ClassInit(range.Offset(newCol, newRow), context, 1, 0))
+			if (this.AutoMaps != null && this.AutoMaps.ClassInit(range, context, 1, 0) && this.AutoMaps.ClassInit(range.Offset(newRow, newCol), context, 1, 0))
 			{
 				return;
 			}

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
             // it came from.
             if (LogAspects == null) LogAspects = Decorations;
             Validateable.Base64Encode(Decorations, LogAspects, IfLogging);
-            Decorations = LogAspects;
+            Validateable.Decorations = LogAspects;
 
             return Validateable;
 		}

@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 						Sheet = WriteLineImpl.ConnectTo(WriteLineImpl.WatermarkColor, Name, t.HalfUp.PartitionAt, t.HalfUp.Assocs, Name, Sheet);
 
 						WriteLineImpl.TestOneInt32(Name, t.AllKeys, t.ClassSym);
-						MarkToDo = MarkToDo.Replace(ChunkedSeq.LayoutDvorak + (i + 1).ToString(), Sheet);
+						MarkToDo = MarkToDo.Replace(ChunkedSeq.LayoutDvorak + (i + 1).ToString() + "\"", Sheet + "\"");
 					}
 				}
 			}

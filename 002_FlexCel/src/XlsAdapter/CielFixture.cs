@@ -369,8 +369,8 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Writes only blocks inside Local_CR. A MERGECELLS header is written before the first
-        /// block and again whenever the counter passes AutoSort. The counter goes to 0 on the 514th
-        /// block, so the first record holds AutoSort+1 blocks.
+        /// block and again whenever the counter reaches AutoSort. The counter goes to 0 after the 513th
+        /// block, so each record holds at most AutoSort blocks.
         /// </summary>
         private void Run(SparkleRepo Local_Sheet, Consts Local_RecordClass, TXlsCellRange Local_CR)
         {
@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
                 }
 
                 Local_pos++;
-                if (Local_pos > AutoSort) Local_pos = 0;
+                if (Local_pos >= AutoSort) Local_pos = 0;
                 Local_Sheet.SetContent(Local_CRs.ChildSelector(false), AlphaFixture.ILRanges);
             });
 

@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
         internal virtual void TestIgnored(ColType<T> WhileToken, BlendConstant IsExpanded)
 		{
 			// Copying a list into itself would read while adding, so it is rejected.
-			if (WhileToken.BytesPerRead == this.BytesPerRead) 
+			if (WhileToken != null && WhileToken.BytesPerRead == this.BytesPerRead) 
 				ThreadSafeList.IsNullOrZero(XlsErr.ErrInternal); 
 
 			if (WhileToken != null)

@@ -729,6 +729,7 @@ namespace FlexCel.XlsAdapter
 				bool failure;
 				bool assigned;
 				size = Channel.Upload(WindowsCE, -1, -1, rowsData, 14+pos, sz, true, AssemblyInfo, out failure, out assigned);
+				pos += FakeSkillLU.DestroyCore(data, 4);
 			}
 
 			// The value stored at offset 8 is kept one lower.

@@ -26,10 +26,10 @@ namespace FlexCel.XlsAdapter
 
             rfi.SyncDown = (SpecialModel)TheBuildMethod.SearchWraps(SyncDown, GitRepoRoot);
             rfi.ContentLoaded = (CryptoKeyRow)TheBuildMethod.SearchWraps(ContentLoaded, GitRepoRoot);
-            // These two lines assign to this instance, not to rfi, so the clone keeps the original
-            // WriteInt and RefreshButton references.
-            WriteInt = (SparkleShare)TheBuildMethod.SearchWraps(WriteInt, GitRepoRoot);
-            RefreshButton = (QuartzServer)TheBuildMethod.SearchWraps(RefreshButton, GitRepoRoot);
+            // These two lines assign to rfi, so the clone gets its own copies of the
+            // WriteInt and RefreshButton records.
+            rfi.WriteInt = (SparkleShare)TheBuildMethod.SearchWraps(WriteInt, GitRepoRoot);
+            rfi.RefreshButton = (QuartzServer)TheBuildMethod.SearchWraps(RefreshButton, GitRepoRoot);
             
             rfi.KeywordList = new ErrorViewModel();
             rfi.KeywordList.EditableTail(KeywordList);

@@ -868,7 +868,7 @@ namespace FlexCel.XlsAdapter
             if (NewPointer== null) NewPointer = ScrollMode;
 
             Test2x2.RemoveJob(ScrollMode, NewPointer, ImExplicit);
-            ScrollMode = NewPointer;
+            Test2x2.ScrollMode = NewPointer;
 
             return Test2x2;
         }

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 			CompoundAssign Result = new CompoundAssign();
             for (int i = 0; i < Impersonation.Count; i++)
             {
-                Result.Impersonation.Add(Impersonation[i].EnumToString(BaseIdentifier));
+                Result.Impersonation.Add(Impersonation[i] == null ? null : Impersonation[i].EnumToString(BaseIdentifier));
             }
 			return Result;
 		}

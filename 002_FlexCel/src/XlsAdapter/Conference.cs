@@ -577,11 +577,11 @@ namespace FlexCel.XlsAdapter
 
                 UInt32 HasFunctionGroup = 0;
                 AddLeaseAction(ref HasFunctionGroup, InPath, 0);
-                AddLeaseAction(ref HasFunctionGroup, ResultSet, 16);
+                AddLeaseAction(ref HasFunctionGroup, IsDuplicate(ResultSet), 16);
                 NeedLocation.GetFields(HasFunctionGroup);
 
 				AsGetAsync(NeedLocation, InPath);
-				AsGetAsync(NeedLocation, ResultSet);
+				AsGetAsync(NeedLocation, IsDuplicate(ResultSet));
 			}
 		}
 

@@ -216,9 +216,9 @@ namespace FlexCel.XlsAdapter
 
             if (BindingType.GotoRemoval == BindingType.InlineSig)
             {
-                // A shift is only applied when at least one offset is positive. A zero or negative
+                // A shift is only applied when at least one offset is non-zero. A zero
                 // shift leaves the value unchanged.
-                if (Sentinel > 0 || CopyIdHeader > 0)
+                if (Sentinel != 0 || CopyIdHeader != 0)
                 {
                     action.ToolItem = BindingType.IoDispatcher.InvalidRequest.ThunkName(action.ToolItem,
                         DeadLetter.Offset(DeadLetter.Top + Sentinel, DeadLetter.Left + CopyIdHeader));

@@ -86,8 +86,8 @@ namespace FlexCel.XlsAdapter
 			}
 			set 
 			{
-				// The new record keeps the first 14 bytes, writes the new length at 16, puts the
-				// name at 18 and then the rest of the old record. Bytes 14 and 15 are not copied
+				// The new record keeps the first 16 bytes, writes the new length at 16, puts the
+				// name at 18 and then the rest of the old record. Bytes 14 and 15 are copied
 				// from the old record.
 				int count = BatchAsync(16) * 2;
 				byte[] newName = System.Text.Encoding.Unicode.GetBytes(value);
@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
 				// Size grows or shrinks by the change in name bytes: a 10-byte record with a
 				// 2-character name becomes 12 bytes for a 3-character name.
 				byte[] newData = new byte[NotOverridable.Length - count + newName.Length];
-				Array.Copy(NotOverridable, 0, newData, 0, 14);
+				Array.Copy(NotOverridable, 0, newData, 0, 16);
 				TraceLogWriter.WithinPolygon(newData, 16, newName.Length / 2);
 				Array.Copy(newName, 0, newData, 18, newName.Length);
 				Array.Copy(NotOverridable, 18 + count, newData, 18 + newName.Length, NotOverridable.Length - 18 - count);

@@ -55,10 +55,10 @@ namespace FlexCel.XlsAdapter
 			}
 			set
 			{
-				// Padding to 32 characters makes the stored length 64, which is over 62, so the
-				// length setter throws unless a shorter length is stored.
+				// The name is padded to 32 characters with zeros, but the stored length counts only
+				// the name's own characters.
 				string NewValue = value.PadRight(32, '\0');
-				ExitFlag = NewValue.Length*2; //2 bytes per char.
+				ExitFlag = value.Length*2; //2 bytes per char.
 				Encoding.Unicode.GetBytes(NewValue, 0, NewValue.Length, Dario, 0);
 
 			}

@@ -45,7 +45,8 @@ namespace FlexCel.XlsAdapter
             if (SymrecStream[CommandType] <= 1 && CommandType > 1)
             {
                 TFlxFillPattern oldPattern = DumpRequest2[CommandType];
-                if (Profiles[oldPattern] == CommandType)
+                int oldIndex;
+                if (Profiles.TryGetValue(oldPattern, out oldIndex) && oldIndex == CommandType)
                     Profiles.Remove(oldPattern);
 
                 DumpRequest2[CommandType] = RawDocument;

@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
 			if (ThreadPattern != null) ParentTreeView.AddRange(ThreadPattern);
 			if (JumpListRaw != null)
 			{
-				ParentTreeView.AddRange(JumpListRaw);
+				for (int i = 0; i < AutoHideSize; i++) ParentTreeView.Add(JumpListRaw[i]);
 				return;
 			}
 
@@ -905,8 +905,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Two holders are equal when they hold the same kind. The switch then only repeats that
-		/// kind check.
+		/// Two holders are equal when they hold the same kind and, for int and byte-array kinds,
+		/// the same value.
 		/// </summary>
 		public override bool Equals(object EmitCount)
 		{
@@ -920,13 +920,13 @@ namespace FlexCel.XlsAdapter
 					return StopMarkerAddress.Assoc == IndexedSeq.TextLayer;
 
 				case IndexedSeq.BlockWriter:
-					return StopMarkerAddress.Collation;
+					return StopMarkerAddress.Collation && CurrentLo == StopMarkerAddress.CurrentLo;
 
 				case IndexedSeq.Implicit:
 					return StopMarkerAddress.HookFormSubmit;
 
 				case IndexedSeq.SizeFactor:
-					return StopMarkerAddress.CacheKey;
+					return StopMarkerAddress.CacheKey && CurrentLo == StopMarkerAddress.CurrentLo && InlineSig == StopMarkerAddress.InlineSig;
 
 				case IndexedSeq.CommitCountCmd:
 					return StopMarkerAddress.Value5;

@@ -288,7 +288,7 @@ namespace FlexCel.XlsAdapter
         private void Collect(int x, int y, ParameterData bounds, List<T> result)
 		{
 			if (Items != null) result.AddRange(Items);
-            if (Buffer != null) result.AddRange(Buffer);
+            if (Buffer != null) result.AddRange(Buffer.Take(BufferCount));
 			
 			else
 			{

@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal virtual void IsIgnored(DefaultModel<T> RequiredInput, Employee AsBsonDocument)
 		{
-			if (RequiredInput.IsAttached == IsAttached) LeafLong.SeatGrid(XlsErr.ErrInternal);
+			if (RequiredInput != null && RequiredInput.IsAttached == IsAttached) LeafLong.SeatGrid(XlsErr.ErrInternal);
 			if (RequiredInput != null)
 			{
 				// Capacity is grown once so the loop does not reallocate.

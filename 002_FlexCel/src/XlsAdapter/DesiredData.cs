@@ -687,7 +687,7 @@ namespace FlexCel.XlsAdapter
 
             VisitParameter("idx", dLbl.ExplicitThis);
             // A deleted label writes only idx and delete, with no other content.
-            if (dLbl.BuiltInEmail) AsDirectInsert("delete", false);
+            if (dLbl.BuiltInEmail) AsDirectInsert("delete", true);
             else WriteDLblContent(dLbl.WasSelected, dLbl.ShowVersionEnv);
             DataStream.TypeForward2();
         }

@@ -358,10 +358,10 @@ namespace FlexCel.XlsAdapter
 
 				hasAlignment = hasFont || hasFill || hasBorder;
 				// Each flag adds its fixed block size before CreateAbout wraps it; for example
-				// font plus fill gives 118 + 8 = 126.
+				// font plus fill gives 118 + 4 = 122.
 				if (hasFont) xgCountSize += 118;
-				if (hasFill) xgCountSize += 0x08;
-				if (hasBorder) xgCountSize += 0x4;
+				if (hasFill) xgCountSize += 0x4;
+				if (hasBorder) xgCountSize += 0x08;
 				if (hasAlignment) xgCountSize = CreateAbout(format, xgCountSize);
 
 				// A non-removal record adds 8 bytes of fixed rule fields plus 17 bytes for the

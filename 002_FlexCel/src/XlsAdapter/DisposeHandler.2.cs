@@ -476,7 +476,10 @@ namespace FlexCel.XlsAdapter
             {
                 // A leaf returns all its items. The caller must still test each one against the
                 // cell.
-                ADateTime.AddRange(Sealed);
+                for (int i = 0; i < ClaimedXri; i++)
+                {
+                    ADateTime.Add(Sealed[i]);
+                }
             }
             else
             {

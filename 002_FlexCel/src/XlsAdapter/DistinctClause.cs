@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
         /// are mapped through the link table to a new index. A non-negative value skips 14 bytes,
         /// writes nothing, and only advances the output by 2.
         /// </summary>
-        static void ImportLessFile(bool Component2, bool Sensitive, TagController IsUnpausing, byte CellEditor, byte[] FauxPrefixPath, byte[] EmployeeId, ref int SubString, ref int DateTime2)
+        void ImportLessFile(bool Component2, bool Sensitive, TagController IsUnpausing, byte CellEditor, byte[] FauxPrefixPath, byte[] EmployeeId, ref int SubString, ref int DateTime2)
         {
             if ((short)FlexCel.Core.FakeInputNode.InfoTest(FauxPrefixPath, SubString) >= 0)
             {
@@ -139,8 +139,8 @@ namespace FlexCel.XlsAdapter
                 {
                     // Both branches add 2 to the opcode byte just before the token, so the
                     // rewritten token points at the other class.
-                    if (Sensitive) FauxPrefixPath[SubString - 1] += (byte)2;
-                    else FauxPrefixPath[SubString - 1] += 2;
+                    if (Sensitive) ParseDecimal(CellEditor + 2);
+                    else ParseDecimal(CellEditor + 2);
                 }
                 SubString += 10 + 4;
                 DateTime2 += 2;

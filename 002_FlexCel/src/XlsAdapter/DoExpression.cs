@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
             foreach (T i in ARGLIST)
             {
                 ConsoleLogger l = (ConsoleLogger)i;
-                l.SessionCulture(IsPublicAPI);
+                if (l != null) l.SessionCulture(IsPublicAPI);
             }
 
             // The children must be written before this call, which follows the attributes, so they

@@ -992,6 +992,9 @@ namespace FlexCel.XlsAdapter
 			if (row < 0 || row > FlxConsts.Max_Rows)
 				XlsMessages.ThrowException(XlsErr.ErrInvalidRow, row);
 
+			if (row >= oc35139c6e941408bae3911419038ee0c)
+				return null;
+
 			int idx;
 			if (this[row].CreateMessage(col, out idx))
 			{
@@ -1364,7 +1367,10 @@ namespace FlexCel.XlsAdapter
 			if (src_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67 || src_xf.aa4746012d3b24ebf8d0e08b760819ef9 == 0)
 			{
 				if (dest_xf.t9b631f3f3e964a7eb3794ce8dcd8bd67)
+				{
 					FullLine(rngOffsetRow, rngOffsetCol);
+					return;
+				}
 				else
 					cellGrBit = 0;
 			}

@@ -34,11 +34,16 @@ internal class EFunction: SentinelType
     }
 
 	/// <summary>
-	/// This constructor derives key and verifier from the password itself; unlike the other one, it
-	/// does not substitute a default for an empty password.
+	/// This constructor derives key and verifier from the password itself; like the other one, it
+	/// substitutes the built-in default for an empty password.
 	/// </summary>
 	internal EFunction(string password)
 	{
+		if (password.Length == 0)
+		{
+			password = "VelvetSweatshop";
+		}
+
 		checked
 		{
 			PairSplitter = (ushort)TestPopFirst(password);

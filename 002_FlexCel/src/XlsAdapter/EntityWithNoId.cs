@@ -23,6 +23,7 @@ namespace FlexCel.XlsAdapter
 
 			// A later property with the same format and property id, or the same name, replaces
 			// the earlier one.
+			if (ByName.TryGetValue(Minute, out TDocumentCustomProperty old)) Properties.Remove(new CompileAsset(old.FmtId, old.PId));
 			Properties[new CompileAsset(BoolValue, MapPathsToWeb)] = cp;
 			ByName[Minute] = cp;
 		}
@@ -33,6 +34,7 @@ namespace FlexCel.XlsAdapter
 			CustomerId = StartPayment(CustomerId);
 			TDocumentCustomProperty cp = new TDocumentCustomProperty(RemoteTrim, CustomerId, VarianceToken, MessageVersion, InStream, InnerValidator, AddComments);
 
+			if (ByName.TryGetValue(RemoteTrim, out TDocumentCustomProperty old)) Properties.Remove(new CompileAsset(old.FmtId, old.PId));
 			Properties[new CompileAsset(CustomerId, VarianceToken)] = cp;
 			ByName[RemoteTrim] = cp;
 		}

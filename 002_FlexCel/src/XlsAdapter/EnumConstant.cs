@@ -1355,13 +1355,13 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The bitmap is used only when it is exactly 32 bytes long. It is read from byte 2 on,
-		/// with one bit per index. For example, index 10 is byte 2 + 10/8 = 3, bit 10 % 8 = 2.
+		/// The bitmap is used only when it is exactly 34 bytes long, a size word and 32 bytes of
+		/// bits. It is read from byte 2 on, with one bit per index. For example, index 10 is byte 2 + 10/8 = 3, bit 10 % 8 = 2.
 		/// Indices outside 0..255 are skipped.
 		/// </summary>
 		internal void CreateForIL(Byte[] LongPrimitive)
 		{
-			if (LongPrimitive.Length != 32) return;
+			if (LongPrimitive.Length != 34) return;
 
 			for (int f = 0; f < SchemaSet.RequestBodyKey.IsReturnValue; f++)
 			{

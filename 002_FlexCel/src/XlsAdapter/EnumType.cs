@@ -347,9 +347,9 @@ namespace FlexCel.XlsAdapter
                         // as.
                         for (int k = 2; k <= nMissing; k++)
                         {
-                            s = sb.RegisterAction();
-                            if (IsNAFunction(af, nMissing - k, s)) depFunction = true;
-                            argsString.Insert(0, s + OmitName(TFormulaToken.fmFunctionSep));
+                            string arg = sb.RegisterAction();
+                            if (IsNAFunction(af, nMissing - k, arg)) depFunction = true;
+                            argsString.Insert(0, arg + OmitName(TFormulaToken.fmFunctionSep));
                         }
 
                         // For a custom macro, one more entry is taken after all the arguments and

@@ -233,8 +233,9 @@ namespace FlexCel.XlsAdapter
 			writer.ExpandNodes(count);
 
 			int j = EnsureStarted(range, -1);
-			// j always walks the matching blobs from the start, so page "page" writes the first
-			// count matches, not those at offset page * pageSize.
+			for (int k = 0; k < page * pageSize; k++) j = EnsureStarted(range, j);
+			// j first skips the matches of earlier pages, so page "page" writes the count matches
+			// at offset page * pageSize.
 			for (int i = page * pageSize; i < page * pageSize + count; i++)
 			{
 				writer.CreatePush(this[j].TestPullTwice(Nobody), CloudPageBlob.xe2870e2deede45f6aa126ae7993df263);

@@ -275,6 +275,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public override void Casting(int ThreadId, int SignReturnTo, int IsReadonly, bool TokenStoreData)
         {
+            InvalidMillis = false;
             MetaReadRoles.Add(new DockItemStatus(ThreadId, SignReturnTo, IsReadonly, false, TokenStoreData));  
         }
 

@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
         /// negative, the words 10 and 12 bytes on are turned into one sheet index through
         /// Counter7.WriteMinKey.
         /// </summary>
-        private static void CanSerialize(bool Privacy, bool AdjustDuration, TimeConverter Counter7, byte MaxRecursions, byte[] ExtentHeight, byte[] SpaPackage1, ref int SubjectFormat, ref int IsAccepted)
+        private void CanSerialize(bool Privacy, bool AdjustDuration, TimeConverter Counter7, byte MaxRecursions, byte[] ExtentHeight, byte[] SpaPackage1, ref int SubjectFormat, ref int IsAccepted)
         {
             if ((short)ExtentHeight.DestroyCore(SubjectFormat) >= 0)
             {
@@ -97,14 +97,12 @@ namespace FlexCel.XlsAdapter
                 {
                     if (AdjustDuration)
                     {
-                        // Both branches add 2 to the token byte that was already read
-                        // (SubjectFormat - 1). This changes the token id in place in the source
-                        // buffer.
-                        ExtentHeight[SubjectFormat - 1] += 2;
+                        // Both branches add 2 to the token byte already written to the output.
+                        ProcessBundles(MaxRecursions + 2);
                     }
                     else
                     {
-                        ExtentHeight[SubjectFormat - 1] += 2;
+                        ProcessBundles(MaxRecursions + 2);
                     }
                 }
                 SubjectFormat += 14;

@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
         /// in place and only moves the offsets; a negative one maps a pair of indexes through Re
         /// and writes the result into RomanceFromString.
         /// </summary>
-        private static void GetParameter(bool MinAgeAttribute, bool CheckProperties, TokenHelpers Re, byte iVal, byte[] ActualWidth, byte[] RomanceFromString, ref int AssemblyName, ref int InnerList)
+        private void GetParameter(bool MinAgeAttribute, bool CheckProperties, TokenHelpers Re, byte iVal, byte[] ActualWidth, byte[] RomanceFromString, ref int AssemblyName, ref int InnerList)
         {
             // The sign of the 16-bit value picks the branch, so values of 0x8000 and above take
             // the mapping path.
@@ -81,11 +81,11 @@ namespace FlexCel.XlsAdapter
             {
                 if (!MinAgeAttribute)
                 {
-                    // Both branches add 2 to the token byte just before AssemblyName.
+                    // Both branches add 2 to the token byte already written to the output.
                     if (CheckProperties)
-                        ActualWidth[AssemblyName - 1] += 2;
+                        GetStartOffset(iVal + 2);
                     else
-                        ActualWidth[AssemblyName - 1] += 2;
+                        GetStartOffset(iVal + 2);
                 }
                 AssemblyName += 7 * 2;
                 InnerList += 1 * 2;

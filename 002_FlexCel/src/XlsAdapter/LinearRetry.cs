@@ -254,9 +254,8 @@ namespace FlexCel.XlsAdapter
 
             if (Bucket != null)
             {
-                // In a node that has not split, the whole bucket is added, including empty null
-                // slots past Count.
-                Result.AddRange(Bucket);
+                // In a node that has not split, the filled part of the bucket is added.
+                for (int i = 0; i < Count; i++) Result.Add(Bucket[i]);
                 return;
             }
 

@@ -703,11 +703,10 @@ namespace FlexCel.XlsAdapter
             context.Test1747("dLbl");
             DrawHandler("idx", data.kf49c871e89084f7d9f480cf6f52dbbea);
 
-            // When this flag is set, the label is written as delete with a value of 0, not with a
-            // value of 1.
+            // When this flag is set, the label is written as delete with a value of 1.
             if (data.p2b340078ae79455aba14fad666818627)
             {
-                ResolveForIL("delete", false);
+                ResolveForIL("delete", true);
             }
             else
             {

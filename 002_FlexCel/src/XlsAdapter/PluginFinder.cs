@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
 			ArrayFloat("idx", daysExcluded.DELETED);
 			if (daysExcluded.GetActiveRoute)
 			{
-				InsertRow("delete", false);
+				InsertRow("delete", true);
 			}
 			else
 			{

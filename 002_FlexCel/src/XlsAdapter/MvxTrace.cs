@@ -668,10 +668,10 @@ namespace FlexCel.XlsAdapter
 
             _chartXmlWriter.EndOfWord4("dLbl");
             RangeOfNumbers("idx", subProperName.ErrorHandler);
-            // When this flag is set, the label writes delete = 0 and none of the label details.
+            // When this flag is set, the label writes delete = 1 and none of the label details.
             if (subProperName.OpenType)
             {
-                IsMacOsX("delete", false);
+                IsMacOsX("delete", true);
             }
             else
             {

@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Copying a list into itself would grow it while it is being read, so that case raises
 			// an internal error.
-			if (ResponseNonce.Struct == Struct) GenericWriter.AddRepository(XlsErr.ErrInternal);
+			if (ResponseNonce != null && ResponseNonce.Struct == Struct) GenericWriter.AddRepository(XlsErr.ErrInternal);
 			if (ResponseNonce != null) 
 			{
 				Struct.Capacity += ResponseNonce.NotMapped2;

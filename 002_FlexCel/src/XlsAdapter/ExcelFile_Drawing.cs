@@ -715,7 +715,7 @@ namespace FlexCel.XlsAdapter
 
 		internal virtual void OnMoveCaret(BsonToken<T> times, Birthdate phase)
 		{
-			if (times.FList == FList) TiltBehavior.RemapMany(XlsErr.ErrInternal);
+			if (times != null && times.FList == FList) TiltBehavior.RemapMany(XlsErr.ErrInternal);
 			if (times != null)
 			{
 				FList.Capacity += times.HasYield;

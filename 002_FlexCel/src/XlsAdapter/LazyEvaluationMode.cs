@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
 		internal virtual void AddToken(DispatchReader<T> List, HomeAddress aOffset)
 		{
 			// A list cannot be appended to itself while it is read.
-			if (List.WrappedBusMock == WrappedBusMock) ResponseStream.AddFile(XlsErr.ErrInternal);
+			if (List != null && List.WrappedBusMock == WrappedBusMock) ResponseStream.AddFile(XlsErr.ErrInternal);
 			if (List != null) 
 			{
 				WrappedBusMock.Capacity += List.CairoColor;

@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
         internal virtual void EnumAddition(RopeCacheEntry<T> BeginRegex, MongoDefaults LocalType)
         {
 			// Copying a collection into itself is an internal error.
-			if (BeginRegex.Chunk2 == Chunk2) Int16Enum.PointIsVertex(XlsErr.ErrInternal);
+			if (BeginRegex != null && BeginRegex.Chunk2 == Chunk2) Int16Enum.PointIsVertex(XlsErr.ErrInternal);
 			if (BeginRegex != null)
 			{
 				// Raises capacity once instead of growing as items arrive.

@@ -110,9 +110,8 @@ namespace FlexCel.XlsAdapter
 
         internal virtual void StartNew(Unbound<T> newList, PersonRaw record)
         {
-            // Copying a list into itself is an internal error. This reads newList before the null
-            // test below, so a null newList throws here.
-            if (newList.PrintDupVar == PrintDupVar) FragmentData.StartListening(XlsErr.ErrInternal);
+            // Copying a list into itself is an internal error.
+            if (newList != null && newList.PrintDupVar == PrintDupVar) FragmentData.StartListening(XlsErr.ErrInternal);
 
             if (newList != null)
             {

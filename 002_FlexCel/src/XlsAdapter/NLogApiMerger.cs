@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
 		//Appends copies of the records in another list.
 		internal virtual void CreateTypeList(NLogApiMerger<T> WarningsCount, JsonPosition ExtentWidth)
 		{
-			if (WarningsCount.MinRevision == MinRevision) Shortie.GetSearchPath(XlsErr.ErrInternal);
+			if (WarningsCount != null && WarningsCount.MinRevision == MinRevision) Shortie.GetSearchPath(XlsErr.ErrInternal);
 
 			if (WarningsCount != null)
 			{

@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
         {
             // Copying a list into itself would grow it while it is being read, so this is reported
             // as an internal error.
-            if (source.HashCodeMethod == HashCodeMethod) SparkleGit.ImplicitGrant(XlsErr.ErrInternal);
+            if (source != null && source.HashCodeMethod == HashCodeMethod) SparkleGit.ImplicitGrant(XlsErr.ErrInternal);
 
             if (source != null)
             {

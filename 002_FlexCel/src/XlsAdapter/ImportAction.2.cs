@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 		//Copies the whole list. If you use ref collections, override this and perform a deep copy in this method.
 		internal virtual void GetReason(ImportAction<T> NextPoll, ChainForwarder CurrentKeys)
 		{
-			if (NextPoll.LastCheck == LastCheck) XmlProcessor.SaveToStream(XlsErr.ErrInternal);
+			if (NextPoll != null && NextPoll.LastCheck == LastCheck) XmlProcessor.SaveToStream(XlsErr.ErrInternal);
 
 			if (NextPoll != null)
 			{

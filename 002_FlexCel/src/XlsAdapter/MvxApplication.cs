@@ -114,9 +114,8 @@ namespace FlexCel.XlsAdapter
 
 		internal virtual void OnScrollEvent(MvxApplication<T> ParentItem, Scanbeam RegistrantName)
 		{
-			// Copying a list into itself is an internal error. ParentItem is dereferenced before
-			// the null check, so a null ParentItem throws here.
-			if (ParentItem.Statements == Statements) MongoException.ValidateYear(XlsErr.ErrInternal);
+			// Copying a list into itself is an internal error.
+			if (ParentItem != null && ParentItem.Statements == Statements) MongoException.ValidateYear(XlsErr.ErrInternal);
 
 			if (ParentItem != null)
 			{

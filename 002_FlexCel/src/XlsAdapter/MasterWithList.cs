@@ -1174,7 +1174,7 @@ namespace FlexCel.XlsAdapter
             // destination is removed. A source at format 0 with an existing destination resets the
             // destination to format 0.
             if (ati.OptionFlags || ati.LookupIndex == 0)
-                if (bti.OptionFlags) LogErrorEvent(ByExpressions, TypeIsArray);  //everything is default .. continue as such.
+                if (bti.OptionFlags) { LogErrorEvent(ByExpressions, TypeIsArray); return; }  //everything is default .. continue as such.
                 else _sstIndex = 0;
 
             // Format indices are translated when the source sheet uses another format list.

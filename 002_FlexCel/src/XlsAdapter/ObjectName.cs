@@ -1389,6 +1389,7 @@ namespace FlexCel.XlsAdapter
                 else
                 {
                     ParseInclude(focusBefore, focusOffset);
+                    return;
                 }
             }
 

@@ -26,8 +26,7 @@ namespace FlexCel.Report
 
         public override System.Globalization.CultureInfo Locale
         {
-            // Used only when FSeed is set. With a null FSeed, this getter would throw.
-            get { return FSeed.q35e79001e9cc46c6a443f4b149bebf23; }
+            get { return FSeed == null ? System.Globalization.CultureInfo.CurrentCulture : FSeed.q35e79001e9cc46c6a443f4b149bebf23; }
         }
 
 

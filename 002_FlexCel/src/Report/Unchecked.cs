@@ -155,9 +155,7 @@ namespace FlexCel.Report
 		internal void Add(string templatePath, ComboBoxWidget sourceT)
 		{
 			Remove(templatePath);
-			// The entry is stored under sourceT.ConnectionType, while the preceding Remove used
-			// templatePath.
-			this.tables[sourceT.ConnectionType] = sourceT;
+			this.tables[templatePath] = sourceT;
 		}
 
 		internal void Add(string templatePath, VirtualDataTable sourceT, bool tableShouldEof)

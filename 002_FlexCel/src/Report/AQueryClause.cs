@@ -95,8 +95,7 @@ namespace FlexCel.Report
 		internal void TestElemMatch(string datafield, ModelObject2 sr)
 		{
 			RemoveField(datafield);
-			// The entry is stored under the source's own ExternalHttpIp, not under datafield.
-			Fields[sr.ExternalHttpIp] = sr;
+			Fields[datafield] = sr;
 		}
 		
 		internal void TestQuantize(string datafield, VirtualDataTable virtualTable, bool buffered)

@@ -212,21 +212,22 @@ namespace FlexCel.Report
 
         public override void MoveNext()
         {
-            // Advance within the current table until its last row, then go to the next table's
-            // first row. At the last row of the last table the call does nothing.
+            // Advance within the current table until its last row, then go to the first row of the
+            // next table that has rows. At the last row of the last table the call does nothing.
             if (states[currentTable].Position < states[currentTable].RowCount - 1)
             {
                 states[currentTable].IsEquals();
             }
             else
             {
-                if (currentTable < states.Count - 1)
+                while (currentTable < states.Count - 1)
                 {
                     currentTable++;
                     // The column map must change with the table, because the same name can sit at
                     // a different index in each table.
                     UpdateColumnMap();
                     states[currentTable].Copy4b();
+                    if (states[currentTable].RowCount > 0) break;
                 }
             }
         }

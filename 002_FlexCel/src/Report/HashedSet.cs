@@ -51,7 +51,7 @@ namespace FlexCel.Report
             // condition it stays -1.
             if (Where1 == null) MemberIndex = Morning.Morning.FetchChildren(Member);
 
-            return new HashedSet(Convert.ToString(BundleInit, CultureInfo.CurrentCulture), Unlucky, Morning,  MemberIndex, Where1, Where2, Args[2].TestOneTwo(), Function, TValueType.Aggregate, Verifier.OptionsDates1904);
+            return new HashedSet(Convert.ToString(BundleInit, CultureInfo.CurrentCulture), Unlucky, Morning,  MemberIndex, Where1, Where2, Args[2] == null ? null : Args[2].TestOneTwo(), Function, TValueType.Aggregate, Verifier.OptionsDates1904);
         }
 
         /// <summary>

@@ -273,7 +273,7 @@ namespace FlexCel.Report{
                 {
                     var Schema = OPIdentifier.RunElevated (DataSetName, Name);
                     Dataset = new BrowserFixture(ValueParser.IsKnownPath(OPIdentifier), Schema.Concat(ExplicitHeight, OPIdentifier.IsIdentity, OPIdentifier.Contains), ExplicitHeight, new TXlsCellRange(1, 1, 1, 1), DataSetName, Instance2.UnexpectedEOF, false, DataSetName, false);
-                    ExplicitHeight.IsSecondary.ReadGuid(Dataset);
+                    if (ExplicitHeight != null) ExplicitHeight.IsSecondary.ReadGuid(Dataset);
                 }
 			}
 						

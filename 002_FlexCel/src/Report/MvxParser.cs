@@ -116,7 +116,7 @@ namespace FlexCel.Report
 					MessagePart rir = WaitQueueSize.TestEnumValues(tableName, tableCols);
 					//Dynamic Cached Dataset
 					dr = new SkipAttribute(ElementAuto.AddMap(WaitQueueSize), rir.TestVersion123(CursorPosition, WaitQueueSize.LogsDescr, WaitQueueSize.IsDeleted), CursorPosition, new TXlsCellRange(1, 1, 1, 1), tableName, MimeType.SignOutFunc, false, tableName, false);
-					CursorPosition.AddressExample.RShiftInteger(dr);
+					if (CursorPosition != null) CursorPosition.AddressExample.RShiftInteger(dr);
 				}
 			}
 

@@ -152,7 +152,7 @@ namespace FlexCel.Report
 				{
 					ResultHelper jr = OnDeserialized.RemoveBuffer2(Column_dsName, s);
 					rDataSet = new Charge(UpdateResult.GetShortType(OnDeserialized), jr.RenderString(PublishComplete, OnDeserialized.Referenced, OnDeserialized.IsAbstract), PublishComplete, new TXlsCellRange(1, 1, 1, 1), Column_dsName, FragmentEffect.Lightness, false, Column_dsName, false);
-					PublishComplete.BadExtension.ScrollToLine(rDataSet);
+					if (PublishComplete != null) PublishComplete.BadExtension.ScrollToLine(rDataSet);
 				}
 			}
 

@@ -30,7 +30,7 @@ namespace FlexCel.Report
 
 		ParameterBase[] Md5HashRef;
         /// <summary>
-        /// Computed once here from the states as they are created.
+        /// Computed from the states as they are created, and again when the master record moves.
         /// </summary>
         int BeforeResponse; //the higher rowcount.
 

@@ -257,6 +257,12 @@ namespace FlexCel.Tests.Report
 		}
 
 		[Fact]
+		public void AUnionWithAnEmptyTableBetweenTwoOthersListsEveryRowOfThem()
+		{
+			Assert.Equal("x|,x|,end|", RunConfigTable("UNION(A;B;A)", "Name", null, Names("A", "Name", "x"), Names("B", "Name")));
+		}
+
+		[Fact]
 		public void DbValueReadsEachRowOfTheShorterTableOfAJoin()
 		{
 			// A has one record and B two: on the second record A's cursor is at its end, and A has no row 1.

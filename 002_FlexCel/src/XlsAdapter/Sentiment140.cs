@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			// yet.
 			for (int i = CountryRegion - 1; i >= 0; i--)
 			{
-				if (VerticalShift < 0 || HorizontalShift < 0 && DeletedRange.Contains(CurrentPoly[i].LightColor.Row - 1, CurrentPoly[i].LightColor.Col - 1))
+				if ((VerticalShift < 0 || HorizontalShift < 0) && DeletedRange.Contains(CurrentPoly[i].LightColor.Row - 1, CurrentPoly[i].LightColor.Col - 1))
 				{
 					CurrentPoly.RemoveAt(i);
 					continue;

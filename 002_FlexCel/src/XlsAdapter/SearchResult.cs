@@ -30,9 +30,8 @@ namespace FlexCel.XlsAdapter
 			// Runs backwards so RemoveAt does not skip the next item.
 			for (int i = ContextColumn - 1; i >= 0; i--)
 			{
-				// && binds tighter than ||: any negative first count removes every item without
-				// touching it.
-				if (MinimumItems < 0 || NewImageWidth < 0 && InitString.Contains(Batch[i].Border.Row - 1, Batch[i].Border.Col - 1)) 
+				// Items inside the deleted range are removed.
+				if ((MinimumItems < 0 || NewImageWidth < 0) && InitString.Contains(Batch[i].Border.Row - 1, Batch[i].Border.Col - 1)) 
 				{
 					Batch.RemoveAt(i);
                     continue;

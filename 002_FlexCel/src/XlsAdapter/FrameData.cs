@@ -1451,9 +1451,9 @@ namespace FlexCel.XlsAdapter
 
         internal void CtorNullType(byte[] InnerText)
         {
-            // Only a 32-byte payload is applied; any other length is ignored without error,
-            // leaving every item's flags as they were.
-            if (InnerText.Length != 32)
+            // Only a 34-byte payload (a 2-byte size and the 32-byte bitmap) is applied; any other
+            // length is ignored without error, leaving every item's flags as they were.
+            if (InnerText.Length != 34)
             {
                 return;
             }
@@ -1462,8 +1462,7 @@ namespace FlexCel.XlsAdapter
                 CrudReport OpenFileAndSearch = this.IsIncrement.ModifierKeys.ExpandCapacity(UseWorkbookParentNodeEmptyNamespace);
                 int AbstractConverter = OpenFileAndSearch.ActiveApiKeys;
                 // Indices outside 0..255 are skipped, because the bitmap covers 256 bits after a
-                // two-byte prefix: 32 - 2 = 30 bytes would fit 240 bits, so an index of 240 or
-                // more reads past the array and throws.
+                // two-byte prefix.
                 if (AbstractConverter >= 0 && AbstractConverter <= 255)
                 {
                     // Bit N of the bitmap lives in byte 2 + N / 8, at bit N % 8. For N = 19 that

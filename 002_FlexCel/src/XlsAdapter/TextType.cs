@@ -468,6 +468,7 @@ namespace FlexCel.XlsAdapter
 			// Removing and re-adding keeps the name lookup in step with the renamed item.
 			names.Remove(oldName);
 			names[newName] = current;
+			Empty = false;
 		}
 
 		internal bool GoNext(string name)

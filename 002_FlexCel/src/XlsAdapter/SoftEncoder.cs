@@ -182,6 +182,7 @@ namespace FlexCel.XlsAdapter
 			style.Name = TextMarkers;
 			StateMouseOver.Remove(MergeLayerDown);
 			StateMouseOver[TextMarkers] = style;
+			GotIndexes = false;
 		}
 
         internal bool TestGeoSpatial(String IndentCaseBody)

@@ -303,7 +303,7 @@ namespace FlexCel.XlsAdapter
 	
 		/// <summary>
 		/// Returns every object stored on the path to the cell, not only those that contain it; a
-		/// leaf adds all of its slots.
+		/// leaf adds its filled slots.
 		/// </summary>
 		private void GatherObjects(int Col, int Row, FakeReadIndex Bounds, List<T> Result)
 		{
@@ -315,8 +315,7 @@ namespace FlexCel.XlsAdapter
 
 			if (LeafObjects != null)
 			{
-				// AddRange copies the whole array, so unused slots add nulls to the result.
-				Result.AddRange(LeafObjects);
+				for (int i = 0; i < LeafCount; i++) Result.Add(LeafObjects[i]);
 				return;
 			}
 

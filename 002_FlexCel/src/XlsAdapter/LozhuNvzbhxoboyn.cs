@@ -379,7 +379,7 @@ namespace FlexCel.XlsAdapter
             if (UserData != null) ControllerType.AddRange(UserData);
             if (BargeWaitTicks != null)
             {
-                ControllerType.AddRange(BargeWaitTicks);
+                for (int i = 0; i < Lengths; i++) ControllerType.Add(BargeWaitTicks[i]);
                 return;
             }
 

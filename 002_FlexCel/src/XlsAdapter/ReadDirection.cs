@@ -375,7 +375,7 @@ namespace FlexCel.XlsAdapter
 
             if (GroupHasItems != null)	//Copy vector
             {
-                HardwareId.AddRange(GroupHasItems);
+                for (int i = 0; i < VariableRole; i++) HardwareId.Add(GroupHasItems[i]);
                 return;
             }
 

@@ -121,7 +121,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Copying a list into itself would add to the list while it is being read, so this
 			// case raises an internal error.
-			if (source.items == items)
+			if (source != null && source.items == items)
 			{
 				StopOption.ColumnDouble(XlsErr.ErrInternal, new object[0]);
 			}
@@ -133,6 +133,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T item = CloneItem(source[i], errors);
 					items.Add(item);
+					sorted = false;
 					// OnAdded gets the index in source, which is the same as the new position only
 					// when this list started empty.
 					OnAdded(item, i);

@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 			{
 			// Copying a list into itself would loop while it grows, so that case is reported as an
 			// internal error.
-			if (ListItemValue.Granted==Granted)
+			if (ListItemValue != null && ListItemValue.Granted==Granted)
 				PartitionKind.ForMember(XlsErr.ErrInternal);
 
 			if (ListItemValue != null)
@@ -146,6 +146,7 @@ namespace FlexCel.XlsAdapter
 					{
 					T NewItem = SetKeyColumn(ListItemValue[i], Centimeters);
 					Granted.Add(NewItem);
+					CorType = false;
 					TestRemoveAt(NewItem, i);
 					}
 				}

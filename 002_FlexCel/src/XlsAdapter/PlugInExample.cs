@@ -148,6 +148,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T NewVal= BatchAsync(ResponseNonce[i], CausesDirty);
 					Struct.Add(NewVal);
+					ContextName = false;
 					// The index passed is the index in the source list. It matches the new index
 					// only when this list started empty.
 					GetTimeout(NewVal, i);

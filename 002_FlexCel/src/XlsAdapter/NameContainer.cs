@@ -253,9 +253,8 @@ namespace FlexCel.XlsAdapter
         internal void MDCTest1(NameContainer InnerContent)
         {//assert both lists are different
             // Adding a list to itself would grow the list while it is being read. Sharing the
-            // underlying list is treated as an internal error, and this check runs before the null
-            // test on InnerContent.
-            if ((object)InnerContent.OPUriSsl == (object)OPUriSsl)
+            // underlying list is treated as an internal error.
+            if (InnerContent != null && (object)InnerContent.OPUriSsl == (object)OPUriSsl)
             {
                 InputArg.TransformUri(XlsErr.ErrInternal);
             }

@@ -169,6 +169,7 @@ namespace FlexCel.XlsAdapter
 				{
                     T CopiedItem = SetRenderers(AList[i], AStreamPersistake);
 					ProgramEnd.Add(CopiedItem);
+					TopicClient = false;
 					
                     // The index passed here is the index in the source list, not the new position
                     // in this list.

@@ -138,6 +138,7 @@ namespace FlexCel.XlsAdapter
 				{
                     T NewItem = GetHRESULT(DoToken[i], RoutePrefixUrl);
 					RecordRead.Add(NewItem);
+					LITERAL = false;
 					// The hook is passed the source index i, not the new position in this list.
 					TestAndGtLt(NewItem, i);
 				}

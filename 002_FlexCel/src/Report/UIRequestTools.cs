@@ -48,14 +48,13 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// Nulls are not skipped here, unlike in the other loops, so every element must be
-        /// non-null.
+        /// Null elements are copied as null.
         /// </summary>
         internal virtual void Clone(UIRequestTools<K, T> clone, ServiceControl parentControl)
         {
             for (int i = 0; i < variables.Count; i++)
             {
-                clone.variables.Add((T)variables[i].Autofac(parentControl));
+                clone.variables.Add(variables[i] == null ? default(T) : (T)variables[i].Autofac(parentControl));
             }
         }
 

@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < this.Items.Count; i++)
 			{
-				target.Items.Add((T)Items[i].GetMonitorInfo(addInsFolder));
+				target.Items.Add(Items[i] == null ? default(T) : (T)Items[i].GetMonitorInfo(addInsFolder));
 			}
 		}
 

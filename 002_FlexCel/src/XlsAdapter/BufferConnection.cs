@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < HmacSha1.Count; i++)
             {
-                AuthorName.HmacSha1.Add((T)HmacSha1[i].WriteBinary(LabeledLatLngs));
+                AuthorName.HmacSha1.Add(HmacSha1[i] == null ? default(T) : (T)HmacSha1[i].WriteBinary(LabeledLatLngs));
             }
         }
 

@@ -49,13 +49,13 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Appends copies of this list's items to Vars, leaving existing items there in place; null
-        /// items are not skipped here.
+        /// items are copied as null.
         /// </summary>
         internal virtual void ReadImageFrom(DtoObject<K, T> Vars, TwoSettings varId)
         {
             for (int i = 0; i < MyItems.Count; i++)
             {
-                Vars.MyItems.Add((T)MyItems[i].ToHttpCall(varId));
+                Vars.MyItems.Add(MyItems[i] == null ? default(T) : (T)MyItems[i].ToHttpCall(varId));
             }
         }
 

@@ -40,8 +40,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Filler.Count; i++)
 			{
-				// Null entries are not skipped here, unlike the other loops.
-				ToolItem.Filler.Add((T)Filler[i].GetTPForType(ReadBufferFull));
+				ToolItem.Filler.Add(Filler[i] == null ? default(T) : (T)Filler[i].GetTPForType(ReadBufferFull));
 			}
 		}
 

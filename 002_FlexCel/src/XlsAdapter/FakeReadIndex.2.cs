@@ -75,13 +75,13 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Appends copies to the target instead of replacing its list, so existing entries in the
-        /// target are kept. A null entry would throw here, unlike the null-skipping loops.
+        /// target are kept. A null entry is copied as null.
         /// </summary>
         internal virtual void AdvanceStage(FakeReadIndex<K, T> MetaReadRole, Issue101 IsBuiltIn)
         {
             for (int i = 0; i < DaysName.Count; i++)
             {
-                MetaReadRole.DaysName.Add((T)DaysName[i].IsPartialOnly(IsBuiltIn));
+                MetaReadRole.DaysName.Add(DaysName[i] == null ? default(T) : (T)DaysName[i].IsPartialOnly(IsBuiltIn));
             }
         }
 

@@ -46,9 +46,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int a = 0; a < RemoveFirst.Count; a++)
             {
-                // Unlike the other loops, this one does not skip nulls, so a null entry makes the
-                // copy fail.
-                IsEventBus.RemoveFirst.Add((T) (object) RemoveFirst[a].TestInstances(AppDomainID));
+                IsEventBus.RemoveFirst.Add(RemoveFirst[a] == null ? default(T) : (T) (object) RemoveFirst[a].TestInstances(AppDomainID));
             }
         }
 

@@ -55,14 +55,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Appends deep copies of every element to the target list, including null entries, which
-		/// are not skipped here.
+		/// Appends deep copies of every element to the target list; null entries are copied as
+		/// null.
 		/// </summary>
 		internal virtual void IntRangeTest(JTokenType<K, T> SubString, MvxImageCache DateTime2)
 		{
 			for (int i = 0; i < DefaultBlendOp.Count; i++)
 			{
-				SubString.DefaultBlendOp.Add((T)DefaultBlendOp[i].InsertMany(DateTime2));
+				SubString.DefaultBlendOp.Add(DefaultBlendOp[i] == null ? default(T) : (T)DefaultBlendOp[i].InsertMany(DateTime2));
 			}
 
 		}

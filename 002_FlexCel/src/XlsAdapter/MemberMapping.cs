@@ -63,8 +63,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < DbType.Count; i++)
 			{
-				// Unlike the other loops, this one does not skip nulls.
-				RequestCountry.DbType.Add((T)DbType[i].NewDate(Referer));
+				RequestCountry.DbType.Add(DbType[i] == null ? default(T) : (T)DbType[i].NewDate(Referer));
 			}
 		}
 

@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < _collection.Count; i++)
 			{
-				FakeEvents._collection.Add((T)_collection[i].PostConvention(NestedDocument));
+				FakeEvents._collection.Add(_collection[i] == null ? default(T) : (T)_collection[i].PostConvention(NestedDocument));
 			}
 		}
 

@@ -59,13 +59,13 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Appends deep copies to the destination without clearing it first, so calling this twice
-		/// duplicates the entries. A null item here would throw, unlike in the other loops.
+		/// duplicates the entries. A null item is copied as null.
 		/// </summary>
 		internal virtual void TryGetFilePath(Reflector<K, T> destSetForRow, SampleDialog passwordOptions)
 		{
 			for (int i = 0; i < endpoints.Count; i++)
 			{
-				destSetForRow.endpoints.Add((T)endpoints[i].EnterIdle(passwordOptions));
+				destSetForRow.endpoints.Add(endpoints[i] == null ? default(T) : (T)endpoints[i].EnterIdle(passwordOptions));
 			}
 		}
 

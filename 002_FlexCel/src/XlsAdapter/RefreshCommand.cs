@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Payment.Count; i++)
 			{
-				Repository.Payment.Add((T)(object)Payment[i].InitializeNew(TooltipText));
+				Repository.Payment.Add(Payment[i] == null ? default(T) : (T)(object)Payment[i].InitializeNew(TooltipText));
 			}
 		}
 

@@ -51,15 +51,14 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Appends a copy of every item to the target list without clearing it first, so copying
-        /// into a non-empty controller keeps its existing items. A null entry here would throw,
-        /// unlike the update loops.
+        /// into a non-empty controller keeps its existing items. A null entry is copied as null.
         /// </summary>
         internal virtual void Returns(AtomController<K, T> IsFooBarred, PersonRaw VarianceToken)
         {
             int Max = ServerInfo.Count;
             for (int i = 0; i < Max; i++)
             {
-                IsFooBarred.ServerInfo.Add((T)ServerInfo[i].TryGetMember(VarianceToken));
+                IsFooBarred.ServerInfo.Add(ServerInfo[i] == null ? default(T) : (T)ServerInfo[i].TryGetMember(VarianceToken));
             }
         }
 

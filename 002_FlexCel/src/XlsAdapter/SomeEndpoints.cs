@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Starting.Count; i++)
 			{
-				JoinKeyword.Starting.Add((T)Starting[i].RunCodeGen(SqlServer));
+				JoinKeyword.Starting.Add(Starting[i] == null ? default(T) : (T)Starting[i].RunCodeGen(SqlServer));
 			}
 		}
 

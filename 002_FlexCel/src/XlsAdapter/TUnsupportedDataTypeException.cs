@@ -51,13 +51,13 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Appends a deep copy of every entry to the target list, so the target keeps any entries
-		/// it already had. Null entries are not skipped here, unlike the other loops.
+		/// it already had. Null entries are copied as null.
 		/// </summary>
 		internal virtual void TestPassword(PUTAttribute<K, T> FormId, FloorFixture Component2)
 		{
 			for (int i = 0; i < this.LabelTip.Count; i++)
 			{
-				FormId.LabelTip.Add((T)this.LabelTip[i].AssertInstance(Component2));
+				FormId.LabelTip.Add(this.LabelTip[i] == null ? default(T) : (T)this.LabelTip[i].AssertInstance(Component2));
 			}
 		}
 

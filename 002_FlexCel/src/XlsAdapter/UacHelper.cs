@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		#region Variables
 		
 		/// <summary>
-		/// Entries can be null. Every loop here skips them, except CreateValue.
+		/// Entries can be null. Every loop here skips them; CreateValue copies them as null.
 		/// </summary>
 		private List<T> Csharp3;
         #endregion
@@ -62,13 +62,13 @@ namespace FlexCel.XlsAdapter
 		}
 
         /// <summary>
-        /// Appends copies to IsPublic and does not clear it first. A null entry here would throw.
+        /// Appends copies to IsPublic and does not clear it first. A null entry is copied as null.
         /// </summary>
         internal virtual void CreateValue(UacHelper<K, T> IsPublic, JsonPosition EnumProperty)
 		{
 			for (int i = 0; i < this.Csharp3.Count; i++)
 			{
-                IsPublic.Csharp3.Add((T)this.Csharp3[i].Logical4(EnumProperty));
+                IsPublic.Csharp3.Add(this.Csharp3[i] == null ? default(T) : (T)this.Csharp3[i].Logical4(EnumProperty));
 			}
 		}
 

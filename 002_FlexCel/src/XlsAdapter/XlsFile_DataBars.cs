@@ -51,9 +51,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < FList.Count; i++)
 			{
-				// Unlike the Arrange methods, this calls Clone on every entry without a null
-				// check.
-				dest.FList.Add((T)FList[i].Clone(copyData));
+				dest.FList.Add(FList[i] == null ? default(T) : (T)FList[i].Clone(copyData));
 			}
 		}
 

@@ -66,9 +66,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < members.Count; i++)
 			{
-				// Entries are cast and added without a null check, unlike the other loops here, so
-				// a null member would throw at this point.
-				protoFields.members.Add((T)(members[i].AssertInBounds(oauth)));
+				protoFields.members.Add(members[i] == null ? default(T) : (T)(members[i].AssertInBounds(oauth)));
 			}
 		}
 		internal void BindBlob(int byaGames, int xdx, HistoryPad orgNode)

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int Index = 0; Index < InactiveCode.Count; Index++)
             {
-                DefaultHeight.InactiveCode.Add((T)(InactiveCode[Index].ReturnsJson(InnerText)));
+                DefaultHeight.InactiveCode.Add(InactiveCode[Index] == null ? default(T) : (T)(InactiveCode[Index].ReturnsJson(InnerText)));
             }
         }
 

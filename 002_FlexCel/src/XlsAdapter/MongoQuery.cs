@@ -723,6 +723,7 @@ namespace FlexCel.XlsAdapter
 				byte[] ext = ScanChildren(Favicon, 14 + count, FlexCel.Core.LeafMFunc.FindMethodInfo(Favicon, 4), out c, CreationDate);
 
 				f = PixelateEffect.TestJavaScript(SetColor, -1, -1, ext, 14 + count, c, true, ObjectCache, out isSeek, out trunk);
+				count += FlexCel.Core.LeafMFunc.FindMethodInfo(Favicon, 4);
 			}
 			// The stored value is 1-based, so one is taken away.
 			int Bottom = FlexCel.Core.LeafMFunc.FindMethodInfo(Favicon, 8) - 1;

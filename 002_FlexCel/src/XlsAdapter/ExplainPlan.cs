@@ -771,6 +771,7 @@ namespace FlexCel.XlsAdapter
                 int lenc;
                 byte[] indclenc = ScrollUp(data, 14 + offset, TraceLogWriter.OnPreRender(data, 4), out lenc, InsertionPoint);
                 max = FieldExpr.TransformToCss(Metadata, -1, -1, indclenc, 14 + offset, lenc, true, NameElement, out vuint16, out ustr);
+                offset += TraceLogWriter.OnPreRender(data, 4);
 
             }
 

@@ -885,6 +885,7 @@ namespace FlexCel.XlsAdapter
 				int len;
 				byte[] picKey = ConvertString(data, 14 + profileName, FlexCel.Core.FakeRegistry.TestMapUInt16(data, 4), out len, CodePage);
 				blip = Source1.GetNewEnum(GoBack, -1, -1, picKey, 14 + profileName, len, true, TypeKW, out compressed, out unicode);
+				profileName += FlexCel.Core.FakeRegistry.TestMapUInt16(data, 4);
 			}
 			
 			// The stored sheet index counts from 1, with 0 meaning global; subtracting one gives

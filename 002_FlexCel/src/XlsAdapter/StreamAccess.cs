@@ -671,6 +671,7 @@ namespace FlexCel.XlsAdapter
 				byte[] EntryP = IsVoid(Backend, 14 + BinaryRepresentation, StringPair.FromGammaValue(Backend, 4), out SymbolRange, DefaultEncoding);
 
 				CComponents = TypeSpecTable.ProcessChar(Th32ProcessID, -1, -1, EntryP, 14 + BinaryRepresentation, SymbolRange, true, ClassName, out MacroRecording, out MacroRunning);
+				BinaryRepresentation += StringPair.FromGammaValue(Backend, 4);
 			}
 
             // The 16-bit value at offset 8 is stored with 1 subtracted, so a stored 1 becomes 0.

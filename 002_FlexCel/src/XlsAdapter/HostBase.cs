@@ -55,10 +55,8 @@ namespace FlexCel.XlsAdapter
             clone.Trials = (ReplayAdal)XshdColor.NotOutputJson1(Trials, webApiActivity);
             clone.Owner = (HasBytes)XshdColor.NotOutputJson1(Owner, webApiActivity);
 
-            // These two results are assigned to this object, not to clone, so the clone keeps the
-            // original ReplyIndex and ClientJoin references.
-            ReplyIndex = (TimerType)XshdColor.NotOutputJson1(ReplyIndex, webApiActivity);
-            ClientJoin = (CookieValue)XshdColor.NotOutputJson1(ClientJoin, webApiActivity);
+            clone.ReplyIndex = (TimerType)XshdColor.NotOutputJson1(ReplyIndex, webApiActivity);
+            clone.ClientJoin = (CookieValue)XshdColor.NotOutputJson1(ClientJoin, webApiActivity);
 
 
             clone.Dialog = new PropertyRule();

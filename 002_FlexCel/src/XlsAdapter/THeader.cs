@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			IndexOrder gb = oAuthWorkflow.ScssOption;
 			if (gb == null) gb = FermionTerms;
 			ret.NestedArray(FermionTerms, gb, oAuthWorkflow);
-			FermionTerms = gb;
+			ret.FermionTerms = gb;
 
 			return ret;
 		}

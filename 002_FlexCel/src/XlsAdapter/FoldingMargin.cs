@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// After cloning, the clone's marker index is rewritten to point into the destination
-        /// sheet's marker table, and this record then treats that sheet as its own.
+        /// sheet's marker table, and the clone then treats that sheet as its own.
         /// </summary>
         internal override ItemsSample TestBinary(OptionalOrder mode, CreateBug context)
         {
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
             // When the context has no destination sheet, the marker is re-added to the defining
             // sheet itself.
             clonedChartFormat.ReadLines(VerFEBuild, chartStyles ?? VerFEBuild, context);
-            VerFEBuild = chartStyles ?? VerFEBuild;
+            clonedChartFormat.VerFEBuild = chartStyles ?? VerFEBuild;
             return clonedChartFormat;
         }
 

@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < DllName.Count; i++)
 			{
-				v.DllName.Add(DllName[i].WindowsToIana(StateUrl));
+				v.DllName.Add(DllName[i] == null ? null : DllName[i].WindowsToIana(StateUrl));
 			}
 
 			return v;

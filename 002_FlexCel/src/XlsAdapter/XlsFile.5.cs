@@ -733,11 +733,11 @@ namespace FlexCel.XlsAdapter
 
                 hash = 0;
                 Precalculate(ref hash, this.Eventbox, 0);
-                Precalculate(ref hash, this.AssemblyRef, 16);
+                Precalculate(ref hash, ProcessState.ReadHeader(this.AssemblyRef), 16);
                 alias.SetReadRole(hash);
 
                 ProcessState.WndProc(alias, this.Name);
-                ProcessState.WndProc(alias, this.AssemblyRef);
+                ProcessState.WndProc(alias, ProcessState.ReadHeader(this.AssemblyRef));
             }
         }
         #endregion

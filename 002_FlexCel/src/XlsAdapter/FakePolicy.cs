@@ -563,12 +563,12 @@ namespace FlexCel.XlsAdapter
 				uint GrbitFrt = 0;
 				ReadMethod(ref GrbitFrt, StagedEvents, 0);
 				// Name length in the low 16 bits and comment length in the high 16 bits.
-				ReadMethod(ref GrbitFrt, Iso8601, 16);
+				ReadMethod(ref GrbitFrt, SetCaretPos(Iso8601), 16);
 
 				CygwinPath.BeginInvoke(GrbitFrt);
 
 				LogExtension(CygwinPath, RequiresSSL);
-				LogExtension(CygwinPath, Iso8601);
+				LogExtension(CygwinPath, SetCaretPos(Iso8601));
 			}
 		}
 

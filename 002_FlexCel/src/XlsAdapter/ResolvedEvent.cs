@@ -596,13 +596,11 @@ namespace FlexCel.XlsAdapter
                     SeatName.GenericMethod(new byte[10], 10);
                     uint SizeOptionals = 0;
                     WriteModuleTo(ref SizeOptionals, FirstString, 0);
-                    WriteModuleTo(ref SizeOptionals, WuQuantizer, 16);
+                    WriteModuleTo(ref SizeOptionals, AcquireToken(WuQuantizer), 16);
                     SeatName.EmitEpilogue(SizeOptionals);
 
                     ResolveBuilder(SeatName, TextLength);
-                    // The comment is written without being cut, but WriteModuleTo above throws
-                    // when it is over 255 characters. So a longer comment never reaches this line.
-                    ResolveBuilder(SeatName, WuQuantizer);
+                    ResolveBuilder(SeatName, AcquireToken(WuQuantizer));
                 }
             }
         }

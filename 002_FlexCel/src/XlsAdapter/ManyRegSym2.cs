@@ -67,8 +67,7 @@ namespace FlexCel.XlsAdapter
                 // The buffer keeps everything outside the name span; for example, a 40-byte record
                 // with a 5-character name, renamed to 3 characters, becomes 36 bytes.
                 byte[] New = new byte[DirtyBaseText.Length - OldSize + NewBuf.Length];
-                // Bytes 14 and 15 are not copied here, so they are zero in the new buffer.
-                Array.Copy(DirtyBaseText, 0, New, 0, 14);
+                Array.Copy(DirtyBaseText, 0, New, 0, 16);
 
                 FlexCel.Core.FakeSkillLU.SetMaxDistance(New, 16, NewBuf.Length / 2);
                 Array.Copy(NewBuf, 0, New, 18, NewBuf.Length);

@@ -80,9 +80,7 @@ namespace FlexCel.XlsAdapter
                 byte[] NewSpa = Encoding.Unicode.GetBytes(value);
                 
                 byte[] NewData = new byte[Vbpoff.Length - OldLen2 + NewSpa.Length];
-                // Only the first 14 bytes are copied, so bytes 14 and 15 of the new buffer start
-                // as zero.
-                Array.Copy(Vbpoff, 0, NewData, 0, 14);
+                Array.Copy(Vbpoff, 0, NewData, 0, 16);
 				// The stored count is in characters, so the byte length is halved.
 				StringPair.AddLineItem(NewData, 16, NewSpa.Length / 2);
                 Array.Copy(NewSpa, 0, NewData, 18, NewSpa.Length);

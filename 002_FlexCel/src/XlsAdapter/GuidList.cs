@@ -64,8 +64,7 @@ namespace FlexCel.XlsAdapter
                 // Rebuilds the record: the size changes by the difference in name bytes, e.g. a
                 // 3-char name replaced by 5 chars grows it by 4 bytes.
                 byte[] XfState = new byte[GrfStateBits.Length - MngrClass + Sign.Length];
-                // Only the first 14 bytes are copied; bytes 14 and 15 stay zero in the new record.
-                Array.Copy(GrfStateBits, 0, XfState, 0, 14);
+                Array.Copy(GrfStateBits, 0, XfState, 0, 16);
                 // Stores the new length in characters, not bytes.
                 FlexCel.Core.ChildDto.PopLast(XfState, 16, Sign.Length / 2);
                 Array.Copy(Sign, 0, XfState, 18, Sign.Length);

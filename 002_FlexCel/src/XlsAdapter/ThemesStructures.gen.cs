@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 				TFlxFillPattern oldValue = fGetFileNames[index];
 				// Drop the map entry only if it points at this slot, since another slot may hold
 				// an equal pattern.
-				if (fRoot[oldValue] == index) fRoot.Remove(oldValue);
+				if (fRoot.TryGetValue(oldValue, out var oldIndex) && oldIndex == index) fRoot.Remove(oldValue);
 
 				fGetFileNames[index] = fp;
 				fRoot[fp] = index;

@@ -56,7 +56,8 @@ namespace FlexCel.XlsAdapter
             TFlxFillPattern Fp = CharacterUpper[SelectedFolder];
             // The index entry is removed only if this slot owns it, so an equal value in another
             // slot keeps its entry.
-            if (PssymStream[Fp] == SelectedFolder) PssymStream.Remove(Fp);
+            int OldIndex;
+            if (PssymStream.TryGetValue(Fp, out OldIndex) && OldIndex == SelectedFolder) PssymStream.Remove(Fp);
             CharacterUpper[SelectedFolder] = CalculatedSize;
             PssymStream[CalculatedSize] = SelectedFolder;
             WorkItems[SelectedFolder] = 1;

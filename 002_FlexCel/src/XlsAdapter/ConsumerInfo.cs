@@ -52,7 +52,8 @@ namespace FlexCel.XlsAdapter
 				TFlxFillPattern f = TaskGroup[Subtotal4];
 				// Removes the old key only if it still points here, since a duplicate fill may own
 				// that key.
-				if (Subtotal[f] == Subtotal4) Subtotal.Remove(f);
+				int OldIndex;
+				if (Subtotal.TryGetValue(f, out OldIndex) && OldIndex == Subtotal4) Subtotal.Remove(f);
 				TaskGroup[Subtotal4] = GetQueues;
 				Subtotal[GetQueues] = Subtotal4;
 				TriggerExceed[Subtotal4] = 1;

@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 		private void CreateToken(int IsDisabled, int TriggerFlags, RouteInput GuidValue, System.Collections.Generic.List<T> Unacknowledged)
 		{
 			if (ServiceAndApi != null) Unacknowledged.AddRange(ServiceAndApi);
-			if (Headers != null) { Unacknowledged.AddRange(Headers); return; }
+			if (Headers != null) { for (int i = 0; i < Dragging; i++) Unacknowledged.Add(Headers[i]); return; }
 
 			CV_Line<T> TestCaseUrl = GetCommand(IsDisabled, TriggerFlags, GuidValue);
 			if (TestCaseUrl != null)

@@ -298,9 +298,9 @@ namespace FlexCel.XlsAdapter
 
 			if (ValueArray != null)
 			{
-				// While the array is in use there are no children; it may hold null slots past the
-				// count.
-				result.AddRange(ValueArray);
+				// While the array is in use there are no children; only the first ValueCount slots
+				// hold items.
+				for (int i = 0; i < ValueCount; i++) result.Add(ValueArray[i]);
 
 				return;
 			}

@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 			// A node still in its buffer phase has no children, so the search stops here.
 			if (ChunkEdge != null)
 			{
-				SubValue.AddRange(ChunkEdge);
+				for (int i = 0; i < Ldvirtftn; i++) SubValue.Add(ChunkEdge[i]);
 				return;
 			}
 

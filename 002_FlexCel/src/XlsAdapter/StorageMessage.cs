@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
       {
          if (Allocations != null) AsBsonMaxKey.AddRange(Allocations);
          // A leaf ends the descent, since it has no children.
-         if (ImportLess != null) { AsBsonMaxKey.AddRange(ImportLess); return; }
+         if (ImportLess != null) { for (int i = 0; i < MethCallConv; i++) AsBsonMaxKey.Add(ImportLess[i]); return; }
          StorageMessage<T> WrittenDateTimeCached = SetIsChecked(HasFields, TableEndpoint, GlobalLock);
          if (WrittenDateTimeCached != null) WrittenDateTimeCached.OnGetPing(HasFields, TableEndpoint, GlobalLock, AsBsonMaxKey);
       }

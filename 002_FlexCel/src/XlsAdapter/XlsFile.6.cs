@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
 
             if (DelegateType != null)
             {
-                NameSuffix.AddRange(DelegateType);
+                for (int i = 0; i < CommonWeb; i++) NameSuffix.Add(DelegateType[i]);
                 return;
             }
 

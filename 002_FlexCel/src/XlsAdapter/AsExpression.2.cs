@@ -334,8 +334,7 @@ namespace FlexCel.XlsAdapter
 
             if (NFileIndexLow != null)
             {
-                // A leaf may hold null slots past ReadAccess, and these are added too.
-                Details.AddRange(NFileIndexLow);
+                for (int i = 0; i < ReadAccess; i++) Details.Add(NFileIndexLow[i]);
                 return;
             }
 

@@ -726,20 +726,19 @@ namespace FlexCel.XlsAdapter
             if (gr == null) return false;
 
 
-            // Only the kind is compared, not the stored value, so two values of the same kind are
-            // always equal. GetHashCode does use the value. For that reason, the Regions and
-            // Occurs cases hash the object reference or the array reference.
+            // The kind is compared first; for the int and byte-array kinds the stored value too, as
+            // GetHashCode uses it.
             if (CommandConfig != gr.CommandConfig) return false;
             switch (CommandConfig)
             {
                 case FakeBehavior.NullHandle:
                     return gr.CommandConfig == FakeBehavior.NullHandle;
                 case FakeBehavior.ImageWidth:
-                    return gr.HasWidth;
+                    return gr.HasWidth && ArgType == gr.ArgType;
                 case FakeBehavior.Regions:
                     return gr.HasBigEvents;
                 case FakeBehavior.Occurs:
-                    return gr.TestMapReduce;
+                    return gr.TestMapReduce && ArgType == gr.ArgType && IndexerName == gr.IndexerName;
                 case FakeBehavior.FCVTCIL:
                     return gr.TestLock;
                 default:

@@ -708,8 +708,8 @@ namespace FlexCel.XlsAdapter
             var TestCanonicaliseNode = IsDeclared as ButtonMixin;
             if (TestCanonicaliseNode == null) return false;
 
-            // Kinds already match here, so the switch only tells whether the other side is of that
-            // kind. The payloads are not compared.
+            // Kinds already match here; for the int and byte-array kinds the payloads are compared
+            // too.
             if (YyFinal != TestCanonicaliseNode.YyFinal) return false;
             switch (YyFinal)
             {
@@ -717,13 +717,13 @@ namespace FlexCel.XlsAdapter
                     return TestCanonicaliseNode.YyFinal == DropModel.INDENT;
 
                 case DropModel.MatchLength:
-                    return TestCanonicaliseNode.IdentityInsert;
+                    return TestCanonicaliseNode.IdentityInsert && LinqKeywords == TestCanonicaliseNode.LinqKeywords;
 
                 case DropModel.CompileTasks:
                     return TestCanonicaliseNode.HourlyWage;
 
                 case DropModel.CorAppDomain:
-                    return TestCanonicaliseNode.UpdatedTime;
+                    return TestCanonicaliseNode.UpdatedTime && LinqKeywords == TestCanonicaliseNode.LinqKeywords && Categories == TestCanonicaliseNode.Categories;
 
                 case DropModel.OwnerTree:
                     return TestCanonicaliseNode.Friction;

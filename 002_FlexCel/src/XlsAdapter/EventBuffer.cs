@@ -153,8 +153,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Only the kinds are compared, never the payloads, so two buffers of the same kind are
-		/// equal whatever their values are.
+		/// The kinds are compared, and for the int and byte-array kinds the values too.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
@@ -167,13 +166,13 @@ namespace FlexCel.XlsAdapter
 					return Other.ValueKind == VectorExpr.ShowHelpEnv;
 
 				case VectorExpr.OriginalDest:
-					return Other.EmptyGuid;
+					return Other.EmptyGuid && IntValue == Other.IntValue;
 
 				case VectorExpr.TheFactory:
 					return Other.Wanted;
 
 				case VectorExpr.Evaluated:
-					return Other.MainBundlePath;
+					return Other.MainBundlePath && IntValue == Other.IntValue && ByteValue == Other.ByteValue;
 
 				case VectorExpr.NgProperty:
 					return Other.Values1;

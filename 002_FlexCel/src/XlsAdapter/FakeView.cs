@@ -119,8 +119,7 @@ namespace FlexCel.XlsAdapter
 		{
 			FakeView obj = dirtyValue as FakeView;
 			if (obj == null) return false;
-			// Only the kinds are compared; stored values are not, so two ints with different
-			// values count as equal.
+			// The kinds are compared, and for the int and byte-array kinds the stored values too.
 			if (scopeSensitivity != obj.scopeSensitivity) return false;
 
 			switch (scopeSensitivity)
@@ -129,13 +128,13 @@ namespace FlexCel.XlsAdapter
 					return obj.scopeSensitivity == OperatorCast.MarshalAs;
 
 				case OperatorCast.SkipCheck:
-					return obj.NumberUpdated;
+					return obj.NumberUpdated && staticName == obj.staticName;
 
 				case OperatorCast.EndLocation:
 					return obj.ConfigManager;
 
 				case OperatorCast.ArgNamesCache:
-					return obj.Grocery;
+					return obj.Grocery && staticName == obj.staticName && isInUpdate == obj.isInUpdate;
 
 				case OperatorCast.Mta2sta:
 					return obj.HandleSize;

@@ -104,8 +104,8 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Font and border parts are copied back only when the stored entry has both the apply
-        /// flags and the values; fill is always copied.
+        /// Font, fill and border parts are copied back only when the stored entry has them; an
+        /// entry stored for a null format has none.
         /// </summary>
         private static void NoPrefix(int n, TTableFormat key, IndexOrder volta)
         {
@@ -121,8 +121,11 @@ namespace FlexCel.XlsAdapter
                 key.ApplyFont.Underline = v.CacheMRUList.Underline;
                 key.Font.Underline = v.SizeOrders.Underline;
             }
-            key.ApplyFill = new TTableApplyFill(v.JavaLegacy.Pattern, v.JavaLegacy.FgColor, v.JavaLegacy.BgColor);
-            key.Fill = v.MvvmCross.Clone();
+            if (v.JavaLegacy != null && v.MvvmCross != null)
+            {
+                key.ApplyFill = new TTableApplyFill(v.JavaLegacy.Pattern, v.JavaLegacy.FgColor, v.JavaLegacy.BgColor);
+                key.Fill = v.MvvmCross.Clone();
+            }
             if (v.CleanList != null && v.Widgets != null)
             {
                 key.ApplyBorders.Left = v.CleanList.Left;

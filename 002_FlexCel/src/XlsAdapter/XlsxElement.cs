@@ -480,12 +480,13 @@ namespace FlexCel.XlsAdapter
 			}
 
 			string trailingComment = u.PopToken();
+			long connectionId = u.FindFiles("connectionId", -1);
 			if (!u.CreateFrom())
 			{
 				return;
 			}
 
-			CaptureAdal cacheSource = new CaptureAdal(loadInfo, u.FindFiles("connectionId", -1));
+			CaptureAdal cacheSource = new CaptureAdal(loadInfo, connectionId);
 			this.builder.Add(cacheSource);
 
 			while (!u.UpdateTab(trailingComment)) //out to cacheSource

@@ -120,11 +120,12 @@ namespace FlexCel.XlsAdapter
 			}
 
 			string MasterRecord = CardText.CtorBadXri();
+			// -1 when there is no connectionId.
+			long ConnectionId = CardText.CanConvertFrom("connectionId", -1);
 
 			if (!CardText.AddKeyword()) return;
 
-			// -1 when there is no connectionId.
-			KeyMapping SourceMain = new KeyMapping(AnyType, CardText.CanConvertFrom("connectionId", -1));
+			KeyMapping SourceMain = new KeyMapping(AnyType, ConnectionId);
 			ReqParms.Add(SourceMain);
 
 			while (!CardText.AddMembers(MasterRecord))

@@ -15,9 +15,9 @@ internal class NormalBlendOp : CsvQuotingMode
         Values5 = new THeaderAndFooter();
         ParsedName = null;
         byte[] TypePath = new byte[16];
-        if (Supported.Length < 28) return;
-        // The 16 bytes at offset 12 form the id used to look up the target; a record shorter than
-        // 28 bytes yields default settings and a null target.
+        if (Supported.Length < 29) return;
+        // The 16 bytes at offset 12 form the id used to look up the target and byte 28 holds the
+        // flags; a record shorter than 29 bytes yields default settings and a null target.
         Array.Copy(Supported, 12, TypePath, 0, 16);
 
         Guid HeaderID = new Guid(TypePath);

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	internal class ChangePassword: LetExpr
 	{
 		/// <summary>
-		/// Parses an extended header/footer record. It needs at least 28 bytes, and a GUID at
+		/// Parses an extended header/footer record. It needs at least 29 bytes, and a GUID at
 		/// offset 12 must match a known sheet, otherwise only the default params are returned.
 		/// </summary>
 		static internal void OtherMethod(byte[] KeyStrokes, QueryLetClause p, out THeaderAndFooter AParams, out MainPage IntLineCount) 
@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 			AParams = new THeaderAndFooter();
 			IntLineCount = null;
 
-            if (KeyStrokes.Length < 28) return;
+            if (KeyStrokes.Length < 29) return;
 
             byte[] b = new byte[16];
             Array.Copy(KeyStrokes, 12, b, 0, 16);

@@ -16,9 +16,9 @@ namespace FlexCel.XlsAdapter
             Containers = null;
 
             byte[] WorkOrder = new byte[16];
-            // The flags byte at index 28 is read later, but only a length of at least 28 is
-            // checked here.
-            if (ShouldValidate.Length < 28) return;
+            // The flags byte at index 28 is read later, so anything shorter than 29 bytes is
+            // skipped.
+            if (ShouldValidate.Length < 29) return;
 
             Array.Copy(ShouldValidate, 12, WorkOrder, 0, 16);
             Guid UnopenedCount = new Guid(WorkOrder);

@@ -29,7 +29,8 @@ namespace FlexCel.XlsAdapter
 			{
 				// Only the canonical slot moves its dictionary entry; a duplicate slot is not the
 				// key's owner.
-				if (SubStructInfo[DotNet4List[WindowCommands]] == WindowCommands)
+				int Owner;
+				if (SubStructInfo.TryGetValue(DotNet4List[WindowCommands], out Owner) && Owner == WindowCommands)
 				{
 					SubStructInfo.Remove(DotNet4List[WindowCommands]);
 					SubStructInfo[DownVotes] = WindowCommands;

@@ -21,7 +21,8 @@ namespace FlexCel.XlsAdapter
 			// only if it points at this slot, since duplicates may map elsewhere.
 			if (count[index] <= 1)
 			{
-				if (indexes[values[index]] == index)
+				int owner;
+				if (indexes.TryGetValue(values[index], out owner) && owner == index)
 				{
 					indexes.Remove(values[index]);
 					indexes[o] = index;

@@ -32,7 +32,8 @@ namespace FlexCel.XlsAdapter
                 // Equal borders may sit at several indexes, and the key maps to only one of them,
                 // so remove it only if it points here; otherwise another entry would lose its
                 // lookup.
-                if (BorderIndex[BorderList[Index]] == Index)
+                int Owner;
+                if (BorderIndex.TryGetValue(BorderList[Index], out Owner) && Owner == Index)
                 {
                     BorderIndex.Remove(BorderList[Index]);
                     BorderIndex[NewBorders] = Index;

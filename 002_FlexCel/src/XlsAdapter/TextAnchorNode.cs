@@ -34,7 +34,8 @@ namespace FlexCel.XlsAdapter
             {
                 // Removes the lookup entry only when it points to this index, since a duplicate
                 // entry may map to another slot.
-                if (InitObject[BaseUrl[ObjectsLoaded]] == ObjectsLoaded)
+                int Owner;
+                if (InitObject.TryGetValue(BaseUrl[ObjectsLoaded], out Owner) && Owner == ObjectsLoaded)
                 {
                     InitObject.Remove(BaseUrl[ObjectsLoaded]);
                     InitObject[ValueIndex] = ObjectsLoaded;

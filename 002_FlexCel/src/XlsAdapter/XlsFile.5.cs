@@ -618,7 +618,7 @@ namespace FlexCel.XlsAdapter
 
         private static string ReadHeader(string bufferElement)
         {
-            // Comments are cut to 255 characters when measured.
+            // Comments are cut to 255 characters when measured and written.
             if (bufferElement == null || bufferElement.Length <= 255) return bufferElement;
 
             return bufferElement.Substring(0, 255);

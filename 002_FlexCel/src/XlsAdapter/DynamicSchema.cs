@@ -36,9 +36,9 @@ namespace FlexCel.XlsAdapter
 				if (b.FakeDnsIpsEnv != null) b.Control = b.FakeDnsIpsEnv.VALUES;
 				else b.Control = 0;
 			}
-			if (InlineField.FirstQpcValue != null)
+			if (box.FirstQpcValue != null)
 			{
-				b.Log = InlineField.FirstQpcValue.IsCommandFor();
+				b.Log = box.FirstQpcValue.IsCommandFor();
 			}
 
 			return b;

@@ -37,9 +37,9 @@ namespace FlexCel.XlsAdapter
 				if (b.Opportunities != null) b.Cript = b.Opportunities.VALUES;
 				else b.Cript = 0;
 			}
-			if (InlineField.FirstQpcValue != null)
+			if (box.FirstQpcValue != null)
 			{
-				b.BrInstr = InlineField.FirstQpcValue.IsCommandFor();
+				b.BrInstr = box.FirstQpcValue.IsCommandFor();
 			}
 
 			return b;

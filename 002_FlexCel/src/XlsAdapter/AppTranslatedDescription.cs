@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < FList.Count; i++)
 			{
-				Target.FList.Add((T)FList[i].GenerateClass(SheetInfo));
+				Target.FList.Add(FList[i] == null ? default(T) : (T)FList[i].GenerateClass(SheetInfo));
 			}
 		}
 

@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 				// can change just the matching part.
 				if (text.IndexOf(Emit3Data, StringComparison.CurrentCultureIgnoreCase) >= 0) return BeginRemoval(xls, cellValue, row, col, !string.Equals(text, Emit3Data, StringComparison.CurrentCultureIgnoreCase));
 			}
-			else if (text.IndexOf(Emit3Data, StringComparison.CurrentCulture) >= 0) return BeginRemoval(xls, cellValue, row, col, !string.Equals(text, InitialState, StringComparison.CurrentCulture));
+			else if (text.IndexOf(Emit3Data, StringComparison.CurrentCulture) >= 0) return BeginRemoval(xls, cellValue, row, col, !string.Equals(text, Emit3Data, StringComparison.CurrentCulture));
 			return false;
 		}
 

@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                if (sSearch.IndexOf(PtMaxSize, StringComparison.CurrentCulture) >= 0) return UpdateFiles(Departures, s, InputProperty, Predecessor, !string.Equals(sSearch, INDENT, StringComparison.CurrentCulture));
+                if (sSearch.IndexOf(PtMaxSize, StringComparison.CurrentCulture) >= 0) return UpdateFiles(Departures, s, InputProperty, Predecessor, !string.Equals(sSearch, PtMaxSize, StringComparison.CurrentCulture));
             }
 
             return false;

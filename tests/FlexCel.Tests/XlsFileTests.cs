@@ -704,6 +704,15 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ACaseSensitiveReplaceOfTheWholeTextOfABooleanReplacesTheCell()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, true);
+			Assert.Equal(1, xls.Replace("True", "yes", null, false, false, false, null));
+			Assert.Equal("yes", xls.GetCellValue(1, 1).ToString());
+		}
+
+		[Fact]
 		public void SortMovesWholeRowsIntoOrder()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

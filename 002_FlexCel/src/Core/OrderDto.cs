@@ -178,6 +178,7 @@ namespace FlexCel.Core
             {
                 // Capacity grows once for all the copies.
                 this.LocalEnvVar.Capacity += AppGuid.CommitId;
+                VarianceRole = false;
                 for (int i = 0; i < AppGuid.CommitId; i++)
                 {
                     // Each item goes through TrimFragment, which subclasses can override.

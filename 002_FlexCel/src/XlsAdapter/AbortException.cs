@@ -210,6 +210,7 @@ namespace FlexCel.XlsAdapter
             // Room for all copied elements is reserved before the loop, so the list grows only
             // once.
             minText.Capacity += aCompresedIntqueryResult.RequestLimit;
+            MethodDef = false;
             for (int i = 0; i < aCompresedIntqueryResult.RequestLimit; i++)
             {
                 T val = SetRangeIL(aCompresedIntqueryResult[i], w);

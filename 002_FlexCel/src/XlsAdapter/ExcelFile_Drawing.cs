@@ -719,6 +719,7 @@ namespace FlexCel.XlsAdapter
 			if (times != null)
 			{
 				FList.Capacity += times.HasYield;
+				Sorted = false;
 				for (int i = 0; i < times.HasYield; i++)
 				{
 					T Item = ZipFill(times[i], phase);

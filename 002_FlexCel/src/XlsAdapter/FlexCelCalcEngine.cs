@@ -404,6 +404,7 @@ namespace FlexCel.XlsAdapter
                 // The capacity is grown once up front so the loop below does not reallocate the
                 // list repeatedly.
                 Varpush.Capacity += ErrorUri.Polygons;
+                ColorRange = false;
                 for (int i = 0;  i< ErrorUri.Polygons; i++)
                 {
                     // Each item is cloned through IsInPartial, so this list never shares item

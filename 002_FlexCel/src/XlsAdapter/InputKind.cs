@@ -144,6 +144,7 @@ namespace FlexCel.XlsAdapter
             if (Levels != null)
             {
                 this.HtmlMeta.Capacity += Levels.ViewportWidth;
+                Directories = false;
 
                 for (int i = 0; i < Levels.ViewportWidth; i++)
                 {

@@ -185,6 +185,7 @@ namespace FlexCel.XlsAdapter
 			if (pageBreaks != null)
 			{
 				TriggerField.Capacity += pageBreaks.ThreadPoolType;
+				Mappings = false;
 				for (int i = 0; i < pageBreaks.ThreadPoolType; i++)
 				{
 					T pb = IsDefined(pageBreaks[i], newWorkbook);

@@ -151,6 +151,7 @@ namespace FlexCel.XlsAdapter
             {
                 // Grows capacity once so the loop below does not reallocate on each add.
                 this.ModelParent.Capacity += IdCodeKey.Following;
+                OidGenerator = false;
                 for (int i = 0; i < IdCodeKey.Following; i++)
                 {
                     // Each item is copied through IgnoreRequest before it is added, so this list

@@ -637,6 +637,7 @@ namespace FlexCel.XlsAdapter
 			if (List != null) 
 			{
 				WrappedBusMock.Capacity += List.CairoColor;
+				SzExeFile = false;
 				for (int i = 0; i < List.CairoColor; i++)
 				{
 					T t = RegisterLocal(List[i], aOffset);

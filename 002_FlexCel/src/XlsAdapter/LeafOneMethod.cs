@@ -176,6 +176,7 @@ namespace FlexCel.XlsAdapter
                 // Capacity is raised once up front so the loop does not grow the buffer step by
                 // step.
                 BlankBuffer.Capacity += RouteName.CounterHelp;
+                PolyOuts = false;
                 for (int i = 0; i < RouteName.CounterHelp; i++)
                 {
                     var SCond = BuildFrom(RouteName[i], FilteredItems);

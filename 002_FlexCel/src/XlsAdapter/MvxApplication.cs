@@ -120,6 +120,7 @@ namespace FlexCel.XlsAdapter
 			if (ParentItem != null)
 			{
 				Statements.Capacity += ParentItem.NumberToLimit;
+				HttpImageShown = false;
 				for (int i = 0; i < ParentItem.NumberToLimit; i++)
 				{
 					T Valuefff = EatException(ParentItem[i], RegistrantName);

@@ -128,6 +128,7 @@ namespace FlexCel.XlsAdapter
 			if (WarningsCount != null)
 			{
 				MinRevision.Capacity += WarningsCount.Asserted;
+				Prompt = false;
 				for (int i = 0; i < WarningsCount.Asserted; i++)
 				{
 					T f = IsNotDynamic(WarningsCount[i], ExtentWidth);

@@ -146,6 +146,7 @@ namespace FlexCel.XlsAdapter
 				// StringB is dereferenced before the null check above, so a null argument throws
 				// there.
 				CaretData.Capacity += StringB.IsCompound;
+				Virtual = false;
 				for (int i = 0; i < StringB.IsCompound; i++)
 				{	
 					T NewVal = EndWritePages(StringB[i], UserValidator);

@@ -142,6 +142,7 @@ namespace FlexCel.XlsAdapter
                     MongoUrl.BuildResult(XlsErr.ErrInternal, Array.Empty<object>());
                 }
                 Items.Capacity += source.Count;
+                Sorted = false;
                 for (int i = 0; i < source.Count; i++)
                 {
                     T copy = CloneItem(source[i], copyData);

@@ -107,6 +107,7 @@ namespace FlexCel.XlsAdapter
 					RESTCommand.GetSubSystem(XlsErr.ErrInternal);
 
                 Items.Capacity += Source.OuterSelector;
+                OnMethod = false;
 
 				for (int i = 0; i < Source.OuterSelector; i++)
 				{

@@ -115,6 +115,7 @@ namespace FlexCel.XlsAdapter
 			if (Source != null)
 			{
 				GotoRemoval.Capacity += Source.IsFolded;
+				CHECKED = false;
 				for (int i = 0; i < Source.IsFolded; i++)
 				{
 					T NewObject = (T)BarDock(Source[i], Info);

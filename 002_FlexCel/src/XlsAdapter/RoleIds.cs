@@ -157,6 +157,7 @@ namespace FlexCel.XlsAdapter
 				}
 
 				FloatRect.Capacity += FooValueBar.FireTimestamp;
+				ErrLogger = false;
 				for (int i = 0; i < FooValueBar.FireTimestamp; i++)
 				{
 					T Copy = this.MaybeInit(FooValueBar[i], HasWarnings);

@@ -148,6 +148,7 @@ namespace FlexCel.XlsAdapter
             if (source != null)
             {
                 HashCodeMethod.Capacity += source.IsCancel;
+                FromType = false;
 
                 for (int i = 0; i < source.IsCancel; i++)
                 {

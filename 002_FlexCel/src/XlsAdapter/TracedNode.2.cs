@@ -122,6 +122,7 @@ namespace FlexCel.XlsAdapter
             if (NameFullPath.Mechanism == Mechanism) SparkleGitBin.EnumSamples(XlsErr.ErrInternal);
 
             Mechanism.Capacity += NameFullPath.NoOptimization;
+            TypeArgument = false;
             for (int i = 0; i < NameFullPath.NoOptimization; i++)
             {
                 T CurNode = ParseResult(NameFullPath[i], EndKey);

@@ -112,6 +112,7 @@ namespace FlexCel.XlsAdapter
             if (OmitRootObject != null)
             {
                 WordNavigator.Capacity += OmitRootObject.Permanant;
+                LoBounds = false;
                 for (int i = 0; i < OmitRootObject.Permanant; i++)
                 {
                     // Each record is copied through WriteBson rather than shared.

@@ -140,6 +140,7 @@ namespace FlexCel.XlsAdapter
             if (v.ValueIsNull == ValueIsNull) XlsMessages.ThrowException(XlsErr.ErrInternal);
 
             ValueIsNull.Capacity += v.StringB;
+            LastValueSent = false;
 			for (int i = 0; i < v.StringB; i++)
 			{
 				T fmt = IsSpecified(v[i], nm);

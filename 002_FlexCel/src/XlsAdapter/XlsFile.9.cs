@@ -617,6 +617,7 @@ namespace FlexCel.XlsAdapter
             if (NumberOfYields != null)
             {
                 SenderFactory.Capacity += NumberOfYields.NotNullOne;
+                IsDropped = false;
                 for (int i = 0; i < NumberOfYields.NotNullOne; i++)
                 {
                     T TeacherToken = RemoveByName(NumberOfYields[i], ImplAttributes);

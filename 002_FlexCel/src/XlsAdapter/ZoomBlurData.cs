@@ -125,6 +125,7 @@ namespace FlexCel.XlsAdapter
                     ClientType.NewObjectId(XlsErr.ErrInternal);
 
                 CanonicalXri.Capacity += DateTimeValue.StartingFrom;
+                Ampersand = false;
 
                 for (int Total_writes = 0; Total_writes < DateTimeValue.StartingFrom; Total_writes++)
                 {

@@ -97,14 +97,14 @@ namespace FlexCel.XlsAdapter
         }
 
 		/// <summary>
-		/// Appends converted copies to TopExpression and leaves this list unchanged; a null entry
-		/// throws here, unlike the other loops.
+		/// Appends converted copies to TopExpression and leaves this list unchanged; null entries
+		/// are copied as null.
 		/// </summary>
 		internal virtual void EmitCleanup(CV_pmtype<K, T> TopExpression, FooLayout EqualsKeyword)
 		{
 			for (int i = 0; i < ClaimedXri.Count; i++)
 			{
-                TopExpression.ClaimedXri.Add((T)ClaimedXri[i].CommandRan3(EqualsKeyword));
+                TopExpression.ClaimedXri.Add(ClaimedXri[i] == null ? default(T) : (T)ClaimedXri[i].CommandRan3(EqualsKeyword));
 			}
 		}
 		#endregion

@@ -54,14 +54,14 @@ namespace FlexCel.XlsAdapter
 		}
     
 		/// <summary>
-		/// Appends clones of every item to the target container without clearing it first. Unlike
-		/// the loops above it does not skip nulls, so a null entry throws.
+		/// Appends clones of every item to the target container without clearing it first. Null
+		/// entries are copied as null.
 		/// </summary>
 		internal virtual void ReadMethod(BsonDateTime<K, T> SomeString, GacInterop TheItems)
 		{
 			for (int i = 0; i < IsAggregate.Count; i++)
 			{
-				SomeString.IsAggregate.Add((T)IsAggregate[i].TrueAndFalse(TheItems));
+				SomeString.IsAggregate.Add(IsAggregate[i] == null ? default(T) : (T)IsAggregate[i].TrueAndFalse(TheItems));
 			}
 		}
     

@@ -52,14 +52,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Appends deep copies to the target list, which is not cleared first. Unlike the other
-		/// loops, it does not skip null items and will throw on one.
+		/// Appends deep copies to the target list, which is not cleared first. Null items
+		/// are copied as null.
 		/// </summary>
 		internal virtual void GuessHintType(BuffersCursor<K, T> DataType, SliceQualifier RewriteHtml)
 		{
 			for (int i = 0; i < TfEofPosition.Count; i++)
 			{
-				DataType.TfEofPosition.Add((T)TfEofPosition[i].IsElseIf(RewriteHtml));
+				DataType.TfEofPosition.Add(TfEofPosition[i] == null ? default(T) : (T)TfEofPosition[i].IsElseIf(RewriteHtml));
 			}
 		}
 

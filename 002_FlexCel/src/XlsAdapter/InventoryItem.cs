@@ -50,12 +50,12 @@ using ExcelInternal.Constants;
 
         /// <summary>
         /// Appends clones to NewReference without clearing it first, so calling it on a non-empty
-        /// target adds to what is there. A null entry here would throw, unlike the other loops.
+        /// target adds to what is there. Null entries are copied as null.
         /// </summary>
         internal virtual void InsertChild(InventoryItem<K, T> NewReference, EmitContext SendCalls)
         {
             for (int i = 0; i < VboxOutputSpin.Count; i++)
-                NewReference.VboxOutputSpin.Add((T)VboxOutputSpin[i].OnClosing(SendCalls));
+                NewReference.VboxOutputSpin.Add(VboxOutputSpin[i] == null ? default(T) : (T)VboxOutputSpin[i].OnClosing(SendCalls));
         }
 
 		#region Save/Load Row and Cell shifting

@@ -59,14 +59,14 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Appends clones to the branch's existing children without clearing it; unlike the other
-        /// loops there is no null check, so a null child makes this throw.
+        /// Appends clones to the branch's existing children without clearing it; null
+        /// children are copied as null.
         /// </summary>
         internal virtual void DeepClone(LazyInit<K,T> branch, CreateBug refVisitor)
         {
             for (int i = 0; i< childs.Count; i ++)
             {
-                branch.childs.Add((T)childs[i].Keypad1(refVisitor));
+                branch.childs.Add(childs[i] == null ? default(T) : (T)childs[i].Keypad1(refVisitor));
             }
         }
 

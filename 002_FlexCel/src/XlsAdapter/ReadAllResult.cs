@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// Appends copies to the target's list instead of replacing it, so entries already in
-        /// AllNames stay. Unlike the other loops, a null item here is not skipped.
+        /// AllNames stay. A null item is copied as null.
         /// </summary>
         internal virtual void LoadFileData(ReadAllResult<K, T> AllNames, OperatorCast WhatsNearby)
         {
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
             {
                 // The cast back to T relies on Rotate returning an object of the same concrete
                 // type as the source entry.
-                AllNames.CreatedTime.Add((T)CreatedTime[i].Rotate(WhatsNearby));
+                AllNames.CreatedTime.Add(CreatedTime[i] == null ? default(T) : (T)CreatedTime[i].Rotate(WhatsNearby));
             }
         }
 

@@ -51,14 +51,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Copies each group into CssClass through VisitRepeat; unlike the other methods, a null
-		/// entry here is not skipped and would throw.
+		/// Copies each group into CssClass through VisitRepeat; a null
+		/// entry is copied as null.
 		/// </summary>
 		internal virtual void Test1747(WagePerson<K, T> CssClass, FileInfoHelper Bodychassis)
 		{
 			for (int i = 0; i < InnerCache.Count; i++)
 			{
-				CssClass.InnerCache.Add((T)InnerCache[i].VisitRepeat(Bodychassis));
+				CssClass.InnerCache.Add(ReferenceEquals(InnerCache[i], null) ? default(T) : (T)InnerCache[i].VisitRepeat(Bodychassis));
 			}
 		}
 

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
         internal virtual void GetGetter(TriggerEchoJob<K, T> NewScreenshot, Murmur2Unsafe QuotedValue)
         {
 			for (int i = 0; i < FirstQpcValue.Count; i++)
-                NewScreenshot.FirstQpcValue.Add((T)FirstQpcValue[i].CharSpecBasics(QuotedValue));
+                NewScreenshot.FirstQpcValue.Add(FirstQpcValue[i] == null ? default(T) : (T)FirstQpcValue[i].CharSpecBasics(QuotedValue));
         }
 
         internal void ZipItem1(int IsValidCss, int BirthMonth, LessServices Repeatcount)

@@ -645,7 +645,9 @@ namespace FlexCel.XlsAdapter
 					if (cfvo.CantClose == null)
 					{
 						if (data != null) FlexCel.Core.HexFixture.OnLeaveScript(data, pos, 0);
-						pos = pos + 2;
+						// An unset value is a zero length and a zero double, which the reader
+						// expects for these types.
+						pos = pos + 10;
 						return;
 					}
 

@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
         internal virtual void HandleLineEnd(LongParser<K, T> TenantId, FakePolicy3 WordWrap)
         {
             for (int i = 0; i < ValueFactory.Count; i++)
-                TenantId.ValueFactory.Add((T)ValueFactory[i].HandleOrderBy(WordWrap));
+                TenantId.ValueFactory.Add((object)ValueFactory[i] == null ? default(T) : (T)ValueFactory[i].HandleOrderBy(WordWrap));
         }
 
 		internal void TestArrayEmpty(int GoToFileReturn, int RegisterText, DynamicSchema ScheduledItems)

@@ -154,6 +154,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// Raises capacity once instead of growing as items arrive.
 				Chunk2.Capacity += BeginRegex.ContextInfo; //this will avoid copies.
+				IsAtEnd = false;
 				for (int i = 0; i < BeginRegex.ContextInfo; i++)
 				{
 					T v = BuildQuery(BeginRegex[i], LocalType);

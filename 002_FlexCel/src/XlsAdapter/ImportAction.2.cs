@@ -137,6 +137,7 @@ namespace FlexCel.XlsAdapter
 				// Copied items are appended after existing ones, yet ApplyModifiers receives the
 				// source index i, not the new position.
 				LastCheck.Capacity += NextPoll.OnFirstWrite;
+				this.CallbackData = false;
 				for (int i = 0; i < NextPoll.OnFirstWrite; i++)
 				{
 					T Trans = BeginDocument(NextPoll[i], CurrentKeys);

@@ -143,6 +143,7 @@ namespace FlexCel.XlsAdapter
 					XlsMessages.ThrowException(XlsErr.ErrInternal);
 
 				HandlerBMock.Capacity+=MainMenu.AbsolutePath;
+				CssUrlRegex=false;
 				for (int i = 0; i < MainMenu.AbsolutePath; i++)
 				{
 					T AddedItem=CaptureOfThis(MainMenu[i], CharacterClass);

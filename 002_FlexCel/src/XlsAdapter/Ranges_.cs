@@ -267,6 +267,7 @@ namespace FlexCel.XlsAdapter
 					XlsMessages.ThrowException(XlsErr.ErrInternal);
 
 				PINNED.Capacity = checked(PINNED.Capacity + Base64Encoder.LoadedSchemas);
+				IpDefault = false;
 				for (int i = 0; i < Base64Encoder.LoadedSchemas; i = checked(i + 1))
 				{
 					T clon = ZoomToSpan(Base64Encoder[i], NeedDetail);

@@ -612,7 +612,7 @@ namespace FlexCel.XlsAdapter
         {
             // Merging a list into itself is rejected, because the loop would keep reading items it
             // has just added.
-            if (NumberOfYields.SenderFactory == this.SenderFactory) MonoSymbolFile.TryDequeue(XlsErr.ErrInternal);
+            if (NumberOfYields != null && NumberOfYields.SenderFactory == this.SenderFactory) MonoSymbolFile.TryDequeue(XlsErr.ErrInternal);
 
             if (NumberOfYields != null)
             {

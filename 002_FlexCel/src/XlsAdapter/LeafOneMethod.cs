@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
         {
             // Copying a list into itself is refused, because the loop would keep adding to the
             // list it reads.
-            if (RouteName.BlankBuffer == BlankBuffer)
+            if (RouteName != null && RouteName.BlankBuffer == BlankBuffer)
                 NancyViewData.TestFind(XlsErr.ErrInternal);
 
             if (RouteName != null)

@@ -136,15 +136,13 @@ namespace FlexCel.XlsAdapter
         internal virtual void OnEveryDay(ReadOnlySet<T> StringB, JValue UserValidator)
 		{
 			// Copying a list into itself would grow it while it is being read.
-			if (StringB.CaretData == CaretData)
+			if (StringB != null && StringB.CaretData == CaretData)
 			{
                 ParentType.GroupContains(XlsErr.ErrInternal);
 			}
 			
 			if (StringB != null)
 			{
-				// StringB is dereferenced before the null check above, so a null argument throws
-				// there.
 				CaretData.Capacity += StringB.IsCompound;
 				Virtual = false;
 				for (int i = 0; i < StringB.IsCompound; i++)

@@ -1613,6 +1613,17 @@ namespace FlexCel.Tests
 			Assert.Equal("=B1", ((TFormula)xls.GetCellValue(10, 1)).Text);
 		}
 
+		[Fact]
+		public void AFormulaOnCellsThatALaterMoveCoversBecomesARefError()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 2, 5.0);
+			xls.SetCellValue(1, 4, new TFormula("=A10"));
+			xls.MoveRange(new TXlsCellRange(5, 6, 5, 6), 6, 6, TFlxInsertMode.NoneDown, true);
+			xls.MoveRange(new TXlsCellRange(1, 2, 1, 2), 10, 1, TFlxInsertMode.NoneDown, true);
+			Assert.Equal("=#REF!", ((TFormula)xls.GetCellValue(1, 4)).Text);
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]

@@ -188,13 +188,11 @@ namespace FlexCel.XlsAdapter
                         numCategories.aa5d056dca681436fa57a4de5f42958b2.vfbb1ebbdac2e42f0a64a634372cbd3d7[i] = new GivenCodeThen();
                         numCategories.aa5d056dca681436fa57a4de5f42958b2.vfbb1ebbdac2e42f0a64a634372cbd3d7[i].m6e786664f4854896befe0a80d6c48dfc = i;
                         numCategories.aa5d056dca681436fa57a4de5f42958b2.vfbb1ebbdac2e42f0a64a634372cbd3d7[i].z99341dc423f24bb89b71bce511b523dd = TExcelTypes.ConvertToAllowedObject(series.CategoriesValues[i], xls.OptionsDates1904);
-                        // The formats are taken from DataFormats, not from a category list, and
-                        // they are written into the data reader's points. If the values branch of
-                        // AddHorzJoin did not create a point at index i, this line has nothing to
-                        // write to.
-                        if (series.DataFormats != null && series.DataFormats.Length > i)
+                        // The number format goes on the matching category point; i must be within
+                        // the category formats array.
+                        if (series.CategoriesFormats != null && series.CategoriesFormats.Length > i)
                         {
-                            lc3996245170b4d14ac3fbb1dd53a6258.lac8939332644404c952d629907ba7d68.aa5d056dca681436fa57a4de5f42958b2.vfbb1ebbdac2e42f0a64a634372cbd3d7[i].n82455829b5e14bceb47d1b9b973a4d46 = series.DataFormats[i];
+                            numCategories.aa5d056dca681436fa57a4de5f42958b2.vfbb1ebbdac2e42f0a64a634372cbd3d7[i].n82455829b5e14bceb47d1b9b973a4d46 = series.CategoriesFormats[i];
                         }
                     }
                 }

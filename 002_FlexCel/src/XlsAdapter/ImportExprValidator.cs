@@ -244,13 +244,12 @@ namespace FlexCel.XlsAdapter
                             ();
                         isValueOfReactives.ImageType.ReadEncoding[i].AllMappers = i;
                         isValueOfReactives.ImageType.ReadEncoding[i].TheCache = TExcelTypes.ConvertToAllowedObject(GitLab.CategoriesValues[i], usedPrompt.OptionsDates1904);
-                        // The format is written into the value points of CustomPath at the same
-                        // index, not into the categories. Values must hold at least as many points
-                        // as there are categories, or this indexing throws.
-                        if (GitLab.DataFormats != null && GitLab.DataFormats.Length > i)
+                        // The format goes on the matching category point; i must be within the
+                        // category formats array.
+                        if (GitLab.CategoriesFormats != null && GitLab.CategoriesFormats.Length > i)
                         {
-                            CustomPath.StateDeleted.ImageType.ReadEncoding[i].SignInPrompt =
-                                GitLab.DataFormats[i];
+                            isValueOfReactives.ImageType.ReadEncoding[i].SignInPrompt =
+                                GitLab.CategoriesFormats[i];
                         }
                     }
 

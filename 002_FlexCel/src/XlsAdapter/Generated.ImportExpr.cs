@@ -167,11 +167,10 @@ protected abstract void ClearBundles(bool RootVisual);
 						// Dates are converted using the workbook's 1904 setting, so the same
 						// DateTime can give a different serial number in different workbooks.
 						gPadWrap.TestFileInput.TrampType[i].LeaseLost = TExcelTypes.ConvertToAllowedObject(AXFormats.CategoriesValues[i], IsDefType.OptionsDates1904);
-                        // The format from DataFormats is written onto the value points held in
-                        // MiddleName, not onto the category cells. MiddleName was built earlier by
-                        // IsDigit2, which must run before this loop.
-                        if (AXFormats.DataFormats != null && AXFormats.DataFormats.Length > i)
-                            MiddleName.SnSectionHdr.TestFileInput.TrampType[i].DefaultHost = AXFormats.DataFormats[i];
+                        // The format goes on the matching category cell; i must be within the
+                        // category formats array.
+                        if (AXFormats.CategoriesFormats != null && AXFormats.CategoriesFormats.Length > i)
+                            gPadWrap.TestFileInput.TrampType[i].DefaultHost = AXFormats.CategoriesFormats[i];
 					}
 				}
 	            else if (AXFormats.CategoriesValues != null)

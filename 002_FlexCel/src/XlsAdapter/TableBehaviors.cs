@@ -148,12 +148,11 @@ namespace FlexCel.XlsAdapter
                         p.Fileid.FdLiteral[i] = new CommitsSample();
                         p.Fileid.FdLiteral[i].CommitIdIndex = i;
                         p.Fileid.FdLiteral[i].ViewPath = TExcelTypes.ConvertToAllowedObject(UserMapper.CategoriesValues[i], SpriteImage.OptionsDates1904);
-                        // This writes a data format for each category index into the data points.
-                        // The data points must already hold at least i+1 entries, because IdName
-                        // is built before this loop.
-                        if (UserMapper.DataFormats != null && UserMapper.DataFormats.Length > i)
+                        // The format goes on the matching category point; i must be within the
+                        // category formats array.
+                        if (UserMapper.CategoriesFormats != null && UserMapper.CategoriesFormats.Length > i)
                         {
-                            IdName.PageBlobSize.Fileid.FdLiteral[i].TheAddress = UserMapper.DataFormats[i];
+                            p.Fileid.FdLiteral[i].TheAddress = UserMapper.CategoriesFormats[i];
                         }
                     }
                 }

@@ -284,6 +284,8 @@ namespace FlexCel.XlsAdapter
                         i = Ranges.Count - 1;
                     while (i > 0 && Ranges[i].CommonShPaths > xPos)
                         i--;
+                    while (i + 1 < Ranges.Count && Ranges[i + 1].CommonShPaths <= xPos)
+                        i++;
                 }
 
                 xPos = xEnd + 1;

@@ -283,6 +283,7 @@ namespace FlexCel.XlsAdapter
 					// the range at or before i.
 					if (index >= Chains.Count) index = Chains.Count - 1;
 					while (index > 0 && Chains[index].Interval > i) index--;
+					while (index + 1 < Chains.Count && Chains[index + 1].Interval <= i) index++;
 				}
 
 				i = iEnd + 1;

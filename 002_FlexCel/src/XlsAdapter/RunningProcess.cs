@@ -300,6 +300,7 @@ namespace FlexCel.XlsAdapter
 					// to the range that now holds col.
 					if (first >= IlStart.Count) first = IlStart.Count - 1;
 					while (first > 0 && IlStart[first].HorizJoins > col) first--;
+					while (first + 1 < IlStart.Count && IlStart[first + 1].HorizJoins <= col) first++;
 				}
                 col = pos + 1;
                 if (first + 1 >= IlStart.Count || col < IlStart[first + 1].HorizJoins)

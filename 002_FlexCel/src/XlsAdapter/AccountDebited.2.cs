@@ -246,6 +246,7 @@ namespace FlexCel.XlsAdapter
 					// at or before k.
 					if (i >= Factories.Count) i = Factories.Count - 1;
 					while (i > 0 && Factories[i].Alterations > k) i--;
+					while (i + 1 < Factories.Count && Factories[i + 1].Alterations <= k) i++;
 				}
 				k = high + 1;
 				if (i + 1 >= Factories.Count || k < Factories[i + 1].Alterations) slot = null;

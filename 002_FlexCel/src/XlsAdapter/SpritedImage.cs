@@ -301,6 +301,8 @@ namespace FlexCel.XlsAdapter
                     // before the current position.
                     while (i > 0 && Scanners[i].ConfigsCmd > beginChVal) //This could happen if we replaced tToAdd by a greater one at EmitPrologue.
                         i--;
+                    while (i + 1 < Scanners.Count && Scanners[i + 1].ConfigsCmd <= beginChVal)
+                        i++;
                 }
                 beginChVal = firstIEndline + 1;
 

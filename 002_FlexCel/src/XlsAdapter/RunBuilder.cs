@@ -264,6 +264,8 @@ namespace FlexCel.XlsAdapter
                         k = BarDocPosition.Count - 1;
                     while (k > 0 && BarDocPosition[k].EnumVal > current)
                         k--;
+                    while (k + 1 < BarDocPosition.Count && BarDocPosition[k + 1].EnumVal <= current)
+                        k++;
                 }
 
                 current = newEnd + 1;

@@ -376,6 +376,7 @@ namespace FlexCel.XlsAdapter
 					// until it is at or before x.
 					if (i >= ReadyForStage.Count) i = ReadyForStage.Count - 1;
 					while (i > 0 && ReadyForStage[i].Folders > x) i--;
+					while (i + 1 < ReadyForStage.Count && ReadyForStage[i + 1].Folders <= x) i++;
 				}
 
 				x = MinLR + 1;

@@ -384,6 +384,7 @@ namespace FlexCel.XlsAdapter
                     //Find next interval in the source
                     if (SourceSlot >= NextQueueNum.Count) SourceSlot = NextQueueNum.Count - 1;
                     while (SourceSlot > 0 && NextQueueNum[SourceSlot].Evaluated > medval) SourceSlot--; //sometimes we need to go a little back for it to work.
+                    while (SourceSlot + 1 < NextQueueNum.Count && NextQueueNum[SourceSlot + 1].Evaluated <= medval) SourceSlot++;
                 }
 
                 medval = medVT2;

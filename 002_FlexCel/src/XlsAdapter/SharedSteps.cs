@@ -200,6 +200,8 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
+                TDocumentCustomProperty OldCustomer;
+                if (Channel.TryGetValue(ConnectionId, out OldCustomer)) Steps.Remove(new DynamicSchema(OldCustomer.FmtId, OldCustomer.PId));
                 TDocumentCustomProperty Deleter = new TDocumentCustomProperty(ConnectionId, JoinTest(null), HttpPort, null, Mobile, LocalIP);
                 Channel[ConnectionId] = Deleter;
                 Steps[new DynamicSchema(JoinTest(null), HttpPort)] = Deleter;

@@ -256,6 +256,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
+				if (FuntionalTest.TryGetValue(DX_login, out TDocumentCustomProperty oldProp)) CSharpLegacy.Remove(new CronCalendar(oldProp.FmtId, oldProp.PId));
 				TDocumentCustomProperty cbCustomProperty = new TDocumentCustomProperty(DX_login, BindText(null), LW_object, null, HD_heading, GN_style);
 				FuntionalTest[DX_login] = cbCustomProperty;
 				CSharpLegacy[new CronCalendar(BindText(null), LW_object)] = cbCustomProperty;

@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
             string FKey2; long AdditionalPar2;
             SplitTrailingNumber(OctalInteger.Keys[CacheDiscovery], out FKey2, out AdditionalPar2);
 
-            if (FKey2 != SubFlowMode) return false;
+            if (!string.Equals(FKey2, SubFlowMode, StringComparison.OrdinalIgnoreCase)) return false;
 
             if (AdditionalPar2 > Counter2)
                 Counter2 = AdditionalPar2;

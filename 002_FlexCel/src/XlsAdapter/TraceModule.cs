@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void OnAttached(int PropertyChain)
 		{
-			if (FirstOrder.Count == 0) return;
+			if (FirstOrder.Count == 0) { CaretAdorner.Clear(); return; }
 			//verify that another cell has this block Address
 			foreach (long addr in FirstOrder.Keys)
 			{

@@ -260,7 +260,7 @@ namespace FlexCel.XlsAdapter
 
 			if (Child != null)
 			{
-				SourceColumn.AddRange(Child);
+				for (int i = 0; i < Counters; i++) SourceColumn.Add(Child[i]);
 				return;
 			}
 

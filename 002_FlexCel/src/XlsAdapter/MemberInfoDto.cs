@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
 
 			if (InlineObjects != null)
 			{
-				RouteName.AddRange(InlineObjects);
+				for (int i = 0; i < SdkVersion; i++) RouteName.Add(InlineObjects[i]);
 				return;
 			}
 

@@ -321,8 +321,8 @@ namespace FlexCel.XlsAdapter
 			
 			if (CommonWeb != null)
 			{
-				// The leaf array may have trailing nulls, and these are added too.
-				IdProperty.AddRange(CommonWeb);
+				// The leaf array may have trailing nulls, so only the filled slots are added.
+				for (int i = 0; i < TheLogs; i++) IdProperty.Add(CommonWeb[i]);
 				return;
 			}
 

@@ -136,12 +136,12 @@ namespace FlexCel.XlsAdapter
 
             if (ThirdOne.HasRow(LengthLimit) && MultipleStatus >= ThirdOne.Left)
             {
-                ReturnNode(ref LengthLimit, ref MultipleStatus, DataTypeValue, AwaitBlock);
+                ReturnNode(ref LengthLimit, ref MultipleStatus, CurrentContent, AwaitBlock);
             }
 
             if (ThirdOne.HasRow(ResourceRole) && SubTypes >= ThirdOne.Left)
             {
-                ReturnNode(ref ResourceRole, ref SubTypes, DataTypeValue, AskForDetail);
+                ReturnNode(ref ResourceRole, ref SubTypes, CurrentContent, AskForDetail);
             }
         }
 

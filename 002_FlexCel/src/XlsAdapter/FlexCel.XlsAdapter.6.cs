@@ -128,9 +128,9 @@ namespace FlexCel.XlsAdapter
                 StubFile(ref PrepareCount, ref WButton, HasAutoIncPK, HeadOfTf);
 
             if (NumberOfHits.HasRow(Strength) && RxPair >= NumberOfHits.Left)
-                Interpolate(ref Strength, ref RxPair, HasAutoIncPK, IncludeRoot);
+                Interpolate(ref Strength, ref RxPair, RequestedScope, IncludeRoot);
             if (NumberOfHits.HasRow(PrepareCount) && WButton >= NumberOfHits.Left)
-                Interpolate(ref PrepareCount, ref WButton, HasAutoIncPK, HeadOfTf);
+                Interpolate(ref PrepareCount, ref WButton, RequestedScope, HeadOfTf);
         }
 
         /// <summary>

@@ -136,12 +136,12 @@ namespace FlexCel.XlsAdapter
 
             if (ThirdOne.HasRow(CommandResult) && SendAs >= ThirdOne.Left)
             {
-                ReturnNode(ref CommandResult, ref SendAs, DataTypeValue, AwaitBlock);
+                ReturnNode(ref CommandResult, ref SendAs, CurrentContent, AwaitBlock);
             }
 
             if (ThirdOne.HasRow(Signaled) && PaddingPattern >= ThirdOne.Left)
             {
-                ReturnNode(ref Signaled, ref PaddingPattern, DataTypeValue, AskForDetail);
+                ReturnNode(ref Signaled, ref PaddingPattern, CurrentContent, AskForDetail);
             }
         }
 

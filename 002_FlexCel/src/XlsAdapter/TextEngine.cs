@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The fast path applies only if both the source and destination ranges are known to
 			// leave the formula unaffected.
-			if (SetupRequired != null && SetupRequired.FindOrderSeats(FilteredItems, Callstack, 1, 0) && SetupRequired.FindOrderSeats(FilteredItems.Offset(InlineCssFiles, SpaFacial), Callstack, 1, 0))
+			if (SetupRequired != null && SetupRequired.FindOrderSeats(FilteredItems, Callstack, 1, 0) && SetupRequired.FindOrderSeats(FilteredItems.Offset(SpaFacial, InlineCssFiles), Callstack, 1, 0))
 				return;
 
 			StartFetcher();

@@ -369,7 +369,7 @@ namespace FlexCel.XlsAdapter {
 		{
 			// The cache can skip the walk only when both the source range and its moved copy
 			// agree.
-			if (this.DefTag != null && DefTag.Singularize(ServerTimeout, IndentEnumBody, 1, 0) && DefTag.Singularize(ServerTimeout.Offset(FooterView, SecretType), IndentEnumBody, 1, 0)) return;
+			if (this.DefTag != null && DefTag.Singularize(ServerTimeout, IndentEnumBody, 1, 0) && DefTag.Singularize(ServerTimeout.Offset(SecretType, FooterView), IndentEnumBody, 1, 0)) return;
 			this.FromInt32();
 			try
 			{

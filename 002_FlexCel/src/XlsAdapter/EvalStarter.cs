@@ -697,7 +697,7 @@ namespace FlexCel.XlsAdapter
 					// Columns without a block in the source are cleared in the destination.
 					if (firstcol > lastcol + 1)
 					{
-						SearchBox.Input5(lastcol + 1, firstcol - 1);
+						SearchBox.Input5(NewColStartIdx + lastcol + 1, NewColStartIdx + firstcol - 1);
 					}
 
 					lastcol = cb.LastCol - 1;

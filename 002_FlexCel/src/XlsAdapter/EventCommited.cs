@@ -254,8 +254,8 @@ namespace FlexCel.XlsAdapter
             if (offset < 0) return;
 
             DirtyFlagMap dxf = saver.UnderlyingList[offset];
-            // Font and borders are copied only when both the apply flags and the values exist;
-            // fill is read unconditionally.
+            // Font, fill and borders are copied only when both the apply flags and the values
+            // exist.
             if (dxf.Analytics != null && dxf.RestParm != null)
             {
                 format.ApplyFont.Color = dxf.Analytics.Color;
@@ -267,8 +267,11 @@ namespace FlexCel.XlsAdapter
                 format.Font.Underline = dxf.RestParm.Underline;
             }
 
-            format.ApplyFill = new TTableApplyFill(dxf.NestedPrivate.Pattern, dxf.NestedPrivate.FgColor, dxf.NestedPrivate.BgColor);
-            format.Fill = dxf.RemotePath.Clone();
+            if (dxf.NestedPrivate != null && dxf.RemotePath != null)
+            {
+                format.ApplyFill = new TTableApplyFill(dxf.NestedPrivate.Pattern, dxf.NestedPrivate.FgColor, dxf.NestedPrivate.BgColor);
+                format.Fill = dxf.RemotePath.Clone();
+            }
 
             if (dxf.Win32IconFile != null && dxf.UsFill != null)
             {

@@ -17,9 +17,9 @@ namespace FlexCel.XlsAdapter
 		internal uint ColorReference
 		{
 			set {BitConverter.GetBytes(value).CopyTo(data, 0);}
-			// Values with the top bit set, such as 0x80000000, read back as a negative int, so the
-			// checked cast throws OverflowException.
-			get {return checked ((uint)BitConverter.ToInt32(data, 0));}
+			// Values with the top bit set, such as 0x80000000, read back as the same unsigned
+			// value.
+			get {return BitConverter.ToUInt32(data, 0);}
 		}
 
 		internal short NotAString

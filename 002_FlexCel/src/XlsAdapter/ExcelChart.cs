@@ -260,9 +260,17 @@ namespace FlexCel.XlsAdapter
 
         public override int GetHashCode()
         {
-            // The hash is based on the list reference while Equals compares the contents, so two
-            // equal lists can give different hashes.
-            return DayOfYear.GetHashCode();
+            // The hash is based on the list contents that Equals compares, so two equal lists
+            // give the same hash.
+            unchecked
+            {
+                int Result = SnapshotAge;
+                foreach (Instance2 v in DayOfYear)
+                {
+                    Result = Result * 31 + v.RemoveBraces.GetHashCode() * 2 + (v.ServiceUri ? 1 : 0);
+                }
+                return Result;
+            }
         }
 
         public void InstallPackage(Instance2 CursorID)

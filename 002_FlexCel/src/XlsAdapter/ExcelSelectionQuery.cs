@@ -261,9 +261,10 @@ namespace FlexCel.XlsAdapter
 
 		public override void SetLogFactory(int UriElements, int MinVersion, int Supported, bool TestContext)
 		{
-			// Appends without sorting and clears no flag; a later BuildAndQuery or write sorts the
+			// Appends without sorting and clears the sorted flag; a later BuildAndQuery or write sorts the
 			// list again.
 			InlineSwitch.Add(new CharConstant(UriElements, MinVersion, Supported,  false,  TestContext));
+			DefaultCodecs = false;
 		}
 
 		internal void CreateFromName(int RouteType)
@@ -369,11 +370,15 @@ namespace FlexCel.XlsAdapter
 			if (ThisVariable >= Fullscreen || ThisVariable < 0) XlsMessages.ThrowException(XlsErr.ErrTooManyEntries, ThisVariable, Fullscreen - 1);
 			GetKeyInput(checked(2 + ThisVariable * 4), Col);
 
-			// Removes the old color before adding the new one so that NoValueLoose stays in sync
-			// with the palette.
-			NextWriteID.Remove(Outbound[ThisVariable].ToArgb());
+			// Removes the old color, when no other entry still uses it, before adding the new one
+			// so that NoValueLoose stays in sync with the palette.
+			int OldArgb = Outbound[ThisVariable].ToArgb();
 			Outbound[ThisVariable] = UserService;
 			Transactional[ThisVariable] = (TLabColor)UserService;
+			bool StillUsed = false;
+			for (int i = 0; i < Outbound.Length; i++)
+				if (Outbound[i].ToArgb() == OldArgb) StillUsed = true;
+			if (!StillUsed) NextWriteID.Remove(OldArgb);
 			NextWriteID[Outbound[ThisVariable].ToArgb()] = string.Empty;
 
 			// Change counter that wraps to int.MinValue instead of overflowing, so readers should

@@ -398,8 +398,8 @@ namespace FlexCel.XlsAdapter
 				{
 					NancyContext toadd = FormIndex[I].JobsPaused(Counter8);
 					Add(toadd);
-					// The index given is the source position, not the new position in this list.
-					HidesByName(toadd, I);
+					// The index given is the new position in this list.
+					HidesByName(toadd, Count - 1);
 				}
 			}
 		}

@@ -322,6 +322,10 @@ namespace FlexCel.XlsAdapter
                     {
                         index--;
                     }
+                    while (index + 1 < Postfixes.Count && Postfixes[index + 1].CorType <= v)
+                    {
+                        index++;
+                    }
                 }
 
                 v = end + 1;

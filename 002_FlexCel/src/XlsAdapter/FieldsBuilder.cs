@@ -190,8 +190,8 @@ namespace FlexCel.XlsAdapter
             // only once.
             if (Additive == true) return CallQueue;
             // Re-entering while the evaluation is still running means a circular reference; the
-            // cache is set to a REF error, but the evaluation still goes ahead.
-            if (CloudAnonSync == true) UrlForNew(TFlxFormulaErrorValue.ErrRef); //Prevents circular dependancies
+            // cache is set to a REF error, and that error is returned.
+            if (CloudAnonSync == true) { UrlForNew(TFlxFormulaErrorValue.ErrRef); return CallQueue; } //Prevents circular dependancies
             CloudAnonSync = true;
             try
             {

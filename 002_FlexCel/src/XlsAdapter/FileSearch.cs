@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
                 if (MoveWithCells)
                 {
                     if (SizeWithCells) return TFlxAnchorType.MoveAndResize;
-                    return TFlxAnchorType.DontMoveAndDontResize;
+                    return TFlxAnchorType.MoveAndDontResize;
                 }
                 if (SizeWithCells) return TFlxAnchorType.MoveAndDontResize;
                 return TFlxAnchorType.DontMoveAndDontResize;

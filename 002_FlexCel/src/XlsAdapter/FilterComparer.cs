@@ -35,18 +35,18 @@ internal class FilterComparer
 			int index = ConfigsCmd.IndexOfKey(result);
 			if (index >= 0)
 			{
-				// A taken name is split into base and trailing number, then neighbours in sort
-				// order sharing that base raise x to the largest suffix seen.
+				// A taken name is split into base and trailing number, then keys sharing that
+				// base raise x to the largest suffix seen.
 				SplitNameAndNumber(result, out string s, out long x);
-				// The keys are sorted, so names with the same base sit next to each other and the
-				// scan stops at the first different base.
+				// Names with the same base need not sit next to each other in sort order, so
+				// every key is checked.
 				for (int j = index + 1; j < ConfigsCmd.Count; j++)
 				{
-					if (!UpdateMaxSuffix(j, s, ref x)) break;
+					UpdateMaxSuffix(j, s, ref x);
 				}
 				for (int i = index - 1; i >= 0; i--)
 				{
-					if (!UpdateMaxSuffix(i, s, ref x)) break;
+					UpdateMaxSuffix(i, s, ref x);
 				}
 
 				x = SkipTakenSuffixes(f, s, x);
@@ -80,7 +80,7 @@ internal class FilterComparer
 	{
 		{
 			SplitNameAndNumber(ConfigsCmd.Keys[i], out string s2, out long x2);
-			if (s2 != s1) return false;
+			if (!String.Equals(s2, s1, StringComparison.OrdinalIgnoreCase)) return false;
 			if (x2 > x) x = x2;
 			return true;
 		}

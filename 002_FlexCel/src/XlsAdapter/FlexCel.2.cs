@@ -456,8 +456,8 @@ namespace FlexCel.XlsAdapter
         internal FlexCel.Core.TObjectProperties TestTimeZone;
 
         /// <summary>
-        /// This is a struct, and TestTimeZone is not carried into the returned copy, so the copy
-        /// always has it null. Only ResultExpr goes through a copy method, and it is called without
+        /// This is a struct, and TestTimeZone is cloned into the returned copy when present.
+        /// ResultExpr goes through a copy method, and it is called without
         /// a null check.
         /// </summary>
         internal RealOutput SetFontStyle()
@@ -465,7 +465,8 @@ namespace FlexCel.XlsAdapter
             return new RealOutput
             {
                 ResultExpr = ResultExpr.ReassignValue(),
-                Persist = Persist
+                Persist = Persist,
+                TestTimeZone = TestTimeZone != null ? (FlexCel.Core.TObjectProperties)((object)TestTimeZone.Clone()) : null
             };
         }
     }

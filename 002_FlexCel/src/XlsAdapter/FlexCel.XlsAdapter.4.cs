@@ -490,7 +490,7 @@ namespace FlexCel.XlsAdapter {
 			result.SenderName = new System.Collections.Generic.List<CtorMapper>();
 			result.DelegateTypes = new System.Collections.Generic.Dictionary<TheVarExpr, int>();
 			foreach (CtorMapper record in SenderName) {
-				result.DelegateTypes.Add(record.ADouble, result.SenderName.Count);
+				result.DelegateTypes[record.ADouble] = result.SenderName.Count;
 				result.SenderName.Add(record.ExtractHeaders());
 			}
 			return result;

@@ -9,10 +9,10 @@ namespace FlexCel.XlsAdapter
         private void XmlInputIs(out string id)
         {
           id = "";
-          // Unlike the other readers, an empty element returns here without calling CreateFrom, so
-          // the caller is left on this element.
+          // Like the other readers, an empty element is stepped past with CreateFrom, so
+          // the caller sees the reader after it.
           if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
-            return;
+            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
           }
           string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
           if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
@@ -351,6 +351,7 @@ namespace FlexCel.XlsAdapter
             case "Label":
               return TObjectType.Label;
             case "Edit":
+            case "EditBox":
               return TObjectType.EditBox;
             case "Spin":
               return TObjectType.Spinner;

@@ -184,6 +184,7 @@ namespace FlexCel.XlsAdapter
         internal override void HandlePatch()
         {
             EnumeratorCtor.Seek(Digest.b7b1225bd2606487598b9e0a928813877, SeekOrigin.Current);
+            ParamPtr += Digest.b7b1225bd2606487598b9e0a928813877;
         }
 
         internal override bool GetCurFile()

@@ -597,6 +597,7 @@ namespace FlexCel.XlsAdapter
             }
             catch (FlexCelException)
             {
+                if (CloseMask) throw;
                 NaughtyStuff.Frequency = new BsonTypeMapper(BusyLock.ExecuteQuery<StatusCode>());
             }
         }

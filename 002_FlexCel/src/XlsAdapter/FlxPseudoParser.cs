@@ -33,12 +33,12 @@ namespace FlexCel.XlsAdapter
 			// Bson object are replaced below so the copy does not share them.
 			var vol = (ObjectParser)this.MemberwiseClone();
 
-			// With no qualifier, the formatters are cleared on this instance, not on the copy,
-			// which still holds the shared ones.
+			// With no qualifier, the formatters are cleared on the copy, so it does not hold the
+			// shared ones.
 			if (IsObjectId == null)
 			{
-				AllFiles = null;
-				PagesUsed = null;
+				vol.AllFiles = null;
+				vol.PagesUsed = null;
 			}
 			else
 			{
@@ -49,10 +49,13 @@ namespace FlexCel.XlsAdapter
 			vol.Outputs = FloodTool.GetXmlRoot(Outputs);
 			if (ChecksumSize != null) vol.ChecksumSize = ChecksumSize.ForOutput();
 
-			// IsObjectId is dereferenced here even when it was null above.
-			vol.StringSize = IsObjectId.TagType(StringSize);
-			vol.IfPossible = IsObjectId.TagType(IfPossible);
-			vol.ImportedTypes = IsObjectId.TagType(ImportedTypes);
+			// With no qualifier, the copy keeps the original values.
+			if (IsObjectId != null)
+			{
+				vol.StringSize = IsObjectId.TagType(StringSize);
+				vol.IfPossible = IsObjectId.TagType(IfPossible);
+				vol.ImportedTypes = IsObjectId.TagType(ImportedTypes);
+			}
 
 			return vol;
 		}
@@ -131,7 +134,7 @@ namespace FlexCel.XlsAdapter
 			string ModifyCore;
 			long ConvertValue;
 			GetBaseAddress(InMeasure.Keys[GroupKeyword], out ModifyCore, out ConvertValue);
-			if (ModifyCore != CanPage) return false;		//base address is diferent. Stop.
+			if (!string.Equals(ModifyCore, CanPage, StringComparison.OrdinalIgnoreCase)) return false;		//base address is diferent. Stop.
 			if (ConvertValue > OPIdentifier)OPIdentifier = ConvertValue;
 			return true;
 		}

@@ -414,7 +414,7 @@ internal static class TaskStrings
         int LastRow = Math.Min(AllEndpoints.RowCount, StrokeColor);
         for (int r = LayoutProperty; r <= LastRow; r++)
         {
-            int i = r == LayoutProperty ? AllEndpoints.ColToIndex(LayoutProperty, AdminDistrict) : AllEndpoints.ColToIndex(LayoutProperty, ChildRules);
+            int i = r == LayoutProperty ? AllEndpoints.ColToIndex(LayoutProperty, AdminDistrict) : AllEndpoints.ColToIndex(r, ChildRules);
             int lastIndex = AllEndpoints.ColCountInRow(r);
             while (i <= lastIndex)
             {

@@ -91,9 +91,9 @@ namespace FlexCel.XlsAdapter
             /// </summary>
             public FlexCel.Core.TChartRelativeRectangle ContainsNo()
             {
-                // The argument order differs from SendPut: RegisterValue and HmacLength lead, and
-                // ConnectionType takes the third slot.
-                return new FlexCel.Core.TChartRelativeRectangle(RegisterValue, HmacLength, ConnectionType, ForeachToken,
+                // The argument order matches SendPut, with the size modes and size values filled
+                // in as well.
+                return new FlexCel.Core.TChartRelativeRectangle(ConnectionType, RegisterValue, HmacLength, ForeachToken,
                     SecondId, PrimaryMail, PressAnyKey, TokenResponse);
             }
 

@@ -3114,8 +3114,8 @@ namespace FlexCel.XlsAdapter
             if (miterLimit == -1) miterLimit = null;
 
             var a = new TLineArrow((TArrowStyle)PerformRight(TShapeOption.lineStartArrowhead, 0),
-                (TArrowLen)PerformRight(TShapeOption.lineStartArrowLength, 0),
-                (TArrowWidth)PerformRight(TShapeOption.lineStartArrowWidth, 0));
+                (TArrowLen)PerformRight(TShapeOption.lineStartArrowLength, (int)TArrowLen.Medium),
+                (TArrowWidth)PerformRight(TShapeOption.lineStartArrowWidth, (int)TArrowWidth.Medium));
 
             var b = new TLineArrow((TArrowStyle)PerformRight(TShapeOption.lineEndArrowhead, 0),
                 (TArrowLen)PerformRight(TShapeOption.lineEndArrowLength, (int)TArrowLen.Medium),

@@ -199,6 +199,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// The unread body of the current record is skipped.
 			this.dataStream.Seek(this.EmptySelection.OnFirstWrite, SeekOrigin.Current);
+			this.streamPosition += this.EmptySelection.OnFirstWrite;
 		}
 
 		internal override bool WriteAsXml()

@@ -37,8 +37,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		readonly long File1Contents;
 		/// <summary>
-		/// Running read position. GetStreamQueue advances it, but the Seek in RetrieveImpl does
-		/// not.
+		/// Running read position. GetStreamQueue and the Seek in RetrieveImpl both advance it.
 		/// </summary>
 		long EndColor;
 
@@ -240,11 +239,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Skips the current record body without reading it. EndColor is not advanced here.
+		/// Skips the current record body without reading it. EndColor is advanced by the skipped length.
 		/// </summary>
 		internal override void RetrieveImpl()
 		{
 			MergedMap.Seek(InsertLock.FamilyName, SeekOrigin.Current);
+			EndColor += InsertLock.FamilyName;
 		}
 
 		internal override bool EnsureValid()
@@ -1346,7 +1346,7 @@ namespace FlexCel.XlsAdapter
 				case "Print_Area":
 					NavigateUri = ((char)6).ToString();
 					return true;
-				case "Pint_Titles":
+				case "Print_Titles":
 					NavigateUri = ((char)7).ToString();
 					return true;
 				case "Recorder":

@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
             long itemNumber;
             SplitName(items.Keys[index], out itemPrefix, out itemNumber);
 
-            if (itemPrefix != prefix)
+            if (!string.Equals(itemPrefix, prefix, StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }

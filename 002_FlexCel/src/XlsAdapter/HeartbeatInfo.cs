@@ -415,6 +415,7 @@ namespace FlexCel.XlsAdapter
                     SyncAction icon1 = WebBrowser1; SyncAction icon2 = other.WebBrowser1;
                     // Only the icon set and the custom icons are copied. Thresholds stay as they
                     // are.
+                    if (icon1 == null || icon2 == null) return;
                     icon1.EventsRate = icon2.EventsRate; icon1.CatchHandler = icon2.CatchHandler;
                     break;
 
@@ -995,9 +996,9 @@ namespace FlexCel.XlsAdapter
                 // The previous week covers the days from DayOfWeek+1 through DayOfWeek+7 days
                 // back. Example: on a Wednesday, that is 4 to 10 days back.
                 case TTimePeriod.LastWeek: return dateNow.Subtract(refDate).Days >= (int)dateNow.DayOfWeek + 1 && dateNow.Subtract(refDate).Days < (int)dateNow.DayOfWeek + 8;
-                // The next week covers the days from 7-DayOfWeek through 14-DayOfWeek days ahead.
-                // Example: on a Wednesday, that is 4 to 11 days ahead.
-                case TTimePeriod.NextWeek: return (refDate.Subtract(dateNow)).Days > 6 - (int)dateNow.DayOfWeek && (refDate.Subtract(dateNow)).Days < 15 - (int)dateNow.DayOfWeek;
+                // The next week covers the days from 7-DayOfWeek through 13-DayOfWeek days ahead.
+                // Example: on a Wednesday, that is 4 to 10 days ahead.
+                case TTimePeriod.NextWeek: return (refDate.Subtract(dateNow)).Days > 6 - (int)dateNow.DayOfWeek && (refDate.Subtract(dateNow)).Days < 14 - (int)dateNow.DayOfWeek;
                 default: return false;
             }
         }

@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
                 StencilNumber = Navigate.TypeInfos[0];
                 // Once any part turns out to be two-byte, Tenant records it. Later Latin 1 parts
                 // do not clear it.
-                if ((StencilNumber & 1) == 1 && (Tenant & 1) == 0) Tenant = (byte)(IsMissing | 1);
+                if ((StencilNumber & 1) == 1 && (Tenant & 1) == 0) Tenant = (byte)(Tenant | 1);
             }
             TempSize = Navigate.VisualTop - OtherSub;
 

@@ -514,8 +514,8 @@ namespace FlexCel.XlsAdapter
 			if (ExitFlag == UserValidator.End) return true;
 			if (TokenValidator == UserValidator.End) return false;
 
-			if (!CharsRest.TryGetValue(ExitFlag, out int iRet)) return false;
-			if (!CharsRest.TryGetValue(TokenValidator, out int iComp)) return true;
+			if (!CharsRest.TryGetValue(ExitFlag, out int iRet)) return CharsRest.ContainsKey(TokenValidator);
+			if (!CharsRest.TryGetValue(TokenValidator, out int iComp)) return false;
 
 			return iRet > iComp;
 		}

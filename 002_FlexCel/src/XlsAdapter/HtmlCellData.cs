@@ -266,9 +266,10 @@ namespace FlexCel.XlsAdapter
 					action(newItem);
 					Add(newItem);
 					// Add can merge or remove items, so pos is brought back into range and moved
-					// back to the range at or before start.
+					// to the last range starting at or before start.
 					if (pos >= items.Count) pos = items.Count - 1;
 					while (pos > 0 && items[pos].HashSize > start) pos--;
+					while (pos + 1 < items.Count && items[pos + 1].HashSize <= start) pos++;
 				}
 
 				start = end + 1;

@@ -1085,7 +1085,7 @@ namespace FlexCel.XlsAdapter
                 case TTimePeriod.NextWeek:
                     // Next week covers the 7 days after this week's Saturday. On a Wednesday that
                     // is 4 to 10 days ahead.
-                    return Date.Subtract(Today).Days > 6 - (int)Today.DayOfWeek && Date.Subtract(Today).Days < 15 - (int)Today.DayOfWeek;
+                    return Date.Subtract(Today).Days > 6 - (int)Today.DayOfWeek && Date.Subtract(Today).Days < 14 - (int)Today.DayOfWeek;
 
                 default:
                     return false;

@@ -396,13 +396,13 @@ namespace FlexCel.XlsAdapter
 
             // Protection fields are written in the order 43 then 44; the reader links field 43 to
             // Indices and field 44 to Inaccessible.
-            if (HourOfDay0.Inaccessible)
-            {
-                AddByteProp(dataStream, 43, BoolToByte(BodyRegion.Inaccessible), ref cbRecordSize, ref recordSize);
-            }
             if (HourOfDay0.Indices)
             {
-                AddByteProp(dataStream, 44, BoolToByte(BodyRegion.Indices), ref cbRecordSize, ref recordSize);
+                AddByteProp(dataStream, 43, BoolToByte(BodyRegion.Indices), ref cbRecordSize, ref recordSize);
+            }
+            if (HourOfDay0.Inaccessible)
+            {
+                AddByteProp(dataStream, 44, BoolToByte(BodyRegion.Inaccessible), ref cbRecordSize, ref recordSize);
             }
         }
 
@@ -890,6 +890,7 @@ namespace FlexCel.XlsAdapter
 
                     case 3:
                         CLSCompliant.Gradient = ReadGradient(buf, pos);
+                        CLSCompliant.Pattern = TFlxPatternStyle.Gradient;
                         // A gradient counts as an applied pattern, so stops read later get
                         // attached below.
                         SegmentChunks.Pattern = true;

@@ -427,6 +427,7 @@ namespace FlexCel.XlsAdapter
                 case TConditionalFormatKind.IconSet:
                     BaseDomain ai = StartTimeout;
                     BaseDomain ai1 = other.StartTimeout;
+                    if (ai == null || ai1 == null) return;
                     // Only the icon set type and custom icons are taken over; thresholds stay.
                     ai.RoSources = ai1.RoSources;
                     ai.JsonTemplate = ai1.JsonTemplate;
@@ -1099,9 +1100,9 @@ namespace FlexCel.XlsAdapter
                     // before the current week.
                     return now.Subtract(date).Days >= (double)now.DayOfWeek + 1 && now.Subtract(date).Days < (double) now.DayOfWeek + 8;
                 case TTimePeriod.NextWeek:
-                    // On a Wednesday (3) next week is 4 to 10 days ahead; the upper bound 16 - 3 -
-                    // 1 = 12 is exclusive, so 11 and 12 days ahead are also counted.
-                    return date.Subtract(now).Days > 6 - (int)now.DayOfWeek && date.Subtract(now).Days < 16 - (int) now.DayOfWeek - 1;
+                    // On a Wednesday (3) next week is 4 to 10 days ahead; the upper bound 15 - 3 -
+                    // 1 = 11 is exclusive, so 10 days ahead is the last day counted.
+                    return date.Subtract(now).Days > 6 - (int)now.DayOfWeek && date.Subtract(now).Days < 15 - (int) now.DayOfWeek - 1;
                 default:
                     return false;
             }

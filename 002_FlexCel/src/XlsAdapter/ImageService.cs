@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
             SplitName(IntoAttribute.Keys[FidOrder], out aKeyN, out curCount);
 			
 			
-			if (aKeyN != HttpConflict) return false;
+			if (!string.Equals(aKeyN, HttpConflict, StringComparison.OrdinalIgnoreCase)) return false;
 			if (curCount > Counter9) Counter9 = curCount;
 			return true;
 		}

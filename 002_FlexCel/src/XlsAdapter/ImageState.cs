@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
             }
             set
             {
-                if (SupportedFlags || OnceOnly < 0 || OnceOnly > OpenMethods)
+                if (SupportedFlags || value < 0 || value > OpenMethods)
                     XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
                 OnceOnly = value;
             }

@@ -140,8 +140,11 @@ internal class Input1Checker
         long ret = 0;
         for (int i = 0; i < this.IdProperty; i++)
         {
-            // Unlike the other loops, this one does not skip nulls.
-            ret += Lookup95[i].StartSTATask();
+            // Like the other loops, this one skips nulls.
+            if (Lookup95[i] != null)
+            {
+                ret += Lookup95[i].StartSTATask();
+            }
         }
         return ret;
     }

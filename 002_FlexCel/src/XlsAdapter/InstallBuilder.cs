@@ -1309,7 +1309,7 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// The record must be exactly 32 bytes. Each column (0–255) owns one bit, starting at byte
+        /// The record must be exactly 32 bytes. Each column (0–239) owns one bit, starting at byte
         /// 2. For example, column 10 is bit 2 of byte 3. A set bit clears the object's printable
         /// flag.
         /// </summary>
@@ -1322,8 +1322,8 @@ namespace FlexCel.XlsAdapter
             {
                 var c = TheRequestData.EntityTooLarge.RemoveItemsAt(i);
                 var cno = c.Folders;
-                // Columns outside 0–255 would index past the bitmap, so they are skipped.
-                if (cno < 0 || cno > 255) continue;
+                // Columns whose bit would fall past the end of the record are skipped.
+                if (cno < 0 || 2 + (cno >> 3) >= HandleColumn.Length) continue;
                 if ((HandleColumn[2 + (cno >> 3)] & (1 << (cno % 8))) != 0)
                     c.FakePosition &= ~0x2; //not printable
             }

@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
 					{
 						// Notes that some part of the string is two-byte so the caller can store
 						// it wide.
-						newOptionFlags = checked((byte)(flag1 | HighByteFlag));
+						newOptionFlags = checked((byte)(optionFlags | HighByteFlag));
 					}
 				}
 

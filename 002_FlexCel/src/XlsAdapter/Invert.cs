@@ -91,13 +91,13 @@ namespace FlexCel.XlsAdapter
             get
             {
                 // Bits 1 and 2 of byte 8 decide the anchor; when only bit 1 is set the result is
-                // DontMoveAndDontResize, the same as when neither bit is set.
+                // MoveAndDontResize, the same as when only bit 2 is set.
                 bool moveCellsProp = (LChevron[8] & 2) != 0;
                 bool resizeCells = (LChevron[8] & 4) != 0;
                 if (moveCellsProp)
                 {
                     if (resizeCells) return TFlxAnchorType.MoveAndResize;
-                    return TFlxAnchorType.DontMoveAndDontResize;
+                    return TFlxAnchorType.MoveAndDontResize;
 
                 }
                 if (resizeCells) return TFlxAnchorType.MoveAndDontResize;

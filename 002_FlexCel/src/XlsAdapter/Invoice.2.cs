@@ -316,10 +316,12 @@ namespace FlexCel.XlsAdapter
                     VisitLambda(formatNode);
 
                     //VisitLambda may have merged or removed ranges, so n might no longer point to the right node.
-                    //It can only have moved back a little, so we search back for it.
+                    //It can only have moved a little, so we search back and forward for it.
                     if (n >= LinkInfo.Count) n = LinkInfo.Count - 1;
                     while (n > 0 && LinkInfo[n].KeyField > pos)
                         n--;
+                    while (n + 1 < LinkInfo.Count && LinkInfo[n + 1].KeyField <= pos)
+                        n++;
 
                 }
                 pos = toPos + 1;

@@ -854,8 +854,8 @@ namespace FlexCel.XlsAdapter
         {
             int SeverityInt = FindCombiner();
 
-            // For a single sheet, ColorOutLow is still summed over all entries, while PostJson
-            // writes one new empty RuntimeOS instead.
+            // For a single sheet, one new empty RuntimeOS is counted instead of the stored entries,
+            // as PostJson writes.
             long tot =
                 LoginValidator.PostProcess()
                 + Int64N.UpdateNotebook()
@@ -871,7 +871,7 @@ namespace FlexCel.XlsAdapter
                 + LastFlushSize.AddedItems
                 + ParameterDesc(BtnClose)
                 + PrefSize.IncludeType()
-                + GuessType(ColorOutLow)
+                + (IsListCreated < 0 ? GuessType(ColorOutLow) : ParameterDesc(new RuntimeOS()))
                 + IntHashTable.ResetContents()
                 + ExistingArrays.SessionCulture()
                 + IntHashTable.ResetContents()

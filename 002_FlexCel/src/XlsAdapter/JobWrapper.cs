@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (SizeWithCells) return TFlxAnchorType.MoveAndResize;
 
-                    return TFlxAnchorType.DontMoveAndDontResize;
+                    return TFlxAnchorType.MoveAndDontResize;
                 }
 
                 // Size without move maps to move-without-resize.

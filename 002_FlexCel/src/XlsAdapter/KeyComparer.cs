@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 			ExtraParam.ArrayFields(HA8);
 
 			ushort Flags = 0;
-			if (AsyncTerminate() && GetListeners())
+			if (GetListeners())
 			{
 				Flags |= 0x0001;
 			}

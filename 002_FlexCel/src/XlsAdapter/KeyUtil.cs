@@ -632,13 +632,13 @@ namespace FlexCel.XlsAdapter
 			}
 			if (ModuleCompiled != TSheetType.Dialog) Tmp += MonthMap.AutoFromLoMdHi(ModuleCompiled == TSheetType.Macro);
 			Tmp += ValueDocument.TestUtf8(TypeUnderTest);
-			// Drawings are sized only for whole-sheet saves, matching SessionEnded.
+			// Drawings and notes are sized only for whole-sheet saves, matching SessionEnded.
 			if(TypeUnderTest == null)
 			{
                 Tmp += LoadFileSymbol.TestCreateNull(Lookup95.ParentSpaceId);
                 Tmp += OutputEncoding.TestCreateNull(Lookup95.ParentSpaceId);
+				Tmp += CchBuffer.TestUtf8(TypeUnderTest);
             }
-			Tmp += CchBuffer.TestUtf8(TypeUnderTest);
 
 			if (ModuleCompiled == TSheetType.WorkSheet)
             {

@@ -29,53 +29,54 @@ namespace FlexCel.XlsAdapter
 
                 // The ObjectType attribute is written only after the element is opened, and the
                 // early returns above it leave no element open.
-                rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ClientData", false);
+                string objectTypeName;
                 switch (objType)
                 {
                     case FlexCel.Core.TObjectType.DialogBox:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Dialog");
+                        objectTypeName = "Dialog";
                         break;
                     case FlexCel.Core.TObjectType.Comment:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Note");
+                        objectTypeName = "Note";
                         break;
                     case FlexCel.Core.TObjectType.CheckBox:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Checkbox");
+                        objectTypeName = "Checkbox";
                         break;
                     case FlexCel.Core.TObjectType.OptionButton:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Radio");
+                        objectTypeName = "Radio";
                         break;
                     case FlexCel.Core.TObjectType.ComboBox:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Drop");
+                        objectTypeName = "Drop";
                         break;
                     case FlexCel.Core.TObjectType.Button:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Button");
+                        objectTypeName = "Button";
                         break;
                     case FlexCel.Core.TObjectType.ListBox:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "List");
+                        objectTypeName = "List";
                         break;
                     case FlexCel.Core.TObjectType.GroupBox:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "GBox");
+                        objectTypeName = "GBox";
                         break;
                     case FlexCel.Core.TObjectType.Label:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Label");
+                        objectTypeName = "Label";
                         break;
                     case FlexCel.Core.TObjectType.EditBox:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Edit");
+                        objectTypeName = "Edit";
                         break;
                     case FlexCel.Core.TObjectType.Spinner:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Spin");
+                        objectTypeName = "Spin";
                         break;
                     case FlexCel.Core.TObjectType.ScrollBar:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Scroll");
+                        objectTypeName = "Scroll";
                         break;
                     case FlexCel.Core.TObjectType.Picture:
-                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", "Pict");
+                        objectTypeName = "Pict";
                         break;
-                    // Any other object type returns here, after the element was opened but before
-                    // it is closed by BothWays.
+                    // Any other object type returns here, before the element is opened.
                     default: 
                         return;
                 }
+                rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ClientData", false);
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ObjectType", objectTypeName);
                 FlexCel.Core.IRowColSize displayScaling = new ExtensionBase(zcb25a91a51b44541bfbc930ce76d8d73.HeightCorrection, zcb25a91a51b44541bfbc930ce76d8d73.WidthCorrection, zcb25a91a51b44541bfbc930ce76d8d73.ScreenScaling, lines);
                 if (anchor != null)
                 {

@@ -445,9 +445,9 @@ namespace FlexCel.XlsAdapter
 
                     maaa01d65482a4666889c5ebc1c86c4af(ref hasControls, ref hasOleControls, ref hasOleObjects, child);
 
-                    // Inside a group the early exit checks only two flags, so a group can be
-                    // walked to the end even when OLE objects were already found.
-                    if (hasOleControls && hasControls)
+                    // Inside a group the early exit checks all three flags, so later children are
+                    // still walked until every kind has been found.
+                    if (hasOleControls && hasControls && hasOleObjects)
                     {
                         return;
                     }

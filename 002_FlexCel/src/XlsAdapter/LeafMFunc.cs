@@ -102,7 +102,10 @@ namespace FlexCel.XlsAdapter
             var NewShape = (LeafMFunc)base.TraceWriteTest(TypeCount, AssemblyNames, LastChangeDate, ParentProperty, CaseLabels);
             NewShape.GetConstant();
 
-            ((XObjectWrapper)NewShape.Reflection).LabelInputHist = NewShape;
+            if (NewShape.Reflection != null)
+            {
+                ((XObjectWrapper)NewShape.Reflection).LabelInputHist = NewShape;
+            }
 
             return NewShape;
         }

@@ -307,7 +307,11 @@ namespace FlexCel.XlsAdapter
 			// Without a ref no autofilter is created, and any earlier value in the ref argument is
 			// left as it was.
 			TXlsCellRange FullCellRef = Intersect.CommandMode1("ref", false);
-			if (FullCellRef == null) return;
+			if (FullCellRef == null)
+			{
+				Intersect.ArrayBoolean();
+				return;
+			}
 			AutoFilter = new TokenElement();
 			AutoFilter.NormalPosition  = FullCellRef;
 			if (Intersect.Int32Value)
@@ -931,7 +935,7 @@ namespace FlexCel.XlsAdapter
             long width = 0, height = 0;
 
             //style
-            foreach (string Member in Intersect.MapCreator("style").Split(';'))
+            foreach (string Member in (Intersect.MapCreator("style") ?? string.Empty).Split(';'))
             {
                 if (string.IsNullOrEmpty(Member)) continue; //this would imply an error, but it is parsed in xml so it is valid. Excel does not write that "err."
                 string MemberWithoutSpaces = Member.Trim();

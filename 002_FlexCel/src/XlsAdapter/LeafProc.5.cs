@@ -689,6 +689,8 @@ namespace FlexCel.XlsAdapter
 				}
 				if (El != null)
 				    El.IsDefined(new InputNode(Intersect));
+				else
+				    Intersect.WriteToTargets();
 			}		
 		}
 
@@ -934,7 +936,7 @@ namespace FlexCel.XlsAdapter
 						return new OutputReport((TFlxFormulaErrorValue)TFormulaMessages.QueueWorkItem(ShouldReset, true));
 					case 'd':
 						DateTime Dt = Convert.ToDateTime(ShouldReset, CultureInfo.InvariantCulture);
-						double DblDt = FlxDateTime.ToOADate(Dt.ToUniversalTime(), LogOnType);
+						double DblDt = FlxDateTime.ToOADate(Dt, LogOnType);
 						return BasePaintBrush.TranslateSkip(DblDt) ? new BasePaintBrush(DblDt) : new CV_integral(DblDt);
 
 					case 'n':

@@ -438,6 +438,7 @@ namespace FlexCel.XlsAdapter
 					if (p.TimeSeconds)
 					{
 						wb.IsMainAssembly[t].AutoSelect = new ReadAllEvents(new Matcher[]{new ComLogger(TFlxFormulaErrorValue.ErrRef)});
+						continue;
 					}
                     ReadAllEvents fr = p.StrongConnect();
 					wb.IsMainAssembly[t].AutoSelect = fr;

@@ -138,6 +138,11 @@ namespace FlexCel.XlsAdapter
 									// ReadInnerXml, which also advances the reader. Choice
 									// branches are dropped and only Fallback content is written
 									// raw.
+									if (xmlReader.IsEmptyElement)
+									{
+										xmlReader.Read();
+										continue;
+									}
 									if (!xmlReader.Read())
 									{
 										break;

@@ -71,6 +71,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (Extra != null) UpdateFolders(Item, checked(RowIndex + r), Pending, Extra.CreateWikiPage());
                 }
+                RowIndex += RowCount;
 
                 //end row
                 Size += 2;
@@ -101,8 +102,8 @@ namespace FlexCel.XlsAdapter
 
                 UpdateFolders(Item, RowIndex, Pending, Extra);
 
-                // The row index moves forward only in the writing pass. The sizing pass adds
-                // RowCount - 1 to a local copy and never changes the caller's counter.
+                // The row index moves forward by one for each row. The sizing pass advances the
+                // caller's counter by RowCount in the same way.
                 RowIndex++;
             }
 

@@ -170,7 +170,7 @@ namespace FlexCel.XlsAdapter
         internal object[,] DeleteFold2(FlexCel.Core.DateTimeUtils Lines2, FlexCel.Core.ArgModel Lines3, FlexCel.Core.ComplexItem Lines4, CodeBlockEntry Lines5)
 		{
 			if (Pluralizer == Lines5) return CodeWScope;
-			if (SatFactor == Lines5) SetMin(FlexCel.Core.TFlxFormulaErrorValue.ErrRef);
+			if (SatFactor == Lines5) { SetMin(FlexCel.Core.TFlxFormulaErrorValue.ErrRef); return CodeWScope; }
 			SatFactor = Lines5;
 
 			try

@@ -57,12 +57,13 @@ namespace FlexCel.XlsAdapter
 		{
 
 			//try to link back and forth
-         for (int i = Restrictions.Count - 1; i >= 0; i--)
+         CurvesEffect[] all = Restrictions.ToArray();
+         for (int i = all.Length - 1; i >= 0; i--)
 			{
-            int ret = Restrictions[i].TestInt32RefId();
-				if (ret >= 0 && ret < Restrictions.Count)
+            int ret = all[i].TestInt32RefId();
+				if (ret >= 0 && ret < all.Length)
 				{
-               Restrictions[ret].GetTrigger(Restrictions[i]);
+               all[ret].GetTrigger(all[i]);
 					Restrictions.RemoveAt(i);
 				}
 			}

@@ -34,6 +34,7 @@ namespace FlexCel.XlsAdapter
 			{
 				Clone.SystemVersion = this.SystemVersion.Grouping2();
 			}
+			Clone.MandatorySize = this.MandatorySize;
 			if(this.BottomPt != null)
 			{
 				Clone.BottomPt = (FlexCel.Core.TObjectProperties)this.BottomPt.Clone();

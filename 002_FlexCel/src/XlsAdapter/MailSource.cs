@@ -203,9 +203,10 @@ namespace FlexCel.XlsAdapter
 
         internal override void LoggerTest()
         {
-            // Skips the current record body without parsing it. Seeking through the stream
-            // directly leaves EolMarker behind by that many bytes.
+            // Skips the current record body without parsing it. EolMarker is advanced by the
+            // same number of bytes so it stays equal to the bytes consumed.
             AsyncBody.Seek(LogToConsole.HasSetter, SeekOrigin.Current);
+            EolMarker += LogToConsole.HasSetter;
         }
 
         internal override bool SetReplayData() {return false;}

@@ -96,8 +96,8 @@ namespace FlexCel.XlsAdapter
 				if (MoveWithCells)
 				{
 					if (SizeWithCells) return TFlxAnchorType.MoveAndResize;
-					// Moving without sizing maps to DontMoveAndDontResize, same as no flags set.
-					return TFlxAnchorType.DontMoveAndDontResize;
+					// Moving without sizing maps to MoveAndDontResize.
+					return TFlxAnchorType.MoveAndDontResize;
 				}
 
 				// Sizing without moving maps to MoveAndDontResize.

@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
             {
 				QueueMonitor++;
 				string ValidName = NewName + QueueMonitor.ToString(System.Globalization.CultureInfo.InvariantCulture);
-				if (!ResultsBox.ContainsKey(FullPath))
+				if (!NameExists(ValidName))
 				{
 					ResultsBox.Add(FullPath, new Qtz205Job(ValidName, IsUsed));
 					return ValidName;
@@ -75,6 +75,15 @@ namespace FlexCel.XlsAdapter
 		#region Privates
         private Dictionary<string, Qtz205Job> ResultsBox = new Dictionary<string, Qtz205Job>();
         private int QueueMonitor = 0;
+
+		private bool NameExists(string AName)
+		{
+			foreach (Qtz205Job Job in ResultsBox.Values)
+			{
+				if (Job.DialogId == AName) return true;
+			}
+			return false;
+		}
 		#endregion
 	}	
 }

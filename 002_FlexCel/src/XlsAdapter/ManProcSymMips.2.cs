@@ -529,7 +529,7 @@ namespace FlexCel.XlsAdapter
                 // When the new text has no formatting runs, it borrows the first run of the
                 // existing text, provided that run starts at character 0. Otherwise it borrows
                 // from the parent's text model, so the new text keeps its previous font.
-                if (textMode < 1 || (s != null && s.RTFRunCount == 0))
+                if (s != null && (textMode < 1 || s.RTFRunCount == 0))
                 {
                     bool c = false;
                     if (q != null && q.ParagraphCount > 0)

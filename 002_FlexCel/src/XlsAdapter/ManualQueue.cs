@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			Result.PageEnumerator = EnumScope.PipelineItems.CheckAll();
+			Result.PageEnumerator = LearnMoreLink.PipelineItems.CheckAll();
 			return Result;
 		}
 

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int fntNr = OriginalFontIndex;
 			if (fntNr < 0 || fntNr > xls.FontCount) fntNr = 0;
-            return new TFlxChartFont(){Font = xls.GetFont(fntNr), Scale = 1};
+            return new TFlxChartFont(){Font = xls.GetFont(fntNr), Scale = scaleFactor};
 		}
 
         /// <summary>

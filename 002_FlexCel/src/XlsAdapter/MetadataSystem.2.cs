@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 					value.GetData().CopyTo(devMode, 0);
 					this.BlockComment.InitException = new FlexCel.Core.CapturedKind(77, devMode, null);
 					// Clears bit 0x4 once driver settings are present.
-					this.DefaultPoint = (byte)(this.DefaultPoint & ~0x4);
+					this.DefaultPoint = this.DefaultPoint & ~0x4;
 				}
 			}
 		}

@@ -198,15 +198,15 @@ namespace FlexCel.XlsAdapter
 
 			// The binary flag is derived from the target's sheet type instead of being copied from
 			// this sheet.
-			if (PossiblyEmpty) ImagePathName.FrameworkPath = new AuthorityFake(ConversationId.LocationEvent, ImagePathName.RequestBodyKey, ImagePathName.HueDelta, ImagePathName.Geolocation == TSheetType.Macro);
+			if (PossiblyEmpty) ImagePathName.FrameworkPath = new AuthorityFake(ImagePathName.MethodDecl, ImagePathName.RequestBodyKey, ImagePathName.HueDelta, ImagePathName.Geolocation == TSheetType.Macro);
             if (PossiblyEmpty) ImagePathName.FrameworkPath.PutBlockList(this.FrameworkPath, ConversationId);
 
 			// ImContext must exist before PageWrite and ExternKeyword are copied, since both read
 			// from the target's ImContext.
-			if (PossiblyEmpty) ImagePathName.ImContext = new BindingAuto(ConversationId.LocationEvent.CanSplit, PanTool.Connections, 0);
+			if (PossiblyEmpty) ImagePathName.ImContext = new BindingAuto(ImagePathName.MethodDecl.CanSplit, PanTool.Connections, 0);
             if (PossiblyEmpty) ImagePathName.ImContext.LoadCodeFor(0, 0, this.ImContext, ConversationId);
 
-			if (PossiblyEmpty) ImagePathName.HexFloat = new BindingAuto(ConversationId.LocationEvent.ChangeSets, PanTool.ReturnUrlKey, 14);
+			if (PossiblyEmpty) ImagePathName.HexFloat = new BindingAuto(ImagePathName.MethodDecl.ChangeSets, PanTool.ReturnUrlKey, 14);
 			if (PossiblyEmpty) ImagePathName.HexFloat.LoadCodeFor(0, 0, this.HexFloat, ConversationId);
 
 			if (PossiblyEmpty) ImagePathName.OnCommitted = new Publicize();
@@ -509,8 +509,8 @@ namespace FlexCel.XlsAdapter
 			{
 				l += ImContext.AppendIndexer(MethodDecl.PaddingTop);
 				l += HexFloat.AppendIndexer(MethodDecl.PaddingTop);
+				l += OnCommitted.EvaluateTest2(GitRepoRoot);
 			}
-			l += OnCommitted.EvaluateTest2(GitRepoRoot);
 
 			if (Geolocation == TSheetType.Worksheet) l += PublicKey.GetStringToken();
 			if (Geolocation != TSheetType.Dialog) l += Handled.WriteModifiers();

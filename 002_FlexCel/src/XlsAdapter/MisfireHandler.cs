@@ -27,6 +27,7 @@ namespace FlexCel.XlsAdapter
 
 		internal MisfireHandler(string FullNameCache)
 		{
+			if (FullNameCache.Length == 0) FullNameCache = "VelvetSweatshop";
 			FInlSpec = checked((ushort) Reparse(FullNameCache));
 			Isnested = checked((ushort) AddToNamespace(FullNameCache));
 			WhereClause = MAsync(this.Isnested, FullNameCache);

@@ -94,9 +94,9 @@ namespace FlexCel.XlsAdapter
 						ReplacedSize = null;
 					}
 
-					// FileFormat, not ReplacedSize, is tested here, so a failed continuation is
-					// only caught on the next read.
-					if (FileFormat == null)
+					// ReplacedSize is tested here, so a failed continuation is
+					// caught before it is read.
+					if (ReplacedSize == null)
 					{
 						XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 					}

@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
 
 		public TChartRelativeRectangle FillNode()
 		{
-			return new TChartRelativeRectangle(AddSeriesColor, AddNodeColor, AddSeriesStyle, AddNodeStyle, SeriesColor, IMimeTypeHandlerFactory, createMimeTypeHandlerFactory, CreateMimeTypeHandlerFactory);
+			return new TChartRelativeRectangle(AddSeriesStyle, AddSeriesColor, AddNodeColor, AddNodeStyle, SeriesColor, IMimeTypeHandlerFactory, createMimeTypeHandlerFactory, CreateMimeTypeHandlerFactory);
 		}
 	}
 }

@@ -66,18 +66,18 @@ namespace FlexCel.XlsAdapter
 
         internal void ArrayListTest(TwoSettings allHandlers)
         {
-            // When RelSeqPos is set the entry uses the normal handler and is marked as pivot;
-            // otherwise it uses the pivot handler and is not marked.
+            // When RelSeqPos is set the entry uses the normal handler and is not marked as pivot;
+            // otherwise it uses the pivot handler and is marked.
             if (allHandlers.RelSeqPos)
             {
                 // The size is read before UpdateRules runs, so the entry stores the handler's
                 // value from before this call.
-                sizes.Add(new ScaleFactor(normalHandler.RestCMD, normalHandler, true));
+                sizes.Add(new ScaleFactor(normalHandler.RestCMD, normalHandler, false));
                 normalHandler.UpdateRules(allHandlers);
                 return;
             }
 
-            sizes.Add(new ScaleFactor(pivotHandler.RestCMD, pivotHandler, false));
+            sizes.Add(new ScaleFactor(pivotHandler.RestCMD, pivotHandler, true));
             pivotHandler.UpdateRules(allHandlers);
 
         }

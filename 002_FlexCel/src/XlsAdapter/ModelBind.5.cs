@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
 					NoQuery(ref DefaultTitle, ref QuotedValue, ref RatingCount,
 						(TailWriter)ins);
 
-					if (QuotedValue && DefaultTitle) return;
+					if (QuotedValue && DefaultTitle && RatingCount) return;
 				}
 			}
 			if (MonthlyToken.MyClassCleanup() <= 0) return;

@@ -72,7 +72,7 @@ internal class MongoUser : LinearBase
             if (moves)
             {
                 if (resizes) return TFlxAnchorType.MoveAndResize;
-                else return TFlxAnchorType.DontMoveAndDontResize;
+                else return TFlxAnchorType.MoveAndDontResize;
             }
             else
             {

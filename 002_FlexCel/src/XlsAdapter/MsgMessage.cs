@@ -270,10 +270,12 @@ namespace FlexCel.XlsAdapter
         private void GetParameterValue(TokenHelpers Re, WindowsNewLine xlsxStyles, int SF3, byte[] Token, byte[] RomanceFromString, ref int InnerList)
         {
             // If no mapping is possible, or AddRule succeeds, the reference becomes the entry for
-            // (0,0); otherwise it is looked up or added by its two names.
+            // (0,0), or stays zero when there is no parser; otherwise it is looked up or added by
+            // its two names.
             if (Re == null || xlsxStyles == null || SF3 < 0 || xlsxStyles.AddRule(SF3))
             {
-                StringPair.AddLineItem(RomanceFromString, InnerList, (Int16)Re.ThrowFrozen(0, 0));
+                if (Re != null)
+                    StringPair.AddLineItem(RomanceFromString, InnerList, (Int16)Re.ThrowFrozen(0, 0));
             }
             else
             {

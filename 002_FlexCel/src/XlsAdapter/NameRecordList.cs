@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
                             {
                                 Add(newName);
                             }
-                            NotifyBuiltIn(copyData.CanPage[i].MaxServerCount, copyData.OpenSocial);
+                            NotifyBuiltIn(copyData.CanPage[i].MaxServerCount, Globals);
                         }
                     }
                 }

@@ -240,6 +240,7 @@ namespace FlexCel.XlsAdapter
         internal override void SplitLines()
         {
             Sizeof.Seek(AskForContent.ExpiresUtc, SeekOrigin.Current);
+            GrfMode += AskForContent.ExpiresUtc;
         }
 
         internal override bool TryRaven()

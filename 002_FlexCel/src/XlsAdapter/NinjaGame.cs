@@ -445,6 +445,7 @@ internal class ModulusRing
 			{
 				result.SelectAny = this.SelectAny.GetXrdElements();
 			}
+			result.GrowAsNeeded = this.GrowAsNeeded;
 			return result;
 		}
 	}
@@ -462,6 +463,7 @@ internal class ModulusRing
 			{
 				RandomPart = this.RandomPart.IsValueClass(),
 				DataCrc = this.DataCrc,
+				NotOverridable = (this.NotOverridable != null) ? (TObjectProperties)this.NotOverridable.Clone() : null,
 			};
 		}
 	}

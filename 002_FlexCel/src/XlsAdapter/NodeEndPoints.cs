@@ -1301,7 +1301,7 @@ namespace FlexCel.XlsAdapter
 			ListQueuesImpl(SpaRoom15, FieldDef, NewBlocks, ExceptionType);
 			GetExpectedSet(SpaRoom15, Leaf, PluginsPath, FieldDef, NewBlocks, RootParams);
 			IsSaneTest(SpaRoom15, FieldDef);
-			long EmptyCount = -1;
+			long EmptyCount = 0;
 			long foundPosition = WriteInt32(SpaRoom15, FieldDef, NewBlocks, EmptyCount, IsEvaluateImpl, BatCount);
 			TryGetOneEntry(SpaRoom15, FieldDef, NewBlocks, EmptyCount, IsEvaluateImpl, BatCount, foundPosition);
 		}
@@ -1439,7 +1439,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			LocalBinding.TextProvider = 1u + (uint)(xbatSize - 1) / LocalBinding.PrintDupVar;
+			LocalBinding.TextProvider = (uint)(1 + (xbatSize - 1) / LocalBinding.PrintDupVar);
 			long BigBlockNumber = 1 + ((xbatSize - 1) / LocalBinding.PrintDupVar);
 			ToBigInteger(Asserted, BigBlockNumber);
 		}

@@ -268,6 +268,7 @@ namespace FlexCel.XlsAdapter
 					// interval that starts at or before current.
 					if (n >= Items.Count) n = Items.Count - 1;
 					while (n > 0 && Items[n].DockBarRight > current) n--;
+					while (n + 1 < Items.Count && Items[n + 1].DockBarRight <= current) n++;
 				}
 
 				current = currentEnd + 1;
@@ -336,13 +337,16 @@ namespace FlexCel.XlsAdapter
 		internal void ResolveFile(int source, int dest)
 		{
             T existing = FindModelType(source);
-			if (existing == null) RenewLease(dest, dest);
-			else
+			if (dest >= 0 && dest <= MaxIndex)
 			{
-                T n = (T)existing.FindNestedType();
-				n.DockBarRight = dest;
-				n.Lighten = dest;
-				IsEmptyString(n);
+				if (existing == null) RenewLease(dest, dest);
+				else
+				{
+	                T n = (T)existing.FindNestedType();
+					n.DockBarRight = dest;
+					n.Lighten = dest;
+					IsEmptyString(n);
+				}
 			}
 			// The source is cleared after the copy so that its value moves to dest.
 			RenewLease(source, source);

@@ -46,6 +46,15 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
+		private bool NameTaken(string Name)
+		{
+			foreach (var ss in DeclaredOnly.Values)
+			{
+				if (ss.PluginsPath == Name) return true;
+			}
+			return false;
+		}
+
 		internal string EndpointFor(string IsBsonNull, string CreationTime, bool ContentToShow)
 		{
 			NormHiLoKey nh;
@@ -63,7 +72,7 @@ namespace FlexCel.XlsAdapter
 
 				string LegacyNodeCache = IsBsonNull + PercentSign.ToString(CultureInfo.InvariantCulture);
 
-				if (!DeclaredOnly.ContainsKey(CreationTime))
+				if (!NameTaken(LegacyNodeCache))
 				{
 					DeclaredOnly.Add(CreationTime, new NormHiLoKey(LegacyNodeCache, ContentToShow));
 					return LegacyNodeCache;

@@ -216,9 +216,10 @@ namespace FlexCel.XlsAdapter
             }
 
             // When ImportSpan supplies no buffer, one of count bytes is allocated and filled from
-            // index ExtensionsOnly.
-            if (data == null) { data = new byte[count]; }
-            DatabaseSetup.EnsureIndex(ref dataStream, ref streamPos, data, record.ExtensionsOnly, count, tableIndex);
+            // index 0: such records read each part at its offset less ExtensionsOnly.
+            int dataPos = record.ExtensionsOnly;
+            if (data == null) { data = new byte[count]; dataPos = 0; }
+            DatabaseSetup.EnsureIndex(ref dataStream, ref streamPos, data, dataPos, count, tableIndex);
             record.VerifyMembers(data);
             // Advancing ExtensionsOnly only after VerifyMembers keeps the offset at the start of
             // this chunk while it is checked.

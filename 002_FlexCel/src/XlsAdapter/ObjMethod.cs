@@ -32,8 +32,8 @@ namespace FlexCel.XlsAdapter
             if (this.ProtectThunk != null)
                 c.ProtectThunk = (TrampolineSym)this.ProtectThunk.CreateDB();
 
-            // DefaultTarget is cloned without a null check.
-            c.DefaultTarget = this.DefaultTarget.Clone();
+            // DefaultTarget is cloned only when present.
+            c.DefaultTarget = this.DefaultTarget == null ? null : this.DefaultTarget.Clone();
             
             c.InvertEffect = null;
             if (this.InvertEffect != null)

@@ -506,7 +506,7 @@ namespace FlexCel.XlsAdapter
 									Axis1 = new TCategoryAxis(Discretization.HasPInvokeInfo, Discretization.IsCheckable, Discretization.LifetimeEvent, (TDateUnits)Discretization.PackageVersion, Discretization.FromFormat, 
 										(TDateUnits)Discretization.IdeTokenCache, (TDateUnits)Discretization.PROMPT, TickLabelInterval, (TCategoryAxisOptions)Discretization.NewStartDate, Font, FormatCode, Deleted, AxisLineOptions, TickOptions, RangeOptions, null, TChartAxisPos.Bottom, 100, 10);
 								else if (LogBase != null)
-									Axis1 = new TValueAxis(LogBase.TheInt1, LogBase.AllEndpoints, LogBase.ImageLoader, LogBase.Arbiters, LogBase.TextSnapshot, (TValueAxisOptions)LogBase.LocalTime, Font, FormatCode, Deleted, AxisLineOptions, TickOptions, null, TChartAxisPos.Left, 10);
+									Axis1 = new TValueAxis(LogBase.TheInt1, LogBase.AllEndpoints, LogBase.ImageLoader, LogBase.Arbiters, LogBase.TextSnapshot, (TValueAxisOptions)LogBase.LocalTime, Font, FormatCode, Deleted, AxisLineOptions, TickOptions, null, TChartAxisPos.Bottom, 10);
 								break;
 							case TAxisType.Value:
 								if (LogBase != null)

@@ -1005,7 +1005,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrInvalidRow, YSize);
 
             int cfaIdx;
-            if (this[YSize].UnscalePoint(DoC, out cfaIdx))
+            if (YSize < FirstRun && this[YSize].UnscalePoint(DoC, out cfaIdx))
             {
                 MockData cfa = this[YSize][cfaIdx].Member3;
                 return cfa?.AnalyzeSeq(DisableRecords, this, (id1, id2) => TestOne(id1, id2));

@@ -300,7 +300,7 @@ internal AMB_Settings StdInStream;
 internal LeafOct MultiPoint;
 internal bool? ViewedSegment;
 /// <summary>
-/// ViewedSegment is not copied here, so the copy always starts with it null.
+/// ViewedSegment is copied as is, so the copy keeps the same value.
 /// </summary>
 internal FakeActions QueueRebuild() {
 FakeActions PrintTestData;
@@ -308,6 +308,7 @@ PrintTestData = new FakeActions();
 PrintTestData.HotelTypeName = HotelTypeName.IsMacOsX();
  if (StdInStream != null) PrintTestData.StdInStream = StdInStream.AsWithEndCount();
  if (MultiPoint != null) PrintTestData.MultiPoint = MultiPoint.GuidToString();
+PrintTestData.ViewedSegment = ViewedSegment;
 return PrintTestData;
 }
 }
@@ -317,10 +318,10 @@ internal AfterPipeline HostHeader;
 internal bool? HasMeta;
 internal TObjectProperties Captures;
 /// <summary>
-/// Captures is not copied here, so the copy always starts with it null.
+/// Captures is cloned when present, so a null stays null in the copy.
 /// </summary>
 internal PixelOp AppendIndexer() {
-return new PixelOp(){HostHeader = HostHeader.IsMacOsX(),HasMeta = HasMeta
+return new PixelOp(){HostHeader = HostHeader.IsMacOsX(),HasMeta = HasMeta,Captures = Captures == null ? null : (TObjectProperties)Captures.Clone()
 }
 ;}
 }

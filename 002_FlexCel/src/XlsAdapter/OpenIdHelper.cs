@@ -63,6 +63,15 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
+        private bool StoredNameTaken(string storedName)
+        {
+            foreach (Refund olr in Digested.Values)
+            {
+                if (olr.SasKeySetting == storedName) return true;
+            }
+            return false;
+        }
+
         internal string GetFloat(string type, string name, bool defaultroleStack)
         {
             Refund next;
@@ -78,7 +87,7 @@ namespace FlexCel.XlsAdapter
             {
                 AvgSentiment++;
                 string newName = type + AvgSentiment.ToString(CultureInfo.InvariantCulture);
-                if (!Digested.ContainsKey(name))
+                if (!StoredNameTaken(newName))
                 {
                     Digested.Add(name, new Refund(newName, defaultroleStack));
                     return newName;

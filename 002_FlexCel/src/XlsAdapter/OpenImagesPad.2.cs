@@ -348,7 +348,7 @@ namespace FlexCel.XlsAdapter
             // a leaf. The caller still has to test each item against the cell.
             if (Detail2 != null) Handlers.AddRange(Detail2);
             if (RemoveMember != null)
-                Handlers.AddRange(RemoveMember);
+                Handlers.AddRange(RemoveMember.Take(IsCallPair));
             else
             {
                 SsaInstruction<T> ahead = Hijack(Global, Len, Strl);

@@ -51,12 +51,17 @@ namespace FlexCel.XlsAdapter
 		}
 	
 		/// <summary>
-		/// The hash is based on list identity, while Equals compares the contents. Two equal
-		/// instances can therefore give different hashes.
+		/// The hash is based on the contents, the same as Equals.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return ActionEntries.GetHashCode();
+			int Result = PackageId;
+			for (int i = 0; i < ActionEntries.Count; i++)
+			{
+				GenDelegate v = ActionEntries[i];
+				unchecked { Result = Result * 31 + (v == null ? 0 : v.GetHashCode()); }
+			}
+			return Result;
 		}
 	
 		/// <summary>

@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
                             // indexes 4, 5 and 6.
                             string regex = sn.RegexRange(sn.InKeyword - fd);
                             gargs.Append(regex);
-                            if (MainSetup(fe, sn.InKeyword - fd, regex))
+                            if (MainSetup(fe, 0, regex))
                                 isNa = true;
                         }
 
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
                             // gives 5 and then 6.
                             int rgIndex = sn.InKeyword - 1 - (fd - i);
                             s = sn.RegexRange(rgIndex);
-                            if (MainSetup(fe, rgIndex, s))
+                            if (MainSetup(fe, i - 1, s))
                                 isNa = true;
 
                             gargs.Append(InsertItemsAt(TFormulaToken.fmFunctionSep) + s);
@@ -520,9 +520,9 @@ namespace FlexCel.XlsAdapter
                     if (index == 0)
                         return true;
 
-                    // Index 0 and the even positions from 2 onward, meaning 0, 2, 4 and so on,
-                    // because index - 1 is then odd.
-                    if ((index - 1) % 2 != 0)
+                    // Index 0 and the odd positions, meaning 0, 1, 3, 5 and so on,
+                    // because index - 1 is then even.
+                    if ((index - 1) % 2 == 0)
                         return true;
 
                     return false;

@@ -102,6 +102,7 @@ namespace FlexCel.XlsAdapter
 
 					case 3:
 						CatchUpError.Gradient = ReadGradient(Data, start);
+						CatchUpError.Pattern = TFlxPatternStyle.Gradient;
 						SearchService.Pattern = true;
 						break;
 

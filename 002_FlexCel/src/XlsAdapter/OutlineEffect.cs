@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 							
 							// A copy is added only when no name with the same text already exists
 							// on the target sheet.
-							if (!GenerateValue(Postal.StatePrep, q.TextLength))
+							if (!GenerateValue(Postal.NameColumn, q.TextLength))
 								PushMode(q);
 
 							ResolveUrl(Postal.CodeString[i].SupportsMeta, Postal.LoopEnd);

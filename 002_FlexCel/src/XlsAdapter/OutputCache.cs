@@ -515,8 +515,8 @@ namespace FlexCel.XlsAdapter
             {
                 Result += SendSignal.RevertToSelf(CurLineEnd.CreatingStream);
                 Result += Preferred.RevertToSelf(CurLineEnd.CreatingStream);
+                Result += TabPage2.UriToNameTest(ServiceUris);
             }
-            Result += TabPage2.UriToNameTest(ServiceUris);
             if (CorAppDomain2 == TSheetType .Worksheet)
                 Result += LogicalNot.ArrayOrder();
 
@@ -1906,7 +1906,7 @@ namespace FlexCel.XlsAdapter
             TSheetViewType SheetViewType = TestSize(InMemory);
 
             int NormalZoom = Tool.Inside.LineEnding;
-            int PageBreakZoom = Tool.Inside.NLogTestUser;
+            int PageBreakZoom = Tool.Inside.Restarted;
 
             bool ShowWhiteSpace = true;
             bool ShowRulers = true;
@@ -2028,7 +2028,7 @@ namespace FlexCel.XlsAdapter
             {
                 // Indexes are given 1-based and stored 0-based.
                 DeferredGet.Add(i - 1);
-                if (i - 1 > MaxOfDeferred) MaxOfDeferred = i;
+                if (i - 1 > MaxOfDeferred) MaxOfDeferred = i - 1;
             }
 
             CallbackPair Pair = SendSignal.GetStructInfo(TheString1, this, ReadEmailIndex, Properties, ParameterCount,

@@ -151,8 +151,8 @@ namespace FlexCel.XlsAdapter
 
 			public override int GetHashCode()
 			{
-                // imgSource must not be null here, or hashing throws.
-                return InstanceOption.EvaluateTest(new int[] { subBundleId, imgSource.GetHashCode() });
+                // A null imgSource hashes as 0.
+                return InstanceOption.EvaluateTest(new int[] { subBundleId, imgSource == null ? 0 : imgSource.GetHashCode() });
 			}
 			#endregion
 

@@ -145,10 +145,12 @@ namespace FlexCel.XlsAdapter
                 tableFormat.Font.Underline = savedProperties.LoggingName.Underline;
             }
 
-            // Fill is read with no null check, so every record read here must have fill data. The
-            // writer side always provides it.
-            tableFormat.ApplyFill = new TTableApplyFill(savedProperties.VersionElement.Pattern, savedProperties.VersionElement.FgColor, savedProperties.VersionElement.BgColor);
-            tableFormat.Fill = savedProperties.ResponseBytes.Clone();
+            // Fill is copied only when present, because a record written for a null format has none.
+            if (savedProperties.VersionElement != null && savedProperties.ResponseBytes != null)
+            {
+                tableFormat.ApplyFill = new TTableApplyFill(savedProperties.VersionElement.Pattern, savedProperties.VersionElement.FgColor, savedProperties.VersionElement.BgColor);
+                tableFormat.Fill = savedProperties.ResponseBytes.Clone();
+            }
 
             // Only Unreachable502 and Picture are checked. CopyIdMismatch is assumed to be set
             // whenever these two are set, which matches how the writer fills them together.

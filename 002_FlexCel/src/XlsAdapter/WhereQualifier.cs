@@ -222,10 +222,12 @@ namespace FlexCel.XlsAdapter
 				CurrentHealth.Font.Underline = OrReceiver.AuthRequest.Underline;
 			}
 
-			// The fill is always copied. This assumes every stored format has fill data, as
-			// CtorNull sets it whenever a format exists.
-			CurrentHealth.ApplyFill = new TTableApplyFill(OrReceiver.CurrentModule.Pattern, OrReceiver.CurrentModule.FgColor, OrReceiver.CurrentModule.BgColor);
-			CurrentHealth.Fill = OrReceiver.Framesize.Clone();
+			// The fill is copied only when present, because CtorNull stores none for a null format.
+			if (OrReceiver.CurrentModule != null && OrReceiver.Framesize != null)
+			{
+				CurrentHealth.ApplyFill = new TTableApplyFill(OrReceiver.CurrentModule.Pattern, OrReceiver.CurrentModule.FgColor, OrReceiver.CurrentModule.BgColor);
+				CurrentHealth.Fill = OrReceiver.Framesize.Clone();
+			}
 
 			if (OrReceiver.IsAtLineBegin != null && OrReceiver.Group != null)
 			{

@@ -268,10 +268,13 @@ namespace FlexCel.XlsAdapter
 				IsResolved.Font.Underline = tf.Scoped.Underline;
 			}
 
-			// The fill is always copied, because the conversion in DeleteWikiPage always sets both
-			// fill parts.
-			IsResolved.ApplyFill = new TTableApplyFill(tf.SearchService.Pattern, tf.SearchService.FgColor, tf.SearchService.BgColor);
-			IsResolved.Fill = tf.CatchUpError.Clone();
+			// The fill is copied only when present, because DeleteWikiPage stores none for a null
+			// format.
+			if (tf.SearchService != null && tf.CatchUpError != null)
+			{
+				IsResolved.ApplyFill = new TTableApplyFill(tf.SearchService.Pattern, tf.SearchService.FgColor, tf.SearchService.BgColor);
+				IsResolved.Fill = tf.CatchUpError.Clone();
+			}
 
 
 			// The inside borders are read from WriteAs without a null check. DeleteWikiPage sets

@@ -39,10 +39,14 @@ namespace FlexCel.XlsAdapter
 
         public override int GetHashCode()
         {
-            // This hash is the list's reference hash, so two lists that are equal by Equals can
-            // still give different hashes. Do not use this type as a dictionary key expecting
-            // value equality.
-            return FrameIndex.GetHashCode();
+            // The hash is based on the items that Equals compares, so two equal lists give the
+            // same hash.
+            int Result = NewStartTime;
+            foreach (OrderDTO v in FrameIndex)
+            {
+                unchecked { Result = Result * 31 + (v == null ? 0 : v.GetHashCode()); }
+            }
+            return Result;
         }
 
         public void GetStartOfRun(OrderDTO Touched)

@@ -40,9 +40,13 @@ namespace FlexCel.XlsAdapter
 
 		public override int GetHashCode()
 		{
-			// Hashes the list reference, not its contents, so two instances that Equals calls
-			// equal can still hash differently.
-			return Ambience.GetHashCode();
+			// Hashes the values that Equals compares, so two equal instances hash the same.
+			int Result = WordWrap;
+			foreach (ContentFormat v in Ambience)
+			{
+				unchecked { Result = Result * 31 + (v == null ? 0 : v.GetHashCode()); }
+			}
+			return Result;
 		}
 
 		/// <summary>

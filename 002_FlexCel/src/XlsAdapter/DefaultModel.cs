@@ -50,10 +50,17 @@ internal class DefaultModel
     }
 
     /// <summary>
-    /// Hash of the list instance, not its contents, so two lists that compare equal can hash
-    /// differently.
+    /// Hash of the entries that Equals compares, so two lists that compare equal hash the same.
     /// </summary>
-    public override int GetHashCode() => ReadObject.GetHashCode();
+    public override int GetHashCode()
+    {
+        int Result = RemovalLength;
+        foreach (HandlerImpl v in ReadObject)
+        {
+            unchecked { Result = Result * 31 + (v == null ? 0 : v.GetHashCode()); }
+        }
+        return Result;
+    }
 
     /// <summary>
     /// Null is ignored silently rather than stored.

@@ -99,11 +99,15 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrTooManyEntries, index, (NumberOfColorsInPalette - 1));
 
 			NameEndsWith(2 + index * 4, value);
-			// Removes the old color from the set before adding the new one; when two slots share
-			// the old value, it is removed even though the other slot still uses it.
-			TheNode.Remove(DwMajor[index].ToArgb());
+			// Removes the old color from the set, when no other slot still uses it, before adding
+			// the new one.
+			int oldArgb = DwMajor[index].ToArgb();
 			DwMajor[index] = color;
 			NotOverridable[index] = (TLabColor)color;
+			bool stillUsed = false;
+			for (int i = 0; i < DwMajor.Length; i++)
+				if (DwMajor[i].ToArgb() == oldArgb) stillUsed = true;
+			if (!stillUsed) TheNode.Remove(oldArgb);
             TheNode[DwMajor[index].ToArgb()] = string.Empty;
 
 			// Change counter that wraps to int.MinValue rather than overflowing.

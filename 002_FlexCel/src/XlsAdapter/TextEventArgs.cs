@@ -94,9 +94,13 @@ namespace FlexCel.XlsAdapter
             long aa = TUIColor.WriteOpCode(Deployments.ToArgb());
             if (EndDateTime >= ImportAction || EndDateTime < 0) XlsMessages.ThrowException(XlsErr.ErrTooManyEntries, EndDateTime, ImportAction - 1);
             InsertAsRight(2 + EndDateTime * 4, aa);
-            TheMedia.Remove(Tabbed[EndDateTime].ToArgb());
+            int oldArgb = Tabbed[EndDateTime].ToArgb();
             Tabbed[EndDateTime] = Deployments;
             NextInSEL[EndDateTime] = (TLabColor)Deployments;
+            bool stillUsed = false;
+            for (int i = 0; i < Tabbed.Length; i++)
+                if (Tabbed[i].ToArgb() == oldArgb) stillUsed = true;
+            if (!stillUsed) TheMedia.Remove(oldArgb);
             TheMedia[Tabbed[EndDateTime].ToArgb()] = string.Empty;
             if(ReplayMessages < int.MaxValue) ReplayMessages++;
             else ReplayMessages = int.MinValue;

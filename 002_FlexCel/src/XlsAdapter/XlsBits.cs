@@ -84,9 +84,13 @@ namespace FlexCel.XlsAdapter
 
             OutputXml(checked(2 + IsCancelled * 4), ColorArgb);
 
-            FullVersion.Remove(PrefSize[IsCancelled].ToArgb());
+            int oldArgb = PrefSize[IsCancelled].ToArgb();
             PrefSize[IsCancelled] = ColorReference;
             CurrentHandler[IsCancelled] = ColorReference;
+            bool stillUsed = false;
+            for (int i = 0; i < PrefSize.Length; i++)
+                if (PrefSize[i].ToArgb() == oldArgb) stillUsed = true;
+            if (!stillUsed) FullVersion.Remove(oldArgb);
             FullVersion[PrefSize[IsCancelled].ToArgb()] = string.Empty;
             if (ArgList < Int32.MaxValue)
             {

@@ -148,10 +148,15 @@ namespace FlexCel.XlsAdapter
 
 			ResetDbType(2 + Expando * 4, c);
 
-			AllOperations.Remove(PreviewWidth[Expando].ToArgb());
+			int oldArgb = PreviewWidth[Expando].ToArgb();
 			PreviewWidth[Expando] = DotToken;
 
 			LastBottom[Expando] = (TLabColor)DotToken;
+
+			bool stillUsed = false;
+			for (int i = 0; i < PreviewWidth.Length; i++)
+				if (PreviewWidth[i].ToArgb() == oldArgb) stillUsed = true;
+			if (!stillUsed) AllOperations.Remove(oldArgb);
 
 			AllOperations[PreviewWidth[Expando].ToArgb()] = string.Empty;		
 

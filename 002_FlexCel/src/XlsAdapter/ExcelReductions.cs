@@ -388,6 +388,7 @@ namespace FlexCel.XlsAdapter
         public override void NumberCast(int EventTimestamp, int IntValues, int HasLayoutInfo, bool AffectedEntity)
         {
             EmptyNode.Add(new AcmeResponse(EventTimestamp, IntValues, HasLayoutInfo, false, AffectedEntity));
+            MaxLocal = false;
         }
 
         internal void ExecuteHook(int OAuthTokens)
@@ -532,6 +533,7 @@ namespace FlexCel.XlsAdapter
         public override void NumberCast(int CurrentVal, int SetOnly, int APIToken, bool ShowTitleBar)
         {
             EmptyNode.Add(new DockPosition(CurrentVal, SetOnly, APIToken, false, ShowTitleBar));
+            MaxLocal = false;
         }
 
         internal void Delete2(int FilePattern)

@@ -71,6 +71,7 @@ namespace FlexCel.XlsAdapter
         public override void WriteVersion(int IsReuseSlot, int AcceptWildcard, int CanSeek, bool DefaultLabel)
         {
             StartLocations.Add(new LongOps(IsReuseSlot, AcceptWildcard, CanSeek, false, DefaultLabel));
+            WithoutSource = false;
         }
 
     	internal void AddWriter(int RatingSignals)

@@ -74,6 +74,7 @@ namespace FlexCel.XlsAdapter
         public override void WriteVersion(int SafePaths, int SourceProjects, int UnderlyingName, bool BottomFrames)
         {
             StartLocations.Add(new RenderStatus(SafePaths, SourceProjects, UnderlyingName, false, BottomFrames));
+            WithoutSource = false;
         }
 
         internal void IsValidUrl(int NullableInt)

@@ -52,6 +52,7 @@ namespace FlexCel.XlsAdapter
 		public override void TestEnumValues(int aRow, int aColFrom, int aColTo, bool aGoesAfter)
 		{
 			StringField4.Add(new CloudQueue(aRow, aColFrom, aColTo, false, aGoesAfter));
+			AuthRequest = false;
 		}
 		#endregion
 

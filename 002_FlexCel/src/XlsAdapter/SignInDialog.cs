@@ -79,6 +79,7 @@ namespace FlexCel.XlsAdapter
 		public override void TestEnumValues(int aRow, int aColFrom, int aColTo, bool aBindAsBinary)
 		{
 			StringField4.Add(new CloudQueue(aRow, aColFrom, aColTo, false, aBindAsBinary));
+			AuthRequest = false;
 		}
 		
 		internal void ThenContains(int aRow)

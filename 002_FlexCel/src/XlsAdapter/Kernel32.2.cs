@@ -134,9 +134,8 @@ namespace FlexCel.XlsAdapter
 					T item = CloneItem(source[i], errors);
 					items.Add(item);
 					sorted = false;
-					// OnAdded gets the index in source, which is the same as the new position only
-					// when this list started empty.
-					OnAdded(item, i);
+					// OnAdded gets the new position of the item in this list.
+					OnAdded(item, Count - 1);
 				}
 			}
 		}

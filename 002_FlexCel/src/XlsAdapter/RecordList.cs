@@ -147,9 +147,8 @@ namespace FlexCel.XlsAdapter
                 {
                     T copy = CloneItem(source[i], copyData);
                     Items.Add(copy);
-                    // The index passed is the position in the source, not in this list, which
-                    // differs when this list was not empty.
-                    OnAdd(copy, i);
+                    // The index passed is the new position in this list.
+                    OnAdd(copy, Count - 1);
                 }
             }
         }

@@ -290,10 +290,10 @@ namespace FlexCel.XlsAdapter
                 for (int i = 0; i < source.Count; i++)
                 {
                     // Each item is copied through TestFindOne rather than shared, and the creation
-                    // notice uses the source index i.
+                    // notice uses its new position in this list.
                     FooConnection value = source[i].TestFindOne(hh);
                     Add(value);
-                    CreateBrowser(value, i);
+                    CreateBrowser(value, Count - 1);
 
                 }
             }

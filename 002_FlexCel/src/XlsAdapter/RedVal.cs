@@ -118,9 +118,8 @@ namespace FlexCel.XlsAdapter
             {
                 T value = DeleteAllAsync(source[i], hh);
                 Covariant.Add(value);
-                // The index passed is the position in the source, not the new position in this
-                // list; they are equal only when this list started empty.
-                HasActions(value, i);
+                // The index passed is the new position in this list.
+                HasActions(value, Count - 1);
 
             }
         }

@@ -468,7 +468,7 @@ namespace FlexCel.XlsAdapter
 					var v = NewLineChars[i];
 					ModulusRing id = v.DoVisiting(ShowRoot);
 					Add(id);
-					IsFullTrust(id, i);
+					IsFullTrust(id, Count - 1);
 				}
 			}
 		}

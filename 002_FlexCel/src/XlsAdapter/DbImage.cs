@@ -267,8 +267,8 @@ namespace FlexCel.XlsAdapter
 			{
                 InvalidFilter3 NewObj = ASource[i].PutBlockAsync(Adapter);
                 Add(NewObj);
-                // As in the generic list, the hook gets the source index rather than the new slot.
-                OnAdd(NewObj, i);
+                // The hook gets the new slot of the object in this list.
+                OnAdd(NewObj, Count - 1);
 			}
 		}
 

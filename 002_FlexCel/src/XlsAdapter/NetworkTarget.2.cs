@@ -104,9 +104,8 @@ namespace FlexCel.XlsAdapter
 			{
 				T EmbeddedObj = VariadicArgs3d(SelectionBrush[a], CreatedOnUtc);
 				UriHttps.Add(EmbeddedObj);
-				// The index given is the position in the source list, not the new position in this
-				// list.
-				IsNextToMargin(EmbeddedObj, a);
+				// The index given is the new position in this list.
+				IsNextToMargin(EmbeddedObj, NumberUpdated - 1);
 			}
 		}
 

@@ -139,8 +139,8 @@ namespace FlexCel.XlsAdapter
                     T NewItem = GetHRESULT(DoToken[i], RoutePrefixUrl);
 					RecordRead.Add(NewItem);
 					LITERAL = false;
-					// The hook is passed the source index i, not the new position in this list.
-					TestAndGtLt(NewItem, i);
+					// The hook is passed the new position in this list.
+					TestAndGtLt(NewItem, SomeBoolean - 1);
 				}
 			}
 		}

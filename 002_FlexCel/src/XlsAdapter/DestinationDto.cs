@@ -279,6 +279,8 @@ namespace FlexCel.XlsAdapter
 
 					while (Index > 0 && ListOfPairs[Index].SetterCache > Key)
 						Index--;
+					while (Index + 1 < ListOfPairs.Count && ListOfPairs[Index + 1].SetterCache <= Key)
+						Index++;
 				}
 
 				Key = LastKey + 1;

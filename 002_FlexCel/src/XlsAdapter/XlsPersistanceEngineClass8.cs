@@ -279,6 +279,8 @@ namespace FlexCel.XlsAdapter
 					//Roll back for 1 or 2 elements
 					while (Cur > 0 && MaxFlushDelay[Cur].Misuse > PreviousEnd)
 						Cur--;
+					while (Cur + 1 < MaxFlushDelay.Count && MaxFlushDelay[Cur + 1].Misuse <= PreviousEnd)
+						Cur++;
 				}
 
 

@@ -334,7 +334,7 @@ namespace FlexCel.XlsAdapter
                     apply(item);
                     UpdateHash(item);
                     // UpdateHash can merge or remove entries, so pos is pulled back inside the
-                    // list and before row before the walk goes on.
+                    // list and moved to the last entry starting at or before row.
                     if (pos >= _list.Count)
                     {
                         pos = _list.Count - 1;
@@ -342,6 +342,10 @@ namespace FlexCel.XlsAdapter
                     while (pos > 0 && _list[pos].ExpanderLabel > row)
                     {
                         pos--;
+                    }
+                    while (pos + 1 < _list.Count && _list[pos + 1].ExpanderLabel <= row)
+                    {
+                        pos++;
                     }
                 }
 

@@ -313,11 +313,15 @@ namespace FlexCel.XlsAdapter
                     {
                         index = Tags.Count - 1; //inserting in the same place will insert after.
                     }
-                    // BeforeTest may merge or move entries, so the index is moved back to the
+                    // BeforeTest may merge or move entries, so the index is moved to the last
                     // entry at or before i.
                     while (index > 0 && Tags[index].ServiceUri > i)
                     {
                         index--;
+                    }
+                    while (index + 1 < Tags.Count && Tags[index + 1].ServiceUri <= i)
+                    {
+                        index++;
                     }
                 }
                 i = tagEnd + 1;

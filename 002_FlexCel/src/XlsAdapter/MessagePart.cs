@@ -259,6 +259,7 @@ namespace FlexCel.XlsAdapter
 
                     if (Index >= TheProperties.Count) Index = TheProperties.Count - 1;
                     while (Index > 0 && TheProperties[Index].SomeLocalTime > i) Index--;
+                    while (Index + 1 < TheProperties.Count && TheProperties[Index + 1].SomeLocalTime <= i) Index++;
 
                 }
                 

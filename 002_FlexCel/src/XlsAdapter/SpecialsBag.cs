@@ -294,6 +294,7 @@ namespace FlexCel.XlsAdapter
 
 					if (Index >= ThisName.Count) Index = ThisName.Count - 1;
 					while (Index > 0 && ThisName[Index].CommentParser > MinBlock) Index--;
+					while (Index + 1 < ThisName.Count && ThisName[Index + 1].CommentParser <= MinBlock) Index++;
 				}
 				
 				MinBlock = MaxBlock + 1;

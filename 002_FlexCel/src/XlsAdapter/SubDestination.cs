@@ -263,6 +263,7 @@ namespace FlexCel.XlsAdapter
 					// range and before start.
 					if (idx >= REFTYPE.Count) idx = REFTYPE.Count - 1;
 					while (idx > 0 && REFTYPE[idx].ActiveApiKeys > start) idx--;
+					while (idx + 1 < REFTYPE.Count && REFTYPE[idx + 1].ActiveApiKeys <= start) idx++;
 				}
 
 				start = nendRow + 1;

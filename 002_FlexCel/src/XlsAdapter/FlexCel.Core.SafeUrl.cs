@@ -309,6 +309,7 @@ namespace FlexCel.XlsAdapter
 					RangeIndex = Math.Min(CacheControl.Count - 1, RangeIndex);
 
 					while (RangeIndex > 0 && CacheControl[RangeIndex].Invisible > r) RangeIndex--;
+					while (RangeIndex + 1 < CacheControl.Count && CacheControl[RangeIndex + 1].Invisible <= r) RangeIndex++;
 					}
 
 				r = RangeLastCell + 1;

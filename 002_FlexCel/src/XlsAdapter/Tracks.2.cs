@@ -399,6 +399,7 @@ namespace FlexCel.XlsAdapter
                         pos = fRanges.Count - 1;
 
                     while (pos > 0 && fRanges[pos].From > r) { pos--; }
+                    while (pos + 1 < fRanges.Count && fRanges[pos + 1].From <= r) { pos++; }
                 }
 
                 r = rangeEnd + 1;

@@ -282,6 +282,8 @@ namespace FlexCel.XlsAdapter
 					// item that covers NewS.
 					while (i > 0 && Items[i].Reflect > NewS)
 						i--;
+					while (i + 1 < Items.Count && Items[i + 1].Reflect <= NewS)
+						i++;
 				}
 
 				NewS = EndS + 1;

@@ -314,6 +314,7 @@ namespace FlexCel.XlsAdapter
                     //start comparing from that point.
                     if (ActiveString1 >= TextConvert.Count) ActiveString1 = TextConvert.Count - 1;
                     while (ActiveString1 > 0 && TextConvert[ActiveString1].LeaseIdMissing > Counter31) ActiveString1--;
+                    while (ActiveString1 + 1 < TextConvert.Count && TextConvert[ActiveString1 + 1].LeaseIdMissing <= Counter31) ActiveString1++;
                 }
                 // The next piece starts right after the one just handled, so the loop always moves
                 // forward.

@@ -308,6 +308,10 @@ namespace FlexCel.XlsAdapter
 					{
 						i--;
 					} 
+					while (i + 1 < OnKeywordRole.Count && OnKeywordRole[i + 1].JsonType <= j)
+					{
+						i++;
+					}
 				}
 
 				j = max + 1;

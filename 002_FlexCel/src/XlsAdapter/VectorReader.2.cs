@@ -270,6 +270,8 @@ namespace FlexCel.XlsAdapter
 
                     while (n > 0 && dataList[n].ReturnTo > row)
                         n--;
+                    while (n + 1 < dataList.Count && dataList[n + 1].ReturnTo <= row)
+                        n++;
                 }
 
                 row = maxRow + 1;

@@ -307,6 +307,7 @@ namespace FlexCel.XlsAdapter
                     // until it sits at or before Pos.
                     if (DetailHaveUpdated >= NewPageBlob.Count) DetailHaveUpdated = NewPageBlob.Count - 1; //If the element we are currently pointing to was deleted, we must go back
                     while (DetailHaveUpdated > 0 && NewPageBlob[DetailHaveUpdated].NotEnoughQuota > Pos) DetailHaveUpdated--;
+                    while (DetailHaveUpdated + 1 < NewPageBlob.Count && NewPageBlob[DetailHaveUpdated + 1].NotEnoughQuota <= Pos) DetailHaveUpdated++;
                 }
 
                 Pos = HostNameOfEntry + 1;

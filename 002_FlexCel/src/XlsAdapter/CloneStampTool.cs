@@ -264,6 +264,7 @@ namespace FlexCel.XlsAdapter
                     // moved back to a range that starts at or before the current row.
                     if (FindPos >= IsFatalEnabled.Count) FindPos = IsFatalEnabled.Count - 1;
                     while (FindPos > 0 && IsFatalEnabled[FindPos].LastValue > row) FindPos--;
+                    while (FindPos + 1 < IsFatalEnabled.Count && IsFatalEnabled[FindPos + 1].LastValue <= row) FindPos++;
 				}
 
 				row = to + 1;

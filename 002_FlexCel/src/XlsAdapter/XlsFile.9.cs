@@ -288,6 +288,8 @@ namespace FlexCel.XlsAdapter
 
                     while (HourDD > 0 && StateData[HourDD].Credential > i)
                         HourDD--;
+                    while (HourDD + 1 < StateData.Count && StateData[HourDD + 1].Credential <= i)
+                        HourDD++;
                 }
 
                 i = high + 1;

@@ -281,6 +281,7 @@ namespace FlexCel.XlsAdapter
 					GetThread(newNode);
 					if (pos >= Nodes.Count) pos = Nodes.Count - 1;
 					while (pos > 0 && Nodes[pos].IsMapReduce > i) pos--;
+					while (pos + 1 < Nodes.Count && Nodes[pos + 1].IsMapReduce <= i) pos++;
 				}
 
 				i = end + 1;

@@ -399,6 +399,7 @@ namespace FlexCel.XlsAdapter
 					// again before it is used.
 					if (p >= InnerList.Count) p = InnerList.Count - 1;
 					while (p > 0 && InnerList[p].InputVariables > Cur) p--;
+					while (p + 1 < InnerList.Count && InnerList[p + 1].InputVariables <= Cur) p++;
 				}
 
 				Cur = ToRow + 1;

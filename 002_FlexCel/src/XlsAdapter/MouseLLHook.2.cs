@@ -269,6 +269,7 @@ namespace FlexCel.XlsAdapter
 					// and to the range at or before f.
 					if (i >= Ranges.Count) i = Ranges.Count - 1;
 					while (i > 0 && Ranges[i].ChunkLower > f) i--;
+					while (i + 1 < Ranges.Count && Ranges[i + 1].ChunkLower <= f) i++;
 				}
 				f = m + 1;
 				if (i + 1 < Ranges.Count && f >= Ranges[i + 1].ChunkLower)

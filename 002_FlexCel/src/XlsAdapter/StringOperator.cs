@@ -334,10 +334,11 @@ namespace FlexCel.XlsAdapter
 					RenderZoomOut(NewValue);
 
 					// Reinsertion may merge or remove items, so Retval is pulled back within range
-					// and before the current position before the walk continues.
+					// and moved to the last item starting at or before the current position.
 					if (Retval >=UserToken.Count) Retval = UserToken.Count - 1;
 
 					while (Retval >= 1 && UserToken[Retval].TheInner > i) Retval--;
+					while (Retval + 1 < UserToken.Count && UserToken[Retval + 1].TheInner <= i) Retval++;
 				}
 
 				i = End + 1;

@@ -286,6 +286,8 @@ namespace FlexCel.XlsAdapter
 					if (i >= BtnDock.Count) i = BtnDock.Count - 1;
 					while(i > 0 && BtnDock[i].References > iNewCstBind) 
 						i--;
+					while (i + 1 < BtnDock.Count && BtnDock[i + 1].References <= iNewCstBind)
+						i++;
 				}
 				
 				iNewCstBind = iEnd + 1; 

@@ -330,6 +330,9 @@ namespace FlexCel.XlsAdapter
                     for (; ProcessMemberAdded > 0 && PreserveSig[ProcessMemberAdded].MajorVersion > Char; ProcessMemberAdded--)
                     {
                     }
+                    for (; ProcessMemberAdded + 1 < PreserveSig.Count && PreserveSig[ProcessMemberAdded + 1].MajorVersion <= Char; ProcessMemberAdded++)
+                    {
+                    }
                 }
 
                 Char = Ranges + 1;

@@ -291,13 +291,17 @@ namespace FlexCel.XlsAdapter
 				{
 					ParentNode(Sprm1);
 					WithIdentity(Sprm1);
-					// WithIdentity may have merged or removed entries, so index is moved back to
-					// the last entry that starts at or before start.
+					// WithIdentity may have merged or removed entries, so index is moved back or
+					// forward to the last entry that starts at or before start.
 					if (index >= InsertSql.Count) index = InsertSql.Count - 1;
 					
 					for (; index > 0; index--)
 					{
 						if (InsertSql[index].NextBehavior <= start) break;
+					}
+					for (; index + 1 < InsertSql.Count; index++)
+					{
+						if (InsertSql[index + 1].NextBehavior > start) break;
 					}
 					
 				}

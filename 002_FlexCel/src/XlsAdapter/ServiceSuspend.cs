@@ -313,6 +313,9 @@ namespace FlexCel.XlsAdapter
 					for (; TmpI > 0 && JoinInfo[TmpI].InputLength > i; TmpI--)
 					{
 					}
+					for (; TmpI + 1 < JoinInfo.Count && JoinInfo[TmpI + 1].InputLength <= i; TmpI++)
+					{
+					}
 				}
 
 				i = LastIndex + 1;

@@ -295,6 +295,7 @@ namespace FlexCel.XlsAdapter
 					// GetVersions can merge or remove items, so pos is moved back to the last
 					// range starting at or before c.
 					for (;pos > 0 && LoggerName[pos].LiteralContent > c; pos--);
+					for (;pos + 1 < LoggerName.Count && LoggerName[pos + 1].LiteralContent <= c; pos++);
 				}
 
 				c = newC2 + 1;

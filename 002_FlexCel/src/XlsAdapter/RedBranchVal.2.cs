@@ -311,6 +311,9 @@ namespace FlexCel.XlsAdapter
 					for(; LowEntry > 0 && Input[LowEntry].MetadataName > Cur; LowEntry--)
 					{ //Cur may actually be moved by calling add.
 					}
+					for(; LowEntry + 1 < Input.Count && Input[LowEntry + 1].MetadataName <= Cur; LowEntry++)
+					{
+					}
 				}
 				
 

@@ -249,6 +249,7 @@ namespace FlexCel.XlsAdapter
 					// to the block before Pos.
 					if (index >= IndexDir.Count) index = IndexDir.Count - 1;
 					while(index > 0 && IndexDir[index].InvalidBlockId > Pos) index--;
+					while(index + 1 < IndexDir.Count && IndexDir[index + 1].InvalidBlockId <= Pos) index++;
 				}
 				Pos = end + 1;
                 if (index + 1 >= IndexDir.Count || Pos < IndexDir[index + 1].InvalidBlockId) Block = null;

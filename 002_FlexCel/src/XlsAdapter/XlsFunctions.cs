@@ -180,11 +180,11 @@ namespace FlexCel.XlsAdapter
 				return CurrentPos;
 			}
 			// If this id is still marked as in progress, the call re-entered its own evaluation,
-			// so #REF! is stored first and stays as the result unless the evaluation below
-			// replaces it.
+			// so #REF! is stored and returned.
 			if (SpinOutGamma == IsPolymorphic)
 			{
 				ReadMethod(TFlxFormulaErrorValue.ErrRef);
+				return CurrentPos;
 			}
 			SpinOutGamma = IsPolymorphic;
 

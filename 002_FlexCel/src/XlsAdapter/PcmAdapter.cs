@@ -410,9 +410,8 @@ namespace FlexCel.XlsAdapter
             if (RunningTime == Privacy) return Embedded;
 
             // Reaching here while the same key is already being evaluated means the formula
-            // depends on itself. The result is preset to #REF!, but evaluation still runs and may
-            // overwrite it.
-            if (ChildNodes == Privacy) IgnoreRequest(FlexCel.Core.TFlxFormulaErrorValue.ErrRef);
+            // depends on itself, and #REF! is returned.
+            if (ChildNodes == Privacy) { IgnoreRequest(FlexCel.Core.TFlxFormulaErrorValue.ErrRef); return Embedded; }
             ChildNodes = Privacy;
             try
             {

@@ -188,10 +188,11 @@ namespace FlexCel.XlsAdapter
 			if (GreenChannel) return VerBuild;
 
 			// TypeReference is set while evaluating. If it is found set on entry, the evaluation
-			// has re-entered itself, so ErrRef is stored, but evaluation still goes on below.
+			// has re-entered itself, so ErrRef is stored and returned.
 			if (TypeReference)
 			{
 				ValidateHour(TFlxFormulaErrorValue.ErrRef);
+				return VerBuild;
 			}
 
 			TypeReference = true;

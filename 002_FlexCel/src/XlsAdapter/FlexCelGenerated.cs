@@ -65,13 +65,13 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				// Bits 1 and 2 of byte 8 pick the anchor type. Both bits set gives MoveAndResize,
-				// only bit 2 gives MoveAndDontResize, and any other mix gives
+				// only one of them gives MoveAndDontResize, and neither gives
 				// DontMoveAndDontResize.
 				bool Flag5 = (DirtyBaseText[8] & 2) != 0;
 				bool Flag11 = (DirtyBaseText[8] & 4) != 0;
 				if (Flag5)
 				{
-					if (!Flag11) return TFlxAnchorType.DontMoveAndDontResize;
+					if (!Flag11) return TFlxAnchorType.MoveAndDontResize;
 					return TFlxAnchorType.MoveAndResize;
 				}
 

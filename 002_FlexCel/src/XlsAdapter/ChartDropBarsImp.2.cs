@@ -264,14 +264,14 @@ namespace FlexCel.XlsAdapter
             //if  the original name does not end with a number, or ends with 1, then the first suffix will be 1 (ej name1 for name or name1 for name1). In other cases, it will be one more than the one suffix existing, ej name2 for name1, or name10 for name 1 and name9
             string originalName;
             long maskIndex;
-            // Scans outward from the clash through sorted neighbours with the same base and keeps
-            // the largest suffix. Example: Table and Table3 exist, so Table gives 3 and the result
-            // is Table4. The scan stops at the first key with a different base.
+            // Scans every key with the same base and keeps the largest suffix, as names of another
+            // base can sort between them. Example: Table and Table3 exist, so Table gives 3 and
+            // the result is Table4.
             SplitNameAndIndex(newName, out originalName, out maskIndex);
             for (int j = index + 1; j < invokersByName.Count; j++)
-                if (!UpdateMaxIndex(j, originalName, ref maskIndex)) break;
+                UpdateMaxIndex(j, originalName, ref maskIndex);
             for (int j = index - 1; j >= 0; j--)
-                if (!UpdateMaxIndex(j, originalName, ref maskIndex)) break;
+                UpdateMaxIndex(j, originalName, ref maskIndex);
 
             maskIndex = SkipUsedNames(testName, originalName, maskIndex);
             return originalName + (maskIndex + 1).ToString(CultureInfo.InvariantCulture);

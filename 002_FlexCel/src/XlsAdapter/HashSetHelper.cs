@@ -34,16 +34,16 @@ namespace FlexCel.XlsAdapter
             long MaxSuffix;
             SplitTrailingNumber(Result, out Result, out MaxSuffix);
 
-            // Names sharing the stem sit next to the found key in sorted order, so each scan stops
-            // at the first key with a different stem.
+            // Names sharing the stem need not sit next to the found key in sorted order, so every
+            // key is checked.
             for (var j = i + 1; j < OctalInteger.Count; j++)
             {
-                if (!UpdateMaxSuffix(j, Result, ref MaxSuffix)) break;
+                UpdateMaxSuffix(j, Result, ref MaxSuffix);
             }
 
             for (var j = i - 1; j >= 0; j--)
             {
-                if (!UpdateMaxSuffix(j, Result, ref MaxSuffix)) break;
+                UpdateMaxSuffix(j, Result, ref MaxSuffix);
             }
 
             MaxSuffix = FindFreeSuffix(IsGenericTask, Result, MaxSuffix); return Result + (MaxSuffix + 1).ToString(CultureInfo.InvariantCulture);

@@ -102,16 +102,15 @@ namespace FlexCel.XlsAdapter
 			long PreviousNumber;
 			GetBaseAddress(SafeName, out SaveName, out PreviousNumber);
 
-			// The list is sorted ignoring case, so names sharing a base sit next to the found key.
-			// Scan both ways and stop at the first different base, collecting the highest number
-			// in use.
+			// Names sharing a base need not sit next to the found key, as names of another base
+			// can sort between them. Scan every key, collecting the highest number in use.
 			for (int j = i + 1; j < InMeasure.Count; j++)
 			{
-				if (!EditableRoot(j, SaveName, ref PreviousNumber)) break;
+				EditableRoot(j, SaveName, ref PreviousNumber);
 			}
 			for (int j = i - 1; j >= 0; j--)
 			{
-				if (!EditableRoot(j, SaveName, ref PreviousNumber)) break;
+				EditableRoot(j, SaveName, ref PreviousNumber);
 			}
 
 			// Keys in the list are not the only taken names. Keep raising the number while the

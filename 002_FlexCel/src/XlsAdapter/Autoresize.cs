@@ -235,16 +235,16 @@ namespace FlexCel.XlsAdapter
 
 			GetPath(Name, out string BaseName, out long Count);
 
-			// Keys are sorted case-insensitively, so names that share a base name sit next to each
-			// other. Scanning outward from the match finds the highest number in use.
+			// Names that share a base name need not sit next to each other, as names of another
+			// base can sort between them. Scanning every key finds the highest number in use.
 			for (int i = ixName + 1; i < ModelParent.Count; i++)
 			{
-				if (!AccessPath(i, BaseName, ref Count)) break;
+				AccessPath(i, BaseName, ref Count);
 			}
 
 			for (int i = ixName - 1; i >= 0; i--)
 			{
-				if (!AccessPath(i, BaseName, ref Count)) break;
+				AccessPath(i, BaseName, ref Count);
 			}
 
 			Count = FillPath(DateTimeLocal, BaseName, Count);
@@ -264,7 +264,7 @@ namespace FlexCel.XlsAdapter
 		private bool AccessPath(int ValueInt, string SnapshotTime, ref long CurrentSchemas)
 		{
 			GetPath(ModelParent.Keys[ValueInt], out string BaseName, out long Count);
-			if (BaseName != SnapshotTime) return false;
+			if (!string.Equals(BaseName, SnapshotTime, StringComparison.OrdinalIgnoreCase)) return false;
 			if (Count > CurrentSchemas) CurrentSchemas = Count;
 			return true;
 		}

@@ -49,16 +49,16 @@ namespace FlexCel.XlsAdapter
 			long count;
 			SplitName(key, out keyN, out count);
 
-			// Keys sharing a stem are looked for next to each other in sorted order, so the scan
-			// stops at the first key with a different stem.
+			// Keys sharing a stem need not sit next to each other in sorted order, so every key
+			// is checked.
 			for (int index = i + 1; index < IntoAttribute.Count; index++)
 			{
-				if (!UpdateMaxCount(index, keyN, ref count)) break;
+				UpdateMaxCount(index, keyN, ref count);
 			}
 
 			for (int index = i - 1; index >= 0; index--)
 			{
-				if (!UpdateMaxCount(index, keyN, ref count)) break;
+				UpdateMaxCount(index, keyN, ref count);
 			}
 
 			count = CountUsedNames(CancelCommand, keyN, count);

@@ -186,11 +186,13 @@ namespace FlexCel.XlsAdapter
         internal TObjectProperties d53f631c767c745ac919d2156cbeb6be8;
 
         /// <summary>
-        /// Properties is not carried over and stays null in the copy.
+        /// Properties is cloned into the copy when present.
         /// </summary>
         internal UIModes GetInnermost()
         {
-            return new UIModes() { Value = this.Value.ImportType(), Flag = this.Flag };
+            UIModes u = new UIModes() { Value = this.Value.ImportType(), Flag = this.Flag };
+            if (Properties != null) u.Properties = (TObjectProperties)this.Properties.Clone();
+            return u;
         }
 
         #region Members under their plain names

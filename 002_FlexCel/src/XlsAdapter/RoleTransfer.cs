@@ -11,8 +11,8 @@ namespace FlexCel.XlsAdapter
 
         internal RoleTransfer EnumValueName()
 		{
-            // TcpPortDescr is not set on the copy, so it keeps its default value.
-            return new RoleTransfer { SearchFor = SearchFor.UpdateJobData(), XmlData2 = XmlData2 };
+            // TcpPortDescr is cloned into the copy when present.
+            return new RoleTransfer { SearchFor = SearchFor.UpdateJobData(), XmlData2 = XmlData2, TcpPortDescr = TcpPortDescr != null ? (TObjectProperties)TcpPortDescr.Clone() : null };
         }
 	}
 }

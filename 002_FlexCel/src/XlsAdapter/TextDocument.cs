@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
 
 			foreach (DtoSubObject Item in RString)
 			{
-				CacheModuleInfo.IsEnumeration.Add(Item.InlineResults, CacheModuleInfo.RString.Count);
+				CacheModuleInfo.IsEnumeration[Item.InlineResults] = CacheModuleInfo.RString.Count;
 				CacheModuleInfo.RString.Add(Item.TestToBson());
 			}
 			return CacheModuleInfo;

@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
 
 			foreach(UrlEndpoints ar in MetadataName)
 			{
-				Result.AttachToByte.Add(ar.Privacy, Result.MetadataName.Count);
+				Result.AttachToByte[ar.Privacy] = Result.MetadataName.Count;
 				Result.MetadataName.Add(ar.WriteRsrc());
 			}
 			return Result;

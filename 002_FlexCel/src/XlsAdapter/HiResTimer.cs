@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
 			ret.GrayOut = new Dictionary<UserValidator, int>();
 			foreach (NestedSource owp in FdPrivateScope)
 			{
-				ret.GrayOut.Add(owp.LockStatistics, ret.FdPrivateScope.Count);
+				ret.GrayOut[owp.LockStatistics] = ret.FdPrivateScope.Count;
 				ret.FdPrivateScope.Add(owp.ErrorFormat());
 			}
 			return ret;

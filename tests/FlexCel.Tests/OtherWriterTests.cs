@@ -540,6 +540,29 @@ namespace FlexCel.Tests
 			Assert.IsType<TConditionalDataBarRule>(SaveAndOpen(OpenNpoi(wb), TFileFormats.Xlsx).GetConditionalFormat(1).Rules[0]);
 		}
 
+		[Theory]
+		[InlineData("<extLst/>")]
+		[InlineData("<extLst><ext uri=\"{B025F937-C7B1-47D3-B67F-A62EFF666E3E}\"/></extLst>")]
+		public void ADataBarWithAnEmptyExtensionIsRead(string extLst)
+		{
+			// An empty extLst or ext element of the rule was not stepped past: the open never ended.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.XSSF.UserModel.XSSFSheetConditionalFormatting cf = (NPOI.XSSF.UserModel.XSSFSheetConditionalFormatting)wb.CreateSheet("S").SheetConditionalFormatting;
+			cf.AddConditionalFormatting(new[] { CellRangeAddress.ValueOf("A1:A3") }, cf.CreateConditionalFormattingRule(new NPOI.XSSF.UserModel.XSSFColor(new byte[] { 0x63, 0x8E, 0xC6 })));
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+			{
+				string xml;
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open())) xml = r.ReadToEnd();
+				zip.GetEntry("xl/worksheets/sheet1.xml").Delete();
+				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/worksheets/sheet1.xml").Open())) w.Write(xml.Replace("</dataBar></cfRule>", "</dataBar>" + extLst + "</cfRule>"));
+			}
+			XlsFile xls = new XlsFile(true);
+			Assert.True(System.Threading.Tasks.Task.Run(() => xls.Open(new MemoryStream(ms.ToArray()))).Wait(20000));
+			Assert.IsType<TConditionalDataBarRule>(xls.GetConditionalFormat(1).Rules[0]);
+		}
+
 		[Fact]
 		public void ARunWithoutPropertiesAfterAFormattedRunOfAnXlsxStringHasTheDefaultFont()
 		{

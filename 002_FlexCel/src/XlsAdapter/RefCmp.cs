@@ -190,6 +190,7 @@ namespace FlexCel.XlsAdapter
     internal override void CaptureOfThis()
     {
       Authors.Seek(OnSuccess.AgeSpecified, SeekOrigin.Current);
+      LPTStr += OnSuccess.AgeSpecified;
     }
 
     internal override bool SetJSMode()

@@ -223,8 +223,9 @@ namespace FlexCel.XlsAdapter
 
         internal override void SetLimit()
 		{
-            // Skips the pending payload by moving the stream directly.
+            // Skips the pending payload by moving the stream, and the tracked position with it.
             FilterFormula.Seek(Interactive.MissingElement, SeekOrigin.Current);
+            MovedII += Interactive.MissingElement;
 		}
 
         internal override bool GetEndPoint()

@@ -374,6 +374,7 @@ namespace FlexCel.XlsAdapter
             }
             catch (FlexCelException)
             {
+                if (isUntrustedFormula) throw;
                 gf.Encoded = new SetChannel(Tracer.PhaseOne<CountComparer>());
             }
         }

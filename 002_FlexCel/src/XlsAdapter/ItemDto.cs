@@ -574,8 +574,8 @@ namespace FlexCel.XlsAdapter
 			ETagDto tk = new ETagDto(TokenString, OpenAlways, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + formula, recalcFormulas, false);
 			tk.RequestRead(CharSetMask.ScenarioSetup());
 
-			// A formula that cannot be parsed does not abort the chart load; the catch branch
-			// stores a substitute expression in its place.
+			// A formula that cannot be parsed aborts the chart load only when errors were asked
+			// for; otherwise the catch branch stores a substitute expression in its place.
 			try
 			{
 				tk.ResolveAll();
@@ -585,6 +585,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// Only FlexCelException is caught here. Any other exception type still propagates
 				// out of the whole chart read.
+				if (recalcFormulas) throw;
 				fFormula.Compiler = new CommandScript(BadJob2.TestUseSsl<IsTypeFunction>());
 			}
 		}

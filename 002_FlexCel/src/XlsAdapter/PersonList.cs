@@ -652,8 +652,9 @@ namespace FlexCel.XlsAdapter
             bool errorOnBadFormula = !xls.RecoveryMode && (xls.ErrorActions & TExcelFileErrorActions.ErrorOnXlsxInvalidFormula) != 0;
             FlexCel.Core.MetroWindow p = new FlexCel.Core.MetroWindow(xls, InComment, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + s, errorOnBadFormula, false);
             p.DumpOptions(ChunkPool.TestMapInt64());
-            // A formula that fails to parse is replaced by an error value instead of stopping the
-            // whole chart read. The chart keeps its cached data and only the link is lost.
+            // Unless errors were asked for, a formula that fails to parse is replaced by an error
+            // value instead of stopping the whole chart read. The chart keeps its cached data and
+            // only the link is lost.
             try
             {
                 p.ToCommand();
@@ -661,6 +662,7 @@ namespace FlexCel.XlsAdapter
             }
             catch (FlexCelException)
             {
+                if (errorOnBadFormula) throw;
                 f.DarkCyan = new FlexCel.Core.BaseClass(FlexCel.Core.RealTimer.TestUpload<FlexCel.Core.CheckIdWindow>());
             }
         }

@@ -578,6 +578,7 @@ namespace FlexCel.XlsAdapter
 			}
 			catch (FlexCelException)
 			{
+				if (ThrowOnError) throw;
 				// On a parse failure the reference keeps an empty token list instead of null.
 				// Later code can then rely on CurPos being set.
 				CreatedOnUtc.CurPos = new TimerData(Combinator.SetItemsSource<ConvCast>());

@@ -708,8 +708,8 @@ namespace FlexCel.XlsAdapter
             var TestCanonicaliseNode = IsDeclared as ButtonMixin;
             if (TestCanonicaliseNode == null) return false;
 
-            // Kinds already match here; for the int and byte-array kinds the payloads are compared
-            // too.
+            // Kinds already match here; for the int, shape and byte-array kinds the payloads are
+            // compared too.
             if (YyFinal != TestCanonicaliseNode.YyFinal) return false;
             switch (YyFinal)
             {
@@ -720,7 +720,7 @@ namespace FlexCel.XlsAdapter
                     return TestCanonicaliseNode.IdentityInsert && LinqKeywords == TestCanonicaliseNode.LinqKeywords;
 
                 case DropModel.CompileTasks:
-                    return TestCanonicaliseNode.HourlyWage;
+                    return TestCanonicaliseNode.HourlyWage && object.Equals(Effect, TestCanonicaliseNode.Effect);
 
                 case DropModel.CorAppDomain:
                     return TestCanonicaliseNode.UpdatedTime && LinqKeywords == TestCanonicaliseNode.LinqKeywords && Categories == TestCanonicaliseNode.Categories;
@@ -736,8 +736,7 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Number, shape and bytes payloads feed the hash, so values that Equals treats as equal
-        /// may still hash differently.
+        /// Number, shape and bytes payloads feed the hash, as Equals compares them.
         /// </summary>
         public override int GetHashCode()
         {

@@ -726,8 +726,8 @@ namespace FlexCel.XlsAdapter
             if (gr == null) return false;
 
 
-            // The kind is compared first; for the int and byte-array kinds the stored value too, as
-            // GetHashCode uses it.
+            // The kind is compared first; for the int, blip and byte-array kinds the stored value
+            // too, as GetHashCode uses it.
             if (CommandConfig != gr.CommandConfig) return false;
             switch (CommandConfig)
             {
@@ -736,7 +736,7 @@ namespace FlexCel.XlsAdapter
                 case FakeBehavior.ImageWidth:
                     return gr.HasWidth && ArgType == gr.ArgType;
                 case FakeBehavior.Regions:
-                    return gr.HasBigEvents;
+                    return gr.HasBigEvents && object.Equals(UnitNormalizer, gr.UnitNormalizer);
                 case FakeBehavior.Occurs:
                     return gr.TestMapReduce && ArgType == gr.ArgType && IndexerName == gr.IndexerName;
                 case FakeBehavior.FCVTCIL:

@@ -905,8 +905,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Two holders are equal when they hold the same kind and, for int and byte-array kinds,
-		/// the same value.
+		/// Two holders are equal when they hold the same kind and, for int, shape and byte-array
+		/// kinds, the same value.
 		/// </summary>
 		public override bool Equals(object EmitCount)
 		{
@@ -923,7 +923,7 @@ namespace FlexCel.XlsAdapter
 					return StopMarkerAddress.Collation && CurrentLo == StopMarkerAddress.CurrentLo;
 
 				case IndexedSeq.Implicit:
-					return StopMarkerAddress.HookFormSubmit;
+					return StopMarkerAddress.HookFormSubmit && object.Equals(PercentSign, StopMarkerAddress.PercentSign);
 
 				case IndexedSeq.SizeFactor:
 					return StopMarkerAddress.CacheKey && CurrentLo == StopMarkerAddress.CurrentLo && InlineSig == StopMarkerAddress.InlineSig;

@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
                     // holds new copies, not the source objects.
                     T ImageName = this.IgnoreRequest(IdCodeKey[i], HasChildren);
                     this.ModelParent.Add(ImageName);
-                        this.ProcessQueue(ImageName, i);
+                        this.ProcessQueue(ImageName, this.Following - 1);
                 }
             }
         }

@@ -236,9 +236,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < SyncLock.Count; i++)
 			{
-				// Null entries are not skipped here, so the list is expected to hold no nulls when
-				// it is cloned.
-				HandlerDef.SyncLock.Add((T) SyncLock[i].DecompileEvent(Claims));
+				HandlerDef.SyncLock.Add(SyncLock[i] == null ? default(T) : (T) SyncLock[i].DecompileEvent(Claims));
 			}
 		}
 

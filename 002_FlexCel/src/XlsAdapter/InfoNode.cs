@@ -141,8 +141,8 @@ internal class InfoNode
         long toRet = 0;
         for (int i = 0; i < _count; i++)
         {
-            // Every item must be non-null here, unlike in the loops above.
-            toRet += SEMICOLON[i].ToPerson();
+            // Null items are skipped, as in the loops above.
+            if (SEMICOLON[i] != null) toRet += SEMICOLON[i].ToPerson();
         }
         return toRet;
     }

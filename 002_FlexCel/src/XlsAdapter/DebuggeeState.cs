@@ -115,8 +115,8 @@ namespace FlexCel.XlsAdapter
 			long Ret = 0;
             for (int i = 0; i < CommitFirst; i++) 
 			{
-				// This assumes no null entries. Unlike the other loops, it does not skip nulls.
-				Ret += StateMap[i].SetCultureInfo();
+				// Null entries are skipped, as in the other loops.
+				if (StateMap[i] != null) Ret += StateMap[i].SetCultureInfo();
 			}
 			return Ret;
 		}

@@ -579,7 +579,7 @@ namespace FlexCel.XlsAdapter
 		{
 			long toRet = 0;
 			for (int i = 0; i < InvertedList; i++)
-				toRet += StateDef[i].ContainsAll();
+				if (StateDef[i] != null) toRet += StateDef[i].ContainsAll();
 
 			return toRet;
 		}

@@ -193,7 +193,7 @@ internal static class DoubleClass
 				b2 = sst.GrfStateBits[0];
 				if ((b2 & 1) == 1 && (initialState2 & 1) == 0)
 				{
-					initialState2 = (byte)(b | 1);
+					initialState2 = (byte)(initialState | 1);
 				}
 			}
             num = checked(sst.IsMain - pos);

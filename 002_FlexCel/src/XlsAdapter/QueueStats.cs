@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 				if (InputDateTime.DefaultBlendOp == null) XlsMessages.ThrowException(XlsErr.ErrReadingRecord);
 				InputDateTime = InputDateTime.DefaultBlendOp;
 				SessionCacheSize = InputDateTime.IsWarnEnabled[0];
-				if ((SessionCacheSize & 0x01) == 1 && (ResolvedLinkTo & 0x01) == 0) ResolvedLinkTo = (byte)(IsDocumentType | 0x01);
+				if ((SessionCacheSize & 0x01) == 1 && (ResolvedLinkTo & 0x01) == 0) ResolvedLinkTo = (byte)(ResolvedLinkTo | 0x01);
 			}
 
 			byte_length = InputDateTime.SourceIds - AllModes;

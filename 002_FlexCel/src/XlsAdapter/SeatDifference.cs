@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
                     f = BrokerID.ConsumerId[0];
                     // If a continuation switches to 16-bit characters, CartSuppliers records that
                     // the string as a whole needs 16-bit storage.
-                    if ((f & 1) == 1 && (CartSuppliers & 1) == 0) CartSuppliers = checked((byte)(savedF | 1));
+                    if ((f & 1) == 1 && (CartSuppliers & 1) == 0) CartSuppliers = checked((byte)(IsBoundary | 1));
                 }
 
                 SrcRemaining = checked(BrokerID.Levels - Severity);

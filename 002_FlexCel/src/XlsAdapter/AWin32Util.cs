@@ -709,7 +709,7 @@ namespace FlexCel.XlsAdapter
                     options = sd.HmacSha384[0];
                     if ((options & 0x1) == 1 && (optionsX & 0x1) == 0)
                     {
-                        optionsX = (byte)(optionsMinus1 | 0x1);
+                        optionsX = (byte)(firstOptions | 0x1);
                     }
                 }
                 asize = sd.UnixEpoch - idx;

@@ -513,14 +513,14 @@ namespace FlexCel.XlsAdapter
 			if (IsCData == TSheetType.WorkSheet) Result += PostLiteral.AddTerminal();
 			if (IsCData != TSheetType.Dialog) Result += PtClip.FindBlob(IsCData == TSheetType.Macro);
 			Result += JobFiles.ScavengeChunks(IncludeFiles);
-			// RawImports and CurrentLine are counted only for the whole sheet, which matches
-			// AddTypeLib.
+			// RawImports, CurrentLine and Bindings are counted only for the whole sheet, which
+			// matches AddTypeLib.
 			if (IncludeFiles == null)
 			{
 				Result += RawImports.IsNullableInt(Script.KeepDragging);
 				Result += CurrentLine.IsNullableInt(Script.KeepDragging);
+				Result += Bindings.ScavengeChunks(IncludeFiles);
 			}
-			Result += Bindings.ScavengeChunks(IncludeFiles);
 			if (IsCData == TSheetType.WorkSheet) Result += EmptyVersion.HandleSubCount();
 			if (IsCData != TSheetType.Dialog) Result += CorProcess.TestPolygon3D();
 			Result += OutAccess.StoreCalendar(IsCData == TSheetType.Dialog);

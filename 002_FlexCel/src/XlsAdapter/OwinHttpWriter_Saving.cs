@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
                 ImageId.DefaultAnswer +
                 GetIndexOf(RootRole) +
                 ToExpression.AsFile() +
-                IsStreamEnd(Resource4) +
+                (MenuCategory < 0 ? IsStreamEnd(Resource4) : GetIndexOf(new StubConnection())) +
                 TableOperation.LoadFromLiquid() +
                 GenericImpl.WriteIndent() +
                 TableOperation.LoadFromLiquid() +

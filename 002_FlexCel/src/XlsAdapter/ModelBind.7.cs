@@ -469,47 +469,49 @@ namespace FlexCel.XlsAdapter
 				if (controlData == null) return;
                 TwoController control = controlData.Editor as TwoController;
                 if (control == null) return;
-				IsConverting.TestQueryNin("ClientData", false);
+				string objectTypeName;
 
 
 				switch (objType)
 				{
 					case FlexCel.Core.TObjectType.Comment:
-						IsConverting.CopyTo("ObjectType", "Note");
+						objectTypeName = "Note";
 						break;
 					case FlexCel.Core.TObjectType.CheckBox:
-						IsConverting.CopyTo("ObjectType", "Checkbox");
+						objectTypeName = "Checkbox";
 						break;
 					case FlexCel.Core.TObjectType.OptionButton:
-						IsConverting.CopyTo("ObjectType", "Radio");
+						objectTypeName = "Radio";
 						break;
 					case FlexCel.Core.TObjectType.ComboBox:
-						IsConverting.CopyTo("ObjectType", "Drop");
+						objectTypeName = "Drop";
 						break;
 					case FlexCel.Core.TObjectType.Button:
-						IsConverting.CopyTo("ObjectType", "Button");
+						objectTypeName = "Button";
 						break;
 					case FlexCel.Core.TObjectType.ListBox:
-						IsConverting.CopyTo("ObjectType", "List");
+						objectTypeName = "List";
 						break;
 					case FlexCel.Core.TObjectType.GroupBox:
-						IsConverting.CopyTo("ObjectType", "GBox");
+						objectTypeName = "GBox";
 						break;
 					case FlexCel.Core.TObjectType.Label:
-						IsConverting.CopyTo("ObjectType", "Label");
+						objectTypeName = "Label";
 						break;
 					case FlexCel.Core.TObjectType.Spinner:
-						IsConverting.CopyTo("ObjectType", "Spin");
+						objectTypeName = "Spin";
 						break;
 					case FlexCel.Core.TObjectType.ScrollBar:
-						IsConverting.CopyTo("ObjectType", "Scroll");
+						objectTypeName = "Scroll";
 						break;
 					case FlexCel.Core.TObjectType.Picture:
-						IsConverting.CopyTo("ObjectType", "Pict");
+						objectTypeName = "Pict";
 						break;
 					default:
 						return;
 				}
+				IsConverting.TestQueryNin("ClientData", false);
+				IsConverting.CopyTo("ObjectType", objectTypeName);
 
 				FlexCel.Core.IRowColSize rcs = new ArrayBuilder(Structure.HeightCorrection, Structure.WidthCorrection, Structure.ScreenScaling, sheet);
 

@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 		{
 			var result = (DebugFieldInfo)base.EndPutBlock(ProfileValues, JsonResponses, NotFor, MetadataType, Constructors);
 			result.IsWrappedBy();
-			((PatternHelper) result.ContextEntries).Variables = result;
+			if (result.ContextEntries != null) ((PatternHelper) result.ContextEntries).Variables = result;
 			return result;
 		}
 	}

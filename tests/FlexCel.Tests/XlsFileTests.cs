@@ -1521,6 +1521,42 @@ namespace FlexCel.Tests
 			}
 		}
 
+		[Fact]
+		public void ARichStringOfAnXlsFileThatTurnsTwoByteInItsSecondContinueRecordKeepsItsRuns()
+		{
+			// Excel may store each piece of a long shared string 8 or 16 bits wide; a switch to 16 bits in a
+			// later CONTINUE record must keep the string's flags (here the runs), not take the previous piece's.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFont bold = xls.GetDefaultFont;
+			bold.Style = TFlxFontStyles.Bold;
+			xls.SetCellValue(1, 1, new TRichString("abcdef", new[] { new TRTFRun(0, xls.AddFont(bold)), new TRTFRun(4, 0) }, xls));
+			MemoryStream saved = new MemoryStream();
+			xls.Save(saved, TFileFormats.Xls);
+			NPOI.POIFS.FileSystem.POIFSFileSystem fs = new NPOI.POIFS.FileSystem.POIFSFileSystem(new MemoryStream(saved.ToArray()));
+			MemoryStream book = new MemoryStream();
+			using (Stream s = fs.CreateDocumentInputStream("Workbook")) s.CopyTo(book);
+			byte[] data = book.ToArray();
+			int sst = 0;
+			while (BitConverter.ToUInt16(data, sst) != 0xFC) sst += 4 + BitConverter.ToUInt16(data, sst + 2);
+			int end = sst + 4 + BitConverter.ToUInt16(data, sst + 2);
+			Assert.Equal(0x08, data[sst + 14]); // one string, 8 bits wide, with runs
+			byte[] Record(int id, byte[] body) => BitConverter.GetBytes((ushort)id).Concat(BitConverter.GetBytes((ushort)body.Length)).Concat(body).ToArray();
+			byte[] pieces = Record(0xFC, data.Skip(sst + 4).Take(13 + 2).ToArray())
+				.Concat(Record(0x3C, new byte[] { 0, (byte)'c', (byte)'d' }))
+				.Concat(Record(0x3C, new byte[] { 1, (byte)'e', 0, (byte)'f', 0 }.Concat(data.Skip(sst + 4 + 13 + 6).Take(end - sst - 4 - 13 - 6)).ToArray()))
+				.ToArray();
+			fs.Root.GetEntry("Workbook").Delete();
+			fs.CreateDocument(new MemoryStream(data.Take(sst).Concat(pieces).Concat(data.Skip(end)).ToArray()), "Workbook");
+			MemoryStream edited = new MemoryStream();
+			fs.WriteFileSystem(edited);
+			edited.Position = 0;
+			XlsFile read = new XlsFile(true);
+			read.Open(edited);
+			TRichString back = Assert.IsType<TRichString>(SaveAndOpen(read, TFileFormats.Xls).GetCellValue(1, 1));
+			Assert.Equal("abcdef", back.Value);
+			Assert.Equal(2, back.RTFRunCount);
+		}
+
 		private static XlsFile WithPicture(int row1, int row2)
 		{
 			byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");

@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
             int r2max = Math.Min(aXls.RowCount, r2);
 			for (int r = aStartRow; r <= r2max; r++)
 			{
-				int ix = (r == aStartRow) ? aXls.ColToIndex(aStartRow, fromCol) : aXls.ColToIndex(aStartRow, c1);
+				int ix = (r == aStartRow) ? aXls.ColToIndex(aStartRow, fromCol) : aXls.ColToIndex(r, c1);
 				int colCount = aXls.ColCountInRow(r);
 				while (ix <= colCount)
 				{

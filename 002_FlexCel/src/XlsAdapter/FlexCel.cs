@@ -591,10 +591,9 @@ namespace FlexCel.XlsAdapter
 
         public FlexCel.Core.TChartRelativeRectangle GetDiskIo()
         {
-            // The mode order differs from the getters' offsets: offset 20 comes first, then 22, 18
-            // and 24.
-            return new FlexCel.Core.TChartRelativeRectangle(StartsWithAny, NestedSource,
-                BaseTimeUtc, EndCharacters,
+            // The modes go in the order of the getters' offsets: 18, 20, 22 and 24.
+            return new FlexCel.Core.TChartRelativeRectangle(BaseTimeUtc, StartsWithAny,
+                NestedSource, EndCharacters,
                 ExplicitWidth, Dbtype, HasClrType, Probability);
         }
         #endregion

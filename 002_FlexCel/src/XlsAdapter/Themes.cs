@@ -350,12 +350,11 @@ namespace FlexCel.XlsAdapter
 				, 0);
 		}
 		/// <summary>
-		/// Mode order differs from the getters: the modes at offsets 20 and 22 come first, followed
-		/// by those at 18 and 24.
+		/// The modes go in the order of the getters' offsets: 18, 20, 22 and 24.
 		/// </summary>
 		public TChartRelativeRectangle TestWriteBytes()
 		{
-			return new TChartRelativeRectangle(QuotedValue, PrimaryMail, HandlesClause, BarValue2, ResetPeriod, TopBlock, JsonSerializer, HasStrongName);
+			return new TChartRelativeRectangle(HandlesClause, QuotedValue, PrimaryMail, BarValue2, ResetPeriod, TopBlock, JsonSerializer, HasStrongName);
 		}
 	}
 	internal class ActionEndpoint

@@ -3061,8 +3061,8 @@ namespace FlexCel.XlsAdapter
                 lineMiterLimit = null;
             }
             lineArrowStart = new TLineArrow((Core.TArrowStyle)ParseMetadata(Core.TShapeOption.lineStartArrowhead, 0),
-                (Core.TArrowLen)ParseMetadata(Core.TShapeOption.lineStartArrowLength, 0),
-                (Core.TArrowWidth)ParseMetadata(Core.TShapeOption.lineStartArrowWidth, 0));
+                (Core.TArrowLen)ParseMetadata(Core.TShapeOption.lineStartArrowLength, 1),
+                (Core.TArrowWidth)ParseMetadata(Core.TShapeOption.lineStartArrowWidth, 1));
 
             lineArrowEnd = new TLineArrow((Core.TArrowStyle)ParseMetadata(Core.TShapeOption.lineEndArrowhead, 0),
                 (Core.TArrowLen)ParseMetadata(Core.TShapeOption.lineEndArrowLength, 1),

@@ -465,6 +465,7 @@ internal class RestHelper: IComparable<RestHelper>
 
                    break;
                 case TConditionalFormatKind.IconSet:
+                    if (FieldInits == null || InStandbyMode.FieldInits == null) return;
                     FieldInits!.BasePriority = InStandbyMode.FieldInits!.BasePriority;
                     FieldInits.AddHandlerRole = InStandbyMode.FieldInits.AddHandlerRole;
 
@@ -1125,7 +1126,7 @@ internal class RestHelper: IComparable<RestHelper>
                     // NextWeek is the seven days after this week's Saturday. On a Wednesday that
                     // is 4 to 10 days ahead.
                     return CachedQuery.Subtract(LoadValue).Days > (6 - (int)LoadValue.DayOfWeek) &&
-                           CachedQuery.Subtract(LoadValue).Days < 15 - (int)LoadValue.DayOfWeek;
+                           CachedQuery.Subtract(LoadValue).Days < 14 - (int)LoadValue.DayOfWeek;
                 default:
                     return false;
             }

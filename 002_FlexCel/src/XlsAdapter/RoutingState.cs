@@ -448,8 +448,7 @@ namespace FlexCel.XlsAdapter
 		        case TConditionalFormatKind.IconSet:
 		            BlockingQueue is1 = CancelButton;
 		            BlockingQueue is2 = SupportsMeta.CancelButton;
-		            // Unlike the data bar branch, this does not check for null, so both rules need
-		            // an icon set.
+		            if (is1 == null || is2 == null) return;
 		            is1.SecParent = is2.SecParent;
 		            is1.OrderId = is2.OrderId;
                     break;

@@ -428,8 +428,7 @@ internal class CountsEntity : IComparable<CountsEntity>
                 {
                     DbiModuleInfo thisDataBarInfo = LatestElement;
                     DbiModuleInfo otherDataBarInfo = other.LatestElement;
-                    // Settings are copied only when both rules have data bar info. The icon set
-                    // branch assumes both sides are non-null.
+                    // Settings are copied only when both rules have data bar info.
                     if (thisDataBarInfo == null || otherDataBarInfo == null) break;
 
                     thisDataBarInfo.StdCall = otherDataBarInfo.StdCall;
@@ -451,6 +450,7 @@ internal class CountsEntity : IComparable<CountsEntity>
                 {
                     AboutDialog thisIcon = DtdNames;
                     AboutDialog otherIcon = other.DtdNames;
+                    if (thisIcon == null || otherIcon == null) break;
                     thisIcon.LocalMachine = otherIcon.LocalMachine;
                     thisIcon.Uninitialized = otherIcon.Uninitialized;
                     break;

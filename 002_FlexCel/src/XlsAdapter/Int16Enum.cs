@@ -534,13 +534,13 @@ namespace FlexCel.XlsAdapter
             int Shift1;
             if (!MinPosition.TryGetValue(ParentFolder, out Shift1))
             {
-				return false;
+				return MinPosition.ContainsKey(GlobalReadLock);
 			}
 
             int Shift2;
             if (!MinPosition.TryGetValue(GlobalReadLock, out Shift2))
             {
-				return true;
+				return false;
 			}
 
             return Shift1 > Shift2;

@@ -266,6 +266,7 @@ namespace FlexCel.XlsAdapter
 
 					case 3: //gradient
 						MvvmCross.Gradient = ReadGradient(data, pos);
+						MvvmCross.Pattern = TFlxPatternStyle.Gradient;
 						JavaLegacy.Pattern = true;
 						break;
 

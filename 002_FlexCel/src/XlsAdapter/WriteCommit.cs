@@ -745,6 +745,7 @@ namespace FlexCel.XlsAdapter
 
                     case 0x3: //fnGradient
                         SpacesPath.Gradient = TestQuantize(data, pos);
+                        SpacesPath.Pattern = TFlxPatternStyle.Gradient;
                         Folder.Pattern = true;
                         break;
 

@@ -397,11 +397,10 @@ namespace FlexCel.XlsAdapter
                 return FindDuration;
             }
 
-            // The check runs on the old position, not on the new value. A new value that is
-            // negative or past the end gets through and is caught only by the next read.
+            // A new value that is negative or past the end is refused.
             set
             {
-                if (NoInterface || FindDuration < 0 || FindDuration > c4b313c2aeed64a45b0c2aa58dc673752)
+                if (NoInterface || value < 0 || value > c4b313c2aeed64a45b0c2aa58dc673752)
                     XlsMessages.ThrowException(XlsErr.ErrInvalidStream, "");
                 FindDuration = value;
             }

@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
             }
             set
             {
-                if (PreparedForWrite || StreamPos<0 || StreamPos> HasArglist)
+                if (PreparedForWrite || value<0 || value> HasArglist)
                 {
                     XlsMessages.ThrowException(XlsErr.ErrInvalidStream, String.Empty);
                 }

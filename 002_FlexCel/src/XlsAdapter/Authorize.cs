@@ -253,8 +253,7 @@ namespace FlexCel.XlsAdapter
 	    }
 	    set
 	    {
-	        // This checks the old position, not the new value.
-	        if (IsParameter || NNumberOfLinks < 0 || NNumberOfLinks > HandleColumn) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
+	        if (IsParameter || value < 0 || value > HandleColumn) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty);
 	        NNumberOfLinks = value;
 	    }
 	}

@@ -274,9 +274,8 @@ namespace FlexCel.XlsAdapter
 
             set
             {
-                // Checks the current position, not the new value. Seeking is allowed only while
-                // reading.
-                if (CaptureRaw || PicasaWeb < 0 || PicasaWeb > DivisibleBy) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty); //this should never happen, so we can don't need to figure out a good exception.
+                // Seeking is allowed only while reading, and only inside the stream.
+                if (CaptureRaw || value < 0 || value > DivisibleBy) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, string.Empty); //this should never happen, so we can don't need to figure out a good exception.
                 PicasaWeb = value;
             }
         }

@@ -286,7 +286,7 @@ namespace FlexCel.XlsAdapter
 			}
 			set
 			{
-				if (TheFacility || AppNLogOutput < 0 || AppNLogOutput > ForwardEmails) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, String.Empty);
+				if (TheFacility || value < 0 || value > ForwardEmails) XlsMessages.ThrowException(XlsErr.ErrInvalidStream, String.Empty);
 				AppNLogOutput = value;
 			}
 		}

@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
             }
             set
             {
-                if ((Opportunities) || TheEtagRequest < 0 || TheEtagRequest > IsVerbatim) PartialInvoker.BinaryGcd(XlsErr.ErrInvalidStream, new object[] { string.Empty });
+                if ((Opportunities) || value < 0 || value > IsVerbatim) PartialInvoker.BinaryGcd(XlsErr.ErrInvalidStream, new object[] { string.Empty });
                 TheEtagRequest = value;
             }
         }

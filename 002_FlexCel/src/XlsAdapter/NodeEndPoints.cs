@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
 			}
 			set
 			{
-				if (WriteMode || FontSelector < 0 || FontSelector > KeyContainer)
+				if (WriteMode || value < 0 || value > KeyContainer)
 					RESTCommand.GetSubSystem(XlsErr.ErrInvalidStream, string.Empty);
 				FontSelector = value;
 			}

@@ -331,7 +331,8 @@ namespace FlexCel.XlsAdapter
         {
             if (DeletedCount == null || ExceptionCode == null || Dbtype < 0 || ExceptionCode.PrintCharacter(Dbtype))
             {
-                FlexCel.Core.FakeInputNode.ForApplication(Jobgroup, XrdsUrl, (ushort)DeletedCount.FindHandle(0, 0));
+                if (DeletedCount != null)
+                    FlexCel.Core.FakeInputNode.ForApplication(Jobgroup, XrdsUrl, (ushort)DeletedCount.FindHandle(0, 0));
             }
             else
             {

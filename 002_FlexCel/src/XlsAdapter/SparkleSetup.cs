@@ -262,11 +262,13 @@ internal class SparkleSetup
 	private void CreateNode(CInt64Id references, GraphVizEdge names, int sheetIndex, byte[] source, byte[] target, ref int targetPos)
 	{
 		// With no sheet context, or when EnsureBuffers reports the sheet as local, the index is
-		// taken from DoPurge(0, 0). Otherwise it is built from the book name and the sheet name,
-		// and the sheet name is passed twice for a single-sheet range.
+		// taken from DoPurge(0, 0), or stays zero when there is no reference list. Otherwise it
+		// is built from the book name and the sheet name, and the sheet name is passed twice for
+		// a single-sheet range.
 		if (references == null || names == null || sheetIndex < 0 || names.EnsureBuffers(sheetIndex))
 		{
-			FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, references.DoPurge(0, 0));
+			if (references != null)
+				FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, references.DoPurge(0, 0));
 		}
 		else
 		{

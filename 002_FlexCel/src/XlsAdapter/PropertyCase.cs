@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 							{
 								Teardown(parent);
 							}
-							TestSetMaxSize(data.ExceedThis[j].OptionFlags, data.Conditional);
+							TestSetMaxSize(data.ExceedThis[j].OptionFlags, MimeMapping);
 						}
 					}
 				}

@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 							if (!GenerateValue(Postal.NameColumn, q.TextLength))
 								PushMode(q);
 
-							ResolveUrl(Postal.CodeString[i].SupportsMeta, Postal.LoopEnd);
+							ResolveUrl(Postal.CodeString[i].SupportsMeta, DataOffset);
 						}
 					}
 

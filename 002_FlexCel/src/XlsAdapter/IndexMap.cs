@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
 								UpdateRules(d);
 							}
 
-                            TestDistinctE(ElementCount.AllTargets[i].Members, ElementCount.MessageElement);
+                            TestDistinctE(ElementCount.AllTargets[i].Members, RootDirectory);
 						}							
 					}
 				}

@@ -1232,7 +1232,7 @@ namespace FlexCel.XlsAdapter
 		NewSet(CanDragDrop, Storage, Entries, FdPublic, NewSectorChain, RootEntry);
 		RunQueries(CanDragDrop, FdPublic);
 
-		long PendingSectors = -1;
+		long PendingSectors = 0;
 		long FirstChainSector = ToBsonDocument(CanDragDrop, FdPublic, NewSectorChain, PendingSectors, DifatCount, ChainSectorCount);
 		GetLines3(CanDragDrop, FdPublic, NewSectorChain, PendingSectors, DifatCount, ChainSectorCount, FirstChainSector);
 	}
@@ -1352,7 +1352,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		
-		MaximumLength.Battery = 1u + (uint)(ApplyCompression - 1) / MaximumLength.Signed;
+		MaximumLength.Battery = (uint)(1 + (ApplyCompression - 1) / MaximumLength.Signed);
 		var Phase2Dnis = 1 + (ApplyCompression - 1) / MaximumLength.Signed;	//Round.
 
 		MakeExpression(Deletetrigger, Phase2Dnis);

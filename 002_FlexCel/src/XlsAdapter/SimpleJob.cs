@@ -1559,7 +1559,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            header.PreviewLink = (uint)(1 + ((uint)memberDataLength - 1) / header.RootNode);
+            header.PreviewLink = (uint)(1 + (memberDataLength - 1) / header.RootNode);
 
             long miniFatBlocks = 1 + (memberDataLength - 1) / (header.RootNode);
             AddChain(fat, miniFatBlocks);

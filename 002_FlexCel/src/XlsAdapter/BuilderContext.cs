@@ -1502,9 +1502,10 @@ namespace FlexCel.XlsAdapter
             SetDeleteRoles(output, Synchronize, dt, kt);
             UpdateFolders(output, match, clr, Synchronize, dt, roots);
             BuilderContext.GetByNumber(output, Synchronize);
-            // -1 cancels out the +1 for the sector that holds the appended stream's last chain
-            // entry, since this copy has no appended stream.
-            long extraSectors = -1;
+            // This copy has no appended stream, but the table writer still gives the sector after
+            // the copied ones an end-of-chain entry and the size pass counts that sector, so the
+            // index and table sectors start after it.
+            long extraSectors = 0;
             long lastPos = BuilderContext.FindWith(output, Synchronize, dt, extraSectors, difatSectors, fatSectors);
             BuilderContext.SkipNSessions(output, Synchronize, dt, extraSectors, difatSectors, fatSectors, lastPos);
 

@@ -589,8 +589,8 @@ namespace FlexCel.XlsAdapter
                         switch ((TAxisType)currentMarkerGroup.AxisType)
                         {
                             // A category-type axis with no category scale but with a value scale
-                            // becomes a value axis placed on the left, as happens with scatter
-                            // charts.
+                            // becomes a value axis placed at the bottom, as the X axis of a scatter
+                            // chart is.
                             case TAxisType.Category:
                                 if (axis != null)
                                 {
@@ -605,7 +605,7 @@ namespace FlexCel.XlsAdapter
                                     ca = new TValueAxis(valueAxis.Min, valueAxis.Max, valueAxis.MajorValue,
                                         valueAxis.MinorValue, valueAxis.CrossValue,
                                         (TValueAxisOptions)valueAxis.Options, font, format, directFormat, lineOptions, tickOptions,
-                                        null, TChartAxisPos.Left, 10);
+                                        null, TChartAxisPos.Bottom, 10);
                                 }
                                 break;
                             case TAxisType.Value:

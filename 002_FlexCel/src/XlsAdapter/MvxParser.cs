@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
 								}
 								else if (VarCut != null)
 								{
-									GetConvertOptions = new TValueAxis(VarCut.ProjectItems, VarCut.InputItems, VarCut.TopExpression, VarCut.BuiltinType, VarCut.ZipFileName, (TValueAxisOptions)VarCut.NoConflicts, IndexOf, Domains, AppendLines, Reuse, Faux, null, TChartAxisPos.Left, 10);
+									GetConvertOptions = new TValueAxis(VarCut.ProjectItems, VarCut.InputItems, VarCut.TopExpression, VarCut.BuiltinType, VarCut.ZipFileName, (TValueAxisOptions)VarCut.NoConflicts, IndexOf, Domains, AppendLines, Reuse, Faux, null, TChartAxisPos.Bottom, 10);
 								}
 								break;
 

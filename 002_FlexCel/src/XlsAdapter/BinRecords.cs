@@ -691,8 +691,7 @@ namespace FlexCel.XlsAdapter
 
 
         /// <summary>
-        /// Deep copy of each member; null members stay null. BreakTargets is cloned without a null
-        /// check.
+        /// Deep copy of each member; null members stay null.
         /// </summary>
         public TransformData GetCtorTypes()
 		{
@@ -703,7 +702,7 @@ namespace FlexCel.XlsAdapter
 			Result.GrayOut = null;
 			if (this.GrayOut != null) Result.GrayOut = this.GrayOut.SendCommand();
 
-			Result.BreakTargets = this.BreakTargets.Clone();
+			Result.BreakTargets = this.BreakTargets == null ? null : this.BreakTargets.Clone();
 
 			Result.Alignment = null;
 			if (this.Alignment != null)

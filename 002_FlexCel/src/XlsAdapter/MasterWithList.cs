@@ -841,7 +841,7 @@ namespace FlexCel.XlsAdapter
             if (BaseMarkTask < 0 || BaseMarkTask > FlxConsts.Max_Rows) XlsMessages.ThrowException(XlsErr.ErrInvalidRow, BaseMarkTask);
 
             int StIndex;
-            if (this[BaseMarkTask].FinalizeResult(IsAlive, out StIndex))
+            if (BaseMarkTask < BoundType && this[BaseMarkTask].FinalizeResult(IsAlive, out StIndex))
             {
                 TextEngine AEFile = this[BaseMarkTask][StIndex].Abbreviated;
                 if (AEFile == null) return null;

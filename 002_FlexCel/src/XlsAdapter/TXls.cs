@@ -683,9 +683,9 @@ namespace FlexCel.XlsAdapter
             else
                 Len = BitConverter.ToUInt16(LenBuff, 0);
 
-            // In this case the record stops after a zero length, with no flags byte.
+            // When the record ends right after a zero length, there is no flags byte.
             // BuildinPeoples stays 0 and both byte arrays stay null.
-            if (Len == 0 && Bodies.Value == null && Bodies.IsEmbeded == 8)
+            if (Len == 0 && Bodies.Value == null && SelectLambda == Bodies.IsEmbeded)
             {
                 Inline = string.Empty;
                 OutStr = Inline.GetHashCode();

@@ -566,8 +566,8 @@ namespace FlexCel.XlsAdapter
 			if (this.IsUnhandled != null) ControlPoints.AddRange(this.IsUnhandled);
 			if (this.BadXri != null)
 			{
-				// A leaf array can hold null slots past the count, and AddRange copies them too.
-				ControlPoints.AddRange(this.BadXri);
+				// Only the filled slots before the count are added, not the null ones after them.
+				for (int i = 0; i < this.Hseparator1; i++) ControlPoints.Add(this.BadXri[i]);
 				return;
 			}
 

@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
 			if (FoodOfGrocery != null) AcceptEncoding.AddRange(FoodOfGrocery);
 			if (CurrentTarget != null) 
 			{
-				AcceptEncoding.AddRange(CurrentTarget);
+				for (int i = 0; i < ShadowSize; i++) AcceptEncoding.Add(CurrentTarget[i]);
 				return;
 			}
 

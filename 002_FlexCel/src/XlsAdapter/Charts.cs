@@ -384,9 +384,8 @@ namespace FlexCel.XlsAdapter
 
 			if (ProjectInfo != null) //No subtree
 			{
-				// The whole array is added, so the result can contain null entries for unused
-				// slots.
-				BeginRegexType.AddRange(ProjectInfo);
+				// Only the filled slots are added, not the null entries of unused slots.
+				for (int i = 0; i < Parent; i++) BeginRegexType.Add(ProjectInfo[i]);
 				return;
 			}
 

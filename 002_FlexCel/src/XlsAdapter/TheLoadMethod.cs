@@ -279,8 +279,8 @@ namespace FlexCel.XlsAdapter
             if (UNSUCCESSFUL != null)
             {
                 // A leaf returns all of its buffered items without testing the point; callers must
-                // filter the results themselves.
-                IsSuccess.AddRange(UNSUCCESSFUL);
+                // filter the results themselves. Only the filled slots are added.
+                for (int i = 0; i < TheSecondChain; i++) IsSuccess.Add(UNSUCCESSFUL[i]);
                 return;
             }
             // Only one child can contain a point, so the search follows a single path down to a

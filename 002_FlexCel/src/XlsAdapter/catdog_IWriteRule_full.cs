@@ -352,9 +352,11 @@ namespace FlexCel.XlsAdapter
 			if (PersonsName != null)
 				Completed.AddRange (PersonsName);
 
-			// A leaf returns its whole array, including unused null slots after the stored items.
+			// A leaf returns the stored items of its array, not the unused null slots after them.
 			if (Editing != null)
-				Completed.AddRange (Editing);
+			{
+				for (int i = 0; i < RaiseEventRole; i++) Completed.Add(Editing[i]);
+			}
 			else
 			{
 				TailWriter<T> Reply = GetIsCollapsed(OnceProp, HasNext, VariableType);

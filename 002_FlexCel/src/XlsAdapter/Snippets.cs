@@ -217,9 +217,8 @@ namespace FlexCel.XlsAdapter
 
 		public override int GetHashCode()
 		{
-			// Relies on FormatString being non-null; a null format stored while recovering would
-			// throw here.
-			return HeightTreeNode.IsIntermediate(FormatIndex, FormatString.GetHashCode());
+			// A null format, stored while recovering, hashes as 0.
+			return HeightTreeNode.IsIntermediate(FormatIndex, FormatString == null ? 0 : FormatString.GetHashCode());
 		}
 	}
 

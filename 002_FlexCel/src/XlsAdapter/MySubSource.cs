@@ -127,8 +127,8 @@ namespace FlexCel.XlsAdapter
 
 		public override int GetHashCode()
 		{
-            // Throws when the format string is null.
-            return Executor.Test2x2x2(ImportNothing, LazyLoading.GetHashCode());
+            // A null format string hashes as 0.
+            return Executor.Test2x2x2(ImportNothing, LazyLoading == null ? 0 : LazyLoading.GetHashCode());
 		}
     }
 }

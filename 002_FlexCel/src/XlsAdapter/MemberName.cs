@@ -104,8 +104,8 @@ namespace FlexCel.XlsAdapter
 
 		public override int GetHashCode()
 		{
-			// The hash combines the id with the text hash; it needs a non-null text.
-			return FlexCel.Core.QSimCNOT.BitwiseOr(InlinePhi, JsClustered.GetHashCode());
+			// The hash combines the id with the text hash; a null text hashes as 0.
+			return FlexCel.Core.QSimCNOT.BitwiseOr(InlinePhi, JsClustered == null ? 0 : JsClustered.GetHashCode());
 		}
 	}
 }

@@ -678,7 +678,7 @@ namespace FlexCel.XlsAdapter
 
         public override int GetHashCode()
         {
-            return SimpleList.StartSearch(FormatId, FormatString.GetHashCode());
+            return SimpleList.StartSearch(FormatId, FormatString == null ? 0 : FormatString.GetHashCode());
         }
     }
 

@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 
 							ProcessState parent = (XshdColor.NotOutputJson1(data.ExceedThis[j], data) as ProcessState).GetAncestors(data);
 
-							if (!OnSizeChanged(data.InlineSig, parent.Name))
+							if (!OnSizeChanged(data.GotoRemoval, parent.Name))
 							{
 								Teardown(parent);
 							}

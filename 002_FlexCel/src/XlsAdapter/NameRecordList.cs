@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
                             StateMachine newName = (StartReader.OnConnected(copyData.CanPage[i], copyData) as StateMachine).CreateIfNeeded(copyData);
                             // A copy whose name already exists is dropped, but the built-in notice
                             // still fires.
-                            if (!NameExists(copyData.CodeSettings, newName.CurrentQueue))
+                            if (!NameExists(copyData.SpecialName, newName.CurrentQueue))
                             {
                                 Add(newName);
                             }

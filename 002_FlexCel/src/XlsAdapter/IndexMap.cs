@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 							FakePolicy d = (ItemsSample.CreateMatch(ElementCount.AllTargets[i], ElementCount) as FakePolicy).LongSize(ElementCount);
 
 							// A copy is skipped when a name of the same scope already exists.
-							if (!OnFileActivity(ElementCount.ForPattern, d.RequiresSSL))
+							if (!OnFileActivity(ElementCount.BoolObjN, d.RequiresSSL))
 							{
 								UpdateRules(d);
 							}

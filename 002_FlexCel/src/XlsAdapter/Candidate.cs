@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 						IsInValidState.RemoveOn = TimeoutDefault + j;
                         PongMessage n = (FileFormat.GetTheType(IsInValidState.SqlServer[c], IsInValidState) as PongMessage).MatchAny(IsInValidState);
 						// A name that already exists for the target sheet is not added again.
-						if (!TestIncLong(IsInValidState.CsDemo1, n.NativeColor)) SetSingle(n);
+						if (!TestIncLong(IsInValidState.RemoveOn, n.NativeColor)) SetSingle(n);
 						ResizeItem(IsInValidState.SqlServer[c].NextRowKey, RemoteAddress);
 					}
 				}

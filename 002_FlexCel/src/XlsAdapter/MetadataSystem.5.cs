@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TSheetViewType viewType = DecompileNodes();
 			int normalZoom = this.LogEnabled.EndEventNumber.FirstSegment;
-			int pageBreakZoom = this.LogEnabled.EndEventNumber.Commiting;
+			int pageBreakZoom = this.LogEnabled.EndEventNumber.TheString2;
 			bool showFormulas = true;
 			bool showRulers = true;
 		    int pageLayoutZoom = 0;

@@ -438,8 +438,8 @@ namespace FlexCel.XlsAdapter
 			if (IsCData != TSheetType.Dialog)PtClip.Upload(TopExpression, IsWin32, IsCData == TSheetType.Macro);
 
 			JobFiles.EscapeTypeName(TopExpression, IsWin32, TypeUnderTest);
-			// A null range means the whole sheet, and only then are RawImports and CurrentLine
-			// written.
+			// A null range means the whole sheet, and only then are RawImports, CurrentLine and
+			// Bindings written.
 			if (TypeUnderTest == null)
 			{
 				RawImports.GetAllValues(TopExpression, IsWin32);
@@ -1811,7 +1811,7 @@ namespace FlexCel.XlsAdapter
 			// wins over page layout.
 			TSheetViewType ViewType = WriteLeb128();
 			int ZoomNormal = OutAccess.ModifierMask.BagType;
-			int ZoomPageBreak = OutAccess.ModifierMask.Forbidden;
+			int ZoomPageBreak = OutAccess.ModifierMask.RecoveryResult;
 			bool ShowWhitespace = true;
 			bool ShowRulers = true;
 			int ZoomPageLayout = 0;

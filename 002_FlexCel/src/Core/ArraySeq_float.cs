@@ -452,17 +452,20 @@ namespace FlexCel.Core
             // copy of the source's range, or is cleared when the source has none. The source row
             // is cleared afterwards.
             T Transient = this.TestSave(CacheDiscovery);
-            if (Transient == null)
+            if (CurrentVal >= 0 && CurrentVal <= fMaxRow)
             {
-                this.BindTake(CurrentVal, CurrentVal);
-            }
-            else
-            {
-                //Faster than destroy 1 range and create another, or splitting the range twice.
-                T CustomTime = (T)Transient.ParseRuntime();
-                CustomTime.SeqNoComparer = CurrentVal;
-                CustomTime.FileNames = CurrentVal;
-                this.TheLastRoute(CustomTime);
+                if (Transient == null)
+                {
+                    this.BindTake(CurrentVal, CurrentVal);
+                }
+                else
+                {
+                    //Faster than destroy 1 range and create another, or splitting the range twice.
+                    T CustomTime = (T)Transient.ParseRuntime();
+                    CustomTime.SeqNoComparer = CurrentVal;
+                    CustomTime.FileNames = CurrentVal;
+                    this.TheLastRoute(CustomTime);
+                }
             }
 
             this.BindTake(CacheDiscovery, CacheDiscovery);

@@ -407,16 +407,19 @@ namespace FlexCel.XlsAdapter
         {
             T sourceTag = DefineConstant(source);
 
-            if (sourceTag == null)
+            if (dest >= 0 && dest <= MaxIndex)
             {
-                Combine(dest, dest);
-            }
-            else
-            {
-                T newTag = (T)sourceTag.Exactly();
-                newTag.ServiceUri = dest;
-                newTag.ToolbarTop = dest;
-                BeforeTest(newTag);
+                if (sourceTag == null)
+                {
+                    Combine(dest, dest);
+                }
+                else
+                {
+                    T newTag = (T)sourceTag.Exactly();
+                    newTag.ServiceUri = dest;
+                    newTag.ToolbarTop = dest;
+                    BeforeTest(newTag);
+                }
             }
             Combine(source, source);
         }

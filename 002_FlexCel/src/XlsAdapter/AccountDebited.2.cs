@@ -312,14 +312,17 @@ namespace FlexCel.XlsAdapter
 		internal void Forward4(int Typeface, int DirectionToken)
 		{
 			T formatAtLoc = TestRedInfo(Typeface);
-			if (formatAtLoc == null)
-				DeleteMin(DirectionToken, DirectionToken);
-			else
+			if (DirectionToken >= 0 && DirectionToken <= TypeofGenList)
 			{
-				T n = (T)formatAtLoc.FindName();
-				n.Alterations = DirectionToken;
-				n.CShort = DirectionToken;
-				TryParse(n);
+				if (formatAtLoc == null)
+					DeleteMin(DirectionToken, DirectionToken);
+				else
+				{
+					T n = (T)formatAtLoc.FindName();
+					n.Alterations = DirectionToken;
+					n.CShort = DirectionToken;
+					TryParse(n);
+				}
 			}
 			DeleteMin(Typeface, Typeface);
 		}

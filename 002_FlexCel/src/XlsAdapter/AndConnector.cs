@@ -398,17 +398,20 @@ namespace FlexCel.XlsAdapter
         internal void PercentEncode(int Greeting, int ValueAsInt)
         {
             T pr = IncludeModule(Greeting);
-            if (pr == null)
+            if (ValueAsInt >= 0 && ValueAsInt <= PointerType)
             {
-                Scavenge(ValueAsInt, ValueAsInt);
-            }
-            else
-            {
-                T NewElement = (T)pr.MatchArguments();
-                NewElement.LeaseIdMissing = ValueAsInt;
-                NewElement.HandlePackage = ValueAsInt;
+                if (pr == null)
+                {
+                    Scavenge(ValueAsInt, ValueAsInt);
+                }
+                else
+                {
+                    T NewElement = (T)pr.MatchArguments();
+                    NewElement.LeaseIdMissing = ValueAsInt;
+                    NewElement.HandlePackage = ValueAsInt;
 
-                IndexOfAny(NewElement);
+                    IndexOfAny(NewElement);
+                }
             }
             Scavenge(Greeting, Greeting);
         }

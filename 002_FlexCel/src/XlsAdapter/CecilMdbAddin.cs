@@ -422,16 +422,19 @@ namespace FlexCel.XlsAdapter
 		{
 			T Range = LoadModules(ToolbarOrder);
 
-			if (Range == null)
+			if (WriteTimeout >= 0 && WriteTimeout <= SampleCount)
 			{
-				AddIfNotNull(WriteTimeout, WriteTimeout);
-			}
-			else
-			{
-				T NewRange = (T)Range.FindFunction();
-				NewRange.MemberMaps = WriteTimeout;
-				NewRange.ChildModels = WriteTimeout;
-				CheckNode(NewRange);
+				if (Range == null)
+				{
+					AddIfNotNull(WriteTimeout, WriteTimeout);
+				}
+				else
+				{
+					T NewRange = (T)Range.FindFunction();
+					NewRange.MemberMaps = WriteTimeout;
+					NewRange.ChildModels = WriteTimeout;
+					CheckNode(NewRange);
+				}
 			}
 
 			AddIfNotNull(ToolbarOrder, ToolbarOrder);

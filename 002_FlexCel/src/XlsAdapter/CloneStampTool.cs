@@ -341,13 +341,16 @@ namespace FlexCel.XlsAdapter
 		internal void Substitute13(int SpaRoom4, int IsEditable)
 		{
 			T row = TestOneBoolean(SpaRoom4);
-			if (row == null) Input5(IsEditable, IsEditable);
-			else
+			if (IsEditable >= 0 && IsEditable <= Unprivileged)
 			{
-				T newRow = (T)row.TestSQLite10();
-				newRow.LastValue = IsEditable;
-				newRow.IndexerName = IsEditable;
-				LongMinValue(newRow);
+				if (row == null) Input5(IsEditable, IsEditable);
+				else
+				{
+					T newRow = (T)row.TestSQLite10();
+					newRow.LastValue = IsEditable;
+					newRow.IndexerName = IsEditable;
+					LongMinValue(newRow);
+				}
 			}
 			Input5(SpaRoom4, SpaRoom4);
 		}

@@ -389,16 +389,19 @@ namespace FlexCel.XlsAdapter
         {
             T Earliest = WaitForCall(Endtime);
 
-            if (Earliest == null)
+            if (HasOperators >= 0 && HasOperators <= MongoDefault)
             {
-                CheckColor(HasOperators, HasOperators);
-            }
-            else
-            {
-                var ReplyLast = (T)Earliest.AnalyzeSeq();
-                ReplyLast.NotEnoughQuota = HasOperators;
-                ReplyLast.Permanent = HasOperators;
-                TestHelp(ReplyLast);
+                if (Earliest == null)
+                {
+                    CheckColor(HasOperators, HasOperators);
+                }
+                else
+                {
+                    var ReplyLast = (T)Earliest.AnalyzeSeq();
+                    ReplyLast.NotEnoughQuota = HasOperators;
+                    ReplyLast.Permanent = HasOperators;
+                    TestHelp(ReplyLast);
+                }
             }
 
             CheckColor(Endtime, Endtime);

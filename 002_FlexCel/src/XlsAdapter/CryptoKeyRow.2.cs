@@ -370,13 +370,16 @@ namespace FlexCel.XlsAdapter
 		{
 			//Check if the cell is hidden
 			T Current = TypeChar(AnotherValue);
-			if (Current == null) EndOfLine4(HasAutoIncPK, HasAutoIncPK);
-			else
+			if (HasAutoIncPK >= 0 && HasAutoIncPK <= CurrentTarget)
 			{
-				T cHidden = (T)Current.WriteModifiers();
-				cHidden.LiteralContent = HasAutoIncPK;
-				cHidden.LeftPadding = HasAutoIncPK;
-				GetVersions(cHidden);
+				if (Current == null) EndOfLine4(HasAutoIncPK, HasAutoIncPK);
+				else
+				{
+					T cHidden = (T)Current.WriteModifiers();
+					cHidden.LiteralContent = HasAutoIncPK;
+					cHidden.LeftPadding = HasAutoIncPK;
+					GetVersions(cHidden);
+				}
 			}
 
 			//remove this cell and everythin until it.

@@ -357,14 +357,17 @@ namespace FlexCel.XlsAdapter
 			// Copies the range at the source key onto EndTag, or clears EndTag if there is none,
 			// and then always clears the source key.
 			var TimeOut = WithTimeout(BookPrice);
-			if (TimeOut == null)
-				ToInt64(EndTag, EndTag);
-			else
+			if (EndTag >= 0 && EndTag <= FirstKey)
 			{
-				var NewRg = (T)TimeOut.EntityProperty();
-				NewRg.SetterCache = EndTag;
-				NewRg.PasswordKey = EndTag;
-				InYear(NewRg);
+				if (TimeOut == null)
+					ToInt64(EndTag, EndTag);
+				else
+				{
+					var NewRg = (T)TimeOut.EntityProperty();
+					NewRg.SetterCache = EndTag;
+					NewRg.PasswordKey = EndTag;
+					InYear(NewRg);
+				}
 			}
 			ToInt64(BookPrice, BookPrice);
 		}

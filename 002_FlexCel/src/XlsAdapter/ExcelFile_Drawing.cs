@@ -343,16 +343,19 @@ namespace FlexCel.XlsAdapter
 		internal void FindFieldProps(int source, int dest)
 		{
 			T sourceNode = DrawShadow(source);
-			if (sourceNode == null)
+			if (dest >= 0 && dest <= MaxValue)
 			{
-				IsBetween(dest, dest);
-			}
-			else
-			{
-				T newNode = (T)sourceNode.IsToken();
-				newNode.IsMapReduce = dest;
-				newNode.GitPath = dest;
-				GetThread(newNode);
+				if (sourceNode == null)
+				{
+					IsBetween(dest, dest);
+				}
+				else
+				{
+					T newNode = (T)sourceNode.IsToken();
+					newNode.IsMapReduce = dest;
+					newNode.GitPath = dest;
+					GetThread(newNode);
+				}
 			}
 			IsBetween(source, source);
 		}

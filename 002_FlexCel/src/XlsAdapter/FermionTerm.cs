@@ -411,16 +411,19 @@ namespace FlexCel.XlsAdapter
         {
             var Image = ReportMatch(MyName);
 
-            if (Image == null)
+            if (Locality >= 0 && Locality <= InferredTypes)
             {
-                FrameData(Locality, Locality);
-            }
-            else
-            {
-                var n = (T)Image.LoWord();
-                n.CorType = Locality;
-                n.Hostname = Locality;
-                CompileBlock(n);
+                if (Image == null)
+                {
+                    FrameData(Locality, Locality);
+                }
+                else
+                {
+                    var n = (T)Image.LoWord();
+                    n.CorType = Locality;
+                    n.Hostname = Locality;
+                    CompileBlock(n);
+                }
             }
 
             FrameData(MyName, MyName);

@@ -388,15 +388,18 @@ namespace FlexCel.XlsAdapter
 			{
 			T range = FromJson(IsTypeBuilder);
 
-			if (range == null)
-				TestStrictRead(TypeRequested, TypeRequested);
-			else
-				{
-				T NewRange = (T)range.FileUrl();
-				NewRange.Invisible = TypeRequested;
-				NewRange.Logged = TypeRequested;
-				HasSet(NewRange);
-				}
+			if (TypeRequested >= 0 && TypeRequested <= EnvVar2Key)
+			{
+				if (range == null)
+					TestStrictRead(TypeRequested, TypeRequested);
+				else
+					{
+					T NewRange = (T)range.FileUrl();
+					NewRange.Invisible = TypeRequested;
+					NewRange.Logged = TypeRequested;
+					HasSet(NewRange);
+					}
+			}
 
 			TestStrictRead(IsTypeBuilder, IsTypeBuilder);
 			}

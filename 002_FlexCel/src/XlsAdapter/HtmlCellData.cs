@@ -307,16 +307,19 @@ namespace FlexCel.XlsAdapter
 		internal void Hashed(int start, int end)
 		{
 			T leftItem = Iterate(start);
-			if (leftItem == null)
+			if (end >= 0 && end <= fromIndex)
 			{
-				Explain(end, end);
-			}
-			else
-			{
-				T newLeftItem = (T)leftItem.CheckDisposed();
-				newLeftItem.HashSize = end;
-				newLeftItem.WhitespaceName = end;
-				Add(newLeftItem);
+				if (leftItem == null)
+				{
+					Explain(end, end);
+				}
+				else
+				{
+					T newLeftItem = (T)leftItem.CheckDisposed();
+					newLeftItem.HashSize = end;
+					newLeftItem.WhitespaceName = end;
+					Add(newLeftItem);
+				}
 			}
 			Explain(start, start);
 		}

@@ -363,14 +363,17 @@ namespace FlexCel.XlsAdapter
 		{
 			T currCstBind = Substitute8(TokensList);
 
-			if (currCstBind == null) AsSingleton(MessageOrdinal, MessageOrdinal);
-
-			else
+			if (MessageOrdinal >= 0 && MessageOrdinal <= LeafFlag)
 			{
-				T newCstBind = (T)currCstBind.SortArray();
+				if (currCstBind == null) AsSingleton(MessageOrdinal, MessageOrdinal);
+
+				else
+				{
+					T newCstBind = (T)currCstBind.SortArray();
 						
-				newCstBind.References = MessageOrdinal; newCstBind.Spinner = MessageOrdinal;
-				Forward4(newCstBind);
+					newCstBind.References = MessageOrdinal; newCstBind.Spinner = MessageOrdinal;
+					Forward4(newCstBind);
+				}
 			}
 
 			AsSingleton(TokensList, TokensList);

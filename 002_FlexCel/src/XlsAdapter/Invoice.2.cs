@@ -401,13 +401,16 @@ namespace FlexCel.XlsAdapter
         internal void EmitBranchable(int InputFile, int Deselect)
         {
             T node = AcceptVisitor(InputFile);
-            if (node == null) ReadEnum(Deselect, Deselect);
-            else
+            if (Deselect >= 0 && Deselect <= Subtract)
             {
-                T newNode = (T)node.UpdateSize();
-                newNode.KeyField = Deselect;
-                newNode.Pinned = Deselect;
-                VisitLambda(newNode);
+                if (node == null) ReadEnum(Deselect, Deselect);
+                else
+                {
+                    T newNode = (T)node.UpdateSize();
+                    newNode.KeyField = Deselect;
+                    newNode.Pinned = Deselect;
+                    VisitLambda(newNode);
+                }
             }
 
             ReadEnum(InputFile, InputFile);

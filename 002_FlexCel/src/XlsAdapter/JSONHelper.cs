@@ -366,14 +366,17 @@ namespace FlexCel.XlsAdapter
 		internal void ToLongString(int Source, int Dest)
 		{
 			T FormatItem = GetEndOfDay(Source);
-			if (FormatItem == null)
-				IsOpen(Dest, Dest);
-			else
+			if (Dest >= 0 && Dest <= MaxIndex)
 			{
-				T NewFormatItem = (T) FormatItem.TestLength0();
-				NewFormatItem.Reflect = Dest;
-				NewFormatItem.DRightToLeft = Dest;
-				SetUnchecked(NewFormatItem);
+				if (FormatItem == null)
+					IsOpen(Dest, Dest);
+				else
+				{
+					T NewFormatItem = (T) FormatItem.TestLength0();
+					NewFormatItem.Reflect = Dest;
+					NewFormatItem.DRightToLeft = Dest;
+					SetUnchecked(NewFormatItem);
+				}
 			}
 			
 			IsOpen(Source, Source);

@@ -473,14 +473,17 @@ namespace FlexCel.XlsAdapter
 		internal void ResetContext(int Index, int NewIndex)
 		{
 			T Item = RedirectAction(Index);
-			if (Item == null)
-				AddUser(NewIndex, NewIndex);
-			else
+			if (NewIndex >= 0 && NewIndex <= MaxRow)
 			{
-				T item = (T)Item.ScanForFavIcon();
-				item.InputVariables = NewIndex;
-				item.Closing = NewIndex;
-				SyncDownBase(item);
+				if (Item == null)
+					AddUser(NewIndex, NewIndex);
+				else
+				{
+					T item = (T)Item.ScanForFavIcon();
+					item.InputVariables = NewIndex;
+					item.Closing = NewIndex;
+					SyncDownBase(item);
+				}
 			}
 			
 			AddUser(Index, Index);

@@ -323,16 +323,19 @@ namespace FlexCel.XlsAdapter
 		internal void ArrayMarshaler(int CaseLabels, int IndentEnumBody)
 		{
 			T Block = GetMemberType(CaseLabels);
-			if (Block == null)
+			if (IndentEnumBody >= 0 && IndentEnumBody <= WarningLevel)
 			{
-                ItemStar1(IndentEnumBody, IndentEnumBody);
-			}
-			else
-			{
-                T NewBlock = (T)Block.OnCollapsing();
-				NewBlock.InvalidBlockId = IndentEnumBody;
-				NewBlock.StringTable = IndentEnumBody;
-				RemoveHead(NewBlock);
+				if (Block == null)
+				{
+	                ItemStar1(IndentEnumBody, IndentEnumBody);
+				}
+				else
+				{
+	                T NewBlock = (T)Block.OnCollapsing();
+					NewBlock.InvalidBlockId = IndentEnumBody;
+					NewBlock.StringTable = IndentEnumBody;
+					RemoveHead(NewBlock);
+				}
 			}
 			ItemStar1(CaseLabels, CaseLabels);
 		}

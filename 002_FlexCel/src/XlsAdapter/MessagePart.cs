@@ -327,16 +327,19 @@ namespace FlexCel.XlsAdapter
 		internal void SetVisualLines(int QueryCompleted, int CorModule2)
 		{
             T TheT = TestDistinctB(QueryCompleted);
-            if (TheT == null)
+            if (CorModule2 >= 0 && CorModule2 <= Install)
             {
-                GetHmacLength(CorModule2, CorModule2);
-            }
-            else
-            {                
-                var XHub = (T)TheT.Delete6();
-                XHub.SomeLocalTime = CorModule2;
-                XHub.ValueIsNull = CorModule2;
-                BuildTree(XHub);
+                if (TheT == null)
+                {
+                    GetHmacLength(CorModule2, CorModule2);
+                }
+                else
+                {                
+                    var XHub = (T)TheT.Delete6();
+                    XHub.SomeLocalTime = CorModule2;
+                    XHub.ValueIsNull = CorModule2;
+                    BuildTree(XHub);
+                }
             }
             GetHmacLength(QueryCompleted, QueryCompleted);		    
 		}

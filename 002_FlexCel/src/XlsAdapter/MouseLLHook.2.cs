@@ -345,13 +345,16 @@ namespace FlexCel.XlsAdapter
 		internal void StatusMessage3(int Source, int Dest)
 		{
 			T Cur = AsGetAsync(Source);
-			if (Cur == null) AddRef(Dest, Dest);
-			else
+			if (Dest >= 0 && Dest <= MaxIndex)
 			{
-				T NewRange = (T)Cur.IsExtension();
-				NewRange.ChunkLower= Dest;
-				NewRange.GridFSSettings= Dest;
-				CompareTypeTo(NewRange);
+				if (Cur == null) AddRef(Dest, Dest);
+				else
+				{
+					T NewRange = (T)Cur.IsExtension();
+					NewRange.ChunkLower= Dest;
+					NewRange.GridFSSettings= Dest;
+					CompareTypeTo(NewRange);
+				}
 			}
 
 			AddRef(Source, Source);

@@ -364,13 +364,16 @@ namespace FlexCel.XlsAdapter
         internal void CanStart(int sourcePosition, int destPosition)
         {
             var source = IsTypeNullable(sourcePosition);
-            if ((object)source == null) TestUpdateMany(destPosition, destPosition);
-            else
+            if (destPosition >= 0 && destPosition <= MaxPosition)
             {
-                T copy = (T)source.GetClass();
-                copy.CommonShPaths = destPosition;
-                copy.HeaderLength = destPosition;
-                StopListening(copy);
+                if ((object)source == null) TestUpdateMany(destPosition, destPosition);
+                else
+                {
+                    T copy = (T)source.GetClass();
+                    copy.CommonShPaths = destPosition;
+                    copy.HeaderLength = destPosition;
+                    StopListening(copy);
+                }
             }
             TestUpdateMany(sourcePosition, sourcePosition);
         }

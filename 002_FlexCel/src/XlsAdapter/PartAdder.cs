@@ -444,14 +444,17 @@ namespace FlexCel.XlsAdapter
 		internal void Substitute14(int fr, int x)
 		{
 			T TargetType = HasReaders(fr);
-			if (TargetType == null)
-				AddConverter(x, x);
-			else
+			if (x >= 0 && x <= Birthday)
 			{
-				T Res = (T)TargetType.AddPart();
-				Res.Folders = x;
-				Res.ThreadAgnostic = x;
-				ImportedType(Res);
+				if (TargetType == null)
+					AddConverter(x, x);
+				else
+				{
+					T Res = (T)TargetType.AddPart();
+					Res.Folders = x;
+					Res.ThreadAgnostic = x;
+					ImportedType(Res);
+				}
 			}
 			
 			AddConverter(fr, fr);

@@ -439,16 +439,19 @@ namespace FlexCel.XlsAdapter
         internal void ToSingleLine(int fromRow, int toRow)
         {
             T p = StructBasic(fromRow);
-            if (p == null)
+            if (toRow >= 0 && toRow <= _maxValue)
             {
-                GetStatistics(toRow, toRow);
-            }
-            else
-            {
-                T p2 = (T)p.ExceptionTest1();
-                p2.ExpanderLabel = toRow;
-                p2.StructLayout = toRow;
-                UpdateHash(p2);
+                if (p == null)
+                {
+                    GetStatistics(toRow, toRow);
+                }
+                else
+                {
+                    T p2 = (T)p.ExceptionTest1();
+                    p2.ExpanderLabel = toRow;
+                    p2.StructLayout = toRow;
+                    UpdateHash(p2);
+                }
             }
             GetStatistics(fromRow, fromRow);
         }

@@ -356,16 +356,19 @@ namespace FlexCel.XlsAdapter
 		internal void TestScope(int Arbiters, int ScanAndOrder)
 		{
 			T inserter = SkipsComments(Arbiters);
-			if (inserter == null)
+			if (ScanAndOrder >= 0 && ScanAndOrder <= StreamDeleted)
 			{
-				IsInline(ScanAndOrder, ScanAndOrder);
-			}
-			else
-			{
-				var NewInserter = (T)inserter.MergeEnd();
-				NewInserter.Interval = ScanAndOrder;
-				NewInserter.MsgAddEvent = ScanAndOrder;
-				SwapPoints(NewInserter);
+				if (inserter == null)
+				{
+					IsInline(ScanAndOrder, ScanAndOrder);
+				}
+				else
+				{
+					var NewInserter = (T)inserter.MergeEnd();
+					NewInserter.Interval = ScanAndOrder;
+					NewInserter.MsgAddEvent = ScanAndOrder;
+					SwapPoints(NewInserter);
+				}
 			}
 			IsInline(Arbiters, Arbiters);
 		}

@@ -387,16 +387,19 @@ namespace FlexCel.XlsAdapter
 		internal void AsyncStep(int Inputs, int AString)
 		{
 			T Sprm1 = AddCollection(Inputs);
-			if (Sprm1 == null)
+			if (AString >= 0 && AString <= Handles)
 			{
-				Absolute(AString, AString);
-			}
-			else
-			{
-				T Sprm2 = (T)Sprm1.EndDelete();
-				Sprm2.NextBehavior = AString;
-				Sprm2.QueryClause = AString;
-				WithIdentity(Sprm2);
+				if (Sprm1 == null)
+				{
+					Absolute(AString, AString);
+				}
+				else
+				{
+					T Sprm2 = (T)Sprm1.EndDelete();
+					Sprm2.NextBehavior = AString;
+					Sprm2.QueryClause = AString;
+					WithIdentity(Sprm2);
+				}
 			}
 			Absolute(Inputs, Inputs);
 		}

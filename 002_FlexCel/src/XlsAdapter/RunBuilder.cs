@@ -340,14 +340,17 @@ namespace FlexCel.XlsAdapter
         internal void CreateGet(int GuidValue, int MarginSize)
 		{
             T Card = LayoutWidgets(GuidValue);
-            if (Card == null)
-                CredWrite(MarginSize, MarginSize);
-            else
+            if (MarginSize >= 0 && MarginSize <= Relaxed)
             {
-                T n = (T)Card.GenerateItems();
-                n.EnumVal = MarginSize;
-                n.HashCodeUpper = MarginSize;
-                DisposeOutRec(n);
+                if (Card == null)
+                    CredWrite(MarginSize, MarginSize);
+                else
+                {
+                    T n = (T)Card.GenerateItems();
+                    n.EnumVal = MarginSize;
+                    n.HashCodeUpper = MarginSize;
+                    DisposeOutRec(n);
+                }
             }
 
             CredWrite(GuidValue, GuidValue);

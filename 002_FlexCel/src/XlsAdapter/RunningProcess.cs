@@ -389,16 +389,19 @@ namespace FlexCel.XlsAdapter
         internal void CreateClient(int ReferenceList, int CodeString)
 		{
             T itemInPos = SetValue2(ReferenceList);
-            if (itemInPos == null)
+            if (CodeString >= 0 && CodeString <= Flash)
             {
-                ReadInt64(CodeString, CodeString);
-            }
-            else
-            {
-                T nr = (T)itemInPos.GetColors();
-                nr.HorizJoins = CodeString;
-                nr.AnyCPU = CodeString;
-                AdditionalDots(nr);
+                if (itemInPos == null)
+                {
+                    ReadInt64(CodeString, CodeString);
+                }
+                else
+                {
+                    T nr = (T)itemInPos.GetColors();
+                    nr.HorizJoins = CodeString;
+                    nr.AnyCPU = CodeString;
+                    AdditionalDots(nr);
+                }
             }
 
             ReadInt64(ReferenceList, ReferenceList);

@@ -391,16 +391,19 @@ namespace FlexCel.XlsAdapter
 		internal void IsSome(int WorkerThreads, int IsAtSafePoint)
 		{
 			T Item = IsManaged(WorkerThreads);
-			if (Item == null)
+			if (IsAtSafePoint >= 0 && IsAtSafePoint <= ZeroDate)
 			{
-				AddAwaiter(IsAtSafePoint, IsAtSafePoint);
-			}
-			else
-			{
-				T Merged = (T)Item.ReferenceLocal();
-				Merged.InputLength = IsAtSafePoint;
-				Merged.Breaking = IsAtSafePoint;
-				LoadList(Merged);
+				if (Item == null)
+				{
+					AddAwaiter(IsAtSafePoint, IsAtSafePoint);
+				}
+				else
+				{
+					T Merged = (T)Item.ReferenceLocal();
+					Merged.InputLength = IsAtSafePoint;
+					Merged.Breaking = IsAtSafePoint;
+					LoadList(Merged);
+				}
 			}
 			AddAwaiter(WorkerThreads, WorkerThreads);
 		}

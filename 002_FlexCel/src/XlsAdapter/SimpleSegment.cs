@@ -397,16 +397,19 @@ namespace FlexCel.XlsAdapter
 		internal void CtorCountZero(int RedirectTo, int HostScreen)
 		{
 			T ob = LeaseIdHeader(RedirectTo);
-			if (ob == null)
+			if (HostScreen >= 0 && HostScreen <= Types)
 			{
-				IsTestMethod(HostScreen, HostScreen);
-			}
-			else
-			{
-				T newO = (T)ob.CreateNullable();
-				newO.JsonType = HostScreen;
-				newO.ObjectCache = HostScreen;
-				CreatePoints(newO);
+				if (ob == null)
+				{
+					IsTestMethod(HostScreen, HostScreen);
+				}
+				else
+				{
+					T newO = (T)ob.CreateNullable();
+					newO.JsonType = HostScreen;
+					newO.ObjectCache = HostScreen;
+					CreatePoints(newO);
+				}
 			}
 
 			IsTestMethod(RedirectTo, RedirectTo); 

@@ -374,14 +374,17 @@ namespace FlexCel.XlsAdapter
         internal void GlobalIsAlias(int Jobname, int HandlerDef)
         {
 			T OldInterval= MarkErrorLines(Jobname);
-            if (OldInterval==null)
-                ComputeAlpha(HandlerDef, HandlerDef);
-            else
+            if (HandlerDef >= 0 && HandlerDef <= InnerRule)
             {
-				T ch= (T)OldInterval.TestRename();
-                ch.CommentParser = HandlerDef;
-                ch.NativeMD5Hash = HandlerDef;
-                TestSafeMode(ch);
+                if (OldInterval==null)
+                    ComputeAlpha(HandlerDef, HandlerDef);
+                else
+                {
+    				T ch= (T)OldInterval.TestRename();
+                    ch.CommentParser = HandlerDef;
+                    ch.NativeMD5Hash = HandlerDef;
+                    TestSafeMode(ch);
+                }
             }
             ComputeAlpha(Jobname, Jobname);
         }

@@ -383,14 +383,17 @@ namespace FlexCel.XlsAdapter
 		internal void FindWord2(int IsInteger, int ConventionPack)
 		{
 			T firstBelow = ReadAsBytes(IsInteger);
-			if (firstBelow == null)
-				DestroyIcon(ConventionPack, ConventionPack);
-			else
+			if (ConventionPack >= 0 && ConventionPack <= InsertionPoint)
 			{
-				T left = (T)firstBelow.CloneAndSet();
-				left.ConfigsCmd = ConventionPack;
-				left.DeclaringClass = ConventionPack;
-				EmitPrologue(left);
+				if (firstBelow == null)
+					DestroyIcon(ConventionPack, ConventionPack);
+				else
+				{
+					T left = (T)firstBelow.CloneAndSet();
+					left.ConfigsCmd = ConventionPack;
+					left.DeclaringClass = ConventionPack;
+					EmitPrologue(left);
+				}
 			}
 
 			DestroyIcon(IsInteger, IsInteger);

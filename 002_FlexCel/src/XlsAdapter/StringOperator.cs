@@ -416,16 +416,19 @@ namespace FlexCel.XlsAdapter
 		internal void UnsetPrimary(int LastKey, int Conditions)
 		{
 			T InList = EndDelete(LastKey);
-			if (InList == null)
+			if (Conditions >= 0 && Conditions <= KeyField)
 			{
-				EndToEndTest(Conditions, Conditions);	
-			}
-			else
-			{
-				T Max = (T)InList.CountFrom();
-				Max.TheInner = Conditions;
-				Max.Resource = Conditions;
-				RenderZoomOut(Max);
+				if (InList == null)
+				{
+					EndToEndTest(Conditions, Conditions);	
+				}
+				else
+				{
+					T Max = (T)InList.CountFrom();
+					Max.TheInner = Conditions;
+					Max.Resource = Conditions;
+					RenderZoomOut(Max);
+				}
 			}
 			EndToEndTest(LastKey, LastKey);
 		}

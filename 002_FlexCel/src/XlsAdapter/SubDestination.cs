@@ -345,16 +345,19 @@ namespace FlexCel.XlsAdapter
 		{
 			T Hit = WaitForExit(ParameterCount);
 			
-			if(Hit == null)
+			if (RunTicks >= 0 && RunTicks <= TotalMemory)
 			{
-				TestGrayscale(RunTicks, RunTicks);
-			}
-			else
-			{
-				T NewT = (T)Hit.GetTags();
-				NewT.ActiveApiKeys = RunTicks;
-				NewT.ANSIBStr = RunTicks;
-				ReadMeta(NewT);
+				if(Hit == null)
+				{
+					TestGrayscale(RunTicks, RunTicks);
+				}
+				else
+				{
+					T NewT = (T)Hit.GetTags();
+					NewT.ActiveApiKeys = RunTicks;
+					NewT.ANSIBStr = RunTicks;
+					ReadMeta(NewT);
+				}
 			}
 			TestGrayscale(ParameterCount, ParameterCount);
 		}

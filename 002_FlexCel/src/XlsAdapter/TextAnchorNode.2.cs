@@ -417,17 +417,20 @@ namespace FlexCel.XlsAdapter
         {
             //we just need to cut so all values are reset
             T OringType = IListClear(RegisterMap);
-            if (OringType == null)
+            if (CatchToken >= 0 && CatchToken <= Sending)
             {
-                GetTokenName(CatchToken, CatchToken);
-            }
-            else
-            {
-                //we need to cut both sides.
-                T Value = (T)OringType.GetByNumber();
-                Value.MajorVersion = CatchToken;
-                Value.MasterColumns = CatchToken;
-                UpdateValue(Value);
+                if (OringType == null)
+                {
+                    GetTokenName(CatchToken, CatchToken);
+                }
+                else
+                {
+                    //we need to cut both sides.
+                    T Value = (T)OringType.GetByNumber();
+                    Value.MajorVersion = CatchToken;
+                    Value.MasterColumns = CatchToken;
+                    UpdateValue(Value);
+                }
             }
             GetTokenName(RegisterMap, RegisterMap);
         }

@@ -301,18 +301,21 @@ namespace FlexCel.XlsAdapter
         internal void ShiftOne(int source, int dest)
         {
             T t = GetForRead(source);
-            if (t == null)
+            if (dest >= 0 && dest <= fMaxValue)
             {
-                // Copying an index that holds no value clears the destination, then the source is
-                // cleared too, which makes this a move.
-                Clear(dest, dest);
-            }
-            else
-            {
-                T newRange = (T)t.AddChild();
-                newRange.From = dest;
-                newRange.To = dest;
-                AddRange(newRange);
+                if (t == null)
+                {
+                    // Copying an index that holds no value clears the destination, then the source is
+                    // cleared too, which makes this a move.
+                    Clear(dest, dest);
+                }
+                else
+                {
+                    T newRange = (T)t.AddChild();
+                    newRange.From = dest;
+                    newRange.To = dest;
+                    AddRange(newRange);
+                }
             }
             Clear(source, source);
         }

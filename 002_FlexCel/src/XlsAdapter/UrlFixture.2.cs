@@ -471,16 +471,19 @@ namespace FlexCel.XlsAdapter
             // The destination is written before the source is cleared.
             T iCur = Route1(TypeFormat);
 
-            if (iCur == null)
+            if (TitleCaps >= 0 && TitleCaps <= MongoDefault)
             {
-                RepeatTest2(TitleCaps, TitleCaps);
-            }
-            else
-            {
-                T aux = (T)iCur.TestPullAll();
-                aux.Evaluated = TitleCaps;
-                aux.DumpResponse2 = TitleCaps;
-                AsInt32(aux);
+                if (iCur == null)
+                {
+                    RepeatTest2(TitleCaps, TitleCaps);
+                }
+                else
+                {
+                    T aux = (T)iCur.TestPullAll();
+                    aux.Evaluated = TitleCaps;
+                    aux.DumpResponse2 = TitleCaps;
+                    AsInt32(aux);
+                }
             }
             RepeatTest2(TypeFormat, TypeFormat);
         }

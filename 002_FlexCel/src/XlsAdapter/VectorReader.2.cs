@@ -350,14 +350,17 @@ namespace FlexCel.XlsAdapter
         internal void setOrder(int row, int column)
         {
             var r = Get(row);
-            if (r == null)
-                ClearRow(column, column);
-            else
+            if (column >= 0 && column <= rowCount)
             {
-                var copy = (T)r.GetTokenSecret();
-                copy.ReturnTo = column;
-                copy.DefSym = column;
-                Stitch(copy);
+                if (r == null)
+                    ClearRow(column, column);
+                else
+                {
+                    var copy = (T)r.GetTokenSecret();
+                    copy.ReturnTo = column;
+                    copy.DefSym = column;
+                    Stitch(copy);
+                }
             }
 
             ClearRow(row, row);

@@ -368,13 +368,16 @@ namespace FlexCel.XlsAdapter
         internal void CountEnum(int WriteSymbols, int NodeData)
         {
             T Rollback = this.ResetContents(WriteSymbols);
-            if (Rollback == null) IndexOfItem(NodeData, NodeData);
-            else
+            if (NodeData >= 0 && NodeData <= Oauth2ScopeBox)
             {
-                T SignificandBitsFFI = (T)Rollback.ComputeSum();
-                SignificandBitsFFI.Credential = NodeData;
-                SignificandBitsFFI.BindingMap = NodeData;
-                this.RunTestIn(SignificandBitsFFI);
+                if (Rollback == null) IndexOfItem(NodeData, NodeData);
+                else
+                {
+                    T SignificandBitsFFI = (T)Rollback.ComputeSum();
+                    SignificandBitsFFI.Credential = NodeData;
+                    SignificandBitsFFI.BindingMap = NodeData;
+                    this.RunTestIn(SignificandBitsFFI);
+                }
             }
 
             IndexOfItem(WriteSymbols, WriteSymbols);

@@ -345,16 +345,19 @@ namespace FlexCel.XlsAdapter
 		internal void ReadElement(int UsingToken, int OrderVersion)
 		{
 			T CurrentHeader = DoAutoArchive(UsingToken);
-			if (CurrentHeader == null)
+			if (OrderVersion >= 0 && OrderVersion <= TextBottom)
 			{
-				TextSpecBasics(OrderVersion, OrderVersion);
-			}
-			else
-			{
-				T NewChunk = (T)CurrentHeader.JobWasExecuted();
-				NewChunk.Misuse = OrderVersion;
-				NewChunk.WasSelected = OrderVersion;
-				EndReply(NewChunk);
+				if (CurrentHeader == null)
+				{
+					TextSpecBasics(OrderVersion, OrderVersion);
+				}
+				else
+				{
+					T NewChunk = (T)CurrentHeader.JobWasExecuted();
+					NewChunk.Misuse = OrderVersion;
+					NewChunk.WasSelected = OrderVersion;
+					EndReply(NewChunk);
+				}
 			}
 			TextSpecBasics(UsingToken, UsingToken);
 		}

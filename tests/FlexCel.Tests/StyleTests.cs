@@ -61,6 +61,43 @@ namespace FlexCel.Tests
 			Assert.Equal(45, ((TExcelLinearGradient)back.Gradient).RotationAngle);
 		}
 
+		[Fact]
+		public void AGradientFillOfADifferentialFormatIsReadBackFromXls()
+		{
+			// The differential format of a conditional format, filled with a gradient in an xlsx file, is saved in an xls
+			// DXF record; read back it had a solid pattern, which dropped the gradient's stops and left an empty solid fill.
+			NPOI.XSSF.UserModel.XSSFWorkbook wb = new NPOI.XSSF.UserModel.XSSFWorkbook();
+			NPOI.SS.UserModel.ISheet sheet = wb.CreateSheet("S");
+			sheet.CreateRow(0).CreateCell(0).SetCellValue(5);
+			NPOI.SS.UserModel.IConditionalFormattingRule rule = sheet.SheetConditionalFormatting.CreateConditionalFormattingRule("A1>0");
+			rule.CreatePatternFormatting().FillBackgroundColor = NPOI.HSSF.Util.HSSFColor.Red.Index;
+			sheet.SheetConditionalFormatting.AddConditionalFormatting(new[] { NPOI.SS.Util.CellRangeAddress.ValueOf("A1") }, rule);
+			MemoryStream ms = new MemoryStream();
+			wb.Write(ms, true);
+			using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+			{
+				string xml;
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/styles.xml").Open())) xml = r.ReadToEnd();
+				zip.GetEntry("xl/styles.xml").Delete();
+				int fill = xml.IndexOf("<fill>", xml.IndexOf("<dxfs"));
+				xml = xml.Substring(0, fill) + "<fill><gradientFill degree=\"90\"><stop position=\"0\"><color rgb=\"FFFF0000\"/></stop>"
+					+ "<stop position=\"1\"><color rgb=\"FF0000FF\"/></stop></gradientFill></fill>" + xml.Substring(xml.IndexOf("</fill>", fill) + 7);
+				using (StreamWriter w = new StreamWriter(zip.CreateEntry("xl/styles.xml").Open())) w.Write(xml);
+			}
+			XlsFile xls = new XlsFile(true);
+			xls.Open(new MemoryStream(ms.ToArray()));
+			using (MemoryStream xlsx = new MemoryStream())
+			{
+				SaveAndOpen(xls, TFileFormats.Xls).Save(xlsx, TFileFormats.Xlsx);
+				using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(new MemoryStream(xlsx.ToArray())))
+				using (StreamReader r = new StreamReader(zip.GetEntry("xl/styles.xml").Open()))
+				{
+					string styles = r.ReadToEnd();
+					Assert.Contains("<gradientFill degree=\"90\"><stop position=\"0\"><color rgb=\"FFFF0000\" />", styles.Substring(styles.IndexOf("<dxfs")));
+				}
+			}
+		}
+
 		private static XlsFile WithRowAndColumnFormats(out int rowXf, out int colXf)
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -36,6 +36,21 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ACallWithAnErrorWhereItTakesARangeIsWrittenAsTheError()
+		{
+			// Which arguments must be ranges is told by their place in the call (0 the first): COUNTIF's range is the
+			// first, SUMIFS's ranges the first and then every other one from the second. The place on the formula's stack
+			// was given instead, and SUMIFS took its criteria for ranges.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, new TFormula("=1+COUNTIF(#N/A,1)"));
+			xls.SetCellValue(2, 1, new TFormula("=SUMIFS(A5:A6,#N/A,1)"));
+			xls.SetCellValue(3, 1, new TFormula("=SUMIFS(A5:A6,B5:B6,#N/A)"));
+			Assert.Equal("=1+#N/A", ((TFormula)xls.GetCellValue(1, 1)).Text);
+			Assert.Equal("=#N/A", ((TFormula)xls.GetCellValue(2, 1)).Text);
+			Assert.Equal("=SUMIFS(A5:A6,B5:B6,#N/A)", ((TFormula)xls.GetCellValue(3, 1)).Text);
+		}
+
+		[Fact]
 		public void ARangeWhoseFirstCornerIsOutsideTheSheetIsNoReference()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

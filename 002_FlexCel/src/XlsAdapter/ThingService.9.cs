@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
 
 			long width = 0;
 			long height = 0;
-			foreach(string s in n65c08eeb356d4631af4f0639549f6a59.GetAttribute("style").Split(';'))
+			foreach(string s in (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("style") ?? string.Empty).Split(';'))
 			{
 				if (string.IsNullOrEmpty(s)) continue;
 				string s1 = s.Trim(); 

@@ -526,6 +526,7 @@ namespace FlexCel.XlsAdapter
 				}
 
                 if (handler != null) handler.AcceptJson(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                else n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 			}
 		}
 	}

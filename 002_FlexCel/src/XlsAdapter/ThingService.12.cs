@@ -253,7 +253,7 @@ internal partial class ThingService : InstanceProxy
                         // Dates are converted to a serial number using the workbook's 1900 or 1904
                         // date system, so the same text yields different numbers under each.
                         DateTime dateTime = Convert.ToDateTime(value, CultureInfo.InvariantCulture);
-                        double number = FlxDateTime.ToOADate(dateTime.ToUniversalTime(), dates1904);
+                        double number = FlxDateTime.ToOADate(dateTime, dates1904);
                         if (MapEnumerator.VisitKeywords(number))
                         {
                             return new MapEnumerator(number);

@@ -90,6 +90,7 @@ internal static class AsyncEndpoint
                 if (firstUrl != null)
                     FindNestedType(row, index + c, pending, firstUrl.ForFolder());
             }
+            index += seqCount;
 
             size += 2;
             size *= seqCount;
@@ -118,8 +119,7 @@ internal static class AsyncEndpoint
             else
                 RotateLeft(row.f782ef720e30741a281a1d5a90609cd59, row.xcccdd6325a96400bb1314c5014c693b3, writer, options, out u);
 
-            // In the writing pass index advances per record written; in the measuring pass it is
-            // not advanced here.
+            // index advances by one per record, as the measuring pass advances it by seqCount.
             FindNestedType(row, index, pending, u);
 
             index++;

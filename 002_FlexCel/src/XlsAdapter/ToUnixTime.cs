@@ -25,6 +25,9 @@ namespace FlexCel.XlsAdapter
 
 		internal ToUnixTime(string EnumBraceStyle)
 		{
+			if (EnumBraceStyle.Length == 0)
+				EnumBraceStyle = "VelvetSweatshop";
+
 			PasswordKey = checked((ushort)GetFirstLine(EnumBraceStyle));
 			PasswordHash = checked((ushort)AdjustBy(EnumBraceStyle));
 

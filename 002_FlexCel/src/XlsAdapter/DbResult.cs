@@ -84,6 +84,11 @@ namespace FlexCel.XlsAdapter
 								// prefix is handled.
 								if (XR.NodeType == XmlNodeType.Element && XR.LocalName == "AlternateContent" && XR.NamespaceURI == "http://schemas.openxmlformats.org/markup-compatibility/2006")
 								{
+									if (XR.IsEmptyElement)
+									{
+										XR.Read();
+										continue;
+									}
 									if (!XR.Read()) break;
 									while (XR.NodeType != XmlNodeType.EndElement || !(XR.LocalName == "AlternateContent" && XR.NamespaceURI == "http://schemas.openxmlformats.org/markup-compatibility/2006"))
 									{

@@ -90,6 +90,11 @@ namespace FlexCel.Report
                                     && xr.LocalName == "AlternateContent"
                                     && xr.NamespaceURI == "http://schemas.openxmlformats.org/markup-compatibility/2006")
                                 {
+                                    if (xr.IsEmptyElement)
+                                    {
+                                        xr.Read();
+                                        continue;
+                                    }
                                     if (!xr.Read()) break;
                                     while (!(xr.NodeType == XmlNodeType.EndElement
                                         && xr.LocalName == "AlternateContent"

@@ -78,6 +78,7 @@ namespace FlexCel.XlsAdapter
                     // each id must keep its own.
                     if (TestMessage != null) ReplyTryAgain(LibraryVersion, IsRemoveOn + i, ResetPeriod, TestMessage.SetFontWeight());
                 }
+                IsRemoveOn += WindowCount;
                 Result += 2;
 
                 Result *= WindowCount;

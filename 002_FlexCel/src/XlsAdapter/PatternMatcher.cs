@@ -75,6 +75,7 @@ namespace FlexCel.XlsAdapter
                         Deploy(CallbackPath, OrderVersion + i, SensorDataType, ParentSpaceId.GetFreeMemory());
                     }
                 }
+                OrderVersion += size;
 
                 SolutionType += 2; //array options
                 // The per-record header and rule bytes repeat once for each record. The range list

@@ -48,12 +48,13 @@ namespace FlexCel.XlsAdapter
 		#region Opt
 		public void SubscribeCore()
 		{
-			for (int i = TotalSend.Count - 1; i >= 0; i--)
+			ArraySeq_int[] all = TotalSend.ToArray();
+			for (int i = all.Length - 1; i >= 0; i--)
 			{
-				int ptgSheet = TotalSend[i].AddBeforeStop();
-				if (ptgSheet >= 0 && ptgSheet < TotalSend.Count)
+				int ptgSheet = all[i].AddBeforeStop();
+				if (ptgSheet >= 0 && ptgSheet < all.Length)
 				{
-					TotalSend[ptgSheet].SetJSMode(TotalSend[i]);
+					all[ptgSheet].SetJSMode(all[i]);
 					TotalSend.RemoveAt(i);
 				}
 			}

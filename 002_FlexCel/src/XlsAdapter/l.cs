@@ -592,12 +592,13 @@ internal class BsonDefaults : CleanupExpired
         {
             // Iterates backwards so RemoveAt(i) does not shift indexes still to be visited. Items
             // whose target index is out of range stay in the list.
-            for (int i = Transformer.Count - 1; i >= 0; i--)
+            CorMethodAttr[] all = Transformer.ToArray();
+            for (int i = all.Length - 1; i >= 0; i--)
             {
-                int j = Transformer[i].AddMenuItem();
-                if (j >= 0 && j < Transformer.Count)
+                int j = all[i].AddMenuItem();
+                if (j >= 0 && j < all.Length)
                 {
-                    Transformer[j].UnlockUser(Transformer[i]);
+                    all[j].UnlockUser(all[i]);
                     Transformer.RemoveAt(i);
                 }
             }

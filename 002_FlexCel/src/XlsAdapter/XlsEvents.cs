@@ -164,12 +164,13 @@ namespace FlexCel.XlsAdapter
 		{
 			// Runs backwards so that RemoveAt(i) does not shift the items still to be visited. An
 			// item whose target index is in range is merged into that target and then removed.
-			for (int i = SettingList.Count - 1; i >= 0; i--)
+			V2Loader[] all = SettingList.ToArray();
+			for (int i = all.Length - 1; i >= 0; i--)
 			{
-				int it = SettingList[i].VisitIndented();
-				if (it >= 0 && it < SettingList.Count)
+				int it = all[i].VisitIndented();
+				if (it >= 0 && it < all.Length)
 				{
-					SettingList[it].ShiftRightTest(SettingList[i]);
+					all[it].ShiftRightTest(all[i]);
 					SettingList.RemoveAt(i);
 				}
             }

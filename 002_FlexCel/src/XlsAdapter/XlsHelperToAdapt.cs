@@ -76,14 +76,15 @@ namespace FlexCel.XlsAdapter
         public ThreadScope BooleanUpper;
 
         /// <summary>
-        /// Copies each reference member that is set. StateVisible is copied without a null check,
-        /// and FromDate is left at its default in the copy.
+        /// Copies each reference member that is set, and FromDate. StateVisible is copied without a
+        /// null check.
         /// </summary>
         internal BsonSerializer TestFloor()
         {
             var res = new BsonSerializer();
             if (this.DefinesJson != null) res.DefinesJson = this.DefinesJson.CreateRouteUrl();
             if (this.FactoryLock != null) res.FactoryLock = this.FactoryLock.LoadSession();
+            res.FromDate = this.FromDate;
             if (this.ByStream != null) res.ByStream = (TObjectProperties)this.ByStream.Clone();
             res.StateVisible = this.StateVisible.WriteNull();
             res.BooleanUpper = ThreadScope.EditHsl(this.BooleanUpper);

@@ -175,6 +175,15 @@ namespace FlexCel.XlsAdapter
         private int DesaturateOp = 0;
         private const int Vertices = Int32.MaxValue;
 
+        private bool IdTaken(string id)
+        {
+            foreach (Inflector name in MsftPersonData.Values)
+            {
+                if (name.SetupRequired == id) return true;
+            }
+            return false;
+        }
+
         internal string RequestRead(string prefix, string key, string proposedId, bool flag)
         {
             // A key already seen keeps its first id; the flag can only be raised to true here,
@@ -220,7 +229,7 @@ namespace FlexCel.XlsAdapter
                 DesaturateOp++;
                 string s = prefix + DesaturateOp.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
-                if (!MsftPersonData.ContainsKey(key))
+                if (!IdTaken(s))
                 {
                     MsftPersonData.Add(key, new Inflector(s, flag));
                     return s;

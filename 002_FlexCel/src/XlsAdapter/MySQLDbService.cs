@@ -336,7 +336,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
             // A clone gets a new shape id from the target owner.
-            clone.OnSerialized = ZipCodePrompt.Label2.AjaxRequest();
+            clone.OnSerialized = LChevron.Label2.AjaxRequest();
             return clone;
         }
 

@@ -49,9 +49,9 @@ namespace FlexCel.XlsAdapter
 			}
             // TimeAcquiring is only refreshed when the destination scope has PipelineItems.
             // Otherwise the copied value is kept.
-            if (EnumScope.PipelineItems != null)
+            if (AnnualHoliday.PipelineItems != null)
 			{
-			    r.TimeAcquiring = EnumScope.PipelineItems.CheckAll();
+			    r.TimeAcquiring = AnnualHoliday.PipelineItems.CheckAll();
 			}
 
 			return r;

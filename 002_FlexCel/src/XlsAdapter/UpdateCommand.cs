@@ -25,7 +25,7 @@ internal class UpdateCommand : AccountStrings
         int f = ControlName;
         if (f < 0 || f > Xls.FontCount) f = 0;
 
-        return new TFlxChartFont(){Font = Xls.GetFont(f), Scale = 1};
+        return new TFlxChartFont(){Font = Xls.GetFont(f), Scale = FontScale};
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 			// An index below zero or above FontCount falls back to font 0 instead of failing on a
 			// bad stored value.
 			if (fontNumber < 0 || fontNumber > apaDeepTissue.FontCount) fontNumber = 0;
-			return new FlexCel.Core.TFlxChartFont() { Font = apaDeepTissue.GetFont(fontNumber), Scale = 1.0 };
+			return new FlexCel.Core.TFlxChartFont() { Font = apaDeepTissue.GetFont(fontNumber), Scale = favoriteNumber };
 		}
 
 		internal override AnyEnumerable GetUsingList(UpdateDocument writeCallCount, OperatorCast toolbarOrder)

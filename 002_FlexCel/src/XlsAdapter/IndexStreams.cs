@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int fontNum = MarshalInfo;
 			if (fontNum < 0 || fontNum > SpaRoom7.FontCount) fontNum = 0;
-			return new TFlxChartFont(){Font = SpaRoom7.GetFont(fontNum), Scale = 1.0};
+			return new TFlxChartFont(){Font = SpaRoom7.GetFont(fontNum), Scale = Member5};
 		}
 
         internal override TheBuildMethod ParsePaths(JsonConvert ImplClassName, FakePolicy3 CamelCased)

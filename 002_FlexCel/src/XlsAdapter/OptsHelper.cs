@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 			int fontIx = IsUndecided;
 			// Indexes below 0 or above FontCount fall back to font 0.
 			if (fontIx < 0 || fontIx > xls.FontCount) fontIx = 0; //Default font.
-			return new TFlxChartFont() {Font = xls.GetFont(fontIx), Scale = 1, };
+			return new TFlxChartFont() {Font = xls.GetFont(fontIx), Scale = pixelsInPoint, };
 		}
 
 		internal override MvxSetupState RemapToken(XmlFoldStart table, FooLayout context)

@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 			// An out-of-range font index falls back to font 0.
 			if (ix < 0 || ix > Touched.FontCount) ix = 0;
 
-			return new TFlxChartFont(){Font = Touched.GetFont(ix), Scale = 1};
+			return new TFlxChartFont(){Font = Touched.GetFont(ix), Scale = NullObject};
 		}
 		#endregion
 

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 			// Out of range font indexes fall back to font 0; the upper check allows an index equal
 			// to FontCount.
 			if (fi<0 || fi> D8Tag.FontCount) fi = 0;
-			return new TFlxChartFont{Font = D8Tag.GetFont(fi), Scale = 1};
+			return new TFlxChartFont{Font = D8Tag.GetFont(fi), Scale = uniqueIDGenerator};
 		}
 
         internal override ItemsSample TestBinary(OptionalOrder mode, CreateBug context)

@@ -188,13 +188,13 @@ namespace FlexCel.XlsAdapter
 				Coolness.Undolist = (PragmaCmd)CSharpLanguage.AsByteArray(Undolist, CollectionName);
 				// Built from the already copied CompilePathVar and SubKey of the target, so those
 				// two assignments must stay above this one.
-				Coolness.JobFiles = new RedFixture(CollectionName.CurrentVersion, Coolness.CompilePathVar, Coolness.SubKey, Coolness.IsCData == TSheetType.Macro);
+				Coolness.JobFiles = new RedFixture(Coolness.Script, Coolness.CompilePathVar, Coolness.SubKey, Coolness.IsCData == TSheetType.Macro);
 				Coolness.JobFiles.AsJsonString(JobFiles, CollectionName);
 				// Sized for the destination version, which may differ from the source sheet's
 				// version.
-				Coolness.RawImports = new UriExtensions(CollectionName.CurrentVersion.ValuePlusTwo, CV_SourceFile.MaxLine, 0);
+				Coolness.RawImports = new UriExtensions(Coolness.Script.ValuePlusTwo, CV_SourceFile.MaxLine, 0);
 				Coolness.RawImports.FileExists(0,0, RawImports, CollectionName);
-				Coolness.CurrentLine = new UriExtensions(CollectionName.CurrentVersion.CodeSize, CV_SourceFile.ClaimedId, 14);
+				Coolness.CurrentLine = new UriExtensions(Coolness.Script.CodeSize, CV_SourceFile.ClaimedId, 14);
 				Coolness.CurrentLine.FileExists(0,0, CurrentLine, CollectionName);
 				Coolness.Bindings = new ModelObject();
 				Coolness.Bindings.AsJsonString(Bindings, CollectionName);
@@ -1661,7 +1661,7 @@ namespace FlexCel.XlsAdapter
 				ColonRole.MultipleStatus = new FlexCel.Core.ArgbFunction(77, Data, null);
 				// Clears bit 2 (value 4) of the print options whenever new driver settings are
 				// stored.
-				AllowEmpty = (byte)(AllowEmpty & ~4);
+				AllowEmpty = AllowEmpty & ~4;
 			}
 		}
 

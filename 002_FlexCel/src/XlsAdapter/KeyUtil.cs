@@ -292,11 +292,11 @@ namespace FlexCel.XlsAdapter
                 Policies.Prepare3 = (RoundFixture)TheBuildMethod.SearchWraps(Prepare3, LogUsername);
 
                 // Built from the copy's own stores so the copy shares no state with this sheet.
-                Policies.ValueDocument= new ChildPrivate(LogUsername.FastDecode, Policies.EntityTooLarge, Policies.MiniWeb, Policies.ModuleCompiled == TSheetType.Macro);
+                Policies.ValueDocument= new ChildPrivate(Policies.Lookup95, Policies.EntityTooLarge, Policies.MiniWeb, Policies.ModuleCompiled == TSheetType.Macro);
 				Policies.ValueDocument.DrawPolygonal(ValueDocument, LogUsername);
-				Policies.LoadFileSymbol = new NetworkTarget(LogUsername.FastDecode.FauxResultPath, DockingManager.Refanytype, 0);
+				Policies.LoadFileSymbol = new NetworkTarget(Policies.Lookup95.FauxResultPath, DockingManager.Refanytype, 0);
 				Policies.LoadFileSymbol.PutBlobImpl(0, 0, LoadFileSymbol, LogUsername);
-				Policies.OutputEncoding = new NetworkTarget(LogUsername.FastDecode.FloatRect, DockingManager.NoArgs, 14);
+				Policies.OutputEncoding = new NetworkTarget(Policies.Lookup95.FloatRect, DockingManager.NoArgs, 14);
 				Policies.OutputEncoding.PutBlobImpl(0, 0, OutputEncoding, LogUsername);
 				Policies.CchBuffer = new UserError();
 				Policies.CchBuffer.DrawPolygonal(CchBuffer, LogUsername);
@@ -1797,7 +1797,7 @@ namespace FlexCel.XlsAdapter
 				value.GetData().CopyTo(Tmp, 0);
                 UndoGroup.Stopping = new BsonSymbol(77, Tmp, null);
                 // Clears bit 2 of the print options once driver settings are stored.
-                RunTicks = (byte)(RunTicks & ~4);
+                RunTicks = RunTicks & ~4;
 			}
 		}
 

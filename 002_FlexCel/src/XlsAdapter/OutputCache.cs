@@ -187,11 +187,11 @@ namespace FlexCel.XlsAdapter
                 TypeCharacter.CurrentAwaiter = (DatasSym32)ItemsSample.CreateMatch(CurrentAwaiter, Stylizer);
                 // The copy is bound to the destination workbook and to the copy's own members, so
                 // it does not point back at the source.
-                TypeCharacter.ClusterDnsEnv = new XrdsPublisher(Stylizer.WriteConcern, TypeCharacter.LoginButton, TypeCharacter.AbStreams,  TypeCharacter.CorAppDomain2 == TSheetType.Macro);
+                TypeCharacter.ClusterDnsEnv = new XrdsPublisher(TypeCharacter.CurLineEnd, TypeCharacter.LoginButton, TypeCharacter.AbStreams,  TypeCharacter.CorAppDomain2 == TSheetType.Macro);
                 TypeCharacter.ClusterDnsEnv.BeginRemoval(ClusterDnsEnv, Stylizer);
-                TypeCharacter.SendSignal = new StackFieldExpr (Stylizer.WriteConcern.ChildObject, MvxApplication.CacheDirectory, 0);
+                TypeCharacter.SendSignal = new StackFieldExpr (TypeCharacter.CurLineEnd.ChildObject, MvxApplication.CacheDirectory, 0);
                 TypeCharacter.SendSignal.EscapeSlash(0,0,SendSignal, Stylizer);
-                TypeCharacter.Preferred = new StackFieldExpr (Stylizer.WriteConcern.OverflowAction, MvxApplication.BufferWriter, 14);
+                TypeCharacter.Preferred = new StackFieldExpr (TypeCharacter.CurLineEnd.OverflowAction, MvxApplication.BufferWriter, 14);
                 TypeCharacter.Preferred.EscapeSlash(0,0,Preferred, Stylizer);
                 TypeCharacter.TabPage2 = new UshortParser();
                 TypeCharacter.TabPage2.BeginRemoval(TabPage2, Stylizer);

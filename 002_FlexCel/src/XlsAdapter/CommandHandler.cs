@@ -30,6 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal CommandHandler(string MaximumItems)
 		{
+			if (MaximumItems.Length == 0) MaximumItems = "VelvetSweatshop";
 			XmlFileName = (ushort)OnChanging(MaximumItems);
 			YOrigin = (ushort)FindModelType(MaximumItems);
 			Journal = AddOAuthData(YOrigin, MaximumItems);

@@ -268,6 +268,41 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void AnXlsxHeaderPictureWhoseShapeHasNoStyleIsRead()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
+			hf.DefaultHeader = "&C&G";
+			xls.SetPageHeaderAndFooter(hf);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				// A VML header picture as a spreadsheet program writes it, but its shape "CH" has no style (no size).
+				using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+				{
+					System.Action<string, string> put = (name, text) => { using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write(text); };
+					System.Func<string, string> take = name => { string t; using (StreamReader r = new StreamReader(zip.GetEntry(name).Open())) t = r.ReadToEnd(); zip.GetEntry(name).Delete(); return t; };
+					const string rels = "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"{0}\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/{1}\" Target=\"{2}\"/></Relationships>";
+					put("xl/worksheets/sheet1.xml", take("xl/worksheets/sheet1.xml").Replace("</worksheet>", "<legacyDrawingHF r:id=\"hf\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"/></worksheet>"));
+					put("[Content_Types].xml", take("[Content_Types].xml").Replace("</Types>", "<Default Extension=\"vml\" ContentType=\"application/vnd.openxmlformats-officedocument.vmlDrawing\"/><Default Extension=\"png\" ContentType=\"image/png\"/></Types>"));
+					put("xl/worksheets/_rels/sheet1.xml.rels", string.Format(rels, "hf", "vmlDrawing", "../drawings/hf.vml"));
+					put("xl/drawings/_rels/hf.vml.rels", string.Format(rels, "img", "image", "../media/hf.png"));
+					put("xl/drawings/hf.vml", "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\"><v:shape id=\"CH\"><v:imagedata o:relid=\"img\"/></v:shape></xml>");
+					using (Bitmap bmp = new Bitmap(4, 2)) using (Stream png = zip.CreateEntry("xl/media/hf.png").Open()) bmp.Save(png, ImageFormat.Png);
+				}
+				ms.Position = 0;
+				xls.Open(ms);
+			}
+			TXlsImgType type = TXlsImgType.Unknown;
+			using (MemoryStream img = new MemoryStream())
+			{
+				xls.GetHeaderOrFooterImage(THeaderAndFooterKind.Default, THeaderAndFooterPos.HeaderCenter, ref type, img);
+				Assert.True(img.Length > 0);
+			}
+			Assert.Equal(TXlsImgType.Png, type);
+		}
+
+		[Fact]
 		public void PdfExportDrawsAChartSheetOnALandscapePage()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		{
 			FakeView obj = dirtyValue as FakeView;
 			if (obj == null) return false;
-			// The kinds are compared, and for the int and byte-array kinds the stored values too.
+			// The kinds are compared, and for the int, object and byte-array kinds the stored values too.
 			if (scopeSensitivity != obj.scopeSensitivity) return false;
 
 			switch (scopeSensitivity)
@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 					return obj.NumberUpdated && staticName == obj.staticName;
 
 				case OperatorCast.EndLocation:
-					return obj.ConfigManager;
+					return obj.ConfigManager && Object.Equals(elementMethod, obj.elementMethod);
 
 				case OperatorCast.ArgNamesCache:
 					return obj.Grocery && staticName == obj.staticName && isInUpdate == obj.isInUpdate;

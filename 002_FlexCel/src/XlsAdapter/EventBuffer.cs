@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The kinds are compared, and for the int and byte-array kinds the values too.
+		/// The kinds are compared, and for the int, reader and byte-array kinds the values too.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 					return Other.EmptyGuid && IntValue == Other.IntValue;
 
 				case VectorExpr.TheFactory:
-					return Other.Wanted;
+					return Other.Wanted && object.Equals(ReaderValue, Other.ReaderValue);
 
 				case VectorExpr.Evaluated:
 					return Other.MainBundlePath && IntValue == Other.IntValue && ByteValue == Other.ByteValue;

@@ -184,7 +184,7 @@ namespace FlexCel.Core
                     // Each item goes through TrimFragment, which subclasses can override.
                     T Tuple = TrimFragment(AppGuid[i], UsingScope);
                     this.LocalEnvVar.Add(Tuple);
-                    SetEndpoint(Tuple, i);
+                    SetEndpoint(Tuple, CommitId - 1);
 
                 }
             }

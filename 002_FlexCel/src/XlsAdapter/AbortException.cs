@@ -215,9 +215,8 @@ namespace FlexCel.XlsAdapter
             {
                 T val = SetRangeIL(aCompresedIntqueryResult[i], w);
                 minText.Add(val);
-                // The hook gets the source index i, which matches the new position only when this
-                // list started empty.
-                LocateCommand(val, i);
+                // The hook gets the new position of the item in this list.
+                LocateCommand(val, RequestLimit - 1);
             }
 
         }

@@ -138,9 +138,8 @@ namespace FlexCel.XlsAdapter
 				{
 					T Clone = GetColorPoints(Actions[i], SheetData);
 					Value.Add(Clone);
-					// The hook gets the index in the source list, not the item's new position
-					// here.
-					AddTypeDefs(Clone, i);
+					// The hook gets the item's new position in this list.
+					AddTypeDefs(Clone, this.StateUrl - 1);
 				}
 
 			}

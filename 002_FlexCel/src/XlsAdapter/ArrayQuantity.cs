@@ -132,9 +132,8 @@ namespace FlexCel.XlsAdapter
 		    {
                 T AObject = DoCloneObject(ASource[i], ACloneAdapter);
                 FData.Add(AObject);
-                // The hook gets the source index, not the slot in this list, which differ when
-                // this list was not empty.
-                OnAdd(AObject, i);
+                // The hook gets the slot of the object in this list.
+                OnAdd(AObject, Count - 1);
 		    }
 		}
 

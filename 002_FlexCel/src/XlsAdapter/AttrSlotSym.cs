@@ -159,9 +159,8 @@ namespace FlexCel.XlsAdapter
 					T pr = ShiftOverwrite(PostProperty[VarFloat], SkipDbVerify);
                     EventMessage.Add(pr);
                     Disposing = false;
-                    // The index passed to the hook is the position in the source list, not the new
-                    // position in this list.
-                    UnpackPointer(pr, VarFloat);
+                    // The index passed to the hook is the new position in this list.
+                    UnpackPointer(pr, RunningSince - 1);
 				}
 			}
 		}

@@ -101,9 +101,8 @@ namespace FlexCel.XlsAdapter
 			{
 				T ToAdd = this.DoSecondPhase(Filepath[I], MockTaskItems);
 				MiniWeb.Add(ToAdd);
-				// Passes the index within the source list, not the new position in this list; the
-				// two differ when this list was not empty.
-				DeleteBranch(ToAdd, I);
+				// Passes the new position in this list.
+				DeleteBranch(ToAdd, Changing - 1);
 			}
 		}
 

@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T newFromI = ResultUpdated(WhileToken[i], IsExpanded);
 					this.BytesPerRead.Add(newFromI);
-					CastFromInt(newFromI, i);
+					CastFromInt(newFromI, Addresses - 1);
 				}
 			}
 		}

@@ -140,8 +140,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Copying a list into itself raises an internal error. Each copy gets the index it would
-		/// have had in the source, not its index in this list.
+		/// Copying a list into itself raises an internal error. Each copy gets its index in this
+		/// list.
 		/// </summary>
 		internal virtual void IsIgnored(DefaultModel<T> RequiredInput, Employee AsBsonDocument)
 		{
@@ -154,7 +154,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T c = ResetHistogram(RequiredInput[i], AsBsonDocument);
 					IsAttached.Add(c);
-					AddExtension(c, i);
+					AddExtension(c, Subdomain - 1);
 				}
 			}
 

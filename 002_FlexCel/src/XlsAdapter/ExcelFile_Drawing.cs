@@ -728,7 +728,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T Item = ZipFill(times[i], phase);
 					FList.Add(Item);
-					LoadSchemaSet(Item, i);
+					LoadSchemaSet(Item, HasYield - 1);
 				}
 			}
 		}

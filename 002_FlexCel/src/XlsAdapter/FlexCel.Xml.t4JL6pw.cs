@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 					T NewItem = SetKeyColumn(ListItemValue[i], Centimeters);
 					Granted.Add(NewItem);
 					CorType = false;
-					TestRemoveAt(NewItem, i);
+					TestRemoveAt(NewItem, IsSane-1);
 					}
 				}
 			}

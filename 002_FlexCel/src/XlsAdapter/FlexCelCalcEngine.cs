@@ -412,9 +412,8 @@ namespace FlexCel.XlsAdapter
                     T fo = IsInPartial(ErrorUri[i], Value4);
 
                     Varpush.Add(fo);
-                    // The hook receives i, which is the index in the source list and not the new
-                    // position in this list, which is the old count plus i.
-                    GetPoints7(fo, i);
+                    // The hook receives the new position in this list.
+                    GetPoints7(fo, Polygons - 1);
                 }
             }
         }

@@ -130,8 +130,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Appends copies of another list's items. Each added item is reported with its index in
-		/// the source list.
+		/// Appends copies of another list's items. Each added item is reported with its new index
+		/// in this list.
 		/// </summary>
 		internal virtual void ParseHundreds(AllowRole<T> MainMenu, OperatorCast CharacterClass)
 		{
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T AddedItem=CaptureOfThis(MainMenu[i], CharacterClass);
 					HandlerBMock.Add(AddedItem);
-					GetTaskWebLink(AddedItem, i);
+					GetTaskWebLink(AddedItem, AbsolutePath-1);
 				}
 			}
 		}

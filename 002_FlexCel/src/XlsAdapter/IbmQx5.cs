@@ -171,9 +171,8 @@ namespace FlexCel.XlsAdapter
 					ProgramEnd.Add(CopiedItem);
 					TopicClient = false;
 					
-                    // The index passed here is the index in the source list, not the new position
-                    // in this list.
-                    TestHexData(CopiedItem, i);
+                    // The index passed here is the new position in this list.
+                    TestHexData(CopiedItem, PropertyList - 1);
 				}
 
 

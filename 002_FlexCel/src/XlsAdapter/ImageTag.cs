@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 					// objects.
 					T item = TryFocusImpl(AcceptTypes[i], CurrentQueue);
 					DirectoryRoot.Add(item);
-					AddTime(item, i);
+					AddTime(item, RestCMD - 1);
 				}
 			}
 		}

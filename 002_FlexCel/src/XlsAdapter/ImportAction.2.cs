@@ -134,15 +134,15 @@ namespace FlexCel.XlsAdapter
 
 			if (NextPoll != null)
 			{
-				// Copied items are appended after existing ones, yet ApplyModifiers receives the
-				// source index i, not the new position.
+				// Copied items are appended after existing ones, and ApplyModifiers receives the
+				// new position.
 				LastCheck.Capacity += NextPoll.OnFirstWrite;
 				this.CallbackData = false;
 				for (int i = 0; i < NextPoll.OnFirstWrite; i++)
 				{
 					T Trans = BeginDocument(NextPoll[i], CurrentKeys);
 					LastCheck.Add(Trans);
-					this.ApplyModifiers(Trans, i);
+					this.ApplyModifiers(Trans, OnFirstWrite - 1);
 				}
 			}
 		}

@@ -150,8 +150,8 @@ namespace FlexCel.XlsAdapter
                 {
                     T MetaItem = VisitElementAt(Levels[i], CalendarBase);
                     this.HtmlMeta.Add(MetaItem);
-                    // The index passed is i in the source list, not the item's position here.
-                    this.TestReplace(MetaItem, i);
+                    // The index passed is the item's position here.
+                    this.TestReplace(MetaItem, ViewportWidth - 1);
                 }
             }
         }

@@ -190,9 +190,8 @@ namespace FlexCel.XlsAdapter
 				{
 					T pb = IsDefined(pageBreaks[i], newWorkbook);
 					TriggerField.Add(pb);
-					// The hook gets the index in the source list, which equals the new position
-					// only when this list started empty.
-					GetBodyBytes(pb, i);
+					// The hook gets the new position of the item in this list.
+					GetBodyBytes(pb, TriggerField.Count - 1);
 				}
 			}
 		}

@@ -646,7 +646,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T t = RegisterLocal(List[i], aOffset);
 					WrappedBusMock.Add(t);
-					CastTo(t, i);
+					CastTo(t, CairoColor - 1);
 				}
 			}
 		}

@@ -181,9 +181,8 @@ namespace FlexCel.XlsAdapter
                 {
                     var SCond = BuildFrom(RouteName[i], FilteredItems);
                     BlankBuffer.Add(SCond);
-                    // The index passed is the position in the source list, not the new position in
-                    // this list.
-                    LogCustomEvent(SCond, i);
+                    // The index passed is the new position in this list.
+                    LogCustomEvent(SCond, CounterHelp - 1);
                 }
             }
         }

@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T Valuefff = EatException(ParentItem[i], RegistrantName);
 					Statements.Add(Valuefff);
-					SetInModule(Valuefff, i);
+					SetInModule(Valuefff, NumberToLimit - 1);
 				}
 			}
 		}

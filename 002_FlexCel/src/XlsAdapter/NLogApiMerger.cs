@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T f = IsNotDynamic(WarningsCount[i], ExtentWidth);
 					MinRevision.Add(f);
-					IdentityTest1(f, i);
+					IdentityTest1(f, Asserted - 1);
 				}
 			}
 		}

@@ -149,9 +149,8 @@ namespace FlexCel.XlsAdapter
 					T NewVal= BatchAsync(ResponseNonce[i], CausesDirty);
 					Struct.Add(NewVal);
 					ContextName = false;
-					// The index passed is the index in the source list. It matches the new index
-					// only when this list started empty.
-					GetTimeout(NewVal, i);
+					// The index passed is the new index in this list.
+					GetTimeout(NewVal, NotMapped2 - 1);
 				}
 			}
 		}

@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T clon = ZoomToSpan(Base64Encoder[i], NeedDetail);
 					PINNED.Add(clon);
-					MapToBsonValue(clon, i);
+					MapToBsonValue(clon, checked(LoadedSchemas - 1));
 				}
 
 			}
@@ -597,7 +597,7 @@ namespace FlexCel.XlsAdapter
 			{
 				var clon = OpenDocuments[i].IsBetween(HasFields);
 				Add(clon);
-				ReadString(clon, i);
+				ReadString(clon, this.Count - 1);
 			}
 		}
 		#endregion

@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
 				{	
 					T NewVal = EndWritePages(StringB[i], UserValidator);
 					CaretData.Add(NewVal);
-					GeoNear(NewVal, i);
+					GeoNear(NewVal, IsCompound - 1);
 				}
 			}
 		}

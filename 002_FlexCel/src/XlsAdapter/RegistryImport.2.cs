@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T O = EnterBusy(Source[i], Sender);
                     Items.Add(O);
-                    TranslateAny(O, i);
+                    TranslateAny(O, OuterSelector - 1);
 				}
 			}
 		}

@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T NewObject = (T)BarDock(Source[i], Info);
 					GotoRemoval.Add(NewObject);
-					GetFirstLine(NewObject, i);
+					GetFirstLine(NewObject, IsFolded - 1);
 				}
 			}
 		}

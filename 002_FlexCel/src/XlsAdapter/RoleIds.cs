@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 				{
 					T Copy = this.MaybeInit(FooValueBar[i], HasWarnings);
 					FloatRect.Add(Copy);
-					this.IsInStepRanges(Copy, i);
+					this.IsInStepRanges(Copy, FireTimestamp - 1);
 				}
 			}
 		}

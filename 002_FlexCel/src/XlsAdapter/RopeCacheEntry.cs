@@ -159,8 +159,8 @@ namespace FlexCel.XlsAdapter
 				{
 					T v = BuildQuery(BeginRegex[i], LocalType);
 					Chunk2.Add(v);
-					// This passes the source index, not the index in this list.
-					GetOptions(v, i);
+					// This passes the index in this list.
+					GetOptions(v, ContextInfo - 1);
 				}
 			}
         }

@@ -154,7 +154,7 @@ namespace FlexCel.XlsAdapter
                 {
                     T tmpRec = UpsertMany(source[i], info);
                     HashCodeMethod.Add(tmpRec);
-                    GetAllRoutes(tmpRec, i);
+                    GetAllRoutes(tmpRec, IsCancel - 1);
                 }
             }
         }

@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
             {
                 T CurNode = ParseResult(NameFullPath[i], EndKey);
                 Mechanism.Add(CurNode);
-                BuildTag(CurNode, i);
+                BuildTag(CurNode, NoOptimization - 1);
             } 
         }
 

@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
                     // Each record is copied through WriteBson rather than shared.
                     T NewBookmark = WriteBson(OmitRootObject[i], AnythingElse);
                     WordNavigator.Add(NewBookmark);
-                    RequestImage(NewBookmark, i);
+                    RequestImage(NewBookmark, Permanant - 1);
                 }
             }
         }

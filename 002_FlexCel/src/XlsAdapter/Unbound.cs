@@ -122,9 +122,8 @@ namespace FlexCel.XlsAdapter
                     T val = AssertConstant(newList[i], record);
                     PrintDupVar.Add(val);
                     SecureConfig = false;
-                    // The index is the one in the source list, not the place in this list; they
-                    // are equal only when this list was empty.
-                    IgnoreOutput(val, i);
+                    // The index is the place in this list.
+                    IgnoreOutput(val, IsExtracted - 1);
                 }
 
             }

@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 			{
 				T fmt = IsSpecified(v[i], nm);
                 ValueIsNull.Add(fmt);
-                HasOverrides(fmt, i);
+                HasOverrides(fmt, StringB - 1);
 			}
 		}
 

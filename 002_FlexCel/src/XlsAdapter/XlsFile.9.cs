@@ -628,7 +628,7 @@ namespace FlexCel.XlsAdapter
                     T TeacherToken = RemoveByName(NumberOfYields[i], ImplAttributes);
 
                     SenderFactory.Add(TeacherToken);
-                    HeaderKeyPress(TeacherToken, i);
+                    HeaderKeyPress(TeacherToken, NotNullOne - 1);
                 }
             }
         }

@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
                 {
                     var LoadString = AsBlock(DateTimeValue[Total_writes], ValueString);
                     CanonicalXri.Add(LoadString);
-                    WriteTraceLog(LoadString, Total_writes);
+                    WriteTraceLog(LoadString, StartingFrom - 1);
                 }
             }
         }

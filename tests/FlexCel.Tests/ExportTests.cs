@@ -225,33 +225,7 @@ namespace FlexCel.Tests
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
 			xls.SetCellValue(1, 1, 1);
-			THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
-			hf.DefaultHeader = "&C&G";
-			xls.SetPageHeaderAndFooter(hf);
-			using (MemoryStream ms = new MemoryStream())
-			{
-				xls.Save(ms, TFileFormats.Xlsx);
-				// The header picture is added as a spreadsheet program writes it: a VML drawing of the sheet, whose
-				// shape "CH" (center header) shows an image part.
-				using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
-				{
-					System.Action<string, string> put = (name, text) => { using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write(text); };
-					const string rels = "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"{0}\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/{1}\" Target=\"{2}\"/></Relationships>";
-					string sheet, types;
-					using (StreamReader r = new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open())) sheet = r.ReadToEnd();
-					using (StreamReader r = new StreamReader(zip.GetEntry("[Content_Types].xml").Open())) types = r.ReadToEnd();
-					zip.GetEntry("xl/worksheets/sheet1.xml").Delete();
-					zip.GetEntry("[Content_Types].xml").Delete();
-					put("xl/worksheets/sheet1.xml", sheet.Replace("</worksheet>", "<legacyDrawingHF r:id=\"hf\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"/></worksheet>"));
-					put("[Content_Types].xml", types.Replace("</Types>", "<Default Extension=\"vml\" ContentType=\"application/vnd.openxmlformats-officedocument.vmlDrawing\"/><Default Extension=\"png\" ContentType=\"image/png\"/></Types>"));
-					put("xl/worksheets/_rels/sheet1.xml.rels", string.Format(rels, "hf", "vmlDrawing", "../drawings/hf.vml"));
-					put("xl/drawings/_rels/hf.vml.rels", string.Format(rels, "img", "image", "../media/hf.png"));
-					put("xl/drawings/hf.vml", "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\"><v:shape id=\"CH\" style=\"width:60pt;height:30pt\"><v:imagedata o:relid=\"img\"/></v:shape></xml>");
-					using (Bitmap bmp = new Bitmap(4, 2)) using (Stream png = zip.CreateEntry("xl/media/hf.png").Open()) bmp.Save(png, ImageFormat.Png);
-				}
-				ms.Position = 0;
-				xls.Open(ms);
-			}
+			OpenWithAHeaderPicture(xls, " style=\"width:60pt;height:30pt\"");
 			using (MemoryStream ms = new MemoryStream())
 			{
 				xls.Save(ms, TFileFormats.Xlsx);
@@ -270,14 +244,30 @@ namespace FlexCel.Tests
 		[Fact]
 		public void AnXlsxHeaderPictureWhoseShapeHasNoStyleIsRead()
 		{
+			// The header picture's shape "CH" has no style (no size).
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			OpenWithAHeaderPicture(xls, "");
+			TXlsImgType type = TXlsImgType.Unknown;
+			using (MemoryStream img = new MemoryStream())
+			{
+				xls.GetHeaderOrFooterImage(THeaderAndFooterKind.Default, THeaderAndFooterPos.HeaderCenter, ref type, img);
+				Assert.True(img.Length > 0);
+			}
+			Assert.Equal(TXlsImgType.Png, type);
+		}
+
+		/// <summary>
+		/// Saves the workbook as xlsx with a center header picture added as a spreadsheet program writes it (a VML
+		/// drawing of the sheet, whose shape "CH" with the given style attribute shows an image part), and opens it again.
+		/// </summary>
+		private static void OpenWithAHeaderPicture(XlsFile xls, string shapeStyle)
+		{
 			THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
 			hf.DefaultHeader = "&C&G";
 			xls.SetPageHeaderAndFooter(hf);
 			using (MemoryStream ms = new MemoryStream())
 			{
 				xls.Save(ms, TFileFormats.Xlsx);
-				// A VML header picture as a spreadsheet program writes it, but its shape "CH" has no style (no size).
 				using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
 				{
 					System.Action<string, string> put = (name, text) => { using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write(text); };
@@ -287,19 +277,12 @@ namespace FlexCel.Tests
 					put("[Content_Types].xml", take("[Content_Types].xml").Replace("</Types>", "<Default Extension=\"vml\" ContentType=\"application/vnd.openxmlformats-officedocument.vmlDrawing\"/><Default Extension=\"png\" ContentType=\"image/png\"/></Types>"));
 					put("xl/worksheets/_rels/sheet1.xml.rels", string.Format(rels, "hf", "vmlDrawing", "../drawings/hf.vml"));
 					put("xl/drawings/_rels/hf.vml.rels", string.Format(rels, "img", "image", "../media/hf.png"));
-					put("xl/drawings/hf.vml", "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\"><v:shape id=\"CH\"><v:imagedata o:relid=\"img\"/></v:shape></xml>");
+					put("xl/drawings/hf.vml", "<xml xmlns:v=\"urn:schemas-microsoft-com:vml\" xmlns:o=\"urn:schemas-microsoft-com:office:office\"><v:shape id=\"CH\"" + shapeStyle + "><v:imagedata o:relid=\"img\"/></v:shape></xml>");
 					using (Bitmap bmp = new Bitmap(4, 2)) using (Stream png = zip.CreateEntry("xl/media/hf.png").Open()) bmp.Save(png, ImageFormat.Png);
 				}
 				ms.Position = 0;
 				xls.Open(ms);
 			}
-			TXlsImgType type = TXlsImgType.Unknown;
-			using (MemoryStream img = new MemoryStream())
-			{
-				xls.GetHeaderOrFooterImage(THeaderAndFooterKind.Default, THeaderAndFooterPos.HeaderCenter, ref type, img);
-				Assert.True(img.Length > 0);
-			}
-			Assert.Equal(TXlsImgType.Png, type);
 		}
 
 		[Fact]

@@ -128,9 +128,9 @@ namespace FlexCel.XlsAdapter
 		{
 			if ((v1 is bool) && (v2 is bool)) return true;
 			if ((v1 is Double) && (v2 is Double)) return true;
-			// Only v2 is checked here, so a DateTime search value matches any cell whose format
-			// shows a date or time, whatever the cell holds.
-			if ((v2 is DateTime) && IsDateOrTime(v2, Xls,Row, Col)) return true;
+			// A DateTime search value matches a cell holding a number or date whose format
+			// shows a date or time.
+			if ((v2 is DateTime) && IsDateOrTime(v1, Xls,Row, Col)) return true;
 			return false;
 		}
 

@@ -44,14 +44,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Appends clones to aCloned without clearing it. A null entry here would throw, unlike the
-		/// other loops.
+		/// Appends clones to aCloned without clearing it. A null entry is copied as null, so the
+		/// positions stay as they are.
 		/// </summary>
 		internal virtual void Clone(PersonForXml<K, T> aCloned, BlendConstant sheetInfo)
 		{
 			for (int i = 0; i < drawings.Count; i++)
 			{
-				aCloned.Drawings.Add((T)(MyEnumerator<K>)drawings[i].Clone(sheetInfo));
+				aCloned.Drawings.Add(drawings[i] == null ? default(T) : (T)(MyEnumerator<K>)drawings[i].Clone(sheetInfo));
 			}
 		}
 

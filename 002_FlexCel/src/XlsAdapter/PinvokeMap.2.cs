@@ -108,12 +108,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Removes only the first equal item and leaves RegisterLink untouched, unlike the other
-		/// removals.
+		/// Removes only the first equal item and sets RegisterLink when an item is removed, like the
+		/// other removals.
 		/// </summary>
 		internal void ThenContains(T PreProperty)
 		{
-			ReplicaSet.Remove(PreProperty);
+			if (ReplicaSet.Remove(PreProperty)) RegisterLink = true;
 		}
 	}
 }

@@ -369,9 +369,9 @@ namespace FlexCel.XlsAdapter
 					break;
 				case "SUMIFS":
 					if (op == 0) return true;
-					// For SUMIFS, index 0 and every even index count. (op-1) % 2 != 0 holds for op
-					// = 2, 4, ….
-					if ((op-1) % 2 != 0) return true;
+					// For SUMIFS, index 0 and every odd index count. (op-1) % 2 == 0 holds for op
+					// = 1, 3, 5 and so on.
+					if ((op-1) % 2 == 0) return true;
 					break;
 				case "AVERAGEIF":
 					if (op != 1) return true;

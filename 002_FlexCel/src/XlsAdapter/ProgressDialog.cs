@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal FlexCel.Core.TXlsSheetVisible IntLength(int IsPartial)
 		{
-			switch (this[IsPartial].PropertyNotSet & 3)
+			switch (this[IsPartial].ReplicaSetName & 3)
 			{
 				case 1: return FlexCel.Core.TXlsSheetVisible.Hidden;
 				case 2: return FlexCel.Core.TXlsSheetVisible.VeryHidden;

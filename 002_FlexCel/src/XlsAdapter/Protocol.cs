@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 			Occupied.ReadDocument(PromptName);
 			
 			ushort AnnotationFlags = 0;
-			if (ModeKindTest() && TestAggregate())
+			if (TestAggregate())
 				AnnotationFlags |= 0x01;
 			Occupied.ReadDocument(AnnotationFlags);
 			Occupied.ReadDocument(NestedSource.StartNew(SemicolonToken));

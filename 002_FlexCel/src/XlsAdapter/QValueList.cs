@@ -28,9 +28,8 @@ namespace FlexCel.XlsAdapter
 		{
 			// Shallow copy; reference members stay shared unless they are replaced below.
 			QValueList result = (QValueList)MemberwiseClone();
-			// With a null argument this clears the source's own fields, not the copy's, and the
-			// EnsureIndex calls further down are still made on the null argument.
-			if (IsFlaged == null) {MinCharacters = null; RelocCrc = null;}
+			// With a null argument the copy's formula fields are cleared.
+			if (IsFlaged == null) {result.MinCharacters = null; result.RelocCrc = null;}
 			else
 			{
 				if (MinCharacters != null) result.MinCharacters = MinCharacters.TestTDelegate(IsFlaged, NextPage, HasStackTrace, MessageOrdinal);
@@ -45,9 +44,12 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// Only three of the four index fields are remapped; CalgMD5 keeps its copied value.
-			result.ParentModule = IsFlaged.EnsureIndex(ParentModule);
-			result.PreDecrement = IsFlaged.EnsureIndex(PreDecrement);
-			result.ComErrorMask = IsFlaged.EnsureIndex(ComErrorMask);
+			if (IsFlaged != null)
+			{
+				result.ParentModule = IsFlaged.EnsureIndex(ParentModule);
+				result.PreDecrement = IsFlaged.EnsureIndex(PreDecrement);
+				result.ComErrorMask = IsFlaged.EnsureIndex(ComErrorMask);
+			}
 			return result;
 		}
 

@@ -92,8 +92,9 @@ namespace FlexCel.XlsAdapter
 
 		internal void FireIn(T s)
 		{
-			// Unlike the other changes, this removal leaves PrevLineStart unchanged.
-			RemoveMethod.Remove(s);
+			// Like the other changes, this removal sets PrevLineStart when an entry is removed.
+			if (RemoveMethod.Remove(s))
+				PrevLineStart = true;
 		}
 	}
 }

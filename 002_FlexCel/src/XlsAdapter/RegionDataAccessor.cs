@@ -281,8 +281,8 @@ namespace FlexCel.XlsAdapter
 					SwapPoints(Value);
 					// SwapPoints may have merged or removed entries, so index is brought back to
 					// the range at or before i.
-					if (index >= Chains.Count) index = Chains.Count - 1;
-					while (index > 0 && Chains[index].Interval > i) index--;
+					index = SetAssigned(i);
+					if (index < 0) index = ~index - 1;
 					while (index + 1 < Chains.Count && Chains[index + 1].Interval <= i) index++;
 				}
 

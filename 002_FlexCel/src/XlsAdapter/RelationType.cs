@@ -366,8 +366,8 @@ namespace FlexCel.XlsAdapter
 
 			int len = (int)FlexCel.Core.LeafMFunc.IndexerAccess(buff, i);
 			// The stored length includes a null terminator, which is dropped here. A length of 0
-			// or 1 is kept as is.
-			if (len > 1) len--; //Last char contains a null terminator.
+			// is kept as is.
+			if (len > 0) len--; //Last char contains a null terminator.
 
 			string text = InternalType.HttpsRequest(buff, i + 4, len); 
 			// Skips the text, its terminator and the 24 fixed bytes that GetPageDetails writes.

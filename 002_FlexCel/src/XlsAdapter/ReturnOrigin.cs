@@ -91,8 +91,8 @@ namespace FlexCel.XlsAdapter
 					writer.ExpandNodes(checked((ushort)previousRowCount));
                int Found = checked(i - startLawyer);
 					writer.ExpandNodes(checked((ushort)Found));
-					// Each record writes the first Found ranges of the array.
-					for (int j = 0; j < Found; j++)
+					// Each record writes the Found ranges of its own chunk.
+					for (int j = startLawyer; j < i; j++)
 					{
                   writer.TryGetFilePath(TypeClass.SessionCulture(ranges[j].Top));
                   writer.TryGetFilePath(TypeClass.SessionCulture(ranges[j].Bottom));

@@ -21,8 +21,8 @@ namespace FlexCel.XlsAdapter
 		internal RootNode(byte[] data)
 		{
 			SuspensionHost = data;
-			// Keeps the size as read, and AddLocal writes it back before the entry is saved, so
-			// size edits made through RotationZ are lost.
+			// Keeps the size as read, and AddLocal writes it back before the entry is saved; the
+			// RotationZ setter keeps it in step with size edits.
 			LogsEnabled = RotationZ;
 		}
 		#endregion
@@ -204,6 +204,7 @@ namespace FlexCel.XlsAdapter
 			set
 			{
 				GetForm(SuspensionHost, 0, value);
+				LogsEnabled = value;
 			}
 		}
 

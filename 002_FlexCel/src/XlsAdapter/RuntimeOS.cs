@@ -624,6 +624,8 @@ namespace FlexCel.XlsAdapter
                     if (ca != null) ca.Caption = xTitle;
                     if (va != null) va.Caption = yTitle;
                 }
+                if (ca != null) ca.Caption = xTitle;
+                if (va != null) va.Caption = yTitle;
                 ret[i] = new TChartAxis(axisCategories.AxisGroup, ca, va);
             }
             return ret;

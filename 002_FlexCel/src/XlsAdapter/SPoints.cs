@@ -284,13 +284,13 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// A formula that is not empty adds 6 bytes of header. The padding is only included when
+		/// A formula that is not empty, or any extra bytes, adds 6 bytes of header. The padding is only included when
 		/// IdCodeKey is set, which happens when sizing.
 		/// </summary>
 		private int SerializeValue(byte[] CalendarName, bool IdCodeKey)
 		{
 			int FormModes2 = CalendarName.Length;
-			if (FormModes2 > 0) FormModes2 = checked(FormModes2 + 6);
+			if (FormModes2 > 0 || (AppendText != null && AppendText.Length > 0)) FormModes2 = checked(FormModes2 + 6);
 			if (AppendText != null) FormModes2 = checked(FormModes2 + AppendText.Length);
 			if (IdCodeKey) FormModes2 = checked(FormModes2 + (FormModes2 % 2));
 			return FormModes2;

@@ -206,6 +206,7 @@ namespace FlexCel.XlsAdapter
 				case TObjectType.Label: return "Label";
 				case TObjectType.Spinner: return "Spin";
 				case TObjectType.ScrollBar: return "Scroll";
+				case TObjectType.EditBox: return "Edit";
 
 				// Any object type outside this list is an internal error. The return after the
 				// throw is never reached.

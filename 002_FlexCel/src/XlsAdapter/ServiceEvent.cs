@@ -96,7 +96,8 @@ internal class ServiceEvent<T> where T : MvxBindingMode
 
     internal void TestProjection(T Value)
     {
-        // Removing an item changes neither flag, because the order of the rest is kept.
+        // Removing an item keeps the sorted flag, because the order of the rest is kept.
         NameSymbolPat.Remove(Value);
+        ContinuePrompt = true;
     }
 }

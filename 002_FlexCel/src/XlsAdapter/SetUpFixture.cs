@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override bool BeginRemoval(ExcelFile xls, object cellValue, int row, int col, bool partialMatch)
 		{
-            TFormula formula = cellValue as TFormula;
+            TFormula formula = cellValue as TFormula ?? (TaskName ? xls.GetCellValue(row, col) as TFormula : null);
             int xf = xls.GetCellFormat(row, col);
             // Formula cells are left alone unless the search looks inside formulas.
             if (!TaskName && formula != null) return false;

@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
                 Format.SetupState = PromisedProps.Padding.WcfName.AddHeaders(Format.SetupState);
             else if (PromisedProps.NamespaceStack == PromisedProps.Applies)
             {
-                if (ProviderPath > 0 || PickAny > 0) Format.SetupState = PromisedProps.Padding.WcfName.CreateBindData(Format.SetupState, ColorNum.Offset(ColorNum.Top + ProviderPath, ColorNum.Left + PickAny));
+                if (ProviderPath != 0 || PickAny != 0) Format.SetupState = PromisedProps.Padding.WcfName.CreateBindData(Format.SetupState, ColorNum.Offset(ColorNum.Top + ProviderPath, ColorNum.Left + PickAny));
             }
         }
 
@@ -293,11 +293,11 @@ namespace FlexCel.XlsAdapter
                     bool NotifyCompleted = wc >= ColorNum.Left && AltSpace;
                     bool Approved = ec >= ColorNum.Left && ec != FlxConsts.Max_Columns && AltSpace;
                     int h = LinkType.EventUpdated;
-                    // The column shift passes ColorNum.Top as the start rather than ColorNum.Left.
-                    wc = MakeShort(LinkType, ref h, wc, ColorNum.Top, DllName * ColorNum.ColCount, EndSpan, shc, NotifyCompleted, ReasonHint, FlxConsts.Max_Columns, true);
+                    // The column shift passes ColorNum.Left as the start.
+                    wc = MakeShort(LinkType, ref h, wc, ColorNum.Left, DllName * ColorNum.ColCount, EndSpan, shc, NotifyCompleted, ReasonHint, FlxConsts.Max_Columns, true);
                     LinkType.EventUpdated = (short)h;
                     int remainingBatch = LinkType.FirstString;
-                    ec = MakeShort(LinkType, ref remainingBatch, ec, ColorNum.Top, DllName * ColorNum.ColCount, EndSpan, seh, Approved, ReasonHint, FlxConsts.Max_Columns, true);
+                    ec = MakeShort(LinkType, ref remainingBatch, ec, ColorNum.Left, DllName * ColorNum.ColCount, EndSpan, seh, Approved, ReasonHint, FlxConsts.Max_Columns, true);
                     LinkType.FirstString = (short)remainingBatch;
                 }
                 #endregion

@@ -79,6 +79,7 @@ namespace FlexCel.XlsAdapter
             r.Placed = Placed.ApplyDefaults(EmptyTemplate);
 
             r.NamedValue = EnterStopping(NamedValue, EmptyTemplate);
+            r.ToAs2Pattern = ToAs2Pattern;
             r.UseProxy = UseProxy;
         }
 

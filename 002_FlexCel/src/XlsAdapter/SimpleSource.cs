@@ -492,8 +492,8 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Top/bottom rule. When Suggestion is set the count is derived from CommandTexts as a
 		/// proportion of the range's COUNT, with a floor of 1, and the whole test sits inside IF.
-		/// Otherwise the cell is compared with the MAX or MIN that has CommandTexts as its second
-		/// argument. Product picks the small or large side.
+		/// Otherwise the cell is compared with SMALL or LARGE at the rank MIN(CommandTexts, COUNT).
+		/// Product picks the small or large side.
 		/// </summary>
 		private static BsonTypeMapper TestMinusOne(MouseHover TryToken, OperationType CurrentPolicy, ProcessOutput PossiblyEmpty)
 		{
@@ -534,7 +534,7 @@ namespace FlexCel.XlsAdapter
 					statusCode3
 				});
 			}
-			string formulaKey = TryToken.Product ? "MAX" : "MIN";
+			string formulaKey = "MIN";
 			StatusCode statusCode7 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews(formulaKey), 2, CurrentPolicy);
 			return new BsonTypeMapper(new StatusCode[]
 			{

@@ -449,8 +449,9 @@ internal class QueryOperation
         result.CommandBus = CommandBus;
         if (IncrementRole != null)
             result.IncrementRole = (TObjectProperties)IncrementRole.Clone();
-        // Setupv1 is copied with no null check, unlike the other reference fields.
-        result.Setupv1 = Setupv1.SaveResult();
+        // Setupv1 is copied only when set, like the other reference fields.
+        if (Setupv1 != null)
+            result.Setupv1 = Setupv1.SaveResult();
         result.TypeNamePrefix = LeafChar.BindSingle(TypeNamePrefix);
         return result;
     }

@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
             else
             {
                 int AC1 = DayOfMonth.MemberNames;
-                if (AC1 == DayOfMonth.StringUpper && (OneLineBlock > 0 || NotFoundValue > 0))
+                if (AC1 == DayOfMonth.StringUpper && (OneLineBlock != 0 || NotFoundValue != 0))
                     Quotes.IsAmbiguous = DayOfMonth.NameField.TheJson.GDCTest(Quotes.IsAmbiguous, ReadAsInt32.Offset(ReadAsInt32.Top + OneLineBlock, ReadAsInt32.Left + NotFoundValue));
             }
         }
@@ -327,10 +327,10 @@ namespace FlexCel.XlsAdapter
                         // place.
                         bool IsInRow3 = cell2C >= ReadAsInt32.Left && cell2C != FlxConsts.Max_Columns && TotalRowCalc;
 
-                        // The column corners pass ReadAsInt32.Top as their origin, even though the
+                        // The column corners pass ReadAsInt32.Left as their origin, as the
                         // membership tests above are measured against Left.
-                        cell2R = Dirname(CompletionText, ref CompletionText.FakeDnsEnv, cell2R, ReadAsInt32.Top, DataSorted * ReadAsInt32.ColCount, PreJitDeny, EnableCol1, IsInRow2, IsInRow1, FlxConsts.Max_Columns, true);
-                        cell2C = Dirname(CompletionText, ref CompletionText.Fragments, cell2C, ReadAsInt32.Top, DataSorted * ReadAsInt32.ColCount, PreJitDeny, EnableCol2, IsInRow3, IsInRow1, FlxConsts.Max_Columns, true);
+                        cell2R = Dirname(CompletionText, ref CompletionText.FakeDnsEnv, cell2R, ReadAsInt32.Left, DataSorted * ReadAsInt32.ColCount, PreJitDeny, EnableCol1, IsInRow2, IsInRow1, FlxConsts.Max_Columns, true);
+                        cell2C = Dirname(CompletionText, ref CompletionText.Fragments, cell2C, ReadAsInt32.Left, DataSorted * ReadAsInt32.ColCount, PreJitDeny, EnableCol2, IsInRow3, IsInRow1, FlxConsts.Max_Columns, true);
                     }
                 }
             }

@@ -959,7 +959,14 @@ namespace FlexCel.XlsAdapter
             // NLogDir, so callers can leave a header gap. Example: a 100-byte part with (8, 8)
             // gives a 108-byte array with the data at 8..107.
             byte[] FieldValues = new byte[Resources.Length + OptionIndex];
-            Resources.Read(FieldValues, NLogDir, (int)Resources.Length);
+            int Offset = NLogDir;
+            int Remaining = (int)Resources.Length;
+            int BytesRead;
+            while (Remaining > 0 && (BytesRead = Resources.Read(FieldValues, Offset, Remaining)) > 0)
+            {
+                Offset += BytesRead;
+                Remaining -= BytesRead;
+            }
             return FieldValues;
         }
 

@@ -326,6 +326,7 @@ namespace FlexCel.XlsAdapter
 
 		private static string ThreadNameTest(SparkleInvite Synthesized, string ChildPopup)
 		{
+			if (Synthesized == null) return ChildPopup;
 			ClientBase CB = Synthesized.AccessToken.CheckNotNull(ChildPopup);
 			if (CB != null) return CB.Truncator.Name;
 			else return ChildPopup;

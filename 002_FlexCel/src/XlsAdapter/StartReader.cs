@@ -328,7 +328,7 @@ internal class StartReader
         // several of boolean, double, integer, string and cell; empty strings count as absent.
         if (parameter.AsBoolean.HasValue)
         {
-            writer.AddRenderer("boolean", parameter.AsBoolean.Value, false);
+            writer.AddRenderer("boolean", parameter.AsBoolean.Value, !parameter.AsBoolean.Value);
         }
 
         if (parameter.AsDouble.HasValue)
@@ -338,7 +338,7 @@ internal class StartReader
 
         if (parameter.AsInteger.HasValue)
         {
-            writer.TestTearDown("integer", parameter.AsInteger.Value, 0);
+            writer.UpperBound("integer", parameter.AsInteger.Value);
         }
 
         if (!string.IsNullOrEmpty(parameter.AsString))

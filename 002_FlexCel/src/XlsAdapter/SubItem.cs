@@ -44,6 +44,7 @@ namespace FlexCel.XlsAdapter
 		public void IsCandidate()
 		{
 			BestCandidate.AddContent();
+			HalfUp.AddContent();
 		}
 
 	}

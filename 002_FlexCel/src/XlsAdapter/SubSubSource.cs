@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
 			if (formula != ColumnName)
 				return false;
 
-			if (err != TFlxFormulaErrorValue.ErrRef)
+			if (err != TFlxFormulaErrorValue.ErrNoError)
 				return false;
 			return true;
 		}

@@ -297,9 +297,8 @@ namespace FlexCel.XlsAdapter
 
 		private void RemoveRowIfEmpty(int row)
 		{
-			// With no offsets left the row is not removed here, so Rows can still list a row that
-			// no longer holds anything.
-			if (ByOffset.Count == 0) return;
+			// With no offsets left the row holds nothing, so it is removed straight away.
+			if (ByOffset.Count == 0) { Rows.Remove(row); return; }
 
 			// A row is dropped only when no remaining offset falls into it; this scans every key,
 			// so it is linear in the number of items.

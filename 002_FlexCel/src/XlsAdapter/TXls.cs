@@ -78,6 +78,8 @@ namespace FlexCel.XlsAdapter
             Copy.TargetUri = CheckCount(TargetUri, BigNumber);
 
             Copy.Rolling = Rolling;
+            Copy.IdCounter = IdCounter;
+            Copy.FieldMarshal = (MvxSetupState)MvxSetupState.TestIndexOf(FieldMarshal, BigNumber);
         }
 
 

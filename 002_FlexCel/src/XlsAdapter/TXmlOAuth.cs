@@ -100,6 +100,7 @@ namespace FlexCel.XlsAdapter
 		internal void WriteBuffer(T ShouldIgnore)
 		{
 			StopReading.Remove(ShouldIgnore);
+			OldOffset = true;
         }
 	}
 

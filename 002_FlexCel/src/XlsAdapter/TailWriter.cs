@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 
             Result.IsUnfixed();
 
-            if (DynamicErasure.ETXBUFFER != null && Unknown.Count > 0)
+            if (Member6.ETXBUFFER != null && Unknown.Count > 0)
             {
                 Member6.ETXBUFFER.StartDelayed(Result, GetFieldsImpl());
             }
@@ -2016,7 +2016,9 @@ namespace FlexCel.XlsAdapter
 
         internal TwoController PrintMagnitude()
         {
-            return ActualPolicies.LessThanTest<SchemaScope>().Editor as TwoController;
+            SchemaScope Scope = ActualPolicies.LessThanTest<SchemaScope>();
+            if (Scope == null) return null;
+            return Scope.Editor as TwoController;
         }
 
         internal SqlColumn LaunchFlood()

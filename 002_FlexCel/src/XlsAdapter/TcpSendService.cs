@@ -131,8 +131,7 @@ namespace FlexCel.XlsAdapter
 				// one zero pad byte follows the data.
 				list.ExpandNodes((ushort)(size + size % 2));
 
-				// With an empty result only the length word is written, so trailing data is
-				// dropped in that case.
+				// With no formula and no trailing data only the length word is written.
 				if (size > 0)
 				{
 					list.ExpandNodes((ushort)StringBuf.Length);
@@ -164,7 +163,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int size = StringBuf.Length;
 
-			if (size > 0)
+			if (size > 0 || (MoveAllBack != null && MoveAllBack.Length > 0))
 			{
 				// The 6 extra bytes match the 6 skipped when reading: the formula length word plus
 				// 4 more bytes.

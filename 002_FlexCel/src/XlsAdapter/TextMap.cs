@@ -272,13 +272,13 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Copies each range, so this map does not share items with source. Existing items are
-		/// kept.
+		/// kept where the copied ranges don't cover them.
 		/// </summary>
 		internal void Assign(TextMap<T> source)
 		{
 			for (int i = 0; i < source.Count; i++)
 			{
-				this.list.Add((T)source.list[i].ForwardReply());
+				this.Add((T)source.list[i].ForwardReply());
 			}
 		}
 

@@ -243,9 +243,9 @@ namespace FlexCel.XlsAdapter
 					TObjectProperties o;
 					TestSparse(out o);
 					// Only the fill of the inner spPr is kept, as the inverted fill on the
-					// existing SpPr. This requires b.SpPr to have been read already; a null SpPr
-					// here would fault.
-					if (o != null) b.SpPr.InvertedFill = o.ShapeFill;
+					// existing SpPr. When b.SpPr has not been read yet, the inverted fill is
+					// not kept.
+					if (o != null && b.SpPr != null) b.SpPr.InvertedFill = o.ShapeFill;
 				}
 				else ud.XmlAndJson();
 			}

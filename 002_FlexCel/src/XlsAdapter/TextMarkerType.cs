@@ -187,6 +187,7 @@ namespace FlexCel.XlsAdapter
             if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034)
             {
                 fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+                return;
             }
             var tagName = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
             if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;

@@ -27,6 +27,7 @@ namespace FlexCel.XlsAdapter
             ForceJson = new NonceRow(xls, reader);
             _writtenCells = new SqlCeDialect();
             Xls = xls;
+            _source = NestedSource.UsersStream;
         }
 
         public void GetPoints6()

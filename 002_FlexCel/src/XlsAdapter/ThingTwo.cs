@@ -95,8 +95,9 @@ namespace FlexCel.XlsAdapter
 
         internal void FieldAttr(T target)
         {
-            // Unlike the other mutators, removal by value does not set Consumer.
+            // Like the other mutators, removal by value sets Consumer.
             RecurSym.Remove(target);
+            Consumer = true;
         }
 
     }

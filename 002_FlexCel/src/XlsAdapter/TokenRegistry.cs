@@ -68,16 +68,16 @@ namespace FlexCel.XlsAdapter
             FNodes[checked(FNodes.Changing - 1)].ApplyDefaults(value);
         }
 
-        internal void GetFileType(string fileName, out int nameIndex, out int externSheetIndex)
+        internal void GetFileType(string fileName, out int externSheetIndex, out int nameIndex)
         {
             int supbook = GetBaseMember(); //Find supbook for this workbook. As we do not have an extern sheet for this, this will autogenerate one.
 
-            externSheetIndex = IsFloat(supbook, fileName);
+            nameIndex = IsFloat(supbook, fileName);
 
             // 0xFFFE for both the first and last sheet marks an entry that refers to the workbook
             // itself rather than to a sheet range.
-            nameIndex = NodesInserted(supbook, 0xFFFE, 0xFFFE);
-            if (nameIndex < 0) nameIndex = FSubMods.PopFirst(new SubModule2(supbook, 0xFFFE, 0xFFFE));
+            externSheetIndex = NodesInserted(supbook, 0xFFFE, 0xFFFE);
+            if (externSheetIndex < 0) externSheetIndex = FSubMods.PopFirst(new SubModule2(supbook, 0xFFFE, 0xFFFE));
         }
 
         internal void KeyDown2(int typeCharacter, int locationsBag)

@@ -308,14 +308,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Result and VerFEMajor are not null-checked here, unlike in OpenScope.
+		/// Result and VerFEMajor are null-checked here, as in OpenScope.
 		/// </summary>
 		internal override void FindSetting(int ID)
 		{
 			CommonTypes Result = HexDigit();
 			int i = PQQRTermType.OnEnter2(ID, true, "", false);
 			// The range check ignores an index that has no matching anchor entry.
-			if (i >= 0 && i < Result.VerFEMajor.Count)
+			if (Result != null && Result.VerFEMajor != null && i >= 0 && i < Result.VerFEMajor.Count)
 				Result.VerFEMajor.RemoveAt(i);
 
 			base.FindSetting(ID);
@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
 		{
 			CommonTypes Result = HexDigit();
 			int i = PQQRTermType.OnEnter2(Index, true, ValueEx, false);
-			if (i >= 0 && i < Result.VerFEMajor.Count)
+			if (Result != null && Result.VerFEMajor != null && i >= 0 && i < Result.VerFEMajor.Count)
 				Result.VerFEMajor.RemoveAt(i);
 
 			base.RemoveValue(Index, ValueEx);

@@ -176,7 +176,7 @@ namespace FlexCel.XlsAdapter
 			
 			FixedStatement st = FixedStatement.TestWhereB(bookName, firstSheet);
 			TestUsername(st);
-			firstSheetIndex = st.AddIncludeFile(lastSheet);
+			firstSheetIndex = st.AddIncludeFile(firstSheet);
 			lastSheetIndex = st.AddIncludeFile(lastSheet);
 			return matrix.Numerator - 1;
 		}

@@ -469,6 +469,7 @@ namespace FlexCel.XlsAdapter
         internal void AcceptsAny(int TypeFormat, int TitleCaps)
         {
             // The destination is written before the source is cleared.
+            if (TypeFormat == TitleCaps) return;
             T iCur = Route1(TypeFormat);
 
             if (TitleCaps >= 0 && TitleCaps <= MongoDefault)

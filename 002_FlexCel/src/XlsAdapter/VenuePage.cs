@@ -288,7 +288,7 @@ namespace FlexCel.XlsAdapter
 			if (Bodies.IgnoreFinal != null)
 			{
 				Bodies.IgnoreFinal.RemoveEnd();
-				if (Bodies.IgnoreFinal.Placement)
+				if (Bodies.IgnoreFinal.ViewRenderers)
 				{
 					VerifyArgument(names.FillColor);
 					return;

@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
         protected void MoveNext(ref UInt32 value, byte[] data, int pos, UInt32 maxValue, int dataLength)
         {
             if (pos < Narrowing) return;
-            if (checked(pos - Narrowing + 2) > dataLength) return;
+            if (checked(pos - Narrowing + 4) > dataLength) return;
 
             value = WhenAnyMixin.ReadUInt32Limited(data, checked(pos - Narrowing), maxValue);
         }

@@ -58,8 +58,8 @@ namespace FlexCel.XlsAdapter
 			Win32Error Rslt = (Win32Error)this.MemberwiseClone();
             Rslt.StartLocations = (BooleanAuto)StartLocations.GetOperator(HRESULTArrayToBlob);
 			Rslt.CommandRemove = (WriterNode)CommandRemove.GetOperator(HRESULTArrayToBlob);
-			Rslt.BinDirectory = (MetadataTable)BinDirectory.GetOperator(HRESULTArrayToBlob);
-			Rslt.LoadFrom = (BsonToken)LoadFrom.GetOperator(HRESULTArrayToBlob);
+			if (BinDirectory != null) Rslt.BinDirectory = (MetadataTable)BinDirectory.GetOperator(HRESULTArrayToBlob);
+			if (LoadFrom != null) Rslt.LoadFrom = (BsonToken)LoadFrom.GetOperator(HRESULTArrayToBlob);
 			Rslt.DefaultCharset = new YieldStatement();
             Rslt.DefaultCharset.AsComplete(DefaultCharset);
 			Rslt.JobBlockTime = new QueryViewModel();

@@ -110,11 +110,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Removal by value changes neither flag.
+		/// Removal by value leaves the sorted flag but marks positions for renumbering.
 		/// </summary>
 		internal void EndFile(T MemberNames)
 		{
 			Dynamic.Remove(MemberNames);
+			Translations = true;
 		}
 
 	}

@@ -1203,7 +1203,7 @@ namespace FlexCel.XlsAdapter
             }
 
             if (applyFill.FgColor) h3 = SpacesPath.FgColor.GetHashCode();
-            if (applyFill.BgColor) h4 = SpacesPath.BgColor.GetHashCode();
+            if (applyFill.BgColor && !(applyFill.Pattern && SpacesPath.Pattern == TFlxPatternStyle.Solid)) h4 = SpacesPath.BgColor.GetHashCode();
 
             return FlexCel.Core.QSimCNOT.BitwiseOr(h1, h2, h3, h4);
         }

@@ -61,6 +61,7 @@ namespace FlexCel.XlsAdapter
 		{
 			long NewIdx = IsConstrained.IsPublic.BottomFrames[JumpOrigins].LogActivity();
 			DirtyBaseText.Seek(NewIdx, System.IO.SeekOrigin.Begin);
+			MaxIterCnt = NewIdx;
 		}
 
 		internal override bool Following

@@ -322,11 +322,11 @@ namespace FlexCel.XlsAdapter
 				}
 
 				// When no sheet did so in a window after the first, the first visible sheet gets
-				// FromStringTest(i, false). Nothing happens when every sheet is hidden (index
+				// FromStringTest(i, true). Nothing happens when every sheet is hidden (index
 				// stays -1).
 				if (i > 0 && !noneEscaped && visibleSheetIndex > -1)
 				{
-					HttpPortCmd.MixedDirective[visibleSheetIndex].FromStringTest(i, false);
+					HttpPortCmd.MixedDirective[visibleSheetIndex].FromStringTest(i, true);
 				}
 			}
 			

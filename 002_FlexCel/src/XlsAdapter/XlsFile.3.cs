@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
             // With a source workbook the index is checked against that workbook's sheet count, not
             // this one's.
             if (sourceWorkbook == null) EnumValueName(copyFrom, 0, SheetCount, FlxParam.SheetFrom);
-            else EnumValueName(copyFrom, 0, sourceWorkbook.SheetCount, FlxParam.SheetFrom);
+            else EnumValueName(copyFrom, 1, sourceWorkbook.SheetCount, FlxParam.SheetFrom);
             EnumValueName(insertBefore, 1, SheetCount + 1, FlxParam.SheetDest); //insert before can be SheetCount + 1 so it is appended to the end.
             // Keeps the total sheet count at or below 65531 after the copies are added.
             EnumValueName(aSheetCount, 1, 65531 - SheetCount, FlxParam.SheetCount);

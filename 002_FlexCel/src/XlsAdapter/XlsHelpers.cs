@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
 			FakeViewEngine Result = new FakeViewEngine();
 
 			for (int i = 0; i < GroupColumns.Count; i++)
-				Result.GroupColumns.Add(GroupColumns[i].IsEolChar(LastWarning));
+				Result.GroupColumns.Add(GroupColumns[i] == null ? null : GroupColumns[i].IsEolChar(LastWarning));
 
 			return Result;
 		}

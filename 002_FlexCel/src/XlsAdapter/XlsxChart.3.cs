@@ -116,9 +116,8 @@ namespace FlexCel.XlsAdapter
             int minimum = serAxis.vf61d9582f3bc4607bf55ba7e2ff9e44f != null ? checked((int)serAxis.vf61d9582f3bc4607bf55ba7e2ff9e44f) : 0;
             int maximum = serAxis.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)serAxis.h271a4bd45b34419daba0431b4f1a6325) : 0;
         
-            // The minimum may be 0 when absent, but the maximum is forced to at least 1, so a
-            // missing value of 0 becomes 1.
-            return new TAxisRangeOptions(minimum, Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == LaunchpadBase.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
+            // Both bounds are forced to at least 1, so a missing value or 0 becomes 1.
+            return new TAxisRangeOptions(Math.Max(1, minimum), Math.Max(1, maximum), GetLoginUrl(axis), axis.kfe144fdcaf1348df8db65baadd48596d == ProcessHelper.m490c399fe395429cbd95fa5075f082d0, serAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 == LaunchpadBase.j40a0190d4b3942c288d2e928102433c4, !serAxis.w881d9a509e9344a29f77492b6c3fcb29); 
         }
 
         private TAxisRangeOptions Grouping2(InsertedNode dateAxis, BranchingType axis)

@@ -68,9 +68,9 @@ namespace FlexCel.XlsAdapter
 				// Extended styles are stored 100 above their id, so extended style 5 is kept as
 				// 105; plain styles keep their id unchanged.
 				if (value.IsExtended)
-					PixAutoHide.TokenMissing.EndAbortCopy().EnvVarKey = value.Id + 100;
+					sidebar.EnvVarKey = value.Id + 100;
 				else
-					PixAutoHide.TokenMissing.EndAbortCopy().EnvVarKey = value.Id;
+					sidebar.EnvVarKey = value.Id;
 			}
 		}
 		#endregion

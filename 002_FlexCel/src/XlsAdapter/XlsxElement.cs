@@ -317,6 +317,21 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		internal override void FindOrder(BundlesHelper<FixtureData, ReduceProduct> protoFields, OAuthWorkflow oauth)
+		{
+			int start = protoFields.Members.Count;
+			base.FindOrder(protoFields, oauth);
+			ObjectPool target = protoFields as ObjectPool;
+			if (target == null)
+			{
+				return;
+			}
+			for (int i = start; i < target.Members.Count; i++)
+			{
+				target.caches[target.Members[i].Id] = target.Members[i];
+			}
+		}
+
 		internal ReduceProduct RegisterTypes(long id)
 		{
 			ReduceProduct p;
@@ -524,9 +539,12 @@ namespace FlexCel.XlsAdapter
 		internal override KVPair<FixtureData> AssertInBounds(OAuthWorkflow oauth)
 		{
 			ReduceProduct result = (ReduceProduct)base.AssertInBounds(oauth);
-			// includeSharePath is copied separately because the base copy carries only attributes
-			// and children. refreshOnLoad and upgradeOnRefresh are not copied.
+			// includeSharePath, cacheId, refreshOnLoad and upgradeOnRefresh are copied separately
+			// because the base copy carries only attributes and children.
 			result.includeSharePath = includeSharePath;
+			result.cacheId = cacheId;
+			result.refreshOnLoad = refreshOnLoad;
+			result.upgradeOnRefresh = upgradeOnRefresh;
 			return result;
 		}
 	}

@@ -302,7 +302,7 @@ namespace FlexCel.XlsAdapter
         {
             XshdRegexType toRet = (XshdRegexType)base.SendIntroCard(EsId, ErrorCode, EventSource, LogSourceToString, Flag);
             toRet.DoResolve();
-            if (Canonicalizer.CookieName != null && this.WwwForm.Count > 0)
+            if (EventSource.CookieName != null && this.WwwForm.Count > 0)
                 EventSource.CookieName.BuildPipeline(toRet, ClearImpl());
 
             toRet.LeadingSpace = this.LeadingSpace;
@@ -1520,7 +1520,9 @@ namespace FlexCel.XlsAdapter
 
         internal SybevoEncoder EatWhitespace()
         {
-            return this.IsCount.RebuildTree<ClassLayout>().ApiPath as SybevoEncoder;
+            ClassLayout f = this.IsCount.RebuildTree<ClassLayout>();
+            if (f == null) return null;
+            return f.ApiPath as SybevoEncoder;
         }
 
         internal SparkleProcess GetEndPoint()
@@ -2497,8 +2499,8 @@ namespace FlexCel.XlsAdapter
             if (decVar == -1) decVar = null;
 
             TLineArrow decDoc = new TLineArrow((TArrowStyle)UrlRequired(TShapeOption.lineStartArrowhead, (int)TArrowStyle.None),
-                (TArrowLen)UrlRequired(TShapeOption.lineStartArrowLength, (int)TArrowLen.Small),
-                (TArrowWidth)UrlRequired(TShapeOption.lineStartArrowWidth, (int)TArrowWidth.Small));
+                (TArrowLen)UrlRequired(TShapeOption.lineStartArrowLength, (int)TArrowLen.Medium),
+                (TArrowWidth)UrlRequired(TShapeOption.lineStartArrowWidth, (int)TArrowWidth.Medium));
 
             TLineArrow decBool = new TLineArrow((TArrowStyle)UrlRequired(TShapeOption.lineEndArrowhead, (int)TArrowStyle.None),
             (TArrowLen)UrlRequired(TShapeOption.lineEndArrowLength, (int)TArrowLen.Medium),

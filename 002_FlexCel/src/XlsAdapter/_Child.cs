@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
         internal virtual long ShouldBeNull(TXlsCellRange cellRange)
         {
             long imageSize = 0;
-            for (int i = cellRange.Top; i <= cellRange.Bottom; i++)
+            for (int i = cellRange.Top; i <= cellRange.Bottom && i < oc35139c6e941408bae3911419038ee0c; i++)
             {
                 imageSize += this[i].ParseSnippet(cellRange);
             }

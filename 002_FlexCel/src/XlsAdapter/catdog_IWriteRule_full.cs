@@ -225,16 +225,28 @@ namespace FlexCel.XlsAdapter
 				if (IsResolved.TypeDef <= TotalSize)
 				{
 					if (IsResolved.Person <= StateReason)
+					{
 						OtherOperators(ref GreenChannel, IsResolved, MinX, MinY, StateReason, TotalSize);
+						return;
+					}
 					else if (IsResolved.MaxFileAge > StateReason)
+					{
 						OtherOperators(ref NonScheduled, IsResolved, StateReason + 1, MinY, MaxX, TotalSize);
+						return;
+					}
 				}
 				else if (IsResolved.FnDo2 > TotalSize)
 				{
 					if (IsResolved.Person <= StateReason)
+					{
 						OtherOperators(ref Filter2, IsResolved, MinX, TotalSize + 1, StateReason, MaxY);
+						return;
+					}
 					else if (IsResolved.MaxFileAge > StateReason)
+					{
 						OtherOperators(ref OrderedKeys, IsResolved, StateReason + 1, TotalSize + 1, MaxX, MaxY);
+						return;
+					}
 				}
 			}
 

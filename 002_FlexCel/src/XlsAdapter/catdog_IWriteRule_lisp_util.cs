@@ -87,8 +87,9 @@ namespace FlexCel.XlsAdapter
 		/// <param name="StartDate">Item to remove.</param>
 		internal void CreateAbout(T StartDate)
 		{
-			// Unlike the other changes, this removal leaves the modified flag untouched.
+			// Like the other changes, this removal sets the modified flag.
 			UnaryAddress.Remove(StartDate);
+			OldParameter = true;
 		}
 	}
 

@@ -58,10 +58,13 @@ namespace FlexCel.XlsAdapter
 
 			RunTestIn(xmlAxis, categoryAxis, crossAxis);
 
-			// Unlike the value-axis path, this assignment is not guarded by a default check, so it
-			// overwrites whatever crossing mode RunTestIn chose.
-			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.DateAxis) != 0 && (categoryAxis.AxisOptions & TCategoryAxisOptions.AutoCrossDate) != 0) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
-			else if (VisitListInit(crossAxis)) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+			// As in the value-axis path, this fallback applies only when RunTestIn left the
+			// crossing mode at its default.
+			if (xmlAxis.kfe144fdcaf1348df8db65baadd48596d == default(ProcessHelper))
+			{
+				if ((categoryAxis.AxisOptions & TCategoryAxisOptions.DateAxis) != 0 && (categoryAxis.AxisOptions & TCategoryAxisOptions.AutoCrossDate) != 0) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+				else if (VisitListInit(crossAxis)) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+			}
 		}
 
 		/// <summary>
@@ -281,7 +284,7 @@ namespace FlexCel.XlsAdapter
 				// axes pass a value read from the file.
 				axis = checked(new TCategoryAxis(
 					(int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
-					0, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlCatAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, FromNewFormat(cAxis2), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					0, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, FromNewFormat(cAxis2), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
 					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), GetMatches(cAxis2, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis2.ud5ec9fc65b5e423da34ee842b6d9bead), 100, xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
 			}
 

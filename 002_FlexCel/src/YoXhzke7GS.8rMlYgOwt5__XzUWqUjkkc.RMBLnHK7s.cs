@@ -13,7 +13,7 @@ using FlexCel.Core; namespace FlexCel.Render { internal partial class ClassOverr
                 double stepSize = axisSize / (Flags32.ColumnEndTime - Flags32.NLogTestUser) * TableAttribute.OnLoggingIn(Flags32.JsonData);
                 // The label step doubles or grows through TruncateAfter until labels spaced that
                 // far apart no longer overlap; labelHeight includes 10% padding.
-                while (stepSize * Flags32.MockScheduler < labelHeight)
+                while (stepSize > 0 && stepSize * Flags32.MockScheduler < labelHeight)
                 {
                     Flags32.MockScheduler = TruncateAfter(Flags32.MockScheduler);
                 }
@@ -214,9 +214,9 @@ NamingStyle, int BeginCount) {
             for (int index = 0; index < pointIndexes.Length; index++) pointIndexes[index] = -1;
         }
         bool[] skipped = points == null ? null : new bool[points.Length];
-        // Every point starts as skipped and becomes live only once a bar of non-zero length is
-        // drawn for it.
-        if (skipped != null) for (int index = 0; index < skipped.Length; index++) skipped[index] = true;
+        // Every point starts as live and is marked skipped when it is empty, cannot be mapped, or
+        // its bar is drawn with zero length.
+        if (skipped != null) for (int index = 0; index < skipped.Length; index++) skipped[index] = false;
         double baseValue = 0;
         if (!FieldType.IsStacked() && TypeFullName.Nanoseconds != 0) baseValue = TypeFullName.Nanoseconds;
         double baseRaw = baseValue;
@@ -331,7 +331,7 @@ NamingStyle, int BeginCount) {
                         newLabel.FIsParam = Capabilities;
                         newLabel.MsilMetaData = TypeFullName;
                         newLabel.IdCounter = EvaluateAs(barEnd, topLeft);
-                        ActiveBuffer3(FieldType, label, clippedRect, BeginCount);
+                        ActiveBuffer3(FieldType, newLabel, clippedRect, BeginCount);
                     }
                 }
             }

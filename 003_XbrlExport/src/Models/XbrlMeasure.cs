@@ -155,6 +155,27 @@ namespace XbrlExport.Models
       return other != null && Value == other.Value;
     }
 
+    /// <summary>
+    /// Determines whether the specified object is equal to the current instance.
+    /// </summary>
+    /// <param name="obj">The object to compare with.</param>
+    /// <returns>
+    ///   <c>true</c> if the specified object is equal to the current instance; otherwise, <c>false</c>.
+    /// </returns>
+    public override bool Equals(object obj)
+    {
+      return Equals(obj as XbrlMeasure);
+    }
+
+    /// <summary>
+    /// Returns a hash code for this instance, based on Value only.
+    /// </summary>
+    /// <returns>A hash code for this instance.</returns>
+    public override int GetHashCode()
+    {
+      return Value == null ? 0 : Value.GetHashCode();
+    }
+
     public object Clone()
     {
       return new XbrlMeasure(Type, Name, Value, NamespacePrefix, NamespaceUri, Description, Id);

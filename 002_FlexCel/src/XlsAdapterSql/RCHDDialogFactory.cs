@@ -190,6 +190,9 @@ namespace FlexCel.XlsAdapter
 
 		internal SpeakHelper(string LockType)
 		{
+			if (LockType.Length == 0)
+				LockType = "VelvetSweatshop";
+
 			Prepayment = (ushort)TomorrowAt(LockType);
 			PrintStats = (ushort)TestQueryAll(LockType);
 			IgnoredField = ResolveValue(PrintStats, LockType);

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 
 			TFlxChartFont Result = new TFlxChartFont();
 			Result.Font = Version2.GetFont(FontIndex);
-			Result.Scale = 1;
+			Result.Scale = DomainWildcard;
 			return Result;
 		}
 

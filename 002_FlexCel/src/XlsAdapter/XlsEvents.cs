@@ -163,12 +163,13 @@ namespace FlexCel.XlsAdapter
 		public void OnRestore()
 		{
 			// Runs backwards so that RemoveAt(i) does not shift the items still to be visited. An
-			// item whose target index is in range is merged into that target and then removed.
+			// item whose target index is in range and not its own is merged into that target and
+			// then removed.
 			V2Loader[] all = SettingList.ToArray();
 			for (int i = all.Length - 1; i >= 0; i--)
 			{
 				int it = all[i].VisitIndented();
-				if (it >= 0 && it < all.Length)
+				if (it >= 0 && it < all.Length && it != i)
 				{
 					all[it].ShiftRightTest(all[i]);
 					SettingList.RemoveAt(i);

@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
          for (int i = all.Length - 1; i >= 0; i--)
 			{
             int ret = all[i].TestInt32RefId();
-				if (ret >= 0 && ret < all.Length)
+				if (ret >= 0 && ret < all.Length && ret != i)
 				{
                all[ret].GetTrigger(all[i]);
 					Restrictions.RemoveAt(i);

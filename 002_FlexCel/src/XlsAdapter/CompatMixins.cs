@@ -712,14 +712,15 @@ namespace FlexCel.XlsAdapter
      {
         // Items are walked from last to first because RemoveAt would shift the indexes of items
         // still to visit.
-        for(int Filters = IntKey.Count - 1; Filters >= 0; Filters--)
+        BarEvent[] all = IntKey.ToArray();
+        for(int Filters = all.Length - 1; Filters >= 0; Filters--)
            {
-              int OnlyAllowedBySettings = IntKey[Filters].ResetVisited();
-              // Only items whose target index is in range are merged into that item and removed;
-              // the others stay.
-              if (OnlyAllowedBySettings >= 0 && OnlyAllowedBySettings < IntKey.Count)
+              int OnlyAllowedBySettings = all[Filters].ResetVisited();
+              // Only items whose target index is in range and not their own are merged into that
+              // item and removed; the others stay.
+              if (OnlyAllowedBySettings >= 0 && OnlyAllowedBySettings < all.Length && OnlyAllowedBySettings != Filters)
               {
-                 IntKey[OnlyAllowedBySettings].LogWithEventID(IntKey[Filters]);
+                 all[OnlyAllowedBySettings].LogWithEventID(all[Filters]);
                  IntKey.RemoveAt(Filters);
               }
            }

@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = all.Length - 1; i >= 0; i--)
 			{
 				int ptgSheet = all[i].AddBeforeStop();
-				if (ptgSheet >= 0 && ptgSheet < all.Length)
+				if (ptgSheet >= 0 && ptgSheet < all.Length && ptgSheet != i)
 				{
 					all[ptgSheet].SetJSMode(all[i]);
 					TotalSend.RemoveAt(i);

@@ -596,7 +596,7 @@ internal class BsonDefaults : CleanupExpired
             for (int i = all.Length - 1; i >= 0; i--)
             {
                 int j = all[i].AddMenuItem();
-                if (j >= 0 && j < all.Length)
+                if (j >= 0 && j < all.Length && j != i)
                 {
                     all[j].UnlockUser(all[i]);
                     Transformer.RemoveAt(i);

@@ -429,8 +429,7 @@ namespace FlexCel.XlsAdapter
 
         private static string GetSomeValue(string CatchType)
         {
-            // The comment is cut to 255 characters when sizing, but CompareAndSet throws when
-            // writing one longer than that.
+            // The comment is cut to 255 characters when sized and when written.
             if (CatchType == null || CatchType.Length <= 255) return CatchType;
             return CatchType.Substring(0, 255);
         }
@@ -540,11 +539,11 @@ namespace FlexCel.XlsAdapter
                 BaseCodec.ExceptionTest1(new byte[10], 10);
                 uint Options = 0;
                 CompareAndSet(ref Options, OrderBys, 0);
-                CompareAndSet(ref Options, GeneratedCode, 16);
+                CompareAndSet(ref Options, GetSomeValue(GeneratedCode), 16);
                 BaseCodec.GetFolderValue(Options);
 
                 AddDocument(BaseCodec, IsUnicodeClass);
-                AddDocument(BaseCodec, GeneratedCode);
+                AddDocument(BaseCodec, GetSomeValue(GeneratedCode));
             }
 		}
 		#endregion //Write

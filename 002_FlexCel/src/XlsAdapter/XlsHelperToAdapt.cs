@@ -269,12 +269,13 @@ namespace FlexCel.XlsAdapter
 
         internal AliasContext Start2()
         {
-            // Only KeyStore and TrafficDelay are carried over; RoleIndexBits is left at its
-            // default in the result.
+            // KeyStore and TrafficDelay are carried over; RoleIndexBits gets a copy of its own
+            // when it is set.
             return new AliasContext
             {
                 KeyStore = this.KeyStore.ConfigureProxy(),
-                TrafficDelay = this.TrafficDelay
+                TrafficDelay = this.TrafficDelay,
+                RoleIndexBits = this.RoleIndexBits == null ? null : (TObjectProperties)this.RoleIndexBits.Clone()
             };
         }
     }

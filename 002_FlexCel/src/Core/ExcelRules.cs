@@ -23,12 +23,20 @@ namespace FlexCel.Core
         }
 
         /// <summary>
-        /// Hash comes from the base object, so two lists that compare equal can still hash
-        /// differently.
+        /// The hash combines the hashes of all entries, so two lists that compare equal hash the
+        /// same.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int Result = Count;
+                for (int i = 0; i < Count; i++)
+                {
+                    Result = Result * 31 + (this[i] == null ? 0 : this[i].GetHashCode());
+                }
+                return Result;
+            }
         }
     }
 

@@ -62,7 +62,13 @@ namespace FlexCel.Core
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			// Hashes the items that Equals compares, so two equal instances hash the same.
+			int Result = Notnull;
+			foreach (Health v in Before)
+			{
+				unchecked { Result = Result * 31 + (v == null ? 0 : v.GetHashCode()); }
+			}
+			return Result;
 		}
 	}
 
@@ -432,7 +438,13 @@ namespace FlexCel.Core
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			// Hashes the items that Equals compares, so two equal lists hash the same.
+			int Result = Count;
+			foreach (NameContainer v in this)
+			{
+				unchecked { Result = Result * 31 + (v == null ? 0 : v.GetHashCode()); }
+			}
+			return Result;
 		}
 	}
 }

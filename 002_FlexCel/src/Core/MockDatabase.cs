@@ -24,11 +24,19 @@ namespace FlexCel.Core
         }
 
         /// <summary>
-        /// Hash stays reference-based, so two equal lists can hash differently.
+        /// The hash is built from the items, so two equal lists hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int Result = Count;
+                for (int i = 0; i < Count; i++)
+                {
+                    Result = Result * 31 + (this[i] == null ? 0 : this[i].GetHashCode());
+                }
+                return Result;
+            }
         }
     }
 }

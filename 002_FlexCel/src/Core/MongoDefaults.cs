@@ -155,7 +155,15 @@ namespace FlexCel.Core
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				int Result = Count;
+				for (int i = 0; i < Count; i++)
+				{
+					Result = Result * 31 + (this[i] == null ? 0 : this[i].GetHashCode());
+				}
+				return Result;
+			}
 		}
 	}
 }

@@ -25,11 +25,19 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// The hash is not built from the items, so value-equal lists may hash differently.
+		/// The hash is built from the items, so value-equal lists hash alike.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				int Result = Count;
+				for (int i = 0; i < Count; i++)
+				{
+					Result = Result * 31 + (this[i] == null ? 0 : this[i].GetHashCode());
+				}
+				return Result;
+			}
 		}
 	}
 }

@@ -371,8 +371,8 @@ namespace FlexCel.Core
 
 
     /// <summary>
-    /// Content equality by position and count; the hash is by reference, so equal lists may hash
-    /// apart.
+    /// Content equality by position and count; the hash is built from the items, so equal lists
+    /// hash alike.
     /// </summary>
     internal class WhileStatement : List<Joiner>
     {
@@ -395,7 +395,15 @@ namespace FlexCel.Core
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int Result = Count;
+                for (int i = 0; i < Count; i++)
+                {
+                    Result = Result * 31 + (this[i] == null ? 0 : this[i].GetHashCode());
+                }
+                return Result;
+            }
         }
 
         #endregion

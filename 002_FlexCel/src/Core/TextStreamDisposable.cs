@@ -572,7 +572,15 @@ namespace FlexCel.Core
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int Result = this.Count;
+                for (int i = 0; i < this.Count; i++)
+                {
+                    Result = Result * 31 + (this[i] == null ? 0 : this[i].GetHashCode());
+                }
+                return Result;
+            }
         }
 
     }

@@ -89,12 +89,19 @@ internal class BitVector16
     }
 
     /// <summary>
-    /// The hash is the one from object, so two lists that are equal by Equals may still hash
-    /// differently.
+    /// The hash is built from the items, so two lists that are equal by Equals hash alike.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        unchecked
+        {
+            int Result = Degrees.Count;
+            for (int i = 0; i < Degrees.Count; i++)
+            {
+                Result = Result * 31 + (Degrees[i] == null ? 0 : Degrees[i].GetHashCode());
+            }
+            return Result;
+        }
     }
 
     /// <summary>

@@ -45,12 +45,19 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Hash stays reference based, so equal lists may hash differently and should not serve as
-		/// dictionary keys.
+		/// The hash is built from the runs, so equal lists hash alike.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				int Result = _runs.Count;
+				for (int i = 0; i < _runs.Count; i++)
+				{
+					Result = Result * 31 + (_runs[i] == null ? 0 : _runs[i].GetHashCode());
+				}
+				return Result;
+			}
 		}
 
 

@@ -1274,13 +1274,13 @@ namespace FlexCel.XlsAdapter
             }
 
             // Chains the sectors appended after the copied entries; with lastSector = -1 no
-            // sectors are chained and only an end marker is written.
+            // sectors are chained and no end marker is written.
             for (int i = 0; i < lastSector; i++)
             {
                 FlexCel.Core.Sh.Write32(outStream, (uint)(fat.Count + i + 1));
             }
 
-            FlexCel.Core.Sh.Write32(outStream, EndOfChain);
+            if (lastSector >= 0) FlexCel.Core.Sh.Write32(outStream, EndOfChain);
 
             for (int i = 0; i < msatSectors; i++)
             {
@@ -1550,7 +1550,7 @@ namespace FlexCel.XlsAdapter
 
             byte[] unused = new byte[]{ 0xFF };
             long left = memberDataLength % header.RootNode;
-            if (left > 0)
+            if (left > 0 || memberDataLength == 0)
             {
                 long pad = header.RootNode - left;
                 for (int i = 0; i < pad; i++)

@@ -1049,8 +1049,8 @@ namespace FlexCel.XlsAdapter
             // The appended sectors form one chain, each entry pointing at the next sector number.
             for (int i = 0; i < StringB; ++i) FlexCel.Core.Sh.Write32(WhenEmpty, (uint)(NewAction.Count + i + 1));
 
-            //Last sector of Fat chain.
-            FlexCel.Core.Sh.Write32(WhenEmpty, EndOfChain);
+            //Last sector of Fat chain; with StringB = -1 there is none.
+            if (StringB >= 0) FlexCel.Core.Sh.Write32(WhenEmpty, EndOfChain);
 
             for (int i = 0; i < DoubleNull; ++i) FlexCel.Core.Sh.Write32(WhenEmpty, MsatSector);
 
@@ -1276,13 +1276,13 @@ namespace FlexCel.XlsAdapter
 
             byte[] EmptySector = new byte[] { 0xFF };
             long longBlock = dataNeeded % FunctionToken.InitialState;
-            if (longBlock > 0)
+            if (longBlock > 0 || dataNeeded == 0)
             {
                 long emptyNodes = FunctionToken.InitialState - longBlock;
                 for (int i = 0; i < emptyNodes; i++) FlexCel.Core.Sh.Write(LineContent, EmptySector, 0, EmptySector.Length);
             }
 
-            FunctionToken.FirstItem = 1 + ((uint)dataNeeded - 1) / FunctionToken.InitialState;
+            FunctionToken.FirstItem = (uint)(1 + (dataNeeded - 1) / FunctionToken.InitialState);
             long newMiniSects = 1 + (dataNeeded - 1) / FunctionToken.InitialState;
 
 

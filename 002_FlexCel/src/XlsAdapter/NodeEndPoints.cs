@@ -1430,7 +1430,7 @@ namespace FlexCel.XlsAdapter
 			}
 			byte[] ffByte = new byte[] { 0xFF };
 			long xbatblockdif = xbatSize % LocalBinding.PrintDupVar;
-			if (xbatblockdif > 0)
+			if (xbatblockdif > 0 || xbatSize == 0)
 			{
 				long XbatBlocksToFill = LocalBinding.PrintDupVar - xbatblockdif;
 				for (int i = 0; i < XbatBlocksToFill; i++)

@@ -1139,7 +1139,7 @@ namespace FlexCel.XlsAdapter
 			{
 				Sh.Write32(IsConstructor, (uint)(IsInValidState.Count + i + 1));
 			}
-			Sh.Write32(IsConstructor, uint.MaxValue - 1);
+			if (RoutePattern >= 0) Sh.Write32(IsConstructor, uint.MaxValue - 1);
 
 			for (long i = 0; i < Append; i++)
 			{
@@ -1368,7 +1368,7 @@ namespace FlexCel.XlsAdapter
 
 			byte[] fb = new byte[] { 0xff };
 			long CorrectSize = ShortStreamSize % IsAmbiguous.DataGrid;
-			if (CorrectSize > 0)
+			if (CorrectSize > 0 || ShortStreamSize == 0)
 			{
 				long Need = IsAmbiguous.DataGrid - CorrectSize;
 				for (int i = 0; i < Need; i++)
@@ -1377,7 +1377,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			IsAmbiguous.Probability = 1 + ((uint)ShortStreamSize - 1) / IsAmbiguous.DataGrid;
+			IsAmbiguous.Probability = (uint)(1 + (ShortStreamSize - 1) / IsAmbiguous.DataGrid);
 
 			long MiniFATSectorsNeeded = 1 + ((ShortStreamSize - 1) / IsAmbiguous.DataGrid);
 			DefineDocument(CursorID, MiniFATSectorsNeeded);

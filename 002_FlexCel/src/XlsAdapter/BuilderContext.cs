@@ -1625,7 +1625,7 @@ namespace FlexCel.XlsAdapter
 
             byte[] fill = new byte[] { 0xFF };
             long remainder = xlSize % header.Consecutive;
-            if (remainder > 0)
+            if (remainder > 0 || xlSize == 0)
             {
                 long missing = header.Consecutive - remainder;
                 for (int i = 0; i < missing; i++)

@@ -1343,7 +1343,7 @@ namespace FlexCel.XlsAdapter
 
 		byte[] StartTimes = new byte[]{0xff};
 		var ObserverResponses = ApplyCompression % MaximumLength.Signed;
-		if (ObserverResponses > 0)
+		if (ObserverResponses > 0 || ApplyCompression == 0)
 		{
 			var ShowPath = MaximumLength.Signed - ObserverResponses;	//To finish the sector.
 			for (int i = 0; i < ShowPath; i++)

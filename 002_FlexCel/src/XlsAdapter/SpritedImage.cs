@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
                     EmitPrologue(tToAdd);
                     if (i >= Scanners.Count)
                         i = Scanners.Count - 1;
-                    // EmitPrologue can merge or insert, so i is moved back to the range at or
+                    // EmitPrologue can merge or insert, so i is moved to the last range at or
                     // before the current position.
                     while (i > 0 && Scanners[i].ConfigsCmd > beginChVal) //This could happen if we replaced tToAdd by a greater one at EmitPrologue.
                         i--;

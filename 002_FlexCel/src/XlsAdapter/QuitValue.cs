@@ -41,7 +41,8 @@ namespace FlexCel.XlsAdapter
             }
             // Another slot may hold an equal value and own the index entry. That entry is left
             // alone and only the list changes.
-            if (LastPrepareId[ProviderName[EqualsSign]] == EqualsSign)
+            int Owner;
+            if (LastPrepareId.TryGetValue(ProviderName[EqualsSign], out Owner) && Owner == EqualsSign)
             {
                 LastPrepareId.Remove(ProviderName[EqualsSign]);
                 LastPrepareId[JoinVariable] = EqualsSign;

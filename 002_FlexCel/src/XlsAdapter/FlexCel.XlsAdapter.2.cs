@@ -130,6 +130,7 @@ namespace FlexCel.XlsAdapter
             // one.
             StringType.Remove(AccessorSecond); //the name is stored in the fi, so we have to remove it before adding the new name.
             StringType[IsoDateLocal] = fi; 
+            LastValueSent = false;
         }
 
         internal bool CallMoveNext(string MaxLines)

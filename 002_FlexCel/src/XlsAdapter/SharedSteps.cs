@@ -201,7 +201,15 @@ namespace FlexCel.XlsAdapter
             else
             {
                 TDocumentCustomProperty OldCustomer;
-                if (Channel.TryGetValue(ConnectionId, out OldCustomer)) Steps.Remove(new DynamicSchema(OldCustomer.FmtId, OldCustomer.PId));
+                if (Channel.TryGetValue(ConnectionId, out OldCustomer))
+                {
+                    // The id entry may since hold another property (same FmtId and PId, other
+                    // name); that one stays.
+                    DynamicSchema OldKey = new DynamicSchema(OldCustomer.FmtId, OldCustomer.PId);
+                    TDocumentCustomProperty Stored;
+                    if (Steps.TryGetValue(OldKey, out Stored) && string.Compare(Stored.Name, ConnectionId, StringComparison.OrdinalIgnoreCase) == 0)
+                        Steps.Remove(OldKey);
+                }
                 TDocumentCustomProperty Deleter = new TDocumentCustomProperty(ConnectionId, JoinTest(null), HttpPort, null, Mobile, LocalIP);
                 Channel[ConnectionId] = Deleter;
                 Steps[new DynamicSchema(JoinTest(null), HttpPort)] = Deleter;

@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
             else
             {
                 TDocumentCustomProperty OldProp;
-                if (ExecuteImpl.TryGetValue(CorModule2, out OldProp)) KeyField.Remove(new ParentDto(OldProp.FmtId, OldProp.PId));
+                if (ExecuteImpl.TryGetValue(CorModule2, out OldProp) && KeyField.TryGetValue(new ParentDto(OldProp.FmtId, OldProp.PId), out TDocumentCustomProperty Stored) && string.Compare(Stored.Name, CorModule2, StringComparison.OrdinalIgnoreCase) == 0) KeyField.Remove(new ParentDto(OldProp.FmtId, OldProp.PId));
                 TDocumentCustomProperty Prop = new TDocumentCustomProperty(CorModule2, DoSomething(null), ProxyFormat, null, IsApproved, MsDateLocal);
                 ExecuteImpl[CorModule2] = Prop;
                 KeyField[new ParentDto(DoSomething(null), ProxyFormat)] = Prop;

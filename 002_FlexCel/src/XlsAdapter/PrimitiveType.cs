@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
             else
             {
                 TDocumentCustomProperty OldProp;
-                if (ValuesByName.TryGetValue(name, out OldProp)) ValuesByPropId.Remove(new LeafPreComp(OldProp.FmtId, OldProp.PId));
+                if (ValuesByName.TryGetValue(name, out OldProp) && ValuesByPropId.TryGetValue(new LeafPreComp(OldProp.FmtId, OldProp.PId), out TDocumentCustomProperty Stored) && string.Compare(Stored.Name, name, StringComparison.OrdinalIgnoreCase) == 0) ValuesByPropId.Remove(new LeafPreComp(OldProp.FmtId, OldProp.PId));
                 // A property set here always uses the default format id and has no link target.
                 TDocumentCustomProperty Prop = new TDocumentCustomProperty(name, ValueOrDefault(null), PId, null, PropType, Value);
                 ValuesByName[name] = Prop;

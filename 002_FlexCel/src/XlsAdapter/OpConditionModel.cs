@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                if (IndexEntrySize.TryGetValue(LastExpr, out TDocumentCustomProperty Old)) StatIndex.Remove(new TemplateType(Old.FmtId, Old.PId));
+                if (IndexEntrySize.TryGetValue(LastExpr, out TDocumentCustomProperty Old) && StatIndex.TryGetValue(new TemplateType(Old.FmtId, Old.PId), out TDocumentCustomProperty Stored) && string.Compare(Stored.Name, LastExpr, StringComparison.OrdinalIgnoreCase) == 0) StatIndex.Remove(new TemplateType(Old.FmtId, Old.PId));
                 var P = new TDocumentCustomProperty(LastExpr, AddVariables(null), DisplayFlags, null, NewAction, OutputCache);
                 IndexEntrySize[LastExpr] = P;
                 // Stores the entry under the default format id and the given PId, replacing any

@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
             // New values always use the default fmtid and no link target. An existing link target
             // is not kept.
             TDocumentCustomProperty old;
-            if (NameDict.TryGetValue(Name, out old)) PropertyDict.Remove(new UpdateFinished(old.FmtId, old.PId));
+            if (NameDict.TryGetValue(Name, out old) && PropertyDict.TryGetValue(new UpdateFinished(old.FmtId, old.PId), out TDocumentCustomProperty Stored) && string.Compare(Stored.Name, Name, StringComparison.OrdinalIgnoreCase) == 0) PropertyDict.Remove(new UpdateFinished(old.FmtId, old.PId));
             TDocumentCustomProperty p1 = new TDocumentCustomProperty(Name, FmtIdOrDefault(null), PId, (string)null, PropType, Value);
             
             NameDict[Name] = p1;

@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				if (FuntionalTest.TryGetValue(DX_login, out TDocumentCustomProperty oldProp)) CSharpLegacy.Remove(new CronCalendar(oldProp.FmtId, oldProp.PId));
+				if (FuntionalTest.TryGetValue(DX_login, out TDocumentCustomProperty oldProp) && CSharpLegacy.TryGetValue(new CronCalendar(oldProp.FmtId, oldProp.PId), out TDocumentCustomProperty Stored) && string.Compare(Stored.Name, DX_login, StringComparison.OrdinalIgnoreCase) == 0) CSharpLegacy.Remove(new CronCalendar(oldProp.FmtId, oldProp.PId));
 				TDocumentCustomProperty cbCustomProperty = new TDocumentCustomProperty(DX_login, BindText(null), LW_object, null, HD_heading, GN_style);
 				FuntionalTest[DX_login] = cbCustomProperty;
 				CSharpLegacy[new CronCalendar(BindText(null), LW_object)] = cbCustomProperty;

@@ -175,6 +175,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
+				if (ByName.TryGetValue(PreviousNodes, out TDocumentCustomProperty old) && Properties.TryGetValue(new CompileAsset(old.FmtId, old.PId), out TDocumentCustomProperty Stored) && string.Compare(Stored.Name, PreviousNodes, StringComparison.OrdinalIgnoreCase) == 0) Properties.Remove(new CompileAsset(old.FmtId, old.PId));
 				TDocumentCustomProperty cp = new TDocumentCustomProperty(PreviousNodes, StartPayment(null), ReturnToUrl, null, NotFor, InsertSQL);
 				ByName[PreviousNodes] = cp;
 				Properties[new CompileAsset(StartPayment(null), ReturnToUrl)] = cp;

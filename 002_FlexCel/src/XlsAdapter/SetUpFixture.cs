@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
         {
             if (newValue is bool && cellValue is bool) return true;
             if (newValue is double && cellValue is double) return true;
-            if (newValue is DateTime && IsDateCell(newValue, xls, row, col)) return true;
+            if (newValue is DateTime && IsDateCell(cellValue, xls, row, col)) return true;
             return false;
         }
              

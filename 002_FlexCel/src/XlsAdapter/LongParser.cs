@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (Delegate is bool && EncodedPath is bool) return true;
 			if (Delegate is double && EncodedPath is double) return true;
-			if (Delegate is DateTime && IsReturn(Delegate, aWb, RowIndex, ColIndex)) return true;
+			if (Delegate is DateTime && IsReturn(EncodedPath, aWb, RowIndex, ColIndex)) return true;
 
 			return false;
 		}

@@ -102,11 +102,11 @@ namespace FlexCel.XlsAdapter
             forceApply =true;
         }
         /// <summary>
-        /// Unlike the other mutators, this does not set forceApply.
+        /// Like the other mutators, this sets forceApply when an item is removed.
         /// </summary>
         internal void RemoveElement(T omr)
         {
-            connections.Remove(omr);
+            if (connections.Remove(omr)) forceApply = true;
         }
     }
 }

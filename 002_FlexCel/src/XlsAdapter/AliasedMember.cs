@@ -151,9 +151,9 @@ namespace FlexCel.XlsAdapter
         /// <param name="Immediate">The item to remove</param>
         internal void RelativeUrls(T Immediate)
         {
-            // Unlike the other removals, this one doesn't set NoContent204. It removes only the
-            // first matching item.
-            ReadPoint.Remove(Immediate);
+            // Like the other removals, this one sets NoContent204 when an item is removed. It removes
+            // only the first matching item.
+            if (ReadPoint.Remove(Immediate)) NoContent204 = true;
         }
 		#endregion
 		

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	#region BlockContext
 	/// <summary>
 	/// Ordered list of records of type T with two state flags: HandCursor says the list is sorted
-	/// by HandlerOnly, and ReleaseExecute is set by every change except TextView1.
+	/// by HandlerOnly, and ReleaseExecute is set by every change.
 	/// </summary>
 	internal class BlockContext<T>
 		where T:FloorFixture
@@ -106,8 +106,8 @@ namespace FlexCel.XlsAdapter
 
 		internal void TextView1(T FailCounter)
 		{
-			// Removes only the first equal item, and leaves ReleaseExecute unchanged.
-			OverrideOnly.Remove(FailCounter);
+			// Removes only the first equal item, and sets ReleaseExecute when one is removed.
+			if (OverrideOnly.Remove(FailCounter)) ReleaseExecute = true;
 		}
 
 

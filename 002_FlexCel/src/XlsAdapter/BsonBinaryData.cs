@@ -89,11 +89,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Removal does not set the changed flag, unlike the other mutators.
+		/// Removal sets the changed flag when an item is removed, like the other mutators.
 		/// </summary>
 		internal void UnpackTask(T Mimetypes)
 		{
-			RenderContext.Remove(Mimetypes);
+			if (RenderContext.Remove(Mimetypes)) SqlInsertLock = true;
 		}
 	}
 }

@@ -84,11 +84,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Removal by record leaves the changed flag untouched, unlike removal by index.
+		/// Removal by record sets the changed flag when a record is removed, like removal by index.
 		/// </summary>
 		internal void TestIPv4(T record)
 		{
-			Map.Remove(record);
+			if (Map.Remove(record)) changed = true;
 		}
 
 	}

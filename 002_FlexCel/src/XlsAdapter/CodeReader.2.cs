@@ -87,11 +87,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Unlike the other mutators this does not set MainAssembly.
+		/// Like the other mutators this sets MainAssembly when an item is removed.
 		/// </summary>
 		internal void FillRectangle(T CopiedFiles)
 		{
-			Digested.Remove(CopiedFiles);
+			if (Digested.Remove(CopiedFiles)) MainAssembly = true;
 		}
 	}
 }

@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 
         internal void AddToArchive(T CollectionName)
         {
-            ColumnContext.Remove(CollectionName);
+            if (ColumnContext.Remove(CollectionName)) Geometries = true;
         }
     }
 }

@@ -18,7 +18,7 @@ internal class ConstantExpr<T> where T : ColorPoint
     protected bool Aggregates;
 
     /// <summary>
-    /// Set by every change except Containing; nothing here ever clears it.
+    /// Set by every change; nothing here ever clears it.
     /// </summary>
     protected bool TheWriterDef;
 
@@ -113,8 +113,8 @@ internal class ConstantExpr<T> where T : ColorPoint
 
     internal void Containing(T item)
     {
-        // Removing an item leaves the order intact, so neither flag changes.
-        DefaultLines.Remove(item);
+        // Removing an item leaves the order intact; like the other changes it sets TheWriterDef.
+        if (DefaultLines.Remove(item)) TheWriterDef = true;
     }
 
 }

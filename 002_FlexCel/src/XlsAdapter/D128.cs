@@ -759,8 +759,8 @@ namespace FlexCel.XlsAdapter
 
 		internal void SetOption(T ViewModelPath)
 		{
-			// Unlike the other changes, removal by value doesn't set Modification.
-			ItemsKey.Remove(ViewModelPath);
+			// Like the other changes, removal by value sets Modification when an item is removed.
+			if (ItemsKey.Remove(ViewModelPath)) Modification = true;
 		}
 	}
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// List of entries kept in insertion order until Reactivate sorts it with ActiveEvals.
     /// OutputWriter is set only by sorting and cleared by appending; Inherit is set by every
-    /// structural change except OneTimeCommand.
+    /// structural change.
     /// </summary>
     internal class DifferentItem2<T> where T: CultureInfoDTO
     {
@@ -116,11 +116,12 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Removes the first equal entry only, and unlike the other changes does not set Inherit.
+        /// Removes the first equal entry only, and like the other changes sets Inherit when one is
+        /// removed.
         /// </summary>
         internal void OneTimeCommand(T HasElements)
         {
-            MaxBufferPages.Remove(HasElements);
+            if (MaxBufferPages.Remove(HasElements)) Inherit = true;
         }
         #endregion
     }

@@ -79,8 +79,8 @@ namespace FlexCel.XlsAdapter
 
 		internal void PreOrder(T MaxDistance)
 		{
-			// Removes the first matching item without changing the flags.
-			GetterCache.Remove(MaxDistance);
+			// Removes the first matching item and, like the other changes, sets the changed flag.
+			if (GetterCache.Remove(MaxDistance)) YuiLoaderHttps = true;
 		}
 
 		#endregion

@@ -98,11 +98,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Removing by value marks nothing as changed, unlike removal by index.
+		/// Removing by value marks the list as changed when an item is removed, like removal by index.
 		/// </summary>
 		internal void GetTimeSpan(T CurrentHeader)
 		{
-			LastReadCount.Remove(CurrentHeader);
+			if (LastReadCount.Remove(CurrentHeader)) ThumbMaxSize = true;
 		}
 
 

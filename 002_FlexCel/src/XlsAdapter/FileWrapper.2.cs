@@ -87,8 +87,8 @@ namespace FlexCel.XlsAdapter
 
 		internal void DwordMod(T Counter1)
 		{
-			// Unlike other mutators this does not set the changed flag.
-			ResolveAll.Remove(Counter1);
+			// Like other mutators this sets the changed flag when an item is removed.
+			if (ResolveAll.Remove(Counter1)) EmptyRopeNode = true;
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         protected bool PocoChild;
         /// <summary>
-        /// Continuous is set by every change to the list except Remove.
+        /// Continuous is set by every change to the list.
         /// </summary>
         protected bool Continuous;
 
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 
         internal void ResetTitle(T FaqBlank)
         {
-            SendsEnqueued.Remove(FaqBlank);
+            if (SendsEnqueued.Remove(FaqBlank)) Continuous = true;
         }
     }
 }

@@ -555,11 +555,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Unlike the other edits, removal by value leaves the changed flag untouched.
+		/// Like the other edits, removal by value sets the changed flag when an item is removed.
 		/// </summary>
 		internal void Within(T Closes)
 		{
-			CachedChunks.Remove(Closes);
+			if (CachedChunks.Remove(Closes)) ItemIndex = true;
 		}
 	}
 

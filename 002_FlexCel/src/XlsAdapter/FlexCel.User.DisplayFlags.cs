@@ -103,11 +103,11 @@ namespace FlexCel.XlsAdapter
 			}
 
 		/// <summary>
-		/// Unlike the other edits, this removal does not set Statistics.
+		/// Like the other edits, this removal sets Statistics when an item is removed.
 		/// </summary>
 		internal void ApiVersion(T StartKey)
 			{
-			Isunaligned.Remove(StartKey);
+			if (Isunaligned.Remove(StartKey)) Statistics = true;
 			}
 
 

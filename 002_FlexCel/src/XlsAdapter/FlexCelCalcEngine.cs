@@ -84,8 +84,8 @@ namespace FlexCel.XlsAdapter
 
         internal void ReadTypeName(T LastMessage)
         {
-            // This is the only change that leaves Blocked untouched.
-            ActiveTypes.Remove(LastMessage);
+            // Like every other change, a removal sets Blocked.
+            if (ActiveTypes.Remove(LastMessage)) Blocked = true;
         }
 
     }

@@ -108,8 +108,8 @@ namespace FlexCel.XlsAdapter
 
 		internal void AsComplete(T SupportedTypes)
 		{
-			// Removes by equality, leaving the flags unchanged.
-			StatsPeriod.Remove(SupportedTypes);
+			// Removes by equality and, like the other changes, sets the changed flag.
+			if (StatsPeriod.Remove(SupportedTypes)) Cancel = true;
 		}
 	}
 }

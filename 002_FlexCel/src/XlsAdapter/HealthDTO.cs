@@ -86,11 +86,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Removing by value does not set the changed flag, unlike removing by index.
+		/// Removing by value sets the changed flag when an item is removed, like removing by index.
 		/// </summary>
 		internal void ViewFactory(T obj)
 		{
-			Importer.Remove(obj);
+			if (Importer.Remove(obj)) SourceType = true;
 		}
 
 	}

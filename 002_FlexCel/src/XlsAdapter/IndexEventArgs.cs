@@ -130,11 +130,11 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Removal does not set the pending flag, unlike removal by index.
+        /// Removal sets the pending flag when an item is removed, like removal by index.
         /// </summary>
         internal void MergeStatus(T ProcessId)
         {
-            NextLabelIndex.Remove(ProcessId);
+            if (NextLabelIndex.Remove(ProcessId)) PendingCalls = true;
        	}
     }
 }

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 		protected bool Win32IconFile;
 
 		/// <summary>
-		/// Set by every change made through this class, except removal by value.
+		/// Set by every change made through this class.
 		/// </summary>
 		protected bool SecondPage;
 
@@ -147,8 +147,8 @@ namespace FlexCel.XlsAdapter
 		/// <param name="DestroyerBuilder">The object to remove.</param>
 		internal void PushNewItem(T DestroyerBuilder)
 		{
-			// Removes only the first equal item and sets neither flag.
-			TheValue.Remove(DestroyerBuilder);
+			// Removes only the first equal item and, like the other changes, sets the changed flag.
+			if (TheValue.Remove(DestroyerBuilder)) SecondPage = true;
 		}
 
 	}

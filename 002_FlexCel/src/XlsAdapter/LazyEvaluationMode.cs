@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void GetTableNames(T item)
 		{
-			ServiceName.Remove(item);
+			if (ServiceName.Remove(item)) CurrentOS = true;
 		}
 
 		#endregion

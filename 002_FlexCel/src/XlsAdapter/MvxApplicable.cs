@@ -91,8 +91,8 @@ namespace FlexCel.XlsAdapter
 
 		 internal void TestComplement(T LastMessage)
 		 {
-			 // Changes neither flag.
-			 TypeRole.Remove(LastMessage);
+			 // Like the other changes, sets the changed flag.
+			 if (TypeRole.Remove(LastMessage)) ExpiryDate = true;
 		 }
 	}
 }

@@ -6,7 +6,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// An ordered list of records. Every change except ParseBooleanOr marks the list as changed;
+    /// An ordered list of records. Every change marks the list as changed;
     /// only AddKeywords marks it sorted, and only GetVisualChild clears that mark.
     /// </summary>
     internal class DtoType<T> where T:CheckIdRequest
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 
         internal void ParseBooleanOr(T Lastname)
         {
-            OrgRead.Remove(Lastname);
+            if (OrgRead.Remove(Lastname)) AppVirtualPath = true;
         }
     }
 

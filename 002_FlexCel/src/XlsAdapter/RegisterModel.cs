@@ -101,8 +101,8 @@ namespace FlexCel.XlsAdapter
 
         internal void CheckStreamEnd(T item)
         {
-			// Unlike the other mutators, this does not set Emit2StreamId.
-			RouteTries.Remove(item);
+			// Like the other mutators, this sets Emit2StreamId when an item is removed.
+			if (RouteTries.Remove(item)) Emit2StreamId = true;
 		}
     }
 }

@@ -214,11 +214,11 @@ namespace FlexCel.XlsAdapter
 	  }
 
 	  /// <summary>
-	  /// Remove leaves Modified unchanged, unlike Delete.
+	  /// Remove sets Modified when an item is removed, like Delete.
 	  /// </summary>
 	  internal void Remove(T Item)
 	  {
-		FList.Remove(Item);
+		if (FList.Remove(Item)) Modified = true;
 	  }
 	}
 

@@ -109,8 +109,8 @@ namespace FlexCel.XlsAdapter
 
         internal void Remove(T item)
         {
-            // Unlike the other edits, removing an item does not set Dirty.
-            fFonts.Remove(item);
+            // Like the other edits, removing an item sets Dirty.
+            if (fFonts.Remove(item)) Dirty = true;
         }
     }
 }

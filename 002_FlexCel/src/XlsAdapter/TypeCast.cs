@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         protected bool RunOnce;
         /// <summary>
-        /// Set by every change except ReplaceChar2, which removes an item without setting it.
+        /// Set by every change.
         /// </summary>
         protected bool TheInput;
 
@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 
         internal void ReplaceChar2(T item)
         {
-            CallSetter.Remove(item);
+            if (CallSetter.Remove(item)) TheInput = true;
         }
 
        

@@ -155,12 +155,12 @@ namespace FlexCel.XlsAdapter
         }
         
  		/// <summary>
- 		/// Removes the first equal element, if there is one, without setting the changed flag,
- 		/// unlike HasOverrides.
+ 		/// Removes the first equal element, if there is one, and sets the changed flag then, like
+ 		/// HasOverrides.
  		/// </summary>
  		internal void TestUpdateInfo(T AllowDocking) 
 		{
-            StateAcquired.Remove(AllowDocking);
+            if (StateAcquired.Remove(AllowDocking)) TypeSystem = true;
 		}
 	}
 }

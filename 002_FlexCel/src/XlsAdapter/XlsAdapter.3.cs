@@ -96,9 +96,9 @@ namespace FlexCel.XlsAdapter
 
 		internal void Remove (T value)
 			{
-				// Unlike the other mutators this leaves WasChanged untouched, and removing a
+				// Like the other mutators this sets WasChanged when a value is removed; removing a
 				// missing value does nothing.
-				Results.Remove(value);
+				if (Results.Remove(value)) WasChanged = true;
 			}
 		}
 	#endregion

@@ -393,8 +393,8 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Returns true when an argument at zero-based position ActualPolicies of the named
         /// function needs a reference, and the text given for that argument is #N/A. A null
-        /// argument text also counts as a match. Example: for SUMIFS, position 0 and every even
-        /// position from 2 on (2, 4, ...) are the range arguments.
+        /// argument text also counts as a match. Example: for SUMIFS, position 0 and every odd
+        /// position (1, 3, 5, ...) are the range arguments.
         /// </summary>
         private static bool MyEquals(CSDemo Values6, int ActualPolicies, string ParamTypes)
         {
@@ -446,7 +446,7 @@ namespace FlexCel.XlsAdapter
 
                 case "SUMIFS":
                     if (ActualPolicies == 0) return true;
-                    if ((ActualPolicies - 1) % 2 != 0) return true;
+                    if ((ActualPolicies - 1) % 2 == 0) return true;
                     return false;
 
                 case "AVERAGEIF":

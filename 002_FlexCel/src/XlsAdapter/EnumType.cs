@@ -509,9 +509,9 @@ namespace FlexCel.XlsAdapter
                     if (nArg % 2 == 0) return true;
                     return false;
                 case "SUMIFS":
-                    // For SUMIFS, positions 0, 1, 3, 4, 6, ... count. Only positions 2, 5, 8, ...
-                    // do not.
-                    if (nArg % 3 != 2) return true;
+                    // For SUMIFS, position 0 and the odd positions 1, 3, 5, ... (the ranges) count.
+                    // The criteria at 2, 4, 6, ... do not.
+                    if (nArg == 0 || nArg % 2 == 1) return true;
                     return false;
                 case "AVERAGEIF":
                     if (nArg != 1) return true;

@@ -419,7 +419,7 @@ namespace FlexCel.XlsAdapter
                     return i % 2 == 0;
 
                 case "SUMIFS":
-                    return i % 3 != 2;
+                    return i == 0 || i % 2 == 1;
 
                 case "AVERAGEIF":
                     return i != 1;

@@ -453,8 +453,8 @@ internal class StageEntry: SqlBuilder
 			if (width > CustomerDTO.CanWrite) width = (ushort)CustomerDTO.CanWrite; 
 			TryStart.ConvertToBson(width);
 			ushort options = 0;
-			// Bit 1 is set only when a format is set and the column has children.
-			if (GetFormToken() && GetCORVersion()) options |= 1;
+			// Bit 1 is set when the hidden flag (32) is set, whether or not a format is set.
+			if (GetCORVersion()) options |= 1;
 			TryStart.ConvertToBson(options);
 			// Format indexes outside the palette range are written as 0.
 			TryStart.ConvertToBson(NoWildcardUri.ClearLocation(HeaderText));

@@ -488,7 +488,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < items.Count; i++)
 			{
-				target.items.Add((T)(object)items[i].CopyDatabase(f));
+				target.items.Add(items[i] == null ? default(T) : (T)(object)items[i].CopyDatabase(f));
 			}
 		}
 

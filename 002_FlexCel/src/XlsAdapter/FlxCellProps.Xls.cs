@@ -284,9 +284,9 @@ namespace FlexCel.XlsAdapter
             Pos += 2;
 
             int ShortLen = (int)FlexCel.Core.QValue.AddPoint(Data, Pos);
-            // The stored length counts the terminator, so one is subtracted. A length of 1 is kept
-            // as is, and the empty name then reads one byte.
-            if (ShortLen > 1) ShortLen--;
+            // The stored length counts the terminator, so one is subtracted. A length of 0 is kept
+            // as is.
+            if (ShortLen > 0) ShortLen--;
             string ShortName = SizeOf.AsString(Data, Pos + 4, ShortLen);
             // Skips the length field, the name, its terminator and the 24 fixed bytes written by
             // WriteLocalFile.

@@ -605,8 +605,8 @@ namespace FlexCel.XlsAdapter
 
             int Chars = (int)BaseToken.ReadUsingInfo(CreatingStream, UnitPrice);
             // The stored count includes the terminator, so 1 is removed, except when the count is
-            // 0 or 1.
-            if (Chars > 1) Chars--;
+            // 0.
+            if (Chars > 0) Chars--;
             CheckedLength(CreatingStream, UnitPrice + 4, Chars);
             string T = CaseLabel.IsBaseProperty(CreatingStream, UnitPrice + 4, Chars);
             // This skips the length, the chars, the terminator and the 24 fixed bytes.

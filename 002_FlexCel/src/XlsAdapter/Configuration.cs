@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
 
 			EmailValidator+= sizeof(UInt16);
             int charCount = (int)CommandFactory.OnStart(Descendents, EmailValidator);
-			if (charCount > 1) charCount--;
+			if (charCount > 0) charCount--;
 
 			string end = EventExpr.HandleSort(Descendents, EmailValidator + 4, charCount);
             EmailValidator += sizeof(UInt32) + charCount + 1 + 2*12;

@@ -554,6 +554,16 @@ namespace FlexCel.Tests
 			Assert.Equal(3, back.GetHyperLinkCellRange(1).Right);
 		}
 
+		[Fact]
+		public void ALinkToTheParentFolderSavedAsXlsReadsBack()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.AddHyperLink(new TXlsCellRange(1, 1, 1, 1), new THyperLink(THyperLinkType.LocalFile, @"..\", null, null, null));
+
+			XlsFile back = SaveAndOpen(xls, TFileFormats.Xls);
+			Assert.Equal(@"..\", back.GetHyperLink(1).Text);
+		}
+
 		[Theory]
 		[InlineData(TFileFormats.Xlsx)]
 		[InlineData(TFileFormats.Xls)]
@@ -710,6 +720,20 @@ namespace FlexCel.Tests
 			xls.SetCellValue(1, 1, true);
 			Assert.Equal(1, xls.Replace("True", "yes", null, false, false, false, null));
 			Assert.Equal("yes", xls.GetCellValue(1, 1).ToString());
+		}
+
+		[Fact]
+		public void ReplacingWithADateLeavesAnArrayFormulaOfADateCellAlone()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TFlxFormat date = xls.GetDefaultFormat;
+			date.Format = "yyyy-mm-dd";
+			int xf = xls.AddFormat(date);
+			xls.SetCellValue(1, 1, new TFormula("{=B1:B2}", null, new TFormulaSpan(2, 1, true)), xf);
+			xls.SetCellFormat(2, 1, xf);
+
+			xls.Replace("{=B1:B2}", new DateTime(2021, 3, 4), null, true, true, false, null);
+			Assert.Equal("{=B1:B2}", ((TFormula)xls.GetCellValue(1, 1)).Text);
 		}
 
 		[Fact]

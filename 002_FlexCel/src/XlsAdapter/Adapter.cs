@@ -338,6 +338,7 @@ namespace FlexCel.XlsAdapter
 
         private static string IsEndStmtAhead(TriggerKey Slider, string PersistIfNull)
         {
+            if (Slider == null) return PersistIfNull;
             var Type = Slider.VimBufferData.ParseArray(PersistIfNull);
             if (Type != null) return Type.Probing.Name;
             return PersistIfNull;

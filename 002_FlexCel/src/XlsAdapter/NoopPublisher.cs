@@ -394,6 +394,7 @@ namespace FlexCel.XlsAdapter
 
         private static string GetTodoHtml(DockedPane xls, string MinHistory)
         {
+            if (xls == null) return MinHistory;
             ETagTuple pairs = xls.PairwiseUnique.ResumeJob(MinHistory);
             if (pairs != null) return pairs.ActualMailSent.Name;
             return MinHistory;

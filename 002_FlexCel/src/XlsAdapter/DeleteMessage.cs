@@ -40,6 +40,7 @@ namespace FlexCel.XlsAdapter
         public void SetUser()
         {
             Manager.NoEvents2();
+            TreeView.NoEvents2();
         }
     }
 }

@@ -231,8 +231,8 @@ namespace FlexCel.XlsAdapter
 
             if (ArcWatch != FullJobName)
                 return false;
-            // The reference is accepted only when evaluation reports ErrValue.
-            if (Err != FlexCel.Core.TFlxFormulaErrorValue.ErrValue)
+            // The reference is accepted only when evaluation reports no error.
+            if (Err != FlexCel.Core.TFlxFormulaErrorValue.ErrNoError)
                 return false;
             return true;
 

@@ -361,9 +361,9 @@ namespace FlexCel.XlsAdapter
       Writer.LoadBindings("prompt", Parameter.Prompt);
       // Each typed value is written only when it is set. Nothing here enforces a single value, so
       // several can appear on one parameter.
-      if (Parameter.AsBoolean.HasValue) Writer.RemoveByName("boolean", Parameter.AsBoolean.Value, false);
+      if (Parameter.AsBoolean.HasValue) Writer.ClassStart("boolean", Parameter.AsBoolean.Value);
       if (Parameter.AsDouble.HasValue) Writer.FindKey("double", Parameter.AsDouble.Value);
-      if (Parameter.AsInteger.HasValue) Writer.FormatList("integer", Parameter.AsInteger.Value, 0);
+      if (Parameter.AsInteger.HasValue) Writer.WhatIWantToDo("integer", Parameter.AsInteger.Value);
       // An empty string is treated as unset, so an empty AsString or AsCell value is never
       // written.
       if (!string.IsNullOrEmpty(Parameter.AsString)) Writer.LoadBindings("string", Parameter.AsString);

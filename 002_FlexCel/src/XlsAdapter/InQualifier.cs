@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 
             // Each typed value is written only when present; several can be set at once and each
             // is emitted, in this order.
-            if (ReturnToken.AsBoolean != null) Counter8.RemoveNodes("boolean", ReturnToken.AsBoolean.Value, false);
+            if (ReturnToken.AsBoolean != null) Counter8.GetSection("boolean", ReturnToken.AsBoolean.Value);
             if (ReturnToken.AsDouble != null) Counter8.Compress("double", ReturnToken.AsDouble.Value);
             if (ReturnToken.AsInteger != null) Counter8.Repeat2("integer", ReturnToken.AsInteger.Value);
             // Empty strings are treated like null and not written.

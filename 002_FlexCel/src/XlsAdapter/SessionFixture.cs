@@ -329,9 +329,9 @@ namespace FlexCel.XlsAdapter
             // Each typed value is written only when present. Nothing here stops several of them,
             // for example boolean and integer, from being written for one parameter. Empty strings
             // count as absent for string and cell.
-            if (Parameter.AsBoolean.HasValue) Writer.GetMaxPosition("boolean", Parameter.AsBoolean.Value, false);
+            if (Parameter.AsBoolean.HasValue) Writer.GetMaxPosition("boolean", Parameter.AsBoolean.Value, !Parameter.AsBoolean.Value);
             if (Parameter.AsDouble.HasValue) Writer.OnSetup("double", Parameter.AsDouble.Value);
-            if (Parameter.AsInteger.HasValue) Writer.AppendArgument("integer", Parameter.AsInteger.Value, 0);
+            if (Parameter.AsInteger.HasValue) Writer.GetPrefix("integer", Parameter.AsInteger.Value);
             if (!string.IsNullOrEmpty(Parameter.AsString)) Writer.CompileModule("string", Parameter.AsString);
             if (!string.IsNullOrEmpty(Parameter.AsCell)) Writer.CompileModule("cell", Parameter.AsCell);
             Writer.ForAll();

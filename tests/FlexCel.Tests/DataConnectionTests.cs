@@ -70,5 +70,31 @@ namespace FlexCel.Tests
 				Assert.Equal(TDataConnectionFileType.Mac, read[1].TextImportProperties.FileType);
 			}
 		}
+
+		[Fact]
+		public void ParameterValuesOfFalseAndZeroSurviveAnXlsxSave()
+		{
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			TDataConnections connections = new TDataConnections();
+			connections.Add(TextConnection(TDataConnectionFieldType.Text, TDataConnectionQualifier.DoubleQuote));
+			connections[0].Parameters = new TDataConnectionParameters();
+			TDataConnectionParameter p = new TDataConnectionParameter();
+			p.Name = "flag";
+			p.ParameterType = TDataConnectionParameterType.Value;
+			p.AsBoolean = false;
+			p.AsInteger = 0;
+			connections[0].Parameters.Add(p);
+			xls.SetDataConnections(connections);
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				XlsFile back = new XlsFile(true);
+				back.Open(ms);
+				TDataConnectionParameter read = back.GetDataConnections()[0].Parameters[0];
+				Assert.Equal(false, read.AsBoolean);
+				Assert.Equal(0, read.AsInteger);
+			}
+		}
 	}
 }

@@ -1965,7 +1965,9 @@ namespace FlexCel.XlsAdapter
 
         internal MockDataReader ToRegex()
         {
-            return LookupColors.GetListRoot<UdtSym>().Thisadjust as MockDataReader;
+            UdtSym obj = LookupColors.GetListRoot<UdtSym>();
+            if (obj == null) return null;
+            return obj.Thisadjust as MockDataReader;
         }
 
         internal CaseInputModel SetupCookies()

@@ -242,7 +242,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void CompareNew(GetGateCount<T> BTreeLocations)
 		{
-			for (int i = 0; i < BTreeLocations.MaxVersion; i++) Chains.Add((T)BTreeLocations.AddAndWait(i).MergeEnd());
+			for (int i = 0; i < BTreeLocations.MaxVersion; i++) SwapPoints((T)BTreeLocations.AddAndWait(i).MergeEnd());
 		}
 
 		/// <summary>

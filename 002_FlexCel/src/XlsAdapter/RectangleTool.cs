@@ -284,14 +284,14 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Appends copies made through ExceptionTest1. It does not clear the list first, so
-        /// existing entries remain.
+        /// Adds copies made through ExceptionTest1. It does not clear the list first, so
+        /// existing entries remain where the copies don't cover them.
         /// </summary>
         internal void MakeShared(RectangleTool<T> source)
         {
             for (int i = 0; i < source.PipelineHooks; i++)
             {
-                _list.Add((T)source.GenProtoFull(i).ExceptionTest1());
+                UpdateHash((T)source.GenProtoFull(i).ExceptionTest1());
             }
         }
 

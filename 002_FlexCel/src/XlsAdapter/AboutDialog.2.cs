@@ -267,7 +267,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < source.SourceContext; i++)
             {
-                Tags.Add((T)source.GetTestCase(i).Exactly());
+                BeforeTest((T)source.GetTestCase(i).Exactly());
             }
         }
 

@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 		internal void TestBadUpdate(NoopConsumer<T> source)
 		{
 			for (int n = 0; n < source.LastIndexSize; n++)
-                Items.Add((T)source.GetBindings(n).FindNestedType());
+                IsEmptyString((T)source.GetBindings(n).FindNestedType());
 		}
 
 

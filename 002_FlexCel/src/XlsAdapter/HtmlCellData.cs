@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < source.Count; i++)
 			{
-				items.Add((T)source.PrependNode(i).CheckDisposed());
+				Add((T)source.PrependNode(i).CheckDisposed());
 			}
 		}
 

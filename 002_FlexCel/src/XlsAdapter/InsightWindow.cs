@@ -1478,7 +1478,7 @@ namespace FlexCel.XlsAdapter
                     case "spPr":
                         FlexCel.Core.TObjectProperties solidFill;
                         SpPr(out solidFill);
-                        if (solidFill != null) barSer.CheckBlue.InvertedFill = solidFill.ShapeFill;
+                        if (solidFill != null && barSer.CheckBlue != null) barSer.CheckBlue.InvertedFill = solidFill.ShapeFill;
                         break;
                     default: reader.IsSpecified(); break;
                 }

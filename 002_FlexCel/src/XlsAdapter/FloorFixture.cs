@@ -2126,7 +2126,7 @@ namespace FlexCel.XlsAdapter
                             TObjectProperties OGFill; HeaderNameFor(out OGFill);
                             // Only the fill is copied. The rest of the shape properties read here
                             // is dropped.
-                            if (OGFill != null) SpaRoom5.Caption.InvertedFill = OGFill.ShapeFill;
+                            if (OGFill != null && SpaRoom5.Caption != null) SpaRoom5.Caption.InvertedFill = OGFill.ShapeFill;
                         }
                         else
                         {

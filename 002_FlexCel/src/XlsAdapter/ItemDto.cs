@@ -2308,7 +2308,7 @@ namespace FlexCel.XlsAdapter
 							GetEpochRecord(out t);
 							// GetEpochRecord always assigns t, so this check only protects against
 							// a change in that helper.
-							if (t != null)
+							if (t != null && ser.LastTotalTime != null)
 								ser.LastTotalTime.InvertedFill = t.ShapeFill;
 						}
 						break;

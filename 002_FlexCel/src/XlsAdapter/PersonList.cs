@@ -2641,9 +2641,9 @@ namespace FlexCel.XlsAdapter
                         TObjectProperties spPr21;
                         CoalesceTest(out spPr21);
                         // Only the fill of the nested spPr is kept. It becomes the inverted fill
-                        // on the series' existing shape properties, which makes this depend on the
-                        // series spPr having been read earlier in the same series.
-                        if (spPr21 != null) ser.CatchingUp.InvertedFill = spPr21.ShapeFill;
+                        // on the series' existing shape properties; when the series has no spPr
+                        // read before it, the inverted fill is not kept.
+                        if (spPr21 != null && ser.CatchingUp != null) ser.CatchingUp.InvertedFill = spPr21.ShapeFill;
                         break;
 
                     default:

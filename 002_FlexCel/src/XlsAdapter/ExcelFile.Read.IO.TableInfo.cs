@@ -2271,7 +2271,7 @@ namespace FlexCel.XlsAdapter
 				if (TheService.ResizeImpl() == "spPr")
 				{
 					DoEnsure(out TObjectProperties RelevantFormat1);
-					if (RelevantFormat1 != null) RelevantFormat.StateReadOnly.InvertedFill = RelevantFormat1.ShapeFill;
+					if (RelevantFormat1 != null && RelevantFormat.StateReadOnly != null) RelevantFormat.StateReadOnly.InvertedFill = RelevantFormat1.ShapeFill;
 				}
 				else TheService.InnerRun();
 			}

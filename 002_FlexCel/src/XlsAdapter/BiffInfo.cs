@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else if (m_Context.SpecialName == m_Context.CodeSettings)
 			{
-				if (m_RowOffset > 0 || m_ColOffset > 0)
+				if (m_RowOffset != 0 || m_ColOffset != 0)
 				{
 					token.Condition = m_Context.PingByte.QueueNotFound.GetAclImpl(token.Condition, m_Range.Offset(m_Range.Top + m_RowOffset, m_Range.Left + m_ColOffset));
 				}

@@ -186,9 +186,9 @@ namespace FlexCel.XlsAdapter
 
             if (Placed.DatabaseStatus == Placed.NextWriteID)
             {
-                // This applies only within a single sheet, and only when there is a positive extra
+                // This applies only within a single sheet, and only when there is an extra
                 // offset. The expression is shifted by that offset relative to the block's corner.
-                if (FinishTask > 0 || TotalBytesRead > 0)
+                if (FinishTask != 0 || TotalBytesRead != 0)
                     IsExecuting.InitialType = Placed.Installers.Keyboard.MakeBlack(IsExecuting.InitialType, FStatement.Offset(FStatement.Top + FinishTask, FStatement.Left + TotalBytesRead));
             }
         }

@@ -1256,7 +1256,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			if (ApplyFill.FgColor) Hash3 = CatchUpError.FgColor.GetHashCode();
-			if (ApplyFill.BgColor) Hash4 = CatchUpError.BgColor.GetHashCode();
+			if (ApplyFill.BgColor && !(ApplyFill.Pattern && CatchUpError.Pattern == TFlxPatternStyle.Solid)) Hash4 = CatchUpError.BgColor.GetHashCode();
 
 			return AudienceScope.StatusMessage3(Hash1, Hash2, Hash3, Hash4);
 		}

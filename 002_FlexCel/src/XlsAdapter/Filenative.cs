@@ -105,6 +105,7 @@ namespace FlexCel.XlsAdapter
 			long position =
  indexOrder.Records.Items[recordIndex].GetCartById();
             StreamContents.Seek(position, SeekOrigin.Begin);
+            ResolveLinkTo = position;
 		}
 
         internal override bool l41da45ef39a8412080c0579721412ca3

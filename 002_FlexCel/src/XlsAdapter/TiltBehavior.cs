@@ -55,12 +55,13 @@ namespace FlexCel.XlsAdapter
 		}
 
         /// <summary>
-        /// Only the stream is repositioned. HashEquivKey is left unchanged.
+        /// The stream is repositioned and HashEquivKey follows it.
         /// </summary>
         internal override void PublishByType(int MergeLayerDown, MongoIndex AssemblyList)
         {
             long TotalBatchLines = AssemblyList.Intent.CreateDirs[MergeLayerDown].IsAssetFile();
             NodeLength.Seek(TotalBatchLines, SeekOrigin.Begin);
+            HashEquivKey = TotalBatchLines;
         }
 
         internal override bool KeyToken

@@ -49,6 +49,7 @@ namespace FlexCel.XlsAdapter
         {
             long Temp = MapBsonArrayTo.InLock.IsUnicodeClass[Ethnicity].GetILLabel();
             NextLocalIndex.Seek(Temp, SeekOrigin.Begin);
+            IsConvertable = Temp;
         }
 
     #region IVpGen Members

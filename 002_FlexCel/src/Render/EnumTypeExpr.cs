@@ -2460,7 +2460,7 @@ namespace FlexCel.Render
                     // (range-to-pixels factor × step) is at least as tall as a rotated label. For
                     // example, a 300-unit-high plot over 0..100 gives 3 per unit, so a 12-unit
                     // label needs a step of at least 4 and 2 becomes 5.
-                    while (iFactorOut * op.Visitor < axisDim)
+                    while (iFactorOut > 0 && iFactorOut * op.Visitor < axisDim)
                     {
                         op.Visitor = InsertNull(op.Visitor);
                     }
@@ -2624,7 +2624,7 @@ namespace FlexCel.Render
 					axisDim *= CreateBundle(yOp);					
 
 					double dif = ((double)dim) / (yOp.ProperName - yOp.JobnameField) * MongoRegex.TrySetValue2(yOp.VerboseLogging);
-					while (dif * yOp.Visitor < axisDim)
+					while (dif > 0 && dif * yOp.Visitor < axisDim)
 					{
 						yOp.Visitor = InsertNull(yOp.Visitor);
 					}

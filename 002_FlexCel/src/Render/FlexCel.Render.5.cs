@@ -799,7 +799,7 @@ namespace FlexCel.Render
                double pixPerUnit = axisSize / (IsActive.ExceptionRef - IsActive.OwnerTree) * OuterDest.FormatValue(IsActive.QuotedString);
 
                //use ceiling, to make sure we have enough numbers.
-               while (pixPerUnit * IsActive.EventB < minAxisSpace)
+               while (pixPerUnit > 0 && pixPerUnit * IsActive.EventB < minAxisSpace)
                   IsActive.EventB = HasAlias(IsActive.EventB);
             }
          }

@@ -2660,7 +2660,7 @@ namespace FlexCel.Render
                     double pointsPerUnit = axisLength / (axis.SignOutCalled - axis.ErrorReason);
                     // The unit is widened until labels are at least 1.1 line heights apart, scaled
                     // by the rotation factor.
-                    while (pointsPerUnit * axis.Millisecond < minSpacing)
+                    while (pointsPerUnit > 0 && pointsPerUnit * axis.Millisecond < minSpacing)
                     {
                         axis.Millisecond = NextMajorUnit(axis.Millisecond);
                     }
@@ -2836,7 +2836,7 @@ namespace FlexCel.Render
                     // loop counts in those units.
                     double pointsPerUnit = axisLength / (axis.SignOutCalled - axis.ErrorReason) * NoopPublisher.CreateAndMap(axis.CurrentHandler);
 
-                    while (pointsPerUnit * axis.Millisecond < minSpacing)
+                    while (pointsPerUnit > 0 && pointsPerUnit * axis.Millisecond < minSpacing)
                     {
                         axis.Millisecond = NextMajorUnit(axis.Millisecond);
                     }

@@ -783,7 +783,7 @@ namespace FlexCel.Render
                     double labelHeight = this.IMPLICIT.TestAddressOf(FlexCel.Core.NodeType.MasterColumn, font, null).Height * 1.1;
 					labelHeight *= GetSpans5(axis);
 				    double pixelsPerStep = length / (axis.CharRight - axis.GeneratorLock) * InvertIfAction.WriteText(axis.ReadAsBytes);
-					while(pixelsPerStep * axis.FailedMessage < labelHeight)
+					while(pixelsPerStep > 0 && pixelsPerStep * axis.FailedMessage < labelHeight)
 					{
 					    axis.FailedMessage = RunQasm(axis.FailedMessage);
 					}

@@ -319,7 +319,7 @@ namespace FlexCel.Render
 					// measured in major units.
 					Scale *= MsfDirectory.SearchWraps(SelectedItem.ReqTimedOut);
 
-					while (Scale * SelectedItem.BorderFrame < LastMaximum)
+					while (Scale > 0 && Scale * SelectedItem.BorderFrame < LastMaximum)
 					{
 						SelectedItem.BorderFrame = UpdateQuery(SelectedItem.BorderFrame);
 					}

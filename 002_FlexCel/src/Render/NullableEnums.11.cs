@@ -30,7 +30,7 @@ namespace FlexCel.Render
 
 					double tickSpacing = axisLength / (axis.CountLocals - axis.ObjectCreation) * UnaryPixelOps.GetTuple(axis.Transparency);
 
-					while (tickSpacing * axis.DarkResource < maxTickHeight)
+					while (tickSpacing > 0 && tickSpacing * axis.DarkResource < maxTickHeight)
 					{
 						axis.DarkResource = JsonOnly(axis.DarkResource);
 					}

@@ -372,7 +372,7 @@ namespace FlexCel.Render
 
                     double UpdateBy = UpdateView / (NextRowKey.SystemLogger - NextRowKey.Encoders) * ImportsClause.CreateMany(NextRowKey.Newtable);
 
-                    while (UpdateBy * NextRowKey.Serializers < MinPartSize)
+                    while (UpdateBy > 0 && UpdateBy * NextRowKey.Serializers < MinPartSize)
                     {
                         NextRowKey.Serializers = DefineSection(NextRowKey.Serializers);
                     }

@@ -372,7 +372,7 @@ namespace FlexCel.Render
 					// major unit in the base units. This keeps the label test in units of the
 					// major step.
 					double pointsPerUnit = axisLength / (axisInfo.NonScheduled - axisInfo.FpSave) * DatabaseRunner.OnEndClose(axisInfo.FlushLocker);
-					while (pointsPerUnit * axisInfo.EqualsArray < labelSize)
+					while (pointsPerUnit > 0 && pointsPerUnit * axisInfo.EqualsArray < labelSize)
 						axisInfo.EqualsArray = AutoFormatter(axisInfo.EqualsArray);
 				}
 			}

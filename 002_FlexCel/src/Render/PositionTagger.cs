@@ -1789,7 +1789,7 @@ namespace FlexCel.Render
 					// Steps grow until one major interval is at least as tall as a rotated label,
 					// so tick labels do not overlap. This loop ends only because the step grows
 					// and the scale per value is positive.
-					while (IPM * scaleInfo.SnFixup < textHSize)
+					while (IPM > 0 && IPM * scaleInfo.SnFixup < textHSize)
 					{
 						scaleInfo.SnFixup = HashElements(scaleInfo.SnFixup);
 					}
@@ -1949,7 +1949,7 @@ namespace FlexCel.Render
 					// For date axes the spacing is scaled by the length of the major base unit
 					// from MyObject.FormatText, so the step counts units of that base.
 					double IPM = size / (xInfo.Connecting - xInfo.ObjectToID) * MyObject.FormatText(xInfo.JtSquare);
-					while (IPM * xInfo.SnFixup < textHSize)
+					while (IPM > 0 && IPM * xInfo.SnFixup < textHSize)
 					{
 						xInfo.SnFixup = HashElements(xInfo.SnFixup);
 					}

@@ -2251,7 +2251,7 @@ namespace FlexCel.Render
                     double PixelsPerUnit = Length / (TheImage.TfPos1 - TheImage.RewritePath);
                     // Ends because Disconnected always grows the interval while PixelsPerUnit and
                     // MinimumLength are positive.
-                    while (PixelsPerUnit * TheImage.StreamingData < MinimumLength)
+                    while (PixelsPerUnit > 0 && PixelsPerUnit * TheImage.StreamingData < MinimumLength)
                     {
                         TheImage.StreamingData = Disconnected(TheImage.StreamingData);
                     }
@@ -2410,7 +2410,7 @@ namespace FlexCel.Render
 
                     MinimumLength *= DeleteJob(Postfixes);
                     PixelsPerUnit = (Length / (Postfixes.TfPos1 - Postfixes.RewritePath)) * QueryBlock.DoSquare(Postfixes.CommentType);//multiply by num(dates) per category to fit all dates in the month.
-                    while (PixelsPerUnit * Postfixes.StreamingData < MinimumLength)
+                    while (PixelsPerUnit > 0 && PixelsPerUnit * Postfixes.StreamingData < MinimumLength)
                     {
                         Postfixes.StreamingData = Disconnected(Postfixes.StreamingData);
                     }

@@ -404,7 +404,7 @@ namespace FlexCel.Render
                     // Pixels per major step on a date axis. The day span is converted to pixels
                     // and multiplied by the number of days in one major date unit.
                     double stepSize = length / (NewAction.LoopContinue - NewAction.MergeChunks) * AXUtilities.GetResponse(NewAction.LoopBegin);
-                    while (stepSize * NewAction.PromptTags < labelHeight)
+                    while (stepSize > 0 && stepSize * NewAction.PromptTags < labelHeight)
                     {
                         NewAction.PromptTags = VisitChoice(NewAction.PromptTags);
                     }

@@ -1781,7 +1781,7 @@ namespace FlexCel.Render
 					// Grows the step until one step on screen is at least the height of a rotated
 					// "M" label, so tick labels do not overlap. A zero ReplyMessage would loop
 					// forever here, hence the guard above.
-					while (screen * ai.ReplyMessage < size)
+					while (screen > 0 && screen * ai.ReplyMessage < size)
 					{
 						ai.ReplyMessage = TestServers(ai.ReplyMessage);
 					}
@@ -1931,7 +1931,7 @@ namespace FlexCel.Render
 					size *= ParseArray(ai);
 
 					double screen = axisSize / (ai.OnPrepared - ai.HmacSha256) * Model3.ConsAddsAtEnd(ai.PwcsName);
-					while (screen * ai.ReplyMessage < size)
+					while (screen > 0 && screen * ai.ReplyMessage < size)
 					{
 						ai.ReplyMessage = TestServers(ai.ReplyMessage);
 					}

@@ -380,7 +380,7 @@ namespace FlexCel.Render
 					double LabelSize = FireMethod.DoCreate(ContinueOrigin.Ckfinite, LabelFont, null).Height * 1.1;
 					LabelSize *= DoAsserts(Axis);
 					double UnitSize = Available / (Axis.ReloadCounter - Axis.ThrowOnStop) * BindingMixins.SetRangeIL(Axis.SubSource);
-					while (UnitSize * Axis.ObjectTypes < LabelSize)
+					while (UnitSize > 0 && UnitSize * Axis.ObjectTypes < LabelSize)
 					{
 						Axis.ObjectTypes = EnsureIsZero(Axis.ObjectTypes);
 					}

@@ -1976,7 +1976,7 @@ namespace FlexCel.Render
                     labelLength *= axisAngleFactor;
 
                     double xDelta = axisLength / (AsNullableGuid.ErrorOccurred - AsNullableGuid.RetryCount);
-                    while (xDelta * AsNullableGuid.T1CommitPos < labelLength) AsNullableGuid.T1CommitPos = HasDefinedType(AsNullableGuid.T1CommitPos);
+                    while (xDelta > 0 && xDelta * AsNullableGuid.T1CommitPos < labelLength) AsNullableGuid.T1CommitPos = HasDefinedType(AsNullableGuid.T1CommitPos);
                 }
             }
 
@@ -2099,7 +2099,7 @@ namespace FlexCel.Render
 
                     double xDelta = (xBoundsLength / (VRange2.ErrorOccurred - VRange2.RetryCount)) * TypeDefProps.MakeText(VRange2.Holes);
 
-                    while (xDelta * VRange2.T1CommitPos < labelHeight)
+                    while (xDelta > 0 && xDelta * VRange2.T1CommitPos < labelHeight)
                         VRange2.T1CommitPos = HasDefinedType(VRange2.T1CommitPos);
                 }
             }

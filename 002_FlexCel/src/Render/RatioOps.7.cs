@@ -330,7 +330,7 @@ namespace FlexCel.Render
 			{
 				for (int i = 0; i < needsPositionLabel.Length; i++)
 				{
-					needsPositionLabel[i] = true;
+					needsPositionLabel[i] = false;
 				}
 			}
 

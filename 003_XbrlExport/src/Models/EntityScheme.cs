@@ -28,9 +28,17 @@ namespace XbrlExport.Models
 
         public bool Equals(EntityScheme other)
         {
-            // GetHashCode is not overridden to match, so instances that are equal here may still
-            // land in different hash buckets.
             return other != null && SchemeDescription == other.SchemeDescription;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as EntityScheme);
+        }
+
+        public override int GetHashCode()
+        {
+            return SchemeDescription == null ? 0 : SchemeDescription.GetHashCode();
         }
 
         public object Clone()

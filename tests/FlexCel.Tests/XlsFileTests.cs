@@ -340,6 +340,16 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void SheetZeroOfAnotherWorkbookIsRefusedAsASourceToCopy()
+		{
+			XlsFile source = new XlsFile(1, TExcelFileFormat.v2019, true);
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+
+			Assert.Throws<FlexCelCoreException>(() => xls.InsertAndCopySheets(0, 2, 1, source));
+			Assert.Equal(1, xls.SheetCount);
+		}
+
+		[Fact]
 		public void ASheetCopiedInItsWorkbookKeepsItsDataValidations()
 		{
 			NPOI.HSSF.UserModel.HSSFWorkbook wb = new NPOI.HSSF.UserModel.HSSFWorkbook();

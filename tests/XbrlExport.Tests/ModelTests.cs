@@ -35,5 +35,21 @@ namespace XbrlExport.Tests
             Assert.True(nested.Equals(Member("ex:Outer", "", Member("ex:B", "2"), Member("ex:A", "1"))));
             Assert.Equal("ex:Outer, , ex:A, 1, ex:B, 2", nested.ToString());
         }
+
+        [Fact]
+        public void AMeasureAndItsCopyAreOneInAHashSet()
+        {
+            var measures = new HashSet<XbrlMeasure> { Euro, (XbrlMeasure)Euro.Clone() };
+
+            Assert.Single(measures);
+        }
+
+        [Fact]
+        public void ASchemeAndItsCopyAreOneInAHashSet()
+        {
+            var schemes = new HashSet<EntityScheme> { Entity.Scheme, (EntityScheme)Entity.Scheme.Clone() };
+
+            Assert.Single(schemes);
+        }
     }
 }

@@ -636,7 +636,7 @@ namespace FlexCel.XlsAdapter
                     ASeqIEnumWorks();
                 }
 
-                WriteDouble(4, value);
+                FlexCel.Core.AXmlContainer.CreatePush(HmacSha384, 4, value);
             }
         }
 

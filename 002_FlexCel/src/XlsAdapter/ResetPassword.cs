@@ -1356,6 +1356,8 @@ namespace FlexCel.XlsAdapter
             MoveViewRight(PrivateBinPath, EventsJson, OldFat, OldMini);
 
             EnsureActivity(PrivateBinPath, Masternode, BinaryTree, EventsJson, OldFat, NamedT);
+            // The DIF sectors are written starting at OldFat.Count, as WriteIndent places them.
+            if (BlockCount > 0) EventsJson.DependencyType = (uint)OldFat.Count;
 
             LoadConfig(PrivateBinPath, EventsJson);
             long FatBase2 = -1;

@@ -1153,6 +1153,9 @@ namespace FlexCel.XlsAdapter
 
             AbortCopyImpl(SomeBoolean, FixedYear, newSecs, newsSecs);
             GetLong(SomeBoolean, Born, dirs, FixedYear, newSecs, newDir);
+            // The MSAT extension sectors are written starting at newSecs.Count, as LoadChildren
+            // places them.
+            if (sectChain > 0) FixedYear.IsRunningDebug = (uint)newSecs.Count;
             AddBreakOrigin(SomeBoolean, FixedYear);
             // With -1 no chain of appended sectors is written, because every sector is already
             // listed in newSecs.

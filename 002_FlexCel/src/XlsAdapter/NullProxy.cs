@@ -1252,6 +1252,8 @@ namespace FlexCel.XlsAdapter
 			LoadMenu(DefaultCreator, SeeOther, stNewFat, seNewMiniFat);	
 
 			GetJsonPath(DefaultCreator, EstimatedService, RootDir, SeeOther, stNewFat, ROOT);
+			// The DIFAT blocks are written starting at stNewFat.Count, as OpenUndoGroup places them.
+			if (cNewFat > 0) SeeOther.Confidence = (uint)stNewFat.Count;
 
 			IsCapped(DefaultCreator, SeeOther);
 			// Everything is already in stNewFat, so no extra chain is reserved; cSec -1 makes

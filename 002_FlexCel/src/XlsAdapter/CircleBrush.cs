@@ -1123,7 +1123,10 @@ namespace FlexCel.XlsAdapter
             GetModuleList(ConversationId, OrderTotal);
 
             //write bat
-            long BlockSector = -1;
+            // This copy has no appended stream, but OptimizeMacros still gives the sector after
+            // the copied ones an end-of-chain entry and TestPower counts that sector, so the
+            // extension sectors start after it, at MaxSideLength.Count + 1, where the header points.
+            long BlockSector = 0;
             long EnclosedBy = ReadDictionary(ConversationId, OrderTotal, MaxSideLength, BlockSector, HasNestedTypes, CorModule2);
 
             OptimizeMacros(ConversationId, OrderTotal, MaxSideLength, BlockSector, HasNestedTypes, CorModule2, EnclosedBy);
@@ -1244,7 +1247,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// The number of sectors used by the small-sector table, rounded up.
-			IsInternal.FloatValue = 1 + unchecked((uint)(EscapedValue - 1) / IsInternal.FlushLocker);
+			IsInternal.FloatValue = unchecked((uint)(1 + (EscapedValue - 1) / (long)IsInternal.FlushLocker));
 			long CornerRadius = 1 + (EscapedValue - 1) / (long)IsInternal.FlushLocker;
 			GetProperties(MaxSideLength, CornerRadius);
 		}

@@ -181,6 +181,8 @@ namespace FlexCel.XlsAdapter
 					return "List";
 				case TObjectType.Label:
 					return "Label";
+				case TObjectType.EditBox:
+					return "Edit";
 				case TObjectType.Spinner:
 					return "Spin";
 				case TObjectType.ScrollBar:

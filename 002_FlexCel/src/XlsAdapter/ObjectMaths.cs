@@ -518,6 +518,8 @@ namespace FlexCel.XlsAdapter
 					if (Axis1 != null) Axis1.Caption = XTitle;
 					if (Axis2 != null) Axis2.Caption = YTitle;
 				}
+				if (Axis1 != null) Axis1.Caption = XTitle;
+				if (Axis2 != null) Axis2.Caption = YTitle;
 
 				ChartAxes[j] = new TChartAxis(ChartContainer.MonthlyToken, Axis1, Axis2);
 			}

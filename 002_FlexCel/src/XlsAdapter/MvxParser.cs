@@ -543,6 +543,8 @@ namespace FlexCel.XlsAdapter
 
 
 				}
+				if (GetConvertOptions != null) GetConvertOptions.Caption = NotifyPersonCustomValues;
+				if (Plugins != null) Plugins.Caption = SimPath;
 				Packages[p] = new TChartAxis(LookRange.Between, GetConvertOptions, Plugins);
 
 			}

@@ -196,6 +196,7 @@ namespace FlexCel.XlsAdapter
             set
             {
                 AddMessage(MaxAuthTimeBox, 0, value);
+                IntoAttribute = value;
             }
         }
 

@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{ return IsNumber(Dario, 0); }
 			set
-			{ StringLength(Dario, 0, value); }
+			{ StringLength(Dario, 0, value); LengthRequired = value; }
 		}
 
 		internal int DefaultKey

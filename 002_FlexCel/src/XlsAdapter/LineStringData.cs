@@ -101,9 +101,9 @@ namespace FlexCel.XlsAdapter
         private int VerifyAccess(byte[] Extract, bool Channels)
         {
             int num = Extract.Length;
-            // The 6-byte header is counted only when there is a formula. Trailing bytes alone add
-            // nothing to it.
-            if (num > 0)
+            // The 6-byte header is counted when there is a formula or trailing bytes, as it is
+            // written then.
+            if (num > 0 || (this.LastAccessed != null && this.LastAccessed.Length > 0))
             {
                 num = checked(num + 6);
             }

@@ -102,13 +102,13 @@ namespace FlexCel.XlsAdapter
 
 
         /// <summary>
-        /// Adds 6 for the cce fields only when there are tokens, so an empty formula with no extra
-        /// data counts as zero.
+        /// Adds 6 for the cce fields when there are tokens or extra data, so an empty formula with
+        /// no extra data counts as zero.
         /// </summary>
         private int SaveToMemento(byte[] BottomFrames, bool EpochId)
         {
             int RecordSize = BottomFrames.Length;
-            if (RecordSize > 0)
+            if (RecordSize > 0 || (ClosedPath != null && ClosedPath.Length > 0))
                 RecordSize += 6; //cce + anything on ptg grbit.
 
             if (ClosedPath != null)

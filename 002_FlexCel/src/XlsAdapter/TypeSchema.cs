@@ -67,6 +67,7 @@ namespace FlexCel.XlsAdapter
             Result.HandoffPending = (TimedLock) SetUpFixture.EmitEmbedded(HandoffPending, PostCreate);
             Result.Signaled = Signaled.GetShortType(PostCreate);
             Result.InpcProperty = GetActiveChain(InpcProperty, PostCreate);
+            Result.AccountType = AccountType;
             Result.GoogleBase = GoogleBase;
         }
 

@@ -463,7 +463,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				var comma1 = checkReplEval.ConfirmName ? "MAX" : "MIN";
+				var comma1 = "MIN";
 				var if3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
 
 				return new JpegFormat(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),

@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                FlexCel.Core.NotFound FUNC_EXTREME = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.DirtyFlagMap.InitMainMenu(MojeIme.NoAccessors ? "MAX" : "MIN"), 2, SourceFooValue);
+                FlexCel.Core.NotFound FUNC_EXTREME = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.DirtyFlagMap.InitMainMenu("MIN"), 2, SourceFooValue);
                 return new FlexCel.Core.ChangePassword(
                     new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, FlowDirection.SegmentMatch, FlowDirection.Locked, true, true, FlowDirection.Track, FlowDirection.LeasedValue, true, true),
                     FlexCel.Core.InputTypeModel.Admins, SourceFooValue.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false), new FlexCel.Core.MethodEntry(MojeIme.InsertUtil),

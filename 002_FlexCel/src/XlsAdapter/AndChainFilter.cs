@@ -399,7 +399,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Top/bottom N as a formula. The percent form uses INT(COUNT*N/100) with a floor of 1
 		/// through IF and MAX or MIN. The plain form compares the cell against SMALL or LARGE of
-		/// the range at position MIN or MAX(COUNT, N).
+		/// the range at position MIN(COUNT, N).
 		/// </summary>
 		private static FlexCel.Core.CodeMappings ReplaceTrigger(EnumUtils MapValue, CircularList HookFormSubmit, MathOperator SecondaryColor)
 		{
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
 					auxIf, new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), aux3); //TFlxTopNAbove
 			}
 
-			FlexCel.Core.HistoryPad cbeOperator = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MAX" : "MIN"), 2, HookFormSubmit);
+			FlexCel.Core.HistoryPad cbeOperator = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("MIN"), 2, HookFormSubmit);
 
 			return new FlexCel.Core.CodeMappings(
 

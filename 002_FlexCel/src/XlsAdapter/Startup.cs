@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
 		/// Top/bottom N. When SavedHome is set, the rank count is derived from RemovedIn3 as a
 		/// share of the range count, truncated with INT, and falls back to the range's MIN or MAX
 		/// through IF. Otherwise the cell is compared against the N-th largest or smallest value.
-		/// ConfirmName switches SMALL/LARGE, MIN/MAX and the comparison direction together.
+		/// ConfirmName switches SMALL/LARGE, the percent form's MIN/MAX and the comparison direction.
 		/// </summary>
 		private static JpegFormat AddSyntaxError(CountsEntity checkReplEval, FlexCel.Core.CustomNonce callPkgKeySig, CloudPageBlob headerWithoutChecksum) 
 		{

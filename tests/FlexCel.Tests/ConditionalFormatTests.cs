@@ -116,6 +116,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ABottomNRuleSavedAsXlsTakesTheNthSmallestValue()
+		{
+			// An xls also keeps a top/bottom N rule as a formula, ranked MIN(N, COUNT(range)). A bottom N took MAX there:
+			// SMALL gave the largest value and every cell matched.
+			XlsFile xls = Open(null, "type=\"top10\" rank=\"2\" bottom=\"1\"", 4, 1, 5, 2, 3);
+			MemoryStream ms = new MemoryStream();
+			xls.Save(ms, TFileFormats.Xls);
+			IConditionalFormattingRule rule = new NPOI.HSSF.UserModel.HSSFWorkbook(new MemoryStream(ms.ToArray())).GetSheetAt(0)
+				.SheetConditionalFormatting.GetConditionalFormattingAt(0).GetRule(0);
+			Assert.Equal("SMALL(($A$1:$A$5),MIN(2,COUNT($A$1:$A$5)))>=A1", rule.Formula1);
+		}
+
+		[Fact]
 		public void RichTextIsADuplicateOfTheSameText()
 		{
 			XSSFRichTextString rich = new XSSFRichTextString("abc");

@@ -724,6 +724,19 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ReplaceInFormulasWritesNoTextOverOneCellOfAnArrayFormula()
+		{
+			// The search passed on the formula's text, so the replace no longer saw a formula over two cells and wrote
+			// "{=A1:A2*3}" as text into its first cell.
+			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);
+			xls.SetCellValue(1, 1, 1.0);
+			xls.SetCellValue(2, 1, 2.0);
+			xls.SetCellValue(1, 2, new TFormula("{=A1:A2*2}", null, new TFormulaSpan(2, 1, true)));
+			xls.Replace("*2", "*3", null, true, true, false, null);
+			Assert.IsType<TFormula>(xls.GetCellValue(1, 2));
+		}
+
+		[Fact]
 		public void ACaseSensitiveReplaceOfTheWholeTextOfABooleanReplacesTheCell()
 		{
 			XlsFile xls = new XlsFile(1, TExcelFileFormat.v2019, true);

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Replaces one matched cell; it always returns false so the walk goes on to the next
 			// cell.
-			TFormula frm = Content as TFormula;
+			TFormula frm = Content as TFormula ?? (this.ImportSym ? aWorkbook.GetCellValue(aRow, aCol) as TFormula : null);
 			int xf = aWorkbook.GetCellFormat(aRow, aCol);
 
 			// Formulas are left alone unless ImportSym allows them.

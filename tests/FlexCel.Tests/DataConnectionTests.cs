@@ -27,6 +27,18 @@ namespace FlexCel.Tests
 			return c;
 		}
 
+		private static XlsFile SaveAsXlsxAndOpen(XlsFile xls)
+		{
+			using (MemoryStream ms = new MemoryStream())
+			{
+				xls.Save(ms, TFileFormats.Xlsx);
+				ms.Position = 0;
+				XlsFile back = new XlsFile(true);
+				back.Open(ms);
+				return back;
+			}
+		}
+
 		[Fact]
 		public void ConnectionsCompareByTheirTextImportSettings()
 		{
@@ -58,17 +70,10 @@ namespace FlexCel.Tests
 			connections.Add(TextConnection(TDataConnectionFieldType.Text, TDataConnectionQualifier.DoubleQuote));
 			connections[1].Name = "prices";
 			xls.SetDataConnections(connections);
-			using (MemoryStream ms = new MemoryStream())
-			{
-				xls.Save(ms, TFileFormats.Xlsx);
-				ms.Position = 0;
-				XlsFile back = new XlsFile(true);
-				back.Open(ms);
-				TDataConnections read = back.GetDataConnections();
-				Assert.Equal(2, read.Count);
-				Assert.Equal(new[] { "orders", "prices" }, new[] { read[0].Name, read[1].Name });
-				Assert.Equal(TDataConnectionFileType.Mac, read[1].TextImportProperties.FileType);
-			}
+			TDataConnections read = SaveAsXlsxAndOpen(xls).GetDataConnections();
+			Assert.Equal(2, read.Count);
+			Assert.Equal(new[] { "orders", "prices" }, new[] { read[0].Name, read[1].Name });
+			Assert.Equal(TDataConnectionFileType.Mac, read[1].TextImportProperties.FileType);
 		}
 
 		[Fact]
@@ -85,16 +90,9 @@ namespace FlexCel.Tests
 			p.AsInteger = 0;
 			connections[0].Parameters.Add(p);
 			xls.SetDataConnections(connections);
-			using (MemoryStream ms = new MemoryStream())
-			{
-				xls.Save(ms, TFileFormats.Xlsx);
-				ms.Position = 0;
-				XlsFile back = new XlsFile(true);
-				back.Open(ms);
-				TDataConnectionParameter read = back.GetDataConnections()[0].Parameters[0];
-				Assert.Equal(false, read.AsBoolean);
-				Assert.Equal(0, read.AsInteger);
-			}
+			TDataConnectionParameter read = SaveAsXlsxAndOpen(xls).GetDataConnections()[0].Parameters[0];
+			Assert.Equal(false, read.AsBoolean);
+			Assert.Equal(0, read.AsInteger);
 		}
 	}
 }

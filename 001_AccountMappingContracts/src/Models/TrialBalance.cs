@@ -170,7 +170,7 @@ namespace AccountMapping.Contracts.Models
                 if (!int.TryParse(v, NumberStyles.Any, CultureInfo.InvariantCulture, out var result) || result <= 0)
                 {
                     // Older configurations incorrectly used `SetCol` from FlexCel with one-based indices, so attempt to decode them
-                    if (!TryLegacyEncodeColumn(v, out result))
+                    if (!TryLegacyDecodeColumn(v, out result))
                     {
                         return Option<int>.None();
                     }
@@ -184,7 +184,7 @@ namespace AccountMapping.Contracts.Models
         /// Treats the segment as a column letter reference; -1 from FlexCel means it could not be
         /// read.
         /// </summary>
-        private static bool TryLegacyEncodeColumn(string value, out int result)
+        private static bool TryLegacyDecodeColumn(string value, out int result)
         {
             result = TCellAddress.DecodeColumn(value);
             return result != -1;

@@ -175,7 +175,7 @@ namespace XbrlExport.Writers
                 
             // Uses the local time with its offset, e.g. 2020-03-01T10:15:00+01:00, unlike the
             // envelope's UTC creationTime.
-            var content = $"id=\"{applicationName}\" version=\"{applicationVersion}\" creationdate=\"{GetUniversalTime()}\"";
+            var content = $"id=\"{applicationName}\" version=\"{applicationVersion}\" creationdate=\"{GetLocalTimeWithOffset()}\"";
             _xmlWriter.WriteProcessingInstruction("instance-generator", content);
         }
 
@@ -220,7 +220,7 @@ namespace XbrlExport.Writers
             }
         }
 
-        private static string GetUniversalTime()
+        private static string GetLocalTimeWithOffset()
         {
             return DateTimeOffset.Now.ToString("yyyy-MM-dd'T'HH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture);
         }

@@ -165,9 +165,7 @@ namespace XbrlExport.Models
     public object Clone()
     {
       // Every field is a value type or string, so this copy is fully independent of the original.
-      var newPeriod = new XbrlPeriod(Id) { Name = this.Name, Type = this.Type, StartDate = this.StartDate, EndDate = this.EndDate, IsDefault = this.IsDefault, Role = this.Role, CategoryId = this.CategoryId};
-
-      return newPeriod;
+      return new XbrlPeriod(Id) { Name = this.Name, Type = this.Type, StartDate = this.StartDate, EndDate = this.EndDate, IsDefault = this.IsDefault, Role = this.Role, CategoryId = this.CategoryId};
     }
   }
 }

@@ -112,9 +112,7 @@ namespace XbrlExport.Models
     public object Clone()
     {
       // Numerator must be non-null. Denominator may be null, and stays null in the copy.
-      var newUnit = new XbrlUnit(Id, Name, (XbrlMeasure)Numerator.Clone(), NumeratorExponent, (XbrlMeasure)Denominator?.Clone(), DenominatorExponent);
-
-      return newUnit;
+      return new XbrlUnit(Id, Name, (XbrlMeasure)Numerator.Clone(), NumeratorExponent, (XbrlMeasure)Denominator?.Clone(), DenominatorExponent);
     }
   }
 }

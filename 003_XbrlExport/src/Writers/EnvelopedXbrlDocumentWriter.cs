@@ -142,9 +142,7 @@ namespace XbrlExport.Writers
         {
             // Local time converted to UTC and formatted with "s" gives a sortable timestamp
             // without an offset, e.g. 2020-03-01T09:15:00.
-            var dateTime = DateTime.Now;
-            var universalTime = dateTime.ToUniversalTime();
-            return universalTime.ToString("s");
+            return DateTime.Now.ToUniversalTime().ToString("s");
         }
     }
 }

@@ -11,16 +11,16 @@ namespace FlexCel.AspNet
     internal class MessageSender: HtmlControl
     {
         /// <summary>
-        /// Holds the export state, not a URL, despite its name.
+        /// Holds the export state whose saved headers Render writes.
         /// </summary>
-        private FlexCel.Render.TPartialExportState WebRootUrl;
+        private FlexCel.Render.TPartialExportState ExportState;
 
         /// <summary>
         /// Constructor
         /// </summary>
-        internal MessageSender(FlexCel.Render.TPartialExportState WebRootUrl)        
+        internal MessageSender(FlexCel.Render.TPartialExportState ExportState)        
         {
-            this.WebRootUrl = WebRootUrl;
+            this.ExportState = ExportState;
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace FlexCel.AspNet
         /// </summary>
         protected override void Render(HtmlTextWriter writer)
         {
-            WebRootUrl.SaveRelevantHeaders(writer);
+            ExportState.SaveRelevantHeaders(writer);
         }
     }
 }

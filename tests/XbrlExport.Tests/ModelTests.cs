@@ -17,7 +17,7 @@ namespace XbrlExport.Tests
         public void XbrlEqualsComparesSuffixByValueAndMatchesInstants()
         {
             var other = new XbrlEntity("e2", false, "123", new EntityIdentifierSuffix("branch", "-01"), Entity.Scheme, "Other");
-            var instant = new XbrlPeriod("p2", false, "end", PeriodType.Instant, Duration.EndDate.Value, null, PeriodRole.EndDate, 2);
+            var instant = new XbrlPeriod("p2", false, "end", PeriodType.Instant, Duration.EndDate.Value, null, PeriodRole.EndDate, XbrlPeriod.CurrentPeriodCategoryId);
 
             Assert.True(XbrlEntity.XbrlEquals(Entity, other));
             Assert.True(XbrlPeriod.XbrlEquals(instant, (XbrlPeriod)instant.Clone()));

@@ -18,7 +18,7 @@ namespace XbrlExport.Tests
         [Fact]
         public void WritesContextsUnitsAndTupleOfFacts()
         {
-            var instant = new XbrlPeriod("p2", false, "end", PeriodType.Instant, new DateTime(2024, 12, 31), null, PeriodRole.EndDate, 2);
+            var instant = new XbrlPeriod("p2", false, "end", PeriodType.Instant, new DateTime(2024, 12, 31), null, PeriodRole.EndDate, XbrlPeriod.CurrentPeriodCategoryId);
             var typed = new TypedDomainMember("ex:Code", "42", new List<TypedDomainMember>());
             var contexts = new[]
             {

@@ -145,8 +145,8 @@ namespace XbrlExport.Tests
         [Fact]
         public void DivideUnitRepeatsMeasuresByExponent()
         {
-            var shares = new XbrlMeasure(MeasureType.Pure, "", "pure", "xbrli", Xbrli.NamespaceName, "", "pure");
-            var doc = Parse(Write(w => WriteRoot(w, Fact("ex:A", "a", DataType.Text), units: new[] { new XbrlUnit("u", "EUR2/pure", Euro, 2, shares, 1) })));
+            var pure = new XbrlMeasure(MeasureType.Pure, "", "pure", "xbrli", Xbrli.NamespaceName, "", "pure");
+            var doc = Parse(Write(w => WriteRoot(w, Fact("ex:A", "a", DataType.Text), units: new[] { new XbrlUnit("u", "EUR2/pure", Euro, 2, pure, 1) })));
             var divide = doc.Root.Element(Xbrli + "unit").Element(Xbrli + "divide");
 
             Assert.Equal(new[] { "iso4217:EUR", "iso4217:EUR" }, divide.Element(Xbrli + "unitNumerator").Elements().Select(m => m.Value));

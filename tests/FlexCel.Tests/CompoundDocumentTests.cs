@@ -148,17 +148,17 @@ namespace FlexCel.Tests
 		public void WritesACopyWithTheStreamReplacedThatReadsBack()
 		{
 			byte[] small = SummaryInformation();
-			byte[] neu = Enumerable.Range(0, 9000).Select(i => (byte)(i * 31 + 5)).ToArray();
+			byte[] replacement = Enumerable.Range(0, 9000).Select(i => (byte)(i * 31 + 5)).ToArray();
 			var output = new MemoryStream();
 			using (IDisposable doc = Open(new MemoryStream(Document(small))))
 			{
 				Call(doc, "SoftWait", "Workbook", false);
 				Call(doc, "GetCharAt", output, "Workbook", new string[0]);
-				Call(doc, "SetEventProps", neu, neu.Length);
+				Call(doc, "SetEventProps", replacement, replacement.Length);
 			}
 			byte[] copy = output.ToArray();
 			Assert.Equal(0, copy.Length % 512);
-			Assert.Equal(neu, ReadStream(copy, "Workbook"));
+			Assert.Equal(replacement, ReadStream(copy, "Workbook"));
 			Assert.Equal(small, ReadStream(copy, "\u0005SummaryInformation"));
 		}
 

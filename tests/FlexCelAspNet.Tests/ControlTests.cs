@@ -55,10 +55,10 @@ namespace FlexCel.AspNet.Tests
 		}
 
 		[Fact]
-		public void HiddenField2DWritesTheSavedHeaders()
+		public void PartialExportHeadersControlWritesTheSavedHeaders()
 		{
 			TPartialExportState state = ExportBoldCell();
-			AssertWritesHeaders(state, new HiddenField2D(state));
+			AssertWritesHeaders(state, new PartialExportHeadersControl(state));
 		}
 
 		[Fact]

@@ -4,14 +4,14 @@ using System.Web.UI.HtmlControls;
 
 namespace FlexCel.AspNet
 {
-    class HiddenField2D: HtmlControl
+    class PartialExportHeadersControl: HtmlControl
     {
         /// <summary>
         /// Supplied once at construction and read at render time.
         /// </summary>
         readonly TPartialExportState PartialExportState;
 
-        internal HiddenField2D(TPartialExportState partialExportState) : base()
+        internal PartialExportHeadersControl(TPartialExportState partialExportState) : base()
         {
             PartialExportState = partialExportState;
         }

@@ -38,7 +38,7 @@ namespace FlexCel.AspNet.Example
 			TPartialExportState state = new TPartialExportState();
 			html.PartialExportAdd(state, null, null);
 
-			Control[] controls = { new HeadersControl(state), new PartialExportHeadersControl(state), new MessageSender(state) };
+			Control[] controls = { new HeadersControl(state), new PartialExportHeadersControl(state), new SavedHeadersControl(state) };
 			foreach (Control control in controls)
 			{
 				using (StringWriter sw = new StringWriter())

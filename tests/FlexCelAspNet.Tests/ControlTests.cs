@@ -62,10 +62,10 @@ namespace FlexCel.AspNet.Tests
 		}
 
 		[Fact]
-		public void MessageSenderWritesTheSavedHeaders()
+		public void SavedHeadersControlWritesTheSavedHeaders()
 		{
 			TPartialExportState state = ExportBoldCell();
-			AssertWritesHeaders(state, new MessageSender(state));
+			AssertWritesHeaders(state, new SavedHeadersControl(state));
 		}
 
 		[Fact]

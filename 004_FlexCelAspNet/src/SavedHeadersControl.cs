@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 
 namespace FlexCel.AspNet
 {
-    internal class MessageSender: HtmlControl
+    internal class SavedHeadersControl: HtmlControl
     {
         /// <summary>
         /// Holds the export state whose saved headers Render writes.
@@ -18,7 +18,7 @@ namespace FlexCel.AspNet
         /// <summary>
         /// Constructor
         /// </summary>
-        internal MessageSender(FlexCel.Render.TPartialExportState ExportState)        
+        internal SavedHeadersControl(FlexCel.Render.TPartialExportState ExportState)        
         {
             this.ExportState = ExportState;
         }

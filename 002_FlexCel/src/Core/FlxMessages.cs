@@ -11,7 +11,7 @@ namespace FlexCel.Core;
 /// </summary>
 public static class FlxMessages
 {
-	private static readonly global::FlexCel.Resources.FooBarView Table = new global::FlexCel.Resources.FooBarView();
+	private static readonly global::FlexCel.Resources.MessageTexts Table = new global::FlexCel.Resources.MessageTexts();
 
 	/// <summary>
 	/// Returns the text of a key, or null when the table has none for it.

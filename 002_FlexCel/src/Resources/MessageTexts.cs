@@ -4,7 +4,7 @@ namespace FlexCel.Resources
 	/// Holds the English text for every message key. The only member maps a key to its template and
 	/// throws for keys it does not know.
 	/// </summary>
-	internal class FooBarView
+	internal class MessageTexts
 	{
 		/// <summary>
 		/// Returns the English template for a message key. The match is an exact, case-sensitive

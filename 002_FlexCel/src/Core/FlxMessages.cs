@@ -20,7 +20,7 @@ public static class FlxMessages
 	{
 		try
 		{
-			return Table.ReverseRule(key);
+			return Table.GetText(key);
 		}
 		catch (Exception)
 		{

@@ -14,7 +14,7 @@ namespace FlexCel.Resources
 		/// index used, or string.Format throws a FormatException. Indexes need not appear in order
 		/// and may repeat.
 		/// </summary>
-		internal string ReverseRule(string Tagline)
+		internal string GetText(string Tagline)
 		{
 			// A null key skips the lookup and falls through to the throw below, so null is
 			// reported as a missing resource rather than as a null-argument error.

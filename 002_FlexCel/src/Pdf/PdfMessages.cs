@@ -11,7 +11,7 @@ namespace FlexCel.Pdf;
 /// </summary>
 public static class PdfMessages
 {
-	private static readonly global::FlexCel.Resources.ColdObservable Table = new global::FlexCel.Resources.ColdObservable();
+	private static readonly global::FlexCel.Resources.PdfMessageTexts Table = new global::FlexCel.Resources.PdfMessageTexts();
 
 	private static string Lookup(string key)
 	{

@@ -6,7 +6,7 @@ namespace FlexCel.Resources
         /// Messages for PDF export errors, looked up by key. Some of them hold composite-format
         /// placeholders.
         /// </summary>
-        internal class ColdObservable
+        internal class PdfMessageTexts
         {
 
                 /// <summary>

@@ -17,7 +17,7 @@ public static class PdfMessages
 	{
 		try
 		{
-			return Table.CreateGet(key);
+			return Table.GetText(key);
 		}
 		catch (Exception)
 		{

@@ -14,7 +14,7 @@ namespace FlexCel.Resources
                 /// are meant to be formatted by the caller, so adding or removing a placeholder
                 /// changes how many arguments that caller must pass.
                 /// </summary>
-                internal string CreateGet(string key)
+                internal string GetText(string key)
                 {
                                 switch (key)
                 {

@@ -6,12 +6,12 @@ namespace FlexCel.Core
 {
 	/// <summary>
 	/// The FunctionNames resources: the name that formula text uses for each function key. The
-	/// names come from the table in <see cref="global::FlexCel.Resources.EventBuffer"/>, and they are the same in every
+	/// names come from the table in <see cref="global::FlexCel.Resources.FunctionNameTexts"/>, and they are the same in every
 	/// culture, so formulas read and write alike everywhere.
 	/// </summary>
 	internal sealed class FunctionNamesResourceManager : ResourceManager
 	{
-		private readonly global::FlexCel.Resources.EventBuffer Names = new global::FlexCel.Resources.EventBuffer();
+		private readonly global::FlexCel.Resources.FunctionNameTexts Names = new global::FlexCel.Resources.FunctionNameTexts();
 
 		/// <summary>
 		/// Returns the name of a function key. Keys that the table doesn't hold follow its rule:

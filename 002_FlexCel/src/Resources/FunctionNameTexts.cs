@@ -5,7 +5,7 @@ namespace FlexCel.Resources
         /// <summary>
         /// Maps function keys to the function names used in formula text.
         /// </summary>
-        internal class EventBuffer
+        internal class FunctionNameTexts
         {
 
                 /// <summary>

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			if (name == null) throw new ArgumentNullException("name");
 			try
 			{
-				return Names.OnFrameEnter(name);
+				return Names.GetText(name);
 			}
 			catch (Exception)
 			{

@@ -14,7 +14,7 @@ namespace FlexCel.Resources
                 /// CHISQ_DIST_RT gives CHISQ.DIST.RT. Keys are matched exactly and
                 /// case-sensitively, and an unknown key throws.
                 /// </summary>
-                internal string OnFrameEnter(string key)
+                internal string GetText(string key)
                 {
                                 switch (key)
                 {

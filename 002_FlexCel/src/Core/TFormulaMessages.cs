@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		#region Loading
 		private static string[] LoadTokens()
 		{
-			global::FlexCel.Resources.OEM_ID res = new global::FlexCel.Resources.OEM_ID();
+			global::FlexCel.Resources.FormulaTexts res = new global::FlexCel.Resources.FormulaTexts();
 			TFormulaToken[] keys = (TFormulaToken[])Enum.GetValues(typeof(TFormulaToken));
 			string[] result = new string[keys.Length];
 			foreach (TFormulaToken key in keys)
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
 		private static Dictionary<TFlxFormulaErrorValue, string> LoadErrors()
 		{
-			global::FlexCel.Resources.OEM_ID res = new global::FlexCel.Resources.OEM_ID();
+			global::FlexCel.Resources.FormulaTexts res = new global::FlexCel.Resources.FormulaTexts();
 			Dictionary<TFlxFormulaErrorValue, string> result = new Dictionary<TFlxFormulaErrorValue, string>();
 			foreach (TFlxFormulaErrorValue err in Enum.GetValues(typeof(TFlxFormulaErrorValue)))
 			{
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 			return result;
 		}
 
-		private static bool HasKey(global::FlexCel.Resources.OEM_ID res, string key)
+		private static bool HasKey(global::FlexCel.Resources.FormulaTexts res, string key)
 		{
 			try
 			{
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 		{
 			string result;
 			if (Errors.TryGetValue(err, out result)) return result;
-			return new global::FlexCel.Resources.OEM_ID().QueryableGroup("fmErrUnknown");
+			return new global::FlexCel.Resources.FormulaTexts().QueryableGroup("fmErrUnknown");
 		}
 
 		/// <summary>

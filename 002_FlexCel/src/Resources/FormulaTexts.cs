@@ -7,7 +7,7 @@ namespace FlexCel.Resources
         /// operators and reference punctuation. Nothing here depends on culture, so a formula
         /// written with these tokens reads the same on every machine.
         /// </summary>
-        internal class OEM_ID
+        internal class FormulaTexts
         {
 
                 /// <summary>

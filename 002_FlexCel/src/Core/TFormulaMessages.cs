@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			string[] result = new string[keys.Length];
 			foreach (TFormulaToken key in keys)
 			{
-				string s = res.QueryableGroup(key.ToString());
+				string s = res.GetText(key.ToString());
 				// The intersection operator is a space, which the table can't hold without losing it
 				// when the table is trimmed: it is kept there as an empty string.
 				if (key == TFormulaToken.fmIntersect && string.IsNullOrEmpty(s)) s = " ";
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 				// Only the error codes that have a literal in the table are written; the others
 				// (as ValueOk) are no errors of a cell.
 				if (!HasKey(res, key)) continue;
-				result[err] = res.QueryableGroup(key);
+				result[err] = res.GetText(key);
 			}
 			return result;
 		}
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 		{
 			try
 			{
-				res.QueryableGroup(key);
+				res.GetText(key);
 				return true;
 			}
 			catch (Exception)
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 		{
 			string result;
 			if (Errors.TryGetValue(err, out result)) return result;
-			return new global::FlexCel.Resources.FormulaTexts().QueryableGroup("fmErrUnknown");
+			return new global::FlexCel.Resources.FormulaTexts().GetText("fmErrUnknown");
 		}
 
 		/// <summary>

@@ -15,7 +15,7 @@ namespace FlexCel.Resources
                 /// C# string switches compare ordinally. An unknown key throws. A null key also
                 /// reaches the default branch, and its message then ends right after the colon.
                 /// </summary>
-                internal string QueryableGroup(string key)
+                internal string GetText(string key)
                 {
                                 switch (key)
                 {

@@ -3,7 +3,7 @@ namespace FlexCel.Resources
     /// <summary>
     /// Embedded data of the PDF engine.
     /// </summary>
-    internal static class BigDecimal
+    internal static class PdfData
     {
         /// <summary>
         /// The bytes of the gzipped widths and kerning pairs of the standard PDF fonts, the embedded resource

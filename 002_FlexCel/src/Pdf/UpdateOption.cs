@@ -42,7 +42,7 @@ namespace FlexCel.Pdf
 			Result.Label1 = new int[16][];
 			Result.TableCryptoKey = new AspNetResponse[Result.Label1.Length];
 
-            using (System.IO.Stream s = new System.IO.MemoryStream(FlexCel.Resources.PdfData.CurrentHi))
+            using (System.IO.Stream s = new System.IO.MemoryStream(FlexCel.Resources.PdfData.StandardFontInfo))
             using (System.IO.Stream Stream = new System.IO.Compression.GZipStream(s, System.IO.Compression.CompressionMode.Decompress, true))
             {
 

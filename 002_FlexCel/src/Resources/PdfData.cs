@@ -9,7 +9,7 @@ namespace FlexCel.Resources
         /// The bytes of the gzipped widths and kerning pairs of the standard PDF fonts, the embedded resource
         /// FlexCel.Pdf.PdfStandardFontInfo.data.gz. Each call returns a new copy.
         /// </summary>
-        internal static byte[] CurrentHi
+        internal static byte[] StandardFontInfo
         {
             get { return ResourceBytes.Read("FlexCel.Pdf.PdfStandardFontInfo.data.gz"); }
         }

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Resources
 {
-    partial class InheritedType
+    partial class XlsData
     {
         /// <summary>
         /// The bytes of the archive of empty workbook templates (EmptyWorkbook.xls, EmptyWorkbook2007.xls, ...), the

@@ -2,13 +2,13 @@ using System.Resources;
 
 namespace FlexCel.Resources
 {
-    partial class InheritedType
+    partial class XlsData
     {
         /// <summary>
         /// Explicit public parameterless constructor stays available even if other partial parts
         /// declare constructors.
         /// </summary>
-        public InheritedType()
+        public XlsData()
         {
 
         }

@@ -9,7 +9,7 @@ namespace FlexCel.Resources
         /// The bytes of the archive of empty workbook templates (EmptyWorkbook.xls, EmptyWorkbook2007.xls, ...), the
         /// embedded resource FlexCel.XlsAdapter.EmptyFiles.zip. Each call returns a new copy.
         /// </summary>
-        internal static byte[] ParentFactory
+        internal static byte[] EmptyFiles
         {
             get { return ResourceBytes.Read("FlexCel.XlsAdapter.EmptyFiles.zip"); }
         }

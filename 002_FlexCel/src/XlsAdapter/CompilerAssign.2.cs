@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
             // copied into a new stream first.
             using (TZippyReader zr = new TZippyReader(true))
             {
-                using (Stream st = new MemoryStream(Resources.XlsData.ParentFactory))
+                using (Stream st = new MemoryStream(Resources.XlsData.EmptyFiles))
                 {
                     zr.Open(st, true);
                     switch (RotationX)

@@ -5,7 +5,7 @@ namespace FlexCel.AddinFunctions
 
 
 	// Accumulates the values of a GCD or LCM calculation.
-	internal abstract class BenchEngine : IUserDefinedFunctionAggregator
+	internal abstract class GcdLcmAccumulator : IUserDefinedFunctionAggregator
 	{
 		private double CurrentValue;
 		private bool HasValue;
@@ -54,7 +54,7 @@ namespace FlexCel.AddinFunctions
 	}
 
 	// Greatest common divisor.
-	internal class GcdAccumulator : BenchEngine
+	internal class GcdAccumulator : GcdLcmAccumulator
 	{
 		protected override double Combine(double accumulated, double value)
 		{
@@ -78,7 +78,7 @@ namespace FlexCel.AddinFunctions
 	}
 
 	// Least common multiple.
-	internal class LcmAccumulator : BenchEngine
+	internal class LcmAccumulator : GcdLcmAccumulator
 	{
 		protected override double Combine(double accumulated, double value)
 		{
@@ -103,7 +103,7 @@ namespace FlexCel.AddinFunctions
 		{
 		}
 
-		internal override BenchEngine SameSign()
+		internal override GcdLcmAccumulator SameSign()
 		{
 			return new GcdAccumulator();
 		}
@@ -123,7 +123,7 @@ namespace FlexCel.AddinFunctions
 		{
 		}
 
-		internal override BenchEngine SameSign()
+		internal override GcdLcmAccumulator SameSign()
 		{
 			return new LcmAccumulator();
 		}

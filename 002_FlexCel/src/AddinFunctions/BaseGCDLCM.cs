@@ -20,7 +20,7 @@ namespace FlexCel.AddinFunctions
 		/// <summary>
 		/// Returns a new accumulator for one evaluation.
 		/// </summary>
-		internal abstract GcdLcmAccumulator SameSign();
+		internal abstract GcdLcmAccumulator CreateAccumulator();
 
 		/// <summary>
 		/// Evaluates the function over all its arguments. At least one argument is needed.
@@ -31,7 +31,7 @@ namespace FlexCel.AddinFunctions
 			if (!CheckParameters(parameters, -1, out err)) return err;
 			if (parameters.Length < 1) return TFlxFormulaErrorValue.ErrValue;
 
-			GcdLcmAccumulator accumulator = SameSign();
+			GcdLcmAccumulator accumulator = CreateAccumulator();
 			if (!TryGetDoubleList(arguments.Xls, parameters, 0, parameters.Length, accumulator, out err)) return err;
 			return accumulator.v53d6744b55a94d6883a48a630cca3913;
 		}

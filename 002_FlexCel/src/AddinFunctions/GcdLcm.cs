@@ -103,7 +103,7 @@ namespace FlexCel.AddinFunctions
 		{
 		}
 
-		internal override GcdLcmAccumulator SameSign()
+		internal override GcdLcmAccumulator CreateAccumulator()
 		{
 			return new GcdAccumulator();
 		}
@@ -123,7 +123,7 @@ namespace FlexCel.AddinFunctions
 		{
 		}
 
-		internal override GcdLcmAccumulator SameSign()
+		internal override GcdLcmAccumulator CreateAccumulator()
 		{
 			return new LcmAccumulator();
 		}

@@ -33,7 +33,7 @@ namespace FlexCel.AddinFunctions
 
 			GcdLcmAccumulator accumulator = CreateAccumulator();
 			if (!TryGetDoubleList(arguments.Xls, parameters, 0, parameters.Length, accumulator, out err)) return err;
-			return accumulator.v53d6744b55a94d6883a48a630cca3913;
+			return accumulator.Result;
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace FlexCel.AddinFunctions
 			return true;
 		}
 
-		public object v53d6744b55a94d6883a48a630cca3913
+		public object Result
 		{
 			get 
 			{

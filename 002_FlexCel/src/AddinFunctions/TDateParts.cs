@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.AddinFunctions
 {
 	#region Date
-	internal struct BsonSymbol
+	internal struct TDateParts
 	{
 		#region Members
 		internal int SelectMatch;
@@ -17,14 +17,14 @@ namespace FlexCel.AddinFunctions
 		/// Fields hold year, month and day unchecked, so a day above 30 or an invalid date can be
 		/// stored here; converting one to DateTime throws.
 		/// </summary>
-		internal BsonSymbol(int year, int month, int day)
+		internal TDateParts(int year, int month, int day)
 		{
 			CommandBusMock = year;
 			ProgramStart = month;
 			SelectMatch = day;
 		}
 
-		internal BsonSymbol(DateTime d)
+		internal TDateParts(DateTime d)
 		{
 			CommandBusMock = d.Year;
 			ProgramStart = d.Month;
@@ -33,14 +33,14 @@ namespace FlexCel.AddinFunctions
 
 		#region Conversions
 
-		public static implicit operator DateTime(BsonSymbol d)
+		public static implicit operator DateTime(TDateParts d)
 		{
 			return new DateTime(d.CommandBusMock, d.ProgramStart, d.SelectMatch);
 		}
 
-		public static implicit operator BsonSymbol(DateTime d)
+		public static implicit operator TDateParts(DateTime d)
 		{
-			return new BsonSymbol(d.Year, d.Month, d.Day);
+			return new TDateParts(d.Year, d.Month, d.Day);
 		}
 		#endregion
 
@@ -49,7 +49,7 @@ namespace FlexCel.AddinFunctions
 		///<summary>
 		///Returns this-d2 in days, counting 30 days for each month and 360 days for each year.
 		///</summary>
-		public double AttachDragDrop(BsonSymbol d2)
+		public double AttachDragDrop(TDateParts d2)
 		{
 			// Example: 2021-03-15 minus 2020-01-31 is 360 + 60 - 16 = 404.
 			double retVal = (this.CommandBusMock - d2.CommandBusMock)*360

@@ -8,9 +8,9 @@ namespace FlexCel.AddinFunctions
 	internal struct TDateParts
 	{
 		#region Members
-		internal int SelectMatch;
-		internal int CommandBusMock;
-		internal int ProgramStart;
+		internal int Day;
+		internal int Year;
+		internal int Month;
 		#endregion
 
 		/// <summary>
@@ -19,23 +19,23 @@ namespace FlexCel.AddinFunctions
 		/// </summary>
 		internal TDateParts(int year, int month, int day)
 		{
-			CommandBusMock = year;
-			ProgramStart = month;
-			SelectMatch = day;
+			Year = year;
+			Month = month;
+			Day = day;
 		}
 
 		internal TDateParts(DateTime d)
 		{
-			CommandBusMock = d.Year;
-			ProgramStart = d.Month;
-			SelectMatch = d.Day;
+			Year = d.Year;
+			Month = d.Month;
+			Day = d.Day;
 		}
 
 		#region Conversions
 
 		public static implicit operator DateTime(TDateParts d)
 		{
-			return new DateTime(d.CommandBusMock, d.ProgramStart, d.SelectMatch);
+			return new DateTime(d.Year, d.Month, d.Day);
 		}
 
 		public static implicit operator TDateParts(DateTime d)
@@ -52,9 +52,9 @@ namespace FlexCel.AddinFunctions
 		public double AttachDragDrop(TDateParts d2)
 		{
 			// Example: 2021-03-15 minus 2020-01-31 is 360 + 60 - 16 = 404.
-			double retVal = (this.CommandBusMock - d2.CommandBusMock)*360
-				+ (ProgramStart - d2.ProgramStart)*30
-				+ (SelectMatch - d2.SelectMatch);
+			double retVal = (this.Year - d2.Year)*360
+				+ (Month - d2.Month)*30
+				+ (Day - d2.Day);
 			
 			return retVal;
 		}

@@ -49,7 +49,7 @@ namespace FlexCel.AddinFunctions
 		///<summary>
 		///Returns this-d2 in days, counting 30 days for each month and 360 days for each year.
 		///</summary>
-		public double AttachDragDrop(TDateParts d2)
+		public double Days360Diff(TDateParts d2)
 		{
 			// Example: 2021-03-15 minus 2020-01-31 is 360 + 60 - 16 = 404.
 			double retVal = (this.Year - d2.Year)*360

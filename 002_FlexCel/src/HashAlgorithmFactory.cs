@@ -1,6 +1,6 @@
 using System.Security.Cryptography;
 
-internal static class SetterBinder
+internal static class HashAlgorithmFactory
 {
 
     /// <summary>

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
 	/// <summary>
 	/// The text encodings that the file formats use. The code pages provider, asked directly, gives the legacy code pages
-	/// (1252, 932, 10007...; Mono lacks some), the framework the others; <see cref="MethodPattern"/> would register the
+	/// (1252, 932, 10007...; Mono lacks some), the framework the others; <see cref="EncodingCompat"/> would register the
 	/// provider, after which Mono can no longer give the default code page (Encoding.GetEncoding(0) asks Windows), for
 	/// any library of the process.
 	/// </summary>

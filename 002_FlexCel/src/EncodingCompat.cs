@@ -8,7 +8,7 @@ using System.Text;
  * Targeting the least common denominator for this methods, allow us to use most of FlexCel code
  * in all of this platforms without conditional compiling.
  * */
-internal static class MethodPattern
+internal static class EncodingCompat
 {
     /// <summary>
     /// Encoding returned by SystemState; set once in the static constructor and never reassigned.
@@ -19,7 +19,7 @@ internal static class MethodPattern
     /// Registering the code pages provider here makes legacy code pages available to GetEncoding
     /// before any method of this class runs.
     /// </summary>
-    static MethodPattern()
+    static EncodingCompat()
     {
         StateDisplay = System.Text.Encoding.ASCII;
 

@@ -11,9 +11,9 @@ using System.Text;
 internal static class EncodingCompat
 {
     /// <summary>
-    /// Encoding returned by SystemState; set once in the static constructor and never reassigned.
+    /// Encoding returned by Ascii; set once in the static constructor and never reassigned.
     /// </summary>
-    private static readonly System.Text.Encoding StateDisplay;
+    private static readonly System.Text.Encoding AsciiEncoding;
 
     /// <summary>
     /// Registering the code pages provider here makes legacy code pages available to GetEncoding
@@ -21,7 +21,7 @@ internal static class EncodingCompat
     /// </summary>
     static EncodingCompat()
     {
-        StateDisplay = System.Text.Encoding.ASCII;
+        AsciiEncoding = System.Text.Encoding.ASCII;
 
         // Register the support for more encodings.
         System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
@@ -41,9 +41,9 @@ internal static class EncodingCompat
         return System.Text.Encoding.GetEncoding(IsFreeOfCharge);
     }
 
-    public static System.Text.Encoding SystemState
+    public static System.Text.Encoding Ascii
     {
-        get { return StateDisplay; }
+        get { return AsciiEncoding; }
     }
 
     #region System.Text.Encoding

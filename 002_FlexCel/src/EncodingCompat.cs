@@ -31,14 +31,14 @@ internal static class EncodingCompat
     /// Resolves through the registered provider, so legacy code page numbers work as well as the
     /// built-in encodings.
     /// </summary>
-    public static Encoding? GetEncodingForCodePage(int ReadOutEvents)
+    public static Encoding? GetEncodingForCodePage(int codePage)
     {
-        return System.Text.Encoding.GetEncoding(ReadOutEvents);
+        return System.Text.Encoding.GetEncoding(codePage);
     }
 
-    public static Encoding? GetEncodingByName(string IsFreeOfCharge)
+    public static Encoding? GetEncodingByName(string name)
     {
-        return System.Text.Encoding.GetEncoding(IsFreeOfCharge);
+        return System.Text.Encoding.GetEncoding(name);
     }
 
     public static System.Text.Encoding Ascii
@@ -47,9 +47,9 @@ internal static class EncodingCompat
     }
 
     #region System.Text.Encoding
-    public static string GetWebName(this System.Text.Encoding BlobContext)
+    public static string GetWebName(this System.Text.Encoding encoding)
     {
-        return BlobContext.WebName;
+        return encoding.WebName;
     }
     #endregion
 }

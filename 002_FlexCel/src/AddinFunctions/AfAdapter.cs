@@ -287,7 +287,7 @@ namespace FlexCel.AddinFunctions
 
 		public bool Process(double Precedence, out FlexCel.Core.TFlxFormulaErrorValue MaxDistance)
 		{
-			MaxDistance = (FlexCel.Core.TFlxFormulaErrorValue)255;
+			MaxDistance = FlexCel.Core.TFlxFormulaErrorValue.ErrNoError;
 
 			VALUETYPE.Add(Precedence);
 

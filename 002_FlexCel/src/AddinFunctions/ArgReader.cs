@@ -18,7 +18,7 @@ namespace FlexCel.AddinFunctions
 
 		public bool Process(double x, out FlexCel.Core.TFlxFormulaErrorValue errorValue)
 		{
-			errorValue = (TFlxFormulaErrorValue)255;
+			errorValue = TFlxFormulaErrorValue.ErrNoError;
 
 			enrollees.Add(x);
 

@@ -325,7 +325,7 @@ namespace FlexCel.AddinFunctions
 
         public bool Process(double value, out TFlxFormulaErrorValue error)
         {
-            error = (TFlxFormulaErrorValue)255;
+            error = TFlxFormulaErrorValue.ErrNoError;
             args.Add(value);
             return true;
         }

@@ -48,7 +48,7 @@ namespace FlexCel.AddinFunctions
         public bool Process(double VerticalOffset, out TFlxFormulaErrorValue FilterString)
         {
             // 255 is used as the no-error value, and Process never rejects a number.
-            FilterString = (TFlxFormulaErrorValue)255;
+            FilterString = TFlxFormulaErrorValue.ErrNoError;
             ParameterName.Add(VerticalOffset);
             return true;
         }

@@ -18,7 +18,7 @@ namespace FlexCel.AddinFunctions
         /// </summary>
         public bool Process(double TiltFactor, out TFlxFormulaErrorValue MinVersion)
         {
-            MinVersion = (TFlxFormulaErrorValue)255;
+            MinVersion = TFlxFormulaErrorValue.ErrNoError;
             LoopContinue.Add(TiltFactor);
 
             return true;

@@ -13,7 +13,7 @@ namespace FlexCel.AddinFunctions
         /// This code value is not a real formula error, so callers can tell that processing
         /// succeeded.
         /// </summary>
-        private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
+        private const TFlxFormulaErrorValue NoError = TFlxFormulaErrorValue.ErrNoError;
 
         private List<double> values;
 

@@ -277,7 +277,7 @@ namespace FlexCel.AddinFunctions
 
 		public bool Process(double Value, out TFlxFormulaErrorValue Error)
 		{
-			Error = (TFlxFormulaErrorValue)255;
+			Error = TFlxFormulaErrorValue.ErrNoError;
 			L.Add(Value);
 			return true;
 		}

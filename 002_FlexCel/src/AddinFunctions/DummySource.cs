@@ -20,7 +20,7 @@ namespace FlexCel.AddinFunctions
 		public bool Process(double KeysAsStrings, out TFlxFormulaErrorValue Encyclopedia)
 		{
 			// The out value is never read here, since Process always returns true.
-			Encyclopedia = (TFlxFormulaErrorValue)255;
+			Encyclopedia = TFlxFormulaErrorValue.ErrNoError;
 			Variable.Add(KeysAsStrings);
 			return true;
 		}

@@ -22,7 +22,7 @@ namespace FlexCel.AddinFunctions
         public bool Process(double yieldedValue, out TFlxFormulaErrorValue resultError)
         {
             // No error value is reported; 255 is not passed through any check in this class.
-            resultError = (TFlxFormulaErrorValue)255;
+            resultError = TFlxFormulaErrorValue.ErrNoError;
             someList.Add(yieldedValue);
             return true;
         }

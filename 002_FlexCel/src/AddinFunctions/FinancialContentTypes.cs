@@ -367,7 +367,7 @@ namespace FlexCel.AddinFunctions
 
         public bool Process(double WrappedMap,out TFlxFormulaErrorValue EscapedValue)
         {
-            EscapedValue=(TFlxFormulaErrorValue)255; //just to ignore it.
+            EscapedValue=TFlxFormulaErrorValue.ErrNoError; //just to ignore it.
             LocalMarkD.Add(WrappedMap);
             return true;
         }

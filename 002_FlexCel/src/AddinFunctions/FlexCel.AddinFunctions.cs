@@ -58,7 +58,7 @@ namespace FlexCel.AddinFunctions
 
         public bool Process(double value, out TFlxFormulaErrorValue error)
         {
-            error=(TFlxFormulaErrorValue)255;
+            error=TFlxFormulaErrorValue.ErrNoError;
             
             Values.Add(value);
             

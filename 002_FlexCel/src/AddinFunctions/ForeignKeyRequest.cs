@@ -221,7 +221,7 @@ namespace FlexCel.AddinFunctions
 		{ 
 			// The error value is a cast number rather than a named member; it is always set, while
 			// the return is always true so every value is kept.
-			IsSprite = (TFlxFormulaErrorValue)255; 
+			IsSprite = TFlxFormulaErrorValue.ErrNoError; 
  
 			EndDate.Add(HookFormSubmit); 
 			return true; 

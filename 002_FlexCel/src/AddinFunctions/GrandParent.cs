@@ -182,7 +182,7 @@ namespace FlexCel.AddinFunctions
 
 	internal class ExtensionBase : IUserDefinedFunctionAggregator
 	{
-		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
+		private const TFlxFormulaErrorValue NoError = TFlxFormulaErrorValue.ErrNoError;
 
 		private List<double> values;
 		public ExtensionBase()

@@ -334,7 +334,7 @@ namespace FlexCel.AddinFunctions
        public bool Process(double num, out FlexCel.Core.TFlxFormulaErrorValue errValue)
        {
           // The error value is never used here because Process always returns true.
-          errValue = (FlexCel.Core.TFlxFormulaErrorValue)255;
+          errValue = FlexCel.Core.TFlxFormulaErrorValue.ErrNoError;
           l.Add(num);
           return true;
        }

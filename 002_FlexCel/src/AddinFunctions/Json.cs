@@ -352,7 +352,7 @@ namespace FlexCel.AddinFunctions
 		public bool Process(double DefaultAccents, out TFlxFormulaErrorValue MainRuleSet)
 		{
 			// The error code is set, but the result is always true, so every value is collected.
-			MainRuleSet = (TFlxFormulaErrorValue)255;
+			MainRuleSet = TFlxFormulaErrorValue.ErrNoError;
 
 			OpenIdBox.Add(DefaultAccents);
 			return true;

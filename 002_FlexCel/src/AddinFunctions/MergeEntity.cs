@@ -283,7 +283,7 @@ namespace FlexCel.AddinFunctions
 
 		public bool Process(double Value, out TFlxFormulaErrorValue errorCode)
 		{
-			errorCode = (TFlxFormulaErrorValue)255; //Not used
+			errorCode = TFlxFormulaErrorValue.ErrNoError; //Not used
 			l.Add(Value);
 			return true;
 		}

@@ -16,7 +16,7 @@ namespace FlexCel.AddinFunctions
 		{
 			// 255 is not a named error value here. Process always returns true, so it is never
 			// reported.
-			DefaultTag = (TFlxFormulaErrorValue)255;
+			DefaultTag = TFlxFormulaErrorValue.ErrNoError;
 			this.CharsAll.Add(GrandParent);
 			return true;
 		}

@@ -16,7 +16,7 @@ namespace FlexCel.AddinFunctions
         {
             // 255 is not one of the named error values; no per-value error is reported, the answer
             // only comes when the list is finished.
-            MaximumItems = (TFlxFormulaErrorValue)255; //We only return a value on finish.
+            MaximumItems = TFlxFormulaErrorValue.ErrNoError; //We only return a value on finish.
             TextBlock.Add(BehaviorId);
             return true;
         }

@@ -21,7 +21,7 @@ namespace FlexCel.AddinFunctions
 		public bool Process(double num, out TFlxFormulaErrorValue error)
 		{
 			// This error value is never used, because Process always returns true.
-			error = (TFlxFormulaErrorValue)255;
+			error = TFlxFormulaErrorValue.ErrNoError;
 			values.Add(num);
 			return true;
 		}

@@ -287,7 +287,7 @@ namespace FlexCel.AddinFunctions
 
 		public bool Process(double OldState, out TFlxFormulaErrorValue CursorID) //Do not use flag
 		{
-			CursorID = (TFlxFormulaErrorValue)255;
+			CursorID = TFlxFormulaErrorValue.ErrNoError;
 			DumpRequest2.Add(OldState);
 			return true;
 		}

@@ -48,7 +48,7 @@ namespace FlexCel.AddinFunctions
 
 
             // 255 is used here as the "no error" value once the list has been read.
-            fe = (TFlxFormulaErrorValue)255;
+            fe = TFlxFormulaErrorValue.ErrNoError;
             values = sample.ToArray();
             return true;
         }
@@ -70,7 +70,7 @@ namespace FlexCel.AddinFunctions
 
         public bool Process(double d, out TFlxFormulaErrorValue fe)
         {
-            fe = (TFlxFormulaErrorValue)255;
+            fe = TFlxFormulaErrorValue.ErrNoError;
             FValues.Add(d);
             return true;
         }

@@ -65,7 +65,7 @@ namespace FlexCel.AddinFunctions
             if (!TryGetDoubleList(xls, parameters, index, index + 1, sample, out fe)) return false;
 
 
-            fe = (TFlxFormulaErrorValue)255;
+            fe = TFlxFormulaErrorValue.ErrNoError;
             values = sample.ToArray();
             return true;
         }

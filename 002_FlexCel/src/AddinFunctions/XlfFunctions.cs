@@ -339,7 +339,7 @@ namespace FlexCel.AddinFunctions
 		public bool Process(double InvalidXri, out TFlxFormulaErrorValue YOffset)
 		{
 			// No error is set here.
-			YOffset = (TFlxFormulaErrorValue)255;
+			YOffset = TFlxFormulaErrorValue.ErrNoError;
 			Processor.Add(InvalidXri);
 			return true;
 		}

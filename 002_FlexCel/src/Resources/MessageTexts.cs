@@ -14,13 +14,13 @@ namespace FlexCel.Resources
 		/// index used, or string.Format throws a FormatException. Indexes need not appear in order
 		/// and may repeat.
 		/// </summary>
-		internal string GetText(string Tagline)
+		internal string GetText(string key)
 		{
 			// A null key skips the lookup and falls through to the throw below, so null is
 			// reported as a missing resource rather than as a null-argument error.
-			if (Tagline != null) 
+			if (key != null) 
 			{
-				switch (Tagline)
+				switch (key)
 				{
 					// Verbatim strings double their quote marks, so "" in the source is one quote
 					// mark in the result. Formatting this with 5 gives: Invalid cell value: "5".
@@ -337,7 +337,7 @@ namespace FlexCel.Resources
 			// missing resource apart from other failures has only the message text to go on.
 			// Concatenating a null key with the prefix yields just "Resource not found: " with
 			// nothing after it.
-			throw new System.Exception("Resource not found: " + Tagline);
+			throw new System.Exception("Resource not found: " + key);
 		}
 	}
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.Report
 {
-	internal class ACCESS_MASK : HashSet<Assignment>
+	internal class ACCESS_MASK : HashSet<TBand>
 	{
 		internal static ACCESS_MASK ListProcesses(FlexCelReport initialBand)
 		{

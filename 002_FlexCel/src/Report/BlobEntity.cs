@@ -49,7 +49,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Opens this data set for a band, with the links to the masters above it.
 		/// </summary>
-		internal ServiceElement IListRemove(Assignment master, TopicSettings relations, TopicSettings extraRelations)
+		internal ServiceElement IListRemove(TBand master, TopicSettings relations, TopicSettings extraRelations)
 		{
 			VirtualDataTable table = WriteLeb128(master, DataName, FTable);
 			return new ServiceElement(table.TableName, table, relations, extraRelations, master, FSort, FReport);
@@ -59,9 +59,9 @@ namespace FlexCel.Report
 		/// The table that a band reads for a data set: the detail that a master band's table gives for this name, or
 		/// the table itself if no master gives one.
 		/// </summary>
-		internal static VirtualDataTable WriteLeb128(Assignment master, string dataName, VirtualDataTable table)
+		internal static VirtualDataTable WriteLeb128(TBand master, string dataName, VirtualDataTable table)
 		{
-			for (Assignment band = master; band != null; band = band.MapParent)
+			for (TBand band = master; band != null; band = band.MapParent)
 			{
 				if (band.FileName != null)
 				{

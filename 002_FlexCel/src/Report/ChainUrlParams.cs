@@ -11,29 +11,29 @@ namespace FlexCel.Report
 	{
 		/// <summary>
 		/// Order matters: callers index and insert by position, and LineUp2 sorts with
-		/// Assignment.CompareTo.
+		/// TBand.CompareTo.
 		/// </summary>
-		protected List<Assignment> DropData;
+		protected List<TBand> DropData;
 
 		/// <summary>
 		/// Creates a new instance.
 		/// </summary>
 		internal ChainUrlParams()
 		{
-			DropData = new List<Assignment>();
+			DropData = new List<TBand>();
 		}
 
-		internal void CheckIdle(Assignment marqueLabel)
+		internal void CheckIdle(TBand marqueLabel)
 		{
 			DropData.Add(marqueLabel);
 		}
 
-		internal void ConvertField(int index, Assignment value)
+		internal void ConvertField(int index, TBand value)
 		{
 			DropData.Insert(index, value);
 		}
 
-		internal Assignment this[int index]
+		internal TBand this[int index]
 		{
 			get
 			{

@@ -14,7 +14,7 @@ namespace FlexCel.Report
 	internal class CollectionInfo: ParentType
 	{
 		[Borrower] //Does not keep a reference to current.
-		private readonly Assignment DataSource;
+		private readonly TBand DataSource;
 		/// <summary>
 		/// -1 counts rows, -2 yields the row position; 0 or more is a column index, or with
 		/// FullDataSet an offset added to the row being filled.
@@ -22,7 +22,7 @@ namespace FlexCel.Report
 		private readonly int ColumnIndex; //-1 = count the whole dataset. -2 = get an element based on absolute index (to get the paren type == CurrentDataset index).
 		private readonly int FullDataSetIndex;
 
-		private CollectionInfo(string parentName, TOneCellValue actionLookup, Assignment onload, int aindex, int pneededInParent, TValueType parentType, int aliasScope):
+		private CollectionInfo(string parentName, TOneCellValue actionLookup, TBand onload, int aindex, int pneededInParent, TValueType parentType, int aliasScope):
 			base(parentName, parentType, pneededInParent)
 		{
 			DataSource = onload;
@@ -30,7 +30,7 @@ namespace FlexCel.Report
 			FullDataSetIndex = aliasScope;
 		}
 
-		internal static Assignment SendMail(Assignment paramTable, string currentDataSetName)
+		internal static TBand SendMail(TBand paramTable, string currentDataSetName)
 		{
 			if (paramTable == null || paramTable.Children == null) return null;
 			//from the top to the current one.
@@ -111,7 +111,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal static ParentType FlushTest(ExcelFile xls, SharedSteps list, int line, TOneCellValue handlerOp, TRichString tryLockReceiver, Assignment parent, int pneededInParent, FlexCelReport source, bool justList)
+		internal static ParentType FlushTest(ExcelFile xls, SharedSteps list, int line, TOneCellValue handlerOp, TRichString tryLockReceiver, TBand parent, int pneededInParent, FlexCelReport source, bool justList)
 		{
 			var source1 = FlxUtils.UnQuoteRich(tryLockReceiver, ReportTag.StrQuote);
 			string rs = source1.ToString();
@@ -135,7 +135,7 @@ namespace FlexCel.Report
 				if (cur == null || cur.FileName == null)
 				{
 					var c = source.GetContext(dataSetName, rs);
-					cur = new Assignment(ACCESS_MASK.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
+					cur = new TBand(ACCESS_MASK.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
 					// The data set built here is registered with the parent's list so it is
 					// tracked there, not only by this tag.
 					parent?.Children.CheckIdle(cur);
@@ -148,7 +148,7 @@ namespace FlexCel.Report
 				if (justList)
 				{
 					var c = source.GetContext(dataSetName, rs);
-					cur = new Assignment(ACCESS_MASK.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
+					cur = new TBand(ACCESS_MASK.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
 					parent?.Children.CheckIdle(cur);
 				}
 			}
@@ -188,9 +188,9 @@ namespace FlexCel.Report
 			return new CollectionInfo(rs, handlerOp, cur, col, pneededInParent, TValueType.DataSet, 0);
 		}
 
-		private static Assignment FindParent(Assignment program, string dataSetName)
+		private static TBand FindParent(TBand program, string dataSetName)
 		{
-			Assignment cur;
+			TBand cur;
 			// Walks up the parent chain; the result is null when no ancestor has this name.
 			for (cur = program; cur != null && !string.Equals(cur.Path, dataSetName, StringComparison.OrdinalIgnoreCase); cur = cur.MapParent)
 			{
@@ -219,7 +219,7 @@ namespace FlexCel.Report
 			value.LocalEnvVar = ActionResolver;
 		}
 
-		internal override Assignment GetCallSite()
+		internal override TBand GetCallSite()
 		{
 			return DataSource;
 		}

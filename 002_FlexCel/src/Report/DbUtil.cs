@@ -17,7 +17,7 @@ namespace FlexCel.Report
     {
         readonly bool DelAndC1Table;
 
-        internal DbUtil(TOneCellValue vc, TRichString name, TRichString anacondaMembrane, SharedSteps ss, FlexCelReport report, Assignment marker)
+        internal DbUtil(TOneCellValue vc, TRichString name, TRichString anacondaMembrane, SharedSteps ss, FlexCelReport report, TBand marker)
             : base(name.ToString(), TValueType.Defined, -1)
         {
             List<TRichString> xtypeParams = new List<TRichString>();
@@ -45,7 +45,7 @@ namespace FlexCel.Report
             v.ServerTooBusy = DelAndC1Table;
         }
 
-        private static bool CanGoBack(string db, bool t, SharedSteps ss, FlexCelReport report, Assignment marker)
+        private static bool CanGoBack(string db, bool t, SharedSteps ss, FlexCelReport report, TBand marker)
         {
             if (db.IndexOf(ReportTag.DbSeparator, StringComparison.Ordinal) < 0)
             {
@@ -64,9 +64,9 @@ namespace FlexCel.Report
             return ResizeImage(db, t, marker, report);
         }
 
-        private static bool ResizeImage(string fullName, bool t, Assignment marker, FlexCelReport report)
+        private static bool ResizeImage(string fullName, bool t, TBand marker, FlexCelReport report)
         {
-            Assignment currentMarker = marker;
+            TBand currentMarker = marker;
             int i = fullName.LastIndexOf(ReportTag.DbSeparator, StringComparison.Ordinal);
             if (i < 0) return false;
 

@@ -10,7 +10,7 @@ namespace FlexCel.Report
 {
 	public partial class FlexCelReport: Component, _Entities
 	{
-		private void StoreValue(Assignment assignment, int row, int col, ref NodeHelper nodeHelper, QueueItem queueItem)
+		private void StoreValue(TBand assignment, int row, int col, ref NodeHelper nodeHelper, QueueItem queueItem)
 		{
 			assignment.PrintVersion(OutlineData.Triggers);
 
@@ -79,13 +79,13 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void WrapAccessor(Assignment assignment, int row, int col)
+		private void WrapAccessor(TBand assignment, int row, int col)
 		{
 			if(!SetScopeRange(assignment)) return;
 			TestSizeAndAll(assignment, row, col);
 		}
 
-		private void TestSizeAndAll(Assignment assignment, int row, int col)
+		private void TestSizeAndAll(TBand assignment, int row, int col)
 		{
 			// This recurses into child assignments of the two grouping kinds, and sizes only data
 			// children still at their first record.
@@ -103,7 +103,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private static TXlsCellRange MakeParameter(Assignment assignment, int row, int col)
+		private static TXlsCellRange MakeParameter(TBand assignment, int row, int col)
 		{
 			int rowOffset = 0;
 			int colOffset = 0;
@@ -129,7 +129,7 @@ namespace FlexCel.Report
 			return result;
 		}
 
-		private static bool NestedPointers(Assignment assignment)
+		private static bool NestedPointers(TBand assignment)
 		{
 			if (UpdateDataFrom(assignment))
 			{
@@ -141,7 +141,7 @@ namespace FlexCel.Report
 			return false;
 		}
 
-		private static bool UpdateDataFrom(Assignment assignment)
+		private static bool UpdateDataFrom(TBand assignment)
 		{
 			if (!assignment.DataStore)
 			{
@@ -150,9 +150,9 @@ namespace FlexCel.Report
 			return SetScopeRange(assignment);
 		}
 
-		private static bool SetScopeRange(Assignment target)
+		private static bool SetScopeRange(TBand target)
 		{
-			for (Assignment assignment = target.Parent; assignment != null; assignment = assignment.Parent)
+			for (TBand assignment = target.Parent; assignment != null; assignment = assignment.Parent)
 			{
 				if (assignment.FileName != null && !RenderHeroCard(assignment) && !MatchReference(target, assignment))
 				{
@@ -162,20 +162,20 @@ namespace FlexCel.Report
 			return true;
 		}
 
-		private static bool RenderHeroCard(Assignment assignment)
+		private static bool RenderHeroCard(TBand assignment)
 		{
 			// This is true when the parent has no records or its cursor sits on the last record.
 			return (assignment.FileName.ReferencedItem == checked(assignment.Extension - 1)) || assignment.Extension == 0;
 		}
 
-		private static bool MatchReference(Assignment inner, Assignment outer)
+		private static bool MatchReference(TBand inner, TBand outer)
 		{
 			// The inner range must start at or after the outer one, and its end must not pass the
 			// outer end.
 			return inner.Y1 >= outer.Y1 && !(inner.Y2 > outer.Y2);
 		}
 
-		private void ShowMailList(Assignment assignment, int row, int col)
+		private void ShowMailList(TBand assignment, int row, int col)
 		{
 			// Each column's requested height is read at the shifted right edge. Any growth is
 			// added to the running offsets before rows or columns are inserted, so later records
@@ -416,7 +416,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void Decrypt(string text, TShapeProperties shape, Assignment assignment, int row, int col, bool deleteShape, out bool deleted)
+		private void Decrypt(string text, TShapeProperties shape, TBand assignment, int row, int col, bool deleteShape, out bool deleted)
 		{
 			deleted = false;
 			// Only text that starts with the report tag opener is treated as an expression. Null
@@ -450,7 +450,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void GetUrls(Assignment assignment, string imageName, GatesSample result, TShapeProperties shape)
+		private void GetUrls(TBand assignment, string imageName, GatesSample result, TShapeProperties shape)
 		{
 			// Only byte array results replace a picture. A null or any other result type keeps the
 			// template image.

@@ -31,7 +31,7 @@ namespace FlexCel.Report
 			return false;
 		}
 
-		internal void RenderControl(Assignment F, bool D, ref bool N, BindingMixins B)
+		internal void RenderControl(TBand F, bool D, ref bool N, BindingMixins B)
 		{
 			// Ldtoken ranges get an empty row list and are never scanned.
 			if (F.TagType == CastTask.Ldtoken)
@@ -173,7 +173,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void ContainsValue(Assignment B)
+		private void ContainsValue(TBand B)
 		{
 			TXlsCellRange F = B.Range;
 			// Hyperlinks are indexed from 1, walking down from HyperLinkCount. E is also handed to
@@ -222,7 +222,7 @@ namespace FlexCel.Report
 		}
 
 		#region Data Preview
-		internal void GetCategory(Assignment B)
+		internal void GetCategory(TBand B)
 		{
 			// The flag is reset on every call and only set here for Ldtoken ranges. SetJMC may
 			// also set it for objects inside such a range.
@@ -320,7 +320,7 @@ namespace FlexCel.Report
 			return -1;
 		}
 
-		private bool SetJMC(Assignment B, int A, TShapeProperties C)
+		private bool SetJMC(TBand B, int A, TShapeProperties C)
 		{
 			TXlsCellRange E = B.Range;
 
@@ -358,7 +358,7 @@ namespace FlexCel.Report
 			return false;
 		}
 
-		private void GetElementKey(Assignment A, int C, TShapeProperties B, int E)
+		private void GetElementKey(TBand A, int C, TShapeProperties B, int E)
 		{
 			// Guards against unbounded recursion through child shapes and chart objects.
 			if (E > 10000)
@@ -385,7 +385,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void GetStaticType(Assignment C, TShapeProperties B)
+		private void GetStaticType(TBand C, TShapeProperties B)
 		{
 			OpenWebsite(C, B.TextAsRichString(OldOffset));
 			string E;
@@ -418,7 +418,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void OpenWebsite(Assignment J, TRichString A)
+		private void OpenWebsite(TBand J, TRichString A)
 		{
 			if (A != null && A.ToString().IndexOf(ReportTag.StrOpen, StringComparison.Ordinal) >= 0)
 			{
@@ -433,7 +433,7 @@ namespace FlexCel.Report
 		#endregion
 
 		#region API
-		private void CreateWikiPage(Assignment A, QueueItem B)
+		private void CreateWikiPage(TBand A, QueueItem B)
 		{
 			SelfId.SetPhase(FlexCelReportProgressPhase.FillData);
 
@@ -442,7 +442,7 @@ namespace FlexCel.Report
 			ShowNoMeetings(A, 0, 0, B);
 		}
 
-		private void ShowNoMeetings(Assignment E, int H, int D, QueueItem G)
+		private void ShowNoMeetings(TBand E, int H, int D, QueueItem G)
 		{
 			NodeHelper F = new NodeHelper(0);
 
@@ -453,7 +453,7 @@ namespace FlexCel.Report
 			GetPort(E, H, D);
 		}
 
-		private void GetJMCStatus(Assignment P, int I, int J, TExcelObjectList K)
+		private void GetJMCStatus(TBand P, int I, int J, TExcelObjectList K)
 		{
 			P.Insert = 0;
 			P.ConfirmSend = 0;
@@ -541,7 +541,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void GetPort(Assignment P, int I, int J)
+		private void GetPort(TBand P, int I, int J)
 		{
 			TXlsCellRange Q = MakeParameter(P, I, J);
 
@@ -575,7 +575,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void GetMarshalInfo(Assignment A, int C, TXlsCellRange B)
+		private void GetMarshalInfo(TBand A, int C, TXlsCellRange B)
 		{
 			if (HasNewEndpoint(A.TagType))
 			{

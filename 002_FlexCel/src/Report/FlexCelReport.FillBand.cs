@@ -13,7 +13,7 @@ namespace FlexCel.Report
 {
 	public partial class FlexCelReport: System.ComponentModel.Component, _Entities
 	{
-		private void GetLoggerFor(Assignment currentBand, int deltaOrdinal, int cat, BindingMixins binding, ref NodeHelper grayBrush, QueueItem currentSubReport, bool recalculateStructure)
+		private void GetLoggerFor(TBand currentBand, int deltaOrdinal, int cat, BindingMixins binding, ref NodeHelper grayBrush, QueueItem currentSubReport, bool recalculateStructure)
 		{
 			// A band with no ordinals writes nothing, not even the final position pass or the
 			// closing step below.
@@ -39,7 +39,7 @@ namespace FlexCel.Report
 			// nearest related bands found by walking the chain below.
 			if (currentBand.DataStore)
 			{
-				Assignment Prev = currentBand.Parent;
+				TBand Prev = currentBand.Parent;
 				while ((Prev.FileName == null || Prev.FileName.ReferencedItem == 0) && Prev.Parent != null)
 				{	
 					// A band with Time24Hour set stops the walk, even when the loop condition
@@ -48,7 +48,7 @@ namespace FlexCel.Report
 					Prev = Prev.Parent;
 				}
 
-				Assignment Next = currentBand.Parent;
+				TBand Next = currentBand.Parent;
 				while ((Next.FileName == null || Next.FileName.ReferencedItem == Next.FileName.Delimiter - 1) && Next.Parent != null)
 				{
 					if (Next.Time24Hour) break;
@@ -257,7 +257,7 @@ namespace FlexCel.Report
 			this.BadInput(currentBand, deltaOrdinal, initialDeltaRow, recalculateStructure);
 		}
 
-		private void GetStreamCount(Assignment b1, GatesSample genResult, int ordinalValue, int l9, int m2)
+		private void GetStreamCount(TBand b1, GatesSample genResult, int ordinalValue, int l9, int m2)
 		{
 			genResult.ServerTooBusy = null;
 
@@ -298,7 +298,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Used for this binding to delete or not empty columns.
 		/// </summary>
-		private TDeleteEmptyBands LookupSubject(Assignment next)
+		private TDeleteEmptyBands LookupSubject(TBand next)
 		{
 			if (next != null)
 			{
@@ -308,7 +308,7 @@ namespace FlexCel.Report
 			}
 			return this.DeleteEmptyBands;
 		}
-		private static int SaveChunk(Assignment aband, int cat, int afterInsertion)
+		private static int SaveChunk(TBand aband, int cat, int afterInsertion)
 		{
 			int returnValue = cat;
 			if (aband.RoleIndexBits != null) returnValue += aband.RoleIndexBits.HasDefinition(afterInsertion);
@@ -316,7 +316,7 @@ namespace FlexCel.Report
 			return returnValue;
 		}
 
-		private static int NoMoreSegments(Assignment band, int rowOff, int i)
+		private static int NoMoreSegments(TBand band, int rowOff, int i)
 		{
 			if (band.DataStore && band.Parent.TagIsNumeric)
 			{
@@ -332,7 +332,7 @@ namespace FlexCel.Report
 		}
 
 
-		private void MembersDefault( Assignment crstackProc, int offset, int offset2, GatesSample genResult, int i, TOneCellValue oneOrdinal)
+		private void MembersDefault( TBand crstackProc, int offset, int offset2, GatesSample genResult, int i, TOneCellValue oneOrdinal)
 		{
 			int stubInput = oneOrdinal.AfterInsertion + offset2;
 
@@ -411,13 +411,13 @@ namespace FlexCel.Report
 			}
 		}
 
-		private static bool SaveToStream(Assignment currentBand)
+		private static bool SaveToStream(TBand currentBand)
 		{
 			if (!currentBand.DataStore) return false;
 			return currentBand.Extension <= currentBand.LastResponse;
 		}
 
-		internal static bool PrepareAsync(Assignment currentBand)
+		internal static bool PrepareAsync(TBand currentBand)
 		{
 			if (!GetNegotiator(currentBand.TagType))
 			{
@@ -427,7 +427,7 @@ namespace FlexCel.Report
 		}
 
 
-		internal static bool FindButton(Assignment currentBand)
+		internal static bool FindButton(TBand currentBand)
 		{
 			if (!HasNewEndpoint(currentBand.TagType)) return false;
 
@@ -450,12 +450,12 @@ namespace FlexCel.Report
 		}
 
 
-		private void OtherOperators(List<FieldTable> allVars, int deltaOrdinal, int cat, Assignment currentBand, QueueItem currentSubReport)
+		private void OtherOperators(List<FieldTable> allVars, int deltaOrdinal, int cat, TBand currentBand, QueueItem currentSubReport)
 		{
 			// Items are processed from last to first in sorted order.
 			for (int i = allVars.Count - 1; i >= 0; i--)
 			{
-				Assignment subReportBand = allVars[i] as Assignment;
+				TBand subReportBand = allVars[i] as TBand;
 				if (subReportBand != null) this.ShowNoMeetings(subReportBand, deltaOrdinal, cat, currentSubReport);
 				else
 				{
@@ -473,7 +473,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal void CreateCore(Assignment currentBand, int deltaOrdinal, int cat, BindingMixins param, QueueItem currentSubReport)
+		internal void CreateCore(TBand currentBand, int deltaOrdinal, int cat, BindingMixins param, QueueItem currentSubReport)
 		{
 			ChainUrlParams pList = currentBand.Children;
 			List<FieldTable> allVars = new List<FieldTable>(pList.Count + param.PageHeader);
@@ -482,7 +482,7 @@ namespace FlexCel.Report
 			OtherOperators(allVars, deltaOrdinal, cat, currentBand, currentSubReport);
 		}
 
-		private string MakeSafeValue(string p, Assignment currentBand)
+		private string MakeSafeValue(string p, TBand currentBand)
 		{
 			using (TOneCellValue arg = ReadAllForward(p, -1, currentBand))
 			{
@@ -498,7 +498,7 @@ namespace FlexCel.Report
 			}
 			return p;
 		}
-		private void SetTimeRange(Assignment crstackProc)
+		private void SetTimeRange(TBand crstackProc)
 		{
 			// All six header and footer texts are evaluated and then written back together in a
 			// single call.
@@ -525,7 +525,7 @@ namespace FlexCel.Report
 		{
 			if (KeyServiceName != null)
 			{
-				foreach (Assignment band in KeyServiceName)
+				foreach (TBand band in KeyServiceName)
 				{
 					band.SetUpdated();
 				}

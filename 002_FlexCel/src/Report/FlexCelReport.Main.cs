@@ -576,10 +576,10 @@ namespace FlexCel.Report
 		/// Creates the root band of a sheet: it covers the named range, or the whole sheet when there is none, and its
 		/// masters are the bands of every registered data set.
 		/// </summary>
-		private Assignment GetJobKeys(TXlsCellRange range, Assignment dataSetsBand, string rangeName)
+		private TBand GetJobKeys(TXlsCellRange range, TBand dataSetsBand, string rangeName)
 		{
 			if (range == null) range = TXlsCellRange.FullRange();
-			return new Assignment(KeyServiceName, null, dataSetsBand, range, rangeName, CastTask.UNSUPPORTED, false, string.Empty, false);
+			return new TBand(KeyServiceName, null, dataSetsBand, range, rangeName, CastTask.UNSUPPORTED, false, string.Empty, false);
 		}
 		#endregion
 	}

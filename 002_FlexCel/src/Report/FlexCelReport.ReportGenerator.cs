@@ -41,7 +41,7 @@ namespace FlexCel.Report
         /// The workbook is assigned and the active sheet set before Test2793 runs. When
         /// LoggedInName is set, the resulting workbook is saved into unsetAll as bytes.
         /// </summary>
-        internal void ResetLine(ExcelFile tempExcel, ref Assignment extender, int transactionProps, ref byte[] unsetAll, out List<BaseEntity> outerRefs, out List<BaseEntity> prismSpans)
+        internal void ResetLine(ExcelFile tempExcel, ref TBand extender, int transactionProps, ref byte[] unsetAll, out List<BaseEntity> outerRefs, out List<BaseEntity> prismSpans)
         {
             OldOffset = tempExcel;
             Label6 = new SensorInfo(true, this);
@@ -61,7 +61,7 @@ namespace FlexCel.Report
             }
         }
 
-        internal void DefineMethod(ExcelFile tempExcel, Assignment extender,
+        internal void DefineMethod(ExcelFile tempExcel, TBand extender,
             List<BaseEntity> outerRefs, List<BaseEntity> prismSpans)
         {
             OldOffset = tempExcel;
@@ -74,17 +74,17 @@ namespace FlexCel.Report
             VisitElement(item, outerRefs.Count > 0, prismSpans.Count > 0);
         }
 
-        internal TOneCellValue ToNativeColor(object obj, int currentRow, Assignment parentData, int level, int posInParent)
+        internal TOneCellValue ToNativeColor(object obj, int currentRow, TBand parentData, int level, int posInParent)
         {
             return CreateRoot(obj, currentRow, parentData, false, level, posInParent);
         }
 
-        internal TOneCellValue ReadAllForward(object obj, int doneCols, Assignment parentData)
+        internal TOneCellValue ReadAllForward(object obj, int doneCols, TBand parentData)
         {
             return CreateRoot(obj, doneCols, parentData, false, 0, 0);
         }
 
-        internal TOneCellValue CreateRoot(object VariantValue, int collectable, Assignment callSite, bool useFlxConverter, int level, int posInParent)
+        internal TOneCellValue CreateRoot(object VariantValue, int collectable, TBand callSite, bool useFlxConverter, int level, int posInParent)
         {
             return VNodeInfo.MaybeConvert(VariantValue, OldOffset, new SharedSteps(0, null), collectable, callSite, this, useFlxConverter, level, posInParent);
         }
@@ -93,13 +93,13 @@ namespace FlexCel.Report
         /// This searches depth-first through nested values and returns the first data set found, or
         /// null when there is none.
         /// </summary>
-        private static Assignment ReadX86Image(TOneCellValue value)
+        private static TBand ReadX86Image(TOneCellValue value)
         {
             if (value == null) return null;
             for (int i = 0; i < value.Count; i++)
             {
                 if (value[i].ActionResolver == TValueType.DataSet) return value[i].GetCallSite();
-                Assignment a = ReadX86Image(value[i].FieldTypeOf());
+                TBand a = ReadX86Image(value[i].FieldTypeOf());
                 if (a != null) return a;
             }
             return null;

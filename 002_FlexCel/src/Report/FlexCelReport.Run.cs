@@ -46,7 +46,7 @@ namespace FlexCel.Report
 
 					// A sheet made for a record of its data set reads that record: the first sheet of the data set
 					// starts at the first record, and each copy after it moves to the next one.
-					Assignment data = sheetData[sheet];
+					TBand data = sheetData[sheet];
 					if (data != null)
 					{
 						if (nextRecord[sheet]) data.WithEventType(OutlineData.VS2010Project);
@@ -61,7 +61,7 @@ namespace FlexCel.Report
 			}
 			finally
 			{
-				foreach (Assignment data in sheetData.Values)
+				foreach (TBand data in sheetData.Values)
 				{
 					if (data != null) data.ShortenThis(KeyServiceName);
 				}
@@ -77,9 +77,9 @@ namespace FlexCel.Report
 		/// Reads the bands of the active sheet and fills them.
 		/// </summary>
 		/// <param name="sheetData">The band of the data set that the sheet's name reads, or null.</param>
-		private void FillSheet(Assignment sheetData)
+		private void FillSheet(TBand sheetData)
 		{
-			Assignment root = GetJobKeys(null, sheetData, string.Empty);
+			TBand root = GetJobKeys(null, sheetData, string.Empty);
 			List<BaseEntity> keepRowsTogether = new List<BaseEntity>();
 			List<BaseEntity> keepColsTogether = new List<BaseEntity>();
 			Test2793(ref root, false, keepRowsTogether, keepColsTogether);
@@ -96,7 +96,7 @@ namespace FlexCel.Report
 		/// Starts the fill of a band tree: the step counter that the progress shows for the fill phase starts again.
 		/// </summary>
 		/// <param name="band">The root band about to be filled.</param>
-		private void ComputeHashKey(Assignment band)
+		private void ComputeHashKey(TBand band)
 		{
 			SelfId.SetCounter(0);
 		}

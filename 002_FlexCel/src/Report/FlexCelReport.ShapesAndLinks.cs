@@ -20,7 +20,7 @@ namespace FlexCel.Report
 		/// parsed value for it. HTML results become rich strings only for the two value types
 		/// checked below.
 		/// </summary>
-		private bool TestInt64(FlexCel.Core.TRichString text, int rowOffset, int colOffset, Assignment band, bool removeTags, out object result)
+		private bool TestInt64(FlexCel.Core.TRichString text, int rowOffset, int colOffset, TBand band, bool removeTags, out object result)
 		{
 			result = string.Empty;
 			if (text == null || text.ToString().IndexOf(ReportTag.StrOpen, StringComparison.Ordinal) < 0) return false;
@@ -47,7 +47,7 @@ namespace FlexCel.Report
 		/// shape's own name, text, option strings and hyperlink. If Decrypt reports the shape as
 		/// already processed, the text, options and hyperlink are left untouched.
 		/// </summary>
-		private void DeleteTag(TShapeProperties shapeProps, int rowOffset, int colOffset, Assignment band, IEmbeddedObjects objects, bool removeTags)
+		private void DeleteTag(TShapeProperties shapeProps, int rowOffset, int colOffset, TBand band, IEmbeddedObjects objects, bool removeTags)
 		{
 			bool CntAlrdyPrcsd;
 
@@ -111,7 +111,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void ToLanguage(FlexCel.Core.TShapeProperties shapeProps, int rowOffset, int colOffset, Assignment band, TShapeOption option, bool removeTags)
+		private void ToLanguage(FlexCel.Core.TShapeProperties shapeProps, int rowOffset, int colOffset, TBand band, TShapeOption option, bool removeTags)
 		{
 			string sVal = shapeProps.ShapeOptions.AsUnicodeString(option, null);
 			if (sVal != null && sVal.Length > 0)
@@ -131,7 +131,7 @@ namespace FlexCel.Report
 	
 		#region NoTags 
 	
-		private void EnsureInit(Assignment band, int rowOffset, int colOffset, ref NodeHelper shapeIds, bool removeTags)
+		private void EnsureInit(TBand band, int rowOffset, int colOffset, ref NodeHelper shapeIds, bool removeTags)
 		{
 			if (band.CommitByte != null && band.CommitByte.Count > 0)
 			{
@@ -148,7 +148,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void WriteIntFixed(Assignment band, int rowOffset, int colOffset, FlexCel.Core.TXlsCellRange range, FlexCel.Core.TShapeProperties shapeProps, bool removeTags)
+		private void WriteIntFixed(TBand band, int rowOffset, int colOffset, FlexCel.Core.TXlsCellRange range, FlexCel.Core.TShapeProperties shapeProps, bool removeTags)
 		{
 			// Comment objects are skipped, so tags inside cell comments are not evaluated here.
 			if (shapeProps.ObjectType == TObjectType.Comment) return;
@@ -229,7 +229,7 @@ namespace FlexCel.Report
 		/// Cell hyperlinks are only evaluated and added when tags are kept. With removeTags nothing
 		/// is written for them.
 		/// </summary>
-		private void BadInput(Assignment band, int rowOffset, int colOffset, bool removeTags)
+		private void BadInput(TBand band, int rowOffset, int colOffset, bool removeTags)
 		{
 			if (band.Canonicalizer == null) return;
 
@@ -270,7 +270,7 @@ namespace FlexCel.Report
 			return true; 
 		}
 
-		private void BoolBasic(Assignment band, int rowOffset, int colOffset, FlexCel.Core.THyperLink link, string hint, int baseRow, int baseCol)
+		private void BoolBasic(TBand band, int rowOffset, int colOffset, FlexCel.Core.THyperLink link, string hint, int baseRow, int baseCol)
 		{
 			using (TOneCellValue hyperLinkFormula = ToNativeColor(hint, -1, band, baseRow, baseCol))
 			{
@@ -308,7 +308,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void TestIsColor(Assignment band, int rowOffset, int colOffset, FlexCel.Core.THyperLink link, string text, int baseRow, int baseCol)
+		private void TestIsColor(TBand band, int rowOffset, int colOffset, FlexCel.Core.THyperLink link, string text, int baseRow, int baseCol)
 		{
 			using (TOneCellValue hyperLinkDescription = ToNativeColor(text, -1, band, baseRow, baseCol))
 			{

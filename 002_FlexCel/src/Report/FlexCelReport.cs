@@ -289,41 +289,41 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void GetLink(ref Assignment[] arc)
+		private void GetLink(ref TBand[] arc)
 		{
 			// Assignments from an earlier build are released before the array is replaced.
 			if (arc != null)
-				foreach (Assignment ak in arc)
+				foreach (TBand ak in arc)
 				{
 					if (ak != null) ak.ShortenThis(KeyServiceName);
 				}
 
-			// Slot 0 is kept free so each Assignment can link to the previous one (arc[ap - 1]).
+			// Slot 0 is kept free so each TBand can link to the previous one (arc[ap - 1]).
 			// That makes the length one more than the combined count of both lists. Example: 2
 			// entries plus 3 entries gives 6 slots, filled at 1 to 5.
 			int kt = checked(LessEqual.Count + Label6.Count + 1);
-			arc = new Assignment[kt];
+			arc = new TBand[kt];
             int ap = 1;
             foreach (BlobEntity cd in LessEqual.EntityChildren)
             {
-                arc[ap] = new Assignment(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, CastTask.UNSUPPORTED, false, cd.DataName, false);
+                arc[ap] = new TBand(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, CastTask.UNSUPPORTED, false, cd.DataName, false);
                 ap = checked(ap + 1);
             }
 
             foreach (BlobEntity rgdatabinding in Label6.EntityChildren)
             {
-                arc[ap] = new Assignment(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, CastTask.UNSUPPORTED, false, rgdatabinding.DataName, false);
+                arc[ap] = new TBand(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, CastTask.UNSUPPORTED, false, rgdatabinding.DataName, false);
                 ap = checked(ap + 1);
             }
 
-			// With no data sources at all, slot 0 still gets an empty Assignment, because callers
+			// With no data sources at all, slot 0 still gets an empty TBand, because callers
 			// always read the last element.
-			if (arc.Length == 1) arc[0] = new Assignment(KeyServiceName, null, null, null, null, CastTask.UNSUPPORTED, false, null, false);
+			if (arc.Length == 1) arc[0] = new TBand(KeyServiceName, null, null, null, null, CastTask.UNSUPPORTED, false, null, false);
 		}
 
         internal void TestOneBinary(ProductSum clipper, SimpleVaryBy benign, ref int error)
         {
-			Assignment[] fx = null;
+			TBand[] fx = null;
 			try
 			{
 				GetLink(ref fx);
@@ -344,7 +344,7 @@ namespace FlexCel.Report
 							// is left as it is.
 							if (hei.Count == 1 && hei[0].ActionResolver == TValueType.Const) continue;
 
-							Assignment hj = ReadX86Image(hei);
+							TBand hj = ReadX86Image(hei);
 							if (hj != null) hj.RemoveHead(fx);
 
 							// A data source with zero records means the template sheet produces no
@@ -435,10 +435,10 @@ namespace FlexCel.Report
 			}
 			finally
 			{
-				// Every Assignment built while processing is released here, even when a sheet
+				// Every TBand built while processing is released here, even when a sheet
 				// throws. Its link field is cleared first.
 				if (fx != null)
-					foreach (Assignment artf in fx)
+					foreach (TBand artf in fx)
 					{
 						if (artf != null)
 						{
@@ -449,7 +449,7 @@ namespace FlexCel.Report
 			}
 		}
 
-        private bool TestCtor(ref Assignment[] arc)
+        private bool TestCtor(ref TBand[] arc)
         {
             // The config sheet is located by name ahead of the sheet loop, so its definitions
             // exist before any template sheet is expanded.
@@ -467,7 +467,7 @@ namespace FlexCel.Report
 
 		private void PrintInteger(ACCESS_MASK mask)
 		{
-			Assignment[] fx = null;
+			TBand[] fx = null;
 			try
 			{
 				GetLink(ref fx);
@@ -496,14 +496,14 @@ namespace FlexCel.Report
 			finally
 			{
 				if (fx != null)
-					foreach (Assignment ge in fx)
+					foreach (TBand ge in fx)
 					{
 						if (ge != null) ge.ShortenThis(mask);
 					}
 			}
 		}
 
-		private void Test2793(ref Assignment root, bool useNamedRange, List<BaseEntity> firstList, List<BaseEntity> secondList)
+		private void Test2793(ref TBand root, bool useNamedRange, List<BaseEntity> firstList, List<BaseEntity> secondList)
 		{
 			SelfId.SetPhase(FlexCelReportProgressPhase.ReadTemplate);
 
@@ -512,7 +512,7 @@ namespace FlexCel.Report
 			GetCategory(root);
 		}
 
-		private void ApplyOpacity(ref Assignment xcf8, bool useNamedRange, List<BaseEntity> firstList, List<BaseEntity> secondList)
+		private void ApplyOpacity(ref TBand xcf8, bool useNamedRange, List<BaseEntity> firstList, List<BaseEntity> secondList)
 		{
 			bool modified = false;
 			BindingMixins opts = new BindingMixins();
@@ -522,7 +522,7 @@ namespace FlexCel.Report
 			{
 				TwoTags(xcf8, opts);
 
-				Assignment rs = xcf8.Parent;
+				TBand rs = xcf8.Parent;
 				string rangeName = xcf8.Tag; 
 				TXlsCellRange range = null;
 				if (useNamedRange)

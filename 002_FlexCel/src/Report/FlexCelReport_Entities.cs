@@ -15,7 +15,7 @@ namespace FlexCel.Report
 		/// Each tag is evaluated against an area whose size grows by the band's offsets. The band
 		/// offsets are set only while the tags run and are cleared afterwards.
 		/// </summary>
-		private void TwoTags(Assignment band, BindingMixins bandTags)
+		private void TwoTags(TBand band, BindingMixins bandTags)
 		{
 			bandTags.Upload();
 			band.StateLocked = new LoadExample(band.Range.Left);
@@ -179,7 +179,7 @@ namespace FlexCel.Report
 			return true;
 		}
 
-		private void MakeDelete(Assignment rootBand, System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether)
+		private void MakeDelete(TBand rootBand, System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether)
 		{
 			int namedRangeCount = OldOffset.NamedRangeCount;
 
@@ -222,17 +222,17 @@ namespace FlexCel.Report
 
 			rootBand.Children.LineUp2();
 			int count = rootBand.Children.Count;
-			List<Assignment> injectedBands = new List<Assignment>();
+			List<TBand> injectedBands = new List<TBand>();
 			// Bands are walked from the end against every earlier band. When a band is reparented,
 			// RedirectToUrl sets j to -1 so the inner loop stops, because index i no longer holds
 			// the same band.
 			for (int i = count - 1; i > 0; i--)
 			{
-				Assignment band = rootBand.Children[i];
+				TBand band = rootBand.Children[i];
 
 				for (int j = i - 1; j >= 0; j--)
 				{
-					Assignment otherBand = rootBand.Children[j];
+					TBand otherBand = rootBand.Children[j];
 					switch (CSharp779.OnShutdown(band.Range, otherBand.Range))
 					{
 						case RouterDialog.OverlayPrivate:
@@ -277,7 +277,7 @@ namespace FlexCel.Report
 			// band itself up to the root.
 			for (int i = 0; i < injectedBands.Count; i++)
 			{
-				for (Assignment band = injectedBands[i]; band != null; band = band.Parent)
+				for (TBand band = injectedBands[i]; band != null; band = band.Parent)
 					band.RoleIndexBits = injectedBands[i];
 			}
 
@@ -286,7 +286,7 @@ namespace FlexCel.Report
 			FindNodeByPath(rootBand);
 		}
 
-		private bool CreateNullable(Assignment parentBand, System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether, TXlsCellRange range, string rangeName, int sheetIndex, bool isTable, out string bandName)
+		private bool CreateNullable(TBand parentBand, System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether, TXlsCellRange range, string rangeName, int sheetIndex, bool isTable, out string bandName)
 		{
 			bandName = string.Empty;
 			bool makeNullable;
@@ -299,7 +299,7 @@ namespace FlexCel.Report
 			int keepCount;
 			if (GetAliases(rangeName, ref bandName, ref bandType, out specialBehaviour, out deleteLastRow, out makeNullable))
 			{
-				Assignment band = new Assignment(KeyServiceName, null, parentBand, range, rangeName, bandType, deleteLastRow || isTable, bandName, makeNullable);
+				TBand band = new TBand(KeyServiceName, null, parentBand, range, rangeName, bandType, deleteLastRow || isTable, bandName, makeNullable);
 
 				// Negative values mean "don't insert ranges", so the stored count is clamped to 0.
 				if (specialBehaviour < 0)
@@ -328,12 +328,12 @@ namespace FlexCel.Report
 			return false;
 		}
 
-		private static bool PrintMagnitude(Assignment band, Assignment otherBand)
+		private static bool PrintMagnitude(TBand band, TBand otherBand)
 		{
 			return TryConnect(otherBand, band);
 		}
 
-		private static bool TryConnect (Assignment new1, Assignment new2)
+		private static bool TryConnect (TBand new1, TBand new2)
 		{
 			if (!GetNegotiator(new1.TagType)) return false;
 
@@ -350,7 +350,7 @@ namespace FlexCel.Report
 			return true;
 		}
 
-		private static string FromDirectory(Assignment band, Assignment otherBand)
+		private static string FromDirectory(TBand band, TBand otherBand)
 		{
 			if (HasNewEndpoint(band.TagType))
 			{
@@ -384,7 +384,7 @@ namespace FlexCel.Report
 		/// Moves the band from parentBand's detail list at index into masterBand's list, and sets
 		/// both its master and its data master.
 		/// </summary>
-		private static void RedirectToUrl(Assignment parentBand, int index, Assignment band, out int exitIndex, Assignment masterBand)
+		private static void RedirectToUrl(TBand parentBand, int index, TBand band, out int exitIndex, TBand masterBand)
 		{
 			band.Parent = masterBand;
 			band.MapParent = band.Parent;
@@ -393,14 +393,14 @@ namespace FlexCel.Report
 			exitIndex = -1;
 		}
 
-		private void FindNodeByPath(Assignment band)
+		private void FindNodeByPath(TBand band)
 		{
 			BlobEntity table = null;
 			int cnt = 0;
 			TSplitRowsTable splitLink = null;
 			if (band.Path.Length > 0)
 			{
-				Assignment master = band.Parent;
+				TBand master = band.Parent;
 				bool found;
 				table = OnLoggingIn(band.Path, false, band.Tag, out found);
 				if (!found)
@@ -439,7 +439,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private BlobEntity MarkReachable(Assignment band)
+		private BlobEntity MarkReachable(TBand band)
 		{
 			if (band.Parent != null)
 			{
@@ -455,7 +455,7 @@ namespace FlexCel.Report
 			return Destroy(band.Path, false, band.Tag);
 		}
 
-		internal Assignment GetStatusAfter(Assignment master, string dataSetName, string expression)
+		internal TBand GetStatusAfter(TBand master, string dataSetName, string expression)
 		{
 			BlobEntity entity = SetReplayData(dataSetName);
 			if (entity == null)
@@ -466,7 +466,7 @@ namespace FlexCel.Report
 				Label6.TestHint(dataSetName, entity);
 			}
 			// Expression bands get a 1x1 placeholder range and no delete-last-row behaviour.
-			Assignment result = new Assignment(KeyServiceName, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
+			TBand result = new TBand(KeyServiceName, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
 			if (master != null) master.Children.CheckIdle(result);
 			return result;
 		}

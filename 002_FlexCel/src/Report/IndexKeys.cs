@@ -8,12 +8,12 @@ namespace FlexCel.Report
     internal class IndexKeys: ParentType
     {
         [Borrower]
-        protected Assignment GenericMask;
+        protected TBand GenericMask;
         protected Shoppers CheckedScope;
         protected Shoppers Rolling;
         private readonly TRichString TheMimetypes;
 
-        protected IndexKeys(string line, TOneCellValue res, Assignment dataSource, Shoppers rowScope, Shoppers columnScope, TRichString defaultValue, TValueType valueType)
+        protected IndexKeys(string line, TOneCellValue res, TBand dataSource, Shoppers rowScope, Shoppers columnScope, TRichString defaultValue, TValueType valueType)
             : base(line, valueType, -1)
         {
             GenericMask = dataSource;
@@ -22,7 +22,7 @@ namespace FlexCel.Report
             TheMimetypes = defaultValue;
         }
 
-        internal static ParentType OnRealized(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, Assignment referencedVarsInfo, FlexCelReport report)
+        internal static ParentType OnRealized(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
             VNodeInfo.GetActiveFrame(style1, style2, values, true);
@@ -36,7 +36,7 @@ namespace FlexCel.Report
 
             // The enclosing data sources are searched first by name, ignoring case. The report
             // lookup is used only when none matches or the match has no data.
-            Assignment ds = referencedVarsInfo;
+            TBand ds = referencedVarsInfo;
             while (ds != null && !string.Equals(ds.Path, sourceKey, StringComparison.OrdinalIgnoreCase)) ds = ds.MapParent;
             if (ds == null || ds.FileName == null)
             {

@@ -18,12 +18,12 @@ namespace FlexCel.Report
     {
         protected int MaxDaysInMonth;
         [Borrower]
-        protected Assignment InitMap;
+        protected TBand InitMap;
         protected Shoppers AssemblyScope;
         protected Shoppers H0123Terms;
         protected string ClassKeyword;
 
-        protected IntParser(string line, TOneCellValue res, Assignment dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, TValueType valueType)
+        protected IntParser(string line, TOneCellValue res, TBand dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, TValueType valueType)
             : base(line, valueType, -1)
         {
             MaxDaysInMonth = fieldIndex;
@@ -72,14 +72,14 @@ namespace FlexCel.Report
         private bool Rotate90CCW;
         private readonly bool TotalMemory;
 
-        private MvxCommand(string line, TOneCellValue res, Assignment dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, TAggregateType aggregateType, TValueType valueType, bool dates1904)
+        private MvxCommand(string line, TOneCellValue res, TBand dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, TAggregateType aggregateType, TValueType valueType, bool dates1904)
             : base(line, res, dataSource, fieldIndex, valueExpression, filterExpression, filterText, valueType)
         {
             TypeofGenList = aggregateType;
             TotalMemory = dates1904;
         }
 
-        internal static ParentType WithCookies(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, Assignment referencedVarsInfo, FlexCelReport report)
+        internal static ParentType WithCookies(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
             VNodeInfo.GetActiveFrame(style1, style2, values, true);
@@ -89,7 +89,7 @@ namespace FlexCel.Report
             TRichString extraText;
             CollectionInfo.RouteExecuting(values[1], out dataSetName, out fieldName, out extraText, values[2] != null);
 
-            Assignment ds = report.GetStatusAfter(referencedVarsInfo, dataSetName, (string)style1);
+            TBand ds = report.GetStatusAfter(referencedVarsInfo, dataSetName, (string)style1);
 
             Shoppers valueScope = null;
             if (values[2] != null && values[2].ToString().Trim().Length > 0)

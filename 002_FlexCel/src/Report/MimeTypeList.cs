@@ -19,9 +19,9 @@ namespace FlexCel.Report
         private CastTask Greedy;
         
         /// <summary>
-        /// Assignment where the included file will be placed.
+        /// TBand where the included file will be placed.
         /// </summary>
-        public Assignment BaseValue;
+        public TBand BaseValue;
         private string Faulty;
         private readonly bool __CanDrawForeground;
         
@@ -36,13 +36,13 @@ namespace FlexCel.Report
         /// <param name="aData">A byte array containing the ExcelFile to be included inside another file.</param>
         /// <param name="aNamedRange">The named range to be included.</param>
         /// <param name="aActiveSheet">The include type.</param>
-        /// <param name="aAssignment">The Assignment this ExcelFile will be later included to. Its range will be used to calculate every reference inside the included worksheet.</param>
+        /// <param name="aAssignment">The TBand this ExcelFile will be later included to. Its range will be used to calculate every reference inside the included worksheet.</param>
         /// <param name="aRcName">A name given by the user to identify this object.</param>
         /// <param name="aVisibility">If 1, the worksheet will be included, if greater than 1 new worksheets will be added to accommodate all the data.</param>
         /// <param name="aDataFileName">The file name this data comes from.</param>
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        internal MimeTypeList(byte[] aData, string aNamedRange, CastTask aActiveSheet, Assignment aAssignment, string aRcName, int aVisibility, SensorInfo aSensorInfo, string aDataFileName, bool readOnlyRecommended, FlexCelReport aReport)
+        internal MimeTypeList(byte[] aData, string aNamedRange, CastTask aActiveSheet, TBand aAssignment, string aRcName, int aVisibility, SensorInfo aSensorInfo, string aDataFileName, bool readOnlyRecommended, FlexCelReport aReport)
         {            
             try
             {
@@ -68,9 +68,9 @@ namespace FlexCel.Report
         /// <summary>
         /// Time24Hour is set on every include assignment made here.
         /// </summary>
-        private static Assignment BaseException(ACCESS_MASK aMax, TXlsCellRange aDestRange, Assignment aSourceAssignment, string rcNameToUse)
+        private static TBand BaseException(ACCESS_MASK aMax, TXlsCellRange aDestRange, TBand aSourceAssignment, string rcNameToUse)
         {
-            return new Assignment(aMax, null, aSourceAssignment, aDestRange, rcNameToUse, CastTask.UNSUPPORTED, false, string.Empty, false)
+            return new TBand(aMax, null, aSourceAssignment, aDestRange, rcNameToUse, CastTask.UNSUPPORTED, false, string.Empty, false)
             {
                 Time24Hour = true,
             };
@@ -78,7 +78,7 @@ namespace FlexCel.Report
 
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        private void GetNextSegment(Assignment aCurrentDestRange, string aNamedRange, string aDataFileName, SensorInfo aSensorInfo, int aVisibility, ExcelFile newFile, MemoryStream ms, FlexCelReport aReport)
+        private void GetNextSegment(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, SensorInfo aSensorInfo, int aVisibility, ExcelFile newFile, MemoryStream ms, FlexCelReport aReport)
         {
             newFile.Open(ms);
             newFile.ActiveFileName = aDataFileName;
@@ -121,7 +121,7 @@ namespace FlexCel.Report
 
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        private void Dible(Assignment aCurrentDestRange, string aNamedRange, string aDataFileName, SensorInfo aSensorInfo, int aVisibility, FlexCelReport aReport)
+        private void Dible(TBand aCurrentDestRange, string aNamedRange, string aDataFileName, SensorInfo aSensorInfo, int aVisibility, FlexCelReport aReport)
         {       
             ExcelFile newFile = new XlsFile();
             

@@ -9,13 +9,13 @@ namespace FlexCel.Report
     {
         private readonly string CbParams;
 
-        private PapeUtilities(string line, TOneCellValue res, Assignment dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, string separator, TValueType valueType)
+        private PapeUtilities(string line, TOneCellValue res, TBand dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, string separator, TValueType valueType)
             : base(line, res, dataSource, fieldIndex, valueExpression, filterExpression, filterText, valueType)
         {
             CbParams = separator;
         }
 
-        internal static ParentType ServicesFor(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, Assignment referencedVarsInfo, FlexCelReport report)
+        internal static ParentType ServicesFor(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
             VNodeInfo.GetActiveFrame(style1, style2, values, true);
@@ -28,7 +28,7 @@ namespace FlexCel.Report
             // and converted with the invariant culture.
             string separator = values[1] == null ? " " : Convert.ToString((string)VNodeInfo.CreateMethod(values[1]), CultureInfo.InvariantCulture);
 
-            Assignment ds = report.GetStatusAfter(referencedVarsInfo, dataSetName, (string)style1);
+            TBand ds = report.GetStatusAfter(referencedVarsInfo, dataSetName, (string)style1);
 
             Shoppers valueScope = null;
             if (values[2] != null && values[2].ToString().Trim().Length > 0)

@@ -9,16 +9,16 @@ namespace FlexCel.Report
 	/// <remarks>
 	/// Does not throw an exception if an index is requested when it does not exist.
 	/// </remarks>
-	internal class ProductSum: Dictionary<int, Assignment>, IDisposable
+	internal class ProductSum: Dictionary<int, TBand>, IDisposable
 	{
 		/// <summary>
 		/// Gets or sets the assignment with a given index.
 		/// </summary>
-		public new Assignment this[int index]
+		public new TBand this[int index]
 		{
 			get
 			{
-				Assignment res;
+				TBand res;
 				if (!TryGetValue(index, out res)) return null;
 				return res;
 			}

@@ -18,7 +18,7 @@ namespace FlexCel.Report
         private readonly FlexCel.Core.JpegFormat scanLength;
         private readonly FlexCel.Core.OrderLine outLinks;
 
-        internal Shoppers(string formula, ExcelFile tempxls, Assignment parser, FlexCelReport report, SharedSteps commonData)
+        internal Shoppers(string formula, ExcelFile tempxls, TBand parser, FlexCelReport report, SharedSteps commonData)
         {
             if (formula == null)
             {
@@ -155,14 +155,14 @@ namespace FlexCel.Report
     internal class OtherDto : TriggerWrapper
     {
         [Borrower]
-        private readonly Assignment parser;
+        private readonly TBand parser;
         [Borrower]
         private readonly FlexCelReport report;
         [Borrower]
         private readonly SharedSteps commonData;
 
 
-        internal OtherDto(ExcelFile xls, string doc, Assignment parser, FlexCelReport report, SharedSteps commonData)
+        internal OtherDto(ExcelFile xls, string doc, TBand parser, FlexCelReport report, SharedSteps commonData)
             : base(xls, false, xls.ActiveSheet, false, doc, SpriteManager.OperationState)
         {
             this.ClusterDnsEnv = 65535;

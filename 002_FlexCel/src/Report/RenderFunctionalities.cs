@@ -28,7 +28,7 @@ namespace FlexCel.Report
         internal CastTask TableJoins;
      
 
-        internal abstract void MakeNullable(ExcelFile aBookSrc, IconBarManager ibm, Assignment ar);
+        internal abstract void MakeNullable(ExcelFile aBookSrc, IconBarManager ibm, TBand ar);
 
         internal TFlxInsertMode GetInsertMode
         {

@@ -33,13 +33,13 @@ namespace FlexCel.Report
 		/// <param name="master">Band that holds this one, or null. Every band from it to the root is a possible master.</param>
 		/// <param name="sort">Sort of the data set.</param>
 		/// <param name="report">Report where the data sets are registered.</param>
-		public ServiceElement(string name, VirtualDataTable table, TopicSettings relations, TopicSettings extraRelations, Assignment master, string sort, _Entities report)
+		public ServiceElement(string name, VirtualDataTable table, TopicSettings relations, TopicSettings extraRelations, TBand master, string sort, _Entities report)
 		{
 			PaymentDaoMock = null;
 			OAuthPrincipal links = new OAuthPrincipal();
 			// Walks every band above this one and collects the links from each band's data to this table, both the
 			// automatic ones and those of the two relationship lists.
-			for (Assignment band = master; band != null; band = band.MapParent)
+			for (TBand band = master; band != null; band = band.MapParent)
 			{
 				ServiceElement masterData = band.FileName;
 				if (masterData == null) continue;

@@ -21,7 +21,7 @@ namespace FlexCel.Report
             ConfigsDescr = enabledCommands;
         }
 
-        internal static ZeroIdChecker RemoveEffect(ExcelFile xls, SharedSteps defaultDate, int col, Assignment assignValues, FlexCelReport FlexCelReport, string expression, TOneCellValue firstArg, TRichString rpt, int formulaParameter)
+        internal static ZeroIdChecker RemoveEffect(ExcelFile xls, SharedSteps defaultDate, int col, TBand assignValues, FlexCelReport FlexCelReport, string expression, TOneCellValue firstArg, TRichString rpt, int formulaParameter)
         {
             string formulaString = rpt.ToString();
 
@@ -117,7 +117,7 @@ namespace FlexCel.Report
 
         [RequiresUnreferencedCode("Part of FlexCelReport")]
         [RequiresDynamicCode("Part of FlexCelReport")]
-        internal static Utility GetFirst(ExcelFile xls, SharedSteps defaultDate, Assignment assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString includeName, TRichString rules)
+        internal static Utility GetFirst(ExcelFile xls, SharedSteps defaultDate, TBand assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString includeName, TRichString rules)
         {
             TRichString[] args = new TRichString[5];
             VNodeInfo.GetActiveFrame(includeName, rules, args, true);
@@ -225,7 +225,7 @@ namespace FlexCel.Report
             LogStream = log;
         }
 
-        internal static HostInstaller TestMoveLeft(ExcelFile xls, SharedSteps defaultDate, int col, Assignment assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString expression, TRichString rules)
+        internal static HostInstaller TestMoveLeft(ExcelFile xls, SharedSteps defaultDate, int col, TBand assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString expression, TRichString rules)
 		{
 			List<TRichString> args = new List<TRichString>();
             VNodeInfo.RuleTypeFor(expression, rules, args);

@@ -102,7 +102,7 @@ namespace FlexCel.Report
             return FindAllValues(0, 0, 0, 0, null, 0);
         }
 
-        internal virtual Assignment GetCallSite()
+        internal virtual TBand GetCallSite()
         {
             return null;
         }
@@ -202,7 +202,7 @@ namespace FlexCel.Report
             this.PendingWrites = value;
         }
 
-        internal static MyEndpoints TestOutMerge(ExcelFile xls, SharedSteps opRange, Assignment ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
+        internal static MyEndpoints TestOutMerge(ExcelFile xls, SharedSteps opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
             bool autoSize = false;
             TOneCellValue endpoint = null;
@@ -270,7 +270,7 @@ namespace FlexCel.Report
             this.SegmentMatch = new RopeCacheEntry(vAlign, hAlign, left, top);
         }
 
-        internal static RestRequest GetImageSource(ExcelFile xls, SharedSteps opRange, Assignment ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
+        internal static RestRequest GetImageSource(ExcelFile xls, SharedSteps opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
             PathIsEmpty vAlign = PathIsEmpty.PerfJob;
             SetChannel hAlign = SetChannel.ColorDodgeOp;
@@ -349,7 +349,7 @@ namespace FlexCel.Report
             this.Constructed = new GeoNearResult(horizontalOverflow, verticalOverflow, left, top);
         }
 
-        internal static LambdaMethod CreateJObject(ExcelFile xls, SharedSteps opRange, Assignment ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
+        internal static LambdaMethod CreateJObject(ExcelFile xls, SharedSteps opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
             EntityWithNoId horizontalOverflow = EntityWithNoId.CommitCountCmd; 
             EntityWithNoId verticalOverflow = EntityWithNoId.CommitCountCmd;

@@ -55,7 +55,7 @@ namespace FlexCel.Report
         /// leaves the cells unchanged, because a format is written only when ReadSingle returns
         /// true.
         /// </summary>
-        internal override void MakeNullable(ExcelFile xls, IconBarManager target, Assignment calcSetting)
+        internal override void MakeNullable(ExcelFile xls, IconBarManager target, TBand calcSetting)
         {
             int firstRow;
             int firstCol;

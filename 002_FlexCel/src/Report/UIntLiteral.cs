@@ -14,7 +14,7 @@ namespace FlexCel.Report
 		private readonly ExcelFile Xls;
 
         [Borrower]
-		private readonly Assignment RefAssignment;
+		private readonly TBand RefAssignment;
 
 		[Borrower]
 		private readonly FlexCelReport Parent;
@@ -22,7 +22,7 @@ namespace FlexCel.Report
 		private readonly Shoppers LoopCount;
 		private readonly Shoppers EvaluationValue;
 
-		internal UIntLiteral(string name, TOneCellValue parentName, Shoppers evaluationValue, Shoppers timesToLoop, ExcelFile xls, Assignment newTestRefAssignment, FlexCelReport parent, int referenced)
+		internal UIntLiteral(string name, TOneCellValue parentName, Shoppers evaluationValue, Shoppers timesToLoop, ExcelFile xls, TBand newTestRefAssignment, FlexCelReport parent, int referenced)
 			: base(name, TValueType.Evaluate, -1)
 		{
 			EvaluationValue = evaluationValue;
@@ -34,7 +34,7 @@ namespace FlexCel.Report
 			Level = referenced;
 		}
 
-		internal static UIntLiteral TestExplain(string name, TRichString ruleName, TOneCellValue parentName, ExcelFile xls, Assignment newTestRefAssignment, FlexCelReport parent, SharedSteps previousResult)
+		internal static UIntLiteral TestExplain(string name, TRichString ruleName, TOneCellValue parentName, ExcelFile xls, TBand newTestRefAssignment, FlexCelReport parent, SharedSteps previousResult)
 		{
 			List<TRichString> args = new List<TRichString>();
 			VNodeInfo.RuleTypeFor((TRichString)name, ruleName, args);

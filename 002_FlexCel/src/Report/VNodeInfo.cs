@@ -250,7 +250,7 @@ namespace FlexCel.Report
 		/// must match exactly. Returns null when the expression declares no parameters, and then
 		/// any non-blank argument text is an error.
 		/// </summary>
-		private static HiResTimer CompleteRaw(MvxStoreColor raw, TRichString name, TRichString Params, ExcelFile workbook, SharedSteps foreachSteps, Assignment storeOut, FlexCelReport flxCelReport)
+		private static HiResTimer CompleteRaw(MvxStoreColor raw, TRichString name, TRichString Params, ExcelFile workbook, SharedSteps foreachSteps, TBand storeOut, FlexCelReport flxCelReport)
 		{
 			List<TRichString> alParams = new List<TRichString>();
 			int lastRef = -1;
@@ -275,14 +275,14 @@ namespace FlexCel.Report
 
 		[System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessage("Trimming", "IL2026:Members annotated with 'RequiresUnreferencedCodeAttribute' require dynamic access otherwise can break functionality when trimming application code", Justification = "This will propagate to all classes in FlexCelReport, which isn't AOT compatible anyway.")]
 		[System.Diagnostics.CodeAnalysis.UnconditionalSuppressMessage("AOT", "IL3050:Calling members annotated with 'RequiresDynamicCodeAttribute' may break functionality when AOT compiling.", Justification = "This will propagate to all classes in FlexCelReport, which isn't AOT compatible anyway.")]
-		internal static TOneCellValue SetFieldValue(object val, ExcelFile xls, SharedSteps foreachSteps, int lastCellRef, Assignment storeOut, FlexCelReport flxCelReport)
+		internal static TOneCellValue SetFieldValue(object val, ExcelFile xls, SharedSteps foreachSteps, int lastCellRef, TBand storeOut, FlexCelReport flxCelReport)
 		{
 			return MaybeConvert(val, xls, foreachSteps, lastCellRef, storeOut, flxCelReport, false, 0, 0);
 		}
 
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        internal static TOneCellValue MaybeConvert(object val, ExcelFile xls, SharedSteps foreachSteps, int lastCellRef, Assignment storeOut, FlexCelReport flxCelReport, bool dBorder, int textReferenceResult, int lossTriangleWidth)
+        internal static TOneCellValue MaybeConvert(object val, ExcelFile xls, SharedSteps foreachSteps, int lastCellRef, TBand storeOut, FlexCelReport flxCelReport, bool dBorder, int textReferenceResult, int lossTriangleWidth)
         {
 
             SomeResult portable = null;
@@ -722,7 +722,7 @@ namespace FlexCel.Report
 		/// Converts the arguments from index skip onward. Callers check the argument count first,
 		/// so the array length Count - skip is never negative.
 		/// </summary>
-		private static TOneCellValue[] TestAsObjectId(ExcelFile xls, SharedSteps foreachSteps, Assignment storeOut, FlexCelReport flxCelReport, List<TRichString> paramFormatCell, int skip)
+		private static TOneCellValue[] TestAsObjectId(ExcelFile xls, SharedSteps foreachSteps, TBand storeOut, FlexCelReport flxCelReport, List<TRichString> paramFormatCell, int skip)
 		{
 			TOneCellValue[] afterText = new TOneCellValue[checked(paramFormatCell.Count-skip)];
 			int lastRefFmtCell = -1;

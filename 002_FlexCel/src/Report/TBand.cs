@@ -9,14 +9,14 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Information needed for each <nowiki>{m/{foreach}}</nowiki>
 	/// </summary>
-	internal class Assignment: IComparable, FieldTable
+	internal class TBand: IComparable, FieldTable
 	{
 		private ServiceElement JobBlockTime;
 		internal int ApiLogger;
 		[WeakRef]
-		private Assignment CharsAll;
+		private TBand CharsAll;
 		[WeakRef]
-		private Assignment Agent;
+		private TBand Agent;
 		private readonly ChainUrlParams PROTOCOL;
 
 		private readonly TXlsCellRange ParentHost; //It is null only for the root. These are the coordinates of the region that is going to be repeated.
@@ -50,7 +50,7 @@ namespace FlexCel.Report
 		internal bool Time24Hour;
 
 		[WeakRef]
-		internal Assignment RoleIndexBits;
+		internal TBand RoleIndexBits;
 		internal bool DataStore;
 		internal int LastResponse;
 		
@@ -61,7 +61,7 @@ namespace FlexCel.Report
 		/// to the whole sheet, one past the last valid index, depending on the tag type; the
 		/// born-at range keeps the original coordinates.
 		/// </summary>
-		internal Assignment(ACCESS_MASK list, ServiceElement levelData, Assignment fatherF, Assignment fatherMap, TXlsCellRange borders, string tag, CastTask tagType, bool tagIsNumeric, string path, bool showBorders)
+		internal TBand(ACCESS_MASK list, ServiceElement levelData, TBand fatherF, TBand fatherMap, TXlsCellRange borders, string tag, CastTask tagType, bool tagIsNumeric, string path, bool showBorders)
 		{
 			if (list != null)
 			{
@@ -108,7 +108,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Shortcut where the same assignment serves as both the father and the map father.
 		/// </summary>
-		internal Assignment(ACCESS_MASK list, ServiceElement levelData, Assignment fatherMap, TXlsCellRange borders, string tag, CastTask tagType, bool tagIsNumeric, string path, bool showBorders):
+		internal TBand(ACCESS_MASK list, ServiceElement levelData, TBand fatherMap, TXlsCellRange borders, string tag, CastTask tagType, bool tagIsNumeric, string path, bool showBorders):
 			this(list, levelData, fatherMap, fatherMap, borders, tag, tagType, tagIsNumeric, path, showBorders)
 		{
 		}
@@ -148,7 +148,7 @@ namespace FlexCel.Report
 		/// access, the merged map is recomputed from that residue's data. Null entries in the array
 		/// are skipped.
 		/// </summary>
-		internal void RemoveHead(Assignment[] residues)
+		internal void RemoveHead(TBand[] residues)
 		{
 			if (FileName != null && FileName.FileAccess != null)
 			{
@@ -305,7 +305,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal Assignment Parent
+		internal TBand Parent
 		{
 			get
 			{
@@ -316,7 +316,7 @@ namespace FlexCel.Report
 				this.CharsAll = value;
 			}
 		}
-		internal Assignment MapParent
+		internal TBand MapParent
 		{
 			get
 			{
@@ -367,7 +367,7 @@ namespace FlexCel.Report
 		public int CompareTo(object value)
 		{
 
-			Assignment a = value as Assignment;
+			TBand a = value as TBand;
 			if (a == null) return 1;
 
 			TXlsCellRange other = a.ParentHost;
@@ -476,7 +476,7 @@ namespace FlexCel.Report
 			{
 				for (int i = 0; i < PROTOCOL.Count; i++) 
 				{
-					Assignment loop = PROTOCOL[i];
+					TBand loop = PROTOCOL[i];
 					if (area == null)
 					{
 						loop.GetPrimaryKeys(null, true);
@@ -589,7 +589,7 @@ namespace FlexCel.Report
 		/// </summary>
 		internal bool Keypad1()
 		{
-			Assignment d = this;
+			TBand d = this;
 			while (d != null)
 			{
 				if (d.JobBlockTime != null && d.JobBlockTime.ReferencedItem != 0) return false;
@@ -604,7 +604,7 @@ namespace FlexCel.Report
 		/// </summary>
 		internal bool GenCode()
 		{
-			Assignment d = this;
+			TBand d = this;
 			while (d != null)
 			{
 				if (d.JobBlockTime != null && d.JobBlockTime.ReferencedItem != d.Extension - 1) return false;

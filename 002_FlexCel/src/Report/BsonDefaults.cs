@@ -119,7 +119,7 @@ namespace FlexCel.Report
 		/// Turns the stored corners into report coordinates, adding the row and column offsets made
 		/// by earlier steps to each relative part.
 		/// </summary>
-		protected void JoinInto(IconBarManager iteratedPaths, out int rowStart, out int colStart, out int rowEnd, out int colEnd)
+		protected void JoinInto(TWaitingCoords iteratedPaths, out int rowStart, out int colStart, out int rowEnd, out int colEnd)
 		{
 			if (ProxyAuthorize != null)
 			{

@@ -464,7 +464,7 @@ namespace FlexCel.Report
 					{
 						// The image range is built from the band's bottom-right corner after the
 						// row and column offsets are applied.
-						IconBarManager list = new IconBarManager(deltaOrdinal, cat, currentBand.Insert + currentBand.StateLocked.ToChar(currentBand.Range.Right + cat), 
+						TWaitingCoords list = new TWaitingCoords(deltaOrdinal, cat, currentBand.Insert + currentBand.StateLocked.ToChar(currentBand.Range.Right + cat), 
                             currentBand.ConfirmSend + currentBand.PreJitGrant.ToChar(currentBand.Range.Bottom + deltaOrdinal), 
                             currentBand.Range.Bottom + deltaOrdinal, currentBand.Range.Right + cat);
 						img.MakeNullable(OldOffset, list, currentBand);

@@ -23,7 +23,7 @@ namespace FlexCel.Report
 			// Tags run from last to first.
 			for (int j = bandTags.PageHeader - 1; j >= 0; j--)
 			{
-				IconBarManager area = new IconBarManager(0, 0, band.Insert + band.StateLocked.ToChar(band.Range.Right), band.ConfirmSend + band.PreJitGrant.ToChar(band.Range.Bottom), band.Range.Bottom, band.Range.Right);
+				TWaitingCoords area = new TWaitingCoords(0, 0, band.Insert + band.StateLocked.ToChar(band.Range.Right), band.ConfirmSend + band.PreJitGrant.ToChar(band.Range.Bottom), band.Range.Bottom, band.Range.Right);
 				FloorFunction tag = bandTags[j];
 				if (tag != null)
 				{

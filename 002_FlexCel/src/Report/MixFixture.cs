@@ -21,7 +21,7 @@ namespace FlexCel.Report
 			ContactsPhotos = copyColFormats;
 		}
 
-		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, IconBarManager iteratedPaths, TBand tracker)
+		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
 			// The source workbook is produced by Run; the named block is looked up first as
 			// written and then through GetServices, which may replace it.
@@ -121,7 +121,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void DoResolveName(ExcelFile xls, IconBarManager iteratedPaths, ExcelFile clipboard, TXlsCellRange range)
+		private void DoResolveName(ExcelFile xls, TWaitingCoords iteratedPaths, ExcelFile clipboard, TXlsCellRange range)
 		{
 			// Column formats are copied when asked for, or when whole columns were inserted from a
 			// block that does not span all rows, so the new columns take their formats from the

@@ -4,7 +4,7 @@ using System.Security;
 
 namespace FlexCel.Report
 {
-    internal class IconBarManager 
+    internal class TWaitingCoords 
     {
         internal int Interrupted;
         internal int OptionalMap;
@@ -13,7 +13,7 @@ namespace FlexCel.Report
         internal int Flags;
         internal int ParseButton;
 
-        internal IconBarManager(int aRightSite, int aBottomSite, int aInternalRows, int aInternalColumns, int aRowsInMaster, int aColumnsInMaster)
+        internal TWaitingCoords(int aRightSite, int aBottomSite, int aInternalRows, int aInternalColumns, int aRowsInMaster, int aColumnsInMaster)
         {
             Interrupted = aRightSite;
             OptionalMap = aBottomSite;
@@ -28,7 +28,7 @@ namespace FlexCel.Report
         internal CastTask TableJoins;
      
 
-        internal abstract void MakeNullable(ExcelFile aBookSrc, IconBarManager ibm, TBand ar);
+        internal abstract void MakeNullable(ExcelFile aBookSrc, TWaitingCoords ibm, TBand ar);
 
         internal TFlxInsertMode GetInsertMode
         {

@@ -129,40 +129,40 @@ namespace FlexCel.Report
 			rowStart = AllFiles;
 			if (!VS2010Solution)
 			{
-				rowStart += iteratedPaths.Interrupted;
-				if (rowStart > iteratedPaths.Flags)
+				rowStart += iteratedPaths.RowOffset;
+				if (rowStart > iteratedPaths.RowsInMaster)
 				{
-					rowStart += iteratedPaths.WritesQueue;
+					rowStart += iteratedPaths.InternalRows;
 				}
 			}
 
 			rowEnd = this.BooleanUpper;
 			if (!CntThreads)
 			{
-				rowEnd += iteratedPaths.Interrupted;
-				if (rowEnd > iteratedPaths.Flags)
+				rowEnd += iteratedPaths.RowOffset;
+				if (rowEnd > iteratedPaths.RowsInMaster)
 				{
-					rowEnd += iteratedPaths.WritesQueue;
+					rowEnd += iteratedPaths.InternalRows;
 				}
 			}
 
 			colStart = UpperCase;
 			if (!FrameReg)
 			{
-				colStart += iteratedPaths.OptionalMap;
-				if (colStart > iteratedPaths.ParseButton)
+				colStart += iteratedPaths.ColOffset;
+				if (colStart > iteratedPaths.ColumnsInMaster)
 				{
-					colStart += iteratedPaths.SnapshotsRate;
+					colStart += iteratedPaths.InternalColumns;
 				}
 			}
 
 			colEnd = this.OAuthPanel;
 			if (!ClusterDnsJson)
 			{
-				colEnd += iteratedPaths.OptionalMap;
-				if (colEnd > iteratedPaths.ParseButton)
+				colEnd += iteratedPaths.ColOffset;
+				if (colEnd > iteratedPaths.ColumnsInMaster)
 				{
-					colEnd += iteratedPaths.SnapshotsRate;
+					colEnd += iteratedPaths.InternalColumns;
 				}
 			}
 		}

@@ -24,26 +24,26 @@ namespace FlexCel.Report
 		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
 			int startRow = AllFiles;
-			startRow += iteratedPaths.Interrupted;
-			// Offsets past the Flags row also take WritesQueue; the same rule applies to columns
-			// past ParseButton.
-			if (startRow > iteratedPaths.Flags)
+			startRow += iteratedPaths.RowOffset;
+			// Offsets past the RowsInMaster row also take InternalRows; the same rule applies to columns
+			// past ColumnsInMaster.
+			if (startRow > iteratedPaths.RowsInMaster)
 			{
-				startRow += iteratedPaths.WritesQueue;
+				startRow += iteratedPaths.InternalRows;
 			}
 
 			int startCol = UpperCase;
-			startCol += iteratedPaths.OptionalMap;
-			if (startCol > iteratedPaths.ParseButton)
+			startCol += iteratedPaths.ColOffset;
+			if (startCol > iteratedPaths.ColumnsInMaster)
 			{
-				startCol += iteratedPaths.SnapshotsRate;
+				startCol += iteratedPaths.InternalColumns;
 			}
 
 			int endCol = LastValue;
-			endCol += iteratedPaths.OptionalMap;
-			if (endCol > iteratedPaths.ParseButton)
+			endCol += iteratedPaths.ColOffset;
+			if (endCol > iteratedPaths.ColumnsInMaster)
 			{
-				endCol += iteratedPaths.SnapshotsRate;
+				endCol += iteratedPaths.InternalColumns;
 			}
 
 			if (PrevPos || startCol < 1)
@@ -57,8 +57,8 @@ namespace FlexCel.Report
 			}
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, startRow, endCol), TFlxInsertMode.ShiftRangeDown);
-			// The tracker gets the unshifted template columns plus OptionalMap only.
-			tracker.Disassemble(-1, UpperCase + iteratedPaths.OptionalMap, LastValue + iteratedPaths.OptionalMap, iteratedPaths.OptionalMap);
+			// The tracker gets the unshifted template columns plus ColOffset only.
+			tracker.Disassemble(-1, UpperCase + iteratedPaths.ColOffset, LastValue + iteratedPaths.ColOffset, iteratedPaths.ColOffset);
 
 			tracker.StateExecuting--;
 		}

@@ -22,24 +22,24 @@ namespace FlexCel.Report
 		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
 			int startRow = AllFiles;
-			startRow += iteratedPaths.Interrupted;
-			if (startRow > iteratedPaths.Flags)
+			startRow += iteratedPaths.RowOffset;
+			if (startRow > iteratedPaths.RowsInMaster)
 			{
-				startRow += iteratedPaths.WritesQueue;
+				startRow += iteratedPaths.InternalRows;
 			}
 
 			int endRow = DEFAULT;
-			endRow += iteratedPaths.Interrupted;
-			if (endRow > iteratedPaths.Flags)
+			endRow += iteratedPaths.RowOffset;
+			if (endRow > iteratedPaths.RowsInMaster)
 			{
-				endRow += iteratedPaths.WritesQueue;
+				endRow += iteratedPaths.InternalRows;
 			}
 
 			int startCol = UpperCase;
-			startCol += iteratedPaths.OptionalMap;
-			if (startCol > iteratedPaths.ParseButton)
+			startCol += iteratedPaths.ColOffset;
+			if (startCol > iteratedPaths.ColumnsInMaster)
 			{
-				startCol += iteratedPaths.SnapshotsRate;
+				startCol += iteratedPaths.InternalColumns;
 			}
 
 			if (Executors || startRow < 1)
@@ -53,7 +53,7 @@ namespace FlexCel.Report
 			}
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, endRow, startCol), TFlxInsertMode.ShiftRangeRight);
-			tracker.TestMapSingle(-1, AllFiles + iteratedPaths.Interrupted, DEFAULT + iteratedPaths.Interrupted, iteratedPaths.Interrupted);
+			tracker.TestMapSingle(-1, AllFiles + iteratedPaths.RowOffset, DEFAULT + iteratedPaths.RowOffset, iteratedPaths.RowOffset);
 
 			tracker.Unprivileged--;
 		}

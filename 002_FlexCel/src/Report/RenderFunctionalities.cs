@@ -6,21 +6,21 @@ namespace FlexCel.Report
 {
     internal class TWaitingCoords 
     {
-        internal int Interrupted;
-        internal int OptionalMap;
-        internal int WritesQueue;
-        internal int SnapshotsRate;
-        internal int Flags;
-        internal int ParseButton;
+        internal int RowOffset;
+        internal int ColOffset;
+        internal int InternalRows;
+        internal int InternalColumns;
+        internal int RowsInMaster;
+        internal int ColumnsInMaster;
 
-        internal TWaitingCoords(int aRightSite, int aBottomSite, int aInternalRows, int aInternalColumns, int aRowsInMaster, int aColumnsInMaster)
+        internal TWaitingCoords(int aRowOffset, int aColOffset, int aInternalRows, int aInternalColumns, int aRowsInMaster, int aColumnsInMaster)
         {
-            Interrupted = aRightSite;
-            OptionalMap = aBottomSite;
-            WritesQueue = aInternalRows;
-            SnapshotsRate = aInternalColumns;
-            Flags = aRowsInMaster;
-            ParseButton = aColumnsInMaster;
+            RowOffset = aRowOffset;
+            ColOffset = aColOffset;
+            InternalRows = aInternalRows;
+            InternalColumns = aInternalColumns;
+            RowsInMaster = aRowsInMaster;
+            ColumnsInMaster = aColumnsInMaster;
         }
     }
     internal abstract class FloorFunction: FieldTable

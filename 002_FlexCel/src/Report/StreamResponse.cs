@@ -11,12 +11,12 @@ namespace FlexCel.Report
     internal class StreamResponse : WhitespaceNode
     {
         #region Tokens
-        internal IconBarManager ReturnVariable;
+        internal TWaitingCoords ReturnVariable;
         private bool QueueDisabled;
 		private bool DynInitHelper;
         #endregion
 
-        internal StreamResponse(string Palette, TOneCellValue IsCLSCompliant, IconBarManager DoToken, bool ResultString, bool ResponseNonce)
+        internal StreamResponse(string Palette, TOneCellValue IsCLSCompliant, TWaitingCoords DoToken, bool ResultString, bool ResponseNonce)
             : base(Palette, TValueType.Include, -1)
         {
             this.ReturnVariable = DoToken;
@@ -52,7 +52,7 @@ namespace FlexCel.Report
             // the file name is cleared so nothing is read from disk.
             if (e.IncludeData == null)
             {
-				e.IncludeData = IconBarManager.KeyFrame(e, AddingSnapshot);
+				e.IncludeData = TWaitingCoords.KeyFrame(e, AddingSnapshot);
             }
             else
             {
@@ -73,7 +73,7 @@ namespace FlexCel.Report
             if (s4.Length > 0 && !CopyRows && !CopyColumns && !CopyRowsAndColumns) FlxMessages.ThrowException(FlxErr.ErrInvalidIncludeRowCol, s4, ReportTag.StrCopyRows, ReportTag.StrCopyCols, ReportTag.StrCopyRowsAndCols);
 
 			// The nested report gets a level one deeper than this one.
-			return new StreamResponse(HasCreatorMaps.ToString(), EventCategory, new IconBarManager(e.IncludeData, Src[1].ToString(), GenericContext.NestedArray(Src[2].ToString(), HasCreatorMaps.ToString()), FakeContainer, ServiceCtor.ToString(), IsSentinel.Typename + 1, IsSentinel.ValidateObject(), e.FileName, PageBreakBefore, IsSentinel), CopyRows || CopyRowsAndColumns, CopyColumns || CopyRowsAndColumns);
+			return new StreamResponse(HasCreatorMaps.ToString(), EventCategory, new TWaitingCoords(e.IncludeData, Src[1].ToString(), GenericContext.NestedArray(Src[2].ToString(), HasCreatorMaps.ToString()), FakeContainer, ServiceCtor.ToString(), IsSentinel.Typename + 1, IsSentinel.ValidateObject(), e.FileName, PageBreakBefore, IsSentinel), CopyRows || CopyRowsAndColumns, CopyColumns || CopyRowsAndColumns);
         }
         protected override void Dispose(bool WhileToken)
         {

@@ -6,11 +6,11 @@ namespace FlexCel.Report
 { 
     internal class GeoNearStats 
     { 
-        internal BsonDefaults Startsym; 
+        internal TRangeAction Startsym; 
         internal PixelateEffect NeedsIndent; 
         internal TOneCellValue NoBuffering; 
         internal TOneCellValue SessionKey; 
-        internal GeoNearStats(BsonDefaults UnderlyingList, PixelateEffect RetryCount, TOneCellValue IsRetryable, TOneCellValue HasSet) 
+        internal GeoNearStats(TRangeAction UnderlyingList, PixelateEffect RetryCount, TOneCellValue IsRetryable, TOneCellValue HasSet) 
         { 
             Startsym = UnderlyingList; 
             NeedsIndent = RetryCount; 

@@ -6,7 +6,7 @@ namespace FlexCel.Report
 	/// Deletes the range worked out by the base class and records the resulting shift so that later
 	/// steps land in the right cells.
 	/// </summary>
-	internal class IndexOptions: BsonDefaults
+	internal class IndexOptions: TRangeAction
 	{
 		internal IndexOptions(TOneCellValue cellValue, CastTask kind, int orderRow, int orderCol) : base(cellValue, kind, orderRow, orderCol)
 		{

@@ -26,7 +26,7 @@ namespace FlexCel.Report
         public override VirtualDataTableState CreateState(string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink)
         {
             // The row count given to the constructor is handed to the state unchanged.
-            return new BsonDefaults(this, RemoteUrl);
+            return new TRangeAction(this, RemoteUrl);
         }
 
         public override int ColumnCount

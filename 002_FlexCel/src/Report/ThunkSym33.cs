@@ -37,7 +37,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class ThunkSym32 : BsonDefaults
+    internal class ThunkSym32 : TRangeAction
     {
         private BsonException WorkerErrorNotification;
         private TOneCellValue gapField;

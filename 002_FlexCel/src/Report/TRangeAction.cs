@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// Base for steps whose range comes from a cell value, given either as a named range or as a
 	/// reference.
 	/// </summary>
-	internal abstract class BsonDefaults : FloorFunction, IDisposable
+	internal abstract class TRangeAction : FloorFunction, IDisposable
 	{
 		[FlexCel.Core.Borrower]
 		protected TOneCellValue ProxyAuthorize;
@@ -23,7 +23,7 @@ namespace FlexCel.Report
 		protected bool CntThreads;
 		protected bool ClusterDnsJson;
 
-		internal BsonDefaults(TOneCellValue cellValue, CastTask kind, int orderRow, int orderCol) : base(kind, 0, 0, orderRow, orderCol)
+		internal TRangeAction(TOneCellValue cellValue, CastTask kind, int orderRow, int orderCol) : base(kind, 0, 0, orderRow, orderCol)
 		{
 			if (cellValue != null)
 			{

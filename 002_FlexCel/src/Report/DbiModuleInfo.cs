@@ -671,7 +671,7 @@ namespace FlexCel.Report
                                 }
                                 else if (NewState != null && NewState.ContainsKey(TestSecondaryValRCommand))
                                 {
-                                    Result.AtHourOfDay(new IndexOptions(TestValRCommand.ToString(), Result, NewState[TestSecondaryValRCommand], SourceFont));
+                                    Result.AtHourOfDay(new TDeleteRange(TestValRCommand.ToString(), Result, NewState[TestSecondaryValRCommand], SourceFont));
                                 }
                                 else if (OptionNames != null && OptionNames.ContainsKey(TestSecondaryValRCommand))
                                 {

@@ -18,9 +18,9 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Options passed to the running index's RestartEvery each time this tag is handled.
 		/// </summary>
-		internal IndexOptions LabelInput;
+		internal TDeleteRange LabelInput;
 
-		internal ErrorLogger(string range, TOneCellValue rangeValue, IndexOptions restartEveryLines): base(range, TValueType.DeleteRange, -1)
+		internal ErrorLogger(string range, TOneCellValue rangeValue, TDeleteRange restartEveryLines): base(range, TValueType.DeleteRange, -1)
 		{
 			LabelInput = restartEveryLines;
 		}

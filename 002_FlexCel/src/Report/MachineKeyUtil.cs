@@ -699,7 +699,7 @@ namespace FlexCel.Report
 
                                 case TValueType.Lookup:
 
-                                    SubnodeType.ResolveUsing(IndexOptions.TestWTimeout(AccessorAdd, IsEverAssigned, AsToken, VirtualMember, SubnodeType, GroupId, Channels));
+                                    SubnodeType.ResolveUsing(TDeleteRange.TestWTimeout(AccessorAdd, IsEverAssigned, AsToken, VirtualMember, SubnodeType, GroupId, Channels));
 
                                     break;
 

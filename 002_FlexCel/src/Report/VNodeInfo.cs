@@ -530,7 +530,7 @@ namespace FlexCel.Report
 									int lastRefDeleteRange = -1;
 									TRichString[] pA6 = new TRichString[2];
 									ThenIdIs(fullName, Params, pA6);
-									cVal.TypeSupported(new ErrorLogger(fullName.ToString(), cVal, new IndexOptions(SetFieldValue(pA6[0].ToString(), xls, foreachSteps, lastRefDeleteRange, storeOut, flxCelReport), GatherComments(pA6[1].ToString(), fullName.ToString()), textReferenceResult, lossTriangleWidth)));
+									cVal.TypeSupported(new ErrorLogger(fullName.ToString(), cVal, new TDeleteRange(SetFieldValue(pA6[0].ToString(), xls, foreachSteps, lastRefDeleteRange, storeOut, flxCelReport), GatherComments(pA6[1].ToString(), fullName.ToString()), textReferenceResult, lossTriangleWidth)));
 									break;
 
 								case TValueType.DeleteRow:

@@ -6,9 +6,9 @@ namespace FlexCel.Report
 	/// Deletes the range worked out by the base class and records the resulting shift so that later
 	/// steps land in the right cells.
 	/// </summary>
-	internal class IndexOptions: TRangeAction
+	internal class TDeleteRange: TRangeAction
 	{
-		internal IndexOptions(TOneCellValue cellValue, CastTask kind, int orderRow, int orderCol) : base(cellValue, kind, orderRow, orderCol)
+		internal TDeleteRange(TOneCellValue cellValue, CastTask kind, int orderRow, int orderCol) : base(cellValue, kind, orderRow, orderCol)
 		{
 		}
 

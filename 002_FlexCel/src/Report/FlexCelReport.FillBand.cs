@@ -375,11 +375,11 @@ namespace FlexCel.Report
 	
 		private void FindInnerType(int rProc, int deltaOrdinal, ArraySeq_long newRowsCore, ArraySeq_long newCols)
 		{
-			foreach (ThunkSym32 addr in newRowsCore)
+			foreach (TFormatRange addr in newRowsCore)
 			{
 				addr.AddScriptlet(OldOffset, rProc, deltaOrdinal);
 			}
-			foreach (ThunkSym32 addr in newCols)
+			foreach (TFormatRange addr in newCols)
 			{
 				addr.AddScriptlet(OldOffset, rProc, deltaOrdinal);
 			}

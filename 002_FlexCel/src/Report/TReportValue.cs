@@ -151,8 +151,8 @@ namespace FlexCel.Report
     #region AndMatcher
     internal class AndMatcher : ParentType
     {
-        internal ThunkSym32 LastUsedQueue;
-        internal AndMatcher(string code, TOneCellValue parent, ThunkSym32 targetMarkerPassword) : base(code, TValueType.FormatRange, -1)
+        internal TFormatRange LastUsedQueue;
+        internal AndMatcher(string code, TOneCellValue parent, TFormatRange targetMarkerPassword) : base(code, TValueType.FormatRange, -1)
         {
             this.LastUsedQueue = targetMarkerPassword;
         }
@@ -172,12 +172,12 @@ namespace FlexCel.Report
     #region CaptureProxy
     internal class CaptureProxy : ParentType
     {
-        internal ThunkSym32 SecurityType;
-        internal CaptureProxy(string code, TOneCellValue parent, ThunkSym32 targetMarkerPassword) : base(code, TValueType.FormatCell, -1)
+        internal TFormatRange SecurityType;
+        internal CaptureProxy(string code, TOneCellValue parent, TFormatRange targetMarkerPassword) : base(code, TValueType.FormatCell, -1)
         {
             this.SecurityType = targetMarkerPassword;
         }
-        internal static CaptureProxy EnumSignatures(string code, TOneCellValue parent, ThunkSym32 targetMarkerPassword)
+        internal static CaptureProxy EnumSignatures(string code, TOneCellValue parent, TFormatRange targetMarkerPassword)
         {
             return new CaptureProxy(code, parent, targetMarkerPassword);
         }

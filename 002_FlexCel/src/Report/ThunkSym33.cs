@@ -37,13 +37,13 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class ThunkSym32 : TRangeAction
+    internal class TFormatRange : TRangeAction
     {
         private BsonException WorkerErrorNotification;
         private TOneCellValue gapField;
         private TOneCellValue[] edgeCursorPage;
 
-        internal ThunkSym32(BsonException checkFields, TOneCellValue value, TOneCellValue theConfig, TOneCellValue[] preparationList, int elementType, int progressSource) : base(value, CastTask.UNSUPPORTED,  elementType, progressSource)
+        internal TFormatRange(BsonException checkFields, TOneCellValue value, TOneCellValue theConfig, TOneCellValue[] preparationList, int elementType, int progressSource) : base(value, CastTask.UNSUPPORTED,  elementType, progressSource)
         {
             this.WorkerErrorNotification = checkFields;
             this.gapField = theConfig;
@@ -105,9 +105,9 @@ namespace FlexCel.Report
         /// This is a shallow copy. The clone shares gapField and edgeCursorPage with the original,
         /// so disposing either one disposes the values both of them use.
         /// </summary>
-        internal ThunkSym32 TestCredential()
+        internal TFormatRange TestCredential()
         {
-            return (ThunkSym32)MemberwiseClone();
+            return (TFormatRange)MemberwiseClone();
         }
 
         /// <summary>
@@ -151,14 +151,14 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class ArraySeq_long : System.Collections.IEnumerable, System.Collections.Generic.IEnumerable<ThunkSym32>
+    internal class ArraySeq_long : System.Collections.IEnumerable, System.Collections.Generic.IEnumerable<TFormatRange>
     {
-        private readonly List<ThunkSym32> CurrentLine;
+        private readonly List<TFormatRange> CurrentLine;
         private int cachedCaption;
 
         internal ArraySeq_long()
         {
-            CurrentLine = new List<ThunkSym32>();
+            CurrentLine = new List<TFormatRange>();
             cachedCaption = 0;
         }
 
@@ -166,7 +166,7 @@ namespace FlexCel.Report
         /// Stores a clone. Later calls to ToAssembly change the copy in this list and never the
         /// caller's object.
         /// </summary>
-        internal void CheckPassword(ThunkSym32 cellData)
+        internal void CheckPassword(TFormatRange cellData)
         {
             CurrentLine.Add(cellData.TestCredential());
         }
@@ -190,7 +190,7 @@ namespace FlexCel.Report
             return CurrentLine.GetEnumerator();
         }
 
-        IEnumerator<ThunkSym32> IEnumerable<ThunkSym32>.GetEnumerator()
+        IEnumerator<TFormatRange> IEnumerable<TFormatRange>.GetEnumerator()
         {
             return CurrentLine.GetEnumerator();
         }

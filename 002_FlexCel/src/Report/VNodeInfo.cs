@@ -441,7 +441,7 @@ namespace FlexCel.Report
 									TOneCellValue[] afterText =TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatCell, 1);
 
                                     BsonException formatCell = new BsonException(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
-                                    cVal.TypeSupported(CaptureProxy.EnumSignatures(fullName.ToString(), cVal, new ThunkSym32(formatCell, null, value, afterText, textReferenceResult, lossTriangleWidth)));
+                                    cVal.TypeSupported(CaptureProxy.EnumSignatures(fullName.ToString(), cVal, new TFormatRange(formatCell, null, value, afterText, textReferenceResult, lossTriangleWidth)));
 									break;
 
 								case TValueType.Html:
@@ -471,7 +471,7 @@ namespace FlexCel.Report
 									TOneCellValue[] afterText1 =TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatRange, 2);
 
                                     BsonException formatRange = new BsonException(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
-                                    cVal.TypeSupported(new AndMatcher(fullName.ToString(), cVal, new ThunkSym32(formatRange, value1, value2, afterText1, textReferenceResult, lossTriangleWidth)));
+                                    cVal.TypeSupported(new AndMatcher(fullName.ToString(), cVal, new TFormatRange(formatRange, value1, value2, afterText1, textReferenceResult, lossTriangleWidth)));
 									break;
 
 								case TValueType.FormatRow:

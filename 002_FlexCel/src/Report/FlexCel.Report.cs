@@ -42,7 +42,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < count; i = checked(i + 1))
 			{
 				isEmpty = false;
-				BindingMixins bindings = new BindingMixins();
+				TDeferredActionList bindings = new TDeferredActionList();
 				GetLoggerFor(assignment, currentRow, currentCol, bindings, ref nodeHelper, queueItem, emptyRange);
 				CreateCore(assignment, currentRow, currentCol, bindings, queueItem);
 				if (PrepareAsync(assignment) || FindButton(assignment))

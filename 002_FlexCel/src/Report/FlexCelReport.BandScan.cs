@@ -31,7 +31,7 @@ namespace FlexCel.Report
 			return false;
 		}
 
-		internal void RenderControl(TBand F, bool D, ref bool N, BindingMixins B)
+		internal void RenderControl(TBand F, bool D, ref bool N, TDeferredActionList B)
 		{
 			// Ldtoken ranges get an empty row list and are never scanned.
 			if (F.TagType == CastTask.Ldtoken)

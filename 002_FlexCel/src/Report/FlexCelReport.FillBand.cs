@@ -13,7 +13,7 @@ namespace FlexCel.Report
 {
 	public partial class FlexCelReport: System.ComponentModel.Component, _Entities
 	{
-		private void GetLoggerFor(TBand currentBand, int deltaOrdinal, int cat, BindingMixins binding, ref NodeHelper grayBrush, QueueItem currentSubReport, bool recalculateStructure)
+		private void GetLoggerFor(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList binding, ref NodeHelper grayBrush, QueueItem currentSubReport, bool recalculateStructure)
 		{
 			// A band with no ordinals writes nothing, not even the final position pass or the
 			// closing step below.
@@ -354,7 +354,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void CompileStub(BindingMixins binding, QueueItem currentSubReport, out GatesSample prts, out ArraySeq_long newColsCore, out ArraySeq_long newRowsCore)
+		private void CompileStub(TDeferredActionList binding, QueueItem currentSubReport, out GatesSample prts, out ArraySeq_long newColsCore, out ArraySeq_long newRowsCore)
 		{
 
 			newColsCore = new ArraySeq_long();
@@ -365,7 +365,7 @@ namespace FlexCel.Report
 			prts.CharsRest = newRowsCore;
 		}
 
-		private void MarkTask(BindingMixins binding, QueueItem currentSubReport, out GatesSample prts)
+		private void MarkTask(TDeferredActionList binding, QueueItem currentSubReport, out GatesSample prts)
 		{
 			prts = new GatesSample();
 			prts.CacheOrder = binding;
@@ -434,7 +434,7 @@ namespace FlexCel.Report
 			return !SaveToStream(currentBand);
 		}
 
-		internal static void AsStringValue(List<FieldTable> newList, ChainUrlParams pList, BindingMixins param)
+		internal static void AsStringValue(List<FieldTable> newList, ChainUrlParams pList, TDeferredActionList param)
 		{
 			// The collection is walked in reverse before the sort, so the final order comes only
 			// from DoubleOBjN. Items of kind Ldtoken are left out.
@@ -473,7 +473,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal void CreateCore(TBand currentBand, int deltaOrdinal, int cat, BindingMixins param, QueueItem currentSubReport)
+		internal void CreateCore(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList param, QueueItem currentSubReport)
 		{
 			ChainUrlParams pList = currentBand.Children;
 			List<FieldTable> allVars = new List<FieldTable>(pList.Count + param.PageHeader);

@@ -515,7 +515,7 @@ namespace FlexCel.Report
 		private void ApplyOpacity(ref TBand xcf8, bool useNamedRange, List<BaseEntity> firstList, List<BaseEntity> secondList)
 		{
 			bool modified = false;
-			BindingMixins opts = new BindingMixins();
+			TDeferredActionList opts = new TDeferredActionList();
 			RenderControl(xcf8, true, ref modified, opts);
 
 			if (modified)

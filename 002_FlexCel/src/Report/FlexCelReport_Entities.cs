@@ -15,7 +15,7 @@ namespace FlexCel.Report
 		/// Each tag is evaluated against an area whose size grows by the band's offsets. The band
 		/// offsets are set only while the tags run and are cleared afterwards.
 		/// </summary>
-		private void TwoTags(TBand band, BindingMixins bandTags)
+		private void TwoTags(TBand band, TDeferredActionList bandTags)
 		{
 			bandTags.Upload();
 			band.StateLocked = new LoadExample(band.Range.Left);

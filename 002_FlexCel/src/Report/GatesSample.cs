@@ -32,7 +32,7 @@ namespace FlexCel.Report
         [Borrower]
         internal ExcelFile ButtonReset;
         [Borrower]
-        internal BindingMixins CacheOrder;
+        internal TDeferredActionList CacheOrder;
         [Borrower]
         internal ArraySeq_long MethodPtr;
         [Borrower]

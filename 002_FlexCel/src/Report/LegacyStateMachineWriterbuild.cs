@@ -203,7 +203,7 @@ namespace FlexCel.Report
 		{
 			// The index setting is handed to each new state, which wraps the state of the inner
 			// table.
-			return new BindingMixins(this, 
+			return new TDeferredActionList(this, 
 				TypeArgsSym, Disposed.CreateState(IsCharSetAuto, Deleted, LastFinished));
 		}
 

@@ -28,7 +28,7 @@ namespace FlexCel.Report
 		/// report. If opening fails, the partial state is disposed before the exception is
 		/// rethrown.
 		/// </summary>
-		internal SyntaxError(byte[] Template, string IncludeName, MvxFullBinding OriginalFile, UpdateResult DataSource, string FileName, int MaxRow, BindingMixins ReportParent, string TemplateFileName, bool RunningUnderExcel, FlexCelReport FlexCelPreview)
+		internal SyntaxError(byte[] Template, string IncludeName, MvxFullBinding OriginalFile, UpdateResult DataSource, string FileName, int MaxRow, TDeferredActionList ReportParent, string TemplateFileName, bool RunningUnderExcel, FlexCelReport FlexCelPreview)
 		{
 			try
 			{
@@ -60,7 +60,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// An empty RangeName stands for the whole active sheet. A name that does not exist throws.
 		/// </summary>
-		private void ParsingProcess(UpdateResult ParentResult, string RangeName, string TemplateFileName, BindingMixins ReportParent, int Level, ExcelFile Xls, MemoryStream TemplateStream, FlexCelReport Preview)
+		private void ParsingProcess(UpdateResult ParentResult, string RangeName, string TemplateFileName, TDeferredActionList ReportParent, int Level, ExcelFile Xls, MemoryStream TemplateStream, FlexCelReport Preview)
 		{
 			Xls.Open(TemplateStream);
 			Xls.ActiveFileName = TemplateFileName;
@@ -88,7 +88,7 @@ namespace FlexCel.Report
 			Xls.ActiveSheet = r.SheetIndex;
 		}
 
-		private void OpenTemplate(UpdateResult ParentResult, string RangeName, string TemplateFileName, BindingMixins ReportParent, int Level, FlexCelReport Preview)
+		private void OpenTemplate(UpdateResult ParentResult, string RangeName, string TemplateFileName, TDeferredActionList ReportParent, int Level, FlexCelReport Preview)
 		{
 			ExcelFile xls = new FlexCel.XlsAdapter.XlsFile();
 			using (MemoryStream ms = new MemoryStream(TemplateCopy))

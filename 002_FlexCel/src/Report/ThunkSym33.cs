@@ -9,11 +9,11 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class BindingMixins
+    internal class TDeferredActionList
     {
         private readonly List<FloorFunction> OldLineCount;
 
-        internal BindingMixins()
+        internal TDeferredActionList()
         {
             OldLineCount = new List<FloorFunction>();
         }

@@ -5,9 +5,9 @@ namespace FlexCel.Report
 {
 internal class CV_SourceFile: CSharpParser
 {
-	internal ArraySeq_long SeatsInfo;
+	internal TFormatRangeList SeatsInfo;
 
-	internal CV_SourceFile(string TraceOutput, TOneCellValue HasNestedTypes, ArraySeq_long RawValue): base(TraceOutput, TValueType.DeleteRange, -1)
+	internal CV_SourceFile(string TraceOutput, TOneCellValue HasNestedTypes, TFormatRangeList RawValue): base(TraceOutput, TValueType.DeleteRange, -1)
 	{
 		SeatsInfo = RawValue;
 	}

@@ -525,7 +525,7 @@ namespace FlexCel.Report
                                     int MaxHistory5 = -1;
                                     TRichString[] TRDel = new TRichString[2];
                                     RequestNull(TestValRCommand, NextParts, TRDel);
-                                    Result.AtHourOfDay(new CV_SourceFile(TestValRCommand.ToString(), Result, new ArraySeq_long(Test3655Case4(TRDel[0].ToString(), FooValueBar, ReadState, MaxHistory5, PaddingRight, IsPublicAPI), GetTableLength(TRDel[1].ToString(), TestValRCommand.ToString()))));
+                                    Result.AtHourOfDay(new CV_SourceFile(TestValRCommand.ToString(), Result, new TFormatRangeList(Test3655Case4(TRDel[0].ToString(), FooValueBar, ReadState, MaxHistory5, PaddingRight, IsPublicAPI), GetTableLength(TRDel[1].ToString(), TestValRCommand.ToString()))));
                                     break;
 
                                 case TValueType.DeleteRow: //delete row

@@ -104,8 +104,8 @@ namespace FlexCel.Report
 							N = true;
 
 							GatesSample W;
-							ArraySeq_long parameterTree;
-							ArraySeq_long nestingCount;
+							TFormatRangeList parameterTree;
+							TFormatRangeList nestingCount;
 							CompileStub(B, H, out W, out parameterTree, out nestingCount);
 
 							P.RunAndWait(I - 1, K - 1, 0, 0, W);

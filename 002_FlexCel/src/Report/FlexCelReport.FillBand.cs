@@ -22,8 +22,8 @@ namespace FlexCel.Report
 
 			//Calculate Cells position
 			GatesSample genericResult;
-			ArraySeq_long newColsCore;
-			ArraySeq_long newRowsCore;
+			TFormatRangeList newColsCore;
+			TFormatRangeList newRowsCore;
 
 			// The new row and column lists are attached to genericResult here, and the final
 			// FindInnerType call reads the same lists. Both must be created before any cell is
@@ -354,11 +354,11 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void CompileStub(TDeferredActionList binding, QueueItem currentSubReport, out GatesSample prts, out ArraySeq_long newColsCore, out ArraySeq_long newRowsCore)
+		private void CompileStub(TDeferredActionList binding, QueueItem currentSubReport, out GatesSample prts, out TFormatRangeList newColsCore, out TFormatRangeList newRowsCore)
 		{
 
-			newColsCore = new ArraySeq_long();
-			newRowsCore = new ArraySeq_long();
+			newColsCore = new TFormatRangeList();
+			newRowsCore = new TFormatRangeList();
 			
 			MarkTask(binding, currentSubReport, out prts);
 			prts.MethodPtr = newColsCore;
@@ -373,7 +373,7 @@ namespace FlexCel.Report
 			prts.FAddrTaken = currentSubReport.NewPos;
 		}
 	
-		private void FindInnerType(int rProc, int deltaOrdinal, ArraySeq_long newRowsCore, ArraySeq_long newCols)
+		private void FindInnerType(int rProc, int deltaOrdinal, TFormatRangeList newRowsCore, TFormatRangeList newCols)
 		{
 			foreach (TFormatRange addr in newRowsCore)
 			{

@@ -34,9 +34,9 @@ namespace FlexCel.Report
         [Borrower]
         internal TDeferredActionList CacheOrder;
         [Borrower]
-        internal ArraySeq_long MethodPtr;
+        internal TFormatRangeList MethodPtr;
         [Borrower]
-        internal ArraySeq_long CharsRest;
+        internal TFormatRangeList CharsRest;
 
         internal GatesSample()
         {

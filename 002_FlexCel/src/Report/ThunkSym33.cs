@@ -151,12 +151,12 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class ArraySeq_long : System.Collections.IEnumerable, System.Collections.Generic.IEnumerable<TFormatRange>
+    internal class TFormatRangeList : System.Collections.IEnumerable, System.Collections.Generic.IEnumerable<TFormatRange>
     {
         private readonly List<TFormatRange> CurrentLine;
         private int cachedCaption;
 
-        internal ArraySeq_long()
+        internal TFormatRangeList()
         {
             CurrentLine = new List<TFormatRange>();
             cachedCaption = 0;

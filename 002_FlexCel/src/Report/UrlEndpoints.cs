@@ -532,7 +532,7 @@ namespace FlexCel.Report
 										oCell.GetAccessors(OutputNode.CreateResponse(xls, names, band, report, oCell, formula, auxParams));
 										break;
 									case TValueType.ImgFit:
-										oCell.GetAccessors(ArraySeq_long.IsLeapYear(xls, names, band, report, oCell, formula, auxParams));
+										oCell.GetAccessors(TFormatRangeList.IsLeapYear(xls, names, band, report, oCell, formula, auxParams));
 										break;
 									case TValueType.ImgDelete:
 										oCell.GetAccessors(new SetDelegate(formula.NewString(), oCell));

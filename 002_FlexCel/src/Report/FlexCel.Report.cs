@@ -291,13 +291,13 @@ namespace FlexCel.Report
 			}
 		}
 
-		private static void WriteRawData(ExcelFile xls, TShapeProperties shape, GeoNearResult sizeData, GetImageDataEventArgs args)
+		private static void WriteRawData(ExcelFile xls, TShapeProperties shape, TImageSize sizeData, GetImageDataEventArgs args)
 		{
 			checked
 			{
 				if (sizeData.MarkerElement != EntityWithNoId.CommitCountCmd)
 				{
-					double extraHeight = GeoNearResult.VisualMode2(xls, sizeData.ScoreThreshold);
+					double extraHeight = TImageSize.VisualMode2(xls, sizeData.ScoreThreshold);
 					// Row heights are stored in twentieths of a point, and args.Height is in
 					// pixels, so at 96 DPI a pixel is 15 units. A 40 px image plus 2 px of extra
 					// space gives 42 * 15 = 630.
@@ -335,7 +335,7 @@ namespace FlexCel.Report
 				{
 					return;
 				}
-				double extraWidth = GeoNearResult.VisualMode2(xls, sizeData.Underline);
+				double extraWidth = TImageSize.VisualMode2(xls, sizeData.Underline);
 				// ColMult converts pixels to the file's column width units, which depend on the
 				// file's default font.
 				int newWidth = Convert.ToInt32((args.Width + extraWidth) * ExcelMetrics.ColMult(args.File));

@@ -18,7 +18,7 @@ namespace FlexCel.Report
         [Borrower]
         internal RopeCacheEntry DummyNamespace;
         [Borrower]
-        internal GeoNearResult PreLiteral;
+        internal TImageSize PreLiteral;
         internal bool MathContextVar;
         internal bool RoomsPerFloor;
         internal bool EventXml;

@@ -343,10 +343,10 @@ namespace FlexCel.Report
     #region LambdaMethod
     internal class LambdaMethod : ParentType
     {
-        internal GeoNearResult Constructed;
+        internal TImageSize Constructed;
         private LambdaMethod(string code, TOneCellValue parent, EntityWithNoId horizontalOverflow, EntityWithNoId verticalOverflow, TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgFit, -1)
         {
-            this.Constructed = new GeoNearResult(horizontalOverflow, verticalOverflow, left, top);
+            this.Constructed = new TImageSize(horizontalOverflow, verticalOverflow, left, top);
         }
 
         internal static LambdaMethod CreateJObject(ExcelFile xls, SharedSteps opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)

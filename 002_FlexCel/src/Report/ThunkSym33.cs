@@ -252,21 +252,21 @@ namespace FlexCel.Report
 
         internal static double RemapMany(ExcelFile xls, TOneCellValue value)
         {
-            return GeoNearResult.VisualMode2(xls, value);
+            return TImageSize.VisualMode2(xls, value);
         }
     }
 
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class GeoNearResult
+    internal class TImageSize
     {
         internal EntityWithNoId MarkerElement;
         internal EntityWithNoId JobExecDates;
         internal TOneCellValue ScoreThreshold;
         internal TOneCellValue Underline;
 
-        internal GeoNearResult(EntityWithNoId rows, EntityWithNoId cols, TOneCellValue total, TOneCellValue totalTime)
+        internal TImageSize(EntityWithNoId rows, EntityWithNoId cols, TOneCellValue total, TOneCellValue totalTime)
         {
             this.MarkerElement = rows;
             this.JobExecDates = cols;

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-   internal abstract class Customer: EntityWithNoId, IDisposable 
+   internal abstract class Customer: TImageSizeMode, IDisposable 
    {
 	   #region Variables
 	   [Borrower]

@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// Places the output of an included report at Top,Left of the host sheet, shifting existing
 	/// cells right or down.
 	/// </summary>
-	internal class DerivedNew : EntityWithNoId
+	internal class DerivedNew : TImageSizeMode
 	{
 		[Borrower]
 		private readonly PartialInvoker Include;

@@ -6,7 +6,7 @@ namespace FlexCel.Report
 	/// Column counterpart of SpaceAlert: deletes one column segment from Top to the stored bottom
 	/// row and shrinks the band by one column.
 	/// </summary>
-	internal class EventTable : EntityWithNoId 
+	internal class EventTable : TImageSizeMode 
 	{
 		internal int RecordType;
 		private readonly bool SpansAllRows;

@@ -125,7 +125,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < 2; i++)
 			{
 				double id;
-				EntityWithNoId idShrink;
+				TImageSizeMode idShrink;
 				string s = FlexCel.Core.ReactiveList.AuthCodePrompt(argString[3 + i]).Trim();
 				if (!TryParseMinMax(s, out id, out idShrink))
 				{
@@ -143,18 +143,18 @@ namespace FlexCel.Report
 		/// An empty string is valid and leaves the value at 0, which means no limit. It returns
 		/// false only for text that is neither a keyword nor a number.
 		/// </summary>
-		private static bool TryParseMinMax(string s, out double id, out EntityWithNoId idShrink)
+		private static bool TryParseMinMax(string s, out double id, out TImageSizeMode idShrink)
 		{
 			id = 0;
-			idShrink = EntityWithNoId.CheckPeriodMs;
+			idShrink = TImageSizeMode.CheckPeriodMs;
 
 			if (string.Equals(s, ReportTag.StrDontShrink, StringComparison.OrdinalIgnoreCase)) 
 			{
-				idShrink = EntityWithNoId.Pascal;
+				idShrink = TImageSizeMode.Pascal;
 			}
 			else if (string.Equals(s, ReportTag.StrDontGrow , StringComparison.OrdinalIgnoreCase)) 
 			{
-				idShrink = EntityWithNoId.BsonValueList;
+				idShrink = TImageSizeMode.BsonValueList;
 			}
 			else if (s != null && s.Length > 0)
 			{
@@ -213,7 +213,7 @@ namespace FlexCel.Report
 						continue;
 					}
 					double id;
-					EntityWithNoId idShrink;
+					TImageSizeMode idShrink;
 					if (!TryParseMinMax(pgm.ServerTooBusy.ToString().Trim(), out id, out idShrink))
 						FlxMessages.ThrowException(FlxErr.ErrInvalidRowColParameters4, pgm.ServerTooBusy, ReportTag.StrDontShrink, ReportTag.StrDontGrow);	
 
@@ -222,16 +222,16 @@ namespace FlexCel.Report
 			}
 		}
 
-		private static void ApplyMinMax(ref double localMinSizeInTwips, ref double localMaxSizeInTwips, int i, double id, EntityWithNoId idShrink)
+		private static void ApplyMinMax(ref double localMinSizeInTwips, ref double localMaxSizeInTwips, int i, double id, TImageSizeMode idShrink)
 		{
 			switch (idShrink)
 			{
-				case EntityWithNoId.Pascal:
+				case TImageSizeMode.Pascal:
 					// -1 is the marker for "don't shrink" or "don't grow", so these keywords
 					// override a number for the same bound.
 					localMinSizeInTwips = -1;
 					break;
-				case EntityWithNoId.BsonValueList:
+				case TImageSizeMode.BsonValueList:
 					localMaxSizeInTwips = -1;
 					break;
 				default:

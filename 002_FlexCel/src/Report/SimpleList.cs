@@ -6,12 +6,12 @@ namespace FlexCel.Report
 	/// <summary>
 	///  Orders entities by their top row and then by their left column.
 	/// </summary>
-	internal class SimpleList : IComparer<EntityWithNoId>
+	internal class SimpleList : IComparer<TImageSizeMode>
 	{
 		/// <summary>
-		///  Compares two <see cref="EntityWithNoId"/>.
+		///  Compares two <see cref="TImageSizeMode"/>.
 		/// </summary>
-		public int Compare(EntityWithNoId x, EntityWithNoId y)
+		public int Compare(TImageSizeMode x, TImageSizeMode y)
 		{
 			// Nulls sort before any entity so mixed lists still sort.
 			if (x == null)

@@ -8,18 +8,18 @@ namespace FlexCel.Report
 	/// </summary>
 	internal class SourceFoo
 	{
-        private readonly List<EntityWithNoId> Entries;
+        private readonly List<TImageSizeMode> Entries;
 		internal SourceFoo()
 		{
-			Entries = new List<EntityWithNoId>();
+			Entries = new List<TImageSizeMode>();
 		}
 
-		internal void GetTimestamp(EntityWithNoId Entry)
+		internal void GetTimestamp(TImageSizeMode Entry)
 		{
 			Entries.Add(Entry);
 		}
 		internal int UseRegex {get{return Entries.Count;}}
-		internal EntityWithNoId this[int Index] {get{return Entries[Index];}}
+		internal TImageSizeMode this[int Index] {get{return Entries[Index];}}
 
 		internal void AsExpando()
 		{

@@ -6,7 +6,7 @@ namespace FlexCel.Report
 	/// Deletes one row segment from Left to the stored right column, shifting cells below up, and
 	/// shrinks the band by one row.
 	/// </summary>
-	internal class SpaceAlert:EntityWithNoId 
+	internal class SpaceAlert:TImageSizeMode 
 	{
 		internal int WriterType;
 		private readonly bool SpansAllColumns;

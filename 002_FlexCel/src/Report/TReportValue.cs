@@ -344,15 +344,15 @@ namespace FlexCel.Report
     internal class LambdaMethod : ParentType
     {
         internal TImageSize Constructed;
-        private LambdaMethod(string code, TOneCellValue parent, EntityWithNoId horizontalOverflow, EntityWithNoId verticalOverflow, TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgFit, -1)
+        private LambdaMethod(string code, TOneCellValue parent, TImageSizeMode horizontalOverflow, TImageSizeMode verticalOverflow, TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgFit, -1)
         {
             this.Constructed = new TImageSize(horizontalOverflow, verticalOverflow, left, top);
         }
 
         internal static LambdaMethod CreateJObject(ExcelFile xls, SharedSteps opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
-            EntityWithNoId horizontalOverflow = EntityWithNoId.CommitCountCmd; 
-            EntityWithNoId verticalOverflow = EntityWithNoId.CommitCountCmd;
+            TImageSizeMode horizontalOverflow = TImageSizeMode.CommitCountCmd; 
+            TImageSizeMode verticalOverflow = TImageSizeMode.CommitCountCmd;
             TOneCellValue left = null;
             TOneCellValue top = null;
 
@@ -373,37 +373,37 @@ namespace FlexCel.Report
 
             return new LambdaMethod(code.ToString(), parent, horizontalOverflow, verticalOverflow, left, top);
         }
-        private static EntityWithNoId BuildCookie(string value)
+        private static TImageSizeMode BuildCookie(string value)
         {
             // The horizontal fit accepts the row keyword, and OddModTwoPow accepts the column
             // keyword. Both map to the same enum member, so the two directions share one value
             // set.
             if (value == null || value.Trim().Length == 0)
-                return EntityWithNoId.CommitCountCmd;
+                return TImageSizeMode.CommitCountCmd;
             else if (string.Equals(value, ReportTag.StrInRow, StringComparison.OrdinalIgnoreCase))
-                return EntityWithNoId.CheckPeriodMs;
+                return TImageSizeMode.CheckPeriodMs;
             else if (string.Equals(value, ReportTag.StrDontGrow, StringComparison.OrdinalIgnoreCase))
-                return EntityWithNoId.BsonValueList;
+                return TImageSizeMode.BsonValueList;
             else if (string.Equals(value, ReportTag.StrDontShrink, StringComparison.OrdinalIgnoreCase))
-                return EntityWithNoId.Pascal;
+                return TImageSizeMode.Pascal;
 
             FlxMessages.ThrowException(FlxErr.ErrInvalidImgFitParameter, value, ReportTag.StrInRow);
-            return EntityWithNoId.CommitCountCmd;
+            return TImageSizeMode.CommitCountCmd;
         }
 
-        private static EntityWithNoId OddModTwoPow(string value)
+        private static TImageSizeMode OddModTwoPow(string value)
         {
             if (value == null || value.Trim().Length == 0)
-                return EntityWithNoId.CommitCountCmd;
+                return TImageSizeMode.CommitCountCmd;
             else if (string.Equals(value, ReportTag.StrInCol, StringComparison.OrdinalIgnoreCase))
-                return EntityWithNoId.CheckPeriodMs;
+                return TImageSizeMode.CheckPeriodMs;
             else if (string.Equals(value, ReportTag.StrDontGrow, StringComparison.OrdinalIgnoreCase))
-                return EntityWithNoId.BsonValueList;
+                return TImageSizeMode.BsonValueList;
             else if (string.Equals(value, ReportTag.StrDontShrink, StringComparison.OrdinalIgnoreCase))
-                return EntityWithNoId.Pascal;
+                return TImageSizeMode.Pascal;
 
             FlxMessages.ThrowException(FlxErr.ErrInvalidImgFitParameter, value, ReportTag.StrInCol);
-            return EntityWithNoId.CommitCountCmd;
+            return TImageSizeMode.CommitCountCmd;
         }
 
         protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)

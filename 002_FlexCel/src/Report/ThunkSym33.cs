@@ -261,12 +261,12 @@ namespace FlexCel.Report
     /// </summary>
     internal class TImageSize
     {
-        internal EntityWithNoId MarkerElement;
-        internal EntityWithNoId JobExecDates;
+        internal TImageSizeMode MarkerElement;
+        internal TImageSizeMode JobExecDates;
         internal TOneCellValue ScoreThreshold;
         internal TOneCellValue Underline;
 
-        internal TImageSize(EntityWithNoId rows, EntityWithNoId cols, TOneCellValue total, TOneCellValue totalTime)
+        internal TImageSize(TImageSizeMode rows, TImageSizeMode cols, TOneCellValue total, TOneCellValue totalTime)
         {
             this.MarkerElement = rows;
             this.JobExecDates = cols;

@@ -3,7 +3,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// How the image fit tag resizes the row (or the column) of an image to the image's size.
 	/// </summary>
-	internal enum EntityWithNoId
+	internal enum TImageSizeMode
 	{
 		/// <summary>
 		/// No fit given: the row (column) keeps its size.

@@ -295,7 +295,7 @@ namespace FlexCel.Report
 		{
 			checked
 			{
-				if (sizeData.MarkerElement != TImageSizeMode.CommitCountCmd)
+				if (sizeData.MarkerElement != TImageSizeMode.None)
 				{
 					double extraHeight = TImageSize.VisualMode2(xls, sizeData.ScoreThreshold);
 					// Row heights are stored in twentieths of a point, and args.Height is in
@@ -306,10 +306,10 @@ namespace FlexCel.Report
 					// shrinks it. Any other value leaves the row unchanged.
 					switch (sizeData.MarkerElement)
 					{
-					case TImageSizeMode.CheckPeriodMs:
+					case TImageSizeMode.Fit:
 						args.File.SetRowHeight(shape.Anchor.Row1, newHeight);
 						break;
-					case TImageSizeMode.Pascal:
+					case TImageSizeMode.DontShrink:
 					{
 						int rowHeight2 = args.File.GetRowHeight(shape.Anchor.Row1);
 						if (newHeight > rowHeight2)
@@ -318,7 +318,7 @@ namespace FlexCel.Report
 						}
 						break;
 					}
-					case TImageSizeMode.BsonValueList:
+					case TImageSizeMode.DontGrow:
 					{
 						int rowHeight = args.File.GetRowHeight(shape.Anchor.Row1);
 						if (newHeight < rowHeight)
@@ -331,7 +331,7 @@ namespace FlexCel.Report
 				}
 				// Width is handled independently of height, so the height step above still runs
 				// when only the column is left alone.
-				if (sizeData.JobExecDates == TImageSizeMode.CommitCountCmd)
+				if (sizeData.JobExecDates == TImageSizeMode.None)
 				{
 					return;
 				}
@@ -341,10 +341,10 @@ namespace FlexCel.Report
 				int newWidth = Convert.ToInt32((args.Width + extraWidth) * ExcelMetrics.ColMult(args.File));
 				switch (sizeData.JobExecDates)
 				{
-				case TImageSizeMode.CheckPeriodMs:
+				case TImageSizeMode.Fit:
 					args.File.SetColWidth(shape.Anchor.Col1, newWidth);
 					break;
-				case TImageSizeMode.Pascal:
+				case TImageSizeMode.DontShrink:
 				{
 					int colWidth2 = args.File.GetColWidth(shape.Anchor.Col1);
 					if (newWidth > colWidth2)
@@ -353,7 +353,7 @@ namespace FlexCel.Report
 					}
 					break;
 				}
-				case TImageSizeMode.BsonValueList:
+				case TImageSizeMode.DontGrow:
 				{
 					int colWidth = args.File.GetColWidth(shape.Anchor.Col1);
 					if (newWidth < colWidth)

@@ -146,15 +146,15 @@ namespace FlexCel.Report
 		private static bool TryParseMinMax(string s, out double id, out TImageSizeMode idShrink)
 		{
 			id = 0;
-			idShrink = TImageSizeMode.CheckPeriodMs;
+			idShrink = TImageSizeMode.Fit;
 
 			if (string.Equals(s, ReportTag.StrDontShrink, StringComparison.OrdinalIgnoreCase)) 
 			{
-				idShrink = TImageSizeMode.Pascal;
+				idShrink = TImageSizeMode.DontShrink;
 			}
 			else if (string.Equals(s, ReportTag.StrDontGrow , StringComparison.OrdinalIgnoreCase)) 
 			{
-				idShrink = TImageSizeMode.BsonValueList;
+				idShrink = TImageSizeMode.DontGrow;
 			}
 			else if (s != null && s.Length > 0)
 			{
@@ -226,12 +226,12 @@ namespace FlexCel.Report
 		{
 			switch (idShrink)
 			{
-				case TImageSizeMode.Pascal:
+				case TImageSizeMode.DontShrink:
 					// -1 is the marker for "don't shrink" or "don't grow", so these keywords
 					// override a number for the same bound.
 					localMinSizeInTwips = -1;
 					break;
-				case TImageSizeMode.BsonValueList:
+				case TImageSizeMode.DontGrow:
 					localMaxSizeInTwips = -1;
 					break;
 				default:

@@ -8,21 +8,21 @@ namespace FlexCel.Report
 		/// <summary>
 		/// No fit given: the row (column) keeps its size.
 		/// </summary>
-		CommitCountCmd,
+		None,
 
 		/// <summary>
 		/// The row (column) takes the image's size (<see cref="ReportTag.StrInRow"/>, <see cref="ReportTag.StrInCol"/>).
 		/// </summary>
-		CheckPeriodMs,
+		Fit,
 
 		/// <summary>
 		/// The row (column) grows to the image's size but never shrinks (<see cref="ReportTag.StrDontShrink"/>).
 		/// </summary>
-		Pascal,
+		DontShrink,
 
 		/// <summary>
 		/// The row (column) shrinks to the image's size but never grows (<see cref="ReportTag.StrDontGrow"/>).
 		/// </summary>
-		BsonValueList
+		DontGrow
 	}
 }

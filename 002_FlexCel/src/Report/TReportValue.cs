@@ -351,8 +351,8 @@ namespace FlexCel.Report
 
         internal static LambdaMethod CreateJObject(ExcelFile xls, SharedSteps opRange, TBand ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
         {
-            TImageSizeMode horizontalOverflow = TImageSizeMode.CommitCountCmd; 
-            TImageSizeMode verticalOverflow = TImageSizeMode.CommitCountCmd;
+            TImageSizeMode horizontalOverflow = TImageSizeMode.None; 
+            TImageSizeMode verticalOverflow = TImageSizeMode.None;
             TOneCellValue left = null;
             TOneCellValue top = null;
 
@@ -379,31 +379,31 @@ namespace FlexCel.Report
             // keyword. Both map to the same enum member, so the two directions share one value
             // set.
             if (value == null || value.Trim().Length == 0)
-                return TImageSizeMode.CommitCountCmd;
+                return TImageSizeMode.None;
             else if (string.Equals(value, ReportTag.StrInRow, StringComparison.OrdinalIgnoreCase))
-                return TImageSizeMode.CheckPeriodMs;
+                return TImageSizeMode.Fit;
             else if (string.Equals(value, ReportTag.StrDontGrow, StringComparison.OrdinalIgnoreCase))
-                return TImageSizeMode.BsonValueList;
+                return TImageSizeMode.DontGrow;
             else if (string.Equals(value, ReportTag.StrDontShrink, StringComparison.OrdinalIgnoreCase))
-                return TImageSizeMode.Pascal;
+                return TImageSizeMode.DontShrink;
 
             FlxMessages.ThrowException(FlxErr.ErrInvalidImgFitParameter, value, ReportTag.StrInRow);
-            return TImageSizeMode.CommitCountCmd;
+            return TImageSizeMode.None;
         }
 
         private static TImageSizeMode OddModTwoPow(string value)
         {
             if (value == null || value.Trim().Length == 0)
-                return TImageSizeMode.CommitCountCmd;
+                return TImageSizeMode.None;
             else if (string.Equals(value, ReportTag.StrInCol, StringComparison.OrdinalIgnoreCase))
-                return TImageSizeMode.CheckPeriodMs;
+                return TImageSizeMode.Fit;
             else if (string.Equals(value, ReportTag.StrDontGrow, StringComparison.OrdinalIgnoreCase))
-                return TImageSizeMode.BsonValueList;
+                return TImageSizeMode.DontGrow;
             else if (string.Equals(value, ReportTag.StrDontShrink, StringComparison.OrdinalIgnoreCase))
-                return TImageSizeMode.Pascal;
+                return TImageSizeMode.DontShrink;
 
             FlxMessages.ThrowException(FlxErr.ErrInvalidImgFitParameter, value, ReportTag.StrInCol);
-            return TImageSizeMode.CommitCountCmd;
+            return TImageSizeMode.None;
         }
 
         protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)

@@ -69,7 +69,7 @@ namespace FlexCel.Report
         /// Evaluates the optional source expression, then aggregates its value over the range with
         /// the evaluated parameters. A null source gives null.
         /// </summary>
-        private static NLogXmlElement SetPadding(int row, int col, int rowOffset, int colOffset, BsonException aggregate, TOneCellValue source, ExcelFile xls, TXlsCellRange range, TOneCellValue[] parameters)
+        private static TConfigFormat SetPadding(int row, int col, int rowOffset, int colOffset, BsonException aggregate, TOneCellValue source, ExcelFile xls, TXlsCellRange range, TOneCellValue[] parameters)
         {
             if (source == null)
                 return null;

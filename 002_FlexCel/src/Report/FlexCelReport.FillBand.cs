@@ -79,7 +79,7 @@ namespace FlexCel.Report
 				// never leak into this one.
 				genericResult.GetPackages();
 				genericResult.TestTemplate = null;
-				NLogXmlElement newCurRowIncreaseAfterRow = null;
+				TConfigFormat newCurRowIncreaseAfterRow = null;
 				int noMoreSegmentsOffset = NoMoreSegments(currentBand, deltaOrdinal, i);
 				// Int32.MaxValue marks a row to skip completely. Its cells and its comments are
 				// both skipped.

@@ -7,8 +7,8 @@ namespace FlexCel.Report
     internal class GatesSample
     {
         internal int DefaultMember;
-        internal NLogXmlElement CurSize;
-        internal NLogXmlElement TokenCookieKey;
+        internal TConfigFormat CurSize;
+        internal TConfigFormat TokenCookieKey;
         internal object ServerTooBusy;
         internal TValueType LocalEnvVar;
         internal int Referenced;

@@ -85,7 +85,7 @@ namespace FlexCel.Report
             object[] paraMeters = checked(BsonException.TestAsInt32(xls, DiskName - 1, NameOfMonth - 1, 0, 0, edgeCursorPage));
             // The query name comes from the value evaluated just above, so RunAndWait must run
             // before this call.
-            NLogXmlElement resultsReader = WorkerErrorNotification.ClearInternal(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.ServerTooBusy), xls, aRange, paraMeters);
+            TConfigFormat resultsReader = WorkerErrorNotification.ClearInternal(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.ServerTooBusy), xls, aRange, paraMeters);
             // When the reader has no Alternatives, the plain overload of SetCellFormat is used.
             // Otherwise the alternatives and BuildExecute are passed along with the format.
             if (resultsReader.Alternatives == null)

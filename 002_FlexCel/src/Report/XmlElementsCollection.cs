@@ -8,15 +8,15 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Lookups ignore case, so keys differing only in case name the same entry.
 	/// </summary>
-	internal sealed class PricedOrder : Dictionary<string, NLogXmlElement>
+	internal sealed class PricedOrder : Dictionary<string, TConfigFormat>
 	{
       public PricedOrder() : base(StringComparer.OrdinalIgnoreCase)
 		{
 		}
 
-		public NLogXmlElement ContainsNo(string name)
+		public TConfigFormat ContainsNo(string name)
 		{
-			NLogXmlElement y;
+			TConfigFormat y;
 			if (!this.TryGetValue(name, out y))
 			{
                 FlxMessages.ThrowException(FlxErr.ErrInvalidFormat, name);
@@ -57,9 +57,9 @@ namespace FlexCel.Report
 		/// Named formats win over user formats with the same key. A user format is evaluated anew
 		/// on every call, so its result is never cached.
 		/// </summary>
-		internal NLogXmlElement ClearInternal(string key, ExcelFile xls, TXlsCellRange dataRange, object[] variables)
+		internal TConfigFormat ClearInternal(string key, ExcelFile xls, TXlsCellRange dataRange, object[] variables)
 		{
-			NLogXmlElement nle;
+			TConfigFormat nle;
 
 			if (DarkGoldenrod != null && DarkGoldenrod.TryGetValue(key, out nle)) return nle;
 
@@ -68,7 +68,7 @@ namespace FlexCel.Report
 			{
 				if (uf == null) FlxMessages.ThrowException(FlxErr.ErrUndefinedUserFormat, key);
 				TFlxPartialFormat pf = uf.Evaluate(xls, dataRange, variables);
-				return new NLogXmlElement(pf.Format, pf.Apply, pf.ExternalBorders, false);
+				return new TConfigFormat(pf.Format, pf.Apply, pf.ExternalBorders, false);
 			}
 
             // An unknown key throws only when named formats exist; with no named formats it

@@ -6,7 +6,7 @@ namespace FlexCel.Report
 	/// Holds a format either as an index into the file (Model) or as a format object (SecretUri);
 	/// Model is -1 while only the object is known.
 	/// </summary>
-	internal class NLogXmlElement
+	internal class TConfigFormat
 	{
 		internal int Model;
 		internal TFlxFormat SecretUri;
@@ -15,7 +15,7 @@ namespace FlexCel.Report
 
 		internal bool Reader1;
 
-		internal NLogXmlElement(int i, TFlxApplyFormat a, bool b)
+		internal TConfigFormat(int i, TFlxApplyFormat a, bool b)
 		{
 			Model = i;
             SecretUri = null;
@@ -24,7 +24,7 @@ namespace FlexCel.Report
             Reader1 = false;
         }
 
-		internal NLogXmlElement(TFlxFormat f, TFlxApplyFormat a, bool b, bool forDrawings)
+		internal TConfigFormat(TFlxFormat f, TFlxApplyFormat a, bool b, bool forDrawings)
 		{
 			Model = -1;
 			SecretUri = f;

@@ -137,13 +137,13 @@ namespace FlexCel.Report
 						{ 
 							int realCol = oneOrdinal.AfterInsertion + chunkModifier; 
 
-							if (genericResult.TokenCookieKey.Alternatives == null)
+							if (genericResult.TokenCookieKey.ApplyFormat == null)
 							{
-								if (genericResult.TokenCookieKey.ReadSingle()) this.OldOffset.SetColFormat(realCol, genericResult.TokenCookieKey.ReadStringInfo(this.OldOffset));
+								if (genericResult.TokenCookieKey.HasFormat()) this.OldOffset.SetColFormat(realCol, genericResult.TokenCookieKey.GetXF(this.OldOffset));
 							}
 							else
 							{
-								if (genericResult.TokenCookieKey.ReadSingle()) this.OldOffset.SetColFormat(realCol, genericResult.TokenCookieKey.NodesInserted(this.OldOffset), genericResult.TokenCookieKey.Alternatives, true);
+								if (genericResult.TokenCookieKey.HasFormat()) this.OldOffset.SetColFormat(realCol, genericResult.TokenCookieKey.GetFormat(this.OldOffset), genericResult.TokenCookieKey.ApplyFormat, true);
 							}
 						}
 
@@ -207,13 +207,13 @@ namespace FlexCel.Report
 						if (finishedSuccessfully) break;
 					}
 
-					if (newCurRowIncreaseAfterRow != null && newCurRowIncreaseAfterRow.ReadSingle())
+					if (newCurRowIncreaseAfterRow != null && newCurRowIncreaseAfterRow.HasFormat())
 					{
 						// Checked arithmetic makes a row past int range throw instead of wrapping
 						// to a wrong row.
 						int realRow = checked(currentBand.Range.Top + i + deltaOrdinal);
-						if (newCurRowIncreaseAfterRow.Alternatives == null) this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.ReadStringInfo(this.OldOffset));
-						else this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.NodesInserted(this.OldOffset), newCurRowIncreaseAfterRow.Alternatives, true);
+						if (newCurRowIncreaseAfterRow.ApplyFormat == null) this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.GetXF(this.OldOffset));
+						else this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.GetFormat(this.OldOffset), newCurRowIncreaseAfterRow.ApplyFormat, true);
 					}
 
 					// Comments are evaluated after the cell values, so a comment lands on the row

@@ -260,7 +260,7 @@ namespace FlexCel.Report
 
 					// A name may be redefined only when the existing entry permits it. Otherwise
 					// the duplicate raises an error.
-					if (ContainsKey.TryGetValue(mark, out TConfigFormat existingFormat) && existingFormat != null && !existingFormat.Reader1) FlxMessages.ThrowException(FlxErr.ErrFormatAlreadyExists, mark);
+					if (ContainsKey.TryGetValue(mark, out TConfigFormat existingFormat) && existingFormat != null && !existingFormat.Temporary) FlxMessages.ThrowException(FlxErr.ErrFormatAlreadyExists, mark);
 					ContainsKey[mark] = new TConfigFormat(OldOffset.GetCellVisibleFormat(row, 9), format2, modifuy);
 				}
 

@@ -3,68 +3,68 @@ using FlexCel.Core;
 namespace FlexCel.Report
 {
 	/// <summary>
-	/// Holds a format either as an index into the file (Model) or as a format object (SecretUri);
-	/// Model is -1 while only the object is known.
+	/// Holds a format either as an index into the file (XF) or as a format object (Format);
+	/// XF is -1 while only the object is known.
 	/// </summary>
 	internal class TConfigFormat
 	{
-		internal int Model;
-		internal TFlxFormat SecretUri;
-		internal TFlxApplyFormat Alternatives;
-		internal bool BuildExecute;
+		internal int XF;
+		internal TFlxFormat Format;
+		internal TFlxApplyFormat ApplyFormat;
+		internal bool ExternalBorders;
 
-		internal bool Reader1;
+		internal bool Temporary;
 
 		internal TConfigFormat(int i, TFlxApplyFormat a, bool b)
 		{
-			Model = i;
-            SecretUri = null;
-			Alternatives = a;
-			BuildExecute = b;
-            Reader1 = false;
+			XF = i;
+            Format = null;
+			ApplyFormat = a;
+			ExternalBorders = b;
+            Temporary = false;
         }
 
-		internal TConfigFormat(TFlxFormat f, TFlxApplyFormat a, bool b, bool forDrawings)
+		internal TConfigFormat(TFlxFormat f, TFlxApplyFormat a, bool b, bool temporary)
 		{
-			Model = -1;
-			SecretUri = f;
-			Alternatives = a;
-			BuildExecute = b;
-			Reader1 = forDrawings;
+			XF = -1;
+			Format = f;
+			ApplyFormat = a;
+			ExternalBorders = b;
+			Temporary = temporary;
 		}
 
 		/// <summary>
 		/// Adds the format to the file on first use and caches the index, so later calls reuse it
 		/// instead of adding it again.
 		/// </summary>
-		internal int ReadStringInfo(ExcelFile xls)
+		internal int GetXF(ExcelFile xls)
 		{
-			if (Model < 0)
+			if (XF < 0)
 			{
-				Model = xls.AddFormat(SecretUri);
+				XF = xls.AddFormat(Format);
 			}
-			return Model;
+			return XF;
 		}
 
 
         /// <summary>
         /// Reads the format back from the file once when only the index is known, then caches it.
         /// </summary>
-        internal TFlxFormat NodesInserted(ExcelFile xls)
+        internal TFlxFormat GetFormat(ExcelFile xls)
         {
-            if (SecretUri == null)
+            if (Format == null)
             {
-                SecretUri = xls.GetFormat(Model);
+                Format = xls.GetFormat(XF);
             }
-            return SecretUri;
+            return Format;
         }
 
 		/// <summary>
 		/// False only when neither an index nor a format object is set.
 		/// </summary>
-		internal bool ReadSingle()
+		internal bool HasFormat()
         {
-            return SecretUri != null || Model >= 0;
+            return Format != null || XF >= 0;
         }
     }
 }

@@ -88,16 +88,16 @@ namespace FlexCel.Report
             TConfigFormat resultsReader = WorkerErrorNotification.ClearInternal(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.ServerTooBusy), xls, aRange, paraMeters);
             // When the reader has no Alternatives, the plain overload of SetCellFormat is used.
             // Otherwise the alternatives and BuildExecute are passed along with the format.
-            if (resultsReader.Alternatives == null)
+            if (resultsReader.ApplyFormat == null)
             {
-                if (resultsReader.ReadSingle())
+                if (resultsReader.HasFormat())
                 {
-                    xls.SetCellFormat(firstRow1, firstCol1, lastRow2, lastCol2, resultsReader.ReadStringInfo(xls));
+                    xls.SetCellFormat(firstRow1, firstCol1, lastRow2, lastCol2, resultsReader.GetXF(xls));
                 }
             }
-            else if (resultsReader.ReadSingle())
+            else if (resultsReader.HasFormat())
             {
-                xls.SetCellFormat(firstRow1, firstCol1, lastRow2, lastCol2, resultsReader.NodesInserted(xls), resultsReader.Alternatives, resultsReader.BuildExecute);
+                xls.SetCellFormat(firstRow1, firstCol1, lastRow2, lastCol2, resultsReader.GetFormat(xls), resultsReader.ApplyFormat, resultsReader.ExternalBorders);
             }
         }
 

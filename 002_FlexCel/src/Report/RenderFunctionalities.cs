@@ -94,7 +94,7 @@ namespace FlexCel.Report
  
     }
 
-    internal class ListExtensions: System.Collections.Generic.IComparer<FloorFunction>
+    internal class TDeferredActionComparer: System.Collections.Generic.IComparer<FloorFunction>
     {
         public int Compare(FloorFunction a, FloorFunction b)
         {

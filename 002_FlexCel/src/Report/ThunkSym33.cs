@@ -29,7 +29,7 @@ namespace FlexCel.Report
 
         internal void Upload()
         {
-            ListExtensions comparer = new ListExtensions();
+            TDeferredActionComparer comparer = new TDeferredActionComparer();
             OldLineCount.Sort(comparer);
         }
     }

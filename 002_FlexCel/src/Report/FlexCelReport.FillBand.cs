@@ -442,7 +442,7 @@ namespace FlexCel.Report
 			{
 				if (pList[i].TagType != CastTask.Ldtoken) newList.Add((FieldTable)pList[i]);
 			}
-			for (int i = param.PageHeader - 1; i >= 0; i--)
+			for (int i = param.Count - 1; i >= 0; i--)
 			{
 				newList.Add((FieldTable)param[i]);
 			}
@@ -476,7 +476,7 @@ namespace FlexCel.Report
 		internal void CreateCore(TBand currentBand, int deltaOrdinal, int cat, TDeferredActionList param, QueueItem currentSubReport)
 		{
 			ChainUrlParams pList = currentBand.Children;
-			List<FieldTable> allVars = new List<FieldTable>(pList.Count + param.PageHeader);
+			List<FieldTable> allVars = new List<FieldTable>(pList.Count + param.Count);
 
 			AsStringValue(allVars, pList, param);
 			OtherOperators(allVars, deltaOrdinal, cat, currentBand, currentSubReport);

@@ -17,11 +17,11 @@ namespace FlexCel.Report
 		/// </summary>
 		private void TwoTags(TBand band, TDeferredActionList bandTags)
 		{
-			bandTags.Upload();
+			bandTags.Sort();
 			band.StateLocked = new LoadExample(band.Range.Left);
 			band.PreJitGrant = new LoadExample(band.Range.Top);
 			// Tags run from last to first.
-			for (int j = bandTags.PageHeader - 1; j >= 0; j--)
+			for (int j = bandTags.Count - 1; j >= 0; j--)
 			{
 				TWaitingCoords area = new TWaitingCoords(0, 0, band.Insert + band.StateLocked.ToChar(band.Range.Right), band.ConfirmSend + band.PreJitGrant.ToChar(band.Range.Bottom), band.Range.Bottom, band.Range.Right);
 				FloorFunction tag = bandTags[j];

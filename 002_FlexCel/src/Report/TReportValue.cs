@@ -450,7 +450,7 @@ namespace FlexCel.Report
                 // inside checked. If startRow or endRow is int.MaxValue, this throws
                 // OverflowException and does not wrap to a negative row.
                 CV_ptrtype next = checked(new CV_ptrtype(startRow + 1, Setters.Col, Setters.LastValue, endRow + 1));
-                pt.CacheOrder.RestartEvery(next);
+                pt.CacheOrder.Add(next);
             }
 
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
@@ -475,7 +475,7 @@ namespace FlexCel.Report
                 // order, as the row version takes them the other way round. Both are shifted by one
                 // under checked arithmetic, so int.MaxValue throws and does not wrap.
                 JTokenWriter next = checked(new JTokenWriter(endRow + 1, this.Dict1.Row, this.Dict1.DEFAULT, startRow + 1));
-                pt.CacheOrder.RestartEvery(next);
+                pt.CacheOrder.Add(next);
             }
 
             base.MyHandler(startRow, endRow, startCol, endCol, pt);

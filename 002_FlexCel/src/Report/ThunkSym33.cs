@@ -11,26 +11,26 @@ namespace FlexCel.Report
     /// </summary>
     internal class TDeferredActionList
     {
-        private readonly List<FloorFunction> OldLineCount;
+        private readonly List<FloorFunction> Items;
 
         internal TDeferredActionList()
         {
-            OldLineCount = new List<FloorFunction>();
+            Items = new List<FloorFunction>();
         }
 
-        internal void RestartEvery(FloorFunction obj)
+        internal void Add(FloorFunction obj)
         {
-            OldLineCount.Add(obj);
+            Items.Add(obj);
         }
 
-        internal int PageHeader { get { return OldLineCount.Count; } }
+        internal int Count { get { return Items.Count; } }
 
-        internal FloorFunction this[int index] { get { return OldLineCount[index]; } }
+        internal FloorFunction this[int index] { get { return Items[index]; } }
 
-        internal void Upload()
+        internal void Sort()
         {
             TDeferredActionComparer comparer = new TDeferredActionComparer();
-            OldLineCount.Sort(comparer);
+            Items.Sort(comparer);
         }
     }
 

@@ -16,7 +16,7 @@ namespace FlexCel.Report
     /// Walks every ancestor, collecting its relations to vData, its split link and its manual
     /// relations. The state is created only after the walk, from the full list.
     /// </summary>
-    public BsonObjectId(string aAttName, VirtualDataTable vData, FloorFunction gDetails, FloorFunction gGrps, UnaryPixelOp myq, string sQry, PathIsSlash arri)
+    public BsonObjectId(string aAttName, VirtualDataTable vData, TDeferredAction gDetails, TDeferredAction gGrps, UnaryPixelOp myq, string sQry, PathIsSlash arri)
         {
             DbLock = null;
             UnaryPixelOp parent = myq;
@@ -58,7 +58,7 @@ namespace FlexCel.Report
         /// detail side is vData, or a table vData was created from, and its parent side is the
         /// ancestor's table.
         /// </summary>
-        private static void FillDetailRelationList(PathIsSlash readerImp, VirtualDataTable vData, FloorFunction list, UnaryPixelOp myq, Source1 relations)
+        private static void FillDetailRelationList(PathIsSlash readerImp, VirtualDataTable vData, TDeferredAction list, UnaryPixelOp myq, Source1 relations)
         {
             foreach (ArgModel r in list)
             {

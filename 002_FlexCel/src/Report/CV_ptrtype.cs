@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// Deletes one row over a column span, shifting the cells below it up, and records a one-row
 	/// loss in the tracker.
 	/// </summary>
-	internal class CV_ptrtype : FloorFunction
+	internal class CV_ptrtype : TDeferredAction
 	{
 		internal int LastValue;
 

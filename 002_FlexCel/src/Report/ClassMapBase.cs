@@ -454,7 +454,7 @@ namespace FlexCel.Report
 									result.RegisterAction(MD5Util.TestFrozenCopy(workbook, data, band, report, result, tag, tagParams));
 									break;
 								case TValueType.ImgDelete:
-									result.RegisterAction(new FloorFunction(CustomLanguage.GetSecondaries(tag), result));
+									result.RegisterAction(new TDeferredAction(CustomLanguage.GetSecondaries(tag), result));
 									break;
 								case TValueType.Lookup:
 									result.RegisterAction(MetadataType.RaiseTick(workbook, data, band, report, result, tag, tagParams));

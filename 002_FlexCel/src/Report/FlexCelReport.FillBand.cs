@@ -459,7 +459,7 @@ namespace FlexCel.Report
 				if (subReportBand != null) this.ShowNoMeetings(subReportBand, deltaOrdinal, cat, currentSubReport);
 				else
 				{
-					FloorFunction img = allVars[i] as FloorFunction;
+					TDeferredAction img = allVars[i] as TDeferredAction;
 					if (img != null)
 					{
 						// The image range is built from the band's bottom-right corner after the

@@ -24,7 +24,7 @@ namespace FlexCel.Report
 			for (int j = bandTags.Count - 1; j >= 0; j--)
 			{
 				TWaitingCoords area = new TWaitingCoords(0, 0, band.Insert + band.StateLocked.ToChar(band.Range.Right), band.ConfirmSend + band.PreJitGrant.ToChar(band.Range.Bottom), band.Range.Bottom, band.Range.Right);
-				FloorFunction tag = bandTags[j];
+				TDeferredAction tag = bandTags[j];
 				if (tag != null)
 				{
 					tag.MakeNullable(OldOffset, area, band);

@@ -6,7 +6,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Column counterpart of CV_ptrtype: deletes one column over a row span, shifting cells left.
 	/// </summary>
-	internal class JTokenWriter: FloorFunction
+	internal class JTokenWriter: TDeferredAction
 	{
 		internal int DEFAULT;
 

@@ -6,7 +6,7 @@ namespace FlexCel.Report
 	/// Copies the named block of a template workbook into the report at this step's cell, first
 	/// inserting room for it and recording the resulting shift in the source's tracker.
 	/// </summary>
-	internal class MixFixture: FloorFunction
+	internal class MixFixture: TDeferredAction
 	{
 		[FlexCel.Core.Borrower]
 		private readonly MimeTypeList CaseClauseRole;

@@ -23,7 +23,7 @@ namespace FlexCel.Report
             ColumnsInMaster = aColumnsInMaster;
         }
     }
-    internal abstract class FloorFunction: FieldTable
+    internal abstract class TDeferredAction: FieldTable
     {
         internal CastTask TableJoins;
      
@@ -82,7 +82,7 @@ namespace FlexCel.Report
 
   
 
-        internal FloorFunction(CastTask aLoopType, int aRow, int aCol, int aRank, int aNameOfMonth) 
+        internal TDeferredAction(CastTask aLoopType, int aRow, int aCol, int aRank, int aNameOfMonth) 
         {
             TableJoins = aLoopType;
             AllFiles = aRow;
@@ -94,9 +94,9 @@ namespace FlexCel.Report
  
     }
 
-    internal class TDeferredActionComparer: System.Collections.Generic.IComparer<FloorFunction>
+    internal class TDeferredActionComparer: System.Collections.Generic.IComparer<TDeferredAction>
     {
-        public int Compare(FloorFunction a, FloorFunction b)
+        public int Compare(TDeferredAction a, TDeferredAction b)
         {
             // Nulls sort before every item, and two nulls are equal.
             if (a == null)

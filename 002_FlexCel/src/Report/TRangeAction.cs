@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// Base for steps whose range comes from a cell value, given either as a named range or as a
 	/// reference.
 	/// </summary>
-	internal abstract class TRangeAction : FloorFunction, IDisposable
+	internal abstract class TRangeAction : TDeferredAction, IDisposable
 	{
 		[FlexCel.Core.Borrower]
 		protected TOneCellValue ProxyAuthorize;

@@ -11,21 +11,21 @@ namespace FlexCel.Report
     /// </summary>
     internal class TDeferredActionList
     {
-        private readonly List<FloorFunction> Items;
+        private readonly List<TDeferredAction> Items;
 
         internal TDeferredActionList()
         {
-            Items = new List<FloorFunction>();
+            Items = new List<TDeferredAction>();
         }
 
-        internal void Add(FloorFunction obj)
+        internal void Add(TDeferredAction obj)
         {
             Items.Add(obj);
         }
 
         internal int Count { get { return Items.Count; } }
 
-        internal FloorFunction this[int index] { get { return Items[index]; } }
+        internal TDeferredAction this[int index] { get { return Items[index]; } }
 
         internal void Sort()
         {

@@ -21,7 +21,7 @@ namespace FlexCel.Report
 			PrevPos = firstCol <= 1 && !(lastCol < FlxConsts.MaxColCount);
 		}
 
-		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
+		internal override void Execute(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
 			int startRow = AllFiles;
 			startRow += iteratedPaths.RowOffset;

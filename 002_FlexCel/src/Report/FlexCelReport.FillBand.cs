@@ -467,7 +467,7 @@ namespace FlexCel.Report
 						TWaitingCoords list = new TWaitingCoords(deltaOrdinal, cat, currentBand.Insert + currentBand.StateLocked.ToChar(currentBand.Range.Right + cat), 
                             currentBand.ConfirmSend + currentBand.PreJitGrant.ToChar(currentBand.Range.Bottom + deltaOrdinal), 
                             currentBand.Range.Bottom + deltaOrdinal, currentBand.Range.Right + cat);
-						img.MakeNullable(OldOffset, list, currentBand);
+						img.Execute(OldOffset, list, currentBand);
 					}
 				}
 			}

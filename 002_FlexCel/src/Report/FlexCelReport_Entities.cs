@@ -27,7 +27,7 @@ namespace FlexCel.Report
 				TDeferredAction tag = bandTags[j];
 				if (tag != null)
 				{
-					tag.MakeNullable(OldOffset, area, band);
+					tag.Execute(OldOffset, area, band);
 				}
 			}
 			band.StateLocked = null;

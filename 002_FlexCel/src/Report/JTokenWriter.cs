@@ -19,7 +19,7 @@ namespace FlexCel.Report
 			Executors = firstRow <= 1 && !(lastRow < FlxConsts.MaxRowCount);
 		}
 
-		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
+		internal override void Execute(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
 			int startRow = AllFiles;
 			startRow += iteratedPaths.RowOffset;

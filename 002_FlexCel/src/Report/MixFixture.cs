@@ -21,7 +21,7 @@ namespace FlexCel.Report
 			ContactsPhotos = copyColFormats;
 		}
 
-		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
+		internal override void Execute(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
 			// The source workbook is produced by Run; the named block is looked up first as
 			// written and then through GetServices, which may replace it.

@@ -28,7 +28,7 @@ namespace FlexCel.Report
         internal CastTask TableJoins;
      
 
-        internal abstract void MakeNullable(ExcelFile aBookSrc, TWaitingCoords ibm, TBand ar);
+        internal abstract void Execute(ExcelFile aBookSrc, TWaitingCoords ibm, TBand ar);
 
         internal TFlxInsertMode GetInsertMode
         {

@@ -12,7 +12,7 @@ namespace FlexCel.Report
 		{
 		}
 
-		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
+		internal override void Execute(FlexCel.Core.ExcelFile xls, TWaitingCoords iteratedPaths, TBand tracker)
 		{
 			int rowStart;
 			int colStart;

@@ -55,7 +55,7 @@ namespace FlexCel.Report
         /// leaves the cells unchanged, because a format is written only when ReadSingle returns
         /// true.
         /// </summary>
-        internal override void MakeNullable(ExcelFile xls, TWaitingCoords target, TBand calcSetting)
+        internal override void Execute(ExcelFile xls, TWaitingCoords target, TBand calcSetting)
         {
             int firstRow;
             int firstCol;
@@ -124,7 +124,7 @@ namespace FlexCel.Report
         internal void AddScriptlet(ExcelFile xls, int r, int c)
         {
             // Evaluates at the given row and column with zero extents and no calc settings.
-            MakeNullable(xls, new TWaitingCoords(r, c, 0, 0, 0, 0), null);
+            Execute(xls, new TWaitingCoords(r, c, 0, 0, 0, 0), null);
         }
 
         protected override void Dispose(bool disposing)

@@ -38,12 +38,12 @@ namespace FlexCel.Report
 		{
 			List<TRichString> Paramtable = new List<TRichString>();
 			int oldAssignment = -1;
-			VNodeInfo.RuleTypeFor(name, next, Paramtable);
+			TTagParser.RuleTypeFor(name, next, Paramtable);
 
 			TOneCellValue[] pars = new TOneCellValue[Paramtable.Count];
 			for (int i = 0; i < pars.Length; i++)
 			{
-				pars[i] = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, Paramtable[i], ref oldAssignment), xls, list, oldAssignment, parent, source);
+				pars[i] = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, Paramtable[i], ref oldAssignment), xls, list, oldAssignment, parent, source);
 			}
 
 			return new ActionSource(name.ToString(), rest, func, pars, pneededInParent);

@@ -24,7 +24,7 @@ namespace FlexCel.Report
            if (TryReadNamedRange(xls, mergeRange)) return;
 
            int currentLevel = -1;
-           this.RangeExpression = VNodeInfo.SetFieldValue(mergeRange, xls, usemPath, currentLevel, directiveImage, dcb);
+           this.RangeExpression = TTagParser.SetFieldValue(mergeRange, xls, usemPath, currentLevel, directiveImage, dcb);
         }
 
         private bool TryReadNamedRange(ExcelFile xls, string mergeRange)

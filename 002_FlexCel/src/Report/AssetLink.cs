@@ -29,7 +29,7 @@ namespace FlexCel.Report
 			TRichString[] ifArgs = new TRichString[3];
 			// Splits the tag arguments into exactly three slots; a missing then or else argument
 			// stays null in its slot.
-			VNodeInfo.GetActiveFrame(ruleName, args, ifArgs, true);
+			TTagParser.GetActiveFrame(ruleName, args, ifArgs, true);
 			if (ifArgs[0] == null || string.IsNullOrEmpty(ifArgs[0].ToString().Trim()))
 				FlxMessages.ThrowException(FlxErr.ErrMissingArgs, ruleName.ToString());
 
@@ -37,8 +37,8 @@ namespace FlexCel.Report
 			// it by ref and the else branch must not start where the then branch ended.
 			int idx = c;
 			int itf = c;
-			TOneCellValue thenValue = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, ifArgs[1], ref idx), xls, previousResult, idx, newTestRefAssignment, parent);
-			TOneCellValue elseValue = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, ifArgs[2], ref itf), xls, previousResult, itf, newTestRefAssignment, parent);
+			TOneCellValue thenValue = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, ifArgs[1], ref idx), xls, previousResult, idx, newTestRefAssignment, parent);
+			TOneCellValue elseValue = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, ifArgs[2], ref itf), xls, previousResult, itf, newTestRefAssignment, parent);
 
 
 			return new AssetLink(ruleName.ToString(), parentName, ifArgs[0].ToString(), new Shoppers(ifArgs[0].ToString(), xls, newTestRefAssignment, parent, previousResult), thenValue, elseValue);

@@ -174,7 +174,7 @@ namespace FlexCel.Report
 					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, cur.FileName.Charset);
 				}
 
-				var tv = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, scriptTemplate, ref line), xls, list, line, parent, source);
+				var tv = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, scriptTemplate, ref line), xls, list, line, parent, source);
 
 				return new ZeroIdChecker(rs, handlerOp, tv, pneededInParent);
 			}

@@ -22,7 +22,7 @@ namespace FlexCel.Report
         {
             List<TRichString> xtypeParams = new List<TRichString>();
             string unescapedName = name.ToString();
-            VNodeInfo.RuleTypeFor(name, anacondaMembrane, xtypeParams);
+            TTagParser.RuleTypeFor(name, anacondaMembrane, xtypeParams);
             if (xtypeParams.Count < 1) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, unescapedName);
             if (xtypeParams.Count > 2) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, unescapedName);
 

@@ -242,10 +242,10 @@ namespace FlexCel.Report
 					TRichString atom = new TRichString(format);
 					string mark;
 					TRichString remaining;
-					VNodeInfo.AtomDollar1(atom, out mark, out remaining);
+					TTagParser.AtomDollar1(atom, out mark, out remaining);
 
 					List<TRichString> atoms = new List<TRichString>();
-					VNodeInfo.RuleTypeFor(atom, remaining, atoms);
+					TTagParser.RuleTypeFor(atom, remaining, atoms);
 
 					TFlxApplyFormat format2 = null;
 					bool modifuy = false;

@@ -25,7 +25,7 @@ namespace FlexCel.Report
         internal static ParentType OnRealized(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
-            VNodeInfo.GetActiveFrame(style1, style2, values, true);
+            TTagParser.GetActiveFrame(style1, style2, values, true);
             // The source, view and column arguments are required; the fourth, the default value,
             // may be omitted.
             if (values[0] == null || values[1] == null || values[2] == null) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, style1.ToString());

@@ -28,7 +28,7 @@ namespace FlexCel.Report
 		{
 
 			List<TRichString> ruleArgs = new List<TRichString>();
-			VNodeInfo.RuleTypeFor(ruleName, args, ruleArgs);
+			TTagParser.RuleTypeFor(ruleName, args, ruleArgs);
 			// Needs the expression plus at least one case-value pair.
 			if (ruleArgs.Count < 3)
 				FlxMessages.ThrowException(FlxErr.ErrMissingArgs, ruleName.ToString());
@@ -51,12 +51,12 @@ namespace FlexCel.Report
 				else
 					newArgs[i].ConfigsDefault = "(default)";
 				int iA = c;
-				newArgs[i].PQTermType = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, ruleArgs[argStart], ref iA), xls, previousResult, iA, newTestRefAssignment, parent);
+				newArgs[i].PQTermType = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, ruleArgs[argStart], ref iA), xls, previousResult, iA, newTestRefAssignment, parent);
 			}
 
 			int iE = c;
 			return new IntIComparer(ruleName.ToString(), parentName,
-				VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, ruleArgs[0], ref iE), xls, previousResult, iE, newTestRefAssignment, parent), newArgs, xls.OptionsDates1904);
+				TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, ruleArgs[0], ref iE), xls, previousResult, iE, newTestRefAssignment, parent), newArgs, xls.OptionsDates1904);
 		}
 
 		protected override void Dispose(bool disposing)

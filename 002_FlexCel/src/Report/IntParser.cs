@@ -82,7 +82,7 @@ namespace FlexCel.Report
         internal static ParentType WithCookies(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
-            VNodeInfo.GetActiveFrame(style1, style2, values, true);
+            TTagParser.GetActiveFrame(style1, style2, values, true);
             TAggregateType aggregateType = ActivateItem(FlexCel.Core.ReactiveList.AuthCodePrompt(values[0]));
 
             string dataSetName, fieldName;

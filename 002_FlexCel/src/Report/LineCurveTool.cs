@@ -53,7 +53,7 @@ namespace FlexCel.Report
         internal static LineCurveTool WrapNotHandled(TRichString headerText, TOneCellValue footerText, TRichString s)
         {
             List<TRichString> parms = new List<TRichString>();
-            VNodeInfo.RuleTypeFor(headerText, s, parms);
+            TTagParser.RuleTypeFor(headerText, s, parms);
            
             // At most two arguments are allowed, and any missing ones fall back to the defaults.
             if (parms.Count > 2) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, headerText);

@@ -23,7 +23,7 @@ namespace FlexCel.Report
 		internal static NullCaseClause HasField(ExcelFile xls, SharedSteps previousResult, int c, TBand newTestRefAssignment, FlexCelReport parent, TOneCellValue parentName, TRichString ruleName, TRichString args)
 		{
 			List<TRichString> ruleArgs = new List<TRichString>();
-			VNodeInfo.RuleTypeFor(ruleName, args, ruleArgs);
+			TTagParser.RuleTypeFor(ruleName, args, ruleArgs);
 			// At least one condition-value pair is required, and arguments must pair up exactly: 4
 			// arguments give 2 pairs, 3 arguments fail.
 			if (ruleArgs.Count < 2)
@@ -40,7 +40,7 @@ namespace FlexCel.Report
 				// Each value parses from the same start position c, copied so AsSingleLine's ref
 				// update does not leak into the next pair.
 				int iA = c;
-				newArgs[i].PQTermType = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, ruleArgs[i * 2 + 1], ref iA), xls, previousResult, iA, newTestRefAssignment, parent);
+				newArgs[i].PQTermType = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, ruleArgs[i * 2 + 1], ref iA), xls, previousResult, iA, newTestRefAssignment, parent);
 			}
 
 			return new NullCaseClause(ruleName.ToString(), parentName, newArgs);

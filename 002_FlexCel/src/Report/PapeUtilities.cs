@@ -18,7 +18,7 @@ namespace FlexCel.Report
         internal static ParentType ServicesFor(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
-            VNodeInfo.GetActiveFrame(style1, style2, values, true);
+            TTagParser.GetActiveFrame(style1, style2, values, true);
 
             string dataSetName, fieldName;
             TRichString extraText;
@@ -26,7 +26,7 @@ namespace FlexCel.Report
 
             // An absent separator argument defaults to a single space; a present one is evaluated
             // and converted with the invariant culture.
-            string separator = values[1] == null ? " " : Convert.ToString((string)VNodeInfo.CreateMethod(values[1]), CultureInfo.InvariantCulture);
+            string separator = values[1] == null ? " " : Convert.ToString((string)TTagParser.CreateMethod(values[1]), CultureInfo.InvariantCulture);
 
             TBand ds = report.GetStatusAfter(referencedVarsInfo, dataSetName, (string)style1);
 

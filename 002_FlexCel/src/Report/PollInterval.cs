@@ -24,13 +24,13 @@ namespace FlexCel.Report
         {
             List<TRichString> pars = new List<TRichString>();
             int markerWidth = -1;
-            VNodeInfo.RuleTypeFor(optDataScope, style, pars);
+            TTagParser.RuleTypeFor(optDataScope, style, pars);
 
             
             TOneCellValue[] getArr = new TOneCellValue[pars.Count];
             for (int i = 0; i < getArr.Length; i++)
             {
-                getArr[i] = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, pars[i], ref markerWidth), xls, expressions, markerWidth, referencedVarsInfo, report);
+                getArr[i] = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, pars[i], ref markerWidth), xls, expressions, markerWidth, referencedVarsInfo, report);
             }
             return new PollInterval(optDataScope.ToString(), res, getArr);
         }

@@ -182,8 +182,8 @@ namespace FlexCel.Report
             int numPars = 0;
             if (finalFormula.Length > ReportTag.StrOpen.Length + ReportTag.StrClose.Length && finalFormula.StartsWith(ReportTag.StrOpen, StringComparison.Ordinal))
             {
-                VNodeInfo.Test1x3(finalFormula, ref numPars, true);
-                TOneCellValue fun = VNodeInfo.SetFieldValue(finalFormula.Substring(0, numPars + 1), Effect, commonData, -1, parser, report);
+                TTagParser.Test1x3(finalFormula, ref numPars, true);
+                TOneCellValue fun = TTagParser.SetFieldValue(finalFormula.Substring(0, numPars + 1), Effect, commonData, -1, parser, report);
 
                 //consume all pars
                 for (int i = 0; i < numPars + 1; i++) this.InsertBefore();

@@ -57,7 +57,7 @@ namespace FlexCel.Report
 								// A value that does not parse as a number is treated as an
 								// expression and evaluated per cell later, while the constant
 								// stays 0.
-								Values[1] = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, (TRichString)posString, ref cellIndex), xls, virtualTable, cellIndex, lastLabelContext, report);
+								Values[1] = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, (TRichString)posString, ref cellIndex), xls, virtualTable, cellIndex, lastLabelContext, report);
 							}
 						}
 						else
@@ -79,7 +79,7 @@ namespace FlexCel.Report
 							{
 								int cellIndex = -1;
 								AdjustmentFixed = 0;
-								Values[2] = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, (TRichString)posString, ref cellIndex), xls, virtualTable, cellIndex, lastLabelContext, report);
+								Values[2] = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, (TRichString)posString, ref cellIndex), xls, virtualTable, cellIndex, lastLabelContext, report);
 							}
 						}
 						else
@@ -108,7 +108,7 @@ namespace FlexCel.Report
 							int cellIndex = -1;
 							if (argString[i] != null)
 							{
-								Values[i] = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, (TRichString)argString[i].ToString().Trim(), ref cellIndex), xls, virtualTable, cellIndex, lastLabelContext, report);
+								Values[i] = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, (TRichString)argString[i].ToString().Trim(), ref cellIndex), xls, virtualTable, cellIndex, lastLabelContext, report);
 							}
 						}
 						break;
@@ -130,7 +130,7 @@ namespace FlexCel.Report
 				if (!TryParseMinMax(s, out id, out idShrink))
 				{
 					int cellIndex = -1;
-					values[3 + i] = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, argString[3 + i], ref cellIndex), xls, virtualTable, cellIndex, lastLabelContext, report);
+					values[3 + i] = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, argString[3 + i], ref cellIndex), xls, virtualTable, cellIndex, lastLabelContext, report);
 				}
 				else
 				{

@@ -75,11 +75,11 @@ namespace FlexCel.Report
 
 			TRichString[] Paramtable = new TRichString[4];
 			int oldAssignment = -1;
-			VNodeInfo.ThenIdIs(data, dependsOn, Paramtable);
+			TTagParser.ThenIdIs(data, dependsOn, Paramtable);
 			int dataAlign = -1;
 			if (data.RTFRunCount > 0 && data.RTFRun(0).FirstChar == 0)
 				dataAlign = data.RTFRun(0).FontIndex;
-			return new StdScheduler(data.ToString(), rest, Paramtable[0].ToString(), Paramtable[1].ToString(), VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, Paramtable[2].Trim(), ref oldAssignment), xls, list, oldAssignment, parent, source), Paramtable[3].ToString(), dataAlign, source, data.ToString());
+			return new StdScheduler(data.ToString(), rest, Paramtable[0].ToString(), Paramtable[1].ToString(), TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, Paramtable[2].Trim(), ref oldAssignment), xls, list, oldAssignment, parent, source), Paramtable[3].ToString(), dataAlign, source, data.ToString());
 		}
 
 		protected override void MyHandler(int lock1, int lockCalc1, int doEvents1, int doEvents2, GatesSample lock2)

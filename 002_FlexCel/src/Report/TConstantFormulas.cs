@@ -54,7 +54,7 @@ namespace FlexCel.Report
                     FlxMessages.ThrowException(FlxErr.ErrCircularReference, circRef);
                 }
 
-                ZeroIdChecker checker = new ZeroIdChecker(expression, firstArg, VNodeInfo.SetFieldValue(xls.GetCellValue(addr.Row, addr.Col), xls, defaultDate, col, assignValues, FlexCelReport), formulaParameter);
+                ZeroIdChecker checker = new ZeroIdChecker(expression, firstArg, TTagParser.SetFieldValue(xls.GetCellValue(addr.Row, addr.Col), xls, defaultDate, col, assignValues, FlexCelReport), formulaParameter);
                 // This is decremented only on success. If evaluation throws, the counter stays
                 // raised, and the exception ends the evaluation anyway.
                 defaultDate.HostServer--;
@@ -120,7 +120,7 @@ namespace FlexCel.Report
         internal static Utility GetFirst(ExcelFile xls, SharedSteps defaultDate, TBand assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString includeName, TRichString rules)
         {
             TRichString[] args = new TRichString[5];
-            VNodeInfo.GetActiveFrame(includeName, rules, args, true);
+            TTagParser.GetActiveFrame(includeName, rules, args, true);
             // Only arguments 0 to 2 must be present; any of them missing throws. Arguments 3
             // (static/dynamic) and 4 (rows/cols) may be null and are only compared as literal
             // text.
@@ -128,7 +128,7 @@ namespace FlexCel.Report
             {
                 if (args[i] == null) FlxMessages.ThrowException(FlxErr.ErrNullParameter, "<#include>[" + i.ToString(CultureInfo.InvariantCulture) + "]");
 
-                TOneCellValue vl = VNodeInfo.SetFieldValue(args[i].ToString(), xls, defaultDate, -1, assignValues, FlexCelReport);
+                TOneCellValue vl = TTagParser.SetFieldValue(args[i].ToString(), xls, defaultDate, -1, assignValues, FlexCelReport);
                 if (vl != null)
                 {
                     GatesSample res = new GatesSample();
@@ -177,7 +177,7 @@ namespace FlexCel.Report
             }
 
             return new Utility(includeName.ToString(), firstArg,
-                new MimeTypeList(evnt.IncludeData, args[1].ToString(), VNodeInfo.GatherComments(args[2].ToString(), includeName.ToString()), assignValues, rules.ToString(), FlexCelReport.NestingLevel + 1, FlexCelReport.IsAssetFile(), evnt.FileName, isStatic, FlexCelReport), rangeRows || rangeBoth, rangeCols || rangeBoth);
+                new MimeTypeList(evnt.IncludeData, args[1].ToString(), TTagParser.GatherComments(args[2].ToString(), includeName.ToString()), assignValues, rules.ToString(), FlexCelReport.NestingLevel + 1, FlexCelReport.IsAssetFile(), evnt.FileName, isStatic, FlexCelReport), rangeRows || rangeBoth, rangeCols || rangeBoth);
         }
         
         protected override void Dispose(bool disposing)
@@ -228,25 +228,25 @@ namespace FlexCel.Report
         internal static HostInstaller TestMoveLeft(ExcelFile xls, SharedSteps defaultDate, int col, TBand assignValues, FlexCelReport FlexCelReport, TOneCellValue firstArg, TRichString expression, TRichString rules)
 		{
 			List<TRichString> args = new List<TRichString>();
-            VNodeInfo.RuleTypeFor(expression, rules, args);
+            TTagParser.RuleTypeFor(expression, rules, args);
             // This takes 3 or 4 arguments: ignore-case flag, pattern, value to match, and an
             // optional replacement. A replacement switches from match mode to replace mode.
             if (args.Count < 3) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, expression.ToString());
             if (args.Count > 4) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, expression.ToString());
 
-            string pattern = FlexCel.Core.ReactiveList.AuthCodePrompt(VNodeInfo.AsSingleLine(xls, args[1], ref col));
+            string pattern = FlexCel.Core.ReactiveList.AuthCodePrompt(TTagParser.AsSingleLine(xls, args[1], ref col));
             RegexOptions options = RegexOptions.None;
             // The match and replacement expressions each start this value at -1, instead of
             // using the caller's column; only the pattern uses col.
             int priority = -1;
 
-            TOneCellValue matchValue = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, args[2], ref priority), xls, defaultDate, priority, assignValues, FlexCelReport);
+            TOneCellValue matchValue = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, args[2], ref priority), xls, defaultDate, priority, assignValues, FlexCelReport);
 
             TOneCellValue replaceValue = null;
             priority = -1;
             if (args.Count > 3)
             {
-                replaceValue = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, args[3], ref priority), xls, defaultDate, priority, assignValues, FlexCelReport);
+                replaceValue = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, args[3], ref priority), xls, defaultDate, priority, assignValues, FlexCelReport);
             }
 
             string ignoreCase = args[0].ToString(CultureInfo.CurrentCulture).Trim();

@@ -218,7 +218,7 @@ namespace FlexCel.Report
             else
             {
                 TRichString[] sp = new TRichString[2];
-                VNodeInfo.ThenIdIs(code, parameters, sp);
+                TTagParser.ThenIdIs(code, parameters, sp);
 
                 int wi;
                 // Width is either a literal integer or an expression evaluated for each cell. When
@@ -232,7 +232,7 @@ namespace FlexCel.Report
                 else
                 {
                     int endCol = -1; 
-                    endpoint = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[0], ref endCol), xls, opRange, endCol, ca, fr);
+                    endpoint = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, sp[0], ref endCol), xls, opRange, endCol, ca, fr);
                 }
 
                 height = Convert.ToDouble(sp[1].ToString(), System.Globalization.CultureInfo.InvariantCulture);
@@ -280,7 +280,7 @@ namespace FlexCel.Report
             TRichString[] sp = new TRichString[4]; 
             // Four parameters are expected. Any slot that was not supplied stays null, and its
             // default alignment or offset then applies.
-            VNodeInfo.GetActiveFrame(code, parameters, sp, true);
+            TTagParser.GetActiveFrame(code, parameters, sp, true);
 
             if (sp[0] != null)
                 vAlign = ExecuteCopy(sp[0].ToString());
@@ -291,9 +291,9 @@ namespace FlexCel.Report
             int endCol = -1; 
             int endRow = -1;
             if (sp[2] != null)
-                left = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[2], ref endCol), xls, opRange, endCol, ca, fr);
+                left = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, sp[2], ref endCol), xls, opRange, endCol, ca, fr);
             if (sp[3] != null)
-                top = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[3], ref endRow), xls, opRange, endRow, ca, fr);
+                top = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, sp[3], ref endRow), xls, opRange, endRow, ca, fr);
 
             return new RestRequest(code.ToString(), parent, vAlign, hAlign, left, top);
         }
@@ -357,7 +357,7 @@ namespace FlexCel.Report
             TOneCellValue top = null;
 
             TRichString[] sp = new TRichString[4]; 
-            VNodeInfo.GetActiveFrame(code, parameters, sp, true);
+            TTagParser.GetActiveFrame(code, parameters, sp, true);
 
             if (sp[0] != null)
                 horizontalOverflow = BuildCookie(sp[0].ToString());
@@ -367,9 +367,9 @@ namespace FlexCel.Report
             int endCol = -1; 
             int endRow = -1;
             if (sp[2] != null)
-                left = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[2], ref endCol), xls, opRange, endCol, ca, fr);
+                left = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, sp[2], ref endCol), xls, opRange, endCol, ca, fr);
             if (sp[3] != null)
-                top = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[3], ref endRow), xls, opRange, endRow, ca, fr);
+                top = TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, sp[3], ref endRow), xls, opRange, endRow, ca, fr);
 
             return new LambdaMethod(code.ToString(), parent, horizontalOverflow, verticalOverflow, left, top);
         }

@@ -85,8 +85,8 @@ namespace FlexCel.Report
 			for (int i = 0; i < p.Count; i++)
 			{
 				int colOffset = -1;
-				object AVoidList = VNodeInfo.AsSingleLine(workbook, p[i], ref colOffset);
-				res[i] = VNodeInfo.SetFieldValue(AVoidList, workbook, ts, colOffset, marker, report);
+				object AVoidList = TTagParser.AsSingleLine(workbook, p[i], ref colOffset);
+				res[i] = TTagParser.SetFieldValue(AVoidList, workbook, ts, colOffset, marker, report);
 			}
 			return res;
 		}

@@ -37,7 +37,7 @@ namespace FlexCel.Report
 		internal static UIntLiteral TestExplain(string name, TRichString ruleName, TOneCellValue parentName, ExcelFile xls, TBand newTestRefAssignment, FlexCelReport parent, SharedSteps previousResult)
 		{
 			List<TRichString> args = new List<TRichString>();
-			VNodeInfo.RuleTypeFor((TRichString)name, ruleName, args);
+			TTagParser.RuleTypeFor((TRichString)name, ruleName, args);
 			if (args.Count < 1)
 				FlxMessages.ThrowException(FlxErr.ErrMissingArgs, name);
 			if (args.Count > 2)

@@ -9,7 +9,7 @@ namespace FlexCel.Report
 	/// Static helpers that split template cell text into literal runs and tags, and turn each tag
 	/// into a value object on a TOneCellValue.
 	/// </summary>
-	internal static class VNodeInfo
+	internal static class TTagParser
 	{
 		#region Tests
 		/// <summary>

@@ -558,7 +558,7 @@ namespace FlexCel.Report
 									break;
 
 								case TValueType.ImgFit:
-									ret.SelectMedia(CastTask.OnBeginClose(AnyChar, MessageList, OffLabel, SecondId, ret, drawTag, drawProp));
+									ret.SelectMedia(TBandType.OnBeginClose(AnyChar, MessageList, OffLabel, SecondId, ret, drawTag, drawProp));
 									break;
 
 								case TValueType.ImgDelete:

@@ -571,9 +571,9 @@ TagParams = new TRichString();
 						case TValueType.DeleteRow:
 						{
 							if (AddAssignment(Tag, TagParams))
-								Result.SetRawValue(new LookupMode(Tag.ToString(), Result, new CastTask(0, 1, FlxConsts.Max_Columns + 1, 0)));
+								Result.SetRawValue(new LookupMode(Tag.ToString(), Result, new TBandType(0, 1, FlxConsts.Max_Columns + 1, 0)));
 							else
-								Result.SetRawValue(new LookupMode(Tag.ToString(), Result, new CastTask(0, Band.TheImage.Left, Band.TheImage.Right, 0)));
+								Result.SetRawValue(new LookupMode(Tag.ToString(), Result, new TBandType(0, Band.TheImage.Left, Band.TheImage.Right, 0)));
 			
 							break;
 						}

@@ -463,7 +463,7 @@ namespace FlexCel.Report
 			get { return SortHelpers.Chars|SortHelpers.Rows |SortHelpers.Columns|SortHelpers.Values|SortHelpers.ProjectSummaries|SortHelpers.Users; }
 		}
 
-		internal override object HashSettings(BaseClass IsPublicAPI, FlexCel.Core.InsertMarker InputDateTime, CastTask StaticName, StopOption LoggedInUser, MyEnum2 IsGuid)
+		internal override object HashSettings(BaseClass IsPublicAPI, FlexCel.Core.InsertMarker InputDateTime, TBandType StaticName, StopOption LoggedInUser, MyEnum2 IsGuid)
 		{
 			IndexedNode Start = new IndexedNode() { GreenLevels = InputDateTime.CodeWrite, AllUpper = InputDateTime.HeadersIndex, SchemeField = InputDateTime.FileNames };
 			Arity.ToProper(InputDateTime.Descending, InputDateTime.Serializer, InputDateTime.Committed2, InputDateTime.Factory, Start);

@@ -118,12 +118,12 @@ namespace FlexCel.Report
 	#region    ImgFitValue
 	internal class ImgFitValue: BsonException
 	{
-		internal CastTask Fit;
+		internal TBandType Fit;
 
 		private ImgFitValue(string ATag, TOneCellValue AParent, SourceRecorder AFitInRows, SourceRecorder AFitInCols, TOneCellValue ARowValue, TOneCellValue AColValue)
 			: base(ATag, TValueType.ImgFit, -1)
 		{
-			Fit = new CastTask(AFitInRows, AFitInCols, ARowValue, AColValue);
+			Fit = new TBandType(AFitInRows, AFitInCols, ARowValue, AColValue);
 		}
 
 		/// <summary>

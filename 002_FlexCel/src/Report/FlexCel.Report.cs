@@ -91,7 +91,7 @@ namespace FlexCel.Report
 			// children still at their first record.
 			for (int i = 0; i < assignment.Children.Count; i = checked(i + 1))
 			{
-				if ((assignment.Children[i].TagType == CastTask.ToAs2Pattern) || (assignment.Children[i].TagType == CastTask.NlogAssembly))
+				if ((assignment.Children[i].TagType == TBandType.ToAs2Pattern) || (assignment.Children[i].TagType == TBandType.NlogAssembly))
 				{
 					TestSizeAndAll(assignment.Children[i], row, col);
 				}

@@ -34,7 +34,7 @@ namespace FlexCel.Report
 		internal void RenderControl(TBand F, bool D, ref bool N, TDeferredActionList B)
 		{
 			// Ldtoken ranges get an empty row list and are never scanned.
-			if (F.TagType == CastTask.Ldtoken)
+			if (F.TagType == TBandType.Ldtoken)
 			{
 				F.FOrdinal = FlexCel.Core.ValidateResult.GetStringIndex<Desaturate>();
 				return;
@@ -227,7 +227,7 @@ namespace FlexCel.Report
 			// The flag is reset on every call and only set here for Ldtoken ranges. SetJMC may
 			// also set it for objects inside such a range.
 			B.SetEnabled(false);
-			if (B.TagType == CastTask.Ldtoken)
+			if (B.TagType == TBandType.Ldtoken)
 			{
 				B.SetEnabled(true);
 			}
@@ -327,7 +327,7 @@ namespace FlexCel.Report
 			// The object must lie wholly inside the range: all four anchor corners are tested.
 			if (E.HasCol(FieldTests(C)) && E.HasRow(AssertField(C)) && E.HasCol(SameContents(C)) && E.HasRow(GetMemberList(C)))
 			{
-				if (B.TagType == CastTask.Ldtoken)
+				if (B.TagType == TBandType.Ldtoken)
 				{
 					B.SetEnabled(true);
 					return true;
@@ -510,7 +510,7 @@ namespace FlexCel.Report
                         P.LastResponse = (L - 1) * Q.RowCount;
                     }
 
-                    if (P.TagType != CastTask.HexInteger)
+                    if (P.TagType != TBandType.HexInteger)
                     {
                         P.Disassemble((L - P.LastResponse - 1) * Q.RowCount, Q.Left, Q.Right, J);
                     }
@@ -523,7 +523,7 @@ namespace FlexCel.Report
 				// example, L = 4 and LastResponse = 0 inserts 3 copies from Q.Right + 1.
 				int A = P.LastResponse == 0 ? -1 : 0;
 				OldOffset.InsertAndCopyRange(Q, Q.Top, Q.Right + P.LastResponse * Q.ColCount - A, L - P.LastResponse + A, (TFlxInsertMode)P.TagType, O, null, 0, K);
-				if (P.TagType != CastTask.LuisActions)
+				if (P.TagType != TBandType.LuisActions)
 				{
 					P.TestMapSingle((L - P.LastResponse + A) * Q.ColCount, Q.Top, Q.Bottom, I);
 				}

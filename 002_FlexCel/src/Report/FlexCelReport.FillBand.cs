@@ -304,7 +304,7 @@ namespace FlexCel.Report
 			{
 				// These two band kinds use DeleteEmptyBandsFixed, and all others, including null,
 				// use DeleteEmptyBands.
-				if (next.TagType == CastTask.LuisActions || next.TagType == CastTask.HexInteger) return this.DeleteEmptyBandsFixed;
+				if (next.TagType == TBandType.LuisActions || next.TagType == TBandType.HexInteger) return this.DeleteEmptyBandsFixed;
 			}
 			return this.DeleteEmptyBands;
 		}
@@ -385,26 +385,26 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal static bool GetNegotiator(CastTask t)
+		internal static bool GetNegotiator(TBandType t)
 		{
 			switch (t)
 			{
-				case CastTask.ToAs2Pattern:
-				case CastTask.NlogAssembly:
-				case CastTask.HexInteger:
+				case TBandType.ToAs2Pattern:
+				case TBandType.NlogAssembly:
+				case TBandType.HexInteger:
 					return true;
 				default:
 					return false;
 			}
 		}
 
-		internal static bool HasNewEndpoint(CastTask t)
+		internal static bool HasNewEndpoint(TBandType t)
 		{
 			switch (t)
 			{
-				case CastTask.StateLock:
-				case CastTask.DaysOfMonth:
-				case CastTask.LuisActions:
+				case TBandType.StateLock:
+				case TBandType.DaysOfMonth:
+				case TBandType.LuisActions:
 					return true;
 				default:
 					return false;
@@ -440,7 +440,7 @@ namespace FlexCel.Report
 			// from DoubleOBjN. Items of kind Ldtoken are left out.
 			for (int i = pList.Count - 1; i >= 0; i--)
 			{
-				if (pList[i].TagType != CastTask.Ldtoken) newList.Add((FieldTable)pList[i]);
+				if (pList[i].TagType != TBandType.Ldtoken) newList.Add((FieldTable)pList[i]);
 			}
 			for (int i = param.Count - 1; i >= 0; i--)
 			{

@@ -579,7 +579,7 @@ namespace FlexCel.Report
 		private TBand GetJobKeys(TXlsCellRange range, TBand dataSetsBand, string rangeName)
 		{
 			if (range == null) range = TXlsCellRange.FullRange();
-			return new TBand(KeyServiceName, null, dataSetsBand, range, rangeName, CastTask.UNSUPPORTED, false, string.Empty, false);
+			return new TBand(KeyServiceName, null, dataSetsBand, range, rangeName, TBandType.UNSUPPORTED, false, string.Empty, false);
 		}
 		#endregion
 	}

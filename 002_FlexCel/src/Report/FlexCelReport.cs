@@ -306,19 +306,19 @@ namespace FlexCel.Report
             int ap = 1;
             foreach (BlobEntity cd in LessEqual.EntityChildren)
             {
-                arc[ap] = new TBand(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, CastTask.UNSUPPORTED, false, cd.DataName, false);
+                arc[ap] = new TBand(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, TBandType.UNSUPPORTED, false, cd.DataName, false);
                 ap = checked(ap + 1);
             }
 
             foreach (BlobEntity rgdatabinding in Label6.EntityChildren)
             {
-                arc[ap] = new TBand(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, CastTask.UNSUPPORTED, false, rgdatabinding.DataName, false);
+                arc[ap] = new TBand(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, TBandType.UNSUPPORTED, false, rgdatabinding.DataName, false);
                 ap = checked(ap + 1);
             }
 
 			// With no data sources at all, slot 0 still gets an empty TBand, because callers
 			// always read the last element.
-			if (arc.Length == 1) arc[0] = new TBand(KeyServiceName, null, null, null, null, CastTask.UNSUPPORTED, false, null, false);
+			if (arc.Length == 1) arc[0] = new TBand(KeyServiceName, null, null, null, null, TBandType.UNSUPPORTED, false, null, false);
 		}
 
         internal void TestOneBinary(ProductSum clipper, SimpleVaryBy benign, ref int error)

@@ -101,7 +101,7 @@ namespace FlexCel.Report
 
 			return false;
 		}
-		private static bool GetAliases(string masterAlias, ref string defaultAlias, ref CastTask flowStep, out int specialBehaviour, out bool addUnderscore, out bool makeNullable)
+		private static bool GetAliases(string masterAlias, ref string defaultAlias, ref TBandType flowStep, out int specialBehaviour, out bool addUnderscore, out bool makeNullable)
 		{
 			specialBehaviour = 0;
 			makeNullable = false;
@@ -115,9 +115,9 @@ namespace FlexCel.Report
 			if (OutlineType(masterAlias, ReportTag.ColFull1, ReportTag.ColFull2, ref defaultAlias, out addUnderscore, out specialBehaviour))
 			{
 				if (specialBehaviour < 0)
-					flowStep = CastTask.LuisActions;
+					flowStep = TBandType.LuisActions;
 				else
-					flowStep = CastTask.StateLock;
+					flowStep = TBandType.StateLock;
 				makeNullable = true;
 				return true;
 			};
@@ -125,9 +125,9 @@ namespace FlexCel.Report
 			if (OutlineType(masterAlias, ReportTag.RowFull1, ReportTag.RowFull2, ref defaultAlias, out addUnderscore, out specialBehaviour))
 			{
 				if (specialBehaviour < 0)
-					flowStep = CastTask.HexInteger;
+					flowStep = TBandType.HexInteger;
 				else
-					flowStep = CastTask.ToAs2Pattern;
+					flowStep = TBandType.ToAs2Pattern;
 				makeNullable = true;
 				return true;
 			};
@@ -135,18 +135,18 @@ namespace FlexCel.Report
 			if (OutlineType(masterAlias, ReportTag.ColRange1, ReportTag.ColRange2, ref defaultAlias, out addUnderscore, out specialBehaviour))
 			{
 				if (specialBehaviour < 0)
-					flowStep = CastTask.LuisActions;
+					flowStep = TBandType.LuisActions;
 				else
-					flowStep = CastTask.DaysOfMonth;
+					flowStep = TBandType.DaysOfMonth;
         return true;
 			};
 
 			if (OutlineType(masterAlias, ReportTag.RowRange1, ReportTag.RowRange2, ref defaultAlias, out addUnderscore, out specialBehaviour))
 			{
 				if (specialBehaviour < 0)
-					flowStep = CastTask.HexInteger;
+					flowStep = TBandType.HexInteger;
 				else
-					flowStep = CastTask.NlogAssembly;
+					flowStep = TBandType.NlogAssembly;
 				return true;
 			}
 
@@ -291,7 +291,7 @@ namespace FlexCel.Report
 			bandName = string.Empty;
 			bool makeNullable;
 			int specialBehaviour;
-			CastTask bandType = CastTask.UNSUPPORTED;
+			TBandType bandType = TBandType.UNSUPPORTED;
 
 			// Ranges on other sheets are ignored, even when their names are band names.
 			if (sheetIndex != OldOffset.ActiveSheet) return false;
@@ -412,7 +412,7 @@ namespace FlexCel.Report
 				{
 					// If the data source cannot be resolved, the band falls back to a type that
 					// has no data source.
-					band.TagType = CastTask.Ldtoken;
+					band.TagType = TBandType.Ldtoken;
 				}
 				else
 					band.FileName = table.IListRemove(master, Event1, Stdout);
@@ -466,7 +466,7 @@ namespace FlexCel.Report
 				Label6.TestHint(dataSetName, entity);
 			}
 			// Expression bands get a 1x1 placeholder range and no delete-last-row behaviour.
-			TBand result = new TBand(KeyServiceName, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
+			TBand result = new TBand(KeyServiceName, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.Ldtoken, false, dataSetName, false);
 			if (master != null) master.Children.CheckIdle(result);
 			return result;
 		}

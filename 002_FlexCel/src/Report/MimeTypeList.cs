@@ -16,7 +16,7 @@ namespace FlexCel.Report
     {
         private byte[] Repairs;
         private readonly string __BeginLink;
-        private CastTask Greedy;
+        private TBandType Greedy;
         
         /// <summary>
         /// TBand where the included file will be placed.
@@ -42,7 +42,7 @@ namespace FlexCel.Report
         /// <param name="aDataFileName">The file name this data comes from.</param>
         [System.Diagnostics.CodeAnalysis.RequiresUnreferencedCode("Part of FlexCelReport")]
         [System.Diagnostics.CodeAnalysis.RequiresDynamicCode("Part of FlexCelReport")]
-        internal MimeTypeList(byte[] aData, string aNamedRange, CastTask aActiveSheet, TBand aAssignment, string aRcName, int aVisibility, SensorInfo aSensorInfo, string aDataFileName, bool readOnlyRecommended, FlexCelReport aReport)
+        internal MimeTypeList(byte[] aData, string aNamedRange, TBandType aActiveSheet, TBand aAssignment, string aRcName, int aVisibility, SensorInfo aSensorInfo, string aDataFileName, bool readOnlyRecommended, FlexCelReport aReport)
         {            
             try
             {
@@ -70,7 +70,7 @@ namespace FlexCel.Report
         /// </summary>
         private static TBand BaseException(ACCESS_MASK aMax, TXlsCellRange aDestRange, TBand aSourceAssignment, string rcNameToUse)
         {
-            return new TBand(aMax, null, aSourceAssignment, aDestRange, rcNameToUse, CastTask.UNSUPPORTED, false, string.Empty, false)
+            return new TBand(aMax, null, aSourceAssignment, aDestRange, rcNameToUse, TBandType.UNSUPPORTED, false, string.Empty, false)
             {
                 Time24Hour = true,
             };
@@ -193,7 +193,7 @@ namespace FlexCel.Report
             }
         }
 
-        public CastTask DefinedName
+        public TBandType DefinedName
         {
             get
             {

@@ -23,7 +23,7 @@ namespace FlexCel.Report
 
 		internal static double GetOffset(ExcelFile Xls, TOneCellValue Value)
 		{
-			return CastTask.TypedCreate(Xls, Value);
+			return TBandType.TypedCreate(Xls, Value);
 		}
 	}
 	#endregion

@@ -27,7 +27,7 @@ namespace FlexCel.Report
 
 		internal bool InNsSymbol;
 		internal bool Return;
-		internal CastTask VerbatimBit;
+		internal TBandType VerbatimBit;
 
 		internal SubSubSource LITERAL;
 		internal FlexCel.Core.Model5 ResolveAll;
@@ -68,7 +68,7 @@ namespace FlexCel.Report
 			IsAdded = 0;
 			MethodMapKey = null;
 			Return = false;
-			VerbatimBit = CastTask.Orange;
+			VerbatimBit = TBandType.Orange;
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace FlexCel.Report
     }
     internal abstract class TDeferredAction: FieldTable
     {
-        internal CastTask TableJoins;
+        internal TBandType TableJoins;
      
 
         internal abstract void Execute(ExcelFile aBookSrc, TWaitingCoords ibm, TBand ar);
@@ -37,15 +37,15 @@ namespace FlexCel.Report
                 // Any loop type not listed here inserts full rows downward.
                 switch(TableJoins)
                 {
-                    case CastTask.StateLock:
+                    case TBandType.StateLock:
                         return TFlxInsertMode.ShiftColRight;
-                    case CastTask.NlogAssembly:
+                    case TBandType.NlogAssembly:
                         return TFlxInsertMode.ShiftRangeDown;
-                    case CastTask.DaysOfMonth:
+                    case TBandType.DaysOfMonth:
                         return TFlxInsertMode.ShiftRangeRight;
-                    case CastTask.LuisActions:
+                    case TBandType.LuisActions:
                         return TFlxInsertMode.NoneRight;
-                    case CastTask.HexInteger:
+                    case TBandType.HexInteger:
                         return TFlxInsertMode.NoneDown;
                     default:
                         return TFlxInsertMode.ShiftRowDown;
@@ -82,7 +82,7 @@ namespace FlexCel.Report
 
   
 
-        internal TDeferredAction(CastTask aLoopType, int aRow, int aCol, int aRank, int aNameOfMonth) 
+        internal TDeferredAction(TBandType aLoopType, int aRow, int aCol, int aRank, int aNameOfMonth) 
         {
             TableJoins = aLoopType;
             AllFiles = aRow;

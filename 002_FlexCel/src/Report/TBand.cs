@@ -22,7 +22,7 @@ namespace FlexCel.Report
 		private readonly TXlsCellRange ParentHost; //It is null only for the root. These are the coordinates of the region that is going to be repeated.
 		private readonly TXlsCellRange Finally; //Coordinates where the {foreach} is born. If it is null, it is the outer most {foreach}.
 
-		private CastTask ClassPattern;
+		private TBandType ClassPattern;
 		private string KeywordTable;
 		private string Redostack;
 		private readonly bool CustomId;
@@ -61,7 +61,7 @@ namespace FlexCel.Report
 		/// to the whole sheet, one past the last valid index, depending on the tag type; the
 		/// born-at range keeps the original coordinates.
 		/// </summary>
-		internal TBand(ACCESS_MASK list, ServiceElement levelData, TBand fatherF, TBand fatherMap, TXlsCellRange borders, string tag, CastTask tagType, bool tagIsNumeric, string path, bool showBorders)
+		internal TBand(ACCESS_MASK list, ServiceElement levelData, TBand fatherF, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders)
 		{
 			if (list != null)
 			{
@@ -85,13 +85,13 @@ namespace FlexCel.Report
 				Finally = (TXlsCellRange)borders.Clone();
 				if(showBorders)
 				{
-					if (tagType == CastTask.StateLock || tagType == CastTask.LuisActions)
+					if (tagType == TBandType.StateLock || tagType == TBandType.LuisActions)
 					{
 						ParentHost.Top = 1;
 						ParentHost.Bottom = FlxConsts.Max_Rows + 1;
 					}
 				
-					if (tagType == CastTask.ToAs2Pattern || tagType == CastTask.HexInteger)
+					if (tagType == TBandType.ToAs2Pattern || tagType == TBandType.HexInteger)
 					{
 						ParentHost.Left = 1;
 						ParentHost.Right = FlxConsts.Max_Columns + 1;
@@ -108,7 +108,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Shortcut where the same assignment serves as both the father and the map father.
 		/// </summary>
-		internal TBand(ACCESS_MASK list, ServiceElement levelData, TBand fatherMap, TXlsCellRange borders, string tag, CastTask tagType, bool tagIsNumeric, string path, bool showBorders):
+		internal TBand(ACCESS_MASK list, ServiceElement levelData, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders):
 			this(list, levelData, fatherMap, fatherMap, borders, tag, tagType, tagIsNumeric, path, showBorders)
 		{
 		}
@@ -336,7 +336,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal CastTask TagType
+		internal TBandType TagType
 		{
 			get {return ClassPattern;}
 			set {ClassPattern = value;}

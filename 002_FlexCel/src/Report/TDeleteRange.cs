@@ -8,7 +8,7 @@ namespace FlexCel.Report
 	/// </summary>
 	internal class TDeleteRange: TRangeAction
 	{
-		internal TDeleteRange(TOneCellValue cellValue, CastTask kind, int orderRow, int orderCol) : base(cellValue, kind, orderRow, orderCol)
+		internal TDeleteRange(TOneCellValue cellValue, TBandType kind, int orderRow, int orderCol) : base(cellValue, kind, orderRow, orderCol)
 		{
 		}
 

@@ -5,8 +5,8 @@ namespace FlexCel.Report
 	#region LookupMode
 	internal class LookupMode: ProcSym32
 	{
-		private readonly CastTask BsonValue;
-		internal LookupMode(string UsedNamespaces, TOneCellValue OptionalInt, CastTask PackageVersion): base(UsedNamespaces, TValueType.DeleteRow, -1)
+		private readonly TBandType BsonValue;
+		internal LookupMode(string UsedNamespaces, TOneCellValue OptionalInt, TBandType PackageVersion): base(UsedNamespaces, TValueType.DeleteRow, -1)
 		{
 			BsonValue = PackageVersion;
 		}
@@ -19,7 +19,7 @@ namespace FlexCel.Report
 			{
 				// Shifts the incoming row and column by one before building the range. checked
 				// makes int.MaxValue throw OverflowException instead of wrapping.
-				CastTask HideAt = checked(new CastTask(ModelValidator + 1, BsonValue.EmptyTemplate, BsonValue.NoGrip, CancelAdjust + 1));
+				TBandType HideAt = checked(new TBandType(ModelValidator + 1, BsonValue.EmptyTemplate, BsonValue.NoGrip, CancelAdjust + 1));
 				TestServer.ClassKeyword.ApplyToAll(HideAt);
 			}
 			base.ToLineRange(ModelValidator, CancelAdjust, FormsService, IsRuntime, TestServer);

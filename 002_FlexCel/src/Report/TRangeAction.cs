@@ -23,7 +23,7 @@ namespace FlexCel.Report
 		protected bool CntThreads;
 		protected bool ClusterDnsJson;
 
-		internal TRangeAction(TOneCellValue cellValue, CastTask kind, int orderRow, int orderCol) : base(kind, 0, 0, orderRow, orderCol)
+		internal TRangeAction(TOneCellValue cellValue, TBandType kind, int orderRow, int orderCol) : base(kind, 0, 0, orderRow, orderCol)
 		{
 			if (cellValue != null)
 			{

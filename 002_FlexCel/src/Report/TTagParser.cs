@@ -234,15 +234,15 @@ namespace FlexCel.Report
 		/// Maps the range-kind argument of a delete-range tag, compared case-insensitively. The
 		/// return after the throw is only there so the method compiles; the throw ends the call.
 		/// </summary>
-		internal static CastTask GatherComments(string valueString, string command)
+		internal static TBandType GatherComments(string valueString, string command)
 		{
-			if (string.Equals(valueString, ReportTag.ColFull1, StringComparison.OrdinalIgnoreCase)) return CastTask.StateLock;
-			if (string.Equals(valueString, ReportTag.RowFull1, StringComparison.OrdinalIgnoreCase)) return CastTask.ToAs2Pattern;
-			if (string.Equals(valueString, ReportTag.ColRange1, StringComparison.OrdinalIgnoreCase)) return CastTask.DaysOfMonth;
-			if (string.Equals(valueString,ReportTag.RowRange1, StringComparison.OrdinalIgnoreCase)) return CastTask.NlogAssembly;
-			if (string.Equals(valueString, ReportTag.StrDontInsertRanges, StringComparison.OrdinalIgnoreCase)) return CastTask.HexInteger;
+			if (string.Equals(valueString, ReportTag.ColFull1, StringComparison.OrdinalIgnoreCase)) return TBandType.StateLock;
+			if (string.Equals(valueString, ReportTag.RowFull1, StringComparison.OrdinalIgnoreCase)) return TBandType.ToAs2Pattern;
+			if (string.Equals(valueString, ReportTag.ColRange1, StringComparison.OrdinalIgnoreCase)) return TBandType.DaysOfMonth;
+			if (string.Equals(valueString,ReportTag.RowRange1, StringComparison.OrdinalIgnoreCase)) return TBandType.NlogAssembly;
+			if (string.Equals(valueString, ReportTag.StrDontInsertRanges, StringComparison.OrdinalIgnoreCase)) return TBandType.HexInteger;
 			FlxMessages.ThrowException(FlxErr.ErrUnknownRangeType, valueString, command);
-			return CastTask.UNSUPPORTED;
+			return TBandType.UNSUPPORTED;
 		}
 
 		/// <summary>

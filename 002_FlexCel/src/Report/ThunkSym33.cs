@@ -43,7 +43,7 @@ namespace FlexCel.Report
         private TOneCellValue gapField;
         private TOneCellValue[] edgeCursorPage;
 
-        internal TFormatRange(BsonException checkFields, TOneCellValue value, TOneCellValue theConfig, TOneCellValue[] preparationList, int elementType, int progressSource) : base(value, CastTask.UNSUPPORTED,  elementType, progressSource)
+        internal TFormatRange(BsonException checkFields, TOneCellValue value, TOneCellValue theConfig, TOneCellValue[] preparationList, int elementType, int progressSource) : base(value, TBandType.UNSUPPORTED,  elementType, progressSource)
         {
             this.WorkerErrorNotification = checkFields;
             this.gapField = theConfig;

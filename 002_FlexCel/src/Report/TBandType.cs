@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// The six kinds that insert (or don't insert) cells have the values of the <see cref="TFlxInsertMode"/> that
 	/// fills them, as the report casts one to the other when it copies a band.
 	/// </summary>
-	internal enum CastTask
+	internal enum TBandType
 	{
 		/// <summary>
 		/// A row band whose records overwrite the rows below it, without inserting (a row range or full-row name ending in <see cref="ReportTag.StrDontInsertRanges"/>). Same value as <see cref="TFlxInsertMode.NoneDown"/>.

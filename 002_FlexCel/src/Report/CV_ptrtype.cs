@@ -13,7 +13,7 @@ namespace FlexCel.Report
 
 		private readonly bool PrevPos;
 
-		internal CV_ptrtype(int row, int firstCol, int lastCol, int orderCol) : base(TBandType.NlogAssembly, row, firstCol, row, orderCol)
+		internal CV_ptrtype(int row, int firstCol, int lastCol, int orderCol) : base(TBandType.RowRange, row, firstCol, row, orderCol)
 		{
 			LastValue = lastCol;
 			// A span from the first column to the last one counts as the whole row, and is clamped

@@ -91,7 +91,7 @@ namespace FlexCel.Report
 			// children still at their first record.
 			for (int i = 0; i < assignment.Children.Count; i = checked(i + 1))
 			{
-				if ((assignment.Children[i].TagType == TBandType.ToAs2Pattern) || (assignment.Children[i].TagType == TBandType.NlogAssembly))
+				if ((assignment.Children[i].TagType == TBandType.FullRows) || (assignment.Children[i].TagType == TBandType.RowRange))
 				{
 					TestSizeAndAll(assignment.Children[i], row, col);
 				}

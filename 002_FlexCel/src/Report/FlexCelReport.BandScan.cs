@@ -33,8 +33,8 @@ namespace FlexCel.Report
 
 		internal void RenderControl(TBand F, bool D, ref bool N, TDeferredActionList B)
 		{
-			// Ldtoken ranges get an empty row list and are never scanned.
-			if (F.TagType == TBandType.Ldtoken)
+			// DataOnly ranges get an empty row list and are never scanned.
+			if (F.TagType == TBandType.DataOnly)
 			{
 				F.FOrdinal = FlexCel.Core.ValidateResult.GetStringIndex<Desaturate>();
 				return;
@@ -224,10 +224,10 @@ namespace FlexCel.Report
 		#region Data Preview
 		internal void GetCategory(TBand B)
 		{
-			// The flag is reset on every call and only set here for Ldtoken ranges. SetJMC may
+			// The flag is reset on every call and only set here for DataOnly ranges. SetJMC may
 			// also set it for objects inside such a range.
 			B.SetEnabled(false);
-			if (B.TagType == TBandType.Ldtoken)
+			if (B.TagType == TBandType.DataOnly)
 			{
 				B.SetEnabled(true);
 			}
@@ -327,7 +327,7 @@ namespace FlexCel.Report
 			// The object must lie wholly inside the range: all four anchor corners are tested.
 			if (E.HasCol(FieldTests(C)) && E.HasRow(AssertField(C)) && E.HasCol(SameContents(C)) && E.HasRow(GetMemberList(C)))
 			{
-				if (B.TagType == TBandType.Ldtoken)
+				if (B.TagType == TBandType.DataOnly)
 				{
 					B.SetEnabled(true);
 					return true;
@@ -510,7 +510,7 @@ namespace FlexCel.Report
                         P.LastResponse = (L - 1) * Q.RowCount;
                     }
 
-                    if (P.TagType != TBandType.HexInteger)
+                    if (P.TagType != TBandType.RowsNoInsert)
                     {
                         P.Disassemble((L - P.LastResponse - 1) * Q.RowCount, Q.Left, Q.Right, J);
                     }
@@ -523,7 +523,7 @@ namespace FlexCel.Report
 				// example, L = 4 and LastResponse = 0 inserts 3 copies from Q.Right + 1.
 				int A = P.LastResponse == 0 ? -1 : 0;
 				OldOffset.InsertAndCopyRange(Q, Q.Top, Q.Right + P.LastResponse * Q.ColCount - A, L - P.LastResponse + A, (TFlxInsertMode)P.TagType, O, null, 0, K);
-				if (P.TagType != TBandType.LuisActions)
+				if (P.TagType != TBandType.ColumnsNoInsert)
 				{
 					P.TestMapSingle((L - P.LastResponse + A) * Q.ColCount, Q.Top, Q.Bottom, I);
 				}

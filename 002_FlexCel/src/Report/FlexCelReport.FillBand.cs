@@ -304,7 +304,7 @@ namespace FlexCel.Report
 			{
 				// These two band kinds use DeleteEmptyBandsFixed, and all others, including null,
 				// use DeleteEmptyBands.
-				if (next.TagType == TBandType.LuisActions || next.TagType == TBandType.HexInteger) return this.DeleteEmptyBandsFixed;
+				if (next.TagType == TBandType.ColumnsNoInsert || next.TagType == TBandType.RowsNoInsert) return this.DeleteEmptyBandsFixed;
 			}
 			return this.DeleteEmptyBands;
 		}
@@ -389,9 +389,9 @@ namespace FlexCel.Report
 		{
 			switch (t)
 			{
-				case TBandType.ToAs2Pattern:
-				case TBandType.NlogAssembly:
-				case TBandType.HexInteger:
+				case TBandType.FullRows:
+				case TBandType.RowRange:
+				case TBandType.RowsNoInsert:
 					return true;
 				default:
 					return false;
@@ -402,9 +402,9 @@ namespace FlexCel.Report
 		{
 			switch (t)
 			{
-				case TBandType.StateLock:
-				case TBandType.DaysOfMonth:
-				case TBandType.LuisActions:
+				case TBandType.FullColumns:
+				case TBandType.ColumnRange:
+				case TBandType.ColumnsNoInsert:
 					return true;
 				default:
 					return false;
@@ -437,10 +437,10 @@ namespace FlexCel.Report
 		internal static void AsStringValue(List<FieldTable> newList, ChainUrlParams pList, TDeferredActionList param)
 		{
 			// The collection is walked in reverse before the sort, so the final order comes only
-			// from DoubleOBjN. Items of kind Ldtoken are left out.
+			// from DoubleOBjN. Items of kind DataOnly are left out.
 			for (int i = pList.Count - 1; i >= 0; i--)
 			{
-				if (pList[i].TagType != TBandType.Ldtoken) newList.Add((FieldTable)pList[i]);
+				if (pList[i].TagType != TBandType.DataOnly) newList.Add((FieldTable)pList[i]);
 			}
 			for (int i = param.Count - 1; i >= 0; i--)
 			{

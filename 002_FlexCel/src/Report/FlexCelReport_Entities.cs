@@ -115,9 +115,9 @@ namespace FlexCel.Report
 			if (OutlineType(masterAlias, ReportTag.ColFull1, ReportTag.ColFull2, ref defaultAlias, out addUnderscore, out specialBehaviour))
 			{
 				if (specialBehaviour < 0)
-					flowStep = TBandType.LuisActions;
+					flowStep = TBandType.ColumnsNoInsert;
 				else
-					flowStep = TBandType.StateLock;
+					flowStep = TBandType.FullColumns;
 				makeNullable = true;
 				return true;
 			};
@@ -125,9 +125,9 @@ namespace FlexCel.Report
 			if (OutlineType(masterAlias, ReportTag.RowFull1, ReportTag.RowFull2, ref defaultAlias, out addUnderscore, out specialBehaviour))
 			{
 				if (specialBehaviour < 0)
-					flowStep = TBandType.HexInteger;
+					flowStep = TBandType.RowsNoInsert;
 				else
-					flowStep = TBandType.ToAs2Pattern;
+					flowStep = TBandType.FullRows;
 				makeNullable = true;
 				return true;
 			};
@@ -135,18 +135,18 @@ namespace FlexCel.Report
 			if (OutlineType(masterAlias, ReportTag.ColRange1, ReportTag.ColRange2, ref defaultAlias, out addUnderscore, out specialBehaviour))
 			{
 				if (specialBehaviour < 0)
-					flowStep = TBandType.LuisActions;
+					flowStep = TBandType.ColumnsNoInsert;
 				else
-					flowStep = TBandType.DaysOfMonth;
+					flowStep = TBandType.ColumnRange;
         return true;
 			};
 
 			if (OutlineType(masterAlias, ReportTag.RowRange1, ReportTag.RowRange2, ref defaultAlias, out addUnderscore, out specialBehaviour))
 			{
 				if (specialBehaviour < 0)
-					flowStep = TBandType.HexInteger;
+					flowStep = TBandType.RowsNoInsert;
 				else
-					flowStep = TBandType.NlogAssembly;
+					flowStep = TBandType.RowRange;
 				return true;
 			}
 
@@ -412,7 +412,7 @@ namespace FlexCel.Report
 				{
 					// If the data source cannot be resolved, the band falls back to a type that
 					// has no data source.
-					band.TagType = TBandType.Ldtoken;
+					band.TagType = TBandType.DataOnly;
 				}
 				else
 					band.FileName = table.IListRemove(master, Event1, Stdout);
@@ -466,7 +466,7 @@ namespace FlexCel.Report
 				Label6.TestHint(dataSetName, entity);
 			}
 			// Expression bands get a 1x1 placeholder range and no delete-last-row behaviour.
-			TBand result = new TBand(KeyServiceName, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.Ldtoken, false, dataSetName, false);
+			TBand result = new TBand(KeyServiceName, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
 			if (master != null) master.Children.CheckIdle(result);
 			return result;
 		}

@@ -12,7 +12,7 @@ namespace FlexCel.Report
 
 		private readonly bool Executors;
 
-		internal JTokenWriter(int col, int firstRow, int lastRow, int orderRow) : base(TBandType.DaysOfMonth, firstRow, col, orderRow, col)
+		internal JTokenWriter(int col, int firstRow, int lastRow, int orderRow) : base(TBandType.ColumnRange, firstRow, col, orderRow, col)
 		{
 			DEFAULT = lastRow;
 			// A span from the first row to the last counts as the whole column.

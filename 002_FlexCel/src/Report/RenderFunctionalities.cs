@@ -37,15 +37,15 @@ namespace FlexCel.Report
                 // Any loop type not listed here inserts full rows downward.
                 switch(TableJoins)
                 {
-                    case TBandType.StateLock:
+                    case TBandType.FullColumns:
                         return TFlxInsertMode.ShiftColRight;
-                    case TBandType.NlogAssembly:
+                    case TBandType.RowRange:
                         return TFlxInsertMode.ShiftRangeDown;
-                    case TBandType.DaysOfMonth:
+                    case TBandType.ColumnRange:
                         return TFlxInsertMode.ShiftRangeRight;
-                    case TBandType.LuisActions:
+                    case TBandType.ColumnsNoInsert:
                         return TFlxInsertMode.NoneRight;
-                    case TBandType.HexInteger:
+                    case TBandType.RowsNoInsert:
                         return TFlxInsertMode.NoneDown;
                     default:
                         return TFlxInsertMode.ShiftRowDown;

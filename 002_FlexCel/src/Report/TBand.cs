@@ -85,13 +85,13 @@ namespace FlexCel.Report
 				Finally = (TXlsCellRange)borders.Clone();
 				if(showBorders)
 				{
-					if (tagType == TBandType.StateLock || tagType == TBandType.LuisActions)
+					if (tagType == TBandType.FullColumns || tagType == TBandType.ColumnsNoInsert)
 					{
 						ParentHost.Top = 1;
 						ParentHost.Bottom = FlxConsts.Max_Rows + 1;
 					}
 				
-					if (tagType == TBandType.ToAs2Pattern || tagType == TBandType.HexInteger)
+					if (tagType == TBandType.FullRows || tagType == TBandType.RowsNoInsert)
 					{
 						ParentHost.Left = 1;
 						ParentHost.Right = FlxConsts.Max_Columns + 1;

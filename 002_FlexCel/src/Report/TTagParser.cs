@@ -236,11 +236,11 @@ namespace FlexCel.Report
 		/// </summary>
 		internal static TBandType GatherComments(string valueString, string command)
 		{
-			if (string.Equals(valueString, ReportTag.ColFull1, StringComparison.OrdinalIgnoreCase)) return TBandType.StateLock;
-			if (string.Equals(valueString, ReportTag.RowFull1, StringComparison.OrdinalIgnoreCase)) return TBandType.ToAs2Pattern;
-			if (string.Equals(valueString, ReportTag.ColRange1, StringComparison.OrdinalIgnoreCase)) return TBandType.DaysOfMonth;
-			if (string.Equals(valueString,ReportTag.RowRange1, StringComparison.OrdinalIgnoreCase)) return TBandType.NlogAssembly;
-			if (string.Equals(valueString, ReportTag.StrDontInsertRanges, StringComparison.OrdinalIgnoreCase)) return TBandType.HexInteger;
+			if (string.Equals(valueString, ReportTag.ColFull1, StringComparison.OrdinalIgnoreCase)) return TBandType.FullColumns;
+			if (string.Equals(valueString, ReportTag.RowFull1, StringComparison.OrdinalIgnoreCase)) return TBandType.FullRows;
+			if (string.Equals(valueString, ReportTag.ColRange1, StringComparison.OrdinalIgnoreCase)) return TBandType.ColumnRange;
+			if (string.Equals(valueString,ReportTag.RowRange1, StringComparison.OrdinalIgnoreCase)) return TBandType.RowRange;
+			if (string.Equals(valueString, ReportTag.StrDontInsertRanges, StringComparison.OrdinalIgnoreCase)) return TBandType.RowsNoInsert;
 			FlxMessages.ThrowException(FlxErr.ErrUnknownRangeType, valueString, command);
 			return TBandType.UNSUPPORTED;
 		}

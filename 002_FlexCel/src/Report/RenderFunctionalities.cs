@@ -25,7 +25,7 @@ namespace FlexCel.Report
     }
     internal abstract class TDeferredAction: FieldTable
     {
-        internal TBandType TableJoins;
+        internal TBandType BandType;
      
 
         internal abstract void Execute(ExcelFile aBookSrc, TWaitingCoords ibm, TBand ar);
@@ -35,7 +35,7 @@ namespace FlexCel.Report
             get
             {
                 // Any loop type not listed here inserts full rows downward.
-                switch(TableJoins)
+                switch(BandType)
                 {
                     case TBandType.FullColumns:
                         return TFlxInsertMode.ShiftColRight;
@@ -82,9 +82,9 @@ namespace FlexCel.Report
 
   
 
-        internal TDeferredAction(TBandType aLoopType, int aRow, int aCol, int aRank, int aNameOfMonth) 
+        internal TDeferredAction(TBandType aBandType, int aRow, int aCol, int aRank, int aNameOfMonth) 
         {
-            TableJoins = aLoopType;
+            BandType = aBandType;
             AllFiles = aRow;
             UpperCase = aCol;
             DiskName = aRank;

@@ -624,7 +624,7 @@ TagParams = new TRichString();
 
 						#region ImgSize
 						case TValueType.ImgSize:
-							Result.SetRawValue(ACCESS_MASK.CreateRoom(Xls, Context, Band, TheReport, Result, Tag, TagParams));
+							Result.SetRawValue(TBandSet.CreateRoom(Xls, Context, Band, TheReport, Result, Tag, TagParams));
 							break;
 						#endregion
 

@@ -309,8 +309,8 @@ namespace FlexCel.Report
 
     internal class Association: BpRelSym32
     {
-        private ACCESS_MASK[] ReturnValues;
-        internal Association(string universalTime, TOneCellValue checkedToken, ACCESS_MASK[] sendFailureIn) : base(universalTime, TValueType.IFS, -1)
+        private TBandSet[] ReturnValues;
+        internal Association(string universalTime, TOneCellValue checkedToken, TBandSet[] sendFailureIn) : base(universalTime, TValueType.IFS, -1)
         {
             ReturnValues = sendFailureIn;
         }
@@ -326,7 +326,7 @@ namespace FlexCel.Report
             if (subexpressions.Count < 2) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, protected1.ToString());
             if (subexpressions.Count % 2 != 0) FlxMessages.ThrowException(FlxErr.ErrArgsMustBeEven, protected1.ToString());
 
-            ACCESS_MASK[] retVal = new ACCESS_MASK[subexpressions.Count / 2];
+            TBandSet[] retVal = new TBandSet[subexpressions.Count / 2];
             for (int i = 0; i < retVal.Length; i++)
             {
                 retVal[i].SecondEvent = subexpressions[i * 2].ToString();

@@ -135,7 +135,7 @@ namespace FlexCel.Report
 				if (cur == null || cur.FileName == null)
 				{
 					var c = source.GetContext(dataSetName, rs);
-					cur = new TBand(ACCESS_MASK.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
+					cur = new TBand(TBandSet.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
 					// The data set built here is registered with the parent's list so it is
 					// tracked there, not only by this tag.
 					parent?.Children.CheckIdle(cur);
@@ -148,7 +148,7 @@ namespace FlexCel.Report
 				if (justList)
 				{
 					var c = source.GetContext(dataSetName, rs);
-					cur = new TBand(ACCESS_MASK.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
+					cur = new TBand(TBandSet.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
 					parent?.Children.CheckIdle(cur);
 				}
 			}

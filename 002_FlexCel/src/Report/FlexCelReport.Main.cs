@@ -25,7 +25,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Every band that exists while a report runs, so that all of them are released at the end.
 		/// </summary>
-		internal ACCESS_MASK KeyServiceName;
+		internal TBandSet KeyServiceName;
 
 		/// <summary>
 		/// Data sets defined in the config sheet of the report that runs.

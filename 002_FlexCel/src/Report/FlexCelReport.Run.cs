@@ -19,7 +19,7 @@ namespace FlexCel.Report
 			Canceled = false;
 			SelfId.Clear();
 			OldOffset = workbook;
-			KeyServiceName = new ACCESS_MASK();
+			KeyServiceName = new TBandSet();
 			ProductSum sheetData = new ProductSum();
 			SimpleVaryBy nextRecord = new SimpleVaryBy();
 			// Sheets are made active one by one, and copied or removed: the caller's sheet is found again by its id.

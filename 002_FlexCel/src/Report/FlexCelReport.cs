@@ -465,7 +465,7 @@ namespace FlexCel.Report
 			return ashval;
         }
 
-		private void PrintInteger(ACCESS_MASK mask)
+		private void PrintInteger(TBandSet mask)
 		{
 			TBand[] fx = null;
 			try

@@ -68,7 +68,7 @@ namespace FlexCel.Report
         /// <summary>
         /// Time24Hour is set on every include assignment made here.
         /// </summary>
-        private static TBand BaseException(ACCESS_MASK aMax, TXlsCellRange aDestRange, TBand aSourceAssignment, string rcNameToUse)
+        private static TBand BaseException(TBandSet aMax, TXlsCellRange aDestRange, TBand aSourceAssignment, string rcNameToUse)
         {
             return new TBand(aMax, null, aSourceAssignment, aDestRange, rcNameToUse, TBandType.UNSUPPORTED, false, string.Empty, false)
             {
@@ -101,7 +101,7 @@ namespace FlexCel.Report
             }
             CopyData_ = new FlexCelReport(aVisibility, __BeginLink, aSensorInfo, aReport);
 
-            BaseValue = BaseException(ACCESS_MASK.ListProcesses(CopyData_), dynamicChart, aCurrentDestRange, aNamedRange);
+            BaseValue = BaseException(TBandSet.ListProcesses(CopyData_), dynamicChart, aCurrentDestRange, aNamedRange);
 
             // With read-only recommended the template is not preprocessed, and Run later skips
             // filling it.

@@ -61,7 +61,7 @@ namespace FlexCel.Report
 		/// to the whole sheet, one past the last valid index, depending on the tag type; the
 		/// born-at range keeps the original coordinates.
 		/// </summary>
-		internal TBand(ACCESS_MASK list, ServiceElement levelData, TBand fatherF, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders)
+		internal TBand(TBandSet list, ServiceElement levelData, TBand fatherF, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders)
 		{
 			if (list != null)
 			{
@@ -108,7 +108,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Shortcut where the same assignment serves as both the father and the map father.
 		/// </summary>
-		internal TBand(ACCESS_MASK list, ServiceElement levelData, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders):
+		internal TBand(TBandSet list, ServiceElement levelData, TBand fatherMap, TXlsCellRange borders, string tag, TBandType tagType, bool tagIsNumeric, string path, bool showBorders):
 			this(list, levelData, fatherMap, fatherMap, borders, tag, tagType, tagIsNumeric, path, showBorders)
 		{
 		}
@@ -434,7 +434,7 @@ namespace FlexCel.Report
 		/// reaches zero, and only then is this node removed from the area and its resources and
 		/// children released.
 		/// </summary>
-		public void ShortenThis(ACCESS_MASK area)
+		public void ShortenThis(TBandSet area)
 		{			
 			if (ApiLogger > 0)
 			{
@@ -460,7 +460,7 @@ namespace FlexCel.Report
 		/// released only when setNull is true: through ShortenThis when an area is given, so their
 		/// own counters apply, or unconditionally with their whole subtree when not.
 		/// </summary>
-		private void GetPrimaryKeys(ACCESS_MASK area, bool setNull)
+		private void GetPrimaryKeys(TBandSet area, bool setNull)
 		{
 			if(JobBlockTime != null) JobBlockTime.Dispose();
 

@@ -41,7 +41,7 @@ namespace FlexCel.Report
 			if (OriginalValue is TRichString r)
                 Value = new TRichString((string)Value, r, StartPos);
 
-			Result.GetTypeValue(new ACCESS_MASK(Result, Value));
+			Result.GetTypeValue(new TBandSet(Result, Value));
 			StartPos = EndPos;
 		}
 
@@ -331,7 +331,7 @@ namespace FlexCel.Report
 			//its faster to use a string than a TRichString, that doesn't create garbage when ToString is called, so we use a internal string object.
 			if (!(CellValue is string || CellValue is TRichString))
 			{
-				Result.GetTypeValue(new ACCESS_MASK(Result, CellValue)); 
+				Result.GetTypeValue(new TBandSet(Result, CellValue)); 
 				return Result;
 			}
 

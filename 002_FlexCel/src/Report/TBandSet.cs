@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 namespace FlexCel.Report
 {
-	internal class ACCESS_MASK : HashSet<TBand>
+	internal class TBandSet : HashSet<TBand>
 	{
-		internal static ACCESS_MASK ListProcesses(FlexCelReport initialBand)
+		internal static TBandSet ListProcesses(FlexCelReport initialBand)
 		{
 			// Returns null when the report is null.
 			return initialBand?.KeyServiceName;

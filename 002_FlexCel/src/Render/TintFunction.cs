@@ -2008,7 +2008,7 @@ namespace FlexCel.Render
 		/// Sets the anchor and alignment of a bar label. Auto labels on stacked bars go to the
 		/// centre; other auto labels take the default position beyond the bar end.
 		/// </summary>
-		private static void RunInThread(FloorFunction fa, TUIRectangle actualRectangle, TUIRectangle axisRectangle, TUIRectangle chartRectangle, bool horAx, bool stacked, bool relAxisReversed, bool axisReversed)
+		private static void RunInThread(TDeferredAction fa, TUIRectangle actualRectangle, TUIRectangle axisRectangle, TUIRectangle chartRectangle, bool horAx, bool stacked, bool relAxisReversed, bool axisReversed)
 		{
 			TDataLabelPosition pos = fa.Field2.LabelOptions.Position;
 			if (pos == TDataLabelPosition.Auto)
@@ -2071,7 +2071,7 @@ namespace FlexCel.Render
 			}
 		}
 
-        private static void AxisPosition(FloorFunction fa, bool reverse, TUIRectangle actualRectangle)
+        private static void AxisPosition(TDeferredAction fa, bool reverse, TUIRectangle actualRectangle)
         {
             if (reverse)
             {
@@ -2181,7 +2181,7 @@ namespace FlexCel.Render
 
 					if (resolver != null)
 					{
-						FloorFunction dl = resolver[di];
+						TDeferredAction dl = resolver[di];
 						bool customLabel = !(dl == null);
 						if (!customLabel)
 							dl = resolver[-1];
@@ -2198,7 +2198,7 @@ namespace FlexCel.Render
 								// Labels that come only from the series-wide default get their own
 								// per-point copy, registered under the point index, so each point
 								// keeps its own position.
-								FloorFunction custom = new FloorFunction(TUIRectangle.Empty, dl.Field2, 0);
+								TDeferredAction custom = new TDeferredAction(TUIRectangle.Empty, dl.Field2, 0);
 								RunInThread(custom, rect, nd.LineEnd, chartPos, axis.ContextEntries, co.StackedMode != TStackedMode.None, relAxis.OtherEntries, axis.OtherEntries);
 								resolver.Mixins(di, custom);
 								custom.ActiveObjects = relAxis;
@@ -2840,7 +2840,7 @@ namespace FlexCel.Render
         /// Sets the anchor and alignment of a line, area or scatter label; offsets are 5 units from
         /// the point.
         /// </summary>
-        private static void MatchStringXml(FloorFunction fa, TPointF pos, TUIRectangle axis, TUIRectangle actualRectangle, bool nonStacked, double valueAbs, bool relAxisReversed, bool reverseOrder)
+        private static void MatchStringXml(TDeferredAction fa, TPointF pos, TUIRectangle axis, TUIRectangle actualRectangle, bool nonStacked, double valueAbs, bool relAxisReversed, bool reverseOrder)
         {
             TDataLabelPosition pos1 = fa.Field2.LabelOptions.Position;
             if (nonStacked && pos1 == TDataLabelPosition.Auto) pos1 = TDataLabelPosition.Center;
@@ -2895,7 +2895,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static void PlaceBeside(FloorFunction fa, TPointF pos, bool relAxisReversed, double dir)
+        private static void PlaceBeside(TDeferredAction fa, TPointF pos, bool relAxisReversed, double dir)
         {
             fa.NextInLML = new TUIRectangle(pos.X + 5 * dir, pos.Y, 0, 0);
             if (relAxisReversed)
@@ -3042,7 +3042,7 @@ namespace FlexCel.Render
                 pts[index].Y = actualRectangle.Top + d2val;
 
 
-                FloorFunction fa = null;
+                TDeferredAction fa = null;
                 bool customLabel = false;
                 if (resolver != null)
                 {
@@ -3060,7 +3060,7 @@ namespace FlexCel.Render
                         }
                         else
                         {
-                            FloorFunction custom = new FloorFunction(TUIRectangle.Empty, fa.Field2, 0);
+                            TDeferredAction custom = new TDeferredAction(TUIRectangle.Empty, fa.Field2, 0);
                             MatchStringXml(custom, pts[index], nd.LineEnd, actualRectangle, isArea, valueAbs * height / (axis.OnPrepared - axis.HmacSha256), relAxis.OtherEntries, axis.OtherEntries);
                             resolver.Mixins(i1, custom);
                             custom.ActiveObjects = relAxis;
@@ -3316,7 +3316,7 @@ namespace FlexCel.Render
 
                     if (resolver != null)
                     {
-                        FloorFunction dl = resolver[i1];
+                        TDeferredAction dl = resolver[i1];
                         bool customLabel = !(dl == null);
                         if (!customLabel)
                             dl = resolver[-1];
@@ -3328,7 +3328,7 @@ namespace FlexCel.Render
                             }
                             else
                             {
-                                FloorFunction custom = new FloorFunction(TUIRectangle.Empty, dl.Field2, 0);
+                                TDeferredAction custom = new TDeferredAction(TUIRectangle.Empty, dl.Field2, 0);
                                 MatchStringXml(custom, pts[preDataLength], nd.LineEnd, actualRectangle, false, 0, xAx.OtherEntries, yAx.OtherEntries);
                                 resolver.Mixins(i1, custom);
                             }
@@ -3459,7 +3459,7 @@ namespace FlexCel.Render
             y += sep * Math.Sin(ag);
         }
 
-        private static void GeoNear(FloorFunction fa, double cx, double cy, double a, double dist, double ag, TUIRectangle bnds)
+        private static void GeoNear(TDeferredAction fa, double cx, double cy, double a, double dist, double ag, TUIRectangle bnds)
         {
             fa.LastDateTime = new TPointF(cx + a * Math.Cos(ag), cy + a * Math.Sin(ag));
 
@@ -3586,7 +3586,7 @@ namespace FlexCel.Render
 
                     if (resolver != null)
                     {
-                        FloorFunction fa = resolver[i];
+                        TDeferredAction fa = resolver[i];
                         bool customLabel = !(fa == null);
                         if (!customLabel)
                             fa = resolver[-1];
@@ -3604,7 +3604,7 @@ namespace FlexCel.Render
                             }
                             else
                             {
-                                FloorFunction custom = new FloorFunction(TUIRectangle.Empty, fa.Field2, 0);
+                                TDeferredAction custom = new TDeferredAction(TUIRectangle.Empty, fa.Field2, 0);
                                 GeoNear(custom, cosx, cosy, rad2 * maxP / 100, dist, (startAngle + endAngle) / 2, nd.LineEnd);
                                 resolver.Mixins(i, custom);
                                 custom.CommentParser = dataValue / total;

@@ -350,7 +350,7 @@ namespace FlexCel.Report
 								break;
 
 							case TValueType.IFS:
-								l.TestNotEqual(VNodeInfo.FinalCleanup(FileSummaries, IdHack, ScheduledItems, SourceFilePath, ConditionType, l, Field1, ExprClassName));
+								l.TestNotEqual(TTagParser.FinalCleanup(FileSummaries, IdHack, ScheduledItems, SourceFilePath, ConditionType, l, Field1, ExprClassName));
 								break;
 
 							case TValueType.SWITCH:

@@ -445,7 +445,7 @@ namespace FlexCel.Report
 									ChainUrlParams DataSource = new ChainUrlParams(ConditionType.SocketError, ConditionType.Invariant);
 									l.ToolbarRight = DataSource;
 
-									l.TestNotEqual(new BsonException(Field1.ToString(), Idx, -1));
+									l.TestNotEqual(new TFormatDictionaries(Field1.ToString(), Idx, -1));
 								}
 								break;
 
@@ -462,7 +462,7 @@ namespace FlexCel.Report
 									ChainUrlParams DataSource = new ChainUrlParams(ConditionType.SocketError, ConditionType.Invariant);
 									l.FnDo17 = DataSource;
 
-									l.TestNotEqual(new BsonException(Field1.ToString(), Idx, -1));
+									l.TestNotEqual(new TFormatDictionaries(Field1.ToString(), Idx, -1));
 								}
 								break;
 
@@ -562,7 +562,7 @@ namespace FlexCel.Report
 								}
 								else
 								{
-									l.TestNotEqual(new BsonException(Field1.ToString(), Idx, -1));
+									l.TestNotEqual(new TFormatDictionaries(Field1.ToString(), Idx, -1));
 								}
 								break;
 
@@ -595,7 +595,7 @@ namespace FlexCel.Report
 								break;
 
 							default:
-								l.TestNotEqual(new BsonException(Field1.ToString(), Idx, -1));
+								l.TestNotEqual(new TFormatDictionaries(Field1.ToString(), Idx, -1));
 								break;
 						}
 

@@ -8,7 +8,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Tag that evaluates an expression and marks the result for the engine to calculate.
 	/// </summary>
-	internal class BehaviorSearch : BsonException
+	internal class BehaviorSearch : TFormatDictionaries
 	{	
 		private ContinueKind ClassKeyword;
 

@@ -69,7 +69,7 @@ namespace FlexCel.Report
         /// Evaluates the optional source expression, then aggregates its value over the range with
         /// the evaluated parameters. A null source gives null.
         /// </summary>
-        private static TConfigFormat SetPadding(int row, int col, int rowOffset, int colOffset, BsonException aggregate, TOneCellValue source, ExcelFile xls, TXlsCellRange range, TOneCellValue[] parameters)
+        private static TConfigFormat SetPadding(int row, int col, int rowOffset, int colOffset, TFormatDictionaries aggregate, TOneCellValue source, ExcelFile xls, TXlsCellRange range, TOneCellValue[] parameters)
         {
             if (source == null)
                 return null;
@@ -78,14 +78,14 @@ namespace FlexCel.Report
             source.RunAndWait(row, col, rowOffset,
                 colOffset, subResult);
 
-            object[] values = BsonException.TestAsInt32(xls, row, col, rowOffset,
+            object[] values = TFormatDictionaries.TestAsInt32(xls, row, col, rowOffset,
                 colOffset, parameters);
 
             return aggregate.ClearInternal(FlexCel.Core.ReactiveList.AuthCodePrompt(subResult.ServerTooBusy), xls, range, values);
         }
         internal int Unreserved;
-        internal BsonException StartPos;
-        internal BsonException FnDo16;
+        internal TFormatDictionaries StartPos;
+        internal TFormatDictionaries FnDo16;
         internal TOneCellValue TheSecondChain;
         internal TOneCellValue RoSources;
         internal TOneCellValue[] DumpResponse;

@@ -119,16 +119,16 @@ namespace FlexCel.Report
     internal class BundleConfig : ParentType
     {
         readonly TOneCellValue PathButton;
-        BsonException YyRindex;
+        TFormatDictionaries YyRindex;
 
-        private BundleConfig(string helpTag, TOneCellValue vc, TOneCellValue vc2, BsonException logoutHook)
+        private BundleConfig(string helpTag, TOneCellValue vc, TOneCellValue vc2, TFormatDictionaries logoutHook)
             : base(helpTag, TValueType.DefinedFormat, -1)
         {
             PathButton = vc2;
             YyRindex = logoutHook;
         }
 
-        internal static BundleConfig ReadDateTime(string helpTag, TOneCellValue vc, TOneCellValue vc2, BsonException logoutHook)
+        internal static BundleConfig ReadDateTime(string helpTag, TOneCellValue vc, TOneCellValue vc2, TFormatDictionaries logoutHook)
         {
             return new BundleConfig(helpTag, vc, vc2, logoutHook);
         }

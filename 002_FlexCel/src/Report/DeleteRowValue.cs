@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Report
 {
 	#region    DeleteRowValue
-    internal class DeleteRowValue: BsonException
+    internal class DeleteRowValue: TFormatDictionaries
     {
         private MyCoolResolver Range;
         internal DeleteRowValue(string ATag, TOneCellValue AParent, MyCoolResolver ARange) : base(ATag, TValueType.DeleteRow, -1)

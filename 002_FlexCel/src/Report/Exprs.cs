@@ -58,7 +58,7 @@ namespace FlexCel.Report
                     ShouldBeNull();
                 }
 
-                ExecuteInLock(new BsonException(cv));
+                ExecuteInLock(new TFormatDictionaries(cv));
 
                 return true;
             }

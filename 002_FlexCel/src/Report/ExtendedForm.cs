@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Report
 {
 	#region    ConstantValue
-	internal class ConstantValue: BsonException
+	internal class ConstantValue: TFormatDictionaries
 	{
 		internal object ConstValue;
 
@@ -25,7 +25,7 @@ namespace FlexCel.Report
 	#endregion
 
 	#region    ImgPosValue
-	internal class ImgPosValue: BsonException
+	internal class ImgPosValue: TFormatDictionaries
 	{
 		internal ImagePosition Position;
 
@@ -116,7 +116,7 @@ namespace FlexCel.Report
 	#endregion
 
 	#region    ImgFitValue
-	internal class ImgFitValue: BsonException
+	internal class ImgFitValue: TFormatDictionaries
 	{
 		internal TBandType Fit;
 

@@ -9,7 +9,7 @@ namespace FlexCel.Report
 	/// Tag that picks one of two values by a condition. The condition text is kept only for trace
 	/// output.
 	/// </summary>
-	internal class HoganCompiler : BsonException
+	internal class HoganCompiler : TFormatDictionaries
 	{
 		//If statement or if function.
 	private ContinueKind GlobalLevel;

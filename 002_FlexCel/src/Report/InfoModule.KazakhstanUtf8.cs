@@ -10,7 +10,7 @@ namespace FlexCel.Report
 	/// Tag that matches a value against a list of cases. The last argument, if unpaired, is the
 	/// default.
 	/// </summary>
-	internal class InfoModule : BsonException
+	internal class InfoModule : TFormatDictionaries
 	{
 		private TOneCellValue ParsedFiles;
 		private FubuFile[] ValueBacking;

@@ -9,7 +9,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Tag that inserts another report block, optionally copying its rows and columns.
 	/// </summary>
-	internal class PintaCanvas : BsonException
+	internal class PintaCanvas : TFormatDictionaries
 	{
 		internal HexFixture ThreadRand;
 		private bool PicasaWeb;

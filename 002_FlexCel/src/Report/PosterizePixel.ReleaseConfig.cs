@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Tag that stops report processing. It has no state of its own.
 	/// </summary>
-	internal class PosterizePixel : BsonException
+	internal class PosterizePixel : TFormatDictionaries
 	{
 		internal PosterizePixel(string HttpPrefixes, TOneCellValue Padding) :
 			base(HttpPrefixes, TValueType.Formula, -1)

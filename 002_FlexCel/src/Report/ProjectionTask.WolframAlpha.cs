@@ -6,7 +6,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Tag that turns a value into a page break decision.
 	/// </summary>
-	internal class ProjectionTask : BsonException
+	internal class ProjectionTask : TFormatDictionaries
 	{
 		private TOneCellValue TimeSpanField;
 		private ChainUrlParams Antialias;

@@ -633,7 +633,7 @@ namespace FlexCel.Report
 				{
 					object rc = TwoFactor.SetArguments();
 
-					BsonException e = rc as BsonException;
+					TFormatDictionaries e = rc as TFormatDictionaries;
 					if (e != null)
 					{
 						TOneCellValue v = e.OnLoaded();

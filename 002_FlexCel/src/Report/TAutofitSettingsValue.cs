@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Global autofit settings from the tag, copied into the result each time it is evaluated.
 	/// </summary>
-	internal class TAutofitSettingsValue : BsonException
+	internal class TAutofitSettingsValue : TFormatDictionaries
 	{
 		private FakeModule AutofitMode;
 		private bool KeepAutofit;

@@ -5,7 +5,7 @@ using System.Data.Common;
 
 namespace FlexCel.Report
 {
-	internal class TCellLookupValue: BsonException
+	internal class TCellLookupValue: TFormatDictionaries
 	{
 		protected LayoutParser Source;
 		protected ContinueKind ColExpression;
@@ -24,7 +24,7 @@ namespace FlexCel.Report
 			this.DefaultValue = Default;
 		}
 
-		internal static BsonException Create(ExcelFile Xls, JsonTokenType TokenType, int Position, TOneCellValue Data, TRichString Value, TRichString Args, LayoutParser NextToken, FlexCelReport InScript)
+		internal static TFormatDictionaries Create(ExcelFile Xls, JsonTokenType TokenType, int Position, TOneCellValue Data, TRichString Value, TRichString Args, LayoutParser NextToken, FlexCelReport InScript)
 		{
 			TRichString[] fields = new TRichString[4];
 			ManualEncoding.ToHttpCall(Value, Args, fields, true);

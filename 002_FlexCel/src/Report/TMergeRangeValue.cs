@@ -6,7 +6,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Merges a fixed range given by a named range, or a reference computed for each record.
 	/// </summary>
-	internal class TMergeRangeValue : BsonException
+	internal class TMergeRangeValue : TFormatDictionaries
 	{
 		private int Top;
 		private int Left;

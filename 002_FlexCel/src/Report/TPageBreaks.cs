@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace FlexCel.Report
 {
-	internal class THPageBreakValue: BsonException
+	internal class THPageBreakValue: TFormatDictionaries
 	{
 		internal THPageBreakValue(string Value, TOneCellValue Data): base(Value, TValueType.HPageBreak, -1)
 		{
@@ -19,7 +19,7 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal class TAutoPageBreaksValue: BsonException
+	internal class TAutoPageBreaksValue: TFormatDictionaries
 	{
         private int PageScale;
         private int Percent;

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-	internal class TPropertyValue: BsonException
+	internal class TPropertyValue: TFormatDictionaries
 	{
         internal  object ConstValue;
 

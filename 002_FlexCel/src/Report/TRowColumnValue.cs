@@ -9,7 +9,7 @@ namespace FlexCel.Report
 	/// Expressions: 0 visibility, 1 adjustment, 2 fixed adjustment, 3 shrink limit, 4 grow limit. A
 	/// filled slot is evaluated per cell and overrides the fixed field.
 	/// </summary>
-	internal abstract class TRowColumnValue: BsonException
+	internal abstract class TRowColumnValue: TFormatDictionaries
 	{
 		private readonly TwoController Visibility;
 		private readonly double VisibilityValue;

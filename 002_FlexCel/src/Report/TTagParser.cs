@@ -307,8 +307,8 @@ namespace FlexCel.Report
 
 			// The row and column format slots are reset to empty defaults here. Only the FormatRow
 			// and FormatCol tags below replace them with real settings.
-			cVal.StartPos = new BsonException(null, null);
-			cVal.FnDo16 = new BsonException(null, null);
+			cVal.StartPos = new TFormatDictionaries(null, null);
+			cVal.FnDo16 = new TFormatDictionaries(null, null);
 			cVal.TheSecondChain = null;
 			cVal.RoSources = null;
 			cVal.DumpResponse = null;
@@ -425,7 +425,7 @@ namespace FlexCel.Report
 									if (flxCelReport == null) break;
 									int defFmtTextRef = -1;
 									TOneCellValue dateValue = SetFieldValue(Params.ToString(), xls, foreachSteps, defFmtTextRef, storeOut, flxCelReport);
-									BsonException definedFormat = new BsonException(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
+									TFormatDictionaries definedFormat = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
 
 									cVal.TypeSupported(BundleConfig.ReadDateTime(fullName.ToString(), cVal, dateValue, definedFormat));
 									break;
@@ -440,7 +440,7 @@ namespace FlexCel.Report
 									TOneCellValue value = SetFieldValue(paramFormatCell[0].ToString(), xls, foreachSteps, textRefFmtCell, storeOut, flxCelReport);
 									TOneCellValue[] afterText =TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatCell, 1);
 
-                                    BsonException formatCell = new BsonException(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
+                                    TFormatDictionaries formatCell = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
                                     cVal.TypeSupported(CaptureProxy.EnumSignatures(fullName.ToString(), cVal, new TFormatRange(formatCell, null, value, afterText, textReferenceResult, lossTriangleWidth)));
 									break;
 
@@ -470,7 +470,7 @@ namespace FlexCel.Report
 
 									TOneCellValue[] afterText1 =TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatRange, 2);
 
-                                    BsonException formatRange = new BsonException(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
+                                    TFormatDictionaries formatRange = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
                                     cVal.TypeSupported(new AndMatcher(fullName.ToString(), cVal, new TFormatRange(formatRange, value1, value2, afterText1, textReferenceResult, lossTriangleWidth)));
 									break;
 
@@ -483,7 +483,7 @@ namespace FlexCel.Report
 									int textRefRow = -1;
 									cVal.TheSecondChain = SetFieldValue(paramFormatRow[0].ToString(), xls, foreachSteps, textRefRow, storeOut, flxCelReport);
 									cVal.DumpResponse = TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatRow, 1);
-                                    cVal.StartPos = new BsonException(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
+                                    cVal.StartPos = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
 									cVal.TypeSupported(new ParentType(fullName.ToString(), type, -1));
 									break;
 
@@ -496,7 +496,7 @@ namespace FlexCel.Report
 									int textRefFmtCol = -1;
 									cVal.RoSources = SetFieldValue(paramFormatCol[0].ToString(), xls, foreachSteps, textRefFmtCol, storeOut, flxCelReport);
 									cVal.Implements = TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatCol, 1);
-                                    cVal.FnDo16 = new BsonException(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
+                                    cVal.FnDo16 = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
 									cVal.TypeSupported(new ParentType(fullName.ToString(), type, -1));
 									break;
 

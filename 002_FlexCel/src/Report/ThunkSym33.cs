@@ -39,11 +39,11 @@ namespace FlexCel.Report
     /// </summary>
     internal class TFormatRange : TRangeAction
     {
-        private BsonException WorkerErrorNotification;
+        private TFormatDictionaries WorkerErrorNotification;
         private TOneCellValue gapField;
         private TOneCellValue[] edgeCursorPage;
 
-        internal TFormatRange(BsonException checkFields, TOneCellValue value, TOneCellValue theConfig, TOneCellValue[] preparationList, int elementType, int progressSource) : base(value, TBandType.UNSUPPORTED,  elementType, progressSource)
+        internal TFormatRange(TFormatDictionaries checkFields, TOneCellValue value, TOneCellValue theConfig, TOneCellValue[] preparationList, int elementType, int progressSource) : base(value, TBandType.UNSUPPORTED,  elementType, progressSource)
         {
             this.WorkerErrorNotification = checkFields;
             this.gapField = theConfig;
@@ -82,7 +82,7 @@ namespace FlexCel.Report
             }
             TXlsCellRange aRange = new TXlsCellRange(firstRow1, firstCol1, lastRow2, lastCol2);
 
-            object[] paraMeters = checked(BsonException.TestAsInt32(xls, DiskName - 1, NameOfMonth - 1, 0, 0, edgeCursorPage));
+            object[] paraMeters = checked(TFormatDictionaries.TestAsInt32(xls, DiskName - 1, NameOfMonth - 1, 0, 0, edgeCursorPage));
             // The query name comes from the value evaluated just above, so RunAndWait must run
             // before this call.
             TConfigFormat resultsReader = WorkerErrorNotification.ClearInternal(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.ServerTooBusy), xls, aRange, paraMeters);

@@ -33,12 +33,12 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal struct BsonException
+	internal struct TFormatDictionaries
 	{
         public PricedOrder DarkGoldenrod;
 		public LeafEndPreComp Commits;
 
-		public BsonException(PricedOrder dictTags, LeafEndPreComp leafDict)
+		public TFormatDictionaries(PricedOrder dictTags, LeafEndPreComp leafDict)
 		{
 			DarkGoldenrod = dictTags;
 			Commits = leafDict;

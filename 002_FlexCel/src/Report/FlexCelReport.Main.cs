@@ -60,7 +60,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Formats defined in the config sheet.
 		/// </summary>
-		internal readonly PricedOrder ContainsKey;
+		internal readonly TConfigFormatDictionary ContainsKey;
 
 		/// <summary>
 		/// Formats computed by user code.
@@ -139,7 +139,7 @@ namespace FlexCel.Report
 			Stdout = new TopicSettings();
 			CommitTimeout = new OpenCommand();
 			VerMinor = new OpenCommand();
-			ContainsKey = new PricedOrder();
+			ContainsKey = new TConfigFormatDictionary();
 			AsyncMoveNext = new LeafEndPreComp();
 			Portable = new SomeResult();
 			NodeStartIndex = new StringExpr();
@@ -171,7 +171,7 @@ namespace FlexCel.Report
 			Stdout = parent.Stdout;
 			CommitTimeout = new OpenCommand();
 			VerMinor = parent.VerMinor;
-			ContainsKey = new PricedOrder();
+			ContainsKey = new TConfigFormatDictionary();
 			AsyncMoveNext = parent.AsyncMoveNext;
 			Portable = parent.Portable;
 			NodeStartIndex = parent.NodeStartIndex;

@@ -284,7 +284,7 @@ namespace  FlexCel.Report
 		internal int EqualTo;
 		internal int Floating;
 		[Borrower]
-		internal PricedOrder MdAbstract;
+		internal TConfigFormatDictionary MdAbstract;
 		[Borrower]
 		internal ArrayProvider LoopLocals;
 		[Borrower]
@@ -487,12 +487,12 @@ namespace  FlexCel.Report
 
 	internal class AXUtilities : SkipException
 	{
-		internal PricedOrder GenericsOnly;
+		internal TConfigFormatDictionary GenericsOnly;
 		private readonly TOneCellValue DbMutex;
 
 		private AXUtilities(string Assistant, TOneCellValue PrefixText, double Translations, double CorFunction, bool ImportFromFile, TOneCellValue DefaultTitle) : base(Assistant, TValueType.ImgSize, -1)
 		{
-			GenericsOnly = new PricedOrder(Translations, CorFunction, ImportFromFile);
+			GenericsOnly = new TConfigFormatDictionary(Translations, CorFunction, ImportFromFile);
 			DbMutex = DefaultTitle;
 		}
 
@@ -531,7 +531,7 @@ namespace  FlexCel.Report
 			{
 				TimerMessage FirstDay = new TimerMessage();
 				DbMutex.OpenSCManager(ResponseText, CrossStreet, HasIntent, RunTrotterStep, FirstDay);
-				Permanant.MdAbstract = new PricedOrder(Convert.ToInt32(FirstDay.Committed2, CultureInfo.CurrentCulture), GenericsOnly.LivePreview, GenericsOnly.String2);
+				Permanant.MdAbstract = new TConfigFormatDictionary(Convert.ToInt32(FirstDay.Committed2, CultureInfo.CurrentCulture), GenericsOnly.LivePreview, GenericsOnly.String2);
 			}
 			else
 				Permanant.MdAbstract = GenericsOnly;

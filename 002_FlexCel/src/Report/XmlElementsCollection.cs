@@ -8,9 +8,9 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Lookups ignore case, so keys differing only in case name the same entry.
 	/// </summary>
-	internal sealed class PricedOrder : Dictionary<string, TConfigFormat>
+	internal sealed class TConfigFormatDictionary : Dictionary<string, TConfigFormat>
 	{
-      public PricedOrder() : base(StringComparer.OrdinalIgnoreCase)
+      public TConfigFormatDictionary() : base(StringComparer.OrdinalIgnoreCase)
 		{
 		}
 
@@ -35,10 +35,10 @@ namespace FlexCel.Report
 
 	internal struct TFormatDictionaries
 	{
-        public PricedOrder DarkGoldenrod;
+        public TConfigFormatDictionary DarkGoldenrod;
 		public LeafEndPreComp Commits;
 
-		public TFormatDictionaries(PricedOrder dictTags, LeafEndPreComp leafDict)
+		public TFormatDictionaries(TConfigFormatDictionary dictTags, LeafEndPreComp leafDict)
 		{
 			DarkGoldenrod = dictTags;
 			Commits = leafDict;

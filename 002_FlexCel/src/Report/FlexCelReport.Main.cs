@@ -65,7 +65,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Formats computed by user code.
 		/// </summary>
-		internal readonly LeafEndPreComp AsyncMoveNext;
+		internal readonly TUserFormatDictionary AsyncMoveNext;
 
 		/// <summary>
 		/// Values set from code.
@@ -140,7 +140,7 @@ namespace FlexCel.Report
 			CommitTimeout = new OpenCommand();
 			VerMinor = new OpenCommand();
 			ContainsKey = new TConfigFormatDictionary();
-			AsyncMoveNext = new LeafEndPreComp();
+			AsyncMoveNext = new TUserFormatDictionary();
 			Portable = new SomeResult();
 			NodeStartIndex = new StringExpr();
 			StreamNotFound = new MyBindingList();

@@ -26,9 +26,9 @@ namespace FlexCel.Report
 	}
 
 
-	internal sealed class LeafEndPreComp: Dictionary<string, TFlexCelUserFormat>
+	internal sealed class TUserFormatDictionary: Dictionary<string, TFlexCelUserFormat>
 	{
-      public LeafEndPreComp() : base(StringComparer.OrdinalIgnoreCase)
+      public TUserFormatDictionary() : base(StringComparer.OrdinalIgnoreCase)
 		{
 		}
 	}
@@ -36,9 +36,9 @@ namespace FlexCel.Report
 	internal struct TFormatDictionaries
 	{
         public TConfigFormatDictionary DarkGoldenrod;
-		public LeafEndPreComp Commits;
+		public TUserFormatDictionary Commits;
 
-		public TFormatDictionaries(TConfigFormatDictionary dictTags, LeafEndPreComp leafDict)
+		public TFormatDictionaries(TConfigFormatDictionary dictTags, TUserFormatDictionary leafDict)
 		{
 			DarkGoldenrod = dictTags;
 			Commits = leafDict;

@@ -78,10 +78,10 @@ namespace FlexCel.Report
             source.RunAndWait(row, col, rowOffset,
                 colOffset, subResult);
 
-            object[] values = TFormatDictionaries.TestAsInt32(xls, row, col, rowOffset,
+            object[] values = TFormatDictionaries.EvaluateParams(xls, row, col, rowOffset,
                 colOffset, parameters);
 
-            return aggregate.ClearInternal(FlexCel.Core.ReactiveList.AuthCodePrompt(subResult.ServerTooBusy), xls, range, values);
+            return aggregate.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(subResult.ServerTooBusy), xls, range, values);
         }
         internal int Unreserved;
         internal TFormatDictionaries StartPos;

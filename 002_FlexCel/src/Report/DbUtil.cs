@@ -140,7 +140,7 @@ namespace FlexCel.Report
 
             PathButton.RunAndWait(sr, sc, r, c, tmp);
 
-            bool colors = YyRindex.UseLogger(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy));
+            bool colors = YyRindex.ContainsFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy));
             v.LocalEnvVar = ActionResolver;
             v.ServerTooBusy = colors;
         }

@@ -82,10 +82,10 @@ namespace FlexCel.Report
             }
             TXlsCellRange aRange = new TXlsCellRange(firstRow1, firstCol1, lastRow2, lastCol2);
 
-            object[] paraMeters = checked(TFormatDictionaries.TestAsInt32(xls, DiskName - 1, NameOfMonth - 1, 0, 0, edgeCursorPage));
+            object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, DiskName - 1, NameOfMonth - 1, 0, 0, edgeCursorPage));
             // The query name comes from the value evaluated just above, so RunAndWait must run
             // before this call.
-            TConfigFormat resultsReader = WorkerErrorNotification.ClearInternal(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.ServerTooBusy), xls, aRange, paraMeters);
+            TConfigFormat resultsReader = WorkerErrorNotification.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.ServerTooBusy), xls, aRange, paraMeters);
             // When the reader has no Alternatives, the plain overload of SetCellFormat is used.
             // Otherwise the alternatives and BuildExecute are passed along with the format.
             if (resultsReader.ApplyFormat == null)

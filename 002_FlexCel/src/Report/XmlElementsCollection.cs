@@ -35,21 +35,21 @@ namespace FlexCel.Report
 
 	internal struct TFormatDictionaries
 	{
-        public TConfigFormatDictionary DarkGoldenrod;
-		public TUserFormatDictionary Commits;
+        public TConfigFormatDictionary ConfigFormats;
+		public TUserFormatDictionary UserFormats;
 
 		public TFormatDictionaries(TConfigFormatDictionary dictTags, TUserFormatDictionary leafDict)
 		{
-			DarkGoldenrod = dictTags;
-			Commits = leafDict;
+			ConfigFormats = dictTags;
+			UserFormats = leafDict;
 		}
 
 
 
-		internal bool UseLogger(string key)
+		internal bool ContainsFormat(string key)
 		{
-			if (DarkGoldenrod != null && DarkGoldenrod.ContainsKey(key)) return true;
-			if (Commits != null && Commits.ContainsKey(key)) return true;
+			if (ConfigFormats != null && ConfigFormats.ContainsKey(key)) return true;
+			if (UserFormats != null && UserFormats.ContainsKey(key)) return true;
 			return false;
 		}
 
@@ -57,14 +57,14 @@ namespace FlexCel.Report
 		/// Named formats win over user formats with the same key. A user format is evaluated anew
 		/// on every call, so its result is never cached.
 		/// </summary>
-		internal TConfigFormat ClearInternal(string key, ExcelFile xls, TXlsCellRange dataRange, object[] variables)
+		internal TConfigFormat FindFormat(string key, ExcelFile xls, TXlsCellRange dataRange, object[] variables)
 		{
 			TConfigFormat nle;
 
-			if (DarkGoldenrod != null && DarkGoldenrod.TryGetValue(key, out nle)) return nle;
+			if (ConfigFormats != null && ConfigFormats.TryGetValue(key, out nle)) return nle;
 
 			TFlexCelUserFormat uf;
-			if (Commits != null && Commits.TryGetValue(key, out uf))
+			if (UserFormats != null && UserFormats.TryGetValue(key, out uf))
 			{
 				if (uf == null) FlxMessages.ThrowException(FlxErr.ErrUndefinedUserFormat, key);
 				TFlxPartialFormat pf = uf.Evaluate(xls, dataRange, variables);
@@ -73,7 +73,7 @@ namespace FlexCel.Report
 
             // An unknown key throws only when named formats exist; with no named formats it
             // returns null.
-            if (DarkGoldenrod != null) FlxMessages.ThrowException(FlxErr.ErrInvalidFormat, key);
+            if (ConfigFormats != null) FlxMessages.ThrowException(FlxErr.ErrInvalidFormat, key);
             return null;
 		}
 
@@ -81,7 +81,7 @@ namespace FlexCel.Report
         /// A null input gives an empty array, not null; otherwise each value is evaluated in order
         /// against the same file and offsets.
         /// </summary>
-        internal static object[] TestAsInt32(ExcelFile ExcelFile, int BaseAddr, int Len, int xref, int yref, TOneCellValue[] ConversionResult)
+        internal static object[] EvaluateParams(ExcelFile ExcelFile, int BaseAddr, int Len, int xref, int yref, TOneCellValue[] ConversionResult)
         {
             if (ConversionResult == null) return FlexCel.Core.ValidateResult.GetStringIndex<object>();
             object[] result = new object[ConversionResult.Length];

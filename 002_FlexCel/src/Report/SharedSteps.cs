@@ -8,9 +8,9 @@ namespace FlexCel.Report
 	internal class SharedSteps
 	{
 		internal int HostServer;
-		internal HiResTimer EQUALS;
+		internal TExpressionDictionary EQUALS;
 
-		internal SharedSteps(int m, HiResTimer d)
+		internal SharedSteps(int m, TExpressionDictionary d)
 		{
 			HostServer = m;
 			EQUALS = d;

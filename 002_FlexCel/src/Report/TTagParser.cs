@@ -250,16 +250,16 @@ namespace FlexCel.Report
 		/// must match exactly. Returns null when the expression declares no parameters, and then
 		/// any non-blank argument text is an error.
 		/// </summary>
-		private static HiResTimer CompleteRaw(MvxStoreColor raw, TRichString name, TRichString Params, ExcelFile workbook, SharedSteps foreachSteps, TBand storeOut, FlexCelReport flxCelReport)
+		private static TExpressionDictionary CompleteRaw(MvxStoreColor raw, TRichString name, TRichString Params, ExcelFile workbook, SharedSteps foreachSteps, TBand storeOut, FlexCelReport flxCelReport)
 		{
 			List<TRichString> alParams = new List<TRichString>();
 			int lastRef = -1;
 			RuleTypeFor(name, Params, alParams);
 
-			HiResTimer timer = null;
+			TExpressionDictionary timer = null;
 			if (raw.RecOEM != null && raw.RecOEM.Length > 0)
 			{
-				timer = new HiResTimer();
+				timer = new TExpressionDictionary();
 				if (alParams.Count < raw.RecOEM.Length) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, name.ToString());
 				if (alParams.Count > raw.RecOEM.Length) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, name.ToString());
 				for (int i = 0; i < raw.RecOEM.Length; i++) 
@@ -675,7 +675,7 @@ namespace FlexCel.Report
                                 		FlxMessages.ThrowException(FlxErr.ErrCircularReference, propName);
                                 	}
                                 	MvxStoreColor raw = commitTimeout[propName];
-                                	HiResTimer timer = CompleteRaw(raw, fullName, Params, xls, foreachSteps, storeOut, flxCelReport);
+                                	TExpressionDictionary timer = CompleteRaw(raw, fullName, Params, xls, foreachSteps, storeOut, flxCelReport);
                                 	cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(), cVal, SetFieldValue(raw.TOffset, xls, new SharedSteps(foreachSteps.HostServer, timer), lastCellRef, storeOut, flxCelReport), PrefixFormat));
                                 	foreachSteps.HostServer = checked(foreachSteps.HostServer - 1);
                                 }

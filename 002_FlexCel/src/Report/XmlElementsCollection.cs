@@ -106,9 +106,9 @@ namespace FlexCel.Report
     }
 
 
-    internal sealed class HiResTimer : Dictionary<string, TOneCellValue>
+    internal sealed class TExpressionDictionary : Dictionary<string, TOneCellValue>
     {
-        public HiResTimer() : base(StringComparer.OrdinalIgnoreCase)
+        public TExpressionDictionary() : base(StringComparer.OrdinalIgnoreCase)
         {
         }
     }

@@ -17,7 +17,7 @@ namespace FlexCel.Report
         }
     }
 
-    sealed class NLogLogger: Dictionary<string, StringExpr>
+    sealed class NLogLogger: Dictionary<string, TUserFunctionDictionary>
     {
         public NLogLogger()
             : base(StringComparer.OrdinalIgnoreCase)

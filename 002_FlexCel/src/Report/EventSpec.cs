@@ -290,7 +290,7 @@ namespace FlexCel.Report
 		/// their parsed values. An expression with no declared names accepts no non-blank
 		/// arguments.
 		/// </summary>
-		private static FieldGetter ToBoolean(StringExpr IsEmptyTag, TRichString CreatingStream,
+		private static FieldGetter ToBoolean(TUserFunctionDictionary IsEmptyTag, TRichString CreatingStream,
 			TRichString NewListName, ExcelFile LockTime, OracleDelegate UtcInstance, UnaryPixelOp CanAdd,
 			FlexCelReport PersistCommit)
 		{
@@ -760,7 +760,7 @@ namespace FlexCel.Report
                                 FlxMessages.ThrowException(FlxErr.ErrCircularReference, fn);
                             }
                             Dispatched.SemErr.Add(fn, fn); //avoid circular references
-                            StringExpr se = aliases[fn];
+                            TUserFunctionDictionary se = aliases[fn];
                             FieldGetter hearDictionary = ToBoolean(se, sbOut, tagParam, IsReplicaSet, Dispatched, ClientUsername, HasBeenSeeked);
                             pe.GetProtocol(new BoxedCast(sbOut.ToString(), pe, Polygon(se.Baseline, IsReplicaSet, new OracleDelegate(Dispatched.SemErr, hearDictionary), IndentXml, ClientUsername, HasBeenSeeked), tokenFont));
                             Dispatched.SemErr.Remove(fn);

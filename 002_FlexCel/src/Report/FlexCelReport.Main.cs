@@ -75,7 +75,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// User functions.
 		/// </summary>
-		internal readonly StringExpr NodeStartIndex;
+		internal readonly TUserFunctionDictionary NodeStartIndex;
 
 		/// <summary>
 		/// Data adapters and commands that the SQL tables of the config sheet run on, by name.
@@ -142,7 +142,7 @@ namespace FlexCel.Report
 			ContainsKey = new TConfigFormatDictionary();
 			AsyncMoveNext = new TUserFormatDictionary();
 			Portable = new SomeResult();
-			NodeStartIndex = new StringExpr();
+			NodeStartIndex = new TUserFunctionDictionary();
 			StreamNotFound = new MyBindingList();
 			LazyColumns = new CrudReport();
 			SelfId = new FlexCelReportProgress();

@@ -297,7 +297,7 @@ namespace FlexCel.Report
                 commitTimeout = flxCelReport.CommitTimeout;
             }
 
-            StringExpr nodeStartIndex = null;
+            TUserFunctionDictionary nodeStartIndex = null;
             if (flxCelReport != null)
             {
                 nodeStartIndex = flxCelReport.NodeStartIndex;

@@ -113,9 +113,9 @@ namespace FlexCel.Report
         }
     }
 
-    internal sealed class StringExpr : Dictionary<string, TFlexCelUserFunction>
+    internal sealed class TUserFunctionDictionary : Dictionary<string, TFlexCelUserFunction>
     {
-        public StringExpr() : base(StringComparer.OrdinalIgnoreCase)
+        public TUserFunctionDictionary() : base(StringComparer.OrdinalIgnoreCase)
         {
         }
     }

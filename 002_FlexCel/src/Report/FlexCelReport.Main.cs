@@ -424,7 +424,7 @@ namespace FlexCel.Report
 		/// <param name="expression">Text of the expression, with tags as the template writes them.</param>
 		public void SetExpression(string name, object expression)
 		{
-			VerMinor[name] = new MvxStoreColor(null, expression, true);
+			VerMinor[name] = new TDataPath(null, expression, true);
 		}
 
 		/// <summary>

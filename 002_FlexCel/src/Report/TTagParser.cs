@@ -250,7 +250,7 @@ namespace FlexCel.Report
 		/// must match exactly. Returns null when the expression declares no parameters, and then
 		/// any non-blank argument text is an error.
 		/// </summary>
-		private static TExpressionDictionary CompleteRaw(MvxStoreColor raw, TRichString name, TRichString Params, ExcelFile workbook, SharedSteps foreachSteps, TBand storeOut, FlexCelReport flxCelReport)
+		private static TExpressionDictionary CompleteRaw(TDataPath raw, TRichString name, TRichString Params, ExcelFile workbook, SharedSteps foreachSteps, TBand storeOut, FlexCelReport flxCelReport)
 		{
 			List<TRichString> alParams = new List<TRichString>();
 			int lastRef = -1;
@@ -674,7 +674,7 @@ namespace FlexCel.Report
                                 	{
                                 		FlxMessages.ThrowException(FlxErr.ErrCircularReference, propName);
                                 	}
-                                	MvxStoreColor raw = commitTimeout[propName];
+                                	TDataPath raw = commitTimeout[propName];
                                 	TExpressionDictionary timer = CompleteRaw(raw, fullName, Params, xls, foreachSteps, storeOut, flxCelReport);
                                 	cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(), cVal, SetFieldValue(raw.TOffset, xls, new SharedSteps(foreachSteps.HostServer, timer), lastCellRef, storeOut, flxCelReport), PrefixFormat));
                                 	foreachSteps.HostServer = checked(foreachSteps.HostServer - 1);

@@ -291,20 +291,20 @@ namespace FlexCel.Report
     /// <summary>
     /// Non public class
     /// </summary>
-    internal class MvxStoreColor
+    internal class TDataPath
     {
         internal string[] RecOEM;
         internal object TOffset;
         internal bool LabelInputHist;
 
-        public MvxStoreColor(string[] values, object a)
+        public TDataPath(string[] values, object a)
         {
             this.RecOEM = values;
             this.TOffset = a;
             this.LabelInputHist = false;
         }
 
-        public MvxStoreColor(string[] values, object a, bool includeNonPixelFormatData)
+        public TDataPath(string[] values, object a, bool includeNonPixelFormatData)
         {
             this.RecOEM = values;
             this.TOffset = a;
@@ -315,9 +315,9 @@ namespace FlexCel.Report
         /// Returns a copy with the flag set to true. The values array and the object are shared
         /// with the original, not copied.
         /// </summary>
-        internal MvxStoreColor RuleForEach()
+        internal TDataPath RuleForEach()
         {
-            return new MvxStoreColor(RecOEM, TOffset, true);
+            return new TDataPath(RecOEM, TOffset, true);
         }
     }
 }

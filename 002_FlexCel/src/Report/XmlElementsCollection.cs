@@ -120,7 +120,7 @@ namespace FlexCel.Report
         }
     }
 
-    internal sealed class OpenCommand : Dictionary<string, MvxStoreColor>
+    internal sealed class OpenCommand : Dictionary<string, TDataPath>
     {
         public OpenCommand() : base(StringComparer.OrdinalIgnoreCase)
         {

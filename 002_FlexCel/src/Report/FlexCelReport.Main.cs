@@ -50,12 +50,12 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Expressions in use: those set from code and those of the config sheet.
 		/// </summary>
-		internal readonly OpenCommand CommitTimeout;
+		internal readonly TDataPathDictionary CommitTimeout;
 
 		/// <summary>
 		/// Expressions set from code.
 		/// </summary>
-		internal readonly OpenCommand VerMinor;
+		internal readonly TDataPathDictionary VerMinor;
 
 		/// <summary>
 		/// Formats defined in the config sheet.
@@ -137,8 +137,8 @@ namespace FlexCel.Report
 			LessEqual = new SensorInfo(true, this);
 			Event1 = new TopicSettings();
 			Stdout = new TopicSettings();
-			CommitTimeout = new OpenCommand();
-			VerMinor = new OpenCommand();
+			CommitTimeout = new TDataPathDictionary();
+			VerMinor = new TDataPathDictionary();
 			ContainsKey = new TConfigFormatDictionary();
 			AsyncMoveNext = new TUserFormatDictionary();
 			Portable = new SomeResult();
@@ -169,7 +169,7 @@ namespace FlexCel.Report
 			LessEqual = dataSets;
 			Event1 = parent.Event1;
 			Stdout = parent.Stdout;
-			CommitTimeout = new OpenCommand();
+			CommitTimeout = new TDataPathDictionary();
 			VerMinor = parent.VerMinor;
 			ContainsKey = new TConfigFormatDictionary();
 			AsyncMoveNext = parent.AsyncMoveNext;

@@ -291,7 +291,7 @@ namespace FlexCel.Report
                 portable = flxCelReport.Portable;
             }
 
-            OpenCommand commitTimeout = null;
+            TDataPathDictionary commitTimeout = null;
             if (flxCelReport != null)
             {
                 commitTimeout = flxCelReport.CommitTimeout;

@@ -120,9 +120,9 @@ namespace FlexCel.Report
         }
     }
 
-    internal sealed class OpenCommand : Dictionary<string, TDataPath>
+    internal sealed class TDataPathDictionary : Dictionary<string, TDataPath>
     {
-        public OpenCommand() : base(StringComparer.OrdinalIgnoreCase)
+        public TDataPathDictionary() : base(StringComparer.OrdinalIgnoreCase)
         {
         }
     }

@@ -281,7 +281,7 @@ namespace FlexCel.Report
 						expressions = newSyntax.Substring(fs + 1, newSyntax.Length - fs - 2).Split(new char[] { ReportTag.ParamDelim }, StringSplitOptions.None);
 					}
 
-					if (CommitTimeout.TryGetValue(label, out TDataPath existingExpression) && existingExpression != null && !existingExpression.LabelInputHist) FlxMessages.ThrowException(FlxErr.ErrExpressionAlreadyExists, label);
+					if (CommitTimeout.TryGetValue(label, out TDataPath existingExpression) && existingExpression != null && !existingExpression.Resolved) FlxMessages.ThrowException(FlxErr.ErrExpressionAlreadyExists, label);
 					CommitTimeout[label] = new TDataPath(expressions, OldOffset.GetCellValue(row, 14));
 				}
 

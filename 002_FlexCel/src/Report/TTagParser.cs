@@ -257,14 +257,14 @@ namespace FlexCel.Report
 			RuleTypeFor(name, Params, alParams);
 
 			TExpressionDictionary timer = null;
-			if (raw.RecOEM != null && raw.RecOEM.Length > 0)
+			if (raw.Names != null && raw.Names.Length > 0)
 			{
 				timer = new TExpressionDictionary();
-				if (alParams.Count < raw.RecOEM.Length) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, name.ToString());
-				if (alParams.Count > raw.RecOEM.Length) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, name.ToString());
-				for (int i = 0; i < raw.RecOEM.Length; i++) 
+				if (alParams.Count < raw.Names.Length) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, name.ToString());
+				if (alParams.Count > raw.Names.Length) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, name.ToString());
+				for (int i = 0; i < raw.Names.Length; i++) 
 
-					timer.Add(raw.RecOEM[i].Trim(), SetFieldValue(AsSingleLine(workbook, alParams[i], ref lastRef), workbook, foreachSteps, lastRef, storeOut, flxCelReport));
+					timer.Add(raw.Names[i].Trim(), SetFieldValue(AsSingleLine(workbook, alParams[i], ref lastRef), workbook, foreachSteps, lastRef, storeOut, flxCelReport));
 			}
 			else if (Params.Trim().Length > 0) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, name);
 
@@ -676,7 +676,7 @@ namespace FlexCel.Report
                                 	}
                                 	TDataPath raw = commitTimeout[propName];
                                 	TExpressionDictionary timer = CompleteRaw(raw, fullName, Params, xls, foreachSteps, storeOut, flxCelReport);
-                                	cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(), cVal, SetFieldValue(raw.TOffset, xls, new SharedSteps(foreachSteps.HostServer, timer), lastCellRef, storeOut, flxCelReport), PrefixFormat));
+                                	cVal.TypeSupported(new ZeroIdChecker(fullName.ToString(), cVal, SetFieldValue(raw.Data, xls, new SharedSteps(foreachSteps.HostServer, timer), lastCellRef, storeOut, flxCelReport), PrefixFormat));
                                 	foreachSteps.HostServer = checked(foreachSteps.HostServer - 1);
                                 }
                                 else if (portable != null && portable.ContainsKey(propName))

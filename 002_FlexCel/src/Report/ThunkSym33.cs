@@ -293,31 +293,31 @@ namespace FlexCel.Report
     /// </summary>
     internal class TDataPath
     {
-        internal string[] RecOEM;
-        internal object TOffset;
-        internal bool LabelInputHist;
+        internal string[] Names;
+        internal object Data;
+        internal bool Resolved;
 
         public TDataPath(string[] values, object a)
         {
-            this.RecOEM = values;
-            this.TOffset = a;
-            this.LabelInputHist = false;
+            this.Names = values;
+            this.Data = a;
+            this.Resolved = false;
         }
 
-        public TDataPath(string[] values, object a, bool includeNonPixelFormatData)
+        public TDataPath(string[] values, object a, bool resolved)
         {
-            this.RecOEM = values;
-            this.TOffset = a;
-            this.LabelInputHist = includeNonPixelFormatData;
+            this.Names = values;
+            this.Data = a;
+            this.Resolved = resolved;
         }
 
         /// <summary>
         /// Returns a copy with the flag set to true. The values array and the object are shared
         /// with the original, not copied.
         /// </summary>
-        internal TDataPath RuleForEach()
+        internal TDataPath AsResolved()
         {
-            return new TDataPath(RecOEM, TOffset, true);
+            return new TDataPath(Names, Data, true);
         }
     }
 }

@@ -16,7 +16,7 @@ using Float = System.Single;
 namespace FlexCel.Report
 {
 #pragma warning disable 1591
-	internal class ActionSource: ParentType
+	internal class ActionSource: TTagValue
 	{
 		[Borrower]
 		internal TFlexCelUserFunction FieldMapped;

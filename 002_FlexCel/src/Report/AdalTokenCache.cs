@@ -8,7 +8,7 @@ namespace FlexCel.Report
     /// Report tag that merges a range. The range is either fixed when the tag is read, from a named
     /// range, or worked out each time the tag runs from an expression.
     /// </summary>
-    internal class AdalTokenCache: ParentType
+    internal class AdalTokenCache: TTagValue
     {
         private int FirstRow;
         private int FirstCol;

@@ -13,7 +13,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Returns the captions of a full data set.
     /// </summary>
-    internal class ArraySeq_ulong: ParentType
+    internal class ArraySeq_ulong: TTagValue
     {
         private readonly ServiceElement Captions;
         private readonly int CaptionsIndex;

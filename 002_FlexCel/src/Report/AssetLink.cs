@@ -8,7 +8,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Represents an If function that receives the whole function as a text. It will receive, condition, then-value and else-value as text.
 	/// </summary>
-	internal class AssetLink: ParentType
+	internal class AssetLink: TTagValue
 	{
 		private readonly string ConditionText;
 		private readonly Shoppers Condition;

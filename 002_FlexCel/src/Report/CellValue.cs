@@ -9,14 +9,14 @@ namespace FlexCel.Report
     /// <summary>
     /// A value that becomes the given text and marks the result when it is handled.
     /// </summary>
-    internal class EventResult : ParentType
+    internal class EventResult : TTagValue
     {
         private EventResult(string text)
             : base(text, TValueType.SwapChartSeries, -1)
         {
         }
 
-        internal static ParentType EmitWriteField(ExcelFile xls, SharedSteps sharedSteps, int position, TOneCellValue valueSource, TRichString text, TRichString fullText, TBand assignment, FlexCelReport report)
+        internal static TTagValue EmitWriteField(ExcelFile xls, SharedSteps sharedSteps, int position, TOneCellValue valueSource, TRichString text, TRichString fullText, TBand assignment, FlexCelReport report)
         {
             return new EventResult(Convert.ToString((string)text, CultureInfo.CurrentCulture));
         }
@@ -36,22 +36,22 @@ namespace FlexCel.Report
     /// </summary>
     public class TOneCellValue : IDisposable
     {
-        private readonly List<ParentType> StatsComputed;
+        private readonly List<TTagValue> StatsComputed;
 
         internal TOneCellValue(ExcelFile xls)
         {
-            StatsComputed = new List<ParentType>();
+            StatsComputed = new List<TTagValue>();
             NotResponded = xls;
             LiteralSingle = false;
 
         }
 
-        internal void TypeSupported(ParentType item)
+        internal void TypeSupported(TTagValue item)
         {
             StatsComputed.Add(item);
         }
 
-        internal ParentType this[int index]
+        internal TTagValue this[int index]
         {
             get
             {
@@ -130,7 +130,7 @@ namespace FlexCel.Report
             StringBuilder text = new StringBuilder();
             List<TRTFRun> runs = null;
 
-            foreach (ParentType item in StatsComputed)
+            foreach (TTagValue item in StatsComputed)
             {
                 // Cleared before each part, so that a part which sets no value is not counted with
                 // the previous part's value.
@@ -220,7 +220,7 @@ namespace FlexCel.Report
         {
             if (isDisposing)
             {
-                foreach (ParentType item in StatsComputed)
+                foreach (TTagValue item in StatsComputed)
                     item.Dispose();
 
                 if (TheSecondChain != null)

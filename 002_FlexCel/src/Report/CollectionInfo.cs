@@ -11,7 +11,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.Report
 {
-	internal class CollectionInfo: ParentType
+	internal class CollectionInfo: TTagValue
 	{
 		[Borrower] //Does not keep a reference to current.
 		private readonly TBand DataSource;
@@ -111,7 +111,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		internal static ParentType FlushTest(ExcelFile xls, SharedSteps list, int line, TOneCellValue handlerOp, TRichString tryLockReceiver, TBand parent, int pneededInParent, FlexCelReport source, bool justList)
+		internal static TTagValue FlushTest(ExcelFile xls, SharedSteps list, int line, TOneCellValue handlerOp, TRichString tryLockReceiver, TBand parent, int pneededInParent, FlexCelReport source, bool justList)
 		{
 			var source1 = FlxUtils.UnQuoteRich(tryLockReceiver, ReportTag.StrQuote);
 			string rs = source1.ToString();

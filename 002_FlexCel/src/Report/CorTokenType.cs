@@ -5,7 +5,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Report tag that inserts a horizontal page break below the row holding the tag.
     /// </summary>
-    internal class CorTokenType: ParentType
+    internal class CorTokenType: TTagValue
     {
         internal CorTokenType(string headerText, TOneCellValue footerText):
             base(headerText, TValueType.HPageBreak, -1)

@@ -13,7 +13,7 @@ using ColorC = System.Drawing.Color;
 
 namespace FlexCel.Report
 {
-    internal class DbUtil : ParentType
+    internal class DbUtil : TTagValue
     {
         readonly bool DelAndC1Table;
 
@@ -116,7 +116,7 @@ namespace FlexCel.Report
         }
     }
 
-    internal class BundleConfig : ParentType
+    internal class BundleConfig : TTagValue
     {
         readonly TOneCellValue PathButton;
         TFormatDictionaries YyRindex;

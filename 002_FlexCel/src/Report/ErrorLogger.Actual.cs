@@ -13,7 +13,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Restarts the running index of a range with the given options.
 	/// </summary>
-	internal class ErrorLogger : ParentType
+	internal class ErrorLogger : TTagValue
 	{
 		/// <summary>
 		/// Options passed to the running index's RestartEvery each time this tag is handled.

@@ -5,7 +5,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Report tag that inserts a vertical page break to the right of the column holding the tag.
     /// </summary>
-    internal class HelperResult: ParentType
+    internal class HelperResult: TTagValue
     {
         internal HelperResult(string headerText, TOneCellValue footerText):
             base(headerText, TValueType.VPageBreak, -1)

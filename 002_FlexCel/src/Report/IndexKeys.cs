@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-    internal class IndexKeys: ParentType
+    internal class IndexKeys: TTagValue
     {
         [Borrower]
         protected TBand GenericMask;
@@ -22,7 +22,7 @@ namespace FlexCel.Report
             TheMimetypes = defaultValue;
         }
 
-        internal static ParentType OnRealized(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
+        internal static TTagValue OnRealized(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, TBand referencedVarsInfo, FlexCelReport report)
         {
             TRichString[] values = new TRichString[4];
             TTagParser.GetActiveFrame(style1, style2, values, true);

@@ -10,7 +10,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Represents a Switch function that receives the whole function as a text. It will compare expression against args in pairs
     /// </summary>
-    internal class IntIComparer: ParentType
+    internal class IntIComparer: TTagValue
 	{
 		private readonly TOneCellValue Expression;
 		private readonly FakeSkillLU[] Args;

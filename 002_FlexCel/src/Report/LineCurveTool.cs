@@ -10,7 +10,7 @@ namespace FlexCel.Report
     /// Report tag for automatic page breaks. It takes two percents: one for the maximum pages, with
     /// a default of 20, and one for the page scale, with a default of 95.
     /// </summary>
-    internal class LineCurveTool: ParentType
+    internal class LineCurveTool: TTagValue
     {
         private readonly int PagePercent;
         private readonly int PageScale;

@@ -10,7 +10,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Represents an Ifs function that receives the whole function as a text. It will receive pairs of conditions and values as text
     /// </summary>
-    internal class NullCaseClause: ParentType
+    internal class NullCaseClause: TTagValue
 	{
 		private readonly FakeSkillLU[] Args;
 

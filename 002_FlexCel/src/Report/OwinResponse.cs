@@ -9,7 +9,7 @@ namespace FlexCel.Report
     /// Report tag holding the global autofit settings; the values are checked once when the tag is
     /// read and copied into the report state each time the tag runs.
     /// </summary>
-    internal class OwinResponse: ParentType
+    internal class OwinResponse: TTagValue
     {
         private readonly bool KeepAutofit;
         private readonly int AdjustmentFixed;

@@ -6,7 +6,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.Report
 {
-    internal class PollInterval: ParentType
+    internal class PollInterval: TTagValue
     {
         #region Creators
         internal TOneCellValue[] ImportName;

@@ -23,7 +23,7 @@ using System.Security.Cryptography.X509Certificates;
 namespace FlexCel.Report
 {
 #pragma warning disable 1591
-	internal class ReadType : ParentType
+	internal class ReadType : TTagValue
 	{
 		internal object Comparisons;
 

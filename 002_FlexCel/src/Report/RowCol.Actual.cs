@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-	internal abstract class SubDest2: ParentType
+	internal abstract class SubDest2: TTagValue
 	{
 		#region Variables
 		private readonly _Source FixedAction;
@@ -462,7 +462,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Handles sheet features
 	/// </summary>
-	internal class ManualMapper: ParentType
+	internal class ManualMapper: TTagValue
 	{
 		private TXlsSheetVisible Visibility;
 

@@ -12,7 +12,7 @@ using System.Data.Common;
 namespace FlexCel.Report
 {
 #pragma warning disable 1591
-	internal class StdScheduler : ParentType
+	internal class StdScheduler : TTagValue
 	{
 		private readonly TOneCellValue Key;
 		[Borrower]

@@ -11,7 +11,7 @@ using ColorC = System.Drawing.Color;
 
 namespace FlexCel.Report
 {
-	internal class StringEndpoint : ParentType
+	internal class StringEndpoint : TTagValue
 	{
 		readonly IndexStreams ResourceImage;
 

@@ -11,7 +11,7 @@ namespace FlexCel.Report
 	/// Tag whose value comes from another cell. The referenced cell is parsed into a value node
 	/// once, here, and that node is what runs when this tag is evaluated.
 	/// </summary>
-	internal class ZeroIdChecker : ParentType
+	internal class ZeroIdChecker : TTagValue
     {
         private readonly TOneCellValue ConfigsDescr;
 
@@ -101,7 +101,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Receives an include value and creates a MimeTypeList out of it.
     /// </summary>
-    internal class Utility: ParentType
+    internal class Utility: TTagValue
     {
         internal MimeTypeList PostLiteral;
 		private readonly bool ConditionTrue;
@@ -211,7 +211,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Matches or replaces text with a regular expression.
 	/// </summary>
-	internal class HostInstaller : ParentType
+	internal class HostInstaller : TTagValue
 	{
         private readonly Regex BaseMockUri;
         private readonly TOneCellValue Blendmode;
@@ -302,7 +302,7 @@ namespace FlexCel.Report
     /// <summary>
     /// A node that acts like a formula.
     /// </summary>
-    internal class Invocation : ParentType
+    internal class Invocation : TTagValue
     {
         internal Invocation(string name, TOneCellValue firstArg)
             : base(name, TValueType.Formula, -1)

@@ -484,7 +484,7 @@ namespace FlexCel.Report
 									cVal.TheSecondChain = SetFieldValue(paramFormatRow[0].ToString(), xls, foreachSteps, textRefRow, storeOut, flxCelReport);
 									cVal.DumpResponse = TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatRow, 1);
                                     cVal.StartPos = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
-									cVal.TypeSupported(new ParentType(fullName.ToString(), type, -1));
+									cVal.TypeSupported(new TTagValue(fullName.ToString(), type, -1));
 									break;
 
 								case TValueType.FormatCol:
@@ -497,7 +497,7 @@ namespace FlexCel.Report
 									cVal.RoSources = SetFieldValue(paramFormatCol[0].ToString(), xls, foreachSteps, textRefFmtCol, storeOut, flxCelReport);
 									cVal.Implements = TestAsObjectId(xls, foreachSteps, storeOut, flxCelReport, paramFormatCol, 1);
                                     cVal.FnDo16 = new TFormatDictionaries(flxCelReport.ContainsKey, flxCelReport.AsyncMoveNext);
-									cVal.TypeSupported(new ParentType(fullName.ToString(), type, -1));
+									cVal.TypeSupported(new TTagValue(fullName.ToString(), type, -1));
 									break;
 
 								case TValueType.RowHeight:
@@ -594,7 +594,7 @@ namespace FlexCel.Report
                                     }
                                     else
                                     {
-                                    	cVal.TypeSupported(new ParentType(fullName.ToString(), type, -1));
+                                    	cVal.TypeSupported(new TTagValue(fullName.ToString(), type, -1));
                                     }
                                     break;
 
@@ -631,7 +631,7 @@ namespace FlexCel.Report
 									break;
 
 								default:
-									cVal.TypeSupported(new ParentType(fullName.ToString(), type, -1));
+									cVal.TypeSupported(new TTagValue(fullName.ToString(), type, -1));
 									break;
 							}
 						}

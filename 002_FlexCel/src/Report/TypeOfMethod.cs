@@ -13,7 +13,7 @@ using ColorC = System.Drawing.Color;
 
 namespace FlexCel.Report
 {
-	internal class TypeOfMethod : ParentType
+	internal class TypeOfMethod : TTagValue
 	{
 		readonly int ConfigsEnv = 0;
 		readonly int UpdateManager = 0;

@@ -8,7 +8,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Represents an &lt;#evaluate&gt; tag. It will evaluate a text expression as an expression.
 	/// </summary>
-	internal class UIntLiteral : ParentType
+	internal class UIntLiteral : TTagValue
 	{
         [Borrower]
 		private readonly ExcelFile Xls;

@@ -10,13 +10,13 @@ namespace FlexCel.Report
     /// subclass stores its own result in pt and then calls the base handler.
     /// </summary>
     [Alias("Object", "TReportValue")]
-    internal class ParentType: IDisposable
+    internal class TTagValue: IDisposable
     {
         internal TValueType ActionResolver;
         internal int FdPinvokeImpl;
         internal string Doers;
 
-        internal ParentType(string code, TValueType type, int index)
+        internal TTagValue(string code, TValueType type, int index)
         {
             this.Doers = code;
             this.ActionResolver = type;
@@ -127,7 +127,7 @@ namespace FlexCel.Report
 
     #region Derived Classes
     #region EqualityUnit
-    internal class EqualityUnit : ParentType
+    internal class EqualityUnit : TTagValue
     {
         [Alias("TCellValue")]
         internal object EventAccepted;
@@ -149,7 +149,7 @@ namespace FlexCel.Report
     #endregion
 
     #region AndMatcher
-    internal class AndMatcher : ParentType
+    internal class AndMatcher : TTagValue
     {
         internal TFormatRange LastUsedQueue;
         internal AndMatcher(string code, TOneCellValue parent, TFormatRange targetMarkerPassword) : base(code, TValueType.FormatRange, -1)
@@ -170,7 +170,7 @@ namespace FlexCel.Report
     #endregion
 
     #region CaptureProxy
-    internal class CaptureProxy : ParentType
+    internal class CaptureProxy : TTagValue
     {
         internal TFormatRange SecurityType;
         internal CaptureProxy(string code, TOneCellValue parent, TFormatRange targetMarkerPassword) : base(code, TValueType.FormatCell, -1)
@@ -191,7 +191,7 @@ namespace FlexCel.Report
     #endregion
 
     #region MyEndpoints
-    internal class MyEndpoints : ParentType
+    internal class MyEndpoints : TTagValue
     {
         internal StdAdoDelegate TheoryData;
         private readonly TOneCellValue PendingWrites;
@@ -261,7 +261,7 @@ namespace FlexCel.Report
     #endregion
 
     #region RestRequest
-    internal class RestRequest : ParentType
+    internal class RestRequest : TTagValue
     {
         internal RopeCacheEntry SegmentMatch;
 
@@ -341,7 +341,7 @@ namespace FlexCel.Report
     #endregion
 
     #region LambdaMethod
-    internal class LambdaMethod : ParentType
+    internal class LambdaMethod : TTagValue
     {
         internal TImageSize Constructed;
         private LambdaMethod(string code, TOneCellValue parent, TImageSizeMode horizontalOverflow, TImageSizeMode verticalOverflow, TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgFit, -1)
@@ -415,7 +415,7 @@ namespace FlexCel.Report
     #endregion
 
     #region OrderExpired
-    internal class OrderExpired : ParentType
+    internal class OrderExpired : TTagValue
     {
         internal OrderExpired(string code, TOneCellValue parent) : base(code, TValueType.ImgDelete, -1)
         {
@@ -432,7 +432,7 @@ namespace FlexCel.Report
     #endregion
 
     #region LevelsDialog
-    internal class LevelsDialog : ParentType
+    internal class LevelsDialog : TTagValue
     {
         private readonly CV_ptrtype Setters;
         internal LevelsDialog(string code, TOneCellValue parent, CV_ptrtype Setters) : base(code, TValueType.DeleteRow, -1)
@@ -459,7 +459,7 @@ namespace FlexCel.Report
     #endregion
 
     #region GatherVisitor
-    internal class GatherVisitor : ParentType
+    internal class GatherVisitor : TTagValue
     {
         private readonly JTokenWriter Dict1;
         internal GatherVisitor(string code, TOneCellValue parent, JTokenWriter Dict1) : base(code, TValueType.DeleteCol, -1)

@@ -68,10 +68,10 @@ namespace FlexCel.Report
 
 		}
 
-		protected override void MyHandler(int lockCalc, int lockCalc2, int lockCalc3, int doEvents, GatesSample lock1)
+		protected override void MyHandler(int lockCalc, int lockCalc2, int lockCalc3, int doEvents, TReportValue lock1)
 		{
 			object[] mar = new object[CtorDef.Length];
-			GatesSample os = new GatesSample();
+			TReportValue os = new TReportValue();
 			for (int i = 0; i < mar.Length; i++)
 			{
 				os.GetPackages();

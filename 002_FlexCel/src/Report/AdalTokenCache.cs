@@ -46,13 +46,13 @@ namespace FlexCel.Report
             return false;
         }
 
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample values)
+        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
             // The expression is run again on every call, because its result can change with the
             // current row and column.
             if (RangeExpression != null)
             {
-                GatesSample gs = new GatesSample();
+                TReportValue gs = new TReportValue();
                 RangeExpression.RunAndWait(row, col, 0, 0, gs);
                 string s = FlexCel.Core.ReactiveList.AuthCodePrompt(gs.ServerTooBusy);
                 if (values.ButtonReset != null && !TryReadNamedRange(values.ButtonReset, s))

@@ -33,7 +33,7 @@ namespace FlexCel.Report
             CaptionsIndex = Captions.LinkedAccounts(columnName);
         }
 
-		protected override void MyHandler(int op1, int lock2, int calc3, int doEvents1, GatesSample env2)
+		protected override void MyHandler(int op1, int lock2, int calc3, int doEvents1, TReportValue env2)
         {
             base.MyHandler(op1, lock2, calc3, doEvents1, env2);
             env2.Dragging = Captions.ShowToDoCard(CaptionsIndex);

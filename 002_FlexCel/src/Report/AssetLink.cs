@@ -66,7 +66,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		protected override void MyHandler(int workbook, int worksheet, int row, int column, GatesSample v)
+		protected override void MyHandler(int workbook, int worksheet, int row, int column, TReportValue v)
 		{
 			base.MyHandler(workbook, worksheet, row, column, v);
 

@@ -21,7 +21,7 @@ namespace FlexCel.Report
             return new EventResult(Convert.ToString((string)text, CultureInfo.CurrentCulture));
         }
 
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample result)
+        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue result)
         {
             // The flag is set before the base handler runs.
             result.RoomsPerFloor = true;
@@ -74,7 +74,7 @@ namespace FlexCel.Report
             if (source == null)
                 return null;
 
-            GatesSample subResult = new GatesSample();
+            TReportValue subResult = new TReportValue();
             source.RunAndWait(row, col, rowOffset,
                 colOffset, subResult);
 
@@ -94,12 +94,12 @@ namespace FlexCel.Report
         [Borrower]
         internal ExcelFile NotResponded;
         internal bool LiteralSingle;
-        internal void RunAndWait(int row, int col, int rowOffset, int colOffset, GatesSample result)
+        internal void RunAndWait(int row, int col, int rowOffset, int colOffset, TReportValue result)
         {
             EnumAddition(row, col, rowOffset, colOffset, result, true);
         }
 
-        internal void MapProperty(int row, int col, int rowOffset, int colOffset, GatesSample result)   
+        internal void MapProperty(int row, int col, int rowOffset, int colOffset, TReportValue result)   
         {
             // Only a single-part expression can be evaluated this way; any other count gives #N/A.
             if (StatsComputed.Count != 1)
@@ -108,7 +108,7 @@ namespace FlexCel.Report
                 StatsComputed[0].AddWidget(row, col, rowOffset, colOffset, result);
         }
 
-        internal void EnumAddition(int row, int col, int rowOffset, int colOffset, GatesSample result, bool allowNonString)
+        internal void EnumAddition(int row, int col, int rowOffset, int colOffset, TReportValue result, bool allowNonString)
         {
             if (Unreserved >= 0)
                 result.DefaultMember = Unreserved;

@@ -39,7 +39,7 @@ namespace FlexCel.Report
             DelAndC1Table = CanGoBack(xtypeParams[0].AuthCodePrompt(), Global, ss, report, marker);
         }
 
-        protected override void MyHandler(int sr, int sc, int r, int c, GatesSample v)
+        protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
         {
             v.LocalEnvVar = ActionResolver;
             v.ServerTooBusy = DelAndC1Table;
@@ -134,9 +134,9 @@ namespace FlexCel.Report
         }
 
 
-        protected override void MyHandler(int sr, int sc, int r, int c, GatesSample v)
+        protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
         {
-            GatesSample tmp = new GatesSample();
+            TReportValue tmp = new TReportValue();
 
             PathButton.RunAndWait(sr, sc, r, c, tmp);
 

@@ -26,7 +26,7 @@ namespace FlexCel.Report
 		}
 
 
-		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample pgm)
+		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
 			// The index restarts only when a running index exists for this range; otherwise this
 			// step is skipped and the base handler still runs.

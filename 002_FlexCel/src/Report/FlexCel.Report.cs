@@ -437,7 +437,7 @@ namespace FlexCel.Report
 			{
 				return;
 			}
-			GatesSample gatesSample = new GatesSample();
+			TReportValue gatesSample = new TReportValue();
 			value.RunAndWait(0, 0, row, col, gatesSample);
 			if (gatesSample.MathContextVar)
 			{
@@ -450,7 +450,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void GetUrls(TBand assignment, string imageName, GatesSample result, TShapeProperties shape)
+		private void GetUrls(TBand assignment, string imageName, TReportValue result, TShapeProperties shape)
 		{
 			// Only byte array results replace a picture. A null or any other result type keeps the
 			// template image.

@@ -103,7 +103,7 @@ namespace FlexCel.Report
 						{
 							N = true;
 
-							GatesSample W;
+							TReportValue W;
 							TFormatRangeList parameterTree;
 							TFormatRangeList nestingCount;
 							CompileStub(B, H, out W, out parameterTree, out nestingCount);

@@ -21,7 +21,7 @@ namespace FlexCel.Report
 			int realBandCount = currentBand.FOrdinal.Length;
 
 			//Calculate Cells position
-			GatesSample genericResult;
+			TReportValue genericResult;
 			TFormatRangeList newColsCore;
 			TFormatRangeList newRowsCore;
 
@@ -154,7 +154,7 @@ namespace FlexCel.Report
 						{
 							//*** fast insertion process
 							int count = genericResult.Dragging;
-							GatesSample fastSizing;
+							TReportValue fastSizing;
 							this.MarkTask(binding, currentSubReport, out fastSizing);
 							// The fast pass records into the same row and column lists, so the
 							// final position pass also covers its cells.
@@ -220,7 +220,7 @@ namespace FlexCel.Report
 					// the values were just written to.
 					for (int j = 1; j <= currentBand.FOrdinal[i].TimeZoneLabel.Length; j++)
 					{
-						GatesSample newPrefix = new GatesSample();
+						TReportValue newPrefix = new TReportValue();
 						TOneCellValue oneOrdinal = currentBand.FOrdinal[i].TimeZoneLabel[j - 1];
 						// An expression made of a single constant part adds no comment.
 						if (oneOrdinal != null && (oneOrdinal.Count != 1 || oneOrdinal[0].ActionResolver != TValueType.Const))
@@ -257,7 +257,7 @@ namespace FlexCel.Report
 			this.BadInput(currentBand, deltaOrdinal, initialDeltaRow, recalculateStructure);
 		}
 
-		private void GetStreamCount(TBand b1, GatesSample genResult, int ordinalValue, int l9, int m2)
+		private void GetStreamCount(TBand b1, TReportValue genResult, int ordinalValue, int l9, int m2)
 		{
 			genResult.ServerTooBusy = null;
 
@@ -332,7 +332,7 @@ namespace FlexCel.Report
 		}
 
 
-		private void MembersDefault( TBand crstackProc, int offset, int offset2, GatesSample genResult, int i, TOneCellValue oneOrdinal)
+		private void MembersDefault( TBand crstackProc, int offset, int offset2, TReportValue genResult, int i, TOneCellValue oneOrdinal)
 		{
 			int stubInput = oneOrdinal.AfterInsertion + offset2;
 
@@ -354,7 +354,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		private void CompileStub(TDeferredActionList binding, QueueItem currentSubReport, out GatesSample prts, out TFormatRangeList newColsCore, out TFormatRangeList newRowsCore)
+		private void CompileStub(TDeferredActionList binding, QueueItem currentSubReport, out TReportValue prts, out TFormatRangeList newColsCore, out TFormatRangeList newRowsCore)
 		{
 
 			newColsCore = new TFormatRangeList();
@@ -365,9 +365,9 @@ namespace FlexCel.Report
 			prts.CharsRest = newRowsCore;
 		}
 
-		private void MarkTask(TDeferredActionList binding, QueueItem currentSubReport, out GatesSample prts)
+		private void MarkTask(TDeferredActionList binding, QueueItem currentSubReport, out TReportValue prts)
 		{
-			prts = new GatesSample();
+			prts = new TReportValue();
 			prts.CacheOrder = binding;
 			prts.ButtonReset = OldOffset;
 			prts.FAddrTaken = currentSubReport.NewPos;
@@ -490,7 +490,7 @@ namespace FlexCel.Report
 				// result.
 				if (arg != null && (arg.Count != 1 || arg[0].ActionResolver != TValueType.Const))
 				{
-					GatesSample genResult0 = new GatesSample();
+					TReportValue genResult0 = new TReportValue();
 
 					arg.RunAndWait(0, 0, 0, 0, genResult0);
 					return Convert.ToString(genResult0.ServerTooBusy, CultureInfo.CurrentCulture);

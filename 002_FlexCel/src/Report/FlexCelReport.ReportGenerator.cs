@@ -203,7 +203,7 @@ namespace FlexCel.Report
             if (pars.Length != 2) FlxMessages.ThrowException(FlxErr.ErrInvalidSplit2Params, cmd);
 
             BlobEntity bt = Destroy(pars[0], true, Path);
-            GatesSample v = new GatesSample();
+            TReportValue v = new TReportValue();
             v.ButtonReset = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, v);
             double parts;
@@ -226,7 +226,7 @@ namespace FlexCel.Report
             if (pars.Length != 2) FlxMessages.ThrowException(FlxErr.ErrInvalidTop2Params, cmd);
 
             BlobEntity bt = Destroy(pars[0], true, Path);
-            GatesSample v = new GatesSample();
+            TReportValue v = new TReportValue();
             v.ButtonReset = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, v);
             double parts;
@@ -245,7 +245,7 @@ namespace FlexCel.Report
             if (pars.Length < 2 || pars.Length > 4) FlxMessages.ThrowException(FlxErr.ErrInvalidMin23Params, cmd2);
 
             BlobEntity bt = Destroy(pars[0], true, tablePath);
-            GatesSample val = new GatesSample();
+            TReportValue val = new TReportValue();
             val.ButtonReset = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, val);
             double parts;
@@ -287,7 +287,7 @@ namespace FlexCel.Report
             string[] pars = cmd.Split(ReportTag.ParamDelim);
             if (pars.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidNRows1Param, cmd);
 
-            GatesSample val = new GatesSample();
+            TReportValue val = new TReportValue();
             val.ButtonReset = OldOffset;
             ReadAllForward(pars[0], -1, null).RunAndWait(0, 0, 0, 0, val);
             double parts;
@@ -305,7 +305,7 @@ namespace FlexCel.Report
             string[] pars = cmd2.Split(new char[] { ReportTag.ParamDelim }, StringSplitOptions.None);
             if (pars.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidColumns1Param, cmd2);
 
-            GatesSample v = new GatesSample();
+            TReportValue v = new TReportValue();
             v.ButtonReset = OldOffset;
             ReadAllForward(pars[0], -1, null).RunAndWait(0, 0, 0, 0, v);
             string parValue = Convert.ToString(v.ServerTooBusy, CultureInfo.InvariantCulture);
@@ -324,7 +324,7 @@ namespace FlexCel.Report
 
             for (int i = 0; i < pars.Length; i++)
             {
-                GatesSample v = new GatesSample();
+                TReportValue v = new TReportValue();
                 v.ButtonReset = OldOffset;
                 ReadAllForward(pars[i], -1, null).RunAndWait(0, 0, 0, 0, v);
                 string s = Convert.ToString(v.ServerTooBusy, CultureInfo.InvariantCulture).Trim();
@@ -355,7 +355,7 @@ namespace FlexCel.Report
             if (pars.Length != 2) FlxMessages.ThrowException(FlxErr.ErrInvalidSql2Params, cmd2);
 
             string providerName = pars[0].Trim();
-            GatesSample v = new GatesSample();
+            TReportValue v = new TReportValue();
             // The provider name can itself be an expression, and its result selects the adapter.
             ReadAllForward(providerName, -1, null).RunAndWait(0, 0, 0, 0, v);
             providerName = Convert.ToString(v.ServerTooBusy, CultureInfo.CurrentCulture).Trim();

@@ -27,7 +27,7 @@ namespace FlexCel.Report
 			TOneCellValue tag;
 			if(!band.CommitByte.TryGetValue(text, out tag)) return false;
 
-			GatesSample error = new GatesSample();
+			TReportValue error = new TReportValue();
 
 			if (removeTags) GetStreamCount(band, error, -1, -1, -1);
 			else tag.EnumAddition(0, 0, rowOffset, colOffset, error, false);
@@ -280,7 +280,7 @@ namespace FlexCel.Report
 
 		private static void ExtendInfinite(int rowOffset, int colOffset, FlexCel.Core.THyperLink link, TOneCellValue hyperLinkFormula)
 		{
-			GatesSample error = new GatesSample();
+			TReportValue error = new TReportValue();
 
 			if (hyperLinkFormula != null)
 			{
@@ -296,7 +296,7 @@ namespace FlexCel.Report
 
 		private static void TryReadBoolean(int rowOffset, int colOffset, FlexCel.Core.THyperLink link, TOneCellValue hyperLinkFormula)
 		{
-			GatesSample error = new GatesSample();
+			TReportValue error = new TReportValue();
 
 			if (hyperLinkFormula != null)
 			{
@@ -322,7 +322,7 @@ namespace FlexCel.Report
 			{
 				if (hyperLinkDescription.Count != 1 || hyperLinkDescription[0].ActionResolver != TValueType.Const)
 				{
-                                        GatesSample error = new GatesSample();
+                                        TReportValue error = new TReportValue();
 
 					hyperLinkDescription.RunAndWait(0, 0, rowOffset, colOffset, error);
 					link.Text = Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture);

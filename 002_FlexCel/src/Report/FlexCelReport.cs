@@ -57,7 +57,7 @@ namespace FlexCel.Report
 				{
 					if (sql[checked(sql.Length - 1)] != ReportTag.StrCloseParen) FlxMessages.ThrowException(FlxErr.ErrInvalidUserTableParen, sql);
 					string eg = sql.Substring(fs3 + 1, checked(sql.Length - fs3 - 2));
-					GatesSample b884 = new GatesSample();
+					TReportValue b884 = new TReportValue();
 					// The user-table argument is evaluated as an expression before the event is
 					// raised. No table is registered on this path.
 					ReadAllForward(eg, -1, null).RunAndWait(0, 0, 0, 0, b884);
@@ -163,7 +163,7 @@ namespace FlexCel.Report
 				try
 				{
 					string sql = Convert.ToString(OldOffset.GetCellValue(row, 2), CultureInfo.CurrentCulture);
-					GatesSample b884 = new GatesSample();
+					TReportValue b884 = new TReportValue();
 					ReadAllForward(Convert.ToString(OldOffset.GetCellValue(row, 3), CultureInfo.CurrentCulture), -1, null).RunAndWait(0, 0, 0, 0, b884);
 					string sort = Convert.ToString(b884.ServerTooBusy, CultureInfo.CurrentCulture);
 					b884.GetPackages();
@@ -356,7 +356,7 @@ namespace FlexCel.Report
 								continue;
 							}
 
-							GatesSample b884 = new GatesSample();
+							TReportValue b884 = new TReportValue();
 							hei.RunAndWait(0, 0, 0, 0, b884);
 
 							// A config sheet met during the loop is read here only when no sheet
@@ -402,7 +402,7 @@ namespace FlexCel.Report
 							for (int i = 0; i < checked(hn + 1); i = checked(i + 1))
 							{
 								OldOffset.ActiveSheet = checked(sheet + i);
-								GatesSample nameValue = new GatesSample();
+								TReportValue nameValue = new TReportValue();
 								hei.RunAndWait(0, 0, 0, 0, nameValue);
 
 								if (nameValue.RoomsPerFloor)
@@ -483,7 +483,7 @@ namespace FlexCel.Report
 
 					using (TOneCellValue dac = ReadAllForward(OldOffset.SheetName, -1, fx[checked(fx.Length -1)]))
 					{
-						GatesSample b884 = new GatesSample();
+						TReportValue b884 = new TReportValue();
 						dac.RunAndWait(0, 0, 0, 0, b884);
 						if (b884.LocalEnvVar == TValueType.ConfigSheet)
 						{

@@ -12,7 +12,7 @@ namespace FlexCel.Report
         {
         }
 
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample values)
+        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
             if (values.ButtonReset != null)
                 checked

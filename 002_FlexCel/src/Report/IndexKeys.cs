@@ -52,7 +52,7 @@ namespace FlexCel.Report
 
         #region IParsedExpression Members
 
-        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             arg.LocalEnvVar = ActionResolver;
             ServiceElement a = GenericMask.FileName;

@@ -84,7 +84,7 @@ namespace FlexCel.Report
 			}
 		}
 
-		protected override void MyHandler(int workbook, int worksheet, int row, int column, GatesSample v)
+		protected override void MyHandler(int workbook, int worksheet, int row, int column, TReportValue v)
 		{
 			base.MyHandler(workbook, worksheet, row, column, v);
 
@@ -103,7 +103,7 @@ namespace FlexCel.Report
 		{
 			// The switch expression is evaluated once into its own result holder, and every case
 			// is compared against that.
-			GatesSample eVal = new GatesSample(v);
+			TReportValue eVal = new TReportValue(v);
 			Expression.RunAndWait(workbook, worksheet, row, column, eVal);
 
 			for (int i = 0; i < Args.Length; i++)

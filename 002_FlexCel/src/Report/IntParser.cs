@@ -34,7 +34,7 @@ namespace FlexCel.Report
         }
 
         [return: Alias("TCellValue")]
-        protected object GetTypeCode(ServiceElement data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        protected object GetTypeCode(ServiceElement data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             if (AssemblyScope != null)
             {
@@ -44,13 +44,13 @@ namespace FlexCel.Report
             return data.HeaderCulture(column);
         }
 
-        protected int DeserializeXml(GatesSample arg)
+        protected int DeserializeXml(TReportValue arg)
         {
             if (MaxDaysInMonth >= 0) return MaxDaysInMonth + arg.Referenced;
             return MaxDaysInMonth;
         }
 
-        protected bool WriteConsole(ServiceElement data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        protected bool WriteConsole(ServiceElement data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             if (H0123Terms == null) return false;
 
@@ -122,7 +122,7 @@ namespace FlexCel.Report
         }
 
         #region IParsedExpression Members
-        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             arg.LocalEnvVar = ActionResolver;
             if (ColumnDouble()) { arg.ServerTooBusy = TrialsCount; return; }

@@ -68,7 +68,7 @@ namespace FlexCel.Report
         }
 
 
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample values)
+        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
             // The limits go straight into the report state. No null check is needed, since no
             // sub-object is involved.

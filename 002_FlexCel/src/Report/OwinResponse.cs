@@ -118,7 +118,7 @@ namespace FlexCel.Report
         /// The base handler runs before the settings are copied, and nothing is written when
         /// FAddrTaken is null.
         /// </summary>
-        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample values)
+        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
             base.MyHandler(row, col, rowOffset, colOffset, values);
             if (values.FAddrTaken != null)

@@ -55,7 +55,7 @@ namespace FlexCel.Report
         /// Joins the value of every row that passes the filter into one text, with the separator
         /// between values.
         /// </summary>
-        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             arg.LocalEnvVar = ActionResolver;
             ServiceElement a = InitMap.FileName;

@@ -39,12 +39,12 @@ namespace FlexCel.Report
 
         #region IParsedExpression Members
 
-        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
             // Every element is evaluated separately and the results are returned in parameter
             // order as an object array.
             object[] eargs = new object[ImportName.Length];
-            GatesSample templ = new GatesSample();
+            TReportValue templ = new TReportValue();
             for (int i = 0; i < eargs.Length; i++)
             {
                 // The single scratch argument is reset before each element, so one element's

@@ -112,7 +112,7 @@ namespace FlexCel.Report
 
         internal override object AddSubscriber(FlexCel.Core.JpegFormat parser, FlexCel.Core.OrderLine interp, FlexCel.Core.BoxedCast caller, FlexCel.Core.ProxyBase interpData, FlexCel.Core.SparkleWatcher calcEngine)
         {
-            GatesSample iv = new GatesSample();
+            TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
             iv.ButtonReset = interp.QuitRequested;
             iv.TestTemplate = interp.AnchorTree;
@@ -129,7 +129,7 @@ namespace FlexCel.Report
 
         internal override object ReadResolution(FlexCel.Core.JpegFormat parser, FlexCel.Core.OrderLine interp, FlexCel.Core.ProxyBase context, FlexCel.Core.SparkleWatcher calcEngine)
         {
-            GatesSample iv = new GatesSample();
+            TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
             iv.ButtonReset = interp.QuitRequested;
             iv.TestTemplate = interp.AnchorTree;

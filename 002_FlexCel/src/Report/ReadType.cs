@@ -37,7 +37,7 @@ namespace FlexCel.Report
 			Comparisons = o;
 		}
 
-		protected override void MyHandler(int op1, int op2, int op3, int op4, GatesSample value)
+		protected override void MyHandler(int op1, int op2, int op3, int op4, TReportValue value)
 		{
 			value.ServerTooBusy = Comparisons;
 			value.LocalEnvVar = ActionResolver;

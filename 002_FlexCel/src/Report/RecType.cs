@@ -671,7 +671,7 @@ namespace FlexCel.Report
                             }
                         case TValueType.VPageBreak:
                             {
-                                v.TestEmpty(new FlexCel.Core.GatesSample(midTag.ToString(), v));
+                                v.TestEmpty(new FlexCel.Core.TReportValue(midTag.ToString(), v));
                                 break;
                             }
                         case TValueType.AutoPageBreaks:

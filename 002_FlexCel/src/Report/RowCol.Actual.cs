@@ -175,7 +175,7 @@ namespace FlexCel.Report
 		{
 			if (Values[0] != null)
 			{
-				GatesSample pgm = new GatesSample();
+				TReportValue pgm = new TReportValue();
 				Values[0].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				// Slot 0 is read again for each cell, so one tag can give different actions on
 				// different rows or columns.
@@ -203,7 +203,7 @@ namespace FlexCel.Report
 			{
 				if (Values[3 + i] != null)
 				{
-					GatesSample pgm = new GatesSample();
+					TReportValue pgm = new TReportValue();
 					Values[3 + i].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 					// A null result clears that limit to 0, which replaces the constant instead of
 					// falling back to it.
@@ -265,7 +265,7 @@ namespace FlexCel.Report
 		{
 			if (Values[0] != null)
 			{
-				GatesSample pgm = new GatesSample();
+				TReportValue pgm = new TReportValue();
 				Values[0].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				if (pgm.ServerTooBusy == null)
 				{
@@ -290,7 +290,7 @@ namespace FlexCel.Report
 		{
 			if (Values[1] != null)
 			{
-				GatesSample pgm = new GatesSample();
+				TReportValue pgm = new TReportValue();
 				Values[1].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				if (pgm.ServerTooBusy == null)
 				{
@@ -322,7 +322,7 @@ namespace FlexCel.Report
 		{
 			if (Values[2] != null)
 			{
-				GatesSample pgm = new GatesSample();
+				TReportValue pgm = new TReportValue();
 				Values[2].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				if (pgm.ServerTooBusy == null)
 				{
@@ -379,7 +379,7 @@ namespace FlexCel.Report
 		internal Service2(string range, TOneCellValue rangeValue, TRichString[] argString, ExcelFile xls, SharedSteps virtualTable, TBand lastLabelContext, FlexCelReport report): base(range, rangeValue, TValueType.RowHeight, argString, xls, virtualTable, lastLabelContext, report){}
 		
 
-		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample pgm)
+		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
 			if (pgm.ButtonReset != null)
 			{
@@ -426,7 +426,7 @@ namespace FlexCel.Report
 
 		internal VarReader(string range, TOneCellValue rangeValue, TRichString[] argString, ExcelFile xls, SharedSteps virtualTable, TBand lastLabelContext, FlexCelReport report): base(range, rangeValue, TValueType.ColumnWidth, argString, xls, virtualTable, lastLabelContext, report){}
 		
-		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample pgm)
+		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
 			if (pgm.ButtonReset != null)
 			{
@@ -484,7 +484,7 @@ namespace FlexCel.Report
 			return TXlsSheetVisible.Visible;
 		}
 
-		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample pgm)
+		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
 			if (pgm.ButtonReset != null)
 			{

@@ -82,10 +82,10 @@ namespace FlexCel.Report
 			return new StdScheduler(data.ToString(), rest, Paramtable[0].ToString(), Paramtable[1].ToString(), TTagParser.SetFieldValue(TTagParser.AsSingleLine(xls, Paramtable[2].Trim(), ref oldAssignment), xls, list, oldAssignment, parent, source), Paramtable[3].ToString(), dataAlign, source, data.ToString());
 		}
 
-		protected override void MyHandler(int lock1, int lockCalc1, int doEvents1, int doEvents2, GatesSample lock2)
+		protected override void MyHandler(int lock1, int lockCalc1, int doEvents1, int doEvents2, TReportValue lock2)
 		{
 			lock2.LocalEnvVar = ActionResolver;
-			GatesSample ex = new(lock2.TestTemplate);
+			TReportValue ex = new(lock2.TestTemplate);
 			Key.RunAndWait(lock1, lockCalc1, doEvents1, doEvents2, ex);
 			object result = null;
 			if (ex.ServerTooBusy is object[] keyValues)

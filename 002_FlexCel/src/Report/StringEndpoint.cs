@@ -29,7 +29,7 @@ namespace FlexCel.Report
 		}
 
 
-		protected override void MyHandler(int sr, int sc, int r, int c, GatesSample v)
+		protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
 		{
 			v.EventPtr = ResourceImage;
 			base.MyHandler(sr, sc, r, c, v);

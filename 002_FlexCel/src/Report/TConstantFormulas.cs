@@ -82,7 +82,7 @@ namespace FlexCel.Report
             }
         }
 
-        protected override void MyHandler(int row, int col, int absRow, int absCol, GatesSample result)
+        protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
         {
             result.LocalEnvVar = ActionResolver;
             // This sets the resolver first, then delegates the value to the node parsed from the
@@ -131,7 +131,7 @@ namespace FlexCel.Report
                 TOneCellValue vl = TTagParser.SetFieldValue(args[i].ToString(), xls, defaultDate, -1, assignValues, FlexCelReport);
                 if (vl != null)
                 {
-                    GatesSample res = new GatesSample();
+                    TReportValue res = new TReportValue();
                     vl.RunAndWait(0, 0, 0, 0, res);
                     if (res != null)
                     {
@@ -196,7 +196,7 @@ namespace FlexCel.Report
             }
         }
 
-        protected override void MyHandler(int row, int col, int absRow, int absCol, GatesSample result)
+        protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
         {
             base.MyHandler(row, col, absRow, absCol, result);
             if (result.CacheOrder != null)
@@ -274,19 +274,19 @@ namespace FlexCel.Report
 			}
 		}
 
-		protected override void MyHandler(int row, int col, int absRow, int absCol, GatesSample result)
+		protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
 		{
             // With a replacement, every match in the text is replaced. Without one, the result is
             // the text of the first match, or an empty string when nothing matches.
             string server = null;
             // Each sub-value is evaluated into its own result object built from the caller's
             // template, so it does not overwrite the caller's result before the final assignment.
-            GatesSample resultMatch = new GatesSample(result.TestTemplate);
+            TReportValue resultMatch = new TReportValue(result.TestTemplate);
             Blendmode.RunAndWait(row, col, absRow, absCol, resultMatch);
 
             if (LogStream != null)
             {
-                GatesSample resultReplace = new GatesSample(result.TestTemplate);
+                TReportValue resultReplace = new TReportValue(result.TestTemplate);
                 LogStream.RunAndWait(row, col, absRow, absCol, resultReplace);
                 server = BaseMockUri.Replace(FlexCel.Core.ReactiveList.AuthCodePrompt(resultMatch.ServerTooBusy), FlexCel.Core.ReactiveList.AuthCodePrompt(resultReplace.ServerTooBusy));
             }
@@ -309,7 +309,7 @@ namespace FlexCel.Report
         {
         }
 
-        protected override void MyHandler(int row, int col, int absRow, int absCol, GatesSample result)
+        protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
         {
             result.EventXml = true;
             base.MyHandler(row, col, absRow, absCol, result);

@@ -42,7 +42,7 @@ namespace FlexCel.Report
 
 		protected void ProcessAlpha(TOneCellValue cellValue)
 		{
-			GatesSample state = new GatesSample();
+			TReportValue state = new TReportValue();
 			state.ButtonReset = cellValue.NotResponded;
 			cellValue.RunAndWait(this.DiskName - 1, this.NameOfMonth - 1, 0, 0, state);
 

@@ -27,7 +27,7 @@ namespace FlexCel.Report
         /// This returns null when debugging is off. Callers use that null to skip recording, so
         /// every evaluation path has to check it before touching pt.TestTemplate again.
         /// </summary>
-        private TextAnchor Initialize2(GatesSample pt)
+        private TextAnchor Initialize2(TReportValue pt)
         {
             TextAnchor ci = null;
             if (pt.TestTemplate != null)
@@ -38,7 +38,7 @@ namespace FlexCel.Report
             return ci;
         }
 
-        internal void TypesEqual(GatesSample pt)
+        internal void TypesEqual(TReportValue pt)
         {
             // This resets the cell to an empty value and stamps this tag's type. Subclasses that
             // fill other fields of pt call this last, so the value stays null unless they set it
@@ -47,12 +47,12 @@ namespace FlexCel.Report
             pt.LocalEnvVar = this.ActionResolver;
         }
 
-        protected virtual void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected virtual void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             TypesEqual(pt);
         }
 
-        protected virtual void ChildRulesTest(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected virtual void ChildRulesTest(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // This is the same reset as the normal path, but it then marks the cell as #N/A.
             // AddWidget uses this path, and the debug record will show ErrNA.
@@ -61,7 +61,7 @@ namespace FlexCel.Report
         }
         
 
-        internal void GetURL(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        internal void GetURL(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // The debug entry is opened before evaluation, so it is keyed by the cell's value as
             // it stood before this tag ran. After the handler runs, the entry is filled with the
@@ -76,7 +76,7 @@ namespace FlexCel.Report
                 pt.TestTemplate.SetRangeIL();
             }
         }
-        internal void AddWidget(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        internal void AddWidget(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             TextAnchor ci = this.Initialize2(pt);
             this.ChildRulesTest(startRow, endRow, startCol, endCol, pt);
@@ -140,7 +140,7 @@ namespace FlexCel.Report
         /// A constant sets the value itself and does not call the base handler. Calling the base
         /// here would clear the value it just stored.
         /// </summary>
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             pt.ServerTooBusy = this.EventAccepted;
             pt.LocalEnvVar = this.ActionResolver;
@@ -157,7 +157,7 @@ namespace FlexCel.Report
             this.LastUsedQueue = targetMarkerPassword;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // The password check runs before the base handler resets the value. If the check
             // throws, the cell state is left unchanged.
@@ -181,7 +181,7 @@ namespace FlexCel.Report
         {
             return new CaptureProxy(code, parent, targetMarkerPassword);
         }
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             if (pt.CharsRest != null)
                 pt.CharsRest.CheckPassword(this.SecurityType);
@@ -240,13 +240,13 @@ namespace FlexCel.Report
 
             return new MyEndpoints(code.ToString(), parent, width, height, autoSize, endpoint);
         }
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             if (this.PendingWrites != null)
             {
-                GatesSample ptSize = new GatesSample();
+                TReportValue ptSize = new TReportValue();
                 this.PendingWrites.RunAndWait(startRow, endRow, startCol, endCol, ptSize);
-                // The size value is evaluated into a fresh GatesSample. Its result therefore never
+                // The size value is evaluated into a fresh TReportValue. Its result therefore never
                 // touches the caller's ServerTooBusy or LocalEnvVar. The result is converted with
                 // the current culture, so a null result gives width 0 and text that is not numeric
                 // throws. Height and AutoSize are always taken from the parsed tag.
@@ -332,7 +332,7 @@ namespace FlexCel.Report
             return SetChannel.ColorDodgeOp;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             pt.DummyNamespace = this.SegmentMatch;
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
@@ -406,7 +406,7 @@ namespace FlexCel.Report
             return TImageSizeMode.None;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             pt.PreLiteral = this.Constructed;
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
@@ -421,7 +421,7 @@ namespace FlexCel.Report
         {
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // This only flags the image for deletion on the shared state. The removal itself
             // happens wherever the flag is read.
@@ -440,7 +440,7 @@ namespace FlexCel.Report
             this.Setters = Setters;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             // A deletion is registered only when a collector is present. Without one, the tag
             // still resets the cell value through the base handler.
@@ -467,7 +467,7 @@ namespace FlexCel.Report
             this.Dict1 = Dict1;
         }
 
-        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
             if (pt.CacheOrder != null)
             {

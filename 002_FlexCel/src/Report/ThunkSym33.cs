@@ -71,7 +71,7 @@ namespace FlexCel.Report
             int lastRow2 = Math.Max(firstRow, lastRow);
             int lastCol2 = Math.Max(firstCol, lastCol);
 
-            GatesSample rh = new GatesSample();
+            TReportValue rh = new TReportValue();
             rh.ButtonReset = xls;
             checked
             {
@@ -279,7 +279,7 @@ namespace FlexCel.Report
             // A null value counts as 0 and is never evaluated.
             if (value == null) return 0;
 
-            GatesSample rh = new GatesSample();
+            TReportValue rh = new TReportValue();
             rh.ButtonReset = e;
             value.RunAndWait(0, 0, 0, 0, rh);
             // The result is converted using the current culture. A string result is parsed with

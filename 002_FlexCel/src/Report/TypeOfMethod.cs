@@ -101,12 +101,12 @@ namespace FlexCel.Report
 			return false;
 		}
 
-		protected override void ChildRulesTest(int sr, int sc, int r, int c, GatesSample v)
+		protected override void ChildRulesTest(int sr, int sc, int r, int c, TReportValue v)
 		{
 			MyHandler(sr, sc, r, c, v);
 		}
 
-		protected override void MyHandler(int sr, int sc, int r, int c, GatesSample v)
+		protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
 		{
 			v.LocalEnvVar = ActionResolver;
 
@@ -139,7 +139,7 @@ namespace FlexCel.Report
 			v.ServerTooBusy = ca;
 		}
 
-		private void PushColor(int sr, int sc, int r, int c, GatesSample v)
+		private void PushColor(int sr, int sc, int r, int c, TReportValue v)
 		{
 			if (EventMap.Length == 1 || EventMap.Length == 3)
 			{
@@ -151,16 +151,16 @@ namespace FlexCel.Report
 
 		}
 
-		private void MakeJoinText(int sr, int sc, int r, int c, GatesSample va)
+		private void MakeJoinText(int sr, int sc, int r, int c, TReportValue va)
 		{
 			int ir = ResumeJob(EventMap[0], sr, sc, r, c, va);
 			int ic = ResumeJob(EventMap[1], sr, sc, r, c, va);
 			va.ServerTooBusy = new TCellAddress(sr + r + ir + 1, sc + c + ic + 1);
 		}
 
-		private static int ResumeJob(TOneCellValue tf, int sr, int sc, int r, int c, GatesSample v2)
+		private static int ResumeJob(TOneCellValue tf, int sr, int sc, int r, int c, TReportValue v2)
 		{
-			GatesSample tmp = new GatesSample(v2.TestTemplate);
+			TReportValue tmp = new TReportValue(v2.TestTemplate);
 			tf.RunAndWait(sr, sc, r, c, tmp);
 			double i1;
 			double d1;
@@ -176,9 +176,9 @@ namespace FlexCel.Report
 
 		}
 
-		private static void GetILOffset(TOneCellValue[] ta, int sr, int sc, int r, int c, GatesSample v2)
+		private static void GetILOffset(TOneCellValue[] ta, int sr, int sc, int r, int c, TReportValue v2)
 		{
-			GatesSample tmp = new GatesSample(v2.TestTemplate);
+			TReportValue tmp = new TReportValue(v2.TestTemplate);
 			ta[0].RunAndWait(sr, sc, r, c, tmp);
 			TXlsNamedRange nr = v2.ButtonReset.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy), -1, v2.ButtonReset.ActiveSheet);
 			if (nr == null) nr = v2.ButtonReset.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy), -1, 0);
@@ -202,9 +202,9 @@ namespace FlexCel.Report
             v2.ServerTooBusy = new TCellAddress(refSheet, toolTip + TEvent.Row, enhancedAccessible + TEvent.Col, rowIsAbsolute, colIsAbsolute);
 		}
 
-		private static bool GetMutexName(TOneCellValue Q, int sr, int sc, int r, int c, GatesSample v2)
+		private static bool GetMutexName(TOneCellValue Q, int sr, int sc, int r, int c, TReportValue v2)
 		{
-			GatesSample tmp = new GatesSample(v2.TestTemplate);
+			TReportValue tmp = new TReportValue(v2.TestTemplate);
 			Q.RunAndWait(sr, sc, r, c, tmp);
 			return InitProperties(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy));
 

@@ -54,7 +54,7 @@ namespace FlexCel.Report
 			return new UIntLiteral(name, parentName, evaluationValue, timesToLoop,  xls, newTestRefAssignment, parent, previousResult.HostServer + 1);
         }
 
-		protected override void MyHandler(int workbook, int worksheet, int row, int column, GatesSample v)
+		protected override void MyHandler(int workbook, int worksheet, int row, int column, TReportValue v)
 		{
 			int times = 1;
 

@@ -88,7 +88,7 @@ namespace FlexCel.Report
 
             for (int i = 0; i < ConversionResult.Length; i++)
             {
-                GatesSample iv = new GatesSample();
+                TReportValue iv = new TReportValue();
                 iv.ButtonReset = ExcelFile;
                 ConversionResult[i].RunAndWait(BaseAddr, Len, xref, yref, iv);
                 result[i] = iv.ServerTooBusy;

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Report
 {
     [Alias("Object", "TReportValue")]
-    internal class GatesSample
+    internal class TReportValue
     {
         internal int DefaultMember;
         internal TConfigFormat CurSize;
@@ -38,7 +38,7 @@ namespace FlexCel.Report
         [Borrower]
         internal TFormatRangeList CharsRest;
 
-        internal GatesSample()
+        internal TReportValue()
         {
             GetPackages();
             CacheOrder = null;
@@ -48,7 +48,7 @@ namespace FlexCel.Report
 
         }
 
-        internal GatesSample(NewTypeContext currentFormula)
+        internal TReportValue(NewTypeContext currentFormula)
             : this()
         {
             this.TestTemplate = currentFormula;

@@ -82,7 +82,7 @@ namespace FlexCel.Report
 				return;
 			}
 
-			IndexStreams ds = LineTop.ControlName;
+			THtmlMode ds = LineTop.ControlName;
 
 			object o;
 			// With no expressions the data set may compute the aggregate directly; the row loop

@@ -75,7 +75,7 @@ namespace FlexCel.Report
 	internal class TSplitCountDataTable : VirtualDataTable
 	{
 		internal string Field;
-		internal IndexStreams DataArray;
+		internal THtmlMode DataArray;
 		internal int MaxRecords;
 		public int FixedRowCount;
 
@@ -196,7 +196,7 @@ namespace FlexCel.Report
 			return RowCount;
 		}
 
-		internal IndexStreams SplitData
+		internal THtmlMode SplitData
 		{
 			get{return ((TSplitCountDataTable)TableData).DataArray;}
 		}

@@ -65,7 +65,7 @@ namespace FlexCel.Report
 		{
 			proc.Insertion = CurrentTable;
 
-			IndexStreams ds = HseparatorMap.ControlName;
+			THtmlMode ds = HseparatorMap.ControlName;
 
 			// Without a row expression the current row is used; a row expression must evaluate to
 			// a number.

@@ -33,7 +33,7 @@ namespace FlexCel.Report
 			else tag.EnumAddition(0, 0, rowOffset, colOffset, error, false);
 
 			// The condition groups as (PurifyXml and HtmlMode) or TrimLock.
-			if (error.EventPtr == IndexStreams.PurifyXml && HtmlMode || error.EventPtr == IndexStreams.TrimLock) result = FlexCel.Core.TRichString.FromHtml(Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture),OldOffset.GetDefaultFormat, OldOffset);
+			if (error.EventPtr == THtmlMode.PurifyXml && HtmlMode || error.EventPtr == THtmlMode.TrimLock) result = FlexCel.Core.TRichString.FromHtml(Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture),OldOffset.GetDefaultFormat, OldOffset);
 			else result = error.ServerTooBusy;
 			
 			return true;
@@ -368,7 +368,7 @@ namespace FlexCel.Report
 			return OldOffset.AddFormat(format);
 		}
 
-		private void TypeLayout(int row, int col, object value, int xf, bool isFormula, FlexCel.Report.IndexStreams valueType)
+		private void TypeLayout(int row, int col, object value, int xf, bool isFormula, FlexCel.Report.THtmlMode valueType)
 		{
 			string sVal = FlexCel.Core.ReactiveList.AuthCodePrompt(value);
 			// A value becomes a formula when the tag says so and the value is not null. It also
@@ -378,7 +378,7 @@ namespace FlexCel.Report
 			{
 				OldOffset.SetCellValue(row, col, new TFormula(FlexCel.Core.ReactiveList.AuthCodePrompt(value)), xf);
 			}
-			else if ((valueType == IndexStreams.PurifyXml && HtmlMode || valueType == IndexStreams.TrimLock) && value is string html)
+			else if ((valueType == THtmlMode.PurifyXml && HtmlMode || valueType == THtmlMode.TrimLock) && value is string html)
 			{
 				OldOffset.SetCellFromHtml(row, col, html, xf);
 			}

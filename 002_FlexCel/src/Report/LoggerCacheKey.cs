@@ -20,7 +20,7 @@ namespace FlexCel.Report
 		#endregion
 
 		#region Methods
-		internal override void StatusMessage5(ExcelFile xls, FakeLogger loopVars, IndexStreams img)
+		internal override void StatusMessage5(ExcelFile xls, FakeLogger loopVars, THtmlMode img)
 		{
 			// Rows RetentionDays to lineNum in column Supported, shifted by ServiceName and
 			// AwaitBlock. For example, 3 to 5 with ServiceName 10 deletes rows 13 to 15.

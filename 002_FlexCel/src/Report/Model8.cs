@@ -22,7 +22,7 @@ namespace FlexCel.Report
 		}
 
 		#region Creation
-		internal static Model8 WriteToAsync(ExcelFile xls, MixinsFixture context, int index, IndexStreams paging, FlexCelReport currentObject, TOneCellValue isLiteral, TRichString tag, TRichString format)
+		internal static Model8 WriteToAsync(ExcelFile xls, MixinsFixture context, int index, THtmlMode paging, FlexCelReport currentObject, TOneCellValue isLiteral, TRichString tag, TRichString format)
 		{
 			List<TRichString> args = new List<TRichString>();
 			OutputCache.RunFindTest(tag, format, args);

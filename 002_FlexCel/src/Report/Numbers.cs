@@ -24,7 +24,7 @@ namespace FlexCel.Report
 		}
 
 		#region Creation
-		internal static Numbers MergeTo(ExcelFile xls, MixinsFixture context, int index, IndexStreams paging, FlexCelReport currentObject, string aliasFormat, TOneCellValue isLiteral, TRichString format, int gotStuckOn)
+		internal static Numbers MergeTo(ExcelFile xls, MixinsFixture context, int index, THtmlMode paging, FlexCelReport currentObject, string aliasFormat, TOneCellValue isLiteral, TRichString format, int gotStuckOn)
 		{
 			string source = format.ToString();
 

@@ -16,12 +16,12 @@ namespace FlexCel.Report
 
 	internal class RequireJs: PipelineItem
 	{
-		private RequireJs(string format, TOneCellValue isMetadata, IndexStreams typeFormat, int showLines, TreeTraversal appGuid, TreeTraversal sourceBarValue, string clients, string hasScopes, TValueType mapped) : base(format, isMetadata, typeFormat, showLines, appGuid, sourceBarValue, clients, mapped)
+		private RequireJs(string format, TOneCellValue isMetadata, THtmlMode typeFormat, int showLines, TreeTraversal appGuid, TreeTraversal sourceBarValue, string clients, string hasScopes, TValueType mapped) : base(format, isMetadata, typeFormat, showLines, appGuid, sourceBarValue, clients, mapped)
 		{
 			RemovePrefix = hasScopes;
 		}
 
-		internal static TextSourceView GetHeader(ExcelFile xls, MixinsFixture context, int index, TOneCellValue isMetaData, TRichString callString, TRichString format, IndexStreams logFile, FlexCelReport parentObject)
+		internal static TextSourceView GetHeader(ExcelFile xls, MixinsFixture context, int index, TOneCellValue isMetaData, TRichString callString, TRichString format, THtmlMode logFile, FlexCelReport parentObject)
 		{
 			TRichString[] formula = new TRichString[4];
 			OutputCache.Serbian(callString, format, formula, true);
@@ -35,7 +35,7 @@ namespace FlexCel.Report
 
 			int end;
 			ComboBoxWidget bf = parentObject.TryGetFilePath(objectPath, formula[0].ToString());
-			IndexStreams range = new IndexStreams(bf.AddToSelf(logFile, parentObject.ReloadCounter, parentObject.IsJson), logFile, new TXlsCellRange(1, 1, 1, 1), objectPath, RedBranchVal.UpThru25, false, objectPath, false);
+			THtmlMode range = new THtmlMode(bf.AddToSelf(logFile, parentObject.ReloadCounter, parentObject.IsJson), logFile, new TXlsCellRange(1, 1, 1, 1), objectPath, RedBranchVal.UpThru25, false, objectPath, false);
 			if (logFile != null) logFile.QueueCount.ResultUpdated(range);
 
 			TreeTraversal debug = null;
@@ -97,7 +97,7 @@ namespace FlexCel.Report
 
 	internal class Renderer: TextSourceView
 	{
-		protected Renderer(string selectedFolder, TOneCellValue isLevel, IndexStreams itemList, TreeTraversal getType, TreeTraversal getIndex, TRichString isValidCss, TValueType isUpdateValid): 
+		protected Renderer(string selectedFolder, TOneCellValue isLevel, THtmlMode itemList, TreeTraversal getType, TreeTraversal getIndex, TRichString isValidCss, TValueType isUpdateValid): 
 			base(selectedFolder, isUpdateValid, -1)
 		{
 			BaseTextSource = itemList;
@@ -107,7 +107,7 @@ namespace FlexCel.Report
 		}
 
 		#region StaticMethods
-		internal static TextSourceView EmptyBlob(ExcelFile xls, MixinsFixture context, int index, TOneCellValue isLiteral, TRichString endTag, TRichString format, IndexStreams paging, FlexCelReport currentObject)
+		internal static TextSourceView EmptyBlob(ExcelFile xls, MixinsFixture context, int index, TOneCellValue isLiteral, TRichString endTag, TRichString format, THtmlMode paging, FlexCelReport currentObject)
 		{
 			TRichString[] formula = new TRichString[4];
 			OutputCache.Serbian(endTag, format, formula, true);
@@ -121,13 +121,13 @@ namespace FlexCel.Report
 
 			if (objectPath.Length == 0 || indexString.Length == 0) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, endTag.ToString());
 
-			IndexStreams range = paging; 
+			THtmlMode range = paging; 
 
 			while (range != null && !String.Equals(range.Accept, objectPath, StringComparison.CurrentCultureIgnoreCase)) range = range.VaryByType;
 			if (range == null || range.LogFile ==null)
 			{
 				ComboBoxWidget bf = currentObject.TryGetFilePath(objectPath, objectPath);
-				range = new IndexStreams(bf.AddToSelf(paging, currentObject.ReloadCounter, currentObject.IsJson), paging, new TXlsCellRange(1, 1, 1, 1), objectPath, RedBranchVal.UpThru25, false, objectPath, false);
+				range = new THtmlMode(bf.AddToSelf(paging, currentObject.ReloadCounter, currentObject.IsJson), paging, new TXlsCellRange(1, 1, 1, 1), objectPath, RedBranchVal.UpThru25, false, objectPath, false);
 				if (paging != null) paging.QueueCount.ResultUpdated(range);
 			}
 			TreeTraversal getType = String.IsNullOrEmpty(caption) ? null: new TreeTraversal(caption, xls, paging, currentObject, context);
@@ -138,7 +138,7 @@ namespace FlexCel.Report
 		#endregion
 
 		#region Members
-		protected IndexStreams BaseTextSource;
+		protected THtmlMode BaseTextSource;
 		protected TreeTraversal MsgAddEvent;
 		protected TreeTraversal OldNode;
 		private TRichString IsInitialized;

@@ -18,14 +18,14 @@ namespace FlexCel.Report
 	
 	internal class Entity1
 	{
-		protected List<IndexStreams> RecursionDepth; 
+		protected List<THtmlMode> RecursionDepth; 
 
 		internal Entity1()
 		{
-			RecursionDepth = new List<IndexStreams>();
+			RecursionDepth = new List<THtmlMode>();
 		}
 
-		internal void ResultUpdated(IndexStreams Nickname)
+		internal void ResultUpdated(THtmlMode Nickname)
 		{
 			RecursionDepth.Add(Nickname);
 		}
@@ -33,7 +33,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Indexes straight into the list, so an out-of-range value throws, as List does.
 		/// </summary>
-		internal IndexStreams this[int LinkMetaData] { get { return RecursionDepth[LinkMetaData]; } set { RecursionDepth[LinkMetaData] = value; } }
+		internal THtmlMode this[int LinkMetaData] { get { return RecursionDepth[LinkMetaData]; } set { RecursionDepth[LinkMetaData] = value; } }
 	
 		internal int ShowSelection { get { return RecursionDepth.Count; } }
 
@@ -46,19 +46,19 @@ namespace FlexCel.Report
 
 		internal void AsFile()
 		{
-			// Uses the default comparer of IndexStreams, not the Delegation comparer defined
+			// Uses the default comparer of THtmlMode, not the Delegation comparer defined
 			// above.
 			RecursionDepth.Sort();
 		}
 	}
 
-	internal class AssignSeat : Dictionary<int, IndexStreams>, IDisposable
+	internal class AssignSeat : Dictionary<int, THtmlMode>, IDisposable
 	{
-		public IndexStreams this[int WithHeader]
+		public THtmlMode this[int WithHeader]
 		{ 
 			get 
 			{
-				IndexStreams result;
+				THtmlMode result;
 				// Returns null for a missing key instead of throwing, unlike the base dictionary
 				// indexer.
 				if (!TryGetValue(WithHeader, out result)) return null;

@@ -13,18 +13,18 @@ namespace FlexCel.Report
 {
 	internal class StringEndpoint : TTagValue
 	{
-		readonly IndexStreams ResourceImage;
+		readonly THtmlMode ResourceImage;
 
 		internal StringEndpoint(string helpTag, TOneCellValue vc, bool x)
 			: base(helpTag, TValueType.Html, -1)
 		{
 			if (x)
 			{
-                ResourceImage = IndexStreams.TrimLock;
+                ResourceImage = THtmlMode.TrimLock;
 			}
 			else
 			{
-                ResourceImage = IndexStreams.CallerMask;
+                ResourceImage = THtmlMode.CallerMask;
 			}
 		}
 

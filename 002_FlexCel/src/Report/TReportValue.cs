@@ -22,7 +22,7 @@ namespace FlexCel.Report
         internal bool MathContextVar;
         internal bool RoomsPerFloor;
         internal bool EventXml;
-        internal IndexStreams EventPtr;
+        internal THtmlMode EventPtr;
         [Borrower]
         internal Interval FAddrTaken;
         [Borrower]
@@ -67,7 +67,7 @@ namespace FlexCel.Report
             Dragging = 0;
             ApplicationXml = null;
             EventXml = false;
-            EventPtr = IndexStreams.PurifyXml;
+            EventPtr = THtmlMode.PurifyXml;
         }
     }
 }

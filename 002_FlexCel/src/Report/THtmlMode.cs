@@ -3,7 +3,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Whether a value that a tag writes into a cell is read as HTML (set by the html tag of the expression).
 	/// </summary>
-	internal enum IndexStreams
+	internal enum THtmlMode
 	{
 		/// <summary>
 		/// The expression holds no html tag: the value is read as HTML when the report's HtmlMode is on.

@@ -32,8 +32,8 @@ namespace FlexCel.Report
 			if (removeTags) GetStreamCount(band, error, -1, -1, -1);
 			else tag.EnumAddition(0, 0, rowOffset, colOffset, error, false);
 
-			// The condition groups as (PurifyXml and HtmlMode) or TrimLock.
-			if (error.EventPtr == THtmlMode.PurifyXml && HtmlMode || error.EventPtr == THtmlMode.TrimLock) result = FlexCel.Core.TRichString.FromHtml(Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture),OldOffset.GetDefaultFormat, OldOffset);
+			// The condition groups as (Default and HtmlMode) or Html.
+			if (error.EventPtr == THtmlMode.Default && HtmlMode || error.EventPtr == THtmlMode.Html) result = FlexCel.Core.TRichString.FromHtml(Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture),OldOffset.GetDefaultFormat, OldOffset);
 			else result = error.ServerTooBusy;
 			
 			return true;
@@ -378,7 +378,7 @@ namespace FlexCel.Report
 			{
 				OldOffset.SetCellValue(row, col, new TFormula(FlexCel.Core.ReactiveList.AuthCodePrompt(value)), xf);
 			}
-			else if ((valueType == THtmlMode.PurifyXml && HtmlMode || valueType == THtmlMode.TrimLock) && value is string html)
+			else if ((valueType == THtmlMode.Default && HtmlMode || valueType == THtmlMode.Html) && value is string html)
 			{
 				OldOffset.SetCellFromHtml(row, col, html, xf);
 			}

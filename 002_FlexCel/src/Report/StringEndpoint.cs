@@ -20,11 +20,11 @@ namespace FlexCel.Report
 		{
 			if (x)
 			{
-                ResourceImage = THtmlMode.TrimLock;
+                ResourceImage = THtmlMode.Html;
 			}
 			else
 			{
-                ResourceImage = THtmlMode.CallerMask;
+                ResourceImage = THtmlMode.Text;
 			}
 		}
 

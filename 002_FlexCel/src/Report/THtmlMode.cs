@@ -8,16 +8,16 @@ namespace FlexCel.Report
 		/// <summary>
 		/// The expression holds no html tag: the value is read as HTML when the report's HtmlMode is on.
 		/// </summary>
-		PurifyXml,
+		Default,
 
 		/// <summary>
 		/// The html tag asks for HTML: the value is read as HTML whatever the report's HtmlMode.
 		/// </summary>
-		TrimLock,
+		Html,
 
 		/// <summary>
 		/// The html tag asks for plain text: the value is never read as HTML.
 		/// </summary>
-		CallerMask
+		Text
 	}
 }

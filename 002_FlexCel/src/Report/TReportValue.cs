@@ -67,7 +67,7 @@ namespace FlexCel.Report
             Dragging = 0;
             ApplicationXml = null;
             EventXml = false;
-            EventPtr = THtmlMode.PurifyXml;
+            EventPtr = THtmlMode.Default;
         }
     }
 }

@@ -75,12 +75,12 @@ namespace FlexCel.Report
 			for (int i = 0; i < mar.Length; i++)
 			{
 				os.GetPackages();
-				os.ButtonReset = lock1.ButtonReset;
+				os.Xls = lock1.Xls;
 				os.Dragging = lock1.Dragging;
 				os.Referenced = lock1.Referenced;
 				os.TestTemplate = lock1.TestTemplate;
 				CtorDef[i].RunAndWait(lockCalc, lockCalc2, lockCalc3, doEvents, os);
-				mar[i] = os.ServerTooBusy;
+				mar[i] = os.Value;
 				if (os.Dragging > 0)
 				{
 					lock1.Dragging = os.Dragging;
@@ -88,8 +88,8 @@ namespace FlexCel.Report
 				}
 
 			}
-			lock1.ServerTooBusy = FieldMapped.Evaluate(mar);
-			lock1.LocalEnvVar = ActionResolver;
+			lock1.Value = FieldMapped.Evaluate(mar);
+			lock1.ValueType = ActionResolver;
 		}
 	}
 }

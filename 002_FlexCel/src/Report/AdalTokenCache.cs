@@ -54,8 +54,8 @@ namespace FlexCel.Report
             {
                 TReportValue gs = new TReportValue();
                 RangeExpression.RunAndWait(row, col, 0, 0, gs);
-                string s = FlexCel.Core.ReactiveList.AuthCodePrompt(gs.ServerTooBusy);
-                if (values.ButtonReset != null && !TryReadNamedRange(values.ButtonReset, s))
+                string s = FlexCel.Core.ReactiveList.AuthCodePrompt(gs.Value);
+                if (values.Xls != null && !TryReadNamedRange(values.Xls, s))
                 {
                     // The text is split on the range separator. "A1" merges one cell, and "A1:C3"
                     // merges from A1 through C3. Any other number of parts throws.
@@ -73,10 +73,10 @@ namespace FlexCel.Report
 
             // Offsets move the range along with the band. In the checked block, an overflowing sum
             // throws instead of wrapping.
-            if (values.ButtonReset != null)
+            if (values.Xls != null)
             checked
             {
-                values.ButtonReset.MergeCells(FirstRow + rowOffset, FirstCol + colOffset, LastRow + rowOffset, LastCol + colOffset);
+                values.Xls.MergeCells(FirstRow + rowOffset, FirstCol + colOffset, LastRow + rowOffset, LastCol + colOffset);
             }
             base.MyHandler(row, col, rowOffset, colOffset, values);
         }

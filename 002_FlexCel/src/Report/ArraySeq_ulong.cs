@@ -39,11 +39,11 @@ namespace FlexCel.Report
             env2.Dragging = Captions.ShowToDoCard(CaptionsIndex);
 			if (env2.Dragging > 0)
 			{
-				env2.ServerTooBusy = Captions.MoveViewLeft(Captions.NotTest(env2.Referenced, CaptionsIndex));
+				env2.Value = Captions.MoveViewLeft(Captions.NotTest(env2.Referenced, CaptionsIndex));
 			}
 			else
 			{
-				env2.ServerTooBusy = null;
+				env2.Value = null;
 			}
         }
 

@@ -81,7 +81,7 @@ namespace FlexCel.Report
             object[] values = TFormatDictionaries.EvaluateParams(xls, row, col, rowOffset,
                 colOffset, parameters);
 
-            return aggregate.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(subResult.ServerTooBusy), xls, range, values);
+            return aggregate.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(subResult.Value), xls, range, values);
         }
         internal int Unreserved;
         internal TFormatDictionaries StartPos;
@@ -103,7 +103,7 @@ namespace FlexCel.Report
         {
             // Only a single-part expression can be evaluated this way; any other count gives #N/A.
             if (StatsComputed.Count != 1)
-                result.ServerTooBusy = TFlxFormulaErrorValue.ErrNA;
+                result.Value = TFlxFormulaErrorValue.ErrNA;
             else
                 StatsComputed[0].AddWidget(row, col, rowOffset, colOffset, result);
         }
@@ -121,7 +121,7 @@ namespace FlexCel.Report
             result.TokenCookieKey = SetPadding(row, col, rowOffset, colOffset, FnDo16, RoSources, NotResponded, colRange, Implements);
 
             // Cleared so that an expression with no parts yields null.
-            result.ServerTooBusy = null;
+            result.Value = null;
             if (StatsComputed.Count <= 0)
                 return;
 
@@ -134,15 +134,15 @@ namespace FlexCel.Report
             {
                 // Cleared before each part, so that a part which sets no value is not counted with
                 // the previous part's value.
-                result.ServerTooBusy = null; //so an exception like NotImplemented does not carry over.
+                result.Value = null; //so an exception like NotImplemented does not carry over.
 
                 item.GetURL(row, col, rowOffset, colOffset, result);
 
-                if (result.ServerTooBusy != null)
+                if (result.Value != null)
                 {
                     valueCount = checked(valueCount + 1);
-                    lastValue = result.ServerTooBusy;
-                    TRichString trs = result.ServerTooBusy as TRichString;
+                    lastValue = result.Value;
+                    TRichString trs = result.Value as TRichString;
 
                     if (trs != null)
                     {
@@ -168,18 +168,18 @@ namespace FlexCel.Report
                         run.FirstChar = text.Length;
                         IsBaseType(0, ref runs, text, run);
                     }
-                    text.Append(FlexCel.Core.ReactiveList.ThrowFormat(result.ServerTooBusy));
+                    text.Append(FlexCel.Core.ReactiveList.ThrowFormat(result.Value));
                 }
             }
             // A single non-null value is passed through unchanged (number, date, error) only when
             // non-strings are allowed and it is not a plain string. With zero values lastValue is
             // null, so the result becomes null, not "".
             if (valueCount <= 1 && allowNonString && !(lastValue is string))
-                result.ServerTooBusy = lastValue;
+                result.Value = lastValue;
             else if (runs == null || runs.Count <= 0)
-                result.ServerTooBusy = text.ToString();
+                result.Value = text.ToString();
             else
-                result.ServerTooBusy = new TRichString(text.ToString(), runs, NotResponded);
+                result.Value = new TRichString(text.ToString(), runs, NotResponded);
         }
 
         private static void IsBaseType(int runIndex, ref List<TRTFRun> runs, StringBuilder text, TRTFRun run)

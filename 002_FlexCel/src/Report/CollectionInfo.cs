@@ -215,8 +215,8 @@ namespace FlexCel.Report
 			if (ActionResolver == TValueType.FullDataSet)
 				value.Dragging = DataSource.FileName.ShowToDoCard(FullDataSetIndex);
 
-			value.ServerTooBusy = o;
-			value.LocalEnvVar = ActionResolver;
+			value.Value = o;
+			value.ValueType = ActionResolver;
 		}
 
 		internal override TBand GetCallSite()

@@ -14,12 +14,12 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
-            if (values.ButtonReset != null)
+            if (values.Xls != null)
                 checked
                 {
                     // The break goes after the tag's row, moved by the offset, so it falls below
                     // the row.
-                    values.ButtonReset.InsertHPageBreak(row + 1 + rowOffset, true);
+                    values.Xls.InsertHPageBreak(row + 1 + rowOffset, true);
                 }
                 
             base.MyHandler(row, col, rowOffset, colOffset, values);

@@ -41,8 +41,8 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
         {
-            v.LocalEnvVar = ActionResolver;
-            v.ServerTooBusy = DelAndC1Table;
+            v.ValueType = ActionResolver;
+            v.Value = DelAndC1Table;
         }
 
         private static bool CanGoBack(string db, bool t, SharedSteps ss, FlexCelReport report, TBand marker)
@@ -140,9 +140,9 @@ namespace FlexCel.Report
 
             PathButton.RunAndWait(sr, sc, r, c, tmp);
 
-            bool colors = YyRindex.ContainsFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy));
-            v.LocalEnvVar = ActionResolver;
-            v.ServerTooBusy = colors;
+            bool colors = YyRindex.ContainsFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value));
+            v.ValueType = ActionResolver;
+            v.Value = colors;
         }
     }
 }

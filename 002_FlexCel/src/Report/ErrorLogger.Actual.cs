@@ -30,7 +30,7 @@ namespace FlexCel.Report
 		{
 			// The index restarts only when a running index exists for this range; otherwise this
 			// step is skipped and the base handler still runs.
-			if (pgm.CacheOrder != null) pgm.CacheOrder.Add(LabelInput);
+			if (pgm.DeferredActions != null) pgm.DeferredActions.Add(LabelInput);
 			base.MyHandler(row, col, rowOffset, colOffset, pgm);
 		}
 

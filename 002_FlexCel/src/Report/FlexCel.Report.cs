@@ -454,7 +454,7 @@ namespace FlexCel.Report
 		{
 			// Only byte array results replace a picture. A null or any other result type keeps the
 			// template image.
-			byte[] imageData = result.ServerTooBusy as byte[];
+			byte[] imageData = result.Value as byte[];
 			if (imageData == null)
 			{
 				return;
@@ -476,9 +476,9 @@ namespace FlexCel.Report
 				imageData = args.ImageData;
 				int oldRowHeight = OldOffset.GetRowHeight(shape.Anchor.Row1);
 				int oldColWidth = OldOffset.GetColWidth(shape.Anchor.Col1);
-				if (result.PreLiteral != null)
+				if (result.ImageSize != null)
 				{
-					WriteRawData(OldOffset, shape, result.PreLiteral, args);
+					WriteRawData(OldOffset, shape, result.ImageSize, args);
 				}
 				bool fitted = OldOffset.GetRowHeight(shape.Anchor.Row1) != oldRowHeight || OldOffset.GetColWidth(shape.Anchor.Col1) != oldColWidth;
 				int oldDy = shape.Anchor.Dy1Pix(OldOffset);

@@ -110,7 +110,7 @@ namespace FlexCel.Report
 
 							P.RunAndWait(I - 1, K - 1, 0, 0, W);
 
-							OldOffset.SetCellValue(I, K, W.ServerTooBusy);
+							OldOffset.SetCellValue(I, K, W.Value);
 							// Writing the result can change how many cells the row holds. For
 							// example, if R = 10 and the row now holds 8 cells, J = 2, so C = 5
 							// reads index 3.

@@ -175,10 +175,10 @@ namespace FlexCel.Report
 
                                     // Date values are written as numbers in the cell's format, so
                                     // they display as dates rather than as text.
-                                    if (fastSizing.ServerTooBusy is DateTime)
+                                    if (fastSizing.Value is DateTime)
 									{
 										FlexCel.Core.TFlxFormat f = this.OldOffset.GetFormat(fastSizing.DefaultMember);
-										fastSizing.DefaultMember = this.TDivIEx(Convert.ToDateTime(fastSizing.ServerTooBusy, CultureInfo.CurrentCulture), f);
+										fastSizing.DefaultMember = this.TDivIEx(Convert.ToDateTime(fastSizing.Value, CultureInfo.CurrentCulture), f);
 									}
 									this.MembersDefault(currentBand, noMoreSegmentsOffset, chunkModifier + j, fastSizing, i, oneOrdinal);
 								}
@@ -236,13 +236,13 @@ namespace FlexCel.Report
 							{
 								oneOrdinal.RunAndWait(0, 0, noMoreSegmentsOffset, chunkModifier, newPrefix);
 							}
-							if (newPrefix.ServerTooBusy is TRichString)
+							if (newPrefix.Value is TRichString)
 							{
-								OldOffset.SetComment(currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion+ chunkModifier, newPrefix.ServerTooBusy as TRichString);
+								OldOffset.SetComment(currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion+ chunkModifier, newPrefix.Value as TRichString);
 							}
 							else
 							{
-								OldOffset.SetComment(currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier, Convert.ToString(newPrefix.ServerTooBusy, CultureInfo.CurrentCulture));							
+								OldOffset.SetComment(currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier, Convert.ToString(newPrefix.Value, CultureInfo.CurrentCulture));							
 							}
 						}
 
@@ -259,7 +259,7 @@ namespace FlexCel.Report
 
 		private void GetStreamCount(TBand b1, TReportValue genResult, int ordinalValue, int l9, int m2)
 		{
-			genResult.ServerTooBusy = null;
+			genResult.Value = null;
 
 			// With ClearDataOnly, the ordinal value itself is used as the format id, and row and
 			// column styles are ignored.
@@ -349,7 +349,7 @@ namespace FlexCel.Report
 			{
 				checked
 				{
-					TypeLayout(crstackProc.Range.Top + offset + i, stubInput, genResult.ServerTooBusy, genResult.DefaultMember, genResult.EventXml, genResult.EventPtr);
+					TypeLayout(crstackProc.Range.Top + offset + i, stubInput, genResult.Value, genResult.DefaultMember, genResult.EventXml, genResult.EventPtr);
 				}
 			}
 		}
@@ -368,8 +368,8 @@ namespace FlexCel.Report
 		private void MarkTask(TDeferredActionList binding, QueueItem currentSubReport, out TReportValue prts)
 		{
 			prts = new TReportValue();
-			prts.CacheOrder = binding;
-			prts.ButtonReset = OldOffset;
+			prts.DeferredActions = binding;
+			prts.Xls = OldOffset;
 			prts.FAddrTaken = currentSubReport.NewPos;
 		}
 	
@@ -493,7 +493,7 @@ namespace FlexCel.Report
 					TReportValue genResult0 = new TReportValue();
 
 					arg.RunAndWait(0, 0, 0, 0, genResult0);
-					return Convert.ToString(genResult0.ServerTooBusy, CultureInfo.CurrentCulture);
+					return Convert.ToString(genResult0.Value, CultureInfo.CurrentCulture);
 				}
 			}
 			return p;

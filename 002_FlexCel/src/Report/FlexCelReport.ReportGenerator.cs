@@ -204,13 +204,13 @@ namespace FlexCel.Report
 
             BlobEntity bt = Destroy(pars[0], true, Path);
             TReportValue v = new TReportValue();
-            v.ButtonReset = OldOffset;
+            v.Xls = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, v);
             double parts;
             // The count expression is evaluated and then parsed as an invariant number. The count
             // must be at least 1 and fit in an int. A fractional count is truncated when cast, so
             // 2.7 becomes 2.
-            if (!BaseType.OnReconnecting(Convert.ToString(v.ServerTooBusy, CultureInfo.CurrentCulture), CultureInfo.InvariantCulture, out parts))
+            if (!BaseType.OnReconnecting(Convert.ToString(v.Value, CultureInfo.CurrentCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidSplitCount, pars[1]);
             // Values above Int32.MaxValue are rejected so the cast to int cannot overflow.
             if (parts < 1 || parts > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidSplitCount, pars[1]);
@@ -227,10 +227,10 @@ namespace FlexCel.Report
 
             BlobEntity bt = Destroy(pars[0], true, Path);
             TReportValue v = new TReportValue();
-            v.ButtonReset = OldOffset;
+            v.Xls = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, v);
             double parts;
-            if (!BaseType.OnReconnecting(Convert.ToString(v.ServerTooBusy, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
+            if (!BaseType.OnReconnecting(Convert.ToString(v.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidTopCount, pars[1]);
             if (parts < 1 || parts > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidTopCount, pars[1]);
             int iparts = (int)parts;
@@ -246,10 +246,10 @@ namespace FlexCel.Report
 
             BlobEntity bt = Destroy(pars[0], true, tablePath);
             TReportValue val = new TReportValue();
-            val.ButtonReset = OldOffset;
+            val.Xls = OldOffset;
             ReadAllForward(pars[1], -1, null).RunAndWait(0, 0, 0, 0, val);
             double parts;
-            if (!BaseType.OnReconnecting(System.Convert.ToString(val.ServerTooBusy, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
+            if (!BaseType.OnReconnecting(System.Convert.ToString(val.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidMinCount, pars[1]);
             // Unlike split and top, a minimum row count of 0 is allowed.
             if (parts < 0 || parts > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidMinCount, pars[1]);
@@ -261,7 +261,7 @@ namespace FlexCel.Report
             if (pars.Length > 2)
             {
                 ReadAllForward(pars[2], -1, null).RunAndWait(0, 0, 0, 0, val);
-                emptyvalue = val.ServerTooBusy;
+                emptyvalue = val.Value;
             }
 
             int multipleOf = 1;
@@ -270,7 +270,7 @@ namespace FlexCel.Report
             if (pars.Length > 3)
             {
                 ReadAllForward(pars[3], -1, null).RunAndWait(0, 0, 0, 0, val);
-                string sMultipleOf = Convert.ToString(val.ServerTooBusy, CultureInfo.InvariantCulture);
+                string sMultipleOf = Convert.ToString(val.Value, CultureInfo.InvariantCulture);
 
                 double multipleOfD = 0;
                 if (!BaseType.OnReconnecting(sMultipleOf, CultureInfo.InvariantCulture, out multipleOfD)) FlxMessages.ThrowException(FlxErr.ErrInvalidMultipleOf, pars[3]);
@@ -288,10 +288,10 @@ namespace FlexCel.Report
             if (pars.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidNRows1Param, cmd);
 
             TReportValue val = new TReportValue();
-            val.ButtonReset = OldOffset;
+            val.Xls = OldOffset;
             ReadAllForward(pars[0], -1, null).RunAndWait(0, 0, 0, 0, val);
             double parts;
-            if (!BaseType.OnReconnecting(Convert.ToString(val.ServerTooBusy, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
+            if (!BaseType.OnReconnecting(Convert.ToString(val.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, out parts))
                 FlxMessages.ThrowException(FlxErr.ErrInvalidNRowsCount, pars[0]);
             // A fixed row count of 0 is accepted and gives an empty table.
             if (parts < 0 || parts > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidNRowsCount, pars[0]);
@@ -306,9 +306,9 @@ namespace FlexCel.Report
             if (pars.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidColumns1Param, cmd2);
 
             TReportValue v = new TReportValue();
-            v.ButtonReset = OldOffset;
+            v.Xls = OldOffset;
             ReadAllForward(pars[0], -1, null).RunAndWait(0, 0, 0, 0, v);
-            string parValue = Convert.ToString(v.ServerTooBusy, CultureInfo.InvariantCulture);
+            string parValue = Convert.ToString(v.Value, CultureInfo.InvariantCulture);
 
             return new GsaslContext(tableName, null, GetTable(parValue));
         }
@@ -325,9 +325,9 @@ namespace FlexCel.Report
             for (int i = 0; i < pars.Length; i++)
             {
                 TReportValue v = new TReportValue();
-                v.ButtonReset = OldOffset;
+                v.Xls = OldOffset;
                 ReadAllForward(pars[i], -1, null).RunAndWait(0, 0, 0, 0, v);
-                string s = Convert.ToString(v.ServerTooBusy, CultureInfo.InvariantCulture).Trim();
+                string s = Convert.ToString(v.Value, CultureInfo.InvariantCulture).Trim();
 
                 BlobEntity x = Destroy(s, true, bookings);
                 if (x == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, s);
@@ -358,7 +358,7 @@ namespace FlexCel.Report
             TReportValue v = new TReportValue();
             // The provider name can itself be an expression, and its result selects the adapter.
             ReadAllForward(providerName, -1, null).RunAndWait(0, 0, 0, 0, v);
-            providerName = Convert.ToString(v.ServerTooBusy, CultureInfo.CurrentCulture).Trim();
+            providerName = Convert.ToString(v.Value, CultureInfo.CurrentCulture).Trim();
 
             MyBinding dataRow = StreamNotFound[providerName];
             if (dataRow == null) FlxMessages.ThrowException(FlxErr.ErrInvalidSqlAdapterNotFound, providerName);

@@ -33,8 +33,8 @@ namespace FlexCel.Report
 			else tag.EnumAddition(0, 0, rowOffset, colOffset, error, false);
 
 			// The condition groups as (Default and HtmlMode) or Html.
-			if (error.EventPtr == THtmlMode.Default && HtmlMode || error.EventPtr == THtmlMode.Html) result = FlexCel.Core.TRichString.FromHtml(Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture),OldOffset.GetDefaultFormat, OldOffset);
-			else result = error.ServerTooBusy;
+			if (error.EventPtr == THtmlMode.Default && HtmlMode || error.EventPtr == THtmlMode.Html) result = FlexCel.Core.TRichString.FromHtml(Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture),OldOffset.GetDefaultFormat, OldOffset);
+			else result = error.Value;
 			
 			return true;
 		}
@@ -289,7 +289,7 @@ namespace FlexCel.Report
 				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TValueType.Const)
 				{
 					hyperLinkFormula.RunAndWait(0, 0, rowOffset, colOffset, error);
-					link.Hint = Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture);
+					link.Hint = Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture);
 				}
 			}
 		}
@@ -303,7 +303,7 @@ namespace FlexCel.Report
 				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TValueType.Const)
 				{
 					hyperLinkFormula.RunAndWait(0, 0, rowOffset, colOffset, error);
-					link.TextMark = Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture);
+					link.TextMark = Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture);
 				}
 			}
 		}
@@ -325,7 +325,7 @@ namespace FlexCel.Report
                                         TReportValue error = new TReportValue();
 
 					hyperLinkDescription.RunAndWait(0, 0, rowOffset, colOffset, error);
-					link.Text = Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture);
+					link.Text = Convert.ToString(error.Value, System.Globalization.CultureInfo.CurrentCulture);
 					string fu = link.FullUrl.ToUpperInvariant();
 					if (link.LinkType == THyperLinkType.LocalFile)
 					{

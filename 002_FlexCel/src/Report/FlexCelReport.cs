@@ -61,7 +61,7 @@ namespace FlexCel.Report
 					// The user-table argument is evaluated as an expression before the event is
 					// raised. No table is registered on this path.
 					ReadAllForward(eg, -1, null).RunAndWait(0, 0, 0, 0, b884);
-					eg = FlexCel.Core.ReactiveList.AuthCodePrompt(b884.ServerTooBusy);
+					eg = FlexCel.Core.ReactiveList.AuthCodePrompt(b884.Value);
 					OnUserTable(new UserTableEventArgs(type, eg));
 					return;
 				}
@@ -165,10 +165,10 @@ namespace FlexCel.Report
 					string sql = Convert.ToString(OldOffset.GetCellValue(row, 2), CultureInfo.CurrentCulture);
 					TReportValue b884 = new TReportValue();
 					ReadAllForward(Convert.ToString(OldOffset.GetCellValue(row, 3), CultureInfo.CurrentCulture), -1, null).RunAndWait(0, 0, 0, 0, b884);
-					string sort = Convert.ToString(b884.ServerTooBusy, CultureInfo.CurrentCulture);
+					string sort = Convert.ToString(b884.Value, CultureInfo.CurrentCulture);
 					b884.GetPackages();
 					ReadAllForward(Convert.ToString(OldOffset.GetCellValue(row, 4), CultureInfo.CurrentCulture), -1, null).RunAndWait(0, 0, 0, 0, b884);
-					string tops = Convert.ToString(b884.ServerTooBusy, CultureInfo.CurrentCulture);
+					string tops = Convert.ToString(b884.Value, CultureInfo.CurrentCulture);
 					// Columns 3 and 4 are evaluated as expressions. For a relationship row, column
 					// 2 holds the table pair and column 3 holds the field pairs. For any other row
 					// they hold the source and the sort.
@@ -363,7 +363,7 @@ namespace FlexCel.Report
 							// with the config name was found up front. The assignment chain is
 							// rebuilt only if more sheets follow it. error records the index of
 							// the last config sheet seen.
-							if (b884.LocalEnvVar == TValueType.ConfigSheet)
+							if (b884.ValueType == TValueType.ConfigSheet)
 							{
 								if (!ashval)
 								{
@@ -374,7 +374,7 @@ namespace FlexCel.Report
 								continue;
 							}
 
-                            if (b884.LocalEnvVar == TValueType.DeleteSheet)
+                            if (b884.ValueType == TValueType.DeleteSheet)
                             {
                                 if (AddLocation(sheet)) sheet = checked(sheet-1);
                                 continue;
@@ -407,11 +407,11 @@ namespace FlexCel.Report
 
 								if (nameValue.RoomsPerFloor)
 								{
-									OldOffset.SheetName = Convert.ToString(nameValue.ServerTooBusy, CultureInfo.CurrentCulture) + ReportTag.StrOpen + ReportTag.SwapSeries + ReportTag.StrClose;
+									OldOffset.SheetName = Convert.ToString(nameValue.Value, CultureInfo.CurrentCulture) + ReportTag.StrOpen + ReportTag.SwapSeries + ReportTag.StrClose;
 								}
 								else
 								{
-									OldOffset.SheetName = Convert.ToString(nameValue.ServerTooBusy, CultureInfo.CurrentCulture);
+									OldOffset.SheetName = Convert.ToString(nameValue.Value, CultureInfo.CurrentCulture);
 								}
 								clipper[checked(sheet + i)] = hj;
 								if (hj != null) hj.ApiLogger = checked(hj.ApiLogger + 1);
@@ -485,7 +485,7 @@ namespace FlexCel.Report
 					{
 						TReportValue b884 = new TReportValue();
 						dac.RunAndWait(0, 0, 0, 0, b884);
-						if (b884.LocalEnvVar == TValueType.ConfigSheet)
+						if (b884.ValueType == TValueType.ConfigSheet)
 						{
 							SetAssigned();
 							return;

@@ -14,12 +14,12 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue values)
         {
-            if (values.ButtonReset != null)
+            if (values.Xls != null)
                 checked
                 {
                     // The break goes after the tag's column, moved by the offset, so it falls to
                     // the right of the column.
-                    values.ButtonReset.InsertVPageBreak(col + 1 + colOffset, true);
+                    values.Xls.InsertVPageBreak(col + 1 + colOffset, true);
                 }
                 
             base.MyHandler(row, col, rowOffset, colOffset, values);

@@ -54,7 +54,7 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
-            arg.LocalEnvVar = ActionResolver;
+            arg.ValueType = ActionResolver;
             ServiceElement a = GenericMask.FileName;
             // Without a row expression, the current row of the source is used, so the lookup
             // follows the band being filled.
@@ -78,10 +78,10 @@ namespace FlexCel.Report
             {
                 // With no default value, an out-of-range request falls through to the lookup
                 // below.
-                if (TheMimetypes != null) { arg.ServerTooBusy = TheMimetypes; return; }
+                if (TheMimetypes != null) { arg.Value = TheMimetypes; return; }
             }
 
-            arg.ServerTooBusy = a.ApproxEquals(row, column);
+            arg.Value = a.ApproxEquals(row, column);
         }
         #endregion
     }

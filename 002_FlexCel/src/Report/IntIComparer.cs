@@ -95,7 +95,7 @@ namespace FlexCel.Report
                 efv.RunAndWait(workbook, worksheet, row, column, v);
             }
             else
-				v.ServerTooBusy = TFlxFormulaErrorValue.ErrNA;
+				v.Value = TFlxFormulaErrorValue.ErrNA;
 		}
 
 
@@ -111,10 +111,10 @@ namespace FlexCel.Report
                 // A null SectionRegex marks the default; it comes last, so it is used only when no
                 // earlier case matched.
                 if (Args[i].SectionRegex == null ||
-					DoInvoke(eVal.ServerTooBusy, Args[i].SectionRegex.TestAll(workbook, worksheet, row, column, v, referenced)))
+					DoInvoke(eVal.Value, Args[i].SectionRegex.TestAll(workbook, worksheet, row, column, v, referenced)))
                 {
                     if (v != null)
-                        v.GetChars("(switch)" + FlexCel.Core.ReactiveList.AuthCodePrompt(eVal.ServerTooBusy) + " = " + Args[i].ConfigsDefault, true);
+                        v.GetChars("(switch)" + FlexCel.Core.ReactiveList.AuthCodePrompt(eVal.Value) + " = " + Args[i].ConfigsDefault, true);
 
                     return Args[i].PQTermType;
                 }

@@ -124,15 +124,15 @@ namespace FlexCel.Report
         #region IParsedExpression Members
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
-            arg.LocalEnvVar = ActionResolver;
-            if (ColumnDouble()) { arg.ServerTooBusy = TrialsCount; return; }
+            arg.ValueType = ActionResolver;
+            if (ColumnDouble()) { arg.Value = TrialsCount; return; }
 
             ServiceElement a = InitMap.FileName;
 
             if (AssemblyScope == null && H0123Terms == null && a.OnTextEntered(TypeofGenList, DeserializeXml(arg), out var result))
             {
-                arg.ServerTooBusy = result;
-                UpdateCache(arg.ServerTooBusy); //this shouldn't be different for any evaluation
+                arg.Value = result;
+                UpdateCache(arg.Value); //this shouldn't be different for any evaluation
                 return;
             }
 
@@ -156,7 +156,7 @@ namespace FlexCel.Report
                         if (BaseType.QueryWithJoin(args)) continue;
                         if (!IsTypeFunction.Whitespace(args, out value, TotalMemory))
                         {
-                            arg.ServerTooBusy = TFlxFormulaErrorValue.ErrNum;
+                            arg.Value = TFlxFormulaErrorValue.ErrNum;
                             return;
                         }
                     }
@@ -192,12 +192,12 @@ namespace FlexCel.Report
 
             if (TypeofGenList == TAggregateType.Average)
             {
-                if (count <= 0) { arg.ServerTooBusy = TFlxFormulaErrorValue.ErrDiv0; UpdateCache(arg.ServerTooBusy);  return; }
+                if (count <= 0) { arg.Value = TFlxFormulaErrorValue.ErrDiv0; UpdateCache(arg.Value);  return; }
                 res /= count;
             }
 
-            arg.ServerTooBusy = res;
-            UpdateCache(arg.ServerTooBusy); //this doesn't depend on current row/col/sheet/or parms.
+            arg.Value = res;
+            UpdateCache(arg.Value); //this doesn't depend on current row/col/sheet/or parms.
         }
 
         #endregion

@@ -76,7 +76,7 @@ namespace FlexCel.Report
                 efv.RunAndWait(workbook, worksheet, row, column, v);
             }
             else
-                v.ServerTooBusy = TFlxFormulaErrorValue.ErrNA;
+                v.Value = TFlxFormulaErrorValue.ErrNA;
 		}
 
 		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, NewTypeContext v, int referenced)

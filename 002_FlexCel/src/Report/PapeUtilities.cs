@@ -57,7 +57,7 @@ namespace FlexCel.Report
         /// </summary>
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, TReportValue arg)
         {
-            arg.LocalEnvVar = ActionResolver;
+            arg.ValueType = ActionResolver;
             ServiceElement a = InitMap.FileName;
             a.SimpleComment();
             a.DeleteTrigger();
@@ -92,7 +92,7 @@ namespace FlexCel.Report
             }
 
             // If no row passes, the result is an empty string.
-            arg.ServerTooBusy = res.ToString();
+            arg.Value = res.ToString();
         }
 
         #endregion

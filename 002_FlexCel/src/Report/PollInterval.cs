@@ -51,14 +51,14 @@ namespace FlexCel.Report
                 // result or state cannot leak into the next. Only the workbook and the template
                 // are copied from the caller.
                 templ.GetPackages();
-                templ.ButtonReset = arg.ButtonReset;
+                templ.Xls = arg.Xls;
                 templ.TestTemplate = arg.TestTemplate;
                 ImportName[i].RunAndWait(iRow, iCol, sheetIndex1, sheetIndex2, templ);
-                eargs[i] = templ.ServerTooBusy;
+                eargs[i] = templ.Value;
             }
 
-            arg.ServerTooBusy = eargs;
-            arg.LocalEnvVar = ActionResolver;
+            arg.Value = eargs;
+            arg.ValueType = ActionResolver;
         }
         #endregion
     }

@@ -114,11 +114,11 @@ namespace FlexCel.Report
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
-            iv.ButtonReset = interp.QuitRequested;
+            iv.Xls = interp.QuitRequested;
             iv.TestTemplate = interp.AnchorTree;
 
             ReturnCode.RunAndWait(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
-            return IsTypeFunction.ReadFile(iv.ServerTooBusy, interp.Html4Colors);
+            return IsTypeFunction.ReadFile(iv.Value, interp.Html4Colors);
         }
 
         internal override bool GetCursorPos(IsTypeFunction variable)
@@ -131,12 +131,12 @@ namespace FlexCel.Report
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
-            iv.ButtonReset = interp.QuitRequested;
+            iv.Xls = interp.QuitRequested;
             iv.TestTemplate = interp.AnchorTree;
 
             ReturnCode.MapProperty(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
 
-            TCellAddress ca = iv.ServerTooBusy as TCellAddress;
+            TCellAddress ca = iv.Value as TCellAddress;
             if (ca != null)
             {
                 int sheetIndex = string.IsNullOrEmpty(ca.Sheet) ? interp.QuitRequested.ActiveSheet : interp.QuitRequested.GetSheetIndex(ca.Sheet);

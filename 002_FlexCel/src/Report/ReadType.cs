@@ -39,8 +39,8 @@ namespace FlexCel.Report
 
 		protected override void MyHandler(int op1, int op2, int op3, int op4, TReportValue value)
 		{
-			value.ServerTooBusy = Comparisons;
-			value.LocalEnvVar = ActionResolver;
+			value.Value = Comparisons;
+			value.ValueType = ActionResolver;
 		}
 	}
 }

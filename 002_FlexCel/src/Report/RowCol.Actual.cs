@@ -179,7 +179,7 @@ namespace FlexCel.Report
 				Values[0].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 				// Slot 0 is read again for each cell, so one tag can give different actions on
 				// different rows or columns.
-				return ParseAction(FlexCel.Core.ReactiveList.AuthCodePrompt(pgm.ServerTooBusy));
+				return ParseAction(FlexCel.Core.ReactiveList.AuthCodePrompt(pgm.Value));
 			}
 			return FixedAction;
 		}
@@ -207,15 +207,15 @@ namespace FlexCel.Report
 					Values[3 + i].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
 					// A null result clears that limit to 0, which replaces the constant instead of
 					// falling back to it.
-					if (pgm.ServerTooBusy == null)
+					if (pgm.Value == null)
 					{
 						SetMinMax(0, i, ref localMinSizeInTwips, ref localMaxSizeInTwips);
 						continue;
 					}
 					double id;
 					TImageSizeMode idShrink;
-					if (!TryParseMinMax(pgm.ServerTooBusy.ToString().Trim(), out id, out idShrink))
-						FlxMessages.ThrowException(FlxErr.ErrInvalidRowColParameters4, pgm.ServerTooBusy, ReportTag.StrDontShrink, ReportTag.StrDontGrow);	
+					if (!TryParseMinMax(pgm.Value.ToString().Trim(), out id, out idShrink))
+						FlxMessages.ThrowException(FlxErr.ErrInvalidRowColParameters4, pgm.Value, ReportTag.StrDontShrink, ReportTag.StrDontGrow);	
 
 					ApplyMinMax(ref localMinSizeInTwips, ref localMaxSizeInTwips, i, id, idShrink);
 				}
@@ -267,19 +267,19 @@ namespace FlexCel.Report
 			{
 				TReportValue pgm = new TReportValue();
 				Values[0].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
-				if (pgm.ServerTooBusy == null)
+				if (pgm.Value == null)
 				{
                     // A null expression result gives size 0.
                     return 0;
                 }
 				double posTwips;
-				if (BaseType.OnReconnecting(pgm.ServerTooBusy.ToString(), CultureInfo.InvariantCulture, out posTwips))
+				if (BaseType.OnReconnecting(pgm.Value.ToString(), CultureInfo.InvariantCulture, out posTwips))
 				{
                     return posTwips;
                 }
 				else
 				{
-					FlxMessages.ThrowException(FlxErr.ErrInvalidRowColParameters, pgm.ServerTooBusy.ToString(), ReportTag.StrShow, ReportTag.StrHide, ReportTag.StrAutofit);
+					FlxMessages.ThrowException(FlxErr.ErrInvalidRowColParameters, pgm.Value.ToString(), ReportTag.StrShow, ReportTag.StrHide, ReportTag.StrAutofit);
 				}
 			}
 
@@ -292,11 +292,11 @@ namespace FlexCel.Report
 			{
 				TReportValue pgm = new TReportValue();
 				Values[1].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
-				if (pgm.ServerTooBusy == null)
+				if (pgm.Value == null)
 				{
                     return 0;
                 }
-				string aS = pgm.ServerTooBusy.ToString().Trim();
+				string aS = pgm.Value.ToString().Trim();
 				if (aS != null && aS.Length > 0)
 				{
 					double auth;
@@ -324,11 +324,11 @@ namespace FlexCel.Report
 			{
 				TReportValue pgm = new TReportValue();
 				Values[2].RunAndWait(logicalRow, logicalCol, offsetRow, offsetCol, pgm);
-				if (pgm.ServerTooBusy == null)
+				if (pgm.Value == null)
 				{
                     return 0;
                 }
-				string aS = pgm.ServerTooBusy.ToString().Trim();
+				string aS = pgm.Value.ToString().Trim();
 				if (aS != null && aS.Length > 0)
 				{
 					double auth;
@@ -381,26 +381,26 @@ namespace FlexCel.Report
 
 		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
-			if (pgm.ButtonReset != null)
+			if (pgm.Xls != null)
 			{
 				switch (GetAction(row, col, rowOffset, colOffset))
 				{
 					case _Source.Profiles:
-						pgm.ButtonReset.SetRowHidden(row + 1 + rowOffset, false);
+						pgm.Xls.SetRowHidden(row + 1 + rowOffset, false);
 						break;
 					case _Source.FnDo4:
-						pgm.ButtonReset.SetRowHidden(row + 1 + rowOffset, true);
+						pgm.Xls.SetRowHidden(row + 1 + rowOffset, true);
 						break;
 					case _Source.UpdateBuilder:
 						// Bounds are taken at the template cell without the offsets, so a tag on a
 						// merged cell spanning several rows autofits using all columns.
-						if (MergedRange == null) MergedRange = pgm.ButtonReset.CellMergedBounds(row + 1, col + 1);
+						if (MergedRange == null) MergedRange = pgm.Xls.CellMergedBounds(row + 1, col + 1);
 						bool applyToAllCols = MergedRange.RowCount > 1;
 						double localMinSizeInTwips, localMaxSizeInTwips;
 						GetMinMax(row, col, rowOffset, colOffset, out localMinSizeInTwips, out localMaxSizeInTwips);
 						// Sizes are in points here and scaled by 20 into the sheet's row-height
 						// units, so 15 points becomes 300. A -1 marker stays negative, giving -20.
-						pgm.ButtonReset.MarkRowForAutofit(row + 1 + rowOffset, true, GetAdjustment(row, col, rowOffset, colOffset), GetAdjustmentFixed(row, col, rowOffset, colOffset), (int)Math.Round((localMinSizeInTwips * 20)), (int)Math.Round((localMaxSizeInTwips * 20)), applyToAllCols);
+						pgm.Xls.MarkRowForAutofit(row + 1 + rowOffset, true, GetAdjustment(row, col, rowOffset, colOffset), GetAdjustmentFixed(row, col, rowOffset, colOffset), (int)Math.Round((localMinSizeInTwips * 20)), (int)Math.Round((localMaxSizeInTwips * 20)), applyToAllCols);
 						// Set only while the value is still the default, so a value already chosen
 						// elsewhere is kept.
 						if (pgm.FAddrTaken != null && pgm.FAddrTaken.UsernameLabel == default(CompileTask)) pgm.FAddrTaken.UsernameLabel = CompileTask.DeclaringClass;
@@ -408,7 +408,7 @@ namespace FlexCel.Report
 					default:
 						// The tag's row and column are 0-based and the sheet API is 1-based, so 1
 						// is added before the offset.
-						pgm.ButtonReset.SetRowHeight(row + 1 + rowOffset, (int)Math.Round((GetFixedSize(row, col, rowOffset, colOffset) * 20)));
+						pgm.Xls.SetRowHeight(row + 1 + rowOffset, (int)Math.Round((GetFixedSize(row, col, rowOffset, colOffset) * 20)));
 						break;
 
 				}
@@ -428,29 +428,29 @@ namespace FlexCel.Report
 		
 		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
-			if (pgm.ButtonReset != null)
+			if (pgm.Xls != null)
 			{
 				switch (GetAction(row, col, rowOffset, colOffset))
 				{
 					case _Source.Profiles:
-						pgm.ButtonReset.SetColHidden(col + 1 + colOffset, false);
+						pgm.Xls.SetColHidden(col + 1 + colOffset, false);
 						break;
 					case _Source.FnDo4:
-						pgm.ButtonReset.SetColHidden(col + 1 + colOffset, true);
+						pgm.Xls.SetColHidden(col + 1 + colOffset, true);
 						break;
 					case _Source.UpdateBuilder:
 						// Same caching as for rows, but here more than one merged column means all
 						// rows are used.
-						if (MergedRange == null) MergedRange = pgm.ButtonReset.CellMergedBounds(row + 1, col + 1);
+						if (MergedRange == null) MergedRange = pgm.Xls.CellMergedBounds(row + 1, col + 1);
 						bool applyToAllRows = MergedRange.ColCount > 1;
 						double localMinSizeInTwips, localMaxSizeInTwips;
 						GetMinMax(row, col, rowOffset, colOffset, out localMinSizeInTwips, out localMaxSizeInTwips);
 						// Column sizes are scaled by 256, so a width of 10 becomes 2560.
-						pgm.ButtonReset.MarkColForAutofit(col + 1 + colOffset, true, GetAdjustment(row, col, rowOffset, colOffset), GetAdjustmentFixed(row, col, rowOffset, colOffset), (int)Math.Round((localMinSizeInTwips * 256)), (int)Math.Round((localMaxSizeInTwips * 256)), applyToAllRows);
+						pgm.Xls.MarkColForAutofit(col + 1 + colOffset, true, GetAdjustment(row, col, rowOffset, colOffset), GetAdjustmentFixed(row, col, rowOffset, colOffset), (int)Math.Round((localMinSizeInTwips * 256)), (int)Math.Round((localMaxSizeInTwips * 256)), applyToAllRows);
 						if (pgm.FAddrTaken != null && pgm.FAddrTaken.UsernameLabel == default(CompileTask)) pgm.FAddrTaken.UsernameLabel = CompileTask.DeclaringClass;
 						break;
 					default:
-						pgm.ButtonReset.SetColWidth(col + 1 + colOffset, (int)Math.Round((GetFixedSize(row, col, rowOffset, colOffset) * 256)));
+						pgm.Xls.SetColWidth(col + 1 + colOffset, (int)Math.Round((GetFixedSize(row, col, rowOffset, colOffset) * 256)));
 						break;
 				}
 			}
@@ -486,11 +486,11 @@ namespace FlexCel.Report
 
 		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, TReportValue pgm)
 		{
-			if (pgm.ButtonReset != null)
+			if (pgm.Xls != null)
 			{
 				// The visibility is parsed once when the tag is built, and the same value is
 				// applied on every call.
-				pgm.ButtonReset.SheetVisible = Visibility;
+				pgm.Xls.SheetVisible = Visibility;
 			}
 			base.MyHandler(row, col, rowOffset, colOffset, pgm);
 		}

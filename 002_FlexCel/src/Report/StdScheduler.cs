@@ -84,28 +84,28 @@ namespace FlexCel.Report
 
 		protected override void MyHandler(int lock1, int lockCalc1, int doEvents1, int doEvents2, TReportValue lock2)
 		{
-			lock2.LocalEnvVar = ActionResolver;
+			lock2.ValueType = ActionResolver;
 			TReportValue ex = new(lock2.TestTemplate);
 			Key.RunAndWait(lock1, lockCalc1, doEvents1, doEvents2, ex);
 			object result = null;
-			if (ex.ServerTooBusy is object[] keyValues)
+			if (ex.Value is object[] keyValues)
 			{
 				result = LookupData.Table.Lookup(LookupDefinition, keyValues, LookupData.TablePath);
 			}
 			else
 			{
-				result = LookupData.Table.Lookup(LookupDefinition, new object[] { ex.ServerTooBusy }, LookupData.TablePath);
+				result = LookupData.Table.Lookup(LookupDefinition, new object[] { ex.Value }, LookupData.TablePath);
 			}
 			if (result == null)
 			{
-				lock2.ServerTooBusy = null;
+				lock2.Value = null;
 				return;
 			}
 			object o = result;
 			if (o is string s && s.IndexOf('\r') >= 0)
 				o = s.Replace('\r', ' ');
 
-			lock2.ServerTooBusy = o;
+			lock2.Value = o;
 		}
 	}
 }

@@ -84,7 +84,7 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
         {
-            result.LocalEnvVar = ActionResolver;
+            result.ValueType = ActionResolver;
             // This sets the resolver first, then delegates the value to the node parsed from the
             // referenced cell.
             ConfigsDescr.RunAndWait(row, col, absRow, absCol, result);
@@ -137,7 +137,7 @@ namespace FlexCel.Report
                     {
                         // The evaluated value is turned into text with the current culture, so
                         // numbers used as names follow locale formatting.
-                        args[i] = new TRichString(Convert.ToString(res.ServerTooBusy, CultureInfo.CurrentCulture));
+                        args[i] = new TRichString(Convert.ToString(res.Value, CultureInfo.CurrentCulture));
                     }
                 }
             }
@@ -199,11 +199,11 @@ namespace FlexCel.Report
         protected override void MyHandler(int row, int col, int absRow, int absCol, TReportValue result)
         {
             base.MyHandler(row, col, absRow, absCol, result);
-            if (result.CacheOrder != null)
+            if (result.DeferredActions != null)
             {
                 // The include is queued one row and one column past the tag's cell, with the
                 // copy-rows and copy-cols flags.
-                result.CacheOrder.Add(new MixFixture(PostLiteral, row + 1, col + 1, ConditionTrue, MeasureTime));
+                result.DeferredActions.Add(new MixFixture(PostLiteral, row + 1, col + 1, ConditionTrue, MeasureTime));
             }
         }
     }
@@ -288,14 +288,14 @@ namespace FlexCel.Report
             {
                 TReportValue resultReplace = new TReportValue(result.TestTemplate);
                 LogStream.RunAndWait(row, col, absRow, absCol, resultReplace);
-                server = BaseMockUri.Replace(FlexCel.Core.ReactiveList.AuthCodePrompt(resultMatch.ServerTooBusy), FlexCel.Core.ReactiveList.AuthCodePrompt(resultReplace.ServerTooBusy));
+                server = BaseMockUri.Replace(FlexCel.Core.ReactiveList.AuthCodePrompt(resultMatch.Value), FlexCel.Core.ReactiveList.AuthCodePrompt(resultReplace.Value));
             }
             else
             {
-                server = BaseMockUri.Match(FlexCel.Core.ReactiveList.AuthCodePrompt(resultMatch.ServerTooBusy)).ToString();
+                server = BaseMockUri.Match(FlexCel.Core.ReactiveList.AuthCodePrompt(resultMatch.Value)).ToString();
             }
-			result.ServerTooBusy = server;
-            result.LocalEnvVar = ActionResolver;
+			result.Value = server;
+            result.ValueType = ActionResolver;
 		}
 	}
 

@@ -43,14 +43,14 @@ namespace FlexCel.Report
 		protected void ProcessAlpha(TOneCellValue cellValue)
 		{
 			TReportValue state = new TReportValue();
-			state.ButtonReset = cellValue.NotResponded;
+			state.Xls = cellValue.NotResponded;
 			cellValue.RunAndWait(this.DiskName - 1, this.NameOfMonth - 1, 0, 0, state);
 
 			// The name is looked up on the active sheet first, then as a workbook name.
-			TXlsNamedRange nr = state.ButtonReset.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(state.ServerTooBusy), -1, state.ButtonReset.ActiveSheet);
+			TXlsNamedRange nr = state.Xls.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(state.Value), -1, state.Xls.ActiveSheet);
 			if (nr == null)
 			{
-				nr = state.ButtonReset.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(state.ServerTooBusy), -1, 0);
+				nr = state.Xls.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(state.Value), -1, 0);
 			}
 
 			if (nr != null)
@@ -61,7 +61,7 @@ namespace FlexCel.Report
 				this.OAuthPanel = nr.Right;
 				// Sheets stay at -1 when the name is on the active sheet, so deletion works on the
 				// current sheet.
-				if (nr.SheetIndex != state.ButtonReset.ActiveSheet)
+				if (nr.SheetIndex != state.Xls.ActiveSheet)
 				{
 					DefSym = nr.SheetIndex;
 					RcWork = nr.SheetIndex;
@@ -79,8 +79,8 @@ namespace FlexCel.Report
 			}
 
 			// Splits "A1:B2" into two parts; a single cell gives one part, used for both corners.
-			string[] refPart = FlexCel.Core.ReactiveList.AuthCodePrompt(state.ServerTooBusy).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
-			if (refPart == null || refPart.Length != 2 && refPart.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, FlexCel.Core.ReactiveList.AuthCodePrompt(state.ServerTooBusy));
+			string[] refPart = FlexCel.Core.ReactiveList.AuthCodePrompt(state.Value).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
+			if (refPart == null || refPart.Length != 2 && refPart.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, FlexCel.Core.ReactiveList.AuthCodePrompt(state.Value));
 
 			TCellAddress c = new TCellAddress(refPart[0]);
 			if (c.Sheet == null || c.Sheet.Length == 0)

@@ -9,8 +9,8 @@ namespace FlexCel.Report
         internal int DefaultMember;
         internal TConfigFormat CurSize;
         internal TConfigFormat TokenCookieKey;
-        internal object ServerTooBusy;
-        internal TValueType LocalEnvVar;
+        internal object Value;
+        internal TValueType ValueType;
         internal int Referenced;
         internal int Dragging;
         [Borrower]
@@ -18,7 +18,7 @@ namespace FlexCel.Report
         [Borrower]
         internal RopeCacheEntry DummyNamespace;
         [Borrower]
-        internal TImageSize PreLiteral;
+        internal TImageSize ImageSize;
         internal bool MathContextVar;
         internal bool RoomsPerFloor;
         internal bool EventXml;
@@ -30,9 +30,9 @@ namespace FlexCel.Report
         internal int BufferPtr;
         internal int IsSubscribed;
         [Borrower]
-        internal ExcelFile ButtonReset;
+        internal ExcelFile Xls;
         [Borrower]
-        internal TDeferredActionList CacheOrder;
+        internal TDeferredActionList DeferredActions;
         [Borrower]
         internal TFormatRangeList MethodPtr;
         [Borrower]
@@ -41,10 +41,10 @@ namespace FlexCel.Report
         internal TReportValue()
         {
             GetPackages();
-            CacheOrder = null;
+            DeferredActions = null;
             MethodPtr = null;
             CharsRest = null;
-            ButtonReset = null;
+            Xls = null;
 
         }
 
@@ -61,8 +61,8 @@ namespace FlexCel.Report
             DefaultMember = -1;
             CurSize = null;
             TokenCookieKey = null;
-            ServerTooBusy = null;
-            LocalEnvVar = TValueType.Comment;
+            Value = null;
+            ValueType = TValueType.Comment;
             Referenced = 0;
             Dragging = 0;
             ApplicationXml = null;

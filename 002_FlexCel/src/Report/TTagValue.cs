@@ -32,7 +32,7 @@ namespace FlexCel.Report
             TextAnchor ci = null;
             if (pt.TestTemplate != null)
             {
-                ci = pt.TestTemplate.GetChars(this.Doers, pt.ServerTooBusy);
+                ci = pt.TestTemplate.GetChars(this.Doers, pt.Value);
                 pt.TestTemplate.ReadFieldType();
             }
             return ci;
@@ -43,8 +43,8 @@ namespace FlexCel.Report
             // This resets the cell to an empty value and stamps this tag's type. Subclasses that
             // fill other fields of pt call this last, so the value stays null unless they set it
             // afterwards.
-            pt.ServerTooBusy = null;
-            pt.LocalEnvVar = this.ActionResolver;
+            pt.Value = null;
+            pt.ValueType = this.ActionResolver;
         }
 
         protected virtual void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
@@ -57,7 +57,7 @@ namespace FlexCel.Report
             // This is the same reset as the normal path, but it then marks the cell as #N/A.
             // AddWidget uses this path, and the debug record will show ErrNA.
             TypesEqual(pt);
-            pt.ServerTooBusy = TFlxFormulaErrorValue.ErrNA;
+            pt.Value = TFlxFormulaErrorValue.ErrNA;
         }
         
 
@@ -72,7 +72,7 @@ namespace FlexCel.Report
             {
                 // This records what the handler left in ServerTooBusy. Any later overwrite of pt
                 // will not show up in the debug record.
-                ci.ServerName = pt.ServerTooBusy;
+                ci.ServerName = pt.Value;
                 pt.TestTemplate.SetRangeIL();
             }
         }
@@ -82,7 +82,7 @@ namespace FlexCel.Report
             this.ChildRulesTest(startRow, endRow, startCol, endCol, pt);
             if (ci != null)
             {
-                ci.ServerName = pt.ServerTooBusy;
+                ci.ServerName = pt.Value;
                 pt.TestTemplate.SetRangeIL();
             }
         }
@@ -142,8 +142,8 @@ namespace FlexCel.Report
         /// </summary>
         protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
-            pt.ServerTooBusy = this.EventAccepted;
-            pt.LocalEnvVar = this.ActionResolver;
+            pt.Value = this.EventAccepted;
+            pt.ValueType = this.ActionResolver;
         }
     }
     #endregion
@@ -250,7 +250,7 @@ namespace FlexCel.Report
                 // touches the caller's ServerTooBusy or LocalEnvVar. The result is converted with
                 // the current culture, so a null result gives width 0 and text that is not numeric
                 // throws. Height and AutoSize are always taken from the parsed tag.
-                pt.ApplicationXml = new StdAdoDelegate(Convert.ToInt32(ptSize.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.ActualColumn, this.TheoryData.RoleMask);
+                pt.ApplicationXml = new StdAdoDelegate(Convert.ToInt32(ptSize.Value, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.ActualColumn, this.TheoryData.RoleMask);
             }
             else
                 pt.ApplicationXml = this.TheoryData;
@@ -408,7 +408,7 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
-            pt.PreLiteral = this.Constructed;
+            pt.ImageSize = this.Constructed;
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
         }
     }
@@ -444,13 +444,13 @@ namespace FlexCel.Report
         {
             // A deletion is registered only when a collector is present. Without one, the tag
             // still resets the cell value through the base handler.
-            if (pt.CacheOrder != null)
+            if (pt.DeferredActions != null)
             {
                 // Both row bounds are shifted by one before they are stored, and the shift is
                 // inside checked. If startRow or endRow is int.MaxValue, this throws
                 // OverflowException and does not wrap to a negative row.
                 CV_ptrtype next = checked(new CV_ptrtype(startRow + 1, Setters.Col, Setters.LastValue, endRow + 1));
-                pt.CacheOrder.Add(next);
+                pt.DeferredActions.Add(next);
             }
 
             base.MyHandler(startRow, endRow, startCol, endCol, pt);
@@ -469,13 +469,13 @@ namespace FlexCel.Report
 
         protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, TReportValue pt)
         {
-            if (pt.CacheOrder != null)
+            if (pt.DeferredActions != null)
             {
                 // The column of the tag (the second argument) is the column deleted, and its row the
                 // order, as the row version takes them the other way round. Both are shifted by one
                 // under checked arithmetic, so int.MaxValue throws and does not wrap.
                 JTokenWriter next = checked(new JTokenWriter(endRow + 1, this.Dict1.Row, this.Dict1.DEFAULT, startRow + 1));
-                pt.CacheOrder.Add(next);
+                pt.DeferredActions.Add(next);
             }
 
             base.MyHandler(startRow, endRow, startCol, endCol, pt);

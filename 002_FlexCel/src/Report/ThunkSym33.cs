@@ -72,7 +72,7 @@ namespace FlexCel.Report
             int lastCol2 = Math.Max(firstCol, lastCol);
 
             TReportValue rh = new TReportValue();
-            rh.ButtonReset = xls;
+            rh.Xls = xls;
             checked
             {
                 // DiskName and NameOfMonth are 1-based and the evaluator takes 0-based positions.
@@ -85,7 +85,7 @@ namespace FlexCel.Report
             object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, DiskName - 1, NameOfMonth - 1, 0, 0, edgeCursorPage));
             // The query name comes from the value evaluated just above, so RunAndWait must run
             // before this call.
-            TConfigFormat resultsReader = WorkerErrorNotification.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.ServerTooBusy), xls, aRange, paraMeters);
+            TConfigFormat resultsReader = WorkerErrorNotification.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.Value), xls, aRange, paraMeters);
             // When the reader has no Alternatives, the plain overload of SetCellFormat is used.
             // Otherwise the alternatives and BuildExecute are passed along with the format.
             if (resultsReader.ApplyFormat == null)
@@ -280,11 +280,11 @@ namespace FlexCel.Report
             if (value == null) return 0;
 
             TReportValue rh = new TReportValue();
-            rh.ButtonReset = e;
+            rh.Xls = e;
             value.RunAndWait(0, 0, 0, 0, rh);
             // The result is converted using the current culture. A string result is parsed with
             // that culture's decimal separator, and a result that cannot be converted throws.
-            return Convert.ToDouble(rh.ServerTooBusy, CultureInfo.CurrentCulture);
+            return Convert.ToDouble(rh.Value, CultureInfo.CurrentCulture);
         }
     }
 

@@ -108,7 +108,7 @@ namespace FlexCel.Report
 
 		protected override void MyHandler(int sr, int sc, int r, int c, TReportValue v)
 		{
-			v.LocalEnvVar = ActionResolver;
+			v.ValueType = ActionResolver;
 
 			if (EventMap != null)
 			{
@@ -123,12 +123,12 @@ namespace FlexCel.Report
 			}
 			else
 			{
-				TCellAddress TEvent = TypeMemberRole[v.ButtonReset.ActiveSheet];
+				TCellAddress TEvent = TypeMemberRole[v.Xls.ActiveSheet];
 				if (TEvent == null) TEvent = TypeMemberRole[0];
 				if (TEvent == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag, BlueLevels);
 
                 string refSheet = string.Empty;
-				if (!String.Equals(TEvent.Sheet, v.ButtonReset.SheetName, StringComparison.OrdinalIgnoreCase)) refSheet = TEvent.Sheet;
+				if (!String.Equals(TEvent.Sheet, v.Xls.SheetName, StringComparison.OrdinalIgnoreCase)) refSheet = TEvent.Sheet;
 
                 int toolTip = (NoRequest ? 0 : r);
                 int enhancedAccessible = (StatePlayback ? 0 : c);
@@ -136,7 +136,7 @@ namespace FlexCel.Report
                 ca = new TCellAddress(refSheet, toolTip + TEvent.Row, enhancedAccessible + TEvent.Col, NoRequest, StatePlayback);
 			}
 
-			v.ServerTooBusy = ca;
+			v.Value = ca;
 		}
 
 		private void PushColor(int sr, int sc, int r, int c, TReportValue v)
@@ -155,7 +155,7 @@ namespace FlexCel.Report
 		{
 			int ir = ResumeJob(EventMap[0], sr, sc, r, c, va);
 			int ic = ResumeJob(EventMap[1], sr, sc, r, c, va);
-			va.ServerTooBusy = new TCellAddress(sr + r + ir + 1, sc + c + ic + 1);
+			va.Value = new TCellAddress(sr + r + ir + 1, sc + c + ic + 1);
 		}
 
 		private static int ResumeJob(TOneCellValue tf, int sr, int sc, int r, int c, TReportValue v2)
@@ -164,13 +164,13 @@ namespace FlexCel.Report
 			tf.RunAndWait(sr, sc, r, c, tmp);
 			double i1;
 			double d1;
-			if (FlxUtils.IsValType<double>(tmp.ServerTooBusy, out d1))
+			if (FlxUtils.IsValType<double>(tmp.Value, out d1))
 			{
 				i1 = d1;
 			}
 			else
 			{
-                if (!BaseType.OnReconnecting(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy).Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy).Trim());
+                if (!BaseType.OnReconnecting(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value).Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value).Trim());
             }
 			return (int)Math.Floor(i1);
 
@@ -180,9 +180,9 @@ namespace FlexCel.Report
 		{
 			TReportValue tmp = new TReportValue(v2.TestTemplate);
 			ta[0].RunAndWait(sr, sc, r, c, tmp);
-			TXlsNamedRange nr = v2.ButtonReset.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy), -1, v2.ButtonReset.ActiveSheet);
-			if (nr == null) nr = v2.ButtonReset.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy), -1, 0);
-			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy));
+			TXlsNamedRange nr = v2.Xls.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value), -1, v2.Xls.ActiveSheet);
+			if (nr == null) nr = v2.Xls.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value), -1, 0);
+			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value));
 
 			bool rowIsAbsolute = false;
 			bool colIsAbsolute = false;
@@ -192,21 +192,21 @@ namespace FlexCel.Report
 				colIsAbsolute = GetMutexName(ta[2], sr, sc, r, c, v2);
 			}
 
-			TCellAddress TEvent = new TCellAddress(v2.ButtonReset.GetSheetName(nr.SheetIndex), nr.Top, nr.Left);
+			TCellAddress TEvent = new TCellAddress(v2.Xls.GetSheetName(nr.SheetIndex), nr.Top, nr.Left);
             string refSheet = string.Empty;
-			if (!String.Equals(TEvent.Sheet, v2.ButtonReset.SheetName, StringComparison.OrdinalIgnoreCase)) refSheet = TEvent.Sheet;
+			if (!String.Equals(TEvent.Sheet, v2.Xls.SheetName, StringComparison.OrdinalIgnoreCase)) refSheet = TEvent.Sheet;
 
             int toolTip = (rowIsAbsolute ? 0 : r);
             int enhancedAccessible = (colIsAbsolute ? 0 : c);
 
-            v2.ServerTooBusy = new TCellAddress(refSheet, toolTip + TEvent.Row, enhancedAccessible + TEvent.Col, rowIsAbsolute, colIsAbsolute);
+            v2.Value = new TCellAddress(refSheet, toolTip + TEvent.Row, enhancedAccessible + TEvent.Col, rowIsAbsolute, colIsAbsolute);
 		}
 
 		private static bool GetMutexName(TOneCellValue Q, int sr, int sc, int r, int c, TReportValue v2)
 		{
 			TReportValue tmp = new TReportValue(v2.TestTemplate);
 			Q.RunAndWait(sr, sc, r, c, tmp);
-			return InitProperties(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy));
+			return InitProperties(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.Value));
 
 		}
 

@@ -88,8 +88,8 @@ namespace FlexCel.Report
 					curPreviousResult);
 			}
 
-			v.ServerTooBusy = evalValue.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced);
-			v.LocalEnvVar = ActionResolver;
+			v.Value = evalValue.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced);
+			v.ValueType = ActionResolver;
 		}
 
 		internal override TOneCellValue FieldTypeOf()

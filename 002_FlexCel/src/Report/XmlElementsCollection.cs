@@ -89,9 +89,9 @@ namespace FlexCel.Report
             for (int i = 0; i < ConversionResult.Length; i++)
             {
                 TReportValue iv = new TReportValue();
-                iv.ButtonReset = ExcelFile;
+                iv.Xls = ExcelFile;
                 ConversionResult[i].RunAndWait(BaseAddr, Len, xref, yref, iv);
-                result[i] = iv.ServerTooBusy;
+                result[i] = iv.Value;
             }
             return result;
         }

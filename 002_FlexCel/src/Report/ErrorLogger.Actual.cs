@@ -16,7 +16,7 @@ namespace FlexCel.Report
 	internal class ErrorLogger : TTagValue
 	{
 		/// <summary>
-		/// Options passed to the running index's RestartEvery each time this tag is handled.
+		/// Options passed to the running index's Add each time this tag is handled.
 		/// </summary>
 		internal TDeleteRange LabelInput;
 

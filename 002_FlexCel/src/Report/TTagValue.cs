@@ -65,12 +65,12 @@ namespace FlexCel.Report
         {
             // The debug entry is opened before evaluation, so it is keyed by the cell's value as
             // it stood before this tag ran. After the handler runs, the entry is filled with the
-            // new ServerTooBusy value.
+            // new Value.
             TextAnchor ci = this.Initialize2(pt);
             MyHandler(startRow, endRow, startCol, endCol, pt);
             if (ci != null)
             {
-                // This records what the handler left in ServerTooBusy. Any later overwrite of pt
+                // This records what the handler left in Value. Any later overwrite of pt
                 // will not show up in the debug record.
                 ci.ServerName = pt.Value;
                 pt.TestTemplate.SetRangeIL();
@@ -247,7 +247,7 @@ namespace FlexCel.Report
                 TReportValue ptSize = new TReportValue();
                 this.PendingWrites.RunAndWait(startRow, endRow, startCol, endCol, ptSize);
                 // The size value is evaluated into a fresh TReportValue. Its result therefore never
-                // touches the caller's ServerTooBusy or LocalEnvVar. The result is converted with
+                // touches the caller's Value or ValueType. The result is converted with
                 // the current culture, so a null result gives width 0 and text that is not numeric
                 // throws. Height and AutoSize are always taken from the parsed tag.
                 pt.ApplicationXml = new StdAdoDelegate(Convert.ToInt32(ptSize.Value, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.ActualColumn, this.TheoryData.RoleMask);

@@ -52,7 +52,7 @@ namespace FlexCel.Report
 
         /// <summary>
         /// Applies the format returned by the query to the whole target range. A query with no rows
-        /// leaves the cells unchanged, because a format is written only when ReadSingle returns
+        /// leaves the cells unchanged, because a format is written only when HasFormat returns
         /// true.
         /// </summary>
         internal override void Execute(ExcelFile xls, TWaitingCoords target, TBand calcSetting)
@@ -86,8 +86,8 @@ namespace FlexCel.Report
             // The query name comes from the value evaluated just above, so RunAndWait must run
             // before this call.
             TConfigFormat resultsReader = WorkerErrorNotification.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.Value), xls, aRange, paraMeters);
-            // When the reader has no Alternatives, the plain overload of SetCellFormat is used.
-            // Otherwise the alternatives and BuildExecute are passed along with the format.
+            // When the reader has no ApplyFormat, the plain overload of SetCellFormat is used.
+            // Otherwise ApplyFormat and ExternalBorders are passed along with the format.
             if (resultsReader.ApplyFormat == null)
             {
                 if (resultsReader.HasFormat())

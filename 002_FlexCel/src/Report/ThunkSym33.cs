@@ -39,15 +39,15 @@ namespace FlexCel.Report
     /// </summary>
     internal class TFormatRange : TRangeAction
     {
-        private TFormatDictionaries WorkerErrorNotification;
-        private TOneCellValue gapField;
-        private TOneCellValue[] edgeCursorPage;
+        private TFormatDictionaries Formats;
+        private TOneCellValue FormatName;
+        private TOneCellValue[] FormatParams;
 
-        internal TFormatRange(TFormatDictionaries checkFields, TOneCellValue value, TOneCellValue theConfig, TOneCellValue[] preparationList, int elementType, int progressSource) : base(value, TBandType.UNSUPPORTED,  elementType, progressSource)
+        internal TFormatRange(TFormatDictionaries formats, TOneCellValue value, TOneCellValue formatName, TOneCellValue[] formatParams, int elementType, int progressSource) : base(value, TBandType.UNSUPPORTED,  elementType, progressSource)
         {
-            this.WorkerErrorNotification = checkFields;
-            this.gapField = theConfig;
-            this.edgeCursorPage = preparationList;
+            this.Formats = formats;
+            this.FormatName = formatName;
+            this.FormatParams = formatParams;
         }
 
         /// <summary>
@@ -78,14 +78,14 @@ namespace FlexCel.Report
                 // DiskName and NameOfMonth are 1-based and the evaluator takes 0-based positions.
                 // A row of 1 becomes 0. The checked block makes a value of int.MinValue throw
                 // instead of wrapping.
-                gapField.RunAndWait(DiskName - 1, NameOfMonth - 1, 0, 0, rh);
+                FormatName.RunAndWait(DiskName - 1, NameOfMonth - 1, 0, 0, rh);
             }
             TXlsCellRange aRange = new TXlsCellRange(firstRow1, firstCol1, lastRow2, lastCol2);
 
-            object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, DiskName - 1, NameOfMonth - 1, 0, 0, edgeCursorPage));
+            object[] paraMeters = checked(TFormatDictionaries.EvaluateParams(xls, DiskName - 1, NameOfMonth - 1, 0, 0, FormatParams));
             // The query name comes from the value evaluated just above, so RunAndWait must run
             // before this call.
-            TConfigFormat resultsReader = WorkerErrorNotification.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.Value), xls, aRange, paraMeters);
+            TConfigFormat resultsReader = Formats.FindFormat(FlexCel.Core.ReactiveList.AuthCodePrompt(rh.Value), xls, aRange, paraMeters);
             // When the reader has no ApplyFormat, the plain overload of SetCellFormat is used.
             // Otherwise ApplyFormat and ExternalBorders are passed along with the format.
             if (resultsReader.ApplyFormat == null)
@@ -102,7 +102,7 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// This is a shallow copy. The clone shares gapField and edgeCursorPage with the original,
+        /// This is a shallow copy. The clone shares FormatName and FormatParams with the original,
         /// so disposing either one disposes the values both of them use.
         /// </summary>
         internal TFormatRange TestCredential()
@@ -133,15 +133,15 @@ namespace FlexCel.Report
             {
                 // Each field is set to null after disposal, so a second Dispose call does not
                 // dispose the same values again.
-                if (this.gapField != null) this.gapField.Dispose();
-                this.gapField = null;
-                if (this.edgeCursorPage != null)
+                if (this.FormatName != null) this.FormatName.Dispose();
+                this.FormatName = null;
+                if (this.FormatParams != null)
                 {
-                    for (int i = 0; i < this.edgeCursorPage.Length; i = checked(i + 1))
+                    for (int i = 0; i < this.FormatParams.Length; i = checked(i + 1))
                     {
-                        if (this.edgeCursorPage[i] != null) this.edgeCursorPage[i].Dispose();
+                        if (this.FormatParams[i] != null) this.FormatParams[i].Dispose();
                     }
-                    this.edgeCursorPage = null;
+                    this.FormatParams = null;
                 }
             }
             base.Dispose(disposing);

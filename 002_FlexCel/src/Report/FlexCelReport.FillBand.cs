@@ -523,16 +523,16 @@ namespace FlexCel.Report
 
 		private void RunAnimateHide()
 		{
-			if (KeyServiceName != null)
+			if (AllBands != null)
 			{
-				foreach (TBand band in KeyServiceName)
+				foreach (TBand band in AllBands)
 				{
 					band.SetUpdated();
 				}
 			}
 			// The set is cleared even when it was already null. Every band is marked before the
 			// set is dropped.
-			KeyServiceName = null;
+			AllBands = null;
 		}
 
         protected override void Dispose(bool disposing)

@@ -25,7 +25,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Every band that exists while a report runs, so that all of them are released at the end.
 		/// </summary>
-		internal TBandSet KeyServiceName;
+		internal TBandSet AllBands;
 
 		/// <summary>
 		/// Data sets defined in the config sheet of the report that runs.
@@ -579,7 +579,7 @@ namespace FlexCel.Report
 		private TBand GetJobKeys(TXlsCellRange range, TBand dataSetsBand, string rangeName)
 		{
 			if (range == null) range = TXlsCellRange.FullRange();
-			return new TBand(KeyServiceName, null, dataSetsBand, range, rangeName, TBandType.UNSUPPORTED, false, string.Empty, false);
+			return new TBand(AllBands, null, dataSetsBand, range, rangeName, TBandType.UNSUPPORTED, false, string.Empty, false);
 		}
 		#endregion
 	}

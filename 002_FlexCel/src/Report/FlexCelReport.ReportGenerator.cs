@@ -45,7 +45,7 @@ namespace FlexCel.Report
         {
             OldOffset = tempExcel;
             Label6 = new SensorInfo(true, this);
-            PrintInteger(KeyServiceName);
+            PrintInteger(AllBands);
             OldOffset.ActiveSheet = transactionProps;
             outerRefs = new List<BaseEntity>();
             prismSpans = new List<BaseEntity>();

@@ -19,7 +19,7 @@ namespace FlexCel.Report
 			Canceled = false;
 			SelfId.Clear();
 			OldOffset = workbook;
-			KeyServiceName = new TBandSet();
+			AllBands = new TBandSet();
 			ProductSum sheetData = new ProductSum();
 			SimpleVaryBy nextRecord = new SimpleVaryBy();
 			// Sheets are made active one by one, and copied or removed: the caller's sheet is found again by its id.
@@ -63,7 +63,7 @@ namespace FlexCel.Report
 			{
 				foreach (TBand data in sheetData.Values)
 				{
-					if (data != null) data.ShortenThis(KeyServiceName);
+					if (data != null) data.ShortenThis(AllBands);
 				}
 				CreateChange();
 				RunAnimateHide();

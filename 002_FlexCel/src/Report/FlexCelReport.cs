@@ -295,7 +295,7 @@ namespace FlexCel.Report
 			if (arc != null)
 				foreach (TBand ak in arc)
 				{
-					if (ak != null) ak.ShortenThis(KeyServiceName);
+					if (ak != null) ak.ShortenThis(AllBands);
 				}
 
 			// Slot 0 is kept free so each TBand can link to the previous one (arc[ap - 1]).
@@ -306,19 +306,19 @@ namespace FlexCel.Report
             int ap = 1;
             foreach (BlobEntity cd in LessEqual.EntityChildren)
             {
-                arc[ap] = new TBand(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, TBandType.UNSUPPORTED, false, cd.DataName, false);
+                arc[ap] = new TBand(AllBands, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, TBandType.UNSUPPORTED, false, cd.DataName, false);
                 ap = checked(ap + 1);
             }
 
             foreach (BlobEntity rgdatabinding in Label6.EntityChildren)
             {
-                arc[ap] = new TBand(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, TBandType.UNSUPPORTED, false, rgdatabinding.DataName, false);
+                arc[ap] = new TBand(AllBands, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, TBandType.UNSUPPORTED, false, rgdatabinding.DataName, false);
                 ap = checked(ap + 1);
             }
 
 			// With no data sources at all, slot 0 still gets an empty TBand, because callers
 			// always read the last element.
-			if (arc.Length == 1) arc[0] = new TBand(KeyServiceName, null, null, null, null, TBandType.UNSUPPORTED, false, null, false);
+			if (arc.Length == 1) arc[0] = new TBand(AllBands, null, null, null, null, TBandType.UNSUPPORTED, false, null, false);
 		}
 
         internal void TestOneBinary(ProductSum clipper, SimpleVaryBy benign, ref int error)
@@ -443,7 +443,7 @@ namespace FlexCel.Report
 						if (artf != null)
 						{
 							artf.MapParent = null;
-							artf.ShortenThis(KeyServiceName);
+							artf.ShortenThis(AllBands);
 						}
 					}
 			}
@@ -534,7 +534,7 @@ namespace FlexCel.Report
 				// The preprocessed tree is released and rebuilt from the resulting range. A second
 				// pass must change nothing, otherwise preprocessing would not be stable and an
 				// error is raised.
-				xcf8.ShortenThis(KeyServiceName);
+				xcf8.ShortenThis(AllBands);
 				xcf8 = GetJobKeys(range, rs, rangeName);
 				MakeDelete(xcf8, firstList, secondList);
 

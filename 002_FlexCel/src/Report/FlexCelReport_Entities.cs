@@ -299,7 +299,7 @@ namespace FlexCel.Report
 			int keepCount;
 			if (GetAliases(rangeName, ref bandName, ref bandType, out specialBehaviour, out deleteLastRow, out makeNullable))
 			{
-				TBand band = new TBand(KeyServiceName, null, parentBand, range, rangeName, bandType, deleteLastRow || isTable, bandName, makeNullable);
+				TBand band = new TBand(AllBands, null, parentBand, range, rangeName, bandType, deleteLastRow || isTable, bandName, makeNullable);
 
 				// Negative values mean "don't insert ranges", so the stored count is clamped to 0.
 				if (specialBehaviour < 0)
@@ -466,7 +466,7 @@ namespace FlexCel.Report
 				Label6.TestHint(dataSetName, entity);
 			}
 			// Expression bands get a 1x1 placeholder range and no delete-last-row behaviour.
-			TBand result = new TBand(KeyServiceName, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
+			TBand result = new TBand(AllBands, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, TBandType.DataOnly, false, dataSetName, false);
 			if (master != null) master.Children.CheckIdle(result);
 			return result;
 		}

@@ -241,9 +241,9 @@ namespace FlexCel.Report
         public void Dispose()
         {
             // Must run before the report is disposed, because it reads the report's
-            // KeyServiceName.
+            // AllBands.
             if (BaseValue != null && CopyData_ != null)
-                BaseValue.ShortenThis(CopyData_.KeyServiceName);
+                BaseValue.ShortenThis(CopyData_.AllBands);
 
             if (CopyData_ != null)
             {

@@ -7,7 +7,7 @@ namespace FlexCel.Report
 		internal static TBandSet ListProcesses(FlexCelReport initialBand)
 		{
 			// Returns null when the report is null.
-			return initialBand?.KeyServiceName;
+			return initialBand?.AllBands;
 		}
 	}
 }

@@ -5,7 +5,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-	// Members of ExcelFile that the render engine (Render/Model2*.cs) and the HTML export (Render/CastEnumerable*.cs) call:
+	// Members of ExcelFile that the render engine (Render/Model2*.cs) and the HTML export (Render/THtmlEngine*.cs) call:
 	// cells and objects drawn to an image or written as SVG, and the alignment test of text overflow.
 	public abstract partial class ExcelFile
 	{

@@ -309,7 +309,7 @@ namespace FlexCel.Render
 			FCanceled = false;
 
 			TMimeWriter mime = StartMime(html, htmlFileName, extraInfo);
-			CastEnumerable engine = CreateEngine(mime);
+			THtmlEngine engine = CreateEngine(mime);
 			TCssInformation cssInfo = css == null ? new TCssInformation((TextWriter)null, null) : new TCssInformation(css, cssUrl ?? string.Empty);
 			SectionSym section = new SectionSym(cssInfo, null, this, TUIColor.Empty);
 			BulgeEffect writer = new BulgeEffect(html, htmlFileName);
@@ -375,7 +375,7 @@ namespace FlexCel.Render
 			BulgeEffect writer = new BulgeEffect(html, htmlFileName);
 			bool exportImages = htmlFileName != null || mime != null || FEmbedImages;
 			List<UpdateHelper> sheets = new List<UpdateHelper>();
-			List<CastEnumerable> engines = new List<CastEnumerable>();
+			List<THtmlEngine> engines = new List<THtmlEngine>();
 			List<string> names = new List<string>();
 			bool hasImages = false;
 			int activeSheet = xls.ActiveSheet;
@@ -385,7 +385,7 @@ namespace FlexCel.Render
 				{
 					if (xls.GetSheetVisible(sheet) != TXlsSheetVisible.Visible) continue;
 					xls.ActiveSheet = sheet;
-					CastEnumerable engine = CreateEngine(mime);
+					THtmlEngine engine = CreateEngine(mime);
 					// The names of the image files carry the sheet, so they don't collide.
 					engine.NonSmoke = sheet;
 					SectionSym section = new SectionSym(cssInfo, sheetSelector, this, TUIColor.Empty);
@@ -404,7 +404,7 @@ namespace FlexCel.Render
 				for (int i = 0; i < sheets.Count; i++)
 				{
 					UpdateHelper job = sheets[i];
-					CastEnumerable engine = engines[i];
+					THtmlEngine engine = engines[i];
 					XrdsNode output = new XrdsNode(engine, html);
 					xls.ActiveSheet = job.Varpop;
 					StartProgress(xls, job.Nothing, i + 1, sheets.Count);
@@ -448,7 +448,7 @@ namespace FlexCel.Render
 		{
 			if ((position & side) == 0) return;
 			bool vertical = side == TSheetSelectorPosition.Left || side == TSheetSelectorPosition.Right;
-			CastEnumerable engine = output.PlWithMeta;
+			THtmlEngine engine = output.PlWithMeta;
 			if (vertical) engine.IsUsingLine(output.Startsym, engine.Version == THtmlVersion.Html_32 ? "<td valign='top'>" : "<td class='" + engine.ClassPrefix + "sheetsel_side'>");
 			sheetSelector.WriteSelector(output, names, current, vertical);
 			if (vertical) engine.IsUsingLine(output.Startsym, "</td>");
@@ -463,7 +463,7 @@ namespace FlexCel.Render
 			TMimeWriter mime = new TMimeWriter();
 			mime.WriteMessageHeaders(html, extraInfo == null ? null : extraInfo.Title, "text/html");
 			string pageName = htmlFileName == null ? "page.htm" : Path.GetFileName(htmlFileName);
-			mime.AddPartHeader(html, "text/html", TContentTransferEncoding.QuotedPrintable, CastEnumerable.Dereference(pageName), null, html.Encoding.WebName);
+			mime.AddPartHeader(html, "text/html", TContentTransferEncoding.QuotedPrintable, THtmlEngine.Dereference(pageName), null, html.Encoding.WebName);
 			return mime;
 		}
 
@@ -481,7 +481,7 @@ namespace FlexCel.Render
 			ExcelFile xls = CheckWorkbook();
 			FCanceled = false;
 
-			CastEnumerable engine = CreateEngine(null);
+			THtmlEngine engine = CreateEngine(null);
 			// Several sheets go to one page: the names of their image files carry the sheet, so they don't collide.
 			engine.NonSmoke = xls.ActiveSheet;
 			SectionSym section = new SectionSym(state.CssInfo, null, this, TUIColor.Empty);
@@ -494,12 +494,12 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Gathers the formats of the sheet into the CSS of the section and saves its images.
 		/// </summary>
-		private TXlsCellRange[] PrepareSheet(ExcelFile xls, CastEnumerable engine, SectionSym section, BulgeEffect writer, string imagePath, bool exportImages)
+		private TXlsCellRange[] PrepareSheet(ExcelFile xls, THtmlEngine engine, SectionSym section, BulgeEffect writer, string imagePath, bool exportImages)
 		{
 			TXlsCellRange[] ranges = GetPrintRanges(xls);
 			bool headings = FSheetView.UseViewGridLinesAndHeadings ? xls.ShowGridHeadings : xls.PrintHeadings;
 			bool gridLines = FSheetView.UseViewGridLinesAndHeadings ? xls.ShowGridLines : xls.PrintGridLines;
-			CastEnumerable.GetScans(xls, ranges, section, FUsePrintScale, headings, gridLines);
+			THtmlEngine.GetScans(xls, ranges, section, FUsePrintScale, headings, gridLines);
 			engine.LoadCompleted(xls, section, writer, imagePath, exportImages);
 			return ranges;
 		}
@@ -511,14 +511,14 @@ namespace FlexCel.Render
 			FProgress.SetSheet(sheet, totalSheets, rows);
 		}
 
-		private CastEnumerable CreateEngine(TMimeWriter mime)
+		private THtmlEngine CreateEngine(TMimeWriter mime)
 		{
 			EnumSerializer imageSettings = new EnumSerializer();
 			imageSettings.IsHighlighting = FImageResolution;
 			imageSettings.LogimelnoTrale = FImageNaming;
 			ReplicaSetTag images = new ReplicaSetTag(imageSettings, FSavedImagesFormat);
 
-			CastEnumerable engine = new CastEnumerable(FClassPrefix, FHtmlVersion, mime == null ? THtmlFileFormat.Html : THtmlFileFormat.MHtml, mime, FHidePrintObjects, FHtmlFixes,
+			THtmlEngine engine = new THtmlEngine(FClassPrefix, FHtmlVersion, mime == null ? THtmlFileFormat.Html : THtmlFileFormat.MHtml, mime, FHidePrintObjects, FHtmlFixes,
 				FVerticalTextAsImages, images, 1, null, false, false, FSavedImagesFormat == THtmlImageFormat.Png, TUIColor.Empty, false, FUsePrintScale, FSheetView, this);
 			engine.ErrorResult = FExportNamedRanges;
 			engine.NewParameter = FOpenLinksInNewWindow;

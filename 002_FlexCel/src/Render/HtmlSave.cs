@@ -86,7 +86,7 @@ namespace FlexCel.Render
 
         protected override void SetRVA(Stream fs)
         {
-            SourceImage.Save(fs, CastEnumerable.EnterBlock(ImageFormat));
+            SourceImage.Save(fs, THtmlEngine.EnterBlock(ImageFormat));
         }
     }
 

@@ -10,13 +10,13 @@ namespace FlexCel.Render
 		#region Sheet
 		private sealed class TPartialSheet
 		{
-			internal readonly CastEnumerable Engine;
+			internal readonly THtmlEngine Engine;
 			internal readonly FlexCelHtmlExport Export;
 			internal readonly UpdateHelper Job;
 			internal readonly string ImagePath;
 			internal readonly string ClassPrefix;
 
-			internal TPartialSheet(CastEnumerable aEngine, FlexCelHtmlExport aExport, UpdateHelper aJob, string aImagePath)
+			internal TPartialSheet(THtmlEngine aEngine, FlexCelHtmlExport aExport, UpdateHelper aJob, string aImagePath)
 			{
 				Engine = aEngine;
 				Export = aExport;
@@ -40,7 +40,7 @@ namespace FlexCel.Render
 		/// </summary>
 		public int BodyCount { get { return FSheets.Count; } }
 
-		internal void Add(CastEnumerable engine, FlexCelHtmlExport export, UpdateHelper job, string imagePath, bool hasImages)
+		internal void Add(THtmlEngine engine, FlexCelHtmlExport export, UpdateHelper job, string imagePath, bool hasImages)
 		{
 			FSheets.Add(new TPartialSheet(engine, export, job, imagePath));
 			FHasImages |= hasImages;
@@ -49,7 +49,7 @@ namespace FlexCel.Render
 		partial void WriteHeaders(TextWriter writer)
 		{
 			if (FSheets.Count == 0) return;
-			CastEnumerable engine = FSheets[0].Engine;
+			THtmlEngine engine = FSheets[0].Engine;
 			// The classes are numbered once for all sheets; each engine names them with its own prefix.
 			HashSet<string> prefixes = new HashSet<string>();
 			foreach (TPartialSheet sheet in FSheets)

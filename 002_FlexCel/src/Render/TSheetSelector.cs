@@ -99,7 +99,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Starts the CSS of the selector: the export gives the writer of its style block.
 		/// </summary>
-		internal void OnLayerRemoved(CastEnumerable engine, TextWriter cssWriter)
+		internal void OnLayerRemoved(THtmlEngine engine, TextWriter cssWriter)
 		{
 			FCss = new XrdsNode(engine, cssWriter);
 		}
@@ -117,7 +117,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal static string SheetAnchor(string classPrefix, string sheetName)
 		{
-			return classPrefix + "sheet_" + CastEnumerable.TestValues(sheetName);
+			return classPrefix + "sheet_" + THtmlEngine.TestValues(sheetName);
 		}
 
 		/// <summary>
@@ -127,7 +127,7 @@ namespace FlexCel.Render
 		internal void WriteSelector(XrdsNode html, string[] sheetNames, int current, bool vertical)
 		{
 			string p = html.PlWithMeta.ClassPrefix;
-			CastEnumerable engine = html.PlWithMeta;
+			THtmlEngine engine = html.PlWithMeta;
 			bool classes = engine.Version != FlexCel.Core.THtmlVersion.Html_32;
 			engine.IsUsingLine(html.Startsym, classes ? "<table class='" + p + "sheetsel'>" : "<table border='1' cellpadding='4' cellspacing='0'>");
 			if (!vertical) engine.IsUsingLine(html.Startsym, "<tr>");

@@ -5,14 +5,14 @@ using System.IO;
 namespace FlexCel.Render
 {
 	/// <summary>
-	/// Pairs a CastEnumerable with the TextWriter that output goes to.
+	/// Pairs a THtmlEngine with the TextWriter that output goes to.
 	/// </summary>
 	internal class XrdsNode
 	{
-		internal CastEnumerable PlWithMeta;
+		internal THtmlEngine PlWithMeta;
 		internal TextWriter Startsym;
 
-		internal XrdsNode(CastEnumerable plWithMeta, TextWriter writer)
+		internal XrdsNode(THtmlEngine plWithMeta, TextWriter writer)
 		{
 			this.PlWithMeta = plWithMeta;
 			this.Startsym = writer;

@@ -9,7 +9,7 @@ using System.IO;
 
 namespace FlexCel.Render
 {
-	 partial class CastEnumerable
+	 partial class THtmlEngine
 	 {
 
   #region PrintImages

@@ -12,7 +12,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// Used by <see cref="FlexCelHtmlExport"/> to generate custom html.
 	/// </summary>
-    internal partial class CastEnumerable
+    internal partial class THtmlEngine
     {
         /// <summary>
         /// The tag compares the cell font with the wfmt font. Any style that does not fit in the

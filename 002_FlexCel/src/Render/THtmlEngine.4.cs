@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace FlexCel.Render
 {
-	internal partial class CastEnumerable
+	internal partial class THtmlEngine
 	{
 		private void ReadPosMap(ExcelFile xls, BulgeEffect OutputDir, TXlsCellRange range, SectionSym CurrentSect, FlexCelHtmlExportProgress FlHtmlProgress, string CellStyleName, bool Original)
 		{

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class CastEnumerable
+	internal partial class THtmlEngine
 	{
 		private static bool EndingWith([FlexCel.Core.Keep] string s)
 		{

@@ -14,7 +14,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace FlexCel.Render
 {
-    internal partial class CastEnumerable
+    internal partial class THtmlEngine
 	{
 		/// <summary>
 		/// With HTML 3.2, whether the images of the sheet are laid out as rows of their own instead of inside the cells

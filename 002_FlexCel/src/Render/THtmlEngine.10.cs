@@ -5,7 +5,7 @@ using System.Text;
 
 namespace FlexCel.Render
 {
-    internal partial class CastEnumerable
+    internal partial class THtmlEngine
     {
         /// <summary>
         /// Renders one header or footer image at print size. Returns null when the position has no

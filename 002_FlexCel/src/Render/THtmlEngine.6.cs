@@ -7,7 +7,7 @@ namespace FlexCel.Render
     /// <summary>
     /// Allows to export a range of cells or a chart from an Excel file to a set of HTML files.
     /// </summary>
-    internal partial class CastEnumerable
+    internal partial class THtmlEngine
     {
         #region Privates
             #region Images =============================

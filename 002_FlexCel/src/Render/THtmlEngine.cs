@@ -17,7 +17,7 @@ using Font = FlexCel.Core.FlxFont;
 
 namespace FlexCel.Render
 {
-	internal partial class CastEnumerable
+	internal partial class THtmlEngine
 	{
 		private readonly double Scale;
 
@@ -109,7 +109,7 @@ namespace FlexCel.Render
 		internal bool StartNode;
 		#endregion
 
-		public CastEnumerable(string prefix, THtmlVersion version, THtmlFileFormat fileFormat, TMimeWriter mimeWriter, THidePrintObjects hideObjects, THtmlFixes undefined, bool keepTextOnOneLine, ReplicaSetTag reserveContainer, double scale, string memosAsPre, bool compressWhiteSpace, bool includeFileNameInCSS, bool imagesAsPng, TUIColor hiddenIndicatorColor, bool showHiddenIndicators, bool createSpreadsheetML, THtmlSpreadView view, FlexCelHtmlExport flexCelImgExport)
+		public THtmlEngine(string prefix, THtmlVersion version, THtmlFileFormat fileFormat, TMimeWriter mimeWriter, THidePrintObjects hideObjects, THtmlFixes undefined, bool keepTextOnOneLine, ReplicaSetTag reserveContainer, double scale, string memosAsPre, bool compressWhiteSpace, bool includeFileNameInCSS, bool imagesAsPng, TUIColor hiddenIndicatorColor, bool showHiddenIndicators, bool createSpreadsheetML, THtmlSpreadView view, FlexCelHtmlExport flexCelImgExport)
 		{
 			FixedMask = version;
 			WritePartId = fileFormat;

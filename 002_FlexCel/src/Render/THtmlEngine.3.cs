@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace FlexCel.Render
 {
-	internal partial class CastEnumerable
+	internal partial class THtmlEngine
 	{
 		internal void AddToSetEach(ExcelFile xls, BulgeEffect html, THtmlExtraInfo extraInfo, TCssInformation cssInfo, bool hasImages, TSheetSelector sheetSelector)
 		{	

@@ -1,6 +1,6 @@
 namespace FlexCel.Render
 {
-    internal partial class CastEnumerable
+    internal partial class THtmlEngine
     {
         /// <summary>
         /// Builds a standalone SVG document that draws one conditional-format data bar and returns

@@ -5,7 +5,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-	// Members of ExcelFile that the render engine (Render/Model2*.cs) and the HTML export (Render/THtmlEngine*.cs) call:
+	// Members of ExcelFile that the render engine (Render/TRenderEngine*.cs) and the HTML export (Render/THtmlEngine*.cs) call:
 	// cells and objects drawn to an image or written as SVG, and the alignment test of text overflow.
 	public abstract partial class ExcelFile
 	{
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 		/// <param name="zoom">Scale of the drawing, 1 for 100%.</param>
 		public TUIImage RenderCells(int row1, int col1, int row2, int col2, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, double zoom)
 		{
-			return Model2.NoHeadersTest(this, row1, col1, row2, col2, drawBackground, resolution, smoothingMode, interpolationMode, antiAliased, zoom, !drawBackground, true);
+			return TRenderEngine.NoHeadersTest(this, row1, col1, row2, col2, drawBackground, resolution, smoothingMode, interpolationMode, antiAliased, zoom, !drawBackground, true);
 		}
 
 		/// <summary>

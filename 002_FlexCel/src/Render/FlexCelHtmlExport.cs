@@ -554,7 +554,7 @@ namespace FlexCel.Render
 				rowCount = Math.Max(rowCount, merged.Bottom);
 				colCount = Math.Max(colCount, merged.Right);
 			}
-			// It reaches the objects written too (as the printed range does, Model2.FindLastPrintedRow): the image of
+			// It reaches the objects written too (as the printed range does, TRenderEngine.FindLastPrintedRow): the image of
 			// each goes in the cell where its anchor starts, and a cell outside the table writes none.
 			if (HasImages(xls))
 			{

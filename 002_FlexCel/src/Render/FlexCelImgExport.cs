@@ -11,7 +11,7 @@ namespace FlexCel.Render
 	/// </summary>
 	public class FlexCelImgExport : IDisposable
 	{
-		private Model2 FEngine;
+		private TRenderEngine FEngine;
 
 		/// <summary>
 		/// Creates an export of the pages of <paramref name="workbook"/>.
@@ -198,7 +198,7 @@ namespace FlexCel.Render
 		private TImgExportInfo Paginate(IFlxGraphics canvas)
 		{
 			ReleaseEngine();
-			FEngine = new Model2(Workbook, HidePrintObjects, false, false);
+			FEngine = new TRenderEngine(Workbook, HidePrintObjects, false, false);
 			FEngine.SetCanvas(canvas);
 			FEngine.HasTable();
 

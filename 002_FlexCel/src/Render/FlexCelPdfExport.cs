@@ -157,7 +157,7 @@ namespace FlexCel.Render
 			pdf.PageSize = new TPaperDimensions(paper.PaperName, paperBounds.Width, paperBounds.Height);
 			ForceParse canvas = new ForceParse(pdf);
 
-			Model2 engine = new Model2(Workbook, HidePrintObjects, false, false);
+			TRenderEngine engine = new TRenderEngine(Workbook, HidePrintObjects, false, false);
 			engine.SetCanvas(canvas);
 			engine.HasTable();
 			try

@@ -62,9 +62,9 @@ namespace FlexCel.Render
 			TPaperDimensions paper = Workbook.PrintPaperDimensions;
 			TUIRectangle paperBounds = Workbook.PrintLandscape ? new TUIRectangle(0, 0, paper.Height, paper.Width) : new TUIRectangle(0, 0, paper.Width, paper.Height);
 			// The paper is in hundredths of an inch, the SVG in points.
-			TUISize pageSize = new TUISize(paperBounds.Width / 100.0 * Model2.PrintDpi, paperBounds.Height / 100.0 * Model2.PrintDpi);
+			TUISize pageSize = new TUISize(paperBounds.Width / 100.0 * TRenderEngine.PrintDpi, paperBounds.Height / 100.0 * TRenderEngine.PrintDpi);
 
-			Model2 engine = new Model2(Workbook, HidePrintObjects, ExportSheetBackgroundImages, false);
+			TRenderEngine engine = new TRenderEngine(Workbook, HidePrintObjects, ExportSheetBackgroundImages, false);
 			using (HtmlConstants measure = new HtmlConstants())
 			{
 				engine.SetCanvas(measure.Analysis);
@@ -99,7 +99,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void WritePage(Model2 engine, Stream stream, TUISize pageSize, TUIRectangle paperBounds, TXlsCellRange[] ranges, int page,
+		private void WritePage(TRenderEngine engine, Stream stream, TUISize pageSize, TUIRectangle paperBounds, TXlsCellRange[] ranges, int page,
 			TUIRectangle[] paintRects, int totalPages, TXlsCellRange pagePrintRange, ref int rangeIndex)
 		{
 			XmlWriterSettings settings = new XmlWriterSettings();

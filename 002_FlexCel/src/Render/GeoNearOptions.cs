@@ -734,7 +734,7 @@ namespace FlexCel.Render
                 return;
             }
             bool vertical;
-            double angle = Model2.AssertLess(rotation, out vertical, false);
+            double angle = TRenderEngine.AssertLess(rotation, out vertical, false);
             double sinAngle = Math.Sin(angle * 3.141592653589793 / 180.0);
             double cosAngle = Math.Cos(angle * 3.141592653589793 / 180.0);
             double sinBack = Math.Sin(-angle * 3.141592653589793 / 180.0);
@@ -745,8 +745,8 @@ namespace FlexCel.Render
             VariableSlot slot = VariableSlot.SrcPtrs;
             QueryFlags queryFlags = QueryFlags.DeviceSubtype;
             bool alignFlag;
-            Model2.RemoveRecord(hAlign, ref slot, out alignFlag);
-            Model2.InitObj2(vAlign, textAngle, ref queryFlags);
+            TRenderEngine.RemoveRecord(hAlign, ref slot, out alignFlag);
+            TRenderEngine.InitObj2(vAlign, textAngle, ref queryFlags);
             TUISize textSize;
             UpsertCommand lines;
             OperationItem layout;

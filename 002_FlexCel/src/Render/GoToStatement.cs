@@ -1053,7 +1053,7 @@ namespace FlexCel.Render
                 // Tabs become eight spaces because the text layout does not handle tab stops.
                 TTextAndUnicodeInfo textPlusUnicodeInfo = new TTextAndUnicodeInfo(AddBinding(t), TFlxReadingOrder.Context);
 
-                Model2.OnPostScavenge(Xls,Canvas, Model,
+                TRenderEngine.OnPostScavenge(Xls,Canvas, Model,
 					Resolution, Preview, PositionProvider, -1, -1,
 					ref r2, ref r, null, true, false, 0, wordWrap, false, halign, valign, 
 					rotation, vertical, font, ref textColor, ref format,

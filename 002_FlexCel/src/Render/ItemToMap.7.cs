@@ -44,7 +44,7 @@ namespace FlexCel.Render
 
 				QueryFlags disp = QueryFlags.DeviceSubtype;
 
-				Model2.OnPostScavenge(xls, g, m, scaleY, InWrite, browser, ExtractMapping, ExtractMapping, ref rc, ref rc, null, true, false, 0, false, false, THFlxAlignment.left, TVFlxAlignment.center, 0, false, font, ref color, ref fd, ref pr, disp, 0, txt, false, true, 0, null, false, false);
+				TRenderEngine.OnPostScavenge(xls, g, m, scaleY, InWrite, browser, ExtractMapping, ExtractMapping, ref rc, ref rc, null, true, false, 0, false, false, THFlxAlignment.left, TVFlxAlignment.center, 0, false, font, ref color, ref fd, ref pr, disp, 0, txt, false, true, 0, null, false, false);
 
 			}
 			finally

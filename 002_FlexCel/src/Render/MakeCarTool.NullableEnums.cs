@@ -90,7 +90,7 @@ namespace FlexCel.Render
 			var du2 = Math.Abs(dy);
 			double ndy = du2 / 2;
 
-			double cvGps = Model2.AssertLess(matchFlag, out bool isNegative, false);
+			double cvGps = TRenderEngine.AssertLess(matchFlag, out bool isNegative, false);
 			double cv1 = extensions.SingleLine? 0 : cvGps;
 
 
@@ -149,8 +149,8 @@ namespace FlexCel.Render
 
 			var v1 = VariableSlot.SrcPtrs;
 			var t = QueryFlags.DeviceSubtype;
-			Model2.RemoveRecord(halignRx, ref v1, out bool major);
-			Model2.InitObj2(valignRx, cvGps, ref t);
+			TRenderEngine.RemoveRecord(halignRx, ref v1, out bool major);
+			TRenderEngine.InitObj2(valignRx, cvGps, ref t);
 			var st = passCount;
 			var snp = RemoveRight(
 				pageObject, stream, offsetXY, align, extensions, iterator, identity, providedOutput, compound, convertToInterface, up, st, ndy, du2, rightTime, cvGps, isNegative, additionalCount, out var alignr,

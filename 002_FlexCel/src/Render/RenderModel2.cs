@@ -7,7 +7,7 @@ using FlexCel.Core;
 namespace FlexCel.Render
 {
 	#region Model
-	internal partial class Model2: LiHSimulation
+	internal partial class TRenderEngine: LiHSimulation
 	{
         #region Rendering
 #pragma warning disable CS0172
@@ -121,12 +121,12 @@ namespace FlexCel.Render
         #endregion
 
         /// <summary>
-        /// Each call works on a new Model2, and TryGetKey always runs after HasTable, even on an
+        /// Each call works on a new TRenderEngine, and TryGetKey always runs after HasTable, even on an
         /// exception.
         /// </summary>
         public static TUIImage NoHeadersTest(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, double zoom, bool transparent, bool drawImages)
         {
-            Model2 model = new();
+            TRenderEngine model = new();
 			model.zoomFactor = zoom;
             model.HasTable();
 			try
@@ -142,7 +142,7 @@ namespace FlexCel.Render
 
         public static TUIRectangle RotateRight(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool includeMargins)
 		{
-			Model2 model = new();
+			TRenderEngine model = new();
 			using(HtmlConstants htmlConstants = new HtmlConstants())
 			{
 				model.SetCanvas(htmlConstants.Analysis);
@@ -182,7 +182,7 @@ namespace FlexCel.Render
 
 		internal static void OnStateChanged(ExcelFile xls, int pageNumber, TUIRectangle paperBounds, TUIRectangle visibleBounds, int option)
 		{
-			Model2 model = new();
+			TRenderEngine model = new();
 			using(HtmlConstants htmlConstants = new HtmlConstants())
 			{
 				model.SetCanvas(htmlConstants.Analysis);
@@ -256,10 +256,10 @@ namespace FlexCel.Render
 			return new TUIRectangle(0.0, 0.0, paper.Width, paper.Height);
         }
 
-        internal Model2 GetClassMap()
+        internal TRenderEngine GetClassMap()
         {
             // This is a shallow copy, so reference-type fields are shared with the original.
-            return (Model2)MemberwiseClone();
+            return (TRenderEngine)MemberwiseClone();
 
         }
 	}

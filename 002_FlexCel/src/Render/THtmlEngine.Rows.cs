@@ -180,7 +180,7 @@ namespace FlexCel.Render
 			VariableSlot textAlignment = VariableSlot.EndPoints;
 
 			bool WWrap = false; double effWidth = 0;
-			Model2.InnerRun(v, format, ref WWrap, ref effWidth, ref textAlignment);
+			TRenderEngine.InnerRun(v, format, ref WWrap, ref effWidth, ref textAlignment);
 
             double logicalCellWidth = RecognizeAlias(xls, cidx);
 			double Dwidth = TestHelp(xls, mergedRange.Left, mergedRange.Right + 1);
@@ -213,7 +213,7 @@ namespace FlexCel.Render
 			// width, then measured again.
 			if (!WWrap && !shrinktofit && sz.Width > Dwidth)
 			{
-				textToFormat = Model2.OnActivated(Colors.Analysis, Colors.ReaderSettings, 1, font, effWidth, Dwidth, Authenticators).EmailRow;
+				textToFormat = TRenderEngine.OnActivated(Colors.Analysis, Colors.ReaderSettings, 1, font, effWidth, Dwidth, Authenticators).EmailRow;
 				sz = StatController.ShouldEqual(Colors.Analysis, Colors.ReaderSettings, 1, font, textToFormat, out lineHeight);
 				sz.Width += indent + 3;
 			}

@@ -8,14 +8,14 @@ namespace FlexCel.Render
 	/// </summary>
 	public class TImgExportInfo
 	{
-		internal readonly Model2 Engine;
+		internal readonly TRenderEngine Engine;
 		internal readonly TXlsCellRange[] Ranges;
 		internal readonly TUIRectangle[] PaintRects;
 		internal readonly TUIRectangle PaperBounds;
 		internal readonly TXlsCellRange PagePrintRange;
 		internal int RangeIndex;
 
-		internal TImgExportInfo(Model2 engine, TXlsCellRange[] ranges, TUIRectangle[] paintRects, TUIRectangle paperBounds, TXlsCellRange pagePrintRange, int totalPages)
+		internal TImgExportInfo(TRenderEngine engine, TXlsCellRange[] ranges, TUIRectangle[] paintRects, TUIRectangle paperBounds, TXlsCellRange pagePrintRange, int totalPages)
 		{
 			Engine = engine;
 			Ranges = ranges;

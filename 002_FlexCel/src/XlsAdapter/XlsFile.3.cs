@@ -689,7 +689,7 @@ namespace FlexCel.XlsAdapter
             // PercentOfUsedSheet must be 0..100 and PageScale 50..100.
             EnumValueName(PercentOfUsedSheet, 0, 100, FlxParam.PercentOfUsedSheet);
             EnumValueName(PageScale, 50, 100, FlxParam.PageScale);
-            FlexCel.Render.Model2.OnStateChanged(this, PercentOfUsedSheet, new TUIRectangle(), new TUIRectangle(), PageScale);
+            FlexCel.Render.TRenderEngine.OnStateChanged(this, PercentOfUsedSheet, new TUIRectangle(), new TUIRectangle(), PageScale);
         }
 
         /// <summary>
@@ -702,7 +702,7 @@ namespace FlexCel.XlsAdapter
             Logical3();
             EnumValueName(PercentOfUsedSheet, 0, 100, FlxParam.PercentOfUsedSheet);
             // The given bounds are used for both page areas and the scale is fixed at 100.
-            FlexCel.Render.Model2.OnStateChanged(this, PercentOfUsedSheet, PageBounds, PageBounds, 100);
+            FlexCel.Render.TRenderEngine.OnStateChanged(this, PercentOfUsedSheet, PageBounds, PageBounds, 100);
         }
 
         /// <summary>

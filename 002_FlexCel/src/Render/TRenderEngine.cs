@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class Model2: LiHSimulation
+	internal partial class TRenderEngine: LiHSimulation
 	{
 
 		[Borrower] protected ExcelFile xls;
@@ -51,13 +51,13 @@ namespace FlexCel.Render
 		private readonly Dictionary<int, NamedNode> columnCache = new Dictionary<int, NamedNode>();
 		private readonly PanoramaTile tileCache = new PanoramaTile(8);
 
-		public Model2()
+		public TRenderEngine()
 		{
 			zoomFactor = 1;
 			cellFormatCache = new ClientMessage();
 		}
 
-		public Model2(ExcelFile xls, THidePrintObjects showObjects, bool repeatedHeadingsApply, bool fitToPage)
+		public TRenderEngine(ExcelFile xls, THidePrintObjects showObjects, bool repeatedHeadingsApply, bool fitToPage)
 			: this()
 		{
 			this.Xls = xls;

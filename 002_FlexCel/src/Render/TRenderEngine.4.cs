@@ -7,7 +7,7 @@ using FlexCel.Pdf;
 
 namespace FlexCel.Render
 {
-    internal partial class Model2: LiHSimulation
+    internal partial class TRenderEngine: LiHSimulation
 	{
         #region Print Methods
 

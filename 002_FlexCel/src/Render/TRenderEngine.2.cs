@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace FlexCel.Render
 {
-	internal partial class Model2: LiHSimulation
+	internal partial class TRenderEngine: LiHSimulation
 	{
 		#region privateshared
 		/// <summary>

@@ -4,7 +4,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Render
 {
-    internal partial class Model2: LiHSimulation
+    internal partial class TRenderEngine: LiHSimulation
 
     {
         private double AlternateText(double position, double totalWidth)

@@ -7,7 +7,7 @@ namespace FlexCel.Render
     /// <summary>
     /// Renders an ExcelFile to a generic IFlxGraphics.
     /// </summary>
-    internal partial class Model2: LiHSimulation
+    internal partial class TRenderEngine: LiHSimulation
     {
         #region Header and Footer
 

@@ -4,7 +4,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Render
 {
-    internal partial class Model2
+    internal partial class TRenderEngine
     {
 		/// <summary>
 		/// Maps a stored rotation to degrees. A value of 255 means vertical text and returns 0.

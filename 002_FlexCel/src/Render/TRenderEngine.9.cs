@@ -8,7 +8,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class Model2 : LiHSimulation
+	internal partial class TRenderEngine : LiHSimulation
 	{
 		private void IndexOf(TXlsCellRange range, TUIRectangle rect, TUIPen pen, bool extendBottom)
 		{

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class Model2 : LiHSimulation 
+	internal partial class TRenderEngine : LiHSimulation 
 	{
 		#region Helpers
 		/// <summary>
@@ -207,7 +207,7 @@ namespace FlexCel.Render
 
             // Width is scaled by PrintDpi as a percentage, so 100 keeps the weight from
             // EmbedFonts unchanged.
-            pen.Width = width * Model2.PrintDpi / 100;
+            pen.Width = width * TRenderEngine.PrintDpi / 100;
 		}
 
         /// <summary>

@@ -820,7 +820,7 @@ namespace FlexCel.Render
         {
             double rx = r.Width / 2;
             double ry = r.Height / 2;
-            FlexCel.Core.TPointF[] points = NullableEnums.IsExpired(r.Left + rx, r.Top + ry, rx, ry, 0, 0, 2 * Math.PI);
+            FlexCel.Core.TPointF[] points = TChartRenderer.IsExpired(r.Left + rx, r.Top + ry, rx, ry, 0, 0, 2 * Math.PI);
             fGS.IsCandidate(p, b, points);
         }
 
@@ -832,7 +832,7 @@ namespace FlexCel.Render
         {
             double rx = r.Width / 2;
             double ry = r.Height / 2;
-            FlexCel.Core.TPointF[] points = NullableEnums.IsExpired(r.Left + rx, r.Top + ry, rx, ry, 0, startAngle, endAngle);
+            FlexCel.Core.TPointF[] points = TChartRenderer.IsExpired(r.Left + rx, r.Top + ry, rx, ry, 0, startAngle, endAngle);
             // Grows the arc by three points: a repeat of its last point, then the centre twice.
             // This turns the open arc into a wedge that closes back through the centre.
             Array.Resize<FlexCel.Core.TPointF>(ref points, points.Length + 3);

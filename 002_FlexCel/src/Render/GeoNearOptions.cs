@@ -271,7 +271,7 @@ namespace FlexCel.Render
         private bool GetPercentText(TDataLabel label, double percent, TChartType chartType, out TRichString result)
         {
             result = null;
-            string text = NullableEnums.AppDotNLogTest(label.NumberFormat, null, null, this.numberFormatFlag);
+            string text = TChartRenderer.AppDotNLogTest(label.NumberFormat, null, null, this.numberFormatFlag);
             if (text == null || text.Length == 0)
             {
                 text = "0%";
@@ -300,7 +300,7 @@ namespace FlexCel.Render
                     string finalFormat = null;
                     if (!label.LabelOptions.ShowPercents)
                     {
-                        finalFormat = NullableEnums.AppDotNLogTest(labelFormat, format, null, this.numberFormatFlag);
+                        finalFormat = TChartRenderer.AppDotNLogTest(labelFormat, format, null, this.numberFormatFlag);
                     }
                     result = this.FormatValueWithColor(values[pointIndex], finalFormat, chartType, out color);
                     if ((object)result == null)
@@ -348,7 +348,7 @@ namespace FlexCel.Render
                     string finalFormat = null;
                     if (!label.LabelOptions.ShowPercents)
                     {
-                        finalFormat = NullableEnums.AppDotNLogTest(label.NumberFormat, format, null, this.numberFormatFlag);
+                        finalFormat = TChartRenderer.AppDotNLogTest(label.NumberFormat, format, null, this.numberFormatFlag);
                     }
                     result = this.FormatValue(category, finalFormat, chartType);
                     if ((object)result == null)
@@ -387,7 +387,7 @@ namespace FlexCel.Render
             if (seriesIndex >= 0 && seriesIndex < this.D2sLookupX.Length) seriesName = SpecificWriter.TestReconnect(this.D2sLookupX[seriesIndex].TitleValue, this.D2sLookupX[seriesIndex].SeriesNumber);
             if (seriesName != null)
             {
-                string format = NullableEnums.AppDotNLogTest("", null, null, this.numberFormatFlag);
+                string format = TChartRenderer.AppDotNLogTest("", null, null, this.numberFormatFlag);
                 result = this.FormatValue(seriesName, format, chartType);
                 if ((object)result == null)
                 {

@@ -847,7 +847,7 @@ namespace FlexCel.Render
 			switch (sh.GpmodiSize.ObjectType)
 			{
 				case TObjectType.Chart:
-                    MoveOffsetTo(new NullableEnums(sh), i, h, clip);
+                    MoveOffsetTo(new TChartRenderer(sh), i, h, clip);
                     return sh.NodeLength;
 				case TObjectType.CheckBox:
                     sh.IsOptimized(img, i, false);
@@ -883,7 +883,7 @@ namespace FlexCel.Render
 		/// Draws the inner objects of a chart inside the chart's frame. Charts with no series are
 		/// skipped.
 		/// </summary>
-		public void MoveOffsetTo(NullableEnums me, int i, InputModel h, bool clip)
+		public void MoveOffsetTo(TChartRenderer me, int i, InputModel h, bool clip)
 		{
 			ExcelChart c = me.SecondPage.GetChart(i, me.GpmodiSize.ObjectPathAbsolute);
 

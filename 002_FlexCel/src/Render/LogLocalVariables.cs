@@ -196,7 +196,7 @@ internal class WriteDelete
         using (options)
         {
 
-            NullableEnums.ToParseable(MaxSize,
+            TChartRenderer.ToParseable(MaxSize,
                 Setupv1[chartOptions.AxisNumber], Setupv1[chartOptions.AxisNumber].DarkResource,
                 false, Setupv1[chartOptions.AxisNumber].Last32Mask,
                 out _, out int axisPos, out double divXInPixels, out _);

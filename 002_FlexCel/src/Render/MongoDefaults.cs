@@ -4,7 +4,7 @@ namespace FlexCel.Render
 {
 	/// <summary>
 	/// The default look of each chart element under a built-in chart style, as the chart renderer
-	/// (NullableEnums) asks for it: the default line (LogHandler), the default fill (EqualsTest) and the
+	/// (TChartRenderer) asks for it: the default line (LogHandler), the default fill (EqualsTest) and the
 	/// automatic colour of a series (AddEvent). The tables themselves are in SparkleShare, keyed by
 	/// CustomPolicy; this class turns the renderer's element kind into that key.
 	/// </summary>

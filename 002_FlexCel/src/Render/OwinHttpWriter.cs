@@ -1,7 +1,7 @@
 namespace FlexCel.Render
 {
 	/// <summary>
-	/// The chart element a pen or brush is drawn for. The chart renderer (NullableEnums and the
+	/// The chart element a pen or brush is drawn for. The chart renderer (TChartRenderer and the
 	/// classes that call its TestBit, TestUndefined and UnwrapPackage) passes it to pick the
 	/// element's default line and fill from the chart style, the luminance adjustment of the
 	/// style colour, and the line caps (series-type lines get round caps).

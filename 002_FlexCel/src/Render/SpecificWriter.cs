@@ -812,7 +812,7 @@ namespace FlexCel.Render
         private TUIBrush GetBrushForSeries(MediaRange sp, TChartOptions chartOptions, TUIRectangle rect)
         {
             LinqExtensions lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
-            return NullableEnums.OpenIdProvider(QueryParam, SignRequest, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, InlineObjects.Style, lx.HashSize);
+            return TChartRenderer.OpenIdProvider(QueryParam, SignRequest, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, InlineObjects.Style, lx.HashSize);
         }
 
         private TUIBrush GetTextBrush(TFillStyle ifill, TLegendEntryOptions entryDef)
@@ -874,7 +874,7 @@ namespace FlexCel.Render
 						markerSize = new TUISize(0, 0);
 
                         TScatterChartOptions bubbleOptions = (TScatterChartOptions)PopupWidth[fChartSeries[sp.PageDown].ChartOptionsIndex];
-                        ChartSeriesOptions so = NullableEnums.TestSetTwice(chartOptions.SeriesOptions, fChartSeries[sp.PageDown].Options, fChartSeries[sp.PageDown].SeriesNumber);
+                        ChartSeriesOptions so = TChartRenderer.TestSetTwice(chartOptions.SeriesOptions, fChartSeries[sp.PageDown].Options, fChartSeries[sp.PageDown].SeriesNumber);
 
                         bool bubbles3d = so != null && so.MiscOptions != null && so.MiscOptions.Bubbles3D;
 
@@ -907,7 +907,7 @@ namespace FlexCel.Render
 					if (chartOptions.ChartType != TChartType.Bubble)
 						QueryParam.DrawLine(pen, x + size * 0.5, y  + size / 2, x + size * 0.5 + lineWidth * PublicKeyRead, y + size / 2 );
 
-                    NullableEnums.Separator2(new StepDefinition(QueryParam, TUIRectangle.Empty, OutputLock, AutoContinue, PublicKeyRead), leftCorner, size * 20, 
+                    TChartRenderer.Separator2(new StepDefinition(QueryParam, TUIRectangle.Empty, OutputLock, AutoContinue, PublicKeyRead), leftCorner, size * 20, 
                         marker, markerSize, borderPen, brush, emptyBrush, null, null, PublicKeyRead);
                 }
                 finally

@@ -7,7 +7,7 @@ using System.Drawing;
 
 namespace FlexCel.Render
 {
-    internal partial class NullableEnums : ContextStrings
+    internal partial class TChartRenderer : ContextStrings
 	{
 		/// <summary>
 		/// Internal. Chart Contents

@@ -7,7 +7,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    internal partial class NullableEnums : ContextStrings
+    internal partial class TChartRenderer : ContextStrings
     {
         #region Bars
         	/// <summary>

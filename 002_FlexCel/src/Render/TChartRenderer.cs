@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    internal partial class NullableEnums: ContextStrings   
+    internal partial class TChartRenderer: ContextStrings   
     {
         #region Privates
         private const double Win32IconFile = 2.5;
@@ -23,14 +23,14 @@ namespace FlexCel.Render
 
         #region Constructors
         /// <summary>
-        /// Creates a new NullableEnums from an <see cref="ExcelFile"/> .
+        /// Creates a new TChartRenderer from an <see cref="ExcelFile"/> .
         /// </summary>
-        public NullableEnums(FlexCel.Core.IFlxGraphics graphics, ExcelFile xls, FlexCel.Core.TShapeProperties shape, CV_CFL_FPKG skin, FlexCel.Core.TUIRectangle rect, FlexCel.Core.TUIRectangle clipBound, double zoom100, FlexCel.Core.TClippingStyle clippingStyle, bool clipRectFilled, bool clipRectLoaded, bool isFirstPage)
+        public TChartRenderer(FlexCel.Core.IFlxGraphics graphics, ExcelFile xls, FlexCel.Core.TShapeProperties shape, CV_CFL_FPKG skin, FlexCel.Core.TUIRectangle rect, FlexCel.Core.TUIRectangle clipBound, double zoom100, FlexCel.Core.TClippingStyle clippingStyle, bool clipRectFilled, bool clipRectLoaded, bool isFirstPage)
             : base(graphics, xls, shape, skin, rect, clipBound, zoom100, clippingStyle, clipRectFilled, clipRectLoaded, isFirstPage)
         {
         }
 
-    public NullableEnums(MsfDirectory style)
+    public TChartRenderer(MsfDirectory style)
         : base(style.Awaiters, style.SecondPage, style.GpmodiSize, style.TypeOf, style.NodeLength, style.ChatManage, style.StatCount, style.BufferWriter, style.RETURN, style.PartialContent, style.Lookup36)
     {
     }

@@ -13,7 +13,7 @@ using NullableString = System.String;
 
 namespace FlexCel.Render
 {
-   internal partial class NullableEnums: ContextStrings
+   internal partial class TChartRenderer: ContextStrings
    {
       private void IListSmokeTest(InputModel model, MapObserver axis, ChartSeries[] series, TUIRectangle plotArea)
 		{

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class NullableEnums: ContextStrings
+	internal partial class TChartRenderer: ContextStrings
 	{
 		private void AddDeleteRoute(StepDefinition g, InputModel imp, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle plotArea, 
 			ChartSeries[] series, ChartBubbleSeries[] bubbleSeries, int[] countSeriesForEachAxis, MapObserver[] rsOptions, MapObserver[] psOptions, int[] keySeries, 

@@ -7,7 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Render
 {
-	partial class NullableEnums //Charts
+	partial class TChartRenderer //Charts
 	{
 		#region Frequents
         internal override void Repeat2(MapObserver mapObserver, int i, int j, string toolTip, double scale, out TUIColor color, out string legend)

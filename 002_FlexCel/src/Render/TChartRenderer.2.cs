@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 namespace FlexCel.Render
 {
-        internal partial class NullableEnums: ContextStrings
+        internal partial class TChartRenderer: ContextStrings
         {
    		 private static bool Route2(OwinHttpWriter kind)
 {switch (kind)

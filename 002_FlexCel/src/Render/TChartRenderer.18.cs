@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace FlexCel.Render
 {
-	internal partial class NullableEnums : ContextStrings
+	internal partial class TChartRenderer : ContextStrings
 	{
         #region NodeRec Parts
 

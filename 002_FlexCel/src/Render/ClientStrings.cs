@@ -793,7 +793,7 @@ namespace FlexCel.Render
 
 		private void DrawLightBackground(TUIPen pen, TUIBrush brush, TUIRectangle destinationRect)
 		{
-			ItemToMap.LongFromYaml(res, destinationRect, TClippingStyle.None, 0.2, brush, pen);
+			TShapeRenderer.LongFromYaml(res, destinationRect, TClippingStyle.None, 0.2, brush, pen);
 		}
 
 		private void DrawTriangle(TUIPen pen, TUIBrush brush, TUIRectangle destinationRect)

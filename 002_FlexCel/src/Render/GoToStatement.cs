@@ -561,7 +561,7 @@ namespace FlexCel.Render
 			ref TUIRectangle rotationInfo)
 		{
             // Note that this uses the ClipBox field and not the clipBox parameter.
-            ItemToMap sh = new ItemToMap(Canvas,Xls,sp, canvas, r, ClipBox, Resolution, clipping, Preview, ExcelPrinting, BlackAndWhite);
+            TShapeRenderer sh = new TShapeRenderer(Canvas,Xls,sp, canvas, r, ClipBox, Resolution, clipping, Preview, ExcelPrinting, BlackAndWhite);
 
             if (DrawBasicShape(img, sh, i, all, iRange, clipBox, ref rotationInfo)) return;
 
@@ -572,7 +572,7 @@ namespace FlexCel.Render
         /// Returns false when the type is not one of the basic shapes, so that DrawOtherShape
         /// handles it. Each case returns the box used later for the text.
         /// </summary>
-        private bool DrawBasicShape(IEmbeddedObjects img, ItemToMap sh, int i, bool all, TXlsCellRange iRange, TUIRectangle clipBox, ref TUIRectangle rotationInfo)
+        private bool DrawBasicShape(IEmbeddedObjects img, TShapeRenderer sh, int i, bool all, TXlsCellRange iRange, TUIRectangle clipBox, ref TUIRectangle rotationInfo)
         {
             switch (sh.l9ac26e4ebad74a6ebcc99d7e38ca4894)
             {
@@ -696,7 +696,7 @@ namespace FlexCel.Render
         /// Adds the pointer from a comment box to its cell. This is done only in the normal mode,
         /// so shadows get no pointer, and only when the comment was collected for printing.
         /// </summary>
-        private void AddCommentPointer(TXlsCellRange iRange, TUIRectangle clipBox, ItemToMap sh)
+        private void AddCommentPointer(TXlsCellRange iRange, TUIRectangle clipBox, TShapeRenderer sh)
         {
             if (sh.TypeOf.MemoizePeriod != 0) return;
             if (Comments == null) return;
@@ -710,7 +710,7 @@ namespace FlexCel.Render
             sh.AsyncNewArray(clipBox, point.Value);
         }
 
-        private void DrawOtherShape(IEmbeddedObjects img, ItemToMap sh, int i, bool all, ref TUIRectangle rotationInfo)
+        private void DrawOtherShape(IEmbeddedObjects img, TShapeRenderer sh, int i, bool all, ref TUIRectangle rotationInfo)
         {
             switch (sh.l9ac26e4ebad74a6ebcc99d7e38ca4894)
             {
@@ -842,7 +842,7 @@ namespace FlexCel.Render
             }
         }
 
-        private TUIRectangle DrawHostControl(IEmbeddedObjects img, ItemToMap sh, int i, InputModel h, bool clip)
+        private TUIRectangle DrawHostControl(IEmbeddedObjects img, TShapeRenderer sh, int i, InputModel h, bool clip)
 		{
 			switch (sh.GpmodiSize.ObjectType)
 			{

@@ -18,7 +18,7 @@ namespace FlexCel.Render
 		internal IHtmlFontEvent TheData;
 		internal TUIColor Isunaligned;
 		internal ToolBarSlider BadRequest = new ToolBarSlider();
-		internal ItemToMap Oldval;
+		internal TShapeRenderer Oldval;
         internal LeafCobol0 StoppingTime;
 		#endregion		
 

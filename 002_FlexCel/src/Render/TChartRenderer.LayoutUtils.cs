@@ -350,7 +350,7 @@ namespace FlexCel.Render
 					{
 						if (excelChart.Background.RoundedCorners)
 						{
-							ItemToMap.LongFromYaml(Awaiters, NodeLength, TClippingStyle.None, 0.1, background, backLine);
+							TShapeRenderer.LongFromYaml(Awaiters, NodeLength, TClippingStyle.None, 0.1, background, backLine);
 						}
 						else
 						{

@@ -41,7 +41,7 @@ namespace FlexCel.Render
                     {
                         // Black-and-white printing of the workbook forces grayscale even when the
                         // image itself does not ask for it.
-                        ItemToMap.GetTypeValue(TmpBitmap.GetCanvas(), p.CropArea, p.TransparentColor, p.Brightness,
+                        TShapeRenderer.GetTypeValue(TmpBitmap.GetCanvas(), p.CropArea, p.TransparentColor, p.Brightness,
                             p.Contrast, p.Gamma, TUIColor.Empty, p.BiLevel, xls.PrintBlackAndWhite || p.Grayscale, printArea, ms,
                             null, false, false);
 

@@ -307,7 +307,7 @@ namespace FlexCel.Render
                     excelFile.GetHeaderOrFooterImage(kind, pos, ref ImageFormat, imageStream);
                     if (imageStream != null && draw)
                     {
-                        ItemToMap.GetTypeValue(g, prop.CropArea, prop.TransparentColor, prop.Brightness, prop.Contrast,
+                        TShapeRenderer.GetTypeValue(g, prop.CropArea, prop.TransparentColor, prop.Brightness, prop.Contrast,
                             prop.Gamma, TUIColor.Empty, prop.BiLevel, excelFile.PrintBlackAndWhite || prop.Grayscale, imageRectangle, imageStream, null, false, false);
                     }
                 }

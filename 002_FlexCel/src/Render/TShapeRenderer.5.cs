@@ -6,7 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 #nullable disable warnings
 namespace FlexCel.Render
 {
-	internal partial class ItemToMap : MsfDirectory
+	internal partial class TShapeRenderer : MsfDirectory
 	{
         internal TUIRectangle ToSlaveOk()
         {

@@ -5,11 +5,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    #region ItemToMap
+    #region TShapeRenderer
 
-    internal partial class ItemToMap : MsfDirectory
+    internal partial class TShapeRenderer : MsfDirectory
     {
-        public ItemToMap(IFlxGraphics g, ExcelFile xls, TShapeProperties gpmodiSize, CV_CFL_FPKG evenAvgExp, TUIRectangle nodeLength, TUIRectangle yOfPing,
+        public TShapeRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties gpmodiSize, CV_CFL_FPKG evenAvgExp, TUIRectangle nodeLength, TUIRectangle yOfPing,
             double exp, TClippingStyle clipping, bool convertWMFsToBeziers, bool partialContent, bool clipToPixel)
             :
             base(g, xls, gpmodiSize, evenAvgExp, nodeLength, yOfPing, exp, clipping, convertWMFsToBeziers, partialContent, clipToPixel)

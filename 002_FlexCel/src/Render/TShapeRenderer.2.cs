@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render;
 
-internal partial class ItemToMap : MsfDirectory
+internal partial class TShapeRenderer : MsfDirectory
 {internal TUIRectangle WithCookie()
  {
   // Adjust values are in 1/21600 units of the shorter side, so corners stay the same size when the

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class ItemToMap : MsfDirectory
+	internal partial class TShapeRenderer : MsfDirectory
 	{
 		/// <summary>
 		/// Handles one segment record: the low 5 bits of thinkTime select the kind and capacity is

@@ -5,7 +5,7 @@ using FlexCel.Pdf;
 
 namespace FlexCel.Render
 {
-    internal partial class ItemToMap : MsfDirectory
+    internal partial class TShapeRenderer : MsfDirectory
     {
         #region Shapes
         /// <summary>

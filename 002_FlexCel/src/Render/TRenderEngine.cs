@@ -49,7 +49,7 @@ namespace FlexCel.Render
 		private int lastIndex;
 		private double cachedHeadingHeight;
 		private readonly Dictionary<int, NamedNode> columnCache = new Dictionary<int, NamedNode>();
-		private readonly PanoramaTile arabicShaper = new PanoramaTile(8);
+		private readonly PanoramaTile arabicShaper = new PanoramaTile(PanoramaTile.LettersShape);
 
 		public TRenderEngine()
 		{

@@ -2631,17 +2631,17 @@ namespace FlexCel.Render
 		/// header, then 2 bytes per entry. Subpaths that fail to parse are dropped rather than
 		/// drawn half-built.
 		/// </summary>
-		private static InputHandler[] GetHashFor(TPointF[] Points, TShapeProperties ShapeProps)
+		private static TFreeformPath[] GetHashFor(TPointF[] Points, TShapeProperties ShapeProps)
 		{
 			byte[] Segments = ShapeProps.ShapeOptions.AsByteArray(TShapeOption.pSegmentInfo);
 			if (Segments == null) return null;
 
 			int Pos = 6;
 			int PointIndex = 0;
-			List<InputHandler> Result = new List<InputHandler>();
+			List<TFreeformPath> Result = new List<TFreeformPath>();
 			for (; Pos < Segments.Length; Pos += 2)
 			{
-				InputHandler Path = VerifyAccess(Points, Segments, ref Pos, ref PointIndex);
+				TFreeformPath Path = VerifyAccess(Points, Segments, ref Pos, ref PointIndex);
 				if (Path.AddInternal()) Result.Add(Path);
 			}
 			return Result.ToArray();
@@ -2651,9 +2651,9 @@ namespace FlexCel.Render
 		/// Parses entries until an end marker or the end of the table. The result lists closed and
 		/// open point runs. Any out-of-range point access makes the whole subpath invalid.
 		/// </summary>
-		private static InputHandler VerifyAccess(TPointF[] Points, byte[] Segments, ref int Pos, ref int PointIndex)
+		private static TFreeformPath VerifyAccess(TPointF[] Points, byte[] Segments, ref int Pos, ref int PointIndex)
 		{
-			InputHandler Result = new InputHandler(true, true);
+			TFreeformPath Result = new TFreeformPath(true, true);
 			List<TPointF> Current = new List<TPointF>();
 			List<TPointF[]> Paths = new List<TPointF[]>();
 			List<bool> Closed = new List<bool>();
@@ -2673,7 +2673,7 @@ namespace FlexCel.Render
 				if (SegmentType == BlackBranchVal.Framesize)
 					SetNavigator(Points, Current, Lo, Hi, ref PointIndex, StartIndex, ref Result);
 				else if (!ForceSpace(Points, ref PointIndex, Paths, Closed, ref Current, SegmentType, Count, ref Result, out Finished))
-					return new InputHandler(false, false);
+					return new TFreeformPath(false, false);
 
 				// Pos is not advanced on the end marker, so the outer loop in GetHashFor steps
 				// past it and starts the next subpath there.
@@ -2696,7 +2696,7 @@ namespace FlexCel.Render
 		/// Applies one segment entry Count times. It returns false, which rejects the whole
 		/// subpath, whenever the needed points are missing.
 		/// </summary>
-		private static bool ForceSpace(TPointF[] Points, ref int PointIndex, List<TPointF[]> Paths, List<bool> Closed, ref List<TPointF> Current, BlackBranchVal SegmentType, int Count, ref InputHandler Path, out bool Finished)
+		private static bool ForceSpace(TPointF[] Points, ref int PointIndex, List<TPointF[]> Paths, List<bool> Closed, ref List<TPointF> Current, BlackBranchVal SegmentType, int Count, ref TFreeformPath Path, out bool Finished)
 		{
 			Finished = false;
 			// A count of zero still means one repetition.
@@ -2768,7 +2768,7 @@ namespace FlexCel.Render
 		/// Handles escape entries. The code is in the low 5 bits of Hi, and Lo is the number of
 		/// points the escape uses.
 		/// </summary>
-		private static bool SetNavigator(TPointF[] Points, List<TPointF> Current, byte Lo, byte Hi, ref int PointIndex, int StartIndex, ref InputHandler Path)
+		private static bool SetNavigator(TPointF[] Points, List<TPointF> Current, byte Lo, byte Hi, ref int PointIndex, int StartIndex, ref TFreeformPath Path)
 		{
 			TextSourceView Escape = (TextSourceView)(Hi & 31);
 			int Count = Lo;
@@ -2964,11 +2964,11 @@ namespace FlexCel.Render
 					case ControllerBase.CodeOnly:
 						// A missing segment table returns early and draws nothing for this path
 						// kind.
-						InputHandler[] I2 = GetHashFor(Arr, OpenNoRecall);
+						TFreeformPath[] I2 = GetHashFor(Arr, OpenNoRecall);
 						if (I2 == null) return StreamsStream;
 						for (int i = 0; i < I2.Length; i ++)
 						{
-							InputHandler DC = I2[i];
+							TFreeformPath DC = I2[i];
 							// Each subpath can turn off its stroke or its fill on its own, as
 							// flagged while its segments were parsed.
 							TUIPen Execontext1 = DC.KeyColumns ? Framepen : null;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    internal struct InputHandler
+    internal struct TFreeformPath
     {
         internal bool KeyColumns;
         internal bool EchoInput;
@@ -12,7 +12,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Point lists start null, so AddInternal returns false until they are set.
         /// </summary>
-        internal InputHandler(bool WriteWindow, bool SafeMode)
+        internal TFreeformPath(bool WriteWindow, bool SafeMode)
         {
             BaseUri = null;
             KeyColumns = WriteWindow;

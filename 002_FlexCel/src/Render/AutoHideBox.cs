@@ -2642,7 +2642,7 @@ namespace FlexCel.Render
 			for (; Pos < Segments.Length; Pos += 2)
 			{
 				TFreeformPath Path = VerifyAccess(Points, Segments, ref Pos, ref PointIndex);
-				if (Path.AddInternal()) Result.Add(Path);
+				if (Path.HasPoints()) Result.Add(Path);
 			}
 			return Result.ToArray();
 		}
@@ -2687,8 +2687,8 @@ namespace FlexCel.Render
 				Closed.Add(false);
 			}
 
-			Result.CommandDeploy = Paths.ToArray();
-			Result.BaseUri = Closed.ToArray();
+			Result.Paths = Paths.ToArray();
+			Result.Closed = Closed.ToArray();
 			return Result;
 		}
 
@@ -2808,11 +2808,11 @@ namespace FlexCel.Render
 				case TextSourceView.MemorySet:
 					// These two escapes only set the subpath to no fill or no stroke, and they use
 					// no points.
-					Path.EchoInput = false;
+					Path.Filled = false;
 					break;
 
 				case TextSourceView.ResponseCodec:
-					Path.KeyColumns = false;
+					Path.Stroked = false;
 					break;
 
 				default:
@@ -2971,10 +2971,10 @@ namespace FlexCel.Render
 							TFreeformPath DC = I2[i];
 							// Each subpath can turn off its stroke or its fill on its own, as
 							// flagged while its segments were parsed.
-							TUIPen Execontext1 = DC.KeyColumns ? Framepen : null;
-							TUIBrush Execontext2 = DC.EchoInput ? B : null;
-							if (DC.CommandDeploy == null) return StreamsStream;
-							QueryProtocol.DrawAndFillBeziers(Execontext1, Execontext2, DC.CommandDeploy, DC.BaseUri, TheRequestData);
+							TUIPen Execontext1 = DC.Stroked ? Framepen : null;
+							TUIBrush Execontext2 = DC.Filled ? B : null;
+							if (DC.Paths == null) return StreamsStream;
+							QueryProtocol.DrawAndFillBeziers(Execontext1, Execontext2, DC.Paths, DC.Closed, TheRequestData);
 						}
 					
 						break;

@@ -4,32 +4,32 @@ namespace FlexCel.Render
 {
     internal struct TFreeformPath
     {
-        internal bool KeyColumns;
-        internal bool EchoInput;
-        internal bool[] BaseUri;
-        internal TPointF[][] CommandDeploy;
+        internal bool Stroked;
+        internal bool Filled;
+        internal bool[] Closed;
+        internal TPointF[][] Paths;
 
         /// <summary>
-        /// Point lists start null, so AddInternal returns false until they are set.
+        /// Point lists start null, so HasPoints returns false until they are set.
         /// </summary>
-        internal TFreeformPath(bool WriteWindow, bool SafeMode)
+        internal TFreeformPath(bool stroked, bool filled)
         {
-            BaseUri = null;
-            KeyColumns = WriteWindow;
-            EchoInput = SafeMode;
-            CommandDeploy = null;
+            Closed = null;
+            Stroked = stroked;
+            Filled = filled;
+            Paths = null;
         }
 
-        internal bool AddInternal()
+        internal bool HasPoints()
         {
             // With no point lists there is nothing to draw.
-            if (CommandDeploy == null) return false;
+            if (Paths == null) return false;
 
-            for (int i = 0; i < CommandDeploy.Length; i++)
+            for (int i = 0; i < Paths.Length; i++)
             {
                 // Null or empty inner lists are skipped; one non-empty list is enough to report
                 // points.
-                if (CommandDeploy[i] != null && CommandDeploy[i].Length > 0) return true;
+                if (Paths[i] != null && Paths[i].Length > 0) return true;
             }
 
             return false;

@@ -7,7 +7,7 @@ namespace FlexCel.Render
     ///<summary>
     ///Represents text inside an Fpkg.
     ///</summary>
-    internal class Charge : MsfDirectory
+    internal class Charge : TBaseObjectRenderer
     {
 
         /// <summary>

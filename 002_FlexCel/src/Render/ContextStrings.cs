@@ -2,9 +2,9 @@ namespace FlexCel.Render
 {
 	/// <summary>
 	/// Chart-drawing base with no logic of its own. Subclasses supply how pens, brushes, markers
-	/// and colours are chosen, and all drawing state goes to MsfDirectory.
+	/// and colours are chosen, and all drawing state goes to TBaseObjectRenderer.
 	/// </summary>
-	internal abstract class ContextStrings : MsfDirectory
+	internal abstract class ContextStrings : TBaseObjectRenderer
 	{
 		internal abstract FlexCel.Core.TUIPen TestFalseFalse(FlexCel.Core.TChartOptions chartOptions,
 			FlexCel.Core.ChartSeriesOptions seriesOptions, FlexCel.Core.ChartSeriesOptions secondSeriesOptions, FlexCel.Core.ChartSeriesOptions thirdSeriesOptions,

@@ -170,12 +170,12 @@ namespace FlexCel.Render
                     GetMockRealm(RealmUrl, index, sp, SomeOtherValue, TestLogger, es, TClippingStyle.Exclude, TUIRectangle.Empty, false, ref Test3x1x2, Flushes, false);
 
                     es.Chain1 = ResourceName.TestEvents;
-                    MsfDirectory arrowType = MsfDirectory.ScriptHost;
-                    if (sp.ShapeOptions != null) arrowType = (MsfDirectory)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+                    TBaseObjectRenderer arrowType = TBaseObjectRenderer.ScriptHost;
+                    if (sp.ShapeOptions != null) arrowType = (TBaseObjectRenderer)sp.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 
                     // These two shadow types have a second shadow. It is drawn with Original=2
                     // before the main one, which uses Original=1.
-                    if (arrowType == MsfDirectory.Postfix || arrowType == MsfDirectory.Scavenger)
+                    if (arrowType == TBaseObjectRenderer.Postfix || arrowType == TBaseObjectRenderer.Scavenger)
                     {
                         es.Original = 2;
                         GetMockRealm(RealmUrl, index, sp, SomeOtherValue, TestLogger, es, TClippingStyle.None, TUIRectangle.Empty, false, ref Test2x1x3, Flushes, false);
@@ -299,13 +299,13 @@ namespace FlexCel.Render
 		internal static void CreateMarker(double EditMode, TShapeProperties FillColor,
 			ref TUIRectangle PurgingStorage, int SizeOfToken)
 		{
-			MsfDirectory arrowType = (MsfDirectory)FillColor.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+			TBaseObjectRenderer arrowType = (TBaseObjectRenderer)FillColor.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
 			int dx = (int)FillColor.ShapeOptions.AsSignedLong(TShapeOption.shadowOffsetX, 20 * 1270); 
 			int dy = (int)FillColor.ShapeOptions.AsSignedLong(TShapeOption.shadowOffsetY, 20 * 1270);
 
 			if (SizeOfToken == 2)
 			{
-				if (arrowType == MsfDirectory.Postfix || arrowType == MsfDirectory.Scavenger) 
+				if (arrowType == TBaseObjectRenderer.Postfix || arrowType == TBaseObjectRenderer.Scavenger) 
 				{
 					dx = (int)FillColor.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetX, -dx);
 					dy = (int)FillColor.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetY, -dy);
@@ -314,7 +314,7 @@ namespace FlexCel.Render
 
 			switch (arrowType)
 			{
-				case MsfDirectory.AddedReturns:
+				case TBaseObjectRenderer.AddedReturns:
 				{
 					double scalex = FillColor.ShapeOptions.As1616(TShapeOption.shadowScaleXToX, 1);
 					double scaley = FillColor.ShapeOptions.As1616(TShapeOption.shadowScaleYToY, 1);
@@ -1122,9 +1122,9 @@ namespace FlexCel.Render
 			{
 				int c = 1;
 
-				MsfDirectory arrowType = MsfDirectory.ScriptHost;
-				if (Secondaries.ShapeOptions != null) arrowType = (MsfDirectory)Secondaries.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
-				if (arrowType == MsfDirectory.Postfix || arrowType == MsfDirectory.Scavenger) c = 2;
+				TBaseObjectRenderer arrowType = TBaseObjectRenderer.ScriptHost;
+				if (Secondaries.ShapeOptions != null) arrowType = (TBaseObjectRenderer)Secondaries.ShapeOptions.AsLong(TShapeOption.shadowType, 0);
+				if (arrowType == TBaseObjectRenderer.Postfix || arrowType == TBaseObjectRenderer.Scavenger) c = 2;
 
 				for (int i = 1; i <= c; i++)
 				{

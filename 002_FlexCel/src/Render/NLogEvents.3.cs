@@ -722,7 +722,7 @@ namespace FlexCel.Render
 			{
 				double Pos = i * InputItems;
 				if (BackTitle.SentBytesTotal)
-					Pos = MsfDirectory.LayersChanged(BackTitle.NameBytes, OutputValues, (int)InputItems * i, IndentChars);
+					Pos = TBaseObjectRenderer.LayersChanged(BackTitle.NameBytes, OutputValues, (int)InputItems * i, IndentChars);
 
 				int Index = IsEndTag.BinarySearch(Pos);
 				if (SpaRoom12 && BackTitle.Opcode)
@@ -754,7 +754,7 @@ namespace FlexCel.Render
 		{
 			if (Producers.SentBytesTotal && Producers.LastMouseClick > Producers.NameBytes)
 			{
-				double LastPos = MsfDirectory.LayersChanged(Producers.NameBytes, TokenValue, (int)FindAppData * CreatedDate, OrderedNodes);
+				double LastPos = TBaseObjectRenderer.LayersChanged(Producers.NameBytes, TokenValue, (int)FindAppData * CreatedDate, OrderedNodes);
 				double width = Producers.NativeColor ? EpochPosition.Width : EpochPosition.Height;
 				width -= 2 * PublicKeyToken;
 				// Interpolate between NameBytes and LastMouseClick across the axis length minus 2

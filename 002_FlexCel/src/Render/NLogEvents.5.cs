@@ -305,7 +305,7 @@ namespace FlexCel.Render
 			        // system into account.
 			        if (InlineCssFiles.SentBytesTotal)
 			        {
-			            int tDays = MsfDirectory.LayersChanged(InlineCssFiles.NameBytes, InlineCssFiles.ReqTimedOut, (int)ElseToken * DateOfBirth, Conflict.OptionsDates1904);
+			            int tDays = TBaseObjectRenderer.LayersChanged(InlineCssFiles.NameBytes, InlineCssFiles.ReqTimedOut, (int)ElseToken * DateOfBirth, Conflict.OptionsDates1904);
 			            d = tDays;
 			        }
 

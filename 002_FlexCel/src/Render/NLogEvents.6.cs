@@ -359,7 +359,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					MsfDirectory ed = new MsfDirectory(Conflict);
+					TBaseObjectRenderer ed = new TBaseObjectRenderer(Conflict);
 					TestCStringId(categoryAxes[i], series, options, i, ed);
 
 					if (categoryAxes[i].SentBytesTotal)
@@ -472,7 +472,7 @@ namespace FlexCel.Render
             axisInfos[axisIndex].PlaceHolder1 = true;
 		}
 
-		private static void TestCStringId(UserCast axisInfo, ChartSeries[] series, TChartOptions[] options, int axisIndex, MsfDirectory dateHelper)
+		private static void TestCStringId(UserCast axisInfo, ChartSeries[] series, TChartOptions[] options, int axisIndex, TBaseObjectRenderer dateHelper)
 		{
 			bool first = true;
 			bool second = true;

@@ -317,7 +317,7 @@ namespace FlexCel.Render
 					double Scale = LayoutCode / (SelectedItem.LastMouseClick - SelectedItem.NameBytes);
 					// Scale per category is adjusted by the base-unit factor so the step is
 					// measured in major units.
-					Scale *= MsfDirectory.SearchWraps(SelectedItem.ReqTimedOut);
+					Scale *= TBaseObjectRenderer.SearchWraps(SelectedItem.ReqTimedOut);
 
 					while (Scale > 0 && Scale * SelectedItem.BorderFrame < LastMaximum)
 					{
@@ -326,7 +326,7 @@ namespace FlexCel.Render
 				}
 			}
 
-			SelectedItem.MacroRecorder = MsfDirectory.LayersChanged(SelectedItem.NameBytes, SelectedItem.DrainSessions, (int)SelectedItem.MacroRecorder - 1, Conflict.OptionsDates1904);
+			SelectedItem.MacroRecorder = TBaseObjectRenderer.LayersChanged(SelectedItem.NameBytes, SelectedItem.DrainSessions, (int)SelectedItem.MacroRecorder - 1, Conflict.OptionsDates1904);
 
 			OnStateChanged(SelectedItem);
 
@@ -339,7 +339,7 @@ namespace FlexCel.Render
 			int MaxWidth = NamedRegister1(SelectedItem);
 
 			double AxisLength = SelectedItem.NativeColor ? MetricsLevel.Width : MetricsLevel.Height;
-			double MinorUnitLabels = MaxWidth * MsfDirectory.SearchWraps(SelectedItem.DrainSessions);
+			double MinorUnitLabels = MaxWidth * TBaseObjectRenderer.SearchWraps(SelectedItem.DrainSessions);
 			// The extra minor-unit labels widen the denominator so the edge bars have room.
 			// Example: range 10, one unit of 1, length 220 gives 20 per unit and an offset of 10.
 			double UnitWidth = AxisLength / (SelectedItem.LastMouseClick - SelectedItem.NameBytes + MinorUnitLabels);

@@ -235,13 +235,13 @@ namespace FlexCel.Render
             if (series == null || series.DataValues == null)
                 return;
 
-            MsfDirectory d = null;
+            TBaseObjectRenderer d = null;
             if (userHeaders.SentBytesTotal)
             {
                 if (fill == null)
                     fill = series.CategoriesValues;
 
-                d = new MsfDirectory(Conflict);
+                d = new TBaseObjectRenderer(Conflict);
                 if (fill == null || (!d.GetFloatValue(series, userHeaders.DrainSessions, fill) && userHeaders.MethodCalls))
                 {
                     userHeaders.SentBytesTotal = false;
@@ -606,11 +606,11 @@ namespace FlexCel.Render
             }
         }
 
-        private static double ValidateUser(double left, UserCast userHeaders, MsfDirectory d, double width, int ME, ref double xSquash, double xx)
+        private static double ValidateUser(double left, UserCast userHeaders, TBaseObjectRenderer d, double width, int ME, ref double xSquash, double xx)
         {
             // A date axis is laid out in units of the smallest base step. The half-step offset
             // centers each point, and xSquash is set to one step width for later sizing.
-            double s = ME * MsfDirectory.SearchWraps(userHeaders.DrainSessions);
+            double s = ME * TBaseObjectRenderer.SearchWraps(userHeaders.DrainSessions);
             double barGap = width / (d.CustomKeys + s);
             xSquash= barGap * s;
             return left + (xx - d.OAuthPanel + s / 2) * barGap;
@@ -716,7 +716,7 @@ namespace FlexCel.Render
         }
 
         private void IsInvocable(ChartSeries series, TraceModule g, TChartOptions parentGroup, UserCast userHeaders, UserCast csto1, bool get3DOptions, TUIPen fPen, TPointF[] p, bool[] nan, 
-            bool changedColors, MsfDirectory d)
+            bool changedColors, TBaseObjectRenderer d)
         {
             ChartSeriesOptions mask = GetDefinition(parentGroup.SeriesOptions, series.Options, series.SeriesNumber);
 

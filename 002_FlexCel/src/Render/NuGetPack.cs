@@ -9,7 +9,7 @@ using Brushes = FlexCel.Wpf.Brushes;
 
 namespace FlexCel.Render
 {
-	internal partial class NuGetPack:MsfDirectory
+	internal partial class NuGetPack:TBaseObjectRenderer
 	{
 		#region Constructor
 		/// <summary>

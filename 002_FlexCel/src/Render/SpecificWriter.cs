@@ -825,7 +825,7 @@ namespace FlexCel.Render
             else if (ifill == null)
                 return TUISolidBrush.Create(Colors.Black);
 
-            return MsfDirectory.LineNumberTest(OutputLock, QueryParam, SignRequest, fill, PublicKeyRead, null);
+            return TBaseObjectRenderer.LineNumberTest(OutputLock, QueryParam, SignRequest, fill, PublicKeyRead, null);
         }
 
         private TUIFont GetEntryFont(TUIFont ifont, TLegendEntryOptions entryDef)

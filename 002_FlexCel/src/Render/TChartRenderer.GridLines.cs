@@ -306,7 +306,7 @@ namespace FlexCel.Render
 		{
 			// Only an opaque background gets a brush; returning null means no fill is painted.
 			if (rootLogger.FIsAggregated == null || rootLogger.FIsAggregated.BackgroundMode != FlexCel.Core.TBackgroundMode.Opaque) return null;
-			if (rootLogger.FIsAggregated != null && rootLogger.FIsAggregated.LabelFill != null) return MsfDirectory.LineNumberTest(renderer, Awaiters, SecondPage, rootLogger.FIsAggregated.LabelFill.GetFill(SecondPage), StatCount, null);
+			if (rootLogger.FIsAggregated != null && rootLogger.FIsAggregated.LabelFill != null) return TBaseObjectRenderer.LineNumberTest(renderer, Awaiters, SecondPage, rootLogger.FIsAggregated.LabelFill.GetFill(SecondPage), StatCount, null);
 			return TestBit(Awaiters, SecondPage, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.ValueField);
 		}
 

@@ -123,7 +123,7 @@ namespace FlexCel.Render
             // types EmitMethods accepts.
             if (markerOptions.Fill != null && markerOptions.Fill.FillStyleType == TFillStyleType.None) brush = null;
             else if (markerOptions.AutomaticFillColors) brush = EmitMethods(markerType) ? AddDefinition(SecondPage, colorIndex + EqualityTests(altColors), altColors, PngOptimizer, extraIndex) : null;
-            else brush = MsfDirectory.LineNumberTest(bounds, Awaiters, SecondPage, markerOptions.Fill, StatCount, GpmodiSize);
+            else brush = TBaseObjectRenderer.LineNumberTest(bounds, Awaiters, SecondPage, markerOptions.Fill, StatCount, GpmodiSize);
         }
 
         private static int EqualityTests(bool altColors)

@@ -30,7 +30,7 @@ namespace FlexCel.Render
         {
         }
 
-    public TChartRenderer(MsfDirectory style)
+    public TChartRenderer(TBaseObjectRenderer style)
         : base(style.Awaiters, style.SecondPage, style.GpmodiSize, style.TypeOf, style.NodeLength, style.ChatManage, style.StatCount, style.BufferWriter, style.RETURN, style.PartialContent, style.Lookup36)
     {
     }
@@ -583,7 +583,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
             }
             else
             {
-                return MsfDirectory.LineNumberTest(rectangle, graphics, xls, defaultFillStyle, transparency100, shape);
+                return TBaseObjectRenderer.LineNumberTest(rectangle, graphics, xls, defaultFillStyle, transparency100, shape);
             }
 
         }
@@ -635,7 +635,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
                 return null;
             }
 
-            if (format.Dashing.HasValue) pen.DashStyle = MsfDirectory.ToScalarArray(format.Dashing.Value);
+            if (format.Dashing.HasValue) pen.DashStyle = TBaseObjectRenderer.ToScalarArray(format.Dashing.Value);
             // For the Route2 line type only the explicit style is checked for cap and join, so
             // values from the default style are not used.
             FlexCel.Core.TLineStyle dash = Route2(unencfolderId) ? styles : format;

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 #nullable disable
 namespace FlexCel.Render;
-internal partial class TShapeRenderer : MsfDirectory
+internal partial class TShapeRenderer : TBaseObjectRenderer
 {
     /// <summary>
     /// Writes seven vertices of a horizontal arrow (pointing right, or left when flip is set) at

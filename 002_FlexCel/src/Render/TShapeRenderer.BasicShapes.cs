@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render;
 
-internal partial class TShapeRenderer : MsfDirectory
+internal partial class TShapeRenderer : TBaseObjectRenderer
 {internal TUIRectangle WithCookie()
  {
   // Adjust values are in 1/21600 units of the shorter side, so corners stay the same size when the

@@ -6,7 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 #nullable disable warnings
 namespace FlexCel.Render
 {
-	internal partial class TShapeRenderer : MsfDirectory
+	internal partial class TShapeRenderer : TBaseObjectRenderer
 	{
         internal TUIRectangle ToSlaveOk()
         {

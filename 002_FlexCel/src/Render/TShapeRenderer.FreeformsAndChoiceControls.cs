@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class TShapeRenderer : MsfDirectory
+	internal partial class TShapeRenderer : TBaseObjectRenderer
 	{
 		/// <summary>
 		/// Handles one segment record: the low 5 bits of thinkTime select the kind and capacity is
@@ -170,7 +170,7 @@ namespace FlexCel.Render
 					NodeLength.Top + NodeLength.Height * (LoadData(point.Y, segmentsRec, 0, GpmodiSize, NodeLength, width, height) - top) / height);
 			}
 			// Runs before drawing, so every path kind below uses the adjusted vertices.
-			MsfDirectory.OnViewCreate(ref verticesArray, NodeLength, GpmodiSize);
+			TBaseObjectRenderer.OnViewCreate(ref verticesArray, NodeLength, GpmodiSize);
 			using (TUIBrush fillBrush = IsConvertible())
 			{
 				using (TUIPen outLine = Unmap2())

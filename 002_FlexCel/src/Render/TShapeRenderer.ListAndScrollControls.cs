@@ -18,7 +18,7 @@ using Brushes = System.Windows.Media.Brushes;
 
 namespace FlexCel.Render
 {
-	internal partial class TShapeRenderer:MsfDirectory
+	internal partial class TShapeRenderer:TBaseObjectRenderer
 	{
 		/// <summary>
 		/// Row and column given for text that belongs to no cell (the text of an object).

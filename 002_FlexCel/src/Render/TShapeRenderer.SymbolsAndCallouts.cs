@@ -5,7 +5,7 @@ using FlexCel.Pdf;
 
 namespace FlexCel.Render
 {
-    internal partial class TShapeRenderer : MsfDirectory
+    internal partial class TShapeRenderer : TBaseObjectRenderer
     {
         #region Shapes
         /// <summary>

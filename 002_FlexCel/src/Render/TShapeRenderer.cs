@@ -7,7 +7,7 @@ namespace FlexCel.Render
 {
     #region TShapeRenderer
 
-    internal partial class TShapeRenderer : MsfDirectory
+    internal partial class TShapeRenderer : TBaseObjectRenderer
     {
         public TShapeRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties gpmodiSize, CV_CFL_FPKG evenAvgExp, TUIRectangle nodeLength, TUIRectangle yOfPing,
             double exp, TClippingStyle clipping, bool convertWMFsToBeziers, bool partialContent, bool clipToPixel)
@@ -455,7 +455,7 @@ namespace FlexCel.Render
             // to follow the apex. SelectCalendar then adjusts it for flips.
             TUIRectangle r = new TUIRectangle(NodeLength.Left + (adjustS - 0.5) * NodeLength.Width / 2 + NodeLength.Width / 3.65,
                 NodeLength.Top + NodeLength.Height / 2, NodeLength.Width * 66.0 / 146, NodeLength.Height / 3);
-            MsfDirectory.SelectCalendar(ref r, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref r, NodeLength, GpmodiSize);
             return r;
         }
 
@@ -463,7 +463,7 @@ namespace FlexCel.Render
         {
             CreateItems(0);
             TUIRectangle r = new TUIRectangle(NodeLength.Left + NodeLength.Width / 8, NodeLength.Top + NodeLength.Height * 0.58, NodeLength.Width * 0.45, NodeLength.Height * 0.325);
-            MsfDirectory.SelectCalendar(ref r, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref r, NodeLength, GpmodiSize);
             return r;
         }
 
@@ -506,14 +506,14 @@ namespace FlexCel.Render
             tp[2] = new TPointF(NodeLength.Left + NodeLength.Width / 2, NodeLength.Bottom);
             tp[3] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height / 2);
 
-            MsfDirectory.OnViewCreate(ref tp, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, GpmodiSize);
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
                 Awaiters.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
             TUIRectangle result = new TUIRectangle(NodeLength.Left + NodeLength.Width / 4, NodeLength.Top + NodeLength.Height / 4, NodeLength.Width / 2, NodeLength.Height / 2);
-            MsfDirectory.SelectCalendar(ref result, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, GpmodiSize);
             return result;
         }
 
@@ -528,7 +528,7 @@ namespace FlexCel.Render
             tp[2] = new TPointF(NodeLength.Right - adjustS, NodeLength.Bottom);
             tp[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
 
-            MsfDirectory.OnViewCreate(ref tp, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, GpmodiSize);
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
@@ -536,7 +536,7 @@ namespace FlexCel.Render
 
             // A slant larger than half the width makes the text area's width negative.
             TUIRectangle result = new TUIRectangle(NodeLength.Left + adjustS, NodeLength.Top, NodeLength.Width - 2 * adjustS, NodeLength.Height);
-            MsfDirectory.SelectCalendar(ref result, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, GpmodiSize);
             return result;
         }
         internal TUIRectangle InsertExamples(long p, bool calendarListFrom)
@@ -549,17 +549,17 @@ namespace FlexCel.Render
             tp[2] = new TPointF(NodeLength.Right - adjustS, NodeLength.Bottom);
             tp[3] = new TPointF(NodeLength.Left + adjustS, NodeLength.Bottom);
 
-            MsfDirectory.OnViewCreate(ref tp, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, GpmodiSize);
             // calendarListFrom applies a further point change from GetPopReceipt after the flip
             // handling.
-            if (calendarListFrom) MsfDirectory.GetPopReceipt(ref tp, NodeLength);
+            if (calendarListFrom) TBaseObjectRenderer.GetPopReceipt(ref tp, NodeLength);
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
                 Awaiters.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
             TUIRectangle result = new TUIRectangle(NodeLength.Left + adjustS, NodeLength.Top, NodeLength.Width - 2 * adjustS, NodeLength.Height);
-            MsfDirectory.SelectCalendar(ref result, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, GpmodiSize);
             return result;
         }
 

@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal class MsfDirectory
+	internal class TBaseObjectRenderer
 	{
         [Borrower]
         public IFlxGraphics Awaiters;
@@ -24,7 +24,7 @@ namespace FlexCel.Render
         public bool PartialContent;
         public bool Lookup36;
 
-        public MsfDirectory(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, TUIRectangle coords, TUIRectangle bounds, double zoom, TClippingStyle clippingStyle, bool value1, bool value2, bool value3)
+        public TBaseObjectRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, TUIRectangle coords, TUIRectangle bounds, double zoom, TClippingStyle clippingStyle, bool value1, bool value2, bool value3)
         {
             Awaiters = g;
             SecondPage = xls;

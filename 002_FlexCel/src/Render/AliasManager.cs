@@ -127,12 +127,12 @@ namespace FlexCel.Render
                                 // Shadow passes follow, drawn without clipping; Yellow picks which
                                 // shadow offset ClearExpired uses.
                                 settings.HostHeader = TimeReporter.AsyncAwait;
-                                CastEnumerable shadowType = CastEnumerable.Request;
-                                if (shp.ShapeOptions != null) shadowType = (CastEnumerable)shp.ShapeOptions.AsLong(TShapeOption.shadowType, (int)CastEnumerable.Request);
+                                THtmlEngine shadowType = THtmlEngine.Request;
+                                if (shp.ShapeOptions != null) shadowType = (THtmlEngine)shp.ShapeOptions.AsLong(TShapeOption.shadowType, (int)THtmlEngine.Request);
                                 // These two shadow types have a second shadow, drawn first with
                                 // index 2 so that the primary shadow (index 1) ends up on top of
                                 // it.
-                                if (shadowType == CastEnumerable.SearchInfo || shadowType == CastEnumerable.UnquotedString)
+                                if (shadowType == THtmlEngine.SearchInfo || shadowType == THtmlEngine.UnquotedString)
                                 {
                                     settings.Yellow = 2;
                                     DrawShape(objects, prevCount, shp, range, bounds, settings, TClippingStyle.None, TUIRectangle.Empty, false, ref lsttClipShadowOnly, printAll, false);
@@ -235,7 +235,7 @@ namespace FlexCel.Render
         /// </summary>
         internal static void ClearExpired(double scale, TShapeProperties shape, ref TUIRectangle rect, int shadowIndex)
         {
-            CastEnumerable shadowT = (CastEnumerable)shape.ShapeOptions.AsLong(TShapeOption.shadowType, (int)CastEnumerable.Request);
+            THtmlEngine shadowT = (THtmlEngine)shape.ShapeOptions.AsLong(TShapeOption.shadowType, (int)THtmlEngine.Request);
             int offSetX = (int)shape.ShapeOptions.AsSignedLong(TShapeOption.shadowOffsetX, 25400);
             int offSetY = (int)shape.ShapeOptions.AsSignedLong(TShapeOption.shadowOffsetY, 25400);
 
@@ -243,7 +243,7 @@ namespace FlexCel.Render
             // one's.
             if (shadowIndex == 2)
             {
-                if (shadowT == CastEnumerable.SearchInfo || shadowT == CastEnumerable.UnquotedString)
+                if (shadowT == THtmlEngine.SearchInfo || shadowT == THtmlEngine.UnquotedString)
                 {
                     offSetX = (int)shape.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetX, -offSetX);
                     offSetY = (int)shape.ShapeOptions.AsSignedLong(TShapeOption.shadowSecondOffsetY, -offSetY);
@@ -253,7 +253,7 @@ namespace FlexCel.Render
             // A scaled shadow also resizes the rectangle; unless its origin is at -0.5, the offset
             // gains the space the resize frees, e.g. a width of 100 scaled by 0.8 moves 20 to the
             // right.
-            if (shadowT == CastEnumerable.ParamPtr)
+            if (shadowT == THtmlEngine.ParamPtr)
             {
                 double shadowScaleXToX = shape.ShapeOptions.As1616(TShapeOption.shadowScaleXToX, 1);
                 double shadowScaleYToY = shape.ShapeOptions.As1616(TShapeOption.shadowScaleYToY, 1);
@@ -1121,12 +1121,12 @@ namespace FlexCel.Render
             if (shape.ShapeOptions != null && shape.ShapeOptions.AsBool(TShapeOption.fshadowObscured, false, 1))
             {
                 int lsttCases = 1;
-                CastEnumerable lsttShadowType = CastEnumerable.Request;
+                THtmlEngine lsttShadowType = THtmlEngine.Request;
                 if (shape.ShapeOptions != null)
                 {
-                    lsttShadowType = (CastEnumerable)shape.ShapeOptions.AsLong(TShapeOption.shadowType, (int)CastEnumerable.Request);
+                    lsttShadowType = (THtmlEngine)shape.ShapeOptions.AsLong(TShapeOption.shadowType, (int)THtmlEngine.Request);
                 }
-                if (lsttShadowType == CastEnumerable.SearchInfo || lsttShadowType == CastEnumerable.UnquotedString) lsttCases = 2;
+                if (lsttShadowType == THtmlEngine.SearchInfo || lsttShadowType == THtmlEngine.UnquotedString) lsttCases = 2;
 
                 for (int i = 0; i < lsttCases; i++)
                 {

@@ -63,7 +63,7 @@ namespace FlexCel.Render
 						break;
 				}
 
-				Model2 convNames = new Model2(IsReturnValue.ModeKindImpl.Value, ReadingOrder);
+				TRenderEngine convNames = new TRenderEngine(IsReturnValue.ModeKindImpl.Value, ReadingOrder);
 				int[] start = new int[] { IsReturnValue.EmptyTemplate };
 				int[] newIndexes = convNames.UpdateJobData(start);
 

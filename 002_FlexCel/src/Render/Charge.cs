@@ -79,21 +79,21 @@ namespace FlexCel.Render
             using TUIPen p = Unmap2();
             // The transform is saved before scaling and reset in the finally block, so the scaling
             // never outlives this call, even on an early return.
-            Awaiters.SaveTransform();
+            Canvas.SaveTransform();
             try
             {
-                double linespacing = Awaiters.FontLinespacing(f);
+                double linespacing = Canvas.FontLinespacing(f);
 
                 TUISize[] txtSizes = new TUISize[textLinesCount];
 
-                txtSizes[0] = Awaiters.MeasureStringEmptyHasHeight(new TTextAndUnicodeInfo(textLines[0], TFlxReadingOrder.Context), f, null);
+                txtSizes[0] = Canvas.MeasureStringEmptyHasHeight(new TTextAndUnicodeInfo(textLines[0], TFlxReadingOrder.Context), f, null);
                 // Only the first line's height loses one linespacing. The drawing loop starts
                 // textY at linespacing, so the first baseline still lands below the top.
                 txtSizes[0].Height -= linespacing;
                 TUISize txtSize = txtSizes[0];
                 for (int i = 1; i < textLinesCount; i++)
                 {
-                    txtSizes[i] = Awaiters.MeasureStringEmptyHasHeight(new TTextAndUnicodeInfo(textLines[i], TFlxReadingOrder.Context), f, null);
+                    txtSizes[i] = Canvas.MeasureStringEmptyHasHeight(new TTextAndUnicodeInfo(textLines[i], TFlxReadingOrder.Context), f, null);
                     if (txtSizes[i].Width > txtSize.Width) txtSize.Width = txtSizes[i].Width;
                     txtSize.Height += txtSizes[i].Height;
                 }
@@ -109,9 +109,9 @@ namespace FlexCel.Render
                 // This stretches the text independently on each axis so the widest line and the
                 // total height fill the box. For example, a box 200 wide with text 100 wide gives
                 // factX = 2.
-                Awaiters.Scale(factX, factY);
+                Canvas.Scale(factX, factY);
 
-                using TUIBrush br = BuildWebHost(Awaiters, SecondPage, new TUIRectangle(NodeLength.Left / factX, NodeLength.Top / factY, txtSize.Width, txtSize.Height), 
+                using TUIBrush br = BuildWebHost(Canvas, SecondPage, new TUIRectangle(NodeLength.Left / factX, NodeLength.Top / factY, txtSize.Width, txtSize.Height), 
                     GpmodiSize, TypeOf, StatCount, false, FlexCel.Core.CodeReader.InputVariables);
 
                 // The y position grows by each line's height before that line is drawn, so it
@@ -125,13 +125,13 @@ namespace FlexCel.Render
                     // Positions are divided by the scale factors because drawing happens after
                     // Scale. Without this, the offsets would be scaled twice.
                     double textX = NodeLength.Left / factX + horAdj;
-                    Awaiters.DrawString(new TTextAndUnicodeInfo(textLines[i], TFlxReadingOrder.Context),
+                    Canvas.DrawString(new TTextAndUnicodeInfo(textLines[i], TFlxReadingOrder.Context),
                         f, dec, p, br, ref textX, NodeLength.Top / factY + textY, false, txtSizes[i].Width, null);
                 }
             }
             finally
             {
-                Awaiters.ResetTransform();
+                Canvas.ResetTransform();
             }
         }
 

@@ -9,7 +9,7 @@ namespace FlexCel.Render
 	internal class TBaseObjectRenderer
 	{
         [Borrower]
-        public IFlxGraphics Awaiters;
+        public IFlxGraphics Canvas;
         [Borrower]
         public ExcelFile SecondPage;
         [Borrower]
@@ -26,7 +26,7 @@ namespace FlexCel.Render
 
         public TBaseObjectRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, TUIRectangle coords, TUIRectangle bounds, double zoom, TClippingStyle clippingStyle, bool value1, bool value2, bool value3)
         {
-            Awaiters = g;
+            Canvas = g;
             SecondPage = xls;
             GpmodiSize = shapeProperties;
             TypeOf = typ;
@@ -755,7 +755,7 @@ namespace FlexCel.Render
 
         internal TUIBrush SaveAsync(bool shadow, FlexCel.Core.CodeReader shadowType)
         {
-            return BuildWebHost(Awaiters, SecondPage, NodeLength, GpmodiSize, TypeOf, StatCount, shadow, shadowType);
+            return BuildWebHost(Canvas, SecondPage, NodeLength, GpmodiSize, TypeOf, StatCount, shadow, shadowType);
         }
 
         /// <summary>

@@ -336,7 +336,7 @@ namespace FlexCel.Render
 
 					// Text height above the baseline, without line spacing and descent, so the box
 					// starts at the glyph top.
-					var cosinesHeight = compound.Height - Awaiters.FontLinespacing(providedOutput) - Awaiters.FontDescent(providedOutput);
+					var cosinesHeight = compound.Height - Canvas.FontLinespacing(providedOutput) - Canvas.FontDescent(providedOutput);
 					var yReal = identity + cosinesHeight;
 
 					double dybj;

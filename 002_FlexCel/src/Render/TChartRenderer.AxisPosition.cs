@@ -352,7 +352,7 @@ namespace FlexCel.Render
 
             foreach (var line in lines)
             {
-                TUISize size1 = Awaiters.MeasureString(new TTextAndUnicodeInfo((TRichString)line.Trim(), TFlxReadingOrder.Context), font, (TUIInfo)null);
+                TUISize size1 = Canvas.MeasureString(new TTextAndUnicodeInfo((TRichString)line.Trim(), TFlxReadingOrder.Context), font, (TUIInfo)null);
                 if (size1.Width > result.Width) result = size1;
             }
             return result;

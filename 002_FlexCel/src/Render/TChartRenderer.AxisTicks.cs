@@ -25,7 +25,7 @@ namespace FlexCel.Render
 					double axisLength = axis.Vbpoff ? plotArea.Width: plotArea.Height;
 					TUIFont labelFont = model.OpenIfClosed(axis.Graph1.Font, StatCount);
 
-					double maxTickHeight = Awaiters.MeasureString(TTextAndUnicodeInfo.M, labelFont).Height * 1.1;
+					double maxTickHeight = Canvas.MeasureString(TTextAndUnicodeInfo.M, labelFont).Height * 1.1;
 					maxTickHeight *= InitializeApp(axis);
 
 					double tickSpacing = axisLength / (axis.CountLocals - axis.ObjectCreation) * UnaryPixelOps.GetTuple(axis.Transparency);

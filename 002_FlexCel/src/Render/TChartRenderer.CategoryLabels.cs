@@ -95,7 +95,7 @@ namespace FlexCel.Render
             // Spacing between levels is the line height left over after subtracting the font's
             // linespacing and descent; it can be zero or negative if charSize is smaller than
             // those.
-            double gap = charSize.Height - Awaiters.FontLinespacing(font) - Awaiters.FontDescent(font);
+            double gap = charSize.Height - Canvas.FontLinespacing(font) - Canvas.FontDescent(font);
             // Levels are processed from the last label column, excluding the final column, back to
             // column 0, so the innermost level keeps offset 0 and each outer level is pushed past
             // all previous ones.
@@ -186,14 +186,14 @@ namespace FlexCel.Render
                         double rotation = horizontal ? 0 : 90;
                         FlexCel.Core.THFlxAlignment hAlign = horizontal ? FlexCel.Core.THFlxAlignment.center : FlexCel.Core.THFlxAlignment.left;
                         FlexCel.Core.TVFlxAlignment vAlign = horizontal ? FlexCel.Core.TVFlxAlignment.top : FlexCel.Core.TVFlxAlignment.center;
-                        Awaiters.SaveState();
+                        Canvas.SaveState();
                         try
                         {
                             SuperKlass.OnExposeEvent(SecondPage, canvas.RowSize, model, StatCount, RETURN, cell.QueryOridinal, clipArea, cellRect, cell.QueryOridinal, 0, hAlign, vAlign, rotation, cell.UIntLogTable, new LinkElement(FlexCel.Core.TFlxFontStyles.None), cell.AadInstance, cell.NoBuffering, font, decoration, cell.MemoizedStats, cell.ColumnEndTime, cell.UnquotedString, 1);
                         }
                         finally
                         {
-                            Awaiters.RestoreState();
+                            Canvas.RestoreState();
                         }
 
                     }

@@ -14,8 +14,8 @@ namespace FlexCel.Render
 		/// </summary>
 		internal void GetXmlContents(ExcelChart chart, InputModel graph)
 		{
-			Awaiters.SetClipReplace(ChatManage);
-			Awaiters.SaveState();
+			Canvas.SetClipReplace(ChatManage);
+			Canvas.SaveState();
 			try
 			{
 				PngOptimizer = chart.Style;
@@ -133,7 +133,7 @@ namespace FlexCel.Render
 
 				bool IsBarChart = ReadNextNoSeek(Local_ChartOptions, Local_SeriesValues);
 				StdErrWriter = new WorkerRole(Local_ChartOptions, Local_SeriesValues);
-				SpecificWriter DisallowDouble = new SpecificWriter(this, SecondPage, Awaiters, chart, ClientRect, BoundsRect, 
+				SpecificWriter DisallowDouble = new SpecificWriter(this, SecondPage, Canvas, chart, ClientRect, BoundsRect, 
 					Local_SeriesValues, Local_BubbleSeries, graph, StatCount, Local_ChartOptions, IsBarChart, LayoutXCells, RETURN, StdErrWriter);
 
 				bool Is3D = Unpack(Local_ChartOptions);
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 				if (PlotRect.Width <= 1 || PlotRect.Height <= 1) return;
 
 
-				StepDefinition StepDef = new StepDefinition(Awaiters, PlotRect, NodeLength, BoundsRect, StatCount);
+				StepDefinition StepDef = new StepDefinition(Canvas, PlotRect, NodeLength, BoundsRect, StatCount);
 				TChartPlotArea ChartPlotArea = chart.PlotArea;
 				bool NoCoordinates = false;
 				if (Local_ChartOptions.Length > 0 && !chart.IsXlsxChart) NoCoordinates = SetCurrent(Local_ChartOptions[0].ChartType);            
@@ -229,10 +229,10 @@ namespace FlexCel.Render
 
 				// The series are clipped to the plot rect. The nested save/restore puts back the
 				// outer clip to the bounds before the axes and titles are drawn.
-				Awaiters.SaveState();
+				Canvas.SaveState();
 				try
 				{
-					Awaiters.SetClipReplace(CreateDelegate(PlotRect));
+					Canvas.SetClipReplace(CreateDelegate(PlotRect));
 					BeginAsync(StepDef, graph, chart, Local_ChartOptions, 
 						PlotRect, Local_SeriesValues, Local_BubbleSeries, PreProcDestroy, lat, lon, SqlAccessMode, _AffinityComputer, 
 						ClientRect, ChartPlotArea, ref AutoGroup,
@@ -240,7 +240,7 @@ namespace FlexCel.Render
 				}
 				finally
 				{
-					Awaiters.RestoreState();
+					Canvas.RestoreState();
 				}
 				
 				// AutoGroup is set while drawing the series, and its negation is passed on here.
@@ -251,7 +251,7 @@ namespace FlexCel.Render
 				
 
 
-				GeoNearOptions PositionUser = new GeoNearOptions(this, SecondPage, Awaiters, chart, ClientRect, BoundsRect, ClientRect, graph, 
+				GeoNearOptions PositionUser = new GeoNearOptions(this, SecondPage, Canvas, chart, ClientRect, BoundsRect, ClientRect, graph, 
 					StatCount, Local_ChartOptions, Local_SeriesValues, IndexzeroBased, StepDef, LayoutXCells, RETURN, IsExpandedForm, BackoffRetry, DisallowDouble);
 
                 PositionUser.AddEntry(Local_Title, _AffinityComputer, PostOptimize);
@@ -281,7 +281,7 @@ namespace FlexCel.Render
 			}
 			finally
 			{
-				Awaiters.RestoreState();
+				Canvas.RestoreState();
 			}
 		}
 

@@ -306,8 +306,8 @@ namespace FlexCel.Render
 		{
 			// Only an opaque background gets a brush; returning null means no fill is painted.
 			if (rootLogger.FIsAggregated == null || rootLogger.FIsAggregated.BackgroundMode != FlexCel.Core.TBackgroundMode.Opaque) return null;
-			if (rootLogger.FIsAggregated != null && rootLogger.FIsAggregated.LabelFill != null) return TBaseObjectRenderer.LineNumberTest(renderer, Awaiters, SecondPage, rootLogger.FIsAggregated.LabelFill.GetFill(SecondPage), StatCount, null);
-			return TestBit(Awaiters, SecondPage, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.ValueField);
+			if (rootLogger.FIsAggregated != null && rootLogger.FIsAggregated.LabelFill != null) return TBaseObjectRenderer.LineNumberTest(renderer, Canvas, SecondPage, rootLogger.FIsAggregated.LabelFill.GetFill(SecondPage), StatCount, null);
+			return TestBit(Canvas, SecondPage, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.ValueField);
 		}
 
 		void ConstructUsing(StepDefinition jj, FlexCel.Core.TUIRectangle duplicateCheck, FlexCel.Core.TUIRectangle available, FlexCel.Core.InputModel charData, MapObserver[] otherRanges, MapObserver[] axis, FlexCel.Core.TChartPlotArea tag, bool fmt, bool minValue)

@@ -50,7 +50,7 @@ namespace FlexCel.Render
             {
                 if (maxTop[i].Oauth2Version)
                 {
-                    var cs = new FakeView(Awaiters);
+                    var cs = new FakeView(Canvas);
                     var step = new StepDefinition(cs, autoh, NodeLength, length, StatCount);
                     var b = inCornerRct;
 
@@ -243,7 +243,7 @@ namespace FlexCel.Render
 
 		private TUIRectangle CompareField(TUIRectangle chart, TDataLabel serializedD2s, GeoNearOptions options, string title, TFlxChartFont font, TUIRectangle availableLen)
 		{
-			var view = new FakeView(Awaiters);
+			var view = new FakeView(Canvas);
 			var rect = GetKeyMapping(serializedD2s, chart);
 
 			var step = new StepDefinition(view, rect, NodeLength, availableLen, StatCount);
@@ -344,18 +344,18 @@ namespace FlexCel.Render
 			// Without a background nothing is painted, but the clip below is still applied.
 			if (excelChart.Background != null)
 			{
-				using (TUIBrush background = TestBit(Awaiters, SecondPage, NodeLength, excelChart.Background, Colors.White, OwinHttpWriter.PERCENT))
+				using (TUIBrush background = TestBit(Canvas, SecondPage, NodeLength, excelChart.Background, Colors.White, OwinHttpWriter.PERCENT))
 				{
 					using (TUIPen backLine = TestUndefined(excelChart.Background, Colors.Black, OwinHttpWriter.PERCENT))
 					{
 						if (excelChart.Background.RoundedCorners)
 						{
-							TShapeRenderer.LongFromYaml(Awaiters, NodeLength, TClippingStyle.None, 0.1, background, backLine);
+							TShapeRenderer.LongFromYaml(Canvas, NodeLength, TClippingStyle.None, 0.1, background, backLine);
 						}
 						else
 						{
-							Awaiters.FillRectangle(background, NodeLength);
-							Awaiters.DrawRectangle(backLine, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+							Canvas.FillRectangle(background, NodeLength);
+							Canvas.DrawRectangle(backLine, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
 						}
 					}
 				}
@@ -363,7 +363,7 @@ namespace FlexCel.Render
 
 			// Later drawing is clipped to the chart rectangle; this runs after the border is
 			// painted so the border itself is not clipped.
-			Awaiters.SetClipReplace(CreateDelegate(NodeLength));
+			Canvas.SetClipReplace(CreateDelegate(NodeLength));
 		}
 
 		#endregion

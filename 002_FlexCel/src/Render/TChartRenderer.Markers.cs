@@ -123,7 +123,7 @@ namespace FlexCel.Render
             // types EmitMethods accepts.
             if (markerOptions.Fill != null && markerOptions.Fill.FillStyleType == TFillStyleType.None) brush = null;
             else if (markerOptions.AutomaticFillColors) brush = EmitMethods(markerType) ? AddDefinition(SecondPage, colorIndex + EqualityTests(altColors), altColors, PngOptimizer, extraIndex) : null;
-            else brush = TBaseObjectRenderer.LineNumberTest(bounds, Awaiters, SecondPage, markerOptions.Fill, StatCount, GpmodiSize);
+            else brush = TBaseObjectRenderer.LineNumberTest(bounds, Canvas, SecondPage, markerOptions.Fill, StatCount, GpmodiSize);
         }
 
         private static int EqualityTests(bool altColors)
@@ -307,7 +307,7 @@ namespace FlexCel.Render
             TUIRectangle bubbleRect = JobResumed(markerSize, center);
             bool negative = scatterOptions.ShowNegativeBubbles && value < 0; // when negatives are shown we prefer the negative color.
       
-            brush = IgnoreGate(Awaiters, SecondPage, bubbleRect, chartOptions, chartOptions.SeriesOptions, pointFormat.ShortInlineI, pointFormat.LastMouseXY, pointFormat.TestPass, PngOptimizer, pointFormat.HashSize, negative);
+            brush = IgnoreGate(Canvas, SecondPage, bubbleRect, chartOptions, chartOptions.SeriesOptions, pointFormat.ShortInlineI, pointFormat.LastMouseXY, pointFormat.TestPass, PngOptimizer, pointFormat.HashSize, negative);
             pen = TestFalseFalse(chartOptions, chartOptions.SeriesOptions, pointFormat.ShortInlineI, pointFormat.LastMouseXY, pointFormat.TestPass, true, pointFormat.HashSize);
             // A negative bubble with no outline, whose brush passes TransferToCall, gets a thin
             // black pen so it stays visible.

@@ -121,15 +121,15 @@ namespace FlexCel.Render
 			insertObjectReleased = true;
 			// The previous clip is restored in finally, so an exception while drawing the plot
 			// area cannot leave the clip narrowed to the plot rectangle.
-			TUIRectangle oldClip = Awaiters.ClipBounds;
-			Awaiters.SetClipReplace(CreateDelegate(plotArea));
+			TUIRectangle oldClip = Canvas.ClipBounds;
+			Canvas.SetClipReplace(CreateDelegate(plotArea));
 			try
 			{
 				ConstructUsing(g, plotArea, pAp, imp, psOptions, rsOptions, plotAreaInfo, false, true);
 			}
 			finally
 			{
-				Awaiters.SetClipReplace(oldClip);
+				Canvas.SetClipReplace(oldClip);
 			}
 		}
 
@@ -446,7 +446,7 @@ namespace FlexCel.Render
 					psOptions[i].CountLocals = psOptions[i].ObjectCreation * 2;
 					added = true;
 				}
-				TestDateUTC(Awaiters, cellArea, imp, StatCount, psOptions[i], added);
+				TestDateUTC(Canvas, cellArea, imp, StatCount, psOptions[i], added);
 
 				ReadSemantics(psOptions, i);
 			}

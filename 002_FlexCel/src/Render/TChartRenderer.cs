@@ -31,7 +31,7 @@ namespace FlexCel.Render
         }
 
     public TChartRenderer(TBaseObjectRenderer style)
-        : base(style.Awaiters, style.SecondPage, style.GpmodiSize, style.TypeOf, style.NodeLength, style.ChatManage, style.StatCount, style.BufferWriter, style.RETURN, style.PartialContent, style.Lookup36)
+        : base(style.Canvas, style.SecondPage, style.GpmodiSize, style.TypeOf, style.NodeLength, style.ChatManage, style.StatCount, style.BufferWriter, style.RETURN, style.PartialContent, style.Lookup36)
     {
     }
 

@@ -58,7 +58,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double emInflate = 0;
         double xTextInflate = NodeLength.Height - adjust2;
@@ -120,7 +120,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double emInflate = 0;
         if (NodeLength.Height > 0) emInflate = y * yOfs / (NodeLength.Height / 2);
@@ -154,7 +154,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double emInflate = 0;
         if (NodeLength.Width > 0) emInflate = x * xOfs / (NodeLength.Width / 2);
@@ -205,7 +205,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double emInflate = 0;
         // The factor (adjX1 - adjX1) is always zero, so emInflate is always 0 here.
@@ -243,7 +243,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double emInflate = 0;
         if (NodeLength.Height > 0) emInflate = adjust2 * y / (NodeLength.Height / 2);
@@ -283,12 +283,12 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
         {
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
-            Awaiters.FillRectangle(b, r1);
-            Awaiters.DrawRectangle(p, r1.Left, r1.Top, r1.Width, r1.Height);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.FillRectangle(b, r1);
+            Canvas.DrawRectangle(p, r1.Left, r1.Top, r1.Width, r1.Height);
 
-            Awaiters.FillRectangle(b, r2);
-            Awaiters.DrawRectangle(p, r2.Left, r2.Top, r2.Width, r2.Height);
+            Canvas.FillRectangle(b, r2);
+            Canvas.DrawRectangle(p, r2.Left, r2.Top, r2.Width, r2.Height);
         }
 
         double emInflate = 0;
@@ -321,7 +321,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double adjInflate = NodeLength.Width - x;
         TUIRectangle r = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width - adjInflate / 2, NodeLength.Height);
@@ -348,7 +348,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double adjInflate = NodeLength.Width - adjust;
         TUIRectangle r = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width - adjInflate / 2, NodeLength.Height);
@@ -385,7 +385,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         // Text inset grows with the handle; adjust 0 gives 1/6 of each side, adjust 0.25 gives
         // 1/3.
@@ -416,7 +416,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         // Text box matches the star's inner pentagon: 4/13 in from each side, from 3/8 of the
         // height down for 0.4 of it.
@@ -467,7 +467,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         // Text box spans the inner vertices 23, 1, 7 and 19, read after OnViewCreate so the flips
         // are included.

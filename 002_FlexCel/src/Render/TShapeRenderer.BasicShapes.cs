@@ -21,7 +21,7 @@ points[6] = new TPointF(NodeLength.Left, NodeLength.Bottom - adj);points[7] = ne
 OnViewCreate(ref points, NodeLength, GpmodiSize);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
 // The text area is inset by half the cut, so it overlaps the corner triangles slightly.
 var textRect = new TUIRectangle(NodeLength.Left + adj/2, NodeLength.Top + adj/2, NodeLength.Width - adj, NodeLength.Height - adj);
@@ -43,7 +43,7 @@ points[5] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height/2);
 OnViewCreate(ref points, NodeLength, GpmodiSize);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
 var textRect = new TUIRectangle(NodeLength.Left + adj/2, NodeLength.Top + adj/2, NodeLength.Width - adj, NodeLength.Height - adj);
 SelectCalendar(ref textRect, NodeLength, GpmodiSize);
@@ -61,7 +61,7 @@ points[3] = new TPointF(NodeLength.Left + dx1, NodeLength.Bottom);points[4] = ne
 OnViewCreate(ref points, NodeLength, GpmodiSize);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
 
 // The top of the text area starts two thirds of the way to the side vertices. It keeps clear of
@@ -90,7 +90,7 @@ points[10] = new TPointF(NodeLength.Left, NodeLength.Top + adj);points[11] = new
 OnViewCreate(ref points, NodeLength, GpmodiSize);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
 // The text area is the centre square of the cross, inset by adj on every side.
 var textRect = new TUIRectangle(NodeLength.Left + adj, NodeLength.Top + adj, NodeLength.Width - 2 * adj, NodeLength.Height - 2 * adj);
@@ -119,15 +119,15 @@ BezierUtil.AddCorner(points2, 10, NodeLength.Width / 2, adj / 2, 1);
 OnViewCreate(ref points2, NodeLength, GpmodiSize);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Awaiters.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+  Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
   // With withCookie the lid gets its own brush. Otherwise only its outline is drawn on top of the
   // body.
   if (withCookie)
   {
    using (var cookieBrush = SaveAsync(false, FlexCel.Core.CodeReader.NumRefires))
-    Awaiters.DrawAndFillBeziers(pen, cookieBrush, points2, true, BufferWriter);
+    Canvas.DrawAndFillBeziers(pen, cookieBrush, points2, true, BufferWriter);
   }
-  else if (DateTimeTest(brush != null)) Awaiters.DrawAndFillBeziers(pen, null, points2, true, BufferWriter);
+  else if (DateTimeTest(brush != null)) Canvas.DrawAndFillBeziers(pen, null, points2, true, BufferWriter);
  }
 
 // Text starts below the lid and also leaves half a lid height at the bottom for the curved base.
@@ -205,14 +205,14 @@ TPointF[] rightPoints2 = new TPointF[4];rightPoints2[0] = new TPointF(NodeLength
 rightPoints2[1] = new TPointF(NodeLength.Right, NodeLength.Top);rightPoints2[2] = new TPointF(NodeLength.Right, NodeLength.Bottom - adj);
 rightPoints2[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);
 OnViewCreate(ref rightPoints2, NodeLength, GpmodiSize);using (var brush = IsConvertible()) using (var pen = Unmap2())
- {Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+ {Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
 // Each shaded brush is owned and disposed separately, so a failure drawing one face does not leak
 // its brush.
 TUIBrush topOwner = null;
 try
  {
   var linebrush = GetMonitorInfo(brush, ref topOwner, 1, TypeOf.MemoizePeriod);
-  Awaiters.DrawAndFillPolygon(pen, linebrush, topPoints, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, linebrush, topPoints, BufferWriter);
  }
 finally
  {
@@ -223,7 +223,7 @@ TUIBrush rightOwner = null;
 try
  {
   var linebrush = GetMonitorInfo(brush, ref rightOwner, -1, TypeOf.MemoizePeriod);
-  Awaiters.DrawAndFillPolygon(pen, linebrush, rightPoints2, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, linebrush, rightPoints2, BufferWriter);
  }
 finally
  {
@@ -270,12 +270,12 @@ if (TypeOf.MemoizePeriod == 0)
   leftPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);
   OnViewCreate(ref leftPoints, NodeLength, GpmodiSize);
   using (var brush = IsConvertible()) using (var pen = Unmap2())
-   {Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+   {Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
   TUIBrush topOwner = null;
   try
    {
     var linebrush = GetMonitorInfo(brush, ref topOwner, 1, TypeOf.MemoizePeriod);
-    Awaiters.DrawAndFillPolygon(pen, linebrush, topPoints, BufferWriter);
+    Canvas.DrawAndFillPolygon(pen, linebrush, topPoints, BufferWriter);
    }
   finally
    {
@@ -286,7 +286,7 @@ if (TypeOf.MemoizePeriod == 0)
   try
    {
     var linebrush = GetMonitorInfo(brush, ref rightOwner, -2, TypeOf.MemoizePeriod);
-    Awaiters.DrawAndFillPolygon(pen, linebrush, rightPoints, BufferWriter);
+    Canvas.DrawAndFillPolygon(pen, linebrush, rightPoints, BufferWriter);
    }
   finally
    {
@@ -297,7 +297,7 @@ if (TypeOf.MemoizePeriod == 0)
   try
    {
     var linebrush = SplitLines(brush, ref bottomOwner, -1);
-    Awaiters.DrawAndFillPolygon(pen, linebrush, bottomPoints, BufferWriter);
+    Canvas.DrawAndFillPolygon(pen, linebrush, bottomPoints, BufferWriter);
    }
   finally
    {
@@ -308,7 +308,7 @@ if (TypeOf.MemoizePeriod == 0)
   try
    {
     var linebrush = SplitLines(brush, ref leftOwner, 2);
-    Awaiters.DrawAndFillPolygon(pen, linebrush, leftPoints, BufferWriter);
+    Canvas.DrawAndFillPolygon(pen, linebrush, leftPoints, BufferWriter);
    }
   finally
    {
@@ -324,7 +324,7 @@ extPoints[1] = new TPointF(NodeLength.Right, NodeLength.Top);extPoints[2] = new 
 extPoints[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Awaiters.DrawAndFillPolygon(pen, brush, extPoints, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, extPoints, BufferWriter);
  }
  }
  
@@ -351,13 +351,13 @@ shine[4] = shine[3];shine[5] = new TPointF(NodeLength.Right - adjX, NodeLength.B
 shine[6] = shine[5];OnViewCreate(ref shine, NodeLength, GpmodiSize);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
   if (DateTimeTest(brush != null))
    {TUIBrush linebrushOwner = null;
    try
     {
      var linebrush = SplitLines(brush, ref linebrushOwner, -1);
-     Awaiters.DrawAndFillBeziers(pen, linebrush, shine, true, BufferWriter);
+     Canvas.DrawAndFillBeziers(pen, linebrush, shine, true, BufferWriter);
     }
    finally
     {
@@ -397,17 +397,17 @@ BezierUtil.AddCorner(shine, 4, NodeLength.Width/2 - shineY, Math.Abs(adj), cp2);
 shine[1]   = shine[0];shine[shine.Length - 2] = shine[shine.Length - 1];
 OnViewCreate(ref shine, NodeLength, GpmodiSize);using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Awaiters.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+  Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
   if (DateTimeTest(brush != null))
    {
     // The mouth is stroked only (no brush, open path). The eyes are filled with a darker shade.
-    Awaiters.DrawAndFillBeziers(pen, null, shine, false, BufferWriter);
+    Canvas.DrawAndFillBeziers(pen, null, shine, false, BufferWriter);
     TUIBrush linebrushOwner = null;
     try
     {
      var linebrush = SplitLines(brush, ref linebrushOwner, -1);
-     Awaiters.DrawAndFillBeziers(pen, linebrush, points2, true, BufferWriter);
-     Awaiters.DrawAndFillBeziers(pen, linebrush, points2b, true, BufferWriter);
+     Canvas.DrawAndFillBeziers(pen, linebrush, points2, true, BufferWriter);
+     Canvas.DrawAndFillBeziers(pen, linebrush, points2b, true, BufferWriter);
     }
     finally
     {
@@ -434,8 +434,8 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
   // When building an include clip, the outer oval is added and the hole is subtracted, so the clip
   // is the ring.
   case TClippingStyle.Include: 
-   Awaiters.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
-   Awaiters.DrawAndFillBeziers(pen, brush, points2, true, TClippingStyle.Exclude);
+   Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+   Canvas.DrawAndFillBeziers(pen, brush, points2, true, TClippingStyle.Exclude);
    break;
    
   case TClippingStyle.Exclude:    
@@ -444,17 +444,17 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
   // When drawing, the hole is excluded from the clip before the fill. The state is restored
   // afterwards so the exclusion does not leak into later shapes. Then the hole's outline is
   // stroked unclipped.
-  default:Awaiters.SaveState();
+  default:Canvas.SaveState();
    try
    {
-    Awaiters.DrawAndFillBeziers(pen, brush, points2, true, TClippingStyle.Exclude);
-    Awaiters.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+    Canvas.DrawAndFillBeziers(pen, brush, points2, true, TClippingStyle.Exclude);
+    Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
    }
    finally
    {
-    Awaiters.RestoreState();
+    Canvas.RestoreState();
    }
-   Awaiters.DrawAndFillBeziers(pen, null, points2, true, BufferWriter);
+   Canvas.DrawAndFillBeziers(pen, null, points2, true, BufferWriter);
    break;
  }
  }

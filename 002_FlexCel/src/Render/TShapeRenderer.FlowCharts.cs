@@ -55,7 +55,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
 				}
 			}
 
@@ -92,7 +92,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
 				}
 			}
 
@@ -118,7 +118,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
 				}
 			}
 
@@ -145,7 +145,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
 				}
 			}
 
@@ -165,7 +165,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
 
                     // The cross is drawn only when this condition on the fill and a non-null pen
                     // both hold.
@@ -178,8 +178,8 @@ namespace FlexCel.Render
                         x1 = xRadius - x1;
                         double y1 = yRadius * Math.Sin(Math.PI / 4);
                         y1 = yRadius - y1;
-                        Awaiters.DrawLine(pen, NodeLength.Left + x1, NodeLength.Top + y1, NodeLength.Right - x1, NodeLength.Bottom - y1);
-                        Awaiters.DrawLine(pen, NodeLength.Right - x1, NodeLength.Top + y1, NodeLength.Left + x1, NodeLength.Bottom - y1);
+                        Canvas.DrawLine(pen, NodeLength.Left + x1, NodeLength.Top + y1, NodeLength.Right - x1, NodeLength.Bottom - y1);
+                        Canvas.DrawLine(pen, NodeLength.Right - x1, NodeLength.Top + y1, NodeLength.Left + x1, NodeLength.Bottom - y1);
                     }
 				}
 			}
@@ -197,14 +197,14 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
 
                     if (DateTimeTest(backBrush != null) && pen != null)
                     {
                         // These are the vertical and horizontal diameters, drawn edge to edge
                         // through the centre.
-                        Awaiters.DrawLine(pen, NodeLength.Left + xRadius, NodeLength.Top, NodeLength.Left + xRadius, NodeLength.Bottom);
-                        Awaiters.DrawLine(pen, NodeLength.Left, NodeLength.Top + yRadius, NodeLength.Right, NodeLength.Top + yRadius);
+                        Canvas.DrawLine(pen, NodeLength.Left + xRadius, NodeLength.Top, NodeLength.Left + xRadius, NodeLength.Bottom);
+                        Canvas.DrawLine(pen, NodeLength.Left, NodeLength.Top + yRadius, NodeLength.Right, NodeLength.Top + yRadius);
                     }
 				}
 			}
@@ -225,7 +225,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
 				}
 			}
 
@@ -252,11 +252,11 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
 
                     if (DateTimeTest(backBrush != null) && pen != null)
                     {
-                        Awaiters.DrawLine(pen, NodeLength.Left, NodeLength.Top + yFactor, NodeLength.Right, NodeLength.Top + yFactor);
+                        Canvas.DrawLine(pen, NodeLength.Left, NodeLength.Top + yFactor, NodeLength.Right, NodeLength.Top + yFactor);
                     }
 				}
 			}
@@ -313,7 +313,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
 				}
 			}
 
@@ -348,7 +348,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
 				}
 			}
 
@@ -384,7 +384,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
 				}
 			}
 
@@ -408,7 +408,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Awaiters.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
 				}
 			}
 
@@ -424,7 +424,7 @@ namespace FlexCel.Render
 			{
 				if (backBrush != null)
 				{
-                    Awaiters.FillRectangle(backBrush, NodeLength, BufferWriter);
+                    Canvas.FillRectangle(backBrush, NodeLength, BufferWriter);
                     haveBorder = true;
 				}
 			}
@@ -435,11 +435,11 @@ namespace FlexCel.Render
 				// condition on whether a fill happened holds.
 				if (pen != null && BufferWriter == TClippingStyle.None && DateTimeTest(haveBorder))
 				{
-                    Awaiters.DrawRectangle(pen, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
+                    Canvas.DrawRectangle(pen, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
                     // The side bars are each 5/41 of the width, leaving 31/41 in the middle for
                     // text, since 5 + 31 + 5 = 41.
-                    Awaiters.DrawLine(pen, NodeLength.X + NodeLength.Width * 5 / 41, NodeLength.Top, NodeLength.Left + NodeLength.Width * 5 / 41, NodeLength.Bottom);
-                    Awaiters.DrawLine(pen, NodeLength.Right - NodeLength.Width * 5 / 41, NodeLength.Top, NodeLength.Right - NodeLength.Width * 5 / 41, NodeLength.Bottom);
+                    Canvas.DrawLine(pen, NodeLength.X + NodeLength.Width * 5 / 41, NodeLength.Top, NodeLength.Left + NodeLength.Width * 5 / 41, NodeLength.Bottom);
+                    Canvas.DrawLine(pen, NodeLength.Right - NodeLength.Width * 5 / 41, NodeLength.Top, NodeLength.Right - NodeLength.Width * 5 / 41, NodeLength.Bottom);
                 }
 			}
 
@@ -456,7 +456,7 @@ namespace FlexCel.Render
 			{
 				if (backBrush != null)
 				{
-                    Awaiters.FillRectangle(backBrush, NodeLength, BufferWriter);
+                    Canvas.FillRectangle(backBrush, NodeLength, BufferWriter);
                     haveBorder = true;
 				}
 			}
@@ -465,11 +465,11 @@ namespace FlexCel.Render
 			{
 				if (pen != null && BufferWriter == TClippingStyle.None && DateTimeTest(haveBorder))
 				{
-                    Awaiters.DrawRectangle(pen, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
+                    Canvas.DrawRectangle(pen, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
                     // The dividers are at one fifth of the width and one fifth of the height. The
                     // text takes the remaining lower-right four fifths.
-                    Awaiters.DrawLine(pen, NodeLength.X + NodeLength.Width / 5, NodeLength.Top, NodeLength.Left + NodeLength.Width / 5, NodeLength.Bottom);
-                    Awaiters.DrawLine(pen, NodeLength.Left, NodeLength.Top + NodeLength.Height / 5, NodeLength.Right, NodeLength.Top + NodeLength.Height / 5);
+                    Canvas.DrawLine(pen, NodeLength.X + NodeLength.Width / 5, NodeLength.Top, NodeLength.Left + NodeLength.Width / 5, NodeLength.Bottom);
+                    Canvas.DrawLine(pen, NodeLength.Left, NodeLength.Top + NodeLength.Height / 5, NodeLength.Right, NodeLength.Top + NodeLength.Height / 5);
                 }
 			}
 

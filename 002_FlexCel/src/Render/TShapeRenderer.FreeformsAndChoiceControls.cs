@@ -178,20 +178,20 @@ namespace FlexCel.Render
 					switch (GpmodiSize.ShapeOptions.AsLong(TShapeOption.shapePath, 4))
 					{
 						case 0: //Lines
-							if (BufferWriter == 0) Awaiters.DrawLines(outLine, verticesArray);
-							if (fillBrush != null) Awaiters.DrawAndFillPolygon(null, fillBrush, verticesArray, BufferWriter);
+							if (BufferWriter == 0) Canvas.DrawLines(outLine, verticesArray);
+							if (fillBrush != null) Canvas.DrawAndFillPolygon(null, fillBrush, verticesArray, BufferWriter);
 							break;
 
 						case 1: //LinesClosed
-							Awaiters.DrawAndFillPolygon(outLine, fillBrush, verticesArray, BufferWriter);
+							Canvas.DrawAndFillPolygon(outLine, fillBrush, verticesArray, BufferWriter);
 							break;
 
 						case 2: //Curves
-							Awaiters.DrawAndFillBeziers(outLine, fillBrush, verticesArray, false, BufferWriter);
+							Canvas.DrawAndFillBeziers(outLine, fillBrush, verticesArray, false, BufferWriter);
 							break;
 
 						case 3: //CurvesClosed
-							Awaiters.DrawAndFillBeziers(outLine, fillBrush, verticesArray, true);
+							Canvas.DrawAndFillBeziers(outLine, fillBrush, verticesArray, true);
 							break;
 
 						case 4: //Complex
@@ -205,7 +205,7 @@ namespace FlexCel.Render
 								TUIPen page = output.ThreadPattern ? outLine : null;
 								TUIBrush brush = output.ConfirmCreate ? fillBrush : null;
 								if (output.PQQRTermType == null) return NodeLength;
-								Awaiters.DrawAndFillBeziers(page, brush, output.PQQRTermType, output.Ambdata, BufferWriter);
+								Canvas.DrawAndFillBeziers(page, brush, output.PQQRTermType, output.Ambdata, BufferWriter);
 							}
 							break;
 					}
@@ -416,7 +416,7 @@ namespace FlexCel.Render
 			{
 				using (TUIPen outline = FromOldFormat(Colors.Black, StatCount))
 				{
-					Awaiters.DrawAndFillRectangle(outline, fill, left, top - boxSize, barWidth, barWidth);
+					Canvas.DrawAndFillRectangle(outline, fill, left, top - boxSize, barWidth, barWidth);
 				}
 			}
 
@@ -425,7 +425,7 @@ namespace FlexCel.Render
 			if (ch == TCheckboxState.Checked)
 				using (TUIPen outline = FromOldFormat(Colors.Black, 1.5 * StatCount))
 				{
-					Awaiters.DrawLines(outline, new TPointF[] { new TPointF(left + bigTickWidth, top), new TPointF(left + boxSize, top + tickWidth), new TPointF(left + barWidth - bigTickWidth, top - tickWidth) });
+					Canvas.DrawLines(outline, new TPointF[] { new TPointF(left + bigTickWidth, top), new TPointF(left + boxSize, top + tickWidth), new TPointF(left + barWidth - bigTickWidth, top - tickWidth) });
 				}
 
 			double newRectangleX = (4 * StatCount) + barWidth;
@@ -456,12 +456,12 @@ namespace FlexCel.Render
 			TPointF[] polyLine = AttributeRoute.ReplaceAll(left + boxSize, top, boxSize, boxSize, 0, 0, Math.PI * 2);
 			using (TUIPen outline = FromOldFormat(Colors.Black, StatCount))
 			{
-				Awaiters.DrawAndFillBeziers(outline, Awaiters.BrushesWhite, polyLine, true);
+				Canvas.DrawAndFillBeziers(outline, Canvas.BrushesWhite, polyLine, true);
 				if (isSelected)
 				{
 					double smallSize = boxSize / 2;
 					TPointF[] selectedPolyLine = AttributeRoute.ReplaceAll(left + boxSize, top, smallSize, smallSize, 0, 0, Math.PI * 2);
-					Awaiters.DrawAndFillBeziers(outline, Awaiters.BrushesBlack, selectedPolyLine, true);
+					Canvas.DrawAndFillBeziers(outline, Canvas.BrushesBlack, selectedPolyLine, true);
 				}
 			}
 
@@ -477,7 +477,7 @@ namespace FlexCel.Render
 		{
 			if (GpmodiSize.Text == null || GpmodiSize.Text.Length == 0)
 			{
-				using (TUIPen outline = SerializeEnum(true)) Awaiters.DrawRectangle(outline, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+				using (TUIPen outline = SerializeEnum(true)) Canvas.DrawRectangle(outline, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
 				return NodeLength;
 			}
 
@@ -500,7 +500,7 @@ namespace FlexCel.Render
 			{
 				double margin = 5;
 				TTextAndUnicodeInfo txt = new TTextAndUnicodeInfo((TRichString)GpmodiSize.Text.ToString(), TFlxReadingOrder.Context);
-				TUISize measure = Awaiters.MeasureString(txt, f);
+				TUISize measure = Canvas.MeasureString(txt, f);
 
 				TUIRectangle descriptionRec = new TUIRectangle(
 					NodeLength.Left + (margin * StatCount),
@@ -511,11 +511,11 @@ namespace FlexCel.Render
 				using (TUIPen outline = SerializeEnum(false))
 				{
 					//Write lines bottom, left, right and top, skipping description.
-					Awaiters.DrawLine(outline, NodeLength.Left, NodeLength.Bottom, NodeLength.Right, NodeLength.Bottom);
-					Awaiters.DrawLine(outline, NodeLength.Left, NodeLength.Bottom, NodeLength.Left, NodeLength.Top);
-					Awaiters.DrawLine(outline, NodeLength.Right, NodeLength.Bottom, NodeLength.Right, NodeLength.Top);
-					Awaiters.DrawLine(outline, NodeLength.Left, NodeLength.Top, descriptionRec.Left, NodeLength.Top);
-					Awaiters.DrawLine(outline, descriptionRec.Right, NodeLength.Top, NodeLength.Right, NodeLength.Top);
+					Canvas.DrawLine(outline, NodeLength.Left, NodeLength.Bottom, NodeLength.Right, NodeLength.Bottom);
+					Canvas.DrawLine(outline, NodeLength.Left, NodeLength.Bottom, NodeLength.Left, NodeLength.Top);
+					Canvas.DrawLine(outline, NodeLength.Right, NodeLength.Bottom, NodeLength.Right, NodeLength.Top);
+					Canvas.DrawLine(outline, NodeLength.Left, NodeLength.Top, descriptionRec.Left, NodeLength.Top);
+					Canvas.DrawLine(outline, descriptionRec.Right, NodeLength.Top, NodeLength.Right, NodeLength.Top);
 				}
 
 				return descriptionRec;
@@ -532,9 +532,9 @@ namespace FlexCel.Render
 			TUIRectangle rectangle;
 			using (TUIPen outline = FromOldFormat(Colors.Silver, StatCount))
 			{
-				Awaiters.DrawAndFillRectangle(outline, Awaiters.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+				Canvas.DrawAndFillRectangle(outline, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
 				double simSize = Math.Min(NodeLength.Height, NodeLength.Width);
-				rectangle = ComputeFuture(Awaiters, StatCount, NodeLength, outline, simSize, false, false);
+				rectangle = ComputeFuture(Canvas, StatCount, NodeLength, outline, simSize, false, false);
 			}
 
 			int selection = SecondPage.GetObjectSelection(instance, GpmodiSize.ObjectPath); //That's nonsense, but is like this in Excel.
@@ -556,7 +556,7 @@ namespace FlexCel.Render
 			TRichString str = (TRichString)TFlxNumberFormat.FormatValue(SecondPage.GetCellValue(sheetInd, checkedRow, linkedRange.TopLeft.Col, ref xf), SecondPage.GetFormat(xf).Format, SecondPage);
 			if (str == null) return rectangle;
 
-			CanProcess3(Awaiters, SecondPage, StatCount, ot, RETURN, endX, ref rectangle, str);
+			CanProcess3(Canvas, SecondPage, StatCount, ot, RETURN, endX, ref rectangle, str);
 
 			return rectangle;
 		}

@@ -57,7 +57,7 @@ namespace FlexCel.Render
         {
             using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
             {
-                Awaiters.DrawAndFillRectangle(pen, Awaiters.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+                Canvas.DrawAndFillRectangle(pen, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
             }
 
             int idx = SecondPage.GetObjectSelection(objectIndex, GpmodiSize.ObjectPath);
@@ -80,7 +80,7 @@ namespace FlexCel.Render
                 if (r == last && !Lookup36)
                 {
                     using (TUIBrush SelectedRow = TUISolidBrush.Create(TUIColor.FromArgb(0xAD, 0xD8, 0xE6)))
-                        Awaiters.DrawAndFillRectangle(null, SelectedRow, rc.Left - 5 * StatCount, rc.Top, rc.Width + 10 * StatCount, rc.Height);
+                        Canvas.DrawAndFillRectangle(null, SelectedRow, rc.Left - 5 * StatCount, rc.Top, rc.Width + 10 * StatCount, rc.Height);
                 }
 
                 int formatIndex = -1;
@@ -89,7 +89,7 @@ namespace FlexCel.Render
                 TRichString str = TFlxNumberFormat.FormatValue(SecondPage.GetCellValue(sheet, r, inputRange.TopLeft.Col, ref formatIndex), SecondPage.GetFormat(formatIndex).Format, ref color, SecondPage);
                 if (!String.IsNullOrEmpty((string)str))
                 {
-                    CanProcess3(Awaiters, SecondPage, StatCount, model, RETURN, browser, ref rc, str);
+                    CanProcess3(Canvas, SecondPage, StatCount, model, RETURN, browser, ref rc, str);
                 }
                 rc.Y += size;
             }
@@ -102,9 +102,9 @@ namespace FlexCel.Render
             using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
             {
                 double sideSize = NodeLength.Width;
-                TUIRectangle rc2 = ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, sideSize, NodeLength.Height / 2), pen, sideSize, true, false);
+                TUIRectangle rc2 = ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, sideSize, NodeLength.Height / 2), pen, sideSize, true, false);
 
-                TUIRectangle rc3 = ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top + NodeLength.Height / 2, sideSize, NodeLength.Height / 2), pen, sideSize, false, false);
+                TUIRectangle rc3 = ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top + NodeLength.Height / 2, sideSize, NodeLength.Height / 2), pen, sideSize, false, false);
 
             }
 
@@ -115,7 +115,7 @@ namespace FlexCel.Render
         {
             using (TUIPen pe = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
             {
-                Awaiters.DrawAndFillRectangle(pe, Awaiters.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+                Canvas.DrawAndFillRectangle(pe, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
 
                 TSpinProperties properties = SecondPage.GetObjectSpinProperties(objectIndex, GpmodiSize.ObjectPath);
                 bool horiz = properties.IsHorizontal;
@@ -124,13 +124,13 @@ namespace FlexCel.Render
 
                 if (horiz)
                 {
-                    ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
-                    ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Right - buttonSize, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, false, horiz);
+                    ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
+                    ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Right - buttonSize, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, false, horiz);
                 }
                 else
                 {
-                    ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
-                    ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Bottom - buttonSize, buttonSize, buttonSize), pe, buttonSize, false, horiz);
+                    ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
+                    ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Bottom - buttonSize, buttonSize, buttonSize), pe, buttonSize, false, horiz);
                 }
 
                 double min = properties.Min;
@@ -146,9 +146,9 @@ namespace FlexCel.Render
                     using (TUIBrush br = TUISolidBrush.Create(Lookup36 ? TUIColor.FromArgb(0x00, 0x00, 0x00) : TUIColor.FromArgb(0xF0, 0xFF, 0xFF)))
                     {
                         if (horiz)
-                            Awaiters.DrawAndFillRectangle(pe, br, thrPos - thrSize, NodeLength.Top, 2 * thrSize, NodeLength.Height);
+                            Canvas.DrawAndFillRectangle(pe, br, thrPos - thrSize, NodeLength.Top, 2 * thrSize, NodeLength.Height);
                         else
-                            Awaiters.DrawAndFillRectangle(pe, br, NodeLength.Left, thrPos - thrSize, NodeLength.Width, 2 * thrSize);
+                            Canvas.DrawAndFillRectangle(pe, br, NodeLength.Left, thrPos - thrSize, NodeLength.Width, 2 * thrSize);
                     }
                 }
             }
@@ -196,7 +196,7 @@ namespace FlexCel.Render
         {
             using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0x00, 0x00, 0x00), StatCount))
             {
-                return LongFromYaml(Awaiters, NodeLength, TClippingStyle.None, 0.1, Awaiters.BrushesWhite, pen);
+                return LongFromYaml(Canvas, NodeLength, TClippingStyle.None, 0.1, Canvas.BrushesWhite, pen);
             }
         }
 	}

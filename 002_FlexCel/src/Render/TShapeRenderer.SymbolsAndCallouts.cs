@@ -49,8 +49,8 @@ namespace FlexCel.Render
                 switch (BufferWriter)
                 {
                     case TClippingStyle.Include:
-                        Awaiters.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, BufferWriter);
-                        Awaiters.DrawAndFillBeziers(LinePen, FillBrush, smallOval, true, TClippingStyle.Exclude);
+                        Canvas.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, BufferWriter);
+                        Canvas.DrawAndFillBeziers(LinePen, FillBrush, smallOval, true, TClippingStyle.Exclude);
                         break;
 
                     case TClippingStyle.Exclude:
@@ -62,36 +62,36 @@ namespace FlexCel.Render
                     // inner oval outside the bar, and pass three fills the bar clipped to the
                     // inside of the inner oval.
                     default:
-                        Awaiters.SaveState();
+                        Canvas.SaveState();
                         try
                         {
-                            Awaiters.DrawAndFillBeziers(LinePen, FillBrush, smallOval, true, TClippingStyle.Exclude);
-                            Awaiters.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, BufferWriter);
+                            Canvas.DrawAndFillBeziers(LinePen, FillBrush, smallOval, true, TClippingStyle.Exclude);
+                            Canvas.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, BufferWriter);
                         }
                         finally
                         {
-                            Awaiters.RestoreState();
+                            Canvas.RestoreState();
                         }
-                        Awaiters.SaveState();
+                        Canvas.SaveState();
                         try
                         {
                             // The black brush here only builds the clip region and is not painted.
-                            Awaiters.DrawAndFillPolygon(LinePen, Awaiters.BrushesBlack, poly, TClippingStyle.Exclude);
-                            Awaiters.DrawAndFillBeziers(LinePen, null, smallOval, true, BufferWriter);
+                            Canvas.DrawAndFillPolygon(LinePen, Canvas.BrushesBlack, poly, TClippingStyle.Exclude);
+                            Canvas.DrawAndFillBeziers(LinePen, null, smallOval, true, BufferWriter);
                         }
                         finally
                         {
-                            Awaiters.RestoreState();
+                            Canvas.RestoreState();
                         }
-                        Awaiters.SaveState();
+                        Canvas.SaveState();
                         try
                         {
-                            Awaiters.DrawAndFillBeziers(LinePen, Awaiters.BrushesBlack, smallOval, true, TClippingStyle.Include);
-                            Awaiters.DrawAndFillPolygon(LinePen, FillBrush, poly, BufferWriter);
+                            Canvas.DrawAndFillBeziers(LinePen, Canvas.BrushesBlack, smallOval, true, TClippingStyle.Include);
+                            Canvas.DrawAndFillPolygon(LinePen, FillBrush, poly, BufferWriter);
                         }
                         finally
                         {
-                            Awaiters.RestoreState();
+                            Canvas.RestoreState();
                         }
                         break;
                 }
@@ -141,7 +141,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-               Awaiters.DrawAndFillBeziers(LinePen, FillBrush, thread, true, BufferWriter);
+               Canvas.DrawAndFillBeziers(LinePen, FillBrush, thread, true, BufferWriter);
             }
 
             // The text area is the central half of the width, starting an eighth of the way down.
@@ -178,7 +178,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Awaiters.DrawAndFillPolygon(LinePen, FillBrush, prefers, BufferWriter);
+                Canvas.DrawAndFillPolygon(LinePen, FillBrush, prefers, BufferWriter);
             }
 
             TUIRectangle ret = new TUIRectangle(NodeLength.X + NodeLength.Width*13.0/32, NodeLength.Y + NodeLength.Height/2.96, NodeLength.Width*.245, NodeLength.Height/3.2);
@@ -233,8 +233,8 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Awaiters.DrawAndFillBeziers(LinePen, FillBrush, outerOval, true, BufferWriter);
-                Awaiters.DrawAndFillPolygon(LinePen, FillBrush, innerOval, BufferWriter);
+                Canvas.DrawAndFillBeziers(LinePen, FillBrush, outerOval, true, BufferWriter);
+                Canvas.DrawAndFillPolygon(LinePen, FillBrush, innerOval, BufferWriter);
 
                 {
                     TPointF[] beam = new TPointF[3];
@@ -249,7 +249,7 @@ namespace FlexCel.Render
                     {
                         double angle = Math.PI/4 * i;
                         MaxLinesTest(innerOval, ref beam, NodeLength.Left + NodeLength.Width/2, NodeLength.Top + NodeLength.Height/2, angle, extra, narrowing);
-                        Awaiters.DrawAndFillPolygon(LinePen, FillBrush, beam, BufferWriter);
+                        Canvas.DrawAndFillPolygon(LinePen, FillBrush, beam, BufferWriter);
                     }
                 }
             }
@@ -289,7 +289,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Awaiters.DrawAndFillBeziers(LinePen, FillBrush, swing, true, BufferWriter);
+                Canvas.DrawAndFillBeziers(LinePen, FillBrush, swing, true, BufferWriter);
             }
 
             TUIRectangle ret = new TUIRectangle(NodeLength.X + radiusY/6, NodeLength.Y + NodeLength.Height/4, NodeLength.Width - radiusX - radiusY/6, NodeLength.Height/2);
@@ -363,14 +363,14 @@ namespace FlexCel.Render
                     fillpoints[4] = new TPointF(x1, y2);
                     fillpoints[5] = new TPointF(x1, y2);
                     fillpoints[6] = new TPointF(x1, y2);
-                    Awaiters.DrawAndFillBeziersWithoutArrows(null, FillBrush, new[] { fillpoints }, new[] { true }, BufferWriter);
+                    Canvas.DrawAndFillBeziersWithoutArrows(null, FillBrush, new[] { fillpoints }, new[] { true }, BufferWriter);
                 }
                 if (LinePen != null)
                 {
                     // The arc outline is left open, so the bool array has one false entry, and the
                     // two radius lines are stroked separately.
-                    Awaiters.DrawAndFillBeziersWithoutArrows(LinePen, null, new[] { shapepoints }, new bool[1], BufferWriter);
-                    MemoryResponse.ReadNamedArg(Awaiters, LinePen, x2, y1, x2, y2, x2, y1, x1, y1, BufferWriter); 
+                    Canvas.DrawAndFillBeziersWithoutArrows(LinePen, null, new[] { shapepoints }, new bool[1], BufferWriter);
+                    MemoryResponse.ReadNamedArg(Canvas, LinePen, x2, y1, x2, y2, x2, y1, x1, y1, BufferWriter); 
                 }
             }
             // The text area is the whole bounds.
@@ -400,7 +400,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Awaiters.DrawAndFillBeziers(LinePen, FillBrush, arrow, true, BufferWriter);
+                Canvas.DrawAndFillBeziers(LinePen, FillBrush, arrow, true, BufferWriter);
             }
 
             // The text area is inset by two thirds of the corner size.
@@ -575,7 +575,7 @@ namespace FlexCel.Render
             using (TUIPen LinePen = Unmap2())
             {
                 TPointF[] ko = knockOut.ToArray();
-                Awaiters.DrawAndFillBeziers(LinePen, FillBrush, ko, true, BufferWriter);
+                Canvas.DrawAndFillBeziers(LinePen, FillBrush, ko, true, BufferWriter);
             }
             return new TUIRectangle(NodeLength.X + arc/3, NodeLength.Y + arc/3, NodeLength.Width - 2*arc/3, NodeLength.Height - 2*arc/3);
         }
@@ -608,7 +608,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Awaiters.DrawAndFillPolygon(LinePen, FillBrush, ponent, BufferWriter);
+                Canvas.DrawAndFillPolygon(LinePen, FillBrush, ponent, BufferWriter);
             }
 
             double maxHeight = 0;

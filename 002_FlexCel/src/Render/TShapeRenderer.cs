@@ -307,18 +307,18 @@ namespace FlexCel.Render
                             // falling back to gray.
                             if (TypeOf.MemoizePeriod == 0)
                             {
-                                if (pixelSize != null) Awaiters.FillRectangle(pixelSize, NodeLength);
+                                if (pixelSize != null) Canvas.FillRectangle(pixelSize, NodeLength);
                                 // Defaults are brightness 0, contrast 65536 and transparent colour
                                 // -1. Bit 1 of pictureActive selects grayscale and bit 2 selects
                                 // black-and-white, and Lookup36 also forces black-and-white.
-                                if (imgType != TXlsImgType.Unknown) GetTypeValue(Awaiters, bufferValue, GpmodiSize.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
+                                if (imgType != TXlsImgType.Unknown) GetTypeValue(Canvas, bufferValue, GpmodiSize.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
                                         GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), TUIColor.Empty,
                                         GpmodiSize.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || GpmodiSize.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), NodeLength, imgStream, keyStream, GpmodiSize.FlipH, GpmodiSize.FlipV);
-                                if (visibleBorder != null) Awaiters.DrawRectangle(visibleBorder, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+                                if (visibleBorder != null) Canvas.DrawRectangle(visibleBorder, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
                             }
                             else
                             {
-                                if (visibleBorder != null) Awaiters.FillRectangle(pixelSize, NodeLength);
+                                if (visibleBorder != null) Canvas.FillRectangle(pixelSize, NodeLength);
                                 else
                                     if (imgType != TXlsImgType.Unknown)
                                 {
@@ -326,7 +326,7 @@ namespace FlexCel.Render
                                     TUISolidBrush b = pixelSize as TUISolidBrush;
                                     if (b != null) c = b.Color;
 
-                                    GetTypeValue(Awaiters, WithDefault(GpmodiSize.ShapeOptions), GpmodiSize.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
+                                    GetTypeValue(Canvas, WithDefault(GpmodiSize.ShapeOptions), GpmodiSize.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
                                         GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), c,
                                         GpmodiSize.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || GpmodiSize.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), NodeLength, imgStream, keyStream, GpmodiSize.FlipH, GpmodiSize.FlipV);
                                 }
@@ -345,10 +345,10 @@ namespace FlexCel.Render
         internal void GetRequestNull()
         {
             using (TUIBrush pixelSize = IsConvertible())
-                if (pixelSize != null) Awaiters.FillRectangle(pixelSize, NodeLength, BufferWriter);
+                if (pixelSize != null) Canvas.FillRectangle(pixelSize, NodeLength, BufferWriter);
 
             using (TUIPen visibleBorder = Unmap2())
-                if (visibleBorder != null && BufferWriter == TClippingStyle.None) Awaiters.DrawRectangle(visibleBorder, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
+                if (visibleBorder != null && BufferWriter == TClippingStyle.None) Canvas.DrawRectangle(visibleBorder, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
         }
 
         public void AsyncNewArray(TUIRectangle yOfPing, TPointF tp)
@@ -373,7 +373,7 @@ namespace FlexCel.Render
                     TUIRectangle r = yOfPing; r.Inflate(StatCount * 20, StatCount * 20);
                     if (PointOutside.CheckLine(r, ref x, ref y, ref x2, ref y2)) return; //line outside the area of the shape.
 
-                    Awaiters.DrawLine(visibleBorder, x, y, x2, y2);
+                    Canvas.DrawLine(visibleBorder, x, y, x2, y2);
                 }
 
         }
@@ -385,7 +385,7 @@ namespace FlexCel.Render
             double adjustS = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 3424) / 10800.0;
             using (TUIBrush brush = IsConvertible())
             using (TUIPen pen = Unmap2())
-                return LongFromYaml(Awaiters, NodeLength, BufferWriter, adjustS, brush, pen);
+                return LongFromYaml(Canvas, NodeLength, BufferWriter, adjustS, brush, pen);
         }
 
         public static TUIRectangle LongFromYaml(IFlxGraphics aut, TUIRectangle rectangle,
@@ -438,7 +438,7 @@ namespace FlexCel.Render
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
             {
-                Awaiters.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
+                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
             }
         }
 
@@ -474,7 +474,7 @@ namespace FlexCel.Render
             TPointF[] tp = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, radiusX, radiusY);
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
-                Awaiters.DrawAndFillBeziers(visibleBorder, pixelSize, tp, true, BufferWriter);
+                Canvas.DrawAndFillBeziers(visibleBorder, pixelSize, tp, true, BufferWriter);
 
             // Same one-third inset of the radius as the rounded rectangle, giving the text area
             // inside the oval.
@@ -494,7 +494,7 @@ namespace FlexCel.Render
             // to. The whole bounding rectangle is always returned.
             using (TUIPen visibleBorder = Unmap2())
                 if (BufferWriter == TClippingStyle.None)
-                    Awaiters.DrawLine(visibleBorder, left, top, right, bottom);
+                    Canvas.DrawLine(visibleBorder, left, top, right, bottom);
             return NodeLength;
         }
 
@@ -510,7 +510,7 @@ namespace FlexCel.Render
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
-                Awaiters.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
+                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
             TUIRectangle result = new TUIRectangle(NodeLength.Left + NodeLength.Width / 4, NodeLength.Top + NodeLength.Height / 4, NodeLength.Width / 2, NodeLength.Height / 2);
             TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, GpmodiSize);
@@ -532,7 +532,7 @@ namespace FlexCel.Render
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
-                Awaiters.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
+                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
             // A slant larger than half the width makes the text area's width negative.
             TUIRectangle result = new TUIRectangle(NodeLength.Left + adjustS, NodeLength.Top, NodeLength.Width - 2 * adjustS, NodeLength.Height);
@@ -556,7 +556,7 @@ namespace FlexCel.Render
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
-                Awaiters.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
+                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
             TUIRectangle result = new TUIRectangle(NodeLength.Left + adjustS, NodeLength.Top, NodeLength.Width - 2 * adjustS, NodeLength.Height);
             TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, GpmodiSize);

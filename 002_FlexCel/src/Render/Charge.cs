@@ -111,7 +111,7 @@ namespace FlexCel.Render
                 // factX = 2.
                 Canvas.Scale(factX, factY);
 
-                using TUIBrush br = BuildWebHost(Canvas, SecondPage, new TUIRectangle(NodeLength.Left / factX, NodeLength.Top / factY, txtSize.Width, txtSize.Height), 
+                using TUIBrush br = BuildWebHost(Canvas, Workbook, new TUIRectangle(NodeLength.Left / factX, NodeLength.Top / factY, txtSize.Width, txtSize.Height), 
                     GpmodiSize, TypeOf, StatCount, false, FlexCel.Core.CodeReader.InputVariables);
 
                 // The y position grows by each line's height before that line is drawn, so it

@@ -885,7 +885,7 @@ namespace FlexCel.Render
 		/// </summary>
 		public void MoveOffsetTo(TChartRenderer me, int i, InputModel h, bool clip)
 		{
-			ExcelChart c = me.SecondPage.GetChart(i, me.GpmodiSize.ObjectPathAbsolute);
+			ExcelChart c = me.Workbook.GetChart(i, me.GpmodiSize.ObjectPathAbsolute);
 
             if (c == null || c.SeriesCount == 0) return;
 

@@ -11,7 +11,7 @@ namespace FlexCel.Render
         [Borrower]
         public IFlxGraphics Canvas;
         [Borrower]
-        public ExcelFile SecondPage;
+        public ExcelFile Workbook;
         [Borrower]
         public TShapeProperties GpmodiSize;
         [Borrower]
@@ -27,7 +27,7 @@ namespace FlexCel.Render
         public TBaseObjectRenderer(IFlxGraphics g, ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, TUIRectangle coords, TUIRectangle bounds, double zoom, TClippingStyle clippingStyle, bool value1, bool value2, bool value3)
         {
             Canvas = g;
-            SecondPage = xls;
+            Workbook = xls;
             GpmodiSize = shapeProperties;
             TypeOf = typ;
             NodeLength = coords;
@@ -755,7 +755,7 @@ namespace FlexCel.Render
 
         internal TUIBrush SaveAsync(bool shadow, FlexCel.Core.CodeReader shadowType)
         {
-            return BuildWebHost(Canvas, SecondPage, NodeLength, GpmodiSize, TypeOf, StatCount, shadow, shadowType);
+            return BuildWebHost(Canvas, Workbook, NodeLength, GpmodiSize, TypeOf, StatCount, shadow, shadowType);
         }
 
         /// <summary>
@@ -1124,7 +1124,7 @@ namespace FlexCel.Render
 
         internal TUIPen SerializeEnum(bool isSelected)
         {
-            return WriteFlags(SecondPage, GpmodiSize, TypeOf, isSelected, StatCount);
+            return WriteFlags(Workbook, GpmodiSize, TypeOf, isSelected, StatCount);
         }
 
         internal TUIPen FromOldFormat(TUIColor color, double thickness)

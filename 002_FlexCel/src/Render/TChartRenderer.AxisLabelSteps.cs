@@ -182,7 +182,7 @@ namespace FlexCel.Render
 
 			// Returns the rotated label rectangle, with its corner points in pointsX and pointsY.
 			var pdffuh = SuperKlass.AtomHeadOfWord(out double[] pointsX, out double[] pointsY, alignr, t, ref v1, 0, cvGps, snp, 0, snp0,
-				major, isNegative, sin, cos, p0, SecondPage.Linespacing, valignRx, false);
+				major, isNegative, sin, cos, p0, Workbook.Linespacing, valignRx, false);
 
 			pdffuh = TestSeconds(extensions, isX, compound, pdffuh, snp, ref pointsX, ref pointsY, additionalCount);
 
@@ -197,7 +197,7 @@ namespace FlexCel.Render
 			
 			AddWarningOnly(ref extensions.FleurCursor, pdffuh);
 
-			SuperKlass.OnExposeEvent(SecondPage, pageObject.RowSize, stream, StatCount, RETURN, pdffuh, offsetXY, pdffuh, pdffuh, 0,
+			SuperKlass.OnExposeEvent(Workbook, pageObject.RowSize, stream, StatCount, RETURN, pdffuh, offsetXY, pdffuh, pdffuh, 0,
 				halignRx, valignRx, cvGps, fch, new LinkElement(FlexCel.Core.TFlxFontStyles.None), snp0, p0, providedOutput, strict, di,
 				pointsX, pointsY, 1);
 		}

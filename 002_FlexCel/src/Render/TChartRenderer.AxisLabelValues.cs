@@ -13,12 +13,12 @@ namespace FlexCel.Render
         internal override void Repeat2(MapObserver mapObserver, int i, int j, string toolTip, double scale, out TUIColor color, out string legend)
         {
             legend = null;
-            color = SecondPage.GetColorTheme(TThemeColor.Dark1).ToColor(SecondPage);
+            color = Workbook.GetColorTheme(TThemeColor.Dark1).ToColor(Workbook);
 
             // A missing axis falls back to a default one so the rest of the method can dereference
             // it without checks.
             if (mapObserver == null) mapObserver = new MapObserver(1, 1, 1, 1, false, false, false, false);
-            if (mapObserver.FIsAggregated != null) color = mapObserver.FIsAggregated.LabelColor.ToColor(SecondPage);
+            if (mapObserver.FIsAggregated != null) color = mapObserver.FIsAggregated.LabelColor.ToColor(Workbook);
 
 
             string hyperlink = ToggleBookmark(mapObserver, i, j);
@@ -40,13 +40,13 @@ namespace FlexCel.Render
                 {
                     // Date axes override the computed value and step by whole units, so the
                     // product scale*i is truncated to an int after scale alone is cast.
-                    y = UnaryPixelOps.GetOperation(mapObserver.ObjectCreation, mapObserver.Transparency, (int)scale*i, SecondPage.OptionsDates1904);
+                    y = UnaryPixelOps.GetOperation(mapObserver.ObjectCreation, mapObserver.Transparency, (int)scale*i, Workbook.OptionsDates1904);
                 }
                 bool incompatibleWithSomeObjects; bool dateFound; int digits;
-                TRichString result = OnLayerAdded(y, hyperlink, ref color, this.SecondPage, out incompatibleWithSomeObjects, out dateFound, out digits, false);
+                TRichString result = OnLayerAdded(y, hyperlink, ref color, this.Workbook, out incompatibleWithSomeObjects, out dateFound, out digits, false);
                 // For percentage axes with a format showing decimals, the value is divided by 100
                 // and reformatted so the format itself supplies the percent sign.
-                if (mapObserver.Users && digits > 0) result = ReadEntity(y / 100, hyperlink, ref color, this.SecondPage, false);
+                if (mapObserver.Users && digits > 0) result = ReadEntity(y / 100, hyperlink, ref color, this.Workbook, false);
 
                 // A null formatting result gives an empty label rather than failing.
                 legend = result == null ? string.Empty : result.ToString(CultureInfo.CurrentCulture);
@@ -86,7 +86,7 @@ namespace FlexCel.Render
             {
                 if (j < mapObserver.Cstyle.GetLength(1))
                 {
-                    legend = ReactiveList.AuthCodePrompt(ReadEntity(mapObserver.Cstyle[jj, j], format, ref color, this.SecondPage, false));
+                    legend = ReactiveList.AuthCodePrompt(ReadEntity(mapObserver.Cstyle[jj, j], format, ref color, this.Workbook, false));
                 }
                 else
                     legend = @"";
@@ -108,7 +108,7 @@ namespace FlexCel.Render
                 if (legend != @"")
                     legend += toolTip;
 
-                legend += ReactiveList.AuthCodePrompt(ReadEntity(mapObserver.Cstyle[jj, jj2], format, ref color, this.SecondPage, false));
+                legend += ReactiveList.AuthCodePrompt(ReadEntity(mapObserver.Cstyle[jj, jj2], format, ref color, this.Workbook, false));
             }
         }
 

@@ -121,7 +121,7 @@ namespace FlexCel.Render
             if (!axis.TheRights & drawLines)
             {
                 JobScheduled(canvas, plotRect, axis, otherAxis, axisPos);
-                MapConstructor(canvas, plotRect, axis, otherAxis, axisPos, sizef.Height, originalLabelsLow, axis.Last32Mask, SecondPage.OptionsDates1904);
+                MapConstructor(canvas, plotRect, axis, otherAxis, axisPos, sizef.Height, originalLabelsLow, axis.Last32Mask, Workbook.OptionsDates1904);
             }
 
             double axisScale = axis.DarkResource;
@@ -200,7 +200,7 @@ namespace FlexCel.Render
                 while (orientation1 * direction <= axisEndPos + Inited)
                 {
                     double axisEnd1 = WriteCompleted(ref plotRect, axis, axisScale,
-                            axis.Last32Mask, SecondPage.OptionsDates1904, direction, step, start + canvasParentRotation, index + 1,
+                            axis.Last32Mask, Workbook.OptionsDates1904, direction, step, start + canvasParentRotation, index + 1,
                             axis.Transparency, false);
 
                     double thickness2 = axis.OffsetPattern;

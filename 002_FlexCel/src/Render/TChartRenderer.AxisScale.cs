@@ -18,7 +18,7 @@ TCategoryAxisOptions.AutoDate)!=0){axis.FirstEvent=GetDbProvider(series,chartOpt
 axisNumber);}else if((options&Core.TCategoryAxisOptions.DateAxis)!=0){axis.FirstEvent=true;axis.
 TypeIconCache=true;}if(axis.FirstEvent){Core.TDateUnits dateUnits=Core.TDateUnits.Days;bool autoBase=(options&Core.TCategoryAxisOptions.AutoBase)!=
 0;if((axis.RecordRead||axis.Preferred32Bit)||autoBase){int firstSeries=AtomHexDigit(series,
-chartOptions,axisNumber);if(firstSeries>=0){dateUnits=ReadForward(series[firstSeries].CategoriesValues,SecondPage.
+chartOptions,axisNumber);if(firstSeries>=0){dateUnits=ReadForward(series[firstSeries].CategoriesValues,Workbook.
 OptionsDates1904);}}if(!autoBase){axis.Barrier=catAxis.BaseUnit;}else{axis.Barrier=
 dateUnits;}if(axis.RecordRead){axis.Transparency=(Core.TDateUnits)Math.Max((int)(dateUnits),(int)(axis.
 Barrier));}else{axis.Transparency=catAxis.MajorUnit;}if(axis.Preferred32Bit){

@@ -53,7 +53,7 @@ namespace FlexCel.Render
                     TCategoryAxis cAxis = axes[i].CategoryAxis as TCategoryAxis;
                     if (cAxis != null)
                     {
-                        GetLastLine4(series, chartOptions, i, axisInfo[i], cAxis, SecondPage.OptionsDates1904);
+                        GetLastLine4(series, chartOptions, i, axisInfo[i], cAxis, Workbook.OptionsDates1904);
                         SendChange(axisInfo, cAxis, i);
                         axisInfo[i].NoCode = cAxis.NumberFormatLinkedToSource;
                     }
@@ -93,7 +93,7 @@ namespace FlexCel.Render
                 }
                 else
                 {
-                    UnaryPixelOps c9 = new UnaryPixelOps(SecondPage);
+                    UnaryPixelOps c9 = new UnaryPixelOps(Workbook);
                     ObtainLock(axisInfo[i], series, chartOptions, i, c9);
 
                     if (axisInfo[i].FirstEvent)
@@ -481,7 +481,7 @@ namespace FlexCel.Render
                             bool overflow, hasPercent;
                             TUIColor color = TUIColor.Empty;
                             int dateUnits;
-                            OnLayerAdded(series[s].CategoriesValues[i], series[s].CategoriesFormats[i], ref color, SecondPage, out overflow, out hasPercent, out dateUnits, SecondPage != null && SecondPage.HideZeroValues);
+                            OnLayerAdded(series[s].CategoriesValues[i], series[s].CategoriesFormats[i], ref color, Workbook, out overflow, out hasPercent, out dateUnits, Workbook != null && Workbook.HideZeroValues);
                             return overflow;
                         }
                     }

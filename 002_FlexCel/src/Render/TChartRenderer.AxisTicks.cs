@@ -37,7 +37,7 @@ namespace FlexCel.Render
 				}
 			}
 
-			axis.ClrTypes = UnaryPixelOps.GetOperation(axis.ObjectCreation, axis.Barrier, checked((int)axis.ClrTypes - 1), SecondPage.OptionsDates1904);
+			axis.ClrTypes = UnaryPixelOps.GetOperation(axis.ObjectCreation, axis.Barrier, checked((int)axis.ClrTypes - 1), Workbook.OptionsDates1904);
 
 
 			NumberCast(axis);

@@ -126,14 +126,14 @@ namespace FlexCel.Render
 				}
 				
 				TUIRectangle PlotRect = TUIRectangle.Empty;
-				GeoNearOptions IMblFont = new GeoNearOptions(this, SecondPage, null, chart,
+				GeoNearOptions IMblFont = new GeoNearOptions(this, Workbook, null, chart,
 					ClientRect, BoundsRect, ClientRect, graph, StatCount, Local_ChartOptions,
 					Local_SeriesValues, IndexzeroBased, null, LayoutXCells, RETURN, IsExpandedForm, BackoffRetry, null);
 
 
 				bool IsBarChart = ReadNextNoSeek(Local_ChartOptions, Local_SeriesValues);
 				StdErrWriter = new WorkerRole(Local_ChartOptions, Local_SeriesValues);
-				SpecificWriter DisallowDouble = new SpecificWriter(this, SecondPage, Canvas, chart, ClientRect, BoundsRect, 
+				SpecificWriter DisallowDouble = new SpecificWriter(this, Workbook, Canvas, chart, ClientRect, BoundsRect, 
 					Local_SeriesValues, Local_BubbleSeries, graph, StatCount, Local_ChartOptions, IsBarChart, LayoutXCells, RETURN, StdErrWriter);
 
 				bool Is3D = Unpack(Local_ChartOptions);
@@ -251,7 +251,7 @@ namespace FlexCel.Render
 				
 
 
-				GeoNearOptions PositionUser = new GeoNearOptions(this, SecondPage, Canvas, chart, ClientRect, BoundsRect, ClientRect, graph, 
+				GeoNearOptions PositionUser = new GeoNearOptions(this, Workbook, Canvas, chart, ClientRect, BoundsRect, ClientRect, graph, 
 					StatCount, Local_ChartOptions, Local_SeriesValues, IndexzeroBased, StepDef, LayoutXCells, RETURN, IsExpandedForm, BackoffRetry, DisallowDouble);
 
                 PositionUser.AddEntry(Local_Title, _AffinityComputer, PostOptimize);

@@ -7,7 +7,7 @@ namespace FlexCel.Render
 		void AssignSeat(StepDefinition include, FlexCel.Core.TChartPlotArea helper_isApiUrl)
 		{
 			if (helper_isApiUrl != null && helper_isApiUrl.ChartFrameOptions != null)
-				using (FlexCel.Core.TUIBrush brush = TestBit(include.RowSize, SecondPage, include.ShowHelpCmd, helper_isApiUrl.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.IntOff))
+				using (FlexCel.Core.TUIBrush brush = TestBit(include.RowSize, Workbook, include.ShowHelpCmd, helper_isApiUrl.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.IntOff))
 					include.InputTypes(null, null, brush, include.ShowHelpCmd);
 		}
 
@@ -18,12 +18,12 @@ namespace FlexCel.Render
 			if (secondAxis.Oauth2Version)
 			{
 				System.Collections.Generic.List<double> sorted = new System.Collections.Generic.List<double>();
-				ToHumanCase(stepData, secondAxis, firstAxis, secondAxis.Last32Mask, sorted, SecondPage.OptionsDates1904);
+				ToHumanCase(stepData, secondAxis, firstAxis, secondAxis.Last32Mask, sorted, Workbook.OptionsDates1904);
 			}
 			if (firstAxis.Oauth2Version)
 			{
 				System.Collections.Generic.List<double> sorted = new System.Collections.Generic.List<double>();
-				ToHumanCase(stepData, firstAxis, secondAxis, firstAxis.Last32Mask, sorted, SecondPage.OptionsDates1904);
+				ToHumanCase(stepData, firstAxis, secondAxis, firstAxis.Last32Mask, sorted, Workbook.OptionsDates1904);
 			}
 		}
 
@@ -306,8 +306,8 @@ namespace FlexCel.Render
 		{
 			// Only an opaque background gets a brush; returning null means no fill is painted.
 			if (rootLogger.FIsAggregated == null || rootLogger.FIsAggregated.BackgroundMode != FlexCel.Core.TBackgroundMode.Opaque) return null;
-			if (rootLogger.FIsAggregated != null && rootLogger.FIsAggregated.LabelFill != null) return TBaseObjectRenderer.LineNumberTest(renderer, Canvas, SecondPage, rootLogger.FIsAggregated.LabelFill.GetFill(SecondPage), StatCount, null);
-			return TestBit(Canvas, SecondPage, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.ValueField);
+			if (rootLogger.FIsAggregated != null && rootLogger.FIsAggregated.LabelFill != null) return TBaseObjectRenderer.LineNumberTest(renderer, Canvas, Workbook, rootLogger.FIsAggregated.LabelFill.GetFill(Workbook), StatCount, null);
+			return TestBit(Canvas, Workbook, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.ValueField);
 		}
 
 		void ConstructUsing(StepDefinition jj, FlexCel.Core.TUIRectangle duplicateCheck, FlexCel.Core.TUIRectangle available, FlexCel.Core.InputModel charData, MapObserver[] otherRanges, MapObserver[] axis, FlexCel.Core.TChartPlotArea tag, bool fmt, bool minValue)

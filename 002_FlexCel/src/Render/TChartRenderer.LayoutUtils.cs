@@ -344,7 +344,7 @@ namespace FlexCel.Render
 			// Without a background nothing is painted, but the clip below is still applied.
 			if (excelChart.Background != null)
 			{
-				using (TUIBrush background = TestBit(Canvas, SecondPage, NodeLength, excelChart.Background, Colors.White, OwinHttpWriter.PERCENT))
+				using (TUIBrush background = TestBit(Canvas, Workbook, NodeLength, excelChart.Background, Colors.White, OwinHttpWriter.PERCENT))
 				{
 					using (TUIPen backLine = TestUndefined(excelChart.Background, Colors.Black, OwinHttpWriter.PERCENT))
 					{

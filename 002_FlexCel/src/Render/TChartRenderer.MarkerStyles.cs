@@ -112,10 +112,10 @@ namespace FlexCel.Render
 
         private void SetCondition(LinqExtensions jc, bool exceedsUnspecified, out TUIPen detailsItems, out TUIBrush shouldPartial, out double searchedField, TChartMarkerType setCursor)
         {
-            detailsItems = TestSafe(SecondPage, jc.TestPass, exceedsUnspecified, StatCount, PngOptimizer, jc.HashSize);
+            detailsItems = TestSafe(Workbook, jc.TestPass, exceedsUnspecified, StatCount, PngOptimizer, jc.HashSize);
             if (EmitMethods(setCursor))
             {
-                shouldPartial = AddDefinition(SecondPage, jc.TestPass + EqualityTests(exceedsUnspecified), exceedsUnspecified, PngOptimizer, jc.HashSize);
+                shouldPartial = AddDefinition(Workbook, jc.TestPass + EqualityTests(exceedsUnspecified), exceedsUnspecified, PngOptimizer, jc.HashSize);
             }
             else
             {
@@ -134,11 +134,11 @@ namespace FlexCel.Render
             {
                 TLineStyle renderer = allocated ? collapsed.LineOptions.Line.LineStyle : null;
                 bool seekable;
-                lineWidth = TShapeLine.WrapException(SecondPage, MongoDefaults.LogHandler(OwinHttpWriter.LinkTo, PngOptimizer), renderer, true, out seekable).Width.Value;
+                lineWidth = TShapeLine.WrapException(Workbook, MongoDefaults.LogHandler(OwinHttpWriter.LinkTo, PngOptimizer), renderer, true, out seekable).Width.Value;
             }
 
             if (allocated)
-                return collapsed.LineOptions.Line.GetWidth(SecondPage, lineWidth) / 12700d;
+                return collapsed.LineOptions.Line.GetWidth(Workbook, lineWidth) / 12700d;
 
             return lineWidth / 12700d;
         }

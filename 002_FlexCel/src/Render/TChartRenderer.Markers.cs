@@ -116,14 +116,14 @@ namespace FlexCel.Render
 
             if (markerOptions.LineFormat != null && markerOptions.LineFormat.Line != null && !markerOptions.LineFormat.Line.HasLine) pen = null;
             else if (markerOptions.AutomaticLineColors || markerOptions.LineFormat == null || markerOptions.LineFormat.Line == null || markerOptions.LineFormat.Line.LineStyle == null ||
-                markerOptions.LineFormat.Line.LineStyle.Fill == null) pen = TestSafe(SecondPage, colorIndex, altColors, StatCount, PngOptimizer, extraIndex);
-            else pen = FromBytes(SecondPage, markerOptions.LineFormat, OwinHttpWriter.AuthBasic401, PngOptimizer, false, StatCount);
+                markerOptions.LineFormat.Line.LineStyle.Fill == null) pen = TestSafe(Workbook, colorIndex, altColors, StatCount, PngOptimizer, extraIndex);
+            else pen = FromBytes(Workbook, markerOptions.LineFormat, OwinHttpWriter.AuthBasic401, PngOptimizer, false, StatCount);
 
             // A fill type of None gives no brush. Automatic fill gives a brush only for marker
             // types EmitMethods accepts.
             if (markerOptions.Fill != null && markerOptions.Fill.FillStyleType == TFillStyleType.None) brush = null;
-            else if (markerOptions.AutomaticFillColors) brush = EmitMethods(markerType) ? AddDefinition(SecondPage, colorIndex + EqualityTests(altColors), altColors, PngOptimizer, extraIndex) : null;
-            else brush = TBaseObjectRenderer.LineNumberTest(bounds, Canvas, SecondPage, markerOptions.Fill, StatCount, GpmodiSize);
+            else if (markerOptions.AutomaticFillColors) brush = EmitMethods(markerType) ? AddDefinition(Workbook, colorIndex + EqualityTests(altColors), altColors, PngOptimizer, extraIndex) : null;
+            else brush = TBaseObjectRenderer.LineNumberTest(bounds, Canvas, Workbook, markerOptions.Fill, StatCount, GpmodiSize);
         }
 
         private static int EqualityTests(bool altColors)
@@ -307,7 +307,7 @@ namespace FlexCel.Render
             TUIRectangle bubbleRect = JobResumed(markerSize, center);
             bool negative = scatterOptions.ShowNegativeBubbles && value < 0; // when negatives are shown we prefer the negative color.
       
-            brush = IgnoreGate(Canvas, SecondPage, bubbleRect, chartOptions, chartOptions.SeriesOptions, pointFormat.ShortInlineI, pointFormat.LastMouseXY, pointFormat.TestPass, PngOptimizer, pointFormat.HashSize, negative);
+            brush = IgnoreGate(Canvas, Workbook, bubbleRect, chartOptions, chartOptions.SeriesOptions, pointFormat.ShortInlineI, pointFormat.LastMouseXY, pointFormat.TestPass, PngOptimizer, pointFormat.HashSize, negative);
             pen = TestFalseFalse(chartOptions, chartOptions.SeriesOptions, pointFormat.ShortInlineI, pointFormat.LastMouseXY, pointFormat.TestPass, true, pointFormat.HashSize);
             // A negative bubble with no outline, whose brush passes TransferToCall, gets a thin
             // black pen so it stays visible.

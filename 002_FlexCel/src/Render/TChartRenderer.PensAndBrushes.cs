@@ -115,16 +115,16 @@ bool useXlsxMode = xlsxMode ?? true;
 double width = 1; if (useXlsxMode)
 {bool unused;
 if (seriesOptions != null && seriesOptions.LineOptions != null && seriesOptions.LineOptions.Line != null)
-{width = TShapeLine.WrapException(SecondPage, MongoDefaults.LogHandler(OwinHttpWriter.LinkTo, PngOptimizer), seriesOptions.LineOptions.Line.LineStyle, true, out unused).Width.Value / 12700;
+{width = TShapeLine.WrapException(Workbook, MongoDefaults.LogHandler(OwinHttpWriter.LinkTo, PngOptimizer), seriesOptions.LineOptions.Line.LineStyle, true, out unused).Width.Value / 12700;
 }
 else
-{width = TShapeLine.WrapException(SecondPage, MongoDefaults.LogHandler(OwinHttpWriter.LinkTo, PngOptimizer), null, true, out unused).Width.Value / 12700;
+{width = TShapeLine.WrapException(Workbook, MongoDefaults.LogHandler(OwinHttpWriter.LinkTo, PngOptimizer), null, true, out unused).Width.Value / 12700;
 }
 }
 if (chartOptions.ChangeColorsOnEachSeries || chartOptions.ChartType != FlexCel.Core.TChartType.Pie)
-{return TestSafe(SecondPage, colorIndex, useXlsxMode, width * StatCount, PngOptimizer, styleIndex);
+{return TestSafe(Workbook, colorIndex, useXlsxMode, width * StatCount, PngOptimizer, styleIndex);
 }else
-{return TestSafe(SecondPage, 0, useXlsxMode, width * StatCount, PngOptimizer, styleIndex);
+{return TestSafe(Workbook, 0, useXlsxMode, width * StatCount, PngOptimizer, styleIndex);
 }
 }
 		private static int ClearBit(FlexCel.Core.ChartSeriesOptions series, int colorIndex)

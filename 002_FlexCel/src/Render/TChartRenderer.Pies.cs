@@ -132,7 +132,7 @@ namespace FlexCel.Render
                         }
                     }
 
-                    using (TUIBrush tmp1 = OpenIdProvider(canvas.RowSize, SecondPage, chartRect, pieOptions, pieOptions.SeriesOptions, series.Options[-1], series.Options[i], i, PngOptimizer, series.DataValues.Length))
+                    using (TUIBrush tmp1 = OpenIdProvider(canvas.RowSize, Workbook, chartRect, pieOptions, pieOptions.SeriesOptions, series.Options[-1], series.Options[i], i, PngOptimizer, series.DataValues.Length))
            
                         canvas.EnumFields(null, null, pe1, tmp1, SetEllipsize(t, s, innerRadius, r1 * holeSize / 100, r2, r2, startAngle, end), true);
 
@@ -363,7 +363,7 @@ namespace FlexCel.Render
                     // is not empty.
                     if (realBottom < realTop) clipR = new TUIRectangle(rect.Left, realBottom, rect.Width, realTop - realBottom);
 
-                    using (TUIBrush tmp1 = OpenIdProvider(canvas.RowSize, SecondPage, clipR, chartOptions, chartOptions.SeriesOptions, like.ShortInlineI, like.LastMouseXY, like.TestPass, PngOptimizer, like.HashSize))
+                    using (TUIBrush tmp1 = OpenIdProvider(canvas.RowSize, Workbook, clipR, chartOptions, chartOptions.SeriesOptions, like.ShortInlineI, like.LastMouseXY, like.TestPass, PngOptimizer, like.HashSize))
                         ExecuteAsGet(canvas, null, null, pe1, tmp1, valPoints, tmpGoBack);
                 }
                 else

@@ -408,7 +408,7 @@ namespace FlexCel.Render
 
 			// This runs after both passes because the percentage of each value needs the full
 			// positive and negative totals per category.
-			GetCommands(series, co, countSeriesForEachAxis, psOptions, reCalculateMax, reCalculateMin, accumNeg, accumPos, SecondPage.OptionsDates1904, ref actions);
+			GetCommands(series, co, countSeriesForEachAxis, psOptions, reCalculateMax, reCalculateMin, accumNeg, accumPos, Workbook.OptionsDates1904, ref actions);
 
 			for (int i = 0; i < psOptions.Length; i ++)
 			{

@@ -37,7 +37,7 @@ namespace FlexCel.Render
 			if (oldmap.FirstEvent == true)
 			{
 				if (categories == null) categories = series.CategoriesValues;
-				pixelOps = new UnaryPixelOps(SecondPage);
+				pixelOps = new UnaryPixelOps(Workbook);
 				if (categories == null || (!pixelOps.ForData(series, oldmap.Barrier, categories) && oldmap.TypeIconCache))
 				{
 					oldmap.FirstEvent = false;
@@ -290,7 +290,7 @@ namespace FlexCel.Render
 					if (minY < maxY)
 						newView = new TUIRectangle(valueView.Left, minY, valueView.Width, maxY - minY);
 
-					using TUIBrush bgBrush = OpenIdProvider(aSweep.RowSize, SecondPage, newView, o, o.SeriesOptions, seriesFormat.ShortInlineI, seriesFormat.LastMouseXY, seriesFormat.TestPass, PngOptimizer, seriesFormat.HashSize);
+					using TUIBrush bgBrush = OpenIdProvider(aSweep.RowSize, Workbook, newView, o, o.SeriesOptions, seriesFormat.ShortInlineI, seriesFormat.LastMouseXY, seriesFormat.TestPass, PngOptimizer, seriesFormat.HashSize);
 					ExecuteAsGet(aSweep, oldmap, newMap, lineDraw, bgBrush, points, notPlotted);
 				}
 				else

@@ -411,7 +411,7 @@ namespace FlexCel.Render
 			double top = (NodeLength.Top + NodeLength.Bottom) / 2 - whidth;
 			double left = NodeLength.Left + 3 * StatCount;
 
-			TCheckboxState ch = SecondPage.GetCheckboxState(index, GpmodiSize.ObjectPath);
+			TCheckboxState ch = Workbook.GetCheckboxState(index, GpmodiSize.ObjectPath);
 			using (TUIBrush fill = AddNewChunk(ch))
 			{
 				using (TUIPen outline = FromOldFormat(Colors.Black, StatCount))
@@ -451,7 +451,7 @@ namespace FlexCel.Render
 			double top = (NodeLength.Top + NodeLength.Bottom) / 2 - whidth;
 			double left = NodeLength.Left + 3 * StatCount;
 
-			bool isSelected = SecondPage.GetRadioButtonState(index, GpmodiSize.ObjectPath);
+			bool isSelected = Workbook.GetRadioButtonState(index, GpmodiSize.ObjectPath);
 
 			TPointF[] polyLine = AttributeRoute.ReplaceAll(left + boxSize, top, boxSize, boxSize, 0, 0, Math.PI * 2);
 			using (TUIPen outline = FromOldFormat(Colors.Black, StatCount))
@@ -493,7 +493,7 @@ namespace FlexCel.Render
 					size = (double)tp.Attributes.Size.Value / 100;
 
 				if (tp.Latin.HasValue)
-					fontName = tp.Latin.Value.TypefaceName(SecondPage);
+					fontName = tp.Latin.Value.TypefaceName(Workbook);
 			}
 
 			using (TUIFont f = TUIFont.Create(fontName, size))
@@ -537,10 +537,10 @@ namespace FlexCel.Render
 				rectangle = ComputeFuture(Canvas, StatCount, NodeLength, outline, simSize, false, false);
 			}
 
-			int selection = SecondPage.GetObjectSelection(instance, GpmodiSize.ObjectPath); //That's nonsense, but is like this in Excel.
+			int selection = Workbook.GetObjectSelection(instance, GpmodiSize.ObjectPath); //That's nonsense, but is like this in Excel.
 			if (selection <= 0) return NodeLength;
 
-			TCellAddressRange linkedRange = SecondPage.GetObjectInputRange(instance, GpmodiSize.ObjectPath);
+			TCellAddressRange linkedRange = Workbook.GetObjectInputRange(instance, GpmodiSize.ObjectPath);
 			if (linkedRange == null) return NodeLength;
 
 			int firstRow = linkedRange.TopLeft.Row;
@@ -552,11 +552,11 @@ namespace FlexCel.Render
 
 			int xf = -1;
 			// A range without a sheet name refers to the active sheet.
-			int sheetInd = string.IsNullOrEmpty(linkedRange.TopLeft.Sheet) ? SecondPage.ActiveSheet : SecondPage.GetSheetIndex(linkedRange.TopLeft.Sheet);
-			TRichString str = (TRichString)TFlxNumberFormat.FormatValue(SecondPage.GetCellValue(sheetInd, checkedRow, linkedRange.TopLeft.Col, ref xf), SecondPage.GetFormat(xf).Format, SecondPage);
+			int sheetInd = string.IsNullOrEmpty(linkedRange.TopLeft.Sheet) ? Workbook.ActiveSheet : Workbook.GetSheetIndex(linkedRange.TopLeft.Sheet);
+			TRichString str = (TRichString)TFlxNumberFormat.FormatValue(Workbook.GetCellValue(sheetInd, checkedRow, linkedRange.TopLeft.Col, ref xf), Workbook.GetFormat(xf).Format, Workbook);
 			if (str == null) return rectangle;
 
-			CanProcess3(Canvas, SecondPage, StatCount, ot, RETURN, endX, ref rectangle, str);
+			CanProcess3(Canvas, Workbook, StatCount, ot, RETURN, endX, ref rectangle, str);
 
 			return rectangle;
 		}

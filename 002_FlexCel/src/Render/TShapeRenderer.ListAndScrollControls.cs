@@ -60,8 +60,8 @@ namespace FlexCel.Render
                 Canvas.DrawAndFillRectangle(pen, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
             }
 
-            int idx = SecondPage.GetObjectSelection(objectIndex, GpmodiSize.ObjectPath);
-            TCellAddressRange inputRange = SecondPage.GetObjectInputRange(objectIndex, GpmodiSize.ObjectPath);
+            int idx = Workbook.GetObjectSelection(objectIndex, GpmodiSize.ObjectPath);
+            TCellAddressRange inputRange = Workbook.GetObjectInputRange(objectIndex, GpmodiSize.ObjectPath);
 
             if (inputRange == null) return NodeLength;
 
@@ -85,11 +85,11 @@ namespace FlexCel.Render
 
                 int formatIndex = -1;
                 TUIColor color = TUIColor.Empty;
-                int sheet = String.IsNullOrEmpty(inputRange.TopLeft.Sheet) ? SecondPage.ActiveSheet : SecondPage.GetSheetIndex(inputRange.TopLeft.Sheet);
-                TRichString str = TFlxNumberFormat.FormatValue(SecondPage.GetCellValue(sheet, r, inputRange.TopLeft.Col, ref formatIndex), SecondPage.GetFormat(formatIndex).Format, ref color, SecondPage);
+                int sheet = String.IsNullOrEmpty(inputRange.TopLeft.Sheet) ? Workbook.ActiveSheet : Workbook.GetSheetIndex(inputRange.TopLeft.Sheet);
+                TRichString str = TFlxNumberFormat.FormatValue(Workbook.GetCellValue(sheet, r, inputRange.TopLeft.Col, ref formatIndex), Workbook.GetFormat(formatIndex).Format, ref color, Workbook);
                 if (!String.IsNullOrEmpty((string)str))
                 {
-                    CanProcess3(Canvas, SecondPage, StatCount, model, RETURN, browser, ref rc, str);
+                    CanProcess3(Canvas, Workbook, StatCount, model, RETURN, browser, ref rc, str);
                 }
                 rc.Y += size;
             }
@@ -117,7 +117,7 @@ namespace FlexCel.Render
             {
                 Canvas.DrawAndFillRectangle(pe, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
 
-                TSpinProperties properties = SecondPage.GetObjectSpinProperties(objectIndex, GpmodiSize.ObjectPath);
+                TSpinProperties properties = Workbook.GetObjectSpinProperties(objectIndex, GpmodiSize.ObjectPath);
                 bool horiz = properties.IsHorizontal;
                 double buttonSize = horiz ? NodeLength.Height : NodeLength.Width;
                 double totalSize = horiz ? NodeLength.Width : NodeLength.Height;
@@ -135,7 +135,7 @@ namespace FlexCel.Render
 
                 double min = properties.Min;
                 double max = properties.Max;
-                double val = SecondPage.GetObjectSpinValue(objectIndex, GpmodiSize.ObjectPath);
+                double val = Workbook.GetObjectSpinValue(objectIndex, GpmodiSize.ObjectPath);
                 double thrSize = 2 * StatCount;
 
                 double thrPos = (horiz ? NodeLength.Left : NodeLength.Top) + buttonSize + thrSize;

@@ -64,7 +64,7 @@ namespace FlexCel.Render
 
         internal void ParseType()
         {
-            string sublines = NotEncoded(GpmodiSize);
+            string sublines = NotEncoded(ShapeProperties);
             if (sublines == null) return;
             sublines = sublines.Replace("\n", string.Empty);
             string[] textLines = sublines.Split('\r');
@@ -75,7 +75,7 @@ namespace FlexCel.Render
             if (textLinesCount <= 0) return;
 
             TUITextDecoration dec;
-            using TUIFont f = GetChunkFor(GpmodiSize, out dec);
+            using TUIFont f = GetChunkFor(ShapeProperties, out dec);
             using TUIPen p = Unmap2();
             // The transform is saved before scaling and reset in the finally block, so the scaling
             // never outlives this call, even on an early return.
@@ -112,7 +112,7 @@ namespace FlexCel.Render
                 Canvas.Scale(factX, factY);
 
                 using TUIBrush br = BuildWebHost(Canvas, Workbook, new TUIRectangle(NodeLength.Left / factX, NodeLength.Top / factY, txtSize.Width, txtSize.Height), 
-                    GpmodiSize, TypeOf, StatCount, false, FlexCel.Core.CodeReader.InputVariables);
+                    ShapeProperties, TypeOf, StatCount, false, FlexCel.Core.CodeReader.InputVariables);
 
                 // The y position grows by each line's height before that line is drawn, so it
                 // marks the line's bottom edge in scaled units.

@@ -584,7 +584,7 @@ namespace FlexCel.Render
                 case TShapeType.FlowChartProcess:
                 case TShapeType.TextBox:
                     sh.GetRequestNull();
-                    if (sh.GpmodiSize != null && sh.GpmodiSize.ObjectType == TObjectType.Comment)
+                    if (sh.ShapeProperties != null && sh.ShapeProperties.ObjectType == TObjectType.Comment)
                         AddCommentPointer(iRange, clipBox, sh);
                     break;
                 case TShapeType.RoundRectangle:
@@ -701,7 +701,7 @@ namespace FlexCel.Render
             if (sh.TypeOf.MemoizePeriod != 0) return;
             if (Comments == null) return;
             NamedNode comment;
-            if (!Comments.TryGetValue(sh.GpmodiSize.HaveLocation, out comment)) return;
+            if (!Comments.TryGetValue(sh.ShapeProperties.HaveLocation, out comment)) return;
 
             TPointF? point = PositionProvider.CountAggregate(iRange, clipBox, comment.Parent, comment.Order);
             // A null point means the anchor cell is not on this page, so no pointer is drawn.
@@ -844,7 +844,7 @@ namespace FlexCel.Render
 
         private TUIRectangle DrawHostControl(IEmbeddedObjects img, TShapeRenderer sh, int i, InputModel h, bool clip)
 		{
-			switch (sh.GpmodiSize.ObjectType)
+			switch (sh.ShapeProperties.ObjectType)
 			{
 				case TObjectType.Chart:
                     MoveOffsetTo(new TChartRenderer(sh), i, h, clip);
@@ -885,7 +885,7 @@ namespace FlexCel.Render
 		/// </summary>
 		public void MoveOffsetTo(TChartRenderer me, int i, InputModel h, bool clip)
 		{
-			ExcelChart c = me.Workbook.GetChart(i, me.GpmodiSize.ObjectPathAbsolute);
+			ExcelChart c = me.Workbook.GetChart(i, me.ShapeProperties.ObjectPathAbsolute);
 
             if (c == null || c.SeriesCount == 0) return;
 

@@ -34,12 +34,12 @@ namespace FlexCel.Render
 
         internal TUIRectangle RShiftInteger()
         {
-            ErrorTreeNode coords = GpmodiSize.FileChunks;
+            ErrorTreeNode coords = ShapeProperties.FileChunks;
             TDrawingRelativeRect shapeRect = new TDrawingRelativeRect(NodeLength.Left * 12700d, NodeLength.Top * 12700d, NodeLength.Right * 12700d, NodeLength.Bottom * 12700d); //In EMU, relative to (top,left) of shape.
             Guid guidObj1 = Guid.NewGuid();
-            GetDiskIo(GpmodiSize.ShapeType, coords, guidObj1, ref shapeRect);
+            GetDiskIo(ShapeProperties.ShapeType, coords, guidObj1, ref shapeRect);
             
-            if (GpmodiSize.ShapeType != TShapeType.TextPlainText)
+            if (ShapeProperties.ShapeType != TShapeType.TextPlainText)
             {
                 foreach (Sorted t in coords.Serialized)
                 {
@@ -55,7 +55,7 @@ namespace FlexCel.Render
                     coords.LayoutDvorak.Constrained.AddContent(shapeRect, guidObj1, 0.0d),           //top
                     coords.LayoutDvorak.ChunkIndex.GetLinuxPath(shapeRect, guidObj1, 0.0d),        //right
                     coords.LayoutDvorak.GroupWatermark.AddContent(shapeRect, guidObj1, 0.0d));       //bottom
-                SelectCalendar(ref rc2, NodeLength, GpmodiSize);
+                SelectCalendar(ref rc2, NodeLength, ShapeProperties);
             }
             else
                 rc2 = NodeLength;
@@ -114,7 +114,7 @@ namespace FlexCel.Render
                 for (int i = 0; i < procBuffer.Count; i++)
 				{
                     TPointF[] points = procBuffer[i].ToArray();
-                    OnViewCreate(ref points, NodeLength, GpmodiSize);
+                    OnViewCreate(ref points, NodeLength, ShapeProperties);
                     pointsList[i] = points;
 				}
 

@@ -13,7 +13,7 @@ namespace FlexCel.Render
         [Borrower]
         public ExcelFile Workbook;
         [Borrower]
-        public TShapeProperties GpmodiSize;
+        public TShapeProperties ShapeProperties;
         [Borrower]
         public CV_CFL_FPKG TypeOf;
         public TUIRectangle NodeLength;
@@ -28,7 +28,7 @@ namespace FlexCel.Render
         {
             Canvas = g;
             Workbook = xls;
-            GpmodiSize = shapeProperties;
+            ShapeProperties = shapeProperties;
             TypeOf = typ;
             NodeLength = coords;
             ChatManage = bounds;
@@ -755,7 +755,7 @@ namespace FlexCel.Render
 
         internal TUIBrush SaveAsync(bool shadow, FlexCel.Core.CodeReader shadowType)
         {
-            return BuildWebHost(Canvas, Workbook, NodeLength, GpmodiSize, TypeOf, StatCount, shadow, shadowType);
+            return BuildWebHost(Canvas, Workbook, NodeLength, ShapeProperties, TypeOf, StatCount, shadow, shadowType);
         }
 
         /// <summary>
@@ -1124,7 +1124,7 @@ namespace FlexCel.Render
 
         internal TUIPen SerializeEnum(bool isSelected)
         {
-            return WriteFlags(Workbook, GpmodiSize, TypeOf, isSelected, StatCount);
+            return WriteFlags(Workbook, ShapeProperties, TypeOf, isSelected, StatCount);
         }
 
         internal TUIPen FromOldFormat(TUIColor color, double thickness)
@@ -1360,7 +1360,7 @@ namespace FlexCel.Render
 
 		public TShapeType l9ac26e4ebad74a6ebcc99d7e38ca4894
 		{
-			get { return GpmodiSize.ShapeType; }
+			get { return ShapeProperties.ShapeType; }
 		}
     }
 }

@@ -123,7 +123,7 @@ namespace FlexCel.Render
             // types EmitMethods accepts.
             if (markerOptions.Fill != null && markerOptions.Fill.FillStyleType == TFillStyleType.None) brush = null;
             else if (markerOptions.AutomaticFillColors) brush = EmitMethods(markerType) ? AddDefinition(Workbook, colorIndex + EqualityTests(altColors), altColors, PngOptimizer, extraIndex) : null;
-            else brush = TBaseObjectRenderer.LineNumberTest(bounds, Canvas, Workbook, markerOptions.Fill, StatCount, GpmodiSize);
+            else brush = TBaseObjectRenderer.LineNumberTest(bounds, Canvas, Workbook, markerOptions.Fill, StatCount, ShapeProperties);
         }
 
         private static int EqualityTests(bool altColors)

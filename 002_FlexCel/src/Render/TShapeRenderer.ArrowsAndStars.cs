@@ -39,9 +39,9 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         long defAdjustValue = method ? 5400 : 16200;
         // Handles are in units of 1/21600 of the shape size; with a width of 216 and the default
         // 5400, adjust is 54.
-        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+        double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
             NodeLength.Width / 21600;
-        double adjust2 = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
+        double adjust2 = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
             NodeLength.Height / 21600;
         double yOffset = 0;
         // For an upward arrow the handle measures from the bottom, so it is turned into a distance
@@ -54,7 +54,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         TPointF[] points = new TPointF[7];
         // XOR with FlipV: a vertical flip of an up arrow draws it pointing down, and the reverse.
-        BuildAssembly(ref points, 0, 1, NodeLength, adjust, adjust2, method ^ GpmodiSize.FlipV);
+        BuildAssembly(ref points, 0, 1, NodeLength, adjust, adjust2, method ^ ShapeProperties.FlipV);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
@@ -67,7 +67,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         TUIRectangle r = new TUIRectangle(NodeLength.Left + adjust, NodeLength.Top + yOffset * (xTextInflate - emInflate),
             NodeLength.Width - adjust * 2, adjust2 + emInflate);
-        SelectCalendar(ref r, NodeLength, GpmodiSize);
+        SelectCalendar(ref r, NodeLength, ShapeProperties);
         return r;
     }
 
@@ -99,9 +99,9 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
     internal TUIRectangle TryGetUser()
     {
         long defValue = 5400;
-        double x = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
+        double x = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
             NodeLength.Width / 21600;
-        double y = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+        double y = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
              NodeLength.Height / 21600;
 
         // Keeps the raw handle offset for the text box before x is turned into the shaft length
@@ -132,9 +132,9 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
     internal TUIRectangle ReplaceMode1()
     {
         long defValue = 5400;
-        double x = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
+        double x = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
             NodeLength.Width / 21600;
-        double y = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+        double y = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
             NodeLength.Height / 21600;
 
         // Keeps the raw handle offset for the text box before y is turned into the shaft length
@@ -165,15 +165,15 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
     internal TUIRectangle ConnectSslTo()
     {
-        long adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 6480);
+        long adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 6480);
         double adjX1 = (double)adj * NodeLength.Width / 21600;
         double adjY1 = (double)adj * NodeLength.Height / 21600;
 
-        adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 8640);
+        adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 8640);
         double adjX2 = (double)adj * NodeLength.Width / 21600;
         double adjY2 = (double)adj * NodeLength.Height / 21600;
 
-        adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust3Value, 4320);
+        adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust3Value, 4320);
         double adjY3 = (double)adj * NodeLength.Height / 21600;
         double adjX3 = (double)adj * NodeLength.Width / 21600;
 
@@ -218,17 +218,17 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
     internal TUIRectangle WriteUserEvent()
     {
         long defAdjustValue = 16200;
-        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
+        double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
             NodeLength.Width / 21600;
-        double adjust2 = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+        double adjust2 = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
             NodeLength.Height / 21600;
 
         TPointF[] points = new TPointF[8];
         // The arrow fills slots 0-6; slot 7 then adds the notch at the tail.
-        BundleUrl(ref points, 0, 1, NodeLength, adjust, adjust2, GpmodiSize.FlipH);
+        BundleUrl(ref points, 0, 1, NodeLength, adjust, adjust2, ShapeProperties.FlipH);
 
         double y = NodeLength.Width - adjust;
-        double x2 = GpmodiSize.FlipH ? NodeLength.Right : NodeLength.Left;
+        double x2 = ShapeProperties.FlipH ? NodeLength.Right : NodeLength.Left;
         // Notch depth scales with the arrow head length in proportion to the shaft thickness; with
         // height 100, adjust2 25 and y 40, ny is 20.
         double ny = (NodeLength.Height - 2 * adjust2) * y;
@@ -237,7 +237,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         else ny = 0;
 
         // Under FlipH the tail is at the right edge, so the notch goes inward to the left.
-        double flippedNy = GpmodiSize.FlipH ? -ny : ny;
+        double flippedNy = ShapeProperties.FlipH ? -ny : ny;
 
         points[7] = new TPointF(x2 + flippedNy, (NodeLength.Top + NodeLength.Bottom) / 2);
 
@@ -250,16 +250,16 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         TUIRectangle r = new TUIRectangle(NodeLength.Left + ny, NodeLength.Top + adjust2,
             adjust + emInflate - ny, NodeLength.Height - adjust2 * 2);
-        SelectCalendar(ref r, NodeLength, GpmodiSize);
+        SelectCalendar(ref r, NodeLength, ShapeProperties);
         return r;
     }
 
     internal TUIRectangle TypeToString()
     {
         long defAdjustValue = 16200;
-        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
+        double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
              NodeLength.Width / 21600;
-        double adjust2 = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+        double adjust2 = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
              NodeLength.Height / 21600;
 
         TPointF[] points = new TPointF[7];
@@ -276,9 +276,9 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         // Flips apply to the points and to both stripe rectangles so they stay in line with the
         // arrow.
-        OnViewCreate(ref points, NodeLength, GpmodiSize);
-        SelectCalendar(ref r1, NodeLength, GpmodiSize);
-        SelectCalendar(ref r2, NodeLength, GpmodiSize);
+        OnViewCreate(ref points, NodeLength, ShapeProperties);
+        SelectCalendar(ref r1, NodeLength, ShapeProperties);
+        SelectCalendar(ref r2, NodeLength, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
@@ -300,14 +300,14 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         TUIRectangle r3 = new TUIRectangle(NodeLength.Left + aoff, NodeLength.Top + adjust2,
              adjust + emInflate - aoff, NodeLength.Height - adjust2 * 2);
-        SelectCalendar(ref r3, NodeLength, GpmodiSize);
+        SelectCalendar(ref r3, NodeLength, ShapeProperties);
         return r3;
     }
 
     internal TUIRectangle AssertMap()
     {
         long defValue = 16200;
-        double x = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
+        double x = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
             NodeLength.Width / 21600;
 
         TPointF[] points = new TPointF[5];
@@ -317,7 +317,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         points[3] = new TPointF(NodeLength.Left + x, NodeLength.Bottom);
         points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
 
-        OnViewCreate(ref points, NodeLength, GpmodiSize);
+        OnViewCreate(ref points, NodeLength, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
@@ -325,14 +325,14 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         double adjInflate = NodeLength.Width - x;
         TUIRectangle r = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width - adjInflate / 2, NodeLength.Height);
-        SelectCalendar(ref r, NodeLength, GpmodiSize);
+        SelectCalendar(ref r, NodeLength, ShapeProperties);
         return r;
     }
 
     internal TUIRectangle CreateLogger()
     {
         long defAdjustValue = 16200;
-        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
+        double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
             NodeLength.Width / 21600;
 
         TPointF[] points = new TPointF[6];
@@ -344,7 +344,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         // Sixth vertex cuts the notch at the tail, as deep as the arrow head is long.
         points[5] = new TPointF(NodeLength.Right - adjust, NodeLength.Top + NodeLength.Height / 2); /* Left */
 
-        OnViewCreate(ref points, NodeLength, GpmodiSize);
+        OnViewCreate(ref points, NodeLength, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
@@ -352,7 +352,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         double adjInflate = NodeLength.Width - adjust;
         TUIRectangle r = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width - adjInflate / 2, NodeLength.Height);
-        SelectCalendar(ref r, NodeLength, GpmodiSize);
+        SelectCalendar(ref r, NodeLength, ShapeProperties);
         return r;
     }
 
@@ -364,7 +364,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         // adjustIndex is the default handle value, not an index; adjust is the inner-ring inset as
         // a fraction, so 5400 gives 0.25 and an inner radius of half the outer.
-        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, adjustIndex) / 21600;
+        double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, adjustIndex) / 21600;
 
         double cx = NodeLength.Left + NodeLength.Width / 2;
         double cy = NodeLength.Top + NodeLength.Height / 2;
@@ -412,7 +412,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         points[8] = new TPointF(NodeLength.Left, NodeLength.Top + dy * 3 / 8);
         points[9] = new TPointF(NodeLength.Left + dx * 5 / 13, NodeLength.Top + dy * 3 / 8);
 
-        OnViewCreate(ref points, NodeLength, GpmodiSize);
+        OnViewCreate(ref points, NodeLength, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
@@ -463,7 +463,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         points[22] = new TPointF(x + 0 * dx, y + 15 * dy);
         points[23] = new TPointF(x + 9.4 * dx, y + 13.4 * dy);
 
-        OnViewCreate(ref points, NodeLength, GpmodiSize);
+        OnViewCreate(ref points, NodeLength, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())

@@ -9,7 +9,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
   // Adjust values are in 1/21600 units of the shorter side, so corners stay the same size when the
   // shape is stretched. The default 6171 on a 100-wide, 80-high shape cuts 6171*80/21600 ≈ 22.9
   // off each corner.
-  double s = Math.Min(NodeLength.Width, NodeLength.Height);double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 6171) * s / 21600d;
+  double s = Math.Min(NodeLength.Width, NodeLength.Height);double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 6171) * s / 21600d;
   // Eight vertices go clockwise from the top-left cut. Two vertices sit on each edge, each adj in
   // from a corner.
   TPointF[] points = new TPointF[8];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top);
@@ -18,14 +18,14 @@ points[2] = new TPointF(NodeLength.Right, NodeLength.Top + adj);points[3] = new 
 points[4] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);
 points[5] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom);
 points[6] = new TPointF(NodeLength.Left, NodeLength.Bottom - adj);points[7] = new TPointF(NodeLength.Left, NodeLength.Top + adj);
-OnViewCreate(ref points, NodeLength, GpmodiSize);
+OnViewCreate(ref points, NodeLength, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
 // The text area is inset by half the cut, so it overlaps the corner triangles slightly.
 var textRect = new TUIRectangle(NodeLength.Left + adj/2, NodeLength.Top + adj/2, NodeLength.Width - adj, NodeLength.Height - adj);
-SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+SelectCalendar(ref textRect, NodeLength, ShapeProperties);
 return textRect;}
 
 /// <summary>
@@ -34,19 +34,19 @@ return textRect;}
 /// </summary>
 internal TUIRectangle SmartFormat(long adjustValue)
  {
-  double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, adjustValue) * NodeLength.Width / 21600d;
+  double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, adjustValue) * NodeLength.Width / 21600d;
   TPointF[] points = new TPointF[6];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top);
 // The left and right tips are always at half the height, whatever the adjust value.
 points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top);points[2] = new TPointF(NodeLength.Right, NodeLength.Top + NodeLength.Height/2);
 points[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);points[4] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom);
 points[5] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height/2);
-OnViewCreate(ref points, NodeLength, GpmodiSize);
+OnViewCreate(ref points, NodeLength, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
 var textRect = new TUIRectangle(NodeLength.Left + adj/2, NodeLength.Top + adj/2, NodeLength.Width - adj, NodeLength.Height - adj);
-SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+SelectCalendar(ref textRect, NodeLength, ShapeProperties);
 return textRect;}
 
 internal TUIRectangle WriteAsync()
@@ -58,7 +58,7 @@ double dx1 = NodeLength.Width * 6/31;
 TPointF[] points = new TPointF[5];points[0] = new TPointF(NodeLength.Left + NodeLength.Width/2, NodeLength.Top);
 points[1] = new TPointF(NodeLength.Right, NodeLength.Top + dy1);points[2] = new TPointF(NodeLength.Right - dx1, NodeLength.Bottom);
 points[3] = new TPointF(NodeLength.Left + dx1, NodeLength.Bottom);points[4] = new TPointF(NodeLength.Left, NodeLength.Top + dy1);
-OnViewCreate(ref points, NodeLength, GpmodiSize);
+OnViewCreate(ref points, NodeLength, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
@@ -67,7 +67,7 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
 // The top of the text area starts two thirds of the way to the side vertices. It keeps clear of
 // the narrow top of the pentagon.
 var textRect = new TUIRectangle(NodeLength.Left + dx1, NodeLength.Top + dy1 * 2/3, NodeLength.Width - 2 * dx1, NodeLength.Height - dy1 * 2/3);
-SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+SelectCalendar(ref textRect, NodeLength, ShapeProperties);
 return textRect;}
 
 /// <summary>
@@ -77,7 +77,7 @@ return textRect;}
 internal TUIRectangle FindOneAs()
  {
   double s = Math.Min(NodeLength.Width, NodeLength.Height);
-double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * s / 21600d;
+double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * s / 21600d;
 // Twelve vertices go clockwise. Each arm end contributes two outer points, and each inner corner
 // one point.
 TPointF[] points = new TPointF[12];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top);
@@ -87,27 +87,27 @@ points[4] = new TPointF(NodeLength.Right, NodeLength.Bottom - adj);points[5] = n
 points[6] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);points[7] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom);
 points[8] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);points[9] = new TPointF(NodeLength.Left, NodeLength.Bottom - adj);
 points[10] = new TPointF(NodeLength.Left, NodeLength.Top + adj);points[11] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
-OnViewCreate(ref points, NodeLength, GpmodiSize);
+OnViewCreate(ref points, NodeLength, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
 // The text area is the centre square of the cross, inset by adj on every side.
 var textRect = new TUIRectangle(NodeLength.Left + adj, NodeLength.Top + adj, NodeLength.Width - 2 * adj, NodeLength.Height - 2 * adj);
-SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+SelectCalendar(ref textRect, NodeLength, ShapeProperties);
 return textRect;}
 
 internal TUIRectangle ReadObjectId(Boolean withCookie)
  {
   // adj is the full height of the top ellipse (the lid), scaled by the height only. With the
   // default 5400 it is a quarter of the height.
-  double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * NodeLength.Height / 21600d;
+  double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * NodeLength.Height / 21600d;
 // 19 points: a start point, then line+corner (6), corner (3), line+corner (6), corner (3). The
 // Bezier calls fill them in place at the given offsets.
 TPointF[] points = new TPointF[19];points[0] = new TPointF(NodeLength.X, NodeLength.Bottom - adj/2);
 BezierUtil.AddLineAndCorner(points, 1, NodeLength.Width/2, adj/2, 0, 0, -(NodeLength.Height - adj));
 BezierUtil.AddCorner(points, 7, NodeLength.Width/2, adj/2, 1);BezierUtil.AddLineAndCorner(points, 10, NodeLength.Width/2, adj/2, 2, 0, NodeLength.Height - adj);
-BezierUtil.AddCorner(points, 16, NodeLength.Width/2, adj/2, 3);OnViewCreate(ref points, NodeLength, GpmodiSize);
+BezierUtil.AddCorner(points, 16, NodeLength.Width/2, adj/2, 3);OnViewCreate(ref points, NodeLength, ShapeProperties);
 // 13 points for the lid ellipse: a start point plus four three-point corners, drawn over the body
 // so its lower half shows.
 TPointF[] points2 = new TPointF[13];
@@ -116,7 +116,7 @@ BezierUtil.AddCorner(points2, 1, NodeLength.Width / 2, adj / 2, 2);
 BezierUtil.AddCorner(points2, 4, NodeLength.Width / 2, adj / 2, 3);
 BezierUtil.AddCorner(points2, 7, NodeLength.Width / 2, adj / 2, 0);
 BezierUtil.AddCorner(points2, 10, NodeLength.Width / 2, adj / 2, 1);
-OnViewCreate(ref points2, NodeLength, GpmodiSize);
+OnViewCreate(ref points2, NodeLength, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
@@ -132,7 +132,7 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
 
 // Text starts below the lid and also leaves half a lid height at the bottom for the curved base.
 var textRect = new TUIRectangle(NodeLength.Left, NodeLength.Top + adj, NodeLength.Width, NodeLength.Height - adj * 3/2);
-SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+SelectCalendar(ref textRect, NodeLength, ShapeProperties);
 return textRect;}
 
 /// <summary>
@@ -193,18 +193,18 @@ internal static int Duplicate(int v, int color)
 internal TUIRectangle TestSerialize2()
  {
   double s = Math.Min(NodeLength.Width, NodeLength.Height);
-double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * s / 21600d;
+double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * s / 21600d;
 TPointF[] points = new TPointF[4];points[0] = new TPointF(NodeLength.Left, NodeLength.Top + adj);
 points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);
 points[2] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);points[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
-OnViewCreate(ref points, NodeLength, GpmodiSize);
+OnViewCreate(ref points, NodeLength, ShapeProperties);
 TPointF[] topPoints = new TPointF[4];topPoints[0] = new TPointF(NodeLength.Left, NodeLength.Top + adj);
 topPoints[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);topPoints[2] = new TPointF(NodeLength.Right, NodeLength.Top);
-topPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Top);OnViewCreate(ref topPoints, NodeLength, GpmodiSize);
+topPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Top);OnViewCreate(ref topPoints, NodeLength, ShapeProperties);
 TPointF[] rightPoints2 = new TPointF[4];rightPoints2[0] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);
 rightPoints2[1] = new TPointF(NodeLength.Right, NodeLength.Top);rightPoints2[2] = new TPointF(NodeLength.Right, NodeLength.Bottom - adj);
 rightPoints2[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);
-OnViewCreate(ref rightPoints2, NodeLength, GpmodiSize);using (var brush = IsConvertible()) using (var pen = Unmap2())
+OnViewCreate(ref rightPoints2, NodeLength, ShapeProperties);using (var brush = IsConvertible()) using (var pen = Unmap2())
  {Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
 // Each shaded brush is owned and disposed separately, so a failure drawing one face does not leak
 // its brush.
@@ -233,7 +233,7 @@ finally
 
 // Text goes on the front face only, excluding the top and right faces.
 var textRect = new TUIRectangle(NodeLength.Left, NodeLength.Top + adj, NodeLength.Width - adj, NodeLength.Height - adj);
-SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+SelectCalendar(ref textRect, NodeLength, ShapeProperties);
 return textRect;}
 
 /// <summary>
@@ -242,7 +242,7 @@ return textRect;}
 internal TUIRectangle IsStaticClass()
  {
   double s = Math.Min(NodeLength.Width, NodeLength.Height);
-double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 2700) * s / 21600d;
+double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 2700) * s / 21600d;
 // Faces are shaded only on this path. In the else branch a plain filled rectangle is drawn, but
 // the text area below is still inset by the bevel.
 if (TypeOf.MemoizePeriod == 0)
@@ -250,25 +250,25 @@ if (TypeOf.MemoizePeriod == 0)
     TPointF[] points = new TPointF[4];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
   points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);points[2] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);
   points[3] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);
-  OnViewCreate(ref points, NodeLength, GpmodiSize);
+  OnViewCreate(ref points, NodeLength, ShapeProperties);
   TPointF[] topPoints = new TPointF[4];
   topPoints[0] = new TPointF(NodeLength.Left, NodeLength.Top);topPoints[1] = new TPointF(NodeLength.Right, NodeLength.Top);
   topPoints[2] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);topPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
-  OnViewCreate(ref topPoints, NodeLength, GpmodiSize);
+  OnViewCreate(ref topPoints, NodeLength, ShapeProperties);
   TPointF[] rightPoints = new TPointF[4];rightPoints[0] = new TPointF(NodeLength.Right, NodeLength.Top);
   rightPoints[1] = new TPointF(NodeLength.Right, NodeLength.Bottom);
   rightPoints[2] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);rightPoints[3] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);
-  OnViewCreate(ref rightPoints, NodeLength, GpmodiSize);
+  OnViewCreate(ref rightPoints, NodeLength, ShapeProperties);
   TPointF[] bottomPoints = new TPointF[4];
   // The four side faces are trapezoids from the outer edge to the inner rectangle. Top is
   // lightened by 1, right darkened by 2, bottom darkened by 1 and left lightened by 2.
   bottomPoints[0] = new TPointF(NodeLength.Right, NodeLength.Bottom);bottomPoints[1] = new TPointF(NodeLength.Left, NodeLength.Bottom);
   bottomPoints[2] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);bottomPoints[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);
-  OnViewCreate(ref bottomPoints, NodeLength, GpmodiSize);
+  OnViewCreate(ref bottomPoints, NodeLength, ShapeProperties);
   TPointF[] leftPoints = new TPointF[4];leftPoints[0] = new TPointF(NodeLength.Left, NodeLength.Bottom);
   leftPoints[1] = new TPointF(NodeLength.Left, NodeLength.Top);leftPoints[2] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
   leftPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);
-  OnViewCreate(ref leftPoints, NodeLength, GpmodiSize);
+  OnViewCreate(ref leftPoints, NodeLength, ShapeProperties);
   using (var brush = IsConvertible()) using (var pen = Unmap2())
    {Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
   TUIBrush topOwner = null;
@@ -329,26 +329,26 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
  }
  
 var textRect = new TUIRectangle(NodeLength.Left + adj, NodeLength.Top + adj, NodeLength.Width - 2 * adj, NodeLength.Height - 2 * adj);
-SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+SelectCalendar(ref textRect, NodeLength, ShapeProperties);
 return textRect;}
 
 internal TUIRectangle FindWord3()
  {
   // divAdj is the fold size as a fraction of each dimension. The default 18900 gives 1-18900/21600
   // = 0.125, so the fold is 1/8 of width and height.
-  double divAdj = 1 - GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 18900) / 21600d;
+  double divAdj = 1 - ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 18900) / 21600d;
 double adjX = divAdj * NodeLength.Width;double adjY = divAdj * NodeLength.Height;
 TPointF[] points = new TPointF[5];points[0] = new TPointF(NodeLength.Left, NodeLength.Top);
 points[1] = new TPointF(NodeLength.Right, NodeLength.Top);points[2] = new TPointF(NodeLength.Right, NodeLength.Bottom - adjY);
 points[3] = new TPointF(NodeLength.Right - adjX, NodeLength.Bottom);points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
-OnViewCreate(ref points, NodeLength, GpmodiSize);
+OnViewCreate(ref points, NodeLength, ShapeProperties);
 // The fold flap is a Bezier path from the right edge to the bottom edge. Points 4 and 6 repeat
 // their neighbours so the last segments run straight to the ends.
 TPointF[] shine = new TPointF[7];shine[0] = new TPointF(NodeLength.Right, NodeLength.Bottom - adjY);
 shine[1] = new TPointF(NodeLength.Right - adjX*2/4, NodeLength.Bottom - adjY*3/4);
 shine[2] = new TPointF(NodeLength.Right - adjX*3/4, NodeLength.Bottom - adjY*7/8);shine[3] = new TPointF(NodeLength.Right - adjX*3/4, NodeLength.Bottom - adjY);
 shine[4] = shine[3];shine[5] = new TPointF(NodeLength.Right - adjX, NodeLength.Bottom);
-shine[6] = shine[5];OnViewCreate(ref shine, NodeLength, GpmodiSize);
+shine[6] = shine[5];OnViewCreate(ref shine, NodeLength, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
@@ -368,7 +368,7 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
 
 // The text area stops above the fold and uses the full width.
 var textRect = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height - adjY);
-SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+SelectCalendar(ref textRect, NodeLength, ShapeProperties);
 return textRect;}
 
 internal TUIRectangle GetPoints2()
@@ -376,7 +376,7 @@ internal TUIRectangle GetPoints2()
   // The smile curve offset is relative to 16500. The default 17400 gives 0.09 of the height. A
   // value below 16500 makes adj negative, which flips the curve to a frown through the choice of
   // corners below.
-  double adj = (GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 17400) - 16500)/10000d*NodeLength.Height;
+  double adj = (ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 17400) - 16500)/10000d*NodeLength.Height;
 var halfX = NodeLength.Width/2;var halfY = NodeLength.Height/2;
 TPointF[] points = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, halfX, halfY);
 double x1 = halfX*2/17; double y1 = halfY*2/17;
@@ -385,7 +385,7 @@ TPointF[] points2b = new TPointF[points2.Length];
 // The right eye is the left eye mirrored about the vertical centre line. The mirror is done before
 // OnViewCreate so both eyes get the same transform.
 for (int i = 0; i < points2.Length; i++) points2b[i] = new TPointF(NodeLength.Left + NodeLength.Right - points2[i].X, points2[i].Y);
-OnViewCreate(ref points2, NodeLength, GpmodiSize);OnViewCreate(ref points2b, NodeLength, GpmodiSize);
+OnViewCreate(ref points2, NodeLength, ShapeProperties);OnViewCreate(ref points2b, NodeLength, ShapeProperties);
 double shineY = NodeLength.Width/4;
 double chordX = adj < 0 ? NodeLength.Left + shineY : NodeLength.Right - shineY;
 TPointF[] shine = new TPointF[7];shine[0] = new TPointF(chordX, NodeLength.Top + NodeLength.Height*3/4);
@@ -395,7 +395,7 @@ BezierUtil.AddCorner(shine, 4, NodeLength.Width/2 - shineY, Math.Abs(adj), cp2);
 // Overwriting the first and last control points with the end points makes the mouth start and end
 // without a tangent kink.
 shine[1]   = shine[0];shine[shine.Length - 2] = shine[shine.Length - 1];
-OnViewCreate(ref shine, NodeLength, GpmodiSize);using (var brush = IsConvertible())using (var pen = Unmap2())
+OnViewCreate(ref shine, NodeLength, ShapeProperties);using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
   if (DateTimeTest(brush != null))
@@ -421,7 +421,7 @@ internal TUIRectangle GetCodePage()
  {var hx = NodeLength.Width/2;var hy = NodeLength.Height/2;
 // The hole radius is (0.5 - adjust/21600) of each dimension. The default 5400 gives 0.25, so the
 // hole spans half the width and half the height.
-double divAdj = 0.5 - GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) / 21600d;
+double divAdj = 0.5 - ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) / 21600d;
 double adjX = (divAdj) * NodeLength.Width;
 double adjY = (divAdj) * NodeLength.Height;
 TPointF[] points = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, hx, hy);

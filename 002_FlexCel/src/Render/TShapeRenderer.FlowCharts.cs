@@ -49,7 +49,7 @@ namespace FlexCel.Render
             points[26] = new TPointF(x0 + 1.5 * xFactor, y0 + 31.2 * yFactor);
             points[27] = new TPointF(x0 + 6.6 * xFactor, y0 + 27.0 * yFactor);
 
-            OnViewCreate(ref points, NodeLength, GpmodiSize);
+            OnViewCreate(ref points, NodeLength, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -110,9 +110,9 @@ namespace FlexCel.Render
             points[2] = new TPointF(NodeLength.Right, NodeLength.Bottom);
             points[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
 
-            // OnViewCreate may change the points, so the same NodeLength and GpmodiSize go to
+            // OnViewCreate may change the points, so the same NodeLength and ShapeProperties go to
             // SelectCalendar for the text area. This keeps the text matched to the drawn outline.
-            OnViewCreate(ref points, NodeLength, GpmodiSize);
+            OnViewCreate(ref points, NodeLength, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -126,7 +126,7 @@ namespace FlexCel.Render
             // height.
             var ret = new TUIRectangle(NodeLength.X, NodeLength.Y + NodeLength.Height / 5, NodeLength.Width, NodeLength.Height * 4 / 5);
 
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
             return ret;
         }
 
@@ -139,7 +139,7 @@ namespace FlexCel.Render
             points[3] = new TPointF(NodeLength.Right, NodeLength.Bottom);
             points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
 
-            OnViewCreate(ref points, NodeLength, GpmodiSize);
+            OnViewCreate(ref points, NodeLength, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -151,7 +151,7 @@ namespace FlexCel.Render
 
             var ret = new TUIRectangle(NodeLength.X, NodeLength.Y + NodeLength.Height / 5, NodeLength.Width, NodeLength.Height * 4 / 5);
 
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
             return ret;
         }
 
@@ -219,7 +219,7 @@ namespace FlexCel.Render
             points[2] = new TPointF(NodeLength.Left, NodeLength.Bottom);
             points[3] = new TPointF(NodeLength.Right, NodeLength.Top);
 
-            OnViewCreate(ref points, NodeLength, GpmodiSize);
+            OnViewCreate(ref points, NodeLength, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -230,7 +230,7 @@ namespace FlexCel.Render
 			}
 
 			TUIRectangle ret = new TUIRectangle(NodeLength.Left + NodeLength.Width / 4, NodeLength.Top + NodeLength.Height / 4, NodeLength.Width / 2, NodeLength.Height / 2);
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
             return ret;
         }
 
@@ -246,7 +246,7 @@ namespace FlexCel.Render
             points[2] = new TPointF(NodeLength.Left + xFactor, NodeLength.Bottom);
             points[3] = new TPointF(NodeLength.Left, NodeLength.Top + yFactor);
 
-            OnViewCreate(ref points, NodeLength, GpmodiSize);
+            OnViewCreate(ref points, NodeLength, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -262,7 +262,7 @@ namespace FlexCel.Render
 			}
 
 			TUIRectangle ret = new TUIRectangle(NodeLength.Left + NodeLength.Width / 4, NodeLength.Top + NodeLength.Height / 4, NodeLength.Width / 2, NodeLength.Height / 2);
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
             return ret;            
         }
 
@@ -276,7 +276,7 @@ namespace FlexCel.Render
             // this method.
             DecodeCookie(sx, true);
 
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
             return ret;
         }
 
@@ -402,7 +402,7 @@ namespace FlexCel.Render
             points[3] = new TPointF(NodeLength.Left + NodeLength.Width / 2, NodeLength.Bottom);
             points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom - NodeLength.Height / 5);
 
-            OnViewCreate(ref points, NodeLength, GpmodiSize);
+            OnViewCreate(ref points, NodeLength, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -413,7 +413,7 @@ namespace FlexCel.Render
 			}
 
 			var ret = new TUIRectangle(NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height * 4 / 5);
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
             return ret;
         }
 
@@ -445,7 +445,7 @@ namespace FlexCel.Render
 
 			var ret = new TUIRectangle(NodeLength.X + NodeLength.Width * 5 / 41, NodeLength.Y, NodeLength.Width * (31.0 / 41), NodeLength.Height);
 
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
             return ret;
         }
 
@@ -474,7 +474,7 @@ namespace FlexCel.Render
 			}
 
 			var ret = new TUIRectangle(NodeLength.X + NodeLength.Width / 5, NodeLength.Y + NodeLength.Height / 5, NodeLength.Width * 4 / 5, NodeLength.Height * 4 / 5);
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
             return ret;
         }
 

@@ -144,20 +144,20 @@ namespace FlexCel.Render
 		/// </summary>
 		internal TUIRectangle QueueResize()
 		{
-			double left = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.geoLeft, 0);
-			double right = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.geoRight, 21600);
-			double top = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.geoTop, 0);
-			double bottom = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.geoBottom, 21600);
+			double left = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.geoLeft, 0);
+			double right = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.geoRight, 21600);
+			double top = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.geoTop, 0);
+			double bottom = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.geoBottom, 21600);
 			double width = right - left;
 			double height = bottom - top;
 
-			byte[] verticesRec = GpmodiSize.ShapeOptions.AsByteArray(TShapeOption.pVertices);
+			byte[] verticesRec = ShapeProperties.ShapeOptions.AsByteArray(TShapeOption.pVertices);
 			// Skips drawing and returns the bounds when there are no vertices, when the header is
 			// shorter than 6 bytes, or when the box has zero width or height, which would divide
 			// by zero below.
 			if (verticesRec == null || width == 0 || height == 0 || verticesRec.Length <= 6) return NodeLength;
 			int verticesStep = BitConverter.ToUInt16(verticesRec, 4);
-			byte[] segmentsRec = GpmodiSize.ShapeOptions.AsByteArray(TShapeOption.pGuides);
+			byte[] segmentsRec = ShapeProperties.ShapeOptions.AsByteArray(TShapeOption.pGuides);
 
 			// The count in the header is signed 16 bits. A negative count is clamped to zero
 			// vertices.
@@ -166,16 +166,16 @@ namespace FlexCel.Render
 			{
 				TPoint point = BatchInsert(verticesRec, index, verticesStep);
 				verticesArray[index] = new TPointF(
-					NodeLength.Left + NodeLength.Width * (LoadData(point.X, segmentsRec, 0, GpmodiSize, NodeLength, width, height) - left) / width,
-					NodeLength.Top + NodeLength.Height * (LoadData(point.Y, segmentsRec, 0, GpmodiSize, NodeLength, width, height) - top) / height);
+					NodeLength.Left + NodeLength.Width * (LoadData(point.X, segmentsRec, 0, ShapeProperties, NodeLength, width, height) - left) / width,
+					NodeLength.Top + NodeLength.Height * (LoadData(point.Y, segmentsRec, 0, ShapeProperties, NodeLength, width, height) - top) / height);
 			}
 			// Runs before drawing, so every path kind below uses the adjusted vertices.
-			TBaseObjectRenderer.OnViewCreate(ref verticesArray, NodeLength, GpmodiSize);
+			TBaseObjectRenderer.OnViewCreate(ref verticesArray, NodeLength, ShapeProperties);
 			using (TUIBrush fillBrush = IsConvertible())
 			{
 				using (TUIPen outLine = Unmap2())
 				{
-					switch (GpmodiSize.ShapeOptions.AsLong(TShapeOption.shapePath, 4))
+					switch (ShapeProperties.ShapeOptions.AsLong(TShapeOption.shapePath, 4))
 					{
 						case 0: //Lines
 							if (BufferWriter == 0) Canvas.DrawLines(outLine, verticesArray);
@@ -195,7 +195,7 @@ namespace FlexCel.Render
 							break;
 
 						case 4: //Complex
-							NodeOutput[] allPartsOfLine = GetLines(verticesArray, GpmodiSize);
+							NodeOutput[] allPartsOfLine = GetLines(verticesArray, ShapeProperties);
 							// If the segment data cannot be parsed, nothing is drawn and the
 							// bounds are returned unchanged.
 							if (allPartsOfLine == null) return NodeLength;
@@ -411,7 +411,7 @@ namespace FlexCel.Render
 			double top = (NodeLength.Top + NodeLength.Bottom) / 2 - whidth;
 			double left = NodeLength.Left + 3 * StatCount;
 
-			TCheckboxState ch = Workbook.GetCheckboxState(index, GpmodiSize.ObjectPath);
+			TCheckboxState ch = Workbook.GetCheckboxState(index, ShapeProperties.ObjectPath);
 			using (TUIBrush fill = AddNewChunk(ch))
 			{
 				using (TUIPen outline = FromOldFormat(Colors.Black, StatCount))
@@ -451,7 +451,7 @@ namespace FlexCel.Render
 			double top = (NodeLength.Top + NodeLength.Bottom) / 2 - whidth;
 			double left = NodeLength.Left + 3 * StatCount;
 
-			bool isSelected = Workbook.GetRadioButtonState(index, GpmodiSize.ObjectPath);
+			bool isSelected = Workbook.GetRadioButtonState(index, ShapeProperties.ObjectPath);
 
 			TPointF[] polyLine = AttributeRoute.ReplaceAll(left + boxSize, top, boxSize, boxSize, 0, 0, Math.PI * 2);
 			using (TUIPen outline = FromOldFormat(Colors.Black, StatCount))
@@ -475,7 +475,7 @@ namespace FlexCel.Render
 		/// </summary>
 		public TUIRectangle ImportRegex(int index)
 		{
-			if (GpmodiSize.Text == null || GpmodiSize.Text.Length == 0)
+			if (ShapeProperties.Text == null || ShapeProperties.Text.Length == 0)
 			{
 				using (TUIPen outline = SerializeEnum(true)) Canvas.DrawRectangle(outline, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
 				return NodeLength;
@@ -483,10 +483,10 @@ namespace FlexCel.Render
 
 			string fontName = "Arial";
 			double size = 10;
-			if (GpmodiSize.Text.ParagraphCount > 0
-				&& GpmodiSize.Text.Paragraph(0).TextRunCount > 0)
+			if (ShapeProperties.Text.ParagraphCount > 0
+				&& ShapeProperties.Text.Paragraph(0).TextRunCount > 0)
 			{
-				TDrawingTextProperties tp = GpmodiSize.Text.Paragraph(0).TextRun(0).TextProperties;
+				TDrawingTextProperties tp = ShapeProperties.Text.Paragraph(0).TextRun(0).TextProperties;
 				// Stored sizes are in hundredths of a point, so 1100 gives 11. A missing or
 				// non-positive size keeps the default of 10.
 				if (tp.Attributes.Size.HasValue && tp.Attributes.Size.Value > 0)
@@ -499,7 +499,7 @@ namespace FlexCel.Render
 			using (TUIFont f = TUIFont.Create(fontName, size))
 			{
 				double margin = 5;
-				TTextAndUnicodeInfo txt = new TTextAndUnicodeInfo((TRichString)GpmodiSize.Text.ToString(), TFlxReadingOrder.Context);
+				TTextAndUnicodeInfo txt = new TTextAndUnicodeInfo((TRichString)ShapeProperties.Text.ToString(), TFlxReadingOrder.Context);
 				TUISize measure = Canvas.MeasureString(txt, f);
 
 				TUIRectangle descriptionRec = new TUIRectangle(
@@ -537,10 +537,10 @@ namespace FlexCel.Render
 				rectangle = ComputeFuture(Canvas, StatCount, NodeLength, outline, simSize, false, false);
 			}
 
-			int selection = Workbook.GetObjectSelection(instance, GpmodiSize.ObjectPath); //That's nonsense, but is like this in Excel.
+			int selection = Workbook.GetObjectSelection(instance, ShapeProperties.ObjectPath); //That's nonsense, but is like this in Excel.
 			if (selection <= 0) return NodeLength;
 
-			TCellAddressRange linkedRange = Workbook.GetObjectInputRange(instance, GpmodiSize.ObjectPath);
+			TCellAddressRange linkedRange = Workbook.GetObjectInputRange(instance, ShapeProperties.ObjectPath);
 			if (linkedRange == null) return NodeLength;
 
 			int firstRow = linkedRange.TopLeft.Row;

@@ -60,8 +60,8 @@ namespace FlexCel.Render
                 Canvas.DrawAndFillRectangle(pen, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
             }
 
-            int idx = Workbook.GetObjectSelection(objectIndex, GpmodiSize.ObjectPath);
-            TCellAddressRange inputRange = Workbook.GetObjectInputRange(objectIndex, GpmodiSize.ObjectPath);
+            int idx = Workbook.GetObjectSelection(objectIndex, ShapeProperties.ObjectPath);
+            TCellAddressRange inputRange = Workbook.GetObjectInputRange(objectIndex, ShapeProperties.ObjectPath);
 
             if (inputRange == null) return NodeLength;
 
@@ -117,7 +117,7 @@ namespace FlexCel.Render
             {
                 Canvas.DrawAndFillRectangle(pe, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
 
-                TSpinProperties properties = Workbook.GetObjectSpinProperties(objectIndex, GpmodiSize.ObjectPath);
+                TSpinProperties properties = Workbook.GetObjectSpinProperties(objectIndex, ShapeProperties.ObjectPath);
                 bool horiz = properties.IsHorizontal;
                 double buttonSize = horiz ? NodeLength.Height : NodeLength.Width;
                 double totalSize = horiz ? NodeLength.Width : NodeLength.Height;
@@ -135,7 +135,7 @@ namespace FlexCel.Render
 
                 double min = properties.Min;
                 double max = properties.Max;
-                double val = Workbook.GetObjectSpinValue(objectIndex, GpmodiSize.ObjectPath);
+                double val = Workbook.GetObjectSpinValue(objectIndex, ShapeProperties.ObjectPath);
                 double thrSize = 2 * StatCount;
 
                 double thrPos = (horiz ? NodeLength.Left : NodeLength.Top) + buttonSize + thrSize;

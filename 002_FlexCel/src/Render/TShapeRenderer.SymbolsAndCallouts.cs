@@ -18,7 +18,7 @@ namespace FlexCel.Render
         {
             double radiusX = NodeLength.Width/2;
             double radiusY = NodeLength.Height/2;
-            double adj = (GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 2400) / 21600.0) * 2;
+            double adj = (ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 2400) / 21600.0) * 2;
 
             // The inner oval keeps the same center as the outer one, which is why its origin is
             // offset by radiusX - smallRadiusX below.
@@ -39,7 +39,7 @@ namespace FlexCel.Render
 
             // The bar is built unrotated and OnViewCreate adjusts it for the shape transform; the
             // ovals are symmetric and are not passed through it.
-            OnViewCreate(ref poly, NodeLength, GpmodiSize);
+            OnViewCreate(ref poly, NodeLength, ShapeProperties);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -136,7 +136,7 @@ namespace FlexCel.Render
                 thread[i] = new TPointF(NodeLength.Left + NodeLength.Right - thread[thread.Length - 1 - i].X, thread[thread.Length - 1 - i].Y);
             }
 
-            OnViewCreate(ref thread, NodeLength, GpmodiSize);
+            OnViewCreate(ref thread, NodeLength, ShapeProperties);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -146,7 +146,7 @@ namespace FlexCel.Render
 
             // The text area is the central half of the width, starting an eighth of the way down.
             TUIRectangle ret = new TUIRectangle(NodeLength.X + NodeLength.Width/4, NodeLength.Y + NodeLength.Height/8, NodeLength.Width/2, NodeLength.Height/2);
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
 
             return ret;
         }
@@ -173,7 +173,7 @@ namespace FlexCel.Render
 
             prefers[10] = new TPointF(NodeLength.Left + NodeLength.Width*20.3/58, NodeLength.Top + NodeLength.Height*17.0/44);
 
-            OnViewCreate(ref prefers, NodeLength, GpmodiSize);
+            OnViewCreate(ref prefers, NodeLength, ShapeProperties);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -182,7 +182,7 @@ namespace FlexCel.Render
             }
 
             TUIRectangle ret = new TUIRectangle(NodeLength.X + NodeLength.Width*13.0/32, NodeLength.Y + NodeLength.Height/2.96, NodeLength.Width*.245, NodeLength.Height/3.2);
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
 
             return ret;
         }
@@ -215,7 +215,7 @@ namespace FlexCel.Render
         /// </summary>
         internal TUIRectangle SaveEditText()
         {
-            double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400)/21600.0;
+            double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400)/21600.0;
             double innerRadiusX = (0.5 - adj)*NodeLength.Width;
             double innerRadiusY = (0.5 - adj)*NodeLength.Height;
 
@@ -263,7 +263,7 @@ namespace FlexCel.Render
         /// </summary>
         internal TUIRectangle GetFakeEvents()
         {
-            double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 10800)/21600.0;
+            double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 10800)/21600.0;
             double radiusX = (1-adj)*NodeLength.Width;
             double radiusY = NodeLength.Width;
             double half = NodeLength.Height/2;
@@ -284,7 +284,7 @@ namespace FlexCel.Render
                 swing[i].X = 2*maxX - swing[i].X;
             }
 
-            OnViewCreate(ref swing, NodeLength, GpmodiSize);
+            OnViewCreate(ref swing, NodeLength, ShapeProperties);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -293,7 +293,7 @@ namespace FlexCel.Render
             }
 
             TUIRectangle ret = new TUIRectangle(NodeLength.X + radiusY/6, NodeLength.Y + NodeLength.Height/4, NodeLength.Width - radiusX - radiusY/6, NodeLength.Height/2);
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
 
             return ret;
         }
@@ -304,10 +304,10 @@ namespace FlexCel.Render
         /// </summary>
         internal TUIRectangle ClearBindings()
         {
-            double x1 = GpmodiSize.FlipH? NodeLength.Right : NodeLength.Left;
-            double x2 = GpmodiSize.FlipH? NodeLength.Left : NodeLength.Right;
-            double y1 = GpmodiSize.FlipV? NodeLength.Bottom : NodeLength.Top;
-            double y2 = GpmodiSize.FlipV? NodeLength.Top : NodeLength.Bottom;
+            double x1 = ShapeProperties.FlipH? NodeLength.Right : NodeLength.Left;
+            double x2 = ShapeProperties.FlipH? NodeLength.Left : NodeLength.Right;
+            double y1 = ShapeProperties.FlipV? NodeLength.Bottom : NodeLength.Top;
+            double y2 = ShapeProperties.FlipV? NodeLength.Top : NodeLength.Bottom;
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -384,7 +384,7 @@ namespace FlexCel.Render
         /// </summary>
         internal TUIRectangle WithContext()
         {
-            double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 3424)/10800.0;
+            double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 3424)/10800.0;
             double arc = Math.Min(NodeLength.Width, NodeLength.Height)/2*adj;
 
             // The path holds one start point plus four groups of six points, and each group adds a
@@ -516,15 +516,15 @@ namespace FlexCel.Render
             // shape.
             const int defaultMargin2 = 4*6480;
 
-            double horzMargin = (int)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*NodeLength.Width/21600;
-            double vertMargin = (int)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultMargin2)*NodeLength.Height/21600;
+            double horzMargin = (int)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*NodeLength.Width/21600;
+            double vertMargin = (int)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultMargin2)*NodeLength.Height/21600;
 
-            if(GpmodiSize.FlipH)
+            if(ShapeProperties.FlipH)
             {
                 horzMargin = NodeLength.Width - horzMargin;
             }
 
-            if (GpmodiSize.FlipV)
+            if (ShapeProperties.FlipV)
             {
                 vertMargin = NodeLength.Height - vertMargin;
             }
@@ -589,8 +589,8 @@ namespace FlexCel.Render
             long defaultMargin = isW ? 5400 : 16200;
             const long defaultHeight = 5400;
 
-            double barHeight = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*NodeLength.Width/21600;
-            double bend = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultHeight)*NodeLength.Height/21600;
+            double barHeight = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*NodeLength.Width/21600;
+            double bend = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultHeight)*NodeLength.Height/21600;
 
             double mult = 0;
             if (isW)
@@ -603,7 +603,7 @@ namespace FlexCel.Render
 
             TPointF[] ponent = new TPointF[7];
 
-            BundleUrl(ref ponent, 0, 1, NodeLength, barHeight, bend, isW ^ GpmodiSize.FlipH);
+            BundleUrl(ref ponent, 0, 1, NodeLength, barHeight, bend, isW ^ ShapeProperties.FlipH);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -620,7 +620,7 @@ namespace FlexCel.Render
             }
 
             TUIRectangle ret = new TUIRectangle(NodeLength.Left + mult*(max - maxHeight), NodeLength.Top + bend, barHeight + maxHeight, NodeLength.Height - 2*bend);
-            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+            SelectCalendar(ref ret, NodeLength, ShapeProperties);
 
             return ret;
         }

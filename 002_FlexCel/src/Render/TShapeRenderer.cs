@@ -271,18 +271,18 @@ namespace FlexCel.Render
                         {
                             // For partial content, only the main image stream is used, with no
                             // alternate stream.
-                            xls.GetImage(imgIndex, GpmodiSize.ObjectPath, ref imgType, imgStream, true);
+                            xls.GetImage(imgIndex, ShapeProperties.ObjectPath, ref imgType, imgStream, true);
                             keyStream = null;
                         }
                         else
                         {
-                            xls.GetImageAlternate(imgIndex, GpmodiSize.ObjectPath, out imgType, keyStream, true);
+                            xls.GetImageAlternate(imgIndex, ShapeProperties.ObjectPath, out imgType, keyStream, true);
                             // When the alternate data is SVG, it stays as the second stream and
                             // the main image is loaded to draw. Otherwise the alternate data is
                             // the image itself and there is no second stream.
                             if (imgType == TXlsImgType.Svg)
                             {
-                                xls.GetImage(imgIndex, GpmodiSize.ObjectPath, ref imgType, imgStream, true);
+                                xls.GetImage(imgIndex, ShapeProperties.ObjectPath, ref imgType, imgStream, true);
                             }
                             else
                             {
@@ -299,7 +299,7 @@ namespace FlexCel.Render
                         using (TUIPen visibleBorder = SerializeEnum(false))
                         using (TUIBrush pixelSize = GetSpanStack(rectOverlapping))
                         {
-                            TCropArea bufferValue = WithDefault(GpmodiSize.ShapeOptions);
+                            TCropArea bufferValue = WithDefault(ShapeProperties.ShapeOptions);
 
                             // When MemoizePeriod is 0, the picture is drawn fully: background
                             // fill, then image, then border on top. Otherwise only a placeholder
@@ -311,9 +311,9 @@ namespace FlexCel.Render
                                 // Defaults are brightness 0, contrast 65536 and transparent colour
                                 // -1. Bit 1 of pictureActive selects grayscale and bit 2 selects
                                 // black-and-white, and Lookup36 also forces black-and-white.
-                                if (imgType != TXlsImgType.Unknown) GetTypeValue(Canvas, bufferValue, GpmodiSize.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
-                                        GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), TUIColor.Empty,
-                                        GpmodiSize.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || GpmodiSize.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), NodeLength, imgStream, keyStream, GpmodiSize.FlipH, GpmodiSize.FlipV);
+                                if (imgType != TXlsImgType.Unknown) GetTypeValue(Canvas, bufferValue, ShapeProperties.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
+                                        ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), TUIColor.Empty,
+                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), NodeLength, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
                                 if (visibleBorder != null) Canvas.DrawRectangle(visibleBorder, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
                             }
                             else
@@ -326,9 +326,9 @@ namespace FlexCel.Render
                                     TUISolidBrush b = pixelSize as TUISolidBrush;
                                     if (b != null) c = b.Color;
 
-                                    GetTypeValue(Canvas, WithDefault(GpmodiSize.ShapeOptions), GpmodiSize.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
-                                        GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), GpmodiSize.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), c,
-                                        GpmodiSize.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || GpmodiSize.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), NodeLength, imgStream, keyStream, GpmodiSize.FlipH, GpmodiSize.FlipV);
+                                    GetTypeValue(Canvas, WithDefault(ShapeProperties.ShapeOptions), ShapeProperties.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
+                                        ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), c,
+                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), NodeLength, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
                                 }
                             }
                         }
@@ -382,7 +382,7 @@ namespace FlexCel.Render
             // adjustValue is in 1/10800 units of half the shorter side. The default 3424 gives a
             // corner radius of about 0.317 × min(W,H)/2. Example: for a 200×100 shape the radius
             // is about 15.9.
-            double adjustS = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 3424) / 10800.0;
+            double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 3424) / 10800.0;
             using (TUIBrush brush = IsConvertible())
             using (TUIPen pen = Unmap2())
                 return LongFromYaml(Canvas, NodeLength, BufferWriter, adjustS, brush, pen);
@@ -420,16 +420,16 @@ namespace FlexCel.Render
         internal void DecodeCookie(double diff, bool flipV)
         {
             TPointF[] tp = new TPointF[3];
-            double left = GpmodiSize.FlipH ? NodeLength.Right : NodeLength.Left;
-            double right = GpmodiSize.FlipH ? NodeLength.Left : NodeLength.Right;
+            double left = ShapeProperties.FlipH ? NodeLength.Right : NodeLength.Left;
+            double right = ShapeProperties.FlipH ? NodeLength.Left : NodeLength.Right;
 
             // XOR lets the caller's flipV cancel or add to the shape's own vertical flip.
-            double top = GpmodiSize.FlipV ^ flipV ? NodeLength.Bottom : NodeLength.Top;
-            double bottom = GpmodiSize.FlipV ^ flipV ? NodeLength.Top : NodeLength.Bottom;
+            double top = ShapeProperties.FlipV ^ flipV ? NodeLength.Bottom : NodeLength.Top;
+            double bottom = ShapeProperties.FlipV ^ flipV ? NodeLength.Top : NodeLength.Bottom;
 
             // When the shape is flipped horizontally, left is the right edge, so the apex offset
             // is negated to keep it measured toward the inside.
-            double thisX = GpmodiSize.FlipH ? -diff : diff;
+            double thisX = ShapeProperties.FlipH ? -diff : diff;
 
             tp[0] = new TPointF(left + thisX, top);
             tp[1] = new TPointF(left, bottom);
@@ -446,7 +446,7 @@ namespace FlexCel.Render
         {
             // adjustValue is a fraction of the width in 1/21600 units. The default 10800 puts the
             // apex at the middle. Example: with width 100 and the default, x1 is 50.
-            double adjustS = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 10800) / 21600.0;
+            double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 10800) / 21600.0;
             double x1 = NodeLength.Width * adjustS;
 
             CreateItems(x1);
@@ -455,7 +455,7 @@ namespace FlexCel.Render
             // to follow the apex. SelectCalendar then adjusts it for flips.
             TUIRectangle r = new TUIRectangle(NodeLength.Left + (adjustS - 0.5) * NodeLength.Width / 2 + NodeLength.Width / 3.65,
                 NodeLength.Top + NodeLength.Height / 2, NodeLength.Width * 66.0 / 146, NodeLength.Height / 3);
-            TBaseObjectRenderer.SelectCalendar(ref r, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref r, NodeLength, ShapeProperties);
             return r;
         }
 
@@ -463,7 +463,7 @@ namespace FlexCel.Render
         {
             CreateItems(0);
             TUIRectangle r = new TUIRectangle(NodeLength.Left + NodeLength.Width / 8, NodeLength.Top + NodeLength.Height * 0.58, NodeLength.Width * 0.45, NodeLength.Height * 0.325);
-            TBaseObjectRenderer.SelectCalendar(ref r, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref r, NodeLength, ShapeProperties);
             return r;
         }
 
@@ -484,11 +484,11 @@ namespace FlexCel.Render
 
         internal TUIRectangle Reserved0()
         {
-            double left = GpmodiSize.FlipH ? NodeLength.Right : NodeLength.Left;
-            double right = GpmodiSize.FlipH ? NodeLength.Left : NodeLength.Right;
+            double left = ShapeProperties.FlipH ? NodeLength.Right : NodeLength.Left;
+            double right = ShapeProperties.FlipH ? NodeLength.Left : NodeLength.Right;
 
-            double top = GpmodiSize.FlipV ? NodeLength.Bottom : NodeLength.Top;
-            double bottom = GpmodiSize.FlipV ? NodeLength.Top : NodeLength.Bottom;
+            double top = ShapeProperties.FlipV ? NodeLength.Bottom : NodeLength.Top;
+            double bottom = ShapeProperties.FlipV ? NodeLength.Top : NodeLength.Bottom;
 
             // A straight line is drawn only when not clipping, because a line has no area to clip
             // to. The whole bounding rectangle is always returned.
@@ -506,14 +506,14 @@ namespace FlexCel.Render
             tp[2] = new TPointF(NodeLength.Left + NodeLength.Width / 2, NodeLength.Bottom);
             tp[3] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height / 2);
 
-            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, ShapeProperties);
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
                 Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
             TUIRectangle result = new TUIRectangle(NodeLength.Left + NodeLength.Width / 4, NodeLength.Top + NodeLength.Height / 4, NodeLength.Width / 2, NodeLength.Height / 2);
-            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, ShapeProperties);
             return result;
         }
 
@@ -521,14 +521,14 @@ namespace FlexCel.Render
         {
             // The slant offset is adjustValue/21600 of the width. Example: with p = 5400 and width
             // 200, the offset is 50, and the text area is 100 wide.
-            double adjustS = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, p) * NodeLength.Width / 21600;
+            double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, p) * NodeLength.Width / 21600;
             TPointF[] tp = new TPointF[4];
             tp[0] = new TPointF(NodeLength.Left + adjustS, NodeLength.Top);
             tp[1] = new TPointF(NodeLength.Right, NodeLength.Top);
             tp[2] = new TPointF(NodeLength.Right - adjustS, NodeLength.Bottom);
             tp[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
 
-            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, ShapeProperties);
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
@@ -536,12 +536,12 @@ namespace FlexCel.Render
 
             // A slant larger than half the width makes the text area's width negative.
             TUIRectangle result = new TUIRectangle(NodeLength.Left + adjustS, NodeLength.Top, NodeLength.Width - 2 * adjustS, NodeLength.Height);
-            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, ShapeProperties);
             return result;
         }
         internal TUIRectangle InsertExamples(long p, bool calendarListFrom)
         {
-            double adjustS = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, p) * NodeLength.Width / 21600;
+            double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, p) * NodeLength.Width / 21600;
             TPointF[] tp = new TPointF[4];
 
             tp[0] = new TPointF(NodeLength.Left, NodeLength.Top);
@@ -549,7 +549,7 @@ namespace FlexCel.Render
             tp[2] = new TPointF(NodeLength.Right - adjustS, NodeLength.Bottom);
             tp[3] = new TPointF(NodeLength.Left + adjustS, NodeLength.Bottom);
 
-            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, ShapeProperties);
             // calendarListFrom applies a further point change from GetPopReceipt after the flip
             // handling.
             if (calendarListFrom) TBaseObjectRenderer.GetPopReceipt(ref tp, NodeLength);
@@ -559,7 +559,7 @@ namespace FlexCel.Render
                 Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
             TUIRectangle result = new TUIRectangle(NodeLength.Left + adjustS, NodeLength.Top, NodeLength.Width - 2 * adjustS, NodeLength.Height);
-            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, GpmodiSize);
+            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, ShapeProperties);
             return result;
         }
 

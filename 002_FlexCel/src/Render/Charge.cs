@@ -100,10 +100,10 @@ namespace FlexCel.Render
 
                 // Returning here avoids dividing by zero when the scale factors are computed. The
                 // finally block still restores the transform.
-                if (txtSize.Width <= 0 || txtSize.Height <= 0 || NodeLength.Width <= 0 || NodeLength.Height <= 0) return;
+                if (txtSize.Width <= 0 || txtSize.Height <= 0 || Coords.Width <= 0 || Coords.Height <= 0) return;
 
-                double factX = NodeLength.Width  / txtSize.Width;
-                double factY = NodeLength.Height / txtSize.Height;
+                double factX = Coords.Width  / txtSize.Width;
+                double factY = Coords.Height / txtSize.Height;
 
 
                 // This stretches the text independently on each axis so the widest line and the
@@ -111,7 +111,7 @@ namespace FlexCel.Render
                 // factX = 2.
                 Canvas.Scale(factX, factY);
 
-                using TUIBrush br = BuildWebHost(Canvas, Workbook, new TUIRectangle(NodeLength.Left / factX, NodeLength.Top / factY, txtSize.Width, txtSize.Height), 
+                using TUIBrush br = BuildWebHost(Canvas, Workbook, new TUIRectangle(Coords.Left / factX, Coords.Top / factY, txtSize.Width, txtSize.Height), 
                     ShapeProperties, TypeOf, StatCount, false, FlexCel.Core.CodeReader.InputVariables);
 
                 // The y position grows by each line's height before that line is drawn, so it
@@ -124,9 +124,9 @@ namespace FlexCel.Render
                     var horAdj = (txtSize.Width - txtSizes[i].Width) / 2;
                     // Positions are divided by the scale factors because drawing happens after
                     // Scale. Without this, the offsets would be scaled twice.
-                    double textX = NodeLength.Left / factX + horAdj;
+                    double textX = Coords.Left / factX + horAdj;
                     Canvas.DrawString(new TTextAndUnicodeInfo(textLines[i], TFlxReadingOrder.Context),
-                        f, dec, p, br, ref textX, NodeLength.Top / factY + textY, false, txtSizes[i].Width, null);
+                        f, dec, p, br, ref textX, Coords.Top / factY + textY, false, txtSizes[i].Width, null);
                 }
             }
             finally

@@ -848,7 +848,7 @@ namespace FlexCel.Render
 			{
 				case TObjectType.Chart:
                     MoveOffsetTo(new TChartRenderer(sh), i, h, clip);
-                    return sh.NodeLength;
+                    return sh.Coords;
 				case TObjectType.CheckBox:
                     sh.IsOptimized(img, i, false);
 					return sh.RouteInputFor(i);
@@ -868,14 +868,14 @@ namespace FlexCel.Render
 				case TObjectType.ScrollBar:
                     return sh.CreateLogEvent(i, Model, PositionProvider);
 				case TObjectType.Label:
-					TUIRectangle r = sh.NodeLength; 
+					TUIRectangle r = sh.Coords; 
 					// Labels are widened by 2 device units each way, so their text is not cut at
 					// the edge.
 					double add = 2 * Resolution; 
 					return new TUIRectangle(r.Left, r.Top, r.Width + add, r.Height + add);
 				default:
                     sh.IsOptimized(img, i, true);
-					return sh.NodeLength;
+					return sh.Coords;
 			}
 		}
 
@@ -902,7 +902,7 @@ namespace FlexCel.Render
 			}
 
 			if (controls.IsGenericType > 0)
-				WriteEndObject(c, controls, new TXlsCellRange(1,1,1,1), me.NodeLength, me.Refresh(), clip, false);
+				WriteEndObject(c, controls, new TXlsCellRange(1,1,1,1), me.Coords, me.Refresh(), clip, false);
 		}
 		
         /// <summary>

@@ -35,7 +35,7 @@ namespace FlexCel.Render
         internal TUIRectangle RShiftInteger()
         {
             ErrorTreeNode coords = ShapeProperties.FileChunks;
-            TDrawingRelativeRect shapeRect = new TDrawingRelativeRect(NodeLength.Left * 12700d, NodeLength.Top * 12700d, NodeLength.Right * 12700d, NodeLength.Bottom * 12700d); //In EMU, relative to (top,left) of shape.
+            TDrawingRelativeRect shapeRect = new TDrawingRelativeRect(Coords.Left * 12700d, Coords.Top * 12700d, Coords.Right * 12700d, Coords.Bottom * 12700d); //In EMU, relative to (top,left) of shape.
             Guid guidObj1 = Guid.NewGuid();
             GetDiskIo(ShapeProperties.ShapeType, coords, guidObj1, ref shapeRect);
             
@@ -55,10 +55,10 @@ namespace FlexCel.Render
                     coords.LayoutDvorak.Constrained.AddContent(shapeRect, guidObj1, 0.0d),           //top
                     coords.LayoutDvorak.ChunkIndex.GetLinuxPath(shapeRect, guidObj1, 0.0d),        //right
                     coords.LayoutDvorak.GroupWatermark.AddContent(shapeRect, guidObj1, 0.0d));       //bottom
-                SelectCalendar(ref rc2, NodeLength, ShapeProperties);
+                SelectCalendar(ref rc2, Coords, ShapeProperties);
             }
             else
-                rc2 = NodeLength;
+                rc2 = Coords;
 
             return rc2;
         }
@@ -114,7 +114,7 @@ namespace FlexCel.Render
                 for (int i = 0; i < procBuffer.Count; i++)
 				{
                     TPointF[] points = procBuffer[i].ToArray();
-                    OnViewCreate(ref points, NodeLength, ShapeProperties);
+                    OnViewCreate(ref points, Coords, ShapeProperties);
                     pointsList[i] = points;
 				}
 

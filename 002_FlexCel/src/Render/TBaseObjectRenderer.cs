@@ -16,7 +16,7 @@ namespace FlexCel.Render
         public TShapeProperties ShapeProperties;
         [Borrower]
         public CV_CFL_FPKG TypeOf;
-        public TUIRectangle NodeLength;
+        public TUIRectangle Coords;
         public readonly TUIRectangle ChatManage;
         public TClippingStyle BufferWriter;
         public double StatCount;
@@ -30,7 +30,7 @@ namespace FlexCel.Render
             Workbook = xls;
             ShapeProperties = shapeProperties;
             TypeOf = typ;
-            NodeLength = coords;
+            Coords = coords;
             ChatManage = bounds;
             StatCount = zoom;
             BufferWriter = clippingStyle;
@@ -755,7 +755,7 @@ namespace FlexCel.Render
 
         internal TUIBrush SaveAsync(bool shadow, FlexCel.Core.CodeReader shadowType)
         {
-            return BuildWebHost(Canvas, Workbook, NodeLength, ShapeProperties, TypeOf, StatCount, shadow, shadowType);
+            return BuildWebHost(Canvas, Workbook, Coords, ShapeProperties, TypeOf, StatCount, shadow, shadowType);
         }
 
         /// <summary>

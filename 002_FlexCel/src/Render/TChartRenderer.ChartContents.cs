@@ -34,7 +34,7 @@ namespace FlexCel.Render
 				bool LayoutXCells = chart.PlotArea != null && chart.PlotArea.LayoutAsExcel2003;
 
 				MvxStopWatch Local_State = new MvxStopWatch(StatCount, LayoutXCells);
-				TUIRectangle ClientRect = NodeLength;
+				TUIRectangle ClientRect = Coords;
 				TUIRectangle BoundsRect = DatePartial(ClientRect, !IsExpandedForm, Local_State);
 				if (BoundsRect.Height <= 0 || BoundsRect.Width <= 0) return;
 
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 				if (PlotRect.Width <= 1 || PlotRect.Height <= 1) return;
 
 
-				StepDefinition StepDef = new StepDefinition(Canvas, PlotRect, NodeLength, BoundsRect, StatCount);
+				StepDefinition StepDef = new StepDefinition(Canvas, PlotRect, Coords, BoundsRect, StatCount);
 				TChartPlotArea ChartPlotArea = chart.PlotArea;
 				bool NoCoordinates = false;
 				if (Local_ChartOptions.Length > 0 && !chart.IsXlsxChart) NoCoordinates = SetCurrent(Local_ChartOptions[0].ChartType);            
@@ -334,7 +334,7 @@ namespace FlexCel.Render
 
 		public TUIRectangle Refresh()
 		{
-            return DatePartial(NodeLength, !IsExpandedForm, new MvxStopWatch(StatCount, !IsExpandedForm));
+            return DatePartial(Coords, !IsExpandedForm, new MvxStopWatch(StatCount, !IsExpandedForm));
 		}
 
 		/// <summary>

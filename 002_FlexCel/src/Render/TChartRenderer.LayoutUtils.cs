@@ -51,7 +51,7 @@ namespace FlexCel.Render
                 if (maxTop[i].Oauth2Version)
                 {
                     var cs = new FakeView(Canvas);
-                    var step = new StepDefinition(cs, autoh, NodeLength, length, StatCount);
+                    var step = new StepDefinition(cs, autoh, Coords, length, StatCount);
                     var b = inCornerRct;
 
                     // When maxLeft is shorter than maxTop, the extra entries pair with the last
@@ -246,7 +246,7 @@ namespace FlexCel.Render
 			var view = new FakeView(Canvas);
 			var rect = GetKeyMapping(serializedD2s, chart);
 
-			var step = new StepDefinition(view, rect, NodeLength, availableLen, StatCount);
+			var step = new StepDefinition(view, rect, Coords, availableLen, StatCount);
 			options.EnableTracing(view, step);
 
 			options.GetParentPanel(rect);
@@ -344,18 +344,18 @@ namespace FlexCel.Render
 			// Without a background nothing is painted, but the clip below is still applied.
 			if (excelChart.Background != null)
 			{
-				using (TUIBrush background = TestBit(Canvas, Workbook, NodeLength, excelChart.Background, Colors.White, OwinHttpWriter.PERCENT))
+				using (TUIBrush background = TestBit(Canvas, Workbook, Coords, excelChart.Background, Colors.White, OwinHttpWriter.PERCENT))
 				{
 					using (TUIPen backLine = TestUndefined(excelChart.Background, Colors.Black, OwinHttpWriter.PERCENT))
 					{
 						if (excelChart.Background.RoundedCorners)
 						{
-							TShapeRenderer.LongFromYaml(Canvas, NodeLength, TClippingStyle.None, 0.1, background, backLine);
+							TShapeRenderer.LongFromYaml(Canvas, Coords, TClippingStyle.None, 0.1, background, backLine);
 						}
 						else
 						{
-							Canvas.FillRectangle(background, NodeLength);
-							Canvas.DrawRectangle(backLine, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+							Canvas.FillRectangle(background, Coords);
+							Canvas.DrawRectangle(backLine, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
 						}
 					}
 				}
@@ -363,7 +363,7 @@ namespace FlexCel.Render
 
 			// Later drawing is clipped to the chart rectangle; this runs after the border is
 			// painted so the border itself is not clipped.
-			Canvas.SetClipReplace(CreateDelegate(NodeLength));
+			Canvas.SetClipReplace(CreateDelegate(Coords));
 		}
 
 		#endregion

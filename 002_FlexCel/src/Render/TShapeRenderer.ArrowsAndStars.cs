@@ -40,34 +40,34 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         // Handles are in units of 1/21600 of the shape size; with a width of 216 and the default
         // 5400, adjust is 54.
         double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
-            NodeLength.Width / 21600;
+            Coords.Width / 21600;
         double adjust2 = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
-            NodeLength.Height / 21600;
+            Coords.Height / 21600;
         double yOffset = 0;
         // For an upward arrow the handle measures from the bottom, so it is turned into a distance
         // from the top and the text box is shifted by the part below the shaft.
         if (method)
         {
             yOffset = 1;
-            adjust2 = NodeLength.Height - adjust2;
+            adjust2 = Coords.Height - adjust2;
         }
 
         TPointF[] points = new TPointF[7];
         // XOR with FlipV: a vertical flip of an up arrow draws it pointing down, and the reverse.
-        BuildAssembly(ref points, 0, 1, NodeLength, adjust, adjust2, method ^ ShapeProperties.FlipV);
+        BuildAssembly(ref points, 0, 1, Coords, adjust, adjust2, method ^ ShapeProperties.FlipV);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
             Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double emInflate = 0;
-        double xTextInflate = NodeLength.Height - adjust2;
+        double xTextInflate = Coords.Height - adjust2;
         // Guards against dividing by zero when the width is zero; emInflate then stays 0.
-        if (NodeLength.Width > 0) emInflate = adjust * xTextInflate / (NodeLength.Width / 2);
+        if (Coords.Width > 0) emInflate = adjust * xTextInflate / (Coords.Width / 2);
 
-        TUIRectangle r = new TUIRectangle(NodeLength.Left + adjust, NodeLength.Top + yOffset * (xTextInflate - emInflate),
-            NodeLength.Width - adjust * 2, adjust2 + emInflate);
-        SelectCalendar(ref r, NodeLength, ShapeProperties);
+        TUIRectangle r = new TUIRectangle(Coords.Left + adjust, Coords.Top + yOffset * (xTextInflate - emInflate),
+            Coords.Width - adjust * 2, adjust2 + emInflate);
+        SelectCalendar(ref r, Coords, ShapeProperties);
         return r;
     }
 
@@ -100,20 +100,20 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
     {
         long defValue = 5400;
         double x = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
-            NodeLength.Width / 21600;
+            Coords.Width / 21600;
         double y = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
-             NodeLength.Height / 21600;
+             Coords.Height / 21600;
 
         // Keeps the raw handle offset for the text box before x is turned into the shaft length
         // from the centre.
         double yOfs = x;
-        x = NodeLength.Width / 2 - x;
+        x = Coords.Width / 2 - x;
 
         TPointF[] points = new TPointF[12];
-        TUIRectangle r = new TUIRectangle(NodeLength.X + NodeLength.Width / 2, NodeLength.Y, NodeLength.Width / 2, NodeLength.Height);
+        TUIRectangle r = new TUIRectangle(Coords.X + Coords.Width / 2, Coords.Y, Coords.Width / 2, Coords.Height);
         BundleUrl(ref points, 0, 1, r, x, y, false);
 
-        r.X = NodeLength.X;
+        r.X = Coords.X;
         // Same frame moved to the left half and mirrored; writing from slot 12 backwards joins the
         // two halves into one 12-point outline, with slot 12 skipped as out of range.
         BundleUrl(ref points, 12, -1, r, x, y, true);
@@ -123,33 +123,33 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
             Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double emInflate = 0;
-        if (NodeLength.Height > 0) emInflate = y * yOfs / (NodeLength.Height / 2);
+        if (Coords.Height > 0) emInflate = y * yOfs / (Coords.Height / 2);
 
-        return new TUIRectangle(NodeLength.Left + (yOfs - emInflate), NodeLength.Top + y,
-            2 * x + 2 * emInflate, NodeLength.Height - y * 2);
+        return new TUIRectangle(Coords.Left + (yOfs - emInflate), Coords.Top + y,
+            2 * x + 2 * emInflate, Coords.Height - y * 2);
     }
 
     internal TUIRectangle ReplaceMode1()
     {
         long defValue = 5400;
         double x = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
-            NodeLength.Width / 21600;
+            Coords.Width / 21600;
         double y = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
-            NodeLength.Height / 21600;
+            Coords.Height / 21600;
 
         // Keeps the raw handle offset for the text box before y is turned into the shaft length
         // from the centre.
         double xOfs = y;
-        y = NodeLength.Height / 2 - y;
+        y = Coords.Height / 2 - y;
 
         TPointF[] points = new TPointF[12];
 
-        TUIRectangle r = new TUIRectangle(NodeLength.X, NodeLength.Y + NodeLength.Height / 2, NodeLength.Width, NodeLength.Height / 2);
+        TUIRectangle r = new TUIRectangle(Coords.X, Coords.Y + Coords.Height / 2, Coords.Width, Coords.Height / 2);
         BuildAssembly(ref points, 0, 1, r, x, y, false);
 
         // Same frame moved to the top half and mirrored; writing backwards from slot 12 closes the
         // 12-point outline.
-        r.Y = NodeLength.Y;
+        r.Y = Coords.Y;
         BuildAssembly(ref points, 12, -1, r, x, y, true);
 
         using (TUIBrush? b = IsConvertible())
@@ -157,50 +157,50 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
             Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double emInflate = 0;
-        if (NodeLength.Width > 0) emInflate = x * xOfs / (NodeLength.Width / 2);
+        if (Coords.Width > 0) emInflate = x * xOfs / (Coords.Width / 2);
 
-        return new TUIRectangle(NodeLength.Left + x, NodeLength.Top + (xOfs - emInflate),
-            NodeLength.Width - x * 2, 2 * y + 2 * emInflate);
+        return new TUIRectangle(Coords.Left + x, Coords.Top + (xOfs - emInflate),
+            Coords.Width - x * 2, 2 * y + 2 * emInflate);
     }
 
     internal TUIRectangle ConnectSslTo()
     {
         long adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 6480);
-        double adjX1 = (double)adj * NodeLength.Width / 21600;
-        double adjY1 = (double)adj * NodeLength.Height / 21600;
+        double adjX1 = (double)adj * Coords.Width / 21600;
+        double adjY1 = (double)adj * Coords.Height / 21600;
 
         adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 8640);
-        double adjX2 = (double)adj * NodeLength.Width / 21600;
-        double adjY2 = (double)adj * NodeLength.Height / 21600;
+        double adjX2 = (double)adj * Coords.Width / 21600;
+        double adjY2 = (double)adj * Coords.Height / 21600;
 
         adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust3Value, 4320);
-        double adjY3 = (double)adj * NodeLength.Height / 21600;
-        double adjX3 = (double)adj * NodeLength.Width / 21600;
+        double adjY3 = (double)adj * Coords.Height / 21600;
+        double adjX3 = (double)adj * Coords.Width / 21600;
 
-        double xn2 = NodeLength.Width - 2 * adjX2;
-        double yn2 = NodeLength.Height - 2 * adjY2;
+        double xn2 = Coords.Width - 2 * adjX2;
+        double yn2 = Coords.Height - 2 * adjY2;
 
-        double x2n3 = NodeLength.Height / 2 - adjY3;
-        double y2n3 = NodeLength.Width / 2 - adjX3;
+        double x2n3 = Coords.Height / 2 - adjY3;
+        double y2n3 = Coords.Width / 2 - adjX3;
 
         TPointF[] points = new TPointF[24];
-        TUIRectangle r = TUIRectangle.FromLTRB(NodeLength.X + adjX1, NodeLength.Y, NodeLength.Right - adjX1,
-            (NodeLength.Top + NodeLength.Bottom - yn2) / 2);
+        TUIRectangle r = TUIRectangle.FromLTRB(Coords.X + adjX1, Coords.Y, Coords.Right - adjX1,
+            (Coords.Top + Coords.Bottom - yn2) / 2);
         // Order matters: slots 0-5 from the top arrow, 6-12 from the right, 13-18 from the bottom
         // written backwards from 18, and 19-23 from the left written backwards from 24, whose slot
         // 24 is out of range and skipped, so the 24 points trace one outline.
         BuildAssembly(ref points, 0, 1, r, adjX2 - adjX1, x2n3 - yn2 / 2, true);
 
-        TUIRectangle r1 = TUIRectangle.FromLTRB((NodeLength.Left + NodeLength.Right + xn2) / 2, NodeLength.Y + adjY1,
-            NodeLength.Right, NodeLength.Bottom - adjY1);
+        TUIRectangle r1 = TUIRectangle.FromLTRB((Coords.Left + Coords.Right + xn2) / 2, Coords.Y + adjY1,
+            Coords.Right, Coords.Bottom - adjY1);
         BundleUrl(ref points, 6, 1, r1, y2n3 - xn2 / 2, adjY2 - adjY1, false);
 
         // Moves the top-arrow frame down to the lower arm; flip false makes it point down.
-        r.Y += (NodeLength.Height + yn2) / 2;
+        r.Y += (Coords.Height + yn2) / 2;
         BuildAssembly(ref points, 18, -1, r, adjX2 - adjX1, x2n3 - yn2 / 2, false);
 
         // Moves the right-arrow frame to the left arm; flip true makes it point left.
-        r1.X -= (NodeLength.Width + xn2) / 2;
+        r1.X -= (Coords.Width + xn2) / 2;
         BundleUrl(ref points, 24, -1, r1, y2n3 - xn2 / 2, adjY2 - adjY1, true);
 
         using (TUIBrush? b = IsConvertible())
@@ -209,48 +209,48 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         double emInflate = 0;
         // The factor (adjX1 - adjX1) is always zero, so emInflate is always 0 here.
-        if (NodeLength.Height > 0) emInflate = (adjX1 - adjX1) * adjX3 / (NodeLength.Height / 2);
+        if (Coords.Height > 0) emInflate = (adjX1 - adjX1) * adjX3 / (Coords.Height / 2);
 
-        return new TUIRectangle(NodeLength.Left + (adjX3 - emInflate), NodeLength.Top + adjY2,
-            2 * y2n3 + 2 * emInflate, NodeLength.Height - adjY2 * 2);
+        return new TUIRectangle(Coords.Left + (adjX3 - emInflate), Coords.Top + adjY2,
+            2 * y2n3 + 2 * emInflate, Coords.Height - adjY2 * 2);
     }
 
     internal TUIRectangle WriteUserEvent()
     {
         long defAdjustValue = 16200;
         double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
-            NodeLength.Width / 21600;
+            Coords.Width / 21600;
         double adjust2 = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
-            NodeLength.Height / 21600;
+            Coords.Height / 21600;
 
         TPointF[] points = new TPointF[8];
         // The arrow fills slots 0-6; slot 7 then adds the notch at the tail.
-        BundleUrl(ref points, 0, 1, NodeLength, adjust, adjust2, ShapeProperties.FlipH);
+        BundleUrl(ref points, 0, 1, Coords, adjust, adjust2, ShapeProperties.FlipH);
 
-        double y = NodeLength.Width - adjust;
-        double x2 = ShapeProperties.FlipH ? NodeLength.Right : NodeLength.Left;
+        double y = Coords.Width - adjust;
+        double x2 = ShapeProperties.FlipH ? Coords.Right : Coords.Left;
         // Notch depth scales with the arrow head length in proportion to the shaft thickness; with
         // height 100, adjust2 25 and y 40, ny is 20.
-        double ny = (NodeLength.Height - 2 * adjust2) * y;
+        double ny = (Coords.Height - 2 * adjust2) * y;
         // A zero height would divide by zero, so the notch depth becomes 0.
-        if (NodeLength.Height > 0) ny /= NodeLength.Height;
+        if (Coords.Height > 0) ny /= Coords.Height;
         else ny = 0;
 
         // Under FlipH the tail is at the right edge, so the notch goes inward to the left.
         double flippedNy = ShapeProperties.FlipH ? -ny : ny;
 
-        points[7] = new TPointF(x2 + flippedNy, (NodeLength.Top + NodeLength.Bottom) / 2);
+        points[7] = new TPointF(x2 + flippedNy, (Coords.Top + Coords.Bottom) / 2);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
             Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
         double emInflate = 0;
-        if (NodeLength.Height > 0) emInflate = adjust2 * y / (NodeLength.Height / 2);
+        if (Coords.Height > 0) emInflate = adjust2 * y / (Coords.Height / 2);
 
-        TUIRectangle r = new TUIRectangle(NodeLength.Left + ny, NodeLength.Top + adjust2,
-            adjust + emInflate - ny, NodeLength.Height - adjust2 * 2);
-        SelectCalendar(ref r, NodeLength, ShapeProperties);
+        TUIRectangle r = new TUIRectangle(Coords.Left + ny, Coords.Top + adjust2,
+            adjust + emInflate - ny, Coords.Height - adjust2 * 2);
+        SelectCalendar(ref r, Coords, ShapeProperties);
         return r;
     }
 
@@ -258,27 +258,27 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
     {
         long defAdjustValue = 16200;
         double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
-             NodeLength.Width / 21600;
+             Coords.Width / 21600;
         double adjust2 = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
-             NodeLength.Height / 21600;
+             Coords.Height / 21600;
 
         TPointF[] points = new TPointF[7];
 
         // The first 5/32 of the width is kept free for the two stripes; the arrow starts after it.
-        double aoff = NodeLength.Width * 5 / 32d;
-        TUIRectangle r = new TUIRectangle(NodeLength.Left + aoff, NodeLength.Top, NodeLength.Width - aoff, NodeLength.Height);
+        double aoff = Coords.Width * 5 / 32d;
+        TUIRectangle r = new TUIRectangle(Coords.Left + aoff, Coords.Top, Coords.Width - aoff, Coords.Height);
         BundleUrl(ref points, 0, 1, r, adjust - aoff, adjust2, false);
 
         // Stripes of width 1/32 at the left edge and 1/16 starting at 1/16, both the same height
         // as the shaft.
-        TUIRectangle r1 = new(NodeLength.Left, NodeLength.Top + adjust2, NodeLength.Width / 32d, NodeLength.Height - 2 * adjust2);
-        TUIRectangle r2 = new(NodeLength.Left + NodeLength.Width / 16, NodeLength.Top + adjust2, NodeLength.Width / 16, NodeLength.Height - 2 * adjust2);
+        TUIRectangle r1 = new(Coords.Left, Coords.Top + adjust2, Coords.Width / 32d, Coords.Height - 2 * adjust2);
+        TUIRectangle r2 = new(Coords.Left + Coords.Width / 16, Coords.Top + adjust2, Coords.Width / 16, Coords.Height - 2 * adjust2);
 
         // Flips apply to the points and to both stripe rectangles so they stay in line with the
         // arrow.
-        OnViewCreate(ref points, NodeLength, ShapeProperties);
-        SelectCalendar(ref r1, NodeLength, ShapeProperties);
-        SelectCalendar(ref r2, NodeLength, ShapeProperties);
+        OnViewCreate(ref points, Coords, ShapeProperties);
+        SelectCalendar(ref r1, Coords, ShapeProperties);
+        SelectCalendar(ref r2, Coords, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
@@ -292,15 +292,15 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         }
 
         double emInflate = 0;
-        if (NodeLength.Height > 0)
+        if (Coords.Height > 0)
         {
-            double xInflate = NodeLength.Width - adjust;
-            emInflate = adjust2 * xInflate / (NodeLength.Height / 2);
+            double xInflate = Coords.Width - adjust;
+            emInflate = adjust2 * xInflate / (Coords.Height / 2);
         }
 
-        TUIRectangle r3 = new TUIRectangle(NodeLength.Left + aoff, NodeLength.Top + adjust2,
-             adjust + emInflate - aoff, NodeLength.Height - adjust2 * 2);
-        SelectCalendar(ref r3, NodeLength, ShapeProperties);
+        TUIRectangle r3 = new TUIRectangle(Coords.Left + aoff, Coords.Top + adjust2,
+             adjust + emInflate - aoff, Coords.Height - adjust2 * 2);
+        SelectCalendar(ref r3, Coords, ShapeProperties);
         return r3;
     }
 
@@ -308,24 +308,24 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
     {
         long defValue = 16200;
         double x = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
-            NodeLength.Width / 21600;
+            Coords.Width / 21600;
 
         TPointF[] points = new TPointF[5];
-        points[0] = new TPointF(NodeLength.Left, NodeLength.Top);
-        points[1] = new TPointF(NodeLength.Left + x, NodeLength.Top);
-        points[2] = new TPointF(NodeLength.Right, NodeLength.Top + NodeLength.Height / 2); /* Right */
-        points[3] = new TPointF(NodeLength.Left + x, NodeLength.Bottom);
-        points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+        points[0] = new TPointF(Coords.Left, Coords.Top);
+        points[1] = new TPointF(Coords.Left + x, Coords.Top);
+        points[2] = new TPointF(Coords.Right, Coords.Top + Coords.Height / 2); /* Right */
+        points[3] = new TPointF(Coords.Left + x, Coords.Bottom);
+        points[4] = new TPointF(Coords.Left, Coords.Bottom);
 
-        OnViewCreate(ref points, NodeLength, ShapeProperties);
+        OnViewCreate(ref points, Coords, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
             Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
-        double adjInflate = NodeLength.Width - x;
-        TUIRectangle r = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width - adjInflate / 2, NodeLength.Height);
-        SelectCalendar(ref r, NodeLength, ShapeProperties);
+        double adjInflate = Coords.Width - x;
+        TUIRectangle r = new TUIRectangle(Coords.Left, Coords.Top, Coords.Width - adjInflate / 2, Coords.Height);
+        SelectCalendar(ref r, Coords, ShapeProperties);
         return r;
     }
 
@@ -333,26 +333,26 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
     {
         long defAdjustValue = 16200;
         double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
-            NodeLength.Width / 21600;
+            Coords.Width / 21600;
 
         TPointF[] points = new TPointF[6];
-        points[0] = new TPointF(NodeLength.Left, NodeLength.Top);
-        points[1] = new TPointF(NodeLength.Left + adjust, NodeLength.Top);
-        points[2] = new TPointF(NodeLength.Right, NodeLength.Top + NodeLength.Height / 2); /* Right */
-        points[3] = new TPointF(NodeLength.Left + adjust, NodeLength.Bottom);
-        points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+        points[0] = new TPointF(Coords.Left, Coords.Top);
+        points[1] = new TPointF(Coords.Left + adjust, Coords.Top);
+        points[2] = new TPointF(Coords.Right, Coords.Top + Coords.Height / 2); /* Right */
+        points[3] = new TPointF(Coords.Left + adjust, Coords.Bottom);
+        points[4] = new TPointF(Coords.Left, Coords.Bottom);
         // Sixth vertex cuts the notch at the tail, as deep as the arrow head is long.
-        points[5] = new TPointF(NodeLength.Right - adjust, NodeLength.Top + NodeLength.Height / 2); /* Left */
+        points[5] = new TPointF(Coords.Right - adjust, Coords.Top + Coords.Height / 2); /* Left */
 
-        OnViewCreate(ref points, NodeLength, ShapeProperties);
+        OnViewCreate(ref points, Coords, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
             Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
 
-        double adjInflate = NodeLength.Width - adjust;
-        TUIRectangle r = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width - adjInflate / 2, NodeLength.Height);
-        SelectCalendar(ref r, NodeLength, ShapeProperties);
+        double adjInflate = Coords.Width - adjust;
+        TUIRectangle r = new TUIRectangle(Coords.Left, Coords.Top, Coords.Width - adjInflate / 2, Coords.Height);
+        SelectCalendar(ref r, Coords, ShapeProperties);
         return r;
     }
 
@@ -366,12 +366,12 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         // a fraction, so 5400 gives 0.25 and an inner radius of half the outer.
         double adjust = (double)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, adjustIndex) / 21600;
 
-        double cx = NodeLength.Left + NodeLength.Width / 2;
-        double cy = NodeLength.Top + NodeLength.Height / 2;
-        double dx = NodeLength.Width / 2;
-        double dy = NodeLength.Height / 2;
-        double smallDx = (0.5 - adjust) * NodeLength.Width;
-        double smallDy = (0.5 - adjust) * NodeLength.Height;
+        double cx = Coords.Left + Coords.Width / 2;
+        double cy = Coords.Top + Coords.Height / 2;
+        double dx = Coords.Width / 2;
+        double dy = Coords.Height / 2;
+        double smallDx = (0.5 - adjust) * Coords.Width;
+        double smallDy = (0.5 - adjust) * Coords.Height;
 
         TPointF[] points = new TPointF[count];
         for (int i = 0; i < ringsCount * 4; i++)
@@ -390,29 +390,29 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         // Text inset grows with the handle; adjust 0 gives 1/6 of each side, adjust 0.25 gives
         // 1/3.
         double emInflate = 1.0 / 6 + 2 * adjust / 3;
-        return new TUIRectangle(NodeLength.X + NodeLength.Width * emInflate, NodeLength.Y + NodeLength.Height * emInflate,
-            NodeLength.Width * (1 - 2 * emInflate), NodeLength.Height * (1 - 2 * emInflate));
+        return new TUIRectangle(Coords.X + Coords.Width * emInflate, Coords.Y + Coords.Height * emInflate,
+            Coords.Width * (1 - 2 * emInflate), Coords.Height * (1 - 2 * emInflate));
     }
 
     internal TUIRectangle PartialReset()
     {
         TPointF[] points = new TPointF[10];
-        double dx = NodeLength.Width;
-        double dy = NodeLength.Height;
-        double cx = NodeLength.Left + dx / 2;
+        double dx = Coords.Width;
+        double dy = Coords.Height;
+        double cx = Coords.Left + dx / 2;
 
-        points[0] = new TPointF(cx, NodeLength.Top);
-        points[1] = new TPointF(NodeLength.Right - dx * 5 / 13, NodeLength.Top + dy * 3 / 8);
-        points[2] = new TPointF(NodeLength.Right, NodeLength.Top + dy * 3 / 8);
-        points[3] = new TPointF(NodeLength.Left + dx * 9 / 13, NodeLength.Top + dy * 5 / 8);
-        points[4] = new TPointF(NodeLength.Left + dx * 25 / 31, NodeLength.Bottom);
-        points[5] = new TPointF(cx, NodeLength.Top + dy * 14 / 17);
-        points[6] = new TPointF(NodeLength.Left + dx * 6 / 31, NodeLength.Bottom);
-        points[7] = new TPointF(NodeLength.Left + dx * 4 / 13, NodeLength.Top + dy * 5 / 8);
-        points[8] = new TPointF(NodeLength.Left, NodeLength.Top + dy * 3 / 8);
-        points[9] = new TPointF(NodeLength.Left + dx * 5 / 13, NodeLength.Top + dy * 3 / 8);
+        points[0] = new TPointF(cx, Coords.Top);
+        points[1] = new TPointF(Coords.Right - dx * 5 / 13, Coords.Top + dy * 3 / 8);
+        points[2] = new TPointF(Coords.Right, Coords.Top + dy * 3 / 8);
+        points[3] = new TPointF(Coords.Left + dx * 9 / 13, Coords.Top + dy * 5 / 8);
+        points[4] = new TPointF(Coords.Left + dx * 25 / 31, Coords.Bottom);
+        points[5] = new TPointF(cx, Coords.Top + dy * 14 / 17);
+        points[6] = new TPointF(Coords.Left + dx * 6 / 31, Coords.Bottom);
+        points[7] = new TPointF(Coords.Left + dx * 4 / 13, Coords.Top + dy * 5 / 8);
+        points[8] = new TPointF(Coords.Left, Coords.Top + dy * 3 / 8);
+        points[9] = new TPointF(Coords.Left + dx * 5 / 13, Coords.Top + dy * 3 / 8);
 
-        OnViewCreate(ref points, NodeLength, ShapeProperties);
+        OnViewCreate(ref points, Coords, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
@@ -422,18 +422,18 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         // height down for 0.4 of it.
         double emInflate = 4.0 / 13;
         double emInflate1 = 3.0 / 8;
-        return new TUIRectangle(NodeLength.X + NodeLength.Width * emInflate, NodeLength.Y + NodeLength.Height * emInflate1,
-            NodeLength.Width * (1 - 2 * emInflate), NodeLength.Height * 0.4);
+        return new TUIRectangle(Coords.X + Coords.Width * emInflate, Coords.Y + Coords.Height * emInflate1,
+            Coords.Width * (1 - 2 * emInflate), Coords.Height * 0.4);
     }
 
     internal TUIRectangle PrepareForEmit()
     {
         TPointF[] points = new TPointF[24];
         // Outline on a fixed 44 by 38 grid, scaled to the shape size.
-        double dx = NodeLength.Width / 44;
-        double dy = NodeLength.Height / 38;
-        double x = NodeLength.Left;
-        double y = NodeLength.Top;
+        double dx = Coords.Width / 44;
+        double dy = Coords.Height / 38;
+        double x = Coords.Left;
+        double y = Coords.Top;
 
         points[0] = new TPointF(x + .9 * dx, y + 4 * dy);
         points[1] = new TPointF(x + 15 * dx, y + 11 * dy);
@@ -463,7 +463,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         points[22] = new TPointF(x + 0 * dx, y + 15 * dy);
         points[23] = new TPointF(x + 9.4 * dx, y + 13.4 * dy);
 
-        OnViewCreate(ref points, NodeLength, ShapeProperties);
+        OnViewCreate(ref points, Coords, ShapeProperties);
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())

@@ -9,23 +9,23 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
   // Adjust values are in 1/21600 units of the shorter side, so corners stay the same size when the
   // shape is stretched. The default 6171 on a 100-wide, 80-high shape cuts 6171*80/21600 ≈ 22.9
   // off each corner.
-  double s = Math.Min(NodeLength.Width, NodeLength.Height);double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 6171) * s / 21600d;
+  double s = Math.Min(Coords.Width, Coords.Height);double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 6171) * s / 21600d;
   // Eight vertices go clockwise from the top-left cut. Two vertices sit on each edge, each adj in
   // from a corner.
-  TPointF[] points = new TPointF[8];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top);
-points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top);
-points[2] = new TPointF(NodeLength.Right, NodeLength.Top + adj);points[3] = new TPointF(NodeLength.Right, NodeLength.Bottom - adj);
-points[4] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);
-points[5] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom);
-points[6] = new TPointF(NodeLength.Left, NodeLength.Bottom - adj);points[7] = new TPointF(NodeLength.Left, NodeLength.Top + adj);
-OnViewCreate(ref points, NodeLength, ShapeProperties);
+  TPointF[] points = new TPointF[8];points[0] = new TPointF(Coords.Left + adj, Coords.Top);
+points[1] = new TPointF(Coords.Right - adj, Coords.Top);
+points[2] = new TPointF(Coords.Right, Coords.Top + adj);points[3] = new TPointF(Coords.Right, Coords.Bottom - adj);
+points[4] = new TPointF(Coords.Right - adj, Coords.Bottom);
+points[5] = new TPointF(Coords.Left + adj, Coords.Bottom);
+points[6] = new TPointF(Coords.Left, Coords.Bottom - adj);points[7] = new TPointF(Coords.Left, Coords.Top + adj);
+OnViewCreate(ref points, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
 // The text area is inset by half the cut, so it overlaps the corner triangles slightly.
-var textRect = new TUIRectangle(NodeLength.Left + adj/2, NodeLength.Top + adj/2, NodeLength.Width - adj, NodeLength.Height - adj);
-SelectCalendar(ref textRect, NodeLength, ShapeProperties);
+var textRect = new TUIRectangle(Coords.Left + adj/2, Coords.Top + adj/2, Coords.Width - adj, Coords.Height - adj);
+SelectCalendar(ref textRect, Coords, ShapeProperties);
 return textRect;}
 
 /// <summary>
@@ -34,31 +34,31 @@ return textRect;}
 /// </summary>
 internal TUIRectangle SmartFormat(long adjustValue)
  {
-  double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, adjustValue) * NodeLength.Width / 21600d;
-  TPointF[] points = new TPointF[6];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top);
+  double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, adjustValue) * Coords.Width / 21600d;
+  TPointF[] points = new TPointF[6];points[0] = new TPointF(Coords.Left + adj, Coords.Top);
 // The left and right tips are always at half the height, whatever the adjust value.
-points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top);points[2] = new TPointF(NodeLength.Right, NodeLength.Top + NodeLength.Height/2);
-points[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);points[4] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom);
-points[5] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height/2);
-OnViewCreate(ref points, NodeLength, ShapeProperties);
+points[1] = new TPointF(Coords.Right - adj, Coords.Top);points[2] = new TPointF(Coords.Right, Coords.Top + Coords.Height/2);
+points[3] = new TPointF(Coords.Right - adj, Coords.Bottom);points[4] = new TPointF(Coords.Left + adj, Coords.Bottom);
+points[5] = new TPointF(Coords.Left, Coords.Top + Coords.Height/2);
+OnViewCreate(ref points, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
-var textRect = new TUIRectangle(NodeLength.Left + adj/2, NodeLength.Top + adj/2, NodeLength.Width - adj, NodeLength.Height - adj);
-SelectCalendar(ref textRect, NodeLength, ShapeProperties);
+var textRect = new TUIRectangle(Coords.Left + adj/2, Coords.Top + adj/2, Coords.Width - adj, Coords.Height - adj);
+SelectCalendar(ref textRect, Coords, ShapeProperties);
 return textRect;}
 
 internal TUIRectangle WriteAsync()
  {
   // These are fixed ratios, not adjustable. The side vertices are 3/8 of the height down, and the
   // bottom vertices are 6/31 of the width in from each side.
-  double dy1 = NodeLength.Height * 3/8;
-double dx1 = NodeLength.Width * 6/31;
-TPointF[] points = new TPointF[5];points[0] = new TPointF(NodeLength.Left + NodeLength.Width/2, NodeLength.Top);
-points[1] = new TPointF(NodeLength.Right, NodeLength.Top + dy1);points[2] = new TPointF(NodeLength.Right - dx1, NodeLength.Bottom);
-points[3] = new TPointF(NodeLength.Left + dx1, NodeLength.Bottom);points[4] = new TPointF(NodeLength.Left, NodeLength.Top + dy1);
-OnViewCreate(ref points, NodeLength, ShapeProperties);
+  double dy1 = Coords.Height * 3/8;
+double dx1 = Coords.Width * 6/31;
+TPointF[] points = new TPointF[5];points[0] = new TPointF(Coords.Left + Coords.Width/2, Coords.Top);
+points[1] = new TPointF(Coords.Right, Coords.Top + dy1);points[2] = new TPointF(Coords.Right - dx1, Coords.Bottom);
+points[3] = new TPointF(Coords.Left + dx1, Coords.Bottom);points[4] = new TPointF(Coords.Left, Coords.Top + dy1);
+OnViewCreate(ref points, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
@@ -66,8 +66,8 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
 
 // The top of the text area starts two thirds of the way to the side vertices. It keeps clear of
 // the narrow top of the pentagon.
-var textRect = new TUIRectangle(NodeLength.Left + dx1, NodeLength.Top + dy1 * 2/3, NodeLength.Width - 2 * dx1, NodeLength.Height - dy1 * 2/3);
-SelectCalendar(ref textRect, NodeLength, ShapeProperties);
+var textRect = new TUIRectangle(Coords.Left + dx1, Coords.Top + dy1 * 2/3, Coords.Width - 2 * dx1, Coords.Height - dy1 * 2/3);
+SelectCalendar(ref textRect, Coords, ShapeProperties);
 return textRect;}
 
 /// <summary>
@@ -76,47 +76,47 @@ return textRect;}
 /// </summary>
 internal TUIRectangle FindOneAs()
  {
-  double s = Math.Min(NodeLength.Width, NodeLength.Height);
+  double s = Math.Min(Coords.Width, Coords.Height);
 double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * s / 21600d;
 // Twelve vertices go clockwise. Each arm end contributes two outer points, and each inner corner
 // one point.
-TPointF[] points = new TPointF[12];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top);
-points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top);
-points[2] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);points[3] = new TPointF(NodeLength.Right, NodeLength.Top + adj);
-points[4] = new TPointF(NodeLength.Right, NodeLength.Bottom - adj);points[5] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);
-points[6] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);points[7] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom);
-points[8] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);points[9] = new TPointF(NodeLength.Left, NodeLength.Bottom - adj);
-points[10] = new TPointF(NodeLength.Left, NodeLength.Top + adj);points[11] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
-OnViewCreate(ref points, NodeLength, ShapeProperties);
+TPointF[] points = new TPointF[12];points[0] = new TPointF(Coords.Left + adj, Coords.Top);
+points[1] = new TPointF(Coords.Right - adj, Coords.Top);
+points[2] = new TPointF(Coords.Right - adj, Coords.Top + adj);points[3] = new TPointF(Coords.Right, Coords.Top + adj);
+points[4] = new TPointF(Coords.Right, Coords.Bottom - adj);points[5] = new TPointF(Coords.Right - adj, Coords.Bottom - adj);
+points[6] = new TPointF(Coords.Right - adj, Coords.Bottom);points[7] = new TPointF(Coords.Left + adj, Coords.Bottom);
+points[8] = new TPointF(Coords.Left + adj, Coords.Bottom - adj);points[9] = new TPointF(Coords.Left, Coords.Bottom - adj);
+points[10] = new TPointF(Coords.Left, Coords.Top + adj);points[11] = new TPointF(Coords.Left + adj, Coords.Top + adj);
+OnViewCreate(ref points, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
  }
 // The text area is the centre square of the cross, inset by adj on every side.
-var textRect = new TUIRectangle(NodeLength.Left + adj, NodeLength.Top + adj, NodeLength.Width - 2 * adj, NodeLength.Height - 2 * adj);
-SelectCalendar(ref textRect, NodeLength, ShapeProperties);
+var textRect = new TUIRectangle(Coords.Left + adj, Coords.Top + adj, Coords.Width - 2 * adj, Coords.Height - 2 * adj);
+SelectCalendar(ref textRect, Coords, ShapeProperties);
 return textRect;}
 
 internal TUIRectangle ReadObjectId(Boolean withCookie)
  {
   // adj is the full height of the top ellipse (the lid), scaled by the height only. With the
   // default 5400 it is a quarter of the height.
-  double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * NodeLength.Height / 21600d;
+  double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * Coords.Height / 21600d;
 // 19 points: a start point, then line+corner (6), corner (3), line+corner (6), corner (3). The
 // Bezier calls fill them in place at the given offsets.
-TPointF[] points = new TPointF[19];points[0] = new TPointF(NodeLength.X, NodeLength.Bottom - adj/2);
-BezierUtil.AddLineAndCorner(points, 1, NodeLength.Width/2, adj/2, 0, 0, -(NodeLength.Height - adj));
-BezierUtil.AddCorner(points, 7, NodeLength.Width/2, adj/2, 1);BezierUtil.AddLineAndCorner(points, 10, NodeLength.Width/2, adj/2, 2, 0, NodeLength.Height - adj);
-BezierUtil.AddCorner(points, 16, NodeLength.Width/2, adj/2, 3);OnViewCreate(ref points, NodeLength, ShapeProperties);
+TPointF[] points = new TPointF[19];points[0] = new TPointF(Coords.X, Coords.Bottom - adj/2);
+BezierUtil.AddLineAndCorner(points, 1, Coords.Width/2, adj/2, 0, 0, -(Coords.Height - adj));
+BezierUtil.AddCorner(points, 7, Coords.Width/2, adj/2, 1);BezierUtil.AddLineAndCorner(points, 10, Coords.Width/2, adj/2, 2, 0, Coords.Height - adj);
+BezierUtil.AddCorner(points, 16, Coords.Width/2, adj/2, 3);OnViewCreate(ref points, Coords, ShapeProperties);
 // 13 points for the lid ellipse: a start point plus four three-point corners, drawn over the body
 // so its lower half shows.
 TPointF[] points2 = new TPointF[13];
-points2[0] = new TPointF(NodeLength.Right, NodeLength.Top + adj / 2);
-BezierUtil.AddCorner(points2, 1, NodeLength.Width / 2, adj / 2, 2);
-BezierUtil.AddCorner(points2, 4, NodeLength.Width / 2, adj / 2, 3);
-BezierUtil.AddCorner(points2, 7, NodeLength.Width / 2, adj / 2, 0);
-BezierUtil.AddCorner(points2, 10, NodeLength.Width / 2, adj / 2, 1);
-OnViewCreate(ref points2, NodeLength, ShapeProperties);
+points2[0] = new TPointF(Coords.Right, Coords.Top + adj / 2);
+BezierUtil.AddCorner(points2, 1, Coords.Width / 2, adj / 2, 2);
+BezierUtil.AddCorner(points2, 4, Coords.Width / 2, adj / 2, 3);
+BezierUtil.AddCorner(points2, 7, Coords.Width / 2, adj / 2, 0);
+BezierUtil.AddCorner(points2, 10, Coords.Width / 2, adj / 2, 1);
+OnViewCreate(ref points2, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
@@ -131,8 +131,8 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
  }
 
 // Text starts below the lid and also leaves half a lid height at the bottom for the curved base.
-var textRect = new TUIRectangle(NodeLength.Left, NodeLength.Top + adj, NodeLength.Width, NodeLength.Height - adj * 3/2);
-SelectCalendar(ref textRect, NodeLength, ShapeProperties);
+var textRect = new TUIRectangle(Coords.Left, Coords.Top + adj, Coords.Width, Coords.Height - adj * 3/2);
+SelectCalendar(ref textRect, Coords, ShapeProperties);
 return textRect;}
 
 /// <summary>
@@ -192,19 +192,19 @@ internal static int Duplicate(int v, int color)
 /// </summary>
 internal TUIRectangle TestSerialize2()
  {
-  double s = Math.Min(NodeLength.Width, NodeLength.Height);
+  double s = Math.Min(Coords.Width, Coords.Height);
 double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * s / 21600d;
-TPointF[] points = new TPointF[4];points[0] = new TPointF(NodeLength.Left, NodeLength.Top + adj);
-points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);
-points[2] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);points[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
-OnViewCreate(ref points, NodeLength, ShapeProperties);
-TPointF[] topPoints = new TPointF[4];topPoints[0] = new TPointF(NodeLength.Left, NodeLength.Top + adj);
-topPoints[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);topPoints[2] = new TPointF(NodeLength.Right, NodeLength.Top);
-topPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Top);OnViewCreate(ref topPoints, NodeLength, ShapeProperties);
-TPointF[] rightPoints2 = new TPointF[4];rightPoints2[0] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);
-rightPoints2[1] = new TPointF(NodeLength.Right, NodeLength.Top);rightPoints2[2] = new TPointF(NodeLength.Right, NodeLength.Bottom - adj);
-rightPoints2[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);
-OnViewCreate(ref rightPoints2, NodeLength, ShapeProperties);using (var brush = IsConvertible()) using (var pen = Unmap2())
+TPointF[] points = new TPointF[4];points[0] = new TPointF(Coords.Left, Coords.Top + adj);
+points[1] = new TPointF(Coords.Right - adj, Coords.Top + adj);
+points[2] = new TPointF(Coords.Right - adj, Coords.Bottom);points[3] = new TPointF(Coords.Left, Coords.Bottom);
+OnViewCreate(ref points, Coords, ShapeProperties);
+TPointF[] topPoints = new TPointF[4];topPoints[0] = new TPointF(Coords.Left, Coords.Top + adj);
+topPoints[1] = new TPointF(Coords.Right - adj, Coords.Top + adj);topPoints[2] = new TPointF(Coords.Right, Coords.Top);
+topPoints[3] = new TPointF(Coords.Left + adj, Coords.Top);OnViewCreate(ref topPoints, Coords, ShapeProperties);
+TPointF[] rightPoints2 = new TPointF[4];rightPoints2[0] = new TPointF(Coords.Right - adj, Coords.Top + adj);
+rightPoints2[1] = new TPointF(Coords.Right, Coords.Top);rightPoints2[2] = new TPointF(Coords.Right, Coords.Bottom - adj);
+rightPoints2[3] = new TPointF(Coords.Right - adj, Coords.Bottom);
+OnViewCreate(ref rightPoints2, Coords, ShapeProperties);using (var brush = IsConvertible()) using (var pen = Unmap2())
  {Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
 // Each shaded brush is owned and disposed separately, so a failure drawing one face does not leak
 // its brush.
@@ -232,8 +232,8 @@ finally
  }
 
 // Text goes on the front face only, excluding the top and right faces.
-var textRect = new TUIRectangle(NodeLength.Left, NodeLength.Top + adj, NodeLength.Width - adj, NodeLength.Height - adj);
-SelectCalendar(ref textRect, NodeLength, ShapeProperties);
+var textRect = new TUIRectangle(Coords.Left, Coords.Top + adj, Coords.Width - adj, Coords.Height - adj);
+SelectCalendar(ref textRect, Coords, ShapeProperties);
 return textRect;}
 
 /// <summary>
@@ -241,34 +241,34 @@ return textRect;}
 /// </summary>
 internal TUIRectangle IsStaticClass()
  {
-  double s = Math.Min(NodeLength.Width, NodeLength.Height);
+  double s = Math.Min(Coords.Width, Coords.Height);
 double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 2700) * s / 21600d;
 // Faces are shaded only on this path. In the else branch a plain filled rectangle is drawn, but
 // the text area below is still inset by the bevel.
 if (TypeOf.MemoizePeriod == 0)
  {
-    TPointF[] points = new TPointF[4];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
-  points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);points[2] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);
-  points[3] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);
-  OnViewCreate(ref points, NodeLength, ShapeProperties);
+    TPointF[] points = new TPointF[4];points[0] = new TPointF(Coords.Left + adj, Coords.Top + adj);
+  points[1] = new TPointF(Coords.Right - adj, Coords.Top + adj);points[2] = new TPointF(Coords.Right - adj, Coords.Bottom - adj);
+  points[3] = new TPointF(Coords.Left + adj, Coords.Bottom - adj);
+  OnViewCreate(ref points, Coords, ShapeProperties);
   TPointF[] topPoints = new TPointF[4];
-  topPoints[0] = new TPointF(NodeLength.Left, NodeLength.Top);topPoints[1] = new TPointF(NodeLength.Right, NodeLength.Top);
-  topPoints[2] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);topPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
-  OnViewCreate(ref topPoints, NodeLength, ShapeProperties);
-  TPointF[] rightPoints = new TPointF[4];rightPoints[0] = new TPointF(NodeLength.Right, NodeLength.Top);
-  rightPoints[1] = new TPointF(NodeLength.Right, NodeLength.Bottom);
-  rightPoints[2] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);rightPoints[3] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);
-  OnViewCreate(ref rightPoints, NodeLength, ShapeProperties);
+  topPoints[0] = new TPointF(Coords.Left, Coords.Top);topPoints[1] = new TPointF(Coords.Right, Coords.Top);
+  topPoints[2] = new TPointF(Coords.Right - adj, Coords.Top + adj);topPoints[3] = new TPointF(Coords.Left + adj, Coords.Top + adj);
+  OnViewCreate(ref topPoints, Coords, ShapeProperties);
+  TPointF[] rightPoints = new TPointF[4];rightPoints[0] = new TPointF(Coords.Right, Coords.Top);
+  rightPoints[1] = new TPointF(Coords.Right, Coords.Bottom);
+  rightPoints[2] = new TPointF(Coords.Right - adj, Coords.Bottom - adj);rightPoints[3] = new TPointF(Coords.Right - adj, Coords.Top + adj);
+  OnViewCreate(ref rightPoints, Coords, ShapeProperties);
   TPointF[] bottomPoints = new TPointF[4];
   // The four side faces are trapezoids from the outer edge to the inner rectangle. Top is
   // lightened by 1, right darkened by 2, bottom darkened by 1 and left lightened by 2.
-  bottomPoints[0] = new TPointF(NodeLength.Right, NodeLength.Bottom);bottomPoints[1] = new TPointF(NodeLength.Left, NodeLength.Bottom);
-  bottomPoints[2] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);bottomPoints[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);
-  OnViewCreate(ref bottomPoints, NodeLength, ShapeProperties);
-  TPointF[] leftPoints = new TPointF[4];leftPoints[0] = new TPointF(NodeLength.Left, NodeLength.Bottom);
-  leftPoints[1] = new TPointF(NodeLength.Left, NodeLength.Top);leftPoints[2] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
-  leftPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);
-  OnViewCreate(ref leftPoints, NodeLength, ShapeProperties);
+  bottomPoints[0] = new TPointF(Coords.Right, Coords.Bottom);bottomPoints[1] = new TPointF(Coords.Left, Coords.Bottom);
+  bottomPoints[2] = new TPointF(Coords.Left + adj, Coords.Bottom - adj);bottomPoints[3] = new TPointF(Coords.Right - adj, Coords.Bottom - adj);
+  OnViewCreate(ref bottomPoints, Coords, ShapeProperties);
+  TPointF[] leftPoints = new TPointF[4];leftPoints[0] = new TPointF(Coords.Left, Coords.Bottom);
+  leftPoints[1] = new TPointF(Coords.Left, Coords.Top);leftPoints[2] = new TPointF(Coords.Left + adj, Coords.Top + adj);
+  leftPoints[3] = new TPointF(Coords.Left + adj, Coords.Bottom - adj);
+  OnViewCreate(ref leftPoints, Coords, ShapeProperties);
   using (var brush = IsConvertible()) using (var pen = Unmap2())
    {Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
   TUIBrush topOwner = null;
@@ -319,17 +319,17 @@ if (TypeOf.MemoizePeriod == 0)
 else
  {
 TPointF[] extPoints = new TPointF[4];
-extPoints[0] = new TPointF(NodeLength.Left, NodeLength.Top);
-extPoints[1] = new TPointF(NodeLength.Right, NodeLength.Top);extPoints[2] = new TPointF(NodeLength.Right, NodeLength.Bottom);
-extPoints[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+extPoints[0] = new TPointF(Coords.Left, Coords.Top);
+extPoints[1] = new TPointF(Coords.Right, Coords.Top);extPoints[2] = new TPointF(Coords.Right, Coords.Bottom);
+extPoints[3] = new TPointF(Coords.Left, Coords.Bottom);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, extPoints, BufferWriter);
  }
  }
  
-var textRect = new TUIRectangle(NodeLength.Left + adj, NodeLength.Top + adj, NodeLength.Width - 2 * adj, NodeLength.Height - 2 * adj);
-SelectCalendar(ref textRect, NodeLength, ShapeProperties);
+var textRect = new TUIRectangle(Coords.Left + adj, Coords.Top + adj, Coords.Width - 2 * adj, Coords.Height - 2 * adj);
+SelectCalendar(ref textRect, Coords, ShapeProperties);
 return textRect;}
 
 internal TUIRectangle FindWord3()
@@ -337,18 +337,18 @@ internal TUIRectangle FindWord3()
   // divAdj is the fold size as a fraction of each dimension. The default 18900 gives 1-18900/21600
   // = 0.125, so the fold is 1/8 of width and height.
   double divAdj = 1 - ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 18900) / 21600d;
-double adjX = divAdj * NodeLength.Width;double adjY = divAdj * NodeLength.Height;
-TPointF[] points = new TPointF[5];points[0] = new TPointF(NodeLength.Left, NodeLength.Top);
-points[1] = new TPointF(NodeLength.Right, NodeLength.Top);points[2] = new TPointF(NodeLength.Right, NodeLength.Bottom - adjY);
-points[3] = new TPointF(NodeLength.Right - adjX, NodeLength.Bottom);points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
-OnViewCreate(ref points, NodeLength, ShapeProperties);
+double adjX = divAdj * Coords.Width;double adjY = divAdj * Coords.Height;
+TPointF[] points = new TPointF[5];points[0] = new TPointF(Coords.Left, Coords.Top);
+points[1] = new TPointF(Coords.Right, Coords.Top);points[2] = new TPointF(Coords.Right, Coords.Bottom - adjY);
+points[3] = new TPointF(Coords.Right - adjX, Coords.Bottom);points[4] = new TPointF(Coords.Left, Coords.Bottom);
+OnViewCreate(ref points, Coords, ShapeProperties);
 // The fold flap is a Bezier path from the right edge to the bottom edge. Points 4 and 6 repeat
 // their neighbours so the last segments run straight to the ends.
-TPointF[] shine = new TPointF[7];shine[0] = new TPointF(NodeLength.Right, NodeLength.Bottom - adjY);
-shine[1] = new TPointF(NodeLength.Right - adjX*2/4, NodeLength.Bottom - adjY*3/4);
-shine[2] = new TPointF(NodeLength.Right - adjX*3/4, NodeLength.Bottom - adjY*7/8);shine[3] = new TPointF(NodeLength.Right - adjX*3/4, NodeLength.Bottom - adjY);
-shine[4] = shine[3];shine[5] = new TPointF(NodeLength.Right - adjX, NodeLength.Bottom);
-shine[6] = shine[5];OnViewCreate(ref shine, NodeLength, ShapeProperties);
+TPointF[] shine = new TPointF[7];shine[0] = new TPointF(Coords.Right, Coords.Bottom - adjY);
+shine[1] = new TPointF(Coords.Right - adjX*2/4, Coords.Bottom - adjY*3/4);
+shine[2] = new TPointF(Coords.Right - adjX*3/4, Coords.Bottom - adjY*7/8);shine[3] = new TPointF(Coords.Right - adjX*3/4, Coords.Bottom - adjY);
+shine[4] = shine[3];shine[5] = new TPointF(Coords.Right - adjX, Coords.Bottom);
+shine[6] = shine[5];OnViewCreate(ref shine, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
@@ -367,8 +367,8 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
  }
 
 // The text area stops above the fold and uses the full width.
-var textRect = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height - adjY);
-SelectCalendar(ref textRect, NodeLength, ShapeProperties);
+var textRect = new TUIRectangle(Coords.Left, Coords.Top, Coords.Width, Coords.Height - adjY);
+SelectCalendar(ref textRect, Coords, ShapeProperties);
 return textRect;}
 
 internal TUIRectangle GetPoints2()
@@ -376,26 +376,26 @@ internal TUIRectangle GetPoints2()
   // The smile curve offset is relative to 16500. The default 17400 gives 0.09 of the height. A
   // value below 16500 makes adj negative, which flips the curve to a frown through the choice of
   // corners below.
-  double adj = (ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 17400) - 16500)/10000d*NodeLength.Height;
-var halfX = NodeLength.Width/2;var halfY = NodeLength.Height/2;
-TPointF[] points = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, halfX, halfY);
+  double adj = (ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 17400) - 16500)/10000d*Coords.Height;
+var halfX = Coords.Width/2;var halfY = Coords.Height/2;
+TPointF[] points = BezierUtil.GetOval(Coords.X, Coords.Y, halfX, halfY);
 double x1 = halfX*2/17; double y1 = halfY*2/17;
-TPointF[] points2 = BezierUtil.GetOval(NodeLength.X + NodeLength.Width * 0.2903225806451613, NodeLength.Y + NodeLength.Height * 0.29411764705882354, x1, y1);
+TPointF[] points2 = BezierUtil.GetOval(Coords.X + Coords.Width * 0.2903225806451613, Coords.Y + Coords.Height * 0.29411764705882354, x1, y1);
 TPointF[] points2b = new TPointF[points2.Length];
 // The right eye is the left eye mirrored about the vertical centre line. The mirror is done before
 // OnViewCreate so both eyes get the same transform.
-for (int i = 0; i < points2.Length; i++) points2b[i] = new TPointF(NodeLength.Left + NodeLength.Right - points2[i].X, points2[i].Y);
-OnViewCreate(ref points2, NodeLength, ShapeProperties);OnViewCreate(ref points2b, NodeLength, ShapeProperties);
-double shineY = NodeLength.Width/4;
-double chordX = adj < 0 ? NodeLength.Left + shineY : NodeLength.Right - shineY;
-TPointF[] shine = new TPointF[7];shine[0] = new TPointF(chordX, NodeLength.Top + NodeLength.Height*3/4);
+for (int i = 0; i < points2.Length; i++) points2b[i] = new TPointF(Coords.Left + Coords.Right - points2[i].X, points2[i].Y);
+OnViewCreate(ref points2, Coords, ShapeProperties);OnViewCreate(ref points2b, Coords, ShapeProperties);
+double shineY = Coords.Width/4;
+double chordX = adj < 0 ? Coords.Left + shineY : Coords.Right - shineY;
+TPointF[] shine = new TPointF[7];shine[0] = new TPointF(chordX, Coords.Top + Coords.Height*3/4);
 int cp1 = adj < 0 ? 0 : 2;int cp2 = adj < 0 ? 1 : 3;
-BezierUtil.AddCorner(shine, 1, NodeLength.Width/2 - shineY, Math.Abs(adj), cp1);
-BezierUtil.AddCorner(shine, 4, NodeLength.Width/2 - shineY, Math.Abs(adj), cp2);
+BezierUtil.AddCorner(shine, 1, Coords.Width/2 - shineY, Math.Abs(adj), cp1);
+BezierUtil.AddCorner(shine, 4, Coords.Width/2 - shineY, Math.Abs(adj), cp2);
 // Overwriting the first and last control points with the end points makes the mouth start and end
 // without a tangent kink.
 shine[1]   = shine[0];shine[shine.Length - 2] = shine[shine.Length - 1];
-OnViewCreate(ref shine, NodeLength, ShapeProperties);using (var brush = IsConvertible())using (var pen = Unmap2())
+OnViewCreate(ref shine, Coords, ShapeProperties);using (var brush = IsConvertible())using (var pen = Unmap2())
  {
   Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
   if (DateTimeTest(brush != null))
@@ -415,17 +415,17 @@ OnViewCreate(ref shine, NodeLength, ShapeProperties);using (var brush = IsConver
     }
   }
  }
-return new TUIRectangle(NodeLength.X + halfX/3, NodeLength.Y + halfY/3, NodeLength.Width - halfX*2/3, NodeLength.Height - halfY*2/3);}
+return new TUIRectangle(Coords.X + halfX/3, Coords.Y + halfY/3, Coords.Width - halfX*2/3, Coords.Height - halfY*2/3);}
 
 internal TUIRectangle GetCodePage()
- {var hx = NodeLength.Width/2;var hy = NodeLength.Height/2;
+ {var hx = Coords.Width/2;var hy = Coords.Height/2;
 // The hole radius is (0.5 - adjust/21600) of each dimension. The default 5400 gives 0.25, so the
 // hole spans half the width and half the height.
 double divAdj = 0.5 - ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) / 21600d;
-double adjX = (divAdj) * NodeLength.Width;
-double adjY = (divAdj) * NodeLength.Height;
-TPointF[] points = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, hx, hy);
-TPointF[] points2 = BezierUtil.GetOval(NodeLength.X + hx - adjX, NodeLength.Y + hy - adjY, adjX, adjY);
+double adjX = (divAdj) * Coords.Width;
+double adjY = (divAdj) * Coords.Height;
+TPointF[] points = BezierUtil.GetOval(Coords.X, Coords.Y, hx, hy);
+TPointF[] points2 = BezierUtil.GetOval(Coords.X + hx - adjX, Coords.Y + hy - adjY, adjX, adjY);
 
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
@@ -459,5 +459,5 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
  }
  }
  
-return new TUIRectangle(NodeLength.X + hx/3, NodeLength.Y + hy/3, NodeLength.Width - hx*2/3, NodeLength.Height - hy*2/3);}
+return new TUIRectangle(Coords.X + hx/3, Coords.Y + hy/3, Coords.Width - hx*2/3, Coords.Height - hy*2/3);}
 }

@@ -14,11 +14,11 @@ namespace FlexCel.Render
             // factors below. For example, a width of 88 gives an xFactor of 2, so grid x 30.0
             // lands 60 units right of the left edge.
             TPointF[] points = new TPointF[28];
-            double xFactor = NodeLength.Width / 44.0;
-            double yFactor = NodeLength.Height / 38.0;
+            double xFactor = Coords.Width / 44.0;
+            double yFactor = Coords.Height / 38.0;
 
-            double x0 = NodeLength.Left;
-            double y0 = NodeLength.Top;
+            double x0 = Coords.Left;
+            double y0 = Coords.Top;
 
             points[0] = new TPointF(x0, y0 + 22.5 * yFactor);
             points[1] = new TPointF(x0 + 8.0 * xFactor, y0 + 20.2 * yFactor);
@@ -49,7 +49,7 @@ namespace FlexCel.Render
             points[26] = new TPointF(x0 + 1.5 * xFactor, y0 + 31.2 * yFactor);
             points[27] = new TPointF(x0 + 6.6 * xFactor, y0 + 27.0 * yFactor);
 
-            OnViewCreate(ref points, NodeLength, ShapeProperties);
+            OnViewCreate(ref points, Coords, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -70,23 +70,23 @@ namespace FlexCel.Render
         {
             // Each corner is an eighth of the width and half the height. Straight runs are the
             // size minus two corners, so a height of 2 * yFactor leaves zero-length vertical runs.
-            double xFactor = NodeLength.Width / 8.0;
-            double yFactor = NodeLength.Height / 2.0;
+            double xFactor = Coords.Width / 8.0;
+            double yFactor = Coords.Height / 2.0;
 
             // 25 points are one start point plus four AddLineAndCorner calls. Each call writes 6
             // points starting at index 1 + k * 6.
             TPointF[] points = new TPointF[25];
 
-            points[0] = new TPointF(NodeLength.X + xFactor, NodeLength.Y);
+            points[0] = new TPointF(Coords.X + xFactor, Coords.Y);
 
             //move right
-            BezierUtil.AddLineAndCorner(points, 1 + 0 * 6, xFactor, yFactor, 1, NodeLength.Width - 2 * xFactor, 0);
+            BezierUtil.AddLineAndCorner(points, 1 + 0 * 6, xFactor, yFactor, 1, Coords.Width - 2 * xFactor, 0);
             //move down
-            BezierUtil.AddLineAndCorner(points, 1 + 1 * 6, xFactor, yFactor, 2, 0, NodeLength.Height - 2 * yFactor);
+            BezierUtil.AddLineAndCorner(points, 1 + 1 * 6, xFactor, yFactor, 2, 0, Coords.Height - 2 * yFactor);
             //move left
-            BezierUtil.AddLineAndCorner(points, 1 + 2 * 6, xFactor, yFactor, 3, -(NodeLength.Width - 2 * xFactor), 0);
+            BezierUtil.AddLineAndCorner(points, 1 + 2 * 6, xFactor, yFactor, 3, -(Coords.Width - 2 * xFactor), 0);
             //move up
-            BezierUtil.AddLineAndCorner(points, 1 + 3 * 6, xFactor, yFactor, 0, 0, -(NodeLength.Height - 2 * yFactor));
+            BezierUtil.AddLineAndCorner(points, 1 + 3 * 6, xFactor, yFactor, 0, 0, -(Coords.Height - 2 * yFactor));
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -98,21 +98,21 @@ namespace FlexCel.Render
 
             // The text area is inset by a third of a corner on each side. For example, a width of
             // 80 gives xFactor 10, so the text starts 3.33 in and is 73.33 wide.
-            return new TUIRectangle(NodeLength.X + xFactor / 3, NodeLength.Y + yFactor / 3, NodeLength.Width - 2 * xFactor / 3, NodeLength.Height - 2 * yFactor / 3);
+            return new TUIRectangle(Coords.X + xFactor / 3, Coords.Y + yFactor / 3, Coords.Width - 2 * xFactor / 3, Coords.Height - 2 * yFactor / 3);
 
         }
 
         internal TUIRectangle VerifyArgument()
         {
             TPointF[] points = new TPointF[4];
-            points[0] = new TPointF(NodeLength.X, NodeLength.Y + NodeLength.Height / 5);
-            points[1] = new TPointF(NodeLength.Right, NodeLength.Y);
-            points[2] = new TPointF(NodeLength.Right, NodeLength.Bottom);
-            points[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+            points[0] = new TPointF(Coords.X, Coords.Y + Coords.Height / 5);
+            points[1] = new TPointF(Coords.Right, Coords.Y);
+            points[2] = new TPointF(Coords.Right, Coords.Bottom);
+            points[3] = new TPointF(Coords.Left, Coords.Bottom);
 
-            // OnViewCreate may change the points, so the same NodeLength and ShapeProperties go to
+            // OnViewCreate may change the points, so the same Coords and ShapeProperties go to
             // SelectCalendar for the text area. This keeps the text matched to the drawn outline.
-            OnViewCreate(ref points, NodeLength, ShapeProperties);
+            OnViewCreate(ref points, Coords, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -124,22 +124,22 @@ namespace FlexCel.Render
 
             // The text area starts below the slanted top edge, which takes the upper fifth of the
             // height.
-            var ret = new TUIRectangle(NodeLength.X, NodeLength.Y + NodeLength.Height / 5, NodeLength.Width, NodeLength.Height * 4 / 5);
+            var ret = new TUIRectangle(Coords.X, Coords.Y + Coords.Height / 5, Coords.Width, Coords.Height * 4 / 5);
 
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
             return ret;
         }
 
         internal TUIRectangle TryGetNext()
         {
             TPointF[] points = new TPointF[5];
-            points[0] = new TPointF(NodeLength.X, NodeLength.Y + NodeLength.Height / 5);
-            points[1] = new TPointF(NodeLength.Left + NodeLength.Width / 5, NodeLength.Y);
-            points[2] = new TPointF(NodeLength.Right, NodeLength.Top);
-            points[3] = new TPointF(NodeLength.Right, NodeLength.Bottom);
-            points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+            points[0] = new TPointF(Coords.X, Coords.Y + Coords.Height / 5);
+            points[1] = new TPointF(Coords.Left + Coords.Width / 5, Coords.Y);
+            points[2] = new TPointF(Coords.Right, Coords.Top);
+            points[3] = new TPointF(Coords.Right, Coords.Bottom);
+            points[4] = new TPointF(Coords.Left, Coords.Bottom);
 
-            OnViewCreate(ref points, NodeLength, ShapeProperties);
+            OnViewCreate(ref points, Coords, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -149,17 +149,17 @@ namespace FlexCel.Render
 				}
 			}
 
-            var ret = new TUIRectangle(NodeLength.X, NodeLength.Y + NodeLength.Height / 5, NodeLength.Width, NodeLength.Height * 4 / 5);
+            var ret = new TUIRectangle(Coords.X, Coords.Y + Coords.Height / 5, Coords.Width, Coords.Height * 4 / 5);
 
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
             return ret;
         }
 
         internal TUIRectangle HandleOrderBy()
         {
-            double xRadius = NodeLength.Width / 2;
-            double yRadius = NodeLength.Height / 2;
-            TPointF[] points = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, xRadius, yRadius);
+            double xRadius = Coords.Width / 2;
+            double yRadius = Coords.Height / 2;
+            TPointF[] points = BezierUtil.GetOval(Coords.X, Coords.Y, xRadius, yRadius);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -178,20 +178,20 @@ namespace FlexCel.Render
                         x1 = xRadius - x1;
                         double y1 = yRadius * Math.Sin(Math.PI / 4);
                         y1 = yRadius - y1;
-                        Canvas.DrawLine(pen, NodeLength.Left + x1, NodeLength.Top + y1, NodeLength.Right - x1, NodeLength.Bottom - y1);
-                        Canvas.DrawLine(pen, NodeLength.Right - x1, NodeLength.Top + y1, NodeLength.Left + x1, NodeLength.Bottom - y1);
+                        Canvas.DrawLine(pen, Coords.Left + x1, Coords.Top + y1, Coords.Right - x1, Coords.Bottom - y1);
+                        Canvas.DrawLine(pen, Coords.Right - x1, Coords.Top + y1, Coords.Left + x1, Coords.Bottom - y1);
                     }
 				}
 			}
             // The text area is inset by a third of each radius.
-            return new TUIRectangle(NodeLength.X + xRadius / 3, NodeLength.Y + yRadius / 3, NodeLength.Width - 2 * xRadius / 3, NodeLength.Height - 2 * yRadius / 3);
+            return new TUIRectangle(Coords.X + xRadius / 3, Coords.Y + yRadius / 3, Coords.Width - 2 * xRadius / 3, Coords.Height - 2 * yRadius / 3);
         }
 
         internal TUIRectangle MiDarkGreen()
         {
-            double xRadius = NodeLength.Width / 2;
-            double yRadius = NodeLength.Height / 2;
-            TPointF[] points = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, xRadius, yRadius);
+            double xRadius = Coords.Width / 2;
+            double yRadius = Coords.Height / 2;
+            TPointF[] points = BezierUtil.GetOval(Coords.X, Coords.Y, xRadius, yRadius);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -203,23 +203,23 @@ namespace FlexCel.Render
                     {
                         // These are the vertical and horizontal diameters, drawn edge to edge
                         // through the centre.
-                        Canvas.DrawLine(pen, NodeLength.Left + xRadius, NodeLength.Top, NodeLength.Left + xRadius, NodeLength.Bottom);
-                        Canvas.DrawLine(pen, NodeLength.Left, NodeLength.Top + yRadius, NodeLength.Right, NodeLength.Top + yRadius);
+                        Canvas.DrawLine(pen, Coords.Left + xRadius, Coords.Top, Coords.Left + xRadius, Coords.Bottom);
+                        Canvas.DrawLine(pen, Coords.Left, Coords.Top + yRadius, Coords.Right, Coords.Top + yRadius);
                     }
 				}
 			}
-            return new TUIRectangle(NodeLength.X + xRadius / 3, NodeLength.Y + yRadius / 3, NodeLength.Width - 2 * xRadius / 3, NodeLength.Height - 2 * yRadius / 3);
+            return new TUIRectangle(Coords.X + xRadius / 3, Coords.Y + yRadius / 3, Coords.Width - 2 * xRadius / 3, Coords.Height - 2 * yRadius / 3);
         }
 
         internal TUIRectangle ProcessLine()
         {
             TPointF[] points = new TPointF[4];
-            points[0] = new TPointF(NodeLength.Left, NodeLength.Top);
-            points[1] = new TPointF(NodeLength.Right, NodeLength.Bottom);
-            points[2] = new TPointF(NodeLength.Left, NodeLength.Bottom);
-            points[3] = new TPointF(NodeLength.Right, NodeLength.Top);
+            points[0] = new TPointF(Coords.Left, Coords.Top);
+            points[1] = new TPointF(Coords.Right, Coords.Bottom);
+            points[2] = new TPointF(Coords.Left, Coords.Bottom);
+            points[3] = new TPointF(Coords.Right, Coords.Top);
 
-            OnViewCreate(ref points, NodeLength, ShapeProperties);
+            OnViewCreate(ref points, Coords, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -229,8 +229,8 @@ namespace FlexCel.Render
 				}
 			}
 
-			TUIRectangle ret = new TUIRectangle(NodeLength.Left + NodeLength.Width / 4, NodeLength.Top + NodeLength.Height / 4, NodeLength.Width / 2, NodeLength.Height / 2);
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+			TUIRectangle ret = new TUIRectangle(Coords.Left + Coords.Width / 4, Coords.Top + Coords.Height / 4, Coords.Width / 2, Coords.Height / 2);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
             return ret;
         }
 
@@ -238,15 +238,15 @@ namespace FlexCel.Render
         {
             TPointF[] points = new TPointF[4];
 
-            double xFactor = NodeLength.Width / 2;
-            double yFactor = NodeLength.Height / 2;
+            double xFactor = Coords.Width / 2;
+            double yFactor = Coords.Height / 2;
 
-            points[0] = new TPointF(NodeLength.Left + xFactor, NodeLength.Top);
-            points[1] = new TPointF(NodeLength.Right, NodeLength.Top + yFactor);
-            points[2] = new TPointF(NodeLength.Left + xFactor, NodeLength.Bottom);
-            points[3] = new TPointF(NodeLength.Left, NodeLength.Top + yFactor);
+            points[0] = new TPointF(Coords.Left + xFactor, Coords.Top);
+            points[1] = new TPointF(Coords.Right, Coords.Top + yFactor);
+            points[2] = new TPointF(Coords.Left + xFactor, Coords.Bottom);
+            points[3] = new TPointF(Coords.Left, Coords.Top + yFactor);
 
-            OnViewCreate(ref points, NodeLength, ShapeProperties);
+            OnViewCreate(ref points, Coords, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -256,13 +256,13 @@ namespace FlexCel.Render
 
                     if (DateTimeTest(backBrush != null) && pen != null)
                     {
-                        Canvas.DrawLine(pen, NodeLength.Left, NodeLength.Top + yFactor, NodeLength.Right, NodeLength.Top + yFactor);
+                        Canvas.DrawLine(pen, Coords.Left, Coords.Top + yFactor, Coords.Right, Coords.Top + yFactor);
                     }
 				}
 			}
 
-			TUIRectangle ret = new TUIRectangle(NodeLength.Left + NodeLength.Width / 4, NodeLength.Top + NodeLength.Height / 4, NodeLength.Width / 2, NodeLength.Height / 2);
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+			TUIRectangle ret = new TUIRectangle(Coords.Left + Coords.Width / 4, Coords.Top + Coords.Height / 4, Coords.Width / 2, Coords.Height / 2);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
             return ret;            
         }
 
@@ -270,13 +270,13 @@ namespace FlexCel.Render
         {
             // 1 / 3.65 is 20/73 and 0.452054794520548 is 33/73, so the text band is centred: 20 +
             // 33 + 20 = 73. Its height is the top third.
-            var ret = new TUIRectangle(NodeLength.Left + NodeLength.Width / 3.65, NodeLength.Top, NodeLength.Width * 0.452054794520548, NodeLength.Height * 1.0 / 3);
-            double sx = NodeLength.Width * 0.5;
+            var ret = new TUIRectangle(Coords.Left + Coords.Width / 3.65, Coords.Top, Coords.Width * 0.452054794520548, Coords.Height * 1.0 / 3);
+            double sx = Coords.Width * 0.5;
             // Drawing is delegated here with half the width. Only the text area is computed in
             // this method.
             DecodeCookie(sx, true);
 
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
             return ret;
         }
 
@@ -284,21 +284,21 @@ namespace FlexCel.Render
         {
             // The corner is a sixth of the width. Only the right edge gets the full-width run, and
             // the left side is mirrored below.
-            double xFactor = NodeLength.Width / 6;
-            double yFactor = NodeLength.Height / 2;
+            double xFactor = Coords.Width / 6;
+            double yFactor = Coords.Height / 2;
 
             TPointF[] points = new TPointF[25];
 
-            points[0] = new TPointF(NodeLength.X + xFactor, NodeLength.Y);
+            points[0] = new TPointF(Coords.X + xFactor, Coords.Y);
 
             //move right
-            BezierUtil.AddLineAndCorner(points, 1 + 0 * 6, xFactor, yFactor, 1, NodeLength.Width - xFactor, 0);
+            BezierUtil.AddLineAndCorner(points, 1 + 0 * 6, xFactor, yFactor, 1, Coords.Width - xFactor, 0);
             //move down
-            BezierUtil.AddLineAndCorner(points, 1 + 1 * 6, xFactor, yFactor, 2, 0, NodeLength.Height - 2 * yFactor);
+            BezierUtil.AddLineAndCorner(points, 1 + 1 * 6, xFactor, yFactor, 2, 0, Coords.Height - 2 * yFactor);
             //move left
-            BezierUtil.AddLineAndCorner(points, 1 + 2 * 6, xFactor, yFactor, 3, -(NodeLength.Width - xFactor), 0);
+            BezierUtil.AddLineAndCorner(points, 1 + 2 * 6, xFactor, yFactor, 3, -(Coords.Width - xFactor), 0);
             //move up
-            BezierUtil.AddLineAndCorner(points, 1 + 3 * 6, xFactor, yFactor, 0, 0, -(NodeLength.Height - 2 * yFactor));
+            BezierUtil.AddLineAndCorner(points, 1 + 3 * 6, xFactor, yFactor, 0, 0, -(Coords.Height - 2 * yFactor));
 
             // Points 4 to 12 are reflected about the x of point 3 so the first corner bends the
             // other way. For example, with center 100, x 110 becomes 90. The loop bound must stay
@@ -319,25 +319,25 @@ namespace FlexCel.Render
 
             // Four thirds of xFactor are removed from the width, since the mirrored corner also
             // takes room.
-            return new TUIRectangle(NodeLength.X + xFactor / 3, NodeLength.Y + yFactor / 3, NodeLength.Width - 4 * xFactor / 3, NodeLength.Height - 2 * yFactor / 3);
+            return new TUIRectangle(Coords.X + xFactor / 3, Coords.Y + yFactor / 3, Coords.Width - 4 * xFactor / 3, Coords.Height - 2 * yFactor / 3);
 		}
 
 		internal TUIRectangle LookupFile()
 		{
-            double xFactor = NodeLength.Width / 2;
-            double yFactor = NodeLength.Height / 2;
+            double xFactor = Coords.Width / 2;
+            double yFactor = Coords.Height / 2;
 
             // 19 points are the start point, two corners of 6 points each, and two straight
             // segments. Each straight segment is written as a Bezier whose control points repeat
             // an end point.
             TPointF[] points = new TPointF[19];
-            points[0] = new TPointF(NodeLength.X, NodeLength.Y);
-            BezierUtil.AddLineAndCorner(points, 1 + 0 * 6, xFactor, yFactor, 1, NodeLength.Width - xFactor, 0);
-            BezierUtil.AddLineAndCorner(points, 1 + 1 * 6, xFactor, yFactor, 2, 0, NodeLength.Height - 2 * yFactor);
+            points[0] = new TPointF(Coords.X, Coords.Y);
+            BezierUtil.AddLineAndCorner(points, 1 + 0 * 6, xFactor, yFactor, 1, Coords.Width - xFactor, 0);
+            BezierUtil.AddLineAndCorner(points, 1 + 1 * 6, xFactor, yFactor, 2, 0, Coords.Height - 2 * yFactor);
             // This segment starts at the end of the second corner. Its two control points repeat
             // the bottom-left target, so it draws as a straight line.
             points[1 + 2 * 6 + 0] = points[1 + 1 * 6 + 4];
-            points[1 + 2 * 6 + 1] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+            points[1 + 2 * 6 + 1] = new TPointF(Coords.Left, Coords.Bottom);
             points[1 + 2 * 6 + 2] = points[1 + 2 * 6 + 1];
             points[1 + 2 * 6 + 3] = points[1 + 2 * 6 + 2];
             // The closing segment back to the start is also a degenerate Bezier.
@@ -353,28 +353,28 @@ namespace FlexCel.Render
 			}
 
             // Only the rounded right side is inset, by a third of xFactor.
-            return new TUIRectangle(NodeLength.X, NodeLength.Y + yFactor / 3, NodeLength.Width - xFactor / 3, NodeLength.Height - 2 * yFactor / 3);
+            return new TUIRectangle(Coords.X, Coords.Y + yFactor / 3, Coords.Width - xFactor / 3, Coords.Height - 2 * yFactor / 3);
         }
 
         internal TUIRectangle PartialScope()
 		{
-            double xFactor = NodeLength.Width / 6;
-            double yFactor = NodeLength.Height / 2;
-            double xFactorEnd = NodeLength.Width / 6;
+            double xFactor = Coords.Width / 6;
+            double yFactor = Coords.Height / 2;
+            double xFactorEnd = Coords.Width / 6;
 
             // 22 points: like the shape above, but the left side has two straight segments through
             // the middle of the left edge.
             TPointF[] points = new TPointF[22];
-            points[0] = new TPointF(NodeLength.X + xFactorEnd, NodeLength.Y);
-            BezierUtil.AddLineAndCorner(points, 1 + 0 * 6, xFactor, yFactor, 1, NodeLength.Width - xFactor - xFactorEnd, 0);
-            BezierUtil.AddLineAndCorner(points, 1 + 1 * 6, xFactor, yFactor, 2, 0, NodeLength.Height - 2 * yFactor);
+            points[0] = new TPointF(Coords.X + xFactorEnd, Coords.Y);
+            BezierUtil.AddLineAndCorner(points, 1 + 0 * 6, xFactor, yFactor, 1, Coords.Width - xFactor - xFactorEnd, 0);
+            BezierUtil.AddLineAndCorner(points, 1 + 1 * 6, xFactor, yFactor, 2, 0, Coords.Height - 2 * yFactor);
             points[1 + 2 * 6 + 0] = points[1 + 1 * 6 + 4];
-            points[1 + 2 * 6 + 1] = new TPointF(NodeLength.Left + xFactorEnd, NodeLength.Bottom);
+            points[1 + 2 * 6 + 1] = new TPointF(Coords.Left + xFactorEnd, Coords.Bottom);
             points[1 + 2 * 6 + 2] = points[1 + 2 * 6 + 1];
             points[1 + 2 * 6 + 3] = points[1 + 2 * 6 + 2];
             // This is the point on the left edge at half height, repeated as its own control
             // points.
-            points[1 + 2 * 6 + 1 + 3] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height / 2);
+            points[1 + 2 * 6 + 1 + 3] = new TPointF(Coords.Left, Coords.Top + Coords.Height / 2);
             points[1 + 2 * 6 + 1 + 4] = points[1 + 2 * 6 + 1 + 3];
             points[1 + 2 * 6 + 1 + 5] = points[1 + 2 * 6 + 1 + 3];
             points[1 + 2 * 6 + 1 + 6] = points[0];
@@ -389,20 +389,20 @@ namespace FlexCel.Render
 			}
 
             // The text spans the full height between the left and right insets.
-            return new TUIRectangle(NodeLength.X + xFactorEnd, NodeLength.Y, NodeLength.Width - xFactor - xFactorEnd, NodeLength.Height);
+            return new TUIRectangle(Coords.X + xFactorEnd, Coords.Y, Coords.Width - xFactor - xFactorEnd, Coords.Height);
 		}
 
         internal TUIRectangle ToServiceXml()
         {
             TPointF[] points = new TPointF[5];
-            points[0] = new TPointF(NodeLength.X, NodeLength.Y);
-            points[1] = new TPointF(NodeLength.Right, NodeLength.Y);
+            points[0] = new TPointF(Coords.X, Coords.Y);
+            points[1] = new TPointF(Coords.Right, Coords.Y);
             // The bottom fifth forms the point. The text area below stops above it.
-            points[2] = new TPointF(NodeLength.Right, NodeLength.Bottom - NodeLength.Height / 5);
-            points[3] = new TPointF(NodeLength.Left + NodeLength.Width / 2, NodeLength.Bottom);
-            points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom - NodeLength.Height / 5);
+            points[2] = new TPointF(Coords.Right, Coords.Bottom - Coords.Height / 5);
+            points[3] = new TPointF(Coords.Left + Coords.Width / 2, Coords.Bottom);
+            points[4] = new TPointF(Coords.Left, Coords.Bottom - Coords.Height / 5);
 
-            OnViewCreate(ref points, NodeLength, ShapeProperties);
+            OnViewCreate(ref points, Coords, ShapeProperties);
 
 			using (var backBrush = this.IsConvertible())
 			{
@@ -412,8 +412,8 @@ namespace FlexCel.Render
 				}
 			}
 
-			var ret = new TUIRectangle(NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height * 4 / 5);
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+			var ret = new TUIRectangle(Coords.X, Coords.Y, Coords.Width, Coords.Height * 4 / 5);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
             return ret;
         }
 
@@ -424,7 +424,7 @@ namespace FlexCel.Render
 			{
 				if (backBrush != null)
 				{
-                    Canvas.FillRectangle(backBrush, NodeLength, BufferWriter);
+                    Canvas.FillRectangle(backBrush, Coords, BufferWriter);
                     haveBorder = true;
 				}
 			}
@@ -435,17 +435,17 @@ namespace FlexCel.Render
 				// condition on whether a fill happened holds.
 				if (pen != null && BufferWriter == TClippingStyle.None && DateTimeTest(haveBorder))
 				{
-                    Canvas.DrawRectangle(pen, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
+                    Canvas.DrawRectangle(pen, Coords.X, Coords.Y, Coords.Width, Coords.Height);
                     // The side bars are each 5/41 of the width, leaving 31/41 in the middle for
                     // text, since 5 + 31 + 5 = 41.
-                    Canvas.DrawLine(pen, NodeLength.X + NodeLength.Width * 5 / 41, NodeLength.Top, NodeLength.Left + NodeLength.Width * 5 / 41, NodeLength.Bottom);
-                    Canvas.DrawLine(pen, NodeLength.Right - NodeLength.Width * 5 / 41, NodeLength.Top, NodeLength.Right - NodeLength.Width * 5 / 41, NodeLength.Bottom);
+                    Canvas.DrawLine(pen, Coords.X + Coords.Width * 5 / 41, Coords.Top, Coords.Left + Coords.Width * 5 / 41, Coords.Bottom);
+                    Canvas.DrawLine(pen, Coords.Right - Coords.Width * 5 / 41, Coords.Top, Coords.Right - Coords.Width * 5 / 41, Coords.Bottom);
                 }
 			}
 
-			var ret = new TUIRectangle(NodeLength.X + NodeLength.Width * 5 / 41, NodeLength.Y, NodeLength.Width * (31.0 / 41), NodeLength.Height);
+			var ret = new TUIRectangle(Coords.X + Coords.Width * 5 / 41, Coords.Y, Coords.Width * (31.0 / 41), Coords.Height);
 
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
             return ret;
         }
 
@@ -456,7 +456,7 @@ namespace FlexCel.Render
 			{
 				if (backBrush != null)
 				{
-                    Canvas.FillRectangle(backBrush, NodeLength, BufferWriter);
+                    Canvas.FillRectangle(backBrush, Coords, BufferWriter);
                     haveBorder = true;
 				}
 			}
@@ -465,16 +465,16 @@ namespace FlexCel.Render
 			{
 				if (pen != null && BufferWriter == TClippingStyle.None && DateTimeTest(haveBorder))
 				{
-                    Canvas.DrawRectangle(pen, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
+                    Canvas.DrawRectangle(pen, Coords.X, Coords.Y, Coords.Width, Coords.Height);
                     // The dividers are at one fifth of the width and one fifth of the height. The
                     // text takes the remaining lower-right four fifths.
-                    Canvas.DrawLine(pen, NodeLength.X + NodeLength.Width / 5, NodeLength.Top, NodeLength.Left + NodeLength.Width / 5, NodeLength.Bottom);
-                    Canvas.DrawLine(pen, NodeLength.Left, NodeLength.Top + NodeLength.Height / 5, NodeLength.Right, NodeLength.Top + NodeLength.Height / 5);
+                    Canvas.DrawLine(pen, Coords.X + Coords.Width / 5, Coords.Top, Coords.Left + Coords.Width / 5, Coords.Bottom);
+                    Canvas.DrawLine(pen, Coords.Left, Coords.Top + Coords.Height / 5, Coords.Right, Coords.Top + Coords.Height / 5);
                 }
 			}
 
-			var ret = new TUIRectangle(NodeLength.X + NodeLength.Width / 5, NodeLength.Y + NodeLength.Height / 5, NodeLength.Width * 4 / 5, NodeLength.Height * 4 / 5);
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+			var ret = new TUIRectangle(Coords.X + Coords.Width / 5, Coords.Y + Coords.Height / 5, Coords.Width * 4 / 5, Coords.Height * 4 / 5);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
             return ret;
         }
 

@@ -140,7 +140,7 @@ namespace FlexCel.Render
 
 		/// <summary>
 		/// Draws a freeform shape. Vertices in geo units (default box 0..21600) are mapped onto
-		/// NodeLength. For example, with the default box, x = 10800 maps to the horizontal middle.
+		/// Coords. For example, with the default box, x = 10800 maps to the horizontal middle.
 		/// </summary>
 		internal TUIRectangle QueueResize()
 		{
@@ -155,7 +155,7 @@ namespace FlexCel.Render
 			// Skips drawing and returns the bounds when there are no vertices, when the header is
 			// shorter than 6 bytes, or when the box has zero width or height, which would divide
 			// by zero below.
-			if (verticesRec == null || width == 0 || height == 0 || verticesRec.Length <= 6) return NodeLength;
+			if (verticesRec == null || width == 0 || height == 0 || verticesRec.Length <= 6) return Coords;
 			int verticesStep = BitConverter.ToUInt16(verticesRec, 4);
 			byte[] segmentsRec = ShapeProperties.ShapeOptions.AsByteArray(TShapeOption.pGuides);
 
@@ -166,11 +166,11 @@ namespace FlexCel.Render
 			{
 				TPoint point = BatchInsert(verticesRec, index, verticesStep);
 				verticesArray[index] = new TPointF(
-					NodeLength.Left + NodeLength.Width * (LoadData(point.X, segmentsRec, 0, ShapeProperties, NodeLength, width, height) - left) / width,
-					NodeLength.Top + NodeLength.Height * (LoadData(point.Y, segmentsRec, 0, ShapeProperties, NodeLength, width, height) - top) / height);
+					Coords.Left + Coords.Width * (LoadData(point.X, segmentsRec, 0, ShapeProperties, Coords, width, height) - left) / width,
+					Coords.Top + Coords.Height * (LoadData(point.Y, segmentsRec, 0, ShapeProperties, Coords, width, height) - top) / height);
 			}
 			// Runs before drawing, so every path kind below uses the adjusted vertices.
-			TBaseObjectRenderer.OnViewCreate(ref verticesArray, NodeLength, ShapeProperties);
+			TBaseObjectRenderer.OnViewCreate(ref verticesArray, Coords, ShapeProperties);
 			using (TUIBrush fillBrush = IsConvertible())
 			{
 				using (TUIPen outLine = Unmap2())
@@ -198,20 +198,20 @@ namespace FlexCel.Render
 							NodeOutput[] allPartsOfLine = GetLines(verticesArray, ShapeProperties);
 							// If the segment data cannot be parsed, nothing is drawn and the
 							// bounds are returned unchanged.
-							if (allPartsOfLine == null) return NodeLength;
+							if (allPartsOfLine == null) return Coords;
 							for (int i = 0; i < allPartsOfLine.Length; i++)
 							{
 								NodeOutput output = allPartsOfLine[i];
 								TUIPen page = output.ThreadPattern ? outLine : null;
 								TUIBrush brush = output.ConfirmCreate ? fillBrush : null;
-								if (output.PQQRTermType == null) return NodeLength;
+								if (output.PQQRTermType == null) return Coords;
 								Canvas.DrawAndFillBeziers(page, brush, output.PQQRTermType, output.Ambdata, BufferWriter);
 							}
 							break;
 					}
 				}
 			}
-			return NodeLength;
+			return Coords;
 		}
 
 
@@ -408,8 +408,8 @@ namespace FlexCel.Render
 			double bigTickWidth = boxSize / 2.5;
 			double tickWidth = boxSize / 2;
 			double whidth = StatCount * 0.72;
-			double top = (NodeLength.Top + NodeLength.Bottom) / 2 - whidth;
-			double left = NodeLength.Left + 3 * StatCount;
+			double top = (Coords.Top + Coords.Bottom) / 2 - whidth;
+			double left = Coords.Left + 3 * StatCount;
 
 			TCheckboxState ch = Workbook.GetCheckboxState(index, ShapeProperties.ObjectPath);
 			using (TUIBrush fill = AddNewChunk(ch))
@@ -429,7 +429,7 @@ namespace FlexCel.Render
 				}
 
 			double newRectangleX = (4 * StatCount) + barWidth;
-			return new TUIRectangle(NodeLength.Left + newRectangleX, NodeLength.Top, NodeLength.Width, NodeLength.Height - 2 * whidth);
+			return new TUIRectangle(Coords.Left + newRectangleX, Coords.Top, Coords.Width, Coords.Height - 2 * whidth);
 		}
 
 		private static TUIBrush AddNewChunk(TCheckboxState check)
@@ -448,8 +448,8 @@ namespace FlexCel.Render
 		{
 			double boxSize = 4.5 * StatCount;
 			double whidth = StatCount * 0.72;
-			double top = (NodeLength.Top + NodeLength.Bottom) / 2 - whidth;
-			double left = NodeLength.Left + 3 * StatCount;
+			double top = (Coords.Top + Coords.Bottom) / 2 - whidth;
+			double left = Coords.Left + 3 * StatCount;
 
 			bool isSelected = Workbook.GetRadioButtonState(index, ShapeProperties.ObjectPath);
 
@@ -466,7 +466,7 @@ namespace FlexCel.Render
 			}
 
 			double newRectangleX = (4 * StatCount) + 2 * boxSize;
-			return new TUIRectangle(NodeLength.Left + newRectangleX, NodeLength.Top, NodeLength.Width, NodeLength.Height - 2 * whidth);
+			return new TUIRectangle(Coords.Left + newRectangleX, Coords.Top, Coords.Width, Coords.Height - 2 * whidth);
 		}
 
 		/// <summary>
@@ -477,8 +477,8 @@ namespace FlexCel.Render
 		{
 			if (ShapeProperties.Text == null || ShapeProperties.Text.Length == 0)
 			{
-				using (TUIPen outline = SerializeEnum(true)) Canvas.DrawRectangle(outline, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
-				return NodeLength;
+				using (TUIPen outline = SerializeEnum(true)) Canvas.DrawRectangle(outline, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
+				return Coords;
 			}
 
 			string fontName = "Arial";
@@ -503,19 +503,19 @@ namespace FlexCel.Render
 				TUISize measure = Canvas.MeasureString(txt, f);
 
 				TUIRectangle descriptionRec = new TUIRectangle(
-					NodeLength.Left + (margin * StatCount),
-					NodeLength.Top - ((measure.Height + margin / 2) / 2) * StatCount,
+					Coords.Left + (margin * StatCount),
+					Coords.Top - ((measure.Height + margin / 2) / 2) * StatCount,
 					(measure.Width + 2 * margin) * StatCount,
 					(measure.Height + 2 * margin) * StatCount);
 
 				using (TUIPen outline = SerializeEnum(false))
 				{
 					//Write lines bottom, left, right and top, skipping description.
-					Canvas.DrawLine(outline, NodeLength.Left, NodeLength.Bottom, NodeLength.Right, NodeLength.Bottom);
-					Canvas.DrawLine(outline, NodeLength.Left, NodeLength.Bottom, NodeLength.Left, NodeLength.Top);
-					Canvas.DrawLine(outline, NodeLength.Right, NodeLength.Bottom, NodeLength.Right, NodeLength.Top);
-					Canvas.DrawLine(outline, NodeLength.Left, NodeLength.Top, descriptionRec.Left, NodeLength.Top);
-					Canvas.DrawLine(outline, descriptionRec.Right, NodeLength.Top, NodeLength.Right, NodeLength.Top);
+					Canvas.DrawLine(outline, Coords.Left, Coords.Bottom, Coords.Right, Coords.Bottom);
+					Canvas.DrawLine(outline, Coords.Left, Coords.Bottom, Coords.Left, Coords.Top);
+					Canvas.DrawLine(outline, Coords.Right, Coords.Bottom, Coords.Right, Coords.Top);
+					Canvas.DrawLine(outline, Coords.Left, Coords.Top, descriptionRec.Left, Coords.Top);
+					Canvas.DrawLine(outline, descriptionRec.Right, Coords.Top, Coords.Right, Coords.Top);
 				}
 
 				return descriptionRec;
@@ -532,23 +532,23 @@ namespace FlexCel.Render
 			TUIRectangle rectangle;
 			using (TUIPen outline = FromOldFormat(Colors.Silver, StatCount))
 			{
-				Canvas.DrawAndFillRectangle(outline, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
-				double simSize = Math.Min(NodeLength.Height, NodeLength.Width);
-				rectangle = ComputeFuture(Canvas, StatCount, NodeLength, outline, simSize, false, false);
+				Canvas.DrawAndFillRectangle(outline, Canvas.BrushesWhite, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
+				double simSize = Math.Min(Coords.Height, Coords.Width);
+				rectangle = ComputeFuture(Canvas, StatCount, Coords, outline, simSize, false, false);
 			}
 
 			int selection = Workbook.GetObjectSelection(instance, ShapeProperties.ObjectPath); //That's nonsense, but is like this in Excel.
-			if (selection <= 0) return NodeLength;
+			if (selection <= 0) return Coords;
 
 			TCellAddressRange linkedRange = Workbook.GetObjectInputRange(instance, ShapeProperties.ObjectPath);
-			if (linkedRange == null) return NodeLength;
+			if (linkedRange == null) return Coords;
 
 			int firstRow = linkedRange.TopLeft.Row;
 			int lastRow = linkedRange.BottomRight.Row;
 
 			// The selection is 1-based, so selection 1 is the first row of the linked range.
 			int checkedRow = firstRow + selection - 1;
-			if (checkedRow > lastRow) return NodeLength;
+			if (checkedRow > lastRow) return Coords;
 
 			int xf = -1;
 			// A range without a sheet name refers to the active sheet.

@@ -57,16 +57,16 @@ namespace FlexCel.Render
         {
             using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
             {
-                Canvas.DrawAndFillRectangle(pen, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+                Canvas.DrawAndFillRectangle(pen, Canvas.BrushesWhite, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
             }
 
             int idx = Workbook.GetObjectSelection(objectIndex, ShapeProperties.ObjectPath);
             TCellAddressRange inputRange = Workbook.GetObjectInputRange(objectIndex, ShapeProperties.ObjectPath);
 
-            if (inputRange == null) return NodeLength;
+            if (inputRange == null) return Coords;
 
             double size = 9.5d;
-            int maxRowsFound = (int)Math.Truncate(NodeLength.Height / size);
+            int maxRowsFound = (int)Math.Truncate(Coords.Height / size);
             int top = inputRange.TopLeft.Row;
             int bottom = inputRange.BottomRight.Row;
             int firstVisible = idx - maxRowsFound;
@@ -74,7 +74,7 @@ namespace FlexCel.Render
 
             int last = top + idx - 1;
 
-            TUIRectangle rc = new TUIRectangle(NodeLength.Left + 5 * StatCount, NodeLength.Top, NodeLength.Width - 10 * StatCount, size);
+            TUIRectangle rc = new TUIRectangle(Coords.Left + 5 * StatCount, Coords.Top, Coords.Width - 10 * StatCount, size);
             for (int r = top + firstVisible; r < Math.Min(bottom + 1, top + firstVisible + maxRowsFound); r++)
             {
                 if (r == last && !Lookup36)
@@ -93,7 +93,7 @@ namespace FlexCel.Render
                 }
                 rc.Y += size;
             }
-            return NodeLength;
+            return Coords;
         }
 
         public TUIRectangle GetTypeSpec(int id, InputModel model, LiHSimulation browser)
@@ -101,36 +101,36 @@ namespace FlexCel.Render
 
             using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
             {
-                double sideSize = NodeLength.Width;
-                TUIRectangle rc2 = ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, sideSize, NodeLength.Height / 2), pen, sideSize, true, false);
+                double sideSize = Coords.Width;
+                TUIRectangle rc2 = ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Top, sideSize, Coords.Height / 2), pen, sideSize, true, false);
 
-                TUIRectangle rc3 = ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top + NodeLength.Height / 2, sideSize, NodeLength.Height / 2), pen, sideSize, false, false);
+                TUIRectangle rc3 = ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Top + Coords.Height / 2, sideSize, Coords.Height / 2), pen, sideSize, false, false);
 
             }
 
-            return NodeLength;
+            return Coords;
         }
 
         public TUIRectangle CreateLogEvent(int objectIndex, InputModel model, LiHSimulation browser)
         {
             using (TUIPen pe = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
             {
-                Canvas.DrawAndFillRectangle(pe, Canvas.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+                Canvas.DrawAndFillRectangle(pe, Canvas.BrushesWhite, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
 
                 TSpinProperties properties = Workbook.GetObjectSpinProperties(objectIndex, ShapeProperties.ObjectPath);
                 bool horiz = properties.IsHorizontal;
-                double buttonSize = horiz ? NodeLength.Height : NodeLength.Width;
-                double totalSize = horiz ? NodeLength.Width : NodeLength.Height;
+                double buttonSize = horiz ? Coords.Height : Coords.Width;
+                double totalSize = horiz ? Coords.Width : Coords.Height;
 
                 if (horiz)
                 {
-                    ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
-                    ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Right - buttonSize, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, false, horiz);
+                    ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
+                    ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Right - buttonSize, Coords.Top, buttonSize, buttonSize), pe, buttonSize, false, horiz);
                 }
                 else
                 {
-                    ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
-                    ComputeFuture(Canvas, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Bottom - buttonSize, buttonSize, buttonSize), pe, buttonSize, false, horiz);
+                    ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
+                    ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Bottom - buttonSize, buttonSize, buttonSize), pe, buttonSize, false, horiz);
                 }
 
                 double min = properties.Min;
@@ -138,7 +138,7 @@ namespace FlexCel.Render
                 double val = Workbook.GetObjectSpinValue(objectIndex, ShapeProperties.ObjectPath);
                 double thrSize = 2 * StatCount;
 
-                double thrPos = (horiz ? NodeLength.Left : NodeLength.Top) + buttonSize + thrSize;
+                double thrPos = (horiz ? Coords.Left : Coords.Top) + buttonSize + thrSize;
 
                 if (max - min > 0 && val >= min && val <= max)
                 {
@@ -146,14 +146,14 @@ namespace FlexCel.Render
                     using (TUIBrush br = TUISolidBrush.Create(Lookup36 ? TUIColor.FromArgb(0x00, 0x00, 0x00) : TUIColor.FromArgb(0xF0, 0xFF, 0xFF)))
                     {
                         if (horiz)
-                            Canvas.DrawAndFillRectangle(pe, br, thrPos - thrSize, NodeLength.Top, 2 * thrSize, NodeLength.Height);
+                            Canvas.DrawAndFillRectangle(pe, br, thrPos - thrSize, Coords.Top, 2 * thrSize, Coords.Height);
                         else
-                            Canvas.DrawAndFillRectangle(pe, br, NodeLength.Left, thrPos - thrSize, NodeLength.Width, 2 * thrSize);
+                            Canvas.DrawAndFillRectangle(pe, br, Coords.Left, thrPos - thrSize, Coords.Width, 2 * thrSize);
                     }
                 }
             }
 
-            return NodeLength;
+            return Coords;
         }
 
         private static TUIRectangle ComputeFuture(IFlxGraphics g, double StatCount, TUIRectangle rc2, TUIPen pen, double sideSize, bool start, bool horiz)
@@ -196,7 +196,7 @@ namespace FlexCel.Render
         {
             using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0x00, 0x00, 0x00), StatCount))
             {
-                return LongFromYaml(Canvas, NodeLength, TClippingStyle.None, 0.1, Canvas.BrushesWhite, pen);
+                return LongFromYaml(Canvas, Coords, TClippingStyle.None, 0.1, Canvas.BrushesWhite, pen);
             }
         }
 	}

@@ -16,30 +16,30 @@ namespace FlexCel.Render
         /// </summary>
         internal TUIRectangle MapIdField()
         {
-            double radiusX = NodeLength.Width/2;
-            double radiusY = NodeLength.Height/2;
+            double radiusX = Coords.Width/2;
+            double radiusY = Coords.Height/2;
             double adj = (ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 2400) / 21600.0) * 2;
 
             // The inner oval keeps the same center as the outer one, which is why its origin is
             // offset by radiusX - smallRadiusX below.
-            double smallRadiusX = (1-adj)*NodeLength.Width/2;
-            double smallRadiusY = (1-adj)*NodeLength.Height/2;
+            double smallRadiusX = (1-adj)*Coords.Width/2;
+            double smallRadiusY = (1-adj)*Coords.Height/2;
 
-            TPointF[] bigOval = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, radiusX, radiusY);
-            TPointF[] smallOval = BezierUtil.GetOval(NodeLength.X + radiusX - smallRadiusX, NodeLength.Y + radiusY - smallRadiusY, smallRadiusX, smallRadiusY);
+            TPointF[] bigOval = BezierUtil.GetOval(Coords.X, Coords.Y, radiusX, radiusY);
+            TPointF[] smallOval = BezierUtil.GetOval(Coords.X + radiusX - smallRadiusX, Coords.Y + radiusY - smallRadiusY, smallRadiusX, smallRadiusY);
             TPointF[] poly = new TPointF[4];
             // The bar is a parallelogram whose corners are inset by two thirds of the ring
             // thickness, so its ends sit inside the ring.
             double p = (radiusX - smallRadiusX)*2/3;
             double q = (radiusY - smallRadiusY)*2/3;
-            poly[0] = new TPointF(NodeLength.Left + p, NodeLength.Top);
-            poly[1] = new TPointF(NodeLength.Right, NodeLength.Bottom - q);
-            poly[2] = new TPointF(NodeLength.Right - p, NodeLength.Bottom);
-            poly[3] = new TPointF(NodeLength.Left, NodeLength.Top + q);
+            poly[0] = new TPointF(Coords.Left + p, Coords.Top);
+            poly[1] = new TPointF(Coords.Right, Coords.Bottom - q);
+            poly[2] = new TPointF(Coords.Right - p, Coords.Bottom);
+            poly[3] = new TPointF(Coords.Left, Coords.Top + q);
 
             // The bar is built unrotated and OnViewCreate adjusts it for the shape transform; the
             // ovals are symmetric and are not passed through it.
-            OnViewCreate(ref poly, NodeLength, ShapeProperties);
+            OnViewCreate(ref poly, Coords, ShapeProperties);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -97,7 +97,7 @@ namespace FlexCel.Render
                 }
             }
             // The text area is inset by a third of each radius on every side.
-            return new TUIRectangle(NodeLength.X + radiusX/3, NodeLength.Y + radiusY/3, NodeLength.Width - 2*radiusX/3, NodeLength.Height - 2*radiusY/3);
+            return new TUIRectangle(Coords.X + radiusX/3, Coords.Y + radiusY/3, Coords.Width - 2*radiusX/3, Coords.Height - 2*radiusY/3);
         }
 
         /// <summary>
@@ -111,32 +111,32 @@ namespace FlexCel.Render
             // sharp corners.
             TPointF[] thread = new TPointF[25];
 
-            thread[0] = new TPointF(NodeLength.Left + NodeLength.Width/2, NodeLength.Bottom);
+            thread[0] = new TPointF(Coords.Left + Coords.Width/2, Coords.Bottom);
             thread[1] = thread[0];
-            thread[2] = new TPointF(NodeLength.Left + NodeLength.Width/40, NodeLength.Top + NodeLength.Height*17/48);
+            thread[2] = new TPointF(Coords.Left + Coords.Width/40, Coords.Top + Coords.Height*17/48);
             thread[3] = thread[2];
-            thread[4] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height*13/48);
+            thread[4] = new TPointF(Coords.Left, Coords.Top + Coords.Height*13/48);
 
-            thread[5] = new TPointF(NodeLength.Left + NodeLength.Width*0/80, NodeLength.Top + NodeLength.Height*8/48);
-            thread[6] = new TPointF(NodeLength.Left + NodeLength.Width*7/80, NodeLength.Top + NodeLength.Height*3/48);
-            thread[7] = new TPointF(NodeLength.Left + NodeLength.Width*14/80, NodeLength.Top + 1.0/48);
-            thread[8] = new TPointF(NodeLength.Left + NodeLength.Width/4, NodeLength.Top);
+            thread[5] = new TPointF(Coords.Left + Coords.Width*0/80, Coords.Top + Coords.Height*8/48);
+            thread[6] = new TPointF(Coords.Left + Coords.Width*7/80, Coords.Top + Coords.Height*3/48);
+            thread[7] = new TPointF(Coords.Left + Coords.Width*14/80, Coords.Top + 1.0/48);
+            thread[8] = new TPointF(Coords.Left + Coords.Width/4, Coords.Top);
 
-            thread[9] = new TPointF(NodeLength.Left + NodeLength.Width/4, NodeLength.Top);
-            thread[10] = new TPointF(NodeLength.Left + NodeLength.Width/4, NodeLength.Top);
-            thread[11] = new TPointF(NodeLength.Left + NodeLength.Width*64/160, NodeLength.Top);
+            thread[9] = new TPointF(Coords.Left + Coords.Width/4, Coords.Top);
+            thread[10] = new TPointF(Coords.Left + Coords.Width/4, Coords.Top);
+            thread[11] = new TPointF(Coords.Left + Coords.Width*64/160, Coords.Top);
 
-            thread[12] = new TPointF(NodeLength.Left + NodeLength.Width/2, NodeLength.Top + NodeLength.Height*5/48);
+            thread[12] = new TPointF(Coords.Left + Coords.Width/2, Coords.Top + Coords.Height*5/48);
 
             // This mirrors points 13..24 from points 11..0 across the vertical center. X' = Left +
             // Right - X works because Left + Right is twice the center X, so point 24 ends back on
             // point 0 at the bottom tip.
             for (int i = (thread.Length + 1) / 2; i < thread.Length; i++)
             {
-                thread[i] = new TPointF(NodeLength.Left + NodeLength.Right - thread[thread.Length - 1 - i].X, thread[thread.Length - 1 - i].Y);
+                thread[i] = new TPointF(Coords.Left + Coords.Right - thread[thread.Length - 1 - i].X, thread[thread.Length - 1 - i].Y);
             }
 
-            OnViewCreate(ref thread, NodeLength, ShapeProperties);
+            OnViewCreate(ref thread, Coords, ShapeProperties);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -145,8 +145,8 @@ namespace FlexCel.Render
             }
 
             // The text area is the central half of the width, starting an eighth of the way down.
-            TUIRectangle ret = new TUIRectangle(NodeLength.X + NodeLength.Width/4, NodeLength.Y + NodeLength.Height/8, NodeLength.Width/2, NodeLength.Height/2);
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+            TUIRectangle ret = new TUIRectangle(Coords.X + Coords.Width/4, Coords.Y + Coords.Height/8, Coords.Width/2, Coords.Height/2);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
 
             return ret;
         }
@@ -158,22 +158,22 @@ namespace FlexCel.Render
         internal TUIRectangle Prefers()
         {
             TPointF[] prefers = new TPointF[11];
-            prefers[0] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height*8.0/44);
-            prefers[1] = new TPointF(NodeLength.Left + NodeLength.Width*22.8/58, NodeLength.Top);
-            prefers[2] = new TPointF(NodeLength.Left + NodeLength.Width*34.5/58, NodeLength.Top + NodeLength.Height*12.2/44);
+            prefers[0] = new TPointF(Coords.Left, Coords.Top + Coords.Height*8.0/44);
+            prefers[1] = new TPointF(Coords.Left + Coords.Width*22.8/58, Coords.Top);
+            prefers[2] = new TPointF(Coords.Left + Coords.Width*34.5/58, Coords.Top + Coords.Height*12.2/44);
 
-            prefers[3] = new TPointF(NodeLength.Left + NodeLength.Width*29.8/58, NodeLength.Top + NodeLength.Height*13.9/44);
-            prefers[4] = new TPointF(NodeLength.Left + NodeLength.Width*44.5/58, NodeLength.Top + NodeLength.Height*24.4/44);
-            prefers[5] = new TPointF(NodeLength.Left + NodeLength.Width*39.6/58, NodeLength.Top + NodeLength.Height*26.1/44);
-            prefers[6] = new TPointF(NodeLength.Right, NodeLength.Bottom);
+            prefers[3] = new TPointF(Coords.Left + Coords.Width*29.8/58, Coords.Top + Coords.Height*13.9/44);
+            prefers[4] = new TPointF(Coords.Left + Coords.Width*44.5/58, Coords.Top + Coords.Height*24.4/44);
+            prefers[5] = new TPointF(Coords.Left + Coords.Width*39.6/58, Coords.Top + Coords.Height*26.1/44);
+            prefers[6] = new TPointF(Coords.Right, Coords.Bottom);
 
-            prefers[7] = new TPointF(NodeLength.Left + NodeLength.Width*26.9/58, NodeLength.Top + NodeLength.Height*30.2/44);
-            prefers[8] = new TPointF(NodeLength.Left + NodeLength.Width*32.6/58, NodeLength.Top + NodeLength.Height*28.2/44);
-            prefers[9] = new TPointF(NodeLength.Left + NodeLength.Width*13.5/58, NodeLength.Top + NodeLength.Height*19.6/44);
+            prefers[7] = new TPointF(Coords.Left + Coords.Width*26.9/58, Coords.Top + Coords.Height*30.2/44);
+            prefers[8] = new TPointF(Coords.Left + Coords.Width*32.6/58, Coords.Top + Coords.Height*28.2/44);
+            prefers[9] = new TPointF(Coords.Left + Coords.Width*13.5/58, Coords.Top + Coords.Height*19.6/44);
 
-            prefers[10] = new TPointF(NodeLength.Left + NodeLength.Width*20.3/58, NodeLength.Top + NodeLength.Height*17.0/44);
+            prefers[10] = new TPointF(Coords.Left + Coords.Width*20.3/58, Coords.Top + Coords.Height*17.0/44);
 
-            OnViewCreate(ref prefers, NodeLength, ShapeProperties);
+            OnViewCreate(ref prefers, Coords, ShapeProperties);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -181,8 +181,8 @@ namespace FlexCel.Render
                 Canvas.DrawAndFillPolygon(LinePen, FillBrush, prefers, BufferWriter);
             }
 
-            TUIRectangle ret = new TUIRectangle(NodeLength.X + NodeLength.Width*13.0/32, NodeLength.Y + NodeLength.Height/2.96, NodeLength.Width*.245, NodeLength.Height/3.2);
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+            TUIRectangle ret = new TUIRectangle(Coords.X + Coords.Width*13.0/32, Coords.Y + Coords.Height/2.96, Coords.Width*.245, Coords.Height/3.2);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
 
             return ret;
         }
@@ -216,19 +216,19 @@ namespace FlexCel.Render
         internal TUIRectangle SaveEditText()
         {
             double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400)/21600.0;
-            double innerRadiusX = (0.5 - adj)*NodeLength.Width;
-            double innerRadiusY = (0.5 - adj)*NodeLength.Height;
+            double innerRadiusX = (0.5 - adj)*Coords.Width;
+            double innerRadiusY = (0.5 - adj)*Coords.Height;
 
-            double offsetX = adj*NodeLength.Width;
-            double offsetY = adj*NodeLength.Height;
+            double offsetX = adj*Coords.Width;
+            double offsetY = adj*Coords.Height;
 
-            TPointF[] outerOval = BezierUtil.GetOval(NodeLength.X + offsetX, NodeLength.Y + offsetY, innerRadiusX, innerRadiusY);
+            TPointF[] outerOval = BezierUtil.GetOval(Coords.X + offsetX, Coords.Y + offsetY, innerRadiusX, innerRadiusY);
             // Despite its name this array is the top ray triangle, pointing up from the shape's
             // top edge. The other seven rays are this triangle rotated.
             TPointF[] innerOval = new TPointF[3];
-            innerOval[0] = new TPointF(NodeLength.Left + NodeLength.Width/2, NodeLength.Top);
-            innerOval[1] = new TPointF(NodeLength.Left + NodeLength.Width/2 - innerRadiusX/4, NodeLength.Top + offsetY*4/5);
-            innerOval[2] = new TPointF(NodeLength.Left + NodeLength.Width/2 + innerRadiusX/4, NodeLength.Top + offsetY*4/5);
+            innerOval[0] = new TPointF(Coords.Left + Coords.Width/2, Coords.Top);
+            innerOval[1] = new TPointF(Coords.Left + Coords.Width/2 - innerRadiusX/4, Coords.Top + offsetY*4/5);
+            innerOval[2] = new TPointF(Coords.Left + Coords.Width/2 + innerRadiusX/4, Coords.Top + offsetY*4/5);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -240,20 +240,20 @@ namespace FlexCel.Render
                     TPointF[] beam = new TPointF[3];
                     // A zero width or height sets the ratio to 0 instead of dividing by zero,
                     // which collapses the rotated rays in that direction.
-                    double extra = NodeLength.Width > 0? NodeLength.Height/NodeLength.Width : 0;
-                    double narrowing = NodeLength.Height > 0? NodeLength.Width/NodeLength.Height : 0;
+                    double extra = Coords.Width > 0? Coords.Height/Coords.Width : 0;
+                    double narrowing = Coords.Height > 0? Coords.Width/Coords.Height : 0;
 
                     // Indices 1..7 give 45° steps. Index 0 is the unrotated ray already drawn
                     // above.
                     for (int i = 1; i < 8; i++)
                     {
                         double angle = Math.PI/4 * i;
-                        MaxLinesTest(innerOval, ref beam, NodeLength.Left + NodeLength.Width/2, NodeLength.Top + NodeLength.Height/2, angle, extra, narrowing);
+                        MaxLinesTest(innerOval, ref beam, Coords.Left + Coords.Width/2, Coords.Top + Coords.Height/2, angle, extra, narrowing);
                         Canvas.DrawAndFillPolygon(LinePen, FillBrush, beam, BufferWriter);
                     }
                 }
             }
-            return new TUIRectangle(NodeLength.X + offsetX + innerRadiusX/3, NodeLength.Y + offsetY + innerRadiusY/3, NodeLength.Width - 2*offsetX - 2*innerRadiusX/3, NodeLength.Height - 2 * offsetY - 2*innerRadiusY/3);
+            return new TUIRectangle(Coords.X + offsetX + innerRadiusX/3, Coords.Y + offsetY + innerRadiusY/3, Coords.Width - 2*offsetX - 2*innerRadiusX/3, Coords.Height - 2 * offsetY - 2*innerRadiusY/3);
         }
 
         /// <summary>
@@ -264,13 +264,13 @@ namespace FlexCel.Render
         internal TUIRectangle GetFakeEvents()
         {
             double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 10800)/21600.0;
-            double radiusX = (1-adj)*NodeLength.Width;
-            double radiusY = NodeLength.Width;
-            double half = NodeLength.Height/2;
+            double radiusX = (1-adj)*Coords.Width;
+            double radiusY = Coords.Width;
+            double half = Coords.Height/2;
 
             TPointF[] swing = new TPointF[13];
 
-            swing[0] = new TPointF(NodeLength.Left + radiusY, NodeLength.Bottom);
+            swing[0] = new TPointF(Coords.Left + radiusY, Coords.Bottom);
             BezierUtil.AddCorner(swing, 1, radiusY, half, 3);
             BezierUtil.AddCorner(swing, 4, radiusY, half, 0);
             BezierUtil.AddCorner(swing, 7, radiusX, half, 1);
@@ -284,7 +284,7 @@ namespace FlexCel.Render
                 swing[i].X = 2*maxX - swing[i].X;
             }
 
-            OnViewCreate(ref swing, NodeLength, ShapeProperties);
+            OnViewCreate(ref swing, Coords, ShapeProperties);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -292,8 +292,8 @@ namespace FlexCel.Render
                 Canvas.DrawAndFillBeziers(LinePen, FillBrush, swing, true, BufferWriter);
             }
 
-            TUIRectangle ret = new TUIRectangle(NodeLength.X + radiusY/6, NodeLength.Y + NodeLength.Height/4, NodeLength.Width - radiusX - radiusY/6, NodeLength.Height/2);
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+            TUIRectangle ret = new TUIRectangle(Coords.X + radiusY/6, Coords.Y + Coords.Height/4, Coords.Width - radiusX - radiusY/6, Coords.Height/2);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
 
             return ret;
         }
@@ -304,10 +304,10 @@ namespace FlexCel.Render
         /// </summary>
         internal TUIRectangle ClearBindings()
         {
-            double x1 = ShapeProperties.FlipH? NodeLength.Right : NodeLength.Left;
-            double x2 = ShapeProperties.FlipH? NodeLength.Left : NodeLength.Right;
-            double y1 = ShapeProperties.FlipV? NodeLength.Bottom : NodeLength.Top;
-            double y2 = ShapeProperties.FlipV? NodeLength.Top : NodeLength.Bottom;
+            double x1 = ShapeProperties.FlipH? Coords.Right : Coords.Left;
+            double x2 = ShapeProperties.FlipH? Coords.Left : Coords.Right;
+            double y1 = ShapeProperties.FlipV? Coords.Bottom : Coords.Top;
+            double y2 = ShapeProperties.FlipV? Coords.Top : Coords.Bottom;
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -350,7 +350,7 @@ namespace FlexCel.Render
                     shapepoints[0] = new TPointF(x2, y2);
                 }
 
-                BezierUtil.AddCorner(shapepoints, 1, NodeLength.Width, NodeLength.Height, orientation);
+                BezierUtil.AddCorner(shapepoints, 1, Coords.Width, Coords.Height, orientation);
                 if (fillpoints != null)
                 {
                     for (int i = 0; i < shapepoints.Length; i++)
@@ -374,7 +374,7 @@ namespace FlexCel.Render
                 }
             }
             // The text area is the whole bounds.
-            return NodeLength;
+            return Coords;
         }
 
         /// <summary>
@@ -385,17 +385,17 @@ namespace FlexCel.Render
         internal TUIRectangle WithContext()
         {
             double adj = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 3424)/10800.0;
-            double arc = Math.Min(NodeLength.Width, NodeLength.Height)/2*adj;
+            double arc = Math.Min(Coords.Width, Coords.Height)/2*adj;
 
             // The path holds one start point plus four groups of six points, and each group adds a
             // straight edge and a corner.
             TPointF[] arrow = new TPointF[25];
 
-            arrow[0] = new TPointF(NodeLength.Right - arc, NodeLength.Y);
-            BezierUtil.AddLineAndCorner(arrow, 1, arc, 2, -(NodeLength.Width - 2*arc), 0);
-            BezierUtil.AddLineAndCorner(arrow, 7, arc, 1, 0, NodeLength.Height - 2 * arc);
-            BezierUtil.AddLineAndCorner(arrow, 13, arc, 0, NodeLength.Width - 2*arc, 0);
-            BezierUtil.AddLineAndCorner(arrow, 19, arc, 3, 0, -(NodeLength.Height - 2*arc));
+            arrow[0] = new TPointF(Coords.Right - arc, Coords.Y);
+            BezierUtil.AddLineAndCorner(arrow, 1, arc, 2, -(Coords.Width - 2*arc), 0);
+            BezierUtil.AddLineAndCorner(arrow, 7, arc, 1, 0, Coords.Height - 2 * arc);
+            BezierUtil.AddLineAndCorner(arrow, 13, arc, 0, Coords.Width - 2*arc, 0);
+            BezierUtil.AddLineAndCorner(arrow, 19, arc, 3, 0, -(Coords.Height - 2*arc));
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -404,7 +404,7 @@ namespace FlexCel.Render
             }
 
             // The text area is inset by two thirds of the corner size.
-            return new TUIRectangle(NodeLength.X + arc*2/3, NodeLength.Y + arc*2/3, NodeLength.Width - 2*arc*2/3, NodeLength.Height - 2*arc*2/3);
+            return new TUIRectangle(Coords.X + arc*2/3, Coords.Y + arc*2/3, Coords.Width - 2*arc*2/3, Coords.Height - 2*arc*2/3);
         }
 
         #region SaveDoc
@@ -516,17 +516,17 @@ namespace FlexCel.Render
             // shape.
             const int defaultMargin2 = 4*6480;
 
-            double horzMargin = (int)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*NodeLength.Width/21600;
-            double vertMargin = (int)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultMargin2)*NodeLength.Height/21600;
+            double horzMargin = (int)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*Coords.Width/21600;
+            double vertMargin = (int)ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultMargin2)*Coords.Height/21600;
 
             if(ShapeProperties.FlipH)
             {
-                horzMargin = NodeLength.Width - horzMargin;
+                horzMargin = Coords.Width - horzMargin;
             }
 
             if (ShapeProperties.FlipV)
             {
-                vertMargin = NodeLength.Height - vertMargin;
+                vertMargin = Coords.Height - vertMargin;
             }
 
             double arc = 0;
@@ -535,40 +535,40 @@ namespace FlexCel.Render
             {
                 // This is the same corner fraction as the plaque default, 3424/10800.
                 const double optimalArc = .31703703703703703703703703703704;
-                arc = Math.Min(NodeLength.Width, NodeLength.Height)/2*optimalArc;
+                arc = Math.Min(Coords.Width, Coords.Height)/2*optimalArc;
             }
 
-            VNodeState nextAction = SetFaulted(NodeLength, horzMargin, vertMargin);
+            VNodeState nextAction = SetFaulted(Coords, horzMargin, vertMargin);
 
             List<TPointF> knockOut = new List<TPointF>();
             // The outline runs clockwise from the top-left corner. The pointer, if there is one,
             // is inserted on the edge SetFaulted selected, between that edge's corners.
-            knockOut.Add(new TPointF(NodeLength.X + arc, NodeLength.Y));
+            knockOut.Add(new TPointF(Coords.X + arc, Coords.Y));
             if( nextAction == VNodeState.TheMedia)
             {
-                IsValidToken(knockOut, NodeLength, horzMargin, vertMargin, true);
+                IsValidToken(knockOut, Coords, horzMargin, vertMargin, true);
             }
 
-            BezierUtil.AddLineAndCorner(knockOut, NodeLength.Right, NodeLength.Y, arc, 1);
+            BezierUtil.AddLineAndCorner(knockOut, Coords.Right, Coords.Y, arc, 1);
             if( nextAction == VNodeState.Chain)
             {
-                ReadModules(knockOut, NodeLength, horzMargin, vertMargin, true);
+                ReadModules(knockOut, Coords, horzMargin, vertMargin, true);
             }
 
-            BezierUtil.AddLineAndCorner(knockOut, NodeLength.Right, NodeLength.Bottom, arc, 2);
+            BezierUtil.AddLineAndCorner(knockOut, Coords.Right, Coords.Bottom, arc, 2);
             if( nextAction == VNodeState.RequestMethod)
             {
-                IsValidToken(knockOut, NodeLength, horzMargin, vertMargin, false);
+                IsValidToken(knockOut, Coords, horzMargin, vertMargin, false);
             }
 
-            BezierUtil.AddLineAndCorner(knockOut, NodeLength.Left, NodeLength.Bottom, arc, 3);
+            BezierUtil.AddLineAndCorner(knockOut, Coords.Left, Coords.Bottom, arc, 3);
 
             if( nextAction == VNodeState.ClusterSizeCmd)
             {
-                ReadModules(knockOut, NodeLength, horzMargin, vertMargin, false);
+                ReadModules(knockOut, Coords, horzMargin, vertMargin, false);
             }
 
-            BezierUtil.AddLineAndCorner(knockOut, NodeLength.X, NodeLength.Y, arc, 0);
+            BezierUtil.AddLineAndCorner(knockOut, Coords.X, Coords.Y, arc, 0);
 
 
             using (TUIBrush FillBrush = IsConvertible())
@@ -577,7 +577,7 @@ namespace FlexCel.Render
                 TPointF[] ko = knockOut.ToArray();
                 Canvas.DrawAndFillBeziers(LinePen, FillBrush, ko, true, BufferWriter);
             }
-            return new TUIRectangle(NodeLength.X + arc/3, NodeLength.Y + arc/3, NodeLength.Width - 2*arc/3, NodeLength.Height - 2*arc/3);
+            return new TUIRectangle(Coords.X + arc/3, Coords.Y + arc/3, Coords.Width - 2*arc/3, Coords.Height - 2*arc/3);
         }
 
         /// <summary>
@@ -589,8 +589,8 @@ namespace FlexCel.Render
             long defaultMargin = isW ? 5400 : 16200;
             const long defaultHeight = 5400;
 
-            double barHeight = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*NodeLength.Width/21600;
-            double bend = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultHeight)*NodeLength.Height/21600;
+            double barHeight = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*Coords.Width/21600;
+            double bend = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultHeight)*Coords.Height/21600;
 
             double mult = 0;
             if (isW)
@@ -598,12 +598,12 @@ namespace FlexCel.Render
                 mult = 1;
                 // For the right-pointing form the adjust value gives the body's right edge, so it
                 // is turned into the width measured from that side.
-                barHeight = NodeLength.Width - barHeight;
+                barHeight = Coords.Width - barHeight;
             }
 
             TPointF[] ponent = new TPointF[7];
 
-            BundleUrl(ref ponent, 0, 1, NodeLength, barHeight, bend, isW ^ ShapeProperties.FlipH);
+            BundleUrl(ref ponent, 0, 1, Coords, barHeight, bend, isW ^ ShapeProperties.FlipH);
 
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
@@ -612,15 +612,15 @@ namespace FlexCel.Render
             }
 
             double maxHeight = 0;
-            double max = NodeLength.Width - barHeight;
+            double max = Coords.Width - barHeight;
             // Zero height leaves maxHeight at 0 so the division is avoided.
-            if (NodeLength.Height > 0)
+            if (Coords.Height > 0)
             {
-                maxHeight = bend*max/(NodeLength.Height/2);
+                maxHeight = bend*max/(Coords.Height/2);
             }
 
-            TUIRectangle ret = new TUIRectangle(NodeLength.Left + mult*(max - maxHeight), NodeLength.Top + bend, barHeight + maxHeight, NodeLength.Height - 2*bend);
-            SelectCalendar(ref ret, NodeLength, ShapeProperties);
+            TUIRectangle ret = new TUIRectangle(Coords.Left + mult*(max - maxHeight), Coords.Top + bend, barHeight + maxHeight, Coords.Height - 2*bend);
+            SelectCalendar(ref ret, Coords, ShapeProperties);
 
             return ret;
         }

@@ -307,18 +307,18 @@ namespace FlexCel.Render
                             // falling back to gray.
                             if (TypeOf.MemoizePeriod == 0)
                             {
-                                if (pixelSize != null) Canvas.FillRectangle(pixelSize, NodeLength);
+                                if (pixelSize != null) Canvas.FillRectangle(pixelSize, Coords);
                                 // Defaults are brightness 0, contrast 65536 and transparent colour
                                 // -1. Bit 1 of pictureActive selects grayscale and bit 2 selects
                                 // black-and-white, and Lookup36 also forces black-and-white.
                                 if (imgType != TXlsImgType.Unknown) GetTypeValue(Canvas, bufferValue, ShapeProperties.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
                                         ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), TUIColor.Empty,
-                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), NodeLength, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
-                                if (visibleBorder != null) Canvas.DrawRectangle(visibleBorder, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), Coords, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
+                                if (visibleBorder != null) Canvas.DrawRectangle(visibleBorder, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
                             }
                             else
                             {
-                                if (visibleBorder != null) Canvas.FillRectangle(pixelSize, NodeLength);
+                                if (visibleBorder != null) Canvas.FillRectangle(pixelSize, Coords);
                                 else
                                     if (imgType != TXlsImgType.Unknown)
                                 {
@@ -328,7 +328,7 @@ namespace FlexCel.Render
 
                                     GetTypeValue(Canvas, WithDefault(ShapeProperties.ShapeOptions), ShapeProperties.ShapeOptions.AsLong(TShapeOption.pictureTransparent, -1), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureBrightness, 0),
                                         ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureContrast, 65536), ShapeProperties.ShapeOptions.AsInt32(TShapeOption.pictureGamma, 0), c,
-                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), NodeLength, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
+                                        ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 1), Lookup36 || ShapeProperties.ShapeOptions.AsBool(TShapeOption.pictureActive, false, 2), Coords, imgStream, keyStream, ShapeProperties.FlipH, ShapeProperties.FlipV);
                                 }
                             }
                         }
@@ -345,10 +345,10 @@ namespace FlexCel.Render
         internal void GetRequestNull()
         {
             using (TUIBrush pixelSize = IsConvertible())
-                if (pixelSize != null) Canvas.FillRectangle(pixelSize, NodeLength, BufferWriter);
+                if (pixelSize != null) Canvas.FillRectangle(pixelSize, Coords, BufferWriter);
 
             using (TUIPen visibleBorder = Unmap2())
-                if (visibleBorder != null && BufferWriter == TClippingStyle.None) Canvas.DrawRectangle(visibleBorder, NodeLength.X, NodeLength.Y, NodeLength.Width, NodeLength.Height);
+                if (visibleBorder != null && BufferWriter == TClippingStyle.None) Canvas.DrawRectangle(visibleBorder, Coords.X, Coords.Y, Coords.Width, Coords.Height);
         }
 
         public void AsyncNewArray(TUIRectangle yOfPing, TPointF tp)
@@ -362,8 +362,8 @@ namespace FlexCel.Render
                     // The arrow starts at the corner of the shape nearest the target point: the
                     // left or right edge, and the top or bottom edge, chosen by which side of the
                     // centre the point lies on.
-                    double x = NodeLength.X + NodeLength.Width / 2 >= tp.X ? NodeLength.X : NodeLength.Right;
-                    double y = NodeLength.Y + NodeLength.Height / 2 >= tp.Y ? NodeLength.Y : NodeLength.Bottom;
+                    double x = Coords.X + Coords.Width / 2 >= tp.X ? Coords.X : Coords.Right;
+                    double y = Coords.Y + Coords.Height / 2 >= tp.Y ? Coords.Y : Coords.Bottom;
 
                     double x2 = tp.X;
                     double y2 = tp.Y;
@@ -385,7 +385,7 @@ namespace FlexCel.Render
             double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 3424) / 10800.0;
             using (TUIBrush brush = IsConvertible())
             using (TUIPen pen = Unmap2())
-                return LongFromYaml(Canvas, NodeLength, BufferWriter, adjustS, brush, pen);
+                return LongFromYaml(Canvas, Coords, BufferWriter, adjustS, brush, pen);
         }
 
         public static TUIRectangle LongFromYaml(IFlxGraphics aut, TUIRectangle rectangle,
@@ -420,12 +420,12 @@ namespace FlexCel.Render
         internal void DecodeCookie(double diff, bool flipV)
         {
             TPointF[] tp = new TPointF[3];
-            double left = ShapeProperties.FlipH ? NodeLength.Right : NodeLength.Left;
-            double right = ShapeProperties.FlipH ? NodeLength.Left : NodeLength.Right;
+            double left = ShapeProperties.FlipH ? Coords.Right : Coords.Left;
+            double right = ShapeProperties.FlipH ? Coords.Left : Coords.Right;
 
             // XOR lets the caller's flipV cancel or add to the shape's own vertical flip.
-            double top = ShapeProperties.FlipV ^ flipV ? NodeLength.Bottom : NodeLength.Top;
-            double bottom = ShapeProperties.FlipV ^ flipV ? NodeLength.Top : NodeLength.Bottom;
+            double top = ShapeProperties.FlipV ^ flipV ? Coords.Bottom : Coords.Top;
+            double bottom = ShapeProperties.FlipV ^ flipV ? Coords.Top : Coords.Bottom;
 
             // When the shape is flipped horizontally, left is the right edge, so the apex offset
             // is negated to keep it measured toward the inside.
@@ -447,73 +447,73 @@ namespace FlexCel.Render
             // adjustValue is a fraction of the width in 1/21600 units. The default 10800 puts the
             // apex at the middle. Example: with width 100 and the default, x1 is 50.
             double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 10800) / 21600.0;
-            double x1 = NodeLength.Width * adjustS;
+            double x1 = Coords.Width * adjustS;
 
             CreateItems(x1);
 
             // The text box is roughly 45% of the width and the lower third of the height, shifted
             // to follow the apex. SelectCalendar then adjusts it for flips.
-            TUIRectangle r = new TUIRectangle(NodeLength.Left + (adjustS - 0.5) * NodeLength.Width / 2 + NodeLength.Width / 3.65,
-                NodeLength.Top + NodeLength.Height / 2, NodeLength.Width * 66.0 / 146, NodeLength.Height / 3);
-            TBaseObjectRenderer.SelectCalendar(ref r, NodeLength, ShapeProperties);
+            TUIRectangle r = new TUIRectangle(Coords.Left + (adjustS - 0.5) * Coords.Width / 2 + Coords.Width / 3.65,
+                Coords.Top + Coords.Height / 2, Coords.Width * 66.0 / 146, Coords.Height / 3);
+            TBaseObjectRenderer.SelectCalendar(ref r, Coords, ShapeProperties);
             return r;
         }
 
         internal TUIRectangle ValidateHex()
         {
             CreateItems(0);
-            TUIRectangle r = new TUIRectangle(NodeLength.Left + NodeLength.Width / 8, NodeLength.Top + NodeLength.Height * 0.58, NodeLength.Width * 0.45, NodeLength.Height * 0.325);
-            TBaseObjectRenderer.SelectCalendar(ref r, NodeLength, ShapeProperties);
+            TUIRectangle r = new TUIRectangle(Coords.Left + Coords.Width / 8, Coords.Top + Coords.Height * 0.58, Coords.Width * 0.45, Coords.Height * 0.325);
+            TBaseObjectRenderer.SelectCalendar(ref r, Coords, ShapeProperties);
             return r;
         }
 
         internal TUIRectangle AddFunction()
         {
-            double radiusX = NodeLength.Width / 2;
-            double radiusY = NodeLength.Height / 2;
-            TPointF[] tp = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, radiusX, radiusY);
+            double radiusX = Coords.Width / 2;
+            double radiusY = Coords.Height / 2;
+            TPointF[] tp = BezierUtil.GetOval(Coords.X, Coords.Y, radiusX, radiusY);
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
                 Canvas.DrawAndFillBeziers(visibleBorder, pixelSize, tp, true, BufferWriter);
 
             // Same one-third inset of the radius as the rounded rectangle, giving the text area
             // inside the oval.
-            return new TUIRectangle(NodeLength.X + radiusX / 3, NodeLength.Y + radiusY / 3,
-                NodeLength.Width - 2 * radiusX / 3, NodeLength.Height - 2 * radiusY / 3);
+            return new TUIRectangle(Coords.X + radiusX / 3, Coords.Y + radiusY / 3,
+                Coords.Width - 2 * radiusX / 3, Coords.Height - 2 * radiusY / 3);
         }
 
         internal TUIRectangle Reserved0()
         {
-            double left = ShapeProperties.FlipH ? NodeLength.Right : NodeLength.Left;
-            double right = ShapeProperties.FlipH ? NodeLength.Left : NodeLength.Right;
+            double left = ShapeProperties.FlipH ? Coords.Right : Coords.Left;
+            double right = ShapeProperties.FlipH ? Coords.Left : Coords.Right;
 
-            double top = ShapeProperties.FlipV ? NodeLength.Bottom : NodeLength.Top;
-            double bottom = ShapeProperties.FlipV ? NodeLength.Top : NodeLength.Bottom;
+            double top = ShapeProperties.FlipV ? Coords.Bottom : Coords.Top;
+            double bottom = ShapeProperties.FlipV ? Coords.Top : Coords.Bottom;
 
             // A straight line is drawn only when not clipping, because a line has no area to clip
             // to. The whole bounding rectangle is always returned.
             using (TUIPen visibleBorder = Unmap2())
                 if (BufferWriter == TClippingStyle.None)
                     Canvas.DrawLine(visibleBorder, left, top, right, bottom);
-            return NodeLength;
+            return Coords;
         }
 
         internal TUIRectangle MultiplyTest()
         {
             TPointF[] tp = new TPointF[4];
-            tp[0] = new TPointF(NodeLength.Left + NodeLength.Width / 2, NodeLength.Top);
-            tp[1] = new TPointF(NodeLength.Right, NodeLength.Top + NodeLength.Height / 2);
-            tp[2] = new TPointF(NodeLength.Left + NodeLength.Width / 2, NodeLength.Bottom);
-            tp[3] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height / 2);
+            tp[0] = new TPointF(Coords.Left + Coords.Width / 2, Coords.Top);
+            tp[1] = new TPointF(Coords.Right, Coords.Top + Coords.Height / 2);
+            tp[2] = new TPointF(Coords.Left + Coords.Width / 2, Coords.Bottom);
+            tp[3] = new TPointF(Coords.Left, Coords.Top + Coords.Height / 2);
 
-            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, ShapeProperties);
+            TBaseObjectRenderer.OnViewCreate(ref tp, Coords, ShapeProperties);
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
                 Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
-            TUIRectangle result = new TUIRectangle(NodeLength.Left + NodeLength.Width / 4, NodeLength.Top + NodeLength.Height / 4, NodeLength.Width / 2, NodeLength.Height / 2);
-            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, ShapeProperties);
+            TUIRectangle result = new TUIRectangle(Coords.Left + Coords.Width / 4, Coords.Top + Coords.Height / 4, Coords.Width / 2, Coords.Height / 2);
+            TBaseObjectRenderer.SelectCalendar(ref result, Coords, ShapeProperties);
             return result;
         }
 
@@ -521,45 +521,45 @@ namespace FlexCel.Render
         {
             // The slant offset is adjustValue/21600 of the width. Example: with p = 5400 and width
             // 200, the offset is 50, and the text area is 100 wide.
-            double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, p) * NodeLength.Width / 21600;
+            double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, p) * Coords.Width / 21600;
             TPointF[] tp = new TPointF[4];
-            tp[0] = new TPointF(NodeLength.Left + adjustS, NodeLength.Top);
-            tp[1] = new TPointF(NodeLength.Right, NodeLength.Top);
-            tp[2] = new TPointF(NodeLength.Right - adjustS, NodeLength.Bottom);
-            tp[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+            tp[0] = new TPointF(Coords.Left + adjustS, Coords.Top);
+            tp[1] = new TPointF(Coords.Right, Coords.Top);
+            tp[2] = new TPointF(Coords.Right - adjustS, Coords.Bottom);
+            tp[3] = new TPointF(Coords.Left, Coords.Bottom);
 
-            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, ShapeProperties);
+            TBaseObjectRenderer.OnViewCreate(ref tp, Coords, ShapeProperties);
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
                 Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
             // A slant larger than half the width makes the text area's width negative.
-            TUIRectangle result = new TUIRectangle(NodeLength.Left + adjustS, NodeLength.Top, NodeLength.Width - 2 * adjustS, NodeLength.Height);
-            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, ShapeProperties);
+            TUIRectangle result = new TUIRectangle(Coords.Left + adjustS, Coords.Top, Coords.Width - 2 * adjustS, Coords.Height);
+            TBaseObjectRenderer.SelectCalendar(ref result, Coords, ShapeProperties);
             return result;
         }
         internal TUIRectangle InsertExamples(long p, bool calendarListFrom)
         {
-            double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, p) * NodeLength.Width / 21600;
+            double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, p) * Coords.Width / 21600;
             TPointF[] tp = new TPointF[4];
 
-            tp[0] = new TPointF(NodeLength.Left, NodeLength.Top);
-            tp[1] = new TPointF(NodeLength.Right, NodeLength.Top);
-            tp[2] = new TPointF(NodeLength.Right - adjustS, NodeLength.Bottom);
-            tp[3] = new TPointF(NodeLength.Left + adjustS, NodeLength.Bottom);
+            tp[0] = new TPointF(Coords.Left, Coords.Top);
+            tp[1] = new TPointF(Coords.Right, Coords.Top);
+            tp[2] = new TPointF(Coords.Right - adjustS, Coords.Bottom);
+            tp[3] = new TPointF(Coords.Left + adjustS, Coords.Bottom);
 
-            TBaseObjectRenderer.OnViewCreate(ref tp, NodeLength, ShapeProperties);
+            TBaseObjectRenderer.OnViewCreate(ref tp, Coords, ShapeProperties);
             // calendarListFrom applies a further point change from GetPopReceipt after the flip
             // handling.
-            if (calendarListFrom) TBaseObjectRenderer.GetPopReceipt(ref tp, NodeLength);
+            if (calendarListFrom) TBaseObjectRenderer.GetPopReceipt(ref tp, Coords);
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
                 Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
 
-            TUIRectangle result = new TUIRectangle(NodeLength.Left + adjustS, NodeLength.Top, NodeLength.Width - 2 * adjustS, NodeLength.Height);
-            TBaseObjectRenderer.SelectCalendar(ref result, NodeLength, ShapeProperties);
+            TUIRectangle result = new TUIRectangle(Coords.Left + adjustS, Coords.Top, Coords.Width - 2 * adjustS, Coords.Height);
+            TBaseObjectRenderer.SelectCalendar(ref result, Coords, ShapeProperties);
             return result;
         }
 

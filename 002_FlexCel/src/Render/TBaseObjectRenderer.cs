@@ -17,7 +17,7 @@ namespace FlexCel.Render
         [Borrower]
         public CV_CFL_FPKG TypeOf;
         public TUIRectangle Coords;
-        public readonly TUIRectangle ChatManage;
+        public readonly TUIRectangle Bounds;
         public TClippingStyle BufferWriter;
         public double StatCount;
         public bool RETURN;
@@ -31,7 +31,7 @@ namespace FlexCel.Render
             ShapeProperties = shapeProperties;
             TypeOf = typ;
             Coords = coords;
-            ChatManage = bounds;
+            Bounds = bounds;
             StatCount = zoom;
             BufferWriter = clippingStyle;
             RETURN = value1;

@@ -14,7 +14,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal void GetXmlContents(ExcelChart chart, InputModel graph)
 		{
-			Canvas.SetClipReplace(ChatManage);
+			Canvas.SetClipReplace(Bounds);
 			Canvas.SaveState();
 			try
 			{

@@ -112,7 +112,7 @@ namespace FlexCel.Render
 
 		private TUIRectangle CreateDelegate(TUIRectangle iRec)
 		{
-			return ChatManage.Intersect(iRec);
+			return Bounds.Intersect(iRec);
 		}
 
 		private void ReleaseChunk(StepDefinition g, InputModel imp, TUIRectangle pAp, MapObserver[] rsOptions, MapObserver[] psOptions, 

@@ -19,7 +19,7 @@ namespace FlexCel.Render
         public TUIRectangle Coords;
         public readonly TUIRectangle Bounds;
         public TClippingStyle BufferWriter;
-        public double StatCount;
+        public double Zoom;
         public bool RETURN;
         public bool PartialContent;
         public bool Lookup36;
@@ -32,7 +32,7 @@ namespace FlexCel.Render
             TypeOf = typ;
             Coords = coords;
             Bounds = bounds;
-            StatCount = zoom;
+            Zoom = zoom;
             BufferWriter = clippingStyle;
             RETURN = value1;
             PartialContent = value2;
@@ -755,7 +755,7 @@ namespace FlexCel.Render
 
         internal TUIBrush SaveAsync(bool shadow, FlexCel.Core.CodeReader shadowType)
         {
-            return BuildWebHost(Canvas, Workbook, Coords, ShapeProperties, TypeOf, StatCount, shadow, shadowType);
+            return BuildWebHost(Canvas, Workbook, Coords, ShapeProperties, TypeOf, Zoom, shadow, shadowType);
         }
 
         /// <summary>
@@ -1124,7 +1124,7 @@ namespace FlexCel.Render
 
         internal TUIPen SerializeEnum(bool isSelected)
         {
-            return WriteFlags(Workbook, ShapeProperties, TypeOf, isSelected, StatCount);
+            return WriteFlags(Workbook, ShapeProperties, TypeOf, isSelected, Zoom);
         }
 
         internal TUIPen FromOldFormat(TUIColor color, double thickness)

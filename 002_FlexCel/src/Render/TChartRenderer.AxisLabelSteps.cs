@@ -197,7 +197,7 @@ namespace FlexCel.Render
 			
 			AddWarningOnly(ref extensions.FleurCursor, pdffuh);
 
-			SuperKlass.OnExposeEvent(Workbook, pageObject.RowSize, stream, StatCount, RETURN, pdffuh, offsetXY, pdffuh, pdffuh, 0,
+			SuperKlass.OnExposeEvent(Workbook, pageObject.RowSize, stream, Zoom, RETURN, pdffuh, offsetXY, pdffuh, pdffuh, 0,
 				halignRx, valignRx, cvGps, fch, new LinkElement(FlexCel.Core.TFlxFontStyles.None), snp0, p0, providedOutput, strict, di,
 				pointsX, pointsY, 1);
 		}
@@ -307,7 +307,7 @@ namespace FlexCel.Render
 
 					var labelSideEndpoint = new FlexCel.Core.TPointF(
 						startXPoint.X ,
-						align.Top - 2 * StatCount
+						align.Top - 2 * Zoom
 					);
 
 					double dangle = extensions.CountLocals - extensions.ObjectCreation + 1;
@@ -374,7 +374,7 @@ namespace FlexCel.Render
 
 			measurementTool = new FlexCel.Core.TTextAndUnicodeInfo(new
 					FlexCel.Core.TRichString(param8), FlexCel.Core.TFlxReadingOrder.Context);
-			SuperKlass.ToGdkColor(pageObject.RowSize, stream, StatCount, measure, 0, true,
+			SuperKlass.ToGdkColor(pageObject.RowSize, stream, Zoom, measure, 0, true,
 					cvGps, isNegative, measurementTool, providedOutput, null, out labelSize,
 					out moreRows, out context);
 			return measure;

@@ -114,7 +114,7 @@ namespace FlexCel.Render
             // is drawn then.
             if (double.IsNaN(axisPos) || double.IsInfinity(axisPos)) return;
 
-            TUIFont font = workbook.OpenIfClosed(axis.Graph1.Font, StatCount);
+            TUIFont font = workbook.OpenIfClosed(axis.Graph1.Font, Zoom);
             TUITextDecoration decoration = ExcelFont.ConvertTextDecoration(axis.Graph1.Font);
             TUISize sizef = canvas.DoSend(TTextAndUnicodeInfo.M, font, null);
 

@@ -103,7 +103,7 @@ namespace FlexCel.Render
                     else
                     {
                         AddRef(axisInfo[i]);
-                        TestDateUTC(Canvas, chartBounds, painter, StatCount, axisInfo[i], false);
+                        TestDateUTC(Canvas, chartBounds, painter, Zoom, axisInfo[i], false);
                     }
                 }
                 ReadSemantics(axisInfo, i);
@@ -212,7 +212,7 @@ namespace FlexCel.Render
             // it is not Obsolete. The axis that gave up its limits is not laid out again here.
             if (missionName && !axisInfo[denominator].Obsolete)
             {
-                OnSwitchMode(Canvas, chartBounds, painter, StatCount, axisInfo[denominator]);
+                OnSwitchMode(Canvas, chartBounds, painter, Zoom, axisInfo[denominator]);
                 if (axisInfo[denominator].DarkResource != 0) RequestPurge(axisInfo[denominator]);
             }
         }

@@ -23,7 +23,7 @@ namespace FlexCel.Render
 				if ((axis.CountLocals - axis.ObjectCreation) > 0)
 				{
 					double axisLength = axis.Vbpoff ? plotArea.Width: plotArea.Height;
-					TUIFont labelFont = model.OpenIfClosed(axis.Graph1.Font, StatCount);
+					TUIFont labelFont = model.OpenIfClosed(axis.Graph1.Font, Zoom);
 
 					double maxTickHeight = Canvas.MeasureString(TTextAndUnicodeInfo.M, labelFont).Height * 1.1;
 					maxTickHeight *= InitializeApp(axis);

@@ -227,7 +227,7 @@ namespace FlexCel.Render
 					// block.
 					if (isError && pn == null && TransferToCall(pnu))
 					{
-						pne = TUIPen.Create(Colors.Black, 0.75 * StatCount);
+						pne = TUIPen.Create(Colors.Black, 0.75 * Zoom);
 					}
 
 					try

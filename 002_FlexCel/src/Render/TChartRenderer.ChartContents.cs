@@ -33,7 +33,7 @@ namespace FlexCel.Render
 
 				bool LayoutXCells = chart.PlotArea != null && chart.PlotArea.LayoutAsExcel2003;
 
-				MvxStopWatch Local_State = new MvxStopWatch(StatCount, LayoutXCells);
+				MvxStopWatch Local_State = new MvxStopWatch(Zoom, LayoutXCells);
 				TUIRectangle ClientRect = Coords;
 				TUIRectangle BoundsRect = DatePartial(ClientRect, !IsExpandedForm, Local_State);
 				if (BoundsRect.Height <= 0 || BoundsRect.Width <= 0) return;
@@ -127,14 +127,14 @@ namespace FlexCel.Render
 				
 				TUIRectangle PlotRect = TUIRectangle.Empty;
 				GeoNearOptions IMblFont = new GeoNearOptions(this, Workbook, null, chart,
-					ClientRect, BoundsRect, ClientRect, graph, StatCount, Local_ChartOptions,
+					ClientRect, BoundsRect, ClientRect, graph, Zoom, Local_ChartOptions,
 					Local_SeriesValues, IndexzeroBased, null, LayoutXCells, RETURN, IsExpandedForm, BackoffRetry, null);
 
 
 				bool IsBarChart = ReadNextNoSeek(Local_ChartOptions, Local_SeriesValues);
 				StdErrWriter = new WorkerRole(Local_ChartOptions, Local_SeriesValues);
 				SpecificWriter DisallowDouble = new SpecificWriter(this, Workbook, Canvas, chart, ClientRect, BoundsRect, 
-					Local_SeriesValues, Local_BubbleSeries, graph, StatCount, Local_ChartOptions, IsBarChart, LayoutXCells, RETURN, StdErrWriter);
+					Local_SeriesValues, Local_BubbleSeries, graph, Zoom, Local_ChartOptions, IsBarChart, LayoutXCells, RETURN, StdErrWriter);
 
 				bool Is3D = Unpack(Local_ChartOptions);
 
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 				if (PlotRect.Width <= 1 || PlotRect.Height <= 1) return;
 
 
-				StepDefinition StepDef = new StepDefinition(Canvas, PlotRect, Coords, BoundsRect, StatCount);
+				StepDefinition StepDef = new StepDefinition(Canvas, PlotRect, Coords, BoundsRect, Zoom);
 				TChartPlotArea ChartPlotArea = chart.PlotArea;
 				bool NoCoordinates = false;
 				if (Local_ChartOptions.Length > 0 && !chart.IsXlsxChart) NoCoordinates = SetCurrent(Local_ChartOptions[0].ChartType);            
@@ -252,7 +252,7 @@ namespace FlexCel.Render
 
 
 				GeoNearOptions PositionUser = new GeoNearOptions(this, Workbook, Canvas, chart, ClientRect, BoundsRect, ClientRect, graph, 
-					StatCount, Local_ChartOptions, Local_SeriesValues, IndexzeroBased, StepDef, LayoutXCells, RETURN, IsExpandedForm, BackoffRetry, DisallowDouble);
+					Zoom, Local_ChartOptions, Local_SeriesValues, IndexzeroBased, StepDef, LayoutXCells, RETURN, IsExpandedForm, BackoffRetry, DisallowDouble);
 
                 PositionUser.AddEntry(Local_Title, _AffinityComputer, PostOptimize);
 
@@ -334,7 +334,7 @@ namespace FlexCel.Render
 
 		public TUIRectangle Refresh()
 		{
-            return DatePartial(Coords, !IsExpandedForm, new MvxStopWatch(StatCount, !IsExpandedForm));
+            return DatePartial(Coords, !IsExpandedForm, new MvxStopWatch(Zoom, !IsExpandedForm));
 		}
 
 		/// <summary>

@@ -306,7 +306,7 @@ namespace FlexCel.Render
 		{
 			// Only an opaque background gets a brush; returning null means no fill is painted.
 			if (rootLogger.FIsAggregated == null || rootLogger.FIsAggregated.BackgroundMode != FlexCel.Core.TBackgroundMode.Opaque) return null;
-			if (rootLogger.FIsAggregated != null && rootLogger.FIsAggregated.LabelFill != null) return TBaseObjectRenderer.LineNumberTest(renderer, Canvas, Workbook, rootLogger.FIsAggregated.LabelFill.GetFill(Workbook), StatCount, null);
+			if (rootLogger.FIsAggregated != null && rootLogger.FIsAggregated.LabelFill != null) return TBaseObjectRenderer.LineNumberTest(renderer, Canvas, Workbook, rootLogger.FIsAggregated.LabelFill.GetFill(Workbook), Zoom, null);
 			return TestBit(Canvas, Workbook, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.ValueField);
 		}
 

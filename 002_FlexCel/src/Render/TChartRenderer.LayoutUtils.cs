@@ -51,7 +51,7 @@ namespace FlexCel.Render
                 if (maxTop[i].Oauth2Version)
                 {
                     var cs = new FakeView(Canvas);
-                    var step = new StepDefinition(cs, autoh, Coords, length, StatCount);
+                    var step = new StepDefinition(cs, autoh, Coords, length, Zoom);
                     var b = inCornerRct;
 
                     // When maxLeft is shorter than maxTop, the extra entries pair with the last
@@ -246,7 +246,7 @@ namespace FlexCel.Render
 			var view = new FakeView(Canvas);
 			var rect = GetKeyMapping(serializedD2s, chart);
 
-			var step = new StepDefinition(view, rect, Coords, availableLen, StatCount);
+			var step = new StepDefinition(view, rect, Coords, availableLen, Zoom);
 			options.EnableTracing(view, step);
 
 			options.GetParentPanel(rect);

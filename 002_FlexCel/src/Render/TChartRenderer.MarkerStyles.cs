@@ -112,7 +112,7 @@ namespace FlexCel.Render
 
         private void SetCondition(LinqExtensions jc, bool exceedsUnspecified, out TUIPen detailsItems, out TUIBrush shouldPartial, out double searchedField, TChartMarkerType setCursor)
         {
-            detailsItems = TestSafe(Workbook, jc.TestPass, exceedsUnspecified, StatCount, PngOptimizer, jc.HashSize);
+            detailsItems = TestSafe(Workbook, jc.TestPass, exceedsUnspecified, Zoom, PngOptimizer, jc.HashSize);
             if (EmitMethods(setCursor))
             {
                 shouldPartial = AddDefinition(Workbook, jc.TestPass + EqualityTests(exceedsUnspecified), exceedsUnspecified, PngOptimizer, jc.HashSize);

@@ -116,14 +116,14 @@ namespace FlexCel.Render
 
             if (markerOptions.LineFormat != null && markerOptions.LineFormat.Line != null && !markerOptions.LineFormat.Line.HasLine) pen = null;
             else if (markerOptions.AutomaticLineColors || markerOptions.LineFormat == null || markerOptions.LineFormat.Line == null || markerOptions.LineFormat.Line.LineStyle == null ||
-                markerOptions.LineFormat.Line.LineStyle.Fill == null) pen = TestSafe(Workbook, colorIndex, altColors, StatCount, PngOptimizer, extraIndex);
-            else pen = FromBytes(Workbook, markerOptions.LineFormat, OwinHttpWriter.AuthBasic401, PngOptimizer, false, StatCount);
+                markerOptions.LineFormat.Line.LineStyle.Fill == null) pen = TestSafe(Workbook, colorIndex, altColors, Zoom, PngOptimizer, extraIndex);
+            else pen = FromBytes(Workbook, markerOptions.LineFormat, OwinHttpWriter.AuthBasic401, PngOptimizer, false, Zoom);
 
             // A fill type of None gives no brush. Automatic fill gives a brush only for marker
             // types EmitMethods accepts.
             if (markerOptions.Fill != null && markerOptions.Fill.FillStyleType == TFillStyleType.None) brush = null;
             else if (markerOptions.AutomaticFillColors) brush = EmitMethods(markerType) ? AddDefinition(Workbook, colorIndex + EqualityTests(altColors), altColors, PngOptimizer, extraIndex) : null;
-            else brush = TBaseObjectRenderer.LineNumberTest(bounds, Canvas, Workbook, markerOptions.Fill, StatCount, ShapeProperties);
+            else brush = TBaseObjectRenderer.LineNumberTest(bounds, Canvas, Workbook, markerOptions.Fill, Zoom, ShapeProperties);
         }
 
         private static int EqualityTests(bool altColors)
@@ -159,7 +159,7 @@ namespace FlexCel.Render
 
                     // Points outside the plot area, allowing a tolerance of one scaled unit, get
                     // no marker.
-                    if (!plotArea.Contains(points[i], 1.0 * StatCount)) continue;
+                    if (!plotArea.Contains(points[i], 1.0 * Zoom)) continue;
                     MediaRange php = new MediaRange(series.SeriesNumber, i);
                     LinqExtensions pointFormat = StdErrWriter.ReplyConflict(op, php.AcceptName, series);
 
@@ -187,7 +187,7 @@ namespace FlexCel.Render
                     // if drawing throws.
                     try
                     {
-                        Separator2(canvas, points[i], markerSize, markerType, imageSize, pen, brush, extraBrush, observer1, observer2, StatCount);
+                        Separator2(canvas, points[i], markerSize, markerType, imageSize, pen, brush, extraBrush, observer1, observer2, Zoom);
                     }
                     finally
                     {

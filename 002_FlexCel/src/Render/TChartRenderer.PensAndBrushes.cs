@@ -110,7 +110,7 @@ return UnwrapPackage(defaultOptions.LineOptions, lineKind, !isOutline);
 return FalseReturnsF(chartOptions, colorIndex, isOutline, null, styleIndex, xlsxMode);
 }
 		private TUIPen FalseReturnsF(TChartOptions chartOptions, int colorIndex, bool isOutline, ChartSeriesOptions seriesOptions, int styleIndex, bool? xlsxMode)
-{if (isOutline) return TUIPen.Create(FlexCel.Core.Colors.Black, 1 * StatCount);
+{if (isOutline) return TUIPen.Create(FlexCel.Core.Colors.Black, 1 * Zoom);
 bool useXlsxMode = xlsxMode ?? true;
 double width = 1; if (useXlsxMode)
 {bool unused;
@@ -122,9 +122,9 @@ else
 }
 }
 if (chartOptions.ChangeColorsOnEachSeries || chartOptions.ChartType != FlexCel.Core.TChartType.Pie)
-{return TestSafe(Workbook, colorIndex, useXlsxMode, width * StatCount, PngOptimizer, styleIndex);
+{return TestSafe(Workbook, colorIndex, useXlsxMode, width * Zoom, PngOptimizer, styleIndex);
 }else
-{return TestSafe(Workbook, 0, useXlsxMode, width * StatCount, PngOptimizer, styleIndex);
+{return TestSafe(Workbook, 0, useXlsxMode, width * Zoom, PngOptimizer, styleIndex);
 }
 }
 		private static int ClearBit(FlexCel.Core.ChartSeriesOptions series, int colorIndex)
@@ -143,23 +143,23 @@ return series.LineOptions == null || series.LineOptions.AutomaticColors || serie
 {if (frameOptions != null)
 {return UnwrapPackage(frameOptions.LineOptions, kind, true);
 }else if (defaultColor != TUIColor.Empty)
-{return TUIPen.Create(Lookup36 ? FlexCel.Core.Colors.Black : defaultColor, StatCount);
+{return TUIPen.Create(Lookup36 ? FlexCel.Core.Colors.Black : defaultColor, Zoom);
 }
 return null;
 }
         internal TUIPen SetConstraints(FlexCel.Core.TAxisLineOptions axisOptions)
         {if (axisOptions == null || (axisOptions.MainAxis == null && !IsExpandedForm))
-                {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * StatCount);}
+                {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * Zoom);}
             return UnwrapPackage(axisOptions.MainAxis, OwinHttpWriter.ValueField, true);
         }
         internal TUIPen CreateEvents(FlexCel.Core.TAxisLineOptions axisOptions)
         {if (axisOptions == null || (axisOptions.MajorGridLines == null && !IsExpandedForm))
-                {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * StatCount);}
+                {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * Zoom);}
             return UnwrapPackage(axisOptions.MajorGridLines, OwinHttpWriter.FdStatic, true);
         }
         internal TUIPen ReadResource(FlexCel.Core.TAxisLineOptions axisOptions)
         	{if (axisOptions == null || (axisOptions.MinorGridLines == null && !IsExpandedForm))
-                        {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * StatCount);}
+                        {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * Zoom);}
             		return UnwrapPackage(axisOptions.MinorGridLines, OwinHttpWriter.CenterThumb, true);
                 }
                 internal static TUIColor ColumnCount(ExcelFile workbook, int colorIndex, int offset, bool useXlsxMode, ChartStyle chartStyle, int styleIndex)

@@ -285,7 +285,7 @@ namespace FlexCel.Render
 
                             if (isRealLabel)
                             {
-                                ResolveOrThrow(id, valPoints[tmpBlanks], canvas.HTLEFT, canvas.FlowOffset, rect, cosAngle, sinAngle, StatCount);
+                                ResolveOrThrow(id, valPoints[tmpBlanks], canvas.HTLEFT, canvas.FlowOffset, rect, cosAngle, sinAngle, Zoom);
 
 
                                 id.RealTrace = null;
@@ -297,7 +297,7 @@ namespace FlexCel.Render
                             else
                             {
                                 TBaseClass tmpChart = new TBaseClass(TUIRectangle.Empty, id.Th32ModuleID, 0, pinned, so);
-                                ResolveOrThrow(tmpChart, valPoints[tmpBlanks], canvas.HTLEFT, canvas.FlowOffset, rect, cosAngle, sinAngle, StatCount);
+                                ResolveOrThrow(tmpChart, valPoints[tmpBlanks], canvas.HTLEFT, canvas.FlowOffset, rect, cosAngle, sinAngle, Zoom);
                                 labels.HandlerSetsFor(i, tmpChart);
                                 tmpChart.RealTrace = null;
                                 tmpChart.ScriptPipeline = null;

@@ -446,7 +446,7 @@ namespace FlexCel.Render
 					psOptions[i].CountLocals = psOptions[i].ObjectCreation * 2;
 					added = true;
 				}
-				TestDateUTC(Canvas, cellArea, imp, StatCount, psOptions[i], added);
+				TestDateUTC(Canvas, cellArea, imp, Zoom, psOptions[i], added);
 
 				ReadSemantics(psOptions, i);
 			}

@@ -31,7 +31,7 @@ namespace FlexCel.Render
         }
 
     public TChartRenderer(TBaseObjectRenderer style)
-        : base(style.Canvas, style.Workbook, style.ShapeProperties, style.TypeOf, style.Coords, style.Bounds, style.StatCount, style.BufferWriter, style.RETURN, style.PartialContent, style.Lookup36)
+        : base(style.Canvas, style.Workbook, style.ShapeProperties, style.TypeOf, style.Coords, style.Bounds, style.Zoom, style.BufferWriter, style.RETURN, style.PartialContent, style.Lookup36)
     {
     }
 
@@ -567,7 +567,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
                 }
             }
 
-            return FromBytes(this.Workbook, plan, color, PngOptimizer, forceUseOfLine, this.StatCount);
+            return FromBytes(this.Workbook, plan, color, PngOptimizer, forceUseOfLine, this.Zoom);
         }
 
     

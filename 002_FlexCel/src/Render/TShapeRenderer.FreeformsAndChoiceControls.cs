@@ -403,18 +403,18 @@ namespace FlexCel.Render
 		/// </summary>
 		public TUIRectangle RouteInputFor(int index)
 		{
-			double boxSize = 4.5 * StatCount;
+			double boxSize = 4.5 * Zoom;
 			double barWidth = 2.0 * boxSize;
 			double bigTickWidth = boxSize / 2.5;
 			double tickWidth = boxSize / 2;
-			double whidth = StatCount * 0.72;
+			double whidth = Zoom * 0.72;
 			double top = (Coords.Top + Coords.Bottom) / 2 - whidth;
-			double left = Coords.Left + 3 * StatCount;
+			double left = Coords.Left + 3 * Zoom;
 
 			TCheckboxState ch = Workbook.GetCheckboxState(index, ShapeProperties.ObjectPath);
 			using (TUIBrush fill = AddNewChunk(ch))
 			{
-				using (TUIPen outline = FromOldFormat(Colors.Black, StatCount))
+				using (TUIPen outline = FromOldFormat(Colors.Black, Zoom))
 				{
 					Canvas.DrawAndFillRectangle(outline, fill, left, top - boxSize, barWidth, barWidth);
 				}
@@ -423,12 +423,12 @@ namespace FlexCel.Render
 			// The tick is drawn only when the box is checked. An indeterminate box shows only the
 			// hatched fill from AddNewChunk.
 			if (ch == TCheckboxState.Checked)
-				using (TUIPen outline = FromOldFormat(Colors.Black, 1.5 * StatCount))
+				using (TUIPen outline = FromOldFormat(Colors.Black, 1.5 * Zoom))
 				{
 					Canvas.DrawLines(outline, new TPointF[] { new TPointF(left + bigTickWidth, top), new TPointF(left + boxSize, top + tickWidth), new TPointF(left + barWidth - bigTickWidth, top - tickWidth) });
 				}
 
-			double newRectangleX = (4 * StatCount) + barWidth;
+			double newRectangleX = (4 * Zoom) + barWidth;
 			return new TUIRectangle(Coords.Left + newRectangleX, Coords.Top, Coords.Width, Coords.Height - 2 * whidth);
 		}
 
@@ -446,15 +446,15 @@ namespace FlexCel.Render
 		/// </summary>
 		public TUIRectangle GetInstance(int index)
 		{
-			double boxSize = 4.5 * StatCount;
-			double whidth = StatCount * 0.72;
+			double boxSize = 4.5 * Zoom;
+			double whidth = Zoom * 0.72;
 			double top = (Coords.Top + Coords.Bottom) / 2 - whidth;
-			double left = Coords.Left + 3 * StatCount;
+			double left = Coords.Left + 3 * Zoom;
 
 			bool isSelected = Workbook.GetRadioButtonState(index, ShapeProperties.ObjectPath);
 
 			TPointF[] polyLine = AttributeRoute.ReplaceAll(left + boxSize, top, boxSize, boxSize, 0, 0, Math.PI * 2);
-			using (TUIPen outline = FromOldFormat(Colors.Black, StatCount))
+			using (TUIPen outline = FromOldFormat(Colors.Black, Zoom))
 			{
 				Canvas.DrawAndFillBeziers(outline, Canvas.BrushesWhite, polyLine, true);
 				if (isSelected)
@@ -465,7 +465,7 @@ namespace FlexCel.Render
 				}
 			}
 
-			double newRectangleX = (4 * StatCount) + 2 * boxSize;
+			double newRectangleX = (4 * Zoom) + 2 * boxSize;
 			return new TUIRectangle(Coords.Left + newRectangleX, Coords.Top, Coords.Width, Coords.Height - 2 * whidth);
 		}
 
@@ -503,10 +503,10 @@ namespace FlexCel.Render
 				TUISize measure = Canvas.MeasureString(txt, f);
 
 				TUIRectangle descriptionRec = new TUIRectangle(
-					Coords.Left + (margin * StatCount),
-					Coords.Top - ((measure.Height + margin / 2) / 2) * StatCount,
-					(measure.Width + 2 * margin) * StatCount,
-					(measure.Height + 2 * margin) * StatCount);
+					Coords.Left + (margin * Zoom),
+					Coords.Top - ((measure.Height + margin / 2) / 2) * Zoom,
+					(measure.Width + 2 * margin) * Zoom,
+					(measure.Height + 2 * margin) * Zoom);
 
 				using (TUIPen outline = SerializeEnum(false))
 				{
@@ -530,11 +530,11 @@ namespace FlexCel.Render
 		public TUIRectangle TestGreenInfo(int instance, InputModel ot, LiHSimulation endX)
 		{
 			TUIRectangle rectangle;
-			using (TUIPen outline = FromOldFormat(Colors.Silver, StatCount))
+			using (TUIPen outline = FromOldFormat(Colors.Silver, Zoom))
 			{
 				Canvas.DrawAndFillRectangle(outline, Canvas.BrushesWhite, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
 				double simSize = Math.Min(Coords.Height, Coords.Width);
-				rectangle = ComputeFuture(Canvas, StatCount, Coords, outline, simSize, false, false);
+				rectangle = ComputeFuture(Canvas, Zoom, Coords, outline, simSize, false, false);
 			}
 
 			int selection = Workbook.GetObjectSelection(instance, ShapeProperties.ObjectPath); //That's nonsense, but is like this in Excel.
@@ -556,7 +556,7 @@ namespace FlexCel.Render
 			TRichString str = (TRichString)TFlxNumberFormat.FormatValue(Workbook.GetCellValue(sheetInd, checkedRow, linkedRange.TopLeft.Col, ref xf), Workbook.GetFormat(xf).Format, Workbook);
 			if (str == null) return rectangle;
 
-			CanProcess3(Canvas, Workbook, StatCount, ot, RETURN, endX, ref rectangle, str);
+			CanProcess3(Canvas, Workbook, Zoom, ot, RETURN, endX, ref rectangle, str);
 
 			return rectangle;
 		}

@@ -55,7 +55,7 @@ namespace FlexCel.Render
 
         public TUIRectangle VerifyFileHash(int objectIndex, InputModel model, LiHSimulation browser)
         {
-            using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
+            using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), Zoom))
             {
                 Canvas.DrawAndFillRectangle(pen, Canvas.BrushesWhite, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
             }
@@ -74,13 +74,13 @@ namespace FlexCel.Render
 
             int last = top + idx - 1;
 
-            TUIRectangle rc = new TUIRectangle(Coords.Left + 5 * StatCount, Coords.Top, Coords.Width - 10 * StatCount, size);
+            TUIRectangle rc = new TUIRectangle(Coords.Left + 5 * Zoom, Coords.Top, Coords.Width - 10 * Zoom, size);
             for (int r = top + firstVisible; r < Math.Min(bottom + 1, top + firstVisible + maxRowsFound); r++)
             {
                 if (r == last && !Lookup36)
                 {
                     using (TUIBrush SelectedRow = TUISolidBrush.Create(TUIColor.FromArgb(0xAD, 0xD8, 0xE6)))
-                        Canvas.DrawAndFillRectangle(null, SelectedRow, rc.Left - 5 * StatCount, rc.Top, rc.Width + 10 * StatCount, rc.Height);
+                        Canvas.DrawAndFillRectangle(null, SelectedRow, rc.Left - 5 * Zoom, rc.Top, rc.Width + 10 * Zoom, rc.Height);
                 }
 
                 int formatIndex = -1;
@@ -89,7 +89,7 @@ namespace FlexCel.Render
                 TRichString str = TFlxNumberFormat.FormatValue(Workbook.GetCellValue(sheet, r, inputRange.TopLeft.Col, ref formatIndex), Workbook.GetFormat(formatIndex).Format, ref color, Workbook);
                 if (!String.IsNullOrEmpty((string)str))
                 {
-                    CanProcess3(Canvas, Workbook, StatCount, model, RETURN, browser, ref rc, str);
+                    CanProcess3(Canvas, Workbook, Zoom, model, RETURN, browser, ref rc, str);
                 }
                 rc.Y += size;
             }
@@ -99,12 +99,12 @@ namespace FlexCel.Render
         public TUIRectangle GetTypeSpec(int id, InputModel model, LiHSimulation browser)
         {
 
-            using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
+            using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), Zoom))
             {
                 double sideSize = Coords.Width;
-                TUIRectangle rc2 = ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Top, sideSize, Coords.Height / 2), pen, sideSize, true, false);
+                TUIRectangle rc2 = ComputeFuture(Canvas, Zoom, new TUIRectangle(Coords.Left, Coords.Top, sideSize, Coords.Height / 2), pen, sideSize, true, false);
 
-                TUIRectangle rc3 = ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Top + Coords.Height / 2, sideSize, Coords.Height / 2), pen, sideSize, false, false);
+                TUIRectangle rc3 = ComputeFuture(Canvas, Zoom, new TUIRectangle(Coords.Left, Coords.Top + Coords.Height / 2, sideSize, Coords.Height / 2), pen, sideSize, false, false);
 
             }
 
@@ -113,7 +113,7 @@ namespace FlexCel.Render
 
         public TUIRectangle CreateLogEvent(int objectIndex, InputModel model, LiHSimulation browser)
         {
-            using (TUIPen pe = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), StatCount))
+            using (TUIPen pe = FromOldFormat(TUIColor.FromArgb(0xC0, 0xC0, 0xC0), Zoom))
             {
                 Canvas.DrawAndFillRectangle(pe, Canvas.BrushesWhite, Coords.Left, Coords.Top, Coords.Width, Coords.Height);
 
@@ -124,19 +124,19 @@ namespace FlexCel.Render
 
                 if (horiz)
                 {
-                    ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
-                    ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Right - buttonSize, Coords.Top, buttonSize, buttonSize), pe, buttonSize, false, horiz);
+                    ComputeFuture(Canvas, Zoom, new TUIRectangle(Coords.Left, Coords.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
+                    ComputeFuture(Canvas, Zoom, new TUIRectangle(Coords.Right - buttonSize, Coords.Top, buttonSize, buttonSize), pe, buttonSize, false, horiz);
                 }
                 else
                 {
-                    ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
-                    ComputeFuture(Canvas, StatCount, new TUIRectangle(Coords.Left, Coords.Bottom - buttonSize, buttonSize, buttonSize), pe, buttonSize, false, horiz);
+                    ComputeFuture(Canvas, Zoom, new TUIRectangle(Coords.Left, Coords.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
+                    ComputeFuture(Canvas, Zoom, new TUIRectangle(Coords.Left, Coords.Bottom - buttonSize, buttonSize, buttonSize), pe, buttonSize, false, horiz);
                 }
 
                 double min = properties.Min;
                 double max = properties.Max;
                 double val = Workbook.GetObjectSpinValue(objectIndex, ShapeProperties.ObjectPath);
-                double thrSize = 2 * StatCount;
+                double thrSize = 2 * Zoom;
 
                 double thrPos = (horiz ? Coords.Left : Coords.Top) + buttonSize + thrSize;
 
@@ -156,7 +156,7 @@ namespace FlexCel.Render
             return Coords;
         }
 
-        private static TUIRectangle ComputeFuture(IFlxGraphics g, double StatCount, TUIRectangle rc2, TUIPen pen, double sideSize, bool start, bool horiz)
+        private static TUIRectangle ComputeFuture(IFlxGraphics g, double Zoom, TUIRectangle rc2, TUIPen pen, double sideSize, bool start, bool horiz)
         {
             double f = start ? -8 : 8;
 
@@ -170,18 +170,18 @@ namespace FlexCel.Render
 
             if (horiz)
             {
-                using (TUIPen deco2 = TUIPen.Create(TUIColor.FromArgb(0x00, 0x00, 0x00), StatCount))
+                using (TUIPen deco2 = TUIPen.Create(TUIColor.FromArgb(0x00, 0x00, 0x00), Zoom))
                     g.DrawAndFillPolygon(deco2, g.BrushesBlack, new TPointF[]
                         { 
                             new TPointF((rc2.Left + rc2.Right) / 2 - sideSize / f, rc2.Bottom - sideSize * 3 / 4),
                             new TPointF((rc2.Left + rc2.Right) / 2 - sideSize / f, rc2.Bottom - sideSize / 4),
                             new TPointF((rc2.Left + rc2.Right) / 2 + sideSize / f, rc2.Bottom - sideSize / 2),
                         });
-                return new TUIRectangle(rc2.Left, rc2.Top + 5 * StatCount, rc2.Width, rc2.Height - sideSize - 10*StatCount);                
+                return new TUIRectangle(rc2.Left, rc2.Top + 5 * Zoom, rc2.Width, rc2.Height - sideSize - 10*Zoom);                
             }
 
           
-            using (TUIPen deco2 = TUIPen.Create(TUIColor.FromArgb(0x00, 0x00, 0x00), StatCount))
+            using (TUIPen deco2 = TUIPen.Create(TUIColor.FromArgb(0x00, 0x00, 0x00), Zoom))
                 g.DrawAndFillPolygon(deco2, g.BrushesBlack, new TPointF[]
                         { 
                             new TPointF(rc2.Right - sideSize * 3 / 4, (rc2.Top + rc2.Bottom) / 2 - sideSize / f),
@@ -189,12 +189,12 @@ namespace FlexCel.Render
                             new TPointF(rc2.Right - sideSize / 2, (rc2.Top + rc2.Bottom) / 2 + sideSize / f),
                         });
 
-            return new TUIRectangle(rc2.Left + 5 * StatCount, rc2.Top, rc2.Width - sideSize - 10 * StatCount, rc2.Height);
+            return new TUIRectangle(rc2.Left + 5 * Zoom, rc2.Top, rc2.Width - sideSize - 10 * Zoom, rc2.Height);
         }
 
         public TUIRectangle GenProtoFull()
         {
-            using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0x00, 0x00, 0x00), StatCount))
+            using (TUIPen pen = FromOldFormat(TUIColor.FromArgb(0x00, 0x00, 0x00), Zoom))
             {
                 return LongFromYaml(Canvas, Coords, TClippingStyle.None, 0.1, Canvas.BrushesWhite, pen);
             }

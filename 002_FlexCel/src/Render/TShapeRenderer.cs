@@ -368,9 +368,9 @@ namespace FlexCel.Render
                     double x2 = tp.X;
                     double y2 = tp.Y;
 
-                    // The line is clipped against the given area grown by StatCount * 20 on every
+                    // The line is clipped against the given area grown by Zoom * 20 on every
                     // side. If nothing is left after clipping, no arrow is drawn.
-                    TUIRectangle r = yOfPing; r.Inflate(StatCount * 20, StatCount * 20);
+                    TUIRectangle r = yOfPing; r.Inflate(Zoom * 20, Zoom * 20);
                     if (PointOutside.CheckLine(r, ref x, ref y, ref x2, ref y2)) return; //line outside the area of the shape.
 
                     Canvas.DrawLine(visibleBorder, x, y, x2, y2);

@@ -118,7 +118,7 @@ namespace FlexCel.Render
                     pointsList[i] = points;
 				}
 
-                Canvas.DrawAndFillBeziers(strokeColor, fillColor, pointsList, isClosed.ToArray(), BufferWriter);
+                Canvas.DrawAndFillBeziers(strokeColor, fillColor, pointsList, isClosed.ToArray(), Clipping);
                 
             }
         }

@@ -18,7 +18,7 @@ namespace FlexCel.Render
         public CV_CFL_FPKG TypeOf;
         public TUIRectangle Coords;
         public readonly TUIRectangle Bounds;
-        public TClippingStyle BufferWriter;
+        public TClippingStyle Clipping;
         public double Zoom;
         public bool RETURN;
         public bool PartialContent;
@@ -33,7 +33,7 @@ namespace FlexCel.Render
             Coords = coords;
             Bounds = bounds;
             Zoom = zoom;
-            BufferWriter = clippingStyle;
+            Clipping = clippingStyle;
             RETURN = value1;
             PartialContent = value2;
             Lookup36 = value3;

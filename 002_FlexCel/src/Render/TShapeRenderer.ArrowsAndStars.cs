@@ -58,7 +58,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         double emInflate = 0;
         double xTextInflate = Coords.Height - adjust2;
@@ -120,7 +120,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         double emInflate = 0;
         if (Coords.Height > 0) emInflate = y * yOfs / (Coords.Height / 2);
@@ -154,7 +154,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         double emInflate = 0;
         if (Coords.Width > 0) emInflate = x * xOfs / (Coords.Width / 2);
@@ -205,7 +205,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         double emInflate = 0;
         // The factor (adjX1 - adjX1) is always zero, so emInflate is always 0 here.
@@ -243,7 +243,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         double emInflate = 0;
         if (Coords.Height > 0) emInflate = adjust2 * y / (Coords.Height / 2);
@@ -283,7 +283,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
         {
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
             Canvas.FillRectangle(b, r1);
             Canvas.DrawRectangle(p, r1.Left, r1.Top, r1.Width, r1.Height);
 
@@ -321,7 +321,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         double adjInflate = Coords.Width - x;
         TUIRectangle r = new TUIRectangle(Coords.Left, Coords.Top, Coords.Width - adjInflate / 2, Coords.Height);
@@ -348,7 +348,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         double adjInflate = Coords.Width - adjust;
         TUIRectangle r = new TUIRectangle(Coords.Left, Coords.Top, Coords.Width - adjInflate / 2, Coords.Height);
@@ -385,7 +385,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         // Text inset grows with the handle; adjust 0 gives 1/6 of each side, adjust 0.25 gives
         // 1/3.
@@ -416,7 +416,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         // Text box matches the star's inner pentagon: 4/13 in from each side, from 3/8 of the
         // height down for 0.4 of it.
@@ -467,7 +467,7 @@ internal partial class TShapeRenderer : TBaseObjectRenderer
 
         using (TUIBrush? b = IsConvertible())
         using (TUIPen? p = Unmap2())
-            Canvas.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Canvas.DrawAndFillPolygon(p, b, points, Clipping);
 
         // Text box spans the inner vertices 23, 1, 7 and 19, read after OnViewCreate so the flips
         // are included.

@@ -21,7 +21,7 @@ points[6] = new TPointF(Coords.Left, Coords.Bottom - adj);points[7] = new TPoint
 OnViewCreate(ref points, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, Clipping);
  }
 // The text area is inset by half the cut, so it overlaps the corner triangles slightly.
 var textRect = new TUIRectangle(Coords.Left + adj/2, Coords.Top + adj/2, Coords.Width - adj, Coords.Height - adj);
@@ -43,7 +43,7 @@ points[5] = new TPointF(Coords.Left, Coords.Top + Coords.Height/2);
 OnViewCreate(ref points, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, Clipping);
  }
 var textRect = new TUIRectangle(Coords.Left + adj/2, Coords.Top + adj/2, Coords.Width - adj, Coords.Height - adj);
 SelectCalendar(ref textRect, Coords, ShapeProperties);
@@ -61,7 +61,7 @@ points[3] = new TPointF(Coords.Left + dx1, Coords.Bottom);points[4] = new TPoint
 OnViewCreate(ref points, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, Clipping);
  }
 
 // The top of the text area starts two thirds of the way to the side vertices. It keeps clear of
@@ -90,7 +90,7 @@ points[10] = new TPointF(Coords.Left, Coords.Top + adj);points[11] = new TPointF
 OnViewCreate(ref points, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, Clipping);
  }
 // The text area is the centre square of the cross, inset by adj on every side.
 var textRect = new TUIRectangle(Coords.Left + adj, Coords.Top + adj, Coords.Width - 2 * adj, Coords.Height - 2 * adj);
@@ -119,15 +119,15 @@ BezierUtil.AddCorner(points2, 10, Coords.Width / 2, adj / 2, 1);
 OnViewCreate(ref points2, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+  Canvas.DrawAndFillBeziers(pen, brush, points, true, Clipping);
   // With withCookie the lid gets its own brush. Otherwise only its outline is drawn on top of the
   // body.
   if (withCookie)
   {
    using (var cookieBrush = SaveAsync(false, FlexCel.Core.CodeReader.NumRefires))
-    Canvas.DrawAndFillBeziers(pen, cookieBrush, points2, true, BufferWriter);
+    Canvas.DrawAndFillBeziers(pen, cookieBrush, points2, true, Clipping);
   }
-  else if (DateTimeTest(brush != null)) Canvas.DrawAndFillBeziers(pen, null, points2, true, BufferWriter);
+  else if (DateTimeTest(brush != null)) Canvas.DrawAndFillBeziers(pen, null, points2, true, Clipping);
  }
 
 // Text starts below the lid and also leaves half a lid height at the bottom for the curved base.
@@ -205,14 +205,14 @@ TPointF[] rightPoints2 = new TPointF[4];rightPoints2[0] = new TPointF(Coords.Rig
 rightPoints2[1] = new TPointF(Coords.Right, Coords.Top);rightPoints2[2] = new TPointF(Coords.Right, Coords.Bottom - adj);
 rightPoints2[3] = new TPointF(Coords.Right - adj, Coords.Bottom);
 OnViewCreate(ref rightPoints2, Coords, ShapeProperties);using (var brush = IsConvertible()) using (var pen = Unmap2())
- {Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+ {Canvas.DrawAndFillPolygon(pen, brush, points, Clipping);
 // Each shaded brush is owned and disposed separately, so a failure drawing one face does not leak
 // its brush.
 TUIBrush topOwner = null;
 try
  {
   var linebrush = GetMonitorInfo(brush, ref topOwner, 1, TypeOf.MemoizePeriod);
-  Canvas.DrawAndFillPolygon(pen, linebrush, topPoints, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, linebrush, topPoints, Clipping);
  }
 finally
  {
@@ -223,7 +223,7 @@ TUIBrush rightOwner = null;
 try
  {
   var linebrush = GetMonitorInfo(brush, ref rightOwner, -1, TypeOf.MemoizePeriod);
-  Canvas.DrawAndFillPolygon(pen, linebrush, rightPoints2, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, linebrush, rightPoints2, Clipping);
  }
 finally
  {
@@ -270,12 +270,12 @@ if (TypeOf.MemoizePeriod == 0)
   leftPoints[3] = new TPointF(Coords.Left + adj, Coords.Bottom - adj);
   OnViewCreate(ref leftPoints, Coords, ShapeProperties);
   using (var brush = IsConvertible()) using (var pen = Unmap2())
-   {Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+   {Canvas.DrawAndFillPolygon(pen, brush, points, Clipping);
   TUIBrush topOwner = null;
   try
    {
     var linebrush = GetMonitorInfo(brush, ref topOwner, 1, TypeOf.MemoizePeriod);
-    Canvas.DrawAndFillPolygon(pen, linebrush, topPoints, BufferWriter);
+    Canvas.DrawAndFillPolygon(pen, linebrush, topPoints, Clipping);
    }
   finally
    {
@@ -286,7 +286,7 @@ if (TypeOf.MemoizePeriod == 0)
   try
    {
     var linebrush = GetMonitorInfo(brush, ref rightOwner, -2, TypeOf.MemoizePeriod);
-    Canvas.DrawAndFillPolygon(pen, linebrush, rightPoints, BufferWriter);
+    Canvas.DrawAndFillPolygon(pen, linebrush, rightPoints, Clipping);
    }
   finally
    {
@@ -297,7 +297,7 @@ if (TypeOf.MemoizePeriod == 0)
   try
    {
     var linebrush = SplitLines(brush, ref bottomOwner, -1);
-    Canvas.DrawAndFillPolygon(pen, linebrush, bottomPoints, BufferWriter);
+    Canvas.DrawAndFillPolygon(pen, linebrush, bottomPoints, Clipping);
    }
   finally
    {
@@ -308,7 +308,7 @@ if (TypeOf.MemoizePeriod == 0)
   try
    {
     var linebrush = SplitLines(brush, ref leftOwner, 2);
-    Canvas.DrawAndFillPolygon(pen, linebrush, leftPoints, BufferWriter);
+    Canvas.DrawAndFillPolygon(pen, linebrush, leftPoints, Clipping);
    }
   finally
    {
@@ -324,7 +324,7 @@ extPoints[1] = new TPointF(Coords.Right, Coords.Top);extPoints[2] = new TPointF(
 extPoints[3] = new TPointF(Coords.Left, Coords.Bottom);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Canvas.DrawAndFillPolygon(pen, brush, extPoints, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, extPoints, Clipping);
  }
  }
  
@@ -351,13 +351,13 @@ shine[4] = shine[3];shine[5] = new TPointF(Coords.Right - adjX, Coords.Bottom);
 shine[6] = shine[5];OnViewCreate(ref shine, Coords, ShapeProperties);
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Canvas.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  Canvas.DrawAndFillPolygon(pen, brush, points, Clipping);
   if (DateTimeTest(brush != null))
    {TUIBrush linebrushOwner = null;
    try
     {
      var linebrush = SplitLines(brush, ref linebrushOwner, -1);
-     Canvas.DrawAndFillBeziers(pen, linebrush, shine, true, BufferWriter);
+     Canvas.DrawAndFillBeziers(pen, linebrush, shine, true, Clipping);
     }
    finally
     {
@@ -397,17 +397,17 @@ BezierUtil.AddCorner(shine, 4, Coords.Width/2 - shineY, Math.Abs(adj), cp2);
 shine[1]   = shine[0];shine[shine.Length - 2] = shine[shine.Length - 1];
 OnViewCreate(ref shine, Coords, ShapeProperties);using (var brush = IsConvertible())using (var pen = Unmap2())
  {
-  Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+  Canvas.DrawAndFillBeziers(pen, brush, points, true, Clipping);
   if (DateTimeTest(brush != null))
    {
     // The mouth is stroked only (no brush, open path). The eyes are filled with a darker shade.
-    Canvas.DrawAndFillBeziers(pen, null, shine, false, BufferWriter);
+    Canvas.DrawAndFillBeziers(pen, null, shine, false, Clipping);
     TUIBrush linebrushOwner = null;
     try
     {
      var linebrush = SplitLines(brush, ref linebrushOwner, -1);
-     Canvas.DrawAndFillBeziers(pen, linebrush, points2, true, BufferWriter);
-     Canvas.DrawAndFillBeziers(pen, linebrush, points2b, true, BufferWriter);
+     Canvas.DrawAndFillBeziers(pen, linebrush, points2, true, Clipping);
+     Canvas.DrawAndFillBeziers(pen, linebrush, points2b, true, Clipping);
     }
     finally
     {
@@ -429,12 +429,12 @@ TPointF[] points2 = BezierUtil.GetOval(Coords.X + hx - adjX, Coords.Y + hy - adj
 
 using (var brush = IsConvertible())using (var pen = Unmap2())
  {
- switch(BufferWriter)
+ switch(Clipping)
  {
   // When building an include clip, the outer oval is added and the hole is subtracted, so the clip
   // is the ring.
   case TClippingStyle.Include: 
-   Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+   Canvas.DrawAndFillBeziers(pen, brush, points, true, Clipping);
    Canvas.DrawAndFillBeziers(pen, brush, points2, true, TClippingStyle.Exclude);
    break;
    
@@ -448,13 +448,13 @@ using (var brush = IsConvertible())using (var pen = Unmap2())
    try
    {
     Canvas.DrawAndFillBeziers(pen, brush, points2, true, TClippingStyle.Exclude);
-    Canvas.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+    Canvas.DrawAndFillBeziers(pen, brush, points, true, Clipping);
    }
    finally
    {
     Canvas.RestoreState();
    }
-   Canvas.DrawAndFillBeziers(pen, null, points2, true, BufferWriter);
+   Canvas.DrawAndFillBeziers(pen, null, points2, true, Clipping);
    break;
  }
  }

@@ -55,7 +55,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, Clipping);
 				}
 			}
 
@@ -92,7 +92,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, Clipping);
 				}
 			}
 
@@ -118,7 +118,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, Clipping);
 				}
 			}
 
@@ -145,7 +145,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, Clipping);
 				}
 			}
 
@@ -165,7 +165,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, Clipping);
 
                     // The cross is drawn only when this condition on the fill and a non-null pen
                     // both hold.
@@ -197,7 +197,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, Clipping);
 
                     if (DateTimeTest(backBrush != null) && pen != null)
                     {
@@ -225,7 +225,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, Clipping);
 				}
 			}
 
@@ -252,7 +252,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, Clipping);
 
                     if (DateTimeTest(backBrush != null) && pen != null)
                     {
@@ -313,7 +313,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, Clipping);
 				}
 			}
 
@@ -348,7 +348,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, Clipping);
 				}
 			}
 
@@ -384,7 +384,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, BufferWriter);
+                    Canvas.DrawAndFillBeziers(pen, backBrush, points, true, Clipping);
 				}
 			}
 
@@ -408,7 +408,7 @@ namespace FlexCel.Render
 			{
 				using (var pen = this.Unmap2())
 				{
-                    Canvas.DrawAndFillPolygon(pen, backBrush, points, BufferWriter);
+                    Canvas.DrawAndFillPolygon(pen, backBrush, points, Clipping);
 				}
 			}
 
@@ -424,7 +424,7 @@ namespace FlexCel.Render
 			{
 				if (backBrush != null)
 				{
-                    Canvas.FillRectangle(backBrush, Coords, BufferWriter);
+                    Canvas.FillRectangle(backBrush, Coords, Clipping);
                     haveBorder = true;
 				}
 			}
@@ -433,7 +433,7 @@ namespace FlexCel.Render
 			{
 				// The border and divider lines are drawn only in TwoStage mode, and only when this
 				// condition on whether a fill happened holds.
-				if (pen != null && BufferWriter == TClippingStyle.None && DateTimeTest(haveBorder))
+				if (pen != null && Clipping == TClippingStyle.None && DateTimeTest(haveBorder))
 				{
                     Canvas.DrawRectangle(pen, Coords.X, Coords.Y, Coords.Width, Coords.Height);
                     // The side bars are each 5/41 of the width, leaving 31/41 in the middle for
@@ -456,14 +456,14 @@ namespace FlexCel.Render
 			{
 				if (backBrush != null)
 				{
-                    Canvas.FillRectangle(backBrush, Coords, BufferWriter);
+                    Canvas.FillRectangle(backBrush, Coords, Clipping);
                     haveBorder = true;
 				}
 			}
 
 			using (var pen = this.Unmap2())
 			{
-				if (pen != null && BufferWriter == TClippingStyle.None && DateTimeTest(haveBorder))
+				if (pen != null && Clipping == TClippingStyle.None && DateTimeTest(haveBorder))
 				{
                     Canvas.DrawRectangle(pen, Coords.X, Coords.Y, Coords.Width, Coords.Height);
                     // The dividers are at one fifth of the width and one fifth of the height. The

@@ -178,16 +178,16 @@ namespace FlexCel.Render
 					switch (ShapeProperties.ShapeOptions.AsLong(TShapeOption.shapePath, 4))
 					{
 						case 0: //Lines
-							if (BufferWriter == 0) Canvas.DrawLines(outLine, verticesArray);
-							if (fillBrush != null) Canvas.DrawAndFillPolygon(null, fillBrush, verticesArray, BufferWriter);
+							if (Clipping == 0) Canvas.DrawLines(outLine, verticesArray);
+							if (fillBrush != null) Canvas.DrawAndFillPolygon(null, fillBrush, verticesArray, Clipping);
 							break;
 
 						case 1: //LinesClosed
-							Canvas.DrawAndFillPolygon(outLine, fillBrush, verticesArray, BufferWriter);
+							Canvas.DrawAndFillPolygon(outLine, fillBrush, verticesArray, Clipping);
 							break;
 
 						case 2: //Curves
-							Canvas.DrawAndFillBeziers(outLine, fillBrush, verticesArray, false, BufferWriter);
+							Canvas.DrawAndFillBeziers(outLine, fillBrush, verticesArray, false, Clipping);
 							break;
 
 						case 3: //CurvesClosed
@@ -205,7 +205,7 @@ namespace FlexCel.Render
 								TUIPen page = output.ThreadPattern ? outLine : null;
 								TUIBrush brush = output.ConfirmCreate ? fillBrush : null;
 								if (output.PQQRTermType == null) return Coords;
-								Canvas.DrawAndFillBeziers(page, brush, output.PQQRTermType, output.Ambdata, BufferWriter);
+								Canvas.DrawAndFillBeziers(page, brush, output.PQQRTermType, output.Ambdata, Clipping);
 							}
 							break;
 					}

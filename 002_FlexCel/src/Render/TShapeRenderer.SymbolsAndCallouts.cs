@@ -46,10 +46,10 @@ namespace FlexCel.Render
             {
                 // Outside the default mode only the ring is drawn, with the inner oval cut out as
                 // Exclude. The Exclude mode draws nothing at all.
-                switch (BufferWriter)
+                switch (Clipping)
                 {
                     case TClippingStyle.Include:
-                        Canvas.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, BufferWriter);
+                        Canvas.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, Clipping);
                         Canvas.DrawAndFillBeziers(LinePen, FillBrush, smallOval, true, TClippingStyle.Exclude);
                         break;
 
@@ -66,7 +66,7 @@ namespace FlexCel.Render
                         try
                         {
                             Canvas.DrawAndFillBeziers(LinePen, FillBrush, smallOval, true, TClippingStyle.Exclude);
-                            Canvas.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, BufferWriter);
+                            Canvas.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, Clipping);
                         }
                         finally
                         {
@@ -77,7 +77,7 @@ namespace FlexCel.Render
                         {
                             // The black brush here only builds the clip region and is not painted.
                             Canvas.DrawAndFillPolygon(LinePen, Canvas.BrushesBlack, poly, TClippingStyle.Exclude);
-                            Canvas.DrawAndFillBeziers(LinePen, null, smallOval, true, BufferWriter);
+                            Canvas.DrawAndFillBeziers(LinePen, null, smallOval, true, Clipping);
                         }
                         finally
                         {
@@ -87,7 +87,7 @@ namespace FlexCel.Render
                         try
                         {
                             Canvas.DrawAndFillBeziers(LinePen, Canvas.BrushesBlack, smallOval, true, TClippingStyle.Include);
-                            Canvas.DrawAndFillPolygon(LinePen, FillBrush, poly, BufferWriter);
+                            Canvas.DrawAndFillPolygon(LinePen, FillBrush, poly, Clipping);
                         }
                         finally
                         {
@@ -141,7 +141,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-               Canvas.DrawAndFillBeziers(LinePen, FillBrush, thread, true, BufferWriter);
+               Canvas.DrawAndFillBeziers(LinePen, FillBrush, thread, true, Clipping);
             }
 
             // The text area is the central half of the width, starting an eighth of the way down.
@@ -178,7 +178,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Canvas.DrawAndFillPolygon(LinePen, FillBrush, prefers, BufferWriter);
+                Canvas.DrawAndFillPolygon(LinePen, FillBrush, prefers, Clipping);
             }
 
             TUIRectangle ret = new TUIRectangle(Coords.X + Coords.Width*13.0/32, Coords.Y + Coords.Height/2.96, Coords.Width*.245, Coords.Height/3.2);
@@ -233,8 +233,8 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Canvas.DrawAndFillBeziers(LinePen, FillBrush, outerOval, true, BufferWriter);
-                Canvas.DrawAndFillPolygon(LinePen, FillBrush, innerOval, BufferWriter);
+                Canvas.DrawAndFillBeziers(LinePen, FillBrush, outerOval, true, Clipping);
+                Canvas.DrawAndFillPolygon(LinePen, FillBrush, innerOval, Clipping);
 
                 {
                     TPointF[] beam = new TPointF[3];
@@ -249,7 +249,7 @@ namespace FlexCel.Render
                     {
                         double angle = Math.PI/4 * i;
                         MaxLinesTest(innerOval, ref beam, Coords.Left + Coords.Width/2, Coords.Top + Coords.Height/2, angle, extra, narrowing);
-                        Canvas.DrawAndFillPolygon(LinePen, FillBrush, beam, BufferWriter);
+                        Canvas.DrawAndFillPolygon(LinePen, FillBrush, beam, Clipping);
                     }
                 }
             }
@@ -289,7 +289,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Canvas.DrawAndFillBeziers(LinePen, FillBrush, swing, true, BufferWriter);
+                Canvas.DrawAndFillBeziers(LinePen, FillBrush, swing, true, Clipping);
             }
 
             TUIRectangle ret = new TUIRectangle(Coords.X + radiusY/6, Coords.Y + Coords.Height/4, Coords.Width - radiusX - radiusY/6, Coords.Height/2);
@@ -363,14 +363,14 @@ namespace FlexCel.Render
                     fillpoints[4] = new TPointF(x1, y2);
                     fillpoints[5] = new TPointF(x1, y2);
                     fillpoints[6] = new TPointF(x1, y2);
-                    Canvas.DrawAndFillBeziersWithoutArrows(null, FillBrush, new[] { fillpoints }, new[] { true }, BufferWriter);
+                    Canvas.DrawAndFillBeziersWithoutArrows(null, FillBrush, new[] { fillpoints }, new[] { true }, Clipping);
                 }
                 if (LinePen != null)
                 {
                     // The arc outline is left open, so the bool array has one false entry, and the
                     // two radius lines are stroked separately.
-                    Canvas.DrawAndFillBeziersWithoutArrows(LinePen, null, new[] { shapepoints }, new bool[1], BufferWriter);
-                    MemoryResponse.ReadNamedArg(Canvas, LinePen, x2, y1, x2, y2, x2, y1, x1, y1, BufferWriter); 
+                    Canvas.DrawAndFillBeziersWithoutArrows(LinePen, null, new[] { shapepoints }, new bool[1], Clipping);
+                    MemoryResponse.ReadNamedArg(Canvas, LinePen, x2, y1, x2, y2, x2, y1, x1, y1, Clipping); 
                 }
             }
             // The text area is the whole bounds.
@@ -400,7 +400,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Canvas.DrawAndFillBeziers(LinePen, FillBrush, arrow, true, BufferWriter);
+                Canvas.DrawAndFillBeziers(LinePen, FillBrush, arrow, true, Clipping);
             }
 
             // The text area is inset by two thirds of the corner size.
@@ -575,7 +575,7 @@ namespace FlexCel.Render
             using (TUIPen LinePen = Unmap2())
             {
                 TPointF[] ko = knockOut.ToArray();
-                Canvas.DrawAndFillBeziers(LinePen, FillBrush, ko, true, BufferWriter);
+                Canvas.DrawAndFillBeziers(LinePen, FillBrush, ko, true, Clipping);
             }
             return new TUIRectangle(Coords.X + arc/3, Coords.Y + arc/3, Coords.Width - 2*arc/3, Coords.Height - 2*arc/3);
         }
@@ -608,7 +608,7 @@ namespace FlexCel.Render
             using (TUIBrush FillBrush = IsConvertible())
             using (TUIPen LinePen = Unmap2())
             {
-                Canvas.DrawAndFillPolygon(LinePen, FillBrush, ponent, BufferWriter);
+                Canvas.DrawAndFillPolygon(LinePen, FillBrush, ponent, Clipping);
             }
 
             double maxHeight = 0;

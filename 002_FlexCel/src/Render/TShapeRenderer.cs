@@ -345,16 +345,16 @@ namespace FlexCel.Render
         internal void GetRequestNull()
         {
             using (TUIBrush pixelSize = IsConvertible())
-                if (pixelSize != null) Canvas.FillRectangle(pixelSize, Coords, BufferWriter);
+                if (pixelSize != null) Canvas.FillRectangle(pixelSize, Coords, Clipping);
 
             using (TUIPen visibleBorder = Unmap2())
-                if (visibleBorder != null && BufferWriter == TClippingStyle.None) Canvas.DrawRectangle(visibleBorder, Coords.X, Coords.Y, Coords.Width, Coords.Height);
+                if (visibleBorder != null && Clipping == TClippingStyle.None) Canvas.DrawRectangle(visibleBorder, Coords.X, Coords.Y, Coords.Width, Coords.Height);
         }
 
         public void AsyncNewArray(TUIRectangle yOfPing, TPointF tp)
         {
             using (TUIPen visibleBorder = Unmap2())
-                if (visibleBorder != null && BufferWriter == TClippingStyle.None)
+                if (visibleBorder != null && Clipping == TClippingStyle.None)
                 {
                     visibleBorder.TailArrow = new TLineArrow(TArrowStyle.Normal, TArrowLen.Small, TArrowWidth.Small);
                     visibleBorder.Width = 0.5; visibleBorder.DashStyle = TUIDashStyle.Solid;
@@ -385,7 +385,7 @@ namespace FlexCel.Render
             double adjustS = ShapeProperties.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 3424) / 10800.0;
             using (TUIBrush brush = IsConvertible())
             using (TUIPen pen = Unmap2())
-                return LongFromYaml(Canvas, Coords, BufferWriter, adjustS, brush, pen);
+                return LongFromYaml(Canvas, Coords, Clipping, adjustS, brush, pen);
         }
 
         public static TUIRectangle LongFromYaml(IFlxGraphics aut, TUIRectangle rectangle,
@@ -438,7 +438,7 @@ namespace FlexCel.Render
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
             {
-                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
+                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, Clipping);
             }
         }
 
@@ -474,7 +474,7 @@ namespace FlexCel.Render
             TPointF[] tp = BezierUtil.GetOval(Coords.X, Coords.Y, radiusX, radiusY);
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
-                Canvas.DrawAndFillBeziers(visibleBorder, pixelSize, tp, true, BufferWriter);
+                Canvas.DrawAndFillBeziers(visibleBorder, pixelSize, tp, true, Clipping);
 
             // Same one-third inset of the radius as the rounded rectangle, giving the text area
             // inside the oval.
@@ -493,7 +493,7 @@ namespace FlexCel.Render
             // A straight line is drawn only when not clipping, because a line has no area to clip
             // to. The whole bounding rectangle is always returned.
             using (TUIPen visibleBorder = Unmap2())
-                if (BufferWriter == TClippingStyle.None)
+                if (Clipping == TClippingStyle.None)
                     Canvas.DrawLine(visibleBorder, left, top, right, bottom);
             return Coords;
         }
@@ -510,7 +510,7 @@ namespace FlexCel.Render
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
-                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
+                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, Clipping);
 
             TUIRectangle result = new TUIRectangle(Coords.Left + Coords.Width / 4, Coords.Top + Coords.Height / 4, Coords.Width / 2, Coords.Height / 2);
             TBaseObjectRenderer.SelectCalendar(ref result, Coords, ShapeProperties);
@@ -532,7 +532,7 @@ namespace FlexCel.Render
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
-                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
+                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, Clipping);
 
             // A slant larger than half the width makes the text area's width negative.
             TUIRectangle result = new TUIRectangle(Coords.Left + adjustS, Coords.Top, Coords.Width - 2 * adjustS, Coords.Height);
@@ -556,7 +556,7 @@ namespace FlexCel.Render
 
             using (TUIBrush pixelSize = IsConvertible())
             using (TUIPen visibleBorder = Unmap2())
-                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, BufferWriter);
+                Canvas.DrawAndFillPolygon(visibleBorder, pixelSize, tp, Clipping);
 
             TUIRectangle result = new TUIRectangle(Coords.Left + adjustS, Coords.Top, Coords.Width - 2 * adjustS, Coords.Height);
             TBaseObjectRenderer.SelectCalendar(ref result, Coords, ShapeProperties);

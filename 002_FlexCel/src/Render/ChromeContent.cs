@@ -47,7 +47,7 @@ namespace FlexCel.Render
         /// Object to handle events from the renderer, like rendering axis and such.
         /// </summary>
         [Borrower]
-        protected ContextStrings TheObjectDef;
+        protected TBaseChartRenderer TheObjectDef;
 
         /// <summary>
         /// Options of the chart groups.
@@ -70,7 +70,7 @@ namespace FlexCel.Render
         protected readonly bool QueuesElement;
 
         #region Ctor
-        internal ChromeContent(ContextStrings owner, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle innerRect, TUIRectangle outputRect, TUIRectangle fullRect, InputModel inputModel, double resolution, TChartOptions[] chartOptions, bool timing, bool queuesElement)
+        internal ChromeContent(TBaseChartRenderer owner, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle innerRect, TUIRectangle outputRect, TUIRectangle fullRect, InputModel inputModel, double resolution, TChartOptions[] chartOptions, bool timing, bool queuesElement)
         {
             TheObjectDef = owner;
             QueryParam = canvas;

@@ -29,7 +29,7 @@ namespace FlexCel.Render
         private StepDefinition axisTransformer;
         internal const double Delete1 = 5d;
 
-        internal GeoNearOptions(ContextStrings context, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle chartRect, TUIRectangle plotRect, TUIRectangle innerRect, InputModel model, double zoom, TChartOptions[] chartOptions, ChartSeries[] series, object[][] values, StepDefinition transformer, bool firstOption, bool secondOption, bool formatFlag, TRichString[][] cellRanges, SpecificWriter legendWriter) : base(context, workbook, canvas, chart, chartRect, plotRect, innerRect, model, zoom, chartOptions, firstOption, secondOption)
+        internal GeoNearOptions(TBaseChartRenderer context, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle chartRect, TUIRectangle plotRect, TUIRectangle innerRect, InputModel model, double zoom, TChartOptions[] chartOptions, ChartSeries[] series, object[][] values, StepDefinition transformer, bool firstOption, bool secondOption, bool formatFlag, TRichString[][] cellRanges, SpecificWriter legendWriter) : base(context, workbook, canvas, chart, chartRect, plotRect, innerRect, model, zoom, chartOptions, firstOption, secondOption)
         {
             this.D2sLookupX = series;
             this.seriesValues = values;

@@ -5,7 +5,7 @@ namespace FlexCel.Render
 internal class WriteDelete
 {
 
-    private ContextStrings OverThreshold;
+    private TBaseChartRenderer OverThreshold;
     private StepDefinition Minifier;
 
     private ExcelChart IdNumber;
@@ -18,7 +18,7 @@ internal class WriteDelete
     private TUIRectangle MaxSize;
     WorkerRole SzExeFile;
 
-    public WriteDelete(ContextStrings oPainter, StepDefinition iRenderer,
+    public WriteDelete(TBaseChartRenderer oPainter, StepDefinition iRenderer,
         ExcelChart chart, TChartOptions[] cos, MapObserver[] OfsProps, MapObserver[] OldPropDesc, ChartSeries[] series,
         TUIRectangle maxRect, WorkerRole SeriesOpts)
     {

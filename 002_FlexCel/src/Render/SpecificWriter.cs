@@ -14,7 +14,7 @@ namespace FlexCel.Render
 	internal class SpecificWriter: ChromeContent
     {
 		#region Interface
-		internal SpecificWriter(ContextStrings context, ExcelFile xls, IFlxGraphics g, ExcelChart chart,
+		internal SpecificWriter(TBaseChartRenderer context, ExcelFile xls, IFlxGraphics g, ExcelChart chart,
             TUIRectangle clipBounds, TUIRectangle coordBounds, ChartSeries[] chartSeries,ChartBubbleSeries[] chartBubbleSeries,
             InputModel inputModel, double dpiAdjustFactor, TChartOptions[] chartOptions,
             bool clipPath, bool keepDataGaps, bool clipMarkers, WorkerRole renderer

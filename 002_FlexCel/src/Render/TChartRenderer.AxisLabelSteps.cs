@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Render
 {
-	internal partial class TChartRenderer : ContextStrings
+	internal partial class TChartRenderer : TBaseChartRenderer
 	{
 		/// <summary>
 		/// Returns true when the label at this index must be skipped. It always sets the step

@@ -9,7 +9,7 @@ using sd = System.Drawing;
 #nullable disable
 namespace FlexCel.Render
 {
-    internal partial class TChartRenderer: ContextStrings
+    internal partial class TChartRenderer: TBaseChartRenderer
     {
         static double ExecuteByWiql(TUIRectangle rect, MapObserver axis, MapObserver otherAxis,
             out bool labelsLow, out bool originalLabelsLow, out double labelPos)

@@ -1,5 +1,5 @@
 using System;
-namespace FlexCel.Render;internal partial class TChartRenderer:ContextStrings{void GetLastLine4(Core.ChartSeries[]series,
+namespace FlexCel.Render;internal partial class TChartRenderer:TBaseChartRenderer{void GetLastLine4(Core.ChartSeries[]series,
 Core.TChartOptions[]chartOptions,int axisNumber,MapObserver axis,
 Core.TCategoryAxis catAxis,bool unusedFlag){axis.Obsolete=true;axis.Graph1
 =catAxis.Font;axis.LabelWidget=catAxis.NumberFormat;int seriesIndex=AtomHexDigit(

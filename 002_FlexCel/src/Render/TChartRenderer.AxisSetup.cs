@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    internal partial class TChartRenderer : ContextStrings
+    internal partial class TChartRenderer : TBaseChartRenderer
     {
         private static int MediaMixin2(ChartSeries series, bool limitToCategories)
         {

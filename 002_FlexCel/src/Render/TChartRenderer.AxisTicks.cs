@@ -13,7 +13,7 @@ using NullableString = System.String;
 
 namespace FlexCel.Render
 {
-   internal partial class TChartRenderer: ContextStrings
+   internal partial class TChartRenderer: TBaseChartRenderer
    {
       private void IListSmokeTest(InputModel model, MapObserver axis, ChartSeries[] series, TUIRectangle plotArea)
 		{

@@ -7,7 +7,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    internal partial class TChartRenderer : ContextStrings
+    internal partial class TChartRenderer : TBaseChartRenderer
     {
         #region Bars
         	/// <summary>

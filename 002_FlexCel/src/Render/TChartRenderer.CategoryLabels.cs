@@ -5,7 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Render
 {
-    internal partial class TChartRenderer : ContextStrings
+    internal partial class TChartRenderer : TBaseChartRenderer
     {
         private void TryMoveTo(FlexCel.Core.TUIRectangle chartArea, bool firstSide, bool wrapText, MapObserver axis, MapObserver otherAxis, StepDefinition canvas, AssociationRow[,] cells, FlexCel.Core.InputModel model, FlexCel.Core.TUIRectangle plotArea, FlexCel.Core.TUISize charSize, FlexCel.Core.TUIFont font)
         {

@@ -7,7 +7,7 @@ using System.Drawing;
 
 namespace FlexCel.Render
 {
-    internal partial class TChartRenderer : ContextStrings
+    internal partial class TChartRenderer : TBaseChartRenderer
 	{
 		/// <summary>
 		/// Internal. Chart Contents

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.Render
 {
     #region Chart Renderer
-    internal partial class TChartRenderer : ContextStrings
+    internal partial class TChartRenderer : TBaseChartRenderer
     {
 #region DropLines
         private void AddDashes(StepDefinition canvas, TPointF[] high, TChartDropBars dropBars, MapObserver bidx, MapObserver bounds, double baseY)

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Render
 {
-	internal partial class TChartRenderer : ContextStrings
+	internal partial class TChartRenderer : TBaseChartRenderer
 	{
 		void AssignSeat(StepDefinition include, FlexCel.Core.TChartPlotArea helper_isApiUrl)
 		{

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class TChartRenderer: ContextStrings
+	internal partial class TChartRenderer: TBaseChartRenderer
 	{		
         private TUIRectangle EmitFieldSize(InputModel inputModel, TChartAxis[] yAxis, GeoNearOptions options, TUIRectangle min, TUIRectangle inCorner, ref object[][] section, TUIRectangle length, MapObserver[] value, MapObserver[] addressOf)
         {

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Render;
 
-internal partial class TChartRenderer :ContextStrings{
+internal partial class TChartRenderer :TBaseChartRenderer{
     
     private void TestEditAlpha2(FlexCel.Core.ChartSeries Series, StepDefinition F2b, FlexCel.Core.TChartOptions ChartOptions, MapObserver SourceHsv, MapObserver DestHsv, bool ShortDash,
         FlexCel.Core.TUIPen LinePen, FlexCel.Core.TPointF[] P, bool[] ErrorPoints, bool ChangeColorsOnEachSeriesLine, UnaryPixelOps OpType, bool NotFirstSeriesLine) 

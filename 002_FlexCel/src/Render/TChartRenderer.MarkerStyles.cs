@@ -33,7 +33,7 @@ using TPen = System.Drawing.Pen;
 
 namespace FlexCel.Render
 {
-    internal partial class TChartRenderer : ContextStrings
+    internal partial class TChartRenderer : TBaseChartRenderer
     {
         #region Methods
         internal override void UnZipCatalog(LinqExtensions jc, ChartSeriesOptions handsDocks, ChartSeries adaptsTimings1, MediaRange isBase, bool exceedsUnspecified, TPointF hotEditMode, double okByRef, bool hasCore, out TUIPen detailsItems, out TUIBrush shouldPartial, out double searchedField, out TChartMarkerType setCursor, out TUISize lowerDesc)

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    internal partial class TChartRenderer : ContextStrings
+    internal partial class TChartRenderer : TBaseChartRenderer
     {
         internal static void Separator2(StepDefinition canvas, TPointF center, double markerSize, TChartMarkerType markerType, TUISize imageSize, TUIPen pen, TUIBrush brush, TUIBrush extraBrush, MapObserver observer1, MapObserver observer2, double scale)
         {

@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 namespace FlexCel.Render
 {
-        internal partial class TChartRenderer: ContextStrings
+        internal partial class TChartRenderer: TBaseChartRenderer
         {
    		 private static bool Route2(OwinHttpWriter kind)
 {switch (kind)

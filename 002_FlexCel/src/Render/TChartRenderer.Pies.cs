@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace FlexCel.Render
 {
-	internal partial class TChartRenderer : ContextStrings
+	internal partial class TChartRenderer : TBaseChartRenderer
 	{
         #region NodeRec Parts
 

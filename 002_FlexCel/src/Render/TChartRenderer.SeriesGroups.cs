@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	internal partial class TChartRenderer: ContextStrings
+	internal partial class TChartRenderer: TBaseChartRenderer
 	{
 		private void AddDeleteRoute(StepDefinition g, InputModel imp, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle plotArea, 
 			ChartSeries[] series, ChartBubbleSeries[] bubbleSeries, int[] countSeriesForEachAxis, MapObserver[] rsOptions, MapObserver[] psOptions, int[] keySeries, 

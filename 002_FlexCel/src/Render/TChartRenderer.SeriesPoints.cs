@@ -16,7 +16,7 @@ using MonoMac.CoreGraphics;
 using FlexCel.Core;
 namespace FlexCel.Render
 {
-	internal partial class TChartRenderer: ContextStrings
+	internal partial class TChartRenderer: TBaseChartRenderer
 	{
 
 		#region Bars

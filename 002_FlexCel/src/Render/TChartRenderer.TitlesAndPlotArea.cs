@@ -3,7 +3,7 @@ using System;
 using System.Drawing;
 namespace FlexCel.Render
 {
-	internal partial class TChartRenderer: ContextStrings
+	internal partial class TChartRenderer: TBaseChartRenderer
 	{
 
         private void GetIdString(MapObserver axis, MapObserver otherAxis, TUIRectangle chartRect, TUIRectangle clipRect, TUIRectangle plotRect, MvxStopWatch margins, GeoNearOptions canvas, TFlxChartFont defaultFont)

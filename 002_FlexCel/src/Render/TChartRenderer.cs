@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    internal partial class TChartRenderer: ContextStrings   
+    internal partial class TChartRenderer: TBaseChartRenderer   
     {
         #region Privates
         private const double Win32IconFile = 2.5;

@@ -4,7 +4,7 @@ namespace FlexCel.Render
 	/// Chart-drawing base with no logic of its own. Subclasses supply how pens, brushes, markers
 	/// and colours are chosen, and all drawing state goes to TBaseObjectRenderer.
 	/// </summary>
-	internal abstract class ContextStrings : TBaseObjectRenderer
+	internal abstract class TBaseChartRenderer : TBaseObjectRenderer
 	{
 		internal abstract FlexCel.Core.TUIPen TestFalseFalse(FlexCel.Core.TChartOptions chartOptions,
 			FlexCel.Core.ChartSeriesOptions seriesOptions, FlexCel.Core.ChartSeriesOptions secondSeriesOptions, FlexCel.Core.ChartSeriesOptions thirdSeriesOptions,
@@ -49,7 +49,7 @@ namespace FlexCel.Render
 		/// flags map to the base flags by position, so reordering either list changes their
 		/// meaning.
 		/// </summary>
-		protected ContextStrings(FlexCel.Core.IFlxGraphics canvas, FlexCel.Core.ExcelFile workbook,
+		protected TBaseChartRenderer(FlexCel.Core.IFlxGraphics canvas, FlexCel.Core.ExcelFile workbook,
 			FlexCel.Core.TShapeProperties shapeProperties, CV_CFL_FPKG package,
 			FlexCel.Core.TUIRectangle coords, FlexCel.Core.TUIRectangle clipRect, double zoom,
 			FlexCel.Core.TClippingStyle clippingStyle, bool firstFlag, bool secondFlag, bool thirdFlag)

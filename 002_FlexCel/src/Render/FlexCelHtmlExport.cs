@@ -312,7 +312,7 @@ namespace FlexCel.Render
 			THtmlEngine engine = CreateEngine(mime);
 			TCssInformation cssInfo = css == null ? new TCssInformation((TextWriter)null, null) : new TCssInformation(css, cssUrl ?? string.Empty);
 			SectionSym section = new SectionSym(cssInfo, null, this, TUIColor.Empty);
-			BulgeEffect writer = new BulgeEffect(html, htmlFileName);
+			THtmlOutput writer = new THtmlOutput(html, htmlFileName);
 			bool exportImages = htmlFileName != null || mime != null || FEmbedImages;
 
 			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, writer, imagePath, exportImages);
@@ -372,7 +372,7 @@ namespace FlexCel.Render
 
 			TMimeWriter mime = StartMime(html, htmlFileName, extraInfo);
 			TCssInformation cssInfo = new TCssInformation((TextWriter)null, null);
-			BulgeEffect writer = new BulgeEffect(html, htmlFileName);
+			THtmlOutput writer = new THtmlOutput(html, htmlFileName);
 			bool exportImages = htmlFileName != null || mime != null || FEmbedImages;
 			List<UpdateHelper> sheets = new List<UpdateHelper>();
 			List<THtmlEngine> engines = new List<THtmlEngine>();
@@ -486,7 +486,7 @@ namespace FlexCel.Render
 			engine.NonSmoke = xls.ActiveSheet;
 			SectionSym section = new SectionSym(state.CssInfo, null, this, TUIColor.Empty);
 			bool exportImages = htmlFileName != null || FEmbedImages;
-			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, new BulgeEffect(null, htmlFileName), imagePath, exportImages);
+			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, new THtmlOutput(null, htmlFileName), imagePath, exportImages);
 
 			state.Add(engine, this, new UpdateHelper(xls, htmlFileName, xls.ActiveSheet, ranges, section, exportImages), imagePath, HasImages(xls));
 		}
@@ -494,7 +494,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Gathers the formats of the sheet into the CSS of the section and saves its images.
 		/// </summary>
-		private TXlsCellRange[] PrepareSheet(ExcelFile xls, THtmlEngine engine, SectionSym section, BulgeEffect writer, string imagePath, bool exportImages)
+		private TXlsCellRange[] PrepareSheet(ExcelFile xls, THtmlEngine engine, SectionSym section, THtmlOutput writer, string imagePath, bool exportImages)
 		{
 			TXlsCellRange[] ranges = GetPrintRanges(xls);
 			bool headings = FSheetView.UseViewGridLinesAndHeadings ? xls.ShowGridHeadings : xls.PrintHeadings;

@@ -444,12 +444,12 @@ namespace FlexCel.Render
 			}
 		}
 
-        private string WriteBson(BulgeEffect t, string s, FlexCel.Core.TEnterStyle enterStyle)
+        private string WriteBson(THtmlOutput t, string s, FlexCel.Core.TEnterStyle enterStyle)
         {
             return FlexCel.Core.THtmlEntities.EncodeAsHtml(s, b82f26fa09fd54808823af4956713508a, t.Encoding, enterStyle);
         }
 
-        private string WriteYaml(BulgeEffect t, string s)
+        private string WriteYaml(THtmlOutput t, string s)
         {
             // Backslashes are turned into URL separators before the base URL prefix is compared.
             // The prefix is removed case-insensitively, which leaves a relative path.
@@ -460,7 +460,7 @@ namespace FlexCel.Render
             return FlexCel.Core.THtmlEntities.EncodeAsHtml(path, b82f26fa09fd54808823af4956713508a, t.Encoding, FlexCel.Core.TEnterStyle.Ignore);
         }
 
-        private string WillFireOn(BulgeEffect t, FlexCel.Core.ExcelFile workbook, THtmlExtraInfo extraInfo)
+        private string WillFireOn(THtmlOutput t, FlexCel.Core.ExcelFile workbook, THtmlExtraInfo extraInfo)
         {
             string s;
             // The title comes from extraInfo if it has one, then from the active sheet name, and

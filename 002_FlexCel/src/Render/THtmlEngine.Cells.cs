@@ -64,7 +64,7 @@ namespace FlexCel.Render
         /// Writes one cell's HTML; every tag opened here is closed at the end in reverse order, so
         /// the opening and closing sequences must be kept mirrored.
         /// </summary>
-        private void GetColorBgra(FlexCel.Core.ExcelFile xls, BulgeEffect html, int row, int rowHeight, double drawScale, bool inlineCell, int col, SectionSym exportState, string imageFileName, bool embedImage, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TXlsCellRange cellRange, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, VariableSlot cellSlot, double contentWidth, double columnWidth, FlexCel.Core.TUISize textSize, double fontScale, double indent, bool suppressSpan, bool asImage, string extraAttributes, string linkClass, bool isEmpty)
+        private void GetColorBgra(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int rowHeight, double drawScale, bool inlineCell, int col, SectionSym exportState, string imageFileName, bool embedImage, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TXlsCellRange cellRange, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, VariableSlot cellSlot, double contentWidth, double columnWidth, FlexCel.Core.TUISize textSize, double fontScale, double indent, bool suppressSpan, bool asImage, string extraAttributes, string linkClass, bool isEmpty)
         {
             // One span is opened per non-empty id, and the loop at the end closes exactly one per
             // non-empty id, so both loops must use the same emptiness test.
@@ -199,7 +199,7 @@ namespace FlexCel.Render
         /// Writes the cell text inside optional font tags; closingTags stays empty unless one of
         /// the first two branches fills it.
         /// </summary>
-        private void KeyDown3(FlexCel.Core.ExcelFile xls, BulgeEffect html, SectionSym exportState, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, double fontScale)
+        private void KeyDown3(FlexCel.Core.ExcelFile xls, THtmlOutput html, SectionSym exportState, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, double fontScale)
         {
             string closingTags = string.Empty;
             if (this.b82f26fa09fd54808823af4956713508a == FlexCel.Core.THtmlVersion.Html_32)
@@ -303,7 +303,7 @@ namespace FlexCel.Render
             return xls.MakeUsingScope(row, col) == FlexCel.Core.THFlxAlignment.center_across_selection;
         }
         
-        private void ProcessDocker(FlexCel.Core.ExcelFile xls, BulgeEffect html, int row, int col, SectionSym exportState)
+        private void ProcessDocker(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int col, SectionSym exportState)
         {
             string anchors = this.CreateCustom(xls, row, col, exportState);
             if (!string.IsNullOrEmpty(anchors))

@@ -59,7 +59,7 @@ namespace FlexCel.Render
         /// image saved, embedded or queued for later output. Empty or whitespace-only text writes
         /// nothing, not even the image.
         /// </summary>
-        private void IListCopyTo(ExcelFile workbook, BulgeEffect sb, string savedFileName, string alignment,
+        private void IListCopyTo(ExcelFile workbook, THtmlOutput sb, string savedFileName, string alignment,
            string headerFooter, SectionSym fileToSave, bool isHeader, string name, bool saveImages, THeaderAndFooterKind type, THeaderAndFooterPos pos)
         {
             if ((headerFooter == null) || headerFooter.Trim().Length == 0) return;

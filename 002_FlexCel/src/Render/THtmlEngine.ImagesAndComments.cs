@@ -12,7 +12,7 @@ namespace FlexCel.Render
         #region Privates
             #region Images =============================
             #region TransformLock
-            private void TransformLock(ExcelFile xls, BulgeEffect stw, string path, int row1, int col1, int row2, int col2, double heightPts, double widthPts, TRichString text, SectionSym w, bool saveImage)
+            private void TransformLock(ExcelFile xls, THtmlOutput stw, string path, int row1, int col1, int row2, int col2, double heightPts, double widthPts, TRichString text, SectionSym w, bool saveImage)
             {
                 using (TUIImage img = xls.RenderCells(row1, col1, row2, col2, true, ShowHelpJson.Committing.IsHighlighting, ShowHelpJson.Committing.Event3, ShowHelpJson.Committing.AwaitCapable, ShowHelpJson.Committing.WasContentSet, HaveName))
                 {
@@ -106,7 +106,7 @@ namespace FlexCel.Render
             }
 
             #region AddUrl
-            private string AddUrl(string tooltip, BulgeEffect sb)
+            private string AddUrl(string tooltip, THtmlOutput sb)
             {
                 // A null or empty tooltip adds no title attribute.
                 if (!string.IsNullOrEmpty(tooltip)) return " title=\"" + WriteBson(sb, tooltip, TEnterStyle.Char10) + "\"";
@@ -115,7 +115,7 @@ namespace FlexCel.Render
             #endregion
 
             #region WriteImageIniTagHyperlink
-            private void FilteredFilter(BulgeEffect stw, string hyperLink, string hyperLinkTip)
+            private void FilteredFilter(THtmlOutput stw, string hyperLink, string hyperLinkTip)
             {
                 if (hyperLink != null && (OctalInteger & THidePrintObjects.Hyperlynks) == 0)
                     WriteNewEpoch(stw, Escape1("  <a href=\"{0}\"{1} {2}>", WriteYaml(stw, hyperLink), AddUrl(hyperLinkTip, stw), ImgHyperLinkDisplay));
@@ -123,7 +123,7 @@ namespace FlexCel.Render
             #endregion
 
             #region WriteImageEndTagHyperlink
-            private void FindMaster(BulgeEffect where, string hyperLink)
+            private void FindMaster(THtmlOutput where, string hyperLink)
             {
                 if (hyperLink != null && (OctalInteger & THidePrintObjects.Hyperlynks) == 0)
                     WriteNewEpoch(where, "  </a>");
@@ -134,7 +134,7 @@ namespace FlexCel.Render
             #region Annotations ===============
 
             #region Write RTF 
-            private string WriteDOSHeader(BulgeEffect stw, ExcelFile xls, int row, int col)
+            private string WriteDOSHeader(THtmlOutput stw, ExcelFile xls, int row, int col)
             {
                 // When comments are hidden, no tooltip is produced, even when the cell has a
                 // comment.
@@ -149,7 +149,7 @@ namespace FlexCel.Render
             #endregion
 
             #region Find
-            private void FindAllUsers(FlexCel.Core.ExcelFile xls, BulgeEffect stw, int row, int col, TreeSet[,][] ranges, SectionSym wToDisplay)
+            private void FindAllUsers(FlexCel.Core.ExcelFile xls, THtmlOutput stw, int row, int col, TreeSet[,][] ranges, SectionSym wToDisplay)
             {
                 // A null ranges array means there is nothing to write. A null entry for a cell is
                 // skipped, but its width is still added to x.
@@ -177,7 +177,7 @@ namespace FlexCel.Render
             }
             #endregion
 
-						private void ToEnumerable(ExcelFile xls, BulgeEffect stw, double top, double left, TreeSet range, SectionSym w)
+						private void ToEnumerable(ExcelFile xls, THtmlOutput stw, double top, double left, TreeSet range, SectionSym w)
 						{
 	            	FilteredFilter(stw, range.Filter1, range.HInstance);
 
@@ -198,14 +198,14 @@ namespace FlexCel.Render
 						}
 						
             #region AnalyzeSeq
-            private void AnalyzeSeq(BulgeEffect stw, double leftPadPt, double topPadPt, TreeSet lr)
+            private void AnalyzeSeq(THtmlOutput stw, double leftPadPt, double topPadPt, TreeSet lr)
             {
 								StatusOnColon1(stw, Escape1("  <img src='{0}' width='{1}' height='{2}' alt='{3}' border='0' {4}", lr.Alignment2, lr.Lookup62.Width, lr.Lookup62.Height, WriteBson(stw, lr.Generated, TEnterStyle.Char10), w1bcfb2b3f8f04f98a63e5d017094f482));
             }
             #endregion
 
             #region WriteImage
-            private void AllHeaders(FlexCel.Core.ExcelFile xls, BulgeEffect stw, double topPage, double leftPage, TreeSet lr, SectionSym w)
+            private void AllHeaders(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPage, double leftPage, TreeSet lr, SectionSym w)
             {
                 string outlook2007Decl = string.Empty;
                 // The VML shape is written only for real images. When YyVals is set, Alignment2 is
@@ -242,7 +242,7 @@ namespace FlexCel.Render
             #region Delim
 
             #region MoveCaretDown1
-            private void MoveCaretDown1(FlexCel.Core.ExcelFile xls, BulgeEffect stw, double topPagePts, double leftPagePts, TreeSet lr, SectionSym w)
+            private void MoveCaretDown1(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPagePts, double leftPagePts, TreeSet lr, SectionSym w)
             {
                 // For IE 5.5 and 6 only, PNGs are drawn a second time as a span with the
                 // AlphaImageLoader filter. This block is written before the img tag in AllHeaders.
@@ -303,7 +303,7 @@ namespace FlexCel.Render
 
             #region WriteShapeHTML
             
-            private void ReadFlyweight(FlexCel.Core.ExcelFile xls, BulgeEffect stw, string png, string title, double dxPad, double dyPad, double widthPts, double heightPts, double left, string a, int imageId, int z, SectionSym w)
+            private void ReadFlyweight(FlexCel.Core.ExcelFile xls, THtmlOutput stw, string png, string title, double dxPad, double dyPad, double widthPts, double heightPts, double left, string a, int imageId, int z, SectionSym w)
             {
                 // The VML shape is absolutely positioned relative to the text, and its id is the
                 // one the img tag later names in v:shapes. Only clients that understand VML read
@@ -313,11 +313,11 @@ namespace FlexCel.Render
                 StatusOnColon1(stw, Escape1("</v:shape><![endif]-->", Array.Empty<object>()));
             }
 
-            private void JobsPaused(BulgeEffect stw)
+            private void JobsPaused(THtmlOutput stw)
             {
             }
 
-            private void DeleteArea(BulgeEffect stw)
+            private void DeleteArea(THtmlOutput stw)
             {
             }
             #endregion
@@ -325,7 +325,7 @@ namespace FlexCel.Render
 
             #region Methods
             #region GetObjectData
-            private void GetObjectData(BulgeEffect stw, ExcelFile xls, int row, int col, SectionSym wToDisplay, int expand, TXlsCellRange ctr, out string hlink, out string images)
+            private void GetObjectData(THtmlOutput stw, ExcelFile xls, int row, int col, SectionSym wToDisplay, int expand, TXlsCellRange ctr, out string hlink, out string images)
             {
                 TFlxFormat fmt = wToDisplay.DispatchFn.IsUnicode(xls, row, col, false);
 
@@ -397,7 +397,7 @@ namespace FlexCel.Render
             #endregion
 
             #region CreateSet
-            private bool CreateSet(BulgeEffect stw, SectionSym w, int x, int expand)
+            private bool CreateSet(THtmlOutput stw, SectionSym w, int x, int expand)
             {
                 // Without RuleSets on the writer, there is never anything to apply.
                 if (stw.RuleSets == null) return false;

@@ -8,7 +8,7 @@ namespace FlexCel.Render
 {
 	internal partial class THtmlEngine
 	{
-		internal void AddToSetEach(ExcelFile xls, BulgeEffect html, THtmlExtraInfo extraInfo, TCssInformation cssInfo, bool hasImages, TSheetSelector sheetSelector)
+		internal void AddToSetEach(ExcelFile xls, THtmlOutput html, THtmlExtraInfo extraInfo, TCssInformation cssInfo, bool hasImages, TSheetSelector sheetSelector)
 		{	
 			switch (b82f26fa09fd54808823af4956713508a)
 			{
@@ -138,7 +138,7 @@ namespace FlexCel.Render
 			if (extraInfo != null) { VisitConstant(writer, extraInfo.BodyStart); }
 		}
 
-        internal void ResolveRVA(ExcelFile xls, [Keep] BulgeEffect html, TXlsCellRange[] printRanges, SectionSym section, FlexCelHtmlExportProgress progress, string imagePath, Boolean exportImages, THtmlExtraInfo extraInfo)
+        internal void ResolveRVA(ExcelFile xls, [Keep] THtmlOutput html, TXlsCellRange[] printRanges, SectionSym section, FlexCelHtmlExportProgress progress, string imagePath, Boolean exportImages, THtmlExtraInfo extraInfo)
         {
 			// A chart sheet has no cell ranges; its single image or stored markup at row 1, column
 			// 1 is written and the print ranges are ignored.
@@ -325,7 +325,7 @@ namespace FlexCel.Render
 			if (extraInfo != null) VisitConstant(writer, extraInfo.BodyEnd);
 			IsUsingLine(writer, "</body>");
 		}
-		private void GetEntry(ExcelFile xls, BulgeEffect html, TXlsCellRange range, SectionSym section)
+		private void GetEntry(ExcelFile xls, THtmlOutput html, TXlsCellRange range, SectionSym section)
 		{
 			TestUnique(xls, html, range, section);
 
@@ -402,7 +402,7 @@ namespace FlexCel.Render
 		}
 
 		
-		private void TestUnique(ExcelFile xls, BulgeEffect html, TXlsCellRange range, SectionSym section)
+		private void TestUnique(ExcelFile xls, THtmlOutput html, TXlsCellRange range, SectionSym section)
 		{
 			if (b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_32) return;
 
@@ -456,7 +456,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private string ForceSeek(BulgeEffect html, double width)
+		private string ForceSeek(THtmlOutput html, double width)
 		{
 			if (html.RuleSets == null) return "";
 			// Widths are written as whole numbers here because a plain width attribute takes no

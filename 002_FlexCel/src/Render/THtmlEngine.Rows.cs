@@ -8,7 +8,7 @@ namespace FlexCel.Render
 {
 	internal partial class THtmlEngine
 	{
-		private void ReadPosMap(ExcelFile xls, BulgeEffect OutputDir, TXlsCellRange range, SectionSym CurrentSect, FlexCelHtmlExportProgress FlHtmlProgress, string CellStyleName, bool Original)
+		private void ReadPosMap(ExcelFile xls, THtmlOutput OutputDir, TXlsCellRange range, SectionSym CurrentSect, FlexCelHtmlExportProgress FlHtmlProgress, string CellStyleName, bool Original)
 		{
 			using (HtmlConstants Colors = new HtmlConstants())
 			{
@@ -104,7 +104,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void BuildGraph(ExcelFile xls, BulgeEffect OutputDir, TXlsCellRange range, HtmlConstants Colors, int rowIndex, int rowHeight, double rowHeightF, bool RowHeightAutogrow, ref int lastCol, ref int col, int cidx,
+		private void BuildGraph(ExcelFile xls, THtmlOutput OutputDir, TXlsCellRange range, HtmlConstants Colors, int rowIndex, int rowHeight, double rowHeightF, bool RowHeightAutogrow, ref int lastCol, ref int col, int cidx,
 			SectionSym CurrentSect, string CellStyleName, bool Original, TFlxFormat DefaultFormat)
 		{
 			if (cidx < range.Left) { return; }

@@ -24,7 +24,7 @@ namespace FlexCel.Render
 
 		#region Styling
 
-        private string GetMessageById(BulgeEffect outStream, ExcelFile xls, SectionSym sheetData, int col, int colCount)
+        private string GetMessageById(THtmlOutput outStream, ExcelFile xls, SectionSym sheetData, int col, int colCount)
         {
             // No width attribute is written when CreateSet says this cell does not need one.
             if (!CreateSet(outStream, sheetData, col, colCount)) return "";
@@ -51,7 +51,7 @@ namespace FlexCel.Render
 
 		#region Html Encode
 
-        private void PrimType(BulgeEffect outStream, string cellStart, string[] bookmarks, ref int spaces, string content)
+        private void PrimType(THtmlOutput outStream, string cellStart, string[] bookmarks, ref int spaces, string content)
         {
 
             GetRawResponse(outStream, cellStart, spaces, bookmarks, content);
@@ -61,7 +61,7 @@ namespace FlexCel.Render
             spaces = 1;
         }
 
-        private void GetRawResponse(BulgeEffect outStream, string cellStart, int colSpan, string[] bookmarks, string content)
+        private void GetRawResponse(THtmlOutput outStream, string cellStart, int colSpan, string[] bookmarks, string content)
         {
             // A null start means there is no pending cell, so nothing is written.
             if (cellStart == null)
@@ -104,7 +104,7 @@ namespace FlexCel.Render
 
         #region  Methods
 
-        private void AddBookmark(ExcelFile xls, BulgeEffect _outStream, int col, int curcol, int nextCol, SectionSym ErrorSink, TXlsCellRange MergedCell)
+        private void AddBookmark(ExcelFile xls, THtmlOutput _outStream, int col, int curcol, int nextCol, SectionSym ErrorSink, TXlsCellRange MergedCell)
 		{
 			// At least one column must lie strictly between curcol and nextCol, or there is
 			// nothing to write.
@@ -305,7 +305,7 @@ namespace FlexCel.Render
             return null;
         }
 
-        private void AddFile(ExcelFile xls, string suffix, BulgeEffect outStream, string imagePath, int objectIndex, THtmlFileFormat fileFormat, THtmlImageFormat imageFormat, int sheetIndex, bool isSvg, out string imageFile, out string imageLink)
+        private void AddFile(ExcelFile xls, string suffix, THtmlOutput outStream, string imagePath, int objectIndex, THtmlFileFormat fileFormat, THtmlImageFormat imageFormat, int sheetIndex, bool isSvg, out string imageFile, out string imageLink)
         {
             string fileName = string.Empty;
             if (ShowHelpJson.Committing.LogimelnoTrale == TImageNaming.Guid)
@@ -326,7 +326,7 @@ namespace FlexCel.Render
             WriteBlock(outStream, imagePath, fileName, out imageFile, out imageLink);
         }
 
-        private static void WriteBlock(BulgeEffect outStream, string imageDir, string fileName, out string imageFile, out string imageLink)
+        private static void WriteBlock(THtmlOutput outStream, string imageDir, string fileName, out string imageFile, out string imageLink)
         {
             imageFile = null;
             imageLink = null;
@@ -388,7 +388,7 @@ namespace FlexCel.Render
 
         }
 
-        public void LoadCompleted(ExcelFile xls, SectionSym sheetData, BulgeEffect outStream, string imagePath, bool saveImages)
+        public void LoadCompleted(ExcelFile xls, SectionSym sheetData, THtmlOutput outStream, string imagePath, bool saveImages)
 		{
 			FindHomeChain(xls);
 			if ((OctalInteger & THidePrintObjects.Images) != 0 || !CreateColumns(xls))
@@ -455,7 +455,7 @@ namespace FlexCel.Render
 		}
 
         //ParseImages
-        private void QueryOnEmit(ExcelFile xls, SectionSym sheetData, BulgeEffect outStream, string imagePath, bool saveImages)
+        private void QueryOnEmit(ExcelFile xls, SectionSym sheetData, THtmlOutput outStream, string imagePath, bool saveImages)
         {
             int partChecksum;
 
@@ -494,7 +494,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void MakeSafe(ExcelFile xls, SectionSym sheetData, BulgeEffect outStream, string imagePath, bool saveImages, int objectIndex, TShapeProperties shapeProps)
+        private void MakeSafe(ExcelFile xls, SectionSym sheetData, THtmlOutput outStream, string imagePath, bool saveImages, int objectIndex, TShapeProperties shapeProps)
         {
             TUIRectangle Items;
             TPointF origin;

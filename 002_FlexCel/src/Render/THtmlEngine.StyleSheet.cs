@@ -396,21 +396,21 @@ namespace FlexCel.Render
 			}
 		}
 
-		private void TestAscending1(ExcelFile xls, BulgeEffect output, 
+		private void TestAscending1(ExcelFile xls, THtmlOutput output, 
 		 string  imagePath, SectionSym section, bool option, double width)
 		{
 			EnableMenuItem(xls, output, imagePath, xls.PageHeader, section, 
 				true, option, width);
 		}
 
-		private void YieldChars(ExcelFile xls, BulgeEffect output, string imagePath, 
+		private void YieldChars(ExcelFile xls, THtmlOutput output, string imagePath, 
 		 SectionSym section, bool option, double width)
 		{
 			EnableMenuItem(xls, output, imagePath, xls.PageFooter, section, 
 				false, option, width);
 		}
 
-		private void EnableMenuItem(ExcelFile xls, BulgeEffect output, string imagePath, 
+		private void EnableMenuItem(ExcelFile xls, THtmlOutput output, string imagePath, 
 		 string headerFooterText, SectionSym section, bool isHeader, bool option, double width)
 		{
 			#region Html 3.2

@@ -191,7 +191,7 @@ namespace FlexCel.Render
 			get { return THtmlEntities.GetPinvokeMap(FixedMask); }
 		}
 
-		public void WriteNewEpoch(BulgeEffect h, string s)
+		public void WriteNewEpoch(THtmlOutput h, string s)
 		{
 			if (TagList == null)
 			{
@@ -211,7 +211,7 @@ namespace FlexCel.Render
 			TagList.WriteQuotedPrintable(sw, lineOut);
 		}
 
-		public void StatusOnColon1(BulgeEffect h, string line)
+		public void StatusOnColon1(THtmlOutput h, string line)
 		{
 			WriteNewEpoch(h, line + "\r\n");
 		}
@@ -227,12 +227,12 @@ namespace FlexCel.Render
 			Rectification = value;
 		}
 
-		private void MakeParameters(BulgeEffect writer)
+		private void MakeParameters(THtmlOutput writer)
 		{
 			if (Rectification == null) StatusOnColon1(writer, "</table>");
 		}
 
-		private void ScrollUp(ExcelFile workbook, BulgeEffect writer, TXlsCellRange range, SectionSym captures, string trHtml)
+		private void ScrollUp(ExcelFile workbook, THtmlOutput writer, TXlsCellRange range, SectionSym captures, string trHtml)
 		{ 
 			if (Rectification != null)
 			{
@@ -245,13 +245,13 @@ namespace FlexCel.Render
 			NotEmpty = false;            
 		}
 
-		private void GetOutput(BulgeEffect writer)
+		private void GetOutput(THtmlOutput writer)
 		{
 			if (!NotEmpty) WriteNewEpoch(writer, "<td></td>");
 			StatusOnColon1(writer, "</tr>");
 		}
 
-		private void TestKeepTemp(BulgeEffect writer, string html)
+		private void TestKeepTemp(THtmlOutput writer, string html)
 		{
 			NotEmpty = true;
 			WriteNewEpoch(writer, html);

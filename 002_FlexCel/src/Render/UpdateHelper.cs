@@ -29,11 +29,11 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Each call builds a new BulgeEffect on the given writer, always passing TotalSend.
+		/// Each call builds a new THtmlOutput on the given writer, always passing TotalSend.
 		/// </summary>
-		internal FlexCel.Render.BulgeEffect RecordLogging(TextWriter writer)
+		internal FlexCel.Render.THtmlOutput RecordLogging(TextWriter writer)
 		{
-			return new BulgeEffect(writer, this.TotalSend);
+			return new THtmlOutput(writer, this.TotalSend);
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// The writer an HTML export writes one page to, with the name of the file it goes to (images are named and placed after it).
 	/// </summary>
-	internal class BulgeEffect
+	internal class THtmlOutput
 	{
 		/// <summary>
 		/// Where the HTML is written.
@@ -23,7 +23,7 @@ namespace FlexCel.Render
 		/// </summary>
 		internal THtmlFragmentPositions RuleSets;
 
-		internal BulgeEffect(TextWriter aWriter, string aOriginalFile)
+		internal THtmlOutput(TextWriter aWriter, string aOriginalFile)
 		{
 			LimitSizeInt = aWriter;
 			OriginalFile = aOriginalFile;

@@ -52,7 +52,7 @@ namespace FlexCel.Render
 
 			if (extraInfo != null)
 			{
-				VisitConstant(html.LimitSizeInt, extraInfo.HeadStart);
+				VisitConstant(html.Writer, extraInfo.HeadStart);
 			}
 
 			// XHTML 1.0 is labelled application/xhtml+xml; every other version is labelled
@@ -74,7 +74,7 @@ namespace FlexCel.Render
 
 			if (extraInfo != null)
 			{
-				VisitConstant(html.LimitSizeInt, extraInfo.Meta);
+				VisitConstant(html.Writer, extraInfo.Meta);
 			}
 
 			var oReport = FlexCel.Core.AssemblyHelper.GetFlexCelAssembly().GetName().Version;
@@ -87,12 +87,12 @@ namespace FlexCel.Render
 			StatusOnColon1(html, WillFireOn(html, xls, extraInfo));
 			StatusOnColon1(html, "</title>");
 
-            IsObject(html.LimitSizeInt, cssInfo, sheetSelector, true);
-			if (Undefined.IE6TransparentPngSupport) SizeAllocate(html.LimitSizeInt, hasImages);
+            IsObject(html.Writer, cssInfo, sheetSelector, true);
+			if (Undefined.IE6TransparentPngSupport) SizeAllocate(html.Writer, hasImages);
 
 			if (extraInfo != null)
 			{
-				VisitConstant(html.LimitSizeInt, extraInfo.HeadEnd);
+				VisitConstant(html.Writer, extraInfo.HeadEnd);
 			}
 
 			StatusOnColon1(html, "</head>");
@@ -176,7 +176,7 @@ namespace FlexCel.Render
 				if (first) first = false;
 				else 
 					if (extraInfo != null) 
-						VisitConstant(html.LimitSizeInt, extraInfo.PrintAreaSeparator);
+						VisitConstant(html.Writer, extraInfo.PrintAreaSeparator);
 
 				double iw = DeleteMessage(xls, r);
 
@@ -208,11 +208,11 @@ namespace FlexCel.Render
 					Indented += "\r\n<!--StartFragment-->";
 					// Flush before reading BaseStream.Position, otherwise buffered characters are
 					// not yet counted in the position.
-					html.LimitSizeInt.Flush();
+					html.Writer.Flush();
 					// The fragment start offset is the stream position after a flush plus the
 					// length of the text still held in Indented, because that text is written
 					// after this point; checked makes an overflow throw instead of wrapping.
-					html.RuleSets.DomainLength = checked(((StreamWriter)html.LimitSizeInt).BaseStream.Position + Indented.Length);
+					html.RuleSets.DomainLength = checked(((StreamWriter)html.Writer).BaseStream.Position + Indented.Length);
 				}
 
 				ExportedRange = r;
@@ -223,8 +223,8 @@ namespace FlexCel.Render
 				{
 					// Flushing again here makes the end offset include every row written by
 					// ReadPosMap.
-					html.LimitSizeInt.Flush();
-					html.RuleSets.LogsCmd = ((StreamWriter)html.LimitSizeInt).BaseStream.Position;
+					html.Writer.Flush();
+					html.RuleSets.LogsCmd = ((StreamWriter)html.Writer).BaseStream.Position;
 					StatusOnColon1(html, "<!--EndFragment-->");
 				}
 

@@ -425,7 +425,7 @@ namespace FlexCel.Render
 
 			// Margins are in inches, so the height is multiplied by 72 to get points; a 0.75 inch
 			// margin gives 54pt.
-			IsUsingLine(output.LimitSizeInt, Escape1("<div style = 'width:{0:0.##}pt", width) + ";position:relative;" + Escape1("height:{0:0.##}pt;", marginHeight * 72.0) + "'>");
+			IsUsingLine(output.Writer, Escape1("<div style = 'width:{0:0.##}pt", width) + ";position:relative;" + Escape1("height:{0:0.##}pt;", marginHeight * 72.0) + "'>");
 
 			string leftSection = string.Empty;
 			string centerSection = string.Empty;
@@ -442,7 +442,7 @@ namespace FlexCel.Render
 			IListCopyTo(xls, output, imagePath, "right", rightSection, section, isHeader, "r", 
 				option, THeaderAndFooterKind.Default, (THeaderAndFooterPos)(posOffset + 2));
 
-			IsUsingLine(output.LimitSizeInt, "</div>");
+			IsUsingLine(output.Writer, "</div>");
 		}
 	}
 }

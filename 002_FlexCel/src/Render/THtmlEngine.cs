@@ -195,10 +195,10 @@ namespace FlexCel.Render
 		{
 			if (TagList == null)
 			{
-				h.LimitSizeInt.Write(s);
+				h.Writer.Write(s);
 				return;
 			}
-			TagList.WriteQuotedPrintable(h.LimitSizeInt, s);
+			TagList.WriteQuotedPrintable(h.Writer, s);
 		}
 
 		public void ToThisAssembly(TextWriter sw, string lineOut)

@@ -11,7 +11,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Where the HTML is written.
 		/// </summary>
-		internal readonly TextWriter LimitSizeInt;
+		internal readonly TextWriter Writer;
 
 		/// <summary>
 		/// File the HTML goes to, or null when it goes to a stream only.
@@ -25,13 +25,13 @@ namespace FlexCel.Render
 
 		internal THtmlOutput(TextWriter aWriter, string aOriginalFile)
 		{
-			LimitSizeInt = aWriter;
+			Writer = aWriter;
 			OriginalFile = aOriginalFile;
 		}
 
 		/// <summary>
 		/// Encoding of the writer, which the page declares and which decides the characters that need entities.
 		/// </summary>
-		internal Encoding Encoding { get { return LimitSizeInt.Encoding; } }
+		internal Encoding Encoding { get { return Writer.Encoding; } }
 	}
 }

@@ -399,8 +399,8 @@ namespace FlexCel.Render
             #region CreateSet
             private bool CreateSet(THtmlOutput stw, SectionSym w, int x, int expand)
             {
-                // Without RuleSets on the writer, there is never anything to apply.
-                if (stw.RuleSets == null) return false;
+                // Without FragmentPositions on the writer, there is never anything to apply.
+                if (stw.FragmentPositions == null) return false;
 
                 // When ConditionalAnd already reports column x with expand, false is returned.
                 if (w.ConditionalAnd.ReadNode(x, expand)) return false;

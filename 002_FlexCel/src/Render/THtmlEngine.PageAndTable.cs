@@ -203,7 +203,7 @@ namespace FlexCel.Render
 					RetrieveData(Escape1("<table class='{0}' {1}{2}style='width:{3:0.##}pt'{4}{5}>", className, borderAttr, CanProcess(), iw, summary, dir));
 				}
 
-				if (html.RuleSets != null)
+				if (html.FragmentPositions != null)
 				{
 					Indented += "\r\n<!--StartFragment-->";
 					// Flush before reading BaseStream.Position, otherwise buffered characters are
@@ -212,19 +212,19 @@ namespace FlexCel.Render
 					// The fragment start offset is the stream position after a flush plus the
 					// length of the text still held in Indented, because that text is written
 					// after this point; checked makes an overflow throw instead of wrapping.
-					html.RuleSets.DomainLength = checked(((StreamWriter)html.Writer).BaseStream.Position + Indented.Length);
+					html.FragmentPositions.DomainLength = checked(((StreamWriter)html.Writer).BaseStream.Position + Indented.Length);
 				}
 
 				ExportedRange = r;
 				ReadPosMap(xls, html, r, section, progress, imagePath, exportImages);
 				ExportedRange = null;
 
-				if (html.RuleSets != null)
+				if (html.FragmentPositions != null)
 				{
 					// Flushing again here makes the end offset include every row written by
 					// ReadPosMap.
 					html.Writer.Flush();
-					html.RuleSets.LogsCmd = ((StreamWriter)html.Writer).BaseStream.Position;
+					html.FragmentPositions.LogsCmd = ((StreamWriter)html.Writer).BaseStream.Position;
 					StatusOnColon1(html, "<!--EndFragment-->");
 				}
 
@@ -333,7 +333,7 @@ namespace FlexCel.Render
 
 			// The hidden sizing row is written only when the range spans more than one column and
 			// no fragment offsets are being recorded.
-			if (range.Right > range.Left && html.RuleSets == null)
+			if (range.Right > range.Left && html.FragmentPositions == null)
 			{
 				if (html32)
 				{
@@ -458,7 +458,7 @@ namespace FlexCel.Render
 
 		private string ForceSeek(THtmlOutput html, double width)
 		{
-			if (html.RuleSets == null) return "";
+			if (html.FragmentPositions == null) return "";
 			// Widths are written as whole numbers here because a plain width attribute takes no
 			// fractional unit.
 			return " width='" + VariadicArgs3a(width).ToString("0", CultureInfo.InvariantCulture) + "'";

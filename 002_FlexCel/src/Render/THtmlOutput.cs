@@ -21,7 +21,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// When not null, the export records here where the HTML fragment of the cells starts and ends, as the HTML clipboard format needs. The writer must then be a <see cref="StreamWriter"/>.
 		/// </summary>
-		internal THtmlFragmentPositions RuleSets;
+		internal THtmlFragmentPositions FragmentPositions;
 
 		internal THtmlOutput(TextWriter aWriter, string aOriginalFile)
 		{

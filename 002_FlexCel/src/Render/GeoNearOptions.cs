@@ -1056,9 +1056,9 @@ namespace FlexCel.Render
 
         private void DrawFrame(TUIRectangle rect, TDataLabel label, double angle)
         {
-            using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, this.SignRequest, rect, label.Frame, TUIColor.Empty, OwinHttpWriter.BlobMD5))
+            using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, this.SignRequest, rect, label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
             {
-                using (TUIPen pen = TheObjectDef.TestUndefined(label.Frame, TUIColor.Empty, OwinHttpWriter.BlobMD5))
+                using (TUIPen pen = TheObjectDef.TestUndefined(label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
                 {
                     QueryParam.DrawAndFillRectangle(pen, brush, rect.X, rect.Y, rect.Width, rect.Height);
                 }
@@ -1151,7 +1151,7 @@ namespace FlexCel.Render
             {
                 return;
             }
-            using (TUIPen pen = TheObjectDef.UnwrapPackage(point.SlowOperations, OwinHttpWriter.Handler1Mock, true))
+            using (TUIPen pen = TheObjectDef.UnwrapPackage(point.SlowOperations, TChartStyleElement.Handler1Mock, true))
             {
                 TPointF[] pts = new TPointF[useBend ? 3 : 2];
                 pts[0] = point.Analytics;

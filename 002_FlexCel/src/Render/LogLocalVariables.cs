@@ -241,7 +241,7 @@ internal class WriteDelete
     {
         // Line options set on the trendline itself take precedence over the series colours.
         if (trendline.LineOptions != null)
-            return OverThreshold.UnwrapPackage(trendline.LineOptions, OwinHttpWriter.ImportSym, true);
+            return OverThreshold.UnwrapPackage(trendline.LineOptions, TChartStyleElement.ImportSym, true);
 
         // Point index -1 requests the series-wide options rather than those of one point.
         LinqExtensions colorInfo = SzExeFile.ReplyConflict(chartOptions, -1, series);

@@ -24,13 +24,13 @@ namespace FlexCel.Render
 		private double Zoom;
 		private THidePrintObjects HidePrintObjects;
 		private bool MeasureCharacters;
-		private OwinHttpWriter CellMapper;
+		private TChartStyleElement CellMapper;
 
 		#endregion Private Fields 
 
 		#region Constructors
 
-		internal MapperRegistry(ExcelFile workbook, EmittedLinkTo destProcessor, OtherSource envHelper, double zoom, THidePrintObjects hidePrintObjects, bool measureCharacters, OwinHttpWriter cellMapper)
+		internal MapperRegistry(ExcelFile workbook, EmittedLinkTo destProcessor, OtherSource envHelper, double zoom, THidePrintObjects hidePrintObjects, bool measureCharacters, TChartStyleElement cellMapper)
 		{
 			Workbook = workbook;
 			DestProcessor = destProcessor;

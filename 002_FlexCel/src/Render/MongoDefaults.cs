@@ -14,30 +14,30 @@ namespace FlexCel.Render
 		/// The style-table entry of each chart element. Elements that share a table entry (the plain
 		/// lines, the parts with no built-in look) map to entries that hold the same values.
 		/// </summary>
-		private static CustomPolicy TableEntry(OwinHttpWriter kind)
+		private static CustomPolicy TableEntry(TChartStyleElement kind)
 		{
 			switch (kind)
 			{
-				case OwinHttpWriter.NameSymbolPat: return CustomPolicy.Install;
-				case OwinHttpWriter.LogicalChild: return CustomPolicy.IsDeleted;
-				case OwinHttpWriter.LeftMargin: return CustomPolicy.SystemAssembly;
-				case OwinHttpWriter.Handler1Mock: return CustomPolicy.Destructor;
-				case OwinHttpWriter.CalgMD5: return CustomPolicy.IsVirtual;
-				case OwinHttpWriter.Wrapped: return CustomPolicy.Synchronize;
-				case OwinHttpWriter.ImportSym: return CustomPolicy.Oauth2Version;
-				case OwinHttpWriter.LinkTo:
-				case OwinHttpWriter.Handler: return CustomPolicy.IsStruct;
-				case OwinHttpWriter.AESCryptoServiceProvider: return CustomPolicy.ScrollViewer;
-				case OwinHttpWriter.AESCryptoServiceProvider2: return CustomPolicy.NegPattern;
-				case OwinHttpWriter.PERCENT: return CustomPolicy.SkillMode;
-				case OwinHttpWriter.IntOff: return CustomPolicy.StrictMode;
-				case OwinHttpWriter.ValueField: return CustomPolicy.SummaryTypes;
-				case OwinHttpWriter.FdStatic: return CustomPolicy.GoChain;
-				case OwinHttpWriter.CenterThumb: return CustomPolicy.OutputType;
-				case OwinHttpWriter.SendStream: return CustomPolicy.LastLogFile;
-				case OwinHttpWriter.MetaPath: return CustomPolicy.ResolveLinkTo;
-				case OwinHttpWriter.AuthBasic401: return CustomPolicy.Parmcount;
-				case OwinHttpWriter.BlobMD5: return CustomPolicy.DefaultTarget;
+				case TChartStyleElement.NameSymbolPat: return CustomPolicy.Install;
+				case TChartStyleElement.LogicalChild: return CustomPolicy.IsDeleted;
+				case TChartStyleElement.LeftMargin: return CustomPolicy.SystemAssembly;
+				case TChartStyleElement.Handler1Mock: return CustomPolicy.Destructor;
+				case TChartStyleElement.CalgMD5: return CustomPolicy.IsVirtual;
+				case TChartStyleElement.Wrapped: return CustomPolicy.Synchronize;
+				case TChartStyleElement.ImportSym: return CustomPolicy.Oauth2Version;
+				case TChartStyleElement.LinkTo:
+				case TChartStyleElement.Handler: return CustomPolicy.IsStruct;
+				case TChartStyleElement.AESCryptoServiceProvider: return CustomPolicy.ScrollViewer;
+				case TChartStyleElement.AESCryptoServiceProvider2: return CustomPolicy.NegPattern;
+				case TChartStyleElement.PERCENT: return CustomPolicy.SkillMode;
+				case TChartStyleElement.IntOff: return CustomPolicy.StrictMode;
+				case TChartStyleElement.ValueField: return CustomPolicy.SummaryTypes;
+				case TChartStyleElement.FdStatic: return CustomPolicy.GoChain;
+				case TChartStyleElement.CenterThumb: return CustomPolicy.OutputType;
+				case TChartStyleElement.SendStream: return CustomPolicy.LastLogFile;
+				case TChartStyleElement.MetaPath: return CustomPolicy.ResolveLinkTo;
+				case TChartStyleElement.AuthBasic401: return CustomPolicy.Parmcount;
+				case TChartStyleElement.BlobMD5: return CustomPolicy.DefaultTarget;
 				default: return CustomPolicy.DefaultTarget;
 			}
 		}
@@ -45,7 +45,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// The default line of a chart element under the chart style.
 		/// </summary>
-		internal static Reflection LogHandler(OwinHttpWriter kind, ChartStyle style)
+		internal static Reflection LogHandler(TChartStyleElement kind, ChartStyle style)
 		{
 			return SparkleShare.WriteFlags(TableEntry(kind), style);
 		}
@@ -53,7 +53,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// The default fill of a chart element under the chart style.
 		/// </summary>
-		internal static Reflection EqualsTest(OwinHttpWriter kind, ChartStyle style)
+		internal static Reflection EqualsTest(TChartStyleElement kind, ChartStyle style)
 		{
 			return SparkleShare.TestDistinctId(TableEntry(kind), style);
 		}

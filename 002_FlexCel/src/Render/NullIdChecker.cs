@@ -33,9 +33,9 @@ namespace FlexCel.Render
         /// Each call makes a new writer around the given TextWriter. Disposing the TextWriter is
         /// left to the caller.
         /// </summary>
-        internal OwinHttpWriter GetSubSystem(TextWriter IncludeNdc)
+        internal TChartStyleElement GetSubSystem(TextWriter IncludeNdc)
         {
-            return new OwinHttpWriter(IncludeNdc, AllLayouts);
+            return new TChartStyleElement(IncludeNdc, AllLayouts);
         }
 
     }

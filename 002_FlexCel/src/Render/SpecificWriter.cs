@@ -486,9 +486,9 @@ namespace FlexCel.Render
 
         internal void GetBase()
         {
-            using (TUIPen pen = TheObjectDef.TestUndefined(fLegendOptions.Frame, Colors.Black, OwinHttpWriter.SendStream))
+            using (TUIPen pen = TheObjectDef.TestUndefined(fLegendOptions.Frame, Colors.Black, TChartStyleElement.SendStream))
             {
-                using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, SignRequest, fLegendBounds, fLegendOptions.Frame, Colors.White, OwinHttpWriter.SendStream))
+                using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, SignRequest, fLegendBounds, fLegendOptions.Frame, Colors.White, TChartStyleElement.SendStream))
                 {
                     QueryParam.DrawAndFillRectangle(pen, brush, fLegendBounds.X, fLegendBounds.Y, fLegendBounds.Width, fLegendBounds.Height);
                 }

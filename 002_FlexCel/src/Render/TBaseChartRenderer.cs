@@ -11,7 +11,7 @@ namespace FlexCel.Render
 			int seriesIndex, bool flag, int pointIndex);
 
 		internal abstract FlexCel.Core.TUIPen TestUndefined(FlexCel.Core.TChartFrameOptions frameOptions,
-			FlexCel.Core.TUIColor defaultColor, OwinHttpWriter writer);
+			FlexCel.Core.TUIColor defaultColor, TChartStyleElement writer);
 
 		/// <summary>
 		/// The pen, brush, size, marker type and marker size come back together as out values, so
@@ -30,7 +30,7 @@ namespace FlexCel.Render
 			out FlexCel.Core.TUIPen pen, out FlexCel.Core.TUIBrush brush, out FlexCel.Core.TUIBrush secondBrush,
 			double firstValue, double secondValue, bool flag);
 
-		internal abstract FlexCel.Core.TUIPen UnwrapPackage(FlexCel.Core.ChartLineOptions lineOptions, OwinHttpWriter writer,
+		internal abstract FlexCel.Core.TUIPen UnwrapPackage(FlexCel.Core.ChartLineOptions lineOptions, TChartStyleElement writer,
 			bool flag);
 
 		/// <summary>
@@ -42,7 +42,7 @@ namespace FlexCel.Render
 
 		internal abstract FlexCel.Core.TUIBrush TestBit(FlexCel.Core.IFlxGraphics canvas,
 			FlexCel.Core.ExcelFile workbook, FlexCel.Core.TUIRectangle coords,
-			FlexCel.Core.TChartFrameOptions frameOptions, FlexCel.Core.TUIColor defaultColor, OwinHttpWriter writer);
+			FlexCel.Core.TChartFrameOptions frameOptions, FlexCel.Core.TUIColor defaultColor, TChartStyleElement writer);
 
 		/// <summary>
 		/// Every argument goes to the base constructor unchanged and in the same order. The three

@@ -10,7 +10,7 @@ namespace FlexCel.Render
         private void AddDashes(StepDefinition canvas, TPointF[] high, TChartDropBars dropBars, MapObserver bidx, MapObserver bounds, double baseY)
         {
             if (dropBars.DropLines == null) return;
-            using (TUIPen pen = UnwrapPackage(dropBars.DropLines, OwinHttpWriter.NameSymbolPat, false))
+            using (TUIPen pen = UnwrapPackage(dropBars.DropLines, TChartStyleElement.NameSymbolPat, false))
             {
                 for (int i = 0; i < high.Length; i++)
                 {
@@ -23,7 +23,7 @@ namespace FlexCel.Render
         private void ListAll(StepDefinition canvas, TPointF first, TPointF last, ChartLineOptions lines, MapObserver bidx, MapObserver bounds)
         {
             if (lines == null) return;
-            using (TUIPen pen = UnwrapPackage(lines, OwinHttpWriter.CalgMD5, false))
+            using (TUIPen pen = UnwrapPackage(lines, TChartStyleElement.CalgMD5, false))
                 canvas.Test2x1x0(bidx, bounds, pen, first.X, first.Y, last.X, last.Y);
         }
 #region HighLowLines
@@ -112,7 +112,7 @@ namespace FlexCel.Render
             if (state.CommandClear.Length != state.GetCache.Length) return;
             if (state.CommandClear.Length != state.ValueSize.Length) return;
 
-            using (TUIPen pen = UnwrapPackage(state.MethodDecl.HiLoLines, OwinHttpWriter.LeftMargin, false))
+            using (TUIPen pen = UnwrapPackage(state.MethodDecl.HiLoLines, TChartStyleElement.LeftMargin, false))
             {
                 for (int i = 0; i < state.GetCache.Length; i++)
                 {
@@ -150,7 +150,7 @@ namespace FlexCel.Render
                         // Min/Max put the top edge above the bottom whichever value is larger, so
                         // the rectangle always has a non-negative height.
                         TUIRectangle rect = TUIRectangle.FromLTRB(upDownBars.XmlFileName[i].X - gapSize, Math.Min(upDownBars.XmlFileName[i].Y, upDownBars.FamANDAssem[i].Y), upDownBars.FamANDAssem[i].X + gapSize, Math.Max(upDownBars.XmlFileName[i].Y, upDownBars.FamANDAssem[i].Y));
-                        var packet = up ? OwinHttpWriter.AESCryptoServiceProvider : OwinHttpWriter.AESCryptoServiceProvider2;
+                        var packet = up ? TChartStyleElement.AESCryptoServiceProvider : TChartStyleElement.AESCryptoServiceProvider2;
                         using (TUIPen pen = UnwrapPackage(bar.Frame.LineOptions, packet, false))
                         using (TUIBrush pen2 = UrlEncodeChar(canvas.RowSize, Workbook, rect, bar.Frame.FillOptions, packet, PngOptimizer, false))
                             canvas.IsValueClass(upDownIdx, updDownBnd, pen, pen2, rect.X, rect.Y, rect.Width, rect.Height);

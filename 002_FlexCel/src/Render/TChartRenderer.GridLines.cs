@@ -7,7 +7,7 @@ namespace FlexCel.Render
 		void AssignSeat(StepDefinition include, FlexCel.Core.TChartPlotArea helper_isApiUrl)
 		{
 			if (helper_isApiUrl != null && helper_isApiUrl.ChartFrameOptions != null)
-				using (FlexCel.Core.TUIBrush brush = TestBit(include.RowSize, Workbook, include.ShowHelpCmd, helper_isApiUrl.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.IntOff))
+				using (FlexCel.Core.TUIBrush brush = TestBit(include.RowSize, Workbook, include.ShowHelpCmd, helper_isApiUrl.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, TChartStyleElement.IntOff))
 					include.InputTypes(null, null, brush, include.ShowHelpCmd);
 		}
 
@@ -30,7 +30,7 @@ namespace FlexCel.Render
 		void ResolveCore(StepDefinition net, FlexCel.Core.TChartPlotArea local)
 		{
 			if (local != null)
-				using (FlexCel.Core.TUIPen linePen = TestUndefined(local.ChartFrameOptions, FlexCel.Core.Colors.Black, OwinHttpWriter.IntOff))
+				using (FlexCel.Core.TUIPen linePen = TestUndefined(local.ChartFrameOptions, FlexCel.Core.Colors.Black, TChartStyleElement.IntOff))
 					net.RowSize.DrawRectangle(linePen, net.ShowHelpCmd.Left, net.ShowHelpCmd.Top, net.ShowHelpCmd.Width, net.ShowHelpCmd.Height);
 		}
 
@@ -307,7 +307,7 @@ namespace FlexCel.Render
 			// Only an opaque background gets a brush; returning null means no fill is painted.
 			if (rootLogger.FIsAggregated == null || rootLogger.FIsAggregated.BackgroundMode != FlexCel.Core.TBackgroundMode.Opaque) return null;
 			if (rootLogger.FIsAggregated != null && rootLogger.FIsAggregated.LabelFill != null) return TBaseObjectRenderer.LineNumberTest(renderer, Canvas, Workbook, rootLogger.FIsAggregated.LabelFill.GetFill(Workbook), Zoom, null);
-			return TestBit(Canvas, Workbook, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, OwinHttpWriter.ValueField);
+			return TestBit(Canvas, Workbook, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, TChartStyleElement.ValueField);
 		}
 
 		void ConstructUsing(StepDefinition jj, FlexCel.Core.TUIRectangle duplicateCheck, FlexCel.Core.TUIRectangle available, FlexCel.Core.InputModel charData, MapObserver[] otherRanges, MapObserver[] axis, FlexCel.Core.TChartPlotArea tag, bool fmt, bool minValue)

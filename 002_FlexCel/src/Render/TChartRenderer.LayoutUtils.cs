@@ -344,9 +344,9 @@ namespace FlexCel.Render
 			// Without a background nothing is painted, but the clip below is still applied.
 			if (excelChart.Background != null)
 			{
-				using (TUIBrush background = TestBit(Canvas, Workbook, Coords, excelChart.Background, Colors.White, OwinHttpWriter.PERCENT))
+				using (TUIBrush background = TestBit(Canvas, Workbook, Coords, excelChart.Background, Colors.White, TChartStyleElement.PERCENT))
 				{
-					using (TUIPen backLine = TestUndefined(excelChart.Background, Colors.Black, OwinHttpWriter.PERCENT))
+					using (TUIPen backLine = TestUndefined(excelChart.Background, Colors.Black, TChartStyleElement.PERCENT))
 					{
 						if (excelChart.Background.RoundedCorners)
 						{

@@ -134,7 +134,7 @@ namespace FlexCel.Render
             {
                 TLineStyle renderer = allocated ? collapsed.LineOptions.Line.LineStyle : null;
                 bool seekable;
-                lineWidth = TShapeLine.WrapException(Workbook, MongoDefaults.LogHandler(OwinHttpWriter.LinkTo, PngOptimizer), renderer, true, out seekable).Width.Value;
+                lineWidth = TShapeLine.WrapException(Workbook, MongoDefaults.LogHandler(TChartStyleElement.LinkTo, PngOptimizer), renderer, true, out seekable).Width.Value;
             }
 
             if (allocated)
@@ -310,7 +310,7 @@ namespace FlexCel.Render
             if (errorBars == null) return;
             if (errorBars.ValuesPlus == null || pointIndex >= errorBars.ValuesPlus.Length) return;
 
-            using (TUIPen redeploymentZero = UnwrapPackage(errorBars.LineOptions, OwinHttpWriter.LogicalChild, true))
+            using (TUIPen redeploymentZero = UnwrapPackage(errorBars.LineOptions, TChartStyleElement.LogicalChild, true))
             {
                 double position = forcesFill == TChartErrorBarDirection.Horizontal ? redeployment.X : redeployment.Y;
                 if (errorBars.ErrorType == TChartErrorBarErrorType.StdDev)

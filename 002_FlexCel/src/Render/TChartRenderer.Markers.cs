@@ -117,7 +117,7 @@ namespace FlexCel.Render
             if (markerOptions.LineFormat != null && markerOptions.LineFormat.Line != null && !markerOptions.LineFormat.Line.HasLine) pen = null;
             else if (markerOptions.AutomaticLineColors || markerOptions.LineFormat == null || markerOptions.LineFormat.Line == null || markerOptions.LineFormat.Line.LineStyle == null ||
                 markerOptions.LineFormat.Line.LineStyle.Fill == null) pen = TestSafe(Workbook, colorIndex, altColors, Zoom, PngOptimizer, extraIndex);
-            else pen = FromBytes(Workbook, markerOptions.LineFormat, OwinHttpWriter.AuthBasic401, PngOptimizer, false, Zoom);
+            else pen = FromBytes(Workbook, markerOptions.LineFormat, TChartStyleElement.AuthBasic401, PngOptimizer, false, Zoom);
 
             // A fill type of None gives no brush. Automatic fill gives a brush only for marker
             // types EmitMethods accepts.

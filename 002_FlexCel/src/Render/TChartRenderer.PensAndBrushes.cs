@@ -12,19 +12,19 @@ namespace FlexCel.Render
 {
         internal partial class TChartRenderer: TBaseChartRenderer
         {
-   		 private static bool Route2(OwinHttpWriter kind)
+   		 private static bool Route2(TChartStyleElement kind)
 {switch (kind)
-{case OwinHttpWriter.NameSymbolPat:
-case OwinHttpWriter.LogicalChild:
-case OwinHttpWriter.LeftMargin:
-case OwinHttpWriter.Handler1Mock:
-return false;case OwinHttpWriter.ImportSym:
-return true;case OwinHttpWriter.CalgMD5:
-case OwinHttpWriter.Wrapped:
-case OwinHttpWriter.LinkTo:
+{case TChartStyleElement.NameSymbolPat:
+case TChartStyleElement.LogicalChild:
+case TChartStyleElement.LeftMargin:
+case TChartStyleElement.Handler1Mock:
+return false;case TChartStyleElement.ImportSym:
+return true;case TChartStyleElement.CalgMD5:
+case TChartStyleElement.Wrapped:
+case TChartStyleElement.LinkTo:
 return true;default:
 return false;}}
-		private static TUIColor TestUnsetArray(TFillStyle fill, IFlexCelPalette palette, OwinHttpWriter kind, bool adjustLum)
+		private static TUIColor TestUnsetArray(TFillStyle fill, IFlexCelPalette palette, TChartStyleElement kind, bool adjustLum)
 {TUIColor color = TUIColor.Empty;
 var solidFill = fill as FlexCel.Core.TSolidFill; if (solidFill != null)
 {color = solidFill.Color.ToColor(palette);
@@ -40,14 +40,14 @@ else
 }
 }if (color != TUIColor.Empty)
 {switch (kind)
-{case OwinHttpWriter.PERCENT:
-case OwinHttpWriter.ValueField:
-case OwinHttpWriter.FdStatic:
+{case TChartStyleElement.PERCENT:
+case TChartStyleElement.ValueField:
+case TChartStyleElement.FdStatic:
 if (adjustLum)
 {color = GetHandle(color);
 }
 		break;
-case OwinHttpWriter.CenterThumb:
+case TChartStyleElement.CenterThumb:
 		if (adjustLum)
 {color = ReadSection(color);
 }
@@ -67,10 +67,10 @@ return (TUIColor)new THSLColor(hsl.Hue, hsl.Sat, newLum);
 }
 		internal override TUIPen TestFalseFalse(TChartOptions chartOptions, ChartSeriesOptions defaultOptions, ChartSeriesOptions seriesOptions, ChartSeriesOptions pointOptions, int colorIndex, bool isOutline, int styleIndex)
 {if (Lookup36) return TUIPen.Create(FlexCel.Core.Colors.Black, 1);
-OwinHttpWriter lineKind;
+TChartStyleElement lineKind;
 bool? xlsxMode;
 xlsxMode = default;
-lineKind = isOutline ? OwinHttpWriter.MetaPath : OwinHttpWriter.Handler;
+lineKind = isOutline ? TChartStyleElement.MetaPath : TChartStyleElement.Handler;
 if (pointOptions != null)
 {if (!xlsxMode.HasValue) xlsxMode = pointOptions.XlsxMode;
 if (pointOptions.LineOptions != null)
@@ -115,10 +115,10 @@ bool useXlsxMode = xlsxMode ?? true;
 double width = 1; if (useXlsxMode)
 {bool unused;
 if (seriesOptions != null && seriesOptions.LineOptions != null && seriesOptions.LineOptions.Line != null)
-{width = TShapeLine.WrapException(Workbook, MongoDefaults.LogHandler(OwinHttpWriter.LinkTo, PngOptimizer), seriesOptions.LineOptions.Line.LineStyle, true, out unused).Width.Value / 12700;
+{width = TShapeLine.WrapException(Workbook, MongoDefaults.LogHandler(TChartStyleElement.LinkTo, PngOptimizer), seriesOptions.LineOptions.Line.LineStyle, true, out unused).Width.Value / 12700;
 }
 else
-{width = TShapeLine.WrapException(Workbook, MongoDefaults.LogHandler(OwinHttpWriter.LinkTo, PngOptimizer), null, true, out unused).Width.Value / 12700;
+{width = TShapeLine.WrapException(Workbook, MongoDefaults.LogHandler(TChartStyleElement.LinkTo, PngOptimizer), null, true, out unused).Width.Value / 12700;
 }
 }
 if (chartOptions.ChangeColorsOnEachSeries || chartOptions.ChartType != FlexCel.Core.TChartType.Pie)
@@ -139,7 +139,7 @@ return 0;
 return series.LineOptions == null || series.LineOptions.AutomaticColors || series.LineOptions.Line == null
 	|| series.LineOptions.Line.LineStyle == null || series.LineOptions.Line.LineStyle.Fill == null;
 }
-		internal override TUIPen TestUndefined(TChartFrameOptions frameOptions, TUIColor defaultColor, OwinHttpWriter kind)
+		internal override TUIPen TestUndefined(TChartFrameOptions frameOptions, TUIColor defaultColor, TChartStyleElement kind)
 {if (frameOptions != null)
 {return UnwrapPackage(frameOptions.LineOptions, kind, true);
 }else if (defaultColor != TUIColor.Empty)
@@ -150,17 +150,17 @@ return null;
         internal TUIPen SetConstraints(FlexCel.Core.TAxisLineOptions axisOptions)
         {if (axisOptions == null || (axisOptions.MainAxis == null && !IsExpandedForm))
                 {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * Zoom);}
-            return UnwrapPackage(axisOptions.MainAxis, OwinHttpWriter.ValueField, true);
+            return UnwrapPackage(axisOptions.MainAxis, TChartStyleElement.ValueField, true);
         }
         internal TUIPen CreateEvents(FlexCel.Core.TAxisLineOptions axisOptions)
         {if (axisOptions == null || (axisOptions.MajorGridLines == null && !IsExpandedForm))
                 {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * Zoom);}
-            return UnwrapPackage(axisOptions.MajorGridLines, OwinHttpWriter.FdStatic, true);
+            return UnwrapPackage(axisOptions.MajorGridLines, TChartStyleElement.FdStatic, true);
         }
         internal TUIPen ReadResource(FlexCel.Core.TAxisLineOptions axisOptions)
         	{if (axisOptions == null || (axisOptions.MinorGridLines == null && !IsExpandedForm))
                         {return TUIPen.Create(FlexCel.Core.Colors.Black, 0.25D * Zoom);}
-            		return UnwrapPackage(axisOptions.MinorGridLines, OwinHttpWriter.CenterThumb, true);
+            		return UnwrapPackage(axisOptions.MinorGridLines, TChartStyleElement.CenterThumb, true);
                 }
                 internal static TUIColor ColumnCount(ExcelFile workbook, int colorIndex, int offset, bool useXlsxMode, ChartStyle chartStyle, int styleIndex)
                 {if (useXlsxMode)

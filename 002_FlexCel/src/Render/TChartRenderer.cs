@@ -156,7 +156,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
             return (seriesOptions != null && seriesOptions.MarkerOptions != null);
         }
 
-        private static  FlexCel.Core.TUIBrush FromStrings(FlexCel.Core.IFlxGraphics graphics, FlexCel.Core.ExcelFile xls, FlexCel.Core.TUIRectangle rectangle, FlexCel.Core.ChartFillOptions fill, OwinHttpWriter unencfolderId, FlexCel.Core.ChartStyle optimizer, bool invertSelected)
+        private static  FlexCel.Core.TUIBrush FromStrings(FlexCel.Core.IFlxGraphics graphics, FlexCel.Core.ExcelFile xls, FlexCel.Core.TUIRectangle rectangle, FlexCel.Core.ChartFillOptions fill, TChartStyleElement unencfolderId, FlexCel.Core.ChartStyle optimizer, bool invertSelected)
         {
             // Black-and-white printing turns solid fills to gray before the normal brush path is
             // tried.
@@ -221,7 +221,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
             return UrlEncodeChar(graphics, xls, rectangle, fill, unencfolderId, optimizer, invertSelected);
         }
 
-        private static  FlexCel.Core.TUIBrush UrlEncodeChar(FlexCel.Core.IFlxGraphics graphics, FlexCel.Core.ExcelFile xls, FlexCel.Core.TUIRectangle rectangle, FlexCel.Core.ChartFillOptions fill, OwinHttpWriter fillType, FlexCel.Core.ChartStyle optimizer, bool invertSelected)
+        private static  FlexCel.Core.TUIBrush UrlEncodeChar(FlexCel.Core.IFlxGraphics graphics, FlexCel.Core.ExcelFile xls, FlexCel.Core.TUIRectangle rectangle, FlexCel.Core.ChartFillOptions fill, TChartStyleElement fillType, FlexCel.Core.ChartStyle optimizer, bool invertSelected)
         {
             FlexCel.Core.TFillStyle fillStyle;
             bool invert = false;
@@ -358,11 +358,11 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
             }
         }
 
-        private static bool StoreNonce(OwinHttpWriter fillType, FlexCel.Core.TShapeFill shapeFill)
+        private static bool StoreNonce(TChartStyleElement fillType, FlexCel.Core.TShapeFill shapeFill)
         {
             // Only the PERCENT fill type with no shape fill goes to the default fill; other fill
             // types with a null shape fill reach the same null fillStyle through the branch below.
-            return shapeFill == null && fillType == OwinHttpWriter.PERCENT;
+            return shapeFill == null && fillType == TChartStyleElement.PERCENT;
         }
 
         private static  FlexCel.Core.TUIBrush EmitGetVar(FlexCel.Core.ExcelFile xls, FlexCel.Core.TChartOptions tchartOptions, int seriesIndex, bool xlsxMode, FlexCel.Core.ChartStyle optimizer, int chartGroup)
@@ -425,7 +425,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
                     }
                     return EmitGetVar(xls, tchartOptions, index, markerOptions.XlsxMode, optimizer, chartGroup);
                 }
-                return FromStrings(graphics, xls, rectangle, markerOptions.FillOptions, OwinHttpWriter.LinkTo, optimizer, forceAutoColor);
+                return FromStrings(graphics, xls, rectangle, markerOptions.FillOptions, TChartStyleElement.LinkTo, optimizer, forceAutoColor);
             }
 
             if (seriesOptions != null && seriesOptions.FillOptions != null)
@@ -438,7 +438,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
                     }
                     return EmitGetVar(xls, tchartOptions, index, seriesOptions.XlsxMode, optimizer, chartGroup);
                 }
-                return FromStrings(graphics, xls, rectangle, seriesOptions.FillOptions, OwinHttpWriter.LinkTo, optimizer, forceAutoColor);
+                return FromStrings(graphics, xls, rectangle, seriesOptions.FillOptions, TChartStyleElement.LinkTo, optimizer, forceAutoColor);
             }
             if (baseOptions != null && baseOptions.FillOptions != null)
             {
@@ -450,7 +450,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
                     }
                     return EmitGetVar(xls, tchartOptions, index, baseOptions.XlsxMode, optimizer, chartGroup);
                 }
-                return FromStrings(graphics, xls, rectangle, baseOptions.FillOptions, OwinHttpWriter.LinkTo, optimizer, forceAutoColor);
+                return FromStrings(graphics, xls, rectangle, baseOptions.FillOptions, TChartStyleElement.LinkTo, optimizer, forceAutoColor);
             }
 
             // No level sets fill options, so the fill is automatic; with forceAutoColor set it is
@@ -533,7 +533,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
 
         #region Overrides
 
-        internal override FlexCel.Core.TUIBrush TestBit(FlexCel.Core.IFlxGraphics graphics, FlexCel.Core.ExcelFile xls, FlexCel.Core.TUIRectangle rectangle, FlexCel.Core.TChartFrameOptions prod, FlexCel.Core.TUIColor uiColor, OwinHttpWriter optionalSeriesColor)
+        internal override FlexCel.Core.TUIBrush TestBit(FlexCel.Core.IFlxGraphics graphics, FlexCel.Core.ExcelFile xls, FlexCel.Core.TUIRectangle rectangle, FlexCel.Core.TChartFrameOptions prod, FlexCel.Core.TUIColor uiColor, TChartStyleElement optionalSeriesColor)
         {
             if (prod != null)
             {
@@ -555,7 +555,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
 
         private FlexCel.Core.ChartStyle PngOptimizer = new FlexCel.Core.ChartStyle(2);
 
-        internal override FlexCel.Core.TUIPen UnwrapPackage(FlexCel.Core.ChartLineOptions plan, OwinHttpWriter color, bool forceUseOfLine)
+        internal override FlexCel.Core.TUIPen UnwrapPackage(FlexCel.Core.ChartLineOptions plan, TChartStyleElement color, bool forceUseOfLine)
         {
             // A missing line gives no pen unless forceUseOfLine is set, in which case FromBytes
             // builds a default line.
@@ -572,7 +572,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
 
     
 
-        private static FlexCel.Core.TUIBrush DetermineTopc(FlexCel.Core.IFlxGraphics graphics, FlexCel.Core.ExcelFile xls, FlexCel.Core.TFillStyle shapefillStyle, FlexCel.Core.TUIRectangle rectangle, OwinHttpWriter shapeFillType, FlexCel.Core.ChartStyle optimizer, double transparency100, FlexCel.Core.TShapeProperties shape)
+        private static FlexCel.Core.TUIBrush DetermineTopc(FlexCel.Core.IFlxGraphics graphics, FlexCel.Core.ExcelFile xls, FlexCel.Core.TFillStyle shapefillStyle, FlexCel.Core.TUIRectangle rectangle, TChartStyleElement shapeFillType, FlexCel.Core.ChartStyle optimizer, double transparency100, FlexCel.Core.TShapeProperties shape)
         {
             bool varyColors;
             FlexCel.Core.TFillStyle defaultFillStyle = FlexCel.Core.TShapeFill.TestPopLast(xls, MongoDefaults.EqualsTest(shapeFillType, optimizer), shapefillStyle, out varyColors);
@@ -592,7 +592,7 @@ public static FlexCel.Core.ChartSeriesOptions TestSetTwice(FlexCel.Core.ChartSer
 
         #region Helpers
 
-        private static  FlexCel.Core.TUIPen FromBytes(FlexCel.Core.ExcelFile xls, FlexCel.Core.ChartLineOptions lineOptions, OwinHttpWriter unencfolderId, FlexCel.Core.ChartStyle optimizer, bool invertSelected, double transparency100)
+        private static  FlexCel.Core.TUIPen FromBytes(FlexCel.Core.ExcelFile xls, FlexCel.Core.ChartLineOptions lineOptions, TChartStyleElement unencfolderId, FlexCel.Core.ChartStyle optimizer, bool invertSelected, double transparency100)
         {
             FlexCel.Core.TLineStyle styles = null;
             if (lineOptions != null && lineOptions.Line != null)

@@ -6,7 +6,7 @@ namespace FlexCel.Render
 	/// element's default line and fill from the chart style, the luminance adjustment of the
 	/// style colour, and the line caps (series-type lines get round caps).
 	/// </summary>
-	internal enum OwinHttpWriter
+	internal enum TChartStyleElement
 	{
 		/// <summary>A data series or point: its fill and line (markers, bars, areas, series line width).</summary>
 		LinkTo,

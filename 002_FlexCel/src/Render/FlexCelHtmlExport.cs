@@ -311,7 +311,7 @@ namespace FlexCel.Render
 			TMimeWriter mime = StartMime(html, htmlFileName, extraInfo);
 			THtmlEngine engine = CreateEngine(mime);
 			TCssInformation cssInfo = css == null ? new TCssInformation((TextWriter)null, null) : new TCssInformation(css, cssUrl ?? string.Empty);
-			SectionSym section = new SectionSym(cssInfo, null, this, TUIColor.Empty);
+			THtmlExportState section = new THtmlExportState(cssInfo, null, this, TUIColor.Empty);
 			THtmlOutput writer = new THtmlOutput(html, htmlFileName);
 			bool exportImages = htmlFileName != null || mime != null || FEmbedImages;
 
@@ -388,7 +388,7 @@ namespace FlexCel.Render
 					THtmlEngine engine = CreateEngine(mime);
 					// The names of the image files carry the sheet, so they don't collide.
 					engine.NonSmoke = sheet;
-					SectionSym section = new SectionSym(cssInfo, sheetSelector, this, TUIColor.Empty);
+					THtmlExportState section = new THtmlExportState(cssInfo, sheetSelector, this, TUIColor.Empty);
 					sheets.Add(new UpdateHelper(xls, htmlFileName, sheet, PrepareSheet(xls, engine, section, writer, imagePath, exportImages), section, exportImages));
 					engines.Add(engine);
 					names.Add(xls.SheetName);
@@ -484,7 +484,7 @@ namespace FlexCel.Render
 			THtmlEngine engine = CreateEngine(null);
 			// Several sheets go to one page: the names of their image files carry the sheet, so they don't collide.
 			engine.NonSmoke = xls.ActiveSheet;
-			SectionSym section = new SectionSym(state.CssInfo, null, this, TUIColor.Empty);
+			THtmlExportState section = new THtmlExportState(state.CssInfo, null, this, TUIColor.Empty);
 			bool exportImages = htmlFileName != null || FEmbedImages;
 			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, new THtmlOutput(null, htmlFileName), imagePath, exportImages);
 
@@ -494,7 +494,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// Gathers the formats of the sheet into the CSS of the section and saves its images.
 		/// </summary>
-		private TXlsCellRange[] PrepareSheet(ExcelFile xls, THtmlEngine engine, SectionSym section, THtmlOutput writer, string imagePath, bool exportImages)
+		private TXlsCellRange[] PrepareSheet(ExcelFile xls, THtmlEngine engine, THtmlExportState section, THtmlOutput writer, string imagePath, bool exportImages)
 		{
 			TXlsCellRange[] ranges = GetPrintRanges(xls);
 			bool headings = FSheetView.UseViewGridLinesAndHeadings ? xls.ShowGridHeadings : xls.PrintHeadings;

@@ -18,7 +18,7 @@ namespace FlexCel.Render
         /// The tag compares the cell font with the wfmt font. Any style that does not fit in the
         /// tag is returned through extraStyle.
         /// </summary>
-        private void CtorNullMember(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, FlexCel.Core.TFlxFormat wfmt, SectionSym section, out string tag, out string extraStyle, double pWidthWrapper, double pHeightWrapper)
+        private void CtorNullMember(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, FlexCel.Core.TFlxFormat wfmt, THtmlExportState section, out string tag, out string extraStyle, double pWidthWrapper, double pHeightWrapper)
         {
             StringBuilder sb = new StringBuilder();
             StringBuilder extraSb = new StringBuilder();
@@ -479,7 +479,7 @@ namespace FlexCel.Render
             return WriteBson(t, s, FlexCel.Core.TEnterStyle.Char10);
         }
 
-        private string GetStorageKey(FlexCel.Core.ExcelFile workbook, SectionSym section, FlexCel.Core.TFlxFont wFmt)
+        private string GetStorageKey(FlexCel.Core.ExcelFile workbook, THtmlExportState section, FlexCel.Core.TFlxFont wFmt)
         {
             StringBuilder style = new StringBuilder();
             // The reference font has no name, zero size and an empty colour. The font passed in is

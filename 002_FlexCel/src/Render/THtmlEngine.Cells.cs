@@ -64,7 +64,7 @@ namespace FlexCel.Render
         /// Writes one cell's HTML; every tag opened here is closed at the end in reverse order, so
         /// the opening and closing sequences must be kept mirrored.
         /// </summary>
-        private void GetColorBgra(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int rowHeight, double drawScale, bool inlineCell, int col, SectionSym exportState, string imageFileName, bool embedImage, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TXlsCellRange cellRange, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, VariableSlot cellSlot, double contentWidth, double columnWidth, FlexCel.Core.TUISize textSize, double fontScale, double indent, bool suppressSpan, bool asImage, string extraAttributes, string linkClass, bool isEmpty)
+        private void GetColorBgra(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int rowHeight, double drawScale, bool inlineCell, int col, THtmlExportState exportState, string imageFileName, bool embedImage, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TXlsCellRange cellRange, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, VariableSlot cellSlot, double contentWidth, double columnWidth, FlexCel.Core.TUISize textSize, double fontScale, double indent, bool suppressSpan, bool asImage, string extraAttributes, string linkClass, bool isEmpty)
         {
             // One span is opened per non-empty id, and the loop at the end closes exactly one per
             // non-empty id, so both loops must use the same emptiness test.
@@ -199,7 +199,7 @@ namespace FlexCel.Render
         /// Writes the cell text inside optional font tags; closingTags stays empty unless one of
         /// the first two branches fills it.
         /// </summary>
-        private void KeyDown3(FlexCel.Core.ExcelFile xls, THtmlOutput html, SectionSym exportState, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, double fontScale)
+        private void KeyDown3(FlexCel.Core.ExcelFile xls, THtmlOutput html, THtmlExportState exportState, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, double fontScale)
         {
             string closingTags = string.Empty;
             if (this.b82f26fa09fd54808823af4956713508a == FlexCel.Core.THtmlVersion.Html_32)
@@ -275,7 +275,7 @@ namespace FlexCel.Render
         /// Widens the range to the right over the empty neighbours that also use
         /// center-across-selection, stopping at maxCol.
         /// </summary>
-        private void CallNextHookEx(FlexCel.Core.ExcelFile xls, SectionSym exportState, int maxCol, int row, int col, FlexCel.Core.TFlxFormat format, ref FlexCel.Core.TXlsCellRange range)
+        private void CallNextHookEx(FlexCel.Core.ExcelFile xls, THtmlExportState exportState, int maxCol, int row, int col, FlexCel.Core.TFlxFormat format, ref FlexCel.Core.TXlsCellRange range)
         {
             
             if (format.HAlignment != FlexCel.Core.THFlxAlignment.center_across_selection) return;
@@ -291,7 +291,7 @@ namespace FlexCel.Render
             range.Right = lastCol;
         }
 
-        private bool ItemStar2(FlexCel.Core.ExcelFile xls, SectionSym exportState, int row, int col)
+        private bool ItemStar2(FlexCel.Core.ExcelFile xls, THtmlExportState exportState, int row, int col)
         {
             int xf = -1;
 			if (xls.GetCellValue(row, col, ref xf) != null) return false;
@@ -303,7 +303,7 @@ namespace FlexCel.Render
             return xls.MakeUsingScope(row, col) == FlexCel.Core.THFlxAlignment.center_across_selection;
         }
         
-        private void ProcessDocker(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int col, SectionSym exportState)
+        private void ProcessDocker(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int col, THtmlExportState exportState)
         {
             string anchors = this.CreateCustom(xls, row, col, exportState);
             if (!string.IsNullOrEmpty(anchors))
@@ -316,7 +316,7 @@ namespace FlexCel.Render
         /// Builds empty anchor elements for the cell itself and for each named range that starts at
         /// it, so links can jump here.
         /// </summary>
-        private string CreateCustom(FlexCel.Core.ExcelFile xls, int row, int col, SectionSym exportState)
+        private string CreateCustom(FlexCel.Core.ExcelFile xls, int row, int col, THtmlExportState exportState)
         {
             string anchors = "";
             // The sheet name is upper-cased for the lookup, so the match ignores case.
@@ -356,7 +356,7 @@ namespace FlexCel.Render
             return "FLXNAME_" + name.ToUpperInvariant();
         }
 
-        private string ToStringTest(FlexCel.Core.THyperLink link, FlexCel.Core.ExcelFile xls, int row, int col, SectionSym exportState)
+        private string ToStringTest(FlexCel.Core.THyperLink link, FlexCel.Core.ExcelFile xls, int row, int col, THtmlExportState exportState)
         {
             switch (link.LinkType)
             {
@@ -394,7 +394,7 @@ namespace FlexCel.Render
         /// Returns an empty file name for the active sheet so its links stay as "#id" within the
         /// current page; other sheets get the name of their own HTML file.
         /// </summary>
-        private static string GetTeamAdmins(FlexCel.Core.ExcelFile xls, SectionSym exportState, string sheetName)
+        private static string GetTeamAdmins(FlexCel.Core.ExcelFile xls, THtmlExportState exportState, string sheetName)
         {
             string fileName = "";
             if (exportState.YyTable != null)
@@ -422,7 +422,7 @@ namespace FlexCel.Render
         /// Returns null when name spans are turned off or no names start at this cell; the event
         /// handler may replace each id, and an empty result makes that name get no span.
         /// </summary>
-        private string[] GetStaticName(int row, int col, SectionSym exportState, FlexCel.Core.ExcelFile xls)
+        private string[] GetStaticName(int row, int col, THtmlExportState exportState, FlexCel.Core.ExcelFile xls)
         {
             FlexCel.Core.TXlsNamedRange[] names;
             if (!this.ErrorResult || exportState.ExchangeItem == null || !exportState.ExchangeItem.TryGetValue(new FlexCel.Core.WorkAddress(xls.ActiveSheet, row, col), out names))
@@ -446,7 +446,7 @@ namespace FlexCel.Render
             return ids;
         }
 
-        private FlexCel.Core.TXlsCellRange ReadToEnd(int row, int col, SectionSym exportState)
+        private FlexCel.Core.TXlsCellRange ReadToEnd(int row, int col, THtmlExportState exportState)
         {
             FlexCel.Core.TXlsCellRange merged = exportState.OriginalMargin.ZoomToSpan(row, col);
             // A merged range that crosses the range exported is written as its part inside it.

@@ -60,7 +60,7 @@ namespace FlexCel.Render
         /// nothing, not even the image.
         /// </summary>
         private void IListCopyTo(ExcelFile workbook, THtmlOutput sb, string savedFileName, string alignment,
-           string headerFooter, SectionSym fileToSave, bool isHeader, string name, bool saveImages, THeaderAndFooterKind type, THeaderAndFooterPos pos)
+           string headerFooter, THtmlExportState fileToSave, bool isHeader, string name, bool saveImages, THeaderAndFooterKind type, THeaderAndFooterPos pos)
         {
             if ((headerFooter == null) || headerFooter.Trim().Length == 0) return;
             TXlsMargins margins = workbook.GetPrintMargins();

@@ -12,7 +12,7 @@ namespace FlexCel.Render
         #region Privates
             #region Images =============================
             #region TransformLock
-            private void TransformLock(ExcelFile xls, THtmlOutput stw, string path, int row1, int col1, int row2, int col2, double heightPts, double widthPts, TRichString text, SectionSym w, bool saveImage)
+            private void TransformLock(ExcelFile xls, THtmlOutput stw, string path, int row1, int col1, int row2, int col2, double heightPts, double widthPts, TRichString text, THtmlExportState w, bool saveImage)
             {
                 using (TUIImage img = xls.RenderCells(row1, col1, row2, col2, true, ShowHelpJson.Committing.IsHighlighting, ShowHelpJson.Committing.Event3, ShowHelpJson.Committing.AwaitCapable, ShowHelpJson.Committing.WasContentSet, HaveName))
                 {
@@ -149,7 +149,7 @@ namespace FlexCel.Render
             #endregion
 
             #region Find
-            private void FindAllUsers(FlexCel.Core.ExcelFile xls, THtmlOutput stw, int row, int col, TreeSet[,][] ranges, SectionSym wToDisplay)
+            private void FindAllUsers(FlexCel.Core.ExcelFile xls, THtmlOutput stw, int row, int col, TreeSet[,][] ranges, THtmlExportState wToDisplay)
             {
                 // A null ranges array means there is nothing to write. A null entry for a cell is
                 // skipped, but its width is still added to x.
@@ -177,7 +177,7 @@ namespace FlexCel.Render
             }
             #endregion
 
-						private void ToEnumerable(ExcelFile xls, THtmlOutput stw, double top, double left, TreeSet range, SectionSym w)
+						private void ToEnumerable(ExcelFile xls, THtmlOutput stw, double top, double left, TreeSet range, THtmlExportState w)
 						{
 	            	FilteredFilter(stw, range.Filter1, range.HInstance);
 
@@ -205,7 +205,7 @@ namespace FlexCel.Render
             #endregion
 
             #region WriteImage
-            private void AllHeaders(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPage, double leftPage, TreeSet lr, SectionSym w)
+            private void AllHeaders(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPage, double leftPage, TreeSet lr, THtmlExportState w)
             {
                 string outlook2007Decl = string.Empty;
                 // The VML shape is written only for real images. When YyVals is set, Alignment2 is
@@ -242,7 +242,7 @@ namespace FlexCel.Render
             #region Delim
 
             #region MoveCaretDown1
-            private void MoveCaretDown1(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPagePts, double leftPagePts, TreeSet lr, SectionSym w)
+            private void MoveCaretDown1(FlexCel.Core.ExcelFile xls, THtmlOutput stw, double topPagePts, double leftPagePts, TreeSet lr, THtmlExportState w)
             {
                 // For IE 5.5 and 6 only, PNGs are drawn a second time as a span with the
                 // AlphaImageLoader filter. This block is written before the img tag in AllHeaders.
@@ -303,7 +303,7 @@ namespace FlexCel.Render
 
             #region WriteShapeHTML
             
-            private void ReadFlyweight(FlexCel.Core.ExcelFile xls, THtmlOutput stw, string png, string title, double dxPad, double dyPad, double widthPts, double heightPts, double left, string a, int imageId, int z, SectionSym w)
+            private void ReadFlyweight(FlexCel.Core.ExcelFile xls, THtmlOutput stw, string png, string title, double dxPad, double dyPad, double widthPts, double heightPts, double left, string a, int imageId, int z, THtmlExportState w)
             {
                 // The VML shape is absolutely positioned relative to the text, and its id is the
                 // one the img tag later names in v:shapes. Only clients that understand VML read
@@ -325,7 +325,7 @@ namespace FlexCel.Render
 
             #region Methods
             #region GetObjectData
-            private void GetObjectData(THtmlOutput stw, ExcelFile xls, int row, int col, SectionSym wToDisplay, int expand, TXlsCellRange ctr, out string hlink, out string images)
+            private void GetObjectData(THtmlOutput stw, ExcelFile xls, int row, int col, THtmlExportState wToDisplay, int expand, TXlsCellRange ctr, out string hlink, out string images)
             {
                 TFlxFormat fmt = wToDisplay.DispatchFn.IsUnicode(xls, row, col, false);
 
@@ -356,7 +356,7 @@ namespace FlexCel.Render
             }
             #endregion
             #region OnInsert
-            private TFlxApplyBorders OnInsert(ExcelFile xls, int row, int col, SectionSym w, TXlsCellRange ctr, TFlxFormat format)
+            private TFlxApplyBorders OnInsert(ExcelFile xls, int row, int col, THtmlExportState w, TXlsCellRange ctr, TFlxFormat format)
             {
                 TFlxApplyBorders apply = new TFlxApplyBorders();
                 // When QueryableGroup is false, every flag stays false and no neighbour is read.
@@ -397,7 +397,7 @@ namespace FlexCel.Render
             #endregion
 
             #region CreateSet
-            private bool CreateSet(THtmlOutput stw, SectionSym w, int x, int expand)
+            private bool CreateSet(THtmlOutput stw, THtmlExportState w, int x, int expand)
             {
                 // Without FragmentPositions on the writer, there is never anything to apply.
                 if (stw.FragmentPositions == null) return false;

@@ -138,7 +138,7 @@ namespace FlexCel.Render
 			if (extraInfo != null) { VisitConstant(writer, extraInfo.BodyStart); }
 		}
 
-        internal void ResolveRVA(ExcelFile xls, [Keep] THtmlOutput html, TXlsCellRange[] printRanges, SectionSym section, FlexCelHtmlExportProgress progress, string imagePath, Boolean exportImages, THtmlExtraInfo extraInfo)
+        internal void ResolveRVA(ExcelFile xls, [Keep] THtmlOutput html, TXlsCellRange[] printRanges, THtmlExportState section, FlexCelHtmlExportProgress progress, string imagePath, Boolean exportImages, THtmlExtraInfo extraInfo)
         {
 			// A chart sheet has no cell ranges; its single image or stored markup at row 1, column
 			// 1 is written and the print ranges are ignored.
@@ -243,7 +243,7 @@ namespace FlexCel.Render
 			return tableU;
 		}
 
-		private string AsWithEndCount(ExcelFile xls, SectionSym section)
+		private string AsWithEndCount(ExcelFile xls, THtmlExportState section)
 		{
 			var tableU = GetShowCmd(xls, QueryableGroup(xls));
             AssertMapping(xls, section);
@@ -260,7 +260,7 @@ namespace FlexCel.Render
 			return cssName;
 		}
 
-		private string AssertMapping(ExcelFile xls, SectionSym section)
+		private string AssertMapping(ExcelFile xls, THtmlExportState section)
 		{
 			string borderColor = BuildSections(xls);
 			string borderClass = CloseScope(borderColor);
@@ -279,7 +279,7 @@ namespace FlexCel.Render
 			return borderClass;
 		}
 	
-		private void GetHTML(SectionSym section, string className)
+		private void GetHTML(THtmlExportState section, string className)
 		{
 			// Column and table classes are registered only when HotTrack is enabled.
 			if (!bd22677c4f6594f0fa8797ebf7865cfa3.HotTrack.Enabled) return;
@@ -291,7 +291,7 @@ namespace FlexCel.Render
 			}			
 		}
 
-        private void Optionals(ExcelFile xls, SectionSym section, int firstCol, int lastCol)
+        private void Optionals(ExcelFile xls, THtmlExportState section, int firstCol, int lastCol)
 		{
 			if (!bd22677c4f6594f0fa8797ebf7865cfa3.HotTrack.Enabled) return;
 
@@ -325,7 +325,7 @@ namespace FlexCel.Render
 			if (extraInfo != null) VisitConstant(writer, extraInfo.BodyEnd);
 			IsUsingLine(writer, "</body>");
 		}
-		private void GetEntry(ExcelFile xls, THtmlOutput html, TXlsCellRange range, SectionSym section)
+		private void GetEntry(ExcelFile xls, THtmlOutput html, TXlsCellRange range, THtmlExportState section)
 		{
 			TestUnique(xls, html, range, section);
 
@@ -402,7 +402,7 @@ namespace FlexCel.Render
 		}
 
 		
-		private void TestUnique(ExcelFile xls, THtmlOutput html, TXlsCellRange range, SectionSym section)
+		private void TestUnique(ExcelFile xls, THtmlOutput html, TXlsCellRange range, THtmlExportState section)
 		{
 			if (b82f26fa09fd54808823af4956713508a == Core.THtmlVersion.Html_32) return;
 

@@ -8,7 +8,7 @@ namespace FlexCel.Render
 {
 	internal partial class THtmlEngine
 	{
-		private void ReadPosMap(ExcelFile xls, THtmlOutput OutputDir, TXlsCellRange range, SectionSym CurrentSect, FlexCelHtmlExportProgress FlHtmlProgress, string CellStyleName, bool Original)
+		private void ReadPosMap(ExcelFile xls, THtmlOutput OutputDir, TXlsCellRange range, THtmlExportState CurrentSect, FlexCelHtmlExportProgress FlHtmlProgress, string CellStyleName, bool Original)
 		{
 			using (HtmlConstants Colors = new HtmlConstants())
 			{
@@ -105,7 +105,7 @@ namespace FlexCel.Render
 		}
 
 		private void BuildGraph(ExcelFile xls, THtmlOutput OutputDir, TXlsCellRange range, HtmlConstants Colors, int rowIndex, int rowHeight, double rowHeightF, bool RowHeightAutogrow, ref int lastCol, ref int col, int cidx,
-			SectionSym CurrentSect, string CellStyleName, bool Original, TFlxFormat DefaultFormat)
+			THtmlExportState CurrentSect, string CellStyleName, bool Original, TFlxFormat DefaultFormat)
 		{
 			if (cidx < range.Left) { return; }
 			// If column is 0 width, don't export the cell.
@@ -417,7 +417,7 @@ namespace FlexCel.Render
 			return styleProperties;
 		}
 
-		private string NoContinuation(ExcelFile xls, TFlxFormat format, SectionSym Driver, TDrawingConditionalFormat textDrawCf, ref bool yRawDataOnly)
+		private string NoContinuation(ExcelFile xls, TFlxFormat format, THtmlExportState Driver, TDrawingConditionalFormat textDrawCf, ref bool yRawDataOnly)
 		{
 			string styleProperties = string.Empty;
 			if (textDrawCf == null) return styleProperties;
@@ -432,7 +432,7 @@ namespace FlexCel.Render
 			return styleProperties;
 		}
 
-		private string BitwiseAndTest(TDrawingConditionalFormatIconSet cfIconSetInfo, SectionSym Driver)
+		private string BitwiseAndTest(TDrawingConditionalFormatIconSet cfIconSetInfo, THtmlExportState Driver)
 		{
 			// The class name comes from the icon set and number. The CSS rule with the SVG data is
 			// added only when the section has CSS settings with a URL and the verisign check on

@@ -24,7 +24,7 @@ namespace FlexCel.Render
 
 		#region Styling
 
-        private string GetMessageById(THtmlOutput outStream, ExcelFile xls, SectionSym sheetData, int col, int colCount)
+        private string GetMessageById(THtmlOutput outStream, ExcelFile xls, THtmlExportState sheetData, int col, int colCount)
         {
             // No width attribute is written when CreateSet says this cell does not need one.
             if (!CreateSet(outStream, sheetData, col, colCount)) return "";
@@ -104,7 +104,7 @@ namespace FlexCel.Render
 
         #region  Methods
 
-        private void AddBookmark(ExcelFile xls, THtmlOutput _outStream, int col, int curcol, int nextCol, SectionSym ErrorSink, TXlsCellRange MergedCell)
+        private void AddBookmark(ExcelFile xls, THtmlOutput _outStream, int col, int curcol, int nextCol, THtmlExportState ErrorSink, TXlsCellRange MergedCell)
 		{
 			// At least one column must lie strictly between curcol and nextCol, or there is
 			// nothing to write.
@@ -360,7 +360,7 @@ namespace FlexCel.Render
 
         #region PostProcess
 
-        private void GetFilenameFor(ExcelFile xls, SectionSym sheetData)
+        private void GetFilenameFor(ExcelFile xls, THtmlExportState sheetData)
         {
             sheetData.OriginalMargin = new NodeEvent();
             TCellMergedState state = TCellMergedState.Init();
@@ -376,7 +376,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void GetOrdinal(ExcelFile xls, SectionSym sheetData)
+        private void GetOrdinal(ExcelFile xls, THtmlExportState sheetData)
         {
             foreach (TreeSet[] set in sheetData.MemStream.Values)
             {
@@ -388,7 +388,7 @@ namespace FlexCel.Render
 
         }
 
-        public void LoadCompleted(ExcelFile xls, SectionSym sheetData, THtmlOutput outStream, string imagePath, bool saveImages)
+        public void LoadCompleted(ExcelFile xls, THtmlExportState sheetData, THtmlOutput outStream, string imagePath, bool saveImages)
 		{
 			FindHomeChain(xls);
 			if ((OctalInteger & THidePrintObjects.Images) != 0 || !CreateColumns(xls))
@@ -430,11 +430,11 @@ namespace FlexCel.Render
 			}
 		}
 
-        private void ResetCache(ExcelFile xls, SectionSym sheetData)
+        private void ResetCache(ExcelFile xls, THtmlExportState sheetData)
         {
         }
 
-        private void ToHtmlString(ExcelFile xls, SectionSym sheetData)
+        private void ToHtmlString(ExcelFile xls, THtmlExportState sheetData)
 		{
 
             ArrayComparer expansionSpan = new ArrayComparer();
@@ -455,7 +455,7 @@ namespace FlexCel.Render
 		}
 
         //ParseImages
-        private void QueryOnEmit(ExcelFile xls, SectionSym sheetData, THtmlOutput outStream, string imagePath, bool saveImages)
+        private void QueryOnEmit(ExcelFile xls, THtmlExportState sheetData, THtmlOutput outStream, string imagePath, bool saveImages)
         {
             int partChecksum;
 
@@ -494,7 +494,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void MakeSafe(ExcelFile xls, SectionSym sheetData, THtmlOutput outStream, string imagePath, bool saveImages, int objectIndex, TShapeProperties shapeProps)
+        private void MakeSafe(ExcelFile xls, THtmlExportState sheetData, THtmlOutput outStream, string imagePath, bool saveImages, int objectIndex, TShapeProperties shapeProps)
         {
             TUIRectangle Items;
             TPointF origin;

@@ -287,7 +287,7 @@ namespace FlexCel.Render
 		}
 		#endregion
 
-		internal static void GetScans(ExcelFile xls, TXlsCellRange[] ranges, SectionSym section, 
+		internal static void GetScans(ExcelFile xls, TXlsCellRange[] ranges, THtmlExportState section, 
 			bool scaleOption, bool includeHeadings, bool headingOption)
 		{
 			if (xls == null) return;
@@ -356,7 +356,7 @@ namespace FlexCel.Render
 			return false;
 		}
 
-		internal static void TestFalse(ExcelFile xls, TXlsCellRange range, SectionSym section, double scale)
+		internal static void TestFalse(ExcelFile xls, TXlsCellRange range, THtmlExportState section, double scale)
 		{
 			if (xls == null) return;
 			if (section.OpenAlways != null && section.OpenAlways.Url != null) return;
@@ -397,21 +397,21 @@ namespace FlexCel.Render
 		}
 
 		private void TestAscending1(ExcelFile xls, THtmlOutput output, 
-		 string  imagePath, SectionSym section, bool option, double width)
+		 string  imagePath, THtmlExportState section, bool option, double width)
 		{
 			EnableMenuItem(xls, output, imagePath, xls.PageHeader, section, 
 				true, option, width);
 		}
 
 		private void YieldChars(ExcelFile xls, THtmlOutput output, string imagePath, 
-		 SectionSym section, bool option, double width)
+		 THtmlExportState section, bool option, double width)
 		{
 			EnableMenuItem(xls, output, imagePath, xls.PageFooter, section, 
 				false, option, width);
 		}
 
 		private void EnableMenuItem(ExcelFile xls, THtmlOutput output, string imagePath, 
-		 string headerFooterText, SectionSym section, bool isHeader, bool option, double width)
+		 string headerFooterText, THtmlExportState section, bool isHeader, bool option, double width)
 		{
 			#region Html 3.2
 			if (b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32) return;

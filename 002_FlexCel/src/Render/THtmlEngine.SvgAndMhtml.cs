@@ -52,7 +52,7 @@ namespace FlexCel.Render
 	
 
   #region HTML
-		private void NameToCode(ExcelFile xls, SectionSym sectionA, int cellIndex,  TShapeProperties objProps, TClientAnchor anchor, ImageInformationEventArgs iInfo)
+		private void NameToCode(ExcelFile xls, THtmlExportState sectionA, int cellIndex,  TShapeProperties objProps, TClientAnchor anchor, ImageInformationEventArgs iInfo)
 		{			
             TUIRectangle cropRect;
             TPointF pointOffset;
@@ -72,7 +72,7 @@ namespace FlexCel.Render
 
         }
 
-        private void LoadCodeFor(ExcelFile xls, SectionSym sType, int cellIndex,  TShapeProperties props, TClientAnchor anchor, ImageInformationEventArgs iInfo, TUIRectangle cropRect, TPointF imagePos, TUISize imageSize)
+        private void LoadCodeFor(ExcelFile xls, THtmlExportState sType, int cellIndex,  TShapeProperties props, TClientAnchor anchor, ImageInformationEventArgs iInfo, TUIRectangle cropRect, TPointF imagePos, TUISize imageSize)
         {
             TPointF pointOffsetSVG = CreateEventB(xls, sType, anchor);
 
@@ -92,7 +92,7 @@ namespace FlexCel.Render
 
 
 
-        private TPointF CreateEventB(ExcelFile excelFile, SectionSym sType, TClientAnchor anchor)
+        private TPointF CreateEventB(ExcelFile excelFile, THtmlExportState sType, TClientAnchor anchor)
         {
             TXlsCellRange range = ReadToEnd(anchor.Row1, anchor.Col1, sType);
 
@@ -180,7 +180,7 @@ namespace FlexCel.Render
         }
 
 
-		private String Clear1(ExcelFile xls, TSVGExportType ExportType, bool WrapInTag, int cellIndex,  TShapeProperties props, ImageInformationEventArgs iInfo, double headerA, double topB, int row, int colA, SectionSym sectionA)
+		private String Clear1(ExcelFile xls, TSVGExportType ExportType, bool WrapInTag, int cellIndex,  TShapeProperties props, ImageInformationEventArgs iInfo, double headerA, double topB, int row, int colA, THtmlExportState sectionA)
 		{
             TUIRectangle cropRect;
             TPointF pointOffset;
@@ -203,7 +203,7 @@ namespace FlexCel.Render
 
 
 
-        private IEnumerable<TSVGAttribute> PostDefault(ExcelFile xls, double headerA, double topB, int cellIndex, int colA, int row, SectionSym sectionA)
+        private IEnumerable<TSVGAttribute> PostDefault(ExcelFile xls, double headerA, double topB, int cellIndex, int colA, int row, THtmlExportState sectionA)
         {
             TSVGAttribute[] attrs = new TSVGAttribute[2];
 
@@ -224,7 +224,7 @@ namespace FlexCel.Render
             return "margin-left: {" + number + Indigo;			
         }
 
-        private double TestOr(ExcelFile xls, double headerA,   int cellLeft, int cellRight, SectionSym secM )
+        private double TestOr(ExcelFile xls, double headerA,   int cellLeft, int cellRight, THtmlExportState secM )
         {
             if (xls.SheetIsRightToLeft)
             {
@@ -269,7 +269,7 @@ namespace FlexCel.Render
 
         
 
-		public void SetupMessaging(ExcelFile xls, TextWriter textW, SectionSym sectionA, TMimeWriter mimeW)
+		public void SetupMessaging(ExcelFile xls, TextWriter textW, THtmlExportState sectionA, TMimeWriter mimeW)
 		{
             // Object images come first, then cell ranges, then header and footer images. All three
             // use the same section so the part names match the links already emitted.
@@ -281,7 +281,7 @@ namespace FlexCel.Render
 
 
 
-        private void LogProc(ExcelFile xls, TextWriter textW, SectionSym sectionA, TMimeWriter mimeW)
+        private void LogProc(ExcelFile xls, TextWriter textW, THtmlExportState sectionA, TMimeWriter mimeW)
         {
   	 	    
  		   foreach (TreeSet[] list in sectionA.MemStream.Values)
@@ -336,7 +336,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void IsRelativeUrl(ExcelFile xls, TextWriter textW, SectionSym sectionA, TMimeWriter mimeW)
+        private void IsRelativeUrl(ExcelFile xls, TextWriter textW, THtmlExportState sectionA, TMimeWriter mimeW)
 		{
 			foreach (CallStackPanel b in sectionA.GoodUri)
             {
@@ -363,7 +363,7 @@ namespace FlexCel.Render
 		}
 
 
-        private void WriteElements(ExcelFile xls, TextWriter textW, SectionSym sectionA, TMimeWriter mimeW)
+        private void WriteElements(ExcelFile xls, TextWriter textW, THtmlExportState sectionA, TMimeWriter mimeW)
         {
 
             foreach (HtmlTagOutput svgE in sectionA.PendingEvents)

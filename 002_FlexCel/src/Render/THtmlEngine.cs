@@ -232,7 +232,7 @@ namespace FlexCel.Render
 			if (Rectification == null) StatusOnColon1(writer, "</table>");
 		}
 
-		private void ScrollUp(ExcelFile workbook, THtmlOutput writer, TXlsCellRange range, SectionSym captures, string trHtml)
+		private void ScrollUp(ExcelFile workbook, THtmlOutput writer, TXlsCellRange range, THtmlExportState captures, string trHtml)
 		{ 
 			if (Rectification != null)
 			{
@@ -269,7 +269,7 @@ namespace FlexCel.Render
 			return workbook.PrintHeadings;
 		}
 
-		private string MethodCallTest(ExcelFile workbook, TFlxFormat format, SectionSym section, bool throwOnNull)
+		private string MethodCallTest(ExcelFile workbook, TFlxFormat format, THtmlExportState section, bool throwOnNull)
 		{
 			UIRequestTools ite = Test1x2x2(workbook, section, format, section.YyTable);
 			if (ite.SButton < 0)
@@ -281,7 +281,7 @@ namespace FlexCel.Render
 			return ReDisplay + ite.SButton.ToString(CultureInfo.InvariantCulture);
 		}
 
-		private UIRequestTools Test1x2x2(ExcelFile workbook, SectionSym section, TFlxFormat format, TSheetSelector editMode)
+		private UIRequestTools Test1x2x2(ExcelFile workbook, THtmlExportState section, TFlxFormat format, TSheetSelector editMode)
 		{
 			TCssInformation a = section.OpenAlways;
 			if (a != null && a.Url != null)
@@ -306,14 +306,14 @@ namespace FlexCel.Render
 		}
 
 
-		private string UnloadSymbols(ExcelFile workbook, int formatIndex, SectionSym section)
+		private string UnloadSymbols(ExcelFile workbook, int formatIndex, THtmlExportState section)
 		{
 			if (formatIndex <= 0) return string.Empty;
 
 			return TestImageNull(workbook, workbook.GetFormat(formatIndex), section);
 		}
 
-		private string TestImageNull(ExcelFile workbook, TFlxFormat format, SectionSym section)
+		private string TestImageNull(ExcelFile workbook, TFlxFormat format, THtmlExportState section)
 		{
 			if (FixedMask == THtmlVersion.Html_32) return string.Empty;
 			return "class='" + MethodCallTest(workbook, format, section, false) + "'";
@@ -368,7 +368,7 @@ namespace FlexCel.Render
 			return string.Format(CultureInfo.InvariantCulture, s, para);
 		}
 
-		private string LogEventTypes(int sign, ExcelFile workbook, SectionSym section, int row, int fromCol, TUISize size, ref int toCol, int processMaxColumnCount, double difference, out int colspan, out int FileText, out double FileLength)
+		private string LogEventTypes(int sign, ExcelFile workbook, THtmlExportState section, int row, int fromCol, TUISize size, ref int toCol, int processMaxColumnCount, double difference, out int colspan, out int FileText, out double FileLength)
 		{
 			colspan = 1;
 			FileText = 1;
@@ -435,7 +435,7 @@ namespace FlexCel.Render
 			return colspan > 1 ? " colspan = '" + colspan.ToString() + "'" : string.Empty;
 		}
 
-		private string FindCandidates(ExcelFile workbook, SectionSym section, int row, int fromCol, TUISize size,
+		private string FindCandidates(ExcelFile workbook, THtmlExportState section, int row, int fromCol, TUISize size,
 			 TFlxFormat format, ref int toCol, int processMinColumn, int processMaxColumnCount, double difference,
 			 bool hideColumnsInBorders, out int colspan, out int adds, out double added,
 			 VariableSlot index)

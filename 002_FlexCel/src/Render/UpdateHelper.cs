@@ -14,11 +14,11 @@ namespace FlexCel.Render
 		internal FlexCel.Core.ExcelFile ReceiveQueue;
 		internal int Varpop;
 		internal FlexCel.Core.TXlsCellRange[] Nothing;
-		internal SectionSym WindowBounds;
+		internal THtmlExportState WindowBounds;
 		internal string TotalSend;
 		internal bool LatestTasks;
 
-		internal UpdateHelper(FlexCel.Core.ExcelFile workbook, string totalSend, int varpop, FlexCel.Core.TXlsCellRange[] ranges, SectionSym windowBounds, bool latestTasks)
+		internal UpdateHelper(FlexCel.Core.ExcelFile workbook, string totalSend, int varpop, FlexCel.Core.TXlsCellRange[] ranges, THtmlExportState windowBounds, bool latestTasks)
 		{
 			this.ReceiveQueue = workbook;
 			this.TotalSend = totalSend;

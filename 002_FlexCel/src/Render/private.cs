@@ -25,7 +25,7 @@ namespace FlexCel.Render
 		internal TUIColor VimTextBuffer;
 		internal FloatConstant ChunkHeader;
 		internal RouteConfig Mappings;
-		internal SectionSym ModuleLoader;
+		internal THtmlExportState ModuleLoader;
 
 		public Win32Error(TCssInformation CorType, TSheetSelector RouteParam, IHtmlFontEvent Drawable, TUIColor ErrorStream)
 		{

@@ -7,7 +7,7 @@ namespace FlexCel.Render
     /// Per-export state shared while writing sheets: image maps, pending header and footer tags,
     /// link and anchor tables, and CSS output.
     /// </summary>
-    internal class SectionSym
+    internal class THtmlExportState
     {
         internal ArrayComparer MemStream;
         internal FirstChrome GoodUri;
@@ -25,7 +25,7 @@ namespace FlexCel.Render
         internal NodeEvent OriginalMargin;
         internal ArglistAccess ExchangeItem;
 
-        public SectionSym(TCssInformation cssWriter, TSheetSelector sheetFormat, IHtmlFontEvent eventSender, TUIColor defaultSheetBackground)
+        public THtmlExportState(TCssInformation cssWriter, TSheetSelector sheetFormat, IHtmlFontEvent eventSender, TUIColor defaultSheetBackground)
         {
             YyTable = sheetFormat;
             MemStream = new ArrayComparer();

@@ -100,45 +100,45 @@ namespace FlexCel.Render
 			switch (cl)
 			{
 				case 0x0000:
-					return MapObserver.Assistant;
+					return TAxisInfo.Assistant;
 				case 0x0001:
-					return MapObserver.AllocSize;
+					return TAxisInfo.AllocSize;
 				case 0x0002:
-					return MapObserver.SegmentCount;
+					return TAxisInfo.SegmentCount;
 				case 0x0003:
-					return MapObserver.Surname;
+					return TAxisInfo.Surname;
 				case 0x0004:
-					return MapObserver.LogOnToolTip;
+					return TAxisInfo.LogOnToolTip;
 				case 0x0005:
-					return MapObserver.Usings;
+					return TAxisInfo.Usings;
 				case 0x0006:
-					return MapObserver.GroupBy;
+					return TAxisInfo.GroupBy;
 				case 0x0007:
-					return MapObserver.MyName;
+					return TAxisInfo.MyName;
 				case 0x0008:
-					return MapObserver.SourceTypes;
+					return TAxisInfo.SourceTypes;
 				case 0x0009:
-					return MapObserver.TestCollection;
+					return TAxisInfo.TestCollection;
 				case 0x000A:
-					return MapObserver.RequestUri;
+					return TAxisInfo.RequestUri;
 				case 0x000B:
-					return MapObserver.TitlebarHeight;
+					return TAxisInfo.TitlebarHeight;
 				case 0x000C:
-					return MapObserver.RequestHeaders;
+					return TAxisInfo.RequestHeaders;
 				case 0x000D:
-					return MapObserver.ViewDispatcher;
+					return TAxisInfo.ViewDispatcher;
 				case 0x000E:
-					return MapObserver.LineHeight;
+					return TAxisInfo.LineHeight;
 				case 0x000F:
-					return MapObserver.IsNegative;
+					return TAxisInfo.IsNegative;
 				case 0x0010:
-					return MapObserver.DefaultVisible;
+					return TAxisInfo.DefaultVisible;
 				case 0x0011:
-					return MapObserver.CorProcess;
+					return TAxisInfo.CorProcess;
 				case 0x0012:
-					return MapObserver.Country;
+					return TAxisInfo.Country;
 				case 0x0013:
-					return MapObserver.Defines;
+					return TAxisInfo.Defines;
 				case 0x0014:
 					return TUIColor.Empty;
 				default:

@@ -666,7 +666,7 @@ namespace FlexCel.Render
             ReadString(label, null, label.SeriesIndex, 0, new BsonConstants(labelRect), 0, 0.0, PageType.ThreadRandom, Substitute.CheckpointByte, 0.0, 0.0, null, null, null, font, placer, true, text, useBounds, TUIRectangle.Empty);
         }
 
-        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, BsonConstants labelBox, int pointIndex, double percent, PageType horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TBaseClass point, MapObserver xMap, MapObserver yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
+        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, BsonConstants labelBox, int pointIndex, double percent, PageType horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TBaseClass point, TAxisInfo xMap, TAxisInfo yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
         {
             if (label == null)
             {
@@ -1070,7 +1070,7 @@ namespace FlexCel.Render
             return (first.X - second.X) * (first.X - second.X) + (first.Y - second.Y) * (first.Y - second.Y);
         }
 
-        private void DrawLeaderLine(MapObserver xMap, MapObserver yMap, TBaseClass point, TUIRectangle labelRect, bool moved, BusyManager placer, TUIRectangle plotArea)
+        private void DrawLeaderLine(TAxisInfo xMap, TAxisInfo yMap, TBaseClass point, TUIRectangle labelRect, bool moved, BusyManager placer, TUIRectangle plotArea)
         {
             TPointF horizontalStart = TPointF.Empty;
             TPointF horizontalBend = TPointF.Empty;

@@ -12,14 +12,14 @@ internal class WriteDelete
     private ChartSeries[] LeftParen;
     private TChartOptions[] CalendarAPI;
 
-    private MapObserver[] Setupv1;
-    private MapObserver[] InsertMarker;
+    private TAxisInfo[] Setupv1;
+    private TAxisInfo[] InsertMarker;
 
     private TUIRectangle MaxSize;
     WorkerRole SzExeFile;
 
     public WriteDelete(TBaseChartRenderer oPainter, StepDefinition iRenderer,
-        ExcelChart chart, TChartOptions[] cos, MapObserver[] OfsProps, MapObserver[] OldPropDesc, ChartSeries[] series,
+        ExcelChart chart, TChartOptions[] cos, TAxisInfo[] OfsProps, TAxisInfo[] OldPropDesc, ChartSeries[] series,
         TUIRectangle maxRect, WorkerRole SeriesOpts)
     {
         OverThreshold = oPainter;

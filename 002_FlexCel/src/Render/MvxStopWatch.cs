@@ -90,7 +90,7 @@ namespace FlexCel.Render
 		/// 0..100, left 10, width 20 gives 70. Returns true when vm applies, even if nothing moved,
 		/// so TriggerResumed then skips the second one.
 		/// </summary>
-		internal bool ConvertCall(MapObserver vm, ref double left, double widthChange)
+		internal bool ConvertCall(TAxisInfo vm, ref double left, double widthChange)
 		{
 			if (vm != null && vm.Vbpoff)
 			{
@@ -103,7 +103,7 @@ namespace FlexCel.Render
 			return false;
 		}
 
-		internal double TriggerResumed(MapObserver first, MapObserver second, double left, double widthChange)
+		internal double TriggerResumed(TAxisInfo first, TAxisInfo second, double left, double widthChange)
 		{
 			if (!ConvertCall(first, ref left, widthChange))
 			{
@@ -114,9 +114,9 @@ namespace FlexCel.Render
 		}
 
 		/// <summary>
-		/// Vertical counterpart of ConvertCall, taking the MapObserver values with Vbpoff false.
+		/// Vertical counterpart of ConvertCall, taking the TAxisInfo values with Vbpoff false.
 		/// </summary>
-		internal bool InvokeCallsNth(MapObserver vm, ref double top, double heightChange)
+		internal bool InvokeCallsNth(TAxisInfo vm, ref double top, double heightChange)
 		{
 			if (vm != null && !vm.Vbpoff)
 			{
@@ -129,7 +129,7 @@ namespace FlexCel.Render
 			return false;
 		}
 
-		internal double GetHeight(MapObserver first, MapObserver second, double top, double heightChange)
+		internal double GetHeight(TAxisInfo first, TAxisInfo second, double top, double heightChange)
 		{
 			if (!InvokeCallsNth(first, ref top, heightChange))
 			{
@@ -143,7 +143,7 @@ namespace FlexCel.Render
 		/// Mirrors a single coordinate with zero extent, horizontally when rtlOnly is set and
 		/// vertically otherwise.
 		/// </summary>
-		internal double WhenContinued(MapObserver first, MapObserver second, double left, bool rtlOnly)
+		internal double WhenContinued(TAxisInfo first, TAxisInfo second, double left, bool rtlOnly)
 		{
 			if (rtlOnly)
 			{
@@ -155,13 +155,13 @@ namespace FlexCel.Render
 			}
 		}
 
-		internal void GetAreaUrl(MapObserver first, MapObserver second, ref TUIRectangle localClipRect)
+		internal void GetAreaUrl(TAxisInfo first, TAxisInfo second, ref TUIRectangle localClipRect)
 		{
 			localClipRect.X = TriggerResumed(first, second, localClipRect.Left, localClipRect.Width);
 			localClipRect.Y = GetHeight(first, second, localClipRect.Top, localClipRect.Height);
 		}
 
-		internal void UrlForNew(MapObserver first, MapObserver second, ref TUIRectangle clipRect, ref double[] xPositions, ref double[] effect, UpsertCommand lines, double widthFactor, double heightFactor)
+		internal void UrlForNew(TAxisInfo first, TAxisInfo second, ref TUIRectangle clipRect, ref double[] xPositions, ref double[] effect, UpsertCommand lines, double widthFactor, double heightFactor)
 		{
 			// Captures the old top so the positions in effect can be moved by the same vertical
 			// shift as the clip rectangle.
@@ -188,22 +188,22 @@ namespace FlexCel.Render
 			clipRect.X = TriggerResumed(first, second, clipRect.X, clipRect.Width);
 		}
 
-		internal void InputTypes(MapObserver first, MapObserver second, TUIBrush brush, TUIRectangle area)
+		internal void InputTypes(TAxisInfo first, TAxisInfo second, TUIBrush brush, TUIRectangle area)
 		{
 			RowSize.FillRectangle(brush, TriggerResumed(first, second, area.Left, area.Width), GetHeight(first, second, area.Top, area.Height), area.Width, area.Height);
 		}
 
-		internal void MergeChild(MapObserver first, MapObserver second, TUIBrush brush, double left, double top, double width, double height)
+		internal void MergeChild(TAxisInfo first, TAxisInfo second, TUIBrush brush, double left, double top, double width, double height)
 		{
 			RowSize.FillRectangle(brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
 		}
 
-		internal void IsValueClass(MapObserver first, MapObserver second, TUIPen pen, TUIBrush brush, double left, double top, double width, double height)
+		internal void IsValueClass(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, double left, double top, double width, double height)
 		{
 			RowSize.DrawAndFillRectangle(pen, brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
 		}
 
-		internal void ConvertTypeIs(MapObserver first, MapObserver second, TUIImage bmp, double left, double top, double width, double height)
+		internal void ConvertTypeIs(TAxisInfo first, TAxisInfo second, TUIImage bmp, double left, double top, double width, double height)
 		{
 			if (bmp == null)
 			{
@@ -215,12 +215,12 @@ namespace FlexCel.Render
 			RowSize.DrawImage(bmp, new TUIRectangle(TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height), new TUIRectangle(0, 0, bmp.Width, bmp.Height), -1L, 0, 65536, 0, TUIColor.Empty, null, null);
 		}
 
-		internal void Test2x1x0(MapObserver first, MapObserver second, TUIPen pen, double xa, double ya, double xb, double yb)
+		internal void Test2x1x0(TAxisInfo first, TAxisInfo second, TUIPen pen, double xa, double ya, double xb, double yb)
 		{
 			RowSize.DrawLine(pen, TriggerResumed(first, second, xa, 0), GetHeight(first, second, ya, 0), TriggerResumed(first, second, xb, 0), GetHeight(first, second, yb, 0));
 		}
 
-		internal void ShouldExist(MapObserver first, MapObserver second, TUIPen pen, TPointF[] points)
+		internal void ShouldExist(TAxisInfo first, TAxisInfo second, TUIPen pen, TPointF[] points)
 		{
 			TPointF[] newPoints = points;
 
@@ -239,7 +239,7 @@ namespace FlexCel.Render
 			RowSize.DrawLines(pen, newPoints);
 		}
 
-		internal void EnumFields(MapObserver first, MapObserver second, TUIPen pen, TUIBrush brush, TPointF[] points, bool extrapolateCurve)
+		internal void EnumFields(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, TPointF[] points, bool extrapolateCurve)
 		{
 			TPointF[] newPoints = points;
 
@@ -256,7 +256,7 @@ namespace FlexCel.Render
 			RowSize.DrawAndFillBeziers(pen, brush, newPoints, extrapolateCurve);
 		}
 
-		internal void LaunchFlood(MapObserver first, MapObserver second, TUIPen pen, TUIBrush brush, TPointF[] points)
+		internal void LaunchFlood(TAxisInfo first, TAxisInfo second, TUIPen pen, TUIBrush brush, TPointF[] points)
 		{
 			TPointF[] newPoints = points;
 

@@ -36,7 +36,7 @@ namespace FlexCel.Render
 		/// <summary>
 		/// An override must set both the colour and the result string for the given row and column.
 		/// </summary>
-		internal abstract void Repeat2(MapObserver observer, int row, int col,
+		internal abstract void Repeat2(TAxisInfo observer, int row, int col,
 			string text, double value,
 			out FlexCel.Core.TUIColor color, out string result);
 

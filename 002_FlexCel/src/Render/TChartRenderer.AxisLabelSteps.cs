@@ -8,7 +8,7 @@ namespace FlexCel.Render
 		/// Returns true when the label at this index must be skipped. It always sets the step
 		/// between drawn labels, even when it returns early.
 		/// </summary>
-		private static bool AddProperty(MapObserver roomNumber, int iterator, FlexCel.Core.TUISize dimensions, double panX, double transformCount, out int additionalCount)
+		private static bool AddProperty(TAxisInfo roomNumber, int iterator, FlexCel.Core.TUISize dimensions, double panX, double transformCount, out int additionalCount)
 		{
 			additionalCount = 1;
 			if (roomNumber.FIsAggregated == null || roomNumber.FIsAggregated.LabelPosition == 0)
@@ -47,7 +47,7 @@ namespace FlexCel.Render
 
 
 		private void SetEndpoint(StepDefinition pageObject, FlexCel.Core.InputModel stream, FlexCel.Core.TUIRectangle offsetXY, FlexCel.Core.TUIRectangle align, 
-			MapObserver extensions, MapObserver iterator, FlexCel.Core.TUIBrush param0, double identity,
+			TAxisInfo extensions, TAxisInfo iterator, FlexCel.Core.TUIBrush param0, double identity,
 			bool isX, FlexCel.Core.TUIFont providedOutput, FlexCel.Core.TUITextDecoration strict, FlexCel.Core.TUISize compound, double convertToInterface, int additionalCount,
 			int nrows, double vi1, double dx, double dy,
 			ref string param8, ref string param9, ref FlexCel.Core.TUIColor param10, bool quoted, double noware)
@@ -202,7 +202,7 @@ namespace FlexCel.Render
 				pointsX, pointsY, 1);
 		}
 
-		private static void ContainsSingle(StepDefinition pageObject, FlexCel.Core.TUIRectangle offsetXY, MapObserver extensions, FlexCel.Core.TUIBrush param0, FlexCel.Core.TUIRectangle pdffuh)
+		private static void ContainsSingle(StepDefinition pageObject, FlexCel.Core.TUIRectangle offsetXY, TAxisInfo extensions, FlexCel.Core.TUIBrush param0, FlexCel.Core.TUIRectangle pdffuh)
 		{
 			// Backfills only for opaque backgrounds, and only if the label overlaps offsetXY. A
 			// rectangle that only touches an edge counts as no overlap.
@@ -213,7 +213,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private static FlexCel.Core.TUIRectangle TestSeconds(MapObserver iterator, bool isX, FlexCel.Core.TUISize compound, FlexCel.Core.TUIRectangle pvidr, FlexCel.Core.TUIRectangle ringSize, ref double[] point_Array, ref double[] iterator_Array, int additionalCount)
+		private static FlexCel.Core.TUIRectangle TestSeconds(TAxisInfo iterator, bool isX, FlexCel.Core.TUISize compound, FlexCel.Core.TUIRectangle pvidr, FlexCel.Core.TUIRectangle ringSize, ref double[] point_Array, ref double[] iterator_Array, int additionalCount)
 		{
 			var nwnrrp = pvidr;
 
@@ -256,7 +256,7 @@ namespace FlexCel.Render
 			return nwnrrp;
 		}
 
-		private static FlexCel.Core.TUIRectangle UpdateRecord(StepDefinition pageObject, MapObserver iterator, MapObserver otherAxis, FlexCel.Core.TUIRectangle pvidr, UpsertCommand param12, double cvGps, double cvh, ref double[] point_Array, ref double[] iterator_Array)
+		private static FlexCel.Core.TUIRectangle UpdateRecord(StepDefinition pageObject, TAxisInfo iterator, TAxisInfo otherAxis, FlexCel.Core.TUIRectangle pvidr, UpsertCommand param12, double cvGps, double cvh, ref double[] point_Array, ref double[] iterator_Array)
 		{
 			var nwnrrp = pvidr;
 			if (iterator.SingleLine)
@@ -290,7 +290,7 @@ namespace FlexCel.Render
 
 
 		private FlexCel.Core.TUIRectangle RemoveRight(StepDefinition pageObject, FlexCel.Core.InputModel stream, FlexCel.Core.TUIRectangle offsetXY, FlexCel.Core.TUIRectangle align, 
-			MapObserver extensions, MapObserver iterator, double identity, 
+			TAxisInfo extensions, TAxisInfo iterator, double identity, 
 			FlexCel.Core.TUIFont providedOutput, FlexCel.Core.TUISize compound, double convertToInterface, bool isX, int nrows, double dx, double dy, string param8,
 			double cvGps, bool isNegative, int matchFlag,
 			out FlexCel.Core.TTextAndUnicodeInfo measurementTool, out FlexCel.Core.TUISize labelSize, out UpsertCommand moreRows, out OperationItem context)
@@ -381,7 +381,7 @@ namespace FlexCel.Render
 		}
 
 
-		private static int PauseTrigger(MapObserver roomNumber, out bool hasAngle)
+		private static int PauseTrigger(TAxisInfo roomNumber, out bool hasAngle)
 		{
 			// An explicit Rotation always wins. Without one, horizontal layouts use 0 and others
 			// use OffsetPattern; hasAngle reports which case applied.
@@ -398,7 +398,7 @@ namespace FlexCel.Render
 			return pause.Value;
 		}
 
-		private static int BaseSetup(MapObserver roomNumber)
+		private static int BaseSetup(TAxisInfo roomNumber)
 		{
 			return !roomNumber.Vbpoff
 				? 0

@@ -10,14 +10,14 @@ namespace FlexCel.Render
 	partial class TChartRenderer //Charts
 	{
 		#region Frequents
-        internal override void Repeat2(MapObserver mapObserver, int i, int j, string toolTip, double scale, out TUIColor color, out string legend)
+        internal override void Repeat2(TAxisInfo mapObserver, int i, int j, string toolTip, double scale, out TUIColor color, out string legend)
         {
             legend = null;
             color = Workbook.GetColorTheme(TThemeColor.Dark1).ToColor(Workbook);
 
             // A missing axis falls back to a default one so the rest of the method can dereference
             // it without checks.
-            if (mapObserver == null) mapObserver = new MapObserver(1, 1, 1, 1, false, false, false, false);
+            if (mapObserver == null) mapObserver = new TAxisInfo(1, 1, 1, 1, false, false, false, false);
             if (mapObserver.FIsAggregated != null) color = mapObserver.FIsAggregated.LabelColor.ToColor(Workbook);
 
 
@@ -73,7 +73,7 @@ namespace FlexCel.Render
             return TFlxNumberFormat.IsPluginLoaded(CultureInfo.InvariantCulture, value, format, ref color, xls, default(Disable), out incompatibleWithSomeObjects, out dateFound, out digits, out adaptativeFormats, sipFormatting, "", false);
         }
 
-		private void TestMax(MapObserver mapObserver, int i, int j, string toolTip, double scale, ref TUIColor color, out string legend, string format)
+		private void TestMax(TAxisInfo mapObserver, int i, int j, string toolTip, double scale, ref TUIColor color, out string legend, string format)
         {
             // The category row is the scaled index truncated toward zero; rows past the data give
             // an empty label.
@@ -114,7 +114,7 @@ namespace FlexCel.Render
 
         #region Private methods
 
-        private static String ToggleBookmark(MapObserver mapObserver, int i1, int j1)
+        private static String ToggleBookmark(TAxisInfo mapObserver, int i1, int j1)
         {
             // Returns null whenever the format grid is missing or either index falls outside it,
             // including a negative column.
@@ -127,7 +127,7 @@ namespace FlexCel.Render
             return mapObserver.XapUri[i1, j1];
         }
 
-        private void JobScheduled(StepDefinition styleCache, TUIRectangle debugRect, MapObserver axis, MapObserver otherAxis, double mask)
+        private void JobScheduled(StepDefinition styleCache, TUIRectangle debugRect, TAxisInfo axis, TAxisInfo otherAxis, double mask)
         {
             if (axis.UncachedChunk == null) return;
 
@@ -178,7 +178,7 @@ namespace FlexCel.Render
         }
 
 
-        private void MapConstructor(StepDefinition styleCache, TUIRectangle dataGridRect, MapObserver axis, MapObserver otherAxis, double sizeA, double sizeB, bool normalDirection, double tickSize, bool hasSiblings)
+        private void MapConstructor(StepDefinition styleCache, TUIRectangle dataGridRect, TAxisInfo axis, TAxisInfo otherAxis, double sizeA, double sizeB, bool normalDirection, double tickSize, bool hasSiblings)
         {
             if (axis.FIsAggregated == null) return;
 
@@ -220,7 +220,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static bool GetCsrfToken(MapObserver axis, bool major)
+        private static bool GetCsrfToken(TAxisInfo axis, bool major)
         {
             if (!axis.SingleLine) return false;
 
@@ -232,7 +232,7 @@ namespace FlexCel.Render
 
         private void BeginAsync(StepDefinition styleCache, InputModel image, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle srcPlotRect,
             ChartSeries[] series, ChartBubbleSeries[] bubbleSeries, int[] defPoints,
-            MapObserver[] scalingStrategy, MapObserver[] barForce, int[] axId, RefundStatus refundStatus,
+            TAxisInfo[] scalingStrategy, TAxisInfo[] barForce, int[] axId, RefundStatus refundStatus,
             TUIRectangle chartArea, TChartPlotArea plotArea, ref bool clipApplied, TUIRectangle[][] axisArea)
         {
             FakeReadIndex[] fakeReadIndexes = new FakeReadIndex[scalingStrategy.Length];

@@ -11,7 +11,7 @@ namespace FlexCel.Render
 {
     internal partial class TChartRenderer: TBaseChartRenderer
     {
-        static double ExecuteByWiql(TUIRectangle rect, MapObserver axis, MapObserver otherAxis,
+        static double ExecuteByWiql(TUIRectangle rect, TAxisInfo axis, TAxisInfo otherAxis,
             out bool labelsLow, out bool originalLabelsLow, out double labelPos)
         {
             labelsLow = true;
@@ -67,7 +67,7 @@ namespace FlexCel.Render
             return roundMax;
         }
 
-        static double OutputToJson(TUIRectangle rect, MapObserver axis, double defaultPos, ref bool labelsLow)
+        static double OutputToJson(TUIRectangle rect, TAxisInfo axis, double defaultPos, ref bool labelsLow)
         {
             // An explicit label position only applies to non-SingleLine axes; None and NextToAxis
             // keep the default position.
@@ -91,7 +91,7 @@ namespace FlexCel.Render
             return defaultPos;
         }
 
-        void TestSelect(StepDefinition canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TChartPlotArea plotArea, MapObserver[] axes, MapObserver[] otherAxes,
+        void TestSelect(StepDefinition canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TChartPlotArea plotArea, TAxisInfo[] axes, TAxisInfo[] otherAxes,
             bool drawLabels, bool drawLines)
         {
             for (int i = 0; i < axes.Length; i++)
@@ -101,8 +101,8 @@ namespace FlexCel.Render
             }
         }
 
-        void TestContains(StepDefinition canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, MapObserver axis,
-            MapObserver otherAxis, TUIBrush brush, bool drawLabels, bool drawLines, bool optionFlag)
+        void TestContains(StepDefinition canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TAxisInfo axis,
+            TAxisInfo otherAxis, TUIBrush brush, bool drawLabels, bool drawLines, bool optionFlag)
         {
             if (!axis.Oauth2Version) return;
 
@@ -138,8 +138,8 @@ namespace FlexCel.Render
             }
         }
         
-        void DispatchByType(StepDefinition canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, MapObserver axis,
-            MapObserver otherAxis, TUIBrush brush, double axisScale, double labelPosition, 
+        void DispatchByType(StepDefinition canvas, TUIRectangle chartRect, TUIRectangle plotRect, InputModel workbook, TAxisInfo axis,
+            TAxisInfo otherAxis, TUIBrush brush, double axisScale, double labelPosition, 
             double tickLabelPosition, bool labelsLow, TUIFont font, TUITextDecoration decoration, TUISize charSize, bool optionFlag)
         {
             double axisEndPos; 
@@ -244,7 +244,7 @@ namespace FlexCel.Render
             }
         }
 
-        int TestEditHue(MapObserver axis, double axisScale, int columnCount, int count, ref int position)
+        int TestEditHue(TAxisInfo axis, double axisScale, int columnCount, int count, ref int position)
         {
             int total = 0;
             // Counts consecutive rows whose every column is empty, stopping at the first row that
@@ -263,7 +263,7 @@ namespace FlexCel.Render
             return total;
         }
 
-        double MovePosition(MapObserver axis, double axisScale, TUIFont font, double step)
+        double MovePosition(TAxisInfo axis, double axisScale, TUIFont font, double step)
         {
             double maxWidth = 0;
             double maxHeight = 0;
@@ -317,7 +317,7 @@ namespace FlexCel.Render
         }
 
 
-        void SetElementName(MapObserver axis, double axisScale, TUIFont font, int columnCount, int row, out double maxWidth, out double maxHeight)
+        void SetElementName(TAxisInfo axis, double axisScale, TUIFont font, int columnCount, int row, out double maxWidth, out double maxHeight)
         {
             maxWidth = 0;
             maxHeight = 0;
@@ -330,7 +330,7 @@ namespace FlexCel.Render
             }
         }
 
-        string SetWindowLong(MapObserver axis, double axisScale, int row, int column)
+        string SetWindowLong(TAxisInfo axis, double axisScale, int row, int column)
         {
             string lines2;
             Repeat2(axis, row, column, " ", axisScale, out TUIColor color, out lines2);
@@ -358,7 +358,7 @@ namespace FlexCel.Render
             return result;
         }
 
-        void DefineBuilders(TUIRectangle plotRect, double labelPosition, bool labelsLow, bool reversed, MapObserver axis, MapObserver otherAxis, StepDefinition canvas, AssociationRow[,] labelRows, InputModel workbook, TUIRectangle chartRect, TUISize charSize, TUIFont font, TUIBrush brush, TUITextDecoration decoration)
+        void DefineBuilders(TUIRectangle plotRect, double labelPosition, bool labelsLow, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, StepDefinition canvas, AssociationRow[,] labelRows, InputModel workbook, TUIRectangle chartRect, TUISize charSize, TUIFont font, TUIBrush brush, TUITextDecoration decoration)
         {
             // Without label rows nothing was collected, so there is nothing to place or draw.
             if (labelRows == null) { return; }

@@ -1,6 +1,6 @@
 using System;
 namespace FlexCel.Render;internal partial class TChartRenderer:TBaseChartRenderer{void GetLastLine4(Core.ChartSeries[]series,
-Core.TChartOptions[]chartOptions,int axisNumber,MapObserver axis,
+Core.TChartOptions[]chartOptions,int axisNumber,TAxisInfo axis,
 Core.TCategoryAxis catAxis,bool unusedFlag){axis.Obsolete=true;axis.Graph1
 =catAxis.Font;axis.LabelWidget=catAxis.NumberFormat;int seriesIndex=AtomHexDigit(
 series,chartOptions,axisNumber);{if(seriesIndex>=0){string[]formats=series[seriesIndex].
@@ -33,14 +33,14 @@ catAxis.RangeOptions.ReverseCategories;}}static double HeaderMotion(double range
 Abs(range)/5d;if(step<1.401298464324817E-44){return 10d;}double magnitude=Math.Pow(10d,Math.Floor(Math.Log10(step)));double normalized=step/magnitude;double result;if(
 normalized<2d){result=1d;}else if(normalized<4d){result=2d;}else{result=5d;}result*=magnitude;return result;}static double JsonOnly(double value){double magnitude=Math.Pow(10d,Math.Floor(
 Math.Log10(value)));double normalized=value/magnitude;double result;if(normalized<2d){result=2d;}else if(normalized<4d){result=5d;}else{result=10d;}result*=
-magnitude;return result;}static void AsObservable(MapObserver axis,bool autoMin,bool autoMax)
+magnitude;return result;}static void AsObservable(TAxisInfo axis,bool autoMin,bool autoMax)
 {double span=Math.Abs(axis.ScaledMax-axis.ScaledMin);{if(
 autoMin&&axis.ScaledMin>0d){if(span==0d||span*6d>axis.
 ScaledMax){axis.ScaledMin=0d;}}}{if(autoMax&&
 axis.ScaledMax<0d){if(span==0d||span*6d>Math.Abs(axis.ScaledMin)){
 axis.ScaledMax=0d;}}}}static void TestDateUTC(Core.IFlxGraphics canvas,
 Core.TUIRectangle bounds,Core.InputModel fontScaler,double zoom,
-MapObserver axis,bool skipMaxRounding){double upperFactor=axis.SingleLine?1:AzureRefresh;
+TAxisInfo axis,bool skipMaxRounding){double upperFactor=axis.SingleLine?1:AzureRefresh;
 // Single-line axes add no extra margin: the upper factor is 1 and the lower factor is 0.
 double lowerFactor=axis.SingleLine?0:CssUrlRegex;AsObservable(axis,axis.TheFilePath,
 axis.CmapType);OnSwitchMode(canvas,bounds,fontScaler,
@@ -68,11 +68,11 @@ ScaledMin<0d){axis.ScaledMin=0d;}}}}if(!axis.CompletedEvent){
 // Unless CompletedEvent is set, automatic limits are clamped to the range -100..100.
 if(axis.CmapType&&axis.CountLocals>100){axis.CountLocals=100;}if(axis.
 TheFilePath&&axis.ObjectCreation<-100){axis.ObjectCreation=-100;}}if(axis.
-CountLocals-axis.ObjectCreation<=0d){return;}NumberCast(axis);}static void RequestPurge(MapObserver
+CountLocals-axis.ObjectCreation<=0d){return;}NumberCast(axis);}static void RequestPurge(TAxisInfo
  axis){if(axis.Preferred32Bit){axis.EventStore=axis.
 DarkResource/5d;}if(axis.BodyBlock&&axis.EventStore<1){axis.EventStore=
 1d;}}static void OnSwitchMode(Core.IFlxGraphics canvas,Core.TUIRectangle bounds,Core.InputModel fontScaler,
-double zoom,MapObserver axis){double upperFactor=axis.SingleLine?1:AzureRefresh;
+double zoom,TAxisInfo axis){double upperFactor=axis.SingleLine?1:AzureRefresh;
 // The first step is a fifth of the span, snapped down to 1, 2 or 5 times a power of ten. For
 // example, a span of 730 gives 146, which becomes 100. The step is sized separately for the
 // positive and negative parts, and the larger one wins.
@@ -100,7 +100,7 @@ scale*axis.DarkResource<labelHeight){axis.DarkResource=JsonOnly(axis.DarkResourc
 /// give a tick frequency. Only the first series drawn on this axis supplies the category values and
 /// formats, and the loop stops after it.
 /// </summary>
-static void DeleteList(Core.TUIRectangle bounds,MapObserver axis,int axisNumber,
+static void DeleteList(Core.TUIRectangle bounds,TAxisInfo axis,int axisNumber,
 Core.ChartSeries[]series,Core.TChartOptions[]chartOptions,int[]pointCounts)
 {if(axis.TheFilePath){axis.ObjectCreation=1d;}if(axis.CmapType
 ){axis.CountLocals=pointCounts[axisNumber];}if(axis.
@@ -139,6 +139,6 @@ lastCol==checked(formats.GetLength(1)-1)){return formats;}string[,]result=new
 formats.GetLength(0);row=checked(row+1)){for(int col=firstCol;col<=lastCol;col=checked(
 col+1)){result[row,checked(col-firstCol)]=formats[row,col];}}return result;}static bool AddWrapper(object[,]values,
 int col){for(int row=0;row<values.GetLength(0);row=checked(row+1)){if(values[
-row,col]!=null){return false;}}return true;}static double InitializeApp(MapObserver axis){bool
+row,col]!=null){return false;}}return true;}static double InitializeApp(TAxisInfo axis){bool
  hasRotation;bool stackedText;double angle=TRenderEngine.AssertLess(PauseTrigger(axis,out hasRotation),out stackedText,false);if(stackedText){if(axis.Vbpoff){return
  1d;}return 2.5;}if(!axis.Vbpoff){angle-=90d;}return 1+1.5*Math.Abs(Math.Cos(angle*Math.PI/180));}}

@@ -17,12 +17,12 @@ namespace FlexCel.Render
             return Math.Min(series.DataValues.Length, series.CategoriesValues.Length);
         }
 
-        private void WriteUndefined(TUIRectangle chartBounds, InputModel painter, ExcelChart chart, ChartSeries[] series, TChartOptions[] chartOptions, TChartAxis[] axes, int[] maxTies, MapObserver[] previousAxisInfo, out MapObserver[] axisInfo)
+        private void WriteUndefined(TUIRectangle chartBounds, InputModel painter, ExcelChart chart, ChartSeries[] series, TChartOptions[] chartOptions, TChartAxis[] axes, int[] maxTies, TAxisInfo[] previousAxisInfo, out TAxisInfo[] axisInfo)
         {
-            axisInfo = new MapObserver[2];
+            axisInfo = new TAxisInfo[2];
             for (int i = 0; i < axisInfo.Length; i++)
             {
-                axisInfo[i] = new MapObserver(0, 0, 0, 0, false, false, true, false);
+                axisInfo[i] = new TAxisInfo(0, 0, 0, 0, false, false, true, false);
                 axisInfo[i].Obsolete = true;
                 axisInfo[i].SingleLine = ReadBlobIndex(i, chartOptions);
                 axisInfo[i].RightPadding = ShowOrFocus(series, chartOptions, i);
@@ -158,7 +158,7 @@ namespace FlexCel.Render
             return 0;
         }
 
-        private void OddPow(MapObserver[] axisInfo, int[] maxTies, InputModel painter, TUIRectangle chartBounds)
+        private void OddPow(TAxisInfo[] axisInfo, int[] maxTies, InputModel painter, TUIRectangle chartBounds)
         {
             if (axisInfo == null) return;
 
@@ -217,19 +217,19 @@ namespace FlexCel.Render
             }
         }
 
-        private static bool MethodSpec(MapObserver axis1, MapObserver axis2)
+        private static bool MethodSpec(TAxisInfo axis1, TAxisInfo axis2)
         {
             // True when both axes have the same Obsolete value.
             if (axis1.Obsolete) return axis2.Obsolete;
             else return !axis2.Obsolete;
         }
 
-        private static void SendChange(MapObserver[] axisInfo, TBaseAxis axis, int index)
+        private static void SendChange(TAxisInfo[] axisInfo, TBaseAxis axis, int index)
         {
             axisInfo[index].Oauth2Version = true;
         }
 
-        private static void ObtainLock(MapObserver axisInfo, ChartSeries[] series, TChartOptions[] chartOptions, int axisNumber, UnaryPixelOps converter)
+        private static void ObtainLock(TAxisInfo axisInfo, ChartSeries[] series, TChartOptions[] chartOptions, int axisNumber, UnaryPixelOps converter)
         {
             bool lockFactor = true;
             bool lockCrush = true;
@@ -304,7 +304,7 @@ namespace FlexCel.Render
             }
         }
 
-        private static void TestOrWithAll(bool isNumeric, ChartSeries[] series, TChartOptions[] chartOptions, int axisNumber, MapObserver axisDisplayInfo, TBaseAxis axis)
+        private static void TestOrWithAll(bool isNumeric, ChartSeries[] series, TChartOptions[] chartOptions, int axisNumber, TAxisInfo axisDisplayInfo, TBaseAxis axis)
         {
             axisDisplayInfo.Obsolete = false;
             axisDisplayInfo.Graph1 = axis.Font;

@@ -15,7 +15,7 @@ namespace FlexCel.Render
 {
    internal partial class TChartRenderer: TBaseChartRenderer
    {
-      private void IListSmokeTest(InputModel model, MapObserver axis, ChartSeries[] series, TUIRectangle plotArea)
+      private void IListSmokeTest(InputModel model, TAxisInfo axis, ChartSeries[] series, TUIRectangle plotArea)
 		{
 			if (axis.RecordRead)
 			{
@@ -57,7 +57,7 @@ namespace FlexCel.Render
 		}
 
 
-		private static void NumberCast(MapObserver axis)
+		private static void NumberCast(TAxisInfo axis)
 		{
 			if (axis.ThreadRand)
 			{

@@ -7,7 +7,7 @@ namespace FlexCel.Render
 {
     internal partial class TChartRenderer : TBaseChartRenderer
     {
-        private void TryMoveTo(FlexCel.Core.TUIRectangle chartArea, bool firstSide, bool wrapText, MapObserver axis, MapObserver otherAxis, StepDefinition canvas, AssociationRow[,] cells, FlexCel.Core.InputModel model, FlexCel.Core.TUIRectangle plotArea, FlexCel.Core.TUISize charSize, FlexCel.Core.TUIFont font)
+        private void TryMoveTo(FlexCel.Core.TUIRectangle chartArea, bool firstSide, bool wrapText, TAxisInfo axis, TAxisInfo otherAxis, StepDefinition canvas, AssociationRow[,] cells, FlexCel.Core.InputModel model, FlexCel.Core.TUIRectangle plotArea, FlexCel.Core.TUISize charSize, FlexCel.Core.TUIFont font)
         {
             // Only columns up to the second-to-last are laid out, and the same range is used by
             // every method here.
@@ -152,7 +152,7 @@ namespace FlexCel.Render
         /// Draws each placed cell's outer bounds with the brush, in the same level order used for
         /// layout.
         /// </summary>
-        private static void MaybeDestroy(MapObserver axis, FlexCel.Core.TUIRectangle chartArea, StepDefinition canvas, AssociationRow[,] cells, FlexCel.Core.TUIBrush brush)
+        private static void MaybeDestroy(TAxisInfo axis, FlexCel.Core.TUIRectangle chartArea, StepDefinition canvas, AssociationRow[,] cells, FlexCel.Core.TUIBrush brush)
         {
             for (int j = cells.GetLength(1) - 2; j >= 0; j--)
             {
@@ -205,7 +205,7 @@ namespace FlexCel.Render
         /// label's outer edge; drawnLines prevents drawing the same coordinate twice when several
         /// levels share a boundary.
         /// </summary>
-        private void ShouldSwitch(FlexCel.Core.TUIRectangle chartArea, bool reversed, MapObserver axis, MapObserver otherAxis, StepDefinition canvas, AssociationRow[,] cells, double crossValue)
+        private void ShouldSwitch(FlexCel.Core.TUIRectangle chartArea, bool reversed, TAxisInfo axis, TAxisInfo otherAxis, StepDefinition canvas, AssociationRow[,] cells, double crossValue)
         {
             double axisPos = canvas.WhenContinued(axis, otherAxis, crossValue, !axis.Vbpoff);
             System.Collections.Generic.HashSet<double> drawnLines = new System.Collections.Generic.HashSet<double>();
@@ -316,7 +316,7 @@ namespace FlexCel.Render
         /// Places each label of a row at the midpoint of start and end along the axis with zero
         /// size; the span is filled in later during layout.
         /// </summary>
-        private static void OnLogout(MapObserver axis, int count, int row, AssociationRow[,] cells, double start, double end)
+        private static void OnLogout(TAxisInfo axis, int count, int row, AssociationRow[,] cells, double start, double end)
         {
             for (int i = 0; i < count; i++)
             {
@@ -338,7 +338,7 @@ namespace FlexCel.Render
         /// AddProperty returns true stay null, so callers must not read them as if they were
         /// filled.
         /// </summary>
-        private bool NotifyClosed(MapObserver axis, double scale, double minValue, double spacing, FlexCel.Core.TUISize charSize, double limit, out AssociationRow[,] cells)
+        private bool NotifyClosed(TAxisInfo axis, double scale, double minValue, double spacing, FlexCel.Core.TUISize charSize, double limit, out AssociationRow[,] cells)
         {
             bool hasLabels = CreateSocket(axis);
             cells = null;

@@ -94,8 +94,8 @@ namespace FlexCel.Render
 
 
 				int[] PreProcDestroy = null;
-				MapObserver[] lat = null;
-				MapObserver[] lon = null;
+				TAxisInfo[] lat = null;
+				TAxisInfo[] lon = null;
 				int[] SqlAccessMode = null;
 
 				// Error values are worked out only after the hidden-series trim, so the si indices
@@ -297,7 +297,7 @@ namespace FlexCel.Render
 
 
 		private void CheckedHandler(ExcelChart chart, InputModel GetPrivateKeyDataSize, TUIRectangle MatrixDoubleTransposed, ChartSeries[] seriesValues, TChartOptions[] Local_ChartOptions, TChartAxis[] axis, 
-			out int[] PreProcDestroy, out MapObserver[] lon, out int[] SqlAccessMode, ref object[][] IndexzeroBased, out MapObserver[] lat)
+			out int[] PreProcDestroy, out TAxisInfo[] lon, out int[] SqlAccessMode, ref object[][] IndexzeroBased, out TAxisInfo[] lat)
 		{
 			TestTwoMaxKeys(MatrixDoubleTransposed,
 				GetPrivateKeyDataSize, chart, seriesValues, Local_ChartOptions, axis, 

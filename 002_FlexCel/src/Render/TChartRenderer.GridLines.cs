@@ -11,7 +11,7 @@ namespace FlexCel.Render
 					include.InputTypes(null, null, brush, include.ShowHelpCmd);
 		}
 
-		void GetTeamMembers(StepDefinition stepData, MapObserver firstAxis, MapObserver secondAxis)
+		void GetTeamMembers(StepDefinition stepData, TAxisInfo firstAxis, TAxisInfo secondAxis)
 		{
 			// The second axis is drawn first; each axis starts with its own empty list, so values
 			// recorded for one never hide lines on the other.
@@ -34,7 +34,7 @@ namespace FlexCel.Render
 					net.RowSize.DrawRectangle(linePen, net.ShowHelpCmd.Left, net.ShowHelpCmd.Top, net.ShowHelpCmd.Width, net.ShowHelpCmd.Height);
 		}
 
-		void ToHumanCase(StepDefinition expr_not_supported, MapObserver locations, MapObserver put, double invocation_error, System.Collections.Generic.List<double> display_date, bool convert_failure)
+		void ToHumanCase(StepDefinition expr_not_supported, TAxisInfo locations, TAxisInfo put, double invocation_error, System.Collections.Generic.List<double> display_date, bool convert_failure)
 		{
 			// Axes hidden by Oauth2Version draw no gridlines, and axes flagged both SingleLine and
 			// Obsolete are skipped too.
@@ -67,7 +67,7 @@ namespace FlexCel.Render
 				}
 		}
 
-		static void TestCAsA(StepDefinition render_cell, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle fullRange, FlexCel.Core.TUIRectangle dataRange, MapObserver scale, MapObserver valueScale, double majorBuilds, double minorBuilds, System.Collections.Generic.List<double> yValues, bool valuesOnTicks, FlexCel.Core.TDateUnits dateUnits, bool valueScaleReal, bool skipText, TcpPackage v1Debugger)
+		static void TestCAsA(StepDefinition render_cell, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle fullRange, FlexCel.Core.TUIRectangle dataRange, TAxisInfo scale, TAxisInfo valueScale, double majorBuilds, double minorBuilds, System.Collections.Generic.List<double> yValues, bool valuesOnTicks, FlexCel.Core.TDateUnits dateUnits, bool valueScaleReal, bool skipText, TcpPackage v1Debugger)
 		{
 			if (majorBuilds <= 0) return;
 
@@ -116,7 +116,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		static double WriteCompleted(ref FlexCel.Core.TUIRectangle driverOptions, MapObserver axis, double worksheets, double logDebug, bool on_tinted, int account, double resourceMap, double store, int logger_gif, FlexCel.Core.TDateUnits packages, bool options_mounted)
+		static double WriteCompleted(ref FlexCel.Core.TUIRectangle driverOptions, TAxisInfo axis, double worksheets, double logDebug, bool on_tinted, int account, double resourceMap, double store, int logger_gif, FlexCel.Core.TDateUnits packages, bool options_mounted)
 		{
 			// For date axes the position is mapped from the date reached after logger_gif major
 			// units, so months of unequal length are spaced proportionally instead of evenly.
@@ -153,7 +153,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		internal static void ToParseable(FlexCel.Core.TUIRectangle dataRange, MapObserver scale, double majorBuilds, bool skipText, double minorBuilds, out double len_fixes, out int startS, out double mustBuild, out double lenTotalMin)
+		internal static void ToParseable(FlexCel.Core.TUIRectangle dataRange, TAxisInfo scale, double majorBuilds, bool skipText, double minorBuilds, out double len_fixes, out int startS, out double mustBuild, out double lenTotalMin)
 		{
 			double n = scale.Vbpoff ? dataRange.Width : dataRange.Height;
 			len_fixes = scale.Vbpoff ? dataRange.Right : -dataRange.Top;
@@ -200,7 +200,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		static void AtLeastOne(StepDefinition nonceObservation, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle availableRange, FlexCel.Core.TUIRectangle dataRange, double other_tasks_obs, MapObserver another_ack, MapObserver otherEvent, TcpPackage selection)
+		static void AtLeastOne(StepDefinition nonceObservation, FlexCel.Core.TUIPen linePen, FlexCel.Core.TUIRectangle availableRange, FlexCel.Core.TUIRectangle dataRange, double other_tasks_obs, TAxisInfo another_ack, TAxisInfo otherEvent, TcpPackage selection)
 		{
 			if (another_ack.Vbpoff)
 			{
@@ -302,7 +302,7 @@ namespace FlexCel.Render
 			paragraph.RowSize.DrawLines(chartShapeLineOptions, points);
 		}
 
-		FlexCel.Core.TUIBrush ShareShort(FlexCel.Core.TUIRectangle renderer, FlexCel.Core.TChartPlotArea drinkingPotion, MapObserver rootLogger)
+		FlexCel.Core.TUIBrush ShareShort(FlexCel.Core.TUIRectangle renderer, FlexCel.Core.TChartPlotArea drinkingPotion, TAxisInfo rootLogger)
 		{
 			// Only an opaque background gets a brush; returning null means no fill is painted.
 			if (rootLogger.FIsAggregated == null || rootLogger.FIsAggregated.BackgroundMode != FlexCel.Core.TBackgroundMode.Opaque) return null;
@@ -310,7 +310,7 @@ namespace FlexCel.Render
 			return TestBit(Canvas, Workbook, renderer, drinkingPotion.ChartFrameOptions, FlexCel.Core.TUIColor.Empty, TChartStyleElement.ValueField);
 		}
 
-		void ConstructUsing(StepDefinition jj, FlexCel.Core.TUIRectangle duplicateCheck, FlexCel.Core.TUIRectangle available, FlexCel.Core.InputModel charData, MapObserver[] otherRanges, MapObserver[] axis, FlexCel.Core.TChartPlotArea tag, bool fmt, bool minValue)
+		void ConstructUsing(StepDefinition jj, FlexCel.Core.TUIRectangle duplicateCheck, FlexCel.Core.TUIRectangle available, FlexCel.Core.InputModel charData, TAxisInfo[] otherRanges, TAxisInfo[] axis, FlexCel.Core.TChartPlotArea tag, bool fmt, bool minValue)
 		{
 			// Called twice with the axis arrays swapped so each set is drawn against the other as
 			// its value scale.

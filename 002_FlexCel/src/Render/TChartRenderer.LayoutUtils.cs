@@ -6,12 +6,12 @@ namespace FlexCel.Render
 {
 	internal partial class TChartRenderer: TBaseChartRenderer
 	{		
-        private TUIRectangle EmitFieldSize(InputModel inputModel, TChartAxis[] yAxis, GeoNearOptions options, TUIRectangle min, TUIRectangle inCorner, ref object[][] section, TUIRectangle length, MapObserver[] value, MapObserver[] addressOf)
+        private TUIRectangle EmitFieldSize(InputModel inputModel, TChartAxis[] yAxis, GeoNearOptions options, TUIRectangle min, TUIRectangle inCorner, ref object[][] section, TUIRectangle length, TAxisInfo[] value, TAxisInfo[] addressOf)
         {
             TUIRectangle inCornerRct = new TUIRectangle(inCorner.X + inCorner.Width / 2, inCorner.Y + inCorner.Height / 2, inCorner.Width, inCorner.Height);
 
-            MapObserver[] maxTop;
-            MapObserver[] maxLeft;
+            TAxisInfo[] maxTop;
+            TAxisInfo[] maxLeft;
             int[] maxTopArea;
             int[] maxLeftArea;
 
@@ -43,7 +43,7 @@ namespace FlexCel.Render
             return fieldSize;
         }
 		#region Utils		
-		private TUIRectangle AppendDispose(InputModel inputModel, TUIRectangle minh, TUIRectangle autoh, TUIRectangle length, MapObserver[] maxTop, TUIRectangle inCornerRct, MapObserver[] maxLeft, TUIRectangle fieldSize)
+		private TUIRectangle AppendDispose(InputModel inputModel, TUIRectangle minh, TUIRectangle autoh, TUIRectangle length, TAxisInfo[] maxTop, TUIRectangle inCornerRct, TAxisInfo[] maxLeft, TUIRectangle fieldSize)
         {
             TUIRectangle ret = fieldSize;
             for (int i = 0; i < maxTop.Length; i++)
@@ -123,7 +123,7 @@ namespace FlexCel.Render
 			if (bottom > fieldSize.Bottom) bottom = fieldSize.Bottom;
 			return new TUIRectangle(fieldSize.X, top, fieldSize.Width, bottom - top);
 		}
-		private void InsertMany(InputModel inputModel, MapObserver left, MapObserver right, TUIRectangle max, StepDefinition stepModel, TUIRectangle targetSpace)
+		private void InsertMany(InputModel inputModel, TAxisInfo left, TAxisInfo right, TUIRectangle max, StepDefinition stepModel, TUIRectangle targetSpace)
 		{
 			// The offset is reset so each run starts from zero rather than from a value left by an
 			// earlier layout.
@@ -151,7 +151,7 @@ namespace FlexCel.Render
 			// The title rectangle is always taken from the top of the chart.
 			return Test1x1(test, r, TChartLegendPos.Top, 0);
 		}
-		private TUIRectangle AsyncNewString(TUIRectangle step, TUIRectangle max, TUIRectangle value, GeoNearOptions options, MapObserver[] addressOf, MapObserver[] left, MvxStopWatch reflection, TFlxChartFont font)
+		private TUIRectangle AsyncNewString(TUIRectangle step, TUIRectangle max, TUIRectangle value, GeoNearOptions options, TAxisInfo[] addressOf, TAxisInfo[] left, MvxStopWatch reflection, TFlxChartFont font)
 		{
 			TUIRectangle ch = max;
 			
@@ -167,7 +167,7 @@ namespace FlexCel.Render
 			return ch;
 		}
 
-		private TUIRectangle GetBytesLE(GeoNearOptions options, MapObserver[] series, MapObserver[] others, TUIRectangle chart, TUIRectangle length, MvxStopWatch stopWatch, TFlxChartFont font)
+		private TUIRectangle GetBytesLE(GeoNearOptions options, TAxisInfo[] series, TAxisInfo[] others, TUIRectangle chart, TUIRectangle length, MvxStopWatch stopWatch, TFlxChartFont font)
 		{
 			for (int i = 0; i < series.Length; i++)
             {
@@ -181,7 +181,7 @@ namespace FlexCel.Render
 			return chart;
 		}
 
-		private TUIRectangle OnTextEntering(TUIRectangle chart, TUIRectangle length, GeoNearOptions options, MapObserver series, MapObserver other, MvxStopWatch stopWatch, TFlxChartFont font)
+		private TUIRectangle OnTextEntering(TUIRectangle chart, TUIRectangle length, GeoNearOptions options, TAxisInfo series, TAxisInfo other, MvxStopWatch stopWatch, TFlxChartFont font)
 		{
 			// A title with no label, or one allowed to overlap the chart, takes no space.
 			if (series.Painting == null || series.Painting.LabelOptions != null && series.Painting.LabelOptions.CanOverlapWithChart) return chart;
@@ -190,7 +190,7 @@ namespace FlexCel.Render
 			return Test1x1(chart, series.Trace, SetMaxSize(series, other), stopWatch.DisplayIgnoredEventsData);
 		}
 
-		private static TChartLegendPos SetMaxSize(MapObserver series, MapObserver other)
+		private static TChartLegendPos SetMaxSize(TAxisInfo series, TAxisInfo other)
 		{
 			// The first flag picks a horizontal (top/bottom) or vertical (left/right) side; the
 			// two flags on the other axis choose which side, and when ThreadRand is set the choice

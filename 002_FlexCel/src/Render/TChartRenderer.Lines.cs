@@ -4,7 +4,7 @@ namespace FlexCel.Render;
 
 internal partial class TChartRenderer :TBaseChartRenderer{
     
-    private void TestEditAlpha2(FlexCel.Core.ChartSeries Series, StepDefinition F2b, FlexCel.Core.TChartOptions ChartOptions, MapObserver SourceHsv, MapObserver DestHsv, bool ShortDash,
+    private void TestEditAlpha2(FlexCel.Core.ChartSeries Series, StepDefinition F2b, FlexCel.Core.TChartOptions ChartOptions, TAxisInfo SourceHsv, TAxisInfo DestHsv, bool ShortDash,
         FlexCel.Core.TUIPen LinePen, FlexCel.Core.TPointF[] P, bool[] ErrorPoints, bool ChangeColorsOnEachSeriesLine, UnaryPixelOps OpType, bool NotFirstSeriesLine) 
         {
         bool DrawnAsSmoothed = true;
@@ -54,7 +54,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
 
 
     private void AsPostAsync(FlexCel.Core.ExcelChart ExcelChart, FlexCel.Core.ChartSeries Series, FlexCel.Core.ChartBubbleSeries Bubbles, StepDefinition F2b, 
-        FlexCel.Core.TUIRectangle R, FlexCel.Core.TScatterChartOptions ChartOptions, MapObserver DestHsv, MapObserver SourceHsv, ObjExpr DataPoints, OptionAction SeriesItem)
+        FlexCel.Core.TUIRectangle R, FlexCel.Core.TScatterChartOptions ChartOptions, TAxisInfo DestHsv, TAxisInfo SourceHsv, ObjExpr DataPoints, OptionAction SeriesItem)
     {
         if (Series == null || Series.DataValues == null || Series.CategoriesValues == null) return;
         // The series is skipped unless each axis has a non-empty range, which keeps the divisors

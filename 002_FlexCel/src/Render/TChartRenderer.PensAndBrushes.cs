@@ -215,7 +215,7 @@ return false;
 }
 return true;
 }
-		internal static string AppDotNLogTest(string format, string defaultFormat, MapObserver axisInfo, bool isDateAxis)
+		internal static string AppDotNLogTest(string format, string defaultFormat, TAxisInfo axisInfo, bool isDateAxis)
 {var result = format;
 bool isAuto = axisInfo != null && (axisInfo.FirstEvent || axisInfo.TypeIconCache);
 if ((result == null))

@@ -164,7 +164,7 @@ namespace FlexCel.Render
         /// Draws one radar series. Point i sits on the spoke at angle -i/pointCount of a full turn,
         /// at a distance from the centre set by its value on the value axis.
         /// </summary>
-        private void TestScope(ExcelChart chart, ChartSeries series, StepDefinition canvas, TUIRectangle chartRect, TChartOptions chartOptions, TChartRadarStyle radarStyle, MapObserver categoryAxis, MapObserver valueAxis, bool filled, int pointCount, ref TPointF[] points, ObjExpr labels, OptionAction markers)
+        private void TestScope(ExcelChart chart, ChartSeries series, StepDefinition canvas, TUIRectangle chartRect, TChartOptions chartOptions, TChartRadarStyle radarStyle, TAxisInfo categoryAxis, TAxisInfo valueAxis, bool filled, int pointCount, ref TPointF[] points, ObjExpr labels, OptionAction markers)
         {
             if (series == null || series.DataValues == null) return;
 

@@ -8,7 +8,7 @@ namespace FlexCel.Render
 	internal partial class TChartRenderer: TBaseChartRenderer
 	{
 		private void AddDeleteRoute(StepDefinition g, InputModel imp, ExcelChart chart, TChartOptions[] chartOptions, TUIRectangle plotArea, 
-			ChartSeries[] series, ChartBubbleSeries[] bubbleSeries, int[] countSeriesForEachAxis, MapObserver[] rsOptions, MapObserver[] psOptions, int[] keySeries, 
+			ChartSeries[] series, ChartBubbleSeries[] bubbleSeries, int[] countSeriesForEachAxis, TAxisInfo[] rsOptions, TAxisInfo[] psOptions, int[] keySeries, 
 			RefundStatus insertObject, FakeReadIndex[] auxReaders, OptionAction callBackAction, TUIRectangle clipArea, 
 			TChartPlotArea plotAreaInfo, ref bool plotAreaReleased, TUIRectangle[][] pieSlicesTheta)
 		{
@@ -115,7 +115,7 @@ namespace FlexCel.Render
 			return Bounds.Intersect(iRec);
 		}
 
-		private void ReleaseChunk(StepDefinition g, InputModel imp, TUIRectangle pAp, MapObserver[] rsOptions, MapObserver[] psOptions, 
+		private void ReleaseChunk(StepDefinition g, InputModel imp, TUIRectangle pAp, TAxisInfo[] rsOptions, TAxisInfo[] psOptions, 
 			TUIRectangle plotArea, TChartPlotArea plotAreaInfo, out bool insertObjectReleased)
 		{
 			insertObjectReleased = true;
@@ -143,7 +143,7 @@ namespace FlexCel.Render
 		/// category's positive total minus negative total, then widens the axis range to fit. Pie
 		/// options are skipped.
 		/// </summary>
-		private static void GetCommands(ChartSeries[] series, TChartOptions[] chartOptions, int[] countSeriesForEachAxis, MapObserver[] psOptions, bool[] overMax, bool[] underMin, double[][] accumNeg, double[][] accumPos, bool dates1904, ref object[][] actions)
+		private static void GetCommands(ChartSeries[] series, TChartOptions[] chartOptions, int[] countSeriesForEachAxis, TAxisInfo[] psOptions, bool[] overMax, bool[] underMin, double[][] accumNeg, double[][] accumPos, bool dates1904, ref object[][] actions)
 		{
 			double[][] accum=new double[chartOptions.Length][];
 			for (int seriesNumber = 1; seriesNumber <= series.Length; seriesNumber++)
@@ -251,18 +251,18 @@ namespace FlexCel.Render
 		/// series still count toward longestFormulaForEachAxis but otherwise take no part.
 		/// </summary>
 		private void TestTwoMaxKeys(TUIRectangle cellArea, InputModel imp, ExcelChart chartObject, ChartSeries[] series, TChartOptions[] co, 
-			TChartAxis[] axis, out int[] countSeriesForEachAxis, out MapObserver[] psOptions, out int[] longestFormulaForEachAxis, 
+			TChartAxis[] axis, out int[] countSeriesForEachAxis, out TAxisInfo[] psOptions, out int[] longestFormulaForEachAxis, 
 			ref object[][] actions)
 		{
 			countSeriesForEachAxis=new int[2];
-			psOptions=new MapObserver[2];
+			psOptions=new TAxisInfo[2];
 			bool[] reCalculateMax = new bool[psOptions.Length]; 
 			bool[] reCalculateMin = new bool[psOptions.Length]; 
 			double[][] accumNeg, accumPos;
 
 			for (int i = 0; i < psOptions.Length; i ++)
 			{
-				psOptions[i]=new MapObserver(0,0,0,0, false, false, false, false);
+				psOptions[i]=new TAxisInfo(0,0,0,0, false, false, false, false);
 				// A missing or deleted value axis is flagged here, but its range is still computed
 				// from the data.
 				if (i >= axis.Length || axis[i].ValueAxis.Deleted) psOptions[i].TheRights = true;
@@ -457,7 +457,7 @@ namespace FlexCel.Render
 		/// Widens the range to make room for bubbles, in proportion to BubblePercentRatio. Example:
 		/// a span of 66.6 at 100% adds 10 at each end that is allowed to move.
 		/// </summary>
-		private static void AddRef(MapObserver op)
+		private static void AddRef(TAxisInfo op)
 		{
 			if (op.IUnknown == 0) return;
 		    const double BX = 6.66;
@@ -470,7 +470,7 @@ namespace FlexCel.Render
 		/// When BodyBlock is set, a non-positive or NaN min becomes 1e-300 and a NaN max becomes
 		/// double.MaxValue, so the later calculations get finite positive bounds.
 		/// </summary>
-		private static void ReadSemantics(MapObserver[] psOptions, int axisIndex)
+		private static void ReadSemantics(TAxisInfo[] psOptions, int axisIndex)
 		{
 			if (psOptions[axisIndex].BodyBlock && 
 				(psOptions[axisIndex].ObjectCreation <= 0 || double.IsNaN(psOptions[axisIndex].ObjectCreation)))

@@ -25,7 +25,7 @@ namespace FlexCel.Render
 		/// </summary>
 		/// <param name="series">Series to compute points.</param>
 		private void ComputeStats(ExcelChart currentChart, ChartSeries series, StepDefinition aSweep, TUIRectangle valueView, 
-			TChartOptions o, TChartDropBars dropBars, MapObserver oldmap, MapObserver newMap, bool isLine, int pseudoBars, 
+			TChartOptions o, TChartDropBars dropBars, TAxisInfo oldmap, TAxisInfo newMap, bool isLine, int pseudoBars, 
 			double[] stackValue, ref TPointF[] firstPoints, ObjExpr firstLabelRow, FakeReadIndex firstAnalytics, 
 			bool drawRegressionAnalytics, bool drawRMSE, OptionAction firstOps,
 			ref object[] categories)
@@ -348,7 +348,7 @@ namespace FlexCel.Render
 
 
 		//Calculates the x value of emplazamiento for the given i.
-		private static double ToDouble(double valueViewLeft, MapObserver oldmap, UnaryPixelOps pixelOps, double width,
+		private static double ToDouble(double valueViewLeft, TAxisInfo oldmap, UnaryPixelOps pixelOps, double width,
 			int screenCategories, ref double deltaW, double dw)
 		{
 			double delta = screenCategories * UnaryPixelOps.GetTuple(oldmap.Barrier);
@@ -358,7 +358,7 @@ namespace FlexCel.Render
 			return valueViewLeft + (dw - pixelOps.OnesComplement + delta / 2) * pts;
 		}
 
-		private static int TestTwelve(MapObserver oldmap)
+		private static int TestTwelve(TAxisInfo oldmap)
 		{
 			bool noWidthForCategories = false;
 			if (oldmap.Requests != null && !Formatter(oldmap))
@@ -367,7 +367,7 @@ namespace FlexCel.Render
 			return noWidthForCategories ? 0 : 1;
 		}
 
-		private static bool Formatter(MapObserver map)
+		private static bool Formatter(TAxisInfo map)
 		{
 			if (CreateSocket(map))
 				return true;
@@ -375,7 +375,7 @@ namespace FlexCel.Render
 				return map.Requests.ValueAxisBetweenCategories;
 		}
 
-		private static bool CreateSocket(MapObserver map)
+		private static bool CreateSocket(TAxisInfo map)
 		{
 			if (map.SingleLine)
 				return false;
@@ -396,7 +396,7 @@ namespace FlexCel.Render
 
 		#region Points
 
-		private static void ExecuteAsGet(StepDefinition aSweep, MapObserver imap, MapObserver omap, TUIPen linePen, 
+		private static void ExecuteAsGet(StepDefinition aSweep, TAxisInfo imap, TAxisInfo omap, TUIPen linePen, 
 			TUIBrush bg, TPointF[] points, bool[] notPlotted)
 		{
 			if (notPlotted == null)

@@ -6,7 +6,7 @@ namespace FlexCel.Render
 	internal partial class TChartRenderer: TBaseChartRenderer
 	{
 
-        private void GetIdString(MapObserver axis, MapObserver otherAxis, TUIRectangle chartRect, TUIRectangle clipRect, TUIRectangle plotRect, MvxStopWatch margins, GeoNearOptions canvas, TFlxChartFont defaultFont)
+        private void GetIdString(TAxisInfo axis, TAxisInfo otherAxis, TUIRectangle chartRect, TUIRectangle clipRect, TUIRectangle plotRect, MvxStopWatch margins, GeoNearOptions canvas, TFlxChartFont defaultFont)
         {
             if (axis.Painting == null) return; 
 			if (axis.Painting.LabelOptions == null || axis.Painting.LabelOptions.Deleted) return;
@@ -103,8 +103,8 @@ namespace FlexCel.Render
 				// Orientation signs come from the horizontal and vertical axes. They flip only
 				// when the other axis has FdSpecialName set, so a reversed axis mirrors the manual
 				// offset.
-				MapObserver start = axis.Vbpoff? axis: otherAxis;
-				MapObserver end = !axis.Vbpoff ? axis : otherAxis;
+				TAxisInfo start = axis.Vbpoff? axis: otherAxis;
+				TAxisInfo end = !axis.Vbpoff ? axis : otherAxis;
 				double xOrientation = start.FdSpecialName && start != axis ? -1 : 1;
 				double yOrientation = end.FdSpecialName && end != axis ? 1 : -1;
 
@@ -153,7 +153,7 @@ namespace FlexCel.Render
 			return label.PositionZeroBased.Value.Y2 * chartRect.Height + autoCatOffset;
         }
 
-        private TUIRectangle AddToList(InputModel workbook, TChartPlotArea plotArea, TChartAxis[] axes, MapObserver[] xAxes, MapObserver[] yAxes, ref TUIRectangle chartRect, SpecificWriter legend, GeoNearOptions canvas, TDataLabel title, ref object[][] axisCache, MvxStopWatch margins, TChartOptions[] chartOptions, TDataLabel dataLabel, TFlxChartFont titleFont, TFlxChartFont defaultFont, TUIRectangle innerRect)
+        private TUIRectangle AddToList(InputModel workbook, TChartPlotArea plotArea, TChartAxis[] axes, TAxisInfo[] xAxes, TAxisInfo[] yAxes, ref TUIRectangle chartRect, SpecificWriter legend, GeoNearOptions canvas, TDataLabel title, ref object[][] axisCache, MvxStopWatch margins, TChartOptions[] chartOptions, TDataLabel dataLabel, TFlxChartFont titleFont, TFlxChartFont defaultFont, TUIRectangle innerRect)
         {
             TUIRectangle ret;
 			TUIRectangle retAux = TUIRectangle.Empty;
@@ -233,7 +233,7 @@ namespace FlexCel.Render
 				);
         }
 
-        private TUIRectangle LoadStopped(InputModel workbook, TChartAxis[] axes, MapObserver[] xAxes, MapObserver[] yAxes, GeoNearOptions canvas, ref object[][] axisCache, MvxStopWatch margins, TUIRectangle outerRect, TUIRectangle plotRect, TUIRectangle autoRect, bool applyMargins, TUIRectangle innerRect)
+        private TUIRectangle LoadStopped(InputModel workbook, TChartAxis[] axes, TAxisInfo[] xAxes, TAxisInfo[] yAxes, GeoNearOptions canvas, ref object[][] axisCache, MvxStopWatch margins, TUIRectangle outerRect, TUIRectangle plotRect, TUIRectangle autoRect, bool applyMargins, TUIRectangle innerRect)
         {
             TUIRectangle retPointF = plotRect;
 			if (xAxes != null && yAxes != null)
@@ -338,7 +338,7 @@ namespace FlexCel.Render
 						);
         }
 
-        private TUIRectangle CreatePoco(InputModel workbook, TUIRectangle outerRect, TUIRectangle plotRect, TChartAxis[] axes, GeoNearOptions canvas, ref object[][] axisCache, MvxStopWatch margins, TUIRectangle innerRect, MapObserver[] xAxes, MapObserver[] yAxes)
+        private TUIRectangle CreatePoco(InputModel workbook, TUIRectangle outerRect, TUIRectangle plotRect, TChartAxis[] axes, GeoNearOptions canvas, ref object[][] axisCache, MvxStopWatch margins, TUIRectangle innerRect, TAxisInfo[] xAxes, TAxisInfo[] yAxes)
         {
             TUIRectangle ret = plotRect;
 			if (axes != null && axes.Length > 0)

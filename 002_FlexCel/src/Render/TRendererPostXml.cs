@@ -185,9 +185,9 @@ namespace FlexCel.Render
 		internal bool SyncObject;
 		internal int CharacterUpper;
 		[Borrower]
-		internal MapObserver RealTrace;
+		internal TAxisInfo RealTrace;
 		[Borrower]
-		internal MapObserver ScriptPipeline;
+		internal TAxisInfo ScriptPipeline;
 		internal GeneralDTO Cache;
 
 		internal TBaseClass(TUIRectangle dataRectangle, TDataLabel label, double minWidth, bool fullProps, ChartLineOptions borderLine)
@@ -266,10 +266,10 @@ namespace FlexCel.Render
 		internal TPointF[] RecordLength;
 		internal bool[] VariantBool;
 		internal TChartOptions RecurSym;
-		internal MapObserver Invoking;
-		internal MapObserver Unsolicited;
+		internal TAxisInfo Invoking;
+		internal TAxisInfo Unsolicited;
 
-		internal NumberExpr(ChartSeries a, ChartBubbleSeries bubb, TPointF[] points, bool[] explodedSlices, TChartOptions options, MapObserver iSeries, MapObserver iAxis)
+		internal NumberExpr(ChartSeries a, ChartBubbleSeries bubb, TPointF[] points, bool[] explodedSlices, TChartOptions options, TAxisInfo iSeries, TAxisInfo iAxis)
 		{
 			EmptyView = a;
 			EmptyTypeArray = bubb;

@@ -7,7 +7,7 @@ namespace FlexCel.Render
 /// Describes one chart axis. Min and max are stored as real values and read through the log
 /// transform when the axis is logarithmic.
 /// </summary>
-internal class MapObserver
+internal class TAxisInfo
 {
     /// <summary>
     /// Parametric min.
@@ -98,7 +98,7 @@ internal class MapObserver
         }
     }
 
-    internal MapObserver(double min, double max, double realMin, double realMax, bool users, bool vbpoff, bool completedEvent, bool oauth2Version)
+    internal TAxisInfo(double min, double max, double realMin, double realMax, bool users, bool vbpoff, bool completedEvent, bool oauth2Version)
     {
         ObjectCreation = min;
         CountLocals = max;

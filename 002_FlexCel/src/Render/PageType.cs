@@ -1,7 +1,7 @@
 namespace FlexCel.Render
 {
 	/// <summary>
-	/// How a chart label is placed horizontally against its anchor point (see GeoNearOptions.MeasureAndAlign):
+	/// How a chart label is placed horizontally against its anchor point (see TDataLabelRenderer.MeasureAndAlign):
 	/// centered on it, ending at it, or by the label's own horizontal factor for the other values.
 	/// </summary>
 	internal enum PageType

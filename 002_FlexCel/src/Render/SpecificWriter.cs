@@ -371,7 +371,7 @@ namespace FlexCel.Render
                             object[,] categories = fChartSeries[0].CategoriesValuesArray;
                             string caption = null;
                             if (categories != null && i >= 0 && i < categories.GetLength(0))
-                                caption = GeoNearOptions.SetBuiltinType(categories, fChartSeries[0].CategoriesFormatsArray, i, SignRequest);
+                                caption = TDataLabelRenderer.SetBuiltinType(categories, fChartSeries[0].CategoriesFormatsArray, i, SignRequest);
                             // Points whose category gives no caption are left out of the legend.
                             if (caption != null)
                                 result.Add(new FieldsWrapper(caption, 0, i));

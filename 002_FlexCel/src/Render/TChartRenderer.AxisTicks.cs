@@ -159,7 +159,7 @@ namespace FlexCel.Render
 							if (!horizontal) ySign = -ySign;
 							else xSign = -xSign;
 						}
-						label.CbFrame = GeoNearOptions.WriteLiteralTo(chartBounds, plotBounds, clipBounds, SignedOut(label.CbFrame.PngContentType), label.Th32ModuleID, xSign, ySign, horizontal);
+						label.CbFrame = TDataLabelRenderer.WriteLiteralTo(chartBounds, plotBounds, clipBounds, SignedOut(label.CbFrame.PngContentType), label.Th32ModuleID, xSign, ySign, horizontal);
 					}
 					break;
 

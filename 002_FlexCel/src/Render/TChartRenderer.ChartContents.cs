@@ -126,7 +126,7 @@ namespace FlexCel.Render
 				}
 				
 				TUIRectangle PlotRect = TUIRectangle.Empty;
-				GeoNearOptions IMblFont = new GeoNearOptions(this, Workbook, null, chart,
+				TDataLabelRenderer IMblFont = new TDataLabelRenderer(this, Workbook, null, chart,
 					ClientRect, BoundsRect, ClientRect, graph, Zoom, Local_ChartOptions,
 					Local_SeriesValues, IndexzeroBased, null, LayoutXCells, RETURN, IsExpandedForm, BackoffRetry, null);
 
@@ -251,7 +251,7 @@ namespace FlexCel.Render
 				
 
 
-				GeoNearOptions PositionUser = new GeoNearOptions(this, Workbook, Canvas, chart, ClientRect, BoundsRect, ClientRect, graph, 
+				TDataLabelRenderer PositionUser = new TDataLabelRenderer(this, Workbook, Canvas, chart, ClientRect, BoundsRect, ClientRect, graph, 
 					Zoom, Local_ChartOptions, Local_SeriesValues, IndexzeroBased, StepDef, LayoutXCells, RETURN, IsExpandedForm, BackoffRetry, DisallowDouble);
 
                 PositionUser.AddEntry(Local_Title, _AffinityComputer, PostOptimize);
@@ -290,7 +290,7 @@ namespace FlexCel.Render
 			return ChartType == TChartType.Pie;
 		}
 
-		private static void ShowUsing(ExcelChart chart, GeoNearOptions ExportToCsv, TDataLabel UseOnlyValues2)
+		private static void ShowUsing(ExcelChart chart, TDataLabelRenderer ExportToCsv, TDataLabel UseOnlyValues2)
 		{
             ExportToCsv.EndProperty(UseOnlyValues2, null, chart.DefaultAxisTitleFont, TUIRectangle.Empty, false);
 		}
@@ -422,7 +422,7 @@ namespace FlexCel.Render
 			return IsHandled;
 		}
 
-		private void ToBigInteger(TDataLabel mainTitle, TUIRectangle ClientRect, TUIRectangle BoundsRect, GeoNearOptions MvarCache, MvxStopWatch Local_State, TFlxChartFont font)
+		private void ToBigInteger(TDataLabel mainTitle, TUIRectangle ClientRect, TUIRectangle BoundsRect, TDataLabelRenderer MvarCache, MvxStopWatch Local_State, TFlxChartFont font)
 		{
 			if (mainTitle == null) return;
 			if (mainTitle.LabelOptions == null || mainTitle.LabelOptions.Deleted) return;

@@ -190,7 +190,7 @@ namespace FlexCel.Render
             {
                 case TDataLabelPosition.Any:
                     OnResponse(valueOnlyFormat, dy, dataLabel, val, reverseX, dirXMult);
-                    dataLabel.CbFrame = GeoNearOptions.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Th32ModuleID, dirXMult, dirYMult, false);
+                    dataLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Th32ModuleID, dirXMult, dirYMult, false);
                     break;
                 case TDataLabelPosition.Center:
                     // Only value-only labels shift by half of dy; others sit exactly on the point.
@@ -244,7 +244,7 @@ namespace FlexCel.Render
             // For the Any position the fixed placement is only a starting anchor, and
             // WriteLiteralTo gives the final frame.
             if (lblPosition == TDataLabelPosition.Any)
-                dataLabel.CbFrame = GeoNearOptions.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Th32ModuleID, 1, 1, false);
+                dataLabel.CbFrame = TDataLabelRenderer.WriteLiteralTo(rectAnchor, rectPositive, rectNegative, SignedOut(dataLabel.CbFrame.PngContentType), dataLabel.Th32ModuleID, 1, 1, false);
         }
 
         private static void OnResponse(bool valueOnlyFormat, double dy, TBaseClass dataLabel, TPointF val, bool reverseX, double dirXMult)

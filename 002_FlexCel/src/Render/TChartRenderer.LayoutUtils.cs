@@ -6,7 +6,7 @@ namespace FlexCel.Render
 {
 	internal partial class TChartRenderer: TBaseChartRenderer
 	{		
-        private TUIRectangle EmitFieldSize(InputModel inputModel, TChartAxis[] yAxis, GeoNearOptions options, TUIRectangle min, TUIRectangle inCorner, ref object[][] section, TUIRectangle length, TAxisInfo[] value, TAxisInfo[] addressOf)
+        private TUIRectangle EmitFieldSize(InputModel inputModel, TChartAxis[] yAxis, TDataLabelRenderer options, TUIRectangle min, TUIRectangle inCorner, ref object[][] section, TUIRectangle length, TAxisInfo[] value, TAxisInfo[] addressOf)
         {
             TUIRectangle inCornerRct = new TUIRectangle(inCorner.X + inCorner.Width / 2, inCorner.Y + inCorner.Height / 2, inCorner.Width, inCorner.Height);
 
@@ -151,7 +151,7 @@ namespace FlexCel.Render
 			// The title rectangle is always taken from the top of the chart.
 			return Test1x1(test, r, TChartLegendPos.Top, 0);
 		}
-		private TUIRectangle AsyncNewString(TUIRectangle step, TUIRectangle max, TUIRectangle value, GeoNearOptions options, TAxisInfo[] addressOf, TAxisInfo[] left, MvxStopWatch reflection, TFlxChartFont font)
+		private TUIRectangle AsyncNewString(TUIRectangle step, TUIRectangle max, TUIRectangle value, TDataLabelRenderer options, TAxisInfo[] addressOf, TAxisInfo[] left, MvxStopWatch reflection, TFlxChartFont font)
 		{
 			TUIRectangle ch = max;
 			
@@ -167,7 +167,7 @@ namespace FlexCel.Render
 			return ch;
 		}
 
-		private TUIRectangle GetBytesLE(GeoNearOptions options, TAxisInfo[] series, TAxisInfo[] others, TUIRectangle chart, TUIRectangle length, MvxStopWatch stopWatch, TFlxChartFont font)
+		private TUIRectangle GetBytesLE(TDataLabelRenderer options, TAxisInfo[] series, TAxisInfo[] others, TUIRectangle chart, TUIRectangle length, MvxStopWatch stopWatch, TFlxChartFont font)
 		{
 			for (int i = 0; i < series.Length; i++)
             {
@@ -181,7 +181,7 @@ namespace FlexCel.Render
 			return chart;
 		}
 
-		private TUIRectangle OnTextEntering(TUIRectangle chart, TUIRectangle length, GeoNearOptions options, TAxisInfo series, TAxisInfo other, MvxStopWatch stopWatch, TFlxChartFont font)
+		private TUIRectangle OnTextEntering(TUIRectangle chart, TUIRectangle length, TDataLabelRenderer options, TAxisInfo series, TAxisInfo other, MvxStopWatch stopWatch, TFlxChartFont font)
 		{
 			// A title with no label, or one allowed to overlap the chart, takes no space.
 			if (series.Painting == null || series.Painting.LabelOptions != null && series.Painting.LabelOptions.CanOverlapWithChart) return chart;
@@ -241,7 +241,7 @@ namespace FlexCel.Render
 			}
 		}
 
-		private TUIRectangle CompareField(TUIRectangle chart, TDataLabel serializedD2s, GeoNearOptions options, string title, TFlxChartFont font, TUIRectangle availableLen)
+		private TUIRectangle CompareField(TUIRectangle chart, TDataLabel serializedD2s, TDataLabelRenderer options, string title, TFlxChartFont font, TUIRectangle availableLen)
 		{
 			var view = new FakeView(Canvas);
 			var rect = GetKeyMapping(serializedD2s, chart);

@@ -343,7 +343,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
             else
             {
                 GetTotal(Th32ModuleID, w, h, DataLabelRad, dAngle);
-                Th32ModuleID.CbFrame = GeoNearOptions.WriteLiteralTo(pos, Size, InOutSize, SignedOut(Th32ModuleID.CbFrame.PngContentType), Th32ModuleID.Th32ModuleID, 1, 1, false);
+                Th32ModuleID.CbFrame = TDataLabelRenderer.WriteLiteralTo(pos, Size, InOutSize, SignedOut(Th32ModuleID.CbFrame.PngContentType), Th32ModuleID.Th32ModuleID, 1, 1, false);
             }
 
             return;

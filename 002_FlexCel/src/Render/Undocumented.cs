@@ -19,16 +19,16 @@ namespace FlexCel.Render
 	[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
 #endif
 	//This is a hash table that can have more than one value for each key.
-	internal class Envelope : Dictionary<long,GeoNearOptions[]>
+	internal class Envelope : Dictionary<long,TDataLabelRenderer[]>
 	{
-		public void DoCommute(int n, int m, GeoNearOptions v)
+		public void DoCommute(int n, int m, TDataLabelRenderer v)
 		{
 			long Key = MTA2STA.EmbedResources(n, m);
 
-			GeoNearOptions[] Values;
+			TDataLabelRenderer[] Values;
 			if(TryGetValue(Key, out Values))
 			{
-				GeoNearOptions[] NewValues = new GeoNearOptions[Values.Length + 1];
+				TDataLabelRenderer[] NewValues = new TDataLabelRenderer[Values.Length + 1];
 				Array.Copy(Values, 0, NewValues, 0, Values.Length);
 				NewValues[Values.Length] = v;
 
@@ -36,25 +36,25 @@ namespace FlexCel.Render
 			}
 			else
 			{
-				Values = new GeoNearOptions[1] {v};
+				Values = new TDataLabelRenderer[1] {v};
 			}
 
 			this[Key] = Values;
 		}
 
-		public bool RunUndo(int Row, int Col, int RowCount, int ColCount, out GeoNearOptions[,][] Result)
+		public bool RunUndo(int Row, int Col, int RowCount, int ColCount, out TDataLabelRenderer[,][] Result)
 		{
 			Result = null;
 			for (int r = 0; r < RowCount; r++)
 			{
 				for (int c = 0; c < ColCount; c++)
 				{
-					GeoNearOptions[] CF;
+					TDataLabelRenderer[] CF;
 					if (TryGetValue(MTA2STA.EmbedResources(Row + r, Col + c), out CF))
 					{
 						if (Result == null)
 						{
-							Result = new GeoNearOptions[RowCount, ColCount][];
+							Result = new TDataLabelRenderer[RowCount, ColCount][];
 						}
 						Result[r, c] = CF;
 					}

@@ -13,7 +13,7 @@ using System.Drawing.Drawing2D;
 #endif
 namespace FlexCel.Render
 {
-    internal class GeoNearOptions : ChromeContent
+    internal class TDataLabelRenderer : ChromeContent
     {
         internal ChartSeries[] D2sLookupX;
 
@@ -29,7 +29,7 @@ namespace FlexCel.Render
         private StepDefinition axisTransformer;
         internal const double Delete1 = 5d;
 
-        internal GeoNearOptions(TBaseChartRenderer context, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle chartRect, TUIRectangle plotRect, TUIRectangle innerRect, InputModel model, double zoom, TChartOptions[] chartOptions, ChartSeries[] series, object[][] values, StepDefinition transformer, bool firstOption, bool secondOption, bool formatFlag, TRichString[][] cellRanges, SpecificWriter legendWriter) : base(context, workbook, canvas, chart, chartRect, plotRect, innerRect, model, zoom, chartOptions, firstOption, secondOption)
+        internal TDataLabelRenderer(TBaseChartRenderer context, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle chartRect, TUIRectangle plotRect, TUIRectangle innerRect, InputModel model, double zoom, TChartOptions[] chartOptions, ChartSeries[] series, object[][] values, StepDefinition transformer, bool firstOption, bool secondOption, bool formatFlag, TRichString[][] cellRanges, SpecificWriter legendWriter) : base(context, workbook, canvas, chart, chartRect, plotRect, innerRect, model, zoom, chartOptions, firstOption, secondOption)
         {
             this.D2sLookupX = series;
             this.seriesValues = values;
@@ -61,7 +61,7 @@ namespace FlexCel.Render
                             firstReversed = j;
                             break;
                         }
-                        this.DrawPointLabel(i, point, seriesPoint, placer, j, true, GeoNearOptions.GetPointBounds(pointBounds, point, j));
+                        this.DrawPointLabel(i, point, seriesPoint, placer, j, true, TDataLabelRenderer.GetPointBounds(pointBounds, point, j));
                     }
                     if (firstReversed <= points.TcpPortDefault)
                     {
@@ -70,7 +70,7 @@ namespace FlexCel.Render
                     for (int k = points.TcpPortDefault; k >= firstReversed; k--)
                     {
                         TBaseClass point = points[k];
-                        this.DrawPointLabel(i, point, seriesPoint, placer, k, false, GeoNearOptions.GetPointBounds(pointBounds, point, k));
+                        this.DrawPointLabel(i, point, seriesPoint, placer, k, false, TDataLabelRenderer.GetPointBounds(pointBounds, point, k));
                     }
                 }
             }
@@ -327,7 +327,7 @@ namespace FlexCel.Render
                 {
                     if (pointIndex >= 0 && pointIndex < categoriesValuesArray.GetLength(0))
                     {
-                        category = GeoNearOptions.SetBuiltinType(categoriesValuesArray, this.D2sLookupX[seriesIndex].CategoriesFormatsArray, pointIndex, this.SignRequest);
+                        category = TDataLabelRenderer.SetBuiltinType(categoriesValuesArray, this.D2sLookupX[seriesIndex].CategoriesFormatsArray, pointIndex, this.SignRequest);
                     }
                 }
                 else
@@ -590,12 +590,12 @@ namespace FlexCel.Render
                 TChartRelativeRectangle value = label.PositionZeroBased.Value;
                 TPointF anchorPoint = new TPointF(anchor.X, anchor.Y);
                 TUIRectangle calculated = value.CalcRect(anchorPoint, bounds, directionX, directionY);
-                double width = ((int)value.WidthMode == 0) ? GeoNearOptions.AddTags(bounds) : calculated.Width;
+                double width = ((int)value.WidthMode == 0) ? TDataLabelRenderer.AddTags(bounds) : calculated.Width;
                 double height = ((int)value.HeightMode == 0) ? bounds.Height : calculated.Height;
                 return new BsonConstants(new TUIRectangle(calculated.X, calculated.Y, width, height), value.XMode == TChartLayoutMode.Edge, value.YMode == TChartLayoutMode.Edge);
             }
-            TPointF position = GeoNearOptions.GetXlsLabelPosition(label.PositionXls, bounds, plotRect, pointRect, anchor, directionX, directionY, swapAxes);
-            return new BsonConstants(new TUIRectangle(position.X, position.Y, GeoNearOptions.AddTags(plotRect), plotRect.Height));
+            TPointF position = TDataLabelRenderer.GetXlsLabelPosition(label.PositionXls, bounds, plotRect, pointRect, anchor, directionX, directionY, swapAxes);
+            return new BsonConstants(new TUIRectangle(position.X, position.Y, TDataLabelRenderer.AddTags(plotRect), plotRect.Height));
         }
 
         private static TPointF GetXlsLabelPosition(TXlsChartLabelPosition position, TUIRectangle bounds, TUIRectangle plotRect, TUIRectangle pointRect, TPointF anchor, double directionX, double directionY, bool swapAxes)
@@ -675,7 +675,7 @@ namespace FlexCel.Render
             int rotation = 0;
             if (horizontalMode != default(PageType))
             {
-                labelBox.PngContentType.Width = GeoNearOptions.AddTags(this.OutputLock);
+                labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.OutputLock);
             }
             if (verticalMode != default(Substitute))
             {
@@ -767,12 +767,12 @@ namespace FlexCel.Render
             offsetX = 0.0;
             offsetY = 0.0;
             bool placedByPoint = false;
-            if (IsAutomaticPosition(label.LabelOptions.Position) && point != null && point.Cache != null && !GeoNearOptions.WriteRegex(textRect, point.Cache.TheValues, point.Cache.TestModel, point.Cache.UnknownType, point.Cache.CanBeReused, point.Cache.StateWaiting))
+            if (IsAutomaticPosition(label.LabelOptions.Position) && point != null && point.Cache != null && !TDataLabelRenderer.WriteRegex(textRect, point.Cache.TheValues, point.Cache.TestModel, point.Cache.UnknownType, point.Cache.CanBeReused, point.Cache.StateWaiting))
             {
                 labelBox.PngContentType = point.Cache.RightBound;
                 if (horizontalMode != default(PageType))
                 {
-                    labelBox.PngContentType.Width = GeoNearOptions.AddTags(this.OutputLock);
+                    labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.OutputLock);
                 }
                 if (verticalMode != default(Substitute))
                 {
@@ -869,7 +869,7 @@ namespace FlexCel.Render
                 {
                     valueColor = TUIColor.Empty;
                 }
-                TUIRectangle clipRect = rotated ? GeoNearOptions.EnterRunning(center, this.OutputLock, sinAngle, cosAngle) : this.OutputLock;
+                TUIRectangle clipRect = rotated ? TDataLabelRenderer.EnterRunning(center, this.OutputLock, sinAngle, cosAngle) : this.OutputLock;
                 this.DrawLabelText(label, frameRect, frameRect, clipRect, hAlign, vAlign, textAngle, textSize, lines, font, decoration, layout, xPositions, yPositions, valueColor);
             }
             if (rotated)
@@ -895,15 +895,15 @@ namespace FlexCel.Render
 
         public static TUIRectangle TypedCreate(TUIRectangle rect, double sin, double cos)
         {
-            return GeoNearOptions.EnterRunning(new TPointF(rect.Left + rect.Width / 2.0, rect.Top + rect.Height / 2.0), rect, sin, cos);
+            return TDataLabelRenderer.EnterRunning(new TPointF(rect.Left + rect.Width / 2.0, rect.Top + rect.Height / 2.0), rect, sin, cos);
         }
 
         public static TUIRectangle EnterRunning(TPointF center, TUIRectangle rect, double sin, double cos)
         {
-            TPointF topLeft = GeoNearOptions.RotatePoint(sin, cos, rect.Location, center);
-            TPointF bottomRight = GeoNearOptions.RotatePoint(sin, cos, rect.BottomRight, center);
-            TPointF bottomLeft = GeoNearOptions.RotatePoint(sin, cos, new TPointF(rect.Left, rect.Bottom), center);
-            TPointF topRight = GeoNearOptions.RotatePoint(sin, cos, new TPointF(rect.Right, rect.Top), center);
+            TPointF topLeft = TDataLabelRenderer.RotatePoint(sin, cos, rect.Location, center);
+            TPointF bottomRight = TDataLabelRenderer.RotatePoint(sin, cos, rect.BottomRight, center);
+            TPointF bottomLeft = TDataLabelRenderer.RotatePoint(sin, cos, new TPointF(rect.Left, rect.Bottom), center);
+            TPointF topRight = TDataLabelRenderer.RotatePoint(sin, cos, new TPointF(rect.Right, rect.Top), center);
             return TUIRectangle.FromLTRB(Math.Min(Math.Min(Math.Min(topLeft.X, bottomRight.X), bottomLeft.X), topRight.X), Math.Min(Math.Min(Math.Min(topLeft.Y, bottomRight.Y), bottomLeft.Y), topRight.Y), Math.Max(Math.Max(Math.Max(topLeft.X, bottomRight.X), bottomLeft.X), topRight.X), Math.Max(Math.Max(Math.Max(topLeft.Y, bottomRight.Y), bottomLeft.Y), topRight.Y));
         }
 
@@ -939,7 +939,7 @@ namespace FlexCel.Render
             {
                 double shift = this.Utf8Encoder.X - bounds.X;
                 box.X += shift;
-                GeoNearOptions.OffsetAll(xPositions, shift);
+                TDataLabelRenderer.OffsetAll(xPositions, shift);
                 textRect.X += shift;
                 frameRect.X += shift;
                 moved = true;
@@ -948,7 +948,7 @@ namespace FlexCel.Render
             {
                 double shift = this.Utf8Encoder.Y - bounds.Y;
                 box.Y += shift;
-                GeoNearOptions.OffsetAll(yPositions, shift);
+                TDataLabelRenderer.OffsetAll(yPositions, shift);
                 textRect.Y += shift;
                 frameRect.Y += shift;
                 moved = true;
@@ -959,7 +959,7 @@ namespace FlexCel.Render
                 box.X -= shift;
                 textRect.X -= shift;
                 frameRect.X -= shift;
-                GeoNearOptions.OffsetAll(xPositions, -shift);
+                TDataLabelRenderer.OffsetAll(xPositions, -shift);
                 moved = true;
             }
             if (bounds.Bottom > this.Utf8Encoder.Bottom)
@@ -968,7 +968,7 @@ namespace FlexCel.Render
                 box.Y -= shift;
                 textRect.Y -= shift;
                 frameRect.Y -= shift;
-                GeoNearOptions.OffsetAll(yPositions, -shift);
+                TDataLabelRenderer.OffsetAll(yPositions, -shift);
                 moved = true;
             }
         }
@@ -990,7 +990,7 @@ namespace FlexCel.Render
         {
             frameRect = SuperKlass.AtomHeadOfWord(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.SignRequest.Linespacing, vAlign, false);
             frameRect.Inflate(5.0 * PublicKeyRead / 2.0, 5.0 * PublicKeyRead / 4.0);
-            textRect = GeoNearOptions.TypedCreate(frameRect, sin, cos);
+            textRect = TDataLabelRenderer.TypedCreate(frameRect, sin, cos);
             offsetX = 0.0;
             switch (horizontalMode)
             {
@@ -1027,7 +1027,7 @@ namespace FlexCel.Render
 
         public static bool WriteRegex(TUIRectangle rect, double centerX, double centerY, double radius, double startAngle, double endAngle)
         {
-            return GeoNearOptions.IsAngleInRange(centerX, centerY, rect.Left, rect.Top, startAngle, endAngle) && GeoNearOptions.IsAngleInRange(centerX, centerY, rect.Right, rect.Top, startAngle, endAngle) && GeoNearOptions.IsAngleInRange(centerX, centerY, rect.Left, rect.Bottom, startAngle, endAngle) && GeoNearOptions.IsAngleInRange(centerX, centerY, rect.Right, rect.Bottom, startAngle, endAngle);
+            return TDataLabelRenderer.IsAngleInRange(centerX, centerY, rect.Left, rect.Top, startAngle, endAngle) && TDataLabelRenderer.IsAngleInRange(centerX, centerY, rect.Right, rect.Top, startAngle, endAngle) && TDataLabelRenderer.IsAngleInRange(centerX, centerY, rect.Left, rect.Bottom, startAngle, endAngle) && TDataLabelRenderer.IsAngleInRange(centerX, centerY, rect.Right, rect.Bottom, startAngle, endAngle);
         }
 
         private static bool IsAngleInRange(double centerX, double centerY, double x, double y, double startAngle, double endAngle)
@@ -1036,7 +1036,7 @@ namespace FlexCel.Render
             {
                 return false;
             }
-            double angle = GeoNearOptions.NormalizeAngle(Math.Atan2(y - centerY, x - centerX), startAngle, endAngle);
+            double angle = TDataLabelRenderer.NormalizeAngle(Math.Atan2(y - centerY, x - centerX), startAngle, endAngle);
             return angle > startAngle && angle < endAngle;
         }
 
@@ -1076,30 +1076,30 @@ namespace FlexCel.Render
             TPointF horizontalBend = TPointF.Empty;
             TPointF verticalStart = TPointF.Empty;
             TPointF verticalBend = TPointF.Empty;
-            GeoNearOptions.AdjustLeaderStart(point, labelRect, plotArea);
+            TDataLabelRenderer.AdjustLeaderStart(point, labelRect, plotArea);
             if (labelRect.Left > point.Analytics.X)
             {
                 horizontalStart = new TPointF(labelRect.Left, (labelRect.Top + labelRect.Bottom) / 2.0);
                 horizontalBend = new TPointF(horizontalStart.X - 5.0, horizontalStart.Y);
-                horizontalBend.X = GeoNearOptions.ClampBetween(point.Analytics.X, horizontalStart.X, horizontalBend.X);
+                horizontalBend.X = TDataLabelRenderer.ClampBetween(point.Analytics.X, horizontalStart.X, horizontalBend.X);
             }
             if (labelRect.Right < point.Analytics.X)
             {
                 horizontalStart = new TPointF(labelRect.Right, (labelRect.Top + labelRect.Bottom) / 2.0);
                 horizontalBend = new TPointF(horizontalStart.X + 5.0, horizontalStart.Y);
-                horizontalBend.X = GeoNearOptions.ClampBetween(point.Analytics.X, horizontalStart.X, horizontalBend.X);
+                horizontalBend.X = TDataLabelRenderer.ClampBetween(point.Analytics.X, horizontalStart.X, horizontalBend.X);
             }
             if (labelRect.Top > point.Analytics.Y)
             {
                 verticalStart = new TPointF((labelRect.Right + labelRect.Left) / 2.0, labelRect.Top);
                 verticalBend = new TPointF(verticalStart.X, verticalStart.Y - 5.0);
-                verticalBend.Y = GeoNearOptions.ClampBetween(point.Analytics.Y, verticalStart.Y, verticalBend.Y);
+                verticalBend.Y = TDataLabelRenderer.ClampBetween(point.Analytics.Y, verticalStart.Y, verticalBend.Y);
             }
             if (labelRect.Bottom < point.Analytics.Y)
             {
                 verticalStart = new TPointF((labelRect.Right + labelRect.Left) / 2.0, labelRect.Bottom);
                 verticalBend = new TPointF(verticalStart.X, verticalStart.Y + 5.0);
-                verticalBend.Y = GeoNearOptions.ClampBetween(point.Analytics.Y, verticalStart.Y, verticalBend.Y);
+                verticalBend.Y = TDataLabelRenderer.ClampBetween(point.Analytics.Y, verticalStart.Y, verticalBend.Y);
             }
             TPointF lineStart;
             TPointF lineBend;
@@ -1126,7 +1126,7 @@ namespace FlexCel.Render
                     lineStart = verticalStart;
                     lineBend = verticalBend;
                 }
-                else if (GeoNearOptions.SquaredDistance(horizontalStart, point.Analytics) < GeoNearOptions.SquaredDistance(verticalStart, point.Analytics))
+                else if (TDataLabelRenderer.SquaredDistance(horizontalStart, point.Analytics) < TDataLabelRenderer.SquaredDistance(verticalStart, point.Analytics))
                 {
                     lineStart = horizontalStart;
                     lineBend = horizontalBend;
@@ -1142,8 +1142,8 @@ namespace FlexCel.Render
                 lineStart = horizontalStart;
                 lineBend = horizontalBend;
             }
-            bool useBend = GeoNearOptions.SquaredDistance(point.Analytics, lineBend) > GeoNearOptions.SquaredDistance(lineBend, lineStart);
-            if (!moved && GeoNearOptions.SquaredDistance(lineStart, point.Analytics) < 196.0 * PublicKeyRead * PublicKeyRead)
+            bool useBend = TDataLabelRenderer.SquaredDistance(point.Analytics, lineBend) > TDataLabelRenderer.SquaredDistance(lineBend, lineStart);
+            if (!moved && TDataLabelRenderer.SquaredDistance(lineStart, point.Analytics) < 196.0 * PublicKeyRead * PublicKeyRead)
             {
                 return;
             }

@@ -40,7 +40,7 @@ namespace FlexCel.Render
 
 	#region MyObject
 
-    internal class OAuthWorkflow: List<ChromeContent>
+    internal class OAuthWorkflow: List<TChartContext>
     {
 	}
     #endregion
@@ -374,9 +374,9 @@ namespace FlexCel.Render
                             if (!IsEntryDeleted(0, i))
                             {
                                 if (LegendSeries[0].CategoriesValues == null)
-                                    NewList.Add(new ChromeContent((i + 1).ToString(CultureInfo.CurrentCulture), i));
+                                    NewList.Add(new TChartContext((i + 1).ToString(CultureInfo.CurrentCulture), i));
                                 else if (i < LegendSeries[0].CategoriesValues.Length)
-                                    NewList.Add(new ChromeContent(PersonList.AcceptJson(LegendSeries[0].CategoriesValues[i]), i));
+                                    NewList.Add(new TChartContext(PersonList.AcceptJson(LegendSeries[0].CategoriesValues[i]), i));
                             }
                         }
 
@@ -389,7 +389,7 @@ namespace FlexCel.Render
                     {
                         int SeriesPos = i;
                         if (!IsEntryDeleted(SeriesPos, -1))
-                            NewList.Add(new ChromeContent(FindActions(LegendSeries[SeriesPos].TitleValue, LegendSeries[SeriesPos].SeriesNumber), i));
+                            NewList.Add(new TChartContext(FindActions(LegendSeries[SeriesPos].TitleValue, LegendSeries[SeriesPos].SeriesNumber), i));
                     }
 
                     return NewList;

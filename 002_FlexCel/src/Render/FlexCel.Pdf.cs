@@ -3273,7 +3273,7 @@ namespace FlexCel.Render
 				CorTokenType rr = CorTokenType.TokenCache;
 
 
-				ChromeContent BidiEncoding = ChromeContent.WriteRes;
+				TChartContext BidiEncoding = TChartContext.WriteRes;
 
                 PageHandler.WriteHelp(
 					BoolPrimitiveN, Property3,

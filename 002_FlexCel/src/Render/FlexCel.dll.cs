@@ -520,7 +520,7 @@ namespace FlexCel.Render
                                 // not laid out.
                                 if (!(FitSample.Width <= 0) && !(FitSample.Height <= 0))
                                 {
-                                    FlexCel.Core.TUIRectangle OrigRect = GeocodePoint.WriteHeader(out ClientApp[i, j].LPTStr, out ClientApp[i, j].CryptoKeyStore, Type1, ChromeContent.Rights, ref KeyCode, 0, 0, FitSample, 0, ClientApp[i, j].ExternAliases, false, false, 0, 1, ClientApp[i, j].GetText, TimeRange.Linespacing, FlexCel.Core.TVFlxAlignment.top, false);
+                                    FlexCel.Core.TUIRectangle OrigRect = GeocodePoint.WriteHeader(out ClientApp[i, j].LPTStr, out ClientApp[i, j].CryptoKeyStore, Type1, TChartContext.Rights, ref KeyCode, 0, 0, FitSample, 0, ClientApp[i, j].ExternAliases, false, false, 0, 1, ClientApp[i, j].GetText, TimeRange.Linespacing, FlexCel.Core.TVFlxAlignment.top, false);
                                     ClientApp[i, j].SutProvider = InState(UnitPrice, GotDefault, Stylizer, OrigRect, OrigRect, ref ClientApp[i, j].LPTStr, ref ClientApp[i, j].CryptoKeyStore, 0);
                                     ClientApp[i, j].SutProvider = GetBaseImage(GenericList, UnitPrice, HasWidget, ClientApp[i, j].SutProvider, ClientApp[i, j].GetText, 0, 1, ref ClientApp[i, j].LPTStr, ref ClientApp[i, j].CryptoKeyStore);
                                     ClientApp[i, j].IsShadowing.Y = ClientApp[i, j].SutProvider.Y;
@@ -546,7 +546,7 @@ namespace FlexCel.Render
                                 if (!(FitSample.Width <= 0) && !(FitSample.Height <= 0))
                                 {
 
-                                    FlexCel.Core.TUIRectangle OrigRect = GeocodePoint.WriteHeader(out ClientApp[i, j].LPTStr, out ClientApp[i, j].CryptoKeyStore, Type2, ChromeContent.WriteRes, ref KeyCode, 0, 90, FitSample, 0, ClientApp[i, j].ExternAliases, false, false, 1, 0, ClientApp[i, j].GetText, TimeRange.Linespacing, FlexCel.Core.TVFlxAlignment.center, false);
+                                    FlexCel.Core.TUIRectangle OrigRect = GeocodePoint.WriteHeader(out ClientApp[i, j].LPTStr, out ClientApp[i, j].CryptoKeyStore, Type2, TChartContext.WriteRes, ref KeyCode, 0, 90, FitSample, 0, ClientApp[i, j].ExternAliases, false, false, 1, 0, ClientApp[i, j].GetText, TimeRange.Linespacing, FlexCel.Core.TVFlxAlignment.center, false);
                                     ClientApp[i, j].SutProvider = InState(UnitPrice, GotDefault, Stylizer, OrigRect, OrigRect, ref ClientApp[i, j].LPTStr, ref ClientApp[i, j].CryptoKeyStore, 0);
                                     ClientApp[i, j].SutProvider = GetBaseImage(GenericList, UnitPrice, HasWidget, ClientApp[i, j].SutProvider, ClientApp[i, j].GetText, 1, 0, ref ClientApp[i, j].LPTStr, ref ClientApp[i, j].CryptoKeyStore);
                                     ClientApp[i, j].IsShadowing.X = ClientApp[i, j].SutProvider.Left;

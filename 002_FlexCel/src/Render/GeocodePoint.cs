@@ -289,7 +289,7 @@ namespace FlexCel.Render
                 textExtent.Width = bestWidth;
         }
 
-        internal static TUIRectangle WriteHeader(out double[] x, out double[] y, NodeType text, ChromeContent vPosition, ref CorTokenType hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAlpha, double cosAlpha, AARole lines, double lineSpacing, TVFlxAlignment vAlignment, bool rightToLeft)
+        internal static TUIRectangle WriteHeader(out double[] x, out double[] y, NodeType text, TChartContext vPosition, ref CorTokenType hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAlpha, double cosAlpha, AARole lines, double lineSpacing, TVFlxAlignment vAlignment, bool rightToLeft)
         {
             var spacing = (vAlignment == TVFlxAlignment.distributed || vAlignment == TVFlxAlignment.justify) ? 1 : lineSpacing;
 
@@ -302,7 +302,7 @@ namespace FlexCel.Render
 
         }
 
-        private static TUIRectangle CheckSwitch(double[] x, double[] y, ChromeContent vPosition, ref CorTokenType hAlign, double indent, ref TUIRectangle cellRect, double margin, ref TUISize textExtent, bool generalAlign, bool centerGeneral, bool alignRight, AARole lines, double lineSpacing)
+        private static TUIRectangle CheckSwitch(double[] x, double[] y, TChartContext vPosition, ref CorTokenType hAlign, double indent, ref TUIRectangle cellRect, double margin, ref TUISize textExtent, bool generalAlign, bool centerGeneral, bool alignRight, AARole lines, double lineSpacing)
         {
             double lineOffset = 0;
             double minX = 0;
@@ -317,12 +317,12 @@ namespace FlexCel.Render
             {
                 switch (vPosition)
                 {
-                    case ChromeContent.Rights:
+                    case TChartContext.Rights:
                         // y is the baseline-side edge of each line: the running offset plus the
                         // line height, placed from the top, the middle or the bottom of the cell.
                         y[i] = lineOffset + cellRect.Top + margin + lines[i].BytesPerRead;
                         break;
-                    case ChromeContent.WriteRes:
+                    case TChartContext.WriteRes:
                         y[i] = lineOffset + (cellRect.Top + cellRect.Bottom - totalHeight) / 2 + lines[i].BytesPerRead;
                         break;
 
@@ -377,7 +377,7 @@ namespace FlexCel.Render
             return new TUIRectangle(minX, top, textExtent.Width, totalHeight);
         }
 
-        private static TUIRectangle GetSearchPath(double[] x, double[] y, ChromeContent vPosition, CorTokenType hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAlpha, double cosAlpha, AARole lines, double lineSpacing, bool rightToLeft)
+        private static TUIRectangle GetSearchPath(double[] x, double[] y, TChartContext vPosition, CorTokenType hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAlpha, double cosAlpha, AARole lines, double lineSpacing, bool rightToLeft)
         {
             double xOffset = 0;
             double accum = 0;
@@ -412,10 +412,10 @@ namespace FlexCel.Render
 
                 switch (vPosition)
                 {
-                    case ChromeContent.Rights:
+                    case TChartContext.Rights:
                         y[i] = cellRect.Top + margin + rotatedHeight;
                         break;
-                    case ChromeContent.WriteRes:
+                    case TChartContext.WriteRes:
                         y[i] = (cellRect.Top + cellRect.Bottom + rotatedHeight) / 2;
                         break;
 

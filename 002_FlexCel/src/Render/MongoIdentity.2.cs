@@ -322,7 +322,7 @@ namespace FlexCel.Render
 
 
 			CorTokenType hJustify = CorTokenType.TryReadString;
-			ChromeContent vJustify = ChromeContent.WriteRes;
+			TChartContext vJustify = TChartContext.WriteRes;
 			bool layoutFlag;
 
 			PageHandler.ResolveLayout(hAlign, ref hJustify, out layoutFlag);
@@ -653,7 +653,7 @@ namespace FlexCel.Render
 		}
 
 		private void CalcLabelRect(ref TUIRectangle rect, Input1CheckerA hAnchor, CV_CFL_CODE vAnchor, double hFactor, double vFactor, TVFlxAlignment vAlign, bool layoutFlag, 
-            NodeType textRuns, bool vertical, double sin, double cos, TUISize textSize, AARole lines, ref CorTokenType hJustify, ChromeContent vJustify, 
+            NodeType textRuns, bool vertical, double sin, double cos, TUISize textSize, AARole lines, ref CorTokenType hJustify, TChartContext vJustify, 
             out double[] xPositions, out double[] yPositions, out TUIRectangle labelRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
         {
             frameRect = GeocodePoint.WriteHeader(out xPositions, out yPositions, textRuns, vJustify, ref hJustify, 0, 0, rect, 0, textSize, layoutFlag, vertical, 0, 0, lines, ListenPrefixes.Linespacing, vAlign, false);

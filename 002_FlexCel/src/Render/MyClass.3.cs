@@ -461,7 +461,7 @@ namespace FlexCel.Render
 			double cos = Math.Cos(Degrees * Math.PI/180);
 
 			CorTokenType hAlign1 = CorTokenType.TryReadString;
-			ChromeContent vAlign1 = ChromeContent.WriteRes;
+			TChartContext vAlign1 = TChartContext.WriteRes;
 			PageHandler.ResolveLayout(halign, ref hAlign1, out IsMessage);
 			PageHandler.EntrySet(valign, Degrees, ref vAlign1);
 

@@ -11,7 +11,7 @@ namespace FlexCel.Render
 	/// docking position, then splits the entries into columns and rows and draws each symbol with
 	/// its caption.
 	/// </summary>
-	internal class SpecificWriter: ChromeContent
+	internal class SpecificWriter: TChartContext
     {
 		#region Interface
 		internal SpecificWriter(TBaseChartRenderer context, ExcelFile xls, IFlxGraphics g, ExcelChart chart,

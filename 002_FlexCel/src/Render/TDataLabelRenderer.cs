@@ -13,7 +13,7 @@ using System.Drawing.Drawing2D;
 #endif
 namespace FlexCel.Render
 {
-    internal class TDataLabelRenderer : ChromeContent
+    internal class TDataLabelRenderer : TChartContext
     {
         internal ChartSeries[] D2sLookupX;
 

@@ -890,7 +890,7 @@ namespace FlexCel.Render
 				THFlxAlignment align = THFlxAlignment.left;
                 TVFlxAlignment valign = TVFlxAlignment.top;
                 CorTokenType autoSize = CorTokenType.TokenCache;
-                ChromeContent wrap = ChromeContent.Rights;
+                TChartContext wrap = TChartContext.Rights;
 				// Bits 4 to 6 of the text flags select the vertical alignment; bits 1 to 3 below
 				// select the horizontal one. For example TextFlags 0x24 gives hFlags 2 and vFlags
 				// 2.
@@ -898,15 +898,15 @@ namespace FlexCel.Render
 				switch (hFlags)
 				{
 					case 2:
-						wrap = ChromeContent.WriteRes;
+						wrap = TChartContext.WriteRes;
                         valign = TVFlxAlignment.center;
 						break;
 					case 3:
-						wrap = ChromeContent.TypeDefOrRef;
+						wrap = TChartContext.TypeDefOrRef;
                         valign = TVFlxAlignment.bottom;
 						break;
 					case 4:
-						wrap = ChromeContent.Rights;
+						wrap = TChartContext.Rights;
                         valign = TVFlxAlignment.justify;
 						break;
 				}

@@ -8,7 +8,7 @@ namespace FlexCel.Render
     /// Holds what is needed to render a single chart. The chart, canvas and workbook are held but
     /// not owned.
     /// </summary>
-    internal class ChromeContent
+    internal class TChartContext
     {
         /// <summary>
         /// Workbook that holds the chart.
@@ -70,7 +70,7 @@ namespace FlexCel.Render
         protected readonly bool QueuesElement;
 
         #region Ctor
-        internal ChromeContent(TBaseChartRenderer owner, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle innerRect, TUIRectangle outputRect, TUIRectangle fullRect, InputModel inputModel, double resolution, TChartOptions[] chartOptions, bool timing, bool queuesElement)
+        internal TChartContext(TBaseChartRenderer owner, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle innerRect, TUIRectangle outputRect, TUIRectangle fullRect, InputModel inputModel, double resolution, TChartOptions[] chartOptions, bool timing, bool queuesElement)
         {
             TheObjectDef = owner;
             QueryParam = canvas;

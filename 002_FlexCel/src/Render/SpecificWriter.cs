@@ -371,7 +371,7 @@ namespace FlexCel.Render
                             object[,] categories = fChartSeries[0].CategoriesValuesArray;
                             string caption = null;
                             if (categories != null && i >= 0 && i < categories.GetLength(0))
-                                caption = TDataLabelRenderer.SetBuiltinType(categories, fChartSeries[0].CategoriesFormatsArray, i, SignRequest);
+                                caption = TDataLabelRenderer.SetBuiltinType(categories, fChartSeries[0].CategoriesFormatsArray, i, Workbook);
                             // Points whose category gives no caption are left out of the legend.
                             if (caption != null)
                                 result.Add(new FieldsWrapper(caption, 0, i));
@@ -488,7 +488,7 @@ namespace FlexCel.Render
         {
             using (TUIPen pen = TheObjectDef.TestUndefined(fLegendOptions.Frame, Colors.Black, TChartStyleElement.SendStream))
             {
-                using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, SignRequest, fLegendBounds, fLegendOptions.Frame, Colors.White, TChartStyleElement.SendStream))
+                using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, Workbook, fLegendBounds, fLegendOptions.Frame, Colors.White, TChartStyleElement.SendStream))
                 {
                     QueryParam.DrawAndFillRectangle(pen, brush, fLegendBounds.X, fLegendBounds.Y, fLegendBounds.Width, fLegendBounds.Height);
                 }
@@ -535,7 +535,7 @@ namespace FlexCel.Render
 
 			TFillStyle textFill = null;
 			if (fLegendOptions.TextOptions != null && fLegendOptions.TextOptions.TextColor != null && fLegendOptions.TextOptions.TextColor.Fill != null)
-				textFill = fLegendOptions.TextOptions.TextColor.Fill.GetFill(SignRequest);
+				textFill = fLegendOptions.TextOptions.TextColor.Fill.GetFill(Workbook);
 
             double columnWidth = fLegendBounds.Width / inColumns;
             // This is a ceiling division. With 7 entries in 3 columns it gives (6 / 3) + 1 = 3
@@ -670,9 +670,9 @@ namespace FlexCel.Render
                                 TUIColor color=Colors.Black;
                                 TUISolidBrush solidBrush = brush as TUISolidBrush;
                                 if (solidBrush!=null) color=solidBrush.Color;
-								TTextAndUnicodeInfo textItem = SuperKlass.AllWord(item, QueuesElement, SignRequest, ifont, style, color, PublicKeyRead);
+								TTextAndUnicodeInfo textItem = SuperKlass.AllWord(item, QueuesElement, Workbook, ifont, style, color, PublicKeyRead);
 
-								SuperKlass.EndBlock(SignRequest, QueryParam, DOUBLE, PublicKeyRead, ifont, style, color,
+								SuperKlass.EndBlock(Workbook, QueryParam, DOUBLE, PublicKeyRead, ifont, style, color,
                                     itemx, i[m].CaseBlocks, itemy, 0, textItem, 0, w[j, k], i[m].Ifaces, 1);
 
 								if (colpos > heights[j])
@@ -812,7 +812,7 @@ namespace FlexCel.Render
         private TUIBrush GetBrushForSeries(MediaRange sp, TChartOptions chartOptions, TUIRectangle rect)
         {
             LinqExtensions lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
-            return TChartRenderer.OpenIdProvider(QueryParam, SignRequest, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, InlineObjects.Style, lx.HashSize);
+            return TChartRenderer.OpenIdProvider(QueryParam, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, InlineObjects.Style, lx.HashSize);
         }
 
         private TUIBrush GetTextBrush(TFillStyle ifill, TLegendEntryOptions entryDef)
@@ -820,12 +820,12 @@ namespace FlexCel.Render
             TFillStyle fill = ifill;
             if (entryDef != null && entryDef.TextFormat != null && entryDef.TextFormat.TextColor != null && entryDef.TextFormat.TextColor.Fill != null)
             {
-                fill = entryDef.TextFormat.TextColor.Fill.GetFill(SignRequest);
+                fill = entryDef.TextFormat.TextColor.Fill.GetFill(Workbook);
             }
             else if (ifill == null)
                 return TUISolidBrush.Create(Colors.Black);
 
-            return TBaseObjectRenderer.LineNumberTest(OutputLock, QueryParam, SignRequest, fill, PublicKeyRead, null);
+            return TBaseObjectRenderer.LineNumberTest(OutputLock, QueryParam, Workbook, fill, PublicKeyRead, null);
         }
 
         private TUIFont GetEntryFont(TUIFont ifont, TLegendEntryOptions entryDef)

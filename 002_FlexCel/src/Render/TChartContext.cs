@@ -14,7 +14,7 @@ namespace FlexCel.Render
         /// Workbook that holds the chart.
         /// </summary>
         [Borrower]
-        protected ExcelFile SignRequest;
+        protected ExcelFile Workbook;
 
         /// <summary>
         /// Object that is going to be used to draw the chart.
@@ -78,7 +78,7 @@ namespace FlexCel.Render
             OutputLock = innerRect;
             AutoContinue = outputRect;
             Utf8Encoder = fullRect;
-            SignRequest = workbook;
+            Workbook = workbook;
             DOUBLE = inputModel;
             PublicKeyRead = resolution;
             PopupWidth = chartOptions;

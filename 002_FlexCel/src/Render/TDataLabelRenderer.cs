@@ -327,7 +327,7 @@ namespace FlexCel.Render
                 {
                     if (pointIndex >= 0 && pointIndex < categoriesValuesArray.GetLength(0))
                     {
-                        category = TDataLabelRenderer.SetBuiltinType(categoriesValuesArray, this.D2sLookupX[seriesIndex].CategoriesFormatsArray, pointIndex, this.SignRequest);
+                        category = TDataLabelRenderer.SetBuiltinType(categoriesValuesArray, this.D2sLookupX[seriesIndex].CategoriesFormatsArray, pointIndex, this.Workbook);
                     }
                 }
                 else
@@ -454,7 +454,7 @@ namespace FlexCel.Render
                             {
                                 defaultColorStarts.Add(result.Length);
                             }
-                            result += drawingText.ToRichString(this.SignRequest, shapeFont, font, new Func<string, TRichString>(field =>
+                            result += drawingText.ToRichString(this.Workbook, shapeFont, font, new Func<string, TRichString>(field =>
                             {
                                 switch (field)
                                 {
@@ -531,9 +531,9 @@ namespace FlexCel.Render
                 {
                     if (defaultColorStarts.Contains(result.RTFRun(j).FirstChar))
                     {
-                        TFlxFont font = this.SignRequest.GetFont(result.RTFRun(j).FontIndex);
+                        TFlxFont font = this.Workbook.GetFont(result.RTFRun(j).FontIndex);
                         font.Color = (TExcelColor)labelColor;
-                        result.SetRTFRun(this.SignRequest, j, new TRTFRun(result.RTFRun(j).FirstChar, this.SignRequest.AddFont(font)));
+                        result.SetRTFRun(this.Workbook, j, new TRTFRun(result.RTFRun(j).FirstChar, this.Workbook.AddFont(font)));
                     }
                 }
             }
@@ -558,7 +558,7 @@ namespace FlexCel.Render
                     case TPlotEmptyCells.NotPlotted:
                         return null;
                     case TPlotEmptyCells.Zero:
-                        return TFlxNumberFormat.NewLines1(0, format, ref color, this.SignRequest, default(Disable), false, false);
+                        return TFlxNumberFormat.NewLines1(0, format, ref color, this.Workbook, default(Disable), false, false);
                 }
             }
             if (FlxUtils.IsValType<TFlxFormulaErrorValue>(value, out errorValue))
@@ -572,10 +572,10 @@ namespace FlexCel.Render
                 }
                 else
                 {
-                    return TFlxNumberFormat.NewLines1(0, format, ref color, this.SignRequest, default(Disable), false, false);
+                    return TFlxNumberFormat.NewLines1(0, format, ref color, this.Workbook, default(Disable), false, false);
                 }
             }
-            return TFlxNumberFormat.AliasedType(value, format, ref color, this.SignRequest, false, "");
+            return TFlxNumberFormat.AliasedType(value, format, ref color, this.Workbook, false, "");
         }
 
         internal static double AddTags(TUIRectangle rect)
@@ -918,18 +918,18 @@ namespace FlexCel.Render
         {
             if (color.IsEmpty)
             {
-                color = this.SignRequest.GetColorTheme(TThemeColor.Dark1).ToColor(this.SignRequest);
+                color = this.Workbook.GetColorTheme(TThemeColor.Dark1).ToColor(this.Workbook);
                 if (label.TextOptions != null && label.TextOptions.TextColor != null)
                 {
-                    TSolidFill solidFill = label.TextOptions.TextColor.Fill.GetFill(this.SignRequest) as TSolidFill;
+                    TSolidFill solidFill = label.TextOptions.TextColor.Fill.GetFill(this.Workbook) as TSolidFill;
                     if (solidFill != null)
                     {
-                        color = solidFill.Color.ToColor(this.SignRequest);
+                        color = solidFill.Color.ToColor(this.Workbook);
                     }
                 }
             }
             QueryParam.SaveState();
-            SuperKlass.OnExposeEvent(this.SignRequest, QueryParam, DOUBLE, PublicKeyRead, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new LinkElement(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
+            SuperKlass.OnExposeEvent(this.Workbook, QueryParam, DOUBLE, PublicKeyRead, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new LinkElement(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
             QueryParam.RestoreState();
         }
 
@@ -988,7 +988,7 @@ namespace FlexCel.Render
 
         private void MeasureAndAlign(ref TUIRectangle box, PageType horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, UpsertCommand lines, ref VariableSlot slot, QueryFlags queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
         {
-            frameRect = SuperKlass.AtomHeadOfWord(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.SignRequest.Linespacing, vAlign, false);
+            frameRect = SuperKlass.AtomHeadOfWord(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.Workbook.Linespacing, vAlign, false);
             frameRect.Inflate(5.0 * PublicKeyRead / 2.0, 5.0 * PublicKeyRead / 4.0);
             textRect = TDataLabelRenderer.TypedCreate(frameRect, sin, cos);
             offsetX = 0.0;
@@ -1056,7 +1056,7 @@ namespace FlexCel.Render
 
         private void DrawFrame(TUIRectangle rect, TDataLabel label, double angle)
         {
-            using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, this.SignRequest, rect, label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
+            using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, this.Workbook, rect, label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
             {
                 using (TUIPen pen = TheObjectDef.TestUndefined(label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
                 {

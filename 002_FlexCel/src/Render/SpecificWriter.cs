@@ -184,7 +184,7 @@ namespace FlexCel.Render
                 UpsertCommand textList = new UpsertCommand();
                 OperationItem wordOptions = new OperationItem();
                 TUISize textSize;
-                StatController.ReadUsingInfo(QueryParam, DOUBLE, PublicKeyRead, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
+                StatController.ReadUsingInfo(Canvas, DOUBLE, PublicKeyRead, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
                     font, width, textList, out textSize, false, wordOptions, null);
                 totalHeight += textSize.Height + TypeMode.Analyze;
             }
@@ -419,7 +419,7 @@ namespace FlexCel.Render
                 foreach (string line in lines)
                 {
                     TTextAndUnicodeInfo text = new TTextAndUnicodeInfo((TRichString)line, TFlxReadingOrder.Context);
-                    TUISize size = QueryParam.MeasureStringEmptyHasHeight(text, font, null);
+                    TUISize size = Canvas.MeasureStringEmptyHasHeight(text, font, null);
                     if (size.Width > maxWidth) maxWidth = size.Width;
                     height += size.Height;
                 }
@@ -431,7 +431,7 @@ namespace FlexCel.Render
         {
             // The size of one "a" in the legend font is used as the unit for the symbol.
             TTextAndUnicodeInfo text = new TTextAndUnicodeInfo((TRichString)"a", TFlxReadingOrder.LeftToRight);
-            return QueryParam.MeasureString(text, font, (TUIInfo)null);
+            return Canvas.MeasureString(text, font, (TUIInfo)null);
         }
 
         internal void SetBucketSize(double borderWidth)
@@ -488,9 +488,9 @@ namespace FlexCel.Render
         {
             using (TUIPen pen = TheObjectDef.TestUndefined(fLegendOptions.Frame, Colors.Black, TChartStyleElement.SendStream))
             {
-                using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, Workbook, fLegendBounds, fLegendOptions.Frame, Colors.White, TChartStyleElement.SendStream))
+                using (TUIBrush brush = TheObjectDef.TestBit(Canvas, Workbook, fLegendBounds, fLegendOptions.Frame, Colors.White, TChartStyleElement.SendStream))
                 {
-                    QueryParam.DrawAndFillRectangle(pen, brush, fLegendBounds.X, fLegendBounds.Y, fLegendBounds.Width, fLegendBounds.Height);
+                    Canvas.DrawAndFillRectangle(pen, brush, fLegendBounds.X, fLegendBounds.Y, fLegendBounds.Width, fLegendBounds.Height);
                 }
             }
         }
@@ -656,12 +656,12 @@ namespace FlexCel.Render
 								bool doclip= (colpos > heights[j] || clip);
 								if (doclip)
 								{
-									QueryParam.SaveState();
+									Canvas.SaveState();
 									if (colpos > heights[j])
-										QueryParam.SetClipIntersect(new TUIRectangle(fLegendBounds.X + itemOffsetX,
+										Canvas.SetClipIntersect(new TUIRectangle(fLegendBounds.X + itemOffsetX,
 											fLegendBounds.Y + itemOffsetY, width, heights[j]));
 									else
-										QueryParam.SetClipIntersect(fLegendBounds);
+										Canvas.SetClipIntersect(fLegendBounds);
 								}
 								double itemx = fLegendBounds.X + marginWidth + itemOffsetX;
 								if (Thoroughfare) itemx = itemx + 1 * PublicKeyRead;
@@ -672,17 +672,17 @@ namespace FlexCel.Render
                                 if (solidBrush!=null) color=solidBrush.Color;
 								TTextAndUnicodeInfo textItem = SuperKlass.AllWord(item, QueuesElement, Workbook, ifont, style, color, PublicKeyRead);
 
-								SuperKlass.EndBlock(Workbook, QueryParam, DOUBLE, PublicKeyRead, ifont, style, color,
+								SuperKlass.EndBlock(Workbook, Canvas, DOUBLE, PublicKeyRead, ifont, style, color,
                                     itemx, i[m].CaseBlocks, itemy, 0, textItem, 0, w[j, k], i[m].Ifaces, 1);
 
 								if (colpos > heights[j])
 								{
-									QueryParam.RestoreState();
+									Canvas.RestoreState();
 									break;
 								}
 								if (clip)
 								{
-									QueryParam.RestoreState();
+									Canvas.RestoreState();
 								}
 							}
 						}
@@ -738,7 +738,7 @@ namespace FlexCel.Render
                 // In single-row mode, captions wrap at their own measured width. In grid mode they
                 // wrap at the column width minus the symbol margin.
                 double textWidth = fLegendList.Count == inColumns && inColumns > 1 ? fLegendList[i].SourceBinding.Width : columnWidth - marginWidth;
-				StatController.ReadUsingInfo(QueryParam, model, PublicKeyRead, new TTextAndUnicodeInfo(new TRichString(s), TFlxReadingOrder.Context), 
+				StatController.ReadUsingInfo(Canvas, model, PublicKeyRead, new TTextAndUnicodeInfo(new TRichString(s), TFlxReadingOrder.Context), 
 					font, textWidth, textList, out textSize, false, wordOptions, null);
 
 				if (heights[row] < textSize.Height)
@@ -812,7 +812,7 @@ namespace FlexCel.Render
         private TUIBrush GetBrushForSeries(MediaRange sp, TChartOptions chartOptions, TUIRectangle rect)
         {
             LinqExtensions lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
-            return TChartRenderer.OpenIdProvider(QueryParam, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, InlineObjects.Style, lx.HashSize);
+            return TChartRenderer.OpenIdProvider(Canvas, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, InlineObjects.Style, lx.HashSize);
         }
 
         private TUIBrush GetTextBrush(TFillStyle ifill, TLegendEntryOptions entryDef)
@@ -825,7 +825,7 @@ namespace FlexCel.Render
             else if (ifill == null)
                 return TUISolidBrush.Create(Colors.Black);
 
-            return TBaseObjectRenderer.LineNumberTest(OutputLock, QueryParam, Workbook, fill, PublicKeyRead, null);
+            return TBaseObjectRenderer.LineNumberTest(OutputLock, Canvas, Workbook, fill, PublicKeyRead, null);
         }
 
         private TUIFont GetEntryFont(TUIFont ifont, TLegendEntryOptions entryDef)
@@ -905,9 +905,9 @@ namespace FlexCel.Render
                     NormalizeLineSize(pen, borderPen != null || brush != null);
 					// Bubbles get no line segment.
 					if (chartOptions.ChartType != TChartType.Bubble)
-						QueryParam.DrawLine(pen, x + size * 0.5, y  + size / 2, x + size * 0.5 + lineWidth * PublicKeyRead, y + size / 2 );
+						Canvas.DrawLine(pen, x + size * 0.5, y  + size / 2, x + size * 0.5 + lineWidth * PublicKeyRead, y + size / 2 );
 
-                    TChartRenderer.Separator2(new StepDefinition(QueryParam, TUIRectangle.Empty, OutputLock, AutoContinue, PublicKeyRead), leftCorner, size * 20, 
+                    TChartRenderer.Separator2(new StepDefinition(Canvas, TUIRectangle.Empty, OutputLock, AutoContinue, PublicKeyRead), leftCorner, size * 20, 
                         marker, markerSize, borderPen, brush, emptyBrush, null, null, PublicKeyRead);
                 }
                 finally
@@ -959,7 +959,7 @@ namespace FlexCel.Render
                 using (TUIBrush brush = GetBrushForSeries(sp, chartOptions,
                     rect))
                 {
-                    QueryParam.DrawAndFillRectangle(pen, brush, rect.X, rect.Y, rect.Width,
+                    Canvas.DrawAndFillRectangle(pen, brush, rect.X, rect.Y, rect.Width,
                         rect.Height);
                 }
             }

@@ -20,7 +20,7 @@ namespace FlexCel.Render
         /// Object that is going to be used to draw the chart.
         /// </summary>
         [Borrower]
-        protected IFlxGraphics QueryParam;
+        protected IFlxGraphics Canvas;
 
         /// <summary>
         /// Chart to be rendered.
@@ -73,7 +73,7 @@ namespace FlexCel.Render
         internal TChartContext(TBaseChartRenderer owner, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle innerRect, TUIRectangle outputRect, TUIRectangle fullRect, InputModel inputModel, double resolution, TChartOptions[] chartOptions, bool timing, bool queuesElement)
         {
             TheObjectDef = owner;
-            QueryParam = canvas;
+            Canvas = canvas;
             InlineObjects = chart;
             OutputLock = innerRect;
             AutoContinue = outputRect;

@@ -750,7 +750,7 @@ namespace FlexCel.Render
             TUISize textSize;
             UpsertCommand lines;
             OperationItem layout;
-            SuperKlass.ToGdkColor(QueryParam, DOUBLE, PublicKeyRead, labelBox.PngContentType, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
+            SuperKlass.ToGdkColor(Canvas, DOUBLE, PublicKeyRead, labelBox.PngContentType, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
             if (lines.Count <= 0)
             {
                 return;
@@ -842,8 +842,8 @@ namespace FlexCel.Render
             TPointF center = new TPointF(textRect.Left + textRect.Width / 2.0, textRect.Top + textRect.Height / 2.0);
             if (rotated)
             {
-                QueryParam.SaveState();
-                QueryParam.Rotate(center.X, center.Y, angle);
+                Canvas.SaveState();
+                Canvas.Rotate(center.X, center.Y, angle);
             }
             if (this.legendKeyWriter != null && label.LabelOptions.ShowLegendKey)
             {
@@ -874,7 +874,7 @@ namespace FlexCel.Render
             }
             if (rotated)
             {
-                QueryParam.RestoreState();
+                Canvas.RestoreState();
             }
             if (point != null && point.Pinned)
             {
@@ -928,9 +928,9 @@ namespace FlexCel.Render
                     }
                 }
             }
-            QueryParam.SaveState();
-            SuperKlass.OnExposeEvent(this.Workbook, QueryParam, DOUBLE, PublicKeyRead, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new LinkElement(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
-            QueryParam.RestoreState();
+            Canvas.SaveState();
+            SuperKlass.OnExposeEvent(this.Workbook, Canvas, DOUBLE, PublicKeyRead, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new LinkElement(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
+            Canvas.RestoreState();
         }
 
         private void KeepInsideClip(TUIRectangle bounds, ref TUIRectangle textRect, ref TUIRectangle frameRect, ref TUIRectangle box, ref double[] xPositions, ref double[] yPositions, ref bool moved)
@@ -1056,11 +1056,11 @@ namespace FlexCel.Render
 
         private void DrawFrame(TUIRectangle rect, TDataLabel label, double angle)
         {
-            using (TUIBrush brush = TheObjectDef.TestBit(QueryParam, this.Workbook, rect, label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
+            using (TUIBrush brush = TheObjectDef.TestBit(Canvas, this.Workbook, rect, label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
             {
                 using (TUIPen pen = TheObjectDef.TestUndefined(label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
                 {
-                    QueryParam.DrawAndFillRectangle(pen, brush, rect.X, rect.Y, rect.Width, rect.Height);
+                    Canvas.DrawAndFillRectangle(pen, brush, rect.X, rect.Y, rect.Width, rect.Height);
                 }
             }
         }
@@ -1249,7 +1249,7 @@ namespace FlexCel.Render
 
         internal void EnableTracing(IFlxGraphics canvas, StepDefinition transformer)
         {
-            QueryParam = canvas;
+            Canvas = canvas;
             this.axisTransformer = transformer;
         }
 

@@ -21,7 +21,7 @@ namespace FlexCel.Render
             )
             : base(context, xls, g, chart, clipBounds, coordBounds, clipBounds, inputModel, dpiAdjustFactor, chartOptions, keepDataGaps, clipMarkers)
 		{
-			fLegendOptions = InlineObjects.GetChartLegend();
+			fLegendOptions = Chart.GetChartLegend();
 
             fChartSeries = chartSeries;
             fBubbleSeries=chartBubbleSeries;
@@ -775,7 +775,7 @@ namespace FlexCel.Render
 			if (fLegendOptions.TextOptions != null && fLegendOptions.TextOptions.Font != null)
 				ifont = DOUBLE.OpenIfClosed(fLegendOptions.TextOptions.Font.Font, PublicKeyRead);
 			else 
-				ifont = DOUBLE.OpenIfClosed(InlineObjects.DefaultFont.Font, PublicKeyRead);
+				ifont = DOUBLE.OpenIfClosed(Chart.DefaultFont.Font, PublicKeyRead);
 			return ifont;
 		}
 
@@ -783,7 +783,7 @@ namespace FlexCel.Render
         {
             if (fLegendOptions.TextOptions != null && fLegendOptions.TextOptions.Font != null)
               return ExcelFont.ConvertTextDecoration(fLegendOptions.TextOptions.Font.Font);
-            return ExcelFont.ConvertTextDecoration(InlineObjects.DefaultFont.Font);
+            return ExcelFont.ConvertTextDecoration(Chart.DefaultFont.Font);
         }
 
 
@@ -812,7 +812,7 @@ namespace FlexCel.Render
         private TUIBrush GetBrushForSeries(MediaRange sp, TChartOptions chartOptions, TUIRectangle rect)
         {
             LinqExtensions lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
-            return TChartRenderer.OpenIdProvider(Canvas, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, InlineObjects.Style, lx.HashSize);
+            return TChartRenderer.OpenIdProvider(Canvas, Workbook, rect, chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass, Chart.Style, lx.HashSize);
         }
 
         private TUIBrush GetTextBrush(TFillStyle ifill, TLegendEntryOptions entryDef)

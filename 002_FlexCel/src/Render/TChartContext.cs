@@ -26,7 +26,7 @@ namespace FlexCel.Render
         /// Chart to be rendered.
         /// </summary>
         [Borrower]
-        internal ExcelChart InlineObjects;
+        internal ExcelChart Chart;
 
         /// <summary>
         /// Internal rectangle where the chart is going to be rendered.
@@ -74,7 +74,7 @@ namespace FlexCel.Render
         {
             TheObjectDef = owner;
             Canvas = canvas;
-            InlineObjects = chart;
+            Chart = chart;
             OutputLock = innerRect;
             AutoContinue = outputRect;
             Utf8Encoder = fullRect;

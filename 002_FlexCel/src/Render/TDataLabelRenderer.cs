@@ -43,7 +43,7 @@ namespace FlexCel.Render
         {
             if (titleLabel != null)
             {
-                this.EndProperty(titleLabel, null, InlineObjects.DefaultTitleFont, TUIRectangle.Empty, false);
+                this.EndProperty(titleLabel, null, Chart.DefaultTitleFont, TUIRectangle.Empty, false);
             }
             for (int i = 0; i < this.D2sLookupX.Length; i++)
             {
@@ -103,7 +103,7 @@ namespace FlexCel.Render
             {
                 return;
             }
-            TFlxChartFont font = InlineObjects.DefaultLabelFont;
+            TFlxChartFont font = Chart.DefaultLabelFont;
             int labelSeries = point.Th32ModuleID.SeriesIndex;
             if (labelSeries < 0)
             {
@@ -449,7 +449,7 @@ namespace FlexCel.Render
                                 result += (TRichString)" ";
                             }
                             TShapeFont shapeFont = null;
-                            TFlxFont font = (label.TextOptions.Font == null) ? InlineObjects.DefaultLabelFont.Font : label.TextOptions.Font.Font;
+                            TFlxFont font = (label.TextOptions.Font == null) ? Chart.DefaultLabelFont.Font : label.TextOptions.Font.Font;
                             if (drawingText.ParagraphCount > 0 && drawingText.Paragraph(0).Properties.DefaultTextRunProperties.Fill == null && (drawingText.Paragraph(0).TextRunCount == 0 || drawingText.Paragraph(0).TextRun(0).TextProperties.Fill == null))
                             {
                                 defaultColorStarts.Add(result.Length);
@@ -553,7 +553,7 @@ namespace FlexCel.Render
             bool isBar = chartType == TChartType.Bar;
             if (value == null)
             {
-                switch (InlineObjects.PlotEmptyCells)
+                switch (Chart.PlotEmptyCells)
                 {
                     case TPlotEmptyCells.NotPlotted:
                         return null;
@@ -710,7 +710,7 @@ namespace FlexCel.Render
             }
             else
             {
-                TFlxChartFont chartFont = InlineObjects.DefaultLabelFont;
+                TFlxChartFont chartFont = Chart.DefaultLabelFont;
                 if (defaultFont != null)
                 {
                     chartFont = defaultFont;

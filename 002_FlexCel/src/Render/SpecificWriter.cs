@@ -106,7 +106,7 @@ namespace FlexCel.Render
                         // used as the base for the explicit position.
                         TPointF loc = new TPointF(fLegendBounds.Left, fLegendBounds.Top);
                         if (fLegendOptions.PositionZeroBased.HasValue)
-                            fLegendBounds = fLegendOptions.PositionZeroBased.Value.CalcRect(loc, OutputLock);
+                            fLegendBounds = fLegendOptions.PositionZeroBased.Value.CalcRect(loc, InnerRect);
                         else
                             fLegendBounds = fLegendOptions.Position.CalcRect(loc, AutoContinue);
 
@@ -129,16 +129,16 @@ namespace FlexCel.Render
             // placed on, so it takes no space from the plot.
             if (width == 0)
             {
-                fLegendBounds = new TUIRectangle(placement == TChartLegendPos.Right || placement == TChartLegendPos.Corner ? OutputLock.Right : OutputLock.Left, OutputLock.Top, 0, 0);
+                fLegendBounds = new TUIRectangle(placement == TChartLegendPos.Right || placement == TChartLegendPos.Corner ? InnerRect.Right : InnerRect.Left, InnerRect.Top, 0, 0);
                 return;
             }
 
             double totalHeight;
             // A side legend may take at most a third of the output width. Once it is clamped,
             // captions are rewrapped to that width to get the real height.
-            if (width > OutputLock.Width / 3)
+            if (width > InnerRect.Width / 3)
             {
-                width = OutputLock.Width / 3;
+                width = InnerRect.Width / 3;
                 totalHeight = CalculateTotalHeight(width);
             }
             else totalHeight = Math.Ceiling(fLegendList.Count * 1.0) * (maxItemHeight + TypeMode.Analyze);
@@ -146,8 +146,8 @@ namespace FlexCel.Render
             var vMargin = 2 * TypeMode.AutoExcludedCommands;
             // Clamps the legend height so it never runs past the output, leaving a margin on both
             // sides plus the border.
-            if (totalHeight > OutputLock.Height - vMargin - borderWidth)
-                totalHeight = OutputLock.Height - vMargin - borderWidth;
+            if (totalHeight > InnerRect.Height - vMargin - borderWidth)
+                totalHeight = InnerRect.Height - vMargin - borderWidth;
 
             double totalWidth = width;
             switch (placement)
@@ -155,19 +155,19 @@ namespace FlexCel.Render
                 case TChartLegendPos.Corner:
                     double extraDist = 0;
                     // Tall corner legends are pushed down by one extra margin.
-                    if (totalHeight > OutputLock.Height / 3) extraDist += TypeMode.AutoExcludedCommands;
-					fLegendBounds = new TUIRectangle(OutputLock.Right - totalWidth - TypeMode.AutoExcludedCommands
-						- TypeMode.SectionTest, OutputLock.Top + TypeMode.AutoExcludedCommands + borderWidth + extraDist, totalWidth + TypeMode.SectionTest,
+                    if (totalHeight > InnerRect.Height / 3) extraDist += TypeMode.AutoExcludedCommands;
+					fLegendBounds = new TUIRectangle(InnerRect.Right - totalWidth - TypeMode.AutoExcludedCommands
+						- TypeMode.SectionTest, InnerRect.Top + TypeMode.AutoExcludedCommands + borderWidth + extraDist, totalWidth + TypeMode.SectionTest,
                         totalHeight);
                     break;
                 case TChartLegendPos.Right:
-                    fLegendBounds = new TUIRectangle(OutputLock.Right - totalWidth
-						- TypeMode.AutoExcludedCommands - TypeMode.SectionTest, (OutputLock.Top + borderWidth + OutputLock.Bottom - totalHeight)/2,
+                    fLegendBounds = new TUIRectangle(InnerRect.Right - totalWidth
+						- TypeMode.AutoExcludedCommands - TypeMode.SectionTest, (InnerRect.Top + borderWidth + InnerRect.Bottom - totalHeight)/2,
 						totalWidth + TypeMode.SectionTest, totalHeight);
                     break;
                 case TChartLegendPos.Left:
-					fLegendBounds = new TUIRectangle(OutputLock.Left + TypeMode.AutoExcludedCommands, 
-						(OutputLock.Top + borderWidth + OutputLock.Bottom - totalHeight) / 2,
+					fLegendBounds = new TUIRectangle(InnerRect.Left + TypeMode.AutoExcludedCommands, 
+						(InnerRect.Top + borderWidth + InnerRect.Bottom - totalHeight) / 2,
 						totalWidth + TypeMode.SectionTest, totalHeight);
                     break;
             }
@@ -214,10 +214,10 @@ namespace FlexCel.Render
             if (!GetLegendListSize(out totalWidth, out totalHeight))
                 GetLegendListFittingSize(out totalWidth, out totalHeight);
 
-            double top = !onTop? OutputLock.Bottom - totalHeight - TypeMode.Analyze - TypeMode.AutoExcludedCommands :
-                OutputLock.Top + borderWidth + TypeMode.AutoExcludedCommands;
+            double top = !onTop? InnerRect.Bottom - totalHeight - TypeMode.Analyze - TypeMode.AutoExcludedCommands :
+                InnerRect.Top + borderWidth + TypeMode.AutoExcludedCommands;
 
-            fLegendBounds = new TUIRectangle((OutputLock.Left + OutputLock.Right - totalWidth) / 2 - TypeMode.SectionTest, top,
+            fLegendBounds = new TUIRectangle((InnerRect.Left + InnerRect.Right - totalWidth) / 2 - TypeMode.SectionTest, top,
                 totalWidth + 2*TypeMode.SectionTest, totalHeight + TypeMode.Analyze);
         }
 
@@ -243,10 +243,10 @@ namespace FlexCel.Render
                 // closed. With a 500 wide output and items of 200, 200 and 200, the third item
                 // would make the line 600, which is over 455 (91% of 500), so the method returns
                 // false.
-                if ((lineWidth + itemWidth) > (OutputLock.Width * 0.91) || i == fLegendList.Count)
+                if ((lineWidth + itemWidth) > (InnerRect.Width * 0.91) || i == fLegendList.Count)
                 {
                     if (lineWidth > totalWidth)
-                        totalWidth = Math.Min(lineWidth, OutputLock.Width * 0.91);
+                        totalWidth = Math.Min(lineWidth, InnerRect.Width * 0.91);
                     totalHeight = totalHeight + lineHeight;
                     // Returns true only if every entry fits on a single line. Otherwise the caller
                     // falls back to a grid of equal cells.
@@ -272,7 +272,7 @@ namespace FlexCel.Render
             // Lays entries out in cells as wide as the widest entry. With a 500 wide output and a
             // widest item of 120, the count is floor(455 / 120) = 3 items per line, and a 7 entry
             // list then needs ceil(7 / 3) = 3 rows.
-            int itemsPerLine = (int)Math.Floor((OutputLock.Width * 0.91) / maxItemWidth);
+            int itemsPerLine = (int)Math.Floor((InnerRect.Width * 0.91) / maxItemWidth);
             // Keeps at least one item per line when a single caption is wider than the available
             // width. This also keeps the division below from being by zero.
             if (itemsPerLine < 1) itemsPerLine = 1;
@@ -825,7 +825,7 @@ namespace FlexCel.Render
             else if (ifill == null)
                 return TUISolidBrush.Create(Colors.Black);
 
-            return TBaseObjectRenderer.LineNumberTest(OutputLock, Canvas, Workbook, fill, PublicKeyRead, null);
+            return TBaseObjectRenderer.LineNumberTest(InnerRect, Canvas, Workbook, fill, PublicKeyRead, null);
         }
 
         private TUIFont GetEntryFont(TUIFont ifont, TLegendEntryOptions entryDef)
@@ -907,7 +907,7 @@ namespace FlexCel.Render
 					if (chartOptions.ChartType != TChartType.Bubble)
 						Canvas.DrawLine(pen, x + size * 0.5, y  + size / 2, x + size * 0.5 + lineWidth * PublicKeyRead, y + size / 2 );
 
-                    TChartRenderer.Separator2(new StepDefinition(Canvas, TUIRectangle.Empty, OutputLock, AutoContinue, PublicKeyRead), leftCorner, size * 20, 
+                    TChartRenderer.Separator2(new StepDefinition(Canvas, TUIRectangle.Empty, InnerRect, AutoContinue, PublicKeyRead), leftCorner, size * 20, 
                         marker, markerSize, borderPen, brush, emptyBrush, null, null, PublicKeyRead);
                 }
                 finally

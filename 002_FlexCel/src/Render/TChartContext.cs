@@ -31,7 +31,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Internal rectangle where the chart is going to be rendered.
         /// </summary>
-        internal TUIRectangle OutputLock;
+        internal TUIRectangle InnerRect;
 
         /// <summary>
         /// Real size where the chart is going to be rendered.
@@ -75,7 +75,7 @@ namespace FlexCel.Render
             TheObjectDef = owner;
             Canvas = canvas;
             Chart = chart;
-            OutputLock = innerRect;
+            InnerRect = innerRect;
             AutoContinue = outputRect;
             Utf8Encoder = fullRect;
             Workbook = workbook;

@@ -675,11 +675,11 @@ namespace FlexCel.Render
             int rotation = 0;
             if (horizontalMode != default(PageType))
             {
-                labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.OutputLock);
+                labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.InnerRect);
             }
             if (verticalMode != default(Substitute))
             {
-                labelBox.PngContentType.Height = this.OutputLock.Height;
+                labelBox.PngContentType.Height = this.InnerRect.Height;
             }
             THFlxAlignment hAlign = THFlxAlignment.center;
             TVFlxAlignment vAlign = TVFlxAlignment.center;
@@ -772,11 +772,11 @@ namespace FlexCel.Render
                 labelBox.PngContentType = point.Cache.RightBound;
                 if (horizontalMode != default(PageType))
                 {
-                    labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.OutputLock);
+                    labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.InnerRect);
                 }
                 if (verticalMode != default(Substitute))
                 {
-                    labelBox.PngContentType.Height = this.OutputLock.Height;
+                    labelBox.PngContentType.Height = this.InnerRect.Height;
                 }
                 this.MeasureAndAlign(ref labelBox.PngContentType, point.Cache.Negation, point.Cache.IndentStack, point.Cache.CsharpTreeView, point.Cache.ProxyFactory, vAlign, alignFlag, textInfo, vertical, sinBack, cosBack, textSize, lines, ref slot, queryFlags, out xPositions, out yPositions, out textRect, out frameRect, out offsetX, out offsetY);
                 SuperKlass.WriteUtf8Bytes(ref textRect, xPositions, yPositions, offsetX, offsetY);
@@ -789,21 +789,21 @@ namespace FlexCel.Render
             if ((IsAutomaticPosition(label.LabelOptions.Position) && placer.RemoveUser()) & placedByPoint && placer.InactiveIf(textRect))
             {
                 placer.GetPixel(point.Cache.TheValues, point.Cache.TestModel, textRect, out offsetX, out offsetY, forward);
-                if (textRect.X + offsetX < this.OutputLock.X)
+                if (textRect.X + offsetX < this.InnerRect.X)
                 {
-                    offsetX = this.OutputLock.X - textRect.X;
+                    offsetX = this.InnerRect.X - textRect.X;
                 }
-                if (textRect.Y + offsetY < this.OutputLock.Y)
+                if (textRect.Y + offsetY < this.InnerRect.Y)
                 {
-                    offsetY = this.OutputLock.Y - textRect.Y;
+                    offsetY = this.InnerRect.Y - textRect.Y;
                 }
-                if (textRect.Right + offsetX > this.OutputLock.Right)
+                if (textRect.Right + offsetX > this.InnerRect.Right)
                 {
-                    offsetX = this.OutputLock.Right - textRect.Right;
+                    offsetX = this.InnerRect.Right - textRect.Right;
                 }
-                if (textRect.Bottom + offsetY > this.OutputLock.Bottom)
+                if (textRect.Bottom + offsetY > this.InnerRect.Bottom)
                 {
-                    offsetY = this.OutputLock.Bottom - textRect.Bottom;
+                    offsetY = this.InnerRect.Bottom - textRect.Bottom;
                 }
                 labelBox.PngContentType.X += offsetX;
                 labelBox.PngContentType.Y += offsetY;
@@ -869,7 +869,7 @@ namespace FlexCel.Render
                 {
                     valueColor = TUIColor.Empty;
                 }
-                TUIRectangle clipRect = rotated ? TDataLabelRenderer.EnterRunning(center, this.OutputLock, sinAngle, cosAngle) : this.OutputLock;
+                TUIRectangle clipRect = rotated ? TDataLabelRenderer.EnterRunning(center, this.InnerRect, sinAngle, cosAngle) : this.InnerRect;
                 this.DrawLabelText(label, frameRect, frameRect, clipRect, hAlign, vAlign, textAngle, textSize, lines, font, decoration, layout, xPositions, yPositions, valueColor);
             }
             if (rotated)
@@ -1255,7 +1255,7 @@ namespace FlexCel.Render
 
         internal void GetParentPanel(TUIRectangle bounds)
         {
-            this.OutputLock = bounds;
+            this.InnerRect = bounds;
         }
     }
 }

@@ -108,7 +108,7 @@ namespace FlexCel.Render
                         if (fLegendOptions.PositionZeroBased.HasValue)
                             fLegendBounds = fLegendOptions.PositionZeroBased.Value.CalcRect(loc, InnerRect);
                         else
-                            fLegendBounds = fLegendOptions.Position.CalcRect(loc, AutoContinue);
+                            fLegendBounds = fLegendOptions.Position.CalcRect(loc, OutputRect);
 
                         break;
                 }
@@ -907,7 +907,7 @@ namespace FlexCel.Render
 					if (chartOptions.ChartType != TChartType.Bubble)
 						Canvas.DrawLine(pen, x + size * 0.5, y  + size / 2, x + size * 0.5 + lineWidth * PublicKeyRead, y + size / 2 );
 
-                    TChartRenderer.Separator2(new StepDefinition(Canvas, TUIRectangle.Empty, InnerRect, AutoContinue, PublicKeyRead), leftCorner, size * 20, 
+                    TChartRenderer.Separator2(new StepDefinition(Canvas, TUIRectangle.Empty, InnerRect, OutputRect, PublicKeyRead), leftCorner, size * 20, 
                         marker, markerSize, borderPen, brush, emptyBrush, null, null, PublicKeyRead);
                 }
                 finally

@@ -36,7 +36,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Real size where the chart is going to be rendered.
         /// </summary>
-        internal TUIRectangle AutoContinue; //We cannot store this in ExcelChart because it could be a clone of a wrapped chart
+        internal TUIRectangle OutputRect; //We cannot store this in ExcelChart because it could be a clone of a wrapped chart
 
         /// <summary>
         /// Real size of the chart
@@ -76,7 +76,7 @@ namespace FlexCel.Render
             Canvas = canvas;
             Chart = chart;
             InnerRect = innerRect;
-            AutoContinue = outputRect;
+            OutputRect = outputRect;
             Utf8Encoder = fullRect;
             Workbook = workbook;
             DOUBLE = inputModel;

@@ -41,7 +41,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Real size of the chart
         /// </summary>
-        internal TUIRectangle Utf8Encoder;
+        internal TUIRectangle FullRect;
 
         /// <summary>
         /// Object to handle events from the renderer, like rendering axis and such.
@@ -77,7 +77,7 @@ namespace FlexCel.Render
             Chart = chart;
             InnerRect = innerRect;
             OutputRect = outputRect;
-            Utf8Encoder = fullRect;
+            FullRect = fullRect;
             Workbook = workbook;
             DOUBLE = inputModel;
             PublicKeyRead = resolution;

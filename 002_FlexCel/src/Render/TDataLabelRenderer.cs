@@ -831,7 +831,7 @@ namespace FlexCel.Render
             if (!fixedBounds)
             {
                 TUIRectangle clipTest = textRect;
-                if (clipTest.FullyOutside(this.Utf8Encoder))
+                if (clipTest.FullyOutside(this.FullRect))
                 {
                     return;
                 }
@@ -935,36 +935,36 @@ namespace FlexCel.Render
 
         private void KeepInsideClip(TUIRectangle bounds, ref TUIRectangle textRect, ref TUIRectangle frameRect, ref TUIRectangle box, ref double[] xPositions, ref double[] yPositions, ref bool moved)
         {
-            if (bounds.X < this.Utf8Encoder.X)
+            if (bounds.X < this.FullRect.X)
             {
-                double shift = this.Utf8Encoder.X - bounds.X;
+                double shift = this.FullRect.X - bounds.X;
                 box.X += shift;
                 TDataLabelRenderer.OffsetAll(xPositions, shift);
                 textRect.X += shift;
                 frameRect.X += shift;
                 moved = true;
             }
-            if (bounds.Y < this.Utf8Encoder.Y)
+            if (bounds.Y < this.FullRect.Y)
             {
-                double shift = this.Utf8Encoder.Y - bounds.Y;
+                double shift = this.FullRect.Y - bounds.Y;
                 box.Y += shift;
                 TDataLabelRenderer.OffsetAll(yPositions, shift);
                 textRect.Y += shift;
                 frameRect.Y += shift;
                 moved = true;
             }
-            if (bounds.Right > this.Utf8Encoder.Right)
+            if (bounds.Right > this.FullRect.Right)
             {
-                double shift = bounds.Right - this.Utf8Encoder.Right;
+                double shift = bounds.Right - this.FullRect.Right;
                 box.X -= shift;
                 textRect.X -= shift;
                 frameRect.X -= shift;
                 TDataLabelRenderer.OffsetAll(xPositions, -shift);
                 moved = true;
             }
-            if (bounds.Bottom > this.Utf8Encoder.Bottom)
+            if (bounds.Bottom > this.FullRect.Bottom)
             {
-                double shift = bounds.Bottom - this.Utf8Encoder.Bottom;
+                double shift = bounds.Bottom - this.FullRect.Bottom;
                 box.Y -= shift;
                 textRect.Y -= shift;
                 frameRect.Y -= shift;

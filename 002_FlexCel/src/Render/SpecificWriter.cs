@@ -486,9 +486,9 @@ namespace FlexCel.Render
 
         internal void GetBase()
         {
-            using (TUIPen pen = TheObjectDef.TestUndefined(fLegendOptions.Frame, Colors.Black, TChartStyleElement.SendStream))
+            using (TUIPen pen = Owner.TestUndefined(fLegendOptions.Frame, Colors.Black, TChartStyleElement.SendStream))
             {
-                using (TUIBrush brush = TheObjectDef.TestBit(Canvas, Workbook, fLegendBounds, fLegendOptions.Frame, Colors.White, TChartStyleElement.SendStream))
+                using (TUIBrush brush = Owner.TestBit(Canvas, Workbook, fLegendBounds, fLegendOptions.Frame, Colors.White, TChartStyleElement.SendStream))
                 {
                     Canvas.DrawAndFillRectangle(pen, brush, fLegendBounds.X, fLegendBounds.Y, fLegendBounds.Width, fLegendBounds.Height);
                 }
@@ -805,7 +805,7 @@ namespace FlexCel.Render
         private TUIPen GetPenForSeries(MediaRange sp, TChartOptions chartOptions, bool ignorePlotBorder)
         {
             LinqExtensions lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
-            return TheObjectDef.TestFalseFalse(chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass,
+            return Owner.TestFalseFalse(chartOptions, chartOptions.SeriesOptions, lx.ShortInlineI, lx.LastMouseXY, lx.TestPass,
                                        ignorePlotBorder, lx.HashSize);
         }
 
@@ -888,11 +888,11 @@ namespace FlexCel.Render
 							bubbleSize = (double)fBubbleSeries[sp.PageDown].DataValues[sp.AcceptName];
 						}
 
-                        TheObjectDef.ParseUndefined(lx, chartOptions, leftCorner, bubbleOptions, out borderPen, out brush, out emptyBrush, size, bubbleSize, bubbles3d);
+                        Owner.ParseUndefined(lx, chartOptions, leftCorner, bubbleOptions, out borderPen, out brush, out emptyBrush, size, bubbleSize, bubbles3d);
                     }
                     else
                     {
-                        TheObjectDef.UnZipCatalog(lx, chartOptions.SeriesOptions, fChartSeries[sp.PageDown], pr, fClipPath, leftCorner, size, chartOptions.ChangeColorsOnEachSeries,
+                        Owner.UnZipCatalog(lx, chartOptions.SeriesOptions, fChartSeries[sp.PageDown], pr, fClipPath, leftCorner, size, chartOptions.ChangeColorsOnEachSeries,
                                 out borderPen, out brush, out dummy, out marker, out markerSize);
 
                         // The marker is always drawn at the legend symbol size, whatever the

@@ -47,7 +47,7 @@ namespace FlexCel.Render
         /// Object to handle events from the renderer, like rendering axis and such.
         /// </summary>
         [Borrower]
-        protected TBaseChartRenderer TheObjectDef;
+        protected TBaseChartRenderer Owner;
 
         /// <summary>
         /// Options of the chart groups.
@@ -72,7 +72,7 @@ namespace FlexCel.Render
         #region Ctor
         internal TChartContext(TBaseChartRenderer owner, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle innerRect, TUIRectangle outputRect, TUIRectangle fullRect, InputModel inputModel, double resolution, TChartOptions[] chartOptions, bool timing, bool queuesElement)
         {
-            TheObjectDef = owner;
+            Owner = owner;
             Canvas = canvas;
             Chart = chart;
             InnerRect = innerRect;

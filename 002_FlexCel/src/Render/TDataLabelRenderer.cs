@@ -334,7 +334,7 @@ namespace FlexCel.Render
                 {
                     string categoryName;
                     TUIColor categoryColor = TUIColor.Empty;
-                    TheObjectDef.Repeat2(null, pointIndex, -1, " ", 1.0, out categoryColor, out categoryName);
+                    Owner.Repeat2(null, pointIndex, -1, " ", 1.0, out categoryColor, out categoryName);
                     category = categoryName;
                 }
                 if (category != null)
@@ -1056,9 +1056,9 @@ namespace FlexCel.Render
 
         private void DrawFrame(TUIRectangle rect, TDataLabel label, double angle)
         {
-            using (TUIBrush brush = TheObjectDef.TestBit(Canvas, this.Workbook, rect, label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
+            using (TUIBrush brush = Owner.TestBit(Canvas, this.Workbook, rect, label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
             {
-                using (TUIPen pen = TheObjectDef.TestUndefined(label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
+                using (TUIPen pen = Owner.TestUndefined(label.Frame, TUIColor.Empty, TChartStyleElement.BlobMD5))
                 {
                     Canvas.DrawAndFillRectangle(pen, brush, rect.X, rect.Y, rect.Width, rect.Height);
                 }
@@ -1151,7 +1151,7 @@ namespace FlexCel.Render
             {
                 return;
             }
-            using (TUIPen pen = TheObjectDef.UnwrapPackage(point.SlowOperations, TChartStyleElement.Handler1Mock, true))
+            using (TUIPen pen = Owner.UnwrapPackage(point.SlowOperations, TChartStyleElement.Handler1Mock, true))
             {
                 TPointF[] pts = new TPointF[useBend ? 3 : 2];
                 pts[0] = point.Analytics;

@@ -73,7 +73,7 @@ namespace FlexCel.Render
             {
                 // The symbol mode must be known before measuring, because MeasureListEntries uses
                 // Thoroughfare to size the symbol margin.
-                AddBaseTypes(PopupWidth);
+                AddBaseTypes(ChartOptions);
                 fLegendList = BuildListEntries();
 
                 MeasureListEntries(GetLineSymbolWidth());
@@ -463,7 +463,7 @@ namespace FlexCel.Render
             {
                 MediaRange sp = fLegendList[i].MoveChain;
                 int chartOptionsIndex = fChartSeries[sp.PageDown].ChartOptionsIndex;
-                using (TUIPen pen = GetPenForSeries(sp, PopupWidth[chartOptionsIndex], false))
+                using (TUIPen pen = GetPenForSeries(sp, ChartOptions[chartOptionsIndex], false))
                 {
                     // Any dashed series pen widens the line symbol so the dash pattern stays
                     // visible.
@@ -792,13 +792,13 @@ namespace FlexCel.Render
             int chartIndex = sp.PageDown;
             int chartOptionsIndex = fChartSeries[chartIndex].ChartOptionsIndex;
 
-            if (MartAsReadTest(PopupWidth[chartOptionsIndex]))
+            if (MartAsReadTest(ChartOptions[chartOptionsIndex]))
             {
-                DrawMarkerSymbol(x, y, size, sp, PopupWidth[chartOptionsIndex], lineWidth);
+                DrawMarkerSymbol(x, y, size, sp, ChartOptions[chartOptionsIndex], lineWidth);
             }
             else
             {
-                DrawRectangleSymbol(x, y, size, sp, PopupWidth[chartOptionsIndex], lineWidth);
+                DrawRectangleSymbol(x, y, size, sp, ChartOptions[chartOptionsIndex], lineWidth);
             }
         }
 
@@ -873,7 +873,7 @@ namespace FlexCel.Render
 						marker = TChartMarkerType.Circle;
 						markerSize = new TUISize(0, 0);
 
-                        TScatterChartOptions bubbleOptions = (TScatterChartOptions)PopupWidth[fChartSeries[sp.PageDown].ChartOptionsIndex];
+                        TScatterChartOptions bubbleOptions = (TScatterChartOptions)ChartOptions[fChartSeries[sp.PageDown].ChartOptionsIndex];
                         ChartSeriesOptions so = TChartRenderer.TestSetTwice(chartOptions.SeriesOptions, fChartSeries[sp.PageDown].Options, fChartSeries[sp.PageDown].SeriesNumber);
 
                         bool bubbles3d = so != null && so.MiscOptions != null && so.MiscOptions.Bubbles3D;

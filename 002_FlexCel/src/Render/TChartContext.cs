@@ -52,7 +52,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Options of the chart groups.
         /// </summary>
-        internal TChartOptions[] PopupWidth;
+        internal TChartOptions[] ChartOptions;
 
         [Borrower]
         protected InputModel DOUBLE;
@@ -81,7 +81,7 @@ namespace FlexCel.Render
             Workbook = workbook;
             DOUBLE = inputModel;
             PublicKeyRead = resolution;
-            PopupWidth = chartOptions;
+            ChartOptions = chartOptions;
             // The stopwatch is built here and is reused for the whole render.
             TypeMode = new MvxStopWatch(resolution, timing);
             QueuesElement = queuesElement;

@@ -15,8 +15,8 @@ namespace FlexCel.Render
             int[] maxTopArea;
             int[] maxLeftArea;
 
-            TestTwoMaxKeys(inCornerRct, inputModel, options.Chart, options.D2sLookupX, options.PopupWidth, yAxis, out maxTopArea, out maxLeft, out maxLeftArea, ref section);
-            WriteUndefined(inCornerRct, inputModel, options.Chart, options.D2sLookupX, options.PopupWidth, yAxis, maxTopArea, maxLeft, out maxTop);
+            TestTwoMaxKeys(inCornerRct, inputModel, options.Chart, options.D2sLookupX, options.ChartOptions, yAxis, out maxTopArea, out maxLeft, out maxLeftArea, ref section);
+            WriteUndefined(inCornerRct, inputModel, options.Chart, options.D2sLookupX, options.ChartOptions, yAxis, maxTopArea, maxLeft, out maxTop);
 
             var fieldSize = min;
             var auto = new TUIRectangle(inCorner.Left, inCorner.Top, inCorner.Width * 2, inCorner.Height * 2);

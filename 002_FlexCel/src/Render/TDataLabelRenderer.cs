@@ -117,9 +117,9 @@ namespace FlexCel.Render
         {
             valueColor = TUIColor.Empty;
             TChartType chartType = TChartType.Bar;
-            if (this.PopupWidth != null && chartOptionsIndex < this.PopupWidth.Length)
+            if (this.ChartOptions != null && chartOptionsIndex < this.ChartOptions.Length)
             {
-                chartType = this.PopupWidth[chartOptionsIndex].ChartType;
+                chartType = this.ChartOptions[chartOptionsIndex].ChartType;
             }
             TRichString Result;
             if (label.LabelOptions.DataType != TLabelDataValue.Manual)
@@ -849,7 +849,7 @@ namespace FlexCel.Render
             {
                 TUISize keySize = this.legendKeyWriter.ResetFloatMode(font);
                 double keyTop = (lines == null || lines.Count == 0) ? textRect.Top : (textRect.Top + (lines[0].CursorZoomIn - keySize.Width) / 2.0 + 5.0 * PublicKeyRead / 4.0);
-                double keyOffset = SpecificWriter.MartAsReadTest(this.PopupWidth[chartOptionsIndex]) ? (19.2 + keySize.Width) : (keySize.Width + keySize.Width);
+                double keyOffset = SpecificWriter.MartAsReadTest(this.ChartOptions[chartOptionsIndex]) ? (19.2 + keySize.Width) : (keySize.Width + keySize.Width);
                 textRect.Offset(keyOffset, 0.0);
                 frameRect.Offset(keyOffset, 0.0);
                 legendBox = new TUIRectangle(legendBox.Left + keyOffset, legendBox.Top, legendBox.Width, legendBox.Height);
@@ -859,13 +859,13 @@ namespace FlexCel.Render
                 }
                 TUIRectangle shiftedRect = textRect;
                 this.KeepInsideClip(shiftedRect, ref textRect, ref frameRect, ref legendBox, ref xPositions, ref yPositions, ref moved);
-                this.legendKeyWriter.AddBaseTypes(this.PopupWidth);
+                this.legendKeyWriter.AddBaseTypes(this.ChartOptions);
                 this.legendKeyWriter.AsNotFound(textRect.Left - keyOffset, keyTop, keySize.Width, new MediaRange(seriesIndex, pointIndex), 19.2);
             }
             this.DrawFrame(frameRect, frameLabel, textAngle);
             if (!fixedBounds)
             {
-                if (this.PopupWidth[chartOptionsIndex].ChartType == TChartType.Pie)
+                if (this.ChartOptions[chartOptionsIndex].ChartType == TChartType.Pie)
                 {
                     valueColor = TUIColor.Empty;
                 }

@@ -184,7 +184,7 @@ namespace FlexCel.Render
                 UpsertCommand textList = new UpsertCommand();
                 OperationItem wordOptions = new OperationItem();
                 TUISize textSize;
-                StatController.ReadUsingInfo(Canvas, DOUBLE, PublicKeyRead, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
+                StatController.ReadUsingInfo(Canvas, DOUBLE, Resolution, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
                     font, width, textList, out textSize, false, wordOptions, null);
                 totalHeight += textSize.Height + TypeMode.Analyze;
             }
@@ -407,7 +407,7 @@ namespace FlexCel.Render
 
             // The symbol margin is the symbol width plus the line length plus 2 when lines are
             // drawn, otherwise 2.5 symbol widths.
-            double marginWidth = Thoroughfare ? fLegendSymbolSize.Width + (lineWidth + 2) * PublicKeyRead : fLegendSymbolSize.Width * SymbolWidthFactor;
+            double marginWidth = Thoroughfare ? fLegendSymbolSize.Width + (lineWidth + 2) * Resolution : fLegendSymbolSize.Width * SymbolWidthFactor;
 
             for (int i = 0; i < fLegendList.Count; i++)
             {
@@ -542,7 +542,7 @@ namespace FlexCel.Render
             // rows.
             int rows = ((fLegendList.Count - 1) / inColumns) + 1;
 
-            double marginWidth = Thoroughfare ? fLegendSymbolSize.Width + (lineWidth + 2) * PublicKeyRead : fLegendSymbolSize.Width * SymbolWidthFactor;
+            double marginWidth = Thoroughfare ? fLegendSymbolSize.Width + (lineWidth + 2) * Resolution : fLegendSymbolSize.Width * SymbolWidthFactor;
 
 
 			// Nothing is drawn when a column cannot hold even the symbol margin.
@@ -664,15 +664,15 @@ namespace FlexCel.Render
 										Canvas.SetClipIntersect(fLegendBounds);
 								}
 								double itemx = fLegendBounds.X + marginWidth + itemOffsetX;
-								if (Thoroughfare) itemx = itemx + 1 * PublicKeyRead;
-								double itemy = fLegendBounds.Y + itemOffsetY + colpos - .5 * PublicKeyRead;
+								if (Thoroughfare) itemx = itemx + 1 * Resolution;
+								double itemy = fLegendBounds.Y + itemOffsetY + colpos - .5 * Resolution;
 								TTextAndUnicodeInfo item = i[m].EmailRow;
                                 TUIColor color=Colors.Black;
                                 TUISolidBrush solidBrush = brush as TUISolidBrush;
                                 if (solidBrush!=null) color=solidBrush.Color;
-								TTextAndUnicodeInfo textItem = SuperKlass.AllWord(item, QueuesElement, Workbook, ifont, style, color, PublicKeyRead);
+								TTextAndUnicodeInfo textItem = SuperKlass.AllWord(item, QueuesElement, Workbook, ifont, style, color, Resolution);
 
-								SuperKlass.EndBlock(Workbook, Canvas, DOUBLE, PublicKeyRead, ifont, style, color,
+								SuperKlass.EndBlock(Workbook, Canvas, DOUBLE, Resolution, ifont, style, color,
                                     itemx, i[m].CaseBlocks, itemy, 0, textItem, 0, w[j, k], i[m].Ifaces, 1);
 
 								if (colpos > heights[j])
@@ -738,7 +738,7 @@ namespace FlexCel.Render
                 // In single-row mode, captions wrap at their own measured width. In grid mode they
                 // wrap at the column width minus the symbol margin.
                 double textWidth = fLegendList.Count == inColumns && inColumns > 1 ? fLegendList[i].SourceBinding.Width : columnWidth - marginWidth;
-				StatController.ReadUsingInfo(Canvas, model, PublicKeyRead, new TTextAndUnicodeInfo(new TRichString(s), TFlxReadingOrder.Context), 
+				StatController.ReadUsingInfo(Canvas, model, Resolution, new TTextAndUnicodeInfo(new TRichString(s), TFlxReadingOrder.Context), 
 					font, textWidth, textList, out textSize, false, wordOptions, null);
 
 				if (heights[row] < textSize.Height)
@@ -773,9 +773,9 @@ namespace FlexCel.Render
 		{
 			TUIFont ifont;
 			if (fLegendOptions.TextOptions != null && fLegendOptions.TextOptions.Font != null)
-				ifont = DOUBLE.OpenIfClosed(fLegendOptions.TextOptions.Font.Font, PublicKeyRead);
+				ifont = DOUBLE.OpenIfClosed(fLegendOptions.TextOptions.Font.Font, Resolution);
 			else 
-				ifont = DOUBLE.OpenIfClosed(Chart.DefaultFont.Font, PublicKeyRead);
+				ifont = DOUBLE.OpenIfClosed(Chart.DefaultFont.Font, Resolution);
 			return ifont;
 		}
 
@@ -825,7 +825,7 @@ namespace FlexCel.Render
             else if (ifill == null)
                 return TUISolidBrush.Create(Colors.Black);
 
-            return TBaseObjectRenderer.LineNumberTest(InnerRect, Canvas, Workbook, fill, PublicKeyRead, null);
+            return TBaseObjectRenderer.LineNumberTest(InnerRect, Canvas, Workbook, fill, Resolution, null);
         }
 
         private TUIFont GetEntryFont(TUIFont ifont, TLegendEntryOptions entryDef)
@@ -833,7 +833,7 @@ namespace FlexCel.Render
             if (entryDef == null || entryDef.TextFormat == null || entryDef.TextFormat.Font == null) return ifont;
 
             TFlxChartFont f = entryDef.TextFormat.Font;
-            return DOUBLE.OpenIfClosed(f.Font, PublicKeyRead);
+            return DOUBLE.OpenIfClosed(f.Font, Resolution);
         }
 
         private static TUITextDecoration GetEntryStyle(TUITextDecoration ist, TLegendEntryOptions entryDef)
@@ -866,7 +866,7 @@ namespace FlexCel.Render
                     TUISize markerSize;
 
                     LinqExtensions lx = fRenderer.ReplyConflict(chartOptions, sp.AcceptName, fChartSeries[sp.PageDown]);
-                    TPointF leftCorner = new TPointF(x + size * middleFix + middleFix2 * PublicKeyRead, y + size / 2);
+                    TPointF leftCorner = new TPointF(x + size * middleFix + middleFix2 * Resolution, y + size / 2);
                     MediaRange pr = new MediaRange(fChartSeries[sp.PageDown].SeriesNumber, sp.AcceptName);
                     if (chartOptions.ChartType == TChartType.Bubble)
                     {
@@ -905,10 +905,10 @@ namespace FlexCel.Render
                     NormalizeLineSize(pen, borderPen != null || brush != null);
 					// Bubbles get no line segment.
 					if (chartOptions.ChartType != TChartType.Bubble)
-						Canvas.DrawLine(pen, x + size * 0.5, y  + size / 2, x + size * 0.5 + lineWidth * PublicKeyRead, y + size / 2 );
+						Canvas.DrawLine(pen, x + size * 0.5, y  + size / 2, x + size * 0.5 + lineWidth * Resolution, y + size / 2 );
 
-                    TChartRenderer.Separator2(new StepDefinition(Canvas, TUIRectangle.Empty, InnerRect, OutputRect, PublicKeyRead), leftCorner, size * 20, 
-                        marker, markerSize, borderPen, brush, emptyBrush, null, null, PublicKeyRead);
+                    TChartRenderer.Separator2(new StepDefinition(Canvas, TUIRectangle.Empty, InnerRect, OutputRect, Resolution), leftCorner, size * 20, 
+                        marker, markerSize, borderPen, brush, emptyBrush, null, null, Resolution);
                 }
                 finally
                 {
@@ -929,9 +929,9 @@ namespace FlexCel.Render
         private void NormalizeLineSize(TUIPen pen, bool hasMarker)
         {
 			if (pen == null) return;
-			if (pen.Width > 5*PublicKeyRead)
-				pen.Width = 5*PublicKeyRead;
-			double maxArrowWidth = 3.5*PublicKeyRead;
+			if (pen.Width > 5*Resolution)
+				pen.Width = 5*Resolution;
+			double maxArrowWidth = 3.5*Resolution;
 			if (hasMarker || (pen.HeadArrow.Style != TArrowStyle.None || pen.TailArrow.Style != TArrowStyle.None))
 			{
 				if (pen.Width > maxArrowWidth)
@@ -950,7 +950,7 @@ namespace FlexCel.Render
                 }
 
                 // In line mode, boxes are as wide as the line segment so all symbols line up.
-                double legendWidth = Thoroughfare ? lineWidth * PublicKeyRead : size;
+                double legendWidth = Thoroughfare ? lineWidth * Resolution : size;
 
                 TUIRectangle rect = new TUIRectangle(
                     x + size * 0.5, y,

@@ -60,7 +60,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Resolution at which the chart is going to be rendered.
         /// </summary>
-        protected double PublicKeyRead;
+        protected double Resolution;
 
         /// <summary>
         /// Used to measure render time.
@@ -80,7 +80,7 @@ namespace FlexCel.Render
             FullRect = fullRect;
             Workbook = workbook;
             DOUBLE = inputModel;
-            PublicKeyRead = resolution;
+            Resolution = resolution;
             ChartOptions = chartOptions;
             // The stopwatch is built here and is reused for the whole render.
             TypeMode = new MvxStopWatch(resolution, timing);

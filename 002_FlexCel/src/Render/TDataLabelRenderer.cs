@@ -705,7 +705,7 @@ namespace FlexCel.Render
             TUITextDecoration decoration;
             if (label.TextOptions != null && label.TextOptions.Font != null)
             {
-                font = DOUBLE.OpenIfClosed(label.TextOptions.Font.Font, label.TextOptions.Font.Scale * PublicKeyRead);
+                font = DOUBLE.OpenIfClosed(label.TextOptions.Font.Font, label.TextOptions.Font.Scale * Resolution);
                 decoration = ExcelFont.ConvertTextDecoration(label.TextOptions.Font.Font);
             }
             else
@@ -715,7 +715,7 @@ namespace FlexCel.Render
                 {
                     chartFont = defaultFont;
                 }
-                font = DOUBLE.OpenIfClosed(chartFont.Font, chartFont.Scale * PublicKeyRead);
+                font = DOUBLE.OpenIfClosed(chartFont.Font, chartFont.Scale * Resolution);
                 decoration = ExcelFont.ConvertTextDecoration(chartFont.Font);
             }
             TUIColor valueColor;
@@ -750,7 +750,7 @@ namespace FlexCel.Render
             TUISize textSize;
             UpsertCommand lines;
             OperationItem layout;
-            SuperKlass.ToGdkColor(Canvas, DOUBLE, PublicKeyRead, labelBox.PngContentType, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
+            SuperKlass.ToGdkColor(Canvas, DOUBLE, Resolution, labelBox.PngContentType, 0.5, true, textAngle, vertical, textInfo, font, null, out textSize, out lines, out layout);
             if (lines.Count <= 0)
             {
                 return;
@@ -848,7 +848,7 @@ namespace FlexCel.Render
             if (this.legendKeyWriter != null && label.LabelOptions.ShowLegendKey)
             {
                 TUISize keySize = this.legendKeyWriter.ResetFloatMode(font);
-                double keyTop = (lines == null || lines.Count == 0) ? textRect.Top : (textRect.Top + (lines[0].CursorZoomIn - keySize.Width) / 2.0 + 5.0 * PublicKeyRead / 4.0);
+                double keyTop = (lines == null || lines.Count == 0) ? textRect.Top : (textRect.Top + (lines[0].CursorZoomIn - keySize.Width) / 2.0 + 5.0 * Resolution / 4.0);
                 double keyOffset = SpecificWriter.MartAsReadTest(this.ChartOptions[chartOptionsIndex]) ? (19.2 + keySize.Width) : (keySize.Width + keySize.Width);
                 textRect.Offset(keyOffset, 0.0);
                 frameRect.Offset(keyOffset, 0.0);
@@ -929,7 +929,7 @@ namespace FlexCel.Render
                 }
             }
             Canvas.SaveState();
-            SuperKlass.OnExposeEvent(this.Workbook, Canvas, DOUBLE, PublicKeyRead, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new LinkElement(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
+            SuperKlass.OnExposeEvent(this.Workbook, Canvas, DOUBLE, Resolution, QueuesElement, textRect, clipRect, textRect, frameRect, 0.0, hAlign, vAlign, angle, color, new LinkElement(TFlxFontStyles.None), textSize, lines, font, decoration, layout, xPositions, yPositions, 1.0);
             Canvas.RestoreState();
         }
 
@@ -989,7 +989,7 @@ namespace FlexCel.Render
         private void MeasureAndAlign(ref TUIRectangle box, PageType horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, UpsertCommand lines, ref VariableSlot slot, QueryFlags queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
         {
             frameRect = SuperKlass.AtomHeadOfWord(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.Workbook.Linespacing, vAlign, false);
-            frameRect.Inflate(5.0 * PublicKeyRead / 2.0, 5.0 * PublicKeyRead / 4.0);
+            frameRect.Inflate(5.0 * Resolution / 2.0, 5.0 * Resolution / 4.0);
             textRect = TDataLabelRenderer.TypedCreate(frameRect, sin, cos);
             offsetX = 0.0;
             switch (horizontalMode)
@@ -1143,7 +1143,7 @@ namespace FlexCel.Render
                 lineBend = horizontalBend;
             }
             bool useBend = TDataLabelRenderer.SquaredDistance(point.Analytics, lineBend) > TDataLabelRenderer.SquaredDistance(lineBend, lineStart);
-            if (!moved && TDataLabelRenderer.SquaredDistance(lineStart, point.Analytics) < 196.0 * PublicKeyRead * PublicKeyRead)
+            if (!moved && TDataLabelRenderer.SquaredDistance(lineStart, point.Analytics) < 196.0 * Resolution * Resolution)
             {
                 return;
             }

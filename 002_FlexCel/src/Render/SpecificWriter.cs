@@ -141,9 +141,9 @@ namespace FlexCel.Render
                 width = InnerRect.Width / 3;
                 totalHeight = CalculateTotalHeight(width);
             }
-            else totalHeight = Math.Ceiling(fLegendList.Count * 1.0) * (maxItemHeight + TypeMode.Analyze);
+            else totalHeight = Math.Ceiling(fLegendList.Count * 1.0) * (maxItemHeight + Spacings.Analyze);
 
-            var vMargin = 2 * TypeMode.AutoExcludedCommands;
+            var vMargin = 2 * Spacings.AutoExcludedCommands;
             // Clamps the legend height so it never runs past the output, leaving a margin on both
             // sides plus the border.
             if (totalHeight > InnerRect.Height - vMargin - borderWidth)
@@ -155,20 +155,20 @@ namespace FlexCel.Render
                 case TChartLegendPos.Corner:
                     double extraDist = 0;
                     // Tall corner legends are pushed down by one extra margin.
-                    if (totalHeight > InnerRect.Height / 3) extraDist += TypeMode.AutoExcludedCommands;
-					fLegendBounds = new TUIRectangle(InnerRect.Right - totalWidth - TypeMode.AutoExcludedCommands
-						- TypeMode.SectionTest, InnerRect.Top + TypeMode.AutoExcludedCommands + borderWidth + extraDist, totalWidth + TypeMode.SectionTest,
+                    if (totalHeight > InnerRect.Height / 3) extraDist += Spacings.AutoExcludedCommands;
+					fLegendBounds = new TUIRectangle(InnerRect.Right - totalWidth - Spacings.AutoExcludedCommands
+						- Spacings.SectionTest, InnerRect.Top + Spacings.AutoExcludedCommands + borderWidth + extraDist, totalWidth + Spacings.SectionTest,
                         totalHeight);
                     break;
                 case TChartLegendPos.Right:
                     fLegendBounds = new TUIRectangle(InnerRect.Right - totalWidth
-						- TypeMode.AutoExcludedCommands - TypeMode.SectionTest, (InnerRect.Top + borderWidth + InnerRect.Bottom - totalHeight)/2,
-						totalWidth + TypeMode.SectionTest, totalHeight);
+						- Spacings.AutoExcludedCommands - Spacings.SectionTest, (InnerRect.Top + borderWidth + InnerRect.Bottom - totalHeight)/2,
+						totalWidth + Spacings.SectionTest, totalHeight);
                     break;
                 case TChartLegendPos.Left:
-					fLegendBounds = new TUIRectangle(InnerRect.Left + TypeMode.AutoExcludedCommands, 
+					fLegendBounds = new TUIRectangle(InnerRect.Left + Spacings.AutoExcludedCommands, 
 						(InnerRect.Top + borderWidth + InnerRect.Bottom - totalHeight) / 2,
-						totalWidth + TypeMode.SectionTest, totalHeight);
+						totalWidth + Spacings.SectionTest, totalHeight);
                     break;
             }
         }
@@ -186,7 +186,7 @@ namespace FlexCel.Render
                 TUISize textSize;
                 StatController.ReadUsingInfo(Canvas, DOUBLE, Resolution, new TTextAndUnicodeInfo(new TRichString(fLegendList[i].VerFEBuild), TFlxReadingOrder.Context),
                     font, width, textList, out textSize, false, wordOptions, null);
-                totalHeight += textSize.Height + TypeMode.Analyze;
+                totalHeight += textSize.Height + Spacings.Analyze;
             }
             return totalHeight;
         }
@@ -214,11 +214,11 @@ namespace FlexCel.Render
             if (!GetLegendListSize(out totalWidth, out totalHeight))
                 GetLegendListFittingSize(out totalWidth, out totalHeight);
 
-            double top = !onTop? InnerRect.Bottom - totalHeight - TypeMode.Analyze - TypeMode.AutoExcludedCommands :
-                InnerRect.Top + borderWidth + TypeMode.AutoExcludedCommands;
+            double top = !onTop? InnerRect.Bottom - totalHeight - Spacings.Analyze - Spacings.AutoExcludedCommands :
+                InnerRect.Top + borderWidth + Spacings.AutoExcludedCommands;
 
-            fLegendBounds = new TUIRectangle((InnerRect.Left + InnerRect.Right - totalWidth) / 2 - TypeMode.SectionTest, top,
-                totalWidth + 2*TypeMode.SectionTest, totalHeight + TypeMode.Analyze);
+            fLegendBounds = new TUIRectangle((InnerRect.Left + InnerRect.Right - totalWidth) / 2 - Spacings.SectionTest, top,
+                totalWidth + 2*Spacings.SectionTest, totalHeight + Spacings.Analyze);
         }
 
         private bool GetLegendListSize(out double totalWidth, out double totalHeight)
@@ -505,7 +505,7 @@ namespace FlexCel.Render
             inColumns = fLegendList.Count;
             double textsize = 0;
             // The usable text width is the bounds minus both side paddings, plus 2 units of slack.
-            double twidth = fLegendBounds.Width - 2*TypeMode.SectionTest + 2;
+            double twidth = fLegendBounds.Width - 2*Spacings.SectionTest + 2;
             for (int t = 0; t < fLegendList.Count; t++)
             {
                 TUISize item = fLegendList[t].SourceBinding;
@@ -720,7 +720,7 @@ namespace FlexCel.Render
             for (int i = 0; i < fLegendList.Count; i++)
                 totalWidth += fLegendList[i].SourceBinding.Width;
 
-            return Math.Max(0, (fLegendBounds.Width - TypeMode.SectionTest - totalWidth) / (fLegendList.Count + 1));
+            return Math.Max(0, (fLegendBounds.Width - Spacings.SectionTest - totalWidth) / (fLegendList.Count + 1));
         }
 
 		private void CalculateHeights(InputModel model, TUIFont font, double columnWidth, double marginWidth, 

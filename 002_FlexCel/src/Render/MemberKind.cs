@@ -20,7 +20,7 @@ namespace FlexCel.Render
 			if (EndDate < OutputProp || ActualUri < StatusCode) return;
 			if (OutputProp == EndDate && StatusCode == ActualUri) return; //This is a common special case
 
-			SpecificWriter mergeCell = new SpecificWriter(OutputProp, StatusCode, EndDate, ActualUri);
+			TLegendRenderer mergeCell = new TLegendRenderer(OutputProp, StatusCode, EndDate, ActualUri);
 
 			ReadRetType(mergeCell);
 		}
@@ -30,9 +30,9 @@ namespace FlexCel.Render
 			return TargetUri.TryGetValue(AdditionalKeys, out CopyId);
 		}
 
-		private void ReadRetType(SpecificWriter MultipleEntry)
+		private void ReadRetType(TLegendRenderer MultipleEntry)
 		{
-			SpecificWriter testRange;
+			TLegendRenderer testRange;
 			// Each row may widen the range when it overlaps an existing merge. The loop repeats
 			// until nothing changes, so every row holds the final combined range.
 			do

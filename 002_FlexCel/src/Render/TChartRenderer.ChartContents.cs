@@ -133,7 +133,7 @@ namespace FlexCel.Render
 
 				bool IsBarChart = ReadNextNoSeek(Local_ChartOptions, Local_SeriesValues);
 				StdErrWriter = new WorkerRole(Local_ChartOptions, Local_SeriesValues);
-				SpecificWriter DisallowDouble = new SpecificWriter(this, Workbook, Canvas, chart, ClientRect, BoundsRect, 
+				TLegendRenderer DisallowDouble = new TLegendRenderer(this, Workbook, Canvas, chart, ClientRect, BoundsRect, 
 					Local_SeriesValues, Local_BubbleSeries, graph, Zoom, Local_ChartOptions, IsBarChart, LayoutXCells, RETURN, StdErrWriter);
 
 				bool Is3D = Unpack(Local_ChartOptions);

@@ -273,7 +273,7 @@ namespace FlexCel.Render
 
 			return new TUIRectangle(rect.Left, rect.Top, rect.Width * portion + rect.Height * delta, rect.Height * portion + rect.Width * delta);
 		}
-		private static TUIRectangle IdsAre(TUIRectangle chart, MvxStopWatch stopWatch, SpecificWriter legend)
+		private static TUIRectangle IdsAre(TUIRectangle chart, MvxStopWatch stopWatch, TLegendRenderer legend)
         {
             TUIRectangle legendRect = legend.DeleteById();
             TChartLegendPos placement = legend.MethodNameTest();

@@ -153,7 +153,7 @@ namespace FlexCel.Render
 			return label.PositionZeroBased.Value.Y2 * chartRect.Height + autoCatOffset;
         }
 
-        private TUIRectangle AddToList(InputModel workbook, TChartPlotArea plotArea, TChartAxis[] axes, TAxisInfo[] xAxes, TAxisInfo[] yAxes, ref TUIRectangle chartRect, SpecificWriter legend, TDataLabelRenderer canvas, TDataLabel title, ref object[][] axisCache, MvxStopWatch margins, TChartOptions[] chartOptions, TDataLabel dataLabel, TFlxChartFont titleFont, TFlxChartFont defaultFont, TUIRectangle innerRect)
+        private TUIRectangle AddToList(InputModel workbook, TChartPlotArea plotArea, TChartAxis[] axes, TAxisInfo[] xAxes, TAxisInfo[] yAxes, ref TUIRectangle chartRect, TLegendRenderer legend, TDataLabelRenderer canvas, TDataLabel title, ref object[][] axisCache, MvxStopWatch margins, TChartOptions[] chartOptions, TDataLabel dataLabel, TFlxChartFont titleFont, TFlxChartFont defaultFont, TUIRectangle innerRect)
         {
             TUIRectangle ret;
 			TUIRectangle retAux = TUIRectangle.Empty;

@@ -23,13 +23,13 @@ namespace FlexCel.Render
 
         private readonly bool numberFormatFlag;
 
-        private readonly SpecificWriter legendKeyWriter;
+        private readonly TLegendRenderer legendKeyWriter;
 
         [Borrower]
         private StepDefinition axisTransformer;
         internal const double Delete1 = 5d;
 
-        internal TDataLabelRenderer(TBaseChartRenderer context, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle chartRect, TUIRectangle plotRect, TUIRectangle innerRect, InputModel model, double zoom, TChartOptions[] chartOptions, ChartSeries[] series, object[][] values, StepDefinition transformer, bool firstOption, bool secondOption, bool formatFlag, TRichString[][] cellRanges, SpecificWriter legendWriter) : base(context, workbook, canvas, chart, chartRect, plotRect, innerRect, model, zoom, chartOptions, firstOption, secondOption)
+        internal TDataLabelRenderer(TBaseChartRenderer context, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle chartRect, TUIRectangle plotRect, TUIRectangle innerRect, InputModel model, double zoom, TChartOptions[] chartOptions, ChartSeries[] series, object[][] values, StepDefinition transformer, bool firstOption, bool secondOption, bool formatFlag, TRichString[][] cellRanges, TLegendRenderer legendWriter) : base(context, workbook, canvas, chart, chartRect, plotRect, innerRect, model, zoom, chartOptions, firstOption, secondOption)
         {
             this.D2sLookupX = series;
             this.seriesValues = values;
@@ -384,7 +384,7 @@ namespace FlexCel.Render
         {
             result = null;
             object seriesName = null;
-            if (seriesIndex >= 0 && seriesIndex < this.D2sLookupX.Length) seriesName = SpecificWriter.TestReconnect(this.D2sLookupX[seriesIndex].TitleValue, this.D2sLookupX[seriesIndex].SeriesNumber);
+            if (seriesIndex >= 0 && seriesIndex < this.D2sLookupX.Length) seriesName = TLegendRenderer.TestReconnect(this.D2sLookupX[seriesIndex].TitleValue, this.D2sLookupX[seriesIndex].SeriesNumber);
             if (seriesName != null)
             {
                 string format = TChartRenderer.AppDotNLogTest("", null, null, this.numberFormatFlag);
@@ -849,7 +849,7 @@ namespace FlexCel.Render
             {
                 TUISize keySize = this.legendKeyWriter.ResetFloatMode(font);
                 double keyTop = (lines == null || lines.Count == 0) ? textRect.Top : (textRect.Top + (lines[0].CursorZoomIn - keySize.Width) / 2.0 + 5.0 * Resolution / 4.0);
-                double keyOffset = SpecificWriter.MartAsReadTest(this.ChartOptions[chartOptionsIndex]) ? (19.2 + keySize.Width) : (keySize.Width + keySize.Width);
+                double keyOffset = TLegendRenderer.MartAsReadTest(this.ChartOptions[chartOptionsIndex]) ? (19.2 + keySize.Width) : (keySize.Width + keySize.Width);
                 textRect.Offset(keyOffset, 0.0);
                 frameRect.Offset(keyOffset, 0.0);
                 legendBox = new TUIRectangle(legendBox.Left + keyOffset, legendBox.Top, legendBox.Width, legendBox.Height);

@@ -1462,20 +1462,20 @@ namespace FlexCel.Render
 
 		}
 
-		internal static SpecificWriter ReadEvents(TUIRectangle Shp, double X, double Y)
+		internal static TLegendRenderer ReadEvents(TUIRectangle Shp, double X, double Y)
 		{
 			// With zero height, a callout tip above goes to one side and any other tip to the
 			// opposite side. This avoids dividing by the height.
 			if (Shp.Height == 0)
 			{
-				if (Y < 0) return SpecificWriter.Locked;
-				return SpecificWriter.AutoShowDelay;
+				if (Y < 0) return TLegendRenderer.Locked;
+				return TLegendRenderer.AutoShowDelay;
 			}
 
 			double dRatio = Shp.Width / Shp.Height;
 
 			// A tip inside the box gets no pointer.
-			if (X >= 0 && X <= Shp.Width  && Y >= 0 && Y <= Shp.Height) return SpecificWriter.EventId0;
+			if (X >= 0 && X <= Shp.Width  && Y >= 0 && Y <= Shp.Height) return TLegendRenderer.EventId0;
 
 			X = X - Shp.Width /2;
 			Y = Y - Shp.Height /2;
@@ -1483,10 +1483,10 @@ namespace FlexCel.Render
 			// The tip is classed by which diagonal sector around the centre it falls in, scaled by
 			// the aspect ratio. This decides which side gets the pointer.
 			if (X >= -Y * dRatio)
-				if (X >= Y * dRatio) return SpecificWriter.DbName;
-				else return SpecificWriter.AutoShowDelay;
-			else if (X >= Y * dRatio) return SpecificWriter.Locked;
-			else return SpecificWriter.ViewedSegment;
+				if (X >= Y * dRatio) return TLegendRenderer.DbName;
+				else return TLegendRenderer.AutoShowDelay;
+			else if (X >= Y * dRatio) return TLegendRenderer.Locked;
+			else return TLegendRenderer.ViewedSegment;
 		}
 
 		internal TUIRectangle GetJson2(bool Rounded)
@@ -1511,20 +1511,20 @@ namespace FlexCel.Render
 				d = Math.Min(CommitCountCmd.Width, CommitCountCmd.Height)/2*dRatio;
 			}
 
-			SpecificWriter Rgn = ReadEvents(CommitCountCmd, X, Y);
+			TLegendRenderer Rgn = ReadEvents(CommitCountCmd, X, Y);
 			List<TPointF> Temp = new List<TPointF>();
 
 			Temp.Add(new TPointF(CommitCountCmd.X + d, CommitCountCmd.Y));
-			if (Rgn == SpecificWriter.Locked)  TestAppend(Temp, CommitCountCmd, X, Y, true);
+			if (Rgn == TLegendRenderer.Locked)  TestAppend(Temp, CommitCountCmd, X, Y, true);
 			AddRoundCorner(Temp, CommitCountCmd.Right, CommitCountCmd.Y, d, 1);
 
-			if (Rgn == SpecificWriter.DbName)  Rounding(Temp, CommitCountCmd, X, Y, true);
+			if (Rgn == TLegendRenderer.DbName)  Rounding(Temp, CommitCountCmd, X, Y, true);
 			AddRoundCorner(Temp, CommitCountCmd.Right, CommitCountCmd.Bottom, d, 2);
 
-			if (Rgn == SpecificWriter.AutoShowDelay)  TestAppend(Temp, CommitCountCmd, X, Y, false);
+			if (Rgn == TLegendRenderer.AutoShowDelay)  TestAppend(Temp, CommitCountCmd, X, Y, false);
 			AddRoundCorner(Temp, CommitCountCmd.Left, CommitCountCmd.Bottom, d, 3);
 
-			if (Rgn == SpecificWriter.ViewedSegment)  Rounding(Temp, CommitCountCmd, X, Y, false);
+			if (Rgn == TLegendRenderer.ViewedSegment)  Rounding(Temp, CommitCountCmd, X, Y, false);
 			AddRoundCorner(Temp, CommitCountCmd.X, CommitCountCmd.Y, d, 0);
 
 			using (TUIBrush Fill = IsNotEmpty())

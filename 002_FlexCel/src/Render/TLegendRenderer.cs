@@ -11,10 +11,10 @@ namespace FlexCel.Render
 	/// docking position, then splits the entries into columns and rows and draws each symbol with
 	/// its caption.
 	/// </summary>
-	internal class SpecificWriter: TChartContext
+	internal class TLegendRenderer: TChartContext
     {
 		#region Interface
-		internal SpecificWriter(TBaseChartRenderer context, ExcelFile xls, IFlxGraphics g, ExcelChart chart,
+		internal TLegendRenderer(TBaseChartRenderer context, ExcelFile xls, IFlxGraphics g, ExcelChart chart,
             TUIRectangle clipBounds, TUIRectangle coordBounds, ChartSeries[] chartSeries,ChartBubbleSeries[] chartBubbleSeries,
             InputModel inputModel, double dpiAdjustFactor, TChartOptions[] chartOptions,
             bool clipPath, bool keepDataGaps, bool clipMarkers, WorkerRole renderer

@@ -181,11 +181,11 @@ namespace FlexCel.Render
                 x[idx].ProcessEvent = new TSVGFillAttribute[3];
 
                 double f = reverse ? 1 - c[i].Position : c[i].Position;
-                x[idx].ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.DefaultWeight, f);
-                x[idx].ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.ResultFoo, c[i].Color);
+                x[idx].ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.DefaultWeight, f);
+                x[idx].ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.ResultFoo, c[i].Color);
                 // Alpha 0..255 is scaled to stop-opacity 0..1, so an alpha of 128 gives about
                 // 0.502.
-                x[idx].ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Truncator, c[i].Color.A / 255.0);
+                x[idx].ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Truncator, c[i].Color.A / 255.0);
             }
             
             return x;
@@ -236,23 +236,23 @@ namespace FlexCel.Render
                 shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[6];
                 double y = (b.Rectangle.Top + b.Rectangle.Bottom) / 2.0;
 
-                shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.TooBig, b.Rectangle.Left);
-                shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.ShowFullPaths, y);
-                shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Holes, b.Rectangle.Right);
-                shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.IgnoredObject, y);
-                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.BlobIndex, TransformToString(b.TransformElements));
-                shape.EndConstructor.ProcessEvent[5] = new TSVGFillAttribute(ReadEventsBody.Binders, "userSpaceOnUse");
+                shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
+                shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
+                shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
+                shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
+                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
+                shape.EndConstructor.ProcessEvent[5] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
             }
             else
             {
                 shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
                 double y = (b.Rectangle.Top + b.Rectangle.Bottom) / 2.0;
 
-                shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.TooBig, b.Rectangle.Left);
-                shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.ShowFullPaths, y);
-                shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Holes, b.Rectangle.Right);
-                shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.IgnoredObject, y);
-                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.Binders, "userSpaceOnUse");
+                shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, b.Rectangle.Left);
+                shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y);
+                shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, b.Rectangle.Right);
+                shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y);
+                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
             }
 
             shape.Refanytype = CreateStops(b.InterpolationColors, false);
@@ -270,18 +270,18 @@ namespace FlexCel.Render
             if (HasTransform(b.TransformElements))
             {
                 shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
-                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.BlobIndex, TransformToString(b.TransformElements));
+                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.BlobIndex, TransformToString(b.TransformElements));
             }
             else
             {
                 shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[4];
             }
-            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.Binders, "userSpaceOnUse");
+            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.Binders, "userSpaceOnUse");
 
-            shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.SavedIdx, b.CenterPoint.X);
-            shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.NoCodec, b.CenterPoint.Y);
+            shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.SavedIdx, b.CenterPoint.X);
+            shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.NoCodec, b.CenterPoint.Y);
             double radius = GetRadius(b);
-            shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.BindingMap, radius);
+            shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.BindingMap, radius);
 
             // Stops are reversed because the brush blend runs from the edge to the center, while
             // SVG offsets run from the center outward.
@@ -319,17 +319,17 @@ namespace FlexCel.Render
             if (HasTransform(b.TransformElements))
             {
                 shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[6];
-                shape.EndConstructor.ProcessEvent[5] = new TSVGFillAttribute(ReadEventsBody.NameLabel, TransformToString(b.TransformElements));
+                shape.EndConstructor.ProcessEvent[5] = new TSVGFillAttribute(TSVGFillAttributeName.NameLabel, TransformToString(b.TransformElements));
             }
             else
             {
                 shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
             }
-            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.RootRole, 0d);
-            shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.InSingleQuote, 0d);
-            shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Soap12, b.Image.Width);
-            shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.KeyValueForm, b.Image.Height);
-            shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.CallerFilePath, "userSpaceOnUse");
+            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
+            shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
+            shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
+            shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
+            shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
             shape.Refanytype = new RequestType[1];
             shape.Refanytype[0] = new RequestType();
 
@@ -340,11 +340,11 @@ namespace FlexCel.Render
             {
                 shape.Refanytype[0].GoChain = "image";
                 shape.Refanytype[0].ProcessEvent = new TSVGFillAttribute[5];
-                shape.Refanytype[0].ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.RootRole, 0d);
-                shape.Refanytype[0].ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.InSingleQuote, 0d);
-                shape.Refanytype[0].ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Soap12, b.Image.Width);
-                shape.Refanytype[0].ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.KeyValueForm, b.Image.Height);
-                shape.Refanytype[0].ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.UrlGenerator, x);
+                shape.Refanytype[0].ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, 0d);
+                shape.Refanytype[0].ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, 0d);
+                shape.Refanytype[0].ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, b.Image.Width);
+                shape.Refanytype[0].ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, b.Image.Height);
+                shape.Refanytype[0].ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.UrlGenerator, x);
             }
 
             return GetFillId(shape);
@@ -363,7 +363,7 @@ namespace FlexCel.Render
             shape.Refanytype = CreateHatchElements(b.HatchStyle, b.ForegroundColor, b.BackgroundColor);
 
             shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
-            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.CallerFilePath, "userSpaceOnUse");
+            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.CallerFilePath, "userSpaceOnUse");
             RequestType patternElement = shape.Refanytype[0];
             for (int i = 0; i < 4; i++)
             {
@@ -384,13 +384,13 @@ namespace FlexCel.Render
             req.GoChain = "rect";
             req.ProcessEvent = new TSVGFillAttribute[6];
 
-            req.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.RootRole, rect.X);
-            req.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.InSingleQuote, rect.Y);
-            req.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Soap12, rect.Width);
-            req.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.KeyValueForm, rect.Height);
+            req.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.RootRole, rect.X);
+            req.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.InSingleQuote, rect.Y);
+            req.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Soap12, rect.Width);
+            req.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.KeyValueForm, rect.Height);
 
-            req.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.MockAdapter, foreground);
-            req.ProcessEvent[5] = new TSVGFillAttribute(ReadEventsBody.BlockType, foreground.A / 255.0);
+            req.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.MockAdapter, foreground);
+            req.ProcessEvent[5] = new TSVGFillAttribute(TSVGFillAttributeName.BlockType, foreground.A / 255.0);
             return req;
         }
 
@@ -406,13 +406,13 @@ namespace FlexCel.Render
             req.GoChain = "line";
             req.ProcessEvent = new TSVGFillAttribute[7];
 
-            req.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.TooBig, x1);
-            req.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.ShowFullPaths, y1);
-            req.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Holes, x2);
-            req.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.IgnoredObject, y2);
-            req.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.CancelMessages, width);
-            req.ProcessEvent[5] = new TSVGFillAttribute(ReadEventsBody.Local, color);
-            req.ProcessEvent[6] = new TSVGFillAttribute(ReadEventsBody.MaxSpin, color.A / 255.0);
+            req.ProcessEvent[0] = new TSVGFillAttribute(TSVGFillAttributeName.TooBig, x1);
+            req.ProcessEvent[1] = new TSVGFillAttribute(TSVGFillAttributeName.ShowFullPaths, y1);
+            req.ProcessEvent[2] = new TSVGFillAttribute(TSVGFillAttributeName.Holes, x2);
+            req.ProcessEvent[3] = new TSVGFillAttribute(TSVGFillAttributeName.IgnoredObject, y2);
+            req.ProcessEvent[4] = new TSVGFillAttribute(TSVGFillAttributeName.CancelMessages, width);
+            req.ProcessEvent[5] = new TSVGFillAttribute(TSVGFillAttributeName.Local, color);
+            req.ProcessEvent[6] = new TSVGFillAttribute(TSVGFillAttributeName.MaxSpin, color.A / 255.0);
 
             return req;
         }

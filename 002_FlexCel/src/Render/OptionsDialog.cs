@@ -2876,27 +2876,27 @@ namespace FlexCel.Render
 		{
             // The escape type is in the low 5 bits of the high byte, and its argument in the low
             // byte.
-            ReadEventsBody y = (ReadEventsBody)(hi & 31);
+            TSVGFillAttributeName y = (TSVGFillAttributeName)(hi & 31);
 
 			int datauint = low;
 
 			switch (y)
 			{
-				case ReadEventsBody.NextId:
+				case TSVGFillAttributeName.NextId:
 					vertexIndex += datauint;
                     break;
 		
 
-				case ReadEventsBody.ElementTrie:
+				case TSVGFillAttributeName.ElementTrie:
 					vertexIndex += datauint;
                     break;
 			
 
-				case ReadEventsBody.EndtimeField:  
+				case TSVGFillAttributeName.EndtimeField:  
 					vertexIndex += datauint;
                     break;
 
-				case ReadEventsBody.ExecuteSubject:                    
+				case TSVGFillAttributeName.ExecuteSubject:                    
                     // Arc escapes take four vertices per arc, so the argument counts vertices and
                     // is divided by 4.
                     for (int i = 0; i < datauint/4; i++)
@@ -2908,7 +2908,7 @@ namespace FlexCel.Render
 
 					break;
 
-				case ReadEventsBody.CurrentList:
+				case TSVGFillAttributeName.CurrentList:
 				    for (int i = 0; i < datauint/4; i++)
 					{
 			            if (vertexIndex < 0 || vertexIndex + 3 >= vertices.Length) return false;
@@ -2918,7 +2918,7 @@ namespace FlexCel.Render
 	
 					break;
 
-				case ReadEventsBody.Ignored:
+				case TSVGFillAttributeName.Ignored:
 
                     for (int i = 0; i < datauint / 4; i++)
 					{
@@ -2929,7 +2929,7 @@ namespace FlexCel.Render
 
 					break;
 
-				case ReadEventsBody.SatFactor:
+				case TSVGFillAttributeName.SatFactor:
 					for (int i = 0; i < datauint/4; i++)
 					{
 			            if (vertexIndex < 0 || vertexIndex + 3 >= vertices.Length) return false;
@@ -2939,16 +2939,16 @@ namespace FlexCel.Render
 	
 					break;
 
-				case ReadEventsBody.Strength:
+				case TSVGFillAttributeName.Strength:
 					vertexIndex += datauint;
                     break;
 	
 
-				case ReadEventsBody.PInvokeMethod: 
+				case TSVGFillAttributeName.PInvokeMethod: 
 					vertexIndex += datauint;
                     break;
 
-				case ReadEventsBody.ColumnJobName: 
+				case TSVGFillAttributeName.ColumnJobName: 
 					// Copies vertices starting at vertexIndex, and advances past them.
 					if (vertexIndex + datauint > vertices.Length) return false;
 					for (int i = 0; i < datauint; i++)
@@ -2958,11 +2958,11 @@ namespace FlexCel.Render
 					vertexIndex += datauint;
 					break;
 
-                case ReadEventsBody.FixedVariable:
+                case TSVGFillAttributeName.FixedVariable:
                     segment.Pdbver2 = false;
                     break;
 
-                case ReadEventsBody.StandardValues:
+                case TSVGFillAttributeName.StandardValues:
 					segment.IoDispatcher = false;
 			        break;
        

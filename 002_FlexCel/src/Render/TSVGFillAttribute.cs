@@ -10,11 +10,11 @@ namespace FlexCel.Render
     /// </summary>
     internal struct TSVGFillAttribute
     {
-        public readonly ReadEventsBody ColumnStrProp3;
+        public readonly TSVGFillAttributeName ColumnStrProp3;
         public readonly TUIColor  OwningRuntime;
         public readonly double  CheckBlue;
         public readonly string        ThunkFields;
-        public TSVGFillAttribute(ReadEventsBody name, TUIColor color)
+        public TSVGFillAttribute(TSVGFillAttributeName name, TUIColor color)
         {
             ColumnStrProp3 = name;
             OwningRuntime = color;
@@ -22,7 +22,7 @@ namespace FlexCel.Render
             ThunkFields = "";
         }
 
-        public TSVGFillAttribute(ReadEventsBody name, double value)
+        public TSVGFillAttribute(TSVGFillAttributeName name, double value)
         {
             ColumnStrProp3 = name;
             OwningRuntime = TUIColor.Empty;
@@ -30,7 +30,7 @@ namespace FlexCel.Render
             ThunkFields = "";
         }
 
-        public TSVGFillAttribute(ReadEventsBody name, String text)
+        public TSVGFillAttribute(TSVGFillAttributeName name, String text)
         {
             ColumnStrProp3 = name;
             OwningRuntime = TUIColor.Empty;
@@ -74,76 +74,76 @@ namespace FlexCel.Render
 
             switch (ColumnStrProp3)
             {
-                case ReadEventsBody.DefaultWeight:
+                case TSVGFillAttributeName.DefaultWeight:
                     return "offset";
 
-                case ReadEventsBody.ResultFoo:
+                case TSVGFillAttributeName.ResultFoo:
                     return "stop-color";
 
-                case ReadEventsBody.Truncator:
+                case TSVGFillAttributeName.Truncator:
                     return "stop-opacity";
 
-                case ReadEventsBody.RootRole:
+                case TSVGFillAttributeName.RootRole:
                     return "x";
 
-                case ReadEventsBody.InSingleQuote:
+                case TSVGFillAttributeName.InSingleQuote:
                     return "y";
 
-                case ReadEventsBody.TooBig:
+                case TSVGFillAttributeName.TooBig:
                     return "x1";
 
-                case ReadEventsBody.ShowFullPaths:
+                case TSVGFillAttributeName.ShowFullPaths:
                     return "y1";
 
-                case ReadEventsBody.Holes:
+                case TSVGFillAttributeName.Holes:
                     return "x2";
 
-                case ReadEventsBody.IgnoredObject:
+                case TSVGFillAttributeName.IgnoredObject:
                     return "y2";
 
-                case ReadEventsBody.BlobIndex:
+                case TSVGFillAttributeName.BlobIndex:
                     return "gradientTransform";
 
-                case ReadEventsBody.Binders:
+                case TSVGFillAttributeName.Binders:
                     return "gradientUnits";
 
-                case ReadEventsBody.NameLabel:
+                case TSVGFillAttributeName.NameLabel:
                     return "patternTransform";
 
-                case ReadEventsBody.Soap12:
+                case TSVGFillAttributeName.Soap12:
                     return "width";
 
-                case ReadEventsBody.KeyValueForm:
+                case TSVGFillAttributeName.KeyValueForm:
                     return "height";
 
-                case ReadEventsBody.CallerFilePath:
+                case TSVGFillAttributeName.CallerFilePath:
                     return "patternUnits";
 
-                case ReadEventsBody.UrlGenerator:
+                case TSVGFillAttributeName.UrlGenerator:
                     return "href";
 
-                case ReadEventsBody.MockAdapter:
+                case TSVGFillAttributeName.MockAdapter:
                     return "fill";
 
-                case ReadEventsBody.BlockType:
+                case TSVGFillAttributeName.BlockType:
                     return "fill-opacity";
 
-                case ReadEventsBody.CancelMessages:
+                case TSVGFillAttributeName.CancelMessages:
                     return "stroke-width";
 
-                case ReadEventsBody.Local:
+                case TSVGFillAttributeName.Local:
                     return "stroke";
 
-                case ReadEventsBody.MaxSpin:
+                case TSVGFillAttributeName.MaxSpin:
                     return "stroke-opacity";
 
-                case ReadEventsBody.SavedIdx:
+                case TSVGFillAttributeName.SavedIdx:
                     return "cx";
 
-                case ReadEventsBody.NoCodec:
+                case TSVGFillAttributeName.NoCodec:
                     return "cy";
 
-                case ReadEventsBody.BindingMap:
+                case TSVGFillAttributeName.BindingMap:
                     return "r";
             }
             FlxMessages.ThrowException(FlxErr.ErrInternal);
@@ -155,7 +155,7 @@ namespace FlexCel.Render
         /// </summary>
         internal string GetFormToken()
         {
-            if (ColumnStrProp3 == ReadEventsBody.UrlGenerator)
+            if (ColumnStrProp3 == TSVGFillAttributeName.UrlGenerator)
                 return "http://www.w3.org/1999/xlink";
 
              return "";
@@ -169,34 +169,34 @@ namespace FlexCel.Render
         {
             switch (ColumnStrProp3)
             {
-                case ReadEventsBody.DefaultWeight:
-                case ReadEventsBody.Truncator:
-                case ReadEventsBody.RootRole:
-                case ReadEventsBody.InSingleQuote:
-                case ReadEventsBody.TooBig:
-                case ReadEventsBody.ShowFullPaths:
-                case ReadEventsBody.Holes:
-                case ReadEventsBody.IgnoredObject:
-                case ReadEventsBody.Soap12:
-                case ReadEventsBody.KeyValueForm:
-                case ReadEventsBody.BlockType:
-                case ReadEventsBody.CancelMessages:
-                case ReadEventsBody.MaxSpin:
-                case ReadEventsBody.SavedIdx:
-                case ReadEventsBody.NoCodec:
-                case ReadEventsBody.BindingMap:
+                case TSVGFillAttributeName.DefaultWeight:
+                case TSVGFillAttributeName.Truncator:
+                case TSVGFillAttributeName.RootRole:
+                case TSVGFillAttributeName.InSingleQuote:
+                case TSVGFillAttributeName.TooBig:
+                case TSVGFillAttributeName.ShowFullPaths:
+                case TSVGFillAttributeName.Holes:
+                case TSVGFillAttributeName.IgnoredObject:
+                case TSVGFillAttributeName.Soap12:
+                case TSVGFillAttributeName.KeyValueForm:
+                case TSVGFillAttributeName.BlockType:
+                case TSVGFillAttributeName.CancelMessages:
+                case TSVGFillAttributeName.MaxSpin:
+                case TSVGFillAttributeName.SavedIdx:
+                case TSVGFillAttributeName.NoCodec:
+                case TSVGFillAttributeName.BindingMap:
                     return MongoRegex.MapVirtualKey(CheckBlue);
 
-                case ReadEventsBody.ResultFoo:
-                case ReadEventsBody.MockAdapter:
-                case ReadEventsBody.Local:
+                case TSVGFillAttributeName.ResultFoo:
+                case TSVGFillAttributeName.MockAdapter:
+                case TSVGFillAttributeName.Local:
                     return MongoRegex.CreateLookupX(OwningRuntime);
 
-                case ReadEventsBody.BlobIndex:
-                case ReadEventsBody.Binders:
-                case ReadEventsBody.NameLabel:
-                case ReadEventsBody.CallerFilePath:
-                case ReadEventsBody.UrlGenerator:
+                case TSVGFillAttributeName.BlobIndex:
+                case TSVGFillAttributeName.Binders:
+                case TSVGFillAttributeName.NameLabel:
+                case TSVGFillAttributeName.CallerFilePath:
+                case TSVGFillAttributeName.UrlGenerator:
                     return ThunkFields;
 
             }

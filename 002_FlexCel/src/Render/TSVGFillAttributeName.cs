@@ -5,7 +5,7 @@ namespace FlexCel.Render
 	/// gradients and patterns that the SVG canvas writes. <see cref="TSVGFillAttribute.FindElement"/> gives
 	/// the attribute name of each one.
 	/// </summary>
-	internal enum ReadEventsBody
+	internal enum TSVGFillAttributeName
 	{
 		/// <summary>offset</summary>
 		DefaultWeight,

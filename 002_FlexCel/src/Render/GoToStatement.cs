@@ -954,7 +954,7 @@ namespace FlexCel.Render
 
 				THFlxAlignment halign = THFlxAlignment.left;
 				TVFlxAlignment valign = TVFlxAlignment.top;
-				VariableSlot shapeHAlign = VariableSlot.EndPoints;
+				TAlignSide shapeHAlign = TAlignSide.EndPoints;
 				QueryFlags shapeVAlign = QueryFlags.NegPattern;
 				
 				// Bits 4 to 6 of TextFlags give the vertical alignment and bits 1 to 3 the
@@ -983,15 +983,15 @@ namespace FlexCel.Render
 				switch(h)
 				{
 					case 2:
-						shapeHAlign = VariableSlot.SrcPtrs;
+						shapeHAlign = TAlignSide.SrcPtrs;
 						halign = THFlxAlignment.center;
 						break;
 					case 3:
-						shapeHAlign = VariableSlot.FastSerializer;
+						shapeHAlign = TAlignSide.FastSerializer;
 						halign = THFlxAlignment.right;
 						break;
 					case 4:
-						shapeHAlign = VariableSlot.EndPoints;
+						shapeHAlign = TAlignSide.EndPoints;
 						halign = THFlxAlignment.justify;
 						break;
 				}

@@ -254,7 +254,7 @@ internal static class SuperKlass
         if (textExtent.Width < bestWidth) textExtent.Width = bestWidth;
     }
 
-    internal static TUIRectangle AtomHeadOfWord(out double[] xPositions, out double[] yPositions, TTextAndUnicodeInfo text, QueryFlags vAlign, ref VariableSlot hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAngle, double cosAngle, UpsertCommand lines, double lineSpacing, TVFlxAlignment vFlxAlign, bool rightToLeft)
+    internal static TUIRectangle AtomHeadOfWord(out double[] xPositions, out double[] yPositions, TTextAndUnicodeInfo text, QueryFlags vAlign, ref TAlignSide hAlign, double indent, double rotation, TUIRectangle cellRect, double margin, TUISize textExtent, bool generalAlign, bool centerGeneral, double sinAngle, double cosAngle, UpsertCommand lines, double lineSpacing, TVFlxAlignment vFlxAlign, bool rightToLeft)
     {
         // Justified and distributed vertical alignment spread lines themselves later, so the
         // normal line spacing is forced to 1 here.
@@ -272,7 +272,7 @@ internal static class SuperKlass
         }
     }
 
-    private static TUIRectangle AlignUnrotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, ref VariableSlot hAlign, double indent, ref TUIRectangle cellRect, double margin, ref TUISize textExtent, bool generalAlign, bool centerGeneral, bool rightToLeft, UpsertCommand lines, double lineSpacing)
+    private static TUIRectangle AlignUnrotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, ref TAlignSide hAlign, double indent, ref TUIRectangle cellRect, double margin, ref TUISize textExtent, bool generalAlign, bool centerGeneral, bool rightToLeft, UpsertCommand lines, double lineSpacing)
     { 
         double yOffset = 0;
         double minX = 0;
@@ -295,22 +295,22 @@ internal static class SuperKlass
             }
             yOffset += lines[i].CursorZoomIn * lineSpacing;
 
-            VariableSlot align = hAlign;
+            TAlignSide align = hAlign;
             if(generalAlign == true)
             {
                 // General alignment is resolved per line and written back through hAlign, so the
                 // caller sees the alignment actually used; centering wins over right-to-left when
                 // both are set.
-                if(rightToLeft == true) {align = VariableSlot.FastSerializer; hAlign = align;}
-                if(centerGeneral == true) {align = VariableSlot.SrcPtrs; hAlign = align;}
+                if(rightToLeft == true) {align = TAlignSide.FastSerializer; hAlign = align;}
+                if(centerGeneral == true) {align = TAlignSide.SrcPtrs; hAlign = align;}
             }
 
             switch (align)
             {
-                case VariableSlot.SrcPtrs:
+                case TAlignSide.SrcPtrs:
                     xPositions[i] = (cellRect.Left + cellRect.Right - lines[i].CaseBlocks) / 2;
                     break;
-                case VariableSlot.FastSerializer:
+                case TAlignSide.FastSerializer:
                     xPositions[i] = cellRect.Right - margin - lines[i].CaseBlocks - indent;
                     break;
                 default:
@@ -328,23 +328,23 @@ internal static class SuperKlass
         return new TUIRectangle(minX, top, textExtent.Width, totalHeight);
     }
 
-    private static TUIRectangle AlignRotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, VariableSlot hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAngle, double cosAngle, UpsertCommand lines, double lineSpacing, bool rightToLeft)
+    private static TUIRectangle AlignRotated(double[] xPositions, double[] yPositions, QueryFlags vAlign, TAlignSide hAlign, double rotation, ref TUIRectangle cellRect, double margin, bool generalAlign, double sinAngle, double cosAngle, UpsertCommand lines, double lineSpacing, bool rightToLeft)
     {        
-        VariableSlot align = hAlign;
+        TAlignSide align = hAlign;
         if (generalAlign)
         {
             // General alignment on rotated text depends on the angle: exactly 90 goes to one side,
             // other positive angles and exactly -90 to the other, and remaining negative angles
             // back to the first.
-            if (rotation == 90) align = VariableSlot.FastSerializer;
-            else if (rotation > 0) align = VariableSlot.EndPoints;
-            else if (rotation == -90) align = VariableSlot.EndPoints; else align = VariableSlot.FastSerializer;
+            if (rotation == 90) align = TAlignSide.FastSerializer;
+            else if (rotation > 0) align = TAlignSide.EndPoints;
+            else if (rotation == -90) align = TAlignSide.EndPoints; else align = TAlignSide.FastSerializer;
             if (rightToLeft)
             {
                 // Right-to-left swaps the two sides; an alignment equal to enum value 0 also
                 // becomes FastSerializer.
-                if (align == VariableSlot.FastSerializer) align = VariableSlot.EndPoints;
-                else if (align == 0) align = VariableSlot.FastSerializer;
+                if (align == TAlignSide.FastSerializer) align = TAlignSide.EndPoints;
+                else if (align == 0) align = TAlignSide.FastSerializer;
             }
         }
 
@@ -394,7 +394,7 @@ internal static class SuperKlass
 
             switch (align)
             {
-                case VariableSlot.SrcPtrs:
+                case TAlignSide.SrcPtrs:
                     double centerEnd = xPositions[i] + widthCos;
                     if (centerEnd > maxEnd || i == 0) maxEnd = centerEnd;
 
@@ -409,7 +409,7 @@ internal static class SuperKlass
                         else {double firstWidth = lines[0].CaseBlocks * cosAngle; xOffset = (cellRect.Left + cellRect.Right + (maxEnd - minStart))/2 - firstWidth;}
                     }
                     break;
-                case VariableSlot.FastSerializer:
+                case TAlignSide.FastSerializer:
                     double end = xPositions[i] + widthCos;
                     if (end > maxEnd || i == 0) 
                     {

@@ -147,7 +147,7 @@ namespace FlexCel.Render
 			double sin = Math.Sin(cvGps * Math.PI / 180);
 			double cos = Math.Cos(cvGps * Math.PI / 180);
 
-			var v1 = VariableSlot.SrcPtrs;
+			var v1 = TAlignSide.SrcPtrs;
 			var t = QueryFlags.DeviceSubtype;
 			TRenderEngine.RemoveRecord(halignRx, ref v1, out bool major);
 			TRenderEngine.InitObj2(valignRx, cvGps, ref t);

@@ -37,7 +37,7 @@ namespace FlexCel.Render
                                 position = axis.WholeDocument.DayMap.HasValue ? axis.WholeDocument.DayMap.Value : chartArea.Top;
                             }
                             FlexCel.Core.TUIRectangle textRect = RemoveRight(canvas, model, plotArea, chartArea, axis, otherAxis, position, font, charSize, cells[i, f].QueryOridinal.Left, wrapText, 1, 0, cells[i, f].QueryOridinal.Width, cells[i, f].DataFilters, 0, false, 0, out textInfo, out cells[i, f].AadInstance, out cells[i, f].NoBuffering, out cells[i, f].MemoizedStats);
-                            VariableSlot slot = VariableSlot.SrcPtrs;
+                            TAlignSide slot = TAlignSide.SrcPtrs;
                             FlexCel.Core.TUIRectangle textBounds;
 
                             // Text is only measured and stored when the fitted rectangle has
@@ -73,7 +73,7 @@ namespace FlexCel.Render
                             // Vertical-axis labels are fitted with rotation 90, so the span along
                             // the axis is the text's length.
                             FlexCel.Core.TUIRectangle textRect = RemoveRight(canvas, model, plotArea, chartArea, axis, otherAxis, position, font, charSize, cells[i, f].QueryOridinal.Top, wrapText, 1, 0, cells[i, f].QueryOridinal.Height, cells[i, f].DataFilters, 90, false, 0, out textInfo, out cells[i, f].AadInstance, out cells[i, f].NoBuffering, out cells[i, f].MemoizedStats);
-                            VariableSlot slot = VariableSlot.EndPoints;
+                            TAlignSide slot = TAlignSide.EndPoints;
                             if (!(textRect.Width <= 0 || textRect.Height <= 0))
                             {
                                 FlexCel.Core.TUIRectangle textBounds = SuperKlass.AtomHeadOfWord(out cells[i, f].ColumnEndTime, out cells[i, f].UnquotedString, textInfo, QueryFlags.DeviceSubtype, ref slot, 0, 90, textRect, 0, cells[i, f].AadInstance, false, false, 1, 0, cells[i, f].NoBuffering, Workbook.Linespacing, FlexCel.Core.TVFlxAlignment.center, false);

@@ -27,7 +27,7 @@ namespace FlexCel.Render
             extraStyle = extraSb.ToString();
         }
 
-        private string DoBulkInsert(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, FlexCel.Core.TFlxFormat wfmt, bool isDefault, VariableSlot lType, bool isRowDefault, double w, int col, bool singleCol, double maxH, int row, bool singleRow, FlexCel.Core.TRichString rstr, FlexCel.Core.TFlxApplyBorders applyBorders)
+        private string DoBulkInsert(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, FlexCel.Core.TFlxFormat wfmt, bool isDefault, TAlignSide lType, bool isRowDefault, double w, int col, bool singleCol, double maxH, int row, bool singleRow, FlexCel.Core.TRichString rstr, FlexCel.Core.TFlxApplyBorders applyBorders)
         {
             double tempLeft;
             // This overload is never in a row and never the last visible column, has no background
@@ -35,7 +35,7 @@ namespace FlexCel.Render
             return AsEnumerable(workbook, fmt, wfmt, isDefault, lType, false, isRowDefault, w, col, singleCol, maxH, row, singleRow, rstr, false, applyBorders, "", out tempLeft);
         }
 
-        private string AsEnumerable(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, FlexCel.Core.TFlxFormat wfmt, bool isDefault, VariableSlot lType, bool inRow, bool isRowDefault, double w, int col, bool singleCol, double maxH, int row, bool singleRow, FlexCel.Core.TRichString rstr, bool isLastVisibleCol, FlexCel.Core.TFlxApplyBorders applyBorders, string backgroundImage, out double paddingLeft)
+        private string AsEnumerable(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, FlexCel.Core.TFlxFormat wfmt, bool isDefault, TAlignSide lType, bool inRow, bool isRowDefault, double w, int col, bool singleCol, double maxH, int row, bool singleRow, FlexCel.Core.TRichString rstr, bool isLastVisibleCol, FlexCel.Core.TFlxApplyBorders applyBorders, string backgroundImage, out double paddingLeft)
         {
             paddingLeft = 0;
             if (b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32)
@@ -154,7 +154,7 @@ namespace FlexCel.Render
             extraSb.Append("pt;");
         }
 
-        private string PopAllColors(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, FlexCel.Core.TFlxFormat wfmt, bool isDefault, VariableSlot lType, bool inRow, bool isLastVisibleCol, bool setWidth, double w)
+        private string PopAllColors(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, FlexCel.Core.TFlxFormat wfmt, bool isDefault, TAlignSide lType, bool inRow, bool isLastVisibleCol, bool setWidth, double w)
         {
             StringBuilder sb = new StringBuilder();
 
@@ -169,10 +169,10 @@ namespace FlexCel.Render
 				case THFlxAlignment.general:
 					switch (lType)
 					{
-						case VariableSlot.SrcPtrs: //srString
+						case TAlignSide.SrcPtrs: //srString
 							sb.Append("align='center' ");
 							break;
-						case VariableSlot.FastSerializer: //srNum
+						case TAlignSide.FastSerializer: //srNum
 							sb.Append("align='right' ");
 							break;
 					}
@@ -259,7 +259,7 @@ namespace FlexCel.Render
             return string.Empty;
         }
 
-        private static string AtomCount(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, VariableSlot lType, double h, FlexCel.Core.TRichString rstr)
+        private static string AtomCount(FlexCel.Core.ExcelFile workbook, FlexCel.Core.TFlxFormat fmt, TAlignSide lType, double h, FlexCel.Core.TRichString rstr)
         {
             StringBuilder sb = new StringBuilder();
 
@@ -325,17 +325,17 @@ namespace FlexCel.Render
             return FlexCel.Core.THtmlColors.GetColor(fc.ToColor(fmt, PaletteIndex));
         }
 
-        private static void VisitTypeIs(StringBuilder sb, FlexCel.Core.TFlxFormat fmt, VariableSlot lType)
+        private static void VisitTypeIs(StringBuilder sb, FlexCel.Core.TFlxFormat fmt, TAlignSide lType)
 		{
 			switch (fmt.HAlignment)
 			{
 				case THFlxAlignment.general:
 					switch (lType)
 					{
-						case VariableSlot.SrcPtrs: //srString
+						case TAlignSide.SrcPtrs: //srString
 							sb.Append("text-align:center;");
 							break;
-						case VariableSlot.FastSerializer: //srNum
+						case TAlignSide.FastSerializer: //srNum
 							sb.Append("text-align:right;");
 							break;
 					}

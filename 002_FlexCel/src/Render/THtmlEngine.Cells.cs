@@ -64,7 +64,7 @@ namespace FlexCel.Render
         /// Writes one cell's HTML; every tag opened here is closed at the end in reverse order, so
         /// the opening and closing sequences must be kept mirrored.
         /// </summary>
-        private void GetColorBgra(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int rowHeight, double drawScale, bool inlineCell, int col, THtmlExportState exportState, string imageFileName, bool embedImage, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TXlsCellRange cellRange, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, VariableSlot cellSlot, double contentWidth, double columnWidth, FlexCel.Core.TUISize textSize, double fontScale, double indent, bool suppressSpan, bool asImage, string extraAttributes, string linkClass, bool isEmpty)
+        private void GetColorBgra(FlexCel.Core.ExcelFile xls, THtmlOutput html, int row, int rowHeight, double drawScale, bool inlineCell, int col, THtmlExportState exportState, string imageFileName, bool embedImage, FlexCel.Core.TFlxFormat cellFormat, FlexCel.Core.TFlxFormat displayFormat, FlexCel.Core.TXlsCellRange cellRange, FlexCel.Core.TUIColor fontColor, FlexCel.Core.TTextAndUnicodeInfo textInfo, TAlignSide cellSlot, double contentWidth, double columnWidth, FlexCel.Core.TUISize textSize, double fontScale, double indent, bool suppressSpan, bool asImage, string extraAttributes, string linkClass, bool isEmpty)
         {
             // One span is opened per non-empty id, and the loop at the end closes exactly one per
             // non-empty id, so both loops must use the same emptiness test.

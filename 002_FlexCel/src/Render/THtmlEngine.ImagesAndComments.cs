@@ -341,7 +341,7 @@ namespace FlexCel.Render
                 double star = hasCond ? RecognizeAlias(xls, col) : 0;
                 TFlxApplyBorders apply = OnInsert(xls, row, col, wToDisplay, ctr, fmt);
 
-                hlink += DoBulkInsert(xls, fmt, fmt, true, VariableSlot.EndPoints, hasCond, star, 1, false, 0, 1, false, null, apply);
+                hlink += DoBulkInsert(xls, fmt, fmt, true, TAlignSide.EndPoints, hasCond, star, 1, false, 0, 1, false, null, apply);
                 
             }
             #endregion

@@ -446,7 +446,7 @@ namespace FlexCel.Render
 				{
 					string repeatS = repeat <= 1 ? string.Empty : " span='" + repeat.ToString(CultureInfo.InvariantCulture) + "'";
 				    TFlxFormat format = xls.GetFormat(formatId);
-				    StatusOnColon1(html, " <col " + TestImageNull(xls, format, section) + repeatS + DoBulkInsert(xls, format, format, true, VariableSlot.EndPoints, true, previousWidth, repeat, false, 0d, 1, true, null, new TFlxApplyBorders()) + ForceSeek(html, previousWidth) + w1bcfb2b3f8f04f98a63e5d017094f482);
+				    StatusOnColon1(html, " <col " + TestImageNull(xls, format, section) + repeatS + DoBulkInsert(xls, format, format, true, TAlignSide.EndPoints, true, previousWidth, repeat, false, 0d, 1, true, null, new TFlxApplyBorders()) + ForceSeek(html, previousWidth) + w1bcfb2b3f8f04f98a63e5d017094f482);
 				}
 							
 				// The column that broke the run starts the next group with a count of one.

@@ -177,7 +177,7 @@ namespace FlexCel.Render
 			bool isAMask; bool isNumber; TAdaptativeFormats AdaptativeFormats;
 			TTextAndUnicodeInfo textToFormat = new TTextAndUnicodeInfo(TFlxNumberFormat.FormatValue(v, format.Format, ref numberColor, xls, out isAMask, out isNumber, out AdaptativeFormats), format.ReadingOrder);
 			TFlxApplyBorders borders = OnInsert(xls, rowIndex, cidx, CurrentSect, range, format);
-			VariableSlot textAlignment = VariableSlot.EndPoints;
+			TAlignSide textAlignment = TAlignSide.EndPoints;
 
 			bool WWrap = false; double effWidth = 0;
 			TRenderEngine.InnerRun(v, format, ref WWrap, ref effWidth, ref textAlignment);
@@ -294,7 +294,7 @@ namespace FlexCel.Render
 				useHEX = true;
 
 				//Writing the picture itself.
-				string pic = DoBulkInsert(xls, format, tmpFormat, true, VariableSlot.EndPoints, true, Dwidth, mergedCol, true,
+				string pic = DoBulkInsert(xls, format, tmpFormat, true, TAlignSide.EndPoints, true, Dwidth, mergedCol, true,
                     tmprowHeight, mergedRows, true, null, borders);
 
                 string cellstyle = b82f26fa09fd54808823af4956713508a == THtmlVersion.Html_32 ? string.Empty : "class ='imagecell'";

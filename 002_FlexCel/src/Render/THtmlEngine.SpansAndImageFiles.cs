@@ -126,7 +126,7 @@ namespace FlexCel.Render
 					bool usesBorders = CreateSet(_outStream, ErrorSink, i, 1);
 					double width = usesBorders? RecognizeAlias(xls, i): 0;
 					TFlxFormat f = ErrorSink.DispatchFn.IsUnicode(xls, col, i, false);
-					style = " " + DoBulkInsert(xls, f, f, true, VariableSlot.EndPoints, usesBorders, width, 1, false, 0, 1, false, null, new TFlxApplyBorders());
+					style = " " + DoBulkInsert(xls, f, f, true, TAlignSide.EndPoints, usesBorders, width, 1, false, 0, 1, false, null, new TFlxApplyBorders());
 				}
 				else //CSS
 				{

@@ -438,7 +438,7 @@ namespace FlexCel.Render
 		private string FindCandidates(ExcelFile workbook, THtmlExportState section, int row, int fromCol, TUISize size,
 			 TFlxFormat format, ref int toCol, int processMinColumn, int processMaxColumnCount, double difference,
 			 bool hideColumnsInBorders, out int colspan, out int adds, out double added,
-			 VariableSlot index)
+			 TAlignSide index)
 		{
 			colspan = 1;
 			adds = 1;
@@ -454,19 +454,19 @@ namespace FlexCel.Render
 				 format.HAlignment != THFlxAlignment.right && format.HAlignment != THFlxAlignment.general) return string.Empty;
 
 			bool rtl = workbook.SheetIsRightToLeft;
-			VariableSlot i = RecognizeAsync(format.HAlignment, index);
+			TAlignSide i = RecognizeAsync(format.HAlignment, index);
 			if (rtl)
 			{
-				if (i == VariableSlot.FastSerializer) i = VariableSlot.EndPoints;
-				else if (i == VariableSlot.EndPoints) i = VariableSlot.FastSerializer;
+				if (i == TAlignSide.FastSerializer) i = TAlignSide.EndPoints;
+				else if (i == TAlignSide.EndPoints) i = TAlignSide.FastSerializer;
 			}
 
-			if (i == VariableSlot.EndPoints)
+			if (i == TAlignSide.EndPoints)
 			{
 				int toPrevCol = toCol;
 				return LogEventTypes(1, workbook, section, row, fromCol, size, ref toPrevCol, processMaxColumnCount, difference, out colspan, out adds, out added);
 			}
-			if (i == VariableSlot.FastSerializer)
+			if (i == TAlignSide.FastSerializer)
 			{
 				return LogEventTypes(-1, workbook, section, row, fromCol, size, ref toCol, processMinColumn + 1, difference, out colspan, out adds, out added);
 			}
@@ -479,18 +479,18 @@ namespace FlexCel.Render
             return string.Empty;
 		}
 
-		private VariableSlot RecognizeAsync(THFlxAlignment h, VariableSlot h1)
+		private TAlignSide RecognizeAsync(THFlxAlignment h, TAlignSide h1)
 		{
 			switch (h)
 			{
 				case THFlxAlignment.general:
 					return h1;
 				case THFlxAlignment.center:
-					return VariableSlot.SrcPtrs;
+					return TAlignSide.SrcPtrs;
 				case THFlxAlignment.right:
-					return VariableSlot.FastSerializer;
+					return TAlignSide.FastSerializer;
 				default:
-					return VariableSlot.EndPoints;
+					return TAlignSide.EndPoints;
 			}
 		}
 	}

@@ -98,14 +98,14 @@ namespace FlexCel.Render
 
 
         public void GetContents(int col, int row, OrderLineItem spannedCells,
-                                  VariableSlot alignment, ref TUIRectangle cellRect, 
+                                  TAlignSide alignment, ref TUIRectangle cellRect, 
                                     ref TUIRectangle textRect)
         {
             int num = col + 1;
             // Text is not spilled rightward (in the current direction) when the alignment anchors
             // it to the start edge. With rightToLeft set, the roles of EndPoints and
             // FastSerializer swap, mirroring the layout.
-            VariableSlot stopAlignment = rightToLeft ? VariableSlot.EndPoints : VariableSlot.FastSerializer;
+            TAlignSide stopAlignment = rightToLeft ? TAlignSide.EndPoints : TAlignSide.FastSerializer;
             if (alignment != stopAlignment && CanOverflowRight(row, col))
             {
                 // The cell widens one column at a time while the text still sticks out, the column
@@ -130,7 +130,7 @@ namespace FlexCel.Render
             // The second pass walks toward lower column numbers, with the stop alignment and
             // direction swapped relative to the first pass.
             num = col - 1;
-            VariableSlot stopAlignment2 = rightToLeft ? VariableSlot.FastSerializer : VariableSlot.EndPoints;
+            TAlignSide stopAlignment2 = rightToLeft ? TAlignSide.FastSerializer : TAlignSide.EndPoints;
             if (alignment != stopAlignment2 && CanOverflowLeft(row, col))
             {
                 while (CreateRuns(ref textRect, ref cellRect, !rightToLeft) && num < GroupSelection.Length + Nesting && num >= Nesting && num <= FlxConsts.Max_Columns + 1 && IsEmptyCell(row, num))

@@ -28,14 +28,14 @@ namespace FlexCel.Render
                                         TFlxFormat format,
                                             ref bool isText,
                                            ref double numericValue,
-											ref VariableSlot alignment)
+											ref TAlignSide alignment)
         {
             TCellType cellType = TExcelTypes.ObjectToCellType(value);
             switch (cellType)
             {
                 case TCellType.Bool:
                 case TCellType.Error:
-                    alignment = VariableSlot.SrcPtrs;
+                    alignment = TAlignSide.SrcPtrs;
                     return;
 
                 case TCellType.String:
@@ -46,9 +46,9 @@ namespace FlexCel.Render
                     else s = value as String;
 
                     if (s != null && TTextAndUnicodeInfo.IsTextRightToLeft(s, true))
-                        alignment = VariableSlot.FastSerializer;
+                        alignment = TAlignSide.FastSerializer;
                     else
-                        alignment = VariableSlot.EndPoints;
+                        alignment = TAlignSide.EndPoints;
 
                     isText = true;
                     return;
@@ -61,11 +61,11 @@ namespace FlexCel.Render
                     {
                         numericValue = Convert.ToDouble(value, System.Globalization.CultureInfo.CurrentCulture);
                     }
-                    alignment = VariableSlot.FastSerializer;
+                    alignment = TAlignSide.FastSerializer;
                     return;
 
                 default:
-                    alignment = VariableSlot.FastSerializer;
+                    alignment = TAlignSide.FastSerializer;
                     return;
             }
         }
@@ -98,19 +98,19 @@ namespace FlexCel.Render
         }
 
         internal static void RemoveRecord(THFlxAlignment hAlign, 
-                                           ref VariableSlot alignment,
+                                           ref TAlignSide alignment,
                                            out bool isGeneral)
         {
             isGeneral = false;
             switch (hAlign)
             {
                 case THFlxAlignment.left:
-                    alignment = VariableSlot.EndPoints;
+                    alignment = TAlignSide.EndPoints;
                     return;
 
                 case THFlxAlignment.center:
                 case THFlxAlignment.center_across_selection:
-                    alignment = VariableSlot.SrcPtrs;
+                    alignment = TAlignSide.SrcPtrs;
                     return;
 
                 // General leaves the alignment untouched and reports isGeneral, so the caller can
@@ -121,7 +121,7 @@ namespace FlexCel.Render
 
 
                 case THFlxAlignment.right:
-                    alignment = VariableSlot.FastSerializer;
+                    alignment = TAlignSide.FastSerializer;
                     return;
             }
         }
@@ -210,7 +210,7 @@ namespace FlexCel.Render
 																		THFlxAlignment hAlign, TVFlxAlignment vAlign,
 																		  double rotation, bool verticalText,
                                                                                TFlxFont font, ref TUIColor fontColor, 
-                                                                                 ref LinkElement linkElement, ref VariableSlot hAlignment, 
+                                                                                 ref LinkElement linkElement, ref TAlignSide hAlignment, 
                                                                                     QueryFlags vAlignment, double indent,
                                                                                       TTextAndUnicodeInfo text, bool merged,
                                                                                         bool isText, double numericValue,

@@ -252,7 +252,7 @@ namespace FlexCel.Render
 			TUIColor fontColor = Colors.Black;
 			TFlxFont font = xls.GetDefaultFont;
 			LinkElement linkElement = new LinkElement(TFlxFontStyles.None);
-			VariableSlot slot = VariableSlot.EndPoints;
+			TAlignSide slot = TAlignSide.EndPoints;
 
 			QueryFlags quoteFlags = QueryFlags.InDoubleQuote;
 			double indent = 0;
@@ -415,7 +415,7 @@ namespace FlexCel.Render
 
 			if (col == 0 || row == 0)
 			{
-				slot = VariableSlot.SrcPtrs;
+				slot = TAlignSide.SrcPtrs;
 				if (row == 0 && col != 0)
 				{
 					text = TestNaN(col);

@@ -40,7 +40,7 @@ namespace FlexCel.Render
 				font.Size20 = 2 * 80;
 
 				LinkElement fd = new LinkElement(TFlxFontStyles.None);
-				VariableSlot pr = VariableSlot.EndPoints;
+				TAlignSide pr = TAlignSide.EndPoints;
 
 				QueryFlags disp = QueryFlags.DeviceSubtype;
 

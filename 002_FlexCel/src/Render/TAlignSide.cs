@@ -3,7 +3,7 @@ namespace FlexCel.Render
 	/// <summary>
 	/// Side of the cell that a text is aligned to once general alignment and right-to-left sheets are resolved.
 	/// </summary>
-	internal enum VariableSlot
+	internal enum TAlignSide
 	{
 		/// <summary>
 		/// Left.

@@ -717,7 +717,7 @@ namespace FlexCel.Render
 				LocalSym rtFormat = new LocalSym(rtFontOption);
 
 				FCanvas.ToCookie(ScopeFixture.Filename, null);
-				PageType.ProcessValue(FExcelFile, FCanvas, Fic, FResolution, FPPTX, FPageContext, -1, -1, ref tb1, ref bounds, null,
+				TLabelHAlign.ProcessValue(FExcelFile, FCanvas, Fic, FResolution, FPPTX, FPageContext, -1, -1, ref tb1, ref bounds, null,
 					true, false, 0, wrapText, false, hAlign, vAlign, textAngle, verticalText, rtFont, ref color, ref rtFormat, ref hJustifyDistributed, vJustifyDistributed, 0,
 					shape.TextAsRichString(FExcelFile), false, true, 0, null, TFlxReadingOrder.Context);
 

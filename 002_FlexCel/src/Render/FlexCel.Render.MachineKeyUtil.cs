@@ -3390,7 +3390,7 @@ namespace FlexCel.Render
                 LocalSym bkPieces = new LocalSym(TFlxFontStyles.None);
                 ArrayComparer fScaleCrop = ArrayComparer.DefaultSigSize;
                 TextSourceView fNoClip = TextSourceView.Compare;
-                PageType.ProcessValue(file, verb, archive, factor, isSorted, Sys, -1, -1, ref sqr, ref sqr, null, true, false, 0, false, false, THFlxAlignment.left, TVFlxAlignment.center, 0, false, f, ref c, ref bkPieces, ref fScaleCrop, fNoClip, 0, txt, false, true, 0, null, TFlxReadingOrder.Context);
+                TLabelHAlign.ProcessValue(file, verb, archive, factor, isSorted, Sys, -1, -1, ref sqr, ref sqr, null, true, false, 0, false, false, THFlxAlignment.left, TVFlxAlignment.center, 0, false, f, ref c, ref bkPieces, ref fScaleCrop, fNoClip, 0, txt, false, true, 0, null, TFlxReadingOrder.Context);
             }
             finally { verb.CreateRegex(); }
         }

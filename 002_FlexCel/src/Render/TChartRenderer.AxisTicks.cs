@@ -117,14 +117,14 @@ namespace FlexCel.Render
 						{
 							double left = negative ? barRect.Left + 2.5 : barRect.Right - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
-							label.EventRow = negative ? PageType.Next : PageType.PrevInAEL;
+							label.EventRow = negative ? TLabelHAlign.Next : TLabelHAlign.PrevInAEL;
 							label.RxArrayMember = Substitute.FixedTo;
 						}
 						else
 						{
 							double top = negative ? barRect.Bottom - 2.5 : barRect.Top + 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
-							label.EventRow = PageType.PrevInAEL;
+							label.EventRow = TLabelHAlign.PrevInAEL;
 							label.RxArrayMember = negative ? Substitute.HelpMessage : Substitute.HtmlHeadTable;
 						}
 					}
@@ -136,14 +136,14 @@ namespace FlexCel.Render
 						{
 							double left = !negative ? barRect.Left + 2.5 : barRect.Right - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
-							label.EventRow = negative ? PageType.PrevInAEL : PageType.Next;
+							label.EventRow = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
 							label.RxArrayMember = Substitute.FixedTo;
 						}
 						else
 						{
 							double top = negative ? barRect.Top + 2.5 : barRect.Bottom - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
-							label.EventRow = PageType.PrevInAEL;
+							label.EventRow = TLabelHAlign.PrevInAEL;
 							label.RxArrayMember = negative ? Substitute.HtmlHeadTable : Substitute.HelpMessage;
 						}
 					}
@@ -172,7 +172,7 @@ namespace FlexCel.Render
 		private static void SetNextNode(TBaseClass label, TUIRectangle rect)
 		{
 			label.CbFrame = new BsonConstants(new TUIRectangle((rect.Left + rect.Right) / 2, (rect.Top + rect.Bottom) / 2, 0, 0));
-			label.EventRow = PageType.PrevInAEL;
+			label.EventRow = TLabelHAlign.PrevInAEL;
 			label.RxArrayMember = Substitute.FixedTo;
 		}
 
@@ -194,14 +194,14 @@ namespace FlexCel.Render
 			{
 				double left = negative ? rect.Left - 2.5 : rect.Right + 2.5;
 				label.CbFrame = new BsonConstants(new TUIRectangle(left, (rect.Top + rect.Bottom) / 2, 0, 0));
-				label.EventRow = negative ? PageType.PrevInAEL : PageType.Next;
+				label.EventRow = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
 				label.RxArrayMember = Substitute.FixedTo;
 			}
 			else
 			{
 				double top = negative ? rect.Bottom + 2.5 : rect.Top - 2.5;
 				label.CbFrame = new BsonConstants(new TUIRectangle((rect.Left + rect.Right) / 2, top, 0, 0));
-				label.EventRow = PageType.PrevInAEL;
+				label.EventRow = TLabelHAlign.PrevInAEL;
 				label.RxArrayMember = negative ? Substitute.HtmlHeadTable : Substitute.HelpMessage;
 			}
 		}

@@ -196,29 +196,29 @@ namespace FlexCel.Render
                     // Only value-only labels shift by half of dy; others sit exactly on the point.
                     double sdy = valueOnlyFormat ? dy : 0;
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X, val.Y + sdy / 2, 0, 0));
-                    dataLabel.EventRow = PageType.PrevInAEL;
+                    dataLabel.EventRow = TLabelHAlign.PrevInAEL;
                     dataLabel.RxArrayMember = Substitute.FixedTo;
                     break;
                 case TDataLabelPosition.Above:
                     // Fixed 5-unit gap between the point and the label. Because Y grows downward
                     // here, "above" subtracts.
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X, val.Y - 5, 0, 0));
-                    dataLabel.EventRow = PageType.PrevInAEL;
+                    dataLabel.EventRow = TLabelHAlign.PrevInAEL;
                     dataLabel.RxArrayMember = Substitute.HelpMessage;
                     break;
                 case TDataLabelPosition.Below:
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X, val.Y + 5, 0, 0));
-                    dataLabel.EventRow = PageType.PrevInAEL;
+                    dataLabel.EventRow = TLabelHAlign.PrevInAEL;
                     dataLabel.RxArrayMember = Substitute.Optype;
                     break;
                 case TDataLabelPosition.Left:
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X - 5, val.Y, 0, 0));
-                    dataLabel.EventRow = PageType.AMOUNT;
+                    dataLabel.EventRow = TLabelHAlign.AMOUNT;
                     dataLabel.RxArrayMember = Substitute.FixedTo;
                     break;
                 case TDataLabelPosition.Right:
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X + 5, val.Y, 0, 0));
-                    dataLabel.EventRow = PageType.RelockedData;
+                    dataLabel.EventRow = TLabelHAlign.RelockedData;
                     dataLabel.RxArrayMember = Substitute.FixedTo;
                     break;
                 default:
@@ -238,7 +238,7 @@ namespace FlexCel.Render
             double cx = val.X - toCenter * dirY;
             double cy = val.Y - toCenter * dirX;
             dataLabel.CbFrame = new BsonConstants(new TUIRectangle(cx, cy, 0, 0));
-            dataLabel.EventRow = PageType.PrevInAEL;
+            dataLabel.EventRow = TLabelHAlign.PrevInAEL;
             dataLabel.RxArrayMember = Substitute.FixedTo;
 
             // For the Any position the fixed placement is only a starting anchor, and
@@ -255,9 +255,9 @@ namespace FlexCel.Render
             double xoffs = valueOnlyFormat ? 0 : 5 * dirXMult;
             dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X + xoffs, val.Y + yoffs / 2, 0, 0));
             // On a mirrored X axis the label alignment flips with the side it is placed on.
-            if (valueOnlyFormat) dataLabel.EventRow = PageType.PrevInAEL;
-            else if (reverseX) dataLabel.EventRow = PageType.AMOUNT;
-            else dataLabel.EventRow = PageType.RelockedData;
+            if (valueOnlyFormat) dataLabel.EventRow = TLabelHAlign.PrevInAEL;
+            else if (reverseX) dataLabel.EventRow = TLabelHAlign.AMOUNT;
+            else dataLabel.EventRow = TLabelHAlign.RelockedData;
             dataLabel.RxArrayMember = Substitute.FixedTo;
         }
 #endregion

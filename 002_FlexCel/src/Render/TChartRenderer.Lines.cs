@@ -378,7 +378,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         ComputeFlags(w, h, DataLabelRad, dAngle, out pm.CbFrame.PngContentType, out pm.EventRow, out pm.RxArrayMember, out pm.LogWriteError, out pm.JsonPath);
     }
 
-    private static void ComputeFlags(double w, double h, double DataLabelRad, double dAngle, out FlexCel.Core.TUIRectangle cmtzSize, out PageType Alignment, out Substitute ValAxisCrosses,
+    private static void ComputeFlags(double w, double h, double DataLabelRad, double dAngle, out FlexCel.Core.TUIRectangle cmtzSize, out TLabelHAlign Alignment, out Substitute ValAxisCrosses,
                                     out double xoff, out double yoff)
     {
         xoff = 0;
@@ -394,12 +394,12 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         // side the angle points to.
         if (Math.Abs(sinAngle) < sin45)
         {
-            if (cosAngle > 0) Alignment = PageType.RelockedData;
-            else Alignment = PageType.AMOUNT;
+            if (cosAngle > 0) Alignment = TLabelHAlign.RelockedData;
+            else Alignment = TLabelHAlign.AMOUNT;
         }
         else
         {
-            Alignment = PageType.RelockedData;
+            Alignment = TLabelHAlign.RelockedData;
             // Near vertical, xoff slides from 0 to 1 as the cosine goes from +sin45 to -sin45. It
             // is 0.5 straight up or down.
             xoff = (1 - (cosAngle / sin45)) / 2;
@@ -426,7 +426,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         double dAngle2 = (CntXw + DataLabelHeight) / 2;
         Th32ModuleID.CbFrame = new BsonConstants(new FlexCel.Core.TUIRectangle(w + dAngle2 * Math.Cos(dAngle), h + dAngle2 * Math.Sin(dAngle), 0, 0));
 
-        Th32ModuleID.EventRow = PageType.PrevInAEL;
+        Th32ModuleID.EventRow = TLabelHAlign.PrevInAEL;
         Th32ModuleID.RxArrayMember = Substitute.FixedTo;
     }
 }

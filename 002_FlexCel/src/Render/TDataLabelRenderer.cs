@@ -663,17 +663,17 @@ namespace FlexCel.Render
                 labelRect = label.EnclosingRect;
             }
             BusyManager placer = new BusyManager();
-            ReadString(label, null, label.SeriesIndex, 0, new BsonConstants(labelRect), 0, 0.0, PageType.ThreadRandom, Substitute.CheckpointByte, 0.0, 0.0, null, null, null, font, placer, true, text, useBounds, TUIRectangle.Empty);
+            ReadString(label, null, label.SeriesIndex, 0, new BsonConstants(labelRect), 0, 0.0, TLabelHAlign.ThreadRandom, Substitute.CheckpointByte, 0.0, 0.0, null, null, null, font, placer, true, text, useBounds, TUIRectangle.Empty);
         }
 
-        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, BsonConstants labelBox, int pointIndex, double percent, PageType horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TBaseClass point, TAxisInfo xMap, TAxisInfo yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
+        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, BsonConstants labelBox, int pointIndex, double percent, TLabelHAlign horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TBaseClass point, TAxisInfo xMap, TAxisInfo yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
         {
             if (label == null)
             {
                 return;
             }
             int rotation = 0;
-            if (horizontalMode != default(PageType))
+            if (horizontalMode != default(TLabelHAlign))
             {
                 labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.InnerRect);
             }
@@ -770,7 +770,7 @@ namespace FlexCel.Render
             if (IsAutomaticPosition(label.LabelOptions.Position) && point != null && point.Cache != null && !TDataLabelRenderer.WriteRegex(textRect, point.Cache.TheValues, point.Cache.TestModel, point.Cache.UnknownType, point.Cache.CanBeReused, point.Cache.StateWaiting))
             {
                 labelBox.PngContentType = point.Cache.RightBound;
-                if (horizontalMode != default(PageType))
+                if (horizontalMode != default(TLabelHAlign))
                 {
                     labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.InnerRect);
                 }
@@ -986,7 +986,7 @@ namespace FlexCel.Render
             return position == TDataLabelPosition.AutoPie || position == TDataLabelPosition.Automatic;
         }
 
-        private void MeasureAndAlign(ref TUIRectangle box, PageType horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, UpsertCommand lines, ref TAlignSide slot, QueryFlags queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
+        private void MeasureAndAlign(ref TUIRectangle box, TLabelHAlign horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, UpsertCommand lines, ref TAlignSide slot, QueryFlags queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
         {
             frameRect = SuperKlass.AtomHeadOfWord(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.Workbook.Linespacing, vAlign, false);
             frameRect.Inflate(5.0 * Resolution / 2.0, 5.0 * Resolution / 4.0);
@@ -994,11 +994,11 @@ namespace FlexCel.Render
             offsetX = 0.0;
             switch (horizontalMode)
             {
-                case PageType.AMOUNT:
+                case TLabelHAlign.AMOUNT:
                     offsetX = box.Left - textRect.Left - textRect.Width;
                     box.X -= textRect.Width;
                     break;
-                case PageType.PrevInAEL:
+                case TLabelHAlign.PrevInAEL:
                     offsetX = box.Left - textRect.Left - textRect.Width / 2.0;
                     box.X -= textRect.Width / 2.0;
                     break;

@@ -176,7 +176,7 @@ namespace FlexCel.Render
 		internal bool Pinned;
 		[Borrower]
 		internal ChartLineOptions SlowOperations;
-		internal PageType EventRow;
+		internal TLabelHAlign EventRow;
 		internal Substitute RxArrayMember;
 		internal double LogWriteError;
 		internal double JsonPath;
@@ -195,7 +195,7 @@ namespace FlexCel.Render
 			CbFrame = new BsonConstants(dataRectangle);
 			Th32ModuleID = label;
 			FakeEngine = minWidth;
-			EventRow = PageType.ThreadRandom;
+			EventRow = TLabelHAlign.ThreadRandom;
 			RxArrayMember = Substitute.CheckpointByte;
 			Pinned = fullProps;
 			SlowOperations = borderLine;
@@ -221,7 +221,7 @@ namespace FlexCel.Render
 		internal double CanBeReused;
 		internal double StateWaiting;
 		internal TUIRectangle RightBound;
-		internal PageType Negation;
+		internal TLabelHAlign Negation;
 		internal Substitute IndentStack;
 		internal double CsharpTreeView;
 		internal double ProxyFactory;

@@ -4,7 +4,7 @@ namespace FlexCel.Render
 	/// How a chart label is placed horizontally against its anchor point (see TDataLabelRenderer.MeasureAndAlign):
 	/// centered on it, ending at it, or by the label's own horizontal factor for the other values.
 	/// </summary>
-	internal enum PageType
+	internal enum TLabelHAlign
 	{
 		/// <summary>Not set: the label's horizontal factor places it.</summary>
 		ThreadRandom,

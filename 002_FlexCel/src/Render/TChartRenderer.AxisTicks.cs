@@ -118,14 +118,14 @@ namespace FlexCel.Render
 							double left = negative ? barRect.Left + 2.5 : barRect.Right - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
 							label.EventRow = negative ? TLabelHAlign.Next : TLabelHAlign.PrevInAEL;
-							label.RxArrayMember = Substitute.FixedTo;
+							label.RxArrayMember = TLabelVAlign.FixedTo;
 						}
 						else
 						{
 							double top = negative ? barRect.Bottom - 2.5 : barRect.Top + 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
 							label.EventRow = TLabelHAlign.PrevInAEL;
-							label.RxArrayMember = negative ? Substitute.HelpMessage : Substitute.HtmlHeadTable;
+							label.RxArrayMember = negative ? TLabelVAlign.HelpMessage : TLabelVAlign.HtmlHeadTable;
 						}
 					}
 					break;
@@ -137,14 +137,14 @@ namespace FlexCel.Render
 							double left = !negative ? barRect.Left + 2.5 : barRect.Right - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle(left, (barRect.Top + barRect.Bottom) / 2, 0, 0));
 							label.EventRow = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
-							label.RxArrayMember = Substitute.FixedTo;
+							label.RxArrayMember = TLabelVAlign.FixedTo;
 						}
 						else
 						{
 							double top = negative ? barRect.Top + 2.5 : barRect.Bottom - 2.5;
 							label.CbFrame = new BsonConstants(new TUIRectangle((barRect.Left + barRect.Right) / 2, top, 0, 0));
 							label.EventRow = TLabelHAlign.PrevInAEL;
-							label.RxArrayMember = negative ? Substitute.HtmlHeadTable : Substitute.HelpMessage;
+							label.RxArrayMember = negative ? TLabelVAlign.HtmlHeadTable : TLabelVAlign.HelpMessage;
 						}
 					}
 					break;
@@ -173,7 +173,7 @@ namespace FlexCel.Render
 		{
 			label.CbFrame = new BsonConstants(new TUIRectangle((rect.Left + rect.Right) / 2, (rect.Top + rect.Bottom) / 2, 0, 0));
 			label.EventRow = TLabelHAlign.PrevInAEL;
-			label.RxArrayMember = Substitute.FixedTo;
+			label.RxArrayMember = TLabelVAlign.FixedTo;
 		}
 
 		private static TPointF SignedOut(TUIRectangle rect)
@@ -195,14 +195,14 @@ namespace FlexCel.Render
 				double left = negative ? rect.Left - 2.5 : rect.Right + 2.5;
 				label.CbFrame = new BsonConstants(new TUIRectangle(left, (rect.Top + rect.Bottom) / 2, 0, 0));
 				label.EventRow = negative ? TLabelHAlign.PrevInAEL : TLabelHAlign.Next;
-				label.RxArrayMember = Substitute.FixedTo;
+				label.RxArrayMember = TLabelVAlign.FixedTo;
 			}
 			else
 			{
 				double top = negative ? rect.Bottom + 2.5 : rect.Top - 2.5;
 				label.CbFrame = new BsonConstants(new TUIRectangle((rect.Left + rect.Right) / 2, top, 0, 0));
 				label.EventRow = TLabelHAlign.PrevInAEL;
-				label.RxArrayMember = negative ? Substitute.HtmlHeadTable : Substitute.HelpMessage;
+				label.RxArrayMember = negative ? TLabelVAlign.HtmlHeadTable : TLabelVAlign.HelpMessage;
 			}
 		}
 

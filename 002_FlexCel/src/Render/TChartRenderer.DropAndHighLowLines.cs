@@ -197,29 +197,29 @@ namespace FlexCel.Render
                     double sdy = valueOnlyFormat ? dy : 0;
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X, val.Y + sdy / 2, 0, 0));
                     dataLabel.EventRow = TLabelHAlign.PrevInAEL;
-                    dataLabel.RxArrayMember = Substitute.FixedTo;
+                    dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
                     break;
                 case TDataLabelPosition.Above:
                     // Fixed 5-unit gap between the point and the label. Because Y grows downward
                     // here, "above" subtracts.
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X, val.Y - 5, 0, 0));
                     dataLabel.EventRow = TLabelHAlign.PrevInAEL;
-                    dataLabel.RxArrayMember = Substitute.HelpMessage;
+                    dataLabel.RxArrayMember = TLabelVAlign.HelpMessage;
                     break;
                 case TDataLabelPosition.Below:
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X, val.Y + 5, 0, 0));
                     dataLabel.EventRow = TLabelHAlign.PrevInAEL;
-                    dataLabel.RxArrayMember = Substitute.Optype;
+                    dataLabel.RxArrayMember = TLabelVAlign.Optype;
                     break;
                 case TDataLabelPosition.Left:
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X - 5, val.Y, 0, 0));
                     dataLabel.EventRow = TLabelHAlign.AMOUNT;
-                    dataLabel.RxArrayMember = Substitute.FixedTo;
+                    dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
                     break;
                 case TDataLabelPosition.Right:
                     dataLabel.CbFrame = new BsonConstants(new TUIRectangle(val.X + 5, val.Y, 0, 0));
                     dataLabel.EventRow = TLabelHAlign.RelockedData;
-                    dataLabel.RxArrayMember = Substitute.FixedTo;
+                    dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
                     break;
                 default:
                     OnResponse(valueOnlyFormat, dy, dataLabel, val, reverseX, dirXMult);
@@ -239,7 +239,7 @@ namespace FlexCel.Render
             double cy = val.Y - toCenter * dirX;
             dataLabel.CbFrame = new BsonConstants(new TUIRectangle(cx, cy, 0, 0));
             dataLabel.EventRow = TLabelHAlign.PrevInAEL;
-            dataLabel.RxArrayMember = Substitute.FixedTo;
+            dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
 
             // For the Any position the fixed placement is only a starting anchor, and
             // WriteLiteralTo gives the final frame.
@@ -258,7 +258,7 @@ namespace FlexCel.Render
             if (valueOnlyFormat) dataLabel.EventRow = TLabelHAlign.PrevInAEL;
             else if (reverseX) dataLabel.EventRow = TLabelHAlign.AMOUNT;
             else dataLabel.EventRow = TLabelHAlign.RelockedData;
-            dataLabel.RxArrayMember = Substitute.FixedTo;
+            dataLabel.RxArrayMember = TLabelVAlign.FixedTo;
         }
 #endregion
     }

@@ -378,7 +378,7 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         ComputeFlags(w, h, DataLabelRad, dAngle, out pm.CbFrame.PngContentType, out pm.EventRow, out pm.RxArrayMember, out pm.LogWriteError, out pm.JsonPath);
     }
 
-    private static void ComputeFlags(double w, double h, double DataLabelRad, double dAngle, out FlexCel.Core.TUIRectangle cmtzSize, out TLabelHAlign Alignment, out Substitute ValAxisCrosses,
+    private static void ComputeFlags(double w, double h, double DataLabelRad, double dAngle, out FlexCel.Core.TUIRectangle cmtzSize, out TLabelHAlign Alignment, out TLabelVAlign ValAxisCrosses,
                                     out double xoff, out double yoff)
     {
         xoff = 0;
@@ -407,12 +407,12 @@ internal partial class TChartRenderer :TBaseChartRenderer{
 
         if (Math.Abs(cosAngle) < sin45)
         {
-            if (sinAngle > 0) ValAxisCrosses = Substitute.Optype;
-            else ValAxisCrosses = Substitute.HelpMessage;
+            if (sinAngle > 0) ValAxisCrosses = TLabelVAlign.Optype;
+            else ValAxisCrosses = TLabelVAlign.HelpMessage;
         }
         else
         {
-            ValAxisCrosses = Substitute.Optype;
+            ValAxisCrosses = TLabelVAlign.Optype;
             // Same scheme vertically: yoff is 0.5 at exactly left or right and moves toward 0 or 1
             // near the diagonals.
             yoff = (1 - (sinAngle / sin45)) / 2;
@@ -427,6 +427,6 @@ internal partial class TChartRenderer :TBaseChartRenderer{
         Th32ModuleID.CbFrame = new BsonConstants(new FlexCel.Core.TUIRectangle(w + dAngle2 * Math.Cos(dAngle), h + dAngle2 * Math.Sin(dAngle), 0, 0));
 
         Th32ModuleID.EventRow = TLabelHAlign.PrevInAEL;
-        Th32ModuleID.RxArrayMember = Substitute.FixedTo;
+        Th32ModuleID.RxArrayMember = TLabelVAlign.FixedTo;
     }
 }

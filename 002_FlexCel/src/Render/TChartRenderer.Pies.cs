@@ -19,7 +19,7 @@ namespace FlexCel.Render
             double r = radius * 4 / 5;
             label.CbFrame = new BsonConstants(new TUIRectangle(x + r * Math.Cos(angle), y + r * Math.Sin(angle), 0, 0));
             label.EventRow = TLabelHAlign.PrevInAEL;
-            label.RxArrayMember = Substitute.FixedTo;
+            label.RxArrayMember = TLabelVAlign.FixedTo;
 
 
         }

@@ -663,10 +663,10 @@ namespace FlexCel.Render
                 labelRect = label.EnclosingRect;
             }
             BusyManager placer = new BusyManager();
-            ReadString(label, null, label.SeriesIndex, 0, new BsonConstants(labelRect), 0, 0.0, TLabelHAlign.ThreadRandom, Substitute.CheckpointByte, 0.0, 0.0, null, null, null, font, placer, true, text, useBounds, TUIRectangle.Empty);
+            ReadString(label, null, label.SeriesIndex, 0, new BsonConstants(labelRect), 0, 0.0, TLabelHAlign.ThreadRandom, TLabelVAlign.CheckpointByte, 0.0, 0.0, null, null, null, font, placer, true, text, useBounds, TUIRectangle.Empty);
         }
 
-        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, BsonConstants labelBox, int pointIndex, double percent, TLabelHAlign horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TBaseClass point, TAxisInfo xMap, TAxisInfo yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
+        internal void ReadString(TDataLabel label, TDataLabel parentLabel, int seriesIndex, int chartOptionsIndex, BsonConstants labelBox, int pointIndex, double percent, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TBaseClass point, TAxisInfo xMap, TAxisInfo yMap, TFlxChartFont defaultFont, BusyManager placer, bool forward, string fallbackText, bool fixedBounds, TUIRectangle plotArea)
         {
             if (label == null)
             {
@@ -677,7 +677,7 @@ namespace FlexCel.Render
             {
                 labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.InnerRect);
             }
-            if (verticalMode != default(Substitute))
+            if (verticalMode != default(TLabelVAlign))
             {
                 labelBox.PngContentType.Height = this.InnerRect.Height;
             }
@@ -774,7 +774,7 @@ namespace FlexCel.Render
                 {
                     labelBox.PngContentType.Width = TDataLabelRenderer.AddTags(this.InnerRect);
                 }
-                if (verticalMode != default(Substitute))
+                if (verticalMode != default(TLabelVAlign))
                 {
                     labelBox.PngContentType.Height = this.InnerRect.Height;
                 }
@@ -986,7 +986,7 @@ namespace FlexCel.Render
             return position == TDataLabelPosition.AutoPie || position == TDataLabelPosition.Automatic;
         }
 
-        private void MeasureAndAlign(ref TUIRectangle box, TLabelHAlign horizontalMode, Substitute verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, UpsertCommand lines, ref TAlignSide slot, QueryFlags queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
+        private void MeasureAndAlign(ref TUIRectangle box, TLabelHAlign horizontalMode, TLabelVAlign verticalMode, double horizontalFactor, double verticalFactor, TVFlxAlignment vAlign, bool alignFlag, TTextAndUnicodeInfo textInfo, bool vertical, double sin, double cos, TUISize textSize, UpsertCommand lines, ref TAlignSide slot, QueryFlags queryFlags, out double[] xPositions, out double[] yPositions, out TUIRectangle textRect, out TUIRectangle frameRect, out double offsetX, out double offsetY)
         {
             frameRect = SuperKlass.AtomHeadOfWord(out xPositions, out yPositions, textInfo, queryFlags, ref slot, 0.0, 0.0, box, 0.0, textSize, alignFlag, vertical, 0.0, 0.0, lines, this.Workbook.Linespacing, vAlign, false);
             frameRect.Inflate(5.0 * Resolution / 2.0, 5.0 * Resolution / 4.0);
@@ -1010,11 +1010,11 @@ namespace FlexCel.Render
             offsetY = 0.0;
             switch (verticalMode)
             {
-                case Substitute.HelpMessage:
+                case TLabelVAlign.HelpMessage:
                     offsetY = box.Top - textRect.Top - textRect.Height;
                     box.Y -= textRect.Height;
                     return;
-                case Substitute.FixedTo:
+                case TLabelVAlign.FixedTo:
                     offsetY = box.Top - textRect.Top - textRect.Height / 2.0;
                     box.Y -= textRect.Height / 2.0;
                     return;

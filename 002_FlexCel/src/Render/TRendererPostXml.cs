@@ -177,7 +177,7 @@ namespace FlexCel.Render
 		[Borrower]
 		internal ChartLineOptions SlowOperations;
 		internal TLabelHAlign EventRow;
-		internal Substitute RxArrayMember;
+		internal TLabelVAlign RxArrayMember;
 		internal double LogWriteError;
 		internal double JsonPath;
 		internal TPointF Analytics;
@@ -196,7 +196,7 @@ namespace FlexCel.Render
 			Th32ModuleID = label;
 			FakeEngine = minWidth;
 			EventRow = TLabelHAlign.ThreadRandom;
-			RxArrayMember = Substitute.CheckpointByte;
+			RxArrayMember = TLabelVAlign.CheckpointByte;
 			Pinned = fullProps;
 			SlowOperations = borderLine;
 		}
@@ -222,7 +222,7 @@ namespace FlexCel.Render
 		internal double StateWaiting;
 		internal TUIRectangle RightBound;
 		internal TLabelHAlign Negation;
-		internal Substitute IndentStack;
+		internal TLabelVAlign IndentStack;
 		internal double CsharpTreeView;
 		internal double ProxyFactory;
 

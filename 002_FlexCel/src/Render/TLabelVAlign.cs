@@ -4,7 +4,7 @@ namespace FlexCel.Render
 	/// How a chart label is placed vertically against its anchor point (see TDataLabelRenderer.MeasureAndAlign):
 	/// centered on it, ending at it (above), or by the label's own vertical factor for the other values.
 	/// </summary>
-	internal enum Substitute
+	internal enum TLabelVAlign
 	{
 		/// <summary>Not set: the label's vertical factor places it.</summary>
 		CheckpointByte,

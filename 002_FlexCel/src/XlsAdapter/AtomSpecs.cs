@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The running numbers of the parts an xlsx file holds one of per object (control properties,
 	/// tables, query tables, slicers, timelines, pivot tables, single xml cells). The writer
-	/// (KubernetesSpec) starts them at zero for the workbook and hands them by ref from sheet to
+	/// (TXlsxWriter) starts them at zero for the workbook and hands them by ref from sheet to
 	/// sheet, so that part names go on counting across sheets instead of starting over.
 	/// </summary>
 	internal struct AtomSpecs

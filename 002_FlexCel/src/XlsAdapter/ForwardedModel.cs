@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
         private readonly ExcelFile xls;
         private readonly DiskIo context;
         private readonly RtlPlugin _plugin;
-        private readonly KubernetesSpec _extensions;
+        private readonly TXlsxWriter _extensions;
         private readonly NullProcessor _writer;
         [ShouldBeReadOnly]
         private MINMAXINFO _minMax;
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         /// The plugin is read from the context once here, so the namespace values in it are fixed
         /// for the life of this writer.
         /// </summary>
-        internal ForwardedModel(DiskIo context, ExcelFile xls, KubernetesSpec extensions, NullProcessor writer, MINMAXINFO minMax)
+        internal ForwardedModel(DiskIo context, ExcelFile xls, TXlsxWriter extensions, NullProcessor writer, MINMAXINFO minMax)
         {
             this.context = context;
             _plugin = context.QueryClause;

@@ -489,7 +489,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the chart parts that the drawing parts linked (ParseValue), in their order, through the chart writer
 		/// (ForwardedModel); a chart with shapes drawn over it links its chart drawing part, written by AddWhitespace.
 		/// </summary>
-		internal void SkipAssembly(KubernetesSpec spec)
+		internal void SkipAssembly(TXlsxWriter spec)
 		{
 			foreach (QueuedChart queued in FCharts)
 			{

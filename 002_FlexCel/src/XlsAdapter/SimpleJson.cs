@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		#region Names the xlsx writer (KubernetesSpec) reads the cell format by
+		#region Names the xlsx writer (TXlsxWriter) reads the cell format by
 		/// <summary>The alignment (<see cref="alignment"/>).</summary>
 		internal ArraySeq_short Alignment => alignment;
 		/// <summary>The protection (<see cref="protection"/>).</summary>

@@ -3,7 +3,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// A shape the xlsx sheet writer (KubernetesSpec) has written as a control or an object, with the relationship
+	/// A shape the xlsx sheet writer (TXlsxWriter) has written as a control or an object, with the relationship
 	/// its object already holds: after the sheet, a shape with none gets a new control properties part, and one with a
 	/// relationship gets that relationship on the sheet part.
 	/// </summary>

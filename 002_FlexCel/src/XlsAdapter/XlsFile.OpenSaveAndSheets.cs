@@ -535,8 +535,8 @@ namespace FlexCel.XlsAdapter
 
 				using (DiskIo cache = new DiskIo(stream1, AllowOverwritingFiles, XlsxExtraCompatibility, RtlPlugin.ThenOutputIs(StrictOpenXml)))
 				{
-					KubernetesSpec kubernetesSpec = new KubernetesSpec(cache, this, HttpPortCmd, OnKey, XlsxCompatibilityConvertIndexedColorsToRGB);
-					kubernetesSpec.PutRecord(Protection, Annotation, hasSlope, isXltTemplate);
+					TXlsxWriter xlsxWriter = new TXlsxWriter(cache, this, HttpPortCmd, OnKey, XlsxCompatibilityConvertIndexedColorsToRGB);
+					xlsxWriter.PutRecord(Protection, Annotation, hasSlope, isXltTemplate);
 
 					return;
 				}

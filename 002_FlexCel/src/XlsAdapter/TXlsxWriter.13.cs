@@ -8,7 +8,7 @@ using System.Globalization;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class KubernetesSpec
+    internal partial class TXlsxWriter
     {
         private void sd4f6b6198ece4b5bb6b658f357b266d9(int firstIndex, int secondIndex, 
             TObjectType objectType, PersistentList persistentList, 

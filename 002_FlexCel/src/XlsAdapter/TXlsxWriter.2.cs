@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter;
 /// <summary>
 /// Saves a *.xlsx file using the Open XML format.
 /// </summary>
-internal partial class KubernetesSpec
+internal partial class TXlsxWriter
 {
     /// <summary>
     /// Writes the calcPr element.

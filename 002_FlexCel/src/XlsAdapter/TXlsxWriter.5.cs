@@ -7,7 +7,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class KubernetesSpec
+	internal partial class TXlsxWriter
 	{
 		/// <summary>
 		/// Writes the form control attributes for one drawing object. Each attribute is emitted

@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter;
 
-internal partial class KubernetesSpec
+internal partial class TXlsxWriter
   {
 		/// <summary>
 		/// The operator attribute has to be written before the formula child elements.

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class KubernetesSpec
+    internal partial class TXlsxWriter
     {
         #region Private Methods
         private void p79ac3fc6d0344e4fb481e88cfb77aaaf()

@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Fields and routines to define what to save in an Excel file.
 	/// </summary>
-	internal partial class KubernetesSpec
+	internal partial class TXlsxWriter
 	{
 	    private void PostCombo(DisplayModel tagRef)
         {

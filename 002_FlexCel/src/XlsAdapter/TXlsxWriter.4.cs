@@ -8,7 +8,7 @@ using System.Globalization;
 using FlexCel.Core;
 
 
-internal partial class KubernetesSpec
+internal partial class TXlsxWriter
 {
     #region Methods
 

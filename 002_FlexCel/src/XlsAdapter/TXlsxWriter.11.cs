@@ -4,7 +4,7 @@ using System.Text;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class KubernetesSpec
+	internal partial class TXlsxWriter
 	{
 		private void WriteExternalBook(PrepareInfo info)
 		{

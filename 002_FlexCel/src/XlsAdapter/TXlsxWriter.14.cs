@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class KubernetesSpec
+    internal partial class TXlsxWriter
     {
         #region Private stuff
         /// <summary>

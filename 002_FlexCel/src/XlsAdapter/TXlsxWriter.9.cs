@@ -7,7 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class KubernetesSpec
+    internal partial class TXlsxWriter
     {
         private void m7d2afd8f5a0645f5873f7558ad496274(VenueResponse setup, string leftTag, string topTag, string rightTag, string bottomTag)
         {

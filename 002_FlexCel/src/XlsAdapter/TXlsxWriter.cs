@@ -10,7 +10,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class KubernetesSpec
+	internal partial class TXlsxWriter
 	{
 		/// <summary>
 		/// Prefix for sheet part targets. WriteSheet appends the one-based sheet index to it.
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		/// The relationship helper and the workbook data are captured once. Every writer method
 		/// below reads from these fields.
 		/// </summary>
-		internal KubernetesSpec(DiskIo writer, FlexCel.Core.ExcelFile excelFile, OEM_ID workbook, CV_LineSection section, bool option)
+		internal TXlsxWriter(DiskIo writer, FlexCel.Core.ExcelFile excelFile, OEM_ID workbook, CV_LineSection section, bool option)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3 = writer;
 			m57ec1e49827345e68f6c26527b128a82 = writer.QueryClause;

@@ -13,7 +13,7 @@ using FlxChar = System.Text.StringBuilder;
 
 namespace FlexCel.XlsAdapter
 {
-    partial class KubernetesSpec
+    partial class TXlsxWriter
     {
         private void WriteSelection(NDebugger selection, TPanePosition pane, AdalConfig config)
         {

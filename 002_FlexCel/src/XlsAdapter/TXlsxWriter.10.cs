@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class KubernetesSpec
+    internal partial class TXlsxWriter
     {
         /// <summary>
         /// Writes the opening of an oleObject or control element for one shape. Its end tag is not

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class KubernetesSpec
+	internal partial class TXlsxWriter
 	{
 		private void WriteFormula(string Crd, NanoContainer? node, ExceptionData er)
 		{

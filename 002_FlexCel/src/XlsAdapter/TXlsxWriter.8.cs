@@ -3,7 +3,7 @@ using System;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class KubernetesSpec
+    internal partial class TXlsxWriter
     {
 
         private void WriteTop10Attributes(CountsEntity rule)

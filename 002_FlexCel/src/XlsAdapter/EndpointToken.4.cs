@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
 						FReader.XmlAndJson();
 						if (relationId == null) break;
 						result = new Client2();
-						// Read at the file format the sheets are read at (ThingService.OnDetaching), so that the
+						// Read at the file format the sheets are read at (TXlsxReader.OnDetaching), so that the
 						// 2010 chart elements of an alternate content (c14:style, which the reader reads) are taken.
 						FReader.LogException(TExcelFileFormat.v2013);
 						try

@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// Reads the DrawingML side of an xlsx package for the workbook reader (ThingService): anchors of objects and
+	/// Reads the DrawingML side of an xlsx package for the workbook reader (TXlsxReader): anchors of objects and
 	/// the color map names. Every reader method walks the reader of the package and leaves it just past the
 	/// element it handled.
 	/// </summary>
@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		#region Fields
 		private readonly UserData FReader;
 		private readonly ExcelFile FXls;
-		private readonly ThingService FOwner;
+		private readonly TXlsxReader FOwner;
 
 		/// <summary>
 		/// Null when the workbook reader was given no context of its own.
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructor
-		internal EndpointToken(UserData reader, ExcelFile xls, ThingService owner, FlexCel.Core.ClientType context)
+		internal EndpointToken(UserData reader, ExcelFile xls, TXlsxReader owner, FlexCel.Core.ClientType context)
 		{
 			FReader = reader;
 			FXls = xls;

@@ -249,7 +249,7 @@ internal class OEM_ID
         #endregion
     }
 
-    private void DocInfo(ThingService Lga, out bool StripFmtParas)
+    private void DocInfo(TXlsxReader Lga, out bool StripFmtParas)
     {
         List<string> AutomaticStyleNames = new List<string>();
         List<string> MasterStyleNames = new List<string>();
@@ -393,7 +393,7 @@ internal class OEM_ID
         ToSingleLine(B, KnownSubType.Adorner, KnownSubType.RootKey);
 	}
 
-    internal void OnInlineSByte(ThingService KnownSubObject, TProtection B, out bool KnownSubBlock)
+    internal void OnInlineSByte(TXlsxReader KnownSubObject, TProtection B, out bool KnownSubBlock)
     {
         TestSet();
         DocInfo(KnownSubObject, out KnownSubBlock);

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		internal override InstanceProxy Close3(UserData userData, FlexCel.Core.ExcelFile aw_customData)
 		{
 			// The last two arguments are always passed as null here.
-			return new ThingService(userData, aw_customData, null, null);
+			return new TXlsxReader(userData, aw_customData, null, null);
 		}
 	}
 

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// What the xlsx reader (ThingService, a dxf element) and writer (TXlsxWriter) use of a differential format.
+	/// What the xlsx reader (TXlsxReader, a dxf element) and writer (TXlsxWriter) use of a differential format.
 	/// </summary>
 	internal partial class StringUtils
 	{

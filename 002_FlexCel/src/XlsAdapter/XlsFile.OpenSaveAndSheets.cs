@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 
                 ResourcePath resourcePath = ExecuteHook(HttpPortCmd);
                 Int32Enum int32Enum = DivRem();
-                ThingService n = new ThingService(ud, this, resourcePath, int32Enum);
+                TXlsxReader n = new TXlsxReader(ud, this, resourcePath, int32Enum);
                 HttpPortCmd.OnInlineSByte(n, Protection, out xlsm);
                 n.TestException();
 

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Reads an Open XML workbook.xml file into an Excel model.
 	/// </summary>
-    internal partial class ThingService : InstanceProxy
+    internal partial class TXlsxReader : InstanceProxy
     {
         [Borrower]
         private readonly ExcelFile xls;
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Creates a reader that will read the workbook.
 		/// </summary>
-        internal ThingService(UserData aReader, ExcelFile workbook, ResourcePath parts, Int32Enum doNotWrap)
+        internal TXlsxReader(UserData aReader, ExcelFile workbook, ResourcePath parts, Int32Enum doNotWrap)
 		{
             // A context is created only when doNotWrap is null; otherwise the field stays null and
             // the helper is given null.

@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class ThingService : InstanceProxy
+	internal partial class TXlsxReader : InstanceProxy
 	{
 		/// <summary>
 		/// Collects the relationship ids of external references in document order; the caller

@@ -10,7 +10,7 @@ using System.Runtime.CompilerServices;
 
 namespace FlexCel.XlsAdapter;
 
-internal partial class ThingService:InstanceProxy
+internal partial class TXlsxReader:InstanceProxy
 {
 
     #region RowsUsed

@@ -7,7 +7,7 @@ using System.Security;
 
 namespace FlexCel.XlsAdapter;
 
-internal partial class ThingService : InstanceProxy
+internal partial class TXlsxReader : InstanceProxy
 {
 	private void GetEndPoint(PartialInvoker table, int sheet, Guid tableGuid)
 	{

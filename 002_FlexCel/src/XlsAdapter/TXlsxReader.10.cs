@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ThingService
+    internal partial class TXlsxReader
     {
 
         /// <summary>

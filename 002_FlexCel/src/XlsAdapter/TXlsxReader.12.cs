@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter;
 
-internal partial class ThingService : InstanceProxy
+internal partial class TXlsxReader : InstanceProxy
 {
     /// <summary>
     /// Reads one externalBook element into a PrepareInfo for a linked outside workbook. An empty

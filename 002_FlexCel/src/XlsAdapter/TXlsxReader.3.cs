@@ -2,7 +2,7 @@ using C = FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ThingService : InstanceProxy
+    internal partial class TXlsxReader : InstanceProxy
     {
         private TextType TheActionName()
         {

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ThingService : InstanceProxy
+    internal partial class TXlsxReader : InstanceProxy
     {
         internal void TestDayOfMonth(IndexOrder Order, PersistentList List)
         {

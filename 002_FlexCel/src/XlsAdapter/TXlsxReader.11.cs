@@ -9,7 +9,7 @@ using System.Linq.Expressions;
 
 namespace FlexCel.XlsAdapter
 	{
-	internal partial class ThingService : InstanceProxy
+	internal partial class TXlsxReader : InstanceProxy
 	{
         private void GetIndices(TObjectType t, TObjectProperties properties, ref CompileAsset aChr, PersistentList handler)
 		{

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ThingService: InstanceProxy
+    internal partial class TXlsxReader: InstanceProxy
     {
         private void XmlInputIs(out string id)
         {

@@ -6,7 +6,7 @@ using FlexCel.Core;
 #nullable disable
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ThingService: InstanceProxy
+    internal partial class TXlsxReader: InstanceProxy
     {
         /// <summary>
         /// Normalizes a loaded validation rule in place. Both formulas end up starting with the

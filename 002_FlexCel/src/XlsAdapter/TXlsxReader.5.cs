@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    partial class ThingService: InstanceProxy
+    partial class TXlsxReader: InstanceProxy
     {
         void Extend(PersistentList sheet)
         {

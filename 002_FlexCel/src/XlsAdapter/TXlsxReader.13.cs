@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.XlsAdapter;
 
-internal partial class ThingService : InstanceProxy
+internal partial class TXlsxReader : InstanceProxy
 {
     private void BeginCreate(OrderDTO order)
     {

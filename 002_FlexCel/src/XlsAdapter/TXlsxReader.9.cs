@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ThingService: InstanceProxy
+    internal partial class TXlsxReader: InstanceProxy
     {
 		private void ReadTokenFrom(ChainsawTarget myDrawings, int pos, PersistentList tokenList, FlexCel.Core.IndexInfo indexInfo, Dictionary<int, FixedField> myShapeViewData)
 		{

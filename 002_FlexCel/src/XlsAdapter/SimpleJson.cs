@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 		internal int ParentXf => parentStyleIndex;
 		/// <summary>The quotePrefix attribute (<see cref="Lotus123Prefix"/>).</summary>
 		internal bool QuotePrefix => lotus123Prefix;
-		/// <summary>The pivotButton attribute, which the xlsx reader (TXlsxReader.3) keeps in <see cref="UEdited"/>.</summary>
+		/// <summary>The pivotButton attribute, which the xlsx reader (TXlsxReader.FormatsColorsAndTableStyles.cs) keeps in <see cref="UEdited"/>.</summary>
 		internal bool PivotButton => xlsxEdited;
 		#endregion
 

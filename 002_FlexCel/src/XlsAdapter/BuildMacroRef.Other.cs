@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	#region Partial Classes
 
-	internal partial class ManProcSymMips
+	internal partial class TDrawing
 	{
 		/// <summary>
 		/// Adds a picture shape: stores the image, builds its anchor and extra record, then applies

@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Members under the names a sheet's drawing uses
-		// The drawing (ManProcSymMips) fills one header for each record it makes with these.
+		// The drawing (TDrawing) fills one header for each record it makes with these.
 		internal int LongNumbers { get { return Pre; } set { Pre = value; } }
 		internal int StackToken { get { return Id; } set { Id = value; } }
 		internal long MgflCache { get { return Size; } set { Size = value; } }

@@ -405,7 +405,7 @@ namespace FlexCel.XlsAdapter
 			properties.Anchor = new TClientAnchor(true, TFlxAnchorType.MoveAndResize, (int)(shape.ConnectLivePlayer * 4000.0), 0,
 				(int)(shape.BlackListingConfig * 4000.0), 0, (int)(y2 * 4000.0), 0, (int)(x2 * 4000.0), 0);
 			// ExtDir is the chart's drawing, whose child at the shape's 1-based index is the shape (XlsxChart.GetObjectProperties).
-			// A picture goes in with its image and hands back no container (ManProcSymMips.LoadNameStream), but it is the drawing's child all the same.
+			// A picture goes in with its image and hands back no container (TDrawing.LoadNameStream), but it is the drawing's child all the same.
 			if (AddToList(list, sheetIndex, properties, null, null, null) == null && properties.LpszClass.ObjectType != TObjectType.Picture) return;
 			shape.ExtDir = list.NonceLock.RefType.Payment;
 			userShapes.Add(shape);
@@ -757,7 +757,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Reads an effect list (effectLst): its outer shadow (outerShdw) becomes the object's effect style, from which the
-		/// drawing turns the shape's shadow on and keeps the effects (ManProcSymMips.AddMessageImpl); the other effects are skipped.
+		/// drawing turns the shape's shadow on and keeps the effects (TDrawing.AddMessageImpl); the other effects are skipped.
 		/// </summary>
 		private void ReadEffects(TObjectProperties properties)
 		{

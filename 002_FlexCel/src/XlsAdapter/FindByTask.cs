@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
 			if (container == null) return null;
 			GotoOrigin shape = container.GetListRoot<GotoOrigin>();
 			if (shape == null) return null;
-			return ManProcSymMips.WithHeaders(shape, sizes);
+			return TDrawing.WithHeaders(shape, sizes);
 		}
 	}
 }

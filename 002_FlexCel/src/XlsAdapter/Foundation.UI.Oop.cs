@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ManProcSymMips
+    internal partial class TDrawing
     {
     }
 }

@@ -960,7 +960,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The formula of the macro the object runs, under the name the drawing reads it by for
-		/// the workbook (ManProcSymMips.ReadArray); see ChangeType.
+		/// the workbook (TDrawing.ReadArray); see ChangeType.
 		/// </summary>
 		internal string AddTime(ExceptionData cells)
 		{

@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 
         #region Images and shapes on the chart
         /// <summary>
-        /// Adds an image to the chart's drawing; see <see cref="ManProcSymMips.FindFile"/>.
+        /// Adds an image to the chart's drawing; see <see cref="TDrawing.FindFile"/>.
         /// </summary>
         internal void PopLast(ExcelFile xls, byte[] data, TXlsImgType imageType, TBaseImageProperties imageProperties, bool isHeaderFooter, string shapeName, int sheetIndex, ImplicitCast parent, bool addToPictureList, TJpegOrientation orientation, TSVGBlip svgData)
         {

@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (chart == null || chart.TokenMissing == null) return null;
 			Client2 result = chart.TokenMissing.EndAbortCopy();
-			ManProcSymMips objects = chart.NonceLock;
+			TDrawing objects = chart.NonceLock;
 			if (result == null || objects == null) return result;
 			for (int i = result.TargetDrawings == null ? 0 : result.TargetDrawings.Count; i < objects.ObjectCount; i++)
 			{
@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 
 		private void WriteObjects(PersistentList sheet, MINMAXINFO chartHost)
 		{
-			ManProcSymMips objects = sheet.NonceLock;
+			TDrawing objects = sheet.NonceLock;
 			if (objects == null) return;
 			IRowColSize sizes = new ExtensionBase(FXls.HeightCorrection, FXls.WidthCorrection, FXls.ScreenScaling, sheet);
 			bool strict = FNames.ReferenceRef;
@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 		/// group's size, each at the fractions of it that its child anchor gives; a chart among them is a graphic frame
 		/// whose chart is looked up in the sheet's objects by its path.
 		/// </summary>
-		private void WriteGroup(TShapeProperties group, ref int shapeId, long[] xfrm, ManProcSymMips objects, MINMAXINFO chartHost)
+		private void WriteGroup(TShapeProperties group, ref int shapeId, long[] xfrm, TDrawing objects, MINMAXINFO chartHost)
 		{
 			FWriter.FindNextTool("grpSp", false);
 			FWriter.FindNextTool("nvGrpSpPr", false);

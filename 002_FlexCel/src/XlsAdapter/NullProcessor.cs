@@ -690,7 +690,7 @@ namespace FlexCel.XlsAdapter
 		/// True when an object of a sheet goes into the sheet's DrawingML drawing part. Objects the application makes
 		/// itself (autofilter arrows) never do. On a chart sheet every other object does. Comments and the objects the
 		/// legacy (VML) drawing part holds (form controls, ActiveX controls, OLE objects and camera pictures, those that
-		/// ManProcSymMips.UnsafeError counts) go there only in strict files, which have no legacy drawing part; all
+		/// TDrawing.UnsafeError counts) go there only in strict files, which have no legacy drawing part; all
 		/// other shapes, pictures and charts do. An object without object data is a plain shape.
 		/// </summary>
 		internal static bool MaskAvg(TSheetType sheetType, MockDataReader objData, GotoOrigin shape, bool strict)

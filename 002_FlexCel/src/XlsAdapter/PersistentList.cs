@@ -37,9 +37,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The chart records of the sheet (a chart sheet's chart; empty for other kinds).</summary>
 		internal RuntimeOS TokenMissing;
 		/// <summary>The objects of the sheet (images, shapes, comments' boxes, controls).</summary>
-		internal ManProcSymMips NonceLock;
+		internal TDrawing NonceLock;
 		/// <summary>The images of the page headers and footers.</summary>
-		internal ManProcSymMips EventUpdated;
+		internal TDrawing EventUpdated;
 		/// <summary>The notes (comments) of the sheet.</summary>
 		internal TimedLock PARAMS;
 		/// <summary>The protection of the sheet.</summary>
@@ -165,8 +165,8 @@ namespace FlexCel.XlsAdapter
 			LocalId = new EmptyExpr(parent, false);
 			FindContact = new DtoType(parent, LocalId, DefaultUser, isMacro);
 			TokenMissing = new RuntimeOS(parent);
-			NonceLock = new ManProcSymMips();
-			EventUpdated = new ManProcSymMips();
+			NonceLock = new TDrawing();
+			EventUpdated = new TDrawing();
 			// The drawings of the sheet make their records in the drawing groups of the workbook.
 			NonceLock.DataReader = parent.DrawingGroup;
 			EventUpdated.DataReader = parent.HeaderDrawingGroup;

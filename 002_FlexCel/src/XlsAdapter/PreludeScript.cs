@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The container that holds this group, in which the connector rules container is added
-		/// beside it (ManProcSymMips.TraceMessage).
+		/// beside it (TDrawing.TraceMessage).
 		/// </summary>
 		internal ImplicitCast PageLengthValue => Parent;
 

@@ -367,7 +367,7 @@ internal partial class TXlsxReader : InstanceProxy
 		}
 	}
 
-	private void UpgradeModes(ManProcSymMips target, List<string> parts)
+	private void UpgradeModes(TDrawing target, List<string> parts)
 	{
 		if (parts.Count == 0)
 		{
@@ -486,7 +486,7 @@ internal partial class TXlsxReader : InstanceProxy
 		shapeTypes[num] = fixedField;
 	}
 
-	private void FindVariable(ManProcSymMips target)
+	private void FindVariable(TDrawing target)
 	{
 		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 		{

@@ -487,7 +487,7 @@ namespace FlexCel.XlsAdapter
         private void GenericMethod(PersistentList sheet)
         {
             byte[] data = n65c08eeb356d4631af4f0639549f6a59.TrickyCast1("id", 0, 0, out string contentType, out string otherInfo);
-            TXlsImgType imageType = ManProcSymMips.ResetError(data, contentType);
+            TXlsImgType imageType = TDrawing.ResetError(data, contentType);
             // Image data of an unknown type is dropped, and the element is still closed.
             if (imageType != TXlsImgType.Unknown)
             {

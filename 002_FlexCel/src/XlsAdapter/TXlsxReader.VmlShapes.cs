@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
 		/// example, "RFEVEN" is the footer right for even pages. Ids that are too short or have an
 		/// unknown position or suffix are skipped.
 		/// </summary>
-		private void ToSnapshot(ManProcSymMips interpreter, Dictionary<int, FixedField> myShapeViewData)
+		private void ToSnapshot(TDrawing interpreter, Dictionary<int, FixedField> myShapeViewData)
 		{
 			string id = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("id");
 
@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 			// The image bytes are located through the relid attribute in the office namespace, and
 			// the reported name is used to work out the image type.
 			img = n65c08eeb356d4631af4f0639549f6a59.NewObject(WithRelocation, 0, 0, "urn:schemas-microsoft-com:office:office", out used, out _);
-			imgType = ManProcSymMips.ResetError(img, used);
+			imgType = TDrawing.ResetError(img, used);
 
 			props.FileName = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("title", "urn:schemas-microsoft-com:office:office");
 			// Crop values use the same 16.16 format as the other image settings, and 0 on each

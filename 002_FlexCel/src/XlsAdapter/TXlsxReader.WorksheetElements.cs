@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
                 // An ActiveX or OLE object drawn in VML only (as Excel 2007 and this writer save it) takes its
                 // <controls> or <oleObjects> entry here, as a DrawingML shape does in LoadNameStream.
                 FlexCel.Core.HttpCompleted extra = null!;
-                if (props.LpszClass.ObjectType == TObjectType.Picture && Info.Observer.TryGetValue(ManProcSymMips.SetIDList(props.JsClustered), out FlexCel.Core.BsonChunk chunk))
+                if (props.LpszClass.ObjectType == TObjectType.Picture && Info.Observer.TryGetValue(TDrawing.SetIDList(props.JsClustered), out FlexCel.Core.BsonChunk chunk))
                 {
                     chunk.ExpectWeak(props);
                     props.LpszClass.Mscorlib = chunk.OpenSetType;

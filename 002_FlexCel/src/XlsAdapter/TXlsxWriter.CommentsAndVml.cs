@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.CachedValues("idmap", "o", false);
             rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("v", "ext", "urn:schemas-microsoft-com:vml", "edit");
 
-            ManProcSymMips shapes = isHeaderFooter ? sheetData.EventUpdated : sheetData.NonceLock;
+            TDrawing shapes = isHeaderFooter ? sheetData.EventUpdated : sheetData.NonceLock;
             rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("data", o254cf60e98414591a2d07f207d0599f4(shapes));
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
             return "/xl/drawings/vmlDrawing" + vmlIndex.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".vml";
         }
 
-        private string o254cf60e98414591a2d07f207d0599f4(ManProcSymMips shapes)
+        private string o254cf60e98414591a2d07f207d0599f4(TDrawing shapes)
         {
             int[] anObjects2 = shapes.WhenStarted();
             if (anObjects2.Length == 1) return anObjects2[0].ToString(CultureInfo.InvariantCulture);
@@ -288,7 +288,7 @@ namespace FlexCel.XlsAdapter
                     anchor = anchorRecord.WriteBlob();
             }
             else
-                anchor = ManProcSymMips.WithHeaders(shape, zcb25a91a51b44541bfbc930ce76d8d73);
+                anchor = TDrawing.WithHeaders(shape, zcb25a91a51b44541bfbc930ce76d8d73);
 
             TShapeOptionList shapeOptionList = (shape == null) ? new TShapeOptionList() : shape.TestQuartz640();
 

@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private bool vfd93903b62184dae8d22c05e1b8a4d7c(TSheetType sheetType, ManProcSymMips objects, bool inFunction)
+		private bool vfd93903b62184dae8d22c05e1b8a4d7c(TSheetType sheetType, TDrawing objects, bool inFunction)
 		{
 			// The checks run in order and the first match wins. A chart sheet always returns true,
 			// whatever objects it holds. A null object collection returns false.

@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 
             // The anchor element is written only when the shape resolves to a client anchor, so
             // objectPr/controlPr may end up with no anchor child.
-            TClientAnchor anchor = ManProcSymMips.WithHeaders(shape, zcb25a91a51b44541bfbc930ce76d8d73).Inc();
+            TClientAnchor anchor = TDrawing.WithHeaders(shape, zcb25a91a51b44541bfbc930ce76d8d73).Inc();
             if (anchor != null)
                 lc0a62532f3894e25bdda2e1b4e98fec1(sheet, anchor);
 

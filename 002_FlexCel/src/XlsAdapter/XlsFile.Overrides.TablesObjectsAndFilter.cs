@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Logical3();
 			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
-			ManProcSymMips drawing = UsingClauses.NonceLock;
+			TDrawing drawing = UsingClauses.NonceLock;
 			if (value == null || value is string)
 			{
 				drawing.Unprotect(objectIndex - 1, objectPath, shapeProperty, (string)value);
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Logical3();
 			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
-			ManProcSymMips drawing = UsingClauses.NonceLock;
+			TDrawing drawing = UsingClauses.NonceLock;
 			if (string.IsNullOrEmpty(objectPath))
 			{
 				drawing.RemoveTopLevel(objectIndex - 1);

@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class ManProcSymMips
+	internal partial class TDrawing
 	{
 		internal PreludeScript HybridGcd( ExcelFile workbook, PersistentList objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, int position ) 
 		{

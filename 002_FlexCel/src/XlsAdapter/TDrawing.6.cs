@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
-	internal partial class ManProcSymMips
+	internal partial class TDrawing
 	{
 		/// <summary>
 		/// Returns null when the cell holds no control or no text record; when there is no macro

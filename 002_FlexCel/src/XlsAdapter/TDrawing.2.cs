@@ -10,7 +10,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class ManProcSymMips
+	internal partial class TDrawing
 	{
 		internal int ASeqIEnumWorks(int index)
 		{

@@ -7,7 +7,7 @@ using T2 = FlexCel.XlsAdapter.TableConstants;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ManProcSymMips
+    internal partial class TDrawing
     {
         private TDrawingRichString Parenthesized(ExcelFile xls, TDrawingRichString ret, TRichString cap, int captionRuns, TDrawingAlignment capAlign)
         {
@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
         /// <see cref="ColorPoint.RehabService"/>), so the notes can find the boxes of their copies. A
         /// source drawing without records leaves this one empty.
         /// </summary>
-        internal void TakeDrawing(ManProcSymMips source, OAuthWorkflow context)
+        internal void TakeDrawing(TDrawing source, OAuthWorkflow context)
         {
             if (source.StackBefore == null) return;
             // The workbook's drawing group gets its parts first, as when an object is added.

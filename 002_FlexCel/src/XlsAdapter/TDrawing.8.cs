@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class ManProcSymMips
+	internal partial class TDrawing
 	{
 		/// <summary>
 		/// The common builder of the form controls (check boxes, option buttons, group boxes, labels, edit boxes,
@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Adds a button, with the text of its properties centered on it, as the other control adders of
-		/// ManProcSymMips.6 add theirs (the shape options of a button: its face colour fill, its text). Returns the
+		/// TDrawing.6 add theirs (the shape options of a button: its face colour fill, its text). Returns the
 		/// id of the new shape; created is the object record of the button.
 		/// </summary>
 		internal int DeleteTemplate(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ManProcSymMips
+    internal partial class TDrawing
     {
         #region Records in the file
         /// <summary>

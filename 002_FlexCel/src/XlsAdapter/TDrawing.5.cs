@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ManProcSymMips
+    internal partial class TDrawing
     {
 		internal void ForwardRequest(ExcelFile xls, int ViewToRender, string ActiveName, int ColorPerSeriesType, string ColorPerPointName)
 		{

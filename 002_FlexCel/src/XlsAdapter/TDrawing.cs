@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ManProcSymMips
+    internal partial class TDrawing
     {
         internal void TestVersion123(int objectIndex, byte[] data, FlexCel.Core.TXlsImgType imageType, bool byPath, string objectPath, FlexCel.Core.TSVGBlip svgData)
         {

@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Adds a button, with the text of its properties centered on it, as the other control adders of
-		/// TDrawing.6 add theirs (the shape options of a button: its face colour fill, its text). Returns the
+		/// TDrawing.ControlLinksAndMacros.cs add theirs (the shape options of a button: its face colour fill, its text). Returns the
 		/// id of the new shape; created is the object record of the button.
 		/// </summary>
 		internal int DeleteTemplate(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,

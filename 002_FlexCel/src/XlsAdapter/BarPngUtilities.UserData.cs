@@ -4,7 +4,7 @@ using System.Data.Common;
 using System.Linq;
 namespace FlexCel.XlsAdapter
 {
-    internal partial class TextMarkerType
+    internal partial class TXlsxChartReader
     {
 
        /// <summary>

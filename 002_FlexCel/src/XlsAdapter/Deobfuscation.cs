@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 
 	/// <summary>
 	/// How a picture fills a chart element (pictureFormat), in the schema's order: stretch, stack, stackScale, under the
-	/// names the chart reader (TextMarkerType) and writer (ForwardedModel) use.
+	/// names the chart reader (TXlsxChartReader) and writer (ForwardedModel) use.
 	/// </summary>
 	enum OutlookService
     {

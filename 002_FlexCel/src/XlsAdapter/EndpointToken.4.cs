@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 		#region Charts
 		/// <summary>
 		/// Reads a graphic frame (nvGraphicFramePr, xfrm, graphic) into new properties of a chart object, and the
-		/// chart part its graphic data names (c:chart r:id) through the chart part reader (TextMarkerType) into
+		/// chart part its graphic data names (c:chart r:id) through the chart part reader (TXlsxChartReader) into
 		/// chart. A frame that shows no chart (a diagram, an OLE object) gives null and is skipped whole: an empty
 		/// shape must not stand in its place.
 		/// </summary>
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 						{
 							NewLineFinder chartSheet = sheet as NewLineFinder;
 							PersistentList shapesList = chartSheet != null && !chartSheet.IsEmbedded ? sheet : FChartLists[result] = new NewLineFinder(sheet.OpenId11, true, false, false, Guid.NewGuid());
-							new TextMarkerType(FReader, FXls, FOwner, this, shapesList, sheetIndex).InTimeZone(relationId, result);
+							new TXlsxChartReader(FReader, FXls, FOwner, this, shapesList, sheetIndex).InTimeZone(relationId, result);
 						}
 						finally
 						{

@@ -1,5 +1,5 @@
 namespace FlexCel.XlsAdapter {
-    internal partial class TextMarkerType {
+    internal partial class TXlsxChartReader {
         [FlexCel.Core.Borrower]
         private readonly FlexCel.Core.ExcelFile xlsFile;
         [FlexCel.Core.Borrower]
@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter {
         [FlexCel.Core.Borrower]
         private readonly PersistentList persistentList;
         private readonly int sheetIndex;
-        internal TextMarkerType(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, EndpointToken endpointToken, PersistentList list, int sheet) {
+        internal TXlsxChartReader(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, EndpointToken endpointToken, PersistentList list, int sheet) {
             this.dataReader = reader;
             this.ud = reader;
             this.rtlPlugin = this.dataReader.QueryClause;

@@ -5,7 +5,7 @@ using FlexCel.Core;
 using System.Linq.Expressions;
 namespace FlexCel.XlsAdapter
 {
-	internal partial class TextMarkerType
+	internal partial class TXlsxChartReader
 	{
         /// <summary>
         /// Reads one element whose "v" child supplies a text value. The "idx" attribute is read

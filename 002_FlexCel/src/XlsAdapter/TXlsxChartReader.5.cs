@@ -6,7 +6,7 @@ using Thread2 = FlexCel.XlsAdapter.Client2;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class TextMarkerType
+    internal partial class TXlsxChartReader
     {
         #region Parse
         /// <summary>

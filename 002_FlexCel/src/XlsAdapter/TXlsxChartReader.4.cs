@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class TextMarkerType
+	internal partial class TXlsxChartReader
 	{
 		private void StringifyHtml(List<PongMessage> messageQueue)
 		{

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class TextMarkerType
+    internal partial class TXlsxChartReader
     {
         /// <summary>
         /// Builds the chart model for the element holding "ser", "dropLines", "hiLowLines" and

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class TextMarkerType
+	internal partial class TXlsxChartReader
 	{
 		[Borrower]
 		readonly UserData ud;

@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Members under the names the chart part reader uses
-		// Each stands for the field named in its body (the scaling reader, TXlsxChartReader.4 DwordDiv, names them by their xlsx elements).
+		// Each stands for the field named in its body (the scaling reader, TXlsxChartReader.DwordDiv, names them by their xlsx elements).
 		internal ref double logBase => ref LogBase;
 		internal ref LaunchpadBase orientation => ref Orientation;
 		internal ref double? max => ref Max;

@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Members under the names the chart part reader uses
-		// Each stands for the field named in its body (the axis reader, TXlsxChartReader.4 CtorBadUri, names them by their xlsx elements).
+		// Each stands for the field named in its body (the axis reader, TXlsxChartReader.CtorBadUri, names them by their xlsx elements).
 		internal ref long uid => ref Id;
 		internal ref AttributeBlock orientation => ref Scaling;
 		internal ref bool delete => ref Deleted;

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 /// <summary>
 /// The cache of a multi-level category reference (multiLvlStrCache): one GroupByWrapper of points for each lvl
-/// element, in document order, and the extension list, as the chart reader (BarPngUtilities.UserData DeclareLocal)
+/// element, in document order, and the extension list, as the chart reader (TXlsxChartReader.DeclareLocal)
 /// fills it and TypeOfField carries it. The chart writer computes its own cache from the formula.
 /// </summary>
 internal class SeatOrderLine

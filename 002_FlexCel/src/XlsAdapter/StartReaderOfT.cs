@@ -20,11 +20,11 @@ namespace FlexCel.XlsAdapter
 
     internal class StartReader<T> where T : ParentMenuAuto
     {
-        private FakeSkill<T> SettingList;
+        private TRangeIndexNode<T> SettingList;
 
         public void AssertSet(T SomeProp)
         {
-            if (SettingList == null) SettingList = new FakeSkill<T>(SomeProp);
+            if (SettingList == null) SettingList = new TRangeIndexNode<T>(SomeProp);
             else SettingList = SettingList.SetException(SomeProp);
         }
 
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    class FakeSkill<T> where T: ParentMenuAuto
+    class TRangeIndexNode<T> where T: ParentMenuAuto
     {
         private T[] DelegateType;
 
@@ -69,12 +69,12 @@ namespace FlexCel.XlsAdapter
         List<T> Replace;
         int CommonWeb = 0;
 
-        FakeSkill<T> LeftButton;
-        FakeSkill<T> FallbackValue;
-        FakeSkill<T> CharsLine;
-        FakeSkill<T> ClientCallback;
+        TRangeIndexNode<T> LeftButton;
+        TRangeIndexNode<T> FallbackValue;
+        TRangeIndexNode<T> CharsLine;
+        TRangeIndexNode<T> ClientCallback;
 
-        public FakeSkill(T Valuefff)
+        public TRangeIndexNode(T Valuefff)
         {
             DelegateType = new T[EventAccess];
             DelegateType[0] = Valuefff;
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
             TokenExpired = Valuefff.LeasedValue;
         }
 
-        public FakeSkill(T SubType, int TokenGenerator, int DialogType, int CopyId, int IsSynchronized)
+        public TRangeIndexNode(T SubType, int TokenGenerator, int DialogType, int CopyId, int IsSynchronized)
         {
             DelegateType = new T[EventAccess];
             DelegateType[0] = SubType;
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        public FakeSkill(T DebugMode, FakeSkill<T> Departures)
+        public TRangeIndexNode(T DebugMode, TRangeIndexNode<T> Departures)
         {
             LeftPadding = DebugMode.SegmentMatch;
             ForceCmd = DebugMode.Locked;
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
             else XlsMessages.ThrowException(XlsErr.ErrInternal);
         }
 
-        internal FakeSkill<T> SetException(T IdHack)
+        internal TRangeIndexNode<T> SetException(T IdHack)
         {
             if (DelegateType != null)
             {
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
                 OnNameChanging(c, r, IdHack);
                 return this;
             }
-            return new FakeSkill<T>(IdHack, this);
+            return new TRangeIndexNode<T>(IdHack, this);
         }
 
         private void AlreadyTracked()
@@ -210,11 +210,11 @@ namespace FlexCel.XlsAdapter
             Replace.Add(TenantId);
         }
 
-        private void LogMessages(ref FakeSkill<T> HookFormSubmit, T AllNames, int ByteProperty, int ModuleType, int WideSpaceWidth, int SqlFilter)
+        private void LogMessages(ref TRangeIndexNode<T> HookFormSubmit, T AllNames, int ByteProperty, int ModuleType, int WideSpaceWidth, int SqlFilter)
         {
             if (HookFormSubmit == null)
             {
-                HookFormSubmit = new FakeSkill<T>(AllNames, ByteProperty, ModuleType, WideSpaceWidth, SqlFilter);
+                HookFormSubmit = new TRangeIndexNode<T>(AllNames, ByteProperty, ModuleType, WideSpaceWidth, SqlFilter);
                 return;
             }
 
@@ -224,15 +224,15 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-            HookFormSubmit = new FakeSkill<T>(AllNames, HookFormSubmit);
+            HookFormSubmit = new TRangeIndexNode<T>(AllNames, HookFormSubmit);
         }
 
-        private bool AsInLastLine(FakeSkill<T> SslSettings, int Asserted, int SubJoinQuery, int RoomType, int CanRedo)
+        private bool AsInLastLine(TRangeIndexNode<T> SslSettings, int Asserted, int SubJoinQuery, int RoomType, int CanRedo)
         {
             return Asserted >= SslSettings.LeftPadding && RoomType <= SslSettings.CallvirtGetter && SubJoinQuery >= SslSettings.ForceCmd && CanRedo <= SslSettings.TokenExpired;
         }
 
-        private void ToObservable(FakeSkill<T> IsGuid)
+        private void ToObservable(TRangeIndexNode<T> IsGuid)
         {
             if (LeftPadding > IsGuid.LeftPadding) LeftPadding = IsGuid.LeftPadding;
             if (ForceCmd > IsGuid.ForceCmd) ForceCmd = IsGuid.ForceCmd;
@@ -298,7 +298,7 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-            FakeSkill<T> _participantSets = ToNativeColor(Customer, MyselfConst, LoadedScripts);
+            TRangeIndexNode<T> _participantSets = ToNativeColor(Customer, MyselfConst, LoadedScripts);
 
             if (_participantSets != null)
             {                
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private FakeSkill<T> ToNativeColor(int CompiledType, int PrivateRead, ParentMenuAuto CreationDate)
+        private TRangeIndexNode<T> ToNativeColor(int CompiledType, int PrivateRead, ParentMenuAuto CreationDate)
         {
             int inf, sup;
             EnableMenuItem(out inf, out sup);

@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
 					ConstantField.ReadOutPrompt(instances, new NoopConsumer(hexBin, GroupDecrease));
 					break;
 				case 24:
-					ConstantField.LanguageBind(ProcessState.TestBlobSAS(SetColor, t, hexBin, ObjectCache));
+					ConstantField.LanguageBind(TNameRecord.TestBlobSAS(SetColor, t, hexBin, ObjectCache));
 					break;
 				case 2196:
 					ConstantField.CreateStub(new StoreResponse(t, hexBin));

@@ -99,13 +99,13 @@ namespace FlexCel.XlsAdapter
         }
 
         private bool ReadLines(int hash, FlexCel.Core.NullableValues values,
-            ProcessState state)
+            TNameRecord state)
         {
             // The search runs from the last entry down, so when several entries share the hash and
             // name, the highest index wins. Names are compared case-insensitively.
             for (int i = BindingType.z24c9c4c424354235ad4f0dab432f6b6a.h3afd4e0c73584368a0ef42f3ce351f21 - 1; i >= 0; i--)
             {
-                ProcessState template = BindingType.z24c9c4c424354235ad4f0dab432f6b6a[i];
+                TNameRecord template = BindingType.z24c9c4c424354235ad4f0dab432f6b6a[i];
                 if (template.MachineHash == hash && string.Equals(template.x119530ef9c3c4aecbc3b18ac26273814, state.x119530ef9c3c4aecbc3b18ac26273814, StringComparison.OrdinalIgnoreCase))
                 {
                     // The stored index is one-based. GetRelease subtracts one before indexing, so
@@ -125,27 +125,27 @@ namespace FlexCel.XlsAdapter
             {
                 // Ldflda is used here as a one-based index, so it must be at least 1 when both
                 // tables are present.
-                ProcessState processState = BindingType.xba0229abe7a247a3b9024dc983bfe8eb[values.Ldflda - 1];
-                var startInputSize = processState.MachineHash;
+                TNameRecord nameRecord = BindingType.xba0229abe7a247a3b9024dc983bfe8eb[values.Ldflda - 1];
+                var startInputSize = nameRecord.MachineHash;
                 if (BindingType.e02d9cff117d940958c4c046289b5015f != BindingType.lfe14998be3e2459bbee2517c50380a99)
                 {
                     // A new entry is only built when no existing entry with the same hash and name
                     // is found. On a match, ReadLines has already updated values.Ldflda.
-                    if (!ReadLines(BindingType.InlineSig, values, processState))
+                    if (!ReadLines(BindingType.InlineSig, values, nameRecord))
                     {
                         int decoderState = BindingType.InlineSig;
                         // By default the entry is rebuilt with InlineSig. A negative MachineHash
                         // is kept only if the flag is set or MovedItems is zero.
-                        if (processState.MachineHash < 0)
+                        if (nameRecord.MachineHash < 0)
                         {
-                            if (processState.bb11599936ab64487b4dfc8c2200d4379 ||
-                                processState.RefKeywordRole.MovedItems == 0)
+                            if (nameRecord.bb11599936ab64487b4dfc8c2200d4379 ||
+                                nameRecord.RefKeywordRole.MovedItems == 0)
                             {
-                                decoderState = processState.MachineHash;
+                                decoderState = nameRecord.MachineHash;
                             }
                         }
 
-                        ProcessState template = ProcessState.GetTemplate(processState.x119530ef9c3c4aecbc3b18ac26273814, decoderState);
+                        TNameRecord template = TNameRecord.GetTemplate(nameRecord.x119530ef9c3c4aecbc3b18ac26273814, decoderState);
                         // The slot from CloseLayout is overwritten with the shifted state, using
                         // the row shift and the column shift.
                         if (BindingType.z24c9c4c424354235ad4f0dab432f6b6a.CloseLayout(template,
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
                         {
                             BindingType
                                     .z24c9c4c424354235ad4f0dab432f6b6a[templateIndex] =
-                                processState.ParseIf(decoderState, Sentinel, CopyIdHeader, BindingType);
+                                nameRecord.ParseIf(decoderState, Sentinel, CopyIdHeader, BindingType);
                         }
 
                         // The index is stored one-based, matching what ReadLines writes.
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
                     // negative hash are remapped, and only if TypesGoHere is set.
                     if (startInputSize == BindingType.LoginButton || startInputSize < 0)
                     {
-                        ReadLines(BindingType.GotoRemoval, values, processState);
+                        ReadLines(BindingType.GotoRemoval, values, nameRecord);
                     }
                 }
             }

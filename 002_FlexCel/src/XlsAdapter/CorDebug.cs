@@ -22,9 +22,9 @@ namespace FlexCel.XlsAdapter
 
         private bool DefaultParser = true;
 
-		private readonly List<ProcessState> InvalidRange = new List<ProcessState>();
+		private readonly List<TNameRecord> InvalidRange = new List<TNameRecord>();
 
-		private int SkipAndTake(ProcessState FontSize)
+		private int SkipAndTake(TNameRecord FontSize)
 		{	
 			// With AppVirtualPath set, any entry with this name matches whatever its scope.
 			// Entries with the same name sit next to each other, so the scans below look both ways
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
             return AddAfter(RootNode, InvalidRange[indx]);
 		}
 
-        private int AddAfter(NancyFxSection EntireSurface, ProcessState CreationTime)
+        private int AddAfter(NancyFxSection EntireSurface, TNameRecord CreationTime)
 		{	
 			// Positions held in SessionKey go stale when an entry is added anywhere but the end or
 			// when an entry is removed. The owner renumbers them once, lazily, on the next lookup.
@@ -66,20 +66,20 @@ namespace FlexCel.XlsAdapter
 			return CreationTime.CallConvWinapi;
 		}
 
-        public ProcessState ToBool(string NotIncluded, int InnerSteps)
+        public TNameRecord ToBool(string NotIncluded, int InnerSteps)
 		{
 			int indx = ClearContent(NotIncluded, InnerSteps);
 			if (indx < 0) return null;
 			return InvalidRange[indx];
 		}
 
-		private bool TestOneMinute(ProcessState RawImage, string IsNotPublic)
+		private bool TestOneMinute(TNameRecord RawImage, string IsNotPublic)
 		{
 			var Local_k = ToBool(IsNotPublic, -1);
 			return (Local_k != null) && (Local_k != RawImage);        
 		}
 
-        private void VariadicArgs2(ProcessState TypeCharacter)
+        private void VariadicArgs2(TNameRecord TypeCharacter)
 		{
 			string Local_item = TypeCharacter.Name;
 
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 			}
         }
 
-        public void StatusMessage8(ProcessState Stylizer)
+        public void StatusMessage8(TNameRecord Stylizer)
 		{	
 			int ind = SkipAndTake(Stylizer);
             if (ind < 0) return;
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
             SetItemSource(Stylizer);
 		}
 
-		private void SetItemSource(ProcessState HttpsRequired)
+		private void SetItemSource(TNameRecord HttpsRequired)
 		{
 			int indx = GetStartLine(HttpsRequired.Name, HttpsRequired.MachineHash, false);
 			// A miss gives the complemented insertion point, which is decoded here so the list
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
 			return ~min;
 		}
 
-        public void GetAtIndex(ProcessState IsNoMangle, bool TokenIssuer)
+        public void GetAtIndex(TNameRecord IsNoMangle, bool TokenIssuer)
 		{
             SetItemSource(IsNoMangle);
 			// Appending at the end keeps every other position valid, so only the new entry needs a
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
 			if (TokenIssuer) IsNoMangle.CallConvWinapi = InvalidRange.Count - 1; else DefaultParser = false;
 		}
 
-        public void TDivEx(ProcessState ReplaceBanner, bool DialogState)
+        public void TDivEx(TNameRecord ReplaceBanner, bool DialogState)
 		{
 			int ind = SkipAndTake(ReplaceBanner);
             if (ind < 0) return;

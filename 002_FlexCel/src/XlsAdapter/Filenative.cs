@@ -334,7 +334,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case 24:
-                    ConstantField.LanguageBind(ProcessState.TestBlobSAS(SetColor, 24, GetRight(buffer), ObjectCache));
+                    ConstantField.LanguageBind(TNameRecord.TestBlobSAS(SetColor, 24, GetRight(buffer), ObjectCache));
 					break;
 
 				case 61:

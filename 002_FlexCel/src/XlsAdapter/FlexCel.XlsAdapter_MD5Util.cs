@@ -1051,7 +1051,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private ProcessState SetCultureInfo(int recordId, byte[] data)
+        private TNameRecord SetCultureInfo(int recordId, byte[] data)
         {
             int options = 0;
             bool isMacro = (data[0] & 2) != 0;
@@ -1097,7 +1097,7 @@ namespace FlexCel.XlsAdapter
                 bool isIdValid; bool isEof;
                 formula = PixelateEffect.TestJavaScript(SetColor, -1, -1, formulaData, 2, FlexCel.Core.LeafMFunc.FindMethodInfo(formulaData, 0), true, ObjectCache, out isIdValid, out isEof);
             }
-            return new ProcessState(recordId, formula, options, name, shortcut, ParseOptions(options) ? 0 : -1, null, null, null, null, null);
+            return new TNameRecord(recordId, formula, options, name, shortcut, ParseOptions(options) ? 0 : -1, null, null, null, null, null);
         }
 
 
@@ -1200,7 +1200,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private ProcessState OnCrashOnly(int recordId, byte[] data)
+        private TNameRecord OnCrashOnly(int recordId, byte[] data)
         {
             int options = data[0];
             string shortcut = null;
@@ -1227,7 +1227,7 @@ namespace FlexCel.XlsAdapter
                 bool isIdValid; bool isEof;
                 formula = PixelateEffect.TestJavaScript(SetColor, -1, -1, formulaData, 2, FlexCel.Core.LeafMFunc.FindMethodInfo(formulaData, 0), true, ObjectCache, out isIdValid, out isEof);
             }
-            return new ProcessState(recordId, formula, options, name, shortcut,
+            return new TNameRecord(recordId, formula, options, name, shortcut,
                 ParseOptions(options) ? 0 : -1, null, null, null, null, null);
         }
 

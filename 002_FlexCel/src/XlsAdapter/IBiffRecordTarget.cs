@@ -322,7 +322,7 @@ namespace FlexCel.XlsAdapter
 		void KillOperation(FluentAdapter record);
 
 		/// <summary>Takes record 24; TargetRuntime.WriteGuidHeap in the copy fed by ResponseStatus.</summary>
-		void LanguageBind(ProcessState record);
+		void LanguageBind(TNameRecord record);
 
 		/// <summary>Takes record 446; TargetRuntime.OnLoggingIn in the copy fed by ResponseStatus.</summary>
 		void ListOfNSSystem(MiscExtensions record);

@@ -244,7 +244,7 @@ internal partial class IndexOrder
 	/// <summary>
 	/// The range source of the sheet workflow.GotoRemoval was moved so that its top left cell is at (destRow,
 	/// destCol): the references of the defined names to the moved cells follow them, as the formulas of the
-	/// cells do (<see cref="ProcessState.AddCandidate"/> moves the references of a name's formula).
+	/// cells do (<see cref="TNameRecord.AddCandidate"/> moves the references of a name's formula).
 	/// </summary>
 	internal void InitProducers(TXlsCellRange source, int destRow, int destCol, OAuthWorkflow workflow)
 	{

@@ -693,7 +693,7 @@ namespace FlexCel.XlsAdapter
 		private void FileUpdated(byte[] PackageName)
 		{
 		}
-		private ProcessState AddAll(int CallZone, byte[] Favicon)
+		private TNameRecord AddAll(int CallZone, byte[] Favicon)
 		{
 			int Left = FlexCel.Core.LeafMFunc.FindMethodInfo(Favicon, 0);
 			string ChildText = null;
@@ -755,7 +755,7 @@ namespace FlexCel.XlsAdapter
 				count += Favicon[13];
 			}
 
-			return new ProcessState(CallZone, f, Left, EntityName, ChildText, Bottom, sharp, browserDownload, remainder, i4DeviceId, null);
+			return new TNameRecord(CallZone, f, Left, EntityName, ChildText, Bottom, sharp, browserDownload, remainder, i4DeviceId, null);
 		}
 
         private ServerUpgraded GetLastEpochs(byte[] Bounds)

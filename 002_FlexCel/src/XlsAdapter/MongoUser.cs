@@ -258,7 +258,7 @@ internal class MongoUser : LinearBase
         if (index < 0 || index >= names.Count)
             return null;
 
-        ProcessState FF = names[index];
+        TNameRecord FF = names[index];
 
         if (FF == null || FF.RefKeywordRole == null)
             return null;

@@ -11,7 +11,7 @@ using DefaultableBoolean = System.Nullable<System.Boolean>;
 namespace FlexCel.XlsAdapter
 {
 	//It contains a pares of (name, sheetindex) with the respective named range. There is only 1 pair per named range.
-	internal class PropertyCase: RedVal<ProcessState>, NancyFxSection
+	internal class PropertyCase: RedVal<TNameRecord>, NancyFxSection
 	{
 		[FlexCel.Core.WeakRef(), FlexCel.Core.Borrower()]
 		internal readonly IndexOrder MimeMapping;
@@ -31,12 +31,12 @@ namespace FlexCel.XlsAdapter
 		}
 
 		#region Protected
-		internal override void HasActions(ProcessState result, int idx)
+		internal override void HasActions(TNameRecord result, int idx)
 		{
 			BlurEffect.GetAtIndex(result, (idx >= Count - 1));
 		}
 
-		internal override void TestRoundTrip(ProcessState result, int idx)
+		internal override void TestRoundTrip(TNameRecord result, int idx)
 		{
 			BlurEffect.TDivEx(result, (idx == Count - 1));
 		}
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i ++)
 			{
-				ProcessState r = this[i];
+				TNameRecord r = this[i];
 				if (r == null)
 					continue;
 				r.ToPercent(range, sheetIndex, oldSheetIndex, data);
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i ++)
 			{
-				ProcessState r = this[i];
+				TNameRecord r = this[i];
 				if (r == null)
 					continue;
 				r.AddCandidate(range, dependencySheet, sheetIndex, data);
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i ++)
 			{
-				ProcessState r = this[i];
+				TNameRecord r = this[i];
 				if (r == null)
 					continue;
 				r.TestAccess(formula, file);
@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 						{
 							data.GotoRemoval = firstRow + row;
 
-							ProcessState parent = (XshdColor.NotOutputJson1(data.ExceedThis[j], data) as ProcessState).GetAncestors(data);
+							TNameRecord parent = (XshdColor.NotOutputJson1(data.ExceedThis[j], data) as TNameRecord).GetAncestors(data);
 
 							if (!OnSizeChanged(data.GotoRemoval, parent.Name))
 							{
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetStackTrace(ProcessState top, int firstRow, int rowCount)
+		private void GetStackTrace(TNameRecord top, int firstRow, int rowCount)
 		{
 			int changedHash = top.MachineHash;
 			top.SetExpandedSql(firstRow, rowCount);
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal ProcessState ColumnInt(int index, string name)
+		internal TNameRecord ColumnInt(int index, string name)
 		{
 			return BlurEffect.ToBool(name, index);
 		}
@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 			int ret = BlurEffect.ParseOptions(this, range.Name, range.NameSheetIndex - 1);
             if (ret >= 0)
             {
-                this[ret] = new ProcessState(range, xls, policies);
+                this[ret] = new TNameRecord(range, xls, policies);
                 return ret;
             }
 
@@ -217,12 +217,12 @@ namespace FlexCel.XlsAdapter
 			{//Else it will be an obfuscated name from a macro, hard to prevent, since macros don't have times to create valid names.
 				XlsMessages.ThrowException(XlsErr.ErrInvalidNameForARange, Convert.ToString(range.Name, CultureInfo.CurrentCulture));
 			}
-			Teardown(new ProcessState(range, xls, policies));
+			Teardown(new TNameRecord(range, xls, policies));
 			TestSetMaxSize(range.OptionFlags, policies);
 			return Count -1;
 		}
 
-		internal bool CloseLayout(ProcessState format, out int index)
+		internal bool CloseLayout(TNameRecord format, out int index)
 		{
 			int ret = BlurEffect.ParseOptions(this, format.Name, format.MachineHash);
 			if (ret >= 0)
@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
 
 			if (rangeIsRef) range.OptionFlags |= 32;
 
-            this[idx] = new ProcessState(range, xls, policies);
+            this[idx] = new TNameRecord(range, xls, policies);
 			TestSetMaxSize(range.OptionFlags, policies);
         }
 
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private bool DoBigTest(ProcessState item, int hash)
+		private bool DoBigTest(TNameRecord item, int hash)
 		{
 			if (item.MachineHash < 0)
 				return true;
@@ -318,14 +318,14 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < Count; i ++)
 			{
-				ProcessState r = this[i];
+				TNameRecord r = this[i];
 				if (DoBigTest(r, hash) && String.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase))
 				{
 					return i;
 				}
 			}
 
-			Teardown(ProcessState.GetUnixTime(name, throwError));
+			Teardown(TNameRecord.GetUnixTime(name, throwError));
 			return Count - 1;
 		}
 

@@ -674,7 +674,7 @@ namespace FlexCel.XlsAdapter
                 ;
 
             String shortcutKey = reader.GetAttribute("shortcutKey");
-            ProcessState x = new ProcessState(0x18, (JpegFormat)null, (int)options, refersTo, shortcutKey, reader.Remember("localSheetId", -1),
+            TNameRecord x = new TNameRecord(0x18, (JpegFormat)null, (int)options, refersTo, shortcutKey, reader.Remember("localSheetId", -1),
                 reader.GetAttribute("customMenu"), reader.GetAttribute("description"), reader.GetAttribute("help"), 
                 reader.GetAttribute("statusBar"), reader.GetAttribute("comment"));
             // The name is stored with a null formula; AddPolygons fills it in later from

@@ -409,7 +409,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private bool HasValidSheet(ProcessState name)
+		private bool HasValidSheet(TNameRecord name)
 		{
 			int sheet = name.MachineHash;
 			// A negative index or one past the sheet count counts as invalid, so the indexer below
@@ -418,7 +418,7 @@ namespace FlexCel.XlsAdapter
 			return sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff[sheet].CheckResult();
 		}
 
-		private void WriteDefinedName(ProcessState name)
+		private void WriteDefinedName(TNameRecord name)
 		{
 			// Names with this flag set are written with no content at all.
 			if (name.bb11599936ab64487b4dfc8c2200d4379) return;

@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
             OrderedStage.FindContact.CountChunks(CommandText.StatsPeriod, SingleEntry);
 		}
 
-        public void LanguageBind(ProcessState BaseTimeUtc)
+        public void LanguageBind(TNameRecord BaseTimeUtc)
         {
             ActiveLambdas.cb9de58909b4344b59871acec9239307c.Teardown(BaseTimeUtc);
         }

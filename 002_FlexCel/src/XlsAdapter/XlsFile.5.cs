@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
         #endregion
     }
 
-    internal class ProcessState : XshdColor
+    internal class TNameRecord : XshdColor
     {
 
         #region Variables
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
         #endregion Variables
 
         #region Constructors
-        private ProcessState(PropertyCase properties, int size, byte[] array, CustomNonce nonce)
+        private TNameRecord(PropertyCase properties, int size, byte[] array, CustomNonce nonce)
         {
             this.LineOffset = size;
 
@@ -158,17 +158,17 @@ namespace FlexCel.XlsAdapter
         }
 
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope")]
-        internal static ProcessState TestBlobSAS(PropertyCase properties, int size, byte[] array, CustomNonce nonce)
+        internal static TNameRecord TestBlobSAS(PropertyCase properties, int size, byte[] array, CustomNonce nonce)
         {
-            return new ProcessState(properties, size, array, nonce);
+            return new TNameRecord(properties, size, array, nonce);
         }
 
         /// <summary>
-        /// Creates a new process state containing all the elements from a TXlsNamedRange.
+        /// Creates a new name record containing all the elements from a TXlsNamedRange.
         /// </summary>
         /// <param name="name">Range to convert.</param>
         /// <param name="xls">ExcelFile where the range exists.</param>
-        internal ProcessState(TXlsNamedRange name, ExcelFile xls, IndexOrder pos)
+        internal TNameRecord(TXlsNamedRange name, ExcelFile xls, IndexOrder pos)
         {
             // 24 is the record code returned by the code property, so it is the value written back
             // as the record header.
@@ -192,9 +192,9 @@ namespace FlexCel.XlsAdapter
 
 
         /// <summary>
-        /// Creates a new process state based on defined parameters.
+        /// Creates a new name record based on defined parameters.
         /// </summary>
-        internal ProcessState(int size, JpegFormat refers, int hash, 
+        internal TNameRecord(int size, JpegFormat refers, int hash, 
             string name, string first, int diffOffset, string second, string third, 
             string fourth, string description, string comment)
         {
@@ -212,14 +212,14 @@ namespace FlexCel.XlsAdapter
             AssemblyRef = comment;
         }
 
-        internal static ProcessState GetTemplate(string alias, int xf)
+        internal static TNameRecord GetTemplate(string alias, int xf)
         {
             JpegFormat tokens = new JpegFormat(null);
             // The xf argument is stored as the index field, and the option flags are 0.
-            return new ProcessState(24, tokens, 0, alias, null, xf, null, null, null, null, null);
+            return new TNameRecord(24, tokens, 0, alias, null, xf, null, null, null, null, null);
         }
 
-        internal static ProcessState GetUnixTime(string chartName, bool protectProjectWindow)
+        internal static TNameRecord GetUnixTime(string chartName, bool protectProjectWindow)
         {
             JpegFormat refKeyWord = null;
             int size = 14;
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
                 refKeyWord = new JpegFormat(null);
             }
 
-            return new ProcessState(24, refKeyWord, size, chartName, null, -1, null, null, null, null, null);
+            return new TNameRecord(24, refKeyWord, size, chartName, null, -1, null, null, null, null, null);
         }
 
         #endregion Constructors
@@ -324,11 +324,11 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrBadName, this.Name, ex.Token);
             }
         }
-        internal ProcessState ParseIf(int first, int skipCount, int noCalc, OAuthWorkflow workflow)
+        internal TNameRecord ParseIf(int first, int skipCount, int noCalc, OAuthWorkflow workflow)
         {
             // The copy is adjusted, not this instance, so the original record keeps its formula
             // and index.
-            ProcessState rec = (ProcessState)XshdColor.NotOutputJson1(this, workflow);
+            TNameRecord rec = (TNameRecord)XshdColor.NotOutputJson1(this, workflow);
 
             rec.MachineHash = first;
             rec.CreateMarker(skipCount, noCalc, workflow);
@@ -497,15 +497,15 @@ namespace FlexCel.XlsAdapter
         /// This copy keeps every field except the formula, which is replaced by an empty token
         /// list.
         /// </summary>
-        internal ProcessState WriteReadWrite()
+        internal TNameRecord WriteReadWrite()
         {
-            return new ProcessState(this.LineOffset, new JpegFormat(null),
+            return new TNameRecord(this.LineOffset, new JpegFormat(null),
                 this.OptionFlags,  this.Name, this.TheFilter, this.MachineHash,
                 this.SmallPrimes, this.EndElement, this.AwaitRole, this.MetadataSystem, this.AssemblyRef);
         }
 
 
-        internal ProcessState GetAncestors(OAuthWorkflow workflow)
+        internal TNameRecord GetAncestors(OAuthWorkflow workflow)
         {
             try
             {
@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
         {
             if (this.AssemblyRef == null || this.AssemblyRef.Length == 0) return 0;
             return checked(
-                8 + 8 + ProcessState.TestFreeze(ProcessState.ReadHeader(this.AssemblyRef)) + ProcessState.TestFreeze(this.Eventbox));
+                8 + 8 + TNameRecord.TestFreeze(TNameRecord.ReadHeader(this.AssemblyRef)) + TNameRecord.TestFreeze(this.Eventbox));
         }
 
         private static string ReadHeader(string bufferElement)
@@ -714,14 +714,14 @@ namespace FlexCel.XlsAdapter
             Precalculate(ref hash, this.MetadataSystem, 24);
             alias.SetReadRole(hash);
 
-            ProcessState.WndProc(alias, this.Name);
+            TNameRecord.WndProc(alias, this.Name);
 
             alias.CreatePush(tableBucked, tableBucked.Length);
 
-            ProcessState.WndProc(alias, this.SmallPrimes);
-            ProcessState.WndProc(alias, this.EndElement);
-            ProcessState.WndProc(alias, this.AwaitRole);
-            ProcessState.WndProc(alias, this.MetadataSystem);
+            TNameRecord.WndProc(alias, this.SmallPrimes);
+            TNameRecord.WndProc(alias, this.EndElement);
+            TNameRecord.WndProc(alias, this.AwaitRole);
+            TNameRecord.WndProc(alias, this.MetadataSystem);
 
             if (this.AssemblyRef != null && this.AssemblyRef.Length > 0)
             {
@@ -733,11 +733,11 @@ namespace FlexCel.XlsAdapter
 
                 hash = 0;
                 Precalculate(ref hash, this.Eventbox, 0);
-                Precalculate(ref hash, ProcessState.ReadHeader(this.AssemblyRef), 16);
+                Precalculate(ref hash, TNameRecord.ReadHeader(this.AssemblyRef), 16);
                 alias.SetReadRole(hash);
 
-                ProcessState.WndProc(alias, this.Name);
-                ProcessState.WndProc(alias, ProcessState.ReadHeader(this.AssemblyRef));
+                TNameRecord.WndProc(alias, this.Name);
+                TNameRecord.WndProc(alias, TNameRecord.ReadHeader(this.AssemblyRef));
             }
         }
         #endregion
@@ -749,7 +749,7 @@ namespace FlexCel.XlsAdapter
         {
             // The formula is copied through Reshow while the other fields are reused, so the clone
             // gets its own token list.
-            return new ProcessState(this.LineOffset, this.RefKeywordRole.Reshow(),
+            return new TNameRecord(this.LineOffset, this.RefKeywordRole.Reshow(),
                 this.OptionFlags, this.Name, this.TheFilter, this.MachineHash,
                 this.SmallPrimes, this.EndElement, this.AwaitRole, this.MetadataSystem, this.AssemblyRef);
         }

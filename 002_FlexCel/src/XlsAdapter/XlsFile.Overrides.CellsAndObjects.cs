@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
 			IndexOrder wb = HttpPortCmd._WorkbookData;
 			PropertyCase names = wb.Names;
 			if (index < 1 || index > names.Count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "index", 1, names.Count);
-			ProcessState name = names[index - 1];
+			TNameRecord name = names[index - 1];
 
 			// The bounds come 0-based, all -1 when the name isn't one range of one sheet.
 			int sheet, top, left, bottom, right;

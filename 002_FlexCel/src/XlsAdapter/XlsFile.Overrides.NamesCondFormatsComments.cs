@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 				givesNA = true;
 				return null;
 			}
-			ProcessState name = names[nameIndex - 1];
+			TNameRecord name = names[nameIndex - 1];
 			isGlobal = name.MachineHash < 0 || name.MachineHash == 0xFFFF;
 			givesNA = false;
 			// A name that stands for a function (of the workbook or an add-in) gives the function's name instead of a range to evaluate.

@@ -606,7 +606,7 @@ namespace FlexCel.XlsAdapter
 			PropertyCase names = HttpPortCmd._WorkbookData.Names;
 			for (int i = 0; i < names.Count; i++)
 			{
-				ProcessState r = names[i];
+				TNameRecord r = names[i];
 				// Names keep their sheet 0-based, with a negative value for a global name.
 				bool sameScope = localSheet <= 0 ? r.MachineHash < 0 : r.MachineHash == localSheet - 1;
 				if (sameScope && string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase)) return i + 1;

@@ -422,12 +422,12 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static byte[] GetBitmap(ExcelFile xls, PersistentList list, GotoOrigin importer)
+		private static byte[] GetBitmap(ExcelFile xls, TSheet list, GotoOrigin importer)
 		{
 			return null;
 		}
 
-		internal void TestContrast(ExcelFile xls, PersistentList list, GotoOrigin importer)
+		internal void TestContrast(ExcelFile xls, TSheet list, GotoOrigin importer)
 		{
 			byte[] data = GetBitmap(xls, list, importer);
 
@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
 			IsDims(TShapeOption.xlsxShapeDefinition, data, 0);
 		}
 
-		internal static ColorPoint Autofac(ExcelFile xls, PersistentList list, GotoOrigin importer, Issue101 dwgGroupCache, EditTextBox dwgCache, ImplicitCast parent)
+		internal static ColorPoint Autofac(ExcelFile xls, TSheet list, GotoOrigin importer, Issue101 dwgGroupCache, EditTextBox dwgCache, ImplicitCast parent)
 		{
 			byte[] data = GetBitmap(xls, list, importer);
 			if (data == null) return null;

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     ///NOT PART OF THE PUBLIC API.
     ///HERE BE DRAGONS. USE IT AT YOUR OWN RISK.
     /// </summary>
-    internal class ClassD: PersistentList 
+    internal class ClassD: TSheet 
     //************************************************************
     {
         /// <summary>
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
           }
         }
 
-         protected override PersistentList OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
+         protected override TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
         {
             
                // Factory override so the base class can create another sheet of this same kind

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     ///NOT PART OF THE PUBLIC API.
     ///HERE BE DRAGONS. USE IT AT YOUR OWN RISK.
     /// </summary>
-    internal class CustomStore: PersistentList 
+    internal class CustomStore: TSheet 
     //************************************************************
     {
         /// <summary>
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
          LocalId.VisitedFile = true;
       }
 
-         protected override PersistentList OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
+         protected override TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
         {
             
                return new CustomStore(parent, background, formula, localUri);

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds a new comment at row ccolor, column col. It links the drawing shape first because
 		/// the anchor and the text both live in the shape's child records.
 		/// </summary>
-		internal PopOperation(int ccolor, int col, TRichString s, string hints, TDrawing b, TImageProperties imgHandle, ExcelFile xls, PersistentList plist, bool useBuiltInLayout)
+		internal PopOperation(int ccolor, int col, TRichString s, string hints, TDrawing b, TImageProperties imgHandle, ExcelFile xls, TSheet plist, bool useBuiltInLayout)
 		{
 			// Columns run from 0 to FlxConsts.Max_Columns inclusive, and anything outside that
 			// range throws before any shape is created.
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 			return v;
 		}
 
-		void SendAsset(ProxyBehavior aes, int i, int j, PersistentList plist)
+		void SendAsset(ProxyBehavior aes, int i, int j, TSheet plist)
 		{
 			aes.TestDistinctD(Defined, plist, i, j);
 		}
@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
 			return (d.GetListRoot<ProxyBehavior>());
 		}
 
-		internal TClientAnchor EnumTypeRefs(int i, int j, PersistentList plist)
+		internal TClientAnchor EnumTypeRefs(int i, int j, TSheet plist)
 		{
 			ProxyBehavior ny = SimplifyMacros();
 			if (ny == null) return new TClientAnchor();
@@ -187,7 +187,7 @@ namespace FlexCel.XlsAdapter
 			return ny.WriteBlob();
 		}
 
-		internal void SetHint(TDrawing b, int icolor, int col, PersistentList plist, bool isAttribute, TgaExporter xlsBiff)
+		internal void SetHint(TDrawing b, int icolor, int col, TSheet plist, bool isAttribute, TgaExporter xlsBiff)
 		{
 			// When isAttribute is true the shape is found by its stored id. Otherwise the existing
 			// shape is rebuilt for xlsBiff and the id re-read from the result.
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void Enqueue(int i, int j, PersistentList plist)
+		internal void Enqueue(int i, int j, TSheet plist)
 		{
 			ProxyBehavior ny = SimplifyMacros();
 			if (ny != null) SendAsset(ny, i, j, plist);
@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 		/// The outer index of TimedLock is passed as icolor, and each entry's own column field
 		/// supplies col.
 		/// </summary>
-		internal void ArgumentsAll(TDrawing b, int icolor, PersistentList plist, bool isAttribute, TgaExporter xlsBiff)
+		internal void ArgumentsAll(TDrawing b, int icolor, TSheet plist, bool isAttribute, TgaExporter xlsBiff)
 		{
 			for (int i = 0; i < Count; i++)
 			{
@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void TextChanged(int icolor, PersistentList plist)
+		internal void TextChanged(int icolor, TSheet plist)
 		{
 			for (int i = 0; i < Count; i++)
 			{
@@ -336,7 +336,7 @@ namespace FlexCel.XlsAdapter
 			return new HttpSend();
 		}
 
-		internal void CheckField(TDrawing b, PersistentList plist, bool isAttribute, TgaExporter xlsBiff)
+		internal void CheckField(TDrawing b, TSheet plist, bool isAttribute, TgaExporter xlsBiff)
 		{
 			for (int i = 0; i < oc35139c6e941408bae3911419038ee0c; i++)
 			{
@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void SetProxy(PersistentList plist)
+		internal void SetProxy(TSheet plist)
 		{
 			for (int i = 0; i < oc35139c6e941408bae3911419038ee0c; i++)
 			{
@@ -359,7 +359,7 @@ namespace FlexCel.XlsAdapter
 			return col >= 0 && col < oc35139c6e941408bae3911419038ee0c && SetKeywordRole[col] != null && this[col].Count > 0;
 		}
 
-		internal void GetClientRules(int i, int j, TRichString s, string hints, TDrawing b, TImageProperties imgHandle, ExcelFile xls, PersistentList plist, bool useBuiltInLayout)
+		internal void GetClientRules(int i, int j, TRichString s, string hints, TDrawing b, TImageProperties imgHandle, ExcelFile xls, TSheet plist, bool useBuiltInLayout)
 		{
 			PopOperation p = new PopOperation(i, j, s, hints, b, imgHandle, xls, plist, useBuiltInLayout);
 			JValueToString(new FooConnection(j, -1, p), i);

@@ -1352,7 +1352,7 @@ namespace FlexCel.XlsAdapter
 			else return FooConnection.Fileid;
 		}
 
-		internal void IsSystemStream(int src_row, int src_col, DtoType dest, int dest_row, int dest_col, int rngOffsetRow, int rngOffsetCol, PersistentList customTokens, PersistentList customPlugins)
+		internal void IsSystemStream(int src_row, int src_col, DtoType dest, int dest_row, int dest_col, int rngOffsetRow, int rngOffsetCol, TSheet customTokens, TSheet customPlugins)
 		{            
 			// The `dest` argument is the sheet the cells are read from, and this sheet receives
 			// the copy at (rngOffsetRow, rngOffsetCol). The parameter names point the other way,
@@ -1403,7 +1403,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal void CustomIndex(int src_row, int src_col, DtoType dest, int dest_row, int dest_col, int rngOffsetRow, int rngOffsetCol, TRangeCopyMode copyMode, 
-			PersistentList customTokens, PersistentList customPlugins)
+			TSheet customTokens, TSheet customPlugins)
 		{
 			if (copyMode == TRangeCopyMode.None) return;
 			if (copyMode == TRangeCopyMode.Formats)
@@ -2069,7 +2069,7 @@ namespace FlexCel.XlsAdapter
 
 		internal static int RangeLimit => 18;
 
-		private void LoadFromLiquid(PersistentList eventPackages, TXlsCellRange range)
+		private void LoadFromLiquid(TSheet eventPackages, TXlsCellRange range)
 		{
 			range.Top = 0;
 			int max = oc35139c6e941408bae3911419038ee0c;
@@ -2172,7 +2172,7 @@ namespace FlexCel.XlsAdapter
 			if (lastCol > test.Right) test.Right = lastCol;
 		}
 
-		public TXlsCellRange RunGateCount(PersistentList snips)
+		public TXlsCellRange RunGateCount(TSheet snips)
 		{
 			TXlsCellRange ret = new TXlsCellRange();
 

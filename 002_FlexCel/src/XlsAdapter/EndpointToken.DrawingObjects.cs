@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		/// created are kept in shapes by the id the file gives them, so that the connectors can be joined to them
 		/// once every drawing is in. The pictures of the comments (images) are not used by this reader.
 		/// </summary>
-		internal void IndexerGetter(string relationId, PersistentList sheet, int sheetIndex, FlexCel.Core.IndexInfo info, ChainsawTarget images, HoganPipeline shapes)
+		internal void IndexerGetter(string relationId, TSheet sheet, int sheetIndex, FlexCel.Core.IndexInfo info, ChainsawTarget images, HoganPipeline shapes)
 		{
 			// OneWayBind keeps the part being read aside; DoAsPostAsync gives it back.
 			FReader.OneWayBind(relationId, CommandBus.NsDrawingSpreadsheet, false);
@@ -34,14 +34,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>The sheet whose drawing is being read, for the charts of graphic frames inside groups.</summary>
-		private PersistentList FDrawingSheet;
+		private TSheet FDrawingSheet;
 		private int FDrawingSheetIndex;
 		/// <summary>The charts of the graphic frames read inside groups, by the frame's properties.</summary>
 		private readonly Dictionary<TObjectProperties, Client2> FGroupCharts = new Dictionary<TObjectProperties, Client2>();
 		/// <summary>The lists of embedded charts, made before their chart part is read so that its user shapes go to the chart's drawing.</summary>
 		private readonly Dictionary<Client2, NewLineFinder> FChartLists = new Dictionary<Client2, NewLineFinder>();
 
-		private void ReadDrawing(PersistentList sheet, int sheetIndex, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
+		private void ReadDrawing(TSheet sheet, int sheetIndex, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
 		{
 			FDrawingSheet = sheet;
 			FDrawingSheetIndex = sheetIndex;
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 		/// object it holds and its client data. Null when it holds no object. chart is the chart a graphic frame
 		/// of the anchor shows, or null.
 		/// </summary>
-		private TObjectProperties ReadAnchor(PersistentList sheet, int sheetIndex, string kind, out Client2 chart)
+		private TObjectProperties ReadAnchor(TSheet sheet, int sheetIndex, string kind, out Client2 chart)
 		{
 			chart = null;
 			TFlxAnchorType anchorType = TFlxAnchorType.MoveAndResize;
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 		/// chart. A frame that shows no chart (a diagram, an OLE object) gives null and is skipped whole: an empty
 		/// shape must not stand in its place.
 		/// </summary>
-		private TObjectProperties ReadGraphicFrame(PersistentList sheet, int sheetIndex, out Client2 chart)
+		private TObjectProperties ReadGraphicFrame(TSheet sheet, int sheetIndex, out Client2 chart)
 		{
 			chart = null;
 			TObjectProperties properties = new TObjectProperties();
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 		/// The chart of a graphic element (graphic, graphicData, chart), read from the chart part; null when it
 		/// names none.
 		/// </summary>
-		private Client2 ReadGraphic(PersistentList sheet, int sheetIndex)
+		private Client2 ReadGraphic(TSheet sheet, int sheetIndex)
 		{
 			Client2 result = null;
 			if (FReader.h9748f13f52254d06b6b93b097025d034)
@@ -283,7 +283,7 @@ namespace FlexCel.XlsAdapter
 						try
 						{
 							NewLineFinder chartSheet = sheet as NewLineFinder;
-							PersistentList shapesList = chartSheet != null && !chartSheet.IsEmbedded ? sheet : FChartLists[result] = new NewLineFinder(sheet.OpenId11, true, false, false, Guid.NewGuid());
+							TSheet shapesList = chartSheet != null && !chartSheet.IsEmbedded ? sheet : FChartLists[result] = new NewLineFinder(sheet.OpenId11, true, false, false, Guid.NewGuid());
 							new TXlsxChartReader(FReader, FXls, FOwner, this, shapesList, sheetIndex).InTimeZone(relationId, result);
 						}
 						finally
@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
 		/// become the chart and the frame's properties), a worksheet gets an embedded chart object for it, as
 		/// AddChart makes one.
 		/// </summary>
-		private void AddChart(PersistentList sheet, int sheetIndex, TObjectProperties properties, Client2 chart, ImplicitCast parent = null)
+		private void AddChart(TSheet sheet, int sheetIndex, TObjectProperties properties, Client2 chart, ImplicitCast parent = null)
 		{
 			NewLineFinder chartSheet = sheet as NewLineFinder;
 			if (chartSheet != null && !chartSheet.IsEmbedded)
@@ -330,7 +330,7 @@ namespace FlexCel.XlsAdapter
 		/// relSizeAnchor or absSizeAnchor the from point and the to point (fractions of the chart) or the extent
 		/// (EMU), and the shape it holds, which is added to the drawing of the chart's object list.
 		/// </summary>
-		internal void IsBetterMatch(PersistentList list, int sheetIndex, string relationId, SparkleBackend userShapes)
+		internal void IsBetterMatch(TSheet list, int sheetIndex, string relationId, SparkleBackend userShapes)
 		{
 			if (relationId == null) return;
 			FReader.OneWayBind(relationId, CommandBus.ChartDrawing, false);
@@ -348,7 +348,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ReadUserShapes(PersistentList list, int sheetIndex, SparkleBackend userShapes)
+		private void ReadUserShapes(TSheet list, int sheetIndex, SparkleBackend userShapes)
 		{
 			if (FReader.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -366,7 +366,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ReadUserShape(PersistentList list, int sheetIndex, bool absolute, SparkleBackend userShapes)
+		private void ReadUserShape(TSheet list, int sheetIndex, bool absolute, SparkleBackend userShapes)
 		{
 			if (FReader.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
 		/// object, so that connectors can be joined to them. Returns the container made for the object, or null
 		/// when none was made.
 		/// </summary>
-		private ImplicitCast AddToList(PersistentList list, int sheetIndex, TObjectProperties properties, ImplicitCast parent, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
+		private ImplicitCast AddToList(TSheet list, int sheetIndex, TObjectProperties properties, ImplicitCast parent, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
 		{
 			ImplicitCast result;
 			if (properties.LpszClass.ObjectType == TObjectType.Group)

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 		/// corners, which are kept 1-based with the offsets in 1/1024 of the column width and 1/256 of the row
 		/// height, measured on the sheet given.
 		/// </summary>
-		internal void SetSortOrder(PersistentList sheet, PackageObject drawing)
+		internal void SetSortOrder(TSheet sheet, PackageObject drawing)
 		{
 			bool moveWithCells = FReader.CanHandleType("moveWithCells");
 			bool sizeWithCells = FReader.CanHandleType("sizeWithCells");

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Do not use. Needed for Export to Excel.
 		/// </summary>
-		public ExtensionBase(double heightCorrection, double widthCorrection, int screenScaling, PersistentList persistentList) 
+		public ExtensionBase(double heightCorrection, double widthCorrection, int screenScaling, TSheet persistentList) 
 		{
 			this.m_HeightCorrection = heightCorrection;
 			this.m_WidthCorrection = widthCorrection;
@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		/// to it directly.
 		/// </summary>
 		[Borrower]
-		private readonly PersistentList m_PersistentList;
+		private readonly TSheet m_PersistentList;
 
 		/// <summary>
 		/// Do not use.

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     internal struct MvxApplicable
     {
         internal IFlexCelPalette AdditionMask;
-        internal PersistentList Placemark;
+        internal TSheet Placemark;
         internal ULongConstant SetCount;
         internal IndexOrder EndXPos;
         internal bool BodyResult;

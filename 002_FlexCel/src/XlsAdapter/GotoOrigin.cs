@@ -1819,7 +1819,7 @@ namespace FlexCel.XlsAdapter
             return ((DumpingHandler)quartzTable.MethodCache).NonJson();
         }
 
-        internal void AppDomainTypes(TClientAnchor clientAnchor, PersistentList array)
+        internal void AppDomainTypes(TClientAnchor clientAnchor, TSheet array)
         {            
             IfExpr quartzTable = SanityTest() as IfExpr;
             if (InlineField.Payment == null || quartzTable == null || quartzTable.MethodCache == null)
@@ -3135,7 +3135,7 @@ namespace FlexCel.XlsAdapter
         /// Stores the geometry and passes the text to the text child. Without a text child, one is
         /// created after this object, but only when there is geometry.
         /// </summary>
-        internal void GetPageRanges(ExcelFile xls, PersistentList array, FlexCel.Core.ErrorTreeNode note)
+        internal void GetPageRanges(ExcelFile xls, TSheet array, FlexCel.Core.ErrorTreeNode note)
         {
             Where = note;
             if (LookupColors != null && array != null)

@@ -10,30 +10,30 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class InstallCommand
 	{
-		protected List<PersistentList> ToolbarRight;
+		protected List<TSheet> ToolbarRight;
 
 		internal InstallCommand()
 		{
-			ToolbarRight = new List<PersistentList>();
+			ToolbarRight = new List<TSheet>();
 		}
-		internal int MultiQualifier(PersistentList runtimeHandle)
+		internal int MultiQualifier(TSheet runtimeHandle)
 		{
 			ToolbarRight.Add(runtimeHandle);
 			// Returns the zero-based position of the sheet just added.
 			return ToolbarRight.Count - 1;
 		}
 
-		internal void InsertImpl(int modeValue, PersistentList runtimeHandle)
+		internal void InsertImpl(int modeValue, TSheet runtimeHandle)
 		{
 			ToolbarRight.Insert(modeValue, runtimeHandle);
 		}
 
-		protected void GetAge(PersistentList runtimeHandle, int iIndex)
+		protected void GetAge(TSheet runtimeHandle, int iIndex)
 		{
 			ToolbarRight[iIndex] = runtimeHandle;
 		}
 
-		internal PersistentList this[int iIndex]
+		internal TSheet this[int iIndex]
 		{
 			get
 			{
@@ -90,13 +90,13 @@ namespace FlexCel.XlsAdapter
 				// Removes up to "duration" sheets at the same position. It stops early when the
 				// list runs out instead of throwing.
 				if (maxKeyWidth >= Count) return;
-				PersistentList runtimeHandle = this[maxKeyWidth];
+				TSheet runtimeHandle = this[maxKeyWidth];
 				ToolbarRight.RemoveAt(maxKeyWidth);
 				runtimeHandle.GetStore();
 			}
 		}
 
-		internal int PagingEnabled(PersistentList runtimeHandle)
+		internal int PagingEnabled(TSheet runtimeHandle)
 		{
 			// Compares references, not content, and returns the last match or -1.
 			for (int i = Count - 1; i >= 0; i--)

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		internal abstract void GetValueText(FlexCel.Core.TObjectProperties s);
 		internal abstract void GetStoryboard(LeafFieldList b, bool addedValues);
 		internal abstract VenueResponse ConsAddsAtEnd();
-		internal abstract void OnCanceled(PersistentList b, int withIndex, string withDescription, SparkleBackend b_workSmartAdj);
+		internal abstract void OnCanceled(TSheet b, int withIndex, string withDescription, SparkleBackend b_workSmartAdj);
 		internal abstract void CopyToEvents(TextLocation b);
 		internal abstract void AddPolicies(SpriteImages p, int extreme);
 		internal abstract FlexCel.Core.ClientType OnToolRemoved();

@@ -9,14 +9,14 @@ namespace FlexCel.XlsAdapter
 	internal class MINMAXINFO
 	{
 		/// <summary>The sheet the chart is in.</summary>
-		internal PersistentList Sheet;
+		internal TSheet Sheet;
 
 		/// <summary>Index of that sheet.</summary>
 		internal int SheetIndex;
 
 		#region Members used under their hash names
 		// Each stands for the field named in its body (the chart writer's names).
-		internal ref PersistentList y571d259da0f44203b38f085ab6a43cc4 => ref Sheet;
+		internal ref TSheet y571d259da0f44203b38f085ab6a43cc4 => ref Sheet;
 		internal ref int ne46131f7efe14852b44f0b8225fa7396 => ref SheetIndex;
 		#endregion
 	}

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     ///NOT PART OF THE API
     /// </summary>
-    internal class ModuleReader: PersistentList 
+    internal class ModuleReader: TSheet 
     //************************************************************
     {
         /// <summary>
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
             : base (parent, background, formula, localUri, false)
       {
       }
-         protected override PersistentList OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
+         protected override TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
         {
             
                return new ModuleReader(parent, background, formula, localUri);

@@ -7,10 +7,10 @@ namespace FlexCel.XlsAdapter
     //************************************************************
     /// <summary>
     /// A chart: a chart sheet of the workbook, or the chart that an embedded chart object holds
-    /// (<see cref="IsEmbedded"/>). Its chart records are kept in <see cref="PersistentList.TokenMissing"/>,
-    /// and the images and shapes placed on the chart in <see cref="PersistentList.NonceLock"/>.
+    /// (<see cref="IsEmbedded"/>). Its chart records are kept in <see cref="TSheet.TokenMissing"/>,
+    /// and the images and shapes placed on the chart in <see cref="TSheet.NonceLock"/>.
     /// </summary>
-    internal class NewLineFinder: PersistentList
+    internal class NewLineFinder: TSheet
     //************************************************************
     {
         /// <summary>
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 
         /// <summary>
         /// A chart made in memory from the chart records given: it gets the records it needs at
-        /// once (<see cref="PersistentList.MatchFor"/>), so it can be written without being read.
+        /// once (<see cref="TSheet.MatchFor"/>), so it can be written without being read.
         /// </summary>
         internal NewLineFinder(IndexOrder parent, bool isEmbedded, RuntimeOS chart, Guid localUri)
             : this(parent, isEmbedded, false, false, localUri)
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
             MatchFor();
         }
 
-        protected override PersistentList OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
+        protected override TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
         {
             return new NewLineFinder(parent, IsEmbedded, background, formula, localUri);
         }

@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal int TabPage1;
 		internal int FormPost;
-		internal abstract byte[] TestOneMinute(PersistentList i);
+		internal abstract byte[] TestOneMinute(TSheet i);
 
 		internal MvxFullBinding(BundlePipeline xfd, Issue101 issue101, EditTextBox textbox, ImplicitCast item) :
 			base(xfd, issue101, textbox, item)
@@ -219,12 +219,12 @@ namespace FlexCel.XlsAdapter
 		}
  
 		/// <include file='doc.xml' path='docs/doc[@for="MvxFullBinding.EvaluateList"]/*'/>
-		internal virtual void EvaluateList(PersistentList decoder)
+		internal virtual void EvaluateList(TSheet decoder)
 		{
 		}
 
 		/// <include file='doc.xml' path='docs/doc[@for="MvxFullBinding.ArrayConstant"]/*'/>
-		internal virtual void ArrayConstant(	PersistentList list)
+		internal virtual void ArrayConstant(	TSheet list)
 		{
 		}
 
@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
 			ConcatString = checked((uint) nop.Width);
 			ProjectImports = checked((uint) nop.Height);
 		}
-		internal override byte[] TestOneMinute(PersistentList i)
+		internal override byte[] TestOneMinute(TSheet i)
 		{
 			// Width then height as two 4-byte values, in the same layout VerifyMembers reads.
 			byte[] ret = new byte[8];

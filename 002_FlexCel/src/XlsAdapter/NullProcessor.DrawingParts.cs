@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		private sealed class QueuedUserShapes
 		{
 			internal SparkleBackend Shapes;
-			internal PersistentList Sheet;
+			internal TSheet Sheet;
 			internal int Number;
 		}
 
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		/// drawing part (MaskAvg) in its cell anchor: pictures linked to the workbook's images, charts as frames whose
 		/// chart parts are written later (SkipAssembly), and shapes with their geometry, fill, line and text.
 		/// </summary>
-		internal void ParseValue(PersistentList sheet, int sheetNumber, string sheetPart)
+		internal void ParseValue(TSheet sheet, int sheetNumber, string sheetPart)
 		{
 			string drawingPart = HasWildcards(sheetNumber);
 			FWriter.ExistsAsync(drawingPart, "application/vnd.openxmlformats-officedocument.drawing+xml");
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 		/// drawing only: it is given its place among the shapes drawn over the chart (its anchor in 1/4000 of the
 		/// chart), from which the chart's userShapes part is written and which XlsxChart.ObjectCount counts.
 		/// </summary>
-		internal static Client2 ChartOf(PersistentList chart)
+		internal static Client2 ChartOf(TSheet chart)
 		{
 			if (chart == null || chart.TokenMissing == null) return null;
 			Client2 result = chart.TokenMissing.EndAbortCopy();
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
 			FWriter.BothWays();
 		}
 
-		private void WriteObjects(PersistentList sheet, MINMAXINFO chartHost)
+		private void WriteObjects(TSheet sheet, MINMAXINFO chartHost)
 		{
 			TDrawing objects = sheet.NonceLock;
 			if (objects == null) return;
@@ -567,7 +567,7 @@ namespace FlexCel.XlsAdapter
 			FUserShapes.Clear();
 		}
 
-		private void WriteUserShape(PersistentList sheet, SparkleGitBin anchor, int shapeId)
+		private void WriteUserShape(TSheet sheet, SparkleGitBin anchor, int shapeId)
 		{
 			FWriter.FindNextTool(anchor.Resume ? "absSizeAnchor" : "relSizeAnchor", false);
 			WriteUserShapePoint("from", "x", "y", anchor.BlackListingConfig, anchor.ConnectLivePlayer);

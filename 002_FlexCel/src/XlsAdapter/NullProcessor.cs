@@ -307,7 +307,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the shape properties (spPr) of a chart element in the current namespace. The sheet is the one the
 		/// chart is written for; a picture fill links its image from the part being written.
 		/// </summary>
-		internal void VaryByPolicies(PersistentList sheet, TObjectProperties data)
+		internal void VaryByPolicies(TSheet sheet, TObjectProperties data)
 		{
 			WriteShapeProperties(null, data);
 		}

@@ -13,9 +13,9 @@ namespace FlexCel.XlsAdapter
         internal int LoginButton;
         internal int InlineSig;
         [Borrower]
-        internal readonly PersistentList UsersStream;
+        internal readonly TSheet UsersStream;
         [Borrower]
-        internal PersistentList IoDispatcher;
+        internal TSheet IoDispatcher;
         [Borrower]
         internal readonly IndexOrder Conditional;
         [Borrower]
@@ -44,9 +44,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Shared instance with every index at -1 and no source, destination or lists.
         /// </summary>
-        internal readonly static OAuthWorkflow Empty =  new OAuthWorkflow(-1, -1, -1, null, null, (PersistentList)null, (PersistentList)null, false);
+        internal readonly static OAuthWorkflow Empty =  new OAuthWorkflow(-1, -1, -1, null, null, (TSheet)null, (TSheet)null, false);
 
-        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, IndexOrder conditional, IndexOrder scssOption, PersistentList usersStream, PersistentList ioDispatcher, bool valuesOnlyMask)
+        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, IndexOrder conditional, IndexOrder scssOption, TSheet usersStream, TSheet ioDispatcher, bool valuesOnlyMask)
         {
             GotoRemoval = gotoRemoval;
             LoginButton = loginButton;
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
         /// A list is taken from its collection only when the collection is given and the index is 0
         /// or more. Otherwise the field stays null, as the chained constructor left it.
         /// </summary>
-        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, IndexOrder conditional, IndexOrder scssOption, InstallCommand usersStreams, InstallCommand ioDispatchers, bool valuesOnlyMask) : this(gotoRemoval, loginButton, inlineSig, conditional, scssOption, (PersistentList)null, (PersistentList)null, valuesOnlyMask)
+        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, IndexOrder conditional, IndexOrder scssOption, InstallCommand usersStreams, InstallCommand ioDispatchers, bool valuesOnlyMask) : this(gotoRemoval, loginButton, inlineSig, conditional, scssOption, (TSheet)null, (TSheet)null, valuesOnlyMask)
         {
             if (usersStreams != null && loginButton >= 0)
             {

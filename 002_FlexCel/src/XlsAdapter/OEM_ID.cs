@@ -358,7 +358,7 @@ internal class OEM_ID
     {
         for (int i = DetailedFlat._count; i < m; i++)
         {
-            PersistentList w = new ClassD(_WorkbookData, false, false, Guid.NewGuid());
+            TSheet w = new ClassD(_WorkbookData, false, false, Guid.NewGuid());
             DetailedFlat.MultiQualifier(w);
             w.MatchFor();
         }
@@ -752,7 +752,7 @@ internal class OEM_ID
         return rpc;
     }
 
-    internal void ForSourceType(bool AddShapes, int arg3, int insertCount, int shiftColAmount, OEM_ID destWorkbook, PersistentList worksheetCopy)
+    internal void ForSourceType(bool AddShapes, int arg3, int insertCount, int shiftColAmount, OEM_ID destWorkbook, TSheet worksheetCopy)
     {
         // A null destination or an index of -1 means the copy stays in this workbook. With -1, Pps
         // stays null, so blank sheets are inserted.
@@ -761,7 +761,7 @@ internal class OEM_ID
         if (arg3 >= destWorkbook._Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, arg3, -1, destWorkbook._Sheets._count - 1);
         if (insertCount > _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, insertCount, 0, _Sheets._count);
 
-        PersistentList Pps = null;
+        TSheet Pps = null;
         int Cp = 0;
         if (arg3 >= 0)
         {
@@ -798,21 +798,21 @@ internal class OEM_ID
 
             if (Pps == null)
             {
-                PersistentList s = worksheetCopy == null ? ClassD.CheckExists(_WorkbookData, _WorkbookData.FileFormatVersion.XlsBiffVersion, _WorkbookData.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
+                TSheet s = worksheetCopy == null ? ClassD.CheckExists(_WorkbookData, _WorkbookData.FileFormatVersion.XlsBiffVersion, _WorkbookData.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
                 // With no template sheet, every pass inserts at the same position insertCount, so
                 // new blank sheets stack in front of each other.
                 _Sheets.InsertImpl(insertCount, s);
             }
             else
             {
-                _Sheets.InsertImpl(insertCount + i, PersistentList.ChooseReader(Pps, CFTB_TMode));
+                _Sheets.InsertImpl(insertCount + i, TSheet.ChooseReader(Pps, CFTB_TMode));
                 CFTB_TMode.IoDispatcher = _Sheets[insertCount + i];
                 _Sheets[insertCount + i].SumAggregate(CFTB_TMode);
             }
         }
     }
 
-    internal static PersistentList RemoveBuffer2(OAuthWorkflow RelationsHierarchyExpand)
+    internal static TSheet RemoveBuffer2(OAuthWorkflow RelationsHierarchyExpand)
     {
         if (RelationsHierarchyExpand.UsersStream == null) FlxMessages.ThrowException(FlxErr.ErrInternal);
         return RelationsHierarchyExpand.UsersStream.Backslashes(RelationsHierarchyExpand);

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 			AttributeRole = chartCoords;
 		}
 
-		internal static ProxyBehavior ConfigureProxy(FlexCel.Core.TClientAnchor anchor, BundlePipeline wb, Issue101 db, EditTextBox? objStreamSize, ImplicitCast ws, PersistentList? pl, bool readLists, bool chartCoords)
+		internal static ProxyBehavior ConfigureProxy(FlexCel.Core.TClientAnchor anchor, BundlePipeline wb, Issue101 db, EditTextBox? objStreamSize, ImplicitCast ws, TSheet? pl, bool readLists, bool chartCoords)
 		{
 			ProxyBehavior result = new ProxyBehavior(wb, db, objStreamSize, ws, chartCoords);
 
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Binary
 
-		internal override byte[] TestOneMinute(PersistentList? readLists)
+		internal override byte[] TestOneMinute(TSheet? readLists)
 		{
 			// Record layout is one 16-bit value followed by eight 16-bit values: the flags, then
 			// col1, dx1, row1, dy1, col2, dx2, row2, dy2, at offsets 0 through 16, for 18 bytes in
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-        private void ScrollIntoView(PersistentList? readLists, ref int row1, ref int row2, ref int col1, ref int col2, ref int dy1, ref int dx1, ref int dy2, ref int dx2)
+        private void ScrollIntoView(TSheet? readLists, ref int row1, ref int row2, ref int col1, ref int col2, ref int dy1, ref int dx1, ref int dy2, ref int dx2)
         {
             // If the end row does not fit in the old format, the start row is found again by
             // walking back from row 65536 by the object's height, so the object keeps its height
@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
         /// when stopLen is left of applyName. Example: with start 2, stop 4, widths of 10 and a
         /// multiplier of 512, the result is 10*1024 + 10*1024 + 10*512 = 25600.
         /// </summary>
-        private void OnFinish(PersistentList ppl, int applyName, int stopLen, int multiplier, out long width)
+        private void OnFinish(TSheet ppl, int applyName, int stopLen, int multiplier, out long width)
 		{
 			width = 0;
 
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
         /// Vertical counterpart of OnFinish: the row heights from lastv4 up to gotoPhase, plus
         /// delta parts of the height of row gotoPhase.
         /// </summary>
-        private void ResourceExists(PersistentList cl, int lastv4, int gotoPhase, int delta, out long height)
+        private void ResourceExists(TSheet cl, int lastv4, int gotoPhase, int delta, out long height)
 		{
 			height = cl.OnModulesAdded(lastv4, gotoPhase);
             height += cl.SerializeXNode(gotoPhase, true) * delta;
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
         /// that holds that point, plus an offset from 0 to 1024. When showresult is true, the
         /// column stays at runIn and width is measured from its left edge.
         /// </summary>
-        private void BindSetIndex(PersistentList fpl, int runIn, bool showresult, long width, out int lastv4, out int action, out long endWidth)
+        private void BindSetIndex(TSheet fpl, int runIn, bool showresult, long width, out int lastv4, out int action, out long endWidth)
 		{
 			int curA = runIn;
 			long targetPosPixels = 0;
@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
         /// Row version of BindSetIndex. Heights are scaled by 255 and the row offset is clamped to
         /// the range 0 to 255.
         /// </summary>
-        private void ConfirmtName(PersistentList pl, int posMove, bool scrollStorageDirection, long height, out int width0, out int dx, out long width2)
+        private void ConfirmtName(TSheet pl, int posMove, bool scrollStorageDirection, long height, out int width0, out int dx, out long width2)
 		{
 			int curr = posMove;
 			long targetPosTwips = 0;
@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion Utilities
 
-		internal override void EvaluateList(PersistentList dl)
+		internal override void EvaluateList(TSheet dl)
 		{
 			// Chart coordinates are not tied to cells, so there is no absolute position to save.
 			if (AttributeRole) return;
@@ -410,7 +410,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void ArrayConstant(PersistentList dl)
+		internal override void ArrayConstant(TSheet dl)
 		{
 			if (AttributeRole) return;
 			if (dl == null) return;
@@ -498,7 +498,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Optimize
-		internal WriteCommit TestNew(PersistentList wl, int connected, int hns)
+		internal WriteCommit TestNew(TSheet wl, int connected, int hns)
 		{
 			if (AttributeRole) return new WriteCommit(TextAnchorConfig, FormPost, TabPage1, Completion, BottomHeight);
 			long posX1;
@@ -515,7 +515,7 @@ namespace FlexCel.XlsAdapter
 			return new WriteCommit(TextAnchorConfig, posX1, posY1, posX2, posY2);
 		}
 
-		internal void TestDistinctD(WriteCommit hf, PersistentList cl, int adjustLetter, int tn)
+		internal void TestDistinctD(WriteCommit hf, TSheet cl, int adjustLetter, int tn)
 		{
 			if (AttributeRole) return;
 			
@@ -549,7 +549,7 @@ namespace FlexCel.XlsAdapter
 			return new TClientAnchor(AttributeRole, (TFlxAnchorType)TheRouteData, TabPage1, PowerSaver, FormPost, TemplateFunc, BottomHeight, Point, Completion, IsScavenged) { Parmcount = NumOfMessages }; 
 		}
 
-		internal void Test1x1x2(FlexCel.Core.TClientAnchor anchor, PersistentList? customXmlPart)
+		internal void Test1x1x2(FlexCel.Core.TClientAnchor anchor, TSheet? customXmlPart)
 		{
             NumOfMessages = anchor.Parmcount;
 

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal partial class TDrawing
 	{
-		internal PreludeScript HybridGcd( ExcelFile workbook, PersistentList objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, int position ) 
+		internal PreludeScript HybridGcd( ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, int position ) 
 		{
 			PreludeScript group = PostProcess( parent );
 			IfExpr container = ReadInternal( group );
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			return -1;
 		}
 			
-		internal UdtSym LoadNameStream( FlexCel.Core.ExcelFile workbook, PersistentList objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, FlexCel.Core.IndexInfo index ) 
+		internal UdtSym LoadNameStream( FlexCel.Core.ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, FlexCel.Core.IndexInfo index ) 
 		{
 			if ( properties.LpszClass.ObjectType == TObjectType.Group ) 
 			{
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 			return SetColorBgra( workbook, objectList, sheetIndex, properties, parent, copyData );
 		}
 			
-		internal void HexToBinary( ExcelFile workbook, ImplicitCast parent, int sheetIndex, PersistentList objectList, TObjectProperties properties, HttpCompleted extra ) 
+		internal void HexToBinary( ExcelFile workbook, ImplicitCast parent, int sheetIndex, TSheet objectList, TObjectProperties properties, HttpCompleted extra ) 
 		{
 			TObjectType objectType = properties.LpszClass.ObjectType;
 			switch (objectType) 
@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal void RequestRead( ExcelFile workbook, PersistentList objectList, int sheetIndex, PreludeScript target, HashSet<int> indexes ) 
+		internal void RequestRead( ExcelFile workbook, TSheet objectList, int sheetIndex, PreludeScript target, HashSet<int> indexes ) 
 		{
 			// Moving objects needs the drawing root held in Payment, so loading fails early when
 			// it is absent.

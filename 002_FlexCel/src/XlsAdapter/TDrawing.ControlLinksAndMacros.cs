@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 		/// builder.
 		/// </summary>
 		internal int ParseArgs(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
-			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.GetIdMember(DataReader.OutLevel, RefType, property);
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
 		}
 		internal int GetComplete(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
-			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.GetIdMember(DataReader.OutLevel, RefType, property);
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 		/// check-box-like controls center it.
 		/// </summary>
 		internal int GenNonProto(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
-			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.ParseReference(DataReader.OutLevel, RefType, property);
@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 		internal int AddMimeType(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
-			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.GetWriteLock(DataReader.OutLevel, RefType, property);
@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
 		/// text flag, because these controls show no label; the length argument is not used here.
 		/// </summary>
 		internal int ParsePath(FlexCel.Core.TClientAnchor picture, int length,  
-			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.ScriptNames(DataReader.OutLevel, RefType, property);
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 	
 		}
 		internal int RegisterCache(FlexCel.Core.TClientAnchor picture,int length,  
-			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, FlexCel.Core.TListBoxSelectionType v, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, FlexCel.Core.TListBoxSelectionType v, ImplicitCast s, out UdtSym f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.AddUser(DataReader.OutLevel, RefType, property);
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
 
 		}
         internal int GenConstant(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,
-            FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+            FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
         {
             IfExpr property = ReadInternal(s);
             GotoOrigin n1 = GotoOrigin.SetupAsset(DataReader.OutLevel, RefType, property);
@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
             return SetJSMode(picture, button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
         }
 		internal int EvaluateRules(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
-			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.ParseServers(DataReader.OutLevel, RefType, property);
@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);	
 		}
 		internal int GetCreator(FlexCel.Core.TClientAnchor picture,   
-			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.SetService(DataReader.OutLevel, RefType, property);
@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 		/// record it creates.
 		/// </summary>
 		internal int TestPullAll(FlexCel.Core.TClientAnchor picture,   
-			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.SetService(DataReader.OutLevel, RefType, property);

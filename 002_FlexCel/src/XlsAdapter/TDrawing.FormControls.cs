@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		/// outline, name and alt text of its properties. Returns the id of the new shape; created is the object
 		/// record of the control.
 		/// </summary>
-		internal int SetJSMode(TClientAnchor anchor, TRichString text, bool hasText, ExcelFile xls, PersistentList objectList,
+		internal int SetJSMode(TClientAnchor anchor, TRichString text, bool hasText, ExcelFile xls, TSheet objectList,
 			TImageProperties properties, IfExpr container, GotoOrigin shape, MockDataReader record, TVFlxAlignment vAlignment,
 			string shapeName, ImplicitCast parent, out UdtSym created)
 		{
@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 		/// TDrawing.ControlLinksAndMacros.cs add theirs (the shape options of a button: its face colour fill, its text). Returns the
 		/// id of the new shape; created is the object record of the button.
 		/// </summary>
-		internal int DeleteTemplate(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
+		internal int DeleteTemplate(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
 			ImplicitCast parent, out UdtSym created)
 		{
 			IfExpr container = ReadInternal(parent);
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds an embedded (or linked) OLE object, from its properties and the xlsx data of the object (extra).
 		/// </summary>
-		internal void GetCode(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
+		internal void GetCode(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
 			HttpCompleted extra, ResponseTypes linkedRange, ResponseTypes sourceRange, ImplicitCast parent)
 		{
 			// sourceRange (a list-fill range) is a control's: an OLE object has none, so it is not kept.
@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		/// added; its object record (MockDataReader.AddControl) marks it as a control and keeps the cell it is linked to
 		/// (linkedRange) and the range that fills its list (sourceRange).
 		/// </summary>
-		internal void GetAbstract(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
+		internal void GetAbstract(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
 			HttpCompleted extra, ResponseTypes linkedRange, ResponseTypes sourceRange, ImplicitCast parent)
 		{
 			AddEmbeddedObject(anchor, workbook, objectList, properties, extra, linkedRange, parent, sourceRange, true);
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 		/// control (isControl) the record is a control's (MockDataReader.AddControl), with linkedRange as its linked cell
 		/// and listFillRange as the range that fills its list.
 		/// </summary>
-		private void AddEmbeddedObject(TClientAnchor anchor, ExcelFile workbook, PersistentList objectList, TObjectProperties properties,
+		private void AddEmbeddedObject(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
 			HttpCompleted extra, ResponseTypes linkedRange, ImplicitCast parent, ResponseTypes listFillRange, bool isControl)
 		{
 			TBlip blip = properties.AllVersions == null ? null : properties.AllVersions.Blip;
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 		/// (MockDataReader.GetExtension, through the picture adder). The formulas are taken as the other
 		/// controls' are, relative to sheetIndex.
 		/// </summary>
-		internal void VariadicArgs2(ExcelFile workbook, PersistentList objectList, int sheetIndex, TObjectProperties properties,
+		internal void VariadicArgs2(ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties,
 			ResponseTypes linkedRange, ImplicitCast parent)
 		{
 			Indenting(workbook, objectList, sheetIndex, properties, parent, true, linkedRange);

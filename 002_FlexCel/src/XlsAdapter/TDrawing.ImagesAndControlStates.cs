@@ -124,14 +124,14 @@ namespace FlexCel.XlsAdapter
 			if (aClientMacro.ShapeBorder != null) FillColor.ShapeBorder = aClientMacro.ShapeBorder;
 		}
 
-		internal void FindSource(int idd, int[][] ids, PersistentList l)
+		internal void FindSource(int idd, int[][] ids, TSheet l)
 		{
 			// Each entry of ids is passed as its own pair to RShiftByte, so every entry needs at
 			// least two elements.
 			for (int i = 0; i < ids.Length; i++) RShiftByte(idd, ids[i], l);
 		}
 
-		internal void RShiftByte(int idd, int[] ids, PersistentList l)
+		internal void RShiftByte(int idd, int[] ids, TSheet l)
 		{
 			IfExpr vtype = ReadInternal(null);
 			// The anchor covers exactly one cell. Rows run from idd to idd + 1 and columns from
@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 			ResolveSubs(vtype, TShapeType.HostControl, ClientAnchor, l, PostProcess, AnchorLst);
 		}
 
-		internal UdtSym GetPosts(ExcelFile xls, TImageProperties aProperties, PersistentList Parent, bool ResetDefaultSelector)
+		internal UdtSym GetPosts(ExcelFile xls, TImageProperties aProperties, TSheet Parent, bool ResetDefaultSelector)
 		{
 			IfExpr Var = ReadInternal(null);
 			GotoOrigin Hotel = GotoOrigin.EatKeyword(DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, Var, 0);
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 			return Result;
 		}
 
-		private static void AddMessageImpl(ExcelFile xls, PersistentList Parent, TImageProperties Anchor, GotoOrigin GenericShape, TSystemColor OutlineColor, TSystemColor TopLeftTextPos, bool IsText)
+		private static void AddMessageImpl(ExcelFile xls, TSheet Parent, TImageProperties Anchor, GotoOrigin GenericShape, TSystemColor OutlineColor, TSystemColor TopLeftTextPos, bool IsText)
 		{
 			// Without properties there is nothing to copy, so the shape keeps what it was created
 			// with.

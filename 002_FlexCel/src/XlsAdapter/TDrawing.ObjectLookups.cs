@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-		internal void ReadScope(int objectIndex, string objectPath, TClientAnchor anchor, PersistentList records)
+		internal void ReadScope(int objectIndex, string objectPath, TClientAnchor anchor, TSheet records)
 		{
             GotoOrigin x = PerformLeft(objectIndex, objectPath);
             if (x != null) x.AppDomainTypes(anchor, records);

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		/// Adds a picture shape: stores the image, builds its anchor and extra record, then applies
 		/// blip options, macro, colours and any photo orientation, in that order.
 		/// </summary>
-		internal void AddDocument(ExcelFile xls, byte[] bytes, TXlsImgType imgType, TBaseImageProperties sp, bool isHeaderFooter, string shapeName, PersistentList pl, int firstRow, ImplicitCast cc, bool unixNum, ResponseTypes chartType, TJpegOrientation orientation, TSVGBlip skiaBlip)
+		internal void AddDocument(ExcelFile xls, byte[] bytes, TXlsImgType imgType, TBaseImageProperties sp, bool isHeaderFooter, string shapeName, TSheet pl, int firstRow, ImplicitCast cc, bool unixNum, ResponseTypes chartType, TJpegOrientation orientation, TSVGBlip skiaBlip)
 		{
 			// A null or empty image is replaced by ValueFactory and typed as Bmp, so a picture
 			// shape is still written.
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 		/// copied onto sp before the picture is added, and orientation is Normal so no rotation is
 		/// applied.
 		/// </summary>
-		internal void Indenting(ExcelFile xls, PersistentList pl, int firstRow, TImageProperties sp, ImplicitCast cc, bool unixNum, ResponseTypes chartType)
+		internal void Indenting(ExcelFile xls, TSheet pl, int firstRow, TImageProperties sp, ImplicitCast cc, bool unixNum, ResponseTypes chartType)
 		{
 			if (sp.AllVersions == null || sp.AllVersions.Blip == null) return;
 			sp.FileName = sp.AllVersions.Blip.ImageFileName;
@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 		/// Wraps a plain shape as object properties and adds it as a host control. Does nothing
 		/// without shape options.
 		/// </summary>
-		internal void SetStackTrace(ExcelFile xls, PersistentList pl, int firstRow, TShapeProperties sp, ImplicitCast cc, bool unixNum, NewLineFinder result)
+		internal void SetStackTrace(ExcelFile xls, TSheet pl, int firstRow, TShapeProperties sp, ImplicitCast cc, bool unixNum, NewLineFinder result)
 		{
 			if (sp == null || sp.ShapeOptions == null) return;
 
@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
 			ArrayListTest(xls, pl, firstRow, op, cc, unixNum, result);
 		}
 
-		internal void ArrayListTest(ExcelFile xls, PersistentList pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum, NewLineFinder result)
+		internal void ArrayListTest(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum, NewLineFinder result)
 		{
 			// A null op adds nothing.
 			if (op == null) return;
@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Rebuilds a shape returned by PerformLeft. When that lookup gives null, nothing is done.
 		/// </summary>
-		internal void GenLocal(int strategyId, string strColor, ExcelFile xls, PersistentList pl, int firstRow, TObjectProperties op, bool force, bool wrap)
+		internal void GenLocal(int strategyId, string strColor, ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, bool force, bool wrap)
 		{
 			GotoOrigin uo = PerformLeft(strategyId, strColor);
 			if (uo == null) return;
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Returns null and adds nothing when op has no shape.
 		/// </summary>
-		internal UdtSym SetColorBgra(ExcelFile xls, PersistentList pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum)
+		internal UdtSym SetColorBgra(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum)
 		{
 			if (op.LpszClass == null) return null;
 
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Only connectors get a connection rule. The others return at once.
 		/// </summary>
-		private void TraceMessage(PersistentList pl, EventLogTarget le, TObjectProperties op, bool unixNum)
+		private void TraceMessage(TSheet pl, EventLogTarget le, TObjectProperties op, bool unixNum)
 		{
 			if (!op.LpszClass.IsConnector) return;
 			// The rules container is created on first use, so later connectors append to the same

@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
         /// placed at anchor on the sheet; see AddDocument, which it is added with, on the workbook
         /// of this drawing.
         /// </summary>
-        internal void AddIssue(TClientAnchor anchor, byte[] data, TXlsImgType imageType, TBaseImageProperties properties, bool isHeaderFooter, string shapeName, PersistentList sheet, int firstRow, ImplicitCast parent, bool addToPictureList, ResponseTypes chartType, TJpegOrientation orientation, TSVGBlip svgData)
+        internal void AddIssue(TClientAnchor anchor, byte[] data, TXlsImgType imageType, TBaseImageProperties properties, bool isHeaderFooter, string shapeName, TSheet sheet, int firstRow, ImplicitCast parent, bool addToPictureList, ResponseTypes chartType, TJpegOrientation orientation, TSVGBlip svgData)
         {
             TImageProperties imageProperties = properties as TImageProperties;
             if (imageProperties != null && anchor != null) imageProperties.Anchor = anchor;

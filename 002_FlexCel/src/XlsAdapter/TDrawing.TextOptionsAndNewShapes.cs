@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
             if (control != null) control.DispatchAction(option, hl);
         }
 
-        internal void GetStreamAsync(PersistentList plr)
+        internal void GetStreamAsync(TSheet plr)
         {
             if (RefType.Payment == null) return;
 
@@ -195,7 +195,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void AddAllTypesOf(PersistentList xpt)
+        internal void AddAllTypesOf(TSheet xpt)
         {
             if (RefType.Payment == null) return;
 
@@ -344,12 +344,12 @@ namespace FlexCel.XlsAdapter
             tis.CompilerMagic.UnDeleteFolder(bt);
         }
 
-        internal UdtSym ResolveSubs(IfExpr stacktop, TShapeType meta, TClientAnchor sh, PersistentList once, GotoOrigin xaCurve, MockDataReader px)
+        internal UdtSym ResolveSubs(IfExpr stacktop, TShapeType meta, TClientAnchor sh, TSheet once, GotoOrigin xaCurve, MockDataReader px)
         {
             return WrapResult(null, null, stacktop, meta, sh, null, once, xaCurve, px, default(TDrawingPoint), default(TUISize), false, 0, false);
         }
 
-        internal UdtSym WrapResult(ImplicitCast eq, ImplicitCast stringToParse, IfExpr main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, PersistentList args, GotoOrigin control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
+        internal UdtSym WrapResult(ImplicitCast eq, ImplicitCast stringToParse, IfExpr main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, GotoOrigin control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
         {
             // The shape type is stored in the upper bits and a fixed value of 2 in the low 4 bits,
             // so shape type 1 gives (1 << 4) + 2 = 18.
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
             return new PreludeScript(timePassed, DataReader.Globals, RefType, mem) { ExtensionsOnly = checked((int)timePassed.MgflCache) };
         }
 
-        internal void FindFile(ExcelFile xls, byte[] img, TXlsImgType type, TBaseImageProperties bp, bool disableRescale, string path, PersistentList once, int RId, ImplicitCast eq, bool addToPictureList, TJpegOrientation orientation, TSVGBlip svgInfo)
+        internal void FindFile(ExcelFile xls, byte[] img, TXlsImgType type, TBaseImageProperties bp, bool disableRescale, string path, TSheet once, int RId, ImplicitCast eq, bool addToPictureList, TJpegOrientation orientation, TSVGBlip svgInfo)
         {
             AddDocument(xls, img, type, bp, disableRescale, path, once, RId, eq, addToPictureList, null, orientation, svgInfo);
         }

@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
         /// Sets the anchor, the shape name and the alt text. Renaming a header or footer picture
         /// changes which section it belongs to, because sections are matched by name.
         /// </summary>
-        internal void CombinedAsset(int objectIndex, FlexCel.Core.TImageProperties imageProperties, PersistentList list, string objectPath, bool byPath)
+        internal void CombinedAsset(int objectIndex, FlexCel.Core.TImageProperties imageProperties, TSheet list, string objectPath, bool byPath)
         {
             GotoOrigin queryObject = GetQueryObject(objectIndex, objectPath, byPath);
             queryObject.AppDomainTypes(imageProperties.Anchor, list);

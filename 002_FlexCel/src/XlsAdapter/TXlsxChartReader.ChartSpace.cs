@@ -15,9 +15,9 @@ namespace FlexCel.XlsAdapter {
         [FlexCel.Core.Borrower]
         private readonly RtlPlugin rtlPlugin;
         [FlexCel.Core.Borrower]
-        private readonly PersistentList persistentList;
+        private readonly TSheet persistentList;
         private readonly int sheetIndex;
-        internal TXlsxChartReader(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, EndpointToken endpointToken, PersistentList list, int sheet) {
+        internal TXlsxChartReader(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, EndpointToken endpointToken, TSheet list, int sheet) {
             this.dataReader = reader;
             this.ud = reader;
             this.rtlPlugin = this.dataReader.QueryClause;

@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
               return (TConditionalFormatKind.Automatic);
           }
         }
-        private void TestNotRegex(PersistentList sheet, Dictionary<int, FlexCel.Core.BsonChunk> controls)
+        private void TestNotRegex(TSheet sheet, Dictionary<int, FlexCel.Core.BsonChunk> controls)
         {
           if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
@@ -230,7 +230,7 @@ namespace FlexCel.XlsAdapter
             }
           }
         }
-        private void TestSpriting(PersistentList sheet, FlexCel.Core.BsonChunk control)
+        private void TestSpriting(TSheet sheet, FlexCel.Core.BsonChunk control)
         {
           control.Division = n65c08eeb356d4631af4f0639549f6a59.Remember("shapeId", -1);
           // These attributes are only read when OpenSetType is false, meaning the object is
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
             }
           }
         }
-        private void StartAsync(PersistentList sheet, FlexCel.Core.BsonChunk control, string relId)
+        private void StartAsync(TSheet sheet, FlexCel.Core.BsonChunk control, string relId)
         {
           // Opens the referenced part and reads its elements in the 2009 namespace. DoAsPostAsync
           // at the end goes back to the sheet being read, so it has to run after the loop.
@@ -285,7 +285,7 @@ namespace FlexCel.XlsAdapter
           }
           n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
         }
-        private void GetFakeUrl(PersistentList sheet, FlexCel.Core.BsonChunk control)
+        private void GetFakeUrl(TSheet sheet, FlexCel.Core.BsonChunk control)
         {
           control.EmptyEdit = new FlexCel.Core.MyOwnUrlMaker();
           FlexCel.Core.MyOwnUrlMaker props = control.EmptyEdit;
@@ -374,7 +374,7 @@ namespace FlexCel.XlsAdapter
               return -1;
           }
         }
-        private void GetNextNode(PersistentList sheet, FlexCel.Core.BsonChunk control)
+        private void GetNextNode(TSheet sheet, FlexCel.Core.BsonChunk control)
         {
           control.Drawing = new FlexCel.Core.PackageObject();
           // The true argument makes locked, defaultSize, print, autoFill, autoLine and autoPict
@@ -428,19 +428,19 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// These three readers skip their whole element, so what it holds is not loaded.
         /// </summary>
-        private void Command4(PersistentList sheet)
+        private void Command4(TSheet sheet)
         {
           n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
         }
-        private void GetTableInfo(PersistentList sheet)
+        private void GetTableInfo(TSheet sheet)
         {
           n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
         }
-        private void WriteJsonDates(PersistentList sheet)
+        private void WriteJsonDates(TSheet sheet)
         {
           n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
         }
-        private void CenterViewOn(PersistentList sheet, bool isExtension)
+        private void CenterViewOn(TSheet sheet, bool isExtension)
         {
           if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
@@ -461,7 +461,7 @@ namespace FlexCel.XlsAdapter
             }
           }
         }
-        private void ThisIsHome(PersistentList sheet)
+        private void ThisIsHome(TSheet sheet)
         {
           if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034){
             n65c08eeb356d4631af4f0639549f6a59.CreateFrom();return;
@@ -487,7 +487,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.YubicoButton = savedNamespace;
           }
         }
-        private void HashAssemblies(PersistentList sheet, bool isExtension)
+        private void HashAssemblies(TSheet sheet, bool isExtension)
         {
           FlexCel.Core.TDataValidationInfo validation = new FlexCel.Core.TDataValidationInfo();
           validation.ValidationType = CopyWholeLine(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("type"));

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 {
     partial class TXlsxReader: InstanceProxy
     {
-        void Extend(PersistentList sheet)
+        void Extend(TSheet sheet)
         {
             // Column bounds are 1-based in the markup. A missing bound defaults to -1, and a bound
             // of zero or less drops the whole column entry rather than storing a bad range.
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
             return Convert.ToInt32(width * 256);
         }
 
-        private void ToBingAddress(PersistentList sheet)
+        private void ToBingAddress(TSheet sheet)
         {
             // When this flag is set, the element is consumed with CreateFrom and its children are
             // not read. Every reader in this file follows the same pattern.
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void AddEvents(PersistentList sheet)
+        private void AddEvents(TSheet sheet)
         {
             try
             {
@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
                 sheet.ResetContent.MarshalAsI4();
             }
         }
-        private void ValidateDate(PersistentList sheet, bool isExt)
+        private void ValidateDate(TSheet sheet, bool isExt)
         {
             var rules = new System.Collections.Generic.List<CountsEntity>();
 
@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private CountsEntity CheckBytes(PersistentList sheet, bool isExt, int topRow, int topCol)
+        private CountsEntity CheckBytes(TSheet sheet, bool isExt, int topRow, int topCol)
         {
             // Every branch must consume the rest of the cfRule element, either through a nested
             // reader or through ClearSelection. Otherwise the enclosing loop would read the rule's

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	{
 	internal partial class TXlsxReader : InstanceProxy
 	{
-        private void GetIndices(TObjectType t, TObjectProperties properties, ref CompileAsset aChr, PersistentList handler)
+        private void GetIndices(TObjectType t, TObjectProperties properties, ref CompileAsset aChr, TSheet handler)
 		{
 			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
                 new TObjectTextProperties(), false, null, null, false, true, true, false, TTextHorzOverflow.Overflow, TTextVertOverflow.Overflow);
         }
 
-        private void HomeIs(PersistentList handler, ChainsawTarget writer)
+        private void HomeIs(TSheet handler, ChainsawTarget writer)
         {
             if (handler == null) return;
 
@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
         }
 
-		private void AsDictionary(PersistentList handler, string tabName, ChainsawTarget sink)
+		private void AsDictionary(TSheet handler, string tabName, ChainsawTarget sink)
 		{
 			n65c08eeb356d4631af4f0639549f6a59.ReadInto(tabName, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);
 			
@@ -364,7 +364,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetVersions(PersistentList handler, ChainsawTarget client)
+		private void GetVersions(TSheet handler, ChainsawTarget client)
 		{
 			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -408,7 +408,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 	
-		private void IsKnownPath(List<string> authors, PersistentList handler, ChainsawTarget client) 
+		private void IsKnownPath(List<string> authors, TSheet handler, ChainsawTarget client) 
 		{
 			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void VisitAggregate(List<string> authors, PersistentList handler, ChainsawTarget client)
+		private void VisitAggregate(List<string> authors, TSheet handler, ChainsawTarget client)
 		{
 			TRichString text = null;
 			TCellAddress cellAddress = n65c08eeb356d4631af4f0639549f6a59.CtorCountZero("ref");

@@ -199,7 +199,7 @@ internal partial class TXlsxReader : InstanceProxy
         hdd89358879854e3b8bfebde1834c851b.SetServiceName(null, null, properties);
     }
 
-    internal override void OnCanceled(PersistentList list, int index,
+    internal override void OnCanceled(TSheet list, int index,
         string name, SparkleBackend backend)
     {
         hdd89358879854e3b8bfebde1834c851b.IsBetterMatch(list, index, name, backend);

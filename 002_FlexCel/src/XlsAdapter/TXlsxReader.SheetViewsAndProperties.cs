@@ -17,7 +17,7 @@ internal partial class TXlsxReader:InstanceProxy
     ///     
     /// Loads the data from xlsx into the worksheet.
     /// 
-    private void IsVoid(PersistentList e)
+    private void IsVoid(TSheet e)
     {
         e.DefaultUser.Owner = new HasBytes();
         //Font size and width.
@@ -100,7 +100,7 @@ internal partial class TXlsxReader:InstanceProxy
     }
 
 
-    private void FormatSpeed(PersistentList e1)
+    private void FormatSpeed(TSheet e1)
     {
         //<sheet Pr> 11.2.1.82 pg 2333
         string syncRef = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("syncRef");
@@ -171,7 +171,7 @@ internal partial class TXlsxReader:InstanceProxy
     ///     
     /// Imports the tabColor element into the worksheet.Pr
     /// 
-    private void TestSetCreator(PersistentList pr)
+    private void TestSetCreator(TSheet pr)
     {
         //<tabColor tint="0.59999389629810485" rgb="FFFF00FF"/>
         if (pr.XmlOpenTag == null) pr.XmlOpenTag = new ParseMaster(TExcelColor.Automatic);
@@ -185,7 +185,7 @@ internal partial class TXlsxReader:InstanceProxy
     ///     
     /// Reads the page setup properties
     /// 
-    private void SyncDownBase(PersistentList pr)
+    private void SyncDownBase(TSheet pr)
     {
         //<Pr><pageSetUpPr autoPageBreaks="0" fitToPage="1"/></Pr> <- Imports into worksheet.Pr.autoBreaks and fitTopage
 
@@ -197,7 +197,7 @@ internal partial class TXlsxReader:InstanceProxy
     ///     
     /// Imports the options of grouping into the worksheet.Pr.
     /// 
-    private void FindInContext(PersistentList pr)
+    private void FindInContext(TSheet pr)
     {
         pr.DefaultUser.MachineKeyImpl.TestDupEmail = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("applyStyles", false);
         pr.DefaultUser.MachineKeyImpl.GlowEffect = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("summaryBelow", true);
@@ -209,7 +209,7 @@ internal partial class TXlsxReader:InstanceProxy
     ///     
     /// Imports the sheetProtection into activeSheet.Options.
     /// 
-    private void TestMod(PersistentList pr)
+    private void TestMod(TSheet pr)
     {
         TSheetProtectionOptions p = new TSheetProtectionOptions();
         int n3hash = 0;
@@ -273,7 +273,7 @@ internal partial class TXlsxReader:InstanceProxy
     ///     
     /// Imports the sheetViews into the worksheet.Views.
     /// 
-    private void StarRegister2(PersistentList p)
+    private void StarRegister2(TSheet p)
     { 
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
         else
@@ -462,13 +462,13 @@ internal partial class TXlsxReader:InstanceProxy
     #endregion
 
     #region Tables
-    private void OnMouseUp(PersistentList p)
+    private void OnMouseUp(TSheet p)
     {
         //All attributes are ignored.
         n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
     }
 
-    private void AssignValue(PersistentList p)
+    private void AssignValue(TSheet p)
     {
         //All attributes ignored, but we still need to parse inside.
         n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
@@ -476,7 +476,7 @@ internal partial class TXlsxReader:InstanceProxy
     #endregion
 
     #region Parts
-    private void GetLeaseId(PersistentList p, int ownerTab)
+    private void GetLeaseId(TSheet p, int ownerTab)
     {
         if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
         else

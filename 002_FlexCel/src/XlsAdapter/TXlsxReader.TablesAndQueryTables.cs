@@ -333,7 +333,7 @@ internal partial class TXlsxReader : InstanceProxy
 		return ToDoUtterances.Worksheet;
 	}
 
-	private void AtomHat5(PersistentList list)
+	private void AtomHat5(TSheet list)
 	{
 		n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 	}
@@ -342,7 +342,7 @@ internal partial class TXlsxReader : InstanceProxy
 	/// Each drawing part is opened in turn and only top-level "xml" elements are processed. The
 	/// part is closed with DoAsPostAsync before the next one is opened.
 	/// </summary>
-	private void ForEach(List<string> parts, int sheet, PersistentList list, IndexInfo info, ChainsawTarget target)
+	private void ForEach(List<string> parts, int sheet, TSheet list, IndexInfo info, ChainsawTarget target)
 	{
 		// With no parts there is nothing to open.
 		if (parts.Count == 0)
@@ -391,7 +391,7 @@ internal partial class TXlsxReader : InstanceProxy
 		}
 	}
 
-	private void RemoveNodes(ChainsawTarget target, int sheet, PersistentList list, IndexInfo info)
+	private void RemoveNodes(ChainsawTarget target, int sheet, TSheet list, IndexInfo info)
 	{
 		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 		{

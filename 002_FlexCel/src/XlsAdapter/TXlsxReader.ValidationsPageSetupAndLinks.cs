@@ -202,12 +202,12 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void GetVisualColor(PersistentList sheet)
+        private void GetVisualColor(TSheet sheet)
         {
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
         }
 
-        private void Test2x2(PersistentList sheet, int index, List<string> ids)
+        private void Test2x2(TSheet sheet, int index, List<string> ids)
         {
             ids.Add(n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id"));
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void Decompress(PersistentList sheet)
+        private void Decompress(TSheet sheet)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
             return RelationType.BindDistinct(cellRange, linkInfo);
         }
 
-        private void FixupElement(PersistentList sheet)
+        private void FixupElement(TSheet sheet)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -336,19 +336,19 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void AttachTokens(PersistentList sheet, List<string> ids)
+        private void AttachTokens(TSheet sheet, List<string> ids)
         {
             ids.Add(n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id"));
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
         }
 
-        private void TheFirstRoute(PersistentList sheet, List<string> ids)
+        private void TheFirstRoute(TSheet sheet, List<string> ids)
         {
             ids.Add(n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id"));
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
         }
 
-        private void MediaBubbling3(PersistentList sheet)
+        private void MediaBubbling3(TSheet sheet)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void AsUnmapKeys(PersistentList sheet, Dictionary<int, BsonChunk> objects)
+        private void AsUnmapKeys(TSheet sheet, Dictionary<int, BsonChunk> objects)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -479,12 +479,12 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void GetFreeMem(PersistentList sheet)
+        private void GetFreeMem(TSheet sheet)
         {
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
         }
 
-        private void GenericMethod(PersistentList sheet)
+        private void GenericMethod(TSheet sheet)
         {
             byte[] data = n65c08eeb356d4631af4f0639549f6a59.TrickyCast1("id", 0, 0, out string contentType, out string otherInfo);
             TXlsImgType imageType = TDrawing.ResetError(data, contentType);
@@ -496,7 +496,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
         }
 
-        private void Locate(PersistentList sheet)
+        private void Locate(TSheet sheet)
         {
             sheet.RouteTries.SWITCH = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("horizontalCentered", false);
             sheet.RouteTries.MdFamORAssem = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("verticalCentered", false);
@@ -508,7 +508,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
         }
 
-        private void ResultUpdated(PersistentList sheet)
+        private void ResultUpdated(TSheet sheet)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
             return ba;
         }
 
-        private void GetNavigator(PersistentList sheet)
+        private void GetNavigator(TSheet sheet)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();
@@ -554,17 +554,17 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void TryJoin(PersistentList sheet)
+        private void TryJoin(TSheet sheet)
         {
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
         }
 
-        private void Example2(PersistentList sheet)
+        private void Example2(TSheet sheet)
         {
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
         }
 
-        private void LoadSchemaSet(PersistentList sheet, int sheetIndex)
+        private void LoadSchemaSet(TSheet sheet, int sheetIndex)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom();  return; }
             string ruo = n65c08eeb356d4631af4f0639549f6a59.PopToken();

@@ -364,7 +364,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private TRichString GetRunning(TObjectProperties tab, PersistentList capList)
+        private TRichString GetRunning(TObjectProperties tab, TSheet capList)
         {
             PopBack(tab);
 
@@ -480,7 +480,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
         }
 
-        private void MakeGeneric(ref TObjectProperties tb, PersistentList capList, ref TObjectType gridType, ref CompileAsset asset)
+        private void MakeGeneric(ref TObjectProperties tb, TSheet capList, ref TObjectType gridType, ref CompileAsset asset)
         {
             // Each known ObjectType sets the control kind and then reads its indices. Unknown or
             // missing types only clear the selection and leave gridType unchanged.

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
     internal partial class TXlsxReader: InstanceProxy
     {
-		private void ReadTokenFrom(ChainsawTarget myDrawings, int pos, PersistentList tokenList, FlexCel.Core.IndexInfo indexInfo, Dictionary<int, FixedField> myShapeViewData)
+		private void ReadTokenFrom(ChainsawTarget myDrawings, int pos, TSheet tokenList, FlexCel.Core.IndexInfo indexInfo, Dictionary<int, FixedField> myShapeViewData)
 		{
 			TObjectProperties props = SerializeUTC();
 			CompileAsset cliet= new CompileAsset(-1, -1);

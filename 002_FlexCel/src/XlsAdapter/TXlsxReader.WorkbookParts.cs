@@ -489,7 +489,7 @@ namespace FlexCel.XlsAdapter
 			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 		}
 
-		internal void LoadLayout(IndexOrder workbook, PersistentList target)
+		internal void LoadLayout(IndexOrder workbook, TSheet target)
 		{
 			foreach (string partName in n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.UriTemplate))
 			{
@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ShowStores(IndexOrder workbook, PersistentList target, string partName)
+		private void ShowStores(IndexOrder workbook, TSheet target, string partName)
 		{
 			// Each pivot table part is opened separately and closed afterwards so the reader
 			// returns to its previous part for the next iteration.
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		internal void EndInvoke(PersistentList target)
+		internal void EndInvoke(TSheet target)
 		{
 			foreach (string partName in n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.BlobsElement))
 			{

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
     internal partial class TXlsxReader : InstanceProxy
     {
-        internal void TestDayOfMonth(IndexOrder Order, PersistentList List)
+        internal void TestDayOfMonth(IndexOrder Order, TSheet List)
         {
             var adrs = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.NewPageBlob);
             // The mapped single cells are read only when exactly one related part is found; with
@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void SetAutoIndexId(IndexOrder Order, PersistentList List, string key)
+        private void SetAutoIndexId(IndexOrder Order, TSheet List, string key)
         {
             // The loop reads every root child; only singleXmlCells is parsed and any other element
             // is skipped whole.
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
             // A null address is treated as an invalid file.
             if (address == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
-            PersistentList List = null!;
+            TSheet List = null!;
             FlexCel.Core.IndexInfo Info = new FlexCel.Core.IndexInfo();
 
             // An address that is blank or only spaces yields an empty worksheet and nothing is
@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void FixIndentation(FlexCel.Core.IndexInfo Info, PersistentList List, int Version, ChainsawTarget StylesFound)
+        private void FixIndentation(FlexCel.Core.IndexInfo Info, TSheet List, int Version, ChainsawTarget StylesFound)
         {
             HoganPipeline CellsSet = new HoganPipeline();
             // The drawing targets found while reading the sheet are loaded only now, once all
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
                 List.NonceLock.ObjectCache.FirstQpcValue.InOrder(CellsSet);
             }
         }
-        private void ParseThousands(FlexCel.Core.IndexInfo Info, PersistentList List, int Version)
+        private void ParseThousands(FlexCel.Core.IndexInfo Info, TSheet List, int Version)
         {
             // Nothing is done unless the report list says it applies; entries flagged by SetTags
             // are skipped.
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
             Sheet.AddSpace(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
         }
 
-        private void OnDetaching(PersistentList List, int Version, FlexCel.Core.IndexInfo Info)
+        private void OnDetaching(TSheet List, int Version, FlexCel.Core.IndexInfo Info)
         {
             List.GetBundles();
             // Reading of sheet contents is set to the 2013 file format.
@@ -409,7 +409,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void ReadElements(PersistentList Sheet)
+        private void ReadElements(TSheet Sheet)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
             {
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ToAbsoluteUrl(PersistentList Sheet)
+        private void ToAbsoluteUrl(TSheet Sheet)
         {
             var uri = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("uri");
 
@@ -535,7 +535,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
         }
 
-        private void SetValue2(PersistentList Sheet)
+        private void SetValue2(TSheet Sheet)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
             {
@@ -569,7 +569,7 @@ namespace FlexCel.XlsAdapter
                 n65c08eeb356d4631af4f0639549f6a59.YubicoButton = savedNmSpace;
             }
         }
-        private void PrintToConsole(PersistentList Sheet)
+        private void PrintToConsole(TSheet Sheet)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
             {
@@ -592,7 +592,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
         }
-        private void ClearWith(PersistentList Sheet)
+        private void ClearWith(TSheet Sheet)
         {
             var valApid = n65c08eeb356d4631af4f0639549f6a59.GetNextElement("id");
             var uniqueId = ColorLiterals(valApid);
@@ -601,7 +601,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
         }
 
-        private void TearDown(PersistentList AutoFilter, int Version)
+        private void TearDown(TSheet AutoFilter, int Version)
         {
             // The filter range is optional; without a ref attribute no range is stored but the
             // children are still read.
@@ -630,12 +630,12 @@ namespace FlexCel.XlsAdapter
                 BitVector16.ForProperty(ref AutoFilter.Cres3.StaticEvents.Children, ced);
             }
         }
-        private void TestWhereBNot(PersistentList Sheet)
+        private void TestWhereBNot(TSheet Sheet)
         {
             // Cell watches are skipped whole and not stored.
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
         }
-        private void ApplyTransform(PersistentList Sheet)
+        private void ApplyTransform(TSheet Sheet)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
             {
@@ -668,7 +668,7 @@ namespace FlexCel.XlsAdapter
                 Breaks.TestEnumValues(n65c08eeb356d4631af4f0639549f6a59.Remember("id", 0), n65c08eeb356d4631af4f0639549f6a59.Remember("min", 0), n65c08eeb356d4631af4f0639549f6a59.Remember("max", 0), false);
             }
         }
-        private void CheckIt(PersistentList Cols)
+        private void CheckIt(TSheet Cols)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
             {

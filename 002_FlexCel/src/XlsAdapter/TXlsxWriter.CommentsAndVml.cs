@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
             return nFlags.ToString();
         }
 
-        private void u233ec159b2314120b7fbbebf312a4a2b(PersistentList sheetData, int commentIndex, ComponentDTO relationships, CommentAuthorList authors)
+        private void u233ec159b2314120b7fbbebf312a4a2b(TSheet sheetData, int commentIndex, ComponentDTO relationships, CommentAuthorList authors)
         {
             string sPart = "/xl/comments" + commentIndex.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
             rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(sPart, "application/vnd.openxmlformats-officedocument.spreadsheetml.comments+xml");
@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
         }
 
-        private void a79198c8164ee4752bb7184b4ab29b403(PersistentList sheetData, CommentAuthorList authors)
+        private void a79198c8164ee4752bb7184b4ab29b403(TSheet sheetData, CommentAuthorList authors)
         {
             b77cf680d78934b60a97537993d0da0fc(authors);
             wb5b40716d7d64d1e8e841249fdd42e3e(sheetData, authors);
@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void wb5b40716d7d64d1e8e841249fdd42e3e(PersistentList sheetData, CommentAuthorList authors)
+        private void wb5b40716d7d64d1e8e841249fdd42e3e(TSheet sheetData, CommentAuthorList authors)
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("commentList", false);
 
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(notes.SETTING);
         }
 
-        private void eb32ae3b08772461186a97fc218e812ce(bool isHeaderFooter, PersistentList sheetData, ref int vmlIndex, ComponentDTO relationships)
+        private void eb32ae3b08772461186a97fc218e812ce(bool isHeaderFooter, TSheet sheetData, ref int vmlIndex, ComponentDTO relationships)
         {
             string sPart = r4db61cfd32b3456a969b692f43d72ec5(vmlIndex);
             vmlIndex++;
@@ -195,7 +195,7 @@ namespace FlexCel.XlsAdapter
             return sb.ToString();
         }
 
-        private void xd1765f90572a43618bce8d395d484d11(PersistentList sheetData)
+        private void xd1765f90572a43618bce8d395d484d11(TSheet sheetData)
         {
             string sSubDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
             rd472c37ce7e74bc49727960fec02c9a3.Distribution = "v";
@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ta3ed278f0f7d4d938513562959458ec2(PersistentList sheetData)
+        private void ta3ed278f0f7d4d938513562959458ec2(TSheet sheetData)
         {
             string sSubDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
             rd472c37ce7e74bc49727960fec02c9a3.Distribution = "v";
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void k59ac01071c8d4fccbac357abae777979(PersistentList sheetData)
+        private void k59ac01071c8d4fccbac357abae777979(TSheet sheetData)
         {
             for (int i = 0; i < sheetData.PARAMS.oc35139c6e941408bae3911419038ee0c; i++)
             {
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void d5f6fe1aa13d745c68f92f52931885c57(int nRow, FooConnection comment, PersistentList sheetData)
+        private void d5f6fe1aa13d745c68f92f52931885c57(int nRow, FooConnection comment, TSheet sheetData)
         {
             PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
             GotoOrigin GcSt = note.AssertUnmap();
@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
             sd4f6b6198ece4b5bb6b658f357b266d9(nRow, comment.ecee690683b5e46d38415f6880e5920d4, TObjectType.Comment, sheetData, GcSt, note.EnumTypeRefs(nRow, comment.ecee690683b5e46d38415f6880e5920d4, sheetData), note.CreateLabel(), note.GetDimensions(), shapeOptionList, true);
         }
 
-        private void s66b368661f08444898a0306a120783df(PersistentList sheetData)
+        private void s66b368661f08444898a0306a120783df(TSheet sheetData)
         {
             for (int i = 0; i < sheetData.NonceLock.z1a3203751b0e4209ab5c2426a3502de9; i++)
             {
@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void g5c4d93fd692546c6921fde3d65397734(PersistentList sheetData, UdtSym obj)
+        private void g5c4d93fd692546c6921fde3d65397734(TSheet sheetData, UdtSym obj)
         {
             MockDataReader objData = obj.Thisadjust as MockDataReader;
             if (objData == null) return;
@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
             sd4f6b6198ece4b5bb6b658f357b266d9(-1, -1, objData.of6dbfdf7e5f641c98426b87a702f2939, sheetData, shape, anchor, obj, obj.d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<NameMatcher>(), shapeOptionList, true);
         }
 
-        private void dbd27cd948d8340a9aa33e3d0ccda2fab(PersistentList sheetData)
+        private void dbd27cd948d8340a9aa33e3d0ccda2fab(TSheet sheetData)
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("shapetype", false);
 
@@ -349,7 +349,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void ubaf8e8ae472d4956b1cebbdd4555e157(PersistentList sheetData)
+        private void ubaf8e8ae472d4956b1cebbdd4555e157(TSheet sheetData)
         {
             for (int i = 0; i < sheetData.EventUpdated.j8fda0775edc94a2f8ba1fedaaec908b8; i++)
             {

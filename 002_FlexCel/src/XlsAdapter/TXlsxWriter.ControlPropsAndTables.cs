@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		/// only for the object types that use it. A type outside the recognised set makes
 		/// objectType throw before anything else is written.
 		/// </summary>
-		private void rc9d71ab1f0074f909af4d6d8c862a713(PersistentList workbook, GotoOrigin drawingObject)
+		private void rc9d71ab1f0074f909af4d6d8c862a713(TSheet workbook, GotoOrigin drawingObject)
 		{
 			MockDataReader props = drawingObject.ToRegex();
 
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void q89421158298f41a9a646584265c1fd91(PersistentList workbook, Service1 tables, ComponentDTO sheetPart, ref int tableId, ref int queryTableId)
+		private void q89421158298f41a9a646584265c1fd91(TSheet workbook, Service1 tables, ComponentDTO sheetPart, ref int tableId, ref int queryTableId)
 		{
 			for (int i = 0; i < tables.v7f59a32aae4446cd9b1ba96dfa25bac2; i++)
 			{
@@ -359,7 +359,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes one table element with its attributes, then the auto filter, sort state, columns
 		/// and further children, in that order. It closes the element at the end.
 		/// </summary>
-		private void j52bd75cdfa3645578fd75223683a8a32(PersistentList workbook, PartialInvoker table)
+		private void j52bd75cdfa3645578fd75223683a8a32(TSheet workbook, PartialInvoker table)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.UnboundType("table", false);
 			rd472c37ce7e74bc49727960fec02c9a3.FormatList("id", table.d067438d507ee47f8815b0e84fd2dc06f, -1);

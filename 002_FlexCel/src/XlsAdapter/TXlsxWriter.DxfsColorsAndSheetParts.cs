@@ -279,7 +279,7 @@ internal partial class TXlsxWriter
         return isDateForm;
     }
 
-        private void WriteSheet(PersistentList sheet, int sheetNumber, ref int legacyDrawingIndex, ref int dxf, ref AtomSpecs partCounters, bool[] isDateForm)
+        private void WriteSheet(TSheet sheet, int sheetNumber, ref int legacyDrawingIndex, ref int dxf, ref AtomSpecs partCounters, bool[] isDateForm)
     {
         // Sheets of type Other produce no part at all, but the caller still advances the sheet
         // number, so later sheets keep their positional numbers.
@@ -314,7 +314,7 @@ internal partial class TXlsxWriter
         WriteSheetParts(sheet, sheetNumber, ref legacyDrawingIndex, sheetPart, sheetData, ref partCounters, controls);
     }
 
-        private void WriteSheetParts(PersistentList sheet, int sheetNumber, ref int legacyDrawingIndex, ComponentDTO sheetPart, CommentAuthorList sheetData, ref AtomSpecs partCounters, List<TypeRankPair> controls)
+        private void WriteSheetParts(TSheet sheet, int sheetNumber, ref int legacyDrawingIndex, ComponentDTO sheetPart, CommentAuthorList sheetData, ref AtomSpecs partCounters, List<TypeRankPair> controls)
     {
         if (sheet.RouteTries.InXmlCloseTag != null)
         {
@@ -401,7 +401,7 @@ internal partial class TXlsxWriter
         return "/xl/printerSettings/printerSettings" + index.ToString(CultureInfo.InvariantCulture) + ".bin";
     }
 
-        private void WriteControls(PersistentList sheet, ComponentDTO sheetPart, List<TypeRankPair> controls, ref int ctrlPropIndex)
+        private void WriteControls(TSheet sheet, ComponentDTO sheetPart, List<TypeRankPair> controls, ref int ctrlPropIndex)
     {
         foreach (TypeRankPair trp in controls)
         {

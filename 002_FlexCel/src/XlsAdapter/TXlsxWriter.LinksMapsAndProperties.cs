@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 		/// queryTableCount is shared across sheets and raised before each part name is built. Part
 		/// numbers therefore start at 1 and keep rising without repeating across sheets.
 		/// </summary>
-		private void WriteQueryTables(PersistentList list, int sheetIndex, ComponentDTO component, ref int queryTableCount)
+		private void WriteQueryTables(TSheet list, int sheetIndex, ComponentDTO component, ref int queryTableCount)
 		{
 			for (int i = 0; i < list.z0de07fca5b604059b8ce8d0f9a4a6722.r25381ebea0594fa3a4d004c0a372f6bf; i = checked(i + 1))
 			{

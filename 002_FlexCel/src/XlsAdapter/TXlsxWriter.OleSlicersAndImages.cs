@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
         /// picture relation and cell anchor. Returns without writing anything when the shape has no
         /// object data.
         /// </summary>
-        private void b1a617720d958424f935a156d5a5c5bc4(GotoOrigin shape, PersistentList sheet, bool isOleObject)
+        private void b1a617720d958424f935a156d5a5c5bc4(GotoOrigin shape, TSheet sheet, bool isOleObject)
         {
             MockDataReader objectData = shape.ToRegex();
 
@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
         /// Maps the anchor type to moveWithCells/sizeWithCells flags. DontMoveAndDontResize writes
         /// neither flag, and any other type also falls through with no flags.
         /// </summary>
-        private void lc0a62532f3894e25bdda2e1b4e98fec1(PersistentList sheet, TClientAnchor anchor)
+        private void lc0a62532f3894e25bdda2e1b4e98fec1(TSheet sheet, TClientAnchor anchor)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("anchor");
             switch (anchor.AnchorType)
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void pebd4b3c90ca443668e545a7f301bfcda(PersistentList sheet)
+        private void pebd4b3c90ca443668e545a7f301bfcda(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("webPublishItems");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
         /// firstTableIndex + 1, so a sheet whose tables start at index 3 refers to tables 4, 5, and
         /// so on.
         /// </summary>
-        private void j8704c3ab916b44098bf363778710b8da(PersistentList sheet, int firstTableIndex)
+        private void j8704c3ab916b44098bf363778710b8da(TSheet sheet, int firstTableIndex)
         {
             if (sheet.InvalidRequest.v7f59a32aae4446cd9b1ba96dfa25bac2 == 0)
                 return;
@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
         /// element would be written otherwise. The trailing call after the block runs whether or
         /// not extLst was written.
         /// </summary>
-        private void dd5266c6f4b3d407a801e04e19be292d3(PersistentList sheet, AtomSpecs counters)
+        private void dd5266c6f4b3d407a801e04e19be292d3(TSheet sheet, AtomSpecs counters)
         {
             bool hasExtDataValidations = sheet.NoTitle.ConfigureJoin();
             bool hasExtConditionalFormats = sheet.ResetContent.EvalHsl();
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void q8b0e51e15f924cebabe23d1cce689178(PersistentList sheet)
+        private void q8b0e51e15f924cebabe23d1cce689178(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext");
             rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void h33462733d8874027b76916c050ced271(PersistentList sheet)
+        private void h33462733d8874027b76916c050ced271(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext");
             rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
@@ -375,7 +375,7 @@ namespace FlexCel.XlsAdapter
         /// Timeline references are numbered from firstTimelineIndex + 1 and must match the
         /// numbering used by the part writer.
         /// </summary>
-        private void bf75040881eb3421fb59d6ebda44df545(PersistentList sheet, int firstTimelineIndex)
+        private void bf75040881eb3421fb59d6ebda44df545(TSheet sheet, int firstTimelineIndex)
         {
             if (sheet.z83990a1715d1491fbdb1fea988b77e1c.Count == 0)
                 return;
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
         /// Part numbers continue from the ref index, so repeated calls across sheets never reuse a
         /// timeline path.
         /// </summary>
-        private void ga17b6c466e954023806ac6da14e953b9(PersistentList sheet, ComponentDTO part, ref int timelineIndex)
+        private void ga17b6c466e954023806ac6da14e953b9(TSheet sheet, ComponentDTO part, ref int timelineIndex)
         {
             for (int i = 0; i < sheet.z83990a1715d1491fbdb1fea988b77e1c.Count; i++)
             {

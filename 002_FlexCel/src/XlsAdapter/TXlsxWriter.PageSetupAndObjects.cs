@@ -172,13 +172,13 @@ namespace FlexCel.XlsAdapter
             }
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
-        private void rac452b375f4e40d08b8a8fca01eb7363(PersistentList sheet)
+        private void rac452b375f4e40d08b8a8fca01eb7363(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("rowBreaks");
             meca66f7e4a554aebb152b72df71c5505(sheet.DefaultUser.Dialog);
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
-        private void e4f7dbc10739c49a3905b4d21009cbb38(PersistentList sheet)
+        private void e4f7dbc10739c49a3905b4d21009cbb38(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("colBreaks");
             meca66f7e4a554aebb152b72df71c5505(sheet.DefaultUser.UserGuid);
@@ -224,28 +224,28 @@ namespace FlexCel.XlsAdapter
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
             }
         }
-        private void mae83421bcd5d49ebb0bd807d41f989b6(PersistentList sheet)
+        private void mae83421bcd5d49ebb0bd807d41f989b6(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("customProperties");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
-        private void o5035066f316d49edb20d2cedf142aef1(PersistentList sheet)
+        private void o5035066f316d49edb20d2cedf142aef1(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("cellWatches");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
-        private void e3b3a7f8f37e047d4b72dce2c3b7c76a7(PersistentList sheet)
+        private void e3b3a7f8f37e047d4b72dce2c3b7c76a7(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("ignoredErrors");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
-        private void mec6a034389a34bcaaffa12b3f4d09244(PersistentList sheet)
+        private void mec6a034389a34bcaaffa12b3f4d09244(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("smartTags");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void h47fac361384a4d619f5c9a396fae2dc6(PersistentList sheet, bool isChartSheet, int drawingId)
+        private void h47fac361384a4d619f5c9a396fae2dc6(TSheet sheet, bool isChartSheet, int drawingId)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("drawing");
             // The element is always written, but the id only when the check passes; an empty
@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void q7b027689b6bf40a3b9e6e909008d3619(PersistentList sheet)
+        private void q7b027689b6bf40a3b9e6e909008d3619(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("drawingHF");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
@@ -281,7 +281,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, bookmarkName);
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
-        private void e4e71d0cc42d24da1b8ec88c54258fa44(PersistentList sheet)
+        private void e4e71d0cc42d24da1b8ec88c54258fa44(TSheet sheet)
         {
             TXlsImgType format;
             byte[] p = sheet.BadPipe.TypeListEquals(out format);
@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void pfca997dea91643358cdce739b03cb0c9(PersistentList sheet, List<TypeRankPair> writtenObjects, ref int controlId)
+        private void pfca997dea91643358cdce739b03cb0c9(TSheet sheet, List<TypeRankPair> writtenObjects, ref int controlId)
         {
             if (sheet.NonceLock == null)
             {
@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
-        private void he1403bd1daef4af58f353ae6f17a6e43(PersistentList sheet, List<TypeRankPair> writtenObjects, ref int controlId)
+        private void he1403bd1daef4af58f353ae6f17a6e43(TSheet sheet, List<TypeRankPair> writtenObjects, ref int controlId)
         {
             if (sheet.NonceLock == null)
             {
@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
             }
         }
-        private void s9ee19b581f1a4d86a932f00411f289dc(PersistentList sheet, List<TypeRankPair> writtenObjects, GotoOrigin shape, bool oleObjects, ref int controlId)
+        private void s9ee19b581f1a4d86a932f00411f289dc(TSheet sheet, List<TypeRankPair> writtenObjects, GotoOrigin shape, bool oleObjects, ref int controlId)
         {
             if (shape == null)
             {
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
         /// The scan stops early once all three flags are found; before that every top-level shape
         /// is visited.
         /// </summary>
-        private void jb0e60eea8341475cbab894e00f70a59f(PersistentList sheet, out bool hasControls, out bool hasOleControls, out bool hasOleObjects)
+        private void jb0e60eea8341475cbab894e00f70a59f(TSheet sheet, out bool hasControls, out bool hasOleControls, out bool hasOleObjects)
         {
             hasControls = false;
             hasOleControls = false;
@@ -477,7 +477,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void d3054ac78faf942558b4e2027b5d1d385(GotoOrigin shape, PersistentList sheet, List<TypeRankPair> writtenObjects, bool oleObjects, ref int controlId)
+        private void d3054ac78faf942558b4e2027b5d1d385(GotoOrigin shape, TSheet sheet, List<TypeRankPair> writtenObjects, bool oleObjects, ref int controlId)
         {
             HttpCompleted objectData = shape.Errmsg();
             // Shapes with none of the three flags are skipped before anything is opened, so no

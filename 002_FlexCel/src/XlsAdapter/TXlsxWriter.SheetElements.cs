@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(record.ef91771ee78954dfc9619d4e4614ead7b);
         }
 
-        private void WriteSheetFormat(PersistentList sheet)
+        private void WriteSheetFormat(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetFormatPr");
 
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteColumns(PersistentList sheet)
+        private void WriteColumns(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("cols");
 
@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteSheetData(PersistentList sheet, bool[] cellFlags)
+        private void WriteSheetData(TSheet sheet, bool[] cellFlags)
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("sheetData", false);
 
@@ -145,13 +145,13 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteSheetCalcProperties(PersistentList sheet)
+        private void WriteSheetCalcProperties(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetCalcPr");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteSheetProtection(PersistentList sheet)
+        private void WriteSheetProtection(TSheet sheet)
         {
             TSheetProtectionOptions options = sheet.GetMsgTypeId();
             if (!options.Contents) return;
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteProtectedRanges(PersistentList sheet)
+        private void WriteProtectedRanges(TSheet sheet)
         {
             if (sheet.AllToDoItems.MaxFileAge.ae5403e1b681f40cfad89c4849d6c1188 == 0) return;
 
@@ -215,13 +215,13 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteScenarios(PersistentList sheet)
+        private void WriteScenarios(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("scenarios");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteAutoFilter(PersistentList sheet, int sheetIndex)
+        private void WriteAutoFilter(TSheet sheet, int sheetIndex)
         {
             TXlsCellRange range = sheet.FindValueIndex(zcb25a91a51b44541bfbc930ce76d8d73, checked(sheetIndex - 1));
 
@@ -258,25 +258,25 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(extension.p64f075aabb4b4622bd47555c25040458);
         }
 
-        private void WriteSortState(PersistentList sheet)
+        private void WriteSortState(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("sortState");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteDataConsolidate(PersistentList sheet)
+        private void WriteDataConsolidate(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("dataConsolidate");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteCustomSheetViews(PersistentList sheet)
+        private void WriteCustomSheetViews(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("customSheetViews");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteMergedCells(PersistentList sheet)
+        private void WriteMergedCells(TSheet sheet)
         {
             if (sheet.Executed.OnLogMessage()) return;
 
@@ -294,13 +294,13 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WritePhoneticProperties(PersistentList sheet)
+        private void WritePhoneticProperties(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("phoneticPr");
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteConditionalFormats(PersistentList sheet, SliceQualifier formats, bool extended)
+        private void WriteConditionalFormats(TSheet sheet, SliceQualifier formats, bool extended)
         {
 
             for (int i = 0; i < formats.h3e7b7e731a0d429cbe63171117d32988; i = checked(i + 1))
@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteConditionalFormat(PersistentList sheet, Counted format, bool extended)
+        private void WriteConditionalFormat(TSheet sheet, Counted format, bool extended)
         {
             bool isPivot = format.c7128870b72e3471a92e67c2cf4a32e4a;
 
@@ -346,7 +346,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteConditionalFormatRule(PersistentList sheet, TXlsCellRange[] ranges, CountsEntity rule, bool extended)
+        private void WriteConditionalFormatRule(TSheet sheet, TXlsCellRange[] ranges, CountsEntity rule, bool extended)
         {
             if (!rule.ReadNewLines(extended)) return;
 
@@ -430,7 +430,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WriteExpressionRule(PersistentList sheet, CountsEntity rule, TXlsCellRange[] ranges, bool extended)
+        private void WriteExpressionRule(TSheet sheet, CountsEntity rule, TXlsCellRange[] ranges, bool extended)
         {
             WriteFirstFormula(sheet, rule, ranges, extended);
         }

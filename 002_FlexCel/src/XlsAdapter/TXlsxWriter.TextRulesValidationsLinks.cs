@@ -154,7 +154,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.FormatList("stdDev", rule.LastCheckin, 0);
         }
 
-        private void WriteDataValidations(PersistentList sheet, bool isExtension)
+        private void WriteDataValidations(TSheet sheet, bool isExtension)
         {
             int count = sheet.NoTitle.AwaitAwait(isExtension);
             // When there are no validations of this form, the whole dataValidations element is
@@ -359,7 +359,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteHyperlinks(PersistentList sheet)
+        private void WriteHyperlinks(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("hyperlinks");
 
@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void WritePrintOptions(PersistentList sheet)
+        private void WritePrintOptions(TSheet sheet)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("printOptions");
             rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("horizontalCentered", sheet.RouteTries.SWITCH, false);

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         /// symbolType is null, when its Thisadjust is not a MockDataReader, or when objType has no
         /// ObjectType mapping.
         /// </summary>
-        private void CloneStateMachine(int row, int column, FlexCel.Core.TObjectType objType, FlexCel.Core.TClientAnchor anchor, UdtSym symbolType, NameMatcher params13, PersistentList lines)
+        private void CloneStateMachine(int row, int column, FlexCel.Core.TObjectType objType, FlexCel.Core.TClientAnchor anchor, UdtSym symbolType, NameMatcher params13, TSheet lines)
         {
             // The writer's Distribution is set to "x" while this element is written and restored
             // in the finally block, so an early return or an exception still leaves the caller's
@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
         /// shared across calls through ref, so part names stay unique throughout the file. For
         /// example, two earlier tables make the next part pivotTable3.xml.
         /// </summary>
-        private void WritePivotTables(PersistentList linesarg, ComponentDTO RbacRole, ref int pivotTableNameCount)
+        private void WritePivotTables(TSheet linesarg, ComponentDTO RbacRole, ref int pivotTableNameCount)
         {
             for (int i = 0; i < linesarg.IgnoreFinal.tf6eb837301054af29111e7e53b4782a6.Count; i++)
             {
@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
         /// Always creates one new part and increments the shared counter, even though no check for
         /// an empty table happens here.
         /// </summary>
-        private void WriteSingleXmlCells(PersistentList linesarg, ComponentDTO part, ref int singleXmlCellName)
+        private void WriteSingleXmlCells(TSheet linesarg, ComponentDTO part, ref int singleXmlCellName)
         {
             singleXmlCellName++;
 

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     internal partial class TXlsxWriter
     {
         private void sd4f6b6198ece4b5bb6b658f357b266d9(int firstIndex, int secondIndex, 
-            TObjectType objectType, PersistentList persistentList, 
+            TObjectType objectType, TSheet persistentList, 
             GotoOrigin shape, TClientAnchor anchor, 
             UdtSym udtSym, NameMatcher textData, 
             TShapeOptionList shapeOptions, 

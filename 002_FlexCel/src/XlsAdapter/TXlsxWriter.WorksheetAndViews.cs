@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 		/// Each element is written in the order the file format expects, so calls must not be
 		/// reordered. Dialog and chart sheets skip the groups that only apply to cell grids.
 		/// </summary>
-		private void WriteWorksheet(PersistentList bus, int RequestSmoothing, CommentAuthorList req, List<TypeRankPair> typeRanks, bool[] processSStrProperty, ref int ExperimentalGridFeature, ref AtomSpecs predicates)
+		private void WriteWorksheet(TSheet bus, int RequestSmoothing, CommentAuthorList req, List<TypeRankPair> typeRanks, bool[] processSStrProperty, ref int ExperimentalGridFeature, ref AtomSpecs predicates)
 		{
 			TSheetType sheetType = bus.WriteOnce;
 			IdSheetPr(bus);
@@ -181,14 +181,14 @@ namespace FlexCel.XlsAdapter
 			y04dbd5236c5a4a31827514caa925def3(IsFastPrint, FpRngDataDownloadSync, FermionTerm);
 		}
 
-		private void IdSheetPr(PersistentList lsn)
+		private void IdSheetPr(TSheet lsn)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetPr");
 			WriteSheetPrContent(lsn);
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private void WriteSheetPrContent(PersistentList fre2f)
+		private void WriteSheetPrContent(TSheet fre2f)
 		{
             if (fre2f.DefaultUser.ReplyIndex != null)
             {
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
 
-		private void DoesNotInheritFromSpec(PersistentList phg18252)
+		private void DoesNotInheritFromSpec(TSheet phg18252)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("dimension");
 			TXlsCellRange rng = phg18252.FindContact.RunGateCount(phg18252);
@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
 
 			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}
-		private void WebSpec(PersistentList jjld)
+		private void WebSpec(TSheet jjld)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetViews");
 			for (int i = 0; i < jjld.IntentProperty.Length; i++)

@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 			// The tables take their column names from their header rows before any formula that names a column is written.
 			for (int i = 0; i < sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff.u583d064429a74a0e99d53aa6d21d4912; i++)
 			{
-				PersistentList sheet = sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff[i];
+				TSheet sheet = sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff[i];
 				for (int t = 0; t < sheet.InvalidRequest.Count; t++)
 					sheet.InvalidRequest[t].ya4447dc7252a49a0a3a22b9ef1773b79.t77ae682f06c54d2bb96fb4eb56bc9ac1(zcb25a91a51b44541bfbc930ce76d8d73, sheet.InvalidRequest[t], null, sheet.FindContact, false);
 			}

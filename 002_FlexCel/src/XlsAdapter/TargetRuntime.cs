@@ -17,8 +17,8 @@ namespace FlexCel.XlsAdapter
     internal class TargetRuntime : IBiffRecordTarget
     {
         [Borrower]
-        private PersistentList OrderedStage;
-        readonly Stack<PersistentList> ClassMeta = new Stack<PersistentList>();
+        private TSheet OrderedStage;
+        readonly Stack<TSheet> ClassMeta = new Stack<TSheet>();
         private Configurator ChecksumSize;
         readonly Stack<Configurator> NewIn20 = new Stack<Configurator>();
 
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         internal StreamResponse WasContentSet;
 
-        public TargetRuntime(PersistentList target, DtoType drawer, IndexOrder partLocker, FakeTableIndex driver, StreamResponse misc)
+        public TargetRuntime(TSheet target, DtoType drawer, IndexOrder partLocker, FakeTableIndex driver, StreamResponse misc)
         {
             this.OrderedStage = target;
             this.Facility = drawer;
@@ -1539,7 +1539,7 @@ namespace FlexCel.XlsAdapter
 		/// OnAgeChanging pops them. Each AutoHide must be matched by exactly one OnAgeChanging, or
 		/// the two stacks fall out of step and later records land in the wrong sheet.
 		/// </summary>
-		internal void AutoHide(PersistentList TimeExecution)
+		internal void AutoHide(TSheet TimeExecution)
 		{
             ClassMeta.Push(OrderedStage);
             OrderedStage = TimeExecution;

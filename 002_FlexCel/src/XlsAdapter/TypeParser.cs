@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 		
 
 		#region Cell
-		internal static void UnloadAssembly(ExcelFile xls, ResourcePath resources, Int32Enum activeSheetClient, UserData rowData, PersistentList dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, FlexCel.Core.ClientType clientType)
+		internal static void UnloadAssembly(ExcelFile xls, ResourcePath resources, Int32Enum activeSheetClient, UserData rowData, TSheet dataColumns, int maxColumnCount, ref int curRow, Dictionary<int, UserBlendOp> sharedFormulas, ref bool renderToken, bool getDBCellsData, FlexCel.Core.ClientType clientType)
 		{
 			// The "r" attribute is 1-based and stored 0-based; when it is absent the default
 			// curRow + 2 becomes curRow + 1, so the row follows the previous one.
@@ -81,14 +81,14 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static double TrySetValue2(PersistentList items_metrics) 
+		private static double TrySetValue2(TSheet items_metrics) 
 		{ 
 			// The default height is held in twentieths of a point; 300 gives 15.
 			return items_metrics.k420c358e9685490bbd7ca81de9587f01 / 20.0;
 		}
 
 
-		private static void CreateTestData(PersistentList parser, ref bool renderToken, TXlsCellRange arrayMetrics, FooConnection cellItem, Int32Enum activeSheetClient)
+		private static void CreateTestData(TSheet parser, ref bool renderToken, TXlsCellRange arrayMetrics, FooConnection cellItem, Int32Enum activeSheetClient)
 		{
 			// The flag is only ever raised here, never cleared; a 1x1 range leaves it unchanged.
 			if (!renderToken) renderToken = arrayMetrics.RowCount > 1 || arrayMetrics.ColCount>1;

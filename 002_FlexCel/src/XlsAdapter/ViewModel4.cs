@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 {
     internal static class ViewModel4
     {
-		internal static void LookupMethod(DiskIo wr, PersistentList formats, DtoType objPool, int row, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
+		internal static void LookupMethod(DiskIo wr, TSheet formats, DtoType objPool, int row, bool writeCustomHeight, bool[] hasCustomHeight, bool writeData)
 		{
 			// Rows that the pool reports as absent produce no row element at all.
 			if (!objPool.SetCapacity(row)) return;

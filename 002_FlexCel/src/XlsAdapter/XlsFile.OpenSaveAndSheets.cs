@@ -862,7 +862,7 @@ namespace FlexCel.XlsAdapter
             return GetChart(1, null);
         }
 
-        private PersistentList ReadCodeWScope(TChartType type, ChartStyle chartStyle, bool roundedCorners, bool print, bool isLocked)
+        private TSheet ReadCodeWScope(TChartType type, ChartStyle chartStyle, bool roundedCorners, bool print, bool isLocked)
         {
             Client2 expFlags = new Client2();
             expFlags.ManagedMask = OptionsDates1904;

@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 			int XF = GetCellFormat(sheet, row, col);
 			if (XF >= 0) return XF;
 
-			PersistentList ws = HttpPortCmd._Sheets[sheet - 1];
+			TSheet ws = HttpPortCmd._Sheets[sheet - 1];
 			DtoType cells = ws.FindContact;
 			if (cells.SetCapacity(row - 1))
 			{
@@ -298,7 +298,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, col);
-			PersistentList ws = HttpPortCmd._Sheets[sheet - 1];
+			TSheet ws = HttpPortCmd._Sheets[sheet - 1];
 			// The tables keep their ranges 0-based.
 			PartialInvoker table = ws.InvalidRequest.EndGetMessages(row - 1, col - 1);
 			return table == null ? null : DefinitionOf(table, ws.FindContact);

@@ -797,7 +797,7 @@ namespace FlexCel.XlsAdapter
 		{
 			CreateEventA();
 			InsertEntity(sheet);
-			PersistentList ws = HttpPortCmd._Sheets[sheet - 1];
+			TSheet ws = HttpPortCmd._Sheets[sheet - 1];
 			DtoType cells = ws.FindContact;
 			int result = 0;
 			for (int r = cells.oc35139c6e941408bae3911419038ee0c - 1; r >= 0; r--)
@@ -1357,7 +1357,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// A whole sheet of another workbook into an empty sheet, as InsertAndCopySheets copies one.
 				NeedsRecalc = true;
-				PersistentList source = sourceXls.HttpPortCmd.ListAppName[sourceSheet - 1];
+				TSheet source = sourceXls.HttpPortCmd.ListAppName[sourceSheet - 1];
 				OAuthWorkflow context = new OAuthWorkflow(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences);
 				UsingClauses.TakeContents(source, context);
 				UsingClauses.SumAggregate(context);

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 		private int NugetFile;
 		private readonly Stack<FlexCel.Core.RootContext> Messenger;
 		private int Salt2;
-		[Borrower] private PersistentList UsingClauses;
+		[Borrower] private TSheet UsingClauses;
 		private TRecalcMode CbAssemblyInfo = TRecalcMode.Smart;
 		private bool BulkIndex = false;
 		private TRecalcVersion TheLogger;
@@ -283,7 +283,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private PersistentList BaseNestedJavaTypeName
+		private TSheet BaseNestedJavaTypeName
 		{
 			get
 			{
@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The active sheet, under the name the sheet and object members read it by: the same object as UsingClauses.
 		/// </summary>
-		private PersistentList y589299e8740f4eb087f4d45060c5e1dd
+		private TSheet y589299e8740f4eb087f4d45060c5e1dd
 		{
 			get
 			{

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal abstract partial class PersistentList
+	internal abstract partial class TSheet
 	{
 		#region Records kept as read
 		/// <summary>

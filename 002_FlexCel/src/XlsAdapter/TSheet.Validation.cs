@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal abstract partial class PersistentList
+	internal abstract partial class TSheet
 	{
 		/// <summary>
 		/// Data validation rules of the sheet.

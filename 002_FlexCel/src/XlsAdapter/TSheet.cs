@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	/// <see cref="ClassD"/>, macro sheets <see cref="CustomStore"/>, and sheets of other kinds
 	/// <see cref="ModuleReader"/>.
 	/// </summary>
-	internal abstract partial class PersistentList : ArraySeq_sbyte
+	internal abstract partial class TSheet : ArraySeq_sbyte
 	//************************************************************
 	{
 		#region Parts
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 		/// protection, page setup and views stay null here, for the caller to hand over from the
 		/// sheet it copies.
 		/// </summary>
-		internal PersistentList(IndexOrder parent, bool isCopy, bool isClone, Guid id, bool isMacro)
+		internal TSheet(IndexOrder parent, bool isCopy, bool isClone, Guid id, bool isMacro)
 		{
 			IsControl = id;
 			OpenId11 = parent;
@@ -196,16 +196,16 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Makes a new, empty sheet of the same kind as this one.
 		/// </summary>
-		protected abstract PersistentList OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri);
+		protected abstract TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri);
 
 		/// <summary>
 		/// A new, empty sheet of the same kind and with the same id, to take the place of this one when the
 		/// sheet is cleared: it gets its default records and keeps the code name of this sheet.
 		/// </summary>
-		internal PersistentList CheckRethrow()
+		internal TSheet CheckRethrow()
 		{
 			string codeName = CodeName;
-			PersistentList result = OnMouseClick(OpenId11, false, false, IsControl);
+			TSheet result = OnMouseClick(OpenId11, false, false, IsControl);
 			result.MatchFor();
 			result.ArglistCall(codeName, false);
 			return result;
@@ -600,7 +600,7 @@ namespace FlexCel.XlsAdapter
 		/// says) rowCount times down or colCount times across onto this sheet at (destRow, destCol), moving no cell,
 		/// with the merged cells, the hyperlinks and, as the copy mode says, the objects inside range.
 		/// </summary>
-		internal void CopyRangeFrom(PersistentList source, TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, OAuthWorkflow builder)
+		internal void CopyRangeFrom(TSheet source, TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, OAuthWorkflow builder)
 		{
 			FindContact.CopyRangeFrom(source.FindContact, range, destRow, destCol, rowCount, colCount, copyMode, builder);
 			// Rows that received cells during the copy get a row record.
@@ -1170,10 +1170,10 @@ namespace FlexCel.XlsAdapter
 		/// columns, objects and the rest start empty, for a range copy to fill; the code name is left
 		/// out, as two sheets cannot share one.
 		/// </summary>
-		internal PersistentList Backslashes(OAuthWorkflow context)
+		internal TSheet Backslashes(OAuthWorkflow context)
 		{
 			IndexOrder parent = context.ScssOption ?? OpenId11;
-			PersistentList result = OnMouseClick(parent, true, false, Guid.NewGuid());
+			TSheet result = OnMouseClick(parent, true, false, Guid.NewGuid());
 
 			result.Source = (SQLite3)XshdColor.NotOutputJson1(Source, context);
 			result.TableKeywords = (CookieParser)XshdColor.NotOutputJson1(TableKeywords, context);
@@ -1208,9 +1208,9 @@ namespace FlexCel.XlsAdapter
 		/// A copy of source inside its workbook: its settings, views and kept elements (see <see cref="Backslashes"/>)
 		/// and its contents (see <see cref="TakeContents"/>).
 		/// </summary>
-		internal static PersistentList ChooseReader(PersistentList source, OAuthWorkflow context)
+		internal static TSheet ChooseReader(TSheet source, OAuthWorkflow context)
 		{
-			PersistentList result = source.Backslashes(context);
+			TSheet result = source.Backslashes(context);
 			result.TakeContents(source, context);
 			return result;
 		}
@@ -1224,7 +1224,7 @@ namespace FlexCel.XlsAdapter
 		/// their formulas), its autofilter records, its tables (each under a name of its own in the workbook) and its
 		/// cells mapped to XML elements. Its pivot tables, slicers, timelines and query tables are not copied.
 		/// </summary>
-		internal void TakeContents(PersistentList source, OAuthWorkflow context)
+		internal void TakeContents(TSheet source, OAuthWorkflow context)
 		{
 			LocalId.WeakSeparator(source.LocalId);
 			FindContact.OpenService(source.FindContact, context);
@@ -1287,7 +1287,7 @@ namespace FlexCel.XlsAdapter
 		/// Takes the row and column formatting of <paramref name="source"/>: its default row height,
 		/// its columns (widths, formats and options, replacing the ones this sheet had) and its rows.
 		/// </summary>
-		internal void TestFindModulo(PersistentList source)
+		internal void TestFindModulo(TSheet source)
 		{
 			DefaultUser.NoSecret(source.DefaultUser);
 			LocalId.TryCreate();

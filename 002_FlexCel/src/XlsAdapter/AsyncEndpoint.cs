@@ -335,7 +335,7 @@ internal static class AsyncEndpoint
     }
 
     internal static long TestAndInNotIn(SliceQualifier rows, FlexCel.Core.TXlsCellRange range,
-        IndexOrder indexOrder)
+        TWorkbookGlobals indexOrder)
     {
         // Measures with no writer and no palette, using the Excel 2003 format.
         return ResolveUrl(rows, null,

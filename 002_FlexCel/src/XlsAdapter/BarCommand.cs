@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 			ResourcePath flags, 
 			FlexCel.Core.IFlexCelFontList fonts, ULongConstant protectedMemory, ReturnStrings creditCard, CV_real maximumDataTable,
 			FlexCel.Core.TXlsBiffVersion biffVersion, PropertyCase logicalOp, Int32Enum globalMask, FlexCel.Core.CustomNonce customNonce,
-			IndexOrder streamReader):base(flags, fonts, maximumDataTable, biffVersion, workbookInfo, logicalOp, globalMask, customNonce, streamReader)
+			TWorkbookGlobals streamReader):base(flags, fonts, maximumDataTable, biffVersion, workbookInfo, logicalOp, globalMask, customNonce, streamReader)
 		{
 			this.context = context;
 			this.ProtectedMemory = protectedMemory;
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 			context.HtmlTemplateId(Digest.j05a187f95ee3429fa928d60e82ff5015, Digest.b7830cd3a4bf2486d8c1d2887b05a7eeb);
 		}
 
-		internal override void PrintString(int replacement, IndexOrder sid)
+		internal override void PrintString(int replacement, TWorkbookGlobals sid)
 		{
 			long cartID = sid.y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576[replacement].GetCartById();
 			context.EchoMessage(cartID);

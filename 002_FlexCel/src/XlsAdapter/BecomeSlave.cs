@@ -101,8 +101,8 @@ namespace FlexCel.XlsAdapter
 			BecomeSlave bValue = (BecomeSlave)base.RenameProject(typeManager, info);
 			if (PlainText != null) {bValue.PlainText = PlainText.Reshow();}
 
-			IndexOrder source = info.Conditional;
-			IndexOrder dest = info.ScssOption;
+			TWorkbookGlobals source = info.Conditional;
+			TWorkbookGlobals dest = info.ScssOption;
 
 			// Buckets is an index into the source file's table, so it is turned into a key and
 			// looked up again in the destination's table when copying between different files.

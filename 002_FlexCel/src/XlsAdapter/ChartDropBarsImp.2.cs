@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Returns null when no region claims the cell, so the caller keeps its own format.
 		/// </summary>
-		internal FlexCel.Core.TFlxFormat TryWriteLock(FlexCel.Core.ExcelFile xls, FlexCel.Core.TFlxFormat inFmt, int row, int col, IndexOrder cellOrder)
+		internal FlexCel.Core.TFlxFormat TryWriteLock(FlexCel.Core.ExcelFile xls, FlexCel.Core.TFlxFormat inFmt, int row, int col, TWorkbookGlobals cellOrder)
 		{
 			PartialInvoker invoker = EndGetMessages(row, col);
 

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         /// Sheet type for normal worksheets and dialog sheets; it passes false as the last base
         /// argument, where CustomStore passes true.
         /// </summary>
-        internal ClassD(IndexOrder parent, bool background, bool formula, Guid localUri):
+        internal ClassD(TWorkbookGlobals parent, bool background, bool formula, Guid localUri):
             base (parent, background, formula, localUri, false)
       {
           // LocalId can be null when this constructor runs, so the flag is set only when it
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
           }
         }
 
-         protected override TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
+         protected override TSheet OnMouseClick(TWorkbookGlobals parent, bool background, bool formula, Guid localUri)
         {
             
                // Factory override so the base class can create another sheet of this same kind
@@ -192,14 +192,14 @@ namespace FlexCel.XlsAdapter
          /// Builds a new, unloaded sheet filled from the empty template for the requested file
          /// format, with a new Guid each call.
          /// </summary>
-         static internal ClassD CheckExists(IndexOrder indexOrder, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
+         static internal ClassD CheckExists(TWorkbookGlobals indexOrder, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
        {
             ClassD ret = new ClassD(indexOrder, false, false, Guid.NewGuid());
             ret.TestSerializer(indexOrder, requestedHost, fileType);
             return ret;
        }
 
-        private void TestSerializer(IndexOrder indexOrder, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
+        private void TestSerializer(TWorkbookGlobals indexOrder, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
          {
              CV_real fmt = new CV_real(null);
 

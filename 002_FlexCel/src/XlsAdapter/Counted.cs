@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
         /// Throws on a null or invalid format before any conversion, so a half-built block is never
         /// returned.
         /// </summary>
-        internal static Counted RoundtripAsync(ExcelFile workbook, IndexOrder order, TConditionalFormat condFormat)
+        internal static Counted RoundtripAsync(ExcelFile workbook, TWorkbookGlobals order, TConditionalFormat condFormat)
         {
             if (condFormat == null)
                 FlxMessages.ThrowException(FlxErr.ErrFormatConditionCantBeNull);

@@ -149,7 +149,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         LastCheckin = stdDev;
     }
 
-    public static CountsEntity CtorDefault(TConditionalFormatRule rule, ExcelFile xls, IndexOrder cache)
+    public static CountsEntity CtorDefault(TConditionalFormatRule rule, ExcelFile xls, TWorkbookGlobals cache)
     {
         switch (rule.Kind)
         {
@@ -276,7 +276,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         }
     }
 
-    private TConditionalFormatRule PaserBoolean(IndexOrder cache, TConditionalFormatStandardDefRule rule)
+    private TConditionalFormatRule PaserBoolean(TWorkbookGlobals cache, TConditionalFormatStandardDefRule rule)
     {
         // A negative index, or one past the workbook's list (LibreOffice writes dxfId="0" with no dxfs), means
         // there is no cached differential format, so the rule keeps its default FormatDef.
@@ -328,7 +328,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         return rule;
     }
 
-    private static int TryDeleteIndex(TConditionalFormatDef def, IndexOrder cache)
+    private static int TryDeleteIndex(TConditionalFormatDef def, TWorkbookGlobals cache)
     {
         var formatDef = (TConditionalFormatDefStandard)def;
 
@@ -1048,7 +1048,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         }
     }
 
-    internal void EndChangeLease(IndexOrder cache, TFlxFormat format)
+    internal void EndChangeLease(TWorkbookGlobals cache, TFlxFormat format)
     {
         if (this.PageWrite < 0 || this.PageWrite >= cache.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21) return;
 

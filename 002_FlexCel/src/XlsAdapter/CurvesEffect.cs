@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
         /// categories bridges are always added, with SpanStack 0, 1 and 2. The options record is
         /// added only when ChartOptionsIndex lies strictly between 0 and ushort.MaxValue.
         /// </summary>
-        static internal CurvesEffect RequestNull(ExcelFile xls, ChartSeries series, int sheetIndex, TypeManager manager, bool recalculate, IndexOrder order)
+        static internal CurvesEffect RequestNull(ExcelFile xls, ChartSeries series, int sheetIndex, TypeManager manager, bool recalculate, TWorkbookGlobals order)
         {
             CurvesEffect res = new(4099, new byte[12], null);
             res.ValidateCache(new NewFolding(manager));
@@ -609,7 +609,7 @@ namespace FlexCel.XlsAdapter
         /// data or categories bridge. The scan runs from the end so each existing bridge is found
         /// before the missing ones are added.
         /// </summary>
-        internal void PrepareCache(ExcelFile c, ChartSeries s, TypeManager sc, IndexOrder sm)
+        internal void PrepareCache(ExcelFile c, ChartSeries s, TypeManager sc, TWorkbookGlobals sm)
         {
             if (StateUnfocused == null)
                 ValidateCache(new NewFolding(sc));

@@ -18,13 +18,13 @@ namespace FlexCel.XlsAdapter
         /// Macro sheet. It passes true as the last base argument and, unlike ClassD, sets the
         /// VisitedFile flag without a null check, so LocalId must exist by now.
         /// </summary>
-        public CustomStore(IndexOrder parent, bool background, bool formula, Guid localUri)
+        public CustomStore(TWorkbookGlobals parent, bool background, bool formula, Guid localUri)
             : base (parent, background, formula, localUri, true)
       {
          LocalId.VisitedFile = true;
       }
 
-         protected override TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
+         protected override TSheet OnMouseClick(TWorkbookGlobals parent, bool background, bool formula, Guid localUri)
         {
             
                return new CustomStore(parent, background, formula, localUri);

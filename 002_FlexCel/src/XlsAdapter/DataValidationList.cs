@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The size of the records <see cref="WriteXls"/> writes.
 		/// </summary>
-		internal long XlsSize(IndexOrder globals, TXlsCellRange range)
+		internal long XlsSize(TWorkbookGlobals globals, TXlsCellRange range)
 		{
 			if (XlsRecordCount(range) == 0) return 0;
 			long result = 4 + 18;

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		#region Variables
 
 		[Borrower]
-		readonly IndexOrder ra;
+		readonly TWorkbookGlobals ra;
 		[Borrower]
 		readonly EmptyExpr pt;
 
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal DtoType(IndexOrder ra, EmptyExpr pt, HostBase ed, bool versionStacks): base()
+		internal DtoType(TWorkbookGlobals ra, EmptyExpr pt, HostBase ed, bool versionStacks): base()
 		{
 			this.ra = ra;
 			this.ed = ed;
@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 				CheckedExpr existing = merge.TestNor(row, cell.ecee690683b5e46d38415f6880e5920d4);
 				if (existing != null)
 				{
-					existing.TestEndMarker = cell.EnumMethods(merge.AsOfDateTime, ref merge.AsOfDateTime.IndexOrder.j2fc0bd72a39d445cadbb482d1a665a2e.OneGig);
+					existing.TestEndMarker = cell.EnumMethods(merge.AsOfDateTime, ref merge.AsOfDateTime.TWorkbookGlobals.j2fc0bd72a39d445cadbb482d1a665a2e.OneGig);
 					cell = new FooConnection(cell.ecee690683b5e46d38415f6880e5920d4, cell.aa4746012d3b24ebf8d0e08b760819ef9, existing);
 				}
 			}
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public IndexOrder Workbook
+		public TWorkbookGlobals Workbook
 		{
 			get
 			{
@@ -224,29 +224,29 @@ namespace FlexCel.XlsAdapter
 		/// The workbook data (<see cref="Workbook"/>), under the name the formula cells hand it to the
 		/// formula printer by.
 		/// </summary>
-		internal IndexOrder s82edcb2bb3fe4a6496ab85f4dbdf0877 { get { return ra; } }
+		internal TWorkbookGlobals s82edcb2bb3fe4a6496ab85f4dbdf0877 { get { return ra; } }
 
 		/// <summary>
 		/// The workbook data (<see cref="Workbook"/>), under the name the chart data labels read the
 		/// number formats through.
 		/// </summary>
-		internal IndexOrder StoreProxy { get { return ra; } }
+		internal TWorkbookGlobals StoreProxy { get { return ra; } }
 
 		/// <summary>
 		/// The workbook data (<see cref="Workbook"/>), as the string cells read their fonts from it.
 		/// </summary>
-		public IndexOrder Globals { get { return ra; } }
+		public TWorkbookGlobals Globals { get { return ra; } }
 
 		/// <summary>
 		/// The workbook data (<see cref="Workbook"/>), as the formula printer reads names and sheets from it.
 		/// </summary>
-		public IndexOrder FormatStreamContent { get { return ra; } }
+		public TWorkbookGlobals FormatStreamContent { get { return ra; } }
 
 		/// <summary>
 		/// The workbook data (<see cref="Workbook"/>), under the name the chart objects hand it to the
 		/// drawing with the cells when they read an object's linked cell.
 		/// </summary>
-		internal IndexOrder LinkedCellOptions { get { return ra; } }
+		internal TWorkbookGlobals LinkedCellOptions { get { return ra; } }
 
 		/// <summary>
 		/// The workbook (<see cref="ParentFile"/>), under the name the xlsx cell writers read inline
@@ -1474,7 +1474,7 @@ namespace FlexCel.XlsAdapter
 			GetBit(tok, rngOffsetRow, null);
 		}
 
-		internal static void ValidateNull(int sharedFmla, IndexOrder dest_workbook, IndexOrder src_workbook, byte[] src_ptg, byte[] newPtg)
+		internal static void ValidateNull(int sharedFmla, TWorkbookGlobals dest_workbook, TWorkbookGlobals src_workbook, byte[] src_ptg, byte[] newPtg)
 		{
 			if (dest_workbook == null) return;
 
@@ -1499,7 +1499,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.LeafMFunc.CreateIdMap(newPtg, sharedFmla, index);
 		}
 
-		internal static void CreatePanels(IndexOrder destWb, IndexOrder sourceWb, int cellFormatAreaId, ref int cellGrBit)
+		internal static void CreatePanels(TWorkbookGlobals destWb, TWorkbookGlobals sourceWb, int cellFormatAreaId, ref int cellGrBit)
 		{
 			if (destWb == null) return;
 			if (ReferenceEquals(destWb, sourceWb)) return;

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
         private readonly OneExtension<DbiHeader> Records;
         private readonly OneExtension<ProductTypeDto> ProductTypes;
 
-        [FlexCel.Core.Borrower] internal IndexOrder NetMajorError;
+        [FlexCel.Core.Borrower] internal TWorkbookGlobals NetMajorError;
         internal int SetIndexRecord;
         internal int EnsureBlockThreshold;
         internal bool FileSaved;
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
         #endregion
         #region Internal Methods
 
-        internal EmptyExpr(IndexOrder nelmioerrors, bool apiKeyExpected)
+        internal EmptyExpr(TWorkbookGlobals nelmioerrors, bool apiKeyExpected)
         {
             NetMajorError = nelmioerrors;
             // All three lists are sized for one entry past the last column index, so a block may

@@ -21,7 +21,7 @@ internal abstract class EscalateDialog
 		/// SkillRouter, VisualColumn, FailedAttempt and AzureDirectory use the direction
 		/// LocalListener reports instead.
 		/// </summary>
-		internal void SearchType(IndexOrder isBinOpFunction, JpegFormat source, bool reverse)
+		internal void SearchType(TWorkbookGlobals isBinOpFunction, JpegFormat source, bool reverse)
 		{
 			source.CalculateTotal();
 			while (!source.TestVersion12())

@@ -27,12 +27,12 @@ namespace FlexCel.XlsAdapter
 		/// The workbook data the cells belong to (its fonts, names and sheets), which a string cell
 		/// reads its fonts from.
 		/// </summary>
-		IndexOrder Globals { get; }
+		TWorkbookGlobals Globals { get; }
 
 		/// <summary>
 		/// The workbook data the cells belong to, as the formula printer reads the names and sheets of
 		/// a formula from it: the same as <see cref="Globals"/>.
 		/// </summary>
-		IndexOrder FormatStreamContent { get; }
+		TWorkbookGlobals FormatStreamContent { get; }
 	}
 }

@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 		/// Global part of the workbook being loaded.
 		/// </summary>
 		[Borrower]
-		protected readonly IndexOrder Globals;
+		protected readonly TWorkbookGlobals Globals;
 
 		/// <summary>
 		/// Sheet references of the globals, which conditional format records read with their formulas.
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Constructor
 		protected FakeTableIndex(ResourcePath stringTable, IFlexCelFontList fontList, CV_real password, TXlsBiffVersion biffVersion,
-			NulloResponse formats, PropertyCase names, Int32Enum virtualReader, FlexCel.Core.CustomNonce formulaContext, IndexOrder globals)
+			NulloResponse formats, PropertyCase names, Int32Enum virtualReader, FlexCel.Core.CustomNonce formulaContext, TWorkbookGlobals globals)
 		{
 			RootKey = stringTable;
 			Resouces = fontList;
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Moves to the start of the sheet with the given index in the sheet list of the globals.
 		/// </summary>
-		internal abstract void PrintString(int sheetIndex, IndexOrder globals);
+		internal abstract void PrintString(int sheetIndex, TWorkbookGlobals globals);
 
 		/// <summary>
 		/// Skips the data of the current record.

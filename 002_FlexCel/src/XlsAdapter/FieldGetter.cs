@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
         /// Builds a public style that only has sections for the filled slots, with each format read
         /// back from the shared list in tO.
         /// </summary>
-        internal TCustomTableStyle Base64Member(IndexOrder tO)
+        internal TCustomTableStyle Base64Member(TWorkbookGlobals tO)
         {
             TCustomTableStyle result = new TCustomTableStyle();
 
@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A null section in the style leaves its slot null and does not count toward Count.
         /// </summary>
-        internal static FieldGetter CreateImpl(TCustomTableStyle style, IndexOrder odTO)
+        internal static FieldGetter CreateImpl(TCustomTableStyle style, TWorkbookGlobals odTO)
         {
             FieldGetter a = new FieldGetter(style.Name, style.CanBeUsedAsPivotTable, style.CanBeUsedAsTable);
 

@@ -5,8 +5,8 @@ namespace FlexCel.XlsAdapter
 {
 	sealed internal class FieldSpec : IDisposable
 	{
-		readonly IndexOrder Order;
-		internal FieldSpec(IndexOrder s)
+		readonly TWorkbookGlobals Order;
+		internal FieldSpec(TWorkbookGlobals s)
 		{
 			// The operation starts on construction; use in a using block so Dispose ends it.
 			s.TestMultiply();

@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
         readonly int PointerHover;
 		#endregion
 		
-		internal Filenative(Stream stream, CInt64Id int64Id, CV_real cvReal, ResourcePath resourcePath, IFlexCelFontList fontList, ULongConstant stringType, ReturnStrings signalReset, ExcelFile workbook, NulloResponse nulloResponse, int pointerHover, PropertyCase propertyCase, Int32Enum int32Enum, IndexOrder indexOrder)
+		internal Filenative(Stream stream, CInt64Id int64Id, CV_real cvReal, ResourcePath resourcePath, IFlexCelFontList fontList, ULongConstant stringType, ReturnStrings signalReset, ExcelFile workbook, NulloResponse nulloResponse, int pointerHover, PropertyCase propertyCase, Int32Enum int32Enum, TWorkbookGlobals indexOrder)
 			: base(resourcePath, fontList, cvReal, workbook.XlsBiffVersion, nulloResponse, propertyCase, int32Enum, workbook.AccessorSecond, indexOrder)
 		{
 			StreamContents = stream;
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 			PointerHover = pointerHover;
 		}
 
-		internal override void PrintString(int recordIndex, IndexOrder indexOrder)
+		internal override void PrintString(int recordIndex, TWorkbookGlobals indexOrder)
 		{
 			long position =
  indexOrder.Records.Items[recordIndex].GetCartById();

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
         internal MD5Util(Stream stream, NulloResponse response,
             ResourcePath resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
             ReturnStrings strings, CV_real cvReal, PropertyCase propertyCase, Int32Enum int32Enum,
-            IndexOrder indexOrder):
+            TWorkbookGlobals indexOrder):
             base(resourcePath, workbook, cvReal, workbook.XlsBiffVersion,
             response, propertyCase, int32Enum, workbook.AccessorSecond, indexOrder)
         {
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-        internal override void PrintString(int index, IndexOrder order)
+        internal override void PrintString(int index, TWorkbookGlobals order)
         {
             XlsMessages.ThrowException(XlsErr.ErrInternal);
         }

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
         internal IFlexCelPalette AdditionMask;
         internal TSheet Placemark;
         internal ULongConstant SetCount;
-        internal IndexOrder EndXPos;
+        internal TWorkbookGlobals EndXPos;
         internal bool BodyResult;
         internal TExcludedRecords TooBusy;
         internal TXlsBiffVersion TheFactory;
@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         internal int[] TheTuple;
 
         internal MvxApplicable(IFlexCelPalette mask, ULongConstant called,
-            IndexOrder context, TXlsBiffVersion bse,
+            TWorkbookGlobals context, TXlsBiffVersion bse,
             TExcelFileErrorActions itemID)
         {
             AdditionMask = mask;
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
         }
 
         internal MvxApplicable(IFlexCelPalette m,ULongConstant uk,
-            IndexOrder i,TXlsBiffVersion v,
+            TWorkbookGlobals i,TXlsBiffVersion v,
             TExcelFileErrorActions a, TExcludedRecords r,
             bool isChart)
             : this(m, uk, i, v, a)

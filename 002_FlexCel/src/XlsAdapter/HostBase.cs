@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        public int ResetEnum(IndexOrder type, bool v)
+        public int ResetEnum(TWorkbookGlobals type, bool v)
         {
             // Returns 255 when there is no Owner, 0 when flag bit 2 is set, a value from the
             // parent when v is set and bit 1 is clear, and otherwise Owner.FontIndex.

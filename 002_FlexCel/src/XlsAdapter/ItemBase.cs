@@ -13,10 +13,10 @@ namespace FlexCel.XlsAdapter
     {
 
         private TFlxFont[] Fonts;
-        private readonly IndexOrder Globals;
+        private readonly TWorkbookGlobals Globals;
         private readonly HtmlConstants Renderer;
 
-        internal ItemBase(IndexOrder globals) 
+        internal ItemBase(TWorkbookGlobals globals) 
         {
             Globals = globals;
             Renderer = new HtmlConstants();

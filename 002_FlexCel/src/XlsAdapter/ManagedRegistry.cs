@@ -319,7 +319,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void ParseText(OAuthWorkflow builder, bool onlySheetRefs) => ParseText(builder.ScssOption, onlySheetRefs);
 
-		private void ParseText(IndexOrder workbook, bool onlySheetRefs)
+		private void ParseText(TWorkbookGlobals workbook, bool onlySheetRefs)
 		{
 			bool hasSpecial = false;
 			if (fFormula1 == null && fFormula1Text != null && (!onlySheetRefs || HasSheetRef(fFormula1Text)))
@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
 		/// parsed here, with its relative references relative to the first cell, as the xls reader
 		/// reads them back.
 		/// </summary>
-		private static byte[] FormulaBytes(IndexOrder globals, JpegFormat tokens, string text, int firstRow, int firstCol, out int length)
+		private static byte[] FormulaBytes(TWorkbookGlobals globals, JpegFormat tokens, string text, int firstRow, int firstCol, out int length)
 		{
 			length = 0;
 			if (tokens == null && text != null)
@@ -396,7 +396,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The part of a DV record before its ranges, in the layout <see cref="MoveCaret"/> reads.
 		/// </summary>
-		private byte[] XlsRuleBytes(IndexOrder globals)
+		private byte[] XlsRuleBytes(TWorkbookGlobals globals)
 		{
 			int options = ((int)fValidationType & 15) | (((int)fErrorIcon & 7) << 4) | ((int)fImeMode << 11);
 			if (fExplicitList) options |= 1 << 7;
@@ -455,7 +455,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The size of the DV records <see cref="WriteXls"/> writes.
 		/// </summary>
-		internal long XlsSize(IndexOrder globals, TXlsCellRange range)
+		internal long XlsSize(TWorkbookGlobals globals, TXlsCellRange range)
 		{
 			int count;
 			EnumTypeExpr ranges = XlsRanges(range, out count);

@@ -5,13 +5,13 @@ namespace FlexCel.XlsAdapter
 {
 	internal class MathUtils {
 
-        [Borrower] internal IndexOrder Owner;
+        [Borrower] internal TWorkbookGlobals Owner;
 
 	    /// <summary>
 	    /// Yields null while there is no Owner.
 	    /// </summary>
 	    internal IFlexCelPalette Palette {get { return Owner == null ? null: Owner.j2fc0bd72a39d445cadbb482d1a665a2e;}}
-		internal MathUtils (IndexOrder owner)
+		internal MathUtils (TWorkbookGlobals owner)
 		{
 			Owner = owner;
 		}
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The workbook data (Owner), under the name the cell and format writers read it by.
 		/// </summary>
-		internal IndexOrder Drvdcls { get { return Owner; } }
+		internal TWorkbookGlobals Drvdcls { get { return Owner; } }
 
 		/// <summary>
 		/// The palette (Palette), under the name the format writers pass to the colour conversions.

@@ -553,7 +553,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Read and write
-		internal override void UseSetting(FakeTableIndex globals, IndexOrder names, XshdColor record)
+		internal override void UseSetting(FakeTableIndex globals, TWorkbookGlobals names, XshdColor record)
 		{
 			LinearBase rec = (LinearBase)record;
 			byte[] data = rec.StateField;

@@ -17,11 +17,11 @@ namespace FlexCel.XlsAdapter
         /// Sheet of type Other. Its content is kept as apiType plus the records in PixClose, not
         /// parsed further.
         /// </summary>
-        public ModuleReader(IndexOrder parent, bool background, bool formula, Guid localUri)
+        public ModuleReader(TWorkbookGlobals parent, bool background, bool formula, Guid localUri)
             : base (parent, background, formula, localUri, false)
       {
       }
-         protected override TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
+         protected override TSheet OnMouseClick(TWorkbookGlobals parent, bool background, bool formula, Guid localUri)
         {
             
                return new ModuleReader(parent, background, formula, localUri);

@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			PropertyCase contextHistoryEntryDependencies,
 			Int32Enum systemTimes,
 			Encoding aesGetTimeDiff,
-			IndexOrder sessionTime):base(fuzzProcesssResult, refreshHandlerListener, expectValueGeneratedTypeString, origDependencies, platformVectorAndQuaternionGeneration, contextHistoryEntryDependencies, systemTimes, refreshHandlerListener.AccessorSecond, sessionTime)
+			TWorkbookGlobals sessionTime):base(fuzzProcesssResult, refreshHandlerListener, expectValueGeneratedTypeString, origDependencies, platformVectorAndQuaternionGeneration, contextHistoryEntryDependencies, systemTimes, refreshHandlerListener.AccessorSecond, sessionTime)
         {
             StartColumnKey = fixRootPlatform;
             BoundaryName = optionsEnabledIsLegal;
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 		{
 			StartColumnKey.HtmlTemplateId(Digest.j05a187f95ee3429fa928d60e82ff5015, Digest.b7830cd3a4bf2486d8c1d2887b05a7eeb);
 		}
-		internal override void PrintString(int offset, IndexOrder messageBuf)
+		internal override void PrintString(int offset, TWorkbookGlobals messageBuf)
 		{
 			StartColumnKey.EchoMessage(messageBuf.y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576[offset].GetCartById());
 		}

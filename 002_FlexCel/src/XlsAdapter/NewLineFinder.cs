@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// An empty chart, whose records are read or handed over by the caller.
         /// </summary>
-        internal NewLineFinder(IndexOrder parent, bool isEmbedded, bool background, bool formula, Guid localUri)
+        internal NewLineFinder(TWorkbookGlobals parent, bool isEmbedded, bool background, bool formula, Guid localUri)
             : base(parent, background, formula, localUri, false)
         {
             IsEmbedded = isEmbedded;
@@ -63,14 +63,14 @@ namespace FlexCel.XlsAdapter
         /// A chart made in memory from the chart records given: it gets the records it needs at
         /// once (<see cref="TSheet.MatchFor"/>), so it can be written without being read.
         /// </summary>
-        internal NewLineFinder(IndexOrder parent, bool isEmbedded, RuntimeOS chart, Guid localUri)
+        internal NewLineFinder(TWorkbookGlobals parent, bool isEmbedded, RuntimeOS chart, Guid localUri)
             : this(parent, isEmbedded, false, false, localUri)
         {
             TokenMissing = chart;
             MatchFor();
         }
 
-        protected override TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
+        protected override TSheet OnMouseClick(TWorkbookGlobals parent, bool background, bool formula, Guid localUri)
         {
             return new NewLineFinder(parent, IsEmbedded, background, formula, localUri);
         }

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// Each record gives the XF index of the file, which is mapped to the style or cell format it
 		/// became; a record naming no XF read is skipped. The lists that changed look their formats up again.
 		/// </summary>
-		internal void CompareField(List<TableOperation> extensions, IndexOrder workbook)
+		internal void CompareField(List<TableOperation> extensions, TWorkbookGlobals workbook)
 		{
 			bool cellFormatsChanged = false;
 			bool stylesChanged = false;

@@ -17,9 +17,9 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         internal TSheet IoDispatcher;
         [Borrower]
-        internal readonly IndexOrder Conditional;
+        internal readonly TWorkbookGlobals Conditional;
         [Borrower]
-        internal readonly IndexOrder ScssOption;
+        internal readonly TWorkbookGlobals ScssOption;
         internal readonly bool ValuesOnlyMask;
 
         [Borrower]
@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal readonly static OAuthWorkflow Empty =  new OAuthWorkflow(-1, -1, -1, null, null, (TSheet)null, (TSheet)null, false);
 
-        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, IndexOrder conditional, IndexOrder scssOption, TSheet usersStream, TSheet ioDispatcher, bool valuesOnlyMask)
+        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, TWorkbookGlobals conditional, TWorkbookGlobals scssOption, TSheet usersStream, TSheet ioDispatcher, bool valuesOnlyMask)
         {
             GotoRemoval = gotoRemoval;
             LoginButton = loginButton;
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
         /// A list is taken from its collection only when the collection is given and the index is 0
         /// or more. Otherwise the field stays null, as the chained constructor left it.
         /// </summary>
-        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, IndexOrder conditional, IndexOrder scssOption, InstallCommand usersStreams, InstallCommand ioDispatchers, bool valuesOnlyMask) : this(gotoRemoval, loginButton, inlineSig, conditional, scssOption, (TSheet)null, (TSheet)null, valuesOnlyMask)
+        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, TWorkbookGlobals conditional, TWorkbookGlobals scssOption, InstallCommand usersStreams, InstallCommand ioDispatchers, bool valuesOnlyMask) : this(gotoRemoval, loginButton, inlineSig, conditional, scssOption, (TSheet)null, (TSheet)null, valuesOnlyMask)
         {
             if (usersStreams != null && loginButton >= 0)
             {

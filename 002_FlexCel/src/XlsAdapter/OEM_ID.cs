@@ -8,7 +8,7 @@ internal class OEM_ID
 {
     [Borrower]
     private readonly CV_LineSection NumFails;
-    private IndexOrder AllSpecInt;
+    private TWorkbookGlobals AllSpecInt;
     private InstallCommand DetailedFlat;
 
 
@@ -16,19 +16,19 @@ internal class OEM_ID
 
     internal OEM_ID(ExcelFile xls, CV_LineSection lp)
     {
-        AllSpecInt = new IndexOrder(xls);
+        AllSpecInt = new TWorkbookGlobals(xls);
         DetailedFlat = new InstallCommand();
         NumFails = lp;
     }
 
-    internal IndexOrder _WorkbookData => AllSpecInt;
+    internal TWorkbookGlobals _WorkbookData => AllSpecInt;
 
     internal InstallCommand _Sheets => DetailedFlat;
 
     /// <summary>
     /// The workbook-wide data: the same object as _WorkbookData.
     /// </summary>
-    internal IndexOrder b86dcf7e937e748cf96f090251df9b16a => AllSpecInt;
+    internal TWorkbookGlobals b86dcf7e937e748cf96f090251df9b16a => AllSpecInt;
 
     /// <summary>
     /// The list of sheets: the same object as _Sheets.
@@ -48,18 +48,18 @@ internal class OEM_ID
     /// <summary>
     /// The workbook-wide data, under the names XlsFile reads it by: the same object as _WorkbookData.
     /// </summary>
-    internal IndexOrder Globals => AllSpecInt;
+    internal TWorkbookGlobals Globals => AllSpecInt;
 
     /// <summary>
     /// The workbook-wide data: the same object as _WorkbookData.
     /// </summary>
-    internal IndexOrder SpeakingClock => AllSpecInt;
+    internal TWorkbookGlobals SpeakingClock => AllSpecInt;
 
     /// <summary>
     /// The workbook-wide data, under the name the theme record reads the workbook's options through
     /// when it writes the theme: the same object as _WorkbookData.
     /// </summary>
-    internal IndexOrder PresetForm => AllSpecInt;
+    internal TWorkbookGlobals PresetForm => AllSpecInt;
 
     /// <summary>
     /// True when the workbook is a template; kept in the workbook data, where the xlsx reader stores the flag it reads from the content type.
@@ -143,7 +143,7 @@ internal class OEM_ID
 
     internal void ZeroInZeroOut()
     {
-        AllSpecInt = new IndexOrder(_WorkbookData.FileFormatVersion);
+        AllSpecInt = new TWorkbookGlobals(_WorkbookData.FileFormatVersion);
         DetailedFlat = new InstallCommand();
     }
 

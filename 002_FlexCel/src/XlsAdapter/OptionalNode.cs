@@ -14,14 +14,14 @@ namespace FlexCel.XlsAdapter
     {
         internal static string CtorsCache(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, FlexCel.Core.FermionTerm sourceNode)
         {
-            IndexOrder parsedExceptionData = null;
+            TWorkbookGlobals parsedExceptionData = null;
             if (exceptionData != null)
                 parsedExceptionData = exceptionData.FormatStreamContent;
 
             return SimplePInvoke(node, startIndex, maxLength, exceptionData, parsedExceptionData, false, false, sourceNode);
         }
 
-        internal static string SimplePInvoke(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        internal static string SimplePInvoke(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             return DrawImageTop(node, startIndex, maxLength, exceptionData, parsedExceptionData, trimStart, removeLineBreaks, false, false, false, sourceNode);
         }
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
         #region DrawImageTop
 
 
-        internal static string DrawImageTop(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
+        internal static string DrawImageTop(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
         {
             string ret = InsertItemsAt(TFormulaToken.fmStartFormula);
             FlexCel.Core.MemberCore sn = new FlexCel.Core.MemberCore();
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TracedNode tk, JpegFormat node, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;
@@ -566,7 +566,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-        private static string TestPower(IndexOrder parsedExceptionData, string name)
+        private static string TestPower(TWorkbookGlobals parsedExceptionData, string name)
 		{
 			if (parsedExceptionData == null)
 				return name;
@@ -594,7 +594,7 @@ namespace FlexCel.XlsAdapter
 
 
 		
-		static void LogSwitch(FlexCel.Core.IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
+		static void LogSwitch(FlexCel.Core.IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
 		{
 			// Without exceptionData, the referenced formula cannot be looked up, so a placeholder
 			// is pushed.
@@ -821,7 +821,7 @@ namespace FlexCel.XlsAdapter
                    ChildSelector(r1c1, pos2, pos4, startIndex, maxLength, toke.CbRange, toke.Pushr8);
         }
 
-        static string HasClaims(int offset, int col, IndexOrder parsedExceptionData, bool suppressArrays)
+        static string HasClaims(int offset, int col, TWorkbookGlobals parsedExceptionData, bool suppressArrays)
         {
             if (parsedExceptionData == null)
                 return " <Name> ";
@@ -831,7 +831,7 @@ namespace FlexCel.XlsAdapter
             return name;
         }
 
-        static string GenerateTime(FlexCel.Core.Authorize token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
+        static string GenerateTime(FlexCel.Core.Authorize token, TWorkbookGlobals parsedExceptionData, bool suppressStrings, bool suppressArrays)
         {
 
             if (parsedExceptionData == null)
@@ -845,7 +845,7 @@ namespace FlexCel.XlsAdapter
             return parsedExceptionData.Validators.AssertData(msoIndex, name, parsedExceptionData, suppressStrings && !suppressArrays) + HasClaims(token.Ldflda, index, parsedExceptionData, suppressStrings);
         }
 
-        static string RefreshPad(FlexCel.Core.AsyncAction token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
+        static string RefreshPad(FlexCel.Core.AsyncAction token, TWorkbookGlobals parsedExceptionData, bool suppressStrings, bool suppressArrays)
         {
 
             // Without parsed data, the literal text "Error" is returned.
@@ -869,7 +869,7 @@ namespace FlexCel.XlsAdapter
             return token.IsIPv6Loopback();
         }
 
-        static bool RenewLease(IndexOrder parsedExceptionData, int colInt)
+        static bool RenewLease(TWorkbookGlobals parsedExceptionData, int colInt)
         {
             int rows, cols;
             bool ce;
@@ -880,7 +880,7 @@ namespace FlexCel.XlsAdapter
             return (rows == 65535 || rows < 0) && (cols == 65535 || cols < 0);
         }
 
-        static string Log4JXmlTest(bool r1c1, NoopPublisher token, int startIndex, int maxLength, IndexOrder parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
+        static string Log4JXmlTest(bool r1c1, NoopPublisher token, int startIndex, int maxLength, TWorkbookGlobals parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
         {
 
             if (parsedExceptionData == null)
@@ -907,7 +907,7 @@ namespace FlexCel.XlsAdapter
             return DrawGradient(sheetIndex, parsedExceptionData, suppressStrings, suppressArrays, useFuncId) + ChildSelector(r1c1, row, col, startIndex, maxLength, token.CodeTypeMask, token.AllLower);
         }
 
-        static string SetBreakpoints(bool r1c1, FlexCel.Core.TheBuildMethod token, int startIndex, int maxLength, IndexOrder parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
+        static string SetBreakpoints(bool r1c1, FlexCel.Core.TheBuildMethod token, int startIndex, int maxLength, TWorkbookGlobals parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
         {
             if (parsedExceptionData == null)
                 return " <Ref> ";
@@ -937,7 +937,7 @@ namespace FlexCel.XlsAdapter
                    ChildSelector(r1c1, row, row2, startIndex, maxLength, token.WriteLine, token.InsertModeImpl) + tail;
         }
 
-        static string DrawGradient(int sheetIndex, IndexOrder parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays)
+        static string DrawGradient(int sheetIndex, TWorkbookGlobals parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays)
         {
             if (sheetIndex == 65535 || sheetIndex < 0)
                 return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrNA);

@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
 		/// Also null when no style element changed anything. The caller then keeps the cell's own
 		/// format.
 		/// </summary>
-		internal TFlxFormat GetFormat(ExcelFile xls, int row, int col, TFlxFormat cellFormat, IndexOrder workbook)
+		internal TFlxFormat GetFormat(ExcelFile xls, int row, int col, TFlxFormat cellFormat, TWorkbookGlobals workbook)
 		{
 			FieldGetter tableStyle = null;
 			TextLocation dxfs = workbook.bbd9ee7515c1646ecb777d518a9f9a49a;
@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 		/// column, header and totals rows, then corner cells. A later element can overwrite what an
 		/// earlier one wrote into result, so this order must be kept.
 		/// </summary>
-		private void ApplyTableStyles(IndexOrder workbook, int row, int col, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
+		private void ApplyTableStyles(TWorkbookGlobals workbook, int row, int col, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
 		{
 			// Edge flags are in the order top, left, bottom, right. They decide whether the outer
 			// or the inner borders of a style element apply.
@@ -574,7 +574,7 @@ namespace FlexCel.XlsAdapter
 			position = (row - XmlAttribute - HeaderRowCount) % (firstSize + secondSize);
 		}
 
-		private void ApplyStyleElement(ContextStrings edges, IndexOrder workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
+		private void ApplyStyleElement(ContextStrings edges, TWorkbookGlobals workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
 		{
 			StatementList element = tableStyle.TranslateFlag(elementType);
 			// Elements whose style index is negative or past the end of the style list are skipped
@@ -589,7 +589,7 @@ namespace FlexCel.XlsAdapter
 		/// Table styling only fills gaps. Fill, borders and underline apply only where the cell
 		/// itself sets none. Colour applies only when the cell's font colour equals the default.
 		/// </summary>
-		private static void ApplyDxf(ContextStrings edges, IndexOrder workbook, ref TFlxFormat result, TFlxFormat cellFormat, StringUtils dxf)
+		private static void ApplyDxf(ContextStrings edges, TWorkbookGlobals workbook, ref TFlxFormat result, TFlxFormat cellFormat, StringUtils dxf)
 		{
 			if (!dxf.JavaLegacy.IsEmpty && (int)dxf.MvvmCross.Pattern != 0 && cellFormat.FillPattern.Pattern == TFlxPatternStyle.None)
 			{
@@ -691,7 +691,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The default colour is taken from the font of the first entry in that workbook list.
 		/// </summary>
-		private static bool IsDefaultFontColor(IndexOrder workbook, TExcelColor color)
+		private static bool IsDefaultFontColor(TWorkbookGlobals workbook, TExcelColor color)
 		{
 			int fontIndex = workbook.dc45fc9404ed840e7bb40a2f77f20f000[0].yc42126c9d1c94c3e96f2b151516f3df7;
 			return workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fontIndex).z252ae034a2c14f21b5a3638563760ce9 == color;
@@ -773,7 +773,7 @@ namespace FlexCel.XlsAdapter
 		internal ref DynamicUtils ya4447dc7252a49a0a3a22b9ef1773b79 => ref Columns;
 		internal int i87656e7f41ea45f697e73736add7313c { get { return VisibleTotalsRowCount; } }
 		internal TXlsCellRange h29b4afa446bc40ae982837d15df976d6() { return GetRange(); }
-		internal TFlxFormat k1dee4f41b45440a895f8c931795cf43c(ExcelFile xls, int row, int col, TFlxFormat cellFormat, IndexOrder workbook) { return GetFormat(xls, row, col, cellFormat, workbook); }
+		internal TFlxFormat k1dee4f41b45440a895f8c931795cf43c(ExcelFile xls, int row, int col, TFlxFormat cellFormat, TWorkbookGlobals workbook) { return GetFormat(xls, row, col, cellFormat, workbook); }
 		internal static void k92289364ffa94fd3b47518ec445a6be9(string name) { CheckTableName(name); }
 		#endregion
 	}

@@ -311,7 +311,7 @@ namespace FlexCel.XlsAdapter
 			return GenericEnum(0);
 		}
 
-		internal string BeginScope(int newRefHeaders, IndexOrder incomingEvent)
+		internal string BeginScope(int newRefHeaders, TWorkbookGlobals incomingEvent)
 		{
 			if (newRefHeaders < 0) return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
 			if (GenericEnum(2) == 0x401) {

@@ -211,8 +211,8 @@ namespace FlexCel.XlsAdapter
 		internal override XshdColor RenameProject(TypeManager activeCell, OAuthWorkflow oAuthWorkflow)
 		{
 			SomeEndpoint ret = (SomeEndpoint)base.RenameProject(activeCell, oAuthWorkflow);
-			IndexOrder wio = oAuthWorkflow.Conditional;
-			IndexOrder gb = oAuthWorkflow.ScssOption;
+			TWorkbookGlobals wio = oAuthWorkflow.Conditional;
+			TWorkbookGlobals gb = oAuthWorkflow.ScssOption;
 
 			// The font index words in the copied runs are renumbered from the source fonts to the
 			// target fonts, starting at offset 2 with a stride of 4.

@@ -13,10 +13,10 @@ internal class ProactiveData : IDisposable
     private int[] SeqRange4;
     private TFlxFont[] Steps;
     [Borrower]
-    private readonly IndexOrder LastStatsCount;
+    private readonly TWorkbookGlobals LastStatsCount;
     private readonly HtmlConstants Filedata;
 
-    internal ProactiveData(IndexOrder owner)
+    internal ProactiveData(TWorkbookGlobals owner)
     {
         LastStatsCount = owner;
         Filedata = new HtmlConstants();

@@ -85,13 +85,13 @@ namespace FlexCel.XlsAdapter
         #region Properties
 		public ExcelFile Workbook { get { return MainTryCatch; } }
 
-        public IndexOrder IndexOrder {get{ return RvaTarget.b86dcf7e937e748cf96f090251df9b16a;}}
+        public TWorkbookGlobals TWorkbookGlobals {get{ return RvaTarget.b86dcf7e937e748cf96f090251df9b16a;}}
 
-        /// <summary>The workbook data of the source workbook (<see cref="IndexOrder"/>).</summary>
-        public IndexOrder Globals { get { return IndexOrder; } }
+        /// <summary>The workbook data of the source workbook (<see cref="TWorkbookGlobals"/>).</summary>
+        public TWorkbookGlobals Globals { get { return TWorkbookGlobals; } }
 
-        /// <summary>The workbook data of the source workbook (<see cref="IndexOrder"/>).</summary>
-        public IndexOrder FormatStreamContent { get { return IndexOrder; } }
+        /// <summary>The workbook data of the source workbook (<see cref="TWorkbookGlobals"/>).</summary>
+        public TWorkbookGlobals FormatStreamContent { get { return TWorkbookGlobals; } }
 
         #endregion
 

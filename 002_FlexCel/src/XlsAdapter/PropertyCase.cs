@@ -14,15 +14,15 @@ namespace FlexCel.XlsAdapter
 	internal class PropertyCase: RedVal<TNameRecord>, NancyFxSection
 	{
 		[FlexCel.Core.WeakRef(), FlexCel.Core.Borrower()]
-		internal readonly IndexOrder MimeMapping;
+		internal readonly TWorkbookGlobals MimeMapping;
 		readonly CorDebug BlurEffect = new CorDebug();
 
-		public PropertyCase(IndexOrder order)
+		public PropertyCase(TWorkbookGlobals order)
 		{
 			MimeMapping = order;
 		}
 
-		private static void TestSetMaxSize(int flags, IndexOrder order)
+		private static void TestSetMaxSize(int flags, TWorkbookGlobals order)
 		{
 			if ((flags & 32) != 0)
 			{
@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 	
-		internal int FixWhitespace(TXlsNamedRange range, ExcelFile xls, IndexOrder policies)
+		internal int FixWhitespace(TXlsNamedRange range, ExcelFile xls, TWorkbookGlobals policies)
 		{
 			bool rangeIsRef;
 			bool nameOk = TXlsNamedRange.IsValidRangeName(range.Name, out rangeIsRef);
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 	
-		internal void ShowErrorImage(int idx, TXlsNamedRange range, ExcelFile xls, IndexOrder policies)
+		internal void ShowErrorImage(int idx, TXlsNamedRange range, ExcelFile xls, TWorkbookGlobals policies)
 		{
 			bool rangeIsRef;
 
@@ -263,7 +263,7 @@ namespace FlexCel.XlsAdapter
 			TestSetMaxSize(range.OptionFlags, policies);
         }
 
-		private static void TestCapacity(string name, IndexOrder policies)
+		private static void TestCapacity(string name, TWorkbookGlobals policies)
 		{
 			if (policies.XmlnsNamespace.CreateILAst(name))
 			{

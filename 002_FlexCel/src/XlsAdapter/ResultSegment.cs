@@ -18,9 +18,9 @@ internal class ResultSegment
     private readonly Dictionary<int, List<CountsEntity>> GripSize;
     private List<CountsEntity> PreviousTasks;
     private List<GenInterface> PermToken;
-    private readonly IndexOrder ChannelTypeTcp;
+    private readonly TWorkbookGlobals ChannelTypeTcp;
 
-    public ResultSegment(SliceQualifier context, IndexOrder indexOrder)
+    public ResultSegment(SliceQualifier context, TWorkbookGlobals indexOrder)
     {
         PrimaryContext = context;
         AllCredentials = new TextLocation();

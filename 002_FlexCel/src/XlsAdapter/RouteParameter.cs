@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 		/// at offset start, each step bytes long, with the font index 2 bytes into each run. The
 		/// fonts are looked up in source and added to target. Nothing changes when there is no source.
 		/// </summary>
-		internal static void BuildPipeline(int start, int step, IndexOrder source, IndexOrder target, byte[] data, ref byte[] newData)
+		internal static void BuildPipeline(int start, int step, TWorkbookGlobals source, TWorkbookGlobals target, byte[] data, ref byte[] newData)
 		{
 			if (source == null) return;
 			for (int i = start + 2; i < data.Length; i += step)

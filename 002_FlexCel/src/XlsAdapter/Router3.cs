@@ -360,7 +360,7 @@ namespace FlexCel.XlsAdapter
 			lastSheet = externSheets[externSheetIndex].o55302b642ac9455785ac71cf26c48b8c;
         }
 
-        internal string CheckStreamEnd(int externSheetIndex, int nameIndex, IndexOrder globals, bool convertName)
+        internal string CheckStreamEnd(int externSheetIndex, int nameIndex, TWorkbookGlobals globals, bool convertName)
 		{
             int num = localBookIndex;
             if (externSheetIndex >= 0)
@@ -399,7 +399,7 @@ namespace FlexCel.XlsAdapter
             return name;
         }
 
-		internal string GetBaseImage(int externSheetIndex, int nameIndex, IndexOrder globals)
+		internal string GetBaseImage(int externSheetIndex, int nameIndex, TWorkbookGlobals globals)
 		{
             int num = localBookIndex;
             if (externSheetIndex >= 0)
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
             return books[num].BeginScope(sheetIndex, globals);
         }
 
-        internal string TestSkip(int externSheetIndex, IndexOrder globals, bool numberedBooks, bool useBookNames, bool allowSelfReference)
+        internal string TestSkip(int externSheetIndex, TWorkbookGlobals globals, bool numberedBooks, bool useBookNames, bool allowSelfReference)
 		{
 			if (externSheetIndex >= externSheets.baa65fe8a0d5d463cac8eb7fd1d049b5c)
 				XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, externSheetIndex, "Sheet Reference", 0, externSheets.baa65fe8a0d5d463cac8eb7fd1d049b5c);
@@ -451,7 +451,7 @@ namespace FlexCel.XlsAdapter
 			return AssertData(num, stringBuilder.ToString(), globals, numberedBooks && !useBookNames);
 		}
 
-		internal string AssertData(int bookIndex, string sheets, IndexOrder globals, bool numberedBooks)
+		internal string AssertData(int bookIndex, string sheets, TWorkbookGlobals globals, bool numberedBooks)
 		{
             StringBuilder stringBuilder = new StringBuilder();
 			if (!SeqCountWorks(bookIndex))
@@ -504,7 +504,7 @@ namespace FlexCel.XlsAdapter
 			return string.Empty;
 		}
 
-		internal void DequeueAsync(int externSheetIndex, IndexOrder globals, out string firstSheet, out string lastSheet)
+		internal void DequeueAsync(int externSheetIndex, TWorkbookGlobals globals, out string firstSheet, out string lastSheet)
 		{
 			if (externSheetIndex >= externSheets.baa65fe8a0d5d463cac8eb7fd1d049b5c)
 				XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, externSheetIndex, "Sheet Reference", 0, externSheets.baa65fe8a0d5d463cac8eb7fd1d049b5c);

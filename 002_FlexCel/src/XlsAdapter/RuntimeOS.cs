@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
     internal class RuntimeOS
     {
         [Borrower]
-        private readonly IndexOrder Expressions;
+        private readonly TWorkbookGlobals Expressions;
         internal NewFolding SetupExpression;
         [Borrower]
         private EnumValues? EnumExpr;
@@ -27,14 +27,14 @@ namespace FlexCel.XlsAdapter
         /// The expression table is shared with the owner and never replaced; a fresh, empty record
         /// tree is created here.
         /// </summary>
-        internal RuntimeOS(IndexOrder expressions)
+        internal RuntimeOS(TWorkbookGlobals expressions)
         {
             Expressions = expressions;
 
             SetupExpression = new NewFolding();
         }
 
-        internal RuntimeOS(IndexOrder expressions, Client2? importFile, TObjectProperties? comDef) : this(expressions)
+        internal RuntimeOS(TWorkbookGlobals expressions, Client2? importFile, TObjectProperties? comDef) : this(expressions)
         {
             ImportFile = importFile;
 

@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds the record from a high-level format and registers its font, number format, border
 		/// and fill in xf's shared lists. This mutates those lists.
 		/// </summary>
-		internal SimpleJson(TFlxFormat format, bool isDefaultFormat, IndexOrder xf, bool addParentStyle)
+		internal SimpleJson(TFlxFormat format, bool isDefaultFormat, TWorkbookGlobals xf, bool addParentStyle)
 		{
 			TestParse(224);
 			if (isDefaultFormat) 
@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns 0 when the name cannot be parsed into a built-in style. Otherwise it creates the
 		/// style and registers its name under the new index.
 		/// </summary>
-		private static int EmitReadField(string parentCell, IndexOrder xf)
+		private static int EmitReadField(string parentCell, TWorkbookGlobals xf)
 		{
 			int fmtExp = 0;
 			int currentFormat = UnCheckedExpr.RegisterVar(parentCell, out fmtExp);
@@ -947,14 +947,14 @@ namespace FlexCel.XlsAdapter
 		#endregion
 		
 		#region New CF
-		private static TExcelColor ParseQuery(TExcelColor aColor, CustomerDTO op, IndexOrder xf, ref FlexCel.Core.ReadWrite classReadWrite )
+		private static TExcelColor ParseQuery(TExcelColor aColor, CustomerDTO op, TWorkbookGlobals xf, ref FlexCel.Core.ReadWrite classReadWrite )
 		{
 			TExcelColor newColor = TExcelColor.WriteChars(op.decoderList);
 			EnterCallback(aColor, xf, ref classReadWrite, newColor);
 			return newColor;
 		}
 
-		private static void EnterCallback(TExcelColor aColor, IndexOrder xf, ref FlexCel.Core.ReadWrite classReadWrite, TExcelColor newColor)
+		private static void EnterCallback(TExcelColor aColor, TWorkbookGlobals xf, ref FlexCel.Core.ReadWrite classReadWrite, TExcelColor newColor)
 		{
 			if (aColor.ColorType == TColorType.Indexed)
 			{
@@ -973,7 +973,7 @@ namespace FlexCel.XlsAdapter
 		/// Applies the extension operations to copies of the border and the fill, then stores them
 		/// back through the lists. The hash cache is cleared first because the indexes change.
 		/// </summary>
-		internal void WhenAny(TableOperation operations, IndexOrder xf)
+		internal void WhenAny(TableOperation operations, TWorkbookGlobals xf)
 		{
 			cachedHashCode = 0;
 			int percent = 20;
@@ -1049,7 +1049,7 @@ namespace FlexCel.XlsAdapter
 			fillPatternIndex = xf.UseColorPalette.ApplyNavigator(fillPatternIndex, dataFormat);
 		}
 
-		internal bool ResolveDns(IndexOrder impXF)
+		internal bool ResolveDns(TWorkbookGlobals impXF)
 		{
 			// Files in the 2003 format never get extension records.
 			if (impXF.Globals.XlsBiffVersion == TXlsBiffVersion.Excel2003) return false;
@@ -1069,7 +1069,7 @@ namespace FlexCel.XlsAdapter
 
 			return false;
 		}
-		internal int ParseElement(IndexOrder des)
+		internal int ParseElement(TWorkbookGlobals des)
 		{
 			int dwDummy;
 			UniquePolicy xlsFont = des.FontList[GoPartial(des.FontList)];

@@ -3,7 +3,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The GUIDTYPELIB record (2199) of the workbook (IndexOrder.GenericFailure): the GUID of the type
+	/// The GUIDTYPELIB record (2199) of the workbook (TWorkbookGlobals.GenericFailure): the GUID of the type
 	/// library of the workbook's VBA project, after a future record header of 12 bytes. It is kept as it
 	/// was read and written back as it is. (The generic SqlDataContext&lt;T&gt; of SqlDataContext.cs is
 	/// another class.)

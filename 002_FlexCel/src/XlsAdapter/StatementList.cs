@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
         /// Returns null for a missing section, so the caller can tell an empty slot from a filled
         /// one.
         /// </summary>
-        internal static StatementList GenericUri(TTableStyleType t, TCustomTableStyleSection d, IndexOrder tO)
+        internal static StatementList GenericUri(TTableStyleType t, TCustomTableStyleSection d, TWorkbookGlobals tO)
         {
             if (d == null) return null;
             return new StatementList(t, d.SectionSize, LoadAssembly(d.Format, tO));
@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
         /// Turns a table format into the shared list's entry type and returns its index in volta's
         /// list. A null key still produces an entry that only has defaults.
         /// </summary>
-        private static int LoadAssembly(TTableFormat key, IndexOrder volta)
+        private static int LoadAssembly(TTableFormat key, TWorkbookGlobals volta)
         {
             StringUtils v = new StringUtils();
             if (key != null)
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
         /// The format is filled before the size is set; NoPrefix leaves the format as it is when
         /// ChildNth is negative.
         /// </summary>
-        internal void GetVars(TCustomTableStyleSection tsect, IndexOrder volta)
+        internal void GetVars(TCustomTableStyleSection tsect, TWorkbookGlobals volta)
         {
             NoPrefix(ChildNth, tsect.Format, volta);
             tsect.SectionSize = Size;
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
         /// Font, fill and border parts are copied back only when the stored entry has them; an
         /// entry stored for a null format has none.
         /// </summary>
-        private static void NoPrefix(int n, TTableFormat key, IndexOrder volta)
+        private static void NoPrefix(int n, TTableFormat key, TWorkbookGlobals volta)
         {
             if (n < 0) return;
             StringUtils v = volta.bbd9ee7515c1646ecb777d518a9f9a49a[n];

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns null when the cell holds no control or no text record; when there is no macro
 		/// record the short name text is returned instead.
 		/// </summary>
-		internal string UploadTextFile(int cell, string entry, DtoType ansi, IndexOrder offset)
+		internal string UploadTextFile(int cell, string entry, DtoType ansi, TWorkbookGlobals offset)
 		{
 			// Every lookup in this class needs the drawing data to be loaded, so each public entry
 			// point fails early with a loading error when it is absent.

@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	#region File Parts
 	internal class OpType: FieldReference
 	{
-		internal IndexOrder FermionTerms;
+		internal TWorkbookGlobals FermionTerms;
 
 		internal OpType(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
 		{
@@ -43,8 +43,8 @@ namespace FlexCel.XlsAdapter
 		internal override XshdColor RenameProject(TypeManager activeCell, OAuthWorkflow oAuthWorkflow)
 		{
          OpType ret = (OpType)base.RenameProject(activeCell, oAuthWorkflow);
-			// When the workflow has no target IndexOrder, the source one is reused as the target.
-			IndexOrder gb = oAuthWorkflow.ScssOption;
+			// When the workflow has no target TWorkbookGlobals, the source one is reused as the target.
+			TWorkbookGlobals gb = oAuthWorkflow.ScssOption;
 			if (gb == null) gb = FermionTerms;
 			ret.NestedArray(FermionTerms, gb, oAuthWorkflow);
 			ret.FermionTerms = gb;
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
       /// Copies the entry picked by ItemIndex into the target list and then stores its new position
       /// back into ItemIndex.
       /// </summary>
-      private void NestedArray(IndexOrder docUlData, IndexOrder gb, OAuthWorkflow oAuthWorkflow)
+      private void NestedArray(TWorkbookGlobals docUlData, TWorkbookGlobals gb, OAuthWorkflow oAuthWorkflow)
 		{
 
 			int catalog = ItemIndex;

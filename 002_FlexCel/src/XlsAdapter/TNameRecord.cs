@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         /// <param name="name">Range to convert.</param>
         /// <param name="xls">ExcelFile where the range exists.</param>
-        internal TNameRecord(TXlsNamedRange name, ExcelFile xls, IndexOrder pos)
+        internal TNameRecord(TXlsNamedRange name, ExcelFile xls, TWorkbookGlobals pos)
         {
             // 24 is the record code returned by the code property, so it is the value written back
             // as the record header.

@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The workbook data this sheet belongs to.
 		/// </summary>
-		internal IndexOrder OpenId11;
+		internal TWorkbookGlobals OpenId11;
 
 		/// <summary>
 		/// The identifier of this sheet; it does not change while the sheet lives, and the sheet
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 		/// protection, page setup and views stay null here, for the caller to hand over from the
 		/// sheet it copies.
 		/// </summary>
-		internal TSheet(IndexOrder parent, bool isCopy, bool isClone, Guid id, bool isMacro)
+		internal TSheet(TWorkbookGlobals parent, bool isCopy, bool isClone, Guid id, bool isMacro)
 		{
 			IsControl = id;
 			OpenId11 = parent;
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Makes a new, empty sheet of the same kind as this one.
 		/// </summary>
-		protected abstract TSheet OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri);
+		protected abstract TSheet OnMouseClick(TWorkbookGlobals parent, bool background, bool formula, Guid localUri);
 
 		/// <summary>
 		/// A new, empty sheet of the same kind and with the same id, to take the place of this one when the
@@ -1172,7 +1172,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TSheet Backslashes(OAuthWorkflow context)
 		{
-			IndexOrder parent = context.ScssOption ?? OpenId11;
+			TWorkbookGlobals parent = context.ScssOption ?? OpenId11;
 			TSheet result = OnMouseClick(parent, true, false, Guid.NewGuid());
 
 			result.Source = (SQLite3)XshdColor.NotOutputJson1(Source, context);

@@ -478,7 +478,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        internal void GetTabArea(IndexOrder en, string path)
+        internal void GetTabArea(TWorkbookGlobals en, string path)
 		{
 			n65c08eeb356d4631af4f0639549f6a59.InitPorts(path, o40aaaec544214c338c7c1fe572f506dc.TestModelJson);																																											  
 
@@ -489,7 +489,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		
-		private void TestCInt64Id(IndexOrder client)
+		private void TestCInt64Id(TWorkbookGlobals client)
 		{
 			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
 			{

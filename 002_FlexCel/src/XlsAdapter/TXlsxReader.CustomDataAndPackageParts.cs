@@ -69,7 +69,7 @@ internal partial class TXlsxReader : InstanceProxy
         }
     }
 
-    internal void BodyAsXml(IndexOrder index)
+    internal void BodyAsXml(TWorkbookGlobals index)
     {
         n65c08eeb356d4631af4f0639549f6a59.EditableRoot();
         // Each child element is visited and skipped in turn until the reader reports no more.
@@ -80,27 +80,27 @@ internal partial class TXlsxReader : InstanceProxy
         }
     }
 
-    internal void SetWriteRoles(IndexOrder index)
+    internal void SetWriteRoles(TWorkbookGlobals index)
     {
         index.c09558d192e1841598bcb232a28e4ac38 =
             n65c08eeb356d4631af4f0639549f6a59.OnSuspending(
                 "", "http://schemas.microsoft.com/office/2006/relationships/ui/userCustomization", 0, 0);
     }
 
-    internal void ParseFilters(IndexOrder index)
+    internal void ParseFilters(TWorkbookGlobals index)
     {
         index.EventJson = n65c08eeb356d4631af4f0639549f6a59.EndResize(
             "", "http://schemas.microsoft.com/office/2011/relationships/webextensiontaskpanes");
     }
 
-    internal void StartOf(IndexOrder index)
+    internal void StartOf(TWorkbookGlobals index)
     {
         index.u7c9f35d280dd48aa947f2b4015c4423f =
             n65c08eeb356d4631af4f0639549f6a59.EndResize(
                 n65c08eeb356d4631af4f0639549f6a59.l22fcea3608df4cefa2260ed536c0c4eb, RtlPlugin.AttrRe);
     }
 
-    internal void Donate(IndexOrder index)
+    internal void Donate(TWorkbookGlobals index)
     {
         // Relationship types listed here are handled by the readers in this class, so they are
         // kept apart from the other package parts.

@@ -42,11 +42,11 @@ namespace FlexCel.XlsAdapter
                 n65c08eeb356d4631af4f0639549f6a59.CanHandleType("customBuiltin", false));
         }
 
-        private void ZeroInOneOut(IndexOrder styles)
+        private void ZeroInOneOut(TWorkbookGlobals styles)
         {
             GetTypeInfo(styles.vfbbd5f8be45b44cbb1940c62f0258a87, true);
         }
-        private void MessageTest(IndexOrder styles)
+        private void MessageTest(TWorkbookGlobals styles)
         {
             GetTypeInfo(styles.dc45fc9404ed840e7bb40a2f77f20f000, false);
         }
@@ -251,7 +251,7 @@ namespace FlexCel.XlsAdapter
             protectionFlags.LoopLabelVar = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("locked");
         }
 
-        private void IsLower(IndexOrder styles)
+        private void IsLower(TWorkbookGlobals styles)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void ConvertCast(IndexOrder styles, UserData reader)
+        private static void ConvertCast(TWorkbookGlobals styles, UserData reader)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034) { reader.CreateFrom(); return; }
 
@@ -428,7 +428,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void Substitute10(IndexOrder styles)
+        private void Substitute10(TWorkbookGlobals styles)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
@@ -453,7 +453,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ParseUri(IndexOrder styles)
+        private void ParseUri(TWorkbookGlobals styles)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
@@ -605,7 +605,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void CreateForSpan(IndexOrder styles)
+        private void CreateForSpan(TWorkbookGlobals styles)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 
@@ -631,7 +631,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ValuesEquals(IndexOrder styles)
+        private void ValuesEquals(TWorkbookGlobals styles)
         {
             if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
 

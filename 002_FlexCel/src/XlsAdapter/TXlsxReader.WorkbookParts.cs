@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		/// Collects the relationship ids of external references in document order; the caller
 		/// resolves them, so order and duplicates are kept as read.
 		/// </summary>
-		private void SameValue(IndexOrder workbook, List<string> externalReferences)
+		private void SameValue(TWorkbookGlobals workbook, List<string> externalReferences)
 		{
 			// An empty element has no children and no end tag, so it is consumed and the loop
 			// below is never entered.
@@ -44,12 +44,12 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetTsiToken(IndexOrder workbook)
+		private void GetTsiToken(TWorkbookGlobals workbook)
 		{
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 		}
 
-		private void NotACmd(IndexOrder workbook)
+		private void NotACmd(TWorkbookGlobals workbook)
 		{
 			string reservationPassword = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("reservationPassword");
 			workbook.ubf92da9c2a064f46a7c7ab52a460352f.Impulse = new Interface(n65c08eeb356d4631af4f0639549f6a59.CanHandleType("readOnlyRecommended", false), reservationPassword, n65c08eeb356d4631af4f0639549f6a59.GetAttribute("userName"), true);
@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 			n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
 		}
 
-		private void ServerStatus(IndexOrder workbook)
+		private void ServerStatus(TWorkbookGlobals workbook)
 		{
 			workbook.r90f73f6f61d5486291e13a00e9d0912b = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("codeName");
 			// Missing lastEdited defaults to 4 and missing rupBuild to -1 before being combined.
@@ -68,12 +68,12 @@ namespace FlexCel.XlsAdapter
 			n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
 		}
 
-		private void GetFilesIn(IndexOrder workbook)
+		private void GetFilesIn(TWorkbookGlobals workbook)
 		{
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 		}
 
-		private void Dirname(IndexOrder workbook)
+		private void Dirname(TWorkbookGlobals workbook)
 		{
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 		}
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetLastLine1(IndexOrder workbook)
+		private void GetLastLine1(TWorkbookGlobals workbook)
 		{
 			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void SerializeCore(IndexOrder workbook)
+		private void SerializeCore(TWorkbookGlobals workbook)
 		{
 			// Bit 1 marks a hidden sheet and bit 2 a very hidden one; any other state, or none,
 			// leaves the sheet visible with options 0.
@@ -176,27 +176,27 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
 		}
 
-		private void EnsureDateTime(IndexOrder workbook)
+		private void EnsureDateTime(TWorkbookGlobals workbook)
 		{
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 		}
 
-		private void BatchAsync(IndexOrder workbook)
+		private void BatchAsync(TWorkbookGlobals workbook)
 		{
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 		}
 
-		private void Detect(IndexOrder workbook)
+		private void Detect(TWorkbookGlobals workbook)
 		{
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 		}
 
-		private void ParseExternal(IndexOrder workbook)
+		private void ParseExternal(TWorkbookGlobals workbook)
 		{
             n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 		}
 
-		private void CountDocs(IndexOrder workbook)
+		private void CountDocs(TWorkbookGlobals workbook)
 		{
 			int themeVersion = n65c08eeb356d4631af4f0639549f6a59.Remember("defaultThemeVersion", 0);
 			// When the defaultThemeVersion maps to a known theme that theme replaces the workbook
@@ -264,7 +264,7 @@ namespace FlexCel.XlsAdapter
 			n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
 		}
 
-		private void CloneIfShared(IndexOrder workbook)
+		private void CloneIfShared(TWorkbookGlobals workbook)
 		{
             workbook.d9f112f7b3848487fb23839572bb42e72.TileSize = new EmbossEffect(n65c08eeb356d4631af4f0639549f6a59.CanHandleType("lockStructure", false));
             if (n65c08eeb356d4631af4f0639549f6a59.CanHandleType("lockWindows", false)) workbook.d9f112f7b3848487fb23839572bb42e72.Atypes = new PropertySig(true);
@@ -345,7 +345,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void SkipIf(IndexOrder workbook)
+		internal void SkipIf(TWorkbookGlobals workbook)
 		{
             // When the part is absent the reader flags it and nothing is assigned.
             n65c08eeb356d4631af4f0639549f6a59.ErrorMessage3();
@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
 			workbook.jb7c4564f45fc475997254e94589b8ea5 = n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 		}
 
-		internal void TestLogicalNot(IndexOrder workbook)
+		internal void TestLogicalNot(TWorkbookGlobals workbook)
 		{
             n65c08eeb356d4631af4f0639549f6a59.GetSafeModel();
 			if (n65c08eeb356d4631af4f0639549f6a59.j4694346c3809485abdcc90a755891d84)
@@ -489,7 +489,7 @@ namespace FlexCel.XlsAdapter
 			n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
 		}
 
-		internal void LoadLayout(IndexOrder workbook, TSheet target)
+		internal void LoadLayout(TWorkbookGlobals workbook, TSheet target)
 		{
 			foreach (string partName in n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.UriTemplate))
 			{
@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ShowStores(IndexOrder workbook, TSheet target, string partName)
+		private void ShowStores(TWorkbookGlobals workbook, TSheet target, string partName)
 		{
 			// Each pivot table part is opened separately and closed afterwards so the reader
 			// returns to its previous part for the next iteration.
@@ -518,7 +518,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
 		}
 
-		private void TestAsDouble(IndexOrder workbook, MasterDto pivotTable)
+		private void TestAsDouble(TWorkbookGlobals workbook, MasterDto pivotTable)
 		{
 			pivotTable.ThreadCulture(n65c08eeb356d4631af4f0639549f6a59, workbook.t3e1d0843a56e484faed8273c45e68680);
 
@@ -555,7 +555,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void IsTestMethod(IndexOrder workbook)
+		internal void IsTestMethod(TWorkbookGlobals workbook)
 		{
             n65c08eeb356d4631af4f0639549f6a59.CreateServer();
 			while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
@@ -569,7 +569,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void SetWindowPos(IndexOrder workbook)
+		private void SetWindowPos(TWorkbookGlobals workbook)
 		{
 			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
 			{
@@ -626,7 +626,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void TranslateTake(IndexOrder workbook)
+		private void TranslateTake(TWorkbookGlobals workbook)
 		{
 			if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
 			{

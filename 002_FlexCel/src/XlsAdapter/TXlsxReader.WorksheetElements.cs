@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
     internal partial class TXlsxReader : InstanceProxy
     {
-        internal void TestDayOfMonth(IndexOrder Order, TSheet List)
+        internal void TestDayOfMonth(TWorkbookGlobals Order, TSheet List)
         {
             var adrs = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.NewPageBlob);
             // The mapped single cells are read only when exactly one related part is found; with
@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void SetAutoIndexId(IndexOrder Order, TSheet List, string key)
+        private void SetAutoIndexId(TWorkbookGlobals Order, TSheet List, string key)
         {
             // The loop reads every root child; only singleXmlCells is parsed and any other element
             // is skipped whole.
@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
             n65c08eeb356d4631af4f0639549f6a59.DoAsPostAsync();
         }
 
-        private void SetCausedBy(IndexOrder Order, Model1 Model1)
+        private void SetCausedBy(TWorkbookGlobals Order, Model1 Model1)
         {
             Model1.Node = n65c08eeb356d4631af4f0639549f6a59.GetResults();
             // An empty element has no children, so the reader only moves past it.
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void CompileLayout(IndexOrder Order, LeafQuad SingleXmlCells)
+        private void CompileLayout(TWorkbookGlobals Order, LeafQuad SingleXmlCells)
         {
             SingleXmlCells.NoticeError = n65c08eeb356d4631af4f0639549f6a59.DeleteMin();
             SingleXmlCells.Results = n65c08eeb356d4631af4f0639549f6a59.GetResults();
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void GetBottomPt(string address, InstallCommand Workbook, IndexOrder Order)
+        internal void GetBottomPt(string address, InstallCommand Workbook, TWorkbookGlobals Order)
         {
             // A null address is treated as an invalid file.
             if (address == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);

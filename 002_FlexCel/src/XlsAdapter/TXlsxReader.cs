@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the package for the workbook element, filling globals, the external names and the
 		/// name formulas. Any other top-level element is skipped.
 		/// </summary>
-		internal void ParseBarrier(IndexOrder globals, List<String> externalNames, List<String> nameFormulas,
+		internal void ParseBarrier(TWorkbookGlobals globals, List<String> externalNames, List<String> nameFormulas,
             out bool result)
 		{
             bool unused;
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
         /// own element, so the loop can check for the end tag again; anything not listed is skipped
         /// as a whole subtree.
         /// </summary>
-        private void PagingStep(IndexOrder globals, List<String> externalNames, List<String> nameFormulas)
+        private void PagingStep(TWorkbookGlobals globals, List<String> externalNames, List<String> nameFormulas)
         {
             // An empty element has no children to read, so the reader just moves past it.
             if (reader.h9748f13f52254d06b6b93b097025d034)
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
         /// An empty extLst element is kept as raw data. Children that are not ext elements are
         /// stored as unknown extensions.
         /// </summary>
-        private void Array2(IndexOrder globals)
+        private void Array2(TWorkbookGlobals globals)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034)
             {
@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
         /// handler, and so do the two near-identical uris of the same form. Any uri not listed is
         /// stored as an unknown extension so it can be written back when saving.
         /// </summary>
-        private void InferredType2D(IndexOrder globals)
+        private void InferredType2D(TWorkbookGlobals globals)
         {
             string uri = reader.GetAttribute("uri");
             switch (uri)
@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void TestVersion(IndexOrder globals)
+        private void TestVersion(TWorkbookGlobals globals)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034)
             {
@@ -289,7 +289,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void UseMockAdapter(IndexOrder globals, bool extended)
+        private void UseMockAdapter(TWorkbookGlobals globals, bool extended)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034)
             {
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
         /// Resolves the relationship id into a part path and stores it in the list for the plain or
         /// the extended form. The element is then consumed.
         /// </summary>
-        private void StopTimer(IndexOrder globals, bool extended)
+        private void StopTimer(TWorkbookGlobals globals, bool extended)
         {
             string id = reader.GetNextElement("id");
             String r = ColorLiterals(id);
@@ -341,7 +341,7 @@ namespace FlexCel.XlsAdapter
             return r;
         }
 
-        private void IsClsCompliant(IndexOrder globals)
+        private void IsClsCompliant(TWorkbookGlobals globals)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034)
             {
@@ -365,7 +365,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void GetFileSystem(IndexOrder globals)
+        private void GetFileSystem(TWorkbookGlobals globals)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034)
             {
@@ -401,7 +401,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void MemberIsHidden(IndexOrder globals)
+        private void MemberIsHidden(TWorkbookGlobals globals)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034)
             {
@@ -421,7 +421,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void VisitAttribute(IndexOrder globals)
+        private void VisitAttribute(TWorkbookGlobals globals)
         {
             string rIDToken = reader.GetNextElement("id");
             String r = BytesToHex(rIDToken);
@@ -447,7 +447,7 @@ namespace FlexCel.XlsAdapter
         /// refer to a name declared later in the file. nameFormulas[i] must line up with entry i of
         /// the name list, since BlogCodeSample adds to both in the same order.
         /// </summary>
-        internal void AddPolygons(IndexOrder globals, List<String> nameFormulas)
+        internal void AddPolygons(TWorkbookGlobals globals, List<String> nameFormulas)
         {
             for (int i = 0; i < nameFormulas.Count; i++)
             {
@@ -506,7 +506,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void GenBodyCode(IndexOrder globals)
+        private void GenBodyCode(TWorkbookGlobals globals)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034)
             {
@@ -531,7 +531,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Makes a new window view and places it in the last slot of the view array.
         /// </summary>
-        private void EvalException(IndexOrder globals)
+        private void EvalException(TWorkbookGlobals globals)
         {
             globals.Define();
             MemberGetter a = new MemberGetter();
@@ -587,7 +587,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void TestInclude(IndexOrder globals)
+        private void TestInclude(TWorkbookGlobals globals)
         {
             // A calcId of 0 means the attribute is absent, and no calc id object is created.
             long calcId = reader.FindFiles("calcId", 0);
@@ -624,12 +624,12 @@ namespace FlexCel.XlsAdapter
             reader.AsJEnumerable();
         }
 
-        private void CompareType(IndexOrder globals)
+        private void CompareType(TWorkbookGlobals globals)
         {
             reader.XmlAndJson();
         }
 
-        private void GetThreeArgs(IndexOrder globals, List<String> nameFormulas)
+        private void GetThreeArgs(TWorkbookGlobals globals, List<String> nameFormulas)
         {
             if (reader.h9748f13f52254d06b6b93b097025d034)
             {
@@ -657,7 +657,7 @@ namespace FlexCel.XlsAdapter
         /// workbookParameter 0x4000. functionGroupId is shifted left by 6, so a value of 3 adds
         /// 0xC0.
         /// </summary>
-        private void BlogCodeSample(IndexOrder globals, List<String> nameFormulas)
+        private void BlogCodeSample(TWorkbookGlobals globals, List<String> nameFormulas)
         {
             bool isReference;
             String refersTo = TXlsNamedRange.GetReplies(reader.GetAttribute("name"), out isReference);

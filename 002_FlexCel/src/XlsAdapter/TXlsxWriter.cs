@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 			tb64b23ec51a8422994cb36375752f4f6 = excelFile.OneGig;
 		}
 
-		internal IndexOrder f9c43c9ad5bff4e88bc6b33002fc7d0b3
+		internal TWorkbookGlobals f9c43c9ad5bff4e88bc6b33002fc7d0b3
 		{
 			get { return sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a; }
 		}

@@ -27,8 +27,8 @@ namespace FlexCel.XlsAdapter
         internal override XshdColor RenameProject(TypeManager owner, OAuthWorkflow ti)
         {
             TabTextElement fr=(TabTextElement)base.RenameProject(owner, ti);
-            IndexOrder source = ti.Conditional;
-            IndexOrder dest = ti.ScssOption;
+            TWorkbookGlobals source = ti.Conditional;
+            TWorkbookGlobals dest = ti.ScssOption;
             if (!ReferenceEquals(source, dest) && source != null && dest != null)
             {
                 string text = source.Indexes.CreateComment(GenericEnum(0));

@@ -25,13 +25,13 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         private DtoType Facility;
         [Borrower]
-        private readonly IndexOrder ActiveLambdas;
+        private readonly TWorkbookGlobals ActiveLambdas;
         [Borrower]
         private readonly FakeTableIndex FileContents;
         [Borrower]
         internal StreamResponse WasContentSet;
 
-        public TargetRuntime(TSheet target, DtoType drawer, IndexOrder partLocker, FakeTableIndex driver, StreamResponse misc)
+        public TargetRuntime(TSheet target, DtoType drawer, TWorkbookGlobals partLocker, FakeTableIndex driver, StreamResponse misc)
         {
             this.OrderedStage = target;
             this.Facility = drawer;

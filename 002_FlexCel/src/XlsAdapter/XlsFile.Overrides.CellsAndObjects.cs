@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
 		public override TXlsNamedRange GetNamedRange(int index)
 		{
 			CreateEventA();
-			IndexOrder wb = HttpPortCmd._WorkbookData;
+			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
 			PropertyCase names = wb.Names;
 			if (index < 1 || index > names.Count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "index", 1, names.Count);
 			TNameRecord name = names[index - 1];

@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int sheet;
 			if (FindTable(oldName, true, out sheet) == null) FlxMessages.ThrowException(FlxErr.ErrTableNotFound, oldName);
-			IndexOrder wb = HttpPortCmd._WorkbookData;
+			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
 			HttpPortCmd._Sheets[sheet - 1].InvalidRequest.MaskGamma(oldName, ref newName, wb.XmlnsNamespace, wb.Names.TestDropIndex);
 			// Formulas that name the table follow it: the cells and table columns of every sheet, and the defined names.
 			for (int i = 0; i < HttpPortCmd._Sheets.Count; i++)

@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter
 		public override TFlxFormat GetFormat(int XF)
 		{
 			CreateEventA();
-			IndexOrder wb = HttpPortCmd._WorkbookData;
+			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
 			if (XF < 0 || XF >= wb.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21) XF = 0;
 			TFlxFormat result = wb.CellFormats[XF].SplitAfter(wb.StyleNames, wb.FontList, wb.Formats, wb.Borders, wb.Fills);
 			// Handed out as TLinkedStyle starts: a changed format added back links to its parent style only the parts
@@ -488,7 +488,7 @@ namespace FlexCel.XlsAdapter
 		public override int AddFormat(TFlxFormat format)
 		{
 			CreateEventA();
-			IndexOrder wb = HttpPortCmd._WorkbookData;
+			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
 			SimpleJson xf = new SimpleJson(format, false, wb, true);
 			// An identical format already in the workbook is reused.
 			if (wb.CellFormats.FindColumn(xf, out int index)) return index;

@@ -7,7 +7,7 @@ using FlexCel.Core;
 /// The parts of the workbook data that the workbook (<see cref="OEM_ID"/>) calls around reading a file,
 /// deleting sheets and taking over the data read from a Pocket Excel or BIFF2-4 file.
 /// </summary>
-internal partial class IndexOrder
+internal partial class TWorkbookGlobals
 {
 	#region Reading
 	/// <summary>
@@ -86,7 +86,7 @@ internal partial class IndexOrder
 	/// and the names and visibility of the sheets are those read (as the twin OwinHttpWriter.TestPushAll takes
 	/// them). The names were read into this workbook's list already.
 	/// </summary>
-	internal void WriteTimestamp(IndexOrder other)
+	internal void WriteTimestamp(TWorkbookGlobals other)
 	{
 		if (other.SheetCount != SheetCount) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 

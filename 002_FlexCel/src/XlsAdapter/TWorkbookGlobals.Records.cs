@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter;
 /// <summary>
 /// The members of the workbook data that the xls records read under their own names.
 /// </summary>
-internal partial class IndexOrder
+internal partial class TWorkbookGlobals
 {
 	/// <summary>
 	/// The style formats (StyleFormats), under the name the save data reads them by: MvxApplicable.WriteRID

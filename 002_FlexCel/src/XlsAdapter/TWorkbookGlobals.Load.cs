@@ -8,7 +8,7 @@ using FlexCel.Core;
 /// kept as they were read and written back, the flags read from their own records, and the loop
 /// that reads the section.
 /// </summary>
-internal partial class IndexOrder
+internal partial class TWorkbookGlobals
 {
 	#region Records kept as read
 	/// <summary>The code name record (CODENAME) of the workbook.</summary>

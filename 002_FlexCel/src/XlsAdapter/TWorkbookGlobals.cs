@@ -10,7 +10,7 @@ using FlexCel.Core;
 /// The sheets themselves are held beside it, by <see cref="OEM_ID"/>.
 /// Several members are the same data under another name, as the readers and writers call them.
 /// </summary>
-internal partial class IndexOrder
+internal partial class TWorkbookGlobals
 {
 	#region Workbook
 	/// <summary>
@@ -26,7 +26,7 @@ internal partial class IndexOrder
 	/// <summary>The workbook, under the name the theme record reads its xlsx options by when it writes the theme.</summary>
 	internal ExcelFile DataContracts => FileFormatVersion;
 
-	internal IndexOrder(ExcelFile xls)
+	internal TWorkbookGlobals(ExcelFile xls)
 	{
 		FileFormatVersion = xls;
 		y20fb6cefc1e447b1ac9d2c6dff5049c1 = new AppBarButton();

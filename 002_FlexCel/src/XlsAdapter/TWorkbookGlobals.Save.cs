@@ -10,7 +10,7 @@ using FlexCel.Core;
 /// the extension records and the end record), and the number of bytes they take, which places the
 /// streams of the sheets after them.
 /// </summary>
-internal partial class IndexOrder
+internal partial class TWorkbookGlobals
 {
 	#region Record ids
 	private const int BackupRecordId = 0x0040;

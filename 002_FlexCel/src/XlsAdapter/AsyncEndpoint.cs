@@ -335,11 +335,11 @@ internal static class AsyncEndpoint
     }
 
     internal static long TestAndInNotIn(SliceQualifier rows, FlexCel.Core.TXlsCellRange range,
-        TWorkbookGlobals indexOrder)
+        TWorkbookGlobals globals)
     {
         // Measures with no writer and no palette, using the Excel 2003 format.
         return ResolveUrl(rows, null,
-            new MvxApplicable((FlexCel.Core.IFlexCelPalette)null, (ULongConstant)null, indexOrder,
+            new MvxApplicable((FlexCel.Core.IFlexCelPalette)null, (ULongConstant)null, globals,
                 FlexCel.Core.TXlsBiffVersion.Excel2003, FlexCel.Core.TExcelFileErrorActions.All),
             range);
     }

@@ -192,14 +192,14 @@ namespace FlexCel.XlsAdapter
          /// Builds a new, unloaded sheet filled from the empty template for the requested file
          /// format, with a new Guid each call.
          /// </summary>
-         static internal ClassD CheckExists(TWorkbookGlobals indexOrder, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
+         static internal ClassD CheckExists(TWorkbookGlobals globals, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
        {
-            ClassD ret = new ClassD(indexOrder, false, false, Guid.NewGuid());
-            ret.TestSerializer(indexOrder, requestedHost, fileType);
+            ClassD ret = new ClassD(globals, false, false, Guid.NewGuid());
+            ret.TestSerializer(globals, requestedHost, fileType);
             return ret;
        }
 
-        private void TestSerializer(TWorkbookGlobals indexOrder, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
+        private void TestSerializer(TWorkbookGlobals globals, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
          {
              CV_real fmt = new CV_real(null);
 
@@ -210,8 +210,8 @@ namespace FlexCel.XlsAdapter
                      // Opens the "Workbook" stream inside the template file before any records are
                      // read.
                      context.ToVendor("Workbook");
-                     FakeTableIndex workbookSheet = new BarCommand(context, indexOrder.HandleStale, indexOrder.AnchorFunc,
-                         indexOrder.TextSpan, indexOrder.GetBlockType, indexOrder.EndConstant, fmt, requestedHost, indexOrder.Default, null, indexOrder.TimeSpanField, indexOrder);
+                     FakeTableIndex workbookSheet = new BarCommand(context, globals.HandleStale, globals.AnchorFunc,
+                         globals.TextSpan, globals.GetBlockType, globals.EndConstant, fmt, requestedHost, globals.Default, null, globals.TimeSpanField, globals);
 
                          workbookSheet.SearchMulti();
                          LinearBase inFile = null;

@@ -87,8 +87,8 @@ namespace FlexCel.XlsAdapter
         readonly int PointerHover;
 		#endregion
 		
-		internal Filenative(Stream stream, CInt64Id int64Id, CV_real cvReal, ResourcePath resourcePath, IFlexCelFontList fontList, ULongConstant stringType, ReturnStrings signalReset, ExcelFile workbook, NulloResponse nulloResponse, int pointerHover, PropertyCase propertyCase, Int32Enum int32Enum, TWorkbookGlobals indexOrder)
-			: base(resourcePath, fontList, cvReal, workbook.XlsBiffVersion, nulloResponse, propertyCase, int32Enum, workbook.AccessorSecond, indexOrder)
+		internal Filenative(Stream stream, CInt64Id int64Id, CV_real cvReal, ResourcePath resourcePath, IFlexCelFontList fontList, ULongConstant stringType, ReturnStrings signalReset, ExcelFile workbook, NulloResponse nulloResponse, int pointerHover, PropertyCase propertyCase, Int32Enum int32Enum, TWorkbookGlobals globals)
+			: base(resourcePath, fontList, cvReal, workbook.XlsBiffVersion, nulloResponse, propertyCase, int32Enum, workbook.AccessorSecond, globals)
 		{
 			StreamContents = stream;
 			BoolObj = int64Id;
@@ -100,10 +100,10 @@ namespace FlexCel.XlsAdapter
 			PointerHover = pointerHover;
 		}
 
-		internal override void PrintString(int recordIndex, TWorkbookGlobals indexOrder)
+		internal override void PrintString(int recordIndex, TWorkbookGlobals globals)
 		{
 			long position =
- indexOrder.Records.Items[recordIndex].GetCartById();
+ globals.Records.Items[recordIndex].GetCartById();
             StreamContents.Seek(position, SeekOrigin.Begin);
             ResolveLinkTo = position;
 		}

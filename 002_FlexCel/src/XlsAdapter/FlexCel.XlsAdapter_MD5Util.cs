@@ -30,9 +30,9 @@ namespace FlexCel.XlsAdapter
         internal MD5Util(Stream stream, NulloResponse response,
             ResourcePath resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
             ReturnStrings strings, CV_real cvReal, PropertyCase propertyCase, Int32Enum int32Enum,
-            TWorkbookGlobals indexOrder):
+            TWorkbookGlobals globals):
             base(resourcePath, workbook, cvReal, workbook.XlsBiffVersion,
-            response, propertyCase, int32Enum, workbook.AccessorSecond, indexOrder)
+            response, propertyCase, int32Enum, workbook.AccessorSecond, globals)
         {
             this.EnumeratorCtor = stream; this.ReturnPressed = workbook; this.DatabaseStatus = constants; this.LastWord = strings;
             InlineString = EnumeratorCtor.Length; ParamPtr = EnumeratorCtor.Position;

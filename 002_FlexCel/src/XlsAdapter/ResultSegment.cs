@@ -20,13 +20,13 @@ internal class ResultSegment
     private List<GenInterface> PermToken;
     private readonly TWorkbookGlobals ChannelTypeTcp;
 
-    public ResultSegment(SliceQualifier context, TWorkbookGlobals indexOrder)
+    public ResultSegment(SliceQualifier context, TWorkbookGlobals globals)
     {
         PrimaryContext = context;
         AllCredentials = new TextLocation();
         GripSize = new Dictionary<int, List<CountsEntity>>();
         TextLine = [];
-        ChannelTypeTcp = indexOrder;
+        ChannelTypeTcp = globals;
     }
 
     internal void LoadBaml(BlowUpModule module)

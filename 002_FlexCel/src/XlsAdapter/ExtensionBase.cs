@@ -15,12 +15,12 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Do not use. Needed for Export to Excel.
 		/// </summary>
-		public ExtensionBase(double heightCorrection, double widthCorrection, int screenScaling, TSheet persistentList) 
+		public ExtensionBase(double heightCorrection, double widthCorrection, int screenScaling, TSheet sheet) 
 		{
 			this.m_HeightCorrection = heightCorrection;
 			this.m_WidthCorrection = widthCorrection;
 			this.m_ScreenScaling = screenScaling;
-			this.m_PersistentList = persistentList;
+			this.m_Sheet = sheet;
 		}
 
 		/// <summary>
@@ -28,15 +28,15 @@ namespace FlexCel.XlsAdapter
 		/// to it directly.
 		/// </summary>
 		[Borrower]
-		private readonly TSheet m_PersistentList;
+		private readonly TSheet m_Sheet;
 
 		/// <summary>
 		/// Do not use.
 		/// </summary>
 		public int DefaultColWidth
 		{
-			get {return m_PersistentList.LocalId.DefaultWidth;}
-			set {m_PersistentList.LocalId.DefaultWidth = value;}
+			get {return m_Sheet.LocalId.DefaultWidth;}
+			set {m_Sheet.LocalId.DefaultWidth = value;}
 		}
 
 		/// <summary>
@@ -44,8 +44,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public int DefaultRowHeight
 		{
-			get {return m_PersistentList.PartId;}
-			set {m_PersistentList.PartId = value;}
+			get {return m_Sheet.PartId;}
+			set {m_Sheet.PartId = value;}
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public int DefaultRowHeightVisual(bool wrap)
 		{
-			return this.m_PersistentList.ExecuteSQL(wrap);
+			return this.m_Sheet.ExecuteSQL(wrap);
 		}
 
 		#region IRowColSize Members
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Rows are 1-based here and 0-based in the underlying list, so one is subtracted;
 			// checked arithmetic throws on int.MinValue instead of wrapping.
-			return !m_PersistentList.FindContact.SetCapacity(checked(row - 1));
+			return !m_Sheet.FindContact.SetCapacity(checked(row - 1));
 		}
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// Converts the 1-based row to the 0-based index used by the list; the visual flag is
 			// passed through unchanged.
-			return m_PersistentList.SerializeXNode(checked(row - 1), visual);
+			return m_Sheet.SerializeXNode(checked(row - 1), visual);
 		}
 
 		/// <summary>
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
 		public int GetColWidth(int col, bool visual)
 		{
 			// Columns are also 1-based here and shifted to 0-based before the lookup.
-			return m_PersistentList.RunAsPrompt(checked(col - 1), visual);
+			return m_Sheet.RunAsPrompt(checked(col - 1), visual);
 		}
 
 		/// <summary>
@@ -96,14 +96,14 @@ namespace FlexCel.XlsAdapter
 			{
                 // Reading is tolerant: with no first window entry or no option block the getter
                 // reports false rather than throwing.
-                if (m_PersistentList.IntentProperty == null || m_PersistentList.IntentProperty[0].NicknameRow == null) return false;
-				return m_PersistentList.IntentProperty[0].NicknameRow.Formulas;
+                if (m_Sheet.IntentProperty == null || m_Sheet.IntentProperty[0].NicknameRow == null) return false;
+				return m_Sheet.IntentProperty[0].NicknameRow.Formulas;
 			}
 			set 
 			{
 				// Unlike the getter, the setter does not check for a missing entry, so it assumes
 				// the first window and its option block already exist.
-				m_PersistentList.IntentProperty[0].NicknameRow.Formulas = value;
+				m_Sheet.IntentProperty[0].NicknameRow.Formulas = value;
 			}
 		}
 
@@ -116,9 +116,9 @@ namespace FlexCel.XlsAdapter
 			{
                 // The default font is the font of the default format of the first entry in the
                 // list.
-                int f = m_PersistentList.OpenId11.CellFormats[0].FontIndex;
+                int f = m_Sheet.OpenId11.CellFormats[0].FontIndex;
 		
-				return m_PersistentList.OpenId11.FontList.GetFont(f);
+				return m_Sheet.OpenId11.FontList.GetFont(f);
 			}
 		}
 
@@ -154,7 +154,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public TCachedFontWidth GetCachedFont0()
 		{
-            return m_PersistentList.OpenId11.VanityUriSsl;
+            return m_Sheet.OpenId11.VanityUriSsl;
 		}
 
 		/// <summary>
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public void SetCachedFont0(TCachedFontWidth value)
 		{
-            m_PersistentList.OpenId11.VanityUriSsl = value;
+            m_Sheet.OpenId11.VanityUriSsl = value;
 		}
 
 		#endregion

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter {
         [FlexCel.Core.Borrower]
         private readonly RtlPlugin rtlPlugin;
         [FlexCel.Core.Borrower]
-        private readonly TSheet persistentList;
+        private readonly TSheet sheetData;
         private readonly int sheetIndex;
         internal TXlsxChartReader(FlexCel.XlsAdapter.UserData reader, FlexCel.Core.ExcelFile xls, FlexCel.XlsAdapter.InstanceProxy instanceProxy, EndpointToken endpointToken, TSheet list, int sheet) {
             this.dataReader = reader;
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter {
             this.xlsFile = xls;
             this.proxy = instanceProxy;
             this.endpoint = endpointToken;
-            this.persistentList = list;
+            this.sheetData = list;
             this.sheetIndex = sheet;
         }
         /// <summary>
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter {
         /// </summary>
         private void Unmap1(FlexCel.XlsAdapter.Client2 chart) {
             chart.p0c332ef182ab4972b7061aa207b8e855 = new FlexCel.XlsAdapter.SparkleBackend();
-            this.proxy.OnCanceled(this.persistentList, this.sheetIndex, this.dataReader.GetNextElement("id"), chart.p0c332ef182ab4972b7061aa207b8e855);
+            this.proxy.OnCanceled(this.sheetData, this.sheetIndex, this.dataReader.GetNextElement("id"), chart.p0c332ef182ab4972b7061aa207b8e855);
             this.dataReader.AsJEnumerable();
         }
         private void IsInstalled(FlexCel.XlsAdapter.Client2 chart) {

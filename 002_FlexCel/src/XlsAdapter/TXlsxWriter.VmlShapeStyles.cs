@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     internal partial class TXlsxWriter
     {
         private void sd4f6b6198ece4b5bb6b658f357b266d9(int firstIndex, int secondIndex, 
-            TObjectType objectType, TSheet persistentList, 
+            TObjectType objectType, TSheet sheetData, 
             GotoOrigin shape, TClientAnchor anchor, 
             UdtSym udtSym, NameMatcher textData, 
             TShapeOptionList shapeOptions, 
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 
-            CloneStateMachine(firstIndex, secondIndex, objectType, anchor, udtSym, textData, persistentList);
+            CloneStateMachine(firstIndex, secondIndex, objectType, anchor, udtSym, textData, sheetData);
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 

@@ -219,7 +219,7 @@ namespace FlexCel.XlsAdapter
 		/// formats override it to resolve the names their formulas refer to and, for BIFF2-4, to add
 		/// the global records those files lack. None of them calls the base.
 		/// </summary>
-		internal virtual void MsgtryRef(OEM_ID workbook)
+		internal virtual void MsgtryRef(TWorkbook workbook)
 		{
 		}
 

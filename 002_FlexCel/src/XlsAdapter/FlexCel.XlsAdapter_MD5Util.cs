@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        internal override void MsgtryRef(OEM_ID writer)
+        internal override void MsgtryRef(TWorkbook writer)
         {
             writer.b86dcf7e937e748cf96f090251df9b16a.ReadStream(true);
             writer.b86dcf7e937e748cf96f090251df9b16a.CtorBadXri();

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
         public ProdTypeA AsOfDateTime;
         private readonly ScriptFixture WebRequest;
 
-        public Int32Enum(ExcelFile workbook, OEM_ID source)
+        public Int32Enum(ExcelFile workbook, TWorkbook source)
         {
             AsOfDateTime = new ProdTypeA(workbook, source);
             WebRequest = new ScriptFixture();

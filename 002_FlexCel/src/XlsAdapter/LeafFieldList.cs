@@ -276,7 +276,7 @@ namespace FlexCel.XlsAdapter
             return (fListLog != null) ? fListLog.Length : 0;
         }
 
-        internal void GetJson2(OEM_ID od)
+        internal void GetJson2(TWorkbook od)
         {
             // Existing raw bytes are written as read and not regenerated.
             if (fListLog != null) return;

@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 		/// Called once every record has been read: the external references that the formulas of
 		/// the file named are resolved against the sheets and names of the workbook.
 		/// </summary>
-		internal override void MsgtryRef(OEM_ID visiblePlace)
+		internal override void MsgtryRef(TWorkbook visiblePlace)
 		{
 			for (int i = 0; i < ContainsAll.Count; i++)
 			{

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		#region Fields
 		private readonly DiskIo FWriter;
 		private readonly ExcelFile FXls;
-		private readonly OEM_ID FWorkbook;
+		private readonly TWorkbook FWorkbook;
 		private readonly RtlPlugin FNames;
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 		/// The writer, the workbook and its records are kept for the life of this object. The workbook may be
 		/// null when only a theme is written.
 		/// </summary>
-		internal NullProcessor(DiskIo writer, ExcelFile xls, OEM_ID workbook)
+		internal NullProcessor(DiskIo writer, ExcelFile xls, TWorkbook workbook)
 		{
 			FWriter = writer;
 			FXls = xls;

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         private readonly ExcelFile MainTryCatch;
         [Borrower]
-        private readonly OEM_ID RvaTarget;
+        private readonly TWorkbook RvaTarget;
 
         #region Sheets
         private readonly Dictionary<DefaultMaker, CheckedExpr> DataSet;
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Both tables start empty and are filled through CloneTo and GetBinder.
         /// </summary>
-        internal ProdTypeA(ExcelFile workbook, OEM_ID source)
+        internal ProdTypeA(ExcelFile workbook, TWorkbook source)
         {
 			RvaTarget = source;
 			MainTryCatch = workbook;

@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		internal void GetContentNode(int sheetIndex, int sheetCount, OEM_ID data)
+		internal void GetContentNode(int sheetIndex, int sheetCount, TWorkbook data)
 		{
 			HistoryPad m = data.AddPropertyMap(sheetIndex, sheetCount);
 			for (int i = Count - 1; i >= 0; i--)
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void ReadTypeName(int index, OEM_ID dependent)
+		internal void ReadTypeName(int index, TWorkbook dependent)
 		{
 			if (index < 0 || index >= Count)
 				XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "Index", 0, Count - 1);
@@ -289,7 +289,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void GetGraphAsync(OEM_ID book)
+		internal void GetGraphAsync(TWorkbook book)
 		{
 			HistoryPad m = book.AddPropertyMap(-1, 0);
 			for (int i = m.SummationOverCast -1 ; i >= 0; i--)

@@ -4,7 +4,7 @@ using System;
 using FlexCel.Core;
 
 /// <summary>
-/// The parts of the workbook data that the workbook (<see cref="OEM_ID"/>) calls around reading a file,
+/// The parts of the workbook data that the workbook (<see cref="TWorkbook"/>) calls around reading a file,
 /// deleting sheets and taking over the data read from a Pocket Excel or BIFF2-4 file.
 /// </summary>
 internal partial class TWorkbookGlobals
@@ -45,7 +45,7 @@ internal partial class TWorkbookGlobals
 	/// cell formats inherit (the first style format, or one made from the default font), and a default
 	/// cell format that inherits it. Only the formats are completed here.
 	/// </summary>
-	internal void DieMessage(OEM_ID workbook)
+	internal void DieMessage(TWorkbook workbook)
 	{
 		if (m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(TFlxFormat.NormalStyleName) < 0)
 		{
@@ -120,7 +120,7 @@ internal partial class TWorkbookGlobals
 	/// on them go, the other names and the references to sheets follow the sheets after them, and their
 	/// entries leave the sheet list. The sheet objects are removed by the caller.
 	/// </summary>
-	internal void ReadBig(int firstSheet, int sheetCount, OEM_ID workbook)
+	internal void ReadBig(int firstSheet, int sheetCount, TWorkbook workbook)
 	{
 		// A workbook with a macro project (the OBPROJ record) keeps its sheets, as the macros may name them.
 		if (IsClosed != null) XlsMessages.ThrowException(XlsErr.ErrCantDeleteSheetWithMacros);

@@ -7,7 +7,7 @@ using FlexCel.Core;
 /// <summary>
 /// The workbook-wide data of a file: the lists of fonts, formats, cell and style formats, names,
 /// sheets, shared strings and references, the windows, the palette and the workbook options.
-/// The sheets themselves are held beside it, by <see cref="OEM_ID"/>.
+/// The sheets themselves are held beside it, by <see cref="TWorkbook"/>.
 /// Several members are the same data under another name, as the readers and writers call them.
 /// </summary>
 internal partial class TWorkbookGlobals

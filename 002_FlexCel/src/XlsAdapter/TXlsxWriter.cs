@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 		private readonly DiskIo rd472c37ce7e74bc49727960fec02c9a3;
 		private readonly RtlPlugin m57ec1e49827345e68f6c26527b128a82;
 		private readonly ExcelFile zcb25a91a51b44541bfbc930ce76d8d73;
-		private readonly OEM_ID sa6e1466dfe524a569ddcc74f109e88c4;
+		private readonly TWorkbook sa6e1466dfe524a569ddcc74f109e88c4;
 		private readonly CV_LineSection f02f8128824b840bcbed54cffcd8a07cf;
 		private readonly bool u924b61bd6bb54a96b8f8781562b9c6c9;
 		private readonly FlexCel.Core.FermionTerm tb64b23ec51a8422994cb36375752f4f6;
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		/// The relationship helper and the workbook data are captured once. Every writer method
 		/// below reads from these fields.
 		/// </summary>
-		internal TXlsxWriter(DiskIo writer, FlexCel.Core.ExcelFile excelFile, OEM_ID workbook, CV_LineSection section, bool option)
+		internal TXlsxWriter(DiskIo writer, FlexCel.Core.ExcelFile excelFile, TWorkbook workbook, CV_LineSection section, bool option)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3 = writer;
 			m57ec1e49827345e68f6c26527b128a82 = writer.QueryClause;

@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
         {
             CInt64Id named = new CInt64Id();
             
-            OEM_ID wanted = new OEM_ID(this, OnKey);
+            TWorkbook wanted = new TWorkbook(this, OnKey);
 
             using (wanted.SpeakingClock.NotEmpty())
             {

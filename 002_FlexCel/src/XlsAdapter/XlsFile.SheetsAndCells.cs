@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
                             // Sheet-level data is rebuilt from the name mapping before the range
                             // copy, so the copied cells land on a sheet that already has the
                             // source settings.
-                            HttpPortCmd.ListAppName[ActiveSheet - 1] = OEM_ID.RemoveBuffer2(names);
+                            HttpPortCmd.ListAppName[ActiveSheet - 1] = TWorkbook.RemoveBuffer2(names);
                             UsingClauses = HttpPortCmd.ListAppName[ActiveSheet - 1];
                             FilterMessages(source.HttpPortCmd, copyFrom - 1);
                         }
@@ -94,9 +94,9 @@ namespace FlexCel.XlsAdapter
         /// The active sheet was just copied from sheet (0-based) of the workbook source: its entry in the sheet
         /// list takes the options of that sheet's entry there, the kind of sheet (which must match the kind of the
         /// copy, as the copy is a sheet of the source's kind) and the visibility, as a copy inside one workbook
-        /// takes them (OEM_ID.ForSourceType). The entry was made for a new worksheet.
+        /// takes them (TWorkbook.ForSourceType). The entry was made for a new worksheet.
         /// </summary>
-        private void FilterMessages(OEM_ID source, int sheet)
+        private void FilterMessages(TWorkbook source, int sheet)
         {
             HttpPortCmd.Globals.SheetList.Items[ActiveSheet - 1].RetryNoSubject = source.Globals.BuildException(sheet);
         }
@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
         /// Returns null for a null source or for any ExcelFile that is not an XlsFile, so other
         /// file types are copied without that object.
         /// </summary>
-        private static OEM_ID TryReadNull(ExcelFile x)
+        private static TWorkbook TryReadNull(ExcelFile x)
         {
             XlsFile xx = x as XlsFile;
             if (xx == null) return null;
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 
                     if (source != null)
                     {
-                        HttpPortCmd.ListAppName[ActiveSheet - 1] = OEM_ID.RemoveBuffer2(allNames);
+                        HttpPortCmd.ListAppName[ActiveSheet - 1] = TWorkbook.RemoveBuffer2(allNames);
                         UsingClauses = HttpPortCmd.ListAppName[ActiveSheet - 1];
                         FilterMessages(source.HttpPortCmd, (copyFrom[i] - 1));
                     }

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 	{
 
 		#region Fields
-		private readonly OEM_ID HttpPortCmd;
+		private readonly TWorkbook HttpPortCmd;
 		private string CommandMargin=string.Empty;
 		private byte[] ClassProps;
 		private TUnsupportedFormulaList IsSet;
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The workbook this file holds (sheets and workbook data), for the internal classes that read or copy it.
 		/// </summary>
-		internal OEM_ID f0f2b3cb5d56b49dfab76e9dcddbd9da3 => HttpPortCmd;
+		internal TWorkbook f0f2b3cb5d56b49dfab76e9dcddbd9da3 => HttpPortCmd;
 
 		#endregion
 
@@ -352,7 +352,7 @@ namespace FlexCel.XlsAdapter
 		
 		#region IExcelFile Members
 		
-		internal OEM_ID BaseConfigDirNative
+		internal TWorkbook BaseConfigDirNative
 		{
 			get
 			{
@@ -539,7 +539,7 @@ namespace FlexCel.XlsAdapter
 		public XlsFile()
 		{
 			CommandMargin = string.Empty;
-			HttpPortCmd = new OEM_ID(this, OnKey);
+			HttpPortCmd = new TWorkbook(this, OnKey);
 			CbAssemblyInfo = TRecalcMode.Smart;
 			BulkIndex = false;
 			CommandInstall = false;
@@ -565,7 +565,7 @@ namespace FlexCel.XlsAdapter
 		public XlsFile(string aFileName)
 		{
 			CommandMargin = string.Empty;
-			HttpPortCmd = new OEM_ID(this, OnKey);
+			HttpPortCmd = new TWorkbook(this, OnKey);
 			CbAssemblyInfo = TRecalcMode.Smart;
 			BulkIndex = false;
 			CommandInstall = false;
@@ -594,7 +594,7 @@ namespace FlexCel.XlsAdapter
 		public XlsFile(int aSheetCount, bool aAllowOverwritingFiles)
 		{
 			CommandMargin = string.Empty;
-			HttpPortCmd = new OEM_ID(this, OnKey);
+			HttpPortCmd = new TWorkbook(this, OnKey);
 			CbAssemblyInfo = TRecalcMode.Smart;
 			BulkIndex = false;
 			CommandInstall = false;
@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
 		public XlsFile(int aSheetCount, TExcelFileFormat aFileFormat, bool aAllowOverwritingFiles)
 		{
 			CommandMargin = string.Empty;
-			HttpPortCmd = new OEM_ID(this, OnKey);
+			HttpPortCmd = new TWorkbook(this, OnKey);
 			CbAssemblyInfo = TRecalcMode.Smart;
 			BulkIndex = false;
 			CommandInstall = false;
@@ -867,7 +867,7 @@ namespace FlexCel.XlsAdapter
 			return reversed == 2057 && xlsx == 1536 && encrypVer == 5;
 		}
 
-		private ResourcePath ExecuteHook(OEM_ID hc)
+		private ResourcePath ExecuteHook(TWorkbook hc)
 		{
 			if (VirtualMode) return new ResourcePath();
 			return hc.b86dcf7e937e748cf96f090251df9b16a.fbd09b31a49ec455e9cc30bcec2c1b76c;

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using FlexCel.Core;
 
-internal class OEM_ID
+internal class TWorkbook
 {
     [Borrower]
     private readonly CV_LineSection NumFails;
@@ -14,7 +14,7 @@ internal class OEM_ID
 
     internal bool MasterColumns;
 
-    internal OEM_ID(ExcelFile xls, CV_LineSection lp)
+    internal TWorkbook(ExcelFile xls, CV_LineSection lp)
     {
         AllSpecInt = new TWorkbookGlobals(xls);
         DetailedFlat = new InstallCommand();
@@ -673,7 +673,7 @@ internal class OEM_ID
     /// and makes room for it (<see cref="WithMany"/>), the copy context carries the source workbook and sheet, and
     /// resolvedObjects, as <see cref="WithMany"/>'s does.
     /// </summary>
-    internal void CopyRangeFrom(OEM_ID sourceWorkbook, int sourceSheet, int sheet, TXlsCellRange source, int DestR1, int DestC1, int DestR2, int DestC2, TRangeCopyMode RowCopyMode, TExcelObjectList resolvedObjects)
+    internal void CopyRangeFrom(TWorkbook sourceWorkbook, int sourceSheet, int sheet, TXlsCellRange source, int DestR1, int DestC1, int DestR2, int DestC2, TRangeCopyMode RowCopyMode, TExcelObjectList resolvedObjects)
     {
         if (sheet < 0 || sheet >= _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
         if (sourceSheet < 0 || sourceSheet >= sourceWorkbook._Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sourceSheet, 0, sourceWorkbook._Sheets._count - 1);
@@ -752,7 +752,7 @@ internal class OEM_ID
         return rpc;
     }
 
-    internal void ForSourceType(bool AddShapes, int arg3, int insertCount, int shiftColAmount, OEM_ID destWorkbook, TSheet worksheetCopy)
+    internal void ForSourceType(bool AddShapes, int arg3, int insertCount, int shiftColAmount, TWorkbook destWorkbook, TSheet worksheetCopy)
     {
         // A null destination or an index of -1 means the copy stays in this workbook. With -1, Pps
         // stays null, so blank sheets are inserted.
@@ -818,7 +818,7 @@ internal class OEM_ID
         return RelationsHierarchyExpand.UsersStream.Backslashes(RelationsHierarchyExpand);
     }
 
-    internal void BodyDelegate(OEM_ID Other)
+    internal void BodyDelegate(TWorkbook Other)
     {
         AllSpecInt.WriteTimestamp(Other.AllSpecInt);
         DetailedFlat.PeekChar(Other.DetailedFlat);

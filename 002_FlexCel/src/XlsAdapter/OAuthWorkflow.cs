@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
         /// A list is taken from its collection only when the collection is given and the index is 0
         /// or more. Otherwise the field stays null, as the chained constructor left it.
         /// </summary>
-        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, TWorkbookGlobals conditional, TWorkbookGlobals scssOption, InstallCommand usersStreams, InstallCommand ioDispatchers, bool valuesOnlyMask) : this(gotoRemoval, loginButton, inlineSig, conditional, scssOption, (TSheet)null, (TSheet)null, valuesOnlyMask)
+        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, TWorkbookGlobals conditional, TWorkbookGlobals scssOption, TSheetList usersStreams, TSheetList ioDispatchers, bool valuesOnlyMask) : this(gotoRemoval, loginButton, inlineSig, conditional, scssOption, (TSheet)null, (TSheet)null, valuesOnlyMask)
         {
             if (usersStreams != null && loginButton >= 0)
             {

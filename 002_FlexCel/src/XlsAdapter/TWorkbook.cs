@@ -9,7 +9,7 @@ internal class TWorkbook
     [Borrower]
     private readonly CV_LineSection NumFails;
     private TWorkbookGlobals AllSpecInt;
-    private InstallCommand DetailedFlat;
+    private TSheetList DetailedFlat;
 
 
     internal bool MasterColumns;
@@ -17,13 +17,13 @@ internal class TWorkbook
     internal TWorkbook(ExcelFile xls, CV_LineSection lp)
     {
         AllSpecInt = new TWorkbookGlobals(xls);
-        DetailedFlat = new InstallCommand();
+        DetailedFlat = new TSheetList();
         NumFails = lp;
     }
 
     internal TWorkbookGlobals _WorkbookData => AllSpecInt;
 
-    internal InstallCommand _Sheets => DetailedFlat;
+    internal TSheetList _Sheets => DetailedFlat;
 
     /// <summary>
     /// The workbook-wide data: the same object as _WorkbookData.
@@ -33,17 +33,17 @@ internal class TWorkbook
     /// <summary>
     /// The list of sheets: the same object as _Sheets.
     /// </summary>
-    internal InstallCommand fd5e4cb4222b141338ddfee2c6f677bff => DetailedFlat;
+    internal TSheetList fd5e4cb4222b141338ddfee2c6f677bff => DetailedFlat;
 
     /// <summary>
     /// The list of sheets, under the names XlsFile reads it by: the same object as _Sheets.
     /// </summary>
-    internal InstallCommand ListAppName => DetailedFlat;
+    internal TSheetList ListAppName => DetailedFlat;
 
     /// <summary>
     /// The list of sheets: the same object as _Sheets.
     /// </summary>
-    internal InstallCommand MixedDirective => DetailedFlat;
+    internal TSheetList MixedDirective => DetailedFlat;
 
     /// <summary>
     /// The workbook-wide data, under the names XlsFile reads it by: the same object as _WorkbookData.
@@ -144,7 +144,7 @@ internal class TWorkbook
     internal void ZeroInZeroOut()
     {
         AllSpecInt = new TWorkbookGlobals(_WorkbookData.FileFormatVersion);
-        DetailedFlat = new InstallCommand();
+        DetailedFlat = new TSheetList();
     }
 
     private void TestSet()

@@ -78,7 +78,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// Takes over the workbook-wide data that was read from a Pocket Excel file into the data of another
 	/// workbook (other). This workbook was made new for the file, with one sheet for each sheet read; the
-	/// sheets take the cells read in the same way (<see cref="InstallCommand.PeekChar"/>). The cells of the
+	/// sheets take the cells read in the same way (<see cref="TSheetList.PeekChar"/>). The cells of the
 	/// file point at the cell formats of the file after the ones this workbook had when the file was read
 	/// (<see cref="RawImageStream"/>), so each cell format read is added at the end of this workbook's list,
 	/// with its font, number format, border and fill found or added in this workbook's lists. The begin

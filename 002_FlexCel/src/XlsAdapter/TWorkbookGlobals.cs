@@ -218,7 +218,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// Rows or columns of the sheet workflow.GotoRemoval were inserted: rowCount times the rows and colCount
 	/// times the columns of source, at (destRow, destCol). The formulas of the defined names follow the cells
-	/// they point to, as the formulas of the other sheets do (<see cref="InstallCommand.TokenizeNumber"/> hands
+	/// they point to, as the formulas of the other sheets do (<see cref="TSheetList.TokenizeNumber"/> hands
 	/// those the same range and counts). Names hold references with their sheet, so they are adjusted as
 	/// formulas of no sheet. A copy with no rows or columns inserted moves nothing.
 	/// </summary>
@@ -233,7 +233,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// The range of the sheet workflow.GotoRemoval was deleted, shifting the cells below it up (rowCount 1) or
 	/// those at its right left (colCount 1): the formulas of the defined names follow, as those of the other
-	/// sheets do, which take the deletion as an insertion of minus the counts (<see cref="InstallCommand.SetAsIncoming"/>).
+	/// sheets do, which take the deletion as an insertion of minus the counts (<see cref="TSheetList.SetAsIncoming"/>).
 	/// </summary>
 	internal void CreateTypeMap(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
 	{
@@ -518,7 +518,7 @@ internal partial class TWorkbookGlobals
 	/// unique from baseName, and moves the references of formulas to the sheets after them. The sheet objects are
 	/// inserted by the caller; sheets, the list the copies come from, is not read here.
 	/// </summary>
-	internal void BindSelect(int position, int options, string baseName, int count, InstallCommand sheets)
+	internal void BindSelect(int position, int options, string baseName, int count, TSheetList sheets)
 	{
 		for (int i = 0; i < count; i++)
 		{

@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void GetBottomPt(string address, InstallCommand Workbook, TWorkbookGlobals Order)
+        internal void GetBottomPt(string address, TSheetList Workbook, TWorkbookGlobals Order)
         {
             // A null address is treated as an invalid file.
             if (address == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);

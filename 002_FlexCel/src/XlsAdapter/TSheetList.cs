@@ -8,11 +8,11 @@ namespace FlexCel.XlsAdapter
 	/// Ordered list of sheets. Structural changes go to the sheet being edited first, then to every
 	/// other sheet so their references stay correct.
 	/// </summary>
-	internal class InstallCommand
+	internal class TSheetList
 	{
 		protected List<TSheet> ToolbarRight;
 
-		internal InstallCommand()
+		internal TSheetList()
 		{
 			ToolbarRight = new List<TSheet>();
 		}
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void PeekChar(InstallCommand right)
+		internal void PeekChar(TSheetList right)
 		{
 			for (int i = 0; i < Count; i++)
 			{

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// data collected in a second stream appended after it. length returns the size of the main
 		/// part only, so callers can split the two.
 		/// </summary>
-		internal static byte[] ToHashtable(PropertyCase sortedProperties, JpegFormat items, StandardDomain rightToLeft, out int length)
+		internal static byte[] ToHashtable(TNameList sortedProperties, JpegFormat items, StandardDomain rightToLeft, out int length)
 		{
 			using (MemoryStream items2 = new MemoryStream())
 			{
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// of the expression that token belongs to. It then moves every later token offset and
 		/// every pending jump position by 5.
 		/// </summary>
-		private static void GetMembersImpl(PropertyCase sortedProperties, FlexCel.Core.RevisionInfo nameToPosDic, JpegFormat value, MemoryStream sbBefSaveV12, int[] posToOffset, ref AdoAdapter offsets)
+		private static void GetMembersImpl(TNameList sortedProperties, FlexCel.Core.RevisionInfo nameToPosDic, JpegFormat value, MemoryStream sbBefSaveV12, int[] posToOffset, ref AdoAdapter offsets)
 		{
 
 			// Nothing was deferred, so the stream is left untouched.
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 		/// case-insensitive match. It returns 0 when no name list was given, and throws when no
 		/// entry matches.
 		/// </summary>
-		private static int DateOf(PropertyCase sortedProperties, string name)
+		private static int DateOf(TNameList sortedProperties, string name)
 		{
 			if (sortedProperties == null) return 0;
 

@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		/// Names of the workbook, which formulas read while they are parsed.
 		/// </summary>
 		[Borrower]
-		internal readonly PropertyCase SetColor;
+		internal readonly TNameList SetColor;
 
 		/// <summary>
 		/// Context of the formulas being loaded.
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Constructor
 		protected FakeTableIndex(ResourcePath stringTable, IFlexCelFontList fontList, CV_real password, TXlsBiffVersion biffVersion,
-			NulloResponse formats, PropertyCase names, Int32Enum virtualReader, FlexCel.Core.CustomNonce formulaContext, TWorkbookGlobals globals)
+			NulloResponse formats, TNameList names, Int32Enum virtualReader, FlexCel.Core.CustomNonce formulaContext, TWorkbookGlobals globals)
 		{
 			RootKey = stringTable;
 			Resouces = fontList;

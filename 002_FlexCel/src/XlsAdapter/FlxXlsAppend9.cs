@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        internal ExportedType(PropertyCase propertyCase,
+        internal ExportedType(TNameList propertyCase,
             ulong requestMinimum,
             byte[] objects, int getargsMethod, int getKwargsMethod, CustomNonce ppFrame)
         {

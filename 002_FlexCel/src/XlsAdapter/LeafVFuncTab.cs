@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		/// The names of the workbook, which the formulas of the sub-records refer to.
 		/// </summary>
 		[Borrower]
-		internal readonly PropertyCase Names;
+		internal readonly TNameList Names;
 
 		/// <summary>
 		/// The context of the formulas being loaded.
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		[Borrower]
 		internal readonly CustomNonce LoadContext;
 
-		internal LeafVFuncTab(int id, byte[] data, PropertyCase names, CustomNonce loadContext, EnumClass continuation)
+		internal LeafVFuncTab(int id, byte[] data, TNameList names, CustomNonce loadContext, EnumClass continuation)
 			: base(id, data, continuation)
 		{
 			Names = names;

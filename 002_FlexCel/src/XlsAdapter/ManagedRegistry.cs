@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 			fErrorBoxText = ReadString(ref rec, ref pos);
 			data = rec.StateField;
 
-			PropertyCase names = loader.SetColor;
+			TNameList names = loader.SetColor;
 			CustomNonce formulaContext = names.MimeMapping.TimeSpanField;
 			fFormula1 = ReadFormula(names, formulaContext, data, ref pos);
 			fFormula2 = ReadFormula(names, formulaContext, data, ref pos);
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 		/// The first word is the byte count of the tokens, the second is unused. A count of 0 means
 		/// there is no formula.
 		/// </summary>
-		private static JpegFormat ReadFormula(PropertyCase names, CustomNonce formulaContext, byte[] data, ref int pos)
+		private static JpegFormat ReadFormula(TNameList names, CustomNonce formulaContext, byte[] data, ref int pos)
 		{
 			int len = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 			pos += 4;

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			ReturnStrings enabledIsLegalDecoratorWithArgsArg,
 			CV_real expectValueGeneratedTypeString,
 			TXlsBiffVersion origDependencies,
-			PropertyCase contextHistoryEntryDependencies,
+			TNameList contextHistoryEntryDependencies,
 			Int32Enum systemTimes,
 			Encoding aesGetTimeDiff,
 			TWorkbookGlobals sessionTime):base(fuzzProcesssResult, refreshHandlerListener, expectValueGeneratedTypeString, origDependencies, platformVectorAndQuaternionGeneration, contextHistoryEntryDependencies, systemTimes, refreshHandlerListener.AccessorSecond, sessionTime)

@@ -225,7 +225,7 @@ internal class MongoUser : LinearBase
         return InternalType.IsSwitchMode(false, StateField, 61, NameLength, encoding);
     }
 
-    public ResponseTypes MoreParens(Encoding encoding, int xlsVersion, PropertyCase names, CustomNonce nonce, CInt64Id ids, GraphVizEdge edges)
+    public ResponseTypes MoreParens(Encoding encoding, int xlsVersion, TNameList names, CustomNonce nonce, CInt64Id ids, GraphVizEdge edges)
     {
         if (AddBefore() != TObjectType.Picture)
             return null;
@@ -248,7 +248,7 @@ internal class MongoUser : LinearBase
 
     }
 
-    private ResponseTypes ToSentenceCase(PropertyCase names)
+    private ResponseTypes ToSentenceCase(TNameList names)
     {
         if (StateField.Length < 60)
             return null;
@@ -273,7 +273,7 @@ internal class MongoUser : LinearBase
 
     }
 
-    private ResponseTypes JobExists(int start, int length, Encoding encoding, int xlsVersion, PropertyCase names, CustomNonce nonce, CInt64Id ids, GraphVizEdge edges)
+    private ResponseTypes JobExists(int start, int length, Encoding encoding, int xlsVersion, TNameList names, CustomNonce nonce, CInt64Id ids, GraphVizEdge edges)
     {
         SparkleSetup output = new SparkleSetup();
 

@@ -30,12 +30,12 @@ namespace FlexCel.XlsAdapter
         internal Router3 DestRouter => ScssOption == null ? null : ScssOption.yab93a6a3b97042f5b838c8f62ac18b6e;
 
         [Borrower]
-        internal PropertyCase SourcePropertyCase => Conditional == null ? null : Conditional.cb9de58909b4344b59871acec9239307c;
+        internal TNameList SourcePropertyCase => Conditional == null ? null : Conditional.cb9de58909b4344b59871acec9239307c;
         /// <summary>
         /// When there is no destination, this falls back to the source property case.
         /// </summary>
         [Borrower]
-        internal PropertyCase DestPropertyCase => ScssOption == null ? SourcePropertyCase : ScssOption.cb9de58909b4344b59871acec9239307c;
+        internal TNameList DestPropertyCase => ScssOption == null ? SourcePropertyCase : ScssOption.cb9de58909b4344b59871acec9239307c;
 
         /// <summary>
         /// Needs Conditional to be non-null. Unlike the routers, this has no null guard.
@@ -117,11 +117,11 @@ namespace FlexCel.XlsAdapter
         internal Router3 e02d9cff117d940958c4c046289b5015f { get { return SourceRouter; } }
         internal Router3 lfe14998be3e2459bbee2517c50380a99 { get { return DestRouter; } }
         /// <summary>The source workbook's defined names, which the name list walks when rows are inserted or copied.</summary>
-        internal PropertyCase ExceedThis => SourcePropertyCase;
+        internal TNameList ExceedThis => SourcePropertyCase;
         /// <summary>The source workbook's defined names, where a copied formula's name token points (the name copier reads the name there).</summary>
-        internal PropertyCase xba0229abe7a247a3b9024dc983bfe8eb => SourcePropertyCase;
+        internal TNameList xba0229abe7a247a3b9024dc983bfe8eb => SourcePropertyCase;
         /// <summary>The destination workbook's defined names, searched for the copied name and added to when it is missing.</summary>
-        internal PropertyCase z24c9c4c424354235ad4f0dab432f6b6a => DestPropertyCase;
+        internal TNameList z24c9c4c424354235ad4f0dab432f6b6a => DestPropertyCase;
         /// <summary>The exporter of the copy in progress; object links clone only under it.</summary>
         internal TgaExporter ctx_raster => Exporter;
         internal TgaExporter pe947f8320cda4ca183d6aaeee8c2db0a => Exporter;

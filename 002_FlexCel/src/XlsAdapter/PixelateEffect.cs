@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal static class PixelateEffect
 	{
-		public static JpegFormat TestJavaScript(PropertyCase instance, int col, int row, byte[] src, int num_channels, int height, bool premultiplyAlpha, CustomNonce sourceOffset, out bool coordinates, out bool typeFlags)
+		public static JpegFormat TestJavaScript(TNameList instance, int col, int row, byte[] src, int num_channels, int height, bool premultiplyAlpha, CustomNonce sourceOffset, out bool coordinates, out bool typeFlags)
 		{
 			
 			UsageVector Start = new UsageVector(sourceOffset);
@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal static JpegFormat VisitSource(PropertyCase x_check, int col, int row, byte[] src, int num_channels, int width, bool premultiplyAlpha, CustomNonce sourceOffset)
+		internal static JpegFormat VisitSource(TNameList x_check, int col, int row, byte[] src, int num_channels, int width, bool premultiplyAlpha, CustomNonce sourceOffset)
 		{
 			bool isInterlaced, Couners;
 
@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
 			return EventMapTable.ToHashtable(null, source, formulas3d, out l).Length;
 		}
 
-		internal static void CanProcess4(PropertyCase context, LeafAlias attrsOnly, StandardDomain localAliases, JpegFormat source, bool shouldCreatePush)
+		internal static void CanProcess4(TNameList context, LeafAlias attrsOnly, StandardDomain localAliases, JpegFormat source, bool shouldCreatePush)
 		{
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
 				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));

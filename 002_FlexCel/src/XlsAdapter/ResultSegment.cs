@@ -72,7 +72,7 @@ internal class ResultSegment
         }
     }
 
-    internal void GetNextHi(Startup startup, PropertyCase propertyCase,
+    internal void GetNextHi(Startup startup, TNameList propertyCase,
         FlexCel.Core.CustomNonce nonce, UpdatesSample sample)
     {
         // Entries read before any range has started are discarded.
@@ -83,7 +83,7 @@ internal class ResultSegment
         }
     }
 
-    internal void GetNextBatch(AnyNode node, PropertyCase propertyCase,
+    internal void GetNextBatch(AnyNode node, TNameList propertyCase,
         FlexCel.Core.CustomNonce nonce, UpdatesSample sample)
     {
         List<CountsEntity> rowSize = null;

@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 		/// always receives the total size. When maintainRtt is true, only that size is computed and
 		/// null is returned.
 		/// </summary>
-		public static byte[] HandleEvent(FlexCel.Core.CustomNonce state5Complete, TextLocation cLTable, CountsEntity workDefaultRB, EnumTypeExpr inBytes, PropertyCase SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
+		public static byte[] HandleEvent(FlexCel.Core.CustomNonce state5Complete, TextLocation cLTable, CountsEntity workDefaultRB, EnumTypeExpr inBytes, TNameList SSTUpdateState, IFlexCelPalette join, bool maintainRtt, out int varNesting)
 		{
 			varNesting = 0;
 			byte[] cf;
@@ -1075,7 +1075,7 @@ namespace FlexCel.XlsAdapter
 		/// cell-value rule, whose comparison type is in byte 1. The new format is appended to
 		/// formatBB first, so its index is the count minus one.
 		/// </summary>
-		internal CountsEntity GetHostName(TextLocation formatBB, UpdatesSample enterEnvironment, PropertyCase SSTUpdateState, FlexCel.Core.CustomNonce binaryBB)
+		internal CountsEntity GetHostName(TextLocation formatBB, UpdatesSample enterEnvironment, TNameList SSTUpdateState, FlexCel.Core.CustomNonce binaryBB)
 		{
 			int temp5 = 6;
 			formatBB.Teardown(GetCollection(enterEnvironment, StateField, ref temp5));

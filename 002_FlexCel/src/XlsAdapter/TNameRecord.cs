@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
         #endregion Variables
 
         #region Constructors
-        private TNameRecord(PropertyCase properties, int size, byte[] array, CustomNonce nonce)
+        private TNameRecord(TNameList properties, int size, byte[] array, CustomNonce nonce)
         {
             this.LineOffset = size;
 
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
         }
 
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope")]
-        internal static TNameRecord TestBlobSAS(PropertyCase properties, int size, byte[] array, CustomNonce nonce)
+        internal static TNameRecord TestBlobSAS(TNameList properties, int size, byte[] array, CustomNonce nonce)
         {
             return new TNameRecord(properties, size, array, nonce);
         }
@@ -445,7 +445,7 @@ namespace FlexCel.XlsAdapter
         internal bool MicrocodeOff => HasTokens;
 
         /// <summary>
-        /// The error text of the first external name error that matched this name (see PropertyCase.AddError).
+        /// The error text of the first external name error that matched this name (see TNameList.AddError).
         /// </summary>
         internal string ErrorValue;
 

@@ -1339,7 +1339,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TXlsCellRange FindValueIndex(ExcelFile xls, int sheetIndex)
 		{
-			PropertyCase names = OpenId11.Names;
+			TNameList names = OpenId11.Names;
 			int index = names.CouldBeJson(sheetIndex, TXlsNamedRange.GetInternalName(InternalNameRange.Filter_DataBase));
 			if (index < 0) return null;
 

@@ -38,7 +38,7 @@ internal partial class TWorkbookGlobals
 		n329acf205cfc49afb4e44f654c795b53 = new List<string>();
 		u4b6e45ccf5064b86ba55177cece5749c = new List<string>();
 		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
-		Names = new PropertyCase(this);
+		Names = new TNameList(this);
 		fbd09b31a49ec455e9cc30bcec2c1b76c = new ResourcePath();
 		p590ac6a813084a1db1d48b1be9b6efdb = new ULongConstant();
 		gec18d0ce952443ea890ed122a8763a4f = new ReturnStrings();
@@ -198,13 +198,13 @@ internal partial class TWorkbookGlobals
 	}
 
 	/// <summary>The defined names.</summary>
-	internal readonly PropertyCase Names;
-	internal PropertyCase cb9de58909b4344b59871acec9239307c => Names;
-	internal PropertyCase Default => Names;
-	internal PropertyCase NameTracker => Names;
-	internal PropertyCase SpanStart => Names;
-	internal PropertyCase References => Names;
-	internal PropertyCase MemoryStream => Names;
+	internal readonly TNameList Names;
+	internal TNameList cb9de58909b4344b59871acec9239307c => Names;
+	internal TNameList Default => Names;
+	internal TNameList NameTracker => Names;
+	internal TNameList SpanStart => Names;
+	internal TNameList References => Names;
+	internal TNameList MemoryStream => Names;
 
 	/// <summary>
 	/// Sheets firstSheet to firstSheet + sheetCount - 1 are being deleted: the names declared on

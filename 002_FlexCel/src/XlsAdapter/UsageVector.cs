@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// The mode flags are kept in fields that the reference helpers read, so they are set
 		/// before any token is parsed.
 		/// </summary>
-		public JpegFormat AtomNonOctal(PropertyCase globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode, out bool hasSubtotal, out bool hasAggregate, bool altRefMode = false)
+		public JpegFormat AtomNonOctal(TNameList globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode, out bool hasSubtotal, out bool hasAggregate, bool altRefMode = false)
 		{
 			hasSubtotal = false;
 			hasAggregate = false;
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-		internal JpegFormat TestNoArgs(PropertyCase globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode)
+		internal JpegFormat TestNoArgs(TNameList globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode)
 		{
 			bool anyCellReferenceRelative, rowRelative = false;
             return AtomNonOctal(globals, row, col, data, tokenStart, tokenLength, inNameMode, out anyCellReferenceRelative, out rowRelative, false);
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 		/// moves on its own, apart from i. Each handler advances i past its payload only, and the
 		/// loop's i++ skips the opcode byte.
 		/// </summary>
-		private bool CleanName(ByteConstant tokens, PropertyCase globals, byte[] data, int tokenStart, int tokenEnd, ref bool hasSubtotal, ref bool hasAggregate)
+		private bool CleanName(ByteConstant tokens, TNameList globals, byte[] data, int tokenStart, int tokenEnd, ref bool hasSubtotal, ref bool hasAggregate)
 		{
 			int i = tokenStart;
 			int end = tokenEnd;
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-		private bool PrintHashCode(ByteConstant tokens, AdoAdapter positions,PropertyCase globals, FlexCel.Core.TracedNode baseToken, FlexCel.Core.TracedNode token, byte[] data, ref int pos, ref int arrayPos, ref bool hasSubtotal, ref bool hasAggregate)
+		private bool PrintHashCode(ByteConstant tokens, AdoAdapter positions,TNameList globals, FlexCel.Core.TracedNode baseToken, FlexCel.Core.TracedNode token, byte[] data, ref int pos, ref int arrayPos, ref bool hasSubtotal, ref bool hasAggregate)
 		{
 			switch (baseToken)
 			{
@@ -531,7 +531,7 @@ namespace FlexCel.XlsAdapter
 
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1502:AvoidExcessiveComplexity")]
-		private static void RunObservable(ByteConstant tokens, ref int argCount, PropertyCase globals, ref FlexCel.Core.Heartbeat function, AdoAdapter positions, ref bool hasAggregate)
+		private static void RunObservable(ByteConstant tokens, ref int argCount, TNameList globals, ref FlexCel.Core.Heartbeat function, AdoAdapter positions, ref bool hasAggregate)
 		{
 			JpegFormat ifmla = tokens.AcceptEvent();
 			ifmla.AddEdgeToSEL();

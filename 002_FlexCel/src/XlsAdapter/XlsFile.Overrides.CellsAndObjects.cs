@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
 		{
 			CreateEventA();
 			TWorkbookGlobals wb = HttpPortCmd._WorkbookData;
-			PropertyCase names = wb.Names;
+			TNameList names = wb.Names;
 			if (index < 1 || index > names.Count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "index", 1, names.Count);
 			TNameRecord name = names[index - 1];
 

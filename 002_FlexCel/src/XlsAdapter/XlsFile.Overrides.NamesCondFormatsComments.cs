@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
 
 		private int AddNameIfMissing(string name, int nameSheet, int options)
 		{
-			PropertyCase names = HttpPortCmd.SpeakingClock.NameTracker;
+			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
 			int index = names.CouldBeJson(nameSheet, name);
 			if (index >= 0) return index;
 			return names.FixWhitespace(new TXlsNamedRange(name, nameSheet + 1, options, "=#NAME?"), this, HttpPortCmd.SpeakingClock);
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 		#region Defined names read by the evaluator
 		internal override FlexCel.Core.JpegFormat IsRelativePath(int nameIndex, out string rangeText, out bool isGlobal, out bool givesNA)
 		{
-			PropertyCase names = HttpPortCmd.SpeakingClock.NameTracker;
+			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
 			if (nameIndex < 1 || nameIndex > names.Count)
 			{
 				rangeText = null;
@@ -175,7 +175,7 @@ namespace FlexCel.XlsAdapter
 
 			if (!isExternal)
 			{
-				PropertyCase names = HttpPortCmd.SpeakingClock.NameTracker;
+				TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
 				if (nameIndex < 1 || nameIndex > names.Count) { isInvalid = true; return null; }
 				return names[nameIndex - 1].RefKeywordRole;
 			}
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		internal override object SetPinvokeMap(int nameIndex, int sheetIndex, FlexCel.Core.BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			// nameIndex is 1-based as FindNamedRange returns it; sheetIndex is the 1-based sheet of a local name, 0 or less for a global one.
-			PropertyCase names = HttpPortCmd.SpeakingClock.NameTracker;
+			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
 			if (nameIndex < 1 || nameIndex > names.Count) return TFlxFormulaErrorValue.ErrRef;
 			FlexCel.Core.JpegFormat tokens = names[nameIndex - 1].RefKeywordRole;
 			if (tokens == null || tokens.IsBsonDateTime) return TFlxFormulaErrorValue.ErrName;

@@ -603,7 +603,7 @@ namespace FlexCel.XlsAdapter
 		public override int FindNamedRange(string name, int localSheet)
 		{
 			CreateEventA();
-			PropertyCase names = HttpPortCmd._WorkbookData.Names;
+			TNameList names = HttpPortCmd._WorkbookData.Names;
 			for (int i = 0; i < names.Count; i++)
 			{
 				TNameRecord r = names[i];

@@ -11,13 +11,13 @@ using DefaultableBoolean = System.Nullable<System.Boolean>;
 namespace FlexCel.XlsAdapter
 {
 	//It contains a pares of (name, sheetindex) with the respective named range. There is only 1 pair per named range.
-	internal class PropertyCase: RedVal<TNameRecord>, NancyFxSection
+	internal class TNameList: RedVal<TNameRecord>, NancyFxSection
 	{
 		[FlexCel.Core.WeakRef(), FlexCel.Core.Borrower()]
 		internal readonly TWorkbookGlobals MimeMapping;
 		readonly CorDebug BlurEffect = new CorDebug();
 
-		public PropertyCase(TWorkbookGlobals order)
+		public TNameList(TWorkbookGlobals order)
 		{
 			MimeMapping = order;
 		}

@@ -29,10 +29,10 @@ namespace FlexCel.XlsAdapter
 
         internal MD5Util(Stream stream, NulloResponse response,
             ResourcePath resourcePath, FlexCel.Core.ExcelFile workbook, ULongConstant constants,
-            ReturnStrings strings, CV_real cvReal, TNameList propertyCase, Int32Enum int32Enum,
+            ReturnStrings strings, CV_real cvReal, TNameList nameList, Int32Enum int32Enum,
             TWorkbookGlobals globals):
             base(resourcePath, workbook, cvReal, workbook.XlsBiffVersion,
-            response, propertyCase, int32Enum, workbook.AccessorSecond, globals)
+            response, nameList, int32Enum, workbook.AccessorSecond, globals)
         {
             this.EnumeratorCtor = stream; this.ReturnPressed = workbook; this.DatabaseStatus = constants; this.LastWord = strings;
             InlineString = EnumeratorCtor.Length; ParamPtr = EnumeratorCtor.Position;

@@ -14,13 +14,13 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        internal ExportedType(TNameList propertyCase,
+        internal ExportedType(TNameList nameList,
             ulong requestMinimum,
             byte[] objects, int getargsMethod, int getKwargsMethod, CustomNonce ppFrame)
         {
             RequestMinimum = requestMinimum;
             UsageVector strict = new UsageVector(ppFrame);
-            FormBoundary = strict.TestNoArgs(propertyCase, -1, -1, objects, getargsMethod, getKwargsMethod, true);
+            FormBoundary = strict.TestNoArgs(nameList, -1, -1, objects, getargsMethod, getKwargsMethod, true);
         }
     }
 

@@ -72,18 +72,18 @@ internal class ResultSegment
         }
     }
 
-    internal void GetNextHi(Startup startup, TNameList propertyCase,
+    internal void GetNextHi(Startup startup, TNameList nameList,
         FlexCel.Core.CustomNonce nonce, UpdatesSample sample)
     {
         // Entries read before any range has started are discarded.
         if (TextLine.Count > 0)
         {
             TextLine[TextLine.Count - 1].Add(startup.GetHostName(AllCredentials, sample,
-                propertyCase, nonce));
+                nameList, nonce));
         }
     }
 
-    internal void GetNextBatch(AnyNode node, TNameList propertyCase,
+    internal void GetNextBatch(AnyNode node, TNameList nameList,
         FlexCel.Core.CustomNonce nonce, UpdatesSample sample)
     {
         List<CountsEntity> rowSize = null;
@@ -100,7 +100,7 @@ internal class ResultSegment
         }
 
         var newValue = node.ReadGuid(AllCredentials, sample,
-            propertyCase, nonce, ChannelTypeTcp.yab93a6a3b97042f5b838c8f62ac18b6e);
+            nameList, nonce, ChannelTypeTcp.yab93a6a3b97042f5b838c8f62ac18b6e);
         // A null result from ReadGuid is skipped rather than stored.
         if (rowSize != null && newValue != null)
             rowSize.Add(newValue);

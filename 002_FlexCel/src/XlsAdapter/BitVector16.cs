@@ -42,7 +42,7 @@ internal class BitVector16
     }
 
     /// <summary>
-    /// The number of items, under the name the chart writer (ForwardedModel) and the xlsx writer (TXlsxWriter) use.
+    /// The number of items, under the name the chart writer (TXlsxChartWriter) and the xlsx writer (TXlsxWriter) use.
     /// </summary>
     internal int ib98cb857b4a14d809816e9a8ad575ee7
     {

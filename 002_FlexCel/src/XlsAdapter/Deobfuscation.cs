@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 
 	/// <summary>
 	/// How a picture fills a chart element (pictureFormat), in the schema's order: stretch, stack, stackScale, under the
-	/// names the chart reader (TXlsxChartReader) and writer (ForwardedModel) use.
+	/// names the chart reader (TXlsxChartReader) and writer (TXlsxChartWriter) use.
 	/// </summary>
 	enum OutlookService
     {
@@ -367,7 +367,7 @@ namespace FlexCel.XlsAdapter
         #endregion
     }
     /// <summary>
-    /// Which parts of a manual layout the chart writer (ForwardedModel.EmitArrayNew) writes: all of them (the layout of
+    /// Which parts of a manual layout the chart writer (TXlsxChartWriter.EmitArrayNew) writes: all of them (the layout of
     /// most elements), the position only (layoutTarget, the x and y modes and values; a data label's layout) or the
     /// size only (the w and h modes and values; the c15 layout of a data label, which holds only w and h).
     /// </summary>

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A 3-D area chart group (area3DChart): the grouping, varyColors and series of the area groups (AcmeRequest) with
 	/// the depth of the gap between series (gapDepth), as the chart reader (TXlsxChartReader.WhenAnyDynamic) fills it
-	/// and the writer (ForwardedModel.SplitHelper) writes it. FlexCel.Core's and FlexCel.Render's EntryAuto are other classes.
+	/// and the writer (TXlsxChartWriter.SplitHelper) writes it. FlexCel.Core's and FlexCel.Render's EntryAuto are other classes.
 	/// </summary>
 	internal class EntryAuto : AcmeRequest
 	{

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// The pivot formats of an xlsx chart (pivotFmts): one RemoveAssembly for each pivotFmt, in the order of the
-	/// file, as the chart reader (TXlsxChartReader) fills it, the writer (ForwardedModel) writes it and OneRowTable
+	/// file, as the chart reader (TXlsxChartReader) fills it, the writer (TXlsxChartWriter) writes it and OneRowTable
 	/// copies it. FlexCel.Core's EnumerableEx is another class.
 	/// </summary>
 	internal class EnumerableEx

@@ -161,6 +161,6 @@ internal class FubuFile : TcpAuthRequest
     /// </summary>
     internal double Value = 1.5;
 
-    /// <summary>gapDepth of a 3-D line group, Value, under the chart writer's (ForwardedModel.GetConstant) name.</summary>
+    /// <summary>gapDepth of a 3-D line group, Value, under the chart writer's (TXlsxChartWriter.GetConstant) name.</summary>
     internal ref double oe719993915934fe8904b581e42ad7f06 => ref Value;
 }

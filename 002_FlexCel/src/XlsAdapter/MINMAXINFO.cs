@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The sheet a chart is written for, as the chart writer (ForwardedModel) takes it: the sheet, through whose cells it
+	/// The sheet a chart is written for, as the chart writer (TXlsxChartWriter) takes it: the sheet, through whose cells it
 	/// reaches the workbook (to compute the caches of the chart's references, the formula text and the 1904 date system),
 	/// and its index, the sheet that references without one refer to. FlexCel.Render's, FlexCel.Report's and
 	/// FlexCel.Pdf's MINMAXINFO are other classes.

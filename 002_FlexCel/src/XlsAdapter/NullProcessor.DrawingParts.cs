@@ -487,7 +487,7 @@ namespace FlexCel.XlsAdapter
 		#region Charts
 		/// <summary>
 		/// Writes the chart parts that the drawing parts linked (ParseValue), in their order, through the chart writer
-		/// (ForwardedModel); a chart with shapes drawn over it links its chart drawing part, written by AddWhitespace.
+		/// (TXlsxChartWriter); a chart with shapes drawn over it links its chart drawing part, written by AddWhitespace.
 		/// </summary>
 		internal void SkipAssembly(TXlsxWriter spec)
 		{
@@ -498,7 +498,7 @@ namespace FlexCel.XlsAdapter
 				// The printer settings of a chart get a part of their own, numbered after every sheet's
 				// (printerSettingsN.bin, N the sheet number), so that no two parts share a name.
 				int printerSettingsId = checked(FXls.SheetCount + queued.Number);
-				ForwardedModel writer = new ForwardedModel(FWriter, FXls, spec, this, queued.Sheet);
+				TXlsxChartWriter writer = new TXlsxChartWriter(FWriter, FXls, spec, this, queued.Sheet);
 				writer.OpenFolder(queued.Chart, queued.Number, printerSettingsId);
 
 				VenueResponse setup = queued.Chart.ac39bf00519da4bef8c7374dc6feac815;

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Writes the DrawingML side of an xlsx package: the names and relationships of the image parts that drawings
 	/// and pictures link to, the anchor markers of objects, and the color map names. The xlsx writer (TXlsxWriter)
-	/// keeps one for the whole package; the chart writer (ForwardedModel) and the shape geometry writer use it too.
+	/// keeps one for the whole package; the chart writer (TXlsxChartWriter) and the shape geometry writer use it too.
 	/// </summary>
 	internal partial class NullProcessor
 	{

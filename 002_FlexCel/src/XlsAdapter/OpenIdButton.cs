@@ -176,7 +176,7 @@ namespace FlexCel.XlsAdapter
             {
                 // This check decides whether the literal categories are stored as a numeric cache
                 // or as a text cache. Only the numeric branch keeps number formats.
-                if (ForwardedModel.CreateTables(series.CategoriesValues))
+                if (TXlsxChartWriter.CreateTables(series.CategoriesValues))
                 {
                     cfeb7fb3c67ef485ca0d2c00ab2c92578 = new FindByCommand(PathUtilities.s7702ca9f8ef642ccabbb6d8c3739dae6);
                     cfeb7fb3c67ef485ca0d2c00ab2c92578.ab4386d26421541469c36793c210fb47a = new DebuggerTarget();

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
             internal DeviceRequest Markers;
             internal bool SmoothedLines;
 
-            // The chart writer's (ForwardedModel.RunUpdate) names: marker and smooth of a line series.
+            // The chart writer's (TXlsxChartWriter.RunUpdate) names: marker and smooth of a line series.
             internal ref DeviceRequest udce672148de94dbe882a637987d849d9 => ref Markers;
             internal ref bool b0aea36ff44294f6f9e1c15b4a435ac0e => ref SmoothedLines;
             #endregion

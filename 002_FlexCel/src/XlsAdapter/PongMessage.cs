@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// The format of one band of a surface chart (bandFmt): its index and shape properties, as the chart reader
-	/// (TXlsxChartReader.BubbleAndAxes.cs) fills it, the writer (ForwardedModel.ParseJoin) writes it and the surface groups
+	/// (TXlsxChartReader.BubbleAndAxes.cs) fills it, the writer (TXlsxChartWriter.ParseJoin) writes it and the surface groups
 	/// (LocationRegion) copy it.
 	/// </summary>
 	internal class PongMessage

@@ -476,7 +476,7 @@ namespace FlexCel.XlsAdapter
         }
 
         #region Members used under their hash names
-        // Each stands for the member named in its body: the chart writer's (ForwardedModel.Construct) and the
+        // Each stands for the member named in its body: the chart writer's (TXlsxChartWriter.Construct) and the
         // chart reader's (TXlsxChartReader.CreateGet) names.
         internal ref bool w1e3ac9fcae484fae9385ecd0bd40fb0b => ref VaryColors;
         internal ref MvxColor<SubDestination> c62a23b674fdd4070a703264f9dd2bfda => ref Series;

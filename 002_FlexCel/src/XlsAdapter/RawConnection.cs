@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// A series of a radar chart (ser of radarChart): the series of OpenIdButton with its marker, as the chart
-	/// reader (TXlsxChartReader.ChartGroups.cs) fills it, the writer (ForwardedModel.AddItem) writes it and the radar group
+	/// reader (TXlsxChartReader.ChartGroups.cs) fills it, the writer (TXlsxChartWriter.AddItem) writes it and the radar group
 	/// (PowFixture) holds it. A radar series has no error bars or trendline, so it derives from OpenIdButton
 	/// as the pie and surface series do; its marker is handled as the scatter series' (NodeSubsystems) is.
 	/// </summary>

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A 3-D bar chart group (bar3DChart): the bar direction, grouping, varyColors, series and axis ids of SourceObject,
 	/// with the gap between categories (gapWidth), the gap between series (gapDepth) and the shape of the bars (shape),
-	/// as the chart reader (TXlsxChartReader.PartialCycle2) fills it and the writer (ForwardedModel.EqualsAny) writes it.
+	/// as the chart reader (TXlsxChartReader.PartialCycle2) fills it and the writer (TXlsxChartWriter.EqualsAny) writes it.
 	/// FlexCel.Core's and FlexCel.Report's ReaderContext are other classes.
 	/// </summary>
 	internal class ReaderContext : SourceObject

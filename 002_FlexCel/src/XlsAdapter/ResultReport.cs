@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The trendline of an xlsx chart series (trendline): name, spPr, type, order, period, forward, backward,
 	/// intercept, dispRSqr, dispEq, its label and the extensions kept as read, as the chart reader
-	/// (TXlsxChartReader.SeriesTrendlinesErrorBars.cs) fills it, the writer (ForwardedModel.ParseRule) writes it and the series
+	/// (TXlsxChartReader.SeriesTrendlinesErrorBars.cs) fills it, the writer (TXlsxChartWriter.ParseRule) writes it and the series
 	/// (SimpleTrigger) and XlsxChart keep and convert it. Ported from its twin TypeExpression, whose names and field
 	/// types match none of these callers; FlexCel.Core's ResultReport is another class.
 	/// </summary>

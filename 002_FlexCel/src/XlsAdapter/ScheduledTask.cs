@@ -1,7 +1,7 @@
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// The cache of a chart reference as the chart writer (ForwardedModel) computes it before writing a strCache or
+	/// The cache of a chart reference as the chart writer (TXlsxChartWriter) computes it before writing a strCache or
 	/// numCache: the values of the referenced cells (a row of values or a matrix, as BecomeSlave returns them; null when
 	/// the reference gives none) and the number format of each. FlexCel.Core's, FlexCel.Report's and FlexCel.Pdf's
 	/// ScheduledTask are other classes.

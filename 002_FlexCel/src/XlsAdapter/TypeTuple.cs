@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A series of a bar chart (ser of barChart and bar3DChart): the series of SimpleTrigger (with error bars and a
 	/// trendline) with invertIfNegative, its picture options and its 3-D shape, as the chart reader
-	/// (TXlsxChartReader.ChartGroups.cs) fills it, the writer (ForwardedModel.EndRenewLease) writes it and the bar groups
+	/// (TXlsxChartReader.ChartGroups.cs) fills it, the writer (TXlsxChartWriter.EndRenewLease) writes it and the bar groups
 	/// (SourceObject) hold it. The invert flag goes through the fill options as the bubble series' (SubDestination) does.
 	/// FlexCel.Core's TypeTuple is another class.
 	/// </summary>

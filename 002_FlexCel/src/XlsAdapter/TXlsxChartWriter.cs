@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     /// CachedValues or Bootstrap is closed by a matching BothWays, so each helper must leave the
     /// element depth where it found it.
     /// </summary>
-    internal class ForwardedModel
+    internal class TXlsxChartWriter
     {
         private readonly ExcelFile xls;
         private readonly DiskIo context;
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         /// The plugin is read from the context once here, so the namespace values in it are fixed
         /// for the life of this writer.
         /// </summary>
-        internal ForwardedModel(DiskIo context, ExcelFile xls, TXlsxWriter extensions, NullProcessor writer, MINMAXINFO minMax)
+        internal TXlsxChartWriter(DiskIo context, ExcelFile xls, TXlsxWriter extensions, NullProcessor writer, MINMAXINFO minMax)
         {
             this.context = context;
             _plugin = context.QueryClause;

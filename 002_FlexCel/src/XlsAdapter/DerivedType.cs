@@ -8,13 +8,13 @@ namespace FlexCel.XlsAdapter;
 /// </summary>
 internal struct DerivedType
 {
-    public UdtSym NoContent;
-    public List<UdtSym> RawFilename;
+    public TClientData NoContent;
+    public List<TClientData> RawFilename;
 
-    public DerivedType(UdtSym ii)
+    public DerivedType(TClientData ii)
     {
         NoContent = ii; 
-        RawFilename = new List<UdtSym>();
+        RawFilename = new List<TClientData>();
     }
 
 }

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	internal class PopOperation : NormalRequest
 	{
 		[Borrower]
-		internal UdtSym ForceNewLine;
+		internal TClientData ForceNewLine;
 
 		private WriteCommit Defined;
 		private ushort EditOpts;
@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 			dim.RunQueries(message, workbook);
 		}
 
-		internal UdtSym CreateLabel()
+		internal TClientData CreateLabel()
 		{
 			return ForceNewLine;
 		}
@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 				nb.ToLineRange();
 				// The shape is replaced by its relocated copy, and the stored id is then
 				// refreshed, because the write path emits AllVersion and not the shape's own id.
-				ForceNewLine = (UdtSym)ForceNewLine.GetModuleName(version, delta, nb);
+				ForceNewLine = (TClientData)ForceNewLine.GetModuleName(version, delta, nb);
 				AllVersion = ForceNewLine.v3f9c5ce8b1b7499f94631281ece2a8b8;
 			}
 		}
@@ -197,7 +197,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				if (ForceNewLine != null) ForceNewLine = ForceNewLine.RehabService(xlsBiff) as UdtSym;
+				if (ForceNewLine != null) ForceNewLine = ForceNewLine.RehabService(xlsBiff) as TClientData;
 				if (ForceNewLine != null) AllVersion = ForceNewLine.v3f9c5ce8b1b7499f94631281ece2a8b8;
 			}
 

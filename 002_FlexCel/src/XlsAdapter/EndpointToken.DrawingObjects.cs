@@ -434,7 +434,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				UdtSym created = list.NonceLock.LoadNameStream(FXls, list, sheetIndex, properties, parent, false, info);
+				TClientData created = list.NonceLock.LoadNameStream(FXls, list, sheetIndex, properties, parent, false, info);
 				result = created == null ? null : created.Parent;
 			}
 

@@ -18,19 +18,19 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The object records (client data) of the drawing, in the order they were made or read.
 		/// </summary>
-		private readonly List<UdtSym> Objects = new List<UdtSym>();
+		private readonly List<TClientData> Objects = new List<TClientData>();
 
 		/// <summary>
 		/// The records of Objects, to find whether one is listed without searching the list.
 		/// </summary>
-		private readonly HashSet<UdtSym> Listed = new HashSet<UdtSym>();
+		private readonly HashSet<TClientData> Listed = new HashSet<TClientData>();
 
-		internal void Add(UdtSym item)
+		internal void Add(TClientData item)
 		{
 			if (item != null && Listed.Add(item)) Objects.Add(item);
 		}
 
-		internal void Remove(UdtSym item)
+		internal void Remove(TClientData item)
 		{
 			if (Listed.Remove(item)) Objects.Remove(item);
 		}
@@ -39,14 +39,14 @@ namespace FlexCel.XlsAdapter
 		/// The group of the option button of the shape container, ordered as the group's links go (the
 		/// first button first). False when the container holds no option button.
 		/// </summary>
-		internal bool NameForType(IfExpr container, out List<UdtSym> group, IRowColSize sizes)
+		internal bool NameForType(IfExpr container, out List<TClientData> group, IRowColSize sizes)
 		{
 			group = null;
 			if (container == null) return false;
-			UdtSym button = container.GetListRoot<UdtSym>();
+			TClientData button = container.GetListRoot<TClientData>();
 			if (TypeOf(button) != TObjectType.OptionButton) return false;
 
-			Dictionary<UdtSym, List<UdtSym>> groups = MakeGroups(sizes);
+			Dictionary<TClientData, List<TClientData>> groups = MakeGroups(sizes);
 			return groups.TryGetValue(button, out group);
 		}
 
@@ -54,18 +54,18 @@ namespace FlexCel.XlsAdapter
 		/// Links the group of the option button to a cell: the link is the first button's, which the
 		/// group shares. A button in no group gets the link itself.
 		/// </summary>
-		internal void ListSections(ExcelFile xls, UdtSym button, TCellAddress cell, JpegFormat formula, bool grouped)
+		internal void ListSections(ExcelFile xls, TClientData button, TCellAddress cell, JpegFormat formula, bool grouped)
 		{
 			if (button == null) return;
-			List<UdtSym> group;
-			UdtSym target = button;
+			List<TClientData> group;
+			TClientData target = button;
 			if (MakeGroups(xls).TryGetValue(button, out group) && group.Count > 0) target = group[0];
 
 			MockDataReader data = target.Thisadjust as MockDataReader;
 			if (data != null) data.InitDocument(xls, cell, formula);
 		}
 
-		private static TObjectType TypeOf(UdtSym item)
+		private static TObjectType TypeOf(TClientData item)
 		{
 			if (item == null) return TObjectType.Undefined;
 			MockDataReader data = item.Thisadjust as MockDataReader;
@@ -76,11 +76,11 @@ namespace FlexCel.XlsAdapter
 		/// The group of each option button. Slot 0 of the list holds the buttons in no box, slot i the
 		/// buttons of the i-th group box.
 		/// </summary>
-		private Dictionary<UdtSym, List<UdtSym>> MakeGroups(IRowColSize sizes)
+		private Dictionary<TClientData, List<TClientData>> MakeGroups(IRowColSize sizes)
 		{
-			List<UdtSym> boxes = new List<UdtSym>();
-			List<UdtSym> buttons = new List<UdtSym>();
-			foreach (UdtSym item in Objects)
+			List<TClientData> boxes = new List<TClientData>();
+			List<TClientData> buttons = new List<TClientData>();
+			foreach (TClientData item in Objects)
 			{
 				switch (TypeOf(item))
 				{
@@ -89,23 +89,23 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			List<List<UdtSym>> groups = new List<List<UdtSym>>();
-			groups.Add(new List<UdtSym>()); //buttons in no box.
+			List<List<TClientData>> groups = new List<List<TClientData>>();
+			groups.Add(new List<TClientData>()); //buttons in no box.
 			List<TClientAnchor> boxAnchors = new List<TClientAnchor>();
 			boxAnchors.Add(null);
-			foreach (UdtSym box in boxes)
+			foreach (TClientData box in boxes)
 			{
-				groups.Add(new List<UdtSym>());
+				groups.Add(new List<TClientData>());
 				boxAnchors.Add(AnchorOf(box, sizes));
 			}
 
-			Dictionary<UdtSym, List<UdtSym>> result = new Dictionary<UdtSym, List<UdtSym>>();
-			List<UdtSym> left = new List<UdtSym>();
-			Dictionary<int, UdtSym> linked = new Dictionary<int, UdtSym>();
+			Dictionary<TClientData, List<TClientData>> result = new Dictionary<TClientData, List<TClientData>>();
+			List<TClientData> left = new List<TClientData>();
+			Dictionary<int, TClientData> linked = new Dictionary<int, TClientData>();
 
 			// Buttons that start a group are placed first, each only in a group that is still empty;
 			// the others wait to be reached through the links of their group.
-			foreach (UdtSym button in buttons)
+			foreach (TClientData button in buttons)
 			{
 				MockDataReader data = (MockDataReader)button.Thisadjust;
 				if (data.AtomDigits())
@@ -125,11 +125,11 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < groups.Count; i++)
 			{
 				if (groups[i].Count != 1) continue;
-				UdtSym current = groups[i][0];
+				TClientData current = groups[i][0];
 				while (true)
 				{
 					int next = ((MockDataReader)current.Thisadjust).NextButtonId();
-					UdtSym nextButton;
+					TClientData nextButton;
 					if (next == 0 || !linked.TryGetValue(next, out nextButton)) break;
 					linked.Remove(next);
 					groups[i].Add(nextButton);
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// Every button left goes by its position.
-			foreach (UdtSym button in buttons)
+			foreach (TClientData button in buttons)
 			{
 				if (result.ContainsKey(button)) continue;
 				Place(button, true, groups, boxAnchors, sizes, result);
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 		/// Puts the button in the first box that contains it, else with the buttons in no box. When
 		/// anyGroup is false only an empty group can take it, and the result says whether one did.
 		/// </summary>
-		private static bool Place(UdtSym button, bool anyGroup, List<List<UdtSym>> groups, List<TClientAnchor> boxAnchors, IRowColSize sizes, Dictionary<UdtSym, List<UdtSym>> result)
+		private static bool Place(TClientData button, bool anyGroup, List<List<TClientData>> groups, List<TClientAnchor> boxAnchors, IRowColSize sizes, Dictionary<TClientData, List<TClientData>> result)
 		{
 			TClientAnchor anchor = AnchorOf(button, sizes);
 			if (anchor != null)
@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 		/// Where the object lies on the sheet (through the groups that hold it); null when its shape has
 		/// no options record.
 		/// </summary>
-		private static TClientAnchor AnchorOf(UdtSym item, IRowColSize sizes)
+		private static TClientAnchor AnchorOf(TClientData item, IRowColSize sizes)
 		{
 			ImplicitCast container = item.Count;
 			if (container == null) return null;

@@ -1965,7 +1965,7 @@ namespace FlexCel.XlsAdapter
 
         internal MockDataReader ToRegex()
         {
-            UdtSym obj = LookupColors.GetListRoot<UdtSym>();
+            TClientData obj = LookupColors.GetListRoot<TClientData>();
             if (obj == null) return null;
             return obj.Thisadjust as MockDataReader;
         }

@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>Anchor of a shape on the sheet (<see cref="ProxyBehavior"/>).</summary>
 		TextMiddle = 0xF010,
 
-		/// <summary>Client data record (<see cref="UdtSym"/>).</summary>
+		/// <summary>Client data record (<see cref="TClientData"/>).</summary>
 		DelegateTypes = 0xF011,
 
 		/// <summary>Connector rule (<see cref="AlphaFixture"/>).</summary>

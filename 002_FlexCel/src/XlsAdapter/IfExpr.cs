@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// Container that can insert a missing GotoOrigin child and that skips sizing and saving when a
-	/// UdtSym child's Thisadjust says so.
+	/// TClientData child's Thisadjust says so.
 	/// </summary>
 	internal class IfExpr : ImplicitCast
 	{
@@ -112,11 +112,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// True only when a UdtSym child with a non-null Thisadjust reports true from AddToBounds.
+		/// True only when a TClientData child with a non-null Thisadjust reports true from AddToBounds.
 		/// </summary>
 		private bool AsHandled()
 		{
-			UdtSym at = GetListRoot<UdtSym>();
+			TClientData at = GetListRoot<TClientData>();
 			if (at == null || at.Thisadjust == null)
 				return false;
 

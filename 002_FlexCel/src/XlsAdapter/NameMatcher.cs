@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Drawing record that exposes a text box's text, alignment and rotation by casting Thisadjust
 	/// to CaseInputModel. Every member here assumes that cast succeeds.
 	/// </summary>
-	internal class NameMatcher : UdtSym
+	internal class NameMatcher : TClientData
 	{
 		#region Constructors
 		internal NameMatcher(BundlePipeline header, Issue101 owner, EditTextBox context, ImplicitCast parent)

@@ -5,12 +5,12 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter;
 internal class NewInitialize
 {
-    private readonly ConstantExpr<UdtSym> HttpPath;
+    private readonly ConstantExpr<TClientData> HttpPath;
 
     /// <summary>
     /// Handle lookup built lazily; it holds only the first TargetBinding items of the list.
     /// </summary>
-    private Dictionary<int, UdtSym> TfEofPosition;
+    private Dictionary<int, TClientData> TfEofPosition;
     /// <summary>
     /// Number of list items already added to the lookup. New items appended after it are added on
     /// the next lookup.
@@ -24,10 +24,10 @@ internal class NewInitialize
 
     internal NewInitialize()
     {
-        HttpPath = new ConstantExpr<UdtSym>();
+        HttpPath = new ConstantExpr<TClientData>();
     }
 
-    internal void ReadData(UdtSym item)
+    internal void ReadData(TClientData item)
     {
         HttpPath.TestRgbPercent(item);
     }
@@ -84,7 +84,7 @@ internal class NewInitialize
         HttpPath.TestSerialize1(sSheet, sSheet2);
     }
 
-    internal void DllMethod(UdtSym item)
+    internal void DllMethod(TClientData item)
     {
         if (item == null) return;
         HttpPath.Containing(item);
@@ -99,7 +99,7 @@ internal class NewInitialize
         if (TargetBinding > 0) TargetBinding--;
     }
 
-    internal UdtSym this[int index]
+    internal TClientData this[int index]
     {
         get
         {
@@ -107,11 +107,11 @@ internal class NewInitialize
         }
     }
 
-    internal UdtSym NoGrouping(int handle)
+    internal TClientData NoGrouping(int handle)
     {
         lock (ReplicaNumber)
         {
-            if (TfEofPosition == null) TfEofPosition = new Dictionary<int, UdtSym>();
+            if (TfEofPosition == null) TfEofPosition = new Dictionary<int, TClientData>();
 
             // Goes from the end toward older items, so if two items share a handle, the earlier
             // one wins.
@@ -122,7 +122,7 @@ internal class NewInitialize
             TargetBinding = HttpPath.Count;
         }
 
-        UdtSym toRet;
+        TClientData toRet;
         // Reads outside the lock.
         if (TfEofPosition.TryGetValue(handle, out toRet)) return toRet;
         return null;

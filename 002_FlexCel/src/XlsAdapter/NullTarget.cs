@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
                         switch (recordId)
                         {
                             case HomeView.DelegateTypes:
-                                parent.Children.UnDeleteFolder(new UdtSym(header, context, settings, parent));
+                                parent.Children.UnDeleteFolder(new TClientData(header, context, settings, parent));
                                 break;
 
                             case HomeView.StartY:

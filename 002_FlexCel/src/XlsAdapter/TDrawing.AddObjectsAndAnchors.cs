@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			return -1;
 		}
 			
-		internal UdtSym LoadNameStream( FlexCel.Core.ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, FlexCel.Core.IndexInfo index ) 
+		internal TClientData LoadNameStream( FlexCel.Core.ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, FlexCel.Core.IndexInfo index ) 
 		{
 			if ( properties.LpszClass.ObjectType == TObjectType.Group ) 
 			{
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 			{
 				case TObjectType.DialogBox :
 				{
-					UdtSym created;
+					TClientData created;
 					AddMimeType( ConvertOrCast( properties.Anchor ), properties.CreateIndex( workbook ), workbook, objectList, properties, null, parent, out created );
 
 					Cleanup( workbook, sheetIndex, properties, created );
@@ -176,7 +176,7 @@ namespace FlexCel.XlsAdapter
 				}
 				case TObjectType.CheckBox :
 				{
-					UdtSym created;
+					TClientData created;
 					ParseArgs( ConvertOrCast( properties.Anchor ), properties.CreateIndex( workbook ), properties.FCheckboxState, workbook, objectList, properties, null, parent, out created );
 					
 					Cleanup( workbook, sheetIndex, properties, created );
@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
 				}
 				case TObjectType.OptionButton :
 				{
-					UdtSym created;
+					TClientData created;
 					GetComplete( ConvertOrCast( properties.Anchor ), properties.CreateIndex( workbook ), properties.FCheckboxState, workbook, objectList, properties, null, parent, out created );
 
 					Cleanup( workbook, sheetIndex, properties, created );
@@ -195,7 +195,7 @@ namespace FlexCel.XlsAdapter
 				// Group boxes and buttons skip Cleanup and go straight to GetAttributes.
 				case TObjectType.GroupBox :
 				{
-					UdtSym created;
+					TClientData created;
 					GenNonProto( ConvertOrCast( properties.Anchor ), properties.CreateIndex( workbook ), workbook, objectList, properties, null, parent, out created );
 				
 					GetAttributes( workbook, sheetIndex, properties, created );
@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
 				}
 				case TObjectType.Button :
 				{
-					UdtSym created;
+					TClientData created;
 					DeleteTemplate( ConvertOrCast( properties.Anchor ), workbook, objectList, properties, parent, out created );
 
 					GetAttributes( workbook, sheetIndex, properties, created );
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 				// pass the index from CreateIndex.
 				case TObjectType.ComboBox :
 				{
-					UdtSym created;
+					TClientData created;
 					ParsePath( ConvertOrCast( properties.Anchor ), 0, workbook, objectList, properties, null, parent, out created );
 
 					Cleanup( workbook, sheetIndex, properties, created );
@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
 				}
 				case TObjectType.ListBox :
 				{
-					UdtSym created;
+					TClientData created;
 					RegisterCache( ConvertOrCast( properties.Anchor ), 0, workbook, objectList, properties, null, properties.RetryContent.b493932bc42f8420b995e94fed225291b, parent, out created );
 
 					Cleanup( workbook, sheetIndex, properties, created );
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 				// instead of Cleanup.
 				case TObjectType.Label :
 				{
-					UdtSym created;
+					TClientData created;
 					GenConstant( ConvertOrCast( properties.Anchor ), properties.CreateIndex( workbook ), workbook, objectList, properties, null, parent, out created );
 
 					RenderInner(workbook, sheetIndex, properties.FLinkedFmla, created );
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 				}
 				case TObjectType.EditBox :
 				{
-					UdtSym created;
+					TClientData created;
 					EvaluateRules( ConvertOrCast( properties.Anchor ), properties.CreateIndex( workbook ), workbook, objectList, properties, null, parent, out created );
 					
 					RenderInner(workbook, sheetIndex, properties.FLinkedFmla, created );
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 				}
 				case TObjectType.Spinner :
 				{
-					UdtSym created;
+					TClientData created;
 					GetCreator( ConvertOrCast( properties.Anchor ), workbook, objectList, properties, null, parent, out created );
 
 					Cleanup( workbook, sheetIndex, properties, created );
@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
 				}
 				case TObjectType.ScrollBar :
 				{
-					UdtSym created;
+					TClientData created;
 					TestPullAll( ConvertOrCast( properties.Anchor ), workbook, objectList, properties, null, parent, out created );
 
 					Cleanup( workbook, sheetIndex, properties, created );

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			ImplicitCast s =  BehaviorNode.FindMembers(RefType, cell, entry);
 			if (s == null) return null;
-			UdtSym s2 = s.GetListRoot<NameMatcher>();
+			TClientData s2 = s.GetListRoot<NameMatcher>();
 			if (s2 == null) return GetShortName(s, ansi);
 			CaseInputModel c = s2.Thisadjust as CaseInputModel;
 			if (c == null) return null;
@@ -35,18 +35,18 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			ImplicitCast s = BehaviorNode.FindMembers(RefType, row, column);
 			if (s == null) return null;
-			UdtSym s2 = s.GetListRoot<UdtSym>();
+			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
 			MockDataReader d = s2.Thisadjust as MockDataReader;
 			if (d == null) return null;
 			if (d.Ctor == FlexCel.Core.TObjectType.OptionButton)
 			{
-				List<UdtSym> shr;
+				List<TClientData> shr;
 				// For an option button, the lookup moves to the first entry of its group, and the
 				// cell address is read from that entry; the control's own record is used only when
 				// no group entry is found.
 				if (RefType.IsEnumerated.NameForType (s as IfExpr , out shr, xls) && shr.Count > 0) s = shr[0].Count;
-				s2 = s.GetListRoot<UdtSym>();
+				s2 = s.GetListRoot<TClientData>();
 				if (s2 == null) return null;
 				d = s2.Thisadjust as MockDataReader;
 				if (d == null) return null;
@@ -71,17 +71,17 @@ namespace FlexCel.XlsAdapter
 			if (n != null) n.AlterSettings(j);
 		}
 		
-		internal void AcquireToken(UdtSym pos, int column, string entry, FlexCel.Core.TCellAddress a, FlexCel.Core.JpegFormat ab, FlexCel.Core.ExcelFile xlsFrom, 
+		internal void AcquireToken(TClientData pos, int column, string entry, FlexCel.Core.TCellAddress a, FlexCel.Core.JpegFormat ab, FlexCel.Core.ExcelFile xlsFrom, 
 			bool Calculation)
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			UdtSym mdrr = pos;
+			TClientData mdrr = pos;
 			if (mdrr == null)
 			{
 				ImplicitCast s = BehaviorNode.FindMembers(RefType, column, entry);
 				if (s == null) return;
-				mdrr = s.GetListRoot<UdtSym>();
+				mdrr = s.GetListRoot<TClientData>();
 			}
 			if (mdrr == null) return;
 			MockDataReader m = mdrr.Thisadjust as MockDataReader;
@@ -124,23 +124,23 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			ImplicitCast s = BehaviorNode.FindMembers(RefType, row, column);
 			if (s == null) return null;
-			UdtSym s2 = s.GetListRoot<UdtSym>();
+			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
 			MockDataReader d = s2.Thisadjust as MockDataReader;
 			if (d == null) return null;
 			return d.SkipName(xlsTo);
 		}
-		internal void MovePointLeft(UdtSym pos, int column, string entry, FlexCel.Core.TCellAddressRange cellRange, FlexCel.Core.JpegFormat jpegData, FlexCel.Core.ExcelFile xlsFrom, 
+		internal void MovePointLeft(TClientData pos, int column, string entry, FlexCel.Core.TCellAddressRange cellRange, FlexCel.Core.JpegFormat jpegData, FlexCel.Core.ExcelFile xlsFrom, 
 			bool CalcEngine)
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			UdtSym mdrr = pos;
+			TClientData mdrr = pos;
 			if (mdrr == null)
 			{
 				ImplicitCast s = BehaviorNode.FindMembers(RefType, column, entry);
 				if (s == null) return;
-				mdrr = s.GetListRoot<UdtSym>();
+				mdrr = s.GetListRoot<TClientData>();
 			}
 			if (mdrr == null) return;
 			MockDataReader m = mdrr.Thisadjust as MockDataReader;
@@ -171,7 +171,7 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			ImplicitCast s = BehaviorNode.FindMembers(RefType, index, row);
 			if (s == null) return null;
-			UdtSym s2 = s.GetListRoot<UdtSym>();
+			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
 			MockDataReader d = s2.Thisadjust as MockDataReader;
 			if (d == null) return null;
@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			ImplicitCast s = BehaviorNode.FindMembers(RefType, id, name);
 			if (s == null) return null;
-			UdtSym s2 = s.GetListRoot<UdtSym>();
+			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
 			MockDataReader m = s2.Thisadjust as MockDataReader;
 			if (m == null) return null;
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			ImplicitCast s = BehaviorNode.FindMembers(RefType, first, amount);
 			if (s == null) return ;
-			UdtSym s2 = s.GetListRoot<UdtSym>();
+			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return;
 			MockDataReader m = s2.Thisadjust as MockDataReader;
 			// Spin settings apply only to spinners, scroll bars, list boxes and combo boxes; calls
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 		/// builder.
 		/// </summary>
 		internal int ParseArgs(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.GetIdMember(DataReader.OutLevel, RefType, property);
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
 		}
 		internal int GetComplete(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.GetIdMember(DataReader.OutLevel, RefType, property);
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 		/// check-box-like controls center it.
 		/// </summary>
 		internal int GenNonProto(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.ParseReference(DataReader.OutLevel, RefType, property);
@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 		internal int AddMimeType(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.GetWriteLock(DataReader.OutLevel, RefType, property);
@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
 		/// text flag, because these controls show no label; the length argument is not used here.
 		/// </summary>
 		internal int ParsePath(FlexCel.Core.TClientAnchor picture, int length,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.ScriptNames(DataReader.OutLevel, RefType, property);
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 	
 		}
 		internal int RegisterCache(FlexCel.Core.TClientAnchor picture,int length,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, FlexCel.Core.TListBoxSelectionType v, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, FlexCel.Core.TListBoxSelectionType v, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.AddUser(DataReader.OutLevel, RefType, property);
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
 
 		}
         internal int GenConstant(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,
-            FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+            FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
         {
             IfExpr property = ReadInternal(s);
             GotoOrigin n1 = GotoOrigin.SetupAsset(DataReader.OutLevel, RefType, property);
@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
             return SetJSMode(picture, button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
         }
 		internal int EvaluateRules(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.ParseServers(DataReader.OutLevel, RefType, property);
@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);	
 		}
 		internal int GetCreator(FlexCel.Core.TClientAnchor picture,   
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.SetService(DataReader.OutLevel, RefType, property);
@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 		/// record it creates.
 		/// </summary>
 		internal int TestPullAll(FlexCel.Core.TClientAnchor picture,   
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			GotoOrigin n1 = GotoOrigin.SetService(DataReader.OutLevel, RefType, property);

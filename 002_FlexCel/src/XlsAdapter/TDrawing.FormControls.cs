@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal int SetJSMode(TClientAnchor anchor, TRichString text, bool hasText, ExcelFile xls, TSheet objectList,
 			TImageProperties properties, IfExpr container, GotoOrigin shape, MockDataReader record, TVFlxAlignment vAlignment,
-			string shapeName, ImplicitCast parent, out UdtSym created)
+			string shapeName, ImplicitCast parent, out TClientData created)
 		{
 			TObjectProperties objProps = properties as TObjectProperties;
 			TDrawingPoint childOffset = objProps == null ? default(TDrawingPoint) : objProps.LeafRoutes;
@@ -43,16 +43,16 @@ namespace FlexCel.XlsAdapter
 		/// Sets the macro a control runs (null removes it). The control is the one of record pos, or when pos is
 		/// null the object at objectIndex or objectPath.
 		/// </summary>
-		internal void TryComplete(UdtSym pos, int objectIndex, string objectPath, JpegFormat macro)
+		internal void TryComplete(TClientData pos, int objectIndex, string objectPath, JpegFormat macro)
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			UdtSym mdrr = pos;
+			TClientData mdrr = pos;
 			if (mdrr == null)
 			{
 				ImplicitCast s = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
 				if (s == null) return;
-				mdrr = s.GetListRoot<UdtSym>();
+				mdrr = s.GetListRoot<TClientData>();
 			}
 			if (mdrr == null) return;
 			MockDataReader m = mdrr.Thisadjust as MockDataReader;
@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
 		/// id of the new shape; created is the object record of the button.
 		/// </summary>
 		internal int DeleteTemplate(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
-			ImplicitCast parent, out UdtSym created)
+			ImplicitCast parent, out TClientData created)
 		{
 			IfExpr container = ReadInternal(parent);
 			GotoOrigin shape = GotoOrigin.Complete2(DataReader.OutLevel, RefType, container);

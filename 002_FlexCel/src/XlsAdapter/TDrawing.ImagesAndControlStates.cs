@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		{
 			ImplicitCast HeaderNode = BehaviorNode.FindMembers(RefType, ColorPerSeriesType, ColorPerPointName);
 			if (HeaderNode == null) return;
-			UdtSym Root = HeaderNode.GetListRoot<UdtSym>();
+			TClientData Root = HeaderNode.GetListRoot<TClientData>();
 			if (Root == null) return;
 
 			MockDataReader nodieN = Root.Thisadjust as MockDataReader;
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 			eidSch.CsvLayoutTest(stringOut.WithNewFieldIds());
 		}
 
-		private void RenderInner(ExcelFile xls, int ViewToRender, string ActiveName, UdtSym Root)
+		private void RenderInner(ExcelFile xls, int ViewToRender, string ActiveName, TClientData Root)
 		{
 			JpegFormat CurIndentSize = AppendMessage(xls, ViewToRender, ActiveName);
 			ScrollToLine(Root.d563a5293f58145e9bd3f9a41d0d93c5b, CurIndentSize);
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 			return new ResponseTypes(nod);
 		}
 
-		internal void Cleanup(ExcelFile oXls, int nAnchor, TObjectProperties mClientMacro, UdtSym physicalMap)
+		internal void Cleanup(ExcelFile oXls, int nAnchor, TObjectProperties mClientMacro, TClientData physicalMap)
 		{
 			JpegFormat nod = AppendMessage(oXls, nAnchor, mClientMacro.FLinkedFmla);
 			// The -1 and nulls are passed as fixed arguments. Nothing is written when the linked
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 			if (nod != null) AcquireToken(physicalMap, -1, null, null, nod, oXls, true);
 		}
 
-		private void GetFileSet(ExcelFile xls, int idi, TObjectProperties aClientMacro, UdtSym w)
+		private void GetFileSet(ExcelFile xls, int idi, TObjectProperties aClientMacro, TClientData w)
 		{
 			if (aClientMacro.RetryContent != null)
 			{
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void GetAttributes(ExcelFile xls, int anchor, TObjectProperties aClientMacro, UdtSym u)
+		private void GetAttributes(ExcelFile xls, int anchor, TObjectProperties aClientMacro, TClientData u)
 		{
 			if (aClientMacro.Macro != null)
 			{
@@ -143,12 +143,12 @@ namespace FlexCel.XlsAdapter
 			ResolveSubs(vtype, TShapeType.HostControl, ClientAnchor, l, PostProcess, AnchorLst);
 		}
 
-		internal UdtSym GetPosts(ExcelFile xls, TImageProperties aProperties, TSheet Parent, bool ResetDefaultSelector)
+		internal TClientData GetPosts(ExcelFile xls, TImageProperties aProperties, TSheet Parent, bool ResetDefaultSelector)
 		{
 			IfExpr Var = ReadInternal(null);
 			GotoOrigin Hotel = GotoOrigin.EatKeyword(DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, Var, 0);
 			MockDataReader BreakAlways = MockDataReader.UnscheduleJob(ref RefType.ImportLess, aProperties, ResetDefaultSelector);
-			UdtSym Result = ResolveSubs(Var, TShapeType.TextBox, aProperties.Anchor, Parent, Hotel, BreakAlways);
+			TClientData Result = ResolveSubs(Var, TShapeType.TextBox, aProperties.Anchor, Parent, Hotel, BreakAlways);
 
 			// This check is dead code. aProperties.Anchor was already dereferenced above, so a
 			// null aProperties throws before reaching this line.
@@ -293,7 +293,7 @@ namespace FlexCel.XlsAdapter
 			if (Symbol == null) return TCheckboxState.Indeterminate;
 			for (int i = 0; i < Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
 			{
-				UdtSym Struct = Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as UdtSym;
+				TClientData Struct = Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TClientData;
 				if (Struct != null)
 				{
 					MockDataReader Anchor = Struct.Thisadjust as MockDataReader;
@@ -332,7 +332,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (OpcDefs == null) return;
 			if (RefType == null || RefType.RandomLock == null || RefType.IsEnumerated == null) return;
-			List<UdtSym> rst;
+			List<TClientData> rst;
 			if (!RefType.IsEnumerated.NameForType(OpcDefs, out rst, CanImplicitCast)) return;
 			for (int i = 0; i < rst.Count; i++)
 			{
@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
 
 			ImplicitCast Symbol = BehaviorNode.FindMembers(RefType, SubnodeSym, TmpBlocksize);
 			if (Symbol == null) return 0;
-			List<UdtSym> rst;
+			List<TClientData> rst;
 			if (!RefType.IsEnumerated.NameForType(Symbol as IfExpr, out rst, CanImplicitCast)) return 0;
 			// The result is the 1-based position of the control in its group, for example index 2
 			// gives 3. A result of 0 means not found, no group, or no match.
@@ -380,7 +380,7 @@ namespace FlexCel.XlsAdapter
 			if (Symbol == null) return false;
 			for (int i = 0; i < Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
 			{
-				UdtSym Struct = Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as UdtSym;
+				TClientData Struct = Symbol.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TClientData;
 				if (Struct != null)
 				{
 					MockDataReader Anchor = Struct.Thisadjust as MockDataReader;
@@ -400,7 +400,7 @@ namespace FlexCel.XlsAdapter
 			// A missing control returns 0, the same value a real control can return.
 			if (Symbol == null) return 0;
 
-			UdtSym Root = Symbol.GetListRoot<UdtSym>();
+			TClientData Root = Symbol.GetListRoot<TClientData>();
 			if (Root != null)
 			{
 				MockDataReader Value = Root.Thisadjust as MockDataReader;
@@ -418,7 +418,7 @@ namespace FlexCel.XlsAdapter
 			vlink = BehaviorNode.FindMembers(RefType, inputNumber, fromStr);
 			if (vlink == null) return;
 
-			UdtSym Root = vlink.GetListRoot<UdtSym>();
+			TClientData Root = vlink.GetListRoot<TClientData>();
 			if (Root != null)
 			{
 				MockDataReader ok = Root.Thisadjust as MockDataReader;
@@ -434,7 +434,7 @@ namespace FlexCel.XlsAdapter
 			ImplicitCast f = BehaviorNode.FindMembers(RefType, Number, Param);
 			if (f == null) return 0;
 
-			UdtSym Root = f.GetListRoot<UdtSym>();
+			TClientData Root = f.GetListRoot<TClientData>();
 			if (Root != null)
 			{
 				MockDataReader tradValue = Root.Thisadjust as MockDataReader;
@@ -453,7 +453,7 @@ namespace FlexCel.XlsAdapter
 			Symbol = BehaviorNode.FindMembers(RefType, NodeName, PtrSym);
 			if (Symbol == null) return;
 
-			UdtSym Root = Symbol.GetListRoot<UdtSym>();
+			TClientData Root = Symbol.GetListRoot<TClientData>();
 			if (Root != null)
 			{
 				MockDataReader rex = Root.Thisadjust as MockDataReader;

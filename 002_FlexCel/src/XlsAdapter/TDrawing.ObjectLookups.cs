@@ -106,13 +106,13 @@ namespace FlexCel.XlsAdapter
             return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b;
 		}
 
-		internal UdtSym TagSelector(int index)
+		internal TClientData TagSelector(int index)
 		{
 			if (RefType.Payment == null)
 			{
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			}
-            return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<UdtSym>();
+            return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<TClientData>();
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 		/// The object with the given object number (its ftCmo id, as a comment's NOTE record links its
 		/// shape by it), or null when the drawing has no such object.
 		/// </summary>
-		internal UdtSym ToHashSet(int objectId)
+		internal TClientData ToHashSet(int objectId)
 		{
 			if (RefType == null || RefType.RandomLock == null) return null;
 			return RefType.RandomLock.NoGrouping(objectId);
@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
                         }
                         else
                         {
-                            UdtSym w = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as UdtSym;
+                            TClientData w = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TClientData;
                             if (w != null)
                             {
                                 if (w.v3f9c5ce8b1b7499f94631281ece2a8b8 > 0) res.HaveLocation = w.v3f9c5ce8b1b7499f94631281ece2a8b8;

@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Returns null and adds nothing when op has no shape.
 		/// </summary>
-		internal UdtSym SetColorBgra(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum)
+		internal TClientData SetColorBgra(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum)
 		{
 			if (op.LpszClass == null) return null;
 
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
 			FindEventNode(op, ei);
 
 			// The connector flag is passed here so that TraceMessage can link the ends afterwards.
-			UdtSym result = WrapResult(cc, cc, e, op.LpszClass.ShapeType, anchor, null, pl, uo, ei, op.LeafRoutes, op.Opassign, false, ArrayUShort(op), op.LpszClass.IsConnector);
+			TClientData result = WrapResult(cc, cc, e, op.LpszClass.ShapeType, anchor, null, pl, uo, ei, op.LeafRoutes, op.Opassign, false, ArrayUShort(op), op.LpszClass.IsConnector);
 
 			if (op != null)
 			{

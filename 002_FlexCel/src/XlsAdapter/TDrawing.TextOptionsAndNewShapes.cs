@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
             // record replaces that text instead of adding a second record.
             for (int i = 0; i < stack.CompilerMagic.DumpHandlers; i++)
             {
-                text = AddEnumMembers(text, fonts, stack.CompilerMagic[i] as UdtSym);
+                text = AddEnumMembers(text, fonts, stack.CompilerMagic[i] as TClientData);
 
                 GotoOrigin go = stack.CompilerMagic[i] as GotoOrigin;
                 if (go != null)
@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
             ifBranch.CompilerMagic.UnDeleteFolder(result);
         }
 
-        private static TRichString AddEnumMembers(TRichString text, IFlexCelFontList fonts, UdtSym udtText)
+        private static TRichString AddEnumMembers(TRichString text, IFlexCelFontList fonts, TClientData udtText)
         {
             if (text != null && udtText != null)
             {
@@ -220,11 +220,11 @@ namespace FlexCel.XlsAdapter
             if (loopStack == null) return null;
 
             if (loopStack.CompilerMagic == null) return null;
-            // The loop searches from the last child down and returns the data of the first UdtSym
+            // The loop searches from the last child down and returns the data of the first TClientData
             // it finds; it returns null when the object has none.
             for (int i = loopStack.CompilerMagic.DumpHandlers - 1; i >= 0; i--)
             {
-                UdtSym s = loopStack.CompilerMagic[i] as UdtSym;
+                TClientData s = loopStack.CompilerMagic[i] as TClientData;
                 if (s != null) return s.Thisadjust.RenderChildren();
             }
             return null;
@@ -344,12 +344,12 @@ namespace FlexCel.XlsAdapter
             tis.CompilerMagic.UnDeleteFolder(bt);
         }
 
-        internal UdtSym ResolveSubs(IfExpr stacktop, TShapeType meta, TClientAnchor sh, TSheet once, GotoOrigin xaCurve, MockDataReader px)
+        internal TClientData ResolveSubs(IfExpr stacktop, TShapeType meta, TClientAnchor sh, TSheet once, GotoOrigin xaCurve, MockDataReader px)
         {
             return WrapResult(null, null, stacktop, meta, sh, null, once, xaCurve, px, default(TDrawingPoint), default(TUISize), false, 0, false);
         }
 
-        internal UdtSym WrapResult(ImplicitCast eq, ImplicitCast stringToParse, IfExpr main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, GotoOrigin control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
+        internal TClientData WrapResult(ImplicitCast eq, ImplicitCast stringToParse, IfExpr main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, GotoOrigin control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
         {
             // The shape type is stored in the upper bits and a fixed value of 2 in the low 4 bits,
             // so shape type 1 gives (1 << 4) + 2 = 18.
@@ -391,10 +391,10 @@ namespace FlexCel.XlsAdapter
                 main.CompilerMagic.UnDeleteFolder(t);
             }
 
-            UdtSym dec = null;
+            TClientData dec = null;
             if (data != null)
             {
-                dec = new UdtSym(DataReader.Globals, RefType, main);
+                dec = new TClientData(DataReader.Globals, RefType, main);
                 dec.CountRead(data, true);
                 main.CompilerMagic.UnDeleteFolder(dec);
             }

@@ -446,7 +446,7 @@ namespace FlexCel.XlsAdapter
             // be checked.
             for (int num = RefType.RandomLock.c9cf721bf90764ca0ad4a00e9190720f3 - 1; num >= 0; num--)
             {
-                UdtSym udtSym = RefType.RandomLock[num];
+                TClientData udtSym = RefType.RandomLock[num];
                 if (udtSym.Thisadjust != null && udtSym.Thisadjust is MockDataReader { uec3aaed9527247c1b804040c766cad02: not false })
                 {
                     RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(udtSym.SanityTest());
@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
                 return false;
             }
 
-            UdtSym listRoot = node.GetListRoot<UdtSym>();
+            TClientData listRoot = node.GetListRoot<TClientData>();
             if (listRoot != null && listRoot.Thisadjust is MockDataReader reader)
             {
                 FlexCel.Core.TObjectType objectType = reader.of6dbfdf7e5f641c98426b87a702f2939;

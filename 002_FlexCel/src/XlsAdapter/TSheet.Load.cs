@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 		internal FavoriteSite SubtractRole = new FavoriteSite();
 		internal CorSymVarFlag PreIncrement;
 		internal InvalidLogger CommitAck;
-		internal UdtSym Graph;
+		internal TClientData Graph;
 		#endregion
 
 		#region Load

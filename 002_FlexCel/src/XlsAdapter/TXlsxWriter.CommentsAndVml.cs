@@ -253,13 +253,13 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < sheetData.NonceLock.z1a3203751b0e4209ab5c2426a3502de9; i++)
             {
-                UdtSym obj = sheetData.NonceLock.TagSelector(i);
+                TClientData obj = sheetData.NonceLock.TagSelector(i);
                 if (obj != null)
                     g5c4d93fd692546c6921fde3d65397734(sheetData, obj);
             }
         }
 
-        private void g5c4d93fd692546c6921fde3d65397734(TSheet sheetData, UdtSym obj)
+        private void g5c4d93fd692546c6921fde3d65397734(TSheet sheetData, TClientData obj)
         {
             MockDataReader objData = obj.Thisadjust as MockDataReader;
             if (objData == null) return;
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
                 {
                     ImplicitCast child = group.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as ImplicitCast;
                     if (child is PreludeScript) child = child.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as ImplicitCast;
-                    UdtSym childObj = child.GetListRoot<UdtSym>();
+                    TClientData childObj = child.GetListRoot<TClientData>();
                     g5c4d93fd692546c6921fde3d65397734(sheetData, childObj);
                 }
             }

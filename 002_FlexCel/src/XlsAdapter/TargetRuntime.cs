@@ -1486,7 +1486,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        internal void SetModifiers(UdtSym ToolbarOrder)
+        internal void SetModifiers(TClientData ToolbarOrder)
         {
             OrderedStage.Graph = ToolbarOrder;                                    
         }

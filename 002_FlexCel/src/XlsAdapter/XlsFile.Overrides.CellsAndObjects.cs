@@ -201,7 +201,7 @@ namespace FlexCel.XlsAdapter
 			FooConnection entry = UsingClauses.PARAMS.RepeatSimple(row - 1)[commentIndex - 1];
 			PopOperation note = entry.AsPopOperation;
 			TCommentProperties result = new TCommentProperties(note.EnumTypeRefs(row - 1, entry.Col, UsingClauses).Inc()); // the drawing keeps anchors 0-based
-			UdtSym shape = note.CreateLabel();
+			TClientData shape = note.CreateLabel();
 			if (shape != null) result.ObjId = shape.v3f9c5ce8b1b7499f94631281ece2a8b8;
 			return result;
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// of a text box (<see cref="NameMatcher"/>). It holds that data (<see cref="Thisadjust"/>), is
 	/// listed in its drawing's client data list, and passes each change of the sheet on to the data.
 	/// </summary>
-	internal class UdtSym : ColorPoint
+	internal class TClientData : ColorPoint
 	{
 		/// <summary>
 		/// The id of the record that holds the drawing records; the records after an object's
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		internal InputTarget Thisadjust;
 
 		#region Constructors
-		internal UdtSym(BundlePipeline header, Issue101 owner, EditTextBox context, ImplicitCast parent)
+		internal TClientData(BundlePipeline header, Issue101 owner, EditTextBox context, ImplicitCast parent)
 			: base(header, owner, context, parent)
 		{
 			AddToDrawing();
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new, empty record (Pre 0, Id 0xF011, Size 0) that counts as loaded.
 		/// </summary>
-		internal UdtSym(Issue101 owner, EditTextBox context, ImplicitCast parent)
+		internal TClientData(Issue101 owner, EditTextBox context, ImplicitCast parent)
 			: base(new BundlePipeline(0, 0xF011, 0L), owner, context, parent)
 		{
 			ExtensionsOnly = 0;
@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override ColorPoint GetTestBitmap(int rowOffset, int colOffset, EditTextBox context, Issue101 owner, OAuthWorkflow workflow)
 		{
-			UdtSym result = (UdtSym)base.GetTestBitmap(rowOffset, colOffset, context, owner, workflow);
+			TClientData result = (TClientData)base.GetTestBitmap(rowOffset, colOffset, context, owner, workflow);
 			result.Thisadjust = null;
 			result.AddToDrawing();
 

@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
     //************************************************************
     {
         /// <summary>
-        /// Macro sheet. It passes true as the last base argument and, unlike ClassD, sets the
+        /// Macro sheet. It passes true as the last base argument and, unlike TWorksheet, sets the
         /// VisitedFile flag without a null check, so LocalId must exist by now.
         /// </summary>
         public CustomStore(TWorkbookGlobals parent, bool background, bool formula, Guid localUri)

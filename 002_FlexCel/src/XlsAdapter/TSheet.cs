@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// One sheet of a workbook, as the sheet list (<see cref="TSheetList"/>) holds it: its
 	/// bounds (begin and end records, kept by <see cref="ArraySeq_sbyte"/>), its options, columns,
 	/// cells, drawing, notes, protection and page setup. Worksheets and dialog sheets are
-	/// <see cref="ClassD"/>, macro sheets <see cref="CustomStore"/>, and sheets of other kinds
+	/// <see cref="TWorksheet"/>, macro sheets <see cref="CustomStore"/>, and sheets of other kinds
 	/// <see cref="ModuleReader"/>.
 	/// </summary>
 	internal abstract partial class TSheet : ArraySeq_sbyte

@@ -79,11 +79,11 @@ internal class TWorkbook
         set { AllSpecInt.ForceJson.GuidField = !value; }
     }
 
-    internal bool EnumProcesses(int sheetIndex) { return _Sheets[sheetIndex] is ClassD; }
+    internal bool EnumProcesses(int sheetIndex) { return _Sheets[sheetIndex] is TWorksheet; }
 
     internal TSheetType ListBlobs(int sheetIndex) { return _Sheets[sheetIndex]._sheetType; }
 
-    internal ClassD UpdateOffsets(int sheetIndex) { return (ClassD)_Sheets[sheetIndex]; }
+    internal TWorksheet UpdateOffsets(int sheetIndex) { return (TWorksheet)_Sheets[sheetIndex]; }
     internal int NDCTest(int n) { return _WorkbookData.TestMinusOne(n); }
 
     /// <summary>
@@ -213,7 +213,7 @@ internal class TWorkbook
                     // 0x10 gives a worksheet, 0x20 and 0x40 give other sheet kinds, and any other
                     // kind falls to the default. Each is appended and then reads its own records.
                     case 0x10:
-                        DetailedFlat[DetailedFlat.MultiQualifier(new ClassD(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        DetailedFlat[DetailedFlat.MultiQualifier(new TWorksheet(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
                         break;
 
                     case 0x20:
@@ -358,7 +358,7 @@ internal class TWorkbook
     {
         for (int i = DetailedFlat._count; i < m; i++)
         {
-            TSheet w = new ClassD(_WorkbookData, false, false, Guid.NewGuid());
+            TSheet w = new TWorksheet(_WorkbookData, false, false, Guid.NewGuid());
             DetailedFlat.MultiQualifier(w);
             w.MatchFor();
         }
@@ -798,7 +798,7 @@ internal class TWorkbook
 
             if (Pps == null)
             {
-                TSheet s = worksheetCopy == null ? ClassD.CheckExists(_WorkbookData, _WorkbookData.FileFormatVersion.XlsBiffVersion, _WorkbookData.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
+                TSheet s = worksheetCopy == null ? TWorksheet.CheckExists(_WorkbookData, _WorkbookData.FileFormatVersion.XlsBiffVersion, _WorkbookData.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
                 // With no template sheet, every pass inserts at the same position insertCount, so
                 // new blank sheets stack in front of each other.
                 _Sheets.InsertImpl(insertCount, s);

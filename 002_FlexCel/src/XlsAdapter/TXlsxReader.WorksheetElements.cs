@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
             // read from the part.
             if (address.Trim().Length == 0)
             {
-                List = Workbook[Workbook.MultiQualifier(new ClassD(Order, false, false, Guid.NewGuid()))];
+                List = Workbook[Workbook.MultiQualifier(new TWorksheet(Order, false, false, Guid.NewGuid()))];
             }
             else
             {
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
                             OnDetaching(List, Workbook.Version, Info);
                             break;
                         case "worksheet":
-                            List = Workbook[Workbook.MultiQualifier(new ClassD(Order, false, false, Guid.NewGuid()))];
+                            List = Workbook[Workbook.MultiQualifier(new TWorksheet(Order, false, false, Guid.NewGuid()))];
                             OnDetaching(List, Workbook.Version, Info);
                             // When the reader asks to stop (for example when only references are
                             // wanted), the method returns at once and skips the later passes
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
                             if (DoNotWrap != null && DoNotWrap.Done) return;
                             break;
                         case "dialogsheet":
-                            List = Workbook[Workbook.MultiQualifier(new ClassD(Order, false, false, Guid.NewGuid()))];
+                            List = Workbook[Workbook.MultiQualifier(new TWorksheet(Order, false, false, Guid.NewGuid()))];
 
                             // A dialog sheet is read as a plain worksheet, with these flags set
                             // before its contents are read so the reading step sees them.

@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static byte[] OnAgeChanged()
         {
-            using (Stream stream = ClassD.MixedGeneric(TExcelFileFormat.v2007))
+            using (Stream stream = TWorksheet.MixedGeneric(TExcelFileFormat.v2007))
             {
                 using (MemoryStream ms = new MemoryStream()) 
                 {

@@ -654,7 +654,7 @@ namespace FlexCel.XlsAdapter
 		{
 			EnumValueName(aSheetCount, 1, 65531, FlxParam.SheetCount);
 			CommandMargin = string.Empty;
-			using (Stream template = ClassD.MixedGeneric(fileFormat))
+			using (Stream template = TWorksheet.MixedGeneric(fileFormat))
 			{
 				ResetContext(template, false, null, true);
 			}

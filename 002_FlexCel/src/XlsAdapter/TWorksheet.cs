@@ -11,14 +11,14 @@ namespace FlexCel.XlsAdapter
     ///NOT PART OF THE PUBLIC API.
     ///HERE BE DRAGONS. USE IT AT YOUR OWN RISK.
     /// </summary>
-    internal class ClassD: TSheet 
+    internal class TWorksheet: TSheet 
     //************************************************************
     {
         /// <summary>
         /// Sheet type for normal worksheets and dialog sheets; it passes false as the last base
         /// argument, where CustomStore passes true.
         /// </summary>
-        internal ClassD(TWorkbookGlobals parent, bool background, bool formula, Guid localUri):
+        internal TWorksheet(TWorkbookGlobals parent, bool background, bool formula, Guid localUri):
             base (parent, background, formula, localUri, false)
       {
           // LocalId can be null when this constructor runs, so the flag is set only when it
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
             
                // Factory override so the base class can create another sheet of this same kind
                // with the given settings.
-               return new ClassD(parent, background, formula, localUri);
+               return new TWorksheet(parent, background, formula, localUri);
       }
 
          internal override TSheetType SubPath
@@ -192,9 +192,9 @@ namespace FlexCel.XlsAdapter
          /// Builds a new, unloaded sheet filled from the empty template for the requested file
          /// format, with a new Guid each call.
          /// </summary>
-         static internal ClassD CheckExists(TWorkbookGlobals globals, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
+         static internal TWorksheet CheckExists(TWorkbookGlobals globals, TXlsBiffVersion requestedHost, TExcelFileFormat fileType)
        {
-            ClassD ret = new ClassD(globals, false, false, Guid.NewGuid());
+            TWorksheet ret = new TWorksheet(globals, false, false, Guid.NewGuid());
             ret.TestSerializer(globals, requestedHost, fileType);
             return ret;
        }

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
         private void sd4f6b6198ece4b5bb6b658f357b266d9(int firstIndex, int secondIndex, 
             TObjectType objectType, TSheet sheetData, 
             GotoOrigin shape, TClientAnchor anchor, 
-            TClientData udtSym, NameMatcher textData, 
+            TClientData clientData, NameMatcher textData, 
             TShapeOptionList shapeOptions, 
             bool fillOption
         )
@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 
-            CloneStateMachine(firstIndex, secondIndex, objectType, anchor, udtSym, textData, sheetData);
+            CloneStateMachine(firstIndex, secondIndex, objectType, anchor, clientData, textData, sheetData);
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 

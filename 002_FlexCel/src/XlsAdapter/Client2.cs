@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 	    internal VenueResponse AffineCell;
 	    internal SparkleBackend RsaStatic;
         [Borrower]
-        internal NewLineFinder DefTag;
+        internal TChartSheet DefTag;
 
         #endregion
 

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The charts of the graphic frames read inside groups, by the frame's properties.</summary>
 		private readonly Dictionary<TObjectProperties, Client2> FGroupCharts = new Dictionary<TObjectProperties, Client2>();
 		/// <summary>The lists of embedded charts, made before their chart part is read so that its user shapes go to the chart's drawing.</summary>
-		private readonly Dictionary<Client2, NewLineFinder> FChartLists = new Dictionary<Client2, NewLineFinder>();
+		private readonly Dictionary<Client2, TChartSheet> FChartLists = new Dictionary<Client2, TChartSheet>();
 
 		private void ReadDrawing(TSheet sheet, int sheetIndex, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
 		{
@@ -282,8 +282,8 @@ namespace FlexCel.XlsAdapter
 						FReader.LogException(TExcelFileFormat.v2013);
 						try
 						{
-							NewLineFinder chartSheet = sheet as NewLineFinder;
-							TSheet shapesList = chartSheet != null && !chartSheet.IsEmbedded ? sheet : FChartLists[result] = new NewLineFinder(sheet.OpenId11, true, false, false, Guid.NewGuid());
+							TChartSheet chartSheet = sheet as TChartSheet;
+							TSheet shapesList = chartSheet != null && !chartSheet.IsEmbedded ? sheet : FChartLists[result] = new TChartSheet(sheet.OpenId11, true, false, false, Guid.NewGuid());
 							new TXlsxChartReader(FReader, FXls, FOwner, this, shapesList, sheetIndex).InTimeZone(relationId, result);
 						}
 						finally
@@ -306,20 +306,20 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void AddChart(TSheet sheet, int sheetIndex, TObjectProperties properties, Client2 chart, ImplicitCast parent = null)
 		{
-			NewLineFinder chartSheet = sheet as NewLineFinder;
+			TChartSheet chartSheet = sheet as TChartSheet;
 			if (chartSheet != null && !chartSheet.IsEmbedded)
 			{
 				chartSheet.TokenMissing = new RuntimeOS(sheet.OpenId11, chart, properties);
 				return;
 			}
 
-			NewLineFinder embedded;
+			TChartSheet embedded;
 			if (FChartLists.TryGetValue(chart, out embedded))
 			{
 				embedded.TokenMissing = new RuntimeOS(sheet.OpenId11, chart, properties);
 				embedded.MatchFor();
 			}
-			else embedded = new NewLineFinder(sheet.OpenId11, true, new RuntimeOS(sheet.OpenId11, chart, properties), Guid.NewGuid());
+			else embedded = new TChartSheet(sheet.OpenId11, true, new RuntimeOS(sheet.OpenId11, chart, properties), Guid.NewGuid());
 			sheet.NonceLock.ArrayListTest(FXls, sheet, sheetIndex, properties, parent, false, embedded);
 		}
 		#endregion

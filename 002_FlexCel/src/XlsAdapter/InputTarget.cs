@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The chart of an embedded chart object; null for any other data.
 		/// </summary>
-		internal virtual NewLineFinder RenderChildren()
+		internal virtual TChartSheet RenderChildren()
 		{
 			return null;
 		}

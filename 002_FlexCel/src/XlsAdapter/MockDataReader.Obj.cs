@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 		/// The chart of an embedded chart object, written after the object record; null for other
 		/// objects.
 		/// </summary>
-		private NewLineFinder FChart;
+		private TChartSheet FChart;
 		#endregion
 
 		#region Constructors
@@ -521,7 +521,7 @@ namespace FlexCel.XlsAdapter
 		/// A new embedded chart object that holds chart, with the flags of props; autoLayout lets the
 		/// application choose its fill and line.
 		/// </summary>
-		internal static MockDataReader TestRed(ref int lastId, NewLineFinder chart, TObjectProperties props, bool autoLayout)
+		internal static MockDataReader TestRed(ref int lastId, TChartSheet chart, TObjectProperties props, bool autoLayout)
 		{
 			MockDataReader result = NewObject(ref lastId, TObjectType.Chart, props);
 			result.SetAutoLayout(autoLayout);
@@ -532,7 +532,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The chart of an embedded chart object; null for any other object.
 		/// </summary>
-		internal override NewLineFinder RenderChildren()
+		internal override TChartSheet RenderChildren()
 		{
 			return FChart;
 		}
@@ -625,7 +625,7 @@ namespace FlexCel.XlsAdapter
 			if (FObjType == (int)TObjectType.Chart && globals.Digest.RecordId == 0x0809)
 			{
 				SQLite3 begin = globals.SendRaw();
-				FChart = new NewLineFinder(names, true, false, false, Guid.NewGuid());
+				FChart = new TChartSheet(names, true, false, false, Guid.NewGuid());
 				FChart.ShowErrorBox(globals, begin);
 			}
 		}
@@ -718,7 +718,7 @@ namespace FlexCel.XlsAdapter
 			{
 				result += 4 + (cont.StateField == null ? 0 : cont.StateField.Length);
 			}
-			// A chart is always sized whole: NewLineFinder.ApplyTo uses neither argument.
+			// A chart is always sized whole: TChartSheet.ApplyTo uses neither argument.
 			if (FChart != null) result += FChart.ApplyTo(null, false);
 			return result;
 		}
@@ -768,7 +768,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// The copy gets its own chart, with a copy of the chart's drawing (its text boxes and shapes) and of the
 				// chart records made for the workbook it goes to; the records' shapes point into the drawing's copy.
-				result.FChart = new NewLineFinder(workbook.ScssOption, true, false, false, Guid.NewGuid());
+				result.FChart = new TChartSheet(workbook.ScssOption, true, false, false, Guid.NewGuid());
 				result.FChart.NonceLock.TakeDrawing(FChart.NonceLock, workbook);
 				result.FChart.TokenMissing = FChart.TokenMissing.TestInc(workbook, result.FChart.NonceLock.RefType);
 				result.FChart.MatchFor();

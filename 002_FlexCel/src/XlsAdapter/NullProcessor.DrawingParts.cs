@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 				chartHost.Sheet = sheet;
 				chartHost.SheetIndex = sheetNumber - 1;
 
-				NewLineFinder ownChart = sheet as NewLineFinder;
+				TChartSheet ownChart = sheet as TChartSheet;
 				if (ownChart != null)
 				{
 					Client2 chart = ChartOf(ownChart);

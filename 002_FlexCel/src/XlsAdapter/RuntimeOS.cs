@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
         {
             int chartLayer = 0;
             // The cache is set from siblingBranch directly, without a search. A chart sheet is read
-            // with no record before it (NewLineFinder passes null), and then its CHART record comes
+            // with no record before it (TChartSheet passes null), and then its CHART record comes
             // from the stream and is looked up once the tree is read.
             if (siblingBranch != null) SetupExpression.Teardown(siblingBranch);
             EnumExpr = siblingBranch;

@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 		/// Wraps a plain shape as object properties and adds it as a host control. Does nothing
 		/// without shape options.
 		/// </summary>
-		internal void SetStackTrace(ExcelFile xls, TSheet pl, int firstRow, TShapeProperties sp, ImplicitCast cc, bool unixNum, NewLineFinder result)
+		internal void SetStackTrace(ExcelFile xls, TSheet pl, int firstRow, TShapeProperties sp, ImplicitCast cc, bool unixNum, TChartSheet result)
 		{
 			if (sp == null || sp.ShapeOptions == null) return;
 
@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
 			ArrayListTest(xls, pl, firstRow, op, cc, unixNum, result);
 		}
 
-		internal void ArrayListTest(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum, NewLineFinder result)
+		internal void ArrayListTest(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum, TChartSheet result)
 		{
 			// A null op adds nothing.
 			if (op == null) return;

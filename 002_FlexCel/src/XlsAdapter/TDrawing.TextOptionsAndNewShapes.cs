@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal NewLineFinder MatchNumber(int variable, string name)
+        internal TChartSheet MatchNumber(int variable, string name)
         {
             // Every public entry point here needs the drawing container, and throws when it has
             // not been created.

@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				if (this is NewLineFinder) return 1;
+				if (this is TChartSheet) return 1;
 				if (NonceLock == null || NonceLock.RefType == null || NonceLock.RefType.Payment == null) return 0;
 				int result = 0;
 				for (int i = NonceLock.ObjectCount - 1; i >= 0; i--)

@@ -217,7 +217,7 @@ internal class TWorkbook
                         break;
 
                     case 0x20:
-                        DetailedFlat[DetailedFlat.MultiQualifier(new NewLineFinder(_WorkbookData, false, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        DetailedFlat[DetailedFlat.MultiQualifier(new TChartSheet(_WorkbookData, false, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
                         break;
 
                     case 0x40:

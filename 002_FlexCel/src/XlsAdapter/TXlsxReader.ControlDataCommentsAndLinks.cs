@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 				string[] indices = anchorString.Split(',');
 				if (indices.Length == 8)
 				{
-					if (handler is NewLineFinder)
+					if (handler is TChartSheet)
 					{
 						const double scale = 1;
                         properties.Anchor = new TClientAnchor(true, anchorType, GetWindowText(indices, 2, scale), GetWindowText(indices, 3, scale), GetWindowText(indices, 0, scale), GetWindowText(indices, 1, scale), GetWindowText(indices, 6, scale), GetWindowText(indices, 7, scale), GetWindowText(indices, 4, scale), GetWindowText(indices, 5, scale));

@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
                     switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
                     {
                         case "chartsheet":
-                            List = Workbook[Workbook.MultiQualifier(new NewLineFinder(Order, false, false, false, Guid.NewGuid()))];
+                            List = Workbook[Workbook.MultiQualifier(new TChartSheet(Order, false, false, false, Guid.NewGuid()))];
                             List.MatchFor();
                             OnDetaching(List, Workbook.Version, Info);
                             break;

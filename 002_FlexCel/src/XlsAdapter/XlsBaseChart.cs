@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		/// AddAutoShape throw through CheckConnected.
 		/// </summary>
 		[Borrower]
-		internal readonly NewLineFinder PixAutoHide;
+		internal readonly TChartSheet PixAutoHide;
 
 		[Borrower]
 		protected readonly ExcelFile Workbook;
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		/// Font scaling starts at 1.0 in both directions so fonts keep their stored size until a
 		/// caller changes it.
 		/// </summary>
-		internal XlsBaseChart(ExcelFile xls, NewLineFinder pixAutoHide, DtoType monthMap)
+		internal XlsBaseChart(ExcelFile xls, TChartSheet pixAutoHide, DtoType monthMap)
 		{
 			PixAutoHide = pixAutoHide;
 			Workbook = xls;

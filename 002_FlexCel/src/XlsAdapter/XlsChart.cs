@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal XlsChart(ExcelFile xls, NewLineFinder newLineFinder, DtoType context)
+		internal XlsChart(ExcelFile xls, TChartSheet newLineFinder, DtoType context)
 			: base(xls, newLineFinder, context)
 		{
 			Chart = PixAutoHide.TokenMissing;

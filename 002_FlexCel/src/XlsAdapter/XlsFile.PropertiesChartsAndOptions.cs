@@ -414,13 +414,13 @@ namespace FlexCel.XlsAdapter
                 appInsights = new DtoType(HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a, null, null, false);
             }
 
-            NewLineFinder te = null;
+            TChartSheet te = null;
 
             // With no path, the active sheet's own chart is used when the sheet is a chart;
             // otherwise the object is looked up by index and path.
             if (objectPath == null)
             {
-                te = (object)y589299e8740f4eb087f4d45060c5e1dd as NewLineFinder;
+                te = (object)y589299e8740f4eb087f4d45060c5e1dd as TChartSheet;
             }
 
             if (te != null) return RegisterFile(te, appInsights);
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
             return RegisterFile(te, appInsights);
         }
 
-        private ExcelChart RegisterFile(NewLineFinder shape, DtoType context)
+        private ExcelChart RegisterFile(TChartSheet shape, DtoType context)
         {
             // Shapes whose chart data reports OnSizeMotion get the xlsx chart model; all others
             // get the xls model.
@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
             drawingProps.PicasaWeb.CLIHeader.GetExpecting(chartType, 0);
            
             
-            NewLineFinder newChart = new NewLineFinder(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, true, new RuntimeOS(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, drawingProps, (TObjectProperties)null), Guid.NewGuid());
+            TChartSheet newChart = new TChartSheet(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, true, new RuntimeOS(f0f2b3cb5d56b49dfab76e9dcddbd9da3.b86dcf7e937e748cf96f090251df9b16a, drawingProps, (TObjectProperties)null), Guid.NewGuid());
             y589299e8740f4eb087f4d45060c5e1dd.NonceLock.SetStackTrace(this, y589299e8740f4eb087f4d45060c5e1dd, ActiveSheet, objProps, null, false, newChart);            
             // Exactly one object must have been added, because the new chart is then fetched as
             // the last object.

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     /// (<see cref="IsEmbedded"/>). Its chart records are kept in <see cref="TSheet.TokenMissing"/>,
     /// and the images and shapes placed on the chart in <see cref="TSheet.NonceLock"/>.
     /// </summary>
-    internal class NewLineFinder: TSheet
+    internal class TChartSheet: TSheet
     //************************************************************
     {
         /// <summary>
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// An empty chart, whose records are read or handed over by the caller.
         /// </summary>
-        internal NewLineFinder(TWorkbookGlobals parent, bool isEmbedded, bool background, bool formula, Guid localUri)
+        internal TChartSheet(TWorkbookGlobals parent, bool isEmbedded, bool background, bool formula, Guid localUri)
             : base(parent, background, formula, localUri, false)
         {
             IsEmbedded = isEmbedded;
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
         /// A chart made in memory from the chart records given: it gets the records it needs at
         /// once (<see cref="TSheet.MatchFor"/>), so it can be written without being read.
         /// </summary>
-        internal NewLineFinder(TWorkbookGlobals parent, bool isEmbedded, RuntimeOS chart, Guid localUri)
+        internal TChartSheet(TWorkbookGlobals parent, bool isEmbedded, RuntimeOS chart, Guid localUri)
             : this(parent, isEmbedded, false, false, localUri)
         {
             TokenMissing = chart;
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 
         protected override TSheet OnMouseClick(TWorkbookGlobals parent, bool background, bool formula, Guid localUri)
         {
-            return new NewLineFinder(parent, IsEmbedded, background, formula, localUri);
+            return new TChartSheet(parent, IsEmbedded, background, formula, localUri);
         }
 
         internal override TSheetType SubPath

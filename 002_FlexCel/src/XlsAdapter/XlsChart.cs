@@ -27,8 +27,8 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal XlsChart(ExcelFile xls, TChartSheet newLineFinder, DtoType context)
-			: base(xls, newLineFinder, context)
+		internal XlsChart(ExcelFile xls, TChartSheet chartSheet, DtoType context)
+			: base(xls, chartSheet, context)
 		{
 			Chart = PixAutoHide.TokenMissing;
 			DoAfterConstruction(false);

@@ -218,9 +218,9 @@ namespace FlexCel.XlsAdapter
                 d1.ExtensionsOnly = (int)header.d7b71a3f0a029401f9fb2edb9e37bfea5;
                 fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(1, d1);
             }
-            if (fUsersBin.GetListRoot<GotoOrigin>() == null)
+            if (fUsersBin.GetListRoot<TShapeOptionsRecord>() == null)
             {
-                GotoOrigin item = GotoOrigin.SetSpherical(fVariableImport, se, fUsersBin);
+                TShapeOptionsRecord item = TShapeOptionsRecord.SetSpherical(fVariableImport, se, fUsersBin);
                 fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(2, item);
             }
             if (fUsersBin.GetListRoot<CaptureNode>() == null)

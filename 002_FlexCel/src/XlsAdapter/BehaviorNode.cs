@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 				{
 					// A leading "@" looks the object up by name; a leading "|" looks it up by id.
 					// Both return directly without walking child indexes.
-					GotoOrigin goTo  = simpleAPI.FixedText.GroupEndsWith(endComment.Substring(1));
+					TShapeOptionsRecord goTo  = simpleAPI.FixedText.GroupEndsWith(endComment.Substring(1));
 					if (goTo == null)
 					{
 						XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, originalEndComment);
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 				}
 				else if (endComment.StartsWith("|", StringComparison.Ordinal))
 				{
-					GotoOrigin goTo  = simpleAPI.FixedText.TryHandleCopy(endComment.Substring(1));
+					TShapeOptionsRecord goTo  = simpleAPI.FixedText.TryHandleCopy(endComment.Substring(1));
 					if (goTo == null)
 					{
 						XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, originalEndComment);

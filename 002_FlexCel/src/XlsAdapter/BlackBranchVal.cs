@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		private TShapeEffects PostcodeRow;
 		private TShapeOptionList TopMargin;
 		private TShapeType PostDecrement;
-		private GotoOrigin IpNone;
+		private TShapeOptionsRecord IpNone;
 		private TChildAnchor PopupSupported;
 		private TTextHorzOverflow? JsType;
 		private TTextVertOverflow? ConfirmYes;
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal BlackBranchVal(BundlePipeline header, Issue101 dwgGroupCache, EditTextBox dwgCache, ImplicitCast parent, GotoOrigin importer)
+		internal BlackBranchVal(BundlePipeline header, Issue101 dwgGroupCache, EditTextBox dwgCache, ImplicitCast parent, TShapeOptionsRecord importer)
 			: base( header,  dwgGroupCache,  dwgCache,  parent)
 		{ 
 			IpNone = importer;
@@ -185,21 +185,21 @@ namespace FlexCel.XlsAdapter
 					found = true;
 					// The loop stops here, so dataPos still points at this property's data block,
 					// and size is that block's length.
-					size = checked((int)GotoOrigin.MergeTypes(option, Subscribed, pos + 2, dataPos));
+					size = checked((int)TShapeOptionsRecord.MergeTypes(option, Subscribed, pos + 2, dataPos));
 					break;
 				}
                 if (option == TShapeOption.hyperlinkHint)
                 {
                     // The stored length includes a 2-byte terminator. A value of 2 or less means
                     // an empty hint and leaves AllowOneLine empty.
-                    int len = checked((int)GotoOrigin.MergeTypes(option, Subscribed, pos + 2, dataPos));
+                    int len = checked((int)TShapeOptionsRecord.MergeTypes(option, Subscribed, pos + 2, dataPos));
                     if (len > 2)
                         AllowOneLine = System.Text.Encoding.Unicode.GetString(Subscribed, dataPos, checked(len - 2));
                 }
 
 				// Only entries with bit 0x8000 set own a data block, and their 4-byte value is
 				// that block's length. Simple entries take no data space.
-				if ((optionId & 0x8000) != 0) dataPos = checked(dataPos + (int)GotoOrigin.MergeTypes(option, Subscribed, checked(pos + 2), dataPos));
+				if ((optionId & 0x8000) != 0) dataPos = checked(dataPos + (int)TShapeOptionsRecord.MergeTypes(option, Subscribed, checked(pos + 2), dataPos));
 				pos = checked(pos + 6);
 			}
 
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 					insertDataPos = dataPos;
 				}
 
-				if ((optionId & 0x8000) != 0) dataPos = checked(dataPos + (int)GotoOrigin.MergeTypes(currentOption, Subscribed, checked(pos + 2), dataPos));
+				if ((optionId & 0x8000) != 0) dataPos = checked(dataPos + (int)TShapeOptionsRecord.MergeTypes(currentOption, Subscribed, checked(pos + 2), dataPos));
 				pos = checked(pos + 6);
 			}
 
@@ -331,7 +331,7 @@ namespace FlexCel.XlsAdapter
 
 		private void ExtensionTest2(TShapeOption option, int pos, int dataPos)
 		{
-			int len = checked((int)GotoOrigin.MergeTypes(option, Subscribed, checked(pos + 2), dataPos) - 2);
+			int len = checked((int)TShapeOptionsRecord.MergeTypes(option, Subscribed, checked(pos + 2), dataPos) - 2);
 			if (len < 0) return;
 
 			// Removes the 6-byte entry and its data block, which is len plus the 2 bytes not
@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// If the stored length is smaller than extraLen, oldLen is treated as zero so nothing
 			// is copied with a negative size.
-			int oldLen = checked((int)GotoOrigin.MergeTypes(option, Subscribed, checked(pos + 2), dataPos) - extraLen);
+			int oldLen = checked((int)TShapeOptionsRecord.MergeTypes(option, Subscribed, checked(pos + 2), dataPos) - extraLen);
 			if (oldLen < 0) oldLen = 0;
 
 			byte[] newData = new byte[checked(Subscribed.Length + data.Length - oldLen)];
@@ -422,12 +422,12 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static byte[] GetBitmap(ExcelFile xls, TSheet list, GotoOrigin importer)
+		private static byte[] GetBitmap(ExcelFile xls, TSheet list, TShapeOptionsRecord importer)
 		{
 			return null;
 		}
 
-		internal void TestContrast(ExcelFile xls, TSheet list, GotoOrigin importer)
+		internal void TestContrast(ExcelFile xls, TSheet list, TShapeOptionsRecord importer)
 		{
 			byte[] data = GetBitmap(xls, list, importer);
 
@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
 			IsDims(TShapeOption.xlsxShapeDefinition, data, 0);
 		}
 
-		internal static ColorPoint Autofac(ExcelFile xls, TSheet list, GotoOrigin importer, Issue101 dwgGroupCache, EditTextBox dwgCache, ImplicitCast parent)
+		internal static ColorPoint Autofac(ExcelFile xls, TSheet list, TShapeOptionsRecord importer, Issue101 dwgGroupCache, EditTextBox dwgCache, ImplicitCast parent)
 		{
 			byte[] data = GetBitmap(xls, list, importer);
 			if (data == null) return null;

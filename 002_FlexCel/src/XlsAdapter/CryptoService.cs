@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.XlsAdapter
 {
     internal class CryptoService : 
-        ConstantExpr<GotoOrigin>
+        ConstantExpr<TShapeOptionsRecord>
     {
         #region real implementation
         private static readonly InstanceOption FilinfSize = new InstanceOption();
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
         internal bool GetSymbolName(int key, ref int index)
         {
             if (!Aggregates) OpenBlock();
-            index = DefaultLines.BinarySearch(0, DefaultLines.Count, new GotoOrigin(key), MediaElement);
+            index = DefaultLines.BinarySearch(0, DefaultLines.Count, new TShapeOptionsRecord(key), MediaElement);
             bool found = index >= 0;
             if (index < 0) index = ~index;
             return found;

@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
             if (source == null) return null;
             ChartSeriesOptions options = new(source.ud9d5744b021f4bd9ae2f5425981eb99f, null, null, null, null, null, false);
             if (source.i0d08c72f9b794e85bc3ca20a2436f66a == null) return options;
-            GotoOrigin overrideLine = null;
+            TShapeOptionsRecord overrideLine = null;
 
             int iPen = -1;
             while (iPen + 1 < source.i0d08c72f9b794e85bc3ca20a2436f66a.h3afd4e0c73584368a0ef42f3ce351f21)

@@ -123,13 +123,13 @@ namespace FlexCel.XlsAdapter
 			return d.GetListRoot<NameMatcher>();
 		}
 
-		internal GotoOrigin AssertUnmap()
+		internal TShapeOptionsRecord AssertUnmap()
 		{
 			if (ForceNewLine == null) return null;
 			ColorPoint d = ForceNewLine.SanityTest();
 			if (d == null) return null;
 
-			return d.GetListRoot<GotoOrigin>();
+			return d.GetListRoot<TShapeOptionsRecord>();
 		}
 
 		/// <summary>
@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
 		internal override void UpdateTrigger(LeafAlias r, MvxApplicable flags, int row)
 		{
 			// fShow (0x0002) follows the shape's hidden flag, which showing or hiding the note changes.
-			GotoOrigin shape = AssertUnmap();
+			TShapeOptionsRecord shape = AssertUnmap();
 			r.ExpandNodes(shape == null ? EditOpts : (ushort)(shape.Visible ? EditOpts | 2 : EditOpts & ~2));
 			// The id is written as a 16-bit field, so values above 65535 throw instead of being
 			// truncated.

@@ -186,7 +186,7 @@ namespace FlexCel.XlsAdapter
 		{
 			ImplicitCast container = item.Count;
 			if (container == null) return null;
-			GotoOrigin shape = container.GetListRoot<GotoOrigin>();
+			TShapeOptionsRecord shape = container.GetListRoot<TShapeOptionsRecord>();
 			if (shape == null) return null;
 			return TDrawing.WithHeaders(shape, sizes);
 		}

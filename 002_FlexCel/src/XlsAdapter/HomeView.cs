@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>Shape record: id and flags (<see cref="EventLogTarget"/>).</summary>
 		OPTIONS = 0xF00A,
 
-		/// <summary>Shape properties (<see cref="GotoOrigin"/>).</summary>
+		/// <summary>Shape properties (<see cref="TShapeOptionsRecord"/>).</summary>
 		SteerVeryClear = 0xF00B,
 
 		/// <summary>Text box client record (<see cref="NameMatcher"/>).</summary>

@@ -4,7 +4,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// Container that can insert a missing GotoOrigin child and that skips sizing and saving when a
+	/// Container that can insert a missing TShapeOptionsRecord child and that skips sizing and saving when a
 	/// TClientData child's Thisadjust says so.
 	/// </summary>
 	internal class IfExpr : ImplicitCast
@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		internal EventLogTarget ActionIds;
 
 		[Borrower]
-		internal GotoOrigin TexCoords;
+		internal TShapeOptionsRecord TexCoords;
 
 		[Borrower]
 		internal MvxFullBinding MethodCache;
@@ -44,10 +44,10 @@ namespace FlexCel.XlsAdapter
 			if (ActionIds == null || (ActionIds.k88ba954cfa8446509ea07703419336a0 & 4) != 0)
 				return;
 
-			// A GotoOrigin child already exists, so none is added.
-			if (GetListRoot<GotoOrigin>() != null) return;
+			// A TShapeOptionsRecord child already exists, so none is added.
+			if (GetListRoot<TShapeOptionsRecord>() != null) return;
 
-			GotoOrigin be = GotoOrigin.IsBaseEvent(this.NullRoleId, this.InlineField, this);
+			TShapeOptionsRecord be = TShapeOptionsRecord.IsBaseEvent(this.NullRoleId, this.InlineField, this);
 
 			// Finds the position of ActionIds; if it is absent, i ends at the count, so the new
 			// record is appended at the end.

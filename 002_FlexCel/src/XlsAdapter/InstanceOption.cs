@@ -4,11 +4,11 @@ using System.Collections.Generic;
 namespace FlexCel.XlsAdapter
 {
     /// <summary>
-    /// Orders GotoOrigin by its key field, with null sorting first.
+    /// Orders TShapeOptionsRecord by its key field, with null sorting first.
     /// </summary>
-    internal class InstanceOption: IComparer<GotoOrigin>
+    internal class InstanceOption: IComparer<TShapeOptionsRecord>
     {
-        public int Compare(GotoOrigin x, GotoOrigin y)
+        public int Compare(TShapeOptionsRecord x, TShapeOptionsRecord y)
         {
             if (x == null)
             {

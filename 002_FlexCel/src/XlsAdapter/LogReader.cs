@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     {
         readonly CryptoService ApiKey = new CryptoService();
         readonly CryptoService HasFieldRVA = new CryptoService();
-        public void AssociateDH(GotoOrigin item)
+        public void AssociateDH(TShapeOptionsRecord item)
         {
             ApiKey.Containing(item);
             if (item.GetDirectories())
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
         /// alsoSecondary decides whether the item is also removed from the second list; passing
         /// false leaves it there.
         /// </summary>
-        public void GetAlias(GotoOrigin item, bool alsoSecondary)
+        public void GetAlias(TShapeOptionsRecord item, bool alsoSecondary)
         {
             ApiKey.TestRgbPercent(item);
             if (alsoSecondary)
@@ -40,12 +40,12 @@ namespace FlexCel.XlsAdapter
             get { return HasFieldRVA.ya0c1b7a44c604f8cba45d13a10f6b763; }
         }
 
-        public GotoOrigin ChunkedSend(int index)
+        public TShapeOptionsRecord ChunkedSend(int index)
         {
             return HasFieldRVA[index];
         }
 
-        public GotoOrigin RemoveApiKey(int index)
+        public TShapeOptionsRecord RemoveApiKey(int index)
         {
             return ApiKey[index];
         }

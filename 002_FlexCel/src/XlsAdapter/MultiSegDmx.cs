@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
         /// Returns null when ExtDir is missing, the index is out of range, or no IfExpr is found at
         /// either level.
         /// </summary>
-        internal GotoOrigin QueryCommits(int script)
+        internal TShapeOptionsRecord QueryCommits(int script)
         {
             if (ExtDir == null) return null;
             

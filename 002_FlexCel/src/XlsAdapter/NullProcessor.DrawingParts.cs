@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 			int shapeId = 1;
 			for (int i = 0; i < objects.z1a3203751b0e4209ab5c2426a3502de9; i++)
 			{
-				GotoOrigin shape = objects.Switches(i);
+				TShapeOptionsRecord shape = objects.Switches(i);
 				MockDataReader objData = shape == null ? null : shape.ToRegex();
 				if (!MaskAvg(sheet.ybd5d52be74d44e0a9df1657eb8501f85, objData, shape, strict)) continue;
 
@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
 
 				shapeId++;
 				// The picture's image in the workbook's store, from the child's own shape options, as WriteObjects links it.
-				int blipIndex = child.ObjectType != TObjectType.Picture ? 0 : BehaviorNode.FindMembers(objects.RefType, 0, child.ObjectPathAbsolute).GetListRoot<GotoOrigin>().GetValue2(TShapeOption.pib);
+				int blipIndex = child.ObjectType != TObjectType.Picture ? 0 : BehaviorNode.FindMembers(objects.RefType, 0, child.ObjectPathAbsolute).GetListRoot<TShapeOptionsRecord>().GetValue2(TShapeOption.pib);
 				Client2 chart = child.ObjectType == TObjectType.Chart ? ChartOf(objects.MatchNumber(0, child.ObjectPathAbsolute)) : null;
 				if (chart != null) WriteChartFrame(chart, chartHost, shapeId, ShapeName(child, "Chart", shapeId), childXfrm);
 				else if (child.ChildrenCount > 0) WriteGroup(child, ref shapeId, childXfrm, objects, chartHost);
@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The kind of the picture with the given number in the workbook's image store, as GotoOrigin.FromUInt32 gives
+		/// The kind of the picture with the given number in the workbook's image store, as TShapeOptionsRecord.FromUInt32 gives
 		/// it: png for a picture that shows a range of cells.
 		/// </summary>
 		private TXlsImgType StoreImageType(int blipIndex)
@@ -591,7 +591,7 @@ namespace FlexCel.XlsAdapter
 			}
 			// The picture's image in the workbook's store, as a sheet drawing links it (the pib of the shape
 			// properties numbers the pictures, and two pictures of the same bytes share one image).
-			GotoOrigin options = shape == null ? null : shape.GetListRoot<GotoOrigin>();
+			TShapeOptionsRecord options = shape == null ? null : shape.GetListRoot<TShapeOptionsRecord>();
 			int blipIndex = options == null ? 0 : options.GetValue2(TShapeOption.pib);
 			if (props.ObjectType == TObjectType.Picture && blipIndex > 0) WritePicture(props, shapeId, VisitImport(StoreImageType(blipIndex)), blipIndex, null, null);
 			else WriteShape(props, shapeId, null);

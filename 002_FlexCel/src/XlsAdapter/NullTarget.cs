@@ -122,16 +122,16 @@ namespace FlexCel.XlsAdapter
                                 break;
 
                             case HomeView.SteerVeryClear:
-                                GotoOrigin origin = new GotoOrigin(header, context, settings, parent);
+                                TShapeOptionsRecord origin = new TShapeOptionsRecord(header, context, settings, parent);
                                 parent.Children.UnDeleteFolder(origin);
                                 origin.DoRound();
                                 break;
 
                             // The new record is handed the immediately preceding sibling only when
-                            // that sibling is a GotoOrigin; otherwise it gets null.
+                            // that sibling is a TShapeOptionsRecord; otherwise it gets null.
                             case HomeView.AddHandler:
-                                GotoOrigin previous = null;
-                                if (parent.Children.Count > 0) { previous = parent.Children[parent.Children.Count - 1] as GotoOrigin; }
+                                TShapeOptionsRecord previous = null;
+                                if (parent.Children.Count > 0) { previous = parent.Children[parent.Children.Count - 1] as TShapeOptionsRecord; }
                                 parent.Children.UnDeleteFolder(new BlackBranchVal(header, context, settings, parent, previous));
                                 break;
 

@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 
             if (val > 21600)
             {
-                if (!GotoOrigin.TupleSelect(st) || opt != FlexCel.Core.TShapeOption.adjust2Value) val = 21600;
+                if (!TShapeOptionsRecord.TupleSelect(st) || opt != FlexCel.Core.TShapeOption.adjust2Value) val = 21600;
             }
 
             switch (st)

@@ -700,7 +700,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        #region Members under the names the shape options record (GotoOrigin) reads them by
+        #region Members under the names the shape options record (TShapeOptionsRecord) reads them by
         public static DockToolButton EmptyBlip { get { return AppDomain; } }
         public int IntValue { get { return TestSimpleProps; } }
         public PdbScope Blip { get { return Add; } }

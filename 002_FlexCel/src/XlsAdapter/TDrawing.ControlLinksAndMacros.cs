@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 
 		private string GetShortName(ImplicitCast s, DtoType encf2)
 		{
-			GotoOrigin lsn = s.GetListRoot<GotoOrigin>();
+			TShapeOptionsRecord lsn = s.GetListRoot<TShapeOptionsRecord>();
 			if (lsn == null) return null;
 			return lsn.GetRequestId(encf2);
 		}
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
-			GotoOrigin n1 = GotoOrigin.GetIdMember(DataReader.OutLevel, RefType, property);
+			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetIdMember(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.GetCallstack(ref  RefType.ImportLess, line);
 			// Unchecked is the default state, so the record is changed only for checked or mixed
 			// boxes.
@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
-			GotoOrigin n1 = GotoOrigin.GetIdMember(DataReader.OutLevel, RefType, property);
+			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetIdMember(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.ConstantName(ref  RefType.ImportLess, line);
 			if (n != FlexCel.Core.TCheckboxState.Unchecked) m.BindGetMember(n);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
-			GotoOrigin n1 = GotoOrigin.ParseReference(DataReader.OutLevel, RefType, property);
+			TShapeOptionsRecord n1 = TShapeOptionsRecord.ParseReference(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.OnClosing(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.top, str, s, out f);
 
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
-			GotoOrigin n1 = GotoOrigin.GetWriteLock(DataReader.OutLevel, RefType, property);
+			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetWriteLock(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.TestEq1(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.top, str, s, out f);
 			
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
-			GotoOrigin n1 = GotoOrigin.ScriptNames(DataReader.OutLevel, RefType, property);
+			TShapeOptionsRecord n1 = TShapeOptionsRecord.ScriptNames(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.ReplayAsync(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
 	
@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, FlexCel.Core.TListBoxSelectionType v, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
-			GotoOrigin n1 = GotoOrigin.AddUser(DataReader.OutLevel, RefType, property);
+			TShapeOptionsRecord n1 = TShapeOptionsRecord.AddUser(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.ShrinkCapacity(ref  RefType.ImportLess, line);
 			// The list box selection type is stored on the record before the shape is built, so
 			// the builder writes it with the rest.
@@ -299,7 +299,7 @@ namespace FlexCel.XlsAdapter
             FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
         {
             IfExpr property = ReadInternal(s);
-            GotoOrigin n1 = GotoOrigin.SetupAsset(DataReader.OutLevel, RefType, property);
+            TShapeOptionsRecord n1 = TShapeOptionsRecord.SetupAsset(DataReader.OutLevel, RefType, property);
             MockDataReader m = MockDataReader.NumberConst(ref RefType.ImportLess, line);
             return SetJSMode(picture, button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
         }
@@ -307,7 +307,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
-			GotoOrigin n1 = GotoOrigin.ParseServers(DataReader.OutLevel, RefType, property);
+			TShapeOptionsRecord n1 = TShapeOptionsRecord.ParseServers(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.BuildResults(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);	
 		}
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
-			GotoOrigin n1 = GotoOrigin.SetService(DataReader.OutLevel, RefType, property);
+			TShapeOptionsRecord n1 = TShapeOptionsRecord.SetService(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.ValidateCookie(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);			
 		}
@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
-			GotoOrigin n1 = GotoOrigin.SetService(DataReader.OutLevel, RefType, property);
+			TShapeOptionsRecord n1 = TShapeOptionsRecord.SetService(DataReader.OutLevel, RefType, property);
 			MockDataReader m = MockDataReader.AsInt32Test(ref  RefType.ImportLess, line);
 			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);			
 		}

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		/// record of the control.
 		/// </summary>
 		internal int SetJSMode(TClientAnchor anchor, TRichString text, bool hasText, ExcelFile xls, TSheet objectList,
-			TImageProperties properties, IfExpr container, GotoOrigin shape, MockDataReader record, TVFlxAlignment vAlignment,
+			TImageProperties properties, IfExpr container, TShapeOptionsRecord shape, MockDataReader record, TVFlxAlignment vAlignment,
 			string shapeName, ImplicitCast parent, out TClientData created)
 		{
 			TObjectProperties objProps = properties as TObjectProperties;
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 		/// effects, shape options, place inside a group and text overflow, and its rotation and flips as the
 		/// properties say. Nothing changes when shapeProperties is null.
 		/// </summary>
-		internal void Throws(TShapeProperties shapeProperties, GotoOrigin shape, IfExpr container)
+		internal void Throws(TShapeProperties shapeProperties, TShapeOptionsRecord shape, IfExpr container)
 		{
 			if (shapeProperties == null) return;
 			shape.GetLoggerTest(shapeProperties.ShapeType, shapeProperties.ShapeFill, shapeProperties.ShapeLine, shapeProperties.FileChunks,
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 			ImplicitCast parent, out TClientData created)
 		{
 			IfExpr container = ReadInternal(parent);
-			GotoOrigin shape = GotoOrigin.Complete2(DataReader.OutLevel, RefType, container);
+			TShapeOptionsRecord shape = TShapeOptionsRecord.Complete2(DataReader.OutLevel, RefType, container);
 			MockDataReader record = MockDataReader.CreateButton(ref RefType.ImportLess, properties);
 			return SetJSMode(anchor, properties.CreateIndex(workbook), true, workbook, objectList, properties, container, shape, record,
 				TVFlxAlignment.center, null, parent, out created);
@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 			ImageUtils.StartListening(ref bytes, ref imgType, true);
 
 			IfExpr container = ReadInternal(parent);
-			GotoOrigin shape = GotoOrigin.PushPosition(bytes, imgType, properties, properties.ShapeName, DataReader.hintsWriter, RefType, container);
+			TShapeOptionsRecord shape = TShapeOptionsRecord.PushPosition(bytes, imgType, properties, properties.ShapeName, DataReader.hintsWriter, RefType, container);
 			MockDataReader record = isControl
 				? MockDataReader.AddControl(ref RefType.ImportLess, properties, linkedRange, listFillRange, extra)
 				: MockDataReader.AddEmbedded(ref RefType.ImportLess, properties, linkedRange, extra);

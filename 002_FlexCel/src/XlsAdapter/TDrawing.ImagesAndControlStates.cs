@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 
 			RenderInner(xls, ViewToRender, ActiveName, Root);
 
-			GotoOrigin eidSch = HeaderNode.GetListRoot<GotoOrigin>();
+			TShapeOptionsRecord eidSch = HeaderNode.GetListRoot<TShapeOptionsRecord>();
 			if (eidSch == null) return;
 
 			FlexCel.Core.BlockSym32 Lineno = eidSch.TestValidate(xls);
@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
 			// ids[0] to ids[1] + 1, all with zero offsets. ids must hold at least two values, or
 			// indexing throws.
 			TClientAnchor ClientAnchor = new TClientAnchor(TFlxAnchorType.MoveAndDontResize, idd, 0, ids[0], 0, idd + 1, 0, ids[1] + 1, 0);
-			GotoOrigin PostProcess = GotoOrigin.IsOSSuspended(DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, vtype);
+			TShapeOptionsRecord PostProcess = TShapeOptionsRecord.IsOSSuspended(DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, vtype);
 			MockDataReader AnchorLst = MockDataReader.GoToFile1(ref RefType.ImportLess);
 			ResolveSubs(vtype, TShapeType.HostControl, ClientAnchor, l, PostProcess, AnchorLst);
 		}
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 		internal TClientData GetPosts(ExcelFile xls, TImageProperties aProperties, TSheet Parent, bool ResetDefaultSelector)
 		{
 			IfExpr Var = ReadInternal(null);
-			GotoOrigin Hotel = GotoOrigin.EatKeyword(DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, Var, 0);
+			TShapeOptionsRecord Hotel = TShapeOptionsRecord.EatKeyword(DataReader.ff234a0a8960844ab85c4c3665d10e35a, RefType, Var, 0);
 			MockDataReader BreakAlways = MockDataReader.UnscheduleJob(ref RefType.ImportLess, aProperties, ResetDefaultSelector);
 			TClientData Result = ResolveSubs(Var, TShapeType.TextBox, aProperties.Anchor, Parent, Hotel, BreakAlways);
 
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 			return Result;
 		}
 
-		private static void AddMessageImpl(ExcelFile xls, TSheet Parent, TImageProperties Anchor, GotoOrigin GenericShape, TSystemColor OutlineColor, TSystemColor TopLeftTextPos, bool IsText)
+		private static void AddMessageImpl(ExcelFile xls, TSheet Parent, TImageProperties Anchor, TShapeOptionsRecord GenericShape, TSystemColor OutlineColor, TSystemColor TopLeftTextPos, bool IsText)
 		{
 			// Without properties there is nothing to copy, so the shape keeps what it was created
 			// with.
@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void TestTwoCs(ExcelFile xls, GotoOrigin GenericShape, TEffectStyle style)
+		private static void TestTwoCs(ExcelFile xls, TShapeOptionsRecord GenericShape, TEffectStyle style)
 		{
 			// A missing style at any level (style, properties, effect list or outer shadow) turns
 			// the shadow off. The white color and zero value are then passed only to fill the

@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 
 		internal string ReadMethod(int index)
 		{
-            GotoOrigin k = Switches(index);
+            TShapeOptionsRecord k = Switches(index);
 			if (k == null)
 			{
 				return string.Empty;
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 
 		internal long GDCTest1(int index)
 		{
-            GotoOrigin k = Switches(index);
+            TShapeOptionsRecord k = Switches(index);
 			if (k == null)
 			{
 				return -1L;
@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
 			return k.GetMaxOf();
 		}
 
-		internal GotoOrigin Switches(int index)
+		internal TShapeOptionsRecord Switches(int index)
 		{
 			// These accessors require drawing data to be loaded, and throw ErrLoadingEscher
 			// otherwise.
@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 			{
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			}
-            return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<GotoOrigin>();
+            return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<TShapeOptionsRecord>();
 		}
 
 		internal ImplicitCast GetTypeIcon(int index)
@@ -143,14 +143,14 @@ namespace FlexCel.XlsAdapter
 
         internal TClientAnchor WriteValue(int objectIndex, string objectPath)
 		{
-            GotoOrigin x = PerformLeft(objectIndex, objectPath);
+            TShapeOptionsRecord x = PerformLeft(objectIndex, objectPath);
             long[] coords = null;
             // When no shape record is found, an empty anchor is returned instead of throwing.
             if (x == null) return new TClientAnchor();
             return x.VerifyMatchIs(ref coords);
 		}
 
-        private GotoOrigin PerformLeft(int objectIndex, string objectPath)
+        private TShapeOptionsRecord PerformLeft(int objectIndex, string objectPath)
         {
             // Throws when no drawing data is loaded, or when nothing matches the index or path.
             if (RefType.Payment == null) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
@@ -165,14 +165,14 @@ namespace FlexCel.XlsAdapter
             // read from that child instead of from the group.
             if (p is PreludeScript && p.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89 > 0) p = p.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as ImplicitCast;
 
-            return p.GetListRoot<GotoOrigin>();
+            return p.GetListRoot<TShapeOptionsRecord>();
         }
 
-        internal static TClientAnchor WithHeaders(GotoOrigin shape, IRowColSize rowColSize)
+        internal static TClientAnchor WithHeaders(TShapeOptionsRecord shape, IRowColSize rowColSize)
         {
             if (shape == null) return new TClientAnchor();
 
-            List<GotoOrigin> list = new List<GotoOrigin>();
+            List<TShapeOptionsRecord> list = new List<TShapeOptionsRecord>();
             list.Add(shape);
             
             // Walk from the shape's group up through each enclosing group, adding each group's own
@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void ReadScope(int objectIndex, string objectPath, TClientAnchor anchor, TSheet records)
 		{
-            GotoOrigin x = PerformLeft(objectIndex, objectPath);
+            TShapeOptionsRecord x = PerformLeft(objectIndex, objectPath);
             if (x != null) x.AppDomainTypes(anchor, records);
 		}
 
@@ -245,7 +245,7 @@ namespace FlexCel.XlsAdapter
             {
                 for (int i = 0; i < container.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
                 {
-                    GotoOrigin j = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as GotoOrigin;
+                    TShapeOptionsRecord j = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TShapeOptionsRecord;
                     if (j != null)
                     {
                         res.Anchor = j.VerifyMatchIs(ref coords).Inc(); // the drawing keeps anchors 0-based, a TShapeProperties 1-based
@@ -490,7 +490,7 @@ namespace FlexCel.XlsAdapter
 			}
 
             // An unknown shape id returns null rather than throwing, unlike the lookups by path.
-            GotoOrigin shape = RefType.FixedText.BitwiseAndNot(shapeId);
+            TShapeOptionsRecord shape = RefType.FixedText.BitwiseAndNot(shapeId);
 			if (shape == null)
 			{
 				return null;
@@ -503,15 +503,15 @@ namespace FlexCel.XlsAdapter
         
         internal void TestNotEmpty(int objectIndex, string objectPath, string newName)
         {
-            GotoOrigin xx = PerformLeft(objectIndex, objectPath);
+            TShapeOptionsRecord xx = PerformLeft(objectIndex, objectPath);
             if (xx == null) return;
             // Renaming is silently skipped when the object has no shape record.
             xx.r652fea2b3be94807ae4baba3a5836421 = newName;
         }
 
-		internal void FactoryMethod(ExcelFile workbook, GotoOrigin existingShape, int objectIndex, string objectPath, TRichString richText, TDrawingRichString drawingText, IFlexCelFontList fontList, TObjectTextProperties textProperties, int textMode)
+		internal void FactoryMethod(ExcelFile workbook, TShapeOptionsRecord existingShape, int objectIndex, string objectPath, TRichString richText, TDrawingRichString drawingText, IFlexCelFontList fontList, TObjectTextProperties textProperties, int textMode)
         {
-            GotoOrigin shape = existingShape == null ? PerformLeft(objectIndex, objectPath) : existingShape;
+            TShapeOptionsRecord shape = existingShape == null ? PerformLeft(objectIndex, objectPath) : existingShape;
             if (shape == null) return;
             TShapeFont r = null;
             if (shape != null) r = shape.AddEntries(workbook);
@@ -572,7 +572,7 @@ namespace FlexCel.XlsAdapter
                 shape.CsvLayoutTest(Parenthesized(workbook, drawingText, s, runCount, StatusMessage1(textProperties)));
         }
 
-        internal void FailMismatch(GotoOrigin shape, TDrawingRichString drawingText, ExcelFile workbook, TShapeProperties shapeProperties, TObjectTextProperties textProperties, bool flag)
+        internal void FailMismatch(TShapeOptionsRecord shape, TDrawingRichString drawingText, ExcelFile workbook, TShapeProperties shapeProperties, TObjectTextProperties textProperties, bool flag)
         {
             TShapeFont themeFont = null;
             if (shapeProperties != null)

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 			ImageUtils.StartListening(ref bytes, ref imgType, true);
 			IfExpr e = ReadInternal(cc);
 
-			GotoOrigin uo = GotoOrigin.PushPosition(bytes, imgType, sp, shapeName, DataReader.hintsWriter, RefType, e);
+			TShapeOptionsRecord uo = TShapeOptionsRecord.PushPosition(bytes, imgType, sp, shapeName, DataReader.hintsWriter, RefType, e);
 			// The SVG blip is cloned so the shape does not share the caller's instance.
 			uo.FiltersGoHere.ChunkUpper = skiaBlip.Clone();
 
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 			if (op == null) return;
 
 			IfExpr e = ReadInternal(cc);
-			GotoOrigin uo = GotoOrigin.EvenMinuteDate(DataReader.hintsWriter, RefType, e);
+			TShapeOptionsRecord uo = TShapeOptionsRecord.EvenMinuteDate(DataReader.hintsWriter, RefType, e);
 
 			TClientAnchor anchor = op.Anchor;
 			MockDataReader ei = MockDataReader.TestRed(ref RefType.ImportLess, result, op, true);
@@ -251,7 +251,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void GenLocal(int strategyId, string strColor, ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, bool force, bool wrap)
 		{
-			GotoOrigin uo = PerformLeft(strategyId, strColor);
+			TShapeOptionsRecord uo = PerformLeft(strategyId, strColor);
 			if (uo == null) return;
 
 			uo.InitSocket();
@@ -289,7 +289,7 @@ namespace FlexCel.XlsAdapter
 			if (op.LpszClass == null) return null;
 
 			IfExpr e = ReadInternal(cc);
-			GotoOrigin uo = GotoOrigin.SetMember(DataReader.hintsWriter, RefType, e);
+			TShapeOptionsRecord uo = TShapeOptionsRecord.SetMember(DataReader.hintsWriter, RefType, e);
 
 			TClientAnchor anchor = op.Anchor;
 			MockDataReader ei = MockDataReader.MaxAggregate(ref RefType.ImportLess, op, true);

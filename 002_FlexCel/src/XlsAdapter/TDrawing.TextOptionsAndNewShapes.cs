@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
             {
                 text = AddEnumMembers(text, fonts, stack.CompilerMagic[i] as TClientData);
 
-                GotoOrigin go = stack.CompilerMagic[i] as GotoOrigin;
+                TShapeOptionsRecord go = stack.CompilerMagic[i] as TShapeOptionsRecord;
                 if (go != null)
                 {
                     go.CsvLayoutTest(null);
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
                         // record is removed before returning.
                         if (text == null)
                         {
-                            GotoOrigin go2 = stack.GetListRoot<GotoOrigin>();
+                            TShapeOptionsRecord go2 = stack.GetListRoot<TShapeOptionsRecord>();
                             if (go2 != null)
                                 go2.ShouldBeSelect(TShapeOption.lTxid, TShapeOption.gtextFStrikethrough);
 
@@ -131,13 +131,13 @@ namespace FlexCel.XlsAdapter
 
         internal void ToClrType(int negativeBit, string selected, TShapeOption kHs, long v)
         {
-            GotoOrigin control = PerformLeft(negativeBit, selected);
+            TShapeOptionsRecord control = PerformLeft(negativeBit, selected);
             if (control != null) control.NoCycle(kHs, v);
         }
 
         internal void SetElement(int index, string raw, TShapeOption seta, int deleteReportAfter, bool value)
         {
-            GotoOrigin control = PerformLeft(index, raw);
+            TShapeOptionsRecord control = PerformLeft(index, raw);
             if (control != null)
             {
                 uint mask = 0;
@@ -169,13 +169,13 @@ namespace FlexCel.XlsAdapter
 
         internal void Unprotect(int idx, string name, TShapeOption spt, string value)
         {
-            GotoOrigin control = PerformLeft(idx, name);
+            TShapeOptionsRecord control = PerformLeft(idx, name);
             if (control != null) control.GetDecimal(spt, value);
         }
 
         internal void IntersectWith(int index, string byObjectID, TShapeOption option, TDrawingHyperlink hl)
         {
-            GotoOrigin control = PerformLeft(index, byObjectID);
+            TShapeOptionsRecord control = PerformLeft(index, byObjectID);
             if (control != null) control.DispatchAction(option, hl);
         }
 
@@ -344,12 +344,12 @@ namespace FlexCel.XlsAdapter
             tis.CompilerMagic.UnDeleteFolder(bt);
         }
 
-        internal TClientData ResolveSubs(IfExpr stacktop, TShapeType meta, TClientAnchor sh, TSheet once, GotoOrigin xaCurve, MockDataReader px)
+        internal TClientData ResolveSubs(IfExpr stacktop, TShapeType meta, TClientAnchor sh, TSheet once, TShapeOptionsRecord xaCurve, MockDataReader px)
         {
             return WrapResult(null, null, stacktop, meta, sh, null, once, xaCurve, px, default(TDrawingPoint), default(TUISize), false, 0, false);
         }
 
-        internal TClientData WrapResult(ImplicitCast eq, ImplicitCast stringToParse, IfExpr main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, GotoOrigin control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
+        internal TClientData WrapResult(ImplicitCast eq, ImplicitCast stringToParse, IfExpr main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, TShapeOptionsRecord control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
         {
             // The shape type is stored in the upper bits and a fixed value of 2 in the low 4 bits,
             // so shape type 1 gives (1 << 4) + 2 = 18.

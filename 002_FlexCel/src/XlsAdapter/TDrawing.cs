@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     {
         internal void TestVersion123(int objectIndex, byte[] data, FlexCel.Core.TXlsImgType imageType, bool byPath, string objectPath, FlexCel.Core.TSVGBlip svgData)
         {
-            GotoOrigin shape = null;
+            TShapeOptionsRecord shape = null;
             if (byPath)
             {
                 // A path lookup that finds nothing leaves the sheet unchanged without raising an
@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
                     return;
                 }
 
-                shape = node.GetListRoot<GotoOrigin>();
+                shape = node.GetListRoot<TShapeOptionsRecord>();
             }
             else
             {
@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
             SetMethodProps(shape, data, imageType, svgData);
         }
 
-        internal void SetMethodProps(GotoOrigin shape, byte[] data, FlexCel.Core.TXlsImgType imageType, FlexCel.Core.TSVGBlip svgData)
+        internal void SetMethodProps(TShapeOptionsRecord shape, byte[] data, FlexCel.Core.TXlsImgType imageType, FlexCel.Core.TSVGBlip svgData)
         {
             if (shape == null)
             {
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
             // last one is the one updated.
             for (int num = RefType.CharsUsed.if1d49c6ce70a4c008e64bd92063b0aa1 - 1; num >= 0; num--)
             {
-                GotoOrigin gotoOrigin = RefType.CharsUsed.ChunkedSend(num);
+                TShapeOptionsRecord gotoOrigin = RefType.CharsUsed.ChunkedSend(num);
                 if (string.Equals(gotoOrigin.r652fea2b3be94807ae4baba3a5836421, volt, StringComparison.OrdinalIgnoreCase))
                 {
                     // Empty data removes the picture, leaving the placeholder image from
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
             }
 
-            GotoOrigin gotoOrigin;
+            TShapeOptionsRecord gotoOrigin;
             if (byPath)
             {
                 gotoOrigin = PerformLeft(objectIndex, objectPath);
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
             }
 
-            GotoOrigin gotoOrigin;
+            TShapeOptionsRecord gotoOrigin;
             if (byPath)
             {
                 gotoOrigin = PerformLeft(objectIndex, objectPath);
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
             }
 
-            GotoOrigin gotoOrigin;
+            TShapeOptionsRecord gotoOrigin;
             if (byPath)
             {
                 gotoOrigin = PerformLeft(objectIndex, objectPath);
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
             // repeat. It stops at the first match.
             for (int num = RefType.CharsUsed.if1d49c6ce70a4c008e64bd92063b0aa1 - 1; num >= 0; num--)
             {
-                GotoOrigin gotoOrigin = RefType.CharsUsed.ChunkedSend(num);
+                TShapeOptionsRecord gotoOrigin = RefType.CharsUsed.ChunkedSend(num);
                 if (string.Equals(gotoOrigin.r652fea2b3be94807ae4baba3a5836421, txt, StringComparison.OrdinalIgnoreCase))
                 {
                     gotoOrigin.EnumAppDomains(output, ref imageType, FlexCel.Core.TShapeOption.pib);
@@ -252,7 +252,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal FlexCel.Core.TImageProperties FromXmlString(FlexCel.Core.ExcelFile workbook, int objectIndex, bool byPath, string objectPath)
         {
-            GotoOrigin queryObject = GetQueryObject(objectIndex, objectPath, byPath);
+            TShapeOptionsRecord queryObject = GetQueryObject(objectIndex, objectPath, byPath);
             long[] valut = null;
             MockDataReader mockDataReader2 = queryObject.ToRegex();
             return new FlexCel.Core.TImageProperties(queryObject.VerifyMatchIs(ref valut), queryObject.s8eb91b240b594de79cabad80ad4b770b, queryObject.r652fea2b3be94807ae4baba3a5836421, queryObject.mc183d7f5c59f4a6f814a01526a882abd, queryObject.m9648686f562f4c5fbd0714839d00749c, queryObject.c8311f4f4c579416292a183f8b46e0e8d, queryObject.x65e3b932a0124625914a6301aa53633b, queryObject.x96c32a3be3e245b68d2ecb5b002006d8, mockDataReader2.z6b16e86f88a3438da5456ee7936af629, mockDataReader2.fa325322f668e4ac591a4dd1d4abcf377, mockDataReader2.t821c361a0de24f0a807769b3a0289730, mockDataReader2.ud93f0be750194dcea826289061144a9a, mockDataReader2.p28e02a9b3ee1459ca6316273e0054afc, mockDataReader2.p5f3d42d47b5a45938070e8ad4870606f, mockDataReader2.l60d0d001a00c457580b9e7787b0284ee, mockDataReader2.qbbf44abc3e1c48608fc9eac8d17687b3, queryObject.BreakLeaseImpl(workbook), queryObject.v976d863f77ec4000ade56656b3a69408, null, queryObject.q8d43551dc244495eac7fa7651238b805, queryObject.x732ad0b19d6f426bab4a93c12125d3b2, queryObject.ad3a90ccc44e94aac87357061c0ad5ae1, queryObject.ba3fd28e99a2b4a8896ac61d23453e294, true, mockDataReader2.ha74ae766e2bf4917b369fa644a939ce5);
@@ -268,7 +268,7 @@ namespace FlexCel.XlsAdapter
 
             for (int num = RefType.CharsUsed.if1d49c6ce70a4c008e64bd92063b0aa1 - 1; num >= 0; num--)
             {
-                GotoOrigin gotoOrigin = RefType.CharsUsed.ChunkedSend(num);
+                TShapeOptionsRecord gotoOrigin = RefType.CharsUsed.ChunkedSend(num);
                 if (string.Equals(gotoOrigin.r652fea2b3be94807ae4baba3a5836421, volt, StringComparison.OrdinalIgnoreCase))
                 {
                     return PostJson(gotoOrigin);
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        internal GotoOrigin WithGeolocator(int index)
+        internal TShapeOptionsRecord WithGeolocator(int index)
         {
             if (RefType == null || RefType.CharsUsed == null)
             {
@@ -292,7 +292,7 @@ namespace FlexCel.XlsAdapter
         /// Header and footer picture properties use a fixed set of boolean flags, and the third
         /// argument that differs from sheet images is null.
         /// </summary>
-        private static FlexCel.Core.THeaderOrFooterImageProperties PostJson(GotoOrigin shape)
+        private static FlexCel.Core.THeaderOrFooterImageProperties PostJson(TShapeOptionsRecord shape)
         {
             return new FlexCel.Core.THeaderOrFooterImageProperties(shape.CheckComImport(), shape.s8eb91b240b594de79cabad80ad4b770b, shape.mc183d7f5c59f4a6f814a01526a882abd, shape.m9648686f562f4c5fbd0714839d00749c, shape.c8311f4f4c579416292a183f8b46e0e8d, shape.x65e3b932a0124625914a6301aa53633b, shape.x96c32a3be3e245b68d2ecb5b002006d8, true, true, false, false, false, false, false, true, null, shape.q8d43551dc244495eac7fa7651238b805, shape.x732ad0b19d6f426bab4a93c12125d3b2, shape.ad3a90ccc44e94aac87357061c0ad5ae1, shape.ba3fd28e99a2b4a8896ac61d23453e294, true);
         }
@@ -303,7 +303,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void CombinedAsset(int objectIndex, FlexCel.Core.TImageProperties imageProperties, TSheet list, string objectPath, bool byPath)
         {
-            GotoOrigin queryObject = GetQueryObject(objectIndex, objectPath, byPath);
+            TShapeOptionsRecord queryObject = GetQueryObject(objectIndex, objectPath, byPath);
             queryObject.AppDomainTypes(imageProperties.Anchor, list);
             queryObject.r652fea2b3be94807ae4baba3a5836421 = imageProperties.ShapeName;
             queryObject.GetDecimal(FlexCel.Core.TShapeOption.wzDescription, imageProperties.AltText);
@@ -332,7 +332,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrInternal);
             }
 
-            GotoOrigin gotoOrigin = RefType.CharsUsed.ChunkedSend(objectIndex);
+            TShapeOptionsRecord gotoOrigin = RefType.CharsUsed.ChunkedSend(objectIndex);
             if (gotoOrigin == null)
             {
                 XlsMessages.ThrowException(XlsErr.ErrInternal);
@@ -345,7 +345,7 @@ namespace FlexCel.XlsAdapter
         /// Unlike TestVersion123, a failed lookup here always throws, either ErrObjectNotFound for
         /// paths or ErrInternal for indexes.
         /// </summary>
-        private GotoOrigin GetQueryObject(int objectIndex, string objectPath, bool byPath)
+        private TShapeOptionsRecord GetQueryObject(int objectIndex, string objectPath, bool byPath)
         {
             if (byPath)
             {
@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
                     XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
                 }
 
-                GotoOrigin gotoOrigin = implicitCast.GetListRoot<GotoOrigin>();
+                TShapeOptionsRecord gotoOrigin = implicitCast.GetListRoot<TShapeOptionsRecord>();
                 if (gotoOrigin == null)
                 {
                     XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
@@ -369,7 +369,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrInternal);
             }
 
-            GotoOrigin gotoOrigin2 = RefType.CharsUsed.ChunkedSend(objectIndex);
+            TShapeOptionsRecord gotoOrigin2 = RefType.CharsUsed.ChunkedSend(objectIndex);
             if (gotoOrigin2 == null)
             {
                 XlsMessages.ThrowException(XlsErr.ErrInternal);
@@ -479,7 +479,7 @@ namespace FlexCel.XlsAdapter
 
         internal void GetDomainBase(int objectIndex, bool byPath, string objectPath)
         {
-            GotoOrigin queryObject = GetQueryObject(objectIndex, objectPath, byPath);
+            TShapeOptionsRecord queryObject = GetQueryObject(objectIndex, objectPath, byPath);
             SetPrelight(queryObject);
         }
 
@@ -487,7 +487,7 @@ namespace FlexCel.XlsAdapter
         /// Clearing never leaves a shape without a picture. It loads the shared placeholder bitmap
         /// instead.
         /// </summary>
-        internal static void SetPrelight(GotoOrigin shape)
+        internal static void SetPrelight(TShapeOptionsRecord shape)
         {
             shape.ClickHandler(ValueFactory, FlexCel.Core.TXlsImgType.Bmp);
         }

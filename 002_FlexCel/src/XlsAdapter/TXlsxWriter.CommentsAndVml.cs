@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
         private void d5f6fe1aa13d745c68f92f52931885c57(int nRow, FooConnection comment, TSheet sheetData)
         {
             PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
-            GotoOrigin GcSt = note.AssertUnmap();
+            TShapeOptionsRecord GcSt = note.AssertUnmap();
 
             if (GcSt == null) return;
             TShapeOptionList shapeOptionList = GcSt.TestQuartz640();
@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
             }
 
             if (!sheetData.NonceLock.UnsafeError(objData)) return;
-            GotoOrigin shape = obj.d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<GotoOrigin>();
+            TShapeOptionsRecord shape = obj.d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<TShapeOptionsRecord>();
             FlexCel.Core.TClientAnchor anchor;
             if (shape == null)
             {
@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < sheetData.EventUpdated.j8fda0775edc94a2f8ba1fedaaec908b8; i++)
             {
-                GotoOrigin shape = sheetData.EventUpdated.WithGeolocator(i);
+                TShapeOptionsRecord shape = sheetData.EventUpdated.WithGeolocator(i);
                 if (shape == null) continue;
 
                 TXlsImgType ei = shape.FromUInt32(TShapeOption.pib);
@@ -369,7 +369,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void x835207ab75864bddafcec7d92499ea11(GotoOrigin shape, int index, int blipIndex, string imgExt)
+        private void x835207ab75864bddafcec7d92499ea11(TShapeOptionsRecord shape, int index, int blipIndex, string imgExt)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("shape");
 
@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void z02b7b2732c934354a1d33492fc4ec958(GotoOrigin shape, int blipIndex, string imgExt)
+        private void z02b7b2732c934354a1d33492fc4ec958(TShapeOptionsRecord shape, int blipIndex, string imgExt)
         {
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("imagedata");
 
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void df1ca3bafb48946f392c04c1fde88d1cd(GotoOrigin shape, int blipIndex, string imgExt)
+        private void df1ca3bafb48946f392c04c1fde88d1cd(TShapeOptionsRecord shape, int blipIndex, string imgExt)
         {
             if (blipIndex <= 0) FlxMessages.ThrowException(FlxErr.ErrInternal);
             string sTrg = NullProcessor.LoadDefault(rd472c37ce7e74bc49727960fec02c9a3, imgExt, blipIndex);

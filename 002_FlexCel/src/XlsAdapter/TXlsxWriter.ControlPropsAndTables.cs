@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		/// only for the object types that use it. A type outside the recognised set makes
 		/// objectType throw before anything else is written.
 		/// </summary>
-		private void rc9d71ab1f0074f909af4d6d8c862a713(TSheet workbook, GotoOrigin drawingObject)
+		private void rc9d71ab1f0074f909af4d6d8c862a713(TSheet workbook, TShapeOptionsRecord drawingObject)
 		{
 			MockDataReader props = drawingObject.ToRegex();
 
@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < objects.z1a3203751b0e4209ab5c2426a3502de9; i++)
 			{
-				GotoOrigin obj = objects.Switches(i);
+				TShapeOptionsRecord obj = objects.Switches(i);
 				// Null entries are skipped. One matching object is enough to return true.
 				if (obj != null && NullProcessor.MaskAvg(sheetType, obj.ToRegex(), obj, m57ec1e49827345e68f6c26527b128a82.ReferenceRef))
 				{

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         /// written here, so the caller must close it after any child elements such as objectPr or
         /// controlPr.
         /// </summary>
-        private void q03576bc2e04544a08388d0649deac022(GotoOrigin shape, bool isOleObject, string relationId)
+        private void q03576bc2e04544a08388d0649deac022(TShapeOptionsRecord shape, bool isOleObject, string relationId)
         {
             MockDataReader objectData = shape.ToRegex();
             if (isOleObject)
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
         /// picture relation and cell anchor. Returns without writing anything when the shape has no
         /// object data.
         /// </summary>
-        private void b1a617720d958424f935a156d5a5c5bc4(GotoOrigin shape, TSheet sheet, bool isOleObject)
+        private void b1a617720d958424f935a156d5a5c5bc4(TShapeOptionsRecord shape, TSheet sheet, bool isOleObject)
         {
             MockDataReader objectData = shape.ToRegex();
 

@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
             }
         }
-        private void s9ee19b581f1a4d86a932f00411f289dc(TSheet sheet, List<TypeRankPair> writtenObjects, GotoOrigin shape, bool oleObjects, ref int controlId)
+        private void s9ee19b581f1a4d86a932f00411f289dc(TSheet sheet, List<TypeRankPair> writtenObjects, TShapeOptionsRecord shape, bool oleObjects, ref int controlId)
         {
             if (shape == null)
             {
@@ -392,7 +392,7 @@ namespace FlexCel.XlsAdapter
                         listCon = listCon.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as ImplicitCast;
                     }
 
-                    var child = listCon.GetListRoot<GotoOrigin>();
+                    var child = listCon.GetListRoot<TShapeOptionsRecord>();
 
                     s9ee19b581f1a4d86a932f00411f289dc(sheet, writtenObjects, child, oleObjects, ref controlId);
                 }
@@ -418,7 +418,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
         }
-        private static void maaa01d65482a4666889c5ebc1c86c4af(ref bool hasControls, ref bool hasOleControls, ref bool hasOleObjects, GotoOrigin shape)
+        private static void maaa01d65482a4666889c5ebc1c86c4af(ref bool hasControls, ref bool hasOleControls, ref bool hasOleObjects, TShapeOptionsRecord shape)
         {
             if (shape == null)
             {
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
                         listCon = listCon.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as ImplicitCast;
                     }
 
-                    var child = listCon.GetListRoot<GotoOrigin>();
+                    var child = listCon.GetListRoot<TShapeOptionsRecord>();
 
                     maaa01d65482a4666889c5ebc1c86c4af(ref hasControls, ref hasOleControls, ref hasOleObjects, child);
 
@@ -477,7 +477,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void d3054ac78faf942558b4e2027b5d1d385(GotoOrigin shape, TSheet sheet, List<TypeRankPair> writtenObjects, bool oleObjects, ref int controlId)
+        private void d3054ac78faf942558b4e2027b5d1d385(TShapeOptionsRecord shape, TSheet sheet, List<TypeRankPair> writtenObjects, bool oleObjects, ref int controlId)
         {
             HttpCompleted objectData = shape.Errmsg();
             // Shapes with none of the three flags are skipped before anything is opened, so no

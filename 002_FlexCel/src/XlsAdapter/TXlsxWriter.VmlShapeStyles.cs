@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
     {
         private void sd4f6b6198ece4b5bb6b658f357b266d9(int firstIndex, int secondIndex, 
             TObjectType objectType, TSheet sheetData, 
-            GotoOrigin shape, TClientAnchor anchor, 
+            TShapeOptionsRecord shape, TClientAnchor anchor, 
             TClientData clientData, NameMatcher textData, 
             TShapeOptionList shapeOptions, 
             bool fillOption
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void jbcc52ffa86e6479da0e29351d192e321(GotoOrigin shape)
+        private void jbcc52ffa86e6479da0e29351d192e321(TShapeOptionsRecord shape)
         {
             if (shape == null || shape.ToRegex() == null || !tff4f51839d8e464da738be4d79d49444(shape)) return;
 
@@ -259,12 +259,12 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("inset", inset.ToString());
         }
 
-        private static bool tff4f51839d8e464da738be4d79d49444(GotoOrigin shape)
+        private static bool tff4f51839d8e464da738be4d79d49444(TShapeOptionsRecord shape)
         {
             return shape.ToRegex().of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.Button;
         }
 
-        private void n45f4c09abc4e485e928decf2c76547e4(GotoOrigin shape, TFillStyle fillStyle)
+        private void n45f4c09abc4e485e928decf2c76547e4(TShapeOptionsRecord shape, TFillStyle fillStyle)
         {
             switch (fillStyle.FillStyleType)
             {

@@ -17,9 +17,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The shape.
 		/// </summary>
-		internal readonly GotoOrigin a36331487a78d41c99beb5fc7d16264e7;
+		internal readonly TShapeOptionsRecord a36331487a78d41c99beb5fc7d16264e7;
 
-		internal TypeRankPair(HttpCompleted objectData, GotoOrigin shape)
+		internal TypeRankPair(HttpCompleted objectData, TShapeOptionsRecord shape)
 		{
 			db73be2871b2647aa8d95771bd668ea03 = objectData;
 			a36331487a78d41c99beb5fc7d16264e7 = shape;

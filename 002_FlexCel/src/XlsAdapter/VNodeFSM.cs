@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The index of the shapes of one drawing by name and by id, which object paths use: "@name" finds
 	/// the shape of that name (when no other shape has it) and "|id" the shape of that id
-	/// (BehaviorNode.FindMembers). A shape's options record (GotoOrigin) registers itself by name when
+	/// (BehaviorNode.FindMembers). A shape's options record (TShapeOptionsRecord) registers itself by name when
 	/// its name is loaded or set, and by id when its shape record is known; it leaves the index when it
 	/// is closed or renamed. This is the index the xlsx side keeps in CharSerializer, for the records of
 	/// an xls drawing.
@@ -18,19 +18,19 @@ namespace FlexCel.XlsAdapter
 		/// Shapes by name. Names compare ignoring case; shapes that share a name are chained after the
 		/// first one added.
 		/// </summary>
-		private readonly Dictionary<string, List<GotoOrigin>> ByName = new Dictionary<string, List<GotoOrigin>>(StringComparer.OrdinalIgnoreCase);
+		private readonly Dictionary<string, List<TShapeOptionsRecord>> ByName = new Dictionary<string, List<TShapeOptionsRecord>>(StringComparer.OrdinalIgnoreCase);
 
-		private readonly Dictionary<long, GotoOrigin> ById = new Dictionary<long, GotoOrigin>();
+		private readonly Dictionary<long, TShapeOptionsRecord> ById = new Dictionary<long, TShapeOptionsRecord>();
 
 		/// <summary>
 		/// Shapes registered before their id was known; they are indexed by id on the next lookup or removal.
 		/// </summary>
-		private readonly List<GotoOrigin> Pending = new List<GotoOrigin>();
+		private readonly List<TShapeOptionsRecord> Pending = new List<TShapeOptionsRecord>();
 
 		/// <summary>
 		/// Indexes shape by its id, or keeps it until the id is known.
 		/// </summary>
-		internal void HashStream(GotoOrigin shape)
+		internal void HashStream(TShapeOptionsRecord shape)
 		{
 			if (shape == null) return;
 			long id = shape.GetMaxOf();
@@ -45,16 +45,16 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Indexes shape by its name. A shape without a name is not indexed.
 		/// </summary>
-		internal void GitXdgConfig(GotoOrigin shape)
+		internal void GitXdgConfig(TShapeOptionsRecord shape)
 		{
 			if (shape == null) return;
 			string name = shape.r652fea2b3be94807ae4baba3a5836421;
 			if (string.IsNullOrEmpty(name)) return;
 
-			List<GotoOrigin> shapes;
+			List<TShapeOptionsRecord> shapes;
 			if (!ByName.TryGetValue(name, out shapes))
 			{
-				shapes = new List<GotoOrigin>();
+				shapes = new List<TShapeOptionsRecord>();
 				ByName.Add(name, shapes);
 			}
 			if (!shapes.Contains(shape)) shapes.Add(shape);
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Takes shape out of the name index (before it is closed or renamed).
 		/// </summary>
-		internal void LookupLabel(GotoOrigin shape)
+		internal void LookupLabel(TShapeOptionsRecord shape)
 		{
 			ResolvePending();
 			if (shape == null) return;
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			string name = shape.r652fea2b3be94807ae4baba3a5836421;
 			if (string.IsNullOrEmpty(name)) return;
 
-			List<GotoOrigin> shapes;
+			List<TShapeOptionsRecord> shapes;
 			if (!ByName.TryGetValue(name, out shapes)) return;
 			shapes.Remove(shape);
 			if (shapes.Count == 0) ByName.Remove(name);
@@ -89,10 +89,10 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The shape of this name, or null when no shape or more than one has it.
 		/// </summary>
-		internal GotoOrigin GroupEndsWith(string name)
+		internal TShapeOptionsRecord GroupEndsWith(string name)
 		{
 			if (name == null) return null;
-			List<GotoOrigin> shapes;
+			List<TShapeOptionsRecord> shapes;
 			if (!ByName.TryGetValue(name, out shapes) || shapes.Count != 1) return null;
 			return shapes[0];
 		}
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The shape whose id is written in text (as a path after "|" gives it), or null.
 		/// </summary>
-		internal GotoOrigin TryHandleCopy(string text)
+		internal TShapeOptionsRecord TryHandleCopy(string text)
 		{
 			long id;
 			if (!long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out id)) return null;
@@ -122,10 +122,10 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal GotoOrigin BitwiseAndNot(long shapeId)
+		internal TShapeOptionsRecord BitwiseAndNot(long shapeId)
 		{
 			ResolvePending();
-			GotoOrigin result;
+			TShapeOptionsRecord result;
 			if (!ById.TryGetValue(shapeId, out result)) return null;
 			return result;
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// This class just holds the shape options of a shape. It makes no other operation on the shape.
     /// </summary>
-	internal class GotoOrigin: PdbFunction
+	internal class TShapeOptionsRecord: PdbFunction
 	{
         #region Private variables
         private List<TShapeOption> AutoPk;
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 
         #region Private functions
 
-        internal GotoOrigin(BundlePipeline hash, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject) : base(hash, owner, editableText, parentObject)
+        internal TShapeOptionsRecord(BundlePipeline hash, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject) : base(hash, owner, editableText, parentObject)
         {
             HandleRequest();
             InCredOnly = null;
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// This constructor is used only to carry a fixed shape id, which ShapeId returns first.
         /// </summary>
-        internal GotoOrigin(int opt)
+        internal TShapeOptionsRecord(int opt)
             : base(null, null, null, null)
         {
             FileIsDirty = opt;
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
         /// option table into Files, then sets ExtensionsOnly to the parsed size. HandleRequest must
         /// run first, because parsing adds into AutoPk and Files.
         /// </summary>
-        private static GotoOrigin GetPrefixes(GotoOrigin t, byte[] init)
+        private static TShapeOptionsRecord GetPrefixes(TShapeOptionsRecord t, byte[] init)
         {
             t.HandleRequest();
 
@@ -125,9 +125,9 @@ namespace FlexCel.XlsAdapter
         /// Boolean flags are only written when they differ from the template's defaults, so
         /// unchanged flags add no option entries.
         /// </summary>
-        internal static GotoOrigin PushPosition(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord PushPosition(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                                                 0x04,0x41,0,0, 0,0, 0xbf,0x01, 0,0, 0x01,0, 
                                                 0xbf,0x03, 0,0, 0x08,0,
@@ -164,9 +164,9 @@ namespace FlexCel.XlsAdapter
             return ret;
         }
 
-        internal static GotoOrigin EatKeyword(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject, int writeIndex)
+        internal static TShapeOptionsRecord EatKeyword(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject, int writeIndex)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x93, 0xF00B, 54), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x93, 0xF00B, 54), owner, editableText, parentObject);
 
             byte[] rawShapeOptions = new byte[] {
                 0x80, 0x00, 0, 0, 0, 0,
@@ -184,14 +184,14 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin IsBaseEvent(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord IsBaseEvent(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            return GetPrefixes(new GotoOrigin(new BundlePipeline(3, 0xF00B, 0), owner, editableText, parentObject), new byte[0]);
+            return GetPrefixes(new TShapeOptionsRecord(new BundlePipeline(3, 0xF00B, 0), owner, editableText, parentObject), new byte[0]);
         }
 
-        internal static GotoOrigin SetMember(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord SetMember(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x23, 0xF00B, 12), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x23, 0xF00B, 12), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0xbf, 0x00, 0x08, 0, 0x08, 0,
                 0xbf, 0x01, 0x10, 0, 0x11, 0,
@@ -199,9 +199,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin LinkClicked(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord LinkClicked(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret =  new GotoOrigin(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
+            var ret =  new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x04, 0x00, 0, 0, 0, 0,
                 
@@ -212,9 +212,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin SetSpherical(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord SetSpherical(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0xbf, 0x00, 0x08, 0, 0x08, 0,
                 0x81, 0x01, 0x09, 0, 0x00, 0x08,
@@ -223,9 +223,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin IsOSSuspended(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord IsOSSuspended(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x43, 0xF00B, 24), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x43, 0xF00B, 24), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x04, 0x01, 0x04, 0x01,
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
@@ -235,9 +235,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin GetIdMember(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord GetIdMember(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -255,9 +255,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin Complete2(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord Complete2(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -275,9 +275,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin ParseReference(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord ParseReference(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x83, 0xF00B, 0x30), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x83, 0xF00B, 0x30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -292,9 +292,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin ScriptNames(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord ScriptNames(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x53, 0xF00B, 30), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x53, 0xF00B, 30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x85, 0x00, 0x01, 0, 0x00, 0,
@@ -306,9 +306,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin GetWriteLock(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord GetWriteLock(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0xb3, 0xF00B, 66), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0xb3, 0xF00B, 66), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -328,9 +328,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin AddUser(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord AddUser(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x43, 0xF00B, 24), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x43, 0xF00B, 24), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
@@ -340,9 +340,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin SetupAsset(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord SetupAsset(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x93, 0xF00B, 54), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x93, 0xF00B, 54), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -360,9 +360,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin ParseServers(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord ParseServers(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x63, 0xF00B, 36), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x63, 0xF00B, 36), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -376,9 +376,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin SetService(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord SetService(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x04, 0x01, 0x04, 0x01,
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
@@ -388,9 +388,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin EvenMinuteDate(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord EvenMinuteDate(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x53, 0xF00B, 30), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x53, 0xF00B, 30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x04, 0x01, 0x04, 0x01,
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
@@ -402,9 +402,9 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static GotoOrigin ReadNull(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord ReadNull(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x63, 0xF00B, 36), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x63, 0xF00B, 36), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
                 0x04, 0x41, 0, 0, 0, 0,
@@ -441,9 +441,9 @@ namespace FlexCel.XlsAdapter
             return ret;
         }
 
-        internal static GotoOrigin GetImageBytes(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, bool pibMustBeNil, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord GetImageBytes(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, bool pibMustBeNil, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
         {
-            var ret = new GotoOrigin(new BundlePipeline(0x83, 0xF00B, 48), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new BundlePipeline(0x83, 0xF00B, 48), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
                 0x04, 0x41, 0, 0, 0, 0,
@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         protected override ColorPoint GetTestBitmap(int nameIndex, int itemCount, EditTextBox editableText, Issue101 owner, OAuthWorkflow fullId)
         {
-            GotoOrigin ret = (GotoOrigin)base.GetTestBitmap(nameIndex, itemCount, editableText, owner, fullId);
+            TShapeOptionsRecord ret = (TShapeOptionsRecord)base.GetTestBitmap(nameIndex, itemCount, editableText, owner, fullId);
             ret.HandleRequest();
 
             if (InlineField.CharsUsed != null && AutoPk.Count > 0) editableText.CharsUsed.GetAlias(ret, GetDirectories());
@@ -1365,7 +1365,7 @@ namespace FlexCel.XlsAdapter
 
         int SetLoadedEvent(byte[] picb, TXlsImgType imgType)
         {
-            return GotoOrigin.Test1x2x1(NullRoleId, InlineField, picb, imgType);
+            return TShapeOptionsRecord.Test1x2x1(NullRoleId, InlineField, picb, imgType);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     internal class AllUsersReader
     {
         #region Private Variables
-        private ImplicitCast fUsersBin;
+        private TContainerRecord fUsersBin;
         private Issue101 fVariableImport;
         private readonly TableAttribute fConstraint;
         private readonly byte[] fUsersInfo;
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
             DatabaseSetup.OnLeave1(ref np, ref ii, frmla);
             var twoOfThree = new BundlePipeline();
             DatabaseSetup.OnLeave1(ref np, ref ii, twoOfThree.p6c19112714574adfb2f52980d8e97a70);
-            fUsersBin = new ImplicitCast(twoOfThree, fVariableImport, se, null);
+            fUsersBin = new TContainerRecord(twoOfThree, fVariableImport, se, null);
             while (!fUsersBin.AddMatcher())
             {
                 // The current record is used up with no continuation, so the next record must be a
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
                 header.p8d5150f0528c41bbb32fc774b9c7c9d5 = 15;
                 header.k01304e23202a4705a66b7b125da5a6d8 = 0xF000;
                 header.d7b71a3f0a029401f9fb2edb9e37bfea5 = 0;
-                fUsersBin = new ImplicitCast(header, fVariableImport, se, null);
+                fUsersBin = new TContainerRecord(header, fVariableImport, se, null);
                 fUsersBin.ExtensionsOnly = (int)header.d7b71a3f0a029401f9fb2edb9e37bfea5;
             }
             if (fUsersBin.GetListRoot<PropertyMethod>() == null)

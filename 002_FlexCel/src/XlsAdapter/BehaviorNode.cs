@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	static class BehaviorNode
 	{
-		internal static ImplicitCast FindMembers(EditTextBox simpleAPI, int iAttachment, string endComment)
+		internal static TContainerRecord FindMembers(EditTextBox simpleAPI, int iAttachment, string endComment)
 		{
 			string originalEndComment = endComment;
 			if (endComment != null)
@@ -48,9 +48,9 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, originalEndComment);
 			}
 
-			ImplicitCast node = simpleAPI.CompileTasks.AddAttachment(iAttachment).SanityTest() as ImplicitCast;
+			TContainerRecord node = simpleAPI.CompileTasks.AddAttachment(iAttachment).SanityTest() as TContainerRecord;
 			if (node == null) return null;
-			return EndComment(node, endComment) as ImplicitCast;
+			return EndComment(node, endComment) as TContainerRecord;
 		}
 
 		private static void DoMiter(ref int iAttachment, ref string endComment)
@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal static ColorPoint EndComment(ImplicitCast node, string position)
+		internal static ColorPoint EndComment(TContainerRecord node, string position)
 		{
 			return GetTime(node, position, position);
 		}
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 		/// Walks one backslash-separated child index per call. origPosition is kept only so errors
 		/// report the whole path. Child indexes are used as given, with no one-based shift.
 		/// </summary>
-		private static ColorPoint GetTime(ImplicitCast node, string position, string origPosition)
+		private static ColorPoint GetTime(TContainerRecord node, string position, string origPosition)
 		{
 			// An empty or null remainder ends the walk at the current node.
 			if (string.IsNullOrEmpty(position)) return node;
@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, origPosition);
 			}
 
-			ImplicitCast ret = node.ribbonType[index] as ImplicitCast;
+			TContainerRecord ret = node.ribbonType[index] as TContainerRecord;
 			if (ret == null)
 			{
 				XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, origPosition);

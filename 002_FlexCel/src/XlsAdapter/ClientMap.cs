@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 /// </summary>
 internal class ClientMap: PdbFunction
 {
-    internal ClientMap(BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, ImplicitCast constructorOwner): 
+    internal ClientMap(BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner): 
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         Alternating();
@@ -25,7 +25,7 @@ internal class ClientMap: PdbFunction
     /// The drawing id goes in the top bits of the instance (id &lt;&lt; 4); the object count starts
     /// at 0 and the last number at numberOfObj+1.
     /// </summary>
-    internal ClientMap(long readDataSize, int endOfRecord, long numberOfObj, Issue101 nonVirtMethod, EditTextBox methodRefEntity, ImplicitCast constructorOwner) : 
+    internal ClientMap(long readDataSize, int endOfRecord, long numberOfObj, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner) : 
         base(new BundlePipeline(endOfRecord << 4, 61448, 8), nonVirtMethod, methodRefEntity, constructorOwner)
     {
         Alternating();

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal abstract class ColorPoint : System.IComparable<ColorPoint>
 	{
-		protected ImplicitCast TheContentType;
+		protected TContainerRecord TheContentType;
 
 		protected EditTextBox InlineField;
 
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		abstract internal void VerifyMembers(byte[] data);
 
 
-		internal ColorPoint(BundlePipeline header, Issue101  owner, EditTextBox context, ImplicitCast parent) 
+		internal ColorPoint(BundlePipeline header, Issue101  owner, EditTextBox context, TContainerRecord parent) 
 		{
 			ExtensionsOnly = 0;
 			// A null header leaves Pre, Id and Size at 0. The checked cast throws
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (this.TheContentType.RehabService(workflow.pe947f8320cda4ca183d6aaeee8c2db0a) != null)
 				{
-					clone.TheContentType = (ImplicitCast)this.TheContentType.RehabService(workflow.pe947f8320cda4ca183d6aaeee8c2db0a);
+					clone.TheContentType = (TContainerRecord)this.TheContentType.RehabService(workflow.pe947f8320cda4ca183d6aaeee8c2db0a);
 				}
 				else
 				{
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal virtual ImplicitCast Parent
+		internal virtual TContainerRecord Parent
 		{
 			get
 			{
@@ -386,7 +386,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
-		internal ImplicitCast d563a5293f58145e9bd3f9a41d0d93c5b { get { return Parent; } }
+		internal TContainerRecord d563a5293f58145e9bd3f9a41d0d93c5b { get { return Parent; } }
 		#endregion
 	}
 }

@@ -6,9 +6,9 @@ namespace FlexCel.XlsAdapter
 /// Picture store record; at most one may be registered per owner, reached through
 /// NullRoleId.FIsAliased.
 /// </summary>
-internal class EditingMode : ImplicitCast
+internal class EditingMode : TContainerRecord
 {
-    internal EditingMode (BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, ImplicitCast constructorOwner): 
+    internal EditingMode (BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner): 
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         ParseOnUnix();

@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
 		/// become the chart and the frame's properties), a worksheet gets an embedded chart object for it, as
 		/// AddChart makes one.
 		/// </summary>
-		private void AddChart(TSheet sheet, int sheetIndex, TObjectProperties properties, Client2 chart, ImplicitCast parent = null)
+		private void AddChart(TSheet sheet, int sheetIndex, TObjectProperties properties, Client2 chart, TContainerRecord parent = null)
 		{
 			TChartSheet chartSheet = sheet as TChartSheet;
 			if (chartSheet != null && !chartSheet.IsEmbedded)
@@ -417,9 +417,9 @@ namespace FlexCel.XlsAdapter
 		/// object, so that connectors can be joined to them. Returns the container made for the object, or null
 		/// when none was made.
 		/// </summary>
-		private ImplicitCast AddToList(TSheet list, int sheetIndex, TObjectProperties properties, ImplicitCast parent, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
+		private TContainerRecord AddToList(TSheet list, int sheetIndex, TObjectProperties properties, TContainerRecord parent, FlexCel.Core.IndexInfo info, HoganPipeline shapes)
 		{
-			ImplicitCast result;
+			TContainerRecord result;
 			if (properties.LpszClass.ObjectType == TObjectType.Group)
 			{
 				if (properties.Received == null || properties.Received.Count == 0) return null;

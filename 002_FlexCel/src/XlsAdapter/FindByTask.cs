@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TClientAnchor AnchorOf(TClientData item, IRowColSize sizes)
 		{
-			ImplicitCast container = item.Count;
+			TContainerRecord container = item.Count;
 			if (container == null) return null;
 			TShapeOptionsRecord shape = container.GetListRoot<TShapeOptionsRecord>();
 			if (shape == null) return null;

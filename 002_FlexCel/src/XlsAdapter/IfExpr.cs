@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Container that can insert a missing TShapeOptionsRecord child and that skips sizing and saving when a
 	/// TClientData child's Thisadjust says so.
 	/// </summary>
-	internal class IfExpr : ImplicitCast
+	internal class IfExpr : TContainerRecord
 	{
 		[Borrower]
 		internal EventLogTarget ActionIds;
@@ -25,9 +25,9 @@ namespace FlexCel.XlsAdapter
 		/// The container that holds this shape (a group, or the drawing), under the name the shape's
 		/// options record reads it by.
 		/// </summary>
-		internal ImplicitCast LookupColors => Parent;
+		internal TContainerRecord LookupColors => Parent;
 
-		internal IfExpr(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, ImplicitCast parent) :
+		internal IfExpr(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)
 		{
 		}

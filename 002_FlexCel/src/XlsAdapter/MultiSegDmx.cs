@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
         
 		public bool Resume;
         [Borrower]
-        internal ImplicitCast ExtDir;
+        internal TContainerRecord ExtDir;
 
         internal SparkleGitBin() {}
         internal SparkleGitBin LookupAlias(EditTextBox registry)

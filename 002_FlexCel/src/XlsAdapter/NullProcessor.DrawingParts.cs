@@ -581,7 +581,7 @@ namespace FlexCel.XlsAdapter
 			else WriteUserShapePoint("to", "x", "y", anchor.InitialAutonomy, anchor.BaseMetro);
 
 			TShapeProperties props = null;
-			ImplicitCast shape = anchor.ExtDir != null && shapeId - 1 < anchor.ExtDir.CommandCaches.Count ? anchor.ExtDir.CommandCaches[shapeId - 1] as ImplicitCast : null;
+			TContainerRecord shape = anchor.ExtDir != null && shapeId - 1 < anchor.ExtDir.CommandCaches.Count ? anchor.ExtDir.CommandCaches[shapeId - 1] as TContainerRecord : null;
 			if (shape != null && sheet != null && sheet.NonceLock != null)
 				props = sheet.NonceLock.ParseBlockItem(FXls, shape, -1, null, true, StackFrameNode.SchemeField);
 			if (props == null)

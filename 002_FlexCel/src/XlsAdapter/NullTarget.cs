@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
         /// Fills parent with the records that follow in the stream, recursing into containers.
         /// streamPos advances as bytes are consumed and is shared across all nesting levels.
         /// </summary>
-        internal static void GetVarNames(ExcelFile workbook, ImplicitCast parent,
+        internal static void GetVarNames(ExcelFile workbook, TContainerRecord parent,
             ref LinearBase dataStream, ref int streamPos, bool useDumpingHandler,
             bool proxyOption, FakeTableIndex tableIndex, Issue101 context,
             EditTextBox settings)
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
                                 break;
 
                             default:
-                                parent.Children.UnDeleteFolder(new ImplicitCast(header, context, settings, parent));
+                                parent.Children.UnDeleteFolder(new TContainerRecord(header, context, settings, parent));
                                 break;
                         }
                     }
@@ -166,7 +166,7 @@ namespace FlexCel.XlsAdapter
                 // data bytes read directly.
                 if (parent.LastChild.RemoveEnd())
                 {
-                    GetVarNames(workbook, (ImplicitCast)parent.LastChild, ref dataStream,
+                    GetVarNames(workbook, (TContainerRecord)parent.LastChild, ref dataStream,
                         ref streamPos, useDumpingHandler, proxyOption, tableIndex, context, settings);
                 }
                 else

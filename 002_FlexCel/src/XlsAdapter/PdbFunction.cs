@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal byte[] Subscribed;
 
-		internal PdbFunction(BundlePipeline header, Issue101 owner, EditTextBox context, ImplicitCast parent)
+		internal PdbFunction(BundlePipeline header, Issue101 owner, EditTextBox context, TContainerRecord parent)
 			: base(header, owner, context, parent)
 		{
 			InitSocket(); // the data of the header's size, which a record made in code fills in its constructor
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The container of this record, as the shapes that keep a back-reference to it set it.
 		/// </summary>
-		internal virtual ImplicitCast LookupColors
+		internal virtual TContainerRecord LookupColors
 		{
 			get { return Parent; }
 			set { Parent = value; }

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 /// </summary>
 internal partial class PdbScope: PdbFunction
 {
-    internal PdbScope(BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, ImplicitCast constructorOwner) : base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
+    internal PdbScope(BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner) : base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
     }
 

@@ -5,9 +5,9 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Container that registers itself as its sheet's default in InlineField.Payment.
 	/// </summary>
-	internal class PreludeScript : ImplicitCast
+	internal class PreludeScript : TContainerRecord
 	{
-		internal PreludeScript(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, ImplicitCast parent) :
+		internal PreludeScript(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)
 		{
 			AddedOverload();
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// The container that holds this group, in which the connector rules container is added
 		/// beside it (TDrawing.TraceMessage).
 		/// </summary>
-		internal ImplicitCast PageLengthValue => Parent;
+		internal TContainerRecord PageLengthValue => Parent;
 
 		protected override ColorPoint GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, OAuthWorkflow workflow)
 		{

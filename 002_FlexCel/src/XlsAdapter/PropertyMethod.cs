@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     {
 
 
-        internal PropertyMethod(BundlePipeline method, Issue101 block, EditTextBox data, ImplicitCast parent)
+        internal PropertyMethod(BundlePipeline method, Issue101 block, EditTextBox data, TContainerRecord parent)
             : base(method, block, data, parent)
         {
 
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-        internal PropertyMethod(Issue101 block, EditTextBox data, ImplicitCast parent)
+        internal PropertyMethod(Issue101 block, EditTextBox data, TContainerRecord parent)
             : base(new BundlePipeline(0, 61446, 16), block, data, parent)
         {
             OutputJson();
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 
     internal class EventLogTarget : PdbFunction
     {
-        internal EventLogTarget(BundlePipeline operandType, Issue101 description, EditTextBox type, ImplicitCast parent)
+        internal EventLogTarget(BundlePipeline operandType, Issue101 description, EditTextBox type, TContainerRecord parent)
             : base(operandType, description, type, parent)
         {
             ImportAssembly();
@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
         }
 
         internal EventLogTarget(long root)
-            : base((BundlePipeline)null, (Issue101)null, (EditTextBox)null, (ImplicitCast)null)
+            : base((BundlePipeline)null, (Issue101)null, (EditTextBox)null, (TContainerRecord)null)
         {
             Subscribed = new byte[4];
             StartStateName = root;
@@ -264,7 +264,7 @@ namespace FlexCel.XlsAdapter
         /// Flag bits at offset 4: 1, 2 and 4 go in the low bits, and 256, 512 and 2048 go in the
         /// high bits. Bit 128 is changed only while writing, in TestAddGet.
         /// </summary>
-        internal EventLogTarget(int delegateType, long key, Issue101 description, EditTextBox type, ImplicitCast parent, bool containsVariableAccess, bool removeSubImageType, bool convertUnresolvedExpressionsToOutput, bool convertTextToSequence, bool embedFonts, bool convertUnicodeText)
+        internal EventLogTarget(int delegateType, long key, Issue101 description, EditTextBox type, TContainerRecord parent, bool containsVariableAccess, bool removeSubImageType, bool convertUnresolvedExpressionsToOutput, bool convertTextToSequence, bool embedFonts, bool convertUnicodeText)
             : base(new BundlePipeline(delegateType, 61450, 8), description, type, parent)
         {
             ImportAssembly();
@@ -436,10 +436,10 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    internal class TypeTreeNode : ImplicitCast
+    internal class TypeTreeNode : TContainerRecord
     {
         internal long TestEvent;
-        internal TypeTreeNode(BundlePipeline pipeline, Issue101 block, EditTextBox polledState, ImplicitCast parent)
+        internal TypeTreeNode(BundlePipeline pipeline, Issue101 block, EditTextBox polledState, TContainerRecord parent)
             : base(pipeline, block, polledState, parent)
         {
             EndSetMetadata();

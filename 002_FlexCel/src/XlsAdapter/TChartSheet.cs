@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Adds an image to the chart's drawing; see <see cref="TDrawing.FindFile"/>.
         /// </summary>
-        internal void PopLast(ExcelFile xls, byte[] data, TXlsImgType imageType, TBaseImageProperties imageProperties, bool isHeaderFooter, string shapeName, int sheetIndex, ImplicitCast parent, bool addToPictureList, TJpegOrientation orientation, TSVGBlip svgData)
+        internal void PopLast(ExcelFile xls, byte[] data, TXlsImgType imageType, TBaseImageProperties imageProperties, bool isHeaderFooter, string shapeName, int sheetIndex, TContainerRecord parent, bool addToPictureList, TJpegOrientation orientation, TSVGBlip svgData)
         {
             NonceLock.FindFile(xls, data, imageType, imageProperties, isHeaderFooter, shapeName, this, sheetIndex, parent, addToPictureList, orientation, svgData);
         }
@@ -273,7 +273,7 @@ namespace FlexCel.XlsAdapter
         /// Adds a shape to the chart's drawing, with the hyperlink, text, overflow, print and lock
         /// settings of shapeProperties.
         /// </summary>
-        internal void HasView(ExcelFile xls, int sheetIndex, TShapeProperties shapeProperties, ImplicitCast parent)
+        internal void HasView(ExcelFile xls, int sheetIndex, TShapeProperties shapeProperties, TContainerRecord parent)
         {
             // Both checks run first, so nothing is added when the input is incomplete.
             if (shapeProperties == null) FlxMessages.ThrowException(FlxErr.ErrNullParameter, "shapeProperties");

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		internal InputTarget Thisadjust;
 
 		#region Constructors
-		internal TClientData(BundlePipeline header, Issue101 owner, EditTextBox context, ImplicitCast parent)
+		internal TClientData(BundlePipeline header, Issue101 owner, EditTextBox context, TContainerRecord parent)
 			: base(header, owner, context, parent)
 		{
 			AddToDrawing();
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new, empty record (Pre 0, Id 0xF011, Size 0) that counts as loaded.
 		/// </summary>
-		internal TClientData(Issue101 owner, EditTextBox context, ImplicitCast parent)
+		internal TClientData(Issue101 owner, EditTextBox context, TContainerRecord parent)
 			: base(new BundlePipeline(0, 0xF011, 0L), owner, context, parent)
 		{
 			ExtensionsOnly = 0;
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		/// The shape container that holds this record, under the name the option-button group
 		/// lookup of the drawing reads it by.
 		/// </summary>
-		internal ImplicitCast Count => Parent;
+		internal TContainerRecord Count => Parent;
 
 		/// <summary>
 		/// Takes the data of the object. The drawing's last object number is kept at the largest

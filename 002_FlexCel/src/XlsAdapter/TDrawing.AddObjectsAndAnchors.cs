@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal partial class TDrawing
 	{
-		internal PreludeScript HybridGcd( ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, int position ) 
+		internal PreludeScript HybridGcd( ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties, TContainerRecord parent, bool copyData, int position ) 
 		{
 			PreludeScript group = PostProcess( parent );
 			IfExpr container = ReadInternal( group );
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			return -1;
 		}
 			
-		internal TClientData LoadNameStream( FlexCel.Core.ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties, ImplicitCast parent, bool copyData, FlexCel.Core.IndexInfo index ) 
+		internal TClientData LoadNameStream( FlexCel.Core.ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties, TContainerRecord parent, bool copyData, FlexCel.Core.IndexInfo index ) 
 		{
 			if ( properties.LpszClass.ObjectType == TObjectType.Group ) 
 			{
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 			return SetColorBgra( workbook, objectList, sheetIndex, properties, parent, copyData );
 		}
 			
-		internal void HexToBinary( ExcelFile workbook, ImplicitCast parent, int sheetIndex, TSheet objectList, TObjectProperties properties, HttpCompleted extra ) 
+		internal void HexToBinary( ExcelFile workbook, TContainerRecord parent, int sheetIndex, TSheet objectList, TObjectProperties properties, HttpCompleted extra ) 
 		{
 			TObjectType objectType = properties.LpszClass.ObjectType;
 			switch (objectType) 

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 			// point fails early with a loading error when it is absent.
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			ImplicitCast s =  BehaviorNode.FindMembers(RefType, cell, entry);
+			TContainerRecord s =  BehaviorNode.FindMembers(RefType, cell, entry);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<NameMatcher>();
 			if (s2 == null) return GetShortName(s, ansi);
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 			return c.CreateAnswer(ansi, offset);
 		}
 
-		private string GetShortName(ImplicitCast s, DtoType encf2)
+		private string GetShortName(TContainerRecord s, DtoType encf2)
 		{
 			TShapeOptionsRecord lsn = s.GetListRoot<TShapeOptionsRecord>();
 			if (lsn == null) return null;
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			ImplicitCast s = BehaviorNode.FindMembers(RefType, row, column);
+			TContainerRecord s = BehaviorNode.FindMembers(RefType, row, column);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 			}
 			return d.EnumProperties(xls);
 		}
-		internal void ScrollToLine(ImplicitCast s, FlexCel.Core.JpegFormat j)
+		internal void ScrollToLine(TContainerRecord s, FlexCel.Core.JpegFormat j)
 		{
 			if (s == null) return;
 			NameMatcher c = s.GetListRoot<NameMatcher>();
@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 			TClientData mdrr = pos;
 			if (mdrr == null)
 			{
-				ImplicitCast s = BehaviorNode.FindMembers(RefType, column, entry);
+				TContainerRecord s = BehaviorNode.FindMembers(RefType, column, entry);
 				if (s == null) return;
 				mdrr = s.GetListRoot<TClientData>();
 			}
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			ImplicitCast s = BehaviorNode.FindMembers(RefType, row, column);
+			TContainerRecord s = BehaviorNode.FindMembers(RefType, row, column);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
 			TClientData mdrr = pos;
 			if (mdrr == null)
 			{
-				ImplicitCast s = BehaviorNode.FindMembers(RefType, column, entry);
+				TContainerRecord s = BehaviorNode.FindMembers(RefType, column, entry);
 				if (s == null) return;
 				mdrr = s.GetListRoot<TClientData>();
 			}
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			ImplicitCast s = BehaviorNode.FindMembers(RefType, index, row);
+			TContainerRecord s = BehaviorNode.FindMembers(RefType, index, row);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			ImplicitCast s = BehaviorNode.FindMembers(RefType, id, name);
+			TContainerRecord s = BehaviorNode.FindMembers(RefType, id, name);
 			if (s == null) return null;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return null;
@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-			ImplicitCast s = BehaviorNode.FindMembers(RefType, first, amount);
+			TContainerRecord s = BehaviorNode.FindMembers(RefType, first, amount);
 			if (s == null) return ;
 			TClientData s2 = s.GetListRoot<TClientData>();
 			if (s2 == null) return;
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 		/// builder.
 		/// </summary>
 		internal int ParseArgs(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetIdMember(DataReader.OutLevel, RefType, property);
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
 		}
 		internal int GetComplete(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetIdMember(DataReader.OutLevel, RefType, property);
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 		/// check-box-like controls center it.
 		/// </summary>
 		internal int GenNonProto(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.ParseReference(DataReader.OutLevel, RefType, property);
@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 		internal int AddMimeType(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.GetWriteLock(DataReader.OutLevel, RefType, property);
@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
 		/// text flag, because these controls show no label; the length argument is not used here.
 		/// </summary>
 		internal int ParsePath(FlexCel.Core.TClientAnchor picture, int length,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.ScriptNames(DataReader.OutLevel, RefType, property);
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 	
 		}
 		internal int RegisterCache(FlexCel.Core.TClientAnchor picture,int length,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, FlexCel.Core.TListBoxSelectionType v, ImplicitCast s, out TClientData f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, FlexCel.Core.TListBoxSelectionType v, TContainerRecord s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.AddUser(DataReader.OutLevel, RefType, property);
@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
 
 		}
         internal int GenConstant(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,
-            FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
+            FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
         {
             IfExpr property = ReadInternal(s);
             TShapeOptionsRecord n1 = TShapeOptionsRecord.SetupAsset(DataReader.OutLevel, RefType, property);
@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
             return SetJSMode(picture, button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
         }
 		internal int EvaluateRules(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.ParseServers(DataReader.OutLevel, RefType, property);
@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
 			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);	
 		}
 		internal int GetCreator(FlexCel.Core.TClientAnchor picture,   
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.SetService(DataReader.OutLevel, RefType, property);
@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 		/// record it creates.
 		/// </summary>
 		internal int TestPullAll(FlexCel.Core.TClientAnchor picture,   
-			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out TClientData f)
+			FlexCel.Core.ExcelFile shape, TSheet command, FlexCel.Core.TImageProperties line, string str, TContainerRecord s, out TClientData f)
 		{
 			IfExpr property = ReadInternal(s);
 			TShapeOptionsRecord n1 = TShapeOptionsRecord.SetService(DataReader.OutLevel, RefType, property);

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal int SetJSMode(TClientAnchor anchor, TRichString text, bool hasText, ExcelFile xls, TSheet objectList,
 			TImageProperties properties, IfExpr container, TShapeOptionsRecord shape, MockDataReader record, TVFlxAlignment vAlignment,
-			string shapeName, ImplicitCast parent, out TClientData created)
+			string shapeName, TContainerRecord parent, out TClientData created)
 		{
 			TObjectProperties objProps = properties as TObjectProperties;
 			TDrawingPoint childOffset = objProps == null ? default(TDrawingPoint) : objProps.LeafRoutes;
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			TClientData mdrr = pos;
 			if (mdrr == null)
 			{
-				ImplicitCast s = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+				TContainerRecord s = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
 				if (s == null) return;
 				mdrr = s.GetListRoot<TClientData>();
 			}
@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
 		/// id of the new shape; created is the object record of the button.
 		/// </summary>
 		internal int DeleteTemplate(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
-			ImplicitCast parent, out TClientData created)
+			TContainerRecord parent, out TClientData created)
 		{
 			IfExpr container = ReadInternal(parent);
 			TShapeOptionsRecord shape = TShapeOptionsRecord.Complete2(DataReader.OutLevel, RefType, container);
@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
 		/// Adds an embedded (or linked) OLE object, from its properties and the xlsx data of the object (extra).
 		/// </summary>
 		internal void GetCode(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
-			HttpCompleted extra, ResponseTypes linkedRange, ResponseTypes sourceRange, ImplicitCast parent)
+			HttpCompleted extra, ResponseTypes linkedRange, ResponseTypes sourceRange, TContainerRecord parent)
 		{
 			// sourceRange (a list-fill range) is a control's: an OLE object has none, so it is not kept.
 			AddEmbeddedObject(anchor, workbook, objectList, properties, extra, linkedRange, parent, null, false);
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 		/// (linkedRange) and the range that fills its list (sourceRange).
 		/// </summary>
 		internal void GetAbstract(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
-			HttpCompleted extra, ResponseTypes linkedRange, ResponseTypes sourceRange, ImplicitCast parent)
+			HttpCompleted extra, ResponseTypes linkedRange, ResponseTypes sourceRange, TContainerRecord parent)
 		{
 			AddEmbeddedObject(anchor, workbook, objectList, properties, extra, linkedRange, parent, sourceRange, true);
 		}
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 		/// and listFillRange as the range that fills its list.
 		/// </summary>
 		private void AddEmbeddedObject(TClientAnchor anchor, ExcelFile workbook, TSheet objectList, TObjectProperties properties,
-			HttpCompleted extra, ResponseTypes linkedRange, ImplicitCast parent, ResponseTypes listFillRange, bool isControl)
+			HttpCompleted extra, ResponseTypes linkedRange, TContainerRecord parent, ResponseTypes listFillRange, bool isControl)
 		{
 			TBlip blip = properties.AllVersions == null ? null : properties.AllVersions.Blip;
 			byte[] bytes = blip == null ? null : blip.PictureData;
@@ -161,7 +161,7 @@ namespace FlexCel.XlsAdapter
 		/// controls' are, relative to sheetIndex.
 		/// </summary>
 		internal void VariadicArgs2(ExcelFile workbook, TSheet objectList, int sheetIndex, TObjectProperties properties,
-			ResponseTypes linkedRange, ImplicitCast parent)
+			ResponseTypes linkedRange, TContainerRecord parent)
 		{
 			Indenting(workbook, objectList, sheetIndex, properties, parent, true, linkedRange);
 		}

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     {
 		internal void ForwardRequest(ExcelFile xls, int ViewToRender, string ActiveName, int ColorPerSeriesType, string ColorPerPointName)
 		{
-			ImplicitCast HeaderNode = BehaviorNode.FindMembers(RefType, ColorPerSeriesType, ColorPerPointName);
+			TContainerRecord HeaderNode = BehaviorNode.FindMembers(RefType, ColorPerSeriesType, ColorPerPointName);
 			if (HeaderNode == null) return;
 			TClientData Root = HeaderNode.GetListRoot<TClientData>();
 			if (Root == null) return;
@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			ImplicitCast Symbol = BehaviorNode.FindMembers(RefType, Valid, BlockLock);
+			TContainerRecord Symbol = BehaviorNode.FindMembers(RefType, Valid, BlockLock);
 			// An unknown control, or one that is not of the requested type, reads as Indeterminate
 			// and not Unchecked.
 			if (Symbol == null) return TCheckboxState.Indeterminate;
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
 			Divisor = 0;
 
 			TCheckboxState cs = Begin ? TCheckboxState.Checked : TCheckboxState.Unchecked;
-			ImplicitCast Node;
+			TContainerRecord Node;
 			bool result = IsText(Method, gosub, cs, TObjectType.OptionButton, out Node);
 
 			// Config stays false unless the control exists and setting its state succeeded.
@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			ImplicitCast Symbol = BehaviorNode.FindMembers(RefType, SubnodeSym, TmpBlocksize);
+			TContainerRecord Symbol = BehaviorNode.FindMembers(RefType, SubnodeSym, TmpBlocksize);
 			if (Symbol == null) return 0;
 			List<TClientData> rst;
 			if (!RefType.IsEnumerated.NameForType(Symbol as IfExpr, out rst, CanImplicitCast)) return 0;
@@ -366,11 +366,11 @@ namespace FlexCel.XlsAdapter
 
 		internal void FillFrom(int Id, string Name, TCheckboxState Anchor)
 		{
-			ImplicitCast Symbol;
+			TContainerRecord Symbol;
 			IsText(Id, Name, Anchor, TObjectType.CheckBox, out Symbol);
 		}
 
-		private bool IsText(int iden, string TmpBlocksize, TCheckboxState State, TObjectType CntrlMode, out ImplicitCast Symbol)
+		private bool IsText(int iden, string TmpBlocksize, TCheckboxState State, TObjectType CntrlMode, out TContainerRecord Symbol)
 		{
 			Symbol = null;
 			if (RefType.Payment == null)
@@ -396,7 +396,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			ImplicitCast Symbol = BehaviorNode.FindMembers(RefType, Action, ops);
+			TContainerRecord Symbol = BehaviorNode.FindMembers(RefType, Action, ops);
 			// A missing control returns 0, the same value a real control can return.
 			if (Symbol == null) return 0;
 
@@ -411,7 +411,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void GetVariable(int inputNumber, string fromStr, int target)
 		{
-			ImplicitCast vlink = null;
+			TContainerRecord vlink = null;
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-			ImplicitCast f = BehaviorNode.FindMembers(RefType, Number, Param);
+			TContainerRecord f = BehaviorNode.FindMembers(RefType, Number, Param);
 			if (f == null) return 0;
 
 			TClientData Root = f.GetListRoot<TClientData>();
@@ -446,7 +446,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void CreateHotel(int NodeName, string PtrSym, int ResizeOrFail)
 		{
-			ImplicitCast Symbol = null;
+			TContainerRecord Symbol = null;
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 

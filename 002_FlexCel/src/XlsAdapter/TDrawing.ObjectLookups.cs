@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 
 		internal string DoSomeBigTests(int index)
 		{
-			ImplicitCast m = RefType.CharsUsed.ChunkedSend(index).d563a5293f58145e9bd3f9a41d0d93c5b;
+			TContainerRecord m = RefType.CharsUsed.ChunkedSend(index).d563a5293f58145e9bd3f9a41d0d93c5b;
 			return PutCodePage(m);
 		}
 
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		{
             // Returns the CharsUsed position of the object found by index or path, or -1 when it
             // cannot be found.
-            ImplicitCast i = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+            TContainerRecord i = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
 			if (i == null) return -1;
 
 			ColorPoint j = i;
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
             return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<TShapeOptionsRecord>();
 		}
 
-		internal ImplicitCast GetTypeIcon(int index)
+		internal TContainerRecord GetTypeIcon(int index)
 		{
 			if (RefType.Payment == null)
 			{
@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
             // Throws when no drawing data is loaded, or when nothing matches the index or path.
             if (RefType.Payment == null) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-            ImplicitCast p = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+            TContainerRecord p = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
             if (p == null)
             {
                 XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 
             // A group container holds its own shape record as its first child, so the anchor is
             // read from that child instead of from the group.
-            if (p is PreludeScript && p.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89 > 0) p = p.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as ImplicitCast;
+            if (p is PreludeScript && p.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89 > 0) p = p.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as TContainerRecord;
 
             return p.GetListRoot<TShapeOptionsRecord>();
         }
@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
             if (x != null) x.AppDomainTypes(anchor, records);
 		}
 
-        private TShapeProperties GetRealName(ExcelFile workbook, ImplicitCast container, string objectPath, bool fullInfo, long[] coords, out long[] resultCoords, Router2 router)
+        private TShapeProperties GetRealName(ExcelFile workbook, TContainerRecord container, string objectPath, bool fullInfo, long[] coords, out long[] resultCoords, Router2 router)
         {
             string hint = null;
             resultCoords = coords;
@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter
                             }
                             else
                             {
-                                ImplicitCast child = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as ImplicitCast;
+                                TContainerRecord child = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TContainerRecord;
                                 if (child != null)
                                 {
                                     long[] childCoords;
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
             return known.ShowStats(node.AnalyzedEvent);
         }
 
-        internal TShapeProperties ParseBlockItem(ExcelFile workbook, ImplicitCast container, int objectIndex, string objectPath, bool fullInfo, Router2 router)
+        internal TShapeProperties ParseBlockItem(ExcelFile workbook, TContainerRecord container, int objectIndex, string objectPath, bool fullInfo, Router2 router)
 		{
 			if (RefType.Payment == null)
 			{
@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 			}
 
             // A container passed by the caller takes precedence over the index/path lookup.
-            ImplicitCast p = container == null ? BehaviorNode.FindMembers(RefType, objectIndex, objectPath) : container;
+            TContainerRecord p = container == null ? BehaviorNode.FindMembers(RefType, objectIndex, objectPath) : container;
 			if (p == null)
 			{
 				XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
@@ -452,9 +452,9 @@ namespace FlexCel.XlsAdapter
             return GetRealName(workbook, p, PutCodePage(p), fullInfo, null, out coords, router);
 		}
 
-        private string PutCodePage(ImplicitCast container)
+        private string PutCodePage(TContainerRecord container)
         {
-            ImplicitCast ptr = container;
+            TContainerRecord ptr = container;
 
             //Path
             StringBuilder path = new StringBuilder();
@@ -472,7 +472,7 @@ namespace FlexCel.XlsAdapter
             return path.ToString();
         }
 
-        private int InternalLog(ImplicitCast container)
+        private int InternalLog(TContainerRecord container)
         {
             for (int i = 0; i < container.d563a5293f58145e9bd3f9a41d0d93c5b.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
                 if (container.d563a5293f58145e9bd3f9a41d0d93c5b.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] == container) return i;
@@ -496,7 +496,7 @@ namespace FlexCel.XlsAdapter
 				return null;
 			}
 
-            ImplicitCast p = shape.SanityTest() as ImplicitCast;
+            TContainerRecord p = shape.SanityTest() as TContainerRecord;
             long[] coords;
             return GetRealName(workbook, p, PutCodePage(p), fullInfo, null, out coords, router);
 		}
@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
             TShapeFont r = null;
             if (shape != null) r = shape.AddEntries(workbook);
 
-            ImplicitCast parent = shape.d563a5293f58145e9bd3f9a41d0d93c5b;
+            TContainerRecord parent = shape.d563a5293f58145e9bd3f9a41d0d93c5b;
             // textMode 0 takes plain text from drawingText, textMode 1 uses richText as given, and
             // any other value converts drawingText using the shape's theme font.
             TRichString s = textMode == 0 ? (drawingText == null ? null : drawingText.ToString()) : (textMode == 1 ? richText : (drawingText == null ? null : drawingText.ToRichString(workbook, r)));

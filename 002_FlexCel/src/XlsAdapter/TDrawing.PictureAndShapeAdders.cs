@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		/// Adds a picture shape: stores the image, builds its anchor and extra record, then applies
 		/// blip options, macro, colours and any photo orientation, in that order.
 		/// </summary>
-		internal void AddDocument(ExcelFile xls, byte[] bytes, TXlsImgType imgType, TBaseImageProperties sp, bool isHeaderFooter, string shapeName, TSheet pl, int firstRow, ImplicitCast cc, bool unixNum, ResponseTypes chartType, TJpegOrientation orientation, TSVGBlip skiaBlip)
+		internal void AddDocument(ExcelFile xls, byte[] bytes, TXlsImgType imgType, TBaseImageProperties sp, bool isHeaderFooter, string shapeName, TSheet pl, int firstRow, TContainerRecord cc, bool unixNum, ResponseTypes chartType, TJpegOrientation orientation, TSVGBlip skiaBlip)
 		{
 			// A null or empty image is replaced by ValueFactory and typed as Bmp, so a picture
 			// shape is still written.
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 		/// copied onto sp before the picture is added, and orientation is Normal so no rotation is
 		/// applied.
 		/// </summary>
-		internal void Indenting(ExcelFile xls, TSheet pl, int firstRow, TImageProperties sp, ImplicitCast cc, bool unixNum, ResponseTypes chartType)
+		internal void Indenting(ExcelFile xls, TSheet pl, int firstRow, TImageProperties sp, TContainerRecord cc, bool unixNum, ResponseTypes chartType)
 		{
 			if (sp.AllVersions == null || sp.AllVersions.Blip == null) return;
 			sp.FileName = sp.AllVersions.Blip.ImageFileName;
@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 		/// Wraps a plain shape as object properties and adds it as a host control. Does nothing
 		/// without shape options.
 		/// </summary>
-		internal void SetStackTrace(ExcelFile xls, TSheet pl, int firstRow, TShapeProperties sp, ImplicitCast cc, bool unixNum, TChartSheet result)
+		internal void SetStackTrace(ExcelFile xls, TSheet pl, int firstRow, TShapeProperties sp, TContainerRecord cc, bool unixNum, TChartSheet result)
 		{
 			if (sp == null || sp.ShapeOptions == null) return;
 
@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
 			ArrayListTest(xls, pl, firstRow, op, cc, unixNum, result);
 		}
 
-		internal void ArrayListTest(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum, TChartSheet result)
+		internal void ArrayListTest(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, TContainerRecord cc, bool unixNum, TChartSheet result)
 		{
 			// A null op adds nothing.
 			if (op == null) return;
@@ -284,7 +284,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Returns null and adds nothing when op has no shape.
 		/// </summary>
-		internal TClientData SetColorBgra(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, ImplicitCast cc, bool unixNum)
+		internal TClientData SetColorBgra(ExcelFile xls, TSheet pl, int firstRow, TObjectProperties op, TContainerRecord cc, bool unixNum)
 		{
 			if (op.LpszClass == null) return null;
 
@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
 			if (pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue == null) pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.Payment.PageLengthValue.PageLength.UnDeleteFolder(new TypeTreeNode(new BundlePipeline(15, 0xf005, 0L), pl.NonceLock.fe71b7fd28cca494c8dbbce05f57cabbc, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.Payment.PageLengthValue));
             // The rule links the start and end shape ids and anchor points. The checked cast
             // throws when the value does not fit in an int.
-            pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue.PageLength.UnDeleteFolder(new AlphaFixture(new BundlePipeline(1, 0xf012, 24L), op.LpszClass.StartShapeConnection.ShapeId, op.LpszClass.EndShapeConnection.ShapeId, checked((int)le.StateMigration), op.LpszClass.StartShapeConnection.AnchorPoint, op.LpszClass.EndShapeConnection.AnchorPoint, unixNum, pl.NonceLock.fe71b7fd28cca494c8dbbce05f57cabbc, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5, (ImplicitCast)pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue));
+            pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue.PageLength.UnDeleteFolder(new AlphaFixture(new BundlePipeline(1, 0xf012, 24L), op.LpszClass.StartShapeConnection.ShapeId, op.LpszClass.EndShapeConnection.ShapeId, checked((int)le.StateMigration), op.LpszClass.StartShapeConnection.AnchorPoint, op.LpszClass.EndShapeConnection.AnchorPoint, unixNum, pl.NonceLock.fe71b7fd28cca494c8dbbce05f57cabbc, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5, (TContainerRecord)pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue));
 		}
 
 		/// <summary>

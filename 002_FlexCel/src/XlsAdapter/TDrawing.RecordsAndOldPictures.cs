@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
                 ClearLists();
                 BundlePipeline header = new BundlePipeline();
                 DatabaseSetup.OnLeave1(ref data, ref pos, header.Buffer);
-                StackBefore = new ImplicitCast(header, DataReader.Globals, RefType, null);
+                StackBefore = new TContainerRecord(header, DataReader.Globals, RefType, null);
             }
             else if (StackBefore.AddMatcher())
             {
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
         /// placed at anchor on the sheet; see AddDocument, which it is added with, on the workbook
         /// of this drawing.
         /// </summary>
-        internal void AddIssue(TClientAnchor anchor, byte[] data, TXlsImgType imageType, TBaseImageProperties properties, bool isHeaderFooter, string shapeName, TSheet sheet, int firstRow, ImplicitCast parent, bool addToPictureList, ResponseTypes chartType, TJpegOrientation orientation, TSVGBlip svgData)
+        internal void AddIssue(TClientAnchor anchor, byte[] data, TXlsImgType imageType, TBaseImageProperties properties, bool isHeaderFooter, string shapeName, TSheet sheet, int firstRow, TContainerRecord parent, bool addToPictureList, ResponseTypes chartType, TJpegOrientation orientation, TSVGBlip svgData)
         {
             TImageProperties imageProperties = properties as TImageProperties;
             if (imageProperties != null && anchor != null) imageProperties.Anchor = anchor;

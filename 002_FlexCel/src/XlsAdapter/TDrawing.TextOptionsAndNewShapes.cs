@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
             return TDrawingRichString.FromRichString(cap, xls, capAlign);
         }
 
-        internal void GetPrecision(ImplicitCast stack, ref TRichString text, IFlexCelFontList fonts, TObjectTextProperties textProps, bool anchorsAreIndependent)
+        internal void GetPrecision(TContainerRecord stack, ref TRichString text, IFlexCelFontList fonts, TObjectTextProperties textProps, bool anchorsAreIndependent)
         {
             if (stack == null) return;
                         
@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
             if (RefType.Payment == null)
                 XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-            ImplicitCast loopStack = BehaviorNode.FindMembers(RefType, variable, name);
+            TContainerRecord loopStack = BehaviorNode.FindMembers(RefType, variable, name);
             if (loopStack == null) return null;
 
             if (loopStack.CompilerMagic == null) return null;
@@ -244,10 +244,10 @@ namespace FlexCel.XlsAdapter
             if (RefType.Payment == null)
                 XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-            ImplicitCast loopStack = BehaviorNode.FindMembers(RefType, line, c);
+            TContainerRecord loopStack = BehaviorNode.FindMembers(RefType, line, c);
             if (loopStack == null) XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, c);
 
-            ImplicitCast toThrow = loopStack.ParentStack;
+            TContainerRecord toThrow = loopStack.ParentStack;
             // A top-level object has no parent stack and is reported as not found, the same way a
             // missing object is.
             if (toThrow == null) XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, c);
@@ -285,7 +285,7 @@ namespace FlexCel.XlsAdapter
             // The workbook's drawing group gets its parts first, as when an object is added.
             DataReader.TestForEach();
             ClearLists();
-            StackBefore = (ImplicitCast)ColorPoint.CallInGuard(source.StackBefore, 0, 0, RefType, fe71b7fd28cca494c8dbbce05f57cabbc, context);
+            StackBefore = (TContainerRecord)ColorPoint.CallInGuard(source.StackBefore, 0, 0, RefType, fe71b7fd28cca494c8dbbce05f57cabbc, context);
             if (RefType.FirstQpcValue != null) RefType.FirstQpcValue.LineLeft(0, 0, context);
             RefType.IsHole.OpenBlock();
             if (RefType.FirstQpcValue != null) RefType.FirstQpcValue.DoActivated();
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
             timePassed.StackToken = 61442;
             timePassed.MgflCache = 0;
 
-            StackBefore = new ImplicitCast(timePassed, DataReader.Globals, RefType, null);
+            StackBefore = new TContainerRecord(timePassed, DataReader.Globals, RefType, null);
             DataReader.PreventInput1();
 
             int elapsedYears;
@@ -349,7 +349,7 @@ namespace FlexCel.XlsAdapter
             return WrapResult(null, null, stacktop, meta, sh, null, once, xaCurve, px, default(TDrawingPoint), default(TUISize), false, 0, false);
         }
 
-        internal TClientData WrapResult(ImplicitCast eq, ImplicitCast stringToParse, IfExpr main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, TShapeOptionsRecord control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
+        internal TClientData WrapResult(TContainerRecord eq, TContainerRecord stringToParse, IfExpr main, TShapeType shapeType, TClientAnchor anchor, THeaderOrFooterAnchor text, TSheet args, TShapeOptionsRecord control, MockDataReader data, TDrawingPoint point, TUISize size, bool u, double scale, bool idependsClientAnchor)
         {
             // The shape type is stored in the upper bits and a fixed value of 2 in the low 4 bits,
             // so shape type 1 gives (1 << 4) + 2 = 18.
@@ -406,7 +406,7 @@ namespace FlexCel.XlsAdapter
             return dec;
         }
 
-        private IfExpr ReadInternal(ImplicitCast mem)
+        private IfExpr ReadInternal(TContainerRecord mem)
         {
             DataReader.TestForEach();
             // The container is created lazily, the first time an object is added to a sheet that
@@ -425,7 +425,7 @@ namespace FlexCel.XlsAdapter
             return new IfExpr(timePassed, DataReader.Globals, RefType, mem) { ExtensionsOnly = checked((int)timePassed.MgflCache) };
         }
 
-        private PreludeScript PostProcess(ImplicitCast mem)
+        private PreludeScript PostProcess(TContainerRecord mem)
         {
             DataReader.TestForEach();
             if (StackBefore == null || RefType.CompileTasks == null)
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
             return new PreludeScript(timePassed, DataReader.Globals, RefType, mem) { ExtensionsOnly = checked((int)timePassed.MgflCache) };
         }
 
-        internal void FindFile(ExcelFile xls, byte[] img, TXlsImgType type, TBaseImageProperties bp, bool disableRescale, string path, TSheet once, int RId, ImplicitCast eq, bool addToPictureList, TJpegOrientation orientation, TSVGBlip svgInfo)
+        internal void FindFile(ExcelFile xls, byte[] img, TXlsImgType type, TBaseImageProperties bp, bool disableRescale, string path, TSheet once, int RId, TContainerRecord eq, bool addToPictureList, TJpegOrientation orientation, TSVGBlip svgInfo)
         {
             AddDocument(xls, img, type, bp, disableRescale, path, once, RId, eq, addToPictureList, null, orientation, svgInfo);
         }

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
                 // A path lookup that finds nothing leaves the sheet unchanged without raising an
                 // error. The index path below has no such check, and SetMethodProps ignores a null
                 // shape.
-                ImplicitCast node = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+                TContainerRecord node = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
                 if (node == null)
                 {
                     return;
@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
         {
             if (byPath)
             {
-                ImplicitCast implicitCast = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+                TContainerRecord implicitCast = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
                 if (implicitCast == null)
                 {
                     XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
@@ -349,7 +349,7 @@ namespace FlexCel.XlsAdapter
         {
             if (byPath)
             {
-                ImplicitCast implicitCast = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+                TContainerRecord implicitCast = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
                 if (implicitCast == null)
                 {
                     XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
@@ -602,11 +602,11 @@ namespace FlexCel.XlsAdapter
 
         internal bool CreateAllman(int index)
         {
-            ImplicitCast node = RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b;
+            TContainerRecord node = RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b;
             return OnInlineByte(node);
         }
 
-        private bool OnInlineByte(ImplicitCast node)
+        private bool OnInlineByte(TContainerRecord node)
         {
             if (node == null)
             {
@@ -624,15 +624,15 @@ namespace FlexCel.XlsAdapter
 
                 if (objectType == FlexCel.Core.TObjectType.Group)
                 {
-                    ImplicitCast implicitCast = node.d563a5293f58145e9bd3f9a41d0d93c5b;
+                    TContainerRecord implicitCast = node.d563a5293f58145e9bd3f9a41d0d93c5b;
                     // Child 0 of a group is skipped, and the loop starts at 1. Wrapped children
                     // are unwrapped one level before the recursive check.
                     for (int i = 1; i < implicitCast.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
                     {
-                        ImplicitCast implicitCast2 = implicitCast.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as ImplicitCast;
+                        TContainerRecord implicitCast2 = implicitCast.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TContainerRecord;
                         if (implicitCast2 is PreludeScript)
                         {
-                            implicitCast2 = implicitCast2.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as ImplicitCast;
+                            implicitCast2 = implicitCast2.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as TContainerRecord;
                         }
 
                         if (OnInlineByte(implicitCast2))

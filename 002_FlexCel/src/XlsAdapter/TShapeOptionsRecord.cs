@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 
         #region Private functions
 
-        internal TShapeOptionsRecord(BundlePipeline hash, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject) : base(hash, owner, editableText, parentObject)
+        internal TShapeOptionsRecord(BundlePipeline hash, Issue101 owner, EditTextBox editableText, TContainerRecord parentObject) : base(hash, owner, editableText, parentObject)
         {
             HandleRequest();
             InCredOnly = null;
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
             CommitCountEnv = TShapeType.NotPrimitive;
         }
 
-        internal override ImplicitCast LookupColors
+        internal override TContainerRecord LookupColors
         {
             get { return base.LookupColors; }
             set
@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
         /// Shapes hold a back-reference from their container. It is set whenever the parent changes
         /// and cleared in Close2.
         /// </summary>
-        private void ValidatePath(ImplicitCast parentObj)
+        private void ValidatePath(TContainerRecord parentObj)
         {
             base.LookupColors = parentObj;
             IfExpr quartzTable;
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
         /// Boolean flags are only written when they differ from the template's defaults, so
         /// unchanged flags add no option entries.
         /// </summary>
-        internal static TShapeOptionsRecord PushPosition(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord PushPosition(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
             return ret;
         }
 
-        internal static TShapeOptionsRecord EatKeyword(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject, int writeIndex)
+        internal static TShapeOptionsRecord EatKeyword(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject, int writeIndex)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x93, 0xF00B, 54), owner, editableText, parentObject);
 
@@ -184,12 +184,12 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord IsBaseEvent(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord IsBaseEvent(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             return GetPrefixes(new TShapeOptionsRecord(new BundlePipeline(3, 0xF00B, 0), owner, editableText, parentObject), new byte[0]);
         }
 
-        internal static TShapeOptionsRecord SetMember(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord SetMember(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x23, 0xF00B, 12), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord LinkClicked(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord LinkClicked(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret =  new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord SetSpherical(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord SetSpherical(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord IsOSSuspended(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord IsOSSuspended(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x43, 0xF00B, 24), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord GetIdMember(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord GetIdMember(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord Complete2(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord Complete2(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord ParseReference(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord ParseReference(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x83, 0xF00B, 0x30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -292,7 +292,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord ScriptNames(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord ScriptNames(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x53, 0xF00B, 30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord GetWriteLock(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord GetWriteLock(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0xb3, 0xF00B, 66), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord AddUser(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord AddUser(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x43, 0xF00B, 24), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord SetupAsset(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord SetupAsset(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x93, 0xF00B, 54), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -360,7 +360,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord ParseServers(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord ParseServers(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x63, 0xF00B, 36), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord SetService(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord SetService(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -388,7 +388,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord EvenMinuteDate(Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord EvenMinuteDate(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x53, 0xF00B, 30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord ReadNull(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord ReadNull(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x63, 0xF00B, 36), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
             return ret;
         }
 
-        internal static TShapeOptionsRecord GetImageBytes(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, bool pibMustBeNil, Issue101 owner, EditTextBox editableText, ImplicitCast parentObject)
+        internal static TShapeOptionsRecord GetImageBytes(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, bool pibMustBeNil, Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new BundlePipeline(0x83, 0xF00B, 48), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -1786,7 +1786,7 @@ namespace FlexCel.XlsAdapter
                     IfExpr quartzTable0 = s.Items[0] as IfExpr;
                     if (object.ReferenceEquals(patternLayout, quartzTable0))
                     {
-                        RouteFixture bg = ((ImplicitCast)patternLayout).GetListRoot<RouteFixture>();
+                        RouteFixture bg = ((TContainerRecord)patternLayout).GetListRoot<RouteFixture>();
                         if (bg != null)
                         {
                             if (patternLayout.ObjectArray != null) 
@@ -3622,8 +3622,8 @@ namespace FlexCel.XlsAdapter
         internal bool ad3a90ccc44e94aac87357061c0ad5ae1 { get { return BiLevel; } set { BiLevel = value; } }
         internal bool g3eebbfa95bc740619ea8ee0e720b6119 { get { return Visible; } set { Visible = value; } }
         internal int z04ab342df23c4c57a964da4ee9ad94ec { get { return ShapeId; } }
-        internal ImplicitCast d563a5293f58145e9bd3f9a41d0d93c5b { get { return LookupColors; } }
-        internal ImplicitCast TotalReplace { get { return LookupColors; } }
+        internal TContainerRecord d563a5293f58145e9bd3f9a41d0d93c5b { get { return LookupColors; } }
+        internal TContainerRecord TotalReplace { get { return LookupColors; } }
         #endregion
 
         #region Embedded objects and controls

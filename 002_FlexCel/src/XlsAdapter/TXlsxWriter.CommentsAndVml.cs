@@ -266,11 +266,11 @@ namespace FlexCel.XlsAdapter
 
             if (objData.of6dbfdf7e5f641c98426b87a702f2939 == 0)
             {
-                ImplicitCast group = obj.d563a5293f58145e9bd3f9a41d0d93c5b.d563a5293f58145e9bd3f9a41d0d93c5b;
+                TContainerRecord group = obj.d563a5293f58145e9bd3f9a41d0d93c5b.d563a5293f58145e9bd3f9a41d0d93c5b;
                 for (int i = 1; i < group.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
                 {
-                    ImplicitCast child = group.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as ImplicitCast;
-                    if (child is PreludeScript) child = child.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as ImplicitCast;
+                    TContainerRecord child = group.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as TContainerRecord;
+                    if (child is PreludeScript) child = child.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as TContainerRecord;
                     TClientData childObj = child.GetListRoot<TClientData>();
                     g5c4d93fd692546c6921fde3d65397734(sheetData, childObj);
                 }

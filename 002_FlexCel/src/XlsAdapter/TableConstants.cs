@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 internal class TableConstants: NewsSkillState
 {
-    internal TableConstants (BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, ImplicitCast constructorOwner):
+    internal TableConstants (BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner):
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         AddBehavior();
@@ -17,7 +17,7 @@ internal class TableConstants: NewsSkillState
     /// Builds a shape from its anchor point plus extents, then normalizes it for rotation r. The
     /// constant 61455 identifies the record kind and is kept as given.
     /// </summary>
-    internal static TableConstants InitObj1(Issue101 propGetType, EditTextBox anfPropType, ImplicitCast anfArrayType, TDrawingPoint initValuesStack, long acelleratorOut, long arrayType, double r)
+    internal static TableConstants InitObj1(Issue101 propGetType, EditTextBox anfPropType, TContainerRecord anfArrayType, TDrawingPoint initValuesStack, long acelleratorOut, long arrayType, double r)
     {
         TableConstants c = new TableConstants(new BundlePipeline(0, 61455, 16), propGetType, anfPropType, anfArrayType);
         c.VarName = initValuesStack.X.Emu;

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 			// The drawing's group count also bounds the index, separately from the object count
 			// checked above.
 			CheckRange(objectIndex, 1, point.ExtDir.CommandCaches.Count, FlxParam.ObjectIndex);
-			ImplicitCast group = point.ExtDir.CommandCaches[objectIndex] as ImplicitCast;
+			TContainerRecord group = point.ExtDir.CommandCaches[objectIndex] as TContainerRecord;
 			TShapeProperties result = PixAutoHide.NonceLock.ParseBlockItem(Workbook, group, checked(objectIndex - 1), null, GetShapeOptions, StackFrameNode.SchemeField);
 			// The anchor's edges (left, top, right, bottom) are fractions of the chart, given as rows (y) then columns (x) as the reader's anchor; each is scaled
 			// by 4000 and truncated to int, so a left edge of 0.25 gives 1000 and 0.00012 gives 0. Checked arithmetic throws on overflow rather than wrapping.

@@ -6,11 +6,11 @@ namespace FlexCel.XlsAdapter
 	/// Container record that keeps its child records in CommandCaches and forwards copying, sizing,
 	/// range changes, renaming and saving to each of them.
 	/// </summary>
-	internal class ImplicitCast : ColorPoint
+	internal class TContainerRecord : ColorPoint
 	{
 		internal InfoNode CommandCaches;
 
-		internal ImplicitCast(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, ImplicitCast parent) :
+		internal TContainerRecord(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)
 		{
 			// The list is created before any override can use it; the copy path creates it again
@@ -33,9 +33,9 @@ namespace FlexCel.XlsAdapter
 
 		protected override ColorPoint GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, OAuthWorkflow workflow)
 		{
-			// The base copy yields an ImplicitCast; it gets a new empty list here and the children
+			// The base copy yields an TContainerRecord; it gets a new empty list here and the children
 			// are then copied into it from this container's list.
-			ImplicitCast cs = (ImplicitCast)base.GetTestBitmap(firstIndex, secondIndex, textBox, info, workflow);
+			TContainerRecord cs = (TContainerRecord)base.GetTestBitmap(firstIndex, secondIndex, textBox, info, workflow);
 			cs.TestFieldName();
 			cs.CommandCaches.BaseImplements(firstIndex, secondIndex, this.CommandCaches, textBox, info, workflow);
 			return cs;
@@ -172,11 +172,11 @@ namespace FlexCel.XlsAdapter
 		/// The group that holds this record, or null when the record is at the top of its drawing (its
 		/// container is the drawing's top group), as deleting an object from inside a group needs.
 		/// </summary>
-		internal ImplicitCast ParentStack
+		internal TContainerRecord ParentStack
 		{
 			get
 			{
-				ImplicitCast p = Parent;
+				TContainerRecord p = Parent;
 				if (p == null || (InlineField != null && p == InlineField.Payment)) return null;
 				return p;
 			}

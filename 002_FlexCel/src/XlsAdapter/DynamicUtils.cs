@@ -10,14 +10,14 @@ internal class DynamicUtils
 {
     private const TFlxFormulaErrorValue NoFormulaError = (TFlxFormulaErrorValue)255;
 
-    private readonly List<TeamsSample> fields = new List<TeamsSample>();
+    private readonly List<TTableColumn> fields = new List<TTableColumn>();
 
-    public void Add(TeamsSample field) 
+    public void Add(TTableColumn field) 
     {
         fields.Add(field);
     }
 
-    internal void Insert(int index, TeamsSample field)
+    internal void Insert(int index, TTableColumn field)
     {
         fields.Insert(index, field);
     }
@@ -27,7 +27,7 @@ internal class DynamicUtils
         fields.RemoveRange(index, count);
     }
 
-    public TeamsSample this[int index] => fields[index];
+    public TTableColumn this[int index] => fields[index];
     public int Count => fields.Count;
 
     public void Clear()
@@ -56,7 +56,7 @@ internal class DynamicUtils
         Dictionary<string, string> headerStrings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         for (int c = table.MinValue; c <= table.PoolDisposed; c++)
         {
-            TeamsSample newField = null;
+            TTableColumn newField = null;
             if (table.u268e09711a4c4180901fcb47de8bf904 > 0)
             {
                 FlexCel.Core.FermionTerm headerTerm = default(FlexCel.Core.FermionTerm);
@@ -143,7 +143,7 @@ internal class DynamicUtils
         }
     }
 
-    private TeamsSample CreateField(PartialInvoker table, bool createFields, Dictionary<string, string> headers, int col, string name, int id, TTableFormula? calculatedColumnFormula, string dataCellStyle, TTableFormula? totalsRowFormula, TTotalsRowFunction totalsRowFunction, string totalsRowLabel, string totalsRowCellStyle)
+    private TTableColumn CreateField(PartialInvoker table, bool createFields, Dictionary<string, string> headers, int col, string name, int id, TTableFormula? calculatedColumnFormula, string dataCellStyle, TTableFormula? totalsRowFormula, TTotalsRowFunction totalsRowFunction, string totalsRowLabel, string totalsRowCellStyle)
     {
         // This is checked first, so an empty or missing header fails before the duplicate check.
         // The error points at the header row cell, using 1-based row and column.
@@ -161,10 +161,10 @@ internal class DynamicUtils
         }
 
         headers.Add(name, new TCellAddress(table.XmlAttribute + 1, col + 1).CellRef);
-        TeamsSample newField;
+        TTableColumn newField;
         if (createFields)
         {
-            Add(new TeamsSample());
+            Add(new TTableColumn());
             newField = this[Count - 1];
         }
         else
@@ -245,7 +245,7 @@ internal class DynamicUtils
         }
     }
 
-    private void ReadTotalsRowFormula(PartialInvoker table, TeamsSample field, TFormula formula)
+    private void ReadTotalsRowFormula(PartialInvoker table, TTableColumn field, TFormula formula)
     {
         field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43;
 
@@ -346,8 +346,8 @@ internal class DynamicUtils
     #region Members used under their hash names
     // Each calls the member named in its body (the table code reads the column list under these names).
     internal int d8b18d0872d944f88a7e2b7a60f5a2250 => Count;
-    internal void x17e6c8916a804821926f3147477d630c(TeamsSample field) { Add(field); }
-    internal void caf6b41ca15b74d168b711301c2a12367(int index, TeamsSample field) { Insert(index, field); }
+    internal void x17e6c8916a804821926f3147477d630c(TTableColumn field) { Add(field); }
+    internal void caf6b41ca15b74d168b711301c2a12367(int index, TTableColumn field) { Insert(index, field); }
     internal void m01e168fec8d244e8a2674ac347714565(int index, int count) { RemoveRange(index, count); }
     internal void t77ae682f06c54d2bb96fb4eb56bc9ac1(ExcelFile xls, PartialInvoker table, TTableDefinition tableDef, DtoType cells, bool createFields) { LoadFromRange(xls, table, tableDef, cells, createFields); }
     internal string nf5dc94d590334a0294b8de934cb3d984(int index) { return GetDefaultColumnName(index); }

@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 			return new TXlsCellRange(XmlAttribute, MinValue, ValidationUrl, PoolDisposed);
 		}
 
-		internal void AddColumn(TeamsSample column)
+		internal void AddColumn(TTableColumn column)
 		{
 			Columns.x17e6c8916a804821926f3147477d630c(column);
 		}
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The range of the table (ref), as <see cref="SetRange"/>.</summary>
 		internal void OnFirstStart(TXlsCellRange range) { SetRange(range); }
 		/// <summary>Adds a column read from a tableColumn element, as <see cref="AddColumn"/>.</summary>
-		internal void UploadStreams(TeamsSample column) { AddColumn(column); }
+		internal void UploadStreams(TTableColumn column) { AddColumn(column); }
 		/// <summary>The public definition of the table, as <see cref="GetTableDefinition"/> (the column list reads its column names from it).</summary>
 		internal TTableDefinition MyCommand(ExceptionData formulaContext) { return GetTableDefinition(formulaContext); }
 		#endregion
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 					// Each new column is a copy of the column just left of the insertion point. A
 					// copy range with Bottom and Right of -1 is passed in, so no cells are taken
 					// along.
-					TeamsSample newColumn = Columns[insertAt - 1].v2c27438b315d4d02b1a7c8f5525c1450(context, 0, 0, new TXlsCellRange(0, 0, -1, -1), false);
+					TTableColumn newColumn = Columns[insertAt - 1].v2c27438b315d4d02b1a7c8f5525c1450(context, 0, 0, new TXlsCellRange(0, 0, -1, -1), false);
 					// New columns get consecutive ids starting at nextId, and a name made from
 					// that id. Inserting 2 columns with nextId 7 gives ids 7 and 8.
 					newColumn.jfbb17450c0cf40ce900cd4dffae29f37 = Columns.nf5dc94d590334a0294b8de934cb3d984(nextId);

@@ -164,14 +164,14 @@ internal partial class TXlsxReader : InstanceProxy
 		}
 	}
 
-	private TeamsSample WriteRawValue(int sheet, int row, int col)
+	private TTableColumn WriteRawValue(int sheet, int row, int col)
 	{
-		TeamsSample teamsSample = new TeamsSample();
+		TTableColumn teamsSample = new TTableColumn();
 		MapCreator(teamsSample, sheet, row, col);
 		return teamsSample;
 	}
 
-	private void MapCreator(TeamsSample column, int sheet, int row, int col)
+	private void MapCreator(TTableColumn column, int sheet, int row, int col)
 	{
 		column.Id = n65c08eeb356d4631af4f0639549f6a59.Remember("id", 0);
 		column.UniqueName = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("uniqueName");

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// (<see cref="PartialInvoker"/>) keeps them in its column list, the xlsx reader fills them under
 	/// the plain names and the writer writes them under the hash names.
 	/// </summary>
-	internal class TeamsSample
+	internal class TTableColumn
 	{
 		#region Variables
 		internal int xb98c233da6c64492ab42dd5ba2da565f;
@@ -65,9 +65,9 @@ namespace FlexCel.XlsAdapter
 		/// context gives back for the source's (the query table field id stays), the XML mapping and
 		/// extensions are copied.
 		/// </summary>
-		internal TeamsSample v2c27438b315d4d02b1a7c8f5525c1450(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, bool withCells)
+		internal TTableColumn v2c27438b315d4d02b1a7c8f5525c1450(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, bool withCells)
 		{
-			TeamsSample result = (TeamsSample)MemberwiseClone();
+			TTableColumn result = (TTableColumn)MemberwiseClone();
 			if (context == null)
 			{
 				result.f1b5630b246034890a4acfc0f36bfa92b = null;

@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Options by name
-		// The fields under the names the table (PartialInvoker), the xlsx reader (tableStyleInfo) and the
+		// The fields under the names the table (TTable), the xlsx reader (tableStyleInfo) and the
 		// xlsx writer use, mapped as FromTableStyle maps them.
 		/// <summary>The name of the table style.</summary>
 		internal string Name { get { return SourcePaths; } set { SourcePaths = value; } }

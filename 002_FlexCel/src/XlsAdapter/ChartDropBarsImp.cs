@@ -14,14 +14,14 @@ namespace FlexCel.XlsAdapter
 		/// Appends at the end. Last and the reverse loops in CreateRevert and WindowClosed depend
 		/// on that order.
 		/// </summary>
-		internal void CanAccess(PartialInvoker invoker)
+		internal void CanAccess(TTable invoker)
 		{
 			invokers.Add(invoker);
 		}
 		public int Count {get {return invokers.Count;}}
 		/// <summary>Number of tables (<see cref="Count"/>), under the name the xlsx reader and writer use.</summary>
 		internal int v7f59a32aae4446cd9b1ba96dfa25bac2 {get {return Count;}}
-		public PartialInvoker this[int index] {get {return invokers[index];}}
+		public TTable this[int index] {get {return invokers[index];}}
 		/// <summary>
 		/// Each copy is added to drops and then set up from its source. After that, every copy gets
 		/// a second pass.
@@ -40,10 +40,10 @@ namespace FlexCel.XlsAdapter
 				drops[i].u68b12fc6e9a84bd6a135a7f7b7116cc1(workflo);
 			}
 		}
-		public PartialInvoker Last{get{return invokers[invokers.Count - 1];}}
+		public TTable Last{get{return invokers[invokers.Count - 1];}}
 		internal string GetFooterBytes(int rowIndex, int colIndex)
 		{
-			PartialInvoker invoker = EndGetMessages(rowIndex, colIndex);
+			TTable invoker = EndGetMessages(rowIndex, colIndex);
 
 			if (invoker == null)
 				return "";
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns the first region in insertion order that claims the cell. Returns null if none
 		/// does.
 		/// </summary>
-		internal PartialInvoker EndGetMessages(int cellRow, int cellCol)
+		internal TTable EndGetMessages(int cellRow, int cellCol)
 		{
 			for (int i = 0; i < Count; i++)
 			{
@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 		internal void MaskGamma(string captionName, ref string newName, ErrorDialog dialog, Func<string, bool> captionIsValid)
 		{
 			if (!string.Equals(captionName, newName, StringComparison.OrdinalIgnoreCase))
-				PartialInvoker.k92289364ffa94fd3b47518ec445a6be9(newName);
+				TTable.k92289364ffa94fd3b47518ec445a6be9(newName);
 
             RenameInvoker(captionName, newName);
             dialog.Rename(captionName, ref newName, captionIsValid);
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal FlexCel.Core.TFlxFormat TryWriteLock(FlexCel.Core.ExcelFile xls, FlexCel.Core.TFlxFormat inFmt, int row, int col, TWorkbookGlobals cellOrder)
 		{
-			PartialInvoker invoker = EndGetMessages(row, col);
+			TTable invoker = EndGetMessages(row, col);
 
 			if (invoker == null)
 				return null;
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
         }
 
         #region Private variables
-        private readonly List<PartialInvoker> invokers = new List<PartialInvoker>();
+        private readonly List<TTable> invokers = new List<TTable>();
         #endregion
 	}
 	#endregion
@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
         /// The name can change to a unique one before it is added, so Add cannot meet a duplicate
         /// key.
         /// </summary>
-        public void OneInZeroOut(PartialInvoker error, Func<string, bool> captionIsValid)
+        public void OneInZeroOut(TTable error, Func<string, bool> captionIsValid)
         {
             error.p4bae3a539d5e48cfb9776d128bc5e060 = GetUniqueName(error.p4bae3a539d5e48cfb9776d128bc5e060, captionIsValid);
             error.yc0e56c2c79fb4d3dae2fc36182372fe1 = error.p4bae3a539d5e48cfb9776d128bc5e060;
@@ -368,14 +368,14 @@ namespace FlexCel.XlsAdapter
             return invokersByName.ContainsKey(feature);
         }
 
-        public bool GetReturnTo(string captionName, out PartialInvoker generic)
+        public bool GetReturnTo(string captionName, out TTable generic)
         {
             return invokersByName.TryGetValue(captionName, out generic);
         }
 
         public Guid BitCount(string captionName)
         {
-            PartialInvoker invoker;
+            TTable invoker;
             if (!invokersByName.TryGetValue(captionName, out invoker))
 				FlxMessages.ThrowException(FlxErr.ErrTableNotFound, captionName);
             
@@ -388,7 +388,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void Rename(string captionName, ref string newName, Func<string, bool> captionIsValid)
         {
-            PartialInvoker p;
+            TTable p;
             if (!invokersByName.TryGetValue(captionName, out p))
                 FlxMessages.ThrowException(FlxErr.ErrTableNotFound, captionName);
 
@@ -409,7 +409,7 @@ namespace FlexCel.XlsAdapter
         #endregion
 
         #region Private variables
-        private readonly SortedList<string, PartialInvoker> invokersByName = new SortedList<string, PartialInvoker>(StringComparer.OrdinalIgnoreCase);
+        private readonly SortedList<string, TTable> invokersByName = new SortedList<string, TTable>(StringComparer.OrdinalIgnoreCase);
 		#endregion
 	}
 	#endregion

@@ -19,7 +19,7 @@ internal readonly struct ContextStrings
 	}
 
 	// The edges of a table style element (top, left, bottom, right, in constructor order), under the names
-	// the table's cell format (PartialInvoker.ApplyStyleElement) reads them by.
+	// the table's cell format (TTable.ApplyStyleElement) reads them by.
 	/// <summary>The cell is on the top edge (VimBufferRaw).</summary>
 	internal bool yedc2661f2c984970892a4c3ad5402157 => VimBufferRaw;
 	/// <summary>The cell is on the left edge (LPTStr).</summary>

@@ -35,7 +35,7 @@ internal class DynamicUtils
         fields.Clear();
     }
         
-    public void LoadFromRange(ExcelFile xls, PartialInvoker table, TTableDefinition tableDef, DtoType cells, bool createFields)
+    public void LoadFromRange(ExcelFile xls, TTable table, TTableDefinition tableDef, DtoType cells, bool createFields)
     {
         if (createFields)
         {
@@ -143,7 +143,7 @@ internal class DynamicUtils
         }
     }
 
-    private TTableColumn CreateField(PartialInvoker table, bool createFields, Dictionary<string, string> headers, int col, string name, int id, TTableFormula? calculatedColumnFormula, string dataCellStyle, TTableFormula? totalsRowFormula, TTotalsRowFunction totalsRowFunction, string totalsRowLabel, string totalsRowCellStyle)
+    private TTableColumn CreateField(TTable table, bool createFields, Dictionary<string, string> headers, int col, string name, int id, TTableFormula? calculatedColumnFormula, string dataCellStyle, TTableFormula? totalsRowFormula, TTotalsRowFunction totalsRowFunction, string totalsRowLabel, string totalsRowCellStyle)
     {
         // This is checked first, so an empty or missing header fails before the duplicate check.
         // The error points at the header row cell, using 1-based row and column.
@@ -245,7 +245,7 @@ internal class DynamicUtils
         }
     }
 
-    private void ReadTotalsRowFormula(PartialInvoker table, TTableColumn field, TFormula formula)
+    private void ReadTotalsRowFormula(TTable table, TTableColumn field, TFormula formula)
     {
         field.u19286a75788b4335885c8b9bf04eba54 = ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43;
 
@@ -289,7 +289,7 @@ internal class DynamicUtils
         }
     }
 
-    private bool IsOwnColumnReference(PartialInvoker table, FlexCel.Core.AsyncAction reference, string columnName)
+    private bool IsOwnColumnReference(TTable table, FlexCel.Core.AsyncAction reference, string columnName)
     {
         if (reference == null) return false;
 
@@ -349,7 +349,7 @@ internal class DynamicUtils
     internal void x17e6c8916a804821926f3147477d630c(TTableColumn field) { Add(field); }
     internal void caf6b41ca15b74d168b711301c2a12367(int index, TTableColumn field) { Insert(index, field); }
     internal void m01e168fec8d244e8a2674ac347714565(int index, int count) { RemoveRange(index, count); }
-    internal void t77ae682f06c54d2bb96fb4eb56bc9ac1(ExcelFile xls, PartialInvoker table, TTableDefinition tableDef, DtoType cells, bool createFields) { LoadFromRange(xls, table, tableDef, cells, createFields); }
+    internal void t77ae682f06c54d2bb96fb4eb56bc9ac1(ExcelFile xls, TTable table, TTableDefinition tableDef, DtoType cells, bool createFields) { LoadFromRange(xls, table, tableDef, cells, createFields); }
     internal string nf5dc94d590334a0294b8de934cb3d984(int index) { return GetDefaultColumnName(index); }
     internal int dfe6e7bc3d94242ab887a32b4b3284a14() { return GetNextColumnId(); }
     #endregion

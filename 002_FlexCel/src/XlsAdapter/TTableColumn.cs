@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A column of a table (tableColumn): its id, names, totals row function and label, differential
 	/// formats, cell styles, calculated and totals formulas, XML mapping and extensions. The table
-	/// (<see cref="PartialInvoker"/>) keeps them in its column list, the xlsx reader fills them under
+	/// (<see cref="TTable"/>) keeps them in its column list, the xlsx reader fills them under
 	/// the plain names and the writer writes them under the hash names.
 	/// </summary>
 	internal class TTableColumn
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
 		/// <see cref="z48c11c5ac6ab45acb9c2acdd092d4185"/>) on the sheet of the table, once the table is in
 		/// the workbook, and drops the texts so that they are parsed once.
 		/// </summary>
-		internal void bd4351cd192d5458abf7c9e0d0251c557(ExcelFile xls, PartialInvoker table)
+		internal void bd4351cd192d5458abf7c9e0d0251c557(ExcelFile xls, TTable table)
 		{
 			if (!h6f1df1dbb05a44a29efb4d710bd29ff2.HasValue && !z48c11c5ac6ab45acb9c2acdd092d4185.HasValue) return;
 			int sheet = xls.GetSheetIndexFromID(table.Uid);

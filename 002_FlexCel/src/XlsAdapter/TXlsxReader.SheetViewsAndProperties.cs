@@ -526,16 +526,16 @@ internal partial class TXlsxReader:InstanceProxy
     }
 
     
-    private PartialInvoker CtorBlank(int ownerTab, Guid tableGuid)
+    private TTable CtorBlank(int ownerTab, Guid tableGuid)
     {
-        PartialInvoker t = new PartialInvoker();
+        TTable t = new TTable();
 
         GetEndPoint(t, ownerTab, tableGuid);
         ShouldCheckMap(t);
         return t;
     }
     
-    private void ShouldCheckMap(PartialInvoker t)
+    private void ShouldCheckMap(TTable t)
     {
         List<string> tmpVals = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.BlobsElement);
         // A value is used only when exactly one entry is found. With none or several, the field

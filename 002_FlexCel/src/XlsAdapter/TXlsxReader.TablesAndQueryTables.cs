@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter;
 
 internal partial class TXlsxReader : InstanceProxy
 {
-	private void GetEndPoint(PartialInvoker table, int sheet, Guid tableGuid)
+	private void GetEndPoint(TTable table, int sheet, Guid tableGuid)
 	{
 		// The GUID is set before any attribute is read, so even a table whose element ends early
 		// carries it.
@@ -139,7 +139,7 @@ internal partial class TXlsxReader : InstanceProxy
 		n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 	}
 
-	private void SetLogFactory(PartialInvoker table, int sheet, int row, int col)
+	private void SetLogFactory(TTable table, int sheet, int row, int col)
 	{
 		if (n65c08eeb356d4631af4f0639549f6a59.IsEmptyElement)
 		{
@@ -305,7 +305,7 @@ internal partial class TXlsxReader : InstanceProxy
 		return ShadeFunction.None;
 	}
 
-	private void PutBlobRequest(PartialInvoker table)
+	private void PutBlobRequest(TTable table)
 	{
 		// A fresh style-info object replaces any earlier one, so a repeated tableStyleInfo keeps
 		// only the last.

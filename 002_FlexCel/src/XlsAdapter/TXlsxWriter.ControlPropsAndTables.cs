@@ -359,7 +359,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes one table element with its attributes, then the auto filter, sort state, columns
 		/// and further children, in that order. It closes the element at the end.
 		/// </summary>
-		private void j52bd75cdfa3645578fd75223683a8a32(TSheet workbook, PartialInvoker table)
+		private void j52bd75cdfa3645578fd75223683a8a32(TSheet workbook, TTable table)
 		{
 			rd472c37ce7e74bc49727960fec02c9a3.UnboundType("table", false);
 			rd472c37ce7e74bc49727960fec02c9a3.FormatList("id", table.d067438d507ee47f8815b0e84fd2dc06f, -1);

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// The built-in table styles (TableStyleLight1 .. TableStyleDark11 and the like), read once from
 	/// the embedded resource PresetTableStyles.xml.gz: for each style, the differential formats it uses
 	/// and its table style, read by the xlsx reader as it reads a workbook's dxfs and tableStyles.
-	/// A table whose style is not one of the workbook's finds it here (<see cref="PartialInvoker"/>).
+	/// A table whose style is not one of the workbook's finds it here (<see cref="TTable"/>).
 	/// </summary>
 	internal static class XTextWrapper
 	{

@@ -276,7 +276,7 @@ namespace FlexCel.XlsAdapter
 		public override TTableDefinition GetTable(string tableName, bool caseInsensitive)
 		{
 			int sheet;
-			PartialInvoker table = FindTable(tableName, caseInsensitive, out sheet);
+			TTable table = FindTable(tableName, caseInsensitive, out sheet);
 			if (table == null) return null;
 			return DefinitionOf(table, HttpPortCmd._Sheets[sheet - 1].FindContact);
 		}
@@ -300,18 +300,18 @@ namespace FlexCel.XlsAdapter
 			IsSubtypeOf(row, col);
 			TSheet ws = HttpPortCmd._Sheets[sheet - 1];
 			// The tables keep their ranges 0-based.
-			PartialInvoker table = ws.InvalidRequest.EndGetMessages(row - 1, col - 1);
+			TTable table = ws.InvalidRequest.EndGetMessages(row - 1, col - 1);
 			return table == null ? null : DefinitionOf(table, ws.FindContact);
 		}
 
 		/// <summary>
 		/// The table with a name and the sheet (1-based) that holds it; null and -1 when there is none.
 		/// </summary>
-		private PartialInvoker FindTable(string tableName, bool caseInsensitive, out int sheet)
+		private TTable FindTable(string tableName, bool caseInsensitive, out int sheet)
 		{
 			CreateEventA();
 			sheet = -1;
-			PartialInvoker table;
+			TTable table;
 			if (tableName == null || !HttpPortCmd._WorkbookData.XmlnsNamespace.GetReturnTo(tableName, out table)) return null;
 			if (!caseInsensitive && !string.Equals(table.TableName, tableName, StringComparison.Ordinal)) return null;
 
@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 		/// reference in those formulas asks for its table to write its column names, and that definition comes without
 		/// formulas, so a table whose totals formula names the table does not ask for itself without end.
 		/// </summary>
-		private TTableDefinition DefinitionOf(PartialInvoker table, ExceptionData formulaContext)
+		private TTableDefinition DefinitionOf(TTable table, ExceptionData formulaContext)
 		{
 			if (writingTableFormulas) return table.GetTableDefinition(null);
 			writingTableFormulas = true;

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class PartialInvoker : CloudPageBlob
+	internal class TTable : CloudPageBlob
 	{
 		internal string TableComment;
 		internal int TableId;
@@ -92,12 +92,12 @@ namespace FlexCel.XlsAdapter
 		/// Returns a copy moved by the given row and column offsets. It gets its own uid, a name
 		/// and id taken from the target table list, and style ids passed through the context.
 		/// </summary>
-		public PartialInvoker CopyWithOffset(OAuthWorkflow context, int rowOffset, int colOffset)
+		public TTable CopyWithOffset(OAuthWorkflow context, int rowOffset, int colOffset)
 		{
 			ErrorDialog tables = context.ScssOption.XmlnsNamespace;
 			// The base clone copies plain fields. Everything below replaces members that must not
 			// be shared with the source or that depend on where the copy goes.
-			PartialInvoker result = (PartialInvoker)base.TestFindAll();
+			TTable result = (TTable)base.TestFindAll();
 			result.Options = BitVector16.GetRootScope(Options);
 			if (StyleInfo != null)
 			{
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		public void CopyColumnsFrom(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, PartialInvoker source)
+		public void CopyColumnsFrom(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, TTable source)
 		{
 			Columns = new DynamicUtils();
 			for (int i = 0; i < source.Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
@@ -321,13 +321,13 @@ namespace FlexCel.XlsAdapter
 			return new TTableFormula(formula.ac70c6bb4e82c44e5896c0be1d85d8467(formulaContext), formula.aa41d3bb6ca9343aca061b67a53d0f003);
 		}
 
-		public static PartialInvoker CreateFromDefinition(ExcelFile xls, TTableDefinition definition, int id, Guid uid, DtoType options)
+		public static TTable CreateFromDefinition(ExcelFile xls, TTableDefinition definition, int id, Guid uid, DtoType options)
 		{
 			// The name is checked before any state is built, so an invalid name throws without
 			// creating a table.
 			CheckTableName(definition.Name);
 			TXlsCellRange range = definition.Range.Dec();
-			PartialInvoker result = new PartialInvoker();
+			TTable result = new TTable();
 			result.TableName = definition.Name;
 			result.TableDisplayName = definition.Name;
 			result.SetRange(range);
@@ -728,7 +728,7 @@ namespace FlexCel.XlsAdapter
 
 		internal DynamicUtils Columns = new DynamicUtils();
 
-		public PartialInvoker()
+		public TTable()
 		{
 		}
 
@@ -742,8 +742,8 @@ namespace FlexCel.XlsAdapter
 		internal ToDoUtterances de91839323dfc4879b3806d2836bf0672 => QueryTable;
 		/// <summary>The name before a copy renamed the table (OldName), by which the table list maps an old name to the new one.</summary>
 		internal string icbfe2571185943f28da0635ce4d24f15 => OldName;
-		internal PartialInvoker mfb146edec7c84440a7047e7804885204(OAuthWorkflow context, int rowOffset, int colOffset) { return CopyWithOffset(context, rowOffset, colOffset); }
-		internal void o02bc3668739146f6a2473dd7610f86b8(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, PartialInvoker source) { CopyColumnsFrom(context, rowOffset, colOffset, sourceRange, source); }
+		internal TTable mfb146edec7c84440a7047e7804885204(OAuthWorkflow context, int rowOffset, int colOffset) { return CopyWithOffset(context, rowOffset, colOffset); }
+		internal void o02bc3668739146f6a2473dd7610f86b8(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, TTable source) { CopyColumnsFrom(context, rowOffset, colOffset, sourceRange, source); }
 		internal void u68b12fc6e9a84bd6a135a7f7b7116cc1(OAuthWorkflow context) { UpdateColumns(context); }
 		internal void s827a85937a2b4cc1ad9f8671f70e620c(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context, out bool deleted) { DeleteCells(cellRange, rowCount, colCount, context, out deleted); }
 		internal void y621c8330336e46d28a2bbf35a47fe434(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context) { InsertCells(cellRange, rowCount, colCount, context); }

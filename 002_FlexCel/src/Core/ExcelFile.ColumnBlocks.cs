@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	// The column blocks of a sheet, which the column lists of XlsAdapter copy from (EmptyExpr, EvalStarter).
+	// The column blocks of a sheet, which the column lists of XlsAdapter copy from (TSheetColumns, EvalStarter).
 	public abstract partial class ExcelFile
 	{
 		/// <summary>

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		[Borrower]
 		readonly TWorkbookGlobals ra;
 		[Borrower]
-		readonly EmptyExpr pt;
+		readonly TSheetColumns pt;
 
 		internal readonly DbiDbgHdr HandlePackage;
 
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal DtoType(TWorkbookGlobals ra, EmptyExpr pt, HostBase ed, bool versionStacks): base()
+		internal DtoType(TWorkbookGlobals ra, TSheetColumns pt, HostBase ed, bool versionStacks): base()
 		{
 			this.ra = ra;
 			this.ed = ed;

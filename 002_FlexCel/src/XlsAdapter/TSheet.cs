@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The sheet options (dialog flag, outline and sync settings).</summary>
 		internal HostBase DefaultUser;
 		/// <summary>The column list: widths, formats and options of the columns.</summary>
-		internal EmptyExpr LocalId;
+		internal TSheetColumns LocalId;
 		/// <summary>The cells and rows of the sheet.</summary>
 		internal DtoType FindContact;
 		/// <summary>The chart records of the sheet (a chart sheet's chart; empty for other kinds).</summary>
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 				DefaultUser = new HostBase();
 			}
 			// Made before the cells, which take it in their constructor.
-			LocalId = new EmptyExpr(parent, false);
+			LocalId = new TSheetColumns(parent, false);
 			FindContact = new DtoType(parent, LocalId, DefaultUser, isMacro);
 			TokenMissing = new RuntimeOS(parent);
 			NonceLock = new TDrawing();

@@ -849,7 +849,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(1, col);
-			EmptyExpr columns = HttpPortCmd._Sheets[sheet - 1].LocalId;
+			TSheetColumns columns = HttpPortCmd._Sheets[sheet - 1].LocalId;
 			MyAsyncTarget block = columns.AddBeforeStop(col - 1);
 			if (block == null) return columns.SyncCount;
 			if (hiddenIsZero && (block.FnDo10 & 1) != 0) return 0;

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Column information of a sheet: formats, widths, options and column properties.
     /// </summary>
-    internal class EmptyExpr
+    internal class TSheetColumns
     {
         #region Private Members
         private readonly OneExtension<MyAsyncTarget> Plugins;
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
         #endregion
         #region Internal Methods
 
-        internal EmptyExpr(TWorkbookGlobals nelmioerrors, bool apiKeyExpected)
+        internal TSheetColumns(TWorkbookGlobals nelmioerrors, bool apiKeyExpected)
         {
             NetMajorError = nelmioerrors;
             // All three lists are sized for one entry past the last column index, so a block may
@@ -175,7 +175,7 @@ namespace FlexCel.XlsAdapter
             this.ProductTypes.MultipleItems();
         }
 
-        internal void WeakSeparator(EmptyExpr source)
+        internal void WeakSeparator(TSheetColumns source)
         {
             this.SetIndexRecord = source.SetIndexRecord;
             this.EnsureBlockThreshold = source.EnsureBlockThreshold;

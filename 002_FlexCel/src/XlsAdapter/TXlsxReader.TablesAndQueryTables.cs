@@ -166,9 +166,9 @@ internal partial class TXlsxReader : InstanceProxy
 
 	private TTableColumn WriteRawValue(int sheet, int row, int col)
 	{
-		TTableColumn teamsSample = new TTableColumn();
-		MapCreator(teamsSample, sheet, row, col);
-		return teamsSample;
+		TTableColumn column = new TTableColumn();
+		MapCreator(column, sheet, row, col);
+		return column;
 	}
 
 	private void MapCreator(TTableColumn column, int sheet, int row, int col)

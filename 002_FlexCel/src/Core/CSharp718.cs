@@ -5,15 +5,15 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The MD5 hash of a whole message, for when the framework's MD5 can't be used. It pads the
 	/// message (0x80, zeros and the length in bits, low byte first) and runs each 64-byte block
-	/// through the MD5 compression of <see cref="FlexCel.XlsCrypto.CSharp718"/>.
+	/// through the MD5 compression of <see cref="FlexCel.XlsCrypto.TMd5"/>.
 	/// </summary>
 	internal sealed class CSharp718 : IDisposable
 	{
-		private FlexCel.XlsCrypto.CSharp718 Compression;
+		private FlexCel.XlsCrypto.TMd5 Compression;
 
 		internal CSharp718()
 		{
-			Compression = new FlexCel.XlsCrypto.CSharp718();
+			Compression = new FlexCel.XlsCrypto.TMd5();
 		}
 
 		/// <summary>

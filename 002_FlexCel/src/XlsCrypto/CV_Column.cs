@@ -72,7 +72,7 @@ namespace FlexCel.XlsCrypto
 			byte[] baseData = PushNS(password);
 
 			byte[] baseCopy = null;
-			using (CSharp718 digest = new CSharp718())
+			using (TMd5 digest = new TMd5())
 			{
 				baseCopy = digest.SaveState(baseData);
 			}
@@ -87,7 +87,7 @@ namespace FlexCel.XlsCrypto
 			fromSalt = 0;
 			toSalt = 5;
 
-			using (CSharp718 digest = new CSharp718())
+			using (TMd5 digest = new TMd5())
 			{
 				while (chunk != 16)
 				{
@@ -164,7 +164,7 @@ namespace FlexCel.XlsCrypto
 				lastDerived[i] = 0x00;
 			lastDerived[56] = 0x80;
 
-			using (CSharp718 digest = new CSharp718())
+			using (TMd5 digest = new TMd5())
 			{
 				byte[] origHash = digest.SaveState(lastDerived);
 				for (int i = 0; i < 16; i++)
@@ -193,7 +193,7 @@ namespace FlexCel.XlsCrypto
 				lastDerived[i] = 0x00;
 			lastDerived[56] = 0x80;
 
-			using (CSharp718 digest = new CSharp718())
+			using (TMd5 digest = new TMd5())
 			{
 				byte[] origHash = digest.SaveState(lastDerived);
 
@@ -216,7 +216,7 @@ namespace FlexCel.XlsCrypto
 			key[9] = 0x80;
 			key[56] = 0x48;
 
-			using (CSharp718 digest = new CSharp718())
+			using (TMd5 digest = new TMd5())
 			{
 				byte[] intKey = digest.SaveState(key);
 				FoldManager.MatchString(intKey, intKey.Length);

@@ -7,7 +7,7 @@ namespace FlexCel.XlsCrypto
 	/// (0x80, zeros and the bit length), so a block can be fed with WriteBody and the running state read
 	/// with PortInUse, or a single padded block hashed with SaveState.
 	/// </summary>
-	internal sealed class CSharp718 : IDisposable
+	internal sealed class TMd5 : IDisposable
 	{
 		private static readonly uint[] T = CreateTable();
 		private static readonly int[] Shifts =
@@ -21,7 +21,7 @@ namespace FlexCel.XlsCrypto
 		private readonly uint[] State;
 		private readonly uint[] Words;
 
-		internal CSharp718()
+		internal TMd5()
 		{
 			State = new uint[] { 0x67452301, 0xefcdab89, 0x98badcfe, 0x10325476 };
 			Words = new uint[16];

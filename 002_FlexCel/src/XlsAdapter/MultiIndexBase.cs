@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal abstract class LeafVTShape: MultiIndexBase
 	{
-		protected FlexCel.XlsCrypto.SomeClass HasRepeat;
+		protected FlexCel.XlsCrypto.TRc4 HasRepeat;
 		/// <summary>
 		/// Block size in bytes; stream positions are split into block number and offset with this
 		/// value.
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 		protected LeafVTShape()
 			: base()
 		{
-			HasRepeat = new FlexCel.XlsCrypto.SomeClass();
+			HasRepeat = new FlexCel.XlsCrypto.TRc4();
 			CorPublish = -1;
 			NodeStartIndex = 0;
 		}

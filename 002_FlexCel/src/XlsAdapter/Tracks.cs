@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
                 PInvokeMethod = h.ComputeHash(SliceSize);
             }
             BeepCount.HasOverrides(StandardKeyData.ProcessRecord, null);
-            FlexCel.XlsCrypto.SomeClass sha1 = new FlexCel.XlsCrypto.SomeClass();
+            FlexCel.XlsCrypto.TRc4 sha1 = new FlexCel.XlsCrypto.TRc4();
             sha1.SearchMulti(BeepCount.VimBufferData, BeepCount.Scheduled);
             sha1.ResolveUrl(SliceSize, 0, SliceSize.Length);
             sha1.ResolveUrl(PInvokeMethod, 0, PInvokeMethod.Length);
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
             if (!base.GetMappers(Brands, Devices, NavigateBack, RuntimeValue)) return false;
             NavigateBack.HasOverrides(StandardKeyData.ProcessRecord, null);
 
-            // The stored buffers are copied first because the FlexCel.XlsCrypto.SomeClass calls may transform them in
+            // The stored buffers are copied first because the FlexCel.XlsCrypto.TRc4 calls may transform them in
             // place, and the stored values must stay unchanged.
             byte[] savedSource = new byte[SliceSize.Length];
             Array.Copy(SliceSize, 0, savedSource, 0, SliceSize.Length);
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
             byte[] savedValue = new byte[PInvokeMethod.Length];
             Array.Copy(PInvokeMethod, 0, savedValue, 0, PInvokeMethod.Length);
 
-            FlexCel.XlsCrypto.SomeClass sha1 = new FlexCel.XlsCrypto.SomeClass();
+            FlexCel.XlsCrypto.TRc4 sha1 = new FlexCel.XlsCrypto.TRc4();
             sha1.SearchMulti(NavigateBack.VimBufferData, NavigateBack.Scheduled);
             sha1.ResolveUrl(savedSource, 0, savedSource.Length);
             sha1.ResolveUrl(savedValue, 0, savedValue.Length);

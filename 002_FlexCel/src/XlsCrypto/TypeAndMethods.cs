@@ -13,7 +13,7 @@ namespace FlexCel.XlsCrypto
 	internal abstract class TypeAndMethods: FlexCel.XlsAdapter.SentinelType
 	{
 		#region Variables
-		protected SomeClass FoldManager;
+		protected TRc4 FoldManager;
 		private int FakeDnsEnv;
 		private long ViewCode;
 		protected byte[] Initial;
@@ -23,7 +23,7 @@ namespace FlexCel.XlsCrypto
 		#region Instance Methods
 		protected TypeAndMethods()
 		{
-			FoldManager = new SomeClass();
+			FoldManager = new TRc4();
 			FakeDnsEnv = -1;
 			ViewCode = 0;
 		}

@@ -4,13 +4,13 @@ namespace FlexCel.XlsCrypto
 	/// The RC4 stream cipher. MatchString sets the key; StartPlugins then XORs the key stream into the
 	/// data, so the same call encrypts and decrypts.
 	/// </summary>
-	internal class SomeClass
+	internal class TRc4
 	{
 		private readonly byte[] State;
 		private int I;
 		private int J;
 
-		internal SomeClass()
+		internal TRc4()
 		{
 			State = new byte[256];
 			MatchString(new byte[] { 0 }, 1);

@@ -9,7 +9,7 @@ namespace FlexCel.XlsCrypto
 	/// Password-derived stream cipher: a 16-byte salt, a 16-byte verifier and its encrypted hash
 	/// let a password be checked without storing it.
 	/// </summary>
-	internal class CV_Column: TypeAndMethods
+	internal class CV_Column: TRc4BlockCipher
 	{
 		#region Variables
 		protected byte[] Locations;

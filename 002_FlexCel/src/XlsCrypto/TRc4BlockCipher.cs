@@ -10,7 +10,7 @@ namespace FlexCel.XlsCrypto
 	/// Stream cipher that rekeys every 1024 bytes of file offset, so any position can be reached by
 	/// keying its block and skipping into it.
 	/// </summary>
-	internal abstract class TypeAndMethods: FlexCel.XlsAdapter.SentinelType
+	internal abstract class TRc4BlockCipher: FlexCel.XlsAdapter.SentinelType
 	{
 		#region Variables
 		protected TRc4 FoldManager;
@@ -21,7 +21,7 @@ namespace FlexCel.XlsCrypto
 		#endregion
 
 		#region Instance Methods
-		protected TypeAndMethods()
+		protected TRc4BlockCipher()
 		{
 			FoldManager = new TRc4();
 			FakeDnsEnv = -1;

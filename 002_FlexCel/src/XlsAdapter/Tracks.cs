@@ -34,10 +34,10 @@ namespace FlexCel.XlsAdapter
                 PInvokeMethod = h.ComputeHash(SliceSize);
             }
             BeepCount.HasOverrides(StandardKeyData.ProcessRecord, null);
-            FlexCel.XlsCrypto.TRc4 sha1 = new FlexCel.XlsCrypto.TRc4();
-            sha1.SearchMulti(BeepCount.VimBufferData, BeepCount.Scheduled);
-            sha1.ResolveUrl(SliceSize, 0, SliceSize.Length);
-            sha1.ResolveUrl(PInvokeMethod, 0, PInvokeMethod.Length);
+            FlexCel.XlsCrypto.TRc4 rc4 = new FlexCel.XlsCrypto.TRc4();
+            rc4.SearchMulti(BeepCount.VimBufferData, BeepCount.Scheduled);
+            rc4.ResolveUrl(SliceSize, 0, SliceSize.Length);
+            rc4.ResolveUrl(PInvokeMethod, 0, PInvokeMethod.Length);
         }
 
         internal override bool GetMappers(string Brands, ChaserCaughtUp Devices, StringCAPS NavigateBack, int RuntimeValue)
@@ -53,10 +53,10 @@ namespace FlexCel.XlsAdapter
             byte[] savedValue = new byte[PInvokeMethod.Length];
             Array.Copy(PInvokeMethod, 0, savedValue, 0, PInvokeMethod.Length);
 
-            FlexCel.XlsCrypto.TRc4 sha1 = new FlexCel.XlsCrypto.TRc4();
-            sha1.SearchMulti(NavigateBack.VimBufferData, NavigateBack.Scheduled);
-            sha1.ResolveUrl(savedSource, 0, savedSource.Length);
-            sha1.ResolveUrl(savedValue, 0, savedValue.Length);
+            FlexCel.XlsCrypto.TRc4 rc4 = new FlexCel.XlsCrypto.TRc4();
+            rc4.SearchMulti(NavigateBack.VimBufferData, NavigateBack.Scheduled);
+            rc4.ResolveUrl(savedSource, 0, savedSource.Length);
+            rc4.ResolveUrl(savedValue, 0, savedValue.Length);
 
             using (HashAlgorithm h = NavigateBack.WithAttribute())
             {

@@ -46,7 +46,7 @@ internal class AboutDialog
     /// <summary>
     /// The icon array is copied into a new array, but its elements are not cloned.
     /// </summary>
-    public AboutDialog GetResultsAs(OAuthWorkflow workflow)
+    public AboutDialog GetResultsAs(TCopyContext workflow)
         {
         AboutDialog result = (AboutDialog)MemberwiseClone();
 

@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 		}
 
         #region ICloneable Members
-        protected override XshdColor CheckBase(OAuthWorkflow evaluator)
+        protected override XshdColor CheckBase(TCopyContext evaluator)
         {
             return (XshdColor)this.MemberwiseClone();
         }

@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 			STATIC = new EventLogTarget[3];
 		}
 
-		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, OAuthWorkflow context)
+		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
 		{
 			AlphaFixture b = (AlphaFixture)base.GetTestBitmap(leftMargin, yCoor,  box, cell, context);
 
@@ -215,7 +215,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void GetLineIndent(int vOffset, int hOffset, OAuthWorkflow context)
+		internal override void GetLineIndent(int vOffset, int hOffset, TCopyContext context)
 		{
 			EventLogTarget cf = STATIC[2];
 			// Only emits output when the slot-2 link still resolves in the target context.

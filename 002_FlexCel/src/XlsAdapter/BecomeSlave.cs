@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		internal override XshdColor RenameProject(TypeManager typeManager, OAuthWorkflow info)
+		internal override XshdColor RenameProject(TypeManager typeManager, TCopyContext info)
 		{
 			BecomeSlave bValue = (BecomeSlave)base.RenameProject(typeManager, info);
 			if (PlainText != null) {bValue.PlainText = PlainText.Reshow();}
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		
-		private void Sanity(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, int rowOffset, int colOffset, OAuthWorkflow info)
+		private void Sanity(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, int rowOffset, int colOffset, TCopyContext info)
 		{
 		    	try
 			{
@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private void AssertNewIndex(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow info)
+		private void AssertNewIndex(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, TCopyContext info)
 		{
 		    	try
 			{
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal void AssertHasFile(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow info)
+		internal void AssertHasFile(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, TCopyContext info)
 		{
 			// Only formulas with tokens are adjusted; empty or literal values have nothing to
 			// move.
@@ -242,7 +242,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void AsNumber(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow info)
+		internal void AsNumber(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, TCopyContext info)
 		{
 			if (PlainText.MovedItems > 0)
 			{
@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
 		}
 		
 
-		internal void AddOptions(OAuthWorkflow info)
+		internal void AddOptions(TCopyContext info)
 		{
 			if (PlainText.MovedItems == 0) return;
 
@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void PerformUp(int rowOffset, int colOffset, OAuthWorkflow info)
+		internal void PerformUp(int rowOffset, int colOffset, TCopyContext info)
 		{
 			if (PlainText.MovedItems > 0)
 			{

@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
         /// Copies every entry of another collection into this one. Passing the same list would mean
         /// adding to the list while looping over it, so that case throws.
         /// </summary>
-        internal void CreateSession(BigIntOps anotherCells, OAuthWorkflow operation)
+        internal void CreateSession(BigIntOps anotherCells, TCopyContext operation)
         {            
             // Compares the underlying lists, so two wrappers over one list are caught as well.
             if (anotherCells.TcpPortJson == TcpPortJson) XlsMessages.ThrowException(XlsErr.ErrInternal);
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void AddLeaseId(BigIntOps anchoredObject, TXlsCellRange r, int row, int column, OAuthWorkflow operation)
+        internal void AddLeaseId(BigIntOps anchoredObject, TXlsCellRange r, int row, int column, TCopyContext operation)
         {
             if (anchoredObject == null) return;
             // Each entry of the source that lies in r is copied, offset by row and column, and
@@ -176,7 +176,7 @@ namespace FlexCel.XlsAdapter
             return ret;
         }
 
-        internal void VisitAnyNode(TXlsCellRange r, TFlxInsertMode insertMode, int row, int column, int rowCount, int colCount, TRangeCopyMode copyMode, OAuthWorkflow state)
+        internal void VisitAnyNode(TXlsCellRange r, TFlxInsertMode insertMode, int row, int column, int rowCount, int colCount, TRangeCopyMode copyMode, TCopyContext state)
 	    {
 	        int Local_Count = Count;
 	        LpRebootMsg = true;
@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
             
 	        LpRebootMsg = true;
 	    }
-		internal void MD5BigDataTest(TXlsCellRange r, int rowsToSkip, int colsToSkip, OAuthWorkflow s)
+		internal void MD5BigDataTest(TXlsCellRange r, int rowsToSkip, int colsToSkip, TCopyContext s)
 		{
 			LpRebootMsg = true;
             int Local_Count = Count;
@@ -251,7 +251,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		internal void ConvertItems(TXlsCellRange oldR, int newRow, int newCol, OAuthWorkflow operation)
+		internal void ConvertItems(TXlsCellRange oldR, int newRow, int newCol, TCopyContext operation)
 		{
 			LpRebootMsg = true;
 			// The move only runs when LoginButton equals a non-negative GotoRemoval; otherwise it

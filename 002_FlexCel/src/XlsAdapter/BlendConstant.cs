@@ -55,7 +55,7 @@ internal class BlendConstant
 	/// <summary>
 	/// Deep copy whose formulas are rebound for the workflow.
 	/// </summary>
-	internal BlendConstant CallFunction(OAuthWorkflow workflow)
+	internal BlendConstant CallFunction(TCopyContext workflow)
 	{
 		BlendConstant result = new BlendConstant();
 		for (int i = 0; i < Items.Count; i++)

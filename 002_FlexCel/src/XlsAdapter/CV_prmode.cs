@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 
         #region Members
 
-        internal CV_prmode CamelCaseMatch(OAuthWorkflow copyContext)
+        internal CV_prmode CamelCaseMatch(TCopyContext copyContext)
         {
             CV_prmode a = new CV_prmode();
             a.UpperBounds.TestWithin(UpperBounds, copyContext);

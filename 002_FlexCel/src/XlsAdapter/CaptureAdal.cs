@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Passes the range update to both optional parts; does nothing when neither is set.
 		/// </summary>
-		internal override void StartService(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, OAuthWorkflow oauthWorkflow)
+		internal override void StartService(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext oauthWorkflow)
 		{
 			_config?.IsSpacing(range, firstUserRow, lastUserRow, oauthWorkflow);
 			_metaRequestClass?.SetBufferBlock(range, firstUserRow, lastUserRow, oauthWorkflow);
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region InTable
-		internal override void CombineFilters(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, OAuthWorkflow oauthWorkflow)
+		internal override void CombineFilters(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext oauthWorkflow)
 		{
 			_config?.GetBitArray(range, firstUserRow, lastUserRow, oauthWorkflow);
 			_metaRequestClass?.MakeConfig(range, firstUserRow, lastUserRow, oauthWorkflow);
@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 #region SP
-		internal void SetBufferBlock(FlexCel.Core.TXlsCellRange range, int firstSpacingRow, int lastSpacingRow, OAuthWorkflow oauthFilter)
+		internal void SetBufferBlock(FlexCel.Core.TXlsCellRange range, int firstSpacingRow, int lastSpacingRow, TCopyContext oauthFilter)
 		{
 			foreach (Type1Point1 r in _allowCallback)
 			{
@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 #endregion
-		internal void MakeConfig(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, OAuthWorkflow oauthFilter)
+		internal void MakeConfig(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext oauthFilter)
 		{
 			foreach (Type1Point1 r in _allowCallback)
 			{

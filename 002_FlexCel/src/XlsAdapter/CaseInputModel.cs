@@ -336,7 +336,7 @@ internal class CaseInputModel : InputTarget
         VnodeProcess = null;
     }
 
-    protected override InputTarget ReadRegex(OAuthWorkflow workbook)
+    protected override InputTarget ReadRegex(TCopyContext workbook)
     {
         CaseInputModel obj = new CaseInputModel();
         CaseInputModel caseInputModel = obj;
@@ -365,7 +365,7 @@ internal class CaseInputModel : InputTarget
     /// </summary>
     private JpegFormat LinkedFormula => SubmitButton.k3e0b9fde09454808b8f39e8db5467633;
 
-    internal override void CompileResults(int rowOffset, int colOffset, OAuthWorkflow workbook)
+    internal override void CompileResults(int rowOffset, int colOffset, TCopyContext workbook)
     {
         if (SubmitButton != null)
         {
@@ -373,7 +373,7 @@ internal class CaseInputModel : InputTarget
         }
     }
 
-    internal override void HwndHook(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow workbook)
+    internal override void HwndHook(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext workbook)
     {
         if (SubmitButton != null)
         {
@@ -385,7 +385,7 @@ internal class CaseInputModel : InputTarget
     {
     }
 
-    internal override void RenameTeam(TXlsCellRange cellRange, int newRow, int newCol, OAuthWorkflow workbook)
+    internal override void RenameTeam(TXlsCellRange cellRange, int newRow, int newCol, TCopyContext workbook)
     {
         if (SubmitButton != null)
         {
@@ -401,7 +401,7 @@ internal class CaseInputModel : InputTarget
         }
     }
 
-    internal override void ShowInternal(OAuthWorkflow workbook)
+    internal override void ShowInternal(TCopyContext workbook)
     {
         // From another workbook the copy (CompileResults) made the formula for this one already.
         if (SubmitButton != null && workbook.Conditional == workbook.ScssOption)

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// Each copy is added to drops and then set up from its source. After that, every copy gets
 		/// a second pass.
 		/// </summary>
-		internal void TestYearChange(Service1 drops, OAuthWorkflow workflo)
+		internal void TestYearChange(Service1 drops, TCopyContext workflo)
 		{
 
 			for (int i = 0; i < Count; i++)
@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 		/// Runs backwards, so RemoveInvoker's RemoveAt never shifts an entry that has not been
 		/// visited yet.
 		/// </summary>
-		public void CreateRevert(FlexCel.Core.TXlsCellRange range, int newRowCount, int newColCount, OAuthWorkflow workflow)
+		public void CreateRevert(FlexCel.Core.TXlsCellRange range, int newRowCount, int newColCount, TCopyContext workflow)
 		{
 			for (int i = invokers.Count - 1; i >= 0; i--)
 			{
@@ -171,7 +171,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies appended by CanAccess go past the starting index, so this loop never revisits
 		/// them.
 		/// </summary>
-		public void WindowClosed(FlexCel.Core.TXlsCellRange targetRange, int dataStartRow, int dataStartCol, int dataRowCount, int dataColCount, FlexCel.Core.TRangeCopyMode mode, FlexCel.Core.TFlxInsertMode rowShift, OAuthWorkflow workflow)
+		public void WindowClosed(FlexCel.Core.TXlsCellRange targetRange, int dataStartRow, int dataStartCol, int dataRowCount, int dataColCount, FlexCel.Core.TRangeCopyMode mode, FlexCel.Core.TFlxInsertMode rowShift, TCopyContext workflow)
 		{
 			//starting by the end, so the ones that need to insert rows are last.
 			for ( int i = invokers.Count - 1 ; i>=0 ; i--)
@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
 		/// The cells of range moved so that its top left cell lands on (destRow, destCol): the tables that lie wholly
 		/// inside it move with them, and those wholly inside the cells they land on go, as the moved cells replace them.
 		/// </summary>
-		internal void Move(FlexCel.Core.TXlsCellRange range, int destRow, int destCol, OAuthWorkflow workflow)
+		internal void Move(FlexCel.Core.TXlsCellRange range, int destRow, int destCol, TCopyContext workflow)
 		{
 			FlexCel.Core.TXlsCellRange dest = range.Offset(destRow, destCol);
 			for (int i = invokers.Count - 1; i >= 0; i--)

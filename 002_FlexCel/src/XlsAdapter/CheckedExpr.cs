@@ -517,7 +517,7 @@ namespace FlexCel.XlsAdapter
 		/// reset, and the sibling links and AutoMaps cache are cleared, so nothing mutable is
 		/// shared with the source.
 		/// </summary>
-		protected override XshdColor CheckBase(OAuthWorkflow context)
+		protected override XshdColor CheckBase(TCopyContext context)
 		{
 			CheckedExpr checkedExpr = (CheckedExpr)base.CheckBase(context);
 			checkedExpr.ExpiryDate = this.ExpiryDate;
@@ -545,7 +545,7 @@ namespace FlexCel.XlsAdapter
 		/// count times range size. For example, inserting 2 copies of a 3-row range moves the cell
 		/// by 6 rows.
 		/// </summary>
-		internal void AssertRegister(int row, TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow context)
+		internal void AssertRegister(int row, TXlsCellRange range, int rowCount, int colCount, TCopyContext context)
 		{
 			if (context.GotoRemoval >= 0 && context.LoginButton == context.GotoRemoval)
 			{
@@ -578,7 +578,7 @@ namespace FlexCel.XlsAdapter
 		/// Moves a range. The cell moves by the offset between the new corner and the old one only
 		/// when it lies inside the moved range on the same sheet.
 		/// </summary>
-		internal void FromRgbColor(TXlsCellRange range, int newRow, int newCol, OAuthWorkflow context)
+		internal void FromRgbColor(TXlsCellRange range, int newRow, int newCol, TCopyContext context)
 		{
 			if (context.LoginButton == context.GotoRemoval && range.HasRow(this.ExpiryDate) && range.HasCol(this.MaxReadCount))
 			{
@@ -607,7 +607,7 @@ namespace FlexCel.XlsAdapter
 		/// Copy with an offset. References are rewritten first, while the cell still has its old
 		/// position.
 		/// </summary>
-		internal override void NeedsId(TXlsCellRange range, int row, int rowOffset, int colOffset, OAuthWorkflow context)
+		internal override void NeedsId(TXlsCellRange range, int row, int rowOffset, int colOffset, TCopyContext context)
 		{
 			this.GetPoints4(row, range, 0, 0, rowOffset, colOffset, context);
 			if (this.l09c8f38f4115436baa54236e13dc8bb7 != null)
@@ -627,7 +627,7 @@ namespace FlexCel.XlsAdapter
 		/// AutoMaps caches whether an edit leaves the references unchanged. A hit skips rewriting,
 		/// but only when there is no copy offset.
 		/// </summary>
-		private void GetPoints4(int row, TXlsCellRange range, int rowCount, int colCount, int rowOffset, int colOffset, OAuthWorkflow context)
+		private void GetPoints4(int row, TXlsCellRange range, int rowCount, int colCount, int rowOffset, int colOffset, TCopyContext context)
 		{
 			if (this.AutoMaps != null && rowOffset == 0 && colOffset == 0 && this.AutoMaps.ClassInit(range, context, rowCount, colCount))
 			{
@@ -651,7 +651,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ParseFloat(TXlsCellRange range, int newRow, int newCol, OAuthWorkflow context)
+		private void ParseFloat(TXlsCellRange range, int newRow, int newCol, TCopyContext context)
 		{
 			// The rewrite is skipped only when the cache says both the source range and the
 			// destination range leave the formula untouched.
@@ -699,7 +699,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void SwitchOverBool(OAuthWorkflow context)
+		internal void SwitchOverBool(TCopyContext context)
 		{
 			PixelateEffect.SetBoundary(this.Prepare0, context);
 			if (this.id03f0af05382403e9b4d0325851df9a7 != null && this.id03f0af05382403e9b4d0325851df9a7.AdminDb != null)

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 			x.BothWays();
 		}
 
-		internal override void StartService(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, OAuthWorkflow oauthWorkflow)
+		internal override void StartService(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext oauthWorkflow)
 		{
 			// Headers are written only once, when the two workflow values match; other calls
 			// return without change.
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			HttpWorkItems.PopulateStream(_handleAction, range, firstUserRow, lastUserRow, 1);
 		}
 
-		internal override void CombineFilters(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, OAuthWorkflow oauthWorkflow)
+		internal override void CombineFilters(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext oauthWorkflow)
 		{
 			if (oauthWorkflow.GotoRemoval != oauthWorkflow.InlineSig) return;
 			HttpWorkItems.MergeOrigins(_handleAction, range, firstUserRow, lastUserRow);

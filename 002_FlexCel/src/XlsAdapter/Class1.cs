@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 		/// it is. The references of the formula's own sheet count when the formula is on the edited
 		/// sheet, and those of its 3D references when their sheets hold it.
 		/// </summary>
-		internal bool ClassInit(TXlsCellRange range, OAuthWorkflow context, int rowCount, int colCount)
+		internal bool ClassInit(TXlsCellRange range, TCopyContext context, int rowCount, int colCount)
 		{
 			if (ExitTime != -1 || FinallySym != -1) return false;
 			if (LastRow < 0 && LastCol < 0) return true; //no references at all.

@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Record
-		protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+		protected override XshdColor CheckBase(TCopyContext copyFrom)
 		{
 			// The copy gets its own list, with each cell copied.
 			ClassWithArray Result = new ClassWithArray(SeriesKind);

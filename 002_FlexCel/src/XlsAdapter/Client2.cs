@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
         /// Builds a copy for another workbook; w and registry are handed to the parts that need the
         /// target context.
         /// </summary>
-        internal Client2 Command5(OAuthWorkflow w, EditTextBox registry)
+        internal Client2 Command5(TCopyContext w, EditTextBox registry)
         {
             Client2 toRet = new Client2();
 
@@ -76,22 +76,22 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// The remaining methods only forward to PicasaWeb, which walks fills and series.
         /// </summary>
-        internal void RecordHandled(int row, int col, OAuthWorkflow w)
+        internal void RecordHandled(int row, int col, TCopyContext w)
 		{
 			PicasaWeb.GetOrCreate(row, col, w);
 		}
 
-        internal void TestAndGtLt(OAuthWorkflow w)
+        internal void TestAndGtLt(TCopyContext w)
         {
             PicasaWeb.GetDockBar(w);
         }
 
-        internal void ExitReadLock(TXlsCellRange cellRange, int rowIndex, int colIndex, OAuthWorkflow w)
+        internal void ExitReadLock(TXlsCellRange cellRange, int rowIndex, int colIndex, TCopyContext w)
         {
             PicasaWeb.GetRanges(cellRange, rowIndex, colIndex, w);
         }
 
-        internal void GetImports(TXlsCellRange cellRange, int rowIndex, int colIndex, OAuthWorkflow w)
+        internal void GetImports(TXlsCellRange cellRange, int rowIndex, int colIndex, TCopyContext w)
         {
             PicasaWeb.ComputeCtor(cellRange, rowIndex, colIndex, w);
         }

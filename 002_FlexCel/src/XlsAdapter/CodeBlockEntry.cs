@@ -28,7 +28,7 @@ internal class CodeBlockEntry
         return result;
         }
     
-    public CodeBlockEntry MoveCaretTo(OAuthWorkflow workflow)
+    public CodeBlockEntry MoveCaretTo(TCopyContext workflow)
         {
         CodeBlockEntry result = (CodeBlockEntry)MemberwiseClone();
 			result.Hashcode = Hashcode.TestGDC(workflow);

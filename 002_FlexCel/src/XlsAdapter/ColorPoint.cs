@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 		/// clone is attached to that parent's clone; otherwise it keeps the source parent. The
 		/// clone and the exporter are remembered so RehabService can find the clone later.
 		/// </summary>
-		virtual protected ColorPoint GetTestBitmap(int firstValue, int secondValue, EditTextBox context, Issue101  owner, OAuthWorkflow workflow) 
+		virtual protected ColorPoint GetTestBitmap(int firstValue, int secondValue, EditTextBox context, Issue101  owner, TCopyContext workflow) 
 		{
 			ColorPoint clone = (ColorPoint)this.MemberwiseClone();
 			clone.NullRoleId = owner;
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 			writer.CreatePush(header.Data, header.Length);
 		}
 
-		internal static ColorPoint CallInGuard(ColorPoint source, int firstValue, int secondValue, EditTextBox context, Issue101 owner, OAuthWorkflow workflow)
+		internal static ColorPoint CallInGuard(ColorPoint source, int firstValue, int secondValue, EditTextBox context, Issue101 owner, TCopyContext workflow)
 		{
 			if (source == null)
 			{
@@ -268,11 +268,11 @@ namespace FlexCel.XlsAdapter
 			ColorPoint.GetDataFields(ref position, 8, ref totalSize, tool, recordId, headerSize);
 		}
 
-        internal virtual void GetBottom(FlexCel.Core.TXlsCellRange range, int firstValue, int secondValue, OAuthWorkflow workflow, bool flag)
+        internal virtual void GetBottom(FlexCel.Core.TXlsCellRange range, int firstValue, int secondValue, TCopyContext workflow, bool flag)
 		{
 		}
 
-		internal virtual void NewString(FlexCel.Core.TXlsCellRange range, int firstValue, int secondValue, OAuthWorkflow workflow)
+		internal virtual void NewString(FlexCel.Core.TXlsCellRange range, int firstValue, int secondValue, TCopyContext workflow)
 		{
 		}
 
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
 		/// Clones the top ancestor into Payment's caches. It then returns this record's clone, or
 		/// null if no clone was made under that exporter.
 		/// </summary>
-		internal ColorPoint GetModuleName(int firstValue, int secondValue, OAuthWorkflow workflow)
+		internal ColorPoint GetModuleName(int firstValue, int secondValue, TCopyContext workflow)
 		{
 			if (InlineField.Payment == null || SanityTest() == null)
 			{

@@ -73,7 +73,7 @@ internal class ConstantExpr<T> where T : ColorPoint
     /// </summary>
     internal int ya0c1b7a44c604f8cba45d13a10f6b763 => Count;
 
-    internal void TestExists(TXlsCellRange r, int p4, int p31, OAuthWorkflow wb, bool p5)
+    internal void TestExists(TXlsCellRange r, int p4, int p31, TCopyContext wb, bool p5)
     {
         for (int i = 0; i < Count; i++)
         {
@@ -81,7 +81,7 @@ internal class ConstantExpr<T> where T : ColorPoint
         }
     }
 
-    internal void ToInt32LE(TXlsCellRange range, int startCol, int endCol, OAuthWorkflow w)
+    internal void ToInt32LE(TXlsCellRange range, int startCol, int endCol, TCopyContext w)
     {
         for (int i = 0; i < Count; i++)
         {

@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
         /// Ranges are shifted before the rules, and the rules get the old top-left corner of the
         /// box; the box is only recomputed afterwards.
         /// </summary>
-        internal void AvailableSeats(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow sheetInfo)
+        internal void AvailableSeats(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext sheetInfo)
         {
             this.ranges.TestTwoInt32s(cellRange, rowCount, colCount, sheetInfo);
             for (int i = 0; i < this.f782ef720e30741a281a1d5a90609cd59.Length; i++)
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
             this.CheckTargets();
         }
 
-        internal void RudeAbort(TXlsCellRange sourceRange, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow sheetInfo)
+        internal void RudeAbort(TXlsCellRange sourceRange, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, TCopyContext sheetInfo)
         {
             // Records, before any insert shifts things, whether the box overlaps the source area.
             // A block that does not touch the source is not copied.
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
         /// A delete is an insert with negative counts; checked makes negating int.MinValue throw
         /// instead of wrapping.
         /// </summary>
-        internal void ShowPolicy(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow sheetInfo, out bool isEmpty)
+        internal void ShowPolicy(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext sheetInfo, out bool isEmpty)
         {
             checked
             {
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
         /// Same order as in AvailableSeats: ranges first, then the rules with the old corner, then
         /// the box is rebuilt.
         /// </summary>
-        internal void FileUpdated(TXlsCellRange cellRange, int rowOffset, int colOffset, OAuthWorkflow sheetInfo)
+        internal void FileUpdated(TXlsCellRange cellRange, int rowOffset, int colOffset, TCopyContext sheetInfo)
         {
             this.ranges.JRawValue(cellRange, rowOffset, colOffset, sheetInfo);
             for (int i = 0; i < this.f782ef720e30741a281a1d5a90609cd59.Length; i++)
@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
             this.CheckTargets();
         }
 
-        internal void ResolveEntity(TXlsCellRange cellRange, int rowOffset, int colOffset, OAuthWorkflow sheetInfo)
+        internal void ResolveEntity(TXlsCellRange cellRange, int rowOffset, int colOffset, TCopyContext sheetInfo)
         {
             this.FileUpdated(cellRange, rowOffset, colOffset, sheetInfo);
         }
@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
         /// Deep copy: the ranges, each rule and the box are all duplicated, so the copy can be
         /// changed without touching this block.
         /// </summary>
-        internal Counted TestHelloWorld(OAuthWorkflow sheetInfo)
+        internal Counted TestHelloWorld(TCopyContext sheetInfo)
         {
             EnumTypeExpr newRanges = new EnumTypeExpr(this.ranges.MaxLoc, this.ranges.AllEscaped, this.ranges.Nobody, this.ranges.StartTagExpr, this.ranges.CurrentTabPage);
             newRanges.TestGreyscale(this.ranges);

@@ -604,7 +604,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         if (HmacSha1 != null) HmacSha1.TestEnumFlags(pad);
     }
 
-    private static void ProcessEntry(JpegFormat formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, int rowOffset, int colOffset, OAuthWorkflow workflow)
+    private static void ProcessEntry(JpegFormat formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, int rowOffset, int colOffset, TCopyContext workflow)
     {
         try
         {
@@ -616,7 +616,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         }
     }
 
-    private static void UpsertData(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow, BlendConstant values)
+    private static void UpsertData(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow, BlendConstant values)
     {
         for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
         {
@@ -629,7 +629,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         }
     }
 
-    internal void OnNextAsync(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow)
+    internal void OnNextAsync(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow)
     {
         if (ClientProcess != null) ProcessEntry(ClientProcess, cellRange, rowCount, colCount, firstSheet, lastSheet, 0, 0, workflow);
         if (ColumnContext != null) ProcessEntry(ColumnContext, cellRange, rowCount, colCount, firstSheet, lastSheet, 0, 0, workflow);
@@ -643,7 +643,7 @@ internal class CountsEntity : IComparable<CountsEntity>
     {
     }
 
-    private static void PrintBoolean(JpegFormat formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow)
+    private static void PrintBoolean(JpegFormat formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow)
     {
         try
         {
@@ -654,7 +654,7 @@ internal class CountsEntity : IComparable<CountsEntity>
             XlsMessages.ThrowException(XlsErr.ErrBadCF, e.Token);
         }
     }
-    private static void LoadChildren(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow, BlendConstant values)
+    private static void LoadChildren(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow, BlendConstant values)
     {
         for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
         {
@@ -666,7 +666,7 @@ internal class CountsEntity : IComparable<CountsEntity>
             }
         }
     }
-    internal void AddModule(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow)
+    internal void AddModule(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow)
     {
         if (ClientProcess != null) PrintBoolean(ClientProcess, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow);
         if (ColumnContext != null) PrintBoolean(ColumnContext, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow);
@@ -683,7 +683,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         return FieldNames.CompareTo(other.FieldNames);
     }
 
-    internal CountsEntity FindByCode(OAuthWorkflow workflow)
+    internal CountsEntity FindByCode(TCopyContext workflow)
     {
         // MemberwiseClone shares reference fields, so each owned object is copied for the workflow
         // and its formulas are rebound.

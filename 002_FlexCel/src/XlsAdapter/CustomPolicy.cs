@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 		/// Moves the source range for cells inserted in the sheet being edited, when that sheet is the sheet of the
 		/// source (compared without regard to case).
 		/// </summary>
-		internal void IsSpacing(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal void IsSpacing(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (SourceRange == null) return;
 			if (!StringComparer.OrdinalIgnoreCase.Equals(workflow.Conditional.MakeSelection(workflow.GotoRemoval), SourceSheet)) return;
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Moves or shrinks the source range for cells deleted in the sheet of the source.
 		/// </summary>
-		internal void GetBitArray(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal void GetBitArray(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (SourceRange == null) return;
 			if (!StringComparer.OrdinalIgnoreCase.Equals(workflow.Conditional.MakeSelection(workflow.GotoRemoval), SourceSheet)) return;

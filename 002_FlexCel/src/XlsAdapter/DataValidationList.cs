@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		/// This empty list takes the window settings of source and a copy of each of its rules, made for the
 		/// sheet copy of context.
 		/// </summary>
-		internal void CopyFrom(DataValidationList source, OAuthWorkflow context)
+		internal void CopyFrom(DataValidationList source, TCopyContext context)
 		{
 			l0803d05b283f4b6bb5f7ad090b9316b7 = source.l0803d05b283f4b6bb5f7ad090b9316b7;
 			j6b9a25d2bf4549c586ea2f8af8740210 = source.j6b9a25d2bf4549c586ea2f8af8740210;
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
 		/// there as copyMode says: every rule moves with the inserted cells, and its ranges inside range are copied into
 		/// the new cells.
 		/// </summary>
-		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
+		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, TCopyContext builder)
 		{
 			foreach (ManagedRegistry rule in FList) rule.InsertAndCopy(range, destRow, destCol, rowCount, colCount, copyMode, insertMode, builder);
 		}
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 		/// Range (0 based) is deleted rowCount times down and colCount times across: the rules move up or left, and a
 		/// rule left with no range is removed.
 		/// </summary>
-		internal void Delete(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		internal void Delete(TXlsCellRange range, int rowCount, int colCount, TCopyContext builder)
 		{
 			for (int i = FList.Count - 1; i >= 0; i--)
 			{
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Range (0 based) moves so that its top left cell lands on (destRow, destCol): the ranges inside it move with it.
 		/// </summary>
-		internal void Move(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		internal void Move(TXlsCellRange range, int destRow, int destCol, TCopyContext builder)
 		{
 			for (int i = FList.Count - 1; i >= 0; i--)
 			{
@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 		/// Cells were inserted (positive counts) or deleted (negative counts) on another sheet: the formulas that refer to
 		/// them follow.
 		/// </summary>
-		internal void ShiftOnOtherSheet(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		internal void ShiftOnOtherSheet(TXlsCellRange range, int rowCount, int colCount, TCopyContext builder)
 		{
 			foreach (ManagedRegistry rule in FList) rule.ShiftOnOtherSheet(range, rowCount, colCount, builder);
 		}
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Range of another sheet moved to (destRow, destCol): the formulas that refer to it follow.
 		/// </summary>
-		internal void MoveOnOtherSheet(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		internal void MoveOnOtherSheet(TXlsCellRange range, int destRow, int destCol, TCopyContext builder)
 		{
 			foreach (ManagedRegistry rule in FList) rule.MoveOnOtherSheet(range, destRow, destCol, builder);
 		}

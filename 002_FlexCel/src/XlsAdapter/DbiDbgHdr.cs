@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal void ParseGuid(TXlsCellRange potential, int limitRow, OAuthWorkflow options)
+		internal void ParseGuid(TXlsCellRange potential, int limitRow, TCopyContext options)
 		{
 			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 			return addr.ToArray();
 		}
 
-		internal void SignOutAll(TXlsCellRange potential, int limitCol, OAuthWorkflow options)
+		internal void SignOutAll(TXlsCellRange potential, int limitCol, TCopyContext options)
 		{
 			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void ParseRoot(TXlsCellRange potential, int limitRow, int limitCol, OAuthWorkflow options)
+		internal void ParseRoot(TXlsCellRange potential, int limitRow, int limitCol, TCopyContext options)
 		{
 			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
 			{
@@ -172,7 +172,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void EvaluateArray(OAuthWorkflow options)
+		internal void EvaluateArray(TCopyContext options)
 		{
 			for (CheckedExpr d = AdoQuery; d != null; d = d.PreviewPlace)
 			{

@@ -71,7 +71,7 @@ internal class DbiModuleInfo
     /// Deep copy: the threshold list and the colors are copied so the clone does not share them
     /// with this instance.
     /// </summary>
-    public DbiModuleInfo LogGroup(OAuthWorkflow workflow)
+    public DbiModuleInfo LogGroup(TCopyContext workflow)
         {
         DbiModuleInfo result = (DbiModuleInfo)MemberwiseClone();
 

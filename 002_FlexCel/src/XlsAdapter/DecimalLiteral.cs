@@ -73,17 +73,17 @@ namespace FlexCel.XlsAdapter
 			get {return checked((int)TraceLevel);}
 		}
 
-		internal void GetSetPublic(int NetworkWrites, int AllAfter, int VisualTop, int SafeMode, OAuthWorkflow ServiceUris, TXlsCellRange BuiltInClient)
+		internal void GetSetPublic(int NetworkWrites, int AllAfter, int VisualTop, int SafeMode, TCopyContext ServiceUris, TXlsCellRange BuiltInClient)
 		{
 			PromptToHandle(NetworkWrites, AllAfter, BuiltInClient, 0, 0, VisualTop, SafeMode, ServiceUris);
 		}
 
-		internal void CreateHash(int TopFrames, int RouteIterator, TXlsCellRange DataType, int YadisLocation, int BodyEnd, OAuthWorkflow TabStrip)
+		internal void CreateHash(int TopFrames, int RouteIterator, TXlsCellRange DataType, int YadisLocation, int BodyEnd, TCopyContext TabStrip)
 		{
 			PromptToHandle(TopFrames, RouteIterator, DataType, YadisLocation, BodyEnd, 0, 0, TabStrip);
 		}
 
-		private void PromptToHandle(int INCREASING, int NewStartDate, TXlsCellRange DeltaSinceLast, int ReturnToUrl, int ListName, int DateTimeValue, int MoreOptions, OAuthWorkflow ToolLayer)
+		private void PromptToHandle(int INCREASING, int NewStartDate, TXlsCellRange DeltaSinceLast, int ReturnToUrl, int ListName, int DateTimeValue, int MoreOptions, TCopyContext ToolLayer)
 		{
 			try
 			{
@@ -97,12 +97,12 @@ namespace FlexCel.XlsAdapter
 			}		
 		}
 
-		internal void HandleContains(int Checkout, int EndKey, TXlsCellRange Bodies, int RichStatus, int WriterSettings, OAuthWorkflow InitCount)
+		internal void HandleContains(int Checkout, int EndKey, TXlsCellRange Bodies, int RichStatus, int WriterSettings, TCopyContext InitCount)
 		{
 			IsLoginRequest(Checkout, EndKey, Bodies, RichStatus, WriterSettings, InitCount);
 		}
 
-		private void IsLoginRequest(int SASToken, int TextLength, TXlsCellRange DocComment, int RequestGender, int StatusBarText, OAuthWorkflow OfficeLocation)
+		private void IsLoginRequest(int SASToken, int TextLength, TXlsCellRange DocComment, int RequestGender, int StatusBarText, TCopyContext OfficeLocation)
 		{
 			try
 			{
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 		/// Gives the copy its own formula through Reshow and an empty cache, so evaluating one
 		/// copy never reuses results from the other.
 		/// </summary>
-		protected override XshdColor CheckBase(OAuthWorkflow HasInput)
+		protected override XshdColor CheckBase(TCopyContext HasInput)
 		{
 			DecimalLiteral Result = (DecimalLiteral)MemberwiseClone();
 			Result.AdminDb = AdminDb.Reshow();

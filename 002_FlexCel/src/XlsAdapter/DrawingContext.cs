@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 		/// The copy shares the same shape reference, and its id is reset to 0. It is only valid
 		/// again once TryDefaultFor or SetHint assigns the new shape's id.
 		/// </summary>
-		protected override XshdColor CheckBase(OAuthWorkflow nb)
+		protected override XshdColor CheckBase(TCopyContext nb)
 		{
 			PopOperation v = (PopOperation)base.CheckBase(nb);
 
@@ -152,12 +152,12 @@ namespace FlexCel.XlsAdapter
 			aes.TestDistinctD(Defined, plist, i, j);
 		}
 
-		internal override void NeedsId(TXlsCellRange f, int currentTrack, int version, int delta, OAuthWorkflow nb)
+		internal override void NeedsId(TXlsCellRange f, int currentTrack, int version, int delta, TCopyContext nb)
 		{
 			TryDefaultFor(version, delta, nb);
 		}
 
-		void TryDefaultFor(int version, int delta, OAuthWorkflow nb)
+		void TryDefaultFor(int version, int delta, TCopyContext nb)
 		{
 			if (ForceNewLine != null)
 			{

@@ -1435,7 +1435,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			OAuthWorkflow earth = new OAuthWorkflow(src_row, src_row, src_col, dest.ra, ra, customTokens, customPlugins, false);
+			TCopyContext earth = new TCopyContext(src_row, src_row, src_col, dest.ra, ra, customTokens, customPlugins, false);
 
 			FooConnection tok;
 			int cellGrBit = src_xf.aa4746012d3b24ebf8d0e08b760819ef9;
@@ -1685,7 +1685,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Range operations
-		internal override void FullDelegate(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal override void FullDelegate(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			HandlePackage.ParseRoot(range, rowCount, colCount, workflow);
 			// Column settings move only when the range covers every row.
@@ -1695,7 +1695,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void GetFoldingsAt(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal override void GetFoldingsAt(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (rowCount != 0)
 			{
@@ -1714,7 +1714,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void RunAction(TXlsCellRange range, TFlxInsertMode insertMode, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, OAuthWorkflow workflow)
+		internal override void RunAction(TXlsCellRange range, TFlxInsertMode insertMode, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TCopyContext workflow)
 		{
 			base.RunAction(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, workflow);
 			if (range.Top <= 0 && range.Bottom >= FlxConsts.Max_Rows && colCount > 0 && copyMode != TRangeCopyMode.None)
@@ -1735,7 +1735,7 @@ namespace FlexCel.XlsAdapter
 			GetOwner(destRow);
 		}
 
-		internal override void Sanity1(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal override void Sanity1(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			base.Sanity1(range, rowCount, colCount, workflow);
 			if (rowCount > 0)
@@ -1744,13 +1744,13 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void GetCurrentUser(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow workflow, bool onlyFormats)
+		internal override void GetCurrentUser(TXlsCellRange range, int destRow, int destCol, TCopyContext workflow, bool onlyFormats)
 		{
 			base.GetCurrentUser(range, destRow, destCol, workflow, onlyFormats);
 			GetOwner(destRow);
 		}
 
-		internal void GetIdGenerator(OAuthWorkflow workflow)
+		internal void GetIdGenerator(TCopyContext workflow)
 		{
 			HandlePackage.EvaluateArray(workflow);
 		}

@@ -465,7 +465,7 @@ namespace FlexCel.XlsAdapter
 		/// First moves the blobs in area to the target, then deletes whatever was already in the
 		/// target area. Order matters, since the second pass relies on the marks set by the first.
 		/// </summary>
-		internal void JRawValue(TXlsCellRange area, int newRow, int newCol, OAuthWorkflow options)
+		internal void JRawValue(TXlsCellRange area, int newRow, int newCol, TCopyContext options)
 		{
 			if (options.LoginButton != options.GotoRemoval) return;
 			TryGetByFirst(area, newRow, newCol, true);
@@ -477,7 +477,7 @@ namespace FlexCel.XlsAdapter
 		/// partly across the area's columns (or rows) are split first, so only the part inside the
 		/// span is shifted.
 		/// </summary>
-		internal void TestTwoInt32s(TXlsCellRange area, int rowCount, int colCount, OAuthWorkflow options)
+		internal void TestTwoInt32s(TXlsCellRange area, int rowCount, int colCount, TCopyContext options)
 		{
 			for (int i = Count - 1; i >= 0; --i)
 			{

@@ -30,17 +30,17 @@ namespace FlexCel.XlsAdapter
 			NoLocation.SetTargetUri();
 		}
 
-		internal void TestOkMissing(int i, int jCount, OAuthWorkflow oAuthWorkflow)
+		internal void TestOkMissing(int i, int jCount, TCopyContext oAuthWorkflow)
 		{
 			NoLocation.SetByStream(i, jCount, oAuthWorkflow);
 		}
 
-		internal void BindTo(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, OAuthWorkflow oAuthWorkflow)
+		internal void BindTo(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, TCopyContext oAuthWorkflow)
 		{
 			NoLocation.CreateBuffer(r, firstColumn, lastColumn, oAuthWorkflow);
 		}
 
-		internal void FindNullByte(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, OAuthWorkflow oAuthWorkflow)
+		internal void FindNullByte(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, TCopyContext oAuthWorkflow)
 		{
 			NoLocation.GetUsers(r, firstColumn, lastColumn, oAuthWorkflow);
 		}
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			NoLocation.CreateHasher(sheetName, atomName);
 		}
 
-      internal void AddPrefix(OAuthWorkflow oAuthWorkflow)
+      internal void AddPrefix(TCopyContext oAuthWorkflow)
 		{
 			NoLocation.ZipItem1(oAuthWorkflow);
 		}

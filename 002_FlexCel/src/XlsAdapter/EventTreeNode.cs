@@ -24,7 +24,7 @@ internal class EventTreeNode
 	/// <summary>
 	/// Deep copy whose threshold formulas are rebound for the workflow.
 	/// </summary>
-	internal EventTreeNode TestGDC(OAuthWorkflow workflow)
+	internal EventTreeNode TestGDC(TCopyContext workflow)
 	{
 		EventTreeNode result = new EventTreeNode();
 		result.SelectForLock = SelectForLock.CallFunction(workflow);

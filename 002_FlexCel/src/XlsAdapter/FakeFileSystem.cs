@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 8); }
 		}
 
-		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, OAuthWorkflow context)
+		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
 		{
 			// The return after each throw only satisfies the compiler; ThrowException does not
 			// return here.
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			XlsMessages.ThrowException(XlsErr.ErrNotImplemented, "Align Rule");
 		}
 
-		internal override void GetLineIndent(int vOffset, int hOffset, OAuthWorkflow context)
+		internal override void GetLineIndent(int vOffset, int hOffset, TCopyContext context)
 		{
 			XlsMessages.ThrowException(XlsErr.ErrNotImplemented, "Align Rule");
 		}

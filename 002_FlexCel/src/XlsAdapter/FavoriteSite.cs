@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
             BindersById = new Dictionary<Guid, FieldBinder>();
         }
 
-        internal FavoriteSite SetSchema(OAuthWorkflow copyContext)
+        internal FavoriteSite SetSchema(TCopyContext copyContext)
         {
             FavoriteSite a = new FavoriteSite();
             for (int b = 0; b < Binders.Count; b = checked(b + 1))

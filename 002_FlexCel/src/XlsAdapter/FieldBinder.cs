@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 
         #region Members
 
-        internal FieldBinder ShouldBeOfType(OAuthWorkflow copyContext)
+        internal FieldBinder ShouldBeOfType(TCopyContext copyContext)
         {
             // Source is copied through the context so the binder follows it into the duplicated
             // workbook.

@@ -35,12 +35,12 @@ namespace FlexCel.XlsAdapter
 			BitVector16.ForProperty(ref t90b924b828924844a754c118d9685d62, encoder);
 		}
 
-		internal void SetFlag(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal void SetFlag(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (i4b374617dd714d5a92368b5fb777c1da != null) i4b374617dd714d5a92368b5fb777c1da.NotQuery(range, rowCount, colCount, workflow);
 		}
 
-		internal void IsModule(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal void IsModule(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (i4b374617dd714d5a92368b5fb777c1da != null) i4b374617dd714d5a92368b5fb777c1da.GetSpaces(range, rowCount, colCount, workflow);
 		}
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			if (i4b374617dd714d5a92368b5fb777c1da != null) i4b374617dd714d5a92368b5fb777c1da.EndOfLine1(oldName, newName);
 		}
 
-		internal void IntValueBasic(OAuthWorkflow workflow)
+		internal void IntValueBasic(TCopyContext workflow)
 		{
 			if (i4b374617dd714d5a92368b5fb777c1da != null) i4b374617dd714d5a92368b5fb777c1da.TrySettingId(workflow);
 		}
@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 			if (i4b374617dd714d5a92368b5fb777c1da != null) i4b374617dd714d5a92368b5fb777c1da.AddEntryMethod();
 		}
 
-		internal void OnEmit(int sheetIndex, int sheetCount, OAuthWorkflow workflow)
+		internal void OnEmit(int sheetIndex, int sheetCount, TCopyContext workflow)
 		{
 			if (i4b374617dd714d5a92368b5fb777c1da != null) i4b374617dd714d5a92368b5fb777c1da.OnClosed(sheetIndex, sheetCount, workflow);
 		}

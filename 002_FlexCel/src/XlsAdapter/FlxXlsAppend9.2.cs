@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 
     internal abstract class XshdColor
     {
-        protected abstract XshdColor CheckBase(OAuthWorkflow copyFrom);
+        protected abstract XshdColor CheckBase(TCopyContext copyFrom);
         internal abstract void UpdateTrigger(LeafAlias v, MvxApplicable data, int id);
         internal abstract int GetPrevNode();
         internal abstract int NewArray();
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A null input gives null, so callers need no separate null check.
         /// </summary>
-        internal static XshdColor NotOutputJson1(XshdColor op, OAuthWorkflow copyFrom)
+        internal static XshdColor NotOutputJson1(XshdColor op, TCopyContext copyFrom)
         {
             return (op == null) ? null : op.CheckBase(copyFrom);
         }

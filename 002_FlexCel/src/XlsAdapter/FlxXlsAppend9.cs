@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
         }
 
         internal override void UpdateTrigger(LeafAlias v, MvxApplicable data, int id) { }
-        protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+        protected override XshdColor CheckBase(TCopyContext copyFrom)
         {
             return null;
         }

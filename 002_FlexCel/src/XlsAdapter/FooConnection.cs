@@ -54,19 +54,19 @@ namespace FlexCel.XlsAdapter
             EchoInput = request;
         }
 
-        internal FooConnection TestFindOne(OAuthWorkflow workflow)
+        internal FooConnection TestFindOne(TCopyContext workflow)
         {
             // The packed DstCol and MinIdx bits are copied unchanged; only the wrapped request is
             // replaced.
             return new FooConnection { ReadOnlyS = ReadOnlyS, EchoInput = (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow) };
         }
 
-        internal FooConnection EnsureEditable(OAuthWorkflow workflow, int dstCol)
+        internal FooConnection EnsureEditable(TCopyContext workflow, int dstCol)
         {
             return new FooConnection(dstCol, MinIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
         }
 
-        internal FooConnection FindSetting(OAuthWorkflow workflow, int dstCol, int minIdx)
+        internal FooConnection FindSetting(TCopyContext workflow, int dstCol, int minIdx)
         {
             return new FooConnection(dstCol, minIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
         }
@@ -188,7 +188,7 @@ namespace FlexCel.XlsAdapter
         /// Holds for Fileid and for default(FooConnection), where both fields are zero or null.
         /// </summary>
         public bool IsEmpty { get { return ReadOnlyS == 0 && EchoInput == null; }}
-        internal void TestLength7(FlexCel.Core.TXlsCellRange range, int rowOffset, int colOffset, int sheetCount, OAuthWorkflow workflow) { EchoInput.NeedsId(range, rowOffset, colOffset, sheetCount, workflow); }
+        internal void TestLength7(FlexCel.Core.TXlsCellRange range, int rowOffset, int colOffset, int sheetCount, TCopyContext workflow) { EchoInput.NeedsId(range, rowOffset, colOffset, sheetCount, workflow); }
         internal void GetCountBasic() { EchoInput.TestGUID(); }
         internal int GetAllMethods() { return EchoInput.GetPrevNode(); }
         internal int BasicDocument() { return EchoInput.NewArray(); }

@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-      internal void SetByStream(int count, int estimatedRecordsPerRow, OAuthWorkflow oAuthWorkflow)
+      internal void SetByStream(int count, int estimatedRecordsPerRow, TCopyContext oAuthWorkflow)
 		{
          for (int i = 0; i < Count; i++)
 			{
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-      internal void CreateBuffer(FlexCel.Core.TXlsCellRange r, int firstCell, int lastCell, OAuthWorkflow oAuthWorkflow)
+      internal void CreateBuffer(FlexCel.Core.TXlsCellRange r, int firstCell, int lastCell, TCopyContext oAuthWorkflow)
 		{
          for (int i = 0; i < Count; i++)
 			{
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		 
-      internal void GetUsers(FlexCel.Core.TXlsCellRange r, int firstCell, int lastCell, OAuthWorkflow oAuthWorkflow)
+      internal void GetUsers(FlexCel.Core.TXlsCellRange r, int firstCell, int lastCell, TCopyContext oAuthWorkflow)
 		{
          for (int i = 0; i < Count; i++)
 			{
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
          }
       }
 
-      internal void ZipItem1(OAuthWorkflow oAuthWorkflow)
+      internal void ZipItem1(TCopyContext oAuthWorkflow)
 		{
          for (int i = 0; i < Count; i++)
 			{

@@ -43,13 +43,13 @@ namespace FlexCel.XlsAdapter
         /// The range, offset and rename updates below go to firstReader and then secondReader,
         /// skipping any reader that is null.
         /// </summary>
-        internal void CsvHeaderTest(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        internal void CsvHeaderTest(Core.TXlsCellRange range, int value1, int value2, TCopyContext workflow)
         {
             if (firstReader != null) {firstReader.ShouldHave(range, value1, value2, workflow);}
             if (secondReader != null) {secondReader.ShouldHave(range, value1, value2, workflow);}
         }
 
-        internal void LogCustomEvent(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        internal void LogCustomEvent(Core.TXlsCellRange range, int value1, int value2, TCopyContext workflow)
         {
             if (firstReader != null) {firstReader.ImportField(range, value1, value2, workflow);}
             if (secondReader != null) {secondReader.ImportField(range, value1, value2, workflow);}
@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
             if (secondReader != null) {secondReader.HidesByName(oldName, newName);}
         }
 
-        internal void IListIndexOf(OAuthWorkflow workflow)
+        internal void IListIndexOf(TCopyContext workflow)
         {
             if (firstReader != null) {firstReader.AddResource(workflow);}
             if (secondReader != null) {secondReader.AddResource(workflow);}
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
         /// Passes the two values and the workflow to both readers, the same way as the range
         /// updates but without a range.
         /// </summary>
-        internal void RemoveRule(int value1, int value2, OAuthWorkflow workflow)
+        internal void RemoveRule(int value1, int value2, TCopyContext workflow)
         {
             if (firstReader != null) {firstReader.AddArguments(value1, value2, workflow);}
             if (secondReader != null) {secondReader.AddArguments(value1, value2, workflow);}
@@ -127,12 +127,12 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        internal void ShouldHave(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        internal void ShouldHave(Core.TXlsCellRange range, int value1, int value2, TCopyContext workflow)
         {
             if (target != null) {target.SetFlag(range, value1, value2, workflow);}
         }
 
-        internal void ImportField(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        internal void ImportField(Core.TXlsCellRange range, int value1, int value2, TCopyContext workflow)
         {
             if (target != null) {target.IsModule(range, value1, value2, workflow);}
         }
@@ -142,7 +142,7 @@ namespace FlexCel.XlsAdapter
             if (target != null) {target.ToDescription(oldName, newName);}
         }
 
-        internal void AddResource(OAuthWorkflow workflow)
+        internal void AddResource(TCopyContext workflow)
         {
             if (target != null) {target.IntValueBasic(workflow);}
         }
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
             if (target != null) {target.AsyncStepInto();}
         }
 
-        internal void AddArguments(int value1, int value2, OAuthWorkflow workflow)
+        internal void AddArguments(int value1, int value2, TCopyContext workflow)
         {
             if (target != null) {target.OnEmit(value1, value2, workflow);}
         }
@@ -198,12 +198,12 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        internal void UpdateReserved(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        internal void UpdateReserved(Core.TXlsCellRange range, int value1, int value2, TCopyContext workflow)
         {
             if (actions != null) {actions.SetFlag(range, value1, value2, workflow);}
         }
 
-        internal void WriteItems(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        internal void WriteItems(Core.TXlsCellRange range, int value1, int value2, TCopyContext workflow)
         {
             if (actions != null) {actions.IsModule(range, value1, value2, workflow);}
         }
@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
             if (actions != null) {actions.ToDescription(oldName, newName);}
         }
 
-        internal void ConvertEvent(OAuthWorkflow workflow)
+        internal void ConvertEvent(TCopyContext workflow)
         {
             if (actions != null) {actions.IntValueBasic(workflow);}
         }
@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
             if (actions != null) {actions.AsyncStepInto();}
         }
 
-        internal void BuildObject(int value1, int value2, OAuthWorkflow workflow)
+        internal void BuildObject(int value1, int value2, TCopyContext workflow)
         {
             if (actions != null) {actions.OnEmit(value1, value2, workflow);}
         }

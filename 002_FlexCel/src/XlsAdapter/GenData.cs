@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 			entries[new FlexCel.Core.DefaultMaker(t, index)] = data;
 		}
 
-		public FragmentData Primitives1(OAuthWorkflow newGraph)
+		public FragmentData Primitives1(TCopyContext newGraph)
 		{
 			FragmentData d = new FragmentData();
 			// Each entry is cloned through the graph so the copy shares no LayerActions with the
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 			return fragments[dataStream]!;
 		}
 
-		public WithContainer GetLines3(OAuthWorkflow newGraph)
+		public WithContainer GetLines3(TCopyContext newGraph)
 		{
 			WithContainer c = new WithContainer();
 			for (int m = 0; m < fragments.Count; m++) {

@@ -71,13 +71,13 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Every update below changes the formula of the series text, when there is one.
 		/// </summary>
-		internal virtual void SafeGet(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow sheetInfo)
+		internal virtual void SafeGet(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext sheetInfo)
 		{
 			EvalFlags text = TextReference();
 			if (text != null) text.SetFlag(cellRange, rowCount, colCount, sheetInfo);
 		}
 
-		internal virtual void Ordering(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow sheetInfo)
+		internal virtual void Ordering(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext sheetInfo)
 		{
 			EvalFlags text = TextReference();
 			if (text != null) text.IsModule(cellRange, rowCount, colCount, sheetInfo);
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 			if (text != null) text.ToDescription(oldName, newName);
 		}
 
-		internal virtual void ProcessHeaders(OAuthWorkflow sheetInfo)
+		internal virtual void ProcessHeaders(TCopyContext sheetInfo)
 		{
 			EvalFlags text = TextReference();
 			if (text != null) text.IntValueBasic(sheetInfo);
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 			if (text != null) text.AsyncStepInto();
 		}
 
-		internal virtual void LogTest(int firstIndex, int secondIndex, OAuthWorkflow sheetInfo)
+		internal virtual void LogTest(int firstIndex, int secondIndex, TCopyContext sheetInfo)
 		{
 			EvalFlags text = TextReference();
 			if (text != null) text.OnEmit(firstIndex, secondIndex, sheetInfo);

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
         /// MemberwiseClone shares references, so each reference member is then copied on its own.
         /// Dialog and UserGuid get new instances filled from this object's data.
         /// </summary>
-        internal HostBase ExitThread(OAuthWorkflow webApiActivity)
+        internal HostBase ExitThread(TCopyContext webApiActivity)
         {
             HostBase clone = (HostBase)this.MemberwiseClone();
 

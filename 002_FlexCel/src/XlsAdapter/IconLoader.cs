@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
         }
 
         #region Members
-        internal IconLoader CompoundTest(OAuthWorkflow copyContext)
+        internal IconLoader CompoundTest(TCopyContext copyContext)
         {
             IconLoader a = new IconLoader();
             a.RegularLog.TestWithin(RegularLog, copyContext);

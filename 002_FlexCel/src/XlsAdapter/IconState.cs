@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        protected override XshdColor CheckBase(OAuthWorkflow workflow)
+        protected override XshdColor CheckBase(TCopyContext workflow)
         {
             return this;
         }

@@ -48,12 +48,12 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy of this data for the workbook and sheet that workbook names.
 		/// </summary>
-		protected abstract InputTarget ReadRegex(OAuthWorkflow workbook);
+		protected abstract InputTarget ReadRegex(TCopyContext workbook);
 
 		/// <summary>
 		/// A copy of data for another place, or null when there is no data.
 		/// </summary>
-		internal static InputTarget CopyOf(InputTarget source, OAuthWorkflow workbook)
+		internal static InputTarget CopyOf(InputTarget source, TCopyContext workbook)
 		{
 			if (source == null) return null;
 			return source.ReadRegex(workbook);
@@ -94,17 +94,17 @@ namespace FlexCel.XlsAdapter
 		/// Moves the references of the data by the given rows and columns, as a copy of the
 		/// object to another place needs.
 		/// </summary>
-		internal abstract void CompileResults(int rowOffset, int colOffset, OAuthWorkflow workbook);
+		internal abstract void CompileResults(int rowOffset, int colOffset, TCopyContext workbook);
 
 		/// <summary>
 		/// Adjusts the references of the data to rows or columns inserted (or deleted) in cellRange.
 		/// </summary>
-		internal abstract void HwndHook(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow workbook);
+		internal abstract void HwndHook(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext workbook);
 
 		/// <summary>
 		/// Adjusts the references of the data to cellRange moved to newRow and newCol.
 		/// </summary>
-		internal abstract void RenameTeam(TXlsCellRange cellRange, int newRow, int newCol, OAuthWorkflow workbook);
+		internal abstract void RenameTeam(TXlsCellRange cellRange, int newRow, int newCol, TCopyContext workbook);
 
 		/// <summary>
 		/// Changes the sheet name oldName to newName in the references of the data.
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 		/// Passes workbook on to the formula of the data, for every object of a sheet at once
 		/// (NewInitialize.PeekObject).
 		/// </summary>
-		internal abstract void ShowInternal(OAuthWorkflow workbook);
+		internal abstract void ShowInternal(TCopyContext workbook);
 
 		/// <summary>
 		/// Passes list on to the formula of the data, for every object of a sheet at once

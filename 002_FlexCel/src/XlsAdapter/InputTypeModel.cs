@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
         /// MemberwiseClone copies the scalar fields; the text layers and flags are replaced so the
         /// copy never shares them with the source.
         /// </summary>
-        internal InputTypeModel ExplicitUnsafe(OAuthWorkflow copyContext)
+        internal InputTypeModel ExplicitUnsafe(TCopyContext copyContext)
         {
             InputTypeModel a = (InputTypeModel)MemberwiseClone();
             a.CommitterID = new TextLayer();

@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy of the block for the sheet a copy context makes, each record copied for it.
 		/// </summary>
-		internal KeptRecordBlock Clone(OAuthWorkflow context)
+		internal KeptRecordBlock Clone(TCopyContext context)
 		{
 			KeptRecordBlock result = new KeptRecordBlock();
 			result.Header = XshdColor.NotOutputJson1(Header, context);

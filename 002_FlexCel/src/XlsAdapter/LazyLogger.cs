@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 		/// A copy of row other that spans every column (wholeRow) lands on this row: it takes a copy of other's ROW
 		/// record, with its height, format, outline level and hidden state, or none when other has none.
 		/// </summary>
-		internal override void ReallyFindType(QueueRequest other, OAuthWorkflow context, bool wholeRow)
+		internal override void ReallyFindType(QueueRequest other, TCopyContext context, bool wholeRow)
 		{
 			NoopConsumer rowRecord = ((LazyLogger)other).BusyWorkers;
 			if (wholeRow) BusyWorkers = rowRecord == null ? null : (NoopConsumer)XshdColor.NotOutputJson1(rowRecord, context);

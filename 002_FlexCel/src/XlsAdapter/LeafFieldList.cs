@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
             fListLog = NewBuf;
         }
 
-        protected override XshdColor CheckBase(OAuthWorkflow workflow)
+        protected override XshdColor CheckBase(TCopyContext workflow)
         {
             return new LeafFieldList(ForwardReader, fListLog, fDontAllow, fDontAllowFront, fMapQuote, fMapQuoteFragmentCache, fLoose, fLooseBSerializer);
         }

@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 		/// A copy of the mapped cell for the sheet a copy context makes: the same element, attributes,
 		/// children, cell and id.
 		/// </summary>
-		internal LeafQuad d545250b0aa674bae9f1f7a9aa8ac2fc5(OAuthWorkflow workflow)
+		internal LeafQuad d545250b0aa674bae9f1f7a9aa8ac2fc5(TCopyContext workflow)
 		{
 			LeafQuad result = new LeafQuad();
 			result.NoticeError = NoticeError;
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 		/// columns, and right when it is at or right of its left inside its rows, by whole copies of range.
 		/// A cell of another sheet does not move.
 		/// </summary>
-		internal void l55c8bce4ca7c4cc79927e9d43181cfc9(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal void l55c8bce4ca7c4cc79927e9d43181cfc9(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			Shift(range, rowCount, colCount, workflow);
 		}
@@ -86,12 +86,12 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The cells were inserted (and copied) at range: the cell moves as <see cref="l55c8bce4ca7c4cc79927e9d43181cfc9"/> moves it.
 		/// </summary>
-		internal void a2e19c345925b474f84f26bce74e71942(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal void a2e19c345925b474f84f26bce74e71942(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			Shift(range, rowCount, colCount, workflow);
 		}
 
-		private void Shift(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		private void Shift(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (LocalCanWrite == null) return;
 			if (workflow.GotoRemoval < 0 || workflow.LoginButton != workflow.GotoRemoval) return;

@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The copy gets its own data array and its own continuation records.
 		/// </summary>
-		protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+		protected override XshdColor CheckBase(TCopyContext copyFrom)
 		{
 			LinearBase Result = (LinearBase)MemberwiseClone();
 			if (StateField != null) Result.StateField = (byte[])StateField.Clone();

@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
 		/// workbook, formulas kept as text (read from xlsx) are parsed in their own workbook first, so that they are made
 		/// for the copy too.
 		/// </summary>
-		internal ManagedRegistry CopyFor(OAuthWorkflow context)
+		internal ManagedRegistry CopyFor(TCopyContext context)
 		{
 			if (context.Conditional != context.ScssOption) ParseText(context.Conditional, false);
 			ManagedRegistry result = new ManagedRegistry();
@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static JpegFormat CopyFormula(JpegFormat formula, OAuthWorkflow context)
+		private static JpegFormat CopyFormula(JpegFormat formula, TCopyContext context)
 		{
 			if (formula == null) return null;
 			JpegFormat result = formula.Reshow();
@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
 		/// are negative: the ranges move as the cells do and the formulas follow, as the conditional formats' do
 		/// (Counted.AvailableSeats: ranges first, then the formulas, from the first cell the rule had).
 		/// </summary>
-		internal void Shift(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		internal void Shift(TXlsCellRange range, int rowCount, int colCount, TCopyContext builder)
 		{
 			ParseText(builder, false);
 			int firstRow = fFirstRow, firstCol = fFirstCol;
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 		/// inserted cells, and its ranges inside range are copied into the new cells unless copyMode is None, as the
 		/// conditional formats' (Counted.RudeAbort).
 		/// </summary>
-		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
+		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, TCopyContext builder)
 		{
 			if (insertMode != TFlxInsertMode.NoneDown && insertMode != TFlxInsertMode.NoneRight) Shift(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
 			if (copyMode == TRangeCopyMode.None) return;
@@ -268,7 +268,7 @@ namespace FlexCel.XlsAdapter
 		/// Range (0-based) moves so that its top left cell lands on (destRow, destCol): the ranges inside it move with it,
 		/// those in the cells it lands on go, and the formulas follow the moved cells (Counted.FileUpdated).
 		/// </summary>
-		internal void Move(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		internal void Move(TXlsCellRange range, int destRow, int destCol, TCopyContext builder)
 		{
 			ParseText(builder, false);
 			int firstRow = fFirstRow, firstCol = fFirstCol;
@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Cells were inserted or deleted (negative counts) on another sheet: the references of the formulas to it follow.
 		/// </summary>
-		internal void ShiftOnOtherSheet(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		internal void ShiftOnOtherSheet(TXlsCellRange range, int rowCount, int colCount, TCopyContext builder)
 		{
 			ParseText(builder, true);
 			ShiftFormulas(range, fFirstRow, fFirstCol, rowCount, colCount, builder);
@@ -288,7 +288,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Range of another sheet moved to (destRow, destCol): the references of the formulas to it follow.
 		/// </summary>
-		internal void MoveOnOtherSheet(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		internal void MoveOnOtherSheet(TXlsCellRange range, int destRow, int destCol, TCopyContext builder)
 		{
 			ParseText(builder, true);
 			MoveFormulas(range, fFirstRow, fFirstCol, destRow, destCol, builder);
@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The formulas, read as the formulas of the first cell (firstRow, firstCol), follow inserted or deleted cells.
 		/// </summary>
-		private void ShiftFormulas(TXlsCellRange range, int firstRow, int firstCol, int rowCount, int colCount, OAuthWorkflow builder)
+		private void ShiftFormulas(TXlsCellRange range, int firstRow, int firstCol, int rowCount, int colCount, TCopyContext builder)
 		{
 			if (fFormula1 != null) PixelateEffect.AddAcceptType(fFormula1, range, firstRow, firstCol, rowCount, colCount, 0, 0, builder, true, null);
 			if (fFormula2 != null) PixelateEffect.AddAcceptType(fFormula2, range, firstRow, firstCol, rowCount, colCount, 0, 0, builder, true, null);
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The formulas, read as the formulas of the first cell (firstRow, firstCol), follow moved cells.
 		/// </summary>
-		private void MoveFormulas(TXlsCellRange range, int firstRow, int firstCol, int destRow, int destCol, OAuthWorkflow builder)
+		private void MoveFormulas(TXlsCellRange range, int firstRow, int firstCol, int destRow, int destCol, TCopyContext builder)
 		{
 			if (fFormula1 != null) PixelateEffect.ShiftLeftTest(fFormula1, range, firstRow, firstCol, destRow, destCol, builder, null);
 			if (fFormula2 != null) PixelateEffect.ShiftLeftTest(fFormula2, range, firstRow, firstCol, destRow, destCol, builder, null);
@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 		/// here, relative to the first cell, as the xls save parses them. With onlySheetRefs, only a formula that names
 		/// a sheet is parsed, as only such a formula can refer to another sheet.
 		/// </summary>
-		private void ParseText(OAuthWorkflow builder, bool onlySheetRefs) => ParseText(builder.ScssOption, onlySheetRefs);
+		private void ParseText(TCopyContext builder, bool onlySheetRefs) => ParseText(builder.ScssOption, onlySheetRefs);
 
 		private void ParseText(TWorkbookGlobals workbook, bool onlySheetRefs)
 		{

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 		/// children, pointing to the cache with the same id there (the same cache when the copy stays in
 		/// this workbook).
 		/// </summary>
-		internal override KVPair<FixtureData> AssertInBounds(OAuthWorkflow oauth)
+		internal override KVPair<FixtureData> AssertInBounds(TCopyContext oauth)
 		{
 			MasterDto result = (MasterDto)base.AssertInBounds(oauth);
 			result.cacheId = cacheId;

@@ -220,12 +220,12 @@ namespace FlexCel.XlsAdapter
             return new MongoOp() { Id = this.Id, Flag = this.Flag, Scope = this.Scope.StopTotal(), Bits = BitVector16.GetRootScope(this.Bits) };
         }
 
-        internal void ConvertIndexer(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+        internal void ConvertIndexer(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
             if (this.Scope.Getter != null) this.Scope.Getter.MergeInto(range, rowCount, colCount, workflow);
 		}
 		
-        internal void EmitBranchable(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+        internal void EmitBranchable(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (this.Scope.Getter != null) this.Scope.Getter.IsKeyDown(range, rowCount, colCount, workflow);
 		}
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 			if (this.Scope.Getter != null) this.Scope.Getter.BitXor(oldName, newName);
 		}
 		
-        internal void IfUrlEquals(OAuthWorkflow workflow)
+        internal void IfUrlEquals(TCopyContext workflow)
 		{
 			if (this.Scope.Getter != null) this.Scope.Getter.SetAnchor(workflow);
 		}
@@ -245,7 +245,7 @@ namespace FlexCel.XlsAdapter
 			if (this.Scope.Getter != null) this.Scope.Getter.IsCorrupt();
 		}
 		
-        internal void RemoveNonceRow(int row, int col, OAuthWorkflow workflow)
+        internal void RemoveNonceRow(int row, int col, TCopyContext workflow)
 		{
 			if (this.Scope.Getter != null) this.Scope.Getter.WriteAttribute(row, col, workflow);
 		}
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
             BitVector16.ForProperty(ref Bits, encoder);
         }	
 
-        internal void ApplyWrappers(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+        internal void ApplyWrappers(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			for (int i = 0; i < this.Ops.Count; i++)
 			{
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		
-        internal void ScaffoldAction(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+        internal void ScaffoldAction(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			for (int i = 0; i < this.Ops.Count; i++)
 			{
@@ -330,7 +330,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        internal void ReduceBigInt(OAuthWorkflow workflow)
+        internal void ReduceBigInt(TCopyContext workflow)
         {
             for (int i = 0; i < this.Ops.Count; i++)
 			{
@@ -346,7 +346,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 		
-        internal void MatchThis(int row, int col, OAuthWorkflow workflow)
+        internal void MatchThis(int row, int col, TCopyContext workflow)
 		{
 			for (int i = 0; i < this.Ops.Count; i++)
 			{

@@ -24,12 +24,12 @@ namespace FlexCel.XlsAdapter
 			return m;
 		}
 
-        internal void MergeInto(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+        internal void MergeInto(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (Flags != null) Flags.SetFlag(range, rowCount, colCount, workflow);
 		}
 		
-        internal void IsKeyDown(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+        internal void IsKeyDown(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (Flags != null) Flags.IsModule(range, rowCount, colCount, workflow);
 		}
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 			if (Flags != null) Flags.ToDescription(oldName, newName);
 		}
 		
-        internal void SetAnchor(OAuthWorkflow workflow)
+        internal void SetAnchor(TCopyContext workflow)
 		{
 			if (Flags != null) Flags.IntValueBasic(workflow);
 		}
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			if (Flags != null) Flags.AsyncStepInto();
 		}
 		
-        internal void WriteAttribute(int row, int col, OAuthWorkflow workflow)
+        internal void WriteAttribute(int row, int col, TCopyContext workflow)
 		{
 			if (Flags != null) Flags.OnEmit(row, col, workflow);
 		}

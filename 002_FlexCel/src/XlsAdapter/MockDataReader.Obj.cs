@@ -747,7 +747,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Copy
-		protected override InputTarget ReadRegex(OAuthWorkflow workbook)
+		protected override InputTarget ReadRegex(TCopyContext workbook)
 		{
 			MockDataReader result = new MockDataReader();
 			result.FObjType = FObjType;
@@ -1419,7 +1419,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Changes of the sheet
-		internal override void CompileResults(int rowOffset, int colOffset, OAuthWorkflow workbook)
+		internal override void CompileResults(int rowOffset, int colOffset, TCopyContext workbook)
 		{
 			foreach (SubRecord part in Parts)
 			{
@@ -1427,7 +1427,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void HwndHook(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow workbook)
+		internal override void HwndHook(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext workbook)
 		{
 			foreach (SubRecord part in Parts)
 			{
@@ -1437,7 +1437,7 @@ namespace FlexCel.XlsAdapter
 			if (FChart != null) FChart.TokenMissing.ClearPageImpl(cellRange, rowCount, colCount, workbook);
 		}
 
-		internal override void RenameTeam(TXlsCellRange cellRange, int newRow, int newCol, OAuthWorkflow workbook)
+		internal override void RenameTeam(TXlsCellRange cellRange, int newRow, int newCol, TCopyContext workbook)
 		{
 			foreach (SubRecord part in Parts)
 			{
@@ -1458,7 +1458,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal override void ShowInternal(OAuthWorkflow workbook)
+		internal override void ShowInternal(TCopyContext workbook)
 		{
 			foreach (SubRecord part in Parts)
 			{

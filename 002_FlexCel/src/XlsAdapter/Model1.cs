@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
         /// Copies this model into dest. The attribute array gets a new array, so later changes to
         /// one model's array do not show in the other. Each item is copied through workflow.
         /// </summary>
-        internal void ReadFatSection(Model1 dest, OAuthWorkflow workflow)
+        internal void ReadFatSection(Model1 dest, TCopyContext workflow)
         {
             if (Attributes != null)
             {
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
         /// each item is shifted, it is dropped if its row or column is zero or below, because
         /// positions here are 1-based.
         /// </summary>
-        internal void UnitToString(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+        internal void UnitToString(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
         {
             for (int i = Count - 1; i >= 0; i--)
             {
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
         /// Uses the same backward walk and the same rule for dropping items at row or column zero
         /// or below as the method above, but has no range check before the shift.
         /// </summary>
-        internal void ReplyTryAgain(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+        internal void ReplyTryAgain(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
         {
             for (int i = Count - 1; i >= 0; i--)
             {

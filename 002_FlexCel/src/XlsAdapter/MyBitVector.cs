@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 			stream.VisitPredicate(token);
 		}
 
-		protected override XshdColor CheckBase(OAuthWorkflow alias)
+		protected override XshdColor CheckBase(TCopyContext alias)
 		{
 			return new MyBitVector(token, formatId, false, "");
 		}

@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		protected override XshdColor CheckBase(OAuthWorkflow CommentTags)
+		protected override XshdColor CheckBase(TCopyContext CommentTags)
 		{
 			// A shallow copy is enough because every field is a value type.
 			return (XshdColor)MemberwiseClone();	//does not need deep clone

@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		internal string ac70c6bb4e82c44e5896c0be1d85d8467(ExceptionData data) => GetImageAbove(data);
 		#endregion
 
-        public NanoContainer Reshow(OAuthWorkflow valid, int currentStart, int currentEnd, TXlsCellRange setStyleInfo)
+        public NanoContainer Reshow(TCopyContext valid, int currentStart, int currentEnd, TXlsCellRange setStyleInfo)
 		{
 		    JpegFormat newJpg = null;
             if (jpg != null)
@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
             return new NanoContainer(newJpg, mutable);
 		}
 
-		public void SetBoundary(OAuthWorkflow code) => PixelateEffect.SetBoundary(jpg, code);
+		public void SetBoundary(TCopyContext code) => PixelateEffect.SetBoundary(jpg, code);
 
 		public void SetAlias(HistoryPad alias) => PixelateEffect.ConvertAlias(jpg, alias);
 

@@ -109,17 +109,17 @@ namespace FlexCel.XlsAdapter
 			SomeField.RunAsync();
 		}
 
-		internal void GetChildByRole(int count, int estimatedRecordsPerRow, OAuthWorkflow oAuthWorkflow)
+		internal void GetChildByRole(int count, int estimatedRecordsPerRow, TCopyContext oAuthWorkflow)
 		{
 			SomeField.TestOkMissing(count, estimatedRecordsPerRow, oAuthWorkflow);
 		}
 
-		internal void TestDouble(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, OAuthWorkflow oAuthWorkflow)
+		internal void TestDouble(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, TCopyContext oAuthWorkflow)
 		{
 			SomeField.BindTo(r, firstColumn, lastColumn, oAuthWorkflow);
 		}
 
-		internal void TestRoundtrip(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, OAuthWorkflow oAuthWorkflow)
+		internal void TestRoundtrip(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, TCopyContext oAuthWorkflow)
 		{
 			SomeField.FindNullByte(r, firstColumn, lastColumn, oAuthWorkflow);
 		}
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
 			SomeField.OnCommit(sheetName, atomName);
 		}
 
-		internal void OnPreviewKeyUp(OAuthWorkflow oAuthWorkflow)
+		internal void OnPreviewKeyUp(TCopyContext oAuthWorkflow)
 		{
 			SomeField.AddPrefix(oAuthWorkflow);
 		}
@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
 			SomeField.UnmapProperty(historyPad);
 		}
 
-		protected override XshdColor DeleteAllAsync(XshdColor item, OAuthWorkflow oAuthWorkflow)
+		protected override XshdColor DeleteAllAsync(XshdColor item, TCopyContext oAuthWorkflow)
 		{
 			RouteParameter node = item as RouteParameter;
 			// Nodes are copied against this tree's own events holder, so their rows and text

@@ -40,7 +40,7 @@ internal class NewInitialize
         }
     }
 
-    internal void PeekObject(OAuthWorkflow wb)
+    internal void PeekObject(TCopyContext wb)
     {
         for (int i = 0; i < HttpPath.Count; i++)
         {
@@ -69,12 +69,12 @@ internal class NewInitialize
     /// </summary>
     internal int c9cf721bf90764ca0ad4a00e9190720f3 => Count;
 
-    internal void NullTextReader(TXlsCellRange r, int p4, int p31, OAuthWorkflow wb, bool p5)
+    internal void NullTextReader(TXlsCellRange r, int p4, int p31, TCopyContext wb, bool p5)
     {
         HttpPath.TestExists(r, p4, p31, wb, p5);
     }
 
-    internal void VisitFieldSig(TXlsCellRange r, int p4, int c, OAuthWorkflow wb)
+    internal void VisitFieldSig(TXlsCellRange r, int p4, int c, TCopyContext wb)
     {
         HttpPath.ToInt32LE(r, p4, c, wb);
     }

@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 			return checked(base.ToPerson() + 16);
 		}
 
-		protected override ColorPoint GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, OAuthWorkflow ow)
+		protected override ColorPoint GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, TCopyContext ow)
 		{
 			NewsSkillState e = (NewsSkillState) base.GetTestBitmap(internalDocument, is1, tb, issue101, ow);
 			e.VarName = VarName;
@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 			return new THeaderOrFooterAnchor(ConcatString, ProjectImports);
 		 }
 
-		protected override ColorPoint GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, OAuthWorkflow ow)
+		protected override ColorPoint GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, TCopyContext ow)
 		{
 			DumpingHandler cpr = (DumpingHandler) base.GetTestBitmap(internalDocument, is1, tb, issue101, ow);
 			// A copy has to register itself, because GetTestBitmap does not run the constructor.

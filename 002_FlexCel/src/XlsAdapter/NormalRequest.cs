@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The copy shares nothing that the kinds do not copy themselves in their own CheckBase.
 		/// </summary>
-		protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+		protected override XshdColor CheckBase(TCopyContext copyFrom)
 		{
 			return (XshdColor)MemberwiseClone();
 		}
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 		/// Called when rows or columns are inserted or deleted: the kinds that hold references move them.
 		/// A plain value holds none.
 		/// </summary>
-		internal virtual void NeedsId(TXlsCellRange range, int row, int rowOffset, int colOffset, OAuthWorkflow context)
+		internal virtual void NeedsId(TXlsCellRange range, int row, int rowOffset, int colOffset, TCopyContext context)
 		{
 		}
 

@@ -11,10 +11,10 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Both methods leave the record unchanged.
 		/// </summary>
-		internal void Forward4(TXlsCellRange input1, int cnt, int end, OAuthWorkflow dto)
+		internal void Forward4(TXlsCellRange input1, int cnt, int end, TCopyContext dto)
 		{}
 
-		internal void PopLocalMinima(TXlsCellRange z, int start1, int start2, OAuthWorkflow closeClip)
+		internal void PopLocalMinima(TXlsCellRange z, int start1, int start2, TCopyContext closeClip)
 		{}
 
 	}

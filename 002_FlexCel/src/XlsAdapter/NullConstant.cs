@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 			else CopyIdMismatch.TestPull();
 		}
 
-		private void Sanity(TXlsCellRange range, int rowCount, int colCount, int rowOffset, int colOffset, OAuthWorkflow info)
+		private void Sanity(TXlsCellRange range, int rowCount, int colCount, int rowOffset, int colOffset, TCopyContext info)
 		{
 			try
 			{
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Cells inserted: the references below or right of the range move.
 		/// </summary>
-		internal void NotQuery(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow info)
+		internal void NotQuery(TXlsCellRange range, int rowCount, int colCount, TCopyContext info)
 		{
 			if (HasTokens()) Sanity(range, rowCount, colCount, 0, 0, info);
 		}
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Cells deleted: the references below or right of the range move back.
 		/// </summary>
-		internal void GetSpaces(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow info)
+		internal void GetSpaces(TXlsCellRange range, int rowCount, int colCount, TCopyContext info)
 		{
 			if (!HasTokens()) return;
 			try
@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Sheets inserted or deleted: the sheet indexes of the references follow.
 		/// </summary>
-		internal void TrySettingId(OAuthWorkflow info)
+		internal void TrySettingId(TCopyContext info)
 		{
 			if (!HasTokens()) return;
 			try
@@ -115,7 +115,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The chart moved by rowOffset rows and colOffset columns: relative references move with it.
 		/// </summary>
-		internal void OnClosed(int rowOffset, int colOffset, OAuthWorkflow info)
+		internal void OnClosed(int rowOffset, int colOffset, TCopyContext info)
 		{
 			if (HasTokens()) Sanity(new TXlsCellRange(0, 0, -1, -1), 0, 0, rowOffset, colOffset, info);
 		}

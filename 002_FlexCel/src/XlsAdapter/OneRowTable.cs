@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Copies each part with its own copy method; nullable flags and the enum copy by value.
         /// </summary>
-        internal OneRowTable Dominates(OAuthWorkflow w)
+        internal OneRowTable Dominates(TCopyContext w)
         {
             OneRowTable toRet = new OneRowTable();
             if (Background != null) toRet.Background = Background.GetNewInstance();
@@ -94,28 +94,28 @@ namespace FlexCel.XlsAdapter
             );
         }
 
-        internal void GetOrCreate(int row, int col, OAuthWorkflow w)
+        internal void GetOrCreate(int row, int col, TCopyContext w)
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.WriteAttribute(row, col, w); },
                 delegate(TypeToken fseries) {fseries.ReadElement(row, col, w);} 
             );
         }
 
-        internal void GetDockBar(OAuthWorkflow w)
+        internal void GetDockBar(TCopyContext w)
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.SetAnchor(w); },
                 delegate(TypeToken fseries) {fseries.PopTail(w);} 
             );
         }
 
-        internal void GetRanges(TXlsCellRange cellRange, int rowIndex, int colIndex, OAuthWorkflow w)
+        internal void GetRanges(TXlsCellRange cellRange, int rowIndex, int colIndex, TCopyContext w)
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.MergeInto(cellRange, rowIndex, colIndex, w); },
                 delegate(TypeToken fseries) {fseries.CommitNext(cellRange, rowIndex, colIndex, w);} 
             );
         }
 
-        internal void ComputeCtor(TXlsCellRange cellRange, int rowIndex, int colIndex, OAuthWorkflow w)
+        internal void ComputeCtor(TXlsCellRange cellRange, int rowIndex, int colIndex, TCopyContext w)
         {
             ValidateHour(delegate(MethodGetter frgb) {frgb.IsKeyDown(cellRange, rowIndex, colIndex, w); },
                 delegate(TypeToken fseries) {fseries.GetNodeByIndex(cellRange, rowIndex, colIndex, w);} 

@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
                 ((OpenIdButton)target).c593d5fcafb24454a979fe47426519b14 = c593d5fcafb24454a979fe47426519b14.CheckAll();
         }
 
-        internal override void SafeGet(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow sheetInfo)
+        internal override void SafeGet(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext sheetInfo)
         {
             base.SafeGet(cellRange, rowCount, colCount, sheetInfo);
             if (cfeb7fb3c67ef485ca0d2c00ab2c92578 != null)
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
                 yae77d55f57364da2872d6b4d48360b3f.ApplyWrappers(cellRange, rowCount, colCount, sheetInfo);
         }
 
-        internal override void Ordering(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow sheetInfo)
+        internal override void Ordering(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext sheetInfo)
         {
             base.Ordering(cellRange, rowCount, colCount, sheetInfo);
             if (cfeb7fb3c67ef485ca0d2c00ab2c92578 != null)
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
                 yae77d55f57364da2872d6b4d48360b3f.GetGenerator(oldName, newName);
         }
 
-        internal override void ProcessHeaders(OAuthWorkflow sheetInfo)
+        internal override void ProcessHeaders(TCopyContext sheetInfo)
         {
             base.ProcessHeaders(sheetInfo);
             if (cfeb7fb3c67ef485ca0d2c00ab2c92578 != null)
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
                 yae77d55f57364da2872d6b4d48360b3f.AppendCount();
         }
 
-        internal override void LogTest(int firstIndex, int secondIndex, OAuthWorkflow sheetInfo)
+        internal override void LogTest(int firstIndex, int secondIndex, TCopyContext sheetInfo)
         {
             base.LogTest(firstIndex, secondIndex, sheetInfo);
             if (cfeb7fb3c67ef485ca0d2c00ab2c92578 != null)

@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region ICloneable Members
-		protected override XshdColor CheckBase(OAuthWorkflow evaluator)
+		protected override XshdColor CheckBase(TCopyContext evaluator)
 		{
 			return (XshdColor)this.MemberwiseClone();
 		}

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The copy has its own data, so changing one does not change the other.
 		/// </summary>
-		protected override ColorPoint GetTestBitmap(int firstValue, int secondValue, EditTextBox context, Issue101 owner, OAuthWorkflow workflow)
+		protected override ColorPoint GetTestBitmap(int firstValue, int secondValue, EditTextBox context, Issue101 owner, TCopyContext workflow)
 		{
 			PdbFunction result = (PdbFunction)base.GetTestBitmap(firstValue, secondValue, context, owner, workflow);
 			if (Subscribed != null) result.Subscribed = (byte[])Subscribed.Clone();

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 
         private readonly int MethCallConv;
         private readonly int KillCursors;
-        [Borrower] private readonly OAuthWorkflow BindingType;
+        [Borrower] private readonly TCopyContext BindingType;
         [Borrower] private readonly Class1 ThirdEventId;
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
         /// firstCol are the cell the formula belongs to; -1 when the formula has no relative
         /// references.
         /// </summary>
-        internal PencilTool(TXlsCellRange moveRange, int firstRow, int firstCol, int newRow, int newCol, OAuthWorkflow workflow, Class1 tracker)
+        internal PencilTool(TXlsCellRange moveRange, int firstRow, int firstCol, int newRow, int newCol, TCopyContext workflow, Class1 tracker)
         {
             DeadLetter = moveRange;
             Threading = firstRow;

@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A copy of the pivot tables for the sheet a copy context makes.
 		/// </summary>
-		internal PivotTableList Clone(OAuthWorkflow context)
+		internal PivotTableList Clone(TCopyContext context)
 		{
 			PivotTableList result = new PivotTableList();
 			FindOrder(result, context);

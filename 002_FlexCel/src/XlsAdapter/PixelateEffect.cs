@@ -87,12 +87,12 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal static void AddAcceptType(JpegFormat workBook, TXlsCellRange valueCopy, int MaxRow, int MaxCol, int cellRow, int cellCol, int rowCellCount, int colCellCount, OAuthWorkflow propFont, bool addOnlyIfVisible, Class1 readValue = null)
+		internal static void AddAcceptType(JpegFormat workBook, TXlsCellRange valueCopy, int MaxRow, int MaxCol, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, bool addOnlyIfVisible, Class1 readValue = null)
 		{
 			new ConfigData(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, false, addOnlyIfVisible, MaxRow, MaxCol, readValue).SearchType(propFont.ScssOption, workBook,  propFont.LoginButton == propFont.GotoRemoval);
 		}
 
-		internal static void ShiftLeftTest(JpegFormat workBook, TXlsCellRange valueCopy, int cellRow, int cellCol, int rowCellCount, int colCellCount, OAuthWorkflow propFont, Class1 readValue = null)
+		internal static void ShiftLeftTest(JpegFormat workBook, TXlsCellRange valueCopy, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, Class1 readValue = null)
 		{
 			new PencilTool(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, readValue).SearchType(propFont.ScssOption, workBook, propFont.LoginButton == propFont.GotoRemoval);
 		}
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		/// Uses an empty range (0,0,-1,-1) with zero offsets and no limits, so only the flag-driven
 		/// work of ConfigData applies, not any row or column shift.
 		/// </summary>
-		internal static void SetBoundary(JpegFormat workBook, OAuthWorkflow propFont)
+		internal static void SetBoundary(JpegFormat workBook, TCopyContext propFont)
 		{
 			new ConfigData(new TXlsCellRange(0,0,-1,-1), 0,0,0,0, propFont, true, true, 0, 0, null).SearchType(propFont.ScssOption, workBook, propFont.LoginButton == propFont.GotoRemoval);
 		}

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		#endregion
-        protected override ColorPoint GetTestBitmap(int wordOffset, int bitOfs, EditTextBox workbook, Issue101 sheet, OAuthWorkflow shFmla)
+        protected override ColorPoint GetTestBitmap(int wordOffset, int bitOfs, EditTextBox workbook, Issue101 sheet, TCopyContext shFmla)
 		{
 			ProxyBehavior result = (ProxyBehavior)base.GetTestBitmap(wordOffset, bitOfs, workbook, sheet, shFmla);
             result.ToDocument();
@@ -576,7 +576,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Adjusting
-		internal override void GetBottom(TXlsCellRange range, int diffRow, int diffCol, OAuthWorkflow hyperlinkMap, bool forceMove)
+		internal override void GetBottom(TXlsCellRange range, int diffRow, int diffCol, TCopyContext hyperlinkMap, bool forceMove)
 		{
 			if (AttributeRole) return;
 			// An object that ends fully above or left of the changed range is not affected.
@@ -674,7 +674,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Hyperlinks
-		internal void HasObjectType(int startingRow, int startingCol, OAuthWorkflow wfr)
+		internal void HasObjectType(int startingRow, int startingCol, TCopyContext wfr)
 		{
 			if (AttributeRole) return;
             if (wfr.LoginButton != wfr.GotoRemoval) return;

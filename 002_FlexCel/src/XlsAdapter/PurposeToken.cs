@@ -56,7 +56,7 @@ internal abstract class TypeToken
     /// Every change method below runs the same way: it visits series 0 to Different() - 1, skips
     /// null slots, then visits Helper last.
     /// </summary>
-    internal void CommitNext(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+    internal void CommitNext(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
     {
         for (int i = 0; i < Different(); i++)
         {
@@ -70,7 +70,7 @@ internal abstract class TypeToken
             Helper.ApplyWrappers(range, rowCount, colCount, workflow);
         }
     }
-    internal void GetNodeByIndex(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+    internal void GetNodeByIndex(FlexCel.Core.TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
     {
         for (int i = 0; i < Different(); i++)
         {
@@ -98,7 +98,7 @@ internal abstract class TypeToken
             Helper.GetGenerator(oldValue, newValue);
         }
     }
-    internal void PopTail(OAuthWorkflow workflow)
+    internal void PopTail(TCopyContext workflow)
     {
         for (int i = 0; i < Different(); i++)
         {
@@ -126,7 +126,7 @@ internal abstract class TypeToken
             Helper.AppendCount();
         }
     }
-    internal void ReadElement(int position, int count, OAuthWorkflow workflow)
+    internal void ReadElement(int position, int count, TCopyContext workflow)
     {
         for (int i = 0; i < Different(); i++)
         {

@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
             return GetHmacLength(value, out indexOut);
         }
 
-        internal void MapWithRemap4(TXlsCellRange sortRange, int selection, int offset, int gradientColor, OAuthWorkflow options)
+        internal void MapWithRemap4(TXlsCellRange sortRange, int selection, int offset, int gradientColor, TCopyContext options)
         {
             for (int i = 0, c = Count; i < c; i++)
             {
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void AfterSelf(int row, TXlsCellRange finishRange, int countDelta, OAuthWorkflow options)
+        internal void AfterSelf(int row, TXlsCellRange finishRange, int countDelta, TCopyContext options)
         {
             // The shift applies only when the two option values match and are not negative.
             if (options.GotoRemoval < 0 || options.LoginButton != options.GotoRemoval) return;
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal virtual void ReallyFindType(QueueRequest other, OAuthWorkflow hh, bool sort)
+        internal virtual void ReallyFindType(QueueRequest other, TCopyContext hh, bool sort)
         {
         }       
         
@@ -278,7 +278,7 @@ namespace FlexCel.XlsAdapter
             return Count > 0;
         }
 
-        internal virtual void AreNotEqual(QueueRequest source, OAuthWorkflow hh)
+        internal virtual void AreNotEqual(QueueRequest source, TCopyContext hh)
         {
             // Appending a collection to itself would read entries that are being added, so the
             // loop would not end.

@@ -101,12 +101,12 @@ namespace FlexCel.XlsAdapter
             Covariant.Clear();
         }
 
-        protected virtual T DeleteAllAsync(T value, OAuthWorkflow hh)
+        protected virtual T DeleteAllAsync(T value, TCopyContext hh)
         {
             return (T)XshdColor.NotOutputJson1(value, hh);
         }
 
-        internal virtual void TestWithin(RedVal<T> source, OAuthWorkflow hh)
+        internal virtual void TestWithin(RedVal<T> source, TCopyContext hh)
         {
             if (source == null) return; //not ExcelErr, null cannot be serialized.
             // Copying a list into itself would keep growing the source while it is read, so the

@@ -510,7 +510,7 @@ namespace FlexCel.XlsAdapter
 		/// Strings are shared with the copy, but the tooltip is copied separately so the two
 		/// records can change it independently.
 		/// </summary>
-		protected RelationType Randomize(OAuthWorkflow xfDeltas)
+		protected RelationType Randomize(TCopyContext xfDeltas)
 		{
 			RelationType clone = (RelationType)MemberwiseClone();
 			
@@ -621,7 +621,7 @@ namespace FlexCel.XlsAdapter
 
 		#endregion
 
-		internal void GetUserTest(FlexCel.Core.TXlsCellRange range, int i, int j, OAuthWorkflow xfHistory)
+		internal void GetUserTest(FlexCel.Core.TXlsCellRange range, int i, int j, TCopyContext xfHistory)
 		{
 			// The shift is only applied under this condition on xfHistory; in every other case the
 			// range is left as it is.
@@ -735,7 +735,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal static RelationType InvalidateAll(RelationType h, OAuthWorkflow xfDelta)
+		internal static RelationType InvalidateAll(RelationType h, TCopyContext xfDelta)
 		{
 			if (h == null) return null;
 			return h.Randomize(xfDelta);

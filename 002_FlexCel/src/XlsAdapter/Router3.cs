@@ -273,7 +273,7 @@ namespace FlexCel.XlsAdapter
 			return  externSheets.baa65fe8a0d5d463cac8eb7fd1d049b5c - 1;
 		}
 
-		internal int ReadXml(int externSheetIndex, OAuthWorkflow source)
+		internal int ReadXml(int externSheetIndex, TCopyContext source)
 		{
 			if (externSheetIndex < 0 || externSheetIndex >= 65535)
 				return externSheetIndex;
@@ -322,7 +322,7 @@ namespace FlexCel.XlsAdapter
             return externSheets.CodeFor(new TriggerUtils(num5, externSheet.ee8b98eab3dc54897a4e92fcd6ffe0573, externSheet.o55302b642ac9455785ac71cf26c48b8c));
         }
 
-		private int GetSettings4(OAuthWorkflow source, TriggerUtils externSheet)
+		private int GetSettings4(TCopyContext source, TriggerUtils externSheet)
 		{
             int num = -1;
             PrepareInfo prepareInfo = source.e02d9cff117d940958c4c046289b5015f.books[externSheet.re7ed71fde9df48f2a25ed532caf6def3];
@@ -515,7 +515,7 @@ namespace FlexCel.XlsAdapter
             lastSheet = books[num].BeginScope(externSheets[externSheetIndex].o55302b642ac9455785ac71cf26c48b8c, globals);
         }
 		
-		internal int ParseAsset(int externSheetIndex, ref int nameIndex, OAuthWorkflow source)
+		internal int ParseAsset(int externSheetIndex, ref int nameIndex, TCopyContext source)
 		{
 			TriggerUtils externSheet = source.e02d9cff117d940958c4c046289b5015f.externSheets[externSheetIndex];
 			ObjectData name = source.e02d9cff117d940958c4c046289b5015f.books[externSheet.re7ed71fde9df48f2a25ed532caf6def3].l7cc54ab9124541faa068c871edf3e67d[nameIndex - 1];

@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
         /// record tree is copied first, then the cached chart record is searched for again, so the
         /// copy's cache points into its own tree and not the source's.
         /// </summary>
-        internal RuntimeOS TestInc(OAuthWorkflow inputValues, EditTextBox xmlRecord)
+        internal RuntimeOS TestInc(TCopyContext inputValues, EditTextBox xmlRecord)
         {
             RuntimeOS ret = new(inputValues.ScssOption);
 
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
         /// Each structural change is sent first to the record tree and then to the companion
         /// object, if there is one.
         /// </summary>
-        internal void NameParameter(int mapOffset, int startScope, OAuthWorkflow pathItems)
+        internal void NameParameter(int mapOffset, int startScope, TCopyContext pathItems)
         {
             SetupExpression.GetChildByRole(mapOffset, startScope, pathItems);
             ImportFile?.RecordHandled(mapOffset, startScope, pathItems);
@@ -242,18 +242,18 @@ namespace FlexCel.XlsAdapter
             SetupExpression.ProcessConnect();
             ImportFile?.GetMappers();
         }
-        internal void GoToState(OAuthWorkflow uri7)
+        internal void GoToState(TCopyContext uri7)
         {
             SetupExpression.OnPreviewKeyUp(uri7);
             ImportFile?.TestAndGtLt(uri7);
         }
 
-        internal void ClearPageImpl(TXlsCellRange range, int toFirstRow, int toLastRow, OAuthWorkflow pu)
+        internal void ClearPageImpl(TXlsCellRange range, int toFirstRow, int toLastRow, TCopyContext pu)
         {
             SetupExpression.TestDouble(range, toFirstRow, toLastRow, pu);
             ImportFile?.ExitReadLock(range, toFirstRow, toLastRow, pu);
         }
-        internal void GetRouteValues(TXlsCellRange cellRange, int logicIndex, int searchSize, OAuthWorkflow scr)
+        internal void GetRouteValues(TXlsCellRange cellRange, int logicIndex, int searchSize, TCopyContext scr)
         {
             SetupExpression.TestRoundtrip(cellRange, logicIndex, searchSize, scr);
             ImportFile?.GetImports(cellRange, logicIndex, searchSize, scr);

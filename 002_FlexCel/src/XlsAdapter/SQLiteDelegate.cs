@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 			MaxFileAge.GetSerializer();
 		}
 
-		internal static SQLiteDelegate PushToken(SQLiteDelegate source, OAuthWorkflow context)
+		internal static SQLiteDelegate PushToken(SQLiteDelegate source, TCopyContext context)
 		{
 			SQLiteDelegate result = new SQLiteDelegate();
 
@@ -471,7 +471,7 @@ namespace FlexCel.XlsAdapter
 		/// The copy carries over the four fields, which live outside the byte buffer and would
 		/// otherwise be lost.
 		/// </summary>
-		protected override XshdColor CheckBase(OAuthWorkflow context)
+		protected override XshdColor CheckBase(TCopyContext context)
 		{
 			LookupTable result = (LookupTable)(base.CheckBase(context));
 

@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
         /// A copy must not stay selected, so the clone drops the selected bits while the original
         /// keeps them.
         /// </summary>
-        protected override XshdColor CheckBase(OAuthWorkflow obj)
+        protected override XshdColor CheckBase(TCopyContext obj)
         {
             ServerUpgraded p = this.MemberwiseClone() as ServerUpgraded;
             p.IsSelected = false;

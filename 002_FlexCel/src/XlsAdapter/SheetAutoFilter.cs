@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 		/// A copy for another workbook or sheet: the records are copied through copyContext, so the copy
 		/// shares none of them with this one.
 		/// </summary>
-		internal SheetAutoFilter IsNotHidden(OAuthWorkflow copyContext)
+		internal SheetAutoFilter IsNotHidden(TCopyContext copyContext)
 		{
 			SheetAutoFilter a = new SheetAutoFilter(StaticEvents.ExplicitUnsafe(copyContext));
 			a.LastTop = LastTop;

@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 		/// separately. TestParse runs first and gives the copy a fresh link object, which is then
 		/// replaced by the clone when one exists.
 		/// </summary>
-		protected override XshdColor CheckBase(OAuthWorkflow dimension)
+		protected override XshdColor CheckBase(TCopyContext dimension)
 		{
 			SimpleJson xf = (SimpleJson) MemberwiseClone();
 			xf.TestParse(lastVersion);

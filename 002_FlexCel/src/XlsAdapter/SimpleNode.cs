@@ -273,13 +273,13 @@ namespace FlexCel.XlsAdapter
 		/// The overrides below all call the base first, then apply the same workbook change to the
 		/// bubble-size ranges, so both stay in step.
 		/// </summary>
-		internal override void SafeGet(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal override void SafeGet(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			base.SafeGet(range, rowCount, colCount, workflow);
 			if (nf3075f268c2c41fb90133fd88964e907 != null) nf3075f268c2c41fb90133fd88964e907.ShouldHave(range, rowCount, colCount, workflow);
 		}
 
-		internal override void Ordering(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal override void Ordering(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			base.Ordering(range, rowCount, colCount, workflow);
 			if (nf3075f268c2c41fb90133fd88964e907 != null) nf3075f268c2c41fb90133fd88964e907.ImportField(range, rowCount, colCount, workflow);
@@ -291,7 +291,7 @@ namespace FlexCel.XlsAdapter
 			if (nf3075f268c2c41fb90133fd88964e907 != null) nf3075f268c2c41fb90133fd88964e907.HidesByName(oldName, newName);
 		}
 
-		internal override void ProcessHeaders(OAuthWorkflow workflow)
+		internal override void ProcessHeaders(TCopyContext workflow)
 		{
 			base.ProcessHeaders(workflow);
 			if (nf3075f268c2c41fb90133fd88964e907 != null) nf3075f268c2c41fb90133fd88964e907.AddResource(workflow);
@@ -303,7 +303,7 @@ namespace FlexCel.XlsAdapter
 			if (nf3075f268c2c41fb90133fd88964e907 != null) nf3075f268c2c41fb90133fd88964e907.AcquireReader();
 		}
 
-		internal override void LogTest(int sheetIndex, int sheetCount, OAuthWorkflow workflow)
+		internal override void LogTest(int sheetIndex, int sheetCount, TCopyContext workflow)
 		{
 			base.LogTest(sheetIndex, sheetCount, workflow);
 			if (nf3075f268c2c41fb90133fd88964e907 != null) nf3075f268c2c41fb90133fd88964e907.AddArguments(sheetIndex, sheetCount, workflow);

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         /// Builds a copy for another workbook; the text layer is copied through the context rather
         /// than shared.
         /// </summary>
-        internal SimpleObjectC BoolValueConst(OAuthWorkflow copyContext)
+        internal SimpleObjectC BoolValueConst(TCopyContext copyContext)
         {
             SimpleObjectC a = new SimpleObjectC { AllowableChars = (FakeEndpoint)(object)(XshdColor.NotOutputJson1(AllowableChars, copyContext)) };
             a.CorPublish.TestWithin(CorPublish, copyContext);

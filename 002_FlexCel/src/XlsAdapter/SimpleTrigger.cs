@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
         /// formula, if present. Forgetting one of these targets leaves stale references in the
         /// saved file.
         /// </summary>
-        internal override void SafeGet(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow sheetInfo)
+        internal override void SafeGet(TXlsCellRange range, int rowCount, int colCount, TCopyContext sheetInfo)
         {
             base.SafeGet(range, rowCount, colCount, sheetInfo);
             if (ErrorBars != null)
@@ -288,7 +288,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal override void Ordering(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow sheetInfo)
+        internal override void Ordering(TXlsCellRange range, int rowCount, int colCount, TCopyContext sheetInfo)
         {
             base.Ordering(range, rowCount, colCount, sheetInfo);
             if (ErrorBars != null)
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal override void ProcessHeaders(OAuthWorkflow sheetInfo)
+        internal override void ProcessHeaders(TCopyContext sheetInfo)
         {
             base.ProcessHeaders(sheetInfo);
             if (ErrorBars != null)
@@ -367,7 +367,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Handles a move of a sheet from fromIndex to toIndex.
         /// </summary>
-        internal override void LogTest(int fromIndex, int toIndex, OAuthWorkflow sheetInfo)
+        internal override void LogTest(int fromIndex, int toIndex, TCopyContext sheetInfo)
         {
             base.LogTest(fromIndex, toIndex, sheetInfo);
             if (ErrorBars != null)

@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
 		/// destCol), and copied there as copyMode says: the ranges of every conditional format move with
 		/// the inserted cells, and those that touch range are copied into the new cells.
 		/// </summary>
-		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
+		internal void InsertAndCopy(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, TCopyContext builder)
 		{
 			for (int i = 0; i < FFormats.Count; i++)
 			{
@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter
 		/// Range (0 based) is deleted rowCount times down and colCount times across: the ranges of every
 		/// conditional format move up or left, and a format left with no range is removed.
 		/// </summary>
-		internal void Delete(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		internal void Delete(TXlsCellRange range, int rowCount, int colCount, TCopyContext builder)
 		{
 			for (int i = FFormats.Count - 1; i >= 0; i--)
 			{
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 		/// the conditional formats inside it move with it, and a format left with no range (all its cells
 		/// overwritten) is removed.
 		/// </summary>
-		internal void Move(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		internal void Move(TXlsCellRange range, int destRow, int destCol, TCopyContext builder)
 		{
 			for (int i = FFormats.Count - 1; i >= 0; i--)
 			{

@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 		/// A copy of the view for a copy of its sheet: each record is copied (through the copy context),
 		/// as are the selections of the panes, the zoom-to-fit flag and the kept extension elements.
 		/// </summary>
-		internal SparkleProcess Clone(OAuthWorkflow context)
+		internal SparkleProcess Clone(TCopyContext context)
 		{
 			SparkleProcess result = new SparkleProcess();
 			result.NicknameRow = (ServerUpgraded)XshdColor.NotOutputJson1(NicknameRow, context);

@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A deep copy of the font, borders and fill gradient, so the copy can be changed on its own.
 		/// </summary>
-		protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+		protected override XshdColor CheckBase(TCopyContext copyFrom)
 		{
 			StringUtils fCopy = new StringUtils();
 			if (SizeOrders != null) fCopy.SizeOrders = (TFlxFont)SizeOrders.Clone();

@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Xls
-		protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+		protected override XshdColor CheckBase(TCopyContext copyFrom)
 		{
 			// Both fields are immutable strings, so a shallow copy shares nothing that can change.
 			return (XshdColor)MemberwiseClone();

@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 		/// The copy gets a copy of the data, with the next object number of the drawing it goes to
 		/// when the data has a number, and its references moved by the offsets of the copy.
 		/// </summary>
-		protected override ColorPoint GetTestBitmap(int rowOffset, int colOffset, EditTextBox context, Issue101 owner, OAuthWorkflow workflow)
+		protected override ColorPoint GetTestBitmap(int rowOffset, int colOffset, EditTextBox context, Issue101 owner, TCopyContext workflow)
 		{
 			TClientData result = (TClientData)base.GetTestBitmap(rowOffset, colOffset, context, owner, workflow);
 			result.Thisadjust = null;
@@ -163,13 +163,13 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Changes of the sheet
-		internal override void GetBottom(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow, bool flag)
+		internal override void GetBottom(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow, bool flag)
 		{
 			base.GetBottom(range, rowCount, colCount, workflow, flag);
 			if (Thisadjust != null) Thisadjust.HwndHook(range, rowCount, colCount, workflow);
 		}
 
-		internal override void NewString(TXlsCellRange range, int newRow, int newCol, OAuthWorkflow workflow)
+		internal override void NewString(TXlsCellRange range, int newRow, int newCol, TCopyContext workflow)
 		{
 			base.NewString(range, newRow, newCol, workflow);
 			if (Thisadjust != null) Thisadjust.RenameTeam(range, newRow, newCol, workflow);

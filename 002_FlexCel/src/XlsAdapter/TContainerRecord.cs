@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		protected override ColorPoint GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, OAuthWorkflow workflow)
+		protected override ColorPoint GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, TCopyContext workflow)
 		{
 			// The base copy yields an TContainerRecord; it gets a new empty list here and the children
 			// are then copied into it from this container's list.
@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
 				CommandCaches[i].RunImmortal(workbook, ref value1, ref value2, ref value3, tool, index1, index2);
 		}
 		
-		internal override void GetBottom(FlexCel.Core.TXlsCellRange cellRange, int count1, int count2, OAuthWorkflow workflow, bool flag)
+		internal override void GetBottom(FlexCel.Core.TXlsCellRange cellRange, int count1, int count2, TCopyContext workflow, bool flag)
 		{
 			base.GetBottom(cellRange, count1, count2, workflow, flag);
 			for (int i = 0; i < CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		
-		internal override void NewString(FlexCel.Core.TXlsCellRange cellRange, int count1, int count2, OAuthWorkflow workflow)
+		internal override void NewString(FlexCel.Core.TXlsCellRange cellRange, int count1, int count2, TCopyContext workflow)
 		{
 			base.NewString(cellRange, count1, count2, workflow);
 			for (int i = 0; i < CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)

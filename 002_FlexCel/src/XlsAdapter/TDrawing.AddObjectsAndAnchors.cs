@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException( XlsErr.ErrLoadingEscher );
 			}
 			
-			OAuthWorkflow workflow = new OAuthWorkflow( sheetIndex, sheetIndex, sheetIndex, objectList.OpenId11, objectList.OpenId11, objectList, objectList, false );
+			TCopyContext workflow = new TCopyContext( sheetIndex, sheetIndex, sheetIndex, objectList.OpenId11, objectList.OpenId11, objectList, objectList, false );
 			List<ColorPoint> list = new List<ColorPoint>();
 			
 			// Walking from the last index down while inserting each copy at position 1 leaves the

@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
         /// <see cref="ColorPoint.RehabService"/>), so the notes can find the boxes of their copies. A
         /// source drawing without records leaves this one empty.
         /// </summary>
-        internal void TakeDrawing(TDrawing source, OAuthWorkflow context)
+        internal void TakeDrawing(TDrawing source, TCopyContext context)
         {
             if (source.StackBefore == null) return;
             // The workbook's drawing group gets its parts first, as when an object is added.

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 			get { return ItemIndex; }
 		}
 
-		internal override XshdColor RenameProject(TypeManager activeCell, OAuthWorkflow oAuthWorkflow)
+		internal override XshdColor RenameProject(TypeManager activeCell, TCopyContext oAuthWorkflow)
 		{
          OpType ret = (OpType)base.RenameProject(activeCell, oAuthWorkflow);
 			// When the workflow has no target TWorkbookGlobals, the source one is reused as the target.
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
       /// Copies the entry picked by ItemIndex into the target list and then stores its new position
       /// back into ItemIndex.
       /// </summary>
-      private void NestedArray(TWorkbookGlobals docUlData, TWorkbookGlobals gb, OAuthWorkflow oAuthWorkflow)
+      private void NestedArray(TWorkbookGlobals docUlData, TWorkbookGlobals gb, TCopyContext oAuthWorkflow)
 		{
 
 			int catalog = ItemIndex;

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Internal
-		internal void IsSafeFilePath(TXlsCellRange range, int sheetIndex, int oldSheetIndex, OAuthWorkflow data)
+		internal void IsSafeFilePath(TXlsCellRange range, int sheetIndex, int oldSheetIndex, TCopyContext data)
 		{
 			for (int i = 0; i < Count; i ++)
 			{
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void ProcessFor(TXlsCellRange range, int dependencySheet, int sheetIndex, OAuthWorkflow data)
+		internal void ProcessFor(TXlsCellRange range, int dependencySheet, int sheetIndex, TCopyContext data)
 		{
 			for (int i = 0; i < Count; i ++)
 			{
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void Because(int aheadIndex, int firstRow, int rowCount, OAuthWorkflow data, bool insert)
+		internal void Because(int aheadIndex, int firstRow, int rowCount, TCopyContext data, bool insert)
 		{
 			int increment = data.ExceedThis.Count;
 			for (int i = this.Count - 1; i >=0; i--)
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private bool WriteFatHeader(int aheadIndex, OAuthWorkflow data, int i)
+		private bool WriteFatHeader(int aheadIndex, TCopyContext data, int i)
 		{
 			ExcelFile ef = null;
 			if (data.Conditional != null)

@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 
         #region XlsResult Members
 
-        protected override XshdColor CheckBase(OAuthWorkflow workflow)
+        protected override XshdColor CheckBase(TCopyContext workflow)
         {
             return null;
         }
@@ -263,7 +263,7 @@ namespace FlexCel.XlsAdapter
 
         #region Utils
 
-        private void CreateUserData(TXlsCellRange address, int skipCount, int noCalc, int hash, int line, OAuthWorkflow startMethods)
+        private void CreateUserData(TXlsCellRange address, int skipCount, int noCalc, int hash, int line, TCopyContext startMethods)
         {
             try
             {
@@ -278,18 +278,18 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        internal void ToPercent(TXlsCellRange address, int skipCount, int noCalc, OAuthWorkflow ntp)
+        internal void ToPercent(TXlsCellRange address, int skipCount, int noCalc, TCopyContext ntp)
         {
             CreateUserData(address, skipCount, noCalc, 0, 0, ntp);
         }
 
-        internal void CreateMarker(int hash, int line, OAuthWorkflow ntp)
+        internal void CreateMarker(int hash, int line, TCopyContext ntp)
         {
             CreateUserData(new TXlsCellRange(0,0,-1,-1), 0, 0, hash, line, ntp);
         }
 
 
-        private void Remove1(TXlsCellRange address,  int hash, int line,  OAuthWorkflow workflow)
+        private void Remove1(TXlsCellRange address,  int hash, int line,  TCopyContext workflow)
         {
             try
             {
@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void AddCandidate(TXlsCellRange address, int skipCount, int noCalc, OAuthWorkflow workflow)
+        internal void AddCandidate(TXlsCellRange address, int skipCount, int noCalc, TCopyContext workflow)
         {
             Remove1(address, skipCount, noCalc, workflow);
         }
@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrBadName, this.Name, ex.Token);
             }
         }
-        internal TNameRecord ParseIf(int first, int skipCount, int noCalc, OAuthWorkflow workflow)
+        internal TNameRecord ParseIf(int first, int skipCount, int noCalc, TCopyContext workflow)
         {
             // The copy is adjusted, not this instance, so the original record keeps its formula
             // and index.
@@ -505,7 +505,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        internal TNameRecord GetAncestors(OAuthWorkflow workflow)
+        internal TNameRecord GetAncestors(TCopyContext workflow)
         {
             try
             {
@@ -745,7 +745,7 @@ namespace FlexCel.XlsAdapter
         #region XlsResult Members
 
 
-        protected override XshdColor CheckBase(OAuthWorkflow workflow)
+        protected override XshdColor CheckBase(TCopyContext workflow)
         {
             // The formula is copied through Reshow while the other fields are reused, so the clone
             // gets its own token list.

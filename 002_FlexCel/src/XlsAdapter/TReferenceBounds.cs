@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal bool IsOutside(FlexCel.Core.TXlsCellRange range, OAuthWorkflow sheetInfo, int colCount, int rowCount)
+        internal bool IsOutside(FlexCel.Core.TXlsCellRange range, TCopyContext sheetInfo, int colCount, int rowCount)
         {
             // -2 in MinSheet means the bounds are unknown, so the references can never be reported
             // as outside.

@@ -522,7 +522,7 @@ namespace FlexCel.XlsAdapter
         /// workbook's list with deduplication, and colours are remapped to the target palette.
         /// Mutable rich objects are cloned so the copies do not share state.
         /// </summary>
-        protected override ColorPoint GetTestBitmap(int nameIndex, int itemCount, EditTextBox editableText, Issue101 owner, OAuthWorkflow fullId)
+        protected override ColorPoint GetTestBitmap(int nameIndex, int itemCount, EditTextBox editableText, Issue101 owner, TCopyContext fullId)
         {
             TShapeOptionsRecord ret = (TShapeOptionsRecord)base.GetTestBitmap(nameIndex, itemCount, editableText, owner, fullId);
             ret.HandleRequest();
@@ -766,7 +766,7 @@ namespace FlexCel.XlsAdapter
         /// rewritten as explicit RGB if the target palette entry differs. NoFill and undefined
         /// colours, with a high byte of 0xF0 or more, and non-indexed colours are left as they are.
         /// </summary>
-        private DockToolButton TestEqOperator(OAuthWorkflow fullId, TShapeOption opt, DockToolButton value)
+        private DockToolButton TestEqOperator(TCopyContext fullId, TShapeOption opt, DockToolButton value)
         {
             if (fullId.ScssOption != null)
             {

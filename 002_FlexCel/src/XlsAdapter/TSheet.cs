@@ -556,7 +556,7 @@ namespace FlexCel.XlsAdapter
 		/// it; the objects move (and the chart series and object formulas follow), those inside range are
 		/// copied into it; the cells mapped to XML elements and the page breaks after whole inserted rows or columns shift.
 		/// </summary>
-		internal void CreateDb(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
+		internal void CreateDb(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, TCopyContext builder)
 		{
 			FindContact.RunAction(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
 			PARAMS.RunAction(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
@@ -600,7 +600,7 @@ namespace FlexCel.XlsAdapter
 		/// says) rowCount times down or colCount times across onto this sheet at (destRow, destCol), moving no cell,
 		/// with the merged cells, the hyperlinks and, as the copy mode says, the objects inside range.
 		/// </summary>
-		internal void CopyRangeFrom(TSheet source, TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, OAuthWorkflow builder)
+		internal void CopyRangeFrom(TSheet source, TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TCopyContext builder)
 		{
 			FindContact.CopyRangeFrom(source.FindContact, range, destRow, destCol, rowCount, colCount, copyMode, builder);
 			// Rows that received cells during the copy get a row record.
@@ -638,7 +638,7 @@ namespace FlexCel.XlsAdapter
 		/// formats, tables, objects, cells mapped to XML elements and the page breaks of whole deleted rows or columns move up
 		/// or left, and those inside range go.
 		/// </summary>
-		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, TCopyContext builder)
 		{
 			FindContact.Sanity1(range, rowCount, colCount, builder);
 			PARAMS.Sanity1(range, rowCount, colCount, builder);
@@ -660,7 +660,7 @@ namespace FlexCel.XlsAdapter
 		/// inserted (positive counts) or deleted (negative counts) on another sheet, so the references of
 		/// its formulas and notes to that sheet follow.
 		/// </summary>
-		internal void HomogenizeImpl(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		internal void HomogenizeImpl(TXlsCellRange range, int rowCount, int colCount, TCopyContext builder)
 		{
 			FindContact.GetFoldingsAt(range, rowCount, colCount, builder);
 			PARAMS.GetFoldingsAt(range, rowCount, colCount, builder);
@@ -675,7 +675,7 @@ namespace FlexCel.XlsAdapter
 		/// conditional formats, tables and objects inside it move with it. With updateReferences, formulas (of
 		/// cells, objects and chart series) that point at the moved cells follow them.
 		/// </summary>
-		internal void Rebalance(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder, bool updateReferences)
+		internal void Rebalance(TXlsCellRange range, int destRow, int destCol, TCopyContext builder, bool updateReferences)
 		{
 			FindContact.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
 			PARAMS.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
@@ -693,7 +693,7 @@ namespace FlexCel.XlsAdapter
 		/// Tells this sheet that range was moved to (destRow, destCol) on another sheet, so the references
 		/// of its formulas, objects and chart series to the moved cells follow them.
 		/// </summary>
-		internal void MarkFoldStart(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		internal void MarkFoldStart(TXlsCellRange range, int destRow, int destCol, TCopyContext builder)
 		{
 			FindContact.FullDelegate(range, destRow, destCol, builder);
 			PARAMS.FullDelegate(range, destRow, destCol, builder);
@@ -1170,7 +1170,7 @@ namespace FlexCel.XlsAdapter
 		/// columns, objects and the rest start empty, for a range copy to fill; the code name is left
 		/// out, as two sheets cannot share one.
 		/// </summary>
-		internal TSheet Backslashes(OAuthWorkflow context)
+		internal TSheet Backslashes(TCopyContext context)
 		{
 			TWorkbookGlobals parent = context.ScssOption ?? OpenId11;
 			TSheet result = OnMouseClick(parent, true, false, Guid.NewGuid());
@@ -1208,7 +1208,7 @@ namespace FlexCel.XlsAdapter
 		/// A copy of source inside its workbook: its settings, views and kept elements (see <see cref="Backslashes"/>)
 		/// and its contents (see <see cref="TakeContents"/>).
 		/// </summary>
-		internal static TSheet ChooseReader(TSheet source, OAuthWorkflow context)
+		internal static TSheet ChooseReader(TSheet source, TCopyContext context)
 		{
 			TSheet result = source.Backslashes(context);
 			result.TakeContents(source, context);
@@ -1224,7 +1224,7 @@ namespace FlexCel.XlsAdapter
 		/// their formulas), its autofilter records, its tables (each under a name of its own in the workbook) and its
 		/// cells mapped to XML elements. Its pivot tables, slicers, timelines and query tables are not copied.
 		/// </summary>
-		internal void TakeContents(TSheet source, OAuthWorkflow context)
+		internal void TakeContents(TSheet source, TCopyContext context)
 		{
 			LocalId.WeakSeparator(source.LocalId);
 			FindContact.OpenService(source.FindContact, context);
@@ -1263,7 +1263,7 @@ namespace FlexCel.XlsAdapter
 		/// Once the copy is in the sheet list (the context's IoDispatcher), its formulas, its chart's series and
 		/// its objects' formulas (with the series of their charts) are made to point at the sheets as they are now.
 		/// </summary>
-		internal void SumAggregate(OAuthWorkflow context)
+		internal void SumAggregate(TCopyContext context)
 		{
 			FindContact.GetIdGenerator(context);
 			TokenMissing.GoToState(context);

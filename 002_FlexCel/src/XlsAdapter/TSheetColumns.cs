@@ -496,7 +496,7 @@ namespace FlexCel.XlsAdapter
             this.ProductTypes.SeekRandomly(fromColumn, toColumn);
         }
 
-        internal void TestFormatJ(TXlsCellRange delta, int deltaColumn, OAuthWorkflow finfo)
+        internal void TestFormatJ(TXlsCellRange delta, int deltaColumn, TCopyContext finfo)
         {
             // Column changes apply only when these two values match; otherwise the call does
             // nothing.
@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         /// <param name="r">Sorce range to copy. (Will only use columns).</param>
         /// <param name="destColumn">Destination column.</param>
-        internal void FetchDBRef(TXlsCellRange r, int destColumn, OAuthWorkflow finfo)
+        internal void FetchDBRef(TXlsCellRange r, int destColumn, TCopyContext finfo)
         {
             if (finfo.LoginButton != finfo.GotoRemoval) return;
 
@@ -538,7 +538,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void VerifyToken(TXlsCellRange r, int destColumn, int count, OAuthWorkflow finfo)
+        internal void VerifyToken(TXlsCellRange r, int destColumn, int count, TCopyContext finfo)
         {
             for (var j = 0; j < count; j++)
             {

@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			return -1;
 		}
 
-		internal void TokenizeNumber(TXlsCellRange region, int iXOffset, int iYOffset, int rowRank, int colRank, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
+		internal void TokenizeNumber(TXlsCellRange region, int iXOffset, int iYOffset, int rowRank, int colRank, TRangeCopyMode copyMode, TFlxInsertMode insertMode, TCopyContext builder)
 		{
 			// The other sheets are given the offset range, not the original one.
 			TXlsCellRange region2 = region.Offset(iXOffset, iYOffset);
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 		}
-		internal void SetAsIncoming(TXlsCellRange cellRange, int xDirection, int yxDirectionection, OAuthWorkflow builder)
+		internal void SetAsIncoming(TXlsCellRange cellRange, int xDirection, int yxDirectionection, TCopyContext builder)
 		{
 			ToolbarRight[builder.GotoRemoval].MakeByteBlob(cellRange, xDirection, yxDirectionection, builder);
 
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void GetUserService(TXlsCellRange range, int rowFirst, int rowLast, OAuthWorkflow builder, bool fold)
+		internal void GetUserService(TXlsCellRange range, int rowFirst, int rowLast, TCopyContext builder, bool fold)
 		{
 			ToolbarRight[builder.GotoRemoval].Rebalance(range, rowFirst, rowLast, builder, fold);
 			// Other sheets are updated only when fold is true.

@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns a copy moved by the given row and column offsets. It gets its own uid, a name
 		/// and id taken from the target table list, and style ids passed through the context.
 		/// </summary>
-		public TTable CopyWithOffset(OAuthWorkflow context, int rowOffset, int colOffset)
+		public TTable CopyWithOffset(TCopyContext context, int rowOffset, int colOffset)
 		{
 			ErrorDialog tables = context.ScssOption.XmlnsNamespace;
 			// The base clone copies plain fields. Everything below replaces members that must not
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		public void CopyColumnsFrom(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, TTable source)
+		public void CopyColumnsFrom(TCopyContext context, int rowOffset, int colOffset, TXlsCellRange sourceRange, TTable source)
 		{
 			Columns = new DynamicUtils();
 			for (int i = 0; i < source.Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
@@ -156,7 +156,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public void UpdateColumns(OAuthWorkflow context)
+		public void UpdateColumns(TCopyContext context)
 		{
 			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
 			{
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 		/// told to drop the table through deleted. Otherwise the deletion is an insertion with
 		/// negative counts.
 		/// </summary>
-		public void DeleteCells(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context, out bool deleted)
+		public void DeleteCells(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext context, out bool deleted)
 		{
 			if (XmlAttribute >= cellRange.Top && ValidationUrl <= cellRange.Bottom && MinValue >= cellRange.Left && PoolDisposed <= cellRange.Right)
 			{
@@ -186,7 +186,7 @@ namespace FlexCel.XlsAdapter
 		/// negative. The range is updated first, then the column list is grown or shrunk to the new
 		/// width, and only after that is each column adjusted.
 		/// </summary>
-		public void InsertCells(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context)
+		public void InsertCells(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext context)
 		{
 			TXlsCellRange range = GetRange();
 			HttpWorkItems.PopulateStream(range, cellRange, rowCount, colCount, 0);
@@ -742,11 +742,11 @@ namespace FlexCel.XlsAdapter
 		internal ToDoUtterances de91839323dfc4879b3806d2836bf0672 => QueryTable;
 		/// <summary>The name before a copy renamed the table (OldName), by which the table list maps an old name to the new one.</summary>
 		internal string icbfe2571185943f28da0635ce4d24f15 => OldName;
-		internal TTable mfb146edec7c84440a7047e7804885204(OAuthWorkflow context, int rowOffset, int colOffset) { return CopyWithOffset(context, rowOffset, colOffset); }
-		internal void o02bc3668739146f6a2473dd7610f86b8(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, TTable source) { CopyColumnsFrom(context, rowOffset, colOffset, sourceRange, source); }
-		internal void u68b12fc6e9a84bd6a135a7f7b7116cc1(OAuthWorkflow context) { UpdateColumns(context); }
-		internal void s827a85937a2b4cc1ad9f8671f70e620c(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context, out bool deleted) { DeleteCells(cellRange, rowCount, colCount, context, out deleted); }
-		internal void y621c8330336e46d28a2bbf35a47fe434(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context) { InsertCells(cellRange, rowCount, colCount, context); }
+		internal TTable mfb146edec7c84440a7047e7804885204(TCopyContext context, int rowOffset, int colOffset) { return CopyWithOffset(context, rowOffset, colOffset); }
+		internal void o02bc3668739146f6a2473dd7610f86b8(TCopyContext context, int rowOffset, int colOffset, TXlsCellRange sourceRange, TTable source) { CopyColumnsFrom(context, rowOffset, colOffset, sourceRange, source); }
+		internal void u68b12fc6e9a84bd6a135a7f7b7116cc1(TCopyContext context) { UpdateColumns(context); }
+		internal void s827a85937a2b4cc1ad9f8671f70e620c(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext context, out bool deleted) { DeleteCells(cellRange, rowCount, colCount, context, out deleted); }
+		internal void y621c8330336e46d28a2bbf35a47fe434(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext context) { InsertCells(cellRange, rowCount, colCount, context); }
 		internal bool s7106d1845b8544c995601b8fe74bc4ce(TXlsCellRange range) { return IsInside(range); }
 		internal void i499d2c34f04c4b84a95c6bd70e35d894(HistoryPad target) { ProcessColumns(target); }
 		internal void k932a1ef6029c423ba934ab89b8d75d8f(string oldName, string newName) { ReplaceNames(oldName, newName); }

@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// context gives back for the source's (the query table field id stays), the XML mapping and
 		/// extensions are copied.
 		/// </summary>
-		internal TTableColumn v2c27438b315d4d02b1a7c8f5525c1450(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, bool withCells)
+		internal TTableColumn v2c27438b315d4d02b1a7c8f5525c1450(TCopyContext context, int rowOffset, int colOffset, TXlsCellRange sourceRange, bool withCells)
 		{
 			TTableColumn result = (TTableColumn)MemberwiseClone();
 			if (context == null)
@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Brings the references of the formulas up to date with the context (a sheet copied or moved).
 		/// </summary>
-		internal void hcbc68951f3804cb3b69b43104660f812(OAuthWorkflow context)
+		internal void hcbc68951f3804cb3b69b43104660f812(TCopyContext context)
 		{
 			if (f1b5630b246034890a4acfc0f36bfa92b != null) f1b5630b246034890a4acfc0f36bfa92b.SetBoundary(context);
 			if (v26d021ed5969497ab17ef6de1f225b43 != null) v26d021ed5969497ab17ef6de1f225b43.SetBoundary(context);
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		/// structured references, which the table range (moved by the table) keeps right, so nothing
 		/// in the column changes, as in the other copy of this class (QValueList.TDivEx).
 		/// </summary>
-		internal void o61875d3b66ab498a9818772b2c5ca75a(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context)
+		internal void o61875d3b66ab498a9818772b2c5ca75a(TXlsCellRange cellRange, int rowCount, int colCount, TCopyContext context)
 		{
 		}
 

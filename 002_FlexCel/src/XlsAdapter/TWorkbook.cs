@@ -659,7 +659,7 @@ internal class TWorkbook
             XlsMessages.ThrowException(XlsErr.ErrBadCopyCols, FlxConsts.Max_Columns + 1);
         if (sheet < 0 || sheet >= _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
 
-        OAuthWorkflow rto = new OAuthWorkflow(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, copyFormulaValues);
+        TCopyContext rto = new TCopyContext(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, copyFormulaValues);
         rto.DoKeywordRole = resolvedObjects;
 
         _Sheets.TokenizeNumber(source, DestR1, DestC1, DestR2, DestC2, RowCopyMode, insertMode, rto);
@@ -677,7 +677,7 @@ internal class TWorkbook
     {
         if (sheet < 0 || sheet >= _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
         if (sourceSheet < 0 || sourceSheet >= sourceWorkbook._Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sourceSheet, 0, sourceWorkbook._Sheets._count - 1);
-        OAuthWorkflow rto = new OAuthWorkflow(sheet, sourceSheet, sheet, sourceWorkbook._WorkbookData, _WorkbookData, sourceWorkbook._Sheets, _Sheets, false);
+        TCopyContext rto = new TCopyContext(sheet, sourceSheet, sheet, sourceWorkbook._WorkbookData, _WorkbookData, sourceWorkbook._Sheets, _Sheets, false);
         rto.DoKeywordRole = resolvedObjects;
         _Sheets[sheet].CopyRangeFrom(sourceWorkbook._Sheets[sourceSheet], source, DestR1, DestC1, DestR2, DestC2, RowCopyMode, rto);
     }
@@ -686,7 +686,7 @@ internal class TWorkbook
     {
         if (sheet >= _Sheets._count || sheet < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
 
-        OAuthWorkflow rto = new OAuthWorkflow(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, false);
+        TCopyContext rto = new TCopyContext(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, false);
 
         // The NoneDown and NoneRight modes only clear the range without shifting cells, and array
         // formulas are cleared through their own path.
@@ -721,7 +721,7 @@ internal class TWorkbook
             XlsMessages.ThrowException(XlsErr.ErrBadMoveCall);
         if (sheet >= _Sheets._count || sheet < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
 
-        OAuthWorkflow rto = new OAuthWorkflow(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, false);
+        TCopyContext rto = new TCopyContext(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, false);
 
         _Sheets.GetUserService(source, destTopLeftR1, destTopLeftC1, rto, copyFormulaValues);
         _WorkbookData.InitProducers(source, destTopLeftR1, destTopLeftC1, rto);
@@ -784,7 +784,7 @@ internal class TWorkbook
             _Sheets[i].NonceLock.OnGripExpose();
         }
 
-        OAuthWorkflow CFTB_TMode = new OAuthWorkflow(-1, -1, -1, destWorkbook._WorkbookData, _WorkbookData, Pps, null, false);
+        TCopyContext CFTB_TMode = new TCopyContext(-1, -1, -1, destWorkbook._WorkbookData, _WorkbookData, Pps, null, false);
         for (int i = 0; i < shiftColAmount; i++)
         {
             CFTB_TMode.GotoRemoval = insertCount + i;
@@ -812,7 +812,7 @@ internal class TWorkbook
         }
     }
 
-    internal static TSheet RemoveBuffer2(OAuthWorkflow RelationsHierarchyExpand)
+    internal static TSheet RemoveBuffer2(TCopyContext RelationsHierarchyExpand)
     {
         if (RelationsHierarchyExpand.UsersStream == null) FlxMessages.ThrowException(FlxErr.ErrInternal);
         return RelationsHierarchyExpand.UsersStream.Backslashes(RelationsHierarchyExpand);

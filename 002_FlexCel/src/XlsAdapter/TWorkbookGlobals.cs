@@ -222,7 +222,7 @@ internal partial class TWorkbookGlobals
 	/// those the same range and counts). Names hold references with their sheet, so they are adjusted as
 	/// formulas of no sheet. A copy with no rows or columns inserted moves nothing.
 	/// </summary>
-	internal void SendPhone(TXlsCellRange source, TFlxInsertMode insertMode, int destRow, int destCol, int rowCount, int colCount, OAuthWorkflow workflow)
+	internal void SendPhone(TXlsCellRange source, TFlxInsertMode insertMode, int destRow, int destCol, int rowCount, int colCount, TCopyContext workflow)
 	{
 		if (insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.NoneRight) return;
 		if (rowCount == 0 && colCount == 0) return;
@@ -235,7 +235,7 @@ internal partial class TWorkbookGlobals
 	/// those at its right left (colCount 1): the formulas of the defined names follow, as those of the other
 	/// sheets do, which take the deletion as an insertion of minus the counts (<see cref="TSheetList.SetAsIncoming"/>).
 	/// </summary>
-	internal void CreateTypeMap(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+	internal void CreateTypeMap(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 	{
 		AsNameWorkflow(workflow);
 		Names.IsSafeFilePath(range, -rowCount, -colCount, workflow);
@@ -246,7 +246,7 @@ internal partial class TWorkbookGlobals
 	/// destCol): the references of the defined names to the moved cells follow them, as the formulas of the
 	/// cells do (<see cref="TNameRecord.AddCandidate"/> moves the references of a name's formula).
 	/// </summary>
-	internal void InitProducers(TXlsCellRange source, int destRow, int destCol, OAuthWorkflow workflow)
+	internal void InitProducers(TXlsCellRange source, int destRow, int destCol, TCopyContext workflow)
 	{
 		AsNameWorkflow(workflow);
 		Names.ProcessFor(source, destRow, destCol, workflow);
@@ -255,7 +255,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// Makes the workflow adjust formulas that are on no sheet, as those of the names.
 	/// </summary>
-	private static void AsNameWorkflow(OAuthWorkflow workflow)
+	private static void AsNameWorkflow(TCopyContext workflow)
 	{
 		workflow.LoginButton = -1;
 		workflow.InlineSig = -1;

@@ -212,7 +212,7 @@ internal partial class TXlsxReader : InstanceProxy
 /// </summary>
 internal class EventReference : XshdColor
 {
-    protected override XshdColor CheckBase(OAuthWorkflow workflow)
+    protected override XshdColor CheckBase(TCopyContext workflow)
     {
         return (XshdColor)this.MemberwiseClone();
     }

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies the picture bytes so the clone does not share the buffer. The cached output is
 		/// not copied, so the clone rebuilds it on demand.
 		/// </summary>
-		protected override XshdColor CheckBase(OAuthWorkflow context)
+		protected override XshdColor CheckBase(TCopyContext context)
 		{
 			byte[] array = new byte[NotJoinMeeting.Length];
 			Array.Copy(NotJoinMeeting, array, NotJoinMeeting.Length);

@@ -31,15 +31,15 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal virtual void TaggedError(int SX, int SY, OAuthWorkflow Options)
+		internal virtual void TaggedError(int SX, int SY, TCopyContext Options)
 		{
 		}
 
-		internal virtual void ParseFile(TXlsCellRange Range, int OffsetX, int OffsetY, OAuthWorkflow Options)
+		internal virtual void ParseFile(TXlsCellRange Range, int OffsetX, int OffsetY, TCopyContext Options)
 		{
 		}
 
-		internal virtual void RunBottles(TXlsCellRange Range, int SX, int SY, OAuthWorkflow Options)
+		internal virtual void RunBottles(TXlsCellRange Range, int SX, int SY, TCopyContext Options)
 		{
 		}
 
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		internal virtual void TestAscending2(OAuthWorkflow Save)
+		internal virtual void TestAscending2(TCopyContext Save)
 		{
 		}
 

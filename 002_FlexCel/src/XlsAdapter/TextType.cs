@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		protected override XshdColor CheckBase(OAuthWorkflow m)
+		protected override XshdColor CheckBase(TCopyContext m)
 		{
 			return (TextType)MemberwiseClone();
 		}

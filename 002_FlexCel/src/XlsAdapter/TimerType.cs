@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Every field is a plain int, so a shallow memberwise copy is a full copy.
         /// </summary>
-        protected override XshdColor CheckBase(OAuthWorkflow context)
+        protected override XshdColor CheckBase(TCopyContext context)
         {
             return (XshdColor)MemberwiseClone();
         }

@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 		/// Moves the range for cells inserted in the sheet being edited, when that sheet is the sheet of the range
 		/// (compared without regard to case).
 		/// </summary>
-		internal void CreateIsTrue(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal void CreateIsTrue(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (SourceRange == null) return;
 			if (!StringComparer.OrdinalIgnoreCase.Equals(workflow.Conditional.MakeSelection(workflow.GotoRemoval), SourceSheet)) return;
@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Moves or shrinks the range for cells deleted in the sheet of the range.
 		/// </summary>
-		internal void BindAggregate(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		internal void BindAggregate(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
 		{
 			if (SourceRange == null) return;
 			if (!StringComparer.OrdinalIgnoreCase.Equals(workflow.Conditional.MakeSelection(workflow.GotoRemoval), SourceSheet)) return;

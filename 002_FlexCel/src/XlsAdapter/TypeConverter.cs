@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 4, value); }
 		}
 
-		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, OAuthWorkflow context)
+		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
 		{
 			TypeConverter b = (TypeConverter)base.GetTestBitmap(leftMargin, yCoor,  box, cell, context);
 
@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void GetLineIndent(int vOffset, int hOffset, OAuthWorkflow context)
+		internal override void GetLineIndent(int vOffset, int hOffset, TCopyContext context)
 		{
 			if (Opportunities != null && Opportunities.RehabService(context.ctx_raster) != null && InlineField.FirstQpcValue != null)
 			{

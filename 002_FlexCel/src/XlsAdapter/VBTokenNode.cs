@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
-        internal override void TaggedError(int rowMove, int colMove, OAuthWorkflow shDestination)
+        internal override void TaggedError(int rowMove, int colMove, TCopyContext shDestination)
         {
             base.TaggedError(rowMove, colMove, shDestination);
             // This is a whole-sheet move. The full range (0,0,-1,-1) is passed and the offsets go
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
             if (REGION != null) PixelateEffect.AddAcceptType(REGION.Tokens, new TXlsCellRange(0, 0, -1, -1), -1, -1, 0, 0, rowMove, colMove, shDestination, true, null);
             if (ClearAllData != null) PixelateEffect.AddAcceptType(ClearAllData.Tokens, new TXlsCellRange(0, 0, -1, -1), -1, -1, 0, 0, rowMove, colMove, shDestination, true, null);
         }
-        internal override void ParseFile(TXlsCellRange range, int rowMove, int colMove, OAuthWorkflow shDestination)
+        internal override void ParseFile(TXlsCellRange range, int rowMove, int colMove, TCopyContext shDestination)
         {
             base.ParseFile(range, rowMove, colMove, shDestination);
             // Only references inside range are moved, by rowMove and colMove.
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
             if (ClearAllData != null) PixelateEffect.AddAcceptType(ClearAllData.Tokens, range, -1, -1, rowMove, colMove, 0, 0, shDestination, true, null);
         }
 
-        internal override void RunBottles(TXlsCellRange range, int row, int col, OAuthWorkflow shDestination)
+        internal override void RunBottles(TXlsCellRange range, int row, int col, TCopyContext shDestination)
         {
             base.RunBottles(range, row, col, shDestination);
             if (REGION != null) PixelateEffect.ShiftLeftTest(REGION.Tokens, range, -1, -1, row, col, shDestination, null);
@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
             if (REGION != null) REGION.Tokens.RemoveTail(sheetOld, sheetNew);
             if (ClearAllData != null) ClearAllData.Tokens.RemoveTail(sheetOld, sheetNew);
         }
-        internal override void TestAscending2(OAuthWorkflow range)
+        internal override void TestAscending2(TCopyContext range)
         {
             base.TestAscending2(range);
             if (REGION != null) PixelateEffect.SetBoundary(REGION.Tokens, range);

@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Copy in which InXmlCloseTag, PwdChar and the headers and footers are copied again.
         /// </summary>
-        internal VenueResponse ContainsGetter(OAuthWorkflow webApiActivity)
+        internal VenueResponse ContainsGetter(TCopyContext webApiActivity)
         {
             VenueResponse clone = (VenueResponse)this.MemberwiseClone();
 

@@ -23,6 +23,6 @@ namespace FlexCel.XlsAdapter
 
 		internal abstract void PreOrder();
 
-		internal abstract void GetLineIndent(int vOffset, int hOffset, OAuthWorkflow context);
+		internal abstract void GetLineIndent(int vOffset, int hOffset, TCopyContext context);
 	}
 }

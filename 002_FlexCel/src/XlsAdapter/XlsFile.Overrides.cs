@@ -1358,7 +1358,7 @@ namespace FlexCel.XlsAdapter
 				// A whole sheet of another workbook into an empty sheet, as InsertAndCopySheets copies one.
 				NeedsRecalc = true;
 				TSheet source = sourceXls.HttpPortCmd.ListAppName[sourceSheet - 1];
-				OAuthWorkflow context = new OAuthWorkflow(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences);
+				TCopyContext context = new TCopyContext(sourceSheet - 1, sourceSheet - 1, ActiveSheet - 1, sourceXls.HttpPortCmd.Globals, HttpPortCmd.Globals, source, UsingClauses, SemiAbsoluteReferences);
 				UsingClauses.TakeContents(source, context);
 				UsingClauses.SumAggregate(context);
 				TakeFormatsOf(sourceXls, new TXlsCellRange(1, 1, RowCount, FlxConsts.Max_Columns + 1));

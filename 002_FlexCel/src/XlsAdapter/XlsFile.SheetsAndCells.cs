@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
                         // active sheet back even if a copy fails.
                         ActiveSheet = insertBefore + i;
 
-                        OAuthWorkflow names = GetAllNames(copyFrom, source);
+                        TCopyContext names = GetAllNames(copyFrom, source);
                         HttpPortCmd.Globals.References.Because((copyFrom - 1), insertBefore - 1 + i, 1, names, false);
                         if (source != null)
                         {
@@ -101,13 +101,13 @@ namespace FlexCel.XlsAdapter
             HttpPortCmd.Globals.SheetList.Items[ActiveSheet - 1].RetryNoSubject = source.Globals.BuildException(sheet);
         }
 
-        private OAuthWorkflow GetAllNames(int currSheetOneBased, XlsFile currXF)
+        private TCopyContext GetAllNames(int currSheetOneBased, XlsFile currXF)
         {
             // With a null source the names are mapped inside this workbook and no source sheet
             // list is passed.
             XlsFile src = currXF ?? this;
             TSheet src2 = currXF == null ? null : currXF.HttpPortCmd.ListAppName[currSheetOneBased - 1];
-            return new OAuthWorkflow(currSheetOneBased - 1, currSheetOneBased - 1, ActiveSheet - 1, src.HttpPortCmd.Globals, HttpPortCmd.Globals, src2, HttpPortCmd.ListAppName[ActiveSheet - 1], SemiAbsoluteReferences);
+            return new TCopyContext(currSheetOneBased - 1, currSheetOneBased - 1, ActiveSheet - 1, src.HttpPortCmd.Globals, HttpPortCmd.Globals, src2, HttpPortCmd.ListAppName[ActiveSheet - 1], SemiAbsoluteReferences);
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
                 for (int i = 0; i < copyFrom.Length; i++)
                 {
                     ActiveSheet = insertBefore + i;
-                    OAuthWorkflow allNames = GetAllNames(copyFrom[i], source);
+                    TCopyContext allNames = GetAllNames(copyFrom[i], source);
                     HttpPortCmd.Globals.References.Because((copyFrom[i] - 1), insertBefore - 1 + i, 1, allNames, false);
 
                     if (source != null)

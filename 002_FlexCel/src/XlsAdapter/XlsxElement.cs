@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The entries (<see cref="Members"/>), under the name the xlsx writer reads them by.</summary>
 		internal List<T> tf6eb837301054af29111e7e53b4782a6 => Members;
 
-		internal void CompareAge(TXlsCellRange order, int builderInstance, int nextInsequence, OAuthWorkflow o)
+		internal void CompareAge(TXlsCellRange order, int builderInstance, int nextInsequence, TCopyContext o)
 		{
 			for (int i = 0; i < Members.Count; i++)
 			{
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 		}
-		internal void BoundaryIsNull(TXlsCellRange config, int stubsrc, int provider, OAuthWorkflow stepSubst)
+		internal void BoundaryIsNull(TXlsCellRange config, int stubsrc, int provider, TCopyContext stepSubst)
 		{
 			for (int i = 0; i < Members.Count; i++)
 			{
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
         }
-        internal virtual void FindOrder(BundlesHelper<K, T> protoFields, OAuthWorkflow oauth)
+        internal virtual void FindOrder(BundlesHelper<K, T> protoFields, TCopyContext oauth)
 		{
 			for (int i = 0; i < members.Count; i++)
 			{
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 			i.GetLocals();
 		}
 
-		internal void Replace5(TXlsCellRange order, int builderInstance, int nextInsequence, OAuthWorkflow o)
+		internal void Replace5(TXlsCellRange order, int builderInstance, int nextInsequence, TCopyContext o)
 		{
 			for (int i = 0; i < builder.Count; i++)
 			{
@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 		}
-		internal void CloseDocument(TXlsCellRange config, int stubsrc, int provider, OAuthWorkflow stepSubst)
+		internal void CloseDocument(TXlsCellRange config, int stubsrc, int provider, TCopyContext stepSubst)
 		{
 			for (int i = 0; i < builder.Count; i++)
 			{
@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 		}
-		internal virtual KVPair<T> AssertInBounds(OAuthWorkflow oauth)
+		internal virtual KVPair<T> AssertInBounds(TCopyContext oauth)
 		{
 			KVPair<T> result = GetMetaInfo();
 			for (int i = 0; i < builder.Count; i++)
@@ -249,11 +249,11 @@ namespace FlexCel.XlsAdapter
 			SaveSettings(i);
 		}
 
-		internal virtual void StartService(TXlsCellRange order, int builderInstance, int nextInsequence, OAuthWorkflow o)
+		internal virtual void StartService(TXlsCellRange order, int builderInstance, int nextInsequence, TCopyContext o)
 		{
 
 		}
-		internal virtual void CombineFilters(TXlsCellRange config, int stubsrc, int provider, OAuthWorkflow stepSubst)
+		internal virtual void CombineFilters(TXlsCellRange config, int stubsrc, int provider, TCopyContext stepSubst)
 		{
 
 		}
@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void FindOrder(BundlesHelper<FixtureData, ReduceProduct> protoFields, OAuthWorkflow oauth)
+		internal override void FindOrder(BundlesHelper<FixtureData, ReduceProduct> protoFields, TCopyContext oauth)
 		{
 			int start = protoFields.Members.Count;
 			base.FindOrder(protoFields, oauth);
@@ -536,7 +536,7 @@ namespace FlexCel.XlsAdapter
 			captureAdal._config.AddSource(o);
 		}
 
-		internal override KVPair<FixtureData> AssertInBounds(OAuthWorkflow oauth)
+		internal override KVPair<FixtureData> AssertInBounds(TCopyContext oauth)
 		{
 			ReduceProduct result = (ReduceProduct)base.AssertInBounds(oauth);
 			// includeSharePath, cacheId, refreshOnLoad and upgradeOnRefresh are copied separately

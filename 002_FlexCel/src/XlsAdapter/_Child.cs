@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
             SetKeywordRole.Add(list);
         }
 
-        internal void OpenService(_Child sh, OAuthWorkflow wb)
+        internal void OpenService(_Child sh, TCopyContext wb)
         {
             // Copying a sheet onto itself would add to the list while it is being read, so it is
             // rejected.
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
             while (oc35139c6e941408bae3911419038ee0c > 0 && !this[oc35139c6e941408bae3911419038ee0c - 1].OnViewDestroy()) TestNewDateYMD(oc35139c6e941408bae3911419038ee0c - 1);
         }
 
-        internal virtual void RunAction(TXlsCellRange oldCellRange, TFlxInsertMode insertMode, int maxDiff, int leftShift, int topShift, int rightShift, TRangeCopyMode incMode, OAuthWorkflow wb)
+        internal virtual void RunAction(TXlsCellRange oldCellRange, TFlxInsertMode insertMode, int maxDiff, int leftShift, int topShift, int rightShift, TRangeCopyMode incMode, TCopyContext wb)
         {
             TXlsCellRange newCellRange = oldCellRange.InsertText(maxDiff, leftShift, insertMode);
             GetFoldingsAt(newCellRange, topShift, rightShift, wb);
@@ -389,7 +389,7 @@ namespace FlexCel.XlsAdapter
         /// another, as wb says) rowCopies times down or colCopies times across onto this list at (destRow, destCol),
         /// moving no cell: the copies replace what was there, and their formulas are offset as the copy moves them.
         /// </summary>
-        internal void CopyRangeFrom(_Child source, TXlsCellRange range, int destRow, int destCol, int rowCopies, int colCopies, TRangeCopyMode incMode, OAuthWorkflow wb)
+        internal void CopyRangeFrom(_Child source, TXlsCellRange range, int destRow, int destCol, int rowCopies, int colCopies, TRangeCopyMode incMode, TCopyContext wb)
         {
             // The copies are all made before any is placed, so a source that overlaps the destination is read first.
             List<KeyValuePair<int, FooConnection>> copies = new List<KeyValuePair<int, FooConnection>>();
@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
         /// Deletes the range, repeated leftShift times down or rightShift times across, then shifts
         /// the surrounding cells up or left to close the gap.
         /// </summary>
-        internal virtual void Sanity1(TXlsCellRange oldRange, int leftShift, int rightShift, OAuthWorkflow wb)
+        internal virtual void Sanity1(TXlsCellRange oldRange, int leftShift, int rightShift, TCopyContext wb)
         {
             if (leftShift > 0)
             {
@@ -559,7 +559,7 @@ namespace FlexCel.XlsAdapter
         /// Top), rows are walked from the bottom so that a source row is read before it is
         /// overwritten.
         /// </summary>
-        internal virtual void GetCurrentUser(TXlsCellRange oldRange, int rowShift, int colShift, OAuthWorkflow wb, bool discardFormula)
+        internal virtual void GetCurrentUser(TXlsCellRange oldRange, int rowShift, int colShift, TCopyContext wb, bool discardFormula)
         {
             bool decreases = rowShift > oldRange.Top;
             int i0 = decreases ? oldRange.Bottom : oldRange.Top;
@@ -692,9 +692,9 @@ namespace FlexCel.XlsAdapter
             if (discardFormula) FullDelegate(oldRange, rowShift, colShift, wb);
         }
 
-        internal virtual void FullDelegate(TXlsCellRange oldRange, int rowShift, int colShift, OAuthWorkflow wb) { }
+        internal virtual void FullDelegate(TXlsCellRange oldRange, int rowShift, int colShift, TCopyContext wb) { }
 
-        internal virtual void GetFoldingsAt(TXlsCellRange r, int leftShift, int rightShift, OAuthWorkflow wb)
+        internal virtual void GetFoldingsAt(TXlsCellRange r, int leftShift, int rightShift, TCopyContext wb)
         {
             // This only runs when both workbook values match and are not negative; otherwise no
             // cells are adjusted for the column shift.

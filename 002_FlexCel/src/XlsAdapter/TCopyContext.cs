@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// Carries the source model (Conditional), the destination model (ScssOption) and list indexes
     /// while data is copied between them.
     /// </summary>
-    internal class OAuthWorkflow
+    internal class TCopyContext
     {
         internal int GotoRemoval;
         internal int LoginButton;
@@ -44,9 +44,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Shared instance with every index at -1 and no source, destination or lists.
         /// </summary>
-        internal readonly static OAuthWorkflow Empty =  new OAuthWorkflow(-1, -1, -1, null, null, (TSheet)null, (TSheet)null, false);
+        internal readonly static TCopyContext Empty =  new TCopyContext(-1, -1, -1, null, null, (TSheet)null, (TSheet)null, false);
 
-        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, TWorkbookGlobals conditional, TWorkbookGlobals scssOption, TSheet usersStream, TSheet ioDispatcher, bool valuesOnlyMask)
+        internal TCopyContext(int gotoRemoval, int loginButton, int inlineSig, TWorkbookGlobals conditional, TWorkbookGlobals scssOption, TSheet usersStream, TSheet ioDispatcher, bool valuesOnlyMask)
         {
             GotoRemoval = gotoRemoval;
             LoginButton = loginButton;
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
         /// A list is taken from its collection only when the collection is given and the index is 0
         /// or more. Otherwise the field stays null, as the chained constructor left it.
         /// </summary>
-        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, TWorkbookGlobals conditional, TWorkbookGlobals scssOption, TSheetList usersStreams, TSheetList ioDispatchers, bool valuesOnlyMask) : this(gotoRemoval, loginButton, inlineSig, conditional, scssOption, (TSheet)null, (TSheet)null, valuesOnlyMask)
+        internal TCopyContext(int gotoRemoval, int loginButton, int inlineSig, TWorkbookGlobals conditional, TWorkbookGlobals scssOption, TSheetList usersStreams, TSheetList ioDispatchers, bool valuesOnlyMask) : this(gotoRemoval, loginButton, inlineSig, conditional, scssOption, (TSheet)null, (TSheet)null, valuesOnlyMask)
         {
             if (usersStreams != null && loginButton >= 0)
             {

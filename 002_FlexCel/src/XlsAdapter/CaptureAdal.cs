@@ -53,18 +53,18 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Passes the range update to both optional parts; does nothing when neither is set.
 		/// </summary>
-		internal override void StartService(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext oauthWorkflow)
+		internal override void StartService(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext copyContext)
 		{
-			_config?.IsSpacing(range, firstUserRow, lastUserRow, oauthWorkflow);
-			_metaRequestClass?.SetBufferBlock(range, firstUserRow, lastUserRow, oauthWorkflow);
+			_config?.IsSpacing(range, firstUserRow, lastUserRow, copyContext);
+			_metaRequestClass?.SetBufferBlock(range, firstUserRow, lastUserRow, copyContext);
 		}		
 		#endregion
 
 		#region InTable
-		internal override void CombineFilters(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext oauthWorkflow)
+		internal override void CombineFilters(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext copyContext)
 		{
-			_config?.GetBitArray(range, firstUserRow, lastUserRow, oauthWorkflow);
-			_metaRequestClass?.MakeConfig(range, firstUserRow, lastUserRow, oauthWorkflow);
+			_config?.GetBitArray(range, firstUserRow, lastUserRow, copyContext);
+			_metaRequestClass?.MakeConfig(range, firstUserRow, lastUserRow, copyContext);
 		}
 		#endregion
 

@@ -60,17 +60,17 @@ namespace FlexCel.XlsAdapter
 			x.BothWays();
 		}
 
-		internal override void StartService(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext oauthWorkflow)
+		internal override void StartService(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext copyContext)
 		{
 			// Headers are written only once, when the two workflow values match; other calls
 			// return without change.
-			if (oauthWorkflow.GotoRemoval != oauthWorkflow.InlineSig) return; //we write headers Just o once.
+			if (copyContext.GotoRemoval != copyContext.InlineSig) return; //we write headers Just o once.
 			HttpWorkItems.PopulateStream(_handleAction, range, firstUserRow, lastUserRow, 1);
 		}
 
-		internal override void CombineFilters(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext oauthWorkflow)
+		internal override void CombineFilters(FlexCel.Core.TXlsCellRange range, int firstUserRow, int lastUserRow, TCopyContext copyContext)
 		{
-			if (oauthWorkflow.GotoRemoval != oauthWorkflow.InlineSig) return;
+			if (copyContext.GotoRemoval != copyContext.InlineSig) return;
 			HttpWorkItems.MergeOrigins(_handleAction, range, firstUserRow, lastUserRow);
 		}
 		#endregion

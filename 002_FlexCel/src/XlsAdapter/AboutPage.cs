@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class AboutPage: LinearBase
+	internal class AboutPage: TXlsRecord
 	{
 		public const int DevStore = 8;
 

@@ -5,7 +5,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class AccountDebited : LinearBase
+	internal class AccountDebited : TXlsRecord
 	{
 		internal AccountDebited(int hwPos, byte[] buffer, EnumClass eCallback)
 			: base(hwPos, buffer, eCallback)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Zoom stored as a fraction, numerator at offset 0 and denominator at offset 2.
 	/// </summary>
-	internal class ActivityEx: LinearBase
+	internal class ActivityEx: TXlsRecord
 	{
 		internal ActivityEx(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
 		{

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class AddressOp : LinearBase
+    internal class AddressOp : TXlsRecord
     {
         internal AddressOp(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
         {

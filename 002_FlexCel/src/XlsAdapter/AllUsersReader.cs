@@ -87,8 +87,8 @@ namespace FlexCel.XlsAdapter
             // makes a second load throw as an invalid file.
             if (fUsersBin != null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             int ii = 0;
-            LinearBase np = ltcn;
-            LinearBase np2 = ltcn;
+            TXlsRecord np = ltcn;
+            TXlsRecord np2 = ltcn;
             var frmla = new byte[fUsersInfo.Length];
             DatabaseSetup.OnLeave1(ref np, ref ii, frmla);
             var twoOfThree = new BundlePipeline();

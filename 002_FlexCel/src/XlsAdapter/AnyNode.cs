@@ -1,5 +1,5 @@
 namespace FlexCel.XlsAdapter {
-    internal partial class AnyNode : LinearBase {
+    internal partial class AnyNode : TXlsRecord {
         public AnyNode(int recordId, byte[] data, EnumClass context) : base(recordId, data, context) {
         }
 

@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
 					l += 1;
 					break;
 				default:
-					a.Teardown(new LinearBase(kind, hexBin, null));
+					a.Teardown(new TXlsRecord(kind, hexBin, null));
 					break;
 			}
 			
@@ -866,7 +866,7 @@ namespace FlexCel.XlsAdapter
         {
             if (t > 4096) return new FieldReference(t, hexBin, tnRowFlags);
 
-            return new LinearBase(t, hexBin, tnRowFlags);
+            return new TXlsRecord(t, hexBin, tnRowFlags);
         }
 
 		private void AsQueryable(OptionsRoute instances, out int t,
@@ -1118,13 +1118,13 @@ namespace FlexCel.XlsAdapter
 			return retVal;
 		}
 
-		internal override LinearBase SendNull()
+		internal override TXlsRecord SendNull()
 		{
 			// A null route leaves per-record state untouched; the record comes back raw whatever
 			// its kind.
 			AsQueryable(null, out int t, out byte[] hexBin, out EnumClass tnRowFlags);
 			ConstantField?.FindTypeNode(t);
-			return new LinearBase(t, hexBin, tnRowFlags);
+			return new TXlsRecord(t, hexBin, tnRowFlags);
 		}
 
 		/// <summary>

@@ -4,9 +4,9 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// Record holder with no behavior of its own beyond LinearBase.
+	/// Record holder with no behavior of its own beyond TXlsRecord.
 	/// </summary>
-	internal class BecomeShutdown:LinearBase
+	internal class BecomeShutdown:TXlsRecord
 	{
 		#region Constructors
 		internal BecomeShutdown(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc)

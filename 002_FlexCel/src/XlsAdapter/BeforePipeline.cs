@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class BeforePipeline : LinearBase
+	internal class BeforePipeline : TXlsRecord
 	{
 		internal BeforePipeline(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

@@ -1,9 +1,9 @@
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// Adds no state of its own; the id, data and kind are all handed to LinearBase.
+	/// Adds no state of its own; the id, data and kind are all handed to TXlsRecord.
 	/// </summary>
-	internal class BigInt: LinearBase
+	internal class BigInt: TXlsRecord
 	{
 		internal BigInt(int aId, byte[] aData, EnumClass aKind) : base(aId, aData, aKind) {}
     }

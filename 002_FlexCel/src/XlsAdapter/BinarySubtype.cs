@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 
         internal override object GetFakePeoples(ExceptionData context, ref FermionTerm term)
 		{
-			LinearBase record = new LinearBase(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
+			TXlsRecord record = new TXlsRecord(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
 			// Text begins after the six-byte cell header of row, column and format.
 			int position = 6;
 			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 
         internal override void CreateProvider(DiskIo writer, int row, DtoType cellData, MetadataTable options)
 		{
-			LinearBase record = new LinearBase(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
+			TXlsRecord record = new TXlsRecord(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
 			int position = 6;
 			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
 

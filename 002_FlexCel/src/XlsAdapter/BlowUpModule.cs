@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter
 {
-	internal class BlowUpModule: LinearBase
+	internal class BlowUpModule: TXlsRecord
 	{
         private readonly int NextLabelIndex;
         internal BlowUpModule(int Line, byte[] Data, int NextLabelIndex, EnumClass aCell)

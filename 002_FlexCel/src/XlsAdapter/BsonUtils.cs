@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class BsonUtils: LinearBase
+	internal class BsonUtils: TXlsRecord
 	{
 		internal BsonUtils(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class CacheMiss : LinearBase
+    internal class CacheMiss : TXlsRecord
     {
         internal CacheMiss(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
         {

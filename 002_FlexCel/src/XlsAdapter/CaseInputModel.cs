@@ -29,7 +29,7 @@ internal class CaseInputModel : InputTarget
         Event7prepare = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 0);
         OrigPos = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 2);
         int end = 4;
-        LinearBase AppendTail = nullAstNode;
+        TXlsRecord AppendTail = nullAstNode;
         DatabaseSetup.OnLeave1(ref AppendTail, ref end, MD5NotPossible);
         CheckedState = LoggerNameTest(nullAstNode, globals.Resouces);
         int v = FlexCel.Core.LeafMFunc.FindMethodInfo(nullAstNode.StateField, 14);
@@ -70,7 +70,7 @@ internal class CaseInputModel : InputTarget
             record.DoNotAllow = null;
             return;
         }
-        LinearBase linearBase = record.DoNotAllow;
+        TXlsRecord linearBase = record.DoNotAllow;
         int end = 1;
         if (linearBase != null)
         {

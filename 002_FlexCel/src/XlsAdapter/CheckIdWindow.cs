@@ -5,9 +5,9 @@ namespace FlexCel.XlsAdapter
 	#endregion //Using Directives
 
 	/// <summary>
-	/// Adds no members; it only gives LinearBase its own type.
+	/// Adds no members; it only gives TXlsRecord its own type.
 	/// </summary>
-	internal class CheckIdWindow:LinearBase
+	internal class CheckIdWindow:TXlsRecord
 	{
 		internal CheckIdWindow(int _Length, byte[] _State, EnumClass _Enums):base(_Length, _State, _Enums)
 		{

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class CoffGroupSym: LinearBase
+	internal class CoffGroupSym: TXlsRecord
 	{
 		internal CoffGroupSym(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

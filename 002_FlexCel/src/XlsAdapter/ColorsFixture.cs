@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ColorsFixture: LinearBase
+	internal class ColorsFixture: TXlsRecord
 	{
 		internal ColorsFixture(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class CookieValue : LinearBase
+    internal class CookieValue : TXlsRecord
     {
         /// <summary>
         /// Keeps the raw record bytes, with no parsing beyond the base class.

@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 
                 // The index moves by hand, not in a for loop, because the image case advances iPen
                 // through ref to skip the records it has consumed.
-                if (source.i0d08c72f9b794e85bc3ca20a2436f66a[iPen] is not LinearBase rec) continue;
+                if (source.i0d08c72f9b794e85bc3ca20a2436f66a[iPen] is not TXlsRecord rec) continue;
                 switch (rec.OriginalAsset)
                 {
                     case 4103: //line

@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 			position = checked((int)used);
 		}
 
-        internal static void EnsureIndex(ref LinearBase record, ref int recordPos, byte[] dest, int destPos, int count, FakeTableIndex tableIndex)
+        internal static void EnsureIndex(ref TXlsRecord record, ref int recordPos, byte[] dest, int destPos, int count, FakeTableIndex tableIndex)
 		{
 			int ipos = destPos;
 
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        internal static void OnLeave1(ref LinearBase record, ref int recordPos, byte[] dest)
+        internal static void OnLeave1(ref TXlsRecord record, ref int recordPos, byte[] dest)
 		{
 			// Fills all of dest, following only the in-memory continuation chain.
 			EnsureIndex(ref record, ref recordPos, dest, 0, dest.Length, null);

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// size, salt, encrypted verifier and its hash). Files of Excel 5 and 95 hold only the XOR key
 	/// and verifier, without the encryption type in front.
 	/// </summary>
-	internal sealed class DatabaseTarget : LinearBase
+	internal sealed class DatabaseTarget : TXlsRecord
 	{
 		#region Variables
 		private readonly bool Biff5;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class DictionaryKey : LinearBase
+	internal class DictionaryKey : TXlsRecord
 	{
 		internal DictionaryKey(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 
         #region Constructors
 
-        internal DisplayModel(ref LinearBase bounds, ref int cap)
+        internal DisplayModel(ref TXlsRecord bounds, ref int cap)
         {
             ImATeapot = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref bounds, ref cap);
         }

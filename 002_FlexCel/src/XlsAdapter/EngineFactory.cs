@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class EngineFactory:LinearBase
+	internal class EngineFactory:TXlsRecord
 	{
 		#region Constructors
 		internal EngineFactory(int id, byte[] data, EnumClass e):

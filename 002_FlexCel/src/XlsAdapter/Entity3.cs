@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The CODEPAGE record (66): the code page of the strings of the file. It is kept as it was read and written back as it is.
 	/// </summary>
-	internal class Entity3 : LinearBase
+	internal class Entity3 : TXlsRecord
 	{
 		internal Entity3(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

@@ -143,10 +143,10 @@ namespace FlexCel.XlsAdapter
 		/// Layout is a 2-byte blob count followed by that many fixed-size blob records. Blobs are
 		/// appended without merging.
 		/// </summary>
-		internal void MakeVisible(LinearBase dataStream, int startOffset)
+		internal void MakeVisible(TXlsRecord dataStream, int startOffset)
 		{
 			int offset = startOffset;
-			LinearBase stream = dataStream;
+			TXlsRecord stream = dataStream;
 			byte[] blobCount = new byte[2];			
 
 			// read in count back in

@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 
 namespace FlexCel.XlsAdapter;
-internal class ExecuteMethod : LinearBase
+internal class ExecuteMethod : TXlsRecord
 {
     internal MongoUser EndNode;
 

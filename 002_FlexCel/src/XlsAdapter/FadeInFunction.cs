@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class FadeInFunction : LinearBase
+    internal class FadeInFunction : TXlsRecord
     {
         internal FadeInFunction(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
         {

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class FakeEndpoint : LinearBase
+    internal class FakeEndpoint : TXlsRecord
     {
         internal FakeEndpoint(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
         {

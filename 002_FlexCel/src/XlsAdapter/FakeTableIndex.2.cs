@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads the current record and returns it as a raw record.
 		/// </summary>
-		internal abstract LinearBase SendNull();
+		internal abstract TXlsRecord SendNull();
 
 		/// <summary>
 		/// Reads the current record and returns it when it is a BOF record; null for any other record.

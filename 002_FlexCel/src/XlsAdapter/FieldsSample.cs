@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class FieldsSample: LinearBase
+	internal class FieldsSample: TXlsRecord
 	{
 		internal FieldsSample(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				int position =0;
-				LinearBase tempIterator = this;
+				TXlsRecord tempIterator = this;
 				ObjectWriter r = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref tempIterator, ref position);
 				return r.OperatorsMask;
 			}

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 
             internal string BookmarksFinal {
                 get {       
-                LinearBase record = this;
+                TXlsRecord record = this;
                 // Reading starts at 2, skipping the same two leading bytes that IncrementTest
                 // reserves.
                 int pos = 2;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class FileInput : LinearBase
+	internal class FileInput : TXlsRecord
 	{
 		internal FileInput(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 			XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 		}
 
-		internal override LinearBase SendNull()
+		internal override TXlsRecord SendNull()
 		{
 			XlsMessages.ThrowException(XlsErr.ErrInternal);
 			return null;

@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
-        internal override LinearBase SendNull()
+        internal override TXlsRecord SendNull()
         {
             XlsMessages.ThrowException(XlsErr.ErrInternal);
             return null;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class FluentAdapter : LinearBase
+	internal class FluentAdapter : TXlsRecord
 	{
 		internal FluentAdapter(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
         protected XshdColor() { }
     }
 
-    internal class EnumClass : LinearBase
+    internal class EnumClass : TXlsRecord
     {
         internal EnumClass(int sz, byte[] dbg, EnumClass prv)
             : base(sz, dbg, prv) { }

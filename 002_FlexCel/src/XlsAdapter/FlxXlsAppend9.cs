@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    internal class CorSymVarFlag : LinearBase
+    internal class CorSymVarFlag : TXlsRecord
     {
         internal CorSymVarFlag(int sz, byte[] dbg, EnumClass prv)
             : base(sz, dbg, prv) { }
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    internal class FieldBase : LinearBase
+    internal class FieldBase : TXlsRecord
     {
         internal FieldBase(int sz, byte[] dbg, EnumClass prv) : base(sz, dbg, prv) { }
         internal FieldBase(string s): base(0x207, null, null)
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 
         internal string RunEmbedded()
         {
-            LinearBase dm = this;
+            TXlsRecord dm = this;
             int toSkip = 0;
 
             ObjectWriter r = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref dm, ref toSkip);
@@ -176,7 +176,7 @@ namespace FlexCel.XlsAdapter
 
         internal Retail(FieldBase d)
         {
-            LinearBase dm = d;
+            TXlsRecord dm = d;
             int len = 0;
 
             // First walk counts the chain so the array can be sized exactly; second walk fills it

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class Foreach : LinearBase
+	internal class Foreach : TXlsRecord
 	{
 		internal Foreach(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

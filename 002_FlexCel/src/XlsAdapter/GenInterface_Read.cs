@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class GenInterface: LinearBase
+	internal partial class GenInterface: TXlsRecord
 	{
 		public GenInterface(int aOpCode, byte[] someFactor, EnumClass anEnum):
 			base(aOpCode, someFactor, anEnum)

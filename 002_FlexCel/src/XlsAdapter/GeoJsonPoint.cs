@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Reads optional chart details out of a raw record buffer; each getter returns its argument or
 	/// null when the bytes do not match the expected layout.
 	/// </summary>
-	internal class GeoJsonPoint : LinearBase
+	internal class GeoJsonPoint : TXlsRecord
 	{
 		internal GeoJsonPoint(int p_State_Length, byte[] p_State, EnumClass p_Mark_Length)
 			: base(p_State_Length, p_State, p_Mark_Length)

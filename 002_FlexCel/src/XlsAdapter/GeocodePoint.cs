@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class GeocodePoint : LinearBase
+	internal class GeocodePoint : TXlsRecord
 	{
 		internal GeocodePoint(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

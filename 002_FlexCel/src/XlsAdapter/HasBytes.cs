@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class HasBytes: LinearBase
+	internal class HasBytes: TXlsRecord
 	{
 		internal HasBytes(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
 		{

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class HostArg: LinearBase
+	internal class HostArg: TXlsRecord
 	{
 		internal HostArg(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

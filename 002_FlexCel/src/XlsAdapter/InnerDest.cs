@@ -3,7 +3,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Carries only the raw record; all decoding is in the base class.
 	/// </summary>
-	internal class InnerDest : LinearBase
+	internal class InnerDest : TXlsRecord
 	{
 		internal InnerDest(int p_Count_Length, byte[] p_Count, EnumClass p_WeakType_Length)
 			: base(p_Count_Length, p_Count, p_WeakType_Length)

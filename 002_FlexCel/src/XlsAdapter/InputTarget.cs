@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		/// The records that followed this one in the file and belong to it (continuations), kept
 		/// as they were read; null when there are none.
 		/// </summary>
-		internal LinearBase VnodeProcess;
+		internal TXlsRecord VnodeProcess;
 
 		#region Read and write
 		/// <summary>

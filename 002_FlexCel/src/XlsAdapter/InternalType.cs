@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 			return;
 		}
 		// ------------------------------------------------------------
-        internal static void TestAndNoArgs(ref LinearBase record, ref int recordPos, StringBuilder sb, byte optionFlags, ref byte newOptionFlags, int charCount)
+        internal static void TestAndNoArgs(ref TXlsRecord record, ref int recordPos, StringBuilder sb, byte optionFlags, ref byte newOptionFlags, int charCount)
 		{
 			byte flag1 = optionFlags;
 			while (true)

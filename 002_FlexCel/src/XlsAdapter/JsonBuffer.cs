@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The MTRSETTINGS record (2202): the multithreaded calculation settings of the workbook. The reader takes the workbook's concurrentManualCount from it; the writer makes a new one from that count.
 	/// </summary>
-	internal class JsonBuffer : LinearBase
+	internal class JsonBuffer : TXlsRecord
 	{
 		internal JsonBuffer(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

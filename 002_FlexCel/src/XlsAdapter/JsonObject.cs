@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int count = record.GenericEnum(0);
 			int pos = 2;
-			LinearBase current = record;
+			TXlsRecord current = record;
 			byte[] entry = new byte[6];
 			for (int i = 0; i < count; i++)
 			{

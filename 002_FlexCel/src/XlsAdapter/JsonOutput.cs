@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class JsonOutput : LinearBase
+	internal class JsonOutput : TXlsRecord
 	{
 		/// <summary>
 		/// True only for the record ids listed. Any other id returns false.

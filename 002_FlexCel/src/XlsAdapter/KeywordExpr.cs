@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class KeywordExpr : LinearBase
+	internal class KeywordExpr : TXlsRecord
 	{
 		internal KeywordExpr(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

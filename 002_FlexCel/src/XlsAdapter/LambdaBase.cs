@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class LambdaBase : LinearBase
+	internal class LambdaBase : TXlsRecord
 	{
 		internal LambdaBase(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class LeafFriendCls: LinearBase
+	internal class LeafFriendCls: TXlsRecord
 	{
 		internal LeafFriendCls(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

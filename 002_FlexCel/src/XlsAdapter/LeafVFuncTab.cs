@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// read with the workbook names and the load context it was read with.
 	/// (The generic LeafVFuncTab&lt;T&gt; of OperandsBase.cs is another class.)
 	/// </summary>
-	internal class LeafVFuncTab : LinearBase
+	internal class LeafVFuncTab : TXlsRecord
 	{
 		/// <summary>
 		/// The names of the workbook, which the formulas of the sub-records refer to.

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// 16 bits each) and the tooltip as UTF-16 text that ends with a 0 character. The hyperlink sets
 	/// the range to its own before the record is written.
 	/// </summary>
-	internal class LinearClamped : LinearBase
+	internal class LinearClamped : TXlsRecord
 	{
 		#region Layout
 		private const int RecordId = 2048;

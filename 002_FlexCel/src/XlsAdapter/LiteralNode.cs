@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// future record header (12 bytes), the record size (4 bytes), a 32-bit set of flags and up to two more flag
 	/// bytes; the options are read from and written to that data, so the record saves back with what was set.
 	/// </summary>
-	internal class LiteralNode : LinearBase
+	internal class LiteralNode : TXlsRecord
 	{
 		#region Layout
 		private const int RecordId = 2147;

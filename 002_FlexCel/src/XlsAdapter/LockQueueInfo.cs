@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Record 444 with a two-byte body holding a password hash, 0 meaning no password.
 	/// </summary>
-	internal class LockQueueInfo : LinearBase
+	internal class LockQueueInfo : TXlsRecord
 	{
         internal LockQueueInfo(int recordId, byte[] recordData, EnumClass offset)
             : base(recordId, recordData, offset)

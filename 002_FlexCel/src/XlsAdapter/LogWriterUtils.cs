@@ -13,10 +13,10 @@ namespace FlexCel.XlsAdapter
 		/// The first 2 bytes give the entry count as a little-endian UInt16 as read by BitConverter
 		/// on the usual platforms. Each entry then fills a buffer of fixed size.
 		/// </summary>
-		internal void OnDragLeave(LinearBase from, CustomDateTime w)
+		internal void OnDragLeave(TXlsRecord from, CustomDateTime w)
 		{
 			int sourceIndex = 0;
-			LinearBase tempIt1 = from;
+			TXlsRecord tempIt1 = from;
 			byte[] headBytes = new byte[2];
 			DatabaseSetup.OnLeave1(ref tempIt1, ref sourceIndex, headBytes);
 			// One buffer is reused for every entry, so Split1 must take what it needs before the

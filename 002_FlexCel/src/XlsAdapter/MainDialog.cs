@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class MainDialog: LinearBase
+	internal class MainDialog: TXlsRecord
 	{
 		internal MainDialog(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 			fConditionType = (TDataValidationConditionType)((strAtts & 240) >> 4);
 
 			// The strings may run into a continuation record; reading goes on from where they end.
-			LinearBase rec = record;
+			TXlsRecord rec = record;
 			int pos = 4;
 			fInputBoxCaption = ReadString(ref rec, ref pos);
 			fErrorBoxCaption = ReadString(ref rec, ref pos);
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A message stored as a single NUL character stands for no message.
 		/// </summary>
-		private static string ReadString(ref LinearBase rec, ref int pos)
+		private static string ReadString(ref TXlsRecord rec, ref int pos)
 		{
 			string s = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref rec, ref pos).OperatorsMask;
 			if (s == "\0") return null;

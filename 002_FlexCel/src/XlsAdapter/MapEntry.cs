@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class MapEntry: LinearBase
+	internal class MapEntry: TXlsRecord
 	{
 		internal MapEntry(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

@@ -2,7 +2,7 @@ using System;
 using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
-    internal class MemberGetter: LinearBase
+    internal class MemberGetter: TXlsRecord
     {
         internal BitVector16 CarriageReturn;
 

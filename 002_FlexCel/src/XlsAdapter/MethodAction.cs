@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// The PROT4REV record (431): whether the revision log of a shared workbook is locked, so that it
 	/// can't be turned off. The data is one 16-bit word, 1 when locked.
 	/// </summary>
-	internal class MethodAction : LinearBase
+	internal class MethodAction : TXlsRecord
 	{
 		#region Constructors
 		/// <summary>

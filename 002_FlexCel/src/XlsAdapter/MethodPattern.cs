@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal partial class MethodPattern: LinearBase
+	internal partial class MethodPattern: TXlsRecord
 	{
 		internal MethodPattern(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// of an xlsx workbook. Its data is the position of the sheet's stream (4 bytes), the options (visibility in the
 	/// low 2 bits of the first byte, the kind of sheet in the second), and the name, as a string with an 8-bit length.
 	/// </summary>
-	internal class Midpoint : LinearBase
+	internal class Midpoint : TXlsRecord
 	{
 		#region Constants
 		/// <summary>The id of the BOUNDSHEET record.</summary>

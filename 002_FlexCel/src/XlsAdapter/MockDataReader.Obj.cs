@@ -555,7 +555,7 @@ namespace FlexCel.XlsAdapter
 		#region Read and write
 		internal override void UseSetting(FakeTableIndex globals, TWorkbookGlobals names, XshdColor record)
 		{
-			LinearBase rec = (LinearBase)record;
+			TXlsRecord rec = (TXlsRecord)record;
 			byte[] data = rec.StateField;
 			Parts.Clear();
 			VnodeProcess = rec.DoNotAllow;
@@ -701,7 +701,7 @@ namespace FlexCel.XlsAdapter
 			writer.ExpandNodes(ftEnd);
 			writer.ExpandNodes(0);
 
-			for (LinearBase cont = VnodeProcess; cont != null; cont = cont.DoNotAllow)
+			for (TXlsRecord cont = VnodeProcess; cont != null; cont = cont.DoNotAllow)
 			{
 				int len = cont.StateField == null ? 0 : cont.StateField.Length;
 				writer.MakeVariable(checked((ushort)cont.OriginalAsset), checked((ushort)len));
@@ -714,7 +714,7 @@ namespace FlexCel.XlsAdapter
 		internal override long IsCompatible(ExcelFile xls)
 		{
 			long result = 4 + DataSize();
-			for (LinearBase cont = VnodeProcess; cont != null; cont = cont.DoNotAllow)
+			for (TXlsRecord cont = VnodeProcess; cont != null; cont = cont.DoNotAllow)
 			{
 				result += 4 + (cont.StateField == null ? 0 : cont.StateField.Length);
 			}

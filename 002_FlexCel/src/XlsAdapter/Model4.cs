@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class Model4: LinearBase
+	internal class Model4: TXlsRecord
 	{
 		internal Model4(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

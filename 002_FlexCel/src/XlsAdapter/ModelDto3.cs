@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ModelDto3: LinearBase
+	internal class ModelDto3: TXlsRecord
 	{
 		internal ModelDto3(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

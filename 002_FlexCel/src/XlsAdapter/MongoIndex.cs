@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class MongoIndex: LinearBase
+	internal class MongoIndex: TXlsRecord
 	{
 		internal MongoIndex(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

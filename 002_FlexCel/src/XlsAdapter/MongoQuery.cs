@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
 				StartColumnKey.HtmlTemplateId(Digest.j05a187f95ee3429fa928d60e82ff5015, Digest.b7830cd3a4bf2486d8c1d2887b05a7eeb);
 		}
 
-		internal override LinearBase SendNull()
+		internal override TXlsRecord SendNull()
 		{
 			// This reader never yields this kind of object, so reaching this method is an internal
 			// error.

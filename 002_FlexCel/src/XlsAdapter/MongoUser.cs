@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter;
 /// Reads a record whose data holds an object type, cell anchor, name and linked formulas at fixed
 /// byte offsets.
 /// </summary>
-internal class MongoUser : LinearBase
+internal class MongoUser : TXlsRecord
 {
     [Borrower]
     internal ExcelFile PauseAtStart;

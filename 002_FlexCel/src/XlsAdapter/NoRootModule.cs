@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class NoRootModule: LinearBase
+	internal class NoRootModule: TXlsRecord
 	{
 		internal NoRootModule(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

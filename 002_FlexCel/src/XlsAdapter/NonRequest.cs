@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The WRITEPROT record (134): the file asks to be opened read-only. It holds no data.
 	/// </summary>
-	internal class NonRequest : LinearBase
+	internal class NonRequest : TXlsRecord
 	{
 		internal NonRequest(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

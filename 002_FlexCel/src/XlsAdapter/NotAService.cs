@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class NotAService: LinearBase
+	internal class NotAService: TXlsRecord
 	{
 		internal NotAService(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// the continuation records that follow it. (The generic NullAstNode&lt;T&gt; of ReadDirection.cs is
 	/// another class.)
 	/// </summary>
-	internal class NullAstNode : LinearBase
+	internal class NullAstNode : TXlsRecord
 	{
 		internal NullAstNode(int id, byte[] data, EnumClass continuation) : base(id, data, continuation)
 		{

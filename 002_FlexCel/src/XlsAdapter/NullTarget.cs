@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
         /// streamPos advances as bytes are consumed and is shared across all nesting levels.
         /// </summary>
         internal static void GetVarNames(ExcelFile workbook, TContainerRecord parent,
-            ref LinearBase dataStream, ref int streamPos, bool useDumpingHandler,
+            ref TXlsRecord dataStream, ref int streamPos, bool useDumpingHandler,
             bool proxyOption, FakeTableIndex tableIndex, Issue101 context,
             EditTextBox settings)
         {
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
         /// ExtensionsOnly offset. This allows a partial read that a later call continues.
         /// </summary>
         internal static void PixelAlign(ColorPoint record, byte[] data,
-            ref LinearBase dataStream, ref int streamPos, bool useDumpingHandler, bool proxyOption, FakeTableIndex tableIndex)
+            ref TXlsRecord dataStream, ref int streamPos, bool useDumpingHandler, bool proxyOption, FakeTableIndex tableIndex)
         {
             // A record with zero data length reads nothing, even at the end of the stream.
             if (record.OsFlavor == 0) { return; }

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	using FlexCel.Core;
 	#endregion //Using Directives
 
-	internal class ObjectData:LinearBase
+	internal class ObjectData:TXlsRecord
 	{
 		internal ObjectData(int _Length, byte[] _State, EnumClass _Enums):base(_Length, _State, _Enums)
 		{

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 
         private readonly int m_HashCode;
 
-        internal ObjectWriter(ProjectionMode stringLengthType, ref LinearBase sst, ref int stringId)
+        internal ObjectWriter(ProjectionMode stringLengthType, ref TXlsRecord sst, ref int stringId)
 		{
 			this.m_StringLengthType = stringLengthType;
 
@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
             this.m_HashCode = OperatorsMask.GetHashCode();
 		}
 
-        private static byte[] ReadImplicitBlock(ref LinearBase sst, ref int stringId, int length)
+        private static byte[] ReadImplicitBlock(ref TXlsRecord sst, ref int stringId, int length)
         {
             // Large blocks are read in pieces of at most 8224 bytes and joined; a length that fits
             // in one piece is read directly.

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class OptionInfo: LinearBase
+	internal class OptionInfo: TXlsRecord
 	{
 		internal OptionInfo(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ParserState: LinearBase
+	internal class ParserState: TXlsRecord
 	{
 		internal ParserState(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class Performer:LinearBase
+	internal class Performer:TXlsRecord
 	{
 		#region Constructors
 		internal Performer(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc)

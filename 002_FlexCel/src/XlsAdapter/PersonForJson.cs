@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TShapeOptionsRecord ExecuteLine(FooLayout textGlyph, ref int sheetIndex, FakeTableIndex id)
 		{
-            LinearBase value = this;
+            TXlsRecord value = this;
             int statePtr = 8;
             byte[] workingBufferLocal = new byte[8];
             Array.Copy(StateField, 0, workingBufferLocal, 0, 8);
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// Moves on through the following records until the parser reports it has finished;
 		/// sheetIndex is left at the last record used.
 		/// </summary>
-		private static TShapeOptionsRecord WithFlags(FooLayout dispatcher, ref int sheetIndex, FakeTableIndex propActionName, byte[] expressionCache, ref LinearBase node, ref int statePtr)
+		private static TShapeOptionsRecord WithFlags(FooLayout dispatcher, ref int sheetIndex, FakeTableIndex propActionName, byte[] expressionCache, ref TXlsRecord node, ref int statePtr)
 		{
 			TShapeOptionsRecord Back = new TShapeOptionsRecord(new BundlePipeline(expressionCache), null, null, null);
 
@@ -40,10 +40,10 @@ namespace FlexCel.XlsAdapter
                 if (!Back.AddMatcher())
 				{
 					sheetIndex++;
-					// Running past the list end, or reaching a record that is not a LinearBase, is
+					// Running past the list end, or reaching a record that is not a TXlsRecord, is
 					// treated as an Escher loading error.
 					if (sheetIndex >= dispatcher.Count) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
-					node = dispatcher[sheetIndex] as LinearBase;
+					node = dispatcher[sheetIndex] as TXlsRecord;
 					if (node == null) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
 					// Each new record is read from its own start.

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	using FlexCel.Core;
 	#endregion //Using Directives
 
-	internal class PrepareInfo: LinearBase
+	internal class PrepareInfo: TXlsRecord
 	{
 		#region Variables
 		internal BitVector16 Bits;
@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
 			if (this.IsSelfReference || this.IsAddIn)
 				return string.Empty;
 
-			LinearBase obj = this;
+			TXlsRecord obj = this;
 			int c = 2;
 			// Reads the first string, which starts at offset 2.
 			string operators = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref obj, ref c).OperatorsMask;
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
 			if (newRefHeaders >= Count) return TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef);
 
 
-			LinearBase obj = this;
+			TXlsRecord obj = this;
 			int c = 2;
 			try
 			{
@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
 			newSchema = EntryThisSym.ForOpenType(newSchema);
 
 			int Count = GenericEnum(0);
-			LinearBase obj = this;
+			TXlsRecord obj = this;
 			int c = 2;
 			// Index 0 is the path string, so a match at i refers to sheet i - 1; the comparison
 			// ignores case.

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// The WINDOWPROTECT record (25): whether the windows of the workbook are protected. The data is one 16-bit word,
 	/// 1 when protected. A record read from a file is kept as it was read and written back as it is.
 	/// </summary>
-	internal class PropertySig : LinearBase
+	internal class PropertySig : TXlsRecord
 	{
 		internal PropertySig(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

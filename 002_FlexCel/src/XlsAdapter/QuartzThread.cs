@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class QuartzThread: LinearBase
+	internal class QuartzThread: TXlsRecord
 	{
 		#region Constructors
 		internal QuartzThread(int id, byte[] data, EnumClass e):

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter;
 
-internal class RealTimer : LinearBase
+internal class RealTimer : TXlsRecord
 {
     [Borrower]
     private readonly NulloResponse FakeEnvelope;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ReplayAdal: LinearBase
+	internal class ReplayAdal: TXlsRecord
 	{
 		internal bool CenterBefore;
 

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ReplayNetwork : LinearBase
+	internal class ReplayNetwork : TXlsRecord
 	{
 		internal ReplayNetwork(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	/// record back into one with printer data. (The generic ResolveOptions&lt;K, T&gt; of
 	/// ResolveOptions.cs is another class.)
 	/// </summary>
-	internal class ResolveOptions : LinearBase
+	internal class ResolveOptions : TXlsRecord
 	{
 		#region Constructors
 		/// <summary>

@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
             // Entries start after the eight-byte header holding the two counts.
             int position = 8;
 
-            LinearBase current = record;
+            TXlsRecord current = record;
 
             // Presizes from the declared unique count, capped by the record length so a corrupt
             // count cannot force a huge allocation; the result is never negative.
@@ -413,7 +413,7 @@ namespace FlexCel.XlsAdapter
 
 
 	#region DataClasses
-	internal class DateRequest : LinearBase
+	internal class DateRequest : TXlsRecord
 	{
         internal DateRequest(int id, byte[] data, EnumClass owner)
             : base(id, data, owner)

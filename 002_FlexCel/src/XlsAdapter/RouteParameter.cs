@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// A chart record. Besides its own data it may own a list of child records, which are written
 	/// right after it, counted in its size and copied with it.
 	/// </summary>
-	internal class RouteParameter : LinearBase
+	internal class RouteParameter : TXlsRecord
 	{
 		/// <summary>
 		/// The child records, or null when the record has none.

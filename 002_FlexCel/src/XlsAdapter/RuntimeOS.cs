@@ -482,7 +482,7 @@ namespace FlexCel.XlsAdapter
                         while (j + 1 < currentMarkerGroup.SubExpr.Count)
                         {
                             j++;
-                            LinearBase? onCode = currentMarkerGroup.SubExpr[j] as LinearBase;
+                            TXlsRecord? onCode = currentMarkerGroup.SubExpr[j] as TXlsRecord;
                             if (onCode == null) continue;
                             switch ((TableAttribute)onCode.OriginalAsset)
                             {

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class SQLite3 : LinearBase
+	internal class SQLite3 : TXlsRecord
 	{
 
 		#region Class Data
@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class CookieParser : LinearBase
+	internal class CookieParser : TXlsRecord
 	{
 		internal CookieParser() : base(0x000A, ValidateResult.GetStringIndex<byte>(), null) {}
 
@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class HslColor : LinearBase
+	internal class HslColor : TXlsRecord
 	{
 		#region Construction
 
@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
 			r.SetEventProps(StateField, StateField.Length);
 		}
 	}
-	internal class AnonymousType : LinearBase
+	internal class AnonymousType : TXlsRecord
 	{
 		internal AnonymousType(int recordID, byte[] contData, EnumClass recordTemplate)
 			: base(recordID, contData, recordTemplate)

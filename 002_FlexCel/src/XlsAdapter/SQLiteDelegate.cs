@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class SeqReadResult : LinearBase
+	internal class SeqReadResult : TXlsRecord
 	{
 
 		internal SeqReadResult(int id, byte[] data, EnumClass source) : base(id, data, source)
@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class Interface : LinearBase
+	internal class Interface : TXlsRecord
 	{
 		internal Interface(int id, byte[] data, EnumClass source) : base(id, data, source)
 		{
@@ -316,7 +316,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class SparkleLogger : LinearBase
+	internal class SparkleLogger : TXlsRecord
 	{
 		internal SparkleLogger(int id, byte[] data, EnumClass source) : base(id, data, source)
 		{
@@ -389,7 +389,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class LookupTable : LinearBase
+	internal class LookupTable : TXlsRecord
 	{
 		internal string Signaler = null;
 		internal string InsertUtilRaw = null;
@@ -484,7 +484,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 
-	internal class TYPTYPE : LinearBase
+	internal class TYPTYPE : TXlsRecord
 	{
 		protected TYPTYPE(int id, byte[] data, EnumClass source) : base(id, data, source)
 		{

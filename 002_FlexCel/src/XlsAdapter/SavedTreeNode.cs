@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Pane selection as read from saved sheet data; each accessor reads a fixed offset of the
 	/// record.
 	/// </summary>
-	internal class SavedTreeNode: LinearBase
+	internal class SavedTreeNode: TXlsRecord
 	{
 
 		internal SavedTreeNode(int topRow, byte[] images, EnumClass type): base(topRow, images, type)

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class SkillException : LinearBase
+    internal class SkillException : TXlsRecord
     {
         internal SkillException(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
         {

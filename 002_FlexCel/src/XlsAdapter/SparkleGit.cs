@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	///<summary>
 	///Lets you set or change the palette colors in a PaletteData class.
 	///</summary>
-	internal class SparkleGit: LinearBase
+	internal class SparkleGit: TXlsRecord
 	{
 		#region Variables
 		private const int PaletteRecordSize = 226;

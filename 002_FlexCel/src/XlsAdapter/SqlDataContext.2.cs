@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// was read and written back as it is. (The generic SqlDataContext&lt;T&gt; of SqlDataContext.cs is
 	/// another class.)
 	/// </summary>
-	internal class SqlDataContext : LinearBase
+	internal class SqlDataContext : TXlsRecord
 	{
 		internal SqlDataContext(int id, byte[] data, EnumClass continuation) : base(id, data, continuation)
 		{

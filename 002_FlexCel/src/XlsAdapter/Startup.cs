@@ -4,7 +4,7 @@ using System;
 
 namespace FlexCel.XlsAdapter
 {
-	class Startup : LinearBase
+	class Startup : TXlsRecord
 	{
 		private const FlexCel.Core.TracedNode SavedCulture = (FlexCel.Core.TracedNode)66;
 		private const FlexCel.Core.TracedNode IteratorBody = (FlexCel.Core.TracedNode)65;

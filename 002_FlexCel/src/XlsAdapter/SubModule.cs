@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// sheet keeps these records in its autofilter store (InputTypeModel.CommitterID) as they were read,
 	/// and writes them back with the column following inserted and deleted columns.
 	/// </summary>
-	internal class SubModule : LinearBase
+	internal class SubModule : TXlsRecord
 	{
 		internal SubModule(int id, byte[] data, EnumClass continuation) : base(id, data, continuation)
 		{

@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
         internal void CreateDataDto(FakeTableIndex loader, TWorkbookGlobals globals, MemberProps record, bool isChart)
         {
             Workbook = globals.FileFormatVersion;
-            LinearBase data = record;
+            TXlsRecord data = record;
             int pos = record.OriginalAsset == HeaderDrawingRecordId ? 14 : 0;
 
             if (StackBefore == null)

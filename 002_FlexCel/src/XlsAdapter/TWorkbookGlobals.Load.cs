@@ -35,7 +35,7 @@ internal partial class TWorkbookGlobals
 	internal ThreeExtension BtnClose;
 	internal ColorsFixture DumpResponse2;
 	/// <summary>The GUIDTYPELIB record (the type library of the macro project), kept as read.</summary>
-	internal LinearBase GenericFailure;
+	internal TXlsRecord GenericFailure;
 	/// <summary>The record that ends the global section.</summary>
 	internal CookieParser CanShutdown;
 	/// <summary>The write protection, file sharing, interface and write access records.</summary>

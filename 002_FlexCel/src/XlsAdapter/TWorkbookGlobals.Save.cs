@@ -428,7 +428,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// A record whose Pocket Excel data is the same as its xls data (code page, country).
 	/// </summary>
-	private static void WritePxlRecord(Reversible writer, byte recordId, LinearBase record)
+	private static void WritePxlRecord(Reversible writer, byte recordId, TXlsRecord record)
 	{
 		if (record == null || record.StateField == null) return;
 		writer.ChangeLinePart(recordId);

@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
                          globals.TextSpan, globals.GetBlockType, globals.EndConstant, fmt, requestedHost, globals.Default, null, globals.TimeSpanField, globals);
 
                          workbookSheet.SearchMulti();
-                         LinearBase inFile = null;
+                         TXlsRecord inFile = null;
                          // Skips records until one whose OriginalAsset is 10. If the template has
                          // no such record the loop never stops, and a null return from SendNull
                          // would throw.

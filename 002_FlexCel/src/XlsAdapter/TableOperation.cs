@@ -2,7 +2,7 @@
 
 namespace FlexCel.XlsAdapter
 {
-    internal class TableOperation : LinearBase
+    internal class TableOperation : TXlsRecord
     {
         public TableOperation(byte[] content, EnumClass mode) : base(2173, content, mode) { }
 

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class TfBased : LinearBase
+	internal class TfBased : TXlsRecord
 	{
 		internal TfBased(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

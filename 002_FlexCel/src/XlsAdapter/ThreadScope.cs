@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ThreadScope: LinearBase
+	internal class ThreadScope: TXlsRecord
 	{
 		internal ThreadScope(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

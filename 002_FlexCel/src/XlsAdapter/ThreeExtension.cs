@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ThreeExtension: LinearBase
+	internal class ThreeExtension: TXlsRecord
 	{
 		internal ThreeExtension(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ThrowStatement : LinearBase
+	internal class ThrowStatement : TXlsRecord
 	{
 		internal ThrowStatement(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
 		{

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// the xls layout: height (twips), option flags, color index, weight, super/subscript, underline,
 	/// family, charset, a reserved byte and the name (length, unicode flag and characters).
 	/// </summary>
-	internal class UniquePolicy : LinearBase
+	internal class UniquePolicy : TXlsRecord
 	{
 		#region Variables
 		private TFlxFont FFont;

@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 	}
 
-	internal abstract class OutputVisitor : LinearBase
+	internal abstract class OutputVisitor : TXlsRecord
 	{
 		protected int LineUp;
 		[Borrower]

@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 			if (series.SubExpr == null) return 0;
 			for (int i = series.SubExpr.Count - 1; i >= 0; i--)
 			{
-				LinearBase r = series.SubExpr[i] as LinearBase;
+				TXlsRecord r = series.SubExpr[i] as TXlsRecord;
 				if (r != null && r.OriginalAsset == SerToCrtRecordId && r.StateField != null && r.StateField.Length >= 2) return r.GenericEnum(0);
 			}
 			return 0;
@@ -330,7 +330,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < format.SubExpr.Count; i++)
 			{
-				LinearBase r = format.SubExpr[i] as LinearBase;
+				TXlsRecord r = format.SubExpr[i] as TXlsRecord;
 				if (r == null || r.StateField == null) continue;
 				byte[] d = r.StateField;
 				switch (r.OriginalAsset)
@@ -743,7 +743,7 @@ namespace FlexCel.XlsAdapter
 				if (s.TestInt32RefId() != position || s.SubExpr == null) continue;
 				for (int i = 0; i < s.SubExpr.Count; i++)
 				{
-					LinearBase r = s.SubExpr[i] as LinearBase;
+					TXlsRecord r = s.SubExpr[i] as TXlsRecord;
 					if (r != null && r.OriginalAsset == SerAuxTrendRecordId) return ReadTrendline(s, r.StateField);
 				}
 			}

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter;
 /// These record types add nothing to the base class; they exist only so each type can be told apart
 /// from the others.
 /// </summary>
-internal class PragmaCmd : LinearBase
+internal class PragmaCmd : TXlsRecord
 {
     internal PragmaCmd(int id, byte[] data, EnumClass owner)
         : base(id, data, owner)

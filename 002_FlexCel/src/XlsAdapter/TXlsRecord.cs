@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// A record of an xls stream kept as its id and raw data, with the continuation records that follow it
 	/// (DoNotAllow). The typed records derive from it and read or change their fields in StateField.
 	/// </summary>
-	internal class LinearBase : XshdColor
+	internal class TXlsRecord : XshdColor
 	{
 		#region Variables
 		/// <summary>
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal LinearBase(int id, byte[] data, EnumClass continuation)
+		internal TXlsRecord(int id, byte[] data, EnumClass continuation)
 		{
 			OriginalAsset = id;
 			StateField = data;
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected override XshdColor CheckBase(TCopyContext copyFrom)
 		{
-			LinearBase Result = (LinearBase)MemberwiseClone();
+			TXlsRecord Result = (TXlsRecord)MemberwiseClone();
 			if (StateField != null) Result.StateField = (byte[])StateField.Clone();
 			Result.DoNotAllow = (EnumClass)NotOutputJson1(DoNotAllow, copyFrom);
 			return Result;

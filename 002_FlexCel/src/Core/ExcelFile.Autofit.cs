@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	// Members of ExcelFile for the autofit of the cell list (XlsAdapter DtoType).
+	// Members of ExcelFile for the autofit of the cell list (XlsAdapter TCellList).
 	public abstract partial class ExcelFile
 	{
 		/// <summary>

@@ -531,7 +531,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 
-		internal string GroupContains(DtoType names, FlexCel.Core.FermionTerm options)
+		internal string GroupContains(TCellList names, FlexCel.Core.FermionTerm options)
 		{
 			
 			switch (KeyboardMap)

@@ -1416,7 +1416,7 @@ namespace FlexCel.XlsAdapter
 		/// already calculated. A start stamp equal to it means evaluation re-entered this cell,
 		/// which is a circular reference.
 		/// </summary>
-		internal void IsSingular(DtoType sheetData, ExcelFile workbook, int sheet, FlexCel.Core.ProxyBase state, SparkleWatcher watcher, PartialInput stamp)
+		internal void IsSingular(TCellList sheetData, ExcelFile workbook, int sheet, FlexCel.Core.ProxyBase state, SparkleWatcher watcher, PartialInput stamp)
 		{
 			if (this.IsRelativeTime(stamp))
 			{
@@ -1535,7 +1535,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the XML cell. The "t" attribute comes first, then the "f" element, which is
 		/// written for arrays, data tables and ordinary formulas, and then the cached value.
 		/// </summary>
-		internal override void CreateProvider(DiskIo writer, int row, DtoType sheetData, MetadataTable options)
+		internal override void CreateProvider(DiskIo writer, int row, TCellList sheetData, MetadataTable options)
 		{
 			string text = this.TestDateTime(options.CmapLength);
 			if (text != null)

@@ -287,7 +287,7 @@ namespace FlexCel.XlsAdapter
         /// Reads only the bridge with SpanStack 3, the one holding the bubble sizes; a missing
         /// child list gives an empty series.
         /// </summary>
-        internal ChartBubbleSeries CreateDeco(ExcelFile f, DtoType o, int si, bool readDefinitions, bool readValues, FermionTerm context, bool recalculate)
+        internal ChartBubbleSeries CreateDeco(ExcelFile f, TCellList o, int si, bool readDefinitions, bool readValues, FermionTerm context, bool recalculate)
         {
             ChartBubbleSeries res = new();
 
@@ -311,7 +311,7 @@ namespace FlexCel.XlsAdapter
             return res;
         }
 
-        internal ChartSeries ReadIA64Image(ExcelFile xls, DtoType t, int si, bool readDefinitions, bool readValues, bool readOptions, double scale, FermionTerm ctx, bool recalculate)
+        internal ChartSeries ReadIA64Image(ExcelFile xls, TCellList t, int si, bool readDefinitions, bool readValues, bool readOptions, double scale, FermionTerm ctx, bool recalculate)
         {
             ChartSeries res = new();
             if (StateUnfocused == null) return res;
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
         /// contributes at most one error bar record, since the inner scan stops once one has been
         /// applied.
         /// </summary>
-        private void GetParser(ChartSeries series, DtoType t, FermionTerm ctx, ExcelFile f, int si)
+        private void GetParser(ChartSeries series, TCellList t, FermionTerm ctx, ExcelFile f, int si)
         {
             for (int overIdx = 0; overIdx < linkedSeries.Count; overIdx++)
             {

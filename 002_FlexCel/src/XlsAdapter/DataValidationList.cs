@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		/// Adds a range read for a validation. Ranges read for the same validation object join the
 		/// rule made for the first of them.
 		/// </summary>
-		internal void SetSummary(TXlsCellRange range, TDataValidationInfo info, DtoType cells, bool isBiff8, bool absoluteR1C1, ConversionType firstCell)
+		internal void SetSummary(TXlsCellRange range, TDataValidationInfo info, TCellList cells, bool isBiff8, bool absoluteR1C1, ConversionType firstCell)
 		{
 			if (FList.Count > 0 && FList[FList.Count - 1].CameFrom(info))
 			{
@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 			return AwaitAwait(true) > 0;
 		}
 
-		internal TDataValidationInfo NodeToEnd(int index, DtoType cells, bool showRelatives, FermionTerm options)
+		internal TDataValidationInfo NodeToEnd(int index, TCellList cells, bool showRelatives, FermionTerm options)
 		{
 			return FList[index].GetInfo(cells, showRelatives, options);
 		}

@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
         
-		public void SetMetadata(DtoType type, ExcelFile xls, int sheet)
+		public void SetMetadata(TCellList type, ExcelFile xls, int sheet)
 		{
 			xls.Identifier = new FlexCel.Core.CecilType();
 			try

@@ -35,7 +35,7 @@ internal class DynamicUtils
         fields.Clear();
     }
         
-    public void LoadFromRange(ExcelFile xls, TTable table, TTableDefinition tableDef, DtoType cells, bool createFields)
+    public void LoadFromRange(ExcelFile xls, TTable table, TTableDefinition tableDef, TCellList cells, bool createFields)
     {
         if (createFields)
         {
@@ -349,7 +349,7 @@ internal class DynamicUtils
     internal void x17e6c8916a804821926f3147477d630c(TTableColumn field) { Add(field); }
     internal void caf6b41ca15b74d168b711301c2a12367(int index, TTableColumn field) { Insert(index, field); }
     internal void m01e168fec8d244e8a2674ac347714565(int index, int count) { RemoveRange(index, count); }
-    internal void t77ae682f06c54d2bb96fb4eb56bc9ac1(ExcelFile xls, TTable table, TTableDefinition tableDef, DtoType cells, bool createFields) { LoadFromRange(xls, table, tableDef, cells, createFields); }
+    internal void t77ae682f06c54d2bb96fb4eb56bc9ac1(ExcelFile xls, TTable table, TTableDefinition tableDef, TCellList cells, bool createFields) { LoadFromRange(xls, table, tableDef, cells, createFields); }
     internal string nf5dc94d590334a0294b8de934cb3d984(int index) { return GetDefaultColumnName(index); }
     internal int dfe6e7bc3d94242ab887a32b4b3284a14() { return GetNextColumnId(); }
     #endregion

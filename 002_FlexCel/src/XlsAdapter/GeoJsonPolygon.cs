@@ -116,12 +116,12 @@ namespace FlexCel.XlsAdapter
 			return text != null && text.RecenterView();
 		}
 
-		public abstract ChartSeries Singularize(ExcelFile xls, DtoType names, int sheet, bool getDefinitions, bool getValues, bool getOptions, double factor, FermionTerm formulaOptions, bool includeHidden, int chartOptionsIndex);
+		public abstract ChartSeries Singularize(ExcelFile xls, TCellList names, int sheet, bool getDefinitions, bool getValues, bool getOptions, double factor, FermionTerm formulaOptions, bool includeHidden, int chartOptionsIndex);
 
 		/// <summary>
 		/// The default is null. Only the bubble series overrides this.
 		/// </summary>
-		public virtual ChartBubbleSeries HasRules(ExcelFile xls, DtoType names, int sheet, bool getDefinitions, bool getValues, FermionTerm formulaOptions, bool includeHidden)
+		public virtual ChartBubbleSeries HasRules(ExcelFile xls, TCellList names, int sheet, bool getDefinitions, bool getValues, FermionTerm formulaOptions, bool includeHidden)
 		{
 			return null;
 		}

@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
             return clone;
         }
 
-        internal void ShowAll(DtoType ectx, TSheetColumns firstDS)
+        internal void ShowAll(TCellList ectx, TSheetColumns firstDS)
         {
             // Trials is handled only when CenterBefore is set, then the flag is cleared, so each
             // change is applied once.
@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void DropTable(DtoType ectx, TSheetColumns firstDS, LeafAlias recordAndFormatting, MvxApplicable backChainType, TXlsCellRange convertGuid)
+        internal void DropTable(TCellList ectx, TSheetColumns firstDS, LeafAlias recordAndFormatting, MvxApplicable backChainType, TXlsCellRange convertGuid)
         {
             ShowAll(ectx, firstDS);
             SimpleFunction.NewLines(recordAndFormatting, NoMutex);

@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The size of the row in an xls file: its cells and its ROW record, which the sheet writes before the cells of
-		/// its block of rows (DtoType.RemoveValue) and so measures with them.
+		/// its block of rows (TCellList.RemoveValue) and so measures with them.
 		/// </summary>
 		internal override long roundpos
 		{

@@ -488,7 +488,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns the rule as a TDataValidationInfo. Token formulas are written as text relative to
 		/// the first cell when showRelatives is true, else relative to A1.
 		/// </summary>
-		internal TDataValidationInfo GetInfo(DtoType cells, bool showRelatives, FermionTerm options)
+		internal TDataValidationInfo GetInfo(TCellList cells, bool showRelatives, FermionTerm options)
 		{
 			TDataValidationInfo dv = new TDataValidationInfo();
 			dv.ValidationType = fValidationType;

@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
         internal override XshdColor RenameProject(TypeManager owner, TCopyContext ti)
         {
             MapReduceCount fr=(MapReduceCount)base.RenameProject(owner, ti);
-            DtoType.ValidateNull(0, ti.Conditional, ti.ScssOption, this.StateField, fr.StateField);
+            TCellList.ValidateNull(0, ti.Conditional, ti.ScssOption, this.StateField, fr.StateField);
             return fr;
         }
         #endregion

@@ -388,7 +388,7 @@ namespace FlexCel.XlsAdapter
             props.LpszClass.ShapeOptions = new TShapeOptionList();
         }
 
-        public override ChartSeries Singularize(ExcelFile xls, DtoType names, int sheet, bool getDefinitions, bool getValues, bool getOptions, double factor, FermionTerm formulaOptions, bool includeHidden, int chartOptionsIndex)
+        public override ChartSeries Singularize(ExcelFile xls, TCellList names, int sheet, bool getDefinitions, bool getValues, bool getOptions, double factor, FermionTerm formulaOptions, bool includeHidden, int chartOptionsIndex)
         {
             ChartSeries r = new ChartSeries();
             bool textAll = true;
@@ -505,7 +505,7 @@ namespace FlexCel.XlsAdapter
             return r;
         }
 
-        protected virtual void GetConstructor(ChartSeries series, ExcelFile xls, int sheet, DtoType names, FermionTerm formulaOptions)
+        protected virtual void GetConstructor(ChartSeries series, ExcelFile xls, int sheet, TCellList names, FermionTerm formulaOptions)
         {
         }
 
@@ -718,7 +718,7 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        public string PseudoClass(NullConstant formula, DtoType names, FermionTerm formulaOptions)
+        public string PseudoClass(NullConstant formula, TCellList names, FermionTerm formulaOptions)
         {
             if (formula != null)
                 return OptionalNode.CtorsCache(formula.ie19c52f433bd4bb1a5cce6df5b68fbea, 0, 0, names, formulaOptions);

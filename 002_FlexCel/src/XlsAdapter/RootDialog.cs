@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
         /// Child records are applied in list order, so a later child overrides values set from the
         /// flags, such as the Show* options set by an HTBOTTOMLEFT child.
         /// </summary>
-        internal TDataLabel Test1744(ExcelFile xls, DtoType type, int dataPointToUse, bool getLabelCells, bool getLabelValues, double scaleFactor, FermionTerm formulaFixer, bool keepFormulaReferencesAbsolute)
+        internal TDataLabel Test1744(ExcelFile xls, TCellList type, int dataPointToUse, bool getLabelCells, bool getLabelValues, double scaleFactor, FermionTerm formulaFixer, bool keepFormulaReferencesAbsolute)
         {
             TDataLabel ret = new TDataLabel();
             bool hideIfNull;

@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 			if (source == null) return;
 			for (int i = start + 2; i < data.Length; i += step)
 			{
-				DtoType.ValidateNull(i, source, target, data, newData);
+				TCellList.ValidateNull(i, source, target, data, newData);
 			}
 		}
 	}

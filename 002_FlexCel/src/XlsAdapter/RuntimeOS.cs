@@ -424,7 +424,7 @@ namespace FlexCel.XlsAdapter
         /// Builds one axis pair for each axis-group record in the chart. Returns null when there is
         /// no chart record or no axis group.
         /// </summary>
-        internal TChartAxis[]? ForwardChar2(ExcelFile xls, Guid aChart, DtoType norm, double zoomFactor, bool fullFontSize)
+        internal TChartAxis[]? ForwardChar2(ExcelFile xls, Guid aChart, TCellList norm, double zoomFactor, bool fullFontSize)
         {
             if (EnumExpr == null) return null;
 

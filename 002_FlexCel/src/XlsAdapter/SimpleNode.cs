@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 		/// formula exists. When the holder's flag is false the definition is set to null, so the
 		/// result does not depend on an earlier value.
 		/// </summary>
-		public override ChartBubbleSeries HasRules(ExcelFile workbook, DtoType dtoType, int sheetIndex, bool getDefinitions, bool getValues, FermionTerm term, bool flag)
+		public override ChartBubbleSeries HasRules(ExcelFile workbook, TCellList dtoType, int sheetIndex, bool getDefinitions, bool getValues, FermionTerm term, bool flag)
 		{
 			var series = new ChartBubbleSeries();
 

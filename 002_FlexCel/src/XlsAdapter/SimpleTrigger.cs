@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        protected override void GetConstructor(ChartSeries series, ExcelFile xls, int sheet, DtoType context, FermionTerm options)
+        protected override void GetConstructor(ChartSeries series, ExcelFile xls, int sheet, TCellList context, FermionTerm options)
         {
             base.GetConstructor(series, xls, sheet, context, options);
             // With no stored error bars the series keeps whatever error bars the base call left on
@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
         /// Returns null when there is no source or no inner formula data, so a missing custom range
         /// gives a null definition.
         /// </summary>
-        private string WriteObject(WrappingReader source, DtoType context, FermionTerm options)
+        private string WriteObject(WrappingReader source, TCellList context, FermionTerm options)
         {
             if (source == null || source.lac8939332644404c952d629907ba7d68 == null)
                 return null;

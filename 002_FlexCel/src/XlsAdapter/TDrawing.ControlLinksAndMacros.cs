@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns null when the cell holds no control or no text record; when there is no macro
 		/// record the short name text is returned instead.
 		/// </summary>
-		internal string UploadTextFile(int cell, string entry, DtoType ansi, TWorkbookGlobals offset)
+		internal string UploadTextFile(int cell, string entry, TCellList ansi, TWorkbookGlobals offset)
 		{
 			// Every lookup in this class needs the drawing data to be loaded, so each public entry
 			// point fails early with a loading error when it is absent.
@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 			return c.CreateAnswer(ansi, offset);
 		}
 
-		private string GetShortName(TContainerRecord s, DtoType encf2)
+		private string GetShortName(TContainerRecord s, TCellList encf2)
 		{
 			TShapeOptionsRecord lsn = s.GetListRoot<TShapeOptionsRecord>();
 			if (lsn == null) return null;
@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 			}
 			return false;
 		}
-		internal string ReadArray(int index, string row, DtoType ali)
+		internal string ReadArray(int index, string row, TCellList ali)
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);

@@ -3435,7 +3435,7 @@ namespace FlexCel.XlsAdapter
             return drawCell.Directives(xls, RestfulService.RedLevels);
         }
 
-        internal string GetRequestId(DtoType dt)
+        internal string GetRequestId(TCellList dt)
         {
             MockDataReader drawCell = ToRegex();
             if (drawCell == null) return null;

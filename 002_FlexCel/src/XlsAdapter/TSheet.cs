@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The column list: widths, formats and options of the columns.</summary>
 		internal TSheetColumns LocalId;
 		/// <summary>The cells and rows of the sheet.</summary>
-		internal DtoType FindContact;
+		internal TCellList FindContact;
 		/// <summary>The chart records of the sheet (a chart sheet's chart; empty for other kinds).</summary>
 		internal RuntimeOS TokenMissing;
 		/// <summary>The objects of the sheet (images, shapes, comments' boxes, controls).</summary>
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 			}
 			// Made before the cells, which take it in their constructor.
 			LocalId = new TSheetColumns(parent, false);
-			FindContact = new DtoType(parent, LocalId, DefaultUser, isMacro);
+			FindContact = new TCellList(parent, LocalId, DefaultUser, isMacro);
 			TokenMissing = new RuntimeOS(parent);
 			NonceLock = new TDrawing();
 			EventUpdated = new TDrawing();
@@ -1180,7 +1180,7 @@ namespace FlexCel.XlsAdapter
 			result.DefaultUser = DefaultUser == null ? new HostBase() : DefaultUser.ExitThread(context);
 			// The cells read the default row height from the sheet options, so they are made again
 			// over the copied ones.
-			result.FindContact = new DtoType(parent, result.LocalId, result.DefaultUser, FindContact.VersionStacks);
+			result.FindContact = new TCellList(parent, result.LocalId, result.DefaultUser, FindContact.VersionStacks);
 			result.LocalId.SetIndexRecord = LocalId.SetIndexRecord;
 			result.LocalId.EnsureBlockThreshold = LocalId.EnsureBlockThreshold;
 			result.RouteTries = RouteTries == null ? new VenueResponse() : RouteTries.ContainsGetter(context);

@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
 			return new TTableFormula(formula.ac70c6bb4e82c44e5896c0be1d85d8467(formulaContext), formula.aa41d3bb6ca9343aca061b67a53d0f003);
 		}
 
-		public static TTable CreateFromDefinition(ExcelFile xls, TTableDefinition definition, int id, Guid uid, DtoType options)
+		public static TTable CreateFromDefinition(ExcelFile xls, TTableDefinition definition, int id, Guid uid, TCellList options)
 		{
 			// The name is checked before any state is built, so an invalid name throws without
 			// creating a table.
@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Unlike CreateFromDefinition, this neither checks nor changes the table name.
 		/// </summary>
-		public void SetDefinition(ExcelFile xls, TTableDefinition definition, DtoType options)
+		public void SetDefinition(ExcelFile xls, TTableDefinition definition, TCellList options)
 		{
 			TXlsCellRange range = definition.Range.Dec();
 			SetRange(range);

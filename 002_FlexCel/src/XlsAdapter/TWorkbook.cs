@@ -587,7 +587,7 @@ internal class TWorkbook
     /// </summary>
     internal void SingleWrite(int SheetNo, bool GoToCell) 
     {
-        DtoType XN = _Sheets[SheetNo].FindContact;
+        TCellList XN = _Sheets[SheetNo].FindContact;
         int rc = XN.RowCount;
         for (int r = 0; r < rc; r++)
         {

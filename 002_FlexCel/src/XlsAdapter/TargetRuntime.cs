@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
         readonly Stack<Configurator> NewIn20 = new Stack<Configurator>();
 
         [Borrower]
-        private DtoType Facility;
+        private TCellList Facility;
         [Borrower]
         private readonly TWorkbookGlobals ActiveLambdas;
         [Borrower]
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         internal StreamResponse WasContentSet;
 
-        public TargetRuntime(TSheet target, DtoType drawer, TWorkbookGlobals partLocker, FakeTableIndex driver, StreamResponse misc)
+        public TargetRuntime(TSheet target, TCellList drawer, TWorkbookGlobals partLocker, FakeTableIndex driver, StreamResponse misc)
         {
             this.OrderedStage = target;
             this.Facility = drawer;

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected Guid CurrentSheet;
 
-		internal readonly DtoType MonthMap;
+		internal readonly TCellList MonthMap;
 
 		protected TFlxChartFont FDefaultFont;
 		protected TFlxChartFont FDefaultLabelFont;
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		/// Font scaling starts at 1.0 in both directions so fonts keep their stored size until a
 		/// caller changes it.
 		/// </summary>
-		internal XlsBaseChart(ExcelFile xls, TChartSheet pixAutoHide, DtoType monthMap)
+		internal XlsBaseChart(ExcelFile xls, TChartSheet pixAutoHide, TCellList monthMap)
 		{
 			PixAutoHide = pixAutoHide;
 			Workbook = xls;

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal XlsChart(ExcelFile xls, TChartSheet chartSheet, DtoType context)
+		internal XlsChart(ExcelFile xls, TChartSheet chartSheet, TCellList context)
 			: base(xls, chartSheet, context)
 		{
 			Chart = PixAutoHide.TokenMissing;

@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 			if (XF >= 0) return XF;
 
 			TSheet ws = HttpPortCmd._Sheets[sheet - 1];
-			DtoType cells = ws.FindContact;
+			TCellList cells = ws.FindContact;
 			if (cells.SetCapacity(row - 1))
 			{
 				NoopConsumer rowRecord = cells.ToBigInt(row - 1).BusyWorkers;

@@ -634,7 +634,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
-			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
 			// A hidden row reports 0 only when hiddenIsZero asks for it.
 			int height = cells.DoXmlEscape(row - 1, hiddenIsZero);
 			if (height >= 0) return height;
@@ -660,7 +660,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
-			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
 			if (!cells.SetCapacity(row - 1)) return RowsHiddenByDefault(sheet);
 			return cells.ToBigInt(row - 1).BusyWorkers.PingFlood();
 		}
@@ -682,7 +682,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Logical3();
 			IsSubtypeOf(row, 1);
-			DtoType cells = UsingClauses.FindContact;
+			TCellList cells = UsingClauses.FindContact;
 			// Showing a row that has no record changes nothing, unless the sheet hides rows by default.
 			if (!hide && !cells.SetCapacity(row - 1) && !RowsHiddenByDefault(ActiveSheet)) return;
 			cells.BuildInQuery(row - 1);
@@ -696,7 +696,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Logical3();
 			IsSubtypeOf(row, 1);
-			DtoType cells = UsingClauses.FindContact;
+			TCellList cells = UsingClauses.FindContact;
 			if (!cells.SetCapacity(row - 1)) return 0;
 			return cells.ToBigInt(row - 1).BusyWorkers.FormatIndex;
 		}
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Logical3();
 			IsSubtypeOf(row, 1);
-			DtoType cells = UsingClauses.FindContact;
+			TCellList cells = UsingClauses.FindContact;
 			cells.BuildInQuery(row - 1);
 			cells.ToBigInt(row - 1).BusyWorkers.FormatIndex = XF;
 		}
@@ -750,7 +750,7 @@ namespace FlexCel.XlsAdapter
 		{
 			Logical3();
 			IsSubtypeOf(row, 1);
-			DtoType cells = UsingClauses.FindContact;
+			TCellList cells = UsingClauses.FindContact;
 			if (!cells.SetCapacity(row - 1)) return 0;
 			return cells.ToBigInt(row - 1).BusyWorkers.BeginPutBlock();
 		}
@@ -771,7 +771,7 @@ namespace FlexCel.XlsAdapter
 		internal override void AutofitMarkedRowsAndCols(bool allRows, bool keepAutofit, double adjustment, int adjustmentFixed, TAutofitMerged autofitMerged)
 		{
 			Logical3();
-			DtoType cells = UsingClauses.FindContact;
+			TCellList cells = UsingClauses.FindContact;
 			cells.GetMember(this, 0, -1, 0, cells.RowCount - 1, !allRows, keepAutofit, !allRows, adjustment, adjustmentFixed, 0, 0, autofitMerged);
 			UsingClauses.GetAllTypeMaps();
 			cells.DownloadData(this, 0, -1, 0, FlxConsts.Max_Columns, false, true, adjustment, adjustmentFixed, 0, 0, autofitMerged);
@@ -785,7 +785,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
-			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
 			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c) return 0;
 			return cells[row - 1].Count;
 		}
@@ -798,7 +798,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			TSheet ws = HttpPortCmd._Sheets[sheet - 1];
-			DtoType cells = ws.FindContact;
+			TCellList cells = ws.FindContact;
 			int result = 0;
 			for (int r = cells.oc35139c6e941408bae3911419038ee0c - 1; r >= 0; r--)
 			{
@@ -818,7 +818,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, 1);
-			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
 			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c || index < 1 || index > cells[row - 1].Count) return 0;
 			return cells[row - 1][index - 1].Col + 1;
 		}
@@ -832,7 +832,7 @@ namespace FlexCel.XlsAdapter
 			CreateEventA();
 			InsertEntity(sheet);
 			IsSubtypeOf(row, col);
-			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			TCellList cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
 			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c) return 0;
 			// On a miss the index is where col would go: the number of cells before it.
 			cells[row - 1].CreateMessage(col - 1, out int index);
@@ -1418,12 +1418,12 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The format of this workbook that format XF of sourceXls becomes, as the first commit's cell copy between workbooks
-		/// takes it (DtoType.CreatePanels): palette colors as their color, with the parent style added when this workbook lacks it.
+		/// takes it (TCellList.CreatePanels): palette colors as their color, with the parent style added when this workbook lacks it.
 		/// </summary>
 		private int TakeFormat(XlsFile sourceXls, int XF)
 		{
 			int result = XF;
-			DtoType.CreatePanels(sourceXls.HttpPortCmd._WorkbookData, HttpPortCmd._WorkbookData, XF, ref result);
+			TCellList.CreatePanels(sourceXls.HttpPortCmd._WorkbookData, HttpPortCmd._WorkbookData, XF, ref result);
 			return result;
 		}
 

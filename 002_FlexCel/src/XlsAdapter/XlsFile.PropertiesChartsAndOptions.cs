@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
         public override ExcelChart GetChart(int objectIndex, string objectPath)
         {
             Logical3();
-            DtoType appInsights;
+            TCellList appInsights;
             // A chart sheet uses its own chart context; any other sheet gets a fresh context built
             // from the workbook globals.
             if (HttpPortCmd.EnumProcesses(NugetFile - 1))
@@ -411,7 +411,7 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                appInsights = new DtoType(HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a, null, null, false);
+                appInsights = new TCellList(HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a, null, null, false);
             }
 
             TChartSheet te = null;
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
             return RegisterFile(te, appInsights);
         }
 
-        private ExcelChart RegisterFile(TChartSheet shape, DtoType context)
+        private ExcelChart RegisterFile(TChartSheet shape, TCellList context)
         {
             // Shapes whose chart data reports OnSizeMotion get the xlsx chart model; all others
             // get the xls model.
@@ -501,7 +501,7 @@ namespace FlexCel.XlsAdapter
             // Formulas move with their rows or columns only in MoveFormulas mode.
             LastWritten.ExtensionTest4(this, Range, ByRows, Keys, SortOrder, Comparer, SortFormulaMode == TSortFormulaMode.MoveFormulas);
             // The scratch line, past the used rows, leaves empty rows behind: they go, so that the used range stays.
-            DtoType cells = UsingClauses.FindContact;
+            TCellList cells = UsingClauses.FindContact;
             while (cells.oc35139c6e941408bae3911419038ee0c > rowCount && cells.DetectAXFormat(cells.oc35139c6e941408bae3911419038ee0c) == 0) cells.TestNewDateYMD(cells.oc35139c6e941408bae3911419038ee0c - 1);
         }
         #endregion       

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The xlsx chart data, under the name the other parts of this class use.</summary>
 		Client2 ka60b8189f02742babbcaa48a79c03acf => sidebar;
 		
-		internal XlsxChart(ExcelFile xls, TChartSheet newLineFinder, DtoType socket)
+		internal XlsxChart(ExcelFile xls, TChartSheet newLineFinder, TCellList socket)
 			: base(xls, newLineFinder, socket)
 		{
 			sidebar = PixAutoHide.TokenMissing.EndAbortCopy();

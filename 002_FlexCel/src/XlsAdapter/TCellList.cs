@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	#endregion
 
 	[Alias("Object", "TCellValue")]
-	internal class DtoType: _Child, ExceptionData
+	internal class TCellList: _Child, ExceptionData
 	{
 		#region Variables
 
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Constructors
-		internal DtoType(TWorkbookGlobals ra, TSheetColumns pt, HostBase ed, bool versionStacks): base()
+		internal TCellList(TWorkbookGlobals ra, TSheetColumns pt, HostBase ed, bool versionStacks): base()
 		{
 			this.ra = ra;
 			this.ed = ed;
@@ -1352,7 +1352,7 @@ namespace FlexCel.XlsAdapter
 			else return FooConnection.Fileid;
 		}
 
-		internal void IsSystemStream(int src_row, int src_col, DtoType dest, int dest_row, int dest_col, int rngOffsetRow, int rngOffsetCol, TSheet customTokens, TSheet customPlugins)
+		internal void IsSystemStream(int src_row, int src_col, TCellList dest, int dest_row, int dest_col, int rngOffsetRow, int rngOffsetCol, TSheet customTokens, TSheet customPlugins)
 		{            
 			// The `dest` argument is the sheet the cells are read from, and this sheet receives
 			// the copy at (rngOffsetRow, rngOffsetCol). The parameter names point the other way,
@@ -1402,7 +1402,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void CustomIndex(int src_row, int src_col, DtoType dest, int dest_row, int dest_col, int rngOffsetRow, int rngOffsetCol, TRangeCopyMode copyMode, 
+		internal void CustomIndex(int src_row, int src_col, TCellList dest, int dest_row, int dest_col, int rngOffsetRow, int rngOffsetCol, TRangeCopyMode copyMode, 
 			TSheet customTokens, TSheet customPlugins)
 		{
 			if (copyMode == TRangeCopyMode.None) return;
@@ -2373,7 +2373,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void NoFormatting(DtoType source)
+		internal void NoFormatting(TCellList source)
 		{
 			for (int i = 0; i < source.oc35139c6e941408bae3911419038ee0c; i++)
 			{

@@ -114,7 +114,7 @@ internal class AppBarButton
   /// </summary>
   internal RepositoryStub Items => repository;
 
-  internal void DryRunTypeMap(SybevoEncoder encoder)
+  internal void DryRunTypeMap(TKeptXmlElement encoder)
   {
     BitVector16.ForProperty(ref flags, encoder);
   }

@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Passes the field by ref so the flag is set on this instance's own vector.
 		/// </summary>
-		internal void AddSpace(SybevoEncoder flagFieldBit)
+		internal void AddSpace(TKeptXmlElement flagFieldBit)
 		{
 			BitVector16.ForProperty(ref Fontsize, flagFieldBit);
 		}

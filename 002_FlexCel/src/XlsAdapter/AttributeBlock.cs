@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 			};
 		}
 
-		internal void RebuildBundles(SybevoEncoder encoder)
+		internal void RebuildBundles(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

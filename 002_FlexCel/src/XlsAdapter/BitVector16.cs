@@ -8,17 +8,17 @@ namespace FlexCel.XlsAdapter;
 /// </summary>
 internal class BitVector16
 {
-    private readonly List<SybevoEncoder> Degrees;
+    private readonly List<TKeptXmlElement> Degrees;
 
     private BitVector16()
     {
-        Degrees = new List<SybevoEncoder>();
+        Degrees = new List<TKeptXmlElement>();
     }
 
     /// <summary>
     /// Null items are ignored and never create the list.
     /// </summary>
-    internal static void ForProperty(ref BitVector16 host, SybevoEncoder encoder)
+    internal static void ForProperty(ref BitVector16 host, TKeptXmlElement encoder)
     {
         if (encoder == null)
         {
@@ -52,7 +52,7 @@ internal class BitVector16
         }
     }
 
-    internal SybevoEncoder this[int index]
+    internal TKeptXmlElement this[int index]
     {
         get
         {
@@ -106,7 +106,7 @@ internal class BitVector16
 
     /// <summary>
     /// The filter columns of an autofilter's kept children follow deleted columns (inserted ones when negative) at
-    /// column at of the filter range; those of deleted columns go (<see cref="SybevoEncoder.ShiftFilterColumn"/>).
+    /// column at of the filter range; those of deleted columns go (<see cref="TKeptXmlElement.ShiftFilterColumn"/>).
     /// </summary>
     internal void ShiftFilterColumns(int at, int deleted)
     {
@@ -124,7 +124,7 @@ internal class BitVector16
         var s1 = new BitVector16();
         foreach (var item in Degrees)
         {
-            s1.Degrees.Add((SybevoEncoder)(object)XshdColor.NotOutputJson1(item, null));
+            s1.Degrees.Add((TKeptXmlElement)(object)XshdColor.NotOutputJson1(item, null));
         }
 
         return s1;

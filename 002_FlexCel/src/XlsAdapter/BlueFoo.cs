@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        internal void TriggersPaused(SybevoEncoder encoder)
+        internal void TriggersPaused(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref flags, encoder);
         }

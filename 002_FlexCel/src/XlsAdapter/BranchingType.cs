@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 			target.ExtraData = BitVector16.GetRootScope(ExtraData);
 		}
 
-		internal void CreateThunk(SybevoEncoder encoder)
+		internal void CreateThunk(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter;
 
-internal class BsonMaxKey : SybevoEncoder
+internal class BsonMaxKey : TKeptXmlElement
 {
     private readonly SourceWithList wrapper;
 

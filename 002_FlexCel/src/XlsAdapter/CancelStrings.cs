@@ -8,7 +8,7 @@ internal class CancelStrings
 	internal GivenCodeThen[] Items;
 public BitVector16 Options;
 
-		internal void AddDefine(SybevoEncoder option) { BitVector16.ForProperty(ref Options, option); }
+		internal void AddDefine(TKeptXmlElement option) { BitVector16.ForProperty(ref Options, option); }
 		internal CancelStrings PushMode()
 		{
 			CancelStrings action = new CancelStrings();

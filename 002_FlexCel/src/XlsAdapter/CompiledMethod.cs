@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Keeps an extension read from the file.
 		/// </summary>
-		internal void JobAdded(SybevoEncoder encoder)
+		internal void JobAdded(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

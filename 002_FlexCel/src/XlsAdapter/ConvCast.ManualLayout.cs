@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Keeps an extension read from the extLst of the layout.
 		/// </summary>
-		internal void IsValidTests(SybevoEncoder encoder)
+		internal void IsValidTests(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

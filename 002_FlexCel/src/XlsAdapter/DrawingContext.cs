@@ -365,6 +365,6 @@ namespace FlexCel.XlsAdapter
 			JValueToString(new FooConnection(j, -1, p), i);
 		}
 
-		internal void GetFullName(SybevoEncoder setting) { BitVector16.ForProperty(ref SETTING, setting); }
+		internal void GetFullName(TKeptXmlElement setting) { BitVector16.ForProperty(ref SETTING, setting); }
 	}
 }

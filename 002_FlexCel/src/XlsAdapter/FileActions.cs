@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Passes the flags by ref so the encoder call can change them in place.
 		/// </summary>
-		internal void SplitName(SybevoEncoder encoder)
+		internal void SplitName(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref t90b924b828924844a754c118d9685d62, encoder);
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 		internal ComLogger dispUnitsLbl;
 		public BitVector16 ExtLst;
 
-		internal void ReadTableIndex(SybevoEncoder encoder)
+		internal void ReadTableIndex(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtLst, encoder);
 		}

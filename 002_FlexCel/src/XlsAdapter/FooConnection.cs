@@ -250,6 +250,6 @@ namespace FlexCel.XlsAdapter
 		internal virtual int AsExpando() { return GetPrevNode(); }
 		internal virtual int GetStatus() { return GetPrevNode(); }
 		internal virtual int ImportTypeBase() { return GetPrevNode(); }
-		internal void UrlEscape(SybevoEncoder encoder) { }
+		internal void UrlEscape(TKeptXmlElement encoder) { }
 	}
 }

@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        internal void KeyDown5(SybevoEncoder encoder)
+        internal void KeyDown5(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref flags, encoder);
         }
@@ -299,7 +299,7 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        internal void TryGetPairFrom(SybevoEncoder encoder)
+        internal void TryGetPairFrom(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref flags, encoder);
         }

@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Keeps an extension (ext) of the series that no field holds, so it is written back as read.
 		/// </summary>
-		internal void HasPrimDecls(SybevoEncoder encoder)
+		internal void HasPrimDecls(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtLst, encoder);
 		}

@@ -315,27 +315,27 @@ namespace FlexCel.XlsAdapter
             get { return 2198; }
         }
 
-        internal void InsertNull(SybevoEncoder encoder)
+        internal void InsertNull(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref fDontAllow, encoder);
         }
 
-        internal void CtorFull(SybevoEncoder encoder)
+        internal void CtorFull(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref fDontAllowFront, encoder);
         }
 
-        internal void IncludeTest(SybevoEncoder encoder)
+        internal void IncludeTest(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref fMapQuote, encoder);
         }
 
-        internal void GetRoomType(SybevoEncoder encoder)
+        internal void GetRoomType(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref fMapQuoteFragmentCache, encoder);
         }
 
-        internal void InsertAddEnd(TThemeFont themeFont, SybevoEncoder encoder)
+        internal void InsertAddEnd(TThemeFont themeFont, TKeptXmlElement encoder)
         {
             // Only the major or minor font of this theme may be passed; any other object is an
             // internal error.

@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 			return n;
 		}
 
-		internal void Announce(SybevoEncoder encoder)
+		internal void Announce(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
             target.DoBuildToolBar(StateField, 10, 2);
         }
 
-        internal void TrimGenId(SybevoEncoder data)
+        internal void TrimGenId(TKeptXmlElement data)
         {
             BitVector16.ForProperty(ref CarriageReturn, data);
         }

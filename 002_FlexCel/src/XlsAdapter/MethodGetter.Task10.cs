@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 			return x;
 		}
 		            
-        internal void StartDragDrop(SybevoEncoder encoder)
+        internal void StartDragDrop(TKeptXmlElement encoder)
 		{
             BitVector16.ForProperty(ref Bits, encoder);
 		}		
@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 			return d;
 		}
 		
-        internal void SetInModule(SybevoEncoder encoder)
+        internal void SetInModule(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref Bits, encoder);
 		}		
@@ -260,7 +260,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 		
-        internal void SetVisible(SybevoEncoder encoder)
+        internal void SetVisible(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref Bits, encoder);
 		}		
@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
 			return d;
 		}
 
-        internal void GetBytes(SybevoEncoder encoder)
+        internal void GetBytes(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref Bits, encoder);
         }	

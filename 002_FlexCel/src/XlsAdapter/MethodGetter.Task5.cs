@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
             };
 		}
 		
-        internal void MoveNext(SybevoEncoder encoder)
+        internal void MoveNext(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref Bits, encoder);
 		}		

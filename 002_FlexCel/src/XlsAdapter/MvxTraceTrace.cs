@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Keeps an extension read from the extLst of the wall or floor.
 		/// </summary>
-		internal void SiteResource(SybevoEncoder encoder)
+		internal void SiteResource(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

@@ -476,7 +476,7 @@ internal class NoopConsumer : NormalRequest
     }
 
     internal override int NewArray() => checked (base.NewArray() + 12);
-    internal void CheckName(SybevoEncoder value) => BitVector16.ForProperty(ref DefaultHorSize, value);
+    internal void CheckName(TKeptXmlElement value) => BitVector16.ForProperty(ref DefaultHorSize, value);
 
     #region Members used under their hash names
     // Each stands for the member named in its body.

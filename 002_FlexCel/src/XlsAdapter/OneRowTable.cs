@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Records the defined-field flags from the extension reader.
         /// </summary>
-        internal void FromAll(SybevoEncoder t)
+        internal void FromAll(TKeptXmlElement t)
         {
             BitVector16.ForProperty(ref DispatchKey, t);
         }

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Keeps an extension read from the extLst of the title.
 		/// </summary>
-		internal void GetValueAsLong(SybevoEncoder encoder)
+		internal void GetValueAsLong(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

@@ -32,7 +32,7 @@ internal class WebPair
     internal double Width = 1.5;
     public BitVector16 Flags;
 
-    internal void TryCommitAsync(SybevoEncoder encoder)
+    internal void TryCommitAsync(TKeptXmlElement encoder)
     {
         BitVector16.ForProperty(ref Flags, encoder);
     }

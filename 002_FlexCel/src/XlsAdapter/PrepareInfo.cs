@@ -424,7 +424,7 @@ namespace FlexCel.XlsAdapter
 			ExternNames.Teardown(bounds);
 		}
 
-		internal void AcceptJson(SybevoEncoder handler)
+		internal void AcceptJson(TKeptXmlElement handler)
 		{
 			BitVector16.ForProperty(ref Bits, handler);
 		}

@@ -41,7 +41,7 @@ internal abstract class TypeToken
         source.CopyTo(result, 0);
         return result;
     }
-    internal void CheckIndex(SybevoEncoder encoder)
+    internal void CheckIndex(TKeptXmlElement encoder)
     {
         BitVector16.ForProperty(ref Flags, encoder);
     }

@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
             return n;
         }
 
-        internal void GetChunkBytes(SybevoEncoder encoder)
+        internal void GetChunkBytes(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref Bits, encoder);
         }	

@@ -392,7 +392,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void GetHandleType(SybevoEncoder encoder)
+        internal void GetHandleType(TKeptXmlElement encoder)
         {
             BitVector16.ForProperty(ref InsertLock, encoder);
         }

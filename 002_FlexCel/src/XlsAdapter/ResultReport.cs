@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal void CanBind(SybevoEncoder encoder)
+		internal void CanBind(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtLst, encoder);
 		}

@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 			return t;
 		}
 
-		internal void Encode(SybevoEncoder encoder)
+		internal void Encode(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

@@ -12,7 +12,7 @@ internal class SeatOrderLine
 	internal GroupByWrapper[] Levels;
 	public BitVector16 ExtraData;
 
-		internal void SetDescription(SybevoEncoder encoder)
+		internal void SetDescription(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

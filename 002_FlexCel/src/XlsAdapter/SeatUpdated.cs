@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 			return s;
 		}
 
-		internal void ShowEmailList(SybevoEncoder encoder)
+		internal void ShowEmailList(TKeptXmlElement encoder)
 		{
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}

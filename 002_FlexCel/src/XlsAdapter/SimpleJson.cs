@@ -1088,7 +1088,7 @@ namespace FlexCel.XlsAdapter
 
 		#endregion
 
-		internal void TryInvoke(SybevoEncoder messageListener)
+		internal void TryInvoke(TKeptXmlElement messageListener)
 		{
 			BitVector16.ForProperty(ref extensionBits, messageListener);
 		}

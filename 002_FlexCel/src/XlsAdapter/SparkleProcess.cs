@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		/// Keeps an extension element of the view that is not read into the records, so it is
 		/// written back as it came.
 		/// </summary>
-		internal void CreateForLine(SybevoEncoder element)
+		internal void CreateForLine(TKeptXmlElement element)
 		{
 			BitVector16.ForProperty(ref ef91771ee78954dfc9619d4e4614ead7b, element);
 		}

@@ -7,7 +7,7 @@ internal class SquaresBrush
 	internal CookieEndpoint[] Entries;
 public BitVector16 Options;
 
-		internal void ProvideValue(SybevoEncoder option) { BitVector16.ForProperty(ref Options, option); }
+		internal void ProvideValue(TKeptXmlElement option) { BitVector16.ForProperty(ref Options, option); }
 		internal SquaresBrush Homogenize()
 		{
 			SquaresBrush action = new SquaresBrush();

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Keeps an element of the dxf that is not read, to be written back.
 		/// </summary>
-		internal void CreateWriter(SybevoEncoder element)
+		internal void CreateWriter(TKeptXmlElement element)
 		{
 			BitVector16.ForProperty(ref db2820587221749cea35bfdb485ad3155, element);
 		}

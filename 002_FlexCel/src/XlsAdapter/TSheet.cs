@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 		/// Keeps an extension element of the sheet that is not read into its parts, so it is written
 		/// back as it came.
 		/// </summary>
-		internal void GetScanner(SybevoEncoder element)
+		internal void GetScanner(TKeptXmlElement element)
 		{
 			BitVector16.ForProperty(ref le62f88aba6a74b27b3542ab3672bb40e, element);
 		}

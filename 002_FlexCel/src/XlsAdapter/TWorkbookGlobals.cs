@@ -324,11 +324,11 @@ internal partial class TWorkbookGlobals
 	/// <summary>Sections of the styles part that are not known.</summary>
 	internal BitVector16 j23e99ffd0ef74a61b4e41df1a22e92f8;
 
-	internal void AddSpace(SybevoEncoder data) { BitVector16.ForProperty(ref Fontsize, data); }
+	internal void AddSpace(TKeptXmlElement data) { BitVector16.ForProperty(ref Fontsize, data); }
 	internal void TestMapUInt32(BsonMaxKey data) { BitVector16.ForProperty(ref d51fe3b0ccc48497880653a692842ad49, data); }
 	internal void ConvertNum(BsonMaxKey data) { BitVector16.ForProperty(ref t4ba84b9fc7364711bf2413c02c931f1c, data); }
 	internal void GetTimestamp(BsonMaxKey data) { BitVector16.ForProperty(ref x6771d7e0c8a54a03933978928e64799b, data); }
-	internal void TestMatches(SybevoEncoder data) { BitVector16.ForProperty(ref j23e99ffd0ef74a61b4e41df1a22e92f8, data); }
+	internal void TestMatches(TKeptXmlElement data) { BitVector16.ForProperty(ref j23e99ffd0ef74a61b4e41df1a22e92f8, data); }
 
 	/// <summary>
 	/// True when the workbook has extension data of its own to write in the extLst element.

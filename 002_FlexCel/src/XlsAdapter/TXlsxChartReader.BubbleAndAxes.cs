@@ -303,7 +303,7 @@ namespace FlexCel.XlsAdapter
 
 					case "dispUnitsLbl": PerformQuery(out disp.dispUnitsLbl); break;
 
-					case "extLst": disp.ReadTableIndex(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d)); break;
+					case "extLst": disp.ReadTableIndex(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d)); break;
 					#endregion
 
 					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
@@ -611,7 +611,7 @@ namespace FlexCel.XlsAdapter
 					ax.crossAtValue = AddOperator();
 					break;
 
-				case "extLst": ax.CreateThunk(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d)); break;
+				case "extLst": ax.CreateThunk(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d)); break;
 
 				default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
 				#endregion
@@ -648,7 +648,7 @@ namespace FlexCel.XlsAdapter
 
 					case "min": orientation.min = AddOperator(); break;
 
-					case "extLst": orientation.RebuildBundles(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d)); break;
+					case "extLst": orientation.RebuildBundles(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d)); break;
 
 					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
 					#endregion

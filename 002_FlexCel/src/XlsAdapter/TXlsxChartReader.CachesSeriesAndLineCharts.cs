@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case "extLst":
-						w.AddDefine(new SybevoEncoder(ud));
+						w.AddDefine(new TKeptXmlElement(ud));
 						break;
 
 					default:
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 		private void TestFileDoes(OpenIdButton b)
 		{
 			// Two extension uris are parsed into fields. Any other ext is kept whole through
-			// SybevoEncoder so it survives unchanged.
+			// TKeptXmlElement so it survives unchanged.
 			switch (ud.GetAttribute("uri"))
 			{
 				case "{6F2FDCE9-48DA-4B69-8628-5D25D57E5C99}":
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				default:
-					b.HasPrimDecls(new SybevoEncoder(ud));
+					b.HasPrimDecls(new TKeptXmlElement(ud));
 					break;
 			}
 		}
@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case "extLst":
-					y.CheckIndex(new SybevoEncoder(ud));
+					y.CheckIndex(new TKeptXmlElement(ud));
 					break;
 
 				default:
@@ -364,7 +364,7 @@ namespace FlexCel.XlsAdapter
 		private void ReadText(MongoOp dl)
 		{
 			if (ud.GetAttribute("uri") == "{CE6537A1-D6FC-4f65-9D91-7224C49458BB}") CreateQuery(dl);
-			else dl.SetVisible(new SybevoEncoder(ud));
+			else dl.SetVisible(new TKeptXmlElement(ud));
 		}
 
 
@@ -438,7 +438,7 @@ namespace FlexCel.XlsAdapter
 		private void GetInt64(LinqTypeHelper f)
 		{
 			if (ud.GetAttribute("uri") == "{CE6537A1-D6FC-4f65-9D91-7224C49458BB}") CreateJToken(f);
-			else f.GetBytes(new SybevoEncoder(ud));
+			else f.GetBytes(new TKeptXmlElement(ud));
 		}
 
 
@@ -577,7 +577,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case "extLst":
-						ud.TryCommitAsync(new SybevoEncoder(this.ud));
+						ud.TryCommitAsync(new TKeptXmlElement(this.ud));
 						break;
 
 					default:

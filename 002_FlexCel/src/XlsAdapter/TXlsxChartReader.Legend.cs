@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
                         HashPublicKey(out returnValue.TextProperties);
                         break;
                     case "extLst":
-                        returnValue.Announce(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        returnValue.Announce(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         // Unknown children are skipped whole so later siblings still parse.
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
                         HashPublicKey(out returnValue.TextProperties);
                         break;
                     case "extLst":
-                        returnValue.ShowEmailList(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        returnValue.ShowEmailList(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
@@ -171,7 +171,7 @@ namespace FlexCel.XlsAdapter
                         HashPublicKey(out returnValue.VInfo.ReadTransfer);
                         break;
                     case "extLst":
-                        returnValue.JobAdded(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        returnValue.JobAdded(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();

@@ -86,7 +86,7 @@ FlexCel.XlsAdapter.Examples point = points[unchecked (points.Count - 1)];
        break;  case "explosion": point.pd399440798de4003af21003df0d089d1 = LongStringTest();
        break;  case "spPr": TestSparse (out point.fd72c32ad5ff649e39e82675c214cdcfa);
        break;  case "pictureOptions": TestSaveD (out point.dca18a38712654e29901ca821ba33896e);
-       break;  case "extLst": point.TryGetPairFrom (new FlexCel.XlsAdapter.SybevoEncoder (fd26feb33ea3844ad8db78a766ff60b8d));
+       break;  case "extLst": point.TryGetPairFrom (new FlexCel.XlsAdapter.TKeptXmlElement (fd26feb33ea3844ad8db78a766ff60b8d));
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
 /// <summary>
@@ -132,7 +132,7 @@ break;  case "spPr": TestSparse (out trendline.w2a7770bb449b43d2850f60e633312884
        break;  case "dispRSqr": trendline.vd83ad9bde1e840d68cc25fc5003cffb5 = EntireBuffer();
        break;  case "dispEq": trendline.s8a4ff6fc1dae4cc1b0f2588b008f9f64 = EntireBuffer();
        break;  case "trendlineLbl": BuildEvent (out trendline.fa92889342a1042518100fb1ef164ff04);
-       break;  case "extLst": trendline.CanBind (new FlexCel.XlsAdapter.SybevoEncoder (fd26feb33ea3844ad8db78a766ff60b8d));
+       break;  case "extLst": trendline.CanBind (new FlexCel.XlsAdapter.TKeptXmlElement (fd26feb33ea3844ad8db78a766ff60b8d));
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
 /// <summary>
@@ -154,7 +154,7 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
        break;  case "numFmt": OnStop (out label.s205815c0dea8441dae5faf22a127bd5c);
        break;  case "spPr": TestSparse (out label.oada512df17a24dc385961b9bd6fec351);
        break;  case "txPr": HashPublicKey (out label.k4f246e83834343f19487077a6bdfb479);
-       break;  case "extLst": label.TriggersPaused (new FlexCel.XlsAdapter.SybevoEncoder (fd26feb33ea3844ad8db78a766ff60b8d));
+       break;  case "extLst": label.TriggersPaused (new FlexCel.XlsAdapter.TKeptXmlElement (fd26feb33ea3844ad8db78a766ff60b8d));
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
 /// <summary>
@@ -172,7 +172,7 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
        break;  case "minus": ParseStub (out errorBars.x06c5663d269545f0aa28eb784b8d6cc7);
        break;  case "val": errorBars.v2f725b0d20754cb3b3fdd73d9b79a4b0 = AddOperator();
        break;  case "spPr": TestSparse (out errorBars.z10bcb9ca488f45abad0c9329dbc34226);
-       break;  case "extLst": errorBars.KeyDown5 (new FlexCel.XlsAdapter.SybevoEncoder (fd26feb33ea3844ad8db78a766ff60b8d));
+       break;  case "extLst": errorBars.KeyDown5 (new FlexCel.XlsAdapter.TKeptXmlElement (fd26feb33ea3844ad8db78a766ff60b8d));
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
 /// <summary>
@@ -237,7 +237,7 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
        reference = new FlexCel.XlsAdapter.TypeOfField();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "f": TransformToCss (out reference.i4b374617dd714d5a92368b5fb777c1da);
        break;  case "multiLvlStrCache": DeclareLocal (out reference.Data);
-       break;  case "extLst": reference.SplitName (new FlexCel.XlsAdapter.SybevoEncoder (fd26feb33ea3844ad8db78a766ff60b8d));
+       break;  case "extLst": reference.SplitName (new FlexCel.XlsAdapter.TKeptXmlElement (fd26feb33ea3844ad8db78a766ff60b8d));
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
 private void DeclareLocal ( out FlexCel.XlsAdapter.SeatOrderLine cache) { cache = null;  if (fd26feb33ea3844ad8db78a766ff60b8d.h9748f13f52254d06b6b93b097025d034) { fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
@@ -247,7 +247,7 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "ptCount": fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break;  case "lvl": levels.Add (new FlexCel.XlsAdapter.GroupByWrapper());
 PrimitiveInt (levels[unchecked (levels.Count - 1)]);
-       break;  case "extLst": cache.SetDescription (new FlexCel.XlsAdapter.SybevoEncoder (fd26feb33ea3844ad8db78a766ff60b8d));
+       break;  case "extLst": cache.SetDescription (new FlexCel.XlsAdapter.TKeptXmlElement (fd26feb33ea3844ad8db78a766ff60b8d));
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } }
        // Levels are stored in document order; an element with children but no lvl children yields
@@ -279,7 +279,7 @@ return; } string endTag = fd26feb33ea3844ad8db78a766ff60b8d.PopToken ();  if (!f
        reference = new FlexCel.XlsAdapter.DebuggerTarget();
   while ( !fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab (endTag)) { switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector()) { case "f": TransformToCss (out reference.i4b374617dd714d5a92368b5fb777c1da);
        break;  case "numCache": HashSmall (out reference.aa5d056dca681436fa57a4de5f42958b2);
-       break;  case "extLst": reference.SplitName (new FlexCel.XlsAdapter.SybevoEncoder (fd26feb33ea3844ad8db78a766ff60b8d));
+       break;  case "extLst": reference.SplitName (new FlexCel.XlsAdapter.TKeptXmlElement (fd26feb33ea3844ad8db78a766ff60b8d));
        break;  default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
        break; } } }
 /// <summary>

@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
                         GetCheckSum(out layout.u5707b77d4f0a48ef97cfe3c1ca223be7);
                         break;
                     case "extLst":
-                        layout.GetChunkBytes(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        layout.GetChunkBytes(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
                         manualLayout.g79118f30a76b46709732f12ef01f694b = AddOperator();
                         break;
                     case "extLst":
-                        manualLayout.IsValidTests(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        manualLayout.IsValidTests(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
                         GetSchemaTable(out pivotFormat.n5117158596964163918e505277ecfde4);
                         break;
                     case "extLst":
-                        pivotFormat.StartDragDrop(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        pivotFormat.StartDragDrop(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
                         TestSparse(out marker.u89265877e1ee4c089b6beaaffd5c9aa6);
                         break;
                     case "extLst":
-                        marker.SetInModule(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        marker.SetInModule(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
@@ -528,7 +528,7 @@ namespace FlexCel.XlsAdapter
                         view3D.ub407bdf19867466a969583237fadc364 = MatchValue();
                         break;
                     case "extLst":
-                        view3D.MoveNext(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        view3D.MoveNext(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
                         TestSaveD(out surface.o1a1d0f8038ec4cb8b6c872606f408b2d);
                         break;
                     case "extLst":
-                        surface.SiteResource(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        surface.SiteResource(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
@@ -773,7 +773,7 @@ namespace FlexCel.XlsAdapter
                         TestSparse(out plotArea.z074b08e9667049d491365f4a1a63d60b);
                         break;
                     case "extLst":
-                        plotArea.Encode(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        plotArea.Encode(new TKeptXmlElement(fd26feb33ea3844ad8db78a766ff60b8d));
                         break;
                     default:
                         fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();

@@ -384,7 +384,7 @@ namespace FlexCel.XlsAdapter
 					case "commentList": IsKnownPath(authors, handler, client); continue;
 					case "extLst":
 					default:
-                        handler.PARAMS.GetFullName(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                        handler.PARAMS.GetFullName(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
 						continue;
 				}
 			}
@@ -525,7 +525,7 @@ namespace FlexCel.XlsAdapter
 						break;
 				}
 
-                if (handler != null) handler.AcceptJson(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                if (handler != null) handler.AcceptJson(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
                 else n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
 			}
 		}

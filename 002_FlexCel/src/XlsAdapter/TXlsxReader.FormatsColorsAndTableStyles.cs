@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
                     default:
                         // Every child of a named style is kept as an opaque node so it is written
                         // back on save.
-                        NewSiblings.LineRight(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                        NewSiblings.LineRight(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
                         break;
                 }
             }
@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
                     // extLst and any other unknown child are kept raw on the format so they
                     // survive a save.
                     default:
-                        NewSiblings.TryInvoke(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                        NewSiblings.TryInvoke(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
                         break;
                 }
             }
@@ -318,9 +318,9 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private SybevoEncoder LoadFiles()
+        private TKeptXmlElement LoadFiles()
         {
-            return new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59);
+            return new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
         }
 
         internal override void CopyToEvents(TextLocation dxfList)
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
                             break;
 
                         default:
-                            dxf.CreateWriter(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                            dxf.CreateWriter(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
                             break;
                     }
                 }

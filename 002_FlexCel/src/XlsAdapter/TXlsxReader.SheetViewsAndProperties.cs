@@ -294,7 +294,7 @@ internal partial class TXlsxReader:InstanceProxy
                     default: 
                         // Unknown children are kept as raw XML instead of being dropped, so they
                         // can survive a round trip.
-                        p.a23f72c4729144a6daa6b79f20e7bbc01.CreateForLine(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                        p.a23f72c4729144a6daa6b79f20e7bbc01.CreateForLine(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
                         break;
                 }
 
@@ -368,7 +368,7 @@ internal partial class TXlsxReader:InstanceProxy
                     //Ignore attributes <pivotSelection>: pane,showHeader,label,axis,field,type,dataOnly,extLst, <pivotSelection>
                     case "pivotSelection": ReadElemValue(p); break;
 
-                    default:  p.CreateForLine(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59)); break;
+                    default:  p.CreateForLine(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59)); break;
                 }
             }
         }

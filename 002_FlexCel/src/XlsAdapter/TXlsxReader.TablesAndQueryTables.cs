@@ -77,7 +77,7 @@ internal partial class TXlsxReader : InstanceProxy
 			case "extLst":
 			default:
 			{
-				SybevoEncoder sybevoEncoder = new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59);
+				TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
 				BitVector16.ForProperty(ref table.ExtensionList, sybevoEncoder);
 				break;
 			}
@@ -114,7 +114,7 @@ internal partial class TXlsxReader : InstanceProxy
 			{
 				if (!(text == "sortState"))
 				{
-					SybevoEncoder sybevoEncoder = new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59);
+					TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
 					BitVector16.ForProperty(ref autoFilter.ExtensionList, sybevoEncoder);
 				}
 				else
@@ -211,7 +211,7 @@ internal partial class TXlsxReader : InstanceProxy
 				break;
 			default:
 			{
-				SybevoEncoder sybevoEncoder = new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59);
+				TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
 				BitVector16.ForProperty(ref column.ExtensionList, sybevoEncoder);
 				break;
 			}
@@ -268,7 +268,7 @@ internal partial class TXlsxReader : InstanceProxy
 		}
 		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
 		{
-			SybevoEncoder sybevoEncoder = new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59);
+			TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
 			BitVector16.ForProperty(ref xmlColumn.ExtensionList, sybevoEncoder);
 		}
 	}

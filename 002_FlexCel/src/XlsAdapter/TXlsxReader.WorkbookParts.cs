@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
 					default:
                         // Unknown children, including extLst, are kept as raw data rather than
                         // dropped so they can be preserved.
-                        VerBuild.GetHandleType(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                        VerBuild.GetHandleType(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
 						break;
 				}
 			}
@@ -620,7 +620,7 @@ namespace FlexCel.XlsAdapter
 					default:
 						// Unrecognised style sections are kept as raw data on the workbook so they
 						// can be written back.
-						workbook.TestMatches(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+						workbook.TestMatches(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
 						break;
 				}
 			}

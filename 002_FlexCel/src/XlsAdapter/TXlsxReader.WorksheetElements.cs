@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
         private void MinPowers(ModuleReader Sheet)
         {
             // A sheet kind that is not known is kept as raw XML so the content is not lost.
-            Sheet.AddSpace(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+            Sheet.AddSpace(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
         }
 
         private void OnDetaching(TSheet List, int Version, FlexCel.Core.IndexInfo Info)
@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
                         ReadElements(List);
                         break;
                     default:
-                        List.AddSpace(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                        List.AddSpace(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
                         break;
                 }
             }
@@ -413,7 +413,7 @@ namespace FlexCel.XlsAdapter
         {
             if (n65c08eeb356d4631af4f0639549f6a59.IsInputMode)
             {
-                Sheet.AddSpace(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                Sheet.AddSpace(new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59));
                 return;
             }
 
@@ -624,7 +624,7 @@ namespace FlexCel.XlsAdapter
             if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
             while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(loopTab))
             {
-                var ced = new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59);
+                var ced = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
                 // Each child of the filter is kept whole as a raw element in the filter's child
                 // list.
                 BitVector16.ForProperty(ref AutoFilter.Cres3.StaticEvents.Children, ced);

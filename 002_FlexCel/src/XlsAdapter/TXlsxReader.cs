@@ -186,7 +186,7 @@ namespace FlexCel.XlsAdapter
         {
             if (reader.h9748f13f52254d06b6b93b097025d034)
             {
-                globals.AddSpace(new SybevoEncoder(reader));
+                globals.AddSpace(new TKeptXmlElement(reader));
                 return;
             }
 
@@ -583,7 +583,7 @@ namespace FlexCel.XlsAdapter
             // Child elements of a view are kept as raw data and not interpreted.
             while (!reader.UpdateTab(endTag))
             {
-                a.TrimGenId(new SybevoEncoder(reader));
+                a.TrimGenId(new TKeptXmlElement(reader));
             }
         }
 

@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void LineRight(SybevoEncoder p)
+		internal void LineRight(TKeptXmlElement p)
 		{
 			BitVector16.ForProperty(ref Info, p);
 		}

@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
 
 				}
 				else
-					rRow.CheckName(new SybevoEncoder(rowData));
+					rRow.CheckName(new TKeptXmlElement(rowData));
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
 			string colTypeS = null;
 			TRichString colTypeStr = null;
 			CheckedExpr cc = null;
-			SybevoEncoder barV = null;
+			TKeptXmlElement barV = null;
 
 			string colType		= rowData.GetAttribute("t");
 			rowData.Remember("vm", -1);
@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
 					case "f": cc = GetTaskAsync(xls, maxColumnCount, curRow, curCol, rowData, sharedFormulas, out morePositions, clientType); break;
 					case "is": colTypeStr = ProcessorMatch.AsLinked(rowData, fontList); break; 
 					case "v": colTypeS = rowData.ListFiles(); break;
-					default: barV = new SybevoEncoder(rowData); break;
+					default: barV = new TKeptXmlElement(rowData); break;
 				}
 			}
 

@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
 	#endregion
 
 	#region NullIdChecker
-	internal class NullIdChecker : SybevoEncoder
+	internal class NullIdChecker : TKeptXmlElement
 	{
 		internal NullIdChecker(UserData c) : base (c)
 		{
@@ -518,7 +518,7 @@ namespace FlexCel.XlsAdapter
 					default:
 						// Source children that are not understood are collected in pendingNames,
 						// so they survive a round trip.
-						BitVector16.ForProperty(ref cacheSource.__nScreenMatch, new SybevoEncoder(u));
+						BitVector16.ForProperty(ref cacheSource.__nScreenMatch, new TKeptXmlElement(u));
 						continue;
 				}
 			}

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// can be written back unchanged when the file is saved as xlsx. It has no xls form: it writes
 	/// nothing to an xls stream and takes no space there.
 	/// </summary>
-	internal class SybevoEncoder : XshdColor
+	internal class TKeptXmlElement : XshdColor
 	{
 		#region Variables
 		/// <summary>
@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads the element the reader is on, and moves the reader past it. A null reader (an element that a
 		/// subclass builds and writes itself) keeps nothing.
 		/// </summary>
-		internal SybevoEncoder(UserData reader)
+		internal TKeptXmlElement(UserData reader)
 		{
 			if (reader == null) return;
 			Uri = reader.GetAttribute("uri");

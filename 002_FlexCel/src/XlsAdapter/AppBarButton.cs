@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter;
 
 internal class AppBarButton
 {
-  private BitVector16 flags;
+  private TKeptXmlElementList flags;
   private readonly EntryThisSym entries = new EntryThisSym();
   private readonly RepositoryStub repository = new RepositoryStub();
   private readonly FlexCel.Core.RevisionInfo indexStats = new FlexCel.Core.RevisionInfo();
@@ -116,7 +116,7 @@ internal class AppBarButton
 
   internal void DryRunTypeMap(TKeptXmlElement encoder)
   {
-    BitVector16.ForProperty(ref flags, encoder);
+    TKeptXmlElementList.ForProperty(ref flags, encoder);
   }
 
   /// <summary>

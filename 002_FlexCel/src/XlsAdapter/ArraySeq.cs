@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 	internal class ArraySeq
 	{
 		internal bool inArray;
-		internal BitVector16 parent;
+		internal TKeptXmlElementList parent;
 		internal int firstParam;
 		internal string openText;
 		internal string closeText;
@@ -22,14 +22,14 @@ namespace FlexCel.XlsAdapter
 		internal ref string XPath => ref openText;
 		internal ref bool Denormalized => ref inArray;
 		internal ref string XmlDataType => ref closeText;
-		internal ref BitVector16 ExtensionList => ref parent;
-		internal ref BitVector16 Extensions => ref parent;
+		internal ref TKeptXmlElementList ExtensionList => ref parent;
+		internal ref TKeptXmlElementList Extensions => ref parent;
 		#endregion
 
 		public ArraySeq Duplicate()
 		{
 			ArraySeq result = (ArraySeq)MemberwiseClone();
-			result.parent = BitVector16.GetRootScope(parent);
+			result.parent = TKeptXmlElementList.GetRootScope(parent);
 			return result;
 		}
 	}

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 			set { _tableKeywords = value; }
 		}
 
-		internal BitVector16 Fontsize;
+		internal TKeptXmlElementList Fontsize;
 
 		internal abstract void ShowErrorBox(FakeTableIndex charArray, SQLite3 source);
 
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void AddSpace(TKeptXmlElement flagFieldBit)
 		{
-			BitVector16.ForProperty(ref Fontsize, flagFieldBit);
+			TKeptXmlElementList.ForProperty(ref Fontsize, flagFieldBit);
 		}
 	}
 }

@@ -24,20 +24,20 @@ namespace FlexCel.XlsAdapter
 				Orientation = Orientation,
 				Min = Min,
 				Max = Max,
-				ExtraData = BitVector16.GetRootScope(ExtraData)
+				ExtraData = TKeptXmlElementList.GetRootScope(ExtraData)
 			};
 		}
 
 		internal void RebuildBundles(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		internal double LogBase;
 		internal LaunchpadBase Orientation;
 		internal double? Max;
 		internal double? Min;
-		public BitVector16 ExtraData;
+		public TKeptXmlElementList ExtraData;
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		internal ref LaunchpadBase bc86814ba9b9d4cfbaa7c30a8d0608d39 => ref Orientation;
 		internal ref double? h8677b84722064723b51d312d2f20c03d => ref Max;
 		internal ref double? y8124c36ec772452d8a50366aabc8783e => ref Min;
-		internal ref BitVector16 lffb60d5cfb204674b2de6aa967f27a32 => ref ExtraData;
+		internal ref TKeptXmlElementList lffb60d5cfb204674b2de6aa967f27a32 => ref ExtraData;
 		#endregion
 
 		#region Members under the names the chart part reader uses

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
         internal SettingsModel settings;
         internal Core.TObjectProperties properties;
         internal Core.BlockSym32 blockSym;
-        public BitVector16 flags;
+        public TKeptXmlElementList flags;
 
         public BlueFoo()
         {
@@ -26,13 +26,13 @@ namespace FlexCel.XlsAdapter
             if (properties != null) {result.properties = (Core.TObjectProperties)properties.Clone();}
             // blockSym has no null check, unlike the reference fields above.
             result.blockSym = blockSym.PeekMessage();
-            result.flags = BitVector16.GetRootScope(flags);
+            result.flags = TKeptXmlElementList.GetRootScope(flags);
             return result;
         }
 
         internal void TriggersPaused(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref flags, encoder);
+            TKeptXmlElementList.ForProperty(ref flags, encoder);
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
         internal ref SettingsModel s205815c0dea8441dae5faf22a127bd5c => ref settings;
         internal ref Core.TObjectProperties oada512df17a24dc385961b9bd6fec351 => ref properties;
         internal ref Core.BlockSym32 k4f246e83834343f19487077a6bdfb479 => ref blockSym;
-        internal ref BitVector16 f43f9baf1dc4045029140fb76bb88f27f => ref flags;
+        internal ref TKeptXmlElementList f43f9baf1dc4045029140fb76bb88f27f => ref flags;
         #endregion
     }
 }

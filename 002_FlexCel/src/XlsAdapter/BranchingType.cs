@@ -71,12 +71,12 @@ namespace FlexCel.XlsAdapter
 			target.Crosses = Crosses;
 			target.CrossesAt = CrossesAt;
 
-			target.ExtraData = BitVector16.GetRootScope(ExtraData);
+			target.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 		}
 
 		internal void CreateThunk(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		internal long CrossAxisId;
 		internal ProcessHelper Crosses;
 		internal double CrossesAt;
-		public BitVector16 ExtraData;
+		public TKeptXmlElementList ExtraData;
 
 		#region Members read and written under their hash names
 		// Each stands for the field named in its body: the chart readers and writers pass some of them by ref or out.
@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 		internal ref long axId2 => ref CrossAxisId;
 		internal ref ProcessHelper kfe144fdcaf1348df8db65baadd48596d => ref Crosses;
 		internal ref double r9716ec3bc2ac4ab7b544264d712e0ed2 => ref CrossesAt;
-		internal ref BitVector16 q1bbf828a18024ec7878e962b08e64727 => ref ExtraData;
+		internal ref TKeptXmlElementList q1bbf828a18024ec7878e962b08e64727 => ref ExtraData;
 		#endregion
 
 		#region Members under the names the chart part reader uses

@@ -6,14 +6,14 @@ internal class CancelStrings
 {
 	internal string Name;
 	internal GivenCodeThen[] Items;
-public BitVector16 Options;
+public TKeptXmlElementList Options;
 
-		internal void AddDefine(TKeptXmlElement option) { BitVector16.ForProperty(ref Options, option); }
+		internal void AddDefine(TKeptXmlElement option) { TKeptXmlElementList.ForProperty(ref Options, option); }
 		internal CancelStrings PushMode()
 		{
 			CancelStrings action = new CancelStrings();
 			action.Name = Name;
-			action.Options = BitVector16.GetRootScope(Options);
+			action.Options = TKeptXmlElementList.GetRootScope(Options);
 			// A null Items array stays null in the copy.
 			if (Items != null) {
 				action.Items = new GivenCodeThen[Items.Length];
@@ -31,7 +31,7 @@ public BitVector16 Options;
 		// Each stands for the member named in its body.
 		internal ref string e7e26051ee2b8473082b69172f007cc70 => ref Name;
 		internal ref GivenCodeThen[] vfbb1ebbdac2e42f0a64a634372cbd3d7 => ref Items;
-		internal ref BitVector16 e18b2519cfef94f539bd14c03af426183 => ref Options;
+		internal ref TKeptXmlElementList e18b2519cfef94f539bd14c03af426183 => ref Options;
 		#endregion
 }
 }

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		private readonly long _connectionId;
 		internal CustomPolicy _config;
 		internal RequestTrace _metaRequestClass;
-		internal BitVector16 __nScreenMatch;
+		internal TKeptXmlElementList __nScreenMatch;
 
 
 		//Constructors

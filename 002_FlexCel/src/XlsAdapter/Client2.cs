@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 
         #region Copy/Dispose Members
 
-        public BitVector16 DispatchKey;
+        public TKeptXmlElementList DispatchKey;
 
         /// <summary>
         /// Builds a copy for another workbook; w and registry are handed to the parts that need the
@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 	        
             // The defined-field flags are copied too, so the copy records the same set of fields
             // as present.
-            toRet.DispatchKey = BitVector16.GetRootScope(DispatchKey);
+            toRet.DispatchKey = TKeptXmlElementList.GetRootScope(DispatchKey);
             return toRet;
         }
 
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
         internal ref LeafList a92449646becb468c9be57775126e9346 => ref TitleStr;
         internal ref SparkleBackend p0c332ef182ab4972b7061aa207b8e855 => ref RsaStatic;
         internal ref string m468ced5954504770baf05d1a9ce5eef8 => ref TriggerCapsule;
-        internal ref BitVector16 h3fed545c772c4d7d951906e5bae2a1cc => ref DispatchKey;
+        internal ref TKeptXmlElementList h3fed545c772c4d7d951906e5bae2a1cc => ref DispatchKey;
         #endregion
 
         #region Members under the names the xlsx chart (XlsxChart) uses

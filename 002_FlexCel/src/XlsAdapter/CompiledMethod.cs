@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		internal LegendEntryText VInfo;
 
 		/// <summary>Extensions of the entry kept as read (extLst).</summary>
-		public BitVector16 ExtraData;
+		public TKeptXmlElementList ExtraData;
 
 		/// <summary>
 		/// Returns a copy that owns its own text properties and extensions, so later changes to the copy do not reach
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 			result.DataTruncation = DataTruncation;
 			result.NotSupportedAction = NotSupportedAction;
 			result.VInfo = VInfo.Copy();
-			result.ExtraData = BitVector16.GetRootScope(ExtraData);
+			result.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 			return result;
 		}
 
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void JobAdded(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		#region Members used under their hash names
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		internal ref long v3ec458fa695e4a7f85f5cbac1a8b050b => ref DataTruncation;
 		internal ref bool x2260f20891754099bd7f7f7694406a75 => ref NotSupportedAction;
 		internal ref LegendEntryText r4d26dff9d2e6465ca4081be9c831daa8 => ref VInfo;
-		internal ref BitVector16 l2190fc8e9dd1464cbd3b1e162cf44205 => ref ExtraData;
+		internal ref TKeptXmlElementList l2190fc8e9dd1464cbd3b1e162cf44205 => ref ExtraData;
 		#endregion
 	}
 }

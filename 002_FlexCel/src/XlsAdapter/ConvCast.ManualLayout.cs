@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 		internal double? Y2;
 
 		/// <summary>Extensions of the layout, kept to be written back.</summary>
-		internal BitVector16 ExtraData;
+		internal TKeptXmlElementList ExtraData;
 		#endregion
 
 		#region Copy
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		internal ConvCast CreateClassMap()
 		{
 			ConvCast res = (ConvCast)MemberwiseClone();
-			res.ExtraData = BitVector16.GetRootScope(ExtraData);
+			res.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 			return res;
 		}
 		#endregion
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void IsValidTests(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		#region Members used under other names
@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 		internal ref double? height => ref X2;
 		internal ref double? g79118f30a76b46709732f12ef01f694b => ref Y2;
 		internal ref double? left => ref Y2;
-		internal ref BitVector16 ea148aa41febb4216aacad20b03c5c947 => ref ExtraData;
+		internal ref TKeptXmlElementList ea148aa41febb4216aacad20b03c5c947 => ref ExtraData;
 		#endregion
 	}
 }

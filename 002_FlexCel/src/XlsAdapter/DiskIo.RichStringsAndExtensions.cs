@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
             Input1CheckerB.GetNew(xls, this, xls, value, writeSubElements);
         }
 
-		internal void TestCNoId(BitVector16 value)
+		internal void TestCNoId(TKeptXmlElementList value)
 		{
 			EncodeDecode(value, null, null);
 		}
@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes stored extension blocks. When person is given, only the first matching block is
 		/// written; blocks whose key is in extraNamespaces are skipped.
 		/// </summary>
-		internal void EncodeDecode(BitVector16 vector16, string person, string[] extraNamespaces)
+		internal void EncodeDecode(TKeptXmlElementList vector16, string person, string[] extraNamespaces)
 		{
 			if (vector16 == null) return;
 			WriteValue();

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
         public TPrimaryThemeColor Hie0;
         public TPrimaryThemeColor Hie1;
 
-        public BitVector16 _definedFieldsState;
+        public TKeptXmlElementList _definedFieldsState;
 
         internal DotChildC RemoveHistory()
         {
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
         internal ref TPrimaryThemeColor c30ad7fcee7b94828a9a6dc64bc6dd223 => ref MaxZoomTime;
         internal ref TPrimaryThemeColor k6e1b0a73b173466c8573d57fbd02f92a => ref Hie0;
         internal ref TPrimaryThemeColor k12da8892ba7e4bb495a29fb8a93bf1b5 => ref Hie1;
-        internal ref BitVector16 qf58beb130f0645d6a49d1e8e384e1764 => ref _definedFieldsState;
+        internal ref TKeptXmlElementList qf58beb130f0645d6a49d1e8e384e1764 => ref _definedFieldsState;
         #endregion
     }
 }

@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class TimedLock : _Child
 	{
-		internal BitVector16 SETTING;
+		internal TKeptXmlElementList SETTING;
 
 		internal HttpSend RepeatSimple(int index) { return (HttpSend)this[index]; }
 
@@ -365,6 +365,6 @@ namespace FlexCel.XlsAdapter
 			JValueToString(new FooConnection(j, -1, p), i);
 		}
 
-		internal void GetFullName(TKeptXmlElement setting) { BitVector16.ForProperty(ref SETTING, setting); }
+		internal void GetFullName(TKeptXmlElement setting) { TKeptXmlElementList.ForProperty(ref SETTING, setting); }
 	}
 }

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	internal abstract class FileActions
 	{
 		internal NullConstant i4b374617dd714d5a92368b5fb777c1da;
-		public BitVector16 t90b924b828924844a754c118d9685d62;
+		public TKeptXmlElementList t90b924b828924844a754c118d9685d62;
 
 		protected FileActions()
 		{
@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 		internal void GenTypedArg(FileActions target)
 		{
 			if (i4b374617dd714d5a92368b5fb777c1da != null) target.i4b374617dd714d5a92368b5fb777c1da = i4b374617dd714d5a92368b5fb777c1da.SetArguments();
-			target.t90b924b828924844a754c118d9685d62 = BitVector16.GetRootScope(t90b924b828924844a754c118d9685d62);
+			target.t90b924b828924844a754c118d9685d62 = TKeptXmlElementList.GetRootScope(t90b924b828924844a754c118d9685d62);
 		}
 
 		/// <summary>
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void SplitName(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref t90b924b828924844a754c118d9685d62, encoder);
+			TKeptXmlElementList.ForProperty(ref t90b924b828924844a754c118d9685d62, encoder);
 		}
 
 		internal void SetFlag(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)

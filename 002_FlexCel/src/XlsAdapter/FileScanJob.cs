@@ -9,11 +9,11 @@ namespace FlexCel.XlsAdapter
 		internal BadDest type;
 		internal double custUnit;
 		internal ComLogger dispUnitsLbl;
-		public BitVector16 ExtLst;
+		public TKeptXmlElementList ExtLst;
 
 		internal void ReadTableIndex(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtLst, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtLst, encoder);
 		}
 
 		#region Members used under their hash names
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 		internal ref BadDest t70616222462c4323bf9bed1b41a946fb => ref type;
 		internal ref double w8c2471aaf5ee4494b5cbb7257550e731 => ref custUnit;
 		internal ref ComLogger d6d95b4a3b7bc4bfa926ab97abf668994 => ref dispUnitsLbl;
-		internal ref BitVector16 z9c0994dce1504cf5b574849213d52ee2 => ref ExtLst;
+		internal ref TKeptXmlElementList z9c0994dce1504cf5b574849213d52ee2 => ref ExtLst;
 		#endregion
 	}
 }

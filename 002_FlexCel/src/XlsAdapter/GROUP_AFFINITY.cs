@@ -12,11 +12,11 @@ namespace FlexCel.XlsAdapter
         internal WrappingReader secondReader;
         internal Double value;
         internal Core.TObjectProperties properties;
-        public BitVector16 flags;
+        public TKeptXmlElementList flags;
 
         /// <summary>
         /// Deep copy: value fields are assigned, both readers and the properties are copied when
-        /// present, and flags go through BitVector16.GetRootScope.
+        /// present, and flags go through TKeptXmlElementList.GetRootScope.
         /// </summary>
         internal GROUP_AFFINITY OutputJson3()
         {
@@ -30,13 +30,13 @@ namespace FlexCel.XlsAdapter
             if (secondReader != null) {result.secondReader = secondReader.GetDirective();}
             result.value = value;
             if (properties != null) {result.properties = (Core.TObjectProperties)properties.Clone();}
-            result.flags = BitVector16.GetRootScope(flags);
+            result.flags = TKeptXmlElementList.GetRootScope(flags);
             return result;
         }
 
         internal void KeyDown5(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref flags, encoder);
+            TKeptXmlElementList.ForProperty(ref flags, encoder);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
         internal ref WrappingReader x06c5663d269545f0aa28eb784b8d6cc7 => ref secondReader;
         internal ref Double v2f725b0d20754cb3b3fdd73d9b79a4b0 => ref value;
         internal ref Core.TObjectProperties z10bcb9ca488f45abad0c9329dbc34226 => ref properties;
-        internal ref BitVector16 ia2eda465dbfd4b5ebce8752a5e6d32e9 => ref flags;
+        internal ref TKeptXmlElementList ia2eda465dbfd4b5ebce8752a5e6d32e9 => ref flags;
         #endregion
     }
 
@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
         internal long? optionalNumber;
         internal Core.TObjectProperties properties;
         internal ReplayProxy proxy;
-        public BitVector16 flags;
+        public TKeptXmlElementList flags;
 
         /// <summary>
         /// Copies each element in full: request, properties and proxy are copied only when present,
@@ -295,13 +295,13 @@ namespace FlexCel.XlsAdapter
             result.optionalNumber = optionalNumber;
             if (properties != null) {result.properties = (Core.TObjectProperties)properties.Clone();}
             if (proxy != null) {result.proxy = proxy.DoExecuteAsGet();}
-            result.flags = BitVector16.GetRootScope(flags);
+            result.flags = TKeptXmlElementList.GetRootScope(flags);
             return result;
         }
 
         internal void TryGetPairFrom(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref flags, encoder);
+            TKeptXmlElementList.ForProperty(ref flags, encoder);
         }
 
         #region Members used under their hash names
@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
         internal ref long? pd399440798de4003af21003df0d089d1 => ref optionalNumber;
         internal ref Core.TObjectProperties fd72c32ad5ff649e39e82675c214cdcfa => ref properties;
         internal ref ReplayProxy dca18a38712654e29901ca821ba33896e => ref proxy;
-        internal ref BitVector16 w75b884ff3e1b4fea9bfe0ea8e85dc41c => ref flags;
+        internal ref TKeptXmlElementList w75b884ff3e1b4fea9bfe0ea8e85dc41c => ref flags;
         #endregion
     }
 }

@@ -13,13 +13,13 @@ namespace FlexCel.XlsAdapter
 		internal long Order;
 		internal ResultPair Tx;
 		internal TObjectProperties SpPr;
-		internal BitVector16 ExtLst;
+		internal TKeptXmlElementList ExtLst;
 
 		internal ref long w5b5b2eaee6f747bebc749ede271d1963 => ref Idx;
 		internal ref long td115f3aaa312462984fdd5fb5ea3ade0 => ref Order;
 		internal ref ResultPair wd7b05211a3a546a1bd3834ea91912c47 => ref Tx;
 		internal ref TObjectProperties gf475bfbda0b64c7f906e894e16444cd1 => ref SpPr;
-		internal ref BitVector16 nee3b09733ce4416a8f600cdf710834de => ref ExtLst;
+		internal ref TKeptXmlElementList nee3b09733ce4416a8f600cdf710834de => ref ExtLst;
 
 		/// <summary>
 		/// Idx and Order under the names XlsxChart reads them by when it looks for the highest index in use.
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 			{
 				target.SpPr = (TObjectProperties)SpPr.Clone();
 			}
-			target.ExtLst = BitVector16.GetRootScope(ExtLst);
+			target.ExtLst = TKeptXmlElementList.GetRootScope(ExtLst);
 		}
 
 		public GeoJsonPolygon AreNotSame()
@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void HasPrimDecls(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtLst, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtLst, encoder);
 		}
 
 		private EvalFlags TextReference()

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
         internal int ConfirmNumber;
         internal TextLayer CommitterID;
         internal TextLayer ChildValidator;
-        internal BitVector16 Flags;
+        internal TKeptXmlElementList Flags;
 
         public InputTypeModel()
         {
@@ -21,10 +21,10 @@ namespace FlexCel.XlsAdapter
         /// The kept extension elements of the autofilter (the same as Flags), under the name the xlsx
         /// reader adds them by.
         /// </summary>
-        internal ref BitVector16 Children => ref Flags;
+        internal ref TKeptXmlElementList Children => ref Flags;
 
         /// <summary>The kept extension elements (the same as Flags), under the name the xlsx writer reads them by.</summary>
-        internal BitVector16 p64f075aabb4b4622bd47555c25040458 => Flags;
+        internal TKeptXmlElementList p64f075aabb4b4622bd47555c25040458 => Flags;
 
         #region Members
 
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
             a.CommitterID.TestWithin(CommitterID, copyContext);
             a.ChildValidator = new TextLayer();
             a.ChildValidator.TestWithin(ChildValidator, copyContext);
-            a.Flags = BitVector16.GetRootScope(Flags);
+            a.Flags = TKeptXmlElementList.GetRootScope(Flags);
             return a;
         }
 

@@ -15,12 +15,12 @@ namespace FlexCel.XlsAdapter
 		private const int FILE_HEADER_SIZE = 16;
         private const int buffer_size = 12;
         private const int TLS_CHUNK_SIZE = 8223;
-        internal BitVector16 fDontAllow;
-        internal BitVector16 fDontAllowFront;
-        internal BitVector16 fMapQuote;
-        internal BitVector16 fMapQuoteFragmentCache;
-        internal BitVector16 fLoose;
-        internal BitVector16 fLooseBSerializer;
+        internal TKeptXmlElementList fDontAllow;
+        internal TKeptXmlElementList fDontAllowFront;
+        internal TKeptXmlElementList fMapQuote;
+        internal TKeptXmlElementList fMapQuoteFragmentCache;
+        internal TKeptXmlElementList fLoose;
+        internal TKeptXmlElementList fLooseBSerializer;
         internal byte[] fListLog;
         internal TTheme ForwardReader;
 		#region Constructors
@@ -51,18 +51,18 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Copy constructor; theme and byte array are cloned so the copy shares no mutable state.
         /// </summary>
-        private LeafFieldList(TTheme theme, byte[] data, BitVector16 dontAllow, BitVector16 dontAllowFront, BitVector16 mapQuote, BitVector16 mapQuoteFragmentCache, BitVector16 loose, BitVector16 looseBSerializer)
+        private LeafFieldList(TTheme theme, byte[] data, TKeptXmlElementList dontAllow, TKeptXmlElementList dontAllowFront, TKeptXmlElementList mapQuote, TKeptXmlElementList mapQuoteFragmentCache, TKeptXmlElementList loose, TKeptXmlElementList looseBSerializer)
         {
             if (theme == null) ForwardReader = null;
             else ForwardReader = theme.Clone();
             if (data == null) fListLog = null;
             else fListLog = (byte[])data.Clone();
-            fDontAllow = BitVector16.GetRootScope(dontAllow);
-            fDontAllowFront = BitVector16.GetRootScope(dontAllowFront);
-            fMapQuote = BitVector16.GetRootScope(mapQuote);
-            fMapQuoteFragmentCache = BitVector16.GetRootScope(mapQuoteFragmentCache);
-            fLoose = BitVector16.GetRootScope(loose);
-            fLooseBSerializer = BitVector16.GetRootScope(looseBSerializer);
+            fDontAllow = TKeptXmlElementList.GetRootScope(dontAllow);
+            fDontAllowFront = TKeptXmlElementList.GetRootScope(dontAllowFront);
+            fMapQuote = TKeptXmlElementList.GetRootScope(mapQuote);
+            fMapQuoteFragmentCache = TKeptXmlElementList.GetRootScope(mapQuoteFragmentCache);
+            fLoose = TKeptXmlElementList.GetRootScope(loose);
+            fLooseBSerializer = TKeptXmlElementList.GetRootScope(looseBSerializer);
         }
 		#endregion
 
@@ -317,30 +317,30 @@ namespace FlexCel.XlsAdapter
 
         internal void InsertNull(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref fDontAllow, encoder);
+            TKeptXmlElementList.ForProperty(ref fDontAllow, encoder);
         }
 
         internal void CtorFull(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref fDontAllowFront, encoder);
+            TKeptXmlElementList.ForProperty(ref fDontAllowFront, encoder);
         }
 
         internal void IncludeTest(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref fMapQuote, encoder);
+            TKeptXmlElementList.ForProperty(ref fMapQuote, encoder);
         }
 
         internal void GetRoomType(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref fMapQuoteFragmentCache, encoder);
+            TKeptXmlElementList.ForProperty(ref fMapQuoteFragmentCache, encoder);
         }
 
         internal void InsertAddEnd(TThemeFont themeFont, TKeptXmlElement encoder)
         {
             // Only the major or minor font of this theme may be passed; any other object is an
             // internal error.
-            if (ReferenceEquals(themeFont, ForwardReader.Elements.FontScheme.MajorFont)) BitVector16.ForProperty(ref fLoose, encoder);
-            else if (ReferenceEquals(themeFont, ForwardReader.Elements.FontScheme.MinorFont)) BitVector16.ForProperty(ref fLooseBSerializer, encoder);
+            if (ReferenceEquals(themeFont, ForwardReader.Elements.FontScheme.MajorFont)) TKeptXmlElementList.ForProperty(ref fLoose, encoder);
+            else if (ReferenceEquals(themeFont, ForwardReader.Elements.FontScheme.MinorFont)) TKeptXmlElementList.ForProperty(ref fLooseBSerializer, encoder);
             else XlsMessages.ThrowException(XlsErr.ErrInternal);
 
         }

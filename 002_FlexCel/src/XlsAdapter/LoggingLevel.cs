@@ -30,14 +30,14 @@ namespace FlexCel.XlsAdapter
 
 			n.TextProperties = TextProperties.PeekMessage();
 
-			n.ExtraData = BitVector16.GetRootScope(ExtraData);
+			n.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 
 			return n;
 		}
 
 		internal void Announce(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		internal bool ShowHorzBorder;
@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 		internal bool ShowKeys;
 		internal TObjectProperties ShapeProperties;
 		internal BlockSym32 TextProperties;
-		public BitVector16 ExtraData;
+		public TKeptXmlElementList ExtraData;
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 		internal ref bool p7acb49af57fe42b0bbdee705d411d913 => ref ShowKeys;
 		internal ref TObjectProperties rb23968900b2e4d8c9b6d7539b5ff7b43 => ref ShapeProperties;
 		internal ref BlockSym32 y1ded59779ebc4fe9808d62e5db96cb76 => ref TextProperties;
-		internal ref BitVector16 rc1d741de3d484f23a43bb1b49a2d9c73 => ref ExtraData;
+		internal ref TKeptXmlElementList rc1d741de3d484f23a43bb1b49a2d9c73 => ref ExtraData;
 		#endregion
 	}
 }

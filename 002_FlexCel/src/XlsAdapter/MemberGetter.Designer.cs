@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class MemberGetter: TXlsRecord
     {
-        internal BitVector16 CarriageReturn;
+        internal TKeptXmlElementList CarriageReturn;
 
   
         internal MemberGetter(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
 
         internal void TrimGenId(TKeptXmlElement data)
         {
-            BitVector16.ForProperty(ref CarriageReturn, data);
+            TKeptXmlElementList.ForProperty(ref CarriageReturn, data);
         }
 
         internal void LogOnAsync(FlexCel.Core.TXlsSheetVisible visibility)

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
         public readonly List<CSharpUtil> Items = new List<CSharpUtil>();
         public TXlsCellRange Range;
         public Action3 Extra;
-        public BitVector16 Flags;
+        public TKeptXmlElementList Flags;
 
         #region Members
         /// <summary>
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
             }
             // Extra data is optional and is copied only when present.
             if (Extra != null) a.Extra = Extra.OnRowChanged();
-            a.Flags = BitVector16.GetRootScope(Flags);
+            a.Flags = TKeptXmlElementList.GetRootScope(Flags);
             return a;
         }
         #endregion Members
@@ -42,14 +42,14 @@ namespace FlexCel.XlsAdapter
         internal ref TXlsCellRange aeabe0d616c2e43a1b09e671b24dfc05a => ref Range;
         internal List<CSharpUtil> x0736f616bd96494e93009db4cdd9ce2d { get { return Items; } }
         internal ref Action3 debc12ccae9cd4294823572d83448094d => ref Extra;
-        internal ref BitVector16 sd347e152542a409f974e35f6e524f1e9 => ref Flags;
+        internal ref TKeptXmlElementList sd347e152542a409f974e35f6e524f1e9 => ref Flags;
         #endregion
 
         #region Members under the names the xlsx reader uses
         // The filterColumn entries, the sortState and the unknown children (extLst) of the autoFilter element.
         internal List<CSharpUtil> FilterColumns { get { return Items; } }
         internal ref Action3 SortState => ref Extra;
-        internal ref BitVector16 ExtensionList => ref Flags;
+        internal ref TKeptXmlElementList ExtensionList => ref Flags;
         #endregion
     }
 

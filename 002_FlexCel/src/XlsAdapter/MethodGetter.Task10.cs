@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
         internal BlockSym32 Block;
         internal DeviceRequest Request;
         internal MongoOp Op;
-        public BitVector16 Bits;
+        public TKeptXmlElementList Bits;
 
         internal RemoveAssembly FindAssemblies()
 		{
@@ -27,14 +27,14 @@ namespace FlexCel.XlsAdapter
             if (Request != null) x.Request = this.Request.SetSetting();
             if (Op != null) x.Op = this.Op.CloseSocket();
 
-            x.Bits = BitVector16.GetRootScope(this.Bits);
+            x.Bits = TKeptXmlElementList.GetRootScope(this.Bits);
 
 			return x;
 		}
 		            
         internal void StartDragDrop(TKeptXmlElement encoder)
 		{
-            BitVector16.ForProperty(ref Bits, encoder);
+            TKeptXmlElementList.ForProperty(ref Bits, encoder);
 		}		
 
 
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
         internal ref BlockSym32 zefc794fb30b74041a98580ef6fe452e6 => ref Block;
         internal ref DeviceRequest z190c4e8219144bb9a32ef41ae3b96576 => ref Request;
         internal ref MongoOp n5117158596964163918e505277ecfde4 => ref Op;
-        internal ref BitVector16 wbe0c26c3e9c24d0ea0df1128935960ed => ref Bits;
+        internal ref TKeptXmlElementList wbe0c26c3e9c24d0ea0df1128935960ed => ref Bits;
         #endregion
 	}
 
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
         internal TChartMarkerType MarkerType;
         internal int Value;
         internal TObjectProperties Properties;
-        public BitVector16 Bits;
+        public TKeptXmlElementList Bits;
 
         internal DeviceRequest SetSetting()
 		{
@@ -69,14 +69,14 @@ namespace FlexCel.XlsAdapter
             d.MarkerType = this.MarkerType;
             d.Value = this.Value;
             if (Properties != null) d.Properties = (TObjectProperties)this.Properties.Clone();
-            d.Bits = BitVector16.GetRootScope(this.Bits);
+            d.Bits = TKeptXmlElementList.GetRootScope(this.Bits);
 
 			return d;
 		}
 		
         internal void SetInModule(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref Bits, encoder);
+			TKeptXmlElementList.ForProperty(ref Bits, encoder);
 		}		
 
         #region Members used under their hash names
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
         internal ref TChartMarkerType e5166e38d25e549838ca98b7c97f34af5 => ref MarkerType;
         internal ref int id92ce64881cd4190a34672532d6cb762 => ref Value;
         internal ref TObjectProperties u89265877e1ee4c089b6beaaffd5c9aa6 => ref Properties;
-        internal ref BitVector16 r0527243c760240c3bf0e51ea2d1b059d => ref Bits;
+        internal ref TKeptXmlElementList r0527243c760240c3bf0e51ea2d1b059d => ref Bits;
         #endregion
 	}
 
@@ -213,11 +213,11 @@ namespace FlexCel.XlsAdapter
         internal long Id;
         internal bool Flag;
         internal SearchScope Scope;
-        public BitVector16 Bits;
+        public TKeptXmlElementList Bits;
 
         internal MongoOp CloseSocket()
         {
-            return new MongoOp() { Id = this.Id, Flag = this.Flag, Scope = this.Scope.StopTotal(), Bits = BitVector16.GetRootScope(this.Bits) };
+            return new MongoOp() { Id = this.Id, Flag = this.Flag, Scope = this.Scope.StopTotal(), Bits = TKeptXmlElementList.GetRootScope(this.Bits) };
         }
 
         internal void ConvertIndexer(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
 		
         internal void SetVisible(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref Bits, encoder);
+			TKeptXmlElementList.ForProperty(ref Bits, encoder);
 		}		
 
         #region Members used under their hash names
@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
         internal ref long kf49c871e89084f7d9f480cf6f52dbbea => ref Id;
         internal ref bool p2b340078ae79455aba14fad666818627 => ref Flag;
         internal ref SearchScope m5bcffdaa314549bda8b1f810a0b2768c => ref Scope;
-        internal ref BitVector16 qe87d5bd50b7c4c7096411bf0cea44fd3 => ref Bits;
+        internal ref TKeptXmlElementList qe87d5bd50b7c4c7096411bf0cea44fd3 => ref Bits;
         #endregion
 	}
 
@@ -282,7 +282,7 @@ namespace FlexCel.XlsAdapter
         internal readonly List<MongoOp> Ops = new List<MongoOp>();
         internal bool Flag;
         internal UIModes Modes;
-        public BitVector16 Bits;
+        public TKeptXmlElementList Bits;
 
         internal LinqTypeHelper CompleteAsync()
 		{
@@ -297,13 +297,13 @@ namespace FlexCel.XlsAdapter
 			}
             d.Flag = this.Flag;
             d.Modes = this.Modes.GetInnermost();
-            d.Bits = BitVector16.GetRootScope(this.Bits);
+            d.Bits = TKeptXmlElementList.GetRootScope(this.Bits);
 			return d;
 		}
 
         internal void GetBytes(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref Bits, encoder);
+            TKeptXmlElementList.ForProperty(ref Bits, encoder);
         }	
 
         internal void ApplyWrappers(TXlsCellRange range, int rowCount, int colCount, TCopyContext workflow)
@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
         internal List<MongoOp> gcaa92c62845e4c56ad9caf1c24e9ec47 { get { return Ops; } }
         internal ref bool af7567a60b8a44a5ab6a92ebe79ecb0e9 => ref Flag;
         internal ref UIModes v01c64008a23f42b699d0d4efe6fc5bf1 => ref Modes;
-        internal ref BitVector16 uff7218f017ab49359a06d3a742488c99 => ref Bits;
+        internal ref TKeptXmlElementList uff7218f017ab49359a06d3a742488c99 => ref Bits;
         #endregion
 	}
 }

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
         internal double DoubleValue2;
         internal int Limit = 30;
         internal bool Flag;
-        public BitVector16 Bits;
+        public TKeptXmlElementList Bits;
 
         /// <summary>
         /// All fields are value types, so this member-wise copy has nothing shared with the source;
@@ -28,13 +28,13 @@ namespace FlexCel.XlsAdapter
                 DoubleValue2 = this.DoubleValue2, 
                 Flag = this.Flag, 
                 Limit = this.Limit, 
-                Bits = BitVector16.GetRootScope(this.Bits)
+                Bits = TKeptXmlElementList.GetRootScope(this.Bits)
             };
 		}
 		
         internal void MoveNext(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref Bits, encoder);
+			TKeptXmlElementList.ForProperty(ref Bits, encoder);
 		}		
 
 		#region Members used under their hash names
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 		internal ref double s787fa4bd09764fb2a74e5676815b49fe => ref DoubleValue2;
 		internal ref bool kc091fe6868614bdf916266cefeb56222 => ref Flag;
 		internal ref int ub407bdf19867466a969583237fadc364 => ref Limit;
-		internal ref BitVector16 t006a0b7745fe4b63ba849abe4b3a81b1 => ref Bits;
+		internal ref TKeptXmlElementList t006a0b7745fe4b63ba849abe4b3a81b1 => ref Bits;
 		#endregion
 	}
 }

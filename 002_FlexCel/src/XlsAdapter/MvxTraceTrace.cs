@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		internal ReplayProxy PictureOptions;
 
 		/// <summary>Extensions of the wall or floor, kept to be written back.</summary>
-		internal BitVector16 ExtraData;
+		internal TKeptXmlElementList ExtraData;
 		#endregion
 
 		#region Copy
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 			res.Thickness = Thickness;
 			if (ShapeProperties != null) res.ShapeProperties = (TObjectProperties)ShapeProperties.Clone();
 			if (PictureOptions != null) res.PictureOptions = PictureOptions.DoExecuteAsGet();
-			res.ExtraData = BitVector16.GetRootScope(ExtraData);
+			res.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 			return res;
 		}
 		#endregion
@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void SiteResource(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		#region Members used under other names
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		internal ref TObjectProperties r79643c47aa964642881bbe86b6151ad6 => ref ShapeProperties;
 		internal ref TObjectProperties PcPr => ref ShapeProperties;
 		internal ref ReplayProxy o1a1d0f8038ec4cb8b6c872606f408b2d => ref PictureOptions;
-		internal ref BitVector16 v959222095d87497e838a4b595ec7c701 => ref ExtraData;
+		internal ref TKeptXmlElementList v959222095d87497e838a4b595ec7c701 => ref ExtraData;
 		#endregion
 	}
 }

@@ -16,7 +16,7 @@ internal class NoopConsumer : NormalRequest
     private byte ChunkDirty;
     private int NewlineStrings;
     private ArrayWrapper FJobDetail;
-    internal BitVector16 DefaultHorSize;
+    internal TKeptXmlElementList DefaultHorSize;
     internal double WhiteList;
     internal int PersonsName;
     internal int Unrecognized;
@@ -476,7 +476,7 @@ internal class NoopConsumer : NormalRequest
     }
 
     internal override int NewArray() => checked (base.NewArray() + 12);
-    internal void CheckName(TKeptXmlElement value) => BitVector16.ForProperty(ref DefaultHorSize, value);
+    internal void CheckName(TKeptXmlElement value) => TKeptXmlElementList.ForProperty(ref DefaultHorSize, value);
 
     #region Members used under their hash names
     // Each stands for the member named in its body.

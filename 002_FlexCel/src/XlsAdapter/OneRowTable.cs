@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
         internal TPlotEmptyCells PlotEmptyCells;
         internal Boolean? PlotVisOnly;
 
-        public BitVector16 DispatchKey;
+        public TKeptXmlElementList DispatchKey;
 
         /// <summary>
         /// Copies each part with its own copy method; nullable flags and the enum copy by value.
@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
             toRet.ValueNames = ValueNames;
             toRet.PlotEmptyCells = PlotEmptyCells;
             toRet.PlotVisOnly = PlotVisOnly;
-            toRet.DispatchKey = BitVector16.GetRootScope(DispatchKey); return toRet;
+            toRet.DispatchKey = TKeptXmlElementList.GetRootScope(DispatchKey); return toRet;
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void FromAll(TKeptXmlElement t)
         {
-            BitVector16.ForProperty(ref DispatchKey, t);
+            TKeptXmlElementList.ForProperty(ref DispatchKey, t);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
         internal ref bool xed5526ddc9ab4bc19cd33ae70c73578b => ref ValueNames;
         internal ref TPlotEmptyCells s62bab3f38bfe4aa3ab73cfe121dad44b => ref PlotEmptyCells;
         internal ref Boolean? h1f7b6d806c5749a7aeb8cd6252334bb8 => ref PlotVisOnly;
-        internal ref BitVector16 r75d048a552034718bb935c2ef724f09d => ref DispatchKey;
+        internal ref TKeptXmlElementList r75d048a552034718bb935c2ef724f09d => ref DispatchKey;
         internal ref SeatUpdated Legend => ref ChartLegend;
         internal ref OrderDetail Title => ref Background;
         internal ref Boolean? AutoTitleDeleted => ref VerticalFontLayout;

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		internal BlockSym32 TextProperties;
 
 		/// <summary>Extensions of the title, kept to be written back.</summary>
-		internal BitVector16 ExtraData;
+		internal TKeptXmlElementList ExtraData;
 		#endregion
 
 		#region Copy
@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 			res.Overlay = Overlay;
 			if (ShapeProperties != null) res.ShapeProperties = (TObjectProperties)ShapeProperties.Clone();
 			res.TextProperties = TextProperties.PeekMessage();
-			res.ExtraData = BitVector16.GetRootScope(ExtraData);
+			res.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 			return res;
 		}
 		#endregion
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void GetValueAsLong(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		#region Members used under other names
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 		internal ref bool? zb01875d5013b48de86d3eeb98643be09 => ref Overlay;
 		internal ref TObjectProperties ocab6b4a91b5b4916814c60df3e9a3193 => ref ShapeProperties;
 		internal ref BlockSym32 x61ed9287f33c490bbdf913922fc0dbce => ref TextProperties;
-		internal ref BitVector16 te07b9e4cdf4246feb07d3b088b801b13 => ref ExtraData;
+		internal ref TKeptXmlElementList te07b9e4cdf4246feb07d3b088b801b13 => ref ExtraData;
 		#endregion
 	}
 }

@@ -22,7 +22,7 @@ internal class WebPair
             result.SecondProperties = (FlexCel.Core.TObjectProperties)SecondProperties.Clone();
         }
 
-        result.Flags = BitVector16.GetRootScope(Flags);
+        result.Flags = TKeptXmlElementList.GetRootScope(Flags);
         return result;
     }
 
@@ -30,11 +30,11 @@ internal class WebPair
     /// New instances start at 1.5; TestPoint3D carries the current value.
     /// </summary>
     internal double Width = 1.5;
-    public BitVector16 Flags;
+    public TKeptXmlElementList Flags;
 
     internal void TryCommitAsync(TKeptXmlElement encoder)
     {
-        BitVector16.ForProperty(ref Flags, encoder);
+        TKeptXmlElementList.ForProperty(ref Flags, encoder);
     }
 
     #region Members used under other names
@@ -51,7 +51,7 @@ internal class WebPair
     internal ref FlexCel.Core.TObjectProperties ea6aa065a1fed467ca4f477127dc1d45a => ref SecondProperties;
     internal ref double GapWidth => ref Width;
     internal ref double gdaec36cc3ada4c2b8bbd2907100d9aca => ref Width;
-    internal ref BitVector16 gacb9333677c94a11968f595b8dcd87bc => ref Flags;
+    internal ref TKeptXmlElementList gacb9333677c94a11968f595b8dcd87bc => ref Flags;
     #endregion
 }
 

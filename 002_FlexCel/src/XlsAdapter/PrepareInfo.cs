@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	internal class PrepareInfo: TXlsRecord
 	{
 		#region Variables
-		internal BitVector16 Bits;
+		internal TKeptXmlElementList Bits;
 		internal HardLinkCopy ExternNames;
 		internal WithContainer Fragments;
 		
@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void AcceptJson(TKeptXmlElement handler)
 		{
-			BitVector16.ForProperty(ref Bits, handler);
+			TKeptXmlElementList.ForProperty(ref Bits, handler);
 		}
 
 		protected override XshdColor CheckBase(TCopyContext grapher)
@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 			{
 				info.Fragments = this.Fragments.GetLines3(grapher);
 			}
-			info.Bits = BitVector16.GetRootScope(Bits);
+			info.Bits = TKeptXmlElementList.GetRootScope(Bits);
 
 			return info;
 		}
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal ref HardLinkCopy l7cc54ab9124541faa068c871edf3e67d => ref ExternNames;
-		internal ref BitVector16 y51f8eed89b8841e198020ae55dc93129 => ref Bits;
+		internal ref TKeptXmlElementList y51f8eed89b8841e198020ae55dc93129 => ref Bits;
 		internal bool nca9f3a528689418c82465a9eb790985e { get { return IsSelfReference; } }
 		internal bool c6105630c7c0149eea4fc78a164333b8b { get { return IsAddIn; } }
 		internal string a03c19fd662fc483eb6e30e0ea7ae9c8f { get { return LinkText; } }

@@ -25,7 +25,7 @@ internal abstract class TypeToken
             target.Helper = Helper.CompleteAsync();
         }
 
-			target.Flags = BitVector16.GetRootScope(Flags);}
+			target.Flags = TKeptXmlElementList.GetRootScope(Flags);}
     /// <summary>
     /// Returns a new array with the same values, so the copy and the source never share one array;
     /// null gives null.
@@ -43,10 +43,10 @@ internal abstract class TypeToken
     }
     internal void CheckIndex(TKeptXmlElement encoder)
     {
-        BitVector16.ForProperty(ref Flags, encoder);
+        TKeptXmlElementList.ForProperty(ref Flags, encoder);
     }
 
-    public BitVector16 Flags;
+    public TKeptXmlElementList Flags;
     public abstract TypeToken UseNancy();
     public abstract int Different();
     public abstract GeoJsonPolygon GetPayload(int index);
@@ -165,7 +165,7 @@ internal abstract class TypeToken
     #region Members used under their hash names
     // Each stands for the member named in its body.
     internal ref LinqTypeHelper q0a518714d42f4766ad0ca6a582889a7e => ref Helper;
-    internal ref BitVector16 r064cc64e3b7746c48b2cd76a138054d6 => ref Flags;
+    internal ref TKeptXmlElementList r064cc64e3b7746c48b2cd76a138054d6 => ref Flags;
     internal TChartType dispatcher => ChartType;
     internal TChartType cb534de71ac91403b9cc496cffd5c6780 => ChartType;
     #endregion

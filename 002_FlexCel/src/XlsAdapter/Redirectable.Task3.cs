@@ -8,20 +8,20 @@ namespace FlexCel.XlsAdapter
     internal class Redirectable
     {
         internal ConvCast Cast;
-        public BitVector16 Bits;
+        public TKeptXmlElementList Bits;
 
         internal Redirectable ResolveSizeOf()
         {
             Redirectable n = new Redirectable();
             // A null Cast stays null in the copy; Bits is always copied.
             if (this.Cast != null) n.Cast = this.Cast.CreateClassMap();
-            n.Bits = BitVector16.GetRootScope(this.Bits);
+            n.Bits = TKeptXmlElementList.GetRootScope(this.Bits);
             return n;
         }
 
         internal void GetChunkBytes(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref Bits, encoder);
+            TKeptXmlElementList.ForProperty(ref Bits, encoder);
         }	
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal ref ConvCast u5707b77d4f0a48ef97cfe3c1ca223be7 => ref Cast;
-		internal ref BitVector16 yd72feb4e3af14686b3822d1d4f50b82b => ref Bits;
+		internal ref TKeptXmlElementList yd72feb4e3af14686b3822d1d4f50b82b => ref Bits;
 		internal ref ConvCast ManualLayout => ref Cast;
 		internal ref ConvCast manifest => ref Cast;
 		#endregion

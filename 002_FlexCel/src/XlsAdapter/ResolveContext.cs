@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     {
         internal string AccessKey;
 		internal int CreateResource;
-        internal BitVector16 SetterFn;
+        internal TKeptXmlElementList SetterFn;
 
         internal ResolveContext Activate()
         {
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
         // Each stands for the member named in its body (the chart writer's names: name, fmtId, extLst of pivotSource).
         internal ref string y63fd7b4669f04767b2a13aadc54a6ddc => ref AccessKey;
         internal ref int i7a31ea025e7f46e5b8e708abb8f39fa0 => ref CreateResource;
-        internal ref BitVector16 w2741b40c838e4d348cabec64b929e195 => ref SetterFn;
+        internal ref TKeptXmlElementList w2741b40c838e4d348cabec64b929e195 => ref SetterFn;
         #endregion
     }
 }

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class ResourcePath
 	{
-        internal BitVector16 InsertLock;
+        internal TKeptXmlElementList InsertLock;
 
         #region Variables
         private Dictionary<DisplayModel, DisplayModel> UserStringHeap;
@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
 
         internal void GetHandleType(TKeptXmlElement encoder)
         {
-            BitVector16.ForProperty(ref InsertLock, encoder);
+            TKeptXmlElementList.ForProperty(ref InsertLock, encoder);
         }
 
         /// <summary>

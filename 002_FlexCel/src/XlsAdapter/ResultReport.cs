@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		internal bool DispRSqr;
 		internal bool DispEq;
 		internal BlueFoo Label;
-		public BitVector16 ExtLst;
+		public TKeptXmlElementList ExtLst;
 
 		public ResultReport()
 		{
@@ -77,13 +77,13 @@ namespace FlexCel.XlsAdapter
 			result.DispRSqr = DispRSqr;
 			result.DispEq = DispEq;
 			if (Label != null) result.Label = Label.SimpleFieldSet();
-			result.ExtLst = BitVector16.GetRootScope(ExtLst);
+			result.ExtLst = TKeptXmlElementList.GetRootScope(ExtLst);
 			return result;
 		}
 
 		internal void CanBind(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtLst, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtLst, encoder);
 		}
 
 		/// <summary>
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 		internal ref bool vd83ad9bde1e840d68cc25fc5003cffb5 => ref DispRSqr;
 		internal ref bool s8a4ff6fc1dae4cc1b0f2588b008f9f64 => ref DispEq;
 		internal ref BlueFoo fa92889342a1042518100fb1ef164ff04 => ref Label;
-		internal ref BitVector16 u7742c43e87ef4617bdaa9cf2deb33db6 => ref ExtLst;
+		internal ref TKeptXmlElementList u7742c43e87ef4617bdaa9cf2deb33db6 => ref ExtLst;
 		#endregion
 	}
 }

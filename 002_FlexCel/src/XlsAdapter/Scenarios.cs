@@ -70,14 +70,14 @@ namespace FlexCel.XlsAdapter
 
 			// ExtraData is a value field, but it is passed through GetRootScope so its contents
 			// are copied rather than shared.
-			t.ExtraData = BitVector16.GetRootScope(ExtraData);
+			t.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 
 			return t;
 		}
 
 		internal void Encode(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		internal Redirectable Layout;
@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 		internal LoggingLevel DataTable;
 		internal TObjectProperties ShapeProperties;
 
-		public BitVector16 ExtraData;
+		public TKeptXmlElementList ExtraData;
 		/// <summary>
 		/// Maps a flat series index across all chart groups to one series and the group that holds
 		/// it. For example, with groups holding 3 and 2 series, index 4 gives group 1, local index
@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
 		internal ref TObjectProperties z074b08e9667049d491365f4a1a63d60b => ref ShapeProperties;
 		internal ref Redirectable q0ed17e0540d24f9bbd84990b201bc1d7 => ref Layout;
 		internal ref LoggingLevel n53bacc6cc7c9422dbb1449e31f961bf3 => ref DataTable;
-		internal ref BitVector16 ac2c9ea78d101457c90d2c0e3fab4a780 => ref ExtraData;
+		internal ref TKeptXmlElementList ac2c9ea78d101457c90d2c0e3fab4a780 => ref ExtraData;
 		internal ref List<TypeToken> PivotFunctions => ref ChartGroups;
 		internal ref List<TypeToken> handlers => ref ChartGroups;
 		internal ref List<TypeToken> Subcharts => ref ChartGroups;

@@ -10,11 +10,11 @@ namespace FlexCel.XlsAdapter
 internal class SeatOrderLine
 {
 	internal GroupByWrapper[] Levels;
-	public BitVector16 ExtraData;
+	public TKeptXmlElementList ExtraData;
 
 		internal void SetDescription(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		/// <summary>
@@ -28,7 +28,7 @@ internal class SeatOrderLine
 					action.Levels[s] = Levels[s].GetTimeSpan();
 				}
 			}
-			action.ExtraData = BitVector16.GetRootScope(ExtraData);
+			action.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 			return action;
 		}
 }

@@ -37,14 +37,14 @@ namespace FlexCel.XlsAdapter
 
 			s.TextProperties = TextProperties.PeekMessage();
 
-			s.ExtraData = BitVector16.GetRootScope(ExtraData);
+			s.ExtraData = TKeptXmlElementList.GetRootScope(ExtraData);
 
 			return s;
 		}
 
 		internal void ShowEmailList(TKeptXmlElement encoder)
 		{
-			BitVector16.ForProperty(ref ExtraData, encoder);
+			TKeptXmlElementList.ForProperty(ref ExtraData, encoder);
 		}
 
 		internal TChartLegendPos Position = TChartLegendPos.Right;
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 		internal bool? Overlay;
 		internal TObjectProperties ShapeProperties;
 		internal BlockSym32 TextProperties;
-		public BitVector16 ExtraData;
+		public TKeptXmlElementList ExtraData;
 
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 		internal ref bool? o3c6b0b2c915348cf8ffef734437eb7f9 => ref Overlay;
 		internal ref TObjectProperties t9462a725687643e993147e5e94d64022 => ref ShapeProperties;
 		internal ref BlockSym32 ibce233ca9ffe42f281d4d2d1a1b5e326 => ref TextProperties;
-		internal ref BitVector16 p774fe5bf2f1c46c2af91916d2b1e1711 => ref ExtraData;
+		internal ref TKeptXmlElementList p774fe5bf2f1c46c2af91916d2b1e1711 => ref ExtraData;
 		internal ref TChartLegendPos LegendPos => ref Position;
 		internal ref Redirectable LayoutMan => ref Layout;
 		internal ref TObjectProperties Frame => ref ShapeProperties;

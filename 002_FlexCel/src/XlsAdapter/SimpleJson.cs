@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		private FlexCel.Core.ReadWrite bottomColorCache;
 		private FlexCel.Core.ReadWrite diagonalColorCache;
 
-		internal BitVector16 extensionBits;
+		internal TKeptXmlElementList extensionBits;
 		#endregion
 
 		#region Properties
@@ -154,7 +154,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The protection (<see cref="protection"/>).</summary>
 		internal BytesFormatter Protection => protection;
 		/// <summary>The kept extLst of the xf element (<see cref="extensionBits"/>).</summary>
-		internal BitVector16 IdSourceElement => extensionBits;
+		internal TKeptXmlElementList IdSourceElement => extensionBits;
 		/// <summary>Which parts of the parent style the format takes (<see cref="LinkedStyle"/>).</summary>
 		internal TLinkedStyle ArgList => formatLinking;
 		/// <summary>The index of the number format (<see cref="NumberFormat"/>).</summary>
@@ -1090,7 +1090,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void TryInvoke(TKeptXmlElement messageListener)
 		{
-			BitVector16.ForProperty(ref extensionBits, messageListener);
+			TKeptXmlElementList.ForProperty(ref extensionBits, messageListener);
 		}
 
 		public bool Aligned

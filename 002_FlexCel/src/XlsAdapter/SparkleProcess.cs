@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		internal bool ZoomToFit;
 
 		/// <summary>The extension elements of the view, kept as they were read.</summary>
-		internal BitVector16 ef91771ee78954dfc9619d4e4614ead7b;
+		internal TKeptXmlElementList ef91771ee78954dfc9619d4e4614ead7b;
 		#endregion
 
 		internal SparkleProcess()
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void CreateForLine(TKeptXmlElement element)
 		{
-			BitVector16.ForProperty(ref ef91771ee78954dfc9619d4e4614ead7b, element);
+			TKeptXmlElementList.ForProperty(ref ef91771ee78954dfc9619d4e4614ead7b, element);
 		}
 
 		#region Copy
@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 			result.StatIndex = (AdalConfig)XshdColor.NotOutputJson1(StatIndex, context);
 			result.OriginalColor = NDebugger.OnInlineSingle(OriginalColor);
 			result.ZoomToFit = ZoomToFit;
-			result.ef91771ee78954dfc9619d4e4614ead7b = BitVector16.GetRootScope(ef91771ee78954dfc9619d4e4614ead7b);
+			result.ef91771ee78954dfc9619d4e4614ead7b = TKeptXmlElementList.GetRootScope(ef91771ee78954dfc9619d4e4614ead7b);
 			return result;
 		}
 		#endregion

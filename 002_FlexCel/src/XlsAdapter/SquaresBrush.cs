@@ -5,13 +5,13 @@ namespace FlexCel.XlsAdapter
 internal class SquaresBrush
 {
 	internal CookieEndpoint[] Entries;
-public BitVector16 Options;
+public TKeptXmlElementList Options;
 
-		internal void ProvideValue(TKeptXmlElement option) { BitVector16.ForProperty(ref Options, option); }
+		internal void ProvideValue(TKeptXmlElement option) { TKeptXmlElementList.ForProperty(ref Options, option); }
 		internal SquaresBrush Homogenize()
 		{
 			SquaresBrush action = new SquaresBrush();
-			action.Options = BitVector16.GetRootScope(Options);
+			action.Options = TKeptXmlElementList.GetRootScope(Options);
 			// A null Entries array stays null in the copy instead of becoming an empty array.
 			if (Entries != null) {
 				action.Entries = new CookieEndpoint[Entries.Length];
@@ -27,7 +27,7 @@ public BitVector16 Options;
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal ref CookieEndpoint[] yc149c939d79a4197b81cf72d5ddf7a43 => ref Entries;
-		internal ref BitVector16 o0f5bd166c8ee48a8a3b2bcf1025beb33 => ref Options;
+		internal ref TKeptXmlElementList o0f5bd166c8ee48a8a3b2bcf1025beb33 => ref Options;
 		#endregion
 }
 }

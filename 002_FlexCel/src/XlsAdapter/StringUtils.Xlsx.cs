@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Fields
 		/// <summary>Elements of the dxf element that are not read (extLst), kept to be written back.</summary>
-		internal BitVector16 db2820587221749cea35bfdb485ad3155;
+		internal TKeptXmlElementList db2820587221749cea35bfdb485ad3155;
 		#endregion
 
 		#region Xlsx
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void CreateWriter(TKeptXmlElement element)
 		{
-			BitVector16.ForProperty(ref db2820587221749cea35bfdb485ad3155, element);
+			TKeptXmlElementList.ForProperty(ref db2820587221749cea35bfdb485ad3155, element);
 		}
 		#endregion
 	}

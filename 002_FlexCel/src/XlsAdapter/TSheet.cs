@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The table slicer lists of the sheet (the slicer parts they point to), as the xlsx reader adds them.</summary>
 		internal List<string> SimpleCharacters;
 		/// <summary>The extension elements of the sheet that are kept as read and written back.</summary>
-		internal BitVector16 le62f88aba6a74b27b3542ab3672bb40e;
+		internal TKeptXmlElementList le62f88aba6a74b27b3542ab3672bb40e;
 
 		/// <summary>The timelines of the sheet (the ids of their references), as the xlsx reader adds them.</summary>
 		internal List<RouteResponses> TryingToNotify;
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void GetScanner(TKeptXmlElement element)
 		{
-			BitVector16.ForProperty(ref le62f88aba6a74b27b3542ab3672bb40e, element);
+			TKeptXmlElementList.ForProperty(ref le62f88aba6a74b27b3542ab3672bb40e, element);
 		}
 
 		/// <summary>The hyperlinks of the sheet (<see cref="PropertyTest"/>), under the name the xls record target adds them by.</summary>
@@ -1198,7 +1198,7 @@ namespace FlexCel.XlsAdapter
 
 			result.XmlOpenTag = (ParseMaster)XshdColor.NotOutputJson1(XmlOpenTag, context);
 			result.BadPipe = (TaskCheckpoint)XshdColor.NotOutputJson1(BadPipe, context);
-			result.le62f88aba6a74b27b3542ab3672bb40e = BitVector16.GetRootScope(le62f88aba6a74b27b3542ab3672bb40e);
+			result.le62f88aba6a74b27b3542ab3672bb40e = TKeptXmlElementList.GetRootScope(le62f88aba6a74b27b3542ab3672bb40e);
 			return result;
 		}
 		#endregion

@@ -28,12 +28,12 @@ namespace FlexCel.XlsAdapter
 		internal string DataCellStyle;
 		internal string TotalsRowCellStyle;
 		internal int ConnectionId;
-		internal BitVector16 Options;
+		internal TKeptXmlElementList Options;
 		internal CacheManager StyleInfo;
 		internal MessageOpcode AutoFilter;
 		internal Action3 SortState;
 		/// <summary>The extLst of the table element, kept as read.</summary>
-		internal BitVector16 ExtList;
+		internal TKeptXmlElementList ExtList;
 		/// <summary>The query table part linked from the table (its XML, kept as read), or null.</summary>
 		internal EnumMapper QueryTablePart;
 		internal Guid Uid;
@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
 		internal string Comment { get { return TableComment; } set { TableComment = value; } }
 		/// <summary>The kind of table (tableType: worksheet, xml or queryTable).</summary>
 		internal ToDoUtterances TableType { get { return QueryTable; } set { QueryTable = value; } }
-		internal ref BitVector16 ExtensionList => ref ExtList;
+		internal ref TKeptXmlElementList ExtensionList => ref ExtList;
 		/// <summary>The range of the table (ref), as <see cref="SetRange"/>.</summary>
 		internal void OnFirstStart(TXlsCellRange range) { SetRange(range); }
 		/// <summary>Adds a column read from a tableColumn element, as <see cref="AddColumn"/>.</summary>
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 			// The base clone copies plain fields. Everything below replaces members that must not
 			// be shared with the source or that depend on where the copy goes.
 			TTable result = (TTable)base.TestFindAll();
-			result.Options = BitVector16.GetRootScope(Options);
+			result.Options = TKeptXmlElementList.GetRootScope(Options);
 			if (StyleInfo != null)
 			{
 				result.StyleInfo = StyleInfo.m72056f89a7dc4492a28d6c9f1c204b74();
@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
 			}
 			if (ExtList != null)
 			{
-				result.ExtList = BitVector16.GetRootScope(ExtList);
+				result.ExtList = TKeptXmlElementList.GetRootScope(ExtList);
 			}
 			if (QueryTablePart != null)
 			{
@@ -769,7 +769,7 @@ namespace FlexCel.XlsAdapter
 		internal ref CacheManager y3efce61421d84878828527feb3d35002 => ref StyleInfo;
 		internal ref MessageOpcode m38dbbe21ea504bf1b1bbb9f6ee311281 => ref AutoFilter;
 		internal ref Action3 u8f4d2fb6c7974dea86c3813ad1bc60cf => ref SortState;
-		internal ref BitVector16 y8aee332e017944d287f331261466e51f => ref ExtList;
+		internal ref TKeptXmlElementList y8aee332e017944d287f331261466e51f => ref ExtList;
 		internal ref DynamicUtils ya4447dc7252a49a0a3a22b9ef1773b79 => ref Columns;
 		internal int i87656e7f41ea45f697e73736add7313c { get { return VisibleTotalsRowCount; } }
 		internal TXlsCellRange h29b4afa446bc40ae982837d15df976d6() { return GetRange(); }

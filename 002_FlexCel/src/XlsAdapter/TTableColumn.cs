@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The xmlColumnPr element.</summary>
 		internal ArraySeq n65c565bda68f4059b39951e062e625c7;
 		/// <summary>The extLst element.</summary>
-		internal BitVector16 ef94efcad242141c1ac97d20155e2ff30;
+		internal TKeptXmlElementList ef94efcad242141c1ac97d20155e2ff30;
 		#endregion
 
 		#region Names the xlsx reader uses
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		internal ref NanoContainer CalculatedColumnFormula => ref f1b5630b246034890a4acfc0f36bfa92b;
 		internal ref NanoContainer TotalsRowFormula => ref v26d021ed5969497ab17ef6de1f225b43;
 		internal ref ArraySeq XmlColumnPr => ref n65c565bda68f4059b39951e062e625c7;
-		internal ref BitVector16 ExtensionList => ref ef94efcad242141c1ac97d20155e2ff30;
+		internal ref TKeptXmlElementList ExtensionList => ref ef94efcad242141c1ac97d20155e2ff30;
 		#endregion
 
 		#region Copy
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 			if (f1b5630b246034890a4acfc0f36bfa92b != null) result.f1b5630b246034890a4acfc0f36bfa92b = f1b5630b246034890a4acfc0f36bfa92b.Reshow(context, rowOffset, colOffset, sourceRange);
 			if (v26d021ed5969497ab17ef6de1f225b43 != null) result.v26d021ed5969497ab17ef6de1f225b43 = v26d021ed5969497ab17ef6de1f225b43.Reshow(context, rowOffset, colOffset, sourceRange);
 			if (n65c565bda68f4059b39951e062e625c7 != null) result.n65c565bda68f4059b39951e062e625c7 = n65c565bda68f4059b39951e062e625c7.Duplicate();
-			result.ef94efcad242141c1ac97d20155e2ff30 = BitVector16.GetRootScope(ef94efcad242141c1ac97d20155e2ff30);
+			result.ef94efcad242141c1ac97d20155e2ff30 = TKeptXmlElementList.GetRootScope(ef94efcad242141c1ac97d20155e2ff30);
 
 			result.l5703a03ab333474ab30e7c5b949cf245 = context.Test2x2x0(l5703a03ab333474ab30e7c5b949cf245);
 			result.u676629246b084504957e93df98028b53 = context.Test2x2x0(u676629246b084504957e93df98028b53);

@@ -312,23 +312,23 @@ internal partial class TWorkbookGlobals
 
 	#region Raw xml kept for saving
 	/// <summary>An extLst of the workbook read as it is.</summary>
-	internal BitVector16 Fontsize;
+	internal TKeptXmlElementList Fontsize;
 	/// <summary>The x14 workbook properties extension.</summary>
-	internal BitVector16 d51fe3b0ccc48497880653a692842ad49;
+	internal TKeptXmlElementList d51fe3b0ccc48497880653a692842ad49;
 	/// <summary>The x15 extension that comes after the x15 pivot caches.</summary>
-	internal BitVector16 t4ba84b9fc7364711bf2413c02c931f1c;
+	internal TKeptXmlElementList t4ba84b9fc7364711bf2413c02c931f1c;
 	/// <summary>Extensions of the workbook that are not known.</summary>
-	internal BitVector16 x6771d7e0c8a54a03933978928e64799b;
+	internal TKeptXmlElementList x6771d7e0c8a54a03933978928e64799b;
 	/// <summary>The most recently used colors of the styles part.</summary>
-	internal BitVector16 tff86b1cdb8ed4db1a1c60494527ac454;
+	internal TKeptXmlElementList tff86b1cdb8ed4db1a1c60494527ac454;
 	/// <summary>Sections of the styles part that are not known.</summary>
-	internal BitVector16 j23e99ffd0ef74a61b4e41df1a22e92f8;
+	internal TKeptXmlElementList j23e99ffd0ef74a61b4e41df1a22e92f8;
 
-	internal void AddSpace(TKeptXmlElement data) { BitVector16.ForProperty(ref Fontsize, data); }
-	internal void TestMapUInt32(BsonMaxKey data) { BitVector16.ForProperty(ref d51fe3b0ccc48497880653a692842ad49, data); }
-	internal void ConvertNum(BsonMaxKey data) { BitVector16.ForProperty(ref t4ba84b9fc7364711bf2413c02c931f1c, data); }
-	internal void GetTimestamp(BsonMaxKey data) { BitVector16.ForProperty(ref x6771d7e0c8a54a03933978928e64799b, data); }
-	internal void TestMatches(TKeptXmlElement data) { BitVector16.ForProperty(ref j23e99ffd0ef74a61b4e41df1a22e92f8, data); }
+	internal void AddSpace(TKeptXmlElement data) { TKeptXmlElementList.ForProperty(ref Fontsize, data); }
+	internal void TestMapUInt32(BsonMaxKey data) { TKeptXmlElementList.ForProperty(ref d51fe3b0ccc48497880653a692842ad49, data); }
+	internal void ConvertNum(BsonMaxKey data) { TKeptXmlElementList.ForProperty(ref t4ba84b9fc7364711bf2413c02c931f1c, data); }
+	internal void GetTimestamp(BsonMaxKey data) { TKeptXmlElementList.ForProperty(ref x6771d7e0c8a54a03933978928e64799b, data); }
+	internal void TestMatches(TKeptXmlElement data) { TKeptXmlElementList.ForProperty(ref j23e99ffd0ef74a61b4e41df1a22e92f8, data); }
 
 	/// <summary>
 	/// True when the workbook has extension data of its own to write in the extLst element.

@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter {
                     case "extLst":
                         // Only extLst content is kept for the colour map. Other children are
                         // skipped.
-                        BitVector16.ForProperty(ref chart.n5cafd08aa10b448eb37e829c411e6434.qf58beb130f0645d6a49d1e8e384e1764, new TKeptXmlElement(this.dataReader));
+                        TKeptXmlElementList.ForProperty(ref chart.n5cafd08aa10b448eb37e829c411e6434.qf58beb130f0645d6a49d1e8e384e1764, new TKeptXmlElement(this.dataReader));
                         break;
                     default:
                         this.dataReader.XmlAndJson();
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter {
                         this.dataReader.AsJEnumerable();
                         break;
                     case "extLst":
-                        BitVector16.ForProperty(ref chart.k99cca5bff33c446f9fa15b9a400c33f8.w2741b40c838e4d348cabec64b929e195, new TKeptXmlElement(this.dataReader));
+                        TKeptXmlElementList.ForProperty(ref chart.k99cca5bff33c446f9fa15b9a400c33f8.w2741b40c838e4d348cabec64b929e195, new TKeptXmlElement(this.dataReader));
                         break;
                     default:
                         this.dataReader.XmlAndJson();
@@ -330,7 +330,7 @@ namespace FlexCel.XlsAdapter {
             this.dataReader.AsJEnumerable();
         }
         private void IsInstalled(FlexCel.XlsAdapter.Client2 chart) {
-            BitVector16.ForProperty(ref chart.h3fed545c772c4d7d951906e5bae2a1cc, new TKeptXmlElement(this.dataReader));
+            TKeptXmlElementList.ForProperty(ref chart.h3fed545c772c4d7d951906e5bae2a1cc, new TKeptXmlElement(this.dataReader));
         }
         /// <summary>
         /// Reads the inner chart element into the table created by the caller, so fields whose

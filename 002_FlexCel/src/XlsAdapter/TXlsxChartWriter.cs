@@ -721,7 +721,7 @@ namespace FlexCel.XlsAdapter
         /// there is something to put in it: a range flag, the xForSave value, a manual layout, or
         /// tag data.
         /// </summary>
-        private void VisitChoice(SearchScope data, BitVector16 dLblsTag)
+        private void VisitChoice(SearchScope data, TKeptXmlElementList dLblsTag)
         {
 
             StartManually(data.g4f74d63563c54347b6ae86e675c21e04, false, context.Distribution, Issue313.c8b19b44b9e264f45929e350fea09a36b);
@@ -1564,7 +1564,7 @@ namespace FlexCel.XlsAdapter
         /// forceDelete writes only the show flags that have values. Without it, every flag is
         /// written and a missing one defaults to false.
         /// </summary>
-        private void NewDate(UIModes aData, BitVector16 dLblsTag, bool forceDelete, bool isDownBar)
+        private void NewDate(UIModes aData, TKeptXmlElementList dLblsTag, bool forceDelete, bool isDownBar)
         { 
             ArrayOrder(aData.m6b6410fd7b714aa7940619fab30ebdb9, !forceDelete);
 
@@ -2828,7 +2828,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void EnsureState(BitVector16 tag)
+        private void EnsureState(TKeptXmlElementList tag)
         {
             context.TestCNoId(tag);
         }

@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
 
                     case "mruColors":
                         // Recent colors are kept raw and stored through ForProperty.
-                        BitVector16.ForProperty(ref styles.tff86b1cdb8ed4db1a1c60494527ac454, LoadFiles());
+                        TKeptXmlElementList.ForProperty(ref styles.tff86b1cdb8ed4db1a1c60494527ac454, LoadFiles());
                         break;
 
                     default:

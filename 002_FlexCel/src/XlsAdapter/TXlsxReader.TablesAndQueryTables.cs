@@ -78,7 +78,7 @@ internal partial class TXlsxReader : InstanceProxy
 			default:
 			{
 				TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
-				BitVector16.ForProperty(ref table.ExtensionList, sybevoEncoder);
+				TKeptXmlElementList.ForProperty(ref table.ExtensionList, sybevoEncoder);
 				break;
 			}
 			}
@@ -115,7 +115,7 @@ internal partial class TXlsxReader : InstanceProxy
 				if (!(text == "sortState"))
 				{
 					TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
-					BitVector16.ForProperty(ref autoFilter.ExtensionList, sybevoEncoder);
+					TKeptXmlElementList.ForProperty(ref autoFilter.ExtensionList, sybevoEncoder);
 				}
 				else
 				{
@@ -212,7 +212,7 @@ internal partial class TXlsxReader : InstanceProxy
 			default:
 			{
 				TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
-				BitVector16.ForProperty(ref column.ExtensionList, sybevoEncoder);
+				TKeptXmlElementList.ForProperty(ref column.ExtensionList, sybevoEncoder);
 				break;
 			}
 			}
@@ -269,7 +269,7 @@ internal partial class TXlsxReader : InstanceProxy
 		while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(empty))
 		{
 			TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
-			BitVector16.ForProperty(ref xmlColumn.ExtensionList, sybevoEncoder);
+			TKeptXmlElementList.ForProperty(ref xmlColumn.ExtensionList, sybevoEncoder);
 		}
 	}
 

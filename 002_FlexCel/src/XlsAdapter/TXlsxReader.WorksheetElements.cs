@@ -627,7 +627,7 @@ namespace FlexCel.XlsAdapter
                 var ced = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
                 // Each child of the filter is kept whole as a raw element in the filter's child
                 // list.
-                BitVector16.ForProperty(ref AutoFilter.Cres3.StaticEvents.Children, ced);
+                TKeptXmlElementList.ForProperty(ref AutoFilter.Cres3.StaticEvents.Children, ced);
             }
         }
         private void TestWhereBNot(TSheet Sheet)

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		private TStyleCategory Category;
 		internal byte[] RawData;
 		internal bool Deleted;
-		internal BitVector16 Info;
+		internal TKeptXmlElementList Info;
 
 		internal TextType(string name, int index, int cellXfIndex, int cellStyleIndex, bool hidden, bool builtin, TStyleCategory category)
 		{
@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void LineRight(TKeptXmlElement p)
 		{
-			BitVector16.ForProperty(ref Info, p);
+			TKeptXmlElementList.ForProperty(ref Info, p);
 		}
 
 		internal int Ol

@@ -518,7 +518,7 @@ namespace FlexCel.XlsAdapter
 					default:
 						// Source children that are not understood are collected in pendingNames,
 						// so they survive a round trip.
-						BitVector16.ForProperty(ref cacheSource.__nScreenMatch, new TKeptXmlElement(u));
+						TKeptXmlElementList.ForProperty(ref cacheSource.__nScreenMatch, new TKeptXmlElement(u));
 						continue;
 				}
 			}

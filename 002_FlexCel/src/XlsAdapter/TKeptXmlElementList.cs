@@ -6,11 +6,11 @@ namespace FlexCel.XlsAdapter;
 /// A list that is created only when the first item is added, so a host that never gets an item
 /// stays null.
 /// </summary>
-internal class BitVector16
+internal class TKeptXmlElementList
 {
     private readonly List<TKeptXmlElement> Degrees;
 
-    private BitVector16()
+    private TKeptXmlElementList()
     {
         Degrees = new List<TKeptXmlElement>();
     }
@@ -18,7 +18,7 @@ internal class BitVector16
     /// <summary>
     /// Null items are ignored and never create the list.
     /// </summary>
-    internal static void ForProperty(ref BitVector16 host, TKeptXmlElement encoder)
+    internal static void ForProperty(ref TKeptXmlElementList host, TKeptXmlElement encoder)
     {
         if (encoder == null)
         {
@@ -27,7 +27,7 @@ internal class BitVector16
 
         if (host == null)
         {
-            host = new BitVector16();
+            host = new TKeptXmlElementList();
         }
 
         host.Degrees.Add(encoder);
@@ -66,7 +66,7 @@ internal class BitVector16
     /// </summary>
     public override bool Equals(object obj)
     {
-        var other = obj as BitVector16;
+        var other = obj as TKeptXmlElementList;
         if (other == null)
         {
             return false;
@@ -119,9 +119,9 @@ internal class BitVector16
     /// <summary>
     /// Each item is cloned, so changes to the copy do not reach the source list.
     /// </summary>
-    internal BitVector16 TodayAt()
+    internal TKeptXmlElementList TodayAt()
     {
-        var s1 = new BitVector16();
+        var s1 = new TKeptXmlElementList();
         foreach (var item in Degrees)
         {
             s1.Degrees.Add((TKeptXmlElement)(object)XshdColor.NotOutputJson1(item, null));
@@ -133,7 +133,7 @@ internal class BitVector16
     /// <summary>
     /// A null source gives a null copy, which keeps an absent list absent.
     /// </summary>
-    internal static BitVector16 GetRootScope(BitVector16 source)
+    internal static TKeptXmlElementList GetRootScope(TKeptXmlElementList source)
     {
         if (source == null)
         {

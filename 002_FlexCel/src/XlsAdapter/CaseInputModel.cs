@@ -70,14 +70,14 @@ internal class CaseInputModel : InputTarget
             record.DoNotAllow = null;
             return;
         }
-        TXlsRecord linearBase = record.DoNotAllow;
+        TXlsRecord continueRecord = record.DoNotAllow;
         int end = 1;
-        if (linearBase != null)
+        if (continueRecord != null)
         {
-            byte b = (byte)(linearBase.StateField[0] & 1);
+            byte b = (byte)(continueRecord.StateField[0] & 1);
             byte endValue = b;
             StringBuilder stringBuilder = new StringBuilder();
-            InternalType.TestAndNoArgs(ref linearBase, ref end, stringBuilder, b, ref endValue, a);
+            InternalType.TestAndNoArgs(ref continueRecord, ref end, stringBuilder, b, ref endValue, a);
             text = stringBuilder.ToString();
         }
         else
@@ -86,9 +86,9 @@ internal class CaseInputModel : InputTarget
         }
         a = FlexCel.Core.LeafMFunc.FindMethodInfo(record.StateField, 12) / 8;
         runs = new TRTFRun[a];
-        if (linearBase != null)
+        if (continueRecord != null)
         {
-            linearBase = linearBase.DoNotAllow;
+            continueRecord = continueRecord.DoNotAllow;
         }
         end = 0;
         byte[] array = new byte[8];
@@ -97,16 +97,16 @@ internal class CaseInputModel : InputTarget
         // 3 runs.
         for (int i = 0; i < a; i++)
         {
-            DatabaseSetup.OnLeave1(ref linearBase, ref end, array);
+            DatabaseSetup.OnLeave1(ref continueRecord, ref end, array);
             runs[i].FirstChar = FlexCel.Core.LeafMFunc.FindMethodInfo(array, 0);
             runs[i].FontIndex = FlexCel.Core.LeafMFunc.FindMethodInfo(array, 2) & 0x3FF;
         }
         // Anything chained after the run bytes is kept in VnodeProcess and detached from the
         // record so it is not read as part of this text box.
-        if (linearBase != null && linearBase.DoNotAllow != null)
+        if (continueRecord != null && continueRecord.DoNotAllow != null)
         {
-            VnodeProcess = linearBase.DoNotAllow;
-            linearBase.DoNotAllow = null;
+            VnodeProcess = continueRecord.DoNotAllow;
+            continueRecord.DoNotAllow = null;
         }
         else
         {

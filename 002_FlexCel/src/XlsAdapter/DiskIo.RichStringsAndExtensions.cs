@@ -28,18 +28,18 @@ namespace FlexCel.XlsAdapter
 		/// Writes stored extension blocks. When person is given, only the first matching block is
 		/// written; blocks whose key is in extraNamespaces are skipped.
 		/// </summary>
-		internal void EncodeDecode(TKeptXmlElementList vector16, string person, string[] extraNamespaces)
+		internal void EncodeDecode(TKeptXmlElementList elements, string person, string[] extraNamespaces)
 		{
-			if (vector16 == null) return;
+			if (elements == null) return;
 			WriteValue();
 
-			for (int i = 0; i < vector16.Count; i++)
+			for (int i = 0; i < elements.Count; i++)
 			{
-				if (person == null || String.Equals(vector16[i].GetRecipients(), person, StringComparison.OrdinalIgnoreCase))
+				if (person == null || String.Equals(elements[i].GetRecipients(), person, StringComparison.OrdinalIgnoreCase))
 				{
-					if (!GetDouble(extraNamespaces, vector16[i].GetRecipients()))
+					if (!GetDouble(extraNamespaces, elements[i].GetRecipients()))
 					{
-						SourceWithList tx = vector16[i].TestInnerEnum();
+						SourceWithList tx = elements[i].TestInnerEnum();
 						bool processContents = tx.GetByOID != null;
 						if (processContents)
 						{
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 							}
 						}
 
-						vector16[i].SaveSettings(this);
+						elements[i].SaveSettings(this);
 
 						if (processContents) BothWays();
 

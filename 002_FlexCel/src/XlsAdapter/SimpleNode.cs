@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 		/// formula exists. When the holder's flag is false the definition is set to null, so the
 		/// result does not depend on an earlier value.
 		/// </summary>
-		public override ChartBubbleSeries HasRules(ExcelFile workbook, TCellList dtoType, int sheetIndex, bool getDefinitions, bool getValues, FermionTerm term, bool flag)
+		public override ChartBubbleSeries HasRules(ExcelFile workbook, TCellList cells, int sheetIndex, bool getDefinitions, bool getValues, FermionTerm term, bool flag)
 		{
 			var series = new ChartBubbleSeries();
 
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (getDefinitions && nf3075f268c2c41fb90133fd88964e907.lac8939332644404c952d629907ba7d68 != null)
 				{
-					if (nf3075f268c2c41fb90133fd88964e907.r545f07f5fb114ea7bdbd8a4ae8ff4bed) series.DataDefinition = PseudoClass(nf3075f268c2c41fb90133fd88964e907.lac8939332644404c952d629907ba7d68.i4b374617dd714d5a92368b5fb777c1da, dtoType, term);
+					if (nf3075f268c2c41fb90133fd88964e907.r545f07f5fb114ea7bdbd8a4ae8ff4bed) series.DataDefinition = PseudoClass(nf3075f268c2c41fb90133fd88964e907.lac8939332644404c952d629907ba7d68.i4b374617dd714d5a92368b5fb777c1da, cells, term);
 					else series.DataDefinition = null;
 				}
 

@@ -77,8 +77,8 @@ internal partial class TXlsxReader : InstanceProxy
 			case "extLst":
 			default:
 			{
-				TKeptXmlElement sybevoEncoder = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
-				TKeptXmlElementList.ForProperty(ref table.ExtensionList, sybevoEncoder);
+				TKeptXmlElement element = new TKeptXmlElement(n65c08eeb356d4631af4f0639549f6a59);
+				TKeptXmlElementList.ForProperty(ref table.ExtensionList, element);
 				break;
 			}
 			}

@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 			STATIC = new EventLogTarget[3];
 		}
 
-		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
+		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
 		{
 			AlphaFixture b = (AlphaFixture)base.GetTestBitmap(leftMargin, yCoor,  box, cell, context);
 
@@ -221,7 +221,7 @@ namespace FlexCel.XlsAdapter
 			// Only emits output when the slot-2 link still resolves in the target context.
 			if (cf != null && cf.RehabService(context.ctx_raster) != null && InlineField.FirstQpcValue != null)
 			{
-				InlineField.FirstQpcValue.CruxFamilies.UnDeleteFolder(ColorPoint.CallInGuard(this, vOffset, hOffset, InlineField, NullRoleId, context));
+				InlineField.FirstQpcValue.CruxFamilies.UnDeleteFolder(TDrawingRecord.CallInGuard(this, vOffset, hOffset, InlineField, NullRoleId, context));
 			}
 		}
 

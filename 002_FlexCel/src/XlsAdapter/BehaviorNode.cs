@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal static ColorPoint EndComment(TContainerRecord node, string position)
+		internal static TDrawingRecord EndComment(TContainerRecord node, string position)
 		{
 			return GetTime(node, position, position);
 		}
@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
 		/// Walks one backslash-separated child index per call. origPosition is kept only so errors
 		/// report the whole path. Child indexes are used as given, with no one-based shift.
 		/// </summary>
-		private static ColorPoint GetTime(TContainerRecord node, string position, string origPosition)
+		private static TDrawingRecord GetTime(TContainerRecord node, string position, string origPosition)
 		{
 			// An empty or null remainder ends the walk at the current node.
 			if (string.IsNullOrEmpty(position)) return node;

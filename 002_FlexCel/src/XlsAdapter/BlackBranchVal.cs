@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
 			IsDims(TShapeOption.xlsxShapeDefinition, data, 0);
 		}
 
-		internal static ColorPoint Autofac(ExcelFile xls, TSheet list, TShapeOptionsRecord importer, Issue101 dwgGroupCache, EditTextBox dwgCache, TContainerRecord parent)
+		internal static TDrawingRecord Autofac(ExcelFile xls, TSheet list, TShapeOptionsRecord importer, Issue101 dwgGroupCache, EditTextBox dwgCache, TContainerRecord parent)
 		{
 			byte[] data = GetBitmap(xls, list, importer);
 			if (data == null) return null;

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Size is a long here, but ColorPoint's constructor narrows it with a checked cast.
+		/// Size is a long here, but TDrawingRecord's constructor narrows it with a checked cast.
 		/// </summary>
 		internal BundlePipeline(int pre, int id, long size)
 		{

@@ -43,7 +43,7 @@ internal class ClientMap: PdbFunction
         InlineField.ListParent = null;
     }
 
-    protected override ColorPoint GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, TCopyContext method)
+    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, TCopyContext method)
     {
         ClientMap newEl = (ClientMap)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         newEl.Alternating();

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter;
 /// <summary>
 /// Generic list that keeps a sorted flag and a changed flag; only OpenBlock sorts it.
 /// </summary>
-internal class ConstantExpr<T> where T : ColorPoint
+internal class ConstantExpr<T> where T : TDrawingRecord
 {
     protected List<T> DefaultLines;
     /// <summary>

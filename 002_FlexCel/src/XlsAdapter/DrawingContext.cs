@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 			// Each missing link (no shape, no child list, no text record) gives an empty rich
 			// string instead of null.
 			if (ForceNewLine == null) return new TRichString();
-			ColorPoint d = ForceNewLine.SanityTest();
+			TDrawingRecord d = ForceNewLine.SanityTest();
 			if (d == null) return new TRichString();
 
 			NameMatcher dim = d.GetListRoot<NameMatcher>();
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		internal void SendIntroCard(TRichString message, IFlexCelFontList workbook)
 		{
 			if (ForceNewLine == null) { return; }
-			ColorPoint d = ForceNewLine.SanityTest();
+			TDrawingRecord d = ForceNewLine.SanityTest();
 			if (d == null) { return; }
 			NameMatcher dim = d.GetListRoot<NameMatcher>();
 			if (dim == null) { return; }
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 		internal NameMatcher GetDimensions()
 		{
 			if (ForceNewLine == null) return null;
-			ColorPoint d = ForceNewLine.SanityTest();
+			TDrawingRecord d = ForceNewLine.SanityTest();
 			if (d == null) return null;
 
 			return d.GetListRoot<NameMatcher>();
@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 		internal TShapeOptionsRecord AssertUnmap()
 		{
 			if (ForceNewLine == null) return null;
-			ColorPoint d = ForceNewLine.SanityTest();
+			TDrawingRecord d = ForceNewLine.SanityTest();
 			if (d == null) return null;
 
 			return d.GetListRoot<TShapeOptionsRecord>();
@@ -173,7 +173,7 @@ namespace FlexCel.XlsAdapter
 		ProxyBehavior SimplifyMacros()
 		{
 			if (ForceNewLine == null) return null;
-			ColorPoint d = ForceNewLine.SanityTest();
+			TDrawingRecord d = ForceNewLine.SanityTest();
 			if (d == null) return null;
 
 			return (d.GetListRoot<ProxyBehavior>());

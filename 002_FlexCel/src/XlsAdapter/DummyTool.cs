@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// The record id, the size and the header bytes of the continuation record that starts at the
-		/// cursor, under the names the drawing records write them by (ColorPoint).
+		/// cursor, under the names the drawing records write them by (TDrawingRecord).
 		/// </summary>
 		internal int y2ab6bbc90b8e4b94a598eefeb80b53c4 => FirstPtgPos;
 		internal int yb424f94da9b54db19caf2ac3caaedf4e => PtgSize;

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 4, value); }
 		}
 
-		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
+		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
 		{
 			DynamicSchema b = (DynamicSchema)base.GetTestBitmap(leftMargin, yCoor,  box, cell, context);
 
@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (FakeDnsIpsEnv != null && FakeDnsIpsEnv.RehabService(context.ctx_raster) != null && InlineField.FirstQpcValue != null)
 			{
-				InlineField.FirstQpcValue.CruxFamilies.UnDeleteFolder(ColorPoint.CallInGuard(this, vOffset, hOffset, InlineField, NullRoleId, context));
+				InlineField.FirstQpcValue.CruxFamilies.UnDeleteFolder(TDrawingRecord.CallInGuard(this, vOffset, hOffset, InlineField, NullRoleId, context));
 			}
 		}
 	}

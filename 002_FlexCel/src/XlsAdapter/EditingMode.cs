@@ -29,7 +29,7 @@ internal class EditingMode : TContainerRecord
     /// Clones register too, so cloning while the original is still registered raises the duplicate
     /// error.
     /// </summary>
-    protected override ColorPoint GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, TCopyContext method)
+    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, TCopyContext method)
     {
         EditingMode al = (EditingMode) base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         al.ParseOnUnix();

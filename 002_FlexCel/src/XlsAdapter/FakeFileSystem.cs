@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 8); }
 		}
 
-		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
+		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
 		{
 			// The return after each throw only satisfies the compiler; ThrowException does not
 			// return here.

@@ -12,7 +12,7 @@ internal class InfoNode
     /// <summary>
     /// Items in the list; entries may be null, and the methods below skip them when closing.
     /// </summary>
-    protected List<ColorPoint> SEMICOLON;
+    protected List<TDrawingRecord> SEMICOLON;
     /// <summary>
     /// True only while the list is known to be sorted; every change that can break the order clears
     /// it.
@@ -22,7 +22,7 @@ internal class InfoNode
     internal InfoNode()
     {
         PlusRole = false;
-        SEMICOLON = new List<ColorPoint>();
+        SEMICOLON = new List<TDrawingRecord>();
     }
 
     internal void DoSquare()
@@ -33,21 +33,21 @@ internal class InfoNode
         }
     }
 
-    internal void UnDeleteFolder(ColorPoint item)
+    internal void UnDeleteFolder(TDrawingRecord item)
     {
         SEMICOLON.Add(item);
         PlusRole = false;
     }
 
 
-    internal void Exactly(int index, ColorPoint item)
+    internal void Exactly(int index, TDrawingRecord item)
     {
         // Insert does not clear the sorted flag, so inserting out of order can leave a later
         // search working on an unsorted list.
         SEMICOLON.Insert(index, item);
     }
 
-    protected void X64Module(ColorPoint item, int index)
+    protected void X64Module(TDrawingRecord item, int index)
     {
         // The replaced item is closed before it is dropped, so the list owns the items it holds.
         if (SEMICOLON[index] != null) SEMICOLON[index].Close2();
@@ -55,7 +55,7 @@ internal class InfoNode
         PlusRole = false;
     }
 
-    internal ColorPoint this[int index]
+    internal TDrawingRecord this[int index]
     {
         get
         {
@@ -73,7 +73,7 @@ internal class InfoNode
 
     internal void GetBaseMembers(int number1, int number2)
     {
-        ColorPoint tmp = SEMICOLON[number1];
+        TDrawingRecord tmp = SEMICOLON[number1];
         SEMICOLON[number1] = SEMICOLON[number2];
         SEMICOLON[number2] = tmp;
         PlusRole = false;
@@ -95,7 +95,7 @@ internal class InfoNode
     /// Sorts first if needed. Returns true on an exact match; otherwise index is where the item
     /// would be inserted to keep the order.
     /// </summary>
-    internal bool ParseArray(ColorPoint item, out int index)
+    internal bool ParseArray(TDrawingRecord item, out int index)
     {
         if (!PlusRole)
         {
@@ -132,7 +132,7 @@ internal class InfoNode
 
         for (int i = 0; i < source._count; i++)
         {
-            UnDeleteFolder(ColorPoint.CallInGuard(source[i], sSourceRow, newRowIndex, xls, pdfFile, wb));
+            UnDeleteFolder(TDrawingRecord.CallInGuard(source[i], sSourceRow, newRowIndex, xls, pdfFile, wb));
         }
     }
 
@@ -155,14 +155,14 @@ internal class InfoNode
         c.Close2();
     }
 
-    internal void GetParent(ColorPoint centerCell)
+    internal void GetParent(TDrawingRecord centerCell)
     {
         SEMICOLON.Remove(centerCell);
         // The item is closed even if it was not found in the list.
         centerCell.Close2();
     }
 
-    internal int TryDeleteTopic(ColorPoint centerCell)
+    internal int TryDeleteTopic(TDrawingRecord centerCell)
     {
         return SEMICOLON.IndexOf(centerCell);
     }

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
         {
             if (ExtDir == null) return null;
             
-            ColorPoint originDest = null;
+            TDrawingRecord originDest = null;
 
             PreludeScript preludeScript = ExtDir as PreludeScript;
             if (preludeScript != null && preludeScript.CommandCaches.Count > script)

@@ -7,7 +7,7 @@ using FlexCel.Pdf;
 namespace FlexCel.XlsAdapter
 {
 	/// <include file='doc.xml' path='docs/doc[@for="NewsSkillState"]/*'/>
-	internal abstract class NewsSkillState: ColorPoint
+	internal abstract class NewsSkillState: TDrawingRecord
 	{
 		internal long VarName;
 		internal long WinExe;
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 			return checked(base.ToPerson() + 16);
 		}
 
-		protected override ColorPoint GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, TCopyContext ow)
+		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, TCopyContext ow)
 		{
 			NewsSkillState e = (NewsSkillState) base.GetTestBitmap(internalDocument, is1, tb, issue101, ow);
 			e.VarName = VarName;
@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 		/// Ordered by the base fields first, then by the coordinates in field order. Any record of
 		/// a different type compares as -1.
 		/// </summary>
-		internal override int HasExplicit (ColorPoint cp)
+		internal override int HasExplicit (TDrawingRecord cp)
 		{
 			NewsSkillState e = cp as NewsSkillState;
 			if (e == null)
@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 	}
 
 	/// <include file='doc.xml' path='docs/doc[@for="MvxFullBinding"]/*'/>
-	internal abstract class MvxFullBinding: ColorPoint
+	internal abstract class MvxFullBinding: TDrawingRecord
 	{
 		internal int TabPage1;
 		internal int FormPost;
@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 			return new THeaderOrFooterAnchor(ConcatString, ProjectImports);
 		 }
 
-		protected override ColorPoint GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, TCopyContext ow)
+		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, TCopyContext ow)
 		{
 			DumpingHandler cpr = (DumpingHandler) base.GetTestBitmap(internalDocument, is1, tb, issue101, ow);
 			// A copy has to register itself, because GetTestBitmap does not run the constructor.
@@ -365,7 +365,7 @@ namespace FlexCel.XlsAdapter
 			return ret;
 		}
 
-		internal override int HasExplicit(ColorPoint cp)
+		internal override int HasExplicit(TDrawingRecord cp)
 		{
 			DumpingHandler fp = cp as DumpingHandler;
 			if (fp == null)

@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
         /// Reads as much of record's remaining data as the stream still holds and appends it at the
         /// ExtensionsOnly offset. This allows a partial read that a later call continues.
         /// </summary>
-        internal static void PixelAlign(ColorPoint record, byte[] data,
+        internal static void PixelAlign(TDrawingRecord record, byte[] data,
             ref TXlsRecord dataStream, ref int streamPos, bool useDumpingHandler, bool proxyOption, FakeTableIndex tableIndex)
         {
             // A record with zero data length reads nothing, even at the end of the stream.

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// A drawing record that holds its data as bytes: records of unknown kind keep them as they were
 	/// read, and the kinds derived from this class read and write their fields inside them.
 	/// </summary>
-	internal class PdbFunction : ColorPoint
+	internal class PdbFunction : TDrawingRecord
 	{
 		/// <summary>
 		/// The data of the record, without its 8-byte header. Its length is the Size of the header.
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The copy has its own data, so changing one does not change the other.
 		/// </summary>
-		protected override ColorPoint GetTestBitmap(int firstValue, int secondValue, EditTextBox context, Issue101 owner, TCopyContext workflow)
+		protected override TDrawingRecord GetTestBitmap(int firstValue, int secondValue, EditTextBox context, Issue101 owner, TCopyContext workflow)
 		{
 			PdbFunction result = (PdbFunction)base.GetTestBitmap(firstValue, secondValue, context, owner, workflow);
 			if (Subscribed != null) result.Subscribed = (byte[])Subscribed.Clone();
@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Orders as the header does, then by the data bytes.
 		/// </summary>
-		internal override int HasExplicit(ColorPoint other)
+		internal override int HasExplicit(TDrawingRecord other)
 		{
 			int ret = base.HasExplicit(other);
 			if (ret != 0) return ret;

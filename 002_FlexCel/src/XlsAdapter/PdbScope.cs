@@ -97,7 +97,7 @@ internal partial class PdbScope: PdbFunction
     }
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
-    protected override ColorPoint GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, TCopyContext method)
+    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, TCopyContext method)
     {
         PdbScope f2 = (PdbScope)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         // A clone starts with no references; callers add them as pictures point to it.
@@ -129,7 +129,7 @@ internal partial class PdbScope: PdbFunction
 
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
-    internal override int HasExplicit(ColorPoint methodOwner)
+    internal override int HasExplicit(TDrawingRecord methodOwner)
     {
         if (methodOwner == null)  return - 1;
         if (this.OsFlavor < methodOwner.OsFlavor) return - 1;

@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TContainerRecord PageLengthValue => Parent;
 
-		protected override ColorPoint GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, TCopyContext workflow)
+		protected override TDrawingRecord GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, TCopyContext workflow)
 		{
 			PreludeScript cs = (PreludeScript)base.GetTestBitmap(firstIndex, secondIndex, textBox, info, workflow);
 			// A copy becomes the default only if the source was the default and the slot is empty

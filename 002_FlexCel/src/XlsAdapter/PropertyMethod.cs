@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
             NullRoleId.LazyCollection = null;
         }
 
-        protected override ColorPoint GetTestBitmap(int deltaRow, int deltaCol, EditTextBox data, Issue101 block, TCopyContext new_data)
+        protected override TDrawingRecord GetTestBitmap(int deltaRow, int deltaCol, EditTextBox data, Issue101 block, TCopyContext new_data)
         {
             PropertyMethod result = (PropertyMethod)base.GetTestBitmap(deltaRow, deltaCol, data, block, new_data);
 
@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected override ColorPoint GetTestBitmap(int deltaRow, int deltaCol, EditTextBox warmupDelay, Issue101 description, TCopyContext isRandomProfile)
+        protected override TDrawingRecord GetTestBitmap(int deltaRow, int deltaCol, EditTextBox warmupDelay, Issue101 description, TCopyContext isRandomProfile)
         {
             EventLogTarget eventLogTarget = (EventLogTarget)base.GetTestBitmap(deltaRow, deltaCol, warmupDelay, description, isRandomProfile);
             eventLogTarget.ImportAssembly();
@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
             base.Close2();
         }
 
-        protected override ColorPoint GetTestBitmap(int deltaRow, int deltaCol, EditTextBox polledState, Issue101 unexpected, TCopyContext greenPixel)
+        protected override TDrawingRecord GetTestBitmap(int deltaRow, int deltaCol, EditTextBox polledState, Issue101 unexpected, TCopyContext greenPixel)
         {
 
 

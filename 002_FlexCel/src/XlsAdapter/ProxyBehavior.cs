@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		#endregion
-        protected override ColorPoint GetTestBitmap(int wordOffset, int bitOfs, EditTextBox workbook, Issue101 sheet, TCopyContext shFmla)
+        protected override TDrawingRecord GetTestBitmap(int wordOffset, int bitOfs, EditTextBox workbook, Issue101 sheet, TCopyContext shFmla)
 		{
 			ProxyBehavior result = (ProxyBehavior)base.GetTestBitmap(wordOffset, bitOfs, workbook, sheet, shFmla);
             result.ToDocument();
@@ -695,7 +695,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Compare
 
-		internal override int HasExplicit(ColorPoint cp)
+		internal override int HasExplicit(TDrawingRecord cp)
 		{
 			if (!(cp is ProxyBehavior b)) return -1;
 			int result = base.HasExplicit(cp);

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// of a text box (<see cref="NameMatcher"/>). It holds that data (<see cref="Thisadjust"/>), is
 	/// listed in its drawing's client data list, and passes each change of the sheet on to the data.
 	/// </summary>
-	internal class TClientData : ColorPoint
+	internal class TClientData : TDrawingRecord
 	{
 		/// <summary>
 		/// The id of the record that holds the drawing records; the records after an object's
@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 		/// The copy gets a copy of the data, with the next object number of the drawing it goes to
 		/// when the data has a number, and its references moved by the offsets of the copy.
 		/// </summary>
-		protected override ColorPoint GetTestBitmap(int rowOffset, int colOffset, EditTextBox context, Issue101 owner, TCopyContext workflow)
+		protected override TDrawingRecord GetTestBitmap(int rowOffset, int colOffset, EditTextBox context, Issue101 owner, TCopyContext workflow)
 		{
 			TClientData result = (TClientData)base.GetTestBitmap(rowOffset, colOffset, context, owner, workflow);
 			result.Thisadjust = null;

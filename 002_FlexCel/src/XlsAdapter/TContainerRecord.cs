@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Container record that keeps its child records in CommandCaches and forwards copying, sizing,
 	/// range changes, renaming and saving to each of them.
 	/// </summary>
-	internal class TContainerRecord : ColorPoint
+	internal class TContainerRecord : TDrawingRecord
 	{
 		internal InfoNode CommandCaches;
 
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		protected override ColorPoint GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, TCopyContext workflow)
+		protected override TDrawingRecord GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, TCopyContext workflow)
 		{
 			// The base copy yields an TContainerRecord; it gets a new empty list here and the children
 			// are then copied into it from this container's list.
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 		/// Last child in the list; throws ErrLoadingEscher when the list is empty, so callers must
 		/// check the count first.
 		/// </summary>
-		internal ColorPoint LastCache
+		internal TDrawingRecord LastCache
 		{
 			get {
 				if (CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89 == 0)
@@ -192,6 +192,6 @@ namespace FlexCel.XlsAdapter
 		/// The last record this container holds, the one the drawing reader is filling; see
 		/// LastCache.
 		/// </summary>
-		internal ColorPoint LastChild => LastCache;
+		internal TDrawingRecord LastChild => LastCache;
 	}
 }

@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
 			}
 			
 			TCopyContext workflow = new TCopyContext( sheetIndex, sheetIndex, sheetIndex, objectList.OpenId11, objectList.OpenId11, objectList, objectList, false );
-			List<ColorPoint> list = new List<ColorPoint>();
+			List<TDrawingRecord> list = new List<TDrawingRecord>();
 			
 			// Walking from the last index down while inserting each copy at position 1 leaves the
 			// copies in their original ascending order after the first child. Indexes in this loop
@@ -404,8 +404,8 @@ namespace FlexCel.XlsAdapter
 			{
 				if ( indexes.Contains( i ) ) 
 				{
-					ColorPoint source = RefType.CompileTasks.AddAttachment( i ).SanityTest();
-					ColorPoint copy = ColorPoint.CallInGuard( source, 0, 0, RefType, fe71b7fd28cca494c8dbbce05f57cabbc, workflow );
+					TDrawingRecord source = RefType.CompileTasks.AddAttachment( i ).SanityTest();
+					TDrawingRecord copy = TDrawingRecord.CallInGuard( source, 0, 0, RefType, fe71b7fd28cca494c8dbbce05f57cabbc, workflow );
 
 					IfExpr container = copy as IfExpr;
 					if (container != null) 
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
 			if (RefType.FirstQpcValue != null) RefType.FirstQpcValue.DoActivated();
 			// Originals are detached from Payment only after every copy is made, so the indexes
 			// read in the loop above still point at the right objects.
-			foreach (ColorPoint item in list)
+			foreach (TDrawingRecord item in list)
 			{
 				RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(item);
 			}

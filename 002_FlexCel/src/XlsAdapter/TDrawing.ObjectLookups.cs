@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal int ASeqIEnumWorks(int index)
 		{
-			ColorPoint i = RefType.CompileTasks.AddAttachment(index).SanityTest();
+			TDrawingRecord i = RefType.CompileTasks.AddAttachment(index).SanityTest();
 			// Maps a position in CompileTasks to the position of the same record in CharsUsed.
 			// Returns -1 when the record is not there.
 			for (int j = 0; j < RefType.CharsUsed.if1d49c6ce70a4c008e64bd92063b0aa1; j++)
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
 		internal int OldIndex(int index)
 		{
-			ColorPoint i = RefType.CharsUsed.ChunkedSend(index).SanityTest();
+			TDrawingRecord i = RefType.CharsUsed.ChunkedSend(index).SanityTest();
             // This is the reverse mapping, from CharsUsed back to CompileTasks. It scans up to the
             // bound held in the field.
             for (int j = z1a3203751b0e4209ab5c2426a3502de9, pos = 0; pos < j; pos++)
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
             TContainerRecord i = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
 			if (i == null) return -1;
 
-			ColorPoint j = i;
+			TDrawingRecord j = i;
 			for (int pos = 0; pos < RefType.CharsUsed.if1d49c6ce70a4c008e64bd92063b0aa1; pos++)
 			{
 				if (RefType.CharsUsed.ChunkedSend(pos).d563a5293f58145e9bd3f9a41d0d93c5b == j)

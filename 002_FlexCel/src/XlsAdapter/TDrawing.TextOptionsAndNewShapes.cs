@@ -276,7 +276,7 @@ namespace FlexCel.XlsAdapter
         /// This empty drawing takes a copy of every record of source (a drawing of this workbook or of the
         /// one the copy context reads), made in this drawing's group: the copy gets its own drawing id and
         /// object numbers, and each source record keeps its copy for the current copy of the context (see
-        /// <see cref="ColorPoint.RehabService"/>), so the notes can find the boxes of their copies. A
+        /// <see cref="TDrawingRecord.RehabService"/>), so the notes can find the boxes of their copies. A
         /// source drawing without records leaves this one empty.
         /// </summary>
         internal void TakeDrawing(TDrawing source, TCopyContext context)
@@ -285,7 +285,7 @@ namespace FlexCel.XlsAdapter
             // The workbook's drawing group gets its parts first, as when an object is added.
             DataReader.TestForEach();
             ClearLists();
-            StackBefore = (TContainerRecord)ColorPoint.CallInGuard(source.StackBefore, 0, 0, RefType, fe71b7fd28cca494c8dbbce05f57cabbc, context);
+            StackBefore = (TContainerRecord)TDrawingRecord.CallInGuard(source.StackBefore, 0, 0, RefType, fe71b7fd28cca494c8dbbce05f57cabbc, context);
             if (RefType.FirstQpcValue != null) RefType.FirstQpcValue.LineLeft(0, 0, context);
             RefType.IsHole.OpenBlock();
             if (RefType.FirstQpcValue != null) RefType.FirstQpcValue.DoActivated();

@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
         /// the matched node itself, while the index lookup returns the shape's
         /// d563a5293f58145e9bd3f9a41d0d93c5b node. Missing objects throw instead of returning null.
         /// </summary>
-        private ColorPoint GetValueType(int objectIndex, string objectPath, bool byPath)
+        private TDrawingRecord GetValueType(int objectIndex, string objectPath, bool byPath)
         {
             if (byPath)
             {
@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
 
             // The deletion removes the parent container of the shape, so the shape's whole record
             // is detached from the drawing tree.
-            ColorPoint c2b = GetQueryObject(objectIndex, objectPath, byPath).SanityTest();
+            TDrawingRecord c2b = GetQueryObject(objectIndex, objectPath, byPath).SanityTest();
             RefType.Payment.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(c2b);
         }
 
@@ -413,7 +413,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal int BasicQuerying(int objectIndex, bool byPath, string objectPath, bool useParent)
         {
-            ColorPoint valueType = GetValueType(objectIndex, objectPath, byPath);
+            TDrawingRecord valueType = GetValueType(objectIndex, objectPath, byPath);
             if (useParent)
             {
                 valueType = valueType.SanityTest();
@@ -533,8 +533,8 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-            ColorPoint colorPoint = RefType.CompileTasks[first].SanityTest();
-            ColorPoint colorPoint2 = RefType.CompileTasks[second].SanityTest();
+            TDrawingRecord colorPoint = RefType.CompileTasks[first].SanityTest();
+            TDrawingRecord colorPoint2 = RefType.CompileTasks[second].SanityTest();
             if (colorPoint != null && colorPoint2 != null)
             {
                 RefType.CompileTasks.LoadSettings(second, first);

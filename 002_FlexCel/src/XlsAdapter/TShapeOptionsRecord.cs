@@ -522,7 +522,7 @@ namespace FlexCel.XlsAdapter
         /// workbook's list with deduplication, and colours are remapped to the target palette.
         /// Mutable rich objects are cloned so the copies do not share state.
         /// </summary>
-        protected override ColorPoint GetTestBitmap(int nameIndex, int itemCount, EditTextBox editableText, Issue101 owner, TCopyContext fullId)
+        protected override TDrawingRecord GetTestBitmap(int nameIndex, int itemCount, EditTextBox editableText, Issue101 owner, TCopyContext fullId)
         {
             TShapeOptionsRecord ret = (TShapeOptionsRecord)base.GetTestBitmap(nameIndex, itemCount, editableText, owner, fullId);
             ret.HandleRequest();
@@ -542,7 +542,7 @@ namespace FlexCel.XlsAdapter
                 EditingMode fbkml = owner.FIsAliased;
                 for (int i = 0; i < AutoPk.Count; i++)
                 {
-                    PdbScope copy = (PdbScope)ColorPoint.CallInGuard(GetWebRoot(AutoPk[i]), nameIndex, itemCount, editableText, owner, fullId);
+                    PdbScope copy = (PdbScope)TDrawingRecord.CallInGuard(GetWebRoot(AutoPk[i]), nameIndex, itemCount, editableText, owner, fullId);
 
                     int n;
                     // If an equal picture already exists in the target, the copy is closed and the
@@ -1658,7 +1658,7 @@ namespace FlexCel.XlsAdapter
             get
             {
                 if (FileIsDirty.HasValue) return FileIsDirty.Value;
-                ColorPoint s = SanityTest();
+                TDrawingRecord s = SanityTest();
                 IfExpr quartzTable = s as IfExpr;
                 if (InlineField.Payment == null || s == null || quartzTable.MethodCache == null) return 0;
 
@@ -1670,7 +1670,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                ColorPoint s = SanityTest();
+                TDrawingRecord s = SanityTest();
                 IfExpr quartzTable = s as IfExpr;
                 if (InlineField.Payment == null || s == null || quartzTable.MethodCache == null) return 0;
 

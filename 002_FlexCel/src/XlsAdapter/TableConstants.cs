@@ -121,7 +121,7 @@ internal class TableConstants: NewsSkillState
     /// <summary>
     /// A copy must link its own content to itself, not to the record it was copied from.
     /// </summary>
-    protected override ColorPoint GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, TCopyContext method)
+    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, TCopyContext method)
     {
         TableConstants cbi = (TableConstants)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         cbi.AddBehavior();

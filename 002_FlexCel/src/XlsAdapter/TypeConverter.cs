@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 4, value); }
 		}
 
-		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
+		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, TCopyContext context)
 		{
 			TypeConverter b = (TypeConverter)base.GetTestBitmap(leftMargin, yCoor,  box, cell, context);
 
@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (Opportunities != null && Opportunities.RehabService(context.ctx_raster) != null && InlineField.FirstQpcValue != null)
 			{
-				InlineField.FirstQpcValue.CruxFamilies.UnDeleteFolder(ColorPoint.CallInGuard(this, vOffset, hOffset, InlineField, NullRoleId, context));
+				InlineField.FirstQpcValue.CruxFamilies.UnDeleteFolder(TDrawingRecord.CallInGuard(this, vOffset, hOffset, InlineField, NullRoleId, context));
 			}
 		}
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Base drawing record. IsAssigned, Applied and OsFlavor hold the header's Pre, Id and Size.
 	/// ExtensionsOnly counts the bytes loaded so far.
 	/// </summary>
-	internal abstract class ColorPoint : System.IComparable<ColorPoint>
+	internal abstract class TDrawingRecord : System.IComparable<TDrawingRecord>
 	{
 		protected TContainerRecord TheContentType;
 
@@ -20,14 +20,14 @@ namespace FlexCel.XlsAdapter
 
 		internal int ExtensionsOnly;
 
-		private ColorPoint Unlimited;
+		private TDrawingRecord Unlimited;
 
 		private TgaExporter EButton;
 
 		abstract internal void VerifyMembers(byte[] data);
 
 
-		internal ColorPoint(BundlePipeline header, Issue101  owner, EditTextBox context, TContainerRecord parent) 
+		internal TDrawingRecord(BundlePipeline header, Issue101  owner, EditTextBox context, TContainerRecord parent) 
 		{
 			ExtensionsOnly = 0;
 			// A null header leaves Pre, Id and Size at 0. The checked cast throws
@@ -49,9 +49,9 @@ namespace FlexCel.XlsAdapter
 		/// clone is attached to that parent's clone; otherwise it keeps the source parent. The
 		/// clone and the exporter are remembered so RehabService can find the clone later.
 		/// </summary>
-		virtual protected ColorPoint GetTestBitmap(int firstValue, int secondValue, EditTextBox context, Issue101  owner, TCopyContext workflow) 
+		virtual protected TDrawingRecord GetTestBitmap(int firstValue, int secondValue, EditTextBox context, Issue101  owner, TCopyContext workflow) 
 		{
-			ColorPoint clone = (ColorPoint)this.MemberwiseClone();
+			TDrawingRecord clone = (TDrawingRecord)this.MemberwiseClone();
 			clone.NullRoleId = owner;
 			clone.InlineField = context;
 			clone.TheContentType = null;
@@ -99,7 +99,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns the clone made under this exporter only. A different exporter discards the
 		/// remembered clone and returns null.
 		/// </summary>
-		internal ColorPoint RehabService(TgaExporter exporter)
+		internal TDrawingRecord RehabService(TgaExporter exporter)
 		{
 			if (this.EButton != exporter)
 			{
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
 			}
 			if (writer.yb6f990049d2e49088d77bc784cedeed5 == tool.ComputeWidth())
 			{
-				ColorPoint.GetSentences4(writer, applicable, tool);
+				TDrawingRecord.GetSentences4(writer, applicable, tool);
 				tool.UpdateHash();
 			}
 		}
@@ -199,19 +199,19 @@ namespace FlexCel.XlsAdapter
 				XlsMessages.ThrowException(XlsErr.ErrEscherNotLoaded, new object[0]);
 			}
 			BundlePipeline header = new BundlePipeline(this.IsAssigned, this.Applied, checked(this.ToPerson() - 8L));
-			ColorPoint.GetBaseMethod(writer, applicable, tool);
+			TDrawingRecord.GetBaseMethod(writer, applicable, tool);
 			int remaining = checked((int)(tool.ComputeWidth() - writer.yb6f990049d2e49088d77bc784cedeed5));
 			if (header.Length > remaining)
 			{
 				writer.CreatePush(header.Data, remaining);
-				ColorPoint.GetBaseMethod(writer, applicable, tool);
+				TDrawingRecord.GetBaseMethod(writer, applicable, tool);
 				writer.ResetVisited(header.Data, remaining, checked(header.Length - remaining));
 				return;
 			}
 			writer.CreatePush(header.Data, header.Length);
 		}
 
-		internal static ColorPoint CallInGuard(ColorPoint source, int firstValue, int secondValue, EditTextBox context, Issue101 owner, TCopyContext workflow)
+		internal static TDrawingRecord CallInGuard(TDrawingRecord source, int firstValue, int secondValue, EditTextBox context, Issue101 owner, TCopyContext workflow)
 		{
 			if (source == null)
 			{
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
 				position = 0;
 				pendingId = -1;
 			}
-			ColorPoint.GetDataFields(ref position, 8, ref totalSize, tool, recordId, headerSize);
+			TDrawingRecord.GetDataFields(ref position, 8, ref totalSize, tool, recordId, headerSize);
 		}
 
         internal virtual void GetBottom(FlexCel.Core.TXlsCellRange range, int firstValue, int secondValue, TCopyContext workflow, bool flag)
@@ -283,9 +283,9 @@ namespace FlexCel.XlsAdapter
 		/// Walks up the parents until one whose parent is the context's Payment. Returns null when
 		/// the chain ends first, and this record when there is no context.
 		/// </summary>
-		internal ColorPoint SanityTest()
+		internal TDrawingRecord SanityTest()
 		{
-			ColorPoint current = this;
+			TDrawingRecord current = this;
 			if (InlineField == null)
 			{
 				return current;
@@ -297,7 +297,7 @@ namespace FlexCel.XlsAdapter
 			return current;
 		}
 
-		internal virtual T GetListRoot<T>() where T : ColorPoint
+		internal virtual T GetListRoot<T>() where T : TDrawingRecord
 		{
 			return default(T);
 		}
@@ -315,13 +315,13 @@ namespace FlexCel.XlsAdapter
 		/// Clones the top ancestor into Payment's caches. It then returns this record's clone, or
 		/// null if no clone was made under that exporter.
 		/// </summary>
-		internal ColorPoint GetModuleName(int firstValue, int secondValue, TCopyContext workflow)
+		internal TDrawingRecord GetModuleName(int firstValue, int secondValue, TCopyContext workflow)
 		{
 			if (InlineField.Payment == null || SanityTest() == null)
 			{
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 			}
-			InlineField.Payment.CommandCaches.UnDeleteFolder(ColorPoint.CallInGuard(SanityTest(), firstValue, secondValue, InlineField, NullRoleId, workflow));
+			InlineField.Payment.CommandCaches.UnDeleteFolder(TDrawingRecord.CallInGuard(SanityTest(), firstValue, secondValue, InlineField, NullRoleId, workflow));
 			return RehabService(workflow.pe947f8320cda4ca183d6aaeee8c2db0a);
 		}
 
@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Orders records by Id, then Pre, then Size. A null other sorts after this record.
 		/// </summary>
-		internal virtual int HasExplicit(ColorPoint other)
+		internal virtual int HasExplicit(TDrawingRecord other)
 		{
 			if (other == null)
 			{
@@ -367,10 +367,10 @@ namespace FlexCel.XlsAdapter
 
         public int WriteDateTime(object obj)
 		{
-			return this.HasExplicit(obj as ColorPoint);
+			return this.HasExplicit(obj as TDrawingRecord);
 		}
 
-		public int CompareTo(ColorPoint other)
+		public int CompareTo(TDrawingRecord other)
 		{
 			return this.HasExplicit(other);
 		}

@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
             TXlsRecord np2 = ltcn;
             var frmla = new byte[fUsersInfo.Length];
             DatabaseSetup.OnLeave1(ref np, ref ii, frmla);
-            var twoOfThree = new BundlePipeline();
+            var twoOfThree = new TDrawingRecordHeader();
             DatabaseSetup.OnLeave1(ref np, ref ii, twoOfThree.p6c19112714574adfb2f52980d8e97a70);
             fUsersBin = new TContainerRecord(twoOfThree, fVariableImport, se, null);
             while (!fUsersBin.AddMatcher())
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
             EditTextBox se = new EditTextBox(0, null, null, null, null, null, null, null, null, null);
             if (fUsersBin == null)
             {
-                BundlePipeline header = new BundlePipeline();
+                TDrawingRecordHeader header = new TDrawingRecordHeader();
                 header.p8d5150f0528c41bbb32fc774b9c7c9d5 = 15;
                 header.k01304e23202a4705a66b7b125da5a6d8 = 0xF000;
                 header.d7b71a3f0a029401f9fb2edb9e37bfea5 = 0;
@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
             }
             if (ListBuffer == null)
             {
-                BundlePipeline header = new BundlePipeline();
+                TDrawingRecordHeader header = new TDrawingRecordHeader();
                 header.p8d5150f0528c41bbb32fc774b9c7c9d5 = 47;
                 header.k01304e23202a4705a66b7b125da5a6d8 = 0xF001;
                 header.d7b71a3f0a029401f9fb2edb9e37bfea5 = 0;

@@ -13,12 +13,12 @@ namespace FlexCel.XlsAdapter
 		private int Suceeded;
 		private int DateRange;
 
-		internal AlphaFixture(BundlePipeline targetWorkbook, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		internal AlphaFixture(TDrawingRecordHeader targetWorkbook, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 			TestStrictRead();
 		}
 
-		internal AlphaFixture(BundlePipeline targetWorkbook, int queueField, int dateRangeField, int conditionField, int factField, int selectionScopeField, bool queueOverSelection, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		internal AlphaFixture(TDrawingRecordHeader targetWorkbook, int queueField, int dateRangeField, int conditionField, int factField, int selectionScopeField, bool queueOverSelection, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 			TestStrictRead();
 

@@ -28,12 +28,12 @@ namespace FlexCel.XlsAdapter
 		private TTextVertOverflow? ConfirmYes;
 		#endregion
 
-		internal BlackBranchVal(BundlePipeline header, Issue101 dwgGroupCache, EditTextBox dwgCache, TContainerRecord parent)
+		internal BlackBranchVal(TDrawingRecordHeader header, Issue101 dwgGroupCache, EditTextBox dwgCache, TContainerRecord parent)
 			: base( header,  dwgGroupCache,  dwgCache,  parent)
 		{
 		}
 
-		internal BlackBranchVal(BundlePipeline header, Issue101 dwgGroupCache, EditTextBox dwgCache, TContainerRecord parent, TShapeOptionsRecord importer)
+		internal BlackBranchVal(TDrawingRecordHeader header, Issue101 dwgGroupCache, EditTextBox dwgCache, TContainerRecord parent, TShapeOptionsRecord importer)
 			: base( header,  dwgGroupCache,  dwgCache,  parent)
 		{ 
 			IpNone = importer;
@@ -410,7 +410,7 @@ namespace FlexCel.XlsAdapter
 			byte[] bytes = System.Text.Encoding.Unicode.GetBytes(text);
 
 			// Size is the 6-byte entry, the text and a 2-byte terminator, which stays zero.
-			BlackBranchVal result = new BlackBranchVal(new BundlePipeline(0x13, 0xF122, checked(bytes.Length + 2 + 6)), 
+			BlackBranchVal result = new BlackBranchVal(new TDrawingRecordHeader(0x13, 0xF122, checked(bytes.Length + 2 + 6)), 
 				dwgGroupCache, dwgCache, parent);
 
 			FlexCel.Core.LeafMFunc.CreateIdMap(result.Subscribed, 0, (int)TShapeOption.hyperlinkHint | 0x8000 | 0x4000);
@@ -442,7 +442,7 @@ namespace FlexCel.XlsAdapter
 			byte[] data = GetBitmap(xls, list, importer);
 			if (data == null) return null;
 
-			BlackBranchVal result = new BlackBranchVal(new BundlePipeline(0x13, 0xF122, checked(data.Length + 6)),
+			BlackBranchVal result = new BlackBranchVal(new TDrawingRecordHeader(0x13, 0xF122, checked(data.Length + 6)),
 				dwgGroupCache, dwgCache, parent);
 
 			// Same layout as for the tooltip, but with no terminator, so the stored length is just

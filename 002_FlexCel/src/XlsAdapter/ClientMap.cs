@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 /// </summary>
 internal class ClientMap: PdbFunction
 {
-    internal ClientMap(BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner): 
+    internal ClientMap(TDrawingRecordHeader fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner): 
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         Alternating();
@@ -26,7 +26,7 @@ internal class ClientMap: PdbFunction
     /// at 0 and the last number at numberOfObj+1.
     /// </summary>
     internal ClientMap(long readDataSize, int endOfRecord, long numberOfObj, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner) : 
-        base(new BundlePipeline(endOfRecord << 4, 61448, 8), nonVirtMethod, methodRefEntity, constructorOwner)
+        base(new TDrawingRecordHeader(endOfRecord << 4, 61448, 8), nonVirtMethod, methodRefEntity, constructorOwner)
     {
         Alternating();
 

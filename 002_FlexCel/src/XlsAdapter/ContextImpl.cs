@@ -39,8 +39,8 @@ internal static class ContextImpl
             
             // The outer record length is the value stored at offset 20 plus the header size, so
             // offset 20 must be written before this line.
-            PdbScope ret = new PdbScope(new BundlePipeline() { TypeHash = 0xF007, OffsetHash = 2 + ((int)BlogModel.CreateCallback(type) << 4), LengthHash = FlexCel.Core.LeafMFunc.IndexerAccess(baseHash, 20) + baseHash.Length }, pdf, xls, pdf.FIsAliased);
-            BundlePipeline finalData = new BundlePipeline() { TypeHash = BlogModel.GetStreamEvent(type), OffsetHash = (int)BlogModel.CredRead(type) << 4, LengthHash = internalTokens.Length };
+            PdbScope ret = new PdbScope(new TDrawingRecordHeader() { TypeHash = 0xF007, OffsetHash = 2 + ((int)BlogModel.CreateCallback(type) << 4), LengthHash = FlexCel.Core.LeafMFunc.IndexerAccess(baseHash, 20) + baseHash.Length }, pdf, xls, pdf.FIsAliased);
+            TDrawingRecordHeader finalData = new TDrawingRecordHeader() { TypeHash = BlogModel.GetStreamEvent(type), OffsetHash = (int)BlogModel.CredRead(type) << 4, LengthHash = internalTokens.Length };
             // Rewinds the body so the returned object reads it from the start.
             internalTokens.Position = 0;
             ret.DoSomething(baseHash, finalData, internalTokens);

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	{
 		[Borrower] EventLogTarget FakeDnsIpsEnv;
 
-		public DynamicSchema(BundlePipeline targetWorkbook, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		public DynamicSchema(TDrawingRecordHeader targetWorkbook, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 		}
 

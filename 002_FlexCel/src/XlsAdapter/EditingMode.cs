@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 /// </summary>
 internal class EditingMode : TContainerRecord
 {
-    internal EditingMode (BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner): 
+    internal EditingMode (TDrawingRecordHeader fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner): 
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         ParseOnUnix();

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class FakeFileSystem : WhereClass
 	{
-		public FakeFileSystem(BundlePipeline targetWorkbook, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		public FakeFileSystem(TDrawingRecordHeader targetWorkbook, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 		}
 

@@ -14,14 +14,14 @@ namespace FlexCel.XlsAdapter
 		internal long File2Contents;
 		internal long Noconstruct;
 			 
-		internal NewsSkillState(BundlePipeline xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
+		internal NewsSkillState(TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
 			base(xfd, issue101, textbox, item)
 		{
 		}
 
 		/// <include file='doc.xml' path='docs/doc[@for="T:NewsSkillState.T:NewsSkillState"]/*'/>
 		 internal NewsSkillState(Issue101 issue101, EditTextBox textbox, TContainerRecord item, TDrawingPoint location, long loci, long ii):
-            base(new BundlePipeline(1, 61449, (long) 16), issue101, textbox, item)
+            base(new TDrawingRecordHeader(1, 61449, (long) 16), issue101, textbox, item)
 
         {
             VarName = location.X.Emu;
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class RouteFixture: NewsSkillState
 	{
-		internal RouteFixture(BundlePipeline xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
+		internal RouteFixture(TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
 			base(xfd, issue101, textbox, item)
 		{
 		}
@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 		internal int FormPost;
 		internal abstract byte[] TestOneMinute(TSheet i);
 
-		internal MvxFullBinding(BundlePipeline xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
+		internal MvxFullBinding(TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
 			base(xfd, issue101, textbox, item)
 		{
 			// Registers the record with CompileTasks and links TheContentType back to it; Close2
@@ -323,12 +323,12 @@ namespace FlexCel.XlsAdapter
 		private uint ConcatString;
 		private uint ProjectImports;
 
-		internal DumpingHandler(BundlePipeline xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
+		internal DumpingHandler(TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
 			base(xfd, issue101, textbox, item)
 		{
 		}
 
-		internal DumpingHandler(THeaderOrFooterAnchor tborderstyle, BundlePipeline xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item):
+		internal DumpingHandler(THeaderOrFooterAnchor tborderstyle, TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item):
 			base(xfd, issue101, textbox,item)
 		{
 			// Negative width or height throws OverflowException here.

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
             // Reading stops at this offset, so the start position may never lie past it; a start
             // beyond it is treated as a corrupt file.
             int endPos = dataStream.NewArray();
-            BundlePipeline header = new BundlePipeline();
+            TDrawingRecordHeader header = new TDrawingRecordHeader();
             if (streamPos > endPos)
             {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);

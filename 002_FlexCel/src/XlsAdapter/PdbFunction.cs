@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal byte[] Subscribed;
 
-		internal PdbFunction(BundlePipeline header, Issue101 owner, EditTextBox context, TContainerRecord parent)
+		internal PdbFunction(TDrawingRecordHeader header, Issue101 owner, EditTextBox context, TContainerRecord parent)
 			: base(header, owner, context, parent)
 		{
 			InitSocket(); // the data of the header's size, which a record made in code fills in its constructor

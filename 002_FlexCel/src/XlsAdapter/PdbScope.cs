@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 /// </summary>
 internal partial class PdbScope: PdbFunction
 {
-    internal PdbScope(BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner) : base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
+    internal PdbScope(TDrawingRecordHeader fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner) : base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
     }
 
@@ -161,7 +161,7 @@ internal partial class PdbScope: PdbFunction
     }
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
-    internal void DoSomething(byte[] methodInfos, BundlePipeline anotherPdf, Stream declaredAlwaysTrue)
+    internal void DoSomething(byte[] methodInfos, TDrawingRecordHeader anotherPdf, Stream declaredAlwaysTrue)
     {
         // The header, name, extra header and data must exactly fill the record, or the layout
         // would be corrupt.

@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TShapeOptionsRecord WithFlags(FooLayout dispatcher, ref int sheetIndex, FakeTableIndex propActionName, byte[] expressionCache, ref TXlsRecord node, ref int statePtr)
 		{
-			TShapeOptionsRecord Back = new TShapeOptionsRecord(new BundlePipeline(expressionCache), null, null, null);
+			TShapeOptionsRecord Back = new TShapeOptionsRecord(new TDrawingRecordHeader(expressionCache), null, null, null);
 
 			while(!Back.AddMatcher())
 			{

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class PreludeScript : TContainerRecord
 	{
-		internal PreludeScript(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, TContainerRecord parent) :
+		internal PreludeScript(TDrawingRecordHeader pipeline, Issue101 info, EditTextBox textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)
 		{
 			AddedOverload();

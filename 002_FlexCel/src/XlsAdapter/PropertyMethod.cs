@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     {
 
 
-        internal PropertyMethod(BundlePipeline method, Issue101 block, EditTextBox data, TContainerRecord parent)
+        internal PropertyMethod(TDrawingRecordHeader method, Issue101 block, EditTextBox data, TContainerRecord parent)
             : base(method, block, data, parent)
         {
 
@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 
 
         internal PropertyMethod(Issue101 block, EditTextBox data, TContainerRecord parent)
-            : base(new BundlePipeline(0, 61446, 16), block, data, parent)
+            : base(new TDrawingRecordHeader(0, 61446, 16), block, data, parent)
         {
             OutputJson();
 
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 
     internal class EventLogTarget : PdbFunction
     {
-        internal EventLogTarget(BundlePipeline operandType, Issue101 description, EditTextBox type, TContainerRecord parent)
+        internal EventLogTarget(TDrawingRecordHeader operandType, Issue101 description, EditTextBox type, TContainerRecord parent)
             : base(operandType, description, type, parent)
         {
             ImportAssembly();
@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
         }
 
         internal EventLogTarget(long root)
-            : base((BundlePipeline)null, (Issue101)null, (EditTextBox)null, (TContainerRecord)null)
+            : base((TDrawingRecordHeader)null, (Issue101)null, (EditTextBox)null, (TContainerRecord)null)
         {
             Subscribed = new byte[4];
             StartStateName = root;
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
         /// high bits. Bit 128 is changed only while writing, in TestAddGet.
         /// </summary>
         internal EventLogTarget(int delegateType, long key, Issue101 description, EditTextBox type, TContainerRecord parent, bool containsVariableAccess, bool removeSubImageType, bool convertUnresolvedExpressionsToOutput, bool convertTextToSequence, bool embedFonts, bool convertUnicodeText)
-            : base(new BundlePipeline(delegateType, 61450, 8), description, type, parent)
+            : base(new TDrawingRecordHeader(delegateType, 61450, 8), description, type, parent)
         {
             ImportAssembly();
             StartStateName = key;
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
     internal class TypeTreeNode : TContainerRecord
     {
         internal long TestEvent;
-        internal TypeTreeNode(BundlePipeline pipeline, Issue101 block, EditTextBox polledState, TContainerRecord parent)
+        internal TypeTreeNode(TDrawingRecordHeader pipeline, Issue101 block, EditTextBox polledState, TContainerRecord parent)
             : base(pipeline, block, polledState, parent)
         {
             EndSetMetadata();

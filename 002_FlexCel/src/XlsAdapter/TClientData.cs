@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		internal InputTarget Thisadjust;
 
 		#region Constructors
-		internal TClientData(BundlePipeline header, Issue101 owner, EditTextBox context, TContainerRecord parent)
+		internal TClientData(TDrawingRecordHeader header, Issue101 owner, EditTextBox context, TContainerRecord parent)
 			: base(header, owner, context, parent)
 		{
 			AddToDrawing();
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		/// A new, empty record (Pre 0, Id 0xF011, Size 0) that counts as loaded.
 		/// </summary>
 		internal TClientData(Issue101 owner, EditTextBox context, TContainerRecord parent)
-			: base(new BundlePipeline(0, 0xF011, 0L), owner, context, parent)
+			: base(new TDrawingRecordHeader(0, 0xF011, 0L), owner, context, parent)
 		{
 			ExtensionsOnly = 0;
 			AddToDrawing();

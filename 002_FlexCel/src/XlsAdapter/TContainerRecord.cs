@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal InfoNode CommandCaches;
 
-		internal TContainerRecord(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, TContainerRecord parent) :
+		internal TContainerRecord(TDrawingRecordHeader pipeline, Issue101 info, EditTextBox textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)
 		{
 			// The list is created before any override can use it; the copy path creates it again

@@ -320,10 +320,10 @@ namespace FlexCel.XlsAdapter
 			if (!op.LpszClass.IsConnector) return;
 			// The rules container is created on first use, so later connectors append to the same
 			// one.
-			if (pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue == null) pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.Payment.PageLengthValue.PageLength.UnDeleteFolder(new TypeTreeNode(new BundlePipeline(15, 0xf005, 0L), pl.NonceLock.fe71b7fd28cca494c8dbbce05f57cabbc, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.Payment.PageLengthValue));
+			if (pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue == null) pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.Payment.PageLengthValue.PageLength.UnDeleteFolder(new TypeTreeNode(new TDrawingRecordHeader(15, 0xf005, 0L), pl.NonceLock.fe71b7fd28cca494c8dbbce05f57cabbc, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.Payment.PageLengthValue));
             // The rule links the start and end shape ids and anchor points. The checked cast
             // throws when the value does not fit in an int.
-            pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue.PageLength.UnDeleteFolder(new AlphaFixture(new BundlePipeline(1, 0xf012, 24L), op.LpszClass.StartShapeConnection.ShapeId, op.LpszClass.EndShapeConnection.ShapeId, checked((int)le.StateMigration), op.LpszClass.StartShapeConnection.AnchorPoint, op.LpszClass.EndShapeConnection.AnchorPoint, unixNum, pl.NonceLock.fe71b7fd28cca494c8dbbce05f57cabbc, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5, (TContainerRecord)pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue));
+            pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue.PageLength.UnDeleteFolder(new AlphaFixture(new TDrawingRecordHeader(1, 0xf012, 24L), op.LpszClass.StartShapeConnection.ShapeId, op.LpszClass.EndShapeConnection.ShapeId, checked((int)le.StateMigration), op.LpszClass.StartShapeConnection.AnchorPoint, op.LpszClass.EndShapeConnection.AnchorPoint, unixNum, pl.NonceLock.fe71b7fd28cca494c8dbbce05f57cabbc, pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5, (TContainerRecord)pl.NonceLock.i392c0b34a5144ea09c74e36a698350d5.FirstQpcValue));
 		}
 
 		/// <summary>

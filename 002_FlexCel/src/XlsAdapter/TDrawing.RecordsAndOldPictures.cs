@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
             if (StackBefore == null)
             {
                 ClearLists();
-                BundlePipeline header = new BundlePipeline();
+                TDrawingRecordHeader header = new TDrawingRecordHeader();
                 DatabaseSetup.OnLeave1(ref data, ref pos, header.Buffer);
                 StackBefore = new TContainerRecord(header, DataReader.Globals, RefType, null);
             }

@@ -295,13 +295,13 @@ namespace FlexCel.XlsAdapter
         /// Builds an empty drawing container from scratch: all per-sheet collections are reset,
         /// then the records are nested in a fixed order, first a root record with a time record,
         /// then a Payment group, then a first IfExpr holding a PdbFunction and a first shape
-        /// record. One BundlePipeline header is reused, so every field must be set again before
+        /// record. One TDrawingRecordHeader header is reused, so every field must be set again before
         /// each record is built.
         /// </summary>
         private void Substitute9()
         {
             ClearLists();
-            BundlePipeline timePassed = new BundlePipeline();
+            TDrawingRecordHeader timePassed = new TDrawingRecordHeader();
             timePassed.LongNumbers = 15;
             timePassed.StackToken = 61442;
             timePassed.MgflCache = 0;
@@ -362,7 +362,7 @@ namespace FlexCel.XlsAdapter
             // footer anchor, then a cell anchor, then an absolute point and size.
             if (text != null)
             {
-                BundlePipeline b = new BundlePipeline();
+                TDrawingRecordHeader b = new TDrawingRecordHeader();
                 b.StackToken = 61456;
                 b.LongNumbers = 0;
                 // Anchors are cloned so that the stored record does not share an instance with the
@@ -374,7 +374,7 @@ namespace FlexCel.XlsAdapter
             }
             else if (anchor != null)
             {
-                BundlePipeline b = new BundlePipeline();
+                TDrawingRecordHeader b = new TDrawingRecordHeader();
                 b.StackToken = 61456;
                 b.LongNumbers = 0;
                 b.MgflCache = TClientAnchor.CommonCoords;
@@ -416,7 +416,7 @@ namespace FlexCel.XlsAdapter
                 Substitute9();
             }
 
-            BundlePipeline timePassed = new BundlePipeline();            
+            TDrawingRecordHeader timePassed = new TDrawingRecordHeader();            
             timePassed.StackToken = 61444;
             timePassed.LongNumbers = 15;
             timePassed.MgflCache = 0;
@@ -432,7 +432,7 @@ namespace FlexCel.XlsAdapter
             {
                 Substitute9();
             }
-            BundlePipeline timePassed = new BundlePipeline();
+            TDrawingRecordHeader timePassed = new TDrawingRecordHeader();
             timePassed.StackToken = 61443;
             timePassed.LongNumbers = 15;
             timePassed.MgflCache = 0;

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		abstract internal void VerifyMembers(byte[] data);
 
 
-		internal TDrawingRecord(BundlePipeline header, Issue101  owner, EditTextBox context, TContainerRecord parent) 
+		internal TDrawingRecord(TDrawingRecordHeader header, Issue101  owner, EditTextBox context, TContainerRecord parent) 
 		{
 			ExtensionsOnly = 0;
 			// A null header leaves Pre, Id and Size at 0. The checked cast throws
@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 			{
 				XlsMessages.ThrowException(XlsErr.ErrEscherNotLoaded, new object[0]);
 			}
-			BundlePipeline header = new BundlePipeline(this.IsAssigned, this.Applied, checked(this.ToPerson() - 8L));
+			TDrawingRecordHeader header = new TDrawingRecordHeader(this.IsAssigned, this.Applied, checked(this.ToPerson() - 8L));
 			TDrawingRecord.GetBaseMethod(writer, applicable, tool);
 			int remaining = checked((int)(tool.ComputeWidth() - writer.yb6f990049d2e49088d77bc784cedeed5));
 			if (header.Length > remaining)

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 
         #region Private functions
 
-        internal TShapeOptionsRecord(BundlePipeline hash, Issue101 owner, EditTextBox editableText, TContainerRecord parentObject) : base(hash, owner, editableText, parentObject)
+        internal TShapeOptionsRecord(TDrawingRecordHeader hash, Issue101 owner, EditTextBox editableText, TContainerRecord parentObject) : base(hash, owner, editableText, parentObject)
         {
             HandleRequest();
             InCredOnly = null;
@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static TShapeOptionsRecord PushPosition(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                                                 0x04,0x41,0,0, 0,0, 0xbf,0x01, 0,0, 0x01,0, 
                                                 0xbf,0x03, 0,0, 0x08,0,
@@ -166,7 +166,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord EatKeyword(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject, int writeIndex)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x93, 0xF00B, 54), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x93, 0xF00B, 54), owner, editableText, parentObject);
 
             byte[] rawShapeOptions = new byte[] {
                 0x80, 0x00, 0, 0, 0, 0,
@@ -186,12 +186,12 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord IsBaseEvent(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            return GetPrefixes(new TShapeOptionsRecord(new BundlePipeline(3, 0xF00B, 0), owner, editableText, parentObject), new byte[0]);
+            return GetPrefixes(new TShapeOptionsRecord(new TDrawingRecordHeader(3, 0xF00B, 0), owner, editableText, parentObject), new byte[0]);
         }
 
         internal static TShapeOptionsRecord SetMember(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x23, 0xF00B, 12), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x23, 0xF00B, 12), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0xbf, 0x00, 0x08, 0, 0x08, 0,
                 0xbf, 0x01, 0x10, 0, 0x11, 0,
@@ -201,7 +201,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord LinkClicked(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret =  new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
+            var ret =  new TShapeOptionsRecord(new TDrawingRecordHeader(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x04, 0x00, 0, 0, 0, 0,
                 
@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord SetSpherical(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0xbf, 0x00, 0x08, 0, 0x08, 0,
                 0x81, 0x01, 0x09, 0, 0x00, 0x08,
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord IsOSSuspended(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x43, 0xF00B, 24), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x43, 0xF00B, 24), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x04, 0x01, 0x04, 0x01,
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
@@ -237,7 +237,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord GetIdMember(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord Complete2(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord ParseReference(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x83, 0xF00B, 0x30), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x83, 0xF00B, 0x30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord ScriptNames(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x53, 0xF00B, 30), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x53, 0xF00B, 30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x85, 0x00, 0x01, 0, 0x00, 0,
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord GetWriteLock(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0xb3, 0xF00B, 66), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0xb3, 0xF00B, 66), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -330,7 +330,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord AddUser(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x43, 0xF00B, 24), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x43, 0xF00B, 24), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord SetupAsset(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x93, 0xF00B, 54), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x93, 0xF00B, 54), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -362,7 +362,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord ParseServers(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x63, 0xF00B, 36), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x63, 0xF00B, 36), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x00, 0x01, 0x00, 0x01,
                 0x80, 0x00, 0, 0, 0, 0,
@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord SetService(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x33, 0xF00B, 18), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x04, 0x01, 0x04, 0x01,
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
@@ -390,7 +390,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord EvenMinuteDate(Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x53, 0xF00B, 30), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x53, 0xF00B, 30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0x7f, 0x00, 0x04, 0x01, 0x04, 0x01,
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
@@ -404,7 +404,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord ReadNull(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x63, 0xF00B, 36), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x63, 0xF00B, 36), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
                 0x04, 0x41, 0, 0, 0, 0,
@@ -443,7 +443,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TShapeOptionsRecord GetImageBytes(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, bool pibMustBeNil, Issue101 owner, EditTextBox editableText, TContainerRecord parentObject)
         {
-            var ret = new TShapeOptionsRecord(new BundlePipeline(0x83, 0xF00B, 48), owner, editableText, parentObject);
+            var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x83, 0xF00B, 48), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
                 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00,
                 0x04, 0x41, 0, 0, 0, 0,

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 internal class TableConstants: NewsSkillState
 {
-    internal TableConstants (BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner):
+    internal TableConstants (TDrawingRecordHeader fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, TContainerRecord constructorOwner):
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         AddBehavior();
@@ -19,7 +19,7 @@ internal class TableConstants: NewsSkillState
     /// </summary>
     internal static TableConstants InitObj1(Issue101 propGetType, EditTextBox anfPropType, TContainerRecord anfArrayType, TDrawingPoint initValuesStack, long acelleratorOut, long arrayType, double r)
     {
-        TableConstants c = new TableConstants(new BundlePipeline(0, 61455, 16), propGetType, anfPropType, anfArrayType);
+        TableConstants c = new TableConstants(new TDrawingRecordHeader(0, 61455, 16), propGetType, anfPropType, anfArrayType);
         c.VarName = initValuesStack.X.Emu;
         c.WinExe = initValuesStack.Y.Emu;
         // Right edge is left plus the width argument; e.g. X=100, arrayType=50 gives

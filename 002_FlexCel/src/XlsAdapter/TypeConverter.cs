@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	{
 		[Borrower] EventLogTarget Opportunities;
 
-		public TypeConverter(BundlePipeline targetWorkbook, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		public TypeConverter(TDrawingRecordHeader targetWorkbook, Issue101 str, EditTextBox index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 		}
 

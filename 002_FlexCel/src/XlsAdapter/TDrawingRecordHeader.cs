@@ -4,11 +4,11 @@ namespace FlexCel.XlsAdapter
 	/// Fixed record header. Pre is read at offset 0, Id at offset 2 and Size at offset 4 of the
 	/// byte array.
 	/// </summary>
-	internal class BundlePipeline
+	internal class TDrawingRecordHeader
 	{
 		private readonly byte[] ThrowOnStart;
 
-		internal BundlePipeline()
+		internal TDrawingRecordHeader()
 		{
 			ThrowOnStart = new byte[8];
 		}
@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 		/// Keeps the caller's array itself, so later writes through Pre, Id or Size show up in that
 		/// array. Length reports that array's length, which need not be 8.
 		/// </summary>
-		internal BundlePipeline(byte[] data)
+		internal TDrawingRecordHeader(byte[] data)
 		{
 			ThrowOnStart = data;
 		}
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Size is a long here, but TDrawingRecord's constructor narrows it with a checked cast.
 		/// </summary>
-		internal BundlePipeline(int pre, int id, long size)
+		internal TDrawingRecordHeader(int pre, int id, long size)
 		{
 			ThrowOnStart = new byte[8];
 			Pre = pre;

@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
 
         internal void Setup(ExcelFile xls, FakeTableIndex criterialIndex, LeafIndex ltcn, bool pseudoRead)
         {
-            EditTextBox se = new EditTextBox(0, null, null, null, null, null, null, null, null, null);
+            TDrawingContext se = new TDrawingContext(0, null, null, null, null, null, null, null, null, null);
             // Setup may run only once per instance; a container that is already loaded or built
             // makes a second load throw as an invalid file.
             if (fUsersBin != null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void TestForEach()
         {
-            EditTextBox se = new EditTextBox(0, null, null, null, null, null, null, null, null, null);
+            TDrawingContext se = new TDrawingContext(0, null, null, null, null, null, null, null, null, null);
             if (fUsersBin == null)
             {
                 TDrawingRecordHeader header = new TDrawingRecordHeader();

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	static class BehaviorNode
 	{
-		internal static TContainerRecord FindMembers(EditTextBox simpleAPI, int iAttachment, string endComment)
+		internal static TContainerRecord FindMembers(TDrawingContext simpleAPI, int iAttachment, string endComment)
 		{
 			string originalEndComment = endComment;
 			if (endComment != null)

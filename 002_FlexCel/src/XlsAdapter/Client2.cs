@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
         /// Builds a copy for another workbook; w and registry are handed to the parts that need the
         /// target context.
         /// </summary>
-        internal Client2 Command5(TCopyContext w, EditTextBox registry)
+        internal Client2 Command5(TCopyContext w, TDrawingContext registry)
         {
             Client2 toRet = new Client2();
 

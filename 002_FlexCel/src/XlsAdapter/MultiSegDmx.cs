@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
         internal TContainerRecord ExtDir;
 
         internal SparkleGitBin() {}
-        internal SparkleGitBin LookupAlias(EditTextBox registry)
+        internal SparkleGitBin LookupAlias(TDrawingContext registry)
         {
             return new SparkleGitBin { BlackListingConfig = BlackListingConfig, 
                 ConnectLivePlayer = ConnectLivePlayer, 
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class SparkleBackend : List<SparkleGitBin>
 	{
-		internal SparkleBackend ListTables(EditTextBox registry)
+		internal SparkleBackend ListTables(TDrawingContext registry)
 		{
 			SparkleBackend ret = new SparkleBackend();
 			for (int i = 0; i < Count; i++)

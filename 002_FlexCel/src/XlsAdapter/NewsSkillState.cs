@@ -14,13 +14,13 @@ namespace FlexCel.XlsAdapter
 		internal long File2Contents;
 		internal long Noconstruct;
 			 
-		internal NewsSkillState(TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
+		internal NewsSkillState(TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item) :
 			base(xfd, issue101, textbox, item)
 		{
 		}
 
 		/// <include file='doc.xml' path='docs/doc[@for="T:NewsSkillState.T:NewsSkillState"]/*'/>
-		 internal NewsSkillState(Issue101 issue101, EditTextBox textbox, TContainerRecord item, TDrawingPoint location, long loci, long ii):
+		 internal NewsSkillState(Issue101 issue101, TDrawingContext textbox, TContainerRecord item, TDrawingPoint location, long loci, long ii):
             base(new TDrawingRecordHeader(1, 61449, (long) 16), issue101, textbox, item)
 
         {
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 			return checked(base.ToPerson() + 16);
 		}
 
-		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, TCopyContext ow)
+		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, TDrawingContext tb, Issue101 issue101, TCopyContext ow)
 		{
 			NewsSkillState e = (NewsSkillState) base.GetTestBitmap(internalDocument, is1, tb, issue101, ow);
 			e.VarName = VarName;
@@ -158,12 +158,12 @@ namespace FlexCel.XlsAdapter
 
 	internal class RouteFixture: NewsSkillState
 	{
-		internal RouteFixture(TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
+		internal RouteFixture(TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item) :
 			base(xfd, issue101, textbox, item)
 		{
 		}
 
-		internal RouteFixture(Issue101 issue101, EditTextBox textbox, TContainerRecord item, TDrawingPoint location, long loci, long ii):
+		internal RouteFixture(Issue101 issue101, TDrawingContext textbox, TContainerRecord item, TDrawingPoint location, long loci, long ii):
 			base(issue101, textbox,item,location, loci, ii)
 		{
 		}
@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 		internal int FormPost;
 		internal abstract byte[] TestOneMinute(TSheet i);
 
-		internal MvxFullBinding(TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
+		internal MvxFullBinding(TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item) :
 			base(xfd, issue101, textbox, item)
 		{
 			// Registers the record with CompileTasks and links TheContentType back to it; Close2
@@ -323,12 +323,12 @@ namespace FlexCel.XlsAdapter
 		private uint ConcatString;
 		private uint ProjectImports;
 
-		internal DumpingHandler(TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item) :
+		internal DumpingHandler(TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item) :
 			base(xfd, issue101, textbox, item)
 		{
 		}
 
-		internal DumpingHandler(THeaderOrFooterAnchor tborderstyle, TDrawingRecordHeader xfd, Issue101 issue101, EditTextBox textbox, TContainerRecord item):
+		internal DumpingHandler(THeaderOrFooterAnchor tborderstyle, TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item):
 			base(xfd, issue101, textbox,item)
 		{
 			// Negative width or height throws OverflowException here.
@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 			return new THeaderOrFooterAnchor(ConcatString, ProjectImports);
 		 }
 
-		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, EditTextBox tb, Issue101 issue101, TCopyContext ow)
+		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, TDrawingContext tb, Issue101 issue101, TCopyContext ow)
 		{
 			DumpingHandler cpr = (DumpingHandler) base.GetTestBitmap(internalDocument, is1, tb, issue101, ow);
 			// A copy has to register itself, because GetTestBitmap does not run the constructor.

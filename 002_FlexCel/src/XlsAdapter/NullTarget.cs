@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
         internal static void GetVarNames(ExcelFile workbook, TContainerRecord parent,
             ref TXlsRecord dataStream, ref int streamPos, bool useDumpingHandler,
             bool proxyOption, FakeTableIndex tableIndex, Issue101 context,
-            EditTextBox settings)
+            TDrawingContext settings)
         {
             // Reading stops at this offset, so the start position may never lie past it; a start
             // beyond it is treated as a corrupt file.

@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
         /// record tree is copied first, then the cached chart record is searched for again, so the
         /// copy's cache points into its own tree and not the source's.
         /// </summary>
-        internal RuntimeOS TestInc(TCopyContext inputValues, EditTextBox xmlRecord)
+        internal RuntimeOS TestInc(TCopyContext inputValues, TDrawingContext xmlRecord)
         {
             RuntimeOS ret = new(inputValues.ScssOption);
 

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 	/// Holds the objects shared by the records of one drawing and passed to each record as its
 	/// context.
 	/// </summary>
-	internal class EditTextBox
+	internal class TDrawingContext
 	{
 		internal int ImportLess;
 
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 
 		internal FindByTask IsEnumerated;
 
-		internal EditTextBox()
+		internal TDrawingContext()
 		{
 		}
 
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 		/// reverse of the field order. Keep call sites matched to the parameters, not to the
 		/// fields.
 		/// </summary>
-		internal EditTextBox(int importLess, ClientMap listParent, TypeTreeNode firstQpcValue, PreludeScript payment, UlongParser compileTasks, EventA isHole, NewInitialize randomLock, LogReader charsUsed, FindByTask isEnumerated, VNodeFSM fixedText)
+		internal TDrawingContext(int importLess, ClientMap listParent, TypeTreeNode firstQpcValue, PreludeScript payment, UlongParser compileTasks, EventA isHole, NewInitialize randomLock, LogReader charsUsed, FindByTask isEnumerated, VNodeFSM fixedText)
 		{
 			ImportLess = importLess;
 			ListParent = listParent;

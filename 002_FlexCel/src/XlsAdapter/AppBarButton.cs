@@ -30,7 +30,7 @@ internal class AppBarButton
     repository.Teardown(item);
   }
 
-  internal void SetTitle(LeafAlias writer, MvxApplicable context)
+  internal void SetTitle(LeafAlias writer, TSaveData context)
   {
     repository.SimpleType(writer, context, 0);
   }
@@ -40,7 +40,7 @@ internal class AppBarButton
     repository.AddBreakpoint(source, 0, utils);
   }
 
-  internal void OnDeleteLine(LeafAlias writer, MvxApplicable context, int sheetIndex)
+  internal void OnDeleteLine(LeafAlias writer, TSaveData context, int sheetIndex)
   {
     // Valid sheet indexes run from 0 to the sheet count minus one.
     if ((sheetIndex >= repository.h3afd4e0c73584368a0ef42f3ce351f21 || sheetIndex < 0))

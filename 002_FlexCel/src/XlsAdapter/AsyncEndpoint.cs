@@ -14,7 +14,7 @@ internal static class AsyncEndpoint
     /// their sizes. Extra entries are always handled after every range, in the order collected.
     /// </summary>
     internal static int ResolveUrl(SliceQualifier rows, LeafAlias writer,
-        MvxApplicable options, FlexCel.Core.TXlsCellRange range)
+        TSaveData options, FlexCel.Core.TXlsCellRange range)
     {
         var size = 0;
         var dynList = new List<UrlHelper>();
@@ -35,7 +35,7 @@ internal static class AsyncEndpoint
     }
 
     private static int SubtractTest(Counted row, ref int index, LeafAlias writer,
-        MvxApplicable options, FlexCel.Core.TXlsCellRange range, List<UrlHelper> pending)
+        TSaveData options, FlexCel.Core.TXlsCellRange range, List<UrlHelper> pending)
     {
         if (row.f782ef720e30741a281a1d5a90609cd59 == null || row.f782ef720e30741a281a1d5a90609cd59.Length == 0)
             return 0;
@@ -160,7 +160,7 @@ internal static class AsyncEndpoint
         writer.CreatePush(row.ReplayedOtp.TestPullTwice(true), CloudPageBlob.xe2870e2deede45f6aa126ae7993df263);
     }
 
-    private static int RotateLeft(CountsEntity[] entries, EnumTypeExpr range, LeafAlias writer, MvxApplicable options, out UrlHelper helper)
+    private static int RotateLeft(CountsEntity[] entries, EnumTypeExpr range, LeafAlias writer, TSaveData options, out UrlHelper helper)
     {
         // Sorting a copy keeps the range's own entry order unchanged for the later extra-entry
         // pass.
@@ -172,7 +172,7 @@ internal static class AsyncEndpoint
     }
 
     private static int UpdateMessage(EnumTypeExpr range, LeafAlias writer,
-        MvxApplicable options, CountsEntity[] entries, out UrlHelper helper)
+        TSaveData options, CountsEntity[] entries, out UrlHelper helper)
     {
         helper = null;
         var len = 0;
@@ -211,7 +211,7 @@ internal static class AsyncEndpoint
         return len;
     }
 
-    private static int CreatePool(CountsEntity[] entries, EnumTypeExpr range, LeafAlias writer, MvxApplicable options)
+    private static int CreatePool(CountsEntity[] entries, EnumTypeExpr range, LeafAlias writer, TSaveData options)
     {
         var len = 0;
         for (var j = 0; j < entries.Length; j++)
@@ -224,7 +224,7 @@ internal static class AsyncEndpoint
     }
 
     private static int PrintDouble(CountsEntity entry, EnumTypeExpr range, LeafAlias writer,
-        MvxApplicable options)
+        TSaveData options)
     {
         var ret = AnyNode.HandleResize(options.EndXPos.TimeSpanField, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,
             entry, range, options.EndXPos.cb9de58909b4344b59871acec9239307c,
@@ -292,7 +292,7 @@ internal static class AsyncEndpoint
         return false;
     }
 
-    private static int EnsureDBSetup(UrlHelper helper, LeafAlias writer, MvxApplicable options)
+    private static int EnsureDBSetup(UrlHelper helper, LeafAlias writer, TSaveData options)
     {
         var len = 0;
         var tmp = helper.IsSingleProc;
@@ -310,7 +310,7 @@ internal static class AsyncEndpoint
     }
 
     private static int NewLines2(CountsEntity entry, CloudPageBlob blob, EnumTypeExpr range, LeafAlias writer,
-        MvxApplicable options, bool isExtra, int index, int position)
+        TSaveData options, bool isExtra, int index, int position)
     {
         var ret = GenInterface.Rotate(options.AdditionMask, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,
             entry, blob, writer == null, isExtra,
@@ -339,7 +339,7 @@ internal static class AsyncEndpoint
     {
         // Measures with no writer and no palette, using the Excel 2003 format.
         return ResolveUrl(rows, null,
-            new MvxApplicable((FlexCel.Core.IFlexCelPalette)null, (ULongConstant)null, globals,
+            new TSaveData((FlexCel.Core.IFlexCelPalette)null, (ULongConstant)null, globals,
                 FlexCel.Core.TXlsBiffVersion.Excel2003, FlexCel.Core.TExcelFileErrorActions.All),
             range);
     }

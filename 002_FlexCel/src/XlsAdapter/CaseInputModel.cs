@@ -138,7 +138,7 @@ internal class CaseInputModel : InputTarget
         return array;
     }
 
-    internal override void Test2x2x1(LeafAlias writer, MvxApplicable saveData)
+    internal override void Test2x2x1(LeafAlias writer, TSaveData saveData)
     {
         // The declared record length is 16 fixed bytes plus the formula block, whose size is 2
         // when there is no formula.
@@ -162,10 +162,10 @@ internal class CaseInputModel : InputTarget
     {
         // Passing a null writer makes TestCode only measure; 20 is the fixed part of the main
         // record before the formula block.
-        return 20 + InsertReadable() + TestCode(xls, null, default(MvxApplicable), null);
+        return 20 + InsertReadable() + TestCode(xls, null, default(TSaveData), null);
     }
 
-    internal int TestCode(ExcelFile xls, LeafAlias writer, MvxApplicable saveData, IFlexCelFontList fonts)
+    internal int TestCode(ExcelFile xls, LeafAlias writer, TSaveData saveData, IFlexCelFontList fonts)
     {
         int num = 0;
         TRichString tRichString = TestUnmap(xls);
@@ -312,7 +312,7 @@ internal class CaseInputModel : InputTarget
         }
     }
 
-    private void ScanAssemblyOf(LeafAlias writer, MvxApplicable saveData)
+    private void ScanAssemblyOf(LeafAlias writer, TSaveData saveData)
     {
         if (SubmitButton == null)
         {

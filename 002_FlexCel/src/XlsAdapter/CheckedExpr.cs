@@ -1027,7 +1027,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal override void UpdateTrigger(LeafAlias writer, MvxApplicable context, int row)
+		internal override void UpdateTrigger(LeafAlias writer, TSaveData context, int row)
 		{
 			this.CommitAsync(writer);
 			// Bit 2 of the option flags is stripped before the binary write.

@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
 
         internal override int k542bfec45a1343859f213b6c5a9a399b { get { return 253; } }
 
-        internal override void UpdateTrigger(LeafAlias watcher, MvxApplicable refer, int che)
+        internal override void UpdateTrigger(LeafAlias watcher, TSaveData refer, int che)
         {
             watcher.SetReadRole(InitObj);
         }

@@ -6,11 +6,11 @@ using System.Security.Cryptography;
 class EntityProperty
 {
     readonly LeafAlias FixedPoint;
-    readonly MvxApplicable ApplicableParent;
+    readonly TSaveData ApplicableParent;
 
     static readonly byte[] PermissionDenied = [0x01, 0x00, 0x01, 0x00];
 
-    internal EntityProperty(LeafAlias identity, MvxApplicable parent)
+    internal EntityProperty(LeafAlias identity, TSaveData parent)
     {
         this.FixedPoint = identity;
         this.ApplicableParent = parent;

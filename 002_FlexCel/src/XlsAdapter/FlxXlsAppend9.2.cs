@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal struct MvxApplicable
+    internal struct TSaveData
     {
         internal IFlexCelPalette AdditionMask;
         internal TSheet Placemark;
@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
         internal int[] FileContents;
         internal int[] TheTuple;
 
-        internal MvxApplicable(IFlexCelPalette mask, ULongConstant called,
+        internal TSaveData(IFlexCelPalette mask, ULongConstant called,
             TWorkbookGlobals context, TXlsBiffVersion bse,
             TExcelFileErrorActions itemID)
         {
@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
             Placemark = null;
         }
 
-        internal MvxApplicable(IFlexCelPalette m,ULongConstant uk,
+        internal TSaveData(IFlexCelPalette m,ULongConstant uk,
             TWorkbookGlobals i,TXlsBiffVersion v,
             TExcelFileErrorActions a, TExcludedRecords r,
             bool isChart)
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
     internal abstract class XshdColor
     {
         protected abstract XshdColor CheckBase(TCopyContext copyFrom);
-        internal abstract void UpdateTrigger(LeafAlias v, MvxApplicable data, int id);
+        internal abstract void UpdateTrigger(LeafAlias v, TSaveData data, int id);
         internal abstract int GetPrevNode();
         internal abstract int NewArray();
         internal abstract int k542bfec45a1343859f213b6c5a9a399b { get; }

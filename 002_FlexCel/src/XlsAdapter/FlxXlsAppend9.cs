@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
             b.ReadCustomMod(StateField, 0, true);
         }
 
-        internal override void UpdateTrigger(LeafAlias v, MvxApplicable data, int id) { }
+        internal override void UpdateTrigger(LeafAlias v, TSaveData data, int id) { }
         protected override XshdColor CheckBase(TCopyContext copyFrom)
         {
             return null;

@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
             a.RegularLog.TestWithin(RegularLog, copyContext);
             return a;
         }
-        internal void FirstActions(LeafAlias writer, MvxApplicable saveData)
+        internal void FirstActions(LeafAlias writer, TSaveData saveData)
         {
             RegularLog.SimpleType(writer, saveData, 0);
         }

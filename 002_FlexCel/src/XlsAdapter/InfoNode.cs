@@ -112,7 +112,7 @@ internal class InfoNode
         return exactMatch;
     }
 
-    internal void TryHandleCut(LeafAlias oleContainer, MvxApplicable xlsFile, DummyTool backup)
+    internal void TryHandleCut(LeafAlias oleContainer, TSaveData xlsFile, DummyTool backup)
     {
         for (int i = 0; i < _count; i++)
         {

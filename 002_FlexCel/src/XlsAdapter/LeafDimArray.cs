@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Number of formats, under the name MvxApplicable.WriteRID reads for the style formats: the
+		/// Number of formats, under the name TSaveData.WriteRID reads for the style formats: the
 		/// cell formats are written after them.
 		/// </summary>
 		internal int StrRun

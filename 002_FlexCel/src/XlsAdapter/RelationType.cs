@@ -459,7 +459,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Internal Methods
-		internal void OutlineEvent(LeafAlias entry, MvxApplicable data, int bniName)
+		internal void OutlineEvent(LeafAlias entry, TSaveData data, int bniName)
 		{
 			// checked makes an id or size above 65535 throw instead of being cut down in the
 			// header.
@@ -482,7 +482,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void AddInternal(LeafAlias entry, MvxApplicable data, FlexCel.Core.TXlsCellRange range)
+		internal void AddInternal(LeafAlias entry, TSaveData data, FlexCel.Core.TXlsCellRange range)
 		{
       // Writes nothing unless the link's range overlaps range.
       if (this.XmlAttribute > range.Bottom

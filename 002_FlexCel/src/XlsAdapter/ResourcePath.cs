@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 			return stringTable.Serialize(text, ValidateResult.GetStringIndex<TRTFRun>());
 		}
 
-        internal void ResolveAlias(LeafAlias writer, MvxApplicable saveData)
+        internal void ResolveAlias(LeafAlias writer, TSaveData saveData)
         {
             long streamPosition = writer.yb6f990049d2e49088d77bc784cedeed5;
 

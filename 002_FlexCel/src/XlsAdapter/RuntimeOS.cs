@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
             ImportFile = null;
         }
 
-        internal void TestProjection(LeafAlias leafAlias, MvxApplicable applicable)
+        internal void TestProjection(LeafAlias leafAlias, TSaveData applicable)
         {
             SetupExpression.SimpleType(leafAlias, applicable, 0);
         }

@@ -475,7 +475,7 @@ namespace FlexCel.XlsAdapter
 		/// indexes and the shared border, fill and font lists at the time of the call, so those
 		/// lists must already hold the entries the indexes point to.
 		/// </summary>
-		public byte[] PostConvention(MvxApplicable offsetToVariables, int[] justCollapsedFont) //justCollapsedFonts can be null.
+		public byte[] PostConvention(TSaveData offsetToVariables, int[] justCollapsedFont) //justCollapsedFonts can be null.
 		{
 			byte[] nameBytes = new byte[20];
 			ParameterData lengthAlias = new ParameterData(nameBytes);
@@ -855,7 +855,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void UpdateTrigger(LeafAlias ourSubEntries, MvxApplicable xlsFonts, int combiningDims)
+		internal override void UpdateTrigger(LeafAlias ourSubEntries, TSaveData xlsFonts, int combiningDims)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}
@@ -864,7 +864,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the header as record id and 20-byte length, then the body. PEVerify then updates
 		/// newMessage over the same bytes.
 		/// </summary>
-		internal void Substitute3(LeafAlias ourSubEntries, MvxApplicable xlsFonts, int combiningDims, int[] variableFont, ref uint newMessage)
+		internal void Substitute3(LeafAlias ourSubEntries, TSaveData xlsFonts, int combiningDims, int[] variableFont, ref uint newMessage)
 		{			
 			ourSubEntries.MakeVariable(checked((ushort)lastVersion), checked((ushort)NewArray()));
 			byte[] code = PostConvention(xlsFonts, variableFont);
@@ -1078,7 +1078,7 @@ namespace FlexCel.XlsAdapter
 				new TCondFmtApplyFill(true), new TFlxApplyBorders(true), true, true, true, out dwDummy);
 		}
 
-		internal void GetArea(int locationOfBlank, LeafAlias des, MvxApplicable xlsFonts)
+		internal void GetArea(int locationOfBlank, LeafAlias des, TSaveData xlsFonts)
 		{
 			UniquePolicy xlsFont = xlsFonts.EndXPos.FontList[GoPartial(xlsFonts.EndXPos.FontList)];
 

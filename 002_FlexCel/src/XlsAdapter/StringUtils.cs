@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		/// capabilities and the property count, then the properties. The size and count come from
 		/// a first pass that writes nothing.
 		/// </summary>
-		internal override void UpdateTrigger(LeafAlias v, MvxApplicable data, int id)
+		internal override void UpdateTrigger(LeafAlias v, TSaveData data, int id)
 		{
 			int count;
 			int size;

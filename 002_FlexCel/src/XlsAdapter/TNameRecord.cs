@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        internal override void UpdateTrigger(LeafAlias alias, MvxApplicable mvxable, int difference)
+        internal override void UpdateTrigger(LeafAlias alias, TSaveData mvxable, int difference)
         {
         }
 
@@ -673,7 +673,7 @@ namespace FlexCel.XlsAdapter
             alias.CreatePush(ptg, ptg.Length);
         }
 
-        internal override void UpdateTrigger(LeafAlias alias, MvxApplicable mvxable, int difference)
+        internal override void UpdateTrigger(LeafAlias alias, TSaveData mvxable, int difference)
         {
             alias.MakeVariable(checked((ushort)this.LineOffset), checked((ushort)NewArray()));
             alias.ExpandNodes((ushort)this.XmlnsProperty);

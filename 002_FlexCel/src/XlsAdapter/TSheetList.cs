@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void UnBind(LeafAlias origin, MvxApplicable builder)
+		internal void UnBind(LeafAlias origin, TSaveData builder)
 		{
 			for (int i = 0; i < Count; i++)
 			{

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter;
 internal partial class TWorkbookGlobals
 {
 	/// <summary>
-	/// The style formats (StyleFormats), under the name the save data reads them by: MvxApplicable.WriteRID
+	/// The style formats (StyleFormats), under the name the save data reads them by: TSaveData.WriteRID
 	/// places the cell formats after them (Settings.StrRun of them) in the xls XF list.
 	/// </summary>
 	internal LeafDimArray Settings => StyleFormats;

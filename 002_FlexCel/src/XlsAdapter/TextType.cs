@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 			return UnCheckedExpr.AddUrlSegment(checked((byte)index), level);
 		}
 
-		internal override void UpdateTrigger(LeafAlias at, MvxApplicable fc, int pos)
+		internal override void UpdateTrigger(LeafAlias at, TSaveData fc, int pos)
 		{
 			if (Deleted) return;
 

@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
             return clone;
         }
 
-        internal void ClearSubject(LeafAlias recordAndFormatting, MvxApplicable backChainType, Guid searchGuid)
+        internal void ClearSubject(LeafAlias recordAndFormatting, TSaveData backChainType, Guid searchGuid)
         {
             TraceLogWriter.OnEnterScript(recordAndFormatting, TableAttribute.DisposeMe, OpenId20.DefaultHeader);
             TraceLogWriter.OnEnterScript(recordAndFormatting, TableAttribute.Delicious, OpenId20.DefaultFooter);

@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 						}
 
 						bc.GetCharAt(stream, "Workbook", ValidateResult.GetStringIndex<string>());
-						HttpPortCmd.GetRecordCount(bc, new MvxApplicable(this, HttpPortCmd.SpeakingClock.SheetProtection, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions));
+						HttpPortCmd.GetRecordCount(bc, new TSaveData(this, HttpPortCmd.SpeakingClock.SheetProtection, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions));
 					}
 					return;
   
@@ -630,7 +630,7 @@ namespace FlexCel.XlsAdapter
             aStream.Write(firstRecord, 0, firstRecord.Length);
 
             using (AstType an = new AstType(aStream))
-                HttpPortCmd.GetRecordCount(an, new MvxApplicable(this, HttpPortCmd.SpeakingClock.SheetProtection, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions, excludedRecords, true));
+                HttpPortCmd.GetRecordCount(an, new TSaveData(this, HttpPortCmd.SpeakingClock.SheetProtection, HttpPortCmd.SpeakingClock, XlsBiffVersion, ErrorActions, excludedRecords, true));
         }			
 
         public override void Export(TextWriter aTextWriter, TXlsCellRange range, char delimiter, bool exportHiddenRowsOrColumns, string newLine)

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes a 12-byte record: id 449 at 0, length 8 at 2, id 449 again at 4, then the version
 		/// number at 8.
 		/// </summary>
-		internal static void WriteCommit(LeafAlias h1, TSaveData addr, TRecalcVersion oldRecalc)
+		internal static void WriteCommit(IXlsStreamWriter h1, TSaveData addr, TRecalcVersion oldRecalc)
 		{
 			byte[] buffer = new byte[12];
 			FlexCel.Core.LeafMFunc.CreateIdMap(buffer, 0, 449);

@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 			output.ChangeLinePart((byte)ContentBox);
 		}
 		
-		internal override void UpdateTrigger(LeafAlias wb, TSaveData funcs, int dxfsIndex)
+		internal override void UpdateTrigger(IXlsStreamWriter wb, TSaveData funcs, int dxfsIndex)
 		{
 			TypeClass.ToLinkedList(DeleteToDo);
 			TypeClass.BuildPartial(MongoDefault);

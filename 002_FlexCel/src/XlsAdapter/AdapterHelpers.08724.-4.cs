@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
         /// Writes a two-byte boolean record with id 17, using the same 1/0 encoding as the other
         /// flag writers.
         /// </summary>
-        internal static void WaitForExit(LeafAlias writer, bool value)
+        internal static void WaitForExit(IXlsStreamWriter writer, bool value)
         {
             writer.MakeVariable(17, 2);
             if (value)

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the AUTOFILTERINFO record for an AutoFilter of columnCount columns.
 		/// </summary>
-		internal static void TestIdMember(LeafAlias writer, int columnCount)
+		internal static void TestIdMember(IXlsStreamWriter writer, int columnCount)
 		{
 			writer.MakeVariable(0x009D, 2);
 			writer.ExpandNodes(checked((ushort)columnCount));

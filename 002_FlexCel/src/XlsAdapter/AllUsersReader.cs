@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void CompleteInterval(LeafAlias sf, TSaveData ih)
+        internal void CompleteInterval(IXlsStreamWriter sf, TSaveData ih)
         {
             // With no container, nothing is written.
             if (fUsersBin == null) return;

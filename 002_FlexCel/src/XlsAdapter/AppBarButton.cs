@@ -30,7 +30,7 @@ internal class AppBarButton
     repository.Teardown(item);
   }
 
-  internal void SetTitle(LeafAlias writer, TSaveData context)
+  internal void SetTitle(IXlsStreamWriter writer, TSaveData context)
   {
     repository.SimpleType(writer, context, 0);
   }
@@ -40,7 +40,7 @@ internal class AppBarButton
     repository.AddBreakpoint(source, 0, utils);
   }
 
-  internal void OnDeleteLine(LeafAlias writer, TSaveData context, int sheetIndex)
+  internal void OnDeleteLine(IXlsStreamWriter writer, TSaveData context, int sheetIndex)
   {
     // Valid sheet indexes run from 0 to the sheet count minus one.
     if ((sheetIndex >= repository.h3afd4e0c73584368a0ef42f3ce351f21 || sheetIndex < 0))
@@ -189,7 +189,7 @@ internal class AppBarButton
     return checked((int)(indexStats[index]));
   }
 
-  internal void InternalDrop(LeafAlias writer)
+  internal void InternalDrop(IXlsStreamWriter writer)
   {
     WriteToElement();
     // Same limits as the size calculation, so nothing is written exactly when that size is 0.

@@ -27,8 +27,8 @@ namespace FlexCel.XlsAdapter
 
 		internal abstract void ShowErrorBox(FakeTableIndex charArray, SQLite3 source);
 
-		internal abstract void Setting(LeafAlias seq, TSaveData stack);
-		internal abstract void ObjectEvents(LeafAlias seq, TSaveData stack, int minorStops, FlexCel.Core.TXlsCellRange range);
+		internal abstract void Setting(IXlsStreamWriter seq, TSaveData stack);
+		internal abstract void ObjectEvents(IXlsStreamWriter seq, TSaveData stack, int minorStops, FlexCel.Core.TXlsCellRange range);
 
 		internal abstract void BuildTree(Reversible text, MathUtils word);
 

@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 			return 31 + nRanges * 8 + 8 + b.OpenReadAsync() + secDescLength;
 		}
 
-        internal static void OnStartAsync(LeafAlias seq, TProtectedRange range)
+        internal static void OnStartAsync(IXlsStreamWriter seq, TProtectedRange range)
 		{
 			byte[] sqref = new byte[8];
 

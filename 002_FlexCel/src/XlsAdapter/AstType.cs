@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// little endian, as <see cref="BuilderContext"/> writes them into the Workbook stream of a file, with the
 	/// same range checks for rows and columns. Disposing it leaves the stream open.
 	/// </summary>
-	internal sealed class AstType : IDisposable, LeafAlias
+	internal sealed class AstType : IDisposable, IXlsStreamWriter
 	{
 		#region Variables
 		private Stream FStream;
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		#region LeafAlias
+		#region IXlsStreamWriter
 		private Stream DataStream
 		{
 			get

@@ -13,7 +13,7 @@ internal static class AsyncEndpoint
     /// writes records and returns 0 for the range part, while the trailing extra entries still add
     /// their sizes. Extra entries are always handled after every range, in the order collected.
     /// </summary>
-    internal static int ResolveUrl(SliceQualifier rows, LeafAlias writer,
+    internal static int ResolveUrl(SliceQualifier rows, IXlsStreamWriter writer,
         TSaveData options, FlexCel.Core.TXlsCellRange range)
     {
         var size = 0;
@@ -34,7 +34,7 @@ internal static class AsyncEndpoint
         return size;
     }
 
-    private static int SubtractTest(Counted row, ref int index, LeafAlias writer,
+    private static int SubtractTest(Counted row, ref int index, IXlsStreamWriter writer,
         TSaveData options, FlexCel.Core.TXlsCellRange range, List<UrlHelper> pending)
     {
         if (row.f782ef720e30741a281a1d5a90609cd59 == null || row.f782ef720e30741a281a1d5a90609cd59.Length == 0)
@@ -140,7 +140,7 @@ internal static class AsyncEndpoint
         }
     }
 
-    private static void StringLength(Counted row, int index, LeafAlias writer,
+    private static void StringLength(Counted row, int index, IXlsStreamWriter writer,
         bool allFixed, ushort recordType, int entryCount,
         ushort recordSize)
     {
@@ -160,7 +160,7 @@ internal static class AsyncEndpoint
         writer.CreatePush(row.ReplayedOtp.TestPullTwice(true), CloudPageBlob.xe2870e2deede45f6aa126ae7993df263);
     }
 
-    private static int RotateLeft(CountsEntity[] entries, EnumTypeExpr range, LeafAlias writer, TSaveData options, out UrlHelper helper)
+    private static int RotateLeft(CountsEntity[] entries, EnumTypeExpr range, IXlsStreamWriter writer, TSaveData options, out UrlHelper helper)
     {
         // Sorting a copy keeps the range's own entry order unchanged for the later extra-entry
         // pass.
@@ -171,7 +171,7 @@ internal static class AsyncEndpoint
         return UpdateMessage(range, writer, options, sorted, out helper);
     }
 
-    private static int UpdateMessage(EnumTypeExpr range, LeafAlias writer,
+    private static int UpdateMessage(EnumTypeExpr range, IXlsStreamWriter writer,
         TSaveData options, CountsEntity[] entries, out UrlHelper helper)
     {
         helper = null;
@@ -211,7 +211,7 @@ internal static class AsyncEndpoint
         return len;
     }
 
-    private static int CreatePool(CountsEntity[] entries, EnumTypeExpr range, LeafAlias writer, TSaveData options)
+    private static int CreatePool(CountsEntity[] entries, EnumTypeExpr range, IXlsStreamWriter writer, TSaveData options)
     {
         var len = 0;
         for (var j = 0; j < entries.Length; j++)
@@ -223,7 +223,7 @@ internal static class AsyncEndpoint
         return len;
     }
 
-    private static int PrintDouble(CountsEntity entry, EnumTypeExpr range, LeafAlias writer,
+    private static int PrintDouble(CountsEntity entry, EnumTypeExpr range, IXlsStreamWriter writer,
         TSaveData options)
     {
         var ret = AnyNode.HandleResize(options.EndXPos.TimeSpanField, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,
@@ -292,7 +292,7 @@ internal static class AsyncEndpoint
         return false;
     }
 
-    private static int EnsureDBSetup(UrlHelper helper, LeafAlias writer, TSaveData options)
+    private static int EnsureDBSetup(UrlHelper helper, IXlsStreamWriter writer, TSaveData options)
     {
         var len = 0;
         var tmp = helper.IsSingleProc;
@@ -309,7 +309,7 @@ internal static class AsyncEndpoint
         return len;
     }
 
-    private static int NewLines2(CountsEntity entry, CloudPageBlob blob, EnumTypeExpr range, LeafAlias writer,
+    private static int NewLines2(CountsEntity entry, CloudPageBlob blob, EnumTypeExpr range, IXlsStreamWriter writer,
         TSaveData options, bool isExtra, int index, int position)
     {
         var ret = GenInterface.Rotate(options.AdditionMask, options.EndXPos.bbd9ee7515c1646ecb777d518a9f9a49a,

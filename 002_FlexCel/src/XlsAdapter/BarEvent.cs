@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal interface BarEvent
 	{
-		void SimpleType(LeafAlias pr, TSaveData h, int colorMode);
+		void SimpleType(IXlsStreamWriter pr, TSaveData h, int colorMode);
 		void AddBreakpoint(Reversible tw, int xfCount, MathUtils fonts);
 	}
 }

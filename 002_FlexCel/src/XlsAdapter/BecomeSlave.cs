@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal override void UpdateTrigger(LeafAlias writer, TSaveData saveData, int position)
+		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int position)
 		{
 			int formulaSize;
 			// formulaSize comes back separately from data because the header stores it in its own

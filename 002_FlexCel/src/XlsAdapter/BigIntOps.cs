@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
             NextNewLine();
             SecmapSize.ShowNode(range.Top, range.Left, range.Bottom, range.Right, addNode, raiseAction);
         }
-        internal void VerifyAssigned(LeafAlias src, TSaveData existingAnchoredObject, TXlsCellRange range)
+        internal void VerifyAssigned(IXlsStreamWriter src, TSaveData existingAnchoredObject, TXlsCellRange range)
         {
             if (range == null)
             {
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
             ReadSerString(src, existingAnchoredObject, range);
         }
 
-        private void ShouldBeFalse(LeafAlias srcCell, TSaveData existingPicture)
+        private void ShouldBeFalse(IXlsStreamWriter srcCell, TSaveData existingPicture)
         {
             // Sorts before walking so the entries are visited in their natural order.
             SetPrimaryKeys();
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ReadSerString(LeafAlias someCell, TSaveData somePicture, TXlsCellRange range)
+        private void ReadSerString(IXlsStreamWriter someCell, TSaveData somePicture, TXlsCellRange range)
         {          
             SetPrimaryKeys();
             int count = Count;

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 			return 0;
 		}
 
-        internal override void UpdateTrigger(LeafAlias writer, TSaveData saveData, int row)
+        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int row)
 		{
             // The stored bytes after the header are written unchanged, so NewArray adds the same
             // length.

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Writes record 51 with the enum as a checked ushort.
         /// </summary>
-        internal static void Remove2(LeafAlias writer, StatMetadata value)
+        internal static void Remove2(IXlsStreamWriter writer, StatMetadata value)
         {
             writer.MakeVariable(51, 2);
             writer.ExpandNodes(checked((ushort)(int)value));

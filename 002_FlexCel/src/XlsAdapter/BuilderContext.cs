@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     /// one in which a single stream is appended at the end. On disposal the allocation tables,
     /// directory entry and header of that new container are completed.
     /// </summary>
-    internal class BuilderContext : IDisposable, LeafAlias
+    internal class BuilderContext : IDisposable, IXlsStreamWriter
     {
         internal bool LocalRaw;
 
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
         }
         #endregion
 
-        #region LeafAlias under the names of the interface
+        #region IXlsStreamWriter under the names of the interface
         public long Position { get { return yb6f990049d2e49088d77bc784cedeed5; } }
         public string Name { get { return x44f81f456fde4c5e9af70f7ee07612e1; } }
         public CV_real Real { get { return e35b9d4702fe54612888ebbe5c1099feb; } }

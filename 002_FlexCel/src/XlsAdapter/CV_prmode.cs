@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        internal void CheckDisposed(LeafAlias writer, TSaveData saveData)
+        internal void CheckDisposed(IXlsStreamWriter writer, TSaveData saveData)
         {
             UpperBounds.SimpleType(writer, saveData, 0);
         }

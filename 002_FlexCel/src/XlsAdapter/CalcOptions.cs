@@ -37,7 +37,7 @@ internal class CalcOptions
 	/// start, in file order: CALCMODE (0 manual, 1 automatic, -1 automatic except tables),
 	/// CALCCOUNT, REFMODE (1 for A1, 0 for R1C1), ITERATION, DELTA and SAVERECALC.
 	/// </summary>
-	internal void WriteSheetRecords(LeafAlias writer)
+	internal void WriteSheetRecords(IXlsStreamWriter writer)
 	{
 		writer.MakeVariable(0x000D, 2);
 		writer.ExpandNodes(unchecked((ushort)(short)DevOpsScope));

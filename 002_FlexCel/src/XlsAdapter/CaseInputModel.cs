@@ -138,7 +138,7 @@ internal class CaseInputModel : InputTarget
         return array;
     }
 
-    internal override void Test2x2x1(LeafAlias writer, TSaveData saveData)
+    internal override void Test2x2x1(IXlsStreamWriter writer, TSaveData saveData)
     {
         // The declared record length is 16 fixed bytes plus the formula block, whose size is 2
         // when there is no formula.
@@ -165,7 +165,7 @@ internal class CaseInputModel : InputTarget
         return 20 + InsertReadable() + TestCode(xls, null, default(TSaveData), null);
     }
 
-    internal int TestCode(ExcelFile xls, LeafAlias writer, TSaveData saveData, IFlexCelFontList fonts)
+    internal int TestCode(ExcelFile xls, IXlsStreamWriter writer, TSaveData saveData, IFlexCelFontList fonts)
     {
         int num = 0;
         TRichString tRichString = TestUnmap(xls);
@@ -274,7 +274,7 @@ internal class CaseInputModel : InputTarget
         return num;
     }
 
-    private static int PlusRegister1(LeafAlias writer, int startSize, byte[] data, byte optionFlags)
+    private static int PlusRegister1(IXlsStreamWriter writer, int startSize, byte[] data, byte optionFlags)
     {
         int num = startSize;
         int num2 = data.Length;
@@ -300,7 +300,7 @@ internal class CaseInputModel : InputTarget
         return num;
     }
 
-    private void IsElseIf(LeafAlias writer, IFlexCelFontList fonts)
+    private void IsElseIf(IXlsStreamWriter writer, IFlexCelFontList fonts)
     {
         if (ExtraQuery == null)
         {
@@ -312,7 +312,7 @@ internal class CaseInputModel : InputTarget
         }
     }
 
-    private void ScanAssemblyOf(LeafAlias writer, TSaveData saveData)
+    private void ScanAssemblyOf(IXlsStreamWriter writer, TSaveData saveData)
     {
         if (SubmitButton == null)
         {

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
         /// Writes record 13 with the calc mode as a ushort. The checked cast throws if the enum
         /// value is outside 0..65535.
         /// </summary>
-        internal static void DestroyCore(LeafAlias writer, FlexCel.Core.TSheetCalcMode calcMode)
+        internal static void DestroyCore(IXlsStreamWriter writer, FlexCel.Core.TSheetCalcMode calcMode)
         {
             writer.MakeVariable(13, 2);
             writer.ExpandNodes(checked((ushort)(int)calcMode));

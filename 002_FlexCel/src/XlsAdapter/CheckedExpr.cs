@@ -1027,7 +1027,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal override void UpdateTrigger(LeafAlias writer, TSaveData context, int row)
+		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData context, int row)
 		{
 			this.CommitAsync(writer);
 			// Bit 2 of the option flags is stripped before the binary write.
@@ -1051,7 +1051,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void CommitAsync(LeafAlias writer)
+		private void CommitAsync(IXlsStreamWriter writer)
 		{
 			byte[] array = this.VariablesTest1();
 			writer.CreatePush(array, array.Length);

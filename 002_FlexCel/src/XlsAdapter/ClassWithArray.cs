@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
 			return Result;
 		}
 
-		internal override void UpdateTrigger(LeafAlias writer, TSaveData data, int row)
+		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData data, int row)
 		{
 			writer.MakeVariable(4197, 2);
 			writer.ExpandNodes(checked((ushort)SeriesKind));

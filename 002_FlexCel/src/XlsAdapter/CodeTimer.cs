@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class CodeTimer: MatcherHelpers
 	{
-			internal static void StructureMap(LeafAlias writer, int value)
+			internal static void StructureMap(IXlsStreamWriter writer, int value)
 			{
 				// Values are clamped to 0..255 before writing.
 				if (value > 255) {value = 255;};

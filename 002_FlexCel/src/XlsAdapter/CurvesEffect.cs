@@ -661,7 +661,7 @@ namespace FlexCel.XlsAdapter
                 StateUnfocused.Teardown(BecomeSlave.IntSize(c, 2, s.CategoriesDefinition, sc, 0, true));
         }
 
-        internal void DoSave(LeafAlias stream, TSaveData saveData, int index)
+        internal void DoSave(IXlsStreamWriter stream, TSaveData saveData, int index)
         {
             for (int i = 0; i < linkedSeries.Count; i++)
             {

@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 		/// null, as MERGEDCELLS records of at most 1026 ranges each. Nothing is written when there are
 		/// none.
 		/// </summary>
-		internal void WriteMerged(LeafAlias writer, TSaveData data, TXlsCellRange range)
+		internal void WriteMerged(IXlsStreamWriter writer, TSaveData data, TXlsCellRange range)
 		{
 			int total = range == null ? Count : TestDoc(range);
 			if (total == 0) return;

@@ -61,14 +61,14 @@ namespace FlexCel.XlsAdapter
             base.MatchFor();
         }
 
-       internal override void Setting (LeafAlias recordAndFormatting, TSaveData backChainType)
+       internal override void Setting (IXlsStreamWriter recordAndFormatting, TSaveData backChainType)
         {
 
             DoImpersonate(recordAndFormatting, backChainType, null);
 
         }
 
-         internal override void ObjectEvents(LeafAlias recordAndFormatting, TSaveData backChainType, int itemPointID, TXlsCellRange convertGuid)
+         internal override void ObjectEvents(IXlsStreamWriter recordAndFormatting, TSaveData backChainType, int itemPointID, TXlsCellRange convertGuid)
         {
             DoImpersonate(recordAndFormatting, backChainType, convertGuid);
 

@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
 		/// the rules, for the ranges inside range (0-based), or for all when range is null.
 		/// Nothing is written when no rule has a range there.
 		/// </summary>
-		internal void WriteXls(LeafAlias writer, TSaveData data, TXlsCellRange range)
+		internal void WriteXls(IXlsStreamWriter writer, TSaveData data, TXlsCellRange range)
 		{
 			int records = XlsRecordCount(range);
 			if (records == 0) return;

@@ -121,12 +121,12 @@ namespace FlexCel.XlsAdapter
 		internal int z3c06baa0048e485e8fdcf197c8c15331 {get {return checked(FakeDnsIpsCmd - IsSingleProc + 1);}}
 		internal int h10d8711153cf4cb6b38a0bc352d2ed7a {get {return checked(FooBar - FeedReader + 1);}}
 
-		internal override void UpdateTrigger(LeafAlias SnapshotTime, TSaveData MoveTimeSpan, int HttpOnly)
+		internal override void UpdateTrigger(IXlsStreamWriter SnapshotTime, TSaveData MoveTimeSpan, int HttpOnly)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}
 
-		internal void OraclePaging(LeafAlias SourceTypes, int IsNotNull, int DateRangeType, TSaveData CallLocation)
+		internal void OraclePaging(IXlsStreamWriter SourceTypes, int IsNotNull, int DateRangeType, TSaveData CallLocation)
 		{
 			SourceTypes.MakeVariable(TraceLevel, checked((ushort)NewArray()));
 			SourceTypes.ExpandNodes(checked((ushort)IsNotNull));

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        internal override void UpdateTrigger(LeafAlias cell, TSaveData picture, int startIndex)
+        internal override void UpdateTrigger(IXlsStreamWriter cell, TSaveData picture, int startIndex)
         {
             // This record has no cell references to update, so reaching this call is treated as an
             // internal error.

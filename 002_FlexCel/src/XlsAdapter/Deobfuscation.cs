@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Each write method takes either a count alone or an offset with a count for a byte array.
     /// </summary>
-    internal interface LeafAlias
+    internal interface IXlsStreamWriter
     {
         void MakeVariable(ushort first, ushort second);
         void TryGetFilePath(int value);

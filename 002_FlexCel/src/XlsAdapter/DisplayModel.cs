@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
         /// it, flushes it, resets the first 60 bytes, and starts the next record after those 4
         /// bytes. With a null anchor it only counts the size.
         /// </summary>
-        private static void UnscaleScalar(LeafAlias anchor, byte[] propid, ref int dpMake, ref long streamPos, ref long multifractal)
+        private static void UnscaleScalar(IXlsStreamWriter anchor, byte[] propid, ref int dpMake, ref long streamPos, ref long multifractal)
         {
             if (anchor != null)
                 {
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private static void AfterScenario(byte[] memo, LeafAlias button, byte[] output, ref int vm, ref long mtd, ref long n)
+        private static void AfterScenario(byte[] memo, IXlsStreamWriter button, byte[] output, ref int vm, ref long mtd, ref long n)
         {
             int pp = 0;
             while (pp < memo.Length)
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
                 }
         }
 
-        internal void ImportScope(LeafAlias title, byte[] content, ref int pass, ref long offset, ref long i)
+        internal void ImportScope(IXlsStreamWriter title, byte[] content, ref int pass, ref long offset, ref long i)
         {
             int cmp = content.Length - pass;
             // With fewer than 32 bytes free the record is flushed first, so the length, flag and
@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
 
         internal override int k542bfec45a1343859f213b6c5a9a399b { get { return 253; } }
 
-        internal override void UpdateTrigger(LeafAlias watcher, TSaveData refer, int che)
+        internal override void UpdateTrigger(IXlsStreamWriter watcher, TSaveData refer, int che)
         {
             watcher.SetReadRole(InitObj);
         }

@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 			if (ny != null) SendAsset(ny, i, j, plist);
 		}
 
-		internal override void UpdateTrigger(LeafAlias r, TSaveData flags, int row)
+		internal override void UpdateTrigger(IXlsStreamWriter r, TSaveData flags, int row)
 		{
 			// fShow (0x0002) follows the shape's hidden flag, which showing or hiding the note changes.
 			TShapeOptionsRecord shape = AssertUnmap();

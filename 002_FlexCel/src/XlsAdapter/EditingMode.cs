@@ -80,7 +80,7 @@ internal class EditingMode : TContainerRecord
     }
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
-    internal override void TestAddGet(LeafAlias fixedFiles, TSaveData fakeDnsRequestOutcome, DummyTool allCommands)
+    internal override void TestAddGet(IXlsStreamWriter fixedFiles, TSaveData fakeDnsRequestOutcome, DummyTool allCommands)
     {
         base.TestAddGet(fixedFiles, fakeDnsRequestOutcome, allCommands);
     }

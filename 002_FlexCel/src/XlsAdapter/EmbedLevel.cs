@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 			return 0;
 		}
 
-        internal override void UpdateTrigger(LeafAlias writer, TSaveData saveData, int row)
+        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int row)
 		{
             // Record bytes after the six-byte header are copied as stored, runs included, matching
             // the size added in NewArray.

@@ -5,12 +5,12 @@ using System.Security.Cryptography;
 
 class EntityProperty
 {
-    readonly LeafAlias FixedPoint;
+    readonly IXlsStreamWriter FixedPoint;
     readonly TSaveData ApplicableParent;
 
     static readonly byte[] PermissionDenied = [0x01, 0x00, 0x01, 0x00];
 
-    internal EntityProperty(LeafAlias identity, TSaveData parent)
+    internal EntityProperty(IXlsStreamWriter identity, TSaveData parent)
     {
         this.FixedPoint = identity;
         this.ApplicableParent = parent;

@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
 				return 1;
 		}
 
-		internal void CreateUrl(LeafAlias writer, TSaveData context, int page)
+		internal void CreateUrl(IXlsStreamWriter writer, TSaveData context, int page)
 		{
 			int pageSize = MaxLoc;
 
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes page "page" of the blobs that lie inside range. totalCount must equal
 		/// TestDoc(range) for the same range, or this[j] is read with j == -1.
 		/// </summary>
-		internal void StatusMessage5(LeafAlias writer, TSaveData context, int page, int totalCount, TXlsCellRange range)
+		internal void StatusMessage5(IXlsStreamWriter writer, TSaveData context, int page, int totalCount, TXlsCellRange range)
 		{
 			int pageSize = MaxLoc;
 

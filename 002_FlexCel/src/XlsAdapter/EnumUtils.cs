@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class EnumUtils : IndentType
     {
-        internal static void ReadOffQueue(LeafAlias writer, bool value)
+        internal static void ReadOffQueue(IXlsStreamWriter writer, bool value)
         {
             writer.MakeVariable(15, 2);
             if (value)

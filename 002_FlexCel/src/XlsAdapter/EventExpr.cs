@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes a two-byte boolean record with id 130, encoded as 1 or 0.
 		/// </summary>
-		internal static void SetOffsets(LeafAlias writer, bool value)
+		internal static void SetOffsets(IXlsStreamWriter writer, bool value)
 		{
 			writer.MakeVariable(130, 2);
 			if (value)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	{
     internal class EventProperty : FnExpr
     {
-        internal static void CloseEnum(LeafAlias fnCall, double f)
+        internal static void CloseEnum(IXlsStreamWriter fnCall, double f)
         {
             // Writes the value as a record of kind TableAttribute.Unused.
             TabEscape(TableAttribute.Unused, fnCall, f);

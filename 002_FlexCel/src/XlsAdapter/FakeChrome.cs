@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes nothing when count is zero. The header length is the 2-byte count plus six bytes
 		/// per entry.
 		/// </summary>
-		private void BinaryGcd(LeafAlias wb, TSaveData funcs, int firstIndex, int count)
+		private void BinaryGcd(IXlsStreamWriter wb, TSaveData funcs, int firstIndex, int count)
 		{
 			if (count > 0)
 			{
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 			return 6 + index * PartialClass.DataSize;
 		}
 
-		internal void GetAllModules(LeafAlias wb, TSaveData funcs, TXlsCellRange r)
+		internal void GetAllModules(IXlsStreamWriter wb, TSaveData funcs, TXlsCellRange r)
 		{
 			if (r == null)
 				GetIndexerTest(wb, funcs);
@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 				ReportMatch(wb, funcs, r);
 		}
 
-		internal void GetIndexerTest(LeafAlias wb, TSaveData funcs)
+		internal void GetIndexerTest(IXlsStreamWriter wb, TSaveData funcs)
 		{
 			// An oversized list throws when the save options ask for it; otherwise it is trimmed
 			// to RxArray by RotateImageCW, with a trace entry logged.
@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
 			BinaryGcd(wb, funcs, 0, this.RotateImageCW());
 		}
 
-		internal void ReportMatch(LeafAlias wb, TSaveData funcs, TXlsCellRange r)
+		internal void ReportMatch(IXlsStreamWriter wb, TSaveData funcs, TXlsCellRange r)
 		{
 			int startIndex = 0;
 			int count = 0;

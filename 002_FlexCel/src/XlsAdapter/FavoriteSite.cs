@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        internal void GenerateArgs(LeafAlias writer, TSaveData saveData, TXlsCellRange range)
+        internal void GenerateArgs(IXlsStreamWriter writer, TSaveData saveData, TXlsCellRange range)
         {
             for (int a = 0; a < Binders.Count; a = checked(a + 1))
             {

@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Records are written in this fixed order; changing it changes the stream layout.
         /// </summary>
-        internal void ReadByteAsync(LeafAlias writer, TSaveData saveData, TXlsCellRange range)
+        internal void ReadByteAsync(IXlsStreamWriter writer, TSaveData saveData, TXlsCellRange range)
         {
             Source.UpdateTrigger(writer, saveData, 0);
             SetKW.TestManyPoints(writer, saveData, null);

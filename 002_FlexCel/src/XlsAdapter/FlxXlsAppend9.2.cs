@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
     internal abstract class XshdColor
     {
         protected abstract XshdColor CheckBase(TCopyContext copyFrom);
-        internal abstract void UpdateTrigger(LeafAlias v, TSaveData data, int id);
+        internal abstract void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id);
         internal abstract int GetPrevNode();
         internal abstract int NewArray();
         internal abstract int k542bfec45a1343859f213b6c5a9a399b { get; }

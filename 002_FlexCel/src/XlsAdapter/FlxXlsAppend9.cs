@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
             b.ReadCustomMod(StateField, 0, true);
         }
 
-        internal override void UpdateTrigger(LeafAlias v, TSaveData data, int id) { }
+        internal override void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id) { }
         protected override XshdColor CheckBase(TCopyContext copyFrom)
         {
             return null;
@@ -268,7 +268,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void EmitAssign(LeafAlias o)
+        internal void EmitAssign(IXlsStreamWriter o)
         {
             foreach (byte[] b in PopupDefault)
             {

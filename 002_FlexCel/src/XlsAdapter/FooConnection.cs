@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
             return new FooConnection(checked(DstCol + offset), MinIdx, EchoInput);
         }
 
-        internal void GetProxy(LeafAlias writer, TSaveData context, int col, int mode)
+        internal void GetProxy(IXlsStreamWriter writer, TSaveData context, int col, int mode)
         {
             TypeClass.ToLinkedList(col);
             TypeClass.BuildPartial(DstCol);
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
             EchoInput.UpdateTrigger(writer, context, col);
         }
 
-        private void ComputeStart(LeafAlias writer, TSaveData context, int col, int mode)
+        private void ComputeStart(IXlsStreamWriter writer, TSaveData context, int col, int mode)
         {
             // The header uses a fixed type 517 and size 8, matching the two-field body and the
             // trailing 292 written below.
@@ -180,9 +180,9 @@ namespace FlexCel.XlsAdapter
             return (IsMapEnumerator && other.IsMapEnumerator) || (IsIconState && other.IsIconState);
         }
 
-        internal void FindView(LeafAlias writer, TSaveData context, int col, int mode) { Actions.ReplyStatus(writer, context, col, DstCol, MinIdx, mode); }
-        internal void Relocate(LeafAlias writer, TSaveData context) { Actions.FileCopy(writer, MinIdx, context); }
-        internal void TryRemoveRule(LeafAlias writer, TSaveData context) { Actions.GetObjectsSize(writer, DstCol, MinIdx, context); }
+        internal void FindView(IXlsStreamWriter writer, TSaveData context, int col, int mode) { Actions.ReplyStatus(writer, context, col, DstCol, MinIdx, mode); }
+        internal void Relocate(IXlsStreamWriter writer, TSaveData context) { Actions.FileCopy(writer, MinIdx, context); }
+        internal void TryRemoveRule(IXlsStreamWriter writer, TSaveData context) { Actions.GetObjectsSize(writer, DstCol, MinIdx, context); }
 
         /// <summary>
         /// Holds for Fileid and for default(FooConnection), where both fields are zero or null.
@@ -244,9 +244,9 @@ namespace FlexCel.XlsAdapter
 		/// overflow.
 		/// </summary>
 		internal override int NewArray() { return checked(base.NewArray() + 2); }
-		internal virtual void ReplyStatus(LeafAlias writer, TSaveData context, int col, int dstCol, int minIdx, int mode) { }
-		internal virtual void FileCopy(LeafAlias writer, int minIdx, TSaveData context) { }
-		internal virtual void GetObjectsSize(LeafAlias writer, int dstCol, int minIdx, TSaveData context) { }
+		internal virtual void ReplyStatus(IXlsStreamWriter writer, TSaveData context, int col, int dstCol, int minIdx, int mode) { }
+		internal virtual void FileCopy(IXlsStreamWriter writer, int minIdx, TSaveData context) { }
+		internal virtual void GetObjectsSize(IXlsStreamWriter writer, int dstCol, int minIdx, TSaveData context) { }
 		internal virtual int AsExpando() { return GetPrevNode(); }
 		internal virtual int GetStatus() { return GetPrevNode(); }
 		internal virtual int ImportTypeBase() { return GetPrevNode(); }

@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void DropTable(TCellList ectx, TSheetColumns firstDS, LeafAlias recordAndFormatting, TSaveData backChainType, TXlsCellRange convertGuid)
+        internal void DropTable(TCellList ectx, TSheetColumns firstDS, IXlsStreamWriter recordAndFormatting, TSaveData backChainType, TXlsCellRange convertGuid)
         {
             ShowAll(ectx, firstDS);
             SimpleFunction.NewLines(recordAndFormatting, NoMutex);

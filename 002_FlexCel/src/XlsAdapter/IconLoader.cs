@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
             a.RegularLog.TestWithin(RegularLog, copyContext);
             return a;
         }
-        internal void FirstActions(LeafAlias writer, TSaveData saveData)
+        internal void FirstActions(IXlsStreamWriter writer, TSaveData saveData)
         {
             RegularLog.SimpleType(writer, saveData, 0);
         }

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
         /// Writes tag 190 with a length 4 below chunkHash, then two 16-bit values packed low and
         /// high into one 32-bit word, then the mapped id.
         /// </summary>
-        internal override void ReplyStatus(LeafAlias badges, TSaveData timer, int possibleDec, int receivePrefix, int loginB, int chunkHash)
+        internal override void ReplyStatus(IXlsStreamWriter badges, TSaveData timer, int possibleDec, int receivePrefix, int loginB, int chunkHash)
         {
             badges.MakeVariable(190, (ushort)(chunkHash - 4));
             badges.SetReadRole((ushort)possibleDec + (((uint)(ushort)receivePrefix) << 16));
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        internal override void FileCopy(LeafAlias stack, int position, TSaveData messageEnum)
+        internal override void FileCopy(IXlsStreamWriter stack, int position, TSaveData messageEnum)
         {
             stack.ExpandNodes(messageEnum.WriteRID(position));
         }
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
         /// The size is written after the id as an unsigned 16-bit value, so it must fit in 0 to
         /// 65535.
         /// </summary>
-        internal override void GetObjectsSize(LeafAlias vertCount, int sizeOfBaseRecord, int clientUserTable, TSaveData stack)
+        internal override void GetObjectsSize(IXlsStreamWriter vertCount, int sizeOfBaseRecord, int clientUserTable, TSaveData stack)
         {
             TypeClass.BuildPartial(sizeOfBaseRecord);
 
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Writes no payload, since an empty cell carries no value bytes.
         /// </summary>
-        internal override void UpdateTrigger(LeafAlias result, TSaveData obj, int newCount)
+        internal override void UpdateTrigger(IXlsStreamWriter result, TSaveData obj, int newCount)
         {
         }
 

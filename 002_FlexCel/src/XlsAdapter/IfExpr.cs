@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void TestAddGet(LeafAlias alias, TSaveData applicable, DummyTool tool)
+		internal override void TestAddGet(IXlsStreamWriter alias, TSaveData applicable, DummyTool tool)
 		{
 			if (AsHandled())
 				return;

@@ -112,7 +112,7 @@ internal class InfoNode
         return exactMatch;
     }
 
-    internal void TryHandleCut(LeafAlias oleContainer, TSaveData xlsFile, DummyTool backup)
+    internal void TryHandleCut(IXlsStreamWriter oleContainer, TSaveData xlsFile, DummyTool backup)
     {
         for (int i = 0; i < _count; i++)
         {

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the record (and the records it needs after it).
 		/// </summary>
-		internal abstract void Test2x2x1(LeafAlias writer, TSaveData saveData);
+		internal abstract void Test2x2x1(IXlsStreamWriter writer, TSaveData saveData);
 
 		/// <summary>
 		/// The number of bytes that <see cref="Test2x2x1"/> writes.

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        internal void CreateFolder(LeafAlias writer, TSaveData saveData)
+        internal void CreateFolder(IXlsStreamWriter writer, TSaveData saveData)
         {
             // Only a positive number is written, and CreateOne applies the same test so size and
             // output agree.

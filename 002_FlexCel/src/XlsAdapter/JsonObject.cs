@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the EXTERNSHEET record, with as many CONTINUE records as the entries need; nothing when
 		/// there are no entries. Only the first record holds the count.
 		/// </summary>
-		internal void TestDownload(LeafAlias writer, TSaveData data)
+		internal void TestDownload(IXlsStreamWriter writer, TSaveData data)
 		{
 			int count = entries.Count;
 			if (count == 0) return;

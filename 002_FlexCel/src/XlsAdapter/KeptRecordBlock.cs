@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the header record, then the records of the block.
 		/// </summary>
-		internal void WriteTo(LeafAlias writer, TSaveData data)
+		internal void WriteTo(IXlsStreamWriter writer, TSaveData data)
 		{
 			if (Header != null) Header.UpdateTrigger(writer, data, 0);
 			Records.SimpleType(writer, data, 0);

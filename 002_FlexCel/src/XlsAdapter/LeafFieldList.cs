@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
             return (dataSize - 1) / (TLS_CHUNK_SIZE - buffer_size) + 1;
         }
 
-        internal override void UpdateTrigger(LeafAlias Engine, TSaveData Z1Page, int hash)
+        internal override void UpdateTrigger(IXlsStreamWriter Engine, TSaveData Z1Page, int hash)
         {
             if (fListLog == null) return;
 

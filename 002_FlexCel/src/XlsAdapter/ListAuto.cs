@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
         /// Writes record 12 with a ushort value. The checked cast throws on negative values or
         /// values above 65535.
         /// </summary>
-        internal static void FindProcedure(LeafAlias writer, int value)
+        internal static void FindProcedure(IXlsStreamWriter writer, int value)
         {
             writer.MakeVariable(12, 2);
             writer.ExpandNodes(checked((ushort)value));

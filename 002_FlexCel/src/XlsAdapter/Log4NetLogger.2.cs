@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the VCENTER record: 1 when the sheet is centered vertically, else 0.
 		/// </summary>
-		internal static void NewPartition(LeafAlias writer, bool centered)
+		internal static void NewPartition(IXlsStreamWriter writer, bool centered)
 		{
 			writer.MakeVariable(0x0084, 2);
 			writer.ExpandNodes(centered ? (ushort)1 : (ushort)0);

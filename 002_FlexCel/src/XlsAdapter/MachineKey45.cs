@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the HCENTER record: 1 when the sheet is centered horizontally, else 0.
 		/// </summary>
-		internal static void LaunchProcess(LeafAlias writer, bool centered)
+		internal static void LaunchProcess(IXlsStreamWriter writer, bool centered)
 		{
 			writer.MakeVariable(0x0083, 2);
 			writer.ExpandNodes(centered ? (ushort)1 : (ushort)0);

@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the rule as DV records (0x1BE) with the ranges inside range (0-based), or with all
 		/// of them when range is null.
 		/// </summary>
-		internal void WriteXls(LeafAlias writer, TSaveData data, TXlsCellRange range)
+		internal void WriteXls(IXlsStreamWriter writer, TSaveData data, TXlsCellRange range)
 		{
 			int count;
 			EnumTypeExpr ranges = XlsRanges(range, out count);

@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
             set { IsTable(16, value); }
         }
 
-        internal override void UpdateTrigger(LeafAlias writer, TSaveData saveData, int row)
+        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int row)
         {
             if ((saveData.TooBusy & TExcludedRecords.SheetSelected) != 0) return;
 

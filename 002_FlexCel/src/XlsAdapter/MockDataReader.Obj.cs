@@ -668,7 +668,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal override void Test2x2x1(LeafAlias writer, TSaveData saveData)
+		internal override void Test2x2x1(IXlsStreamWriter writer, TSaveData saveData)
 		{
 			writer.MakeVariable(ObjRecordId, checked((ushort)DataSize()));
 			writer.ExpandNodes(ftCmo);

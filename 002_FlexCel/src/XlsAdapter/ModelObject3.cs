@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes record 427 with a fixed payload of 1.
 		/// </summary>
-		internal static void UpdateRules(LeafAlias writer)
+		internal static void UpdateRules(IXlsStreamWriter writer)
 		{
 			writer.MakeVariable(427, 2);
 			writer.ExpandNodes(1);

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
             base.MatchFor();
         }
 
-       internal override void Setting (LeafAlias recordAndFormatting, TSaveData backChainType)
+       internal override void Setting (IXlsStreamWriter recordAndFormatting, TSaveData backChainType)
         {
 
             if (apiType == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
            PixClose.SimpleType(recordAndFormatting, backChainType, 0);
         }
 
-        internal override void ObjectEvents(LeafAlias recordAndFormatting, TSaveData backChainType, int itemPointID, TXlsCellRange convertGuid)
+        internal override void ObjectEvents(IXlsStreamWriter recordAndFormatting, TSaveData backChainType, int itemPointID, TXlsCellRange convertGuid)
         {
             // The range and itemPointID are ignored: this sheet kind is always written whole.
             Setting(recordAndFormatting, backChainType);

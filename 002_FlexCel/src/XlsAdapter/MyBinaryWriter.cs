@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
             other.MemorySet = MemorySet;
             return other;
         }
-        internal override void UpdateTrigger(LeafAlias seq, TSaveData trc, int row)
+        internal override void UpdateTrigger(IXlsStreamWriter seq, TSaveData trc, int row)
         {
             byte[] result = new byte[2];
             // Codes of 48 or more are written as 15 so the stored byte stays in the range the

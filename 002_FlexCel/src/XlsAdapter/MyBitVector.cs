@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			return new MyBitVector(token, formatId, false, "");
 		}
 
-		internal override void UpdateTrigger(LeafAlias obj1, TSaveData xplatObj, int offset)
+		internal override void UpdateTrigger(IXlsStreamWriter obj1, TSaveData xplatObj, int offset)
 		{
 			if (formatId < 0 || formatId > 382) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
 

@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 			return r.SwapAnchors();
 		}
 
-      internal void TestManyPoints(LeafAlias writer, TSaveData options, SparkleProcess process)
+      internal void TestManyPoints(IXlsStreamWriter writer, TSaveData options, SparkleProcess process)
       {
          for (int i = 0; i < returnOrigins.Length; i = checked(i + 1))
          {

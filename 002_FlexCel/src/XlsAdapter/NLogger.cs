@@ -279,7 +279,7 @@ namespace FlexCel.XlsAdapter
             return checked(NewArray() + 4);
         }
 
-        internal override void UpdateTrigger(LeafAlias IsOperator, TSaveData AccessCode, int PrimaryKeySql)
+        internal override void UpdateTrigger(IXlsStreamWriter IsOperator, TSaveData AccessCode, int PrimaryKeySql)
         {
             checked
             {

@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 
 
 		
-		internal override void TestAddGet(LeafAlias mpgw, TSaveData test, DummyTool bytes)
+		internal override void TestAddGet(IXlsStreamWriter mpgw, TSaveData test, DummyTool bytes)
 		{
 			base.TestAddGet(mpgw, test, bytes);
 			// Written in the same order VerifyMembers reads them back, each narrowed to int by
@@ -277,7 +277,7 @@ namespace FlexCel.XlsAdapter
 			tag = GetParamProps(bytes, checked(version - ExtensionsOnly), propertiesAnd);
 		}
 
-		internal override void TestAddGet(LeafAlias mpgw, TSaveData test, DummyTool bytes)
+		internal override void TestAddGet(IXlsStreamWriter mpgw, TSaveData test, DummyTool bytes)
 		{
 			base.TestAddGet(mpgw, test, bytes);
 			byte[] conj = TestOneMinute(test.Placemark);

@@ -375,7 +375,7 @@ internal class NoopConsumer : NormalRequest
         return ChunkDirty & 7;
     }
 
-    internal void DeleteTaskTest(LeafAlias writer, TSaveData formats, int minCol, int maxCol, int row, uint firstCol, uint lastCol)
+    internal void DeleteTaskTest(IXlsStreamWriter writer, TSaveData formats, int minCol, int maxCol, int row, uint firstCol, uint lastCol)
     {
         // Clamps the written column span to the bounds given; last is exclusive, so it may reach
         // maxCol + 1. An inverted span collapses to empty.
@@ -402,12 +402,12 @@ internal class NoopConsumer : NormalRequest
         return (NoopConsumer)base.CheckBase(source);
     }
 
-    internal override void UpdateTrigger(LeafAlias writer, TSaveData formats, int row)
+    internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData formats, int row)
     {
         FlxMessages.ThrowException(FlxErr.ErrInternal);
     }
 
-    internal void ForwardTo(LeafAlias writer, TSaveData formats, int row, uint firstCol, uint lastCol)
+    internal void ForwardTo(IXlsStreamWriter writer, TSaveData formats, int row, uint firstCol, uint lastCol)
     {
         // Field order must match the row record: row, first col, last col, height, a zero word,
         // the kept word, options, then the format word.

@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 				return PrivacyLink;
 			}
 		}
-		internal override void UpdateTrigger(LeafAlias wb, TSaveData funcs, int dxfsIndex)
+		internal override void UpdateTrigger(IXlsStreamWriter wb, TSaveData funcs, int dxfsIndex)
 		{
 			 wb.MakeVariable((ushort)PrivacyLink, (ushort)NewArray());
 			wb.ExpandNodes((ushort)PrivacyLink);

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class PaymentItem : IndentType
     {
-        internal static void Input1(LeafAlias fnCall, bool shift)
+        internal static void Input1(IXlsStreamWriter fnCall, bool shift)
         {
             // Writes a 2-byte record with code 43; the shift flag selects the value 1 or 0.
             fnCall.MakeVariable(43, 2);

@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the header and then the data. Data that does not fit the current block goes on in
 		/// continuation blocks.
 		/// </summary>
-		internal override void TestAddGet(LeafAlias writer, TSaveData applicable, DummyTool tool)
+		internal override void TestAddGet(IXlsStreamWriter writer, TSaveData applicable, DummyTool tool)
 		{
 			base.TestAddGet(writer, applicable, tool);
 			if (Subscribed == null) return;

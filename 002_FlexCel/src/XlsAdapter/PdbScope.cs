@@ -57,7 +57,7 @@ internal partial class PdbScope: PdbFunction
     }
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
-    internal override void TestAddGet(LeafAlias fixedFiles, TSaveData fakeDnsRequestOutcome, DummyTool allCommands)
+    internal override void TestAddGet(IXlsStreamWriter fixedFiles, TSaveData fakeDnsRequestOutcome, DummyTool allCommands)
     {
         // A converted image is saved as a fresh entry carrying this entry's reference count
         // instead of this one.

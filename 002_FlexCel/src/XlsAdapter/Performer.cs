@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
         /// Passes the same index maps to every member that is set, always with 0 as the last
         /// argument.
         /// </summary>
-        internal void ParseAstType(LeafAlias aCellIndexes, TSaveData   aFormulaDefinedNameIndexes)
+        internal void ParseAstType(IXlsStreamWriter aCellIndexes, TSaveData   aFormulaDefinedNameIndexes)
         {
             if (Atypes != null) Atypes.UpdateTrigger(aCellIndexes, aFormulaDefinedNameIndexes, 0);
             if (TileSize != null) TileSize.UpdateTrigger(aCellIndexes, aFormulaDefinedNameIndexes, 0);

@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
 			return EventMapTable.ToHashtable(null, source, formulas3d, out l).Length;
 		}
 
-		internal static void CanProcess4(TNameList context, LeafAlias attrsOnly, StandardDomain localAliases, JpegFormat source, bool shouldCreatePush)
+		internal static void CanProcess4(TNameList context, IXlsStreamWriter attrsOnly, StandardDomain localAliases, JpegFormat source, bool shouldCreatePush)
 		{
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
 				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Writes the options of a sheet as its WSBOOL record.
 		/// </summary>
-		internal static void TestOut(LeafAlias writer, OrMatcher options)
+		internal static void TestOut(IXlsStreamWriter writer, OrMatcher options)
 		{
 			writer.MakeVariable(0x0081, 2);
 			writer.ExpandNodes((ushort)options.OptionFlags);

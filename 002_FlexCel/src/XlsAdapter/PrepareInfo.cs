@@ -448,7 +448,7 @@ namespace FlexCel.XlsAdapter
 			return info;
 		}
 
-		internal override void UpdateTrigger(LeafAlias writer, TSaveData options, int index)
+		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData options, int index)
 		{
 			base.UpdateTrigger(writer, options, index);
 			this.ExternNames.SimpleType(writer, options, index);

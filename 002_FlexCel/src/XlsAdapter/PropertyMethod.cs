@@ -393,7 +393,7 @@ namespace FlexCel.XlsAdapter
         /// of the write. The finally block always puts IsAssigned and CastToRef back, even if the
         /// write throws.
         /// </summary>
-        internal override void TestAddGet(LeafAlias hashBucketIndex, TSaveData result, DummyTool inputHandle)
+        internal override void TestAddGet(IXlsStreamWriter hashBucketIndex, TSaveData result, DummyTool inputHandle)
         {
             int isAssigned = IsAssigned;
             long castToRef = CastToRef;
@@ -477,7 +477,7 @@ namespace FlexCel.XlsAdapter
             return result;
         }
 
-        internal override void TestAddGet(LeafAlias hashBucketIndex, TSaveData result, DummyTool inputHandle)
+        internal override void TestAddGet(IXlsStreamWriter hashBucketIndex, TSaveData result, DummyTool inputHandle)
         {
             // The low nibble is set to 15 and the child count is packed above it, so the value
             // always matches the current number of children when it is written.

@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
             return TotalCount;
         }
 
-        public virtual void StopService(LeafAlias pr, TSaveData h, int colorMode)
+        public virtual void StopService(IXlsStreamWriter pr, TSaveData h, int colorMode)
         {
             for (int i = 0, c = Count; i < c; i++)
             {
@@ -170,7 +170,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        internal virtual void ChainResolver(LeafAlias pr, TSaveData h, int r, TXlsCellRange range)
+        internal virtual void ChainResolver(IXlsStreamWriter pr, TSaveData h, int r, TXlsCellRange range)
         {
             if (r < range.Top || r > range.Bottom) return;
 

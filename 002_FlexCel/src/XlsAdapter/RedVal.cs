@@ -185,7 +185,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        public virtual void SimpleType(LeafAlias pr, TSaveData h, int colorMode)
+        public virtual void SimpleType(IXlsStreamWriter pr, TSaveData h, int colorMode)
         {
             for (int i = 0, c = Covariant.Count; i < c; i++)
             {

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}
 
-		internal override void UpdateTrigger(LeafAlias writer, TSaveData data, int id)
+		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData data, int id)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}

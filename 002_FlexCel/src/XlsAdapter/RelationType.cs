@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 		/// reported in the header always matches the bytes written. Any write added here must also
 		/// add to count, even when entry is null.
 		/// </summary>
-		internal void BindSkip(LeafAlias entry, bool setcount, out int count)
+		internal void BindSkip(IXlsStreamWriter entry, bool setcount, out int count)
 		{
 			if (entry != null)
 			{
@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void ParameterNames(LeafAlias entry, bool writeRange)
+		private void ParameterNames(IXlsStreamWriter entry, bool writeRange)
 		{
 			int count;
 			this.BindSkip(entry, writeRange, out count);
@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
       return System.IO.Path.IsPathRooted(text);
     }
 
-    private void EnumEventProps(LeafAlias entry, string text, ref int count)
+    private void EnumEventProps(IXlsStreamWriter entry, string text, ref int count)
 		{
 			this.ReadBinary(entry, text, ref count, sizeof(char));
 		}
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
 		/// length is (bytes + 2) / multiplier. For "abc" that is 6 bytes, so the length is 4 with
 		/// multiplier 2 and 8 with multiplier 1, and count grows by 4 + 6 + 2 = 12.
 		/// </summary>
-		private void ReadBinary(LeafAlias entry, string text, ref int count, int multiplier)
+		private void ReadBinary(IXlsStreamWriter entry, string text, ref int count, int multiplier)
 		{
 			if (text == null || text.Length == 0) return;
 
@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
 		/// "..\..\a.xls" offset ends at 6, the count written is 2 and the stored text is "a.xls".
 		/// EmptyComment rebuilds the prefix from that count.
 		/// </summary>
-		private void GetPageDetails(LeafAlias entry, string text, ref int count)
+		private void GetPageDetails(IXlsStreamWriter entry, string text, ref int count)
 		{
 			int offset = 0;
 			const string endPattern = @"..\";
@@ -459,7 +459,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Internal Methods
-		internal void OutlineEvent(LeafAlias entry, TSaveData data, int bniName)
+		internal void OutlineEvent(IXlsStreamWriter entry, TSaveData data, int bniName)
 		{
 			// checked makes an id or size above 65535 throw instead of being cut down in the
 			// header.
@@ -482,7 +482,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void AddInternal(LeafAlias entry, TSaveData data, FlexCel.Core.TXlsCellRange range)
+		internal void AddInternal(IXlsStreamWriter entry, TSaveData data, FlexCel.Core.TXlsCellRange range)
 		{
       // Writes nothing unless the link's range overlaps range.
       if (this.XmlAttribute > range.Bottom

@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 			return stringTable.Serialize(text, ValidateResult.GetStringIndex<TRTFRun>());
 		}
 
-        internal void ResolveAlias(LeafAlias writer, TSaveData saveData)
+        internal void ResolveAlias(IXlsStreamWriter writer, TSaveData saveData)
         {
             long streamPosition = writer.yb6f990049d2e49088d77bc784cedeed5;
 
@@ -197,7 +197,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void IsBranch(LeafAlias writer, bool sorted)
+        internal void IsBranch(IXlsStreamWriter writer, bool sorted)
         {
             // One bucket per this many strings, never fewer than 8; for example 3000 strings give
             // 3000/128+1 = 24, so 125 buckets.

@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 			/// Writes one selection record per chunk of up to 1367 ranges, so long selections are
 			/// split over several records.
 			/// </summary>
-			internal void GetGcStats(LeafAlias writer, TSaveData options, byte pane)
+			internal void GetGcStats(IXlsStreamWriter writer, TSaveData options, byte pane)
 			{
 				#region Preconditions
 				// Nothing is written for an empty selection or when cell selections are excluded

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 		/// The record's own bytes go first and its children follow in list order, so the children
 		/// are written right after their parent.
 		/// </summary>
-		internal override void UpdateTrigger(LeafAlias writer, TSaveData data, int id)
+		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData data, int id)
 		{
 			base.UpdateTrigger(writer, data, id);
 			if (SubExpr != null) SubExpr.SimpleType(writer, data, id);

@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 
         internal XrdsPublisher b146693ab6d9644aaa12687b0eec000e9 => books;
 
-        internal void GetActualType(LeafAlias record, TSaveData loader)
+        internal void GetActualType(IXlsStreamWriter record, TSaveData loader)
 		{
 			books.SimpleType(record, loader, 0);
 			if (books.h3afd4e0c73584368a0ef42f3ce351f21 > 0)

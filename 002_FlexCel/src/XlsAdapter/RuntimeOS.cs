@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
             ImportFile = null;
         }
 
-        internal void TestProjection(LeafAlias leafAlias, TSaveData applicable)
+        internal void TestProjection(IXlsStreamWriter leafAlias, TSaveData applicable)
         {
             SetupExpression.SimpleType(leafAlias, applicable, 0);
         }

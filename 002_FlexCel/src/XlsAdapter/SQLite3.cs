@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void UpdateTrigger(LeafAlias r, TSaveData flags, int row)
+		internal override void UpdateTrigger(IXlsStreamWriter r, TSaveData flags, int row)
 		{
 			// Callers can exclude this record, and then nothing is written.
 			if ((flags.TooBusy & TExcludedRecords.Version) != 0) return;
@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class Sdfsdf : IndentType
 	{
-		internal static void Close1(LeafAlias r)
+		internal static void Close1(IXlsStreamWriter r)
 		{
 			r.MakeVariable(0x60, 0);
 		}
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal override void UpdateTrigger(LeafAlias r, TSaveData flags, int row)
+		internal override void UpdateTrigger(IXlsStreamWriter r, TSaveData flags, int row)
 		{
 			r.MakeVariable((ushort)OriginalAsset, (ushort)StateField.Length);
 			r.SetEventProps(StateField, StateField.Length);

@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal void SaveModule(LeafAlias writer, TSaveData options)
+		internal void SaveModule(IXlsStreamWriter writer, TSaveData options)
 		{
 			if ((LowerBounds != null && LowerBounds.IsEnabled))
 			{
@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		internal void IdentitySingle(LeafAlias writer, TSaveData options)
+		internal void IdentitySingle(IXlsStreamWriter writer, TSaveData options)
 		{
 			if ((LowerBounds != null && LowerBounds.IsEnabled))
 			{
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		internal void ForceSync(LeafAlias writer, TSaveData options)
+		internal void ForceSync(IXlsStreamWriter writer, TSaveData options)
 		{
 			if ((FlagSealed != null))
 			{
@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void UpdateTrigger(LeafAlias writer, TSaveData next, int cumulative_deviation)
+		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData next, int cumulative_deviation)
 		{
 			// When the save options carry the WriteAccess exclusion flag this record is not
 			// written at all; its size is still counted by the owner.

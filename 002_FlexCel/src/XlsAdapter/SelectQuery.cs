@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class SelectQuery : FnExpr
     {
-        internal static void TestAggregate(LeafAlias fnCall, double value)
+        internal static void TestAggregate(IXlsStreamWriter fnCall, double value)
         {
             // Writes the value as a record of kind TableAttribute.SourceSpanKey.
             TabEscape(TableAttribute.SourceSpanKey, fnCall, value);

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	{
     internal class SelectionMode : FnExpr
     {
-        internal static void RenderView(LeafAlias fnCall, double value)
+        internal static void RenderView(IXlsStreamWriter fnCall, double value)
         {
             // Writes the value as a record of kind TableAttribute.LogFinal.
             TabEscape(TableAttribute.LogFinal, fnCall, value);

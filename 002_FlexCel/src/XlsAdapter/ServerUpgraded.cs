@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
             target.GetIsEnabled(frozenFlags);
         }
 
-        internal override void UpdateTrigger(LeafAlias writer, TSaveData saveData, int row)
+        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, int row)
         {
             writer.MakeVariable(checked((ushort)NextQueueNum), checked((ushort)TargetsByLevel));
             writer.ExpandNodes(checked((ushort)AssemblyRefOS));

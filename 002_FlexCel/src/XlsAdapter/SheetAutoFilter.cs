@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 		/// data, only when the sheet is in filter mode and the file is not a chart's), DROPDOWNOBJIDS,
 		/// then the autofilter's own records.
 		/// </summary>
-		internal void EmitEvents(LeafAlias writer, TSaveData data, bool isChart)
+		internal void EmitEvents(IXlsStreamWriter writer, TSaveData data, bool isChart)
 		{
 			if (EventType != null) EventType.UpdateTrigger(writer, data, 0);
 			if (ServerTooBusy != null) ServerTooBusy.UpdateTrigger(writer, data, 0);

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 			/// <summary>
 			/// checked throws for values outside 0..65535 instead of wrapping.
 			/// </summary>
-			internal static void RegisterError(LeafAlias writer, int value)
+			internal static void RegisterError(IXlsStreamWriter writer, int value)
 			{
 			writer.MakeVariable(153, (ushort)2);
 			writer.ExpandNodes(checked((ushort) value));

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class SimpleFunction : IndentType
 	{
-		internal static void NewLines(LeafAlias writer, bool value)
+		internal static void NewLines(IXlsStreamWriter writer, bool value)
 		{
 			writer.MakeVariable(42, 2);
 			if (value)

@@ -94,7 +94,7 @@ namespace FlexCel.XlsAdapter
 			return checked(52 + 22 * stops); 
 		}
 
-		internal static void MiDarkPurple(int locationOfBlank, LeafAlias des, TFlxFillPattern pattern, TFlxBorders borders, TExcelColor fontColor, TFontScheme fontScheme, byte indent,
+		internal static void MiDarkPurple(int locationOfBlank, IXlsStreamWriter des, TFlxFillPattern pattern, TFlxBorders borders, TExcelColor fontColor, TFontScheme fontScheme, byte indent,
 			bool clearUnusedColors, TCondFmtApplyFill applyPattern, TFlxApplyBorders applyBorders, bool doApplyFont, bool doApplyFontScheme, bool doApplyIndent)
 		{
 			int cb;
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void ResolveDialect(LeafAlias des, TExcelGradient gradient)
+		private static void ResolveDialect(IXlsStreamWriter des, TExcelGradient gradient)
 		{
 			des.ExpandNodes(6);
 			des.ExpandNodes(checked((ushort)TestMySql50(gradient)));
@@ -230,7 +230,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void BehaviorFor(LeafAlias guid4LegacyData, byte indent)
+		private static void BehaviorFor(IXlsStreamWriter guid4LegacyData, byte indent)
 		{
 			if (indent < 16) return;
 			guid4LegacyData.ExpandNodes(15);
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 			guid4LegacyData.ExpandNodes(ind);
 		}
 
-		private static void ProcessPackage(LeafAlias probe, TFontScheme scheme)
+		private static void ProcessPackage(IXlsStreamWriter probe, TFontScheme scheme)
 		{
 			if (!scheme.Equals(TFontScheme.None))
 			{
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void StartAccepting(LeafAlias serverUid, SparkleBubbles subkey, TExcelColor aColor)
+		private static void StartAccepting(IXlsStreamWriter serverUid, SparkleBubbles subkey, TExcelColor aColor)
 		{
 			if (!RedirectToCall(aColor)) return;
 
@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
 			serverUid.AddToTextView(0);
 		}
 
-		private static void SayHello(LeafAlias des, TExcelColor aColor)
+		private static void SayHello(IXlsStreamWriter des, TExcelColor aColor)
 		{
 			short tintShort;
 			// The tint is clamped to -1..1 and scaled to ±32767, so 0.5 becomes 16384 after

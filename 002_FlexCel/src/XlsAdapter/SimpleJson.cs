@@ -855,7 +855,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void UpdateTrigger(LeafAlias ourSubEntries, TSaveData xlsFonts, int combiningDims)
+		internal override void UpdateTrigger(IXlsStreamWriter ourSubEntries, TSaveData xlsFonts, int combiningDims)
 		{
 			FlxMessages.ThrowException(FlxErr.ErrInternal);
 		}
@@ -864,7 +864,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the header as record id and 20-byte length, then the body. PEVerify then updates
 		/// newMessage over the same bytes.
 		/// </summary>
-		internal void Substitute3(LeafAlias ourSubEntries, TSaveData xlsFonts, int combiningDims, int[] variableFont, ref uint newMessage)
+		internal void Substitute3(IXlsStreamWriter ourSubEntries, TSaveData xlsFonts, int combiningDims, int[] variableFont, ref uint newMessage)
 		{			
 			ourSubEntries.MakeVariable(checked((ushort)lastVersion), checked((ushort)NewArray()));
 			byte[] code = PostConvention(xlsFonts, variableFont);
@@ -877,7 +877,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes a fixed default-style record with the same header and running update as
 		/// Substitute3.
 		/// </summary>
-		internal static void AssertArgument(LeafAlias ourSubEntries, ref uint newMessage)
+		internal static void AssertArgument(IXlsStreamWriter ourSubEntries, ref uint newMessage)
 		{
 			byte[] defaultStyleXF = new byte[] {0x00, 0x00, 0x00, 0x00, 0xF5, 0xFF, 0x20, 0x00, 0x00, 0xF4, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0xC0, 0x20};
 
@@ -1078,7 +1078,7 @@ namespace FlexCel.XlsAdapter
 				new TCondFmtApplyFill(true), new TFlxApplyBorders(true), true, true, true, out dwDummy);
 		}
 
-		internal void GetArea(int locationOfBlank, LeafAlias des, TSaveData xlsFonts)
+		internal void GetArea(int locationOfBlank, IXlsStreamWriter des, TSaveData xlsFonts)
 		{
 			UniquePolicy xlsFont = xlsFonts.EndXPos.FontList[GoPartial(xlsFonts.EndXPos.FontList)];
 

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
             return a;
         }
 
-        internal void BuildPool(LeafAlias writer, TSaveData saveData)
+        internal void BuildPool(IXlsStreamWriter writer, TSaveData saveData)
         {
             // The leading record is optional, so a null one writes nothing and counts as zero
             // bytes.

@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the view's records in file order: options, page layout view, zoom, panes and the
 		/// selections of the panes that are written. Dialog sheets have no page layout view or zoom.
 		/// </summary>
-		internal void UpdateTrigger(LeafAlias writer, TSaveData saveData, bool isDialog)
+		internal void UpdateTrigger(IXlsStreamWriter writer, TSaveData saveData, bool isDialog)
 		{
 			NicknameRow.UpdateTrigger(writer, saveData, 0);
 			if (!isDialog)

@@ -119,7 +119,7 @@ namespace FlexCel.XlsAdapter
 		/// capabilities and the property count, then the properties. The size and count come from
 		/// a first pass that writes nothing.
 		/// </summary>
-		internal override void UpdateTrigger(LeafAlias v, TSaveData data, int id)
+		internal override void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id)
 		{
 			int count;
 			int size;
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 		/// size (which starts at the 18 bytes of the header) grow; every entry has a size that does
 		/// not depend on the palette.
 		/// </summary>
-		private void WriteProps(IFlexCelPalette palette, LeafAlias v, out int count, out int size)
+		private void WriteProps(IFlexCelPalette palette, IXlsStreamWriter v, out int count, out int size)
 		{
 			count = 0;
 			size = 18;
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 		/// A property of one byte: 2 bytes of id, 2 of length (which counts the 4 header bytes) and
 		/// the byte.
 		/// </summary>
-		private static void AddByte(LeafAlias v, int id, byte data, ref int count, ref int size)
+		private static void AddByte(IXlsStreamWriter v, int id, byte data, ref int count, ref int size)
 		{
 			count++;
 			size += 5;
@@ -718,7 +718,7 @@ namespace FlexCel.XlsAdapter
 			v.CreatePush(new byte[] { data }, 1);
 		}
 
-		private static void AddUShort(LeafAlias v, int id, ushort data, ref int count, ref int size)
+		private static void AddUShort(IXlsStreamWriter v, int id, ushort data, ref int count, ref int size)
 		{
 			count++;
 			size += 6;
@@ -728,7 +728,7 @@ namespace FlexCel.XlsAdapter
 			v.ExpandNodes(data);
 		}
 
-		private static void AddUInt(LeafAlias v, int id, uint data, ref int count, ref int size)
+		private static void AddUInt(IXlsStreamWriter v, int id, uint data, ref int count, ref int size)
 		{
 			count++;
 			size += 8;
@@ -743,7 +743,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A border entry is its color (8 bytes) and then its style (2 bytes).
 		/// </summary>
-		private static void AddBorder(IFlexCelPalette palette, LeafAlias v, int id, TFlxOneBorder border, ref int count, ref int size)
+		private static void AddBorder(IFlexCelPalette palette, IXlsStreamWriter v, int id, TFlxOneBorder border, ref int count, ref int size)
 		{
 			AddBytes(v, id, ColorBytes(palette, border.Color, TAutomaticColor.DefaultForeground), 2, ref count, ref size);
 			if (v != null) v.ExpandNodes((ushort)border.Style);
@@ -752,7 +752,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Strings are cut to maxLen characters and stored as UTF-16 after a 2-byte character count.
 		/// </summary>
-		private static void AddString(LeafAlias v, int id, string s, int maxLen, ref int count, ref int size)
+		private static void AddString(IXlsStreamWriter v, int id, string s, int maxLen, ref int count, ref int size)
 		{
 			count++;
 			byte[] data = Encoding.Unicode.GetBytes(s.Substring(0, Math.Min(maxLen, s.Length)));
@@ -765,7 +765,7 @@ namespace FlexCel.XlsAdapter
 			v.CreatePush(data, data.Length);
 		}
 
-		private static void AddBytes(LeafAlias v, int id, byte[] data, int extraLen, ref int count, ref int size)
+		private static void AddBytes(IXlsStreamWriter v, int id, byte[] data, int extraLen, ref int count, ref int size)
 		{
 			count++;
 			int len = 4 + data.Length + extraLen;

@@ -2041,7 +2041,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal int RowCount { get { return oc35139c6e941408bae3911419038ee0c; } }
 
-		internal static void MoveFocus(LeafAlias atx, TSaveData newAxis, TXlsCellRange range)
+		internal static void MoveFocus(IXlsStreamWriter atx, TSaveData newAxis, TXlsCellRange range)
 		{
 			// Dimension bounds are clamped to the file limits. The last row and column are written
 			// as one past the end: rows up to 65536, columns up to 256.
@@ -2194,7 +2194,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void ReverseRule(LeafAlias writer, TSaveData data, TXlsCellRange range)
+		internal override void ReverseRule(IXlsStreamWriter writer, TSaveData data, TXlsCellRange range)
 		{            
 			if (range == null)
 			{
@@ -2207,7 +2207,7 @@ namespace FlexCel.XlsAdapter
 			RemoveValue(writer, data, range);
 		}
 
-		private void RemoveValue(LeafAlias writer, TSaveData data, TXlsCellRange range)
+		private void RemoveValue(IXlsStreamWriter writer, TSaveData data, TXlsCellRange range)
 		{
 			MoveFocus(writer, data, range);
 			int chunk = range.Top;

@@ -121,7 +121,7 @@ namespace FlexCel.XlsAdapter
         /// Writes the begin record, the chart's records and the end record, the parts ApplyTo
         /// counts.
         /// </summary>
-        internal override void Setting(LeafAlias recordAndFormatting, TSaveData backChainType)
+        internal override void Setting(IXlsStreamWriter recordAndFormatting, TSaveData backChainType)
         {
             if (apiType == null || secPathSegment == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A chart is always written whole: the sheet index and the range are not used.
         /// </summary>
-        internal override void ObjectEvents(LeafAlias recordAndFormatting, TSaveData backChainType, int itemPointID, TXlsCellRange convertGuid)
+        internal override void ObjectEvents(IXlsStreamWriter recordAndFormatting, TSaveData backChainType, int itemPointID, TXlsCellRange convertGuid)
         {
             Setting(recordAndFormatting, backChainType);
         }

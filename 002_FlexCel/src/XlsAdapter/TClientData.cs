@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the record, then the data's own record after it; the bytes of that record are
 		/// outside the drawing records, so tool moves past them.
 		/// </summary>
-		internal override void TestAddGet(LeafAlias writer, TSaveData applicable, DummyTool tool)
+		internal override void TestAddGet(IXlsStreamWriter writer, TSaveData applicable, DummyTool tool)
 		{
 			base.TestAddGet(writer, applicable, tool);
 			long start = writer.yb6f990049d2e49088d77bc784cedeed5;

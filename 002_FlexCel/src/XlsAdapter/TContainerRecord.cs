@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			get { return this.CommandCaches; }
 		}
 
-		internal override void TestAddGet(LeafAlias alias, TSaveData applicable, DummyTool tool)
+		internal override void TestAddGet(IXlsStreamWriter alias, TSaveData applicable, DummyTool tool)
 		{
 			base.TestAddGet(alias, applicable, tool);
 			CommandCaches.TryHandleCut(alias, applicable, tool);

@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
         /// the data of each object in its own record after the client data record. A drawing with
         /// no records writes nothing.
         /// </summary>
-        internal void GetAllValues(LeafAlias writer, TSaveData data)
+        internal void GetAllValues(IXlsStreamWriter writer, TSaveData data)
         {
             if (StackBefore == null) return;
             ExcelFile xls = data.EndXPos.j2fc0bd72a39d445cadbb482d1a665a2e;

@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
 		/// Writing past the block width is an internal error. When the block is exactly full, the
 		/// continuation header is written before more data.
 		/// </summary>
-		protected static void GetBaseMethod(LeafAlias writer, TSaveData applicable, DummyTool tool)
+		protected static void GetBaseMethod(IXlsStreamWriter writer, TSaveData applicable, DummyTool tool)
 		{
 			if (writer.yb6f990049d2e49088d77bc784cedeed5 > tool.ComputeWidth())
 			{
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void GetSentences4(LeafAlias writer, TSaveData applicable, DummyTool tool)
+		private static void GetSentences4(IXlsStreamWriter writer, TSaveData applicable, DummyTool tool)
 		{
 			checked
 			{
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the 8-byte header. Its Size excludes those 8 bytes, since ToPerson counts them. A
 		/// header that does not fit the current block is split across a continuation.
 		/// </summary>
-		internal virtual void TestAddGet(LeafAlias writer, TSaveData applicable, DummyTool tool)
+		internal virtual void TestAddGet(IXlsStreamWriter writer, TSaveData applicable, DummyTool tool)
 		{
 			// Only a record whose bytes were fully loaded may be written.
 			if (!this.AddMatcher())

@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An xlsx element is not saved in an xls file.
 		/// </summary>
-		internal override void UpdateTrigger(LeafAlias v, TSaveData data, int id)
+		internal override void UpdateTrigger(IXlsStreamWriter v, TSaveData data, int id)
 		{
 		}
 

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        internal override void UpdateTrigger(LeafAlias alias, TSaveData mvxable, int difference)
+        internal override void UpdateTrigger(IXlsStreamWriter alias, TSaveData mvxable, int difference)
         {
         }
 
@@ -660,7 +660,7 @@ namespace FlexCel.XlsAdapter
             hash = checked(hash + ((uint)s.Length << index));
         }
 
-        private static void WndProc(LeafAlias alias, string s)
+        private static void WndProc(IXlsStreamWriter alias, string s)
         {
             if (s == null || s.Length == 0) return;
 
@@ -673,7 +673,7 @@ namespace FlexCel.XlsAdapter
             alias.CreatePush(ptg, ptg.Length);
         }
 
-        internal override void UpdateTrigger(LeafAlias alias, TSaveData mvxable, int difference)
+        internal override void UpdateTrigger(IXlsStreamWriter alias, TSaveData mvxable, int difference)
         {
             alias.MakeVariable(checked((ushort)this.LineOffset), checked((ushort)NewArray()));
             alias.ExpandNodes((ushort)this.XmlnsProperty);

@@ -1390,7 +1390,7 @@ namespace FlexCel.XlsAdapter
         /// The raw option table is built only for the duration of the write and released
         /// afterwards, even if writing throws.
         /// </summary>
-        internal override void TestAddGet(LeafAlias anySpecifier, TSaveData reader, DummyTool lastlevel)
+        internal override void TestAddGet(IXlsStreamWriter anySpecifier, TSaveData reader, DummyTool lastlevel)
         {
             // The 1,1,100 size given here is the image size used for the arrow adjust-value
             // conversion below.

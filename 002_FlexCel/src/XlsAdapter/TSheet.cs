@@ -1022,7 +1022,7 @@ namespace FlexCel.XlsAdapter
 		/// protection records. <see cref="ApplyTo"/> and <see cref="SetupContent"/> measure the same
 		/// records, so the three must change together.
 		/// </summary>
-		internal void DoImpersonate(LeafAlias writer, TSaveData data, TXlsCellRange range)
+		internal void DoImpersonate(IXlsStreamWriter writer, TSaveData data, TXlsCellRange range)
 		{
 			if (Source == null || TableKeywords == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 			bool isDialog = SubPath == TSheetType.Dialog;

@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
             this.Plugins.StopListening(new MyAsyncTarget(si.m9b2a583ab78d4f3f828a0a8e85f0b452, xMost, si.qff21428d72124f969dad5e5b04a62b15, si.b602ce6f2e8134b3a8f68d9f00a2c4372, si.eee90c8fa86a1411cb0acc60603740f5e, !makeZero));
         }
 
-        private void Recycle(MyAsyncTarget xs, LeafAlias wr, TSaveData sw, int coff, int crf)
+        private void Recycle(MyAsyncTarget xs, IXlsStreamWriter wr, TSaveData sw, int coff, int crf)
         {
             // The written record is cut to the requested window. For example, a block 2..300
             // written for 0..256 becomes 2..256.
@@ -293,12 +293,12 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        internal void WriteAsset(LeafAlias wrOut, TSaveData sw)
+        internal void WriteAsset(IXlsStreamWriter wrOut, TSaveData sw)
         {
             CodeTimer.StructureMap(wrOut, this.SetIndexRecord);
         }
 
-        private long CreateRule(LeafAlias wrOut, TSaveData sw, int colMin, int colMax)
+        private long CreateRule(IXlsStreamWriter wrOut, TSaveData sw, int colMin, int colMax)
         {
             long iSize = 0;
             // A null writer only measures: the size is added up and nothing is written. GetUsage
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
             return iSize;
         }
 
-        internal void CreateTarget(LeafAlias wrOut, TSaveData sw, TXlsCellRange where)
+        internal void CreateTarget(IXlsStreamWriter wrOut, TSaveData sw, TXlsCellRange where)
         {
             var firstCol = where == null ? 0 : where.Left;
             // With no range, the full legacy span 0..256 is used.
@@ -573,7 +573,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void OnFrameEnter(LeafAlias wrOut)
+        internal void OnFrameEnter(IXlsStreamWriter wrOut)
         {
             if (!this.FileSaved || this.EnsureBlockThreshold < 0) return;
             wrOut.MakeVariable(0x99, 2);

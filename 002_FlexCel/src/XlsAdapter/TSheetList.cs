@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void UnBind(LeafAlias origin, TSaveData builder)
+		internal void UnBind(IXlsStreamWriter origin, TSaveData builder)
 		{
 			for (int i = 0; i < Count; i++)
 			{

@@ -502,7 +502,7 @@ internal class TWorkbook
 
     private void MapMember() { AllSpecInt.CellFormats.MoveCaretRight(); }
 
-    internal void GetRecordCount(LeafAlias HeaderColor, TSaveData Mouse)
+    internal void GetRecordCount(IXlsStreamWriter HeaderColor, TSaveData Mouse)
     {
         GetHttpVerb();
         GetForeignKey(HeaderColor.Encryption, Mouse.BodyResult);
@@ -536,7 +536,7 @@ internal class TWorkbook
         DetailedFlat.AddToSelf(DataContext, Rs);
     }
 
-    internal void GetTags(LeafAlias HeaderColor, TSaveData Mouse, int sheetCount, TXlsCellRange rgs)
+    internal void GetTags(IXlsStreamWriter HeaderColor, TSaveData Mouse, int sheetCount, TXlsCellRange rgs)
     {
         MergeTo();
         AddOutPt();

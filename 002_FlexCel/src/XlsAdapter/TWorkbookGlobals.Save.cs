@@ -58,7 +58,7 @@ internal partial class TWorkbookGlobals
 	/// <summary>
 	/// Writes the global section of the workbook, with every sheet in the sheet list.
 	/// </summary>
-	internal void Setting(LeafAlias writer, TSaveData data)
+	internal void Setting(IXlsStreamWriter writer, TSaveData data)
 	{
 		WriteRecords(writer, data, -1);
 	}
@@ -77,7 +77,7 @@ internal partial class TWorkbookGlobals
 	/// one in the sheet list, the file has one new window (which shows the first sheet) and no drawing
 	/// groups, as the part of the sheet written holds cells only.
 	/// </summary>
-	internal void ObjectEvents(LeafAlias writer, TSaveData data, int sheetIndex, TXlsCellRange range)
+	internal void ObjectEvents(IXlsStreamWriter writer, TSaveData data, int sheetIndex, TXlsCellRange range)
 	{
 		WriteRecords(writer, data, sheetIndex);
 	}
@@ -98,7 +98,7 @@ internal partial class TWorkbookGlobals
 	/// Writes the records; onlySheet is the one sheet of the sheet list that is written, or -1 for all.
 	/// Each part here has its size counted in <see cref="RecordsSize"/>, in the same order.
 	/// </summary>
-	private void WriteRecords(LeafAlias writer, TSaveData data, int onlySheet)
+	private void WriteRecords(IXlsStreamWriter writer, TSaveData data, int onlySheet)
 	{
 		if (k23234df6a00049d59619bdab6c99a5ba == null || CanShutdown == null) XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
 
@@ -181,7 +181,7 @@ internal partial class TWorkbookGlobals
 	/// The fonts, number formats, cell formats with their checksum and extensions, differential formats,
 	/// styles, table styles, palette and client colors.
 	/// </summary>
-	private void WriteFormatting(LeafAlias writer, TSaveData data)
+	private void WriteFormatting(IXlsStreamWriter writer, TSaveData data)
 	{
 		for (int i = 0; i < x91e85804bfc34ef987f68cd61f21e99f.Count; i++)
 		{
@@ -279,12 +279,12 @@ internal partial class TWorkbookGlobals
 		}
 	}
 
-	private static void WriteRecord(LeafAlias writer, TSaveData data, XshdColor record)
+	private static void WriteRecord(IXlsStreamWriter writer, TSaveData data, XshdColor record)
 	{
 		if (record != null) record.UpdateTrigger(writer, data, 0);
 	}
 
-	private static void WriteFlag(LeafAlias writer, int recordId, int value)
+	private static void WriteFlag(IXlsStreamWriter writer, int recordId, int value)
 	{
 		writer.MakeVariable(checked((ushort)recordId), 2);
 		writer.ExpandNodes(checked((ushort)value));

@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
             base.MatchFor();
         }
 
-       internal override void Setting (LeafAlias recordAndFormatting, TSaveData backChainType)
+       internal override void Setting (IXlsStreamWriter recordAndFormatting, TSaveData backChainType)
         {
 
             // Plain save path: no cell range is passed, so the whole sheet is written.
@@ -66,7 +66,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-         internal override void ObjectEvents(LeafAlias recordAndFormatting, TSaveData backChainType, int itemPointID, TXlsCellRange convertGuid)
+         internal override void ObjectEvents(IXlsStreamWriter recordAndFormatting, TSaveData backChainType, int itemPointID, TXlsCellRange convertGuid)
         {
             // Range save path: itemPointID is not used here, only the range is forwarded.
             DoImpersonate(recordAndFormatting, backChainType, convertGuid);

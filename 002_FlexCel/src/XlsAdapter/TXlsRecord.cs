@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the header and the data, then the continuation records. The header gives the length of this
 		/// record's own data (a SUPBOOK record counts the EXTERNNAME records after it in its NewArray).
 		/// </summary>
-		internal override void UpdateTrigger(LeafAlias writer, TSaveData data, int id)
+		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData data, int id)
 		{
 			int len = g44d3ae5d5e264ec4846f0108d7636811;
 			writer.MakeVariable((ushort)OriginalAsset, (ushort)len);

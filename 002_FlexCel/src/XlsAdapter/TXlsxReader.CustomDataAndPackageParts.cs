@@ -217,7 +217,7 @@ internal class EventReference : XshdColor
         return (XshdColor)this.MemberwiseClone();
     }
 
-    internal override void UpdateTrigger(LeafAlias alias, TSaveData applicable, int value)
+    internal override void UpdateTrigger(IXlsStreamWriter alias, TSaveData applicable, int value)
     {
     }
 

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	{
     internal class TYPE_ENUM : FnExpr
     {
-        internal static void SetTypeface(LeafAlias fnCall, double value)
+        internal static void SetTypeface(IXlsStreamWriter fnCall, double value)
         {
             // Writes the value as a record of kind TableAttribute.Paths.
             TabEscape(TableAttribute.Paths, fnCall, value);

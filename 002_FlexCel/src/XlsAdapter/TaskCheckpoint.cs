@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the first 8220 bytes under id 233, then the rest in chunks of up to 8212 under id
 		/// 60, matching GetPrevNode.
 		/// </summary>
-		internal override void UpdateTrigger(LeafAlias writer, TSaveData info, int index)
+		internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData info, int index)
 		{
 			if (Grammar == null)
 			{

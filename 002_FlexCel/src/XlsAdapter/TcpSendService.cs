@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	#region Local Classes
 	internal abstract class TcpSendService
 	{
-		internal abstract void ResolveValue(LeafAlias tag, TSaveData visitor, int ofs);
+		internal abstract void ResolveValue(IXlsStreamWriter tag, TSaveData visitor, int ofs);
 
 		internal abstract int GetHosting();
 
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal FlexCel.Core.JpegFormat k3e0b9fde09454808b8f39e8db5467633 => SweepContext;
 
-		internal void Quoted2(LeafAlias list, TSaveData visitor)
+		internal void Quoted2(IXlsStreamWriter list, TSaveData visitor)
 		{
 			int style;
 			byte[] StringBuf = EventMapTable.ToHashtable(visitor.EndXPos.SpanStart, SweepContext, StandardDomain.Receiver, out style);

@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 			return UnCheckedExpr.AddUrlSegment(checked((byte)index), level);
 		}
 
-		internal override void UpdateTrigger(LeafAlias at, TSaveData fc, int pos)
+		internal override void UpdateTrigger(IXlsStreamWriter at, TSaveData fc, int pos)
 		{
 			if (Deleted) return;
 
@@ -260,7 +260,7 @@ namespace FlexCel.XlsAdapter
 
 		internal bool AlreadyPresent => CellStyleIndex > 9 || RawData != null;
 
-		void DoInsert(LeafAlias at)
+		void DoInsert(IXlsStreamWriter at)
 		{
 			// The record length counts 18 fixed bytes, the UTF-16 name and the trailing data or 4
 			// zero bytes; for example a 5-character name with no raw data gives 4 + 10 + 18 = 32.

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 		/// align margins), the character counts of the even header and footer and the first header and
 		/// footer, and then those texts.
 		/// </summary>
-		internal static void FromName(LeafAlias writer, Guid viewId, THeaderAndFooter headerAndFooter)
+		internal static void FromName(IXlsStreamWriter writer, Guid viewId, THeaderAndFooter headerAndFooter)
 		{
 			int size = DoResolveCore(headerAndFooter);
 			if (size == 0) return;
@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
 			return new ObjectWriter(ProjectionMode.BitwiseOrRole, text, null, false).OpenReadAsync();
 		}
 
-		private static void WriteText(LeafAlias writer, string text)
+		private static void WriteText(IXlsStreamWriter writer, string text)
 		{
 			if (string.IsNullOrEmpty(text)) return;
 			ObjectWriter encoded = new ObjectWriter(ProjectionMode.BitwiseOrRole, text, null, false);

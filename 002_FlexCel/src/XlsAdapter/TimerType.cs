@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
         /// The header length comes from NewArray, so body and header stay consistent at 4 bytes.
         /// The first value written is the index argument, not SystemFilename.
         /// </summary>
-        internal override void UpdateTrigger(LeafAlias writer, TSaveData info, int index)
+        internal override void UpdateTrigger(IXlsStreamWriter writer, TSaveData info, int index)
         {
             writer.MakeVariable(151, checked((ushort)NewArray()));
             writer.TryGetFilePath(index);

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the three values as 16-bit numbers in this order; the two int values are cut down
 		/// to 16 bits.
 		/// </summary>
-		internal void TimerTick(LeafAlias oFile, TSaveData oRetVal)
+		internal void TimerTick(IXlsStreamWriter oFile, TSaveData oRetVal)
 		{
 			oFile.ExpandNodes(FirstValue);
 			oFile.ExpandNodes((ushort)SecondValue);

@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
             return NewBsonDouble;
         }
 
-        internal override void ResolveValue(LeafAlias stream, TSaveData nc, int options)
+        internal override void ResolveValue(IXlsStreamWriter stream, TSaveData nc, int options)
         {
             // The field order written here (header, FSignaler, Title, QuotedString, REGION,
             // ClearAllData) must stay in step with GetHosting and FetchOptions, or the size

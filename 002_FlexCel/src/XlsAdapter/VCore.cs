@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 			return n;
 		}
 
-		internal override void UpdateTrigger(LeafAlias la, TSaveData fs, int minChar)
+		internal override void UpdateTrigger(IXlsStreamWriter la, TSaveData fs, int minChar)
 		{
 			if (double.IsInfinity(ResponseBody) || double.IsNaN(ResponseBody))
 			{
@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 			return n;
 		}
 
-		internal override void UpdateTrigger(LeafAlias la, TSaveData fs, int minChar)
+		internal override void UpdateTrigger(IXlsStreamWriter la, TSaveData fs, int minChar)
 		{
 			la.AddToTextView(EventsCreate);
 		}
@@ -273,12 +273,12 @@ namespace FlexCel.XlsAdapter
 			return checked(base.NewArray() + 4);
 		}
 
-		internal override void ReplyStatus(LeafAlias li, TSaveData f, int onChange, int fh0, int fh1, int s)
+		internal override void ReplyStatus(IXlsStreamWriter li, TSaveData f, int onChange, int fh0, int fh1, int s)
 		{
 			VisitNewArray(li, f, onChange, fh0, fh1, s, EventsCreate);
 		}
 
-		internal static void VisitNewArray(LeafAlias li, TSaveData f, int onChange, int fh0, int fh1, int s, int iData)
+		internal static void VisitNewArray(IXlsStreamWriter li, TSaveData f, int onChange, int fh0, int fh1, int s, int iData)
 		{
 			// The length passed on excludes 4 bytes.
 			ushort adjStart = (ushort)(s - 4);
@@ -289,22 +289,22 @@ namespace FlexCel.XlsAdapter
 			li.AddToTextView(iData);
 		}
 
-		internal override void FileCopy(LeafAlias vs, int bSt, TSaveData bdg)
+		internal override void FileCopy(IXlsStreamWriter vs, int bSt, TSaveData bdg)
 		{
 			AddWidgetItem(vs, bSt, bdg, EventsCreate);
 		}
-		internal static void AddWidgetItem(LeafAlias vs, int bSt, TSaveData bdg, int txt)
+		internal static void AddWidgetItem(IXlsStreamWriter vs, int bSt, TSaveData bdg, int txt)
 		{
 			vs.ExpandNodes(bdg.WriteRID(bSt));
 			vs.AddToTextView(txt);
 		}
 
-		internal override void GetObjectsSize(LeafAlias li, int createGraph, int adapted, TSaveData nullLink)
+		internal override void GetObjectsSize(IXlsStreamWriter li, int createGraph, int adapted, TSaveData nullLink)
 		{
 			GetNullType(li, createGraph, adapted, nullLink, EventsCreate);
 		}
 
-		internal static void GetNullType(LeafAlias li, int createGraph, int adapted, TSaveData nullLink, int iData)
+		internal static void GetNullType(IXlsStreamWriter li, int createGraph, int adapted, TSaveData nullLink, int iData)
 		{
 			TypeClass.BuildPartial(createGraph);
 			li.ExpandNodes(nullLink.WriteRID(adapted));
@@ -450,7 +450,7 @@ namespace FlexCel.XlsAdapter
 			return MockModule1.NewArray();
 		}
 
-		internal override void UpdateTrigger(LeafAlias la, TSaveData fs, int minChar)
+		internal override void UpdateTrigger(IXlsStreamWriter la, TSaveData fs, int minChar)
 		{
 			// Passes the stored stream id in place of minChar.
 			MockModule1.UpdateTrigger(la, fs, Emit2StreamId);

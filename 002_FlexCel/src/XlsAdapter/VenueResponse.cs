@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
             return clone;
         }
 
-        internal void ClearSubject(LeafAlias recordAndFormatting, TSaveData backChainType, Guid searchGuid)
+        internal void ClearSubject(IXlsStreamWriter recordAndFormatting, TSaveData backChainType, Guid searchGuid)
         {
             TraceLogWriter.OnEnterScript(recordAndFormatting, TableAttribute.DisposeMe, OpenId20.DefaultHeader);
             TraceLogWriter.OnEnterScript(recordAndFormatting, TableAttribute.Delicious, OpenId20.DefaultFooter);

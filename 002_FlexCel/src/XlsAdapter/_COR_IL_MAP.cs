@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Writes a two-byte boolean record with id 95. The payload is 1 for true and 0 for false.
         /// </summary>
-        internal static void LayerPush(LeafAlias writer, bool value)
+        internal static void LayerPush(IXlsStreamWriter writer, bool value)
         {
             writer.MakeVariable(95, 2);
             if (value)

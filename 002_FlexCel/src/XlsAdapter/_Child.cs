@@ -96,20 +96,20 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal virtual void ReverseRule(LeafAlias iterator, TSaveData d, TXlsCellRange range)
+        internal virtual void ReverseRule(IXlsStreamWriter iterator, TSaveData d, TXlsCellRange range)
         {
             if (range == null) TryFocusImpl(iterator, d); 
             else EmptyValueTest(iterator, d, range);
         }
 
-        private void TryFocusImpl(LeafAlias iterator, TSaveData d)
+        private void TryFocusImpl(IXlsStreamWriter iterator, TSaveData d)
         {
             int nRows = oc35139c6e941408bae3911419038ee0c;
             for (int i = 0; i < nRows; i++)
                 this[i].StopService(iterator, d, i);
         }
 
-        private void EmptyValueTest(LeafAlias iterator, TSaveData d, TXlsCellRange range)
+        private void EmptyValueTest(IXlsStreamWriter iterator, TSaveData d, TXlsCellRange range)
         {
             int nRows = oc35139c6e941408bae3911419038ee0c;
             for (int i = 0; i < nRows; i++)

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     {
         #region Private Variables
         private TContainerRecord fUsersBin;
-        private Issue101 fVariableImport;
+        private TDrawingGroupCache fVariableImport;
         private readonly TableAttribute fConstraint;
         private readonly byte[] fUsersInfo;
         #endregion
@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 
         internal AllUsersReader(TableAttribute constraint, int inputSize)
         {
-            fVariableImport = new Issue101();
+            fVariableImport = new TDrawingGroupCache();
             fConstraint = constraint;
             fUsersInfo = new byte[inputSize];
 
@@ -29,22 +29,22 @@ namespace FlexCel.XlsAdapter
         #endregion
 
         #region Structure
-        internal Issue101 UsersCollection { get { return fVariableImport; } }
+        internal TDrawingGroupCache UsersCollection { get { return fVariableImport; } }
 
         /// <summary>
         /// The record cache of the drawing group, under the names the sheet drawings make their
         /// records with.
         /// </summary>
-        internal Issue101 Globals => UsersCollection;
-        internal Issue101 OutLevel => UsersCollection;
-        internal Issue101 hintsWriter => UsersCollection;
-        internal Issue101 ff234a0a8960844ab85c4c3665d10e35a => UsersCollection;
+        internal TDrawingGroupCache Globals => UsersCollection;
+        internal TDrawingGroupCache OutLevel => UsersCollection;
+        internal TDrawingGroupCache hintsWriter => UsersCollection;
+        internal TDrawingGroupCache ff234a0a8960844ab85c4c3665d10e35a => UsersCollection;
 
         /// <summary>
         /// The record cache of the drawing group, whose picture store (FIsAliased) the xlsx writer
         /// sorts before it looks pictures up.
         /// </summary>
-        internal Issue101 Container => UsersCollection;
+        internal TDrawingGroupCache Container => UsersCollection;
 
         /// <summary>
         /// The picture store of the drawing group, or null when it has none; the workbook counts
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
         internal void Reset()
         {
             fUsersBin = null;
-            fVariableImport = new Issue101();
+            fVariableImport = new TDrawingGroupCache();
         }
 
         internal void ResetIfReducedSizeIsMoreThanHalf()

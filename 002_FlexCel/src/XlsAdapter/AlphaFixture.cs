@@ -13,12 +13,12 @@ namespace FlexCel.XlsAdapter
 		private int Suceeded;
 		private int DateRange;
 
-		internal AlphaFixture(TDrawingRecordHeader targetWorkbook, Issue101 str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		internal AlphaFixture(TDrawingRecordHeader targetWorkbook, TDrawingGroupCache str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 			TestStrictRead();
 		}
 
-		internal AlphaFixture(TDrawingRecordHeader targetWorkbook, int queueField, int dateRangeField, int conditionField, int factField, int selectionScopeField, bool queueOverSelection, Issue101 str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		internal AlphaFixture(TDrawingRecordHeader targetWorkbook, int queueField, int dateRangeField, int conditionField, int factField, int selectionScopeField, bool queueOverSelection, TDrawingGroupCache str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 			TestStrictRead();
 
@@ -57,7 +57,7 @@ namespace FlexCel.XlsAdapter
 			STATIC = new EventLogTarget[3];
 		}
 
-		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, Issue101 cell, TCopyContext context)
+		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, TDrawingGroupCache cell, TCopyContext context)
 		{
 			AlphaFixture b = (AlphaFixture)base.GetTestBitmap(leftMargin, yCoor,  box, cell, context);
 

@@ -28,12 +28,12 @@ namespace FlexCel.XlsAdapter
 		private TTextVertOverflow? ConfirmYes;
 		#endregion
 
-		internal BlackBranchVal(TDrawingRecordHeader header, Issue101 dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
+		internal BlackBranchVal(TDrawingRecordHeader header, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
 			: base( header,  dwgGroupCache,  dwgCache,  parent)
 		{
 		}
 
-		internal BlackBranchVal(TDrawingRecordHeader header, Issue101 dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent, TShapeOptionsRecord importer)
+		internal BlackBranchVal(TDrawingRecordHeader header, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent, TShapeOptionsRecord importer)
 			: base( header,  dwgGroupCache,  dwgCache,  parent)
 		{ 
 			IpNone = importer;
@@ -405,7 +405,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Create
 
-		internal static BlackBranchVal ConvertFinally(string text, Issue101 dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
+		internal static BlackBranchVal ConvertFinally(string text, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
 		{
 			byte[] bytes = System.Text.Encoding.Unicode.GetBytes(text);
 
@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
 			IsDims(TShapeOption.xlsxShapeDefinition, data, 0);
 		}
 
-		internal static TDrawingRecord Autofac(ExcelFile xls, TSheet list, TShapeOptionsRecord importer, Issue101 dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
+		internal static TDrawingRecord Autofac(ExcelFile xls, TSheet list, TShapeOptionsRecord importer, TDrawingGroupCache dwgGroupCache, TDrawingContext dwgCache, TContainerRecord parent)
 		{
 			byte[] data = GetBitmap(xls, list, importer);
 			if (data == null) return null;

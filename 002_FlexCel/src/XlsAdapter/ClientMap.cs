@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 /// </summary>
 internal class ClientMap: PdbFunction
 {
-    internal ClientMap(TDrawingRecordHeader fieldsInitSettings, Issue101 nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner): 
+    internal ClientMap(TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner): 
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         Alternating();
@@ -25,7 +25,7 @@ internal class ClientMap: PdbFunction
     /// The drawing id goes in the top bits of the instance (id &lt;&lt; 4); the object count starts
     /// at 0 and the last number at numberOfObj+1.
     /// </summary>
-    internal ClientMap(long readDataSize, int endOfRecord, long numberOfObj, Issue101 nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner) : 
+    internal ClientMap(long readDataSize, int endOfRecord, long numberOfObj, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner) : 
         base(new TDrawingRecordHeader(endOfRecord << 4, 61448, 8), nonVirtMethod, methodRefEntity, constructorOwner)
     {
         Alternating();
@@ -43,7 +43,7 @@ internal class ClientMap: PdbFunction
         InlineField.ListParent = null;
     }
 
-    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, Issue101 lastCreated, TCopyContext method)
+    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, TDrawingGroupCache lastCreated, TCopyContext method)
     {
         ClientMap newEl = (ClientMap)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         newEl.Alternating();

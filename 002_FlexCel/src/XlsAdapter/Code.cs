@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
             GridFileInfo = new PencilTool();
         }
         #region Optimized Recalc
-        internal CodeWScope EvalException(Issue101 ClosingBracket)
+        internal CodeWScope EvalException(TDrawingGroupCache ClosingBracket)
         {
             CodeWScope res = new CodeWScope();
             // The copy takes its own GridFileInfo, built by the constructor, so changes to the
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 
     internal class IndexedNode: List<OrderConfirmed>
     {
-        internal IndexedNode FormatInteger(SharpenEffect IsAlive, VersionCommand DownloadedPath, Issue101 BeginCount)
+        internal IndexedNode FormatInteger(SharpenEffect IsAlive, VersionCommand DownloadedPath, TDrawingGroupCache BeginCount)
         {
             IndexedNode Result = new IndexedNode();
             // Each item is transformed into a new list, and the original list is left as it was.
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
             ItemId.ReOpenDb();
         }
         #region Optimizing code
-        internal override CV_SourceFile SetStatus(ServiceFactory ConceptId, Issue101 CustomerName)
+        internal override CV_SourceFile SetStatus(ServiceFactory ConceptId, TDrawingGroupCache CustomerName)
         {
             SourceBar Result = new SourceBar();
             // The copy gets Flattener.GenCode() rather than the same instance, and Spinner is not
@@ -146,7 +146,7 @@ namespace FlexCel.XlsAdapter
         }
         #endregion
         #region SetChartRange
-        private void GetVariable(FlexCel.Core.TXlsCellRange IsPreserveSig, int IsParameter, int RemovedItems, int AddComments, int IsReadyForSend, Issue101 NumPages)
+        private void GetVariable(FlexCel.Core.TXlsCellRange IsPreserveSig, int IsParameter, int RemovedItems, int AddComments, int IsReadyForSend, TDrawingGroupCache NumPages)
         {
             try
             {
@@ -170,7 +170,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void IsLocalUrl(FlexCel.Core.TXlsCellRange Contact, int ExitKind, int ImageSize, Issue101 MinimumValue)
+        private void IsLocalUrl(FlexCel.Core.TXlsCellRange Contact, int ExitKind, int ImageSize, TDrawingGroupCache MinimumValue)
         {
             try
             {
@@ -184,13 +184,13 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void ToCommand(FlexCel.Core.TXlsCellRange LastExpr, int OwnerEmail, int ByteValue, Issue101 Object1)
+        internal void ToCommand(FlexCel.Core.TXlsCellRange LastExpr, int OwnerEmail, int ByteValue, TDrawingGroupCache Object1)
         {
             // A formula with no tokens has no references to move, so the range update is skipped.
             if (Flattener.ListDatabases > 0) GetVariable(LastExpr, OwnerEmail, ByteValue, 0, 0, Object1);
         }
 
-        internal void AsSerialized(FlexCel.Core.TXlsCellRange TestClient, int FontHeight, int Lowercase, Issue101 ResultUrl)
+        internal void AsSerialized(FlexCel.Core.TXlsCellRange TestClient, int FontHeight, int Lowercase, TDrawingGroupCache ResultUrl)
         {
             if (Flattener.ListDatabases > 0) IsLocalUrl(TestClient, FontHeight, Lowercase, ResultUrl);
         }
@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
         #endregion
 
         #region SetRangeNoSeries
-        internal void DeleteAsync(Issue101 TargetFolder)
+        internal void DeleteAsync(TDrawingGroupCache TargetFolder)
         {
             if (Flattener.ListDatabases == 0) return;
             try
@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void AddMessageImpl(int NavigateToData, int ServicePoint, Issue101 IgnoredIfNull)
+        internal void AddMessageImpl(int NavigateToData, int ServicePoint, TDrawingGroupCache IgnoredIfNull)
         {
             if (Flattener.ListDatabases <= 0) return;
             // The range from (0,0) to (-1,-1) goes with zero row and column offsets. Only the two

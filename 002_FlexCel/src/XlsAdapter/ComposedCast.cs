@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Private Fields
 		internal SqlObservable HoverLogic;
-		internal Issue101 AppNLogOutput;
+		internal TDrawingGroupCache AppNLogOutput;
 		#endregion
 
 		#region Constructors
@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		internal ComposedCast(SqlObservable first)
 		{
 			HoverLogic = first;
-			AppNLogOutput = new Issue101();
+			AppNLogOutput = new TDrawingGroupCache();
 		}
 
 		/// <summary>

@@ -11,7 +11,7 @@ internal static class ContextImpl
     /// Builds a drawing record for one picture: a fixed header taken from the image bytes, then a
     /// type-specific body written to a memory stream, which the returned object takes ownership of.
     /// </summary>
-    internal static PdbScope TestMinLocal(byte[] methodInfo, TXlsImgType type, Issue101 pdf, TDrawingContext xls)
+    internal static PdbScope TestMinLocal(byte[] methodInfo, TXlsImgType type, TDrawingGroupCache pdf, TDrawingContext xls)
     {
         byte[] baseHash = BaseType.ValidateString(methodInfo, 36, 2);
         using (MemoryStream internalTokens = new MemoryStream())

@@ -563,7 +563,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Adds items to this list, cloning them from the source.
 		/// </summary>
-		internal void AddMethodName(int ScheduledItems, int ControllerType, Platform ToolWindow, VersionCommand IsAlive, SharpenEffect LocalName, Issue101 DownloadedPath)
+		internal void AddMethodName(int ScheduledItems, int ControllerType, Platform ToolWindow, VersionCommand IsAlive, SharpenEffect LocalName, TDrawingGroupCache DownloadedPath)
 		{
 			if (ToolWindow == null) return;
 			// Cloning a list into itself would keep appending while the loop reads InvertedList,
@@ -720,7 +720,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Calls GetBsonBuilder on every element.
 		/// </summary>
-		internal void BgraToUInt32(FlexCel.Core.TXlsCellRange ListItemValue, int UniqueId, int ClientMode, Issue101 TestContext, bool InExpression)
+		internal void BgraToUInt32(FlexCel.Core.TXlsCellRange ListItemValue, int UniqueId, int ClientMode, TDrawingGroupCache TestContext, bool InExpression)
 		{
 			for (int i = 0; i < HasText; i++)
 				this[i].GetBsonBuilder(ListItemValue, UniqueId, ClientMode, TestContext, InExpression);
@@ -729,7 +729,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Calls GetRecipient on every element.
 		/// </summary>
-		internal void ReplaceChar3(FlexCel.Core.TXlsCellRange DateTimeLocal, int GrantType, int IsEditable, Issue101 IsImport)
+		internal void ReplaceChar3(FlexCel.Core.TXlsCellRange DateTimeLocal, int GrantType, int IsEditable, TDrawingGroupCache IsImport)
 		{
 			for (int i = 0; i < HasText; i++)
 				this[i].GetRecipient(DateTimeLocal, GrantType, IsEditable, IsImport);

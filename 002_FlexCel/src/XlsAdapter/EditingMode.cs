@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 /// </summary>
 internal class EditingMode : TContainerRecord
 {
-    internal EditingMode (TDrawingRecordHeader fieldsInitSettings, Issue101 nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner): 
+    internal EditingMode (TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner): 
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         ParseOnUnix();
@@ -29,7 +29,7 @@ internal class EditingMode : TContainerRecord
     /// Clones register too, so cloning while the original is still registered raises the duplicate
     /// error.
     /// </summary>
-    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, Issue101 lastCreated, TCopyContext method)
+    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, TDrawingGroupCache lastCreated, TCopyContext method)
     {
         EditingMode al = (EditingMode) base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         al.ParseOnUnix();

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class FakeFileSystem : WhereClass
 	{
-		public FakeFileSystem(TDrawingRecordHeader targetWorkbook, Issue101 str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		public FakeFileSystem(TDrawingRecordHeader targetWorkbook, TDrawingGroupCache str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 		}
 
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 8); }
 		}
 
-		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, Issue101 cell, TCopyContext context)
+		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, TDrawingGroupCache cell, TCopyContext context)
 		{
 			// The return after each throw only satisfies the compiler; ThrowException does not
 			// return here.

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 		/// Null entries are skipped here and in the other forwarding loops, so the list may hold
 		/// gaps without failing.
 		/// </summary>
-		internal void UnloadClass(TXlsCellRange TextForeground, int IsSilhouette, int RegisterText, Issue101 IndentBlocks)
+		internal void UnloadClass(TXlsCellRange TextForeground, int IsSilhouette, int RegisterText, TDrawingGroupCache IndentBlocks)
         {
 			for (int i = 0; i < IsUnicodeClass.Count; i++)
 			{
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void HandleRenamed(TXlsCellRange Counter6, int PrivateSetter, int Jobdatamap, Issue101 UsingToken)
+		internal void HandleRenamed(TXlsCellRange Counter6, int PrivateSetter, int Jobdatamap, TDrawingGroupCache UsingToken)
 		{
 			for (int i = 0; i < IsUnicodeClass.Count; i++)
 			{
@@ -77,7 +77,7 @@ namespace FlexCel.XlsAdapter
         /// Appends copies to the target instead of replacing its list, so existing entries in the
         /// target are kept. A null entry is copied as null.
         /// </summary>
-        internal virtual void AdvanceStage(FakeReadIndex<K, T> MetaReadRole, Issue101 IsBuiltIn)
+        internal virtual void AdvanceStage(FakeReadIndex<K, T> MetaReadRole, TDrawingGroupCache IsBuiltIn)
         {
             for (int i = 0; i < DaysName.Count; i++)
             {

@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 			ControlPoints.Rename();
 		}
 
-		internal void PseudoClass(TXlsCellRange AssertMessage, int PrimalityTest, int IsAssembly, Issue101 HandlesClause)
+		internal void PseudoClass(TXlsCellRange AssertMessage, int PrimalityTest, int IsAssembly, TDrawingGroupCache HandlesClause)
 		{
 			for (int i = 0; i < ASCENDING.Count; i++)
 			{
@@ -104,7 +104,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void Errmsg(TXlsCellRange ExpiredMessage, int VariableType, int FieldCount, Issue101 NullableInt)
+		internal void Errmsg(TXlsCellRange ExpiredMessage, int VariableType, int FieldCount, TDrawingGroupCache NullableInt)
 		{
 			for (int i = 0; i < ASCENDING.Count; i++)
 			{
@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
         /// The copy gets a new attribute array holding the same entries. Null children are dropped
         /// rather than kept as gaps.
         /// </summary>
-        internal virtual HttpUtility<T> IsPartialOnly(Issue101 IsConnecting)
+        internal virtual HttpUtility<T> IsPartialOnly(TDrawingGroupCache IsConnecting)
         {
             HttpUtility<T> r = Consume();
             for (int i = 0; i < ASCENDING.Count; i++) 

@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TContainerRecord LookupColors => Parent;
 
-		internal IfExpr(TDrawingRecordHeader pipeline, Issue101 info, TDrawingContext textBox, TContainerRecord parent) :
+		internal IfExpr(TDrawingRecordHeader pipeline, TDrawingGroupCache info, TDrawingContext textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)
 		{
 		}

@@ -123,7 +123,7 @@ internal class InfoNode
         }
     }
 
-    internal void BaseImplements(int sSourceRow, int newRowIndex, InfoNode source, TDrawingContext xls, Issue101 pdfFile, TCopyContext wb)
+    internal void BaseImplements(int sSourceRow, int newRowIndex, InfoNode source, TDrawingContext xls, TDrawingGroupCache pdfFile, TCopyContext wb)
     {
         if (source == null) return;
 

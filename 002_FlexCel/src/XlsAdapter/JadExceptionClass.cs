@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
         /// string found through the source options under the value at offset 0 is looked up in the
         /// target options, and the result is written back at offset 0.
         /// </summary>
-        internal override MvxReference GetAcl(MiniNode SomeProperty, Issue101 Verifier)
+        internal override MvxReference GetAcl(MiniNode SomeProperty, TDrawingGroupCache Verifier)
         {
             TabStrip ResourcePath = (TabStrip)base.GetAcl(SomeProperty, Verifier);
             SimpleJob2 StringList = Verifier.InSingleQuote;
@@ -337,21 +337,21 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
-        internal override void GetNameForSize(int SelectedNodes, int ModeKind, Issue101 Decimal2)
+        internal override void GetNameForSize(int SelectedNodes, int ModeKind, TDrawingGroupCache Decimal2)
         {
             base.GetNameForSize(SelectedNodes, ModeKind, Decimal2);
             if (CallQueue != null) UIRequestTools.Subscribe(CallQueue.NativeType, new TXlsCellRange(0, 0, -1, -1), -1, -1, 0, 0, SelectedNodes, ModeKind, Decimal2, true, null);
             if (Importable != null) UIRequestTools.Subscribe(Importable.NativeType, new TXlsCellRange(0, 0, -1, -1), -1, -1, 0, 0, SelectedNodes, ModeKind, Decimal2, true, null);
         }
 
-        internal override void BaseAdd(TXlsCellRange AccessorRemove, int IntValue, int IsUnsafe, Issue101 WrappedNode)
+        internal override void BaseAdd(TXlsCellRange AccessorRemove, int IntValue, int IsUnsafe, TDrawingGroupCache WrappedNode)
         {
             base.BaseAdd(AccessorRemove, IntValue, IsUnsafe, WrappedNode);
             if (CallQueue != null) UIRequestTools.Subscribe(CallQueue.NativeType, AccessorRemove, -1, -1, IntValue, IsUnsafe, 0, 0, WrappedNode, true, null);
             if (Importable != null) UIRequestTools.Subscribe(Importable.NativeType, AccessorRemove, -1, -1, IntValue, IsUnsafe, 0, 0, WrappedNode, true, null);
         }
 
-        internal override void ScanGetter(TXlsCellRange ClosingBracket, int IsSharedKey, int Param2, Issue101 MyList)
+        internal override void ScanGetter(TXlsCellRange ClosingBracket, int IsSharedKey, int Param2, TDrawingGroupCache MyList)
         {
             base.ScanGetter(ClosingBracket, IsSharedKey, Param2, MyList);
             if (CallQueue != null) UIRequestTools.TestInt32RefId(CallQueue.NativeType, ClosingBracket, -1, -1, IsSharedKey, Param2, MyList, null);
@@ -365,7 +365,7 @@ namespace FlexCel.XlsAdapter
             if (Importable != null) Importable.NativeType.ProcessFile(ParentProperty, AggregateId);
         }
 
-        internal override void ReadScopedCode(Issue101 HomePath)
+        internal override void ReadScopedCode(TDrawingGroupCache HomePath)
         {
             base.ReadScopedCode(HomePath);
             if (CallQueue != null) UIRequestTools.VerifyAccess(CallQueue.NativeType, HomePath);

@@ -136,12 +136,12 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        protected virtual T IgnoreRequest(T OutputCount, Issue101 IsNumeric)
+        protected virtual T IgnoreRequest(T OutputCount, TDrawingGroupCache IsNumeric)
         {
             return (T)MvxReference.TryFindParent(OutputCount, IsNumeric);
         }
 
-        internal virtual void IsInside(LayoutParser<T> IdCodeKey, Issue101 HasChildren)
+        internal virtual void IsInside(LayoutParser<T> IdCodeKey, TDrawingGroupCache HasChildren)
         {
             // Copying a list onto itself is refused, because adding to the same list while reading
             // it would never end.

@@ -59,13 +59,13 @@ namespace FlexCel.XlsAdapter
             return Result;
         }
 
-        internal void PullAll(TXlsCellRange ViewBag, int LastReading, int UserFlags, Issue101 LastWarning)
+        internal void PullAll(TXlsCellRange ViewBag, int LastReading, int UserFlags, TDrawingGroupCache LastWarning)
         {
             if (LengthTable != null)
                 LengthTable.AssertInstance(ViewBag, LastReading, UserFlags, LastWarning);
         }
 
-        internal void AttachedEvent(TXlsCellRange DeleteRole, int TitlebarHeight, int EncryptedKey, Issue101 NamespaceURI)
+        internal void AttachedEvent(TXlsCellRange DeleteRole, int TitlebarHeight, int EncryptedKey, TDrawingGroupCache NamespaceURI)
         {
             if (LengthTable != null)
                 LengthTable.CreateField(DeleteRole, TitlebarHeight, EncryptedKey, NamespaceURI);

@@ -14,14 +14,14 @@ namespace FlexCel.XlsAdapter
 		internal long File2Contents;
 		internal long Noconstruct;
 			 
-		internal NewsSkillState(TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item) :
-			base(xfd, issue101, textbox, item)
+		internal NewsSkillState(TDrawingRecordHeader xfd, TDrawingGroupCache drawingGroupCache, TDrawingContext textbox, TContainerRecord item) :
+			base(xfd, drawingGroupCache, textbox, item)
 		{
 		}
 
 		/// <include file='doc.xml' path='docs/doc[@for="T:NewsSkillState.T:NewsSkillState"]/*'/>
-		 internal NewsSkillState(Issue101 issue101, TDrawingContext textbox, TContainerRecord item, TDrawingPoint location, long loci, long ii):
-            base(new TDrawingRecordHeader(1, 61449, (long) 16), issue101, textbox, item)
+		 internal NewsSkillState(TDrawingGroupCache drawingGroupCache, TDrawingContext textbox, TContainerRecord item, TDrawingPoint location, long loci, long ii):
+            base(new TDrawingRecordHeader(1, 61449, (long) 16), drawingGroupCache, textbox, item)
 
         {
             VarName = location.X.Emu;
@@ -92,9 +92,9 @@ namespace FlexCel.XlsAdapter
 			return checked(base.ToPerson() + 16);
 		}
 
-		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, TDrawingContext tb, Issue101 issue101, TCopyContext ow)
+		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, TDrawingContext tb, TDrawingGroupCache drawingGroupCache, TCopyContext ow)
 		{
-			NewsSkillState e = (NewsSkillState) base.GetTestBitmap(internalDocument, is1, tb, issue101, ow);
+			NewsSkillState e = (NewsSkillState) base.GetTestBitmap(internalDocument, is1, tb, drawingGroupCache, ow);
 			e.VarName = VarName;
 			e.WinExe = WinExe;
 			e.File2Contents = File2Contents;
@@ -158,13 +158,13 @@ namespace FlexCel.XlsAdapter
 
 	internal class RouteFixture: NewsSkillState
 	{
-		internal RouteFixture(TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item) :
-			base(xfd, issue101, textbox, item)
+		internal RouteFixture(TDrawingRecordHeader xfd, TDrawingGroupCache drawingGroupCache, TDrawingContext textbox, TContainerRecord item) :
+			base(xfd, drawingGroupCache, textbox, item)
 		{
 		}
 
-		internal RouteFixture(Issue101 issue101, TDrawingContext textbox, TContainerRecord item, TDrawingPoint location, long loci, long ii):
-			base(issue101, textbox,item,location, loci, ii)
+		internal RouteFixture(TDrawingGroupCache drawingGroupCache, TDrawingContext textbox, TContainerRecord item, TDrawingPoint location, long loci, long ii):
+			base(drawingGroupCache, textbox,item,location, loci, ii)
 		{
 		}
 
@@ -183,8 +183,8 @@ namespace FlexCel.XlsAdapter
 		internal int FormPost;
 		internal abstract byte[] TestOneMinute(TSheet i);
 
-		internal MvxFullBinding(TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item) :
-			base(xfd, issue101, textbox, item)
+		internal MvxFullBinding(TDrawingRecordHeader xfd, TDrawingGroupCache drawingGroupCache, TDrawingContext textbox, TContainerRecord item) :
+			base(xfd, drawingGroupCache, textbox, item)
 		{
 			// Registers the record with CompileTasks and links TheContentType back to it; Close2
 			// undoes both.
@@ -323,13 +323,13 @@ namespace FlexCel.XlsAdapter
 		private uint ConcatString;
 		private uint ProjectImports;
 
-		internal DumpingHandler(TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item) :
-			base(xfd, issue101, textbox, item)
+		internal DumpingHandler(TDrawingRecordHeader xfd, TDrawingGroupCache drawingGroupCache, TDrawingContext textbox, TContainerRecord item) :
+			base(xfd, drawingGroupCache, textbox, item)
 		{
 		}
 
-		internal DumpingHandler(THeaderOrFooterAnchor tborderstyle, TDrawingRecordHeader xfd, Issue101 issue101, TDrawingContext textbox, TContainerRecord item):
-			base(xfd, issue101, textbox,item)
+		internal DumpingHandler(THeaderOrFooterAnchor tborderstyle, TDrawingRecordHeader xfd, TDrawingGroupCache drawingGroupCache, TDrawingContext textbox, TContainerRecord item):
+			base(xfd, drawingGroupCache, textbox,item)
 		{
 			// Negative width or height throws OverflowException here.
 			ConcatString = checked((uint) tborderstyle.Width);
@@ -342,9 +342,9 @@ namespace FlexCel.XlsAdapter
 			return new THeaderOrFooterAnchor(ConcatString, ProjectImports);
 		 }
 
-		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, TDrawingContext tb, Issue101 issue101, TCopyContext ow)
+		protected override TDrawingRecord GetTestBitmap(int internalDocument, int is1, TDrawingContext tb, TDrawingGroupCache drawingGroupCache, TCopyContext ow)
 		{
-			DumpingHandler cpr = (DumpingHandler) base.GetTestBitmap(internalDocument, is1, tb, issue101, ow);
+			DumpingHandler cpr = (DumpingHandler) base.GetTestBitmap(internalDocument, is1, tb, drawingGroupCache, ow);
 			// A copy has to register itself, because GetTestBitmap does not run the constructor.
 			cpr.ToDocument();
 			((IfExpr) cpr.TheContentType).MethodCache = cpr;

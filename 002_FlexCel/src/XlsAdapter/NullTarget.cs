@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static void GetVarNames(ExcelFile workbook, TContainerRecord parent,
             ref TXlsRecord dataStream, ref int streamPos, bool useDumpingHandler,
-            bool proxyOption, FakeTableIndex tableIndex, Issue101 context,
+            bool proxyOption, FakeTableIndex tableIndex, TDrawingGroupCache context,
             TDrawingContext settings)
         {
             // Reading stops at this offset, so the start position may never lie past it; a start

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class NulloBehavior : PdbFunction
 	{
-		public NulloBehavior(TDrawingRecordHeader targetWorkbook, Issue101 str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		public NulloBehavior(TDrawingRecordHeader targetWorkbook, TDrawingGroupCache str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 		}
 	}

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal byte[] Subscribed;
 
-		internal PdbFunction(TDrawingRecordHeader header, Issue101 owner, TDrawingContext context, TContainerRecord parent)
+		internal PdbFunction(TDrawingRecordHeader header, TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent)
 			: base(header, owner, context, parent)
 		{
 			InitSocket(); // the data of the header's size, which a record made in code fills in its constructor
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The copy has its own data, so changing one does not change the other.
 		/// </summary>
-		protected override TDrawingRecord GetTestBitmap(int firstValue, int secondValue, TDrawingContext context, Issue101 owner, TCopyContext workflow)
+		protected override TDrawingRecord GetTestBitmap(int firstValue, int secondValue, TDrawingContext context, TDrawingGroupCache owner, TCopyContext workflow)
 		{
 			PdbFunction result = (PdbFunction)base.GetTestBitmap(firstValue, secondValue, context, owner, workflow);
 			if (Subscribed != null) result.Subscribed = (byte[])Subscribed.Clone();

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 /// </summary>
 internal partial class PdbScope: PdbFunction
 {
-    internal PdbScope(TDrawingRecordHeader fieldsInitSettings, Issue101 nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner) : base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
+    internal PdbScope(TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner) : base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
     }
 
@@ -97,7 +97,7 @@ internal partial class PdbScope: PdbFunction
     }
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
-    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, Issue101 lastCreated, TCopyContext method)
+    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, TDrawingGroupCache lastCreated, TCopyContext method)
     {
         PdbScope f2 = (PdbScope)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         // A clone starts with no references; callers add them as pictures point to it.

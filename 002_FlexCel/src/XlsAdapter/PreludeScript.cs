@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class PreludeScript : TContainerRecord
 	{
-		internal PreludeScript(TDrawingRecordHeader pipeline, Issue101 info, TDrawingContext textBox, TContainerRecord parent) :
+		internal PreludeScript(TDrawingRecordHeader pipeline, TDrawingGroupCache info, TDrawingContext textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)
 		{
 			AddedOverload();
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal TContainerRecord PageLengthValue => Parent;
 
-		protected override TDrawingRecord GetTestBitmap(int firstIndex, int secondIndex, TDrawingContext textBox, Issue101 info, TCopyContext workflow)
+		protected override TDrawingRecord GetTestBitmap(int firstIndex, int secondIndex, TDrawingContext textBox, TDrawingGroupCache info, TCopyContext workflow)
 		{
 			PreludeScript cs = (PreludeScript)base.GetTestBitmap(firstIndex, secondIndex, textBox, info, workflow);
 			// A copy becomes the default only if the source was the default and the slot is empty

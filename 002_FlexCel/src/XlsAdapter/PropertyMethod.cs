@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
     {
 
 
-        internal PropertyMethod(TDrawingRecordHeader method, Issue101 block, TDrawingContext data, TContainerRecord parent)
+        internal PropertyMethod(TDrawingRecordHeader method, TDrawingGroupCache block, TDrawingContext data, TContainerRecord parent)
             : base(method, block, data, parent)
         {
 
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-        internal PropertyMethod(Issue101 block, TDrawingContext data, TContainerRecord parent)
+        internal PropertyMethod(TDrawingGroupCache block, TDrawingContext data, TContainerRecord parent)
             : base(new TDrawingRecordHeader(0, 61446, 16), block, data, parent)
         {
             OutputJson();
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
             NullRoleId.LazyCollection = null;
         }
 
-        protected override TDrawingRecord GetTestBitmap(int deltaRow, int deltaCol, TDrawingContext data, Issue101 block, TCopyContext new_data)
+        protected override TDrawingRecord GetTestBitmap(int deltaRow, int deltaCol, TDrawingContext data, TDrawingGroupCache block, TCopyContext new_data)
         {
             PropertyMethod result = (PropertyMethod)base.GetTestBitmap(deltaRow, deltaCol, data, block, new_data);
 
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 
     internal class EventLogTarget : PdbFunction
     {
-        internal EventLogTarget(TDrawingRecordHeader operandType, Issue101 description, TDrawingContext type, TContainerRecord parent)
+        internal EventLogTarget(TDrawingRecordHeader operandType, TDrawingGroupCache description, TDrawingContext type, TContainerRecord parent)
             : base(operandType, description, type, parent)
         {
             ImportAssembly();
@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
         }
 
         internal EventLogTarget(long root)
-            : base((TDrawingRecordHeader)null, (Issue101)null, (TDrawingContext)null, (TContainerRecord)null)
+            : base((TDrawingRecordHeader)null, (TDrawingGroupCache)null, (TDrawingContext)null, (TContainerRecord)null)
         {
             Subscribed = new byte[4];
             StartStateName = root;
@@ -264,7 +264,7 @@ namespace FlexCel.XlsAdapter
         /// Flag bits at offset 4: 1, 2 and 4 go in the low bits, and 256, 512 and 2048 go in the
         /// high bits. Bit 128 is changed only while writing, in TestAddGet.
         /// </summary>
-        internal EventLogTarget(int delegateType, long key, Issue101 description, TDrawingContext type, TContainerRecord parent, bool containsVariableAccess, bool removeSubImageType, bool convertUnresolvedExpressionsToOutput, bool convertTextToSequence, bool embedFonts, bool convertUnicodeText)
+        internal EventLogTarget(int delegateType, long key, TDrawingGroupCache description, TDrawingContext type, TContainerRecord parent, bool containsVariableAccess, bool removeSubImageType, bool convertUnresolvedExpressionsToOutput, bool convertTextToSequence, bool embedFonts, bool convertUnicodeText)
             : base(new TDrawingRecordHeader(delegateType, 61450, 8), description, type, parent)
         {
             ImportAssembly();
@@ -327,7 +327,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected override TDrawingRecord GetTestBitmap(int deltaRow, int deltaCol, TDrawingContext warmupDelay, Issue101 description, TCopyContext isRandomProfile)
+        protected override TDrawingRecord GetTestBitmap(int deltaRow, int deltaCol, TDrawingContext warmupDelay, TDrawingGroupCache description, TCopyContext isRandomProfile)
         {
             EventLogTarget eventLogTarget = (EventLogTarget)base.GetTestBitmap(deltaRow, deltaCol, warmupDelay, description, isRandomProfile);
             eventLogTarget.ImportAssembly();
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
     internal class TypeTreeNode : TContainerRecord
     {
         internal long TestEvent;
-        internal TypeTreeNode(TDrawingRecordHeader pipeline, Issue101 block, TDrawingContext polledState, TContainerRecord parent)
+        internal TypeTreeNode(TDrawingRecordHeader pipeline, TDrawingGroupCache block, TDrawingContext polledState, TContainerRecord parent)
             : base(pipeline, block, polledState, parent)
         {
             EndSetMetadata();
@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
             base.Close2();
         }
 
-        protected override TDrawingRecord GetTestBitmap(int deltaRow, int deltaCol, TDrawingContext polledState, Issue101 unexpected, TCopyContext greenPixel)
+        protected override TDrawingRecord GetTestBitmap(int deltaRow, int deltaCol, TDrawingContext polledState, TDrawingGroupCache unexpected, TCopyContext greenPixel)
         {
 
 

@@ -23,14 +23,14 @@ namespace FlexCel.XlsAdapter
 
 		#region Create and Compare
 
-        internal ProxyBehavior( TDrawingRecordHeader wb, Issue101 db, TDrawingContext? objStreamSize, TContainerRecord ws, bool chartCoords) :
+        internal ProxyBehavior( TDrawingRecordHeader wb, TDrawingGroupCache db, TDrawingContext? objStreamSize, TContainerRecord ws, bool chartCoords) :
             base(wb, db, objStreamSize, ws )
 		{
 			NumOfMessages = FlexCel.Core.SectionAuto.LoginName1;
 			AttributeRole = chartCoords;
 		}
 
-		internal static ProxyBehavior ConfigureProxy(FlexCel.Core.TClientAnchor anchor, TDrawingRecordHeader wb, Issue101 db, TDrawingContext? objStreamSize, TContainerRecord ws, TSheet? pl, bool readLists, bool chartCoords)
+		internal static ProxyBehavior ConfigureProxy(FlexCel.Core.TClientAnchor anchor, TDrawingRecordHeader wb, TDrawingGroupCache db, TDrawingContext? objStreamSize, TContainerRecord ws, TSheet? pl, bool readLists, bool chartCoords)
 		{
 			ProxyBehavior result = new ProxyBehavior(wb, db, objStreamSize, ws, chartCoords);
 
@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		#endregion
-        protected override TDrawingRecord GetTestBitmap(int wordOffset, int bitOfs, TDrawingContext workbook, Issue101 sheet, TCopyContext shFmla)
+        protected override TDrawingRecord GetTestBitmap(int wordOffset, int bitOfs, TDrawingContext workbook, TDrawingGroupCache sheet, TCopyContext shFmla)
 		{
 			ProxyBehavior result = (ProxyBehavior)base.GetTestBitmap(wordOffset, bitOfs, workbook, sheet, shFmla);
             result.ToDocument();

@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		public LeafCmplx64 HeightPattern;
 		public int Functions;
 		public bool ValuesOnlyMask;
-		internal Issue101 TeamWrite;
+		internal TDrawingGroupCache TeamWrite;
 
 		internal SomeRegistry DeclaredKeys
 		{

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		internal InputTarget Thisadjust;
 
 		#region Constructors
-		internal TClientData(TDrawingRecordHeader header, Issue101 owner, TDrawingContext context, TContainerRecord parent)
+		internal TClientData(TDrawingRecordHeader header, TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent)
 			: base(header, owner, context, parent)
 		{
 			AddToDrawing();
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A new, empty record (Pre 0, Id 0xF011, Size 0) that counts as loaded.
 		/// </summary>
-		internal TClientData(Issue101 owner, TDrawingContext context, TContainerRecord parent)
+		internal TClientData(TDrawingGroupCache owner, TDrawingContext context, TContainerRecord parent)
 			: base(new TDrawingRecordHeader(0, 0xF011, 0L), owner, context, parent)
 		{
 			ExtensionsOnly = 0;
@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 		/// The copy gets a copy of the data, with the next object number of the drawing it goes to
 		/// when the data has a number, and its references moved by the offsets of the copy.
 		/// </summary>
-		protected override TDrawingRecord GetTestBitmap(int rowOffset, int colOffset, TDrawingContext context, Issue101 owner, TCopyContext workflow)
+		protected override TDrawingRecord GetTestBitmap(int rowOffset, int colOffset, TDrawingContext context, TDrawingGroupCache owner, TCopyContext workflow)
 		{
 			TClientData result = (TClientData)base.GetTestBitmap(rowOffset, colOffset, context, owner, workflow);
 			result.Thisadjust = null;

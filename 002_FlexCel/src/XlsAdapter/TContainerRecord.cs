@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal InfoNode CommandCaches;
 
-		internal TContainerRecord(TDrawingRecordHeader pipeline, Issue101 info, TDrawingContext textBox, TContainerRecord parent) :
+		internal TContainerRecord(TDrawingRecordHeader pipeline, TDrawingGroupCache info, TDrawingContext textBox, TContainerRecord parent) :
 			base(pipeline, info, textBox, parent)
 		{
 			// The list is created before any override can use it; the copy path creates it again
@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		protected override TDrawingRecord GetTestBitmap(int firstIndex, int secondIndex, TDrawingContext textBox, Issue101 info, TCopyContext workflow)
+		protected override TDrawingRecord GetTestBitmap(int firstIndex, int secondIndex, TDrawingContext textBox, TDrawingGroupCache info, TCopyContext workflow)
 		{
 			// The base copy yields an TContainerRecord; it gets a new empty list here and the children
 			// are then copied into it from this container's list.

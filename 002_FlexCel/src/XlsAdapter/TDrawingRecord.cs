@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 
 		protected TDrawingContext InlineField;
 
-		protected Issue101  NullRoleId;
+		protected TDrawingGroupCache  NullRoleId;
 
 		internal int IsAssigned;
 
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		abstract internal void VerifyMembers(byte[] data);
 
 
-		internal TDrawingRecord(TDrawingRecordHeader header, Issue101  owner, TDrawingContext context, TContainerRecord parent) 
+		internal TDrawingRecord(TDrawingRecordHeader header, TDrawingGroupCache  owner, TDrawingContext context, TContainerRecord parent) 
 		{
 			ExtensionsOnly = 0;
 			// A null header leaves Pre, Id and Size at 0. The checked cast throws
@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 		/// clone is attached to that parent's clone; otherwise it keeps the source parent. The
 		/// clone and the exporter are remembered so RehabService can find the clone later.
 		/// </summary>
-		virtual protected TDrawingRecord GetTestBitmap(int firstValue, int secondValue, TDrawingContext context, Issue101  owner, TCopyContext workflow) 
+		virtual protected TDrawingRecord GetTestBitmap(int firstValue, int secondValue, TDrawingContext context, TDrawingGroupCache  owner, TCopyContext workflow) 
 		{
 			TDrawingRecord clone = (TDrawingRecord)this.MemberwiseClone();
 			clone.NullRoleId = owner;
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 			writer.CreatePush(header.Data, header.Length);
 		}
 
-		internal static TDrawingRecord CallInGuard(TDrawingRecord source, int firstValue, int secondValue, TDrawingContext context, Issue101 owner, TCopyContext workflow)
+		internal static TDrawingRecord CallInGuard(TDrawingRecord source, int firstValue, int secondValue, TDrawingContext context, TDrawingGroupCache owner, TCopyContext workflow)
 		{
 			if (source == null)
 			{

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 
         #region Private functions
 
-        internal TShapeOptionsRecord(TDrawingRecordHeader hash, Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject) : base(hash, owner, editableText, parentObject)
+        internal TShapeOptionsRecord(TDrawingRecordHeader hash, TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject) : base(hash, owner, editableText, parentObject)
         {
             HandleRequest();
             InCredOnly = null;
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
         /// Boolean flags are only written when they differ from the template's defaults, so
         /// unchanged flags add no option entries.
         /// </summary>
-        internal static TShapeOptionsRecord PushPosition(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord PushPosition(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
             return ret;
         }
 
-        internal static TShapeOptionsRecord EatKeyword(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject, int writeIndex)
+        internal static TShapeOptionsRecord EatKeyword(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject, int writeIndex)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x93, 0xF00B, 54), owner, editableText, parentObject);
 
@@ -184,12 +184,12 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord IsBaseEvent(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord IsBaseEvent(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             return GetPrefixes(new TShapeOptionsRecord(new TDrawingRecordHeader(3, 0xF00B, 0), owner, editableText, parentObject), new byte[0]);
         }
 
-        internal static TShapeOptionsRecord SetMember(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord SetMember(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x23, 0xF00B, 12), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord LinkClicked(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord LinkClicked(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret =  new TShapeOptionsRecord(new TDrawingRecordHeader(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord SetSpherical(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord SetSpherical(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord IsOSSuspended(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord IsOSSuspended(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x43, 0xF00B, 24), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord GetIdMember(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord GetIdMember(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord Complete2(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord Complete2(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0xa3, 0xF00B, 0x3c), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -275,7 +275,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord ParseReference(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord ParseReference(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x83, 0xF00B, 0x30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -292,7 +292,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord ScriptNames(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord ScriptNames(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x53, 0xF00B, 30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -306,7 +306,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord GetWriteLock(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord GetWriteLock(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0xb3, 0xF00B, 66), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord AddUser(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord AddUser(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x43, 0xF00B, 24), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord SetupAsset(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord SetupAsset(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x93, 0xF00B, 54), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -360,7 +360,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord ParseServers(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord ParseServers(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x63, 0xF00B, 36), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord SetService(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord SetService(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x33, 0xF00B, 18), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -388,7 +388,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord EvenMinuteDate(Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord EvenMinuteDate(TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x53, 0xF00B, 30), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -402,7 +402,7 @@ namespace FlexCel.XlsAdapter
             return GetPrefixes(ret, rawShapeOptions);
         }
 
-        internal static TShapeOptionsRecord ReadNull(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord ReadNull(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x63, 0xF00B, 36), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
             return ret;
         }
 
-        internal static TShapeOptionsRecord GetImageBytes(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, bool pibMustBeNil, Issue101 owner, TDrawingContext editableText, TContainerRecord parentObject)
+        internal static TShapeOptionsRecord GetImageBytes(byte[] picw, TXlsImgType imgType, TBaseImageProperties properties, string myTextChkComment, bool pibMustBeNil, TDrawingGroupCache owner, TDrawingContext editableText, TContainerRecord parentObject)
         {
             var ret = new TShapeOptionsRecord(new TDrawingRecordHeader(0x83, 0xF00B, 48), owner, editableText, parentObject);
             byte[] rawShapeOptions = new byte[] {
@@ -522,7 +522,7 @@ namespace FlexCel.XlsAdapter
         /// workbook's list with deduplication, and colours are remapped to the target palette.
         /// Mutable rich objects are cloned so the copies do not share state.
         /// </summary>
-        protected override TDrawingRecord GetTestBitmap(int nameIndex, int itemCount, TDrawingContext editableText, Issue101 owner, TCopyContext fullId)
+        protected override TDrawingRecord GetTestBitmap(int nameIndex, int itemCount, TDrawingContext editableText, TDrawingGroupCache owner, TCopyContext fullId)
         {
             TShapeOptionsRecord ret = (TShapeOptionsRecord)base.GetTestBitmap(nameIndex, itemCount, editableText, owner, fullId);
             ret.HandleRequest();
@@ -1374,7 +1374,7 @@ namespace FlexCel.XlsAdapter
         /// entry is reused, so identical images are kept only once. The returned entry always gets
         /// its reference count raised.
         /// </summary>
-        public static int Test1x2x1(Issue101 owner, TDrawingContext editableText, byte[] picb, TXlsImgType imgType)
+        public static int Test1x2x1(TDrawingGroupCache owner, TDrawingContext editableText, byte[] picb, TXlsImgType imgType)
         {
             EditingMode fbkml = owner.FIsAliased;
             PdbScope previous = (PdbScope)ContextImpl.TestMinLocal(picb, imgType, owner, editableText);

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 internal class TableConstants: NewsSkillState
 {
-    internal TableConstants (TDrawingRecordHeader fieldsInitSettings, Issue101 nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner):
+    internal TableConstants (TDrawingRecordHeader fieldsInitSettings, TDrawingGroupCache nonVirtMethod, TDrawingContext methodRefEntity, TContainerRecord constructorOwner):
         base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
     {
         AddBehavior();
@@ -17,7 +17,7 @@ internal class TableConstants: NewsSkillState
     /// Builds a shape from its anchor point plus extents, then normalizes it for rotation r. The
     /// constant 61455 identifies the record kind and is kept as given.
     /// </summary>
-    internal static TableConstants InitObj1(Issue101 propGetType, TDrawingContext anfPropType, TContainerRecord anfArrayType, TDrawingPoint initValuesStack, long acelleratorOut, long arrayType, double r)
+    internal static TableConstants InitObj1(TDrawingGroupCache propGetType, TDrawingContext anfPropType, TContainerRecord anfArrayType, TDrawingPoint initValuesStack, long acelleratorOut, long arrayType, double r)
     {
         TableConstants c = new TableConstants(new TDrawingRecordHeader(0, 61455, 16), propGetType, anfPropType, anfArrayType);
         c.VarName = initValuesStack.X.Emu;
@@ -121,7 +121,7 @@ internal class TableConstants: NewsSkillState
     /// <summary>
     /// A copy must link its own content to itself, not to the record it was copied from.
     /// </summary>
-    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, Issue101 lastCreated, TCopyContext method)
+    protected override TDrawingRecord GetTestBitmap(int hashCode, int cS, TDrawingContext mClassNames, TDrawingGroupCache lastCreated, TCopyContext method)
     {
         TableConstants cbi = (TableConstants)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         cbi.AddBehavior();

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	{
 		[Borrower] EventLogTarget Opportunities;
 
-		public TypeConverter(TDrawingRecordHeader targetWorkbook, Issue101 str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		public TypeConverter(TDrawingRecordHeader targetWorkbook, TDrawingGroupCache str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 		}
 
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 4, value); }
 		}
 
-		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, Issue101 cell, TCopyContext context)
+		protected override TDrawingRecord GetTestBitmap(int leftMargin, int yCoor, TDrawingContext box, TDrawingGroupCache cell, TCopyContext context)
 		{
 			TypeConverter b = (TypeConverter)base.GetTestBitmap(leftMargin, yCoor,  box, cell, context);
 

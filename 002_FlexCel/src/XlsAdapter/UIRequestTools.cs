@@ -64,17 +64,17 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal static void Subscribe(LoggingLevel IsReadyForSend, TXlsCellRange NumPages, int Contact, int ExitKind, int ImageSize, int MinimumValue, int Orientation, int IsReplicaSet, Issue101 ResponseType, bool UpdateMD5, BoolLiteral LastExpr)
+		internal static void Subscribe(LoggingLevel IsReadyForSend, TXlsCellRange NumPages, int Contact, int ExitKind, int ImageSize, int MinimumValue, int Orientation, int IsReplicaSet, TDrawingGroupCache ResponseType, bool UpdateMD5, BoolLiteral LastExpr)
 		{
 			new DisabledOption(NumPages, ImageSize, MinimumValue, Orientation, IsReplicaSet, ResponseType, false, UpdateMD5, Contact, ExitKind, LastExpr).FindUsesLimit(ResponseType.Postfix, IsReadyForSend, ResponseType.OutStr == ResponseType.BaseComparer);
 		}
 
-		internal static void TestInt32RefId(LoggingLevel ReadOnlyProxy, TXlsCellRange OwnerEmail, int ByteValue, int Object1, int EndDate, int TestClient, Issue101 AddressFamily, BoolLiteral FontHeight)
+		internal static void TestInt32RefId(LoggingLevel ReadOnlyProxy, TXlsCellRange OwnerEmail, int ByteValue, int Object1, int EndDate, int TestClient, TDrawingGroupCache AddressFamily, BoolLiteral FontHeight)
 		{
 			new AdoOptions(OwnerEmail, ByteValue, Object1, EndDate, TestClient, AddressFamily, FontHeight).FindUsesLimit(AddressFamily.Postfix, ReadOnlyProxy, AddressFamily.OutStr == AddressFamily.BaseComparer);
 		}
 
-		internal static void VerifyAccess(LoggingLevel OriginalBar, Issue101 Lowercase)
+		internal static void VerifyAccess(LoggingLevel OriginalBar, TDrawingGroupCache Lowercase)
 		{
 			new DisabledOption(new TXlsCellRange(0,0,-1,-1),0,0,0,0, Lowercase, true, true, 0,0,null).FindUsesLimit(Lowercase.Postfix, OriginalBar, Lowercase.OutStr == Lowercase.BaseComparer);
 		}

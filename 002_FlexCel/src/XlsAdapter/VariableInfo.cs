@@ -418,7 +418,7 @@ namespace FlexCel.XlsAdapter
         /// Deep clone. The formula token lists are cloned too, so changes to the copy's formulas
         /// don't reach this rule.
         /// </summary>
-        override protected DestinationDto GetViewEngines(Issue101 notify)
+        override protected DestinationDto GetViewEngines(TDrawingGroupCache notify)
         {
             VariableInfo result = (VariableInfo)base.GetViewEngines(notify);
             if (result.raws != null)
@@ -511,7 +511,7 @@ namespace FlexCel.XlsAdapter
             else return this.OffPad.SetAutoIncPK(beginAddress, be);
         }
 
-        private void ReadJavaScript(TXlsCellRange r, int sheetShift, int colShift, Issue101 notifier)
+        private void ReadJavaScript(TXlsCellRange r, int sheetShift, int colShift, TDrawingGroupCache notifier)
         {
             if (raws != null)
                 UIRequestTools.Subscribe(raws, r, -1, -1, sheetShift, colShift, 0, 0, notifier, true, null);
@@ -519,19 +519,19 @@ namespace FlexCel.XlsAdapter
                 UIRequestTools.Subscribe(rawf, r, -1, -1, sheetShift, colShift, 0, 0, notifier, true, null);
         }
 
-        private void ReadLocals(TXlsCellRange r, int rowShift, int shift, Issue101 notifier)
+        private void ReadLocals(TXlsCellRange r, int rowShift, int shift, TDrawingGroupCache notifier)
         {
             if (raws != null) UIRequestTools.TestInt32RefId(raws, r, -1, -1, rowShift, shift, notifier, null);
             if (rawf != null) UIRequestTools.TestInt32RefId(rawf, r, -1, -1, rowShift, shift, notifier, null);
         }
 
-        internal override void PopPosition(TXlsCellRange r, int sheetShift, int colShift, Issue101 notifier)
+        internal override void PopPosition(TXlsCellRange r, int sheetShift, int colShift, TDrawingGroupCache notifier)
         {
             base.PopPosition(r, sheetShift, colShift, notifier);
             ReadJavaScript(r, sheetShift, colShift, notifier);
         }
 
-        internal override void ReplyStatus(TXlsCellRange r, int r1, int c1, int r2, int c2, TRangeCopyMode copyMode, TFlxInsertMode insertMode, Issue101 notifier)
+        internal override void ReplyStatus(TXlsCellRange r, int r1, int c1, int r2, int c2, TRangeCopyMode copyMode, TFlxInsertMode insertMode, TDrawingGroupCache notifier)
         {
             base.ReplyStatus(r, r1, c1, r2, c2, copyMode, insertMode, notifier);
             if (copyMode != TRangeCopyMode.None)
@@ -542,18 +542,18 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal override void EmitAttribute(TXlsCellRange r, int rowShift, int shift, Issue101 notifier)
+        internal override void EmitAttribute(TXlsCellRange r, int rowShift, int shift, TDrawingGroupCache notifier)
         {
             base.EmitAttribute(r, rowShift, shift, notifier);
         }
 
-        internal override void TestLength8(TXlsCellRange r, int rowShift, int shift, Issue101 notifier)
+        internal override void TestLength8(TXlsCellRange r, int rowShift, int shift, TDrawingGroupCache notifier)
         {
             base.TestLength8(r, rowShift, shift, notifier);
             ReadLocals(r, rowShift, shift, notifier);
         }
 
-        internal override void GenerateClass(TXlsCellRange r, int sheetShift, int colShift, Issue101 notifier)
+        internal override void GenerateClass(TXlsCellRange r, int sheetShift, int colShift, TDrawingGroupCache notifier)
         {
             base.GenerateClass(r, sheetShift, colShift, notifier);
         }

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal abstract class WhereClass : PdbFunction
 	{
-		protected WhereClass(TDrawingRecordHeader targetWorkbook, Issue101 str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
+		protected WhereClass(TDrawingRecordHeader targetWorkbook, TDrawingGroupCache str, TDrawingContext index, TContainerRecord fmt): base (targetWorkbook, str, index, fmt)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// with the cache of its workbook (AllUsersReader.UsersCollection), and a second one of either kind
 	/// under the same cache is rejected as a duplicate.
 	/// </summary>
-	internal class Issue101
+	internal class TDrawingGroupCache
 	{
 		internal PropertyMethod LazyCollection;
 		internal EditingMode FIsAliased;

@@ -690,7 +690,7 @@ namespace FlexCel.Core
 					return new StringOperator(3, localValue, field);
 
 				case 293:
-					return new Issue101(localValue, field);
+					return new TNormDistFunction(localValue, field);
 
 				case 294:
 					return new PowFixture(localValue, field);
@@ -858,7 +858,7 @@ namespace FlexCel.Core
 					return new TextAnchorNode(storeInDb, localValue, field);
 
 				case 538:
-					return new Issue101(localValue, field);
+					return new TNormDistFunction(localValue, field);
 
 				case 539:
 					return new NotJson3(localValue, field);

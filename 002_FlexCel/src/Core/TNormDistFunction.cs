@@ -7,9 +7,9 @@ namespace FlexCel.Core
 	/// Normal distribution. Arguments are read last to first: the cumulative flag, then sigma, mu
 	/// and x.
 	/// </summary>
-	internal sealed class Issue101 : Article
+	internal sealed class TNormDistFunction : Article
 	{
-		internal Issue101(TracedNode parameters, AuthorityFake range): base(4, parameters, range){}
+		internal TNormDistFunction(TracedNode parameters, AuthorityFake range): base(4, parameters, range){}
 		internal override object AddSubscriber(JpegFormat client, OrderLine state, BoxedCast cancellationToken, ProxyBase skip, SparkleWatcher rows)
 		{
 			bool densityFunction;

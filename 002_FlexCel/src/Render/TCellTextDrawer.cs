@@ -8,7 +8,7 @@ namespace FlexCel.Render
     /// Lays out and draws cell text. Coordinates are computed first (ForJob) and drawn afterwards
     /// (VisitTypeIs), so X and Y must hold one entry per line in TextLines.
     /// </summary>
-    internal static class Issue101
+    internal static class TCellTextDrawer
 	{
         private static bool Intersect(TUIRectangle Rect1, TUIRectangle Rect2, out TUIRectangle Result)
 		{

@@ -263,11 +263,11 @@ namespace FlexCel.Render
         internal ExcelFile FieldLayout;
         internal int TheRoute;
         internal TXlsCellRange[] Graph;
-        internal Issue504 IsPressed;
+        internal THtmlExportState IsPressed;
         internal string DefTag;
         internal bool GlowEffect;
 
-        internal MemberGetter(ExcelFile xls, string defTag, int copyAll, TXlsCellRange[] ranges, Issue504 nuSpec, bool verbose)
+        internal MemberGetter(ExcelFile xls, string defTag, int copyAll, TXlsCellRange[] ranges, THtmlExportState nuSpec, bool verbose)
         {
             this.FieldLayout = xls;
             this.DefTag = defTag;

@@ -6,7 +6,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    class Issue504
+    class THtmlExportState
     {
         #region Variables
         internal CommandBus AddMore;
@@ -31,7 +31,7 @@ namespace FlexCel.Render
         /// A null CSS information argument is replaced by an empty one, so Localizer is never null
         /// afterwards.
         /// </summary>
-        public Issue504(TCssInformation DbPath, TSheetSelector Persistence, IHtmlFontEvent EpochNumber, FlexCel.Core.TUIColor NewLine)
+        public THtmlExportState(TCssInformation DbPath, TSheetSelector Persistence, IHtmlFontEvent EpochNumber, FlexCel.Core.TUIColor NewLine)
         {
             FireOnceNow = Persistence;
 

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         internal string BuildContent;
         internal string DefaultShown;
         public string FdInitOnly;
-        internal Issue504 Committed2;
+        internal TBarChartBase Committed2;
         internal int FromTime;
         internal bool PostBodyBox;
         internal bool OperatorsUnary;

@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
 			SchemaSet.ImContext.AddManager(LineVar, SchemaSet.MethodDecl, Issuer, SchemaSet.Geolocation == TSheetType.Chart);
 		}
 
-		internal void LayersChanged(Issue504 ShowTitleBar)
+		internal void LayersChanged(TBarChartBase ShowTitleBar)
 		{
 			ExcelFile Xls = RpAssociations == null ? null : RpAssociations.PaddingTop;
 			RpAssociations.CanSplit.MakeLevelsAuto(Xls, LineVar, ShowTitleBar, false);

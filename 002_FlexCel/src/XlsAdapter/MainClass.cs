@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Main Class for Xls format.
     /// </summary>
-    internal class MainClass : Issue504
+    internal class MainClass : TBarChartBase
     {
 		internal ExcelFile KeyByte;
 

@@ -4,9 +4,9 @@ using System.Drawing.Imaging;
 
 namespace FlexCel.XlsAdapter
 {
-    internal abstract class Issue504 : LeafReal128
+    internal abstract class TBarChartBase : LeafReal128
     {
-        protected Issue504()
+        protected TBarChartBase()
             : base(TChartType.Bar)
         {
         }
@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
         /// Copies the base state and this class's fields into the given target; OVERRIDE is
         /// deep-copied only when present, otherwise the target keeps its own.
         /// </summary>
-        public void TryReadLast(Issue504 AskForEndTime)
+        public void TryReadLast(TBarChartBase AskForEndTime)
         {
             this.FormatJson(AskForEndTime);
             AskForEndTime.CompleteLast = this.CompleteLast;

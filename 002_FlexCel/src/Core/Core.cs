@@ -221,7 +221,7 @@ namespace FlexCel.Core
                 98 => new InstallOption(ShouldBeMapped, Func),
                 99 => new EventType(ShouldBeMapped, Func),
                 229 => new CapturedKind(ShouldBeMapped, Func),
-                230 => new Issue313(ShouldBeMapped, Func),
+                230 => new TNFunction(ShouldBeMapped, Func),
                 231 => new FakeSkill(ShouldBeMapped, Func),
                 232 => new Shorthand(ShouldBeMapped, Func),
                 233 => new MockEndPoint(ShouldBeMapped, Func),

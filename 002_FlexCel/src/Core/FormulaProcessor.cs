@@ -436,7 +436,7 @@ namespace FlexCel.Core
             case 130:
                 return new FubuMode(validations, checkSize);
             case 131:
-                return new Issue313(validations, checkSize);
+                return new TNFunction(validations, checkSize);
             case 13:
                 return new ExitCommand(fkz, validations, checkSize);
             case 14:

@@ -2,9 +2,9 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class Issue313: CSDemo
+    internal sealed class TNFunction: CSDemo
     {
-        internal Issue313(OAuthProvider Data, TrampolineSym Symbol): base(1, Data, Symbol)
+        internal TNFunction(OAuthProvider Data, TrampolineSym Symbol): base(1, Data, Symbol)
         {
         }
 

@@ -48,10 +48,10 @@ namespace FlexCel.AddinFunctions
         }
     }
 
-    internal class Issue313 : IUserDefinedFunctionAggregator
+    internal class ValueListAggregator : IUserDefinedFunctionAggregator
     {
         List<double> values;
-        public Issue313()
+        public ValueListAggregator()
         {
             values = new List<double>();
         }

@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
     /// most elements), the position only (layoutTarget, the x and y modes and values; a data label's layout) or the
     /// size only (the w and h modes and values; the c15 layout of a data label, which holds only w and h).
     /// </summary>
-    enum Issue313
+    enum TManualLayoutParts
     {
         First,
         Second,

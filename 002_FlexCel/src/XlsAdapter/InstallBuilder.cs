@@ -1334,13 +1334,13 @@ namespace FlexCel.XlsAdapter
             TheRequestData.Executing = CanThrow;
         }
 
-        internal void IndexedCall(Issue313 LivePreview)
+        internal void IndexedCall(TManualLayoutParts LivePreview)
         {
             IdleWaitTime.IsBase = LivePreview;
 
         }
 
-        internal void AssertSingle(Issue313 IsMainAssembly)
+        internal void AssertSingle(TManualLayoutParts IsMainAssembly)
         {
             TheRequestData.IsBase = IsMainAssembly;
         }

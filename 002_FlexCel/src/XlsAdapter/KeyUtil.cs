@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
 		private void HasAnyClaim(KeyUtil Policies, FakePolicy3 LogUsername, bool ShowBaseTypes)
 		{
 			Policies.BasePath = (MessageOpcode)TheBuildMethod.SearchWraps(BasePath, LogUsername);
-			Policies.IsBase = (Issue313)TheBuildMethod.SearchWraps(IsBase, LogUsername);
+			Policies.IsBase = (TManualLayoutParts)TheBuildMethod.SearchWraps(IsBase, LogUsername);
 
             Policies.MiniWeb = MiniWeb.WaitForCall(LogUsername);
             Policies.UndoGroup = UndoGroup.CachedVarName(LogUsername);
@@ -487,7 +487,7 @@ namespace FlexCel.XlsAdapter
 		internal void SetLifetime()
 		{
 			if(BasePath == null) BasePath = MessageOpcode.FindMin(ModuleCompiled);
-			if(IsBase == null) IsBase = new Issue313();
+			if(IsBase == null) IsBase = new TManualLayoutParts();
 
 			MiniWeb.IsMember();
 			UndoGroup.TestAddRange(false);

@@ -765,7 +765,7 @@ namespace FlexCel.XlsAdapter
 			int ServerHi = Bindings[EscChar][PackingJsFile].ServerHi;
 			if (Shutdown.SomeUtcTime == null) return null;
 			NamingRule Attr8 = (NamingRule)Shutdown.SomeUtcTime.NthdayOfWeek;
-			Issue313 Deactivate = Shutdown.SetParameters(); //Can be null.
+			TManualLayoutParts Deactivate = Shutdown.SetParameters(); //Can be null.
 			FakeView Sdk30 = Shutdown.BaseTestMethod();
 			TShapeOptionList AllowInvalidCN = Sdk30.AsLine();
 

@@ -523,14 +523,14 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void ParseGitConfig(Redirectable data, bool childOverrides)
         {
-            StartManually(data, childOverrides, context.Distribution, Issue313.ge1eb18839b48488ba84cad002d488f4a);            
+            StartManually(data, childOverrides, context.Distribution, TManualLayoutParts.ge1eb18839b48488ba84cad002d488f4a);            
         }
 
         /// <summary>
         /// A null layout still writes an empty layout element. isMidpoint switches off the comment
         /// that is otherwise added to the element.
         /// </summary>
-        private void StartManually(Redirectable layout, bool isMidpoint, string prefix, Issue313 layoutTarget)
+        private void StartManually(Redirectable layout, bool isMidpoint, string prefix, TManualLayoutParts layoutTarget)
         {
             context.CachedValues("layout", prefix, addComment : !isMidpoint);
 
@@ -548,31 +548,31 @@ namespace FlexCel.XlsAdapter
         /// layoutTarget, xMode, yMode, x and y; another drops wMode, hMode, w and h. The mode
         /// elements come before the coordinates, as the schema order requires.
         /// </summary>
-        private void EmitArrayNew(ConvCast data, Issue313 layoutTarget)
+        private void EmitArrayNew(ConvCast data, TManualLayoutParts layoutTarget)
         {
             if (data == null) return;
             context.Test1747("manualLayout");
 
-            if (layoutTarget != Issue313.p4df941bad9414485a1db493fc5bfce2b)
+            if (layoutTarget != TManualLayoutParts.p4df941bad9414485a1db493fc5bfce2b)
             {
                 Discover(data.c92a17def8fdc4e91a16bf95203f3c3de);
                 RemapToken("xMode", data.na42011cad2294b90a3dfae85e9f353ac);
                 RemapToken("yMode", data.g339458c4c379438aacdbb6eb03c0c81f);
             }
 
-            if (layoutTarget != Issue313.c8b19b44b9e264f45929e350fea09a36b)
+            if (layoutTarget != TManualLayoutParts.c8b19b44b9e264f45929e350fea09a36b)
             {
                 RemapToken("wMode", data.i5dc73a06789c48899eff18aa72c58d54);
                 RemapToken("hMode", data.l8c8295c7ac0c4d0786a787ebbd7a306c);
             }
 
-            if (layoutTarget != Issue313.p4df941bad9414485a1db493fc5bfce2b)
+            if (layoutTarget != TManualLayoutParts.p4df941bad9414485a1db493fc5bfce2b)
             {
                 ToGraph("x", data.eeb44327c9dfb4e5aa2ccc45c78c2f428);
                 ToGraph("y", data.hafafb960fb69434d90f0e70a24d84e79);
             }
 
-            if (layoutTarget != Issue313.c8b19b44b9e264f45929e350fea09a36b)
+            if (layoutTarget != TManualLayoutParts.c8b19b44b9e264f45929e350fea09a36b)
             {
                 ToGraph("w", data.db2a0d20165174039ab8b4f129252b7c2);
                 ToGraph("h", data.g79118f30a76b46709732f12ef01f694b);
@@ -724,7 +724,7 @@ namespace FlexCel.XlsAdapter
         private void VisitChoice(SearchScope data, TKeptXmlElementList dLblsTag)
         {
 
-            StartManually(data.g4f74d63563c54347b6ae86e675c21e04, false, context.Distribution, Issue313.c8b19b44b9e264f45929e350fea09a36b);
+            StartManually(data.g4f74d63563c54347b6ae86e675c21e04, false, context.Distribution, TManualLayoutParts.c8b19b44b9e264f45929e350fea09a36b);
             TestTrueFalse(data.zbde464f82e424fe5888b5e722cc01c4a);
             ArrayOrder(data.m1c806a577fe44424955005e960154d25, false);
 
@@ -754,7 +754,7 @@ namespace FlexCel.XlsAdapter
                 tempLayout.u5707b77d4f0a48ef97cfe3c1ca223be7 = new ConvCast();
                 tempLayout.u5707b77d4f0a48ef97cfe3c1ca223be7.db2a0d20165174039ab8b4f129252b7c2 = data.g4f74d63563c54347b6ae86e675c21e04.u5707b77d4f0a48ef97cfe3c1ca223be7.db2a0d20165174039ab8b4f129252b7c2; 
                 tempLayout.u5707b77d4f0a48ef97cfe3c1ca223be7.g79118f30a76b46709732f12ef01f694b = data.g4f74d63563c54347b6ae86e675c21e04.u5707b77d4f0a48ef97cfe3c1ca223be7.g79118f30a76b46709732f12ef01f694b;
-                StartManually(tempLayout, false, "c15", Issue313.p4df941bad9414485a1db493fc5bfce2b);
+                StartManually(tempLayout, false, "c15", TManualLayoutParts.p4df941bad9414485a1db493fc5bfce2b);
             }
         }
 

@@ -10,7 +10,7 @@ namespace FlexCel.Render
     /// Members are not listed in value order. Each member without a value is one more than the
     /// member just above it, so moving a line can change its value.
     /// </summary>
-    internal enum Issue313 : int
+    internal enum TRenderCodes : int
     {
         Aspect34,
         LastException = 53,

@@ -279,7 +279,7 @@ namespace FlexCel.Core
             isDoubleKeysSorted = false;
         }
 
-        private void Issue328(string v, int p)
+        private void AddStringKey(string v, int p)
         {
             if (sKeys == null) sKeys = new List<FakePolicy3>();
             sKeys.Add(new FakePolicy3(v, p));
@@ -302,7 +302,7 @@ namespace FlexCel.Core
         {
             if (i is double) LogProc((double)i, p);
             string s = i as string;
-            if (s != null) Issue328(s, p);
+            if (s != null) AddStringKey(s, p);
             if (i is bool) ConvertEntity((bool)i, p);
         }
 

@@ -857,9 +857,9 @@ namespace FlexCel.Draw
         {
         }//End of method GetCommand.SqlObservable
 
-        public void Issue328()
+        public void ResetMarkedContentIds()
         {
-        }//End of method Issue328.SqlObservable
+        }//End of method ResetMarkedContentIds.SqlObservable
 
         public void IsCollection(int Member5, int CustomState)
         {

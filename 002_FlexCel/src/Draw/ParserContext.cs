@@ -879,7 +879,7 @@ namespace FlexCel.Draw
         public void GetCommand()
         { }
 
-        public void Issue328()
+        public void ResetMarkedContentIds()
         { }
 
         public void IsCollection(int WebSiteName, int CurrentPath)

@@ -14,7 +14,7 @@ namespace FlexCel.Render
 		}
 
         /// <summary>
-        /// Marked-content ids count up within a page from zero, which Issue328 sets. Each tagged
+        /// Marked-content ids count up within a page from zero, which ResetMarkedContentIds sets. Each tagged
         /// block uses the current id and then advances it, so ids are never reused on a page.
         /// </summary>
         public void AddConstructor(int tagId, int mcid)
@@ -82,7 +82,7 @@ namespace FlexCel.Render
             pdf.TagContentEnd();
         }
 
-        public void Issue328()
+        public void ResetMarkedContentIds()
         {
             currentMcid = 0;
         }

@@ -210,7 +210,7 @@ namespace FlexCel.Render
         }
 
 		public override void WriteEndObject() {}
-		public override void Issue328() {}
+		public override void ResetMarkedContentIds() {}
 
 		public override void AtMinute()
 		{

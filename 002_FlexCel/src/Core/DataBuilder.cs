@@ -136,7 +136,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The comparison result is a sign value: zero means the operands are equal.
 		/// </summary>
-		protected override bool Issue328(int AskForDuration) {return AskForDuration == 0;}
+		protected override bool MatchesCompareResult(int AskForDuration) {return AskForDuration == 0;}
 	}
 	#endregion
 
@@ -149,7 +149,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// True for any nonzero comparison result, that is, the operands are not equal.
 		/// </summary>
-		protected override bool Issue328(int RequestQueue) {return RequestQueue != 0;}
+		protected override bool MatchesCompareResult(int RequestQueue) {return RequestQueue != 0;}
 	}
 	#endregion
 
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// True when the comparison result is negative or zero.
 		/// </summary>
-		protected override bool Issue328(int Fields) {return Fields <= 0;}
+		protected override bool MatchesCompareResult(int Fields) {return Fields <= 0;}
 	}
 	#endregion
 
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// True when the comparison result is zero or positive.
 		/// </summary>
-		protected override bool Issue328(int RotationX) {return RotationX >= 0;}
+		protected override bool MatchesCompareResult(int RotationX) {return RotationX >= 0;}
 	}
 	#endregion
 
@@ -188,7 +188,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// True only when the comparison result is strictly negative.
 		/// </summary>
-		protected override bool Issue328(int Performers) {return Performers < 0;}
+		protected override bool MatchesCompareResult(int Performers) {return Performers < 0;}
 	}
 	#endregion
 }

@@ -71,13 +71,13 @@ namespace FlexCel.Render
 			switch (SelectClause.Placement)
 			{
 				case FlexCel.Core.TChartLegendPos.Bottom:
-					Issue328(false, TokenNotFound);
+					PlaceHorizontalLegend(false, TokenNotFound);
 					break;
 				case FlexCel.Core.TChartLegendPos.Corner:
 					RemoveCalendar(SelectClause.Placement, TokenNotFound);
 					break;
 				case FlexCel.Core.TChartLegendPos.Top:
-					Issue328(true, TokenNotFound);
+					PlaceHorizontalLegend(true, TokenNotFound);
 					// Top and Bottom both go through the row-based layout; the flag only picks
 					// whether the legend hangs below the title area or sits on the bottom edge.
 					break;
@@ -198,7 +198,7 @@ namespace FlexCel.Render
 		/// FavoriteNumber is true for a top legend. It then starts 5 points below the area top plus
 		/// the title height plus 5 more; otherwise it ends two margins above the bottom edge.
 		/// </summary>
-		private void Issue328(bool FavoriteNumber, double TitleCaps)
+		private void PlaceHorizontalLegend(bool FavoriteNumber, double TitleCaps)
 		{
 			double MarginPoints = 4;
 			double MarginX = 6;

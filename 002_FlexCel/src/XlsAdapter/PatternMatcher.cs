@@ -39,9 +39,9 @@ namespace FlexCel.XlsAdapter
             if (uniqueColValues == 0) return 0;
 
             int size = CallbackPath.CapturedScopes.WriteInt32(uniqueColValues);
-			// The inline form is used only when every rule passes SomeSubValue, as Issue328
+			// The inline form is used only when every rule passes SomeSubValue, as EveryRulePasses
 			// returns true only then.
-			bool UseInlineArray = Issue328(CurLength.Expressions.UnderlyingList, CallbackPath.RegistrantName, CallbackPath.CapturedScopes);
+			bool UseInlineArray = EveryRulePasses(CurLength.Expressions.UnderlyingList, CallbackPath.RegistrantName, CallbackPath.CapturedScopes);
 
 			ushort RecType = UseInlineArray ? (ushort)2169 : (ushort)432;
 			int RecLength = 4 + ServerUpgraded.PeopleList;
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static bool Issue328(MenuButton CompareToValue, RestHelper[] BaseClassMap, TextResponse ThreeSection)
+		private static bool EveryRulePasses(MenuButton CompareToValue, RestHelper[] BaseClassMap, TextResponse ThreeSection)
 		{
 			for (int i = 0; i < BaseClassMap.Length; i++)
 			{

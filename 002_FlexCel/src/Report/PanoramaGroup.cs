@@ -28,7 +28,7 @@ namespace FlexCel.Report
 		  object obj = s.Substring(f, i - f);
 			TRichString tr = oValue as TRichString;
 			if (tr != null) obj = new TRichString((string)obj, tr, f);
-			ret.Issue328(new ConsoleDriver(ret, obj));
+			ret.AddPart(new ConsoleDriver(ret, obj));
 			f = i;
 		}
 
@@ -286,7 +286,7 @@ namespace FlexCel.Report
 			// value.
 			if (!(oValue is string) && !(oValue is TRichString))
 			{
-				ret.Issue328(new ConsoleDriver(ret, oValue));
+				ret.AddPart(new ConsoleDriver(ret, oValue));
 				return ret;
 			}
 
@@ -351,23 +351,23 @@ namespace FlexCel.Report
 								break;
 
 							case TValueType.IF:
-								ret.Issue328(ChromeBehavior.SaveList(xls, cells, c, PropName, report, ret, tag, param));
+								ret.AddPart(ChromeBehavior.SaveList(xls, cells, c, PropName, report, ret, tag, param));
 								break;
 
 							case TValueType.IFS:
-								ret.Issue328(ChildDto.ToRoute(xls, cells, c, PropName, report, ret, tag, param));
+								ret.AddPart(ChildDto.ToRoute(xls, cells, c, PropName, report, ret, tag, param));
 								break;
 
 							case TValueType.SWITCH:
-								ret.Issue328(OAuthType.IsUsingLine(xls, cells, c, PropName, report, ret, tag, param));
+								ret.AddPart(OAuthType.IsUsingLine(xls, cells, c, PropName, report, ret, tag, param));
 								break;
 
 							case TValueType.Evaluate:
-								ret.Issue328(HardLinkCopy.AddNonceRow(tag.ToString(), param, ret, xls, PropName, report, cells));
+								ret.AddPart(HardLinkCopy.AddNonceRow(tag.ToString(), param, ret, xls, PropName, report, cells));
 								break;
 
 							case TValueType.Equal:
-								ret.Issue328(MvxApplicable.OnCollapsing(xls, cells, c, PropName, report, tag.ToString(), ret, param, -1));
+								ret.AddPart(MvxApplicable.OnCollapsing(xls, cells, c, PropName, report, tag.ToString(), ret, param, -1));
 								break;
 
 							case TValueType.Preprocess:
@@ -377,7 +377,7 @@ namespace FlexCel.Report
 								break;
 
 							case TValueType.Defined:
-								ret.Issue328(new SystemMessage(ret, tag, param, cells, report, PropName));
+								ret.AddPart(new SystemMessage(ret, tag, param, cells, report, PropName));
 								break;
 
 							case TValueType.DefinedFormat:
@@ -387,7 +387,7 @@ namespace FlexCel.Report
 									TOneCellValue cValue = StringifyHtml(param.ToString(), xls, cells, FromFont, PropName, report);
 									IsExpression parsedVarName = new IsExpression(report.BaseCommitRev, report.TagWrap);
 
-									ret.Issue328(TypeNameKey.CreateRSA(tag.ToString(), ret, cValue, parsedVarName));
+									ret.AddPart(TypeNameKey.CreateRSA(tag.ToString(), ret, cValue, parsedVarName));
 								}
 								break;
 
@@ -403,7 +403,7 @@ namespace FlexCel.Report
 									TOneCellValue[] expression = GetLanguage(xls, cells, PropName, report, Params, 1);
 
 									IsExpression parsedVarName = new IsExpression(report.BaseCommitRev, report.TagWrap);
-									ret.Issue328(DoubleClass.GetEncodedPath(tag.ToString(), ret, new ThreadSym32(parsedVarName, null, cValue, expression, W, V)));
+									ret.AddPart(DoubleClass.GetEncodedPath(tag.ToString(), ret, new ThreadSym32(parsedVarName, null, cValue, expression, W, V)));
 								}
 								break;
 
@@ -417,7 +417,7 @@ namespace FlexCel.Report
 								{
 									FlxMessages.ThrowException(FlxErr.ErrInvalidHtmlParam, ctlParamResult[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), TFormulaMessages.TokenString(TFormulaToken.fmTrue));
 								}
-								ret.Issue328(new FlexCel.Core.BinderWrapper(tag.ToString(), ret, htmlMode));
+								ret.AddPart(new FlexCel.Core.BinderWrapper(tag.ToString(), ret, htmlMode));
 								break;
 
 							case TValueType.FormatRange:
@@ -433,7 +433,7 @@ namespace FlexCel.Report
 									TOneCellValue[] expression = GetLanguage(xls, cells, PropName, report, Params, 2);
 
 									IsExpression parsedVarName = new IsExpression(report.BaseCommitRev, report.TagWrap);
-									ret.Issue328(new FieldsSample(tag.ToString(), ret, new ThreadSym32(parsedVarName, cValue1, cValue2, expression, W, V)));
+									ret.AddPart(new FieldsSample(tag.ToString(), ret, new ThreadSym32(parsedVarName, cValue1, cValue2, expression, W, V)));
 								}
 								break;
 
@@ -452,7 +452,7 @@ namespace FlexCel.Report
 									IsExpression parsedVarName = new IsExpression(report.BaseCommitRev, report.TagWrap);
 									ret.FirstPunct = parsedVarName;
 
-									ret.Issue328(new EnumSerializer(tag.ToString(), tv, -1));
+									ret.AddPart(new EnumSerializer(tag.ToString(), tv, -1));
 								}
 								break;
 
@@ -471,7 +471,7 @@ namespace FlexCel.Report
 									IsExpression parsedVarName = new IsExpression(report.BaseCommitRev, report.TagWrap);
 									ret.ElementResult = parsedVarName;
 
-									ret.Issue328(new EnumSerializer(tag.ToString(), tv, -1));
+									ret.AddPart(new EnumSerializer(tag.ToString(), tv, -1));
 								}
 								break;
 
@@ -480,19 +480,19 @@ namespace FlexCel.Report
 								// Up to five arguments are accepted, and missing ones are left
 								// null rather than raising an error.
 								CancelAsync(tag, param, rHParamResult, true);
-								ret.Issue328(new GeocodePoint(tag.ToString(), ret, rHParamResult, xls, cells, PropName, report));
+								ret.AddPart(new GeocodePoint(tag.ToString(), ret, rHParamResult, xls, cells, PropName, report));
 								break;
 
 							case TValueType.ColumnWidth:
 								TRichString[] cWParamResult = new TRichString[5];
 								CancelAsync(tag, param, cWParamResult, true);
-								ret.Issue328(new FlexCel.Core.AuthorityFake(tag.ToString(), ret, cWParamResult, xls, cells, PropName, report));
+								ret.AddPart(new FlexCel.Core.AuthorityFake(tag.ToString(), ret, cWParamResult, xls, cells, PropName, report));
 								break;
 
 							case TValueType.AutofitSettings:
 								TRichString[] autofitParamResult = new TRichString[5];
 								CancelAsync(tag, param, autofitParamResult, true);
-								ret.Issue328(new HttpParameter(tag.ToString(), ret,
+								ret.AddPart(new HttpParameter(tag.ToString(), ret,
 									autofitParamResult[0].ToString().Trim(),
 									FlexCel.Core.RavenSnapshot.AssertHelper(autofitParamResult[1]).Trim(),
 									FlexCel.Core.RavenSnapshot.AssertHelper(autofitParamResult[2]).Trim(),
@@ -504,7 +504,7 @@ namespace FlexCel.Report
 								int FromFont1 = -1;
 								TRichString[] delRngParamRes = new TRichString[2];
 								DoResolve(tag, param, delRngParamRes);
-								ret.Issue328(new TypeOfPattern(tag.ToString(), ret, new UpsertCommand(StringifyHtml(delRngParamRes[0].ToString(), xls, cells, FromFont1, PropName, report),
+								ret.AddPart(new TypeOfPattern(tag.ToString(), ret, new UpsertCommand(StringifyHtml(delRngParamRes[0].ToString(), xls, cells, FromFont1, PropName, report),
 									TryRead(delRngParamRes[1].ToString(), tag.ToString()), W, V)));
 								break;
 
@@ -513,95 +513,95 @@ namespace FlexCel.Report
 								// every column or row. The relative keyword limits it to the
 								// band's own iteration range.
 								if (CommandMode1(tag, param))
-									ret.Issue328(new Associative(tag.ToString(), ret, new MongoServer(0, 1, FlxConsts.Max_Columns + 1, 0)));
+									ret.AddPart(new Associative(tag.ToString(), ret, new MongoServer(0, 1, FlxConsts.Max_Columns + 1, 0)));
 								else
-									ret.Issue328(new Associative(tag.ToString(), ret, new MongoServer(0, PropName.Iterations.Left, PropName.Iterations.Right, 0)));
+									ret.AddPart(new Associative(tag.ToString(), ret, new MongoServer(0, PropName.Iterations.Left, PropName.Iterations.Right, 0)));
 								break;
 
 							case TValueType.DeleteCol:
 								if (CommandMode1(tag, param))
-									ret.Issue328(new CompileAsset(tag.ToString(), ret, new ElementAuto(0, 1, FlxConsts.Max_Rows + 1, 0)));
+									ret.AddPart(new CompileAsset(tag.ToString(), ret, new ElementAuto(0, 1, FlxConsts.Max_Rows + 1, 0)));
 								else
-									ret.Issue328(new CompileAsset(tag.ToString(), ret, new ElementAuto(0, PropName.Iterations.Top, PropName.Iterations.Bottom, 0)));
+									ret.AddPart(new CompileAsset(tag.ToString(), ret, new ElementAuto(0, PropName.Iterations.Top, PropName.Iterations.Bottom, 0)));
 								break;
 
 							case TValueType.MergeRange:
 								TRichString[] mRParamResult = new TRichString[1];
 								DoResolve(tag, param, mRParamResult);
-								ret.Issue328(new Topics(xls, cells, PropName, report, tag.ToString(), ret, mRParamResult[0].ToString()));
+								ret.AddPart(new Topics(xls, cells, PropName, report, tag.ToString(), ret, mRParamResult[0].ToString()));
 								break;
 
 							case TValueType.Formula:
-								ret.Issue328(new NodeReplaced(tag.ToString(), ret));
+								ret.AddPart(new NodeReplaced(tag.ToString(), ret));
 								break;
 
 							case TValueType.Ref:
 								List<TRichString> arrayParams = new List<TRichString>();
 								BaseTestMethod(tag, param, arrayParams);
-								ret.Issue328(new SetState(xls, ret, tag.ToString(), arrayParams));
+								ret.AddPart(new SetState(xls, ret, tag.ToString(), arrayParams));
 								break;
 
 							case TValueType.ImgSize:
-								ret.Issue328(AdoOptions.WordFromBlank(xls, cells, PropName, report, ret, tag, param));
+								ret.AddPart(AdoOptions.WordFromBlank(xls, cells, PropName, report, ret, tag, param));
 								break;
 
 							case TValueType.ImgPos:
-								ret.Issue328(PdbScope.GetLineNumber(xls, cells, PropName, report, ret, tag, param));
+								ret.AddPart(PdbScope.GetLineNumber(xls, cells, PropName, report, ret, tag, param));
 								break;
 
 							case TValueType.ImgFit:
-								ret.Issue328(DarkenBlendOp.ReadTypeName(xls, cells, PropName, report, ret, tag, param));
+								ret.AddPart(DarkenBlendOp.ReadTypeName(xls, cells, PropName, report, ret, tag, param));
 								break;
 
 							case TValueType.ImgDelete:
-								ret.Issue328(new InputKind(FlexCel.Core.RavenSnapshot.AssertHelper(tag), ret));
+								ret.AddPart(new InputKind(FlexCel.Core.RavenSnapshot.AssertHelper(tag), ret));
 								break;
 
 							case TValueType.Lookup:
-								ret.Issue328(CustomMod.DoImpersonate(xls, cells, PropName, report, ret, tag, param));
+								ret.AddPart(CustomMod.DoImpersonate(xls, cells, PropName, report, ret, tag, param));
 								break;
 
 							case TValueType.Array:
-								ret.Issue328(AspHelper.GetKeyMapping1(xls, cells, PropName, report, ret, tag, param));
+								ret.AddPart(AspHelper.GetKeyMapping1(xls, cells, PropName, report, ret, tag, param));
 								break;
 
 							case TValueType.Include:
 								if (report != null)
-									ret.Issue328(CircleBrush.TestHsl(xls, cells, PropName, report, ret, tag, param));
+									ret.AddPart(CircleBrush.TestHsl(xls, cells, PropName, report, ret, tag, param));
 								else
-									ret.Issue328(new EnumSerializer(tag.ToString(), tv, -1));
+									ret.AddPart(new EnumSerializer(tag.ToString(), tv, -1));
 								break;
 
 							case TValueType.Regex:
-								ret.Issue328(MethodDefSig.TestPolygon2D(xls, cells, c, PropName, report, ret, tag, param));
+								ret.AddPart(MethodDefSig.TestPolygon2D(xls, cells, c, PropName, report, ret, tag, param));
 								break;
 
 							case TValueType.HPageBreak:
-								ret.Issue328(new CountedTagger(tag.ToString(), ret));
+								ret.AddPart(new CountedTagger(tag.ToString(), ret));
 								break;
 
 							case TValueType.VPageBreak:
-								ret.Issue328(new ProcessHelper(tag.ToString(), ret));
+								ret.AddPart(new ProcessHelper(tag.ToString(), ret));
 								break;
 
 							case TValueType.AutoPageBreaks:
-								ret.Issue328(Base64Helpers.Test2142(tag, ret, param));
+								ret.AddPart(Base64Helpers.Test2142(tag, ret, param));
 								break;
 
 							case TValueType.Aggregate:
-								ret.Issue328(ArgReader.IntFromYaml(xls, cells, c, ret, tag, param, PropName, report));
+								ret.AddPart(ArgReader.IntFromYaml(xls, cells, c, ret, tag, param, PropName, report));
 								break;
 
 							case TValueType.List:
-								ret.Issue328(LeafNestTypeEx.BindWhere(xls, cells, c, ret, tag, param, PropName, report));
+								ret.AddPart(LeafNestTypeEx.BindWhere(xls, cells, c, ret, tag, param, PropName, report));
 								break;
 
 							case TValueType.DbValue:
-								ret.Issue328(BlobProperties.TestLength9(xls, cells, c, ret, tag, param, PropName, report));
+								ret.AddPart(BlobProperties.TestLength9(xls, cells, c, ret, tag, param, PropName, report));
 								break;
 
 							default:
-								ret.Issue328(new EnumSerializer(tag.ToString(), tv, -1));
+								ret.AddPart(new EnumSerializer(tag.ToString(), tv, -1));
 								break;
 						}
 					}
@@ -623,7 +623,7 @@ namespace FlexCel.Report
 							// cached expressions, report variables, user functions, inline default
 							// values, and then data fields.
 							if (cells.EndConstructor != null && cells.EndConstructor.ContainsKey(simplerExTag))
-								ret.Issue328(new MvxApplicable(tag.ToString(), ret, cells.EndConstructor[simplerExTag], mergedFont));
+								ret.AddPart(new MvxApplicable(tag.ToString(), ret, cells.EndConstructor[simplerExTag], mergedFont));
 							else if (cachedValues != null && cachedValues.ContainsKey(simplerExTag))
 							{
 								// The depth counter is raised around nested expression evaluation
@@ -638,7 +638,7 @@ namespace FlexCel.Report
 								ModelBind sourceTableInfo = cachedValues[simplerExTag];
 								PlainScript VarTable = IsCorrupt(sourceTableInfo, tag, param, xls, cells, PropName, report);
 
-								ret.Issue328(new MvxApplicable(tag.ToString(), ret,
+								ret.AddPart(new MvxApplicable(tag.ToString(), ret,
 									StringifyHtml(sourceTableInfo.EnglishOnly, xls, new MetroImage(cells.CloseTypes, VarTable), c, PropName, report), mergedFont));
 
 								// This decrement is skipped if evaluation throws, so the counter
@@ -646,23 +646,23 @@ namespace FlexCel.Report
 								cells.CloseTypes--;
 							}
 							else if (variablesTable != null && variablesTable.ContainsKey(simplerExTag))
-								ret.Issue328(new FromDateTime(tag.ToString(), ret, variablesTable[simplerExTag], mergedFont));
+								ret.AddPart(new FromDateTime(tag.ToString(), ret, variablesTable[simplerExTag], mergedFont));
 							else if (safeMethods != null && safeMethods.ContainsKey(simplerExTag))
 							{
-								ret.Issue328(ContainsASrc.ReadXmlString(xls, cells, PropName, report, safeMethods[simplerExTag], ret, tag, param, mergedFont));
+								ret.AddPart(ContainsASrc.ReadXmlString(xls, cells, PropName, report, safeMethods[simplerExTag], ret, tag, param, mergedFont));
 							}
 							else if (iParam >= 0)
 							{
                                 TRichString valStr = tag.Substring(iParam + 1);
-								ret.Issue328(new MvxApplicable(tag.ToString(CultureInfo.InvariantCulture), ret, StringifyHtml(TransformToCss(xls, valStr, ref c), xls, cells, c, PropName, report), mergedFont));
+								ret.AddPart(new MvxApplicable(tag.ToString(CultureInfo.InvariantCulture), ret, StringifyHtml(TransformToCss(xls, valStr, ref c), xls, cells, c, PropName, report), mergedFont));
 							}
 							else if (dbIndex > 0)
-								ret.Issue328(PrivateSetter.IsCoreTable(xls, cells, c, ret, tag, PropName, mergedFont, report, lower));
+								ret.AddPart(PrivateSetter.IsCoreTable(xls, cells, c, ret, tag, PropName, mergedFont, report, lower));
 							else
 								FlxMessages.ThrowException(FlxErr.ErrPropertyNotFound, simplerExTag);
 						}
 						else
-							ret.Issue328(PrivateSetter.IsCoreTable(xls, cells, c, ret, tag, PropName, mergedFont, report, lower));
+							ret.AddPart(PrivateSetter.IsCoreTable(xls, cells, c, ret, tag, PropName, mergedFont, report, lower));
 
 					}
 

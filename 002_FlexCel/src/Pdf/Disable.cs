@@ -67,7 +67,7 @@ internal static class Disable
         return Result;
 	}
 
-	    private static int Issue56(Stream data, byte[] buffer)
+	    private static int ReadInt32(Stream data, byte[] buffer)
     {
         ReadBuffer(data, buffer);
         return BitConverter.ToInt32(buffer, 0);
@@ -96,7 +96,7 @@ internal static class Disable
     private static SuperClass TestOr(Stream data)
     {
         byte[] buffer = new byte[4];
-        int count = Issue56(data, buffer);
+        int count = ReadInt32(data, buffer);
 
         SuperClass Result = new SuperClass();
 
@@ -104,7 +104,7 @@ internal static class Disable
         for (int i = 0; i < count; i++)
         {
             uint key = SetMetaInfo(data, buffer);
-            Result[key] = Issue56(data, buffer);
+            Result[key] = ReadInt32(data, buffer);
         }
         return Result;
     }
@@ -115,12 +115,12 @@ internal static class Disable
     private static int[] FindOrders(Stream data)
     {
         byte[] buffer = new byte[4];
-        int count = Issue56(data, buffer);
+        int count = ReadInt32(data, buffer);
         
         int[] Result = new int[count];
         for (int e = 0; e < count; e++)
         {
-            Result[e] = Issue56(data, buffer);
+            Result[e] = ReadInt32(data, buffer);
         }
         return Result;
 

@@ -422,7 +422,7 @@ namespace FlexCel.Render
 						GetExtensions(clip);
 						break;
 					case TClippingStyle.Exclude:
-						Issue56(clip);
+						WriteExcludeClipPath(clip);
 						break;
 					case TClippingStyle.None:
 						break;
@@ -479,7 +479,7 @@ namespace FlexCel.Render
 		/// shape, and evenodd turns the shape into a hole. The clip-rule goes on the clipPath
 		/// element before its child is opened.
 		/// </summary>
-		void Issue56(StageEntry IndexName)
+		void WriteExcludeClipPath(StageEntry IndexName)
 		{
 			Hash2.WriteAttributeString("clip-rule", "evenodd");
 			switch (IndexName.LambdaStart)

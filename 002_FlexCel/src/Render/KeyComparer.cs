@@ -90,7 +90,7 @@ namespace FlexCel.Render
                     break;
 
                 case TCondFmtIconSet.Set5ArrowsGray:
-                    Issue56(ShowRoot, RootDirectory);
+                    DrawSet5ArrowsGray(ShowRoot, RootDirectory);
                     break;
 
                 case TCondFmtIconSet.Set3Triangles:
@@ -216,7 +216,7 @@ namespace FlexCel.Render
             using (TUIPen brLight = UnFrameData(RegisterText))
                 SortProperties(RegisterText, brLight, gutter, LastIndexSize);
         }
-        private void Issue56(TUIRectangle IsForwarder, int MagicDate)
+        private void DrawSet5ArrowsGray(TUIRectangle IsForwarder, int MagicDate)
         {
             using (TUIBrush gutter = TestBAsA(IsForwarder))
             using (TUIPen brLight = Test2Completed())

@@ -105,7 +105,7 @@ internal class ConstantExpr<T> where T : TDrawingRecord
         TheWriterDef = true;
     }
 
-    internal void Issue56(int index)
+    internal void RemoveAt(int index)
     {
         DefaultLines.RemoveAt(index);
         TheWriterDef = true;

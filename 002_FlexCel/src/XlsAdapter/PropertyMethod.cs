@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
                 int hashData;
                 if (InlineField.IsHole.CalcMD5(StartStateName, out hashData))
                 {
-                    InlineField.IsHole.Issue56(hashData);
+                    InlineField.IsHole.RemoveAt(hashData);
                 }
             }
             if (TheContentType != null)

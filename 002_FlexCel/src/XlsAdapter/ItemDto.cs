@@ -201,7 +201,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Gap width and depth default to 150 percent, which is returned as 1.5.
 		/// </summary>
-		private double Issue56()
+		private double ReadGapPercent()
 		{
 			return TestMoveTo(150);
 		}
@@ -2597,7 +2597,7 @@ namespace FlexCel.XlsAdapter
 				switch (EventReaderId.EnqueueEvents())
 				{
 					case "gapDepth":
-						serAre.StateClient = Issue56();
+						serAre.StateClient = ReadGapPercent();
 						break;
 					default:
 						GetMimeType(serAre);
@@ -2659,7 +2659,7 @@ namespace FlexCel.XlsAdapter
 				switch (EventReaderId.EnqueueEvents())
 				{
 					case "gapWidth":
-						m.ReflectionEx = Issue56();
+						m.ReflectionEx = ReadGapPercent();
 						break;
 					case "upBars":
 						MergeImpl(out m.FileExists);
@@ -2772,7 +2772,7 @@ namespace FlexCel.XlsAdapter
 				switch (EventReaderId.EnqueueEvents())
 				{
 					case "gapDepth":
-						ast.InvalidAclType = Issue56();
+						ast.InvalidAclType = ReadGapPercent();
 						break;
 					default:
 						SetSingle(ast);
@@ -3171,7 +3171,7 @@ namespace FlexCel.XlsAdapter
 				switch (EventReaderId.EnqueueEvents())
 				{
 					case "gapWidth":
-						serAre.EmptyTypes = Issue56();
+						serAre.EmptyTypes = ReadGapPercent();
 						break;
 					case "overlap": serAre.TcpEndpoint = ApiTaskAsync();
 						break;
@@ -3326,10 +3326,10 @@ namespace FlexCel.XlsAdapter
 				switch (EventReaderId.EnqueueEvents())
 				{
 					case "gapWidth":
-						serAre.CurrentRequest = Issue56();
+						serAre.CurrentRequest = ReadGapPercent();
 						break;
 					case "gapDepth":
-						serAre.DraggingState = Issue56();
+						serAre.DraggingState = ReadGapPercent();
 						break;
 					case "shape":
 						serAre.DebitedAmount = EndBreakLease();
@@ -3362,7 +3362,7 @@ namespace FlexCel.XlsAdapter
 						serAre.Asset1 = ToCairoColor();
 						break;
 					case "gapWidth":
-						serAre.LogsEnv = Issue56();
+						serAre.LogsEnv = ReadGapPercent();
 						break;
 					case "splitType":
 						serAre.ImageIdField = AssertSingle();

@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        public TUIColor Issue56(int ElseBlock)
+        public TUIColor GetPaletteColor(int ElseBlock)
         {
             if (ElseBlock >= HasGet || ElseBlock < 0)
                 XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, ElseBlock, "Palette Color Index", 0, HasGet - 1);

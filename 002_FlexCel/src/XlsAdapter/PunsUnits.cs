@@ -649,7 +649,7 @@ namespace FlexCel.XlsAdapter
 			return 6 + (ParentControls * MatchData.Databases);
 		}
 
-		internal void Issue56(MongoUtils YieldToken, CV_PMFR32_NVMA PrevTokenKind, TXlsCellRange IsDead)
+		internal void WritePageBreaks(MongoUtils YieldToken, CV_PMFR32_NVMA PrevTokenKind, TXlsCellRange IsDead)
 		{
 			if (IsDead == null)
 			{

@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 			for (int i = 0; i < ImExplicit; i++) EdgeBehavior[i].SendLocation(DeltaMethod[i]);
 		}
 
-		internal void Issue56(int RegimeCode, int CloSub, UnixUtils StompOldAppdb)
+		internal void ApplyOutsideRange(int RegimeCode, int CloSub, UnixUtils StompOldAppdb)
 		{
 			for (int i = ImExplicit - 1; i >= 0; i--)
 			{

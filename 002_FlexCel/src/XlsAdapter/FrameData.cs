@@ -1138,7 +1138,7 @@ namespace FlexCel.XlsAdapter
             AllowMutiple.CharBuffer.FlushTimer = Scenarios.ReadDocument(OptAttributes);
         }
 
-        internal void Issue56(byte[] IsWriteable)
+        internal void SetNoNamespace(byte[] IsWriteable)
         {
             IsIncrement.WebRequest.NoNamespace = Scenarios.ReadDocument(IsWriteable);
         }

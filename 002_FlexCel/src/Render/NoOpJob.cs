@@ -9,9 +9,9 @@ namespace FlexCel.Render
 	/// </summary>
 	internal class NoOpJob
 	{
-        private static TUIColor IsDeleteLeft(ExcelFile xls, TShapeProperties sp, uint col, double opacity, bool applyOpacity2, out bool noLine, int p_UseFixHackForBug27648Count) 
+        private static TUIColor IsDeleteLeft(ExcelFile xls, TShapeProperties sp, uint col, double opacity, bool applyOpacity2, out bool noLine, int recursionDepth) 
 		{
-			TUIColor c = GetQueryAsync(xls, sp, col, applyOpacity2, out noLine, p_UseFixHackForBug27648Count);
+			TUIColor c = GetQueryAsync(xls, sp, col, applyOpacity2, out noLine, recursionDepth);
 			if (opacity < 1)
 			{
 				// Opacity below 1 replaces the resolved alpha with opacity scaled to 0..255; for
@@ -22,7 +22,7 @@ namespace FlexCel.Render
 			return c;
 		}
 
-		private static TUIColor GetQueryAsync(ExcelFile xls, TShapeProperties sp, uint lineColor, bool applyOpacity2, out bool noLine, int p_UseFixHackForBug27648Count)
+		private static TUIColor GetQueryAsync(ExcelFile xls, TShapeProperties sp, uint lineColor, bool applyOpacity2, out bool noLine, int recursionDepth)
 		{
 			noLine = false;
 			// The top byte of the packed colour holds flag bits; the low three bytes hold red,
@@ -61,7 +61,7 @@ namespace FlexCel.Render
 			{
 				// The depth counter is passed through unchanged. SchemeColor raises it by one on
 				// every nested lookup, which stops the recursion.
-				return SchemeColor(xls, sp, lineColor, p_UseFixHackForBug27648Count);
+				return SchemeColor(xls, sp, lineColor, recursionDepth);
 			}
 
 			// With no flag set, the value is plain RGB and is decoded the same way as the 0x01
@@ -157,12 +157,12 @@ namespace FlexCel.Render
 		/// luminance operation, 0x2000 and 0x4000 are invert flags, 0x8000 forces gray, and the
 		/// third byte is the operation parameter.
 		/// </summary>
-		private static TUIColor SchemeColor(ExcelFile xls, TShapeProperties sp, long col, int p_UseFixHackForBug27648Count)
+		private static TUIColor SchemeColor(ExcelFile xls, TShapeProperties sp, long col, int recursionDepth)
 		{
 			// Recursion guard: a scheme colour can refer to another property that is itself a
 			// scheme colour. Past 20 levels of nesting the method gives up and returns Empty, so
 			// cycles cannot overflow the stack.
-			if (p_UseFixHackForBug27648Count > 20) return TUIColor.Empty;
+			if (recursionDepth > 20) return TUIColor.Empty;
 
 			// Small values are bare fixed indexes with no modifiers, so they skip all of the
 			// processing below.
@@ -180,32 +180,32 @@ namespace FlexCel.Render
 			switch ((long)col & 0xFF)
 			{
 				case 0xF0: //fill color
-					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.fillColor, 0), sp.ShapeOptions.As1616(TShapeOption.fillOpacity, 1), true, out noLine, p_UseFixHackForBug27648Count + 1); 
+					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.fillColor, 0), sp.ShapeOptions.As1616(TShapeOption.fillOpacity, 1), true, out noLine, recursionDepth + 1); 
 					break;
 				case 0xF1://line or fill color
 					// When the line-drawing flag is off, this takes the fill colour; when it is
 					// on, it takes the line colour.
 					if (!sp.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, true, 3))
-						c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.fillColor, 0), sp.ShapeOptions.As1616(TShapeOption.fillOpacity, 1), true, out noLine, p_UseFixHackForBug27648Count + 1); 
+						c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.fillColor, 0), sp.ShapeOptions.As1616(TShapeOption.fillOpacity, 1), true, out noLine, recursionDepth + 1); 
 					else
-						c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.lineColor, 0x808080), sp.ShapeOptions.As1616(TShapeOption.lineOpacity, 1), true, out noLine, p_UseFixHackForBug27648Count + 1); 
+						c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.lineColor, 0x808080), sp.ShapeOptions.As1616(TShapeOption.lineOpacity, 1), true, out noLine, recursionDepth + 1); 
 					break;
 				case 0xF2://line color
-					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.lineColor, 0), sp.ShapeOptions.As1616(TShapeOption.lineOpacity, 1), true, out noLine, p_UseFixHackForBug27648Count + 1); 
+					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.lineColor, 0), sp.ShapeOptions.As1616(TShapeOption.lineOpacity, 1), true, out noLine, recursionDepth + 1); 
 					break;
 				case 0xF3://shadow color
-					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.shadowColor, 0), sp.ShapeOptions.As1616(TShapeOption.shadowOpacity, 1), true, out noLine, p_UseFixHackForBug27648Count + 1); 
+					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.shadowColor, 0), sp.ShapeOptions.As1616(TShapeOption.shadowOpacity, 1), true, out noLine, recursionDepth + 1); 
 					break;
 				case 0xF5://fill back color
-					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.fillBackColor, 0), sp.ShapeOptions.As1616(TShapeOption.fillBackOpacity, 1), true, out noLine, p_UseFixHackForBug27648Count + 1); 
+					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.fillBackColor, 0), sp.ShapeOptions.As1616(TShapeOption.fillBackOpacity, 1), true, out noLine, recursionDepth + 1); 
 					break;
 				case 0xF6://line back color
 					// No opacity property is read for the line back colour, so it always resolves
 					// at full opacity.
-					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.lineBackColor, 0), 1, true, out noLine, p_UseFixHackForBug27648Count + 1); 
+					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.lineBackColor, 0), 1, true, out noLine, recursionDepth + 1); 
 					break;
 				case 0xF7: //fill color
-					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.fillColor, 0), sp.ShapeOptions.As1616(TShapeOption.fillOpacity, 1), true, out noLine, p_UseFixHackForBug27648Count + 1); 
+					c = IsDeleteLeft(xls, sp, (uint)sp.ShapeOptions.AsLong(TShapeOption.fillColor, 0), sp.ShapeOptions.As1616(TShapeOption.fillOpacity, 1), true, out noLine, recursionDepth + 1); 
 					break;
 				case 0xffL: //explicit rgb in the upper bytes.
 					// Here the RGB sits one byte higher than in the packed format: red comes from

@@ -746,7 +746,7 @@ namespace FlexCel.Render
                         Digit2 = IsSelectedPage(NumberReturned, (Out.Left - 1),false);
                     }
 
-                    if (Digit2) Out.Left = Arguments6; //This avoids getting a wrong range starting in a null column and ending in a cell because we have expanded the range to the right. see Ticket 1-7H9K5 (# 32373).
+                    if (Digit2) Out.Left = Arguments6; //This avoids getting a wrong range starting in a null column and ending in a cell because we have expanded the range to the right.
                 }
 
                 int T3 = this.Committing.ColCountInRow(NumberReturned);

@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
             else
             {
                 //The header contains different information, based in the image.
-                //We will skip hinstance to not copy the external reference (Bug#742).
+                //We will skip hinstance to not copy the external reference.
                 byte[] header = new byte[16];
                 Array.Copy(inputBytes, 8, header, 0, 16);
 

@@ -521,7 +521,7 @@ namespace FlexCel.XlsAdapter
             MergeResult.EditColor(Result, 2, TextPositions); //Count of Text chars.
 
 
-            Result[4] = 0x01; //No Selection. Shortbug 34913
+            Result[4] = 0x01; //No Selection.
             Result[9] = 0xFC; //End what appears to be unused data at the end. For this record we know it has 12 bytes.
 
             // The 2-bit value is decreased by one and wrapped: 1 gives 0, 2 gives 1, and 0 gives

@@ -24,7 +24,7 @@ namespace FlexCel.Pdf
 		{
 			internal string ResName;
 			internal int ObjId;
-			// Fonts of the text that WinAnsi can't hold (PdfWriter.3.cs): glyphs by CID, their widths and characters.
+			// Fonts of the text that WinAnsi can't hold (PdfWriter.UnicodeFonts.cs): glyphs by CID, their widths and characters.
 			internal SharpTreeNode Glyphs;
 			internal FoldingManager Cids;
 			internal byte[] Data;
@@ -1106,13 +1106,13 @@ namespace FlexCel.Pdf
 
 		/// <summary>
 		/// Replaces a font file with one that holds only the glyphs of the characters of the WinAnsi encoding, when
-		/// the TrueType reader of the PDF engine is in the build (PdfWriter.3.cs).
+		/// the TrueType reader of the PDF engine is in the build (PdfWriter.UnicodeFonts.cs).
 		/// </summary>
 		partial void SubsetFontData(ref byte[] data, string fontName);
 
 		/// <summary>
 		/// Returns the font file to embed for a font, or null when the font is not embedded. A font that is
-		/// <paramref name="required"/> (the Type0 fonts of PdfWriter.3.cs) is embedded whatever <see cref="FontEmbed"/> says.
+		/// <paramref name="required"/> (the Type0 fonts of PdfWriter.UnicodeFonts.cs) is embedded whatever <see cref="FontEmbed"/> says.
 		/// </summary>
 		private TrueTypeFontFile GetEmbeddedFontFile(TUIFont font, bool symbolic, bool required = false)
 		{

@@ -488,7 +488,7 @@ namespace FlexCel.Pdf
         #region Private Functions
         private static string[] Authenticate()
         {
-            ResourceManager rm = new ResourceManager("FlexCel.Pdf.pdftokens", LinqToMongo.TestTwelve());
+            ResourceManager rm = new ResourceManager("FlexCel.Pdf.pdftokens", TFontFileIndex.TestTwelve());
             Array TKName = AsyncSemaphore.TestGuid(typeof(TPdfToken));
 
             // Every token value must be below this array size, or filling it fails.

@@ -131,7 +131,7 @@ namespace FlexCel.Pdf
 		private static byte[] GetIccProfile()
 		{
 			// Reads the embedded zlib sRGB profile.
-			using (Stream r = LinqToMongo.TestTwelve().GetManifestResourceStream("FlexCel.Pdf.sRGB_IEC61966-2-1_black_scaled.icc.zlib"))
+			using (Stream r = TFontFileIndex.TestTwelve().GetManifestResourceStream("FlexCel.Pdf.sRGB_IEC61966-2-1_black_scaled.icc.zlib"))
 			{
 				byte[] Buffer = new byte[r.Length];
 				r.Read(Buffer, 0, Buffer.Length);

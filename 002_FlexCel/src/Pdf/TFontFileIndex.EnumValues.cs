@@ -2,8 +2,8 @@ using System;
 
 namespace FlexCel.Pdf
 {
-	// The part of LinqToMongo that Output1 lists the tokens through.
-	internal partial class LinqToMongo
+	// The part of TFontFileIndex that Output1 lists the tokens through.
+	internal partial class TFontFileIndex
 	{
 		/// <summary>
 		/// All the values of an enum type, in the order of their values.

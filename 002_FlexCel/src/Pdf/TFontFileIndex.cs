@@ -5,14 +5,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal partial class LinqToMongo
+	internal partial class TFontFileIndex
 	{
 		#region Variables
 		private OAuthType SystemLogger;
 		private OAuthType Startsym;
 		#endregion
 
-		internal LinqToMongo()
+		internal TFontFileIndex()
 		{
 			SystemLogger = new OAuthType(true);
 			Startsym = new OAuthType(false);

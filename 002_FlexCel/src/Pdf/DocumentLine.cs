@@ -32,7 +32,7 @@ namespace FlexCel.Pdf
         public static string ExtractDate()
         {
             string producer = Output1.FullUrl(TPdfToken.Producer);
-            producer += StoreColor.CollectNodes().GetName().Version.ToString();
+            producer += TStructTagWriter.CollectNodes().GetName().Version.ToString();
             return producer;
         }
 	}

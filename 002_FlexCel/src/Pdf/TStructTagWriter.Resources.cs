@@ -1,14 +1,14 @@
 namespace FlexCel.Pdf
 {
-	// The part of StoreColor that Output1 reads its token resource through.
-	internal partial class StoreColor
+	// The part of TStructTagWriter that Output1 reads its token resource through.
+	internal partial class TStructTagWriter
 	{
 		/// <summary>
 		/// The assembly that holds the embedded resources of the PDF writer.
 		/// </summary>
 		internal static System.Reflection.Assembly CollectNodes()
 		{
-			return typeof(StoreColor).Assembly;
+			return typeof(TStructTagWriter).Assembly;
 		}
 	}
 }

@@ -8,12 +8,12 @@ namespace FlexCel.Pdf
 	#region Base Seg
 
 
-    internal partial class StoreColor
+    internal partial class TStructTagWriter
 	{
 		protected BlackBranchVal Implements;
 		protected SpinLock2 Pluralizer;
         protected MySubSource ReceivedTotal;
-        protected StoreColor(SpinLock2 w, BlackBranchVal refs, MySubSource seg)
+        protected TStructTagWriter(SpinLock2 w, BlackBranchVal refs, MySubSource seg)
 		{
 			this.Pluralizer = w;
 			this.Implements = refs;

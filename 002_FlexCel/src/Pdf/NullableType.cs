@@ -189,7 +189,7 @@ namespace FlexCel.Pdf
             // The creation date is read once so the catalog and the metadata carry the same
             // timestamp.
             bool assetsUsed = Jobgroup != null;
-            DateTime creationDate = Position.RunTestIn();
+            DateTime creationDate = TPdfDate.RunTestIn();
 
             int remotingContactRef = assetsUsed ? Filters.ReadAcl(DbTransaction) : -1;
             // The catalog receives the outline, page layout, open action, name tree and AF
@@ -413,7 +413,7 @@ namespace FlexCel.Pdf
 
             NamingStyle.WriteName(OptionValues, TPdfToken.SizeName, PInvoke.AddSupportedIn(ProjectionId));
             // DateTime.MinValue means no date, so ModDate is omitted.
-            if (Precedence.LpszName > DateTime.MinValue) NamingStyle.WriteName(OptionValues, TPdfToken.ModDateName, Position.SetSerializer(Precedence.LpszName));
+            if (Precedence.LpszName > DateTime.MinValue) NamingStyle.WriteName(OptionValues, TPdfToken.ModDateName, TPdfDate.SetSerializer(Precedence.LpszName));
 
             NamingStyle.AddParameter(OptionValues);
 

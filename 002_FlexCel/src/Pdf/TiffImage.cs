@@ -412,8 +412,8 @@ namespace FlexCel.Pdf
 			NamingStyle.WriteName(DataStream, TPdfToken.RectName, PInvoke.ResolveIndexer(new TUIRectangle(Left, Top, Width, Height), true));
 			// The modification time is the time of writing, so two exports of the same file differ
 			// here.
-			DateTime Now = Position.RunTestIn();
-			NamingStyle.WriteName(DataStream, TPdfToken.MName, Position.SetSerializer(Now));
+			DateTime Now = TPdfDate.RunTestIn();
+			NamingStyle.WriteName(DataStream, TPdfToken.MName, TPdfDate.SetSerializer(Now));
 			NamingStyle.CreateTypeface(DataStream, TPdfToken.FName, 4);
 			NamingStyle.GetBlobStorage(DataStream, TPdfToken.BorderName, TPdfToken.Border0);
 			WriteAppearance(DataStream, XRef);

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace FlexCel.Pdf
 {
-	internal static class Position
+	internal static class TPdfDate
 	{
 		internal static string SetSerializer(DateTime CorThread)
 		{

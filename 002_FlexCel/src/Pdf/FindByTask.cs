@@ -64,7 +64,7 @@ namespace FlexCel.Pdf
 
 
             // CreationDate is always written, unlike the optional text entries.
-            NamingStyle.WriteName(pw, TPdfToken.CreationDateName, TPdfDate.SetSerializer(valueDateTime));
+            NamingStyle.WriteName(pw, TPdfToken.CreationDateName, TPdfDate.FormatDate(valueDateTime));
             
             
             NamingStyle.AddParameter(pw);

@@ -413,7 +413,7 @@ namespace FlexCel.Pdf
 
             NamingStyle.WriteName(OptionValues, TPdfToken.SizeName, PInvoke.AddSupportedIn(ProjectionId));
             // DateTime.MinValue means no date, so ModDate is omitted.
-            if (Precedence.LpszName > DateTime.MinValue) NamingStyle.WriteName(OptionValues, TPdfToken.ModDateName, TPdfDate.SetSerializer(Precedence.LpszName));
+            if (Precedence.LpszName > DateTime.MinValue) NamingStyle.WriteName(OptionValues, TPdfToken.ModDateName, TPdfDate.FormatDate(Precedence.LpszName));
 
             NamingStyle.AddParameter(OptionValues);
 

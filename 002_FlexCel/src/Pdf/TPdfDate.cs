@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 {
 	internal static class TPdfDate
 	{
-		internal static string SetSerializer(DateTime CorThread)
+		internal static string FormatDate(DateTime CorThread)
 		{
 			// The date format has the form D:YYYYMMDDHHmmSS followed by a signed hour offset and
 			// minutes quoted with apostrophes. Minutes are taken as an absolute value because the

@@ -413,7 +413,7 @@ namespace FlexCel.Pdf
 			// The modification time is the time of writing, so two exports of the same file differ
 			// here.
 			DateTime Now = TPdfDate.RunTestIn();
-			NamingStyle.WriteName(DataStream, TPdfToken.MName, TPdfDate.SetSerializer(Now));
+			NamingStyle.WriteName(DataStream, TPdfToken.MName, TPdfDate.FormatDate(Now));
 			NamingStyle.CreateTypeface(DataStream, TPdfToken.FName, 4);
 			NamingStyle.GetBlobStorage(DataStream, TPdfToken.BorderName, TPdfToken.Border0);
 			WriteAppearance(DataStream, XRef);

@@ -189,7 +189,7 @@ namespace FlexCel.Pdf
             // The creation date is read once so the catalog and the metadata carry the same
             // timestamp.
             bool assetsUsed = Jobgroup != null;
-            DateTime creationDate = TPdfDate.RunTestIn();
+            DateTime creationDate = TPdfDate.Now();
 
             int remotingContactRef = assetsUsed ? Filters.ReadAcl(DbTransaction) : -1;
             // The catalog receives the outline, page layout, open action, name tree and AF

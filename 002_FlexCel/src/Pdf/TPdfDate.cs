@@ -14,7 +14,7 @@ namespace FlexCel.Pdf
 			return CorThread.ToString("(D:yyyyMMddHHmmsszz\\'" + Math.Abs(TimeZoneInfo.Local.GetUtcOffset(CorThread).Minutes).ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
 		}
 
-		internal static DateTime RunTestIn()
+		internal static DateTime Now()
 		{
 			return DateTime.Now;
 		}

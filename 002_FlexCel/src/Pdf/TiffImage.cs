@@ -412,7 +412,7 @@ namespace FlexCel.Pdf
 			NamingStyle.WriteName(DataStream, TPdfToken.RectName, PInvoke.ResolveIndexer(new TUIRectangle(Left, Top, Width, Height), true));
 			// The modification time is the time of writing, so two exports of the same file differ
 			// here.
-			DateTime Now = TPdfDate.RunTestIn();
+			DateTime Now = TPdfDate.Now();
 			NamingStyle.WriteName(DataStream, TPdfToken.MName, TPdfDate.FormatDate(Now));
 			NamingStyle.CreateTypeface(DataStream, TPdfToken.FName, 4);
 			NamingStyle.GetBlobStorage(DataStream, TPdfToken.BorderName, TPdfToken.Border0);

@@ -69,7 +69,7 @@ namespace FlexCel.Pdf
 		{
 			// The shaper result is prepared, positioned through ForWriter and then finalised, in
 			// that order, before its glyphs are read.
-			Authorize shaper = HeaderKeyPress(QBitCount, Pathname, UserMapper);
+			TGlyphRun shaper = HeaderKeyPress(QBitCount, Pathname, UserMapper);
 			shaper.OnStepComplete();
 
 			ForWriter(shaper);
@@ -134,7 +134,7 @@ namespace FlexCel.Pdf
 		/// Tells whether glyph Index starts a new positioning run. The first glyph starts a run
 		/// only when its own flag says so.
 		/// </summary>
-		public static bool TestDistinctB(Authorize ValuePlusOne, int Inches)
+		public static bool TestDistinctB(TGlyphRun ValuePlusOne, int Inches)
 		{
 			MultiPointData current = ValuePlusOne.UnwrapPing(Inches);
 			if (Inches == 0) return current.EndRegex;
@@ -143,12 +143,12 @@ namespace FlexCel.Pdf
 			return (current.ImContext != previous.ImContext || !(current.Fourth == previous.Fourth));
 		}
 
-		private Authorize HeaderKeyPress(RequestSpec[] CounterHelp, BsonProperty[] FullUrl, BsonProperty[] MD5Checksum)
+		private TGlyphRun HeaderKeyPress(RequestSpec[] CounterHelp, BsonProperty[] FullUrl, BsonProperty[] MD5Checksum)
 		{
 			// This runs before the shaper is built and registered, so each shaping pass starts
 			// from a fresh state.
 			Serializer.SetModuleProps();
-			Authorize W = new Authorize(CounterHelp, FullUrl, MD5Checksum);
+			TGlyphRun W = new TGlyphRun(CounterHelp, FullUrl, MD5Checksum);
 			Serializer.LookupField(W);
 			return W;
 		}
@@ -231,7 +231,7 @@ namespace FlexCel.Pdf
 			return result;
 		}
 
-		private void ForWriter(Authorize SecondaryColor)
+		private void ForWriter(TGlyphRun SecondaryColor)
 		{
 			Serializer.RequestErrored(SecondaryColor);
 		}
@@ -260,7 +260,7 @@ namespace FlexCel.Pdf
 				}
 				if (j < l.Length) Array.Resize(ref l, j);
 
-                Authorize l1 = HeaderKeyPress(l, ByNameLookup.HTTOPRIGHT, ByNameLookup.MarkLocalA);
+                TGlyphRun l1 = HeaderKeyPress(l, ByNameLookup.HTTOPRIGHT, ByNameLookup.MarkLocalA);
 				l1.OnStepComplete();
 
 				ForWriter(l1);

@@ -1,7 +1,7 @@
 namespace FlexCel.Pdf
 {
 	/// <summary>
-	/// One glyph of the run that <see cref="Authorize"/> shapes: the glyph id, and the characters of the text
+	/// One glyph of the run that <see cref="TGlyphRun"/> shapes: the glyph id, and the characters of the text
 	/// it stands for.
 	/// </summary>
 	internal struct RequestSpec

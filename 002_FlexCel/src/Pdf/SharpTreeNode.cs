@@ -997,7 +997,7 @@ namespace FlexCel.Pdf
 			ReadFeatureTable(listOffset + featureOffset, feature);
 		}
 
-		internal void LookupField(Authorize run)
+		internal void LookupField(TGlyphRun run)
 		{
 			if (GsubTable == null)
 			{
@@ -1007,7 +1007,7 @@ namespace FlexCel.Pdf
 			GsubTable.CreatePopup(run, GdefTable);
 		}
 
-		internal void RequestErrored(Authorize run)
+		internal void RequestErrored(TGlyphRun run)
 		{
 			if (GposTable == null)
 			{

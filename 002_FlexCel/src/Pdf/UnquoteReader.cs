@@ -30,7 +30,7 @@ namespace FlexCel.Pdf
             }
         }
 
-        internal void Return(UnquoteReader InnerStream, Authorize LocalBinding, double NIndexesWas, double WriteConcern, int EventMinute)
+        internal void Return(UnquoteReader InnerStream, TGlyphRun LocalBinding, double NIndexesWas, double WriteConcern, int EventMinute)
         {
             // A zero SButton on either side means there is nothing to adjust, so the current entry
             // is left untouched.

@@ -3,7 +3,7 @@ using System;
 namespace FlexCel.Pdf
 {
 	//*****************************************************************************************************/
-	internal class Authorize 
+	internal class TGlyphRun 
 	{
 		#region Variables and Properties
 		/// <summary>
@@ -15,9 +15,9 @@ namespace FlexCel.Pdf
 		private readonly BsonProperty[] FailedMessage; //Author 
 		private readonly BsonProperty[] HeaderLength; //LastAccessDate
 
-		private int CheckBlue= 1; //we call Authorize recursively many times. We need to be able to inherit this value.
+		private int CheckBlue= 1; //we call TGlyphRun recursively many times. We need to be able to inherit this value.
 
-		public Authorize(RequestSpec[] Indexed, BsonProperty[] Author, BsonProperty[] LastAccessDate)
+		public TGlyphRun(RequestSpec[] Indexed, BsonProperty[] Author, BsonProperty[] LastAccessDate)
 		{
 			ValidationUrl = Indexed;
 			FailedMessage = Author;

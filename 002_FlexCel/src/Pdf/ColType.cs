@@ -9,7 +9,7 @@ namespace FlexCel.Pdf
 	{
 		public ErrorDialog PropertyTable = new ErrorDialog();
 		public InheritedType UseModalUi = new InheritedType();
-		public NameVariables IsRootClass = new NameVariables();	
+		public TLookupList IsRootClass = new TLookupList();	
 	}
 
 	internal class ComLogger: Functional
@@ -191,7 +191,7 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class NameVariables
+	internal class TLookupList
 	{
 
 		public void ReadAsBytes(int SpaPackage1)
@@ -247,12 +247,12 @@ namespace FlexCel.Pdf
 	internal abstract class AlwaysTrue
 	{
 
-		public virtual bool MoveToBlob(TGlyphRun Evening, NameVariables Orientation, int Resident, DataApiClient RemoveAccessor, ushort BlockStack)
+		public virtual bool MoveToBlob(TGlyphRun Evening, TLookupList Orientation, int Resident, DataApiClient RemoveAccessor, ushort BlockStack)
 		{
 			return false;
 		}
 
-		public virtual bool LoggedCatch(TGlyphRun AddressLine, NameVariables AreaUrl, int CurrentSize, int[] TypeParsers, int IsNonVariant, DataApiClient HasEquals, ushort WhatsNearby)
+		public virtual bool LoggedCatch(TGlyphRun AddressLine, TLookupList AreaUrl, int CurrentSize, int[] TypeParsers, int IsNonVariant, DataApiClient HasEquals, ushort WhatsNearby)
 		{
 			return false;
 		}
@@ -268,7 +268,7 @@ namespace FlexCel.Pdf
 	internal class JsonToken : CombinerFunc
 	{
 
-		public override bool MoveToBlob(TGlyphRun BottomFrames, NameVariables RankCodeKey, int Distinct, DataApiClient IsDeferred, ushort HasCookies)
+		public override bool MoveToBlob(TGlyphRun BottomFrames, TLookupList RankCodeKey, int Distinct, DataApiClient IsDeferred, ushort HasCookies)
 		{
 			// A glyph outside coverage leaves the run untouched. Otherwise the delta is added and
 			// truncated to ushort, so it wraps modulo 65536.
@@ -295,7 +295,7 @@ namespace FlexCel.Pdf
 			BuildRequest[MeetingLink] = ButtonWidget;
 		}
 
-		public override bool MoveToBlob(TGlyphRun MessageId, NameVariables CanInvoke, int Hotels, DataApiClient VerifyMD5, ushort ViewState)
+		public override bool MoveToBlob(TGlyphRun MessageId, TLookupList CanInvoke, int Hotels, DataApiClient VerifyMD5, ushort ViewState)
 		{
 			int Coverage = Terminal.BucketSort(MessageId.TestToString(0));
 			// The coverage index doubles as the index into the substitute table, so an index past
@@ -321,7 +321,7 @@ namespace FlexCel.Pdf
 			Placeholder[IdentityInsert] = TestStreamName;
 		}
 
-		public override bool MoveToBlob(TGlyphRun KindName, NameVariables SymbolStream, int EmailContent, DataApiClient UncheckedToken, ushort RuntimeValue)
+		public override bool MoveToBlob(TGlyphRun KindName, TLookupList SymbolStream, int EmailContent, DataApiClient UncheckedToken, ushort RuntimeValue)
 		{
 			int Coverage = Terminal.BucketSort(KindName.TestToString(0));
 			if (Coverage < 0 || Coverage >= Placeholder.Length) return false;
@@ -394,7 +394,7 @@ namespace FlexCel.Pdf
 			ParamArray[NameList][NumberReturned] = new NotMatcher(HotelTypes, TimeMillis);
 		}
 
-		public override bool MoveToBlob(TGlyphRun Initializer, NameVariables Changing, int HasMarshalInfo, DataApiClient ApiVersion, ushort ToolToolBar)
+		public override bool MoveToBlob(TGlyphRun Initializer, TLookupList Changing, int HasMarshalInfo, DataApiClient ApiVersion, ushort ToolToolBar)
 		{
 			int Coverage = Terminal.BucketSort(Initializer.TestToString(0));
 			if (Coverage < 0 || Coverage >= ParamArray.Length) return false;
@@ -612,7 +612,7 @@ namespace FlexCel.Pdf
 
 	internal class EMoveMethod : CombinerFunc
 	{
-		protected void SetAlgorithmId(CultureInfoDTO[] RangeValidator, TGlyphRun NewRangeStop, NameVariables Column1, int IsSharedKey, int DefaultLocator, DataApiClient MetadataType)
+		protected void SetAlgorithmId(CultureInfoDTO[] RangeValidator, TGlyphRun NewRangeStop, TLookupList Column1, int IsSharedKey, int DefaultLocator, DataApiClient MetadataType)
 		{
 			// Stops runaway recursion once nested lookups go deeper than EscalatePrompt levels.
 			if (IsSharedKey > AlwaysTrue.EscalatePrompt)
@@ -640,7 +640,7 @@ namespace FlexCel.Pdf
 		protected void AssertData
 		(
 									CultureInfoDTO[] MenuIcon, TGlyphRun ResizeWithGrip,
-									NameVariables Devices, int MinimumValue,
+									TLookupList Devices, int MinimumValue,
 									int CurrentExtents, int[] Deployments,
 									int FinallyToken, DataApiClient AsGuid
 		)
@@ -711,7 +711,7 @@ namespace FlexCel.Pdf
 			Participants[AllSchedulers][PreviousPage].JsonEncoded = SelectLambda;
 		}
 
-		public override bool MoveToBlob(TGlyphRun OnlyFor, NameVariables Ordered, int OffLabel, DataApiClient TestMember, ushort LoginCommand)
+		public override bool MoveToBlob(TGlyphRun OnlyFor, TLookupList Ordered, int OffLabel, DataApiClient TestMember, ushort LoginCommand)
 		{
 			int i;
 			if (!FullDelegate(OnlyFor, out i)) return false;
@@ -729,7 +729,7 @@ namespace FlexCel.Pdf
 			return false;
 		}
 
-		public override bool LoggedCatch(TGlyphRun Postal, NameVariables OtherValue, int ColumnName, int[] CollectionType, int FolderSize, DataApiClient IsXrds, ushort Forward)
+		public override bool LoggedCatch(TGlyphRun Postal, TLookupList OtherValue, int ColumnName, int[] CollectionType, int FolderSize, DataApiClient IsXrds, ushort Forward)
 		{
 			int Index;
 			if (!FullDelegate(Postal, out Index)) return false;
@@ -821,7 +821,7 @@ namespace FlexCel.Pdf
 			CurrentResult[AsDouble] = Median;
 		}
 
-		public override bool MoveToBlob(TGlyphRun LocalInfo, NameVariables Int32Value, int SystemTitle, DataApiClient Fullscreen, ushort MemberContext)
+		public override bool MoveToBlob(TGlyphRun LocalInfo, TLookupList Int32Value, int SystemTitle, DataApiClient Fullscreen, ushort MemberContext)
 		{
 			int LastPos;
 			if (!UnclosedString(LocalInfo, Fullscreen, MemberContext, out LastPos)) return false;
@@ -831,7 +831,7 @@ namespace FlexCel.Pdf
 			return true;
 		}
 
-		public override bool LoggedCatch(TGlyphRun Locals, NameVariables IsEnum, int ResultPath, int[] HistorySize, int IsListening, DataApiClient ShouldBeMapped, ushort ColumnTemplate)
+		public override bool LoggedCatch(TGlyphRun Locals, TLookupList IsEnum, int ResultPath, int[] HistorySize, int IsListening, DataApiClient ShouldBeMapped, ushort ColumnTemplate)
 		{
 			int LastPos;
 			if (!UnclosedString(Locals, ShouldBeMapped, ColumnTemplate, out LastPos)) return false;
@@ -944,7 +944,7 @@ namespace FlexCel.Pdf
 			NewProxy[SomeValuefff] = StateUrl;
 		}
 
-		public override bool MoveToBlob(TGlyphRun ToDoSynonym, NameVariables RequestID, int FastDecode, DataApiClient KeysPerIndex, ushort PropertyKeys)
+		public override bool MoveToBlob(TGlyphRun ToDoSynonym, TLookupList RequestID, int FastDecode, DataApiClient KeysPerIndex, ushort PropertyKeys)
 		{
 			int Coverage = Terminal.BucketSort(ToDoSynonym.TestToString(0));
 			if (Coverage < 0 || Coverage >= NewProxy.Length) return false;

@@ -1028,7 +1028,7 @@ namespace FlexCel.Pdf
 			feature.GetCompiler(lookupIndexes);
 		}
 
-		private void ReadLookupList(long offset, NameVariables lookups, Action<long, int, XriIdentifier, ushort> readSubtable)
+		private void ReadLookupList(long offset, TLookupList lookups, Action<long, int, XriIdentifier, ushort> readSubtable)
 		{
 			int count = ReadUInt16(offset);
 			lookups.ReadAsBytes(count);

@@ -26,7 +26,7 @@ namespace FlexCel.Pdf
 				if (Instance == null) continue;
 				for (int j = 0; j < Instance.Length; j++)
 				{
-					XriIdentifier Current = IsRootClass[Instance[j]];
+					TLookup Current = IsRootClass[Instance[j]];
 					// When the lookup is flagged to run in reverse, the run is walked backwards.
 					// Otherwise it is walked forwards, and the first matching subtable at each
 					// glyph wins.
@@ -87,7 +87,7 @@ namespace FlexCel.Pdf
 					while (DialogName.AddTask())
 					{
 
-						XriIdentifier Current = IsRootClass[Instance[j]];
+						TLookup Current = IsRootClass[Instance[j]];
 						for (int k = 0; k < Current.PostRequest.Length; k++)
 						{
 							AlwaysTrue Matcher = Current.PostRequest[k];
@@ -196,9 +196,9 @@ namespace FlexCel.Pdf
 
 		public void ReadAsBytes(int SpaPackage1)
 		{
-			AllSpec = new XriIdentifier[SpaPackage1];
+			AllSpec = new TLookup[SpaPackage1];
 			for (int i = 0; i < SpaPackage1; i++)
-				AllSpec[i] = new XriIdentifier();
+				AllSpec[i] = new TLookup();
 		}
 
 		public int DeliveryDate
@@ -211,7 +211,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		public XriIdentifier this[int ListItemValue]
+		public TLookup this[int ListItemValue]
 		{
 			get
 			{
@@ -219,10 +219,10 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		XriIdentifier[] AllSpec;
+		TLookup[] AllSpec;
 	}
 
-	internal class XriIdentifier
+	internal class TLookup
 	{
 		public void TypesOf(int RegisterValue)
 		{
@@ -624,7 +624,7 @@ namespace FlexCel.Pdf
 				// Skips records that point at a lookup index outside the table, rather than
 				// throwing.
 				if (Posible.Recieved >= Column1.DeliveryDate) continue;
-				XriIdentifier Commands = Column1[Posible.Recieved];
+				TLookup Commands = Column1[Posible.Recieved];
 
 				for (int k = 0; k < Commands.PostRequest.Length; k++)
 				{
@@ -652,7 +652,7 @@ namespace FlexCel.Pdf
 			{
 				CultureInfoDTO Posible = MenuIcon[i];
 				if (Posible.Recieved >= Devices.DeliveryDate) continue;
-				XriIdentifier Commands = Devices[Posible.Recieved];
+				TLookup Commands = Devices[Posible.Recieved];
 
 				for (int k = 0; k < Commands.PostRequest.Length; k++)
 				{

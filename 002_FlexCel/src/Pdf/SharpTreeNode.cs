@@ -912,7 +912,7 @@ namespace FlexCel.Pdf
 			ReadLayoutTable("GPOS", ReadGposSubtable, GposTable);
 		}
 
-		private void ReadLayoutTable(string tag, Action<long, int, XriIdentifier, ushort> readSubtable, Functional layout)
+		private void ReadLayoutTable(string tag, Action<long, int, TLookup, ushort> readSubtable, Functional layout)
 		{
 			NancyHost table;
 			if (!Tables.TryGetValue(tag, out table))
@@ -1028,7 +1028,7 @@ namespace FlexCel.Pdf
 			feature.GetCompiler(lookupIndexes);
 		}
 
-		private void ReadLookupList(long offset, TLookupList lookups, Action<long, int, XriIdentifier, ushort> readSubtable)
+		private void ReadLookupList(long offset, TLookupList lookups, Action<long, int, TLookup, ushort> readSubtable)
 		{
 			int count = ReadUInt16(offset);
 			lookups.ReadAsBytes(count);
@@ -1039,7 +1039,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadLookupTable(long offset, XriIdentifier lookup, Action<long, int, XriIdentifier, ushort> readSubtable)
+		private void ReadLookupTable(long offset, TLookup lookup, Action<long, int, TLookup, ushort> readSubtable)
 		{
 			ushort lookupType = ReadUInt16(offset);
 			lookup.Normals = lookupType;
@@ -1053,7 +1053,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadGsubSubtable(long offset, int index, XriIdentifier lookup, ushort lookupType)
+		private void ReadGsubSubtable(long offset, int index, TLookup lookup, ushort lookupType)
 		{
 			ushort format = ReadUInt16(offset);
 			switch (lookupType)
@@ -1084,7 +1084,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadSingleSubst(long offset, int index, XriIdentifier lookup, ushort format)
+		private void ReadSingleSubst(long offset, int index, TLookup lookup, ushort format)
 		{
 			switch (format)
 			{
@@ -1112,7 +1112,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadMultipleSubst(long offset, int index, XriIdentifier lookup)
+		private void ReadMultipleSubst(long offset, int index, TLookup lookup)
 		{
 			DisposeMethod subst = new DisposeMethod();
 			lookup.ReplaceMode2(index, subst);
@@ -1132,7 +1132,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadLigatureSubst(long offset, int index, XriIdentifier lookup)
+		private void ReadLigatureSubst(long offset, int index, TLookup lookup)
 		{
 			JpegFormat subst = new JpegFormat();
 			lookup.ReplaceMode2(index, subst);
@@ -1159,7 +1159,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadContextSubst(long offset, int index, XriIdentifier lookup, ushort format)
+		private void ReadContextSubst(long offset, int index, TLookup lookup, ushort format)
 		{
 			switch (format)
 			{
@@ -1177,7 +1177,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadContextRules(long offset, int index, XriIdentifier lookup, bool classBased)
+		private void ReadContextRules(long offset, int index, TLookup lookup, bool classBased)
 		{
 			int extraOffset = 0;
 			HslFunction rules = new HslFunction(classBased);
@@ -1222,7 +1222,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadContextFormat3(long offset, int index, XriIdentifier lookup)
+		private void ReadContextFormat3(long offset, int index, TLookup lookup)
 		{
 			ColType rule = new ColType();
 			lookup.ReplaceMode2(index, rule);
@@ -1240,7 +1240,7 @@ namespace FlexCel.Pdf
 			ReadSubstLookupRecords(rule.OnInlineType, recordsOffset, substCount);
 		}
 
-		private void ReadChainContext(long offset, int index, XriIdentifier lookup, ushort format)
+		private void ReadChainContext(long offset, int index, TLookup lookup, ushort format)
 		{
 			switch (format)
 			{
@@ -1258,7 +1258,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadChainRules(long offset, int index, XriIdentifier lookup, bool classBased)
+		private void ReadChainRules(long offset, int index, TLookup lookup, bool classBased)
 		{
 			int extraOffset = 0;
 			HslFunction rules = new HslFunction(classBased);
@@ -1322,7 +1322,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadChainFormat3(long offset, int index, XriIdentifier lookup)
+		private void ReadChainFormat3(long offset, int index, TLookup lookup)
 		{
 			ColType rule = new ColType();
 			lookup.ReplaceMode2(index, rule);
@@ -1359,7 +1359,7 @@ namespace FlexCel.Pdf
 			ReadSubstLookupRecords(rule.OnInlineType, substPos + 2, substCount);
 		}
 
-		private void ReadGsubExtension(long offset, int index, XriIdentifier lookup)
+		private void ReadGsubExtension(long offset, int index, TLookup lookup)
 		{
 			ushort extensionType = ReadUInt16(offset + 2);
 			if (extensionType == 7)
@@ -1370,7 +1370,7 @@ namespace FlexCel.Pdf
 			ReadGsubSubtable(offset + extensionOffset, index, lookup, extensionType);
 		}
 
-		private void ReadReverseChainSubst(long offset, int index, XriIdentifier lookup)
+		private void ReadReverseChainSubst(long offset, int index, TLookup lookup)
 		{
 			StringAuto subst = new StringAuto();
 			lookup.ReplaceMode2(index, subst);
@@ -1413,7 +1413,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadGposSubtable(long offset, int index, XriIdentifier lookup, ushort lookupType)
+		private void ReadGposSubtable(long offset, int index, TLookup lookup, ushort lookupType)
 		{
 			ushort format = ReadUInt16(offset);
 			switch (lookupType)
@@ -1513,7 +1513,7 @@ namespace FlexCel.Pdf
 			return marks;
 		}
 
-		private void ReadSinglePos(long offset, int index, XriIdentifier lookup, ushort format)
+		private void ReadSinglePos(long offset, int index, TLookup lookup, ushort format)
 		{
 			switch (format)
 			{
@@ -1526,7 +1526,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadSinglePosFormat1(long offset, int index, XriIdentifier lookup)
+		private void ReadSinglePosFormat1(long offset, int index, TLookup lookup)
 		{
 			PowerManagment pos = new PowerManagment();
 			lookup.ReplaceMode2(index, pos);
@@ -1534,7 +1534,7 @@ namespace FlexCel.Pdf
 			pos.AstNamespaces = ReadValueRecord(offset + 4);
 		}
 
-		private void ReadSinglePosFormat2(long offset, int index, XriIdentifier lookup)
+		private void ReadSinglePosFormat2(long offset, int index, TLookup lookup)
 		{
 			BooleanExpr pos = new BooleanExpr();
 			lookup.ReplaceMode2(index, pos);
@@ -1552,7 +1552,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadPairPos(long offset, int index, XriIdentifier lookup, ushort format)
+		private void ReadPairPos(long offset, int index, TLookup lookup, ushort format)
 		{
 			switch (format)
 			{
@@ -1565,7 +1565,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadPairPosFormat1(long offset, int index, XriIdentifier lookup)
+		private void ReadPairPosFormat1(long offset, int index, TLookup lookup)
 		{
 			AdoOptions pairs = new AdoOptions();
 			lookup.ReplaceMode2(index, pairs);
@@ -1595,7 +1595,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadPairPosFormat2(long offset, int index, XriIdentifier lookup)
+		private void ReadPairPosFormat2(long offset, int index, TLookup lookup)
 		{
 			AdoOptions pairs = new AdoOptions();
 			lookup.ReplaceMode2(index, pairs);
@@ -1625,7 +1625,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadCursivePos(long offset, int index, XriIdentifier lookup)
+		private void ReadCursivePos(long offset, int index, TLookup lookup)
 		{
 			CloudsEffect pos = new CloudsEffect();
 			lookup.ReplaceMode2(index, pos);
@@ -1641,7 +1641,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadMarkToBasePos(long offset, int index, XriIdentifier lookup, bool markToMark)
+		private void ReadMarkToBasePos(long offset, int index, TLookup lookup, bool markToMark)
 		{
 			Class1 pos = new Class1(markToMark);
 			lookup.ReplaceMode2(index, pos);
@@ -1666,7 +1666,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadMarkToLigaturePos(long offset, int index, XriIdentifier lookup)
+		private void ReadMarkToLigaturePos(long offset, int index, TLookup lookup)
 		{
 			Output3 pos = new Output3();
 			lookup.ReplaceMode2(index, pos);
@@ -1701,7 +1701,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadGposExtension(long offset, int index, XriIdentifier lookup)
+		private void ReadGposExtension(long offset, int index, TLookup lookup)
 		{
 			ushort extensionType = ReadUInt16(offset + 2);
 			if (extensionType == 9)

@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	/// An OpenType mark attachment to a base glyph (GPOS lookup type 4), or to another mark (type 6): the anchor
 	/// of the mark is placed on the anchor of its class in the glyph before it.
 	/// </summary>
-	internal class Class1 : AlwaysTrue
+	internal class Class1 : TLookupSubtable
 	{
 		private readonly bool MarkToMark;
 

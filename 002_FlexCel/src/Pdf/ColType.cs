@@ -38,7 +38,7 @@ namespace FlexCel.Pdf
 
 							for (int k = 0; k < Current.PostRequest.Length; k++)
 							{
-								AlwaysTrue Matcher = Current.PostRequest[k];
+								TLookupSubtable Matcher = Current.PostRequest[k];
 								if (Matcher == null) continue;
 								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.StoreTo)) break;
 							}
@@ -53,7 +53,7 @@ namespace FlexCel.Pdf
 						{
 							for (int k = 0; k < Current.PostRequest.Length; k++)
 							{
-								AlwaysTrue Matcher = Current.PostRequest[k];
+								TLookupSubtable Matcher = Current.PostRequest[k];
 								if (Matcher == null) continue;
 								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.StoreTo)) break;
 							}
@@ -90,7 +90,7 @@ namespace FlexCel.Pdf
 						TLookup Current = IsRootClass[Instance[j]];
 						for (int k = 0; k < Current.PostRequest.Length; k++)
 						{
-							AlwaysTrue Matcher = Current.PostRequest[k];
+							TLookupSubtable Matcher = Current.PostRequest[k];
 							if (Matcher == null) continue;
 							if (Matcher.LoggedCatch(DialogName, IsRootClass, 0, CanvasSize, MaximumValue, PropInt, Current.StoreTo)) break;
 						}
@@ -226,10 +226,10 @@ namespace FlexCel.Pdf
 	{
 		public void TypesOf(int RegisterValue)
 		{
-			PostRequest = new AlwaysTrue[RegisterValue];
+			PostRequest = new TLookupSubtable[RegisterValue];
 		}
 
-		public void ReplaceMode2(int Adjustments, AlwaysTrue ShowLines)
+		public void ReplaceMode2(int Adjustments, TLookupSubtable ShowLines)
 		{
 			PostRequest[Adjustments] = ShowLines;
 		}
@@ -241,10 +241,10 @@ namespace FlexCel.Pdf
 
 		internal ushort Normals;
 		internal ushort StoreTo;
-		internal AlwaysTrue[] PostRequest;
+		internal TLookupSubtable[] PostRequest;
 	}
 
-	internal abstract class AlwaysTrue
+	internal abstract class TLookupSubtable
 	{
 
 		public virtual bool MoveToBlob(TGlyphRun Evening, TLookupList Orientation, int Resident, DataApiClient RemoveAccessor, ushort BlockStack)
@@ -260,7 +260,7 @@ namespace FlexCel.Pdf
 		public const int EscalatePrompt = 100;
 	}
 
-	internal abstract class CombinerFunc : AlwaysTrue
+	internal abstract class CombinerFunc : TLookupSubtable
 	{
 		internal ToolBoxPad Terminal;
 	}
@@ -615,7 +615,7 @@ namespace FlexCel.Pdf
 		protected void SetAlgorithmId(CultureInfoDTO[] RangeValidator, TGlyphRun NewRangeStop, TLookupList Column1, int IsSharedKey, int DefaultLocator, DataApiClient MetadataType)
 		{
 			// Stops runaway recursion once nested lookups go deeper than EscalatePrompt levels.
-			if (IsSharedKey > AlwaysTrue.EscalatePrompt)
+			if (IsSharedKey > TLookupSubtable.EscalatePrompt)
 				FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrTooManyNestedObjects);
 
 			for (int i = 0; i < RangeValidator.Length; i++)
@@ -628,7 +628,7 @@ namespace FlexCel.Pdf
 
 				for (int k = 0; k < Commands.PostRequest.Length; k++)
 				{
-					AlwaysTrue Matcher = Commands.PostRequest[k];
+					TLookupSubtable Matcher = Commands.PostRequest[k];
 					if (Matcher == null) continue;
 					// Recursion depth grows by one at each nested lookup, so it reaches the
 					// EscalatePrompt check on the next call.
@@ -645,7 +645,7 @@ namespace FlexCel.Pdf
 									int FinallyToken, DataApiClient AsGuid
 		)
 		{
-			if (MinimumValue > AlwaysTrue.EscalatePrompt)
+			if (MinimumValue > TLookupSubtable.EscalatePrompt)
 				FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrTooManyNestedObjects);
 
 			for (int i = 0; i < MenuIcon.Length; i++)
@@ -656,7 +656,7 @@ namespace FlexCel.Pdf
 
 				for (int k = 0; k < Commands.PostRequest.Length; k++)
 				{
-					AlwaysTrue Matcher = Commands.PostRequest[k];
+					TLookupSubtable Matcher = Commands.PostRequest[k];
 					if (Matcher == null) continue;
 					if (Matcher.LoggedCatch(ResizeWithGrip, Devices, MinimumValue + 1, Deployments, FinallyToken, AsGuid, Commands.StoreTo)) break;
 				}

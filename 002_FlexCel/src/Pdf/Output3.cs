@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal class Output3 : AlwaysTrue
+	internal class Output3 : TLookupSubtable
 	{
         public ToolBoxPad JoinInfo;
         public ToolBoxPad RequestTracing;

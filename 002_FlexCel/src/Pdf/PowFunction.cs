@@ -1717,7 +1717,7 @@ namespace FlexCel.Pdf
 		{
 			ushort startGlyph = GetUInt16(pos + 2);
 			int glyphCount = GetUInt16(pos + 4);
-			AlwaysTrue classDef = new AlwaysTrue();
+			TLookupSubtable classDef = new TLookupSubtable();
 			classDef.SourcePaths = startGlyph;
 			classDef.PerformCut(glyphCount);
 			for (int i = 0; i < glyphCount; i++)

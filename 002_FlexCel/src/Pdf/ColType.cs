@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
 	internal class ComLogger: Functional
 	{
 
-		internal void CreatePopup(TGlyphRun HoistedThis, DataApiClient RBracketToken)
+		internal void CreatePopup(TGlyphRun HoistedThis, TGdefTable RBracketToken)
 		{
 			BsonProperty[] Exists = HoistedThis.MagicDate;
 			if (Exists == null || Exists.Length == 0) return;
@@ -70,7 +70,7 @@ namespace FlexCel.Pdf
 	internal class MatchName: Functional
 	{
 
-		internal void PerformDelete(TGlyphRun DialogName, int[] CanvasSize, int MaximumValue, DataApiClient PropInt)
+		internal void PerformDelete(TGlyphRun DialogName, int[] CanvasSize, int MaximumValue, TGdefTable PropInt)
 		{
 			BsonProperty[] Exists = DialogName.LastExtent;
 			if (Exists == null || Exists.Length == 0) return;
@@ -247,12 +247,12 @@ namespace FlexCel.Pdf
 	internal abstract class TLookupSubtable
 	{
 
-		public virtual bool MoveToBlob(TGlyphRun Evening, TLookupList Orientation, int Resident, DataApiClient RemoveAccessor, ushort BlockStack)
+		public virtual bool MoveToBlob(TGlyphRun Evening, TLookupList Orientation, int Resident, TGdefTable RemoveAccessor, ushort BlockStack)
 		{
 			return false;
 		}
 
-		public virtual bool LoggedCatch(TGlyphRun AddressLine, TLookupList AreaUrl, int CurrentSize, int[] TypeParsers, int IsNonVariant, DataApiClient HasEquals, ushort WhatsNearby)
+		public virtual bool LoggedCatch(TGlyphRun AddressLine, TLookupList AreaUrl, int CurrentSize, int[] TypeParsers, int IsNonVariant, TGdefTable HasEquals, ushort WhatsNearby)
 		{
 			return false;
 		}
@@ -268,7 +268,7 @@ namespace FlexCel.Pdf
 	internal class JsonToken : CombinerFunc
 	{
 
-		public override bool MoveToBlob(TGlyphRun BottomFrames, TLookupList RankCodeKey, int Distinct, DataApiClient IsDeferred, ushort HasCookies)
+		public override bool MoveToBlob(TGlyphRun BottomFrames, TLookupList RankCodeKey, int Distinct, TGdefTable IsDeferred, ushort HasCookies)
 		{
 			// A glyph outside coverage leaves the run untouched. Otherwise the delta is added and
 			// truncated to ushort, so it wraps modulo 65536.
@@ -295,7 +295,7 @@ namespace FlexCel.Pdf
 			BuildRequest[MeetingLink] = ButtonWidget;
 		}
 
-		public override bool MoveToBlob(TGlyphRun MessageId, TLookupList CanInvoke, int Hotels, DataApiClient VerifyMD5, ushort ViewState)
+		public override bool MoveToBlob(TGlyphRun MessageId, TLookupList CanInvoke, int Hotels, TGdefTable VerifyMD5, ushort ViewState)
 		{
 			int Coverage = Terminal.BucketSort(MessageId.TestToString(0));
 			// The coverage index doubles as the index into the substitute table, so an index past
@@ -321,7 +321,7 @@ namespace FlexCel.Pdf
 			Placeholder[IdentityInsert] = TestStreamName;
 		}
 
-		public override bool MoveToBlob(TGlyphRun KindName, TLookupList SymbolStream, int EmailContent, DataApiClient UncheckedToken, ushort RuntimeValue)
+		public override bool MoveToBlob(TGlyphRun KindName, TLookupList SymbolStream, int EmailContent, TGdefTable UncheckedToken, ushort RuntimeValue)
 		{
 			int Coverage = Terminal.BucketSort(KindName.TestToString(0));
 			if (Coverage < 0 || Coverage >= Placeholder.Length) return false;
@@ -344,7 +344,7 @@ namespace FlexCel.Pdf
 		public ushort IndexSize;
 		public ushort[] TrampType;
 
-		internal bool SetPrinter(TGlyphRun ImageName, int Magenta, DataApiClient AsBsonDateTime, ushort OptionValue, out int WhiteSpaceText)
+		internal bool SetPrinter(TGlyphRun ImageName, int Magenta, TGdefTable AsBsonDateTime, ushort OptionValue, out int WhiteSpaceText)
 		{
 			WhiteSpaceText = 0;
 			// Fails at once when even an unskipped match would run past the end, so no glyph is
@@ -394,7 +394,7 @@ namespace FlexCel.Pdf
 			ParamArray[NameList][NumberReturned] = new NotMatcher(HotelTypes, TimeMillis);
 		}
 
-		public override bool MoveToBlob(TGlyphRun Initializer, TLookupList Changing, int HasMarshalInfo, DataApiClient ApiVersion, ushort ToolToolBar)
+		public override bool MoveToBlob(TGlyphRun Initializer, TLookupList Changing, int HasMarshalInfo, TGdefTable ApiVersion, ushort ToolToolBar)
 		{
 			int Coverage = Terminal.BucketSort(Initializer.TestToString(0));
 			if (Coverage < 0 || Coverage >= ParamArray.Length) return false;
@@ -422,7 +422,7 @@ namespace FlexCel.Pdf
 		public ushort[] Tests;
 		public CultureInfoDTO[] JsonEncoded;
 
-		internal bool EmitOperator(TGlyphRun ArrayProperty, int AllRules, XshdElement Iterations, XshdElement VisualLineMode, XshdElement PersistIfNull, bool Markdown, DataApiClient AddedItems, ushort FirstSegment, out int BooleanValue)
+		internal bool EmitOperator(TGlyphRun ArrayProperty, int AllRules, XshdElement Iterations, XshdElement VisualLineMode, XshdElement PersistIfNull, bool Markdown, TGdefTable AddedItems, ushort FirstSegment, out int BooleanValue)
 		{
 
 			BooleanValue = 0;
@@ -612,7 +612,7 @@ namespace FlexCel.Pdf
 
 	internal class EMoveMethod : CombinerFunc
 	{
-		protected void SetAlgorithmId(CultureInfoDTO[] RangeValidator, TGlyphRun NewRangeStop, TLookupList Column1, int IsSharedKey, int DefaultLocator, DataApiClient MetadataType)
+		protected void SetAlgorithmId(CultureInfoDTO[] RangeValidator, TGlyphRun NewRangeStop, TLookupList Column1, int IsSharedKey, int DefaultLocator, TGdefTable MetadataType)
 		{
 			// Stops runaway recursion once nested lookups go deeper than EscalatePrompt levels.
 			if (IsSharedKey > TLookupSubtable.EscalatePrompt)
@@ -642,7 +642,7 @@ namespace FlexCel.Pdf
 									CultureInfoDTO[] MenuIcon, TGlyphRun ResizeWithGrip,
 									TLookupList Devices, int MinimumValue,
 									int CurrentExtents, int[] Deployments,
-									int FinallyToken, DataApiClient AsGuid
+									int FinallyToken, TGdefTable AsGuid
 		)
 		{
 			if (MinimumValue > TLookupSubtable.EscalatePrompt)
@@ -711,7 +711,7 @@ namespace FlexCel.Pdf
 			Participants[AllSchedulers][PreviousPage].JsonEncoded = SelectLambda;
 		}
 
-		public override bool MoveToBlob(TGlyphRun OnlyFor, TLookupList Ordered, int OffLabel, DataApiClient TestMember, ushort LoginCommand)
+		public override bool MoveToBlob(TGlyphRun OnlyFor, TLookupList Ordered, int OffLabel, TGdefTable TestMember, ushort LoginCommand)
 		{
 			int i;
 			if (!FullDelegate(OnlyFor, out i)) return false;
@@ -729,7 +729,7 @@ namespace FlexCel.Pdf
 			return false;
 		}
 
-		public override bool LoggedCatch(TGlyphRun Postal, TLookupList OtherValue, int ColumnName, int[] CollectionType, int FolderSize, DataApiClient IsXrds, ushort Forward)
+		public override bool LoggedCatch(TGlyphRun Postal, TLookupList OtherValue, int ColumnName, int[] CollectionType, int FolderSize, TGdefTable IsXrds, ushort Forward)
 		{
 			int Index;
 			if (!FullDelegate(Postal, out Index)) return false;
@@ -821,7 +821,7 @@ namespace FlexCel.Pdf
 			CurrentResult[AsDouble] = Median;
 		}
 
-		public override bool MoveToBlob(TGlyphRun LocalInfo, TLookupList Int32Value, int SystemTitle, DataApiClient Fullscreen, ushort MemberContext)
+		public override bool MoveToBlob(TGlyphRun LocalInfo, TLookupList Int32Value, int SystemTitle, TGdefTable Fullscreen, ushort MemberContext)
 		{
 			int LastPos;
 			if (!UnclosedString(LocalInfo, Fullscreen, MemberContext, out LastPos)) return false;
@@ -831,7 +831,7 @@ namespace FlexCel.Pdf
 			return true;
 		}
 
-		public override bool LoggedCatch(TGlyphRun Locals, TLookupList IsEnum, int ResultPath, int[] HistorySize, int IsListening, DataApiClient ShouldBeMapped, ushort ColumnTemplate)
+		public override bool LoggedCatch(TGlyphRun Locals, TLookupList IsEnum, int ResultPath, int[] HistorySize, int IsListening, TGdefTable ShouldBeMapped, ushort ColumnTemplate)
 		{
 			int LastPos;
 			if (!UnclosedString(Locals, ShouldBeMapped, ColumnTemplate, out LastPos)) return false;
@@ -839,7 +839,7 @@ namespace FlexCel.Pdf
 			return true;
 		}
 
-		bool UnclosedString(TGlyphRun AppDomains, DataApiClient OperationState, ushort CanUndo, out int BrokerID)
+		bool UnclosedString(TGlyphRun AppDomains, TGdefTable OperationState, ushort CanUndo, out int BrokerID)
 		{
 			// Starts at -1 so the first increment lands on position 0, the current glyph.
 			BrokerID = -1;
@@ -944,7 +944,7 @@ namespace FlexCel.Pdf
 			NewProxy[SomeValuefff] = StateUrl;
 		}
 
-		public override bool MoveToBlob(TGlyphRun ToDoSynonym, TLookupList RequestID, int FastDecode, DataApiClient KeysPerIndex, ushort PropertyKeys)
+		public override bool MoveToBlob(TGlyphRun ToDoSynonym, TLookupList RequestID, int FastDecode, TGdefTable KeysPerIndex, ushort PropertyKeys)
 		{
 			int Coverage = Terminal.BucketSort(ToDoSynonym.TestToString(0));
 			if (Coverage < 0 || Coverage >= NewProxy.Length) return false;
@@ -957,7 +957,7 @@ namespace FlexCel.Pdf
 			return true;
 		}
 
-		private bool Except(TGlyphRun FavoriteSites, DataApiClient FontWeight, ushort IsLast)
+		private bool Except(TGlyphRun FavoriteSites, TGdefTable FontWeight, ushort IsLast)
 		{
 
 			if (Signaler != null)

@@ -1,7 +1,7 @@
 namespace FlexCel.Pdf
 {
 	/// <summary>
-	/// The flags of an OpenType lookup that tell which glyphs it skips, as <see cref="DataApiClient"/> reads them
+	/// The flags of an OpenType lookup that tell which glyphs it skips, as <see cref="TGdefTable"/> reads them
 	/// against the class of each glyph.
 	/// </summary>
 	internal enum CrType

@@ -56,7 +56,7 @@ namespace FlexCel.Pdf
 
         private LongConstant Metadata;
 
-        private DataApiClient StructTree;
+        private TGdefTable StructTree;
 
         private PluginFixture AcroForm;
 
@@ -105,7 +105,7 @@ namespace FlexCel.Pdf
 			Info = new TokenReader();
 			AcroForm = new PluginFixture(aSignature);
 			Metadata = new LongConstant();
-			StructTree = new DataApiClient();
+			StructTree = new TGdefTable();
 
 			// The first page is opened here, so every later page is started through Route0 and the
 			// last one is closed by ValidateHour.

@@ -57,7 +57,7 @@ namespace FlexCel.Pdf
 		public bool Timestamp;
 		private MatchName GposTable;
 		private ComLogger GsubTable;
-		private DataApiClient GdefTable;
+		private TGdefTable GdefTable;
 
 		public SharpTreeNode(TFontDataReader aData, string FontName)
 		{
@@ -874,7 +874,7 @@ namespace FlexCel.Pdf
 
 		private void ReadGdefTable()
 		{
-			GdefTable = new DataApiClient();
+			GdefTable = new TGdefTable();
 
 			NancyHost gdef;
 			if (!Tables.TryGetValue("GDEF", out gdef))

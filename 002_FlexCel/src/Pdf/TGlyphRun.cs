@@ -166,7 +166,7 @@ namespace FlexCel.Pdf
 		/// - 1. When CurrentResult exceeds IsTableEntity, the entries that pass InstallPackage are
 		/// kept after the merged one.
 		/// </summary>
-		internal void ConsoleOutTest(int LChevronToken, int CurrentResult, int IsTableEntity, ushort OriginalString, DataApiClient Contact, ushort MethodName)
+		internal void ConsoleOutTest(int LChevronToken, int CurrentResult, int IsTableEntity, ushort OriginalString, TGdefTable Contact, ushort MethodName)
 		{
 			RequestSpec[] ValidationurlNew = new RequestSpec[ValidationUrl.Length - IsTableEntity + 1];
 			int InsPos = PostButton + LChevronToken;
@@ -217,7 +217,7 @@ namespace FlexCel.Pdf
 			ValidationUrl = ValidationurlNew;
 		}
 
-		private void ParseUGate(int ContentFormat, int RotationX, DataApiClient ClientPassword, RequestSpec[] TextConvert, int Comments, int TokenNotFound, int ExitKind, ushort SharedSet, ushort ScheduledAt)
+		private void ParseUGate(int ContentFormat, int RotationX, TGdefTable ClientPassword, RequestSpec[] TextConvert, int Comments, int TokenNotFound, int ExitKind, ushort SharedSet, ushort ScheduledAt)
 		{
 			if (ClientPassword.AsInt32(ScheduledAt))
 			{
@@ -251,7 +251,7 @@ namespace FlexCel.Pdf
 			ModeRaw = NewCustomRange;
 		}
 
-		private static TimeReporter TestIPv4(RequestSpec[] UndoPrimitives, int ReadCallCount, int Cached, DataApiClient IsGetter, ushort Probability)
+		private static TimeReporter TestIPv4(RequestSpec[] UndoPrimitives, int ReadCallCount, int Cached, TGdefTable IsGetter, ushort Probability)
 		{
 			int Length = 0;
 			for (int i = 0; i < Cached ; i++)
@@ -305,7 +305,7 @@ namespace FlexCel.Pdf
 		/// Walks backwards until an entry fails InstallPackage; returns false if the start of the
 		/// run is reached first. IfMatchETag ends as the negative offset of that entry.
 		/// </summary>
-		public bool RuleSet(DataApiClient Tokens, ushort Categories, out int IfMatchETag)
+		public bool RuleSet(TGdefTable Tokens, ushort Categories, out int IfMatchETag)
 		{
 			IfMatchETag = 0;
 			do
@@ -323,7 +323,7 @@ namespace FlexCel.Pdf
 		/// Forward counterpart of RuleSet; SomeBoolean ends as the positive offset of the first
 		/// entry failing InstallPackage.
 		/// </summary>
-		public bool GetTargetName(DataApiClient Authors, ushort Dropped, out int SomeBoolean)
+		public bool GetTargetName(TGdefTable Authors, ushort Dropped, out int SomeBoolean)
 		{
 			SomeBoolean = 0;
 			do

@@ -3,7 +3,7 @@ using FlexCel.Pdf;
 
 namespace FlexCel.Pdf
 {
-	internal class DataApiClient
+	internal class TGdefTable
 	{
 
 		public XshdElement LayoutEnglish;

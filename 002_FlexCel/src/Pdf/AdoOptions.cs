@@ -10,8 +10,8 @@ namespace FlexCel.Pdf
 	internal class AdoOptions : CombinerFunc
 	{
         public HttpMessage[][] IsFistNonWs;
-        private XshdElement ContactsPhotos;
-        private XshdElement Continue;
+        private TClassDef ContactsPhotos;
+        private TClassDef Continue;
 
         internal void OptionalQuery(int WasProcessed)
         {
@@ -24,12 +24,12 @@ namespace FlexCel.Pdf
             IsFistNonWs[HasArglist] = new HttpMessage[NameCache];
         }
 
-        internal void PopLast(XshdElement IsFamily)
+        internal void PopLast(TClassDef IsFamily)
         {
             ContactsPhotos = IsFamily;
         }
 
-        internal void ParseJsonDate(XshdElement ImageFormats)
+        internal void ParseJsonDate(TClassDef ImageFormats)
         {
             Continue = ImageFormats;
         }

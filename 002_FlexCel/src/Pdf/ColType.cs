@@ -422,7 +422,7 @@ namespace FlexCel.Pdf
 		public ushort[] Tests;
 		public CultureInfoDTO[] JsonEncoded;
 
-		internal bool EmitOperator(TGlyphRun ArrayProperty, int AllRules, XshdElement Iterations, XshdElement VisualLineMode, XshdElement PersistIfNull, bool Markdown, TGdefTable AddedItems, ushort FirstSegment, out int BooleanValue)
+		internal bool EmitOperator(TGlyphRun ArrayProperty, int AllRules, TClassDef Iterations, TClassDef VisualLineMode, TClassDef PersistIfNull, bool Markdown, TGdefTable AddedItems, ushort FirstSegment, out int BooleanValue)
 		{
 
 			BooleanValue = 0;
@@ -525,12 +525,12 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal abstract class XshdElement
+	internal abstract class TClassDef
 	{
 		internal abstract ushort AddAfterStart(ushort JobDataMap);
 	}
 
-	internal class ShellService : XshdElement
+	internal class ShellService : TClassDef
 	{
 		internal ushort SectionName;
 		internal ushort[] Combobox;
@@ -585,7 +585,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class UnsafeCode : XshdElement
+	internal class UnsafeCode : TClassDef
 	{
 		LogManager[] QueueStats;
 
@@ -677,17 +677,17 @@ namespace FlexCel.Pdf
 			Aggregate = ImExplicit;
 		}
 
-		internal void PagingStep(XshdElement RegistrantName)
+		internal void PagingStep(TClassDef RegistrantName)
 		{
 			Localizer = RegistrantName;
 		}
 
-		internal void WrapperRefTest(XshdElement LastExpr)
+		internal void WrapperRefTest(TClassDef LastExpr)
 		{
 			HitCount = LastExpr;
 		}
 
-		internal void EnumProcesses(XshdElement NullableDate)
+		internal void EnumProcesses(TClassDef NullableDate)
 		{
 			GuardFail = NullableDate;
 		}
@@ -767,9 +767,9 @@ namespace FlexCel.Pdf
 			return true;
 		}
 
-		XshdElement Localizer;
-		XshdElement HitCount;
-		XshdElement GuardFail;
+		TClassDef Localizer;
+		TClassDef HitCount;
+		TClassDef GuardFail;
 		UserCast[][] Participants;
 
 	}

@@ -385,10 +385,10 @@ namespace FlexCel.Pdf
             int Ret = Minimize.CompareTo(Agg2.Minimize);
             if (Ret != 0) return Ret;
 
-            Ret = XshdElement.ApplyCondition(TextBufferImpl, Agg2.TextBufferImpl);
+            Ret = TClassDef.ApplyCondition(TextBufferImpl, Agg2.TextBufferImpl);
             if (Ret != 0) return Ret;
 
-            Ret = XshdElement.ApplyCondition(FAsyncEH, Agg2.FAsyncEH);
+            Ret = TClassDef.ApplyCondition(FAsyncEH, Agg2.FAsyncEH);
 
             if (Ret != 0) return Ret;
 

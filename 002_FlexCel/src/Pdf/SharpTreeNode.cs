@@ -1749,7 +1749,7 @@ namespace FlexCel.Pdf
 			return coverage;
 		}
 
-		private XshdElement ReadClassDef(long offset)
+		private TClassDef ReadClassDef(long offset)
 		{
 			switch (ReadUInt16(offset))
 			{
@@ -1762,7 +1762,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private XshdElement ReadClassDefFormat1(long offset)
+		private TClassDef ReadClassDefFormat1(long offset)
 		{
 			ushort startGlyph = ReadUInt16(offset + 2);
 			int glyphCount = ReadUInt16(offset + 4);
@@ -1776,7 +1776,7 @@ namespace FlexCel.Pdf
 			return classDef;
 		}
 
-		private XshdElement ReadClassDefFormat2(long offset)
+		private TClassDef ReadClassDefFormat2(long offset)
 		{
 			int rangeCount = ReadUInt16(offset + 2);
 			UnsafeCode classDef = new UnsafeCode();

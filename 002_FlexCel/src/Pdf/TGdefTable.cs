@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	internal class TGdefTable
 	{
 
-		public XshdElement LayoutEnglish;
+		public TClassDef LayoutEnglish;
 
 		/// <summary>
 		/// Returns true when the glyph's class, looked up through LayoutEnglish, has its bit set in

@@ -375,7 +375,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class JpegFormat : CombinerFunc
+	internal class TLigatureSubst : CombinerFunc
 	{
 		NotMatcher[][] ParamArray;
 

@@ -15,11 +15,11 @@ namespace FlexCel.Pdf
 			// OutputMode forces the 1.7 header whatever version was requested. Any version other
 			// than 1.6 or 1.7 falls back to the 1.4 header.
 			if (ByteValue.OutputMode || ContextKey == TPdfVersion.v17)
-                JpegFormat.TestMethod1(ByteValue, TPdfTokens.GetString(TPdfToken.Header17));
+                TLigatureSubst.TestMethod1(ByteValue, TPdfTokens.GetString(TPdfToken.Header17));
             else if (ContextKey == TPdfVersion.v16)
-                JpegFormat.TestMethod1(ByteValue, TPdfTokens.GetString(TPdfToken.Header16));
+                TLigatureSubst.TestMethod1(ByteValue, TPdfTokens.GetString(TPdfToken.Header16));
             else
-                JpegFormat.TestMethod1(ByteValue, TPdfTokens.GetString(TPdfToken.Header14));
+                TLigatureSubst.TestMethod1(ByteValue, TPdfTokens.GetString(TPdfToken.Header14));
 
 			//The bytes stored in this comment are to tell the network that this file is binary. They are specified as a recommendation in the spec. Acrobat is able to cope with
 			//any PDF text file without these bytes, but other systems (like a http server) might not be able to do so.

@@ -1233,7 +1233,7 @@ namespace FlexCel.Pdf
 		private void NodeEnd(long TestDataFile, int LongValue, 
 			SeqReadResult Component1)
 		{
-			JpegFormat Lookup8 = new JpegFormat();
+			TLigatureSubst Lookup8 = new TLigatureSubst();
 			Component1.GetTokenSecret(LongValue, Lookup8);
 			int AssignedCount = AddMatcher(TestDataFile + 2);
 			Lookup8.GetGacPath(AssignedCount);
@@ -1335,7 +1335,7 @@ namespace FlexCel.Pdf
 		private void GetHttpVerb(long Deletions, int CustomMapper, 
 			SeqReadResult DebuggerCore)
 		{
-			JpegFormat SimpleSubstCore = new JpegFormat();
+			TLigatureSubst SimpleSubstCore = new TLigatureSubst();
 			DebuggerCore.GetTokenSecret(CustomMapper, SimpleSubstCore);
 			int AssignedCount = AddMatcher(Deletions + 2);
 			SimpleSubstCore.SetPermissions(AssignedCount);

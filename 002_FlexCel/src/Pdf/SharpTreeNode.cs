@@ -1134,7 +1134,7 @@ namespace FlexCel.Pdf
 
 		private void ReadLigatureSubst(long offset, int index, TLookup lookup)
 		{
-			JpegFormat subst = new JpegFormat();
+			TLigatureSubst subst = new TLigatureSubst();
 			lookup.ReplaceMode2(index, subst);
 			subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			int setCount = ReadUInt16(offset + 4);

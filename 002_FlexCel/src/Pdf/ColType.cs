@@ -333,9 +333,9 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal struct NotMatcher
+	internal struct TLigature
 	{
-		public NotMatcher(ushort[] TokenValidator, ushort SpaWaxing)
+		public TLigature(ushort[] TokenValidator, ushort SpaWaxing)
 		{
 			IndexSize = SpaWaxing;
 			TrampType = TokenValidator;
@@ -377,28 +377,28 @@ namespace FlexCel.Pdf
 
 	internal class TLigatureSubst : CombinerFunc
 	{
-		NotMatcher[][] ParamArray;
+		TLigature[][] ParamArray;
 
 		internal void CreateStream(int IsProbingOnly)
 		{
-			ParamArray = new NotMatcher[IsProbingOnly][];
+			ParamArray = new TLigature[IsProbingOnly][];
 		}
 
 		internal void GetPermissions(int Prototype, int Responses)
 		{
-			ParamArray[Prototype] = new NotMatcher[Responses];
+			ParamArray[Prototype] = new TLigature[Responses];
 		}
 
 		internal void CalculateSize(int NameList, int NumberReturned, ushort[] HotelTypes, ushort TimeMillis)
 		{
-			ParamArray[NameList][NumberReturned] = new NotMatcher(HotelTypes, TimeMillis);
+			ParamArray[NameList][NumberReturned] = new TLigature(HotelTypes, TimeMillis);
 		}
 
 		public override bool MoveToBlob(TGlyphRun Initializer, TLookupList Changing, int HasMarshalInfo, TGdefTable ApiVersion, ushort ToolToolBar)
 		{
 			int Coverage = Terminal.BucketSort(Initializer.TestToString(0));
 			if (Coverage < 0 || Coverage >= ParamArray.Length) return false;
-			NotMatcher[] Candidates = ParamArray[Coverage];
+			TLigature[] Candidates = ParamArray[Coverage];
 
 			for (int i = 0; i < Candidates.Length; i++)
 			{

@@ -265,7 +265,7 @@ namespace FlexCel.Pdf
 		internal ToolBoxPad Terminal;
 	}
 
-	internal class JsonToken : CombinerFunc
+	internal class TSingleSubstFormat1 : CombinerFunc
 	{
 
 		public override bool MoveToBlob(TGlyphRun BottomFrames, TLookupList RankCodeKey, int Distinct, TGdefTable IsDeferred, ushort HasCookies)

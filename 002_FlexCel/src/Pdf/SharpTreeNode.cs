@@ -1090,7 +1090,7 @@ namespace FlexCel.Pdf
 			{
 				case 1:
 					{
-						JsonToken subst = new JsonToken();
+						TSingleSubstFormat1 subst = new TSingleSubstFormat1();
 						lookup.ReplaceMode2(index, subst);
 						subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 						subst.AllowedSchemes = ReadInt16(offset + 4);

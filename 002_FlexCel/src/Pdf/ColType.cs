@@ -281,7 +281,7 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class MemberIcon : CombinerFunc
+	internal class TSingleSubstFormat2 : CombinerFunc
 	{
 		int[] BuildRequest;
 

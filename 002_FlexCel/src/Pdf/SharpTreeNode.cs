@@ -1098,7 +1098,7 @@ namespace FlexCel.Pdf
 					}
 				case 2:
 					{
-						MemberIcon subst = new MemberIcon();
+						TSingleSubstFormat2 subst = new TSingleSubstFormat2();
 						lookup.ReplaceMode2(index, subst);
 						subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 						int glyphCount = ReadUInt16(offset + 4);

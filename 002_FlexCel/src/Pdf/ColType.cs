@@ -307,7 +307,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class DisposeMethod : CombinerFunc
+	internal class TMultipleSubst : CombinerFunc
 	{
 		ushort[][] Placeholder;
 

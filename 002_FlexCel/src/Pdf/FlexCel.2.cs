@@ -413,7 +413,7 @@ namespace FlexCel.Pdf
 		private readonly TPdfSignature LinqKeywords;
 		private readonly TPdfSigner IsByRef;
 		private readonly TPdfType NoToken;
-		private DisposeMethod HtmlMeta;
+		private TMultipleSubst HtmlMeta;
 		private bool TextEncoding;
 		private readonly bool ShowNextPage;
 		private readonly TPdfVersion Server;
@@ -575,7 +575,7 @@ namespace FlexCel.Pdf
 			}
 
 			ToCapiKeyBlob(NodeView);
-			HtmlMeta = new DisposeMethod(ShowNextPage);
+			HtmlMeta = new TMultipleSubst(ShowNextPage);
 		}
 		/// <summary>
 		/// TextEncoding makes Inputs false while the object stream writes itself out, so those

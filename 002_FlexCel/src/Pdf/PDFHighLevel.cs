@@ -560,7 +560,7 @@ namespace FlexCel.Pdf
     internal class RtlPlugin
     {
         public readonly int JtRound;
-        private readonly DisposeMethod NewPageBlob;
+        private readonly TMultipleSubst NewPageBlob;
         public List<UserCast> Base64Encoded = new List<UserCast>();
         private readonly TSheetType MessageQueue;
 
@@ -568,7 +568,7 @@ namespace FlexCel.Pdf
         {
             JtRound = RequestFormat;
             MessageQueue = HotelTypes;
-            if (Anonymous > 0) NewPageBlob = new DisposeMethod(Anonymous, FloatGlobalId, AtTime, IsMacro, LeafChildren);
+            if (Anonymous > 0) NewPageBlob = new TMultipleSubst(Anonymous, FloatGlobalId, AtTime, IsMacro, LeafChildren);
         }
 
         internal void WordBoundary1(UserCast StatusBarText)

@@ -1114,7 +1114,7 @@ namespace FlexCel.Pdf
 
 		private void ReadMultipleSubst(long offset, int index, TLookup lookup)
 		{
-			DisposeMethod subst = new DisposeMethod();
+			TMultipleSubst subst = new TMultipleSubst();
 			lookup.ReplaceMode2(index, subst);
 			subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			int sequenceCount = ReadUInt16(offset + 4);

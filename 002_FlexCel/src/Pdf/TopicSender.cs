@@ -40,7 +40,7 @@ namespace FlexCel.Pdf
 
 				// Ceiling division of pageSize by the per-page count. For example, 25 items at 10
 				// per page gives 3, and the minimum is 1.
-				int pageCount = Math.Max(1, (pageSize - 1)/DisposeMethod.BuilderField(forXlsx) + 1);
+				int pageCount = Math.Max(1, (pageSize - 1)/TMultipleSubst.BuilderField(forXlsx) + 1);
 				// Chart sheets get no kids-list object.
 				int workbookKidsList = ntEl ==TSheetType.Chart?-1:tagger.GetObjectIds(pageCount);
 				int textObject = tagger.GetObjectIds(pageSize);

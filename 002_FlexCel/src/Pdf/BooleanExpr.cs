@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal class BooleanExpr: CombinerFunc
+	internal class BooleanExpr: TCoverageSubtable
 	{
         public StringLower[] MarkerElement;
 

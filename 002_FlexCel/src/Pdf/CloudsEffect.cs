@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	/// An OpenType cursive attachment (GPOS lookup type 3): the exit anchor of a glyph is joined to the entry
 	/// anchor of the glyph after it.
 	/// </summary>
-	internal class CloudsEffect : CombinerFunc
+	internal class CloudsEffect : TCoverageSubtable
 	{
 		private UnquoteReader[] Entries;
 		private UnquoteReader[] Exits;

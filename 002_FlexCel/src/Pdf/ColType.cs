@@ -260,12 +260,12 @@ namespace FlexCel.Pdf
 		public const int EscalatePrompt = 100;
 	}
 
-	internal abstract class CombinerFunc : TLookupSubtable
+	internal abstract class TCoverageSubtable : TLookupSubtable
 	{
 		internal ToolBoxPad Terminal;
 	}
 
-	internal class TSingleSubstFormat1 : CombinerFunc
+	internal class TSingleSubstFormat1 : TCoverageSubtable
 	{
 
 		public override bool MoveToBlob(TGlyphRun BottomFrames, TLookupList RankCodeKey, int Distinct, TGdefTable IsDeferred, ushort HasCookies)
@@ -281,7 +281,7 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class TSingleSubstFormat2 : CombinerFunc
+	internal class TSingleSubstFormat2 : TCoverageSubtable
 	{
 		int[] BuildRequest;
 
@@ -307,7 +307,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class TMultipleSubst : CombinerFunc
+	internal class TMultipleSubst : TCoverageSubtable
 	{
 		ushort[][] Placeholder;
 
@@ -375,7 +375,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class TLigatureSubst : CombinerFunc
+	internal class TLigatureSubst : TCoverageSubtable
 	{
 		TLigature[][] ParamArray;
 
@@ -610,7 +610,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class EMoveMethod : CombinerFunc
+	internal class EMoveMethod : TCoverageSubtable
 	{
 		protected void SetAlgorithmId(CultureInfoDTO[] RangeValidator, TGlyphRun NewRangeStop, TLookupList Column1, int IsSharedKey, int DefaultLocator, TGdefTable MetadataType)
 		{
@@ -908,7 +908,7 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class StringAuto : CombinerFunc
+	internal class StringAuto : TCoverageSubtable
 	{
 		ToolBoxPad[] Signaler;
 		ToolBoxPad[] StringInequal;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal class PowerManagment: CombinerFunc
+	internal class PowerManagment: TCoverageSubtable
 	{
         public StringLower AstNamespaces;
 

@@ -237,7 +237,7 @@ namespace FlexCel.Core
 		}
 	}
 
-    internal class IndexKeys : ToolBoxPad
+    internal class IndexKeys : TCoverage
     {
         protected override double IntField(int IsInstance, TDrawingRelativeRect Called, Guid IsByReference)
         {
@@ -255,7 +255,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class Interface : ToolBoxPad
+    internal class Interface : TCoverage
     {
         protected override double IntField(int ServiceCtor, TDrawingRelativeRect CodeEditor, Guid SegmentsCount)
         {

@@ -13,12 +13,12 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// Coverage of the marks.
 		/// </summary>
-		public ToolBoxPad TabControl1;
+		public TCoverage TabControl1;
 
 		/// <summary>
 		/// Coverage of the glyphs the marks attach to.
 		/// </summary>
-		public ToolBoxPad InkOutline;
+		public TCoverage InkOutline;
 
 		private RouteResponses[] Marks;
 

@@ -262,7 +262,7 @@ namespace FlexCel.Pdf
 
 	internal abstract class TCoverageSubtable : TLookupSubtable
 	{
-		internal ToolBoxPad Terminal;
+		internal TCoverage Terminal;
 	}
 
 	internal class TSingleSubstFormat1 : TCoverageSubtable
@@ -776,37 +776,37 @@ namespace FlexCel.Pdf
 
 	internal class ColType : EMoveMethod
 	{
-		ToolBoxPad[] Commit;
-		ToolBoxPad[] Hseparator2;
-		ToolBoxPad[] FileSearch;
+		TCoverage[] Commit;
+		TCoverage[] Hseparator2;
+		TCoverage[] FileSearch;
 		CultureInfoDTO[] CurrentResult;
 
 		internal void TerminatePacks(int ExplicitWidth)
 		{
-			Commit = new ToolBoxPad[ExplicitWidth];
+			Commit = new TCoverage[ExplicitWidth];
 		}
 
 		internal void DoTiming(int ValueAsInt)
 		{
-			Hseparator2 = new ToolBoxPad[ValueAsInt];
+			Hseparator2 = new TCoverage[ValueAsInt];
 		}
 
 		internal void IsEmpty(int DataWorkQ)
 		{
-			FileSearch = new ToolBoxPad[DataWorkQ];
+			FileSearch = new TCoverage[DataWorkQ];
 		}
 
-		internal void AssertMentions(int OpenIdChannel, ToolBoxPad Briefcase)
+		internal void AssertMentions(int OpenIdChannel, TCoverage Briefcase)
 		{
 			Commit[OpenIdChannel] = Briefcase;
 		}
 
-		internal void Acquire(int BirthDay, ToolBoxPad CanonicalID)
+		internal void Acquire(int BirthDay, TCoverage CanonicalID)
 		{
 			Hseparator2[BirthDay] = CanonicalID;
 		}
 
-		internal void NestedLambda2(int IsPaused, ToolBoxPad HasOperators)
+		internal void NestedLambda2(int IsPaused, TCoverage HasOperators)
 		{
 			FileSearch[IsPaused] = HasOperators;
 		}
@@ -910,26 +910,26 @@ namespace FlexCel.Pdf
 
 	internal class StringAuto : TCoverageSubtable
 	{
-		ToolBoxPad[] Signaler;
-		ToolBoxPad[] StringInequal;
+		TCoverage[] Signaler;
+		TCoverage[] StringInequal;
 		ushort[] NewProxy;
 
 		internal void HasChanges(int Severity)
 		{
-			Signaler = new ToolBoxPad[Severity];
+			Signaler = new TCoverage[Severity];
 		}
 
 		internal void RequestRestart(int OtherSub)
 		{
-			StringInequal = new ToolBoxPad[OtherSub];
+			StringInequal = new TCoverage[OtherSub];
 		}
 
-		internal void EvaluateAs(int IsBoundary, ToolBoxPad SerializeJson)
+		internal void EvaluateAs(int IsBoundary, TCoverage SerializeJson)
 		{
 			Signaler[IsBoundary] = SerializeJson;
 		}
 
-		internal void ShowLocalFile(int CartSuppliers, ToolBoxPad QuotedName)
+		internal void ShowLocalFile(int CartSuppliers, TCoverage QuotedName)
 		{
 			StringInequal[CartSuppliers] = QuotedName;
 		}

@@ -4,8 +4,8 @@ namespace FlexCel.Pdf
 {
 	internal class Output3 : TLookupSubtable
 	{
-        public ToolBoxPad JoinInfo;
-        public ToolBoxPad RequestTracing;
+        public TCoverage JoinInfo;
+        public TCoverage RequestTracing;
         private RouteResponses[] IncludeRoot;
         /// <summary>
         /// Indexed by button id, then LOGOUT, then name offset; each level is sized by AddDefines,

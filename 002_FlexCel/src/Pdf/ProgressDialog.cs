@@ -7,7 +7,7 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// Maps ranges of codes to ids.
 	/// </summary>
-	internal class ProgressDialog : ToolBoxPad
+	internal class ProgressDialog : TCoverage
 	{
 		private MessageHandler[] RequestScheme;
 
@@ -16,7 +16,7 @@ namespace FlexCel.Pdf
             RequestScheme = new MessageHandler[Mapped3];
         }
 
-		#region ToolBoxPad Members
+		#region TCoverage Members
 
         public override int BucketSort(ushort AllStreams)
         {

@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	/// An OpenType coverage table of format 1: the glyphs it covers, sorted by glyph id. The coverage index of
 	/// a glyph is its position in the list.
 	/// </summary>
-	internal class RadialBlurData : ToolBoxPad
+	internal class RadialBlurData : TCoverage
 	{
 		private ushort[] Glyphs;
 
@@ -20,7 +20,7 @@ namespace FlexCel.Pdf
 			Glyphs[index] = glyph;
 		}
 
-		#region ToolBoxPad Members
+		#region TCoverage Members
 		/// <summary>
 		/// Returns the coverage index of the glyph, or -1 when the table does not cover it.
 		/// </summary>

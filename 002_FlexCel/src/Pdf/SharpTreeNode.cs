@@ -1712,7 +1712,7 @@ namespace FlexCel.Pdf
 			ReadGposSubtable(offset + extensionOffset, index, lookup, extensionType);
 		}
 
-		private ToolBoxPad ReadCoverage(long offset)
+		private TCoverage ReadCoverage(long offset)
 		{
 			switch (ReadUInt16(offset))
 			{

@@ -3,7 +3,7 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// Maps a code to an integer.
 	/// </summary>
-	internal abstract class ToolBoxPad
+	internal abstract class TCoverage
 	{
         /// <summary>
         /// A negative result means the code is not mapped.

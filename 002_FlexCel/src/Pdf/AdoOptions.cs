@@ -81,7 +81,7 @@ namespace FlexCel.Pdf
 
         public override bool LoggedCatch(TGlyphRun IndentCaseBody, TLookupList DefaultCursor, int Street, int[] IsAllDay, int Value3, TGdefTable EscChar, ushort NavigateUri)
         {
-            int buttonId = Terminal.BucketSort(IndentCaseBody.TestToString(0));
+            int buttonId = Terminal.GetCoverageIndex(IndentCaseBody.TestToString(0));
             // Without class maps the id selects the row in IsFistNonWs and has to be inside it; with
             // them the row is the first glyph's class, checked in LastCall.
             if (buttonId < 0 || (ContactsPhotos == null && buttonId >= IsFistNonWs.Length)) return false;

@@ -57,7 +57,7 @@ namespace FlexCel.Pdf
 
 		public override bool LoggedCatch(TGlyphRun run, TLookupList lookups, int nesting, int[] widths, int yAdvance, TGdefTable skip, ushort lookupFlags)
 		{
-			int markId = TabControl1.BucketSort(run.TestToString(0));
+			int markId = TabControl1.GetCoverageIndex(run.TestToString(0));
 			if (markId < 0 || markId >= Marks.Length) return false;
 
 			// A mark attaches to the glyph before it: a base skips the marks between them, a mark takes the
@@ -66,7 +66,7 @@ namespace FlexCel.Pdf
 			if (!run.RuleSet(skip, MarkToMark ? lookupFlags : (ushort)CrType.ModStyleRef, out back))
 				return false;
 
-			int baseId = InkOutline.BucketSort(run.TestToString(back));
+			int baseId = InkOutline.GetCoverageIndex(run.TestToString(back));
 			if (baseId < 0 || baseId >= BaseAnchors.Length) return false;
 
 			ushort markClass = Marks[markId].RealNameOffset;

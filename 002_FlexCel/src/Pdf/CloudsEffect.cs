@@ -38,7 +38,7 @@ namespace FlexCel.Pdf
 
 		public override bool LoggedCatch(TGlyphRun run, TLookupList lookups, int nesting, int[] widths, int yAdvance, TGdefTable skip, ushort lookupFlags)
 		{
-			int exitId = Terminal.BucketSort(run.TestToString(0));
+			int exitId = Terminal.GetCoverageIndex(run.TestToString(0));
 			if (exitId < 0 || exitId >= Exits.Length) return false;
 			UnquoteReader exit = Exits[exitId];
 			// An anchor that is not there reads with a zero format.
@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 			if (!run.GetTargetName(skip, lookupFlags, out next))
 				return false;
 
-			int entryId = Terminal.BucketSort(run.TestToString(next));
+			int entryId = Terminal.GetCoverageIndex(run.TestToString(next));
 			if (entryId < 0 || entryId >= Entries.Length) return false;
 			UnquoteReader entry = Entries[entryId];
 			if ((int)entry.SButton == 0) return false;

@@ -272,7 +272,7 @@ namespace FlexCel.Pdf
 		{
 			// A glyph outside coverage leaves the run untouched. Otherwise the delta is added and
 			// truncated to ushort, so it wraps modulo 65536.
-			if (Terminal.BucketSort(BottomFrames.TestToString(0)) < 0) return false;
+			if (Terminal.GetCoverageIndex(BottomFrames.TestToString(0)) < 0) return false;
 			BottomFrames.TestClass(0, (ushort)(BottomFrames.TestToString(0) + AllowedSchemes));
 			return true;
 		}
@@ -297,7 +297,7 @@ namespace FlexCel.Pdf
 
 		public override bool MoveToBlob(TGlyphRun MessageId, TLookupList CanInvoke, int Hotels, TGdefTable VerifyMD5, ushort ViewState)
 		{
-			int Coverage = Terminal.BucketSort(MessageId.TestToString(0));
+			int Coverage = Terminal.GetCoverageIndex(MessageId.TestToString(0));
 			// The coverage index doubles as the index into the substitute table, so an index past
 			// its end is treated as no match.
 			if (Coverage < 0 || Coverage >= BuildRequest.Length) return false;
@@ -323,7 +323,7 @@ namespace FlexCel.Pdf
 
 		public override bool MoveToBlob(TGlyphRun KindName, TLookupList SymbolStream, int EmailContent, TGdefTable UncheckedToken, ushort RuntimeValue)
 		{
-			int Coverage = Terminal.BucketSort(KindName.TestToString(0));
+			int Coverage = Terminal.GetCoverageIndex(KindName.TestToString(0));
 			if (Coverage < 0 || Coverage >= Placeholder.Length) return false;
 
 			// Replaces the single glyph at position 0 with the whole sequence for this coverage
@@ -396,7 +396,7 @@ namespace FlexCel.Pdf
 
 		public override bool MoveToBlob(TGlyphRun Initializer, TLookupList Changing, int HasMarshalInfo, TGdefTable ApiVersion, ushort ToolToolBar)
 		{
-			int Coverage = Terminal.BucketSort(Initializer.TestToString(0));
+			int Coverage = Terminal.GetCoverageIndex(Initializer.TestToString(0));
 			if (Coverage < 0 || Coverage >= ParamArray.Length) return false;
 			TLigature[] Candidates = ParamArray[Coverage];
 
@@ -757,7 +757,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		private bool FullDelegate(TGlyphRun NoInlining, out int Object2)
 		{
-			Object2 = Terminal.BucketSort(NoInlining.TestToString(0));
+			Object2 = Terminal.GetCoverageIndex(NoInlining.TestToString(0));
 			if (Object2 < 0) return false;
 
 			if (HitCount != null)
@@ -854,7 +854,7 @@ namespace FlexCel.Pdf
 				ushort Glyph = AppDomains.TestToString(BrokerID);
 				if (!OperationState.InstallPackage(Glyph, CanUndo))
 				{
-					if (Hseparator2[Matched].BucketSort(Glyph) < 0)
+					if (Hseparator2[Matched].GetCoverageIndex(Glyph) < 0)
 						return false;
 					Matched++;
 				}
@@ -874,7 +874,7 @@ namespace FlexCel.Pdf
 					ushort Glyph = AppDomains.TestToString(IndP);
 					if (!OperationState.InstallPackage(Glyph, CanUndo))
 					{
-						if (Commit[Matched].BucketSort(Glyph) < 0)
+						if (Commit[Matched].GetCoverageIndex(Glyph) < 0)
 							return false;
 						Matched++;
 					}
@@ -895,7 +895,7 @@ namespace FlexCel.Pdf
 					ushort Glyph = AppDomains.TestToString(Start);
 					if (!OperationState.InstallPackage(Glyph, CanUndo))
 					{
-						if (FileSearch[Matched].BucketSort(Glyph) < 0)
+						if (FileSearch[Matched].GetCoverageIndex(Glyph) < 0)
 							return false;
 						Matched++;
 					}
@@ -946,7 +946,7 @@ namespace FlexCel.Pdf
 
 		public override bool MoveToBlob(TGlyphRun ToDoSynonym, TLookupList RequestID, int FastDecode, TGdefTable KeysPerIndex, ushort PropertyKeys)
 		{
-			int Coverage = Terminal.BucketSort(ToDoSynonym.TestToString(0));
+			int Coverage = Terminal.GetCoverageIndex(ToDoSynonym.TestToString(0));
 			if (Coverage < 0 || Coverage >= NewProxy.Length) return false;
 			// For reverse chaining, the input is the single current glyph only. Backtrack and
 			// lookahead must both match before the substitution is made.
@@ -973,7 +973,7 @@ namespace FlexCel.Pdf
 					ushort Glyph = FavoriteSites.TestToString(indP);
 					if (!FontWeight.InstallPackage(Glyph, IsLast))
 					{
-						if (Signaler[Matched].BucketSort(Glyph) < 0)
+						if (Signaler[Matched].GetCoverageIndex(Glyph) < 0)
 							return false;
 						Matched++;
 					}
@@ -993,7 +993,7 @@ namespace FlexCel.Pdf
 					ushort Glyph = FavoriteSites.TestToString(Start);
 					if (!FontWeight.InstallPackage(Glyph, IsLast))
 					{
-						if (StringInequal[Matched].BucketSort(Glyph) < 0)
+						if (StringInequal[Matched].GetCoverageIndex(Glyph) < 0)
 							return false;
 						Matched++;
 					}

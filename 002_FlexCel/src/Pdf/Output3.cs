@@ -45,10 +45,10 @@ namespace FlexCel.Pdf
             if (!DeleteEmails.RuleSet(IsRuntime, (int)CrType.ModStyleRef, out Id4))
                 return false;
 
-            int buttonId = RequestTracing.BucketSort(DeleteEmails.TestToString(Id4));
+            int buttonId = RequestTracing.GetCoverageIndex(DeleteEmails.TestToString(Id4));
             if (buttonId < 0 || buttonId >= OidGenerator.Length) return false;
 
-            int rsId = JoinInfo.BucketSort(DeleteEmails.TestToString(0));
+            int rsId = JoinInfo.GetCoverageIndex(DeleteEmails.TestToString(0));
             if (rsId < 0 || rsId >= IncludeRoot.Length) return false;
             // RealNameOffset is unsigned, so only the upper bound needs checking below.
             ushort NameId = IncludeRoot[rsId].RealNameOffset;

@@ -18,7 +18,7 @@ namespace FlexCel.Pdf
 
 		#region TCoverage Members
 
-        public override int BucketSort(ushort AllStreams)
+        public override int GetCoverageIndex(ushort AllStreams)
         {
             // The key is a one-code range, so the comparer has to treat a code inside a stored
             // range as a match.

@@ -24,7 +24,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// Returns the coverage index of the glyph, or -1 when the table does not cover it.
 		/// </summary>
-		public override int BucketSort(ushort glyph)
+		public override int GetCoverageIndex(ushort glyph)
 		{
 			int id = Array.BinarySearch(Glyphs, glyph);
 			if (id < 0) return -1;

@@ -8,6 +8,6 @@ namespace FlexCel.Pdf
         /// <summary>
         /// A negative result means the code is not mapped.
         /// </summary>
-        public abstract int BucketSort(ushort SystemFlags);
+        public abstract int GetCoverageIndex(ushort SystemFlags);
 	}
 }

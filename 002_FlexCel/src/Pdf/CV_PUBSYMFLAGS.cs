@@ -82,7 +82,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// Writes every annotation in the same order used by RunAndWait.
 		/// </summary>
-		internal void Optional(Widget1 Coordinates, DifferentItem2 IsCount, RadialBlurData ILRanges)
+		internal void Optional(Widget1 Coordinates, DifferentItem2 IsCount, TCoverageFormat1 ILRanges)
 		{
 			int CacheSize = Optimization;
 			for (int i = 0; i < CacheSize; i++)

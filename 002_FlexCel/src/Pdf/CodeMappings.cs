@@ -28,7 +28,7 @@ namespace FlexCel.Pdf
 			return LambdaStart;
 		}
 
-		internal override void GetUnvisited(Widget1 ExternalUrl, DifferentItem2 Participant, RadialBlurData CurrentSchemas)
+		internal override void GetUnvisited(Widget1 ExternalUrl, DifferentItem2 Participant, TCoverageFormat1 CurrentSchemas)
 		{
 			ResolveOrThrow(ExternalUrl, Participant);
 			// Subtype and icon are written from the enum member names, each prefixed with '/' to

@@ -38,7 +38,7 @@ namespace FlexCel.Pdf
 			return LambdaStart;
 		}
 
-		internal override void GetUnvisited(Widget1 AddNewLines, DifferentItem2 CorEval2, RadialBlurData KeyValue)
+		internal override void GetUnvisited(Widget1 AddNewLines, DifferentItem2 CorEval2, TCoverageFormat1 KeyValue)
 		{
 			ResolveOrThrow(AddNewLines, CorEval2);
 			OAuthChannel.LoadSettings(AddNewLines, TPdfToken.SubtypeName, TPdfToken.LinkName);

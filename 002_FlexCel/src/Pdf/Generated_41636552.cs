@@ -257,7 +257,7 @@ namespace FlexCel.Pdf {
 		{
 			// The URL is converted to bytes and processed by AsyncStepOver before being wrapped as
 			// a PDF string; Url keeps the raw text for the Contents entry.
-			byte[] urlBytes = RadialBlurData.AsyncStepOver (DummySource.PixelGrid.GetBytes (url));
+			byte[] urlBytes = TCoverageFormat1.AsyncStepOver (DummySource.PixelGrid.GetBytes (url));
 			EncodedUrl = SparkleDelay.ResizeImpl (TPdfToken.OpenString) + DummySource.PixelGrid.GetString (urlBytes, 0, urlBytes.Length) + SparkleDelay.ResizeImpl (TPdfToken.CloseString);
 			Url = url;
 		}

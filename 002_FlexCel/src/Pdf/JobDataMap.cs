@@ -18,7 +18,7 @@ namespace FlexCel.Pdf
 		/// Writes this annotation's objects. OnFocusItem must run first so that LambdaStart holds
 		/// this annotation's object number.
 		/// </summary>
-		internal abstract void GetUnvisited(Widget1 VisualLength, DifferentItem2 DateRangeType, RadialBlurData OtherGuid);
+		internal abstract void GetUnvisited(Widget1 VisualLength, DifferentItem2 DateRangeType, TCoverageFormat1 OtherGuid);
 
 		#region Constructors
 		protected JobDataMap(double IsNotPublic, double LowerDashes, double OptionTwo, double AskForAttendee)

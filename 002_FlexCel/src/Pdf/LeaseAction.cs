@@ -24,7 +24,7 @@ namespace FlexCel.Pdf
 		}
 		#endregion
 
-		internal override void GetUnvisited(Widget1 ZoomToWindow, DifferentItem2 ElementMethod, RadialBlurData LastMember)
+		internal override void GetUnvisited(Widget1 ZoomToWindow, DifferentItem2 ElementMethod, TCoverageFormat1 LastMember)
 		{
 			ResolveOrThrow(ZoomToWindow, ElementMethod);
 			// When GetCredentials is true for the page, the link subtype and destination are left
@@ -39,7 +39,7 @@ namespace FlexCel.Pdf
 			DisposeOutPts(ZoomToWindow, ElementMethod);
 		}
 
-		private string GetTaskID(RadialBlurData FooBar)
+		private string GetTaskID(TCoverageFormat1 FooBar)
 		{
 			string Res = IconCache.MapWithRemap2(FooBar.GetEventProps(Organization));
 

@@ -21,7 +21,7 @@ namespace FlexCel.Pdf
 		private long NewSizeRequest;
 		
 		
-		private RadialBlurData IsAdded;
+		private TCoverageFormat1 IsAdded;
 		internal TBookmarkList PathComparer;
 		
 		
@@ -52,7 +52,7 @@ namespace FlexCel.Pdf
 		internal static LoggerImpl Equality2(ResultValue RequestedUrl, ChildClass OutputCache)
 		{
 			var Result = new LoggerImpl(false);
-			Result.IsAdded = new RadialBlurData(0, RequestedUrl, false, OutputCache);
+			Result.IsAdded = new TCoverageFormat1(0, RequestedUrl, false, OutputCache);
 
 			return Result;
 		}
@@ -74,7 +74,7 @@ namespace FlexCel.Pdf
 			// it is written.
 			ControlCTrap = VersionMinor.RemapMany();
 			int CurrentUtf16 = VersionMinor.RemapMany();
-			IsAdded = new RadialBlurData(CurrentUtf16, EventSourcing, AssetReference, TargetProperty);
+			IsAdded = new TCoverageFormat1(CurrentUtf16, EventSourcing, AssetReference, TargetProperty);
 			Descendants = new SharpTreeView();
 			UNCHECKED = new ErrorCodeProc(NotRequired);
 			IsDateTime = new MyEndpoints();

@@ -1725,10 +1725,10 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private RadialBlurData ReadCoverageFormat1(long offset)
+		private TCoverageFormat1 ReadCoverageFormat1(long offset)
 		{
 			int glyphCount = ReadUInt16(offset + 2);
-			RadialBlurData coverage = new RadialBlurData();
+			TCoverageFormat1 coverage = new TCoverageFormat1();
 			coverage.EnableTracing(glyphCount);
 			for (int i = 0; i < glyphCount; i++)
 			{

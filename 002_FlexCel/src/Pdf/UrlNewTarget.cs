@@ -80,17 +80,17 @@ namespace FlexCel.Pdf
 
     internal class SimpleService
     {
-        private RadialBlurData[] StringCache;
+        private TCoverageFormat1[] StringCache;
         public int CalendarBase { get { return (StringCache == null) ? 0 : StringCache.Length; } }
         internal void WithTotalCount(int VerifyMD5)
         {
-            StringCache = new RadialBlurData[VerifyMD5];
+            StringCache = new TCoverageFormat1[VerifyMD5];
             for (int i = 0; i < VerifyMD5; i++)
             {
-                StringCache[i] = new RadialBlurData();
+                StringCache[i] = new TCoverageFormat1();
             }
         }
-        public RadialBlurData this[int OtherValue] { get { return StringCache[OtherValue]; } }
+        public TCoverageFormat1 this[int OtherValue] { get { return StringCache[OtherValue]; } }
         /// <summary>
         /// Linear scan that returns the FtrCtr of the first entry whose DumpResponse equals the
         /// tag. It returns null when the tag is absent or no entries were allocated.

@@ -20,7 +20,7 @@ namespace FlexCel.Pdf
 		/// Must run after all elements are written: the root's /K needs every kid registered by
 		/// then. The parent tree and role map get ids here and are written after the root closes.
 		/// </summary>
-		public void ParseAstType(Widget1 PageType, DifferentItem2 FireEvents, RadialBlurData GraphicsPage, IPdfTagActions ApplyMethods)
+		public void ParseAstType(Widget1 PageType, DifferentItem2 FireEvents, TCoverageFormat1 GraphicsPage, IPdfTagActions ApplyMethods)
 		{
 			PageType.OpenText(FireEvents);
 			UnclosedTest(FireEvents);
@@ -89,7 +89,7 @@ namespace FlexCel.Pdf
 			OAuthChannel.ExistingEvent(ConfigNode, TPdfToken.ParentTreeNextKeyName, Archive);
 		}
 
-		private void ProcessList(Widget1 OffEvent, DifferentItem2 MakeId, int BeforeOld, RadialBlurData TypingId)
+		private void ProcessList(Widget1 OffEvent, DifferentItem2 MakeId, int BeforeOld, TCoverageFormat1 TypingId)
 		{
 			IconCache.GoNext(MakeId, OffEvent, BeforeOld);
 			OAuthChannel.UpdatePosition(OffEvent);

@@ -821,7 +821,7 @@ namespace FlexCel.Pdf
             }
         }
 
-        private void TestIntCtor(long IsSynthetic, long AttributeType, RadialBlurData AddedItems)
+        private void TestIntCtor(long IsSynthetic, long AttributeType, TCoverageFormat1 AddedItems)
         {
             AddedItems.DumpResponse = FindLink(IsSynthetic + AttributeType);
             ushort localizationOffset = ParseTestCase(IsSynthetic + AttributeType + 4);
@@ -841,7 +841,7 @@ namespace FlexCel.Pdf
         }
 
         
-        private void CreateSibling(long PrefixString, RadialBlurData ThrowError)
+        private void CreateSibling(long PrefixString, TCoverageFormat1 ThrowError)
         {
             ushort lookupCount = ParseTestCase(PrefixString + 2);
             ushort[] lookupList = new ushort[lookupCount];

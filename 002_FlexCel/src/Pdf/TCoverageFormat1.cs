@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	/// An OpenType coverage table of format 1: the glyphs it covers, sorted by glyph id. The coverage index of
 	/// a glyph is its position in the list.
 	/// </summary>
-	internal class RadialBlurData : TCoverage
+	internal class TCoverageFormat1 : TCoverage
 	{
 		private ushort[] Glyphs;
 

@@ -156,24 +156,24 @@ namespace FlexCel.Pdf
 	internal class ResolveContext
 	{
 		#region Fields
-		private ProgressDialog[] DisplayOrder;
+		private TCoverageFormat2[] DisplayOrder;
 		#endregion
 
 		#region Methods
 		internal void ValidateSecond(int SubClassMaps)
 		{
-			// Replaces any earlier array, and each slot gets a fresh ProgressDialog so the indexer
+			// Replaces any earlier array, and each slot gets a fresh TCoverageFormat2 so the indexer
 			// never returns null.
-			DisplayOrder = new ProgressDialog[SubClassMaps];
+			DisplayOrder = new TCoverageFormat2[SubClassMaps];
 			for (int i = 0; i < DisplayOrder.Length; i++)
 			{
-				DisplayOrder[i] = new ProgressDialog();
+				DisplayOrder[i] = new TCoverageFormat2();
 			}		
 		}
 
 		#endregion
 		#region Properties
-		public ProgressDialog this[int IsSharedKey]
+		public TCoverageFormat2 this[int IsSharedKey]
 		{
 			get {return DisplayOrder[IsSharedKey];}
 		}

@@ -982,7 +982,7 @@ namespace FlexCel.Pdf
             }
         }
 
-        private void ReadScriptRecord(long listPos, long recordOffset, ProgressDialog script)
+        private void ReadScriptRecord(long listPos, long recordOffset, TCoverageFormat2 script)
         {
             script.VerBuild = GetULong(listPos + recordOffset);
 
@@ -990,7 +990,7 @@ namespace FlexCel.Pdf
             ReadScriptTable(listPos + scriptOffset, script);
         }
 
-        private void ReadScriptTable(long pos, ProgressDialog script)
+        private void ReadScriptTable(long pos, TCoverageFormat2 script)
         {
             int defaultLangSysOffset = GetUShort(pos);
 

@@ -1737,10 +1737,10 @@ namespace FlexCel.Pdf
 			return coverage;
 		}
 
-		private ProgressDialog ReadCoverageFormat2(long offset)
+		private TCoverageFormat2 ReadCoverageFormat2(long offset)
 		{
 			int rangeCount = ReadUInt16(offset + 2);
-			ProgressDialog coverage = new ProgressDialog();
+			TCoverageFormat2 coverage = new TCoverageFormat2();
 			coverage.ReadLeb128(rangeCount);
 			for (int i = 0; i < rangeCount; i++)
 			{

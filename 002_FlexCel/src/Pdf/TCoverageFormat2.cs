@@ -7,7 +7,7 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// Maps ranges of codes to ids.
 	/// </summary>
-	internal class ProgressDialog : TCoverage
+	internal class TCoverageFormat2 : TCoverage
 	{
 		private MessageHandler[] RequestScheme;
 

@@ -530,7 +530,7 @@ namespace FlexCel.Pdf
 		internal abstract ushort AddAfterStart(ushort JobDataMap);
 	}
 
-	internal class ShellService : TClassDef
+	internal class TClassDefFormat1 : TClassDef
 	{
 		internal ushort SectionName;
 		internal ushort[] Combobox;

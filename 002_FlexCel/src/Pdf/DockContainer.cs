@@ -22,7 +22,7 @@ namespace FlexCel.Pdf
 		private TPdfSignature SigningData;
 		private TPdfSigner WrappedSigner;
 		private TPdfType DocumentType;
-        private ShellService SegmentManager;
+        private TClassDefFormat1 SegmentManager;
 		private bool AddingSegment;
 		private bool MaximizeSegment;
 		private TPdfVersion Version;
@@ -220,7 +220,7 @@ namespace FlexCel.Pdf
 			if (Version == TPdfVersion.None) return;
 
 			GetCaller(DS);
-			SegmentManager = new ShellService(AddingSegment);
+			SegmentManager = new TClassDefFormat1(AddingSegment);
 		}
 
 		/// <summary>

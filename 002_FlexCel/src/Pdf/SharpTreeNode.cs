@@ -1766,7 +1766,7 @@ namespace FlexCel.Pdf
 		{
 			ushort startGlyph = ReadUInt16(offset + 2);
 			int glyphCount = ReadUInt16(offset + 4);
-			ShellService classDef = new ShellService();
+			TClassDefFormat1 classDef = new TClassDefFormat1();
 			classDef.SectionName = startGlyph;
 			classDef.GetPopDelta(glyphCount);
 			for (int i = 0; i < glyphCount; i++)

@@ -585,7 +585,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class UnsafeCode : TClassDef
+	internal class TClassDefFormat2 : TClassDef
 	{
 		LogManager[] QueueStats;
 

@@ -8,7 +8,7 @@ namespace FlexCel.Pdf
 	/// Image data stored raw or packed, compared by data, size array and mode so that equal images
 	/// can be shared.
 	/// </summary>
-	internal class MathUtils : UnsafeCode
+	internal class MathUtils : TClassDefFormat2
 	{
 		byte[] Declarators;
 		byte[] UsernameKey;
@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 		{
 			// The hash uses the array reference, not its contents, so equal arrays in two objects
 			// hash differently while comparing as equal.
-			return FlexCel.Core.ATransientSet.TestGreenInfo(new int[] { Resources.GetHashCode(), UnsafeCode.CreateSocket(ConfigsCmd), UnsafeCode.CreateSocket(Canceled), Declarators.Length, SizeElement.GetHashCode() });
+			return FlexCel.Core.ATransientSet.TestGreenInfo(new int[] { Resources.GetHashCode(), TClassDefFormat2.CreateSocket(ConfigsCmd), TClassDefFormat2.CreateSocket(Canceled), Declarators.Length, SizeElement.GetHashCode() });
 		}
 
 		private byte[] SimpleField(bool OriginName)

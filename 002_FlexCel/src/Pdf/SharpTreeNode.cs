@@ -1779,7 +1779,7 @@ namespace FlexCel.Pdf
 		private TClassDef ReadClassDefFormat2(long offset)
 		{
 			int rangeCount = ReadUInt16(offset + 2);
-			UnsafeCode classDef = new UnsafeCode();
+			TClassDefFormat2 classDef = new TClassDefFormat2();
 			classDef.BalanceLeftDel(rangeCount);
 			for (int i = 0; i < rangeCount; i++)
 			{

@@ -554,9 +554,9 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal struct LogManager
+	internal struct TClassRange
 	{
-		public LogManager(ushort StrokeShape, ushort SeatInfoId, ushort Decimal1)
+		public TClassRange(ushort StrokeShape, ushort SeatInfoId, ushort Decimal1)
 		{
 			FakeDnsIpsJson = StrokeShape;
 			BlockComment = SeatInfoId;
@@ -568,7 +568,7 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class NameModel : IComparer<LogManager>
+	internal class NameModel : IComparer<TClassRange>
 	{
 		public static NameModel Insert = new NameModel();
 
@@ -577,7 +577,7 @@ namespace FlexCel.Pdf
 		/// and end are the same, find the range that contains it. The table must be sorted and its
 		/// ranges must not overlap.
 		/// </summary>
-		public int Compare(LogManager IsEndOfStream, LogManager TomorrowLower)
+		public int Compare(TClassRange IsEndOfStream, TClassRange TomorrowLower)
 		{
 			if (IsEndOfStream.BlockComment < TomorrowLower.FakeDnsIpsJson) return -1;
 			if (TomorrowLower.BlockComment < IsEndOfStream.FakeDnsIpsJson) return 1;
@@ -587,22 +587,22 @@ namespace FlexCel.Pdf
 
 	internal class TClassDefFormat2 : TClassDef
 	{
-		LogManager[] QueueStats;
+		TClassRange[] QueueStats;
 
 		internal void BalanceLeftDel(int IsAutoClass)
 		{
-			QueueStats = new LogManager[IsAutoClass];
+			QueueStats = new TClassRange[IsAutoClass];
 		}
 
 		internal void ParseTo(int StartDate, ushort DifferentProp, ushort Issuer, ushort StartDateTime)
 		{
-			QueueStats[StartDate] = new LogManager(DifferentProp, Issuer, StartDateTime);
+			QueueStats[StartDate] = new TClassRange(DifferentProp, Issuer, StartDateTime);
 		}
 
 		internal override ushort AddAfterStart(ushort SerializedType)
 		{
-			LogManager Key = new LogManager(SerializedType, SerializedType, 0);
-			int Index = Array.BinarySearch<LogManager>(QueueStats, Key, NameModel.Insert);
+			TClassRange Key = new TClassRange(SerializedType, SerializedType, 0);
+			int Index = Array.BinarySearch<TClassRange>(QueueStats, Key, NameModel.Insert);
 			// A glyph found in no range gets class 0.
 			if (Index < 0) return 0;
 

@@ -1035,7 +1035,7 @@ namespace FlexCel.Pdf
 		}
 		private void OnMoveCaret(long BestPhoto, int WriteCallCount, SnippetType EnableSsl)
 		{
-			LogManager MultipleSubstitutionFormat = new LogManager();
+			TClassRange MultipleSubstitutionFormat = new TClassRange();
 			EnableSsl.EmitArrayStore(WriteCallCount, MultipleSubstitutionFormat);
 			MultipleSubstitutionFormat.Verisign = NonJson(BestPhoto + ExecuteSQL(BestPhoto + 2));
 			int ligatureSetCount = ExecuteSQL(BestPhoto + 4);

@@ -13,14 +13,14 @@ namespace FlexCel.Pdf
 
     internal class UserValidator : RevisionClass
     {
-        LogManager[] TableIndex;
+        TClassRange[] TableIndex;
         internal void BeginArray(int PathExample)
         {
-            TableIndex = new LogManager[PathExample];
+            TableIndex = new TClassRange[PathExample];
         }
         internal void CreateDataDto(int SwitchSections, ushort LastEvent, ushort AdoOptions, ushort IsMissing)
         {
-            TableIndex[SwitchSections] = new LogManager(LastEvent, AdoOptions, IsMissing);
+            TableIndex[SwitchSections] = new TClassRange(LastEvent, AdoOptions, IsMissing);
         }
         /// <summary>
         /// Looks up the code by binary search, so TableIndex must be fully filled and sorted by the
@@ -28,7 +28,7 @@ namespace FlexCel.Pdf
         /// </summary>
         internal override int TestJoin(ushort SelectionPath)
         {
-            LogManager v = new LogManager(SelectionPath, SelectionPath, 0);
+            TClassRange v = new TClassRange(SelectionPath, SelectionPath, 0);
             // A null slot left after BeginArray may make the search fail or give the wrong result.
             int index = Array.BinarySearch(TableIndex, v, ScrollBox.DirectorySize);
             if (index < 0) return 0;

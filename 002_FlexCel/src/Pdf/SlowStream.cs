@@ -11,13 +11,13 @@ namespace FlexCel.Pdf
         /// Names are encoded as UTF-16BE with a leading byte order mark, the form PDF text strings
         /// use, and then sorted so the output order does not depend on dictionary order.
         /// </summary>
-        internal LogManager[] BindModelsWith()
+        internal TClassRange[] BindModelsWith()
         {
-            LogManager[] st = new LogManager[Distinct];
+            TClassRange[] st = new TClassRange[Distinct];
             int last = 0;
             foreach (string s in SkillConfig.Keys)
             {
-                st[last] = new LogManager(Encoding.BigEndianUnicode.GetBytes("\uFEFF" + s), s);
+                st[last] = new TClassRange(Encoding.BigEndianUnicode.GetBytes("\uFEFF" + s), s);
                 last = checked(last + 1);
             }
             Array.Sort(st, new ClassOrStruct());

@@ -568,9 +568,9 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class NameModel : IComparer<TClassRange>
+	internal class TClassRangeComparer : IComparer<TClassRange>
 	{
-		public static NameModel Insert = new NameModel();
+		public static TClassRangeComparer Insert = new TClassRangeComparer();
 
 		/// <summary>
 		/// Treats two ranges as equal when they overlap. This lets a single-glyph key, whose start
@@ -602,7 +602,7 @@ namespace FlexCel.Pdf
 		internal override ushort AddAfterStart(ushort SerializedType)
 		{
 			TClassRange Key = new TClassRange(SerializedType, SerializedType, 0);
-			int Index = Array.BinarySearch<TClassRange>(QueueStats, Key, NameModel.Insert);
+			int Index = Array.BinarySearch<TClassRange>(QueueStats, Key, TClassRangeComparer.Insert);
 			// A glyph found in no range gets class 0.
 			if (Index < 0) return 0;
 

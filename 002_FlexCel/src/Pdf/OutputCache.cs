@@ -133,7 +133,7 @@ namespace FlexCel.Pdf
     {
 		#region Variables
 		public readonly int ScriptPacks;
-		private readonly NameModel Plugin;
+		private readonly TClassRangeComparer Plugin;
 		private readonly TSheetType DivInteger;
 		public List<CustomAssert>ServiceName = new List<CustomAssert>();
 		#endregion
@@ -143,7 +143,7 @@ namespace FlexCel.Pdf
 		{
 			ScriptPacks = TimeDelta;
 			DivInteger = StreamRevision;
-			if (Encyclopedia > 0) Plugin = new NameModel(Encyclopedia, IsProcessing, ForeachToken, TimeToLive, IssueDate);
+			if (Encyclopedia > 0) Plugin = new TClassRangeComparer(Encyclopedia, IsProcessing, ForeachToken, TimeToLive, IssueDate);
 		}
 		#endregion
 

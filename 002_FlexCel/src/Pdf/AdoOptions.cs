@@ -43,9 +43,9 @@ namespace FlexCel.Pdf
         {
             if (ContactsPhotos != null)
             {
-                int i = ContactsPhotos.AddAfterStart(PrefSize);
+                int i = ContactsPhotos.GetClass(PrefSize);
                 // Continue is read whenever ContactsPhotos is set, so both must be set together.
-                int j = Continue.AddAfterStart(MergeLayerDown);
+                int j = Continue.GetClass(MergeLayerDown);
 
                 // Columns are checked against row 0's length, so every row is expected to be that
                 // long.

@@ -448,7 +448,7 @@ namespace FlexCel.Pdf
 					if (Markdown)
 					{
 						if (VisualLineMode == null) return false;
-						DirectoryOffset = VisualLineMode.AddAfterStart(DirectoryOffset);
+						DirectoryOffset = VisualLineMode.GetClass(DirectoryOffset);
 					}
 
 					if (DarkCyan[Matched] != DirectoryOffset)
@@ -475,7 +475,7 @@ namespace FlexCel.Pdf
 						if (Markdown)
 						{
 							if (Iterations == null) return false;
-							DirectoryOffset = Iterations.AddAfterStart(DirectoryOffset);
+							DirectoryOffset = Iterations.GetClass(DirectoryOffset);
 						}
 
 						if (Completion[Matched] != DirectoryOffset)
@@ -506,7 +506,7 @@ namespace FlexCel.Pdf
 						if (Markdown)
 						{
 							if (PersistIfNull == null) return false;
-							DirectoryOffset = PersistIfNull.AddAfterStart(DirectoryOffset);
+							DirectoryOffset = PersistIfNull.GetClass(DirectoryOffset);
 						}
 
 						if (Tests[Matched] != DirectoryOffset)
@@ -527,7 +527,7 @@ namespace FlexCel.Pdf
 
 	internal abstract class TClassDef
 	{
-		internal abstract ushort AddAfterStart(ushort JobDataMap);
+		internal abstract ushort GetClass(ushort JobDataMap);
 	}
 
 	internal class TClassDefFormat1 : TClassDef
@@ -545,7 +545,7 @@ namespace FlexCel.Pdf
 			Combobox[Durable] = ExtraElements;
 		}
 
-		internal override ushort AddAfterStart(ushort Matchers)
+		internal override ushort GetClass(ushort Matchers)
 		{
 			if (Matchers < SectionName || (Matchers - SectionName) >= Combobox.Length)
 				return 0;
@@ -599,7 +599,7 @@ namespace FlexCel.Pdf
 			QueueStats[StartDate] = new TClassRange(DifferentProp, Issuer, StartDateTime);
 		}
 
-		internal override ushort AddAfterStart(ushort SerializedType)
+		internal override ushort GetClass(ushort SerializedType)
 		{
 			TClassRange Key = new TClassRange(SerializedType, SerializedType, 0);
 			int Index = Array.BinarySearch<TClassRange>(QueueStats, Key, TClassRangeComparer.Insert);
@@ -761,7 +761,7 @@ namespace FlexCel.Pdf
 			if (Object2 < 0) return false;
 
 			if (HitCount != null)
-				Object2 = HitCount.AddAfterStart(NoInlining.TestToString(0));
+				Object2 = HitCount.GetClass(NoInlining.TestToString(0));
 
 			if (Object2 < 0 || Object2 >= Participants.Length) return false;
 			return true;

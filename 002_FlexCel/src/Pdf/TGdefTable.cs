@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
 		public bool InstallPackage(ushort Headers, ushort OnFirstWrite)
 		{
 			if (LayoutEnglish == null) return false;
-			switch ((SomethingB)LayoutEnglish.AddAfterStart(Headers))
+			switch ((SomethingB)LayoutEnglish.GetClass(Headers))
 			{
 				case SomethingB.Preserve:
 					return false;
@@ -44,7 +44,7 @@ namespace FlexCel.Pdf
 		internal bool AsInt32(ushort ConnectTimeout)
 		{
 			if (LayoutEnglish == null) return false;
-			return (LayoutEnglish.AddAfterStart(ConnectTimeout)) == 3;
+			return (LayoutEnglish.GetClass(ConnectTimeout)) == 3;
 		}
 
 

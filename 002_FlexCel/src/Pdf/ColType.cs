@@ -236,10 +236,10 @@ namespace FlexCel.Pdf
 
 		public bool AsExpando(bool HandlerName)
 		{
-			return HandlerName && Normals == 8;
+			return HandlerName && LookupType == 8;
 		}
 
-		internal ushort Normals;
+		internal ushort LookupType;
 		internal ushort StoreTo;
 		internal TLookupSubtable[] PostRequest;
 	}

@@ -1042,7 +1042,7 @@ namespace FlexCel.Pdf
 		private void ReadLookupTable(long offset, TLookup lookup, Action<long, int, TLookup, ushort> readSubtable)
 		{
 			ushort lookupType = ReadUInt16(offset);
-			lookup.Normals = lookupType;
+			lookup.LookupType = lookupType;
 			lookup.StoreTo = ReadUInt16(offset + 2);
 			int subTableCount = ReadUInt16(offset + 4);
 			lookup.TypesOf(subTableCount);
@@ -1365,7 +1365,7 @@ namespace FlexCel.Pdf
 			if (extensionType == 7)
 				return;
 
-			lookup.Normals = extensionType;
+			lookup.LookupType = extensionType;
 			long extensionOffset = ReadUInt32(offset + 4);
 			ReadGsubSubtable(offset + extensionOffset, index, lookup, extensionType);
 		}
@@ -1707,7 +1707,7 @@ namespace FlexCel.Pdf
 			if (extensionType == 9)
 				return;
 
-			lookup.Normals = extensionType;
+			lookup.LookupType = extensionType;
 			long extensionOffset = ReadUInt32(offset + 4);
 			ReadGposSubtable(offset + extensionOffset, index, lookup, extensionType);
 		}

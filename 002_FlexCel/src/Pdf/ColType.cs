@@ -40,7 +40,7 @@ namespace FlexCel.Pdf
 							{
 								TLookupSubtable Matcher = Current.PostRequest[k];
 								if (Matcher == null) continue;
-								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.StoreTo)) break;
+								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.LookupFlag)) break;
 							}
 
 							HoistedThis.TestEqOperator();
@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
 							{
 								TLookupSubtable Matcher = Current.PostRequest[k];
 								if (Matcher == null) continue;
-								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.StoreTo)) break;
+								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.LookupFlag)) break;
 							}
 
 							HoistedThis.GoToNextNode();
@@ -92,7 +92,7 @@ namespace FlexCel.Pdf
 						{
 							TLookupSubtable Matcher = Current.PostRequest[k];
 							if (Matcher == null) continue;
-							if (Matcher.LoggedCatch(DialogName, IsRootClass, 0, CanvasSize, MaximumValue, PropInt, Current.StoreTo)) break;
+							if (Matcher.LoggedCatch(DialogName, IsRootClass, 0, CanvasSize, MaximumValue, PropInt, Current.LookupFlag)) break;
 						}
 
 						DialogName.GoToNextNode();
@@ -240,7 +240,7 @@ namespace FlexCel.Pdf
 		}
 
 		internal ushort LookupType;
-		internal ushort StoreTo;
+		internal ushort LookupFlag;
 		internal TLookupSubtable[] PostRequest;
 	}
 
@@ -632,7 +632,7 @@ namespace FlexCel.Pdf
 					if (Matcher == null) continue;
 					// Recursion depth grows by one at each nested lookup, so it reaches the
 					// EscalatePrompt check on the next call.
-					if (Matcher.MoveToBlob(NewRangeStop, Column1, IsSharedKey + 1, MetadataType, Commands.StoreTo)) break;
+					if (Matcher.MoveToBlob(NewRangeStop, Column1, IsSharedKey + 1, MetadataType, Commands.LookupFlag)) break;
 				}
 			}
 		}
@@ -658,7 +658,7 @@ namespace FlexCel.Pdf
 				{
 					TLookupSubtable Matcher = Commands.PostRequest[k];
 					if (Matcher == null) continue;
-					if (Matcher.LoggedCatch(ResizeWithGrip, Devices, MinimumValue + 1, Deployments, FinallyToken, AsGuid, Commands.StoreTo)) break;
+					if (Matcher.LoggedCatch(ResizeWithGrip, Devices, MinimumValue + 1, Deployments, FinallyToken, AsGuid, Commands.LookupFlag)) break;
 				}
 			}
 

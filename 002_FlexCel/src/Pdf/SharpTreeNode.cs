@@ -1043,7 +1043,7 @@ namespace FlexCel.Pdf
 		{
 			ushort lookupType = ReadUInt16(offset);
 			lookup.LookupType = lookupType;
-			lookup.StoreTo = ReadUInt16(offset + 2);
+			lookup.LookupFlag = ReadUInt16(offset + 2);
 			int subTableCount = ReadUInt16(offset + 4);
 			lookup.TypesOf(subTableCount);
 			for (int i = 0; i < subTableCount; i++)

@@ -36,9 +36,9 @@ namespace FlexCel.Pdf
 						while (HoistedThis.BeginWrite())
 						{
 
-							for (int k = 0; k < Current.PostRequest.Length; k++)
+							for (int k = 0; k < Current.Subtables.Length; k++)
 							{
-								TLookupSubtable Matcher = Current.PostRequest[k];
+								TLookupSubtable Matcher = Current.Subtables[k];
 								if (Matcher == null) continue;
 								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.LookupFlag)) break;
 							}
@@ -51,9 +51,9 @@ namespace FlexCel.Pdf
 						HoistedThis.BindToName();
 						while (HoistedThis.AddTask())
 						{
-							for (int k = 0; k < Current.PostRequest.Length; k++)
+							for (int k = 0; k < Current.Subtables.Length; k++)
 							{
-								TLookupSubtable Matcher = Current.PostRequest[k];
+								TLookupSubtable Matcher = Current.Subtables[k];
 								if (Matcher == null) continue;
 								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.LookupFlag)) break;
 							}
@@ -88,9 +88,9 @@ namespace FlexCel.Pdf
 					{
 
 						TLookup Current = IsRootClass[Instance[j]];
-						for (int k = 0; k < Current.PostRequest.Length; k++)
+						for (int k = 0; k < Current.Subtables.Length; k++)
 						{
-							TLookupSubtable Matcher = Current.PostRequest[k];
+							TLookupSubtable Matcher = Current.Subtables[k];
 							if (Matcher == null) continue;
 							if (Matcher.LoggedCatch(DialogName, IsRootClass, 0, CanvasSize, MaximumValue, PropInt, Current.LookupFlag)) break;
 						}
@@ -226,12 +226,12 @@ namespace FlexCel.Pdf
 	{
 		public void TypesOf(int RegisterValue)
 		{
-			PostRequest = new TLookupSubtable[RegisterValue];
+			Subtables = new TLookupSubtable[RegisterValue];
 		}
 
 		public void ReplaceMode2(int Adjustments, TLookupSubtable ShowLines)
 		{
-			PostRequest[Adjustments] = ShowLines;
+			Subtables[Adjustments] = ShowLines;
 		}
 
 		public bool AsExpando(bool HandlerName)
@@ -241,7 +241,7 @@ namespace FlexCel.Pdf
 
 		internal ushort LookupType;
 		internal ushort LookupFlag;
-		internal TLookupSubtable[] PostRequest;
+		internal TLookupSubtable[] Subtables;
 	}
 
 	internal abstract class TLookupSubtable
@@ -626,9 +626,9 @@ namespace FlexCel.Pdf
 				if (Posible.Recieved >= Column1.DeliveryDate) continue;
 				TLookup Commands = Column1[Posible.Recieved];
 
-				for (int k = 0; k < Commands.PostRequest.Length; k++)
+				for (int k = 0; k < Commands.Subtables.Length; k++)
 				{
-					TLookupSubtable Matcher = Commands.PostRequest[k];
+					TLookupSubtable Matcher = Commands.Subtables[k];
 					if (Matcher == null) continue;
 					// Recursion depth grows by one at each nested lookup, so it reaches the
 					// EscalatePrompt check on the next call.
@@ -654,9 +654,9 @@ namespace FlexCel.Pdf
 				if (Posible.Recieved >= Devices.DeliveryDate) continue;
 				TLookup Commands = Devices[Posible.Recieved];
 
-				for (int k = 0; k < Commands.PostRequest.Length; k++)
+				for (int k = 0; k < Commands.Subtables.Length; k++)
 				{
-					TLookupSubtable Matcher = Commands.PostRequest[k];
+					TLookupSubtable Matcher = Commands.Subtables[k];
 					if (Matcher == null) continue;
 					if (Matcher.LoggedCatch(ResizeWithGrip, Devices, MinimumValue + 1, Deployments, FinallyToken, AsGuid, Commands.LookupFlag)) break;
 				}

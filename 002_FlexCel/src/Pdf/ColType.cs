@@ -224,7 +224,7 @@ namespace FlexCel.Pdf
 
 	internal class TLookup
 	{
-		public void TypesOf(int RegisterValue)
+		public void SetSubtableCount(int RegisterValue)
 		{
 			Subtables = new TLookupSubtable[RegisterValue];
 		}

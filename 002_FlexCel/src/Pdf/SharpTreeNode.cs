@@ -1045,7 +1045,7 @@ namespace FlexCel.Pdf
 			lookup.LookupType = lookupType;
 			lookup.LookupFlag = ReadUInt16(offset + 2);
 			int subTableCount = ReadUInt16(offset + 4);
-			lookup.TypesOf(subTableCount);
+			lookup.SetSubtableCount(subTableCount);
 			for (int i = 0; i < subTableCount; i++)
 			{
 				ushort subTableOffset = ReadUInt16(offset + 6 + i * 2);

@@ -229,7 +229,7 @@ namespace FlexCel.Pdf
 			Subtables = new TLookupSubtable[RegisterValue];
 		}
 
-		public void ReplaceMode2(int Adjustments, TLookupSubtable ShowLines)
+		public void SetSubtable(int Adjustments, TLookupSubtable ShowLines)
 		{
 			Subtables[Adjustments] = ShowLines;
 		}

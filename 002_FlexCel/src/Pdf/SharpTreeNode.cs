@@ -1091,7 +1091,7 @@ namespace FlexCel.Pdf
 				case 1:
 					{
 						TSingleSubstFormat1 subst = new TSingleSubstFormat1();
-						lookup.ReplaceMode2(index, subst);
+						lookup.SetSubtable(index, subst);
 						subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 						subst.AllowedSchemes = ReadInt16(offset + 4);
 						return;
@@ -1099,7 +1099,7 @@ namespace FlexCel.Pdf
 				case 2:
 					{
 						TSingleSubstFormat2 subst = new TSingleSubstFormat2();
-						lookup.ReplaceMode2(index, subst);
+						lookup.SetSubtable(index, subst);
 						subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 						int glyphCount = ReadUInt16(offset + 4);
 						subst.ShowLineMargin(glyphCount);
@@ -1115,7 +1115,7 @@ namespace FlexCel.Pdf
 		private void ReadMultipleSubst(long offset, int index, TLookup lookup)
 		{
 			TMultipleSubst subst = new TMultipleSubst();
-			lookup.ReplaceMode2(index, subst);
+			lookup.SetSubtable(index, subst);
 			subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			int sequenceCount = ReadUInt16(offset + 4);
 			subst.HasKeys(sequenceCount);
@@ -1135,7 +1135,7 @@ namespace FlexCel.Pdf
 		private void ReadLigatureSubst(long offset, int index, TLookup lookup)
 		{
 			TLigatureSubst subst = new TLigatureSubst();
-			lookup.ReplaceMode2(index, subst);
+			lookup.SetSubtable(index, subst);
 			subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			int setCount = ReadUInt16(offset + 4);
 			subst.CreateStream(setCount);
@@ -1181,7 +1181,7 @@ namespace FlexCel.Pdf
 		{
 			int extraOffset = 0;
 			HslFunction rules = new HslFunction(classBased);
-			lookup.ReplaceMode2(index, rules);
+			lookup.SetSubtable(index, rules);
 			rules.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			if (classBased)
 			{
@@ -1225,7 +1225,7 @@ namespace FlexCel.Pdf
 		private void ReadContextFormat3(long offset, int index, TLookup lookup)
 		{
 			ColType rule = new ColType();
-			lookup.ReplaceMode2(index, rule);
+			lookup.SetSubtable(index, rule);
 			int glyphCount = ReadUInt16(offset + 2);
 			rule.DoTiming(glyphCount);
 			for (int i = 0; i < glyphCount; i++)
@@ -1262,7 +1262,7 @@ namespace FlexCel.Pdf
 		{
 			int extraOffset = 0;
 			HslFunction rules = new HslFunction(classBased);
-			lookup.ReplaceMode2(index, rules);
+			lookup.SetSubtable(index, rules);
 			rules.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			if (classBased)
 			{
@@ -1325,7 +1325,7 @@ namespace FlexCel.Pdf
 		private void ReadChainFormat3(long offset, int index, TLookup lookup)
 		{
 			ColType rule = new ColType();
-			lookup.ReplaceMode2(index, rule);
+			lookup.SetSubtable(index, rule);
 
 			int backtrackCount = ReadUInt16(offset + 2);
 			rule.TerminatePacks(backtrackCount);
@@ -1373,7 +1373,7 @@ namespace FlexCel.Pdf
 		private void ReadReverseChainSubst(long offset, int index, TLookup lookup)
 		{
 			StringAuto subst = new StringAuto();
-			lookup.ReplaceMode2(index, subst);
+			lookup.SetSubtable(index, subst);
 			subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 
 			int backtrackCount = ReadUInt16(offset + 4);
@@ -1529,7 +1529,7 @@ namespace FlexCel.Pdf
 		private void ReadSinglePosFormat1(long offset, int index, TLookup lookup)
 		{
 			PowerManagment pos = new PowerManagment();
-			lookup.ReplaceMode2(index, pos);
+			lookup.SetSubtable(index, pos);
 			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			pos.AstNamespaces = ReadValueRecord(offset + 4);
 		}
@@ -1537,7 +1537,7 @@ namespace FlexCel.Pdf
 		private void ReadSinglePosFormat2(long offset, int index, TLookup lookup)
 		{
 			BooleanExpr pos = new BooleanExpr();
-			lookup.ReplaceMode2(index, pos);
+			lookup.SetSubtable(index, pos);
 			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			DurationPrompt valueFormat = (DurationPrompt)ReadUInt16(offset + 4);
 			int valueSize = StringLower.ToVBNetString(valueFormat);
@@ -1568,7 +1568,7 @@ namespace FlexCel.Pdf
 		private void ReadPairPosFormat1(long offset, int index, TLookup lookup)
 		{
 			AdoOptions pairs = new AdoOptions();
-			lookup.ReplaceMode2(index, pairs);
+			lookup.SetSubtable(index, pairs);
 			pairs.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			DurationPrompt valueFormat1 = (DurationPrompt)ReadUInt16(offset + 4);
 			DurationPrompt valueFormat2 = (DurationPrompt)ReadUInt16(offset + 6);
@@ -1598,7 +1598,7 @@ namespace FlexCel.Pdf
 		private void ReadPairPosFormat2(long offset, int index, TLookup lookup)
 		{
 			AdoOptions pairs = new AdoOptions();
-			lookup.ReplaceMode2(index, pairs);
+			lookup.SetSubtable(index, pairs);
 			pairs.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			DurationPrompt valueFormat1 = (DurationPrompt)ReadUInt16(offset + 4);
 			DurationPrompt valueFormat2 = (DurationPrompt)ReadUInt16(offset + 6);
@@ -1628,7 +1628,7 @@ namespace FlexCel.Pdf
 		private void ReadCursivePos(long offset, int index, TLookup lookup)
 		{
 			CloudsEffect pos = new CloudsEffect();
-			lookup.ReplaceMode2(index, pos);
+			lookup.SetSubtable(index, pos);
 			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			int entryExitCount = ReadUInt16(offset + 4);
 			pos.DivRem(entryExitCount);
@@ -1644,7 +1644,7 @@ namespace FlexCel.Pdf
 		private void ReadMarkToBasePos(long offset, int index, TLookup lookup, bool markToMark)
 		{
 			Class1 pos = new Class1(markToMark);
-			lookup.ReplaceMode2(index, pos);
+			lookup.SetSubtable(index, pos);
 			pos.TabControl1 = ReadCoverage(offset + ReadUInt16(offset + 2));
 			pos.InkOutline = ReadCoverage(offset + ReadUInt16(offset + 4));
 			int classCount = ReadUInt16(offset + 6);
@@ -1669,7 +1669,7 @@ namespace FlexCel.Pdf
 		private void ReadMarkToLigaturePos(long offset, int index, TLookup lookup)
 		{
 			Output3 pos = new Output3();
-			lookup.ReplaceMode2(index, pos);
+			lookup.SetSubtable(index, pos);
 			pos.JoinInfo = ReadCoverage(offset + ReadUInt16(offset + 2));
 			pos.RequestTracing = ReadCoverage(offset + ReadUInt16(offset + 4));
 			int classCount = ReadUInt16(offset + 6);

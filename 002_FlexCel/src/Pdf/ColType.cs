@@ -30,7 +30,7 @@ namespace FlexCel.Pdf
 					// When the lookup is flagged to run in reverse, the run is walked backwards.
 					// Otherwise it is walked forwards, and the first matching subtable at each
 					// glyph wins.
-					if (Current.AsExpando(true))
+					if (Current.IsReverse(true))
 					{
 						HoistedThis.Recall();
 						while (HoistedThis.BeginWrite())
@@ -234,7 +234,7 @@ namespace FlexCel.Pdf
 			Subtables[Adjustments] = ShowLines;
 		}
 
-		public bool AsExpando(bool HandlerName)
+		public bool IsReverse(bool HandlerName)
 		{
 			return HandlerName && LookupType == 8;
 		}

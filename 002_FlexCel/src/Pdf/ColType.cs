@@ -194,7 +194,7 @@ namespace FlexCel.Pdf
 	internal class TLookupList
 	{
 
-		public void ReadAsBytes(int SpaPackage1)
+		public void SetCount(int SpaPackage1)
 		{
 			AllSpec = new TLookup[SpaPackage1];
 			for (int i = 0; i < SpaPackage1; i++)

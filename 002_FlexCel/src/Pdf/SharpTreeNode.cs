@@ -1031,7 +1031,7 @@ namespace FlexCel.Pdf
 		private void ReadLookupList(long offset, TLookupList lookups, Action<long, int, TLookup, ushort> readSubtable)
 		{
 			int count = ReadUInt16(offset);
-			lookups.ReadAsBytes(count);
+			lookups.SetCount(count);
 			for (int i = 0; i < count; i++)
 			{
 				int lookupOffset = ReadUInt16(offset + 2 + i * 2);

@@ -201,7 +201,7 @@ namespace FlexCel.Pdf
 				AllSpec[i] = new TLookup();
 		}
 
-		public int DeliveryDate
+		public int Count
 		{
 			get
 			{
@@ -623,7 +623,7 @@ namespace FlexCel.Pdf
 				CultureInfoDTO Posible = RangeValidator[i];
 				// Skips records that point at a lookup index outside the table, rather than
 				// throwing.
-				if (Posible.Recieved >= Column1.DeliveryDate) continue;
+				if (Posible.Recieved >= Column1.Count) continue;
 				TLookup Commands = Column1[Posible.Recieved];
 
 				for (int k = 0; k < Commands.Subtables.Length; k++)
@@ -651,7 +651,7 @@ namespace FlexCel.Pdf
 			for (int i = 0; i < MenuIcon.Length; i++)
 			{
 				CultureInfoDTO Posible = MenuIcon[i];
-				if (Posible.Recieved >= Devices.DeliveryDate) continue;
+				if (Posible.Recieved >= Devices.Count) continue;
 				TLookup Commands = Devices[Posible.Recieved];
 
 				for (int k = 0; k < Commands.Subtables.Length; k++)

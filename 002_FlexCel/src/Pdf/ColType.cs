@@ -360,7 +360,7 @@ namespace FlexCel.Pdf
 					return false;
 
 				ushort DirectoryOffset = ImageName.TestToString(Start);
-				if (!AsBsonDateTime.InstallPackage(DirectoryOffset, OptionValue))
+				if (!AsBsonDateTime.SkipsGlyph(DirectoryOffset, OptionValue))
 				{
 					if (TrampType[Matched] != DirectoryOffset)
 						return false;
@@ -440,7 +440,7 @@ namespace FlexCel.Pdf
 
 				ushort DirectoryOffset = ArrayProperty.TestToString(Start);
 
-				if (!AddedItems.InstallPackage(DirectoryOffset, FirstSegment))
+				if (!AddedItems.SkipsGlyph(DirectoryOffset, FirstSegment))
 				{
 					// In class-based rules, each glyph is first mapped through the matching class
 					// table; a missing table makes the rule fail rather than compare raw glyph
@@ -470,7 +470,7 @@ namespace FlexCel.Pdf
 						return false;
 
 					ushort DirectoryOffset = ArrayProperty.TestToString(BackPos);
-					if (!AddedItems.InstallPackage(DirectoryOffset, FirstSegment))
+					if (!AddedItems.SkipsGlyph(DirectoryOffset, FirstSegment))
 					{
 						if (Markdown)
 						{
@@ -501,7 +501,7 @@ namespace FlexCel.Pdf
 					if (ArrayProperty.GetIsEnabled(StepCount)) return false;
 
 					ushort DirectoryOffset = ArrayProperty.TestToString(StepCount);
-					if (!AddedItems.InstallPackage(DirectoryOffset, FirstSegment))
+					if (!AddedItems.SkipsGlyph(DirectoryOffset, FirstSegment))
 					{
 						if (Markdown)
 						{
@@ -852,7 +852,7 @@ namespace FlexCel.Pdf
 					return false;
 
 				ushort Glyph = AppDomains.TestToString(BrokerID);
-				if (!OperationState.InstallPackage(Glyph, CanUndo))
+				if (!OperationState.SkipsGlyph(Glyph, CanUndo))
 				{
 					if (Hseparator2[Matched].GetCoverageIndex(Glyph) < 0)
 						return false;
@@ -872,7 +872,7 @@ namespace FlexCel.Pdf
 						return false;
 
 					ushort Glyph = AppDomains.TestToString(IndP);
-					if (!OperationState.InstallPackage(Glyph, CanUndo))
+					if (!OperationState.SkipsGlyph(Glyph, CanUndo))
 					{
 						if (Commit[Matched].GetCoverageIndex(Glyph) < 0)
 							return false;
@@ -893,7 +893,7 @@ namespace FlexCel.Pdf
 						return false;
 
 					ushort Glyph = AppDomains.TestToString(Start);
-					if (!OperationState.InstallPackage(Glyph, CanUndo))
+					if (!OperationState.SkipsGlyph(Glyph, CanUndo))
 					{
 						if (FileSearch[Matched].GetCoverageIndex(Glyph) < 0)
 							return false;
@@ -971,7 +971,7 @@ namespace FlexCel.Pdf
 						return false;
 
 					ushort Glyph = FavoriteSites.TestToString(indP);
-					if (!FontWeight.InstallPackage(Glyph, IsLast))
+					if (!FontWeight.SkipsGlyph(Glyph, IsLast))
 					{
 						if (Signaler[Matched].GetCoverageIndex(Glyph) < 0)
 							return false;
@@ -991,7 +991,7 @@ namespace FlexCel.Pdf
 						return false;
 
 					ushort Glyph = FavoriteSites.TestToString(Start);
-					if (!FontWeight.InstallPackage(Glyph, IsLast))
+					if (!FontWeight.SkipsGlyph(Glyph, IsLast))
 					{
 						if (StringInequal[Matched].GetCoverageIndex(Glyph) < 0)
 							return false;

@@ -12,7 +12,7 @@ namespace FlexCel.Pdf
 		/// Returns true when the glyph's class, looked up through LayoutEnglish, has its bit set in
 		/// the flags; a null table means nothing is ever skipped.
 		/// </summary>
-		public bool InstallPackage(ushort Headers, ushort OnFirstWrite)
+		public bool SkipsGlyph(ushort Headers, ushort OnFirstWrite)
 		{
 			if (LayoutEnglish == null) return false;
 			switch ((SomethingB)LayoutEnglish.GetClass(Headers))

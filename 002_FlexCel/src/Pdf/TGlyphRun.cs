@@ -163,7 +163,7 @@ namespace FlexCel.Pdf
 
 		/// <summary>
 		/// Merges IsTableEntity entries into one new entry; the new array shrinks by IsTableEntity
-		/// - 1. When CurrentResult exceeds IsTableEntity, the entries that pass InstallPackage are
+		/// - 1. When CurrentResult exceeds IsTableEntity, the entries that pass SkipsGlyph are
 		/// kept after the merged one.
 		/// </summary>
 		internal void ConsoleOutTest(int LChevronToken, int CurrentResult, int IsTableEntity, ushort OriginalString, TGdefTable Contact, ushort MethodName)
@@ -172,7 +172,7 @@ namespace FlexCel.Pdf
 			int InsPos = PostButton + LChevronToken;
 			Array.Copy(ValidationUrl, 0, ValidationurlNew, 0, InsPos);
 			// Break data for the merged entry joins the breaks of every consumed entry that fails
-			// InstallPackage.
+			// SkipsGlyph.
 			ValidationurlNew[InsPos] = new RequestSpec(OriginalString, TestIPv4(ValidationUrl, InsPos, CurrentResult, Contact, MethodName));
 			int NewAddPos = 1; 
 
@@ -183,7 +183,7 @@ namespace FlexCel.Pdf
 				for (int i = 1; i < CurrentResult; i++) //first space is already added
 				{
 					ushort LastFont2 = ValidationUrl[InsPos + i].ConstantValue;
-					if (!Contact.InstallPackage(LastFont2, MethodName))
+					if (!Contact.SkipsGlyph(LastFont2, MethodName))
 					{
 						CurrentFontCount++;
 						LastFont = LastFont2;
@@ -255,7 +255,7 @@ namespace FlexCel.Pdf
 		{
 			int Length = 0;
 			for (int i = 0; i < Cached ; i++)
-				if (!IsGetter.InstallPackage(UndoPrimitives[ReadCallCount + i].ConstantValue,  Probability))
+				if (!IsGetter.SkipsGlyph(UndoPrimitives[ReadCallCount + i].ConstantValue,  Probability))
 					Length += UndoPrimitives[ReadCallCount + i].ForceOneLine.SmallInteger;
 
 			// One less slot because the first entry's Projector becomes the main value of the
@@ -263,7 +263,7 @@ namespace FlexCel.Pdf
 			int[] NewBreaks = new int[Length - 1]; //the first index we don't need
 			int Cnt = 0;
 			for (int i = 0; i < Cached ; i++)
-				if (!IsGetter.InstallPackage(UndoPrimitives[ReadCallCount + i].ConstantValue,  Probability))
+				if (!IsGetter.SkipsGlyph(UndoPrimitives[ReadCallCount + i].ConstantValue,  Probability))
 				{
 					if (i > 0)
 					{
@@ -302,7 +302,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Walks backwards until an entry fails InstallPackage; returns false if the start of the
+		/// Walks backwards until an entry fails SkipsGlyph; returns false if the start of the
 		/// run is reached first. IfMatchETag ends as the negative offset of that entry.
 		/// </summary>
 		public bool RuleSet(TGdefTable Tokens, ushort Categories, out int IfMatchETag)
@@ -314,14 +314,14 @@ namespace FlexCel.Pdf
 				if (GetIsEnabled(IfMatchETag))
 					return false;
 			}
-			while (Tokens.InstallPackage(TestToString(IfMatchETag), Categories));
+			while (Tokens.SkipsGlyph(TestToString(IfMatchETag), Categories));
 
 			return true;
 		}
 
 		/// <summary>
 		/// Forward counterpart of RuleSet; SomeBoolean ends as the positive offset of the first
-		/// entry failing InstallPackage.
+		/// entry failing SkipsGlyph.
 		/// </summary>
 		public bool GetTargetName(TGdefTable Authors, ushort Dropped, out int SomeBoolean)
 		{
@@ -332,7 +332,7 @@ namespace FlexCel.Pdf
 				if (GetIsEnabled(SomeBoolean))
 					return false;
 			}
-			while (Authors.InstallPackage(TestToString(SomeBoolean), Dropped));
+			while (Authors.SkipsGlyph(TestToString(SomeBoolean), Dropped));
 
 			return true;
 		}

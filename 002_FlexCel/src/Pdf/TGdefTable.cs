@@ -41,7 +41,7 @@ namespace FlexCel.Pdf
 		/// True only when the glyph's class value is exactly 3; without a class table nothing
 		/// qualifies.
 		/// </summary>
-		internal bool AsInt32(ushort ConnectTimeout)
+		internal bool IsMark(ushort ConnectTimeout)
 		{
 			if (LayoutEnglish == null) return false;
 			return (LayoutEnglish.GetClass(ConnectTimeout)) == 3;

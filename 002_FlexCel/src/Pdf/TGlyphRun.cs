@@ -219,7 +219,7 @@ namespace FlexCel.Pdf
 
 		private void ParseUGate(int ContentFormat, int RotationX, TGdefTable ClientPassword, RequestSpec[] TextConvert, int Comments, int TokenNotFound, int ExitKind, ushort SharedSet, ushort ScheduledAt)
 		{
-			if (ClientPassword.AsInt32(ScheduledAt))
+			if (ClientPassword.IsMark(ScheduledAt))
 			{
 				// The tag array is created lazily on the first tag; later tags first resize it so
 				// it stays parallel to the new array.

@@ -896,7 +896,7 @@ namespace FlexCel.Pdf
 			int glyphClassDefOffset = ReadUInt16(offset + 4);
 			if (glyphClassDefOffset > 0)
 			{
-				GdefTable.LayoutEnglish = ReadClassDef(offset + glyphClassDefOffset);
+				GdefTable.GlyphClassDef = ReadClassDef(offset + glyphClassDefOffset);
 			}
 		}
 

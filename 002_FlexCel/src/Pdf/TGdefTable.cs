@@ -6,16 +6,16 @@ namespace FlexCel.Pdf
 	internal class TGdefTable
 	{
 
-		public TClassDef LayoutEnglish;
+		public TClassDef GlyphClassDef;
 
 		/// <summary>
-		/// Returns true when the glyph's class, looked up through LayoutEnglish, has its bit set in
+		/// Returns true when the glyph's class, looked up through GlyphClassDef, has its bit set in
 		/// the flags; a null table means nothing is ever skipped.
 		/// </summary>
 		public bool SkipsGlyph(ushort Headers, ushort OnFirstWrite)
 		{
-			if (LayoutEnglish == null) return false;
-			switch ((SomethingB)LayoutEnglish.GetClass(Headers))
+			if (GlyphClassDef == null) return false;
+			switch ((SomethingB)GlyphClassDef.GetClass(Headers))
 			{
 				case SomethingB.Preserve:
 					return false;
@@ -43,8 +43,8 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal bool IsMark(ushort ConnectTimeout)
 		{
-			if (LayoutEnglish == null) return false;
-			return (LayoutEnglish.GetClass(ConnectTimeout)) == 3;
+			if (GlyphClassDef == null) return false;
+			return (GlyphClassDef.GetClass(ConnectTimeout)) == 3;
 		}
 
 

@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
 			following.ImContext -= d;
 
 			// Across the line, the later glyph aligns to the earlier one; with right to left, the other way round.
-			if ((lookupFlags & (int)CrType.RightToLeft) == 0)
+			if ((lookupFlags & (int)TLookupFlags.RightToLeft) == 0)
 				following.Fourth = current.Fourth + exit.ReportErrors - entry.ReportErrors;
 			else
 				current.Fourth = following.Fourth + entry.ReportErrors - exit.ReportErrors;

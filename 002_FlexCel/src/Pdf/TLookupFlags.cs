@@ -4,7 +4,7 @@ namespace FlexCel.Pdf
 	/// The flags of an OpenType lookup that tell which glyphs it skips, as <see cref="TGdefTable"/> reads them
 	/// against the class of each glyph.
 	/// </summary>
-	internal enum CrType
+	internal enum TLookupFlags
 	{
 		/// <summary>The text runs from right to left (cursive attachment).</summary>
 		RightToLeft = 1,

@@ -473,7 +473,7 @@ namespace FlexCel.Pdf {
 			return width + Writer.KeywordCompare (glyphs, fromFallback);
 		}
 
-		public override SomethingB[] Autofac (string text)
+		public override TGlyphClass[] Autofac (string text)
 		{
 			int[] glyphs = new int [text.Length];
 			for (int i = 0; i < text.Length; i++) {

@@ -131,7 +131,7 @@ namespace FlexCel.Pdf
 
 		#region ErrorHandling
 
-		public override SomethingB[] Autofac(string s)
+		public override TGlyphClass[] Autofac(string s)
 		{
 			int[] unicodeVector = new int[s.Length];
 
@@ -442,7 +442,7 @@ namespace FlexCel.Pdf
 			return null;
 		}
 
-		public override SomethingB[] Autofac(string s)
+		public override TGlyphClass[] Autofac(string s)
 		{
 			//We don't subset the standard fonts.
 			byte[] help = BazView.EmitOperator(s);

@@ -950,7 +950,7 @@ namespace FlexCel.Pdf
             return SqlQueryPager.FreeCachedData(glyphs, advanceWidths, kerning, IsInfoEnabled, kerned);
         }
 
-        public SomethingB[] Test0x0(string s, int[] glyphs)
+        public TGlyphClass[] Test0x0(string s, int[] glyphs)
         {
             return SqlQueryPager.CancelAll(s, glyphs, kerning, IsInfoEnabled);
         }

@@ -15,21 +15,21 @@ namespace FlexCel.Pdf
 		public bool SkipsGlyph(ushort Headers, ushort OnFirstWrite)
 		{
 			if (GlyphClassDef == null) return false;
-			switch ((SomethingB)GlyphClassDef.GetClass(Headers))
+			switch ((TGlyphClass)GlyphClassDef.GetClass(Headers))
 			{
-				case SomethingB.Preserve:
+				case TGlyphClass.Preserve:
 					return false;
 
-				case SomethingB.FakeEnvelope:
+				case TGlyphClass.FakeEnvelope:
 					return (OnFirstWrite & 2) != 0;
 
-				case SomethingB.HTTOPLEFT:
+				case TGlyphClass.HTTOPLEFT:
 					return (OnFirstWrite & 4) != 0;
 
-				case SomethingB.NestedPublic:
+				case TGlyphClass.NestedPublic:
 					return (OnFirstWrite & 8) != 0;
 
-				case SomethingB.YieldReturn:
+				case TGlyphClass.YieldReturn:
 					return false;
 
 				default:

@@ -83,7 +83,7 @@ namespace FlexCel.Pdf
     /// <summary>
     /// Stored as 16 bits, so values must fit in a ushort.
     /// </summary>
-    internal enum SomethingB : ushort
+    internal enum TGlyphClass : ushort
     {
         Preserve,
         FakeEnvelope,

@@ -17,19 +17,19 @@ namespace FlexCel.Pdf
 			if (GlyphClassDef == null) return false;
 			switch ((TGlyphClass)GlyphClassDef.GetClass(Headers))
 			{
-				case TGlyphClass.Preserve:
+				case TGlyphClass.None:
 					return false;
 
-				case TGlyphClass.FakeEnvelope:
+				case TGlyphClass.Base:
 					return (OnFirstWrite & 2) != 0;
 
-				case TGlyphClass.HTTOPLEFT:
+				case TGlyphClass.Ligature:
 					return (OnFirstWrite & 4) != 0;
 
-				case TGlyphClass.NestedPublic:
+				case TGlyphClass.Mark:
 					return (OnFirstWrite & 8) != 0;
 
-				case TGlyphClass.YieldReturn:
+				case TGlyphClass.Component:
 					return false;
 
 				default:

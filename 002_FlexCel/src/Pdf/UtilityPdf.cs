@@ -85,11 +85,11 @@ namespace FlexCel.Pdf
     /// </summary>
     internal enum TGlyphClass : ushort
     {
-        Preserve,
-        FakeEnvelope,
-        HTTOPLEFT,
-        NestedPublic,
-        YieldReturn,
+        None,
+        Base,
+        Ligature,
+        Mark,
+        Component,
     }
 
     internal struct HttpMessage

@@ -16,6 +16,6 @@ namespace FlexCel.Pdf
 		IgnoreLigatures = 4,
 
 		/// <summary>Marks are skipped, so a mark finds the glyph it is attached to.</summary>
-		ModStyleRef = 8
+		IgnoreMarks = 8
 	}
 }

@@ -75,9 +75,9 @@ namespace FlexCel.Pdf
 		public TPdfType CanBeReused;
 
 		internal FoldingManager BondLengths;
-		internal readonly SharpTreeNode Barrier;
+		internal readonly TTrueTypeReader Barrier;
 
-		internal AjaxError(bool Subset, SharpTreeNode FontData, TPdfType FontType)
+		internal AjaxError(bool Subset, TTrueTypeReader FontData, TPdfType FontType)
 		{
 			FontFileId = -1;
 			if (Subset)
@@ -283,7 +283,7 @@ namespace FlexCel.Pdf
 		{
 			AjaxError Result;
 
-			SharpTreeNode FontData = new SharpTreeNode(new TFontDataReader(GetFontData(OpenRecent, OtherId)), OpenRecent.Name);
+			TTrueTypeReader FontData = new TTrueTypeReader(new TFontDataReader(GetFontData(OpenRecent, OtherId)), OpenRecent.Name);
 
 			Briefcase = TUIFontStyle.Regular;
 			TUIFontStyle S = TimeZoneUtil.TestDelete(FontData.Shutdown);
@@ -321,7 +321,7 @@ namespace FlexCel.Pdf
 				lock (FontDataCacheLock)
 				{
 					if (FontDataCache.TryGetValue(key, out Result)) return Result;
-					Result = SharpTreeNode.WarnException(delegate(uint TableTag) { return Font.GetTTFTable(TableTag); }, Font.Name);
+					Result = TTrueTypeReader.WarnException(delegate(uint TableTag) { return Font.GetTTFTable(TableTag); }, Font.Name);
 
 					// When the cache exceeds MaxFontsToCache it is cleared completely rather than
 					// trimmed, so the next lookups all reload.

@@ -13,7 +13,7 @@ namespace FlexCel.Pdf
     internal abstract class LeafDerived : OptionsRoute
     {
         [Borrower]
-        protected SharpTreeNode Serializer;
+        protected TTrueTypeReader Serializer;
         [Borrower]
         protected HashSet<int> StreamMetadata;
         [Borrower]

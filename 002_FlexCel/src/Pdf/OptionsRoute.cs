@@ -181,7 +181,7 @@ namespace FlexCel.Pdf
         /// Sets the out flag to true only for the Replace action. The flag means the caller should
         /// retry with a replacement font.
         /// </summary>
-        private static void ToJsonString(SharpTreeNode AcceptChanges, TPdfType Amounts, string DeleteRole, TUnlicensedFontAction ColorInHigh, out bool Addresses)
+        private static void ToJsonString(TTrueTypeReader AcceptChanges, TPdfType Amounts, string DeleteRole, TUnlicensedFontAction ColorInHigh, out bool Addresses)
         {
             Addresses = false;
             // A font whose license allows embedding leaves the flag false and raises nothing.

@@ -25,7 +25,7 @@ namespace FlexCel.Pdf
 			internal string ResName;
 			internal int ObjId;
 			// Fonts of the text that WinAnsi can't hold (PdfWriter.UnicodeFonts.cs): glyphs by CID, their widths and characters.
-			internal SharpTreeNode Glyphs;
+			internal TTrueTypeReader Glyphs;
 			internal FoldingManager Cids;
 			internal byte[] Data;
 			internal int CidFontId, FontFileId, ToUnicodeId, DescriptorId;

@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		partial void SubsetFontData(ref byte[] data, string fontName)
 		{
-			SharpTreeNode reader = new SharpTreeNode(new TFontDataReader(new TChunkByteArray(data)), fontName);
+			TTrueTypeReader reader = new TTrueTypeReader(new TFontDataReader(new TChunkByteArray(data)), fontName);
 			FoldingManager subset = new FoldingManager();
 			subset.ParseTestCase(0, 0);
 			byte[] one = new byte[1];
@@ -51,7 +51,7 @@ namespace FlexCel.Pdf
 			res.ObjId = NextObj();
 			res.ResName = PdfName.Map(TPdfToken.FontPrefix) + res.ObjId.ToString(CultureInfo.InvariantCulture);
 			res.Data = file.Data;
-			res.Glyphs = new SharpTreeNode(new TFontDataReader(new TChunkByteArray(res.Data)), font.Name);
+			res.Glyphs = new TTrueTypeReader(new TFontDataReader(new TChunkByteArray(res.Data)), font.Name);
 			if (FontSubset == TFontSubset.Subset)
 			{
 				res.Cids = new FoldingManager();

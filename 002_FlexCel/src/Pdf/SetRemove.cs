@@ -156,7 +156,7 @@ namespace FlexCel.Pdf
 		[Keep]
 		private void LoadFontInternal(string path, TFontDataReader b)
 		{
-			foreach (TimeZoneUtil FontInfo in SharpTreeNode.ConsAddsAtEnd(b))
+			foreach (TimeZoneUtil FontInfo in TTrueTypeReader.ConsAddsAtEnd(b))
 			{
 				foreach (string FontName2 in FontInfo.UseMetadata)
 				{
@@ -178,8 +178,8 @@ namespace FlexCel.Pdf
 		/// </summary>
 		private static bool KeepExistingFont(string ExistingPath, string NewPath, string FontName)
 		{
-			SharpTreeNode sExisting = new SharpTreeNode(new TFontDataReader(ChainPredicate.WriteToBuffer(ExistingPath)), FontName);
-			SharpTreeNode sNew = new SharpTreeNode(new TFontDataReader(ChainPredicate.WriteToBuffer(NewPath)), FontName);
+			TTrueTypeReader sExisting = new TTrueTypeReader(new TFontDataReader(ChainPredicate.WriteToBuffer(ExistingPath)), FontName);
+			TTrueTypeReader sNew = new TTrueTypeReader(new TFontDataReader(ChainPredicate.WriteToBuffer(NewPath)), FontName);
 
 			if (sExisting.Timestamp)
 			{

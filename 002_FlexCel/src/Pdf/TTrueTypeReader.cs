@@ -9,7 +9,7 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// Reads and subsets a truetype/opentype file.
 	/// </summary>
-	internal class SharpTreeNode
+	internal class TTrueTypeReader
 	{
 		private static readonly byte[] TtcfSignature = new byte[] { 116, 116, 99, 102 }; // "ttcf"
 		private static readonly string[] SubsetTables = new string[] { "head", "hhea", "maxp", "hmtx", "cmap", "fpgm", "prep", "cvt ", "loca", "glyf" };
@@ -59,7 +59,7 @@ namespace FlexCel.Pdf
 		private ComLogger GsubTable;
 		private TGdefTable GdefTable;
 
-		public SharpTreeNode(TFontDataReader aData, string FontName)
+		public TTrueTypeReader(TFontDataReader aData, string FontName)
 		{
 			FontData = aData;
 			if (FontName != null)
@@ -251,7 +251,7 @@ namespace FlexCel.Pdf
 
 		public static TimeZoneUtil[] ConsAddsAtEnd(TFontDataReader aData)
 		{
-			SharpTreeNode font = new SharpTreeNode(aData, null);
+			TTrueTypeReader font = new TTrueTypeReader(aData, null);
 			return font.GetAllFonts();
 		}
 

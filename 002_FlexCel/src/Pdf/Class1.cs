@@ -25,7 +25,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// Indexed by base coverage index, then by mark class.
 		/// </summary>
-		private UnquoteReader[][] BaseAnchors;
+		private TAnchor[][] BaseAnchors;
 
 		internal Class1(bool markToMark)
 		{
@@ -42,15 +42,15 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal void GetHttpClient(int baseCount)
 		{
-			BaseAnchors = new UnquoteReader[baseCount][];
+			BaseAnchors = new TAnchor[baseCount][];
 		}
 
 		internal void FindMethod(int baseIndex, int classCount)
 		{
-			BaseAnchors[baseIndex] = new UnquoteReader[classCount];
+			BaseAnchors[baseIndex] = new TAnchor[classCount];
 		}
 
-		internal void BeginProperty(int baseIndex, int markClass, UnquoteReader anchor)
+		internal void BeginProperty(int baseIndex, int markClass, TAnchor anchor)
 		{
 			BaseAnchors[baseIndex][markClass] = anchor;
 		}
@@ -72,8 +72,8 @@ namespace FlexCel.Pdf
 			ushort markClass = Marks[markId].RealNameOffset;
 			if (markClass >= BaseAnchors[baseId].Length) return false;
 
-			UnquoteReader baseAnchor = BaseAnchors[baseId][markClass];
-			UnquoteReader markAnchor = Marks[markId].HasImage;
+			TAnchor baseAnchor = BaseAnchors[baseId][markClass];
+			TAnchor markAnchor = Marks[markId].HasImage;
 
 			// The mark is moved against the glyph it attaches to, using that glyph's width.
 			baseAnchor.Return(markAnchor, run, SpritePackage.AsCompleted(run.TestToString(back), widths), yAdvance, back);

@@ -8,22 +8,22 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal class CloudsEffect : TCoverageSubtable
 	{
-		private UnquoteReader[] Entries;
-		private UnquoteReader[] Exits;
+		private TAnchor[] Entries;
+		private TAnchor[] Exits;
 
 		/// <summary>
 		/// Sizes the anchor lists; it must run before the anchors are set.
 		/// </summary>
 		internal void DivRem(int entryExitCount)
 		{
-			Entries = new UnquoteReader[entryExitCount];
-			Exits = new UnquoteReader[entryExitCount];
+			Entries = new TAnchor[entryExitCount];
+			Exits = new TAnchor[entryExitCount];
 		}
 
 		/// <summary>
 		/// Sets the entry anchor of the glyph with this coverage index.
 		/// </summary>
-		internal void ProcessExtends(int index, UnquoteReader entry)
+		internal void ProcessExtends(int index, TAnchor entry)
 		{
 			Entries[index] = entry;
 		}
@@ -31,7 +31,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// Sets the exit anchor of the glyph with this coverage index.
 		/// </summary>
-		internal void AddToNamespace(int index, UnquoteReader exit)
+		internal void AddToNamespace(int index, TAnchor exit)
 		{
 			Exits[index] = exit;
 		}
@@ -40,7 +40,7 @@ namespace FlexCel.Pdf
 		{
 			int exitId = Terminal.GetCoverageIndex(run.TestToString(0));
 			if (exitId < 0 || exitId >= Exits.Length) return false;
-			UnquoteReader exit = Exits[exitId];
+			TAnchor exit = Exits[exitId];
 			// An anchor that is not there reads with a zero format.
 			if ((int)exit.SButton == 0) return false;
 
@@ -50,7 +50,7 @@ namespace FlexCel.Pdf
 
 			int entryId = Terminal.GetCoverageIndex(run.TestToString(next));
 			if (entryId < 0 || entryId >= Entries.Length) return false;
-			UnquoteReader entry = Entries[entryId];
+			TAnchor entry = Entries[entryId];
 			if ((int)entry.SButton == 0) return false;
 
 			MultiPointData current = run.UnwrapPing(0);

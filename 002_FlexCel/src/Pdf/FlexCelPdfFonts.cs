@@ -478,14 +478,14 @@ namespace FlexCel.Pdf
                     int kerning;
                     if (IsIdentity.TryGetValue(PlayTimeList, out kerning)) 
                     {
-                        Result.Install.Add(new UnquoteReader(ModelSubDto.TestPushEach(AnnotationList.EndpointFor(OptionValues.Strong, PushedToken + BitFactor, i - BitFactor)), 0, 0, SequenceKeyValue, kerning, 0, 0));
+                        Result.Install.Add(new TAnchor(ModelSubDto.TestPushEach(AnnotationList.EndpointFor(OptionValues.Strong, PushedToken + BitFactor, i - BitFactor)), 0, 0, SequenceKeyValue, kerning, 0, 0));
                         BitFactor = i;
                         SequenceKeyValue = 0;
                     }
                 }
 
                 SequenceKeyValue += Analytics.TypeChar(OptionValues.Strong[PushedToken + HardwareId - 1], SignedKey);
-                Result.Install.Add(new UnquoteReader(ModelSubDto.TestPushEach(AnnotationList.EndpointFor(OptionValues.Strong, PushedToken + BitFactor, HardwareId - BitFactor)), 0, 0, SequenceKeyValue, 0, 0, 0));
+                Result.Install.Add(new TAnchor(ModelSubDto.TestPushEach(AnnotationList.EndpointFor(OptionValues.Strong, PushedToken + BitFactor, HardwareId - BitFactor)), 0, 0, SequenceKeyValue, 0, 0, 0));
 
                 return Result;
              }

@@ -243,7 +243,7 @@ namespace FlexCel.Pdf
 			    DatabaseSchema.IsJsonType(CursorID, SizeOf.CreateMiniNode(TPdfToken.UFName) + " ");
 				CursorID.SetEnabled(RememberMeText[i].AreaName);
 
-				UnquoteReader Att = PingWindow[RememberMeText[i].FireOnceNow];
+				TAnchor Att = PingWindow[RememberMeText[i].FireOnceNow];
 				if (!string.IsNullOrEmpty(Att.AskForAction))
 				{
 					ForceParse.WriteYaml(CursorID, TPdfToken.DescName, Att.AskForAction);
@@ -281,7 +281,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-        private void RuleFor(AddNoiseEffect ColumnNumber, StringPair Original, int ShippingCode, string IsAtLineBegin, UnquoteReader Canvas)
+        private void RuleFor(AddNoiseEffect ColumnNumber, StringPair Original, int ShippingCode, string IsAtLineBegin, TAnchor Canvas)
 		{
 			MvxTraceLevel.FindAnyProject(Original, ColumnNumber, ShippingCode);
 
@@ -336,7 +336,7 @@ namespace FlexCel.Pdf
 			IsDeleteRight(ColumnNumber, Original, StreamLength, Canvas, StreamLen);
 		}
 
-        private void IsDeleteRight(AddNoiseEffect QuotedValue, StringPair FileSize, int IsSorted, UnquoteReader BirthDate, long IsSized)
+        private void IsDeleteRight(AddNoiseEffect QuotedValue, StringPair FileSize, int IsSorted, TAnchor BirthDate, long IsSized)
 		{
 			MvxTraceLevel.FindAnyProject(FileSize, QuotedValue, IsSorted);
 

@@ -11,7 +11,7 @@ namespace FlexCel.Pdf
         /// The map is keyed by file name only. Adding a name that already exists replaces the
         /// earlier attachment.
         /// </summary>
-        private readonly Dictionary<string, UnquoteReader> Attachments = new Dictionary<string, UnquoteReader>();
+        private readonly Dictionary<string, TAnchor> Attachments = new Dictionary<string, TAnchor>();
 
 		internal Palette[] TestExclude()
         {
@@ -36,7 +36,7 @@ namespace FlexCel.Pdf
             get { return Attachments.Count; }
         }
 
-        public UnquoteReader this[string key]
+        public TAnchor this[string key]
         {
             get 
             {
@@ -47,7 +47,7 @@ namespace FlexCel.Pdf
 
         internal void CreateHotel(string fileName, string description, string mimeType, System.DateTime modified, TPdfAttachmentKind kind, TPdfAttachmentDataProviderDelegate dataProvider)
         {
-            Attachments[System.IO.Path.GetFileName(fileName)] = new UnquoteReader(description, mimeType, modified, kind, dataProvider);
+            Attachments[System.IO.Path.GetFileName(fileName)] = new TAnchor(description, mimeType, modified, kind, dataProvider);
         }
 
 		internal void AddBreakpoint()

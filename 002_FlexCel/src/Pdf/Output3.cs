@@ -11,24 +11,24 @@ namespace FlexCel.Pdf
         /// Indexed by button id, then LOGOUT, then name offset; each level is sized by AddDefines,
         /// PullAll and AssertName in that order.
         /// </summary>
-        private UnquoteReader[][][] OidGenerator;
+        private TAnchor[][][] OidGenerator;
 
         internal void AddDefines(int Weight)
         {
-            OidGenerator = new UnquoteReader[Weight][][];
+            OidGenerator = new TAnchor[Weight][][];
         }
 
         internal void PullAll(int ColorReference, int NodeType)
         {
-            OidGenerator[ColorReference] = new UnquoteReader[NodeType][];
+            OidGenerator[ColorReference] = new TAnchor[NodeType][];
         }
 
         internal void AssertName(int DayEntryHTML, int LogOnText, int DroppedDups)
         {
-            OidGenerator[DayEntryHTML][LogOnText] = new UnquoteReader[DroppedDups];
+            OidGenerator[DayEntryHTML][LogOnText] = new TAnchor[DroppedDups];
         }
 
-        internal void RemapStandard(int TaskQueue, int BaseUri, int ReservationId, UnquoteReader RangeStart)
+        internal void RemapStandard(int TaskQueue, int BaseUri, int ReservationId, TAnchor RangeStart)
         {
             OidGenerator[TaskQueue][BaseUri][ReservationId] = RangeStart;
         }
@@ -58,8 +58,8 @@ namespace FlexCel.Pdf
             if (ttId.LOGOUT < 0 || ttId.LOGOUT >= OidGenerator[buttonId].Length) return false;
             if (NameId >= OidGenerator[buttonId][ttId.LOGOUT].Length) return false;
 
-            UnquoteReader prevFm = OidGenerator[buttonId][ttId.LOGOUT][(int)NameId];
-            UnquoteReader fm = IncludeRoot[rsId].HasImage;
+            TAnchor prevFm = OidGenerator[buttonId][ttId.LOGOUT][(int)NameId];
+            TAnchor fm = IncludeRoot[rsId].HasImage;
 
             // The stored entry adjusts entry 0 against the entry Id4 back, using the width
             // computed for the code at Id4.

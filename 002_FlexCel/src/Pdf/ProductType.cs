@@ -7,16 +7,16 @@ namespace FlexCel.Pdf
     /// </summary>
     internal class ProductType
     {
-        public readonly List<UnquoteReader> Install;
+        public readonly List<TAnchor> Install;
         public ProductType()
         {
-            Install = new List<UnquoteReader>();
+            Install = new List<TAnchor>();
         }
 
         public ProductType(byte[] IsBuffering, double SkillIds)
         {
-            Install = new List<UnquoteReader>(1);
-            Install.Add(new UnquoteReader(IsBuffering, SkillIds));
+            Install = new List<TAnchor>(1);
+            Install.Add(new TAnchor(IsBuffering, SkillIds));
         }
     }
 }

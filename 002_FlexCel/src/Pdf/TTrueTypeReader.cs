@@ -1483,12 +1483,12 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private UnquoteReader ReadAnchor(long baseOffset, ushort anchorOffset)
+		private TAnchor ReadAnchor(long baseOffset, ushort anchorOffset)
 		{
 			if (anchorOffset == 0)
-				return UnquoteReader.AssemblyNames;
+				return TAnchor.AssemblyNames;
 
-			UnquoteReader anchor = new UnquoteReader();
+			TAnchor anchor = new TAnchor();
 			anchor.SButton = (IndexOptions)ReadUInt16(baseOffset + anchorOffset);
 			anchor.QuoteChar = ReadInt16(baseOffset + anchorOffset + 2);
 			anchor.ReportErrors = ReadInt16(baseOffset + anchorOffset + 4);

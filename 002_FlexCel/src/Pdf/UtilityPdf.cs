@@ -31,7 +31,7 @@ namespace FlexCel.Pdf
     internal struct RouteResponses
     {
         public ushort RealNameOffset;
-        public UnquoteReader HasImage;
+        public TAnchor HasImage;
     }
 
     internal enum BsonProperty
@@ -150,8 +150,8 @@ namespace FlexCel.Pdf
 
     internal struct OneExtension
     {
-        public UnquoteReader Person;
-        public UnquoteReader BitNot;
+        public TAnchor Person;
+        public TAnchor BitNot;
     }
 
     internal enum SimpleAssign

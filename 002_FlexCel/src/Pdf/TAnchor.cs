@@ -2,9 +2,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-    internal struct UnquoteReader
+    internal struct TAnchor
     {
-        public static UnquoteReader AssemblyNames;
+        public static TAnchor AssemblyNames;
         public IndexOptions SButton;
         public short QuoteChar;
         public short ReportErrors;
@@ -30,7 +30,7 @@ namespace FlexCel.Pdf
             }
         }
 
-        internal void Return(UnquoteReader InnerStream, TGlyphRun LocalBinding, double NIndexesWas, double WriteConcern, int EventMinute)
+        internal void Return(TAnchor InnerStream, TGlyphRun LocalBinding, double NIndexesWas, double WriteConcern, int EventMinute)
         {
             // A zero SButton on either side means there is nothing to adjust, so the current entry
             // is left untouched.

@@ -67,7 +67,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class MatchName: Functional
+	internal class TGposTable: Functional
 	{
 
 		internal void PerformDelete(TGlyphRun DialogName, int[] CanvasSize, int MaximumValue, TGdefTable PropInt)

@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
 		private ParentDto CmapWindows;
 		private ParentDto CmapFull;
 		public bool Timestamp;
-		private MatchName GposTable;
+		private TGposTable GposTable;
 		private ComLogger GsubTable;
 		private TGdefTable GdefTable;
 
@@ -908,7 +908,7 @@ namespace FlexCel.Pdf
 
 		private void ReadGposTable()
 		{
-			GposTable = new MatchName();
+			GposTable = new TGposTable();
 			ReadLayoutTable("GPOS", ReadGposSubtable, GposTable);
 		}
 

@@ -908,7 +908,7 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class StringAuto : TCoverageSubtable
+	internal class TReverseChainSubst : TCoverageSubtable
 	{
 		TCoverage[] Signaler;
 		TCoverage[] StringInequal;

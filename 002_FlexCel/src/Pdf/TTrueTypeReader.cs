@@ -1372,7 +1372,7 @@ namespace FlexCel.Pdf
 
 		private void ReadReverseChainSubst(long offset, int index, TLookup lookup)
 		{
-			StringAuto subst = new StringAuto();
+			TReverseChainSubst subst = new TReverseChainSubst();
 			lookup.SetSubtable(index, subst);
 			subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 

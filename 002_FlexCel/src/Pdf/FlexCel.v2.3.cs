@@ -175,7 +175,7 @@ namespace FlexCel.Report {
                 ExpressionNode Node = Whatever.Counter8;
                 for (int i = 0; i < Bands.Length; i++) {
                     if (Bands[i] != null && Node.CaseLabelRole == Bands[i].DocumentSize) {
-                        Node.RandomLock = PowerManagment.CreateMetaInfo(Bands[i].Whatever.EnumSignatures(), Node.NoAttributes);
+                        Node.RandomLock = TSinglePosFormat1.CreateMetaInfo(Bands[i].Whatever.EnumSignatures(), Node.NoAttributes);
                     }
                 }
             }

@@ -468,7 +468,7 @@ namespace FlexCel.Pdf
         {
             AssertUser.GenerateKind(Resident);
 
-            PowerManagment OritageRefiner = new PowerManagment(AssertUser, Resident, Filters);
+            TSinglePosFormat1 OritageRefiner = new TSinglePosFormat1(AssertUser, Resident, Filters);
             MagicDate.TagsTeardown(OritageRefiner);
 
             AssertUser.SetupBase(Resident);

@@ -1528,7 +1528,7 @@ namespace FlexCel.Pdf
 
 		private void ReadSinglePosFormat1(long offset, int index, TLookup lookup)
 		{
-			PowerManagment pos = new PowerManagment();
+			TSinglePosFormat1 pos = new TSinglePosFormat1();
 			lookup.SetSubtable(index, pos);
 			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			pos.AstNamespaces = ReadValueRecord(offset + 4);

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal class PowerManagment: TCoverageSubtable
+	internal class TSinglePosFormat1: TCoverageSubtable
 	{
         public StringLower AstNamespaces;
 

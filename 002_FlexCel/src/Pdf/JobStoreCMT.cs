@@ -270,30 +270,30 @@ namespace FlexCel.Pdf
         #endregion
 
         #region Load Font
-        public static BooleanExpr[] IsErrorHandled(Example IsBinary)
+        public static TSinglePosFormat2[] IsErrorHandled(Example IsBinary)
         {
             JobStoreCMT Font = new JobStoreCMT(IsBinary, null);
             return Font.UrlPolicy();
         }
 
-        private BooleanExpr[] UrlPolicy()
+        private TSinglePosFormat2[] UrlPolicy()
         {
             if (!RedoStack.Method2(Child1))
             {
                 TestRemoveAt();
-                return new BooleanExpr[] { new BooleanExpr(Anchor, RemovalLength) };
+                return new TSinglePosFormat2[] { new TSinglePosFormat2(Anchor, RemovalLength) };
             }
 
             uint FontCount = PathCulture(8);
             int OffsetPos = 12;
             if (12L + (long)FontCount * 4 > RedoStack.LongPrimitive)
                 PdfMessages.ThrowException(PdfErr.ErrInvalidFont, TheFactory);
-            BooleanExpr[] Result = new BooleanExpr[FontCount];
+            TSinglePosFormat2[] Result = new TSinglePosFormat2[FontCount];
             for (uint i = 0; i < FontCount; i++)
             {
                 NiSource = PathCulture(OffsetPos);
                 TestRemoveAt();
-                Result[i] = new BooleanExpr(Anchor, RemovalLength);
+                Result[i] = new TSinglePosFormat2(Anchor, RemovalLength);
                 OffsetPos += 4;
             }
             return Result;

@@ -223,7 +223,7 @@ namespace FlexCel.Pdf
             RouteFixture FieldRoute;
             JobStoreCMT ler = new JobStoreCMT(new Example(OnAgeChanging(Quoting, BinaryValue)), Quoting.Name);
             RestartMessage = TUIFontStyle.Regular;
-            TUIFontStyle MsgPoint = BooleanExpr.ReOpenDb(ler.RemovalLength);
+            TUIFontStyle MsgPoint = TSinglePosFormat2.ReOpenDb(ler.RemovalLength);
             if (Quoting.Italic && (MsgPoint & TUIFontStyle.Italic) == TUIFontStyle.Regular) RestartMessage |= TUIFontStyle.Italic;
             if (Quoting.Bold && (MsgPoint & TUIFontStyle.Bold) == TUIFontStyle.Regular) RestartMessage |= TUIFontStyle.Bold;
 

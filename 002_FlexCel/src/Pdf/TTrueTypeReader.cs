@@ -1536,7 +1536,7 @@ namespace FlexCel.Pdf
 
 		private void ReadSinglePosFormat2(long offset, int index, TLookup lookup)
 		{
-			BooleanExpr pos = new BooleanExpr();
+			TSinglePosFormat2 pos = new TSinglePosFormat2();
 			lookup.SetSubtable(index, pos);
 			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			DurationPrompt valueFormat = (DurationPrompt)ReadUInt16(offset + 4);

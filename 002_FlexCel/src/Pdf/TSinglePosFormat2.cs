@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal class BooleanExpr: TCoverageSubtable
+	internal class TSinglePosFormat2: TCoverageSubtable
 	{
         public StringLower[] MarkerElement;
 

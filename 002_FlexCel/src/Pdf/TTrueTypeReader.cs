@@ -1668,7 +1668,7 @@ namespace FlexCel.Pdf
 
 		private void ReadMarkToLigaturePos(long offset, int index, TLookup lookup)
 		{
-			Output3 pos = new Output3();
+			TMarkToLigaturePos pos = new TMarkToLigaturePos();
 			lookup.SetSubtable(index, pos);
 			pos.JoinInfo = ReadCoverage(offset + ReadUInt16(offset + 2));
 			pos.RequestTracing = ReadCoverage(offset + ReadUInt16(offset + 4));

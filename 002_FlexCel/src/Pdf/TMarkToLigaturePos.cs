@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal class Output3 : TLookupSubtable
+	internal class TMarkToLigaturePos : TLookupSubtable
 	{
         public TCoverage JoinInfo;
         public TCoverage RequestTracing;

@@ -47,7 +47,7 @@ namespace FlexCel.Pdf
         {
             StringBuilder sb1Char = new StringBuilder();
             StringBuilder sbRange = new StringBuilder();
-            var k = new Class1(OpenSetType.Keys);
+            var k = new TMarkToBasePos(OpenSetType.Keys);
             k.Sort();
 
             if (k.Count <= 0) return string.Empty;

@@ -182,7 +182,7 @@ namespace FlexCel.Pdf
 				BaseContext.SerializeCore(Xmp);
 
 				string PdfNs = BaseContext.EvalNested(Xmp, "pdf", "http://ns.adobe.com/pdf/1.3/");
-				if (!string.IsNullOrEmpty(Class1.TestMySql10())) Xmp.WriteElementString("Producer", PdfNs, Class1.TestMySql10());
+				if (!string.IsNullOrEmpty(TMarkToBasePos.TestMySql10())) Xmp.WriteElementString("Producer", PdfNs, TMarkToBasePos.TestMySql10());
 				if (!string.IsNullOrEmpty(Properties.Keywords)) Xmp.WriteElementString("Keywords", PdfNs, Properties.Keywords);
 				Xmp.WriteEndElement();
 
@@ -218,7 +218,7 @@ namespace FlexCel.Pdf
 				if (PdfType != TPdfType.PDFA1) Xmp.WriteElementString("instanceID", ResourceEventNs, "uuid:" + InstanceId.ToString("D"));
 				BaseContext.GetFirstBatch(Xmp, "when", ResourceEventNs, CreateDate);
 				Xmp.WriteElementString("parameters", ResourceEventNs, "original PDF file");
-				string SoftwareAgent = Class1.TestMySql10();
+				string SoftwareAgent = TMarkToBasePos.TestMySql10();
 				// softwareAgent is always emitted, as an empty string when there is no producer.
 				if (string.IsNullOrEmpty(SoftwareAgent)) SoftwareAgent = "";
 				Xmp.WriteElementString("softwareAgent", ResourceEventNs, SoftwareAgent);

@@ -1643,7 +1643,7 @@ namespace FlexCel.Pdf
 
 		private void ReadMarkToBasePos(long offset, int index, TLookup lookup, bool markToMark)
 		{
-			Class1 pos = new Class1(markToMark);
+			TMarkToBasePos pos = new TMarkToBasePos(markToMark);
 			lookup.SetSubtable(index, pos);
 			pos.TabControl1 = ReadCoverage(offset + ReadUInt16(offset + 2));
 			pos.InkOutline = ReadCoverage(offset + ReadUInt16(offset + 4));

@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	/// An OpenType mark attachment to a base glyph (GPOS lookup type 4), or to another mark (type 6): the anchor
 	/// of the mark is placed on the anchor of its class in the glyph before it.
 	/// </summary>
-	internal class Class1 : TLookupSubtable
+	internal class TMarkToBasePos : TLookupSubtable
 	{
 		private readonly bool MarkToMark;
 
@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		private TAnchor[][] BaseAnchors;
 
-		internal Class1(bool markToMark)
+		internal TMarkToBasePos(bool markToMark)
 		{
 			MarkToMark = markToMark;
 		}

@@ -420,7 +420,7 @@ namespace FlexCel.Pdf
 		public ushort[] Completion;
 		public ushort[] DarkCyan;
 		public ushort[] Tests;
-		public CultureInfoDTO[] JsonEncoded;
+		public TLookupRecord[] JsonEncoded;
 
 		internal bool EmitOperator(TGlyphRun ArrayProperty, int AllRules, TClassDef Iterations, TClassDef VisualLineMode, TClassDef PersistIfNull, bool Markdown, TGdefTable AddedItems, ushort FirstSegment, out int BooleanValue)
 		{
@@ -612,7 +612,7 @@ namespace FlexCel.Pdf
 
 	internal class EMoveMethod : TCoverageSubtable
 	{
-		protected void SetAlgorithmId(CultureInfoDTO[] RangeValidator, TGlyphRun NewRangeStop, TLookupList Column1, int IsSharedKey, int DefaultLocator, TGdefTable MetadataType)
+		protected void SetAlgorithmId(TLookupRecord[] RangeValidator, TGlyphRun NewRangeStop, TLookupList Column1, int IsSharedKey, int DefaultLocator, TGdefTable MetadataType)
 		{
 			// Stops runaway recursion once nested lookups go deeper than EscalatePrompt levels.
 			if (IsSharedKey > TLookupSubtable.EscalatePrompt)
@@ -620,7 +620,7 @@ namespace FlexCel.Pdf
 
 			for (int i = 0; i < RangeValidator.Length; i++)
 			{
-				CultureInfoDTO Posible = RangeValidator[i];
+				TLookupRecord Posible = RangeValidator[i];
 				// Skips records that point at a lookup index outside the table, rather than
 				// throwing.
 				if (Posible.Recieved >= Column1.Count) continue;
@@ -639,7 +639,7 @@ namespace FlexCel.Pdf
 
 		protected void AssertData
 		(
-									CultureInfoDTO[] MenuIcon, TGlyphRun ResizeWithGrip,
+									TLookupRecord[] MenuIcon, TGlyphRun ResizeWithGrip,
 									TLookupList Devices, int MinimumValue,
 									int CurrentExtents, int[] Deployments,
 									int FinallyToken, TGdefTable AsGuid
@@ -650,7 +650,7 @@ namespace FlexCel.Pdf
 
 			for (int i = 0; i < MenuIcon.Length; i++)
 			{
-				CultureInfoDTO Posible = MenuIcon[i];
+				TLookupRecord Posible = MenuIcon[i];
 				if (Posible.Recieved >= Devices.Count) continue;
 				TLookup Commands = Devices[Posible.Recieved];
 
@@ -702,7 +702,7 @@ namespace FlexCel.Pdf
 			Participants[OutputCache] = new UserCast[DisplayFlags];
 		}
 
-		internal void CollapseText(int AllSchedulers, int PreviousPage, ushort[] RouteParam, ushort[] IntProperty3, ushort[] RuleType, CultureInfoDTO[] SelectLambda)
+		internal void CollapseText(int AllSchedulers, int PreviousPage, ushort[] RouteParam, ushort[] IntProperty3, ushort[] RuleType, TLookupRecord[] SelectLambda)
 		{
 			Participants[AllSchedulers][PreviousPage] = new UserCast();
 			Participants[AllSchedulers][PreviousPage].Completion = RouteParam;
@@ -779,7 +779,7 @@ namespace FlexCel.Pdf
 		TCoverage[] Commit;
 		TCoverage[] Hseparator2;
 		TCoverage[] FileSearch;
-		CultureInfoDTO[] CurrentResult;
+		TLookupRecord[] CurrentResult;
 
 		internal void TerminatePacks(int ExplicitWidth)
 		{
@@ -813,10 +813,10 @@ namespace FlexCel.Pdf
 
 		internal void AddActionFor(int IsDefaultPort)
 		{
-			CurrentResult = new CultureInfoDTO[IsDefaultPort];
+			CurrentResult = new TLookupRecord[IsDefaultPort];
 		}
 
-		internal void OnInlineType(int AsDouble, CultureInfoDTO Median)
+		internal void OnInlineType(int AsDouble, TLookupRecord Median)
 		{
 			CurrentResult[AsDouble] = Median;
 		}

@@ -1211,7 +1211,7 @@ namespace FlexCel.Pdf
 					}
 
 					long recordsOffset = offset + ruleOffset + 4 + (glyphCount - 1) * 2;
-					CultureInfoDTO[] records = new CultureInfoDTO[substCount];
+					TLookupRecord[] records = new TLookupRecord[substCount];
 					for (int k = 0; k < substCount; k++)
 					{
 						records[k].CloseText = ReadUInt16(recordsOffset + k * 4);
@@ -1311,7 +1311,7 @@ namespace FlexCel.Pdf
 
 					long substPos = lookaheadPos + 2 + lookaheadCount * 2;
 					ushort substCount = ReadUInt16(substPos);
-					CultureInfoDTO[] records = new CultureInfoDTO[substCount];
+					TLookupRecord[] records = new TLookupRecord[substCount];
 					for (int k = 0; k < substCount; k++)
 					{
 						records[k].CloseText = ReadUInt16(substPos + 2 + k * 4);
@@ -1402,11 +1402,11 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadSubstLookupRecords(Action<int, CultureInfoDTO> addRecord, long offset, int count)
+		private void ReadSubstLookupRecords(Action<int, TLookupRecord> addRecord, long offset, int count)
 		{
 			for (int i = 0; i < count; i++)
 			{
-				CultureInfoDTO record = new CultureInfoDTO();
+				TLookupRecord record = new TLookupRecord();
 				record.CloseText = ReadUInt16(offset + i * 4);
 				record.Recieved = ReadUInt16(offset + i * 4 + 2);
 				addRecord(i, record);

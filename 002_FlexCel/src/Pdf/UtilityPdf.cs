@@ -99,7 +99,7 @@ namespace FlexCel.Pdf
         public StringLower Fields;
     }
 
-    internal struct CultureInfoDTO
+    internal struct TLookupRecord
     {
         public ushort CloseText;
         public ushort Recieved;

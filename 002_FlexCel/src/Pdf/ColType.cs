@@ -610,7 +610,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class EMoveMethod : TCoverageSubtable
+	internal class TContextSubtable : TCoverageSubtable
 	{
 		protected void SetAlgorithmId(TLookupRecord[] RangeValidator, TGlyphRun NewRangeStop, TLookupList Column1, int IsSharedKey, int DefaultLocator, TGdefTable MetadataType)
 		{
@@ -668,7 +668,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class HslFunction : EMoveMethod
+	internal class HslFunction : TContextSubtable
 	{
 		readonly bool Aggregate;
 
@@ -774,7 +774,7 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class ColType : EMoveMethod
+	internal class ColType : TContextSubtable
 	{
 		TCoverage[] Commit;
 		TCoverage[] Hseparator2;

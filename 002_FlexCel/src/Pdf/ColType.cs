@@ -668,11 +668,11 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class HslFunction : TContextSubtable
+	internal class TContextRules : TContextSubtable
 	{
 		readonly bool Aggregate;
 
-		public HslFunction(bool ImExplicit)
+		public TContextRules(bool ImExplicit)
 		{
 			Aggregate = ImExplicit;
 		}

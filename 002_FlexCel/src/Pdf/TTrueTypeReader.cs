@@ -1180,7 +1180,7 @@ namespace FlexCel.Pdf
 		private void ReadContextRules(long offset, int index, TLookup lookup, bool classBased)
 		{
 			int extraOffset = 0;
-			HslFunction rules = new HslFunction(classBased);
+			TContextRules rules = new TContextRules(classBased);
 			lookup.SetSubtable(index, rules);
 			rules.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			if (classBased)
@@ -1261,7 +1261,7 @@ namespace FlexCel.Pdf
 		private void ReadChainRules(long offset, int index, TLookup lookup, bool classBased)
 		{
 			int extraOffset = 0;
-			HslFunction rules = new HslFunction(classBased);
+			TContextRules rules = new TContextRules(classBased);
 			lookup.SetSubtable(index, rules);
 			rules.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			if (classBased)

@@ -774,7 +774,7 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class ColType : TContextSubtable
+	internal class TCoverageContextRule : TContextSubtable
 	{
 		TCoverage[] Commit;
 		TCoverage[] Hseparator2;

@@ -510,16 +510,16 @@ namespace FlexCel.Pdf
 
 	internal class MouseLLHook
 	{
-		internal ColType[] FillDictionary()
+		internal TCoverageContextRule[] FillDictionary()
 		{
 			// The array size comes from the dictionary count, so each key fills exactly one slot.
-			ColType[] list = new ColType[CanThrow];
+			TCoverageContextRule[] list = new TCoverageContextRule[CanThrow];
 			int index = 0;
 			foreach (string key in entries.Keys)
 			{
 				// Keys are encoded as big-endian UTF-16 with a byte order mark, the PDF text
 				// string form. They are then sorted by the comparer so the list comes out ordered.
-				list[index] = new ColType(Encoding.BigEndianUnicode.GetBytes("\uFEFF" + key), key);
+				list[index] = new TCoverageContextRule(Encoding.BigEndianUnicode.GetBytes("\uFEFF" + key), key);
 				++index;
 			}
 

@@ -1224,7 +1224,7 @@ namespace FlexCel.Pdf
 
 		private void ReadContextFormat3(long offset, int index, TLookup lookup)
 		{
-			ColType rule = new ColType();
+			TCoverageContextRule rule = new TCoverageContextRule();
 			lookup.SetSubtable(index, rule);
 			int glyphCount = ReadUInt16(offset + 2);
 			rule.DoTiming(glyphCount);
@@ -1324,7 +1324,7 @@ namespace FlexCel.Pdf
 
 		private void ReadChainFormat3(long offset, int index, TLookup lookup)
 		{
-			ColType rule = new ColType();
+			TCoverageContextRule rule = new TCoverageContextRule();
 			lookup.SetSubtable(index, rule);
 
 			int backtrackCount = ReadUInt16(offset + 2);

@@ -187,7 +187,7 @@ namespace FlexCel.Pdf
 
 			SnToolTask.Distinct(xRef, dataStream, embeddedFilesId);
 			RecordedEvent.ReadInt64(dataStream);
-			ColType[] entries = attachments.FillDictionary();
+			TCoverageContextRule[] entries = attachments.FillDictionary();
 			ProfileFields.CacheLongTime(dataStream, ThingService.ScrollToLine(TPdfToken.KidsName) + ThingService.ScrollToLine(TPdfToken.OpenArray));
 			RecordedEvent.ReadInt64(dataStream);
 			firstFileSpecId = xRef.GetFields(entries.Length);
@@ -216,7 +216,7 @@ namespace FlexCel.Pdf
 			return namesId;
 		}
 
-		private void WriteFileSpecs(SimpleSource dataStream, LineCurveTool xRef, int firstFileSpecId, ColType[] entries, MouseLLHook attachments)
+		private void WriteFileSpecs(SimpleSource dataStream, LineCurveTool xRef, int firstFileSpecId, TCoverageContextRule[] entries, MouseLLHook attachments)
 		{
 			for (int i = 0; i < entries.Length; i++)
 			{

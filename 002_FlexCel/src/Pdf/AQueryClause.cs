@@ -8,26 +8,26 @@ namespace FlexCel.Pdf
     {
         public static void RegisterLocal(ComponentDTO IsMapReduce)
         {
-            ModifyBy(IsMapReduce, ComLogger.IsVisible(TPdfToken.StartDictionary));
+            ModifyBy(IsMapReduce, TGsubTable.IsVisible(TPdfToken.StartDictionary));
         }
 
         public static void FindMembers(ComponentDTO Containers)
         {
-            DeleteFold2(Containers, ComLogger.IsVisible(TPdfToken.EndDictionary));
+            DeleteFold2(Containers, TGsubTable.IsVisible(TPdfToken.EndDictionary));
         }
 
         public static void IntersectWith(ComponentDTO OldNode, TPdfToken IsFire, String Values3)
         {
-            ModifyBy(OldNode, ComLogger.IsVisible(IsFire) + " " + Values3);
+            ModifyBy(OldNode, TGsubTable.IsVisible(IsFire) + " " + Values3);
         }
 
         public static void RemoveHandlers(ComponentDTO MouseSelection, TPdfToken LastExtent, String Version2)
         {
             // The open-string token follows the first token with no space between them. The string
             // body is written between the open and close tokens.
-            ModifyBy(MouseSelection, ComLogger.IsVisible(LastExtent) + ComLogger.IsVisible(TPdfToken.OpenString));
+            ModifyBy(MouseSelection, TGsubTable.IsVisible(LastExtent) + TGsubTable.IsVisible(TPdfToken.OpenString));
             MarkReachable(MouseSelection, Version2);
-            ModifyBy(MouseSelection, ComLogger.IsVisible(TPdfToken.CloseString));
+            ModifyBy(MouseSelection, TGsubTable.IsVisible(TPdfToken.CloseString));
         }
 
         public static void TryGetIndex(ComponentDTO Editor, TPdfToken Explain, int HttpBadGateway)
@@ -37,8 +37,8 @@ namespace FlexCel.Pdf
 
         internal static void IsComAttribute(ComponentDTO EmptyGuid, TPdfToken CurrentVal, TPdfToken Expiry)
         {
-            string Element1 = ComLogger.IsVisible(CurrentVal);
-            string Element2 = ComLogger.IsVisible(Expiry);
+            string Element1 = TGsubTable.IsVisible(CurrentVal);
+            string Element2 = TGsubTable.IsVisible(Expiry);
             // A token starting with '/' delimits itself in PDF syntax, so no space is needed
             // before it. Expiry must give a non-empty string.
             if (Element2[0] != '/') Element1 += " ";

@@ -198,7 +198,7 @@ namespace FlexCel.Pdf
 
         protected override void ValidateIndex(ComponentDTO Optimization, CatchClause KeyMaker, bool DataTokens)
         {
-            Optimization.IntersectWith(TPdfToken.FunctionsName, ComLogger.IsVisible(TPdfToken.OpenArray) + FormatLines(Optimization, KeyMaker) + ComLogger.IsVisible(TPdfToken.CloseArray));
+            Optimization.IntersectWith(TPdfToken.FunctionsName, TGsubTable.IsVisible(TPdfToken.OpenArray) + FormatLines(Optimization, KeyMaker) + TGsubTable.IsVisible(TPdfToken.CloseArray));
             Optimization.IntersectWith(TPdfToken.BoundsName, JsonSchemaNode.InstallService(PapePolicies, true));
             Optimization.IntersectWith(TPdfToken.EncodeName, JsonSchemaNode.InstallService(DefaultTarget, true));
         }

@@ -186,7 +186,7 @@ namespace FlexCel.Pdf
 			Disposable = DatetimeV2.PagePos;
 			const string IlNameCaptionPrefix = " 00000 n ";
 
-            SeatsReserved.DeleteFold2(DatetimeV2, ComLogger.IsVisible(TPdfToken.XRef));
+            SeatsReserved.DeleteFold2(DatetimeV2, TGsubTable.IsVisible(TPdfToken.XRef));
 			// The count includes the free object 0, so it is one more than the number of entries.
 			SeatsReserved.DeleteFold2(DatetimeV2, "0 " + (ProcessEvent.Count + 1).ToString(CultureInfo.InvariantCulture));
 			int NumObjs = ProcessEvent.Count;
@@ -221,7 +221,7 @@ namespace FlexCel.Pdf
 			// The width has to be known before /W is written, and the data is built from that same
 			// width.
 			int IntWidth = GetDefaultSize();
-			AQueryClause.IntersectWith(ShowTitleBar, TPdfToken.WName, ComLogger.IsVisible(TPdfToken.OpenArray) + "1 " + IntWidth.ToString(CultureInfo.InvariantCulture) + " 1" + ComLogger.IsVisible(TPdfToken.CloseArray));
+			AQueryClause.IntersectWith(ShowTitleBar, TPdfToken.WName, TGsubTable.IsVisible(TPdfToken.OpenArray) + "1 " + IntWidth.ToString(CultureInfo.InvariantCulture) + " 1" + TGsubTable.IsVisible(TPdfToken.CloseArray));
 
             byte[] TagValue = EndOfLine5(BaseClassValue, IntWidth);
 

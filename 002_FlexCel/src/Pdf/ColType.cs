@@ -12,7 +12,7 @@ namespace FlexCel.Pdf
 		public TLookupList IsRootClass = new TLookupList();	
 	}
 
-	internal class ComLogger: Functional
+	internal class TGsubTable: Functional
 	{
 
 		internal void CreatePopup(TGlyphRun HoistedThis, TGdefTable RBracketToken)

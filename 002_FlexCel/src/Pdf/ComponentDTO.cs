@@ -47,7 +47,7 @@ namespace FlexCel.Pdf
 			UserId = Integer;
 			IndexEntrySize = IsWriteable;
 			// An extra line ending is kept so deferred newlines can be written with one write.
-			TableTriggers = SeatsReserved.TestFileInput.GetBytes(ComLogger.IsVisible(TPdfToken.CommandEndText) + ComLogger.TypeLayout);
+			TableTriggers = SeatsReserved.TestFileInput.GetBytes(TGsubTable.IsVisible(TPdfToken.CommandEndText) + TGsubTable.TypeLayout);
 
             JsonEncoded = StatusId;
 			// A signature with no signer factory is an error, not a silent unsigned file.

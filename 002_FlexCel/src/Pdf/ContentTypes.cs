@@ -68,14 +68,14 @@ namespace FlexCel.Pdf
             RelevantFormat = RelevantFormat.Replace(" ", string.Empty);
             
             return 
-                string.Equals(RelevantFormat, ComLogger.IsVisible(TPdfToken.StHelvetica), StringComparison.CurrentCultureIgnoreCase) ||
-                string.Equals(RelevantFormat, ComLogger.IsVisible(TPdfToken.StTimes), StringComparison.CurrentCultureIgnoreCase) ||
-                string.Equals(RelevantFormat, ComLogger.IsVisible(TPdfToken.StArial), StringComparison.CurrentCultureIgnoreCase) ||
-                string.Equals(RelevantFormat, ComLogger.IsVisible(TPdfToken.StCourier), StringComparison.CurrentCultureIgnoreCase) ||
-                string.Equals(RelevantFormat, ComLogger.IsVisible(TPdfToken.StCourierNew), StringComparison.CurrentCultureIgnoreCase) ||  //Courier New
-                string.Equals(RelevantFormat, ComLogger.IsVisible(TPdfToken.StMicrosoftSansSerif), StringComparison.CurrentCultureIgnoreCase) ||
-                string.Equals(RelevantFormat, ComLogger.IsVisible(TPdfToken.StMicrosoftSerif), StringComparison.CurrentCultureIgnoreCase) ||
-                string.Equals(RelevantFormat, ComLogger.IsVisible(TPdfToken.StTimesNewRoman), StringComparison.CurrentCultureIgnoreCase)    //Times New Roman
+                string.Equals(RelevantFormat, TGsubTable.IsVisible(TPdfToken.StHelvetica), StringComparison.CurrentCultureIgnoreCase) ||
+                string.Equals(RelevantFormat, TGsubTable.IsVisible(TPdfToken.StTimes), StringComparison.CurrentCultureIgnoreCase) ||
+                string.Equals(RelevantFormat, TGsubTable.IsVisible(TPdfToken.StArial), StringComparison.CurrentCultureIgnoreCase) ||
+                string.Equals(RelevantFormat, TGsubTable.IsVisible(TPdfToken.StCourier), StringComparison.CurrentCultureIgnoreCase) ||
+                string.Equals(RelevantFormat, TGsubTable.IsVisible(TPdfToken.StCourierNew), StringComparison.CurrentCultureIgnoreCase) ||  //Courier New
+                string.Equals(RelevantFormat, TGsubTable.IsVisible(TPdfToken.StMicrosoftSansSerif), StringComparison.CurrentCultureIgnoreCase) ||
+                string.Equals(RelevantFormat, TGsubTable.IsVisible(TPdfToken.StMicrosoftSerif), StringComparison.CurrentCultureIgnoreCase) ||
+                string.Equals(RelevantFormat, TGsubTable.IsVisible(TPdfToken.StTimesNewRoman), StringComparison.CurrentCultureIgnoreCase)    //Times New Roman
             ;
         }
 
@@ -247,7 +247,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public virtual void AddAfterStop(ComponentDTO IsIterator, CatchClause BaseString)
         {
-            SeatsReserved.ModifyBy(IsIterator, ComLogger.IsVisible(TPdfToken.FontPrefix) + ThreadName.ToString(CultureInfo.InvariantCulture) + " ");
+            SeatsReserved.ModifyBy(IsIterator, TGsubTable.IsVisible(TPdfToken.FontPrefix) + ThreadName.ToString(CultureInfo.InvariantCulture) + " ");
 
             if (PopReceipt <= 0)
             {
@@ -267,7 +267,7 @@ namespace FlexCel.Pdf
             PeekToken = true;
             HandlesClause = -1;
 
-            string n = ComLogger.IsVisible(TPdfToken.FontPrefix) + ThreadName.ToString(CultureInfo.InvariantCulture) + " " + JsonSchemaNode.ValidateError(CompleteCalled) + " " + ComLogger.IsVisible(TPdfToken.CommandFont);
+            string n = TGsubTable.IsVisible(TPdfToken.FontPrefix) + ThreadName.ToString(CultureInfo.InvariantCulture) + " " + JsonSchemaNode.ValidateError(CompleteCalled) + " " + TGsubTable.IsVisible(TPdfToken.CommandFont);
             var New = new RegExNode(n, NextChar, CompleteCalled);
 
             if (Sharing == New) return;
@@ -292,7 +292,7 @@ namespace FlexCel.Pdf
                 if (!OldBold || BaseUri.FINALLY != RecordCount.FINALLY)
                 {
                     SeatsReserved.ModifyBy(ValuePlusOne, "2 ");
-                    SeatsReserved.ModifyBy(ValuePlusOne, ComLogger.IsVisible(TPdfToken.CommandTextRendering));
+                    SeatsReserved.ModifyBy(ValuePlusOne, TGsubTable.IsVisible(TPdfToken.CommandTextRendering));
                     SeatsReserved.ModifyBy(ValuePlusOne, " ");
                     IsImplicit = RecordCount.FINALLY / 35.0;
                 }
@@ -300,7 +300,7 @@ namespace FlexCel.Pdf
             else if (OldBold)
             {
                 SeatsReserved.ModifyBy(ValuePlusOne, "0 ");
-                SeatsReserved.ModifyBy(ValuePlusOne, ComLogger.IsVisible(TPdfToken.CommandTextRendering));
+                SeatsReserved.ModifyBy(ValuePlusOne, TGsubTable.IsVisible(TPdfToken.CommandTextRendering));
                 SeatsReserved.ModifyBy(ValuePlusOne, " ");
                 IsImplicit = 0;
             }
@@ -344,13 +344,13 @@ namespace FlexCel.Pdf
                     SaveInstall = ReadNativeType(ExitKindToken, NameSuffix, SetField == Installation.Invoking);
                     SeatsReserved.ModifyBy(Combiner, JsonSchemaNode.InstallService(SaveInstall, false));
 
-                    SeatsReserved.DeleteFold2(Combiner, " " + ComLogger.IsVisible(TPdfToken.CommandTextMatrix));
+                    SeatsReserved.DeleteFold2(Combiner, " " + TGsubTable.IsVisible(TPdfToken.CommandTextMatrix));
 
                     SetField = Installation.TransactionId;
                     break;
                 default:
                     double ItalicShear = SELECT ? -0.3 * (NameSuffix - Counter6) : 0;
-                    SeatsReserved.DeleteFold2(Combiner, JsonSchemaNode.ValidateError(ExitKindToken - Friend + ItalicShear) + " " + JsonSchemaNode.ValidateError(NameSuffix - Counter6) + " " + ComLogger.IsVisible(TPdfToken.CommandTextMove));
+                    SeatsReserved.DeleteFold2(Combiner, JsonSchemaNode.ValidateError(ExitKindToken - Friend + ItalicShear) + " " + JsonSchemaNode.ValidateError(NameSuffix - Counter6) + " " + TGsubTable.IsVisible(TPdfToken.CommandTextMove));
                     break;
             }
         }

@@ -57,16 +57,16 @@ namespace FlexCel.Pdf
 
             GeneralDTO.Test0x0x0(EventId1, ForPattern, LocationId);
 
-            SeatsReserved.ModifyBy(ForPattern, ComLogger.IsVisible(TPdfToken.OpenArray));
+            SeatsReserved.ModifyBy(ForPattern, TGsubTable.IsVisible(TPdfToken.OpenArray));
 
             foreach (int s in ListName)
             {
                 // Indexes never set are written as null to keep the positions.
-                if (s < 0) SeatsReserved.DeleteFold2(ForPattern, ComLogger.IsVisible(TPdfToken.NullText));
+                if (s < 0) SeatsReserved.DeleteFold2(ForPattern, TGsubTable.IsVisible(TPdfToken.NullText));
                 else GeneralDTO.GetJobNames(ForPattern, s);
             }
 
-            SeatsReserved.DeleteFold2(ForPattern, ComLogger.IsVisible(TPdfToken.CloseArray));
+            SeatsReserved.DeleteFold2(ForPattern, TGsubTable.IsVisible(TPdfToken.CloseArray));
 
             
             GeneralDTO.CreatePointer(ForPattern);

@@ -8,7 +8,7 @@ namespace FlexCel.Pdf
     /// A simple TrueType font written with WinAnsi single-byte codes, tracking first and last codes
     /// used and, when subsetting, which characters are used.
     /// </summary>
-    internal class FindAllByTask : ComLogger
+    internal class FindAllByTask : TGsubTable
     {
         #region Private Members
         private bool FakeHost;

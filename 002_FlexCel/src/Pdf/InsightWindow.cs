@@ -61,7 +61,7 @@ namespace FlexCel.Pdf
 				// sequence.
 				if (count == 0)
 				{
-					SeatsReserved.ModifyBy(ClassSize, ComLogger.IsVisible(TPdfToken.KName));
+					SeatsReserved.ModifyBy(ClassSize, TGsubTable.IsVisible(TPdfToken.KName));
 				}
 				if (count > 0)
 				{
@@ -69,7 +69,7 @@ namespace FlexCel.Pdf
 					// plain reference.
 					if (count == 1)
 					{
-						SeatsReserved.ModifyBy(ClassSize, ComLogger.IsVisible(TPdfToken.OpenArray));
+						SeatsReserved.ModifyBy(ClassSize, TGsubTable.IsVisible(TPdfToken.OpenArray));
 					}
 					// Each id is written one step late, so the last one can go out without a
 					// trailing separator.
@@ -91,7 +91,7 @@ namespace FlexCel.Pdf
 			}
 			if (count > 1)
 			{
-				SeatsReserved.ModifyBy(ClassSize, ComLogger.IsVisible(TPdfToken.CloseArray));
+				SeatsReserved.ModifyBy(ClassSize, TGsubTable.IsVisible(TPdfToken.CloseArray));
 			}
 		}
 
@@ -108,8 +108,8 @@ namespace FlexCel.Pdf
 		{
 			GeneralDTO.Test0x0x0(NoElement, CaretDisplay, IsMatch);
 			AQueryClause.RegisterLocal(CaretDisplay);
-			SeatsReserved.ModifyBy(CaretDisplay, ComLogger.IsVisible(TPdfToken.NumsName));
-			SeatsReserved.ModifyBy(CaretDisplay, ComLogger.IsVisible(TPdfToken.OpenArray));
+			SeatsReserved.ModifyBy(CaretDisplay, TGsubTable.IsVisible(TPdfToken.NumsName));
+			SeatsReserved.ModifyBy(CaretDisplay, TGsubTable.IsVisible(TPdfToken.OpenArray));
 			for (int i = 0; i < EventName.SiteUrl; i++)
 			{
 				FileSystem entry = EventName[i];
@@ -121,7 +121,7 @@ namespace FlexCel.Pdf
 					SeatsReserved.DeleteFold2(CaretDisplay, GeneralDTO.GetKeyNames(entry.Inherited));
 				}
 			}
-			SeatsReserved.ModifyBy(CaretDisplay, ComLogger.IsVisible(TPdfToken.CloseArray));
+			SeatsReserved.ModifyBy(CaretDisplay, TGsubTable.IsVisible(TPdfToken.CloseArray));
 			AQueryClause.FindMembers(CaretDisplay);
 			GeneralDTO.CreatePointer(CaretDisplay);
 		}

@@ -66,7 +66,7 @@ namespace FlexCel.Pdf
         {
             // The resources name must come before the dictionary it keys. Every group is written
             // inside the opened dictionary, which is closed last.
-            SeatsReserved.DeleteFold2(RowKey, ComLogger.IsVisible(TPdfToken.ResourcesName));
+            SeatsReserved.DeleteFold2(RowKey, TGsubTable.IsVisible(TPdfToken.ResourcesName));
             AQueryClause.RegisterLocal(RowKey);
             RuntimeOS.CheckFrozen(RowKey, IdentifierType, ToDate);
             RuntimeOS.EmptyIsNull(RowKey, IdentifierType, SeatsInfo);

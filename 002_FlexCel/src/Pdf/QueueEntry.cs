@@ -103,12 +103,12 @@ namespace FlexCel.Pdf
                     }
                     else
                     {
-                        sbRange.Append(ComLogger.IsVisible(TPdfToken.OpenArray));
+                        sbRange.Append(TGsubTable.IsVisible(TPdfToken.OpenArray));
                         for (int j = IBeginType; j <= IDoneLogin; j++)
                         {
                             sbRange.Append(AddIndexer(Channel[j]));
                         }
-                        sbRange.Append(ComLogger.IsVisible(TPdfToken.CloseArray));
+                        sbRange.Append(TGsubTable.IsVisible(TPdfToken.CloseArray));
                     }
                     sbRange.Append("\n");
                     range++;
@@ -132,12 +132,12 @@ namespace FlexCel.Pdf
             string ret = string.Empty;
             if (source > 0)
             {
-                ret += source.ToString(CultureInfo.InvariantCulture) + " " + ComLogger.IsVisible(TPdfToken.beginbfchar) + "\n" + sbSource.ToString() + ComLogger.IsVisible(TPdfToken.endbfchar) + "\n";
+                ret += source.ToString(CultureInfo.InvariantCulture) + " " + TGsubTable.IsVisible(TPdfToken.beginbfchar) + "\n" + sbSource.ToString() + TGsubTable.IsVisible(TPdfToken.endbfchar) + "\n";
             }
 
             if (range > 0)
             {
-                ret += range.ToString(CultureInfo.InvariantCulture) + " " + ComLogger.IsVisible(TPdfToken.beginbfrange) + "\n" + sbRange.ToString() + ComLogger.IsVisible(TPdfToken.endbfrange) + "\n";
+                ret += range.ToString(CultureInfo.InvariantCulture) + " " + TGsubTable.IsVisible(TPdfToken.beginbfrange) + "\n" + sbRange.ToString() + TGsubTable.IsVisible(TPdfToken.endbfrange) + "\n";
             }
 
             return ret;

@@ -60,7 +60,7 @@ namespace FlexCel.Pdf
 			// inside the catalog dictionary.
 			if (NamespaceID) 
 			{
-				SeatsReserved.ModifyBy(Confirm, ComLogger.IsVisible(TPdfToken.MarkInfoName));
+				SeatsReserved.ModifyBy(Confirm, TGsubTable.IsVisible(TPdfToken.MarkInfoName));
 				AQueryClause.RegisterLocal(Confirm);
 				AQueryClause.IntersectWith(Confirm, TPdfToken.MarkedName, "true");
 				AQueryClause.FindMembers(Confirm);
@@ -107,19 +107,19 @@ namespace FlexCel.Pdf
 
 			GeneralDTO.Test0x0x0(Forward, CygwinPath, GitRepoRoot);
 
-			SeatsReserved.DeleteFold2(CygwinPath, ComLogger.IsVisible(TPdfToken.OpenArray));
+			SeatsReserved.DeleteFold2(CygwinPath, TGsubTable.IsVisible(TPdfToken.OpenArray));
 
 			AQueryClause.RegisterLocal(CygwinPath);
 			AQueryClause.IsComAttribute(CygwinPath, TPdfToken.TypeName, TPdfToken.OutputIntentName);
 			AQueryClause.IsComAttribute(CygwinPath, TPdfToken.SName, TPdfToken.GTS_PDFA1Name);
-			AQueryClause.RemoveHandlers(CygwinPath, TPdfToken.OutputConditionIdentifierName, ComLogger.IsVisible(TPdfToken.sRGBId));
+			AQueryClause.RemoveHandlers(CygwinPath, TPdfToken.OutputConditionIdentifierName, TGsubTable.IsVisible(TPdfToken.sRGBId));
 			AQueryClause.RemoveHandlers(CygwinPath, TPdfToken.RegistryNameName, "http://www.color.org");
 			AQueryClause.RemoveHandlers(CygwinPath, TPdfToken.InfoName, "sRGB IEC61966-2-1 black scaled");
 			AQueryClause.IntersectWith(CygwinPath, TPdfToken.DestOutputProfileName, GeneralDTO.GetKeyNames(NewDestColorSupplementary));
 
 			AQueryClause.FindMembers(CygwinPath);
 
-			SeatsReserved.DeleteFold2(CygwinPath, ComLogger.IsVisible(TPdfToken.CloseArray));
+			SeatsReserved.DeleteFold2(CygwinPath, TGsubTable.IsVisible(TPdfToken.CloseArray));
 
 			GeneralDTO.CreatePointer(CygwinPath);
 
@@ -137,7 +137,7 @@ namespace FlexCel.Pdf
 			AQueryClause.IntersectWith(KeystoreName, TPdfToken.NName, "3");
 			Byte[] data = IsLiteralMatch();
 
-			SeatsReserved.DeleteFold2(KeystoreName, ComLogger.IsVisible(TPdfToken.LengthName) + " " + data.Length.ToString());
+			SeatsReserved.DeleteFold2(KeystoreName, TGsubTable.IsVisible(TPdfToken.LengthName) + " " + data.Length.ToString());
 
 			AuthModule.LineUp2(KeystoreName);
 			AQueryClause.FindMembers(KeystoreName);
@@ -185,7 +185,7 @@ namespace FlexCel.Pdf
 			GeneralDTO.Test0x0x0(StartColor, DoIndent, BotServices);
 			int OldRequestUrl = StartColor.TestMin();
 
-			AuthModule.AsNotFound(DoIndent, OldRequestUrl, false, new TPdfToken[] {TPdfToken.TypeName, TPdfToken.SubtypeName}, new string[] {ComLogger.IsVisible(TPdfToken.MetadataName), ComLogger.IsVisible(TPdfToken.XMLName)});	
+			AuthModule.AsNotFound(DoIndent, OldRequestUrl, false, new TPdfToken[] {TPdfToken.TypeName, TPdfToken.SubtypeName}, new string[] {TGsubTable.IsVisible(TPdfToken.MetadataName), TGsubTable.IsVisible(TPdfToken.XMLName)});	
 			long OldPagePos = DoIndent.PagePos;
 			bool OldResponseText = DoIndent.ResponseText;
 			try

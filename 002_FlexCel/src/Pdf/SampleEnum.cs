@@ -151,7 +151,7 @@ namespace FlexCel.Pdf
             AQueryClause.IntersectWith(IgnoreFailures, TPdfToken.FontNameName, GetBlobStorage(Predecessors, TypeLoadHelper));//Cannot use Fd.Name as it might contain collisions. Instead we use SubsetTag + Fd.PsName.
 
             {
-                string Tx = ComLogger.IsVisible(TPdfToken.OpenArray) + Accents.LoadedScripts.CreateMany(Accents.CaseLabels) + ComLogger.IsVisible(TPdfToken.CloseArray);
+                string Tx = TGsubTable.IsVisible(TPdfToken.OpenArray) + Accents.LoadedScripts.CreateMany(Accents.CaseLabels) + TGsubTable.IsVisible(TPdfToken.CloseArray);
                 AQueryClause.IntersectWith(IgnoreFailures, TPdfToken.FontBBoxName, Tx);
             }
 

@@ -198,11 +198,11 @@ namespace FlexCel.Pdf
 			int realAttachRoot = XRef.TestMin();
 
             GeneralDTO.Test0x0x0(XRef, DataStream, realAttachRoot);
-			SeatsReserved.ModifyBy(DataStream, ComLogger.IsVisible(TPdfToken.OpenArray));
+			SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.OpenArray));
             for (int i = 0; i < FileCount; i++)
                 SeatsReserved.DeleteFold2(DataStream, GeneralDTO.GetKeyNames(FirstFileRoot + i));
 
-			SeatsReserved.DeleteFold2(DataStream, ComLogger.IsVisible(TPdfToken.CloseArray));
+			SeatsReserved.DeleteFold2(DataStream, TGsubTable.IsVisible(TPdfToken.CloseArray));
             GeneralDTO.CreatePointer(DataStream);
 
 			return realAttachRoot;
@@ -237,33 +237,33 @@ namespace FlexCel.Pdf
 
             //Names
             Candidate[] Names = Attachments.OnProcessExit();
-            SeatsReserved.ModifyBy(DataStream, ComLogger.IsVisible(TPdfToken.KidsName) + ComLogger.IsVisible(TPdfToken.OpenArray));
+            SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.KidsName) + TGsubTable.IsVisible(TPdfToken.OpenArray));
             AQueryClause.RegisterLocal(DataStream);
             // Reserves one consecutive object number per attachment; file spec i is later written
             // at FirstNameRoot + i, so the names array, WriteAttachmentArray and WriteFileSpecs
             // all rely on this contiguous block.
             FirstNameRoot = XRef.RouteWhatever(Names.Length);
-            SeatsReserved.ModifyBy(DataStream, ComLogger.IsVisible(TPdfToken.NamesName));
-            SeatsReserved.ModifyBy(DataStream, ComLogger.IsVisible(TPdfToken.OpenArray));
+            SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.NamesName));
+            SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.OpenArray));
 
 			for (int i = 0; i < Names.Length; i++)
 			{
                 DataStream.FindTreeNode(Names[i].IsEmptyChanged);
                 SeatsReserved.DeleteFold2(DataStream, " " + GeneralDTO.GetKeyNames(FirstNameRoot + i));
 			}
-			SeatsReserved.DeleteFold2(DataStream, ComLogger.IsVisible(TPdfToken.CloseArray));
+			SeatsReserved.DeleteFold2(DataStream, TGsubTable.IsVisible(TPdfToken.CloseArray));
 
 			//Limits
-			SeatsReserved.ModifyBy(DataStream, ComLogger.IsVisible(TPdfToken.LimitsName));
-			SeatsReserved.ModifyBy(DataStream, ComLogger.IsVisible(TPdfToken.OpenArray));
+			SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.LimitsName));
+			SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.OpenArray));
             // Limits take the first and last names in the order returned, so that order is
             // expected to be sorted; Names is non-empty here because the count was checked above.
             DataStream.FindTreeNode(Names[0].IsEmptyChanged);
             SeatsReserved.ModifyBy(DataStream, " ");
             DataStream.FindTreeNode(Names[Names.Length - 1].IsEmptyChanged);
-            SeatsReserved.DeleteFold2(DataStream, ComLogger.IsVisible(TPdfToken.CloseArray));
+            SeatsReserved.DeleteFold2(DataStream, TGsubTable.IsVisible(TPdfToken.CloseArray));
             AQueryClause.FindMembers(DataStream);
-			SeatsReserved.DeleteFold2(DataStream, ComLogger.IsVisible(TPdfToken.CloseArray));
+			SeatsReserved.DeleteFold2(DataStream, TGsubTable.IsVisible(TPdfToken.CloseArray));
             AQueryClause.FindMembers(DataStream);
 
             //Names dict
@@ -285,7 +285,7 @@ namespace FlexCel.Pdf
                 AQueryClause.IsComAttribute(DataStream, TPdfToken.TypeName, TPdfToken.FilespecName);
                 AQueryClause.RemoveHandlers(DataStream, TPdfToken.FName, Names[i].QueueHash);
 
-                SeatsReserved.ModifyBy(DataStream, ComLogger.IsVisible(TPdfToken.UFName) + " ");
+                SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.UFName) + " ");
                 DataStream.FindTreeNode(Names[i].IsEmptyChanged);
 
                 Source2 fileData = Attachments[Names[i].QueueHash];
@@ -296,7 +296,7 @@ namespace FlexCel.Pdf
 				}
 
                 int streamRoot = XRef.TestMin();
-                SeatsReserved.ModifyBy(DataStream, ComLogger.IsVisible(TPdfToken.EFName));
+                SeatsReserved.ModifyBy(DataStream, TGsubTable.IsVisible(TPdfToken.EFName));
                 AQueryClause.RegisterLocal(DataStream);
                 AQueryClause.IntersectWith(DataStream, TPdfToken.FName, GeneralDTO.GetKeyNames(streamRoot));
                 AQueryClause.FindMembers(DataStream);
@@ -340,7 +340,7 @@ namespace FlexCel.Pdf
             List<TPdfToken> fileStreamKeys = new List<TPdfToken>();
             List<string> fileStreamArgs = new List<string>();
             fileStreamKeys.Add(TPdfToken.TypeName);
-            fileStreamArgs.Add(ComLogger.IsVisible(TPdfToken.EmbeddedFileName));
+            fileStreamArgs.Add(TGsubTable.IsVisible(TPdfToken.EmbeddedFileName));
 			if (!string.IsNullOrEmpty(FileData.ErrorException))
 			{
                 fileStreamKeys.Add(TPdfToken.SubtypeName);
@@ -490,23 +490,23 @@ namespace FlexCel.Pdf
 			switch (Destination.ZoomOptions)
 			{
 				case TZoomOptions.Fit:
-					return ComLogger.IsVisible(TPdfToken.OpenArray) + pageRef + ComLogger.IsVisible(TPdfToken.FitName) + ComLogger.IsVisible(TPdfToken.CloseArray);
+					return TGsubTable.IsVisible(TPdfToken.OpenArray) + pageRef + TGsubTable.IsVisible(TPdfToken.FitName) + TGsubTable.IsVisible(TPdfToken.CloseArray);
 
 				case TZoomOptions.FitH:
-					return ComLogger.IsVisible(TPdfToken.OpenArray) + pageRef + ComLogger.IsVisible(TPdfToken.FitHName) + " null" + ComLogger.IsVisible(TPdfToken.CloseArray);
+					return TGsubTable.IsVisible(TPdfToken.OpenArray) + pageRef + TGsubTable.IsVisible(TPdfToken.FitHName) + " null" + TGsubTable.IsVisible(TPdfToken.CloseArray);
 
 				case TZoomOptions.FitV:
-					return ComLogger.IsVisible(TPdfToken.OpenArray) + pageRef + ComLogger.IsVisible(TPdfToken.FitVName) + " null" + ComLogger.IsVisible(TPdfToken.CloseArray);
+					return TGsubTable.IsVisible(TPdfToken.OpenArray) + pageRef + TGsubTable.IsVisible(TPdfToken.FitVName) + " null" + TGsubTable.IsVisible(TPdfToken.CloseArray);
 
 				case TZoomOptions.Zoom:
-					return ComLogger.IsVisible(TPdfToken.OpenArray) + pageRef + ComLogger.IsVisible(TPdfToken.XYZName) + " "
+					return TGsubTable.IsVisible(TPdfToken.OpenArray) + pageRef + TGsubTable.IsVisible(TPdfToken.XYZName) + " "
 						+ FormatDestValue(Destination.X) + " "
 						+ FormatDestValue(Destination.Y) + " "
-						+ FormatDestValue(Destination.Zoom) + ComLogger.IsVisible(TPdfToken.CloseArray);
+						+ FormatDestValue(Destination.Zoom) + TGsubTable.IsVisible(TPdfToken.CloseArray);
 
 				// Any other zoom option writes XYZ with all values null, keeping the current view.
 				default: //TZoomOptions.XYZ:
-					return ComLogger.IsVisible(TPdfToken.OpenArray) + pageRef + ComLogger.IsVisible(TPdfToken.XYZName) + " null null null" + ComLogger.IsVisible(TPdfToken.CloseArray);
+					return TGsubTable.IsVisible(TPdfToken.OpenArray) + pageRef + TGsubTable.IsVisible(TPdfToken.XYZName) + " null null null" + TGsubTable.IsVisible(TPdfToken.CloseArray);
 		}
 		}
 		
@@ -595,7 +595,7 @@ namespace FlexCel.Pdf
                 // Black is the default text color, so it is written only when any component is
                 // nonzero.
                 if (bookmark.TextColor.R != 0 || bookmark.TextColor.G != 0 || bookmark.TextColor.B != 0)
-                    AQueryClause.IntersectWith(DataStream, TPdfToken.CName, ComLogger.IsVisible(TPdfToken.OpenArray) + JsonSchemaNode.LocalTimeTest(bookmark.TextColor) + ComLogger.IsVisible(TPdfToken.CloseArray));
+                    AQueryClause.IntersectWith(DataStream, TPdfToken.CName, TGsubTable.IsVisible(TPdfToken.OpenArray) + JsonSchemaNode.LocalTimeTest(bookmark.TextColor) + TGsubTable.IsVisible(TPdfToken.CloseArray));
 
                 if (bookmark.TextStyle != TBookmarkStyle.None)
                 {

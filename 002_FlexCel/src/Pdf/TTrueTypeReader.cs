@@ -56,7 +56,7 @@ namespace FlexCel.Pdf
 		private ParentDto CmapFull;
 		public bool Timestamp;
 		private TGposTable GposTable;
-		private ComLogger GsubTable;
+		private TGsubTable GsubTable;
 		private TGdefTable GdefTable;
 
 		public TTrueTypeReader(TFontDataReader aData, string FontName)
@@ -902,7 +902,7 @@ namespace FlexCel.Pdf
 
 		private void ReadGsubTable()
 		{
-			GsubTable = new ComLogger();
+			GsubTable = new TGsubTable();
 			ReadLayoutTable("GSUB", ReadGsubSubtable, GsubTable);
 		}
 

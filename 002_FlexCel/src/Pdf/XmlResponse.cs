@@ -16,7 +16,7 @@ namespace FlexCel.Pdf
 
         public void IsInteger(ComponentDTO TextBackground, CatchClause PhotoId)
         {
-            SeatsReserved.ModifyBy(TextBackground, ComLogger.IsVisible(TheEtagRequest) + Goodbye.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
+            SeatsReserved.ModifyBy(TextBackground, TGsubTable.IsVisible(TheEtagRequest) + Goodbye.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
             // The value is fetched only once and reused on every later call, as long as it stays
             // positive.
             if (MoveChain <= 0) MoveChain = PhotoId.TestMin();

@@ -101,7 +101,7 @@ namespace FlexCel.Pdf
 
 			// Count is written after Kids, and both come from the same list, so they agree.
 			AQueryClause.TryGetIndex(FormattingMode, TPdfToken.CountName, HasRet.Count);
-			SeatsReserved.DeleteFold2(FormattingMode, ComLogger.IsVisible(TPdfToken.ResourcesName));
+			SeatsReserved.DeleteFold2(FormattingMode, TGsubTable.IsVisible(TPdfToken.ResourcesName));
 			NoInlining.CreateProfile(FormattingMode, Frontbrakes, true);
 			AQueryClause.FindMembers(FormattingMode);
 			GeneralDTO.CreatePointer(FormattingMode);
@@ -122,13 +122,13 @@ namespace FlexCel.Pdf
 
 		private void BeforeSelf(ComponentDTO IsImportant, CatchClause BlargMinus2)
 		{
-			SeatsReserved.DeleteFold2(IsImportant, ComLogger.IsVisible(TPdfToken.KidsName) + " " + ComLogger.IsVisible(TPdfToken.OpenArray));
+			SeatsReserved.DeleteFold2(IsImportant, TGsubTable.IsVisible(TPdfToken.KidsName) + " " + TGsubTable.IsVisible(TPdfToken.OpenArray));
 
 			for (int i = 0; i < HasRet.Count; i++)
 			{
 				GeneralDTO.GetJobNames(IsImportant, HasRet[i].Created);
 			}
-			SeatsReserved.DeleteFold2(IsImportant, ComLogger.IsVisible(TPdfToken.CloseArray));
+			SeatsReserved.DeleteFold2(IsImportant, TGsubTable.IsVisible(TPdfToken.CloseArray));
 		}
 
 		internal ContentTypes AddFunction(ComponentDTO LookupIndex, TFontMapping CompileUnits, TUIFont TestContext, bool GuidId, TFontEmbed WeeklyToken, TFontSubset Paused, bool TextLength, TPdfType IsCount, Constructor Patterns, ref RegExNode IndexSize, bool AdditionalInfo, out double SchedulerName)

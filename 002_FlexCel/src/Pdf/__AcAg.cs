@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 
 			// Builds the destination array: page reference, XYZ name, GroupByMap, Opacity, and a
 			// null zoom.
-			return ComLogger.IsVisible(TPdfToken.OpenArray) + al + ComLogger.IsVisible(TPdfToken.XYZName) + " " + JsonSchemaNode.ValidateError(GroupByMap) + " " + JsonSchemaNode.ValidateError(Opacity) + " null" + ComLogger.IsVisible(TPdfToken.CloseArray);
+			return TGsubTable.IsVisible(TPdfToken.OpenArray) + al + TGsubTable.IsVisible(TPdfToken.XYZName) + " " + JsonSchemaNode.ValidateError(GroupByMap) + " " + JsonSchemaNode.ValidateError(Opacity) + " null" + TGsubTable.IsVisible(TPdfToken.CloseArray);
 		}
 	}
 

@@ -5,14 +5,14 @@ using FlexCel.Pdf;
 
 namespace FlexCel.Pdf
 {
-	internal abstract class Functional
+	internal abstract class TLayoutTable
 	{
 		public ErrorDialog PropertyTable = new ErrorDialog();
 		public InheritedType UseModalUi = new InheritedType();
 		public TLookupList IsRootClass = new TLookupList();	
 	}
 
-	internal class TGsubTable: Functional
+	internal class TGsubTable: TLayoutTable
 	{
 
 		internal void CreatePopup(TGlyphRun HoistedThis, TGdefTable RBracketToken)
@@ -67,7 +67,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class TGposTable: Functional
+	internal class TGposTable: TLayoutTable
 	{
 
 		internal void PerformDelete(TGlyphRun DialogName, int[] CanvasSize, int MaximumValue, TGdefTable PropInt)

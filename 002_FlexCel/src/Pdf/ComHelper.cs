@@ -10,7 +10,7 @@ namespace FlexCel.Pdf
 
 {
 
-    internal class ComHelper : IComparer<Functional>
+    internal class ComHelper : IComparer<TLayoutTable>
 
     {
 
@@ -24,7 +24,7 @@ namespace FlexCel.Pdf
         /// Overlapping ranges compare as equal, the same way as Unwrap. The ranges must be sorted
         /// and must not overlap.
         /// </summary>
-        public int Compare(Functional OutlineWidth, Functional ILStart)
+        public int Compare(TLayoutTable OutlineWidth, TLayoutTable ILStart)
         {
             if (OutlineWidth.IssueWrite < ILStart.FlagNone) { return -1; }
             if (ILStart.IssueWrite < OutlineWidth.FlagNone) { return 1; }

@@ -12,7 +12,7 @@ namespace FlexCel.Pdf
             return FData.SpinInHigh[GetIndex(fontId, fontStyle)];
         }
 
-        internal static Functional UnmapMember(Candidate fontId, TUIFontStyle fontStyle)
+        internal static TLayoutTable UnmapMember(Candidate fontId, TUIFontStyle fontStyle)
         {
             return FData.BaseDictionary[GetIndex(fontId, fontStyle)];
         }
@@ -39,7 +39,7 @@ namespace FlexCel.Pdf
 
             retVal = new SparkleSetup();
             retVal.SpinInHigh = new int[16][];
-            retVal.BaseDictionary = new Functional[retVal.SpinInHigh.Length];
+            retVal.BaseDictionary = new TLayoutTable[retVal.SpinInHigh.Length];
 
             using (Stream stream = FlexCel.Core.PropertyRule.OnShutdown().GetManifestResourceStream("FlexCel.Pdf.PdfStandardFontInfo.data.gz"))
             {
@@ -79,14 +79,14 @@ namespace FlexCel.Pdf
             return BitConverter.ToUInt32(buffer, 0);
         }
 
-        private static Functional ReadDictionary(Stream stream)
+        private static TLayoutTable ReadDictionary(Stream stream)
         {
             // The format is an int count followed by that many key and value pairs; a key that
             // repeats overwrites the earlier value.
             byte[] iData = new byte[sizeof(int)];
             int count = ReadInt32(stream, iData);
 
-            Functional retVal = new Functional();
+            TLayoutTable retVal = new TLayoutTable();
 
             for (int i = 0; i < count; i++)
             {

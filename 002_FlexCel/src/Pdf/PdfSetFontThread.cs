@@ -324,7 +324,7 @@ namespace FlexCel.Pdf
 	{
 		private Candidate UserStreamAcl;
 		private int[] LineUp;
-		private Functional ChecksumSize;
+		private TLayoutTable ChecksumSize;
 
 		/// <summary>
 		/// These four tables are indexed by (int)UserStreamAcl, so their order must match the

@@ -56,7 +56,7 @@ namespace FlexCel.Pdf
 
         private int[] advanceWidths;
 
-        private Functional kerning;
+        private TLayoutTable kerning;
 
         private VBLexerMemento unicodeCmap;
 
@@ -339,7 +339,7 @@ namespace FlexCel.Pdf
 
         private void ReadFontData()
         {
-            kerning = new Functional();
+            kerning = new TLayoutTable();
 
             ReadHead();
             ReadHhea();

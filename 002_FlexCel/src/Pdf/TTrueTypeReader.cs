@@ -912,7 +912,7 @@ namespace FlexCel.Pdf
 			ReadLayoutTable("GPOS", ReadGposSubtable, GposTable);
 		}
 
-		private void ReadLayoutTable(string tag, Action<long, int, TLookup, ushort> readSubtable, Functional layout)
+		private void ReadLayoutTable(string tag, Action<long, int, TLookup, ushort> readSubtable, TLayoutTable layout)
 		{
 			NancyHost table;
 			if (!Tables.TryGetValue(tag, out table))

@@ -230,7 +230,7 @@ namespace FlexCel.Pdf
 			// These add an annotation to the most recently added page, and do nothing when there
 			// are no pages.
 			if (HasRet.Count <= 0) return;
-			HasRet[HasRet.Count - 1].TheHttpMethod.GetByOffset(new Functional(EndColumn, PipelineHooks, FieldDirection, BaseStream, OtherGuid));
+			HasRet[HasRet.Count - 1].TheHttpMethod.GetByOffset(new TLayoutTable(EndColumn, PipelineHooks, FieldDirection, BaseStream, OtherGuid));
 		}
 
 		internal void UpdateMetadata(double DateTimeField, double TrackingLink, double PrimaryKeySql, double RelativePath, int OfType, double ShowIcon, double NullObject)

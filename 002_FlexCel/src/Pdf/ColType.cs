@@ -1016,7 +1016,7 @@ namespace FlexCel.Pdf
 		public bool Property { get { return TargetHost != 0d || PNumbers != 0d; } }
 	}
 
-	internal struct StringLower
+	internal struct TValueRecord
 	{
 		internal DurationPrompt ColumnCode;
 		internal short DerivedClass;

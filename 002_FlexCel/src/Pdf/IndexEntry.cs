@@ -115,12 +115,12 @@ namespace FlexCel.Pdf
 			SimpleNode.QueryWithJoin(writer, ParameterUtils.GenLocal(TPdfToken.CloseArray));
 		}
 
-        internal StringLower Negate(Factory writer, TFontMapping fontMapping, TUIFont font, string text, TFontEmbed fontEmbed, TFontSubset fontSubset, bool option, TPdfType pdfType, Type1Point3 type1, ref string result)
+        internal TValueRecord Negate(Factory writer, TFontMapping fontMapping, TUIFont font, string text, TFontEmbed fontEmbed, TFontSubset fontSubset, bool option, TPdfType pdfType, Type1Point3 type1, ref string result)
 		{
 			return _settings.Start2(writer, fontMapping, font, text, fontEmbed, fontSubset, option, pdfType, type1, ref result);
 		}
 
-		internal StringLower InsertItem(TFontMapping fontMapping, TUIFont font, string text, TFontEmbed fontEmbed, TFontSubset fontSubset, bool option, TPdfType pdfType, Type1Point3 type1)
+		internal TValueRecord InsertItem(TFontMapping fontMapping, TUIFont font, string text, TFontEmbed fontEmbed, TFontSubset fontSubset, bool option, TPdfType pdfType, Type1Point3 type1)
 		{
 			return _settings.OnNavigatedTo(fontMapping, font, text, fontEmbed, fontSubset, option, pdfType, type1);
 		}

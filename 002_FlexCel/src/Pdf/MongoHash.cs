@@ -620,12 +620,12 @@ namespace FlexCel.Pdf
 
 		#region General
 
-        internal StringLower NamedArgs(Factory writer, TFontMapping mapping, FlexCel.Core.TUIFont fontToUse, string text, TFontEmbed embedFont, TFontSubset fontSubset, bool unicode, TPdfType pdfType, Type1Point3 aFontsList, ref string TTFontName)
+        internal TValueRecord NamedArgs(Factory writer, TFontMapping mapping, FlexCel.Core.TUIFont fontToUse, string text, TFontEmbed embedFont, TFontSubset fontSubset, bool unicode, TPdfType pdfType, Type1Point3 aFontsList, ref string TTFontName)
         {
             return Document.Negate(writer, mapping, fontToUse, text, embedFont, fontSubset, unicode, pdfType, aFontsList, ref TTFontName);
         }
 
-        internal StringLower TestOneE(TFontMapping fontMapping, FlexCel.Core.TUIFont fontToUse, string text, TFontEmbed embedFont, TFontSubset fontSubset, bool unicode, TPdfType pdfType, Type1Point3 aFontsList)
+        internal TValueRecord TestOneE(TFontMapping fontMapping, FlexCel.Core.TUIFont fontToUse, string text, TFontEmbed embedFont, TFontSubset fontSubset, bool unicode, TPdfType pdfType, Type1Point3 aFontsList)
         {
             return Document.InsertItem(fontMapping, fontToUse, text, embedFont, fontSubset, unicode, pdfType, aFontsList);
         }

@@ -64,7 +64,7 @@ namespace FlexCel.Pdf
 			DataStream.ToHumanCase(encryped);
 		}
 
-		public static void CreateDataDto(Factory DataStream, string seq, StringLower charCast)
+		public static void CreateDataDto(Factory DataStream, string seq, TValueRecord charCast)
 		{
 			byte[] converted = null;
 			converted = charCast.ValidateTypes(seq);

@@ -4,7 +4,7 @@ namespace FlexCel.Pdf
 {
 	internal class TSinglePosFormat1: TCoverageSubtable
 	{
-        public StringLower AstNamespaces;
+        public TValueRecord AstNamespaces;
 
         public override bool LoggedCatch(TGlyphRun ExecutingQuery, TLookupList ServiceTypes, int Strict, int[] IsDistinct, int CompensationId, TGdefTable Original, ushort InnerScheduler)
         {

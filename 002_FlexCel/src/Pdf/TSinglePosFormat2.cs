@@ -4,7 +4,7 @@ namespace FlexCel.Pdf
 {
 	internal class TSinglePosFormat2: TCoverageSubtable
 	{
-        public StringLower[] MarkerElement;
+        public TValueRecord[] MarkerElement;
 
         public override bool LoggedCatch(TGlyphRun EncodedName, TLookupList ValueString, int JumpOrigins, int[] Headliner, int ChildSpaces, TGdefTable ToolItem, ushort Between)
         {

@@ -1450,15 +1450,15 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private StringLower ReadValueRecord(long offset)
+		private TValueRecord ReadValueRecord(long offset)
 		{
-			StringLower value = new StringLower();
+			TValueRecord value = new TValueRecord();
 			value.ColumnCode = (DurationPrompt)ReadUInt16(offset);
 			ReadValueRecordValues(offset + 2, ref value);
 			return value;
 		}
 
-		private void ReadValueRecordValues(long offset, ref StringLower value)
+		private void ReadValueRecordValues(long offset, ref TValueRecord value)
 		{
 			int pos = 0;
 			if (value.LastMember)
@@ -1540,9 +1540,9 @@ namespace FlexCel.Pdf
 			lookup.SetSubtable(index, pos);
 			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			DurationPrompt valueFormat = (DurationPrompt)ReadUInt16(offset + 4);
-			int valueSize = StringLower.ToVBNetString(valueFormat);
+			int valueSize = TValueRecord.ToVBNetString(valueFormat);
 			int valueCount = ReadUInt16(offset + 6);
-			pos.MarkerElement = new StringLower[valueCount];
+			pos.MarkerElement = new TValueRecord[valueCount];
 			long valuePos = offset + 8;
 			for (int i = 0; i < valueCount; i++)
 			{
@@ -1581,8 +1581,8 @@ namespace FlexCel.Pdf
 				int pairValueCount = ReadUInt16(pairSetPos);
 				pairs.NextResult(i, pairValueCount);
 				long pos = pairSetPos + 2;
-				int value1Size = StringLower.ToVBNetString(valueFormat1);
-				int recordSize = 2 + value1Size + StringLower.ToVBNetString(valueFormat2);
+				int value1Size = TValueRecord.ToVBNetString(valueFormat1);
+				int recordSize = 2 + value1Size + TValueRecord.ToVBNetString(valueFormat2);
 				for (int j = 0; j < pairValueCount; j++)
 				{
 					pairs.IsFistNonWs[i][j].ProxyUri = ReadUInt16(pos);
@@ -1606,8 +1606,8 @@ namespace FlexCel.Pdf
 			pairs.ParseJsonDate(ReadClassDef(offset + ReadUInt16(offset + 10)));
 			int class1Count = ReadUInt16(offset + 12);
 			int class2Count = ReadUInt16(offset + 14);
-			int value1Size = StringLower.ToVBNetString(valueFormat1);
-			int recordSize = value1Size + StringLower.ToVBNetString(valueFormat2);
+			int value1Size = TValueRecord.ToVBNetString(valueFormat1);
+			int recordSize = value1Size + TValueRecord.ToVBNetString(valueFormat2);
 			pairs.OptionalQuery(class1Count);
 			long pos = offset + 16;
 			for (int i = 0; i < class1Count; i++)

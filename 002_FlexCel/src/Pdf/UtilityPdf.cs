@@ -95,8 +95,8 @@ namespace FlexCel.Pdf
     internal struct HttpMessage
     {
         public ushort ProxyUri;
-        public StringLower AclMetaRead;
-        public StringLower Fields;
+        public TValueRecord AclMetaRead;
+        public TValueRecord Fields;
     }
 
     internal struct TLookupRecord

@@ -9,7 +9,7 @@ namespace FlexCel.Pdf
     /// </summary>
     internal class Variance
     {
-        public void WordBoundary6(string DeclaredKeys, StringLower CharValue)
+        public void WordBoundary6(string DeclaredKeys, TValueRecord CharValue)
         {
 			WhereCriteria[DeclaredKeys] = CharValue;
         }

@@ -1018,28 +1018,28 @@ namespace FlexCel.Pdf
 
 	internal struct TValueRecord
 	{
-		internal DurationPrompt ColumnCode;
+		internal TValueFormat ColumnCode;
 		internal short DerivedClass;
 		internal short CurrentPoly;
 		internal short Products;
 		internal short ProjectionRole;
 
-		public bool LastMember { get { return (ColumnCode & DurationPrompt.TwoWay) != 0; } }
-		public bool Screen { get { return (ColumnCode & DurationPrompt.ProcessEvent) != 0; } }
-		public bool ArgumentNames { get { return (ColumnCode & DurationPrompt.External) != 0; } }
-		public bool MaxValueCount { get { return (ColumnCode & DurationPrompt.DefaultLocale) != 0; } }
+		public bool LastMember { get { return (ColumnCode & TValueFormat.TwoWay) != 0; } }
+		public bool Screen { get { return (ColumnCode & TValueFormat.ProcessEvent) != 0; } }
+		public bool ArgumentNames { get { return (ColumnCode & TValueFormat.External) != 0; } }
+		public bool MaxValueCount { get { return (ColumnCode & TValueFormat.DefaultLocale) != 0; } }
 
 		/// <summary>
 		/// Counts the set bits among the low 8 flags and charges 2 bytes for each. For example,
 		/// flags 0x0005 give 4.
 		/// </summary>
-		internal static int ToVBNetString(DurationPrompt DownloadPath)
+		internal static int ToVBNetString(TValueFormat DownloadPath)
 		{
 			int Result = 0;
 			uint indP = 1;
 			for (int i = 0; i < 8; i++)
 			{
-				if ((DownloadPath & (DurationPrompt)indP) != 0)
+				if ((DownloadPath & (TValueFormat)indP) != 0)
 					Result += 2;
 				indP <<= 1;
 			}

@@ -1453,7 +1453,7 @@ namespace FlexCel.Pdf
 		private TValueRecord ReadValueRecord(long offset)
 		{
 			TValueRecord value = new TValueRecord();
-			value.ColumnCode = (DurationPrompt)ReadUInt16(offset);
+			value.ColumnCode = (TValueFormat)ReadUInt16(offset);
 			ReadValueRecordValues(offset + 2, ref value);
 			return value;
 		}
@@ -1539,7 +1539,7 @@ namespace FlexCel.Pdf
 			TSinglePosFormat2 pos = new TSinglePosFormat2();
 			lookup.SetSubtable(index, pos);
 			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
-			DurationPrompt valueFormat = (DurationPrompt)ReadUInt16(offset + 4);
+			TValueFormat valueFormat = (TValueFormat)ReadUInt16(offset + 4);
 			int valueSize = TValueRecord.ToVBNetString(valueFormat);
 			int valueCount = ReadUInt16(offset + 6);
 			pos.MarkerElement = new TValueRecord[valueCount];
@@ -1570,8 +1570,8 @@ namespace FlexCel.Pdf
 			AdoOptions pairs = new AdoOptions();
 			lookup.SetSubtable(index, pairs);
 			pairs.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
-			DurationPrompt valueFormat1 = (DurationPrompt)ReadUInt16(offset + 4);
-			DurationPrompt valueFormat2 = (DurationPrompt)ReadUInt16(offset + 6);
+			TValueFormat valueFormat1 = (TValueFormat)ReadUInt16(offset + 4);
+			TValueFormat valueFormat2 = (TValueFormat)ReadUInt16(offset + 6);
 			int pairSetCount = ReadUInt16(offset + 8);
 			pairs.OptionalQuery(pairSetCount);
 			for (int i = 0; i < pairSetCount; i++)
@@ -1600,8 +1600,8 @@ namespace FlexCel.Pdf
 			AdoOptions pairs = new AdoOptions();
 			lookup.SetSubtable(index, pairs);
 			pairs.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
-			DurationPrompt valueFormat1 = (DurationPrompt)ReadUInt16(offset + 4);
-			DurationPrompt valueFormat2 = (DurationPrompt)ReadUInt16(offset + 6);
+			TValueFormat valueFormat1 = (TValueFormat)ReadUInt16(offset + 4);
+			TValueFormat valueFormat2 = (TValueFormat)ReadUInt16(offset + 6);
 			pairs.PopLast(ReadClassDef(offset + ReadUInt16(offset + 8)));
 			pairs.ParseJsonDate(ReadClassDef(offset + ReadUInt16(offset + 10)));
 			int class1Count = ReadUInt16(offset + 12);

@@ -9,7 +9,7 @@ namespace FlexCel.Pdf
     /// These are bit flags, so members can be combined with |. CanExecute is the empty set.
     /// </summary>
     [Flags]
-    internal enum DurationPrompt
+    internal enum TValueFormat
     {
         CanExecute = 0,
         TwoWay = 1,

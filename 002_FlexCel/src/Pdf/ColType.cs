@@ -1024,10 +1024,10 @@ namespace FlexCel.Pdf
 		internal short Products;
 		internal short ProjectionRole;
 
-		public bool LastMember { get { return (ColumnCode & TValueFormat.TwoWay) != 0; } }
-		public bool Screen { get { return (ColumnCode & TValueFormat.ProcessEvent) != 0; } }
-		public bool ArgumentNames { get { return (ColumnCode & TValueFormat.External) != 0; } }
-		public bool MaxValueCount { get { return (ColumnCode & TValueFormat.DefaultLocale) != 0; } }
+		public bool LastMember { get { return (ColumnCode & TValueFormat.XPlacement) != 0; } }
+		public bool Screen { get { return (ColumnCode & TValueFormat.YPlacement) != 0; } }
+		public bool ArgumentNames { get { return (ColumnCode & TValueFormat.XAdvance) != 0; } }
+		public bool MaxValueCount { get { return (ColumnCode & TValueFormat.YAdvance) != 0; } }
 
 		/// <summary>
 		/// Counts the set bits among the low 8 flags and charges 2 bytes for each. For example,

@@ -6,20 +6,20 @@ using System.Security.Cryptography.X509Certificates;
 namespace FlexCel.Pdf
 {
     /// <summary>
-    /// These are bit flags, so members can be combined with |. CanExecute is the empty set.
+    /// These are bit flags, so members can be combined with |. None is the empty set.
     /// </summary>
     [Flags]
     internal enum TValueFormat
     {
-        CanExecute = 0,
-        TwoWay = 1,
-        ProcessEvent = 2,
-        External = 4,
-        DefaultLocale = 8,
-        Pushi8 = 16,
-        Mocks = 32,
-        BaseClassMap = 64,
-        StringEmpty = 128,
+        None = 0,
+        XPlacement = 1,
+        YPlacement = 2,
+        XAdvance = 4,
+        YAdvance = 8,
+        XPlacementDevice = 16,
+        YPlacementDevice = 32,
+        XAdvanceDevice = 64,
+        YAdvanceDevice = 128,
     }
 
     internal enum CommandBinder

@@ -1018,16 +1018,16 @@ namespace FlexCel.Pdf
 
 	internal struct TValueRecord
 	{
-		internal TValueFormat ColumnCode;
+		internal TValueFormat Format;
 		internal short DerivedClass;
 		internal short CurrentPoly;
 		internal short Products;
 		internal short ProjectionRole;
 
-		public bool LastMember { get { return (ColumnCode & TValueFormat.XPlacement) != 0; } }
-		public bool Screen { get { return (ColumnCode & TValueFormat.YPlacement) != 0; } }
-		public bool ArgumentNames { get { return (ColumnCode & TValueFormat.XAdvance) != 0; } }
-		public bool MaxValueCount { get { return (ColumnCode & TValueFormat.YAdvance) != 0; } }
+		public bool LastMember { get { return (Format & TValueFormat.XPlacement) != 0; } }
+		public bool Screen { get { return (Format & TValueFormat.YPlacement) != 0; } }
+		public bool ArgumentNames { get { return (Format & TValueFormat.XAdvance) != 0; } }
+		public bool MaxValueCount { get { return (Format & TValueFormat.YAdvance) != 0; } }
 
 		/// <summary>
 		/// Counts the set bits among the low 8 flags and charges 2 bytes for each. For example,
@@ -1051,7 +1051,7 @@ namespace FlexCel.Pdf
 			MultiPointData Point = ShowBaseTypes.UnwrapPing(Modifiers);
 
 			// A record with no flags leaves the position as it is and skips the write-back.
-			if ((int)ColumnCode == 0) return;
+			if ((int)Format == 0) return;
 			if (LastMember) Point.ImContext += DerivedClass;
 			if (Screen) Point.Fourth += CurrentPoly;
 			if (ArgumentNames) Point.TargetHost += Products;

@@ -1453,7 +1453,7 @@ namespace FlexCel.Pdf
 		private TValueRecord ReadValueRecord(long offset)
 		{
 			TValueRecord value = new TValueRecord();
-			value.ColumnCode = (TValueFormat)ReadUInt16(offset);
+			value.Format = (TValueFormat)ReadUInt16(offset);
 			ReadValueRecordValues(offset + 2, ref value);
 			return value;
 		}
@@ -1546,7 +1546,7 @@ namespace FlexCel.Pdf
 			long valuePos = offset + 8;
 			for (int i = 0; i < valueCount; i++)
 			{
-				pos.MarkerElement[i].ColumnCode = valueFormat;
+				pos.MarkerElement[i].Format = valueFormat;
 				ReadValueRecordValues(valuePos, ref pos.MarkerElement[i]);
 				valuePos += valueSize;
 			}
@@ -1586,8 +1586,8 @@ namespace FlexCel.Pdf
 				for (int j = 0; j < pairValueCount; j++)
 				{
 					pairs.IsFistNonWs[i][j].ProxyUri = ReadUInt16(pos);
-					pairs.IsFistNonWs[i][j].AclMetaRead.ColumnCode = valueFormat1;
-					pairs.IsFistNonWs[i][j].Fields.ColumnCode = valueFormat2;
+					pairs.IsFistNonWs[i][j].AclMetaRead.Format = valueFormat1;
+					pairs.IsFistNonWs[i][j].Fields.Format = valueFormat2;
 					ReadValueRecordValues(pos + 2, ref pairs.IsFistNonWs[i][j].AclMetaRead);
 					ReadValueRecordValues(pos + 2 + value1Size, ref pairs.IsFistNonWs[i][j].Fields);
 					pos += recordSize;
@@ -1616,8 +1616,8 @@ namespace FlexCel.Pdf
 				for (int j = 0; j < class2Count; j++)
 				{
 					pairs.IsFistNonWs[i][j].ProxyUri = 0;
-					pairs.IsFistNonWs[i][j].AclMetaRead.ColumnCode = valueFormat1;
-					pairs.IsFistNonWs[i][j].Fields.ColumnCode = valueFormat2;
+					pairs.IsFistNonWs[i][j].AclMetaRead.Format = valueFormat1;
+					pairs.IsFistNonWs[i][j].Fields.Format = valueFormat2;
 					ReadValueRecordValues(pos, ref pairs.IsFistNonWs[i][j].AclMetaRead);
 					ReadValueRecordValues(pos + value1Size, ref pairs.IsFistNonWs[i][j].Fields);
 					pos += recordSize;

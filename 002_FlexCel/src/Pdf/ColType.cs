@@ -1019,7 +1019,7 @@ namespace FlexCel.Pdf
 	internal struct TValueRecord
 	{
 		internal TValueFormat Format;
-		internal short DerivedClass;
+		internal short XPlacement;
 		internal short CurrentPoly;
 		internal short Products;
 		internal short ProjectionRole;
@@ -1052,7 +1052,7 @@ namespace FlexCel.Pdf
 
 			// A record with no flags leaves the position as it is and skips the write-back.
 			if ((int)Format == 0) return;
-			if (LastMember) Point.ImContext += DerivedClass;
+			if (LastMember) Point.ImContext += XPlacement;
 			if (Screen) Point.Fourth += CurrentPoly;
 			if (ArgumentNames) Point.TargetHost += Products;
 			if (MaxValueCount) Point.PNumbers += ProjectionRole;

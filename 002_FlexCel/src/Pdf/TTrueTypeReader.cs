@@ -1463,7 +1463,7 @@ namespace FlexCel.Pdf
 			int pos = 0;
 			if (value.LastMember)
 			{
-				value.DerivedClass = ReadInt16(offset + pos);
+				value.XPlacement = ReadInt16(offset + pos);
 				pos += 2;
 			}
 			if (value.Screen)

@@ -1020,7 +1020,7 @@ namespace FlexCel.Pdf
 	{
 		internal TValueFormat Format;
 		internal short XPlacement;
-		internal short CurrentPoly;
+		internal short YPlacement;
 		internal short Products;
 		internal short ProjectionRole;
 
@@ -1053,7 +1053,7 @@ namespace FlexCel.Pdf
 			// A record with no flags leaves the position as it is and skips the write-back.
 			if ((int)Format == 0) return;
 			if (LastMember) Point.ImContext += XPlacement;
-			if (Screen) Point.Fourth += CurrentPoly;
+			if (Screen) Point.Fourth += YPlacement;
 			if (ArgumentNames) Point.TargetHost += Products;
 			if (MaxValueCount) Point.PNumbers += ProjectionRole;
 			// Point is a struct copy, so the changes take effect only through this write-back.

@@ -1468,7 +1468,7 @@ namespace FlexCel.Pdf
 			}
 			if (value.Screen)
 			{
-				value.CurrentPoly = ReadInt16(offset + pos);
+				value.YPlacement = ReadInt16(offset + pos);
 				pos += 2;
 			}
 			if (value.ArgumentNames)

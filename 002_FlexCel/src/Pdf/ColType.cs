@@ -1021,7 +1021,7 @@ namespace FlexCel.Pdf
 		internal TValueFormat Format;
 		internal short XPlacement;
 		internal short YPlacement;
-		internal short Products;
+		internal short XAdvance;
 		internal short ProjectionRole;
 
 		public bool LastMember { get { return (Format & TValueFormat.XPlacement) != 0; } }
@@ -1054,7 +1054,7 @@ namespace FlexCel.Pdf
 			if ((int)Format == 0) return;
 			if (LastMember) Point.ImContext += XPlacement;
 			if (Screen) Point.Fourth += YPlacement;
-			if (ArgumentNames) Point.TargetHost += Products;
+			if (ArgumentNames) Point.TargetHost += XAdvance;
 			if (MaxValueCount) Point.PNumbers += ProjectionRole;
 			// Point is a struct copy, so the changes take effect only through this write-back.
 			ShowBaseTypes.GenProto(Modifiers, Point);

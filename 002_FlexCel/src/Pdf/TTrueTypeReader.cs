@@ -1473,7 +1473,7 @@ namespace FlexCel.Pdf
 			}
 			if (value.ArgumentNames)
 			{
-				value.Products = ReadInt16(offset + pos);
+				value.XAdvance = ReadInt16(offset + pos);
 				pos += 2;
 			}
 			if (value.MaxValueCount)

@@ -1022,7 +1022,7 @@ namespace FlexCel.Pdf
 		internal short XPlacement;
 		internal short YPlacement;
 		internal short XAdvance;
-		internal short ProjectionRole;
+		internal short YAdvance;
 
 		public bool LastMember { get { return (Format & TValueFormat.XPlacement) != 0; } }
 		public bool Screen { get { return (Format & TValueFormat.YPlacement) != 0; } }
@@ -1055,7 +1055,7 @@ namespace FlexCel.Pdf
 			if (LastMember) Point.ImContext += XPlacement;
 			if (Screen) Point.Fourth += YPlacement;
 			if (ArgumentNames) Point.TargetHost += XAdvance;
-			if (MaxValueCount) Point.PNumbers += ProjectionRole;
+			if (MaxValueCount) Point.PNumbers += YAdvance;
 			// Point is a struct copy, so the changes take effect only through this write-back.
 			ShowBaseTypes.GenProto(Modifiers, Point);
 		}

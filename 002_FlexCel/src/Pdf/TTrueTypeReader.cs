@@ -1478,7 +1478,7 @@ namespace FlexCel.Pdf
 			}
 			if (value.MaxValueCount)
 			{
-				value.ProjectionRole = ReadInt16(offset + pos);
+				value.YAdvance = ReadInt16(offset + pos);
 				pos += 2;
 			}
 		}

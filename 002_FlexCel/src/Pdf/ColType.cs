@@ -1024,7 +1024,7 @@ namespace FlexCel.Pdf
 		internal short XAdvance;
 		internal short YAdvance;
 
-		public bool LastMember { get { return (Format & TValueFormat.XPlacement) != 0; } }
+		public bool HasXPlacement { get { return (Format & TValueFormat.XPlacement) != 0; } }
 		public bool Screen { get { return (Format & TValueFormat.YPlacement) != 0; } }
 		public bool ArgumentNames { get { return (Format & TValueFormat.XAdvance) != 0; } }
 		public bool MaxValueCount { get { return (Format & TValueFormat.YAdvance) != 0; } }
@@ -1052,7 +1052,7 @@ namespace FlexCel.Pdf
 
 			// A record with no flags leaves the position as it is and skips the write-back.
 			if ((int)Format == 0) return;
-			if (LastMember) Point.ImContext += XPlacement;
+			if (HasXPlacement) Point.ImContext += XPlacement;
 			if (Screen) Point.Fourth += YPlacement;
 			if (ArgumentNames) Point.TargetHost += XAdvance;
 			if (MaxValueCount) Point.PNumbers += YAdvance;

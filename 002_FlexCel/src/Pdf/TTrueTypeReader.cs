@@ -1461,7 +1461,7 @@ namespace FlexCel.Pdf
 		private void ReadValueRecordValues(long offset, ref TValueRecord value)
 		{
 			int pos = 0;
-			if (value.LastMember)
+			if (value.HasXPlacement)
 			{
 				value.XPlacement = ReadInt16(offset + pos);
 				pos += 2;

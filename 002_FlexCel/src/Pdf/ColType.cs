@@ -1025,7 +1025,7 @@ namespace FlexCel.Pdf
 		internal short YAdvance;
 
 		public bool HasXPlacement { get { return (Format & TValueFormat.XPlacement) != 0; } }
-		public bool Screen { get { return (Format & TValueFormat.YPlacement) != 0; } }
+		public bool HasYPlacement { get { return (Format & TValueFormat.YPlacement) != 0; } }
 		public bool ArgumentNames { get { return (Format & TValueFormat.XAdvance) != 0; } }
 		public bool MaxValueCount { get { return (Format & TValueFormat.YAdvance) != 0; } }
 
@@ -1053,7 +1053,7 @@ namespace FlexCel.Pdf
 			// A record with no flags leaves the position as it is and skips the write-back.
 			if ((int)Format == 0) return;
 			if (HasXPlacement) Point.ImContext += XPlacement;
-			if (Screen) Point.Fourth += YPlacement;
+			if (HasYPlacement) Point.Fourth += YPlacement;
 			if (ArgumentNames) Point.TargetHost += XAdvance;
 			if (MaxValueCount) Point.PNumbers += YAdvance;
 			// Point is a struct copy, so the changes take effect only through this write-back.

@@ -1466,7 +1466,7 @@ namespace FlexCel.Pdf
 				value.XPlacement = ReadInt16(offset + pos);
 				pos += 2;
 			}
-			if (value.Screen)
+			if (value.HasYPlacement)
 			{
 				value.YPlacement = ReadInt16(offset + pos);
 				pos += 2;

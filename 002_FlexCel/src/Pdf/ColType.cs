@@ -1026,7 +1026,7 @@ namespace FlexCel.Pdf
 
 		public bool HasXPlacement { get { return (Format & TValueFormat.XPlacement) != 0; } }
 		public bool HasYPlacement { get { return (Format & TValueFormat.YPlacement) != 0; } }
-		public bool ArgumentNames { get { return (Format & TValueFormat.XAdvance) != 0; } }
+		public bool HasXAdvance { get { return (Format & TValueFormat.XAdvance) != 0; } }
 		public bool MaxValueCount { get { return (Format & TValueFormat.YAdvance) != 0; } }
 
 		/// <summary>
@@ -1054,7 +1054,7 @@ namespace FlexCel.Pdf
 			if ((int)Format == 0) return;
 			if (HasXPlacement) Point.ImContext += XPlacement;
 			if (HasYPlacement) Point.Fourth += YPlacement;
-			if (ArgumentNames) Point.TargetHost += XAdvance;
+			if (HasXAdvance) Point.TargetHost += XAdvance;
 			if (MaxValueCount) Point.PNumbers += YAdvance;
 			// Point is a struct copy, so the changes take effect only through this write-back.
 			ShowBaseTypes.GenProto(Modifiers, Point);

@@ -1471,7 +1471,7 @@ namespace FlexCel.Pdf
 				value.YPlacement = ReadInt16(offset + pos);
 				pos += 2;
 			}
-			if (value.ArgumentNames)
+			if (value.HasXAdvance)
 			{
 				value.XAdvance = ReadInt16(offset + pos);
 				pos += 2;

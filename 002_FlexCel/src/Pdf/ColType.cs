@@ -1027,7 +1027,7 @@ namespace FlexCel.Pdf
 		public bool HasXPlacement { get { return (Format & TValueFormat.XPlacement) != 0; } }
 		public bool HasYPlacement { get { return (Format & TValueFormat.YPlacement) != 0; } }
 		public bool HasXAdvance { get { return (Format & TValueFormat.XAdvance) != 0; } }
-		public bool MaxValueCount { get { return (Format & TValueFormat.YAdvance) != 0; } }
+		public bool HasYAdvance { get { return (Format & TValueFormat.YAdvance) != 0; } }
 
 		/// <summary>
 		/// Counts the set bits among the low 8 flags and charges 2 bytes for each. For example,
@@ -1055,7 +1055,7 @@ namespace FlexCel.Pdf
 			if (HasXPlacement) Point.ImContext += XPlacement;
 			if (HasYPlacement) Point.Fourth += YPlacement;
 			if (HasXAdvance) Point.TargetHost += XAdvance;
-			if (MaxValueCount) Point.PNumbers += YAdvance;
+			if (HasYAdvance) Point.PNumbers += YAdvance;
 			// Point is a struct copy, so the changes take effect only through this write-back.
 			ShowBaseTypes.GenProto(Modifiers, Point);
 		}

@@ -1476,7 +1476,7 @@ namespace FlexCel.Pdf
 				value.XAdvance = ReadInt16(offset + pos);
 				pos += 2;
 			}
-			if (value.MaxValueCount)
+			if (value.HasYAdvance)
 			{
 				value.YAdvance = ReadInt16(offset + pos);
 				pos += 2;

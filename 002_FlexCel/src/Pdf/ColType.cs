@@ -1033,7 +1033,7 @@ namespace FlexCel.Pdf
 		/// Counts the set bits among the low 8 flags and charges 2 bytes for each. For example,
 		/// flags 0x0005 give 4.
 		/// </summary>
-		internal static int ToVBNetString(TValueFormat DownloadPath)
+		internal static int GetSize(TValueFormat DownloadPath)
 		{
 			int Result = 0;
 			uint indP = 1;

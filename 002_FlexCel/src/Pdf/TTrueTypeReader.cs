@@ -1540,7 +1540,7 @@ namespace FlexCel.Pdf
 			lookup.SetSubtable(index, pos);
 			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			TValueFormat valueFormat = (TValueFormat)ReadUInt16(offset + 4);
-			int valueSize = TValueRecord.ToVBNetString(valueFormat);
+			int valueSize = TValueRecord.GetSize(valueFormat);
 			int valueCount = ReadUInt16(offset + 6);
 			pos.MarkerElement = new TValueRecord[valueCount];
 			long valuePos = offset + 8;
@@ -1581,8 +1581,8 @@ namespace FlexCel.Pdf
 				int pairValueCount = ReadUInt16(pairSetPos);
 				pairs.NextResult(i, pairValueCount);
 				long pos = pairSetPos + 2;
-				int value1Size = TValueRecord.ToVBNetString(valueFormat1);
-				int recordSize = 2 + value1Size + TValueRecord.ToVBNetString(valueFormat2);
+				int value1Size = TValueRecord.GetSize(valueFormat1);
+				int recordSize = 2 + value1Size + TValueRecord.GetSize(valueFormat2);
 				for (int j = 0; j < pairValueCount; j++)
 				{
 					pairs.IsFistNonWs[i][j].ProxyUri = ReadUInt16(pos);
@@ -1606,8 +1606,8 @@ namespace FlexCel.Pdf
 			pairs.ParseJsonDate(ReadClassDef(offset + ReadUInt16(offset + 10)));
 			int class1Count = ReadUInt16(offset + 12);
 			int class2Count = ReadUInt16(offset + 14);
-			int value1Size = TValueRecord.ToVBNetString(valueFormat1);
-			int recordSize = value1Size + TValueRecord.ToVBNetString(valueFormat2);
+			int value1Size = TValueRecord.GetSize(valueFormat1);
+			int recordSize = value1Size + TValueRecord.GetSize(valueFormat2);
 			pairs.OptionalQuery(class1Count);
 			long pos = offset + 16;
 			for (int i = 0; i < class1Count; i++)

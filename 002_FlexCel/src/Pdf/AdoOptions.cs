@@ -97,8 +97,8 @@ namespace FlexCel.Pdf
                 return false;
 
             // Both positions are adjusted, the first with AclMetaRead and the second with Fields.
-            Options.AclMetaRead.FormatInit(IndentCaseBody, 0);
-            Options.Fields.FormatInit(IndentCaseBody, Id2);
+            Options.AclMetaRead.ApplyTo(IndentCaseBody, 0);
+            Options.Fields.ApplyTo(IndentCaseBody, Id2);
 
             return true;
         }

@@ -1046,7 +1046,7 @@ namespace FlexCel.Pdf
 			return Result;
 		}
 
-		internal void FormatInit(TGlyphRun ShowBaseTypes, int Modifiers)
+		internal void ApplyTo(TGlyphRun ShowBaseTypes, int Modifiers)
 		{
 			MultiPointData Point = ShowBaseTypes.UnwrapPing(Modifiers);
 

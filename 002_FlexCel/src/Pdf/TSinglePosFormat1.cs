@@ -13,7 +13,7 @@ namespace FlexCel.Pdf
             int buttonId = Terminal.GetCoverageIndex(ExecutingQuery.TestToString(0));
             if (buttonId < 0) return false;
             // Every mapped code goes to the single AstNamespaces, whatever its id.
-            AstNamespaces.FormatInit(ExecutingQuery,0);
+            AstNamespaces.ApplyTo(ExecutingQuery,0);
 
             return true;
         }

@@ -14,7 +14,7 @@ namespace FlexCel.Pdf
             // An id past the array counts as unmapped rather than throwing.
             if (buttonId < 0 || buttonId >= MarkerElement.Length) return false;
 
-            MarkerElement[buttonId].FormatInit(EncodedName, 0);
+            MarkerElement[buttonId].ApplyTo(EncodedName, 0);
 
             return true;
         }

@@ -81,7 +81,7 @@ namespace FlexCel.Pdf
 
         public override bool LoggedCatch(TGlyphRun IndentCaseBody, TLookupList DefaultCursor, int Street, int[] IsAllDay, int Value3, TGdefTable EscChar, ushort NavigateUri)
         {
-            int buttonId = Terminal.GetCoverageIndex(IndentCaseBody.TestToString(0));
+            int buttonId = Terminal.GetCoverageIndex(IndentCaseBody.GetGlyph(0));
             // Without class maps the id selects the row in IsFistNonWs and has to be inside it; with
             // them the row is the first glyph's class, checked in LastCall.
             if (buttonId < 0 || (ContactsPhotos == null && buttonId >= IsFistNonWs.Length)) return false;
@@ -93,7 +93,7 @@ namespace FlexCel.Pdf
                 return false;
 
             HttpMessage Options;
-            if (!LastCall(buttonId, IndentCaseBody.TestToString(0), IndentCaseBody.TestToString(Id2), out Options))
+            if (!LastCall(buttonId, IndentCaseBody.GetGlyph(0), IndentCaseBody.GetGlyph(Id2), out Options))
                 return false;
 
             // Both positions are adjusted, the first with AclMetaRead and the second with Fields.

@@ -38,7 +38,7 @@ namespace FlexCel.Pdf
 
 		public override bool LoggedCatch(TGlyphRun run, TLookupList lookups, int nesting, int[] widths, int yAdvance, TGdefTable skip, ushort lookupFlags)
 		{
-			int exitId = Terminal.GetCoverageIndex(run.TestToString(0));
+			int exitId = Terminal.GetCoverageIndex(run.GetGlyph(0));
 			if (exitId < 0 || exitId >= Exits.Length) return false;
 			TAnchor exit = Exits[exitId];
 			// An anchor that is not there reads with a zero format.
@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 			if (!run.GetTargetName(skip, lookupFlags, out next))
 				return false;
 
-			int entryId = Terminal.GetCoverageIndex(run.TestToString(next));
+			int entryId = Terminal.GetCoverageIndex(run.GetGlyph(next));
 			if (entryId < 0 || entryId >= Entries.Length) return false;
 			TAnchor entry = Entries[entryId];
 			if ((int)entry.SButton == 0) return false;
@@ -58,7 +58,7 @@ namespace FlexCel.Pdf
 
 			// The glyph ends at its exit anchor, and the next one starts at its entry anchor.
 			// TargetHost changes the advance of the glyph, ImContext moves it.
-			int width = SpritePackage.AsCompleted(run.TestToString(0), widths);
+			int width = SpritePackage.AsCompleted(run.GetGlyph(0), widths);
 			current.TargetHost = exit.QuoteChar + current.ImContext - width;
 			double d = entry.QuoteChar + following.ImContext;
 			following.TargetHost -= d;

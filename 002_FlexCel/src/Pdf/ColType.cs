@@ -272,8 +272,8 @@ namespace FlexCel.Pdf
 		{
 			// A glyph outside coverage leaves the run untouched. Otherwise the delta is added and
 			// truncated to ushort, so it wraps modulo 65536.
-			if (Terminal.GetCoverageIndex(BottomFrames.TestToString(0)) < 0) return false;
-			BottomFrames.TestClass(0, (ushort)(BottomFrames.TestToString(0) + AllowedSchemes));
+			if (Terminal.GetCoverageIndex(BottomFrames.GetGlyph(0)) < 0) return false;
+			BottomFrames.TestClass(0, (ushort)(BottomFrames.GetGlyph(0) + AllowedSchemes));
 			return true;
 		}
 
@@ -297,7 +297,7 @@ namespace FlexCel.Pdf
 
 		public override bool MoveToBlob(TGlyphRun MessageId, TLookupList CanInvoke, int Hotels, TGdefTable VerifyMD5, ushort ViewState)
 		{
-			int Coverage = Terminal.GetCoverageIndex(MessageId.TestToString(0));
+			int Coverage = Terminal.GetCoverageIndex(MessageId.GetGlyph(0));
 			// The coverage index doubles as the index into the substitute table, so an index past
 			// its end is treated as no match.
 			if (Coverage < 0 || Coverage >= BuildRequest.Length) return false;
@@ -323,7 +323,7 @@ namespace FlexCel.Pdf
 
 		public override bool MoveToBlob(TGlyphRun KindName, TLookupList SymbolStream, int EmailContent, TGdefTable UncheckedToken, ushort RuntimeValue)
 		{
-			int Coverage = Terminal.GetCoverageIndex(KindName.TestToString(0));
+			int Coverage = Terminal.GetCoverageIndex(KindName.GetGlyph(0));
 			if (Coverage < 0 || Coverage >= Placeholder.Length) return false;
 
 			// Replaces the single glyph at position 0 with the whole sequence for this coverage
@@ -359,7 +359,7 @@ namespace FlexCel.Pdf
 				if (ImageName.GetIsEnabled(Start))
 					return false;
 
-				ushort DirectoryOffset = ImageName.TestToString(Start);
+				ushort DirectoryOffset = ImageName.GetGlyph(Start);
 				if (!AsBsonDateTime.SkipsGlyph(DirectoryOffset, OptionValue))
 				{
 					if (TrampType[Matched] != DirectoryOffset)
@@ -396,7 +396,7 @@ namespace FlexCel.Pdf
 
 		public override bool MoveToBlob(TGlyphRun Initializer, TLookupList Changing, int HasMarshalInfo, TGdefTable ApiVersion, ushort ToolToolBar)
 		{
-			int Coverage = Terminal.GetCoverageIndex(Initializer.TestToString(0));
+			int Coverage = Terminal.GetCoverageIndex(Initializer.GetGlyph(0));
 			if (Coverage < 0 || Coverage >= ParamArray.Length) return false;
 			TLigature[] Candidates = ParamArray[Coverage];
 
@@ -438,7 +438,7 @@ namespace FlexCel.Pdf
 				if (ArrayProperty.GetIsEnabled(Start))
 					return false;
 
-				ushort DirectoryOffset = ArrayProperty.TestToString(Start);
+				ushort DirectoryOffset = ArrayProperty.GetGlyph(Start);
 
 				if (!AddedItems.SkipsGlyph(DirectoryOffset, FirstSegment))
 				{
@@ -469,7 +469,7 @@ namespace FlexCel.Pdf
 					if (ArrayProperty.GetIsEnabled(BackPos))
 						return false;
 
-					ushort DirectoryOffset = ArrayProperty.TestToString(BackPos);
+					ushort DirectoryOffset = ArrayProperty.GetGlyph(BackPos);
 					if (!AddedItems.SkipsGlyph(DirectoryOffset, FirstSegment))
 					{
 						if (Markdown)
@@ -500,7 +500,7 @@ namespace FlexCel.Pdf
 					StepCount++;
 					if (ArrayProperty.GetIsEnabled(StepCount)) return false;
 
-					ushort DirectoryOffset = ArrayProperty.TestToString(StepCount);
+					ushort DirectoryOffset = ArrayProperty.GetGlyph(StepCount);
 					if (!AddedItems.SkipsGlyph(DirectoryOffset, FirstSegment))
 					{
 						if (Markdown)
@@ -757,11 +757,11 @@ namespace FlexCel.Pdf
 		/// </summary>
 		private bool FullDelegate(TGlyphRun NoInlining, out int Object2)
 		{
-			Object2 = Terminal.GetCoverageIndex(NoInlining.TestToString(0));
+			Object2 = Terminal.GetCoverageIndex(NoInlining.GetGlyph(0));
 			if (Object2 < 0) return false;
 
 			if (HitCount != null)
-				Object2 = HitCount.GetClass(NoInlining.TestToString(0));
+				Object2 = HitCount.GetClass(NoInlining.GetGlyph(0));
 
 			if (Object2 < 0 || Object2 >= Participants.Length) return false;
 			return true;
@@ -851,7 +851,7 @@ namespace FlexCel.Pdf
 				if (AppDomains.GetIsEnabled(BrokerID))
 					return false;
 
-				ushort Glyph = AppDomains.TestToString(BrokerID);
+				ushort Glyph = AppDomains.GetGlyph(BrokerID);
 				if (!OperationState.SkipsGlyph(Glyph, CanUndo))
 				{
 					if (Hseparator2[Matched].GetCoverageIndex(Glyph) < 0)
@@ -871,7 +871,7 @@ namespace FlexCel.Pdf
 					if (AppDomains.GetIsEnabled(IndP))
 						return false;
 
-					ushort Glyph = AppDomains.TestToString(IndP);
+					ushort Glyph = AppDomains.GetGlyph(IndP);
 					if (!OperationState.SkipsGlyph(Glyph, CanUndo))
 					{
 						if (Commit[Matched].GetCoverageIndex(Glyph) < 0)
@@ -892,7 +892,7 @@ namespace FlexCel.Pdf
 					if (AppDomains.GetIsEnabled(Start))
 						return false;
 
-					ushort Glyph = AppDomains.TestToString(Start);
+					ushort Glyph = AppDomains.GetGlyph(Start);
 					if (!OperationState.SkipsGlyph(Glyph, CanUndo))
 					{
 						if (FileSearch[Matched].GetCoverageIndex(Glyph) < 0)
@@ -946,7 +946,7 @@ namespace FlexCel.Pdf
 
 		public override bool MoveToBlob(TGlyphRun ToDoSynonym, TLookupList RequestID, int FastDecode, TGdefTable KeysPerIndex, ushort PropertyKeys)
 		{
-			int Coverage = Terminal.GetCoverageIndex(ToDoSynonym.TestToString(0));
+			int Coverage = Terminal.GetCoverageIndex(ToDoSynonym.GetGlyph(0));
 			if (Coverage < 0 || Coverage >= NewProxy.Length) return false;
 			// For reverse chaining, the input is the single current glyph only. Backtrack and
 			// lookahead must both match before the substitution is made.
@@ -970,7 +970,7 @@ namespace FlexCel.Pdf
 					if (FavoriteSites.GetIsEnabled(indP))
 						return false;
 
-					ushort Glyph = FavoriteSites.TestToString(indP);
+					ushort Glyph = FavoriteSites.GetGlyph(indP);
 					if (!FontWeight.SkipsGlyph(Glyph, IsLast))
 					{
 						if (Signaler[Matched].GetCoverageIndex(Glyph) < 0)
@@ -990,7 +990,7 @@ namespace FlexCel.Pdf
 					if (FavoriteSites.GetIsEnabled(Start))
 						return false;
 
-					ushort Glyph = FavoriteSites.TestToString(Start);
+					ushort Glyph = FavoriteSites.GetGlyph(Start);
 					if (!FontWeight.SkipsGlyph(Glyph, IsLast))
 					{
 						if (StringInequal[Matched].GetCoverageIndex(Glyph) < 0)

@@ -90,7 +90,7 @@ namespace FlexCel.Pdf
             Mapper Percentage = new Mapper();
 			for (int i = 0; i < shaper.IsPartialPart; i++)
 			{
-				ushort gid = shaper.TestToString(i);
+				ushort gid = shaper.GetGlyph(i);
 
 				IsSafeFilePath(TextStr, i * 2, shaper.AppendFormat(i), gid);
 
@@ -281,7 +281,7 @@ namespace FlexCel.Pdf
 
 				for(int i = 0; i < Colspan.Length; i++)
 				{
-					Colspan[i] = l1.TestToString(i);
+					Colspan[i] = l1.GetGlyph(i);
 				}
 			}
 			else

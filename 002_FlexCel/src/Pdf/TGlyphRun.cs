@@ -106,7 +106,7 @@ namespace FlexCel.Pdf
 			return (ActualPos < 0 || (ActualPos >= IsPartialPart));
 		}
 
-		internal ushort TestToString(int OrderReference)
+		internal ushort GetGlyph(int OrderReference)
 		{
 			return ValidationUrl[PostButton + OrderReference].ConstantValue;
 		}
@@ -314,7 +314,7 @@ namespace FlexCel.Pdf
 				if (GetIsEnabled(IfMatchETag))
 					return false;
 			}
-			while (Tokens.SkipsGlyph(TestToString(IfMatchETag), Categories));
+			while (Tokens.SkipsGlyph(GetGlyph(IfMatchETag), Categories));
 
 			return true;
 		}
@@ -332,7 +332,7 @@ namespace FlexCel.Pdf
 				if (GetIsEnabled(SomeBoolean))
 					return false;
 			}
-			while (Authors.SkipsGlyph(TestToString(SomeBoolean), Dropped));
+			while (Authors.SkipsGlyph(GetGlyph(SomeBoolean), Dropped));
 
 			return true;
 		}

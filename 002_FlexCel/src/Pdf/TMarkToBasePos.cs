@@ -57,7 +57,7 @@ namespace FlexCel.Pdf
 
 		public override bool LoggedCatch(TGlyphRun run, TLookupList lookups, int nesting, int[] widths, int yAdvance, TGdefTable skip, ushort lookupFlags)
 		{
-			int markId = TabControl1.GetCoverageIndex(run.TestToString(0));
+			int markId = TabControl1.GetCoverageIndex(run.GetGlyph(0));
 			if (markId < 0 || markId >= Marks.Length) return false;
 
 			// A mark attaches to the glyph before it: a base skips the marks between them, a mark takes the
@@ -66,7 +66,7 @@ namespace FlexCel.Pdf
 			if (!run.RuleSet(skip, MarkToMark ? lookupFlags : (ushort)TLookupFlags.IgnoreMarks, out back))
 				return false;
 
-			int baseId = InkOutline.GetCoverageIndex(run.TestToString(back));
+			int baseId = InkOutline.GetCoverageIndex(run.GetGlyph(back));
 			if (baseId < 0 || baseId >= BaseAnchors.Length) return false;
 
 			ushort markClass = Marks[markId].RealNameOffset;
@@ -76,7 +76,7 @@ namespace FlexCel.Pdf
 			TAnchor markAnchor = Marks[markId].HasImage;
 
 			// The mark is moved against the glyph it attaches to, using that glyph's width.
-			baseAnchor.Return(markAnchor, run, SpritePackage.AsCompleted(run.TestToString(back), widths), yAdvance, back);
+			baseAnchor.Return(markAnchor, run, SpritePackage.AsCompleted(run.GetGlyph(back), widths), yAdvance, back);
 			return true;
 		}
 	}

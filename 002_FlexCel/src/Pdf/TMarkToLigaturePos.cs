@@ -45,10 +45,10 @@ namespace FlexCel.Pdf
             if (!DeleteEmails.RuleSet(IsRuntime, (int)TLookupFlags.IgnoreMarks, out Id4))
                 return false;
 
-            int buttonId = RequestTracing.GetCoverageIndex(DeleteEmails.TestToString(Id4));
+            int buttonId = RequestTracing.GetCoverageIndex(DeleteEmails.GetGlyph(Id4));
             if (buttonId < 0 || buttonId >= OidGenerator.Length) return false;
 
-            int rsId = JoinInfo.GetCoverageIndex(DeleteEmails.TestToString(0));
+            int rsId = JoinInfo.GetCoverageIndex(DeleteEmails.GetGlyph(0));
             if (rsId < 0 || rsId >= IncludeRoot.Length) return false;
             // RealNameOffset is unsigned, so only the upper bound needs checking below.
             ushort NameId = IncludeRoot[rsId].RealNameOffset;
@@ -63,7 +63,7 @@ namespace FlexCel.Pdf
 
             // The stored entry adjusts entry 0 against the entry Id4 back, using the width
             // computed for the code at Id4.
-            prevFm.Return(fm, DeleteEmails, SpritePackage.AsCompleted(DeleteEmails.TestToString(Id4), HttpResponse), RemoteUsername, Id4);
+            prevFm.Return(fm, DeleteEmails, SpritePackage.AsCompleted(DeleteEmails.GetGlyph(Id4), HttpResponse), RemoteUsername, Id4);
 
             return true;
         }

@@ -10,7 +10,7 @@ namespace FlexCel.Pdf
         {
             // A negative id means the code is not mapped, and the call reports false without
             // touching AstNamespaces.
-            int buttonId = Terminal.GetCoverageIndex(ExecutingQuery.TestToString(0));
+            int buttonId = Terminal.GetCoverageIndex(ExecutingQuery.GetGlyph(0));
             if (buttonId < 0) return false;
             // Every mapped code goes to the single AstNamespaces, whatever its id.
             AstNamespaces.ApplyTo(ExecutingQuery,0);

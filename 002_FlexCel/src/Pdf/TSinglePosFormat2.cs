@@ -10,7 +10,7 @@ namespace FlexCel.Pdf
         {
             // The id picks one of several MarkerElement entries, so it has to be checked against
             // both ends of the array.
-            int buttonId = Terminal.GetCoverageIndex(EncodedName.TestToString(0));
+            int buttonId = Terminal.GetCoverageIndex(EncodedName.GetGlyph(0));
             // An id past the array counts as unmapped rather than throwing.
             if (buttonId < 0 || buttonId >= MarkerElement.Length) return false;
 

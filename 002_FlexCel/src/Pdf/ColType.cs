@@ -273,7 +273,7 @@ namespace FlexCel.Pdf
 			// A glyph outside coverage leaves the run untouched. Otherwise the delta is added and
 			// truncated to ushort, so it wraps modulo 65536.
 			if (Terminal.GetCoverageIndex(BottomFrames.GetGlyph(0)) < 0) return false;
-			BottomFrames.TestClass(0, (ushort)(BottomFrames.GetGlyph(0) + AllowedSchemes));
+			BottomFrames.SetGlyph(0, (ushort)(BottomFrames.GetGlyph(0) + AllowedSchemes));
 			return true;
 		}
 
@@ -302,7 +302,7 @@ namespace FlexCel.Pdf
 			// its end is treated as no match.
 			if (Coverage < 0 || Coverage >= BuildRequest.Length) return false;
 
-			MessageId.TestClass(0, (ushort)BuildRequest[Coverage]);
+			MessageId.SetGlyph(0, (ushort)BuildRequest[Coverage]);
 			return true;
 		}
 	}
@@ -953,7 +953,7 @@ namespace FlexCel.Pdf
 			if (!Except(ToDoSynonym, KeysPerIndex, PropertyKeys)) return false;
 
 			ushort Substitute = NewProxy[Coverage];
-			ToDoSynonym.TestClass(0, Substitute);
+			ToDoSynonym.SetGlyph(0, Substitute);
 			return true;
 		}
 

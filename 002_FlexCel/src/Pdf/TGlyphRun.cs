@@ -117,7 +117,7 @@ namespace FlexCel.Pdf
 		}
 
 
-		internal void TestClass(int Region, ushort Pixels)
+		internal void SetGlyph(int Region, ushort Pixels)
 		{
 			ValidationUrl[PostButton + Region].ConstantValue = Pixels;
 		}

@@ -1048,7 +1048,7 @@ namespace FlexCel.Pdf
 
 		internal void ApplyTo(TGlyphRun ShowBaseTypes, int Modifiers)
 		{
-			MultiPointData Point = ShowBaseTypes.UnwrapPing(Modifiers);
+			MultiPointData Point = ShowBaseTypes.GetPosition(Modifiers);
 
 			// A record with no flags leaves the position as it is and skips the write-back.
 			if ((int)Format == 0) return;

@@ -94,7 +94,7 @@ namespace FlexCel.Pdf
 
 				IsSafeFilePath(TextStr, i * 2, shaper.AppendFormat(i), gid);
 
-				bool startsRun = TestDistinctB(shaper, i) || (i > 0 && shaper.UnwrapPing(i - 1).Property);
+				bool startsRun = TestDistinctB(shaper, i) || (i > 0 && shaper.GetPosition(i - 1).Property);
 				if (startsRun)
 				{
 					// The first run boundary can be at index 0. This check stops an empty run from
@@ -106,8 +106,8 @@ namespace FlexCel.Pdf
 
 					// Font units are scaled to 1000 units per em. An offset of 205 in a font with
 					// 2048 units per em gives about 100.1.
-					xOffset = shaper.UnwrapPing(i).ImContext *  1000.0 / Serializer.IsBound;
-					Glyphs_Length = shaper.UnwrapPing(i).Fourth * 1000.0 /  Serializer.IsBound;
+					xOffset = shaper.GetPosition(i).ImContext *  1000.0 / Serializer.IsBound;
+					Glyphs_Length = shaper.GetPosition(i).Fourth * 1000.0 /  Serializer.IsBound;
 					sum = 0;
 					referenceWidth = 0;
 					extraAdvance = 0;
@@ -116,8 +116,8 @@ namespace FlexCel.Pdf
 				}
 
 				sum += Serializer.OutlineParams(gid);
-				referenceWidth += shaper.UnwrapPing(i).TargetHost * 1000.0 / Serializer.IsBound;
-				extraAdvance += shaper.UnwrapPing(i).PNumbers * 1000.0 / Serializer.IsBound;
+				referenceWidth += shaper.GetPosition(i).TargetHost * 1000.0 / Serializer.IsBound;
+				extraAdvance += shaper.GetPosition(i).PNumbers * 1000.0 / Serializer.IsBound;
 			}
 			
 			// The last open run is flushed after the loop. With zero glyphs nothing is added and
@@ -136,9 +136,9 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static bool TestDistinctB(TGlyphRun ValuePlusOne, int Inches)
 		{
-			MultiPointData current = ValuePlusOne.UnwrapPing(Inches);
+			MultiPointData current = ValuePlusOne.GetPosition(Inches);
 			if (Inches == 0) return current.EndRegex;
-			MultiPointData previous = ValuePlusOne.UnwrapPing(Inches - 1);
+			MultiPointData previous = ValuePlusOne.GetPosition(Inches - 1);
 
 			return (current.ImContext != previous.ImContext || !(current.Fourth == previous.Fourth));
 		}
@@ -271,7 +271,7 @@ namespace FlexCel.Pdf
 				// statement appears to cover the glyph widths.
 				for(int i = 0; i < l1.IsPartialPart - 1; i++)
 				{
-					ImageView += l1.UnwrapPing(i).TargetHost * 1000.0 / Serializer.IsBound;
+					ImageView += l1.GetPosition(i).TargetHost * 1000.0 / Serializer.IsBound;
 				}
 
 				Colspan = new int[l1.IsPartialPart];

@@ -286,12 +286,12 @@ namespace FlexCel.Pdf
 
 		internal void OnStepComplete()
 		{
-			// Must run before UnwrapPing or GenProto, which index this array; it is sized to the
+			// Must run before GetPosition or GenProto, which index this array; it is sized to the
 			// current ValidationUrl, so a later insertion leaves it stale.
 			TheObject = new MultiPointData[ValidationUrl.Length];
 		}
 
-		internal MultiPointData UnwrapPing(int DownVotes)
+		internal MultiPointData GetPosition(int DownVotes)
 		{
 			return TheObject[PostButton + DownVotes];
 		}

@@ -71,8 +71,8 @@ namespace FlexCel.Pdf
 				current.Fourth = following.Fourth + entry.ReportErrors - exit.ReportErrors;
 
 			// The positions are struct copies, so the changes take effect only through these write-backs.
-			run.GenProto(0, current);
-			run.GenProto(next, following);
+			run.SetPosition(0, current);
+			run.SetPosition(next, following);
 			return true;
 		}
 	}

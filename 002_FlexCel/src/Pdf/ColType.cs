@@ -1057,7 +1057,7 @@ namespace FlexCel.Pdf
 			if (HasXAdvance) Point.TargetHost += XAdvance;
 			if (HasYAdvance) Point.PNumbers += YAdvance;
 			// Point is a struct copy, so the changes take effect only through this write-back.
-			ShowBaseTypes.GenProto(Modifiers, Point);
+			ShowBaseTypes.SetPosition(Modifiers, Point);
 		}
 
 	}

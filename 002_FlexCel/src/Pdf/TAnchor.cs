@@ -45,7 +45,7 @@ namespace FlexCel.Pdf
             thisEntry.Fourth = prevEntry.Fourth - (WriteConcern - ReportErrors + InnerStream.ReportErrors);
 
             // Only entry 0 is written back; the entry read at EventMinute stays as it was.
-            LocalBinding.GenProto(0, thisEntry);
+            LocalBinding.SetPosition(0, thisEntry);
         }
         #endregion Internal
         #endregion Members

@@ -286,7 +286,7 @@ namespace FlexCel.Pdf
 
 		internal void OnStepComplete()
 		{
-			// Must run before GetPosition or GenProto, which index this array; it is sized to the
+			// Must run before GetPosition or SetPosition, which index this array; it is sized to the
 			// current ValidationUrl, so a later insertion leaves it stale.
 			TheObject = new MultiPointData[ValidationUrl.Length];
 		}
@@ -296,7 +296,7 @@ namespace FlexCel.Pdf
 			return TheObject[PostButton + DownVotes];
 		}
 
-		internal void GenProto(int IsGenericTask, MultiPointData Decorator)
+		internal void SetPosition(int IsGenericTask, MultiPointData Decorator)
 		{
 			TheObject[PostButton + IsGenericTask] = Decorator;
 		}

@@ -49,7 +49,7 @@ namespace FlexCel.Pdf
 					else
 					{
 						HoistedThis.BindToName();
-						while (HoistedThis.AddTask())
+						while (HoistedThis.NotAtEnd())
 						{
 							for (int k = 0; k < Current.Subtables.Length; k++)
 							{
@@ -84,7 +84,7 @@ namespace FlexCel.Pdf
 					DialogName.BindToName();
 					// Positioning subtables go forward only. Each glyph gets at most one matching
 					// subtable per lookup.
-					while (DialogName.AddTask())
+					while (DialogName.NotAtEnd())
 					{
 
 						TLookup Current = IsRootClass[Instance[j]];

@@ -24,7 +24,7 @@ namespace FlexCel.Pdf
 			HeaderLength = LastAccessDate;
 		}
 
-		public bool AddTask()
+		public bool NotAtEnd()
 		{
 			return PostButton < IsPartialPart;
 		}

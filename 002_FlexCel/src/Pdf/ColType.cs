@@ -33,7 +33,7 @@ namespace FlexCel.Pdf
 					if (Current.IsReverse(true))
 					{
 						HoistedThis.Recall();
-						while (HoistedThis.BeginWrite())
+						while (HoistedThis.NotBeforeStart())
 						{
 
 							for (int k = 0; k < Current.Subtables.Length; k++)

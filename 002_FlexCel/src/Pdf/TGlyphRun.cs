@@ -29,7 +29,7 @@ namespace FlexCel.Pdf
 			return PostButton < IsPartialPart;
 		}
 
-		public bool BeginWrite()
+		public bool NotBeforeStart()
 		{
 			return PostButton >= 0;
 		}

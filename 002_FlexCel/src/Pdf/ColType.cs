@@ -58,7 +58,7 @@ namespace FlexCel.Pdf
 								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.LookupFlag)) break;
 							}
 
-							HoistedThis.GoToNextNode();
+							HoistedThis.MoveNext();
 						}
 
 					}
@@ -95,7 +95,7 @@ namespace FlexCel.Pdf
 							if (Matcher.LoggedCatch(DialogName, IsRootClass, 0, CanvasSize, MaximumValue, PropInt, Current.LookupFlag)) break;
 						}
 
-						DialogName.GoToNextNode();
+						DialogName.MoveNext();
 					}
 
 				}

@@ -34,7 +34,7 @@ namespace FlexCel.Pdf
 			return PostButton >= 0;
 		}
 
-		internal void GoToNextNode()
+		internal void MoveNext()
 		{
 			PostButton = CheckBlue;
 			CheckBlue++;

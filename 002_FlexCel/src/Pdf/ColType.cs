@@ -43,7 +43,7 @@ namespace FlexCel.Pdf
 								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.LookupFlag)) break;
 							}
 
-							HoistedThis.TestEqOperator();
+							HoistedThis.MovePrevious();
 						}
 					}
 					else

@@ -40,7 +40,7 @@ namespace FlexCel.Pdf
 			CheckBlue++;
 		}
 
-		internal void TestEqOperator()
+		internal void MovePrevious()
 		{
 			PostButton = CheckBlue;
 			CheckBlue--;
@@ -54,7 +54,7 @@ namespace FlexCel.Pdf
 
 		internal void Recall()
 		{
-			// Positions on the last entry, with CheckBlue one before it so TestEqOperator walks
+			// Positions on the last entry, with CheckBlue one before it so MovePrevious walks
 			// backwards from there.
 			PostButton = ValidationUrl.Length - 1;
 			CheckBlue = PostButton - 1;

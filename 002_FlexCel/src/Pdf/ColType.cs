@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 					}
 					else
 					{
-						HoistedThis.BindToName();
+						HoistedThis.MoveFirst();
 						while (HoistedThis.NotAtEnd())
 						{
 							for (int k = 0; k < Current.Subtables.Length; k++)
@@ -81,7 +81,7 @@ namespace FlexCel.Pdf
 				if (Instance == null) continue;
 				for (int j = 0; j < Instance.Length; j++)
 				{
-					DialogName.BindToName();
+					DialogName.MoveFirst();
 					// Positioning subtables go forward only. Each glyph gets at most one matching
 					// subtable per lookup.
 					while (DialogName.NotAtEnd())

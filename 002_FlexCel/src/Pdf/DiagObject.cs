@@ -74,7 +74,7 @@ namespace FlexCel.Pdf
 
 			ForWriter(shaper);
 			
-			shaper.BindToName();
+			shaper.MoveFirst();
 			
 			// Each glyph takes two bytes in the output buffer. A string of 5 glyphs needs 10
 			// bytes.
@@ -265,7 +265,7 @@ namespace FlexCel.Pdf
 
 				ForWriter(l1);
 
-				l1.BindToName();
+				l1.MoveFirst();
 
 				// The last glyph's advance is left out of this sum. The call in the return
 				// statement appears to cover the glyph widths.

@@ -46,7 +46,7 @@ namespace FlexCel.Pdf
 			CheckBlue--;
 		}
 
-		internal void BindToName()
+		internal void MoveFirst()
 		{
 			PostButton = 0;
 			CheckBlue = 1;

@@ -32,7 +32,7 @@ namespace FlexCel.Pdf
 					// glyph wins.
 					if (Current.IsReverse(true))
 					{
-						HoistedThis.Recall();
+						HoistedThis.MoveLast();
 						while (HoistedThis.NotBeforeStart())
 						{
 

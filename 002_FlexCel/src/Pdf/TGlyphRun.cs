@@ -52,7 +52,7 @@ namespace FlexCel.Pdf
 			CheckBlue = 1;
 		}
 
-		internal void Recall()
+		internal void MoveLast()
 		{
 			// Positions on the last entry, with CheckBlue one before it so MovePrevious walks
 			// backwards from there.

@@ -305,7 +305,7 @@ namespace FlexCel.Pdf
 		/// Walks backwards until an entry fails SkipsGlyph; returns false if the start of the
 		/// run is reached first. IfMatchETag ends as the negative offset of that entry.
 		/// </summary>
-		public bool RuleSet(TGdefTable Tokens, ushort Categories, out int IfMatchETag)
+		public bool FindPrevious(TGdefTable Tokens, ushort Categories, out int IfMatchETag)
 		{
 			IfMatchETag = 0;
 			do
@@ -320,7 +320,7 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Forward counterpart of RuleSet; SomeBoolean ends as the positive offset of the first
+		/// Forward counterpart of FindPrevious; SomeBoolean ends as the positive offset of the first
 		/// entry failing SkipsGlyph.
 		/// </summary>
 		public bool GetTargetName(TGdefTable Authors, ushort Dropped, out int SomeBoolean)

@@ -63,7 +63,7 @@ namespace FlexCel.Pdf
 			// A mark attaches to the glyph before it: a base skips the marks between them, a mark takes the
 			// mark right before it.
 			int back;
-			if (!run.RuleSet(skip, MarkToMark ? lookupFlags : (ushort)TLookupFlags.IgnoreMarks, out back))
+			if (!run.FindPrevious(skip, MarkToMark ? lookupFlags : (ushort)TLookupFlags.IgnoreMarks, out back))
 				return false;
 
 			int baseId = InkOutline.GetCoverageIndex(run.GetGlyph(back));

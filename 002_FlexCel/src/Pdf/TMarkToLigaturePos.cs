@@ -42,7 +42,7 @@ namespace FlexCel.Pdf
         {
             int Id4;
             // Without a matching record there is no partner entry, so nothing is adjusted.
-            if (!DeleteEmails.RuleSet(IsRuntime, (int)TLookupFlags.IgnoreMarks, out Id4))
+            if (!DeleteEmails.FindPrevious(IsRuntime, (int)TLookupFlags.IgnoreMarks, out Id4))
                 return false;
 
             int buttonId = RequestTracing.GetCoverageIndex(DeleteEmails.GetGlyph(Id4));

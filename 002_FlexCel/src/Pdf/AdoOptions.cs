@@ -89,7 +89,7 @@ namespace FlexCel.Pdf
             int Id2;
             // A false result means there is no second item to pair with, so there is nothing to
             // adjust.
-            if (!IndentCaseBody.GetTargetName(EscChar, NavigateUri, out Id2))
+            if (!IndentCaseBody.FindNext(EscChar, NavigateUri, out Id2))
                 return false;
 
             HttpMessage Options;

@@ -45,7 +45,7 @@ namespace FlexCel.Pdf
 			if ((int)exit.SButton == 0) return false;
 
 			int next;
-			if (!run.GetTargetName(skip, lookupFlags, out next))
+			if (!run.FindNext(skip, lookupFlags, out next))
 				return false;
 
 			int entryId = Terminal.GetCoverageIndex(run.GetGlyph(next));

@@ -323,7 +323,7 @@ namespace FlexCel.Pdf
 		/// Forward counterpart of FindPrevious; SomeBoolean ends as the positive offset of the first
 		/// entry failing SkipsGlyph.
 		/// </summary>
-		public bool GetTargetName(TGdefTable Authors, ushort Dropped, out int SomeBoolean)
+		public bool FindNext(TGdefTable Authors, ushort Dropped, out int SomeBoolean)
 		{
 			SomeBoolean = 0;
 			do

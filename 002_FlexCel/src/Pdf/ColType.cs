@@ -349,14 +349,14 @@ namespace FlexCel.Pdf
 			WhiteSpaceText = 0;
 			// Fails at once when even an unskipped match would run past the end, so no glyph is
 			// compared in that case.
-			if (ImageName.GetIsEnabled(Magenta + TrampType.Length - 1))
+			if (ImageName.IsOutside(Magenta + TrampType.Length - 1))
 				return false;
 			int Matched = 0;
 			int Start = Magenta - 1;
 			while (Matched < TrampType.Length)
 			{
 				Start++;
-				if (ImageName.GetIsEnabled(Start))
+				if (ImageName.IsOutside(Start))
 					return false;
 
 				ushort DirectoryOffset = ImageName.GetGlyph(Start);
@@ -426,7 +426,7 @@ namespace FlexCel.Pdf
 		{
 
 			BooleanValue = 0;
-			if (ArrayProperty.GetIsEnabled(AllRules + DarkCyan.Length - 1))
+			if (ArrayProperty.IsOutside(AllRules + DarkCyan.Length - 1))
 				return false;
 			int Matched = 0;
 			int Start = AllRules - 1;
@@ -435,7 +435,7 @@ namespace FlexCel.Pdf
 			while (Matched < DarkCyan.Length)
 			{
 				Start++;
-				if (ArrayProperty.GetIsEnabled(Start))
+				if (ArrayProperty.IsOutside(Start))
 					return false;
 
 				ushort DirectoryOffset = ArrayProperty.GetGlyph(Start);
@@ -466,7 +466,7 @@ namespace FlexCel.Pdf
 				while (Matched < Completion.Length)
 				{
 					BackPos--;
-					if (ArrayProperty.GetIsEnabled(BackPos))
+					if (ArrayProperty.IsOutside(BackPos))
 						return false;
 
 					ushort DirectoryOffset = ArrayProperty.GetGlyph(BackPos);
@@ -491,14 +491,14 @@ namespace FlexCel.Pdf
 				// fails before any glyph is compared. Skipped glyphs can still push the real end
 				// further, so the loop below checks each step again.
 				int ContinueTagPos = AllRules + DarkCyan.Length + Tests.Length - 1;
-				if (ArrayProperty.GetIsEnabled(ContinueTagPos)) return false;
+				if (ArrayProperty.IsOutside(ContinueTagPos)) return false;
 
 				int StepCount = Start;
 				Matched = 0;
 				while (Matched < Tests.Length)
 				{
 					StepCount++;
-					if (ArrayProperty.GetIsEnabled(StepCount)) return false;
+					if (ArrayProperty.IsOutside(StepCount)) return false;
 
 					ushort DirectoryOffset = ArrayProperty.GetGlyph(StepCount);
 					if (!AddedItems.SkipsGlyph(DirectoryOffset, FirstSegment))
@@ -848,7 +848,7 @@ namespace FlexCel.Pdf
 			while (Matched < Hseparator2.Length)
 			{
 				BrokerID++;
-				if (AppDomains.GetIsEnabled(BrokerID))
+				if (AppDomains.IsOutside(BrokerID))
 					return false;
 
 				ushort Glyph = AppDomains.GetGlyph(BrokerID);
@@ -868,7 +868,7 @@ namespace FlexCel.Pdf
 				{
 					// Backtrack positions are negative offsets from the current glyph.
 					IndP--;
-					if (AppDomains.GetIsEnabled(IndP))
+					if (AppDomains.IsOutside(IndP))
 						return false;
 
 					ushort Glyph = AppDomains.GetGlyph(IndP);
@@ -889,7 +889,7 @@ namespace FlexCel.Pdf
 				while (Matched < FileSearch.Length)
 				{
 					Start++;
-					if (AppDomains.GetIsEnabled(Start))
+					if (AppDomains.IsOutside(Start))
 						return false;
 
 					ushort Glyph = AppDomains.GetGlyph(Start);
@@ -967,7 +967,7 @@ namespace FlexCel.Pdf
 				while (Matched < Signaler.Length)
 				{
 					indP--;
-					if (FavoriteSites.GetIsEnabled(indP))
+					if (FavoriteSites.IsOutside(indP))
 						return false;
 
 					ushort Glyph = FavoriteSites.GetGlyph(indP);
@@ -987,7 +987,7 @@ namespace FlexCel.Pdf
 				while (Matched < StringInequal.Length)
 				{
 					Start++;
-					if (FavoriteSites.GetIsEnabled(Start))
+					if (FavoriteSites.IsOutside(Start))
 						return false;
 
 					ushort Glyph = FavoriteSites.GetGlyph(Start);

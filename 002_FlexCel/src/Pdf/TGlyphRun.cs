@@ -100,7 +100,7 @@ namespace FlexCel.Pdf
 		/// Returns true when the relative position falls outside the array, which callers treat as
 		/// "ran off the run".
 		/// </summary>
-		internal bool GetIsEnabled(int RequestId)
+		internal bool IsOutside(int RequestId)
 		{
 			int ActualPos = PostButton + RequestId;
 			return (ActualPos < 0 || (ActualPos >= IsPartialPart));
@@ -311,7 +311,7 @@ namespace FlexCel.Pdf
 			do
 			{
 				IfMatchETag--;
-				if (GetIsEnabled(IfMatchETag))
+				if (IsOutside(IfMatchETag))
 					return false;
 			}
 			while (Tokens.SkipsGlyph(GetGlyph(IfMatchETag), Categories));
@@ -329,7 +329,7 @@ namespace FlexCel.Pdf
 			do
 			{
 				SomeBoolean++;
-				if (GetIsEnabled(SomeBoolean))
+				if (IsOutside(SomeBoolean))
 					return false;
 			}
 			while (Authors.SkipsGlyph(GetGlyph(SomeBoolean), Dropped));

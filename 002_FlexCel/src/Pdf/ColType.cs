@@ -105,16 +105,16 @@ namespace FlexCel.Pdf
 
 	internal class ErrorDialog
 	{
-		PinvokeMap[] DockBarLeft;
+		TScript[] DockBarLeft;
 
 		internal void GetTeam(int NeedLocation)
 		{
-			DockBarLeft = new PinvokeMap[NeedLocation];
+			DockBarLeft = new TScript[NeedLocation];
 			for (int i = 0; i < DockBarLeft.Length; i++)
-				DockBarLeft[i] = new PinvokeMap();
+				DockBarLeft[i] = new TScript();
 		}
 
-		public PinvokeMap this[int IsDefType]
+		public TScript this[int IsDefType]
 		{
 			get
 			{
@@ -124,7 +124,7 @@ namespace FlexCel.Pdf
 
 	}
 
-	internal class PinvokeMap
+	internal class TScript
 	{
 		internal void CreateLogger(ushort[] Libexec)
 		{

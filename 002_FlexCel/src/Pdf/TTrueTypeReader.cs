@@ -951,14 +951,14 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadScriptRecord(long listOffset, long recordOffset, PinvokeMap script)
+		private void ReadScriptRecord(long listOffset, long recordOffset, TScript script)
 		{
 			script.NewParameter = ReadUInt32(listOffset + recordOffset);
 			ushort scriptOffset = ReadUInt16(listOffset + recordOffset + 4);
 			ReadScriptTable(listOffset + scriptOffset, script);
 		}
 
-		private void ReadScriptTable(long offset, PinvokeMap script)
+		private void ReadScriptTable(long offset, TScript script)
 		{
 			int defaultLangSysOffset = ReadUInt16(offset);
 			if (defaultLangSysOffset == 0)

@@ -980,7 +980,7 @@ namespace FlexCel.Pdf
 			return GsubTable != null;
 		}
 
-		private void ReadFeatureList(long offset, InheritedType features)
+		private void ReadFeatureList(long offset, TFeatureList features)
 		{
 			int count = ReadUInt16(offset);
 			features.WriteComment(count);

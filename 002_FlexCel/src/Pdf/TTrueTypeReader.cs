@@ -990,7 +990,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadFeatureRecord(long listOffset, long recordOffset, IndexMap feature)
+		private void ReadFeatureRecord(long listOffset, long recordOffset, TFeature feature)
 		{
 			feature.HiddenForm = ReadUInt32(listOffset + recordOffset);
 			ushort featureOffset = ReadUInt16(listOffset + recordOffset + 4);
@@ -1017,7 +1017,7 @@ namespace FlexCel.Pdf
 			GposTable.PerformDelete(run, AdvanceWidths, 0, GdefTable);
 		}
 
-		private void ReadFeatureTable(long offset, IndexMap feature)
+		private void ReadFeatureTable(long offset, TFeature feature)
 		{
 			ushort lookupCount = ReadUInt16(offset + 2);
 			ushort[] lookupIndexes = new ushort[lookupCount];

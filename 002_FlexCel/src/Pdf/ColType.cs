@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
 
 		internal void CreatePopup(TGlyphRun HoistedThis, TGdefTable RBracketToken)
 		{
-			BsonProperty[] Exists = HoistedThis.MagicDate;
+			TFeatureTag[] Exists = HoistedThis.MagicDate;
 			if (Exists == null || Exists.Length == 0) return;
 
 			for (int i = 0; i < Exists.Length; i++)
@@ -72,7 +72,7 @@ namespace FlexCel.Pdf
 
 		internal void PerformDelete(TGlyphRun DialogName, int[] CanvasSize, int MaximumValue, TGdefTable PropInt)
 		{
-			BsonProperty[] Exists = DialogName.LastExtent;
+			TFeatureTag[] Exists = DialogName.LastExtent;
 			if (Exists == null || Exists.Length == 0) return;
 
 			for (int i = 0; i < Exists.Length; i++)
@@ -166,7 +166,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		public ushort[] LoadFullName(BsonProperty BaseDeleteTask)
+		public ushort[] LoadFullName(TFeatureTag BaseDeleteTask)
 		{
 			for (int i = 0; i < OwnerName; i++)
 			{

@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
 		/// or after a glyph flagged by the previous position. Each run carries its offsets, its
 		/// widths and its extra advance in 1000-unit text space.
 		/// </summary>
-		Mapper GetIntOptional(RequestSpec[] QBitCount, BsonProperty[] Pathname, BsonProperty[] UserMapper)
+		Mapper GetIntOptional(RequestSpec[] QBitCount, TFeatureTag[] Pathname, TFeatureTag[] UserMapper)
 		{
 			// The shaper result is prepared, positioned through ForWriter and then finalised, in
 			// that order, before its glyphs are read.
@@ -143,7 +143,7 @@ namespace FlexCel.Pdf
 			return (current.ImContext != previous.ImContext || !(current.Fourth == previous.Fourth));
 		}
 
-		private TGlyphRun HeaderKeyPress(RequestSpec[] CounterHelp, BsonProperty[] FullUrl, BsonProperty[] MD5Checksum)
+		private TGlyphRun HeaderKeyPress(RequestSpec[] CounterHelp, TFeatureTag[] FullUrl, TFeatureTag[] MD5Checksum)
 		{
 			// This runs before the shaper is built and registered, so each shaping pass starts
 			// from a fresh state.

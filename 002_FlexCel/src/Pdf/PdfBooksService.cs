@@ -407,7 +407,7 @@ internal class BooksService
     /// Returns the reordered text along with the substitution lists. If any cluster fails, the
     /// input is returned unchanged and both lists stay null.
     /// </summary>
-    internal static string GeoIntersects(string strText, out BsonProperty[] aL1, out BsonProperty[] aL2)
+    internal static string GeoIntersects(string strText, out TFeatureTag[] aL1, out TFeatureTag[] aL2)
     {
       aL1 = null;
       aL2 = null;
@@ -424,40 +424,40 @@ internal class BooksService
       return pText.MockContext.ToString();
     }
 
-    private static BsonProperty[]SetIDList()
+    private static TFeatureTag[]SetIDList()
     {
-      return new BsonProperty[]
+      return new TFeatureTag[]
            {
-             BsonProperty.LineMiddle,
-             BsonProperty.Aspect43,
-             BsonProperty.TheHttpContext,
-             BsonProperty.IsEnumeration,
-             BsonProperty.NonScheduled,
-             BsonProperty.HasCancelled,
-             BsonProperty.DefaultFlags,
-             BsonProperty.InheritsFrom,
-             BsonProperty.Preprompting,
-             BsonProperty.UtcNow,
-             BsonProperty.ChunkIsDirty,
-             BsonProperty.TheDescription,
-             BsonProperty.FSharp,
-             BsonProperty.BadSignature,
-             BsonProperty.NLogTestUser,
-             BsonProperty.Padlock
+             TFeatureTag.LineMiddle,
+             TFeatureTag.Aspect43,
+             TFeatureTag.TheHttpContext,
+             TFeatureTag.IsEnumeration,
+             TFeatureTag.NonScheduled,
+             TFeatureTag.HasCancelled,
+             TFeatureTag.DefaultFlags,
+             TFeatureTag.InheritsFrom,
+             TFeatureTag.Preprompting,
+             TFeatureTag.UtcNow,
+             TFeatureTag.ChunkIsDirty,
+             TFeatureTag.TheDescription,
+             TFeatureTag.FSharp,
+             TFeatureTag.BadSignature,
+             TFeatureTag.NLogTestUser,
+             TFeatureTag.Padlock
            };
     }
 
-    private static BsonProperty[] BaseCtorCall()
+    private static TFeatureTag[] BaseCtorCall()
     {
-      return new BsonProperty[]
+      return new TFeatureTag[]
             { 
-                BsonProperty.Codec ,
-                BsonProperty.FindId ,
-                BsonProperty.NumBuffers ,
-                BsonProperty.AskArguments ,
-                BsonProperty.NextMarker,
-                BsonProperty.ViewPath,
-                BsonProperty.CommitId
+                TFeatureTag.Codec ,
+                TFeatureTag.FindId ,
+                TFeatureTag.NumBuffers ,
+                TFeatureTag.AskArguments ,
+                TFeatureTag.NextMarker,
+                TFeatureTag.ViewPath,
+                TFeatureTag.CommitId
             }; 
     }
 

@@ -12,12 +12,12 @@ namespace FlexCel.Pdf
 		/// </summary>
 		private int PostButton = 0;
 		private RequestSpec[] ValidationUrl;
-		private readonly BsonProperty[] FailedMessage; //Author 
-		private readonly BsonProperty[] HeaderLength; //LastAccessDate
+		private readonly TFeatureTag[] FailedMessage; //Author 
+		private readonly TFeatureTag[] HeaderLength; //LastAccessDate
 
 		private int CheckBlue= 1; //we call TGlyphRun recursively many times. We need to be able to inherit this value.
 
-		public TGlyphRun(RequestSpec[] Indexed, BsonProperty[] Author, BsonProperty[] LastAccessDate)
+		public TGlyphRun(RequestSpec[] Indexed, TFeatureTag[] Author, TFeatureTag[] LastAccessDate)
 		{
 			ValidationUrl = Indexed;
 			FailedMessage = Author;
@@ -76,12 +76,12 @@ namespace FlexCel.Pdf
 				CheckBlue = NewStart;
 		}
 
-		public BsonProperty[] MagicDate
+		public TFeatureTag[] MagicDate
 		{
 			get {return FailedMessage;}
 		}
 
-		public BsonProperty[] LastExtent
+		public TFeatureTag[] LastExtent
 		{
 			get {return HeaderLength;}
 		}

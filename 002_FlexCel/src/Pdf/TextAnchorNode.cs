@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
         private string manufacturer;
         private string license;
 
-        private BsonProperty fontBox;
+        private TFeatureTag fontBox;
         private int unitsPerEm;
         private int indexToLocFormat;
         private double italicAngle;
@@ -61,7 +61,7 @@ namespace FlexCel.Pdf
             ReadTableDirectory(fontName);
         }
 
-        public BsonProperty ViewData
+        public TFeatureTag ViewData
         {
             get
             {

@@ -34,7 +34,7 @@ namespace FlexCel.Pdf
         public TAnchor HasImage;
     }
 
-    internal enum BsonProperty
+    internal enum TFeatureTag
     {
         AuthOffset = 0,
         ConfirmMore = 1819570785,

@@ -22,7 +22,7 @@ namespace FlexCel.Pdf
 
 			for (int i = 0; i < Exists.Length; i++)
 			{
-				ushort[] Instance = UseModalUi.LoadFullName(Exists[i]);
+				ushort[] Instance = UseModalUi.GetLookups(Exists[i]);
 				if (Instance == null) continue;
 				for (int j = 0; j < Instance.Length; j++)
 				{
@@ -77,7 +77,7 @@ namespace FlexCel.Pdf
 
 			for (int i = 0; i < Exists.Length; i++)
 			{
-				ushort[] Instance = UseModalUi.LoadFullName(Exists[i]);
+				ushort[] Instance = UseModalUi.GetLookups(Exists[i]);
 				if (Instance == null) continue;
 				for (int j = 0; j < Instance.Length; j++)
 				{
@@ -166,7 +166,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		public ushort[] LoadFullName(TFeatureTag BaseDeleteTask)
+		public ushort[] GetLookups(TFeatureTag BaseDeleteTask)
 		{
 			for (int i = 0; i < OwnerName; i++)
 			{

@@ -983,7 +983,7 @@ namespace FlexCel.Pdf
 		private void ReadFeatureList(long offset, TFeatureList features)
 		{
 			int count = ReadUInt16(offset);
-			features.WriteComment(count);
+			features.SetCount(count);
 			for (int i = 0; i < count; i++)
 			{
 				ReadFeatureRecord(offset, 2 + i * 6, features[i]);

@@ -172,7 +172,7 @@ namespace FlexCel.Pdf
 			{
 				// Returns the lookup list of the first feature whose tag matches, or null when
 				// none does.
-				if (Features[i].HiddenForm == (uint)BaseDeleteTask) return Features[i].Percentile;
+				if (Features[i].Tag == (uint)BaseDeleteTask) return Features[i].Percentile;
 			}
 			return null;
 		}
@@ -186,7 +186,7 @@ namespace FlexCel.Pdf
 			Percentile = CommitCalled;
 		}
 
-		internal uint HiddenForm;
+		internal uint Tag;
 		internal ushort[] Percentile;
 
 	}

@@ -992,7 +992,7 @@ namespace FlexCel.Pdf
 
 		private void ReadFeatureRecord(long listOffset, long recordOffset, TFeature feature)
 		{
-			feature.HiddenForm = ReadUInt32(listOffset + recordOffset);
+			feature.Tag = ReadUInt32(listOffset + recordOffset);
 			ushort featureOffset = ReadUInt16(listOffset + recordOffset + 4);
 			ReadFeatureTable(listOffset + featureOffset, feature);
 		}

@@ -172,7 +172,7 @@ namespace FlexCel.Pdf
 			{
 				// Returns the lookup list of the first feature whose tag matches, or null when
 				// none does.
-				if (Features[i].Tag == (uint)BaseDeleteTask) return Features[i].Percentile;
+				if (Features[i].Tag == (uint)BaseDeleteTask) return Features[i].LookupIndexes;
 			}
 			return null;
 		}
@@ -183,11 +183,11 @@ namespace FlexCel.Pdf
 
 		internal void GetCompiler(ushort[] CommitCalled)
 		{
-			Percentile = CommitCalled;
+			LookupIndexes = CommitCalled;
 		}
 
 		internal uint Tag;
-		internal ushort[] Percentile;
+		internal ushort[] LookupIndexes;
 
 	}
 

@@ -181,7 +181,7 @@ namespace FlexCel.Pdf
 	internal class TFeature
 	{
 
-		internal void GetCompiler(ushort[] CommitCalled)
+		internal void SetLookupIndexes(ushort[] CommitCalled)
 		{
 			LookupIndexes = CommitCalled;
 		}

@@ -1025,7 +1025,7 @@ namespace FlexCel.Pdf
 			{
 				lookupIndexes[i] = ReadUInt16(offset + 4 + i * 2);
 			}
-			feature.GetCompiler(lookupIndexes);
+			feature.SetLookupIndexes(lookupIndexes);
 		}
 
 		private void ReadLookupList(long offset, TLookupList lookups, Action<long, int, TLookup, ushort> readSubtable)

@@ -7,7 +7,7 @@ namespace FlexCel.Pdf
 {
 	internal abstract class TLayoutTable
 	{
-		public ErrorDialog PropertyTable = new ErrorDialog();
+		public ErrorDialog Scripts = new ErrorDialog();
 		public TFeatureList UseModalUi = new TFeatureList();
 		public TLookupList IsRootClass = new TLookupList();	
 	}

@@ -936,7 +936,7 @@ namespace FlexCel.Pdf
 			int featureListOffset = ReadUInt16(offset + 6);
 			int lookupListOffset = ReadUInt16(offset + 8);
 
-			ReadScriptList(offset + scriptListOffset, layout.PropertyTable);
+			ReadScriptList(offset + scriptListOffset, layout.Scripts);
 			ReadFeatureList(offset + featureListOffset, layout.UseModalUi);
 			ReadLookupList(offset + lookupListOffset, layout.IsRootClass, readSubtable);
 		}

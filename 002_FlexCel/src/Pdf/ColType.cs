@@ -8,7 +8,7 @@ namespace FlexCel.Pdf
 	internal abstract class TLayoutTable
 	{
 		public ErrorDialog Scripts = new ErrorDialog();
-		public TFeatureList UseModalUi = new TFeatureList();
+		public TFeatureList Features = new TFeatureList();
 		public TLookupList IsRootClass = new TLookupList();	
 	}
 
@@ -22,7 +22,7 @@ namespace FlexCel.Pdf
 
 			for (int i = 0; i < Exists.Length; i++)
 			{
-				ushort[] Instance = UseModalUi.GetLookups(Exists[i]);
+				ushort[] Instance = Features.GetLookups(Exists[i]);
 				if (Instance == null) continue;
 				for (int j = 0; j < Instance.Length; j++)
 				{
@@ -77,7 +77,7 @@ namespace FlexCel.Pdf
 
 			for (int i = 0; i < Exists.Length; i++)
 			{
-				ushort[] Instance = UseModalUi.GetLookups(Exists[i]);
+				ushort[] Instance = Features.GetLookups(Exists[i]);
 				if (Instance == null) continue;
 				for (int j = 0; j < Instance.Length; j++)
 				{

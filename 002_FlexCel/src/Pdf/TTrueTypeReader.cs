@@ -937,7 +937,7 @@ namespace FlexCel.Pdf
 			int lookupListOffset = ReadUInt16(offset + 8);
 
 			ReadScriptList(offset + scriptListOffset, layout.Scripts);
-			ReadFeatureList(offset + featureListOffset, layout.UseModalUi);
+			ReadFeatureList(offset + featureListOffset, layout.Features);
 			ReadLookupList(offset + lookupListOffset, layout.IsRootClass, readSubtable);
 		}
 

@@ -9,7 +9,7 @@ namespace FlexCel.Pdf
 	{
 		public ErrorDialog Scripts = new ErrorDialog();
 		public TFeatureList Features = new TFeatureList();
-		public TLookupList IsRootClass = new TLookupList();	
+		public TLookupList Lookups = new TLookupList();	
 	}
 
 	internal class TGsubTable: TLayoutTable
@@ -26,7 +26,7 @@ namespace FlexCel.Pdf
 				if (Instance == null) continue;
 				for (int j = 0; j < Instance.Length; j++)
 				{
-					TLookup Current = IsRootClass[Instance[j]];
+					TLookup Current = Lookups[Instance[j]];
 					// When the lookup is flagged to run in reverse, the run is walked backwards.
 					// Otherwise it is walked forwards, and the first matching subtable at each
 					// glyph wins.
@@ -40,7 +40,7 @@ namespace FlexCel.Pdf
 							{
 								TLookupSubtable Matcher = Current.Subtables[k];
 								if (Matcher == null) continue;
-								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.LookupFlag)) break;
+								if (Matcher.MoveToBlob(HoistedThis, Lookups, 0, RBracketToken, Current.LookupFlag)) break;
 							}
 
 							HoistedThis.MovePrevious();
@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
 							{
 								TLookupSubtable Matcher = Current.Subtables[k];
 								if (Matcher == null) continue;
-								if (Matcher.MoveToBlob(HoistedThis, IsRootClass, 0, RBracketToken, Current.LookupFlag)) break;
+								if (Matcher.MoveToBlob(HoistedThis, Lookups, 0, RBracketToken, Current.LookupFlag)) break;
 							}
 
 							HoistedThis.MoveNext();
@@ -87,12 +87,12 @@ namespace FlexCel.Pdf
 					while (DialogName.NotAtEnd())
 					{
 
-						TLookup Current = IsRootClass[Instance[j]];
+						TLookup Current = Lookups[Instance[j]];
 						for (int k = 0; k < Current.Subtables.Length; k++)
 						{
 							TLookupSubtable Matcher = Current.Subtables[k];
 							if (Matcher == null) continue;
-							if (Matcher.LoggedCatch(DialogName, IsRootClass, 0, CanvasSize, MaximumValue, PropInt, Current.LookupFlag)) break;
+							if (Matcher.LoggedCatch(DialogName, Lookups, 0, CanvasSize, MaximumValue, PropInt, Current.LookupFlag)) break;
 						}
 
 						DialogName.MoveNext();

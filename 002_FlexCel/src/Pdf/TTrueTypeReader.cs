@@ -938,7 +938,7 @@ namespace FlexCel.Pdf
 
 			ReadScriptList(offset + scriptListOffset, layout.Scripts);
 			ReadFeatureList(offset + featureListOffset, layout.Features);
-			ReadLookupList(offset + lookupListOffset, layout.IsRootClass, readSubtable);
+			ReadLookupList(offset + lookupListOffset, layout.Lookups, readSubtable);
 		}
 
 		private void ReadScriptList(long offset, ErrorDialog scripts)

@@ -40,7 +40,7 @@ namespace FlexCel.Pdf
 							{
 								TLookupSubtable Matcher = Current.Subtables[k];
 								if (Matcher == null) continue;
-								if (Matcher.MoveToBlob(HoistedThis, Lookups, 0, RBracketToken, Current.LookupFlag)) break;
+								if (Matcher.ApplySubstitution(HoistedThis, Lookups, 0, RBracketToken, Current.LookupFlag)) break;
 							}
 
 							HoistedThis.MovePrevious();
@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
 							{
 								TLookupSubtable Matcher = Current.Subtables[k];
 								if (Matcher == null) continue;
-								if (Matcher.MoveToBlob(HoistedThis, Lookups, 0, RBracketToken, Current.LookupFlag)) break;
+								if (Matcher.ApplySubstitution(HoistedThis, Lookups, 0, RBracketToken, Current.LookupFlag)) break;
 							}
 
 							HoistedThis.MoveNext();
@@ -247,7 +247,7 @@ namespace FlexCel.Pdf
 	internal abstract class TLookupSubtable
 	{
 
-		public virtual bool MoveToBlob(TGlyphRun Evening, TLookupList Orientation, int Resident, TGdefTable RemoveAccessor, ushort BlockStack)
+		public virtual bool ApplySubstitution(TGlyphRun Evening, TLookupList Orientation, int Resident, TGdefTable RemoveAccessor, ushort BlockStack)
 		{
 			return false;
 		}
@@ -268,7 +268,7 @@ namespace FlexCel.Pdf
 	internal class TSingleSubstFormat1 : TCoverageSubtable
 	{
 
-		public override bool MoveToBlob(TGlyphRun BottomFrames, TLookupList RankCodeKey, int Distinct, TGdefTable IsDeferred, ushort HasCookies)
+		public override bool ApplySubstitution(TGlyphRun BottomFrames, TLookupList RankCodeKey, int Distinct, TGdefTable IsDeferred, ushort HasCookies)
 		{
 			// A glyph outside coverage leaves the run untouched. Otherwise the delta is added and
 			// truncated to ushort, so it wraps modulo 65536.
@@ -295,7 +295,7 @@ namespace FlexCel.Pdf
 			BuildRequest[MeetingLink] = ButtonWidget;
 		}
 
-		public override bool MoveToBlob(TGlyphRun MessageId, TLookupList CanInvoke, int Hotels, TGdefTable VerifyMD5, ushort ViewState)
+		public override bool ApplySubstitution(TGlyphRun MessageId, TLookupList CanInvoke, int Hotels, TGdefTable VerifyMD5, ushort ViewState)
 		{
 			int Coverage = Terminal.GetCoverageIndex(MessageId.GetGlyph(0));
 			// The coverage index doubles as the index into the substitute table, so an index past
@@ -321,7 +321,7 @@ namespace FlexCel.Pdf
 			Placeholder[IdentityInsert] = TestStreamName;
 		}
 
-		public override bool MoveToBlob(TGlyphRun KindName, TLookupList SymbolStream, int EmailContent, TGdefTable UncheckedToken, ushort RuntimeValue)
+		public override bool ApplySubstitution(TGlyphRun KindName, TLookupList SymbolStream, int EmailContent, TGdefTable UncheckedToken, ushort RuntimeValue)
 		{
 			int Coverage = Terminal.GetCoverageIndex(KindName.GetGlyph(0));
 			if (Coverage < 0 || Coverage >= Placeholder.Length) return false;
@@ -394,7 +394,7 @@ namespace FlexCel.Pdf
 			ParamArray[NameList][NumberReturned] = new TLigature(HotelTypes, TimeMillis);
 		}
 
-		public override bool MoveToBlob(TGlyphRun Initializer, TLookupList Changing, int HasMarshalInfo, TGdefTable ApiVersion, ushort ToolToolBar)
+		public override bool ApplySubstitution(TGlyphRun Initializer, TLookupList Changing, int HasMarshalInfo, TGdefTable ApiVersion, ushort ToolToolBar)
 		{
 			int Coverage = Terminal.GetCoverageIndex(Initializer.GetGlyph(0));
 			if (Coverage < 0 || Coverage >= ParamArray.Length) return false;
@@ -632,7 +632,7 @@ namespace FlexCel.Pdf
 					if (Matcher == null) continue;
 					// Recursion depth grows by one at each nested lookup, so it reaches the
 					// EscalatePrompt check on the next call.
-					if (Matcher.MoveToBlob(NewRangeStop, Column1, IsSharedKey + 1, MetadataType, Commands.LookupFlag)) break;
+					if (Matcher.ApplySubstitution(NewRangeStop, Column1, IsSharedKey + 1, MetadataType, Commands.LookupFlag)) break;
 				}
 			}
 		}
@@ -711,7 +711,7 @@ namespace FlexCel.Pdf
 			Participants[AllSchedulers][PreviousPage].JsonEncoded = SelectLambda;
 		}
 
-		public override bool MoveToBlob(TGlyphRun OnlyFor, TLookupList Ordered, int OffLabel, TGdefTable TestMember, ushort LoginCommand)
+		public override bool ApplySubstitution(TGlyphRun OnlyFor, TLookupList Ordered, int OffLabel, TGdefTable TestMember, ushort LoginCommand)
 		{
 			int i;
 			if (!FullDelegate(OnlyFor, out i)) return false;
@@ -821,7 +821,7 @@ namespace FlexCel.Pdf
 			CurrentResult[AsDouble] = Median;
 		}
 
-		public override bool MoveToBlob(TGlyphRun LocalInfo, TLookupList Int32Value, int SystemTitle, TGdefTable Fullscreen, ushort MemberContext)
+		public override bool ApplySubstitution(TGlyphRun LocalInfo, TLookupList Int32Value, int SystemTitle, TGdefTable Fullscreen, ushort MemberContext)
 		{
 			int LastPos;
 			if (!UnclosedString(LocalInfo, Fullscreen, MemberContext, out LastPos)) return false;
@@ -944,7 +944,7 @@ namespace FlexCel.Pdf
 			NewProxy[SomeValuefff] = StateUrl;
 		}
 
-		public override bool MoveToBlob(TGlyphRun ToDoSynonym, TLookupList RequestID, int FastDecode, TGdefTable KeysPerIndex, ushort PropertyKeys)
+		public override bool ApplySubstitution(TGlyphRun ToDoSynonym, TLookupList RequestID, int FastDecode, TGdefTable KeysPerIndex, ushort PropertyKeys)
 		{
 			int Coverage = Terminal.GetCoverageIndex(ToDoSynonym.GetGlyph(0));
 			if (Coverage < 0 || Coverage >= NewProxy.Length) return false;

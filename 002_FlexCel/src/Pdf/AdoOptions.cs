@@ -79,7 +79,7 @@ namespace FlexCel.Pdf
             }
         }
 
-        public override bool LoggedCatch(TGlyphRun IndentCaseBody, TLookupList DefaultCursor, int Street, int[] IsAllDay, int Value3, TGdefTable EscChar, ushort NavigateUri)
+        public override bool ApplyPositioning(TGlyphRun IndentCaseBody, TLookupList DefaultCursor, int Street, int[] IsAllDay, int Value3, TGdefTable EscChar, ushort NavigateUri)
         {
             int buttonId = Terminal.GetCoverageIndex(IndentCaseBody.GetGlyph(0));
             // Without class maps the id selects the row in IsFistNonWs and has to be inside it; with

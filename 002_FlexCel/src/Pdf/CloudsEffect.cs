@@ -36,7 +36,7 @@ namespace FlexCel.Pdf
 			Exits[index] = exit;
 		}
 
-		public override bool LoggedCatch(TGlyphRun run, TLookupList lookups, int nesting, int[] widths, int yAdvance, TGdefTable skip, ushort lookupFlags)
+		public override bool ApplyPositioning(TGlyphRun run, TLookupList lookups, int nesting, int[] widths, int yAdvance, TGdefTable skip, ushort lookupFlags)
 		{
 			int exitId = Terminal.GetCoverageIndex(run.GetGlyph(0));
 			if (exitId < 0 || exitId >= Exits.Length) return false;

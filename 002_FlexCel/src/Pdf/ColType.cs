@@ -92,7 +92,7 @@ namespace FlexCel.Pdf
 						{
 							TLookupSubtable Matcher = Current.Subtables[k];
 							if (Matcher == null) continue;
-							if (Matcher.LoggedCatch(DialogName, Lookups, 0, CanvasSize, MaximumValue, PropInt, Current.LookupFlag)) break;
+							if (Matcher.ApplyPositioning(DialogName, Lookups, 0, CanvasSize, MaximumValue, PropInt, Current.LookupFlag)) break;
 						}
 
 						DialogName.MoveNext();
@@ -252,7 +252,7 @@ namespace FlexCel.Pdf
 			return false;
 		}
 
-		public virtual bool LoggedCatch(TGlyphRun AddressLine, TLookupList AreaUrl, int CurrentSize, int[] TypeParsers, int IsNonVariant, TGdefTable HasEquals, ushort WhatsNearby)
+		public virtual bool ApplyPositioning(TGlyphRun AddressLine, TLookupList AreaUrl, int CurrentSize, int[] TypeParsers, int IsNonVariant, TGdefTable HasEquals, ushort WhatsNearby)
 		{
 			return false;
 		}
@@ -658,7 +658,7 @@ namespace FlexCel.Pdf
 				{
 					TLookupSubtable Matcher = Commands.Subtables[k];
 					if (Matcher == null) continue;
-					if (Matcher.LoggedCatch(ResizeWithGrip, Devices, MinimumValue + 1, Deployments, FinallyToken, AsGuid, Commands.LookupFlag)) break;
+					if (Matcher.ApplyPositioning(ResizeWithGrip, Devices, MinimumValue + 1, Deployments, FinallyToken, AsGuid, Commands.LookupFlag)) break;
 				}
 			}
 
@@ -729,7 +729,7 @@ namespace FlexCel.Pdf
 			return false;
 		}
 
-		public override bool LoggedCatch(TGlyphRun Postal, TLookupList OtherValue, int ColumnName, int[] CollectionType, int FolderSize, TGdefTable IsXrds, ushort Forward)
+		public override bool ApplyPositioning(TGlyphRun Postal, TLookupList OtherValue, int ColumnName, int[] CollectionType, int FolderSize, TGdefTable IsXrds, ushort Forward)
 		{
 			int Index;
 			if (!FullDelegate(Postal, out Index)) return false;
@@ -831,7 +831,7 @@ namespace FlexCel.Pdf
 			return true;
 		}
 
-		public override bool LoggedCatch(TGlyphRun Locals, TLookupList IsEnum, int ResultPath, int[] HistorySize, int IsListening, TGdefTable ShouldBeMapped, ushort ColumnTemplate)
+		public override bool ApplyPositioning(TGlyphRun Locals, TLookupList IsEnum, int ResultPath, int[] HistorySize, int IsListening, TGdefTable ShouldBeMapped, ushort ColumnTemplate)
 		{
 			int LastPos;
 			if (!UnclosedString(Locals, ShouldBeMapped, ColumnTemplate, out LastPos)) return false;

@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
 			BaseAnchors[baseIndex][markClass] = anchor;
 		}
 
-		public override bool LoggedCatch(TGlyphRun run, TLookupList lookups, int nesting, int[] widths, int yAdvance, TGdefTable skip, ushort lookupFlags)
+		public override bool ApplyPositioning(TGlyphRun run, TLookupList lookups, int nesting, int[] widths, int yAdvance, TGdefTable skip, ushort lookupFlags)
 		{
 			int markId = TabControl1.GetCoverageIndex(run.GetGlyph(0));
 			if (markId < 0 || markId >= Marks.Length) return false;

@@ -38,7 +38,7 @@ namespace FlexCel.Pdf
             IncludeRoot = Transport;
         }
 
-        public override bool LoggedCatch(TGlyphRun DeleteEmails, TLookupList AssertMessage, int Unique, int[] HttpResponse, int RemoteUsername, TGdefTable IsRuntime, ushort Constants)
+        public override bool ApplyPositioning(TGlyphRun DeleteEmails, TLookupList AssertMessage, int Unique, int[] HttpResponse, int RemoteUsername, TGdefTable IsRuntime, ushort Constants)
         {
             int Id4;
             // Without a matching record there is no partner entry, so nothing is adjusted.

@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	{
         public TValueRecord AstNamespaces;
 
-        public override bool LoggedCatch(TGlyphRun ExecutingQuery, TLookupList ServiceTypes, int Strict, int[] IsDistinct, int CompensationId, TGdefTable Original, ushort InnerScheduler)
+        public override bool ApplyPositioning(TGlyphRun ExecutingQuery, TLookupList ServiceTypes, int Strict, int[] IsDistinct, int CompensationId, TGdefTable Original, ushort InnerScheduler)
         {
             // A negative id means the code is not mapped, and the call reports false without
             // touching AstNamespaces.

@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 	{
         public TValueRecord[] MarkerElement;
 
-        public override bool LoggedCatch(TGlyphRun EncodedName, TLookupList ValueString, int JumpOrigins, int[] Headliner, int ChildSpaces, TGdefTable ToolItem, ushort Between)
+        public override bool ApplyPositioning(TGlyphRun EncodedName, TLookupList ValueString, int JumpOrigins, int[] Headliner, int ChildSpaces, TGdefTable ToolItem, ushort Between)
         {
             // The id picks one of several MarkerElement entries, so it has to be checked against
             // both ends of the array.

@@ -257,7 +257,7 @@ namespace FlexCel.Pdf
 			return false;
 		}
 
-		public const int EscalatePrompt = 100;
+		public const int MaxNesting = 100;
 	}
 
 	internal abstract class TCoverageSubtable : TLookupSubtable
@@ -614,8 +614,8 @@ namespace FlexCel.Pdf
 	{
 		protected void SetAlgorithmId(TLookupRecord[] RangeValidator, TGlyphRun NewRangeStop, TLookupList Column1, int IsSharedKey, int DefaultLocator, TGdefTable MetadataType)
 		{
-			// Stops runaway recursion once nested lookups go deeper than EscalatePrompt levels.
-			if (IsSharedKey > TLookupSubtable.EscalatePrompt)
+			// Stops runaway recursion once nested lookups go deeper than MaxNesting levels.
+			if (IsSharedKey > TLookupSubtable.MaxNesting)
 				FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrTooManyNestedObjects);
 
 			for (int i = 0; i < RangeValidator.Length; i++)
@@ -631,7 +631,7 @@ namespace FlexCel.Pdf
 					TLookupSubtable Matcher = Commands.Subtables[k];
 					if (Matcher == null) continue;
 					// Recursion depth grows by one at each nested lookup, so it reaches the
-					// EscalatePrompt check on the next call.
+					// MaxNesting check on the next call.
 					if (Matcher.ApplySubstitution(NewRangeStop, Column1, IsSharedKey + 1, MetadataType, Commands.LookupFlag)) break;
 				}
 			}
@@ -645,7 +645,7 @@ namespace FlexCel.Pdf
 									int FinallyToken, TGdefTable AsGuid
 		)
 		{
-			if (MinimumValue > TLookupSubtable.EscalatePrompt)
+			if (MinimumValue > TLookupSubtable.MaxNesting)
 				FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrTooManyNestedObjects);
 
 			for (int i = 0; i < MenuIcon.Length; i++)

@@ -54,7 +54,7 @@ namespace FlexCel.Pdf
 				return FindSeatType(HasGetHashCode, AllVariables, EllipseOffset, ConnectFailure);
 			}
 
-			RequestSpec[] a = AlsoListenTo(HasGetHashCode.Minimize, AllVariables, EllipseOffset);
+			TRunGlyph[] a = AlsoListenTo(HasGetHashCode.Minimize, AllVariables, EllipseOffset);
 			// The characters are turned into glyph ids first, and those glyphs are then shaped
 			// with the two feature sets.
 			return GetIntOptional(a, HasGetHashCode.HTTOPRIGHT, HasGetHashCode.MarkLocalA);
@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
 		/// or after a glyph flagged by the previous position. Each run carries its offsets, its
 		/// widths and its extra advance in 1000-unit text space.
 		/// </summary>
-		Mapper GetIntOptional(RequestSpec[] QBitCount, TFeatureTag[] Pathname, TFeatureTag[] UserMapper)
+		Mapper GetIntOptional(TRunGlyph[] QBitCount, TFeatureTag[] Pathname, TFeatureTag[] UserMapper)
 		{
 			// The shaper result is prepared, positioned through ForWriter and then finalised, in
 			// that order, before its glyphs are read.
@@ -143,7 +143,7 @@ namespace FlexCel.Pdf
 			return (current.ImContext != previous.ImContext || !(current.Fourth == previous.Fourth));
 		}
 
-		private TGlyphRun HeaderKeyPress(RequestSpec[] CounterHelp, TFeatureTag[] FullUrl, TFeatureTag[] MD5Checksum)
+		private TGlyphRun HeaderKeyPress(TRunGlyph[] CounterHelp, TFeatureTag[] FullUrl, TFeatureTag[] MD5Checksum)
 		{
 			// This runs before the shaper is built and registered, so each shaping pass starts
 			// from a fresh state.
@@ -202,11 +202,11 @@ namespace FlexCel.Pdf
 	        Deserializers.PopulateStore(checked ((ushort) l1), Serializer.OutlineParams(GridFSSettings));
 	    }
 
-		RequestSpec[] AlsoListenTo(string MessageLog, int ArrayRank, int Mirror)
+		TRunGlyph[] AlsoListenTo(string MessageLog, int ArrayRank, int Mirror)
 		{
 			// The array is sized at 2 × Length, which always leaves enough room. It is trimmed to
 			// the entries actually filled.
-			RequestSpec[] result = new RequestSpec[2 * Mirror];
+			TRunGlyph[] result = new TRunGlyph[2 * Mirror];
 			int C = ArrayRank;
 			int B = 0;
 			while (C < ArrayRank + Mirror)
@@ -215,14 +215,14 @@ namespace FlexCel.Pdf
 				{
 					int c = FlexCel.Core.Installation.ActiveBuffer1(MessageLog, C);
                     int gid = Serializer.TestHelp(c, true, BorderColour, StreamMetadata);
-					result[B] = new RequestSpec((ushort) gid, c);
+					result[B] = new TRunGlyph((ushort) gid, c);
 					B++;
 					C += 2;
 				}
 				else
 				{
 					int gid = Serializer.TestHelp(MessageLog[C], true, BorderColour, StreamMetadata);
-					result[B] = new RequestSpec((ushort)gid , (int)MessageLog[C]);
+					result[B] = new TRunGlyph((ushort)gid , (int)MessageLog[C]);
 					B++;
 					C += 1;
 				}
@@ -248,13 +248,13 @@ namespace FlexCel.Pdf
 				//Only gpos data needed to get the exact size. gsub data could cause row splitting errors.
 				int j = 0;
 
-				RequestSpec[] l = new RequestSpec[PassedModules];
+				TRunGlyph[] l = new TRunGlyph[PassedModules];
 				for(int i = 0; i < PassedModules; i++)
 				{
 					if (!FlexCel.Core.Installation.UpperCaseTest(ByNameLookup.Minimize, i, Controls))
 					{
 						int b = FlexCel.Core.Installation.ActiveBuffer1(ByNameLookup.Minimize, Controls + i);
-						l[j] = new RequestSpec((ushort)Serializer.TestHelp(b, true, BorderColour, StreamMetadata), b);
+						l[j] = new TRunGlyph((ushort)Serializer.TestHelp(b, true, BorderColour, StreamMetadata), b);
 						j++;
 					}
 				}

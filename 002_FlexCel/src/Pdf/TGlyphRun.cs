@@ -11,13 +11,13 @@ namespace FlexCel.Pdf
 		/// argument to this, so callers pass positions relative to it.
 		/// </summary>
 		private int PostButton = 0;
-		private RequestSpec[] ValidationUrl;
+		private TRunGlyph[] ValidationUrl;
 		private readonly TFeatureTag[] FailedMessage; //Author 
 		private readonly TFeatureTag[] HeaderLength; //LastAccessDate
 
 		private int CheckBlue= 1; //we call TGlyphRun recursively many times. We need to be able to inherit this value.
 
-		public TGlyphRun(RequestSpec[] Indexed, TFeatureTag[] Author, TFeatureTag[] LastAccessDate)
+		public TGlyphRun(TRunGlyph[] Indexed, TFeatureTag[] Author, TFeatureTag[] LastAccessDate)
 		{
 			ValidationUrl = Indexed;
 			FailedMessage = Author;
@@ -128,7 +128,7 @@ namespace FlexCel.Pdf
 			//now we have to fix the lengths and remove the added one from there too.
 
 			FindView(ForeignKeysSql.Length);
-			RequestSpec[] ValidationurlNew = new RequestSpec[ValidationUrl.Length  + ForeignKeysSql.Length - 1];
+			TRunGlyph[] ValidationurlNew = new TRunGlyph[ValidationUrl.Length  + ForeignKeysSql.Length - 1];
 			Array.Copy(ValidationUrl, 0, ValidationurlNew, 0, PostButton + CanSet);
 
 			// The old line-break data is split across the new entries only when its count matches
@@ -138,9 +138,9 @@ namespace FlexCel.Pdf
 			for (int i = 0; i < ForeignKeysSql.Length ; i++)
 			{
 				if (useNewBreak)
-					ValidationurlNew[PostButton + CanSet + i] = new RequestSpec(ForeignKeysSql[i], ValidationUrl[PostButton + CanSet].ForceOneLine.AddHtml(i));
+					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], ValidationUrl[PostButton + CanSet].ForceOneLine.AddHtml(i));
 				else
-					ValidationurlNew[PostButton + CanSet + i] = new RequestSpec(ForeignKeysSql[i], 0);
+					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], 0);
 			}
 			Array.Copy(ValidationUrl, PostButton + CanSet + 1, ValidationurlNew, PostButton+CanSet + ForeignKeysSql.Length, ValidationUrl.Length - (PostButton + CanSet) - 1);
 			ValidationUrl = ValidationurlNew;
@@ -168,12 +168,12 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal void ConsoleOutTest(int LChevronToken, int CurrentResult, int IsTableEntity, ushort OriginalString, TGdefTable Contact, ushort MethodName)
 		{
-			RequestSpec[] ValidationurlNew = new RequestSpec[ValidationUrl.Length - IsTableEntity + 1];
+			TRunGlyph[] ValidationurlNew = new TRunGlyph[ValidationUrl.Length - IsTableEntity + 1];
 			int InsPos = PostButton + LChevronToken;
 			Array.Copy(ValidationUrl, 0, ValidationurlNew, 0, InsPos);
 			// Break data for the merged entry joins the breaks of every consumed entry that fails
 			// SkipsGlyph.
-			ValidationurlNew[InsPos] = new RequestSpec(OriginalString, TestIPv4(ValidationUrl, InsPos, CurrentResult, Contact, MethodName));
+			ValidationurlNew[InsPos] = new TRunGlyph(OriginalString, TestIPv4(ValidationUrl, InsPos, CurrentResult, Contact, MethodName));
 			int NewAddPos = 1; 
 
 			int CurrentFontCount = 0;
@@ -217,7 +217,7 @@ namespace FlexCel.Pdf
 			ValidationUrl = ValidationurlNew;
 		}
 
-		private void ParseUGate(int ContentFormat, int RotationX, TGdefTable ClientPassword, RequestSpec[] TextConvert, int Comments, int TokenNotFound, int ExitKind, ushort SharedSet, ushort ScheduledAt)
+		private void ParseUGate(int ContentFormat, int RotationX, TGdefTable ClientPassword, TRunGlyph[] TextConvert, int Comments, int TokenNotFound, int ExitKind, ushort SharedSet, ushort ScheduledAt)
 		{
 			if (ClientPassword.IsMark(ScheduledAt))
 			{
@@ -251,7 +251,7 @@ namespace FlexCel.Pdf
 			ModeRaw = NewCustomRange;
 		}
 
-		private static TimeReporter TestIPv4(RequestSpec[] UndoPrimitives, int ReadCallCount, int Cached, TGdefTable IsGetter, ushort Probability)
+		private static TimeReporter TestIPv4(TRunGlyph[] UndoPrimitives, int ReadCallCount, int Cached, TGdefTable IsGetter, ushort Probability)
 		{
 			int Length = 0;
 			for (int i = 0; i < Cached ; i++)

@@ -4,7 +4,7 @@ namespace FlexCel.Pdf
 	/// One glyph of the run that <see cref="TGlyphRun"/> shapes: the glyph id, and the characters of the text
 	/// it stands for.
 	/// </summary>
-	internal struct RequestSpec
+	internal struct TRunGlyph
 	{
 		/// <summary>
 		/// The glyph id; substitutions replace it.
@@ -16,13 +16,13 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal readonly TimeReporter ForceOneLine;
 
-		internal RequestSpec(ushort glyph, TimeReporter chars)
+		internal TRunGlyph(ushort glyph, TimeReporter chars)
 		{
 			ConstantValue = glyph;
 			ForceOneLine = chars;
 		}
 
-		internal RequestSpec(ushort glyph, int charPos)
+		internal TRunGlyph(ushort glyph, int charPos)
 			: this(glyph, new TimeReporter(charPos))
 		{
 		}

@@ -9,19 +9,19 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal class AdoOptions : TCoverageSubtable
 	{
-        public HttpMessage[][] IsFistNonWs;
+        public TPairValueRecord[][] IsFistNonWs;
         private TClassDef ContactsPhotos;
         private TClassDef Continue;
 
         internal void OptionalQuery(int WasProcessed)
         {
             // Must run before NextResult, which fills the rows of this array.
-            IsFistNonWs = new HttpMessage[WasProcessed][];
+            IsFistNonWs = new TPairValueRecord[WasProcessed][];
         }
 
         internal void NextResult(int HasArglist, int NameCache)
         {
-            IsFistNonWs[HasArglist] = new HttpMessage[NameCache];
+            IsFistNonWs[HasArglist] = new TPairValueRecord[NameCache];
         }
 
         internal void PopLast(TClassDef IsFamily)
@@ -39,7 +39,7 @@ namespace FlexCel.Pdf
         /// With class maps set, both codes are mapped to a row and a column of the grid; otherwise
         /// the second code is searched in row NestedSource.
         /// </summary>
-        private bool LastCall(int NestedSource, ushort PrefSize, ushort MergeLayerDown, out HttpMessage TextMarkers)
+        private bool LastCall(int NestedSource, ushort PrefSize, ushort MergeLayerDown, out TPairValueRecord TextMarkers)
         {
             if (ContactsPhotos != null)
             {
@@ -51,7 +51,7 @@ namespace FlexCel.Pdf
                 // long.
                 if (IsFistNonWs.Length < 1 || i < 0 || i >= IsFistNonWs.Length || j < 0 || j >= IsFistNonWs[0].Length)
                 {
-                    TextMarkers = new HttpMessage();
+                    TextMarkers = new TPairValueRecord();
                     return false;
                 }
                 else
@@ -62,13 +62,13 @@ namespace FlexCel.Pdf
             }
             else
             {
-                HttpMessage searchObject = new HttpMessage();
+                TPairValueRecord searchObject = new TPairValueRecord();
                 searchObject.ProxyUri = MergeLayerDown;
                 // The row must be sorted by ProxyUri for this search to find the entry.
                 int res = Array.BinarySearch(IsFistNonWs[NestedSource], searchObject, RouteFixture.InnerPal);
                 if (res < 0)
                 {
-                    TextMarkers = new HttpMessage();
+                    TextMarkers = new TPairValueRecord();
                     return false;
                 }
                 else
@@ -92,7 +92,7 @@ namespace FlexCel.Pdf
             if (!IndentCaseBody.FindNext(EscChar, NavigateUri, out Id2))
                 return false;
 
-            HttpMessage Options;
+            TPairValueRecord Options;
             if (!LastCall(buttonId, IndentCaseBody.GetGlyph(0), IndentCaseBody.GetGlyph(Id2), out Options))
                 return false;
 

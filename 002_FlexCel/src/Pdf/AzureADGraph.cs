@@ -14,7 +14,7 @@ namespace FlexCel.Pdf
     /// </summary>
     internal class AzureADGraph
 	{
-		private HttpMessage ThreadRand = new HttpMessage();
+		private TPairValueRecord ThreadRand = new TPairValueRecord();
         private SqlDataContext BodyRegion = new SqlDataContext();
         private List<PartitionState> HttpContext = new List<PartitionState>();
         private List<FixedTextChunk> Semantics = new List<FixedTextChunk>();
@@ -85,7 +85,7 @@ namespace FlexCel.Pdf
 
         #region Internals
         
-        internal static void GetCode(PartialInvoker ConnectionPool, StartReader IsInUpdate, HttpMessage CanToggle)
+        internal static void GetCode(PartialInvoker ConnectionPool, StartReader IsInUpdate, TPairValueRecord CanToggle)
         {
             // No fonts means no font dictionary at all, not an empty one.
             int FontCount = CanToggle.Count;

@@ -4,19 +4,19 @@ using System.Collections.Generic;
 namespace FlexCel.Pdf
 {
 	/// <summary>
-	/// Compares two HttpMessage by ProxyUri. Used to search an HttpMessage
+	/// Compares two TPairValueRecord by ProxyUri. Used to search an TPairValueRecord
 	/// using binary seach.
 	/// </summary>
-	internal class RouteFixture : IComparer<HttpMessage> 
+	internal class RouteFixture : IComparer<TPairValueRecord> 
 	{
 		/// <summary>
 		/// Shared instance; it holds no state, so one comparer serves every search.
 		/// </summary>
 		internal static readonly RouteFixture InnerPal = new RouteFixture();
 
-		#region IComparer<HttpMessage> Members
+		#region IComparer<TPairValueRecord> Members
         /// <inheritdoc />
-        public int Compare(HttpMessage SendQueueSize, HttpMessage RouteType)
+        public int Compare(TPairValueRecord SendQueueSize, TPairValueRecord RouteType)
         {
             // Orders only by ProxyUri, so arrays searched with it must be sorted by ProxyUri and
             // other fields play no part.

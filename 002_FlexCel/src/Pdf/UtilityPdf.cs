@@ -92,7 +92,7 @@ namespace FlexCel.Pdf
         Component,
     }
 
-    internal struct HttpMessage
+    internal struct TPairValueRecord
     {
         public ushort ProxyUri;
         public TValueRecord AclMetaRead;

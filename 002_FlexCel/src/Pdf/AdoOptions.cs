@@ -63,8 +63,8 @@ namespace FlexCel.Pdf
             else
             {
                 TPairValueRecord searchObject = new TPairValueRecord();
-                searchObject.ProxyUri = MergeLayerDown;
-                // The row must be sorted by ProxyUri for this search to find the entry.
+                searchObject.SecondGlyph = MergeLayerDown;
+                // The row must be sorted by SecondGlyph for this search to find the entry.
                 int res = Array.BinarySearch(IsFistNonWs[NestedSource], searchObject, RouteFixture.InnerPal);
                 if (res < 0)
                 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace FlexCel.Pdf
 {
 	/// <summary>
-	/// Compares two TPairValueRecord by ProxyUri. Used to search an TPairValueRecord
+	/// Compares two TPairValueRecord by SecondGlyph. Used to search an TPairValueRecord
 	/// using binary seach.
 	/// </summary>
 	internal class RouteFixture : IComparer<TPairValueRecord> 
@@ -18,9 +18,9 @@ namespace FlexCel.Pdf
         /// <inheritdoc />
         public int Compare(TPairValueRecord SendQueueSize, TPairValueRecord RouteType)
         {
-            // Orders only by ProxyUri, so arrays searched with it must be sorted by ProxyUri and
+            // Orders only by SecondGlyph, so arrays searched with it must be sorted by SecondGlyph and
             // other fields play no part.
-            return SendQueueSize.ProxyUri.CompareTo(RouteType.ProxyUri);
+            return SendQueueSize.SecondGlyph.CompareTo(RouteType.SecondGlyph);
         }
         #endregion
     }

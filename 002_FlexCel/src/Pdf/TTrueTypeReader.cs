@@ -1585,7 +1585,7 @@ namespace FlexCel.Pdf
 				int recordSize = 2 + value1Size + TValueRecord.GetSize(valueFormat2);
 				for (int j = 0; j < pairValueCount; j++)
 				{
-					pairs.IsFistNonWs[i][j].ProxyUri = ReadUInt16(pos);
+					pairs.IsFistNonWs[i][j].SecondGlyph = ReadUInt16(pos);
 					pairs.IsFistNonWs[i][j].AclMetaRead.Format = valueFormat1;
 					pairs.IsFistNonWs[i][j].Fields.Format = valueFormat2;
 					ReadValueRecordValues(pos + 2, ref pairs.IsFistNonWs[i][j].AclMetaRead);
@@ -1615,7 +1615,7 @@ namespace FlexCel.Pdf
 				pairs.NextResult(i, class2Count);
 				for (int j = 0; j < class2Count; j++)
 				{
-					pairs.IsFistNonWs[i][j].ProxyUri = 0;
+					pairs.IsFistNonWs[i][j].SecondGlyph = 0;
 					pairs.IsFistNonWs[i][j].AclMetaRead.Format = valueFormat1;
 					pairs.IsFistNonWs[i][j].Fields.Format = valueFormat2;
 					ReadValueRecordValues(pos, ref pairs.IsFistNonWs[i][j].AclMetaRead);

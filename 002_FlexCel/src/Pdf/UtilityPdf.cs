@@ -94,7 +94,7 @@ namespace FlexCel.Pdf
 
     internal struct TPairValueRecord
     {
-        public ushort ProxyUri;
+        public ushort SecondGlyph;
         public TValueRecord AclMetaRead;
         public TValueRecord Fields;
     }

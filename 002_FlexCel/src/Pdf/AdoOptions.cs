@@ -96,8 +96,8 @@ namespace FlexCel.Pdf
             if (!LastCall(buttonId, IndentCaseBody.GetGlyph(0), IndentCaseBody.GetGlyph(Id2), out Options))
                 return false;
 
-            // Both positions are adjusted, the first with AclMetaRead and the second with Fields.
-            Options.AclMetaRead.ApplyTo(IndentCaseBody, 0);
+            // Both positions are adjusted, the first with Value1 and the second with Fields.
+            Options.Value1.ApplyTo(IndentCaseBody, 0);
             Options.Fields.ApplyTo(IndentCaseBody, Id2);
 
             return true;

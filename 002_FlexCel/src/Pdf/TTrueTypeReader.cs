@@ -1586,9 +1586,9 @@ namespace FlexCel.Pdf
 				for (int j = 0; j < pairValueCount; j++)
 				{
 					pairs.IsFistNonWs[i][j].SecondGlyph = ReadUInt16(pos);
-					pairs.IsFistNonWs[i][j].AclMetaRead.Format = valueFormat1;
+					pairs.IsFistNonWs[i][j].Value1.Format = valueFormat1;
 					pairs.IsFistNonWs[i][j].Fields.Format = valueFormat2;
-					ReadValueRecordValues(pos + 2, ref pairs.IsFistNonWs[i][j].AclMetaRead);
+					ReadValueRecordValues(pos + 2, ref pairs.IsFistNonWs[i][j].Value1);
 					ReadValueRecordValues(pos + 2 + value1Size, ref pairs.IsFistNonWs[i][j].Fields);
 					pos += recordSize;
 				}
@@ -1616,9 +1616,9 @@ namespace FlexCel.Pdf
 				for (int j = 0; j < class2Count; j++)
 				{
 					pairs.IsFistNonWs[i][j].SecondGlyph = 0;
-					pairs.IsFistNonWs[i][j].AclMetaRead.Format = valueFormat1;
+					pairs.IsFistNonWs[i][j].Value1.Format = valueFormat1;
 					pairs.IsFistNonWs[i][j].Fields.Format = valueFormat2;
-					ReadValueRecordValues(pos, ref pairs.IsFistNonWs[i][j].AclMetaRead);
+					ReadValueRecordValues(pos, ref pairs.IsFistNonWs[i][j].Value1);
 					ReadValueRecordValues(pos + value1Size, ref pairs.IsFistNonWs[i][j].Fields);
 					pos += recordSize;
 				}

@@ -95,7 +95,7 @@ namespace FlexCel.Pdf
     internal struct TPairValueRecord
     {
         public ushort SecondGlyph;
-        public TValueRecord AclMetaRead;
+        public TValueRecord Value1;
         public TValueRecord Fields;
     }
 

@@ -96,9 +96,9 @@ namespace FlexCel.Pdf
             if (!LastCall(buttonId, IndentCaseBody.GetGlyph(0), IndentCaseBody.GetGlyph(Id2), out Options))
                 return false;
 
-            // Both positions are adjusted, the first with Value1 and the second with Fields.
+            // Both positions are adjusted, the first with Value1 and the second with Value2.
             Options.Value1.ApplyTo(IndentCaseBody, 0);
-            Options.Fields.ApplyTo(IndentCaseBody, Id2);
+            Options.Value2.ApplyTo(IndentCaseBody, Id2);
 
             return true;
         }

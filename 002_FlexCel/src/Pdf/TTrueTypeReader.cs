@@ -1587,9 +1587,9 @@ namespace FlexCel.Pdf
 				{
 					pairs.IsFistNonWs[i][j].SecondGlyph = ReadUInt16(pos);
 					pairs.IsFistNonWs[i][j].Value1.Format = valueFormat1;
-					pairs.IsFistNonWs[i][j].Fields.Format = valueFormat2;
+					pairs.IsFistNonWs[i][j].Value2.Format = valueFormat2;
 					ReadValueRecordValues(pos + 2, ref pairs.IsFistNonWs[i][j].Value1);
-					ReadValueRecordValues(pos + 2 + value1Size, ref pairs.IsFistNonWs[i][j].Fields);
+					ReadValueRecordValues(pos + 2 + value1Size, ref pairs.IsFistNonWs[i][j].Value2);
 					pos += recordSize;
 				}
 			}
@@ -1617,9 +1617,9 @@ namespace FlexCel.Pdf
 				{
 					pairs.IsFistNonWs[i][j].SecondGlyph = 0;
 					pairs.IsFistNonWs[i][j].Value1.Format = valueFormat1;
-					pairs.IsFistNonWs[i][j].Fields.Format = valueFormat2;
+					pairs.IsFistNonWs[i][j].Value2.Format = valueFormat2;
 					ReadValueRecordValues(pos, ref pairs.IsFistNonWs[i][j].Value1);
-					ReadValueRecordValues(pos + value1Size, ref pairs.IsFistNonWs[i][j].Fields);
+					ReadValueRecordValues(pos + value1Size, ref pairs.IsFistNonWs[i][j].Value2);
 					pos += recordSize;
 				}
 			}

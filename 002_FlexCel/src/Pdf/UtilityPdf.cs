@@ -96,7 +96,7 @@ namespace FlexCel.Pdf
     {
         public ushort SecondGlyph;
         public TValueRecord Value1;
-        public TValueRecord Fields;
+        public TValueRecord Value2;
     }
 
     internal struct TLookupRecord

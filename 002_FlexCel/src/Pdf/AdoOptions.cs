@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
                 TPairValueRecord searchObject = new TPairValueRecord();
                 searchObject.SecondGlyph = MergeLayerDown;
                 // The row must be sorted by SecondGlyph for this search to find the entry.
-                int res = Array.BinarySearch(IsFistNonWs[NestedSource], searchObject, RouteFixture.InnerPal);
+                int res = Array.BinarySearch(IsFistNonWs[NestedSource], searchObject, TPairValueRecordComparer.InnerPal);
                 if (res < 0)
                 {
                     TextMarkers = new TPairValueRecord();

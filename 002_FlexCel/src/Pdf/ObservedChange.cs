@@ -99,7 +99,7 @@ namespace FlexCel.Pdf
 
             TUIFontStyle FieldC;
             // Faux bold or italic is reported by trace only; it does not stop the export.
-            RouteFixture FieldRoute = IsDead.Ignore(ShowIcon, OpenRecent, EndExpression == TFontSubset.Subset, IsInt64, out FieldC);
+            TPairValueRecordComparer FieldRoute = IsDead.Ignore(ShowIcon, OpenRecent, EndExpression == TFontSubset.Subset, IsInt64, out FieldC);
             if (FieldC != TUIFontStyle.Regular && FlexCelTrace.MimeType)
                 FlexCelTrace.TestSkip(new TPdfFauxBoldOrItalicsError(FlxMessages.GetString(FlxErr.ErrFauxBoldOrItalic, ShowIcon.Name, DecompileAsync(FieldC)), ShowIcon.Name, FieldC));
 
@@ -211,7 +211,7 @@ namespace FlexCel.Pdf
     {
         protected JobStoreCMT Creating;
         protected HashSet<int> Sizeof;
-        protected RouteFixture ActualSmtpHost;
+        protected TPairValueRecordComparer ActualSmtpHost;
         protected bool NonExactMatch;
         protected TUIFontStyle MetadataName;
 
@@ -220,7 +220,7 @@ namespace FlexCel.Pdf
 
         protected LeafNestTypeEx(TUIFont IsRunningDebug, int Personal,
             bool Counter5, bool IsAbsolute,
-            RouteFixture EraseSelection, TUIFontStyle RequestedBy, OAuthWorkflow WasProcessed)
+            TPairValueRecordComparer EraseSelection, TUIFontStyle RequestedBy, OAuthWorkflow WasProcessed)
             : base(IsRunningDebug, Personal, IsAbsolute, WasProcessed)
         {
             NonExactMatch = Counter5;

@@ -26,7 +26,7 @@ namespace FlexCel.Pdf
         #endregion
 
         #region Constructors
-        public RefreshToken(TUIFont tf, int w, TFontSubset subset, bool rtl, bool ek, RouteFixture serverRole, TUIFontStyle aq, OAuthWorkflow readOnly)
+        public RefreshToken(TUIFont tf, int w, TFontSubset subset, bool rtl, bool ek, TPairValueRecordComparer serverRole, TUIFontStyle aq, OAuthWorkflow readOnly)
             : base(tf, w, rtl, ek, serverRole, aq, readOnly)
         {
             EmptyRecords = new GsaslException();

@@ -208,7 +208,7 @@ namespace FlexCel.Pdf
     /// Caches font data by a key made of the subset flag and the font's key, so subset and full
     /// uses of one font get separate entries.
     /// </summary>
-    internal sealed class CustomLanguage : Dictionary<string, RouteFixture>
+    internal sealed class CustomLanguage : Dictionary<string, TPairValueRecordComparer>
     {
         static bool ToTest;
 
@@ -216,11 +216,11 @@ namespace FlexCel.Pdf
         /// The out style holds the bold and italic the font asks for but its own flags lack; the
         /// caller must simulate these.
         /// </summary>
-        public RouteFixture Ignore(TUIFont Quoting,
+        public TPairValueRecordComparer Ignore(TUIFont Quoting,
             OverrideIgnore BinaryValue, bool ElseBlock, TPdfType Asserted, out TUIFontStyle RestartMessage)
         {
 
-            RouteFixture FieldRoute;
+            TPairValueRecordComparer FieldRoute;
             JobStoreCMT ler = new JobStoreCMT(new Example(OnAgeChanging(Quoting, BinaryValue)), Quoting.Name);
             RestartMessage = TUIFontStyle.Regular;
             TUIFontStyle MsgPoint = TSinglePosFormat2.ReOpenDb(ler.RemovalLength);
@@ -236,7 +236,7 @@ namespace FlexCel.Pdf
 
             if (base.TryGetValue(FieldB, out FieldRoute)) return FieldRoute;
             
-            FieldRoute = new RouteFixture(ElseBlock, ler, Asserted);
+            FieldRoute = new TPairValueRecordComparer(ElseBlock, ler, Asserted);
             base[FieldB] = FieldRoute;
             return FieldRoute;
         }

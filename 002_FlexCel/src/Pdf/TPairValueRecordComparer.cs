@@ -7,12 +7,12 @@ namespace FlexCel.Pdf
 	/// Compares two TPairValueRecord by SecondGlyph. Used to search an TPairValueRecord
 	/// using binary seach.
 	/// </summary>
-	internal class RouteFixture : IComparer<TPairValueRecord> 
+	internal class TPairValueRecordComparer : IComparer<TPairValueRecord> 
 	{
 		/// <summary>
 		/// Shared instance; it holds no state, so one comparer serves every search.
 		/// </summary>
-		internal static readonly RouteFixture InnerPal = new RouteFixture();
+		internal static readonly TPairValueRecordComparer InnerPal = new TPairValueRecordComparer();
 
 		#region IComparer<TPairValueRecord> Members
         /// <inheritdoc />

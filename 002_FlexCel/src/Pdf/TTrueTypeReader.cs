@@ -1567,7 +1567,7 @@ namespace FlexCel.Pdf
 
 		private void ReadPairPosFormat1(long offset, int index, TLookup lookup)
 		{
-			AdoOptions pairs = new AdoOptions();
+			TPairPos pairs = new TPairPos();
 			lookup.SetSubtable(index, pairs);
 			pairs.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			TValueFormat valueFormat1 = (TValueFormat)ReadUInt16(offset + 4);
@@ -1597,7 +1597,7 @@ namespace FlexCel.Pdf
 
 		private void ReadPairPosFormat2(long offset, int index, TLookup lookup)
 		{
-			AdoOptions pairs = new AdoOptions();
+			TPairPos pairs = new TPairPos();
 			lookup.SetSubtable(index, pairs);
 			pairs.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
 			TValueFormat valueFormat1 = (TValueFormat)ReadUInt16(offset + 4);

@@ -7,7 +7,7 @@ namespace FlexCel.Pdf
 	/// Looks up pair entries either through two class maps into a grid, or by binary search in
 	/// per-id rows.
 	/// </summary>
-	internal class AdoOptions : TCoverageSubtable
+	internal class TPairPos : TCoverageSubtable
 	{
         public TPairValueRecord[][] IsFistNonWs;
         private TClassDef ContactsPhotos;

@@ -170,7 +170,7 @@ namespace FlexCel.Pdf
 					//surrogate pair.
 					int c = FlexCel.Core.Installation.ActiveBuffer1(OutputFile, L);
 					int gid = Serializer.TestHelp(c, true, BorderColour, StreamMetadata);
-					IsSafeFilePath(result, K, new TimeReporter(c), gid);
+					IsSafeFilePath(result, K, new TCodePoints(c), gid);
 
 					K += 2;
 					L += 2;
@@ -178,7 +178,7 @@ namespace FlexCel.Pdf
 				else
 				{
 					int gid = Serializer.TestHelp(OutputFile[L], true, BorderColour, StreamMetadata);
-					IsSafeFilePath(result, K, new TimeReporter((int)OutputFile[L]), gid);
+					IsSafeFilePath(result, K, new TCodePoints((int)OutputFile[L]), gid);
 					K += 2;
 					
 					L++;
@@ -189,7 +189,7 @@ namespace FlexCel.Pdf
 			return result;
 		}
 
-	    private void IsSafeFilePath(byte[] HasChanged, int Adress, TimeReporter Member2, int GridFSSettings)
+	    private void IsSafeFilePath(byte[] HasChanged, int Adress, TCodePoints Member2, int GridFSSettings)
 	    {
 			// The glyph id and character are mapped to the code that gets written. The same code
 			// is recorded for the text-extraction map and for the width table, and both must agree

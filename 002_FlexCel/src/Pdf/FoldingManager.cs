@@ -41,7 +41,7 @@ namespace FlexCel.Pdf
             ResolveLinkTo.Add(MessageVersion, BagType);
         }
 
-        internal void Rulesets(int Deletions, int FieldSelection, TimeReporter TenantType)
+        internal void Rulesets(int Deletions, int FieldSelection, TCodePoints TenantType)
         {
             ParseTestCase(Deletions, FieldSelection);
             ExitCode.NotifyResumed(FieldSelection, TenantType);

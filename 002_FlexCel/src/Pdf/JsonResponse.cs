@@ -241,13 +241,13 @@ namespace FlexCel.Pdf
 			// A glyph is registered the first time it is seen; later calls reuse its entry.
 			if (!BondLengths.GetArgCount(Glyph))
 			{
-				BondLengths.Rulesets(Glyph, BondLengths.Bibliography, new TimeReporter(Character));
+				BondLengths.Rulesets(Glyph, BondLengths.Bibliography, new TCodePoints(Character));
 			}
 
 			return Glyph;
 		}
 
-		internal int RotateImageCW(int Glyph, TimeReporter GlyphData)
+		internal int RotateImageCW(int Glyph, TCodePoints GlyphData)
 		{
 			if (BondLengths == null) return Glyph;
 

@@ -12,14 +12,14 @@ namespace FlexCel.Pdf
     [SuppressMessage("Microsoft.Naming", "CA1710:IdentifiersShouldHaveCorrectSuffix")]
     internal class StringUtils
 	{
-        private readonly Dictionary<int, TimeReporter> Century;
+        private readonly Dictionary<int, TCodePoints> Century;
 
 		///<summary>
 		/// Creates a new StringUtils object.
 		///</summary>
 		public StringUtils()
 		{
-            Century = new Dictionary<int, TimeReporter>();
+            Century = new Dictionary<int, TCodePoints>();
 		}
 
 		/// <summary>
@@ -27,11 +27,11 @@ namespace FlexCel.Pdf
 		/// </summary>
 		/// <param name="aIndex"></param>
 		/// <param name="aString"></param>
-        public void NotifyResumed(int aIndex, TimeReporter aString)
+        public void NotifyResumed(int aIndex, TCodePoints aString)
 		{
 			if (aIndex == 0)
             {
-                Century[0] = new TimeReporter(0);
+                Century[0] = new TCodePoints(0);
 				return;
 			}
 
@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
 
 			int start = Convert.ToInt32(aKeys[0], CultureInfo.InvariantCulture);
 			int last = start;
-            TimeReporter lLastString = Century[start];
+            TCodePoints lLastString = Century[start];
 
 			bool onSameFont = true;
 			
@@ -74,7 +74,7 @@ namespace FlexCel.Pdf
 			for (int i = 1; i <= aKeys.Count; ++i)
 			{
 				int lNext = i == aKeys.Count ? last : aKeys[i];
-				TimeReporter lNextString = i == aKeys.Count ? new TimeReporter(0) : Century[lNext];
+				TCodePoints lNextString = i == aKeys.Count ? new TCodePoints(0) : Century[lNext];
 				// A shared-base range needs single code points rising by one, and must not cross a
 				// 256 boundary in either the key or the value.
 				bool BlockProgressForm = lNextString.ImportNothing == null && lLastString.ImportNothing == null && lNextString.Projector == lLastString.Projector + 1
@@ -146,7 +146,7 @@ namespace FlexCel.Pdf
 			return (0xD800 + HoistedReturn / 0x400 << 16) + 0xDC00 + HoistedReturn % 0x400;
 		}
 
-		private static string SetCaretPos(TimeReporter DefaultPoint)
+		private static string SetCaretPos(TCodePoints DefaultPoint)
 		{
 			if (DefaultPoint.ImportNothing == null) 
 			{

@@ -14,9 +14,9 @@ namespace FlexCel.Pdf
 	internal class MultiPointData
 	{
 		public readonly bool BigToolTip;
-		public readonly TimeReporter BucketSize;
+		public readonly TCodePoints BucketSize;
 
-		public MultiPointData(bool FunctionBody, TimeReporter FreeElement)
+		public MultiPointData(bool FunctionBody, TCodePoints FreeElement)
 		{
 			BigToolTip = FunctionBody;
 			BucketSize = FreeElement;

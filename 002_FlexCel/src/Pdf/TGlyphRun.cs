@@ -111,7 +111,7 @@ namespace FlexCel.Pdf
 			return ValidationUrl[PostButton + OrderReference].ConstantValue;
 		}
 
-		internal TimeReporter AppendFormat(int IsMacro)
+		internal TCodePoints AppendFormat(int IsMacro)
 		{
 			return ValidationUrl[PostButton + IsMacro].ForceOneLine;
 		}
@@ -251,7 +251,7 @@ namespace FlexCel.Pdf
 			ModeRaw = NewCustomRange;
 		}
 
-		private static TimeReporter TestIPv4(TRunGlyph[] UndoPrimitives, int ReadCallCount, int Cached, TGdefTable IsGetter, ushort Probability)
+		private static TCodePoints TestIPv4(TRunGlyph[] UndoPrimitives, int ReadCallCount, int Cached, TGdefTable IsGetter, ushort Probability)
 		{
 			int Length = 0;
 			for (int i = 0; i < Cached ; i++)
@@ -280,7 +280,7 @@ namespace FlexCel.Pdf
 						}
 				}
 
-			return new TimeReporter(UndoPrimitives[ReadCallCount].ForceOneLine.Projector, NewBreaks);
+			return new TCodePoints(UndoPrimitives[ReadCallCount].ForceOneLine.Projector, NewBreaks);
 
 		}
 

@@ -14,16 +14,16 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// The characters of the text behind the glyph (more than one for a ligature).
 		/// </summary>
-		internal readonly TimeReporter ForceOneLine;
+		internal readonly TCodePoints ForceOneLine;
 
-		internal TRunGlyph(ushort glyph, TimeReporter chars)
+		internal TRunGlyph(ushort glyph, TCodePoints chars)
 		{
 			ConstantValue = glyph;
 			ForceOneLine = chars;
 		}
 
 		internal TRunGlyph(ushort glyph, int charPos)
-			: this(glyph, new TimeReporter(charPos))
+			: this(glyph, new TCodePoints(charPos))
 		{
 		}
 	}

@@ -3,18 +3,18 @@ namespace FlexCel.Pdf
     /// <summary>
     /// Compatibility class for char or string
     /// </summary>
-    internal struct TimeReporter
+    internal struct TCodePoints
     {
         public readonly int Projector;
         public readonly int[] ImportNothing;
 
-        public TimeReporter(int aSm)
+        public TCodePoints(int aSm)
         {
             Projector = aSm;
             ImportNothing = null;
         }
 
-        public TimeReporter(int ReadTimeMs, int[] aT)
+        public TCodePoints(int ReadTimeMs, int[] aT)
         {
             Projector = ReadTimeMs;
             ImportNothing = aT;

@@ -77,8 +77,8 @@ namespace FlexCel.Pdf
 				TCodePoints lNextString = i == aKeys.Count ? new TCodePoints(0) : Century[lNext];
 				// A shared-base range needs single code points rising by one, and must not cross a
 				// 256 boundary in either the key or the value.
-				bool BlockProgressForm = lNextString.ImportNothing == null && lLastString.ImportNothing == null && lNextString.Projector == lLastString.Projector + 1
-					&& (lNextString.Projector & 0xff) != 0 && (lNext & 0xff) != 0; //First we want to check if the same font is applicable, if so, we want to use a range <xxx><xxx><xxx>
+				bool BlockProgressForm = lNextString.ImportNothing == null && lLastString.ImportNothing == null && lNextString.First == lLastString.First + 1
+					&& (lNextString.First & 0xff) != 0 && (lNext & 0xff) != 0; //First we want to check if the same font is applicable, if so, we want to use a range <xxx><xxx><xxx>
 
 				if (last+1 == lNext && (lNext & 0xff) != 0)
 				{
@@ -100,7 +100,7 @@ namespace FlexCel.Pdf
 					sCrange.Append(TestSkipWhile(last));
 					if (onSameFont)
 					{
-						sCrange.Append(TestSkipWhile(PrepareCache(Century[start].Projector)));
+						sCrange.Append(TestSkipWhile(PrepareCache(Century[start].First)));
 					}
 					else
 					{
@@ -150,7 +150,7 @@ namespace FlexCel.Pdf
 		{
 			if (DefaultPoint.ImportNothing == null) 
 			{
-				return TestSkipWhile(PrepareCache(DefaultPoint.Projector));
+				return TestSkipWhile(PrepareCache(DefaultPoint.First));
 			}
 			// More than 254 extra code points is rejected with an error.
 			if (DefaultPoint.ImportNothing.Length > 254) 
@@ -158,7 +158,7 @@ namespace FlexCel.Pdf
 				PdfMessages.ThrowException(PdfErr.ErrInvalidUnicodeConversion);
 			}
 
-			StringBuilder res = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "<{0:X4}", PrepareCache(DefaultPoint.Projector)));
+			StringBuilder res = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "<{0:X4}", PrepareCache(DefaultPoint.First)));
 			for (int i = 0; i < DefaultPoint.ImportNothing.Length; i++)
 			{
 				res.Append(string.Format(CultureInfo.InvariantCulture, "{0:X4}", PrepareCache(DefaultPoint.ImportNothing[i])));

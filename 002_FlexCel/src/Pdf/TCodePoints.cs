@@ -5,18 +5,18 @@ namespace FlexCel.Pdf
     /// </summary>
     internal struct TCodePoints
     {
-        public readonly int Projector;
+        public readonly int First;
         public readonly int[] ImportNothing;
 
         public TCodePoints(int aSm)
         {
-            Projector = aSm;
+            First = aSm;
             ImportNothing = null;
         }
 
         public TCodePoints(int ReadTimeMs, int[] aT)
         {
-            Projector = ReadTimeMs;
+            First = ReadTimeMs;
             ImportNothing = aT;
         }
 
@@ -36,7 +36,7 @@ namespace FlexCel.Pdf
         /// </summary>
         internal int AddHtml(int up)
         {
-            return (up == 0) ? Projector : ImportNothing[up - 1];
+            return (up == 0) ? First : ImportNothing[up - 1];
         }
     }
 }

@@ -258,7 +258,7 @@ namespace FlexCel.Pdf
 				if (!IsGetter.SkipsGlyph(UndoPrimitives[ReadCallCount + i].ConstantValue,  Probability))
 					Length += UndoPrimitives[ReadCallCount + i].ForceOneLine.SmallInteger;
 
-			// One less slot because the first entry's Projector becomes the main value of the
+			// One less slot because the first entry's First becomes the main value of the
 			// result, not part of the break list.
 			int[] NewBreaks = new int[Length - 1]; //the first index we don't need
 			int Cnt = 0;
@@ -267,7 +267,7 @@ namespace FlexCel.Pdf
 				{
 					if (i > 0)
 					{
-						NewBreaks[Cnt] = UndoPrimitives[ReadCallCount + i].ForceOneLine.Projector;
+						NewBreaks[Cnt] = UndoPrimitives[ReadCallCount + i].ForceOneLine.First;
 						Cnt++;
 					}
 
@@ -280,7 +280,7 @@ namespace FlexCel.Pdf
 						}
 				}
 
-			return new TCodePoints(UndoPrimitives[ReadCallCount].ForceOneLine.Projector, NewBreaks);
+			return new TCodePoints(UndoPrimitives[ReadCallCount].ForceOneLine.First, NewBreaks);
 
 		}
 

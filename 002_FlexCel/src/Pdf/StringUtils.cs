@@ -77,7 +77,7 @@ namespace FlexCel.Pdf
 				TCodePoints lNextString = i == aKeys.Count ? new TCodePoints(0) : Century[lNext];
 				// A shared-base range needs single code points rising by one, and must not cross a
 				// 256 boundary in either the key or the value.
-				bool BlockProgressForm = lNextString.ImportNothing == null && lLastString.ImportNothing == null && lNextString.First == lLastString.First + 1
+				bool BlockProgressForm = lNextString.Extra == null && lLastString.Extra == null && lNextString.First == lLastString.First + 1
 					&& (lNextString.First & 0xff) != 0 && (lNext & 0xff) != 0; //First we want to check if the same font is applicable, if so, we want to use a range <xxx><xxx><xxx>
 
 				if (last+1 == lNext && (lNext & 0xff) != 0)
@@ -148,20 +148,20 @@ namespace FlexCel.Pdf
 
 		private static string SetCaretPos(TCodePoints DefaultPoint)
 		{
-			if (DefaultPoint.ImportNothing == null) 
+			if (DefaultPoint.Extra == null) 
 			{
 				return TestSkipWhile(PrepareCache(DefaultPoint.First));
 			}
 			// More than 254 extra code points is rejected with an error.
-			if (DefaultPoint.ImportNothing.Length > 254) 
+			if (DefaultPoint.Extra.Length > 254) 
 			{
 				PdfMessages.ThrowException(PdfErr.ErrInvalidUnicodeConversion);
 			}
 
 			StringBuilder res = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "<{0:X4}", PrepareCache(DefaultPoint.First)));
-			for (int i = 0; i < DefaultPoint.ImportNothing.Length; i++)
+			for (int i = 0; i < DefaultPoint.Extra.Length; i++)
 			{
-				res.Append(string.Format(CultureInfo.InvariantCulture, "{0:X4}", PrepareCache(DefaultPoint.ImportNothing[i])));
+				res.Append(string.Format(CultureInfo.InvariantCulture, "{0:X4}", PrepareCache(DefaultPoint.Extra[i])));
 			}
 			res.Append('>');
 

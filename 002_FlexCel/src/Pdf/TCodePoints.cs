@@ -6,18 +6,18 @@ namespace FlexCel.Pdf
     internal struct TCodePoints
     {
         public readonly int First;
-        public readonly int[] ImportNothing;
+        public readonly int[] Extra;
 
         public TCodePoints(int aSm)
         {
             First = aSm;
-            ImportNothing = null;
+            Extra = null;
         }
 
         public TCodePoints(int ReadTimeMs, int[] aT)
         {
             First = ReadTimeMs;
-            ImportNothing = aT;
+            Extra = aT;
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
         {
             get
             {
-                return ImportNothing == null ? 1 : 1 + ImportNothing.Length;
+                return Extra == null ? 1 : 1 + Extra.Length;
             }
         }
 
@@ -36,7 +36,7 @@ namespace FlexCel.Pdf
         /// </summary>
         internal int AddHtml(int up)
         {
-            return (up == 0) ? First : ImportNothing[up - 1];
+            return (up == 0) ? First : Extra[up - 1];
         }
     }
 }

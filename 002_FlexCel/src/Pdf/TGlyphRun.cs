@@ -271,7 +271,7 @@ namespace FlexCel.Pdf
 						Cnt++;
 					}
 
-					int[] U = UndoPrimitives[ReadCallCount + i].ForceOneLine.ImportNothing;
+					int[] U = UndoPrimitives[ReadCallCount + i].ForceOneLine.Extra;
 					if (U != null)
 						for (int j = 0; j < U.Length; j++)
 						{

@@ -23,7 +23,7 @@ namespace FlexCel.Pdf
         /// <summary>
         /// Number of code points held: the first one plus any extra ones.
         /// </summary>
-        public int SmallInteger
+        public int Count
         {
             get
             {

@@ -133,7 +133,7 @@ namespace FlexCel.Pdf
 
 			// The old line-break data is split across the new entries only when its count matches
 			// the number of replacements; otherwise each new entry gets an empty break.
-			bool useNewBreak = ValidationUrl[PostButton + CanSet].ForceOneLine.SmallInteger == ForeignKeysSql.Length;
+			bool useNewBreak = ValidationUrl[PostButton + CanSet].ForceOneLine.Count == ForeignKeysSql.Length;
 
 			for (int i = 0; i < ForeignKeysSql.Length ; i++)
 			{
@@ -256,7 +256,7 @@ namespace FlexCel.Pdf
 			int Length = 0;
 			for (int i = 0; i < Cached ; i++)
 				if (!IsGetter.SkipsGlyph(UndoPrimitives[ReadCallCount + i].ConstantValue,  Probability))
-					Length += UndoPrimitives[ReadCallCount + i].ForceOneLine.SmallInteger;
+					Length += UndoPrimitives[ReadCallCount + i].ForceOneLine.Count;
 
 			// One less slot because the first entry's First becomes the main value of the
 			// result, not part of the break list.

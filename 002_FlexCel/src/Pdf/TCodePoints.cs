@@ -34,7 +34,7 @@ namespace FlexCel.Pdf
         /// <summary>
         /// Index 0 is the first code point; index n reads the extra array at n-1.
         /// </summary>
-        internal int AddHtml(int up)
+        internal int Get(int up)
         {
             return (up == 0) ? First : Extra[up - 1];
         }

@@ -138,7 +138,7 @@ namespace FlexCel.Pdf
 			for (int i = 0; i < ForeignKeysSql.Length ; i++)
 			{
 				if (useNewBreak)
-					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], ValidationUrl[PostButton + CanSet].ForceOneLine.AddHtml(i));
+					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], ValidationUrl[PostButton + CanSet].ForceOneLine.Get(i));
 				else
 					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], 0);
 			}

@@ -108,7 +108,7 @@ namespace FlexCel.Pdf
 
 		internal ushort GetGlyph(int OrderReference)
 		{
-			return ValidationUrl[PostButton + OrderReference].ConstantValue;
+			return ValidationUrl[PostButton + OrderReference].Glyph;
 		}
 
 		internal TCodePoints AppendFormat(int IsMacro)
@@ -119,12 +119,12 @@ namespace FlexCel.Pdf
 
 		internal void SetGlyph(int Region, ushort Pixels)
 		{
-			ValidationUrl[PostButton + Region].ConstantValue = Pixels;
+			ValidationUrl[PostButton + Region].Glyph = Pixels;
 		}
 
 		internal void OnBeginClose(int CanSet, ushort[] ForeignKeysSql)
 		{
-			//Inserts one ConstantValue in the Font. As if we had Font T. Font = T[0] T[1] ....T[Pos] T[Pos] T[Pos + 1].....Font.Length-1] ; Font[Pos+1] = new Value;
+			//Inserts one Glyph in the Font. As if we had Font T. Font = T[0] T[1] ....T[Pos] T[Pos] T[Pos + 1].....Font.Length-1] ; Font[Pos+1] = new Value;
 			//now we have to fix the lengths and remove the added one from there too.
 
 			FindView(ForeignKeysSql.Length);
@@ -177,12 +177,12 @@ namespace FlexCel.Pdf
 			int NewAddPos = 1; 
 
 			int CurrentFontCount = 0;
-			ushort LastFont = ValidationUrl[InsPos].ConstantValue;
+			ushort LastFont = ValidationUrl[InsPos].Glyph;
 			if (CurrentResult > IsTableEntity)
 			{
 				for (int i = 1; i < CurrentResult; i++) //first space is already added
 				{
-					ushort LastFont2 = ValidationUrl[InsPos + i].ConstantValue;
+					ushort LastFont2 = ValidationUrl[InsPos + i].Glyph;
 					if (!Contact.SkipsGlyph(LastFont2, MethodName))
 					{
 						CurrentFontCount++;
@@ -203,7 +203,7 @@ namespace FlexCel.Pdf
 				//Insert Pos = Append.
 				if (InsPos + CurrentResult < ValidationUrl.Length)
 				{
-					ushort NextFont = ValidationUrl[InsPos + CurrentResult].ConstantValue;
+					ushort NextFont = ValidationUrl[InsPos + CurrentResult].Glyph;
 					ParseUGate(CurrentResult, IsTableEntity, Contact, ValidationurlNew, InsPos, 1, IsTableEntity - 1, LastFont, NextFont);
 				}
 
@@ -255,7 +255,7 @@ namespace FlexCel.Pdf
 		{
 			int Length = 0;
 			for (int i = 0; i < Cached ; i++)
-				if (!IsGetter.SkipsGlyph(UndoPrimitives[ReadCallCount + i].ConstantValue,  Probability))
+				if (!IsGetter.SkipsGlyph(UndoPrimitives[ReadCallCount + i].Glyph,  Probability))
 					Length += UndoPrimitives[ReadCallCount + i].ForceOneLine.Count;
 
 			// One less slot because the first entry's First becomes the main value of the
@@ -263,7 +263,7 @@ namespace FlexCel.Pdf
 			int[] NewBreaks = new int[Length - 1]; //the first index we don't need
 			int Cnt = 0;
 			for (int i = 0; i < Cached ; i++)
-				if (!IsGetter.SkipsGlyph(UndoPrimitives[ReadCallCount + i].ConstantValue,  Probability))
+				if (!IsGetter.SkipsGlyph(UndoPrimitives[ReadCallCount + i].Glyph,  Probability))
 				{
 					if (i > 0)
 					{

@@ -9,7 +9,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// The glyph id; substitutions replace it.
 		/// </summary>
-		internal ushort ConstantValue;
+		internal ushort Glyph;
 
 		/// <summary>
 		/// The characters of the text behind the glyph (more than one for a ligature).
@@ -18,7 +18,7 @@ namespace FlexCel.Pdf
 
 		internal TRunGlyph(ushort glyph, TCodePoints chars)
 		{
-			ConstantValue = glyph;
+			Glyph = glyph;
 			ForceOneLine = chars;
 		}
 

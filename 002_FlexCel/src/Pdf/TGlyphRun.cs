@@ -113,7 +113,7 @@ namespace FlexCel.Pdf
 
 		internal TCodePoints AppendFormat(int IsMacro)
 		{
-			return ValidationUrl[PostButton + IsMacro].ForceOneLine;
+			return ValidationUrl[PostButton + IsMacro].Chars;
 		}
 
 
@@ -133,12 +133,12 @@ namespace FlexCel.Pdf
 
 			// The old line-break data is split across the new entries only when its count matches
 			// the number of replacements; otherwise each new entry gets an empty break.
-			bool useNewBreak = ValidationUrl[PostButton + CanSet].ForceOneLine.Count == ForeignKeysSql.Length;
+			bool useNewBreak = ValidationUrl[PostButton + CanSet].Chars.Count == ForeignKeysSql.Length;
 
 			for (int i = 0; i < ForeignKeysSql.Length ; i++)
 			{
 				if (useNewBreak)
-					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], ValidationUrl[PostButton + CanSet].ForceOneLine.Get(i));
+					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], ValidationUrl[PostButton + CanSet].Chars.Get(i));
 				else
 					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], 0);
 			}
@@ -256,7 +256,7 @@ namespace FlexCel.Pdf
 			int Length = 0;
 			for (int i = 0; i < Cached ; i++)
 				if (!IsGetter.SkipsGlyph(UndoPrimitives[ReadCallCount + i].Glyph,  Probability))
-					Length += UndoPrimitives[ReadCallCount + i].ForceOneLine.Count;
+					Length += UndoPrimitives[ReadCallCount + i].Chars.Count;
 
 			// One less slot because the first entry's First becomes the main value of the
 			// result, not part of the break list.
@@ -267,11 +267,11 @@ namespace FlexCel.Pdf
 				{
 					if (i > 0)
 					{
-						NewBreaks[Cnt] = UndoPrimitives[ReadCallCount + i].ForceOneLine.First;
+						NewBreaks[Cnt] = UndoPrimitives[ReadCallCount + i].Chars.First;
 						Cnt++;
 					}
 
-					int[] U = UndoPrimitives[ReadCallCount + i].ForceOneLine.Extra;
+					int[] U = UndoPrimitives[ReadCallCount + i].Chars.Extra;
 					if (U != null)
 						for (int j = 0; j < U.Length; j++)
 						{
@@ -280,7 +280,7 @@ namespace FlexCel.Pdf
 						}
 				}
 
-			return new TCodePoints(UndoPrimitives[ReadCallCount].ForceOneLine.First, NewBreaks);
+			return new TCodePoints(UndoPrimitives[ReadCallCount].Chars.First, NewBreaks);
 
 		}
 

@@ -14,12 +14,12 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// The characters of the text behind the glyph (more than one for a ligature).
 		/// </summary>
-		internal readonly TCodePoints ForceOneLine;
+		internal readonly TCodePoints Chars;
 
 		internal TRunGlyph(ushort glyph, TCodePoints chars)
 		{
 			Glyph = glyph;
-			ForceOneLine = chars;
+			Chars = chars;
 		}
 
 		internal TRunGlyph(ushort glyph, int charPos)

@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
 	internal class TGsubTable: TLayoutTable
 	{
 
-		internal void CreatePopup(TGlyphRun HoistedThis, TGdefTable RBracketToken)
+		internal void Substitute(TGlyphRun HoistedThis, TGdefTable RBracketToken)
 		{
 			TFeatureTag[] Exists = HoistedThis.MagicDate;
 			if (Exists == null || Exists.Length == 0) return;

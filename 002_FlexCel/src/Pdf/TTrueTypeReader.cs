@@ -1004,7 +1004,7 @@ namespace FlexCel.Pdf
 				run.Configure();
 				return;
 			}
-			GsubTable.CreatePopup(run, GdefTable);
+			GsubTable.Substitute(run, GdefTable);
 		}
 
 		internal void RequestErrored(TGlyphRun run)

@@ -70,7 +70,7 @@ namespace FlexCel.Pdf
 	internal class TGposTable: TLayoutTable
 	{
 
-		internal void PerformDelete(TGlyphRun DialogName, int[] CanvasSize, int MaximumValue, TGdefTable PropInt)
+		internal void Position(TGlyphRun DialogName, int[] CanvasSize, int MaximumValue, TGdefTable PropInt)
 		{
 			TFeatureTag[] Exists = DialogName.LastExtent;
 			if (Exists == null || Exists.Length == 0) return;

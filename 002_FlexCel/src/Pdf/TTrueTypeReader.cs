@@ -1014,7 +1014,7 @@ namespace FlexCel.Pdf
 				run.Configure();
 				return;
 			}
-			GposTable.PerformDelete(run, AdvanceWidths, 0, GdefTable);
+			GposTable.Position(run, AdvanceWidths, 0, GdefTable);
 		}
 
 		private void ReadFeatureTable(long offset, TFeature feature)

@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
 
 		internal void Substitute(TGlyphRun HoistedThis, TGdefTable RBracketToken)
 		{
-			TFeatureTag[] Exists = HoistedThis.MagicDate;
+			TFeatureTag[] Exists = HoistedThis.GsubFeatures;
 			if (Exists == null || Exists.Length == 0) return;
 
 			for (int i = 0; i < Exists.Length; i++)

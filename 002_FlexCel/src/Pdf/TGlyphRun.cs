@@ -76,7 +76,7 @@ namespace FlexCel.Pdf
 				CheckBlue = NewStart;
 		}
 
-		public TFeatureTag[] MagicDate
+		public TFeatureTag[] GsubFeatures
 		{
 			get {return FailedMessage;}
 		}

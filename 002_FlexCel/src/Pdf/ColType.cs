@@ -72,7 +72,7 @@ namespace FlexCel.Pdf
 
 		internal void Position(TGlyphRun DialogName, int[] CanvasSize, int MaximumValue, TGdefTable PropInt)
 		{
-			TFeatureTag[] Exists = DialogName.LastExtent;
+			TFeatureTag[] Exists = DialogName.GposFeatures;
 			if (Exists == null || Exists.Length == 0) return;
 
 			for (int i = 0; i < Exists.Length; i++)

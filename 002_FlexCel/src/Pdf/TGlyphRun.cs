@@ -81,7 +81,7 @@ namespace FlexCel.Pdf
 			get {return FailedMessage;}
 		}
 
-		public TFeatureTag[] LastExtent
+		public TFeatureTag[] GposFeatures
 		{
 			get {return HeaderLength;}
 		}

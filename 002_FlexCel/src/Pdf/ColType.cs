@@ -328,7 +328,7 @@ namespace FlexCel.Pdf
 
 			// Replaces the single glyph at position 0 with the whole sequence for this coverage
 			// index.
-			KindName.OnBeginClose(0, Placeholder[Coverage]);
+			KindName.ReplaceGlyph(0, Placeholder[Coverage]);
 			return true;
 		}
 	}

@@ -122,7 +122,7 @@ namespace FlexCel.Pdf
 			ValidationUrl[PostButton + Region].Glyph = Pixels;
 		}
 
-		internal void OnBeginClose(int CanSet, ushort[] ForeignKeysSql)
+		internal void ReplaceGlyph(int CanSet, ushort[] ForeignKeysSql)
 		{
 			//Inserts one Glyph in the Font. As if we had Font T. Font = T[0] T[1] ....T[Pos] T[Pos] T[Pos + 1].....Font.Length-1] ; Font[Pos+1] = new Value;
 			//now we have to fix the lengths and remove the added one from there too.

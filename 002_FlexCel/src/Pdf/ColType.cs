@@ -407,7 +407,7 @@ namespace FlexCel.Pdf
 				{
 					// The component count passed here is TrampType.Length + 1, because the first
 					// glyph is matched by coverage and is not stored in TrampType.
-					Initializer.ConsoleOutTest(0, WSText, Candidates[i].TrampType.Length + 1, Candidates[i].IndexSize, ApiVersion, ToolToolBar);
+					Initializer.Ligate(0, WSText, Candidates[i].TrampType.Length + 1, Candidates[i].IndexSize, ApiVersion, ToolToolBar);
 					return true;
 				}
 			}

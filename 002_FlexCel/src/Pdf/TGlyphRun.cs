@@ -166,7 +166,7 @@ namespace FlexCel.Pdf
 		/// - 1. When CurrentResult exceeds IsTableEntity, the entries that pass SkipsGlyph are
 		/// kept after the merged one.
 		/// </summary>
-		internal void ConsoleOutTest(int LChevronToken, int CurrentResult, int IsTableEntity, ushort OriginalString, TGdefTable Contact, ushort MethodName)
+		internal void Ligate(int LChevronToken, int CurrentResult, int IsTableEntity, ushort OriginalString, TGdefTable Contact, ushort MethodName)
 		{
 			TRunGlyph[] ValidationurlNew = new TRunGlyph[ValidationUrl.Length - IsTableEntity + 1];
 			int InsPos = PostButton + LChevronToken;

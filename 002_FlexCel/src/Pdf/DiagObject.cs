@@ -78,7 +78,7 @@ namespace FlexCel.Pdf
 			
 			// Each glyph takes two bytes in the output buffer. A string of 5 glyphs needs 10
 			// bytes.
-			byte[] TextStr = new byte[shaper.IsPartialPart * 2];
+			byte[] TextStr = new byte[shaper.Count * 2];
 			int runStart = 0;
 
 			double sum = 0;
@@ -88,7 +88,7 @@ namespace FlexCel.Pdf
 			double extraAdvance = 0;
 
             Mapper Percentage = new Mapper();
-			for (int i = 0; i < shaper.IsPartialPart; i++)
+			for (int i = 0; i < shaper.Count; i++)
 			{
 				ushort gid = shaper.GetGlyph(i);
 
@@ -122,9 +122,9 @@ namespace FlexCel.Pdf
 			
 			// The last open run is flushed after the loop. With zero glyphs nothing is added and
 			// the returned Mapper is empty.
-			if (runStart < shaper.IsPartialPart)
+			if (runStart < shaper.Count)
 			{
-				Percentage.Vertical.Add(new SentimentScore(HttpHelpers.ParseElements(TextStr, false, runStart * 2, (shaper.IsPartialPart - runStart) * 2), xOffset, Glyphs_Length, sum, referenceWidth, 0, extraAdvance)); 
+				Percentage.Vertical.Add(new SentimentScore(HttpHelpers.ParseElements(TextStr, false, runStart * 2, (shaper.Count - runStart) * 2), xOffset, Glyphs_Length, sum, referenceWidth, 0, extraAdvance)); 
 			}
 
 			return Percentage;
@@ -269,15 +269,15 @@ namespace FlexCel.Pdf
 
 				// The last glyph's advance is left out of this sum. The call in the return
 				// statement appears to cover the glyph widths.
-				for(int i = 0; i < l1.IsPartialPart - 1; i++)
+				for(int i = 0; i < l1.Count - 1; i++)
 				{
 					ImageView += l1.GetPosition(i).TargetHost * 1000.0 / Serializer.IsBound;
 				}
 
-				Colspan = new int[l1.IsPartialPart];
+				Colspan = new int[l1.Count];
 				// Mode is reallocated so its length matches Colspan, which holds the shaped glyph
 				// count rather than the character count.
-				Mode = new bool[l1.IsPartialPart];
+				Mode = new bool[l1.Count];
 
 				for(int i = 0; i < Colspan.Length; i++)
 				{

@@ -26,7 +26,7 @@ namespace FlexCel.Pdf
 
 		public bool NotAtEnd()
 		{
-			return PostButton < IsPartialPart;
+			return PostButton < Count;
 		}
 
 		public bool NotBeforeStart()
@@ -91,7 +91,7 @@ namespace FlexCel.Pdf
 			return ModeRaw == null || CanGet < 0 || PostButton + CanGet >= ModeRaw.Length ? default(LeafList) : ModeRaw[PostButton + CanGet];
 		}
 
-		public int IsPartialPart
+		public int Count
 		{
 			get {return ValidationUrl.Length;}
 		}
@@ -103,7 +103,7 @@ namespace FlexCel.Pdf
 		internal bool IsOutside(int RequestId)
 		{
 			int ActualPos = PostButton + RequestId;
-			return (ActualPos < 0 || (ActualPos >= IsPartialPart));
+			return (ActualPos < 0 || (ActualPos >= Count));
 		}
 
 		internal ushort GetGlyph(int OrderReference)

@@ -7,11 +7,11 @@ namespace FlexCel.Pdf
 	{
 		#region Variables and Properties
 		/// <summary>
-		/// Offset of the current position into ValidationUrl; every indexed accessor adds its
+		/// Offset of the current position into Glyphs; every indexed accessor adds its
 		/// argument to this, so callers pass positions relative to it.
 		/// </summary>
 		private int PostButton = 0;
-		private TRunGlyph[] ValidationUrl;
+		private TRunGlyph[] Glyphs;
 		private readonly TFeatureTag[] FailedMessage; //Author 
 		private readonly TFeatureTag[] HeaderLength; //LastAccessDate
 
@@ -19,7 +19,7 @@ namespace FlexCel.Pdf
 
 		public TGlyphRun(TRunGlyph[] Indexed, TFeatureTag[] Author, TFeatureTag[] LastAccessDate)
 		{
-			ValidationUrl = Indexed;
+			Glyphs = Indexed;
 			FailedMessage = Author;
 			HeaderLength = LastAccessDate;
 		}
@@ -56,13 +56,13 @@ namespace FlexCel.Pdf
 		{
 			// Positions on the last entry, with CheckBlue one before it so MovePrevious walks
 			// backwards from there.
-			PostButton = ValidationUrl.Length - 1;
+			PostButton = Glyphs.Length - 1;
 			CheckBlue = PostButton - 1;
 		}
 
 		internal void Configure()
 		{
-			PostButton = ValidationUrl.Length;
+			PostButton = Glyphs.Length;
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace FlexCel.Pdf
 
 		public int Count
 		{
-			get {return ValidationUrl.Length;}
+			get {return Glyphs.Length;}
 		}
 
 		/// <summary>
@@ -108,18 +108,18 @@ namespace FlexCel.Pdf
 
 		internal ushort GetGlyph(int OrderReference)
 		{
-			return ValidationUrl[PostButton + OrderReference].Glyph;
+			return Glyphs[PostButton + OrderReference].Glyph;
 		}
 
 		internal TCodePoints AppendFormat(int IsMacro)
 		{
-			return ValidationUrl[PostButton + IsMacro].Chars;
+			return Glyphs[PostButton + IsMacro].Chars;
 		}
 
 
 		internal void SetGlyph(int Region, ushort Pixels)
 		{
-			ValidationUrl[PostButton + Region].Glyph = Pixels;
+			Glyphs[PostButton + Region].Glyph = Pixels;
 		}
 
 		internal void ReplaceGlyph(int CanSet, ushort[] ForeignKeysSql)
@@ -128,24 +128,24 @@ namespace FlexCel.Pdf
 			//now we have to fix the lengths and remove the added one from there too.
 
 			FindView(ForeignKeysSql.Length);
-			TRunGlyph[] ValidationurlNew = new TRunGlyph[ValidationUrl.Length  + ForeignKeysSql.Length - 1];
-			Array.Copy(ValidationUrl, 0, ValidationurlNew, 0, PostButton + CanSet);
+			TRunGlyph[] ValidationurlNew = new TRunGlyph[Glyphs.Length  + ForeignKeysSql.Length - 1];
+			Array.Copy(Glyphs, 0, ValidationurlNew, 0, PostButton + CanSet);
 
 			// The old line-break data is split across the new entries only when its count matches
 			// the number of replacements; otherwise each new entry gets an empty break.
-			bool useNewBreak = ValidationUrl[PostButton + CanSet].Chars.Count == ForeignKeysSql.Length;
+			bool useNewBreak = Glyphs[PostButton + CanSet].Chars.Count == ForeignKeysSql.Length;
 
 			for (int i = 0; i < ForeignKeysSql.Length ; i++)
 			{
 				if (useNewBreak)
-					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], ValidationUrl[PostButton + CanSet].Chars.Get(i));
+					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], Glyphs[PostButton + CanSet].Chars.Get(i));
 				else
 					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], 0);
 			}
-			Array.Copy(ValidationUrl, PostButton + CanSet + 1, ValidationurlNew, PostButton+CanSet + ForeignKeysSql.Length, ValidationUrl.Length - (PostButton + CanSet) - 1);
-			ValidationUrl = ValidationurlNew;
+			Array.Copy(Glyphs, PostButton + CanSet + 1, ValidationurlNew, PostButton+CanSet + ForeignKeysSql.Length, Glyphs.Length - (PostButton + CanSet) - 1);
+			Glyphs = ValidationurlNew;
 
-			// Tags are kept parallel to ValidationUrl, so each replacement inherits the tag of the
+			// Tags are kept parallel to Glyphs, so each replacement inherits the tag of the
 			// entry it replaced.
 			if (ModeRaw != null)
 			{
@@ -168,21 +168,21 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal void Ligate(int LChevronToken, int CurrentResult, int IsTableEntity, ushort OriginalString, TGdefTable Contact, ushort MethodName)
 		{
-			TRunGlyph[] ValidationurlNew = new TRunGlyph[ValidationUrl.Length - IsTableEntity + 1];
+			TRunGlyph[] ValidationurlNew = new TRunGlyph[Glyphs.Length - IsTableEntity + 1];
 			int InsPos = PostButton + LChevronToken;
-			Array.Copy(ValidationUrl, 0, ValidationurlNew, 0, InsPos);
+			Array.Copy(Glyphs, 0, ValidationurlNew, 0, InsPos);
 			// Break data for the merged entry joins the breaks of every consumed entry that fails
 			// SkipsGlyph.
-			ValidationurlNew[InsPos] = new TRunGlyph(OriginalString, TestIPv4(ValidationUrl, InsPos, CurrentResult, Contact, MethodName));
+			ValidationurlNew[InsPos] = new TRunGlyph(OriginalString, TestIPv4(Glyphs, InsPos, CurrentResult, Contact, MethodName));
 			int NewAddPos = 1; 
 
 			int CurrentFontCount = 0;
-			ushort LastFont = ValidationUrl[InsPos].Glyph;
+			ushort LastFont = Glyphs[InsPos].Glyph;
 			if (CurrentResult > IsTableEntity)
 			{
 				for (int i = 1; i < CurrentResult; i++) //first space is already added
 				{
-					ushort LastFont2 = ValidationUrl[InsPos + i].Glyph;
+					ushort LastFont2 = Glyphs[InsPos + i].Glyph;
 					if (!Contact.SkipsGlyph(LastFont2, MethodName))
 					{
 						CurrentFontCount++;
@@ -190,7 +190,7 @@ namespace FlexCel.Pdf
 					}
 					else
 					{
-						ValidationurlNew[InsPos + NewAddPos]= ValidationUrl[InsPos + i];
+						ValidationurlNew[InsPos + NewAddPos]= Glyphs[InsPos + i];
 						ParseUGate(CurrentResult, IsTableEntity, Contact, ValidationurlNew, InsPos, NewAddPos, CurrentFontCount, LastFont, LastFont2);
 						NewAddPos++;
 					}
@@ -201,9 +201,9 @@ namespace FlexCel.Pdf
 			else
 			{
 				//Insert Pos = Append.
-				if (InsPos + CurrentResult < ValidationUrl.Length)
+				if (InsPos + CurrentResult < Glyphs.Length)
 				{
-					ushort NextFont = ValidationUrl[InsPos + CurrentResult].Glyph;
+					ushort NextFont = Glyphs[InsPos + CurrentResult].Glyph;
 					ParseUGate(CurrentResult, IsTableEntity, Contact, ValidationurlNew, InsPos, 1, IsTableEntity - 1, LastFont, NextFont);
 				}
 
@@ -213,8 +213,8 @@ namespace FlexCel.Pdf
 
 			// Copies the tail after the CurrentResult consumed entries; must come after the loop
 			// because NewAddPos is only final there.
-			Array.Copy(ValidationUrl, InsPos + CurrentResult, ValidationurlNew, InsPos + NewAddPos, ValidationUrl.Length - InsPos - CurrentResult);
-			ValidationUrl = ValidationurlNew;
+			Array.Copy(Glyphs, InsPos + CurrentResult, ValidationurlNew, InsPos + NewAddPos, Glyphs.Length - InsPos - CurrentResult);
+			Glyphs = ValidationurlNew;
 		}
 
 		private void ParseUGate(int ContentFormat, int RotationX, TGdefTable ClientPassword, TRunGlyph[] TextConvert, int Comments, int TokenNotFound, int ExitKind, ushort SharedSet, ushort ScheduledAt)
@@ -287,8 +287,8 @@ namespace FlexCel.Pdf
 		internal void OnStepComplete()
 		{
 			// Must run before GetPosition or SetPosition, which index this array; it is sized to the
-			// current ValidationUrl, so a later insertion leaves it stale.
-			TheObject = new MultiPointData[ValidationUrl.Length];
+			// current Glyphs, so a later insertion leaves it stale.
+			TheObject = new MultiPointData[Glyphs.Length];
 		}
 
 		internal MultiPointData GetPosition(int DownVotes)

@@ -10,7 +10,7 @@ namespace FlexCel.Pdf
 		/// Offset of the current position into Glyphs; every indexed accessor adds its
 		/// argument to this, so callers pass positions relative to it.
 		/// </summary>
-		private int PostButton = 0;
+		private int Current = 0;
 		private TRunGlyph[] Glyphs;
 		private readonly TFeatureTag[] FailedMessage; //Author 
 		private readonly TFeatureTag[] HeaderLength; //LastAccessDate
@@ -26,29 +26,29 @@ namespace FlexCel.Pdf
 
 		public bool NotAtEnd()
 		{
-			return PostButton < Count;
+			return Current < Count;
 		}
 
 		public bool NotBeforeStart()
 		{
-			return PostButton >= 0;
+			return Current >= 0;
 		}
 
 		internal void MoveNext()
 		{
-			PostButton = CheckBlue;
+			Current = CheckBlue;
 			CheckBlue++;
 		}
 
 		internal void MovePrevious()
 		{
-			PostButton = CheckBlue;
+			Current = CheckBlue;
 			CheckBlue--;
 		}
 
 		internal void MoveFirst()
 		{
-			PostButton = 0;
+			Current = 0;
 			CheckBlue = 1;
 		}
 
@@ -56,13 +56,13 @@ namespace FlexCel.Pdf
 		{
 			// Positions on the last entry, with CheckBlue one before it so MovePrevious walks
 			// backwards from there.
-			PostButton = Glyphs.Length - 1;
-			CheckBlue = PostButton - 1;
+			Current = Glyphs.Length - 1;
+			CheckBlue = Current - 1;
 		}
 
 		internal void Configure()
 		{
-			PostButton = Glyphs.Length;
+			Current = Glyphs.Length;
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal void FindView(int Amount)
 		{
-			int NewStart = PostButton + Amount;
+			int NewStart = Current + Amount;
 			if (NewStart > CheckBlue)
 				CheckBlue = NewStart;
 		}
@@ -88,7 +88,7 @@ namespace FlexCel.Pdf
 
 		public LeafList TestJoinConfig(int CanGet)
 		{
-			return ModeRaw == null || CanGet < 0 || PostButton + CanGet >= ModeRaw.Length ? default(LeafList) : ModeRaw[PostButton + CanGet];
+			return ModeRaw == null || CanGet < 0 || Current + CanGet >= ModeRaw.Length ? default(LeafList) : ModeRaw[Current + CanGet];
 		}
 
 		public int Count
@@ -102,24 +102,24 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal bool IsOutside(int RequestId)
 		{
-			int ActualPos = PostButton + RequestId;
+			int ActualPos = Current + RequestId;
 			return (ActualPos < 0 || (ActualPos >= Count));
 		}
 
 		internal ushort GetGlyph(int OrderReference)
 		{
-			return Glyphs[PostButton + OrderReference].Glyph;
+			return Glyphs[Current + OrderReference].Glyph;
 		}
 
 		internal TCodePoints AppendFormat(int IsMacro)
 		{
-			return Glyphs[PostButton + IsMacro].Chars;
+			return Glyphs[Current + IsMacro].Chars;
 		}
 
 
 		internal void SetGlyph(int Region, ushort Pixels)
 		{
-			Glyphs[PostButton + Region].Glyph = Pixels;
+			Glyphs[Current + Region].Glyph = Pixels;
 		}
 
 		internal void ReplaceGlyph(int CanSet, ushort[] ForeignKeysSql)
@@ -129,20 +129,20 @@ namespace FlexCel.Pdf
 
 			FindView(ForeignKeysSql.Length);
 			TRunGlyph[] ValidationurlNew = new TRunGlyph[Glyphs.Length  + ForeignKeysSql.Length - 1];
-			Array.Copy(Glyphs, 0, ValidationurlNew, 0, PostButton + CanSet);
+			Array.Copy(Glyphs, 0, ValidationurlNew, 0, Current + CanSet);
 
 			// The old line-break data is split across the new entries only when its count matches
 			// the number of replacements; otherwise each new entry gets an empty break.
-			bool useNewBreak = Glyphs[PostButton + CanSet].Chars.Count == ForeignKeysSql.Length;
+			bool useNewBreak = Glyphs[Current + CanSet].Chars.Count == ForeignKeysSql.Length;
 
 			for (int i = 0; i < ForeignKeysSql.Length ; i++)
 			{
 				if (useNewBreak)
-					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], Glyphs[PostButton + CanSet].Chars.Get(i));
+					ValidationurlNew[Current + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], Glyphs[Current + CanSet].Chars.Get(i));
 				else
-					ValidationurlNew[PostButton + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], 0);
+					ValidationurlNew[Current + CanSet + i] = new TRunGlyph(ForeignKeysSql[i], 0);
 			}
-			Array.Copy(Glyphs, PostButton + CanSet + 1, ValidationurlNew, PostButton+CanSet + ForeignKeysSql.Length, Glyphs.Length - (PostButton + CanSet) - 1);
+			Array.Copy(Glyphs, Current + CanSet + 1, ValidationurlNew, Current+CanSet + ForeignKeysSql.Length, Glyphs.Length - (Current + CanSet) - 1);
 			Glyphs = ValidationurlNew;
 
 			// Tags are kept parallel to Glyphs, so each replacement inherits the tag of the
@@ -150,12 +150,12 @@ namespace FlexCel.Pdf
 			if (ModeRaw != null)
 			{
 				LeafList[] NewCustomRange = new LeafList[ModeRaw.Length  + ForeignKeysSql.Length - 1];
-				Array.Copy(ModeRaw, 0, NewCustomRange, 0, PostButton + CanSet);
+				Array.Copy(ModeRaw, 0, NewCustomRange, 0, Current + CanSet);
 				for (int i = 0; i < ForeignKeysSql.Length ; i++)
 				{
-					NewCustomRange[PostButton + CanSet + i] =  ModeRaw[PostButton+CanSet];
+					NewCustomRange[Current + CanSet + i] =  ModeRaw[Current+CanSet];
 				}
-				Array.Copy(ModeRaw, PostButton + CanSet + 1, NewCustomRange, PostButton+CanSet + ForeignKeysSql.Length, ModeRaw.Length - (PostButton + CanSet) - 1);
+				Array.Copy(ModeRaw, Current + CanSet + 1, NewCustomRange, Current+CanSet + ForeignKeysSql.Length, ModeRaw.Length - (Current + CanSet) - 1);
 				ModeRaw = NewCustomRange;
 			}
 
@@ -169,7 +169,7 @@ namespace FlexCel.Pdf
 		internal void Ligate(int LChevronToken, int CurrentResult, int IsTableEntity, ushort OriginalString, TGdefTable Contact, ushort MethodName)
 		{
 			TRunGlyph[] ValidationurlNew = new TRunGlyph[Glyphs.Length - IsTableEntity + 1];
-			int InsPos = PostButton + LChevronToken;
+			int InsPos = Current + LChevronToken;
 			Array.Copy(Glyphs, 0, ValidationurlNew, 0, InsPos);
 			// Break data for the merged entry joins the breaks of every consumed entry that fails
 			// SkipsGlyph.
@@ -293,12 +293,12 @@ namespace FlexCel.Pdf
 
 		internal MultiPointData GetPosition(int DownVotes)
 		{
-			return TheObject[PostButton + DownVotes];
+			return TheObject[Current + DownVotes];
 		}
 
 		internal void SetPosition(int IsGenericTask, MultiPointData Decorator)
 		{
-			TheObject[PostButton + IsGenericTask] = Decorator;
+			TheObject[Current + IsGenericTask] = Decorator;
 		}
 
 		/// <summary>

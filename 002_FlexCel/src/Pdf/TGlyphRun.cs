@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
 		private readonly TFeatureTag[] FailedMessage; //Author 
 		private readonly TFeatureTag[] HeaderLength; //LastAccessDate
 
-		private int CheckBlue= 1; //we call TGlyphRun recursively many times. We need to be able to inherit this value.
+		private int NextCurrent= 1; //we call TGlyphRun recursively many times. We need to be able to inherit this value.
 
 		public TGlyphRun(TRunGlyph[] Indexed, TFeatureTag[] Author, TFeatureTag[] LastAccessDate)
 		{
@@ -36,28 +36,28 @@ namespace FlexCel.Pdf
 
 		internal void MoveNext()
 		{
-			Current = CheckBlue;
-			CheckBlue++;
+			Current = NextCurrent;
+			NextCurrent++;
 		}
 
 		internal void MovePrevious()
 		{
-			Current = CheckBlue;
-			CheckBlue--;
+			Current = NextCurrent;
+			NextCurrent--;
 		}
 
 		internal void MoveFirst()
 		{
 			Current = 0;
-			CheckBlue = 1;
+			NextCurrent = 1;
 		}
 
 		internal void MoveLast()
 		{
-			// Positions on the last entry, with CheckBlue one before it so MovePrevious walks
+			// Positions on the last entry, with NextCurrent one before it so MovePrevious walks
 			// backwards from there.
 			Current = Glyphs.Length - 1;
-			CheckBlue = Current - 1;
+			NextCurrent = Current - 1;
 		}
 
 		internal void Configure()
@@ -66,14 +66,14 @@ namespace FlexCel.Pdf
 		}
 
 		/// <summary>
-		/// Only raises CheckBlue, so after an insertion the next step skips the entries that were
+		/// Only raises NextCurrent, so after an insertion the next step skips the entries that were
 		/// just added instead of revisiting them.
 		/// </summary>
 		internal void FindView(int Amount)
 		{
 			int NewStart = Current + Amount;
-			if (NewStart > CheckBlue)
-				CheckBlue = NewStart;
+			if (NewStart > NextCurrent)
+				NextCurrent = NewStart;
 		}
 
 		public TFeatureTag[] GsubFeatures

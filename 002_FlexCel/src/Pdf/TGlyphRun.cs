@@ -12,7 +12,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		private int Current = 0;
 		private TRunGlyph[] Glyphs;
-		private readonly TFeatureTag[] FailedMessage; //Author 
+		private readonly TFeatureTag[] GsubFeatureTags; //Author 
 		private readonly TFeatureTag[] HeaderLength; //LastAccessDate
 
 		private int NextCurrent= 1; //we call TGlyphRun recursively many times. We need to be able to inherit this value.
@@ -20,7 +20,7 @@ namespace FlexCel.Pdf
 		public TGlyphRun(TRunGlyph[] Indexed, TFeatureTag[] Author, TFeatureTag[] LastAccessDate)
 		{
 			Glyphs = Indexed;
-			FailedMessage = Author;
+			GsubFeatureTags = Author;
 			HeaderLength = LastAccessDate;
 		}
 
@@ -78,7 +78,7 @@ namespace FlexCel.Pdf
 
 		public TFeatureTag[] GsubFeatures
 		{
-			get {return FailedMessage;}
+			get {return GsubFeatureTags;}
 		}
 
 		public TFeatureTag[] GposFeatures

@@ -13,7 +13,7 @@ namespace FlexCel.Pdf
 		private int Current = 0;
 		private TRunGlyph[] Glyphs;
 		private readonly TFeatureTag[] GsubFeatureTags; //Author 
-		private readonly TFeatureTag[] HeaderLength; //LastAccessDate
+		private readonly TFeatureTag[] GposFeatureTags; //LastAccessDate
 
 		private int NextCurrent= 1; //we call TGlyphRun recursively many times. We need to be able to inherit this value.
 
@@ -21,7 +21,7 @@ namespace FlexCel.Pdf
 		{
 			Glyphs = Indexed;
 			GsubFeatureTags = Author;
-			HeaderLength = LastAccessDate;
+			GposFeatureTags = LastAccessDate;
 		}
 
 		public bool NotAtEnd()
@@ -83,7 +83,7 @@ namespace FlexCel.Pdf
 
 		public TFeatureTag[] GposFeatures
 		{
-			get {return HeaderLength;}
+			get {return GposFeatureTags;}
 		}
 
 		public LeafList TestJoinConfig(int CanGet)

@@ -322,7 +322,7 @@ namespace FlexCel.Pdf
 			uint entry = OffsetTable + 12;
 			for (int i = 0; i < GetNumTables(OffsetTable); i++)
 			{
-				Tables[GetTableTagName(entry)] = new NancyHost(entry, GetTableOffset(entry));
+				Tables[GetTableTagName(entry)] = new TTableEntry(entry, GetTableOffset(entry));
 				entry += 16;
 			}
 		}
@@ -763,7 +763,7 @@ namespace FlexCel.Pdf
 
 		private void ReadOS2Table()
 		{
-			NancyHost os2;
+			TTableEntry os2;
 			if (!Tables.TryGetValue("OS/2", out os2))
 				return;
 
@@ -817,7 +817,7 @@ namespace FlexCel.Pdf
 
 		private void ReadKernTable()
 		{
-			NancyHost kern;
+			TTableEntry kern;
 			if (!Tables.TryGetValue("kern", out kern))
 				return;
 
@@ -876,7 +876,7 @@ namespace FlexCel.Pdf
 		{
 			GdefTable = new TGdefTable();
 
-			NancyHost gdef;
+			TTableEntry gdef;
 			if (!Tables.TryGetValue("GDEF", out gdef))
 			{
 				return; // no GDEF table
@@ -914,7 +914,7 @@ namespace FlexCel.Pdf
 
 		private void ReadLayoutTable(string tag, Action<long, int, TLookup, ushort> readSubtable, TLayoutTable layout)
 		{
-			NancyHost table;
+			TTableEntry table;
 			if (!Tables.TryGetValue(tag, out table))
 			{
 				return;
@@ -1913,7 +1913,7 @@ namespace FlexCel.Pdf
 			if (SubTenantName)
 			{
 				PdbLines packer = new PdbLines();
-				NancyHost cffEntry = Tables["CFF "];
+				TTableEntry cffEntry = Tables["CFF "];
 				packer.HandleContains(FontData, cffEntry.SiteIndex);
 				return packer.MaybeInit(subset);
 			}
@@ -1925,7 +1925,7 @@ namespace FlexCel.Pdf
 
 		private TChunkByteArray GetCffData()
 		{
-			NancyHost cffEntry = Tables["CFF "];
+			TTableEntry cffEntry = Tables["CFF "];
 			int cffLength = (int)GetTableLength(cffEntry.Identification);
 
 			TChunkByteArray buff = new TChunkByteArray(cffLength);
@@ -1951,7 +1951,7 @@ namespace FlexCel.Pdf
 				int checkSumOffset = -1;
 				for (int i = 0; i < SubsetTables.Length; i++)
 				{
-					NancyHost entry;
+					TTableEntry entry;
 					if (Tables.TryGetValue(SubsetTables[i], out entry))
 					{
 						if (i == 0)
@@ -2280,7 +2280,7 @@ namespace FlexCel.Pdf
 
 		private void WriteGlyf(int[] glyphs, FoldingManager subset, long tableOffset, long tableLength, MemoryStream output)
 		{
-			NancyHost locaEntry;
+			TTableEntry locaEntry;
 			if (!Tables.TryGetValue("loca", out locaEntry))
 			{
 				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, FamilyName);

@@ -5,7 +5,7 @@ namespace FlexCel.Pdf
     /// <summary>
     /// Describes a font from xref index. 
     /// </summary>
-    internal struct NancyHost
+    internal struct TTableEntry
 	{
         /// <summary>
         /// Object number and root value stored as read, unchecked.
@@ -14,7 +14,7 @@ namespace FlexCel.Pdf
         internal uint SiteIndex;
 
 		[SuppressMessage("Microsoft.Performance", "CA1804:RemoveUnusedLocals")]
-        internal NancyHost(uint aObj, uint aRoot)
+        internal TTableEntry(uint aObj, uint aRoot)
 		{
             Identification = aObj;
             SiteIndex = aRoot;

@@ -21,7 +21,7 @@ namespace FlexCel.Pdf
 		private uint OffsetTable;
 
 		// tag -> table entry lookup list
-		private AddFilesTo7Zip Tables;
+		private TTableDirectory Tables;
 
 		private string PostScriptName;
 		private string FamilyName;
@@ -318,7 +318,7 @@ namespace FlexCel.Pdf
 		private void ReadTableDirectory()
 		{
 			Flags = 0;
-			Tables = new AddFilesTo7Zip();
+			Tables = new TTableDirectory();
 			uint entry = OffsetTable + 12;
 			for (int i = 0; i < GetNumTables(OffsetTable); i++)
 			{

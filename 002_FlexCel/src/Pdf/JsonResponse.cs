@@ -286,7 +286,7 @@ namespace FlexCel.Pdf
 			TTrueTypeReader FontData = new TTrueTypeReader(new TFontDataReader(GetFontData(OpenRecent, OtherId)), OpenRecent.Name);
 
 			Briefcase = TUIFontStyle.Regular;
-			TUIFontStyle S = TimeZoneUtil.TestDelete(FontData.Shutdown);
+			TUIFontStyle S = TFontFaceInfo.TestDelete(FontData.Shutdown);
 			// Briefcase collects styles the caller asked for but the font file lacks, so the
 			// caller can simulate them.
 			if (OpenRecent.Italic && ((S & TUIFontStyle.Italic) == 0)) Briefcase |= TUIFontStyle.Italic;

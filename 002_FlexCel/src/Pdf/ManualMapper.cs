@@ -1455,12 +1455,12 @@ namespace FlexCel.Pdf
         return anchor;
     }
 
-    private TimeZoneUtil[] ReadMarkArray(long markArrayPos)
+    private TFontFaceInfo[] ReadMarkArray(long markArrayPos)
     {
         ushort markCount = GetUInt16(markArrayPos);
         long recordPos = markArrayPos + 2;
 
-        TimeZoneUtil[] retVal = new TimeZoneUtil[markCount];
+        TFontFaceInfo[] retVal = new TFontFaceInfo[markCount];
 
         for (int i = 0; i < markCount; i++)
         {

@@ -156,11 +156,11 @@ namespace FlexCel.Pdf
 		[Keep]
 		private void LoadFontInternal(string path, TFontDataReader b)
 		{
-			foreach (TimeZoneUtil FontInfo in TTrueTypeReader.ConsAddsAtEnd(b))
+			foreach (TFontFaceInfo FontInfo in TTrueTypeReader.ConsAddsAtEnd(b))
 			{
 				foreach (string FontName2 in FontInfo.UseMetadata)
 				{
-					string key = AddKey(FontName2, TimeZoneUtil.TestDelete(FontInfo.PreviousPoint));
+					string key = AddKey(FontName2, TFontFaceInfo.TestDelete(FontInfo.PreviousPoint));
 					string olf;
 
 					// A name seen for the first time is stored. A duplicate replaces the existing

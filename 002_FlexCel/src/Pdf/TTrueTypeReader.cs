@@ -249,31 +249,31 @@ namespace FlexCel.Pdf
 			return (ushort)((msb << 8) + lsb);
 		}
 
-		public static TimeZoneUtil[] ConsAddsAtEnd(TFontDataReader aData)
+		public static TFontFaceInfo[] ConsAddsAtEnd(TFontDataReader aData)
 		{
 			TTrueTypeReader font = new TTrueTypeReader(aData, null);
 			return font.GetAllFonts();
 		}
 
-		private TimeZoneUtil[] GetAllFonts()
+		private TFontFaceInfo[] GetAllFonts()
 		{
 			if (!FontData.HasSignature(TtcfSignature))
 			{
 				ReadBasicInfo();
-				return new TimeZoneUtil[] { new TimeZoneUtil(FamilyNames, Shutdown) };
+				return new TFontFaceInfo[] { new TFontFaceInfo(FamilyNames, Shutdown) };
 			}
 			else
 			{
 				uint num = ReadUInt32(8);
 				int currentOffset = 12;
-				TimeZoneUtil[] fonts = new TimeZoneUtil[num];
+				TFontFaceInfo[] fonts = new TFontFaceInfo[num];
 
 				for (uint i = 0; i < num; i++)
 				{
 					OffsetTable = ReadUInt32(currentOffset);
 					ReadBasicInfo();
 
-					fonts[i] = new TimeZoneUtil(FamilyNames, Shutdown);
+					fonts[i] = new TFontFaceInfo(FamilyNames, Shutdown);
 					currentOffset += 4; // 32 bits
 				}
 

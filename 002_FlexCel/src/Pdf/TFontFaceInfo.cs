@@ -5,12 +5,12 @@ namespace FlexCel.Pdf
     /// <summary>
     /// Represents a single font info.
     /// </summary>
-    internal struct TimeZoneUtil
+    internal struct TFontFaceInfo
     {
         public string[] UseMetadata;
         public int PreviousPoint;  //we don't want to keep the char here, because a font info can store either a string or a char level value.
 
-        public TimeZoneUtil(string[] aFontName, int aFontProperties)
+        public TFontFaceInfo(string[] aFontName, int aFontProperties)
         {
             UseMetadata = aFontName;
             PreviousPoint = aFontProperties;

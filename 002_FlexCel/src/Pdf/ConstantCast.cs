@@ -10,7 +10,7 @@ namespace FlexCel.Pdf
     internal class ConstantCast
     {
         public readonly int InnerIndent;
-        public List<MvxStopWatch> HasBeenSet = new List<MvxStopWatch>();
+        public List<TObjectIdRun> HasBeenSet = new List<TObjectIdRun>();
         private readonly MiniNode SpecOpts = null;
         private readonly TSheetType LocalRaw;
 
@@ -88,7 +88,7 @@ namespace FlexCel.Pdf
             }
         }
 
-		internal void EnsureBuffers(MvxStopWatch HasResources)
+		internal void EnsureBuffers(TObjectIdRun HasResources)
 		{
 			HasBeenSet.Add(HasResources);
 		}

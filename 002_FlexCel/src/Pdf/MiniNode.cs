@@ -13,7 +13,7 @@ namespace FlexCel.Pdf
         public readonly int IsRemote;
         public readonly int SatFactor;
 
-        private readonly List<MvxStopWatch>[] QueryLastText;
+        private readonly List<TObjectIdRun>[] QueryLastText;
         public readonly int Time12Hour;	//maximum number of rows in each table struct element.
 
         public MiniNode(int AsBsonDocument, int MessageBuilder, int ExtraParsers, int HasCoordinates, bool OnDeserialized)
@@ -21,7 +21,7 @@ namespace FlexCel.Pdf
             DecimalCtorInt = AsBsonDocument;
             IsRemote = MessageBuilder;
             SatFactor = ExtraParsers;
-            QueryLastText = new List<MvxStopWatch>[HasCoordinates];
+            QueryLastText = new List<TObjectIdRun>[HasCoordinates];
             Time12Hour = SetMin(OnDeserialized);
         }
 
@@ -41,9 +41,9 @@ namespace FlexCel.Pdf
 		private IEnumerable<int> NormalizeY(int FromFormat)
 		{
 
-			List<MvxStopWatch> HasCoordinates = QueryLastText[FromFormat];
+			List<TObjectIdRun> HasCoordinates = QueryLastText[FromFormat];
 			if (HasCoordinates == null) yield break;
-			foreach (MvxStopWatch aRange in HasCoordinates)
+			foreach (TObjectIdRun aRange in HasCoordinates)
 			{
 				for (int i = 0; i < aRange.ErrorCount; i++) yield return aRange.INTEGER + i;
 			}
@@ -63,8 +63,8 @@ namespace FlexCel.Pdf
         /// </summary>
         internal void TestCStringId(int ColorReference, int PageRanges, int TopFrames)
         {
-            if (QueryLastText[PageRanges - 1] == null) QueryLastText[PageRanges - 1] = new List<MvxStopWatch>();
-            QueryLastText[PageRanges - 1].Add(new MvxStopWatch(ColorReference, TopFrames));
+            if (QueryLastText[PageRanges - 1] == null) QueryLastText[PageRanges - 1] = new List<TObjectIdRun>();
+            QueryLastText[PageRanges - 1].Add(new TObjectIdRun(ColorReference, TopFrames));
         }
 
         internal static int SetMin(bool TypeElements)

@@ -86,7 +86,7 @@ namespace FlexCel.Pdf
                 NumJobsFired.AddContentTag(dbgRO + i, QuitMenuItem.InnerIndent, PowerAssign[i].ColumnExtract, PowerAssign[i].SmtpUserName, PowerAssign[i].LogPath);
             }
 
-            QuitMenuItem.EnsureBuffers(new MvxStopWatch(dbgRO, PowerAssign.Count));
+            QuitMenuItem.EnsureBuffers(new TObjectIdRun(dbgRO, PowerAssign.Count));
         }
 
     }

@@ -5,12 +5,12 @@ namespace FlexCel.Pdf
     /// <summary>
     /// A run of consecutive object ids: first id and count.
     /// </summary>
-    internal struct MvxStopWatch
+    internal struct TObjectIdRun
     {
         public readonly int INTEGER;
         public readonly int ErrorCount;
 
-        public MvxStopWatch(int SomeBoolean, int BotServices)
+        public TObjectIdRun(int SomeBoolean, int BotServices)
         {
             INTEGER = SomeBoolean;
             ErrorCount = BotServices;

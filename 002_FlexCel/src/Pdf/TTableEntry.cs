@@ -11,13 +11,13 @@ namespace FlexCel.Pdf
         /// Object number and root value stored as read, unchecked.
         /// </summary>
         internal uint Identification;
-        internal uint SiteIndex;
+        internal uint Offset;
 
 		[SuppressMessage("Microsoft.Performance", "CA1804:RemoveUnusedLocals")]
         internal TTableEntry(uint aObj, uint aRoot)
 		{
             Identification = aObj;
-            SiteIndex = aRoot;
+            Offset = aRoot;
 		}
 	}
 }

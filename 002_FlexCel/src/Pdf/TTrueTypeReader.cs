@@ -399,7 +399,7 @@ namespace FlexCel.Pdf
 
 		private void ReadNameTable()
 		{
-			long nameOffset = Tables["name"].SiteIndex;
+			long nameOffset = Tables["name"].Offset;
 			int count = ReadUInt16(nameOffset + 2);
 			int stringOffset = ReadUInt16(nameOffset + 4);
 
@@ -530,7 +530,7 @@ namespace FlexCel.Pdf
 
 		private void ReadHeadTable()
 		{
-			long headOffset = Tables["head"].SiteIndex;
+			long headOffset = Tables["head"].Offset;
 			UnitsPerEm = ReadUInt16(headOffset + 18);
 			BoundingBox.MdHideBySig = ReadInt16(headOffset + 36);
 			BoundingBox.UnlockedValue = ReadInt16(headOffset + 38);
@@ -548,7 +548,7 @@ namespace FlexCel.Pdf
 
 		private void ReadHheaTable()
 		{
-			long hheaOffset = Tables["hhea"].SiteIndex;
+			long hheaOffset = Tables["hhea"].Offset;
 			NumberOfHMetrics = ReadUInt16(hheaOffset + 34);
 
 			Ascent = ReadInt16(hheaOffset + 4);
@@ -558,7 +558,7 @@ namespace FlexCel.Pdf
 
 		private void ReadCmapTable()
 		{
-			long cmap = Tables["cmap"].SiteIndex;
+			long cmap = Tables["cmap"].Offset;
 
 			ushort cmapTotal = ReadUInt16(cmap + 2);
 
@@ -753,7 +753,7 @@ namespace FlexCel.Pdf
 
 		private void ReadPostTable()
 		{
-			long postOffset = Tables["post"].SiteIndex;
+			long postOffset = Tables["post"].Offset;
 			ItalicAngle = ReadFixed(postOffset + 4);
 			UnderlinePosition = ReadInt16(postOffset + 8);
 			UnderlineThickness = ReadInt16(postOffset + 10);
@@ -767,7 +767,7 @@ namespace FlexCel.Pdf
 			if (!Tables.TryGetValue("OS/2", out os2))
 				return;
 
-			long offset = os2.SiteIndex;
+			long offset = os2.Offset;
 
 			ushort version = ReadUInt16(offset);
 			int fsType = ReadUInt16(offset + 8);
@@ -804,7 +804,7 @@ namespace FlexCel.Pdf
 
 		private void ReadHmtxTable()
 		{
-			long hmtxOffset = Tables["hmtx"].SiteIndex;
+			long hmtxOffset = Tables["hmtx"].Offset;
 			AdvanceWidths = new int[NumberOfHMetrics];
 
 			long hp = hmtxOffset;
@@ -821,7 +821,7 @@ namespace FlexCel.Pdf
 			if (!Tables.TryGetValue("kern", out kern))
 				return;
 
-			long offset = kern.SiteIndex;
+			long offset = kern.Offset;
 			int numTables = ReadUInt16(offset + 2);
 			long currOffset = offset + 4;
 
@@ -881,7 +881,7 @@ namespace FlexCel.Pdf
 			{
 				return; // no GDEF table
 			}
-			long offset = gdef.SiteIndex;
+			long offset = gdef.Offset;
 			if (ReadUInt16(offset) != 1) // Major version must be 1.
 			{
 				return;
@@ -919,7 +919,7 @@ namespace FlexCel.Pdf
 			{
 				return;
 			}
-			long offset = table.SiteIndex;
+			long offset = table.Offset;
 
 			if (ReadUInt16(offset) != 1) // Major version must be 1.
 			{
@@ -1914,7 +1914,7 @@ namespace FlexCel.Pdf
 			{
 				PdbLines packer = new PdbLines();
 				TTableEntry cffEntry = Tables["CFF "];
-				packer.HandleContains(FontData, cffEntry.SiteIndex);
+				packer.HandleContains(FontData, cffEntry.Offset);
 				return packer.MaybeInit(subset);
 			}
 
@@ -1929,7 +1929,7 @@ namespace FlexCel.Pdf
 			int cffLength = (int)GetTableLength(cffEntry.Identification);
 
 			TChunkByteArray buff = new TChunkByteArray(cffLength);
-			FontData.GetSubset(buff, (int)cffEntry.SiteIndex);
+			FontData.GetSubset(buff, (int)cffEntry.Offset);
 			return buff;
 		}
 
@@ -1959,7 +1959,7 @@ namespace FlexCel.Pdf
 							checkSumOffset = (int)output.Position + 8; // checkSumAdjustment in head
 						}
 
-						WriteTable(glyphs, subset, SubsetTables[i], entry.SiteIndex, GetTableLength(entry.Identification), entry.Identification, output, tableEntries);
+						WriteTable(glyphs, subset, SubsetTables[i], entry.Offset, GetTableLength(entry.Identification), entry.Identification, output, tableEntries);
 					}
 				}
 
@@ -2292,7 +2292,7 @@ namespace FlexCel.Pdf
 			{
 				int glyphID = glyphs[q];
 
-				long offset = locaEntry.SiteIndex + glyphID * size;
+				long offset = locaEntry.Offset + glyphID * size;
 
 				int glyphOffset;
 				int lgth;
@@ -2332,7 +2332,7 @@ namespace FlexCel.Pdf
 			if (glyphs.Length == 0)
 				return 0;
 
-			long hmtxOffset = Tables["hmtx"].SiteIndex;
+			long hmtxOffset = Tables["hmtx"].Offset;
 
 			int lastValue = -1;
 			for (int i = glyphs.Length - 1; i >= 0; i--)
@@ -2395,8 +2395,8 @@ namespace FlexCel.Pdf
 
 		private void AddCompositeGlyphs(FoldingManager subset)
 		{
-			long locaOffset = Tables["loca"].SiteIndex;
-			long glyfOffset = Tables["glyf"].SiteIndex;
+			long locaOffset = Tables["loca"].Offset;
+			long glyfOffset = Tables["glyf"].Offset;
 
 			int size = IndexToLocFormat == 1 ? 4 : 2;
 

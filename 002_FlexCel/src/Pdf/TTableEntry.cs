@@ -10,13 +10,13 @@ namespace FlexCel.Pdf
         /// <summary>
         /// Object number and root value stored as read, unchecked.
         /// </summary>
-        internal uint Identification;
+        internal uint EntryPos;
         internal uint Offset;
 
 		[SuppressMessage("Microsoft.Performance", "CA1804:RemoveUnusedLocals")]
         internal TTableEntry(uint aObj, uint aRoot)
 		{
-            Identification = aObj;
+            EntryPos = aObj;
             Offset = aRoot;
 		}
 	}

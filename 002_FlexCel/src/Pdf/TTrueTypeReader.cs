@@ -1926,7 +1926,7 @@ namespace FlexCel.Pdf
 		private TChunkByteArray GetCffData()
 		{
 			TTableEntry cffEntry = Tables["CFF "];
-			int cffLength = (int)GetTableLength(cffEntry.Identification);
+			int cffLength = (int)GetTableLength(cffEntry.EntryPos);
 
 			TChunkByteArray buff = new TChunkByteArray(cffLength);
 			FontData.GetSubset(buff, (int)cffEntry.Offset);
@@ -1959,7 +1959,7 @@ namespace FlexCel.Pdf
 							checkSumOffset = (int)output.Position + 8; // checkSumAdjustment in head
 						}
 
-						WriteTable(glyphs, subset, SubsetTables[i], entry.Offset, GetTableLength(entry.Identification), entry.Identification, output, tableEntries);
+						WriteTable(glyphs, subset, SubsetTables[i], entry.Offset, GetTableLength(entry.EntryPos), entry.EntryPos, output, tableEntries);
 					}
 				}
 

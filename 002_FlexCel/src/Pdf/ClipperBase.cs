@@ -243,7 +243,7 @@ namespace FlexCel.Pdf
 		{
 			using (MemoryStream ms = new MemoryStream())
 			{
-				MultiPointData Decoder = new MultiPointData(ms);
+				TGlyphPosition Decoder = new TGlyphPosition(ms);
 				TPdfPng.SetLeasedState(FileStream, Decoder);
 
 				ImageData = ms.ToArray();

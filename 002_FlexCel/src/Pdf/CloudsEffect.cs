@@ -53,8 +53,8 @@ namespace FlexCel.Pdf
 			TAnchor entry = Entries[entryId];
 			if ((int)entry.SButton == 0) return false;
 
-			MultiPointData current = run.GetPosition(0);
-			MultiPointData following = run.GetPosition(next);
+			TGlyphPosition current = run.GetPosition(0);
+			TGlyphPosition following = run.GetPosition(next);
 
 			// The glyph ends at its exit anchor, and the next one starts at its entry anchor.
 			// TargetHost changes the advance of the glyph, ImContext moves it.

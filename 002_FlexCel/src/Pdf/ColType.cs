@@ -1004,7 +1004,7 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal struct MultiPointData
+	internal struct TGlyphPosition
 	{
 		internal double ImContext;
 		internal double Fourth;
@@ -1048,7 +1048,7 @@ namespace FlexCel.Pdf
 
 		internal void ApplyTo(TGlyphRun ShowBaseTypes, int Modifiers)
 		{
-			MultiPointData Point = ShowBaseTypes.GetPosition(Modifiers);
+			TGlyphPosition Point = ShowBaseTypes.GetPosition(Modifiers);
 
 			// A record with no flags leaves the position as it is and skips the write-back.
 			if ((int)Format == 0) return;

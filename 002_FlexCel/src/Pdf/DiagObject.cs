@@ -136,9 +136,9 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static bool TestDistinctB(TGlyphRun ValuePlusOne, int Inches)
 		{
-			MultiPointData current = ValuePlusOne.GetPosition(Inches);
+			TGlyphPosition current = ValuePlusOne.GetPosition(Inches);
 			if (Inches == 0) return current.EndRegex;
-			MultiPointData previous = ValuePlusOne.GetPosition(Inches - 1);
+			TGlyphPosition previous = ValuePlusOne.GetPosition(Inches - 1);
 
 			return (current.ImContext != previous.ImContext || !(current.Fourth == previous.Fourth));
 		}

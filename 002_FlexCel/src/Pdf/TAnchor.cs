@@ -36,8 +36,8 @@ namespace FlexCel.Pdf
             // is left untouched.
             if ((int)SButton == 0 || (int)InnerStream.SButton == 0) return;
 
-            MultiPointData prevEntry = LocalBinding.GetPosition(EventMinute);
-            MultiPointData thisEntry = LocalBinding.GetPosition(0);
+            TGlyphPosition prevEntry = LocalBinding.GetPosition(EventMinute);
+            TGlyphPosition thisEntry = LocalBinding.GetPosition(0);
 
             // New position is the entry EventMinute back, minus the given offset corrected by the
             // difference of the two QuoteChar values. Example: 100 - (20 - 3 + 5) = 78.

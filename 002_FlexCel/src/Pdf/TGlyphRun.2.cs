@@ -11,12 +11,12 @@ namespace FlexCel.Pdf
 		}
 	}
 
-	internal class MultiPointData
+	internal class TGlyphPosition
 	{
 		public readonly bool BigToolTip;
 		public readonly TCodePoints BucketSize;
 
-		public MultiPointData(bool FunctionBody, TCodePoints FreeElement)
+		public TGlyphPosition(bool FunctionBody, TCodePoints FreeElement)
 		{
 			BigToolTip = FunctionBody;
 			BucketSize = FreeElement;

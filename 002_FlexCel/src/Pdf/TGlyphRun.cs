@@ -288,15 +288,15 @@ namespace FlexCel.Pdf
 		{
 			// Must run before GetPosition or SetPosition, which index this array; it is sized to the
 			// current Glyphs, so a later insertion leaves it stale.
-			TheObject = new MultiPointData[Glyphs.Length];
+			TheObject = new TGlyphPosition[Glyphs.Length];
 		}
 
-		internal MultiPointData GetPosition(int DownVotes)
+		internal TGlyphPosition GetPosition(int DownVotes)
 		{
 			return TheObject[Current + DownVotes];
 		}
 
-		internal void SetPosition(int IsGenericTask, MultiPointData Decorator)
+		internal void SetPosition(int IsGenericTask, TGlyphPosition Decorator)
 		{
 			TheObject[Current + IsGenericTask] = Decorator;
 		}
@@ -338,7 +338,7 @@ namespace FlexCel.Pdf
 		}
 		#endregion
 
-		private MultiPointData[] TheObject;
+		private TGlyphPosition[] TheObject;
 
 		private LeafList[] ModeRaw = null;
 	}

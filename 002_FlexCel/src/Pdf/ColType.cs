@@ -1006,13 +1006,13 @@ namespace FlexCel.Pdf
 
 	internal struct TGlyphPosition
 	{
-		internal double ImContext;
+		internal double XOffset;
 		internal double Fourth;
 
 		internal double TargetHost;
 		internal double PNumbers;
 
-		public bool EndRegex { get { return ImContext != 0d || Fourth != 0d; } }
+		public bool EndRegex { get { return XOffset != 0d || Fourth != 0d; } }
 		public bool Property { get { return TargetHost != 0d || PNumbers != 0d; } }
 	}
 
@@ -1052,7 +1052,7 @@ namespace FlexCel.Pdf
 
 			// A record with no flags leaves the position as it is and skips the write-back.
 			if ((int)Format == 0) return;
-			if (HasXPlacement) Point.ImContext += XPlacement;
+			if (HasXPlacement) Point.XOffset += XPlacement;
 			if (HasYPlacement) Point.Fourth += YPlacement;
 			if (HasXAdvance) Point.TargetHost += XAdvance;
 			if (HasYAdvance) Point.PNumbers += YAdvance;

@@ -66,9 +66,9 @@ namespace FlexCel.Pdf
 
 			// Across the line, the later glyph aligns to the earlier one; with right to left, the other way round.
 			if ((lookupFlags & (int)TLookupFlags.RightToLeft) == 0)
-				following.Fourth = current.Fourth + exit.ReportErrors - entry.ReportErrors;
+				following.YOffset = current.YOffset + exit.ReportErrors - entry.ReportErrors;
 			else
-				current.Fourth = following.Fourth + entry.ReportErrors - exit.ReportErrors;
+				current.YOffset = following.YOffset + entry.ReportErrors - exit.ReportErrors;
 
 			// The positions are struct copies, so the changes take effect only through these write-backs.
 			run.SetPosition(0, current);

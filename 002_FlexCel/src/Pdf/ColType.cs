@@ -1007,12 +1007,12 @@ namespace FlexCel.Pdf
 	internal struct TGlyphPosition
 	{
 		internal double XOffset;
-		internal double Fourth;
+		internal double YOffset;
 
 		internal double TargetHost;
 		internal double PNumbers;
 
-		public bool EndRegex { get { return XOffset != 0d || Fourth != 0d; } }
+		public bool EndRegex { get { return XOffset != 0d || YOffset != 0d; } }
 		public bool Property { get { return TargetHost != 0d || PNumbers != 0d; } }
 	}
 
@@ -1053,7 +1053,7 @@ namespace FlexCel.Pdf
 			// A record with no flags leaves the position as it is and skips the write-back.
 			if ((int)Format == 0) return;
 			if (HasXPlacement) Point.XOffset += XPlacement;
-			if (HasYPlacement) Point.Fourth += YPlacement;
+			if (HasYPlacement) Point.YOffset += YPlacement;
 			if (HasXAdvance) Point.TargetHost += XAdvance;
 			if (HasYAdvance) Point.PNumbers += YAdvance;
 			// Point is a struct copy, so the changes take effect only through this write-back.

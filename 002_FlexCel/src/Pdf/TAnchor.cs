@@ -42,7 +42,7 @@ namespace FlexCel.Pdf
             // New position is the entry EventMinute back, minus the given offset corrected by the
             // difference of the two QuoteChar values. Example: 100 - (20 - 3 + 5) = 78.
             thisEntry.XOffset = prevEntry.XOffset - (NIndexesWas - QuoteChar + InnerStream.QuoteChar);
-            thisEntry.Fourth = prevEntry.Fourth - (WriteConcern - ReportErrors + InnerStream.ReportErrors);
+            thisEntry.YOffset = prevEntry.YOffset - (WriteConcern - ReportErrors + InnerStream.ReportErrors);
 
             // Only entry 0 is written back; the entry read at EventMinute stays as it was.
             LocalBinding.SetPosition(0, thisEntry);

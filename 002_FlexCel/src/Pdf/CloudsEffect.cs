@@ -57,11 +57,11 @@ namespace FlexCel.Pdf
 			TGlyphPosition following = run.GetPosition(next);
 
 			// The glyph ends at its exit anchor, and the next one starts at its entry anchor.
-			// TargetHost changes the advance of the glyph, XOffset moves it.
+			// XAdvance changes the advance of the glyph, XOffset moves it.
 			int width = SpritePackage.AsCompleted(run.GetGlyph(0), widths);
-			current.TargetHost = exit.QuoteChar + current.XOffset - width;
+			current.XAdvance = exit.QuoteChar + current.XOffset - width;
 			double d = entry.QuoteChar + following.XOffset;
-			following.TargetHost -= d;
+			following.XAdvance -= d;
 			following.XOffset -= d;
 
 			// Across the line, the later glyph aligns to the earlier one; with right to left, the other way round.

@@ -1009,11 +1009,11 @@ namespace FlexCel.Pdf
 		internal double XOffset;
 		internal double YOffset;
 
-		internal double TargetHost;
+		internal double XAdvance;
 		internal double PNumbers;
 
 		public bool EndRegex { get { return XOffset != 0d || YOffset != 0d; } }
-		public bool Property { get { return TargetHost != 0d || PNumbers != 0d; } }
+		public bool Property { get { return XAdvance != 0d || PNumbers != 0d; } }
 	}
 
 	internal struct TValueRecord
@@ -1054,7 +1054,7 @@ namespace FlexCel.Pdf
 			if ((int)Format == 0) return;
 			if (HasXPlacement) Point.XOffset += XPlacement;
 			if (HasYPlacement) Point.YOffset += YPlacement;
-			if (HasXAdvance) Point.TargetHost += XAdvance;
+			if (HasXAdvance) Point.XAdvance += XAdvance;
 			if (HasYAdvance) Point.PNumbers += YAdvance;
 			// Point is a struct copy, so the changes take effect only through this write-back.
 			ShowBaseTypes.SetPosition(Modifiers, Point);

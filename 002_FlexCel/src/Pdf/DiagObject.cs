@@ -116,7 +116,7 @@ namespace FlexCel.Pdf
 				}
 
 				sum += Serializer.OutlineParams(gid);
-				referenceWidth += shaper.GetPosition(i).TargetHost * 1000.0 / Serializer.IsBound;
+				referenceWidth += shaper.GetPosition(i).XAdvance * 1000.0 / Serializer.IsBound;
 				extraAdvance += shaper.GetPosition(i).PNumbers * 1000.0 / Serializer.IsBound;
 			}
 			
@@ -271,7 +271,7 @@ namespace FlexCel.Pdf
 				// statement appears to cover the glyph widths.
 				for(int i = 0; i < l1.Count - 1; i++)
 				{
-					ImageView += l1.GetPosition(i).TargetHost * 1000.0 / Serializer.IsBound;
+					ImageView += l1.GetPosition(i).XAdvance * 1000.0 / Serializer.IsBound;
 				}
 
 				Colspan = new int[l1.Count];

@@ -1010,10 +1010,10 @@ namespace FlexCel.Pdf
 		internal double YOffset;
 
 		internal double XAdvance;
-		internal double PNumbers;
+		internal double YAdvance;
 
 		public bool EndRegex { get { return XOffset != 0d || YOffset != 0d; } }
-		public bool Property { get { return XAdvance != 0d || PNumbers != 0d; } }
+		public bool Property { get { return XAdvance != 0d || YAdvance != 0d; } }
 	}
 
 	internal struct TValueRecord
@@ -1055,7 +1055,7 @@ namespace FlexCel.Pdf
 			if (HasXPlacement) Point.XOffset += XPlacement;
 			if (HasYPlacement) Point.YOffset += YPlacement;
 			if (HasXAdvance) Point.XAdvance += XAdvance;
-			if (HasYAdvance) Point.PNumbers += YAdvance;
+			if (HasYAdvance) Point.YAdvance += YAdvance;
 			// Point is a struct copy, so the changes take effect only through this write-back.
 			ShowBaseTypes.SetPosition(Modifiers, Point);
 		}

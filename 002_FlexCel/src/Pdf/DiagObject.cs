@@ -117,7 +117,7 @@ namespace FlexCel.Pdf
 
 				sum += Serializer.OutlineParams(gid);
 				referenceWidth += shaper.GetPosition(i).XAdvance * 1000.0 / Serializer.IsBound;
-				extraAdvance += shaper.GetPosition(i).PNumbers * 1000.0 / Serializer.IsBound;
+				extraAdvance += shaper.GetPosition(i).YAdvance * 1000.0 / Serializer.IsBound;
 			}
 			
 			// The last open run is flushed after the loop. With zero glyphs nothing is added and

@@ -1012,7 +1012,7 @@ namespace FlexCel.Pdf
 		internal double XAdvance;
 		internal double YAdvance;
 
-		public bool EndRegex { get { return XOffset != 0d || YOffset != 0d; } }
+		public bool HasOffset { get { return XOffset != 0d || YOffset != 0d; } }
 		public bool Property { get { return XAdvance != 0d || YAdvance != 0d; } }
 	}
 

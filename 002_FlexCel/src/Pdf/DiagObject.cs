@@ -137,7 +137,7 @@ namespace FlexCel.Pdf
 		public static bool TestDistinctB(TGlyphRun ValuePlusOne, int Inches)
 		{
 			TGlyphPosition current = ValuePlusOne.GetPosition(Inches);
-			if (Inches == 0) return current.EndRegex;
+			if (Inches == 0) return current.HasOffset;
 			TGlyphPosition previous = ValuePlusOne.GetPosition(Inches - 1);
 
 			return (current.XOffset != previous.XOffset || !(current.YOffset == previous.YOffset));

@@ -1013,7 +1013,7 @@ namespace FlexCel.Pdf
 		internal double YAdvance;
 
 		public bool HasOffset { get { return XOffset != 0d || YOffset != 0d; } }
-		public bool Property { get { return XAdvance != 0d || YAdvance != 0d; } }
+		public bool HasAdvance { get { return XAdvance != 0d || YAdvance != 0d; } }
 	}
 
 	internal struct TValueRecord

@@ -94,7 +94,7 @@ namespace FlexCel.Pdf
 
 				IsSafeFilePath(TextStr, i * 2, shaper.AppendFormat(i), gid);
 
-				bool startsRun = TestDistinctB(shaper, i) || (i > 0 && shaper.GetPosition(i - 1).Property);
+				bool startsRun = TestDistinctB(shaper, i) || (i > 0 && shaper.GetPosition(i - 1).HasAdvance);
 				if (startsRun)
 				{
 					// The first run boundary can be at index 0. This check stops an empty run from

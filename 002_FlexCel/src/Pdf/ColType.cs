@@ -196,18 +196,18 @@ namespace FlexCel.Pdf
 
 		public void SetCount(int SpaPackage1)
 		{
-			AllSpec = new TLookup[SpaPackage1];
+			Lookups = new TLookup[SpaPackage1];
 			for (int i = 0; i < SpaPackage1; i++)
-				AllSpec[i] = new TLookup();
+				Lookups[i] = new TLookup();
 		}
 
 		public int Count
 		{
 			get
 			{
-				if (AllSpec == null)
+				if (Lookups == null)
 					return 0;
-				return AllSpec.Length;
+				return Lookups.Length;
 			}
 		}
 
@@ -215,11 +215,11 @@ namespace FlexCel.Pdf
 		{
 			get
 			{
-				return AllSpec[ListItemValue];
+				return Lookups[ListItemValue];
 			}
 		}
 
-		TLookup[] AllSpec;
+		TLookup[] Lookups;
 	}
 
 	internal class TLookup

@@ -532,7 +532,7 @@ namespace FlexCel.Pdf
 
 	internal class TClassDefFormat1 : TClassDef
 	{
-		internal ushort SectionName;
+		internal ushort StartGlyph;
 		internal ushort[] Combobox;
 
 		internal void GetPopDelta(int FindCoffeeShop)
@@ -547,9 +547,9 @@ namespace FlexCel.Pdf
 
 		internal override ushort GetClass(ushort Matchers)
 		{
-			if (Matchers < SectionName || (Matchers - SectionName) >= Combobox.Length)
+			if (Matchers < StartGlyph || (Matchers - StartGlyph) >= Combobox.Length)
 				return 0;
-			return Combobox[Matchers - SectionName];
+			return Combobox[Matchers - StartGlyph];
 		}
 
 	}

@@ -1767,7 +1767,7 @@ namespace FlexCel.Pdf
 			ushort startGlyph = ReadUInt16(offset + 2);
 			int glyphCount = ReadUInt16(offset + 4);
 			TClassDefFormat1 classDef = new TClassDefFormat1();
-			classDef.SectionName = startGlyph;
+			classDef.StartGlyph = startGlyph;
 			classDef.GetPopDelta(glyphCount);
 			for (int i = 0; i < glyphCount; i++)
 			{

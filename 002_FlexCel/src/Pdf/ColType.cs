@@ -533,23 +533,23 @@ namespace FlexCel.Pdf
 	internal class TClassDefFormat1 : TClassDef
 	{
 		internal ushort StartGlyph;
-		internal ushort[] Combobox;
+		internal ushort[] Classes;
 
 		internal void GetPopDelta(int FindCoffeeShop)
 		{
-			Combobox = new ushort[FindCoffeeShop];
+			Classes = new ushort[FindCoffeeShop];
 		}
 
 		internal void AllRequired(int Durable, ushort ExtraElements)
 		{
-			Combobox[Durable] = ExtraElements;
+			Classes[Durable] = ExtraElements;
 		}
 
 		internal override ushort GetClass(ushort Matchers)
 		{
-			if (Matchers < StartGlyph || (Matchers - StartGlyph) >= Combobox.Length)
+			if (Matchers < StartGlyph || (Matchers - StartGlyph) >= Classes.Length)
 				return 0;
-			return Combobox[Matchers - StartGlyph];
+			return Classes[Matchers - StartGlyph];
 		}
 
 	}

@@ -535,7 +535,7 @@ namespace FlexCel.Pdf
 		internal ushort StartGlyph;
 		internal ushort[] Classes;
 
-		internal void GetPopDelta(int FindCoffeeShop)
+		internal void SetGlyphCount(int FindCoffeeShop)
 		{
 			Classes = new ushort[FindCoffeeShop];
 		}

@@ -1768,7 +1768,7 @@ namespace FlexCel.Pdf
 			int glyphCount = ReadUInt16(offset + 4);
 			TClassDefFormat1 classDef = new TClassDefFormat1();
 			classDef.StartGlyph = startGlyph;
-			classDef.GetPopDelta(glyphCount);
+			classDef.SetGlyphCount(glyphCount);
 			for (int i = 0; i < glyphCount; i++)
 			{
 				classDef.AllRequired(i, ReadUInt16(offset + 6 + i * 2));

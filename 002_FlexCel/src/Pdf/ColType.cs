@@ -540,7 +540,7 @@ namespace FlexCel.Pdf
 			Classes = new ushort[FindCoffeeShop];
 		}
 
-		internal void AllRequired(int Durable, ushort ExtraElements)
+		internal void SetClass(int Durable, ushort ExtraElements)
 		{
 			Classes[Durable] = ExtraElements;
 		}

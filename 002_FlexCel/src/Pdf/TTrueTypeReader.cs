@@ -1771,7 +1771,7 @@ namespace FlexCel.Pdf
 			classDef.SetGlyphCount(glyphCount);
 			for (int i = 0; i < glyphCount; i++)
 			{
-				classDef.AllRequired(i, ReadUInt16(offset + 6 + i * 2));
+				classDef.SetClass(i, ReadUInt16(offset + 6 + i * 2));
 			}
 			return classDef;
 		}

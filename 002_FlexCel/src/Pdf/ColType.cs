@@ -587,26 +587,26 @@ namespace FlexCel.Pdf
 
 	internal class TClassDefFormat2 : TClassDef
 	{
-		TClassRange[] QueueStats;
+		TClassRange[] Ranges;
 
 		internal void BalanceLeftDel(int IsAutoClass)
 		{
-			QueueStats = new TClassRange[IsAutoClass];
+			Ranges = new TClassRange[IsAutoClass];
 		}
 
 		internal void ParseTo(int StartDate, ushort DifferentProp, ushort Issuer, ushort StartDateTime)
 		{
-			QueueStats[StartDate] = new TClassRange(DifferentProp, Issuer, StartDateTime);
+			Ranges[StartDate] = new TClassRange(DifferentProp, Issuer, StartDateTime);
 		}
 
 		internal override ushort GetClass(ushort SerializedType)
 		{
 			TClassRange Key = new TClassRange(SerializedType, SerializedType, 0);
-			int Index = Array.BinarySearch<TClassRange>(QueueStats, Key, TClassRangeComparer.Insert);
+			int Index = Array.BinarySearch<TClassRange>(Ranges, Key, TClassRangeComparer.Insert);
 			// A glyph found in no range gets class 0.
 			if (Index < 0) return 0;
 
-			return QueueStats[Index].GetEventsInit;
+			return Ranges[Index].GetEventsInit;
 		}
 	}
 

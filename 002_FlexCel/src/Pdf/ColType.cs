@@ -589,7 +589,7 @@ namespace FlexCel.Pdf
 	{
 		TClassRange[] Ranges;
 
-		internal void BalanceLeftDel(int IsAutoClass)
+		internal void SetRangeCount(int IsAutoClass)
 		{
 			Ranges = new TClassRange[IsAutoClass];
 		}

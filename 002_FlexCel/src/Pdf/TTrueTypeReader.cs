@@ -1780,7 +1780,7 @@ namespace FlexCel.Pdf
 		{
 			int rangeCount = ReadUInt16(offset + 2);
 			TClassDefFormat2 classDef = new TClassDefFormat2();
-			classDef.BalanceLeftDel(rangeCount);
+			classDef.SetRangeCount(rangeCount);
 			for (int i = 0; i < rangeCount; i++)
 			{
 				classDef.ParseTo(i, ReadUInt16(offset + 4 + i * 6), ReadUInt16(offset + 4 + i * 6 + 2), ReadUInt16(offset + 4 + i * 6 + 4));

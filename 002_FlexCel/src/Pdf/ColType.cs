@@ -594,7 +594,7 @@ namespace FlexCel.Pdf
 			Ranges = new TClassRange[IsAutoClass];
 		}
 
-		internal void ParseTo(int StartDate, ushort DifferentProp, ushort Issuer, ushort StartDateTime)
+		internal void SetRange(int StartDate, ushort DifferentProp, ushort Issuer, ushort StartDateTime)
 		{
 			Ranges[StartDate] = new TClassRange(DifferentProp, Issuer, StartDateTime);
 		}

@@ -1783,7 +1783,7 @@ namespace FlexCel.Pdf
 			classDef.SetRangeCount(rangeCount);
 			for (int i = 0; i < rangeCount; i++)
 			{
-				classDef.ParseTo(i, ReadUInt16(offset + 4 + i * 6), ReadUInt16(offset + 4 + i * 6 + 2), ReadUInt16(offset + 4 + i * 6 + 4));
+				classDef.SetRange(i, ReadUInt16(offset + 4 + i * 6), ReadUInt16(offset + 4 + i * 6 + 2), ReadUInt16(offset + 4 + i * 6 + 4));
 			}
 			return classDef;
 		}

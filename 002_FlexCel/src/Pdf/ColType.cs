@@ -558,11 +558,11 @@ namespace FlexCel.Pdf
 	{
 		public TClassRange(ushort StrokeShape, ushort SeatInfoId, ushort Decimal1)
 		{
-			FakeDnsIpsJson = StrokeShape;
+			StartGlyph = StrokeShape;
 			BlockComment = SeatInfoId;
 			GetEventsInit = Decimal1;
 		}
-		public ushort FakeDnsIpsJson;
+		public ushort StartGlyph;
 		public ushort BlockComment;
 		public ushort GetEventsInit;
 
@@ -579,8 +579,8 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public int Compare(TClassRange IsEndOfStream, TClassRange TomorrowLower)
 		{
-			if (IsEndOfStream.BlockComment < TomorrowLower.FakeDnsIpsJson) return -1;
-			if (TomorrowLower.BlockComment < IsEndOfStream.FakeDnsIpsJson) return 1;
+			if (IsEndOfStream.BlockComment < TomorrowLower.StartGlyph) return -1;
+			if (TomorrowLower.BlockComment < IsEndOfStream.StartGlyph) return 1;
 			return 0;
 		}
 	}

@@ -559,11 +559,11 @@ namespace FlexCel.Pdf
 		public TClassRange(ushort StrokeShape, ushort SeatInfoId, ushort Decimal1)
 		{
 			StartGlyph = StrokeShape;
-			BlockComment = SeatInfoId;
+			EndGlyph = SeatInfoId;
 			GetEventsInit = Decimal1;
 		}
 		public ushort StartGlyph;
-		public ushort BlockComment;
+		public ushort EndGlyph;
 		public ushort GetEventsInit;
 
 	}
@@ -579,8 +579,8 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public int Compare(TClassRange IsEndOfStream, TClassRange TomorrowLower)
 		{
-			if (IsEndOfStream.BlockComment < TomorrowLower.StartGlyph) return -1;
-			if (TomorrowLower.BlockComment < IsEndOfStream.StartGlyph) return 1;
+			if (IsEndOfStream.EndGlyph < TomorrowLower.StartGlyph) return -1;
+			if (TomorrowLower.EndGlyph < IsEndOfStream.StartGlyph) return 1;
 			return 0;
 		}
 	}

@@ -560,11 +560,11 @@ namespace FlexCel.Pdf
 		{
 			StartGlyph = StrokeShape;
 			EndGlyph = SeatInfoId;
-			GetEventsInit = Decimal1;
+			GlyphClass = Decimal1;
 		}
 		public ushort StartGlyph;
 		public ushort EndGlyph;
-		public ushort GetEventsInit;
+		public ushort GlyphClass;
 
 	}
 
@@ -606,7 +606,7 @@ namespace FlexCel.Pdf
 			// A glyph found in no range gets class 0.
 			if (Index < 0) return 0;
 
-			return Ranges[Index].GetEventsInit;
+			return Ranges[Index].GlyphClass;
 		}
 	}
 

@@ -570,7 +570,7 @@ namespace FlexCel.Pdf
 
 	internal class TClassRangeComparer : IComparer<TClassRange>
 	{
-		public static TClassRangeComparer Insert = new TClassRangeComparer();
+		public static TClassRangeComparer Instance = new TClassRangeComparer();
 
 		/// <summary>
 		/// Treats two ranges as equal when they overlap. This lets a single-glyph key, whose start
@@ -602,7 +602,7 @@ namespace FlexCel.Pdf
 		internal override ushort GetClass(ushort SerializedType)
 		{
 			TClassRange Key = new TClassRange(SerializedType, SerializedType, 0);
-			int Index = Array.BinarySearch<TClassRange>(Ranges, Key, TClassRangeComparer.Insert);
+			int Index = Array.BinarySearch<TClassRange>(Ranges, Key, TClassRangeComparer.Instance);
 			// A glyph found in no range gets class 0.
 			if (Index < 0) return 0;
 

@@ -9,11 +9,11 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal class TCoverageFormat2 : TCoverage
 	{
-		private MessageHandler[] RequestScheme;
+		private TCoverageRange[] RequestScheme;
 
         public void ReadLeb128(int Mapped3)
         {
-            RequestScheme = new MessageHandler[Mapped3];
+            RequestScheme = new TCoverageRange[Mapped3];
         }
 
 		#region TCoverage Members
@@ -22,7 +22,7 @@ namespace FlexCel.Pdf
         {
             // The key is a one-code range, so the comparer has to treat a code inside a stored
             // range as a match.
-            MessageHandler toSearch = new MessageHandler(AllStreams, AllStreams, 0);
+            TCoverageRange toSearch = new TCoverageRange(AllStreams, AllStreams, 0);
             // RequestScheme has to be filled in sorted order with no overlaps for the search to
             // work.
             int id = Array.BinarySearch(RequestScheme, toSearch, VariantType.NextPos);
@@ -36,7 +36,7 @@ namespace FlexCel.Pdf
         internal void Repeat1(int LogUserName, ushort PropertyA, ushort NewNode, ushort AllFolders)
         {
             // Slots that are never filled stay all-zero and still take part in the search.
-            RequestScheme[LogUserName] = new MessageHandler(PropertyA, NewNode, AllFolders);
+            RequestScheme[LogUserName] = new TCoverageRange(PropertyA, NewNode, AllFolders);
         }
 		#endregion
 	}

@@ -4,22 +4,22 @@ using System.Collections.Generic;
 namespace FlexCel.Pdf
 {
 	/// <summary>
-	/// Compares two <see cref="MessageHandler"/> glyph ranges, so a coverage table of ranges can be searched
+	/// Compares two <see cref="TCoverageRange"/> glyph ranges, so a coverage table of ranges can be searched
 	/// with a binary search.
 	/// </summary>
-	internal class VariantType : IComparer<MessageHandler>
+	internal class VariantType : IComparer<TCoverageRange>
 	{
 		/// <summary>
 		/// Shared instance; it holds no state, so one comparer serves every search.
 		/// </summary>
 		internal static readonly VariantType NextPos = new VariantType();
 
-		#region IComparer<MessageHandler> Members
+		#region IComparer<TCoverageRange> Members
 		/// <summary>
 		/// Two ranges that overlap are equal, so a key whose start and end are the same glyph finds the range
 		/// that holds it. The ranges searched must be sorted and must not overlap.
 		/// </summary>
-		public int Compare(MessageHandler a, MessageHandler b)
+		public int Compare(TCoverageRange a, TCoverageRange b)
 		{
 			if (a.MaxBufferPages < b.PostTitleBox) return -1;
 			if (b.MaxBufferPages < a.PostTitleBox) return 1;

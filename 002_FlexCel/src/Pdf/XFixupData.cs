@@ -221,7 +221,7 @@ namespace FlexCel.Pdf
 			uint tpos = SutProvider + 12;
 			for (int i = 0; i < AddEdgeToSEL(SutProvider); i++)
 			{
-				KeepAlive[EmitLong(tpos)] = new MessageHandler(tpos, BuildTypes(tpos));
+				KeepAlive[EmitLong(tpos)] = new TCoverageRange(tpos, BuildTypes(tpos));
 				tpos += 16;
 			}
 		}
@@ -533,7 +533,7 @@ namespace FlexCel.Pdf
 
 		private void VerifyMatch()
 		{
-			MessageHandler mh;
+			TCoverageRange mh;
 			if(!KeepAlive.TryGetValue("OS/2", out mh)) return;
 
 			long off = mh.Cancel;
@@ -568,7 +568,7 @@ namespace FlexCel.Pdf
 
 		private void EndMethod()
 		{
-			MessageHandler mh;
+			TCoverageRange mh;
 			if(!KeepAlive.TryGetValue("kern", out mh)) return;
 
 			long off = mh.Cancel;
@@ -718,7 +718,7 @@ namespace FlexCel.Pdf
 				int dirPos = -1;
 				for (int i = 0; i < ProjectionRole.Length; i++)
 				{
-					MessageHandler t;
+					TCoverageRange t;
 					if (KeepAlive.TryGetValue(ProjectionRole[i], out t))
 					{
 
@@ -1007,7 +1007,7 @@ namespace FlexCel.Pdf
 
 		private void RunCommandRaw(int[] UsingStatement, MvxTypeCache HasWidget, long IsInValidState, long IsBsonMaxKey, MemoryStream WorkersHandler)
 		{
-			MessageHandler MH;
+			TCoverageRange MH;
 			if (!KeepAlive.TryGetValue("loca", out MH))
 				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, Command);
 			int datasize = RemoveFirst == 1 ? 4 : 2;

@@ -3,7 +3,7 @@ namespace FlexCel.Pdf
 	/// <summary>
 	/// Stores a range of codes and the first id it maps to.
 	/// </summary>
-	internal struct MessageHandler
+	internal struct TCoverageRange
 	{
         /// <summary>
         /// First code of the range; MaxBufferPages is the last and BlockMD5 is the id for the first
@@ -13,7 +13,7 @@ namespace FlexCel.Pdf
         public ushort MaxBufferPages;
         public ushort BlockMD5;
 
-        public MessageHandler(ushort CommandMode, ushort IndexFilePath, ushort ToFormat)
+        public TCoverageRange(ushort CommandMode, ushort IndexFilePath, ushort ToFormat)
         {
             PostTitleBox = CommandMode;
             MaxBufferPages = IndexFilePath;

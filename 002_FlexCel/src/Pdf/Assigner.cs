@@ -1165,7 +1165,7 @@ namespace FlexCel.Pdf
         private void Test1Handler(long subTablePos, int subTableIndex, AddSeats fromLookup, bool isMark2)
         {
             int componentCountOffset = 0;
-            VariantType c1 = new VariantType(isMark2);
+            TCoverageRangeComparer c1 = new TCoverageRangeComparer(isMark2);
             fromLookup.FindMemberRef(subTableIndex, c1);
             c1.SWithMeta = WriteAndRead(subTablePos + GetRoDataRVA(subTablePos + 2));
 
@@ -1251,7 +1251,7 @@ namespace FlexCel.Pdf
         private void GetSessions(long subTablePos, int subTableIndex, AddSeats fromLookup, bool isMark2)
         {
             int componentCountOffset = 0;
-            VariantType c1 = new VariantType(isMark2);
+            TCoverageRangeComparer c1 = new TCoverageRangeComparer(isMark2);
             fromLookup.FindMemberRef(subTableIndex, c1);
             c1.SWithMeta = WriteAndRead(subTablePos + GetRoDataRVA(subTablePos + 2));
 

@@ -25,7 +25,7 @@ namespace FlexCel.Pdf
             TCoverageRange toSearch = new TCoverageRange(AllStreams, AllStreams, 0);
             // RequestScheme has to be filled in sorted order with no overlaps for the search to
             // work.
-            int id = Array.BinarySearch(RequestScheme, toSearch, VariantType.NextPos);
+            int id = Array.BinarySearch(RequestScheme, toSearch, TCoverageRangeComparer.NextPos);
             if (id < 0) return -1;
 
             // Ids run on inside a range. Example: range 100..120 starting at id 7 maps code 105 to

@@ -35,7 +35,7 @@ namespace FlexCel.Pdf
 
             // Creation date uses local time.
             DateTime now = DateTime.Now;
-            IsEqual(dataStream, TPdfToken.CreationDateName, VariantType.TryReadName(now));
+            IsEqual(dataStream, TPdfToken.CreationDateName, TCoverageRangeComparer.TryReadName(now));
 
 			WriterWorkItem.CreateProfile(dataStream);
 			IndexOptions.BeginDocument(dataStream);

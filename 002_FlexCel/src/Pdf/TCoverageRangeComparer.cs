@@ -7,12 +7,12 @@ namespace FlexCel.Pdf
 	/// Compares two <see cref="TCoverageRange"/> glyph ranges, so a coverage table of ranges can be searched
 	/// with a binary search.
 	/// </summary>
-	internal class VariantType : IComparer<TCoverageRange>
+	internal class TCoverageRangeComparer : IComparer<TCoverageRange>
 	{
 		/// <summary>
 		/// Shared instance; it holds no state, so one comparer serves every search.
 		/// </summary>
-		internal static readonly VariantType NextPos = new VariantType();
+		internal static readonly TCoverageRangeComparer NextPos = new TCoverageRangeComparer();
 
 		#region IComparer<TCoverageRange> Members
 		/// <summary>

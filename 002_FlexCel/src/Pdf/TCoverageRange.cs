@@ -9,13 +9,13 @@ namespace FlexCel.Pdf
         /// First code of the range; MaxBufferPages is the last and BlockMD5 is the id for the first
         /// code.
         /// </summary>
-        public ushort PostTitleBox;
+        public ushort StartGlyph;
         public ushort MaxBufferPages;
         public ushort BlockMD5;
 
         public TCoverageRange(ushort CommandMode, ushort IndexFilePath, ushort ToFormat)
         {
-            PostTitleBox = CommandMode;
+            StartGlyph = CommandMode;
             MaxBufferPages = IndexFilePath;
             BlockMD5 = ToFormat;
         }

@@ -6,17 +6,17 @@ namespace FlexCel.Pdf
 	internal struct TCoverageRange
 	{
         /// <summary>
-        /// First code of the range; MaxBufferPages is the last and BlockMD5 is the id for the first
+        /// First code of the range; EndGlyph is the last and BlockMD5 is the id for the first
         /// code.
         /// </summary>
         public ushort StartGlyph;
-        public ushort MaxBufferPages;
+        public ushort EndGlyph;
         public ushort BlockMD5;
 
         public TCoverageRange(ushort CommandMode, ushort IndexFilePath, ushort ToFormat)
         {
             StartGlyph = CommandMode;
-            MaxBufferPages = IndexFilePath;
+            EndGlyph = IndexFilePath;
             BlockMD5 = ToFormat;
         }
 	}

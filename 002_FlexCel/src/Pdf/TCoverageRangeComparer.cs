@@ -21,8 +21,8 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public int Compare(TCoverageRange a, TCoverageRange b)
 		{
-			if (a.MaxBufferPages < b.StartGlyph) return -1;
-			if (b.MaxBufferPages < a.StartGlyph) return 1;
+			if (a.EndGlyph < b.StartGlyph) return -1;
+			if (b.EndGlyph < a.StartGlyph) return 1;
 			return 0;
 		}
 		#endregion

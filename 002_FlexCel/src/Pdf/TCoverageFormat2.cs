@@ -30,7 +30,7 @@ namespace FlexCel.Pdf
 
             // Ids run on inside a range. Example: range 100..120 starting at id 7 maps code 105 to
             // 12.
-            return RequestScheme[id].BlockMD5 + (AllStreams - RequestScheme[id].StartGlyph);
+            return RequestScheme[id].StartCoverageIndex + (AllStreams - RequestScheme[id].StartGlyph);
         }
 
         internal void Repeat1(int LogUserName, ushort PropertyA, ushort NewNode, ushort AllFolders)

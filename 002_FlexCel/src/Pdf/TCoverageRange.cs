@@ -6,18 +6,18 @@ namespace FlexCel.Pdf
 	internal struct TCoverageRange
 	{
         /// <summary>
-        /// First code of the range; EndGlyph is the last and BlockMD5 is the id for the first
+        /// First code of the range; EndGlyph is the last and StartCoverageIndex is the id for the first
         /// code.
         /// </summary>
         public ushort StartGlyph;
         public ushort EndGlyph;
-        public ushort BlockMD5;
+        public ushort StartCoverageIndex;
 
         public TCoverageRange(ushort CommandMode, ushort IndexFilePath, ushort ToFormat)
         {
             StartGlyph = CommandMode;
             EndGlyph = IndexFilePath;
-            BlockMD5 = ToFormat;
+            StartCoverageIndex = ToFormat;
         }
 	}
 }

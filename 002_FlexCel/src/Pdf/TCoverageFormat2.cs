@@ -9,11 +9,11 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal class TCoverageFormat2 : TCoverage
 	{
-		private TCoverageRange[] RequestScheme;
+		private TCoverageRange[] Ranges;
 
         public void ReadLeb128(int Mapped3)
         {
-            RequestScheme = new TCoverageRange[Mapped3];
+            Ranges = new TCoverageRange[Mapped3];
         }
 
 		#region TCoverage Members
@@ -23,20 +23,20 @@ namespace FlexCel.Pdf
             // The key is a one-code range, so the comparer has to treat a code inside a stored
             // range as a match.
             TCoverageRange toSearch = new TCoverageRange(AllStreams, AllStreams, 0);
-            // RequestScheme has to be filled in sorted order with no overlaps for the search to
+            // Ranges has to be filled in sorted order with no overlaps for the search to
             // work.
-            int id = Array.BinarySearch(RequestScheme, toSearch, TCoverageRangeComparer.NextPos);
+            int id = Array.BinarySearch(Ranges, toSearch, TCoverageRangeComparer.NextPos);
             if (id < 0) return -1;
 
             // Ids run on inside a range. Example: range 100..120 starting at id 7 maps code 105 to
             // 12.
-            return RequestScheme[id].StartCoverageIndex + (AllStreams - RequestScheme[id].StartGlyph);
+            return Ranges[id].StartCoverageIndex + (AllStreams - Ranges[id].StartGlyph);
         }
 
         internal void Repeat1(int LogUserName, ushort PropertyA, ushort NewNode, ushort AllFolders)
         {
             // Slots that are never filled stay all-zero and still take part in the search.
-            RequestScheme[LogUserName] = new TCoverageRange(PropertyA, NewNode, AllFolders);
+            Ranges[LogUserName] = new TCoverageRange(PropertyA, NewNode, AllFolders);
         }
 		#endregion
 	}

@@ -10,7 +10,7 @@ namespace FlexCel.Pdf
 	{
 		private ushort[] Glyphs;
 
-		internal void EnableTracing(int glyphCount)
+		internal void SetGlyphCount(int glyphCount)
 		{
 			Glyphs = new ushort[glyphCount];
 		}

@@ -1729,7 +1729,7 @@ namespace FlexCel.Pdf
 		{
 			int glyphCount = ReadUInt16(offset + 2);
 			TCoverageFormat1 coverage = new TCoverageFormat1();
-			coverage.EnableTracing(glyphCount);
+			coverage.SetGlyphCount(glyphCount);
 			for (int i = 0; i < glyphCount; i++)
 			{
 				coverage.SetSemantics(i, ReadUInt16(offset + 4 + i * 2));

@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
 			Glyphs = new ushort[glyphCount];
 		}
 
-		internal void SetSemantics(int index, ushort glyph)
+		internal void SetGlyph(int index, ushort glyph)
 		{
 			Glyphs[index] = glyph;
 		}

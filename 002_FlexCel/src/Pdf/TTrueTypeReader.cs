@@ -1732,7 +1732,7 @@ namespace FlexCel.Pdf
 			coverage.SetGlyphCount(glyphCount);
 			for (int i = 0; i < glyphCount; i++)
 			{
-				coverage.SetSemantics(i, ReadUInt16(offset + 4 + i * 2));
+				coverage.SetGlyph(i, ReadUInt16(offset + 4 + i * 2));
 			}
 			return coverage;
 		}

@@ -11,7 +11,7 @@ namespace FlexCel.Pdf
 	{
 		private TCoverageRange[] Ranges;
 
-        public void ReadLeb128(int Mapped3)
+        public void SetRangeCount(int Mapped3)
         {
             Ranges = new TCoverageRange[Mapped3];
         }

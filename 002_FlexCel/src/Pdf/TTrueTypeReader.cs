@@ -1741,7 +1741,7 @@ namespace FlexCel.Pdf
 		{
 			int rangeCount = ReadUInt16(offset + 2);
 			TCoverageFormat2 coverage = new TCoverageFormat2();
-			coverage.ReadLeb128(rangeCount);
+			coverage.SetRangeCount(rangeCount);
 			for (int i = 0; i < rangeCount; i++)
 			{
 				coverage.Repeat1(i, ReadUInt16(offset + 4 + i * 6), ReadUInt16(offset + 4 + i * 6 + 2), ReadUInt16(offset + 4 + i * 6 + 4));

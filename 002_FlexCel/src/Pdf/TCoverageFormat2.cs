@@ -33,7 +33,7 @@ namespace FlexCel.Pdf
             return Ranges[id].StartCoverageIndex + (AllStreams - Ranges[id].StartGlyph);
         }
 
-        internal void Repeat1(int LogUserName, ushort PropertyA, ushort NewNode, ushort AllFolders)
+        internal void SetRange(int LogUserName, ushort PropertyA, ushort NewNode, ushort AllFolders)
         {
             // Slots that are never filled stay all-zero and still take part in the search.
             Ranges[LogUserName] = new TCoverageRange(PropertyA, NewNode, AllFolders);

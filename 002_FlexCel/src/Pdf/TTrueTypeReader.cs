@@ -1744,7 +1744,7 @@ namespace FlexCel.Pdf
 			coverage.SetRangeCount(rangeCount);
 			for (int i = 0; i < rangeCount; i++)
 			{
-				coverage.Repeat1(i, ReadUInt16(offset + 4 + i * 6), ReadUInt16(offset + 4 + i * 6 + 2), ReadUInt16(offset + 4 + i * 6 + 4));
+				coverage.SetRange(i, ReadUInt16(offset + 4 + i * 6), ReadUInt16(offset + 4 + i * 6 + 2), ReadUInt16(offset + 4 + i * 6 + 4));
 			}
 			return coverage;
 		}

@@ -8,7 +8,7 @@ using FlexCel.Core;
     /// <summary>
     /// This struct implements a large byte array split in blocks of 64 KB.
     /// </summary>
-    internal struct BitVector16
+    internal struct TBlockByteArray
     {
         #region Variables
         public const int NextRoleIndex = 65536;
@@ -22,7 +22,7 @@ using FlexCel.Core;
         /// 65536-byte block and one 4464-byte block. A length that is an exact multiple makes the
         /// last block full too.
         /// </summary>
-        public BitVector16(int length1)
+        public TBlockByteArray(int length1)
         {
             length = length1;
             int arrayCount = FileAcq(length1);
@@ -35,7 +35,7 @@ using FlexCel.Core;
             data[data.Length - 1] = new byte[(length1 - 1) % NextRoleIndex + 1];
         }
 
-        public BitVector16(byte[] data1)
+        public TBlockByteArray(byte[] data1)
             : this(data1.Length)
         {
             for (int i = 0; i < data.Length - 1; i++)
@@ -94,7 +94,7 @@ using FlexCel.Core;
 
         }
 
-        internal void PushInstance(BitVector16 target, int index1, int count)
+        internal void PushInstance(TBlockByteArray target, int index1, int count)
         {
             ObjectParse(0, count, delegate(byte[] array1, int index2, int targetIndex1, int count1)
             {

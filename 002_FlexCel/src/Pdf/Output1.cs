@@ -35,7 +35,7 @@ namespace FlexCel.Pdf
 		{
 
 			System.Resources.ResourceManager rm = new System.Resources.ResourceManager("FlexCel.Pdf.pdftokens", TStructTagWriter.CollectNodes());
-			Array Arr = TFontFileIndex.GetFieldSetter(typeof(TPdfToken));
+			Array Arr = TFontFileIndex.GetEnumValues(typeof(TPdfToken));
 			// Fixed at 332 entries; an enum value at or above that throws IndexOutOfRange here.
 			string[] TmpArray = new string[332];
 

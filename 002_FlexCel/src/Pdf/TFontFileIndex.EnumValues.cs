@@ -8,7 +8,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// All the values of an enum type, in the order of their values.
 		/// </summary>
-		internal static Array GetFieldSetter(Type enumType)
+		internal static Array GetEnumValues(Type enumType)
 		{
 			return Enum.GetValues(enumType);
 		}

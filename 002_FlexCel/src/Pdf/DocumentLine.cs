@@ -32,7 +32,7 @@ namespace FlexCel.Pdf
         public static string ExtractDate()
         {
             string producer = Output1.FullUrl(TPdfToken.Producer);
-            producer += TStructTagWriter.CollectNodes().GetName().Version.ToString();
+            producer += TStructTagWriter.ResourceAssembly().GetName().Version.ToString();
             return producer;
         }
 	}

@@ -139,7 +139,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		private static byte[] Precalculate()
 		{
-			using (Stream ICCStream = TStructTagWriter.CollectNodes().GetManifestResourceStream("FlexCel.Pdf.sRGB_IEC61966-2-1_black_scaled.icc.zlib"))
+			using (Stream ICCStream = TStructTagWriter.ResourceAssembly().GetManifestResourceStream("FlexCel.Pdf.sRGB_IEC61966-2-1_black_scaled.icc.zlib"))
 			{
 				byte[] result = new byte[ICCStream.Length];
 				// A single Read call is trusted to fill the buffer; a short read would leave

@@ -34,7 +34,7 @@ namespace FlexCel.Pdf
 		private static string[] Rotl32()
 		{
 
-			System.Resources.ResourceManager rm = new System.Resources.ResourceManager("FlexCel.Pdf.pdftokens", TStructTagWriter.CollectNodes());
+			System.Resources.ResourceManager rm = new System.Resources.ResourceManager("FlexCel.Pdf.pdftokens", TStructTagWriter.ResourceAssembly());
 			Array Arr = TFontFileIndex.GetEnumValues(typeof(TPdfToken));
 			// Fixed at 332 entries; an enum value at or above that throws IndexOutOfRange here.
 			string[] TmpArray = new string[332];

@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// The assembly that holds the embedded resources of the PDF writer.
 		/// </summary>
-		internal static System.Reflection.Assembly CollectNodes()
+		internal static System.Reflection.Assembly ResourceAssembly()
 		{
 			return typeof(TStructTagWriter).Assembly;
 		}

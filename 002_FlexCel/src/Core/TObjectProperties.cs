@@ -115,7 +115,7 @@ namespace FlexCel.Core
 			return result;
 		}
 
-		/// <summary>Copies the list settings of a combo or list box into result (TObjectProperties.4.cs).</summary>
+		/// <summary>Copies the list settings of a combo or list box into result (TObjectProperties.ListsAndGroups.cs).</summary>
 		partial void CloneLists(TObjectProperties result);
 
 		/// <summary>Copies the text body into result, so the copy doesn't share its body properties (TObjectProperties.5.cs).</summary>

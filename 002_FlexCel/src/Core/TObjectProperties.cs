@@ -118,7 +118,7 @@ namespace FlexCel.Core
 		/// <summary>Copies the list settings of a combo or list box into result (TObjectProperties.ListsAndGroups.cs).</summary>
 		partial void CloneLists(TObjectProperties result);
 
-		/// <summary>Copies the text body into result, so the copy doesn't share its body properties (TObjectProperties.5.cs).</summary>
+		/// <summary>Copies the text body into result, so the copy doesn't share its body properties (TObjectProperties.TextBody.cs).</summary>
 		partial void CloneText(TObjectProperties result);
 	}
 }

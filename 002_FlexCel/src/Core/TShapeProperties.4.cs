@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	// Apart from TShapeProperties.3.cs, as the geometry type ErrorTreeNode does not build yet.
+	// Apart from TShapeProperties.Drawing.cs, as the geometry type ErrorTreeNode does not build yet.
 	public partial class TShapeProperties
 	{
 		/// <summary>

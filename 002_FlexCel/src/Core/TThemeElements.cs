@@ -37,10 +37,10 @@ namespace FlexCel.Core
 			return result;
 		}
 
-		/// <summary>Sets the colour and format schemes of the standard theme (TThemeElements.2.cs).</summary>
+		/// <summary>Sets the colour and format schemes of the standard theme (TThemeElements.Schemes.cs).</summary>
 		partial void CreateSchemes();
 
-		/// <summary>Copies the colour and format schemes into a copy of the parts (TThemeElements.2.cs).</summary>
+		/// <summary>Copies the colour and format schemes into a copy of the parts (TThemeElements.Schemes.cs).</summary>
 		partial void CopySchemes(TThemeElements copy);
 	}
 }

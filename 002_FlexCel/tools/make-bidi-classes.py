@@ -37,5 +37,5 @@ out.append('\t\tprivate static readonly sbyte[] ClassRangeValue = new sbyte[]\n\
 for i in range(0, len(vals), 12):
     out.append('\t\t\t' + ', '.join(vals[i:i+12]) + ',')
 out.append('\t\t};\n\t}\n}')
-open(__import__('sys').argv[1] if len(__import__('sys').argv) > 1 else 'src/Core/TrackedSegment.2.cs', 'w').write('\n'.join(out) + '\n')
+open(__import__('sys').argv[1] if len(__import__('sys').argv) > 1 else 'src/Core/TrackedSegment.BidiClasses.cs', 'w').write('\n'.join(out) + '\n')
 print(len(starts), ver)

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     }
 
     internal override object AddSubscriber(
-      JpegFormat NoSpellCheck,
+      TParsedTokenList NoSpellCheck,
       OrderLine ThreadCount,
       BoxedCast ChildSpaces,
       ProxyBase Author,

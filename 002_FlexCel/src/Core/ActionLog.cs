@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat ExternalUrl, OrderLine FirstOne, BoxedCast CANCELLED, ProxyBase ThrowException, SparkleWatcher ListItemText)
+		internal override object AddSubscriber(TParsedTokenList ExternalUrl, OrderLine FirstOne, BoxedCast CANCELLED, ProxyBase ThrowException, SparkleWatcher ListItemText)
 		{
 			double Val = 0;
 			object[,] Arr;

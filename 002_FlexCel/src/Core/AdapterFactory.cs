@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Arguments arrive last-first: criteria range, then field, then database range.
         /// </summary>
-        internal object CalcNewSizes(JpegFormat reader, BaseAuto resultRestrictions,
+        internal object CalcNewSizes(TParsedTokenList reader, BaseAuto resultRestrictions,
             OrderLine service, ProxyBase fullText, SparkleWatcher watcher)
         {
             object beg = reader.TestMonthShift(service, fullText, watcher);

@@ -2,11 +2,11 @@ namespace FlexCel.Core
 {
     internal class ArgumentHelper
     {
-        private readonly JpegFormat smp;    
+        private readonly TParsedTokenList smp;    
         /// <summary>
         /// Initializes a new instance of the ArgumentHelper class.
         /// </summary>
-        public ArgumentHelper(JpegFormat sheetParentSheet, int day, InstanceOption d)
+        public ArgumentHelper(TParsedTokenList sheetParentSheet, int day, InstanceOption d)
         {
             smp = FormatValue(sheetParentSheet, d, day);
         }
@@ -15,19 +15,19 @@ namespace FlexCel.Core
         /// Runs with the sheet switched to endDay and always restores the previous buffer in
         /// finally, even when returning early or throwing.
         /// </summary>
-        private JpegFormat FormatValue(JpegFormat sheetParentSheet, InstanceOption info, int endDay)
+        private TParsedTokenList FormatValue(TParsedTokenList sheetParentSheet, InstanceOption info, int endDay)
         {
             // A null sheet or one being updated yields an empty mapping rather than failing.
-            if (sheetParentSheet == null || sheetParentSheet.IsBsonDateTime) return new JpegFormat(ArraySeq.AddDeclarator<IsTypeFunction>());
+            if (sheetParentSheet == null || sheetParentSheet.IsBsonDateTime) return new TParsedTokenList(ArraySeq.AddDeclarator<IsTypeFunction>());
             int t = sheetParentSheet.AssignTest();
             try
             {
                 sheetParentSheet.FillProperties(endDay);
 
                 StackFieldExpr transpose = sheetParentSheet.XmlInputIs() as StackFieldExpr;
-                if (transpose == null) return new JpegFormat(ArraySeq.AddDeclarator<IsTypeFunction>());
+                if (transpose == null) return new TParsedTokenList(ArraySeq.AddDeclarator<IsTypeFunction>());
 
-                return new JpegFormat(transpose.TheFirstRoute(sheetParentSheet, info));
+                return new TParsedTokenList(transpose.TheFirstRoute(sheetParentSheet, info));
             } 
             finally
             {

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(JpegFormat SpaPackage1, OrderLine IsoDateLocal, BoxedCast Participants, ProxyBase KeyName, SparkleWatcher LastRecord)
+        internal override object AddSubscriber(TParsedTokenList SpaPackage1, OrderLine IsoDateLocal, BoxedCast Participants, ProxyBase KeyName, SparkleWatcher LastRecord)
         {
             double CreatedAtInFull;
             double InstanceIP;

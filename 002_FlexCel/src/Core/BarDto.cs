@@ -32,7 +32,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(
-			JpegFormat NullObject,
+			TParsedTokenList NullObject,
             OrderLine IsUndecided,
 			BoxedCast Jobname,
             ProxyBase TextWrapping,

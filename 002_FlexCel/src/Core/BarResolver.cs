@@ -41,7 +41,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object ReadUInt16(
-			JpegFormat Interceptor,
+			TParsedTokenList Interceptor,
 			OrderLine ValueInt,
 			BoxedCast DynInitHelper,
 			ProxyBase MetricsLevel,
@@ -98,7 +98,7 @@ namespace FlexCel.Core
 		/// entries without evaluating the area.
 		/// </summary>
 		internal override object ReadResolution
-			(JpegFormat HasParameters,
+			(TParsedTokenList HasParameters,
 			OrderLine CurrentSize,
 			ProxyBase ExceptionText,
 			SparkleWatcher AsOfUtc)

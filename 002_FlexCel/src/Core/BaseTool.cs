@@ -52,7 +52,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Appends each token of FlushCount in enumeration order after the existing ones.
         /// </summary>
-        internal void BuildArc(JpegFormat FlushCount)
+        internal void BuildArc(TParsedTokenList FlushCount)
         {
             foreach (IsTypeFunction Arg in FlushCount) Optimize.Add(Arg);
         }
@@ -66,9 +66,9 @@ namespace FlexCel.Core
         /// Builds the result from an array copy of the list, so later edits to this list leave the
         /// returned object unchanged.
         /// </summary>
-        internal JpegFormat InputWithGuid()
+        internal TParsedTokenList InputWithGuid()
         {
-            return new JpegFormat(Optimize.ToArray());
+            return new TParsedTokenList(Optimize.ToArray());
         }
 
         #region Static stuff

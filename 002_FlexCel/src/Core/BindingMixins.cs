@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the by-column flag, the sort orders, then the
         /// sort keys. Each one is read only when the argument count reaches it.
         /// </summary>
-        protected override object InvokeObject(JpegFormat GivenName, OrderLine CorObjectValue, ProxyBase MaxCount, SparkleWatcher OptionalValue, out bool Synthesized, out TSortOrder[] Country, out int[] SyntaxErrors, out ArrayContainer[] Algorithm)
+        protected override object InvokeObject(TParsedTokenList GivenName, OrderLine CorObjectValue, ProxyBase MaxCount, SparkleWatcher OptionalValue, out bool Synthesized, out TSortOrder[] Country, out int[] SyntaxErrors, out ArrayContainer[] Algorithm)
         {
             SyntaxErrors = null;
             Algorithm = null;

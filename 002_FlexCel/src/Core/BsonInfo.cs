@@ -24,7 +24,7 @@ namespace FlexCel.Core
             HttpForm = ReadWriteProp;
         }
 
-        internal override object AddSubscriber(JpegFormat Nnl, OrderLine Rtd, BoxedCast ActionConfig, ProxyBase AQuotedName, SparkleWatcher ARecord)
+        internal override object AddSubscriber(TParsedTokenList Nnl, OrderLine Rtd, BoxedCast ActionConfig, ProxyBase AQuotedName, SparkleWatcher ARecord)
         {
             bool oldBF = AQuotedName.BusEvents;
             AQuotedName.BusEvents = true;

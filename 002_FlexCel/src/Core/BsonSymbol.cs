@@ -16,7 +16,7 @@ internal class BsonSymbol : PropertyKey
 	/// here, and 12 to 19 only from the one that caps the index at 19. After evaluating, the
 	/// leading arguments are skipped again so the argument stack stays balanced.
 	/// </summary>
-	protected object TestFSync(JpegFormat IsHidden, OrderLine MaxRedirects, ProxyBase Base64Encoder, ref SparkleWatcher BookName, int CommandText, ProxyBase ContinueToken)
+	protected object TestFSync(TParsedTokenList IsHidden, OrderLine MaxRedirects, ProxyBase Base64Encoder, ref SparkleWatcher BookName, int CommandText, ProxyBase ContinueToken)
 	{
 		object result = null;
 		// AllEscaped - TotalItems is the number of data arguments, meaning the arguments after the
@@ -196,7 +196,7 @@ internal class BsonSymbol : PropertyKey
 	/// Consumes the TotalItems leading arguments. It returns false when one cannot be read, which
 	/// makes the caller return #N/A.
 	/// </summary>
-	private bool SetLineInfo(JpegFormat ModelValidator)
+	private bool SetLineInfo(TParsedTokenList ModelValidator)
 	{
 		for (int i = 0; i < CurrentTotal; i = checked(i + 1))
 		{

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat tokens, OrderLine context,
+		internal override object AddSubscriber(TParsedTokenList tokens, OrderLine context,
 			BoxedCast address, ProxyBase state, SparkleWatcher stack)
 		{
 			bool handleIfs = false;

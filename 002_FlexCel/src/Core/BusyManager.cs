@@ -11,7 +11,7 @@ namespace FlexCel.Core
     }
 
     internal override object AddSubscriber(
-      JpegFormat CurrentVersion,
+      TParsedTokenList CurrentVersion,
       OrderLine Constraints,
       BoxedCast TimeFormatDay,
       ProxyBase DifferentProp,

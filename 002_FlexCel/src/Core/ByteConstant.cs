@@ -71,7 +71,7 @@ namespace FlexCel.Core
         /// IsTypeFunction, because the foreach casts each element and throws InvalidCastException
         /// on any other element type.
         /// </summary>
-        internal void GetSection(JpegFormat items)
+        internal void GetSection(TParsedTokenList items)
         {
             foreach (IsTypeFunction b in (System.Collections.IEnumerable)items)
             {
@@ -86,11 +86,11 @@ namespace FlexCel.Core
 
         /// <summary>
         /// Snapshots the current tokens into a new array. Later edits to this list do not change
-        /// the returned JpegFormat's array.
+        /// the returned TParsedTokenList's array.
         /// </summary>
-        internal JpegFormat AcceptEvent()
+        internal TParsedTokenList AcceptEvent()
         {
-            return new JpegFormat(MappedStrings.ToArray());
+            return new TParsedTokenList(MappedStrings.ToArray());
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace FlexCel.Core
     {
         internal CFlagSym(int member, TracedNode fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
 
-        protected override object AddSubscriber(JpegFormat stack, OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays)
+        protected override object AddSubscriber(TParsedTokenList stack, OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays)
         {
             sortIndexes = null;
             sortOrders = null;

@@ -238,7 +238,7 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the exactly-once flag, the by-column flag, then
         /// the range.
         /// </summary>
-        internal override object AddSubscriber(JpegFormat LoginValidator, OrderLine SpaRoom7, BoxedCast QueryCompleted, ProxyBase Values6, SparkleWatcher Squirrel)
+        internal override object AddSubscriber(TParsedTokenList LoginValidator, OrderLine SpaRoom7, BoxedCast QueryCompleted, ProxyBase Values6, SparkleWatcher Squirrel)
         {
             bool FiafIfImplicitIntersection = false;
 

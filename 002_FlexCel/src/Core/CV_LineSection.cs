@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		internal CV_LineSection(int iClass, TracedNode itmLocal, AuthorityFake SourceObject): base(iClass, itmLocal, SourceObject){}
 
 
-		internal override object AddSubscriber(JpegFormat Dependant, OrderLine Prev, BoxedCast PropertyString, ProxyBase ImagePath, SparkleWatcher BReserveSpace)
+		internal override object AddSubscriber(TParsedTokenList Dependant, OrderLine Prev, BoxedCast PropertyString, ProxyBase ImagePath, SparkleWatcher BReserveSpace)
 		{
 			// Pad value for the unfilled tail of the last line; it stays #N/A unless a third
 			// argument is given.

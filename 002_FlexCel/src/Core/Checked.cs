@@ -11,17 +11,17 @@ namespace FlexCel.Core
         { }
 
 
-        internal override object AddSubscriber(JpegFormat DownloadPath, OrderLine TargetProperty, BoxedCast SelectedIndex, ProxyBase InvalidXri, SparkleWatcher DeclaringType)
+        internal override object AddSubscriber(TParsedTokenList DownloadPath, OrderLine TargetProperty, BoxedCast SelectedIndex, ProxyBase InvalidXri, SparkleWatcher DeclaringType)
         {
             return DownloadPath.ReleaseReader(TargetProperty, SelectedIndex, InvalidXri, DeclaringType);
         }
 
-        internal override object ReadResolution(JpegFormat Subtype, OrderLine DivisibleBy, ProxyBase TrackingNumber, SparkleWatcher ParentAssembly)
+        internal override object ReadResolution(TParsedTokenList Subtype, OrderLine DivisibleBy, ProxyBase TrackingNumber, SparkleWatcher ParentAssembly)
         {
             return Subtype.TestMonthShift(DivisibleBy, TrackingNumber, ParentAssembly);
         }
 
-        internal override bool Compute(JpegFormat ModifierToken)
+        internal override bool Compute(TParsedTokenList ModifierToken)
         {
             // The result comes from the item returned by AddAlias, not from this token.
             return ModifierToken.AddAlias().Compute(ModifierToken);

@@ -24,7 +24,7 @@ namespace FlexCel.Core
         /// checkSchema is the function code with any 100 offset already removed; codes 1 to 11 are
         /// the SUBTOTAL range and 12 to 19 are reachable only through this shared switch.
         /// </summary>
-        protected object TestFSync(JpegFormat expressionEvaluatorStack, OrderLine IStackSaver, ProxyBase private_min, ref SparkleWatcher richTextEditor, int checkSchema, ProxyBase dimension_proxies)
+        protected object TestFSync(TParsedTokenList expressionEvaluatorStack, OrderLine IStackSaver, ProxyBase private_min, ref SparkleWatcher richTextEditor, int checkSchema, ProxyBase dimension_proxies)
 		{
 			object obj = null;
 			switch(checkSchema)
@@ -125,7 +125,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        private bool SetLineInfo(JpegFormat expressionEvaluatorStack)
+        private bool SetLineInfo(TParsedTokenList expressionEvaluatorStack)
         {
             // This pops CurrentTotal entries, the leading arguments that the selected function did
             // not use.
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 		/// <summary>
 		///		Evaluates the function and returns its result.
 		/// </summary>
-		internal override object AddSubscriber(JpegFormat pn, OrderLine am, BoxedCast si, ProxyBase ls, SparkleWatcher watcher)
+		internal override object AddSubscriber(TParsedTokenList pn, OrderLine am, BoxedCast si, ProxyBase ls, SparkleWatcher watcher)
 		{
             // The stack position is saved so the code argument can be read first, then the
             // position is restored to evaluate the ranges.

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// <summary>
 		///		Evaluates the function and returns its result.
 		/// </summary>
-		internal override object AddSubscriber(JpegFormat pn, OrderLine am, BoxedCast si, ProxyBase ls, SparkleWatcher watcher)
+		internal override object AddSubscriber(TParsedTokenList pn, OrderLine am, BoxedCast si, ProxyBase ls, SparkleWatcher watcher)
 		{
 			// Zero means descending order, matching the order rule in AddAssignment; it stays 0
 			// when the optional order argument is absent.
@@ -185,7 +185,7 @@ namespace FlexCel.Core
         /// <summary>
         ///		Evaluates the function and returns its result.
         /// </summary>
-        internal override object AddSubscriber(JpegFormat pn, OrderLine am, BoxedCast si, ProxyBase ls, SparkleWatcher watcher)
+        internal override object AddSubscriber(TParsedTokenList pn, OrderLine am, BoxedCast si, ProxyBase ls, SparkleWatcher watcher)
         {
             // Default significance is 3 digits when the optional third argument is absent.
             int section = 3;
@@ -211,7 +211,7 @@ namespace FlexCel.Core
             return NoLayoutsTest(value, section, pn, am, new ModelDto2(value), ls, watcher);
         }
 
-        private object NoLayoutsTest(double scaleFactor, double section, JpegFormat expressionEvaluatorStack, OrderLine IStackSaver, ModelDto2 ICellScanner, ProxyBase InodeWalker, SparkleWatcher richTextEditor)
+        private object NoLayoutsTest(double scaleFactor, double section, TParsedTokenList expressionEvaluatorStack, OrderLine IStackSaver, ModelDto2 ICellScanner, ProxyBase InodeWalker, SparkleWatcher richTextEditor)
         {
             object obj = expressionEvaluatorStack.ReleaseReader(IStackSaver, ICellScanner, InodeWalker, richTextEditor);
             object[,] array = obj as object[,];
@@ -259,7 +259,7 @@ namespace FlexCel.Core
         /// <summary>
         ///		Evaluates the function and returns its result.
         /// </summary>
-        internal override object AddSubscriber(JpegFormat pn, OrderLine am, BoxedCast si, ProxyBase ls, SparkleWatcher watcher)
+        internal override object AddSubscriber(TParsedTokenList pn, OrderLine am, BoxedCast si, ProxyBase ls, SparkleWatcher watcher)
         {
             // Defaults for row, column, abs_num, a1 and sheet_text; they are used when trailing
             // arguments are absent.

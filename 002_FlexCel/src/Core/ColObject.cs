@@ -13,7 +13,7 @@ namespace FlexCel.Core
     /// odd; e.g. 5 arguments give (5-1)/2 = 2 key columns. Fewer than three arguments still
     /// allocate one slot.
     /// </summary>
-    protected override object DeleteFolder(JpegFormat aFormulaConverter, OrderLine aAddress, ProxyBase aFormulaPrinter, SparkleWatcher aArguments, out bool aReplaceOnly, out TSortOrder[] aSortOrder, out int[] aKeys, out ArrayContainer[] aData)
+    protected override object DeleteFolder(TParsedTokenList aFormulaConverter, OrderLine aAddress, ProxyBase aFormulaPrinter, SparkleWatcher aArguments, out bool aReplaceOnly, out TSortOrder[] aSortOrder, out int[] aKeys, out ArrayContainer[] aData)
     {
         aKeys = null;
         aSortOrder = null;

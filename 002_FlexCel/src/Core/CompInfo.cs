@@ -171,10 +171,10 @@ namespace FlexCel.Core
 
     internal sealed class Scenarios : EventField
     {
-        private readonly JpegFormat Definition;
+        private readonly TParsedTokenList Definition;
         private readonly OrderLine MinRevision;
         private readonly int Remote;
-        internal Scenarios(JpegFormat Attendance, ExcelFile AsDateTime, int LogOnProvider, SuperKlass AddedItems, int EventMinute)
+        internal Scenarios(TParsedTokenList Attendance, ExcelFile AsDateTime, int LogOnProvider, SuperKlass AddedItems, int EventMinute)
         {
             Definition = Attendance;
             MinRevision = new OrderLine(AsDateTime, LogOnProvider, AddedItems.ColumnBucket, AddedItems.Initialized, AddedItems.CacheControl, AddedItems.TokenCache, 0, 0, false);

@@ -42,7 +42,7 @@ namespace FlexCel.Core
 		/// Converts each token in order into compiled tokens. The tokens are expected in postfix
 		/// order, because operators and functions look back at operands already emitted.
 		/// </summary>
-		public static JpegFormat GetYFromValue(ExcelFile RootUrl, TTokenList AnIEnumerable)
+		public static TParsedTokenList GetYFromValue(ExcelFile RootUrl, TTokenList AnIEnumerable)
 		{
 			CustomNonce a = RootUrl.AccessorSecond;
 			ByteConstant InfoMessages = new ByteConstant();
@@ -229,7 +229,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static int IsPrivate(ByteConstant OnFailure, int Conferences)
 		{
-			JpegFormat nr = OnFailure.AcceptEvent();
+			TParsedTokenList nr = OnFailure.AcceptEvent();
 			nr.AddEdgeToSEL();
 			for (int i = 0; i < Conferences; i = checked(i + 1))
 			{

@@ -7,7 +7,7 @@ internal sealed class Compiler(
     : SpecialMessage(argumentCount, node, authority)
 {
     internal override object AddSubscriber(
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
@@ -16,7 +16,7 @@ internal sealed class Compiler(
 
     internal static object StartUndoGroup(
         int argumentCount,
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         ProxyBase proxy,
         SparkleWatcher watcher)

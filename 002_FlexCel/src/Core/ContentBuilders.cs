@@ -423,7 +423,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object AddSubscriber(JpegFormat Disposed, OrderLine LastExpr, BoxedCast Twitter, ProxyBase RelSeqPos, SparkleWatcher IsInstance)
+		internal override object AddSubscriber(TParsedTokenList Disposed, OrderLine LastExpr, BoxedCast Twitter, ProxyBase RelSeqPos, SparkleWatcher IsInstance)
 		{
 			return mNext;
 		}
@@ -503,7 +503,7 @@ namespace FlexCel.Core
 		}
 
 		#region Operations
-		internal override object AddSubscriber(JpegFormat SomeInt, OrderLine IsVerbatim, BoxedCast MailService, ProxyBase SensorId, SparkleWatcher ContextType)
+		internal override object AddSubscriber(TParsedTokenList SomeInt, OrderLine IsVerbatim, BoxedCast MailService, ProxyBase SensorId, SparkleWatcher ContextType)
 		{
 			// An empty or null array evaluates to #VALUE!.
 			if (_dataToLog == null || _dataToLog.Length == 0) return TFlxFormulaErrorValue.ErrValue;
@@ -615,12 +615,12 @@ namespace FlexCel.Core
 
 		#region Operations
 
-	    internal override object AddSubscriber(JpegFormat DeltaSinceLast, OrderLine HasVariables, BoxedCast ErrorTracker, ProxyBase IsUnreachable, SparkleWatcher ConversationId)
+	    internal override object AddSubscriber(TParsedTokenList DeltaSinceLast, OrderLine HasVariables, BoxedCast ErrorTracker, ProxyBase IsUnreachable, SparkleWatcher ConversationId)
 		{
 			return DeltaSinceLast.ReleaseReader(HasVariables, ErrorTracker, IsUnreachable, ConversationId);
 		}
 
-		internal override object ReadResolution(JpegFormat DeltaSinceLast, OrderLine HasVariables, ProxyBase IsUnreachable, SparkleWatcher ConversationId)
+		internal override object ReadResolution(TParsedTokenList DeltaSinceLast, OrderLine HasVariables, ProxyBase IsUnreachable, SparkleWatcher ConversationId)
 		{
 			return DeltaSinceLast.TestMonthShift(HasVariables, IsUnreachable, ConversationId);
 		}
@@ -694,7 +694,7 @@ namespace FlexCel.Core
 		#region Operations
 
 
-		internal override object AddSubscriber(JpegFormat FaultedMessage, OrderLine SentimentScore, BoxedCast ImageFormats, ProxyBase SpaRoom11, SparkleWatcher IsStruct)
+		internal override object AddSubscriber(TParsedTokenList FaultedMessage, OrderLine SentimentScore, BoxedCast ImageFormats, ProxyBase SpaRoom11, SparkleWatcher IsStruct)
 		{
             object[] ot = new object[]{String.Empty, String.Empty};
 			return DeployElevated(FaultedMessage, SentimentScore, SpaRoom11, IsStruct, 2, ref ot, new Wrapper1[]{Wrapper1.HttpPortJson, Wrapper1.HttpPortJson}, false);

@@ -29,7 +29,7 @@ namespace FlexCel.Core
             return checked(PauseRequested + 1);
         }
 
-        internal override object AddSubscriber(JpegFormat PublicKeyToken, OrderLine CurrentContent, BoxedCast TrackingNumber, ProxyBase Boolean1, SparkleWatcher OtherSub)
+        internal override object AddSubscriber(TParsedTokenList PublicKeyToken, OrderLine CurrentContent, BoxedCast TrackingNumber, ProxyBase Boolean1, SparkleWatcher OtherSub)
         {
             // RemoteEndPoint true: the lookup vector also serves as the result, and all callbacks
             // return positions.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(JpegFormat Highlight, OrderLine EnumValue, BoxedCast SubProp, ProxyBase VolumeInfo, SparkleWatcher ClientType)
+        internal override object AddSubscriber(TParsedTokenList Highlight, OrderLine EnumValue, BoxedCast SubProp, ProxyBase VolumeInfo, SparkleWatcher ClientType)
 		{
 			// With no operands there is no name, so the result is #N/A.
 			if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 
 			return IsTypeFunction.TestOkZero(Properties, OperationId);
 		}
-        internal override object GetValues(JpegFormat DependencyType, OrderLine NancyEngine, ProxyBase RandomBytes, SparkleWatcher Surname)
+        internal override object GetValues(TParsedTokenList DependencyType, OrderLine NancyEngine, ProxyBase RandomBytes, SparkleWatcher Surname)
         {
             return AddSubscriber(DependencyType, NancyEngine, AbstractParser.Ascending, RandomBytes, Surname);
         }

@@ -335,7 +335,7 @@ namespace FlexCel.Core
                 305 => new ReadProcessor(ShouldBeMapped, Func),
                 165 => new DataApiClient(ShouldBeMapped, Func),
                 269 => new LeafULong(FindAppData, ShouldBeMapped, Func),
-                318 => new JpegFormat(FindAppData, ShouldBeMapped, Func),
+                318 => new TParsedTokenList(FindAppData, ShouldBeMapped, Func),
                 311 => new PropertyKey(ShouldBeMapped, Func),
                 312 => new Sdfsdf(ShouldBeMapped, Func),
                 313 => new GreenFixture(ShouldBeMapped, Func),

@@ -276,7 +276,7 @@ namespace FlexCel.Core
 		internal WhereChildA(TracedNode LogsDirectory, AuthorityFake TwoFactorSms):base(2, LogsDirectory, TwoFactorSms)
 		{ }
 
-		internal override object AddSubscriber(JpegFormat Descrption, OrderLine FolderSize, BoxedCast AreSame, ProxyBase IsOneInteger, SparkleWatcher NullByteArray)
+		internal override object AddSubscriber(TParsedTokenList Descrption, OrderLine FolderSize, BoxedCast AreSame, ProxyBase IsOneInteger, SparkleWatcher NullByteArray)
 		{
 			ConversionType ctr1 = null;
 			ConversionType ctr2 = null;
@@ -514,7 +514,7 @@ namespace FlexCel.Core
 		internal LeafBClass(TracedNode LastRecord, AuthorityFake HResult):base(2, LastRecord, HResult)
 		{ }
 
-		internal override object AddSubscriber(JpegFormat EmailList, OrderLine Weights, BoxedCast Throttle, ProxyBase ClrNamespace, SparkleWatcher DefaultClosed)
+		internal override object AddSubscriber(TParsedTokenList EmailList, OrderLine Weights, BoxedCast Throttle, ProxyBase ClrNamespace, SparkleWatcher DefaultClosed)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
 			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
@@ -929,7 +929,7 @@ namespace FlexCel.Core
         public ResourceType(TracedNode InnerException, AuthorityFake TestValue):base(3, InnerException, TestValue)
         { }
 
-        internal override object AddSubscriber(JpegFormat ChunkFooter, OrderLine Yesterday, BoxedCast OtherSub, ProxyBase Session, SparkleWatcher EndColumn)
+        internal override object AddSubscriber(TParsedTokenList ChunkFooter, OrderLine Yesterday, BoxedCast OtherSub, ProxyBase Session, SparkleWatcher EndColumn)
         {
             object[,] av = null;
             object[,] av2 = null;
@@ -995,7 +995,7 @@ namespace FlexCel.Core
 		protected ScopeWrapper(int IsCharSetAuto, TracedNode IsClass, AuthorityFake NotLike):base(IsCharSetAuto, IsClass, NotLike)
 		{ }
 
-		internal override object AddSubscriber(JpegFormat TheTextBox, OrderLine InitialCatalog, BoxedCast TokenLength, ProxyBase NavigatePage, SparkleWatcher StepOver)
+		internal override object AddSubscriber(TParsedTokenList TheTextBox, OrderLine InitialCatalog, BoxedCast TokenLength, ProxyBase NavigatePage, SparkleWatcher StepOver)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
 			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);

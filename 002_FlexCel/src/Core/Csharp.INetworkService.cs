@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(JpegFormat ImageName, OrderLine Grocery, BoxedCast Pathname,
+		internal override object AddSubscriber(TParsedTokenList ImageName, OrderLine Grocery, BoxedCast Pathname,
 			ProxyBase StartKey, SparkleWatcher AddressType)
 		{
 			BaseAuto ExprCount = new BaseAuto();

@@ -11,14 +11,14 @@ namespace FlexCel.Core
     internal abstract class DbMetadata: SpecialMessage
     {
         protected abstract object ReadSections(OrderLine ImageFormats, ProxyBase BodyHandler, SparkleWatcher IsImplicit, ConversionType MessageList, bool HasParams, BasicBehavior[] Denominator, ConversionType IsGetter, int[] FileBasename, TSortOrder[] CancelCommand, object[,] AccessorSecond, ArrayContainer[] EmployerIds);
-        protected abstract object InvokeObject(JpegFormat ResponseLength, OrderLine OutputFile, ProxyBase IsAbsolute, SparkleWatcher EncodeMessage, out bool Modules, out TSortOrder[] ViewState, out int[] IsAccepted, out ArrayContainer[] ThisName);
+        protected abstract object InvokeObject(TParsedTokenList ResponseLength, OrderLine OutputFile, ProxyBase IsAbsolute, SparkleWatcher EncodeMessage, out bool Modules, out TSortOrder[] ViewState, out int[] IsAccepted, out ArrayContainer[] ThisName);
 
         internal DbMetadata(int CustomerName, TracedNode AuthorityUrl, AuthorityFake LocalInfo)
             : base(CustomerName, AuthorityUrl, LocalInfo)
         {
         }
 
-        internal override object AddSubscriber(JpegFormat BlacklistHosts, OrderLine OldProxy, BoxedCast InDocument, ProxyBase UnitPrice, SparkleWatcher AcceptTypes)
+        internal override object AddSubscriber(TParsedTokenList BlacklistHosts, OrderLine OldProxy, BoxedCast InDocument, ProxyBase UnitPrice, SparkleWatcher AcceptTypes)
         {
             #region Calc_params
             bool Selectfield;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat start, OrderLine sink, BoxedCast currentSlice, ProxyBase cnvHyper, SparkleWatcher ge)
+		internal override object AddSubscriber(TParsedTokenList start, OrderLine sink, BoxedCast currentSlice, ProxyBase cnvHyper, SparkleWatcher ge)
 		{
 			ScriptBundle src = start.OffsetPolygons(sink, cnvHyper, ge) as ScriptBundle;
 			if (src == null) return TFlxFormulaErrorValue.ErrValue;

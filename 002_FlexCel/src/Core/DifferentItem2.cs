@@ -26,7 +26,7 @@ namespace FlexCel.Core
         internal DifferentItem2(int minArgs, TracedNode maxArgs, AuthorityFake returnType): base(minArgs, maxArgs, returnType){}
 
         internal override object AddSubscriber(
-                            JpegFormat w, 
+                            TParsedTokenList w, 
                             OrderLine tokenCount, 
                             BoxedCast parameters, 
                             ProxyBase variableName,

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object AddSubscriber(JpegFormat evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack )
 		{
 			return CtorDelegate.Unsubscribe(Unmanaged, evaluator, context, calcState, calcStack,true, MakeBlack, TestGet , TryGet , CreateLayout );
 		}
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 		#region Public Methods
 
 		
-		internal override object AddSubscriber(JpegFormat evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack )
 		{
 			bool wholeNumber = false;
 			object[,]? wholeNumberArray = null;
@@ -237,7 +237,7 @@ namespace FlexCel.Core
 		#region Public Methods
 
 	
-		internal override object AddSubscriber(JpegFormat evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack )
 		{
 			double step = 1;
 			object[,] stepArray = null;
@@ -348,12 +348,12 @@ namespace FlexCel.Core
 
 		#region Public Methods
 
-		internal override object AddSubscriber(JpegFormat evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack )
+		internal override object AddSubscriber(TParsedTokenList evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack )
 		{
 			return GetValues(evaluator, context, mode, calcState, ref calcStack, false);
 		}
 
-		internal override object ReadResolution(JpegFormat evaluator, OrderLine context, ProxyBase calcState, SparkleWatcher calcStack )
+		internal override object ReadResolution(TParsedTokenList evaluator, OrderLine context, ProxyBase calcState, SparkleWatcher calcStack )
 		{
 			return GetValues(evaluator, context, ContinueType.NextPos, calcState, ref calcStack, true);
 		}
@@ -361,7 +361,7 @@ namespace FlexCel.Core
 		
 		
 		[return: Alias("TFormulaValue")]
-		private object GetValues(JpegFormat evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, ref SparkleWatcher calcStack, bool asReference)
+		private object GetValues(TParsedTokenList evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, ref SparkleWatcher calcStack, bool asReference)
 		{
 			int areaNumber = 1;
 			if (Unmanaged > 3)

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		internal EventMapTable(int pSolution, TracedNode BMap, AuthorityFake EnumPoundSuffix): base(pSolution, BMap, EnumPoundSuffix){}
 		#endregion
 	
-		internal override object AddSubscriber(JpegFormat EventMapTable, OrderLine PlugInfo, BoxedCast SourceValue, ProxyBase UseRouting, SparkleWatcher UseGlobal)
+		internal override object AddSubscriber(TParsedTokenList EventMapTable, OrderLine PlugInfo, BoxedCast SourceValue, ProxyBase UseRouting, SparkleWatcher UseGlobal)
 		{
 			// Arguments come in reverse order, so the formula is read first and the sizes after
 			// it.

@@ -8,12 +8,12 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class DropTarget
 	{
-		private readonly JpegFormat channel;
+		private readonly TParsedTokenList channel;
 
 		/// <summary>
 		/// Creates a new range (can be used for structured references).
 		/// </summary>
-		public DropTarget(JpegFormat source, int stackPos, FieldSpec parameters)
+		public DropTarget(TParsedTokenList source, int stackPos, FieldSpec parameters)
 		{
 			this.channel = ReadNull(source, parameters, stackPos);
 		}
@@ -23,10 +23,10 @@ namespace FlexCel.Core
 		/// <summary>
 		/// A null or RetryPolicy source yields an empty channel.
 		/// </summary>
-		private JpegFormat ReadNull(JpegFormat source, FieldSpec parameters, int stackPos)
+		private TParsedTokenList ReadNull(TParsedTokenList source, FieldSpec parameters, int stackPos)
 		{
 			if (source == null || source.RetryPolicy )
-				return new JpegFormat(Tracer.PhaseOne<IsTypeFunction>());
+				return new TParsedTokenList(Tracer.PhaseOne<IsTypeFunction>());
 
 			// Saves the stack head so the finally block can restore it even when the lookup
 			// throws.
@@ -35,8 +35,8 @@ namespace FlexCel.Core
 			{
 				source.FillProperties(stackPos);
 				CsvLayout t = source.GetShared() as CsvLayout;
-				if (t == null) return new JpegFormat(Tracer.PhaseOne<IsTypeFunction>());
-				return new JpegFormat(t.AddMenuItem(source, parameters));
+				if (t == null) return new TParsedTokenList(Tracer.PhaseOne<IsTypeFunction>());
+				return new TParsedTokenList(t.AddMenuItem(source, parameters));
 			}
 			finally
 			{

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(
-			JpegFormat IsConstrained,
+			TParsedTokenList IsConstrained,
 			OrderLine IncludeNdc,
 			BoxedCast   Comparison,
 			ProxyBase IsRecording,

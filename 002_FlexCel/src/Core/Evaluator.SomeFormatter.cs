@@ -22,7 +22,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(JpegFormat LoadedAssembly, OrderLine TokenStoreData, BoxedCast UserErrorIcon, ProxyBase ExampleText, SparkleWatcher MasterStatus)
+		internal override object AddSubscriber(TParsedTokenList LoadedAssembly, OrderLine TokenStoreData, BoxedCast UserErrorIcon, ProxyBase ExampleText, SparkleWatcher MasterStatus)
 		{
 			// Indexes are popped last argument first; every argument except the source is an index
 			// argument.

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(JpegFormat Lowercase, OrderLine Instagram, BoxedCast Exponent, ProxyBase PersonType, SparkleWatcher Unvalidated)
+		internal override object AddSubscriber(TParsedTokenList Lowercase, OrderLine Instagram, BoxedCast Exponent, ProxyBase PersonType, SparkleWatcher Unvalidated)
 		{
 			// The padding value is #N/A unless a third argument is given.
 			object DefaultValue = TFlxFormulaErrorValue.ErrNA;

@@ -108,14 +108,14 @@ namespace FlexCel.Core
 		/// The tokens of the defined name at (1-based) index nameIndex of this workbook, with its text as a
 		/// range, whether it is global (not local to a sheet), and whether it gives #N/A when evaluated.
 		/// </summary>
-		internal abstract JpegFormat IsRelativePath(int nameIndex, out string rangeText, out bool isGlobal, out bool givesNA);
+		internal abstract TParsedTokenList IsRelativePath(int nameIndex, out string rangeText, out bool isGlobal, out bool givesNA);
 
 		/// <summary>
 		/// Resolves the name that a name token of a formula stands for (the token's name position and name
 		/// index): the book and name text, the sheet of a local name, whether it names an add-in function, and
 		/// whether the reference is invalid; returns the tokens of the name when it is one of this workbook.
 		/// </summary>
-		internal abstract JpegFormat OpenAsync(int namePosition, int nameIndex, out string bookName, out string nameText, out int sheetIndex, out bool isFunction, out bool isInvalid);
+		internal abstract TParsedTokenList OpenAsync(int namePosition, int nameIndex, out string bookName, out string nameText, out int sheetIndex, out bool isFunction, out bool isInvalid);
 
 		/// <summary>
 		/// The value of the defined name at (1-based) index nameIndex, local to sheetIndex (-1 for a global

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat tokens,
+		internal override object AddSubscriber(TParsedTokenList tokens,
 			OrderLine context, BoxedCast address,
 			ProxyBase state, SparkleWatcher stack)
 		{

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         }
 
 		internal override object AddSubscriber(
-			JpegFormat XrdElements,
+			TParsedTokenList XrdElements,
             OrderLine RetryText,
 			BoxedCast TextContent,
             ProxyBase Operand,

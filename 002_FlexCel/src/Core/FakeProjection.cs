@@ -18,7 +18,7 @@ namespace FlexCel.Core
             NamePrompt = HasClrType;
         }
 
-        internal override object AddSubscriber(JpegFormat ExpiresIn, OrderLine NamedProperty, BoxedCast RangeValidator, ProxyBase AboutMe, SparkleWatcher AnyChar)
+        internal override object AddSubscriber(TParsedTokenList ExpiresIn, OrderLine NamedProperty, BoxedCast RangeValidator, ProxyBase AboutMe, SparkleWatcher AnyChar)
         {
             double f1 = 0.1; // guess
             double[] CPortant;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
             return CommitAsync(f1, CPortant, UnicodeRange);
         }
 
-        private static object EndFile(JpegFormat PackageName, OrderLine AllValues, out double[] IntoIdentifier, ProxyBase UsedNamespaces, SparkleWatcher RetentionDays)
+        private static object EndFile(TParsedTokenList PackageName, OrderLine AllValues, out double[] IntoIdentifier, ProxyBase UsedNamespaces, SparkleWatcher RetentionDays)
         {
             IntoIdentifier = null;
             WithClause Justification = null;

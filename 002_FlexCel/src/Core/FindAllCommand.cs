@@ -15,7 +15,7 @@ internal sealed class FindAllCommand : StaticContent
 
 	#region IExcelFunction Members
 
-	internal override object AddSubscriber(JpegFormat Products, OrderLine Metrics, BoxedCast PadCharacter, ProxyBase MiddleName, SparkleWatcher FirstInWins)
+	internal override object AddSubscriber(TParsedTokenList Products, OrderLine Metrics, BoxedCast PadCharacter, ProxyBase MiddleName, SparkleWatcher FirstInWins)
 	{
 		int sz;
 		object o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal static class Flags32
 	{
-		public static JpegFormat BuildAttribute(ExcelFile IsSecure, TTokenList CorFunction)
+		public static TParsedTokenList BuildAttribute(ExcelFile IsSecure, TTokenList CorFunction)
 		{
 			CustomNonce preferListSeparator = IsSecure.IsCapped;
 			ListAuto token = new ListAuto();
@@ -193,7 +193,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static int AsUnmapKeys(ListAuto IsRendering, int LogMessages)
 		{
-			JpegFormat pos = IsRendering.SafeToString();
+			TParsedTokenList pos = IsRendering.SafeToString();
 			pos.NextResult();
 			for (int i = 0; i < LogMessages; i++) pos.GetCairoColor();
 			return pos.AssignTest();

@@ -216,8 +216,8 @@ internal struct RootContext
 }
 internal class ScriptBundle
 {
-    private readonly JpegFormat StringEmpty;
-    public ScriptBundle(JpegFormat ConceptId, int VerifyMD5, TypePattern OpenCount)
+    private readonly TParsedTokenList StringEmpty;
+    public ScriptBundle(TParsedTokenList ConceptId, int VerifyMD5, TypePattern OpenCount)
     {
         StringEmpty = HandleJsonFunction(ConceptId, OpenCount, VerifyMD5);
     }
@@ -226,13 +226,13 @@ internal class ScriptBundle
     /// restores it. The object is therefore left as it was even when decoding throws or returns
     /// early.
     /// </summary>
-    private JpegFormat HandleJsonFunction(JpegFormat HasGetHashCode, TypePattern SeatTypeId, int DocumentHeight)
+    private TParsedTokenList HandleJsonFunction(TParsedTokenList HasGetHashCode, TypePattern SeatTypeId, int DocumentHeight)
     {
         if (HasGetHashCode == null || HasGetHashCode.IsBsonDateTime)
         {
-            // A null or IsBsonDateTime input falls back to a default JpegFormat instead of
+            // A null or IsBsonDateTime input falls back to a default TParsedTokenList instead of
             // failing.
-            return new JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+            return new TParsedTokenList(ValidateResult.GetStringIndex<IsTypeFunction>());
         }
         int num = HasGetHashCode.AssignTest();
         try
@@ -240,9 +240,9 @@ internal class ScriptBundle
             HasGetHashCode.FillProperties(DocumentHeight);
             if (!(HasGetHashCode.DoDecode() is SsaBlock parseJsonDate))
             {
-                return new JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+                return new TParsedTokenList(ValidateResult.GetStringIndex<IsTypeFunction>());
             }
-            return new JpegFormat(parseJsonDate.ParseJsonDate(HasGetHashCode, SeatTypeId));
+            return new TParsedTokenList(parseJsonDate.ParseJsonDate(HasGetHashCode, SeatTypeId));
         }
         finally
         {

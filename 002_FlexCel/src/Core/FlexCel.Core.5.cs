@@ -11,7 +11,7 @@ namespace FlexCel.Core
         {
         }
 
-        protected override object GDCTest(JpegFormat FixedValue, OrderLine TypeArguments, ProxyBase PrimitiveValue, SparkleWatcher PreviousPath, out bool CharacterClass, out TSortOrder[] LoginRequired, out int[] AvatarUrl, out CommentType[] IsSilhouette)
+        protected override object GDCTest(TParsedTokenList FixedValue, OrderLine TypeArguments, ProxyBase PrimitiveValue, SparkleWatcher PreviousPath, out bool CharacterClass, out TSortOrder[] LoginRequired, out int[] AvatarUrl, out CommentType[] IsSilhouette)
         {
             AvatarUrl = null;
             LoginRequired = null;

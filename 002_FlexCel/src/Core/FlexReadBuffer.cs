@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal static class FlexReadBuffer
     {
-		public static TTokenList CaptureOfThis(ExcelFile Parents, JpegFormat NotNullTwo, bool ValueIndexes, Func<int, int, JpegFormat> FormatMessage, Func<TFormulaSpan> EnumValue)
+		public static TTokenList CaptureOfThis(ExcelFile Parents, TParsedTokenList NotNullTwo, bool ValueIndexes, Func<int, int, TParsedTokenList> FormatMessage, Func<TFormulaSpan> EnumValue)
 		{
 			// MovedItems is the token count, used as the starting capacity.
 			TTokenList Ctx = new TTokenList(NotNullTwo.MovedItems);
@@ -48,7 +48,7 @@ namespace FlexCel.Core
         /// ReadAsString MvxRestRequest function resolved a name. That name goes into both the
         /// function's slot and the name token's slot; "$LAMBDA" goes into only the function's slot.
         /// </summary>
-        private static string[] WriteUInt16(ExcelFile HandlerFactory, JpegFormat ManagedType)
+        private static string[] WriteUInt16(ExcelFile HandlerFactory, TParsedTokenList ManagedType)
         {
             var CellNames = new string[ManagedType.MovedItems];
             ManagedType.AddEdgeToSEL();

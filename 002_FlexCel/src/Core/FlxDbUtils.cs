@@ -105,7 +105,7 @@ namespace FlexCel.Core
 			get { return TracedNode.MockClient; }
 		}
 
-		internal override object AddSubscriber(JpegFormat InDocument, OrderLine RoomId, BoxedCast AboutMe, ProxyBase Religion, SparkleWatcher AdoOptions)
+		internal override object AddSubscriber(TParsedTokenList InDocument, OrderLine RoomId, BoxedCast AboutMe, ProxyBase Religion, SparkleWatcher AdoOptions)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -224,12 +224,12 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(JpegFormat SendFailureIn, OrderLine PrivateSetter, BoxedCast Evidence, ProxyBase QueryUrl, SparkleWatcher Expand)
+		internal override object AddSubscriber(TParsedTokenList SendFailureIn, OrderLine PrivateSetter, BoxedCast Evidence, ProxyBase QueryUrl, SparkleWatcher Expand)
 		{
 			return CreateLookupY(false, PrivateSetter, Evidence, QueryUrl, Expand);
 		}
 
-		internal override object ReadResolution(JpegFormat CorDebug, OrderLine InPath,  ProxyBase HasNestedTypes, SparkleWatcher ListName)
+		internal override object ReadResolution(TParsedTokenList CorDebug, OrderLine InPath,  ProxyBase HasNestedTypes, SparkleWatcher ListName)
 		{
 			return CreateLookupY(true, InPath, null, HasNestedTypes, ListName);
 		}

@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// on top of the stack; each FakeControl test only consumes an argument that was actually
 		/// supplied.
 		/// </summary>
-		internal override object AddSubscriber(JpegFormat ComparisonSigns, OrderLine Patterns, BoxedCast Keychain, ProxyBase TestLeakageCurrent, SparkleWatcher Fqdn)
+		internal override object AddSubscriber(TParsedTokenList ComparisonSigns, OrderLine Patterns, BoxedCast Keychain, ProxyBase TestLeakageCurrent, SparkleWatcher Fqdn)
 		{
 			// Starting point for the iteration when no sixth argument is given.
 			double Tolerance = 0.1;
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(JpegFormat RefPoint, OrderLine SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, SparkleWatcher DocumentProperties)
+        internal override object AddSubscriber(TParsedTokenList RefPoint, OrderLine SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, SparkleWatcher DocumentProperties)
         {
             //Test recursion for safety
             if (SaveCopy.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
@@ -439,7 +439,7 @@ namespace FlexCel.Core
             return Attributes;
         }
 
-        internal override object ReadResolution(JpegFormat HaveTest, OrderLine OurBoxType, ProxyBase DidBind, SparkleWatcher RegPath)
+        internal override object ReadResolution(TParsedTokenList HaveTest, OrderLine OurBoxType, ProxyBase DidBind, SparkleWatcher RegPath)
         {
             return AddSubscriber(HaveTest, OurBoxType, JsonOutputMode.ThePattern, DidBind, RegPath);
         }
@@ -537,7 +537,7 @@ namespace FlexCel.Core
 			return FileInputStreams;
         }
 
-		protected virtual bool AddSingle(JpegFormat DebugText1, OrderLine FromBase64String, BoxedCast TextStream, out object ModifyTraceLevel, out JpegFormat DynaCode, ProxyBase TimerThread, SparkleWatcher LicenseFileName)
+		protected virtual bool AddSingle(TParsedTokenList DebugText1, OrderLine FromBase64String, BoxedCast TextStream, out object ModifyTraceLevel, out TParsedTokenList DynaCode, ProxyBase TimerThread, SparkleWatcher LicenseFileName)
 		{
 			string HashAlgorithm;
 			bool FileInputStreams, FormatDateTime;
@@ -580,7 +580,7 @@ namespace FlexCel.Core
             return true;
 		}
 		
-		internal override object AddSubscriber(JpegFormat RefPoint, OrderLine SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, SparkleWatcher DocumentProperties)
+		internal override object AddSubscriber(TParsedTokenList RefPoint, OrderLine SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, SparkleWatcher DocumentProperties)
 		{
             // The per-instance counter guards against a name that refers to itself; past the limit
             // it is reported as circular and returns #NAME!.
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 			RefersToArrayCollidesWithTFormulaInfo++;
 			try
 			{
-				JpegFormat Value;
+				TParsedTokenList Value;
 				object ObjectFromStream;
 				
 				if (!AddSingle(RefPoint, SaveOut, LoadLastSaved, out ObjectFromStream, out Value, SaveCopy, DocumentProperties))
@@ -608,7 +608,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object ReadResolution(JpegFormat ShowsPrev, OrderLine TestPoints, ProxyBase VarVals, SparkleWatcher MsgClass)
+		internal override object ReadResolution(TParsedTokenList ShowsPrev, OrderLine TestPoints, ProxyBase VarVals, SparkleWatcher MsgClass)
 		{
             if (RefersToArrayCollidesWithTFormulaInfo > FlexCelConfig.MaxLambdaRecursion)
             {
@@ -619,7 +619,7 @@ namespace FlexCel.Core
 			RefersToArrayCollidesWithTFormulaInfo++;
 			try
 			{
-				JpegFormat Value;
+				TParsedTokenList Value;
 				object ObjectFromStream;
 				
 				if (!AddSingle(ShowsPrev, TestPoints, JsonOutputMode.ThePattern, out ObjectFromStream, out Value, VarVals, MsgClass))

@@ -5,9 +5,9 @@ namespace FlexCel.Core
     /// </summary>
     internal class FnExpr
     {
-        private readonly JpegFormat Items;
+        private readonly TParsedTokenList Items;
 
-        public FnExpr(JpegFormat BoolValue, int AcceptEncoding, Foreach ConstantValue)
+        public FnExpr(TParsedTokenList BoolValue, int AcceptEncoding, Foreach ConstantValue)
         {
             Items = OnStop(BoolValue, ConstantValue, AcceptEncoding);
         }
@@ -15,10 +15,10 @@ namespace FlexCel.Core
         /// <summary>
         /// Always returns an expression, even if supplied with a null or empty token
         /// </summary>
-        private JpegFormat OnStop(JpegFormat RawValues, Foreach SaveAll, int ModeKind)
+        private TParsedTokenList OnStop(TParsedTokenList RawValues, Foreach SaveAll, int ModeKind)
         {
             // Empty input gives a fixed fallback expression, so callers never receive null.
-            if (RawValues == null || RawValues.IsBsonDateTime) return new JpegFormat(RealTimer.TestUpload<IsTypeFunction>());
+            if (RawValues == null || RawValues.IsBsonDateTime) return new TParsedTokenList(RealTimer.TestUpload<IsTypeFunction>());
             int Initial = RawValues.AssignTest();
             // The reader position is restored afterwards even on failure, so the caller's state is
             // unchanged.
@@ -26,8 +26,8 @@ namespace FlexCel.Core
             {
                 RawValues.FillProperties(ModeKind);
                 LeafBArray LocServer = RawValues.VerifyBlobMD5() as LeafBArray;
-                if (LocServer == null) return new JpegFormat(RealTimer.TestUpload<IsTypeFunction>());
-                return new JpegFormat(LocServer.LoopNameList(RawValues, SaveAll));
+                if (LocServer == null) return new TParsedTokenList(RealTimer.TestUpload<IsTypeFunction>());
+                return new TParsedTokenList(LocServer.LoopNameList(RawValues, SaveAll));
             }
             finally
             {

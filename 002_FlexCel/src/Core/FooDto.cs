@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat OffLabel, OrderLine OPIdentifier, BoxedCast VenuePage, ProxyBase IndexValue, SparkleWatcher TrueExpression)
+		internal override object AddSubscriber(TParsedTokenList OffLabel, OrderLine OPIdentifier, BoxedCast VenuePage, ProxyBase IndexValue, SparkleWatcher TrueExpression)
 		{
 			double stdDev = -1;
 

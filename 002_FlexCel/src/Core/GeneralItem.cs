@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
 		internal GeneralItem(TracedNode InsertMode,AuthorityFake Param1):base(2,InsertMode,Param1){}
 		
-		internal override object AddSubscriber(JpegFormat InternalName, OrderLine FlipHorizontal, BoxedCast DoubleN, ProxyBase ByteProperty, SparkleWatcher Afternoon)
+		internal override object AddSubscriber(TParsedTokenList InternalName, OrderLine FlipHorizontal, BoxedCast DoubleN, ProxyBase ByteProperty, SparkleWatcher Afternoon)
 		{
 			ConversionType R1;
 			ConversionType C1;

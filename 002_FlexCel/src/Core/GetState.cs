@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat Failed, OrderLine LowerDashes, BoxedCast Chrome, ProxyBase Quantity, SparkleWatcher DownloadPath)
+		internal override object AddSubscriber(TParsedTokenList Failed, OrderLine LowerDashes, BoxedCast Chrome, ProxyBase Quantity, SparkleWatcher DownloadPath)
 		{
 			return false;
 		}

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// Unary plus; evaluates the next operand and passes it through unchanged.
 		/// </summary>
 		internal override object AddSubscriber(
-			JpegFormat Schedule,
+			TParsedTokenList Schedule,
 			OrderLine ItemsInflight,
 			BoxedCast   IsComment,
 			ProxyBase DateTimeValue,
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		/// The array form also passes the operand through unchanged.
 		/// </summary>
 		internal override object ReadResolution(
-			JpegFormat Intents,
+			TParsedTokenList Intents,
 			OrderLine ShowEventIndex,
 			ProxyBase ShowSpinner,
 			SparkleWatcher MinimumItems)

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
+        internal override object AddSubscriber(TParsedTokenList context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
         {
             DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
@@ -127,7 +127,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
+        internal override object AddSubscriber(TParsedTokenList context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
         {
             DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
@@ -225,7 +225,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
+        internal override object AddSubscriber(TParsedTokenList context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
         {
             // When the optional third argument is omitted, an empty result gives ErrCalc; an empty
             // argument value also falls back to ErrCalc.
@@ -330,7 +330,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
+        internal override object AddSubscriber(TParsedTokenList context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
         {
             bool OrderRange;
             TSortOrder[] sorting;
@@ -470,7 +470,7 @@ namespace FlexCel.Core
             return IsConfigurable == -1 ? TSortOrder.Descending : TSortOrder.Ascending;
         }
 
-        protected abstract object HasDocs(JpegFormat AccessField, OrderLine Field, ProxyBase Expr, SparkleWatcher QualifiedName, out bool StringB, out TSortOrder[] RouteType, out int[] LChevronToken, out Refund[] Translate);
+        protected abstract object HasDocs(TParsedTokenList AccessField, OrderLine Field, ProxyBase Expr, SparkleWatcher QualifiedName, out bool StringB, out TSortOrder[] RouteType, out int[] LChevronToken, out Refund[] Translate);
 
         protected abstract object Configuration(OrderLine Property2, ProxyBase Lowercase, SparkleWatcher TraceOutput, ConversionType Visible, bool IsFixed, ImageActions[] IsDecrement, ConversionType EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin);
 
@@ -486,7 +486,7 @@ namespace FlexCel.Core
         {
         }
 
-        protected override object HasDocs(JpegFormat context, OrderLine token, ProxyBase performance, SparkleWatcher configuration, out bool OrderRange, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
+        protected override object HasDocs(TParsedTokenList context, OrderLine token, ProxyBase performance, SparkleWatcher configuration, out bool OrderRange, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
         {
             keys = null;
             ranges = null;
@@ -659,7 +659,7 @@ namespace FlexCel.Core
         {
         }
 
-        protected override object HasDocs(JpegFormat context, OrderLine token, ProxyBase performance, SparkleWatcher configuration, out bool SortByRow, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
+        protected override object HasDocs(TParsedTokenList context, OrderLine token, ProxyBase performance, SparkleWatcher configuration, out bool SortByRow, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
         {
             keys = null;
             sorting = null;

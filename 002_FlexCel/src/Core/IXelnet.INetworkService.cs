@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(JpegFormat DataPath, OrderLine LocalTime, BoxedCast ElementNames,
+		internal override object AddSubscriber(TParsedTokenList DataPath, OrderLine LocalTime, BoxedCast ElementNames,
 			ProxyBase Managed, SparkleWatcher Adapter)
 		{
 			object[][,] AllBranches = new object[2][,];

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 
 		private readonly int FExternIndex;
 		private string FTableName;
-		private JpegFormat FStructRef;
+		private TParsedTokenList FStructRef;
 
 
         internal Inflector(ExcelFile Xls, int ExternIndex, string TableName, string StructText, string Formula, int Position, bool SkipParse) : base(0)
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        internal Inflector(ExcelFile Xls, int ExternIndex, string TableName, JpegFormat StructRef) : base(0)
+        internal Inflector(ExcelFile Xls, int ExternIndex, string TableName, TParsedTokenList StructRef) : base(0)
 		{
 
 			FExternIndex = ExternIndex;
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        public JpegFormat LineDown1(ExcelFile Xls, int ExternIndex, string TableName, string StructText, int Position, string Formula)
+        public TParsedTokenList LineDown1(ExcelFile Xls, int ExternIndex, string TableName, string StructText, int Position, string Formula)
         {
             ExcelFile File;
             ResolveFile(Xls, Verbose, out File);
@@ -95,17 +95,17 @@ namespace FlexCel.Core
 		}
 
 
-		public JpegFormat IsAutoInc
+		public TParsedTokenList IsAutoInc
 		{
 			get {return FStructRef;}
 		}
 
-		internal override object AddSubscriber(JpegFormat Host, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, SparkleWatcher CalcStack)
+		internal override object AddSubscriber(TParsedTokenList Host, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, SparkleWatcher CalcStack)
 		{
 			return Evaluate(false, Data, Aggregator, CalcState, CalcStack);
 		}
 
-		internal override object ReadResolution(JpegFormat Host, OrderLine Data, ProxyBase CalcState, SparkleWatcher CalcStack)
+		internal override object ReadResolution(TParsedTokenList Host, OrderLine Data, ProxyBase CalcState, SparkleWatcher CalcStack)
 		{
 			return Evaluate(true, Data, null, CalcState, CalcStack);
 		}
@@ -256,10 +256,10 @@ namespace FlexCel.Core
             return NoError;
 		}
 
-		private JpegFormat ParseStructRef(string Text, ExcelFile Xls, int Sheet, TTableDefinition Table)
+		private TParsedTokenList ParseStructRef(string Text, ExcelFile Xls, int Sheet, TTableDefinition Table)
 		{
-			JpegFormat Result;
-			Result = new JpegFormat();
+			TParsedTokenList Result;
+			Result = new TParsedTokenList();
 
             // Default range is the whole table width; -1 marks columns still to be resolved at
             // evaluation.
@@ -349,7 +349,7 @@ namespace FlexCel.Core
         /// Kind 0 is a bracketed name, 1 a comma, 2 a colon; commas and colons must follow a name,
         /// and only one colon is allowed, so it ends the first part.
         /// </summary>
-        private void ParseBrackets(string Text, ExcelFile Xls, int Sheet, ref int Pos, TTableDefinition Table, ref JpegFormat Result)
+        private void ParseBrackets(string Text, ExcelFile Xls, int Sheet, ref int Pos, TTableDefinition Table, ref TParsedTokenList Result)
 		{
 			bool IsFirst = true;
 			int Kind = -1;
@@ -378,7 +378,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        private void ParseSpecifier(string Text, ExcelFile Xls, int Sheet, TTableDefinition Table, ref JpegFormat Result, bool IsFirst, bool IsLast, string Specifier)
+        private void ParseSpecifier(string Text, ExcelFile Xls, int Sheet, TTableDefinition Table, ref TParsedTokenList Result, bool IsFirst, bool IsLast, string Specifier)
         {
 			switch (Specifier.ToLower())
 			{

@@ -7,12 +7,12 @@ namespace FlexCel.Core
     internal sealed class InputTypeIs : SpecialMessage
     {
         internal InputTypeIs(int Document, TracedNode IsDistinct, AuthorityFake Options) : base(Document, IsDistinct, Options) {}
-        internal override object AddSubscriber(JpegFormat MethodDefSig, OrderLine MovementType, BoxedCast BookName, ProxyBase AddAccessor, SparkleWatcher GuidValue)
+        internal override object AddSubscriber(TParsedTokenList MethodDefSig, OrderLine MovementType, BoxedCast BookName, ProxyBase AddAccessor, SparkleWatcher GuidValue)
         {
             return GetCommandFor(MethodDefSig, MovementType, BookName, AddAccessor, GuidValue, false);
         }
 
-        private object GetCommandFor(JpegFormat Bookmark,
+        private object GetCommandFor(TParsedTokenList Bookmark,
             OrderLine BeginRegex, BoxedCast LockHandler, ProxyBase Values1, SparkleWatcher ElementMethod, bool LibraryVersion)
         {
             // The condition evaluated here is the expression that every case is compared against.
@@ -41,7 +41,7 @@ namespace FlexCel.Core
             }
         }
 
-        private static object UseNLog(JpegFormat IsFinal,
+        private static object UseNLog(TParsedTokenList IsFinal,
     OrderLine JobName, BoxedCast HeaderTemplate, ProxyBase MaxLocal, SparkleWatcher ExecutingQuery, int[] TokenPosition, int Scopes, ref object HasBounds, bool MinimumLength)
         {
             // Steps down by two from the case nearest the expression; i-1 holds that case's
@@ -98,7 +98,7 @@ namespace FlexCel.Core
         /// Array form: each cell of the expression array is matched against the cases separately.
         /// Unmatched cells stay #N/A.
         /// </summary>
-        private static object EndAddMessage(JpegFormat TenantName,
+        private static object EndAddMessage(TParsedTokenList TenantName,
             OrderLine DataDirectory, BoxedCast PlaParent, ProxyBase ResizePalette, SparkleWatcher SchedulerName, int[] Claims, int Valufffff, ref object IsNotId, ref object[,] Tracking, bool SymbolFile)
         {
             var result = new object[Tracking.GetLength(0), Tracking.GetLength(1)];
@@ -196,7 +196,7 @@ namespace FlexCel.Core
             return Exterior;
         }
 
-        internal override object ReadResolution(JpegFormat WindowTitle, OrderLine OffsetLayer, ProxyBase ProxyType, SparkleWatcher IsAbsolute)
+        internal override object ReadResolution(TParsedTokenList WindowTitle, OrderLine OffsetLayer, ProxyBase ProxyType, SparkleWatcher IsAbsolute)
         {
             return GetCommandFor(WindowTitle, OffsetLayer, ContinueType.NextPos, ProxyType, IsAbsolute, true);
         }

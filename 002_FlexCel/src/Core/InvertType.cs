@@ -13,17 +13,17 @@ namespace FlexCel.Core
         /// <summary>
         /// Evaluation is handed to the host rather than done by this token.
         /// </summary>
-        internal override object AddSubscriber(JpegFormat IsStaticCache, OrderLine IsWildcard, BoxedCast Nested, ProxyBase MessageOrdinal, SparkleWatcher DebugMessages)
+        internal override object AddSubscriber(TParsedTokenList IsStaticCache, OrderLine IsWildcard, BoxedCast Nested, ProxyBase MessageOrdinal, SparkleWatcher DebugMessages)
 		{
             return IsStaticCache.ReleaseReader(IsWildcard, Nested, MessageOrdinal, DebugMessages);
 		}
 
-        internal override object ReadResolution(JpegFormat AsInt64, OrderLine UserUrl, ProxyBase UseXmlEncoding, SparkleWatcher ResizePalette)
+        internal override object ReadResolution(TParsedTokenList AsInt64, OrderLine UserUrl, ProxyBase UseXmlEncoding, SparkleWatcher ResizePalette)
         {
             return AsInt64.TestMonthShift(UserUrl, UseXmlEncoding, ResizePalette);
         }
 
-        internal override bool CollectSubject(JpegFormat ReceivedEvents)
+        internal override bool CollectSubject(TParsedTokenList ReceivedEvents)
         {
             return ReceivedEvents.DoDecode().BIDivide(ReceivedEvents);
         }

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(JpegFormat UserId, OrderLine OnlyInB, BoxedCast Amounts,
+		internal override object AddSubscriber(TParsedTokenList UserId, OrderLine OnlyInB, BoxedCast Amounts,
 			ProxyBase EndColor, SparkleWatcher Successor)
 		{
 			BaseAuto ExprCount = new BaseAuto();

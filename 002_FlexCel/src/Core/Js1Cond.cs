@@ -25,11 +25,11 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class GreenFunction : EventField
 	{
-		private readonly JpegFormat MyBase;
+		private readonly TParsedTokenList MyBase;
 		private readonly OrderLine TableClient;
 		private readonly int Tooltip;
 
-		internal GreenFunction(JpegFormat TypeKeyword, ExcelFile ByNameLookup, int UrlPath, TypeTuple ManagedType, int InnerException)
+		internal GreenFunction(TParsedTokenList TypeKeyword, ExcelFile ByNameLookup, int UrlPath, TypeTuple ManagedType, int InnerException)
 		{
 			MyBase = TypeKeyword;
 			TableClient = new OrderLine(ByNameLookup, UrlPath, ManagedType.DefaultHeight, ManagedType.IncludesFilter, ManagedType.MainClass, ManagedType.Commit, 0, 0, false);

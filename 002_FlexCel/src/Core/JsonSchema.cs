@@ -14,7 +14,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(JpegFormat UpdateMD5, OrderLine BodyOnly, BoxedCast Normal, ProxyBase ElementTrie, SparkleWatcher BoolNull)
+        internal override object AddSubscriber(TParsedTokenList UpdateMD5, OrderLine BodyOnly, BoxedCast Normal, ProxyBase ElementTrie, SparkleWatcher BoolNull)
         {
             // Order 0 ranks descending; any nonzero value ranks ascending.
             int Token = 0;

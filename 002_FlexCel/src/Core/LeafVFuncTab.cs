@@ -11,7 +11,7 @@ namespace FlexCel.Core
     }
 
     internal override object AddSubscriber(
-      JpegFormat IsDefinition,
+      TParsedTokenList IsDefinition,
       OrderLine DetailKey,
       BoxedCast AutoLoggerName,
       ProxyBase IsBinary,

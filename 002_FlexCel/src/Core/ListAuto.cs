@@ -57,7 +57,7 @@ namespace FlexCel.Core
 			Tokens.RemoveAt(Index);
 		}
 
-		internal void CreateRequest(JpegFormat Source)
+		internal void CreateRequest(TParsedTokenList Source)
 		{
 			foreach (IsTypeFunction cd in (IEnumerable)Source)
 			{
@@ -70,9 +70,9 @@ namespace FlexCel.Core
 			Tokens.Clear();
 		}
 
-		internal JpegFormat SafeToString()
+		internal TParsedTokenList SafeToString()
 		{
-			return new JpegFormat(Tokens.ToArray());
+			return new TParsedTokenList(Tokens.ToArray());
 		}
 
 		public static IsTypeFunction AsRedirect(TOperator Op)
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 					return new HtmlParser(storeInDb, localValue, field);
 
 				case 101:
-					return new JpegFormat(storeInDb, localValue, field);
+					return new TParsedTokenList(storeInDb, localValue, field);
 
 				case 102:
 					return new DbiDbgHdr(storeInDb, localValue, field);

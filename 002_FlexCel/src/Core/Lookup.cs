@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		private object Collect(JpegFormat components, OrderLine isFullTrust, ProxyBase secondsRunning, SparkleWatcher joinExpression, 
+		private object Collect(TParsedTokenList components, OrderLine isFullTrust, ProxyBase secondsRunning, SparkleWatcher joinExpression, 
 			out ExcelFile externalHttpIp, out ExcelFile interfaceName,
 			ref int completeCalled, ref int metaObject, ref int theBool2, ref int workersHandler, ref int allAfter, ref int originalEvent)
 		{
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(JpegFormat networkWrites, OrderLine endpointOrder, BoxedCast anotherInt, ProxyBase thisParam, SparkleWatcher indentLevel)
+		internal override object AddSubscriber(TParsedTokenList networkWrites, OrderLine endpointOrder, BoxedCast anotherInt, ProxyBase thisParam, SparkleWatcher indentLevel)
 		{
 			OrderLine asString2;
 			ExcelFile from, to;
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 			return anotherInt.OnFailed(asString2, String.Empty, rows, cols, rFrom, cFrom, rTo, cTo, thisParam, indentLevel);
 		}
 
-		internal override object ReadResolution(JpegFormat sourceFile, OrderLine rootNamespace, ProxyBase defaultCharset, SparkleWatcher filterSettings)
+		internal override object ReadResolution(TParsedTokenList sourceFile, OrderLine rootNamespace, ProxyBase defaultCharset, SparkleWatcher filterSettings)
 		{
 			ExcelFile from, to;
 			int rows, cols;
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 		/// Arguments are popped last-first: the optional exact flag, then the result index, then
 		/// the range, then the key.
 		/// </summary>
-		internal override object AddSubscriber(JpegFormat modFlags, OrderLine stickyVisible, BoxedCast codeString, ProxyBase viewFactory, SparkleWatcher hardwareId)
+		internal override object AddSubscriber(TParsedTokenList modFlags, OrderLine stickyVisible, BoxedCast codeString, ProxyBase viewFactory, SparkleWatcher hardwareId)
 		{
 			bool isExact = true;
 			if (Unmanaged > 3)

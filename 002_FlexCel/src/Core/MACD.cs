@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(JpegFormat result, OrderLine node1, BoxedCast node2, ProxyBase node3, SparkleWatcher node5)
+        internal override object AddSubscriber(TParsedTokenList result, OrderLine node1, BoxedCast node2, ProxyBase node3, SparkleWatcher node5)
         {
             HttpEntity waitTypes = new();
 
@@ -93,7 +93,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat tracing, OrderLine node1, BoxedCast node2, ProxyBase node3, SparkleWatcher node5)
+        internal override object AddSubscriber(TParsedTokenList tracing, OrderLine node1, BoxedCast node2, ProxyBase node3, SparkleWatcher node5)
         {
             object result = base.AddSubscriber(tracing, node1, node2, node3, node5);
 
@@ -111,7 +111,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat uriParser, OrderLine node1, BoxedCast node2, ProxyBase node3, SparkleWatcher node5)
+        internal override object AddSubscriber(TParsedTokenList uriParser, OrderLine node1, BoxedCast node2, ProxyBase node3, SparkleWatcher node5)
         {
             object sourceText = null;
             object init;
@@ -155,7 +155,7 @@ namespace FlexCel.Core
         internal long[] IsDropped;
         internal bool[] CountryLabel;
 
-        internal override object AddSubscriber(JpegFormat nodeName1, OrderLine nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, SparkleWatcher nodeName6)
+        internal override object AddSubscriber(TParsedTokenList nodeName1, OrderLine nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, SparkleWatcher nodeName6)
         {
             object[][,] errorResult = new object[2][,];
 
@@ -276,12 +276,12 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat nodeName1, OrderLine nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, SparkleWatcher nodeName6)
+        internal override object AddSubscriber(TParsedTokenList nodeName1, OrderLine nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, SparkleWatcher nodeName6)
         {
             return CreateChannel(nodeName1, nodeName2, nodeName3, nodeName4, nodeName6, false);
         }
 
-        private object CreateChannel(JpegFormat tracing, OrderLine node1, BoxedCast node2, ProxyBase node3, SparkleWatcher node5, bool acceptedHeader)
+        private object CreateChannel(TParsedTokenList tracing, OrderLine node1, BoxedCast node2, ProxyBase node3, SparkleWatcher node5, bool acceptedHeader)
         {
             // Too much nesting is refused with #NUM! instead of being evaluated further.
             if (node3.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object ReadResolution(JpegFormat nodeName1, OrderLine nodeName2, ProxyBase nodeName4, SparkleWatcher nodeName6)
+        internal override object ReadResolution(TParsedTokenList nodeName1, OrderLine nodeName2, ProxyBase nodeName4, SparkleWatcher nodeName6)
         {
             return CreateChannel(nodeName1, nodeName2, ContinueType.NextPos, nodeName4, nodeName6, true);
         }
@@ -470,7 +470,7 @@ namespace FlexCel.Core
             return isGlobal;
         }
 
-        protected virtual bool DetectNetFx(JpegFormat tracing, OrderLine reader, BoxedCast callDicMap, out object result2, out JpegFormat expression, ProxyBase node3, SparkleWatcher context)
+        protected virtual bool DetectNetFx(TParsedTokenList tracing, OrderLine reader, BoxedCast callDicMap, out object result2, out TParsedTokenList expression, ProxyBase node3, SparkleWatcher context)
         {
             expression = reader.QuitRequested.IsRelativePath(Ldflda, out string cpRange, out bool isGlobal, out bool touchCount);
 
@@ -516,7 +516,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(JpegFormat tracing, OrderLine node1, BoxedCast callDicMap, ProxyBase node3, SparkleWatcher node5)
+        internal override object AddSubscriber(TParsedTokenList tracing, OrderLine node1, BoxedCast callDicMap, ProxyBase node3, SparkleWatcher node5)
         {
             if (TokenProvider > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
             {
@@ -529,7 +529,7 @@ namespace FlexCel.Core
             TokenProvider++;
             try
             {
-                JpegFormat expression;
+                TParsedTokenList expression;
                 object result2;
                 if (!DetectNetFx(tracing, node1, callDicMap, out result2, out expression, node3, node5)) return result2;
 
@@ -543,7 +543,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object ReadResolution(JpegFormat nodeName1, OrderLine nodeName2, ProxyBase nodeName4, SparkleWatcher nodeName6)
+        internal override object ReadResolution(TParsedTokenList nodeName1, OrderLine nodeName2, ProxyBase nodeName4, SparkleWatcher nodeName6)
         {
             if (TokenProvider > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
             {
@@ -554,7 +554,7 @@ namespace FlexCel.Core
             TokenProvider++;
             try
             {
-                JpegFormat expression;
+                TParsedTokenList expression;
                 object result2;
                 if (!DetectNetFx(nodeName1, nodeName2, ContinueType.NextPos, out result2, out expression, nodeName4, nodeName6)) return result2;
                 return expression.DoNotLog(nodeName2, nodeName4, nodeName6);

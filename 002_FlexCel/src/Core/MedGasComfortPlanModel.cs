@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
         #region Final Methods
 
-        internal override object AddSubscriber(JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
+        internal override object AddSubscriber(TParsedTokenList channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
             ScriptResult secondRange = null;
             object[,] secondArray = null;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
     }
 
     internal override object AddSubscriber(
-      JpegFormat OnceProperties,
+      TParsedTokenList OnceProperties,
       OrderLine AreChanged,
       BoxedCast Binary,
       ProxyBase RichStatus,

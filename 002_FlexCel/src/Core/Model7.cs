@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// consumes the next argument from aFormulaConverter, so the order of the three blocks must
 		/// match the argument order.
 		/// </summary>
-		protected override  object DeleteFolder(JpegFormat aFormulaConverter, OrderLine aAddress, ProxyBase aFormulaPrinter, SparkleWatcher aArguments, out bool aReplaceOnly, out TSortOrder[] aSortOrder, out int[] aKeys, out ArrayContainer[] aData)
+		protected override  object DeleteFolder(TParsedTokenList aFormulaConverter, OrderLine aAddress, ProxyBase aFormulaPrinter, SparkleWatcher aArguments, out bool aReplaceOnly, out TSortOrder[] aSortOrder, out int[] aKeys, out ArrayContainer[] aData)
 		{
 			aKeys = null;
 			aData = null;

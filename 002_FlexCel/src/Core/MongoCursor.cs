@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// The first range read is the criteria table, then the field, then the data table; the
         /// counting is left to PlusEq.
         /// </summary>
-        internal object CalcNewSizes(JpegFormat LastWarning, BaseAuto EmployeeId, OrderLine IsInfoEnabled, ProxyBase AsObjectId, SparkleWatcher JobRunTime)
+        internal object CalcNewSizes(TParsedTokenList LastWarning, BaseAuto EmployeeId, OrderLine IsInfoEnabled, ProxyBase AsObjectId, SparkleWatcher JobRunTime)
         {
             object range1Obj = LastWarning.TestMonthShift(IsInfoEnabled, AsObjectId, JobRunTime);
             if (range1Obj is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;

@@ -6,16 +6,16 @@ namespace FlexCel.Core
     /// </summary>
     internal class Win32Error
     {
-        readonly JpegFormat TaskDefName;
-        public Win32Error(JpegFormat FileType, int v, TypePattern ErrMsg)
+        readonly TParsedTokenList TaskDefName;
+        public Win32Error(TParsedTokenList FileType, int v, TypePattern ErrMsg)
         {
             this.TaskDefName = AssertDecision(FileType, ErrMsg, v);
         }
 
-        private JpegFormat AssertDecision(JpegFormat allTaskScoreCache, TypePattern o, int searchRequest)
+        private TParsedTokenList AssertDecision(TParsedTokenList allTaskScoreCache, TypePattern o, int searchRequest)
         {
             if (allTaskScoreCache == null || allTaskScoreCache.RequiresAmount)
-                return new JpegFormat(CustomLanguage.AppendLabel<IsTypeFunction>());
+                return new TParsedTokenList(CustomLanguage.AppendLabel<IsTypeFunction>());
 
             int addStock = allTaskScoreCache.AssignTest();
             // The position saved before the move is restored in finally, so a failure while
@@ -25,9 +25,9 @@ namespace FlexCel.Core
                 allTaskScoreCache.FillProperties(searchRequest);
 
                 AddSeats prop = allTaskScoreCache.FindConditions() as AddSeats;
-                if (prop == null) return new JpegFormat(CustomLanguage.AppendLabel<IsTypeFunction>());
+                if (prop == null) return new TParsedTokenList(CustomLanguage.AppendLabel<IsTypeFunction>());
 
-                return new JpegFormat(prop.CompileScript(allTaskScoreCache, o));
+                return new TParsedTokenList(prop.CompileScript(allTaskScoreCache, o));
             }
             finally
             {

@@ -84,8 +84,8 @@ namespace FlexCel.Core
         }
 
 
-        protected override bool RunQueries(JpegFormat processor, OrderLine stack, BoxedCast argumentCount, out object retVal, 
-            out JpegFormat name, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+        protected override bool RunQueries(TParsedTokenList processor, OrderLine stack, BoxedCast argumentCount, out object retVal, 
+            out TParsedTokenList name, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
 
             string namedRangeSheetName;
@@ -233,7 +233,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
             ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             return TFlxFormulaErrorValue.ErrNA;
@@ -319,13 +319,13 @@ namespace FlexCel.Core
             aPredicate = inDomain;
         }
 
-        internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
             ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             return ScheduleJob(position, argumentCount, flxModelHelper, flxConvertOptions, aPredicate);
         }
 
-        internal override object ReadResolution(JpegFormat flxFormulaCompilationManager, OrderLine position, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+        internal override object ReadResolution(TParsedTokenList flxFormulaCompilationManager, OrderLine position, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             return StopStopwatch(position, aPredicate);
         }
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
             ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             // The body token sits just past the current position; evaluation returns an object
@@ -375,7 +375,7 @@ namespace FlexCel.Core
             return new ScriptBundle(flxFormulaCompilationManager, indexStack, flxModelHelper.VersionField);
         }
 
-        internal TFlxFormulaErrorValue Filter2(JpegFormat flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount,
+        internal TFlxFormulaErrorValue Filter2(TParsedTokenList flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount,
             ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             int indexIni = flxFormulaCompilationManager.AssignTest();
@@ -421,7 +421,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object OnStepComplete(JpegFormat flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+        internal object OnStepComplete(TParsedTokenList flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             TFlxFormulaErrorValue ret = Filter2(flxFormulaCompilationManager, ctx, argumentCount, flxModelHelper, flxConvertOptions);
             if ((int)ret != 255) return ret;
@@ -435,7 +435,7 @@ namespace FlexCel.Core
             return resp;
         }
 
-        public IsTypeFunction[] TheFirstRoute(JpegFormat processor, InstanceOption ofType)
+        public IsTypeFunction[] TheFirstRoute(TParsedTokenList processor, InstanceOption ofType)
         {
             // Parameter names are case-insensitive.
             System.Collections.Generic.HashSet<string> names = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -484,7 +484,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
             ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             // Records the start of each argument, skipping tokens to find where the next one

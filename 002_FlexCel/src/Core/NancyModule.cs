@@ -223,10 +223,10 @@ namespace FlexCel.Core
             return OnMoveCaret().TestEndOfFile(this);
         }
 
-        internal JpegFormat StoreTrigger()
+        internal TParsedTokenList StoreTrigger()
         {
             // Copying a null token list gives a new module that also holds null.
-            if (tokens == null) return new JpegFormat(tokens);
+            if (tokens == null) return new TParsedTokenList(tokens);
             IsTypeFunction[] result = new IsTypeFunction[tokens.Length];
 
             for (int i = 0; i < result.Length; i++)
@@ -234,10 +234,10 @@ namespace FlexCel.Core
                 result[i] = tokens[i].DoDecompile();
             }
 
-            return new JpegFormat(result);
+            return new TParsedTokenList(result);
         }
 
-        internal bool OnClickDock(JpegFormat o)
+        internal bool OnClickDock(TParsedTokenList o)
         {
             if (o == null) return false;
             if (o.MovedItems != MovedItems) return false;

@@ -219,16 +219,16 @@ namespace FlexCel.Core
             return LastToken.Increment(this);
         }
 
-        internal JpegFormat RegisterRef()
+        internal TParsedTokenList RegisterRef()
         {
             // Each token is cloned through ClearOptions, so the copy holds its own token objects.
-            if (FiltersGoHere == null) return new JpegFormat(FiltersGoHere);
+            if (FiltersGoHere == null) return new TParsedTokenList(FiltersGoHere);
 
             var resp = new IsTypeFunction[FiltersGoHere.Length];
             for (int i = 0; i < resp.Length; i++)
                 resp[i] = FiltersGoHere[i].TestNoLock();
 
-            return new JpegFormat(resp);
+            return new TParsedTokenList(resp);
         }
 
 
@@ -236,7 +236,7 @@ namespace FlexCel.Core
         /// Two collections are equal when their lengths match and every token is either the same
         /// object or compares equal.
         /// </summary>
-        internal bool GetUrls(JpegFormat OtherCollection)
+        internal bool GetUrls(TParsedTokenList OtherCollection)
         {
             if (OtherCollection == null) return false;
             if (OtherCollection.MovedItems != MovedItems) return false;

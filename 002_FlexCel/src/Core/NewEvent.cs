@@ -100,12 +100,12 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(JpegFormat NextTrigger, OrderLine Data, BoxedCast Serializer, ProxyBase DataType, SparkleWatcher Handle)
+		internal override object AddSubscriber(TParsedTokenList NextTrigger, OrderLine Data, BoxedCast Serializer, ProxyBase DataType, SparkleWatcher Handle)
 		{
 			return RegisterCache(false, Data, Serializer, DataType, Handle);
 		}
 
-		internal override object ReadResolution(JpegFormat MyConfig, OrderLine FilterTest, ProxyBase FilterData, SparkleWatcher Value)
+		internal override object ReadResolution(TParsedTokenList MyConfig, OrderLine FilterTest, ProxyBase FilterData, SparkleWatcher Value)
 		{
 			return RegisterCache(true, FilterTest, null, FilterData, Value);
 		}

@@ -212,7 +212,7 @@ namespace FlexCel.Core
 
 
 
-        internal override object AddSubscriber(JpegFormat NextTableName, OrderLine TypeProperty, BoxedCast Participants, ProxyBase SpaRoom7, SparkleWatcher VisualColumn)
+        internal override object AddSubscriber(TParsedTokenList NextTableName, OrderLine TypeProperty, BoxedCast Participants, ProxyBase SpaRoom7, SparkleWatcher VisualColumn)
         {
             double[,] Val = null;
             bool[,] Err = null;
@@ -247,13 +247,13 @@ namespace FlexCel.Core
         }
 
 
-        protected object GetErrorNumber(JpegFormat Subtype, OrderLine Quantity, ProxyBase ViewLocator, SparkleWatcher IsVector, ref bool[,] LowerBound, ref double[,] UniqueID)
+        protected object GetErrorNumber(TParsedTokenList Subtype, OrderLine Quantity, ProxyBase ViewLocator, SparkleWatcher IsVector, ref bool[,] LowerBound, ref double[,] UniqueID)
         {
             double[,] tempBase = null;
             return MakePost(Subtype, Quantity, ViewLocator, IsVector, ref LowerBound, ref UniqueID, ref tempBase, false);
         }
 
-        protected object MakePost(JpegFormat FilePath, OrderLine ShowLogo, ProxyBase SomeList, SparkleWatcher AfterMap, ref bool[,] ShowEmailIndex, ref double[,] SubNarf, ref double[,] Int32Null, bool FoldersPath)
+        protected object MakePost(TParsedTokenList FilePath, OrderLine ShowLogo, ProxyBase SomeList, SparkleWatcher AfterMap, ref bool[,] ShowEmailIndex, ref double[,] SubNarf, ref double[,] Int32Null, bool FoldersPath)
         {
             // Each of the ExternalIpEnv arguments is either an array (TempVarInfo) or a reference
             // (TempBox1).

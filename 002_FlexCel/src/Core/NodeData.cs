@@ -34,7 +34,7 @@ internal class NodeData : SpecialMessage
 		return IntLit + 1;
 	}
 
-	internal override object AddSubscriber(JpegFormat Author, OrderLine FileIdsScheduledForReturn, BoxedCast Ex1, ProxyBase Extended, SparkleWatcher IdentifierToken)
+	internal override object AddSubscriber(TParsedTokenList Author, OrderLine FileIdsScheduledForReturn, BoxedCast Ex1, ProxyBase Extended, SparkleWatcher IdentifierToken)
 	{
 		return ResourceAsset.AddEntryMethod(Unmanaged, Author, FileIdsScheduledForReturn, Extended, IdentifierToken, true, new Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object>(MoveFocus), new Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object>(DoMaxima), new Func<object[,], int, object>(FindLoops), new Func<object[,], int, object>(RemoveChild));
 	}

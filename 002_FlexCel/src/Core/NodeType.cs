@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat UrlPathSegment, OrderLine IsFiltering, BoxedCast OldProxy, ProxyBase AutoScroll, SparkleWatcher DateTimeUtc)
+        internal override object AddSubscriber(TParsedTokenList UrlPathSegment, OrderLine IsFiltering, BoxedCast OldProxy, ProxyBase AutoScroll, SparkleWatcher DateTimeUtc)
         {
             bool Integers = false;
             object[,] GetterMethod = null;

@@ -563,7 +563,7 @@ namespace FlexCel.Core
 			if (CalculatedSize && PipelineItems.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, PipelineItems, Jobtype); 
 		}
 
-		internal override object AddSubscriber(JpegFormat MapFunction, OrderLine EmptyMember, BoxedCast Remote, ProxyBase ImportFromFile, SparkleWatcher CloseCount)
+		internal override object AddSubscriber(TParsedTokenList MapFunction, OrderLine EmptyMember, BoxedCast Remote, ProxyBase ImportFromFile, SparkleWatcher CloseCount)
 		{
 			return Violet;
 		}

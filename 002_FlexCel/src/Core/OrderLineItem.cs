@@ -31,7 +31,7 @@ namespace FlexCel.Core
 		/// Returns null when the scan finishes, so callers read the accumulated result from
 		/// HasAwait.
 		/// </summary>
-		internal object CalcNewSizes(JpegFormat Description, BaseAuto HasAwait, OrderLine MainWindow, ProxyBase IsStartTag, SparkleWatcher CompileUnits)
+		internal object CalcNewSizes(TParsedTokenList Description, BaseAuto HasAwait, OrderLine MainWindow, ProxyBase IsStartTag, SparkleWatcher CompileUnits)
 		{
 			object RangeObj = Description.TestMonthShift(MainWindow, IsStartTag, CompileUnits);
 			if(RangeObj is TFlxFormulaErrorValue)
@@ -320,7 +320,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(JpegFormat DBUserName, OrderLine VarianceToken, BoxedCast ReadState, ProxyBase NamespaceID, SparkleWatcher InnerContent)
+        internal override object AddSubscriber(TParsedTokenList DBUserName, OrderLine VarianceToken, BoxedCast ReadState, ProxyBase NamespaceID, SparkleWatcher InnerContent)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(DBUserName, s, VarianceToken, NamespaceID, InnerContent); 
@@ -354,7 +354,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(JpegFormat Conditions, OrderLine CountChanged, BoxedCast BaseAdress, ProxyBase TryEnd, SparkleWatcher ImageSource)
+        internal override object AddSubscriber(TParsedTokenList Conditions, OrderLine CountChanged, BoxedCast BaseAdress, ProxyBase TryEnd, SparkleWatcher ImageSource)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(Conditions, s, CountChanged, TryEnd, ImageSource); 
@@ -385,7 +385,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(JpegFormat FalseExpr, OrderLine Evaluating, BoxedCast MaximumSize, ProxyBase TimeType, SparkleWatcher ArrayProperty)
+        internal override object AddSubscriber(TParsedTokenList FalseExpr, OrderLine Evaluating, BoxedCast MaximumSize, ProxyBase TimeType, SparkleWatcher ArrayProperty)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(FalseExpr, s, Evaluating, TimeType, ArrayProperty); 
@@ -420,7 +420,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(JpegFormat Int64Null, OrderLine LookupIndex, BoxedCast RawString, ProxyBase HomePath, SparkleWatcher AskForEndTime)
+        internal override object AddSubscriber(TParsedTokenList Int64Null, OrderLine LookupIndex, BoxedCast RawString, ProxyBase HomePath, SparkleWatcher AskForEndTime)
 		{
 			BaseAuto s = new BaseAuto();
 			s.RedirectUri = 1;
@@ -454,7 +454,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(JpegFormat AdjustSubject, OrderLine UpdateDelay, BoxedCast Altitude, ProxyBase OnCommitted, SparkleWatcher EventHubName)
+        internal override object AddSubscriber(TParsedTokenList AdjustSubject, OrderLine UpdateDelay, BoxedCast Altitude, ProxyBase OnCommitted, SparkleWatcher EventHubName)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(AdjustSubject, s, UpdateDelay, OnCommitted, EventHubName); 

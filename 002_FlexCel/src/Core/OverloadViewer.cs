@@ -80,7 +80,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Puts another FormulaTokenArray inside this one.
 		/// </summary>
-		internal void ReadFileLines(JpegFormat IsInDesignTime)
+		internal void ReadFileLines(TParsedTokenList IsInDesignTime)
 		{
 			// Copies each token of IsInDesignTime onto the end in enumeration order. The tokens
 			// themselves are the same references, not clones. An empty IsInDesignTime leaves this
@@ -102,11 +102,11 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Builds a TimerData from a snapshot of the current tokens.
 		/// </summary>
-		internal JpegFormat GoNext()
+		internal TParsedTokenList GoNext()
 		{
 			// ToArray copies the list, so later Add, Insert or RemoveAt calls here do not change
 			// the returned array's length or order. An empty list gives a zero-length array.
-			return new JpegFormat(WaitTime.ToArray());
+			return new TParsedTokenList(WaitTime.ToArray());
 		}
 
 		/// <summary>

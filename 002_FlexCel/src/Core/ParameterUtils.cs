@@ -26,7 +26,7 @@ namespace FlexCel.Core
         /// Returns null when the scan finished and the aggregate is in the BaseAuto, otherwise an
         /// error value or the early result from GetFieldSig.
         /// </summary>
-        internal object CalcNewSizes(JpegFormat size, BaseAuto parameter, OrderLine fragment, ProxyBase gradient, SparkleWatcher position)
+        internal object CalcNewSizes(TParsedTokenList size, BaseAuto parameter, OrderLine fragment, ProxyBase gradient, SparkleWatcher position)
         {
             // Arguments are popped in reverse order, so the criteria range comes off first, then
             // the field, then the table.
@@ -253,7 +253,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        override internal object AddSubscriber(JpegFormat size, OrderLine fragment, BoxedCast parameter, ProxyBase gradient, SparkleWatcher position)
+        override internal object AddSubscriber(TParsedTokenList size, OrderLine fragment, BoxedCast parameter, ProxyBase gradient, SparkleWatcher position)
         {
             BaseAuto sum = new BaseAuto();
             object z = CalcNewSizes(size, sum, fragment, gradient, position);

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			ToolbarBottom = ReflectedType;
 		}
 
-		internal override object AddSubscriber(JpegFormat ValueIUser, OrderLine Participant, BoxedCast Fronttrack, ProxyBase Quotes, SparkleWatcher ConnectTimeout)
+		internal override object AddSubscriber(TParsedTokenList ValueIUser, OrderLine Participant, BoxedCast Fronttrack, ProxyBase Quotes, SparkleWatcher ConnectTimeout)
 		{
 			string[] Background = ValidateResult.ExecuteQuery<string>();
 			bool HasOperators = true;
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 		/// when they are present. The result is capped at 32767 characters, and anything longer
 		/// gives #VALUE!.
 		/// </summary>
-		private object RedirectTo(JpegFormat CookieCacheValue, OrderLine IsAnsiClass, ProxyBase GenreAsString, SparkleWatcher Content99, string[] BeginCount, bool LockOwners, 
+		private object RedirectTo(TParsedTokenList CookieCacheValue, OrderLine IsAnsiClass, ProxyBase GenreAsString, SparkleWatcher Content99, string[] BeginCount, bool LockOwners, 
 			int[] OpenCount, int FastModInsert)
 		{
 			NullAstType List1 = new NullAstType(BeginCount, LockOwners);

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			OnStarted = MsDateLocal;
 		}
 
-		internal override object AddSubscriber(JpegFormat TreeView, OrderLine ElementTrie, BoxedCast BookMeeting, ProxyBase UseConfigLocal, SparkleWatcher OnSerializing)
+		internal override object AddSubscriber(TParsedTokenList TreeView, OrderLine ElementTrie, BoxedCast BookMeeting, ProxyBase UseConfigLocal, SparkleWatcher OnSerializing)
 		{
 			bool oldNewest = UseConfigLocal.BusEvents;
 			UseConfigLocal.BusEvents = true;
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat WriteTimeout, OrderLine SecondItem, BoxedCast CanonicalID, ProxyBase ToggleButton, SparkleWatcher HasNamed)
+		internal override object AddSubscriber(TParsedTokenList WriteTimeout, OrderLine SecondItem, BoxedCast CanonicalID, ProxyBase ToggleButton, SparkleWatcher HasNamed)
 		{
 			bool ret = true;
 			for (int i = 0; i < FullName; i++)
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat NewInfoPrompt, OrderLine MappedId, BoxedCast CanSplit, ProxyBase HookFormSubmit, SparkleWatcher OnCommitted)
+		internal override object AddSubscriber(TParsedTokenList NewInfoPrompt, OrderLine MappedId, BoxedCast CanSplit, ProxyBase HookFormSubmit, SparkleWatcher OnCommitted)
 		{
 			return false;
 		}
@@ -404,7 +404,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat RawContent, OrderLine DataSource, BoxedCast UploadDate, ProxyBase BaseClassMap, SparkleWatcher PolicyUrl)
+		internal override object AddSubscriber(TParsedTokenList RawContent, OrderLine DataSource, BoxedCast UploadDate, ProxyBase BaseClassMap, SparkleWatcher PolicyUrl)
 		{
 			object mergedArranged = ToBool(RawContent, DataSource, BaseClassMap, PolicyUrl);
 			object[,] valArr = mergedArranged as object[,];
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 			EndTimeUtc = BottomFrames.Substring(second + 1, BottomFrames.Length - second - 2);
 		}
 
-		internal override object ToBool(JpegFormat CartIdPrompt, OrderLine AskForAttendee, ProxyBase Representation, SparkleWatcher IsStaticCall)
+		internal override object ToBool(TParsedTokenList CartIdPrompt, OrderLine AskForAttendee, ProxyBase Representation, SparkleWatcher IsStaticCall)
 		{
 			bool schemaSet = true;
 			object setError = null;
@@ -619,7 +619,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat SaveAll, OrderLine ParentTreeView, BoxedCast IncludeOutput, ProxyBase Detail, SparkleWatcher IsInt64)
+		internal override object AddSubscriber(TParsedTokenList SaveAll, OrderLine ParentTreeView, BoxedCast IncludeOutput, ProxyBase Detail, SparkleWatcher IsInt64)
 		{
 			TFlxFormulaErrorValue err = IsTypeFunction.AddAutoMapper(SaveAll, ParentTreeView, Detail, IsInt64, out CloudBlockBlob refer, out object[,] values, false);
 			if (err != NoError) return err;
@@ -803,7 +803,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat CurrentContext, OrderLine PaddingLeft, BoxedCast TotalAmount, ProxyBase LongCaption, SparkleWatcher IsUnhandled)
+		internal override object AddSubscriber(TParsedTokenList CurrentContext, OrderLine PaddingLeft, BoxedCast TotalAmount, ProxyBase LongCaption, SparkleWatcher IsUnhandled)
 		{
 			double baseVal = 10;
 
@@ -843,7 +843,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat WriteWindow, OrderLine PixelGrid, BoxedCast Rotate180, ProxyBase OutputType, SparkleWatcher Updated)
+		internal override object AddSubscriber(TParsedTokenList WriteWindow, OrderLine PixelGrid, BoxedCast Rotate180, ProxyBase OutputType, SparkleWatcher Updated)
 		{
 			return Hseparator4.NextDouble();
 		}

@@ -25,14 +25,14 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(JpegFormat Pooled, OrderLine FavIcon, BoxedCast ArrayLength, ProxyBase OnErrorHook, SparkleWatcher Validators)
+		internal override object AddSubscriber(TParsedTokenList Pooled, OrderLine FavIcon, BoxedCast ArrayLength, ProxyBase OnErrorHook, SparkleWatcher Validators)
 		{
 			return GetBitArray(Unmanaged, AllowPre, Hashcode, IdParent, Permanent, Pooled, FavIcon, OnErrorHook, Validators);
 		}
 
 		#region Utils
 
-		internal static object GetBitArray(int RedirectTo, int CommandSuffix, bool SkipLockedRows, bool KindName, int ContainerPath, JpegFormat KeyToken, OrderLine CurrentSchemas, ProxyBase FontHeight, SparkleWatcher IsFriend)
+		internal static object GetBitArray(int RedirectTo, int CommandSuffix, bool SkipLockedRows, bool KindName, int ContainerPath, TParsedTokenList KeyToken, OrderLine CurrentSchemas, ProxyBase FontHeight, SparkleWatcher IsFriend)
 		{
 			Evaluator FTables = KindName ? Evaluator.ConverterType : Evaluator.CorThread;
 			int allGroupsToken = KeyToken.AssignTest();

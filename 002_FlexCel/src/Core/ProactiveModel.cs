@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat at_first_push, OrderLine supportsUnder, BoxedCast lastUpdatedGmt, ProxyBase useOldTimes, SparkleWatcher workersOfficial)
+		internal override object AddSubscriber(TParsedTokenList at_first_push, OrderLine supportsUnder, BoxedCast lastUpdatedGmt, ProxyBase useOldTimes, SparkleWatcher workersOfficial)
 		{
 			DocumentLine ti = null;
 

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(JpegFormat DataType, OrderLine Int32Property, BoxedCast UpdateUrl,
+		internal override object AddSubscriber(TParsedTokenList DataType, OrderLine Int32Property, BoxedCast UpdateUrl,
 			ProxyBase UrlPrefix, SparkleWatcher HttpResponse)
 		{
 			BaseAuto ExprCount = new BaseAuto();

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		#region Overriden Methods
 		internal Selectors(int PInvokeRequirementsType, TracedNode ReadStringSection, AuthorityFake GUIIds): base(PInvokeRequirementsType, ReadStringSection, GUIIds){}
 
-		internal override object AddSubscriber(JpegFormat TheCache, OrderLine Ref2, BoxedCast RemoveFirst, ProxyBase Constants, SparkleWatcher SignRequest)
+		internal override object AddSubscriber(TParsedTokenList TheCache, OrderLine Ref2, BoxedCast RemoveFirst, ProxyBase Constants, SparkleWatcher SignRequest)
 		{
 			// Arguments are read from last to first, so the indexes are collected in reverse and
 			// the order is restored later.

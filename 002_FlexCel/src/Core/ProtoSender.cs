@@ -13,7 +13,7 @@ internal abstract class V1Loader(
     /// salvage, cost). Returns an error value, or null once all are read.
     /// </summary>
     protected object ReadPIMapping(
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         ProxyBase proxy,
         SparkleWatcher watcher,
@@ -85,7 +85,7 @@ internal sealed class TimerData : V1Loader
     }
 
     internal override object AddSubscriber(
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
@@ -171,7 +171,7 @@ internal sealed class MvxWpfSetup(
     : V1Loader(argumentCount, node, authority)
 {
     internal override object AddSubscriber(
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
@@ -253,7 +253,7 @@ internal sealed class GlobalData(TracedNode node, AuthorityFake authority)
     : V1Loader(4, node, authority)
 {
     internal override object AddSubscriber(
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
@@ -281,7 +281,7 @@ internal sealed class BinderKiller(TracedNode node, AuthorityFake authority)
     : V1Loader(3, node, authority)
 {
     internal override object AddSubscriber(
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
@@ -320,7 +320,7 @@ internal abstract class WebRole(
     /// period count, the optional period, then rate.
     /// </summary>
     protected object ChildQuery(
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         ProxyBase proxy,
         SparkleWatcher watcher,

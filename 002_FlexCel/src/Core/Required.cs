@@ -15,7 +15,7 @@ namespace FlexCel.Core
     }
 
     internal override object AddSubscriber(
-      JpegFormat IsAuthorized,
+      TParsedTokenList IsAuthorized,
       OrderLine RatingCount,
       BoxedCast PersistIfNull,
       ProxyBase ImportFromFile,

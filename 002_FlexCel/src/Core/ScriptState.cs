@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			return Sum_Y;
 		}
 
-        internal object CreatableTypes(JpegFormat LabelOld, OrderLine BeingResolved, ProxyBase DataMemberPort,
+        internal object CreatableTypes(TParsedTokenList LabelOld, OrderLine BeingResolved, ProxyBase DataMemberPort,
             SparkleWatcher Suppresses, out double Item, out double RowsFilled, out double RowIndex, out double BrokenLinksSheets, out double LeftToLearn, out double Sum_Y)
         {
             /*

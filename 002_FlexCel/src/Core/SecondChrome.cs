@@ -12,7 +12,7 @@ namespace FlexCel.Core
     }
 
     internal override object AddSubscriber(
-      JpegFormat AllModes,
+      TParsedTokenList AllModes,
       OrderLine NumberOfErrors,
       BoxedCast IsValueType,
       ProxyBase HasBeenFlushed,
@@ -43,7 +43,7 @@ namespace FlexCel.Core
     private object InPlaceMulAdd(
       double MeetingInfo,
       double IsXrds,
-      JpegFormat DateTimeN,
+      TParsedTokenList DateTimeN,
       OrderLine AnythingElse,
       PropertyHelper WorkerThreads,
       ProxyBase SwitchToken,

@@ -15,7 +15,7 @@ internal sealed class SendMailJob(
     internal bool SchedThread = schedThread;
 
     internal override object AddSubscriber(
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
@@ -25,7 +25,7 @@ internal sealed class SendMailJob(
     internal static object OnDeleted(
         bool useQuartile,
         bool exclusive,
-        JpegFormat format,
+        TParsedTokenList format,
         OrderLine orderLine,
         ProxyBase proxy,
         SparkleWatcher watcher)

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         /// range or array is read, then keys are built, sorted and used to copy rows or columns
         /// into the result.
         /// </summary>
-        internal override object AddSubscriber(JpegFormat stack, OrderLine fCtx, BoxedCast report, ProxyBase formulaErr,  SparkleWatcher flags)
+        internal override object AddSubscriber(TParsedTokenList stack, OrderLine fCtx, BoxedCast report, ProxyBase formulaErr,  SparkleWatcher flags)
         {
             bool byCol;
             TSortOrder[] sortOrders;
@@ -114,7 +114,7 @@ namespace FlexCel.Core
         }
 
         protected abstract object TestCapacity(OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays);
-        protected abstract object AddSubscriber(JpegFormat stack, OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays);
+        protected abstract object AddSubscriber(TParsedTokenList stack, OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays);
 
         /// <summary>
         /// Only -1 gives descending; callers validate that the value is 1 or -1 beforehand.

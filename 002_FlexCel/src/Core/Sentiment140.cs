@@ -9,17 +9,17 @@ namespace FlexCel.Core
 		internal Sentiment140(int paramCount, TracedNode token, AuthorityFake helper): base(paramCount, token, helper)
 		{
 		}
-		internal override TFormulaValue AddSubscriber(JpegFormat parameters, OrderLine state, BoxedCast query, ProxyBase settings, SparkleWatcher source)
+		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, OrderLine state, BoxedCast query, ProxyBase settings, SparkleWatcher source)
 		{
 			return TryCreateJoin(parameters, state, query, settings, ref source, false);
 		}
-		internal override TFormulaValue ReadResolution(JpegFormat parameters, OrderLine state, ProxyBase settings, SparkleWatcher source) 
+		internal override TFormulaValue ReadResolution(TParsedTokenList parameters, OrderLine state, ProxyBase settings, SparkleWatcher source) 
 		{
 			return TryCreateJoin(parameters, state, ContinueType.NextPos, settings, ref source, true);
 		}
 
 		//returns TFormulaValue
-		private TFormulaValue TryCreateJoin(JpegFormat parameters, OrderLine state, BoxedCast query, ProxyBase settings, ref SparkleWatcher source, bool returnRef)
+		private TFormulaValue TryCreateJoin(TParsedTokenList parameters, OrderLine state, BoxedCast query, ProxyBase settings, ref SparkleWatcher source, bool returnRef)
 		{
 			int areaNum = 1;
 			// Parameters are read in reverse, so the optional area number comes first, then

@@ -31,9 +31,9 @@ namespace FlexCel.Core
 	#region Serializing
 	internal class DerivedNew
 	{
-		private readonly JpegFormat fp;
+		private readonly TParsedTokenList fp;
 
-		public DerivedNew(JpegFormat dummy, int options, SiblingType ce)
+		public DerivedNew(TParsedTokenList dummy, int options, SiblingType ce)
 		{
 			this.fp = SetupInput(dummy, ce, options);
 		}
@@ -42,19 +42,19 @@ namespace FlexCel.Core
 		/// Returns a fresh mapper whenever there is no input or no usable token. The input's
 		/// position is restored in the finally block, even when an exception is thrown.
 		/// </summary>
-		private JpegFormat SetupInput(JpegFormat options, SiblingType controlEnum, int modelColumn)
+		private TParsedTokenList SetupInput(TParsedTokenList options, SiblingType controlEnum, int modelColumn)
 		{
 			if (options == null || options.Manufacture) 
-				return new JpegFormat(ValidateResult.ExecuteQuery<IsTypeFunction>());
+				return new TParsedTokenList(ValidateResult.ExecuteQuery<IsTypeFunction>());
 
             int flx = options.AssignTest();
             try
 			{
 				options.FillProperties(modelColumn);
 				if (options.SetArguments() is not ToolControl cptg)
-				    return new JpegFormat(ValidateResult.ExecuteQuery<IsTypeFunction>());
+				    return new TParsedTokenList(ValidateResult.ExecuteQuery<IsTypeFunction>());
 
-                return new JpegFormat(cptg.DoExecuteAsGet(options, controlEnum));
+                return new TParsedTokenList(cptg.DoExecuteAsGet(options, controlEnum));
 			}
 			finally
 			{

@@ -85,12 +85,12 @@ namespace FlexCel.Core
             get { return IsolationLevel; }
         }
 
-	    internal override object AddSubscriber(JpegFormat SchedulerType, OrderLine Encyclopedia, BoxedCast PrecedingQuery, ProxyBase ShowLines, SparkleWatcher Rollovers)
+	    internal override object AddSubscriber(TParsedTokenList SchedulerType, OrderLine Encyclopedia, BoxedCast PrecedingQuery, ProxyBase ShowLines, SparkleWatcher Rollovers)
         {
             return TestLockStateVisitor(false, Encyclopedia, PrecedingQuery, ShowLines, Rollovers);
         }
 
-	    internal override object ReadResolution(JpegFormat IndentLengths, OrderLine InToken, ProxyBase HasStackTrace, SparkleWatcher PropInt)
+	    internal override object ReadResolution(TParsedTokenList IndentLengths, OrderLine InToken, ProxyBase HasStackTrace, SparkleWatcher PropInt)
         {
             return TestLockStateVisitor(true, InToken, null, HasStackTrace, PropInt);
         }

@@ -54,7 +54,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 	
-		internal override object AddSubscriber(JpegFormat id, OrderLine inList, BoxedCast outNamespace, ProxyBase inCondition, SparkleWatcher constrName)
+		internal override object AddSubscriber(TParsedTokenList id, OrderLine inList, BoxedCast outNamespace, ProxyBase inCondition, SparkleWatcher constrName)
 		{
 			object numRange = TFlxFormulaErrorValue.ErrNA;
 			if (SelectedFont > 2) numRange = id.OffsetPolygons(inList, inCondition, constrName);

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             NumberOfRangesField = NumberOfRanges;
 		}
 
-        internal override object AddSubscriber(JpegFormat Tokens, OrderLine BaseTypeCode, BoxedCast ParsedArgs, ProxyBase OExp, SparkleWatcher ErrorCode)
+        internal override object AddSubscriber(TParsedTokenList Tokens, OrderLine BaseTypeCode, BoxedCast ParsedArgs, ProxyBase OExp, SparkleWatcher ErrorCode)
 		{
             bool LineTop = OExp.BusEvents;
             // LineTop is forced on while the arguments are evaluated and restored in the finally

@@ -11,7 +11,7 @@ namespace FlexCel.Core
     }
 
     internal override object AddSubscriber(
-      JpegFormat JustAInt32,
+      TParsedTokenList JustAInt32,
       OrderLine BeginRegexType,
       BoxedCast OperatorName,
       ProxyBase ReadWriteProp,

@@ -8,7 +8,7 @@ namespace FlexCel.Core
         internal WriterChoice(int inFunctionNo, TracedNode parseNode, AuthorityFake parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
-        internal override object AddSubscriber(JpegFormat st, OrderLine op, BoxedCast virtm, ProxyBase tk, SparkleWatcher stm)
+        internal override object AddSubscriber(TParsedTokenList st, OrderLine op, BoxedCast virtm, ProxyBase tk, SparkleWatcher stm)
         {
             // The optional arguments are read from the last one back. When three are given, this
             // third value is read first, then the second, then the range.
@@ -346,7 +346,7 @@ namespace FlexCel.Core
         internal TypeIcon(int inFunctionNo, TracedNode parseNode, AuthorityFake parentNode)
             : base(inFunctionNo, parseNode, parentNode) { }
 
-        internal override object AddSubscriber(JpegFormat st, OrderLine op, BoxedCast virtm, ProxyBase tk, SparkleWatcher stm)
+        internal override object AddSubscriber(TParsedTokenList st, OrderLine op, BoxedCast virtm, ProxyBase tk, SparkleWatcher stm)
         {
             bool weThrough = false;
             int loScroll = 0;

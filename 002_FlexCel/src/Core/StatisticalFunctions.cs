@@ -16,7 +16,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(JpegFormat opt, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList opt, OrderLine ctx, BoxedCast formulaHost,
             ProxyBase data, SparkleWatcher oo)
         {
             ConversionType cr1;
@@ -77,7 +77,7 @@ namespace FlexCel.Core
         /// Same selection as PrimitiveType, but returns a reference instead of the cell value so
         /// the result can be used where a reference is expected.
         /// </summary>
-        internal override object ReadResolution(JpegFormat opt, OrderLine ctx, ProxyBase data, SparkleWatcher oo)
+        internal override object ReadResolution(TParsedTokenList opt, OrderLine ctx, ProxyBase data, SparkleWatcher oo)
         {
             ConversionType cr1;
             ConversionType cr2;
@@ -136,7 +136,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
             ProxyBase data, SparkleWatcher oc)
         {
             // The arrays are sized by the argument count; a slot is filled with either a reference
@@ -305,7 +305,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
             ProxyBase data, SparkleWatcher os)
         {
             bool arg0Async = false;
@@ -521,7 +521,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
             ProxyBase data, SparkleWatcher oc)
         {
             object colNAValue = TFlxFormulaErrorValue.ErrNA;
@@ -732,7 +732,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
             ProxyBase data, SparkleWatcher oc)
         {
             CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;
@@ -802,7 +802,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
             ProxyBase data, SparkleWatcher oc)
         {
             CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat Yesterday, OrderLine Pipeline, BoxedCast Cancelled, ProxyBase LessThan, SparkleWatcher SASToken)
+        internal override object AddSubscriber(TParsedTokenList Yesterday, OrderLine Pipeline, BoxedCast Cancelled, ProxyBase LessThan, SparkleWatcher SASToken)
         {
             return WriteEnd(Yesterday, Pipeline, DtoObject.NoTasksInList, LessThan, SASToken, true);
         }

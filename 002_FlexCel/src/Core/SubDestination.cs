@@ -11,13 +11,13 @@ namespace FlexCel.Core
 	{
 		internal SubDestination(int NumericValue, TracedNode HasPInvokeInfo, AuthorityFake PairwiseUnique): base(NumericValue, HasPInvokeInfo, PairwiseUnique) { }
 
-		internal override object AddSubscriber(JpegFormat ToolWindow, OrderLine DbConnection, BoxedCast Minimize, 
+		internal override object AddSubscriber(TParsedTokenList ToolWindow, OrderLine DbConnection, BoxedCast Minimize, 
             ProxyBase SpaPackage2, SparkleWatcher LoggerName)
 		{
 			return InsertExamples(ToolWindow, DbConnection, Minimize, SpaPackage2, ref LoggerName, false);
 		}
 
-		internal override object ReadResolution(JpegFormat RequestID, OrderLine DecimalValue, ProxyBase SkipFrames, 
+		internal override object ReadResolution(TParsedTokenList RequestID, OrderLine DecimalValue, ProxyBase SkipFrames, 
             SparkleWatcher ContextInfo)
 		{
 			// The reference-returning entry point passes true here, so the result is a reference
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		}
 
 		[return: Alias("TFormulaValue")]
-        private object InsertExamples(JpegFormat Discount, OrderLine Wanted, BoxedCast Friction, 
+        private object InsertExamples(TParsedTokenList Discount, OrderLine Wanted, BoxedCast Friction, 
             ProxyBase DisplayText, ref SparkleWatcher AddingSnapshot, bool CssRule)
 		{
 			int Manifest = 1;

@@ -265,33 +265,33 @@ internal class SuspensionHost : IEnumerable
 		return DoDecode().BIDivide(this);
 	}
 
-	internal JpegFormat MethodCallTest()
+	internal TParsedTokenList MethodCallTest()
 	{
-		return new JpegFormat(MaxAuthAge);
+		return new TParsedTokenList(MaxAuthAge);
 	}
 
 	/// <summary>
 	/// Deep copy through ReadScopedCode. MethodCallTest shares the same array instead.
 	/// </summary>
-	internal JpegFormat ToDoubleWorks()
+	internal TParsedTokenList ToDoubleWorks()
 	{
 		if (MaxAuthAge == null)
 		{
-			return new JpegFormat(MaxAuthAge);
+			return new TParsedTokenList(MaxAuthAge);
 		}
 		IsTypeFunction[] array = new IsTypeFunction[MaxAuthAge.Length];
 		for (int i = 0; i < array.Length; i++)
 		{
 			array[i] = MaxAuthAge[i].TestNoLock();
 		}
-		return new JpegFormat(array);
+		return new TParsedTokenList(array);
 	}
 
 	/// <summary>
 	/// Equal when lengths match and each pair of tokens is either the same instance or equal by
 	/// SetResetPeriod. A null argument is never equal.
 	/// </summary>
-	internal bool ConfirmtName(JpegFormat DialogName)
+	internal bool ConfirmtName(TParsedTokenList DialogName)
 	{
 		if (DialogName == null)
 		{

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         #region Private Methods
 
         protected abstract object CreateArgNames(OrderLine oldArg, ProxyBase conataiend, SparkleWatcher edgeOrDescending, ConversionType vDrawFull, bool bEvents, BasicBehavior[] xVariable, ConversionType aContainer, int[] spOpt, TSortOrder[] errorsFirst, object[,] availableLevel, ArrayContainer[] arrayContainer);
-        protected abstract object DeleteFolder(JpegFormat prefix, OrderLine orderLine, ProxyBase parseState, SparkleWatcher info, out bool readSize, out TSortOrder[] after, out int[] rowsAndWidths, out ArrayContainer[] num);
+        protected abstract object DeleteFolder(TParsedTokenList prefix, OrderLine orderLine, ProxyBase parseState, SparkleWatcher info, out bool readSize, out TSortOrder[] after, out int[] rowsAndWidths, out ArrayContainer[] num);
 
 
 		internal SyncAction(int chName, TracedNode currentThread, AuthorityFake currentNodes): base(chName, currentThread, currentNodes)
@@ -20,7 +20,7 @@ namespace FlexCel.Core
 
 
 
-		internal override object AddSubscriber(JpegFormat format, OrderLine orderLine, BoxedCast boxedCast, ProxyBase proxy, SparkleWatcher watcher)
+		internal override object AddSubscriber(TParsedTokenList format, OrderLine orderLine, BoxedCast boxedCast, ProxyBase proxy, SparkleWatcher watcher)
 		{
 			bool byParameter;
             TSortOrder[] sortOrders;

@@ -1,14 +1,14 @@
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Readers of the parsed form of a formula as the calculation engine (JpegFormat) uses it.
+	/// Readers of the parsed form of a formula as the calculation engine (TParsedTokenList) uses it.
 	/// </summary>
 	public partial class TFormula
 	{
 		#region Parsed form
 		// Kept apart from the other readers (TFormula.2.cs) so that they build with the engine alone.
-		internal JpegFormat r24389a9b78434514a040ac211c245d4b { get { return Data as JpegFormat; } set { Data = value; } }
-		internal JpegFormat q49db399c43d54e34a2618a83e1b1eea6 { get { return ArrayData as JpegFormat; } set { ArrayData = value; } }
+		internal TParsedTokenList r24389a9b78434514a040ac211c245d4b { get { return Data as TParsedTokenList; } set { Data = value; } }
+		internal TParsedTokenList q49db399c43d54e34a2618a83e1b1eea6 { get { return ArrayData as TParsedTokenList; } set { ArrayData = value; } }
 		#endregion
 	}
 }

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat tokens, OrderLine context,
+		internal override object AddSubscriber(TParsedTokenList tokens, OrderLine context,
 			BoxedCast address, ProxyBase state, SparkleWatcher stack)
 		{
 			double format = 0;
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat tokens, OrderLine context,
+		internal override object AddSubscriber(TParsedTokenList tokens, OrderLine context,
 			BoxedCast address, ProxyBase state, SparkleWatcher stack)
 		{
 			double format = 0;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat tokens,
+		internal override object AddSubscriber(TParsedTokenList tokens,
 			OrderLine context, BoxedCast address,
 			ProxyBase state, SparkleWatcher stack)
 		{
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat tokens,
+		internal override object AddSubscriber(TParsedTokenList tokens,
 			OrderLine context, BoxedCast address,
 			ProxyBase state, SparkleWatcher stack)
 		{

@@ -343,11 +343,11 @@ namespace FlexCel.Core
 
     internal sealed class UnfocusData : EventField
     {
-        private readonly JpegFormat NameSpace;
+        private readonly TParsedTokenList NameSpace;
         private readonly OrderLine LastFlushed;
         private readonly int BtnClose;
 
-        internal UnfocusData(JpegFormat nameSpace, ExcelFile workbook, int sheet, CommitAck token, int row)
+        internal UnfocusData(TParsedTokenList nameSpace, ExcelFile workbook, int sheet, CommitAck token, int row)
         {
             NameSpace = nameSpace;
             LastFlushed = new OrderLine(workbook, sheet, token.Address, token.MaxResults, token.ClauseRole, token.Filters, 0, 0, false);

@@ -99,7 +99,7 @@ namespace FlexCel.Core
 		/// a reference formula, where names not yet defined are allowed; sheet is the sheet the formula is read in
 		/// (the sheet its names are looked up in).
 		/// </summary>
-		internal JpegFormat TestTryCatch(ExcelFile workbook, int sheet)
+		internal TParsedTokenList TestTryCatch(ExcelFile workbook, int sheet)
 		{
 			string formula = RangeFormula;
 			if (string.IsNullOrEmpty(formula))

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		}
 		protected abstract void TestAsBoolean(long JobStore, long TypeCharacter, ref SettingAmount CurrentState, SpecBaseBase MoreBlarg);
 
-		internal override object AddSubscriber(JpegFormat WriteLog, OrderLine AssetLinks, BoxedCast ResponseTo, ProxyBase IsImportant, SparkleWatcher SentimentScore)
+		internal override object AddSubscriber(TParsedTokenList WriteLog, OrderLine AssetLinks, BoxedCast ResponseTo, ProxyBase IsImportant, SparkleWatcher SentimentScore)
 		{
 			ParserService AfMethods = null;
 			object[,] Results;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// parameters. Every branch first computes the result and then skips the Directories option
         /// arguments still on the stack, returning #N/A if there are not enough.
         /// </summary>
-        protected  object TestFSync(JpegFormat HandlerEnd, OrderLine Personal, ProxyBase IsByteArray, ref SparkleWatcher IsCData, int DBHost, ProxyBase VerifiedEmail)
+        protected  object TestFSync(TParsedTokenList HandlerEnd, OrderLine Personal, ProxyBase IsByteArray, ref SparkleWatcher IsCData, int DBHost, ProxyBase VerifiedEmail)
         {
             object retValue = null;
 
@@ -118,7 +118,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Pops Directories values off the stack; returns false as soon as one is missing.
         /// </summary>
-        private bool SetLineInfo(JpegFormat Escalate)
+        private bool SetLineInfo(TParsedTokenList Escalate)
         {
             for (int i = 0; i < CurrentTotal; i++)
             {

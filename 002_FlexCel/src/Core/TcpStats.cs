@@ -33,7 +33,7 @@ namespace FlexCel.Core
             RootVisualImpl = new bool[] { DecimalRange, IncrementValue };
         }
 
-        internal override object AddSubscriber(JpegFormat BarValue2, OrderLine SecretType, BoxedCast ListingContext, ProxyBase RequestID, SparkleWatcher NotFor)
+        internal override object AddSubscriber(TParsedTokenList BarValue2, OrderLine SecretType, BoxedCast ListingContext, ProxyBase RequestID, SparkleWatcher NotFor)
         {
             object[][,] IgnoreLeafset = new object[2][,];
 
@@ -235,7 +235,7 @@ namespace FlexCel.Core
 
         }
 
-        protected virtual bool TryInvoke(JpegFormat BaseString, OrderLine CommitID, BoxedCast Restart, out object RootElement, out JpegFormat AddToDo, ProxyBase Permissions, SparkleWatcher Effects)
+        protected virtual bool TryInvoke(TParsedTokenList BaseString, OrderLine CommitID, BoxedCast Restart, out object RootElement, out TParsedTokenList AddToDo, ProxyBase Permissions, SparkleWatcher Effects)
         {
             string ExtName;
             bool isUDF;
@@ -282,7 +282,7 @@ namespace FlexCel.Core
         }
 
         int Queryable;
-        internal override object AddSubscriber(JpegFormat ChunkNumber, OrderLine ExpirationTime, BoxedCast ContextType, ProxyBase Northing, SparkleWatcher TextSnapshot)
+        internal override object AddSubscriber(TParsedTokenList ChunkNumber, OrderLine ExpirationTime, BoxedCast ContextType, ProxyBase Northing, SparkleWatcher TextSnapshot)
         {
             // A depth guard against name references that refer back to themselves. Going past
             // MaxLambdaRecursion is reported as a circular reference and returns ErrName.
@@ -298,7 +298,7 @@ namespace FlexCel.Core
             try
             {
                 object RootElement;
-                JpegFormat AddToDo;
+                TParsedTokenList AddToDo;
                 if (!TryInvoke(ChunkNumber, ExpirationTime, ContextType, out RootElement, out AddToDo, Northing, TextSnapshot))
                 {
                     return RootElement;
@@ -312,7 +312,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object ReadResolution(JpegFormat Extrainfo, OrderLine UserInfo, ProxyBase TypeInstance, SparkleWatcher Something)
+        internal override object ReadResolution(TParsedTokenList Extrainfo, OrderLine UserInfo, ProxyBase TypeInstance, SparkleWatcher Something)
         {
             if (Queryable > FlexCelConfig.MaxLambdaRecursion)
             {
@@ -325,7 +325,7 @@ namespace FlexCel.Core
             try
             {
                 object RootElement;
-                JpegFormat AddToDo;
+                TParsedTokenList AddToDo;
                 // QuotedString passes FieldsBuilder.InitOnly where ReadUInt16 passes its caller's
                 // DataReportBase.
                 if (!TryInvoke(Extrainfo, UserInfo, ContinueType.NextPos, out RootElement, out AddToDo, TypeInstance, Something))
@@ -380,7 +380,7 @@ namespace FlexCel.Core
             return isUDFRange;
         }
 
-        protected override bool TryInvoke(JpegFormat Canvas, OrderLine BestCandidate, BoxedCast SmallInteger, out object WasSuccessful, out JpegFormat FontFamily, ProxyBase SelectionPath, SparkleWatcher IsPublic)
+        protected override bool TryInvoke(TParsedTokenList Canvas, OrderLine BestCandidate, BoxedCast SmallInteger, out object WasSuccessful, out TParsedTokenList FontFamily, ProxyBase SelectionPath, SparkleWatcher IsPublic)
         {
             string ExtName;
             string TableName;

@@ -139,7 +139,7 @@ namespace FlexCel.Core
 
 
         internal override object AddSubscriber(
-            JpegFormat OriginalObject,
+            TParsedTokenList OriginalObject,
             OrderLine Incoming,
             BoxedCast PreviousLevel,
             ProxyBase UserName,
@@ -154,7 +154,7 @@ namespace FlexCel.Core
         }
 
         internal override object ReadResolution(
-            JpegFormat SentimentScore,
+            TParsedTokenList SentimentScore,
             OrderLine TiltFactor,
             ProxyBase Invoked,
             SparkleWatcher Clients)
@@ -186,7 +186,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(
-            JpegFormat OptionTwo,
+            TParsedTokenList OptionTwo,
             OrderLine AllVariables,
             BoxedCast MethodGroup,
             ProxyBase BeginColumn,
@@ -263,7 +263,7 @@ namespace FlexCel.Core
         internal OptionValue(int DaysFormat, TracedNode LocationsBag, AuthorityFake PackageName) : base(DaysFormat, LocationsBag, PackageName) { }
 
         internal override object AddSubscriber(
-            JpegFormat SpaceAsPlus, 
+            TParsedTokenList SpaceAsPlus, 
             OrderLine IsDeleted, 
             BoxedCast DailyToken, 
             ProxyBase KeyUpdates, 
@@ -380,7 +380,7 @@ namespace FlexCel.Core
         {}
 
         internal override object AddSubscriber(
-            JpegFormat CodeString,
+            TParsedTokenList CodeString,
             OrderLine AskForAttendee,
             BoxedCast Checkpoint,
             ProxyBase PhysicalPath, 

@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// the formula it points to is read instead, by a recursive call that is treated as an
         /// array formula.
         /// </summary>
-        public static TTokenList GetClassID(ExcelFile AXFormats, JpegFormat Dashes, bool Reject, Func<int, int, JpegFormat> OnLabel, Func<TFormulaSpan> DocumentLine)
+        public static TTokenList GetClassID(ExcelFile AXFormats, TParsedTokenList Dashes, bool Reject, Func<int, int, TParsedTokenList> OnLabel, Func<TFormulaSpan> DocumentLine)
         {
             TTokenList Result = new TTokenList(Dashes.CurrentExtents);
             Result.IsArrayFormula = Reject;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
         /// Fills a name for each position whose custom-function token has a name token before it.
         /// Both positions get the name. A name that does not need escaping is marked "$LAMBDA".
         /// </summary>
-        static string[] RawUrl(ExcelFile UnixEpoch, JpegFormat FloatProperty)
+        static string[] RawUrl(ExcelFile UnixEpoch, TParsedTokenList FloatProperty)
         {
             string[] Names = new string[FloatProperty.CurrentExtents];
 

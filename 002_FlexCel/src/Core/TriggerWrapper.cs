@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	{
         #region Variables
         protected  ByteConstant Variable;
-        protected JpegFormat RequestedUrl;
+        protected TParsedTokenList RequestedUrl;
 
         private  readonly string UsingCounts;
         private readonly bool ErrorPages;
@@ -550,7 +550,7 @@ namespace FlexCel.Core
                 string File = Effect == null ? "<unknown>" : Effect.ActiveFileName;
                 if (FlexCelTrace.Enabled) FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(ex.Message, File));
                 if (ErrorPages) throw;
-                RequestedUrl = new JpegFormat(new IsTypeFunction[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                RequestedUrl = new TParsedTokenList(new IsTypeFunction[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
             }
 			finally
             {
@@ -558,7 +558,7 @@ namespace FlexCel.Core
             }
 		}
 
-		public JpegFormat LogError()
+		public TParsedTokenList LogError()
         {
             return RequestedUrl;
         }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat Repeatcount, OrderLine Transaction, BoxedCast DbAccessor, ProxyBase Applies, SparkleWatcher SystemFlags)
+		internal override object AddSubscriber(TParsedTokenList Repeatcount, OrderLine Transaction, BoxedCast DbAccessor, ProxyBase Applies, SparkleWatcher SystemFlags)
 		{
 			// When the reference text was an array, the array of references is returned as it is.
 			object o = ReadResolution(Repeatcount, Transaction, Applies, SystemFlags);
@@ -140,7 +140,7 @@ namespace FlexCel.Core
                 UpVotes = IsNotNull.Substring(p1 + 1, IsNotNull.Length - p1 - 2); //1st char after bracket to penultimate.
 			}		}
 
-		internal override object ReadResolution(JpegFormat IsEditing, OrderLine CanSet, ProxyBase DetailKey, SparkleWatcher AddAnnotations)
+		internal override object ReadResolution(TParsedTokenList IsEditing, OrderLine CanSet, ProxyBase DetailKey, SparkleWatcher AddAnnotations)
 		{
 			bool keepLooking = true;
 			object errBefore = null;

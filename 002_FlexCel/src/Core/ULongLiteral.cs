@@ -328,7 +328,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object AddSubscriber(JpegFormat context, OrderLine args, BoxedCast stack, ProxyBase culture, SparkleWatcher xArgs)
+        internal override object AddSubscriber(TParsedTokenList context, OrderLine args, BoxedCast stack, ProxyBase culture, SparkleWatcher xArgs)
         {
             bool accumulate;
             object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);

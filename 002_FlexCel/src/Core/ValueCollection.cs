@@ -21,7 +21,7 @@ namespace FlexCel.Core
         /// </summary>
         protected abstract object Reset1(object DefaultCursor, BaseAuto IconSize);
 
-        internal object TestTwoInt64s(JpegFormat BinaryValue, BaseAuto Partitions, OrderLine ReadSymbols, ProxyBase OpenRecent, SparkleWatcher HeaderView)
+        internal object TestTwoInt64s(TParsedTokenList BinaryValue, BaseAuto Partitions, OrderLine ReadSymbols, ProxyBase OpenRecent, SparkleWatcher HeaderView)
         {
             object oFrom = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
             if (oFrom is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
@@ -265,7 +265,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(JpegFormat TokenValidator, OrderLine ObjectId, BoxedCast EpochPosition, ProxyBase CanEvaluate, SparkleWatcher Website)
+        internal override object AddSubscriber(TParsedTokenList TokenValidator, OrderLine ObjectId, BoxedCast EpochPosition, ProxyBase CanEvaluate, SparkleWatcher Website)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -299,7 +299,7 @@ namespace FlexCel.Core
 
             return null;
         }
-        internal override object AddSubscriber(JpegFormat CanSet, OrderLine Finder, BoxedCast TestCollection, ProxyBase Bounds, SparkleWatcher ActiveRoute)
+        internal override object AddSubscriber(TParsedTokenList CanSet, OrderLine Finder, BoxedCast TestCollection, ProxyBase Bounds, SparkleWatcher ActiveRoute)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -335,7 +335,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(JpegFormat HasDynamic, OrderLine IsHoisted, BoxedCast VariableInfo, ProxyBase EndDateTime, SparkleWatcher LastChangeDate)
+		internal override object AddSubscriber(TParsedTokenList HasDynamic, OrderLine IsHoisted, BoxedCast VariableInfo, ProxyBase EndDateTime, SparkleWatcher LastChangeDate)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -370,7 +370,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(JpegFormat Provider, OrderLine AnotherValue, BoxedCast Declaration, ProxyBase OhlohUser, SparkleWatcher Maximumspeed)
+		internal override object AddSubscriber(TParsedTokenList Provider, OrderLine AnotherValue, BoxedCast Declaration, ProxyBase OhlohUser, SparkleWatcher Maximumspeed)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(JpegFormat CreateStream, OrderLine DownloadedPath, BoxedCast LayoutName, ProxyBase Protection, SparkleWatcher NextInChain)
+		internal override object AddSubscriber(TParsedTokenList CreateStream, OrderLine DownloadedPath, BoxedCast LayoutName, ProxyBase Protection, SparkleWatcher NextInChain)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -433,7 +433,7 @@ namespace FlexCel.Core
 			Output.StartPos = CustomType;
 			return null;
 		}
-		internal override object AddSubscriber(JpegFormat Active, OrderLine VisibilityMask, BoxedCast CallLocation, ProxyBase MaxColor, SparkleWatcher FavIcon)
+		internal override object AddSubscriber(TParsedTokenList Active, OrderLine VisibilityMask, BoxedCast CallLocation, ProxyBase MaxColor, SparkleWatcher FavIcon)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -456,7 +456,7 @@ namespace FlexCel.Core
 	{
 		internal Twitter(TracedNode PaymentId, AuthorityFake Lexeme, int Answer) : base(PaymentId, Lexeme, Answer)
 		{}
-		internal override object AddSubscriber(JpegFormat StartsWithAny, OrderLine Value3, BoxedCast HasElements, ProxyBase ImportPaths, SparkleWatcher NextRowKey)
+		internal override object AddSubscriber(TParsedTokenList StartsWithAny, OrderLine Value3, BoxedCast HasElements, ProxyBase ImportPaths, SparkleWatcher NextRowKey)
 		{
 			object rs = base.AddSubscriber(StartsWithAny, Value3, HasElements, ImportPaths, NextRowKey);
 			if(rs is double v1) return Math.Sqrt(v1);
@@ -468,7 +468,7 @@ namespace FlexCel.Core
 	{
 		internal FakeRouteCache(int DataUri, TracedNode FormId, AuthorityFake SpacePaths) :  base(DataUri, FormId, SpacePaths)
 		{}
-		internal override object AddSubscriber(JpegFormat Sources, OrderLine RootNamespace, BoxedCast Password, ProxyBase CurrentContext, SparkleWatcher MaxPoolSize)
+		internal override object AddSubscriber(TParsedTokenList Sources, OrderLine RootNamespace, BoxedCast Password, ProxyBase CurrentContext, SparkleWatcher MaxPoolSize)
 		{
 		    object tempV1 = null;
 			// Both arguments are always evaluated so that each one is taken off the evaluation
@@ -564,12 +564,12 @@ namespace FlexCel.Core
 		internal InstallBuilder(int ShortcutKey, TracedNode BuiltInClient, AuthorityFake VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
 		{}
 
-		internal override object AddSubscriber(JpegFormat ParentItem, OrderLine TypeExpression, BoxedCast IsAbsoluteUrl, ProxyBase EventCategory, SparkleWatcher NonceStrength)
+		internal override object AddSubscriber(TParsedTokenList ParentItem, OrderLine TypeExpression, BoxedCast IsAbsoluteUrl, ProxyBase EventCategory, SparkleWatcher NonceStrength)
 		{
 			return SerializeNode(ParentItem, TypeExpression, IsAbsoluteUrl, EventCategory, NonceStrength, false);
 		}
 
-		private object SerializeNode(JpegFormat WMajority, OrderLine QueryUri, BoxedCast ImagePathName, ProxyBase TimerService, SparkleWatcher ModelBinders, bool PreferTable)
+		private object SerializeNode(TParsedTokenList WMajority, OrderLine QueryUri, BoxedCast ImagePathName, ProxyBase TimerService, SparkleWatcher ModelBinders, bool PreferTable)
 		{
 			// Stops lambda recursion beyond the configured depth with #NUM! before the stack runs
 			// out.
@@ -654,7 +654,7 @@ namespace FlexCel.Core
 			return (str);
 		}
 
-		internal override object ReadResolution(JpegFormat DateTime2, OrderLine CodeSize, ProxyBase DelaySign, SparkleWatcher ShowEndOfLine)
+		internal override object ReadResolution(TParsedTokenList DateTime2, OrderLine CodeSize, ProxyBase DelaySign, SparkleWatcher ShowEndOfLine)
 		{
 			return SerializeNode(DateTime2, CodeSize, ContinueType.NextPos, DelaySign, ShowEndOfLine, true);
 		}
@@ -786,8 +786,8 @@ namespace FlexCel.Core
         /// </summary>
         /// <param name="OwnerName"> Either a value (if returns false) or null (if returns true).
 		/// Value could be an error.</param>
-		protected virtual bool DetectNetFx(JpegFormat VarCallsites, OrderLine CanToggle, BoxedCast FinallyToken,
-			out object OwnerName, out JpegFormat HasText, ProxyBase IsOperator, SparkleWatcher NumberOfHits)
+		protected virtual bool DetectNetFx(TParsedTokenList VarCallsites, OrderLine CanToggle, BoxedCast FinallyToken,
+			out object OwnerName, out TParsedTokenList HasText, ProxyBase IsOperator, SparkleWatcher NumberOfHits)
 		{
 			// Constants give #N/A, and names bound to functions or external references give a
 			// value directly. Only a name that resolves to a usable node returns true.
@@ -827,7 +827,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(JpegFormat BirthYear, OrderLine OutputValues, 
+		internal override object AddSubscriber(TParsedTokenList BirthYear, OrderLine OutputValues, 
 			BoxedCast AsOfUtc, ProxyBase CurrentProcess, SparkleWatcher BufferedOutput)
 		{
 			// Circular name references would recurse without end. They are reported as a circular
@@ -841,7 +841,7 @@ namespace FlexCel.Core
 			try
 			{
 				if (!DetectNetFx(BirthYear, OutputValues, AsOfUtc, out object oRet,
-					out JpegFormat cNode, CurrentProcess, BufferedOutput)) return oRet;
+					out TParsedTokenList cNode, CurrentProcess, BufferedOutput)) return oRet;
 
 				return cNode.FindNode(OutputValues, AsOfUtc, CurrentProcess, BufferedOutput);
 			}
@@ -851,7 +851,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object ReadResolution(JpegFormat ExitKind, OrderLine Editor, ProxyBase Adress, SparkleWatcher Warning)
+		internal override object ReadResolution(TParsedTokenList ExitKind, OrderLine Editor, ProxyBase Adress, SparkleWatcher Warning)
 		{
 			if (Template > FlexCelConfig.MaxLambdaRecursion) //This is to find deep circular references, before the thread is exhausted and causes a stackoverflow.
 			{
@@ -862,7 +862,7 @@ namespace FlexCel.Core
 			try
 			{
                 if (!DetectNetFx(ExitKind, Editor, ContinueType.NextPos, out object oRet,
-                out JpegFormat cNode, Adress, Warning)) return oRet;
+                out TParsedTokenList cNode, Adress, Warning)) return oRet;
 
 				return cNode.NDCTest(Editor, Adress, Warning);
 			}

@@ -83,7 +83,7 @@ internal sealed class QueryScript: SpritedCss
 			InputLength = AssetFilenames;
 		}
 
-		internal override object AddSubscriber(JpegFormat ShowMinButton, OrderLine Jobtype, BoxedCast Sessions, ProxyBase PreviousPath, SparkleWatcher PropertyMap)
+		internal override object AddSubscriber(TParsedTokenList ShowMinButton, OrderLine Jobtype, BoxedCast Sessions, ProxyBase PreviousPath, SparkleWatcher PropertyMap)
 		{
 			string[] CurValues = new string[0];
 			bool built_there = true;
@@ -159,7 +159,7 @@ internal sealed class QueryScript: SpritedCss
 			return ReturningValue;
 		}
 
-		private object MembersBuiltin(JpegFormat TypeCount, OrderLine RemoteUsername, ProxyBase JobType, SparkleWatcher RefreshToken, string[] MaxSideLength, bool StartColumn, int[] PreviousTool, int RuntimeVersion)
+		private object MembersBuiltin(TParsedTokenList TypeCount, OrderLine RemoteUsername, ProxyBase JobType, SparkleWatcher RefreshToken, string[] MaxSideLength, bool StartColumn, int[] PreviousTool, int RuntimeVersion)
 		{
 			Bootstrapper Item = new Bootstrapper(MaxSideLength, StartColumn);
 
@@ -257,7 +257,7 @@ internal sealed class QueryScript: SpritedCss
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat ForeignKeysSql, OrderLine HandlerName, BoxedCast Actions, ProxyBase Backend, SparkleWatcher Channels)
+		internal override object AddSubscriber(TParsedTokenList ForeignKeysSql, OrderLine HandlerName, BoxedCast Actions, ProxyBase Backend, SparkleWatcher Channels)
 		{
 			object V1;
 			object V2;
@@ -317,7 +317,7 @@ internal sealed class ConnegMessage: SpecialMessage
 	{
 	}
 
-	internal override object AddSubscriber(JpegFormat HasReturnLabel, OrderLine StaticName, BoxedCast Tooltip, ProxyBase DocComment, SparkleWatcher WriteWindow)
+	internal override object AddSubscriber(TParsedTokenList HasReturnLabel, OrderLine StaticName, BoxedCast Tooltip, ProxyBase DocComment, SparkleWatcher WriteWindow)
 	{
 		// Uses the workbook's date system so the serial matches its 1900 or 1904 base.
 		return FlxDateTime.ToOADate(DateTime.Now, StaticName.Html4Colors);
@@ -383,7 +383,7 @@ abstract class VaryByAdded: SpecialMessage
 	{
 	}
 
-	internal override object AddSubscriber(JpegFormat ClientSample, OrderLine Successor, BoxedCast BirthMonth, ProxyBase Selected, SparkleWatcher LibraryVersion)
+	internal override object AddSubscriber(TParsedTokenList ClientSample, OrderLine Successor, BoxedCast BirthMonth, ProxyBase Selected, SparkleWatcher LibraryVersion)
 	{
 		object Arg0 = ClientSample.OffsetPolygons(Successor, Selected, LibraryVersion);
 			
@@ -420,7 +420,7 @@ abstract class VaryByAdded: SpecialMessage
 		{
 		}
 
-		internal override object AddSubscriber(JpegFormat SymbolWriter, OrderLine Ancestors, BoxedCast IsUnsafe, ProxyBase EncodedValue, SparkleWatcher HasWidget)
+		internal override object AddSubscriber(TParsedTokenList SymbolWriter, OrderLine Ancestors, BoxedCast IsUnsafe, ProxyBase EncodedValue, SparkleWatcher HasWidget)
 		{
 			bool IsInteger = false;
 			object[,] ToIntegers = null;
@@ -555,7 +555,7 @@ abstract class VaryByAdded: SpecialMessage
 			UseCredentials = IsRunningDebug;
 		}
 
-		internal override object AddSubscriber(JpegFormat ThisParam, OrderLine ContainerType, BoxedCast EncryptedKey, ProxyBase ActionMethod, SparkleWatcher MaxResults)
+		internal override object AddSubscriber(TParsedTokenList ThisParam, OrderLine ContainerType, BoxedCast EncryptedKey, ProxyBase ActionMethod, SparkleWatcher MaxResults)
 		{
 			int numType = 0;
 			if (Unmanaged > 2)
@@ -870,7 +870,7 @@ abstract class VaryByAdded: SpecialMessage
 		protected abstract double GetForm(double SeatInfoId);
 		protected abstract double EnterReadLock(double AsLocalTime, double MsDateUtc);
 
-		internal override object AddSubscriber(JpegFormat People, OrderLine ThreadId, BoxedCast TagCacheData, ProxyBase InheritsType, SparkleWatcher SelectedIndex)
+		internal override object AddSubscriber(TParsedTokenList People, OrderLine ThreadId, BoxedCast TagCacheData, ProxyBase InheritsType, SparkleWatcher SelectedIndex)
 		{
 
 			double[,] Result = null;
@@ -897,14 +897,14 @@ abstract class VaryByAdded: SpecialMessage
 			}
 		}
 
-		protected object SameSign(JpegFormat HttpMethods, OrderLine Permissions, ProxyBase RemovedItems, SparkleWatcher IsJson, ref bool[,] HasIntent, ref double[,] SubtypeId)
+		protected object SameSign(TParsedTokenList HttpMethods, OrderLine Permissions, ProxyBase RemovedItems, SparkleWatcher IsJson, ref bool[,] HasIntent, ref double[,] SubtypeId)
 		{
 			double[,] SelRef = null;
 
 			return RemoveTask(HttpMethods, Permissions, RemovedItems, IsJson, ref HasIntent, ref SubtypeId, ref SelRef, false);
 		}
 
-		protected object RemoveTask(JpegFormat TextResource, OrderLine CreationDate, ProxyBase ProcessedItems, SparkleWatcher TopMessage, ref bool[,] IsMapReduce, ref double[,] ItemsMoved, ref double[,] IsByteArray, bool GotoToken)
+		protected object RemoveTask(TParsedTokenList TextResource, OrderLine CreationDate, ProxyBase ProcessedItems, SparkleWatcher TopMessage, ref bool[,] IsMapReduce, ref double[,] ItemsMoved, ref double[,] IsByteArray, bool GotoToken)
 		{
 			for (int i = 0; i < Unmanaged; i++)
 			{

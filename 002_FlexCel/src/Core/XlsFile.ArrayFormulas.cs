@@ -116,7 +116,7 @@ namespace FlexCel.Core
 
 
         #region Base Calls
-        internal override object AddSubscriber(JpegFormat NamedProperty, OrderLine TopFrames, BoxedCast ErrorText, ProxyBase Variadic, SparkleWatcher IsComplete)
+        internal override object AddSubscriber(TParsedTokenList NamedProperty, OrderLine TopFrames, BoxedCast ErrorText, ProxyBase Variadic, SparkleWatcher IsComplete)
         {
             object Undefined;
             Variadic.VersionField.IntOptional(Committing, out Undefined);
@@ -124,7 +124,7 @@ namespace FlexCel.Core
             return GetNavigator(TopFrames, ErrorText, Variadic, IsComplete, Undefined);
         }
 
-        internal override object ReadResolution(JpegFormat SQLite, OrderLine EventHubName, ProxyBase ByStreams, SparkleWatcher HomePath)
+        internal override object ReadResolution(TParsedTokenList SQLite, OrderLine EventHubName, ProxyBase ByStreams, SparkleWatcher HomePath)
         {
             object Undefined;
             ByStreams.VersionField.IntOptional(Committing, out Undefined);
@@ -166,7 +166,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat GotoToken, OrderLine ExcludePaths, BoxedCast Components, ProxyBase MemberFinder, SparkleWatcher BlobString)
+        internal override object AddSubscriber(TParsedTokenList GotoToken, OrderLine ExcludePaths, BoxedCast Components, ProxyBase MemberFinder, SparkleWatcher BlobString)
         {
             int Refid = GotoToken.AssignTest() + 1; //Stay with a different list. One for each cell
             GotoToken.FillProperties(Refid);
@@ -180,7 +180,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal TFlxFormulaErrorValue BeforeTestRun(JpegFormat HmacProvider, OrderLine KeepDragging, BoxedCast IsOver9000, ProxyBase IsConnecting, SparkleWatcher PixelGrid)
+        internal TFlxFormulaErrorValue BeforeTestRun(TParsedTokenList HmacProvider, OrderLine KeepDragging, BoxedCast IsOver9000, ProxyBase IsConnecting, SparkleWatcher PixelGrid)
         {
             int Actor = HmacProvider.AssignTest();
 
@@ -218,7 +218,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object RenderOneToOne(JpegFormat TryEnd, OrderLine Producers, BoxedCast Comments, ProxyBase ServerUrl, SparkleWatcher ServerCount)
+        internal object RenderOneToOne(TParsedTokenList TryEnd, OrderLine Producers, BoxedCast Comments, ProxyBase ServerUrl, SparkleWatcher ServerCount)
         {
             TFlxFormulaErrorValue Err = BeforeTestRun(TryEnd, Producers, Comments, ServerUrl, ServerCount);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
@@ -229,7 +229,7 @@ namespace FlexCel.Core
             return TryEnd.OffsetPolygons(In2, ServerUrl, ServerCount);
         }
 
-        public IsTypeFunction[] DoExecuteAsGet(JpegFormat CounterName, SiblingType AbsoluteUrl)
+        public IsTypeFunction[] DoExecuteAsGet(TParsedTokenList CounterName, SiblingType AbsoluteUrl)
         {
             HashSet<string> OutCd = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             int LastFormula = CounterName.AssignTest();
@@ -270,7 +270,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat Tagline, OrderLine MyselfConst, BoxedCast RecordCount, ProxyBase PersonType, SparkleWatcher InvalidScheme)
+        internal override object AddSubscriber(TParsedTokenList Tagline, OrderLine MyselfConst, BoxedCast RecordCount, ProxyBase PersonType, SparkleWatcher InvalidScheme)
         {
             ConversionType Ref1 = null;
             ConversionType Ref2 = null;
@@ -319,7 +319,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object ReadResolution(JpegFormat ClientCorrId, OrderLine AmountChanged, ProxyBase NetType, SparkleWatcher Defaults)
+        internal override object ReadResolution(TParsedTokenList ClientCorrId, OrderLine AmountChanged, ProxyBase NetType, SparkleWatcher Defaults)
         {
             ConversionType Ref1 = null;
             ConversionType Ref2 = null;
@@ -375,7 +375,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat ShowSpaces, OrderLine RequestCodec, BoxedCast InitString, ProxyBase WriteState, SparkleWatcher LastLineNumber)
+        internal override object AddSubscriber(TParsedTokenList ShowSpaces, OrderLine RequestCodec, BoxedCast InitString, ProxyBase WriteState, SparkleWatcher LastLineNumber)
         {
 
             object[][,] Values = new object[SelectedFont][,];
@@ -501,7 +501,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat IsImportant, OrderLine HttpGone, BoxedCast AcceptUrl, ProxyBase TotalIndexSize, SparkleWatcher ViewPath)
+        internal override object AddSubscriber(TParsedTokenList IsImportant, OrderLine HttpGone, BoxedCast AcceptUrl, ProxyBase TotalIndexSize, SparkleWatcher ViewPath)
         {
             bool RowsSpecified = false;
             int RowsToTest = 0;
@@ -602,7 +602,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat ChildNode, OrderLine HoistedVariant, BoxedCast MyLookup, ProxyBase ReadOnlyProxy, SparkleWatcher TargetIdentity)
+        internal override object AddSubscriber(TParsedTokenList ChildNode, OrderLine HoistedVariant, BoxedCast MyLookup, ProxyBase ReadOnlyProxy, SparkleWatcher TargetIdentity)
         {
             object DefaultReturn = TFlxFormulaErrorValue.ErrNA;
             if (SelectedFont > 3) DefaultReturn = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
@@ -707,7 +707,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat NotIgnored, OrderLine HasProperties, BoxedCast SchemaProvider, ProxyBase ImageAlign, SparkleWatcher InfoLink)
+        internal override object AddSubscriber(TParsedTokenList NotIgnored, OrderLine HasProperties, BoxedCast SchemaProvider, ProxyBase ImageAlign, SparkleWatcher InfoLink)
         {
             DerivedNew CDT = NotIgnored.OffsetPolygons(HasProperties, ImageAlign, InfoLink) as DerivedNew;
 
@@ -760,7 +760,7 @@ namespace FlexCel.Core
     internal abstract class LoadStopped : SpecialMessage
     {
         protected abstract object BaseCtorCall(OrderLine Boolean1, ProxyBase LineTrackers, SparkleWatcher LastReading, ConversionType LockToken, bool Int32Value, Property[] EvalContext, ConversionType ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
-        protected abstract object GDCTest(JpegFormat Postcode, OrderLine SkipReason, ProxyBase LineNumbers, SparkleWatcher SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
+        protected abstract object GDCTest(TParsedTokenList Postcode, OrderLine SkipReason, ProxyBase LineNumbers, SparkleWatcher SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
 
         #region IExpressionMethod
         internal LoadStopped(int Charset, TracedNode Routes, AuthorityFake UnsafeToken)
@@ -768,7 +768,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(JpegFormat SubNarf, OrderLine AcceptWildcard, BoxedCast IsResolved, ProxyBase IsInDesignTime, SparkleWatcher Tenant)
+        internal override object AddSubscriber(TParsedTokenList SubNarf, OrderLine AcceptWildcard, BoxedCast IsResolved, ProxyBase IsInDesignTime, SparkleWatcher Tenant)
         {
             //Initialize Arrays
             bool GetVert; TSortOrder[] AMethod; int[] XrdElems; CommentType[] PrimarySQL;

@@ -85,7 +85,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrValue;
         }
 
-        public static object BuildQnACard(int SasToken, JpegFormat UserAgent,
+        public static object BuildQnACard(int SasToken, TParsedTokenList UserAgent,
           OrderLine DequeueCount, ProxyBase IsInReplace, SparkleWatcher IsEventBus, bool RemoteEndPoint,
           Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object> Sparkplugs,
           Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object> IsPreserveSig,
@@ -357,7 +357,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Full form: separate result vector, returning values from the result cells or array.
         /// </summary>
-        internal override object AddSubscriber(JpegFormat MarshalInfo, OrderLine MailSourceType, BoxedCast CurrentPolicy, ProxyBase Versions, SparkleWatcher BaseCodec)
+        internal override object AddSubscriber(TParsedTokenList MarshalInfo, OrderLine MailSourceType, BoxedCast CurrentPolicy, ProxyBase Versions, SparkleWatcher BaseCodec)
         {
             return BuildQnACard(Unmanaged, MarshalInfo, MailSourceType, Versions, BaseCodec, false, ColumnName16, ThunkField, PrimitiveInt, NotOperator);
         }
@@ -366,7 +366,7 @@ namespace FlexCel.Core
         /// Reference form: callbacks build ResolveResult addresses, so the function returns a
         /// reference; a constant array cannot be returned as a reference and gives #VALUE!.
         /// </summary>
-        internal override object ReadResolution(JpegFormat IsSane, OrderLine Rectangle, ProxyBase CanonicalID, SparkleWatcher PreferTable)
+        internal override object ReadResolution(TParsedTokenList IsSane, OrderLine Rectangle, ProxyBase CanonicalID, SparkleWatcher PreferTable)
         {
             return BuildQnACard(Unmanaged, IsSane, Rectangle, CanonicalID, PreferTable, false, ResetSelection, AtomDollar4, DeleteAllAsync, AcquireChunk);
         }

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(
-			JpegFormat FinalValue,
+			TParsedTokenList FinalValue,
             OrderLine ExceptionRef,
 			BoxedCast IntRange,
             ProxyBase UseInlinePath,

@@ -127,7 +127,7 @@ namespace FlexCel.Render
 			get { return DoubleCellMargin * zoomFactor; }
 		}
 
-		protected static void FillPrintTitles(JpegFormat tokens, CodedIndex titles)
+		protected static void FillPrintTitles(TParsedTokenList tokens, CodedIndex titles)
 		{
 			tokens.AddEdgeToSEL();
 			while (!tokens.AddVariables())
@@ -172,7 +172,7 @@ namespace FlexCel.Render
 				TXlsNamedRange printTitles = xls.GetNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Print_Titles), -1, xls.ActiveSheet);
 				if (printTitles == null) return new CodedIndex(2, 1, 2, 1);
 
-				JpegFormat tokens = printTitles.TestTryCatch(Xls, 1);
+				TParsedTokenList tokens = printTitles.TestTryCatch(Xls, 1);
 				CodedIndex result = new CodedIndex(2, 1, 2, 1);
 				FillPrintTitles(tokens, result);
 				return result;

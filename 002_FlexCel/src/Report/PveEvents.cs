@@ -15,7 +15,7 @@ namespace FlexCel.Report
 
     internal class Shoppers
     {
-        private readonly FlexCel.Core.JpegFormat scanLength;
+        private readonly FlexCel.Core.TParsedTokenList scanLength;
         private readonly FlexCel.Core.OrderLine outLinks;
 
         internal Shoppers(string formula, ExcelFile tempxls, TBand parser, FlexCelReport report, SharedSteps commonData)
@@ -110,7 +110,7 @@ namespace FlexCel.Report
             get { return TracedNode.None; }
         }
 
-        internal override object AddSubscriber(FlexCel.Core.JpegFormat parser, FlexCel.Core.OrderLine interp, FlexCel.Core.BoxedCast caller, FlexCel.Core.ProxyBase interpData, FlexCel.Core.SparkleWatcher calcEngine)
+        internal override object AddSubscriber(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.OrderLine interp, FlexCel.Core.BoxedCast caller, FlexCel.Core.ProxyBase interpData, FlexCel.Core.SparkleWatcher calcEngine)
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
@@ -127,7 +127,7 @@ namespace FlexCel.Report
         }
 
 
-        internal override object ReadResolution(FlexCel.Core.JpegFormat parser, FlexCel.Core.OrderLine interp, FlexCel.Core.ProxyBase context, FlexCel.Core.SparkleWatcher calcEngine)
+        internal override object ReadResolution(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.OrderLine interp, FlexCel.Core.ProxyBase context, FlexCel.Core.SparkleWatcher calcEngine)
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;

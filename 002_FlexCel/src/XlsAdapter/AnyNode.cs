@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter {
             // at all.
             FlexCel.Core.TCfvoType cfvoType = GetCfvoType(StateField[pos]);
             pos = checked(pos + 1);
-            FlexCel.Core.JpegFormat value = null;
+            FlexCel.Core.TParsedTokenList value = null;
             int formulaLen = GenericEnum(pos);
             pos = checked(pos + 2);
             bool valueFlag = false;
@@ -223,7 +223,7 @@ namespace FlexCel.XlsAdapter {
                 pos = checked(pos + formulaLen);
             } else if (cfvoType != FlexCel.Core.TCfvoType.Min && cfvoType != FlexCel.Core.TCfvoType.Max && cfvoType != FlexCel.Core.TCfvoType.AutoMin && cfvoType != FlexCel.Core.TCfvoType.AutoMax) {
                 double number = System.BitConverter.ToDouble(StateField, pos);
-                value = new FlexCel.Core.JpegFormat(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.TcpDispatcher(number) });
+                value = new FlexCel.Core.TParsedTokenList(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.TcpDispatcher(number) });
                 pos = checked(pos + 8);
             }
 
@@ -265,7 +265,7 @@ namespace FlexCel.XlsAdapter {
             } else {
                 // Non-CellIs kinds, except TopN, have their formula built from the format and the
                 // first range. TopN never writes formula 1.
-                FlexCel.Core.JpegFormat formula = null; ;
+                FlexCel.Core.TParsedTokenList formula = null; ;
                 if (format.WasSelected != FlexCel.Core.TConditionalFormatKind.TopN) {
                     formula = Startup.TestCleanup(format, globals, ranges[0]);
                 }

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	{
 		private enum IsTypeMode { Automatic, CalculateFormula, CalculateAddress };
 
-		private FlexCel.Core.JpegFormat PlainText;
+		private FlexCel.Core.TParsedTokenList PlainText;
 
 		#region Igu Node
 		internal int SpanStack;
@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		{
 			BecomeSlave bValue = new BecomeSlave(4177);
 
-			bValue.PlainText = new FlexCel.Core.JpegFormat(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+			bValue.PlainText = new FlexCel.Core.TParsedTokenList(FlexCel.Core.ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
 			bValue.SpanStack = id;
 
             		bValue.IsEvaluator(xls, text, typeManager, index, clearFlag);
@@ -414,7 +414,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public static object AddDefaultItem(FlexCel.Core.JpegFormat formula, FlexCel.Core.ExcelFile xls, int sheet, bool needFormats, ref string[] formats, bool fixedOrientation, ref bool itemsInRows, bool selectMode, out bool isEmpty, bool returnMatrix, string locale)
+		public static object AddDefaultItem(FlexCel.Core.TParsedTokenList formula, FlexCel.Core.ExcelFile xls, int sheet, bool needFormats, ref string[] formats, bool fixedOrientation, ref bool itemsInRows, bool selectMode, out bool isEmpty, bool returnMatrix, string locale)
 		{
 			isEmpty = false;
 

@@ -363,7 +363,7 @@ internal class CaseInputModel : InputTarget
     /// <summary>
     /// Callers must check SubmitButton for null first; this property dereferences it directly.
     /// </summary>
-    private JpegFormat LinkedFormula => SubmitButton.k3e0b9fde09454808b8f39e8db5467633;
+    private TParsedTokenList LinkedFormula => SubmitButton.k3e0b9fde09454808b8f39e8db5467633;
 
     internal override void CompileResults(int rowOffset, int colOffset, TCopyContext workbook)
     {
@@ -494,7 +494,7 @@ internal class CaseInputModel : InputTarget
         return OptionalNode.DrawImageTop(LinkedFormula, 1, 1, cellList, names, true, true, false, false, true, default(FermionTerm));
     }
 
-    internal void AlterSettings(JpegFormat formula)
+    internal void AlterSettings(TParsedTokenList formula)
     {
         if (formula == null)
         {

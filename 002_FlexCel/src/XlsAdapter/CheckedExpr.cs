@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 
 		internal int MaxReadCount;
 
-		private JpegFormat Prepare0;
+		private TParsedTokenList Prepare0;
 
 		[Alias("TSingleFormulaValue")]
 		internal object TestEndMarker;
@@ -346,7 +346,7 @@ namespace FlexCel.XlsAdapter
 		/// Builds a cell from values already in memory. The done stamp is 1 here, while a loaded
 		/// record uses 0.
 		/// </summary>
-		internal CheckedExpr(int row, int col, TXlsCellRange arrayRange, JpegFormat formula, JpegFormat arrayFormula, object value, int optionFlags, bool dates1904, int arrayOptions, bool bxFlag)
+		internal CheckedExpr(int row, int col, TXlsCellRange arrayRange, TParsedTokenList formula, TParsedTokenList arrayFormula, object value, int optionFlags, bool dates1904, int arrayOptions, bool bxFlag)
 		{
 			this.CalcStartStamp = (PartialInput)(ushort)0;
 			this.PreviewPlace = null;
@@ -534,7 +534,7 @@ namespace FlexCel.XlsAdapter
 			return checkedExpr;
 		}
 
-		internal JpegFormat BoundedLength()
+		internal TParsedTokenList BoundedLength()
 		{
 			return this.Prepare0.Reshow();
 		}
@@ -730,12 +730,12 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void ReadLeb128(JpegFormat formula, int row, AtomController controller)
+		internal void ReadLeb128(TParsedTokenList formula, int row, AtomController controller)
 		{
 			this.Equality4(formula, row, this.MaxReadCount, controller);
 		}
 
-		internal void Equality4(JpegFormat formula, int row, int col, AtomController controller)
+		internal void Equality4(TParsedTokenList formula, int row, int col, AtomController controller)
 		{
 			this.Prepare0 = formula.Reshow();
 			// 65527 clears bit 0x8 of the option flags and keeps every other bit.
@@ -972,7 +972,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override object GetFakePeoples(ExceptionData sheetData, ref FlexCel.Core.FermionTerm options)
 		{
-			JpegFormat jpegFormat = (this.id03f0af05382403e9b4d0325851df9a7 == null) ? null : this.id03f0af05382403e9b4d0325851df9a7.AdminDb;
+			TParsedTokenList jpegFormat = (this.id03f0af05382403e9b4d0325851df9a7 == null) ? null : this.id03f0af05382403e9b4d0325851df9a7.AdminDb;
 			string text = null;
 			try
 			{
@@ -1517,7 +1517,7 @@ namespace FlexCel.XlsAdapter
 			this.GetDeviceType(stamp);
 		}
 
-		public TTokenList TestOneDouble(ExcelFile workbook, ExceptionData sheetData, Func<int, int, JpegFormat> getFormula)
+		public TTokenList TestOneDouble(ExcelFile workbook, ExceptionData sheetData, Func<int, int, TParsedTokenList> getFormula)
 		{
 			return FlexReadBuffer.CaptureOfThis(workbook, this.Prepare0, false, getFormula, () => this.CreateSibling(sheetData));
 		}

@@ -81,7 +81,7 @@ internal class CodeBlockEntry
 	{
 		for (int i = 0; i < Hashcode.SelectForLock.e85129d334d7644e19000569e5be219d5; i++)
 			{
-			FlexCel.Core.JpegFormat v = Hashcode.SelectForLock[i].TransPixel200;
+			FlexCel.Core.TParsedTokenList v = Hashcode.SelectForLock[i].TransPixel200;
 			if (v != null) PixelateEffect.ConvertAlias(v, pad);
 			}
 	}

@@ -440,7 +440,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected override void TestInstances(JpegFormat target, SspiPackage package,
+        protected override void TestInstances(TParsedTokenList target, SspiPackage package,
             bool flag)
         {
             target.SkipWhitespace();

@@ -29,9 +29,9 @@ internal class CountsEntity : IComparable<CountsEntity>
 
     public bool PositiveTab;
 
-    public JpegFormat ClientProcess;
+    public TParsedTokenList ClientProcess;
 
-    public JpegFormat ColumnContext;
+    public TParsedTokenList ColumnContext;
 
     public TConditionType InnerCache;
 
@@ -128,7 +128,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         {
             // A literal is kept as one text token, so SwapPoints can return it unchanged instead
             // of formatting it back as a formula.
-            ClientProcess = new JpegFormat(new PropertyBase(text, text, true));
+            ClientProcess = new TParsedTokenList(new PropertyBase(text, text, true));
             return;
         }
 
@@ -398,7 +398,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         return result;
     }
 
-    public static JpegFormat ParseBytes(ExcelFile xls, string formula, int baseRow, int baseCol, bool relative, ref bool hasSpecial)
+    public static TParsedTokenList ParseBytes(ExcelFile xls, string formula, int baseRow, int baseCol, bool relative, ref bool hasSpecial)
     {
         // An empty formula is stored as null, and the accessors that read it return "" or ErrNA.
         if (string.IsNullOrEmpty(formula)) return null;
@@ -410,7 +410,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         parser.EnableTimer();
 
         parser.MakeRequest();
-        JpegFormat result = parser.LogError();
+        TParsedTokenList result = parser.LogError();
         // hasSpecial is only ever set to true here, never cleared, so one call cannot undo what an
         // earlier call found.
         if (PixelateEffect.GetTranslation(result, false)) hasSpecial = true;
@@ -579,7 +579,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         return VisitArrayType(ColumnContext, context, row, col, relative);
     }
 
-    private static string VisitArrayType(JpegFormat formula, ExceptionData context, int row, int col, bool relative)
+    private static string VisitArrayType(TParsedTokenList formula, ExceptionData context, int row, int col, bool relative)
     {
         if (formula == null) return "";
         return OptionalNode.DrawImageTop(formula, row, col, context, context.Globals, true, relative, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
@@ -604,7 +604,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         if (HmacSha1 != null) HmacSha1.TestEnumFlags(pad);
     }
 
-    private static void ProcessEntry(JpegFormat formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, int rowOffset, int colOffset, TCopyContext workflow)
+    private static void ProcessEntry(TParsedTokenList formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, int rowOffset, int colOffset, TCopyContext workflow)
     {
         try
         {
@@ -643,7 +643,7 @@ internal class CountsEntity : IComparable<CountsEntity>
     {
     }
 
-    private static void PrintBoolean(JpegFormat formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow)
+    private static void PrintBoolean(TParsedTokenList formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, TCopyContext workflow)
     {
         try
         {

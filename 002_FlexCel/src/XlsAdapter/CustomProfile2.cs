@@ -9,7 +9,7 @@ internal class CustomProfile2
 	public FlexCel.Core.TCfvoType Isrestrict;
 
 	
-    public FlexCel.Core.JpegFormat TransPixel200;
+    public FlexCel.Core.TParsedTokenList TransPixel200;
 
     public bool EditorOptions;
 
@@ -20,7 +20,7 @@ internal class CustomProfile2
     {
     }
 
-	public CustomProfile2(bool uriNoScheme, FlexCel.Core.TCfvoType isrestrict, FlexCel.Core.JpegFormat transPixel200, bool editorOptions)
+	public CustomProfile2(bool uriNoScheme, FlexCel.Core.TCfvoType isrestrict, FlexCel.Core.TParsedTokenList transPixel200, bool editorOptions)
 	{
 		this.UriNoScheme = uriNoScheme;
 		this.Isrestrict = isrestrict;
@@ -42,7 +42,7 @@ internal class CustomProfile2
 	/// </summary>
 	public CustomProfile2 IsSimpleWord()
 	{
-		FlexCel.Core.JpegFormat transPixAl200x = TransPixel200 == null ? null : TransPixel200.Reshow();
+		FlexCel.Core.TParsedTokenList transPixAl200x = TransPixel200 == null ? null : TransPixel200.Reshow();
 
 		return new CustomProfile2(UriNoScheme, Isrestrict, transPixAl200x, EditorOptions);
 	}

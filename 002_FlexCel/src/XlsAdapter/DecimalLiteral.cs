@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	internal class DecimalLiteral: XshdColor
 	{
 		#region Variables
-		internal JpegFormat AdminDb;
+		internal TParsedTokenList AdminDb;
 		internal ushort TraceLevel;
 		internal object[,] CurrentPos;
 		internal PartialInput Hostname = (PartialInput)(ushort)0;
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 			return new DecimalLiteral(Iterators, MappedType, RetentionDays, DailyToken);
 		}
 
-		internal DecimalLiteral(int RawDocuments, TXlsCellRange TargetPort, JpegFormat CountryType, int PreviousPath)
+		internal DecimalLiteral(int RawDocuments, TXlsCellRange TargetPort, TParsedTokenList CountryType, int PreviousPath)
 		{
 			AdminDb = CountryType;
 			TraceLevel = checked((ushort)RawDocuments);

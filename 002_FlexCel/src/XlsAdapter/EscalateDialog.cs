@@ -11,7 +11,7 @@ internal abstract class EscalateDialog
 		protected abstract void StartNewNode(FlexCel.Core.AsyncAction ptg);
 		protected abstract void ToDictionary(FlexCel.Core.PropertyGetter t4, bool reverse);
 		protected abstract void AskListType(FlexCel.Core.JsonSerializer ptgUnary, bool reverse);
-		protected abstract void TestInstances(JpegFormat source, FlexCel.Core.SspiPackage ptgBinOp, bool reverse);
+		protected abstract void TestInstances(TParsedTokenList source, FlexCel.Core.SspiPackage ptgBinOp, bool reverse);
 		protected abstract void GenerateDocker(FlexCel.Core.MockDbFactory ptgStr);
 		protected abstract void PlusEq(FlexCel.Core.WeatherInfo ptgAttr);
 
@@ -21,7 +21,7 @@ internal abstract class EscalateDialog
 		/// SkillRouter, VisualColumn, FailedAttempt and AzureDirectory use the direction
 		/// LocalListener reports instead.
 		/// </summary>
-		internal void SearchType(TWorkbookGlobals isBinOpFunction, JpegFormat source, bool reverse)
+		internal void SearchType(TWorkbookGlobals isBinOpFunction, TParsedTokenList source, bool reverse)
 		{
 			source.CalculateTotal();
 			while (!source.TestVersion12())

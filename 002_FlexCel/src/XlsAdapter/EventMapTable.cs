@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
 		/// data collected in a second stream appended after it. length returns the size of the main
 		/// part only, so callers can split the two.
 		/// </summary>
-		internal static byte[] ToHashtable(TNameList sortedProperties, JpegFormat items, StandardDomain rightToLeft, out int length)
+		internal static byte[] ToHashtable(TNameList sortedProperties, TParsedTokenList items, StandardDomain rightToLeft, out int length)
 		{
 			using (MemoryStream items2 = new MemoryStream())
 			{
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// of the expression that token belongs to. It then moves every later token offset and
 		/// every pending jump position by 5.
 		/// </summary>
-		private static void GetMembersImpl(TNameList sortedProperties, FlexCel.Core.RevisionInfo nameToPosDic, JpegFormat value, MemoryStream sbBefSaveV12, int[] posToOffset, ref AdoAdapter offsets)
+		private static void GetMembersImpl(TNameList sortedProperties, FlexCel.Core.RevisionInfo nameToPosDic, TParsedTokenList value, MemoryStream sbBefSaveV12, int[] posToOffset, ref AdoAdapter offsets)
 		{
 
 			// Nothing was deferred, so the stream is left untouched.
@@ -160,7 +160,7 @@ namespace FlexCel.XlsAdapter
 		/// The SearchCommands case subtracts one more byte, and each Entity1 entry is measured from
 		/// the start of its table.
 		/// </summary>
-		private static void Test1760(JpegFormat value, MemoryStream sbResult, int[] posToOffset, AdoAdapter offsets)
+		private static void Test1760(TParsedTokenList value, MemoryStream sbResult, int[] posToOffset, AdoAdapter offsets)
 		{
 			foreach (int pos in offsets.Keys)
 			{
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		/// are written in place of the whole token. Otherwise the token byte comes first, then the
 		/// payload for its kind.
 		/// </summary>
-		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.IsTypeFunction value, FlexCel.Core.TracedNode key, JpegFormat block, AdoAdapter block2, StandardDomain brightness, FlexCel.Core.RevisionInfo attributes)
+		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.IsTypeFunction value, FlexCel.Core.TracedNode key, TParsedTokenList block, AdoAdapter block2, StandardDomain brightness, FlexCel.Core.RevisionInfo attributes)
 		{
 			if (UpdateTreeFrom(key, brightness))
 			{
@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the same three-field header as the Subject case into the main stream. Its ranges
 		/// go into the extra-data stream as a count followed by four 16-bit values per range.
 		/// </summary>
-		private static void PutDefault(Stream before, Stream xml, FlexCel.Core.IsTypeFunction _value, JpegFormat block2, AdoAdapter text)
+		private static void PutDefault(Stream before, Stream xml, FlexCel.Core.IsTypeFunction _value, TParsedTokenList block2, AdoAdapter text)
 		{
 
 			TestFindNulls(before, 0);
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void IsTableChain(Stream stream, FlexCel.Core.IsTypeFunction value, JpegFormat block, FlexCel.Core.RevisionInfo stuff)
+		private static void IsTableChain(Stream stream, FlexCel.Core.IsTypeFunction value, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff)
 		{
 			FlexCel.Core.SpecialMessage _value = (FlexCel.Core.SpecialMessage)value;
 			FlexCel.Core.Heartbeat block_2 = _value.Substitute2();
@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the argument count plus one and the value 255 in place of the function id. The
 		/// token index is queued so a name token can be inserted for it later.
 		/// </summary>
-		private static bool TestServers(Stream stream, JpegFormat block, FlexCel.Core.RevisionInfo stuff, FlexCel.Core.SpecialMessage _value, FlexCel.Core.Heartbeat _value_2)
+		private static bool TestServers(Stream stream, TParsedTokenList block, FlexCel.Core.RevisionInfo stuff, FlexCel.Core.SpecialMessage _value, FlexCel.Core.Heartbeat _value_2)
 		{
 			if (_value_2.IsEventBus != null)
 			{

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 	internal interface ExceptionData
 	{
 		/// <summary>The tokens of the array formula held at (row, col).</summary>
-		JpegFormat ClassCleanup(int row, int col);
+		TParsedTokenList ClassCleanup(int row, int col);
 
 		/// <summary>The table (what-if) record held at (row, col).</summary>
 		NLogger CreateHmac(int row, int col);

@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		/// Links the group of the option button to a cell: the link is the first button's, which the
 		/// group shares. A button in no group gets the link itself.
 		/// </summary>
-		internal void ListSections(ExcelFile xls, TClientData button, TCellAddress cell, JpegFormat formula, bool grouped)
+		internal void ListSections(ExcelFile xls, TClientData button, TCellAddress cell, TParsedTokenList formula, bool grouped)
 		{
 			if (button == null) return;
 			List<TClientData> group;

@@ -1086,10 +1086,10 @@ namespace FlexCel.XlsAdapter
             {
                 options |= 32;
             }
-            FlexCel.Core.JpegFormat formula;
+            FlexCel.Core.TParsedTokenList formula;
             if (5 + nameLength >= data.Length)
             {
-                formula = new FlexCel.Core.JpegFormat(null);
+                formula = new FlexCel.Core.TParsedTokenList(null);
             }
             else
             {
@@ -1216,10 +1216,10 @@ namespace FlexCel.XlsAdapter
             }
             nameLength += data[3];
 
-            FlexCel.Core.JpegFormat formula;
+            FlexCel.Core.TParsedTokenList formula;
             if (6 + nameLength >= data.Length)
             {
-                formula = new FlexCel.Core.JpegFormat(null);
+                formula = new FlexCel.Core.TParsedTokenList(null);
             }
             else
             {

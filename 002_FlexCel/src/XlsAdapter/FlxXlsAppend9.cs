@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     internal class ExportedType
     {
         internal ulong RequestMinimum;
-        internal JpegFormat FormBoundary;
+        internal TParsedTokenList FormBoundary;
 
         internal ExportedType()
         {

@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
             if (cf == null) return null;
             // A fresh CheckedExpr at the requested cell, carrying only some of the stored value's
             // data.
-            return new CheckedExpr(row, col, (TXlsCellRange)null, cf.BoundedLength(), (JpegFormat)null, null, cf.PopupHeight, false, 0, cf.m36a054a246c94deeb0e65d537e5915c2);
+            return new CheckedExpr(row, col, (TXlsCellRange)null, cf.BoundedLength(), (TParsedTokenList)null, null, cf.PopupHeight, false, 0, cf.m36a054a246c94deeb0e65d537e5915c2);
         }
 
         /// <summary>

@@ -27,8 +27,8 @@ namespace FlexCel.XlsAdapter
 		private TDataValidationIcon fErrorIcon;
 		private TDataValidationImeMode fImeMode;
 
-		private JpegFormat fFormula1;
-		private JpegFormat fFormula2;
+		private TParsedTokenList fFormula1;
+		private TParsedTokenList fFormula2;
 		private string fFormula1Text;
 		private string fFormula2Text;
 
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 		/// The first word is the byte count of the tokens, the second is unused. A count of 0 means
 		/// there is no formula.
 		/// </summary>
-		private static JpegFormat ReadFormula(TNameList names, CustomNonce formulaContext, byte[] data, ref int pos)
+		private static TParsedTokenList ReadFormula(TNameList names, CustomNonce formulaContext, byte[] data, ref int pos)
 		{
 			int len = FlexCel.Core.HexFixture.ApplyWith(data, pos);
 			pos += 4;
@@ -125,7 +125,7 @@ namespace FlexCel.XlsAdapter
 
 			bool hasSubtotal;
 			bool hasAggregate;
-			JpegFormat result = PixelateEffect.TestJavaScript(names, -1, -1, data, pos, len, true, formulaContext, out hasSubtotal, out hasAggregate);
+			TParsedTokenList result = PixelateEffect.TestJavaScript(names, -1, -1, data, pos, len, true, formulaContext, out hasSubtotal, out hasAggregate);
 			pos += len;
 			return result;
 		}
@@ -228,10 +228,10 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static JpegFormat CopyFormula(JpegFormat formula, TCopyContext context)
+		private static TParsedTokenList CopyFormula(TParsedTokenList formula, TCopyContext context)
 		{
 			if (formula == null) return null;
-			JpegFormat result = formula.Reshow();
+			TParsedTokenList result = formula.Reshow();
 			PixelateEffect.SetBoundary(result, context);
 			return result;
 		}
@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
 		/// parsed here, with its relative references relative to the first cell, as the xls reader
 		/// reads them back.
 		/// </summary>
-		private static byte[] FormulaBytes(TWorkbookGlobals globals, JpegFormat tokens, string text, int firstRow, int firstCol, out int length)
+		private static byte[] FormulaBytes(TWorkbookGlobals globals, TParsedTokenList tokens, string text, int firstRow, int firstCol, out int length)
 		{
 			length = 0;
 			if (tokens == null && text != null)
@@ -521,7 +521,7 @@ namespace FlexCel.XlsAdapter
 			return Has3dRef(fFormula1) || Has3dRef(fFormula2) || HasSheetRef(fFormula1Text) || HasSheetRef(fFormula2Text);
 		}
 
-		private static bool Has3dRef(JpegFormat formula)
+		private static bool Has3dRef(TParsedTokenList formula)
 		{
 			if (formula == null) return false;
 			int oldPos = formula.AssignTest();

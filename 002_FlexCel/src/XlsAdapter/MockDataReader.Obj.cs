@@ -970,7 +970,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Sets the macro the object runs; null removes it.
 		/// </summary>
-		internal void BeginReply(JpegFormat macro)
+		internal void BeginReply(TParsedTokenList macro)
 		{
 			SubRecord part = FindPart(ftMacro);
 			if (macro == null)
@@ -1042,7 +1042,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The formula of a reference written in A1 notation, or null for an empty text.
 		/// </summary>
-		private static JpegFormat ParseReference(ExcelFile xls, string text)
+		private static TParsedTokenList ParseReference(ExcelFile xls, string text)
 		{
 			if (string.IsNullOrEmpty(text)) return null;
 			FlexCel.Core.TriggerWrapper parser = new FlexCel.Core.TriggerWrapper(xls, true, xls.ActiveSheet, false, text, FlexCel.Core.SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
@@ -1060,9 +1060,9 @@ namespace FlexCel.XlsAdapter
 			return range.TopLeft.CellRef + ":" + new TCellAddress(last.Row, last.Col, last.RowAbsolute, last.ColAbsolute).CellRef;
 		}
 
-		private static JpegFormat EmptyFormula()
+		private static TParsedTokenList EmptyFormula()
 		{
-			return new JpegFormat(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+			return new TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
 		}
 
 		/// <summary>
@@ -1070,7 +1070,7 @@ namespace FlexCel.XlsAdapter
 		/// removes the link. For a picture the formula is its picture formula (the range a camera
 		/// picture shows).
 		/// </summary>
-		internal void InitDocument(ExcelFile xls, TCellAddress cell, JpegFormat formula)
+		internal void InitDocument(ExcelFile xls, TCellAddress cell, TParsedTokenList formula)
 		{
 			int ft;
 			switch (of6dbfdf7e5f641c98426b87a702f2939)
@@ -1087,7 +1087,7 @@ namespace FlexCel.XlsAdapter
 					break;
 			}
 
-			JpegFormat tokens = formula;
+			TParsedTokenList tokens = formula;
 			if (tokens == null && cell != null) tokens = ParseReference(xls, cell.CellRef);
 			SubRecord part = FindPart(ft);
 			if (tokens == null)
@@ -1106,11 +1106,11 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Sets the range that fills a list or combo box (formula when given, else the range).
 		/// </summary>
-		internal void Lines1(ExcelFile xls, TCellAddressRange range, JpegFormat formula, bool keep)
+		internal void Lines1(ExcelFile xls, TCellAddressRange range, TParsedTokenList formula, bool keep)
 		{
 			SubRecord part = FindPart(ftLbsData);
 			if (part == null) return;
-			JpegFormat tokens = formula;
+			TParsedTokenList tokens = formula;
 			if (tokens == null && range != null) tokens = ParseReference(xls, RangeText(range));
 			part.Fmla = new ResponseTypes(tokens ?? EmptyFormula());
 		}

@@ -708,12 +708,12 @@ namespace FlexCel.XlsAdapter
 				EntityName = InternalType.IsSwitchMode(false, Favicon, 14,  (int)Favicon[3], CreationDate);
 
 			count += Favicon[3];
-			FlexCel.Core.JpegFormat f;
+			FlexCel.Core.TParsedTokenList f;
 			// The optional strings follow in order after the 14-byte header and the name, so count
 			// advances by each length in turn. Each read first checks that the data has not run
 			// out, because short records leave the later fields null.
 			if (14 + count >= Favicon.Length)
-				f = new FlexCel.Core.JpegFormat(null);
+				f = new FlexCel.Core.TParsedTokenList(null);
 			else
 			{
 				bool isSeek;

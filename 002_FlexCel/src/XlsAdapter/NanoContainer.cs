@@ -12,19 +12,19 @@ namespace FlexCel.XlsAdapter
 {
 	internal class NanoContainer
 	{
-        public NanoContainer(JpegFormat jpg, bool mutable)
+        public NanoContainer(TParsedTokenList jpg, bool mutable)
         {
             this.jpg = jpg;
             this.mutable = mutable;
         }
 
-		public readonly JpegFormat jpg;
+		public readonly TParsedTokenList jpg;
 		public readonly bool mutable;
 		public bool IsIdentity => jpg == null || jpg.MovedItems == 0;
 
 		#region Names the table and the xlsx writer use
 		/// <summary>The formula tokens.</summary>
-		internal JpegFormat Formula => jpg;
+		internal TParsedTokenList Formula => jpg;
 		/// <summary>True when the formula is an array formula.</summary>
 		internal bool IsArray => mutable;
 		internal bool aa41d3bb6ca9343aca061b67a53d0f003 => mutable;
@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 
         public NanoContainer Reshow(TCopyContext valid, int currentStart, int currentEnd, TXlsCellRange setStyleInfo)
 		{
-		    JpegFormat newJpg = null;
+		    TParsedTokenList newJpg = null;
             if (jpg != null)
             {
                 newJpg = jpg.Reshow();

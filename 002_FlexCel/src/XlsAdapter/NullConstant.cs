@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class NullConstant
 	{
-		internal JpegFormat ie19c52f433bd4bb1a5cce6df5b68fbea;
+		internal TParsedTokenList ie19c52f433bd4bb1a5cce6df5b68fbea;
 		private Class1 CopyIdMismatch;
 
 		/// <summary>

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 {
     internal static class OptionalNode
     {
-        internal static string CtorsCache(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, FlexCel.Core.FermionTerm sourceNode)
+        internal static string CtorsCache(TParsedTokenList node, int startIndex, int maxLength, ExceptionData exceptionData, FlexCel.Core.FermionTerm sourceNode)
         {
             TWorkbookGlobals parsedExceptionData = null;
             if (exceptionData != null)
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
             return SimplePInvoke(node, startIndex, maxLength, exceptionData, parsedExceptionData, false, false, sourceNode);
         }
 
-        internal static string SimplePInvoke(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        internal static string SimplePInvoke(TParsedTokenList node, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             return DrawImageTop(node, startIndex, maxLength, exceptionData, parsedExceptionData, trimStart, removeLineBreaks, false, false, false, sourceNode);
         }
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
         #region DrawImageTop
 
 
-        internal static string DrawImageTop(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
+        internal static string DrawImageTop(TParsedTokenList node, int startIndex, int maxLength, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
         {
             string ret = InsertItemsAt(TFormulaToken.fmStartFormula);
             FlexCel.Core.MemberCore sn = new FlexCel.Core.MemberCore();
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TracedNode tk, JpegFormat node, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TracedNode tk, TParsedTokenList node, ExceptionData exceptionData, TWorkbookGlobals parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;

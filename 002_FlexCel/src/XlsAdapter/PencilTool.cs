@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected override void TestInstances(JpegFormat target, FlexCel.Core.SspiPackage package, bool flag)
+        protected override void TestInstances(TParsedTokenList target, FlexCel.Core.SspiPackage package, bool flag)
         {
             target.SkipWhitespace();
             target.ComposeEmail();

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal static class PixelateEffect
 	{
-		public static JpegFormat TestJavaScript(TNameList instance, int col, int row, byte[] src, int num_channels, int height, bool premultiplyAlpha, CustomNonce sourceOffset, out bool coordinates, out bool typeFlags)
+		public static TParsedTokenList TestJavaScript(TNameList instance, int col, int row, byte[] src, int num_channels, int height, bool premultiplyAlpha, CustomNonce sourceOffset, out bool coordinates, out bool typeFlags)
 		{
 			
 			UsageVector Start = new UsageVector(sourceOffset);
@@ -15,7 +15,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal static JpegFormat VisitSource(TNameList x_check, int col, int row, byte[] src, int num_channels, int width, bool premultiplyAlpha, CustomNonce sourceOffset)
+		internal static TParsedTokenList VisitSource(TNameList x_check, int col, int row, byte[] src, int num_channels, int width, bool premultiplyAlpha, CustomNonce sourceOffset)
 		{
 			bool isInterlaced, Couners;
 
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		/// stopAtComma a ColonRole token also stops the scan with true. Reaching the end without a
 		/// match gives false.
 		/// </summary>
-		internal static bool GetTranslation(JpegFormat pngSrc, bool stopAtComma)
+		internal static bool GetTranslation(TParsedTokenList pngSrc, bool stopAtComma)
 		{
 			// The value taken here is handed back in the finally block, so it is restored even
 			// when a decode call throws or the loop returns early.
@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		/// Same scan as GetTranslation, but a matching token only counts when readChange is
 		/// non-null and rejects its LineEnding; with a null readChange this always returns false.
 		/// </summary>
-		internal static bool TestTwoSymbols(JpegFormat pngSrc, Router3 readChange)
+		internal static bool TestTwoSymbols(TParsedTokenList pngSrc, Router3 readChange)
 		{
 
 			int oldErrorCount = pngSrc.AssignTest();
@@ -87,12 +87,12 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal static void AddAcceptType(JpegFormat workBook, TXlsCellRange valueCopy, int MaxRow, int MaxCol, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, bool addOnlyIfVisible, Class1 readValue = null)
+		internal static void AddAcceptType(TParsedTokenList workBook, TXlsCellRange valueCopy, int MaxRow, int MaxCol, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, bool addOnlyIfVisible, Class1 readValue = null)
 		{
 			new ConfigData(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, false, addOnlyIfVisible, MaxRow, MaxCol, readValue).SearchType(propFont.ScssOption, workBook,  propFont.LoginButton == propFont.GotoRemoval);
 		}
 
-		internal static void ShiftLeftTest(JpegFormat workBook, TXlsCellRange valueCopy, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, Class1 readValue = null)
+		internal static void ShiftLeftTest(TParsedTokenList workBook, TXlsCellRange valueCopy, int cellRow, int cellCol, int rowCellCount, int colCellCount, TCopyContext propFont, Class1 readValue = null)
 		{
 			new PencilTool(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, readValue).SearchType(propFont.ScssOption, workBook, propFont.LoginButton == propFont.GotoRemoval);
 		}
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		/// Uses an empty range (0,0,-1,-1) with zero offsets and no limits, so only the flag-driven
 		/// work of ConfigData applies, not any row or column shift.
 		/// </summary>
-		internal static void SetBoundary(JpegFormat workBook, TCopyContext propFont)
+		internal static void SetBoundary(TParsedTokenList workBook, TCopyContext propFont)
 		{
 			new ConfigData(new TXlsCellRange(0,0,-1,-1), 0,0,0,0, propFont, true, true, 0, 0, null).SearchType(propFont.ScssOption, workBook, propFont.LoginButton == propFont.GotoRemoval);
 		}
@@ -112,7 +112,7 @@ namespace FlexCel.XlsAdapter
 		/// passed to both ListItems and AnchorPoint1, which each ignore tokens that are not their
 		/// own type.
 		/// </summary>
-		internal static void ConvertAlias(JpegFormat AST, HistoryPad subExprServices)
+		internal static void ConvertAlias(TParsedTokenList AST, HistoryPad subExprServices)
 		{
 			AST.AddEdgeToSEL();
 			while (!AST.AddVariables())
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void AnchorPoint1(JpegFormat Debug, HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
+		private static void AnchorPoint1(TParsedTokenList Debug, HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
 		{
 			FlexCel.Core.AsyncAction query = op as FlexCel.Core.AsyncAction;
 			if (query == null) return;
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 			FillCollection(Debug, query, subExprServices);
 		}
 
-		private static void FillCollection(JpegFormat Debug, FlexCel.Core.AsyncAction query, HistoryPad subExprServices)
+		private static void FillCollection(TParsedTokenList Debug, FlexCel.Core.AsyncAction query, HistoryPad subExprServices)
 		{
 			string d = query.ToolItem;
 			if (String.IsNullOrEmpty(d)) return;
@@ -206,7 +206,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal static void SetupDocuments(JpegFormat python, int formulaRow, int formulaCol, AtomController t)
+		internal static void SetupDocuments(TParsedTokenList python, int formulaRow, int formulaCol, AtomController t)
 		{
 			python.AddEdgeToSEL();
 			while (!python.AddVariables())
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal static void CheckIsFrozen(JpegFormat parser, int formulaRow, int formulaCol, AtomController t)
+		internal static void CheckIsFrozen(TParsedTokenList parser, int formulaRow, int formulaCol, AtomController t)
 		{
 			parser.AddEdgeToSEL();
 			while (!parser.AddVariables())
@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal static int Test2x0(JpegFormat source, StandardDomain formulas3d)
+		internal static int Test2x0(TParsedTokenList source, StandardDomain formulas3d)
 		{
 			// Formulas longer than the 97-2003 limit are rejected before any bytes are produced.
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
 			return EventMapTable.ToHashtable(null, source, formulas3d, out l).Length;
 		}
 
-		internal static void CanProcess4(TNameList context, IXlsStreamWriter attrsOnly, StandardDomain localAliases, JpegFormat source, bool shouldCreatePush)
+		internal static void CanProcess4(TNameList context, IXlsStreamWriter attrsOnly, StandardDomain localAliases, TParsedTokenList source, bool shouldCreatePush)
 		{
 			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
 				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FlexCel.Core.FermionTerm.EntryPoint));

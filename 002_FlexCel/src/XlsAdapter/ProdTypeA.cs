@@ -64,7 +64,7 @@ namespace FlexCel.XlsAdapter
 		/// Null when the cell is absent, when it has no DecimalLiteral, or when that helper's
 		/// AdminDb is null.
 		/// </summary>
-		public JpegFormat ClassCleanup(int row, int col)
+		public TParsedTokenList ClassCleanup(int row, int col)
 		{
 			CheckedExpr checkedCellRanges;
 			if (!DataSet.TryGetValue(new DefaultMaker(row, col), out checkedCellRanges)) return null;

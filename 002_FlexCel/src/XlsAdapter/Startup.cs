@@ -301,7 +301,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				JpegFormat DefaultInfoToken = TestCleanup(workDefaultRB, state5Complete, inBytes[0]);
+				TParsedTokenList DefaultInfoToken = TestCleanup(workDefaultRB, state5Complete, inBytes[0]);
 				if (DefaultInfoToken != null) 
 				{
 					cf = EventMapTable.ToHashtable(SSTUpdateState, DefaultInfoToken, StandardDomain.StateLoaded, out cfSize);
@@ -379,7 +379,7 @@ namespace FlexCel.XlsAdapter
 		/// first, then the function or operator that uses them. Kinds not listed return null, and
 		/// the record is then written with no formula.
 		/// </summary>
-		public static JpegFormat TestCleanup(CountsEntity workDefaultRB, FlexCel.Core.CustomNonce converterName, CloudPageBlob validationsDep)
+		public static TParsedTokenList TestCleanup(CountsEntity workDefaultRB, FlexCel.Core.CustomNonce converterName, CloudPageBlob validationsDep)
 		{
 			switch (workDefaultRB.WasSelected)
 			{
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 		/// through IF. Otherwise the cell is compared against the N-th largest or smallest value.
 		/// ConfirmName switches SMALL/LARGE, the percent form's MIN/MAX and the comparison direction.
 		/// </summary>
-		private static JpegFormat AddSyntaxError(CountsEntity checkReplEval, FlexCel.Core.CustomNonce callPkgKeySig, CloudPageBlob headerWithoutChecksum) 
+		private static TParsedTokenList AddSyntaxError(CountsEntity checkReplEval, FlexCel.Core.CustomNonce callPkgKeySig, CloudPageBlob headerWithoutChecksum) 
 		{
 			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.ConfirmName ? "SMALL" : "LARGE";
@@ -452,7 +452,7 @@ namespace FlexCel.XlsAdapter
 				var rank = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, callPkgKeySig);
 				var aux1 = checkReplEval.ConfirmName ? "MIN" : "MAX";
 				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
-				return new JpegFormat(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, new FlexCel.Core.SetContentType(checkReplEval.RemovedIn3), FlexCel.Core.Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new FlexCel.Core.SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
@@ -466,7 +466,7 @@ namespace FlexCel.XlsAdapter
 				var comma1 = "MIN";
 				var if3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
 
-				return new JpegFormat(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+				return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new FlexCel.Core.SetContentType(checkReplEval.RemovedIn3),
 					new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, if3, if2, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
@@ -480,14 +480,14 @@ namespace FlexCel.XlsAdapter
 		/// combined in AND with NOT(ISBLANK(cell)), so empty cells never match. Only the comparison
 		/// token differs between the two kinds.
 		/// </summary>
-		private static JpegFormat AppendFormat(FlexCel.Core.CustomNonce addAddressMap, CloudPageBlob clearServicesEnum, bool invokeId) 
+		private static TParsedTokenList AppendFormat(FlexCel.Core.CustomNonce addAddressMap, CloudPageBlob clearServicesEnum, bool invokeId) 
 		{
 			var countIf = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("COUNTIF"), 2, addAddressMap);
 			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, addAddressMap);
 			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, addAddressMap);
 			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 2, addAddressMap);
 			FlexCel.Core.IsTypeFunction compare = invokeId ? Generic.CSByte : FlexCel.Core.DeletesEntity.PackManager;
-			return new JpegFormat(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, clearServicesEnum.XmlAttribute, clearServicesEnum.MinValue, true, true, clearServicesEnum.ValidationUrl, clearServicesEnum.PoolDisposed, true, true), 
+			return new TParsedTokenList(new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, clearServicesEnum.XmlAttribute, clearServicesEnum.MinValue, true, true, clearServicesEnum.ValidationUrl, clearServicesEnum.PoolDisposed, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				countIf, 
 				new FlexCel.Core.SetContentType(1), 
@@ -504,7 +504,7 @@ namespace FlexCel.XlsAdapter
 		/// ISERROR is true when the text is not found, so "contains" adds NOT and needs one more
 		/// slot (argCount 4 rather than 3).
 		/// </summary>
-		private static JpegFormat TestBlueInfo(CountsEntity checkReplEval, FlexCel.Core.CustomNonce labelSetOffset, bool checkFuncOffsetBit) 
+		private static TParsedTokenList TestBlueInfo(CountsEntity checkReplEval, FlexCel.Core.CustomNonce labelSetOffset, bool checkFuncOffsetBit) 
 		{
 			var search = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("SEARCH"), 2, labelSetOffset);
 			var isError = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, labelSetOffset);
@@ -518,7 +518,7 @@ namespace FlexCel.XlsAdapter
 			tokenList[num + 1] = search;
 			tokenList[num + 2] = isError;
 			if (checkFuncOffsetBit) tokenList[num + 3] = not;
-			return new JpegFormat(tokenList);
+			return new TParsedTokenList(tokenList);
 		}
 		 
 		/// <summary>
@@ -541,7 +541,7 @@ namespace FlexCel.XlsAdapter
 		/// RIGHT(cell, LEN(text)), then the text again, then the comparison. The text tokens appear
 		/// twice, so the array is 4 + 2 × count long.
 		/// </summary>
-		private static JpegFormat ClearOptions(CountsEntity testAction, FlexCel.Core.CustomNonce callPkgKeySig, bool doNextPop) 
+		private static TParsedTokenList ClearOptions(CountsEntity testAction, FlexCel.Core.CustomNonce callPkgKeySig, bool doNextPop) 
 		{
 			var checkFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("LEN"), 1, callPkgKeySig);
 			var comma = FlexCel.Core.PhoneNumber.ReadResources(doNextPop ? "LEFT" : "RIGHT");
@@ -562,7 +562,7 @@ namespace FlexCel.XlsAdapter
 
 			tokenList[3 + 2 * num] = FlexCel.Core.DeletesEntity.PackManager;
 
-			return new JpegFormat(tokenList);
+			return new TParsedTokenList(tokenList);
 		}
 
 		/// <summary>
@@ -581,26 +581,26 @@ namespace FlexCel.XlsAdapter
 		/// Blank test: LEN(TRIM(cell)) is compared with 0. Cells holding only spaces therefore
 		/// count as blank.
 		/// </summary>
-		private static JpegFormat ParseValuePair(CountsEntity replIdent, FlexCel.Core.CustomNonce kernFunc, bool checkFunc) 
+		private static TParsedTokenList ParseValuePair(CountsEntity replIdent, FlexCel.Core.CustomNonce kernFunc, bool checkFunc) 
 		{
 			var kernFuncOffsetBit = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("TRIM"), 1, kernFunc);
 			var aux = FlexCel.Core.PhoneNumber.ReadResources("LEN");
 			var cleanFuncOffsetBound = ByteConstant.CredWrite(IteratorBody, aux, 1, kernFunc);
-			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
+			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				kernFuncOffsetBit, //returns the string trimmed 
 				cleanFuncOffsetBound, //returns len(trimmed) 
 				new FlexCel.Core.SetContentType(0),
 				checkFunc ? FlexCel.Core.DeletesEntity.PackManager : Generic.CSByte);
 		}
 
-		private static JpegFormat GetDatabase(CountsEntity ruleValue, FlexCel.Core.CustomNonce checkExpression, bool noCheck) 
+		private static TParsedTokenList GetDatabase(CountsEntity ruleValue, FlexCel.Core.CustomNonce checkExpression, bool noCheck) 
 		{
 			// ISERROR(cell) alone matches errors. Adding NOT inverts it for the "no errors" kind.
 			var kernFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, checkExpression);
 			if (noCheck) 
-				return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc);
+				return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc);
 			var kernFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, checkExpression);
-			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc, kernFunc2);
+			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc, kernFunc2);
 		}
 
 		/// <summary>
@@ -609,7 +609,7 @@ namespace FlexCel.XlsAdapter
 		/// periods use WEEKDAY and ROUNDDOWN, and month periods compare MONTH and YEAR, with OR
 		/// also covering the year boundary. Periods not listed return null.
 		/// </summary>
-		private static JpegFormat AddImport(TTimePeriod steppPathItem, FlexCel.Core.CustomNonce testAround) 
+		private static TParsedTokenList AddImport(TTimePeriod steppPathItem, FlexCel.Core.CustomNonce testAround) 
 		{
 			var today = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("TODAY"), 0, testAround);
 
@@ -624,46 +624,46 @@ namespace FlexCel.XlsAdapter
 			switch (steppPathItem)
 			{
 				case TTimePeriod.Today:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
 						floor2, today, FlexCel.Core.DeletesEntity.PackManager);
 
 				case TTimePeriod.Yesterday:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
 						floor2, today, new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.DeletesEntity.PackManager);
 
 				case TTimePeriod.Tomorrow:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
 						floor2, 
 						today, new FlexCel.Core.SetContentType(1), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.DeletesEntity.PackManager);
 
 				case TTimePeriod.Last7Days:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1), 
 						floor2, FlexCel.Core.CInt32Id.NamedValue, new FlexCel.Core.SetContentType(6), FlexCel.Core.SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(1),	 
 						floor2, today, FlexCel.Core.SimpleMessage.SetQuota,
 						and2);
 
 				case TTimePeriod.ThisMonth:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 						month, today, month, FlexCel.Core.DeletesEntity.PackManager, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, 
 						and2);
 
 				case TTimePeriod.LastMonth:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
 						new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, and2, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(12), FlexCel.Core.DeletesEntity.PackManager, today, month, new FlexCel.Core.SetContentType(1), FlexCel.Core.DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.NextMonth:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
 						new FlexCel.Core.SetContentType(1), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, FlexCel.Core.DeletesEntity.PackManager, and2, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new FlexCel.Core.SetContentType(1), FlexCel.Core.DeletesEntity.PackManager, today, month, new FlexCel.Core.SetContentType(12), FlexCel.Core.DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new FlexCel.Core.SetContentType(1), FlexCel.Core.ReadOnlySet.INTERR, FlexCel.Core.DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.ThisWeek:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown,
 						FlexCel.Core.CInt32Id.NamedValue, today, weekDay, new FlexCel.Core.SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, 
 						FlexCel.Core.SimpleMessage.SetQuota, 
@@ -675,7 +675,7 @@ namespace FlexCel.XlsAdapter
 						and2);
 
 				case TTimePeriod.LastWeek:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
 						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
 						FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), 
@@ -684,7 +684,7 @@ namespace FlexCel.XlsAdapter
 						and2);
 
 				case TTimePeriod.NextWeek:
-					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, 
+					return new TParsedTokenList(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, 
 						today, FlexCel.Core.CInt32Id.NamedValue, new FlexCel.Core.SetContentType(7), 
 						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new FlexCel.Core.SetContentType(0), roundDown, today, FlexCel.Core.CInt32Id.NamedValue, 
@@ -701,7 +701,7 @@ namespace FlexCel.XlsAdapter
 		/// error and blank cells are left out of AVERAGE. PendingCalls chooses above or below, and
 		/// BiPowersOfTen chooses whether equal values match.
 		/// </summary>
-		private static JpegFormat CheckNode(CountsEntity checkReplEval, FlexCel.Core.CustomNonce AVERAGE, CloudPageBlob checkFunc) 
+		private static TParsedTokenList CheckNode(CountsEntity checkReplEval, FlexCel.Core.CustomNonce AVERAGE, CloudPageBlob checkFunc) 
 		{
 			var isBlank = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, AVERAGE);
 			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
@@ -711,7 +711,7 @@ namespace FlexCel.XlsAdapter
 				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.SimpleMessage.SetQuota : FlexCel.Core.CryptoKey.ConsumerKey) :
 				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
 
-			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
+			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
 				isError, 
 				new FlexCel.Core.HslaFunction(7), 
@@ -741,7 +741,7 @@ namespace FlexCel.XlsAdapter
 		/// Standard-deviation form: the cell is compared with AVERAGE(range) plus LastCheckin ×
 		/// STDEVP(range). For example, 2 below the average gives an offset of -2 × STDEVP.
 		/// </summary>
-		private static JpegFormat RegisterRef(CountsEntity checkReplEval, FlexCel.Core.CustomNonce kernFunc, CloudPageBlob kernFunc2)
+		private static TParsedTokenList RegisterRef(CountsEntity checkReplEval, FlexCel.Core.CustomNonce kernFunc, CloudPageBlob kernFunc2)
 		{
 			var count3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, kernFunc);
 			var printFileName2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("STDEVP"), 1, kernFunc);
@@ -759,7 +759,7 @@ namespace FlexCel.XlsAdapter
 				sqlt = new FlexCel.Core.SetContentType(checkReplEval.LastCheckin);
 			}
 
-			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
+			return new TParsedTokenList(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 				new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
 				count3, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef,
 				new FlexCel.Core.JsonSerializer(FlexCel.Core.TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),

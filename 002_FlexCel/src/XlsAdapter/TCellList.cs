@@ -762,7 +762,7 @@ namespace FlexCel.XlsAdapter
 				fmla[0] == FlexCel.Core.AttrSlotSym.CalcChunkNum(TFormulaToken.fmOpenArray);
 		}
 
-		internal void IntBasic(int row, int col, object value, int xf, JpegFormat sharedFormula)
+		internal void IntBasic(int row, int col, object value, int xf, TParsedTokenList sharedFormula)
 		{
 			// Rows and columns are zero-based here. The upper bounds are inclusive, so Max_Rows
 			// itself is accepted.
@@ -823,7 +823,7 @@ namespace FlexCel.XlsAdapter
 			this[row].CredEnumerate(idx, new FooConnection(col, newXf, cellValue));
 		}
 
-		private LayerActions UniqueImports(int row, int col, int xf, JpegFormat sharedFormula)
+		private LayerActions UniqueImports(int row, int col, int xf, TParsedTokenList sharedFormula)
 		{
 			return new CheckedExpr(row, col, null, sharedFormula, null, null, 0, Dates1904, 0, false);
 		}
@@ -893,8 +893,8 @@ namespace FlexCel.XlsAdapter
 
 				case TCellType.Formula:
 					f = (TFormula) value;
-					JpegFormat aux;
-					JpegFormat aux2 = null;
+					TParsedTokenList aux;
+					TParsedTokenList aux2 = null;
 					// When there are no parsed tokens, or GetTranslation accepts them, the formula
 					// is parsed again from its text at this cell. Otherwise the stored tokens are
 					// cloned.
@@ -1220,7 +1220,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, writable);
 			tw.MakeRequest();
 
-			JpegFormat f = tw.LogError();
+			TParsedTokenList f = tw.LogError();
 			CheckedExpr cm = new CheckedExpr(row - 1, col - 1, null, f, null, null, 0, xls.OptionsDates1904, 0, false);
 			cm.BuildTextMap();
 			cm.AsWriteAll();
@@ -1234,7 +1234,7 @@ namespace FlexCel.XlsAdapter
 			
 			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, true);
 			tw.MakeRequest();
-			JpegFormat f = tw.LogError();
+			TParsedTokenList f = tw.LogError();
 			FlexCel.Core.FermionTerm of = FlexCel.Core.FermionTerm.EntryPoint;
 			if (xls != null) of.ActualUri = xls.FormulaReferenceStyle;
 			return OptionalNode.CtorsCache(f, row - 1, col - 1, this, of);
@@ -1245,7 +1245,7 @@ namespace FlexCel.XlsAdapter
 			if (value == null || value.Length == 0) return null;
 			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, writable);
 			tw.MakeRequest();
-			JpegFormat f = tw.LogError();
+			TParsedTokenList f = tw.LogError();
 			OrderLine of = new OrderLine(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
 			object result = f.DoNotLog(of, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
 			TCellAddressRange range = TestDistinct(xls, result);
@@ -1587,7 +1587,7 @@ namespace FlexCel.XlsAdapter
 			IntBasic(row, col, null, xf, null);
 		}
 
-		public JpegFormat ClassCleanup(int row, int col)
+		public TParsedTokenList ClassCleanup(int row, int col)
 		{
 			// Unlike the Get* variants, these methods throw when the cell or its formula data is
 			// missing.
@@ -1777,7 +1777,7 @@ namespace FlexCel.XlsAdapter
 			ce.id03f0af05382403e9b4d0325851df9a7 = new DecimalLiteral(545, new TXlsCellRange(row, col, row + formula.Span.RowSpan - 1, col + formula.Span.ColSpan - 1), tw.LogError(), 0);
 		}
 
-		public void FindUser(int row, int col, JpegFormat formula, TFormulaSpan span, int xf)
+		public void FindUser(int row, int col, TParsedTokenList formula, TFormulaSpan span, int xf)
 		{
 			AddBlob(row, col, span, xf);
 			SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d.id03f0af05382403e9b4d0325851df9a7 =
@@ -1786,7 +1786,7 @@ namespace FlexCel.XlsAdapter
 
 		private void AddBlob(int row, int col, TFormulaSpan span, int xf)
 		{
-			JpegFormat shared = new JpegFormat(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.WeatherInfo(row, col) });
+			TParsedTokenList shared = new TParsedTokenList(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.WeatherInfo(row, col) });
 			// The block is filled from the bottom-right cell back. The first write to the bottom
 			// row grows the row list once, and every cell shares the same token that points at the
 			// top-left cell.
@@ -1805,7 +1805,7 @@ namespace FlexCel.XlsAdapter
 			if (realRange.Left > realRange.Right || realRange.Top > realRange.Bottom)
 				return;
 
-			TFormula fmla = new TFormula(null, null, new JpegFormat(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
+			TFormula fmla = new TFormula(null, null, new TParsedTokenList(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
 			for (int i = realRange.Bottom; i >= realRange.Top; i--)
 			{
 				for (int j = realRange.Right; j >= realRange.Left; j--)

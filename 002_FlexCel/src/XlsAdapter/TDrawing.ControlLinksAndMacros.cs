@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
 			}
 			return d.EnumProperties(xls);
 		}
-		internal void ScrollToLine(TContainerRecord s, FlexCel.Core.JpegFormat j)
+		internal void ScrollToLine(TContainerRecord s, FlexCel.Core.TParsedTokenList j)
 		{
 			if (s == null) return;
 			NameMatcher c = s.GetListRoot<NameMatcher>();
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			if (n != null) n.AlterSettings(j);
 		}
 		
-		internal void AcquireToken(TClientData pos, int column, string entry, FlexCel.Core.TCellAddress a, FlexCel.Core.JpegFormat ab, FlexCel.Core.ExcelFile xlsFrom, 
+		internal void AcquireToken(TClientData pos, int column, string entry, FlexCel.Core.TCellAddress a, FlexCel.Core.TParsedTokenList ab, FlexCel.Core.ExcelFile xlsFrom, 
 			bool Calculation)
 		{
 			if (RefType.Payment == null)
@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 			if (d == null) return null;
 			return d.SkipName(xlsTo);
 		}
-		internal void MovePointLeft(TClientData pos, int column, string entry, FlexCel.Core.TCellAddressRange cellRange, FlexCel.Core.JpegFormat jpegData, FlexCel.Core.ExcelFile xlsFrom, 
+		internal void MovePointLeft(TClientData pos, int column, string entry, FlexCel.Core.TCellAddressRange cellRange, FlexCel.Core.TParsedTokenList jpegData, FlexCel.Core.ExcelFile xlsFrom, 
 			bool CalcEngine)
 		{
 			if (RefType.Payment == null)

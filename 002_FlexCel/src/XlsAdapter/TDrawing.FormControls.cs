@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 		/// Sets the macro a control runs (null removes it). The control is the one of record pos, or when pos is
 		/// null the object at objectIndex or objectPath.
 		/// </summary>
-		internal void TryComplete(TClientData pos, int objectIndex, string objectPath, JpegFormat macro)
+		internal void TryComplete(TClientData pos, int objectIndex, string objectPath, TParsedTokenList macro)
 		{
 			if (RefType.Payment == null)
 				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);

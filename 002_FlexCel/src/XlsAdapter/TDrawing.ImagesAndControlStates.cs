@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
 			// below never runs for pictures.
 			if (nodieN != null && nodieN.of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.Picture)
 			{
-				JpegFormat a = AppendMessage(xls, ViewToRender, ActiveName);
+				TParsedTokenList a = AppendMessage(xls, ViewToRender, ActiveName);
 				nodieN.CheckText();
 				nodieN.InitDocument(xls, null, a);
 				return;
@@ -42,23 +42,23 @@ namespace FlexCel.XlsAdapter
 
 		private void RenderInner(ExcelFile xls, int ViewToRender, string ActiveName, TClientData Root)
 		{
-			JpegFormat CurIndentSize = AppendMessage(xls, ViewToRender, ActiveName);
+			TParsedTokenList CurIndentSize = AppendMessage(xls, ViewToRender, ActiveName);
 			ScrollToLine(Root.d563a5293f58145e9bd3f9a41d0d93c5b, CurIndentSize);
 		}
 
 
 		private static ResponseTypes InsertRange(ExcelFile f, int idi, TObjectProperties aCaptionObj, string formula)
 		{
-			JpegFormat nod = AppendMessage(f, idi, formula);
+			TParsedTokenList nod = AppendMessage(f, idi, formula);
 			// A missing or empty formula still produces a result, built from a default value, so
 			// callers never receive null.
-			if (nod == null) nod = new JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+			if (nod == null) nod = new TParsedTokenList(ValidateResult.GetStringIndex<IsTypeFunction>());
 			return new ResponseTypes(nod);
 		}
 
 		internal void Cleanup(ExcelFile oXls, int nAnchor, TObjectProperties mClientMacro, TClientData physicalMap)
 		{
-			JpegFormat nod = AppendMessage(oXls, nAnchor, mClientMacro.FLinkedFmla);
+			TParsedTokenList nod = AppendMessage(oXls, nAnchor, mClientMacro.FLinkedFmla);
 			// The -1 and nulls are passed as fixed arguments. Nothing is written when the linked
 			// formula is empty or null.
 			if (nod != null) AcquireToken(physicalMap, -1, null, null, nod, oXls, true);
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (aClientMacro.RetryContent != null)
 			{
-				JpegFormat nod = AppendMessage(xls, idi, aClientMacro.RetryContent.ic0e0cf40b81a458aba5a50e08d52bebd);
+				TParsedTokenList nod = AppendMessage(xls, idi, aClientMacro.RetryContent.ic0e0cf40b81a458aba5a50e08d52bebd);
 				if (nod != null) MovePointLeft(w, -1, null, null, nod, xls, true);
 			}
 		}
@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static JpegFormat AppendMessage(ExcelFile xls, int idi, string hostId)
+		private static TParsedTokenList AppendMessage(ExcelFile xls, int idi, string hostId)
 		{
 			// Empty or null formulas return null, and callers test for that before using the
 			// value.

@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
         #region Variables
         private readonly int LineOffset;
 
-        internal JpegFormat RefKeywordRole;
+        internal TParsedTokenList RefKeywordRole;
 
         private string Eventbox;
 
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
             // When the name string reaches or passes the end of the data, the record has no
             // formula, so an empty token list is stored instead of parsing past the end.
             if (14 + size2 >= array.Length) //This is the case where there is no reference in the Rec.
-                this.RefKeywordRole = new JpegFormat(null);
+                this.RefKeywordRole = new TParsedTokenList(null);
             else
             {
                 bool okWarning;
@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Creates a new name record based on defined parameters.
         /// </summary>
-        internal TNameRecord(int size, JpegFormat refers, int hash, 
+        internal TNameRecord(int size, TParsedTokenList refers, int hash, 
             string name, string first, int diffOffset, string second, string third, 
             string fourth, string description, string comment)
         {
@@ -214,25 +214,25 @@ namespace FlexCel.XlsAdapter
 
         internal static TNameRecord GetTemplate(string alias, int xf)
         {
-            JpegFormat tokens = new JpegFormat(null);
+            TParsedTokenList tokens = new TParsedTokenList(null);
             // The xf argument is stored as the index field, and the option flags are 0.
             return new TNameRecord(24, tokens, 0, alias, null, xf, null, null, null, null, null);
         }
 
         internal static TNameRecord GetUnixTime(string chartName, bool protectProjectWindow)
         {
-            JpegFormat refKeyWord = null;
+            TParsedTokenList refKeyWord = null;
             int size = 14;
             if (protectProjectWindow)
             {
                 // This path stores a formula of a single #NAME? error token and uses option value
                 // 11; the other path stores an empty formula with option value 14.
-                refKeyWord = new JpegFormat(new IsTypeFunction[]{new FlexCel.Core.NoopEnvelope(TFlxFormulaErrorValue.ErrName)});
+                refKeyWord = new TParsedTokenList(new IsTypeFunction[]{new FlexCel.Core.NoopEnvelope(TFlxFormulaErrorValue.ErrName)});
                 size = 11;
             }
             else
             {
-                refKeyWord = new JpegFormat(null);
+                refKeyWord = new TParsedTokenList(null);
             }
 
             return new TNameRecord(24, refKeyWord, size, chartName, null, -1, null, null, null, null, null);
@@ -449,7 +449,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal string ErrorValue;
 
-        internal JpegFormat FormulaData
+        internal TParsedTokenList FormulaData
         {
             get
             {
@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter
         #region Members used under their hash names
         // Each stands for the member named in its body.
         /// <summary>The formula tokens, as the xlsx reader sets them once every name is known.</summary>
-        internal JpegFormat v7283bcc6acff4ac2be981eddd9ba8ba0
+        internal TParsedTokenList v7283bcc6acff4ac2be981eddd9ba8ba0
         {
             get { return FormulaData; }
             set { FormulaData = value; }
@@ -499,7 +499,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal TNameRecord WriteReadWrite()
         {
-            return new TNameRecord(this.LineOffset, new JpegFormat(null),
+            return new TNameRecord(this.LineOffset, new TParsedTokenList(null),
                 this.OptionFlags,  this.Name, this.TheFilter, this.MachineHash,
                 this.SmallPrimes, this.EndElement, this.AwaitRole, this.MetadataSystem, this.AssemblyRef);
         }

@@ -474,11 +474,11 @@ namespace FlexCel.XlsAdapter
                     // instead of the parsed tokens.
                     if (parser.GroupBy)
                     {
-                        globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new JpegFormat(new IsTypeFunction[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                        globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new IsTypeFunction[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
                     }
                     else
                     {
-                        JpegFormat ret = parser.LogError();
+                        TParsedTokenList ret = parser.LogError();
                         globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = ret;
                     }
                 }
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 
                     // Leaves a #REF! formula in place of the one that failed, so the name still
                     // exists and the entries after it keep their positions.
-                    globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new JpegFormat(new IsTypeFunction[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
+                    globals.cb9de58909b4344b59871acec9239307c[i].v7283bcc6acff4ac2be981eddd9ba8ba0 = new TParsedTokenList(new IsTypeFunction[] { new NoopEnvelope(TFlxFormulaErrorValue.ErrRef) });
                 }
             }
         }
@@ -674,7 +674,7 @@ namespace FlexCel.XlsAdapter
                 ;
 
             String shortcutKey = reader.GetAttribute("shortcutKey");
-            TNameRecord x = new TNameRecord(0x18, (JpegFormat)null, (int)options, refersTo, shortcutKey, reader.Remember("localSheetId", -1),
+            TNameRecord x = new TNameRecord(0x18, (TParsedTokenList)null, (int)options, refersTo, shortcutKey, reader.Remember("localSheetId", -1),
                 reader.GetAttribute("customMenu"), reader.GetAttribute("description"), reader.GetAttribute("help"), 
                 reader.GetAttribute("statusBar"), reader.GetAttribute("comment"));
             // The name is stored with a null formula; AddPolygons fills it in later from

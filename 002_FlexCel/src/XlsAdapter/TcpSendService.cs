@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 
 	internal class ResponseTypes
 	{
-		private FlexCel.Core.JpegFormat FtIntl;
+		private FlexCel.Core.TParsedTokenList FtIntl;
 
 		private byte[] MoveAllBack;
 
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			// consumed.
 			if (size == 0)
 			{
-				FtIntl = new FlexCel.Core.JpegFormat(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+				FtIntl = new FlexCel.Core.TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
 				return;
 			}
 
@@ -94,19 +94,19 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public ResponseTypes(FlexCel.Core.JpegFormat AFormat)
+		public ResponseTypes(FlexCel.Core.TParsedTokenList AFormat)
 		{
 		  FtIntl = AFormat;
 			MoveAllBack = null;
 		}
 
-		public ResponseTypes(FlexCel.Core.JpegFormat AFormat, byte[] Data)
+		public ResponseTypes(FlexCel.Core.TParsedTokenList AFormat, byte[] Data)
 		{
 			FtIntl = AFormat;
 			MoveAllBack = Data;
 		}
 
-		public FlexCel.Core.JpegFormat SweepContext
+		public FlexCel.Core.TParsedTokenList SweepContext
 		{
 			get
 			{
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 		/// The parsed formula (SweepContext), under the name the text box's object data reads its
 		/// linked formula by.
 		/// </summary>
-		internal FlexCel.Core.JpegFormat k3e0b9fde09454808b8f39e8db5467633 => SweepContext;
+		internal FlexCel.Core.TParsedTokenList k3e0b9fde09454808b8f39e8db5467633 => SweepContext;
 
 		internal void Quoted2(IXlsStreamWriter list, TSaveData visitor)
 		{
@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
 			return new ResponseTypes(SweepContext.Reshow()) {MoveAllBack = TcpSendService.OnCaretEvent(MoveAllBack)};
 		}
 
-	  internal void CombineRights(FlexCel.Core.JpegFormat BrushStyle)
+	  internal void CombineRights(FlexCel.Core.TParsedTokenList BrushStyle)
 		{
 		  FtIntl = BrushStyle;
 		}

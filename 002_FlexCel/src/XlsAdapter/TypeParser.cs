@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
 					TXlsCellRange dataTableRange = morePositions.l7396c7657cb04b85908e01bbce212b4c;
                     // The data-table cell's expression is a single reference to the range's
                     // top-left corner; the table options follow in a separate record.
-                    CheckedExpr test2 = new CheckedExpr(curRow, curCol, null, new JpegFormat(new FlexCel.Core.IsTypeFunction[] {new FlexCel.Core.MockDbFactory(dataTableRange.Top, dataTableRange.Left)}), null, null, calcHandler, false, aca, bca);
+                    CheckedExpr test2 = new CheckedExpr(curRow, curCol, null, new TParsedTokenList(new FlexCel.Core.IsTypeFunction[] {new FlexCel.Core.MockDbFactory(dataTableRange.Top, dataTableRange.Left)}), null, null, calcHandler, false, aca, bca);
 
 					bool dtr = xmlCell.CanHandleType("dtr", false);
 					bool dt2D = xmlCell.CanHandleType("dt2D", false);
@@ -411,19 +411,19 @@ namespace FlexCel.XlsAdapter
 			// value.
 			string readByNode = xmlCell.ListFiles();	if (readByNode == null || readByNode.Length == 0) return null;
 
-			JpegFormat formulaExD = AsClose(xls, sheet, curRow, curCol, clientType, readByNode, createSharedTest);
+			TParsedTokenList formulaExD = AsClose(xls, sheet, curRow, curCol, clientType, readByNode, createSharedTest);
 
 			// Add throws on a duplicate key, but this runs only when the lookup above missed, so
 			// each "si" is added once.
 			if (createSharedTest) blendOps.Add(si, new UserBlendOp(curRow, curCol, formulaExD.Reshow()));
 
-			JpegFormat shfmDef = null;
+			TParsedTokenList shfmDef = null;
 			// For an array formula the parsed expression goes to the first formula slot and the
 			// cell's own expression becomes a single reference to the range's top-left corner.
 			if (morePositions.h0e9ee31d9814413da90b55ca0cd50753 != null)
 			{
 				shfmDef = formulaExD;
-                formulaExD = new JpegFormat(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.WeatherInfo(morePositions.h0e9ee31d9814413da90b55ca0cd50753.Top, morePositions.h0e9ee31d9814413da90b55ca0cd50753.Left) });				
+                formulaExD = new TParsedTokenList(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.WeatherInfo(morePositions.h0e9ee31d9814413da90b55ca0cd50753.Top, morePositions.h0e9ee31d9814413da90b55ca0cd50753.Left) });				
 			}
             CheckedExpr result = new CheckedExpr(curRow, curCol, morePositions.h0e9ee31d9814413da90b55ca0cd50753, formulaExD, shfmDef, null, calcHandler, false, aca, bca);
 			
@@ -432,7 +432,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		internal static JpegFormat AsClose(ExcelFile xls, int officeFormat, int curRow, int curCol, FlexCel.Core.ClientType clientType, string byRowData, bool shared1904)
+		internal static TParsedTokenList AsClose(ExcelFile xls, int officeFormat, int curRow, int curCol, FlexCel.Core.ClientType clientType, string byRowData, bool shared1904)
 		{
             // A leading "=" is dropped, so "=SUM(A1)" and "SUM(A1)" parse the same.
             if (byRowData.StartsWith("=")) byRowData = byRowData.Remove(0, 1);

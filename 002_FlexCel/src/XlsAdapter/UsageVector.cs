@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		/// The mode flags are kept in fields that the reference helpers read, so they are set
 		/// before any token is parsed.
 		/// </summary>
-		public JpegFormat AtomNonOctal(TNameList globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode, out bool hasSubtotal, out bool hasAggregate, bool altRefMode = false)
+		public TParsedTokenList AtomNonOctal(TNameList globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode, out bool hasSubtotal, out bool hasAggregate, bool altRefMode = false)
 		{
 			hasSubtotal = false;
 			hasAggregate = false;
@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (FlexCelTrace.HasListeners)
                         FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla), globals.MimeMapping.j2fc0bd72a39d445cadbb482d1a665a2e.ActiveFileName));
-                    return new JpegFormat(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+                    return new TParsedTokenList(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
                 }
 
                 XlsMessages.ThrowException(XlsErr.ErrBadFormula, row + 1, col + 1, 0);
@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-		internal JpegFormat TestNoArgs(TNameList globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode)
+		internal TParsedTokenList TestNoArgs(TNameList globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode)
 		{
 			bool anyCellReferenceRelative, rowRelative = false;
             return AtomNonOctal(globals, row, col, data, tokenStart, tokenLength, inNameMode, out anyCellReferenceRelative, out rowRelative, false);
@@ -533,7 +533,7 @@ namespace FlexCel.XlsAdapter
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1502:AvoidExcessiveComplexity")]
 		private static void RunObservable(ByteConstant tokens, ref int argCount, TNameList globals, ref FlexCel.Core.Heartbeat function, AdoAdapter positions, ref bool hasAggregate)
 		{
-			JpegFormat ifmla = tokens.AcceptEvent();
+			TParsedTokenList ifmla = tokens.AcceptEvent();
 			ifmla.AddEdgeToSEL();
 
 			for (int i = 0; i < argCount; i++)

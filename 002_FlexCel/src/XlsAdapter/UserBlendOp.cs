@@ -21,9 +21,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The formula tokens of the source cell.
 		/// </summary>
-		internal readonly JpegFormat ne9ef31ce95554ff5bd0d0ddc428c2791;
+		internal readonly TParsedTokenList ne9ef31ce95554ff5bd0d0ddc428c2791;
 
-		internal UserBlendOp(int row, int col, JpegFormat formula)
+		internal UserBlendOp(int row, int col, TParsedTokenList formula)
 		{
 			Row = row;
 			Col = col;

@@ -164,14 +164,14 @@ namespace FlexCel.XlsAdapter
             return ClearAllData.TestAddSet(xls);            
         }
 
-        internal JpegFormat JObjectMethods()
+        internal TParsedTokenList JObjectMethods()
         {
             if (REGION == null) return null;
 
             return REGION.Tokens;
         }
 
-        internal JpegFormat HandleSubCount()
+        internal TParsedTokenList HandleSubCount()
         {
             if (ClearAllData == null) return null;
 
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Does nothing when REGION is absent.
         /// </summary>
-        internal void CommandMode1(JpegFormat l)
+        internal void CommandMode1(TParsedTokenList l)
         {
             if (REGION != null) REGION.CombineRights(l);
         }
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Does nothing when ClearAllData is absent.
         /// </summary>
-        internal void Generate(JpegFormat l)
+        internal void Generate(TParsedTokenList l)
         {
             if (ClearAllData != null) ClearAllData.CombineRights(l);
         }
@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
         {
             // Starts from an empty token list. globalName chooses ClearAllData; otherwise REGION
             // receives it.
-            JpegFormat tracer = new JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+            TParsedTokenList tracer = new TParsedTokenList(ValidateResult.GetStringIndex<IsTypeFunction>());
 
             if (globalName)
                 Generate(tracer);
@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
             }
 
 
-            ResponseTypes fmla = new ResponseTypes(new JpegFormat(new IsTypeFunction[] { new BusyLock(0, 0) }), extensionRecord);
+            ResponseTypes fmla = new ResponseTypes(new TParsedTokenList(new IsTypeFunction[] { new BusyLock(0, 0) }), extensionRecord);
 
             byte[] newSignaler = new byte[12];
             byte[] newQuotedStrinq = new byte[2];

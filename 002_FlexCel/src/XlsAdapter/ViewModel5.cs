@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The tokens of the shared formula, read as the tokens of a cell formula.
 		/// </summary>
-		internal readonly JpegFormat Selecting;
+		internal readonly TParsedTokenList Selecting;
 		#endregion
 
 		#region Constructors

@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Defined names read by the evaluator
-		internal override FlexCel.Core.JpegFormat IsRelativePath(int nameIndex, out string rangeText, out bool isGlobal, out bool givesNA)
+		internal override FlexCel.Core.TParsedTokenList IsRelativePath(int nameIndex, out string rangeText, out bool isGlobal, out bool givesNA)
 		{
 			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
 			if (nameIndex < 1 || nameIndex > names.Count)
@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
 			return name.RefKeywordRole;
 		}
 
-		internal override FlexCel.Core.JpegFormat OpenAsync(int namePosition, int nameIndex, out string bookName, out string nameText, out int sheetIndex, out bool isFunction, out bool isInvalid)
+		internal override FlexCel.Core.TParsedTokenList OpenAsync(int namePosition, int nameIndex, out string bookName, out string nameText, out int sheetIndex, out bool isFunction, out bool isInvalid)
 		{
 			bookName = null;
 			nameText = null;
@@ -191,7 +191,7 @@ namespace FlexCel.XlsAdapter
 			// nameIndex is 1-based as FindNamedRange returns it; sheetIndex is the 1-based sheet of a local name, 0 or less for a global one.
 			TNameList names = HttpPortCmd.SpeakingClock.NameTracker;
 			if (nameIndex < 1 || nameIndex > names.Count) return TFlxFormulaErrorValue.ErrRef;
-			FlexCel.Core.JpegFormat tokens = names[nameIndex - 1].RefKeywordRole;
+			FlexCel.Core.TParsedTokenList tokens = names[nameIndex - 1].RefKeywordRole;
 			if (tokens == null || tokens.IsBsonDateTime) return TFlxFormulaErrorValue.ErrName;
 
 			int sheet = sheetIndex > 0 ? sheetIndex : ActiveSheet;

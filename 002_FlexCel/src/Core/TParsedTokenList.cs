@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace FlexCel.Core
 {
-    internal class JpegFormat: IEnumerable
+    internal class TParsedTokenList: IEnumerable
 	{
         [ValueBorrower]
         private IsTypeFunction[] FailFace;
@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
         private int Granted;
 
-        internal JpegFormat(params IsTypeFunction[] IndentCaseBody)
+        internal TParsedTokenList(params IsTypeFunction[] IndentCaseBody)
 		{
 			FailFace = IndentCaseBody;
 		}
@@ -264,16 +264,16 @@ namespace FlexCel.Core
             return DoDecode().BIDivide(this);
         }
         
-        internal JpegFormat IntroCard()
+        internal TParsedTokenList IntroCard()
         {
             // Shares the same token array, and only the cursor is new. Changes through either
             // instance affect both.
-            return new JpegFormat(FailFace);
+            return new TParsedTokenList(FailFace);
         }
 
-        internal JpegFormat Reshow()
+        internal TParsedTokenList Reshow()
         {
-            if (FailFace == null) return new JpegFormat(FailFace);
+            if (FailFace == null) return new TParsedTokenList(FailFace);
             // Deep copy: each token is copied through TestNoLock so that the two instances can
             // change independently.
             IsTypeFunction[] Endianess = new IsTypeFunction[FailFace.Length];
@@ -282,10 +282,10 @@ namespace FlexCel.Core
                 Endianess[i] = FailFace[i].TestNoLock();
             }
 
-            return new JpegFormat(Endianess);
+            return new TParsedTokenList(Endianess);
         }
 
-        internal bool GetConsumerKey(JpegFormat WriterSettings)
+        internal bool GetConsumerKey(TParsedTokenList WriterSettings)
         {
             if (WriterSettings == null) return false;
 

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 
 		internal override TracedNode CheckpointData => TracedNode.FixedValue;
 
-        internal override object AddSubscriber(TParsedTokenList HasParams, OrderLine ShowToDoList, BoxedCast CheckedToken, ProxyBase IdGenerator, SparkleWatcher Dispatched)
+        internal override object AddSubscriber(TParsedTokenList HasParams, OrderLine ShowToDoList, BoxedCast CheckedToken, ProxyBase IdGenerator, TEvaluationId Dispatched)
 		{
 			return ProperName;
 		}

@@ -15,7 +15,7 @@ namespace FlexCel.Core
       OrderLine ThreadCount,
       BoxedCast ChildSpaces,
       ProxyBase Author,
-      SparkleWatcher LineHeight)
+      TEvaluationId LineHeight)
     {
       object[] ObjectCount = new object[4]
       {

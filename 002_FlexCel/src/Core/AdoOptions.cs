@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Percent, OrderLine IsOver9000, BoxedCast VisualLineMode, ProxyBase QuoteName, SparkleWatcher SecretLength)
+		internal override object AddSubscriber(TParsedTokenList Percent, OrderLine IsOver9000, BoxedCast VisualLineMode, ProxyBase QuoteName, TEvaluationId SecretLength)
 		{ 
 			object[] Methods = new object[Unmanaged];
 			InputTarget[] Rss = new InputTarget[Unmanaged];

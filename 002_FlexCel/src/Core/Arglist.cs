@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// deviations, then the cubed deviations.
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList mapper, OrderLine sheet, BoxedCast expr,
-            ProxyBase parent, SparkleWatcher stack)
+            ProxyBase parent, TEvaluationId stack)
         {
             int oldRef = mapper.AssignTest();
 

@@ -5,12 +5,12 @@ internal sealed class ArrayContainer
     internal readonly OrderLine CorBreakpoints;
     internal readonly ProxyBase CaptureRaw;
 
-    internal readonly SparkleWatcher ServerError;
+    internal readonly TEvaluationId ServerError;
     internal readonly object?[,]? LogBox;
     internal readonly ConversionType Alterations;
     internal readonly ConversionType ModuleRef;
     internal readonly bool CraPortTextBox;
-    internal ArrayContainer(OrderLine source, ProxyBase context, SparkleWatcher watcher, object?[,] values, ConversionType firstCell, ConversionType lastCell, bool transposed)
+    internal ArrayContainer(OrderLine source, ProxyBase context, TEvaluationId watcher, object?[,] values, ConversionType firstCell, ConversionType lastCell, bool transposed)
     {
         CorBreakpoints = source;
         CaptureRaw = context;

@@ -36,7 +36,7 @@ namespace FlexCel.Core
             OrderLine IsUndecided,
 			BoxedCast Jobname,
             ProxyBase TextWrapping,
-			SparkleWatcher People)
+			TEvaluationId People)
 		{
 			// A null or empty array constant evaluates to a value error.
 			if (Poly2Idx == null || Poly2Idx.Length == 0) return TFlxFormulaErrorValue.ErrValue;

@@ -45,7 +45,7 @@ namespace FlexCel.Core
 			OrderLine ValueInt,
 			BoxedCast DynInitHelper,
 			ProxyBase MetricsLevel,
-			SparkleWatcher FakeEvents)
+			TEvaluationId FakeEvents)
 		{
 			// When TryPrepare reports true, the reference is unusable and the call evaluates to
 			// #REF!.
@@ -101,7 +101,7 @@ namespace FlexCel.Core
 			(TParsedTokenList HasParameters,
 			OrderLine CurrentSize,
 			ProxyBase ExceptionText,
-			SparkleWatcher AsOfUtc)
+			TEvaluationId AsOfUtc)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 

@@ -204,7 +204,7 @@ namespace FlexCel.Core
 				case 197: return new ResourcePath(AdjustContent, Dimensions, Func);
 				case 184: return new UriElement(Dimensions, Func);
 				case 276: return new RotateZoomData(Dimensions, Func);
-				case 299: return new SparkleWatcher(Dimensions, Func);
+				case 299: return new TEvaluationId(Dimensions, Func);
 				case 344: return new Animal(AdjustContent, Dimensions, Func);
 				case 148: return new TypeRefTable(AdjustContent, Dimensions, Func);
 				case 342: return new SetMethod(Dimensions, Func);

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CurrentPolicy, OrderLine SecretKey, BoxedCast IsVirtualCall, ProxyBase CausedByTag, SparkleWatcher Intent)
+		internal override object AddSubscriber(TParsedTokenList CurrentPolicy, OrderLine SecretKey, BoxedCast IsVirtualCall, ProxyBase CausedByTag, TEvaluationId Intent)
 		{
 			double n;
 			double sumX;

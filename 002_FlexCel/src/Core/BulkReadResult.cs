@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens, OrderLine context,
-			BoxedCast address, ProxyBase state, SparkleWatcher stack)
+			BoxedCast address, ProxyBase state, TEvaluationId stack)
 		{
 			bool handleIfs = false;
 			// Arguments come off the stack in reverse, so the format string is read before the

@@ -15,7 +15,7 @@ namespace FlexCel.Core
       OrderLine Constraints,
       BoxedCast TimeFormatDay,
       ProxyBase DifferentProp,
-      SparkleWatcher IdeTokenCache)
+      TEvaluationId IdeTokenCache)
     {
       object o = CurrentVersion.OffsetPolygons(Constraints, DifferentProp, IdeTokenCache);
       if (o is TFlxFormulaErrorValue)

@@ -13,13 +13,13 @@ namespace FlexCel.Core
     {
         internal readonly OrderLine Markdown;
         internal readonly ProxyBase SearchService;
-        internal readonly SparkleWatcher TypeCache;
+        internal readonly TEvaluationId TypeCache;
         internal readonly object[,] Include;
         internal readonly ConversionType Isflat32;
         internal readonly ConversionType LeftShift;
         internal readonly bool FILECHKSMS;
 
-        internal NameStyle(OrderLine SwitchSections, ProxyBase ContentLength, SparkleWatcher OptionalList, object[,] BindingParser, ConversionType IsExpando, ConversionType IsUnmanaged, bool MinVersion)
+        internal NameStyle(OrderLine SwitchSections, ProxyBase ContentLength, TEvaluationId OptionalList, object[,] BindingParser, ConversionType IsExpando, ConversionType IsUnmanaged, bool MinVersion)
         {
             Markdown = SwitchSections;
             SearchService = ContentLength;
@@ -238,7 +238,7 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the exactly-once flag, the by-column flag, then
         /// the range.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList LoginValidator, OrderLine SpaRoom7, BoxedCast QueryCompleted, ProxyBase Values6, SparkleWatcher Squirrel)
+        internal override object AddSubscriber(TParsedTokenList LoginValidator, OrderLine SpaRoom7, BoxedCast QueryCompleted, ProxyBase Values6, TEvaluationId Squirrel)
         {
             bool FiafIfImplicitIntersection = false;
 

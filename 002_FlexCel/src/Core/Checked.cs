@@ -11,12 +11,12 @@ namespace FlexCel.Core
         { }
 
 
-        internal override object AddSubscriber(TParsedTokenList DownloadPath, OrderLine TargetProperty, BoxedCast SelectedIndex, ProxyBase InvalidXri, SparkleWatcher DeclaringType)
+        internal override object AddSubscriber(TParsedTokenList DownloadPath, OrderLine TargetProperty, BoxedCast SelectedIndex, ProxyBase InvalidXri, TEvaluationId DeclaringType)
         {
             return DownloadPath.ReleaseReader(TargetProperty, SelectedIndex, InvalidXri, DeclaringType);
         }
 
-        internal override object ReadResolution(TParsedTokenList Subtype, OrderLine DivisibleBy, ProxyBase TrackingNumber, SparkleWatcher ParentAssembly)
+        internal override object ReadResolution(TParsedTokenList Subtype, OrderLine DivisibleBy, ProxyBase TrackingNumber, TEvaluationId ParentAssembly)
         {
             return Subtype.TestMonthShift(DivisibleBy, TrackingNumber, ParentAssembly);
         }

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 			base(TestContext, Bootstrapper)
 		{}
 		
-		internal override object AddSubscriber(TParsedTokenList BindByName, OrderLine IndentEnumBody, BoxedCast OAuthTokens, ProxyBase CairoColor, SparkleWatcher Adjustments)
+		internal override object AddSubscriber(TParsedTokenList BindByName, OrderLine IndentEnumBody, BoxedCast OAuthTokens, ProxyBase CairoColor, TEvaluationId Adjustments)
 		{
 			double n, sumx, sumy, sumxy, sumxSq, sumySq;
 			object ret = RemoveItemAt(BindByName, IndentEnumBody, CairoColor, Adjustments, out n, out sumx, out sumy,out sumxy, out sumxSq, out sumySq);
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 		{}
 
 		internal override object AddSubscriber(TParsedTokenList IconFile, OrderLine CompileUnits, BoxedCast SomeString, ProxyBase AllNames,
-            SparkleWatcher UtcInstance)
+            TEvaluationId UtcInstance)
 		{
 			double n, sumx, sumy, sumxy, sumxSq, sumySq;
 			object ret = RemoveItemAt(IconFile, CompileUnits, AllNames, UtcInstance, out n, out sumx, out sumy,out sumxy, out sumxSq, out sumySq);

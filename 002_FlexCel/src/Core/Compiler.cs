@@ -11,7 +11,7 @@ internal sealed class Compiler(
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
-        SparkleWatcher watcher) =>
+        TEvaluationId watcher) =>
         StartUndoGroup(Unmanaged, format, orderLine, proxy, watcher);
 
     internal static object StartUndoGroup(
@@ -19,7 +19,7 @@ internal sealed class Compiler(
         TParsedTokenList format,
         OrderLine orderLine,
         ProxyBase proxy,
-        SparkleWatcher watcher)
+        TEvaluationId watcher)
     {
         var list = ObjChain2.FakeMessages(format, orderLine, proxy, watcher, argumentCount);
         if (list is TFlxFormulaErrorValue errorValue)

@@ -446,7 +446,7 @@ namespace FlexCel.Core
                 622 => new MapObserver(FindAppData, ShouldBeMapped, Func),
                 623 => new WordParser(FindAppData, ShouldBeMapped, Func),
                 624 => new AXmlObject(FindAppData, ShouldBeMapped, Func),
-                625 => new SparkleWatcher(FindAppData, ShouldBeMapped, Func),
+                625 => new TEvaluationId(FindAppData, ShouldBeMapped, Func),
                 626 => new AuthorityFake(FindAppData, ShouldBeMapped, Func),
                 627 => new WarpEffect(FindAppData, ShouldBeMapped, Func),
                 628 => new MainDialog(FindAppData, ShouldBeMapped, Func),
@@ -507,7 +507,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Evaluation ignores every argument and returns the stored bool, boxed as an object.
         /// </summary>
-        internal override object AddSubscriber(BsonTypeMapper UtcIssued, OrderLine IsRemoveOn, BoxedCast Platform, ProxyBase BlargMinus2, SparkleWatcher PositionTagger)
+        internal override object AddSubscriber(BsonTypeMapper UtcIssued, OrderLine IsRemoveOn, BoxedCast Platform, ProxyBase BlargMinus2, TEvaluationId PositionTagger)
         {
             return NewState;
         }

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         {}
 
         internal override object AddSubscriber(TParsedTokenList IsFailed, OrderLine IsFire, BoxedCast Iteration, ProxyBase HasCoordinates,
-            SparkleWatcher Repeatinterval)
+            TEvaluationId Repeatinterval)
         {
             int row = 3;
             if (Unmanaged > 2)
@@ -44,7 +44,7 @@ namespace FlexCel.Core
             return HandleWhere(Col, row, IsFailed, IsFire, new Checked(Col), HasCoordinates, Repeatinterval);
         }
 
-        private object HandleWhere(double StartsLine, double NoOptimization, TParsedTokenList IsDefault, OrderLine TopBlock, Checked ReadingMode, ProxyBase IsFromFile, SparkleWatcher ResolutionUsec)
+        private object HandleWhere(double StartsLine, double NoOptimization, TParsedTokenList IsDefault, OrderLine TopBlock, Checked ReadingMode, ProxyBase IsFromFile, TEvaluationId ResolutionUsec)
         {
             object End = IsDefault.ReleaseReader(TopBlock, ReadingMode, IsFromFile, ResolutionUsec);
             object[,] EndArray = End as object[,];

@@ -29,7 +29,7 @@ namespace FlexCel.Core
                                               int PagingSessionOrAuthtoken,
                                               int NyColors,
                                               ProxyBase Returned,
-                                              SparkleWatcher Transaction);
+                                              TEvaluationId Transaction);
 
         internal abstract object BlobEquals(object StringRep, object Pending, bool OldValuehFile);
         internal abstract object Recall(object[,] LocaleInfo);
@@ -52,7 +52,7 @@ namespace FlexCel.Core
     internal class KeyFrame : BoxedCast
     {
         internal static readonly KeyFrame Constants = new KeyFrame();
-        internal override object OnFailed(OrderLine LearningObjectives, string IconScale, int SectionEndOffset, int ViewModeBefore, int SomeParameters, int HistoryIndex, int RepositoryInfo, int TempDir, ProxyBase TempName, SparkleWatcher ReadOnlyBefore)
+        internal override object OnFailed(OrderLine LearningObjectives, string IconScale, int SectionEndOffset, int ViewModeBefore, int SomeParameters, int HistoryIndex, int RepositoryInfo, int TempDir, ProxyBase TempName, TEvaluationId ReadOnlyBefore)
         {
             return new TXls3DRange(IconScale, SectionEndOffset, ViewModeBefore, SomeParameters, HistoryIndex, RepositoryInfo, TempDir);
         }
@@ -89,7 +89,7 @@ namespace FlexCel.Core
                                               int FromPreviousMonth,
                                               int OutputQuantity,
                                               ProxyBase MethodAuthentication,
-                                              SparkleWatcher TokenType)
+                                              TEvaluationId TokenType)
         {
             // Range bounds are passed by reference so they can be normalized before the cache key
             // is built. The key then matches the same range however its corners were given.
@@ -223,7 +223,7 @@ namespace FlexCel.Core
                                               int Summary,
                                               int InternalCallStart,
                                               ProxyBase WmsInventoryItemArray,
-                                              SparkleWatcher Service_Account)
+                                              TEvaluationId Service_Account)
         {
            SendRunnerPage(ref SellerBasicDTO, ref EbayId, ref FavoriteRestaurants, ref Id1, ref Summary, ref InternalCallStart);
 
@@ -333,7 +333,7 @@ namespace FlexCel.Core
                                               int I,
                                               int MagnifyingGlass,
                                               ProxyBase DataOperationProgressChangedEventArgs,
-                                              SparkleWatcher NumberOfQueuedMessages)
+                                              TEvaluationId NumberOfQueuedMessages)
         {
             SendRunnerPage(ref V, ref ActivityVariantName, ref OtherBytes, ref PenSizeWasNonzero, ref I, ref MagnifyingGlass);
 
@@ -442,7 +442,7 @@ namespace FlexCel.Core
                                               int Repetitionsonly,
                                               int Id,
                                               ProxyBase Options,
-                                              SparkleWatcher SSID)
+                                              TEvaluationId SSID)
         {
             SendRunnerPage(ref KEY_UP, ref EcometryLocation, ref Up, ref DOWN, ref Repetitionsonly, ref Id);
 

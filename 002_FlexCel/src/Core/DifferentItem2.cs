@@ -30,7 +30,7 @@ namespace FlexCel.Core
                             OrderLine tokenCount, 
                             BoxedCast parameters, 
                             ProxyBase variableName,
-                            SparkleWatcher funcOpt) 
+                            TEvaluationId funcOpt) 
 		{
 
             double guess = 0.1;

@@ -9,7 +9,7 @@ namespace FlexCel.Core
         internal DynamicSchema(int VisibleFlag, TracedNode Anonymous, AuthorityFake CustomErrors) : base(VisibleFlag, Anonymous, CustomErrors) { }
 
         internal override object AddSubscriber(TParsedTokenList IsDelegate, OrderLine ObjectName, BoxedCast OutStream, ProxyBase CodeEditor,
-            SparkleWatcher Customers)
+            TEvaluationId Customers)
         {
             // Needs both the info keyword and a reference; with fewer arguments it returns #N/A.
             if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;

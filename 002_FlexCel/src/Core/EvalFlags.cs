@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			OrderLine IncludeNdc,
 			BoxedCast   Comparison,
 			ProxyBase IsRecording,
-			SparkleWatcher FlushTimeout)
+			TEvaluationId FlushTimeout)
 		{
 			// Both operands start as empty text, and each is converted to text before joining.
 			object[] Args = new object[]{string.Empty, string.Empty};

@@ -17,7 +17,7 @@ namespace FlexCel.Core
             OrderLine RetryText,
 			BoxedCast TextContent,
             ProxyBase Operand,
-			SparkleWatcher UrlPrefix)
+			TEvaluationId UrlPrefix)
 		{
 			return FileNames;
 		}

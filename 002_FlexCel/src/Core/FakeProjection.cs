@@ -18,7 +18,7 @@ namespace FlexCel.Core
             NamePrompt = HasClrType;
         }
 
-        internal override object AddSubscriber(TParsedTokenList ExpiresIn, OrderLine NamedProperty, BoxedCast RangeValidator, ProxyBase AboutMe, SparkleWatcher AnyChar)
+        internal override object AddSubscriber(TParsedTokenList ExpiresIn, OrderLine NamedProperty, BoxedCast RangeValidator, ProxyBase AboutMe, TEvaluationId AnyChar)
         {
             double f1 = 0.1; // guess
             double[] CPortant;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
             return CommitAsync(f1, CPortant, UnicodeRange);
         }
 
-        private static object EndFile(TParsedTokenList PackageName, OrderLine AllValues, out double[] IntoIdentifier, ProxyBase UsedNamespaces, SparkleWatcher RetentionDays)
+        private static object EndFile(TParsedTokenList PackageName, OrderLine AllValues, out double[] IntoIdentifier, ProxyBase UsedNamespaces, TEvaluationId RetentionDays)
         {
             IntoIdentifier = null;
             WithClause Justification = null;
@@ -217,7 +217,7 @@ namespace FlexCel.Core
         }
 
 
-        private static object HasAggregates(ExcelFile IsDesktopWin32, WithClause RouteUrl, out double[] RequestResults, ProxyBase ReturnToUrl, SparkleWatcher SubClassMaps)
+        private static object HasAggregates(ExcelFile IsDesktopWin32, WithClause RouteUrl, out double[] RequestResults, ProxyBase ReturnToUrl, TEvaluationId SubClassMaps)
         {
             RequestResults = null;
             TextMarkerType Result = new TextMarkerType();
@@ -234,7 +234,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static object InsertAddEnd(ExcelFile IsSharedKey, ConversionType[] ParentProperty, TextMarkerType NSDiag, ProxyBase ResourceId, SparkleWatcher ExitKind)
+        private static object InsertAddEnd(ExcelFile IsSharedKey, ConversionType[] ParentProperty, TextMarkerType NSDiag, ProxyBase ResourceId, TEvaluationId ExitKind)
         {
             // Each area is one or two addresses; two addresses must point to the same sheet pair.
             if ((ParentProperty.Length < 1) || (ParentProperty.Length > 2)) return TFlxFormulaErrorValue.ErrValue;

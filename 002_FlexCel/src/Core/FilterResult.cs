@@ -26,7 +26,7 @@ namespace FlexCel.Core
         #region XlsCompiler Members
 
         internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // Month count defaults to 12 when the fifth argument is absent; it must then lie in
             // 1..12.

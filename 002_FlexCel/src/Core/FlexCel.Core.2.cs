@@ -207,8 +207,8 @@ internal class ClusterInfoDto
 internal struct RootContext
 {
     public ProxyBase Delivered;
-    public SparkleWatcher Eclass;
-    public RootContext(ProxyBase JobDataMap, SparkleWatcher EventDate)
+    public TEvaluationId Eclass;
+    public RootContext(ProxyBase JobDataMap, TEvaluationId EventDate)
     {
         Delivered = JobDataMap;
         Eclass = EventDate;
@@ -253,7 +253,7 @@ internal class ScriptBundle
     /// The value returns #N/A when MovedItems is zero or the decoded item is not an SsaBlock. The
     /// state saved from AssignTest is put back in every case.
     /// </summary>
-    public object ResolvePrefix(OrderLine IsNested, BoxedCast IfRange, ProxyBase UseHttpPath, SparkleWatcher Library)
+    public object ResolvePrefix(OrderLine IsNested, BoxedCast IfRange, ProxyBase UseHttpPath, TEvaluationId Library)
     {
         int num = StringEmpty.AssignTest();
         try

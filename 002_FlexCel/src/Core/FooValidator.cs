@@ -9,7 +9,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList OtherMethods, OrderLine IsUnsafe, BoxedCast MaxLength, ProxyBase Geography, SparkleWatcher NextActionTime)
+        internal override object AddSubscriber(TParsedTokenList OtherMethods, OrderLine IsUnsafe, BoxedCast MaxLength, ProxyBase Geography, TEvaluationId NextActionTime)
         {
             return false;
         }

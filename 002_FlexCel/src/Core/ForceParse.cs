@@ -25,7 +25,7 @@ internal sealed class ForceParse : FubuRuntime
 		SudoRequired = (double)LoggerFactory;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList Twitter, OrderLine ImageSize, BoxedCast Emptyweight, ProxyBase EventSourcing, SparkleWatcher Expiration)
+	internal override object AddSubscriber(TParsedTokenList Twitter, OrderLine ImageSize, BoxedCast Emptyweight, ProxyBase EventSourcing, TEvaluationId Expiration)
 	{
 		return SudoRequired;
 	}

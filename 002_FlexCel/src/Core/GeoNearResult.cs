@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Account, OrderLine DialogState, BoxedCast Supplier, ProxyBase Before, SparkleWatcher SourceColumn)
+		internal override object AddSubscriber(TParsedTokenList Account, OrderLine DialogState, BoxedCast Supplier, ProxyBase Before, TEvaluationId SourceColumn)
 		{
 			// The cursor is saved so the option argument, which sits below the data arguments, can
 			// be read first and the position restored afterwards.

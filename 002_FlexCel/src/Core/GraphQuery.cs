@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			OrderLine ItemsInflight,
 			BoxedCast   IsComment,
 			ProxyBase DateTimeValue,
-			SparkleWatcher InstanceName)
+			TEvaluationId InstanceName)
 		{
 			return Schedule.ReleaseReader(ItemsInflight, IsComment, DateTimeValue, 
 				InstanceName );
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			TParsedTokenList Intents,
 			OrderLine ShowEventIndex,
 			ProxyBase ShowSpinner,
-			SparkleWatcher MinimumItems)
+			TEvaluationId MinimumItems)
 		{
 			return Intents.TestMonthShift(ShowEventIndex, ShowSpinner, MinimumItems);
 		}

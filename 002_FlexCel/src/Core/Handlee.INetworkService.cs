@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 
 		internal override object AddSubscriber(TParsedTokenList NickNames, OrderLine Binding, BoxedCast MemberContext,
-			ProxyBase PaddingLeft, SparkleWatcher EventBus)
+			ProxyBase PaddingLeft, TEvaluationId EventBus)
 		{
 			BaseAuto ExprCount = new BaseAuto();
 			// A non-null result from the argument walk ends the function before the count is

@@ -14,7 +14,7 @@ namespace FlexCel.Core
         #endregion Alloc/Init 
 
         #region Formulas 
-        internal override object AddSubscriber(TParsedTokenList LowerBound, OrderLine MarkerColor, BoxedCast PropertyA, ProxyBase ArrowVisible, SparkleWatcher SpaPackage3)
+        internal override object AddSubscriber(TParsedTokenList LowerBound, OrderLine MarkerColor, BoxedCast PropertyA, ProxyBase ArrowVisible, TEvaluationId SpaPackage3)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object ReadResolution(TParsedTokenList SubFlowMode, OrderLine IsAnonymous, ProxyBase LazyLoading, SparkleWatcher FloatGlobalId)
+        internal override object ReadResolution(TParsedTokenList SubFlowMode, OrderLine IsAnonymous, ProxyBase LazyLoading, TEvaluationId FloatGlobalId)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 
 
 		internal override object AddSubscriber(TParsedTokenList DataPath, OrderLine LocalTime, BoxedCast ElementNames,
-			ProxyBase Managed, SparkleWatcher Adapter)
+			ProxyBase Managed, TEvaluationId Adapter)
 		{
 			object[][,] AllBranches = new object[2][,];
 

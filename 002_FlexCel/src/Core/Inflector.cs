@@ -100,17 +100,17 @@ namespace FlexCel.Core
 			get {return FStructRef;}
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Host, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, SparkleWatcher CalcStack)
+		internal override object AddSubscriber(TParsedTokenList Host, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, TEvaluationId CalcStack)
 		{
 			return Evaluate(false, Data, Aggregator, CalcState, CalcStack);
 		}
 
-		internal override object ReadResolution(TParsedTokenList Host, OrderLine Data, ProxyBase CalcState, SparkleWatcher CalcStack)
+		internal override object ReadResolution(TParsedTokenList Host, OrderLine Data, ProxyBase CalcState, TEvaluationId CalcStack)
 		{
 			return Evaluate(true, Data, null, CalcState, CalcStack);
 		}
 
-		private object Evaluate(bool ReturnRange, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, SparkleWatcher CalcStack)
+		private object Evaluate(bool ReturnRange, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, TEvaluationId CalcStack)
 		{
 			ExcelFile ExcelFile;
 			TFlxFormulaErrorValue Error = ResolveFile(Data.QuitRequested, Verbose, out ExcelFile);

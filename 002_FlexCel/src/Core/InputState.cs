@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override Object AddSubscriber(TParsedTokenList AlphaOnly, OrderLine ScrollOffset, BoxedCast NextSibling, ProxyBase Server, SparkleWatcher Complex)
+		internal override Object AddSubscriber(TParsedTokenList AlphaOnly, OrderLine ScrollOffset, BoxedCast NextSibling, ProxyBase Server, TEvaluationId Complex)
 		{
 			return LogicalOr;
 		}

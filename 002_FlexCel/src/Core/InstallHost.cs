@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			this.StatementRole = sheetIndex;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack)
+		internal override object AddSubscriber(TParsedTokenList evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack)
 		{
 			if (this.GetRowType())
 			{
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			return checked(mode.OnFailed(targetContext, bookName, sheet1, sheet2, row + 1, col + 1, row + 1, col + 1, calcState, calcStack));
 		}
 
-		internal override object ReadResolution(TParsedTokenList evaluator, OrderLine context, ProxyBase calcState, SparkleWatcher calcStack)
+		internal override object ReadResolution(TParsedTokenList evaluator, OrderLine context, ProxyBase calcState, TEvaluationId calcStack)
 		{
 			if (this.GetRowType())
 			{

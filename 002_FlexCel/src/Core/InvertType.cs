@@ -13,12 +13,12 @@ namespace FlexCel.Core
         /// <summary>
         /// Evaluation is handed to the host rather than done by this token.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList IsStaticCache, OrderLine IsWildcard, BoxedCast Nested, ProxyBase MessageOrdinal, SparkleWatcher DebugMessages)
+        internal override object AddSubscriber(TParsedTokenList IsStaticCache, OrderLine IsWildcard, BoxedCast Nested, ProxyBase MessageOrdinal, TEvaluationId DebugMessages)
 		{
             return IsStaticCache.ReleaseReader(IsWildcard, Nested, MessageOrdinal, DebugMessages);
 		}
 
-        internal override object ReadResolution(TParsedTokenList AsInt64, OrderLine UserUrl, ProxyBase UseXmlEncoding, SparkleWatcher ResizePalette)
+        internal override object ReadResolution(TParsedTokenList AsInt64, OrderLine UserUrl, ProxyBase UseXmlEncoding, TEvaluationId ResizePalette)
         {
             return AsInt64.TestMonthShift(UserUrl, UseXmlEncoding, ResizePalette);
         }

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         internal ItemsSample(int Quoting, TracedNode UnsavedValue, AuthorityFake ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
 
         internal override object AddSubscriber(TParsedTokenList Briefcase, OrderLine ActiveEvals, BoxedCast NamespaceName, 
-            ProxyBase HeaderView, SparkleWatcher Guilty)
+            ProxyBase HeaderView, TEvaluationId Guilty)
         {
             if (Unmanaged < 1) return ActiveEvals.QuitRequested.SheetCount;
 

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// optional sigma is popped before x.
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList mapper, OrderLine sheet, BoxedCast expr,
-            ProxyBase parent, SparkleWatcher stack)
+            ProxyBase parent, TEvaluationId stack)
         {
             object result;
 

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         internal JsonConvert(int NavigateBack, TracedNode CheckSum, AuthorityFake AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
 
         internal override object AddSubscriber(TParsedTokenList TargetUri, OrderLine Deletetrigger, BoxedCast Visibility, 
-            ProxyBase CreateDirs, SparkleWatcher MTA2STA)
+            ProxyBase CreateDirs, TEvaluationId MTA2STA)
         {
             bool IsIntegral = false;
             object[,] ArrCols = null;

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 
 		internal override TracedNode CheckpointData => TracedNode.LongPrimitive;
 
-		internal override object AddSubscriber(TParsedTokenList DatePlaced, OrderLine WatermarkText, BoxedCast DefaultCreator, ProxyBase LastMember, SparkleWatcher SQLite)
+		internal override object AddSubscriber(TParsedTokenList DatePlaced, OrderLine WatermarkText, BoxedCast DefaultCreator, ProxyBase LastMember, TEvaluationId SQLite)
 		{
 			return ExactMatch;
 		}
@@ -68,7 +68,7 @@ namespace FlexCel.Core
 			this.FOREACH = DeleteRole;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BoundingBox, OrderLine RawImage, BoxedCast OnFirstWrite, ProxyBase IsConstructor, SparkleWatcher ErrorContext)
+		internal override object AddSubscriber(TParsedTokenList BoundingBox, OrderLine RawImage, BoxedCast OnFirstWrite, ProxyBase IsConstructor, TEvaluationId ErrorContext)
 		{
 			return FOREACH;
 		}
@@ -101,12 +101,12 @@ namespace FlexCel.Core
 			this.Worker = WrappedMap;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Streams, OrderLine ProactiveState, BoxedCast ColonToken, ProxyBase PeopleCustom, SparkleWatcher CalendarName)
+		internal override object AddSubscriber(TParsedTokenList Streams, OrderLine ProactiveState, BoxedCast ColonToken, ProxyBase PeopleCustom, TEvaluationId CalendarName)
 		{
 			return Worker;
 		}
 
-		internal override object ReadResolution(TParsedTokenList NavigateToData, OrderLine FilterString, ProxyBase IgnoreIfNull, SparkleWatcher FSNormalize)
+		internal override object ReadResolution(TParsedTokenList NavigateToData, OrderLine FilterString, ProxyBase IgnoreIfNull, TEvaluationId FSNormalize)
 		{
 			return Worker;
 		}
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CorProcess, OrderLine IsResolved, BoxedCast RecurringId, ProxyBase ResourceHash, SparkleWatcher FormIndex)
+		internal override object AddSubscriber(TParsedTokenList CorProcess, OrderLine IsResolved, BoxedCast RecurringId, ProxyBase ResourceHash, TEvaluationId FormIndex)
 		{
 			return ShowVersionCmd;
 		}
@@ -174,7 +174,7 @@ namespace FlexCel.Core
 
 		internal override TracedNode CheckpointData => TracedNode.XmlComment;
 
-		internal override object AddSubscriber(TParsedTokenList LogUsername, OrderLine EndPoint, BoxedCast LogUserName, ProxyBase Poweroutput, SparkleWatcher Friend)
+		internal override object AddSubscriber(TParsedTokenList LogUsername, OrderLine EndPoint, BoxedCast LogUserName, ProxyBase Poweroutput, TEvaluationId Friend)
 		{
 			return BlobContext.VimDataImpl;
 		}
@@ -198,7 +198,7 @@ namespace FlexCel.Core
 			if (Joins == Adress) return this;
 			return new Native32(Adress, SiteIndex);
 		}
-		internal override object AddSubscriber(TParsedTokenList RealObject, OrderLine CurrentLocale, BoxedCast DialogState, ProxyBase StoreColor, SparkleWatcher Selected)
+		internal override object AddSubscriber(TParsedTokenList RealObject, OrderLine CurrentLocale, BoxedCast DialogState, ProxyBase StoreColor, TEvaluationId Selected)
 		{
             if (SiteIndex == null || SiteIndex.Length == 0) return TFlxFormulaErrorValue.ErrValue;
             return DialogState.Test1747Case2((object[,])SiteIndex.Clone());
@@ -321,7 +321,7 @@ namespace FlexCel.Core
 			return IntMap;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList LongCaption, OrderLine UseDBLocks, BoxedCast CloseCount, ProxyBase Window, SparkleWatcher UnsafeToken)
+		internal override object AddSubscriber(TParsedTokenList LongCaption, OrderLine UseDBLocks, BoxedCast CloseCount, ProxyBase Window, TEvaluationId UnsafeToken)
 		{
 			object Load = LongCaption.OffsetPolygons(UseDBLocks, Window, UnsafeToken);
 
@@ -413,12 +413,12 @@ namespace FlexCel.Core
 
 		internal override TracedNode CheckpointData => TracedNode.EventReaderId;
 
-		internal override object AddSubscriber(TParsedTokenList NonceContext, OrderLine UseModalUi, BoxedCast ReceivedEvents, ProxyBase IsPinned, SparkleWatcher IsGeneric)
+		internal override object AddSubscriber(TParsedTokenList NonceContext, OrderLine UseModalUi, BoxedCast ReceivedEvents, ProxyBase IsPinned, TEvaluationId IsGeneric)
 		{
 			return NonceContext.ReleaseReader(UseModalUi, ReceivedEvents, IsPinned, IsGeneric);
 		}
 
-		internal override object ReadResolution(TParsedTokenList HasError, OrderLine Optimisation, ProxyBase IsModifiable, SparkleWatcher AutoPostBack)
+		internal override object ReadResolution(TParsedTokenList HasError, OrderLine Optimisation, ProxyBase IsModifiable, TEvaluationId AutoPostBack)
 		{
             return HasError.TestMonthShift(Optimisation, IsModifiable, AutoPostBack);
 		}
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 			return Name;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ExternAliases, OrderLine Locals, BoxedCast TagCacheData, ProxyBase ParsedFile, SparkleWatcher TypeArgument)
+		internal override object AddSubscriber(TParsedTokenList ExternAliases, OrderLine Locals, BoxedCast TagCacheData, ProxyBase ParsedFile, TEvaluationId TypeArgument)
 		{
 			BoxedCast TestResult = TagCacheData.TitleBar ? TagCacheData : ContinueType.NextPos;
 			if (Locals.CurrentSearch) TestResult = PositionMode.TheDescription;
@@ -629,7 +629,7 @@ namespace FlexCel.Core
 
 		internal override TracedNode CheckpointData => TracedNode.ThingDto;
 
-		internal override object AddSubscriber(TParsedTokenList WhenEmpty, OrderLine Entities, BoxedCast SpacePaths, ProxyBase ProjectContent, SparkleWatcher TrackingCommit)
+		internal override object AddSubscriber(TParsedTokenList WhenEmpty, OrderLine Entities, BoxedCast SpacePaths, ProxyBase ProjectContent, TEvaluationId TrackingCommit)
 		{
             object[] Title = new object[]{string.Empty, string.Empty};
 			return DeployElevated(WhenEmpty, Entities, ProjectContent, TrackingCommit, 2, ref Title, new TypeMapMapper[] { TypeMapMapper.HttpPortJson, TypeMapMapper.HttpPortJson }, false);

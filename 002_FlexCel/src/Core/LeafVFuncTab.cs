@@ -15,7 +15,7 @@ namespace FlexCel.Core
       OrderLine DetailKey,
       BoxedCast AutoLoggerName,
       ProxyBase IsBinary,
-      SparkleWatcher HasFiles)
+      TEvaluationId HasFiles)
     {
       object[] ObjectCount = new object[5]
       {

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 	    /// <param name="flxConvertOptions"></param>
 
 	    internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
 		{
             double r;
 			double pmt;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         internal MakeRefExpr(TracedNode Serializer, AuthorityFake Layout) : base(1, Serializer, Layout) { }
 
         internal override object AddSubscriber(TParsedTokenList Annotations, OrderLine ServerHi, BoxedCast DefaultObject, ProxyBase ReplaceWith,
-            SparkleWatcher TheGuid2)
+            TEvaluationId TheGuid2)
         {
             object val;
             try

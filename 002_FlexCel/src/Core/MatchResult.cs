@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object AddSubscriber(TParsedTokenList KeyVaults, OrderLine UpperBitText, BoxedCast Downloaded, ProxyBase EventRegistry, SparkleWatcher Model)
+		internal override object AddSubscriber(TParsedTokenList KeyVaults, OrderLine UpperBitText, BoxedCast Downloaded, ProxyBase EventRegistry, TEvaluationId Model)
 		{
 			// Defaults are empty text and base 1; MergeImpl fills them in from the actual
 			// arguments.

@@ -18,7 +18,7 @@ namespace FlexCel.Core
       OrderLine AreChanged,
       BoxedCast Binary,
       ProxyBase RichStatus,
-      SparkleWatcher Tomorrow)
+      TEvaluationId Tomorrow)
     {
       int Destinations = 0;
       // The occurrence number comes first in argument order and must be at least 1.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList mapper, OrderLine sheet, BoxedCast expr,
-            ProxyBase parent, SparkleWatcher stack)
+            ProxyBase parent, TEvaluationId stack)
         {
             double min;
             double max;

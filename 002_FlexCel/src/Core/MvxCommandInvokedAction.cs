@@ -35,7 +35,7 @@ namespace FlexCel.Core
             }
         }
 
-        public object RightBalance(OrderLine snail, BoxedCast entry54, ProxyBase session, SparkleWatcher next)
+        public object RightBalance(OrderLine snail, BoxedCast entry54, ProxyBase session, TEvaluationId next)
         {
             int taskScoreCache = TaskDefName.AssignTest();
             try

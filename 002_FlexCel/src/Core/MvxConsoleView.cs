@@ -7,9 +7,9 @@ namespace FlexCel.Core
     {
         public ProxyBase Constructor;
 
-        public SparkleWatcher AssessorInfo;
+        public TEvaluationId AssessorInfo;
 
-        public MvxConsoleView(ProxyBase constructor, SparkleWatcher assessorInfo)
+        public MvxConsoleView(ProxyBase constructor, TEvaluationId assessorInfo)
         {
             this.Constructor = constructor;
             this.AssessorInfo = assessorInfo;

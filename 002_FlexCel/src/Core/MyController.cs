@@ -85,7 +85,7 @@ namespace FlexCel.Core
 
 
         protected override bool RunQueries(TParsedTokenList processor, OrderLine stack, BoxedCast argumentCount, out object retVal, 
-            out TParsedTokenList name, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+            out TParsedTokenList name, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
 
             string namedRangeSheetName;
@@ -234,7 +234,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -320,12 +320,12 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return ScheduleJob(position, argumentCount, flxModelHelper, flxConvertOptions, aPredicate);
         }
 
-        internal override object ReadResolution(TParsedTokenList flxFormulaCompilationManager, OrderLine position, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+        internal override object ReadResolution(TParsedTokenList flxFormulaCompilationManager, OrderLine position, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return StopStopwatch(position, aPredicate);
         }
@@ -364,7 +364,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // The body token sits just past the current position; evaluation returns an object
             // tied to it.
@@ -376,7 +376,7 @@ namespace FlexCel.Core
         }
 
         internal TFlxFormulaErrorValue Filter2(TParsedTokenList flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount,
-            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             int indexIni = flxFormulaCompilationManager.AssignTest();
             try
@@ -421,7 +421,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object OnStepComplete(TParsedTokenList flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+        internal object OnStepComplete(TParsedTokenList flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             TFlxFormulaErrorValue ret = Filter2(flxFormulaCompilationManager, ctx, argumentCount, flxModelHelper, flxConvertOptions);
             if ((int)ret != 255) return ret;
@@ -485,7 +485,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
-            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
+            ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // Records the start of each argument, skipping tokens to find where the next one
             // begins.

@@ -10,7 +10,7 @@ namespace FlexCel.Core
         internal MyObject(TracedNode InMainThread, AuthorityFake IsCSSHack) : base(0, InMainThread, IsCSSHack) { }
 
         internal override object AddSubscriber(TParsedTokenList HasBeenSet, OrderLine CreateStream, BoxedCast CommandSuffix, 
-            ProxyBase SelectedFolder, SparkleWatcher Value2fff)
+            ProxyBase SelectedFolder, TEvaluationId Value2fff)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }

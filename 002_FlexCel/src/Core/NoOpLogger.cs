@@ -14,7 +14,7 @@ namespace FlexCel.Core
             DirectCall = LASPrecisionAlwaysTotalSuffixJohnOnly;
         }
 
-        internal override object AddSubscriber(TParsedTokenList attrList, OrderLine BeeLo, BoxedCast DabWater, ProxyBase _WorkLargeFileMaintenance, SparkleWatcher noform)
+        internal override object AddSubscriber(TParsedTokenList attrList, OrderLine BeeLo, BoxedCast DabWater, ProxyBase _WorkLargeFileMaintenance, TEvaluationId noform)
         {
             // When FlushAsync reports true, evaluation yields a reference error before any lookup.
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object ReadResolution(TParsedTokenList func, OrderLine StringRef, ProxyBase TwDotfill, SparkleWatcher CursMoLogMaint)
+        internal override object ReadResolution(TParsedTokenList func, OrderLine StringRef, ProxyBase TwDotfill, TEvaluationId CursMoLogMaint)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string w20DepthHtmlRecaptcha; int LockButton; int nCharMación;

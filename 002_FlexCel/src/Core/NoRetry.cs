@@ -18,7 +18,7 @@ namespace FlexCel.Core
         #region Variables
         internal readonly OrderLine BadRequest;
         internal readonly ProxyBase SlashChar;
-        internal readonly SparkleWatcher Streams;
+        internal readonly TEvaluationId Streams;
 
         internal readonly object[,] MultiUpdate;
 
@@ -27,7 +27,7 @@ namespace FlexCel.Core
         internal readonly bool RealNameOffset;
         #endregion
 
-        internal NoRetry(OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags,  object[,] arrayValues, ConversionType rangeStart, ConversionType rangeEnd, bool byCol)
+        internal NoRetry(OrderLine fCtx, ProxyBase formulaErr, TEvaluationId flags,  object[,] arrayValues, ConversionType rangeStart, ConversionType rangeEnd, bool byCol)
         {
             BadRequest = fCtx;
             SlashChar = formulaErr;

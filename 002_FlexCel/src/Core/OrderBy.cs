@@ -12,7 +12,7 @@ namespace FlexCel.Core
         }
 
         internal override object AddSubscriber(TParsedTokenList mapper, OrderLine sheet, BoxedCast expr,
-            ProxyBase parent, SparkleWatcher stack)
+            ProxyBase parent, TEvaluationId stack)
         {
             double rate;
             double per;

@@ -1160,7 +1160,7 @@ namespace FlexCel.Core
 				return new TreeSet(MainMenu, LoggedInUser, Func);
 
             case 630:
-				return new SparkleWatcher(MainMenu, LoggedInUser, Func);
+				return new TEvaluationId(MainMenu, LoggedInUser, Func);
 
             case 631:
 				return new ManyTypRef(MainMenu, LoggedInUser, Func);

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tagger, OrderLine ChildRules, BoxedCast ExitKindToken, ProxyBase Directories, SparkleWatcher AppContainer)
+		internal override object AddSubscriber(TParsedTokenList Tagger, OrderLine ChildRules, BoxedCast ExitKindToken, ProxyBase Directories, TEvaluationId AppContainer)
 		{
 			// Only the first argument, the index, is evaluated eagerly as a number; the rest stay
 			// unevaluated until chosen.

@@ -24,7 +24,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList DataType, OrderLine Int32Property, BoxedCast UpdateUrl,
-			ProxyBase UrlPrefix, SparkleWatcher HttpResponse)
+			ProxyBase UrlPrefix, TEvaluationId HttpResponse)
 		{
 			BaseAuto ExprCount = new BaseAuto();
 			object CatType = CalcNewSizes(DataType, ExprCount, Int32Property, UrlPrefix, HttpResponse);

@@ -16,7 +16,7 @@ internal abstract class V1Loader(
         TParsedTokenList format,
         OrderLine orderLine,
         ProxyBase proxy,
-        SparkleWatcher watcher,
+        TEvaluationId watcher,
         bool checkSigns,
         out double period,
         out double life,
@@ -89,7 +89,7 @@ internal sealed class TimerData : V1Loader
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
-        SparkleWatcher watcher)
+        TEvaluationId watcher)
     {
         // The optional month count for the first year defaults to a full 12 months.
         var month = 12;
@@ -175,7 +175,7 @@ internal sealed class MvxWpfSetup(
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
-        SparkleWatcher watcher)
+        TEvaluationId watcher)
     {
         // The declining factor defaults to 2, which gives double-declining balance.
         var factor = 2.0;
@@ -257,7 +257,7 @@ internal sealed class GlobalData(TracedNode node, AuthorityFake authority)
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
-        SparkleWatcher watcher)
+        TEvaluationId watcher)
     {
         var error = ReadPIMapping(format, orderLine, proxy, watcher, true, out var period, out var life, out var salvage, out var cost);
         if (error != null)
@@ -285,7 +285,7 @@ internal sealed class BinderKiller(TracedNode node, AuthorityFake authority)
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
-        SparkleWatcher watcher)
+        TEvaluationId watcher)
     {
         // Straight-line accepts negative values because signs are not checked; only zero life
         // gives an error.
@@ -323,7 +323,7 @@ internal abstract class WebRole(
         TParsedTokenList format,
         OrderLine orderLine,
         ProxyBase proxy,
-        SparkleWatcher watcher,
+        TEvaluationId watcher,
         bool hasPeriod,
         out double rate,
         out double period,

@@ -22,7 +22,7 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList NextLine, OrderLine CurrentContext, BoxedCast IsWildcard, ProxyBase DomainWildcard, SparkleWatcher BreakAfter)
+		internal override object AddSubscriber(TParsedTokenList NextLine, OrderLine CurrentContext, BoxedCast IsWildcard, ProxyBase DomainWildcard, TEvaluationId BreakAfter)
 		{
 			object? res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;

@@ -8,12 +8,12 @@ namespace FlexCel.Core
 	{
 		protected RangeSlider(int RegisterValue): base(RegisterValue){}
 
-		internal override object AddSubscriber(SetChannel DrawChart, OrderLine AttributeType, BoxedCast BuiltInClient, ProxyBase ValueUser, SparkleWatcher OtherMethods)
+		internal override object AddSubscriber(SetChannel DrawChart, OrderLine AttributeType, BoxedCast BuiltInClient, ProxyBase ValueUser, TEvaluationId OtherMethods)
 		{
 			return DrawChart.ReleaseReader(AttributeType, BuiltInClient, ValueUser, OtherMethods);
 		}
 
-		internal override object ReadResolution(SetChannel Javascript, OrderLine LogEvent, ProxyBase Cached, SparkleWatcher FSNormalize)
+		internal override object ReadResolution(SetChannel Javascript, OrderLine LogEvent, ProxyBase Cached, TEvaluationId FSNormalize)
 		{
 			return Javascript.TestMonthShift(LogEvent, Cached, FSNormalize);
 		}

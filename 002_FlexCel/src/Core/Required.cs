@@ -19,7 +19,7 @@ namespace FlexCel.Core
       OrderLine RatingCount,
       BoxedCast PersistIfNull,
       ProxyBase ImportFromFile,
-      SparkleWatcher Optimisation)
+      TEvaluationId Optimisation)
     {
       bool a = false;
       if (this.Unmanaged > 2)

@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		}
 
         internal object CreatableTypes(TParsedTokenList LabelOld, OrderLine BeingResolved, ProxyBase DataMemberPort,
-            SparkleWatcher Suppresses, out double Item, out double RowsFilled, out double RowIndex, out double BrokenLinksSheets, out double LeftToLearn, out double Sum_Y)
+            TEvaluationId Suppresses, out double Item, out double RowsFilled, out double RowIndex, out double BrokenLinksSheets, out double LeftToLearn, out double Sum_Y)
         {
             /*
              * Without correction:

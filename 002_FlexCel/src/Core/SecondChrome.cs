@@ -16,7 +16,7 @@ namespace FlexCel.Core
       OrderLine NumberOfErrors,
       BoxedCast IsValueType,
       ProxyBase HasBeenFlushed,
-      SparkleWatcher AllPlans)
+      TEvaluationId AllPlans)
     {
       int Beaker = 3;
       if (this.Unmanaged > 2)
@@ -47,7 +47,7 @@ namespace FlexCel.Core
       OrderLine AnythingElse,
       PropertyHelper WorkerThreads,
       ProxyBase SwitchToken,
-      SparkleWatcher IsOnce)
+      TEvaluationId IsOnce)
     {
       object ContextId = DateTimeN.ReleaseReader(AnythingElse, WorkerThreads, SwitchToken, IsOnce);
       // An array result is first reduced through the helper.

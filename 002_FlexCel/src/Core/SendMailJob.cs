@@ -19,7 +19,7 @@ internal sealed class SendMailJob(
         OrderLine orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
-        SparkleWatcher watcher) =>
+        TEvaluationId watcher) =>
         OnDeleted(Lookup95, SchedThread, format, orderLine, proxy, watcher);
 
     internal static object OnDeleted(
@@ -28,7 +28,7 @@ internal sealed class SendMailJob(
         TParsedTokenList format,
         OrderLine orderLine,
         ProxyBase proxy,
-        SparkleWatcher watcher)
+        TEvaluationId watcher)
     {
         var fraction = 0.0;
         object[,] fractionArray;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	{
 		internal SomeResource(TracedNode Maininclude, AuthorityFake VeloLen):base(4, Maininclude, VeloLen){}
 
-		internal override object AddSubscriber(TParsedTokenList Parameter1, OrderLine Parameter2, BoxedCast Parameter3, ProxyBase Parameter4, SparkleWatcher Parameter5)
+		internal override object AddSubscriber(TParsedTokenList Parameter1, OrderLine Parameter2, BoxedCast Parameter3, ProxyBase Parameter4, TEvaluationId Parameter5)
 		{
 			object[] FuncParams = new object[4];
 			FuncParams[0] = string.Empty;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
       OrderLine BeginRegexType,
       BoxedCast OperatorName,
       ProxyBase ReadWriteProp,
-      SparkleWatcher Morning)
+      TEvaluationId Morning)
     {
       double Within1 = 1.0;
       object[,] C2 = (object[,]) null;

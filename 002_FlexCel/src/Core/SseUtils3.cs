@@ -22,7 +22,7 @@ namespace FlexCel.Core
    internal abstract class GridBrush : BoxedCast
    {
       internal override object WaitAsync(OrderLine convertedCell, int SourceFirst, int UpToDate, int SourceFirstCol,
-         int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, SparkleWatcher BaseSummary)
+         int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, TEvaluationId BaseSummary)
       {
          #region Check variables
 
@@ -124,7 +124,7 @@ namespace FlexCel.Core
       #endregion
 
       internal override object WaitAsync(OrderLine providerRecord, int SourceFirst, int UpToDate, int SourceFirstCol,
-         int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, SparkleWatcher BaseSummary)
+         int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, TEvaluationId BaseSummary)
       {
          double[] ValueCount = new double[AllStatistics.Count + 1];
 

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// lambda, then x.
         /// </summary>
         internal override object AddSubscriber(TParsedTokenList mapper, OrderLine sheet, BoxedCast expr,
-            ProxyBase parent, SparkleWatcher stack)
+            ProxyBase parent, TEvaluationId stack)
         {
             object result;
 

@@ -12,13 +12,13 @@ namespace FlexCel.Core
 		internal SubDestination(int NumericValue, TracedNode HasPInvokeInfo, AuthorityFake PairwiseUnique): base(NumericValue, HasPInvokeInfo, PairwiseUnique) { }
 
 		internal override object AddSubscriber(TParsedTokenList ToolWindow, OrderLine DbConnection, BoxedCast Minimize, 
-            ProxyBase SpaPackage2, SparkleWatcher LoggerName)
+            ProxyBase SpaPackage2, TEvaluationId LoggerName)
 		{
 			return InsertExamples(ToolWindow, DbConnection, Minimize, SpaPackage2, ref LoggerName, false);
 		}
 
 		internal override object ReadResolution(TParsedTokenList RequestID, OrderLine DecimalValue, ProxyBase SkipFrames, 
-            SparkleWatcher ContextInfo)
+            TEvaluationId ContextInfo)
 		{
 			// The reference-returning entry point passes true here, so the result is a reference
 			// instead of the cell values.
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 		[return: Alias("TFormulaValue")]
         private object InsertExamples(TParsedTokenList Discount, OrderLine Wanted, BoxedCast Friction, 
-            ProxyBase DisplayText, ref SparkleWatcher AddingSnapshot, bool CssRule)
+            ProxyBase DisplayText, ref TEvaluationId AddingSnapshot, bool CssRule)
 		{
 			int Manifest = 1;
 			// Arguments are popped last to first: area number, then column, then row, then the
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 
 		[return: Alias("TFormulaValue")]
         private object BlockAndBail(OrderLine IsAttribute, BoxedCast CustomType, ProxyBase VerifiedEmail,
-            SparkleWatcher ShortcutKey, bool CaretOffset, object[,] ExitKindToken, int Manifest, object CastTypeToken, object SitePrecedence,
+            TEvaluationId ShortcutKey, bool CaretOffset, object[,] ExitKindToken, int Manifest, object CastTypeToken, object SitePrecedence,
             AzureADGraph SeatName, bool AllNames)
 		{
 			int lastCol;

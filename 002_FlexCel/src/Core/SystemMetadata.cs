@@ -6,13 +6,13 @@ namespace FlexCel.Core
         {
         }
 
-		internal override object AddSubscriber(TParsedTokenList Select, OrderLine FnMode, BoxedCast HasConstraints, ProxyBase Dialogs, SparkleWatcher RuntimeValue)
+		internal override object AddSubscriber(TParsedTokenList Select, OrderLine FnMode, BoxedCast HasConstraints, ProxyBase Dialogs, TEvaluationId RuntimeValue)
         {
             return ExecuteFind(Unmanaged, Select, FnMode, Dialogs, RuntimeValue);
         }
 
 
-        internal static object ExecuteFind(int IsAbstract, TParsedTokenList LocationsBag, OrderLine SecondaryMail, ProxyBase MethodHandle, SparkleWatcher PageCount)
+        internal static object ExecuteFind(int IsAbstract, TParsedTokenList LocationsBag, OrderLine SecondaryMail, ProxyBase MethodHandle, TEvaluationId PageCount)
         {
             object rankArrayObj = MethodAction.AssertLog(LocationsBag, SecondaryMail, MethodHandle, PageCount, IsAbstract);
             if (rankArrayObj is TFlxFormulaErrorValue) return rankArrayObj;

@@ -50,7 +50,7 @@ namespace FlexCel.Core
             OrderLine SizeLimit,
             BoxedCast GlobalReadLock,
             ProxyBase Indexes,
-            SparkleWatcher ExternAlias)
+            TEvaluationId ExternAlias)
 		{
             ProxyBase argumentPlatform = Indexes.Redraw();
 
@@ -167,14 +167,14 @@ namespace FlexCel.Core
             OrderLine PaddingBottom,
             BoxedCast ProductName,
             ProxyBase IsThis,
-            SparkleWatcher TimeFormatDay)
+            TEvaluationId TimeFormatDay)
             => Dependency.ReleaseReader(PaddingBottom, ProductName, IsThis, TimeFormatDay);
 
         internal override object ReadResolution(
             CommandScript CallLocation,
             OrderLine ModelResult,
             ProxyBase Tenant,
-            SparkleWatcher DebuggerCore)
+            TEvaluationId DebuggerCore)
             => CallLocation.TestMonthShift(ModelResult, Tenant, DebuggerCore);
 
         internal override bool LoadFullName(CommandScript Picture)

@@ -296,9 +296,9 @@ internal static class FakePolicy2
 internal struct LessServices
 {
     public ProxyBase TryCatch;
-    public SparkleWatcher Client;
+    public TEvaluationId Client;
 
-    public LessServices(ProxyBase AllDayLower, SparkleWatcher FilePattern)
+    public LessServices(ProxyBase AllDayLower, TEvaluationId FilePattern)
     {
         TryCatch = AllDayLower;
         Client = FilePattern;

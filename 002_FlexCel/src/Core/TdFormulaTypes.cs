@@ -25,7 +25,7 @@ namespace FlexCel.Core
             OrderLine BigNumber,
             BoxedCast AsBsonMaxKey,
             ProxyBase ParentAssembly,
-            SparkleWatcher Language,
+            TEvaluationId Language,
             [Alias("TFormulaValue")]
             object IsCool)
         {
@@ -143,7 +143,7 @@ namespace FlexCel.Core
             OrderLine Incoming,
             BoxedCast PreviousLevel,
             ProxyBase UserName,
-            SparkleWatcher PInvokeInfo)
+            TEvaluationId PInvokeInfo)
         {
             object val;
             // The return value of Start4 is ignored, so an unbound name passes whatever val holds
@@ -157,7 +157,7 @@ namespace FlexCel.Core
             TParsedTokenList SentimentScore,
             OrderLine TiltFactor,
             ProxyBase Invoked,
-            SparkleWatcher Clients)
+            TEvaluationId Clients)
         {
             object val;
             Invoked.VersionField.Start4(CryptoPassword, out val);
@@ -190,7 +190,7 @@ namespace FlexCel.Core
             OrderLine AllVariables,
             BoxedCast MethodGroup,
             ProxyBase BeginColumn,
-            SparkleWatcher ReleaseNotes)
+            TEvaluationId ReleaseNotes)
         {
             // The backups are taken front to back, one per argument, so Backups[0] is the first
             // position and the last entry is the final argument.
@@ -267,7 +267,7 @@ namespace FlexCel.Core
             OrderLine IsDeleted, 
             BoxedCast DailyToken, 
             ProxyBase KeyUpdates, 
-            SparkleWatcher ReadMore)
+            TEvaluationId ReadMore)
         {
 
             object[][,] Values = new object[SelectedFont][,];
@@ -384,7 +384,7 @@ namespace FlexCel.Core
             OrderLine AskForAttendee,
             BoxedCast Checkpoint,
             ProxyBase PhysicalPath, 
-            SparkleWatcher Component2)
+            TEvaluationId Component2)
         {
             // Optional arguments come off in reverse: the by-column flag only when there are more
             // than 2 arguments, then the skip mode when there are more than 1, then the source.
@@ -509,7 +509,7 @@ namespace FlexCel.Core
 
         private void TryGetEntry(
                     ProxyBase IsProtected, 
-                    SparkleWatcher BuildNumber, 
+                    TEvaluationId BuildNumber, 
                     object[,] ParameterCount, 
                     ConversionType ValueAsInt, 
                     ConversionType TaggerFactory,
@@ -580,7 +580,7 @@ namespace FlexCel.Core
         }
 
         private bool TestGrayscale(ExcelFile ArrayItemCount, ProxyBase TargetPort,
-            SparkleWatcher CalendarName, int AuthorCountry, int Primary, int TimeSeconds, out object PersistCommit, int Separator,
+            TEvaluationId CalendarName, int AuthorCountry, int Primary, int TimeSeconds, out object PersistCommit, int Separator,
             bool PackageId)
         {
             // Cells are not read during the counting pass when no skipping is asked for, because

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Repeatcount, OrderLine Transaction, BoxedCast DbAccessor, ProxyBase Applies, SparkleWatcher SystemFlags)
+		internal override object AddSubscriber(TParsedTokenList Repeatcount, OrderLine Transaction, BoxedCast DbAccessor, ProxyBase Applies, TEvaluationId SystemFlags)
 		{
 			// When the reference text was an array, the array of references is returned as it is.
 			object o = ReadResolution(Repeatcount, Transaction, Applies, SystemFlags);
@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			return BaseTestMethod(Transaction, DbAccessor, Applies, SystemFlags, o);
 		}
 
-        public static object BaseTestMethod(OrderLine SelectColumns, BoxedCast QuitMenuItem, ProxyBase IsInMemory, SparkleWatcher Member6, object MethodCount)
+        public static object BaseTestMethod(OrderLine SelectColumns, BoxedCast QuitMenuItem, ProxyBase IsInMemory, TEvaluationId Member6, object MethodCount)
 		{
 			ConversionType rg1;
 			ConversionType rg2;
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 			ConnectionEx cs = new ConnectionEx(BirthDate, -1, IdParts, RefSpec, PublicBlobName, 0, false);
 			OrderLine c = HotelTypes.WriteSymbol();
 			c.Relocate(BirthDate);
-			object res = cs.ReadResolution(null, c, new ProxyBase(), default(SparkleWatcher));
+			object res = cs.ReadResolution(null, c, new ProxyBase(), default(TEvaluationId));
 			if (res is TFlxFormulaErrorValue) return res;
 
 			ConversionType[] rangeArray = res as ConversionType[];
@@ -140,7 +140,7 @@ namespace FlexCel.Core
                 UpVotes = IsNotNull.Substring(p1 + 1, IsNotNull.Length - p1 - 2); //1st char after bracket to penultimate.
 			}		}
 
-		internal override object ReadResolution(TParsedTokenList IsEditing, OrderLine CanSet, ProxyBase DetailKey, SparkleWatcher AddAnnotations)
+		internal override object ReadResolution(TParsedTokenList IsEditing, OrderLine CanSet, ProxyBase DetailKey, TEvaluationId AddAnnotations)
 		{
 			bool keepLooking = true;
 			object errBefore = null;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         internal VNodeInfo(TracedNode OriginalXri, AuthorityFake LogUsername) : base(1, OriginalXri, LogUsername) { }
 
         internal override object AddSubscriber(TParsedTokenList ViewName, OrderLine FirstInWins, BoxedCast RandomGuid,
-            ProxyBase ValuePlusTwo, SparkleWatcher JobHasFired)
+            ProxyBase ValuePlusTwo, TEvaluationId JobHasFired)
         {
             object A = ViewName.TestMonthShift(FirstInWins, ValuePlusTwo, JobHasFired);
 

@@ -29,7 +29,7 @@ namespace FlexCel.Core
             OrderLine ExceptionRef,
 			BoxedCast IntRange,
             ProxyBase UseInlinePath,
-			SparkleWatcher NewNode)
+			TEvaluationId NewNode)
 		{
 			return IndentChars;
 		}

@@ -749,7 +749,7 @@ namespace FlexCel.XlsAdapter
 
             if ((grbit[startPosition] & 16) == 16)
             {
-                EmptyIf(task, SparkleWatcher.OneByteOpCode);
+                EmptyIf(task, TEvaluationId.OneByteOpCode);
                 return true;
             }
 

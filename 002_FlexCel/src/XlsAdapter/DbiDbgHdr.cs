@@ -218,7 +218,7 @@ namespace FlexCel.XlsAdapter
 						CheckedExpr prev = f.SubHeaps;
 						// The cell is calculated for itself, not for the what-if table that read it last.
 						f.RunItemFunc(usedVariables.Events, usedVariables.KnownInfo, usedVariables.WrappedCommand);
-						f.IsSingular(type, xls, sheet, usedVariables, new SparkleWatcher(), Locker);
+						f.IsSingular(type, xls, sheet, usedVariables, new TEvaluationId(), Locker);
 						if (usedVariables.Initiated && iterationCells != null)
 						{
 							iterationCells.Add(f);
@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 								// being skipped as already done.
 								((XlsFile)xls).f0f2b3cb5d56b49dfab76e9dcddbd9da3.CommonHandle();
 								iterationCells[iter].RunItemFunc(usedVariables.Events, usedVariables.KnownInfo, usedVariables.WrappedCommand);
-								iterationCells[iter].IsSingular(type, xls, sheet, usedVariables, new SparkleWatcher(), Locker);
+								iterationCells[iter].IsSingular(type, xls, sheet, usedVariables, new TEvaluationId(), Locker);
 								double iv;
 								double cv;
 								// Only numeric values are compared; a non-numeric old or new value

@@ -905,7 +905,7 @@ namespace FlexCel.XlsAdapter
             // Rows and columns are zero-based in this class and one-based in the workbook calls,
             // hence the +1.
             object v2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId());
 
             if (v2 is TFlxFormulaErrorValue) return false;
 
@@ -975,7 +975,7 @@ namespace FlexCel.XlsAdapter
         private bool IsBlank(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher(),
+            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId(),
                 out vt, out err);
             return vt == TCellType.Empty;
         }
@@ -983,7 +983,7 @@ namespace FlexCel.XlsAdapter
         private bool IsError(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher(),
+            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId(),
                 out vt, out err);
 
             // ErrValue counts as "no error"; every other code reported for the cell makes it an
@@ -994,7 +994,7 @@ namespace FlexCel.XlsAdapter
         private bool ContainsText(ExcelFile workbook, int sheet, int row, int col)
         {
             object cellValue = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId());
             // Errors and empty cells never contain text, but an empty search text matches every
             // other cell.
             if (cellValue is TFlxFormulaErrorValue || cellValue == null) return false;
@@ -1013,7 +1013,7 @@ namespace FlexCel.XlsAdapter
             if (string.IsNullOrEmpty(text)) return true;
 
             object formula2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId());
             // An empty or error cell neither begins nor ends with a non-empty text.
             if (formula2 is TFlxFormulaErrorValue || formula2 == null) return false;
 
@@ -1027,7 +1027,7 @@ namespace FlexCel.XlsAdapter
             if (string.IsNullOrEmpty(text)) return true;
 
             object formula2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId());
             if (formula2 is TFlxFormulaErrorValue || formula2 == null) return false;
 
             return FlexCel.Core.LogWriter.RemoveHandlers(formula2).EndsWith(text, StringComparison.OrdinalIgnoreCase);
@@ -1037,7 +1037,7 @@ namespace FlexCel.XlsAdapter
         {
             TCellType vt; TFlxFormulaErrorValue err;
             double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(),
-                new FlexCel.Core.SparkleWatcher(), out vt, out err);
+                new FlexCel.Core.TEvaluationId(), out vt, out err);
 
             // Only numeric cells can be in the top or bottom N; text and blanks are skipped.
             if (vt != TCellType.Number) return false;
@@ -1058,7 +1058,7 @@ namespace FlexCel.XlsAdapter
         {
             TCellType vt; TFlxFormulaErrorValue err;
             double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(),
-                new FlexCel.Core.SparkleWatcher(), out vt, out err);
+                new FlexCel.Core.TEvaluationId(), out vt, out err);
 
             if (vt != TCellType.Number) return false;
 
@@ -1114,7 +1114,7 @@ namespace FlexCel.XlsAdapter
             if (!HasAverage) return false;
             TCellType T; TFlxFormulaErrorValue err;
             double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(),
-                new FlexCel.Core.SparkleWatcher(), out T, out err);
+                new FlexCel.Core.TEvaluationId(), out T, out err);
             if (T != TCellType.Number) return false;
 
             if (DeleteToDo)
@@ -1176,7 +1176,7 @@ namespace FlexCel.XlsAdapter
             TCellType vt;
             TFlxFormulaErrorValue err;
             double value = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, 
-                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher(), out vt, out err);
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.TEvaluationId(), out vt, out err);
 
             if (vt != TCellType.Number) return;
 
@@ -1281,7 +1281,7 @@ namespace FlexCel.XlsAdapter
 
             TCellType vt; TFlxFormulaErrorValue err;
             double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), 
-                new FlexCel.Core.SparkleWatcher(), out vt, out err);
+                new FlexCel.Core.TEvaluationId(), out vt, out err);
             if (vt != TCellType.Number) return format;
 
             bool sheetRtl = workbook.SheetIsRightToLeft;
@@ -1542,7 +1542,7 @@ namespace FlexCel.XlsAdapter
 
             TCellType vt; TFlxFormulaErrorValue err;
             double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), 
-                new FlexCel.Core.SparkleWatcher(), out vt, out err);
+                new FlexCel.Core.TEvaluationId(), out vt, out err);
             if (vt != TCellType.Number) return format;
 
 

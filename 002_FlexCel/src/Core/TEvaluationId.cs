@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// that calculate other cells can tell which evaluation they belong to. It holds no data of
 	/// its own; each evaluation is told apart by its instance.
 	/// </summary>
-	internal sealed class SparkleWatcher
+	internal sealed class TEvaluationId
 	{
 	}
 }

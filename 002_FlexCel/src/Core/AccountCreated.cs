@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
     internal override object AddSubscriber(
       TParsedTokenList NoSpellCheck,
-      OrderLine ThreadCount,
+      TFormulaCellContext ThreadCount,
       BoxedCast ChildSpaces,
       ProxyBase Author,
       TEvaluationId LineHeight)
@@ -33,7 +33,7 @@ namespace FlexCel.Core
       }, false);
     }
 
-    protected override object SetPinvokeMap(OrderLine Restart, object[] ObjectCount)
+    protected override object SetPinvokeMap(TFormulaCellContext Restart, object[] ObjectCount)
     {
       string a = (string) ObjectCount[0];
       int num1 = (int) ObjectCount[1];

@@ -18,7 +18,7 @@ namespace FlexCel.Core
         /// Arguments arrive last-first: criteria range, then field, then database range.
         /// </summary>
         internal object CalcNewSizes(TParsedTokenList reader, BaseAuto resultRestrictions,
-            OrderLine service, ProxyBase fullText, TEvaluationId watcher)
+            TFormulaCellContext service, ProxyBase fullText, TEvaluationId watcher)
         {
             object beg = reader.TestMonthShift(service, fullText, watcher);
             if (beg is TFlxFormulaErrorValue)

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Percent, OrderLine IsOver9000, BoxedCast VisualLineMode, ProxyBase QuoteName, TEvaluationId SecretLength)
+		internal override object AddSubscriber(TParsedTokenList Percent, TFormulaCellContext IsOver9000, BoxedCast VisualLineMode, ProxyBase QuoteName, TEvaluationId SecretLength)
 		{ 
 			object[] Methods = new object[Unmanaged];
 			InputTarget[] Rss = new InputTarget[Unmanaged];
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			return OrderBy(Percent, IsOver9000, QuoteName, SecretLength, Unmanaged, ref Methods, Rss, true);        
 		}
 
-		protected override object SetPinvokeMap(OrderLine LetKeyword, object[] TokenNotFound)
+		protected override object SetPinvokeMap(TFormulaCellContext LetKeyword, object[] TokenNotFound)
 		{
 			int ResultIndex = (int)TokenNotFound[0];
 			// The index is 1-based and must be between 1 and the number of choices, otherwise the

@@ -2,7 +2,7 @@ namespace FlexCel.Core;
 
 internal sealed class ArrayContainer
 {
-    internal readonly OrderLine CorBreakpoints;
+    internal readonly TFormulaCellContext CorBreakpoints;
     internal readonly ProxyBase CaptureRaw;
 
     internal readonly TEvaluationId ServerError;
@@ -10,7 +10,7 @@ internal sealed class ArrayContainer
     internal readonly ConversionType Alterations;
     internal readonly ConversionType ModuleRef;
     internal readonly bool CraPortTextBox;
-    internal ArrayContainer(OrderLine source, ProxyBase context, TEvaluationId watcher, object?[,] values, ConversionType firstCell, ConversionType lastCell, bool transposed)
+    internal ArrayContainer(TFormulaCellContext source, ProxyBase context, TEvaluationId watcher, object?[,] values, ConversionType firstCell, ConversionType lastCell, bool transposed)
     {
         CorBreakpoints = source;
         CaptureRaw = context;

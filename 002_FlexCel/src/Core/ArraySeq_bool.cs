@@ -22,12 +22,12 @@ namespace FlexCel.Core
         }
         #endregion
 
-        internal override object AddSubscriber(TParsedTokenList ImageId, OrderLine CurrentMask, BoxedCast PreviousData, ProxyBase FreeQueueHint, TEvaluationId SortParameter)
+        internal override object AddSubscriber(TParsedTokenList ImageId, TFormulaCellContext CurrentMask, BoxedCast PreviousData, ProxyBase FreeQueueHint, TEvaluationId SortParameter)
 		{
             return OutputToJson(Adapter, Changing, ImageId, CurrentMask, FreeQueueHint, SortParameter);
 		}
 
-        internal static object OutputToJson(bool IsQuoted, bool IsUnsignedInt, TParsedTokenList ThreadConext, OrderLine TestCallback, ProxyBase StepValue, TEvaluationId RootName)
+        internal static object OutputToJson(bool IsQuoted, bool IsUnsignedInt, TParsedTokenList ThreadConext, TFormulaCellContext TestCallback, ProxyBase StepValue, TEvaluationId RootName)
         {
             double Number = 0;
             object[,] arrayX;

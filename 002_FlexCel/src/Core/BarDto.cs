@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(
 			TParsedTokenList NullObject,
-            OrderLine IsUndecided,
+            TFormulaCellContext IsUndecided,
 			BoxedCast Jobname,
             ProxyBase TextWrapping,
 			TEvaluationId People)

@@ -42,7 +42,7 @@ namespace FlexCel.Core
 
 		internal override object ReadUInt16(
 			TParsedTokenList Interceptor,
-			OrderLine ValueInt,
+			TFormulaCellContext ValueInt,
 			BoxedCast DynInitHelper,
 			ProxyBase MetricsLevel,
 			TEvaluationId FakeEvents)
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 			// For an external workbook, the code works on the context returned by RunSingle.
 			// Pointing that context at the other workbook then leaves the caller's context as it
 			// was.
-			OrderLine workCi = ExternalWatcher == null ? ValueInt : ValueInt.XorOperator();
+			TFormulaCellContext workCi = ExternalWatcher == null ? ValueInt : ValueInt.XorOperator();
 			if (ExternalWatcher != null)
 			{
 				// #REF! is returned when the external workbook name cannot be resolved.
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object ReadResolution
 			(TParsedTokenList HasParameters,
-			OrderLine CurrentSize,
+			TFormulaCellContext CurrentSize,
 			ProxyBase ExceptionText,
 			TEvaluationId AsOfUtc)
 		{
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 			int columnABase2 = AddBuilder(this.ResetSubCount, ReminderText, ReminderText || CurrentSize.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
 			int columnBBase2 = DisabledMode1(this.IterationCount, CommitAck, CommitAck || CurrentSize.CommandReject != columnARow1 || columnARow1 != columnARow2 || ExternalWatcher != null, CurrentSize);
 
-			OrderLine workCi = ExternalWatcher == null ? CurrentSize : CurrentSize.XorOperator();
+			TFormulaCellContext workCi = ExternalWatcher == null ? CurrentSize : CurrentSize.XorOperator();
 			if (ExternalWatcher != null)
 			{
 				ExcelFile workWb = CurrentSize.QuitRequested.IsGlobal(ExternalWatcher);

@@ -28,7 +28,7 @@ namespace FlexCel.Core
 		}
 
 		#region AddSubscriber
-		internal override object AddSubscriber(TParsedTokenList data, OrderLine currentarg, BoxedCast key, ProxyBase col, TEvaluationId delegateArgs)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, ProxyBase col, TEvaluationId delegateArgs)
 		{
 			double[,] values = null;
 			bool[,] skipped = null;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 
 		}
 
-		protected object PeekMessages(TParsedTokenList data, OrderLine currentarg, ProxyBase col, TEvaluationId delegateArgs, ref bool[,] skipped, ref double[,] values)
+		protected object PeekMessages(TParsedTokenList data, TFormulaCellContext currentarg, ProxyBase col, TEvaluationId delegateArgs, ref bool[,] skipped, ref double[,] values)
 		{
 			double[,] secondValues = null;
 			return PossibleNames(data, currentarg, col, delegateArgs, ref skipped, ref values, ref secondValues, false);
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		protected object PossibleNames(TParsedTokenList data, OrderLine currentarg, ProxyBase col, TEvaluationId delegateArgs, ref bool[,] skipped, ref double[,] values, ref double[,] secondValues, bool second)
+		protected object PossibleNames(TParsedTokenList data, TFormulaCellContext currentarg, ProxyBase col, TEvaluationId delegateArgs, ref bool[,] skipped, ref double[,] values, ref double[,] secondValues, bool second)
 		{
 			for (int i = 0; i < Unmanaged; i++)
 			{

@@ -24,7 +24,7 @@ namespace FlexCel.Core
             HttpForm = ReadWriteProp;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Nnl, OrderLine Rtd, BoxedCast ActionConfig, ProxyBase AQuotedName, TEvaluationId ARecord)
+        internal override object AddSubscriber(TParsedTokenList Nnl, TFormulaCellContext Rtd, BoxedCast ActionConfig, ProxyBase AQuotedName, TEvaluationId ARecord)
         {
             bool oldBF = AQuotedName.BusEvents;
             AQuotedName.BusEvents = true;
@@ -204,7 +204,7 @@ namespace FlexCel.Core
         /// Builds an array result when either dimension exceeds 1, otherwise a single value.
         /// Entries already holding an error pass that error through.
         /// </summary>
-        private object MakeCodedRID(OrderLine Rtd, ProxyBase AQuotedName, TEvaluationId ARecord, SkillResponses NamespaceToClassNode, ObservedChange Parameters, int cRow, int cCol)
+        private object MakeCodedRID(TFormulaCellContext Rtd, ProxyBase AQuotedName, TEvaluationId ARecord, SkillResponses NamespaceToClassNode, ObservedChange Parameters, int cRow, int cCol)
         {
             if (cRow>1 || cCol>1)
             {

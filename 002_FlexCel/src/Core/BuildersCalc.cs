@@ -182,7 +182,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList stack, OrderLine addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
+		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
 		{
 			double[,] results = null;
 			bool[,] invalid = null;
@@ -212,13 +212,13 @@ namespace FlexCel.Core
 			}
 		}
 
-		protected object FindPath(TParsedTokenList stack, OrderLine addra, ProxyBase builder, TEvaluationId CancellationToken, ref bool[,] invalid, ref double[,] results)
+		protected object FindPath(TParsedTokenList stack, TFormulaCellContext addra, ProxyBase builder, TEvaluationId CancellationToken, ref bool[,] invalid, ref double[,] results)
 		{
 			double[,] firstValues = null;
 			return LoadViewModel(stack, addra, builder, CancellationToken, ref invalid, ref results, ref firstValues, false);
 		}
 
-		protected object LoadViewModel(TParsedTokenList stack, OrderLine addra, ProxyBase builder, TEvaluationId CancellationToken, ref bool[,] invalid, ref double[,] results, ref double[,] firstValues, bool keepFirst)
+		protected object LoadViewModel(TParsedTokenList stack, TFormulaCellContext addra, ProxyBase builder, TEvaluationId CancellationToken, ref bool[,] invalid, ref double[,] results, ref double[,] firstValues, bool keepFirst)
 		{
 			for (int i = 0; i < Unmanaged; i++)
 			{
@@ -254,7 +254,7 @@ namespace FlexCel.Core
 			{
 			}
 
-		internal override object AddSubscriber(TParsedTokenList stack, OrderLine addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
+		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
 			{
 				bool cum;
 				object cumArg = stack.OffsetPolygons(addra, builder, CancellationToken);
@@ -298,7 +298,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList stack, OrderLine addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
+        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
         {
             double n = 0;
             object req = stack.OffsetPolygons(addra, builder, CancellationToken);
@@ -379,7 +379,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList stack, OrderLine addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
+		internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext addra, BoxedCast vars, ProxyBase builder, TEvaluationId CancellationToken)
 		{
 			// The stack mark lets the second pass read the same arguments again: the first pass
 			// finds the mean and the second sums the squared deviations from it.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList tokens, OrderLine context,
+		internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext context,
 			BoxedCast address, ProxyBase state, TEvaluationId stack)
 		{
 			bool handleIfs = false;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
     internal override object AddSubscriber(
       TParsedTokenList CurrentVersion,
-      OrderLine Constraints,
+      TFormulaCellContext Constraints,
       BoxedCast TimeFormatDay,
       ProxyBase DifferentProp,
       TEvaluationId IdeTokenCache)

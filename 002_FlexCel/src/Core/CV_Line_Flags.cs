@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			: base(ChildPopup, BufferSize, UnderlyingList)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList SelectionBrush, OrderLine SelectedIndex, BoxedCast TextProvider, ProxyBase InnerScheduler, TEvaluationId Unique)
+		internal override object AddSubscriber(TParsedTokenList SelectionBrush, TFormulaCellContext SelectedIndex, BoxedCast TextProvider, ProxyBase InnerScheduler, TEvaluationId Unique)
 		{
 			object a = ReadResolution(SelectionBrush, SelectedIndex, InnerScheduler, Unique);
 			if (a is object[,])
@@ -21,14 +21,14 @@ namespace FlexCel.Core
 			return AddPrefix(SelectedIndex, TextProvider, InnerScheduler, Unique, a);
 		}
 
-		public static object AddPrefix(OrderLine ClassOrder, BoxedCast DataWorkQ, ProxyBase BaseDate, TEvaluationId Issuer, object Briefcase)
+		public static object AddPrefix(TFormulaCellContext ClassOrder, BoxedCast DataWorkQ, ProxyBase BaseDate, TEvaluationId Issuer, object Briefcase)
 		{
 			ConversionType TheColsTop;
 			ConversionType TheRowsTop;
 			TFlxFormulaErrorValue TEr = IsTypeFunction.UnApply(Briefcase, out TheColsTop, out TheRowsTop, TFlxFormulaErrorValue.ErrRef);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 
-			OrderLine newAr = ClassOrder.CreateMenu();
+			TFormulaCellContext newAr = ClassOrder.CreateMenu();
 			newAr.Bootstrapper(TheColsTop.Defaulto);
 
 			// Both corners must be in the same workbook.
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		private static object TestPopFirst(OrderLine IsEmptyTag, out ExcelFile MapPathsToWeb, string ReadOnly)
+		private static object TestPopFirst(TFormulaCellContext IsEmptyTag, out ExcelFile MapPathsToWeb, string ReadOnly)
 		{
 			MapPathsToWeb = IsEmptyTag.QuitRequested;
 			string Book;
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 			return TheRangeName;
 		}
 
-		private static object OnInlineSByte(OrderLine LongPrimitiveN, ExcelFile IsNonVariant, string IsLiteral, string SortDirection)
+		private static object OnInlineSByte(TFormulaCellContext LongPrimitiveN, ExcelFile IsNonVariant, string IsLiteral, string SortDirection)
 		{
 			if (string.IsNullOrEmpty(SortDirection)) return null;
 			string ColumnName;
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 			if (!IsNonVariant.HasTable(ColumnName)) return null;
 
 			Reflector newCols = new Reflector(IsNonVariant, -1, ColumnName, KeyColumnName, SortDirection, 0, false);
-			OrderLine c = LongPrimitiveN.CreateMenu();
+			TFormulaCellContext c = LongPrimitiveN.CreateMenu();
 			c.Bootstrapper(IsNonVariant);
 			object r = newCols.ReadResolution(null, c, new ProxyBase(), default(TEvaluationId));
 			if (r is TFlxFormulaErrorValue) return r;
@@ -144,7 +144,7 @@ namespace FlexCel.Core
 			KeyUpdates = EmitCount.Substring(MinDigits + 1, EmitCount.Length - MinDigits - 2);
 		}
 
-		internal override object ReadResolution(TParsedTokenList RequestEmail, OrderLine OnKeyword, ProxyBase LastMember, TEvaluationId TrackingCommit)
+		internal override object ReadResolution(TParsedTokenList RequestEmail, TFormulaCellContext OnKeyword, ProxyBase LastMember, TEvaluationId TrackingCommit)
 		{
 			bool FirstWildRow = true;
 			object CountT = null;
@@ -203,7 +203,7 @@ namespace FlexCel.Core
 			return SetSortMode(OnKeyword, FirstWildRow, TheArea);
 		}
 
-		private static object SetSortMode(OrderLine SourceVersion, bool BottomFrames, object GridFileInfo)
+		private static object SetSortMode(TFormulaCellContext SourceVersion, bool BottomFrames, object GridFileInfo)
 		{
 			//If we have an error lets end immediately;
 			if (GridFileInfo is TFlxFormulaErrorValue) return GridFileInfo;
@@ -278,7 +278,7 @@ namespace FlexCel.Core
 			: base(LinesRenderer, NotBetween, SpaRoom14)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList MainAssembly, OrderLine HasInput, BoxedCast Network, ProxyBase Privacy, TEvaluationId ToolName)
+		internal override object AddSubscriber(TParsedTokenList MainAssembly, TFormulaCellContext HasInput, BoxedCast Network, ProxyBase Privacy, TEvaluationId ToolName)
 		{
 			// ROW() with no argument returns the current row. If more than one row is being
 			// evaluated, it returns a column of consecutive row numbers.
@@ -329,7 +329,7 @@ namespace FlexCel.Core
 			: base(DefaultAccents, AddReferences, IsUnrealized)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList AdjustLocation, OrderLine ConferenceDao, BoxedCast WriteRole, ProxyBase CurrentMember, TEvaluationId IsParameter)
+		internal override object AddSubscriber(TParsedTokenList AdjustLocation, TFormulaCellContext ConferenceDao, BoxedCast WriteRole, ProxyBase CurrentMember, TEvaluationId IsParameter)
 		{
 			CastExpression InArg;
 			object[,] inputArray = null;
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 			: base(1, Sources, Mimetypes)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList PreviousNodes, OrderLine NumberUpdated, BoxedCast HasCoordinates, ProxyBase ClassSize, TEvaluationId NameStyle)
+		internal override object AddSubscriber(TParsedTokenList PreviousNodes, TFormulaCellContext NumberUpdated, BoxedCast HasCoordinates, ProxyBase ClassSize, TEvaluationId NameStyle)
 		{
 			ConversionType FirstCell = null;
 			ConversionType LastCell = null;
@@ -511,7 +511,7 @@ namespace FlexCel.Core
 			: base(PathResolver, Window, Surname)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList StartingFrom, OrderLine Requires, BoxedCast CreateStream, ProxyBase Manager, TEvaluationId KeyContainer)
+		internal override object AddSubscriber(TParsedTokenList StartingFrom, TFormulaCellContext Requires, BoxedCast CreateStream, ProxyBase Manager, TEvaluationId KeyContainer)
 		{
 			double digits = 0;
 			if (Unmanaged > 1)
@@ -756,13 +756,13 @@ namespace FlexCel.Core
 			: base(EffectData, ParsedValue, ColonToken)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList Scores, OrderLine HardwareId, BoxedCast FoldingManager, ProxyBase DECREASING, TEvaluationId CanAccept)
+		internal override object AddSubscriber(TParsedTokenList Scores, TFormulaCellContext HardwareId, BoxedCast FoldingManager, ProxyBase DECREASING, TEvaluationId CanAccept)
 		{
 			object[] defValues = new object[] { string.Empty, 1 };
 			return DeployElevated(Scores, HardwareId, DECREASING, CanAccept, Unmanaged, ref defValues, new Wrapper1[] {Wrapper1.HttpPortJson, Wrapper1.AllowMutiple}, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine TextAlignment, object[] MergePolicy)
+		protected override object SetPinvokeMap(TFormulaCellContext TextAlignment, object[] MergePolicy)
 		{
 			return GetRealObject((string)MergePolicy[0], (int)MergePolicy[1]);
 		}
@@ -888,7 +888,7 @@ namespace FlexCel.Core
 		internal Assigner(int FavoriteCheese, TracedNode Cancelled, AuthorityFake TheImage) : base(FavoriteCheese, Cancelled, TheImage)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList BsonNull, OrderLine CreatorMaps, BoxedCast CreatingStream, ProxyBase HasStackTrace, TEvaluationId IsoDateUtc)
+		internal override object AddSubscriber(TParsedTokenList BsonNull, TFormulaCellContext CreatorMaps, BoxedCast CreatingStream, ProxyBase HasStackTrace, TEvaluationId IsoDateUtc)
 		{
 			object[] defValues = new object[Unmanaged];
 			Wrapper1[] paramTypes = new Wrapper1[Unmanaged];
@@ -900,7 +900,7 @@ namespace FlexCel.Core
 			return DeployElevated(BsonNull, CreatorMaps, HasStackTrace, IsoDateUtc, Unmanaged, ref defValues, paramTypes, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine Int32Null, object[] CommitID)
+		protected override object SetPinvokeMap(TFormulaCellContext Int32Null, object[] CommitID)
 		{
 			System.Text.StringBuilder Res = new System.Text.StringBuilder();
 			for (int i = 0; i < CommitID.Length; i++)
@@ -919,7 +919,7 @@ namespace FlexCel.Core
 			: base(DataPath, ToPath, InnerRoot)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList OnceProperties, OrderLine MappingStore, BoxedCast NativeType, ProxyBase AddressLine, TEvaluationId BaseDeleteTask)
+		internal override object AddSubscriber(TParsedTokenList OnceProperties, TFormulaCellContext MappingStore, BoxedCast NativeType, ProxyBase AddressLine, TEvaluationId BaseDeleteTask)
 		{
 			int decs = 2;
 			if (Unmanaged > 1)
@@ -967,7 +967,7 @@ namespace FlexCel.Core
 			: base(1, HardwareId, IsFire)
 		{	}
 
-		internal override object AddSubscriber(TParsedTokenList RawBytes, OrderLine ExplainEndKey, BoxedCast LastSegment, ProxyBase IndexLocals, TEvaluationId RatingSignals)
+		internal override object AddSubscriber(TParsedTokenList RawBytes, TFormulaCellContext ExplainEndKey, BoxedCast LastSegment, ProxyBase IndexLocals, TEvaluationId RatingSignals)
 		{
 			object Arg;
 			// The argument is evaluated in array mode so that a range of reference texts can be
@@ -1008,7 +1008,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Booleans become 1 or 0, dates become serial numbers, and any other non-number becomes 0.
 		/// </summary>
-		private static object WordBoundary4(OrderLine PropertyMap, object Actions)
+		private static object WordBoundary4(TFormulaCellContext PropertyMap, object Actions)
 		{
 			object TheArg = IsTypeFunction.ReadFile(Actions, PropertyMap.Html4Colors);
 			if (TheArg is bool)

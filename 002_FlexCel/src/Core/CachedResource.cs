@@ -18,14 +18,14 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList TheGuid1, OrderLine Parents, BoxedCast ChildObject, ProxyBase Network, TEvaluationId NewLineChars)
+		internal override object AddSubscriber(TParsedTokenList TheGuid1, TFormulaCellContext Parents, BoxedCast ChildObject, ProxyBase Network, TEvaluationId NewLineChars)
 		{
 			object[] Parameters =new object[] {string.Empty, null, null, false, 0, 0};
 			return OrderBy(TheGuid1, Parents, Network, NewLineChars, SelectedFont,
 				ref Parameters, new InputTarget[] {InputTarget.INTERFACE, InputTarget.BeginColumn, InputTarget.BeginColumn, InputTarget.Redirect, InputTarget.ArrayElements, InputTarget.PackagesFile}, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine FauxHomePath, object[] RegexValidator)
+		protected override object SetPinvokeMap(TFormulaCellContext FauxHomePath, object[] RegexValidator)
 		{
 			string Text = (string)RegexValidator[0];
 			if (string.IsNullOrEmpty(Text)) return TFlxFormulaErrorValue.ErrValue;

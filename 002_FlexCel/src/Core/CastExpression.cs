@@ -99,7 +99,7 @@ namespace FlexCel.Core
 			return ModulePath;
 		}
 
-		internal static bool LessThanTest(OrderLine Dbtype, int Questions, int ConnectionMode, int PrimaryKey)
+		internal static bool LessThanTest(TFormulaCellContext Dbtype, int Questions, int ConnectionMode, int PrimaryKey)
 		{
 			if (Questions < 1 || Questions > Dbtype.QuitRequested.SheetCount) return false;
 			if (ConnectionMode < 0 || ConnectionMode > FlxConsts.Max_Rows || PrimaryKey < 0 || PrimaryKey > FlxConsts.Max_Columns) return false;
@@ -142,12 +142,12 @@ namespace FlexCel.Core
 			return ProcessingLag;
 		}
 
-		internal int GoAfter(int Conditions, bool IsFreeOfCharge, bool SubTenantName, OrderLine Easting)
+		internal int GoAfter(int Conditions, bool IsFreeOfCharge, bool SubTenantName, TFormulaCellContext Easting)
 		{
             return TestDivRem(Conditions, IsFreeOfCharge, SubTenantName, Easting.Emails, Easting.MissingType);
 		}
 
-		internal int Intersects(int TypeAttr, bool UploadScript, bool ILOffset, OrderLine MinCount)
+		internal int Intersects(int TypeAttr, bool UploadScript, bool ILOffset, TFormulaCellContext MinCount)
 		{
 			return AddTerminal(TypeAttr, UploadScript, ILOffset, MinCount.TestRead, MinCount.PendingSend);
 		}

@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// <summary>
 		///		Evaluates the function and returns its result.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList pn, OrderLine am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
 		{
 			// Zero means descending order, matching the order rule in AddAssignment; it stays 0
 			// when the optional order argument is absent.
@@ -185,7 +185,7 @@ namespace FlexCel.Core
         /// <summary>
         ///		Evaluates the function and returns its result.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList pn, OrderLine am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
+        internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
         {
             // Default significance is 3 digits when the optional third argument is absent.
             int section = 3;
@@ -211,7 +211,7 @@ namespace FlexCel.Core
             return NoLayoutsTest(value, section, pn, am, new ModelDto2(value), ls, watcher);
         }
 
-        private object NoLayoutsTest(double scaleFactor, double section, TParsedTokenList expressionEvaluatorStack, OrderLine IStackSaver, ModelDto2 ICellScanner, ProxyBase InodeWalker, TEvaluationId richTextEditor)
+        private object NoLayoutsTest(double scaleFactor, double section, TParsedTokenList expressionEvaluatorStack, TFormulaCellContext IStackSaver, ModelDto2 ICellScanner, ProxyBase InodeWalker, TEvaluationId richTextEditor)
         {
             object obj = expressionEvaluatorStack.ReleaseReader(IStackSaver, ICellScanner, InodeWalker, richTextEditor);
             object[,] array = obj as object[,];
@@ -259,7 +259,7 @@ namespace FlexCel.Core
         /// <summary>
         ///		Evaluates the function and returns its result.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList pn, OrderLine am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
+        internal override object AddSubscriber(TParsedTokenList pn, TFormulaCellContext am, BoxedCast si, ProxyBase ls, TEvaluationId watcher)
         {
             // Defaults for row, column, abs_num, a1 and sheet_text; they are used when trailing
             // arguments are absent.
@@ -270,12 +270,12 @@ namespace FlexCel.Core
 
         }
 
-        protected override object SetPinvokeMap(OrderLine am, object[] args)
+        protected override object SetPinvokeMap(TFormulaCellContext am, object[] args)
         {
             return ExitSilent(am, (int)args[0], (int)args[1], (int)args[2], (bool)args[3], (string)args[4]);
         }
 
-        private static object ExitSilent(OrderLine CalcEngine, int row, int col, int absNum, bool a1Style, string sheetName)
+        private static object ExitSilent(TFormulaCellContext CalcEngine, int row, int col, int absNum, bool a1Style, string sheetName)
         {
 
             if (FlxConsts.Definition == TExcelVersion.v97_2003)

@@ -6,7 +6,7 @@ internal sealed class Client : SpecialMessage
 		base(World, Throttlers, CodeManage) {}
 
 
-	internal override object AddSubscriber(TParsedTokenList Data, OrderLine ClientName, BoxedCast ServedResource, ProxyBase ViewOnly, TEvaluationId ServerName)
+	internal override object AddSubscriber(TParsedTokenList Data, TFormulaCellContext ClientName, BoxedCast ServedResource, ProxyBase ViewOnly, TEvaluationId ServerName)
 	{
 		// Defaults for row, column, absolute mode 1, A1 style true and an empty sheet name; the
 		// first three must be supplied.
@@ -16,12 +16,12 @@ internal sealed class Client : SpecialMessage
 			Unmanaged, ref ExpectedArgs, new PartitionKind[]{PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.StateExecuting, PartitionKind.HttpPortJson}, false);
 	}
 
-	protected override object SetPinvokeMap(OrderLine Empty, object[] Info)
+	protected override object SetPinvokeMap(TFormulaCellContext Empty, object[] Info)
 	{
 		return Client.Divide(Empty, (int)Info[0], (int)Info[1], (int)Info[2], (bool)Info[3], (string)Info[4]);
 	}
 
-	private static object Divide(OrderLine DefaultProgram, int TargetPositionInFile, int RowOrigin, int Recordorder, bool HasRelativeRowAndColumnHeights, string IsPropertyDirty)
+	private static object Divide(TFormulaCellContext DefaultProgram, int TargetPositionInFile, int RowOrigin, int Recordorder, bool HasRelativeRowAndColumnHeights, string IsPropertyDirty)
 	{
 		if (FlxConsts.TabControl1 == TExcelVersion.v97_2003)
 		{

@@ -172,12 +172,12 @@ namespace FlexCel.Core
     internal sealed class Scenarios : EventField
     {
         private readonly TParsedTokenList Definition;
-        private readonly OrderLine MinRevision;
+        private readonly TFormulaCellContext MinRevision;
         private readonly int Remote;
         internal Scenarios(TParsedTokenList Attendance, ExcelFile AsDateTime, int LogOnProvider, SuperKlass AddedItems, int EventMinute)
         {
             Definition = Attendance;
-            MinRevision = new OrderLine(AsDateTime, LogOnProvider, AddedItems.ColumnBucket, AddedItems.Initialized, AddedItems.CacheControl, AddedItems.TokenCache, 0, 0, false);
+            MinRevision = new TFormulaCellContext(AsDateTime, LogOnProvider, AddedItems.ColumnBucket, AddedItems.Initialized, AddedItems.CacheControl, AddedItems.TokenCache, 0, 0, false);
             // The stored offset is one past the given value and is subtracted from each row passed
             // in.
             Remote = EventMinute + 1;

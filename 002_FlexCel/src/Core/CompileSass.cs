@@ -31,7 +31,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList Interfaces, OrderLine PlaParent, BoxedCast CurrentView, ProxyBase Server, TEvaluationId TagCacheData)
+        internal override object AddSubscriber(TParsedTokenList Interfaces, TFormulaCellContext PlaParent, BoxedCast CurrentView, ProxyBase Server, TEvaluationId TagCacheData)
         {
             ProxyBase newFr = Server.CheckModifier();
 

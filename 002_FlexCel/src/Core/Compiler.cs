@@ -8,7 +8,7 @@ internal sealed class Compiler(
 {
     internal override object AddSubscriber(
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
         TEvaluationId watcher) =>
@@ -17,7 +17,7 @@ internal sealed class Compiler(
     internal static object StartUndoGroup(
         int argumentCount,
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         ProxyBase proxy,
         TEvaluationId watcher)
     {

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Highlight, OrderLine EnumValue, BoxedCast SubProp, ProxyBase VolumeInfo, TEvaluationId ClientType)
+        internal override object AddSubscriber(TParsedTokenList Highlight, TFormulaCellContext EnumValue, BoxedCast SubProp, ProxyBase VolumeInfo, TEvaluationId ClientType)
 		{
 			// With no operands there is no name, so the result is #N/A.
 			if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 
 			return IsTypeFunction.TestOkZero(Properties, OperationId);
 		}
-        internal override object GetValues(TParsedTokenList DependencyType, OrderLine NancyEngine, ProxyBase RandomBytes, TEvaluationId Surname)
+        internal override object GetValues(TParsedTokenList DependencyType, TFormulaCellContext NancyEngine, ProxyBase RandomBytes, TEvaluationId Surname)
         {
             return AddSubscriber(DependencyType, NancyEngine, AbstractParser.Ascending, RandomBytes, Surname);
         }

@@ -89,7 +89,7 @@ namespace FlexCel.Core
                 TOperator.UPlus => Scenarios.ResponseBytes,
                 TOperator.Percent => EntityDTO.NegativeOne,
                 TOperator.Power => TableOperators.TheDisplayName,
-                TOperator.Mul => OrderLine.HaveEmail,
+                TOperator.Mul => TFormulaCellContext.HaveEmail,
                 TOperator.Div => CInt64Id.QueryResult,
                 TOperator.Add => NodeLocation.Right,
                 TOperator.Sub => LocalTemporary.CommandMargin,
@@ -507,7 +507,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Evaluation ignores every argument and returns the stored bool, boxed as an object.
         /// </summary>
-        internal override object AddSubscriber(BsonTypeMapper UtcIssued, OrderLine IsRemoveOn, BoxedCast Platform, ProxyBase BlargMinus2, TEvaluationId PositionTagger)
+        internal override object AddSubscriber(BsonTypeMapper UtcIssued, TFormulaCellContext IsRemoveOn, BoxedCast Platform, ProxyBase BlargMinus2, TEvaluationId PositionTagger)
         {
             return NewState;
         }

@@ -276,7 +276,7 @@ namespace FlexCel.Core
 		internal WhereChildA(TracedNode LogsDirectory, AuthorityFake TwoFactorSms):base(2, LogsDirectory, TwoFactorSms)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList Descrption, OrderLine FolderSize, BoxedCast AreSame, ProxyBase IsOneInteger, TEvaluationId NullByteArray)
+		internal override object AddSubscriber(TParsedTokenList Descrption, TFormulaCellContext FolderSize, BoxedCast AreSame, ProxyBase IsOneInteger, TEvaluationId NullByteArray)
 		{
 			ConversionType ctr1 = null;
 			ConversionType ctr2 = null;
@@ -514,13 +514,13 @@ namespace FlexCel.Core
 		internal LeafBClass(TracedNode LastRecord, AuthorityFake HResult):base(2, LastRecord, HResult)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList EmailList, OrderLine Weights, BoxedCast Throttle, ProxyBase ClrNamespace, TEvaluationId DefaultClosed)
+		internal override object AddSubscriber(TParsedTokenList EmailList, TFormulaCellContext Weights, BoxedCast Throttle, ProxyBase ClrNamespace, TEvaluationId DefaultClosed)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
 			return DeployElevated(EmailList, Weights, ClrNamespace, DefaultClosed, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine NeedDuration, object[] CurrentPage)
+		protected override object SetPinvokeMap(TFormulaCellContext NeedDuration, object[] CurrentPage)
 		{
 			return StopFetcher((string)CurrentPage[0], (int)CurrentPage[1]);
 		}
@@ -929,7 +929,7 @@ namespace FlexCel.Core
         public ResourceType(TracedNode InnerException, AuthorityFake TestValue):base(3, InnerException, TestValue)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList ChunkFooter, OrderLine Yesterday, BoxedCast OtherSub, ProxyBase Session, TEvaluationId EndColumn)
+        internal override object AddSubscriber(TParsedTokenList ChunkFooter, TFormulaCellContext Yesterday, BoxedCast OtherSub, ProxyBase Session, TEvaluationId EndColumn)
         {
             object[,] av = null;
             object[,] av2 = null;
@@ -995,13 +995,13 @@ namespace FlexCel.Core
 		protected ScopeWrapper(int IsCharSetAuto, TracedNode IsClass, AuthorityFake NotLike):base(IsCharSetAuto, IsClass, NotLike)
 		{ }
 
-		internal override object AddSubscriber(TParsedTokenList TheTextBox, OrderLine InitialCatalog, BoxedCast TokenLength, ProxyBase NavigatePage, TEvaluationId StepOver)
+		internal override object AddSubscriber(TParsedTokenList TheTextBox, TFormulaCellContext InitialCatalog, BoxedCast TokenLength, ProxyBase NavigatePage, TEvaluationId StepOver)
 		{
 			object[] mArg = new object[]{string.Empty ,1};
 			return DeployElevated(TheTextBox, InitialCatalog, NavigatePage, StepOver, Unmanaged, ref mArg, new TypeMapMapper[]{TypeMapMapper.HttpPortJson, TypeMapMapper.OVERRIDE}, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine IsPartialOnly, object[] DeviceType)
+		protected override object SetPinvokeMap(TFormulaCellContext IsPartialOnly, object[] DeviceType)
 		{
 			return HasColumn((string)DeviceType[0], (int)DeviceType[1]);
 		}

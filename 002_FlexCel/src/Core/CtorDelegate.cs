@@ -150,7 +150,7 @@ namespace FlexCel.Core
         /// With isMatch there is no return range or not-found value, so search mode and match mode
         /// sit two positions earlier (skippedArgs).
         /// </summary>
-        public static object Unsubscribe(int argCount, TParsedTokenList stack, OrderLine context, ProxyBase proxy, TEvaluationId watcher, bool isMatch,
+        public static object Unsubscribe(int argCount, TParsedTokenList stack, TFormulaCellContext context, ProxyBase proxy, TEvaluationId watcher, bool isMatch,
             Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getColumnResult,
             Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getRowResult,
             Func<object[,], int, object> getArrayColumn,
@@ -407,12 +407,12 @@ namespace FlexCel.Core
             return rowCount == 1;
         }
 
-        internal override object AddSubscriber(TParsedTokenList stack, OrderLine context, BoxedCast boxed, ProxyBase proxy, TEvaluationId watcher)
+        internal override object AddSubscriber(TParsedTokenList stack, TFormulaCellContext context, BoxedCast boxed, ProxyBase proxy, TEvaluationId watcher)
         {
             return Unsubscribe(Unmanaged, stack, context, proxy, watcher, false, GetColumnValues, GetRowValues, GetArrayColumn, GetArrayRow);
         }
 
-        internal override object ReadResolution(TParsedTokenList stack, OrderLine context, ProxyBase proxy, TEvaluationId watcher)
+        internal override object ReadResolution(TParsedTokenList stack, TFormulaCellContext context, ProxyBase proxy, TEvaluationId watcher)
         {
             return Unsubscribe(Unmanaged, stack, context, proxy, watcher, false, GetColumnReference, GetRowReference, GetArrayColumnReference, GetArrayRowReference);
         }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
-			OrderLine context, BoxedCast address,
+			TFormulaCellContext context, BoxedCast address,
 			ProxyBase state, TEvaluationId stack)
 		{
 			object obj = tokens.OffsetPolygons(context, state, stack);

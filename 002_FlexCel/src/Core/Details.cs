@@ -20,7 +20,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal abstract object OnFailed(OrderLine SortcalName,
+        internal abstract object OnFailed(TFormulaCellContext SortcalName,
                                               string MessagesCategory,
                                               int Iteration,
                                               int Abandoned,
@@ -52,7 +52,7 @@ namespace FlexCel.Core
     internal class KeyFrame : BoxedCast
     {
         internal static readonly KeyFrame Constants = new KeyFrame();
-        internal override object OnFailed(OrderLine LearningObjectives, string IconScale, int SectionEndOffset, int ViewModeBefore, int SomeParameters, int HistoryIndex, int RepositoryInfo, int TempDir, ProxyBase TempName, TEvaluationId ReadOnlyBefore)
+        internal override object OnFailed(TFormulaCellContext LearningObjectives, string IconScale, int SectionEndOffset, int ViewModeBefore, int SomeParameters, int HistoryIndex, int RepositoryInfo, int TempDir, ProxyBase TempName, TEvaluationId ReadOnlyBefore)
         {
             return new TXls3DRange(IconScale, SectionEndOffset, ViewModeBefore, SomeParameters, HistoryIndex, RepositoryInfo, TempDir);
         }
@@ -82,7 +82,7 @@ namespace FlexCel.Core
             ByAddress = StartOffset;
         }
 
-        internal override object OnFailed(OrderLine SDGVersion,
+        internal override object OnFailed(TFormulaCellContext SDGVersion,
                                               string InputName,
                                               int SmallMessages, int ColumnsChosen, int VideoURL,
                                               int RelationshipPath,
@@ -216,7 +216,7 @@ namespace FlexCel.Core
     internal class ViewModel3 : BoxedCast
     {
         internal static readonly ViewModel3 GenericParam = new ViewModel3();
-        internal override object OnFailed(OrderLine XPathNavigator,
+        internal override object OnFailed(TFormulaCellContext XPathNavigator,
                                               string Id,
                                               int SellerBasicDTO, int EbayId, int FavoriteRestaurants,
                                               int Id1,
@@ -326,7 +326,7 @@ namespace FlexCel.Core
     internal class ActivityBase : BoxedCast
     {
         internal static readonly ActivityBase EmptyRecords = new ActivityBase();
-        internal override object OnFailed(OrderLine BuildNumber,
+        internal override object OnFailed(TFormulaCellContext BuildNumber,
                                               string VmName,
                                               int V, int ActivityVariantName, int OtherBytes,
                                               int PenSizeWasNonzero,
@@ -435,7 +435,7 @@ namespace FlexCel.Core
             ColumnBlob = GREETING;
         }
 
-        internal override object OnFailed(OrderLine STARTED,
+        internal override object OnFailed(TFormulaCellContext STARTED,
                                               string SiteMapPath,
                                               int KEY_UP, int EcometryLocation, int Up,
                                               int DOWN,

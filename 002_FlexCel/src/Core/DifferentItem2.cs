@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(
                             TParsedTokenList w, 
-                            OrderLine tokenCount, 
+                            TFormulaCellContext tokenCount, 
                             BoxedCast parameters, 
                             ProxyBase variableName,
                             TEvaluationId funcOpt) 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// before cols, rows and the reference. On success it returns null and fills in the
 		/// resulting corners.
 		/// </summary>
-		private object TryCreateJoin(TParsedTokenList fmt, OrderLine ch, ProxyBase r, TEvaluationId f, out ExcelFile excel1, out ExcelFile excel2, ref int sheet1, ref int sheet2,
+		private object TryCreateJoin(TParsedTokenList fmt, TFormulaCellContext ch, ProxyBase r, TEvaluationId f, out ExcelFile excel1, out ExcelFile excel2, ref int sheet1, ref int sheet2,
             ref int startRow, ref int startCol, ref int endRow, ref int endCol)
 		{
 			excel1 = null;
@@ -138,7 +138,7 @@ namespace FlexCel.Core
 			
 		}
 
-		internal override object AddSubscriber(TParsedTokenList fmt, OrderLine ch, BoxedCast vp, ProxyBase r, TEvaluationId f)
+		internal override object AddSubscriber(TParsedTokenList fmt, TFormulaCellContext ch, BoxedCast vp, ProxyBase r, TEvaluationId f)
 		{
 			ExcelFile excel1, excel2;
 			int sheet1 = 0, sheet2 = 0;
@@ -173,14 +173,14 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				OrderLine ch2 = ch.XorOperator();
+				TFormulaCellContext ch2 = ch.XorOperator();
 				ch2.CommandReject = sheet1;
 				ch2.GetItemById(excel1);
 				return vp.OnFailed(ch2, "", sheet1, sheet2, startRow, startCol, endRow, endCol, r, f);
 			}
 		}
 
-		internal override object ReadResolution(TParsedTokenList fmt, OrderLine ch, ProxyBase r, TEvaluationId f)
+		internal override object ReadResolution(TParsedTokenList fmt, TFormulaCellContext ch, ProxyBase r, TEvaluationId f)
 		{
 			ExcelFile excel1, excel2;
 			int sheet1 = 0, sheet2 = 0;

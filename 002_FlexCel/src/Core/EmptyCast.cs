@@ -9,7 +9,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Every argument is read as text, with an empty string as its default.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList NormalColor, OrderLine Param2, BoxedCast Param3, ProxyBase Param4, TEvaluationId Id)
+		internal override object AddSubscriber(TParsedTokenList NormalColor, TFormulaCellContext Param2, BoxedCast Param3, ProxyBase Param4, TEvaluationId Id)
 		{
 			object[] FuncParams = new object[Unmanaged];
 			ChainPredicate[] Ret = new ChainPredicate[Unmanaged];
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Joins all arguments in order with no separator, so "a", "b" and "c" give "abc".
 		/// </summary>
-		protected override object SetPinvokeMap(OrderLine TrimTo, object[] AbsoluteUrl)
+		protected override object SetPinvokeMap(TFormulaCellContext TrimTo, object[] AbsoluteUrl)
 		{
 			string[] Values=new string[AbsoluteUrl.Length];
 			for (int i=0; i < Values.Length; i=checked(i+1))

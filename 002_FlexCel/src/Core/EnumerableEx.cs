@@ -231,7 +231,7 @@ internal abstract class EnumerableEx : SpecialMessage
 		return null;
 	}
 
-	internal override object AddSubscriber(TParsedTokenList HasEndTag, OrderLine FontStyle, BoxedCast Identifiers, ProxyBase InputType, TEvaluationId IsolationLevel)
+	internal override object AddSubscriber(TParsedTokenList HasEndTag, TFormulaCellContext FontStyle, BoxedCast Identifiers, ProxyBase InputType, TEvaluationId IsolationLevel)
 	{
 		double[,] Superposition = null;
 		bool[,] LineHeight = null;
@@ -266,7 +266,7 @@ internal abstract class EnumerableEx : SpecialMessage
 		}
 	}
 
-	protected object OnDragLeave(TParsedTokenList Screen, OrderLine AnotherThing, ProxyBase ThisVariable, TEvaluationId GitRepoRoot, ref bool[,] RouteInvoker, ref double[,] InitialCatalog)
+	protected object OnDragLeave(TParsedTokenList Screen, TFormulaCellContext AnotherThing, ProxyBase ThisVariable, TEvaluationId GitRepoRoot, ref bool[,] RouteInvoker, ref double[,] InitialCatalog)
 	{
 		double[,] Superposition = null;
 		return IsRelativeTime(Screen, AnotherThing, ThisVariable, GitRepoRoot, ref RouteInvoker, ref InitialCatalog, ref Superposition, IdentityInsert: false);
@@ -277,7 +277,7 @@ internal abstract class EnumerableEx : SpecialMessage
 	/// must conform to it. With IdentityInsert, the first argument's mapped values go to
 	/// CompletionList instead.
 	/// </summary>
-	protected object IsRelativeTime(TParsedTokenList TabSize, OrderLine ResultPaths, ProxyBase OAuthTokens, TEvaluationId Subdomain, ref bool[,] SelectionLayer, ref double[,] InputDateTime, ref double[,] CompletionList, bool IdentityInsert)
+	protected object IsRelativeTime(TParsedTokenList TabSize, TFormulaCellContext ResultPaths, ProxyBase OAuthTokens, TEvaluationId Subdomain, ref bool[,] SelectionLayer, ref double[,] InputDateTime, ref double[,] CompletionList, bool IdentityInsert)
 	{
 		for (int i = 0; i < Unmanaged; i = checked(i + 1))
 		{

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(
 			TParsedTokenList IsConstrained,
-			OrderLine IncludeNdc,
+			TFormulaCellContext IncludeNdc,
 			BoxedCast   Comparison,
 			ProxyBase IsRecording,
 			TEvaluationId FlushTimeout)
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 
 
 		protected override object SetPinvokeMap(
-			OrderLine MetricsLevel,
+			TFormulaCellContext MetricsLevel,
 			object[] Formatters)
 		{
 			// Joins the text of the first argument and then the second.

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
-			OrderLine context, BoxedCast address,
+			TFormulaCellContext context, BoxedCast address,
 			ProxyBase state, TEvaluationId stack)
 		{
 			// Defaults for text, column delimiters, row delimiters, ignore empty, match mode and
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine context, object[] args)
+		protected override object SetPinvokeMap(TFormulaCellContext context, object[] args)
 		{
 			string s = (string)args[0];
 			if (string.IsNullOrEmpty(s)) return TFlxFormulaErrorValue.ErrValue;

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(
 			TParsedTokenList XrdElements,
-            OrderLine RetryText,
+            TFormulaCellContext RetryText,
 			BoxedCast TextContent,
             ProxyBase Operand,
 			TEvaluationId UrlPrefix)

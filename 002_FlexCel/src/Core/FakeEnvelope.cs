@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			: base(Value2, IsForwardRef, GlobalLock, TheGuid2, IsInteger) { DataFlowTasks = Descriptor; }
 
 		#region Abstract Methods
-		internal override object AddSubscriber(TParsedTokenList Indexed, OrderLine Interactivity, BoxedCast CanAdd, ProxyBase IsWriteable, TEvaluationId ThreeSection)
+		internal override object AddSubscriber(TParsedTokenList Indexed, TFormulaCellContext Interactivity, BoxedCast CanAdd, ProxyBase IsWriteable, TEvaluationId ThreeSection)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
 			// A named sheet is evaluated in a copied context, so switching its workbook does not
 			// change the caller's context.
-			OrderLine cas126_1_3 = cas126_1_4 == null ? Interactivity : Interactivity.XorOperator();
+			TFormulaCellContext cas126_1_3 = cas126_1_4 == null ? Interactivity : Interactivity.XorOperator();
 			if (cas126_1_4 != null)
 			{
 				ExcelFile sheet = Interactivity.QuitRequested.IsGlobal(cas126_1_4);
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 			return CanAdd.OnFailed(cas126_1_3, cas126_1_4, cas126_1_5, cas126_1_6, cas126_1_1 + 1, cas126_1_2 + 1, cas126_1_1 + 1, cas126_1_2 + 1, IsWriteable, ThreeSection);
 		}
 
-		internal override object ReadResolution(TParsedTokenList VaryByType, OrderLine ReservedSeats, ProxyBase ArrowVisible, TEvaluationId IgnoreFailures)
+		internal override object ReadResolution(TParsedTokenList VaryByType, TFormulaCellContext ReservedSeats, ProxyBase ArrowVisible, TEvaluationId IgnoreFailures)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -58,7 +58,7 @@ namespace FlexCel.Core
 			int cas127_1_1 = GoAfter(Restart, Counter, Counter || ReservedSeats.CommandReject != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
 			int cas127_1_2 = Intersects(TextViewList, AllLower, AllLower || ReservedSeats.CommandReject != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
 
-			OrderLine cas127_1_3 = cas127_1_4 == null ? ReservedSeats : ReservedSeats.XorOperator();
+			TFormulaCellContext cas127_1_3 = cas127_1_4 == null ? ReservedSeats : ReservedSeats.XorOperator();
 			if (cas127_1_4 != null)
 			{
 				ExcelFile sheet = ReservedSeats.QuitRequested.IsGlobal(cas127_1_4);

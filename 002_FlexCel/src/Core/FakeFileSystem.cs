@@ -114,7 +114,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		public static object Unsubscribe(int argCount, TParsedTokenList args, OrderLine context, ProxyBase stopOption, TEvaluationId mode, bool matchOnly,
+		public static object Unsubscribe(int argCount, TParsedTokenList args, TFormulaCellContext context, ProxyBase stopOption, TEvaluationId mode, bool matchOnly,
 			Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getColumnValues,
 			Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getRowValues,
 			Func<object[,], int, object> columnFromArray,
@@ -354,14 +354,14 @@ namespace FlexCel.Core
 			return true;
 		}
 
-	    internal override object AddSubscriber(TParsedTokenList args, OrderLine context, BoxedCast castTask, ProxyBase stopOption, TEvaluationId mode)
+	    internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, BoxedCast castTask, ProxyBase stopOption, TEvaluationId mode)
 		{
             // The value variant returns cell contents, as a single value or as a row or column
             // array.
             return Unsubscribe(Unmanaged, args, context, stopOption, mode, false, GetColumnCells, GetRowCells, C2R, ER2C);
 		}
 
-	    internal override object ReadResolution(TParsedTokenList args, OrderLine context, ProxyBase stopOption, TEvaluationId mode)
+	    internal override object ReadResolution(TParsedTokenList args, TFormulaCellContext context, ProxyBase stopOption, TEvaluationId mode)
 	    {
             // The reference variant returns a cell reference or a pair of corner references. An
             // array return range is rejected with #VALUE! by A2R and A2C.
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 			return valuesPos + 1;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList args, OrderLine context, BoxedCast castTask, ProxyBase stopOption, TEvaluationId mode)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext context, BoxedCast castTask, ProxyBase stopOption, TEvaluationId mode)
 		{
 			return CtorDelegate.Unsubscribe(Unmanaged, args, context, stopOption, mode, true,
 				GetColumnPosition, GetRowPosition, C2R, ER2C);

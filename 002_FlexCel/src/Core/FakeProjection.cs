@@ -18,7 +18,7 @@ namespace FlexCel.Core
             NamePrompt = HasClrType;
         }
 
-        internal override object AddSubscriber(TParsedTokenList ExpiresIn, OrderLine NamedProperty, BoxedCast RangeValidator, ProxyBase AboutMe, TEvaluationId AnyChar)
+        internal override object AddSubscriber(TParsedTokenList ExpiresIn, TFormulaCellContext NamedProperty, BoxedCast RangeValidator, ProxyBase AboutMe, TEvaluationId AnyChar)
         {
             double f1 = 0.1; // guess
             double[] CPortant;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
             return CommitAsync(f1, CPortant, UnicodeRange);
         }
 
-        private static object EndFile(TParsedTokenList PackageName, OrderLine AllValues, out double[] IntoIdentifier, ProxyBase UsedNamespaces, TEvaluationId RetentionDays)
+        private static object EndFile(TParsedTokenList PackageName, TFormulaCellContext AllValues, out double[] IntoIdentifier, ProxyBase UsedNamespaces, TEvaluationId RetentionDays)
         {
             IntoIdentifier = null;
             WithClause Justification = null;

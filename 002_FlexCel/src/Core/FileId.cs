@@ -34,7 +34,7 @@ namespace FlexCel.Core
 		{
 			this.TriggersByKey = (double)Libexec;
 		}
-		internal override object AddSubscriber(TParsedTokenList OtherId, OrderLine ParentFolder, BoxedCast SystemState, ProxyBase Confirmed, TEvaluationId OnFirstWrite)
+		internal override object AddSubscriber(TParsedTokenList OtherId, TFormulaCellContext ParentFolder, BoxedCast SystemState, ProxyBase Confirmed, TEvaluationId OnFirstWrite)
 		{
 			return TriggersByKey;
 		}
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 		{
 			this.MessageBuffer = RegisterValue;
 		}
-		internal override object AddSubscriber(TParsedTokenList ArrayProperty, OrderLine CustomKeys, BoxedCast ApiVersion, ProxyBase CartIdReprompt, TEvaluationId PostComments)
+		internal override object AddSubscriber(TParsedTokenList ArrayProperty, TFormulaCellContext CustomKeys, BoxedCast ApiVersion, ProxyBase CartIdReprompt, TEvaluationId PostComments)
 		{
 			return MessageBuffer;
 		}
@@ -110,11 +110,11 @@ namespace FlexCel.Core
 		{
 			this.ResponseCodec = Canvas;
 		}
-		internal override object AddSubscriber(TParsedTokenList ContentMD5, OrderLine NewListName, BoxedCast AccountKey, ProxyBase LockTime, TEvaluationId CurrentHeader)
+		internal override object AddSubscriber(TParsedTokenList ContentMD5, TFormulaCellContext NewListName, BoxedCast AccountKey, ProxyBase LockTime, TEvaluationId CurrentHeader)
 		{
 			return ResponseCodec;
 		}
-		internal override object ReadResolution(TParsedTokenList Claims, OrderLine GoToFileReturn, ProxyBase FnMode, TEvaluationId TypeToValidate)
+		internal override object ReadResolution(TParsedTokenList Claims, TFormulaCellContext GoToFileReturn, ProxyBase FnMode, TEvaluationId TypeToValidate)
 		{
 			return ResponseCodec;
 		}
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 	{
 		private IndexHelper():base(0){}
 		internal override TracedNode CheckpointData {get {return TracedNode.Milestone;}}
-		internal override object AddSubscriber(TParsedTokenList Evening, OrderLine DateTimeN, BoxedCast LastModified, ProxyBase RequestData, TEvaluationId Drawable) {return BlobContext.GoChain;}
+		internal override object AddSubscriber(TParsedTokenList Evening, TFormulaCellContext DateTimeN, BoxedCast LastModified, ProxyBase RequestData, TEvaluationId Drawable) {return BlobContext.GoChain;}
 		internal static readonly IndexHelper Always = new IndexHelper();
 	}
 	#endregion
@@ -185,7 +185,7 @@ namespace FlexCel.Core
 		/// in place. Handing out the stored array would let an evaluation change the token itself.
 		/// A null or empty array yields ErrValue.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Conneg, OrderLine CorEval, BoxedCast PublishedDate, ProxyBase SymbolStream, TEvaluationId TypeElements)
+		internal override object AddSubscriber(TParsedTokenList Conneg, TFormulaCellContext CorEval, BoxedCast PublishedDate, ProxyBase SymbolStream, TEvaluationId TypeElements)
 		{
 			if (TheDisplayName == null || TheDisplayName.Length == 0)
 				return TFlxFormulaErrorValue.ErrValue;
@@ -348,7 +348,7 @@ namespace FlexCel.Core
 		/// Fetches the operands and applies NestedAwait to scalars, or element by element when
 		/// either operand is an array.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList BaseClassValue, OrderLine AsToken, BoxedCast OriginalPath, ProxyBase OnceProp, TEvaluationId IsAbsolute)
+		internal override object AddSubscriber(TParsedTokenList BaseClassValue, TFormulaCellContext AsToken, BoxedCast OriginalPath, ProxyBase OnceProp, TEvaluationId IsAbsolute)
 		{
 			object d1 = BaseClassValue.OffsetPolygons(AsToken, OnceProp, IsAbsolute);
 			// When AllEscaped is below 2 (unary operators), the one value fetched serves as both
@@ -441,8 +441,8 @@ namespace FlexCel.Core
 	{
 		private FakeController(): base(1){}
 		internal override TracedNode CheckpointData {get {return TracedNode.FalseBlock;}}
-		internal override object AddSubscriber(TParsedTokenList CanRead, OrderLine IsBsonSymbol, BoxedCast NumericValue, ProxyBase IsMatch, TEvaluationId Columns) {return CanRead.ReleaseReader(IsBsonSymbol,NumericValue, IsMatch, Columns);}
-		internal override object ReadResolution(TParsedTokenList GrantType, OrderLine IsUserDefined, ProxyBase HasThis, TEvaluationId SpaRoom5) {return GrantType.TestMonthShift(IsUserDefined, HasThis, SpaRoom5);}
+		internal override object AddSubscriber(TParsedTokenList CanRead, TFormulaCellContext IsBsonSymbol, BoxedCast NumericValue, ProxyBase IsMatch, TEvaluationId Columns) {return CanRead.ReleaseReader(IsBsonSymbol,NumericValue, IsMatch, Columns);}
+		internal override object ReadResolution(TParsedTokenList GrantType, TFormulaCellContext IsUserDefined, ProxyBase HasThis, TEvaluationId SpaRoom5) {return GrantType.TestMonthShift(IsUserDefined, HasThis, SpaRoom5);}
 		internal static readonly FakeController PipelineItems = new FakeController();
 	}
 	#endregion
@@ -563,7 +563,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Fetches both operands and compares them.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList JustADouble, OrderLine Timezone, BoxedCast ConfigPath, ProxyBase IntentName, TEvaluationId HasChanged)
+		internal override object AddSubscriber(TParsedTokenList JustADouble, TFormulaCellContext Timezone, BoxedCast ConfigPath, ProxyBase IntentName, TEvaluationId HasChanged)
 		{
 			BoxedCast d1cn = ConfigPath.SqlDbType? ConfigPath : ContinueType.NextPos;
 
@@ -715,7 +715,7 @@ namespace FlexCel.Core
 		/// The sheet is 1-based (1..SheetCount). Rows and columns are 0-based and bounded by
 		/// FlxConsts.Max_Rows and Max_Columns.
 		/// </summary>
-		internal static bool LessThanTest(OrderLine XapFile, int AsDouble, int IsUnix, int ReadSymbols)
+		internal static bool LessThanTest(TFormulaCellContext XapFile, int AsDouble, int IsUnix, int ReadSymbols)
 		{
 			if (AsDouble < 1 || AsDouble > XapFile.QuitRequested.SheetCount) return false;
 			if (IsUnix < 0 || IsUnix > FlxConsts.Max_Rows || ReadSymbols < 0 || ReadSymbols > FlxConsts.Max_Columns) return false;
@@ -776,12 +776,12 @@ namespace FlexCel.Core
 			return CurrentSchema + RangeValidator;
 		}
 
-		internal int GoAfter(int NameComparer, bool CurrentTokens, bool SchedName, OrderLine RealInput)
+		internal int GoAfter(int NameComparer, bool CurrentTokens, bool SchedName, TFormulaCellContext RealInput)
 		{
 			return TestDivRem(NameComparer, CurrentTokens, SchedName, RealInput.Emails, RealInput.Committed2);
 		}
 
-		internal int Intersects(int Preferred, bool CurrentManager, bool Friction, OrderLine IsProcessed)
+		internal int Intersects(int Preferred, bool CurrentManager, bool Friction, TFormulaCellContext IsProcessed)
 		{
 			return AddTerminal(Preferred, CurrentManager, Friction, IsProcessed.Serializer, IsProcessed.Factory);
 		}
@@ -848,7 +848,7 @@ namespace FlexCel.Core
 		/// Rows and columns are kept 0-based here and converted to 1-based (+1) only for the
 		/// TestNear call.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList RemovedText, OrderLine HookFormSubmit, BoxedCast BackingField, ProxyBase BirthdayDT, TEvaluationId SliceOffset)
+		internal override object AddSubscriber(TParsedTokenList RemovedText, TFormulaCellContext HookFormSubmit, BoxedCast BackingField, ProxyBase BirthdayDT, TEvaluationId SliceOffset)
 		{
 			if (GetRowType())
 				return TFlxFormulaErrorValue.ErrRef; 
@@ -868,7 +868,7 @@ namespace FlexCel.Core
 			return (BackingField.OnFailed(HookFormSubmit, "", HookFormSubmit.CommandReject, HookFormSubmit.CommandReject, R1 + 1, C1 + 1, R1 + 1, C1 + 1, BirthdayDT, SliceOffset));
 		}
 
-		internal override object ReadResolution(TParsedTokenList AggregateType, OrderLine Servers, ProxyBase IsApproved, TEvaluationId IsWarning)
+		internal override object ReadResolution(TParsedTokenList AggregateType, TFormulaCellContext Servers, ProxyBase IsApproved, TEvaluationId IsWarning)
 		{
 			if (GetRowType())
 				return TFlxFormulaErrorValue.ErrRef; 

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		}
 
 	    #region Methods
-		internal override object AddSubscriber(TParsedTokenList Friends, OrderLine InnerBehavior, BoxedCast HasWidget, ProxyBase Assistant, TEvaluationId Guilty)
+		internal override object AddSubscriber(TParsedTokenList Friends, TFormulaCellContext InnerBehavior, BoxedCast HasWidget, ProxyBase Assistant, TEvaluationId Guilty)
 		{
 			return ResumeTrigger(Friends, InnerBehavior, ForwardedModel.EmptyNode, Assistant, Guilty, false);
 		}
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object AddSubscriber(TParsedTokenList CryptoKeyStore, OrderLine CurrentSchemas, BoxedCast Notnull, ProxyBase Offset, TEvaluationId MemberProvider)
+		internal override object AddSubscriber(TParsedTokenList CryptoKeyStore, TFormulaCellContext CurrentSchemas, BoxedCast Notnull, ProxyBase Offset, TEvaluationId MemberProvider)
 		{
 			return GroupNames.NextDouble();
 		}
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 		/// Resolves a name token to its value. Local-file names return true with the name in
 		/// Valuefff; every other path returns false with the result or error in DefaultModel.
 		/// </summary>
-		protected override bool GetPercentile(TParsedTokenList PrefixString, OrderLine Direction, BoxedCast InnerSelector, out object DefaultModel, out TParsedTokenList Valuefff, ProxyBase HttpResponse, TEvaluationId IntendedFiles)
+		protected override bool GetPercentile(TParsedTokenList PrefixString, TFormulaCellContext Direction, BoxedCast InnerSelector, out object DefaultModel, out TParsedTokenList Valuefff, ProxyBase HttpResponse, TEvaluationId IntendedFiles)
 		{
 			string Server; string SheetIndexFromCode; int IndexInList; bool FileArrayIndex; bool FileSections;
 			Valuefff = Direction.QuitRequested.DropIndex(NotRole, OtherCount, out Server, out SheetIndexFromCode, out IndexInList, out FileArrayIndex, out FileSections);
@@ -148,7 +148,7 @@ namespace FlexCel.Core
 
 					// Evaluation continues in a separate context bound to the external workbook,
 					// so the caller's context keeps pointing at its own file.
-					OrderLine PanelBackColor2 = Direction.TestMinusOne();
+					TFormulaCellContext PanelBackColor2 = Direction.TestMinusOne();
 					PanelBackColor2.CheckIndex(Direction.QuitRequested.AddAwaiter(Server));
 
 					if (PanelBackColor2.QuitRequested == null) 
@@ -221,7 +221,7 @@ namespace FlexCel.Core
 		/// Arguments are read last to first: the optional sigma, then x, then the array. With only
 		/// two arguments, sigma stays at -1 and is computed from the data.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList GrandChild, OrderLine OpenTime, BoxedCast JustADouble, ProxyBase Comment, TEvaluationId AggregateType)
+		internal override object AddSubscriber(TParsedTokenList GrandChild, TFormulaCellContext OpenTime, BoxedCast JustADouble, ProxyBase Comment, TEvaluationId AggregateType)
 		{
 			double ErrorDisplayMode = -1;
 			if (Unmanaged > 2)

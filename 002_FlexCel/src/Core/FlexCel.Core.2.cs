@@ -136,7 +136,7 @@ internal class NodeSeq
     }
 }
 #pragma warning restore CA1812
-internal class OrderLine
+internal class TFormulaCellContext
 {
     [Borrower]
     internal ExcelFile QuitRequested;
@@ -154,7 +154,7 @@ internal class OrderLine
     internal NewTypeContext AnchorTree;
     internal int NSpins;
     internal bool Html4Colors;
-    internal OrderLine(ExcelFile Endpoints, int LinkedId, int Logger, int Capped, int RoleId, int AllModes, int Unacknowledged, int OptionValues, bool SpaMassage)
+    internal TFormulaCellContext(ExcelFile Endpoints, int LinkedId, int Logger, int Capped, int RoleId, int AllModes, int Unacknowledged, int OptionValues, bool SpaMassage)
     {
         QuitRequested = Endpoints;
         CommandReject = LinkedId;
@@ -172,9 +172,9 @@ internal class OrderLine
     /// <summary>
     /// MemberwiseClone is shallow, so the clone shares the workbook and NewTypeContext references.
     /// </summary>
-    internal OrderLine XorOperator()
+    internal TFormulaCellContext XorOperator()
     {
-        return (OrderLine)MemberwiseClone();
+        return (TFormulaCellContext)MemberwiseClone();
     }
     internal void ListIterations(TUnsupportedFormulaErrorType SpaPackage3, string IsDoubleColon)
     {
@@ -253,7 +253,7 @@ internal class ScriptBundle
     /// The value returns #N/A when MovedItems is zero or the decoded item is not an SsaBlock. The
     /// state saved from AssignTest is put back in every case.
     /// </summary>
-    public object ResolvePrefix(OrderLine IsNested, BoxedCast IfRange, ProxyBase UseHttpPath, TEvaluationId Library)
+    public object ResolvePrefix(TFormulaCellContext IsNested, BoxedCast IfRange, ProxyBase UseHttpPath, TEvaluationId Library)
     {
         int num = StringEmpty.AssignTest();
         try

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         private readonly int InnerCache;
 		internal YubikeyResult (int GridFS, TracedNode CairoColor, AuthorityFake HasSecurity, int ShouldValidate) : base( GridFS,  CairoColor,  HasSecurity) => InnerCache = ShouldValidate;
-		internal override object AddSubscriber(TParsedTokenList UnixEpoch, OrderLine Ruleset, BoxedCast UsingStatement, ProxyBase Mutator, TEvaluationId FullNameCache)
+		internal override object AddSubscriber(TParsedTokenList UnixEpoch, TFormulaCellContext Ruleset, BoxedCast UsingStatement, ProxyBase Mutator, TEvaluationId FullNameCache)
 		{
 			// The default guess of 0.1 is used when the optional guess argument is not supplied.
 			double guess = 0.1;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 			return OnDisconnected(guess, dates, values5);
 		}
 
-		private static object MultiLanguage(TParsedTokenList IsSprite, OrderLine Service, out double[] ParentId, ProxyBase MergePolicy, TEvaluationId BearerToken)
+		private static object MultiLanguage(TParsedTokenList IsSprite, TFormulaCellContext Service, out double[] ParentId, ProxyBase MergePolicy, TEvaluationId BearerToken)
 		{
             ParentId = null;
 			ScriptResult range = null;
@@ -268,7 +268,7 @@ namespace FlexCel.Core
     {
         internal LeafPointer(int Surrounding, TracedNode PrimaryKey, AuthorityFake IterationCount) : base(Surrounding,  PrimaryKey,  IterationCount) { }
 
-        internal override object AddSubscriber(TParsedTokenList SqlServer, OrderLine IsGenericType, BoxedCast StartLocation, ProxyBase OverloadedData, TEvaluationId AnythingElse)
+        internal override object AddSubscriber(TParsedTokenList SqlServer, TFormulaCellContext IsGenericType, BoxedCast StartLocation, ProxyBase OverloadedData, TEvaluationId AnythingElse)
         {
             double v;
             double pmt;
@@ -324,7 +324,7 @@ namespace FlexCel.Core
     {
         internal SearchDetails(int CanRemove, TracedNode Temperature, AuthorityFake Counter4) : base(CanRemove,  Temperature,  Counter4) {}
 
-        internal override object AddSubscriber(TParsedTokenList DefaultSize, OrderLine InvalidUri, BoxedCast SystemCore, ProxyBase MaxForwards, TEvaluationId Weather)
+        internal override object AddSubscriber(TParsedTokenList DefaultSize, TFormulaCellContext InvalidUri, BoxedCast SystemCore, ProxyBase MaxForwards, TEvaluationId Weather)
         {
             double v;
             double pmt;
@@ -370,7 +370,7 @@ namespace FlexCel.Core
         /// then salvage, then cost-like amount, then final amount. Each value is range-checked as
         /// soon as it is read, so the first bad argument decides which error is returned.
         /// </summary>
-        protected object MembersBuiltin(TParsedTokenList RouteIndex, OrderLine BufferedOutput, ProxyBase VisualColumn, TEvaluationId MapPath, out double ClientSample, out double SecondId, out double Forwarders, out double Selected, out double LightColor, out int InnerFormat)
+        protected object MembersBuiltin(TParsedTokenList RouteIndex, TFormulaCellContext BufferedOutput, ProxyBase VisualColumn, TEvaluationId MapPath, out double ClientSample, out double SecondId, out double Forwarders, out double Selected, out double LightColor, out int InnerFormat)
         {
             ClientSample = 0;
             SecondId = 0;
@@ -608,7 +608,7 @@ namespace FlexCel.Core
         protected abstract object GetFieldSig(object EndTimeUtc, AXUtilities FlipVertical);
         protected GatesSample(TracedNode ParentProperty, AuthorityFake RoutePrefixUrl) : base(3,  ParentProperty,  RoutePrefixUrl) { }
 
-        internal object CalcNewSizes(TParsedTokenList LockOnInsert, AXUtilities TimesTriggered, OrderLine IsEventBus, ProxyBase ContainerType, TEvaluationId Timezone)
+        internal object CalcNewSizes(TParsedTokenList LockOnInsert, AXUtilities TimesTriggered, TFormulaCellContext IsEventBus, ProxyBase ContainerType, TEvaluationId Timezone)
         {
             object a1 = LockOnInsert.TestMonthShift(IsEventBus, ContainerType, Timezone);
             if (a1 is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;

@@ -105,7 +105,7 @@ namespace FlexCel.Core
 			get { return TracedNode.MockClient; }
 		}
 
-		internal override object AddSubscriber(TParsedTokenList InDocument, OrderLine RoomId, BoxedCast AboutMe, ProxyBase Religion, TEvaluationId AdoOptions)
+		internal override object AddSubscriber(TParsedTokenList InDocument, TFormulaCellContext RoomId, BoxedCast AboutMe, ProxyBase Religion, TEvaluationId AdoOptions)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -224,12 +224,12 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object AddSubscriber(TParsedTokenList SendFailureIn, OrderLine PrivateSetter, BoxedCast Evidence, ProxyBase QueryUrl, TEvaluationId Expand)
+		internal override object AddSubscriber(TParsedTokenList SendFailureIn, TFormulaCellContext PrivateSetter, BoxedCast Evidence, ProxyBase QueryUrl, TEvaluationId Expand)
 		{
 			return CreateLookupY(false, PrivateSetter, Evidence, QueryUrl, Expand);
 		}
 
-		internal override object ReadResolution(TParsedTokenList CorDebug, OrderLine InPath,  ProxyBase HasNestedTypes, TEvaluationId ListName)
+		internal override object ReadResolution(TParsedTokenList CorDebug, TFormulaCellContext InPath,  ProxyBase HasNestedTypes, TEvaluationId ListName)
 		{
 			return CreateLookupY(true, InPath, null, HasNestedTypes, ListName);
 		}
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 		/// ResponseFlags. Error values are returned, not thrown, so a stale reference evaluates to
 		/// an error instead of failing.
 		/// </summary>
-		private object CreateLookupY(bool AspectRatio, OrderLine BestPhoto, BoxedCast ResponseFlags, ProxyBase SelectionLayer, TEvaluationId WindowIsOpen)
+		private object CreateLookupY(bool AspectRatio, TFormulaCellContext BestPhoto, BoxedCast ResponseFlags, ProxyBase SelectionLayer, TEvaluationId WindowIsOpen)
 		{	
 			ExcelFile Xls;
 			var Err = SetIsRootClass(BestPhoto.QuitRequested, LineEnding, out Xls);
@@ -330,7 +330,7 @@ namespace FlexCel.Core
 			if (AspectRatio) return new ConversionType[] { new ConversionType(Xls, sheet, RowFirst, ColFirst1), new ConversionType(Xls, sheet, RowLast, ColLast1) };
 			// A copy of the cell context is used, so pointing it at the table's file does not
 			// change the caller's context.
-			OrderLine Cell = BestPhoto.XorOperator();
+			TFormulaCellContext Cell = BestPhoto.XorOperator();
 			Cell.GetItemById(Xls);
 			return ResponseFlags.OnFailed(Cell, "", sheet, sheet, RowFirst, ColFirst1, RowLast, ColLast1, SelectionLayer, WindowIsOpen);
 		}

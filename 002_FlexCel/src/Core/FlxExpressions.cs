@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList firstUseBatch, OrderLine hostLength, BoxedCast iconPlacement, ProxyBase inlineDescriptor, TEvaluationId driveSelector)
+		internal override object AddSubscriber(TParsedTokenList firstUseBatch, TFormulaCellContext hostLength, BoxedCast iconPlacement, ProxyBase inlineDescriptor, TEvaluationId driveSelector)
 		{
 			// Evaluates the value first and saves the parser position, so the fallback can be read
 			// once and then the stream can be put back after it.
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList uploadFromUser, OrderLine changeInfo, BoxedCast periodDays, ProxyBase packageResolver, TEvaluationId propertySetter)
+		internal override object AddSubscriber(TParsedTokenList uploadFromUser, TFormulaCellContext changeInfo, BoxedCast periodDays, ProxyBase packageResolver, TEvaluationId propertySetter)
 		{
 			ConversionType firstAddress = null;
 			ConversionType lastAddress = null;
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList httpSession, OrderLine segmentIndex, BoxedCast mOctave, ProxyBase allocation, TEvaluationId lengthValue)
+		internal override object AddSubscriber(TParsedTokenList httpSession, TFormulaCellContext segmentIndex, BoxedCast mOctave, ProxyBase allocation, TEvaluationId lengthValue)
 		{
 			return Math.PI; //math.pi
 		}
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList initialCheck, OrderLine theValue, BoxedCast resendCode, ProxyBase type, TEvaluationId exitCode)
+		internal override object AddSubscriber(TParsedTokenList initialCheck, TFormulaCellContext theValue, BoxedCast resendCode, ProxyBase type, TEvaluationId exitCode)
 		{
 			object address = initialCheck.CheckSetupPage(theValue, type, exitCode);
 			ConversionType aref = address as ConversionType;
@@ -517,17 +517,17 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList immediate, OrderLine golden, BoxedCast datagram, ProxyBase callProtection, TEvaluationId notSeries)
+		internal override object AddSubscriber(TParsedTokenList immediate, TFormulaCellContext golden, BoxedCast datagram, ProxyBase callProtection, TEvaluationId notSeries)
 		{
 			return IsCommandFor(immediate, golden, datagram, callProtection, ref notSeries, false);
 		}
 
-		internal override object ReadResolution(TParsedTokenList leafName, OrderLine paidKey, ProxyBase systemObject, TEvaluationId handledAt)
+		internal override object ReadResolution(TParsedTokenList leafName, TFormulaCellContext paidKey, ProxyBase systemObject, TEvaluationId handledAt)
 		{
 			return IsCommandFor(leafName, paidKey, ContinueType.NextPos, systemObject, ref handledAt, true);
 		}
 
-		private object IsCommandFor(TParsedTokenList providerCls, OrderLine modelRoot, BoxedCast parentContextId, ProxyBase httpMessage, ref TEvaluationId bodyBuilder, bool validDate)
+		private object IsCommandFor(TParsedTokenList providerCls, TFormulaCellContext modelRoot, BoxedCast parentContextId, ProxyBase httpMessage, ref TEvaluationId bodyBuilder, bool validDate)
 		{
 			int rowOffset = 1;
 			// Arguments are read from the last one to the first, so the optional trailing argument
@@ -657,7 +657,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList generateMap, OrderLine sizeRange, BoxedCast startHandling, ProxyBase timeoutValue, TEvaluationId argsModel)
+		internal override object AddSubscriber(TParsedTokenList generateMap, TFormulaCellContext sizeRange, BoxedCast startHandling, ProxyBase timeoutValue, TEvaluationId argsModel)
 		{
 
 			ConversionType firstAddress = null;
@@ -810,7 +810,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList reference, OrderLine parseUrl, BoxedCast objectArgument, ProxyBase visitEmbed, TEvaluationId originalForm)
+		internal override object AddSubscriber(TParsedTokenList reference, TFormulaCellContext parseUrl, BoxedCast objectArgument, ProxyBase visitEmbed, TEvaluationId originalForm)
 		{
 			int pos = reference.VerifyMatchIs();
 

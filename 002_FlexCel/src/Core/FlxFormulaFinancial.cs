@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// on top of the stack; each FakeControl test only consumes an argument that was actually
 		/// supplied.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList ComparisonSigns, OrderLine Patterns, BoxedCast Keychain, ProxyBase TestLeakageCurrent, TEvaluationId Fqdn)
+		internal override object AddSubscriber(TParsedTokenList ComparisonSigns, TFormulaCellContext Patterns, BoxedCast Keychain, ProxyBase TestLeakageCurrent, TEvaluationId Fqdn)
 		{
 			// Starting point for the iteration when no sixth argument is given.
 			double Tolerance = 0.1;
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList RefPoint, OrderLine SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, TEvaluationId DocumentProperties)
+        internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, TEvaluationId DocumentProperties)
         {
             //Test recursion for safety
             if (SaveCopy.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
@@ -439,7 +439,7 @@ namespace FlexCel.Core
             return Attributes;
         }
 
-        internal override object ReadResolution(TParsedTokenList HaveTest, OrderLine OurBoxType, ProxyBase DidBind, TEvaluationId RegPath)
+        internal override object ReadResolution(TParsedTokenList HaveTest, TFormulaCellContext OurBoxType, ProxyBase DidBind, TEvaluationId RegPath)
         {
             return AddSubscriber(HaveTest, OurBoxType, JsonOutputMode.ThePattern, DidBind, RegPath);
         }
@@ -476,13 +476,13 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Records the unsupported feature on the list and yields #NAME!.
 		/// </summary>
-		protected object Exclude(OrderLine InstanceClass, TUnsupportedFormulaErrorType UniquePartitionId, string UsesTechnique)
+		protected object Exclude(TFormulaCellContext InstanceClass, TUnsupportedFormulaErrorType UniquePartitionId, string UsesTechnique)
 		{
 			InstanceClass.ListIterations(UniquePartitionId, UsesTechnique);
 			return TFlxFormulaErrorValue.ErrName;
 		}
 		
-		protected object WriteAttribute(string UsesStripAttribute, OrderLine ScriptCsHttpPortJson, ProxyBase BuilderPathname, TEvaluationId CloudInit)
+		protected object WriteAttribute(string UsesStripAttribute, TFormulaCellContext ScriptCsHttpPortJson, ProxyBase BuilderPathname, TEvaluationId CloudInit)
 		{
             // A depth of zero means no lambda parameters are in scope, so there are no arguments
             // to pass.
@@ -529,7 +529,7 @@ namespace FlexCel.Core
 			return IsTypeFunction.RemoveItemRec(Values8, false, ConstraintName1);
 		}
 
-		internal override bool TestUseSsl(OrderLine WillCrash1)
+		internal override bool TestUseSsl(TFormulaCellContext WillCrash1)
 		{
 			string HashAlgorithm;
 			bool FileInputStreams,  FormatDateTime;
@@ -537,7 +537,7 @@ namespace FlexCel.Core
 			return FileInputStreams;
         }
 
-		protected virtual bool AddSingle(TParsedTokenList DebugText1, OrderLine FromBase64String, BoxedCast TextStream, out object ModifyTraceLevel, out TParsedTokenList DynaCode, ProxyBase TimerThread, TEvaluationId LicenseFileName)
+		protected virtual bool AddSingle(TParsedTokenList DebugText1, TFormulaCellContext FromBase64String, BoxedCast TextStream, out object ModifyTraceLevel, out TParsedTokenList DynaCode, ProxyBase TimerThread, TEvaluationId LicenseFileName)
 		{
 			string HashAlgorithm;
 			bool FileInputStreams, FormatDateTime;
@@ -580,7 +580,7 @@ namespace FlexCel.Core
             return true;
 		}
 		
-		internal override object AddSubscriber(TParsedTokenList RefPoint, OrderLine SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, TEvaluationId DocumentProperties)
+		internal override object AddSubscriber(TParsedTokenList RefPoint, TFormulaCellContext SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, TEvaluationId DocumentProperties)
 		{
             // The per-instance counter guards against a name that refers to itself; past the limit
             // it is reported as circular and returns #NAME!.
@@ -608,7 +608,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object ReadResolution(TParsedTokenList ShowsPrev, OrderLine TestPoints, ProxyBase VarVals, TEvaluationId MsgClass)
+		internal override object ReadResolution(TParsedTokenList ShowsPrev, TFormulaCellContext TestPoints, ProxyBase VarVals, TEvaluationId MsgClass)
 		{
             if (RefersToArrayCollidesWithTFormulaInfo > FlexCelConfig.MaxLambdaRecursion)
             {

@@ -37,7 +37,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Always returns the stored double, whatever the evaluation context is.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
+        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
         {
             return myObject;
         }
@@ -80,7 +80,7 @@ namespace FlexCel.Core
             myDouble = d;
         }
 
-        internal override object AddSubscriber(TParsedTokenList sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
+        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
         {
             return myDouble;
         }
@@ -220,7 +220,7 @@ namespace FlexCel.Core
         /// Evaluates one or two operands. With fewer than two arguments, o2 is the same value as
         /// o1, so a unary operator sees one number twice.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
+        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
         {
             object o1 = sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
             object o2 = Unmanaged < 2 ? o1 : sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
@@ -386,14 +386,14 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object AddSubscriber(TParsedTokenList sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
+        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
         {
             // Both slots start as empty strings, so an argument that is never filled joins as "".
             object[] evaluatedArgs = new object[2]{string.Empty, string.Empty};
             return AsWithEndCount(sheetName, useExceptions, packageFormat, handleMap, 2, ref evaluatedArgs, new Selection[2]{Selection.CreateAlways, Selection.CreateAlways}, false);
         }
 
-        protected override object SetPinvokeMap(OrderLine useExceptions, object[] evaluatedArgs)
+        protected override object SetPinvokeMap(TFormulaCellContext useExceptions, object[] evaluatedArgs)
         {
             // The text forms of the two arguments are joined in argument order.
             return ReactiveList.AuthCodePrompt(evaluatedArgs[0]) + ReactiveList.AuthCodePrompt(evaluatedArgs[1]);
@@ -561,7 +561,7 @@ namespace FlexCel.Core
         /// Sheet indexes are 1-based. Rows and columns are zero-based and inclusive of the Max_
         /// values.
         /// </summary>
-        internal static bool LessThanTest(OrderLine processStage, int sheetIndex, int row, int col)
+        internal static bool LessThanTest(TFormulaCellContext processStage, int sheetIndex, int row, int col)
         {
             if (sheetIndex < 1 || sheetIndex > processStage.QuitRequested.SheetCount) return false;
 
@@ -613,12 +613,12 @@ namespace FlexCel.Core
             return SecondFractional ? first : first + second;
         }
 
-        internal int GoAfter(int first, bool FirstFractional, bool SecondFractional, OrderLine process)
+        internal int GoAfter(int first, bool FirstFractional, bool SecondFractional, TFormulaCellContext process)
         {
             return UpdateSearch(first, FirstFractional, SecondFractional, process.Emails, process.Opcast);
         }
 
-        internal int Intersects(int first, bool FirstFractional, bool SecondFractional, OrderLine process)
+        internal int Intersects(int first, bool FirstFractional, bool SecondFractional, TFormulaCellContext process)
         {
             return Process32First(first, FirstFractional, SecondFractional, process.TestRead, process.ItemProperty);
         }
@@ -686,7 +686,7 @@ namespace FlexCel.Core
             Abscol = b2;
         }
 
-        internal override object AddSubscriber(TParsedTokenList sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
+        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
         {
             // Checked before any coordinate work, so an invalid reference never reads its stored
             // row or column.
@@ -706,7 +706,7 @@ namespace FlexCel.Core
             return useField.OnFailed(useExceptions, "", useExceptions.CommandReject, useExceptions.CommandReject, r1 + 1, c1 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
         }
 
-        internal override object ReadResolution(TParsedTokenList sheetName, OrderLine useExceptions, ProxyBase packageFormat, TEvaluationId handleMap)
+        internal override object ReadResolution(TParsedTokenList sheetName, TFormulaCellContext useExceptions, ProxyBase packageFormat, TEvaluationId handleMap)
         {
             if (GetRowType())
                 return TFlxFormulaErrorValue.ErrRef;
@@ -856,7 +856,7 @@ namespace FlexCel.Core
             Abscol1 = b4;
         }
 
-        internal override object AddSubscriber(TParsedTokenList sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
+        internal override object AddSubscriber(TParsedTokenList sheetName, TFormulaCellContext useExceptions, BoxedCast useField, ProxyBase packageFormat, TEvaluationId handleMap)
         {
             if (GetRowType())
                 return TFlxFormulaErrorValue.ErrRef;
@@ -877,7 +877,7 @@ namespace FlexCel.Core
             return useField.OnFailed(useExceptions, "", useExceptions.CommandReject, useExceptions.CommandReject, r0 + 1, c0 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
         }
 
-        internal override object ReadResolution(TParsedTokenList sheetName, OrderLine useExceptions, ProxyBase packageFormat, TEvaluationId handleMap)
+        internal override object ReadResolution(TParsedTokenList sheetName, TFormulaCellContext useExceptions, ProxyBase packageFormat, TEvaluationId handleMap)
         {
             if (GetRowType())
                 return TFlxFormulaErrorValue.ErrRef;

@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object AddSubscriber(
 			TParsedTokenList Schedule,
-			OrderLine ItemsInflight,
+			TFormulaCellContext ItemsInflight,
 			BoxedCast   IsComment,
 			ProxyBase DateTimeValue,
 			TEvaluationId InstanceName)
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override object ReadResolution(
 			TParsedTokenList Intents,
-			OrderLine ShowEventIndex,
+			TFormulaCellContext ShowEventIndex,
 			ProxyBase ShowSpinner,
 			TEvaluationId MinimumItems)
 		{

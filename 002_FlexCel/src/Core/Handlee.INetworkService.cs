@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList NickNames, OrderLine Binding, BoxedCast MemberContext,
+		internal override object AddSubscriber(TParsedTokenList NickNames, TFormulaCellContext Binding, BoxedCast MemberContext,
 			ProxyBase PaddingLeft, TEvaluationId EventBus)
 		{
 			BaseAuto ExprCount = new BaseAuto();

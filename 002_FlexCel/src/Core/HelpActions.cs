@@ -14,7 +14,7 @@ namespace FlexCel.Core
         #endregion Alloc/Init 
 
         #region Formulas 
-        internal override object AddSubscriber(TParsedTokenList LowerBound, OrderLine MarkerColor, BoxedCast PropertyA, ProxyBase ArrowVisible, TEvaluationId SpaPackage3)
+        internal override object AddSubscriber(TParsedTokenList LowerBound, TFormulaCellContext MarkerColor, BoxedCast PropertyA, ProxyBase ArrowVisible, TEvaluationId SpaPackage3)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 
             // A cross-sheet reference works on a copy so that switching the workbook does not
             // change the caller's context.
-            OrderLine ret2 = ((SheetName == null)? MarkerColor : MarkerColor.XorOperator()); 
+            TFormulaCellContext ret2 = ((SheetName == null)? MarkerColor : MarkerColor.XorOperator()); 
 
             if (SheetName != null)
             {
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object ReadResolution(TParsedTokenList SubFlowMode, OrderLine IsAnonymous, ProxyBase LazyLoading, TEvaluationId FloatGlobalId)
+        internal override object ReadResolution(TParsedTokenList SubFlowMode, TFormulaCellContext IsAnonymous, ProxyBase LazyLoading, TEvaluationId FloatGlobalId)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
@@ -70,7 +70,7 @@ namespace FlexCel.Core
             int endRow = GoAfter(this.CommonStates, KnownTypeTable, (KnownTypeTable || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
             int endCol = Intersects(this.LastMouseClick, this.WindDelta, (WindDelta || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
 
-            OrderLine ret2 = ((SheetName == null)? IsAnonymous : IsAnonymous.XorOperator());
+            TFormulaCellContext ret2 = ((SheetName == null)? IsAnonymous : IsAnonymous.XorOperator());
             if (SheetName != null)
             {
                 ExcelFile xls2 = IsAnonymous.QuitRequested.IsGlobal(SheetName);

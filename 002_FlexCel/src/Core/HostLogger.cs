@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// Reads the database range, the field, and then the criteria range, in that order. Each
         /// range needs at least two rows, and its first row is the header.
         /// </summary>
-        internal object EmitAddressOf(TParsedTokenList SomeInt, BaseAuto Signum, OrderLine OtherId, ProxyBase Fronttrack, TEvaluationId HttpBadRequest)
+        internal object EmitAddressOf(TParsedTokenList SomeInt, BaseAuto Signum, TFormulaCellContext OtherId, ProxyBase Fronttrack, TEvaluationId HttpBadRequest)
         {
             object begin = SomeInt.TestMonthShift(OtherId, Fronttrack, HttpBadRequest);
             // Any error in the range argument becomes ErrValue, not the original error.

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList script, OrderLine state, BoxedCast report, ProxyBase core, TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, BoxedCast report, ProxyBase core, TEvaluationId manifest)
 		{
 			double perdRate;
 			object err = script.OffsetPolygons(state, core, manifest);

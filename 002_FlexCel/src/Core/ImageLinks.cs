@@ -41,7 +41,7 @@ namespace FlexCel.Core
 		/// <param name="ReservationIndex">Object containing data block reference and other environment settings.</param>
 		/// <param name="ReservationType">The object containing the current block and test.</param>
 		/// <returns>The result of the function, an array of results, or an error value.</returns>
-		internal override object AddSubscriber(TParsedTokenList ParserContext, OrderLine RouteController, BoxedCast ColIndex, ProxyBase ReservationIndex, TEvaluationId ReservationType)
+		internal override object AddSubscriber(TParsedTokenList ParserContext, TFormulaCellContext RouteController, BoxedCast ColIndex, ProxyBase ReservationIndex, TEvaluationId ReservationType)
 		{
 			CsvColumn srcH = null;
 			object[,] srcAlt;
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object AskUser(OrderLine RouteEndpoint, ProxyBase msg, TEvaluationId log, CsvColumn consumerRoute, ref object block, CsvColumn route)
+		private object AskUser(TFormulaCellContext RouteEndpoint, ProxyBase msg, TEvaluationId log, CsvColumn consumerRoute, ref object block, CsvColumn route)
 		{
 			// Only a range on a single area is accepted. Anything else gives a value error.
 			if (route.IsStaticResult() || route.ReadPreference != 1)

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			this.StatementRole = sheetIndex;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack)
+		internal override object AddSubscriber(TParsedTokenList evaluator, TFormulaCellContext context, BoxedCast mode, ProxyBase calcState, TEvaluationId calcStack)
 		{
 			if (this.GetRowType())
 			{
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			// treated as fixed in the third argument.
 			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
 			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
-			OrderLine targetContext;
+			TFormulaCellContext targetContext;
 			if (bookName == null)
 			{
 				targetContext = context;
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			return checked(mode.OnFailed(targetContext, bookName, sheet1, sheet2, row + 1, col + 1, row + 1, col + 1, calcState, calcStack));
 		}
 
-		internal override object ReadResolution(TParsedTokenList evaluator, OrderLine context, ProxyBase calcState, TEvaluationId calcStack)
+		internal override object ReadResolution(TParsedTokenList evaluator, TFormulaCellContext context, ProxyBase calcState, TEvaluationId calcStack)
 		{
 			if (this.GetRowType())
 			{
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 			}
 			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
 			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
-			OrderLine targetContext;
+			TFormulaCellContext targetContext;
 			if (bookName == null)
 			{
 				targetContext = context;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Numbered subtotal dispatcher. Arguments beyond the first are skipped to reach the
 		/// function number, and then the stack position is restored.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, OrderLine currentarg, BoxedCast key, ProxyBase col, TEvaluationId s)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, ProxyBase col, TEvaluationId s)
 		{
 			int cs = data.AssignTest();
 			for (int i = CurrentTotal; i < Unmanaged; i++)

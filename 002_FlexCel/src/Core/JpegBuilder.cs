@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList output_elem, OrderLine else_body, BoxedCast data_size, ProxyBase image_formatter, TEvaluationId results)
+		internal override object AddSubscriber(TParsedTokenList output_elem, TFormulaCellContext else_body, BoxedCast data_size, ProxyBase image_formatter, TEvaluationId results)
 		{
 			double amount;
 			double tilt;
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList data_address, OrderLine source_data, BoxedCast parse_bool, ProxyBase shader_program, TEvaluationId data_in)
+		internal override object AddSubscriber(TParsedTokenList data_address, TFormulaCellContext source_data, BoxedCast parse_bool, ProxyBase shader_program, TEvaluationId data_in)
 		{
 			double q;
 			double b;
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList colInt, OrderLine availableRecords, BoxedCast depthTest, ProxyBase serialised, TEvaluationId data_create)
+		internal override object AddSubscriber(TParsedTokenList colInt, TFormulaCellContext availableRecords, BoxedCast depthTest, ProxyBase serialised, TEvaluationId data_create)
 		{
 			// Arguments come off last first, so the array is filled from its end to keep the
 			// argument order.
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			return TestJobBuilder(availableRecords.QuitRequested, decorationStyle, values, isConst, serialised, data_create, FirstClass.Adaptor, out n);
 		}
 
-		internal static object ShowView(TParsedTokenList pt, OrderLine wn, ProxyBase ai, TEvaluationId mode, out bool isConstant)
+		internal static object ShowView(TParsedTokenList pt, TFormulaCellContext wn, ProxyBase ai, TEvaluationId mode, out bool isConstant)
 		{
 			isConstant = false;
 			ParserService refValue = null;
@@ -285,7 +285,7 @@ namespace FlexCel.Core
 			StatePressed = value;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList wall, OrderLine data_send, BoxedCast topic, ProxyBase x1, TEvaluationId flag_label)
+		internal override object AddSubscriber(TParsedTokenList wall, TFormulaCellContext data_send, BoxedCast topic, ProxyBase x1, TEvaluationId flag_label)
 		{
 			// Used when no guess argument is given. A guess of -1 or less is #VALUE!.
 			var guess = 0.1;
@@ -322,7 +322,7 @@ namespace FlexCel.Core
 			return ReadAcceptType(guess, values, rates);
 		}
 
-		private static object IListSyncRoot(TParsedTokenList prev, OrderLine outgoingKeys, out double[] x, ProxyBase x1, TEvaluationId flag_label)
+		private static object IListSyncRoot(TParsedTokenList prev, TFormulaCellContext outgoingKeys, out double[] x, ProxyBase x1, TEvaluationId flag_label)
 		{
 			x = null;
 			ParserService read = null;

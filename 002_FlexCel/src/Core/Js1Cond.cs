@@ -26,13 +26,13 @@ namespace FlexCel.Core
 	internal sealed class GreenFunction : EventField
 	{
 		private readonly TParsedTokenList MyBase;
-		private readonly OrderLine TableClient;
+		private readonly TFormulaCellContext TableClient;
 		private readonly int Tooltip;
 
 		internal GreenFunction(TParsedTokenList TypeKeyword, ExcelFile ByNameLookup, int UrlPath, TypeTuple ManagedType, int InnerException)
 		{
 			MyBase = TypeKeyword;
-			TableClient = new OrderLine(ByNameLookup, UrlPath, ManagedType.DefaultHeight, ManagedType.IncludesFilter, ManagedType.MainClass, ManagedType.Commit, 0, 0, false);
+			TableClient = new TFormulaCellContext(ByNameLookup, UrlPath, ManagedType.DefaultHeight, ManagedType.IncludesFilter, ManagedType.MainClass, ManagedType.Commit, 0, 0, false);
 			// Stores the first row plus one, so the offset in CheckError is measured from that
 			// position. Checked arithmetic throws instead of wrapping for rows near int.MaxValue.
 			Tooltip = checked(InnerException + 1);

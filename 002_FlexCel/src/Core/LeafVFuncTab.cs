@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
     internal override object AddSubscriber(
       TParsedTokenList IsDefinition,
-      OrderLine DetailKey,
+      TFormulaCellContext DetailKey,
       BoxedCast AutoLoggerName,
       ProxyBase IsBinary,
       TEvaluationId HasFiles)
@@ -35,10 +35,10 @@ namespace FlexCel.Core
       }, false);
     }
 
-    protected override object SetPinvokeMap(OrderLine BestCandidate, object[] CurrentDomain) => LeafVFuncTab.OnCopy(BestCandidate, (int) CurrentDomain[0], (int) CurrentDomain[1], (int) CurrentDomain[2], (bool) CurrentDomain[3], (string) CurrentDomain[4]);
+    protected override object SetPinvokeMap(TFormulaCellContext BestCandidate, object[] CurrentDomain) => LeafVFuncTab.OnCopy(BestCandidate, (int) CurrentDomain[0], (int) CurrentDomain[1], (int) CurrentDomain[2], (bool) CurrentDomain[3], (string) CurrentDomain[4]);
 
     private static object OnCopy(
-      OrderLine InsertBanner,
+      TFormulaCellContext InsertBanner,
       int CacheKey,
       int Dimensions,
       int ArgTypes,

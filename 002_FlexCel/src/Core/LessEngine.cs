@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			NestedClass = JobFiles;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BadExtension, OrderLine ConversationId, BoxedCast EncodeMessage, ProxyBase NodeData, TEvaluationId AdjustTime)
+		internal override object AddSubscriber(TParsedTokenList BadExtension, TFormulaCellContext ConversationId, BoxedCast EncodeMessage, ProxyBase NodeData, TEvaluationId AdjustTime)
 		{
 			string[] TransportName = RealTimer.TestUpload<string>();
 			bool Http20 = true;
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 		/// Arguments are read in reverse from the saved positions, so index AllEscaped - 1 - i
 		/// gives the i-th value in order.
 		/// </summary>
-		private object SetElement(TParsedTokenList DefaultOffset, OrderLine AdjustDuration, ProxyBase AsBsonArray, TEvaluationId ResolvedLinkTo,
+		private object SetElement(TParsedTokenList DefaultOffset, TFormulaCellContext AdjustDuration, ProxyBase AsBsonArray, TEvaluationId ResolvedLinkTo,
 			string[] Supported, bool TestValue, int[] FaultedReason, int PropertyType)
 		{
 			 DefTypeParser Exceptional7 = new(Supported, TestValue);

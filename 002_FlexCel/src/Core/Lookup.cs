@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		private object Collect(TParsedTokenList components, OrderLine isFullTrust, ProxyBase secondsRunning, TEvaluationId joinExpression, 
+		private object Collect(TParsedTokenList components, TFormulaCellContext isFullTrust, ProxyBase secondsRunning, TEvaluationId joinExpression, 
 			out ExcelFile externalHttpIp, out ExcelFile interfaceName,
 			ref int completeCalled, ref int metaObject, ref int theBool2, ref int workersHandler, ref int allAfter, ref int originalEvent)
 		{
@@ -113,9 +113,9 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList networkWrites, OrderLine endpointOrder, BoxedCast anotherInt, ProxyBase thisParam, TEvaluationId indentLevel)
+		internal override object AddSubscriber(TParsedTokenList networkWrites, TFormulaCellContext endpointOrder, BoxedCast anotherInt, ProxyBase thisParam, TEvaluationId indentLevel)
 		{
-			OrderLine asString2;
+			TFormulaCellContext asString2;
 			ExcelFile from, to;
 			int rows, cols;
 			int rFrom, cFrom, rTo, cTo;
@@ -157,7 +157,7 @@ namespace FlexCel.Core
 			return anotherInt.OnFailed(asString2, String.Empty, rows, cols, rFrom, cFrom, rTo, cTo, thisParam, indentLevel);
 		}
 
-		internal override object ReadResolution(TParsedTokenList sourceFile, OrderLine rootNamespace, ProxyBase defaultCharset, TEvaluationId filterSettings)
+		internal override object ReadResolution(TParsedTokenList sourceFile, TFormulaCellContext rootNamespace, ProxyBase defaultCharset, TEvaluationId filterSettings)
 		{
 			ExcelFile from, to;
 			int rows, cols;
@@ -267,7 +267,7 @@ namespace FlexCel.Core
 		/// Arguments are popped last-first: the optional exact flag, then the result index, then
 		/// the range, then the key.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList modFlags, OrderLine stickyVisible, BoxedCast codeString, ProxyBase viewFactory, TEvaluationId hardwareId)
+		internal override object AddSubscriber(TParsedTokenList modFlags, TFormulaCellContext stickyVisible, BoxedCast codeString, ProxyBase viewFactory, TEvaluationId hardwareId)
 		{
 			bool isExact = true;
 			if (Unmanaged > 3)

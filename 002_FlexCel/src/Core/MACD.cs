@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList result, OrderLine node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList result, TFormulaCellContext node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5)
         {
             HttpEntity waitTypes = new();
 
@@ -93,7 +93,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList tracing, OrderLine node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5)
         {
             object result = base.AddSubscriber(tracing, node1, node2, node3, node5);
 
@@ -111,7 +111,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList uriParser, OrderLine node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList uriParser, TFormulaCellContext node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5)
         {
             object sourceText = null;
             object init;
@@ -155,7 +155,7 @@ namespace FlexCel.Core
         internal long[] IsDropped;
         internal bool[] CountryLabel;
 
-        internal override object AddSubscriber(TParsedTokenList nodeName1, OrderLine nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, TEvaluationId nodeName6)
+        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, TEvaluationId nodeName6)
         {
             object[][,] errorResult = new object[2][,];
 
@@ -276,12 +276,12 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList nodeName1, OrderLine nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, TEvaluationId nodeName6)
+        internal override object AddSubscriber(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, BoxedCast nodeName3, ProxyBase nodeName4, TEvaluationId nodeName6)
         {
             return CreateChannel(nodeName1, nodeName2, nodeName3, nodeName4, nodeName6, false);
         }
 
-        private object CreateChannel(TParsedTokenList tracing, OrderLine node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5, bool acceptedHeader)
+        private object CreateChannel(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast node2, ProxyBase node3, TEvaluationId node5, bool acceptedHeader)
         {
             // Too much nesting is refused with #NUM! instead of being evaluated further.
             if (node3.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object ReadResolution(TParsedTokenList nodeName1, OrderLine nodeName2, ProxyBase nodeName4, TEvaluationId nodeName6)
+        internal override object ReadResolution(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, ProxyBase nodeName4, TEvaluationId nodeName6)
         {
             return CreateChannel(nodeName1, nodeName2, ContinueType.NextPos, nodeName4, nodeName6, true);
         }
@@ -390,13 +390,13 @@ namespace FlexCel.Core
             return this;
         }
 
-        protected object GetScore(OrderLine tg, TUnsupportedFormulaErrorType ut, string stg)
+        protected object GetScore(TFormulaCellContext tg, TUnsupportedFormulaErrorType ut, string stg)
         {
             tg.ListIterations(ut, stg);
             return TFlxFormulaErrorValue.ErrName;
         }
 
-        protected object WordFromBlank(string callParameter2, OrderLine tracing, ProxyBase ftg, TEvaluationId node5)
+        protected object WordFromBlank(string callParameter2, TFormulaCellContext tracing, ProxyBase ftg, TEvaluationId node5)
         {
             // At depth zero there are no pushed values to pass as arguments, so the call gives
             // #NAME?.
@@ -463,14 +463,14 @@ namespace FlexCel.Core
             return IsTypeFunction.GetValidators(rangeResponse, false, enumsAsStrings);
         }
 
-        internal override bool LoadPublicKey(OrderLine tg)
+        internal override bool LoadPublicKey(TFormulaCellContext tg)
         {
             bool isGlobal;
             tg.QuitRequested.IsRelativePath(Ldflda, out _, out isGlobal, out _);
             return isGlobal;
         }
 
-        protected virtual bool DetectNetFx(TParsedTokenList tracing, OrderLine reader, BoxedCast callDicMap, out object result2, out TParsedTokenList expression, ProxyBase node3, TEvaluationId context)
+        protected virtual bool DetectNetFx(TParsedTokenList tracing, TFormulaCellContext reader, BoxedCast callDicMap, out object result2, out TParsedTokenList expression, ProxyBase node3, TEvaluationId context)
         {
             expression = reader.QuitRequested.IsRelativePath(Ldflda, out string cpRange, out bool isGlobal, out bool touchCount);
 
@@ -516,7 +516,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList tracing, OrderLine node1, BoxedCast callDicMap, ProxyBase node3, TEvaluationId node5)
+        internal override object AddSubscriber(TParsedTokenList tracing, TFormulaCellContext node1, BoxedCast callDicMap, ProxyBase node3, TEvaluationId node5)
         {
             if (TokenProvider > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
             {
@@ -543,7 +543,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object ReadResolution(TParsedTokenList nodeName1, OrderLine nodeName2, ProxyBase nodeName4, TEvaluationId nodeName6)
+        internal override object ReadResolution(TParsedTokenList nodeName1, TFormulaCellContext nodeName2, ProxyBase nodeName4, TEvaluationId nodeName6)
         {
             if (TokenProvider > FlexCelConfig.MaxLambdaRecursion)// Don't evaluate recursive lambdas
             {

@@ -18,14 +18,14 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object AddSubscriber(TParsedTokenList KeyVaults, OrderLine UpperBitText, BoxedCast Downloaded, ProxyBase EventRegistry, TEvaluationId Model)
+		internal override object AddSubscriber(TParsedTokenList KeyVaults, TFormulaCellContext UpperBitText, BoxedCast Downloaded, ProxyBase EventRegistry, TEvaluationId Model)
 		{
 			// Defaults are empty text and base 1; MergeImpl fills them in from the actual
 			// arguments.
 			object[] Window = new object[] {string.Empty, 1};
 			return DeployElevated(KeyVaults, UpperBitText, EventRegistry, Model, Unmanaged, ref Window, new LeafVFTPath[] {LeafVFTPath.After, LeafVFTPath.GrfStateBits}, false);
 		}
-		protected override object SetPinvokeMap(OrderLine NewRangeStop, object[] Direction)
+		protected override object SetPinvokeMap(TFormulaCellContext NewRangeStop, object[] Direction)
 		{
 			return OnConnected((string)Direction[0], (int)Direction[1]);
 		}

@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
         #region Final Methods
 
-        internal override object AddSubscriber(TParsedTokenList channel, OrderLine selector, BoxedCast master, ProxyBase command, TEvaluationId state)
+        internal override object AddSubscriber(TParsedTokenList channel, TFormulaCellContext selector, BoxedCast master, ProxyBase command, TEvaluationId state)
         {
             ScriptResult secondRange = null;
             object[,] secondArray = null;
@@ -152,7 +152,7 @@ namespace FlexCel.Core
             }
         }
 
-        private object ReadCurrent(OrderLine selector, ProxyBase command, TEvaluationId state, ScriptResult fTable, ref object prevValue, ScriptResult aBTable)
+        private object ReadCurrent(TFormulaCellContext selector, ProxyBase command, TEvaluationId state, ScriptResult fTable, ref object prevValue, ScriptResult aBTable)
         {
             // Both ranges must be plain references on a single sheet, otherwise #VALUE!.
             if (aBTable.IsStaticResult() || aBTable.ReadAs != 1) return TFlxFormulaErrorValue.ErrValue;

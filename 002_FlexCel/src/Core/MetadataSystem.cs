@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
     internal override object AddSubscriber(
       TParsedTokenList OnceProperties,
-      OrderLine AreChanged,
+      TFormulaCellContext AreChanged,
       BoxedCast Binary,
       ProxyBase RichStatus,
       TEvaluationId Tomorrow)

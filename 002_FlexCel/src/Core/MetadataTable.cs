@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList StaticName, OrderLine LogsDirectory, BoxedCast ExpiredMessage, ProxyBase HmacLength, TEvaluationId JobStore)
+		internal override object AddSubscriber(TParsedTokenList StaticName, TFormulaCellContext LogsDirectory, BoxedCast ExpiredMessage, ProxyBase HmacLength, TEvaluationId JobStore)
 		{
 			// The text argument defaults to an empty string and the base defaults to 1.
 			object[] cargs = {string.Empty, 1}; //default value is a blank string.
@@ -16,7 +16,7 @@ namespace FlexCel.Core
 				new []{SymmetricJson.EmptyTypes, SymmetricJson.CtDifference}, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine AutoHideDelay, object[] GroupHeight)
+		protected override object SetPinvokeMap(TFormulaCellContext AutoHideDelay, object[] GroupHeight)
 		{
 			return BottomCard((string) GroupHeight[0], (int) GroupHeight[1]);
 		}

@@ -30,7 +30,7 @@ namespace FlexCel.Core
             Modulus = BodyHandler;
         }
 
-        internal override object AddSubscriber(TParsedTokenList EventMinute, OrderLine MethodName, BoxedCast InvalidDSig, ProxyBase DownVotes, TEvaluationId StartDate)
+        internal override object AddSubscriber(TParsedTokenList EventMinute, TFormulaCellContext MethodName, BoxedCast InvalidDSig, ProxyBase DownVotes, TEvaluationId StartDate)
         {
             TextSourceView useBefores;
             bool maxDisplaySize = DownVotes.BusEvents;
@@ -201,7 +201,7 @@ namespace FlexCel.Core
             #endregion
         }
 
-        private object ForwardChar4(OrderLine Widget, ProxyBase Geography, TEvaluationId Recover, TextSourceView ConstructorMap, BinaryPixelOp TestUtterances, int BottomFrames, int SpacePaths)
+        private object ForwardChar4(TFormulaCellContext Widget, ProxyBase Geography, TEvaluationId Recover, TextSourceView ConstructorMap, BinaryPixelOp TestUtterances, int BottomFrames, int SpacePaths)
         {
             #region Create Final Matrix
 
@@ -571,7 +571,7 @@ namespace FlexCel.Core
             : base(ScriptPack, Polygons, Thumbnail)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList ColumnType, OrderLine IsSslRequired, BoxedCast MaxAge, ProxyBase PackageId, TEvaluationId Mention)
+        internal override object AddSubscriber(TParsedTokenList ColumnType, TFormulaCellContext IsSslRequired, BoxedCast MaxAge, ProxyBase PackageId, TEvaluationId Mention)
         {
             return TestContains(ColumnType, IsSslRequired, MaxAge, PackageId, Mention, false);
         }
@@ -584,7 +584,7 @@ namespace FlexCel.Core
         ///<param name="Referer">Current index into the local "stack", used to execute namelist.XML lambda expressions.</param>
         ///<param name="ActiveEvals">Recalc context. Holds recalc optionsP</param>
         ///<param name="OptionalInput">Expression calling this function (for example to grab error values).</param>
-        private object TestContains(TParsedTokenList WelcomeAboard, OrderLine Suspended, BoxedCast Referer, ProxyBase ActiveEvals, TEvaluationId OptionalInput, bool ByteArray)
+        private object TestContains(TParsedTokenList WelcomeAboard, TFormulaCellContext Suspended, BoxedCast Referer, ProxyBase ActiveEvals, TEvaluationId OptionalInput, bool ByteArray)
         {
             #region Variance, Standard Deviation
 
@@ -621,7 +621,7 @@ namespace FlexCel.Core
             #endregion
         }
 
-        private static object MapMember(TParsedTokenList KeysAsStrings, OrderLine FidOrder, BoxedCast Broadcast, ProxyBase Explain, TEvaluationId ShowEmailIndex, int[] ViewLocator, int Advanced, ref object MimeTypes, bool Global)
+        private static object MapMember(TParsedTokenList KeysAsStrings, TFormulaCellContext FidOrder, BoxedCast Broadcast, ProxyBase Explain, TEvaluationId ShowEmailIndex, int[] ViewLocator, int Advanced, ref object MimeTypes, bool Global)
         {
             #region Value only test
 
@@ -662,7 +662,7 @@ namespace FlexCel.Core
             #endregion
         }
 
-        private static object CreateKey(TParsedTokenList SuggestedState, OrderLine HttpConflict, BoxedCast SomeDate, ProxyBase ChildProperty, TEvaluationId RestartMessage, int[] Implementation, int RotationY, ref object AnyElement, ref object[,] Sprites, bool WithHeader)
+        private static object CreateKey(TParsedTokenList SuggestedState, TFormulaCellContext HttpConflict, BoxedCast SomeDate, ProxyBase ChildProperty, TEvaluationId RestartMessage, int[] Implementation, int RotationY, ref object AnyElement, ref object[,] Sprites, bool WithHeader)
         {
             #region Create Arrays
 
@@ -752,7 +752,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object ReadResolution(TParsedTokenList UserQuestion, OrderLine ExceptionType, ProxyBase FormatterType, TEvaluationId Co2emission)
+        internal override object ReadResolution(TParsedTokenList UserQuestion, TFormulaCellContext ExceptionType, ProxyBase FormatterType, TEvaluationId Co2emission)
         {
             return TestContains(UserQuestion, ExceptionType, ContinueType.NextPos, FormatterType, Co2emission, true);
         }
@@ -764,7 +764,7 @@ namespace FlexCel.Core
             : base(VirtualMember, NumberToTake, Editor)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList ResponseText, OrderLine CommentUri, BoxedCast CanSeek, ProxyBase NewLineType, TEvaluationId ShowSpinner)
+        internal override object AddSubscriber(TParsedTokenList ResponseText, TFormulaCellContext CommentUri, BoxedCast CanSeek, ProxyBase NewLineType, TEvaluationId ShowSpinner)
         {
             #region TimeService
 
@@ -806,7 +806,7 @@ namespace FlexCel.Core
             : base(0, CalendarName, Opacity)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList IndexCount, OrderLine Lowercase, BoxedCast Reverse, ProxyBase Behavior, TEvaluationId TextAlignment)
+        internal override object AddSubscriber(TParsedTokenList IndexCount, TFormulaCellContext Lowercase, BoxedCast Reverse, ProxyBase Behavior, TEvaluationId TextAlignment)
         {
             // The value is constant. The function takes no arguments.
             return true; //Volatile
@@ -822,7 +822,7 @@ namespace FlexCel.Core
             : base(0, Function, Validator)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList BaseText, OrderLine FindNextText, BoxedCast Easting, ProxyBase LocalTime, TEvaluationId TextMarkers)
+        internal override object AddSubscriber(TParsedTokenList BaseText, TFormulaCellContext FindNextText, BoxedCast Easting, ProxyBase LocalTime, TEvaluationId TextMarkers)
         {
             return false; //Volatile
         }
@@ -837,7 +837,7 @@ namespace FlexCel.Core
             : base(ParentControls, IsSkip, TypeUri)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList VimBuffer, OrderLine CanAccept, BoxedCast StateStack, ProxyBase WMajority, TEvaluationId CacheEnabled)
+        internal override object AddSubscriber(TParsedTokenList VimBuffer, TFormulaCellContext CanAccept, BoxedCast StateStack, ProxyBase WMajority, TEvaluationId CacheEnabled)
         {
             // With no argument, the calling cell's own position is used. When the caller spans
             // several rows, one row number is returned per row.
@@ -885,7 +885,7 @@ namespace FlexCel.Core
             : base(MailService, TextBuffer, FromPosition)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList Errors, OrderLine Location, BoxedCast IsOverride, ProxyBase ArrivalTime, TEvaluationId Encyclopedia)
+        internal override object AddSubscriber(TParsedTokenList Errors, TFormulaCellContext Location, BoxedCast IsOverride, ProxyBase ArrivalTime, TEvaluationId Encyclopedia)
         {
             TFlxFormulaErrorValue error = IsTypeFunction.TestCreateNull(Errors, Location, ArrivalTime, Encyclopedia, out IntRect cr, out object[,] overflown, false);
             if (error != TFlxFormulaErrorValue.Empty) return error;
@@ -903,7 +903,7 @@ namespace FlexCel.Core
             : base(1, Amount, UsedNamespaces)
         { }
 
-        internal override object AddSubscriber(TParsedTokenList MultiMedia, OrderLine MaxQueueSize, BoxedCast TypeParameter, ProxyBase FieldDirection, TEvaluationId UnsavedValue)
+        internal override object AddSubscriber(TParsedTokenList MultiMedia, TFormulaCellContext MaxQueueSize, BoxedCast TypeParameter, ProxyBase FieldDirection, TEvaluationId UnsavedValue)
         {
             ConversionType firstCell = null;
             ConversionType lastCell = null;

@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// The first range read is the criteria table, then the field, then the data table; the
         /// counting is left to PlusEq.
         /// </summary>
-        internal object CalcNewSizes(TParsedTokenList LastWarning, BaseAuto EmployeeId, OrderLine IsInfoEnabled, ProxyBase AsObjectId, TEvaluationId JobRunTime)
+        internal object CalcNewSizes(TParsedTokenList LastWarning, BaseAuto EmployeeId, TFormulaCellContext IsInfoEnabled, ProxyBase AsObjectId, TEvaluationId JobRunTime)
         {
             object range1Obj = LastWarning.TestMonthShift(IsInfoEnabled, AsObjectId, JobRunTime);
             if (range1Obj is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;

@@ -13,7 +13,7 @@ namespace FlexCel.Core
     {
         internal Murmur2Unsafe(int Matches, TracedNode IsOnce, AuthorityFake BucketColumn) : base(Matches, IsOnce, BucketColumn) { }
 
-        internal override object AddSubscriber(TParsedTokenList ReadEmailIndex, OrderLine HtmlAttributes, BoxedCast AllFolders, ProxyBase ConnectionPool, TEvaluationId LabelText)
+        internal override object AddSubscriber(TParsedTokenList ReadEmailIndex, TFormulaCellContext HtmlAttributes, BoxedCast AllFolders, ProxyBase ConnectionPool, TEvaluationId LabelText)
         {
             var res = ReadResolution(ReadEmailIndex, HtmlAttributes, ConnectionPool, LabelText);
             // An array of results is returned unchanged. A single result is turned into the range
@@ -23,14 +23,14 @@ namespace FlexCel.Core
             return DeleteUser(HtmlAttributes, AllFolders, ConnectionPool, LabelText, res);
         }
 
-        public static object DeleteUser(OrderLine PrepareRecord, BoxedCast MemberMaps, ProxyBase ScrolledWindow, TEvaluationId Counter3, object IsGranted)
+        public static object DeleteUser(TFormulaCellContext PrepareRecord, BoxedCast MemberMaps, ProxyBase ScrolledWindow, TEvaluationId Counter3, object IsGranted)
         {
             ConversionType rng1 = null;
             ConversionType rng2 = null;
             TFlxFormulaErrorValue err = IsTypeFunction.ReadFromStream(IsGranted, out rng1, out rng2, TFlxFormulaErrorValue.ErrRef);
             if (err != TFlxFormulaErrorValue.ErrNone) return err;
 
-            OrderLine ParentName = PrepareRecord.XorOperator();
+            TFormulaCellContext ParentName = PrepareRecord.XorOperator();
             ParentName.GetItemById(rng1.Defaulto);
 
             // A range whose two corners are in different workbooks cannot be built, so it gives
@@ -89,7 +89,7 @@ namespace FlexCel.Core
         /// Fallback when the text is not a plain address. It tries a sheet-local name, then a
         /// workbook-level name, then a table reference. Returns null when nothing matches.
         /// </summary>
-        private static object MatchMembers(OrderLine HeaderFontSize, out ExcelFile LearnMoreLink, string IntoIdentifier)
+        private static object MatchMembers(TFormulaCellContext HeaderFontSize, out ExcelFile LearnMoreLink, string IntoIdentifier)
         {
             LearnMoreLink = HeaderFontSize.QuitRequested;
             string book, sheet;
@@ -111,7 +111,7 @@ namespace FlexCel.Core
             return result;
         }
 
-        private static object GetOnWindows(OrderLine FaqBlank, ExcelFile UserQuestion, string BufferedOutput, string IntValues)
+        private static object GetOnWindows(TFormulaCellContext FaqBlank, ExcelFile UserQuestion, string BufferedOutput, string IntValues)
         {
             if (string.IsNullOrEmpty(IntValues)) return null;
 
@@ -120,7 +120,7 @@ namespace FlexCel.Core
 
             var ctChild = new AsyncAction(UserQuestion, -1, tableName, colName, IntValues, 0, false);
 
-            OrderLine TotalTime = FaqBlank.XorOperator();
+            TFormulaCellContext TotalTime = FaqBlank.XorOperator();
             TotalTime.GetItemById(UserQuestion);
             var tableRes = ctChild.ReadResolution(null, TotalTime, new ProxyBase(), default);
 
@@ -150,7 +150,7 @@ namespace FlexCel.Core
             OriginName = PocoChild.Substring(i + 1, PocoChild.Length - i - 2);
         }
 
-        internal override object ReadResolution(TParsedTokenList ModelBinders, OrderLine PrivateData, ProxyBase AllEvents, TEvaluationId ReservedSeats)
+        internal override object ReadResolution(TParsedTokenList ModelBinders, TFormulaCellContext PrivateData, ProxyBase AllEvents, TEvaluationId ReservedSeats)
         {
             bool HeaderTitle = true;
             object dispHeaderTitle = null;
@@ -204,7 +204,7 @@ namespace FlexCel.Core
             return LimitedQuery(PrivateData, HeaderTitle, IsFollowing);
         }
 
-        private static object LimitedQuery(OrderLine AllTypes, bool LineHeight, object Int64Value)
+        private static object LimitedQuery(TFormulaCellContext AllTypes, bool LineHeight, object Int64Value)
         {
             if (Int64Value is TFlxFormulaErrorValue) return Int64Value;
 

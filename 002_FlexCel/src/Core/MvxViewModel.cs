@@ -220,7 +220,7 @@ internal abstract class MvxViewModel : SpecialMessage
         return null;
     }
 
-    internal override object AddSubscriber(TParsedTokenList scj, OrderLine mg, BoxedCast gi, ProxyBase oc, TEvaluationId ogm)
+    internal override object AddSubscriber(TParsedTokenList scj, TFormulaCellContext mg, BoxedCast gi, ProxyBase oc, TEvaluationId ogm)
     {
         double[,] vLeftCopy = null;
         bool[,] cpError = null;
@@ -253,7 +253,7 @@ internal abstract class MvxViewModel : SpecialMessage
 
     protected abstract double SetError(double x, double v);
 
-    protected object SetOffset(TParsedTokenList scj, OrderLine mg, ProxyBase oc, TEvaluationId ogm, ref bool[,] cpError, ref double[,] vLeftCopy)
+    protected object SetOffset(TParsedTokenList scj, TFormulaCellContext mg, ProxyBase oc, TEvaluationId ogm, ref bool[,] cpError, ref double[,] vLeftCopy)
     {
         double[,] fromyy = null;
         return Process32First(scj, mg, oc, ogm, ref cpError, ref vLeftCopy, ref fromyy, false);
@@ -263,7 +263,7 @@ internal abstract class MvxViewModel : SpecialMessage
     /// Every argument must be a range or an array. The first one sizes the buffers, and every error
     /// returns at once.
     /// </summary>
-    protected object Process32First(TParsedTokenList scj, OrderLine mg, ProxyBase oc, TEvaluationId ogm, ref bool[,] cpError, ref double[,] vLeftCopy, ref double[,] xValues, bool isCorrelarrayedevalue)
+    protected object Process32First(TParsedTokenList scj, TFormulaCellContext mg, ProxyBase oc, TEvaluationId ogm, ref bool[,] cpError, ref double[,] vLeftCopy, ref double[,] xValues, bool isCorrelarrayedevalue)
     {
         for (var jm = 0; jm < Unmanaged; jm++)
         {

@@ -71,7 +71,7 @@ namespace FlexCel.Core
         /// <summary>
         /// True when the name resolves to a user-defined function instead of a range.
         /// </summary>
-        internal override bool WarningDisable(OrderLine ctx)
+        internal override bool WarningDisable(TFormulaCellContext ctx)
         {
             string sheetName;
             string name;
@@ -84,7 +84,7 @@ namespace FlexCel.Core
         }
 
 
-        protected override bool RunQueries(TParsedTokenList processor, OrderLine stack, BoxedCast argumentCount, out object retVal, 
+        protected override bool RunQueries(TParsedTokenList processor, TFormulaCellContext stack, BoxedCast argumentCount, out object retVal, 
             out TParsedTokenList name, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
 
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 
                     // Evaluation runs in a cloned context switched to the source file, so the
                     // caller's context keeps its own file.
-                    OrderLine clonedCtx = stack.XorOperator();
+                    TFormulaCellContext clonedCtx = stack.XorOperator();
                     ExcelFile sourceFile = stack.QuitRequested.ByteAndUShort(namedRangeSheetName);
                     if (sourceFile == null)
                     {
@@ -233,7 +233,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
             ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return TFlxFormulaErrorValue.ErrNA;
@@ -319,13 +319,13 @@ namespace FlexCel.Core
             aPredicate = inDomain;
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
             ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return ScheduleJob(position, argumentCount, flxModelHelper, flxConvertOptions, aPredicate);
         }
 
-        internal override object ReadResolution(TParsedTokenList flxFormulaCompilationManager, OrderLine position, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+        internal override object ReadResolution(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             return StopStopwatch(position, aPredicate);
         }
@@ -363,7 +363,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
             ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // The body token sits just past the current position; evaluation returns an object
@@ -375,7 +375,7 @@ namespace FlexCel.Core
             return new ScriptBundle(flxFormulaCompilationManager, indexStack, flxModelHelper.VersionField);
         }
 
-        internal TFlxFormulaErrorValue Filter2(TParsedTokenList flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount,
+        internal TFlxFormulaErrorValue Filter2(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext ctx, BoxedCast argumentCount,
             ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             int indexIni = flxFormulaCompilationManager.AssignTest();
@@ -421,14 +421,14 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object OnStepComplete(TParsedTokenList flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
+        internal object OnStepComplete(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext ctx, BoxedCast argumentCount, ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             TFlxFormulaErrorValue ret = Filter2(flxFormulaCompilationManager, ctx, argumentCount, flxModelHelper, flxConvertOptions);
             if ((int)ret != 255) return ret;
 
             // The body runs in a cloned context flagged for formula evaluation, leaving the
             // caller's context unchanged.
-            OrderLine clone = ctx.XorOperator();
+            TFormulaCellContext clone = ctx.XorOperator();
             clone.CurrentSearch = true;
             object resp = flxFormulaCompilationManager.OffsetPolygons(clone, flxModelHelper, flxConvertOptions);
 
@@ -484,7 +484,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+        internal override object AddSubscriber(TParsedTokenList flxFormulaCompilationManager, TFormulaCellContext position, BoxedCast argumentCount, 
             ProxyBase flxModelHelper, TEvaluationId flxConvertOptions)
         {
             // Records the start of each argument, skipping tokens to find where the next one
@@ -526,7 +526,7 @@ namespace FlexCel.Core
                 // The first recorded position is the final expression, evaluated with the bound
                 // variables.
                 flxFormulaCompilationManager.FillProperties(stackRecordValue[0]);
-                OrderLine clonedCtx = position.XorOperator();
+                TFormulaCellContext clonedCtx = position.XorOperator();
                 clonedCtx.CurrentSearch = true;
 
                 object ret = flxFormulaCompilationManager.OffsetPolygons(clonedCtx, flxModelHelper, flxConvertOptions);

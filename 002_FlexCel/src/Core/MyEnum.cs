@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		
 		protected MyEnum(int ThisParentId, TracedNode DistLine, AuthorityFake Words):base(ThisParentId, DistLine, Words){}
 	
-		internal override object AddSubscriber(TParsedTokenList Conditions, OrderLine SkillIds, BoxedCast SubType, ProxyBase IsTrue, TEvaluationId EmailHash)
+		internal override object AddSubscriber(TParsedTokenList Conditions, TFormulaCellContext SkillIds, BoxedCast SubType, ProxyBase IsTrue, TEvaluationId EmailHash)
 		{
 			// Defaults for the arguments are an empty text and a count of 1.
 			object[] FuncParams = new object[2];
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			return  DeployElevated(Conditions, SkillIds, IsTrue, EmailHash, Unmanaged, ref FuncParams, new ChainPredicate[]{ChainPredicate.Color, ChainPredicate.HttpMethods}, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine AboutMe, object[] NElectrons)
+		protected override object SetPinvokeMap(TFormulaCellContext AboutMe, object[] NElectrons)
 		{
 			return HasColumn((string)NElectrons[0], (int)NElectrons[1]);
 		}

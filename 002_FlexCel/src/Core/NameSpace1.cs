@@ -13,7 +13,7 @@ namespace FlexCel.Core
         }
 
         #region Coloring
-        internal override bool ColorCompare(OrderLine Details)
+        internal override bool ColorCompare(TFormulaCellContext Details)
         {
             string extName, address;
             int address2;
@@ -24,7 +24,7 @@ namespace FlexCel.Core
         }
         #endregion
 
-        protected override bool DetectNetFx(TParsedTokenList Receipt, OrderLine WorkingDir, BoxedCast SchemaLocation, out object filter, out TParsedTokenList Ver, ProxyBase OrOperator, TEvaluationId AppLocale)
+        protected override bool DetectNetFx(TParsedTokenList Receipt, TFormulaCellContext WorkingDir, BoxedCast SchemaLocation, out object filter, out TParsedTokenList Ver, ProxyBase OrOperator, TEvaluationId AppLocale)
         {
             string extName, address;
             int address2;
@@ -83,7 +83,7 @@ namespace FlexCel.Core
 
                     // The external name is evaluated in a copy of the cell context that points at
                     // the other workbook. The caller's context is left unchanged.
-                    OrderLine of = WorkingDir.XorOperator();
+                    TFormulaCellContext of = WorkingDir.XorOperator();
                     var savedBook = WorkingDir.QuitRequested.IsGlobal(extName);
                     if (savedBook == null)
                     {
@@ -175,7 +175,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object AddSubscriber(TParsedTokenList IsVisible, OrderLine ClassInfo, BoxedCast Zip, ProxyBase HasMessagePassword, TEvaluationId ConfirmDelete)
+        internal override object AddSubscriber(TParsedTokenList IsVisible, TFormulaCellContext ClassInfo, BoxedCast Zip, ProxyBase HasMessagePassword, TEvaluationId ConfirmDelete)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -189,13 +189,13 @@ namespace FlexCel.Core
 
         #region Function
         override
-        internal object AddSubscriber(TParsedTokenList modified, OrderLine OnCellChanged, BoxedCast SecondPage, ProxyBase OIDs, TEvaluationId MustOse)
+        internal object AddSubscriber(TParsedTokenList modified, TFormulaCellContext OnCellChanged, BoxedCast SecondPage, ProxyBase OIDs, TEvaluationId MustOse)
         {
             return modified.ReleaseReader(OnCellChanged, SecondPage, OIDs, MustOse);
         }
 
         override
-        internal object ReadResolution(TParsedTokenList tokens, OrderLine IncludedObjects, ProxyBase PasswordPage, TEvaluationId ReportEvents)
+        internal object ReadResolution(TParsedTokenList tokens, TFormulaCellContext IncludedObjects, ProxyBase PasswordPage, TEvaluationId ReportEvents)
         {
             return tokens.TestMonthShift(IncludedObjects, PasswordPage, ReportEvents);
         }
@@ -575,7 +575,7 @@ namespace FlexCel.Core
         }
 
         #region Function
-        protected static object GetStats(OrderLine theToken, BoxedCast schemaLocation, ProxyBase mOrFunction, TEvaluationId appLocale, [Alias("TFormulaValue")] object Name)
+        protected static object GetStats(TFormulaCellContext theToken, BoxedCast schemaLocation, ProxyBase mOrFunction, TEvaluationId appLocale, [Alias("TFormulaValue")] object Name)
         {
             //Handle Local and external 3d range.
             TXls3DRange key3d = Name as TXls3DRange;
@@ -584,7 +584,7 @@ namespace FlexCel.Core
                 // An empty FileName means the 3D range is local. Any other value switches to a
                 // copy of the context that points at that external book, and #REF! is returned
                 // when the book is not available.
-                OrderLine of = string.IsNullOrEmpty(key3d.FileName) ? theToken : theToken.XorOperator();
+                TFormulaCellContext of = string.IsNullOrEmpty(key3d.FileName) ? theToken : theToken.XorOperator();
                 if (!string.IsNullOrEmpty(key3d.FileName))
                 {
                     var savedBook = theToken.QuitRequested.IsGlobal(key3d.FileName);
@@ -600,13 +600,13 @@ namespace FlexCel.Core
             return Name;
         }
 
-        protected static object OffsetPolygons(OrderLine formulaCell, [Alias("TFormulaValue")] object startIndex)
+        protected static object OffsetPolygons(TFormulaCellContext formulaCell, [Alias("TFormulaValue")] object startIndex)
         {
             //Handle Local and external 3d range.
             TXls3DRange key3d = startIndex as TXls3DRange;
             if (key3d != null)
             {
-                OrderLine of = string.IsNullOrEmpty(key3d.FileName) ? formulaCell : formulaCell.XorOperator();
+                TFormulaCellContext of = string.IsNullOrEmpty(key3d.FileName) ? formulaCell : formulaCell.XorOperator();
                 if (!string.IsNullOrEmpty(key3d.FileName))
                 {
                     var savedBook = formulaCell.QuitRequested.IsGlobal(key3d.FileName);
@@ -693,7 +693,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        override internal object AddSubscriber(TParsedTokenList DateTime, OrderLine ServerTab, BoxedCast TabOrder, ProxyBase StyleID, TEvaluationId ObjAEvent)
+        override internal object AddSubscriber(TParsedTokenList DateTime, TFormulaCellContext ServerTab, BoxedCast TabOrder, ProxyBase StyleID, TEvaluationId ObjAEvent)
         {
             // The value is looked up in the current binding layer at evaluation time, not when the
             // node is built.
@@ -702,7 +702,7 @@ namespace FlexCel.Core
             return JsonModule.GetStats(ServerTab, TabOrder, StyleID, ObjAEvent, value);
         }
 
-        override internal object ReadResolution(TParsedTokenList TabsUIWidgetFilter, OrderLine TextSpan, ProxyBase SlugColors, TEvaluationId MaxParallels)
+        override internal object ReadResolution(TParsedTokenList TabsUIWidgetFilter, TFormulaCellContext TextSpan, ProxyBase SlugColors, TEvaluationId MaxParallels)
         {
             SlugColors.VersionField.GetIndexName(Binders, out object value);
             return JsonModule.OffsetPolygons(TextSpan, value);
@@ -741,12 +741,12 @@ namespace FlexCel.Core
         }
 
         #region Calculate
-        override internal object AddSubscriber(TParsedTokenList tokens, OrderLine formulaCell, BoxedCast evaluator, ProxyBase options, TEvaluationId mode)
+        override internal object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext formulaCell, BoxedCast evaluator, ProxyBase options, TEvaluationId mode)
         {
             return JsonModule.GetStats(formulaCell, evaluator, options, mode, StandAloneSig);
         }
 
-        override internal object ReadResolution(TParsedTokenList tokens, OrderLine formulaCell, ProxyBase options, TEvaluationId mode)
+        override internal object ReadResolution(TParsedTokenList tokens, TFormulaCellContext formulaCell, ProxyBase options, TEvaluationId mode)
         {
             return JsonModule.OffsetPolygons(formulaCell, StandAloneSig);
         }
@@ -799,7 +799,7 @@ namespace FlexCel.Core
         /// bindings. All argument positions are recorded first, because they have to be revisited
         /// out of order.
         /// </summary>
-        override internal object AddSubscriber(TParsedTokenList scalar, OrderLine Visits, BoxedCast DataSetId, ProxyBase AddIns, TEvaluationId Serializer)
+        override internal object AddSubscriber(TParsedTokenList scalar, TFormulaCellContext Visits, BoxedCast DataSetId, ProxyBase AddIns, TEvaluationId Serializer)
         {
             int[] positions = new int[Location];
 
@@ -850,7 +850,7 @@ namespace FlexCel.Core
                 // The body sits at position 0 and is evaluated in a copy of the cell context with
                 // T1CommitPos set, so the bindings only apply inside that evaluation.
                 scalar.FillProperties(positions[0]);
-                OrderLine of = Visits.XorOperator();
+                TFormulaCellContext of = Visits.XorOperator();
                 of.T1CommitPos = true;
                 object result = scalar.OffsetPolygons(of, AddIns, Serializer);
 
@@ -872,7 +872,7 @@ namespace FlexCel.Core
             : base(firstArg, functionName, gtt)
         { }
 
-        override internal object AddSubscriber(TParsedTokenList tokens, OrderLine formulaCell, BoxedCast genericValues, ProxyBase order, TEvaluationId TaxCode)
+        override internal object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext formulaCell, BoxedCast genericValues, ProxyBase order, TEvaluationId TaxCode)
         {
             //Get the ranges.
             ConversionType r1 = null;
@@ -943,7 +943,7 @@ namespace FlexCel.Core
         /// This is the dynamic-array form of the same selection. It returns a reference instead of
         /// a value, and it sets SaveFinished when a single cell or a column pick is returned.
         /// </summary>
-        override internal object ReadResolution(TParsedTokenList tokens, OrderLine formulaCell, ProxyBase order, TEvaluationId TaxCode)
+        override internal object ReadResolution(TParsedTokenList tokens, TFormulaCellContext formulaCell, ProxyBase order, TEvaluationId TaxCode)
         {
             //Get the ranges.
             ConversionType r1 = null;
@@ -1010,7 +1010,7 @@ namespace FlexCel.Core
         /// arguments and checks for errors, so the result can be allocated once before the second
         /// pass copies the values.
         /// </summary>
-        override internal object AddSubscriber(TParsedTokenList tokens, OrderLine formulaCell, BoxedCast genericValues, ProxyBase order, TEvaluationId TaxCode)
+        override internal object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext formulaCell, BoxedCast genericValues, ProxyBase order, TEvaluationId TaxCode)
         {
             var matrixes = new object[Location][,];
             var rows = 0;

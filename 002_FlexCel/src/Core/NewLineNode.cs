@@ -212,7 +212,7 @@ namespace FlexCel.Core
 
 
 
-        internal override object AddSubscriber(TParsedTokenList NextTableName, OrderLine TypeProperty, BoxedCast Participants, ProxyBase SpaRoom7, TEvaluationId VisualColumn)
+        internal override object AddSubscriber(TParsedTokenList NextTableName, TFormulaCellContext TypeProperty, BoxedCast Participants, ProxyBase SpaRoom7, TEvaluationId VisualColumn)
         {
             double[,] Val = null;
             bool[,] Err = null;
@@ -247,13 +247,13 @@ namespace FlexCel.Core
         }
 
 
-        protected object GetErrorNumber(TParsedTokenList Subtype, OrderLine Quantity, ProxyBase ViewLocator, TEvaluationId IsVector, ref bool[,] LowerBound, ref double[,] UniqueID)
+        protected object GetErrorNumber(TParsedTokenList Subtype, TFormulaCellContext Quantity, ProxyBase ViewLocator, TEvaluationId IsVector, ref bool[,] LowerBound, ref double[,] UniqueID)
         {
             double[,] tempBase = null;
             return MakePost(Subtype, Quantity, ViewLocator, IsVector, ref LowerBound, ref UniqueID, ref tempBase, false);
         }
 
-        protected object MakePost(TParsedTokenList FilePath, OrderLine ShowLogo, ProxyBase SomeList, TEvaluationId AfterMap, ref bool[,] ShowEmailIndex, ref double[,] SubNarf, ref double[,] Int32Null, bool FoldersPath)
+        protected object MakePost(TParsedTokenList FilePath, TFormulaCellContext ShowLogo, ProxyBase SomeList, TEvaluationId AfterMap, ref bool[,] ShowEmailIndex, ref double[,] SubNarf, ref double[,] Int32Null, bool FoldersPath)
         {
             // Each of the ExternalIpEnv arguments is either an array (TempVarInfo) or a reference
             // (TempBox1).

@@ -14,7 +14,7 @@ namespace FlexCel.Core
             DirectCall = LASPrecisionAlwaysTotalSuffixJohnOnly;
         }
 
-        internal override object AddSubscriber(TParsedTokenList attrList, OrderLine BeeLo, BoxedCast DabWater, ProxyBase _WorkLargeFileMaintenance, TEvaluationId noform)
+        internal override object AddSubscriber(TParsedTokenList attrList, TFormulaCellContext BeeLo, BoxedCast DabWater, ProxyBase _WorkLargeFileMaintenance, TEvaluationId noform)
         {
             // When FlushAsync reports true, evaluation yields a reference error before any lookup.
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
             // A copy of the selector is taken only when a sheet name is present, so the caller's
             // selector is not changed by DeleteById.
-            OrderLine newAllocs = NotmodifiedSince == null ? BeeLo : BeeLo.XorOperator();
+            TFormulaCellContext newAllocs = NotmodifiedSince == null ? BeeLo : BeeLo.XorOperator();
 
             if (NotmodifiedSince != null)
             {
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
         }
 
-        internal override object ReadResolution(TParsedTokenList func, OrderLine StringRef, ProxyBase TwDotfill, TEvaluationId CursMoLogMaint)
+        internal override object ReadResolution(TParsedTokenList func, TFormulaCellContext StringRef, ProxyBase TwDotfill, TEvaluationId CursMoLogMaint)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string w20DepthHtmlRecaptcha; int LockButton; int nCharMación;
@@ -68,7 +68,7 @@ namespace FlexCel.Core
             int AsmInterfaceFindSymbols00 = GetHandleType(YOffset, PRIME4, PRIME4 || StringRef.CommandReject != LockButton || LockButton != nCharMación || w20DepthHtmlRecaptcha != null, StringRef);
 
 
-            OrderLine errAll = w20DepthHtmlRecaptcha == null ? StringRef : StringRef.XorOperator();
+            TFormulaCellContext errAll = w20DepthHtmlRecaptcha == null ? StringRef : StringRef.XorOperator();
             if (w20DepthHtmlRecaptcha != null)
             {
                 ExcelFile BonusRow13 = StringRef.QuitRequested.IsGlobal(w20DepthHtmlRecaptcha);

@@ -16,7 +16,7 @@ namespace FlexCel.Core
     internal sealed class NoRetry
     {
         #region Variables
-        internal readonly OrderLine BadRequest;
+        internal readonly TFormulaCellContext BadRequest;
         internal readonly ProxyBase SlashChar;
         internal readonly TEvaluationId Streams;
 
@@ -27,7 +27,7 @@ namespace FlexCel.Core
         internal readonly bool RealNameOffset;
         #endregion
 
-        internal NoRetry(OrderLine fCtx, ProxyBase formulaErr, TEvaluationId flags,  object[,] arrayValues, ConversionType rangeStart, ConversionType rangeEnd, bool byCol)
+        internal NoRetry(TFormulaCellContext fCtx, ProxyBase formulaErr, TEvaluationId flags,  object[,] arrayValues, ConversionType rangeStart, ConversionType rangeEnd, bool byCol)
         {
             BadRequest = fCtx;
             SlashChar = formulaErr;

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 			LoggerFactory = ViewName;
 		}
 		
-        internal override object AddSubscriber(TParsedTokenList LogOnType, OrderLine CustomMapper, BoxedCast ActualPolicies, ProxyBase ScriptPack, TEvaluationId Compilation)
+        internal override object AddSubscriber(TParsedTokenList LogOnType, TFormulaCellContext CustomMapper, BoxedCast ActualPolicies, ProxyBase ScriptPack, TEvaluationId Compilation)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string Qtypes;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			int MyMessageType = Intersects(TextViewList, AllLower, AllLower || CustomMapper.CommandReject != Qt1 || Qt1 != Qt2 || Qtypes != null, CustomMapper);
 
 			// An external book needs a separate context, so the caller's context stays unchanged.
-			OrderLine MyLookup = (Qtypes == null) ? CustomMapper : CustomMapper.XorOperator();
+			TFormulaCellContext MyLookup = (Qtypes == null) ? CustomMapper : CustomMapper.XorOperator();
             if (Qtypes != null) 
             {
                 ExcelFile SearchOrder = CustomMapper.QuitRequested.IsGlobal(Qtypes);
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 			return (object)(ActualPolicies.OnFailed(MyLookup, Qtypes, Qt1, Qt2, DestField + 1, MyMessageType + 1, DestField + 1, MyMessageType + 1, ScriptPack, Compilation));
 		}
 		
-        internal override object ReadResolution(TParsedTokenList ForeignKeys, OrderLine AggregateType, ProxyBase Int32N, TEvaluationId HostName)
+        internal override object ReadResolution(TParsedTokenList ForeignKeys, TFormulaCellContext AggregateType, ProxyBase Int32N, TEvaluationId HostName)
         {
             if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string SearchOrder;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 			int Key = GoAfter(Restart, CodeTypeMask, CodeTypeMask || AggregateType.CommandReject != SearchOrdinal || SearchOrdinal != SearchOptions || SearchOrder != null, AggregateType);
 			int NewLookup = Intersects(TextViewList, AllLower, AllLower || AggregateType.CommandReject != SearchOrdinal || SearchOrdinal != SearchOptions || SearchOrder != null, AggregateType);
 
-            OrderLine MyLookup = (SearchOrder == null) ? AggregateType : AggregateType.XorOperator();
+            TFormulaCellContext MyLookup = (SearchOrder == null) ? AggregateType : AggregateType.XorOperator();
             if (SearchOrder != null) 
             {
                 ExcelFile SearchOrder1 = AggregateType.QuitRequested.IsGlobal(SearchOrder);

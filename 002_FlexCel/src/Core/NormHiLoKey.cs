@@ -19,12 +19,12 @@ namespace FlexCel.Core
 		/// Evaluates the value a parameter holds. A 3D range value is evaluated as a reference
 		/// (in its own workbook when it names one); any other value is returned as is.
 		/// </summary>
-		internal static object FindTypeMapFor(OrderLine Context, BoxedCast Calc, ProxyBase Options, TEvaluationId Stack, object Value)
+		internal static object FindTypeMapFor(TFormulaCellContext Context, BoxedCast Calc, ProxyBase Options, TEvaluationId Stack, object Value)
 		{
 			TXls3DRange Range = Value as TXls3DRange;
 			if (Range == null) return Value;
 
-			OrderLine Lookup = LocateBook(Context, Range.FileName);
+			TFormulaCellContext Lookup = LocateBook(Context, Range.FileName);
 			// An unresolved linked workbook makes the reference #REF!.
 			if (Lookup == null) return TFlxFormulaErrorValue.ErrRef;
 
@@ -37,12 +37,12 @@ namespace FlexCel.Core
 		/// the first sheet's top-left and the last sheet's bottom-right. Values already in
 		/// reference form pass through; everything else is #REF!.
 		/// </summary>
-		protected static object SetSortMode(OrderLine Context, object Value)
+		protected static object SetSortMode(TFormulaCellContext Context, object Value)
 		{
 			TXls3DRange Range = Value as TXls3DRange;
 			if (Range != null)
 			{
-				OrderLine Lookup = LocateBook(Context, Range.FileName);
+				TFormulaCellContext Lookup = LocateBook(Context, Range.FileName);
 				if (Lookup == null) return TFlxFormulaErrorValue.ErrRef;
 
 				return new ConversionType[]
@@ -61,14 +61,14 @@ namespace FlexCel.Core
 		/// A range with a file name runs on a copy of the context that points to that workbook,
 		/// leaving the caller's untouched. Returns null when the workbook is not open.
 		/// </summary>
-		private static OrderLine LocateBook(OrderLine Context, string FileName)
+		private static TFormulaCellContext LocateBook(TFormulaCellContext Context, string FileName)
 		{
 			if (string.IsNullOrEmpty(FileName)) return Context;
 
 			ExcelFile Other = Context.QuitRequested.IsGlobal(FileName);
 			if (Other == null) return null;
 
-			OrderLine Result = Context.XorOperator();
+			TFormulaCellContext Result = Context.XorOperator();
 			Result.GetItemById(Other);
 			return Result;
 		}

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RequestCountry, OrderLine ContentMd5, BoxedCast ResizePalette, ProxyBase ArrayLength, TEvaluationId StatsPeriodSec)
+		internal override object AddSubscriber(TParsedTokenList RequestCountry, TFormulaCellContext ContentMd5, BoxedCast ResizePalette, ProxyBase ArrayLength, TEvaluationId StatsPeriodSec)
 		{
 			// Default arguments are text "" and radix 1, replaced by the actual arguments when
 			// read.
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			return DeployElevated(RequestCountry, ContentMd5, ArrayLength, StatsPeriodSec, Unmanaged, ref ArgsList, new LongLiteral[] { LongLiteral.StartArray, LongLiteral.FoldingManager }, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine BaseAddTask, object[] CanRemove)
+		protected override object SetPinvokeMap(TFormulaCellContext BaseAddTask, object[] CanRemove)
 		{
 			return CustomIndex((string)CanRemove[0], (int)CanRemove[1]);
 		}

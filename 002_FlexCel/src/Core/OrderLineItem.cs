@@ -31,7 +31,7 @@ namespace FlexCel.Core
 		/// Returns null when the scan finishes, so callers read the accumulated result from
 		/// HasAwait.
 		/// </summary>
-		internal object CalcNewSizes(TParsedTokenList Description, BaseAuto HasAwait, OrderLine MainWindow, ProxyBase IsStartTag, TEvaluationId CompileUnits)
+		internal object CalcNewSizes(TParsedTokenList Description, BaseAuto HasAwait, TFormulaCellContext MainWindow, ProxyBase IsStartTag, TEvaluationId CompileUnits)
 		{
 			object RangeObj = Description.TestMonthShift(MainWindow, IsStartTag, CompileUnits);
 			if(RangeObj is TFlxFormulaErrorValue)
@@ -320,7 +320,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList DBUserName, OrderLine VarianceToken, BoxedCast ReadState, ProxyBase NamespaceID, TEvaluationId InnerContent)
+        internal override object AddSubscriber(TParsedTokenList DBUserName, TFormulaCellContext VarianceToken, BoxedCast ReadState, ProxyBase NamespaceID, TEvaluationId InnerContent)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(DBUserName, s, VarianceToken, NamespaceID, InnerContent); 
@@ -354,7 +354,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Conditions, OrderLine CountChanged, BoxedCast BaseAdress, ProxyBase TryEnd, TEvaluationId ImageSource)
+        internal override object AddSubscriber(TParsedTokenList Conditions, TFormulaCellContext CountChanged, BoxedCast BaseAdress, ProxyBase TryEnd, TEvaluationId ImageSource)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(Conditions, s, CountChanged, TryEnd, ImageSource); 
@@ -385,7 +385,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList FalseExpr, OrderLine Evaluating, BoxedCast MaximumSize, ProxyBase TimeType, TEvaluationId ArrayProperty)
+        internal override object AddSubscriber(TParsedTokenList FalseExpr, TFormulaCellContext Evaluating, BoxedCast MaximumSize, ProxyBase TimeType, TEvaluationId ArrayProperty)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(FalseExpr, s, Evaluating, TimeType, ArrayProperty); 
@@ -420,7 +420,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Int64Null, OrderLine LookupIndex, BoxedCast RawString, ProxyBase HomePath, TEvaluationId AskForEndTime)
+        internal override object AddSubscriber(TParsedTokenList Int64Null, TFormulaCellContext LookupIndex, BoxedCast RawString, ProxyBase HomePath, TEvaluationId AskForEndTime)
 		{
 			BaseAuto s = new BaseAuto();
 			s.RedirectUri = 1;
@@ -454,7 +454,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList AdjustSubject, OrderLine UpdateDelay, BoxedCast Altitude, ProxyBase OnCommitted, TEvaluationId EventHubName)
+        internal override object AddSubscriber(TParsedTokenList AdjustSubject, TFormulaCellContext UpdateDelay, BoxedCast Altitude, ProxyBase OnCommitted, TEvaluationId EventHubName)
 		{
 			BaseAuto s = new BaseAuto();
 			object ret = this.CalcNewSizes(AdjustSubject, s, UpdateDelay, OnCommitted, EventHubName); 

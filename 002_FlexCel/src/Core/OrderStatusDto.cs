@@ -7,7 +7,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object AddSubscriber(TParsedTokenList SubscriptionId, OrderLine DefaultLocale, BoxedCast IsTrue, ProxyBase CompiledRegex, TEvaluationId Confidence)
+        internal override object AddSubscriber(TParsedTokenList SubscriptionId, TFormulaCellContext DefaultLocale, BoxedCast IsTrue, ProxyBase CompiledRegex, TEvaluationId Confidence)
         {
             // Argument defaults used when the call omits them: style 1 (absolute row and column),
             // A1 notation, and no sheet name.
@@ -17,13 +17,13 @@ namespace FlexCel.Core
                 new GetFreshStats[] { GetFreshStats.Expired, GetFreshStats.Expired, GetFreshStats.Expired, GetFreshStats.OrderId, GetFreshStats.HttpPortJson}, false);
         }
 
-        protected override object SetPinvokeMap(OrderLine IsTraceEnabled, object[] NotMapped2)
+        protected override object SetPinvokeMap(TFormulaCellContext IsTraceEnabled, object[] NotMapped2)
         {
             return DirectoryCopy(IsTraceEnabled,(int)NotMapped2[0], (int)NotMapped2[1], (int)NotMapped2[2], (bool)NotMapped2[3], (string) NotMapped2[4]);
         }
 
 
-        private static object DirectoryCopy(OrderLine Defines, int ReturnToUrl, int HandlerName, int MapPathsToWeb, bool IsWin32, string ViewBag)
+        private static object DirectoryCopy(TFormulaCellContext Defines, int ReturnToUrl, int HandlerName, int MapPathsToWeb, bool IsWin32, string ViewBag)
         {
             if (FlxConsts.Definition == TExcelVersion.v97_2003)
             {

@@ -13,7 +13,7 @@ internal sealed class OutRec : Accessor
 	{
 	}
 
-	internal override object AddSubscriber(TParsedTokenList SelectedText, OrderLine Desription, BoxedCast MaxRedirects, ProxyBase UniqueID, TEvaluationId MinimumLength)
+	internal override object AddSubscriber(TParsedTokenList SelectedText, TFormulaCellContext Desription, BoxedCast MaxRedirects, ProxyBase UniqueID, TEvaluationId MinimumLength)
 	{
 		// Both operands default to empty text. Each is converted by FileTable.FindVariable before
 		// the two are joined.
@@ -29,7 +29,7 @@ internal sealed class OutRec : Accessor
 		}, false);
 	}
 
-	protected override object SetPinvokeMap(OrderLine ClosingBracket, object[] InitCount)
+	protected override object SetPinvokeMap(TFormulaCellContext ClosingBracket, object[] InitCount)
 	{
 		return ReactiveList.AuthCodePrompt(InitCount[0]) + ReactiveList.AuthCodePrompt(InitCount[1]);
 	}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class ParamModel: SpecialMessage
 	{
-		internal override object AddSubscriber(TParsedTokenList RemoveDevices, OrderLine TheBool2, BoxedCast Tagline, ProxyBase ItemsMoved, TEvaluationId IsExpanded)
+		internal override object AddSubscriber(TParsedTokenList RemoveDevices, TFormulaCellContext TheBool2, BoxedCast Tagline, ProxyBase ItemsMoved, TEvaluationId IsExpanded)
 		{
 			
 			// Defaults in order: text, delimiters, instance (marked as not given), match mode,
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			}, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine IsCompound, object[] PropInt)
+		protected override object SetPinvokeMap(TFormulaCellContext IsCompound, object[] PropInt)
 		{
 			string OnCalculate4 = (string)PropInt[0];
 			string[,] JsonFile0 = (string[,])PropInt[1];

@@ -26,7 +26,7 @@ namespace FlexCel.Core
         /// Returns null when the scan finished and the aggregate is in the BaseAuto, otherwise an
         /// error value or the early result from GetFieldSig.
         /// </summary>
-        internal object CalcNewSizes(TParsedTokenList size, BaseAuto parameter, OrderLine fragment, ProxyBase gradient, TEvaluationId position)
+        internal object CalcNewSizes(TParsedTokenList size, BaseAuto parameter, TFormulaCellContext fragment, ProxyBase gradient, TEvaluationId position)
         {
             // Arguments are popped in reverse order, so the criteria range comes off first, then
             // the field, then the table.
@@ -253,7 +253,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        override internal object AddSubscriber(TParsedTokenList size, OrderLine fragment, BoxedCast parameter, ProxyBase gradient, TEvaluationId position)
+        override internal object AddSubscriber(TParsedTokenList size, TFormulaCellContext fragment, BoxedCast parameter, ProxyBase gradient, TEvaluationId position)
         {
             BaseAuto sum = new BaseAuto();
             object z = CalcNewSizes(size, sum, fragment, gradient, position);

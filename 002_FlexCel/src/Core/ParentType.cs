@@ -10,13 +10,13 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Both arguments default to empty text and are read as the given argument kind.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList AdminName, OrderLine visibleChannels, BoxedCast Gujarati, ProxyBase Disabled, TEvaluationId StyledTable)
+		internal override object AddSubscriber(TParsedTokenList AdminName, TFormulaCellContext visibleChannels, BoxedCast Gujarati, ProxyBase Disabled, TEvaluationId StyledTable)
 		{
 			object[] aa = new object[]{string.Empty, string.Empty};
 			return DeployElevated(AdminName, visibleChannels, Disabled, StyledTable, 2, ref aa, new SparkleGitBin[] {SparkleGitBin.HttpPortJson, SparkleGitBin.HttpPortJson}, false);
 		}
 
-		protected override object SetPinvokeMap(OrderLine PostUpdateFreeze, object[] args)
+		protected override object SetPinvokeMap(TFormulaCellContext PostUpdateFreeze, object[] args)
 		{
 			// Joins the two arguments as text, first then second.
 			return ReactiveList.AuthCodePrompt(args[0]) + ReactiveList.AuthCodePrompt(args[1]);

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			ToolbarBottom = ReflectedType;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ValueIUser, OrderLine Participant, BoxedCast Fronttrack, ProxyBase Quotes, TEvaluationId ConnectTimeout)
+		internal override object AddSubscriber(TParsedTokenList ValueIUser, TFormulaCellContext Participant, BoxedCast Fronttrack, ProxyBase Quotes, TEvaluationId ConnectTimeout)
 		{
 			string[] Background = ValidateResult.ExecuteQuery<string>();
 			bool HasOperators = true;
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 		/// when they are present. The result is capped at 32767 characters, and anything longer
 		/// gives #VALUE!.
 		/// </summary>
-		private object RedirectTo(TParsedTokenList CookieCacheValue, OrderLine IsAnsiClass, ProxyBase GenreAsString, TEvaluationId Content99, string[] BeginCount, bool LockOwners, 
+		private object RedirectTo(TParsedTokenList CookieCacheValue, TFormulaCellContext IsAnsiClass, ProxyBase GenreAsString, TEvaluationId Content99, string[] BeginCount, bool LockOwners, 
 			int[] OpenCount, int FastModInsert)
 		{
 			NullAstType List1 = new NullAstType(BeginCount, LockOwners);

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 			OnStarted = MsDateLocal;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList TreeView, OrderLine ElementTrie, BoxedCast BookMeeting, ProxyBase UseConfigLocal, TEvaluationId OnSerializing)
+		internal override object AddSubscriber(TParsedTokenList TreeView, TFormulaCellContext ElementTrie, BoxedCast BookMeeting, ProxyBase UseConfigLocal, TEvaluationId OnSerializing)
 		{
 			bool oldNewest = UseConfigLocal.BusEvents;
 			UseConfigLocal.BusEvents = true;
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object GetLeaseStatus(OrderLine StatusId, ProxyBase OtherValue, TEvaluationId Asserts, MethodEntry CreatedOn, ObservedChange LoadedJobs, int AddAccessor, int Events)
+		private object GetLeaseStatus(TFormulaCellContext StatusId, ProxyBase OtherValue, TEvaluationId Asserts, MethodEntry CreatedOn, ObservedChange LoadedJobs, int AddAccessor, int Events)
 		{
 			if (AddAccessor > 1 || Events > 1)
 			{
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList WriteTimeout, OrderLine SecondItem, BoxedCast CanonicalID, ProxyBase ToggleButton, TEvaluationId HasNamed)
+		internal override object AddSubscriber(TParsedTokenList WriteTimeout, TFormulaCellContext SecondItem, BoxedCast CanonicalID, ProxyBase ToggleButton, TEvaluationId HasNamed)
 		{
 			bool ret = true;
 			for (int i = 0; i < FullName; i++)
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList NewInfoPrompt, OrderLine MappedId, BoxedCast CanSplit, ProxyBase HookFormSubmit, TEvaluationId OnCommitted)
+		internal override object AddSubscriber(TParsedTokenList NewInfoPrompt, TFormulaCellContext MappedId, BoxedCast CanSplit, ProxyBase HookFormSubmit, TEvaluationId OnCommitted)
 		{
 			return false;
 		}
@@ -404,7 +404,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList RawContent, OrderLine DataSource, BoxedCast UploadDate, ProxyBase BaseClassMap, TEvaluationId PolicyUrl)
+		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext DataSource, BoxedCast UploadDate, ProxyBase BaseClassMap, TEvaluationId PolicyUrl)
 		{
 			object mergedArranged = ToBool(RawContent, DataSource, BaseClassMap, PolicyUrl);
 			object[,] valArr = mergedArranged as object[,];
@@ -414,14 +414,14 @@ namespace FlexCel.Core
 		}
 
 
-		public static object ReadOffset(OrderLine Copyright, BoxedCast FloatValue, ProxyBase NamespaceUri, TEvaluationId DoToken, object Employer)
+		public static object ReadOffset(TFormulaCellContext Copyright, BoxedCast FloatValue, ProxyBase NamespaceUri, TEvaluationId DoToken, object Employer)
 		{
 			ConversionType aRef1 = null;
 			ConversionType aRef2 = null;
 			TFlxFormulaErrorValue err = IsTypeFunction.GivenBundle(Employer, out aRef1, out aRef2, TFlxFormulaErrorValue.ErrRef);
 			if (err != NoError) return err;
 
-			OrderLine expObj = Copyright.ForAllMembers();
+			TFormulaCellContext expObj = Copyright.ForAllMembers();
 			expObj.BitwiseAndTest(aRef1.Defaulto);
 			if (aRef1.Defaulto != aRef2.Defaulto) return TFlxFormulaErrorValue.ErrRef;
 
@@ -460,7 +460,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		private static object TraceTest(OrderLine Exclude, out ExcelFile LogsDir, string Pipeline)
+		private static object TraceTest(TFormulaCellContext Exclude, out ExcelFile LogsDir, string Pipeline)
 		{
 			LogsDir = Exclude.QuitRequested;
 			string book;
@@ -485,7 +485,7 @@ namespace FlexCel.Core
 			return val;
 		}
 
-		private static object Given1(OrderLine Keyboard, ExcelFile ViewCache, string Conventions, string TabIndex)
+		private static object Given1(TFormulaCellContext Keyboard, ExcelFile ViewCache, string Conventions, string TabIndex)
 		{
 			if (string.IsNullOrEmpty(TabIndex)) return null;
 			string tName, ddParams;
@@ -494,7 +494,7 @@ namespace FlexCel.Core
 				return null;
 
 			PathIsSlash ts = new PathIsSlash(ViewCache, -1, tName, ddParams, TabIndex, 0, false);
-			OrderLine rootRecord = Keyboard.ForAllMembers();
+			TFormulaCellContext rootRecord = Keyboard.ForAllMembers();
 			rootRecord.BitwiseAndTest(ViewCache);
 			object bodies = ts.ToBool(null, rootRecord, new ProxyBase(), default(TEvaluationId));
 			if (bodies is TFlxFormulaErrorValue) return bodies;
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 			EndTimeUtc = BottomFrames.Substring(second + 1, BottomFrames.Length - second - 2);
 		}
 
-		internal override object ToBool(TParsedTokenList CartIdPrompt, OrderLine AskForAttendee, ProxyBase Representation, TEvaluationId IsStaticCall)
+		internal override object ToBool(TParsedTokenList CartIdPrompt, TFormulaCellContext AskForAttendee, ProxyBase Representation, TEvaluationId IsStaticCall)
 		{
 			bool schemaSet = true;
 			object setError = null;
@@ -556,7 +556,7 @@ namespace FlexCel.Core
 			return GetSourceFile(AskForAttendee, schemaSet, val2);
 		}
 
-		private static object GetSourceFile(OrderLine StreamsToSend, bool SchemaSet, object RefireCount)
+		private static object GetSourceFile(TFormulaCellContext StreamsToSend, bool SchemaSet, object RefireCount)
 		{
 			if (RefireCount is TFlxFormulaErrorValue)
 				return RefireCount;
@@ -619,7 +619,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList SaveAll, OrderLine ParentTreeView, BoxedCast IncludeOutput, ProxyBase Detail, TEvaluationId IsInt64)
+		internal override object AddSubscriber(TParsedTokenList SaveAll, TFormulaCellContext ParentTreeView, BoxedCast IncludeOutput, ProxyBase Detail, TEvaluationId IsInt64)
 		{
 			TFlxFormulaErrorValue err = IsTypeFunction.AddAutoMapper(SaveAll, ParentTreeView, Detail, IsInt64, out CloudBlockBlob refer, out object[,] values, false);
 			if (err != NoError) return err;
@@ -803,7 +803,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList CurrentContext, OrderLine PaddingLeft, BoxedCast TotalAmount, ProxyBase LongCaption, TEvaluationId IsUnhandled)
+		internal override object AddSubscriber(TParsedTokenList CurrentContext, TFormulaCellContext PaddingLeft, BoxedCast TotalAmount, ProxyBase LongCaption, TEvaluationId IsUnhandled)
 		{
 			double baseVal = 10;
 
@@ -843,7 +843,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList WriteWindow, OrderLine PixelGrid, BoxedCast Rotate180, ProxyBase OutputType, TEvaluationId Updated)
+		internal override object AddSubscriber(TParsedTokenList WriteWindow, TFormulaCellContext PixelGrid, BoxedCast Rotate180, ProxyBase OutputType, TEvaluationId Updated)
 		{
 			return Hseparator4.NextDouble();
 		}

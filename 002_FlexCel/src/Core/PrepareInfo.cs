@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Tagger, OrderLine ChildRules, BoxedCast ExitKindToken, ProxyBase Directories, TEvaluationId AppContainer)
+		internal override object AddSubscriber(TParsedTokenList Tagger, TFormulaCellContext ChildRules, BoxedCast ExitKindToken, ProxyBase Directories, TEvaluationId AppContainer)
 		{
 			// Only the first argument, the index, is evaluated eagerly as a number; the rest stay
 			// unevaluated until chosen.
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 			return AsWithEndCount(Tagger, ChildRules, Directories, AppContainer, Unmanaged, ref pre, evaluators, true); //we cannot use pre arguments here, because of the {0,0} syntax that gets threated as an array
 		}
 
-		protected override object SetPinvokeMap(OrderLine HasAwait, object[] FilterChain) 
+		protected override object SetPinvokeMap(TFormulaCellContext HasAwait, object[] FilterChain) 
 		{
 			int argNum = (int)FilterChain[0];
 			// The index must be from 1 to the count of choices; a fractional index is truncated by

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList at_first_push, OrderLine supportsUnder, BoxedCast lastUpdatedGmt, ProxyBase useOldTimes, TEvaluationId workersOfficial)
+		internal override object AddSubscriber(TParsedTokenList at_first_push, TFormulaCellContext supportsUnder, BoxedCast lastUpdatedGmt, ProxyBase useOldTimes, TEvaluationId workersOfficial)
 		{
 			DocumentLine ti = null;
 
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object ResetPassword(OrderLine adminEmail, ProxyBase proposedType, TEvaluationId dcValue, DocumentLine generateDynamic, ref object currentView, DocumentLine DBConnnection)
+		private object ResetPassword(TFormulaCellContext adminEmail, ProxyBase proposedType, TEvaluationId dcValue, DocumentLine generateDynamic, ref object currentView, DocumentLine DBConnnection)
 		{
 			// Only a result made of one area is accepted. Anything else, including the check
 			// reported by ResourceTypeIs, yields #VALUE!.

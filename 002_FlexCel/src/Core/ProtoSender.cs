@@ -14,7 +14,7 @@ internal abstract class V1Loader(
     /// </summary>
     protected object ReadPIMapping(
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         ProxyBase proxy,
         TEvaluationId watcher,
         bool checkSigns,
@@ -86,7 +86,7 @@ internal sealed class TimerData : V1Loader
 
     internal override object AddSubscriber(
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
         TEvaluationId watcher)
@@ -172,7 +172,7 @@ internal sealed class MvxWpfSetup(
 {
     internal override object AddSubscriber(
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
         TEvaluationId watcher)
@@ -254,7 +254,7 @@ internal sealed class GlobalData(TracedNode node, AuthorityFake authority)
 {
     internal override object AddSubscriber(
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
         TEvaluationId watcher)
@@ -282,7 +282,7 @@ internal sealed class BinderKiller(TracedNode node, AuthorityFake authority)
 {
     internal override object AddSubscriber(
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
         TEvaluationId watcher)
@@ -321,7 +321,7 @@ internal abstract class WebRole(
     /// </summary>
     protected object ChildQuery(
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         ProxyBase proxy,
         TEvaluationId watcher,
         bool hasPeriod,

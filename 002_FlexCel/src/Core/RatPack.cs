@@ -10,13 +10,13 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList script, OrderLine state, BoxedCast report, ProxyBase core, TEvaluationId manifest)
+		internal override object AddSubscriber(TParsedTokenList script, TFormulaCellContext state, BoxedCast report, ProxyBase core, TEvaluationId manifest)
 		{
 			return CreateJToken(Unmanaged, script, state, core, manifest);
 		}
 
 
-		internal static object CreateJToken(int argCount, TParsedTokenList script, OrderLine state, ProxyBase core, TEvaluationId manifest)
+		internal static object CreateJToken(int argCount, TParsedTokenList script, TFormulaCellContext state, ProxyBase core, TEvaluationId manifest)
 		{
 			object res = ProxyBase.CheckSetupPage(script, state, core, manifest, argCount);
 			if (res is TFlxFormulaErrorValue) return res;

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList ImagePathName, OrderLine FlushTimeout, BoxedCast Calendarname, ProxyBase DrawChart, TEvaluationId Descrption)
+		internal override object AddSubscriber(TParsedTokenList ImagePathName, TFormulaCellContext FlushTimeout, BoxedCast Calendarname, ProxyBase DrawChart, TEvaluationId Descrption)
 		{
 			// Defaults for row, column, absolute type 1, A1 style and no sheet name. Args are
 			// filled from the end.
@@ -20,13 +20,13 @@ namespace FlexCel.Core
 		}
 
 
-		protected override object SetPinvokeMap(OrderLine SelectedText, object[] KeepConnection)
+		protected override object SetPinvokeMap(TFormulaCellContext SelectedText, object[] KeepConnection)
 		{
 			return ToByteArray(SelectedText, (int)KeepConnection[0], (int)KeepConnection[1], (int)KeepConnection[2], (bool)KeepConnection[3], (string)KeepConnection[4]);
 		}
 
 
-		private static object ToByteArray(OrderLine ComboBox, int Handlers, int OnceProperties, int MacKey, bool OnExpression, string ReaderId)
+		private static object ToByteArray(TFormulaCellContext ComboBox, int Handlers, int OnceProperties, int MacKey, bool OnExpression, string ReaderId)
 		{
 			if (FlxConsts.StatePrep == TExcelVersion.v97_2003)
 			{

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		/// Returns true only when the name at BarDocPosition resolves to a function, not to a range
 		/// or value.
 		/// </summary>
-		internal override bool LoadPublicKey(OrderLine context)
+		internal override bool LoadPublicKey(TFormulaCellContext context)
 		{
 		string bookName;
 		string nameText;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 		/// nameToken. Every other path has already stored its final value in result and returns
 		/// false.
 		/// </summary>
-		protected override bool DetectNetFx(TParsedTokenList token, OrderLine context, BoxedCast stack, out object result, out TParsedTokenList nameToken, ProxyBase ranges, TEvaluationId watcher)
+		protected override bool DetectNetFx(TParsedTokenList token, TFormulaCellContext context, BoxedCast stack, out object result, out TParsedTokenList nameToken, ProxyBase ranges, TEvaluationId watcher)
 		{
 		string bookName;
 		string nameText;
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 
 					// External names are evaluated in a separate context aimed at the other
 					// workbook, so the current context keeps its own book.
-					OrderLine externalContext = context.XorOperator();
+					TFormulaCellContext externalContext = context.XorOperator();
 					ExcelFile externalBook = context.QuitRequested.IsGlobal(bookName);
 					if(externalBook == null)
 					{
@@ -173,7 +173,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object AddSubscriber(TParsedTokenList token, OrderLine context, BoxedCast stack, ProxyBase ranges, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, BoxedCast stack, ProxyBase ranges, TEvaluationId watcher)
 		{
 			// Works on a copy of ranges, so the input-cell overrides set below never reach the
 			// caller's ranges.
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override object AddSubscriber(TParsedTokenList token, OrderLine context, BoxedCast stack, ProxyBase ranges, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, BoxedCast stack, ProxyBase ranges, TEvaluationId watcher)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -300,12 +300,12 @@ namespace FlexCel.Core
 		/// Operand tokens hand evaluation back to the token passed in rather than computing a value
 		/// themselves.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList token, OrderLine context, BoxedCast stack, ProxyBase ranges, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, BoxedCast stack, ProxyBase ranges, TEvaluationId watcher)
 		{
 			return token.ReleaseReader(context, stack, ranges, watcher);
 		}
 
-		internal override object ReadResolution(TParsedTokenList token, OrderLine context, ProxyBase ranges, TEvaluationId watcher)
+		internal override object ReadResolution(TParsedTokenList token, TFormulaCellContext context, ProxyBase ranges, TEvaluationId watcher)
 		{
 			return token.TestMonthShift(context, ranges, watcher);
 		}
@@ -625,14 +625,14 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The value comes from ranges.VersionField at evaluation time, not from the token itself.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList token, OrderLine context, BoxedCast stack, ProxyBase ranges, TEvaluationId watcher)
+		internal override object AddSubscriber(TParsedTokenList token, TFormulaCellContext context, BoxedCast stack, ProxyBase ranges, TEvaluationId watcher)
 		{
 		object value;
 			ranges.VersionField.SendStatsAsync(TheServices, out value);
 			return NormHiLoKey.FindTypeMapFor(context, stack, ranges, watcher, value);
 		}
 
-		internal override object ReadResolution(TParsedTokenList token, OrderLine context, ProxyBase ranges, TEvaluationId watcher)
+		internal override object ReadResolution(TParsedTokenList token, TFormulaCellContext context, ProxyBase ranges, TEvaluationId watcher)
 		{
 			object value;
 			ranges.VersionField.SendStatsAsync(TheServices, out value);

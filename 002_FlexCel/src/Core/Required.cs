@@ -16,7 +16,7 @@ namespace FlexCel.Core
 
     internal override object AddSubscriber(
       TParsedTokenList IsAuthorized,
-      OrderLine RatingCount,
+      TFormulaCellContext RatingCount,
       BoxedCast PersistIfNull,
       ProxyBase ImportFromFile,
       TEvaluationId Optimisation)

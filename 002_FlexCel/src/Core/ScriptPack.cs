@@ -117,7 +117,7 @@ namespace FlexCel.Core
         /// Argument order when popped: optional range-lookup flag, row or column index, table, then
         /// lookup value.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList CancelDelegate, OrderLine AsByteArray, BoxedCast WarningAssert, ProxyBase PrivateSetter, TEvaluationId Balance)
+        internal override object AddSubscriber(TParsedTokenList CancelDelegate, TFormulaCellContext AsByteArray, BoxedCast WarningAssert, ProxyBase PrivateSetter, TEvaluationId Balance)
 		{
 			bool MatchRange = true;
             if (Unmanaged > 3)

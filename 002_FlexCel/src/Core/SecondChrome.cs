@@ -13,7 +13,7 @@ namespace FlexCel.Core
 
     internal override object AddSubscriber(
       TParsedTokenList AllModes,
-      OrderLine NumberOfErrors,
+      TFormulaCellContext NumberOfErrors,
       BoxedCast IsValueType,
       ProxyBase HasBeenFlushed,
       TEvaluationId AllPlans)
@@ -44,7 +44,7 @@ namespace FlexCel.Core
       double MeetingInfo,
       double IsXrds,
       TParsedTokenList DateTimeN,
-      OrderLine AnythingElse,
+      TFormulaCellContext AnythingElse,
       PropertyHelper WorkerThreads,
       ProxyBase SwitchToken,
       TEvaluationId IsOnce)

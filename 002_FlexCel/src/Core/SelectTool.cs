@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// Evaluates the argument under implicit intersection. The previous flag is restored in
 		/// finally, even on error returns.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList FollowUpDays, OrderLine AskForContent, BoxedCast InputPolicy, ProxyBase IsOver9000, TEvaluationId Restaurants)
+		internal override object AddSubscriber(TParsedTokenList FollowUpDays, TFormulaCellContext AskForContent, BoxedCast InputPolicy, ProxyBase IsOver9000, TEvaluationId Restaurants)
 		{
 			object Value;
 			bool WasImplicitIntersect = IsOver9000.BusEvents;
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 		/// Coerces to a number: booleans become 1 or 0, dates become serials, doubles pass through,
 		/// and anything else becomes 0.
 		/// </summary>
-		private static object OnCanceled(OrderLine DataTokens, object NewEndDate)
+		private static object OnCanceled(TFormulaCellContext DataTokens, object NewEndDate)
 		{
 			object Result = IsTypeFunction.ReadFile(NewEndDate, DataTokens.Html4Colors);
 

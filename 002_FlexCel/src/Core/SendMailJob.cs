@@ -16,7 +16,7 @@ internal sealed class SendMailJob(
 
     internal override object AddSubscriber(
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         BoxedCast boxedCast,
         ProxyBase proxy,
         TEvaluationId watcher) =>
@@ -26,7 +26,7 @@ internal sealed class SendMailJob(
         bool useQuartile,
         bool exclusive,
         TParsedTokenList format,
-        OrderLine orderLine,
+        TFormulaCellContext orderLine,
         ProxyBase proxy,
         TEvaluationId watcher)
     {

@@ -25,14 +25,14 @@ namespace FlexCel.Core
         internal override TracedNode RemoteUrl { get => TracedNode.PendingWaits; }
 
 
-        internal override object AddSubscriber(TParsedTokenList ParseConfig, OrderLine ActualPropertyName, BoxedCast Header, ProxyBase pMyParent, TEvaluationId Cursor)
+        internal override object AddSubscriber(TParsedTokenList ParseConfig, TFormulaCellContext ActualPropertyName, BoxedCast Header, ProxyBase pMyParent, TEvaluationId Cursor)
         {
             object[] prefixkeys = new object[] { string.Empty, string.Empty };
 
             return DeployElevated(ParseConfig, ActualPropertyName, pMyParent, Cursor, 2, ref prefixkeys, new ResourceTypeIs[] { ResourceTypeIs.HttpPortJson, ResourceTypeIs.HttpPortJson }, false);
         }
 
-        protected override object SetPinvokeMap(OrderLine Analysis, object[] GetWithValue)
+        protected override object SetPinvokeMap(TFormulaCellContext Analysis, object[] GetWithValue)
         {
             return ReactiveList.TestPlugins(GetWithValue[0]) + ReactiveList.TestPlugins(GetWithValue[1]);
         }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	{
 		internal SomeResource(TracedNode Maininclude, AuthorityFake VeloLen):base(4, Maininclude, VeloLen){}
 
-		internal override object AddSubscriber(TParsedTokenList Parameter1, OrderLine Parameter2, BoxedCast Parameter3, ProxyBase Parameter4, TEvaluationId Parameter5)
+		internal override object AddSubscriber(TParsedTokenList Parameter1, TFormulaCellContext Parameter2, BoxedCast Parameter3, ProxyBase Parameter4, TEvaluationId Parameter5)
 		{
 			object[] FuncParams = new object[4];
 			FuncParams[0] = string.Empty;
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		/// StartNum is 1-based. Text before StartNum is kept, Length characters are replaced, and
 		/// the rest is appended.
 		/// </summary>
-		protected override object SetPinvokeMap(OrderLine SecretLength, object[] Descendants)
+		protected override object SetPinvokeMap(TFormulaCellContext SecretLength, object[] Descendants)
 		{
 			string Text = (string)Descendants[0];
 		

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             NumberOfRangesField = NumberOfRanges;
 		}
 
-        internal override object AddSubscriber(TParsedTokenList Tokens, OrderLine BaseTypeCode, BoxedCast ParsedArgs, ProxyBase OExp, TEvaluationId ErrorCode)
+        internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext BaseTypeCode, BoxedCast ParsedArgs, ProxyBase OExp, TEvaluationId ErrorCode)
 		{
             bool LineTop = OExp.BusEvents;
             // LineTop is forced on while the arguments are evaluated and restored in the finally
@@ -195,7 +195,7 @@ namespace FlexCel.Core
                 }
         }
 
-        private object AcceptElements(OrderLine BaseTypeCode1, ProxyBase OExp, TEvaluationId ErrorCode, SkillResponses Active, ObservedChange Ranges, int MaxArgRowCount, int MaxArgColCount)
+        private object AcceptElements(TFormulaCellContext BaseTypeCode1, ProxyBase OExp, TEvaluationId ErrorCode, SkillResponses Active, ObservedChange Ranges, int MaxArgRowCount, int MaxArgColCount)
         {
             // Any dimension above 1 produces an array result with one aggregate per cell. Error
             // cells copy their stored error.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
     internal override object AddSubscriber(
       TParsedTokenList JustAInt32,
-      OrderLine BeginRegexType,
+      TFormulaCellContext BeginRegexType,
       BoxedCast OperatorName,
       ProxyBase ReadWriteProp,
       TEvaluationId Morning)

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	{
 		internal SpriteWriter(int EventSourcing, TracedNode CacheKey, AuthorityFake LineTotal):base(EventSourcing, CacheKey, LineTotal){}
 
-		internal override object AddSubscriber(TParsedTokenList RawContent, OrderLine SensorDataType, BoxedCast MeetingLink, ProxyBase Applies, TEvaluationId MyAddress)
+		internal override object AddSubscriber(TParsedTokenList RawContent, TFormulaCellContext SensorDataType, BoxedCast MeetingLink, ProxyBase Applies, TEvaluationId MyAddress)
 		{
 			int[] shown = new int[HomePath];
 			// Records each argument's stream position so that arguments can be re-read out of
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 				}
 
 				RawContent.FillProperties(shown[0]);
-				OrderLine sni = SensorDataType.XorOperator();
+				TFormulaCellContext sni = SensorDataType.XorOperator();
 				sni.CurrentSearch = true;
 				object ret = RawContent.OffsetPolygons(sni, Applies, MyAddress);
 

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Aggregate-style dispatcher. An options code from 0 to 7 sets three independent flags,
 		/// and the function number is read after it.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList data, OrderLine currentarg, BoxedCast key, ProxyBase col, TEvaluationId s)
+		internal override object AddSubscriber(TParsedTokenList data, TFormulaCellContext currentarg, BoxedCast key, ProxyBase col, TEvaluationId s)
 		{
 			int cs = data.AssignTest();
 			for (int i = CurrentTotal; i < Unmanaged; i++)

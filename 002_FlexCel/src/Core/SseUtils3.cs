@@ -21,7 +21,7 @@ namespace FlexCel.Core
 
    internal abstract class GridBrush : BoxedCast
    {
-      internal override object WaitAsync(OrderLine convertedCell, int SourceFirst, int UpToDate, int SourceFirstCol,
+      internal override object WaitAsync(TFormulaCellContext convertedCell, int SourceFirst, int UpToDate, int SourceFirstCol,
          int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, TEvaluationId BaseSummary)
       {
          #region Check variables
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 
       #endregion
 
-      internal override object WaitAsync(OrderLine providerRecord, int SourceFirst, int UpToDate, int SourceFirstCol,
+      internal override object WaitAsync(TFormulaCellContext providerRecord, int SourceFirst, int UpToDate, int SourceFirstCol,
          int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, TEvaluationId BaseSummary)
       {
          double[] ValueCount = new double[AllStatistics.Count + 1];

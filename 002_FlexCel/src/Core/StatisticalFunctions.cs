@@ -16,7 +16,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList opt, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList opt, TFormulaCellContext ctx, BoxedCast formulaHost,
             ProxyBase data, TEvaluationId oo)
         {
             ConversionType cr1;
@@ -77,7 +77,7 @@ namespace FlexCel.Core
         /// Same selection as PrimitiveType, but returns a reference instead of the cell value so
         /// the result can be used where a reference is expected.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList opt, OrderLine ctx, ProxyBase data, TEvaluationId oo)
+        internal override object ReadResolution(TParsedTokenList opt, TFormulaCellContext ctx, ProxyBase data, TEvaluationId oo)
         {
             ConversionType cr1;
             ConversionType cr2;
@@ -136,7 +136,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
             ProxyBase data, TEvaluationId oc)
         {
             // The arrays are sized by the argument count; a slot is filled with either a reference
@@ -305,7 +305,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
             ProxyBase data, TEvaluationId os)
         {
             bool arg0Async = false;
@@ -472,7 +472,7 @@ namespace FlexCel.Core
             return new object[rowOffset, colOffset];
         }
 
-        protected override TFlxFormulaErrorValue OpenFile(int arg0Val, int colOffset, object[,] ret, OrderLine ctx, TEvaluationId os,
+        protected override TFlxFormulaErrorValue OpenFile(int arg0Val, int colOffset, object[,] ret, TFormulaCellContext ctx, TEvaluationId os,
             ProxyBase data, ConversionType cr1, ConversionType cr2)
         {
             //Check total offset
@@ -521,7 +521,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
             ProxyBase data, TEvaluationId oc)
         {
             object colNAValue = TFlxFormulaErrorValue.ErrNA;
@@ -646,7 +646,7 @@ namespace FlexCel.Core
             return new object[1, dy];
         }
 
-         protected override object ArrayFor(OrderLine ctx, ProxyBase data, TEvaluationId oc,
+         protected override object ArrayFor(TFormulaCellContext ctx, ProxyBase data, TEvaluationId oc,
                     ConversionType cr1, ConversionType cr2, object[,] ret, int dx)
         {
             if (ret != null)
@@ -692,7 +692,7 @@ namespace FlexCel.Core
             return new object[dy, 1];
         }
 
-          protected override object ArrayFor(OrderLine ctx, ProxyBase data, TEvaluationId oc,
+          protected override object ArrayFor(TFormulaCellContext ctx, ProxyBase data, TEvaluationId oc,
                     ConversionType cr1, ConversionType cr2, object[,] ret, int dy)
         {
             if (ret != null)
@@ -732,7 +732,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
             ProxyBase data, TEvaluationId oc)
         {
             CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;
@@ -802,7 +802,7 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TParsedTokenList sheet, OrderLine ctx, BoxedCast formulaHost,
+        internal override object PrimitiveType(TParsedTokenList sheet, TFormulaCellContext ctx, BoxedCast formulaHost,
             ProxyBase data, TEvaluationId oc)
         {
             CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;

@@ -495,7 +495,7 @@ namespace  FlexCel.Core
         /// rescanning. An error cell returns early and is not cached, unless the option to skip
         /// errors is set.
         /// </summary>
-        internal override object MakeCodedRID(OrderLine FormulaString, int FileIndex, int SheetIndex, int Row, int Col, int ColInternal, int PtgCount, ProxyBase Options, TEvaluationId DisabledMnemonic)
+        internal override object MakeCodedRID(TFormulaCellContext FormulaString, int FileIndex, int SheetIndex, int Row, int Col, int ColInternal, int PtgCount, ProxyBase Options, TEvaluationId DisabledMnemonic)
         {
             IsString(ref FileIndex, ref SheetIndex, ref Row, ref Col, ref ColInternal, ref PtgCount);
             double R;

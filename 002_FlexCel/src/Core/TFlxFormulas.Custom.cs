@@ -47,7 +47,7 @@ namespace FlexCel.Core
 		#region Internal Methods
 		internal override object AddSubscriber(
             CommandScript AuthorName,
-            OrderLine SizeLimit,
+            TFormulaCellContext SizeLimit,
             BoxedCast GlobalReadLock,
             ProxyBase Indexes,
             TEvaluationId ExternAlias)
@@ -164,7 +164,7 @@ namespace FlexCel.Core
         /// </summary>
         internal override object AddSubscriber(
             CommandScript Dependency,
-            OrderLine PaddingBottom,
+            TFormulaCellContext PaddingBottom,
             BoxedCast ProductName,
             ProxyBase IsThis,
             TEvaluationId TimeFormatDay)
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 
         internal override object ReadResolution(
             CommandScript CallLocation,
-            OrderLine ModelResult,
+            TFormulaCellContext ModelResult,
             ProxyBase Tenant,
             TEvaluationId DebuggerCore)
             => CallLocation.TestMonthShift(ModelResult, Tenant, DebuggerCore);

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList tokens, OrderLine context,
+		internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext context,
 			BoxedCast address, ProxyBase state, TEvaluationId stack)
 		{
 			double format = 0;
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 			return UnbindRoot(context, res, format);
 		}
 
-		public static string UnbindRoot(OrderLine context, object cellValue, double format)
+		public static string UnbindRoot(TFormulaCellContext context, object cellValue, double format)
 		{
 			TUIColor color = TUIColor.Empty;
 			var s = TFlxNumberFormat.NewLines1(cellValue, "general", ref color, context.QuitRequested, new Disable(15, 20), false, true).ToString();
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList tokens, OrderLine context,
+		internal override object AddSubscriber(TParsedTokenList tokens, TFormulaCellContext context,
 			BoxedCast address, ProxyBase state, TEvaluationId stack)
 		{
 			double format = 0;

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
-			OrderLine context, BoxedCast address,
+			TFormulaCellContext context, BoxedCast address,
 			ProxyBase state, TEvaluationId stack)
 		{
 			object l = tokens.OffsetPolygons(context, state, stack);
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 		}
 
 		internal override object AddSubscriber(TParsedTokenList tokens,
-			OrderLine context, BoxedCast address,
+			TFormulaCellContext context, BoxedCast address,
 			ProxyBase state, TEvaluationId stack)
 		{
 			object obj;
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 		/// true becomes 1, false 0, dates become serial numbers, numbers stay as they are, and
 		/// everything else becomes 0.
 		/// </summary>
-		private static object ToNumber(OrderLine context, object value)
+		private static object ToNumber(TFormulaCellContext context, object value)
 		{
 			object res = IsTypeFunction.ReadFile(value, context.Html4Colors);
 			if (res is bool)

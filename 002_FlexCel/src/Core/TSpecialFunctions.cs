@@ -344,13 +344,13 @@ namespace FlexCel.Core
     internal sealed class UnfocusData : EventField
     {
         private readonly TParsedTokenList NameSpace;
-        private readonly OrderLine LastFlushed;
+        private readonly TFormulaCellContext LastFlushed;
         private readonly int BtnClose;
 
         internal UnfocusData(TParsedTokenList nameSpace, ExcelFile workbook, int sheet, CommitAck token, int row)
         {
             NameSpace = nameSpace;
-            LastFlushed = new OrderLine(workbook, sheet, token.Address, token.MaxResults, token.ClauseRole, token.Filters, 0, 0, false);
+            LastFlushed = new TFormulaCellContext(workbook, sheet, token.Address, token.MaxResults, token.ClauseRole, token.Filters, 0, 0, false);
             BtnClose = row + 1;
         }
 

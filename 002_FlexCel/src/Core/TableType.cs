@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		}
 		protected abstract void TestAsBoolean(long JobStore, long TypeCharacter, ref SettingAmount CurrentState, SpecBaseBase MoreBlarg);
 
-		internal override object AddSubscriber(TParsedTokenList WriteLog, OrderLine AssetLinks, BoxedCast ResponseTo, ProxyBase IsImportant, TEvaluationId SentimentScore)
+		internal override object AddSubscriber(TParsedTokenList WriteLog, TFormulaCellContext AssetLinks, BoxedCast ResponseTo, ProxyBase IsImportant, TEvaluationId SentimentScore)
 		{
 			ParserService AfMethods = null;
 			object[,] Results;
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object EmitPredefined(OrderLine DequeueCount, ProxyBase WriteState, TEvaluationId Picture, ParserService SqlFilter, ref object Patterns, ParserService InvalidXri) 
+		private object EmitPredefined(TFormulaCellContext DequeueCount, ProxyBase WriteState, TEvaluationId Picture, ParserService SqlFilter, ref object Patterns, ParserService InvalidXri) 
 		{ 
 
 			// Both ranges must be single areas; a multi-area reference gives #VALUE!.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// parameters. Every branch first computes the result and then skips the Directories option
         /// arguments still on the stack, returning #N/A if there are not enough.
         /// </summary>
-        protected  object TestFSync(TParsedTokenList HandlerEnd, OrderLine Personal, ProxyBase IsByteArray, ref TEvaluationId IsCData, int DBHost, ProxyBase VerifiedEmail)
+        protected  object TestFSync(TParsedTokenList HandlerEnd, TFormulaCellContext Personal, ProxyBase IsByteArray, ref TEvaluationId IsCData, int DBHost, ProxyBase VerifiedEmail)
         {
             object retValue = null;
 

@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The two optional arguments default to an empty string and 1.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList NonceContext, OrderLine SelectionStart, BoxedCast JobTitle, ProxyBase YieldToken, TEvaluationId IDontWork)
+        internal override object AddSubscriber(TParsedTokenList NonceContext, TFormulaCellContext SelectionStart, BoxedCast JobTitle, ProxyBase YieldToken, TEvaluationId IDontWork)
         {
             Object[] NetworkWrites = new Object[] { String.Empty, 1 };
             return DeployElevated(NonceContext, SelectionStart, YieldToken, IDontWork, StartsLine, ref NetworkWrites, new ReadDirection[] { ReadDirection.DesiredSize, ReadDirection.TotalRecived }, false);
@@ -27,7 +27,7 @@ namespace FlexCel.Core
         /// Receives the values after defaults are applied. Slot 0 must be a String and slot 1 an
         /// Int32.
         /// </summary>
-        protected override Object GenAccess(OrderLine StorageSize, Object[] NetworkWrites)
+        protected override Object GenAccess(TFormulaCellContext StorageSize, Object[] NetworkWrites)
         {
             return ContentType((String)NetworkWrites[0], (Int32)NetworkWrites[1]);
         }

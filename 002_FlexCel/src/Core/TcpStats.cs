@@ -33,7 +33,7 @@ namespace FlexCel.Core
             RootVisualImpl = new bool[] { DecimalRange, IncrementValue };
         }
 
-        internal override object AddSubscriber(TParsedTokenList BarValue2, OrderLine SecretType, BoxedCast ListingContext, ProxyBase RequestID, TEvaluationId NotFor)
+        internal override object AddSubscriber(TParsedTokenList BarValue2, TFormulaCellContext SecretType, BoxedCast ListingContext, ProxyBase RequestID, TEvaluationId NotFor)
         {
             object[][,] IgnoreLeafset = new object[2][,];
 
@@ -151,7 +151,7 @@ namespace FlexCel.Core
         /// Records the unsupported-function reason on the evaluation context and always yields
         /// ErrName.
         /// </summary>
-        protected object GetScore(OrderLine AnimalProperty, TUnsupportedFormulaErrorType Exceptions, string IsVerbatim)
+        protected object GetScore(TFormulaCellContext AnimalProperty, TUnsupportedFormulaErrorType Exceptions, string IsVerbatim)
         {
             AnimalProperty.ListIterations(Exceptions, IsVerbatim);
             return TFlxFormulaErrorValue.ErrName;
@@ -162,7 +162,7 @@ namespace FlexCel.Core
         /// ScaffoldAction are restored in finally blocks, even if the function throws. With no
         /// arguments pending, the result is ErrName.
         /// </summary>
-        protected object AppendDigit(string MinLevel, OrderLine NewMember, ProxyBase DerivedPerson, TEvaluationId RequestResults)
+        protected object AppendDigit(string MinLevel, TFormulaCellContext NewMember, ProxyBase DerivedPerson, TEvaluationId RequestResults)
         {
             if (DerivedPerson.VersionField.SwitchToken == 0)  return TFlxFormulaErrorValue.ErrName;
 
@@ -224,7 +224,7 @@ namespace FlexCel.Core
             return IsTypeFunction.HashAssemblies(DatabaseName, false, LogToConsole);
         }
 
-        internal override bool GetNestedType(OrderLine MainRuleSet)
+        internal override bool GetNestedType(TFormulaCellContext MainRuleSet)
         {
             string ExtName;
             bool isUDF;
@@ -235,7 +235,7 @@ namespace FlexCel.Core
 
         }
 
-        protected virtual bool TryInvoke(TParsedTokenList BaseString, OrderLine CommitID, BoxedCast Restart, out object RootElement, out TParsedTokenList AddToDo, ProxyBase Permissions, TEvaluationId Effects)
+        protected virtual bool TryInvoke(TParsedTokenList BaseString, TFormulaCellContext CommitID, BoxedCast Restart, out object RootElement, out TParsedTokenList AddToDo, ProxyBase Permissions, TEvaluationId Effects)
         {
             string ExtName;
             bool isUDF;
@@ -282,7 +282,7 @@ namespace FlexCel.Core
         }
 
         int Queryable;
-        internal override object AddSubscriber(TParsedTokenList ChunkNumber, OrderLine ExpirationTime, BoxedCast ContextType, ProxyBase Northing, TEvaluationId TextSnapshot)
+        internal override object AddSubscriber(TParsedTokenList ChunkNumber, TFormulaCellContext ExpirationTime, BoxedCast ContextType, ProxyBase Northing, TEvaluationId TextSnapshot)
         {
             // A depth guard against name references that refer back to themselves. Going past
             // MaxLambdaRecursion is reported as a circular reference and returns ErrName.
@@ -312,7 +312,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object ReadResolution(TParsedTokenList Extrainfo, OrderLine UserInfo, ProxyBase TypeInstance, TEvaluationId Something)
+        internal override object ReadResolution(TParsedTokenList Extrainfo, TFormulaCellContext UserInfo, ProxyBase TypeInstance, TEvaluationId Something)
         {
             if (Queryable > FlexCelConfig.MaxLambdaRecursion)
             {
@@ -368,7 +368,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override bool GetNestedType(OrderLine Booking)
+        internal override bool GetNestedType(TFormulaCellContext Booking)
         {
             string ExtName;
             string TableName;
@@ -380,7 +380,7 @@ namespace FlexCel.Core
             return isUDFRange;
         }
 
-        protected override bool TryInvoke(TParsedTokenList Canvas, OrderLine BestCandidate, BoxedCast SmallInteger, out object WasSuccessful, out TParsedTokenList FontFamily, ProxyBase SelectionPath, TEvaluationId IsPublic)
+        protected override bool TryInvoke(TParsedTokenList Canvas, TFormulaCellContext BestCandidate, BoxedCast SmallInteger, out object WasSuccessful, out TParsedTokenList FontFamily, ProxyBase SelectionPath, TEvaluationId IsPublic)
         {
             string ExtName;
             string TableName;
@@ -443,7 +443,7 @@ namespace FlexCel.Core
 
                     // The name is evaluated in a copy of the context pointed at the other
                     // workbook, so that the caller's context keeps its file.
-                    OrderLine r1 = BestCandidate.XorOperator();
+                    TFormulaCellContext r1 = BestCandidate.XorOperator();
 
                     ExcelFile OtherFile = BestCandidate.QuitRequested.IsGlobal(ExtName);
                     if (OtherFile == null)

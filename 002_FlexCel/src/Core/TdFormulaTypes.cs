@@ -22,7 +22,7 @@ namespace FlexCel.Core
         /// reference to another file first needs a separate context pointing at that file.
         /// </summary>
         protected static object SetLifetime (
-            OrderLine BigNumber,
+            TFormulaCellContext BigNumber,
             BoxedCast AsBsonMaxKey,
             ProxyBase ParentAssembly,
             TEvaluationId Language,
@@ -34,7 +34,7 @@ namespace FlexCel.Core
             {
                 // A private copy is made only for an external file, so binding that file with
                 // NotFound does not change the caller's context.
-                OrderLine local = String.IsNullOrEmpty(excelRange.FileName) ? BigNumber : BigNumber.XorOperator();
+                TFormulaCellContext local = String.IsNullOrEmpty(excelRange.FileName) ? BigNumber : BigNumber.XorOperator();
 
                 if (!String.IsNullOrEmpty(excelRange.FileName))
                 {
@@ -55,14 +55,14 @@ namespace FlexCel.Core
         /// and anything that is not already a reference array or DocumentLine gives #REF!.
         /// </summary>
         protected static object ClearValues (
-            OrderLine Finder, 
+            TFormulaCellContext Finder, 
             [Alias("TFormulaValue")]
             object IsSingleton)
         {
             TXls3DRange excelRange = IsSingleton as TXls3DRange;
             if (excelRange != null)
             {
-                OrderLine local = String.IsNullOrEmpty(excelRange.FileName) ? Finder : Finder.XorOperator();
+                TFormulaCellContext local = String.IsNullOrEmpty(excelRange.FileName) ? Finder : Finder.XorOperator();
 
                 if (!String.IsNullOrEmpty(excelRange.FileName))
                 {
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(
             TParsedTokenList OriginalObject,
-            OrderLine Incoming,
+            TFormulaCellContext Incoming,
             BoxedCast PreviousLevel,
             ProxyBase UserName,
             TEvaluationId PInvokeInfo)
@@ -155,7 +155,7 @@ namespace FlexCel.Core
 
         internal override object ReadResolution(
             TParsedTokenList SentimentScore,
-            OrderLine TiltFactor,
+            TFormulaCellContext TiltFactor,
             ProxyBase Invoked,
             TEvaluationId Clients)
         {
@@ -187,7 +187,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(
             TParsedTokenList OptionTwo,
-            OrderLine AllVariables,
+            TFormulaCellContext AllVariables,
             BoxedCast MethodGroup,
             ProxyBase BeginColumn,
             TEvaluationId ReleaseNotes)
@@ -242,7 +242,7 @@ namespace FlexCel.Core
                 OptionTwo.FillProperties(Backups[0]);
 
 
-                OrderLine ptgCtx = AllVariables.XorOperator();
+                TFormulaCellContext ptgCtx = AllVariables.XorOperator();
                 ptgCtx.CurrentSearch = true;
 
                 object last = OptionTwo.OffsetPolygons(ptgCtx, BeginColumn, ReleaseNotes);
@@ -264,7 +264,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(
             TParsedTokenList SpaceAsPlus, 
-            OrderLine IsDeleted, 
+            TFormulaCellContext IsDeleted, 
             BoxedCast DailyToken, 
             ProxyBase KeyUpdates, 
             TEvaluationId ReadMore)
@@ -381,7 +381,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(
             TParsedTokenList CodeString,
-            OrderLine AskForAttendee,
+            TFormulaCellContext AskForAttendee,
             BoxedCast Checkpoint,
             ProxyBase PhysicalPath, 
             TEvaluationId Component2)

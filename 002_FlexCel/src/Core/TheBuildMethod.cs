@@ -23,7 +23,7 @@ namespace FlexCel.Core
 		/// ErrRef. A reference spanning sheets or naming an external book is resolved as absolute,
 		/// since the relative offset has no meaning there.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList Tokens, OrderLine Context, BoxedCast Calc, ProxyBase Options, TEvaluationId Stack)
+		internal override object AddSubscriber(TParsedTokenList Tokens, TFormulaCellContext Context, BoxedCast Calc, ProxyBase Options, TEvaluationId Stack)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			string Book;
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 			int R2 = GoAfter(BottomFiller, CbRange, CbRange || Absolute, Context);
 			int C2 = Intersects(CONTINUE, Pushr8, Pushr8 || Absolute, Context);
 
-			OrderLine Lookup = SwitchToBook(Context, Book);
+			TFormulaCellContext Lookup = SwitchToBook(Context, Book);
 			if (Lookup == null) return TFlxFormulaErrorValue.ErrRef;
 
 			if (!InBounds(Lookup, Sheet1, R1, C1, R2, C2) || !InBounds(Lookup, Sheet2, R1, C1, R2, C2)) return TFlxFormulaErrorValue.ErrRef;
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 		/// Returns the two corners: the first one on the first sheet and the last one on the last
 		/// sheet.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList Tokens, OrderLine Context, ProxyBase Options, TEvaluationId Stack)
+		internal override object ReadResolution(TParsedTokenList Tokens, TFormulaCellContext Context, ProxyBase Options, TEvaluationId Stack)
 		{
 			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 			string Book;
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 			int R2 = GoAfter(BottomFiller, CbRange, CbRange || Absolute, Context);
 			int C2 = Intersects(CONTINUE, Pushr8, Pushr8 || Absolute, Context);
 
-			OrderLine Lookup = SwitchToBook(Context, Book);
+			TFormulaCellContext Lookup = SwitchToBook(Context, Book);
 			if (Lookup == null) return TFlxFormulaErrorValue.ErrRef;
 
 			if (!InBounds(Lookup, Sheet1, R1, C1, R2, C2) || !InBounds(Lookup, Sheet2, R1, C1, R2, C2)) return TFlxFormulaErrorValue.ErrRef;
@@ -76,17 +76,17 @@ namespace FlexCel.Core
 		/// An external book needs a context of its own, so the caller's context stays unchanged.
 		/// Returns null when the book is not open.
 		/// </summary>
-		private static OrderLine SwitchToBook(OrderLine Context, string Book)
+		private static TFormulaCellContext SwitchToBook(TFormulaCellContext Context, string Book)
 		{
 			if (Book == null) return Context;
 			ExcelFile Other = Context.QuitRequested.IsGlobal(Book);
 			if (Other == null) return null;
-			OrderLine Result = Context.XorOperator();
+			TFormulaCellContext Result = Context.XorOperator();
 			Result.GetItemById(Other);
 			return Result;
 		}
 
-		private static bool InBounds(OrderLine Lookup, int Sheet, int R1, int C1, int R2, int C2)
+		private static bool InBounds(TFormulaCellContext Lookup, int Sheet, int R1, int C1, int R2, int C2)
 		{
 			return LessThanTest(Lookup, Sheet, R1, C1) && LessThanTest(Lookup, Sheet, R2, C2);
 		}

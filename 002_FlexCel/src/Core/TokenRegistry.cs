@@ -17,7 +17,7 @@ namespace FlexCel.Core
             this.LastName = ParameterName;
         }
 
-        internal override object AddSubscriber(TParsedTokenList NumberOfYields, OrderLine Indexes, BoxedCast Topics, ProxyBase OtherIds, TEvaluationId SecondId)
+        internal override object AddSubscriber(TParsedTokenList NumberOfYields, TFormulaCellContext Indexes, BoxedCast Topics, ProxyBase OtherIds, TEvaluationId SecondId)
         {
             string[] AnArray = new string[0];
             bool IsSimpleArg = true;
@@ -94,7 +94,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Concatentates the values of a range of cells into a string.
         /// </summary>
-        private object InDevelopment(TParsedTokenList Args, OrderLine FlxConvert, ProxyBase Formulas, TEvaluationId report, string[] AnArray, bool Ignore, int[] AnsIndexes, int ansend)
+        private object InDevelopment(TParsedTokenList Args, TFormulaCellContext FlxConvert, ProxyBase Formulas, TEvaluationId report, string[] AnArray, bool Ignore, int[] AnsIndexes, int ansend)
         {
             // Text arguments start at index 2 when the delimiter and flag come first.
             BindableBase Calculator = new BindableBase(AnArray, Ignore);

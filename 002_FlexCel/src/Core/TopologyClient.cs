@@ -68,7 +68,7 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		public static TFormulaValue MergeDoc(int paramCount, TParsedTokenList parameters, OrderLine state, ProxyBase settings, TEvaluationId source, bool isMatch,
+		public static TFormulaValue MergeDoc(int paramCount, TParsedTokenList parameters, TFormulaCellContext state, ProxyBase settings, TEvaluationId source, bool isMatch,
 			Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, TFormulaValue> readRangeColumn,
 			Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, TFormulaValue> readRangeRow,
 			ExcelErrorArray readArrayColumn, ExcelErrorArray readArrayRow)
@@ -344,13 +344,13 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, OrderLine state, BoxedCast query, ProxyBase settings, TEvaluationId source)
+		internal override TFormulaValue AddSubscriber(TParsedTokenList parameters, TFormulaCellContext state, BoxedCast query, ProxyBase settings, TEvaluationId source)
 		{
 			// Value evaluation returns cell contents as scalars, or as 1xN or Nx1 arrays when a
 			// match spans several cells.
 			return MergeDoc(Unmanaged, parameters, state, settings, source, false, MatchString, ConvertTo, TestTwoEs, ToUTCTime);
 		}
-		internal override TFormulaValue ReadResolution(TParsedTokenList parameters, OrderLine state, ProxyBase settings, TEvaluationId source)
+		internal override TFormulaValue ReadResolution(TParsedTokenList parameters, TFormulaCellContext state, ProxyBase settings, TEvaluationId source)
 		{
 			// Reference evaluation returns a single reference, or a two-element array of corner
 			// references; array inputs give #VALUE! because an array has no reference.

@@ -12,7 +12,7 @@ namespace FlexCel.Core
         internal TriggerEchoJob(int Permanant, TracedNode ToolItem, AuthorityFake ListenPort): base(Permanant, ToolItem, ListenPort)
 		{}
 
-        internal override object AddSubscriber(TParsedTokenList ResizePalette, OrderLine CurrentVal, BoxedCast SpaPackage2, ProxyBase CurrentHealth, TEvaluationId DaysOfWeek)
+        internal override object AddSubscriber(TParsedTokenList ResizePalette, TFormulaCellContext CurrentVal, BoxedCast SpaPackage2, ProxyBase CurrentHealth, TEvaluationId DaysOfWeek)
         {
 			// One slot per cash flow. The first argument is the rate and gets no slot.
 			object[] args = new object[Unmanaged - 1];
@@ -41,7 +41,7 @@ namespace FlexCel.Core
         /// Reads one cash flow argument as a 2D array, a range list, or an error. ServiceTypes
         /// reports how the argument was given.
         /// </summary>
-        internal static object PushMode(TParsedTokenList IsWildcard, OrderLine DigitsValue, ProxyBase SpaDeepTissue, TEvaluationId SecondaryColor, out bool ServiceTypes)
+        internal static object PushMode(TParsedTokenList IsWildcard, TFormulaCellContext DigitsValue, ProxyBase SpaDeepTissue, TEvaluationId SecondaryColor, out bool ServiceTypes)
 		{
 			ServiceTypes = false;
 			CsvColumn arr = null;

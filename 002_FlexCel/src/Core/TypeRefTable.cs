@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object AddSubscriber(TParsedTokenList Repeatcount, OrderLine Transaction, BoxedCast DbAccessor, ProxyBase Applies, TEvaluationId SystemFlags)
+		internal override object AddSubscriber(TParsedTokenList Repeatcount, TFormulaCellContext Transaction, BoxedCast DbAccessor, ProxyBase Applies, TEvaluationId SystemFlags)
 		{
 			// When the reference text was an array, the array of references is returned as it is.
 			object o = ReadResolution(Repeatcount, Transaction, Applies, SystemFlags);
@@ -23,14 +23,14 @@ namespace FlexCel.Core
 			return BaseTestMethod(Transaction, DbAccessor, Applies, SystemFlags, o);
 		}
 
-        public static object BaseTestMethod(OrderLine SelectColumns, BoxedCast QuitMenuItem, ProxyBase IsInMemory, TEvaluationId Member6, object MethodCount)
+        public static object BaseTestMethod(TFormulaCellContext SelectColumns, BoxedCast QuitMenuItem, ProxyBase IsInMemory, TEvaluationId Member6, object MethodCount)
 		{
 			ConversionType rg1;
 			ConversionType rg2;
 			TFlxFormulaErrorValue err = IsTypeFunction.ReadResolution(MethodCount, out rg1, out rg2, TFlxFormulaErrorValue.ErrRef);
 			if (err != TFlxFormulaErrorValue.ErrInvalid) return err;
 
-			OrderLine s2 = SelectColumns.WriteSymbol();
+			TFormulaCellContext s2 = SelectColumns.WriteSymbol();
 			s2.Relocate(rg1.Defaulto);
 
 			// The second corner has to lie in the same workbook as the first; both were relocated
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		private static object IsGenericType(OrderLine MessageId, out ExcelFile InlineCssFiles, string Object2)
+		private static object IsGenericType(TFormulaCellContext MessageId, out ExcelFile InlineCssFiles, string Object2)
 		{
 			InlineCssFiles = MessageId.QuitRequested;
 			string s1; string s2;
@@ -102,7 +102,7 @@ namespace FlexCel.Core
 			return res;
 		}
 
-		private static object ResumeTrigger(OrderLine HotelTypes, ExcelFile BirthDate, string LevelOrdinal, string PublicBlobName)
+		private static object ResumeTrigger(TFormulaCellContext HotelTypes, ExcelFile BirthDate, string LevelOrdinal, string PublicBlobName)
 		{
 			if (string.IsNullOrEmpty(PublicBlobName)) return null;
 			string IdParts;
@@ -111,7 +111,7 @@ namespace FlexCel.Core
 			if (!BirthDate.HasTable(IdParts)) return null;
 
 			ConnectionEx cs = new ConnectionEx(BirthDate, -1, IdParts, RefSpec, PublicBlobName, 0, false);
-			OrderLine c = HotelTypes.WriteSymbol();
+			TFormulaCellContext c = HotelTypes.WriteSymbol();
 			c.Relocate(BirthDate);
 			object res = cs.ReadResolution(null, c, new ProxyBase(), default(TEvaluationId));
 			if (res is TFlxFormulaErrorValue) return res;
@@ -140,7 +140,7 @@ namespace FlexCel.Core
                 UpVotes = IsNotNull.Substring(p1 + 1, IsNotNull.Length - p1 - 2); //1st char after bracket to penultimate.
 			}		}
 
-		internal override object ReadResolution(TParsedTokenList IsEditing, OrderLine CanSet, ProxyBase DetailKey, TEvaluationId AddAnnotations)
+		internal override object ReadResolution(TParsedTokenList IsEditing, TFormulaCellContext CanSet, ProxyBase DetailKey, TEvaluationId AddAnnotations)
 		{
 			bool keepLooking = true;
 			object errBefore = null;
@@ -188,7 +188,7 @@ namespace FlexCel.Core
 
 		}
 
-		private static object EditWikiPage(OrderLine DefaultValue, bool DepartureTime, object TcpSecEndPoint)
+		private static object EditWikiPage(TFormulaCellContext DefaultValue, bool DepartureTime, object TcpSecEndPoint)
 		{
 			if (TcpSecEndPoint is TFlxFormulaErrorValue) return TcpSecEndPoint;
             TcpSecEndPoint = IsTypeFunction.ReadFile(TcpSecEndPoint, DefaultValue.Html4Colors);

@@ -118,7 +118,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		public static object AddTarget(int argCount, TParsedTokenList args, OrderLine funcData, ProxyBase ctx, TEvaluationId cache, bool isMatch, Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getColumn, Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getRow, Func<object[,], int, object> getArrayColumn, Func<object[,], int, object> getArrayRow)
+		public static object AddTarget(int argCount, TParsedTokenList args, TFormulaCellContext funcData, ProxyBase ctx, TEvaluationId cache, bool isMatch, Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getColumn, Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> getRow, Func<object[,], int, object> getArrayColumn, Func<object[,], int, object> getArrayRow)
 		{
 			int searchMode = 1;
 			int matchMode = 0;
@@ -395,7 +395,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Value form: the search result is evaluated cells.
 		/// </summary>
-		internal override object AddSubscriber(TParsedTokenList args, OrderLine funcData, BoxedCast action, ProxyBase ctx, TEvaluationId cache)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, BoxedCast action, ProxyBase ctx, TEvaluationId cache)
 		{
 			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(GetColumnValues), new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(GetRowValues), new Func<object[,], int, object>(GetArrayColumn), new Func<object[,], int, object>(GetArrayRow));
 		}
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Reference form: the search result is cell references, and array sources give #VALUE!.
 		/// </summary>
-		internal override object ReadResolution(TParsedTokenList args, OrderLine funcData, ProxyBase ctx, TEvaluationId cache)
+		internal override object ReadResolution(TParsedTokenList args, TFormulaCellContext funcData, ProxyBase ctx, TEvaluationId cache)
 		{
 			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(GetColumnReference), new Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object>(GetRowReference), new Func<object[,], int, object>(NoArrayColumnReference), new Func<object[,], int, object>(NoArrayRowReference));
 		}
@@ -413,7 +413,7 @@ namespace FlexCel.Core
 	{
 		internal MessageHandler(int argCount, TracedNode funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo) {}
 
-		internal override object AddSubscriber(TParsedTokenList args, OrderLine funcData, BoxedCast action, ProxyBase ctx, TEvaluationId cache)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, BoxedCast action, ProxyBase ctx, TEvaluationId cache)
 		{
 			ConversionType resultFirst = null;
 			ConversionType resultLast = null;
@@ -579,7 +579,7 @@ namespace FlexCel.Core
 	{
 		internal NullStatement(int argCount, TracedNode funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo, 1, false, false) {}
 
-		internal override object AddSubscriber(TParsedTokenList args, OrderLine funcData, BoxedCast action, ProxyBase ctx, TEvaluationId cache)
+		internal override object AddSubscriber(TParsedTokenList args, TFormulaCellContext funcData, BoxedCast action, ProxyBase ctx, TEvaluationId cache)
 		{
 			// The cursor position is saved so the arguments can be skipped to reach the function
 			// code, then rewound before the aggregate reads them.

@@ -21,7 +21,7 @@ namespace FlexCel.Core
         /// </summary>
         protected abstract object Reset1(object DefaultCursor, BaseAuto IconSize);
 
-        internal object TestTwoInt64s(TParsedTokenList BinaryValue, BaseAuto Partitions, OrderLine ReadSymbols, ProxyBase OpenRecent, TEvaluationId HeaderView)
+        internal object TestTwoInt64s(TParsedTokenList BinaryValue, BaseAuto Partitions, TFormulaCellContext ReadSymbols, ProxyBase OpenRecent, TEvaluationId HeaderView)
         {
             object oFrom = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
             if (oFrom is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
@@ -265,7 +265,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object AddSubscriber(TParsedTokenList TokenValidator, OrderLine ObjectId, BoxedCast EpochPosition, ProxyBase CanEvaluate, TEvaluationId Website)
+        internal override object AddSubscriber(TParsedTokenList TokenValidator, TFormulaCellContext ObjectId, BoxedCast EpochPosition, ProxyBase CanEvaluate, TEvaluationId Website)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -299,7 +299,7 @@ namespace FlexCel.Core
 
             return null;
         }
-        internal override object AddSubscriber(TParsedTokenList CanSet, OrderLine Finder, BoxedCast TestCollection, ProxyBase Bounds, TEvaluationId ActiveRoute)
+        internal override object AddSubscriber(TParsedTokenList CanSet, TFormulaCellContext Finder, BoxedCast TestCollection, ProxyBase Bounds, TEvaluationId ActiveRoute)
         {
             BaseAuto internalTempAry;
             internalTempAry = new BaseAuto();
@@ -335,7 +335,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList HasDynamic, OrderLine IsHoisted, BoxedCast VariableInfo, ProxyBase EndDateTime, TEvaluationId LastChangeDate)
+		internal override object AddSubscriber(TParsedTokenList HasDynamic, TFormulaCellContext IsHoisted, BoxedCast VariableInfo, ProxyBase EndDateTime, TEvaluationId LastChangeDate)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -370,7 +370,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList Provider, OrderLine AnotherValue, BoxedCast Declaration, ProxyBase OhlohUser, TEvaluationId Maximumspeed)
+		internal override object AddSubscriber(TParsedTokenList Provider, TFormulaCellContext AnotherValue, BoxedCast Declaration, ProxyBase OhlohUser, TEvaluationId Maximumspeed)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList CreateStream, OrderLine DownloadedPath, BoxedCast LayoutName, ProxyBase Protection, TEvaluationId NextInChain)
+		internal override object AddSubscriber(TParsedTokenList CreateStream, TFormulaCellContext DownloadedPath, BoxedCast LayoutName, ProxyBase Protection, TEvaluationId NextInChain)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -433,7 +433,7 @@ namespace FlexCel.Core
 			Output.StartPos = CustomType;
 			return null;
 		}
-		internal override object AddSubscriber(TParsedTokenList Active, OrderLine VisibilityMask, BoxedCast CallLocation, ProxyBase MaxColor, TEvaluationId FavIcon)
+		internal override object AddSubscriber(TParsedTokenList Active, TFormulaCellContext VisibilityMask, BoxedCast CallLocation, ProxyBase MaxColor, TEvaluationId FavIcon)
 		{
 			BaseAuto internalTempAry;
 			internalTempAry = new BaseAuto();
@@ -456,7 +456,7 @@ namespace FlexCel.Core
 	{
 		internal Twitter(TracedNode PaymentId, AuthorityFake Lexeme, int Answer) : base(PaymentId, Lexeme, Answer)
 		{}
-		internal override object AddSubscriber(TParsedTokenList StartsWithAny, OrderLine Value3, BoxedCast HasElements, ProxyBase ImportPaths, TEvaluationId NextRowKey)
+		internal override object AddSubscriber(TParsedTokenList StartsWithAny, TFormulaCellContext Value3, BoxedCast HasElements, ProxyBase ImportPaths, TEvaluationId NextRowKey)
 		{
 			object rs = base.AddSubscriber(StartsWithAny, Value3, HasElements, ImportPaths, NextRowKey);
 			if(rs is double v1) return Math.Sqrt(v1);
@@ -468,7 +468,7 @@ namespace FlexCel.Core
 	{
 		internal FakeRouteCache(int DataUri, TracedNode FormId, AuthorityFake SpacePaths) :  base(DataUri, FormId, SpacePaths)
 		{}
-		internal override object AddSubscriber(TParsedTokenList Sources, OrderLine RootNamespace, BoxedCast Password, ProxyBase CurrentContext, TEvaluationId MaxPoolSize)
+		internal override object AddSubscriber(TParsedTokenList Sources, TFormulaCellContext RootNamespace, BoxedCast Password, ProxyBase CurrentContext, TEvaluationId MaxPoolSize)
 		{
 		    object tempV1 = null;
 			// Both arguments are always evaluated so that each one is taken off the evaluation
@@ -564,12 +564,12 @@ namespace FlexCel.Core
 		internal InstallBuilder(int ShortcutKey, TracedNode BuiltInClient, AuthorityFake VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
 		{}
 
-		internal override object AddSubscriber(TParsedTokenList ParentItem, OrderLine TypeExpression, BoxedCast IsAbsoluteUrl, ProxyBase EventCategory, TEvaluationId NonceStrength)
+		internal override object AddSubscriber(TParsedTokenList ParentItem, TFormulaCellContext TypeExpression, BoxedCast IsAbsoluteUrl, ProxyBase EventCategory, TEvaluationId NonceStrength)
 		{
 			return SerializeNode(ParentItem, TypeExpression, IsAbsoluteUrl, EventCategory, NonceStrength, false);
 		}
 
-		private object SerializeNode(TParsedTokenList WMajority, OrderLine QueryUri, BoxedCast ImagePathName, ProxyBase TimerService, TEvaluationId ModelBinders, bool PreferTable)
+		private object SerializeNode(TParsedTokenList WMajority, TFormulaCellContext QueryUri, BoxedCast ImagePathName, ProxyBase TimerService, TEvaluationId ModelBinders, bool PreferTable)
 		{
 			// Stops lambda recursion beyond the configured depth with #NUM! before the stack runs
 			// out.
@@ -654,7 +654,7 @@ namespace FlexCel.Core
 			return (str);
 		}
 
-		internal override object ReadResolution(TParsedTokenList DateTime2, OrderLine CodeSize, ProxyBase DelaySign, TEvaluationId ShowEndOfLine)
+		internal override object ReadResolution(TParsedTokenList DateTime2, TFormulaCellContext CodeSize, ProxyBase DelaySign, TEvaluationId ShowEndOfLine)
 		{
 			return SerializeNode(DateTime2, CodeSize, ContinueType.NextPos, DelaySign, ShowEndOfLine, true);
 		}
@@ -695,7 +695,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Return value is an error or ErrName
 		/// </summary>
-		protected object GetScore(OrderLine RotateCW, TUnsupportedFormulaErrorType ResultType, string EntireSurface)
+		protected object GetScore(TFormulaCellContext RotateCW, TUnsupportedFormulaErrorType ResultType, string EntireSurface)
 		{
 			RotateCW.ListIterations(ResultType, EntireSurface);
 			return TFlxFormulaErrorValue.ErrName;
@@ -704,7 +704,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Return Value is an error or the result of the user defined function.
         /// </summary>
-		protected object WordFromBlank(string MarginSize, OrderLine NestedStruct, ProxyBase LuisServiceIds, TEvaluationId DECREASING)
+		protected object WordFromBlank(string MarginSize, TFormulaCellContext NestedStruct, ProxyBase LuisServiceIds, TEvaluationId DECREASING)
 		{
 			// User-defined functions only run inside a pushed argument frame. Without one, the
 			// name is unknown.
@@ -775,7 +775,7 @@ namespace FlexCel.Core
 			return IsTypeFunction.GetValidators(Counter5, false, CurrentChar);
 		}
 
-        internal override bool ColorCompare(OrderLine Identity)
+        internal override bool ColorCompare(TFormulaCellContext Identity)
         {
             Identity.QuitRequested.PopBack(DefaultLocale, out string name, out bool isFormula, out _);
             return isFormula;
@@ -786,7 +786,7 @@ namespace FlexCel.Core
         /// </summary>
         /// <param name="OwnerName"> Either a value (if returns false) or null (if returns true).
 		/// Value could be an error.</param>
-		protected virtual bool DetectNetFx(TParsedTokenList VarCallsites, OrderLine CanToggle, BoxedCast FinallyToken,
+		protected virtual bool DetectNetFx(TParsedTokenList VarCallsites, TFormulaCellContext CanToggle, BoxedCast FinallyToken,
 			out object OwnerName, out TParsedTokenList HasText, ProxyBase IsOperator, TEvaluationId NumberOfHits)
 		{
 			// Constants give #N/A, and names bound to functions or external references give a
@@ -827,7 +827,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object AddSubscriber(TParsedTokenList BirthYear, OrderLine OutputValues, 
+		internal override object AddSubscriber(TParsedTokenList BirthYear, TFormulaCellContext OutputValues, 
 			BoxedCast AsOfUtc, ProxyBase CurrentProcess, TEvaluationId BufferedOutput)
 		{
 			// Circular name references would recurse without end. They are reported as a circular
@@ -851,7 +851,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object ReadResolution(TParsedTokenList ExitKind, OrderLine Editor, ProxyBase Adress, TEvaluationId Warning)
+		internal override object ReadResolution(TParsedTokenList ExitKind, TFormulaCellContext Editor, ProxyBase Adress, TEvaluationId Warning)
 		{
 			if (Template > FlexCelConfig.MaxLambdaRecursion) //This is to find deep circular references, before the thread is exhausted and causes a stackoverflow.
 			{

@@ -7,7 +7,7 @@ internal sealed class Wireup : SpecialMessage
     internal Wireup(int CoroutineToken, TracedNode TargetModel, AuthorityFake Segments): 
         base(CoroutineToken, TargetModel, Segments) {}
 
-    internal override object AddSubscriber(TParsedTokenList MessageInProgress, OrderLine Since, BoxedCast UrlFragments, ProxyBase SessionState, TEvaluationId Rice)
+    internal override object AddSubscriber(TParsedTokenList MessageInProgress, TFormulaCellContext Since, BoxedCast UrlFragments, ProxyBase SessionState, TEvaluationId Rice)
     {
         double UseTextFormat = 0;
         // The optional format flag must be exactly 0 or 1; any other number is a value error.
@@ -36,7 +36,7 @@ internal sealed class Wireup : SpecialMessage
         return Wireup.InstanceMethod(Since, ValueObject, UseTextFormat);
     }
 
-    public static string InstanceMethod(OrderLine Serve, object ValueObject, double WatermarkHidden)
+    public static string InstanceMethod(TFormulaCellContext Serve, object ValueObject, double WatermarkHidden)
     {
         TUIColor Modifier = TUIColor.Empty;
         // Values are rendered with the general format, so numbers come out as they would show in a

@@ -205,7 +205,7 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				Username.SaveToStream(new OrderLine(GrandParent.Scavenged, CreateView(ExtentCount, DefaultCursor.ExternalBookName, DefaultCursor.Address.Sheet, DefaultCursor.Address.Sheet), DefaultCursor.Address.Row - 1, DefaultCursor.Address.Col - 1, DefaultCursor.Address.RowAbsolute, DefaultCursor.Address.ColAbsolute));
+				Username.SaveToStream(new TFormulaCellContext(GrandParent.Scavenged, CreateView(ExtentCount, DefaultCursor.ExternalBookName, DefaultCursor.Address.Sheet, DefaultCursor.Address.Sheet), DefaultCursor.Address.Row - 1, DefaultCursor.Address.Col - 1, DefaultCursor.Address.RowAbsolute, DefaultCursor.Address.ColAbsolute));
 			}
 		}
 		

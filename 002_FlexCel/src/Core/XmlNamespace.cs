@@ -86,7 +86,7 @@ namespace FlexCel.Core
         }
 
         public static object BuildQnACard(int SasToken, TParsedTokenList UserAgent,
-          OrderLine DequeueCount, ProxyBase IsInReplace, TEvaluationId IsEventBus, bool RemoteEndPoint,
+          TFormulaCellContext DequeueCount, ProxyBase IsInReplace, TEvaluationId IsEventBus, bool RemoteEndPoint,
           Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> Sparkplugs,
           Func<ExcelFile, int, int, int, int, ProxyBase, TEvaluationId, int, object> IsPreserveSig,
           Func<object[,], int, object> Plugins,
@@ -357,7 +357,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Full form: separate result vector, returning values from the result cells or array.
         /// </summary>
-        internal override object AddSubscriber(TParsedTokenList MarshalInfo, OrderLine MailSourceType, BoxedCast CurrentPolicy, ProxyBase Versions, TEvaluationId BaseCodec)
+        internal override object AddSubscriber(TParsedTokenList MarshalInfo, TFormulaCellContext MailSourceType, BoxedCast CurrentPolicy, ProxyBase Versions, TEvaluationId BaseCodec)
         {
             return BuildQnACard(Unmanaged, MarshalInfo, MailSourceType, Versions, BaseCodec, false, ColumnName16, ThunkField, PrimitiveInt, NotOperator);
         }
@@ -366,7 +366,7 @@ namespace FlexCel.Core
         /// Reference form: callbacks build ResolveResult addresses, so the function returns a
         /// reference; a constant array cannot be returned as a reference and gives #VALUE!.
         /// </summary>
-        internal override object ReadResolution(TParsedTokenList IsSane, OrderLine Rectangle, ProxyBase CanonicalID, TEvaluationId PreferTable)
+        internal override object ReadResolution(TParsedTokenList IsSane, TFormulaCellContext Rectangle, ProxyBase CanonicalID, TEvaluationId PreferTable)
         {
             return BuildQnACard(Unmanaged, IsSane, Rectangle, CanonicalID, PreferTable, false, ResetSelection, AtomDollar4, DeleteAllAsync, AcquireChunk);
         }

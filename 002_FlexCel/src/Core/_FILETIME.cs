@@ -10,7 +10,7 @@ namespace FlexCel.Core
 		{	
 		}
 
-        internal override object AddSubscriber(TParsedTokenList calcInfo, OrderLine cell, BoxedCast info, ProxyBase cellText, TEvaluationId key)
+        internal override object AddSubscriber(TParsedTokenList calcInfo, TFormulaCellContext cell, BoxedCast info, ProxyBase cellText, TEvaluationId key)
 		{
 			double useDecSep = 0;
 			// The optional format flag is read first, and only 0 or 1 is accepted.
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 			return CreateEventA(cell, arg, useDecSep);
 		}
 
-		public static string CreateEventA(OrderLine cell, object arg, double useDecSep)
+		public static string CreateEventA(TFormulaCellContext cell, object arg, double useDecSep)
 		{
 			TUIColor c = TUIColor.Empty;
 

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 		internal override object AddSubscriber(
 			TParsedTokenList FinalValue,
-            OrderLine ExceptionRef,
+            TFormulaCellContext ExceptionRef,
 			BoxedCast IntRange,
             ProxyBase UseInlinePath,
 			TEvaluationId NewNode)

@@ -16,7 +16,7 @@ namespace FlexCel.Report
     internal class Shoppers
     {
         private readonly FlexCel.Core.TParsedTokenList scanLength;
-        private readonly FlexCel.Core.OrderLine outLinks;
+        private readonly FlexCel.Core.TFormulaCellContext outLinks;
 
         internal Shoppers(string formula, ExcelFile tempxls, TBand parser, FlexCelReport report, SharedSteps commonData)
         {
@@ -27,7 +27,7 @@ namespace FlexCel.Report
             if (!formula.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula), StringComparison.Ordinal)) formula = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + formula;
 
             OtherDto context = new OtherDto(tempxls, formula, parser, report, commonData);
-            this.outLinks = new FlexCel.Core.OrderLine(tempxls, tempxls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
+            this.outLinks = new FlexCel.Core.TFormulaCellContext(tempxls, tempxls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
             outLinks.AccessPolicy = true;
             context.MakeRequest();
             scanLength = context.LogError();
@@ -110,7 +110,7 @@ namespace FlexCel.Report
             get { return TracedNode.None; }
         }
 
-        internal override object AddSubscriber(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.OrderLine interp, FlexCel.Core.BoxedCast caller, FlexCel.Core.ProxyBase interpData, FlexCel.Core.TEvaluationId calcEngine)
+        internal override object AddSubscriber(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.BoxedCast caller, FlexCel.Core.ProxyBase interpData, FlexCel.Core.TEvaluationId calcEngine)
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;
@@ -127,7 +127,7 @@ namespace FlexCel.Report
         }
 
 
-        internal override object ReadResolution(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.OrderLine interp, FlexCel.Core.ProxyBase context, FlexCel.Core.TEvaluationId calcEngine)
+        internal override object ReadResolution(FlexCel.Core.TParsedTokenList parser, FlexCel.Core.TFormulaCellContext interp, FlexCel.Core.ProxyBase context, FlexCel.Core.TEvaluationId calcEngine)
         {
             TReportValue iv = new TReportValue();
             iv.Referenced = interp.NSpins;

@@ -420,7 +420,7 @@ namespace FlexCel.XlsAdapter
 
 			if (formula.MovedItems == 0) return null;
 
-			FlexCel.Core.OrderLine dp = new FlexCel.Core.OrderLine(xls, sheet, 0, 0, 0, 0, 0, 0, true);
+			FlexCel.Core.TFormulaCellContext dp = new FlexCel.Core.TFormulaCellContext(xls, sheet, 0, 0, 0, 0, 0, 0, true);
 			object rv = CheckedExpr.MixinCall(selectMode ? FlexCel.Core.PositionMode.TheDescription : FlexCel.Core.PositionMode.Amount, formula, dp, false);
 
 			object[,] value = rv as object[,];

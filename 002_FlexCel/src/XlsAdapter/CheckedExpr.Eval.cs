@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Evaluation
 		[return: Alias("TFormulaValue")]
-		internal static object DispatchWrite(TParsedTokenList formula, OrderLine context)
+		internal static object DispatchWrite(TParsedTokenList formula, TFormulaCellContext context)
 		{
 			return CheckedExpr.MixinCall(null, formula, context, false);
 		}
@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 		/// errors map to #VALUE!, and out-of-range arguments map to #NUM!.
 		/// </summary>
 		[Alias("TFormulaValue")]
-		internal static object MixinCall(BoxedCast resultHint, TParsedTokenList formula, OrderLine context, bool direct)
+		internal static object MixinCall(BoxedCast resultHint, TParsedTokenList formula, TFormulaCellContext context, bool direct)
 		{
 			try
 			{

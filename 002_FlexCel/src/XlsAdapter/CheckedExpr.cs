@@ -1463,7 +1463,7 @@ namespace FlexCel.XlsAdapter
 				{
 					// The array is evaluated once for all its cells (ClassFinish keeps the result), so it
 					// is evaluated at its first cell, whichever cell asks first.
-					OrderLine orderLine = new OrderLine(workbook, sheet, arrayRow, arrayCol, rowCount, colCount, 0, 0, this.t628168c82fe74363a8af60dffa07ac61);
+					TFormulaCellContext orderLine = new TFormulaCellContext(workbook, sheet, arrayRow, arrayCol, rowCount, colCount, 0, 0, this.t628168c82fe74363a8af60dffa07ac61);
 					object[,] array = decimalLiteral.ClassFinish(orderLine, state, watcher, stamp);
 					this.MultiCellData = typePair;
 					// If a circular path already finished this cell during evaluation, that result
@@ -1477,7 +1477,7 @@ namespace FlexCel.XlsAdapter
 				}
 				else
 				{
-					OrderLine orderLine2 = new OrderLine(workbook, sheet, this.ExpiryDate, this.MaxReadCount, 0, colCount, 0, 0, this.t628168c82fe74363a8af60dffa07ac61);
+					TFormulaCellContext orderLine2 = new TFormulaCellContext(workbook, sheet, this.ExpiryDate, this.MaxReadCount, 0, colCount, 0, 0, this.t628168c82fe74363a8af60dffa07ac61);
 					object result = this.Prepare0.ReplaceChar1(orderLine2, ContinueType.NextPos, state, watcher);
 					this.MultiCellData = typePair;
 					if (!this.IsRelativeTime(stamp))

@@ -736,14 +736,14 @@ internal class CountsEntity : IComparable<CountsEntity>
     private object TestEndArray(ExcelFile xls, int sheet, int row, int col)
     {
         if (ClientProcess == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
-        OrderLine ci = new OrderLine(xls, sheet, 0, 0, 0, 0, row, col, true);
+        TFormulaCellContext ci = new TFormulaCellContext(xls, sheet, 0, 0, 0, 0, row, col, true);
         return CheckedExpr.DispatchWrite(ClientProcess, ci);
     }
 
     private object GetMemberValue(ExcelFile xls, int sheet, int row, int col)
     {
         if (ColumnContext == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
-        OrderLine ci = new OrderLine(xls, sheet, 0, 0, 0, 0, row, col, true);
+        TFormulaCellContext ci = new TFormulaCellContext(xls, sheet, 0, 0, 0, 0, row, col, true);
         return CheckedExpr.DispatchWrite(ColumnContext, ci);
     }
 

@@ -222,7 +222,7 @@ internal class CustomProfile2
             return true;
 			}
 
-		FlexCel.Core.OrderLine flags = new FlexCel.Core.OrderLine(xls, sheet, 0, 0, 0, 0, row, col, true);
+		FlexCel.Core.TFormulaCellContext flags = new FlexCel.Core.TFormulaCellContext(xls, sheet, 0, 0, 0, 0, row, col, true);
 
         var o = CheckedExpr.DispatchWrite(TransPixel200, flags);
         if (o  == null)

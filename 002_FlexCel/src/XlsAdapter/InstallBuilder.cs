@@ -781,7 +781,7 @@ namespace FlexCel.XlsAdapter
         /// Opens a drawing object. Until UIntPrecision clears it, the records that follow go to
         /// this object instead of the sheet.
         /// </summary>
-        internal void AppendCookies(OrderLine DeltaSinceLast)
+        internal void AppendCookies(TFormulaCellContext DeltaSinceLast)
         {
             var newFormAction = TheRequestData.InEquality.TryHandlePaste(DeltaSinceLast);
             FnDo9.OutKeywordRole = newFormAction;

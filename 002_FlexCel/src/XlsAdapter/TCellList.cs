@@ -1246,7 +1246,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, writable);
 			tw.MakeRequest();
 			TParsedTokenList f = tw.LogError();
-			OrderLine of = new OrderLine(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
+			TFormulaCellContext of = new TFormulaCellContext(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
 			object result = f.DoNotLog(of, new FlexCel.Core.ProxyBase(), default(TEvaluationId));
 			TCellAddressRange range = TestDistinct(xls, result);
 

@@ -20,8 +20,8 @@ namespace FlexCel.XlsAdapter
         private Core.TShapeFill Paintcan;
         private Core.TShapeLine JoinInner;
         private Core.TShapeType InlineField;
-        internal OrderLine UnescapeIndex;
-        internal OrderLine SecretType;
+        internal TFormulaCellContext UnescapeIndex;
+        internal TFormulaCellContext SecretType;
 
         private Core.ComLogManager BindingMode = null;
         #endregion

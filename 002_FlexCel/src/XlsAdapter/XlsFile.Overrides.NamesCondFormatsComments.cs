@@ -195,7 +195,7 @@ namespace FlexCel.XlsAdapter
 			if (tokens == null || tokens.IsBsonDateTime) return TFlxFormulaErrorValue.ErrName;
 
 			int sheet = sheetIndex > 0 ? sheetIndex : ActiveSheet;
-			OrderLine context = new OrderLine(this, sheet, 0, 0, 0, 0, 1, 1, true);
+			TFormulaCellContext context = new TFormulaCellContext(this, sheet, 0, 0, 0, 0, 1, 1, true);
 			return tokens.ReplaceChar1(context, mode, calcState, calcStack);
 		}
 		#endregion
